@@ -1,0 +1,47 @@
+using System;
+using System.Net.Security;
+using vjslib = com.ms.vjsharp;
+using collections = java.util;
+using lang = com.ms.vjsharp.lang;
+
+namespace lornevia.application.c4.services.security.authenticator
+{
+	/// <summary>
+	/// The USERID-PASSWORD authentication 
+	/// </summary>
+	public abstract class Authenticator: System.Object
+	{
+		public AuthenticatorImpl m_AuthenticatorImpl;
+ 
+		/// <summary>The constructor </summary>
+		public Authenticator(AuthenticatorImpl authenticator){
+			m_AuthenticatorImpl= authenticator;
+		}
+
+		/// <summary>User authentization </summary>
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/Exception;")]
+		public abstract AccessToken authenticate(System.String userName, System.String userPassword);
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+		[com.ms.vjsharp.cor.JavaFlags(4227077)]
+		public virtual System.Object MemberwiseClone()
+		{
+			lang.ObjectImpl.clone(this);
+			{
+				System.Object tempObject3 = null;
+				tempObject3 = base.MemberwiseClone();
+				System.Object tempObject = tempObject3;
+				return tempObject;
+			}
+		}
+		[com.ms.vjsharp.cor.JavaFlags(4227073)]
+		public override System.String ToString()
+		{
+			{
+				System.String tempString2 = null;
+				tempString2 = lang.ObjectImpl.jloToString(this);
+				System.String tempString = tempString2;
+				return tempString;
+			}
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using com.ms.vjsharp.lang;
+using lornevia.application.c4.services.security.authenticator;
+using lornevia.application.c4.services.security.authenticator.jsl;
+
+namespace lornevia.application.c4.services.security.authenticator
+{
+
+	public abstract class SamlAccessTokenImpl
+	{
+		public abstract System.Object get_SamlToken();
+		public abstract System.String get_SamlTokenXmlString();
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/Exception;")]
+		public abstract void load_SamlTokenXmlString(System.String xmlString);
+		public abstract System.String get_UserName();
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+		[com.ms.vjsharp.cor.JavaFlags(4227077)]
+		public virtual System.Object MemberwiseClone()
+		{
+			ObjectImpl.clone(this);
+			{
+				
+				System.Object tempObject3 = null;
+				tempObject3 = base.MemberwiseClone();
+				System.Object tempObject = tempObject3;
+				return tempObject;
+			}
+		}
+		[com.ms.vjsharp.cor.JavaFlags(4227073)]
+		public override System.String ToString()
+		{
+			{
+				
+				System.String tempString2 = null;
+				tempString2 = ObjectImpl.jloToString(this);
+				System.String tempString = tempString2;
+				return tempString;
+			}
+		}
+	} 
+
+}//lornevia.application.c4.services.security.authenticator

@@ -1,0 +1,82 @@
+using System.ComponentModel;
+using com.ms.vjsharp.cor;
+using lornevia.c4;
+using lornevia.c4.services;
+using lornevia.c4.utilities;
+using lornevia.application.plugin;
+
+namespace lornevia.application.mirror.services.authentication
+{
+	/// <summary>
+	/// Implements the framework's authentication service contract by delegating every call to an
+	/// inner ServiceBase implementation.
+	/// </summary>
+	[JavaInterfaces("1;lornevia/c4/services/AuthenticationService;")]
+	public class IRAuthenticateService : AuthenticationService
+	{
+		private ServiceBase serviceBase = null;
+
+		public IRAuthenticateService()
+		{
+			// The delegate is created once per instance, so every accessor below forwards to the
+			// same ServiceBase.
+			this.serviceBase = new IRAuthenticateService.ServiceImpl(this);
+		}
+
+		public virtual AsyncResult getContext()
+		{
+			AsyncResult result = this.serviceBase.getContext();
+			return result;
+		}
+
+		public virtual AsyncResult setContext(Context context)
+		{
+			AsyncResult result = this.serviceBase.setContext(context);
+			return result;
+		}
+
+		public virtual AsyncResult getHost()
+		{
+			AsyncResult result = this.serviceBase.getHost();
+			return result;
+		}
+
+		public virtual AsyncResult setHost(Host newHost)
+		{
+			AsyncResult result = this.serviceBase.setHost(newHost);
+			return result;
+		}
+
+		public virtual AsyncResult getName()
+		{
+			AsyncResult result = this.serviceBase.getName();
+			return result;
+		}
+
+		[InnerAttribute, JavaFlags(32)]
+		public class ServiceImpl : ServiceBase
+		{
+			/// <summary>
+			/// Built once in the constructor, so getName always returns the same already completed
+			/// result.
+			/// </summary>
+			private AsyncResult result = null;
+
+			[EditorBrowsable(EditorBrowsableState.Never), JavaFlags(32770)]
+			private IRAuthenticateService owner = null;
+
+			public override AsyncResult getName()
+			{
+				AsyncResult result = this.result;
+				return result;
+			}
+
+			public ServiceImpl(IRAuthenticateService owner)
+			{
+				this.owner = owner;
+				// The name is reported as a finished result immediately; callers never wait on it.
+				this.result = new CompletedResult(this, "AuthenticationService");
+			}
+		}
+	}
+}

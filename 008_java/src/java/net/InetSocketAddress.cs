@@ -1,0 +1,230 @@
+using System;
+using java.lang;
+using com.ms.vjsharp.cor;
+using com.ms.vjsharp.lang;
+
+namespace java.net
+{
+	/// <summary> This class represents an IP socket address, made of an IP address
+	/// and a port number.
+	/// <p>
+	/// It provides an immutable object used by sockets for binding, connecting, or
+	/// as returned values.
+	/// 
+	/// </summary>
+	public class InetSocketAddress:SocketAddress
+	{
+		
+		/// <summary>
+		/// A fixed serialization id. Changing it stops previously serialized instances from
+		/// deserializing.
+		/// </summary>
+		private const long serialVersionUID = 5076001401234631237L;
+		private static InetAddress ANY_IF;
+		private System.String hostname;
+		private InetAddress addr;
+		private int port;
+		
+		/// <summary> Creates a socket address where the IP address is the wildcard address
+		/// and the port number a specified value.
+		/// <P>
+		/// A valid port value is between 0 and 65535.
+		/// A port number of <code>zero</code> will let the system pick up an
+		/// ephemeral port in a <code>bind</code> operation.
+		/// <P>
+		/// 
+		/// </summary>
+		/// <param name="port">The port number
+		/// </param>
+		/// <exception cref=""> java.lang.IllegalArgumentException if the port parameter is outside the specified
+		/// range of valid port values.
+		/// </exception>
+		[JavaThrownExceptions("1;java/lang/IllegalArgumentException;")]
+		public InetSocketAddress(int port):this((InetAddress) null, port)
+		{
+		}
+		
+		/// <summary> Create a socket address from an IP address and a port number.
+		/// <P>
+		/// A valid port value is between 0 and 65535.
+		/// A port number of <code>zero</code> will let the system pick up an
+		/// ephemeral port in a <code>bind</code> operation.
+		/// <P>
+		/// A <code>null</code> address will assign the <code>wildcard</code> address.
+		/// <P>
+		/// 
+		/// </summary>
+		/// <param name="addr"> the IP address
+		/// </param>
+		/// <param name="port"> the port number.
+		/// </param>
+		/// <exception cref=""> java.lang.IllegalArgumentException if the port parameter is outside the specified
+		/// range of valid port values.
+		/// </exception>
+		[JavaThrownExceptions("1;java/lang/IllegalArgumentException;")]
+		public InetSocketAddress(InetAddress addr, int port)
+		{
+			// Ports 0 through 65535 inclusive are accepted. Zero asks for an ephemeral port on
+			// bind.
+			if (port < 0 || port > 65535)
+			{
+				throw new java.lang.IllegalArgumentException("Bad port number: " + port);
+			}
+			if (addr == null)
+			{
+				addr = ANY_IF;
+			}
+			this.addr = addr;
+			this.port = port;
+			// The host name is read once here and never refreshed.
+			this.hostname = addr.getHostName();
+		}
+		
+		/// <summary> Tests this instance for equality with another object. 
+		/// <P>
+		/// If the underlying address and the port number are equals then the objects
+		/// are considered equal; for socket addresses without an address, the hostnames
+		/// and port numbers are compared.
+		/// <P>
+		/// 
+		/// </summary>
+		/// <param name="obj">the object to compare to
+		/// </param>
+		/// <returns>as expected...
+		/// </returns>
+		[JavaFlags(17)]
+		public sealed override bool Equals(System.Object obj)
+		{
+			InetSocketAddress inetobj;
+			bool tempBoolean;
+			if (obj is InetSocketAddress)
+			{
+				inetobj = (InetSocketAddress) obj;
+				// If neither side has an address, host name and port decide. If this side has an
+				// address, addr.Equals decides together with the port.
+				if (addr == null && inetobj.addr != null)
+				{
+					tempBoolean = false;
+				}
+				else if (addr == null && inetobj.addr == null)
+				{
+					int tempInt1;
+					if (!StringImpl.equals(hostname, inetobj.hostname) || inetobj.port != port)
+					{
+						tempInt1 = 0;
+					}
+					else
+					{
+						tempInt1 = 1;
+					}
+					tempBoolean = (tempInt1 != 0);
+				}
+				else
+				{
+					int tempInt2;
+					if (!addr.Equals(inetobj.addr) || inetobj.port != port)
+					{
+						tempInt2 = 0;
+					}
+					else
+					{
+						tempInt2 = 1;
+					}
+					tempBoolean = (tempInt2 != 0);
+				}
+			}
+			else
+			{
+				tempBoolean = false;
+			}
+			return tempBoolean;
+		}
+		
+		/// <summary> Gets the <code>InetAddress</code>.
+		/// 
+		/// </summary>
+		/// <returns> the InetAdress or null if it is unresolved.
+		/// </returns>
+		[JavaFlags(17)]
+		public InetAddress getAddress()
+		{
+			InetAddress tempInetAddress;
+			tempInetAddress = addr;
+			return tempInetAddress;
+		}
+		
+		/// <summary> Gets the <code>hostname</code>.
+		/// 
+		/// </summary>
+		/// <returns> the hostname string or <code>null</code> if the hostname is
+		/// unknown. 
+		/// </returns>
+		[JavaFlags(17)]
+		public System.String getHostName()
+		{
+			System.String tempString;
+			tempString = hostname;
+			return tempString;
+		}
+		
+		/// <summary> Gets the <code>port number</code>.
+		/// 
+		/// </summary>
+		/// <returns> the port number.
+		/// </returns>
+		[JavaFlags(17)]
+		public int getPort()
+		{
+			int tempInt;
+			tempInt = port;
+			return tempInt;
+		}
+		
+		/// <summary> Returns a hashcode for this address.
+		/// 
+		/// </summary>
+		/// <returns> a has code for the instance.
+		/// </returns>
+		[JavaFlags(17)]
+		public sealed override int GetHashCode()
+		{
+			int tempInt;
+			// Equal addresses with equal ports give equal hashes, which keeps this consistent with
+			// Equals. Port 80 with an address hash of 1000 gives 1080.
+			tempInt = port + addr.GetHashCode();
+			return tempInt;
+		}
+		
+		/// <summary> Checks whether the address has been resolved or not.
+		/// 
+		/// </summary>
+		/// <returns> <code>true</code> if there is no address, otherwise
+		/// <code>false</code>
+		/// </returns>
+		[JavaFlags(17)]
+		public bool isUnresolved()
+		{
+			int tempInt;
+			if (addr != null) tempInt = 0; else tempInt = 1;
+			bool tempBoolean;
+			tempBoolean = (tempInt != 0);
+			return tempBoolean;
+		}
+		
+		/// <summary> Constructs a string representation of this instance. The string
+		/// is constructed by calling the <code>toString</code> on it's
+		/// <code>InetAddress</code> and concatenating the port number 
+		/// (with a colon).
+		/// 
+		/// </summary>
+		/// <returns> a string representation of this object.
+		/// </returns>
+		public override System.String ToString()
+		{
+			System.String tempString;
+			// Without an address the host name is used instead, for example "example:80".
+			tempString = (addr != null ?addr.ToString():hostname) + ":" + port;
+			return tempString;
+		}
+	}
+}

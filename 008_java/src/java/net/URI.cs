@@ -1,0 +1,132 @@
+using System;
+using com.ms.vjsharp.cor;
+using com.ms.vjsharp.lang;
+
+namespace java.net
+{
+	using java.lang;
+	/// <summary> jdk 1.4 class not available in .net
+	/// </summary>
+	public class URI:System.Uri
+	{
+		/// <summary>
+		/// Parsing follows System.Uri. Malformed input throws UriFormatException, and a null string
+		/// throws ArgumentNullException.
+		/// </summary>
+		public URI(System.String uri):base(uri)
+		{
+		}
+		
+		/// <summary>
+		/// The argument is ignored, and the result always equals GetHashCode().
+		/// </summary>
+		public virtual int hashCode(System.Object ob)
+		{
+			int tempInt;
+			tempInt = this.GetHashCode();
+			return tempInt;
+		}
+		
+		public override bool Equals(System.Object ob)
+		{
+			bool tempBoolean;
+			if (ob is URI)
+			{
+				int tempInt1 = this.GetHashCode();
+				System.Object tempObject = ob;
+				int tempInt2 = (tempObject is System.String)?StringImpl.hashCode((System.String) tempObject):ObjectImpl.hashCode(tempObject);
+				tempBoolean = (tempInt1 == tempInt2?true:false) != false;
+			}
+			else
+			{
+				tempBoolean = false;
+			}
+			return tempBoolean;
+		}
+		
+		public virtual System.String getAuthority()
+		{
+			System.Uri thisObj = this;
+			System.String tempString;
+			tempString = thisObj.Authority;
+			return tempString;
+		}
+		
+		public virtual System.String getFragment()
+		{
+			System.Uri thisObj = this;
+			System.String tempString;
+			tempString = thisObj.Fragment;
+			return tempString;
+		}
+		
+		public virtual System.String getHost()
+		{
+			System.Uri thisUri = this;
+			System.String tempString;
+			tempString = thisUri.Host;
+			return tempString;
+		}
+		
+		public virtual System.String getPath()
+		{
+			System.Uri thisUri = this;
+			System.String tempString;
+			tempString = thisUri.AbsolutePath;
+			return tempString;
+		}
+		
+		public virtual int getPort()
+		{
+			System.Uri thisUri = this;
+			int tempInt;
+			// When the string has no port, System.Uri reports the scheme's default, such as 80 for
+			// http, or -1 if the scheme has none.
+			tempInt = thisUri.Port;
+			return tempInt;
+		}
+		
+		public virtual System.String getQuery()
+		{
+			System.Uri thisUri = this;
+			System.String tempString;
+			// System.Uri keeps the leading '?' in Query and the leading '#' in Fragment.
+			tempString = thisUri.Query;
+			return tempString;
+		}
+		
+		public virtual System.String getScheme()
+		{
+			System.Uri thisUri = this;
+			System.String tempString;
+			tempString = thisUri.Scheme;
+			return tempString;
+		}
+		
+		public virtual System.String getSchemeSpecificPart()
+		{
+			System.Uri thisUri = this;
+			System.String tempString;
+			tempString = thisUri.Authority + thisUri.PathAndQuery;
+			return tempString;
+		}
+		
+		public virtual System.String getUserInfo()
+		{
+			System.Uri thisUri = this;
+			System.String tempString;
+			tempString = thisUri.UserInfo;
+			return tempString;
+		}
+		
+		[JavaFlags(4227077)]
+		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+		public virtual System.Object MemberwiseClone()
+		{
+            ObjectImpl.clone(this);
+			System.Object tempObject;
+			tempObject = base.MemberwiseClone();
+			return tempObject;
+		}
+	}
+}

@@ -1,0 +1,382 @@
+using com.ms.vjsharp.cor;
+using talvetro.jsharp;
+
+namespace java.nio
+{
+    
+    
+    [JavaInterfaces("1;java/lang/Comparable;")]
+    public abstract partial class ByteBuffer : Buffer, java.lang.Comparable
+    {
+        
+        /// <summary>
+        /// Recorded by order(ByteOrder) and returned by order(); the float and double accessors
+        /// below do not consult it.
+        /// </summary>
+        private ByteOrder byteOrder;
+        
+        public abstract sbyte[] array();
+        
+        public abstract bool hasArray();
+        
+        public abstract int arrayOffset();
+        
+        public abstract sbyte get();
+
+        public abstract ByteBuffer get(sbyte[] dst, int offset, int length);
+        
+        [JavaFlags(1024)]
+        public abstract ByteBuffer get(byte[] src, int offset, int length);
+
+        public abstract sbyte get(int index);
+
+        public abstract ByteBuffer put(ByteBuffer src);
+
+        public abstract ByteBuffer put(sbyte[] src, int offset, int length);
+        
+        [JavaFlags(1024)]
+        public abstract ByteBuffer put(byte[] src, int offset, int length);
+
+        public abstract ByteBuffer put(sbyte b);
+
+        public abstract ByteBuffer put(int index, sbyte b);
+
+        public abstract bool isDirect();
+        
+        public abstract ByteBuffer compact();
+
+        public abstract ByteBuffer duplicate();
+
+        public abstract ByteBuffer slice();
+        
+        public abstract ByteBuffer asReadOnlyBuffer();
+
+        /// <summary>
+        /// Copies count bytes within this buffer's own storage, from index src to index dst,
+        /// ignoring position and limit.
+        /// </summary>
+        [JavaFlags(1028)]
+        public abstract ByteBuffer transfer(int src, int dst, int count);
+
+        [JavaFlags(4)]
+        public ByteBuffer(int capacity) : 
+                base(capacity)
+        {
+            // Every new byte buffer starts out big-endian, whatever order the platform uses.
+            this.byteOrder = ByteOrder.BIG_ENDIAN;
+        }
+        
+        public static ByteBuffer allocate(int capacity)
+        {
+            int capacity_unboxed = capacity;
+            // A negative capacity is rejected here, before any array is created.
+            if (capacity_unboxed < 0)
+            {
+                throw new java.lang.NegativeArraySizeException();
+            }
+            ByteBuffer jTemp = new JsArrayByteBuffer(new sbyte[capacity_unboxed], 0, capacity);
+            return jTemp;
+        }
+        
+        public static ByteBuffer wrap(sbyte[] array)
+        {
+            ByteBuffer jTemp = ByteBuffer.wrap(array, 0, array.Length);
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The buffer's capacity and limit become offset + length and its array offset stays 0, so
+        /// the bytes before offset are still reachable by absolute index. For example, wrap(a, 3,
+        /// 5) gives capacity 8 and position 3.
+        /// </summary>
+        public static ByteBuffer wrap(sbyte[] array, int offset, int length)
+        {
+            JsArrayByteBuffer jTemp = new JsArrayByteBuffer(array, 0, offset + length);
+            jTemp.position(offset);
+            ByteBuffer jTemp0 = jTemp;
+            return jTemp0;
+        }
+
+        public static ByteBuffer allocateDirect(int capacity)
+        {
+            ByteBuffer jTemp = new JsNativeByteBuffer(capacity);
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// Only the first four remaining bytes feed the hash, so buffers that differ only after
+        /// them share a hash. The seed is 17 and each step is 31 * h + b; for the bytes 1 and 2
+        /// that gives (31 * 17 + 1) * 31 + 2 = 16370.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            int num = this.remaining();
+            if (num > 4)
+            {
+                num = 4;
+            }
+            int pos = this.position();
+            int num2 = 17;
+            int num3 = 0;
+            for (; num3 < num; num3 = num3 + 1)
+            {
+                num2 = (31 * num2) + this.get(pos + num3);
+            }
+            int jTemp = num2;
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// Equality is whatever compareTo reports as zero, so only the remaining bytes count;
+        /// capacity, order and the bytes outside position to limit are ignored.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            int jTemp;
+            if (obj is ByteBuffer)
+            {
+                if (this.compareTo(obj) != 0)
+                {
+                    jTemp = 0;
+                }
+                else
+                {
+                    jTemp = 1;
+                }
+            }
+            else
+            {
+                jTemp = 0;
+            }
+            bool jTemp0 = jTemp != 0;
+            return jTemp0;
+        }
+        
+        /// <summary>
+        /// Bytes are compared as signed values in remaining order, and on a tie the shorter buffer
+        /// sorts first. A non-ByteBuffer argument fails the cast with an InvalidCastException.
+        /// </summary>
+        public virtual int compareTo(object ob)
+        {
+            ByteBuffer o = ((ByteBuffer)(ob));
+            int num;
+            if (this.remaining() < o.remaining())
+            {
+                num = this.remaining();
+            }
+            else
+            {
+                num = o.remaining();
+            }
+            int num2 = num;
+            int num3 = 0;
+            for (; num3 < num2; num3 = num3 + 1)
+            {
+                sbyte v1 = this.get(this.position() + num3);
+                sbyte v2 = o.get(o.position() + num3);
+                if (v1 < v2)
+                {
+                    return -1;
+                }
+                if (v1 > v2)
+                {
+                    return 1;
+                }
+            }
+            int jTemp0;
+            if (this.remaining() < o.remaining())
+            {
+                jTemp0 = -1;
+            }
+            else if (this.remaining() > o.remaining())
+            {
+                jTemp0 = 1;
+            }
+            else
+            {
+                jTemp0 = 0;
+            }
+            return jTemp0;
+        }
+        
+        public virtual ByteBuffer get(sbyte[] dst)
+        {
+            ByteBuffer jTemp = this.get(dst, 0, dst.Length);
+            return jTemp;
+        }
+        
+        [JavaFlags(0)]
+        public virtual ByteBuffer get(byte[] dst)
+        {
+            ByteBuffer jTemp = this.get(dst, 0, dst.Length);
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// A char is read as a 16-bit short, so it uses the same byte order as getShort.
+        /// </summary>
+        public virtual char getChar()
+        {
+            char jTemp = (char)(this.getShort());
+            return jTemp;
+        }
+        
+        public virtual char getChar(int index)
+        {
+            char jTemp = (char)(this.getShort(index));
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The four bytes go straight to BitConverter, which decodes them in the platform's byte
+        /// order, not in the order set on this buffer.
+        /// </summary>
+        public virtual float getFloat()
+        {
+            byte[] temp;
+            temp = new byte[4];
+            this.get(temp);
+            float jTemp = System.BitConverter.ToSingle(temp, 0);
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The position is moved to index for the read and then put back. If the read throws, the
+        /// restore is skipped and the position is left at index.
+        /// </summary>
+        public virtual float getFloat(int index)
+        {
+            int num = this.position();
+            this.position(index);
+            float num2 = this.getFloat();
+            this.position(num);
+            float jTemp = num2;
+            return jTemp;
+        }
+        
+        public virtual double getDouble()
+        {
+            byte[] temp;
+            temp = new byte[8];
+            this.get(temp);
+            double jTemp = System.BitConverter.ToDouble(temp, 0);
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The position is moved to index and then restored; a failed read leaves it at index.
+        /// </summary>
+        public virtual double getDouble(int index)
+        {
+            int num = this.position();
+            this.position(index);
+            double num2 = this.getDouble();
+            this.position(num);
+            double jTemp = num2;
+            return jTemp;
+        }
+        
+        public virtual ByteBuffer putChar(char value)
+        {
+            ByteBuffer jTemp = this.putShort((short)(value));
+            return jTemp;
+        }
+        
+        public virtual ByteBuffer put(sbyte[] src)
+        {
+            ByteBuffer jTemp = this.put(src, 0, src.Length);
+            return jTemp;
+        }
+        
+        public virtual ByteBuffer put(byte[] src)
+        {
+            ByteBuffer jTemp = this.put(src, 0, src.Length);
+            return jTemp;
+        }
+        
+        public virtual ByteBuffer putChar(int index, char value)
+        {
+            ByteBuffer jTemp = this.putShort(index, (short)(value));
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The space check runs before any bytes are produced, so a float that does not fit writes
+        /// nothing. The bytes come from BitConverter in platform order.
+        /// </summary>
+        public virtual ByteBuffer putFloat(float value)
+        {
+            this.assertOverflow(4);
+            ByteBuffer jTemp = this.put(System.BitConverter.GetBytes(value));
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The position is moved temporarily to index and then restored; an overflow leaves it
+        /// moved.
+        /// </summary>
+        public virtual ByteBuffer putFloat(int index, float value)
+        {
+            int num = this.position();
+            this.position(index);
+            this.putFloat(value);
+            this.position(num);
+            ByteBuffer jTemp = ((ByteBuffer)(this));
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The space check runs before the eight bytes are written, so a double that does not fit
+        /// writes nothing.
+        /// </summary>
+        public virtual ByteBuffer putDouble(double value)
+        {
+            this.assertOverflow(8);
+            ByteBuffer jTemp = this.put(System.BitConverter.GetBytes(value));
+            return jTemp;
+        }
+        
+        public virtual ByteBuffer putDouble(int index, double value)
+        {
+            int num = this.position();
+            this.position(index);
+            this.putDouble(value);
+            this.position(num);
+            ByteBuffer jTemp = ((ByteBuffer)(this));
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The read-only subclasses override this to return true.
+        /// </summary>
+        public override bool isReadOnly()
+        {
+            bool jTemp = false;
+            return jTemp;
+        }
+        
+        [JavaFlags(17)]
+        public ByteOrder order()
+        {
+            ByteOrder jTemp = this.byteOrder;
+            return jTemp;
+        }
+        
+        [JavaFlags(17)]
+        public ByteBuffer order(ByteOrder order)
+        {
+            this.byteOrder = order;
+            ByteBuffer jTemp = ((ByteBuffer)(this));
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The char view is built over this buffer itself, so it shares the same bytes.
+        /// </summary>
+        public virtual CharBuffer asCharBuffer()
+        {
+            CharBuffer jTemp = new JsCharByteBuffer((ByteBuffer)(this));
+            return jTemp;
+        }
+    }
+}

@@ -1,0 +1,258 @@
+using talvetro.jsharp;
+using com.ms.vjsharp.cor;
+using System;
+
+namespace java.nio
+{
+    
+    
+    [JavaInterfaces("2;java/lang/Comparable;java/lang/CharSequence;")]
+    public abstract class CharBuffer : Buffer, java.lang.Comparable, java.lang.CharSequence
+    {
+        
+        public abstract CharBuffer get(char[] dst, int offset, int length);
+        
+        public abstract CharBuffer put(char[] src, int offset, int length);
+        
+        public abstract CharBuffer put(CharBuffer src);
+        
+        public abstract bool hasArray();
+        
+        public abstract char[] array();
+        
+        public abstract int arrayOffset();
+        
+        public abstract char get();
+        
+        public abstract CharBuffer put(char b);
+        
+        public abstract char get(int index);
+        
+        public abstract CharBuffer put(int index, char b);
+        
+        public abstract CharBuffer compact();
+        
+        public abstract bool isDirect();
+        
+        public abstract CharBuffer slice();
+        
+        public abstract CharBuffer duplicate();
+        
+        public abstract CharBuffer asReadOnlyBuffer();
+        
+        public abstract override string ToString();
+        
+        public abstract java.lang.CharSequence subSequence(int start, int end);
+        
+        public abstract CharBuffer put(string str, int start, int end);
+        
+        [JavaFlags(4)]
+        public CharBuffer(int capacity) : 
+                base(capacity)
+        {
+        }
+        
+        public static CharBuffer allocate(int capacity)
+        {
+            int capacity_unboxed = capacity;
+            if (capacity_unboxed < 0)
+            {
+                throw new java.lang.NegativeArraySizeException();
+            }
+            // An allocated char buffer always wraps a fresh zero-filled array.
+            CharBuffer jTemp = CharBuffer.wrap(new char[capacity_unboxed]);
+            return jTemp;
+        }
+        
+        [JavaFlags(25)]
+        public static CharBuffer wrap(char[] array)
+        {
+            CharBuffer jTemp = CharBuffer.wrap(array, 0, array.Length);
+            return jTemp;
+        }
+
+        [JavaFlags(25)]
+        public static CharBuffer wrap(char[] array, int offset, int length)
+        {
+            Buffer.assertArraySize(array.Length, offset, length);
+            CharBuffer jTemp = new JsCharArrayBuffer(array, offset, length);
+            return jTemp;
+        }
+
+        [JavaFlags(25)]
+        public static CharBuffer wrap(java.lang.CharSequence seq)
+        {
+            CharBuffer jTemp = CharBuffer.wrap(seq, 0, seq.length());
+            return jTemp;
+        }
+
+        /// <summary>
+        /// start and end - start are checked against the sequence length before the buffer is
+        /// created.
+        /// </summary>
+        [JavaFlags(25)]
+        public static CharBuffer wrap(java.lang.CharSequence seq, int start, int end)
+        {
+            Buffer.assertArraySize(seq.length(), start, end - start);
+            CharBuffer jTemp = new JsCharSequenceBuffer(seq, start, end);
+            return jTemp;
+        }
+
+        [JavaFlags(25)]
+        public static CharBuffer wrap(string str)
+        {
+            CharBuffer jTemp = CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str));
+            return jTemp;
+        }
+
+        [JavaFlags(25)]
+        public static CharBuffer wrap(string str, int start, int end)
+        {
+            CharBuffer jTemp = CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str, start, end));
+            return jTemp;
+        }
+        
+        public virtual CharBuffer get(char[] dst)
+        {
+            CharBuffer jTemp = this.get(dst, 0, dst.Length);
+            return jTemp;
+        }
+        
+        [JavaFlags(17)]
+        public CharBuffer put(char[] src)
+        {
+            CharBuffer jTemp = this.put(src, 0, src.Length);
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// Only the first four remaining chars are hashed, using 17 * 31 + c steps. Longer buffers
+        /// that share a prefix collide.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            int num = this.remaining();
+            if (num > 4)
+            {
+                num = 4;
+            }
+            int pos = this.position();
+            int num2 = 17;
+            int num3 = 0;
+            for (; num3 < num; num3 = num3 + 1)
+            {
+                num2 = (31 * num2) + this.get(pos + num3);
+            }
+            int jTemp = num2;
+            return jTemp;
+        }
+        
+        public override bool Equals(object obj)
+        {
+            int jTemp;
+            if (obj is CharBuffer)
+            {
+                if (this.compareTo(obj) != 0)
+                {
+                    jTemp = 0;
+                }
+                else
+                {
+                    jTemp = 1;
+                }
+            }
+            else
+            {
+                jTemp = 0;
+            }
+            bool jTemp0 = jTemp != 0;
+            return jTemp0;
+        }
+        
+        /// <summary>
+        /// Chars are compared as unsigned UTF-16 code units, and on a tie the shorter buffer sorts
+        /// first. Equals is defined through this method.
+        /// </summary>
+        public virtual int compareTo(object obj)
+        {
+            CharBuffer o = ((CharBuffer)(obj));
+            int num;
+            if (this.remaining() < o.remaining())
+            {
+                num = this.remaining();
+            }
+            else
+            {
+                num = o.remaining();
+            }
+            int num2 = num;
+            int o1Position = this.position();
+            int o2Position = o.position();
+            int num3 = 0;
+            for (; num3 < num2; num3 = num3 + 1)
+            {
+                char v1 = this.get(o1Position + num3);
+                char v2 = o.get(o2Position + num3);
+                if (v1 < v2)
+                {
+                    return -1;
+                }
+                if (v1 > v2)
+                {
+                    return 1;
+                }
+            }
+            int jTemp0;
+            if (this.remaining() < o.remaining())
+            {
+                jTemp0 = -1;
+            }
+            else if (this.remaining() > o.remaining())
+            {
+                jTemp0 = 1;
+            }
+            else
+            {
+                jTemp0 = 0;
+            }
+            return jTemp0;
+        }
+
+        /// <summary>
+        /// Always returns native order.
+        /// </summary>
+        public virtual ByteOrder order()
+        {
+            ByteOrder jTemp = ByteOrder.nativeOrder();
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The CharSequence length is the remaining count, not the capacity.
+        /// </summary>
+        [JavaFlags(17)]
+        public int length()
+        {
+            int jTemp = this.remaining();
+            return jTemp;
+        }
+        
+        [JavaFlags(17)]
+        public CharBuffer put(string str)
+        {
+            CharBuffer jTemp = this.put(str, 0, com.ms.vjsharp.lang.StringImpl.length(str));
+            return jTemp;
+        }
+        
+        /// <summary>
+        /// The index is taken relative to the current position, as CharSequence expects.
+        /// </summary>
+        [JavaFlags(17)]
+        public char charAt(int index)
+        {
+            this.assertIndex(index);
+            char jTemp = this.get(this.position() + index);
+            return jTemp;
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Text;
+using com.ms.vjsharp.lang;
+
+namespace java.nio.charset
+{
+	/// <summary>
+	/// Wraps a .NET Encoding; equality and hash come from that Encoding.
+	/// </summary>
+	public class Charset
+	{
+
+		/// <exception cref="java.lang.CloneNotSupportedException"></exception>
+		public virtual System.Object MemberwiseClone()
+		{
+			System.Object result;
+			ObjectImpl.clone(this);
+			result = base.MemberwiseClone();
+
+			return result;
+		}
+
+		public override System.String ToString()
+		{
+			System.String result;
+			result = ObjectImpl.jloToString(this);
+
+			return result;
+		}
+
+		public override bool Equals(System.Object o)
+		{
+			bool result;
+			if (o is Charset)
+			{
+				result = this.encoding.Equals(((Charset)o).encoding);
+			}
+			else
+			{
+				result = false;
+			}
+
+			return result;
+		}
+
+		public override int GetHashCode()
+		{
+			int result = this.encoding.GetHashCode();
+
+			return result;
+		}
+
+		virtual public System.String name()
+		{
+			System.String result;
+			// The returned name is the Encoding's WebName, which may differ in form from the name
+			// passed to forName.
+			result = this.encoding.WebName;
+
+			return result;
+		}
+
+		public static Charset forName(System.String name)
+		{
+			// Encoding.GetEncoding throws its own .NET exception for an unknown name; no
+			// UnsupportedCharsetException is raised here.
+			Charset result = new Charset(System.Text.Encoding.GetEncoding(name));
+
+			return result;
+		}
+
+		virtual public CharsetDecoder newDecoder()
+		{
+			CharsetDecoder result = new CharsetDecoder(this);
+
+			return result;
+		}
+
+		virtual public CharsetEncoder newEncoder()
+		{
+			CharsetEncoder result = new CharsetEncoder(this);
+
+			return result;
+		}
+
+		public System.Text.Encoding encoding;
+
+		private Charset(System.Text.Encoding encoding)
+		{
+			this.encoding = encoding;
+		}
+	}
+}

@@ -1,0 +1,94 @@
+using talvetro.jsharp.util;
+using com.ms.vjsharp.lang;
+using java.lang;
+
+namespace talvetro.jsharp.util
+{
+    /// <summary>
+    /// A view over part of a char array with no copy, so later changes to the array show through.
+    /// </summary>
+    public class ArrayCharSequence : CharSequence
+    {
+        private char[] inner;
+        private int offset;
+        private int al;
+
+        /* throws NullPointerException */
+        public ArrayCharSequence(char[] inner)
+        {
+            if (inner == null)
+            {
+                throw new NullPointerException();
+            }
+            this.inner = inner;
+            this.offset = 0;
+            this.al = inner.Length;
+        }
+
+        /* throws NullPointerException, IllegalArgumentException, IndexOutOfBoundsException */
+        public ArrayCharSequence(char[] inner, int offset, int length)
+        {
+            if (inner == null)
+            {
+                throw new NullPointerException();
+            }
+            // Negative offset or length is rejected before the range check, so offset + length is
+            // only summed for nonnegative values.
+            if (offset < 0 || length < 0)
+            {
+                throw new IllegalArgumentException();
+            }
+            if (offset + length > inner.Length)
+            {
+                throw new IndexOutOfBoundsException();
+            }
+            this.inner = inner;
+            this.offset = offset;
+            al = length;
+        }
+
+        /// <summary>
+        /// Only the array bounds are checked, not the view's length, so an index past the view can
+        /// return a character outside it.
+        /// </summary>
+        public virtual char charAt(int i)
+        {
+            char __dummyPhiVar0 = this.inner[this.offset + i];
+            return __dummyPhiVar0;
+        }
+
+        public virtual int length()
+        {
+            int __dummyPhiVar0 = this.al;
+            return __dummyPhiVar0;
+        }
+
+        /// <summary>
+        /// Begin is relative to this view, e.g. a view at offset 2 with subSequence(1, 3) covers
+        /// array indices 3 and 4.
+        /// </summary>
+        public virtual CharSequence subSequence(int begin, int end)
+        {
+            CharSequence __dummyPhiVar0 = new ArrayCharSequence(
+                        this.inner, this.offset + begin, end - begin);
+            return __dummyPhiVar0;
+        }
+
+        public override string ToString()
+        {
+            string __dummyPhiVar0 = new string(this.inner, 
+                        this.offset, this.al);
+            return __dummyPhiVar0;
+        }
+
+        /* throws CloneNotSupportedException */
+        public virtual object MemberwiseClone()
+        {
+            ObjectImpl.clone((object)this);
+            object __dummyPhiVar0 = base.MemberwiseClone();
+            return __dummyPhiVar0;
+        }
+
+    } // ArrayCharSequence
+
+} // talvetro.jsharp.util

@@ -1,0 +1,249 @@
+namespace lornevia.application.core.utilities
+{
+	using System;
+	using java.lang;
+	using java.util;
+	using lornevia.util;
+	
+	/// <summary>
+	/// Carries a message text, an ID and an optional map of extra details, and renders them as one
+	/// localized line for logs and audits.
+	/// </summary>
+	public class LogMessage : System.Object
+	{
+		private System.String text = null;
+		private ID id = null;
+		/// <summary>
+		/// Null when no extras were given; ToString then prints only the text and the ID.
+		/// </summary>
+		private Map extras = null;
+		
+		/// <summary>
+		/// One-slot array that holds the shared resource manager once it is bound lazily, and also
+		/// serves as the lock object for that binding.
+		/// </summary>
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
+		private static Class klass = Class.FromType(typeof(LogMessage));
+		/// <summary>
+		/// Base name passed to the resource manager for every tag lookup in ToString.
+		/// </summary>
+		private static System.String fileBase = klass.getName();
+		
+		/// <summary>
+		/// Message identifiers; ToString prints the numeric value, not the name.
+		/// </summary>
+		public class ID : IntEnum
+		{
+			
+			public static readonly ID Unspecified;
+			public static readonly ID SomeAudit;
+			public static readonly ID SomeError;
+
+            private ID(System.String name, int value):base(name, value)
+            {
+            }
+
+            public override System.Object MemberwiseClone()
+            {
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
+                System.Object tempClone = base.MemberwiseClone();
+                return tempClone;
+            }
+		}
+        /// <summary>
+        /// The ID defaults to Unspecified and there are no extras.
+        /// </summary>
+        public LogMessage(string text)
+        {
+            this.text = text;
+            this.id = LogMessage.ID.Unspecified;
+            this.extras = null;
+        }
+        public LogMessage(string text, LogMessage.ID id)
+        {
+            this.text = text;
+            this.id = id;
+            this.extras = null;
+        }
+        /// <summary>
+        /// extras is a flat key/value list such as { Extras.UserID, "u1", Extras.HostName, "h1" },
+        /// giving two map entries.
+        /// </summary>
+        public LogMessage(string text, LogMessage.ID id, string[] extras)
+        {
+            this.text = text;
+            this.id = id;
+            this.extras = new HashMap();
+            // Odd lengths are rejected so every key has a value; a null array fails here before
+            // any check runs.
+            if (extras.Length % 2 != 0)
+                throw new lornevia.application.core.exceptions.AppIllegalArgumentException("Must specify a value for each key provided in extras array.");
+            for (int i = 0; i < extras.Length; i += 2)
+            {
+                // A pair with a null key or null value is dropped silently rather than stored.
+                if (extras[i] != null && extras[i + 1] != null)
+                    this.extras.put(extras[i], extras[i + 1]);
+            }
+        }
+        /// <summary>
+        /// The caller's map is kept as given, so later changes to it show up in ToString.
+        /// </summary>
+        public LogMessage(string text, LogMessage.ID id, Map extras)
+        {
+            this.text = text;
+            this.id = id;
+            this.extras = extras;
+        }
+        virtual public System.String getText()
+		{
+			System.String ret_Renamed = text;
+			return ret_Renamed;
+		}
+		virtual public ID getID()
+		{
+			ID ret_Renamed = id;
+			return ret_Renamed;
+		}
+		virtual public Map getExtras()
+		{
+			Map ret_Renamed = extras;
+			return ret_Renamed;
+		}
+		/// <summary>
+		/// Produces "text ( &lt;MessageID tag&gt; = 3; &lt;key tag&gt; = value;)". Each tag comes
+		/// from the resource key built by dropping the leading '#' and adding "Tag", so "#UserID"
+		/// looks up "UserIDTag".
+		/// </summary>
+		public override System.String ToString()
+		{
+			System.String temp = getText() + " ( " + getStringResource(Extras.MessageID.Substring(1) + "Tag") + " = "
+			                     + Integer.toString(getID().intValue()) + ";";
+			
+			Map ht = getExtras();
+			if (ht != null)
+			{
+				Iterator it = ht.keySet().iterator();
+				while (it.hasNext())
+				{
+					// Substring(1) assumes every key starts with a one-character prefix such as
+					// '#'; an empty key would throw here.
+					System.Object key = it.next();
+					temp = temp + " " + getStringResource(key.ToString().Substring(1) + "Tag") + " = " + ht.get(key) + ";";
+				}
+			}
+			temp = temp + ")";
+			
+			return temp;
+		}
+		
+		private static System.String getStringResource(System.String key)
+		{
+			return getLrmInstance().getStringResource(klass, fileBase, key);
+		}
+		
+		/// <summary>
+		/// Double-checked lazy binding: the unlocked test skips the lock once the manager is set,
+		/// and the second test inside the lock stops two threads from both binding.
+		/// </summary>
+		private static LocaleResourceManager getLrmInstance()
+		{
+			if (lrm[0] == null)
+			{
+				lock (lrm)
+				{
+					if (lrm[0] == null)
+					{
+						lrm[0] = (LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
+					}
+				}
+			}
+			
+			LocaleResourceManager newLRM = lrm[0];
+			return newLRM;
+		}
+
+        public new virtual System.Object MemberwiseClone()
+        {
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
+            System.Object tempClone = base.MemberwiseClone();
+            return tempClone;
+        }
+
+        /// <summary>
+        /// Keys for the extras map. Each begins with '#', which ToString strips before looking up
+        /// the display tag.
+        /// </summary>
+        public class Extras: System.Object
+		{
+			public const System.String LevelText = "#LevelText";
+			public const System.String PerformanceLength = "#PerformanceLength";
+			public const System.String UserID = "#UserID";
+			public const System.String HostName = "#HostName";
+			public const System.String MessageID = "#MessageID";
+            public const System.String StackTrace = "#StackTrace";
+			public const System.String Action = "#Action";
+			public const System.String PatientName = "#PatientName";
+			public const System.String PatientID = "#PatientID";
+			public const System.String StudyDescription = "#StudyDescription";
+			public const System.String OldPatientName = "#OldPatientName";
+			public const System.String OldPatientID = "#OldPatientID";
+			public const System.String OldStudyDescription = "#OldStudyDescription";
+			public const System.String StudyUid = "#StudyUid";
+			public const System.String SeriesId = "#SeriesId";
+			public const System.String OldStudyStatus = "#OldStudyStatus";
+			public const System.String NewStudyStatus = "#NewStudyStatus";
+			public const System.String DicomSource = "#DicomSource";
+			public const System.String DicomDestination = "#DicomDestination";
+			public const System.String ApplicationName = "#ApplicationName";
+			public const System.String ApplicationVersion = "#ApplicationVersion";
+			
+			public new virtual System.Object MemberwiseClone()
+			{
+				com.ms.vjsharp.lang.ObjectImpl.clone(this);
+				System.Object tempClone = base.MemberwiseClone();
+				return tempClone;
+			}
+			
+			public override System.String ToString()
+			{
+				System.String temp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+				return temp;
+			}
+		}
+		/// <summary>
+		/// Names of audited actions, exposed as static read-only strings.
+		/// </summary>
+		public class AuditActions: System.Object
+		{
+			public static readonly System.String Start;
+			public static readonly System.String Exit;
+			public static readonly System.String Load;
+			public static readonly System.String Print;
+			public static readonly System.String ModifyReviewStatus;
+			public static readonly System.String ModifyProtectedStatus;
+			public static readonly System.String Registration;
+			public static readonly System.String SecondaryCapture;
+			public static readonly System.String PresentationState;
+			public static readonly System.String ReadWithoutView;
+			public static readonly System.String DcTransfer;
+			public static readonly System.String UndeliveredTransfer;
+			public static readonly System.String Install;
+			public static readonly System.String Uninstall;
+			public static readonly System.String Delete;
+			public static readonly System.String Update;
+			
+			public new virtual System.Object MemberwiseClone()
+			{
+				com.ms.vjsharp.lang.ObjectImpl.clone(this);
+				System.Object tempClone = base.MemberwiseClone();
+				return tempClone;
+			}
+			
+			public override System.String ToString()
+			{
+				System.String temp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+				return temp;
+			}
+		}
+	}
+}

@@ -1,0 +1,154 @@
+namespace lornevia.application.imaging.hardcopy
+{
+	using System;
+	using System.Windows.Forms;
+	using com.ms.vjsharp;
+	using java.io;
+	using java.util;
+	using lornevia.application.core.interfaces;
+	using lornevia.application.core.utilities;
+	using lornevia.application.imaging;
+	using lornevia.application.imaging.viewpage;
+	using lornevia.c4;
+	using lornevia.c4.services;
+	using lornevia.core;
+	using lornevia.data.model;
+	using lornevia.imaging;
+	using lornevia.imaging.hardcopy;
+	using lornevia.imaging.protocol;
+	using lornevia.imaging.viewer;
+	using lornevia.util;
+	public partial class OEPrintManager
+	{
+		public OEPrintManager()
+		{
+		}
+		new public virtual object MemberwiseClone()
+		{
+			com.ms.vjsharp.lang.ObjectImpl.clone(this);
+			object a = base.MemberwiseClone();
+			return a;
+		}
+		public override System.String ToString()
+		{
+			System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+			return a;
+		}
+		public const System.String FCMODEL_FILE_PREFERENCE = "FilmComposerModelFile";
+		public const System.String FCMODEL_FILE_DEFAULT = "urn:lornevia.imaging.hardcopy.FilmComposer/resources/FilmComposer.xml";
+		public const System.String CONFERENCE_PATH_PREFERENCE = "ConferenceDirectory";
+		public const System.String CONFERENCE_PATH_DEFAULT = "data/conference";
+		public const System.String SECONDARYCAPTURE_DIR_PREFERENCE = "SecondaryCaptureDirectory";
+		public const System.String CAPTURE_PATH_DEFAULT = "data/blueprint/capture/";
+		public const System.String FILEPRINT_DIR_PREFERENCE = "FilePrintDirectory";
+		public const System.String FILEPRINT_PATH_DEFAULT = "data/blueprint/print";
+		public const System.String SECONDARY_CAPTURE_PATH_PROP = "#SecondaryCapturePath";
+		public const System.String FILE_PRINT_PATH_PROP = "#PrintToFileName";
+		/// <summary>
+		/// Ignores anything that is not a ViewPage, so a null or foreign object leaves the current
+		/// page and its data set unchanged.
+		/// </summary>
+		public static void  setViewPage(System.Object viewPageObj)
+		{
+			if (!(viewPageObj is ViewPage))
+				return;
+			
+			ViewPage newModel = (ViewPage) viewPageObj;
+			
+			// Always true after the type test; the sentry is detached from the old page's model
+			// before it is pointed at the new one.
+			if (newModel != null)
+				viewPageModel.setDataSet(null);
+			
+			viewPage = newModel;
+			// Attaching the new page's model lets the sentry report protocol and composite
+			// changes, which drive updateProtocol.
+			viewPageModel.setDataSet(((ViewPage) viewPage).getModel());
+		}
+		/// <summary>
+		/// A null or disposed dialog is ignored so the last live composer stays in use; a valid one
+		/// is synced at once.
+		/// </summary>
+		public static void  setProtocol(FilmComposerDlg composerIn)
+		{
+			if (composerIn == null || composerIn.isDisposed())
+				return ;
+			composer = composerIn;
+			updateProtocol();
+		}
+
+		private static FilmComposerDlg composer;
+		private static Logger logger;
+		private static ViewPage viewPage = null;
+		
+		private static readonly DataSentry viewPageModel;
+		
+		private static readonly StateChangeListener modelSink;
+		private static PresentationEngine currentEngine = null;
+		private static System.String currentComposite = null;
+		private static Viewer[] viewers;
+		/// <summary>
+		/// Qualifier that accepts every candidate data set regardless of parent.
+		/// </summary>
+		public class  d : DataDomainSentry.Qualifier
+		{
+			public virtual bool  belongs(DataSet candidate, DataSet parent)
+			{
+				bool a = true;
+				return a;
+			}
+			public d()
+			{
+			}
+			new public virtual object MemberwiseClone()
+			{
+				com.ms.vjsharp.lang.ObjectImpl.clone(this);
+				object a = base.MemberwiseClone();
+				return a;
+			}
+			public override System.String ToString()
+			{
+				System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+				return a;
+			}
+		}
+		
+		/// <summary>An inner class that responds to changes in the data model </summary>
+		public class  g : StateChangeListener
+		{
+			/// <summary>
+			/// Scans the changes in the event but refreshes at most once, stopping at the first
+			/// protocol or composite attribute change.
+			/// </summary>
+			public virtual void  occurred(System.Object source, StateChangeEvent e)
+			{
+				for (int i = 0; i < e.size(); i++)
+				{
+					if (e.get(i) is AttributeStateChange)
+					{
+						int tagID = ((int) ((AttributeStateChange) e.get(i)).tag());
+						if (tagID == ViewPage.Model.protocol || tagID == ViewPage.Model.composite)
+						{
+							OEPrintManager.updateProtocol();
+							break;
+						}
+					}
+				}
+			}
+			public g()
+			{
+			}
+			new public virtual object MemberwiseClone()
+			{
+				com.ms.vjsharp.lang.ObjectImpl.clone(this);
+				object a = base.MemberwiseClone();
+				return a;
+			}
+			public override System.String ToString()
+			{
+				System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+				return a;
+			}
+		}
+	}
+}

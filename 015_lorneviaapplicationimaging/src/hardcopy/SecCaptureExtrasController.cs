@@ -1,0 +1,174 @@
+namespace lornevia.application.imaging.hardcopy
+{
+	using System;
+	using com.ms.vjsharp;
+    using lornevia.application.core.interfaces;
+    using lornevia.application.core.utilities;
+    using lornevia.c4;
+    using lornevia.core;
+    using lornevia.data.model;
+    using lornevia.imaging.hardcopy;
+    using lornevia.util;
+    using java.io;
+    using lornevia.c4.services;
+
+	public partial class SecCaptureExtrasController
+	{
+		public SecCaptureExtrasController()
+		{
+			DICOMTransfer = true;
+			launchPres = false;
+			// Starts empty here; the extras form sets the default file name when it is built with
+			// this controller.
+			presFilename = "";
+			savePres = false;
+			saveSCPath = "";
+			logger = Log.getLogger(this);
+		}
+		public virtual void  setDICOMTransfer(bool val)
+		{
+			DICOMTransfer = val;
+		}
+		public virtual bool  getDICOMTransfer()
+		{
+			bool a = DICOMTransfer;
+			return a;
+		}
+		public virtual void  setLaunchPres(bool val)
+		{
+			launchPres = val;
+		}
+		public virtual void  setPresFilename(System.String name)
+		{
+			presFilename = name;
+		}
+		public virtual void  setSavePres(bool val)
+		{
+			savePres = val;
+		}
+		/// <summary> Obsolete method. Please use version with path parameter</summary>
+		[Obsolete]
+		public virtual void  postSaveAction(FilmComposerController.SecCaptureSavedEvent e)
+		{
+			// Forwards with a null path.
+			postSaveAction(e, null);
+		}
+		public new virtual object MemberwiseClone()
+		{
+			com.ms.vjsharp.lang.ObjectImpl.clone(this);
+			object a = base.MemberwiseClone();
+			return a;
+		}
+		public override System.String ToString()
+		{
+			System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+			return a;
+		}
+		private bool DICOMTransfer = true;
+		private bool launchPres = false;
+		private System.String presFilename = "";
+        private bool savePres = false;
+        private System.String saveSCPath = "";
+        
+        private Logger logger;
+        
+		/// <summary> This is a callback which is called when a PresState is saved to disk as a SecondaryCapture image.
+		/// On success the files in the given path are deleted.
+		/// </summary>
+		public class  OutputResultListener : lornevia.c4.AsyncResult.Listener
+		{
+			new public virtual object MemberwiseClone()
+			{
+				com.ms.vjsharp.lang.ObjectImpl.clone(this);
+				object a = base.MemberwiseClone();
+				return a;
+			}
+			public override System.String ToString()
+			{
+				System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+				return a;
+			}
+			private System.String path;
+			private SecCaptureExtrasController owner;
+			/// <summary>
+			/// A null owner makes getClass throw, so a listener is never built without an owner.
+			/// </summary>
+			public OutputResultListener(SecCaptureExtrasController owner, System.String path)
+			{
+				this.owner = owner;
+				if (owner == null)
+					com.ms.vjsharp.lang.ObjectImpl.getClass(owner);
+				this.path = path;
+			}
+			/// <summary>
+			/// Clears the capture folder only when the output status resolves to "Succeeded" (any
+			/// case); other results keep the files.
+			/// </summary>
+			public virtual void  complete(AsyncResult result)
+			{
+			    object resultingState = result.getState();
+			    // A state that is not an OutputStatus is logged and nothing is deleted.
+			    if (!(resultingState is OutputService.OutputStatus))
+			    {
+			        owner.logger.error("Invalid asynchronous result");
+			        return;
+			    }
+			
+			    System.String rs = lornevia.c4.utilities.Result.resolveAsString(((OutputService.OutputStatus) resultingState).getStatus());
+                if (System.String.Equals(rs, "Succeeded", System.StringComparison.OrdinalIgnoreCase))
+                {
+                    File dicomPath = new File(this.path);
+                    if ((dicomPath != null) && (dicomPath.exists()))
+                    {
+                        System.String[] dcmFiles = dicomPath.list();
+                        
+                        if (dcmFiles == null)
+                            return ;
+                                        
+                        for (int i = 0;i < dcmFiles.Length;i++)
+                        {
+                            System.String tmpString;
+                            File deleteMe;
+                            
+                            // The path is joined to each name without a separator, so it must end
+                            // in one; the default capture path ends in "/".
+                            tmpString = new System.Text.StringBuilder().Append(this.path).Append(dcmFiles[i]).ToString();
+                            deleteMe = new File(tmpString);
+                            deleteMe.delete();
+                        }
+                    }
+                }
+			}
+		}
+
+		private static Host host;
+		private static Product product;
+
+		private static DICOMOutService dicomService;
+
+	
+		/// <summary>
+		/// Process exit handler: closes the process, then removes the whole capture directory.
+		/// </summary>
+		private void  exitSendAll(System.Object sender, System.EventArgs arg)
+		{
+			System.Diagnostics.Process curProcess = ((System.Diagnostics.Process) sender);
+			System.Diagnostics.ProcessStartInfo info = curProcess.StartInfo;
+
+			// cleanup by deleting the contents of the capture directory
+            info.WorkingDirectory = "";
+			curProcess.Close();
+			try
+			{
+				// Deletes the directory recursively; on an IOException the file custodian service
+				// is asked to delete it.
+				System.IO.Directory.Delete(this.saveSCPath, true);
+			}
+			catch (System.IO.IOException)
+			{
+                Custodian c = (Custodian) ContextBroker.bindToObject("#File.Custodian");
+                c.delete(this.saveSCPath);
+			}
+		}        
+	}
+}

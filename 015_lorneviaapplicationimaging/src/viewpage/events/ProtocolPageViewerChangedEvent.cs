@@ -1,0 +1,44 @@
+#region Copied Java imports
+
+using lornevia.imaging.viewer;
+
+#endregion
+
+namespace lornevia.application.imaging.viewpage.events
+{
+    /// <summary>
+    /// Tells listeners that a protocol page now shows a different viewer.
+    /// </summary>
+    public class ProtocolPageViewerChangedEvent : ProtocolPageEvent
+    {
+    #region Copied Java members
+        private Viewer viewer_Renamed;
+    #endregion
+        #region Method viewer
+        /// <summary> Returns the new viewer.
+        /// 
+        /// </summary>
+
+        public virtual Viewer viewer()
+        {
+            return this.viewer_Renamed;
+
+        }
+
+        #endregion
+        /// <summary> Constructs a protocol page viewer change event.
+        /// 
+        /// </summary>
+        /// <param name="protocolPage">   The protocol page.
+        /// </param>
+        /// <param name="viewer">         The new viewer.
+        /// 
+        /// </param>
+        public ProtocolPageViewerChangedEvent(ProtocolPage protocolPage, Viewer viewer) : base(protocolPage)
+        {
+            // The new viewer is kept as given and may be null.
+            this.viewer_Renamed = viewer;
+
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Runtime.InteropServices;
+using lornevia.imaging.hardcopy;
+using lornevia.data.model;
+using lornevia.core;
+using lornevia.application.core.interfaces;
+using lornevia.application.core.utilities;
+using lornevia.application.data.utilities;
+
+namespace lornevia.application.mirror.imaging.utilities
+{
+	public class PrintUtils
+	{
+		private static FilmComposerDlg filmComposer;
+		private static int filmComposerMode;
+		private static FilmComposerController controller;
+		private static bool constructingComposer = false;
+		private static IResponseProduct product;
+		private static FilmComposerListener filmComposerListener;
+		private static FilmComposerController.SecCaptureSavedListener secCaptureSavedListener;
+		private static FilmComposerController.OutputListener outputListener;
+
+		#region class methods
+
+		public static void closePrintDialog()
+		{
+			if (filmComposer != null)
+			{
+				filmComposer.Close();
+				filmComposer.Dispose();
+				filmComposer = null;
+
+				// Resetting this flag lets a later composer be constructed.
+				constructingComposer = false;
+			}
+		}
+
+		[DllImport("user32.dll")]
+		private static extern IntPtr SetParent(System.IntPtr child, System.IntPtr parent);
+
+		[DllImport("user32.dll")]
+		private static extern IntPtr GetParent(System.IntPtr child);
+		#endregion
+
+		public class OutputCompleteListener : FilmComposerController.OutputListener
+		{
+			private const int SERIES_UID_TAG = 2097166;
+			private const int PATIENT_NAME_TAG = 1048592;
+			private const int STUDY_ID_TAG = 2097165;
+
+			public virtual void beginOutputCreation(FilmComposerController.OutputEvent e)
+			{
+			}
+
+			public virtual void endOutputCreation(FilmComposerController.OutputEvent e)
+			{
+				// The listener is detached first, so each output run is handled only once.
+				PrintUtils.controller.removeOutputListener(outputListener);
+				// Audit entries are written only for type 0. Every other type still closes the
+				// dialog below.
+				if (e.getType() == 0)
+				{
+					int outputCount = e.getNumOutputs();
+					Logger log = lornevia.application.core.utilities.Log.getLogger("lornevia.application.HIPAA");
+					String action = LogMessage.AuditActions.Print;
+					for (int outputIndex = 0; outputIndex < outputCount; outputIndex++)
+					{
+						// The set is rebuilt for each output, so a series printed on two films is
+						// logged once per film.
+						java.util.List loggedSeries = new java.util.ArrayList();
+						java.util.List imgList = (java.util.List)e.getImageListAt(outputIndex);
+						for (int imageIndex = 0; imageIndex < imgList.size(); imageIndex++)
+						{
+							DataNode image = (DataNode)imgList.@get(imageIndex);
+							DataNode series = DataModelUtil.getSourceSeriesFromImage(image);
+							String seriesId = ((DataSet)series).getStringAt(SERIES_UID_TAG, 0);
+							// Repeated images from one series within a film produce a single audit
+							// entry.
+							if (!loggedSeries.contains(seriesId))
+							{
+								// The parent of a series is its study, and the parent of a study
+								// is its patient.
+								DataNode study = series.getParent();
+								DataNode patient = study.getParent();
+								String patientName = ((DataSet)patient).getStringAt(PATIENT_NAME_TAG, 0);
+								String studyId = ((DataSet)study).getStringAt(STUDY_ID_TAG, 0);
+								String seriesId2 = ((DataSet)series).getStringAt(SERIES_UID_TAG, 0);
+								LogMessage message=new LogMessage("",LogMessage.ID.SomeAudit, new String[]{"#Action", action, "#PatientName", patientName, 
+										"#StudyUid", studyId, "#SeriesId", seriesId2});
+								log.audit((object)message);
+								loggedSeries.@add(seriesId2);
+							}
+						}
+					}
+				}
+				// The dialog closes whatever the output type was.
+				PrintUtils.closePrintDialog();
+			}
+		}
+
+		public class SecondaryCaptureSavedListener : FilmComposerController.SecCaptureSavedListener
+		{
+		}
+
+		public class ComposerClosedListener : FilmComposerListener
+		{
+			/// <summary>
+			/// Printing and cancelling both close the dialog. closePrintDialog returns early when
+			/// no dialog exists, so repeated calls do nothing.
+			/// </summary>
+			public virtual void printed(FilmComposerDlg source)
+			{
+				PrintUtils.closePrintDialog();
+			}
+			public virtual void cancelled(FilmComposerDlg source)
+			{
+				PrintUtils.closePrintDialog();
+			}
+		}
+	}
+}

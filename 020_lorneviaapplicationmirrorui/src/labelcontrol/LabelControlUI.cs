@@ -1,0 +1,11 @@
+namespace lornevia.application.mirror.ui.labelcontrol {
+	using com.ms.vjsharp.cor;
+	
+	/// <summary>
+	/// Marked as a Java interface so J# code can implement it.
+	/// </summary>
+	[JavaInterface]
+	public interface LabelControlUI {
+		void Reset();
+	}
+}

@@ -1,0 +1,379 @@
+using System;
+using com.ms.vjsharp.lang;
+using lornevia.data;
+using java.lang;
+using lornevia.core;
+using lornevia.data.model;
+using lornevia.toolkit.utility;
+using lornevia.application.data.utilities;
+using lornevia.imaging;
+using lornevia.data.dicom;
+using lornevia.application.mirror.imaging.utilities;
+using lornevia.application.telleren.net;
+namespace lornevia.application.telleren.net
+{
+	public class NetMarkupUtils
+	{
+		[com.ms.vjsharp.cor.JavaFlags(33)]
+		[com.ms.vjsharp.cor.InnerAttribute]
+		public class Measure
+		{
+			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+			[com.ms.vjsharp.cor.JavaFlags(32770)]
+			private NetMarkupUtils owner;
+			private string uid;
+			private int instanceNumber;
+			private int type;
+			private string label;
+			private int lesionNumber;
+			private string layerId;
+			private int setIdentifier;
+			private float[] value;
+			public Measure(NetMarkupUtils utils)
+			{
+				this.owner = utils;
+				if (utils == null)
+				{
+					ObjectImpl.getClass(utils);
+				}
+				this.uid = this.label = this.layerId = "";
+				// -1 marks unset numeric fields and the empty string unset text fields.
+				this.instanceNumber = this.type = this.lesionNumber = this.setIdentifier = -1;
+				this.value = (float[]) null;
+			}
+
+			public virtual void setSeriesUid(string uid)
+			{
+				this.uid = uid;
+			}
+
+			public virtual string getSeriesUid()
+			{
+				string result = this.uid;
+				return result;
+			}
+
+			public virtual void setInstanceNumber(int instanceNumber)
+			{
+				this.instanceNumber = instanceNumber;
+			}
+
+			public virtual int getInstanceNumber()
+			{
+				int result = this.instanceNumber;
+				return result;
+			}
+
+			public virtual void setType(int type)
+			{
+				this.type = type;
+			}
+
+			public virtual int getType()
+			{
+				int result = this.type;
+				return result;
+			}
+
+			public virtual void setLabel(string label)
+			{
+				this.label = label;
+			}
+
+			public virtual string getLabel()
+			{
+				string result = this.label;
+				return result;
+			}
+
+			public virtual void setLesionNumber(int lesionNumber)
+			{
+				this.lesionNumber = lesionNumber;
+			}
+
+			public virtual int getLesionNumber()
+			{
+				int result = this.lesionNumber;
+				return result;
+			}
+
+			public virtual void setLayerId(string layerId)
+			{
+				this.layerId = layerId;
+			}
+
+			public virtual string getLayerId()
+			{
+				string result = this.layerId;
+				return result;
+			}
+
+			public virtual void setId(int setId)
+			{
+				this.setIdentifier = setId;
+			}
+
+			public virtual int getSetId()
+			{
+				int result = this.setIdentifier;
+				return result;
+			}
+
+			public virtual void setValue(double[] value)
+			{
+				NetMarkupUtils.Measure measure = this;
+				if (value == null)
+				{
+					// A null input clears the stored values rather than keeping the previous ones.
+					this.value = (float[]) null;
+				}
+				else
+				{
+					NetMarkupUtils.Measure measure2 = this;
+					measure2.value = new float[value.Length];
+					for (int i = 0; i < value.Length; i++)
+					{
+						// Each value is rounded before being narrowed to float, so the stored
+						// float is the nearest float to the rounded decimal.
+						this.value[i] = new java.lang.Double(measure.roundMeasurementValue(value[i])).floatValue();
+					}
+				}
+			}
+
+			public virtual float[] getValue()
+			{
+				float[] result = this.value;
+				return result;
+			}
+
+			/// <summary>
+			/// Rounds to the configured number of decimals; with 2 decimals, 12.3456 becomes
+			/// 1234.56, rounds to 1235 and gives 12.35.
+			/// </summary>
+			private double roundMeasurementValue(double measurementValue)
+			{
+				int measurementsDecimals = ImageUtils.getMeasurementsDecimals();
+				double num = java.lang.Math.pow(10.0, (double) measurementsDecimals);
+				double result = (double) java.lang.Math.round(measurementValue * num) / num;
+				return result;
+			}
+
+			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+			[com.ms.vjsharp.cor.JavaFlags(4227077)]
+			public virtual System.Object MemberwiseClone()
+			{
+				ObjectImpl.clone(this);
+				System.Object result = base.MemberwiseClone();
+				return result;
+			}
+
+			[com.ms.vjsharp.cor.JavaFlags(4227073)]
+			public override System.String ToString()
+			{
+				System.String result = ObjectImpl.jloToString(this);
+				return result;
+			}
+
+		}
+
+		public NetMarkupUtils()
+		{
+		}
+
+		public static NetMarkupUtils.Measure measureInstance()
+		{
+			NetMarkupUtils.Measure result = new NetMarkupUtils.Measure(new NetMarkupUtils());
+			return result;
+		}
+
+		/// <summary>
+		/// Builds a measurement record from a markup graphic. Types: 0 lesion (one length), 1
+		/// crosshair (product, then both axis lengths), 2 contour (area), 3 non-target (no values).
+		/// </summary>
+		public static NetMarkupUtils.Measure getMeasurement(lornevia.data.DataView dataView, DataNode image, DataNode presentation, DataSet graphicAnnotation, DataSet graphic)
+		{
+			string stringAt = graphicAnnotation.getStringAt(7340034, 0, "");
+			int num = 0;
+			int num2 = 0;
+			double[] array = null;
+			string layerName = NetMarkupUtils.getLayerName(stringAt);
+			if (ContourUtils.isLesion(graphicAnnotation, graphic))
+			{
+				num = 0;
+				num2 = graphic.getIntAt(536940699, 0);
+				double num3 = NetMarkupUtils.getLength(image, presentation, graphic, 0);
+				array = new double[]
+				{
+					num3
+				};
+			}
+			else
+			{
+				if (ContourUtils.isCrosshair(graphicAnnotation, graphic))
+				{
+					num = 1;
+					num2 = graphic.getIntAt(536940699, 0);
+					double length = NetMarkupUtils.getLength(image, presentation, graphic, 0);
+					double length2 = NetMarkupUtils.getLength(image, presentation, graphic, 4);
+					// The first value is the product of the two axis lengths; 10 mm by 4 mm gives
+					// 40.
+					double num4 = length * length2;
+					array = new double[3];
+					array[0] = num4;
+					array[1] = length;
+					array[2] = length2;
+				}
+				else
+				{
+					// Non-target markups keep a null value array, so the record's value stays
+					// null.
+					if (ContourUtils.isNonTarget(graphicAnnotation, graphic))
+					{
+						num = 3;
+						num2 = graphic.getIntAt(536940699, 0);
+					}
+					else
+					{
+						// A graphic matching none of the kinds keeps type 0 and number 0 with null
+						// values, unlike getMeasurementType, which returns 3 for it.
+						if (ContourUtils.isContour(graphicAnnotation, graphic))
+						{
+							num = 2;
+							num2 = ContourUtils.getContourNumber(graphic);
+							lornevia.core.ContextAspectFactory imagingContext = (lornevia.core.ContextAspectFactory) lornevia.core.ContextBroker.bindToObject("#ImagingContext");
+							java.lang.Double area = (java.lang.Double) graphicAnnotation.getAspect((Context) imagingContext, 6509);
+							// A contour without a computed area is reported as 0.0 instead of
+							// null.
+							if (area == null)
+							{
+								array = new double[]
+								{
+									0.0
+								};
+							}
+							else
+							{
+								array = new double[1];
+								array[0] = area.doubleValue();
+							}
+						}
+					}
+				}
+			}
+			// The label is the layer name, a space and the number, e.g. "Target 3"; an id without
+			// a layer prefix gives " 3".
+			string label = new StringBuffer().append(layerName).append(" ").append(Integer.toString(num2)).ToString();
+			NetMarkupUtils.Measure measure = NetMarkupUtils.measureInstance();
+			measure.setSeriesUid(((DataSet) image.getParent()).getStringAt(2097166, 0, ""));
+			measure.setInstanceNumber(((DataSet) image).getIntAt(2097171, 0, -1));
+			measure.setLabel(label);
+			measure.setLayerId(stringAt);
+			measure.setLesionNumber(num2);
+			measure.setType(num);
+			measure.setValue(array);
+			return measure;
+		}
+
+		/// <summary>
+		/// Returns 0.0 when either image is null, otherwise the distance between the first patient
+		/// positions of the two images.
+		/// </summary>
+		private static double getDistance(DataSet image1, DataSet image2)
+		{
+			double result;
+			if (image1 == null || image2 == null)
+			{
+				result = 0.0;
+			}
+			else
+			{
+				ImageCalculator imageCalculator = new ImageCalculator(image1);
+				Vector vector = imageCalculator.patientposition()[0];
+				ImageCalculator imageCalculator2 = new ImageCalculator(image2);
+				Vector vector2 = imageCalculator2.patientposition()[0];
+				result = Vector.subtract(vector, vector2).magnitude();
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Length between the point at index and the point two coordinate pairs later, scaled per
+		/// axis by pixel spacing. With spacing 0.5 and 2.0 and points (10,0) and (4,4): dx 3, dy 8,
+		/// length sqrt(73), about 8.54.
+		/// </summary>
+		public static double getLength(DataNode image, DataNode presentation, DataSet graphic, int index)
+		{
+			image = DataModelUtil.getImageFromImage(image);
+			DataNode dataNode = image;
+			DataNode dataNode2 = presentation;
+			// Spacing of 1.0 is passed as the default for when none is found, leaving the result
+			// in pixels.
+			double[] defaultSpacing = new double[]
+			{
+				1.0,
+				1.0
+			};
+			double[] pixelSpacing = ImagingUtility.getPixelSpacing((DataSet) dataNode, (DataSet) dataNode2, defaultSpacing);
+			double num = (graphic.getDoubleAt(7340066, index) - graphic.getDoubleAt(7340066, index + 2)) * pixelSpacing[0];
+			double num2 = (graphic.getDoubleAt(7340066, index + 1) - graphic.getDoubleAt(7340066, index + 3)) * pixelSpacing[1];
+			double num3 = java.lang.Math.sqrt(num * num + num2 * num2);
+			double result = num3;
+			return result;
+		}
+
+		public static string getLayerName(string layerId)
+		{
+			// Only text before the first "@" counts as the layer name; "Target@12" gives "Target",
+			// and an id that lacks "@" or starts with it gives "".
+			int num = StringImpl.indexOf(layerId, "@");
+			string result = (num > 0) ? StringImpl.substring(layerId, 0, num) : "";
+			return result;
+		}
+
+		/// <summary>
+		/// Anything that is not a lesion, crosshair or contour counts as type 3, so this matches
+		/// getMeasurement for non-target markups.
+		/// </summary>
+		public static int getMeasurementType(DataSet graphicAnnotation, DataSet graphic)
+		{
+			int num = 3;
+			if (ContourUtils.isLesion(graphicAnnotation, graphic))
+			{
+				num = 0;
+			}
+			else
+			{
+				if (ContourUtils.isCrosshair(graphicAnnotation, graphic))
+				{
+					num = 1;
+				}
+				else
+				{
+					if (ContourUtils.isContour(graphicAnnotation, graphic))
+					{
+						num = 2;
+					}
+				}
+			}
+			int result = num;
+			return result;
+		}
+
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+		[com.ms.vjsharp.cor.JavaFlags(4227077)]
+		public virtual System.Object MemberwiseClone()
+		{
+			ObjectImpl.clone(this);
+			System.Object result = base.MemberwiseClone();
+			return result;
+		}
+
+		[com.ms.vjsharp.cor.JavaFlags(4227073)]
+		public override System.String ToString()
+		{
+			System.String result = ObjectImpl.jloToString(this);
+			return result;
+		}
+
+	}
+}

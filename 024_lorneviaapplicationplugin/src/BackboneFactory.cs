@@ -1,0 +1,58 @@
+#region
+
+using java.util.prefs;
+using lornevia.application.core;
+using lornevia.application.core.exceptions;
+using lornevia.application.core.interfaces;
+using lornevia.application.core.utilities;
+using lornevia.application.data;
+using lornevia.application.data.interfaces;
+using lornevia.application.interop;
+using lornevia.application.interop.utilities;
+using lornevia.application.services.filmmgr;
+using lornevia.application.services.interactionmgr;
+using lornevia.application.services.printmgr;
+using lornevia.application.services.rvcmgr;
+using lornevia.application.services.sessionmgr;
+using lornevia.application.services.shutdowntimermgr;
+using lornevia.application.services.supportmgr;
+using lornevia.application.services.updatemgr;
+using lornevia.application.services.visualfieldsmgr;
+using lornevia.application.ui.splashscreen;
+using lornevia.application.ui.utilities;
+using lornevia.core;
+using com.ms.vjsharp.cor;
+
+
+#endregion
+
+namespace lornevia.application.plugin
+{
+    [JavaFlags(32)]
+    [JavaInterfaces("1;lornevia/application/core/interfaces/Backbone+Factory;")]
+    public class BackboneFactory : Backbone.Factory
+    {
+        #region Private Members
+        private Logger logger;
+
+        private object owner;
+
+        private string name;
+        #endregion
+
+        #region Constructors
+        /// <summary>
+        /// The logger is keyed to owner rather than to this factory, so its messages carry the
+        /// owner's logger name.
+        /// </summary>
+        public BackboneFactory(object owner, string name)
+        {
+            logger = Log.getLogger(owner);
+
+            this.owner = owner;
+            this.name = name;
+        }
+        #endregion
+    }
+    // End BackboneFactory
+}

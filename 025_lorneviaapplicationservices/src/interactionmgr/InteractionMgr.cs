@@ -1,0 +1,189 @@
+using System;
+using System.Threading;
+
+using com.ms.com;
+using com.ms.win32;
+
+using lornevia.core.error;
+
+using lornevia.application.core.interfaces;
+using lornevia.application.core.template;
+using lornevia.application.core.utilities;
+
+using lornevia.data.model;
+
+using lornevia.util;
+
+using lornevia.imaging.annotation;
+using lornevia.imaging.viewer;
+
+namespace lornevia.application.services.interactionmgr
+{	
+	public partial class InteractionMgr : Service {
+		private const System.String CONFIG_FILE_PREFERENCE = "InteractionModelFile";
+		private const System.String CONFIG_FILE_DEFAULT = "urn:lornevia.application.services.interactionmgr.InteractionMgr/resources/lornevia.application.interactionmodel.xml";
+		private lornevia.application.core.interfaces.Logger logger;
+		private static LocaleResourceManager[] lrm;
+		private System.String[] configFileList;
+		private java.util.HashMap interactionToDsMap;
+		private java.util.HashMap interactorConfigMap;
+		public const int INTERACTION_NAME = 2468;
+		/// <summary>
+		/// Built through the private constructor with a null file list; createModel(String[])
+		/// treats null the same as an empty list and falls back to the preference.
+		/// </summary>
+		private static readonly InteractionMgr globalInstance = new InteractionMgr();
+		private InteractionMgr() : this((System.String[]) null) {
+		}
+		public InteractionMgr(System.String[] configFileList) {
+			this.configFileList = null;
+			interactionToDsMap = null;
+			interactorConfigMap = null;
+			InteractionMgr.Infoset.init();
+			this.logger = Log.getLogger(this);
+			this.configFileList = configFileList;
+		}
+		
+		/// <summary>
+		/// Double-checked lazy binding that locks on the array itself. The second null test stops
+		/// two threads from both binding. This assumes lrm has been given a length of at least one
+		/// before the first call.
+		/// </summary>
+		private static LocaleResourceManager getLrmInstance() {
+			if (lrm[0] == null) {
+				System.Object lockObject = lrm;
+				System.Threading.Monitor.Enter(lockObject);
+				try {
+					if (lrm[0] == null) {
+						lrm[0] = (LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
+					}
+				}
+				finally {
+					System.Threading.Monitor.Exit(lockObject);
+				}
+			}
+			LocaleResourceManager getLrmInstance_ret = lrm[0];
+			return getLrmInstance_ret;
+		}
+		
+		public static InteractionMgr getGlobalInstance() {
+			InteractionMgr tempInteractionManagerReference;
+			tempInteractionManagerReference = globalInstance;
+			return tempInteractionManagerReference;
+		}
+		
+		public virtual InteractionMgr.InteractionFactory getInteractionFactory() {
+			InteractionMgr.InteractionFactory getInteractionFactory_new = new InteractionMgr.InteractionFactory(this);
+			return getInteractionFactory_new;
+		}
+		
+		public virtual void  start() {
+		}
+		
+		
+		public virtual void  stop() {
+		}
+		
+		/// <summary>
+		/// The preference holds file names separated by spaces. For example "a.xml b.xml" loads
+		/// a.xml and then b.xml. The loop ends on indexOfSpace &gt; 0, so a leading space stops the
+		/// splitting and the rest of the string is passed on as a single name.
+		/// </summary>
+		private void  createModel() {
+			InteractionMgr tempInteractionManagerReference;
+			tempInteractionManagerReference = this;
+			System.String preference = Preference.getString(java.lang.Class.FromType(this.GetType()), InteractionMgr.CONFIG_FILE_PREFERENCE, InteractionMgr.CONFIG_FILE_DEFAULT);
+			System.String space = " ";
+			int indexOfSpace = preference.IndexOf(space);
+			while (indexOfSpace > 0){
+				tempInteractionManagerReference.createModel(preference.Substring(0,(indexOfSpace) - (0)));
+				preference = preference.Substring(indexOfSpace + 1);
+				indexOfSpace = preference.IndexOf(space);
+			}
+			tempInteractionManagerReference.createModel(preference);
+		}
+		
+		/// <summary>
+		/// A null or empty list means the file names come from the InteractionModelFile preference,
+		/// or from the built-in resource if that preference is not set.
+		/// </summary>
+		private void  createModel(System.String[] configFileList) {
+			InteractionMgr tempInteractionManagerReference;
+			tempInteractionManagerReference = this;
+			if (configFileList == default(System.String[]) || configFileList.Length == 0) {
+				tempInteractionManagerReference.createModel();
+			}
+			else {
+				for (int count = 0; count < configFileList.Length; count++) {
+					tempInteractionManagerReference.createModel(configFileList[count]);
+				}
+			}
+		}
+		
+		/// <summary>
+		/// Returns the value of the first enable entry whose xpath contains config:name='#start'.
+		/// Returns null when the model has no enable attribute or no matching entry.
+		/// </summary>
+		private System.String getStartEvent(DataSet interactionDs) {
+			System.String startEvent = null;
+			if (interactionDs.contains(InteractionMgr.InteractionAttribute.enable)) {
+				SequenceAttribute enableAttribute = (SequenceAttribute) interactionDs.get(InteractionMgr.InteractionAttribute.enable);
+				for (int count = 0; count < enableAttribute.size(); count++) {
+					DataSet enableDs = enableAttribute.get(count);
+					System.String enableXpath = enableDs.getStringAt(InteractionMgr.InteractionAttribute.xpath,0);
+					if (enableXpath.IndexOf("config:name='#start'") >= 0) {
+						startEvent = enableDs.getStringAt(InteractionMgr.InteractionAttribute.value,0);
+						break;
+					}
+				}
+			}
+			System.String getStartEvent_ret = startEvent;
+			return getStartEvent_ret;
+		}
+		
+		public sealed class Infoset {
+			
+			public const System.String prefix = "interaction";
+			public static readonly lornevia.data.model.Infoset instance;
+			/// <summary>
+			/// Throws if name is not defined in the infoset, because getAttributeDefinition is
+			/// dereferenced without a check.
+			/// </summary>
+			public static int tag(System.String name) {
+				int tag = instance.getAttributeDefinition(name).getTag();
+				return tag;
+			}
+			
+			public static void init() {
+			}
+		}
+
+		public sealed class InteractionAttribute {
+			
+			public static readonly int interaction;
+			public static readonly int interactor;
+			public static readonly int enable;
+			public static readonly int name;
+			public static readonly int klass;
+			public static readonly int xpath;
+			public static readonly int value;
+			public static readonly int disable;
+		}
+		
+		public class InteractionFactory : lornevia.data.model.Context {
+			private java.util.HashMap interactionsMap;
+			private InteractionMgr manager;
+			/// <summary>
+			/// The field is assigned before the null check, but the exception still prevents a
+			/// factory from being built without a manager.
+			/// </summary>
+			public InteractionFactory(InteractionMgr manager) {
+				this.manager = manager;
+				if (manager == null) {
+					throw new java.lang.NullPointerException();
+				}
+				interactionsMap = new java.util.HashMap();
+			}
+		}
+	}
+}

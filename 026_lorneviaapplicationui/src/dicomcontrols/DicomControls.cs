@@ -1,0 +1,65 @@
+using lornevia.core;
+using lornevia.data.dicom;
+using lornevia.data.model;
+
+using com.ms.vjsharp.cor;
+
+namespace lornevia.application.ui.dicomcontrols
+{
+/// <summary>
+/// enum port Model{Name, Contract, connectsWhat};
+/// enum port DicomContext{Name, Contract, connectsWhat};
+///
+/// feature{*} Portal providedByPassive(Model);
+/// feature{*} Portal providedByPassive(DicomContext);
+/// interaction <Portal, Model> moCart <provided, passive>
+/// {
+/// };
+/// moCart <DicomContext, provided, passive> dicomCart;
+/// </summary>
+	[JavaInterface]
+	public interface DicomControls : lornevia.core.Actor	
+		, Portal	
+		, Viewable	
+	{
+		#region Ports
+		/// <summary>
+		/// Port identifiers that name the model and DICOM context ports of this actor.
+		/// </summary>
+		[JavaFlags(0x39)]
+		public sealed class Ports
+		{	
+			public const string MODEL = "#ModelPort";
+			public const string DICOM_CONTEXT = "#DicomContextPort";
+		}
+		#endregion
+
+		#region Features
+		[JavaFlags(0x39)]
+		public sealed class Model
+		{	
+			public static readonly string Name = "Model";
+			
+			/// <summary>
+			/// The feature key merges DicomTag.AETitle with the flag bits 0x00010000 and 0x0002.
+			/// </summary>
+			public static readonly int localAETitle = DicomTag.AETitle	| 0x00010000 | 0x0002;
+		}
+		#endregion
+		
+		#region Infoset
+		[JavaFlags(0x39)]
+		public sealed class Infoset
+		{
+			public static readonly lornevia.data.model.Infoset instance;
+			
+			/// <summary>
+			/// Empty body; calling it forces the class's static fields to be set up.
+			/// </summary>
+			public static void init() {}
+			public const string prefix = "dicomcontrols";
+			private const string infosetFile = "DicomControlsInfoset.xml";
+		}
+		#endregion
+	}
+}

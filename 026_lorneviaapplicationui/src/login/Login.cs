@@ -1,0 +1,155 @@
+using com.ms.vjsharp.cor;
+using static com.ms.vjsharp.lang.ObjectImpl;
+
+namespace lornevia.application.ui.login {
+    /// <summary>
+    /// Login component contract; MODEL and HOST are the port names that LoginCore registers and
+    /// that callers connect to.
+    /// </summary>
+    [JavaInterface]
+    [JavaInterfaces("3;lornevia/core/Actor;lornevia/core/Portal;lornevia/core/Viewable;")]
+    public interface Login : lornevia.core.Actor,lornevia.core.Portal,lornevia.core.Viewable {
+        /// <summary>
+        /// Static variable.
+        /// </summary>
+        public const string MODEL = "#ModelPort";
+        /// <summary>
+        /// Static variable.
+        /// </summary>
+        public const string HOST = "#HostPort";
+        /// <summary>
+        /// The integer tags here are static readonly without initializers, so their values must be
+        /// set when the type is initialized, before tags are compared.
+        /// </summary>
+        [JavaFlags(57)]
+        public sealed class Model
+        {
+            /// <summary>
+            /// Use to set background frame image.
+            /// </summary>
+            /// <remarks>
+            /// Static variable.
+            /// </remarks>
+            public static readonly int backgroundImage;
+            /// <summary>
+            /// Receiver of requests to perform Login.
+            /// </summary>
+            /// <remarks>
+            /// Static variable.
+            /// </remarks>
+            public static readonly int action;
+            /// <summary>
+            /// Set and receive the userID.
+            /// </summary>
+            /// <remarks>
+            /// Static variable.
+            /// </remarks>
+            public static readonly int userID;
+            /// <summary>
+            /// Get the accepted token.
+            /// </summary>
+            /// <remarks>
+            /// Static variable.
+            /// </remarks>
+            public static readonly int  accessToken;
+            /// <summary>
+            /// Static variable.
+            /// </summary>
+            public const string loginMoniker = "login";
+            /// <summary>
+            /// Static variable.
+            /// </summary>
+            public const string shutdownMoniker = "shutdown";
+            /// <summary>
+            /// Shared prototype DataSet; template hands out copies so callers never change this
+            /// instance.
+            /// </summary>
+            private static readonly lornevia.data.model.DataSet lx;
+            [JavaFlags(25)]
+            public static lornevia.data.model.DataSet template()
+            {
+                // Copying keeps each connected model separate; changes to one copy do not reach
+                // the prototype or other logins.
+                lornevia.data.model.DataSet set = (lornevia.data.model.DataSet)lx.copy();
+                return (set);
+            } /*template*/
+
+            /// <summary>
+            /// Default constructor - creates an empty instance of Model.
+            /// </summary>
+            public Model()
+            {
+            }
+            /// <summary>
+            /// Creates a new generic "MemberwiseClone" that is the same type as the calling object
+            /// </summary>
+            public new object MemberwiseClone()
+            {
+                clone((object)this);
+                object newone = base.MemberwiseClone();
+                return (newone);
+            }
+            public override string ToString()
+            {
+                string r = jloToString((object)this);
+                return (r);
+            } /*ToString*/
+        }
+        [JavaFlags(57)]
+        public sealed class Infoset
+        {
+            /// <summary>
+            /// Static variable.
+            /// </summary>
+            public const string prefix = "login";
+            /// <summary>
+            /// Static variable.
+            /// </summary>
+            public static readonly lornevia.data.model.Infoset instance;
+            /// <summary>
+            /// Returns the J# Class object for this nested Infoset type.
+            /// </summary>
+            [JavaFlags(8)]
+            public static java.lang.Class klass()
+            {
+                java.lang.Class objClass = java.lang.Class.FromType(typeof(Infoset));
+                return (objClass);
+            } /*klass*/
+
+            [JavaFlags(8)]
+            public static void init()
+            {
+            }
+            /// <summary>
+            /// Looks an attribute up by name in the infoset; a name with no definition makes
+            /// getAttributeDefinition return nothing to call getTag on.
+            /// </summary>
+            public static int tag(string name)
+            {
+                int tag = instance.getAttributeDefinition(name).getTag();
+                return (tag);
+            } /*tag*/
+
+            /// <summary>
+            /// Default constructor - creates an empty instance of Infoset.
+            /// </summary>
+            public Infoset()
+            {
+            }
+            /// <summary>
+            /// Creates a new generic "MemberwiseClone" that is the same type as the calling object
+            /// </summary>
+            public new object MemberwiseClone()
+            {
+                clone((object)this);
+                object newone = base.MemberwiseClone();
+                return (newone);
+            }
+            public override string ToString()
+            {
+                string r = jloToString((object)this);
+                return (r);
+            } /*ToString*/
+        }
+    }
+}

@@ -1,0 +1,73 @@
+namespace lornevia.application.ui.mainmenu
+{
+    public interface MainMenu : lornevia.core.Actor, lornevia.core.Portal, lornevia.core.Viewable
+    {
+        /// <summary>
+        /// Role name of the port that carries the menu's data model.
+        /// </summary>
+        const string MODEL = "#ModelPort";
+        void addListener(lornevia.application.ui.mainmenu.events.MainMenuListener listener);
+        void removeListener(lornevia.application.ui.mainmenu.events.MainMenuListener listener);
+
+        public sealed class Infoset
+        {
+            public const string prefix = "mainmenu";
+
+            public static readonly lornevia.data.model.Infoset instance;
+
+            public static java.lang.Class klass()
+            {
+                java.lang.Class clazz = java.lang.Class.FromType(typeof(MainMenu.Infoset));
+                return clazz;
+            }
+
+            public static void init()
+            {
+            }
+
+            public static int tag(string name)
+            {
+                int num = Infoset.instance.getAttributeDefinition(name).getTag();
+                return num;
+            }
+        }
+
+        public sealed class Model
+        {
+            public static readonly int visible;
+            public static readonly int chosen;
+            public static readonly int item;
+            private static readonly lornevia.data.model.DataSet templateDataSet;
+
+            /// <summary>
+            /// Each call returns a copy, so callers can change their template without touching the
+            /// shared one.
+            /// </summary>
+            public static lornevia.data.model.DataSet template()
+            {
+                return (lornevia.data.model.DataSet) Model.templateDataSet.copy();
+            }
+
+            public sealed class Item
+            {
+                /// <summary>
+                /// The qualified name joins the infoset prefix "mainmenu" and the element name with
+                /// a colon.
+                /// </summary>
+                public const string Name = "mainmenu:Item";
+                /// <summary>
+                /// Tags are fixed here, while the other tags are static readonly and get their
+                /// values at run time.
+                /// </summary>
+                public const int name = 0x40075000;
+                public const int index = 0x40075001;
+                public static readonly int disabled;
+                public static readonly int @checked;
+                public static readonly int text;
+                public static readonly int style;
+                public static readonly int image;
+                public static readonly int shortcut;
+            }
+        }
+    }
+}

@@ -1,0 +1,161 @@
+namespace lornevia.application.ui.manualregistration.events
+{
+    using java.util;
+
+    using com.ms.vjsharp.cor;
+
+    using lornevia.application.ui.manualregistration;
+
+    /// <summary>
+    /// Base class for events from a ManualRegistration. The component is the event source.
+    /// </summary>
+    public abstract class ManualRegistrationEvent : EventObject
+    {
+        public ManualRegistrationEvent(ManualRegistration manualRegistration) : base(manualRegistration)
+        {
+        }
+
+        [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+        public override object MemberwiseClone()
+        {
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
+            object obj;
+            obj = base.MemberwiseClone();
+            return obj;
+        }
+    }
+}
+
+namespace lornevia.application.ui.manualregistration.events
+{
+    /// <summary>
+    /// Raised with the component as source. It carries no state of its own, so listeners read the
+    /// status from the source.
+    /// </summary>
+    public class ManualRegistrationStatusChangedEvent : ManualRegistrationEvent
+    {
+        public ManualRegistrationStatusChangedEvent(ManualRegistration manualRegistration) :
+            base(manualRegistration)
+        {
+        }
+    }
+}
+
+namespace lornevia.application.ui.manualregistration
+{
+    using java.util;
+    using com.ms.vjsharp.cor;
+    using lornevia.application.ui.manualregistration.events;
+    using lornevia.core;
+    using lornevia.data.model;
+
+    /// <summary>
+    /// Contract for a manual registration component. It acts as an actor, a portal with
+    /// registration and model ports, and a viewable.
+    /// </summary>
+    [JavaInterface, JavaInterfaces("3;lornevia/core/Actor;lornevia/core/Portal;lornevia/core/Viewable;")]
+    public interface ManualRegistration : Actor, Portal, Viewable
+    {
+        /// <summary>
+        /// Port names used with the Portal lookup methods.
+        /// </summary>
+        public const string REGISTRATION = "#RegistrationPort";
+        public const string MODEL = "#ModelPort";
+
+        void addListener(ManualRegistrationListener listener);
+
+        void removeListener(ManualRegistrationListener listener);
+
+        [JavaFlags(57)]
+        public sealed class Model
+        {
+            [JavaFlags(25)]
+            public static DataSet template()
+            {
+                DataSet dataSet;
+                dataSet = (DataSet) mc.copy();
+                return dataSet;
+            }
+
+            public Model()
+            {
+            }
+
+            [JavaFlags(4227073)]
+            public override string ToString()
+            {
+                string str;
+                str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+                return str;
+            }
+
+            [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+            public object MemberwiseClone()
+            {
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
+                object obj;
+                obj = base.MemberwiseClone();
+                return obj;
+            }
+
+            public static readonly int active;
+
+            private static readonly DataSet mc;
+
+            [JavaFlags(57)]
+            public sealed class Infoset
+            {
+                [JavaFlags(8)]
+                public static java.lang.Class klass()
+                {
+                    java.lang.Class klass;
+                    klass = java.lang.Class.FromType(typeof(Infoset));
+                    return klass;
+                }
+
+                [JavaFlags(8)]
+                public static void init()
+                {
+                }
+
+                /// <summary>
+                /// Resolves an attribute name to its tag through the infoset instance. How an
+                /// unknown name is handled depends on getAttributeDefinition.
+                /// </summary>
+                public static int tag(string name)
+                {
+                    int tag;
+                    tag = instance.getAttributeDefinition(name).getTag();
+                    return tag;
+                }
+
+                public Infoset()
+                {
+                }
+
+                [JavaFlags(4227073)]
+                public override string ToString()
+                {
+                    string str;
+                    str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+                    return str;
+                }
+
+                [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+                public object MemberwiseClone()
+                {
+                    com.ms.vjsharp.lang.ObjectImpl.clone(this);
+                    object obj;
+                    obj = base.MemberwiseClone();
+                    return obj;
+                }
+
+                public static readonly lornevia.data.model.Infoset instance;
+                /// <summary>
+                /// Namespace prefix for this component's model attributes.
+                /// </summary>
+                public const string prefix = "manualregistration";
+            }
+        }
+    }
+}

@@ -1,0 +1,189 @@
+using com.ms.vjsharp.cor;
+using com.ms.vjsharp.lang;
+using java.lang;
+using lornevia.application.ui.spy.events;
+using lornevia.core;
+using lornevia.data.model;
+
+namespace lornevia.application.ui.spy
+{
+    /// <summary>
+    /// A viewable actor that reports changes to its registered SpyListener objects.
+    /// </summary>
+    [JavaInterface]
+    [JavaInterfaces("3;lornevia/core/Actor;lornevia/core/Portal;lornevia/core/Viewable;")]
+    public interface Spy : Actor, Portal, Viewable
+    {
+        void addListener(SpyListener listener);
+
+        void removeListener(SpyListener listener);
+
+        [JavaFlags(57)]
+        public sealed class Ports
+        {
+            /// <summary>
+            /// Port name used to bind the model for this spy.
+            /// </summary>
+            public const string MODEL = "#ModelPort";
+            public Ports()
+            {
+            }
+
+            [JavaFlags(4227077)]
+            [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+            public object MemberwiseClone()
+            {
+               ObjectImpl.clone((object)this);
+               return base.MemberwiseClone();
+            }
+
+            [JavaFlags(4227073)]
+            public override string ToString()
+            {
+                return ObjectImpl.jloToString((object)this);
+            }
+        }
+
+        /// <summary>
+        /// Model attribute tags for the spy infoset; each tag is looked up by attribute name in
+        /// Spy.Infoset.instance.
+        /// </summary>
+        [JavaFlags(57)]
+        public  sealed class Model
+        {
+            private static lornevia.data.model.DataSet modelData;
+            public static readonly string Name;
+            public static readonly int showBrowser;
+            public static readonly int current;
+            public static readonly int dataset;
+            public static readonly int dump;
+            public static readonly int dumpFile;
+
+            /// <summary>
+            /// Throws if the infoset has no attribute of that name, so the names must match the
+            /// infoset definition.
+            /// </summary>
+            private static int getTag(string name)
+            {
+                return Spy.Infoset.instance.getAttributeDefinition(name).getTag();
+            }
+
+            public Model()
+            {
+            }
+
+            [JavaFlags(4227077)]
+            [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+            public object MemberwiseClone()
+            {
+                ObjectImpl.clone((object)this);
+                return base.MemberwiseClone();
+            }
+
+            [JavaFlags(4227073)]
+            public override string ToString()
+            {
+                return ObjectImpl.jloToString((object)this);
+            }
+
+            /// <summary>
+            /// Attribute tags for a data set entry inside the spy model.
+            /// </summary>
+            [JavaFlags(57)]
+            public sealed class DataSet
+            {
+                public static readonly string Name;
+                public static readonly int name;
+                public static readonly int primary;
+                public static readonly int current;
+                public static readonly int bookmark;
+
+                public DataSet()
+                {
+                }
+
+                [JavaFlags(4227077)]
+                [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+                public object MemberwiseClone()
+                {
+                   ObjectImpl.clone((object)this);
+                   return base.MemberwiseClone();
+                }
+
+                [JavaFlags(4227073)]
+                public override string ToString()
+                {
+                    return ObjectImpl.jloToString((object)this);
+                }
+
+                /// <summary>
+                /// Attribute tags for a bookmark inside a data set; it stores a name and an xpath.
+                /// </summary>
+                [JavaFlags(57)]
+                public sealed class Bookmark
+                {
+                    public static readonly string Name;
+                    public static readonly int name;
+                    public static readonly int xpath;
+
+                    public Bookmark()
+                    {
+                    }
+
+                    [JavaFlags(4227077)]
+                    [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+                    public object MemberwiseClone()
+                    {
+                       ObjectImpl.clone((object)this);
+                       return base.MemberwiseClone();
+                    }
+
+                    [JavaFlags(4227073)]
+                    public override string ToString()
+                    {
+                        return ObjectImpl.jloToString((object)this);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Holds the shared infoset definition. Its attribute names use the "spy" prefix.
+        /// </summary>
+        [JavaFlags(57)]
+        public sealed class Infoset
+        {
+            public const string prefix = "spy";
+            public static readonly lornevia.data.model.Infoset instance;
+            private const string infosetFile = "SpyInfoset.xml";
+
+            [JavaFlags(8)]
+            public static java.lang.Class klass()
+            {
+                return java.lang.Class.FromType(typeof(Spy.Infoset));
+            }
+
+            public static void init()
+            {
+            }
+
+            public Infoset()
+            {
+            }
+
+            [JavaFlags(4227077)]
+            [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+            public object MemberwiseClone()
+            {
+               ObjectImpl.clone((object)this);
+               return base.MemberwiseClone();
+            }
+
+            [JavaFlags(4227073)]
+            public override string ToString()
+            {
+                return ObjectImpl.jloToString((object)this);
+            }
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.Threading;
+using lornevia.application.core.interfaces;
+using lornevia.application.core.utilities;
+
+namespace lornevia.application.ui.studylistbrowser
+{
+	/// <summary>
+	/// Summary description for UndeletedFileManager.
+	/// </summary>
+	public partial class UndeletedFileManager
+	{
+        /// <summary>
+        /// Keeps a synchronized table of file paths that could not be deleted. The table is keyed
+        /// by the hash code of the upper-cased path.
+        /// </summary>
+        private System.Threading.Timer m_Timer;
+        private System.Threading.TimerCallback m_timerDelegate;
+        private int m_nTimerWaitInMS;
+        private Hashtable m_listUndeletedFiles;
+        private String m_strDeleteLog;
+        private static Logger logger;
+
+        public UndeletedFileManager()
+        {
+            var _this = this;
+
+            logger = Log.getLogger(this);
+            Hashtable htemp = new Hashtable();
+            m_listUndeletedFiles = Hashtable.Synchronized(htemp);
+            m_listUndeletedFiles.Clear();
+            // The earlier error log is read into the table before the timer fields are set up.
+            _this.ReadUndeletedErrorLog();
+            // 30000 ms is a 30-second delay before the timer callback runs.
+            m_nTimerWaitInMS = 30000;
+            m_Timer = null;
+            m_timerDelegate = new System.Threading.TimerCallback(TimerCB);
+        }
+
+        public virtual void AddUndeletedFile(String strFilePath)
+        {
+            // Paths are compared without regard to case. Adding the same path twice, in any case,
+            // throws from Hashtable.Add, as does adding two paths whose hash codes are equal.
+            int nHashCode = (strFilePath.ToUpper()).GetHashCode();
+            m_listUndeletedFiles.Add(new java.lang.Integer(nHashCode), strFilePath.ToUpper());
+        }
+
+        private void TimerCB(Object oObject)
+        {
+            var _this = this;
+
+            // The timer is disposed inside its own callback, so it fires only once per start.
+            if (m_Timer != null)
+            {
+                m_Timer.Dispose();
+                m_Timer = null;
+            }
+            logger.info("UndeletedFileManager.TimerCB( ): Timer finished");
+            _this.ClearUndeletedFiles(false);
+        }
+
+        public new virtual System.Object MemberwiseClone()
+        {
+            object tempCloney;
+            tempCloney = base.MemberwiseClone();
+            return tempCloney;
+        }
+	}
+}

@@ -1,0 +1,96 @@
+using System;
+
+namespace lornevia.core
+{
+	
+	/// <summary> A locator type for ports.  
+	/// 
+	/// </summary>
+    [com.ms.vjsharp.cor.JavaFlags(0)]
+    public class Pin
+    {
+	    [com.ms.vjsharp.cor.JavaFlags(17)]
+	    public Port port()
+	    {
+	        Port tempObject;
+	        tempObject = _port;
+	        return tempObject;
+	    }
+	    [com.ms.vjsharp.cor.JavaFlags(17)]
+	    public System.String name()
+	    {
+	        System.String tempObject;
+	        tempObject = _name;
+	        return tempObject;
+	    }
+	    [com.ms.vjsharp.cor.JavaFlags(17)]
+	    public System.Object wire()
+	    {
+	        System.Object tempObject;
+	        tempObject = _wire;
+	        return tempObject;
+	    }
+	    public Port Port
+	    {
+	        [com.ms.vjsharp.cor.JavaFlags(20)]
+	        get
+	        {
+	            Port tempObject;
+	            tempObject = port();
+	            return tempObject;
+	        }
+	    }
+	    public System.String Name
+	    {
+	        [com.ms.vjsharp.cor.JavaFlags(20)]
+	        get
+	        {
+	            System.String tempObject;
+	            tempObject = name();
+	            return tempObject;
+	        }
+	    }
+	    public System.Object Wire
+	    {
+	        [com.ms.vjsharp.cor.JavaFlags(20)]
+	        get
+	        {
+	            System.Object tempObject;
+	            tempObject = wire();
+	            return tempObject;
+	        }
+	    }
+	    /// <summary>
+	    /// The wire is the only mutable part; port and name are fixed at construction.
+	    /// </summary>
+	    [com.ms.vjsharp.cor.JavaFlags(16)]
+	    public void  rewire(System.Object wire)
+	    {
+	        _wire = wire;
+	    }
+	    public override System.String ToString()
+	    {
+	        System.String tempObject;
+	        // Throws if the pin was built with a null port; a null name prints as "anon" and a
+	        // null wire as "null", e.g. "Pin @ Port[in]: <anon> null".
+	        tempObject = new System.Text.StringBuilder((System.String) "Pin @ Port[").Append(_port.role()).Append((System.String) "]: <").Append(_name != null?_name:(System.String) "anon").Append((System.String) "> ").Append(_wire != null?_wire.ToString():(System.String) "null").ToString();
+	        return tempObject;
+	    }
+        public virtual System.Object MemberwiseClone()
+        {
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
+            return base.MemberwiseClone();
+        }
+        
+        [com.ms.vjsharp.cor.JavaFlags(0)]
+        public Pin(Port port, System.String name, System.Object wire)
+        {
+            _port = port;
+            _wire = wire;
+            _name = name;
+        }
+        private System.Object _wire;
+        private readonly System.String _name;
+        private readonly Port _port;
+    } // class Pin
+}

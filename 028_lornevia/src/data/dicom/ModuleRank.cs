@@ -1,0 +1,47 @@
+using System;
+using System.Runtime.CompilerServices;
+using com.ms.vjsharp.lang;
+using lornevia.util;
+using java.lang;
+namespace lornevia.data.dicom
+{
+	
+	
+	/// <summary> Helps access the 'U C M' type constant for all modules of a Serie / Image / Patient.</summary>
+	/// <seealso cref="Module.ModuleAttributesBuilder#parseModuleRank">
+	///
+	/// </seealso>
+	public sealed class ModuleRank:IntEnum
+	{
+		public static readonly ModuleRank M;
+		public static readonly ModuleRank C;
+		public static readonly ModuleRank U;
+		/// <param name="name">the human read-able name for this segment, from [UCM]
+		///
+		/// </param>
+		/// <param name="value">the BER constant coding
+		///
+		/// </param>
+		private ModuleRank(System.String name, int value):base(name, value)
+		{
+		}
+		
+		/// <summary>
+		/// M, C and U are never assigned in the static code shown, so M.ToString() here would throw
+		/// unless they are set elsewhere.
+		/// </summary>
+		public static ModuleRank parse(System.String fmt)
+		{
+			ModuleRank temp_ModuleRank;
+			if (StringImpl.equals(fmt, M.ToString()))
+				temp_ModuleRank = M;
+			else if (StringImpl.equals(fmt, C.ToString()))
+				temp_ModuleRank = C;
+			else if (StringImpl.equals(fmt, U.ToString()))
+				temp_ModuleRank = U;
+			else 
+				throw new java.text.ParseException("Invalid 'ModuleRank' value.", 0);
+			return temp_ModuleRank;
+		}
+	}
+}

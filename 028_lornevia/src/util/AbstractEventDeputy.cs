@@ -1,0 +1,50 @@
+using System;
+using com.ms.vjsharp.cor;
+using com.ms.vjsharp.lang;
+
+namespace lornevia.util
+{
+	/// <summary>
+	/// Base type for an entry in an <see cref="EventMulticaster"/>.  Subclasses of this type should be private to the implementation of
+	/// the plugin type.
+	/// </summary>
+	public class AbstractEventDeputy
+	{
+		public readonly Delegate handler;
+        
+		public AbstractEventDeputy(Delegate handler)
+        {
+            this.handler = handler; 
+        }
+
+		public override bool Equals(System.Object other)
+		{
+            // Deputies are equal when their handlers are equal, whatever the deputy subclass. This
+            // lets EventMulticaster.remove match a new deputy built around the same delegate. A
+            // null handler makes this method throw.
+            bool result = other is AbstractEventDeputy && handler.Equals(((AbstractEventDeputy)other).handler);
+			return result;
+		}
+
+		public override int GetHashCode()
+		{
+            // Consistent with Equals, since both use only the handler.
+            int result = handler.GetHashCode();
+			return result;
+		}
+
+		public virtual System.Object MemberwiseClone()
+		{
+			object o = this;
+            com.ms.vjsharp.lang.ObjectImpl.clone(o);
+			object o1 = base.MemberwiseClone();
+			return o1;
+		}
+
+		public override System.String ToString()
+		{
+            System.String   result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
+			return result;
+		}
+	}
+}

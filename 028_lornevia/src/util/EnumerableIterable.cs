@@ -1,0 +1,37 @@
+using System;
+using System.Collections;
+using java.lang;
+using java.util;
+using com.ms.vjsharp.cor;
+using com.ms.vjsharp.lang;
+
+namespace lornevia.util
+{
+	public abstract class EnumerableIterable : Iterable, IEnumerable
+	{
+		public virtual IEnumerator GetEnumerator()
+		{
+			// Each call starts a fresh Java iterator, so a foreach can run more than once. The
+			// returned enumerator cannot be Reset.
+			IEnumerator result = new Enumerator(iterator());
+			return result;
+		}
+
+		public abstract java.util.Iterator iterator();
+
+		public virtual System.Object MemberwiseClone()
+		{
+			object o = this;
+			com.ms.vjsharp.lang.ObjectImpl.clone( o );
+			object o1 = base.MemberwiseClone();
+			return o1;
+		}
+
+
+		public override System.String ToString()
+		{
+            System.String  result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
+			return result;
+		}
+	}
+}

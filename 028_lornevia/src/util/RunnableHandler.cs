@@ -1,0 +1,7 @@
+namespace lornevia.util
+{
+   /// <summary>
+   /// Runnable event handler prototype.
+   /// </summary>
+   public delegate void RunnableHandler();
+}

@@ -1,0 +1,35 @@
+namespace lornevia.data
+{
+    using System;
+    using lornevia.util;
+    using com.ms.vjsharp.lang;
+    using java.util;
+    using DataNode = lornevia.data.model.DataNode;
+    using java.io;
+    using java.lang;
+    
+    /// <summary>
+    /// Forwards presentation requests to a handler that must be a PresentationMapHandler; any other
+    /// handler type fails the cast on each call.
+    /// </summary>
+    public class PresentationMapDeputy : AbstractEventDeputy, PresentationMap
+    {
+        public PresentationMapDeputy(DataScopeMatcherHandler handler) : base(handler)
+        {
+        }
+        public virtual DataNode presentation(DataNode image)
+        {
+            DataNode local = ((PresentationMapHandler) this.handler).Invoke(image);
+            return local;
+        }
+        public override object MemberwiseClone()
+        {
+            ObjectImpl.clone(this);
+            return base.MemberwiseClone();
+        }
+        public override System.String ToString()
+        {
+            return ObjectImpl.jloToString(this);
+        }
+    }
+}

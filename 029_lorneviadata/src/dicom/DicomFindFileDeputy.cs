@@ -1,0 +1,25 @@
+namespace lornevia.data.dicom
+{
+	using AbstractEventDeputy = lornevia.util.AbstractEventDeputy;
+	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfaces;
+	using ObjectImpl = com.ms.vjsharp.lang.ObjectImpl;
+	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptions;
+
+	/// <summary>
+	/// Passes found-file events to the DicomFindFileHandler given at construction and returns the
+	/// handler's answer.
+	/// </summary>
+	[JavaInterfaces("1;lornevia/data/dicom/DcmFileInfo+DicomFindFileListener;")]
+	public class DicomFindFileDeputy : AbstractEventDeputy, DcmFileInfo.DicomFindFileListener
+	{
+		public DicomFindFileDeputy(DicomFindFileHandler handler) : base(handler)
+		{
+		}
+
+		public virtual bool found(string fileName, DcmFileInfo fileInfo)
+		{
+			bool b = ((DicomFindFileHandler)handler).Invoke(fileName, fileInfo);
+			return b;
+		}
+	}
+}

@@ -1,0 +1,84 @@
+namespace lornevia.data.dicom
+{
+	public class EncapsulatedFrameEncoder : DcmFrameEncoder
+	{
+		private long frameLenOffset = -1;
+		private int frameLen = 0;
+		private static readonly sbyte[] valueHeader;
+		private const int itemTag = unchecked((int) 0xFFFEE000);
+		private static readonly sbyte[] sequenceDelim;
+		
+		public override void beginFrame(int size)
+		{
+			if (destination == null)
+				throw new java.lang.IllegalStateException("More frames than expected");
+			if (frameIndex == 0)
+			{
+				// The pixel data element header is written once, before the first item.
+				destination.write(valueHeader, valueHeader.Length);
+			}
+			frameLen = 0;
+			// Each frame becomes its own item; an unknown size writes a placeholder that is
+			// patched afterwards.
+			writeTag(itemTag);
+			if (size != 0)
+			{
+				writeInt(size);
+				frameLenOffset = -1;
+			}
+			else
+			{
+				// item length is patched in endFrame()
+				frameLenOffset = destination.getPosition();
+				writeInt(0);
+			}
+		}
+		
+		public override int addPixelData(long buffer, int len)
+		{
+			if (destination == null)
+				throw new java.lang.IllegalStateException("Writing pixel data beyond the last frame");
+			int written = (int) destination.write(buffer, len);
+			frameLen += written;
+			return written;
+		}
+		
+		public override void endFrame()
+		{
+			if (destination == null)
+				return;
+			frameIndex++;
+			// Each item is padded to even length on its own, so the patched item length includes
+			// the pad byte.
+			if (frameLen % 2 != 0)
+			{
+				destination.write(new sbyte[]{0}, 1);
+				frameLen++;
+			}
+			if (frameLenOffset > 0)
+			{
+				long position = destination.getPosition();
+				destination.setPosition(frameLenOffset);
+				writeInt(frameLen);
+				// The write position is restored after patching so later items follow this one.
+				destination.setPosition(position);
+			}
+			if (frameIndex >= frameCount)
+				close();
+		}
+		
+		public override void close()
+		{
+			if (destination == null)
+				return;
+			// The sequence delimiter closes the encapsulated pixel data after the last item.
+			destination.write(sequenceDelim, sequenceDelim.Length);
+			destination.dispose();
+			destination = null;
+		}
+		
+		public EncapsulatedFrameEncoder()
+		{
+		}
+	}
+}

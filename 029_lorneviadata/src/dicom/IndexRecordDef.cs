@@ -1,0 +1,153 @@
+using System;
+using System.Collections;
+//------------------------------------------------------------------------------
+using com.ms.vjsharp.cor;
+//------------------------------------------------------------------------------
+namespace lornevia.data.dicom {
+public class IndexRecordDef
+{
+    public const int ATTRIB_TYPE_1 = 1;
+    public const int ATTRIB_TYPE_2 = 2;
+    public const int ATTRIB_TYPE_3 = 3;
+    private static lornevia.data.dicom.IndexRecordDef rootIndexDef = null;
+    public readonly System.String recordName;
+    
+    private System.String datasetName;
+    private lornevia.data.dicom.IndexRecordDef parent;
+    private java.util.ArrayList children = new java.util.ArrayList();
+    private int[] recordTags;
+    private int[] recordTagTypes;
+    private int[] keyTags;
+    /// <summary >
+    /// List of supported DICOM "(sop)Class UIDs"
+    /// </summary>
+    private System.String[] iods;
+    
+    private java.util.HashSet allTags = null;
+    
+    private IndexRecordDef(System.String name) : base()
+    {
+        recordName = name;
+    }
+    
+    //---------------------------------------------------
+    public virtual lornevia.data.dicom.IndexRecordDef addChild(System.String name)
+    {
+        lornevia.data.dicom.IndexRecordDef def = new lornevia.data.dicom.IndexRecordDef(name);
+        children.add(def);
+        def.parent = this;
+        return def;
+    }
+    
+    //---------------------------------------------------
+    public virtual System.String getDatasetName() {
+        return datasetName;
+    }
+
+    //---------------------------------------------------
+    public virtual int[] getKeys() {
+        return keyTags;
+    }
+
+    //---------------------------------------------------
+    public virtual int[] getTags() {
+        return recordTags;
+    }
+
+    //---------------------------------------------------
+    public virtual lornevia.data.dicom.IndexRecordDef getParent() {
+        return parent;
+    }
+
+    //---------------------------------------------------
+    public virtual java.util.ArrayList getChildRecords() {
+        return children;
+    }
+
+    //---------------------------------------------------
+    public virtual java.util.Set getAllTags() {
+        if (allTags == null) {
+            allTags = new java.util.HashSet(keyTags.Length + recordTags.Length);
+            for (int i = (int)(0); i < keyTags.Length; i++) {
+                allTags.add(new java.lang.Integer(keyTags[i]));
+            }
+            for (int i = (int)(0); i < recordTags.Length; i++) {
+                allTags.add(new java.lang.Integer(recordTags[i]));
+            }
+        }
+        return allTags;
+    }
+
+    /// <summary >
+    /// Sets the SOP classes supported by the datasets
+    /// </summary>
+    //---------------------------------------------------
+    public virtual void  setIODs(System.String iodList)
+    {
+        lornevia.util.Tokenizer tk = new lornevia.util.Tokenizer(iodList, "/");
+        int cnt = tk.countTokens();
+        iods = new System.String[cnt];
+        for (int i = (int)(0); tk.hasMoreTokens(); i++) {
+            iods[i] = tk.nextToken();
+        }
+    }
+
+    //---------------------------------------------------
+    public virtual void  setTags(java.util.ArrayList tags, java.util.ArrayList types, 
+                                 java.util.ArrayList keys)
+    {
+        recordTags = new int[tags.size()];
+        for (int i = (int)(0); i < recordTags.Length; i++) {
+            recordTags[i] = ((java.lang.Integer)tags.get(i)).intValue();
+        }
+        recordTagTypes = new int[types.size()];
+        for (int i = (int)(0); i < recordTagTypes.Length; i++) {
+            recordTagTypes[i] = ((java.lang.Integer)types.get(i)).intValue();
+        }
+        keyTags = new int[keys.size()];
+        for (int i = (int)(0); i < keyTags.Length; i++) {
+            keyTags[i] = ((java.lang.Integer)keys.get(i)).intValue();
+        }
+        allTags = null;
+    }
+    
+    //---------------------------------------------------
+    public virtual int[] getTagTypes() {
+        return recordTagTypes;
+    }
+    
+    //---------------------------------------------------
+    public virtual lornevia.data.dicom.IndexRecordDef getDefinition(System.String name) {
+        if (System.String.CompareOrdinal(recordName, name) == 0) {
+            return this;
+        } else {
+            lornevia.data.dicom.IndexRecordDef def = null;
+            for (int i = (int)(0); def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
+                         children.get(i)).getDefinition(name), i++) ;
+            return def;
+        }
+    }
+    
+    /// <summary >
+    /// Lookup up this and all child IndexRecordDef for a given sopClass given by its uid
+    /// </summary>
+    /// <param name="sopClass">SOP class UID which will match any (sop)ClassUID iod found 
+    //                        in IndexRecordDef iod list</param>
+    /// <returns>IndexRecordDef for a given sopClass</returns>
+    //---------------------------------------------------
+    public virtual lornevia.data.dicom.IndexRecordDef getDefinition(System.String sopClass, System.String
+         modality) {
+        lornevia.data.dicom.IndexRecordDef def = null;
+        for (int i = (int)(0); iods != null && i < iods.Length; i++) {
+            if ((sopClass != null && System.String.CompareOrdinal(sopClass, iods[i]) == 0)
+                    || (modality != null && System.String.CompareOrdinal(modality, iods[i]) == 0)) {
+                return this;
+            }
+        }
+        for (int i = (int)(0); def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
+                     children.get(i)).getDefinition(sopClass, modality), i++) ;
+        return def;
+    }
+}
+
+}

@@ -1,0 +1,118 @@
+namespace lornevia.data.dicom.channels {
+	using java.io;
+	using java.nio;
+	using java.nio.channels;
+	using java.nio.channels.spi;
+	
+	
+	/// <summary>
+	/// Channel over a FileChannel, optionally owning the FileInputStream it came from.
+	/// </summary>
+	public class DcmInputFileChannel : DcmInputChannel {
+		
+		private FileChannel fchannel;
+		
+		private FileInputStream input;
+		
+		private string fileName;
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public DcmInputFileChannel(string file) {
+			this.fileName = file;
+			this.input = new FileInputStream(file);
+			// The stream is kept so that closing this channel also closes it.
+			FileChannel fileChannel = lornevia.util.Platform.Nio.Channels.getChannel(this.input);
+			this.fchannel = fileChannel;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public DcmInputFileChannel(File file) : 
+				this(file.getAbsolutePath()) {
+		}
+		
+		public DcmInputFileChannel(FileInputStream stream, string file) {
+			this.input = stream;
+			this.fileName = file;
+			FileChannel fileChannel = lornevia.util.Platform.Nio.Channels.getChannel(stream);
+			this.fchannel = fileChannel;
+		}
+		
+		public DcmInputFileChannel(FileInputStream stream) : 
+				this(stream, null) {
+		}
+		
+		public DcmInputFileChannel(FileChannel fchannel) : 
+				this(fchannel, null) {
+		}
+		
+		public DcmInputFileChannel(FileChannel fchannel, string file) {
+			this.fchannel = fchannel;
+			this.fileName = file;
+			// No stream is owned here, so closing closes only the given FileChannel.
+			this.input = null;
+		}
+		
+		public virtual FileChannel channel() {
+			FileChannel fileChannel = this.fchannel;
+			return fileChannel;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override long position() {
+			long num = this.fchannel.position();
+			return num;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override void position(long newPosition) {
+			this.fchannel.position(newPosition);
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override long size() {
+			long num = this.fchannel.size();
+			return num;
+		}
+		
+		public override string uri() {
+			string str = this.fileName;
+			return str;
+		}
+		
+		public override bool canSeek() {
+			bool flag = true;
+			return flag;
+		}
+		
+		public override bool canSkip() {
+			bool flag = true;
+			return flag;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override long skip(long n) {
+			long num = this.fchannel.position();
+			// Seeking past the end is allowed by FileChannel, so the result reports the requested
+			// distance even beyond end of file.
+			this.fchannel.position(num + n);
+			long skipped = this.fchannel.position() - num;
+			return skipped;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override int read(ByteBuffer dst) {
+			int num = this.fchannel.read(dst);
+			return num;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		[com.ms.vjsharp.cor.JavaFlags(4)]
+		public override void implCloseChannel() {
+			// Closes the channel first, then the owning stream if one exists.
+			this.fchannel.close();
+			if (this.input != null) {
+				this.input.close();
+			}
+		}
+	}
+}

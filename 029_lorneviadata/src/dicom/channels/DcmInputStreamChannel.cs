@@ -1,0 +1,99 @@
+namespace lornevia.data.dicom.channels {
+	using java.io;
+	using java.nio;
+	using java.nio.channels;
+	using java.nio.channels.spi;
+	
+	
+	/// <summary>
+	/// Forward-only channel over an InputStream: no position, size is -1 for unknown, skipping is
+	/// delegated to the stream.
+	/// </summary>
+	public class DcmInputStreamChannel : DcmInputChannel {
+		
+		private InputStream input;
+		
+		private string location;
+		
+		public DcmInputStreamChannel(InputStream stream) : 
+				this(stream, null) {
+		}
+		
+		public DcmInputStreamChannel(InputStream stream, string uri) {
+			this.input = stream;
+			this.location = uri;
+		}
+		
+		public virtual InputStream stream() {
+			InputStream inputStream = this.input;
+			return inputStream;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override long position() {
+			throw new java.lang.UnsupportedOperationException();
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override void position(long newPosition) {
+			throw new java.lang.UnsupportedOperationException();
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override long size() {
+			long num = -1L;
+			return num;
+		}
+		
+		public override string uri() {
+			string str = this.location;
+			return str;
+		}
+		
+		public override bool canSeek() {
+			bool flag = false;
+			return flag;
+		}
+		
+		public override bool canSkip() {
+			bool flag = true;
+			return flag;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override long skip(long n) {
+			long num = this.input.skip(n);
+			return num;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public override int read(ByteBuffer dst) {
+			int num = dst.remaining();
+			// Loops until dst is full or the stream ends; dst must be array-backed since array()
+			// is used directly.
+			bool more = dst.remaining() > 0;
+			while (more) {
+				int count = this.input.read(((sbyte[])dst.array()), (dst.arrayOffset() + dst.position()), dst.remaining());
+				// At end of stream -1 is returned even if some bytes were already copied into dst
+				// in this call.
+				if (count < 0) {
+					int num2 = count;
+					return num2;
+				}
+				dst.position((dst.position() + count));
+				more = dst.remaining() > 0;
+			}
+			// Returns the full requested count, since reaching here means dst was filled.
+			int retInt = (int)num;
+			return retInt;
+		}
+		
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		[com.ms.vjsharp.cor.JavaFlags(4)]
+		public override void implCloseChannel() {
+			this.input.close();
+			// Dropped after close so later use fails instead of reading a closed stream.
+			this.input = null;
+		}
+	}
+}

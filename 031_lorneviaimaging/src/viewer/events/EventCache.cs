@@ -1,0 +1,212 @@
+using System;
+
+using java.util;
+
+namespace lornevia.imaging.viewer.events
+{
+    /// <summary> The EventCache class handles recycling of all event objects used
+    /// in the multilevel toolkit's Interaction class. 
+    /// 
+    /// </summary>
+    /// <version> Prototype 0, 23 Sep 2003 </version>
+    public class EventCache
+    {
+		///static variables
+		private static java.util.ArrayList mouseEventList;
+		/// <summary>
+		/// The pooled objects at indexes below the Used count are handed out and those at or above
+		/// it are free. Each getNew call takes the entry at that index, and a release swaps the
+		/// event back to the boundary.
+		/// </summary>
+		private static System.Int32 mouseEventUsed;
+		
+		private static java.util.ArrayList keyEventList;
+		private static System.Int32 keyEventUsed;
+		
+		private static java.util.ArrayList actionEventList;
+		private static System.Int32 actionEventUsed;
+		
+		private static java.util.ArrayList borderEventList;
+		private static System.Int32 borderEventUsed;
+		
+		//methods that help monitor the cache
+		public static System.Int32 getMouseEventListSize()
+		{
+			// These sizes count every object ever allocated for the kind. The matching Used getter
+			// gives how many are in use now.
+			System.Int32 returnTemp_0 = mouseEventList.size();
+			return returnTemp_0;
+        }
+		public static System.Int32 getMouseEventUsed()
+		{
+			System.Int32 returnTemp_1 = mouseEventUsed;
+			return returnTemp_1;
+        }
+		public static System.Int32 getKeyEventListSize()
+		{
+			System.Int32 returnTemp_2 = keyEventList.size();
+			return returnTemp_2;
+        }
+		public static System.Int32 getKeyEventUsed()
+		{
+			System.Int32 returnTemp_3 = keyEventUsed;
+			return returnTemp_3;
+        }
+		public static System.Int32 getActionEventListSize()
+		{
+			System.Int32 returnTemp_4 = actionEventList.size();
+			return returnTemp_4;
+        }
+		public static System.Int32 getActionEventUsed()
+		{
+			System.Int32 returnTemp_5 = actionEventUsed;
+			return returnTemp_5;
+        }
+		public static System.Int32 getBorderEventListSize()
+		{
+			System.Int32 returnTemp_6 = borderEventList.size();
+			return returnTemp_6;
+        }
+		public static System.Int32 getBorderEventUsed()
+		{
+			System.Int32 returnTemp_7 = borderEventUsed;
+			return returnTemp_7;
+        }
+		
+		/// <summary> Operations which can be performed on EventCache</summary>
+		public static MouseEvent getNewMouseEvent(System.Int32 type, System.Int32 button, System.Int32 cell_x, System.Int32 cell_y, System.Int32 modifiers, Viewer.Cell cell, System.Object nativeEvent)
+		{
+			//try inline replacement
+			MouseEvent tempVar;
+			// New objects are only created when every pooled one is in use, so the list only grows
+			// and never shrinks.
+			if (mouseEventUsed == mouseEventList.size())
+			{
+				//allocate + add
+				tempVar = new MouseEvent(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
+				mouseEventList.add((Object) tempVar);
+			}
+			else
+			{
+				//objects available in the cache
+				tempVar = (MouseEvent) mouseEventList.get(mouseEventUsed);
+				// A reused object is reset in place, so a caller must not keep a reference after
+				// releasing it.
+				tempVar.reallocate(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
+			}
+			// The count is not synchronized, so get and release are expected to run on one thread.
+			mouseEventUsed++;
+			MouseEvent result = tempVar;
+			return result;
+		}
+		/// <summary>
+		/// Every event taken from getNewMouseEvent has to come back here once. A second release of
+		/// the same object drops the count again, which can hand out an event that is still in use.
+		/// </summary>
+		public static void  releaseEvent(MouseEvent event_Renamed)
+		{
+			mouseEventUsed = releaseEvent((Event) event_Renamed, mouseEventList, mouseEventUsed);
+		}
+			
+		public static KeyEvent getNewKeyEvent(System.Int32 keyCode, System.Int32 character, System.Int32 modifiers, bool isDown, Viewer.Cell cell, System.Object nativeEvent)
+		{
+			//try inline replacement
+			KeyEvent tempVar;
+			if (keyEventUsed == keyEventList.size())
+			{
+				//allocate + add
+				tempVar = new KeyEvent(keyCode, character, modifiers, isDown, cell, nativeEvent);
+				keyEventList.add((Object) tempVar);
+			}
+			else
+			{
+				//objects available in the cache
+				tempVar = (KeyEvent) keyEventList.get(keyEventUsed);
+				tempVar.reallocate(keyCode, character, modifiers, isDown, cell, nativeEvent);
+			}
+			keyEventUsed++;
+			KeyEvent result = tempVar;
+			return result;
+		}
+		public static void  releaseEvent(KeyEvent event_Renamed)
+		{
+			keyEventUsed = releaseEvent((Event) event_Renamed, keyEventList, keyEventUsed);
+		}
+	
+		public static ActionEvent getNewActionEvent(System.Int32 keyCode, Viewer.Cell cell, System.Object nativeEvent)
+		{
+			//try inline replacement
+			ActionEvent tempVar;
+			if (actionEventUsed == actionEventList.size())
+			{
+				//allocate + add
+				tempVar = new ActionEvent(keyCode, cell, nativeEvent);
+				actionEventList.add((Object) tempVar);
+			}
+			else
+			{
+				//objects available in the cache
+				tempVar = (ActionEvent) actionEventList.get(actionEventUsed);
+				tempVar.reallocate(keyCode, cell, nativeEvent);
+			}
+			actionEventUsed++;
+			ActionEvent result = tempVar;
+			return result;
+		}
+		public static void  releaseEvent(ActionEvent event_Renamed)
+		{
+			actionEventUsed = releaseEvent((Event) event_Renamed, actionEventList, actionEventUsed);
+		}
+		
+		public static BorderEvent getNewBorderEvent(System.Int32 type, System.Int32 button, System.Int32 cell_x, System.Int32 cell_y, System.Int32 modifiers, Viewer.Cell cell, System.Object nativeEvent)
+		{
+			//try inline replacement
+			BorderEvent tempVar;
+			if (borderEventUsed == borderEventList.size())
+			{
+				//allocate + add
+				tempVar = new BorderEvent(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
+				borderEventList.add((Object) tempVar);
+			}
+			else
+			{
+				//objects available in the cache
+				tempVar = (BorderEvent) borderEventList.get(borderEventUsed);
+				tempVar.reallocate(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
+			}
+			borderEventUsed++;
+			BorderEvent result = tempVar;
+			return result;
+		}
+		
+		public static void releaseEvent(BorderEvent event_Renamed)
+		{
+			borderEventUsed = releaseEvent((Event) event_Renamed, borderEventList, borderEventUsed);
+		}
+		
+		/// <summary>
+		/// Clears the event, then swaps it with the last in-use entry so the used part of the list
+		/// stays contiguous. Example: used=3 and the event sits at index 0, so the entry at index 2
+		/// moves to 0, the released one moves to 2, and 2 is returned.
+		/// </summary>
+		private static System.Int32 releaseEvent(Event event_Renamed, java.util.ArrayList list, System.Int32 used)
+		{
+			// release() runs before the swap, so the event is already cleared when it rejoins the
+			// free part of the list.
+			event_Renamed.release();
+			// indexOf uses equality. An event that did not come from this list gives -1.
+			System.Int32 index = list.indexOf(event_Renamed);
+			
+			used--;
+			if (index != used)
+			{
+				//exchange the objects
+				list.set(index, list.get(used));
+				list.set(used, event_Renamed);
+			}
+			
+			return used;
+		}
+
+    }
+}

@@ -1,0 +1,346 @@
+using lornevia.net.util.http;
+
+namespace lornevia.net.util.codecs
+{
+	using lornevia.core;
+	using lornevia.imaging.util;
+	using java.util;
+	using java.nio.channels;
+	using lornevia.toolkit;
+	using java.net;
+	using lornevia.util;
+	using lornevia.net.util;
+	using java.nio;
+	public abstract class HttpServlet
+	{
+		private readonly HashSet anchor;
+		private ServerSocketChannel serverChannel;
+		[com.ms.vjsharp.cor.JavaFlags(66)]
+		private volatile bool closing;
+		private ChannelMaster master;
+		private Postmaster postmaster()
+		{
+			Postmaster result = (Postmaster)ContextBroker.bindToObject("#Postmaster");
+			return result;
+		}
+		private Logger logger()
+		{
+			Logger result = Logger.getLogger(com.ms.vjsharp.lang.ObjectImpl.getClass(this));
+			return result;
+		}
+		private void noop()
+		{
+		}
+		public HttpServlet(ChannelMaster master)
+		{
+			acceptor = new HttpServlet.Acceptor(this);
+			if (master == null)
+			{
+				throw new java.lang.IllegalArgumentException();
+			}
+			this.master = master;
+			anchor = new HashSet();
+			keepAlive = Preference.getInt(com.ms.vjsharp.lang.ObjectImpl.getClass(this), keepAliveKey, 5);
+			if (keepAlive < 1)
+			{
+				keepAlive = 1;
+			}
+			else if (keepAlive > 60)
+			{
+				keepAlive = 60;
+			}
+			keepAlive *= 1000;
+		}
+		public virtual ChannelMaster channelmaster()
+		{
+			ChannelMaster result = master;
+			return result;
+		}
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+		public virtual void open(InetSocketAddress tcpadr)
+		{
+			serverChannel = ServerSocketChannel.open();
+			serverChannel.configureBlocking(false);
+			Platform.Nio.Channels.bind(serverChannel, (SocketAddress)tcpadr);
+			master.execute((java.lang.Runnable)new HttpServlet.AcceptorRegistration(this));
+		}
+		public virtual InetSocketAddress address()
+		{
+			InetSocketAddress result = (InetSocketAddress)Platform.Nio.Channels.getLocalSocketAddress(serverChannel);
+			return result;
+		}
+		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/net/util/ChannelMaster+Relay;")]
+		[com.ms.vjsharp.cor.JavaFlags(34)]
+		[com.ms.vjsharp.cor.InnerAttribute]
+		private class Peer : HttpReader.Parser, ChannelMaster.Relay
+		{
+			private ChannelMaster.Channel channel;
+			public readonly SocketAddress endpoint;
+			private ByteBuffer inbound;
+			private readonly LinkedList outbound;
+			private java.lang.Runnable closer;
+			[com.ms.vjsharp.cor.JavaFlags(32770)]
+			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+			private HttpServlet servlet;
+			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
+			public Peer(HttpServlet servlet, SocketChannel socketChannel)
+			{
+				this.servlet = servlet;
+				if (servlet == null)
+				{
+					com.ms.vjsharp.lang.ObjectImpl.getClass(servlet);
+				}
+				inbound = ChannelMaster.allocate(1024);
+				outbound = new LinkedList();
+				closer = new HttpServlet.Peer.CloseTask(this);
+				endpoint = Platform.Nio.Channels.getRemoteSocketAddress(socketChannel);
+				channel = new ChannelMaster.Channel(servlet.master, (ChannelMaster.Relay)this, inbound, socketChannel);
+				channel.incite();
+			}
+			public virtual void dispose()
+			{
+				lock (outbound)
+				{
+					outbound.clear();
+				}
+			}
+			public virtual void opened(ChannelMaster.Channel channel)
+			{
+				if (this.channel == null)
+				{
+					this.channel = channel;
+				}
+			}
+			public virtual ByteBuffer writing(ChannelMaster.Channel channel)
+			{
+				lock (outbound)
+				{
+					if (((AbstractCollection)outbound).isEmpty())
+					{
+						return null;
+					}
+					if (outbound.size() == 1)
+					{
+						channel.master().execute(closer, servlet.keepAlive);
+					}
+					return (ByteBuffer)outbound.removeFirst();
+				}
+			}
+			public virtual ByteBuffer reading(ChannelMaster.Channel channel, ByteBuffer inp)
+			{
+				int limit;
+				sbyte[] content;
+				int size;
+				if (parseRequest(inbound))
+				{
+					limit = ((Buffer)inbound).position();
+					size = length();
+					if (size >= 0)
+					{
+					}
+					else
+					{
+						throw new java.lang.NegativeArraySizeException();
+					}
+					content = new sbyte[size];
+					((Buffer)inbound).position(offset());
+					inbound.get(content);
+					((Buffer)inbound).limit(limit);
+					inbound.compact();
+					channel.master().cancel(closer);
+					servlet.postmaster().post((java.lang.Runnable)new HttpServlet.Peer.RequestImpl(this, uri(), version(), content));
+				}
+				ByteBuffer result = inbound;
+				return result;
+			}
+			[com.ms.vjsharp.cor.JavaFlags(4)]
+			public override bool expand(int capacity)
+			{
+				inbound = ByteBuffer.allocate(capacity).order(stream.order());
+				((Buffer)stream).flip();
+				inbound.put(stream);
+				bool result = true;
+				return result;
+			}
+			public virtual void closed(ChannelMaster.Channel channel, java.lang.Exception e)
+			{
+				lock (servlet.anchor)
+				{
+					dispose();
+					servlet.anchor.remove(this);
+				}
+			}
+			[com.ms.vjsharp.cor.JavaFlags(32)]
+			[com.ms.vjsharp.cor.JavaInterfaces("1;java/lang/Runnable;")]
+			[com.ms.vjsharp.cor.InnerAttribute]
+			public class CloseTask : java.lang.Runnable
+			{
+				[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+				[com.ms.vjsharp.cor.JavaFlags(32770)]
+				private Peer peer;
+				public virtual void run()
+				{
+					if (peer.channel != null)
+					{
+						peer.channel.close();
+					}
+				}
+				public CloseTask(Peer peer)
+				{
+					this.peer = peer;
+					if (peer == null)
+					{
+						com.ms.vjsharp.lang.ObjectImpl.getClass(peer);
+					}
+				}
+			}
+			[com.ms.vjsharp.cor.InnerAttribute]
+			[com.ms.vjsharp.cor.JavaFlags(34)]
+			[com.ms.vjsharp.cor.JavaInterfaces("2;lornevia/net/util/codecs/HttpServlet+Request;java/lang/Runnable;")]
+			private class RequestImpl : HttpServlet.Request, java.lang.Runnable
+			{
+				private string requestUri;
+				private string version;
+				private string requestContent;
+				[com.ms.vjsharp.cor.JavaFlags(32770)]
+				[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+				private Peer peer;
+				private void respond(string status, string body)
+				{
+					string crlf;
+					java.lang.StringBuffer header;
+					lock (peer.outbound)
+					{
+						crlf = "\r\n";
+						if (body == null)
+						{
+							body = "";
+						}
+						header = new java.lang.StringBuffer(version);
+						header.append(' ').append(status).append(crlf);
+						header.append("Server: joe/0.1").append(crlf);
+						header.append("Content-Type: text/html").append(crlf);
+						header.append("Content-Length: ").append(com.ms.vjsharp.lang.StringImpl.length(body)).append(crlf);
+						header.append(crlf);
+						header.append(body);
+						peer.outbound.addLast(ByteBuffer.wrap(com.ms.vjsharp.lang.StringImpl.getBytes(header.ToString())));
+					}
+					peer.channel.incite();
+				}
+				public virtual void respond(string body)
+				{
+					Peer.RequestImpl request = this;
+					request.respond("200 OK", body);
+				}
+				public virtual void error(string body)
+				{
+					Peer.RequestImpl request = this;
+					request.respond("406 Not Acceptable", body);
+				}
+				public virtual void respond(string status, string mime, sbyte[] body)
+				{
+					string crlf;
+					java.lang.StringBuffer header;
+					lock (peer.outbound)
+					{
+						crlf = "\r\n";
+						if (body == null)
+						{
+							int size = 0;
+							if (size >= 0)
+							{
+							}
+							else
+							{
+								throw new java.lang.NegativeArraySizeException();
+							}
+							body = new sbyte[size];
+						}
+						header = new java.lang.StringBuffer(version);
+						header.append(' ').append(status).append(crlf);
+						header.append("Server: joe/0.1").append(crlf);
+						header.append("Content-Type: ").append(mime).append(crlf);
+						header.append("Content-Length: ").append(body.Length).append(crlf);
+						header.append(crlf);
+						peer.outbound.addLast(ByteBuffer.wrap(com.ms.vjsharp.lang.StringImpl.getBytes(header.ToString())));
+						peer.outbound.addLast(ByteBuffer.wrap(body));
+					}
+					peer.channel.incite();
+				}
+				public virtual string uri()
+				{
+					string result = requestUri;
+					return result;
+				}
+				public virtual string content()
+				{
+					string result = requestContent;
+					return result;
+				}
+			}
+		}
+		[com.ms.vjsharp.cor.InnerAttribute]
+		[com.ms.vjsharp.cor.JavaFlags(32)]
+		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/net/util/ChannelMaster+Selectable;")]
+		public class Acceptor : ChannelMaster.Selectable
+		{
+			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+			[com.ms.vjsharp.cor.JavaFlags(32770)]
+			private HttpServlet servlet;
+			public Acceptor(HttpServlet servlet)
+			{
+				this.servlet = servlet;
+				if (servlet == null)
+				{
+					com.ms.vjsharp.lang.ObjectImpl.getClass(servlet);
+				}
+			}
+		}
+		[com.ms.vjsharp.cor.InnerAttribute]
+		[com.ms.vjsharp.cor.JavaInterfaces("1;java/lang/Runnable;")]
+		[com.ms.vjsharp.cor.JavaFlags(32)]
+		public class AcceptorRegistration : java.lang.Runnable
+		{
+			[com.ms.vjsharp.cor.JavaFlags(32770)]
+			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+			private HttpServlet servlet;
+			public AcceptorRegistration(HttpServlet servlet)
+			{
+				this.servlet = servlet;
+				if (servlet == null)
+				{
+					com.ms.vjsharp.lang.ObjectImpl.getClass(servlet);
+				}
+			}
+		}
+		private static readonly string keepAliveKey;
+		private int keepAlive;
+		private readonly ChannelMaster.Selectable acceptor;
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+		[com.ms.vjsharp.cor.JavaFlags(4227077)]
+		public virtual object MemberwiseClone()
+		{
+			com.ms.vjsharp.lang.ObjectImpl.clone(this);
+			object result = base.MemberwiseClone();
+			return result;
+		}
+		[com.ms.vjsharp.cor.JavaFlags(4227073)]
+		public override string ToString()
+		{
+			string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+			return result;
+		}
+		[com.ms.vjsharp.cor.JavaFlags(1028)]
+		public abstract void process(HttpServlet.Request request);
+		[com.ms.vjsharp.cor.JavaFlags(1545)]
+		[com.ms.vjsharp.cor.JavaInterface]
+		public interface Request
+		{
+			string uri();
+			string content();
+			void respond(string txt);
+			void error(string body);
+			void respond(string status, string encoding, sbyte[] content);
+		}
+	}
+}

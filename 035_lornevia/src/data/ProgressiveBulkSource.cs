@@ -1,0 +1,138 @@
+using java.io;
+using java.lang;
+using java.nio.channels;
+
+using com.ms.vjsharp.lang;
+
+using lornevia.core;
+
+using lornevia.data.dicom;
+using lornevia.data.dicom.channels;
+using lornevia.data.dicom.codec;
+using lornevia.data.model;
+
+namespace lornevia.data  {
+
+	/// <summary>
+	/// A bulk data source represented by an DataBlock destined for the metadata graph.
+	/// </summary> 
+public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
+
+	private DataSet metadataSet;
+	private string location;
+	private string transferSyntax;
+	private long offset;
+	private int dicomLength;
+	private int dataLength;
+	private int nframes;
+	private int frameSize;
+	private int frame = 0;
+	private static int [] imageTags;
+
+	public ProgressiveBulkSource (string uri, string syntax)  {
+		this.uri (uri);
+		this.transferSyntax = syntax;
+		this.metadataSet = ContextBroker.infospace().createDataSet ( Dicom.Image );
+	}
+	/// <summary>
+	/// Builds a source from already parsed metadata, copying only the image tags present;
+	/// frame-level metadata is rejected.
+	/// </summary>
+	public ProgressiveBulkSource (DataNode metadata, DcmChannelReader.BulkInfo info)
+		:  this ("", info.transferSyntaxUid())
+	{
+		if (StringImpl.equals ( Dicom.Frame, ((DataSet) metadata).definition().getQName())) {
+			throw new UnsupportedOperationException (Dicom.Frame);
+		}
+		for (int tagi = 0; tagi < imageTags.Length; tagi++) {
+			DataAttribute attr = ((DataSet)metadata).get (
+			    imageTags[tagi]);
+			if (attr != null) {
+				this.metadataSet.set (attr);
+			}
+		}
+		// The unwrapped channel supplies both the file URI and the channel for setup.
+		DcmInputChannel input = info.channel().unwrap();
+		this.uri (input.uri());
+		this.setup (info.channel().channelPosition(),
+		    (int)info.elementLength(),
+		    input, info.pixelInfo().getNumberOfFrames(),
+		    info.pixelInfo().frameSizeBytes());
+	}
+
+	/// <summary>
+	/// The Relative (or absolute) location URI designating the source of the data.
+	/// </summary>
+	public virtual string uri()  {
+		string result = this.location;
+		return result;
+	}
+	public virtual void uri (string uri)  {
+		this.location = uri;
+	}
+
+	/// <summary>
+	/// Name of transfer syntax required to decode this data
+	/// </summary>
+	public virtual string syntax()  {
+		string result = this.transferSyntax;
+		return result;
+	}
+	public virtual void syntax (string syntax)  {
+		this.transferSyntax = syntax;
+	}
+
+	/// <summary>
+	/// Records the pixel-data layout; a non-positive element length means the length is unknown.
+	/// </summary>
+	public void setup (long offset, int dicomLength, DcmInputChannel channel,
+	                   int frameCount, int frameSize)  {
+		this.offset = offset;
+		this.dicomLength = dicomLength;
+		this.nframes = frameCount;
+		this.frameSize = frameSize;
+		// With unknown length, a seekable channel uses the bytes from offset to end, otherwise a
+		// single frame size; for example a size of 1000 and offset 200 give 800.
+		this.dataLength = ((this.dicomLength <= 0)
+		               ? (channel.canSeek()
+		                  ? (int)(channel.size() - offset) : frameSize)
+		               : (this.dicomLength));
+	}
+	/// <summary>
+	/// Always positions at the stored offset and serves only the current frame, frame to frame + 1.
+	/// </summary>
+	public virtual DcmInputChannel open (DcmInputChannel input)  {
+		if ((DcmInputChannel)input == null) {
+			input = (DcmInputChannel)this.openInputChannel();
+		}
+		input.position (this.offset);
+		DcmInputChannel result = new DcmChannelBulk (input,
+		    this.dicomLength, this.transferSyntax,
+		    this.frameSize, this.nframes, this.offset).getBulkChannel (frame, frame + 1);
+		return result;
+	}
+
+	/// <summary>
+	/// DataSet to be appended to full metadata; available without need to load bulk data.
+	/// </summary>
+	public virtual DataSet metadata()  {
+		DataSet result = this.metadataSet;
+		return result;
+	}
+
+	/// <summary>
+	/// Length of the data block, if available
+	/// </summary>
+	public virtual int length()  {
+		int result = this.dataLength;
+		return result;
+	}
+	/// <summary>
+	/// Opens a file channel on the stored URI when the caller supplies no input.
+	/// </summary>
+	public virtual DcmInputChannel openInputChannel()  {
+		DcmInputChannel result = new DcmInputFileChannel (this.uri());
+		return result;
+	}
+}
+}

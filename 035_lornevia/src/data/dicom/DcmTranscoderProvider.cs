@@ -1,0 +1,31 @@
+namespace lornevia.data.dicom
+{
+	public class DcmTranscoderProvider : TranscoderProvider
+	{
+		/// <summary>
+		/// Returns null for any pair it cannot handle, including a null syntax.
+		/// </summary>
+		public virtual Transcoder get_Transcoder(string inSyntax, string outSyntax)
+		{
+			Transcoder result;
+			if (inSyntax == null || outSyntax == null)
+			{
+				result = null;
+			}
+			else if (("1.2.840.10008.1.2.1".Equals(inSyntax) || "1.2.840.10008.1.2".Equals(inSyntax)) && "1.2.840.10008.1.2.4.90".Equals(outSyntax))
+			{
+				result = new DcmTranscoder();
+			}
+			else if ("1.2.840.10008.1.2.4.90".Equals(inSyntax) && "1.2.840.10008.1.2.1".Equals(outSyntax))
+			{
+				result = new DcmTranscoder();
+			}
+			else
+			{
+				result = null;
+			}
+			return result;
+		}
+	}
+
+}

@@ -1,0 +1,145 @@
+using java.util;
+using lornevia.util.Platform;
+namespace lornevia.toolkit.imaging
+{
+	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/Mapping;")]
+	public class MappedFile : Disposable, Mapping
+	{
+		private readonly long fileOffset;
+		private readonly int fileLength;
+		private MappedPool pool;
+		private long mappedAddress;
+		private static readonly ArrayList pools = new ArrayList(16);
+		private static readonly MappedPool[] emptyPools = new MappedPool[0];
+
+		public MappedFile(string file, long offset, int length)
+		{
+			if (!(offset >= 0L))
+			{
+				throw new java.lang.IllegalArgumentException("offset must be positive");
+			}
+			if (!(length > 0))
+			{
+				throw new java.lang.IllegalArgumentException("length must be positive");
+			}
+			fileOffset = offset;
+			fileLength = length;
+			object _pools = MappedFile.pools;
+			// Pool lookup and the user-count increment happen under one lock so clean() cannot
+			// destroy the pool between them.
+			lock (_pools)
+			{
+				pool = MappedFile.seek(file, offset, length);
+				mappedAddress = pool.@lock(this);
+			}
+		}
+
+		public override void dispose()
+		{
+			// A zero address marks an already disposed window, so a second dispose never releases
+			// the pool twice.
+			if (mappedAddress != 0L)
+			{
+				object _pools = MappedFile.pools;
+				lock (_pools)
+				{
+					pool.release(this);
+				}
+				mappedAddress = 0L;
+				pool = null;
+			}
+		}
+
+		public virtual string filename()
+		{
+			string result = pool.file;
+			return result;
+		}
+
+		public virtual int length()
+		{
+			int result = fileLength;
+			return result;
+		}
+
+		public virtual int offset()
+		{
+			// The offset is kept as a long but this accessor narrows it, so offsets past
+			// 2147483647 throw rather than wrap.
+			if (!(fileOffset <= 2147483647L))
+			{
+				throw new java.lang.UnsupportedOperationException("offset out of range");
+			}
+			int result = (int)fileOffset;
+			return result;
+		}
+
+		public virtual long address()
+		{
+			long result = mappedAddress;
+			return result;
+		}
+
+		private static MappedPool seek(string file, long offset, int length)
+		{
+			int index;
+			MappedPool pool;
+			object obj = pools;
+			lock (obj)
+			{
+				// Linear scan; the first pool whose mapping covers the whole requested range is
+				// reused.
+				for (index = 0; index < MappedFile.pools.size(); index++)
+				{
+					pool = (MappedPool)MappedFile.pools.get(index);
+					if (pool.contains(file, offset, length))
+					{
+						return pool;
+					}
+				}
+				// No covering pool: a new mapping is created and kept for later windows.
+				pool = new MappedPool(file, offset, length);
+				MappedFile.pools.add(pool);
+				return pool;
+			}
+		}
+
+		public static void clean()
+		{
+			MappedPool[] pools;
+			int index;
+			object obj = MappedFile.pools;
+			lock (obj)
+			{
+				// Pools are emptied and re-added only if still in use, so unused pools are
+				// destroyed and dropped in one pass.
+				pools = (MappedPool[])MappedFile.pools.toArray((object[])emptyPools);
+				MappedFile.pools.clear();
+				for (index = 0; index < pools.Length; index++)
+				{
+					pools[index].dispose();
+					if (pools[index].users() > 0)
+					{
+						MappedFile.pools.add(pools[index]);
+					}
+				}
+			}
+		}
+
+		[com.ms.vjsharp.cor.JavaFlags(4227077)]
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+		public override object MemberwiseClone()
+		{
+			com.ms.vjsharp.lang.ObjectImpl.clone(this);
+			object result = base.MemberwiseClone();
+			return result;
+		}
+
+		[com.ms.vjsharp.cor.JavaFlags(4227073)]
+		public override string ToString()
+		{
+			string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
+			return result;
+		}
+	}
+}

@@ -1,0 +1,61 @@
+using System;
+
+using lornevia.toolkit;
+
+namespace lornevia.toolkit.utility
+{
+/// <summary>
+/// Names a coordinate space; equality and hash use only value, so two aliases with different names
+/// but the same value are equal.
+/// </summary>
+public sealed class CoordinateAlias
+{
+    public readonly String name;
+    private Proxy proxy;
+    public static readonly CoordinateAlias Image, Window, WindowF, Display;
+    public readonly int value;
+    public CoordinateAlias(Proxy proxy)
+    {
+        // proxy.ToString() runs before the null check on the next line, so a null proxy throws
+        // here and value never becomes 0 by that path.
+        this.name = proxy.ToString();
+        this.proxy = proxy;
+        this.value = ((object)proxy == null) ? 0 : proxy.handle;
+    }
+    public CoordinateAlias(String name, int value)
+    {
+        this.name = name;
+        this.proxy = null;
+        this.value = value;
+    }
+    public override String ToString()
+    {
+        String s = this.name;
+        return s;
+    }
+    /// <summary>
+    /// Casts to Ordinal, not CoordinateAlias; the subtraction can overflow for values of opposite
+    /// sign far apart.
+    /// </summary>
+    public int compareTo(Object o)
+    {
+        return this.value - ((Ordinal)o).value;
+    }
+    public override bool Equals(Object obj)
+    {
+        if (obj == null) return false;
+        if (this.GetType() != obj.GetType()) return false;
+        if (this.value != ((CoordinateAlias)obj).value) return false;
+        return true;
+    }
+    public override int GetHashCode()
+    {
+        return this.value;
+    }
+    public new Object MemberwiseClone()
+    {
+        com.ms.vjsharp.lang.ObjectImpl.clone(this);
+        return base.MemberwiseClone();
+    }
+}
+}

@@ -1,0 +1,34 @@
+using System;
+
+using lornevia.toolkit;
+
+namespace lornevia.toolkit.utility
+{
+/// <summary>
+/// Resampling choice; instances register themselves in ordinals in declaration order.
+/// </summary>
+public class Interpolation : Ordinal
+{
+    private static readonly java.util.Vector ordinals;
+    public static readonly Interpolation Replicate, Bilinear, Bicubic;
+
+    private Interpolation(String name) :
+        base(name, ordinals)
+    {
+    }
+    /// <summary>
+    /// Maps a stored value back to its shared instance, so instances can be compared by reference.
+    /// </summary>
+    public static new Interpolation lookup(int value)
+    {
+        Interpolation p = (Interpolation)(Ordinal.lookup(value, ordinals));
+        return p;
+    }
+
+    public override Object MemberwiseClone()
+    {
+        com.ms.vjsharp.lang.ObjectImpl.clone(this);
+        return base.MemberwiseClone();
+    }
+}
+}

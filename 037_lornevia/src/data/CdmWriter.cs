@@ -1,0 +1,730 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using com.ms.vjsharp.cor;
+using com.ms.vjsharp.lang;
+using lornevia.data.model;
+using lornevia.util;
+
+namespace lornevia.data
+{
+	public class CdmWriter
+	{
+		private static readonly Logger logger;
+		private static readonly int[] mandatoryTags;
+		private static readonly java.util.Map parent;
+		
+		private bool offsetVectorEnabled = true;
+		private bool saveffh = false;
+		
+		private lornevia.util.Postable postable = null;
+		
+		private bool numberOfFramesWritten = false;
+		
+		private int offset;
+		
+		private DataNode anchor = null;
+		
+		private DataEntity.TraverseHandler visitor;
+		
+		private java.util.Set appendix;
+		virtual public bool offsetVector()
+		{
+			bool tmpOffsetVector;
+			tmpOffsetVector = offsetVectorEnabled;
+			return tmpOffsetVector;
+		}
+		virtual public lornevia.data.CdmWriter offsetVector(bool val)
+		{
+			offsetVectorEnabled = val;
+			return this;
+		}
+		virtual public bool isSaveffh()
+		{
+			bool tmpIsSaveffh;
+			tmpIsSaveffh = saveffh;
+			return tmpIsSaveffh;
+		}
+		virtual public lornevia.data.CdmWriter setSaveffh(bool saveffh)
+		{
+			this.saveffh = saveffh;
+			return this;
+		}
+		public virtual void  write(java.io.Writer wrt, DataNode node, System.String[] include)
+		{
+			java.util.List list = new java.util.ArrayList();
+			if (include != null)
+			{
+				for (int i = 0; i < include.Length; i++)
+				{
+					System.String key = include[i];
+					while (key != null)
+					{
+						if (!list.contains((System.Object) key))
+						{
+							list.add((System.Object) key);
+						}
+						// Walks each requested key up its chain in the static parent map, so every
+						// ancestor name is included too; a key with no entry ends the walk.
+						// Duplicates are skipped, so the list stays unique.
+						key = !parent.containsKey((System.Object) key)?null:((System.String) parent.get((System.Object) key));
+					}
+				}
+			}
+			if (wrt == null || node == null)
+			{
+				throw new java.lang.IllegalArgumentException();
+			}
+			if (translateNode(node) == null)
+			{
+				throw new java.io.IOException("unknown node");
+			}
+			// A frame is written through its owning image, so the image becomes the anchor and the
+			// frame appears as one of its children.
+			if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
+			{
+				node = node.getParent();
+			}
+			// The finally block resets the per-call state (anchor, offset, frames flag), so one
+			// instance can be reused after a failed write; the class is not reentrant while a
+			// write runs.
+			try
+			{
+				lornevia.xml.XmlWriter writer = new lornevia.xml.XmlWriter(wrt);
+				writer.writeStartDocument();
+				writeElement(writer, anchor = node, true, list);
+				writer.writeEndDocument();
+			}
+			finally
+			{
+				anchor = null;
+				offset = 0;
+				numberOfFramesWritten = false;
+			}
+		}
+		public virtual void  write(java.io.Writer wrt, DataNode node)
+		{
+			write(wrt, node, null);
+		}
+		/// <summary>
+		/// Writes the ancestors of node first, then node itself. With an empty include list the
+		/// anchor goes through the visitor and every ancestor is opened and counted in offset but
+		/// never closed here. With a non-empty list only the anchor and nodes below it recurse into
+		/// children. Returns false when the node's translated name is not in the list, which makes
+		/// the caller stop at that sibling.
+		/// </summary>
+		private bool writeElement(lornevia.xml.XmlWriter out_Renamed, DataNode node, bool anchorAndAbove, java.util.List include)
+		{
+			bool anchors = false;
+			if (include.isEmpty())
+			{
+				if (node.getParent() != null)
+				{
+					writeElement(out_Renamed, node.getParent(), true, include);
+				}
+				if (node == anchor)
+				{
+					((DataEntity) node).traverse(visitor, out_Renamed);
+				}
+				else
+				{
+					offset++;
+					writeStartElementChecked(out_Renamed, node);
+					java.util.Iterator i = ((DataSet) node).iterator();
+					while (i.hasNext())
+					{
+						writeAttributeChecked(out_Renamed, (DataAttribute) i.next());
+					}
+				}
+				anchors = true;
+			}
+			else
+			{
+				if (anchorAndAbove && node.getParent() != null)
+				{
+					writeElement(out_Renamed, node.getParent(), true, include);
+				}
+				if (include.contains((System.Object) translateNode(node)))
+				{
+					writeStartElementChecked(out_Renamed, node);
+					java.util.Iterator i = ((DataSet) node).iterator();
+					while (i.hasNext())
+					{
+						writeAttributeChecked(out_Renamed, (DataAttribute) i.next());
+					}
+					// Children are visited only at the anchor or below it, never for ancestors, so
+					// siblings of the anchor's ancestors are not exported.
+					if (node == anchor || !anchorAndAbove)
+					{
+						java.util.Iterator children = node.children().iterator();
+						while (children.hasNext())
+						{
+							if (!writeElement(out_Renamed, (DataNode) children.next(), false, include))
+							{
+								break;
+							}
+						}
+					}
+					// Ancestors stay open while the anchor's subtree is written; each level adds
+					// one to offset, and when the anchor is reached every open element is closed
+					// in one pass. Below the anchor each element closes itself.
+					if (anchorAndAbove)
+					{
+						offset++;
+						if (node == anchor)
+						{
+							while (offset > 0)
+							{
+								out_Renamed.writeEndElement();
+								offset--;
+							}
+						}
+					}
+					else
+					{
+						out_Renamed.writeEndElement();
+					}
+					anchors = true;
+				}
+			}
+			return anchors;
+		}
+		public virtual void  writeStartElementChecked(lornevia.xml.XmlWriter out_Renamed, DataNode node)
+		{
+			System.String tag = translateNode(node);
+			if (tag != null)
+			{
+				out_Renamed.writeStartElement(tag);
+				DataNode parent = node.getParent();
+				// Children of a series (images, documents, presentation states) get a file
+				// reference; when none can be made, or saveffh is set, the data set itself is
+				// embedded as encoded bytes.
+				if (parent != null && StringImpl.equals(parent.name(), (System.Object) lornevia.data.dicom.Dicom.Series))
+				{
+					if (!writeFileReference(out_Renamed, node) || saveffh)
+					{
+						writeFfh(out_Renamed, node);
+					}
+				}
+				else if (parent != null && StringImpl.equals(parent.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
+				{
+					writeFileReference(out_Renamed, node);
+				}
+			}
+		}
+		/// <summary>
+		/// Encodes the node with the listed transfer syntax into an in-memory DcmIO, reads back the
+		/// io.getPosition() bytes written and stores them as a Base64 memory reference. FfhEncoder
+		/// leaves out bulk values, so pixel data is never embedded here.
+		/// </summary>
+		public virtual void  writeFfh(lornevia.xml.XmlWriter out_Renamed, DataNode node)
+		{
+			lornevia.data.dicom.DcmIO io = new lornevia.data.dicom.DcmIO((java.io.InputStream) null, 0);
+			lornevia.data.dicom.DcmWriter enc;
+			enc = new FfhEncoder(this, io);
+			enc.encodeObject(node, "1.2.840.10008.1.2.1");
+			int len = io.getPosition();
+			sbyte[] bytes = new sbyte[len];
+			io.read(0L, (long) len, bytes);
+			System.String data = lornevia.util.Base64Codec.encode(bytes);
+			io.close();
+			System.String tag = translateTag(537350276);
+			System.String str = DataReference.buldMemoryReference(DataReference.Type.APPLICATION_DICOM, data);
+			out_Renamed.writeAttributeString(tag, str);
+		}
+
+		/// <summary>
+		/// Sequences and bulk values are never written as attributes; any other tag must be in
+		/// mandatoryTags or added through append.
+		/// </summary>
+		public virtual void  writeAttributeChecked(lornevia.xml.XmlWriter out_Renamed, DataAttribute att)
+		{
+			if (att == null)
+				return ;
+			if (att is SequenceAttribute)
+				return ;
+			if (att is BulkAttribute)
+				return ;
+			if (!isWritable(att.tag()))
+				return ;
+			writeAttribute(out_Renamed, att);
+		}
+
+		private void  writeAttribute(lornevia.xml.XmlWriter out_Renamed, DataAttribute att)
+		{
+			if (att == null)
+				return ;
+			System.String tag = translateTag(att.tag());
+			// This tag can be reached both from the attribute loop and from the file reference
+			// code, so a flag keeps it to one write per document; write resets the flag.
+			if (att.tag() == 2621448)
+			{
+				if (numberOfFramesWritten)
+					return ;
+				numberOfFramesWritten = true;
+			}
+			System.String sValue = att.toXmlString();
+			// Non-string values are multi-valued and come as space-separated text; spaces become
+			// backslashes to separate the values.
+			if (!(att is StringAttribute))
+			{
+				sValue = StringImpl.replace(sValue, ' ', '\\');
+			}
+			out_Renamed.writeAttributeString(tag, sValue);
+		}
+		/// <summary>
+		/// Returns true when a reference was written. The first tag read takes precedence over the
+		/// second. With neither, an image falls back to its bulk data, taken from its first frame
+		/// when it has frames. A frame uses its own bulk data. Any other node writes nothing and
+		/// returns false.
+		/// </summary>
+		public virtual bool writeFileReference(lornevia.xml.XmlWriter out_Renamed, DataNode node)
+		{
+			StringAttribute refAtt = (StringAttribute) ((DataSet) node).get(1695096834);
+			if (refAtt == null)
+			{
+				refAtt = (StringAttribute) ((DataSet) node).get(267520);
+			}
+			System.String value_Renamed = (refAtt == null)?null:(System.String) refAtt.toXmlString();
+			if (value_Renamed == null)
+			{
+				if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
+				{
+					java.util.Iterator i = node.children().iterator();
+					Bulk bulk = !i.hasNext()?((DataSet) node).getBulkAt(2145386512, 0, null):((DataSet) i.next()).getBulkAt(536940669, 0, null);
+					if (offsetVectorEnabled && bulk is BulkMapping)
+					{
+						BulkMapping mapping = (BulkMapping) bulk;
+						java.lang.StringBuffer oflBuf = new java.lang.StringBuffer();
+						out_Renamed.writeAttributeString(translateTag(4263938), ((EncodedBulk) mapping).getTransferSyntax());
+						// Collects an offset\length pair for the first mapping and for every frame
+						// left in the iterator. For example, offsets 0 and 512 with length 512
+						// give "0\512\512\512\" before the trailing backslash is cut off. The loop
+						// assumes every frame's bulk data is a BulkMapping.
+						while (true)
+						{
+							oflBuf.append(mapping.getOffset()).append('\\').append(mapping.getLength()).append('\\');
+							if (i.hasNext())
+							{
+								mapping = (BulkMapping) ((DataSet) i.next()).getBulkAt(536940669, 0, null);
+							}
+							else
+							{
+								break;
+							}
+						}
+						out_Renamed.writeAttributeString(translateTag(6624018), oflBuf.substring(0, oflBuf.length() - 1));
+						// The file name comes from the last mapping visited, so all frames are
+						// assumed to share one file.
+						writeReferencedFileId(out_Renamed, mapping.getFileName(), node);
+					}
+					if (node.children().isEmpty())
+					{
+						writeBulkReference(out_Renamed, bulk);
+					}
+					else
+					{
+						writeAttribute(out_Renamed, ((DataSet) node).get(2621448));
+					}
+					return true;
+				}
+				else if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
+				{
+					DataSet dataSet = (DataSet) node;
+					Bulk bulk = dataSet.getBulkAt(536940669, 0, null);
+					writeBulkReference(out_Renamed, bulk);
+					return true;
+				}
+				return false;
+			}
+			writeReferencedFileId(out_Renamed, value_Renamed, node);
+			return true;
+		}
+		public virtual void  writeReferencedFileId(lornevia.xml.XmlWriter out_Renamed, System.String value_Renamed, DataNode node)
+		{
+			value_Renamed = StringImpl.replace(value_Renamed, '\\', '/');
+			out_Renamed.writeAttributeString(translateTag(267520), value_Renamed);
+			if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Image) && node.children().size() > 0)
+			{
+				writeAttribute(out_Renamed, ((DataSet) node).get(2621448));
+			}
+		}
+		virtual public lornevia.util.Postable getPostmaster()
+		{
+			if (postable == null)
+			{
+				postable = lornevia.data.dicom.DicomContext.getContext("DicomDefault").getPostmaster();
+			}
+			return postable;
+		}
+		virtual public void  setPostmaster(lornevia.util.Postable postable)
+		{
+			this.postable = postable;
+		}
+		/// <summary>
+		/// A deferred bulk is resolved first, waiting up to 60 seconds; if it is not done by then
+		/// the export stops with an exception. A bulk that matches none of the known kinds and has
+		/// no reference adds no attribute.
+		/// </summary>
+		public virtual void  writeBulkReference(lornevia.xml.XmlWriter out_Renamed, Bulk bulk)
+		{
+			System.String valueRef = null;
+			if (bulk is DeferredBulk)
+			{
+				lornevia.util.AsyncResult fix = ((DeferredBulk) bulk).provide();
+				getPostmaster().wait(fix, 60000, false);
+				if (!fix.isCompleted())
+				{
+					throw new java.lang.IllegalStateException("bulk.provide timeout");
+				}
+				bulk = (Bulk) fix.state();
+			}
+			if (bulk is UriReferent)
+			{
+				System.String link = ((UriReferent) bulk).getUri();
+				out_Renamed.writeAttributeString(translateTag(537350274), link);
+			}
+			else if (bulk is BulkMapping)
+			{
+				valueRef = ((BulkMapping) bulk).getFileName();
+				// Backslash path separators are turned into forward slashes so the reference reads
+				// the same on every platform.
+				valueRef = StringImpl.replace(valueRef, '\\', '/');
+				
+				BulkMapping mapping = (BulkMapping) bulk;
+				java.util.Map param = new java.util.HashMap();
+				param.put(DataReference.Parameter.OFFSET, java.lang.Integer.toString(mapping.getOffset()));
+				param.put(DataReference.Parameter.LENGTH, java.lang.Integer.toString(mapping.getLength()));
+				param.put(DataReference.Parameter.TSC, ((EncodedBulk) mapping).getTransferSyntax());
+				System.String link = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, valueRef, (java.util.Map) param);
+				out_Renamed.writeAttributeString(translateTag(537350274), link);
+				return ;
+			}
+			else if (bulk is BulkStreaming)
+			{
+				valueRef = ((BulkStreaming) bulk).getFileName();
+				valueRef = StringImpl.replace(valueRef, '\\', '/');
+				
+				System.String link = DataReference.build(DataReference.Type.APPLICATION_DICOM, DataReference.Scheme.FILE, valueRef);
+				out_Renamed.writeAttributeString(translateTag(537350274), link);
+				return ;
+			}
+			if (bulk is ReferableBulk)
+			{
+				ReferableBulk ref_Renamed = (ReferableBulk) bulk;
+				valueRef = new java.lang.StringBuffer().append(DataReference.Scheme.BREF.ToString()).append(ObjectImpl.getClass(ref_Renamed).getName()).append("@").append(ref_Renamed.getReference()).ToString();
+			}
+			
+			if (valueRef == null || StringImpl.length(valueRef) == 0)
+				return ;
+			
+			out_Renamed.writeAttributeString(translateTag(267520), valueRef);
+		}
+		
+		public virtual System.String translateTag(int tag)
+		{
+			// Gives "T" followed by the tag as eight upper-case hex digits with leading zeros. For
+			// example, 0x00280008 becomes "T00280008". The padding assumes the hex form has at
+			// most eight digits, which holds for non-negative tags.
+			System.String hexStr = System.Convert.ToString(tag, 16).ToUpper();
+			System.String sTag = ("T00000000".Substring(0, 9 - StringImpl.length(hexStr))) + hexStr;
+			return sTag;
+		}
+		
+		/// <summary>
+		/// Returns null for any name not listed, and write rejects such a node as unknown.
+		/// </summary>
+		public virtual System.String translateNode(DataNode entity)
+		{
+			DataNode dataNode = entity;
+			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
+				return "FRAME";
+			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
+				return "IMAGE";
+			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Document))
+				return "DOCUMENT";
+			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.PresentationState))
+				return "PRESENTATION";
+			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Series))
+				return "SERIES";
+			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Study))
+				return "STUDY";
+			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Patient))
+				return "PATIENT";
+			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Root))
+				return "PATIENTS";
+			return null;
+		}
+		
+		public virtual bool isWritable(int tag)
+		{
+			for (int i = 0; i < mandatoryTags.Length; i++)
+			{
+				if (mandatoryTags[i] == tag)
+					return true;
+			}
+			if (appendix == null || !appendix.contains(new java.lang.Integer(tag)))
+				return false;
+			return true;
+		}
+		
+		/// <summary>
+		/// Adds a tag to the writable set; tags already writable are ignored.
+		/// </summary>
+		virtual public lornevia.data.CdmWriter append(int tag)
+		{
+			if (isWritable(tag))
+				return this;
+			if (appendix == null)
+				appendix = new java.util.HashSet();
+			appendix.add(new java.lang.Integer(tag));
+			return this;
+		}
+		public CdmWriter()
+		{
+			visitor = new TraverseVisitor(this);
+		}
+
+		public class TraverseVisitor : DataEntity.TraverseHandler
+		{
+			private CdmWriter owner;
+
+			public TraverseVisitor(CdmWriter owner)
+			{
+				this.owner = owner;
+			}
+		}
+
+		public class FfhEncoder : lornevia.data.dicom.DcmWriter
+		{
+			private CdmWriter owner;
+
+			public override void  addAttribute(int tag, System.Object value)
+			{
+				if (value is BulkAttribute || value is Bulk[])
+					return ;
+				base.addAttribute(tag, value);
+			}
+
+			public FfhEncoder(CdmWriter owner, lornevia.data.dicom.DcmIO io) : base(io)
+			{
+				this.owner = owner;
+			}
+		}
+
+		public interface ReferableBulk
+		{
+			System.String getReference();
+		}
+	}
+	public class DataBundle : DataSource, lornevia.core.Actor, Clearable
+	{
+		
+		private static readonly Logger logger;
+		private const System.String NULL_STORAGE = "@@@NULL_STORAGE@@@";
+		
+		private readonly DataCluster inner;
+		private readonly java.util.Map refmap;
+		private DataSet model = null;
+		
+		public DataBundle() : base()
+		{
+			inner = new DataCluster(infospace());
+			refmap = new java.util.HashMap();
+		}
+
+		/// <summary>
+		/// Setting the same model again does nothing; any other value rebuilds the reference map
+		/// and always raises a change, even when the model is null or processing throws.
+		/// </summary>
+		virtual public void  setModel(DataSet model)
+		{
+			if (this.model == model)
+				return ;
+			inner.clear();
+			refmap.clear();
+			this.model = model;
+			try
+			{
+				if (model == null)
+					return ;
+				process(model);
+			}
+			finally
+			{
+				raise();
+			}
+		}
+		virtual public DataSet getModel()
+		{
+			DataSet tmpModel;
+			tmpModel = model;
+			return tmpModel;
+		}
+		public override Infospace infospace()
+		{
+			Infospace tmpInfospace;
+			tmpInfospace = lornevia.core.ContextBroker.infospace();
+			return tmpInfospace;
+		}
+		public override java.util.Collection content()
+		{
+			java.util.Collection tmpContent;
+			tmpContent = inner.content();
+			return tmpContent;
+		}
+		
+		private void  process(DataSet model)
+		{
+			if (!model.contains(537350311))
+				return ;
+			SequenceAttribute drs = (SequenceAttribute) model.get(537350311);
+			java.util.Iterator i = drs.iterator();
+			while (i.hasNext())
+			{
+				DataSet ds = (DataSet) i.next();
+				System.String sopClass = ds.getStringAt(528720, 0, null);
+				// Entries with this placeholder class UID get the NULL_STORAGE marker in place of
+				// a file ID.
+				System.String fileId = !StringImpl.equals("1.2.840.10008.0.0.0.0.0.0.0.0", (System.Object) sopClass)?ds.getStringAt(267520, 0, null):NULL_STORAGE;
+				refmap.put(new SopReference(ds.getStringAt(528725, 0)), fileId);
+			}
+		}
+		
+		virtual public DataNode root()
+		{
+			DataNode tmpRoot;
+			tmpRoot = inner.getRoot();
+			return tmpRoot;
+		}
+		
+		public override void  beginUpdate()
+		{
+			inner.beginUpdate();
+		}
+		
+		public override void  endUpdate()
+		{
+			inner.endUpdate();
+		}
+		
+		virtual public void  clear()
+		{
+			inner.clear();
+		}
+		public class Model
+		{
+			public const int dataReferenceSequence = 537350311;
+			
+			public Model()
+			{
+			}
+			public class DataReference
+			{
+				public static readonly System.String Name;
+				public const int referencedSopInstanceUid = 528725;
+				public const int referencedSopClassUid = 528720;
+				public const int referencedFileId = 267520;
+
+				public DataReference()
+				{
+				}
+			}
+		}
+	}
+	public class DataLoader : lornevia.util.SyncThreadPool
+	{
+		private lornevia.data.dicom.DcmReader reader = null;
+		
+		public DataLoader() : base(1, 4)
+		{
+			reader = new lornevia.data.dicom.DcmReader();
+		}
+		public DataLoader(int capacity, int priority) : base(capacity, priority)
+		{
+			reader = new lornevia.data.dicom.DcmReader();
+		}
+		public DataLoader(int capacity, int priority, lornevia.util.Postable postable) : base(capacity, priority, postable)
+		{
+			reader = new lornevia.data.dicom.DcmReader();
+		}
+		virtual public void  setReader(lornevia.data.dicom.DcmReader reader)
+		{
+			if (reader == null)
+				throw new java.lang.IllegalArgumentException();
+			this.reader = reader;
+		}
+		virtual public lornevia.data.dicom.DcmReader getReader()
+		{
+			lornevia.data.dicom.DcmReader tmpReader;
+			tmpReader = reader;
+			return tmpReader;
+		}
+		virtual public lornevia.util.AsyncResult read(DataTransformer cluster, System.String file)
+		{
+			lornevia.util.AsyncResult tmpRead;
+			tmpRead = read(cluster, file, null);
+			return tmpRead;
+		}
+		virtual public lornevia.util.AsyncResult read(DataTransformer cluster, System.String file, System.Object userdata)
+		{
+			ReadItem result = new ReadItem(this, cluster, file, userdata);
+			queueWorkItem((java.lang.Runnable) result);
+			return result;
+		}
+		private sealed class ReadItem : TransferSynchronizer, java.lang.Runnable, lornevia.util.SyncThreadPool.Parkable
+		{
+			public readonly System.String file;
+			public readonly System.Object cookie;
+			private java.lang.Exception exception = null;
+			private DataTransformer target;
+			private lornevia.data.dicom.DcmReader reader;
+			private DataLoader loader;
+			public ReadItem(DataLoader loader, DataTransformer target, System.String file, System.Object cookie)
+			{
+				this.loader = loader;
+				this.target = target;
+				this.file = file;
+				this.cookie = cookie;
+				reader = loader.reader;
+			}
+			public void  park()
+			{
+				// Results are played back into the target only when the cookie is not a Validator,
+				// or its validate call accepts them; completion is still signalled either way.
+				bool valid = !(cookie is Validator && !((Validator) cookie).validate(this));
+				if (valid && !isEmpty())
+				{
+					playback(target);
+				}
+				if (base.state() != null)
+				{
+					loader.logger().error(base.state());
+				}
+				if (!isCompleted())
+					complete();
+			}
+			
+			/// <summary>
+			/// A stored exception comes first, then the base state, then the caller's cookie.
+			/// </summary>
+			public override System.Object state()
+			{
+				if (exception != null)
+					return exception;
+				if (base.state() != null)
+					return base.state();
+				return cookie;
+			}
+			
+			public override System.Object identity()
+			{
+				return file;
+			}
+		}
+		public interface Validator
+		{
+			bool validate(TransferSynchronizer sync);
+		}
+	}
+}

@@ -1,0 +1,200 @@
+ using System;
+ using java.util;
+ using com.ms.vjsharp.cor;
+ using com.ms.vjsharp.lang;
+ using lornevia.core;
+ using lornevia.data.model;
+ using lornevia.data.dicom;
+
+namespace lornevia.data
+{
+
+/// <summary>
+/// Wraps an image sequence as a data view; every query and listener call goes to the inner viewlet,
+/// which keeps the images sorted by the comparator.
+/// </summary>
+[JavaInterfaces("1;lornevia/data/ImageSequence;")]
+public class ImageBundle : DataView, ImageSequence {
+private readonly AbstractLoadMaster.Order comparator;
+
+[JavaFlags(20)] /* protected final */
+public readonly DataViewlet inner;
+
+public ImageBundle(ImageSequence sequence)
+{
+// The comparator must exist before the viewlet is built, since the viewlet receives it in its
+// constructor.
+comparator = new NativeOrder();
+inner = new Viewlet(this, comparator);
+// Ranks are assigned before admit so the viewlet can order each image as it is put.
+comparator.assign(sequence);
+// This is a virtual call from the constructor, so a subclass override runs before the subclass's
+// own constructor body.
+admit(sequence.members());
+}
+
+[JavaFlags(4)] /* protected */
+public virtual void admit(Collection images)
+{
+// Bracketing the puts in one update groups them, so listeners are not notified once per image.
+beginUpdate();
+Iterator iterator = images.iterator();
+while (iterator.hasNext())
+inner.put((DataNode)iterator.next(), (DataNode)null);
+endUpdate();
+}
+
+public override Collection members()
+{
+Collection ret = inner.content();
+return ret;
+}
+
+public override int rank()
+{
+int ret = inner.rank();
+return ret;
+}
+
+public override int length(int dimension)
+{
+int ret = inner.length(dimension);
+return ret;
+}
+
+public override DataNode image(DataPoint point)
+{
+DataNode ret = inner.image(point);
+return ret;
+}
+
+public override DataNode image(string sopInstance)
+{
+DataNode ret = inner.image(sopInstance);
+return ret;
+}
+
+public override DataNode presentation(DataPoint point)
+{
+DataNode ret = inner.presentation(point);
+return ret;
+}
+
+public override DataNode presentation(DataNode image)
+{
+DataNode ret = inner.presentation(image);
+return ret;
+}
+
+public override bool contains(DataNode image)
+{
+bool ret = inner.contains(image);
+return ret;
+}
+
+/// <summary>
+/// The infospace comes from the context broker, not from the wrapped sequence.
+/// </summary>
+public override Infospace infospace()
+{
+Infospace ret = ContextBroker.infospace();
+return ret;
+}
+
+public override DataNode sopInstance(SopReference sopref)
+{
+DataNode ret = inner.sopInstance(sopref);
+return ret;
+}
+
+public override Collection content()
+{
+Collection ret = inner.content();
+return ret;
+}
+
+public override void addListener(DataSource.ChangeListener listener)
+{
+((DataSource)(inner)).addListener(listener);
+}
+
+public override void removeListener(DataSource.ChangeListener listener)
+{
+((DataSource)(inner)).removeListener(listener);
+}
+
+public override bool hasListener(DataSource.ChangeListener listener)
+{
+bool ret = ((DataSource)(inner)).hasListener(listener);
+return ret;
+}
+
+public override void beginUpdate()
+{
+((DataSource)(inner)).beginUpdate();
+}
+
+public override void endUpdate()
+{
+((DataSource)(inner)).endUpdate();
+}
+
+[JavaFlags(4)] /* protected */
+public virtual DataNode derive(DataNode image)
+{
+DataNode ret = SoftcopyPresentation.derive(image);
+return ret;
+}
+
+[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+[JavaFlags(4227077)]
+public override System.Object MemberwiseClone() {
+ObjectImpl.clone(this);
+object ret = base.MemberwiseClone();
+return ret;
+}
+
+[InnerAttribute]
+[JavaFlags(32)]
+public class Viewlet : DataViewlet {
+[JavaFlags(32770)]
+[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+private ImageBundle bundle;
+
+/// <summary>
+/// Events raised by the viewlet name the bundle as their sender, not the viewlet.
+/// </summary>
+[JavaFlags(4)] /* protected */
+public override DataSource eventOwner()
+{
+DataSource ret = bundle;
+return ret;
+}
+
+[JavaFlags(4)] /* protected */
+public override DataNode derive(DataNode image)
+{
+DataNode ret = bundle.derive(image);
+return ret;
+}
+
+public Viewlet(ImageBundle b, Comparator comparator):
+  base(comparator)
+{
+  bundle = b;
+  // Fails at once on a null bundle rather than at first use.
+  ObjectImpl.getClass(b); /* NPE check */
+}
+
+[JavaFlags(4227077)]
+[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+public override System.Object MemberwiseClone() {
+ObjectImpl.clone(this);
+object ret = base.MemberwiseClone();
+return ret;
+}
+// End of inner class lornevia.data.ImageBundle.Viewlet
+}
+
+}
+}

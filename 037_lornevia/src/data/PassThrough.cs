@@ -1,0 +1,251 @@
+ using System;
+ using java.util;
+ using com.ms.vjsharp.cor;
+ using com.ms.vjsharp.lang;
+ using lornevia.core;
+ using lornevia.data.model;
+ using lornevia.toolkit;
+
+namespace lornevia.data
+{
+
+/// <summary>
+/// Forwards whatever data view is wired to its single "#Input" port; with nothing wired it serves
+/// the Empty viewlet.
+/// </summary>
+[JavaInterfaces("1;lornevia/core/Portal;")]
+public class PassThrough : DataView, Portal {
+public const string INPUT = "#Input";
+
+private readonly PortalImpl portal;
+
+private static DataViewlet Empty;
+
+private DataView inner;
+
+private readonly DataSource.ChangeListener proxy;
+
+public PassThrough()
+{
+// The port accepts one DataView connection; the false flag and the 1 are as PortalImpl defines
+// them.
+portal = new PortalImpl(this, new Port.Definition[] {new Port.Definition("#Input", false, 1, new java.lang.Class[] {java.lang.Class.FromType(typeof(DataView))})});
+inner = Empty;
+proxy = new ChangeRelay(this);
+portal.port("#Input").addListener(new InputListener(this));
+}
+
+/// <summary>
+/// Swaps the forwarded view and tells listeners to drop all earlier state with one Reset.
+/// </summary>
+private void reconnect(DataView input)
+{
+beginUpdate();
+// The relay comes off the old view first, so its later changes no longer reach this view's
+// listeners.
+if (!(inner == Empty))
+((DataSource)(inner)).removeListener(proxy);
+
+// A null input falls back to Empty, so the forwarding methods never see a null inner.
+inner = input != null ? input : (DataView)Empty;
+if (!(inner == Empty))
+((DataSource)(inner)).addListener(proxy);
+
+// Changes still queued from the old input are discarded; only the Reset is kept.
+clearChanges();
+recordChange(StateTransition.Reset, (DataNode)null);
+endUpdate();
+}
+
+public override int rank()
+{
+int ret = inner.rank();
+return ret;
+}
+
+public override int length(int dimension)
+{
+int ret = inner.length(dimension);
+return ret;
+}
+
+public override DataNode image(DataPoint point)
+{
+DataNode ret = inner.image(point);
+return ret;
+}
+
+public override DataNode image(string sopInstance)
+{
+DataNode ret = inner.image(sopInstance);
+return ret;
+}
+
+public override DataNode presentation(DataPoint point)
+{
+DataNode ret = inner.presentation(point);
+return ret;
+}
+
+public override DataNode presentation(DataNode image)
+{
+DataNode ret = inner.presentation(image);
+return ret;
+}
+
+public override bool contains(DataNode image)
+{
+bool ret = inner.contains(image);
+return ret;
+}
+
+public override Infospace infospace()
+{
+Infospace ret = ContextBroker.infospace();
+return ret;
+}
+
+public override DataNode sopInstance(SopReference sopref)
+{
+// The DataSource cast sends the call to the wrapped view's own implementation.
+DataNode ret = ((DataSource)(inner)).sopInstance(sopref);
+return ret;
+}
+
+public override Collection content()
+{
+Collection ret = ((DataSource)(inner)).content();
+return ret;
+}
+
+public virtual Iterator ports()
+{
+Iterator ret = portal.ports();
+return ret;
+}
+
+public virtual Port port(string name)
+{
+Port ret = portal.port(name);
+return ret;
+}
+
+public virtual void addPort(Port.Definition defn)
+{
+portal.addPort(defn);
+}
+
+public virtual bool containsPort(string role)
+{
+bool ret = portal.containsPort(role);
+return ret;
+}
+
+public virtual void clear()
+{
+portal.clear();
+}
+
+public virtual void addListener(Portal.Listener listener)
+{
+portal.addListener(listener);
+}
+
+public virtual void removeListener(Portal.Listener listener)
+{
+portal.removeListener(listener);
+}
+
+[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+[JavaFlags(4227077)]
+public override System.Object MemberwiseClone() {
+ObjectImpl.clone(this);
+object ret = base.MemberwiseClone();
+return ret;
+}
+
+[InnerAttribute]
+[JavaInterfaces("1;lornevia/data/DataSource+ChangeListener;")]
+[JavaFlags(32)]
+public class ChangeRelay : DataSource.ChangeListener {
+[JavaFlags(32770)]
+[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+private PassThrough owner;
+
+/// <summary>
+/// Copies each change from the input into this view and raises it at once, so listeners see it with
+/// this view as the source.
+/// </summary>
+public virtual void occurred(DataSource sender, DataSource.ChangeEvent e)
+{
+owner.recordChange(e);
+owner.raise();
+}
+
+public ChangeRelay(PassThrough b)
+{
+  owner = b;
+  ObjectImpl.getClass(b); /* NPE check */
+}
+
+[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+[JavaFlags(4227077)]
+public virtual System.Object MemberwiseClone() {
+ObjectImpl.clone(this);
+object ret = base.MemberwiseClone();
+return ret;
+}
+
+[JavaFlags(4227073)]
+public override System.String ToString() {
+string ret = ObjectImpl.jloToString(this);
+return ret;
+}
+// End of inner class lornevia.data.PassThrough.ChangeRelay
+}
+
+[InnerAttribute]
+[JavaInterfaces("1;lornevia/core/Portal+Listener;")]
+[JavaFlags(32)]
+public class InputListener : Portal.Listener {
+[JavaFlags(32770)]
+[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+private PassThrough owner;
+
+/// <summary>
+/// The wired object is cast to DataView; the port definition admits only that type.
+/// </summary>
+public virtual void connected(Pin pin)
+{
+owner.reconnect((DataView)pin.wire());
+}
+
+public virtual void disconnected(Pin pin)
+{
+owner.reconnect(null);
+}
+
+public InputListener(PassThrough b)
+{
+  owner = b;
+  ObjectImpl.getClass(b); /* NPE check */
+}
+
+[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
+[JavaFlags(4227077)]
+public virtual System.Object MemberwiseClone() {
+ObjectImpl.clone(this);
+object ret = base.MemberwiseClone();
+return ret;
+}
+
+[JavaFlags(4227073)]
+public override System.String ToString() {
+string ret = ObjectImpl.jloToString(this);
+return ret;
+}
+// End of inner class lornevia.data.PassThrough.InputListener
+}
+
+}
+}

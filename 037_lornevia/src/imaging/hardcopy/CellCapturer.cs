@@ -1,0 +1,182 @@
+using System;
+
+namespace lornevia.imaging.hardcopy
+{
+	public sealed partial class CellCapturer : lornevia.imaging.hardcopy.CapturerBase, lornevia.imaging.hardcopy.Capturer
+	{
+		private static readonly lornevia.util.Logger logger;
+		private lornevia.imaging.hardcopy.PrintJobEditor editor;
+		private lornevia.imaging.viewer.Viewer[] sourceViewers;
+		private lornevia.imaging.hardcopy.CellCapturer.Interactor interactor;
+		private java.util.ArrayList statusSyncs;
+		private static readonly lornevia.data.model.DataSet _template;
+
+		public lornevia.imaging.hardcopy.CellCapturer.Interactor getInteractor()
+		{
+			// The interactor is created on first request and the same instance is returned
+			// afterwards.
+			if (interactor == null)
+			{
+				interactor = new lornevia.imaging.hardcopy.CellCapturer.Interactor(this);
+			}
+			lornevia.imaging.hardcopy.CellCapturer.Interactor result = interactor;
+			return result;
+		}
+
+		public void setSourceViewers(lornevia.imaging.viewer.Viewer[] viewers)
+		{
+			// A null array is stored as empty so getSourceViewers never returns null.
+			if (viewers == null)
+			{
+				sourceViewers = new lornevia.imaging.viewer.Viewer[0];
+			}
+			else
+			{
+				sourceViewers = viewers;
+			}
+		}
+
+		public lornevia.imaging.viewer.Viewer[] getSourceViewers()
+		{
+			lornevia.imaging.viewer.Viewer[] viewers = sourceViewers;
+			return viewers;
+		}
+
+		public void setPrintJobEditor(lornevia.imaging.hardcopy.PrintJobEditor editor)
+		{
+			this.editor = editor;
+		}
+
+		public lornevia.imaging.hardcopy.PrintJobEditor getPrintJobEditor()
+		{
+			lornevia.imaging.hardcopy.PrintJobEditor result = editor;
+			return result;
+		}
+
+		public CellCapturer()
+		{
+			editor = null;
+			sourceViewers = new lornevia.imaging.viewer.Viewer[0];
+			interactor = null;
+			statusSyncs = new java.util.ArrayList();
+		}
+
+		public Object capture(Object @params)
+		{
+			// The parameter must be an Object[] of exactly a Viewer and an Integer span; anything
+			// else throws IllegalArgumentException.
+			if (!(@params is Object[]))
+			{
+				throw new java.lang.IllegalArgumentException();
+			}
+			Object[] args = (Object[])@params;
+			if (args.Length != 2 || !(args[0] is lornevia.imaging.viewer.Viewer) || !(args[1] is java.lang.Integer))
+			{
+				throw new java.lang.IllegalArgumentException();
+			}
+			lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer)args[0];
+			int span = ((java.lang.Integer)args[1]).intValue();
+			Object result;
+			// A span of 1 captures one cell, above 1 a run of that many cells, and zero or a
+			// negative span captures all cells.
+			if (span == 1)
+			{
+				result = captureCell(viewer);
+			}
+			else if (span > 1)
+			{
+				result = captureSpan(viewer, span);
+			}
+			else
+			{
+				result = captureAll(viewer);
+			}
+			return result;
+		}
+
+		public void addListener(lornevia.imaging.hardcopy.CellCapturer.StatusListener listener)
+		{
+			// Listeners are kept once each, so adding the same listener twice still notifies it
+			// only once per event.
+			if (!statusSyncs.contains(listener))
+			{
+				statusSyncs.add(listener);
+			}
+		}
+
+		public void removeListener(lornevia.imaging.hardcopy.CellCapturer.StatusListener listener)
+		{
+			statusSyncs.remove(listener);
+		}
+
+		public void fireCaptureBegun()
+		{
+			// Listeners are notified in the order they were added; the size is read every pass, so
+			// removing a listener during a notification can skip the next one.
+			for (int i = 0; i < statusSyncs.size(); i++)
+			{
+				((lornevia.imaging.hardcopy.CellCapturer.StatusListener)statusSyncs.get(i)).captureBegun();
+			}
+		}
+
+		public void fireCaptureInProgress(int percent)
+		{
+			for (int i = 0; i < statusSyncs.size(); i++)
+			{
+				((lornevia.imaging.hardcopy.CellCapturer.StatusListener)statusSyncs.get(i)).captureInProgress(percent);
+			}
+		}
+
+		public void fireCaptureComplete()
+		{
+			for (int i = 0; i < statusSyncs.size(); i++)
+			{
+				((lornevia.imaging.hardcopy.CellCapturer.StatusListener)statusSyncs.get(i)).captureComplete();
+			}
+		}
+
+		public class Interactor : lornevia.imaging.viewer.KernelInteractor
+		{
+			private lornevia.imaging.viewer.Viewer.Cell sourceCell;
+			private bool enabled;
+			private lornevia.imaging.hardcopy.ViewerState[] lastCapture;
+			private CellCapturer owner;
+
+			public Interactor(CellCapturer owner)
+			{
+				this.owner = owner;
+				sourceCell = null;
+				enabled = false;
+				lastCapture = new lornevia.imaging.hardcopy.ViewerState[0];
+				setModel(lornevia.core.ContextBroker.infospace().createDataSet("interactor:Root"));
+			}
+
+			public override lornevia.data.model.DataSet complete(lornevia.data.model.DataSet model)
+			{
+				// Gaps in the model are filled from the shared static template; the model passed
+				// in is the one returned.
+				model.complete(lornevia.imaging.hardcopy.CellCapturer._template);
+				lornevia.data.model.DataSet result = model;
+				return result;
+			}
+
+			public virtual void setEnabled(bool enabled)
+			{
+				this.enabled = enabled;
+			}
+
+			public virtual bool getEnabled()
+			{
+				bool result = enabled;
+				return result;
+			}
+		}
+
+		public interface StatusListener : java.util.EventListener
+		{
+			void captureBegun();
+			void captureInProgress(int percent);
+			void captureComplete();
+		}
+	}
+}

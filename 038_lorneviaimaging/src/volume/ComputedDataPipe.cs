@@ -1,0 +1,125 @@
+using lornevia.toolkit.imaging;
+using lornevia.toolkit.imaging.Topology;
+
+namespace lornevia.imaging.volume
+{
+/// <summary>
+/// Chains the slice interpolator into the volume and the volume into the classifier; output() is
+/// the classifier, the end of the chain.
+/// </summary>
+public class ComputedDataPipe : DataPipe
+{
+    private StackInterpolator interpolator;
+    private Volume volumeData;
+    private Multiclassifier classifier;
+    private bool agile;
+    private bool disposed;
+
+    /// <summary>
+    /// A second call does nothing. Each stage's inputs are detached, starting with the classifier
+    /// at the output end and finishing with the interpolator.
+    /// </summary>
+    public virtual void dispose()
+    {
+        if (!disposed)
+        {
+            disposed = true;
+
+            classifier.addInput((VolumeExporter)null);
+            classifier.removeAll();
+            classifier = null;
+
+            volumeData.addSlicestack((StackExporter)null);
+            volumeData.addPixelValueTransformer((PixelTableExporter)null);
+            volumeData.addConstraint((ConstraintExporter)null);
+            volumeData.addBinaryVolume((BinaryVolumeExporter)null);
+            volumeData.addVisibilityFilter((VisibilityFilterExporter)null);
+            volumeData = null;
+
+            interpolator.addInput((StackExporter)null);
+            interpolator.addInput((BinaryVolumeExporter)null);
+            interpolator.addInput((ConstraintExporter)null);
+            interpolator.addInput((PixelTableExporter)null);
+            interpolator = null;
+        }
+    }
+
+    public ComputedDataPipe(ImagingConnection connection, bool agile)
+    {
+        disposed = false;
+        this.agile = agile;
+
+        interpolator = StackInterpolator.newInstance(connection);
+        interpolator.setInteractivity(0.0);
+
+        volumeData = Volume.newInstance(connection);
+        volumeData.setEmptyClippingPolicy(Volume.EmptyClippingPolicy.All);
+        volumeData.addSlicestack((StackExporter)interpolator);
+
+        classifier = Multiclassifier.newInstance(connection);
+        classifier.setOperation(Multiclassifier.OperationPolicy.MaximumOpacityAverageColour);
+        classifier.addInput((VolumeExporter)volumeData);
+
+        // The two modes differ only in delta priority (1 against -2) and resample ratio (_21
+        // against _11). Interpolation and gradient settings are the same in both branches.
+        if (agile)
+        {
+            interpolator.setDeltaPriority(1);
+            interpolator.setResampleRatio(StackInterpolator.ResampleRatio._21);
+            interpolator.setInterpolationPolicy(StackInterpolator.InterpolationPolicy.LinearNone);
+
+            volumeData.setDeltaPriority(1);
+            volumeData.setGradient(Volume.GradientPolicy.CentralDifference, null);
+            volumeData.setInterpolationPolicy(Volume.InterpolationPolicy.FastLinear);
+
+            classifier.setDeltaPriority(1);
+        }
+        else
+        {
+            interpolator.setDeltaPriority(-2);
+            interpolator.setResampleRatio(StackInterpolator.ResampleRatio._11);
+            interpolator.setInterpolationPolicy(StackInterpolator.InterpolationPolicy.LinearNone);
+
+            volumeData.setDeltaPriority(-2);
+            volumeData.setGradient(Volume.GradientPolicy.CentralDifference, null);
+            volumeData.setInterpolationPolicy(Volume.InterpolationPolicy.FastLinear);
+
+            classifier.setDeltaPriority(-2);
+        }
+    }
+
+    public virtual bool isAgile()
+    {
+        bool var_isAgile = agile;
+        return var_isAgile;
+    }
+
+    public override Volume vol()
+    {
+        Volume var_vol = volumeData;
+        return var_vol;
+    }
+
+    public virtual StackInterpolator sinterp()
+    {
+        StackInterpolator var_sinterp = interpolator;
+        return var_sinterp;
+    }
+
+    public override Multiclassifier mclvol()
+    {
+        Multiclassifier var_mclvol = classifier;
+        return var_mclvol;
+    }
+
+    /// <summary>
+    /// Callers get the classifier, not the volume, so everything they see has already passed
+    /// through classification.
+    /// </summary>
+    public override VolumeExporter output()
+    {
+        VolumeExporter var_output = classifier;
+        return var_output;
+    }
+}
+}

@@ -1,0 +1,66 @@
+using System;
+
+using lornevia.core;
+using lornevia.data.model;
+using lornevia.toolkit.imaging;
+
+namespace lornevia.imaging.volume
+{
+    /// <summary>
+    /// Binary clipping by threshold that shares the aspect sensors of BinaryClipping but keeps its
+    /// own attribute sensors and host name.
+    /// </summary>
+    public class ThresholdClipping : BinaryClipping
+    {
+        new public const String hostName = "volume:ThresholdClip";
+        readonly new public static int[] attributeSensors;
+
+        /// <summary>
+        /// The static attributeSensors are passed to the base before the clip exists; clip is
+        /// created last.
+        /// </summary>
+        public ThresholdClipping(DataSet host, VolumeContext factory)
+            : base(host, factory, attributeSensors)
+        {
+            clip = new ThresholdClip(this);
+        }
+
+        public override int[] getAspectSensors()
+        {
+            int[] aspectSensors = BinaryClipping.aspectSensors;
+            return aspectSensors;
+        }
+
+        public override int[] getAttributeSensors()
+        {
+            int[] attributeSensors = ThresholdClipping.attributeSensors;
+            return attributeSensors;
+        }
+
+        public override String getHostName()
+        {
+            String str = ThresholdClipping.hostName;
+            return str;
+        }
+
+        public override Series series()
+        {
+           
+            Series series0 = base.series();
+            return series0;
+        }
+
+        /// <summary>
+        /// The clip is told only after the base has stored the new series, so it reads the updated
+        /// one.
+        /// </summary>
+        public override void setSeries(Series series)
+        {
+            base.setSeries(series);
+            if (this.clip != null)
+            {
+                ((ThresholdClip)this.clip).newSeries();
+            }
+        }
+    }
+}

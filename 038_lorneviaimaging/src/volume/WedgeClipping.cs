@@ -1,0 +1,54 @@
+using com.ms.vjsharp;
+using lornevia.data.model;
+
+namespace lornevia.imaging.volume
+{
+	/// <summary>
+	/// Clipping host for the wedge and oblique clip. The single WedgeClip created here does the
+	/// actual work.
+	/// </summary>
+	public class WedgeClipping : Clipping
+	{
+		/// <summary>
+		/// The static sensor arrays are passed to the base constructor; no initialiser for them is
+		/// shown.
+		/// </summary>
+		public WedgeClipping(DataSet host, VolumeContext factory)
+			: base(host, factory, aspectSensors, attributeSensors)
+		{
+			clip = new WedgeClip(this);
+		}
+
+		public override int[] getAspectSensors()
+		{
+			int[] tmp = aspectSensors;
+			return tmp;
+		}
+
+		public override int[] getAttributeSensors()
+		{
+			int[] tmp = attributeSensors;
+			return tmp;
+		}
+
+		public override string getHostName()
+		{
+			string tmp = hostName;
+			return tmp;
+		}
+
+		public const string hostName = "volume:WedgeClip";
+
+		/// <summary>
+		/// Orientation type values. Any type that does not match WEDGE, ignoring case, is handled
+		/// as oblique.
+		/// </summary>
+		public const string WedgeType = "WEDGE";
+
+		public const string ObliqueType = "OBLIQUE";
+
+		public static readonly int[] attributeSensors;
+
+		public static readonly int[] aspectSensors;
+	}
+}
