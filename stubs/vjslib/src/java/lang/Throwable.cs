@@ -1,0 +1,94 @@
+// Stand-in for the J# runtime (vjslib): java.lang.Throwable, the root of Java's exception hierarchy. It is a .NET
+// exception, so a C# catch can tell Java's exceptions apart by class.
+namespace java.lang
+{
+    using System;
+
+    public class Throwable : System.Exception
+    {
+        private readonly string detailMessage;
+        private Throwable cause;
+        private bool causeSet;
+
+        public Throwable() : base()
+        {
+        }
+
+        public Throwable(string message) : base(message)
+        {
+            detailMessage = message;
+        }
+
+        public Throwable(string message, System.Exception cause) : base(message, cause)
+        {
+            detailMessage = message;
+            this.cause = com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause);
+            causeSet = true;
+        }
+
+        public Throwable(System.Exception cause) : base(cause == null ? null : cause.ToString(), cause)
+        {
+            detailMessage = cause == null ? null : com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause).ToString();
+            this.cause = com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause);
+            causeSet = true;
+        }
+
+        /// <summary>The detail message, or null when none was given (unlike Exception.Message).</summary>
+        public virtual string getMessage()
+        {
+            return detailMessage;
+        }
+
+        public virtual string getLocalizedMessage()
+        {
+            return getMessage();
+        }
+
+        public virtual Throwable getCause()
+        {
+            return cause;
+        }
+
+        public virtual Throwable initCause(Throwable cause)
+        {
+            if (causeSet)
+            {
+                throw new IllegalStateException("Can't overwrite cause");
+            }
+            if (cause == this)
+            {
+                throw new IllegalArgumentException("Self-causation not permitted");
+            }
+            this.cause = cause;
+            causeSet = true;
+            return this;
+        }
+
+        public virtual Throwable fillInStackTrace()
+        {
+            return this;
+        }
+
+        public override string Message
+        {
+            get { return detailMessage ?? ToString(); }
+        }
+
+        /// <summary>Java's form: the class name, then ": " and the message when there is one.</summary>
+        public override string ToString()
+        {
+            string name = com.ms.vjsharp.lang.ObjectImpl.javaClassName(GetType());
+            string message = getLocalizedMessage();
+            return message != null ? name + ": " + message : name;
+        }
+
+        public virtual void printStackTrace()
+        {
+            System.Console.Error.WriteLine(ToString());
+            if (StackTrace != null)
+            {
+                System.Console.Error.WriteLine(StackTrace);
+            }
+        }
+    }
+}
