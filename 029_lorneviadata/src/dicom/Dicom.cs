@@ -2660,292 +2660,359 @@ namespace lornevia.data.dicom
         public const int alphaLUTTransferFunction = 2626576;
         public const int performedProtocolType = 4194913;
         /// <summary>
-        /// These are static readonly fields, not const. Their values are fixed at run time when the
-        /// class is initialised, and callers read the field rather than a copied constant. Nothing
-        /// in this file assigns them, so each one holds its default value of null as written here.
+        /// Other spellings of the tags above that callers use, each the same tag value.
         /// </summary>
-        public static readonly string AcquisitionContextReference;
-        public static readonly string ActionItemCode;
-        public static readonly string AnatomicRegionReference;
-        public static readonly string Any;
-        public static readonly string ApplicationSetup;
-        public static readonly string Applicator;
-        public static readonly string Beam;
-        public static readonly string BeamLimitingDevice;
-        public static readonly string BeamLimitingDevicePosition;
-        public static readonly string BeamLimitingDeviceTolerance;
-        public static readonly string Block;
-        public static readonly string BrachyAccessoryDevice;
-        public static readonly string BulkReference;
-        public static readonly string CFindIdentifier;
-        public static readonly string CFindResult;
-        public static readonly string CMoveResult;
-        public static readonly string CRComposite;
-        public static readonly string CRImage;
-        public static readonly string CRSeries;
-        public static readonly string CSRComposite;
-        public static readonly string CStoreResult;
-        public static readonly string CTAcquisitionDetails;
-        public static readonly string CTAcquisitionType;
-        public static readonly string CTComposite;
-        public static readonly string CTExposure;
-        public static readonly string CTGeometry;
-        public static readonly string CTImage;
-        public static readonly string CTPosition;
-        public static readonly string CTReconstruction;
-        public static readonly string CTSeries;
-        public static readonly string CTTableDynamics;
-        public static readonly string CTXrayDetails;
-        public static readonly string CalibrationData;
-        public static readonly string CardiacTrigger;
-        public static readonly string ChannelDefinition;
-        public static readonly string ChemicalShift;
-        public static readonly string Code;
-        public static readonly string Compensator;
-        public static readonly string Composite;
-        public static readonly string Content;
-        public static readonly string ContentItemMacro;
-        public static readonly string Contour;
-        public static readonly string ContourImage;
-        public static readonly string ContrastAdministrationProfile;
-        public static readonly string ContrastBolusAdministrationRouteReference;
-        public static readonly string ContrastBolusUsage;
-        public static readonly string ControlPoint;
-        public static readonly string CrossReferenceAnnotation;
-        public static readonly string Curve;
-        public static readonly string DXComposite;
-        public static readonly string DXImage;
-        public static readonly string DXSeries;
-        public static readonly string DataInformation;
-        public static readonly string DataReference;
-        public static readonly string DataScope;
-        public static readonly string DcmMsgIndicationData;
-        public static readonly string DcmMsgResult;
-        public static readonly string DerivationImage;
-        public static readonly string DetectorInformation;
-        public static readonly string DeviceReference;
-        public static readonly string DiffusionGradientDirection;
-        public static readonly string Dimension;
-        public static readonly string DimensionIndex;
-        public static readonly string DimensionOrganization;
-        public static readonly string DisplayShutter;
-        public static readonly string DisplayedAreaSelection;
-        public static readonly string Document;
-        public static readonly string DocumentComposite;
-        public static readonly string DocumentContentMacro;
-        public static readonly string DocumentSeries;
-        public static readonly string DoseReference;
-        public static readonly string ECTComposite;
-        public static readonly string ECTFrame;
-        public static readonly string ECTImage;
-        public static readonly string ECTSeries;
-        public static readonly string EMRComposite;
-        public static readonly string EMRFrame;
-        public static readonly string EMRImage;
-        public static readonly string EMRSeries;
-        public static readonly string EnergyWindowInformation;
-        public static readonly string EnergyWindowRange;
-        public static readonly string Exposure;
-        public static readonly string FailedSOP;
-        public static readonly string FixationDevice;
-        public static readonly string FluenceMap;
-        public static readonly string FractionGroup;
-        public static readonly string Frame;
-        public static readonly string FrameAnatomy;
-        public static readonly string FrameContent;
-        public static readonly string FrameOfReferenceRelationship;
-        public static readonly string FrameVOILUT;
-        public static readonly string FunctionalGroupMacros;
-        public static readonly string GLTrafo;
-        public static readonly string GMComposite;
-        public static readonly string GatedInformation;
-        public static readonly string GeneralSeries;
-        public static readonly string Graphic;
-        public static readonly string GraphicAnnotation;
-        public static readonly string GraphicLayer;
-        public static readonly string Histogram;
-        public static readonly string IconImage;
-        public static readonly string Image;
-        public static readonly string ImageCenterPointCoordinates;
-        public static readonly string ImageComposite;
-        public static readonly string ImageFrameType;
-        public static readonly string ImageReference;
-        public static readonly string ImagesPerSeriesReference;
-        public static readonly string InsetAnnotation;
-        public static readonly string InterventionDrugInformation;
-        public static readonly string InterventionReference;
-        public static readonly string KOComposite;
-        public static readonly string KODocument;
-        public static readonly string LUT;
-        public static readonly string LinearPresentationGLTrafo;
-        public static readonly string MGComposite;
-        public static readonly string MGImage;
-        public static readonly string MGSeries;
-        public static readonly string MPPSComposite;
-        public static readonly string MRAverages;
-        public static readonly string MRComposite;
-        public static readonly string MRDiffusion;
-        public static readonly string MREcho;
-        public static readonly string MRFOVGeometry;
-        public static readonly string MRImage;
-        public static readonly string MRImageFrameType;
-        public static readonly string MRImagingModifier;
-        public static readonly string MRMetaboliteMap;
-        public static readonly string MRModifier;
-        public static readonly string MRReceiveCoil;
-        public static readonly string MRSeries;
-        public static readonly string MRSpatialSaturation;
-        public static readonly string MRTimingAndRelatedParameters;
-        public static readonly string MRTransmitCoil;
-        public static readonly string MRVelocityEncoding;
-        public static readonly string MaskSubtraction;
-        public static readonly string MeasuredValue;
-        public static readonly string ModalityGLTrafo;
-        public static readonly string ModalityLUTReference;
-        public static readonly string MultiCoilDefinition;
-        public static readonly string MultiplexedAudioChannelsDescription;
-        public static readonly string NActionInformation;
-        public static readonly string NActionResult;
-        public static readonly string NEventInformation;
-        public static readonly string NEventResult;
-        public static readonly string NMComposite;
-        public static readonly string NMFrame;
-        public static readonly string NMImage;
-        public static readonly string NMSeries;
-        public static readonly string NonLinearPresentationGLTrafo;
-        public static readonly string Null;
-        public static readonly string OperatingMode;
-        public static readonly string OverlayPlane;
-        public static readonly string OverscanTrafo;
-        public static readonly string PETComposite;
-        public static readonly string PETImage;
-        public static readonly string PETSeries;
-        public static readonly string PRComposite;
-        public static readonly string Patient;
-        public static readonly string PatientClinicalTrialParticipation;
-        public static readonly string PatientOrientationCodeReference;
-        public static readonly string PatientSetup;
-        public static readonly string PerformedSeries;
-        public static readonly string PersonIdentificationMacro;
-        public static readonly string PhaseInformation;
-        public static readonly string PixelMeasure;
-        public static readonly string PixelSpacing;
-        public static readonly string PixelValueTransformation;
-        public static readonly string PlaneOrientation;
-        public static readonly string PlanePosition;
-        public static readonly string PlannedVerificationImage;
-        public static readonly string Preprocessing;
-        public static readonly string PreprocessingException;
-        public static readonly string PreprocessingParameter;
-        public static readonly string PresentationGLTrafo;
-        public static readonly string PresentationSeries;
-        public static readonly string PresentationState;
-        public static readonly string PrimaryAnatomicStructureReference;
-        public static readonly string ProtocolContext;
-        public static readonly string PseudoImageReference;
-        public static readonly string PseudoImagesPerSeriesReference;
-        public static readonly string RFComposite;
-        public static readonly string RFFrame;
-        public static readonly string RFImage;
-        public static readonly string RFSeries;
-        public static readonly string RTComposite;
-        public static readonly string RTFrame;
-        public static readonly string RTImage;
-        public static readonly string RTPlan;
-        public static readonly string RTPlanComposite;
-        public static readonly string RTSeries;
-        public static readonly string RTStructComposite;
-        public static readonly string RTStructureSet;
-        public static readonly string RadiopharmaceuticalInformation;
-        public static readonly string RealWorldValueMapping;
-        public static readonly string Reference;
-        public static readonly string ReferencedBeam;
-        public static readonly string ReferencedBolus;
-        public static readonly string ReferencedBrachyApplicationSetup;
-        public static readonly string ReferencedDoseReference;
-        public static readonly string ReferencedFractionGroup;
-        public static readonly string ReferencedFrameOfReference;
-        public static readonly string ReferencedOverlay;
-        public static readonly string ReferencedReferenceImage;
-        public static readonly string ReferencedRequest;
-        public static readonly string ReferencedRtPlan;
-        public static readonly string ReferencedSOP;
-        public static readonly string ReferencedWaveform;
-        public static readonly string RelatedRTROIObservations;
-        public static readonly string RelatedSeries;
-        public static readonly string RequestAttributesReference;
-        public static readonly string RoiContour;
-        public static readonly string RoiPhysicalProperties;
-        public static readonly string Root;
-        public static readonly string RotationInformation;
-        public static readonly string RtROIObservation;
-        public static readonly string RtReferencedSeries;
-        public static readonly string RtReferencedStudy;
-        public static readonly string RtRelatedROI;
-        public static readonly string SCComposite;
-        public static readonly string SCFrame;
-        public static readonly string SCGFrame;
-        public static readonly string SCImage;
-        public static readonly string SCMFComposite;
-        public static readonly string SCMFGComposite;
-        public static readonly string SCMFGImage;
-        public static readonly string SCMFImage;
-        public static readonly string SCSBFrame;
-        public static readonly string SCSeries;
-        public static readonly string SMComposite;
-        public static readonly string SMImage;
-        public static readonly string SMSeries;
-        public static readonly string SOPInstance;
-        public static readonly string SOPInstanceReference;
-        public static readonly string SOPInstanceReferenceMacro;
-        public static readonly string SRComposite;
-        public static readonly string SRDocument;
-        public static readonly string SRDocumentContent;
-        public static readonly string ScheduledProcedureStep;
-        public static readonly string ScheduledStepAttributes;
-        public static readonly string Series;
-        public static readonly string SetupDevice;
-        public static readonly string ShieldingDevice;
-        public static readonly string Source;
-        public static readonly string SourceImageReference;
-        public static readonly string SourceWaveform;
-        public static readonly string SpatialTransformation;
-        public static readonly string SpecificAbsorptionRate;
-        public static readonly string SpecimenReference;
-        public static readonly string StructureSetROI;
-        public static readonly string Study;
-        public static readonly string TemplateIdentification;
-        public static readonly string Text;
-        public static readonly string TimeSlotInformation;
-        public static readonly string ToleranceTable;
-        public static readonly string TransducerOrientationReference;
-        public static readonly string TransducerPositionReference;
-        public static readonly string TreatmentMachine;
-        public static readonly string USComposite;
-        public static readonly string USFrame;
-        public static readonly string USImage;
-        public static readonly string USMFComposite;
-        public static readonly string USMFImage;
-        public static readonly string USMFSeries;
-        public static readonly string USRegionReference;
-        public static readonly string USSeries;
-        public static readonly string VLComposite;
-        public static readonly string VLImage;
-        public static readonly string VLSeries;
-        public static readonly string VOIGLTrafo;
-        public static readonly string VerificationDetails;
-        public static readonly string ViewCodeReference;
-        public static readonly string Waveform;
-        public static readonly string WaveformAnnotation;
-        public static readonly string WaveformComposite;
-        public static readonly string WaveformElement;
-        public static readonly string Wedge;
-        public static readonly string WedgePosition;
-        public static readonly string XAComposite;
-        public static readonly string XAFrame;
-        public static readonly string XAImage;
-        public static readonly string XASeries;
-        public static readonly string XCComposite;
+        public const int AccessionNumber = accessionNumber, AnchorPoint = anchorPoint, BitsAllocated = bitsAllocated,
+            BitsStored = bitsStored, Columns = columns, ContourData = contourData,
+            ContourGeometricType = contourGeometricType, ContourImageSequence = contourImageSequence,
+            ContourSequence = contourSequence, FailedSOPSequence = failedSOPSequence, FailureReason = failureReason,
+            FrameIncrementPointer = frameIncrementPointer, GraphicAnnotationSequence = graphicAnnotationSequence,
+            GraphicAnnotationUnits = graphicAnnotationUnits, GraphicData = graphicData,
+            GraphicDimensions = graphicDimensions, GraphicFilled = graphicFilled,
+            GraphicLayerOrder = graphicLayerOrder, GraphicLayerSequence = graphicLayerSequence,
+            GraphicObjectSequence = graphicObjectSequence, GraphicType = graphicType, HighBit = highBit,
+            IconImageSequence = iconImageSequence, ImageOrientationPatient = imageOrientationPatient,
+            ImagePositionPatient = imagePositionPatient, ImageType = imageType, InstanceNumber = instanceNumber,
+            InstitutionName = institutionName, Modality = modality, NumberOfContourPoints = numberOfContourPoints,
+            NumberOfGraphicPoints = numberOfGraphicPoints,
+            NumberOfSeriesRelatedInstances = numberOfSeriesRelatedInstances, PatientBirthDate = patientBirthDate,
+            PatientName = patientName, PatientSex = patientSex, PersonName = personName,
+            PhotometricInterpretation = photometricInterpretation, PixelAspectRatio = pixelAspectRatio,
+            PixelData = pixelData, PixelRepresentation = pixelRepresentation,
+            PlanarConfiguration = planarConfiguration, PresentationSizeMode = presentationSizeMode,
+            ReferencedFrameNumber = referencedFrameNumber,
+            ReferencedFrameOfReferenceUID = referencedFrameOfReferenceUID,
+            ReferencedImageSequence = referencedImageSequence, ReferencedROINumber = referencedROINumber,
+            ReferencedSeriesSequence = referencedSeriesSequence, RescaleIntercept = rescaleIntercept,
+            RescaleSlope = rescaleSlope, Rows = rows, SamplesPerPixel = samplesPerPixel, SeriesDate = seriesDate,
+            SeriesDescription = seriesDescription, SeriesInstanceUid = seriesInstanceUid, SeriesNumber = seriesNumber,
+            SeriesTime = seriesTime, SliceThickness = sliceThickness, SopInstanceUid = sopInstanceUid,
+            SpecificCharacterSet = specificCharacterSet, StructureSetName = structureSetName, StudyDate = studyDate,
+            StudyDescription = studyDescription, StudyInstanceUid = studyInstanceUid, StudyTime = studyTime,
+            TextCursorIncrement = textCursorIncrement, TextObjectSequence = textObjectSequence,
+            TransactionUID = transactionUID, UnformattedTextValue = unformattedTextValue,
+            FrameOfReferenceUID = frameOfReferenceUid,
+            GraphicLayerRecommendedDisplayRGBValue = graphicLayerRecommendedDisplayRgbValue,
+            ModalityLUTSequence = modalityLutSequence, PatientID = patientId, ROIDisplayColor = roiDisplayColor,
+            ROIName = roiName, ROINumber = roiNumber, ReferencedSOPClassUID = referencedSopClassUid,
+            ReferencedSOPInstanceUID = referencedSopInstanceUid, ReferencedSOPSequence = referencedSopSequence,
+            RetrieveAETitle = retrieveAeTitle, SOPClassUID = sopClassUid, SOPInstanceUID = sopInstanceUid,
+            SeriesInstanceUID = seriesInstanceUid, StorageMediaFileSetID = storageMediaFileSetId,
+            StorageMediaFileSetUID = storageMediaFileSetUid, StudyID = studyId, StudyInstanceUID = studyInstanceUid,
+            TransferSyntaxUID = transferSyntaxUid, MANUFACTURER = manufacturer, MODALITY = modality,
+            SOP_CLASS_UID = sopClassUid, SOP_INSTANCE_UID = sopInstanceUid, SERIES_INSTANCE_UID = seriesInstanceUid,
+            SERIES_NUMBER = seriesNumber, INSTANCE_NUMBER = instanceNumber,
+            REFERENCED_SOP_INSTANCE_UID = referencedSopInstanceUid, DRECORD_TYPE = directoryRecordType,
+            IMAGE_FILE_ID = referencedFileId, PatName = patientName, PatMrn = patientId, PatientsName = patientName,
+            StudyUid = studyInstanceUid, SeriesUid = seriesInstanceUid, ImageUid = sopInstanceUid,
+            ReferringPhysician = referringPhysicianName, ImagePosition = imagePositionPatient,
+            ImageOrientation = imageOrientationPatient, ColumnCount = columns, RowCount = rows,
+            HorizontalFlip = imageHorizontalFlip, Rotation = imageRotation,
+            DisplayedAreaTLHCPosition = displayedAreaTopLeftHandCorner,
+            DisplayedAreaBRHCPosition = displayedAreaBottomRightHandCorner,
+            NumberOfRemainingSuboperations = moveRemainingInstances,
+            NumberOfCompletedSuboperations = moveCompletedInstances, ROIContour = roiContourSequence,
+            RTReferencedSeries = rtReferencedSeriesSequence, RTReferencedStudy = rtReferencedStudySequence,
+            GraphicObject = graphicObjectSequence, GRAPHIC_ANNOTATION_DISPLAYED = graphicAnnotationVisibility,
+            TextPrimitive = unformattedTextValue, TextPrimitiveVisibility = textVisibility,
+            TextColor = textColorForeground, TextBackgroundColor = textColorBackground,
+            TextBackgroundColor2 = textColorShadow, Font = textFont, DrawMode = graphicAnnotationDrawMode,
+            LineStyle = graphicLineStyle, AnchorPointsVisibility = anchorPointVisibility,
+            BoundingBoxJustification = boundingBoxTextHorizontalJustification,
+            BoundingBoxPosition = boundingBoxTopLeftHandCorner,
+            BoundingBoxAutoScale = boundingBoxBottomRightHandCorner, BoundingBoxBias = textBoundingBoxBias,
+            BoundingBoxVisibility = textBoundingBoxVisibility, GRAPHIC_PARENT_ID = graphicAnnotationParentId,
+            DRAW_ORDER = textAttachmentOrder, ATTACH_CLIP = textAttachmentClip, ATTACH_SPACING = textAttachmentSpacing,
+            ATTACHMENT_OFFSET_POINTER = textAttachmentIndex;
+        /// <summary>Command status values (PS3.7 annex C).</summary>
+        public const int Success = 0x0000, ProcessingFailure = 0x0110;
+        /// <summary>
+        /// These are static readonly fields, not const. Their values are fixed at run time when the
+        /// class is initialised, and callers read the field rather than a copied constant. Each one
+        /// holds the name of a data set definition: its local name in the "dicom:" namespace.
+        /// </summary>
+        public static readonly string AcquisitionContextReference = "dicom:AcquisitionContextReference";
+        public static readonly string ActionItemCode = "dicom:ActionItemCode";
+        public static readonly string AnatomicRegionReference = "dicom:AnatomicRegionReference";
+        public static readonly string Any = "dicom:Any";
+        public static readonly string ApplicationSetup = "dicom:ApplicationSetup";
+        public static readonly string Applicator = "dicom:Applicator";
+        public static readonly string Beam = "dicom:Beam";
+        public static readonly string BeamLimitingDevice = "dicom:BeamLimitingDevice";
+        public static readonly string BeamLimitingDevicePosition = "dicom:BeamLimitingDevicePosition";
+        public static readonly string BeamLimitingDeviceTolerance = "dicom:BeamLimitingDeviceTolerance";
+        public static readonly string Block = "dicom:Block";
+        public static readonly string BrachyAccessoryDevice = "dicom:BrachyAccessoryDevice";
+        public static readonly string BulkReference = "dicom:BulkReference";
+        public static readonly string CFindIdentifier = "dicom:CFindIdentifier";
+        public static readonly string CFindResult = "dicom:CFindResult";
+        public static readonly string CMoveResult = "dicom:CMoveResult";
+        public static readonly string CRComposite = "dicom:CRComposite";
+        public static readonly string CRImage = "dicom:CRImage";
+        public static readonly string CRSeries = "dicom:CRSeries";
+        public static readonly string CSRComposite = "dicom:CSRComposite";
+        public static readonly string CStoreResult = "dicom:CStoreResult";
+        public static readonly string CTAcquisitionDetails = "dicom:CTAcquisitionDetails";
+        public static readonly string CTAcquisitionType = "dicom:CTAcquisitionType";
+        public static readonly string CTComposite = "dicom:CTComposite";
+        public static readonly string CTExposure = "dicom:CTExposure";
+        public static readonly string CTGeometry = "dicom:CTGeometry";
+        public static readonly string CTImage = "dicom:CTImage";
+        public static readonly string CTPosition = "dicom:CTPosition";
+        public static readonly string CTReconstruction = "dicom:CTReconstruction";
+        public static readonly string CTSeries = "dicom:CTSeries";
+        public static readonly string CTTableDynamics = "dicom:CTTableDynamics";
+        public static readonly string CTXrayDetails = "dicom:CTXrayDetails";
+        public static readonly string CalibrationData = "dicom:CalibrationData";
+        public static readonly string CardiacTrigger = "dicom:CardiacTrigger";
+        public static readonly string ChannelDefinition = "dicom:ChannelDefinition";
+        public static readonly string ChemicalShift = "dicom:ChemicalShift";
+        public static readonly string Code = "dicom:Code";
+        public static readonly string Compensator = "dicom:Compensator";
+        public static readonly string Composite = "dicom:Composite";
+        public static readonly string Content = "dicom:Content";
+        public static readonly string ContentItemMacro = "dicom:ContentItemMacro";
+        public static readonly string Contour = "dicom:Contour";
+        public static readonly string ContourImage = "dicom:ContourImage";
+        public static readonly string ContrastAdministrationProfile = "dicom:ContrastAdministrationProfile";
+        public static readonly string ContrastBolusAdministrationRouteReference = "dicom:ContrastBolusAdministrationRouteReference";
+        public static readonly string ContrastBolusUsage = "dicom:ContrastBolusUsage";
+        public static readonly string ControlPoint = "dicom:ControlPoint";
+        public static readonly string CrossReferenceAnnotation = "dicom:CrossReferenceAnnotation";
+        public static readonly string Curve = "dicom:Curve";
+        public static readonly string DXComposite = "dicom:DXComposite";
+        public static readonly string DXImage = "dicom:DXImage";
+        public static readonly string DXSeries = "dicom:DXSeries";
+        public static readonly string DataInformation = "dicom:DataInformation";
+        public static readonly string DataReference = "dicom:DataReference";
+        public static readonly string DataScope = "dicom:DataScope";
+        public static readonly string DcmMsgIndicationData = "dicom:DcmMsgIndicationData";
+        public static readonly string DcmMsgResult = "dicom:DcmMsgResult";
+        public static readonly string DerivationImage = "dicom:DerivationImage";
+        public static readonly string DetectorInformation = "dicom:DetectorInformation";
+        public static readonly string DeviceReference = "dicom:DeviceReference";
+        public static readonly string DiffusionGradientDirection = "dicom:DiffusionGradientDirection";
+        public static readonly string Dimension = "dicom:Dimension";
+        public static readonly string DimensionIndex = "dicom:DimensionIndex";
+        public static readonly string DimensionOrganization = "dicom:DimensionOrganization";
+        public static readonly string DisplayShutter = "dicom:DisplayShutter";
+        public static readonly string DisplayedAreaSelection = "dicom:DisplayedAreaSelection";
+        public static readonly string Document = "dicom:Document";
+        public static readonly string DocumentComposite = "dicom:DocumentComposite";
+        public static readonly string DocumentContentMacro = "dicom:DocumentContentMacro";
+        public static readonly string DocumentSeries = "dicom:DocumentSeries";
+        public static readonly string DoseReference = "dicom:DoseReference";
+        public static readonly string ECTComposite = "dicom:ECTComposite";
+        public static readonly string ECTFrame = "dicom:ECTFrame";
+        public static readonly string ECTImage = "dicom:ECTImage";
+        public static readonly string ECTSeries = "dicom:ECTSeries";
+        public static readonly string EMRComposite = "dicom:EMRComposite";
+        public static readonly string EMRFrame = "dicom:EMRFrame";
+        public static readonly string EMRImage = "dicom:EMRImage";
+        public static readonly string EMRSeries = "dicom:EMRSeries";
+        public static readonly string EnergyWindowInformation = "dicom:EnergyWindowInformation";
+        public static readonly string EnergyWindowRange = "dicom:EnergyWindowRange";
+        public static readonly string Exposure = "dicom:Exposure";
+        public static readonly string FailedSOP = "dicom:FailedSOP";
+        public static readonly string FixationDevice = "dicom:FixationDevice";
+        public static readonly string FluenceMap = "dicom:FluenceMap";
+        public static readonly string FractionGroup = "dicom:FractionGroup";
+        public static readonly string Frame = "dicom:Frame";
+        public static readonly string FrameAnatomy = "dicom:FrameAnatomy";
+        public static readonly string FrameContent = "dicom:FrameContent";
+        public static readonly string FrameOfReferenceRelationship = "dicom:FrameOfReferenceRelationship";
+        public static readonly string FrameVOILUT = "dicom:FrameVOILUT";
+        public static readonly string FunctionalGroupMacros = "dicom:FunctionalGroupMacros";
+        public static readonly string GLTrafo = "dicom:GLTrafo";
+        public static readonly string GMComposite = "dicom:GMComposite";
+        public static readonly string GatedInformation = "dicom:GatedInformation";
+        public static readonly string GeneralSeries = "dicom:GeneralSeries";
+        public static readonly string Graphic = "dicom:Graphic";
+        public static readonly string GraphicAnnotation = "dicom:GraphicAnnotation";
+        public static readonly string GraphicLayer = "dicom:GraphicLayer";
+        public static readonly string Histogram = "dicom:Histogram";
+        public static readonly string IconImage = "dicom:IconImage";
+        public static readonly string Image = "dicom:Image";
+        public static readonly string ImageCenterPointCoordinates = "dicom:ImageCenterPointCoordinates";
+        public static readonly string ImageComposite = "dicom:ImageComposite";
+        public static readonly string ImageFrameType = "dicom:ImageFrameType";
+        public static readonly string ImageReference = "dicom:ImageReference";
+        public static readonly string ImagesPerSeriesReference = "dicom:ImagesPerSeriesReference";
+        public static readonly string InsetAnnotation = "dicom:InsetAnnotation";
+        public static readonly string InterventionDrugInformation = "dicom:InterventionDrugInformation";
+        public static readonly string InterventionReference = "dicom:InterventionReference";
+        public static readonly string KOComposite = "dicom:KOComposite";
+        public static readonly string KODocument = "dicom:KODocument";
+        public static readonly string LUT = "dicom:LUT";
+        public static readonly string LinearPresentationGLTrafo = "dicom:LinearPresentationGLTrafo";
+        public static readonly string MGComposite = "dicom:MGComposite";
+        public static readonly string MGImage = "dicom:MGImage";
+        public static readonly string MGSeries = "dicom:MGSeries";
+        public static readonly string MPPSComposite = "dicom:MPPSComposite";
+        public static readonly string MRAverages = "dicom:MRAverages";
+        public static readonly string MRComposite = "dicom:MRComposite";
+        public static readonly string MRDiffusion = "dicom:MRDiffusion";
+        public static readonly string MREcho = "dicom:MREcho";
+        public static readonly string MRFOVGeometry = "dicom:MRFOVGeometry";
+        public static readonly string MRImage = "dicom:MRImage";
+        public static readonly string MRImageFrameType = "dicom:MRImageFrameType";
+        public static readonly string MRImagingModifier = "dicom:MRImagingModifier";
+        public static readonly string MRMetaboliteMap = "dicom:MRMetaboliteMap";
+        public static readonly string MRModifier = "dicom:MRModifier";
+        public static readonly string MRReceiveCoil = "dicom:MRReceiveCoil";
+        public static readonly string MRSeries = "dicom:MRSeries";
+        public static readonly string MRSpatialSaturation = "dicom:MRSpatialSaturation";
+        public static readonly string MRTimingAndRelatedParameters = "dicom:MRTimingAndRelatedParameters";
+        public static readonly string MRTransmitCoil = "dicom:MRTransmitCoil";
+        public static readonly string MRVelocityEncoding = "dicom:MRVelocityEncoding";
+        public static readonly string MaskSubtraction = "dicom:MaskSubtraction";
+        public static readonly string MeasuredValue = "dicom:MeasuredValue";
+        public static readonly string ModalityGLTrafo = "dicom:ModalityGLTrafo";
+        public static readonly string ModalityLUTReference = "dicom:ModalityLUTReference";
+        public static readonly string MultiCoilDefinition = "dicom:MultiCoilDefinition";
+        public static readonly string MultiplexedAudioChannelsDescription = "dicom:MultiplexedAudioChannelsDescription";
+        public static readonly string NActionInformation = "dicom:NActionInformation";
+        public static readonly string NActionResult = "dicom:NActionResult";
+        public static readonly string NEventInformation = "dicom:NEventInformation";
+        public static readonly string NEventResult = "dicom:NEventResult";
+        public static readonly string NMComposite = "dicom:NMComposite";
+        public static readonly string NMFrame = "dicom:NMFrame";
+        public static readonly string NMImage = "dicom:NMImage";
+        public static readonly string NMSeries = "dicom:NMSeries";
+        public static readonly string NonLinearPresentationGLTrafo = "dicom:NonLinearPresentationGLTrafo";
+        public static readonly string Null = "dicom:Null";
+        public static readonly string OperatingMode = "dicom:OperatingMode";
+        public static readonly string OverlayPlane = "dicom:OverlayPlane";
+        public static readonly string OverscanTrafo = "dicom:OverscanTrafo";
+        public static readonly string PETComposite = "dicom:PETComposite";
+        public static readonly string PETImage = "dicom:PETImage";
+        public static readonly string PETSeries = "dicom:PETSeries";
+        public static readonly string PRComposite = "dicom:PRComposite";
+        public static readonly string Patient = "dicom:Patient";
+        public static readonly string PatientClinicalTrialParticipation = "dicom:PatientClinicalTrialParticipation";
+        public static readonly string PatientOrientationCodeReference = "dicom:PatientOrientationCodeReference";
+        public static readonly string PatientSetup = "dicom:PatientSetup";
+        public static readonly string PerformedSeries = "dicom:PerformedSeries";
+        public static readonly string PersonIdentificationMacro = "dicom:PersonIdentificationMacro";
+        public static readonly string PhaseInformation = "dicom:PhaseInformation";
+        public static readonly string PixelMeasure = "dicom:PixelMeasure";
+        public static readonly string PixelSpacing = "dicom:PixelSpacing";
+        public static readonly string PixelValueTransformation = "dicom:PixelValueTransformation";
+        public static readonly string PlaneOrientation = "dicom:PlaneOrientation";
+        public static readonly string PlanePosition = "dicom:PlanePosition";
+        public static readonly string PlannedVerificationImage = "dicom:PlannedVerificationImage";
+        public static readonly string Preprocessing = "dicom:Preprocessing";
+        public static readonly string PreprocessingException = "dicom:PreprocessingException";
+        public static readonly string PreprocessingParameter = "dicom:PreprocessingParameter";
+        public static readonly string PresentationGLTrafo = "dicom:PresentationGLTrafo";
+        public static readonly string PresentationSeries = "dicom:PresentationSeries";
+        public static readonly string PresentationState = "dicom:PresentationState";
+        public static readonly string PrimaryAnatomicStructureReference = "dicom:PrimaryAnatomicStructureReference";
+        public static readonly string ProtocolContext = "dicom:ProtocolContext";
+        public static readonly string PseudoImageReference = "dicom:PseudoImageReference";
+        public static readonly string PseudoImagesPerSeriesReference = "dicom:PseudoImagesPerSeriesReference";
+        public static readonly string RFComposite = "dicom:RFComposite";
+        public static readonly string RFFrame = "dicom:RFFrame";
+        public static readonly string RFImage = "dicom:RFImage";
+        public static readonly string RFSeries = "dicom:RFSeries";
+        public static readonly string RTComposite = "dicom:RTComposite";
+        public static readonly string RTFrame = "dicom:RTFrame";
+        public static readonly string RTImage = "dicom:RTImage";
+        public static readonly string RTPlan = "dicom:RTPlan";
+        public static readonly string RTPlanComposite = "dicom:RTPlanComposite";
+        public static readonly string RTSeries = "dicom:RTSeries";
+        public static readonly string RTStructComposite = "dicom:RTStructComposite";
+        public static readonly string RTStructureSet = "dicom:RTStructureSet";
+        public static readonly string RadiopharmaceuticalInformation = "dicom:RadiopharmaceuticalInformation";
+        public static readonly string RealWorldValueMapping = "dicom:RealWorldValueMapping";
+        public static readonly string Reference = "dicom:Reference";
+        public static readonly string ReferencedBeam = "dicom:ReferencedBeam";
+        public static readonly string ReferencedBolus = "dicom:ReferencedBolus";
+        public static readonly string ReferencedBrachyApplicationSetup = "dicom:ReferencedBrachyApplicationSetup";
+        public static readonly string ReferencedDoseReference = "dicom:ReferencedDoseReference";
+        public static readonly string ReferencedFractionGroup = "dicom:ReferencedFractionGroup";
+        public static readonly string ReferencedFrameOfReference = "dicom:ReferencedFrameOfReference";
+        public static readonly string ReferencedOverlay = "dicom:ReferencedOverlay";
+        public static readonly string ReferencedReferenceImage = "dicom:ReferencedReferenceImage";
+        public static readonly string ReferencedRequest = "dicom:ReferencedRequest";
+        public static readonly string ReferencedRtPlan = "dicom:ReferencedRtPlan";
+        public static readonly string ReferencedSOP = "dicom:ReferencedSOP";
+        public static readonly string ReferencedWaveform = "dicom:ReferencedWaveform";
+        public static readonly string RelatedRTROIObservations = "dicom:RelatedRTROIObservations";
+        public static readonly string RelatedSeries = "dicom:RelatedSeries";
+        public static readonly string RequestAttributesReference = "dicom:RequestAttributesReference";
+        public static readonly string RoiContour = "dicom:RoiContour";
+        public static readonly string RoiPhysicalProperties = "dicom:RoiPhysicalProperties";
+        public static readonly string Root = "dicom:Root";
+        public static readonly string RotationInformation = "dicom:RotationInformation";
+        public static readonly string RtROIObservation = "dicom:RtROIObservation";
+        public static readonly string RtReferencedSeries = "dicom:RtReferencedSeries";
+        public static readonly string RtReferencedStudy = "dicom:RtReferencedStudy";
+        public static readonly string RtRelatedROI = "dicom:RtRelatedROI";
+        public static readonly string SCComposite = "dicom:SCComposite";
+        public static readonly string SCFrame = "dicom:SCFrame";
+        public static readonly string SCGFrame = "dicom:SCGFrame";
+        public static readonly string SCImage = "dicom:SCImage";
+        public static readonly string SCMFComposite = "dicom:SCMFComposite";
+        public static readonly string SCMFGComposite = "dicom:SCMFGComposite";
+        public static readonly string SCMFGImage = "dicom:SCMFGImage";
+        public static readonly string SCMFImage = "dicom:SCMFImage";
+        public static readonly string SCSBFrame = "dicom:SCSBFrame";
+        public static readonly string SCSeries = "dicom:SCSeries";
+        public static readonly string SMComposite = "dicom:SMComposite";
+        public static readonly string SMImage = "dicom:SMImage";
+        public static readonly string SMSeries = "dicom:SMSeries";
+        public static readonly string SOPInstance = "dicom:SOPInstance";
+        public static readonly string SOPInstanceReference = "dicom:SOPInstanceReference";
+        public static readonly string SOPInstanceReferenceMacro = "dicom:SOPInstanceReferenceMacro";
+        public static readonly string SRComposite = "dicom:SRComposite";
+        public static readonly string SRDocument = "dicom:SRDocument";
+        public static readonly string SRDocumentContent = "dicom:SRDocumentContent";
+        public static readonly string ScheduledProcedureStep = "dicom:ScheduledProcedureStep";
+        public static readonly string ScheduledStepAttributes = "dicom:ScheduledStepAttributes";
+        public static readonly string Series = "dicom:Series";
+        public static readonly string SetupDevice = "dicom:SetupDevice";
+        public static readonly string ShieldingDevice = "dicom:ShieldingDevice";
+        public static readonly string Source = "dicom:Source";
+        public static readonly string SourceImageReference = "dicom:SourceImageReference";
+        public static readonly string SourceWaveform = "dicom:SourceWaveform";
+        public static readonly string SpatialTransformation = "dicom:SpatialTransformation";
+        public static readonly string SpecificAbsorptionRate = "dicom:SpecificAbsorptionRate";
+        public static readonly string SpecimenReference = "dicom:SpecimenReference";
+        public static readonly string StructureSetROI = "dicom:StructureSetROI";
+        public static readonly string Study = "dicom:Study";
+        public static readonly string TemplateIdentification = "dicom:TemplateIdentification";
+        public static readonly string Text = "dicom:Text";
+        public static readonly string TimeSlotInformation = "dicom:TimeSlotInformation";
+        public static readonly string ToleranceTable = "dicom:ToleranceTable";
+        public static readonly string TransducerOrientationReference = "dicom:TransducerOrientationReference";
+        public static readonly string TransducerPositionReference = "dicom:TransducerPositionReference";
+        public static readonly string TreatmentMachine = "dicom:TreatmentMachine";
+        public static readonly string USComposite = "dicom:USComposite";
+        public static readonly string USFrame = "dicom:USFrame";
+        public static readonly string USImage = "dicom:USImage";
+        public static readonly string USMFComposite = "dicom:USMFComposite";
+        public static readonly string USMFImage = "dicom:USMFImage";
+        public static readonly string USMFSeries = "dicom:USMFSeries";
+        public static readonly string USRegionReference = "dicom:USRegionReference";
+        public static readonly string USSeries = "dicom:USSeries";
+        public static readonly string VLComposite = "dicom:VLComposite";
+        public static readonly string VLImage = "dicom:VLImage";
+        public static readonly string VLSeries = "dicom:VLSeries";
+        public static readonly string VOIGLTrafo = "dicom:VOIGLTrafo";
+        public static readonly string VerificationDetails = "dicom:VerificationDetails";
+        public static readonly string ViewCodeReference = "dicom:ViewCodeReference";
+        public static readonly string Waveform = "dicom:Waveform";
+        public static readonly string WaveformAnnotation = "dicom:WaveformAnnotation";
+        public static readonly string WaveformComposite = "dicom:WaveformComposite";
+        public static readonly string WaveformElement = "dicom:WaveformElement";
+        public static readonly string Wedge = "dicom:Wedge";
+        public static readonly string WedgePosition = "dicom:WedgePosition";
+        public static readonly string XAComposite = "dicom:XAComposite";
+        public static readonly string XAFrame = "dicom:XAFrame";
+        public static readonly string XAImage = "dicom:XAImage";
+        public static readonly string XASeries = "dicom:XASeries";
+        public static readonly string XCComposite = "dicom:XCComposite";
 
         /// <summary>
         /// This method has an empty body, so calling it has no effect beyond the class being
