@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
 using System.Text;
-using lornevia.data.io;
 using lornevia.data.model;
 using lornevia.util;
 
@@ -350,17 +349,17 @@ namespace lornevia.data.dicom
 				return buffer;
 			}
 
-			public SByte[] encode(StringAttribute att, ArrayList charsets, Object originator)
+			public SByte[] encode(StringAttribute att, java.util.ArrayList charsets, Object originator)
 			{
 				DicomCharset[] dcs;
 				// Several declared charsets need code extension, and each must have an escape
 				// sequence; an empty name counts as ISO 2022 IR 6.
-				if(charsets.Count > 1) 
+				if(charsets.size() > 1) 
 				{
-					dcs = new DicomCharset[charsets.Count];
+					dcs = new DicomCharset[charsets.size()];
 					for(int i = 0;i < dcs.Length; i++) 
 					{
-						String dcsName  = charsets[i].ToString();
+						String dcsName  = charsets.get(i).ToString();
 						if(dcsName.Length == 0){
 							dcsName = "ISO 2022 IR 6";
 						}
@@ -372,13 +371,13 @@ namespace lornevia.data.dicom
 					}
 					return encodeWithCodeExtension(att, dcs);
 				}
-				else if(att.size() == 0 || charsets.Count == 0) 
+				else if(att.size() == 0 || charsets.size() == 0) 
 				{
 					return SupportClass.ToSByteArray(Encoding.Default.GetBytes(att.toDcmString()));
 				}
 				else 
 				{
-					String dcsName = charsets[0].ToString();
+					String dcsName = charsets.get(0).ToString();
 					DicomCharset dicomCharset = getCharset(dcsName);
 					if(dicomCharset != null) 
 					{

@@ -40,8 +40,8 @@ namespace lornevia.data.dicom.codec
 		}
 
 		/// <summary>
-		/// Each VR code is its two ASCII letters packed big-endian into an int; for example,
-		/// 'S'(0x53) and 'Q'(0x51) give 0x5351 = 20819. VR_UNKNOWN, VR_US_SS and VR_CONFLICT are
+		/// Each VR code is its two ASCII letters packed into an int, the first letter in the low
+		/// byte; for example, 'S'(0x53) and 'Q'(0x51) give 0x5153 = 20819. VR_UNKNOWN, VR_US_SS and VR_CONFLICT are
 		/// sentinels and are not letter pairs.
 		/// </summary>
 		public class DicomVr
@@ -151,6 +151,15 @@ namespace lornevia.data.dicom.codec
 				}
 			}
 
+            /// <summary>
+            /// The code of a two-letter VR name, for example "SQ" gives VR_SQ; any other text gives
+            /// VR_UNKNOWN.
+            /// </summary>
+            public static int fromString(string vr)
+            {
+                return (vr == null || vr.Length != 2) ? VR_UNKNOWN : vr[0] | (vr[1] << 8);
+            }
+
             public DicomVr() { }
 		}
 
@@ -229,6 +238,28 @@ namespace lornevia.data.dicom.codec
 				// pairs.
 				return key - ((IntTuple)o).key;
 			}
+
+			/// <summary>
+			/// Binary search of a table sorted by key; returns the index of the entry whose key
+			/// equals key, or a negative number when there is none.
+			/// </summary>
+			public static int indexOf(IntTuple[] table, int key)
+			{
+				int low = 0;
+				int high = table.Length - 1;
+				while (low <= high)
+				{
+					int mid = (low + high) >> 1;
+					int midKey = table[mid].key;
+					if (midKey < key)
+						low = mid + 1;
+					else if (midKey > key)
+						high = mid - 1;
+					else
+						return mid;
+				}
+				return -(low + 1);
+			}
 		}
 
         public interface Dictionary
@@ -243,7 +274,48 @@ namespace lornevia.data.dicom.codec
             /// This table is searched through IntTuple.indexOf with the tag as key, so it must be
             /// kept sorted by key, which is what compareTo orders.
             /// </summary>
-            private static Entry[] vrarr;
+            private static Entry[] vrarr = new Entry[]
+            {
+                new Entry(MetaInfo.fileMetaInformationVersion, DicomVr.VR_OB),
+                new Entry(MetaInfo.mediaStorageSOPClassUid, DicomVr.VR_UI),
+                new Entry(MetaInfo.mediaStorageSOPInstanceUid, DicomVr.VR_UI),
+                new Entry(MetaInfo.transferSyntaxUid, DicomVr.VR_UI),
+                new Entry(MetaInfo.implementationClassUid, DicomVr.VR_UI),
+                new Entry(MetaInfo.implementationVersionName, DicomVr.VR_SH),
+                new Entry(MetaInfo.sourceApplicationEntityTitle, DicomVr.VR_AE),
+                new Entry(MetaInfo.privateInformationCreatorUid, DicomVr.VR_UI),
+                new Entry(MetaInfo.privateInformation, DicomVr.VR_OB),
+                new Entry(Dicomdir.fileSetID, DicomVr.VR_CS),
+                new Entry(Dicomdir.fileSetDescriptorFileID, DicomVr.VR_CS),
+                new Entry(Dicomdir.specificCharacterSetOfFileSetDescriptorFile, DicomVr.VR_CS),
+                new Entry(Dicomdir.offsetOfFirstRootDirectoryRecord, DicomVr.VR_UL),
+                new Entry(Dicomdir.offsetOfLastRootDirectoryRecord, DicomVr.VR_UL),
+                new Entry(Dicomdir.fileSetConsistencyFlag, DicomVr.VR_US),
+                new Entry(Dicomdir.directoryRecordSeq, DicomVr.VR_SQ),
+                new Entry(Dicomdir.offsetOfNextDirectoryRecord, DicomVr.VR_UL),
+                new Entry(Dicomdir.recordInUseFlag, DicomVr.VR_US),
+                new Entry(Dicomdir.offsetOfLowerLevelDirectoryEntity, DicomVr.VR_UL),
+                new Entry(Dicomdir.directoryRecordType, DicomVr.VR_CS),
+                new Entry(Dicomdir.privateRecordUid, DicomVr.VR_UI),
+                new Entry(Dicomdir.referenecedFileID, DicomVr.VR_CS),
+                new Entry(Dicomdir.directoryRecordOffset, DicomVr.VR_UL),
+                new Entry(Dicomdir.referenecedSOPClassUidInFile, DicomVr.VR_UI),
+                new Entry(Dicomdir.referenecedSOPInstanceUidInFile, DicomVr.VR_UI),
+                new Entry(Dicomdir.referenecedSOPTransferSyntaxUidInFile, DicomVr.VR_UI),
+                new Entry(Dicomdir.referencedRelatedGeneralSOPClassUidInFile, DicomVr.VR_UI),
+                new Entry(Dicomdir.numberOfReferences, DicomVr.VR_UL),
+                new Entry(ImagePixel.samplesPerPixel, DicomVr.VR_US),
+                new Entry(ImagePixel.numberOfFrames, DicomVr.VR_IS),
+                new Entry(ImagePixel.rows, DicomVr.VR_US),
+                new Entry(ImagePixel.columns, DicomVr.VR_US),
+                new Entry(ImagePixel.bitsAllocated, DicomVr.VR_US),
+                new Entry(ImagePixel.bitsStored, DicomVr.VR_US),
+                new Entry(ImagePixel.highBit, DicomVr.VR_US),
+                new Entry(ImagePixel.pixelRepresentation, DicomVr.VR_US),
+                new Entry(ImagePixel.redLutDescriptor, DicomVr.VR_US_SS),
+                new Entry(ImagePixel.greenLutDescriptor, DicomVr.VR_US_SS),
+                new Entry(ImagePixel.blueLutDescriptor, DicomVr.VR_US_SS)
+            };
 
             public int lookupVR(int tag)
             {
@@ -364,6 +436,11 @@ namespace lornevia.data.dicom.codec
 				return tag & 65535;
 			}
 
+			public int getGroup()
+			{
+				return (int)((uint)tag >> 16);
+			}
+
 			public int getVr()
 			{
 				return vr;
@@ -452,6 +529,11 @@ namespace lornevia.data.dicom.codec
             }
 
             public float getFlValue(int index)
+            {
+                return (valueValid && value != null) ? java.lang.Float.intBitsToFloat(value.getInt(index)) : 0.0f;
+            }
+
+            public float getOfValue(int index)
             {
                 return (valueValid && value != null) ? java.lang.Float.intBitsToFloat(value.getInt(index)) : 0.0f;
             }
@@ -737,6 +819,59 @@ namespace lornevia.data.dicom.codec
 			{
 				return this.redLutDescriptor == null || this.redLutDescriptor[2] == 0 ? 0 : this.redLutDescriptor[2];
 			}
+
+            /// <summary>
+            /// Takes the value of one group 0x0028 element whose value has been read. Elements of
+            /// other tags, and elements without a value, leave the description unchanged.
+            /// </summary>
+            public void set(DataElement el)
+            {
+                java.nio.ByteBuffer v = el.getValue();
+                if (v == null || v.remaining() == 0)
+                    return;
+                switch (el.getTag())
+                {
+                    case NUMBER_OF_FRAMES_TAG:
+                        try
+                        {
+                            numberOfFrames = java.lang.Integer.parseInt(el.getStringValue().Trim());
+                        }
+                        catch (java.lang.NumberFormatException)
+                        {
+                        }
+                        break;
+                    case BITS_ALLOCATED_TAG:
+                        bitsAllocated = v.getShort(0) & 65535;
+                        break;
+                    case ROWS_TAG:
+                        rows = v.getShort(0) & 65535;
+                        break;
+                    case COLUMNS_TAG:
+                        columns = v.getShort(0) & 65535;
+                        break;
+                    case SAMPLES_PER_PIXEL_TAG:
+                        samplesPerPixel = v.getShort(0) & 65535;
+                        break;
+                    case PIXEL_REPRESENTATION_TAG:
+                        pixelRepresentation = v.getShort(0) & 65535;
+                        break;
+                    case RED_LUT_DESCRIPTOR_TAG:
+                        setDescriptor(redLutDescriptor, v);
+                        break;
+                    case GREEN_LUT_DESCRIPTOR_TAG:
+                        setDescriptor(greenLutDescriptor, v);
+                        break;
+                    case BLUE_LUT_DESCRIPTOR_TAG:
+                        setDescriptor(blueLutDescriptor, v);
+                        break;
+                }
+            }
+
+            private static void setDescriptor(int[] descriptor, java.nio.ByteBuffer v)
+            {
+                for (int i = 0; i < descriptor.Length && 2 * i + 1 < v.limit(); i++)
+                    descriptor[i] = v.getShort(2 * i) & 65535;
+            }
 
             public virtual int getDataLength()
             {

@@ -637,29 +637,29 @@ namespace lornevia.data.dicom.codec
 			
 			public static bool has16BitLength(ValueRepresentation vr)
 			{
-				// Each mask holds one bit for each VR class number, so these tests depend on the
-				// class numbers being below 32.
-				return (maskHas16BitLength & (1 << ((IntEnum) vr).intValue())) != 0;
+				// Each mask holds one bit for each VR class number, and the test takes the bit of
+				// the class number the VR maps to.
+				return (maskHas16BitLength & (1 << translateVr(vr))) != 0;
 			}
 			
 			public static bool canUndefineLength(ValueRepresentation vr)
 			{
-				return (maskCanUndefineLength & (1 << ((IntEnum) vr).intValue())) != 0;
+				return (maskCanUndefineLength & (1 << translateVr(vr))) != 0;
 			}
 			
 			public static bool allowsBackslash(ValueRepresentation vr)
 			{
-				return (maskAllowsBackslash & (1 << ((IntEnum) vr).intValue())) != 0;
+				return (maskAllowsBackslash & (1 << translateVr(vr))) != 0;
 			}
 			
 			public static bool allowsTrimming(ValueRepresentation vr)
 			{
-				return (maskAllowsTrimming & (1 << ((IntEnum) vr).intValue())) != 0;
+				return (maskAllowsTrimming & (1 << translateVr(vr))) != 0;
 			}
 			
 			public static bool isLocaleSpecific(ValueRepresentation vr)
 			{
-				return (maskIsLocaleSpecific & (1 << ((IntEnum) vr).intValue())) != 0;
+				return (maskIsLocaleSpecific & (1 << translateVr(vr))) != 0;
 			}
 			
 			/// <summary> Option for how to treat unknown 32-bit length VR.
