@@ -183,14 +183,17 @@ namespace lornevia.data.dicom.codec
 
       private int PREAMBLE_OFFSET;
 
-      [JavaFlags(8)]
-      public static DcmChannelCodec.DataElement seqDelimitation;
+      // the node of the pixel data element, once it has been added
+      private DcmChannelEncoder.DataElementNode pixelElement;
 
       [JavaFlags(8)]
-      public static DcmChannelCodec.DataElement itemDelimitation;
+      public static DcmChannelCodec.DataElement seqDelimitation = new DataElement(DataElement.SEQ_DELIMITATION_ITEM_TAG, 0, 0L, 0L);
 
       [JavaFlags(8)]
-      public static DcmChannelCodec.DataElement datasetEnd;
+      public static DcmChannelCodec.DataElement itemDelimitation = new DataElement(DataElement.ITEM_DELIMITATION_ITEM_TAG, 0, 0L, 0L);
+
+      [JavaFlags(8)]
+      public static DcmChannelCodec.DataElement datasetEnd = new DataElement(DataElement.DATASET_END_TAG, 0, 0L, 0L);
 
       [JavaFlags(4)]
       public virtual java.nio.channels.WritableByteChannel getOutput()
@@ -1278,17 +1281,17 @@ namespace lornevia.data.dicom.codec
             public const int ERROR = 5;
          }
 
-         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState INITIAL;
+         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState INITIAL = new WriteState("INITIAL", Code.INITIAL);
 
-         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState METAINFO;
+         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState METAINFO = new WriteState("METAINFO", Code.METAINFO);
 
-         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState DATASET;
+         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState DATASET = new WriteState("DATASET", Code.DATASET);
 
-         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState PIXELDATA;
+         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState PIXELDATA = new WriteState("PIXELDATA", Code.PIXELDATA);
 
-         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState CLOSED;
+         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState CLOSED = new WriteState("CLOSED", Code.CLOSED);
 
-         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState ERROR;
+         public static readonly lornevia.data.dicom.codec.DcmChannelEncoder.WriteState ERROR = new WriteState("ERROR", Code.ERROR);
       }
    }
 }

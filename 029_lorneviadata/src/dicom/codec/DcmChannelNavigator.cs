@@ -43,6 +43,34 @@ namespace lornevia.data.dicom.codec
 			}
 
 			/// <summary>
+			/// Reads the indirect children of a node, once, from the channel the provider gives
+			/// for it into the cluster, which places them under the node. The node is marked with
+			/// this relay's context when it has been expanded.
+			/// </summary>
+			public virtual void expand(DataEntity parent)
+			{
+				DataNode node = parent as DataNode;
+				if (node == null || node.getAspect(context, 0) != null)
+					return;
+				node.setAspect(context, 0, this);
+				DcmInputChannel children = provider.children(node);
+				if (children == null)
+					return;
+				try
+				{
+					new DcmChannelReader().read(cluster, children);
+				}
+				catch (java.io.IOException e)
+				{
+					throw new java.lang.IllegalStateException(e.ToString());
+				}
+				finally
+				{
+					children.close();
+				}
+			} // expand
+
+			/// <summary>
 			/// Recursive and depth-first, so a very deep tree costs a matching stack depth.
 			/// </summary>
 			private void expandDescendants(DataNode parent)

@@ -20,7 +20,7 @@ namespace lornevia.data.dicom.codec
 		private readonly lornevia.util.Logger logger;
 		private bool datasetOnly;
 		private Executor executor;
-		private static sbyte[] metaInformationVersion;
+		private static sbyte[] metaInformationVersion = new sbyte[]{0, 1};
 		private const int metaInformationVersionTag = 131073;
 		private string fileSopClassUid;
 		private string fileSopInstanceUid;
@@ -1092,6 +1092,7 @@ namespace lornevia.data.dicom.codec
 					return true;
 				}
 			}
+			writer.closeLastSequence();
 			sequenceStack.addLast(new SequenceState(dataContext, tag));
 			writer.writeNext(new DataElement(tag, 20819, 0L, 0L));
 			writer.writeNext(new DataElement(-73728, 0, 0L, 0L));
