@@ -209,6 +209,80 @@ namespace lornevia.data.dicom
 			return vr;
 		}
 		
+		/// <summary>
+		/// The value of the current attribute: text as a string (several values as a string
+		/// array) decoded in the character set in force, numbers and bytes as the toolkit gives
+		/// them. The character set, the pixel description and the frame count are taken note of
+		/// on the way.
+		/// </summary>
+		public virtual System.Object getValue()
+		{
+			if (currentTag == 0)
+				return null;
+			System.Object value = DcmDicomTk.dcmEncGetValue(peer);
+			ValueRepresentation valueVR = getVR();
+			if (value is sbyte[] && (isLocaleSpecific(valueVR) || valueVR == ValueRepresentation.AE || valueVR == ValueRepresentation.AS || valueVR == ValueRepresentation.CS || valueVR == ValueRepresentation.DA || valueVR == ValueRepresentation.DS || valueVR == ValueRepresentation.DT || valueVR == ValueRepresentation.IS || valueVR == ValueRepresentation.TM || valueVR == ValueRepresentation.UI))
+			{
+				sbyte[] bytes = (sbyte[]) value;
+				System.String charset = defaultCharset != null ? defaultCharset : decodingCtx.inheritedCharset;
+				System.String text;
+				if (isLocaleSpecific(valueVR) && charset != null)
+					text = context.getTextEncoder().decode(bytes, charset);
+				else
+					text = System.Text.Encoding.Default.GetString((byte[]) (System.Array) bytes).TrimEnd('\0');
+				if (valueVR == ValueRepresentation.LT || valueVR == ValueRepresentation.ST || valueVR == ValueRepresentation.UT || text.IndexOf('\\') < 0)
+					value = text;
+				else
+					value = text.Split('\\');
+			}
+			switch (getTag())
+			{
+				case 0x00080005:
+					defaultCharset = value == null ? null : (value is System.String[] ? System.String.Join("\\", (System.String[]) value) : value.ToString()).Trim();
+					break;
+				case 0x00280002:
+					spp = intOf(value, spp);
+					break;
+				case 0x00280008:
+					int frames = intOf(value, frameCount);
+					if (frames > 0 && hasPixelData)
+						frameCount = frames;
+					break;
+				case 0x00280010:
+					rows = intOf(value, rows);
+					break;
+				case 0x00280011:
+					cols = intOf(value, cols);
+					break;
+				case 0x00280100:
+					bpp = intOf(value, bpp);
+					break;
+				case 0x00280103:
+					decodingCtx.pixelRepresentation = (short) intOf(value, decodingCtx.pixelRepresentation);
+					break;
+			}
+			return value;
+		}
+		
+		/// <summary> The first value as a number, or the default when there is none.</summary>
+		private static int intOf(System.Object value, int defaultValue)
+		{
+			if (value is System.String[])
+				value = ((System.String[]) value).Length > 0 ? ((System.String[]) value)[0] : null;
+			if (value is System.Array)
+				value = ((System.Array) value).Length > 0 ? ((System.Array) value).GetValue(0) : null;
+			if (value == null)
+				return defaultValue;
+			try
+			{
+				return (int) System.Convert.ToDouble(value is java.lang.Number ? ((java.lang.Number) value).doubleValue() : (object) value.ToString().Trim(), System.Globalization.CultureInfo.InvariantCulture);
+			}
+			catch (System.FormatException)
+			{
+				return defaultValue;
+			}
+		}
+		
 		//
 		// read pixel data
 		//

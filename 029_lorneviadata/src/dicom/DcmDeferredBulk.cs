@@ -47,6 +47,21 @@ namespace lornevia.data.dicom
 			inner = relay.getFrame(frameNumber);
 			complete();
 		}
+		/// <summary>
+		/// Reads the source file, collecting its frames, and completes with the frame of the host.
+		/// The file is read on the first call only; later calls answer the same result.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+		public virtual AsyncResult provide()
+		{
+			if (!isCompleted())
+			{
+				Relay relay = new Relay();
+				new DcmReader().read(relay, fileName);
+				setRelay(relay);
+			}
+			return this;
+		}
 		public virtual System.String getFileName()
 		{
 			return fileName;

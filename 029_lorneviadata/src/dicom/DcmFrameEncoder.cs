@@ -61,6 +61,25 @@ namespace lornevia.data.dicom
 		
 		
 		
+		/// <summary> Writes a 32-bit value in the byte order of the transfer syntax.</summary>
+		public virtual void  writeInt(int value)
+		{
+			for (int i = 0; i < 4; i++)
+				intBuffer[bigEndian ? 3 - i : i] = (sbyte) (value >> (8 * i));
+			destination.write(intBuffer, 4);
+		}
+		
+		/// <summary> Writes a tag: its group number, then its element number.</summary>
+		public virtual void  writeTag(int tag)
+		{
+			for (int i = 0; i < 2; i++)
+			{
+				intBuffer[bigEndian ? 1 - i : i] = (sbyte) (tag >> (16 + 8 * i));
+				intBuffer[bigEndian ? 3 - i : 2 + i] = (sbyte) (tag >> (8 * i));
+			}
+			destination.write(intBuffer, 4);
+		}
+		
 		public abstract void  beginFrame(int size);
 		
 		public abstract int addPixelData(long buffer, int len);

@@ -188,7 +188,7 @@ namespace lornevia.data.dicom
 
 		private const int PrivateInfoTag = 131330;
 
-		private static readonly int[] FileAttributeTags;
+		private static readonly int[] FileAttributeTags = new int[]{0x00020001, 0x00020002, 0x00020003, 0x00020010, 0x00020012, 0x00020013, 0x00020016, 0x00020100, PrivateInfoTag};
 
 		private partial class Reader : AbstractAsyncResult, DcmReader.DcmReaderStatus
 		{

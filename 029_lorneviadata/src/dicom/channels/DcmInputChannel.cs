@@ -31,7 +31,7 @@ namespace lornevia.data.dicom.channels {
 		public abstract long skip(long n);
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
-		public abstract override int read(ByteBuffer p0);
+		public abstract int read(ByteBuffer p0);
 		
 		public DcmInputChannel() {
 		}

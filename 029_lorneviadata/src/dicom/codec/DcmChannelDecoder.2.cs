@@ -74,7 +74,7 @@ namespace lornevia.data.dicom.codec
                 vr = 0;
                 if (!isDelimiter)
                 {
-                    vr = dictionary.lookupVR(tag);
+                    vr = dictionary != null ? dictionary.lookupVR(tag) : DicomVr.VR_UNKNOWN;
                     if (vr == DicomVr.VR_UNKNOWN)
                         vr = basicDictionary.lookupVR(tag);
                 }
