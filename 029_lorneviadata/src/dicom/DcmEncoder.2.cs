@@ -6,7 +6,7 @@ namespace lornevia.data.dicom
 		/// Hands one value to the toolkit under its toolkit tag and VR code. Tags the toolkit has
 		/// no number for (file meta information) are left to the media stream.
 		/// </summary>
-		private void  addAttribute(System.Object value, int tag, ValueRepresentation vr)
+		public virtual void  addAttribute(System.Object value, int tag, ValueRepresentation vr)
 		{
 			int toolkitTag = toToolkitTag(tag);
 			if (toolkitTag == 0)

@@ -6,7 +6,6 @@ namespace lornevia.data.dicom
 	using VB = com.ms.vjsharp.lang;
 	
 	using data = lornevia.data;
-	using image = lornevia.data.image;
 	using dicom = lornevia.data.dicom;
 	using core = lornevia.core;
 	using model = lornevia.data.model;
@@ -92,7 +91,7 @@ namespace lornevia.data.dicom
 				System.Object result;
 				// Pixel data and the per-frame bulk tag both answer with the whole frame list, in
 				// frame order, with null where a frame index was never filled.
-				if (tag == image.tag.PixelData.Tag || tag == 0x2001107D)
+				if (tag == dicom.Dicom.pixelData || tag == 0x2001107D)
 				{
 					data.model.Bulk[] barray = bulkArrayFromList();
 					result = barray;
@@ -245,7 +244,7 @@ namespace lornevia.data.dicom
 						}
 					}
 				}
-				else if (tag == 0x2001107D || (tag == image.tag.PixelData.Tag && !isSequence()))
+				else if (tag == 0x2001107D || (tag == dicom.Dicom.pixelData && !isSequence()))
 				{
 					if (value is data.model.DataAttribute)
 					{
@@ -391,6 +390,14 @@ namespace lornevia.data.dicom
 			}
 			private DcmWriter enclosingInstance;
 			
+			/// <summary>True while a frame cannot be read yet.</summary>
+			public abstract bool bulksPending();
+			
+			/// <summary>True while frames are being written.</summary>
+			public abstract bool isWriting();
+			
+			/// <summary>Tells the listener once every frame can be read.</summary>
+			public abstract void notifyOnFramesReady(DcmWriter.FramesReadyListener listener);
 			
 			[VJ.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[VJ.JavaFlags(0x408005) ]
@@ -993,7 +1000,7 @@ namespace lornevia.data.dicom
             writer.beginDataset(null);
             if (syntax != null)
             {
-                writer.addAttribute(dicom.tag.TransferSyntaxUID.Tag, syntax);
+                writer.addAttribute(dicom.Dicom.transferSyntaxUid, syntax);
             }
             DcmWriter.encode(data, writer);
             writer.endDataset();
@@ -1026,7 +1033,7 @@ namespace lornevia.data.dicom
 			beginDataset(null);
 			if (syntax != null)
 			{
-				addAttribute(dicom.tag.TransferSyntaxUID.Tag, syntax);
+				addAttribute(dicom.Dicom.transferSyntaxUid, syntax);
 			}
 			// A node holding the frame bulk tag is treated as a frame node, and its parent is used
 			// as the image.
@@ -1055,7 +1062,7 @@ namespace lornevia.data.dicom
 					int f = provider.getIntAt(0x2001107C, 0, i + 1) - 1;
 					theArray[f] = provider.getBulkAt(0x2001107D, 0, (lornevia.data.model.Bulk) null);
 				}
-				addAttribute(dicom.tag.PixelData.Tag, theArray);
+				addAttribute(dicom.Dicom.pixelData, theArray);
 			}
 			endDataset();
 			endUpdate();
@@ -1073,7 +1080,7 @@ namespace lornevia.data.dicom
 			writer.beginDataset(null);
 			if (syntax != null)
 			{
-				writer.addAttribute(dicom.tag.TransferSyntaxUID.Tag, syntax);
+				writer.addAttribute(dicom.Dicom.transferSyntaxUid, syntax);
 			}
 			for (int i = 0; i < seq.size(); i++)
 			{
@@ -1242,7 +1249,7 @@ namespace lornevia.data.dicom
 		[VJ.JavaFlags(0x0)]
 		public virtual System.String getTransferSyntax()
 		{
-            System.String inputSyntax = getString(dicom.tag.TransferSyntaxUID.Tag, 0, null);
+            System.String inputSyntax = getString(dicom.Dicom.transferSyntaxUid, 0, null);
 			if (inputSyntax != null && inputSyntax.Trim().Length == 0)
 			{
 				inputSyntax = null;
@@ -1252,7 +1259,7 @@ namespace lornevia.data.dicom
 			{
 				bulkSyntax = null;
 			}
-			System.String defsyn = dicom.StandardTransferSyntaxUID.ExplicitVRLittleEndian.UID;
+			System.String defsyn = dicom.StandardTransferSyntaxUID.LittleEndian;
 			System.String result;
 			if (bulkSyntax == null && inputSyntax == null)
 			{
@@ -1298,7 +1305,7 @@ namespace lornevia.data.dicom
 		
 	    private bool isUncompLE(System.String syntax)
         {
-            bool dummyBool = syntax.CompareTo(dicom.StandardTransferSyntaxUID.ExplicitVRLittleEndian.UID) == 0 || syntax.CompareTo(dicom.StandardTransferSyntaxUID.ImplicitVRLittleEndian.UID) == 0;
+            bool dummyBool = syntax.CompareTo(dicom.StandardTransferSyntaxUID.LittleEndian) == 0 || syntax.CompareTo(dicom.StandardTransferSyntaxUID.ImplicitLittleEndian) == 0;
             bool result = dummyBool;
 
             return result;
@@ -1306,7 +1313,7 @@ namespace lornevia.data.dicom
 		
 		private static void  writeBulksToFrameWriter(DcmWriter.CacheTransformer cache, DcmWriter.FrameWriter fwriter)
 		{
-            System.Object map = cache.get_BulkAttribute(dicom.tag.PixelData.Tag);
+            System.Object map = cache.get_BulkAttribute(dicom.Dicom.pixelData);
             data.model.Bulk[] b;
 			b = (data.model.Bulk[]) map;
 
@@ -1374,7 +1381,7 @@ namespace lornevia.data.dicom
 		{
 			transcoder.beginUpdate();
 			DcmWriter.CacheTransformer cache = new CacheTransformer(this);
-			transcoder.set_OutputTransformer(cache);
+			transcoder.OutputTransformer = cache;
 			transcoder.beginDataset(_cache._sopClassUID);
 			data.model.DataSet ds = (data.model.DataSet) _cache.getDataset().MemberwiseClone();
 			for (java.util.Iterator att = ds.iterator(); att.hasNext(); )
@@ -1385,7 +1392,7 @@ namespace lornevia.data.dicom
 			
 			if (_cache._bulkArray.Count != 0)
 			{
-				transcoder.addAttribute(image.tag.PixelData.Tag, _cache.get_BulkAttribute(image.tag.PixelData.Tag));
+				transcoder.addAttribute(dicom.Dicom.pixelData, _cache.get_BulkAttribute(dicom.Dicom.pixelData));
 			}
 			transcoder.endDataset();
 			transcoder.endUpdate();
@@ -1401,7 +1408,7 @@ namespace lornevia.data.dicom
             // created.
             _cache.endUpdate();
 			dw.initSink();
-			System.String inputSyntax = getString(dicom.tag.TransferSyntaxUID.Tag, 0, null);
+			System.String inputSyntax = getString(dicom.Dicom.transferSyntaxUid, 0, null);
 			System.String bulkSyntax = _cache.getBulkTransferSyntax();
 			bool transcodingRequired = dw.transcodingRequired(bulkSyntax, inputSyntax);
 			DcmWriter.CacheTransformer caches = _cache;
@@ -1409,7 +1416,7 @@ namespace lornevia.data.dicom
             if (transcodingRequired)
 			{
 				Transcoder t = dw.performTranscoding(bulkSyntax, inputSyntax);
-				caches = (DcmWriter.CacheTransformer) t.get_OutputTransformer();
+				caches = (DcmWriter.CacheTransformer) t.OutputTransformer;
 				if (caches == null)
 				{
 					throw new java.lang.IllegalStateException("image transcoding failure.");
@@ -1425,12 +1432,12 @@ namespace lornevia.data.dicom
 			// required; the SOP class falls back to the one from beginDataset.
 			if (destination != null && !datasetOnly)
 			{
-				System.String sopclassuid = getString(dicom.tag.SOPClassUID.Tag, 0, _cache._sopClassUID);
+				System.String sopclassuid = getString(dicom.Dicom.sopClassUid, 0, _cache._sopClassUID);
 				if (sopclassuid == null)
 				{
 					throw new java.lang.IllegalStateException("SOP Class UID is missing");
 				}
-                System.String sopinstuid = dw.getString(dicom.tag.SOPInstanceUID.Tag, 0, null);
+                System.String sopinstuid = dw.getString(dicom.Dicom.sopInstanceUid, 0, null);
 				if (sopinstuid == null)
 				{
 					throw new java.lang.IllegalStateException("SOP Instance UID is missing");
