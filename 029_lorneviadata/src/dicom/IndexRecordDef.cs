@@ -111,6 +111,57 @@ public class IndexRecordDef
         allTags = null;
     }
     
+    /// <summary >
+    /// Reads a directory index model: nested record elements, each with a name, the data set
+    /// definition its records are read into, the SOP classes or modalities it stands for
+    /// ("uid/uid") and its attributes, each with a hexadecimal tag, a type (1, 2 or 3) and
+    /// whether it is a key of the record. The root element is the file-set root.
+    /// </summary>
+    //---------------------------------------------------
+    public static lornevia.data.dicom.IndexRecordDef readIndexModel(java.io.Reader input)
+    {
+        System.Text.StringBuilder text = new System.Text.StringBuilder();
+        for (int c = input.read(); c >= 0; c = input.read()) {
+            text.Append((char) c);
+        }
+        input.close();
+        System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+        document.LoadXml(text.ToString());
+        System.Xml.XmlElement top = document.DocumentElement;
+        lornevia.data.dicom.IndexRecordDef root = new lornevia.data.dicom.IndexRecordDef(top.GetAttribute("name"));
+        readRecord(root, top);
+        rootIndexDef = root;
+        return root;
+    }
+    
+    private static void  readRecord(lornevia.data.dicom.IndexRecordDef def, System.Xml.XmlElement element)
+    {
+        def.datasetName = element.GetAttribute("dataset");
+        if (element.HasAttribute("iods")) {
+            def.setIODs(element.GetAttribute("iods"));
+        }
+        java.util.ArrayList tags = new java.util.ArrayList();
+        java.util.ArrayList types = new java.util.ArrayList();
+        java.util.ArrayList keys = new java.util.ArrayList();
+        foreach (System.Xml.XmlNode node in element.ChildNodes) {
+            System.Xml.XmlElement child = node as System.Xml.XmlElement;
+            if (child == null) {
+                continue;
+            }
+            if (child.Name == "attribute") {
+                java.lang.Integer tag = new java.lang.Integer(System.Convert.ToInt32(child.GetAttribute("tag"), 16));
+                tags.add(tag);
+                types.add(new java.lang.Integer(System.Convert.ToInt32(child.GetAttribute("type"))));
+                if (child.GetAttribute("key") == "true") {
+                    keys.add(tag);
+                }
+            } else if (child.Name == "record") {
+                readRecord(def.addChild(child.GetAttribute("name")), child);
+            }
+        }
+        def.setTags(tags, types, keys);
+    }
+    
     //---------------------------------------------------
     public virtual int[] getTagTypes() {
         return recordTagTypes;
