@@ -61,7 +61,7 @@ namespace lornevia.data.dicom
 				{
 					System.String existing = match.getValue(Dicom.IMAGE_FILE_ID);
 					if (conflictListener != null && conflictListener.onConflict(sopInstanceUID, existing, fileID))
-						DcmDicomTk.dcmDirSetRecordElement(peer, match.handle, DRECELEM_FILE_ID, existing + ";" + fileID);
+						DcmDicomTk.dcmDirSetRecordElement(peer, match.handle, RecordBase.DRECELEM_FILE_ID, existing + ";" + fileID);
 				}
 				parent = match;
 			}

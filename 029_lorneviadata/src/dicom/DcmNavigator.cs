@@ -183,7 +183,7 @@ namespace lornevia.data.dicom
 		{
 			
 			private DcmReader reader;
-			private static Infoset infoset;
+			private static Infoset infoset = lornevia.core.ContextBroker.infospace().getInfosetByPrefix("dicom");
 			
 			private static bool loadMetaAttributes = false;
 			
@@ -228,7 +228,7 @@ namespace lornevia.data.dicom
 			
 			private static bool loadUnknownAttributes = false;
 			private static bool loadMetaAttributes = false;
-			private static Infoset infoset;
+			private static Infoset infoset = lornevia.core.ContextBroker.infospace().getInfosetByPrefix("dicom");
 			
 			public DicomReaderChannel()
 			{
