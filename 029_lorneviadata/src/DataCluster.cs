@@ -885,6 +885,36 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 		return ok;
 	}
 
+	/// <summary>
+	/// <para>Starts a data set of the given type ("SOP class UID\modality"): a new chain of nodes
+	/// from the IOD's terminal data set up to the level below the root, which endDataset merges
+	/// into the cluster.</para>
+	/// </summary>
+	public virtual void beginDataset(string type)
+	{
+		if (element != null)
+		{
+			throw new java.lang.IllegalStateException();
+		}
+		sequences = new java.util.Stack();
+		modality = schema.getModalityDefintion(type == null ? "" : type);
+		DataNode child = null;
+		for (DataSetDefinition def = modality.getTerminal(); def != null && string.CompareOrdinal(def.getName(), "Root") != 0; def = def.getParent())
+		{
+			DataNode node = new DataNode(def);
+			if (child == null)
+			{
+				element = node;
+			}
+			else
+			{
+				child.setParent(node);
+			}
+			child = node;
+		}
+		current = element;
+	}
+
 	public virtual void endDataset()
 	{
 		// A dataset may only end at top level with an element open; an open sequence is an error.

@@ -168,7 +168,7 @@ namespace lornevia.data.dicom
 
 		private Infoset infoset;
 
-		private static readonly Map defaultKeys;
+		private static readonly Map defaultKeys = new HashMap();
 
 	}
 }
