@@ -268,7 +268,8 @@ namespace lornevia.data.dicom
       private java.util.Hashtable serviceInfos = new java.util.Hashtable();
 
       private IndexRecordDef indexDefRoot = null;
-      private static readonly string[] machineName;
+      // the name of this machine, found once (one element, locked while it is found)
+      private static readonly string[] machineName = new string[1];
       private static DcmSchema schema = null;
 
       public static bool contextExists(string name) 
@@ -446,6 +447,20 @@ namespace lornevia.data.dicom
          // under the upper-cased machine name.
          AEInfo result = (AEInfo) aeInfos.get(convertAETitle(title));
          return result;
+      }
+      /// <summary>
+      /// The host name of this machine, as the "LOCAL_MACHINE_NAME" AE title stands for it.
+      /// </summary>
+      public static string getMachineName() 
+      {
+         lock (machineName) 
+         {
+            if (machineName[0] == null) 
+            {
+               machineName[0] = System.Net.Dns.GetHostName();
+            }
+            return machineName[0];
+         }
       }
       public static string MachineName 
       {

@@ -240,11 +240,11 @@ namespace lornevia.data.dicom
 
 			private const int MAX_OVERLAY_PLANES = 16;
 
-			private static readonly java.util.HashMap overlayPlaneIds;
+			private static readonly java.util.HashMap overlayPlaneIds = createOverlayPlaneIdsMap();
 
 			private static Infoset infoset;
 
-			private static Logger logger;
+			private static Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(SoftcopyPresentation)));
 
 			private const int HU_MINIMUM = -1024;
 
@@ -256,7 +256,8 @@ namespace lornevia.data.dicom
 
 			private const double EPSILON = 0.0001;
 
-			private static readonly int[] STATE_SEQUENCES;
+			// the sequences of a presentation state whose items apply to the images they reference
+			private static readonly int[] STATE_SEQUENCES = new int[]{0x00700001, 0x0070005A, 0x00700060, 0x00283110, 0x20500010, 0x20011065, 0x20011066, 0x20011068, 0x20011069, 0x2001106A, 0x2001106B};
 
 			public const double SLOPEPS = 1E-10;
 
@@ -5566,7 +5567,7 @@ namespace lornevia.data.dicom
 
 				private java.util.ArrayList states;
 
-				private static readonly Context refinerContext;
+				private static readonly Context refinerContext = new RefinerContext();
 
 				public static SoftcopyPresentation.Provider.ContentRefiner 
 					instance(DataNode node)
