@@ -82,46 +82,47 @@ namespace lornevia.data {
 		public const int policy = 1074221091;
 
 		/// <summary>
-		/// Static readonly names and tags below are filled when the class is initialized; init()
-		/// has an empty body, so calling it only makes sure that initialization has run.
+		/// Static readonly names and tags below are filled when the class is initialized (the tags
+		/// from the config infoset); init() has an empty body, so calling it only makes sure that
+		/// initialization has run.
 		/// </summary>
-		public static readonly string Element;
+		public static readonly string Element = _name("Element");
 
-		public static readonly string Property;
+		public static readonly string Property = _name("Property");
 
-		public static readonly string Parameter;
+		public static readonly string Parameter = _name("Parameter");
 
-		public static readonly string Set;
+		public static readonly string Set = _name("Set");
 
-		public static readonly string Activation;
+		public static readonly string Activation = _name("Activation");
 
-		public static readonly string Protocol;
+		public static readonly string Protocol = _name("Protocol");
 
-		public static readonly string Node;
+		public static readonly string Node = _name("Node");
 
-		private static readonly Infoset _infoset;
+		private static readonly Infoset _infoset = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 		/// <summary>
 		/// tag of global/container/instance variables from infoset
 		/// </summary>
-		public static readonly int scope;
+		public static readonly int scope = tag("scope");
 
-		public static readonly int format;
+		public static readonly int format = tag("format");
 
 		/// <summary>
 		/// tag of identity variable from infoset
 		/// </summary>
-		public static readonly int identity;
+		public static readonly int identity = tag("identity");
 
 		/// <summary>
 		/// tag of a string from infoset
 		/// </summary>
-		public static readonly int @string;
+		public static readonly int @string = tag("string");
 
 		/// <summary>
 		/// tag of strings array from infoset
 		/// </summary>
-		public static readonly int strings;
+		public static readonly int strings = tag("strings");
 
 		private Config() {
 		}
@@ -156,19 +157,19 @@ namespace lornevia.data {
 			/// <summary>
 			/// DICOM config element exists at global level.
 			/// </summary>
-			public static readonly Scope Global;
+			public static readonly Scope Global = new Scope("Global", 0);
 
 			/// <summary>
 			/// DICOM config element exists at container level.
 			/// </summary>
-			public static readonly Scope Container;
+			public static readonly Scope Container = new Scope("Container", 1);
 
 			/// <summary>
 			/// DICOM config element exists in instance level.
 			/// </summary>
-			public static readonly Scope Instance;
+			public static readonly Scope Instance = new Scope("Instance", 2);
 
-			private static readonly Scope[] _all;
+			private static readonly Scope[] _all = new Scope[]{Global, Container, Instance};
 
 			[JavaFlags(4)]
 			public Scope(string name, int value) : base(name, value) {

@@ -12,7 +12,7 @@ namespace lornevia.data
 
 		private readonly int[] point;
 
-		public static readonly DataPoint EMPTY;
+		public static readonly DataPoint EMPTY = new DataPoint(new int[0]);
 
 		public DataPoint(int c0)
 		{

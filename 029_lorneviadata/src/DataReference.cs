@@ -307,15 +307,15 @@ namespace lornevia.data
 		{
 			public string name;
 
-			public static readonly Type APPLICATION_DICOM;
+			public static readonly Type APPLICATION_DICOM = new Type("application/dicom");
 
-			public static readonly Type APPLICATION_RAW;
+			public static readonly Type APPLICATION_RAW = new Type("application/octet-stream");
 
-			public static readonly Type IMAGE_JPEG;
+			public static readonly Type IMAGE_JPEG = new Type("image/jpeg");
 
-			public static readonly Type IMAGE_BMP;
+			public static readonly Type IMAGE_BMP = new Type("image/bmp");
 
-			public static readonly Type UNKNOWN;
+			public static readonly Type UNKNOWN = new Type("");
 
 			public Type(string type)
 			{
@@ -361,23 +361,23 @@ namespace lornevia.data
 		{
 			public string name;
 
-			public static readonly Scheme UNC;
+			public static readonly Scheme UNC = new Scheme("\\\\");
 
-			public static readonly Scheme LOCAL;
+			public static readonly Scheme LOCAL = new Scheme("");
 
-			public static readonly Scheme SHM;
+			public static readonly Scheme SHM = new Scheme("shm://");
 
-			public static readonly Scheme MEM;
+			public static readonly Scheme MEM = new Scheme("mem://");
 
-			public static readonly Scheme FILE;
+			public static readonly Scheme FILE = new Scheme("file://");
 
-			public static readonly Scheme HTTP;
+			public static readonly Scheme HTTP = new Scheme("http://");
 
-			public static readonly Scheme HTTPS;
+			public static readonly Scheme HTTPS = new Scheme("https://");
 
-			public static readonly Scheme BREF;
+			public static readonly Scheme BREF = new Scheme("bref://");
 
-			public static readonly Scheme UNKNOWN;
+			public static readonly Scheme UNKNOWN = new Scheme("");
 
 			public Scheme(string prefix)
 			{
@@ -437,19 +437,19 @@ namespace lornevia.data
 		{
 			public string name;
 
-			public static readonly Parameter TSC;
+			public static readonly Parameter TSC = new Parameter("tsc");
 
-			public static readonly Parameter MIME;
+			public static readonly Parameter MIME = new Parameter("mime");
 
-			public static readonly Parameter OFFSET;
+			public static readonly Parameter OFFSET = new Parameter("offset");
 
-			public static readonly Parameter LENGTH;
+			public static readonly Parameter LENGTH = new Parameter("length");
 
-			public static readonly Parameter NAME;
+			public static readonly Parameter NAME = new Parameter("name");
 
-			public static readonly Parameter DATA;
+			public static readonly Parameter DATA = new Parameter("data");
 
-			public static readonly Parameter MARKER;
+			public static readonly Parameter MARKER = new Parameter("??");
 
 			public Parameter(string name)
 			{

@@ -9,7 +9,15 @@ namespace lornevia.data
 	/// </summary>
 	public class DataSpace : ContextBroker.Reference
 	{
-		private static readonly Infospace infospace;
+		private static readonly Infospace infospace = create();
+
+		/// <summary>The infospace of the data model, with the DICOM data dictionary loaded.</summary>
+		private static Infospace create()
+		{
+			Infospace space = new Infospace();
+			lornevia.data.dicom.DcmInfoset.load(space);
+			return space;
+		}
 
 		public DataSpace()
 		{

@@ -14,7 +14,7 @@ namespace lornevia.data
 		public const System.Int32 InvalidFrameNumber = - 1;
 
 		/// <summary> Invalid SOP reference instance.<br></summary>
-		public static readonly SopReference InvalidSopReference;
+		public static readonly SopReference InvalidSopReference = new SopReference(InvalidSopInstanceUid, InvalidFrameNumber);
 
 		/// <summary> Hashcode of this instance.</summary>
 		private readonly System.Int32 hashcode;
