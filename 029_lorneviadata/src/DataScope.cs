@@ -14,7 +14,11 @@ namespace lornevia.data
 		public const System.String SOURCE = "#DataSourcePort";
 		public const System.String CORRECTOR = "#CorrectorPort";
 		public const System.String MATCHER = "#MatcherPort";
-		public static readonly lornevia.core.Port.Definition[] CONFORMANCE;
+		public static readonly lornevia.core.Port.Definition[] CONFORMANCE = new lornevia.core.Port.Definition[]{
+			new lornevia.core.Port.Definition(MODEL, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.data.model.DataSet))}),
+			new lornevia.core.Port.Definition(SOURCE, false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.data.DataSource))}),
+			new lornevia.core.Port.Definition(CORRECTOR, false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(Corrector))}),
+			new lornevia.core.Port.Definition(MATCHER, false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(Matcher))})};
 		
 		/// <summary>
 		/// Image-to-state list bindings.
@@ -44,8 +48,8 @@ namespace lornevia.data
 		/// </summary>
 		private lornevia.data.DataSource.ChangeListener sourceSink_;
 		private readonly lornevia.data.model.StateChangeListener modelSink_;
-		private static readonly lornevia.util.Logger logger_;
-		private static readonly lornevia.xml.xpath.XPathExpression matchAll;
+		private static readonly lornevia.util.Logger logger_ = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(DataScope)));
+		private static readonly lornevia.xml.xpath.XPathExpression matchAll = new MatchAllExpression();
 		
 		private lornevia.core.Portal.Listener modelPortSink_;
 		/// <summary>
@@ -57,10 +61,10 @@ namespace lornevia.data
 		private lornevia.core.Portal.Listener matcherPortSink_;
 		private Corrector corrector_;
 		private lornevia.core.Portal.Listener correctorPortSink_;
-		private static readonly lornevia.data.model.DataSetDefinition ImageDefinition;
-		private static readonly lornevia.data.model.DataSetDefinition FrameDefinition;
-		private static readonly lornevia.data.model.DataSetDefinition StateDefinition;
-		private static readonly lornevia.data.model.DataSetDefinition ReportDefinition;
+		private static readonly lornevia.data.model.DataSetDefinition ImageDefinition = ContextBroker.infospace().getDataSetDefinition(Dicom.Image);
+		private static readonly lornevia.data.model.DataSetDefinition FrameDefinition = ContextBroker.infospace().getDataSetDefinition(Dicom.Frame);
+		private static readonly lornevia.data.model.DataSetDefinition StateDefinition = ContextBroker.infospace().getDataSetDefinition(Dicom.PresentationState);
+		private static readonly lornevia.data.model.DataSetDefinition ReportDefinition = ContextBroker.infospace().getDataSetDefinition(Dicom.SRDocument);
 		
 		public DataScope()
 		{
@@ -753,7 +757,7 @@ namespace lornevia.data
 			
 			public class SOPInstanceReference
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = Dicom.SOPInstanceReference;
 				public const int referencedSopInstanceUid = 0x00081155;
 				public const int referencedSopClassUid = 0x00081150;
 				public const int referencedFrameNumber = 0x00081160;

@@ -36,7 +36,10 @@ public partial class DataViewActor : DataView, Actor, Portal
     public const string MATCHER = "#MatcherPort";
 
     // service port interface conformance declarations (for all instances)
-    public static readonly Port.Definition[] CONFORMANCE;
+    public static readonly Port.Definition[] CONFORMANCE = new Port.Definition[] {
+      new Port.Definition(SCOPE, false, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSource)) }),
+      new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+      new Port.Definition(MATCHER, false, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(Matcher)) }) };
 
     private readonly PortalImpl portal;
 
@@ -278,7 +281,7 @@ public partial class DataViewActor : DataView, Actor, Portal
         public const int dimensionSequence = 537350312;
 
     public class Dimension
-      { public static readonly string Name;
+      { public static readonly string Name = Dicom.Dimension;
         public const int sortingTag = 537350313;
         public const int sortingTagName = 537350319;
         public const int sortingIndex = 537350314;
@@ -592,7 +595,7 @@ this.actor.reconfigure(); this.actor.endUpdate(); }
         public void connected(lornevia.core.Pin pin) 
           { DataSet model = (DataSet) pin.wire();
             this.actor.modelSentry.setDataSet(model);
-            this.actor.modelSentry.relay(null);
+            this.actor.modelSentry.relay((lornevia.data.model.StateChangeEvent) null);
           }
         /// <summary>
         /// Disconnecting notifies the model sink directly with a null event, since the sentry no
