@@ -4,12 +4,10 @@ namespace lornevia.data
     using java.util;
     using com.ms.vjsharp.lang;
     using lornevia.core;
-    using DataSource = lornevia.data.DataSource;
     using Logger = lornevia.util.Logger;
     using DataNode = lornevia.data.model.DataNode;
     using DataSentry = lornevia.data.model.DataSentry;
     using DataSet = lornevia.data.model.DataSet;
-    using DataSetImpl = lornevia.data.model.DataSetImpl;
     using DataDomainSentry = lornevia.data.model.DataDomainSentry;
     using Qualifier = lornevia.data.model.DataDomainSentry.Qualifier;
     using StateChangeEvent = lornevia.data.model.StateChangeEvent;
@@ -88,7 +86,19 @@ namespace lornevia.data
         }
         public const System.String MODEL = "#ModelPort";
         public const System.String DATA = "#DataPort";
-        static private readonly DataSet _template;
+        static private readonly DataSet _template = createTemplate();
+
+        /// <summary>
+        /// The standard indexer model: blank points filled, no offset, and the standard trail.
+        /// </summary>
+        private static DataSet createTemplate()
+        {
+            DataSet template = ContextBroker.infospace().createDataSet(Config.Element);
+            template.setAt(Model.blank, 0, Model.BlankPolicy.fill);
+            template.setAt(Model.offset, 0, 0);
+            template.add(Model.trail, Trail.Model.template());
+            return template;
+        }
 
         public DataSentry sentry;
         public TrailService trail;
@@ -98,7 +108,7 @@ namespace lornevia.data
         public int trimUpper;
         public int trimLower;
         public DataPoint[] points;
-        public static DataPoint[] empty;
+        public static DataPoint[] empty = new DataPoint[0];
         private DataSource.ChangeListener onDataViewChanged;
         public readonly Context context;
         private int total;

@@ -56,6 +56,24 @@ namespace lornevia.data
 			this.hashcode = hash();
 		}
 		
+		/// <summary> Constructs reference from its text form, "uid" for the instance or
+		/// "uid@frame" for one of its frames; a null or empty text gives the invalid reference.</summary>
+		public SopReference(System.String reference)
+		{
+			int at = (reference == null) ? -1 : reference.IndexOf('@');
+			if (reference == null || reference.Length == 0 || at == 0)
+			{
+				sopInstance = SopReference.InvalidSopInstanceUid;
+				frame = SopReference.InvalidFrameNumber;
+			}
+			else
+			{
+				sopInstance = (at < 0) ? reference : reference.Substring(0, at);
+				frame = (at < 0) ? 0 : java.lang.Integer.parseInt(reference.Substring(at + 1));
+			}
+			this.hashcode = hash();
+		}
+		
 		/// <summary> Constructs reference with the given parameters.</summary>
 		public SopReference(System.String sopInstance, System.Int32 frame)
 		{

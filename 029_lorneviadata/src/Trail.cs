@@ -96,7 +96,26 @@ namespace lornevia.data
             public const System.Int32 path = 0x40075114;
 
             /// <summary> Standard path description.</summary>
-            public static readonly DataSet trailTemplate;
+            public static readonly DataSet trailTemplate = createTemplate();
+
+            /// <summary>
+            /// The standard path description: one path running the whole first dimension, step 1,
+            /// clipped at its boundary, and no rounding of the point count.
+            /// </summary>
+            private static DataSet createTemplate()
+            {
+                lornevia.data.model.Infospace infospace = lornevia.core.ContextBroker.infospace();
+                DataSet template = infospace.createDataSet(Name);
+                template.setAt(rounding, 0, 1);
+                DataSet standard = infospace.createDataSet(Path.Name);
+                standard.setAt(Path.start, 0, 0);
+                standard.setAt(Path.free, 0, 0);
+                standard.setAt(Path.span, 0, System.Int32.MaxValue);
+                standard.setAt(Path.step, 0, 1);
+                standard.setAt(Path.boundary, 0, Path.BoundaryPolicy.clip);
+                template.add(path, standard);
+                return template;
+            }
 
             public static DataSet template()
             {
@@ -149,7 +168,7 @@ namespace lornevia.data
         {
             /// <summary> Unique infoset type identifier tag.</summary>
             public const System.String prefix = "trail";
-            public static lornevia.data.model.Infoset instance;
+            public static lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
             public static java.lang.Class klass()
             {
                 return java.lang.Class.FromType(typeof(Trail.Infoset));

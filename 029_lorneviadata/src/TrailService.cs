@@ -1,4 +1,5 @@
 using DataNode = lornevia.data.model.DataNode;
+using DataSet = lornevia.data.model.DataSet;
 namespace lornevia.data
 {
 	/// <summary> A TrailTravelliner class or "objects" use the TrailService interface to "trail" or
