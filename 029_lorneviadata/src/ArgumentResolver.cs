@@ -24,9 +24,9 @@ namespace lornevia.data {
 
 		public readonly string attribute;
 
-		private static DataEntity.TraverseHandler traverseHandler;
+		private static DataEntity.TraverseHandler traverseHandler = new DefinitionHandler();
 
-		private static ArrayList _warnonce;
+		private static ArrayList _warnonce = new ArrayList();
 
 		/// <summary>
 		/// Resolves the attribute once at construction. When no candidate holds it, dad stays null
