@@ -46,18 +46,18 @@ namespace lornevia.data.dicom
 
 		/// <summary>
 		/// A fixed set of content encryption choices; the private constructor keeps the set closed
-		/// to the static instances.
+		/// to the static instances. Each id is the cipher's OpenSSL object number (NID).
 		/// </summary>
 		public class ContentEncryptionAlgorithm
 		{
 
-			public readonly static DcmSecurityContext.ContentEncryptionAlgorithm Triple_DES_CBC;
+			public readonly static DcmSecurityContext.ContentEncryptionAlgorithm Triple_DES_CBC = new ContentEncryptionAlgorithm(44);
 
-			public readonly static DcmSecurityContext.ContentEncryptionAlgorithm AES_128_CBC;
+			public readonly static DcmSecurityContext.ContentEncryptionAlgorithm AES_128_CBC = new ContentEncryptionAlgorithm(419);
 
-			public readonly static DcmSecurityContext.ContentEncryptionAlgorithm AES_192_CBC;
+			public readonly static DcmSecurityContext.ContentEncryptionAlgorithm AES_192_CBC = new ContentEncryptionAlgorithm(423);
 
-			public readonly static DcmSecurityContext.ContentEncryptionAlgorithm AES_256_CBC;
+			public readonly static DcmSecurityContext.ContentEncryptionAlgorithm AES_256_CBC = new ContentEncryptionAlgorithm(427);
 
 			private ContentEncryptionAlgorithm(int id)
 			{

@@ -144,7 +144,7 @@ namespace lornevia.data.dicom.codec
 			return expended;
 		}
 
-		private static Logger logger;
+		private static Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(DicomAsyncDecoder)));
 
 		private readonly DcmChannelReader.Adapter adapter;
 

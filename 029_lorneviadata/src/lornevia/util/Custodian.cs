@@ -213,7 +213,7 @@ namespace lornevia.util
             }
         }
         /// <summary> the static logger of lornevia.util.Custodian</summary>
-        private static readonly Logger logger;
+        private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(Custodian)));
         private static bool isDebug() {
             // Logging is enabled only when trace equals the level exactly, so debug and info
             // messages are never on together.
@@ -223,7 +223,7 @@ namespace lornevia.util
             return Custodian.trace == (Logger.Level.INFO.intValue());
         }
         
-        private static int trace;
+        private static int trace = (logger.getLevel() == null) ? 0 : logger.getLevel().intValue();
         //<summary>The execution period.</summary>
         private int interval;
         private readonly Timer timer;

@@ -114,7 +114,7 @@ namespace lornevia.util
 		private const int PROPERTY_LIST = 1074221063;
 		private const int PROPERTY_NAME = 1074221056;
 		
-		private static readonly Logger logger;
+		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(PropertyModelSync)));
 		private DataSet model = null;
 		private readonly HashMap sentries;
 		
