@@ -6,6 +6,7 @@ namespace lornevia.application.fdm
 	using java.awt;
 	using java.util;
 	using java.lang;
+	using System = global::System;
 	using System.Collections.Generic;
 	public class MeasurementData
 	{

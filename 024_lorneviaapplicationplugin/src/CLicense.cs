@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using com.ms.vjsharp.lang;
 using com.ms.vjsharp.util;
-using com.ms.vjsharp.io;
 
 using lornevia;
 using lornevia.data;

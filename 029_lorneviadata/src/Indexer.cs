@@ -17,6 +17,7 @@ namespace lornevia.data
     using Context = lornevia.data.model.Context;
     using java.io;
     using java.lang;
+    using System = global::System;
     
     public partial class Indexer : PointIndexer, Actor
     {

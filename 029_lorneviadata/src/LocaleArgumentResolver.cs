@@ -11,6 +11,7 @@ namespace lornevia.data
     using Platform = lornevia.util.Platform;
     using java.io;
     using java.lang;
+    using System = global::System;
     using java.util;
     
     public partial class LocaleArgumentResolver : ArgumentResolver

@@ -7,6 +7,7 @@ namespace lornevia.data
     using DataNode = lornevia.data.model.DataNode;
     using java.io;
     using java.lang;
+    using System = global::System;
     
     /// <summary>
     /// Forwards presentation requests to a handler that must be a PresentationMapHandler; any other

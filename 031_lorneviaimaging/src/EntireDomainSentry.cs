@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using lornevia.toolkit;
 using lornevia.data;
 using lornevia.data.model;
-using com.ms.lang;
-using com.ms.util;
 namespace lornevia.imaging
 {
 	/// <summary>

@@ -1,8 +1,6 @@
 using lornevia.toolkit;
 using lornevia.data;
 using lornevia.data.model;
-using com.ms.lang;
-using com.ms.util;
 namespace lornevia.imaging
 {
 	/// <summary>

@@ -2,6 +2,7 @@ namespace lornevia.imaging
 {
     using System;
     using java.lang;
+    using System = global::System;
     using java.nio;
     using lornevia.core;
     using lornevia.data;

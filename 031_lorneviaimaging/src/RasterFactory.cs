@@ -6,7 +6,6 @@ namespace lornevia.imaging
 	using ImagingConnection = lornevia.toolkit.imaging.ImagingConnection;
 	using System.Runtime.CompilerServices;
 	using Synchronized = System.Runtime.CompilerServices.MethodImplOptions;
-	using Reference = java.lang.@ref.Reference;
 	using WeakReference = java.lang.@ref.WeakReference;
 	using Hashtable = java.util.Hashtable;
 	using Proxy = lornevia.toolkit.Proxy;

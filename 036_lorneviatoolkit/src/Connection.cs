@@ -8,6 +8,7 @@ namespace lornevia.toolkit{
 	using com.ms.vjsharp.lang;
 
 	using java.lang;
+	using System = global::System;
 	using java.util;
     using lornevia.util;
     using lornevia.toolkit.licensing;

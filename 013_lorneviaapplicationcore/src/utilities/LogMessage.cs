@@ -2,6 +2,7 @@ namespace lornevia.application.core.utilities
 {
 	using System;
 	using java.lang;
+	using System = global::System;
 	using java.util;
 	using lornevia.util;
 	

@@ -5,6 +5,7 @@ namespace lornevia.application.core.utilities
     using System.Windows.Forms;
     using System.Drawing;
     using java.lang;
+    using System = global::System;
     using java.util;
     using lornevia.application.core.exceptions;
     using lornevia.core;

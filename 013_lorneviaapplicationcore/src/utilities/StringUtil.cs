@@ -3,6 +3,7 @@ namespace lornevia.application.core.utilities
 	using System;
 
     using java.lang;
+    using System = global::System;
     using lornevia.util;
     
 	/// <summary>

@@ -3,6 +3,7 @@ namespace lornevia.application.core.utilities
     using System;
     using System.Windows.Forms;
     using java.lang;
+    using System = global::System;
     using lornevia.util;
 
 	public class SystemInfo : SystemInfoBase

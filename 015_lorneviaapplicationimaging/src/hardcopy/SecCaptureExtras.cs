@@ -7,6 +7,7 @@ namespace lornevia.application.imaging.hardcopy
 	using lornevia.util;
 	using System.Resources;
 	using java.lang;
+	using System = global::System;
     using lornevia.application.core.interfaces;
     using lornevia.application.core.utilities;
     using lornevia.c4.services;

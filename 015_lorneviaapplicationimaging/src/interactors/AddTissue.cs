@@ -3,6 +3,7 @@ namespace lornevia.application.imaging.interactors
 	using System;
 	using com.ms.vjsharp;
 	using java.lang;
+	using System = global::System;
     using lornevia.application.core.interfaces;
     using lornevia.application.core.utilities;
     using lornevia.core;

@@ -1,6 +1,4 @@
 namespace lornevia.application.imaging.interactors {
-    using com.ms.com;
-    using com.ms.win32;
     using lornevia.core;
     using lornevia.data;
     using lornevia.data.model;

@@ -1,6 +1,4 @@
 namespace lornevia.application.imaging.interactors {
-    using com.ms.com;
-    using com.ms.win32;
     using lornevia.data;
     using lornevia.imaging.viewer;
     using lornevia.imaging.viewer.events;

@@ -1,5 +1,6 @@
 namespace lornevia.application.mirror.imaging.interactors {
     using lornevia.application.core.interfaces;
+    using com.ms.vjsharp.cor;
     using lornevia.application.core.utilities;
     using lornevia.core;
     using lornevia.data.model;

@@ -6,6 +6,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
     using System.Linq;
     using System.Windows.Forms;
     using java.lang;
+    using System = global::System;
     using java.util;
     using lornevia.application.core.exceptions;
     using lornevia.application.core.interfaces;

@@ -4,7 +4,6 @@ using com.ms.vjsharp.lang;
 using com.ms.vjsharp.cor;
 using System.Drawing.Printing;
 
-using com.ms.vjsharp.awt;
 
 using java.util;
 using lornevia.core;

@@ -1,6 +1,5 @@
 using System;
 
-using com.ms.com;
 
 using lornevia.core.util.collection;
 

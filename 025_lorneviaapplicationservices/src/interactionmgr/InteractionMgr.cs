@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 
-using com.ms.com;
-using com.ms.win32;
 
 using lornevia.core.error;
 

@@ -1,10 +1,5 @@
 using System;
 
-using com.ms.com;
-using com.ms.win32;
-using com.ms.wfc.app;
-using com.ms.wfc.core;
-using com.ms.wfc.ui;
 
 using lornevia.core.error;
 using lornevia.core.util.collection;

@@ -1,5 +1,4 @@
 using System;
-using com.ms.com;
 using java.lang;
 using java.util;
 using lornevia.core.util.collection;

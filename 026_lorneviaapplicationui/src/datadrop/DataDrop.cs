@@ -14,6 +14,7 @@ namespace lornevia.application.ui.datadrop
 	using lornevia.application.data;
 	using com.ms.vjsharp.lang;
 	using java.lang;
+	using System = global::System;
 
 	[JavaInterface]
 	public interface DataDrop {

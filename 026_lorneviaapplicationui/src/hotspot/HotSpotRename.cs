@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using com.ms.lang;
 using com.ms.vjsharp.lang;
 using java.lang;
 using lornevia.application.ui;

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.events;
-using com.ms.lang;
 using com.ms.vjsharp.lang;
 using com.ms.vjsharp.cor;
 

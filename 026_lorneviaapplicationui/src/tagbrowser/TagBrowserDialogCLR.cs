@@ -6,6 +6,7 @@ namespace lornevia.application.ui.tagbrowser
 
 	using com.ms.vjsharp.lang;
 	using java.lang;
+	using System = global::System;
 
 	using lornevia.core;
 	using lornevia.data.dicom;

@@ -1,6 +1,7 @@
 namespace lornevia.c4.utilities
 {
 	using java.lang;
+	using System = global::System;
 	using java.net;
 	using java.util;
 	using lornevia.c4;

@@ -2,6 +2,7 @@ namespace lornevia.toolkit
 {
 	using System;
 	using java.lang;
+	using System = global::System;
 	using java.nio;
 	using lornevia.util.Platform;
 	public class ReadBuffer : Disposable

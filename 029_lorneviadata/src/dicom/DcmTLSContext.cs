@@ -6,7 +6,7 @@ namespace lornevia.data.dicom
 	using FileNotFoundException = java.io.FileNotFoundException;
 	using Integer = java.lang.Integer;
 	using StringImpl = com.ms.vjsharp.lang.StringImpl;
-	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptions;
+	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptionsAttribute;
 
 	/// <summary>
 	/// Holds one client and one server TLS context handle, both built from the same settings. A

@@ -398,7 +398,7 @@ namespace lornevia.data.dicom
 			{
 				System.Object tempObject;
 				tempObject = base.MemberwiseClone();
-				java.lang.Object o = (java.lang.Object)tempObject;
+				System.Object o = tempObject;
 				VB.ObjectImpl.clone((System.Object) o);
 				return o;
 			}
@@ -455,7 +455,7 @@ namespace lornevia.data.dicom
                 {
 					System.Object tempObject;
 					tempObject = base.MemberwiseClone();
-					java.lang.Object o = (java.lang.Object)tempObject;
+					System.Object o = tempObject;
 					VB.ObjectImpl.clone((System.Object) o);
 					return o;
 				}

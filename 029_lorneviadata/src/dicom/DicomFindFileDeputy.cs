@@ -1,9 +1,9 @@
 namespace lornevia.data.dicom
 {
 	using AbstractEventDeputy = lornevia.util.AbstractEventDeputy;
-	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfaces;
+	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfacesAttribute;
 	using ObjectImpl = com.ms.vjsharp.lang.ObjectImpl;
-	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptions;
+	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptionsAttribute;
 
 	/// <summary>
 	/// Passes found-file events to the DicomFindFileHandler given at construction and returns the

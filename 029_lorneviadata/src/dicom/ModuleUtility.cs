@@ -6,7 +6,7 @@ namespace lornevia.data.dicom
 	using DataSet = lornevia.data.model.DataSet;
 	using ModuleAttributeDefinition = lornevia.data.model.ModuleAttributeDefinition;
 	using ModuleDefinition = lornevia.data.model.ModuleDefinition;
-	using JavaFlags = com.ms.vjsharp.cor.JavaFlags;
+	using JavaFlags = com.ms.vjsharp.cor.JavaFlagsAttribute;
 	using ObjectImpl = com.ms.vjsharp.lang.ObjectImpl;
 	using Iterator = java.util.Iterator;
 

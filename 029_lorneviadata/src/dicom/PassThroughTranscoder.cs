@@ -2,8 +2,8 @@ namespace lornevia.data.dicom
 {
 	using DataTransformer = lornevia.data.DataTransformer;
 	using AtomicUpdateable = lornevia.util.AtomicUpdateable;
-	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfaces;
-	using JavaFlags = com.ms.vjsharp.cor.JavaFlags;
+	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfacesAttribute;
+	using JavaFlags = com.ms.vjsharp.cor.JavaFlagsAttribute;
 	using ObjectImpl = com.ms.vjsharp.lang.ObjectImpl;
 	using IllegalStateException = java.lang.IllegalStateException;
 

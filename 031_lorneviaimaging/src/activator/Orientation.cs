@@ -1,6 +1,7 @@
 namespace lornevia.imaging.activator {
 
     using java.lang;
+    using System = global::System;
 
     using lornevia.core;
     using lornevia.data.dicom;

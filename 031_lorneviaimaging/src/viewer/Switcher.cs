@@ -9,6 +9,7 @@ namespace lornevia.imaging.viewer
     using lornevia.toolkit.utility;
     using lornevia.util;
     using java.lang;
+    using System = global::System;
     using java.util;
     using java.awt.geom;
     using com.ms.vjsharp.lang;

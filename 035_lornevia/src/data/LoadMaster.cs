@@ -1,6 +1,7 @@
 namespace lornevia.data {
     using System;
     using java.lang;
+    using System = global::System;
     using java.util;
     using com.ms.vjsharp.lang;
     using lornevia.data.dicom;

@@ -1,11 +1,7 @@
 using com.ms.vjsharp;
 using com.ms.vjsharp.cor;
-using com.ms.vjsharp.io;
 using com.ms.vjsharp.lang;
-using com.ms.vjsharp.reflect;
-using com.ms.vjsharp.security;
 using com.ms.vjsharp.util;
-using com.ms.win32;
 
 namespace lornevia.util
 {

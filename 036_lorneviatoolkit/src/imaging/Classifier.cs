@@ -1,4 +1,3 @@
-using com.ms.win32;
 using lornevia.toolkit.logging;
 
 namespace lornevia.toolkit.imaging

@@ -8,6 +8,7 @@ namespace lornevia.toolkit.imaging
 	using java.awt;
 	using java.awt.image;
 	using java.lang;
+	using System = global::System;
 	using java.util;
 	using com.ms.vjsharp.cor;
 	using lornevia.toolkit.utility;

@@ -1,6 +1,7 @@
 #region Using directives
 
 using System;
+using com.ms.vjsharp.lang;
 
 using lornevia.toolkit;
 using lornevia.toolkit.format;

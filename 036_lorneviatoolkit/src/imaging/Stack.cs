@@ -1,8 +1,6 @@
 using java.io;
 using java.lang;
 using lornevia.toolkit.utility;
-using com.ms.lang;
-using com.ms.win32;
 using lornevia.toolkit.imaging;
 
 namespace lornevia.toolkit.imaging

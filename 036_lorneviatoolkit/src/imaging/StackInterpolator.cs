@@ -4,8 +4,6 @@ using java.util;
 using java.awt.peer;
 using java.awt.image;
 using lornevia.toolkit.utility;
-using com.ms.lang;
-using com.ms.win32;
 using lornevia.toolkit.imaging;
 
 namespace lornevia.toolkit.imaging

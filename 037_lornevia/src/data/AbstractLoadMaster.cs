@@ -3,6 +3,7 @@ namespace lornevia.data
 	
 	using java.util;
 	using java.lang;
+	using System = global::System;
 	using lornevia.data.model;
 	using imaging = lornevia.imaging;
 	using com.ms.vjsharp.lang;

@@ -5,8 +5,6 @@
 // Disable CLS-compliance warnings since they're totally useless
 #pragma warning disable 3021
 
-using com.ms.@internal;
-using com.ms.lang;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using java.io;

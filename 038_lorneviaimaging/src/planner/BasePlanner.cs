@@ -5,6 +5,7 @@ namespace lornevia.imaging.planner {
     using lornevia.data.model;
     using com.ms.vjsharp.lang;
     using java.lang;
+    using System = global::System;
     using java.util;
     using Vector = lornevia.toolkit.utility.Vector;
     

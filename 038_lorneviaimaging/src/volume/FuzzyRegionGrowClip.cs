@@ -2,6 +2,7 @@ namespace lornevia.imaging.volume {
     using System;
     using System.ComponentModel;
     using java.lang;
+    using System = global::System;
     using java.util;
     using com.ms.vjsharp.cor;
     using com.ms.vjsharp.lang;

@@ -5,6 +5,7 @@ using com.ms.vjsharp.lang;
 namespace java.net
 {
 	using java.lang;
+	using System = global::System;
 	/// <summary> jdk 1.4 class not available in .net
 	/// </summary>
 	public class URI:System.Uri

@@ -4,6 +4,7 @@ namespace lornevia.data.model
 
 	using java.util;
 	using java.lang;
+	using System = global::System;
 
 	using lornevia.util;
 	

@@ -3,6 +3,7 @@ namespace lornevia.toolkit.licensing {
     using System.Runtime.InteropServices;
 
     using java.lang;
+    using System = global::System;
     using java.lang.@ref;
     using java.util;
 

@@ -2,6 +2,7 @@ namespace lornevia.toolkit.utility
 {
 	using System;
 	using java.lang;
+	using System = global::System;
 	using lornevia.toolkit;
 	/// Matrix 3D for Frame meaning.<br>
 	/// Contents:<br>

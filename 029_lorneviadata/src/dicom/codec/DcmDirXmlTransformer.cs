@@ -13,9 +13,9 @@ namespace lornevia.data.dicom.codec
 	using IOException = java.io.IOException;
 	using FileNotFoundException = java.io.FileNotFoundException;
 	using Writer = java.io.Writer;
-	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfaces;
-	using JavaFlags = com.ms.vjsharp.cor.JavaFlags;
-	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptions;
+	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfacesAttribute;
+	using JavaFlags = com.ms.vjsharp.cor.JavaFlagsAttribute;
+	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptionsAttribute;
 
 	/// <summary>
 	/// Receives directory records from the directory reader and writes them as nested XML. Each

@@ -13,9 +13,9 @@ namespace lornevia.data.dicom.codec
 	using ByteOrder = java.nio.ByteOrder;
 	using ReadableByteChannel = java.nio.channels.ReadableByteChannel;
 	using WritableByteChannel = java.nio.channels.WritableByteChannel;
-	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfaces;
-	using JavaFlags = com.ms.vjsharp.cor.JavaFlags;
-	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptions;
+	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfacesAttribute;
+	using JavaFlags = com.ms.vjsharp.cor.JavaFlagsAttribute;
+	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptionsAttribute;
 
 	/// <summary>
 	/// Decoder that forwards every call to a DcmChannelTransformer. The adapter supplies both the

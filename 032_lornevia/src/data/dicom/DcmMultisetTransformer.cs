@@ -11,10 +11,10 @@ namespace lornevia.data.dicom
 	using ArrayList = java.util.ArrayList;
 	using AtomicUpdateable = lornevia.util.AtomicUpdateable;
 	using InnerAttribute = com.ms.vjsharp.cor.InnerAttribute;
-	using JavaFlags = com.ms.vjsharp.cor.JavaFlags;
-	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfaces;
-	using JavaInterface = com.ms.vjsharp.cor.JavaInterface;
-	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptions;
+	using JavaFlags = com.ms.vjsharp.cor.JavaFlagsAttribute;
+	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfacesAttribute;
+	using JavaInterface = com.ms.vjsharp.cor.JavaInterfaceAttribute;
+	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptionsAttribute;
 	/// <summary> Flattens a dataset structure to an attribute set structure.
 	/// Multiple sequences are allowed.
 	/// </summary>

@@ -2,6 +2,7 @@ namespace lornevia.net.client
 {
 	using java.io;
 	using java.lang;
+	using System = global::System;
 	using java.text;
 	using java.util;
 	

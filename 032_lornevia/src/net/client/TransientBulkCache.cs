@@ -1,6 +1,7 @@
 namespace lornevia.net.client
 {
 	using java.lang;
+	using System = global::System;
 	using java.util;
 
 	using com.ms.vjsharp.lang;

@@ -3,6 +3,7 @@ namespace lornevia.net.util
     using System;
     using com.ms.vjsharp.lang;
     using java.lang;
+    using System = global::System;
     using java.io;
     using java.net;
     using java.nio;

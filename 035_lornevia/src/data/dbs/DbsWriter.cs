@@ -2,7 +2,6 @@ namespace lornevia.data.dbs
 {
     using System;
     using System.Runtime.CompilerServices;
-    using com.ms.lang;
     using java.io;
     using java.lang;
     using java.util;

@@ -4,6 +4,7 @@ namespace lornevia.data.dicom
 	using java.io;
 	using java.util;
 	using java.lang;
+	using System = global::System;
 	
 	
 	/// <summary> DICOM File storage provider.

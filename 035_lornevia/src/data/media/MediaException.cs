@@ -1,5 +1,6 @@
 namespace lornevia.data.media {
     using java.lang;
+    using System = global::System;
     using com.ms.vjsharp.lang;
     
     

@@ -1,6 +1,7 @@
 namespace lornevia.data.model {
     using java.io;
     using java.lang;
+    using System = global::System;
     using java.text;
     using java.util;
     using com.ms.vjsharp.lang;

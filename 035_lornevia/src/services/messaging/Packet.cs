@@ -1,6 +1,7 @@
 namespace lornevia.services.messaging
 {
     using System;
+    using com.ms.vjsharp.cor;
     using lornevia.util;
     using lornevia.xml;
     using lornevia.data.model;

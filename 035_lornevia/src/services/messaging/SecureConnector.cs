@@ -1,6 +1,7 @@
 namespace lornevia.services.messaging
 {
     using java.rmi;
+    using com.ms.vjsharp.cor;
     using java.net;
     using java.security;
     using lornevia.data.model;

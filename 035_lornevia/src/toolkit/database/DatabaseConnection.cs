@@ -4,6 +4,7 @@ namespace lornevia.toolkit.database
 	using lornevia.util;
 	using java.io;
 	using java.lang;
+	using System = global::System;
 	using java.util;
 	using lornevia.core;
 	using lornevia.toolkit;

@@ -6,6 +6,7 @@ namespace lornevia.imaging.hardcopy
 	using System.ComponentModel;
 	using System.Runtime.CompilerServices;
 	using java.lang;
+	using System = global::System;
 	using lornevia.core;
 	using lornevia.data;
 	using lornevia.data.dicom;

@@ -3,9 +3,9 @@ namespace lornevia.imaging.hardcopy
 	using System;
 	using com.ms.vjsharp.lang;
 	using com.ms.vjsharp.cor;
-	using com.ms.vjsharp.downlevel;
 	using com.ms.vjsharp.util;
 	using java.lang;
+	using System = global::System;
 	using java.util;
 	using lornevia.core;
 	using lornevia.imaging.protocol;

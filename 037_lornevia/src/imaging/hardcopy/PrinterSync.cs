@@ -3,7 +3,6 @@ namespace lornevia.imaging.hardcopy
 	using System;
 	using com.ms.vjsharp.lang;
 	using com.ms.vjsharp.cor;
-	using com.ms.vjsharp.downlevel;
 	using java.awt;
 	using java.lang;
 	using java.util;

@@ -2,7 +2,6 @@ using System;
 using java.lang;
 using java.util;
 using com.ms.vjsharp.lang;
-using ResourceManager = com.ms.util.ResourceManager;
 
 using lornevia.core;
 using lornevia.core.value;

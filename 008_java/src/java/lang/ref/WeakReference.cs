@@ -5,6 +5,7 @@ using com.ms.vjsharp.lang;
 
 namespace java.lang.@ref
 {
+    using System = global::System;
 	
 	/// <summary>
 	/// A Java weak reference backed by System.WeakReference. Once no strong references remain, the

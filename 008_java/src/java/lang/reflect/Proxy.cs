@@ -9,6 +9,7 @@ using java.io;
 
 namespace java.lang.reflect
 {
+    using System = global::System;
 	
 	/// <summary>
 	/// Base class for runtime-generated proxy types. Each generated type derives from it,

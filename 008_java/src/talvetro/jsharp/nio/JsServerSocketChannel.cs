@@ -7,6 +7,7 @@ namespace talvetro.jsharp.nio {
 
 	using java.io;
 	using java.lang;
+	using System = global::System;
 	using java.net;
 	using java.nio.channels;
 	using java.nio.channels.spi;

@@ -8,6 +8,7 @@ namespace talvetro.jsharp.nio {
 
 	using java.io;
 	using java.lang;
+	using System = global::System;
 	using java.net;
 	using java.nio;
 	using java.nio.channels;

@@ -1,5 +1,6 @@
 namespace java.lang.reflect
 {
+    using System = global::System;
 
 	/// <summary> InvocationHandler is the interface implemented by the <i>invocation
 	/// handler</i> of a proxy instance.

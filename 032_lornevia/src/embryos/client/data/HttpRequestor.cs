@@ -22,10 +22,10 @@ namespace lornevia.embryos.client.data
 	using Locale=java.util.Locale;
 	using URL=java.net.URL;
 	using InnerAttribute = com.ms.vjsharp.cor.InnerAttribute;
-	using JavaFlags = com.ms.vjsharp.cor.JavaFlags;
-	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfaces;
-	using JavaInterface = com.ms.vjsharp.cor.JavaInterface;
-	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptions;
+	using JavaFlags = com.ms.vjsharp.cor.JavaFlagsAttribute;
+	using JavaInterfaces = com.ms.vjsharp.cor.JavaInterfacesAttribute;
+	using JavaInterface = com.ms.vjsharp.cor.JavaInterfaceAttribute;
+	using JavaThrownExceptions = com.ms.vjsharp.cor.JavaThrownExceptionsAttribute;
 
 	public class HttpRequestor:HttpServlet
 	{

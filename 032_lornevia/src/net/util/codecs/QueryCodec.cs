@@ -1,6 +1,6 @@
 namespace lornevia.net.util.codecs
 {
-	using JavaInterface = com.ms.vjsharp.cor.JavaInterface;
+	using JavaInterface = com.ms.vjsharp.cor.JavaInterfaceAttribute;
     using java.util;
 	
 	/// <summary> Common interface for all query codecs.

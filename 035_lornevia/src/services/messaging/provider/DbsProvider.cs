@@ -1,6 +1,7 @@
 namespace lornevia.services.messaging.provider
 {
     using System;
+    using com.ms.vjsharp.cor;
     using java.lang;
     using lornevia.data.dbs;
     using lornevia.data.model;

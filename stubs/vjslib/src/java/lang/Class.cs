@@ -2,9 +2,9 @@
 // packages and '$' before a nested class; .NET uses '+'.
 namespace java.lang
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Reflection;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Reflection;
 
     public sealed class Class
     {
@@ -62,7 +62,7 @@ namespace java.lang
             {
                 assembly = Assembly.Load(assemblyName);
             }
-            catch (System.Exception e)
+            catch (global::System.Exception e)
             {
                 throw new ClassNotFoundException(name, e);
             }
@@ -126,6 +126,139 @@ namespace java.lang
         public Class getSuperclass()
         {
             return FromType(type.BaseType);
+        }
+
+        /// <summary>J# lets a .NET Type stand where a Class is expected.</summary>
+        public static implicit operator Class(Type type)
+        {
+            return FromType(type);
+        }
+
+        public bool isPrimitive()
+        {
+            return type.IsPrimitive || type == typeof(void);
+        }
+
+        public int getModifiers()
+        {
+            return java.lang.reflect.Modifier.of(type);
+        }
+
+        /// <summary>The interfaces the class (or interface) itself names, not those it inherits.</summary>
+        public Class[] getInterfaces()
+        {
+            Type[] all = type.GetInterfaces();
+            List<Class> direct = new List<Class>();
+            foreach (Type candidate in all)
+            {
+                if (type.BaseType != null && candidate.IsAssignableFrom(type.BaseType))
+                {
+                    continue;
+                }
+                bool inherited = false;
+                foreach (Type other in all)
+                {
+                    if (other != candidate && candidate.IsAssignableFrom(other))
+                    {
+                        inherited = true;
+                        break;
+                    }
+                }
+                if (!inherited)
+                {
+                    direct.Add(FromType(candidate));
+                }
+            }
+            return direct.ToArray();
+        }
+
+        /// <summary>The public methods, those it inherits too (an interface's own and its super-interfaces').</summary>
+        public java.lang.reflect.Method[] getMethods()
+        {
+            List<java.lang.reflect.Method> methods = new List<java.lang.reflect.Method>();
+            List<Type> types = new List<Type>();
+            types.Add(type);
+            if (type.IsInterface)
+            {
+                types.AddRange(type.GetInterfaces());
+            }
+            foreach (Type t in types)
+            {
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+                {
+                    if (!m.IsSpecialName)
+                    {
+                        methods.Add(new java.lang.reflect.Method(m));
+                    }
+                }
+            }
+            return methods.ToArray();
+        }
+
+        /// <summary>The public method of that name whose parameter types are exactly those given.</summary>
+        public java.lang.reflect.Method getMethod(string name, Class[] parameterTypes)
+        {
+            Type[] types = toTypes(parameterTypes);
+            foreach (java.lang.reflect.Method m in getMethods())
+            {
+                if (m.getName() == name && sameTypes(m.getParameterTypes(), types))
+                {
+                    return m;
+                }
+            }
+            throw new NoSuchMethodException(getName() + "." + name);
+        }
+
+        public java.lang.reflect.Constructor[] getConstructors()
+        {
+            ConstructorInfo[] infos = type.GetConstructors(BindingFlags.Public | BindingFlags.Instance);
+            java.lang.reflect.Constructor[] result = new java.lang.reflect.Constructor[infos.Length];
+            for (int i = 0; i < infos.Length; i++)
+            {
+                result[i] = new java.lang.reflect.Constructor(infos[i]);
+            }
+            return result;
+        }
+
+        /// <summary>The public constructor whose parameter types are exactly those given.</summary>
+        public java.lang.reflect.Constructor getConstructor(Class[] parameterTypes)
+        {
+            ConstructorInfo info = type.GetConstructor(BindingFlags.Public | BindingFlags.Instance, null, toTypes(parameterTypes), null);
+            if (info == null)
+            {
+                throw new NoSuchMethodException(getName() + ".<init>");
+            }
+            return new java.lang.reflect.Constructor(info);
+        }
+
+        private static Type[] toTypes(Class[] classes)
+        {
+            if (classes == null)
+            {
+                return Type.EmptyTypes;
+            }
+            Type[] types = new Type[classes.Length];
+            for (int i = 0; i < classes.Length; i++)
+            {
+                types[i] = classes[i].type;
+            }
+            return types;
+        }
+
+        private static bool sameTypes(Class[] classes, Type[] types)
+        {
+            if (classes.Length != types.Length)
+            {
+                return false;
+            }
+            for (int i = 0; i < classes.Length; i++)
+            {
+                if (classes[i].type != types[i])
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         public object newInstance()

@@ -11,11 +11,11 @@ namespace java.lang
         {
         }
 
-        public Exception(string message, System.Exception cause) : base(message, cause)
+        public Exception(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public Exception(System.Exception cause) : base(cause)
+        public Exception(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -30,11 +30,11 @@ namespace java.lang
         {
         }
 
-        public RuntimeException(string message, System.Exception cause) : base(message, cause)
+        public RuntimeException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public RuntimeException(System.Exception cause) : base(cause)
+        public RuntimeException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -49,11 +49,11 @@ namespace java.lang
         {
         }
 
-        public Error(string message, System.Exception cause) : base(message, cause)
+        public Error(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public Error(System.Exception cause) : base(cause)
+        public Error(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -68,11 +68,11 @@ namespace java.lang
         {
         }
 
-        public ArithmeticException(string message, System.Exception cause) : base(message, cause)
+        public ArithmeticException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public ArithmeticException(System.Exception cause) : base(cause)
+        public ArithmeticException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -87,11 +87,11 @@ namespace java.lang
         {
         }
 
-        public IndexOutOfBoundsException(string message, System.Exception cause) : base(message, cause)
+        public IndexOutOfBoundsException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public IndexOutOfBoundsException(System.Exception cause) : base(cause)
+        public IndexOutOfBoundsException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -106,11 +106,11 @@ namespace java.lang
         {
         }
 
-        public ArrayIndexOutOfBoundsException(string message, System.Exception cause) : base(message, cause)
+        public ArrayIndexOutOfBoundsException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public ArrayIndexOutOfBoundsException(System.Exception cause) : base(cause)
+        public ArrayIndexOutOfBoundsException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -125,11 +125,11 @@ namespace java.lang
         {
         }
 
-        public StringIndexOutOfBoundsException(string message, System.Exception cause) : base(message, cause)
+        public StringIndexOutOfBoundsException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public StringIndexOutOfBoundsException(System.Exception cause) : base(cause)
+        public StringIndexOutOfBoundsException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -144,11 +144,11 @@ namespace java.lang
         {
         }
 
-        public ArrayStoreException(string message, System.Exception cause) : base(message, cause)
+        public ArrayStoreException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public ArrayStoreException(System.Exception cause) : base(cause)
+        public ArrayStoreException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -163,11 +163,11 @@ namespace java.lang
         {
         }
 
-        public ClassCastException(string message, System.Exception cause) : base(message, cause)
+        public ClassCastException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public ClassCastException(System.Exception cause) : base(cause)
+        public ClassCastException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -182,11 +182,11 @@ namespace java.lang
         {
         }
 
-        public ClassNotFoundException(string message, System.Exception cause) : base(message, cause)
+        public ClassNotFoundException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public ClassNotFoundException(System.Exception cause) : base(cause)
+        public ClassNotFoundException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -201,11 +201,11 @@ namespace java.lang
         {
         }
 
-        public CloneNotSupportedException(string message, System.Exception cause) : base(message, cause)
+        public CloneNotSupportedException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public CloneNotSupportedException(System.Exception cause) : base(cause)
+        public CloneNotSupportedException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -220,11 +220,11 @@ namespace java.lang
         {
         }
 
-        public IllegalAccessException(string message, System.Exception cause) : base(message, cause)
+        public IllegalAccessException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public IllegalAccessException(System.Exception cause) : base(cause)
+        public IllegalAccessException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -239,11 +239,11 @@ namespace java.lang
         {
         }
 
-        public InstantiationException(string message, System.Exception cause) : base(message, cause)
+        public InstantiationException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public InstantiationException(System.Exception cause) : base(cause)
+        public InstantiationException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -258,11 +258,11 @@ namespace java.lang
         {
         }
 
-        public InterruptedException(string message, System.Exception cause) : base(message, cause)
+        public InterruptedException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public InterruptedException(System.Exception cause) : base(cause)
+        public InterruptedException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -277,11 +277,11 @@ namespace java.lang
         {
         }
 
-        public NoSuchFieldException(string message, System.Exception cause) : base(message, cause)
+        public NoSuchFieldException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public NoSuchFieldException(System.Exception cause) : base(cause)
+        public NoSuchFieldException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -296,11 +296,11 @@ namespace java.lang
         {
         }
 
-        public NoSuchMethodException(string message, System.Exception cause) : base(message, cause)
+        public NoSuchMethodException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public NoSuchMethodException(System.Exception cause) : base(cause)
+        public NoSuchMethodException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -315,11 +315,11 @@ namespace java.lang
         {
         }
 
-        public IllegalArgumentException(string message, System.Exception cause) : base(message, cause)
+        public IllegalArgumentException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public IllegalArgumentException(System.Exception cause) : base(cause)
+        public IllegalArgumentException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -334,11 +334,22 @@ namespace java.lang
         {
         }
 
-        public NumberFormatException(string message, System.Exception cause) : base(message, cause)
+        public NumberFormatException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public NumberFormatException(System.Exception cause) : base(cause)
+        public NumberFormatException(global::System.Exception cause) : base(cause)
+        {
+        }
+    }
+
+    public class IllegalThreadStateException : IllegalArgumentException
+    {
+        public IllegalThreadStateException() : base()
+        {
+        }
+
+        public IllegalThreadStateException(string message) : base(message)
         {
         }
     }
@@ -353,11 +364,11 @@ namespace java.lang
         {
         }
 
-        public IllegalStateException(string message, System.Exception cause) : base(message, cause)
+        public IllegalStateException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public IllegalStateException(System.Exception cause) : base(cause)
+        public IllegalStateException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -372,11 +383,11 @@ namespace java.lang
         {
         }
 
-        public IllegalMonitorStateException(string message, System.Exception cause) : base(message, cause)
+        public IllegalMonitorStateException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public IllegalMonitorStateException(System.Exception cause) : base(cause)
+        public IllegalMonitorStateException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -391,11 +402,11 @@ namespace java.lang
         {
         }
 
-        public NegativeArraySizeException(string message, System.Exception cause) : base(message, cause)
+        public NegativeArraySizeException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public NegativeArraySizeException(System.Exception cause) : base(cause)
+        public NegativeArraySizeException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -410,11 +421,11 @@ namespace java.lang
         {
         }
 
-        public NullPointerException(string message, System.Exception cause) : base(message, cause)
+        public NullPointerException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public NullPointerException(System.Exception cause) : base(cause)
+        public NullPointerException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -429,11 +440,11 @@ namespace java.lang
         {
         }
 
-        public SecurityException(string message, System.Exception cause) : base(message, cause)
+        public SecurityException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public SecurityException(System.Exception cause) : base(cause)
+        public SecurityException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -448,11 +459,11 @@ namespace java.lang
         {
         }
 
-        public UnsupportedOperationException(string message, System.Exception cause) : base(message, cause)
+        public UnsupportedOperationException(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public UnsupportedOperationException(System.Exception cause) : base(cause)
+        public UnsupportedOperationException(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -467,11 +478,11 @@ namespace java.lang
         {
         }
 
-        public LinkageError(string message, System.Exception cause) : base(message, cause)
+        public LinkageError(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public LinkageError(System.Exception cause) : base(cause)
+        public LinkageError(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -486,11 +497,11 @@ namespace java.lang
         {
         }
 
-        public IncompatibleClassChangeError(string message, System.Exception cause) : base(message, cause)
+        public IncompatibleClassChangeError(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public IncompatibleClassChangeError(System.Exception cause) : base(cause)
+        public IncompatibleClassChangeError(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -505,11 +516,22 @@ namespace java.lang
         {
         }
 
-        public IllegalAccessError(string message, System.Exception cause) : base(message, cause)
+        public IllegalAccessError(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public IllegalAccessError(System.Exception cause) : base(cause)
+        public IllegalAccessError(global::System.Exception cause) : base(cause)
+        {
+        }
+    }
+
+    public class UnsatisfiedLinkError : LinkageError
+    {
+        public UnsatisfiedLinkError() : base()
+        {
+        }
+
+        public UnsatisfiedLinkError(string message) : base(message)
         {
         }
     }
@@ -524,11 +546,11 @@ namespace java.lang
         {
         }
 
-        public NoClassDefFoundError(string message, System.Exception cause) : base(message, cause)
+        public NoClassDefFoundError(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public NoClassDefFoundError(System.Exception cause) : base(cause)
+        public NoClassDefFoundError(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -543,11 +565,11 @@ namespace java.lang
         {
         }
 
-        public VirtualMachineError(string message, System.Exception cause) : base(message, cause)
+        public VirtualMachineError(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public VirtualMachineError(System.Exception cause) : base(cause)
+        public VirtualMachineError(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -562,11 +584,11 @@ namespace java.lang
         {
         }
 
-        public InternalError(string message, System.Exception cause) : base(message, cause)
+        public InternalError(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public InternalError(System.Exception cause) : base(cause)
+        public InternalError(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -581,11 +603,11 @@ namespace java.lang
         {
         }
 
-        public OutOfMemoryError(string message, System.Exception cause) : base(message, cause)
+        public OutOfMemoryError(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public OutOfMemoryError(System.Exception cause) : base(cause)
+        public OutOfMemoryError(global::System.Exception cause) : base(cause)
         {
         }
     }
@@ -600,11 +622,11 @@ namespace java.lang
         {
         }
 
-        public StackOverflowError(string message, System.Exception cause) : base(message, cause)
+        public StackOverflowError(string message, global::System.Exception cause) : base(message, cause)
         {
         }
 
-        public StackOverflowError(System.Exception cause) : base(cause)
+        public StackOverflowError(global::System.Exception cause) : base(cause)
         {
         }
     }

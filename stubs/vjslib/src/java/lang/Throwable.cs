@@ -2,9 +2,9 @@
 // exception, so a C# catch can tell Java's exceptions apart by class.
 namespace java.lang
 {
-    using System;
+    using global::System;
 
-    public class Throwable : System.Exception
+    public class Throwable : global::System.Exception
     {
         private readonly string detailMessage;
         private Throwable cause;
@@ -19,14 +19,14 @@ namespace java.lang
             detailMessage = message;
         }
 
-        public Throwable(string message, System.Exception cause) : base(message, cause)
+        public Throwable(string message, global::System.Exception cause) : base(message, cause)
         {
             detailMessage = message;
             this.cause = com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause);
             causeSet = true;
         }
 
-        public Throwable(System.Exception cause) : base(cause == null ? null : cause.ToString(), cause)
+        public Throwable(global::System.Exception cause) : base(cause == null ? null : cause.ToString(), cause)
         {
             detailMessage = cause == null ? null : com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause).ToString();
             this.cause = com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause);
@@ -84,10 +84,10 @@ namespace java.lang
 
         public virtual void printStackTrace()
         {
-            System.Console.Error.WriteLine(ToString());
+            global::System.Console.Error.WriteLine(ToString());
             if (StackTrace != null)
             {
-                System.Console.Error.WriteLine(StackTrace);
+                global::System.Console.Error.WriteLine(StackTrace);
             }
         }
     }

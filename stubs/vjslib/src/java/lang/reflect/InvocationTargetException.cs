@@ -6,16 +6,16 @@ namespace java.lang.reflect
     {
         private readonly java.lang.Throwable target;
 
-        public InvocationTargetException() : base((string)null, (System.Exception)null)
+        public InvocationTargetException() : base((string)null, (global::System.Exception)null)
         {
         }
 
-        public InvocationTargetException(System.Exception target) : base((string)null, target)
+        public InvocationTargetException(global::System.Exception target) : base((string)null, target)
         {
             this.target = getCause();
         }
 
-        public InvocationTargetException(System.Exception target, string message) : base(message, target)
+        public InvocationTargetException(global::System.Exception target, string message) : base(message, target)
         {
             this.target = getCause();
         }

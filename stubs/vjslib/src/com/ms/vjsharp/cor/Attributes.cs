@@ -4,7 +4,7 @@ namespace com.ms.vjsharp.cor
     using System;
 
     /// <summary>The Java access and modifier flags of a class or member.</summary>
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
     public sealed class JavaFlagsAttribute : Attribute
     {
         private readonly int flags;
@@ -21,7 +21,7 @@ namespace com.ms.vjsharp.cor
     }
 
     /// <summary>The checked exceptions a method declares, as "count;java/pkg/Name;...".</summary>
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
     public sealed class JavaThrownExceptionsAttribute : Attribute
     {
         private readonly string exceptions;
@@ -38,7 +38,7 @@ namespace com.ms.vjsharp.cor
     }
 
     /// <summary>The Java interfaces a class implements, as "count;java/pkg/Name;...".</summary>
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
     public sealed class JavaInterfacesAttribute : Attribute
     {
         private readonly string interfaces;
@@ -55,13 +55,13 @@ namespace com.ms.vjsharp.cor
     }
 
     /// <summary>Marks a type that J# compiled from a Java interface.</summary>
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
     public sealed class JavaInterfaceAttribute : Attribute
     {
     }
 
     /// <summary>Marks a Java inner (nested, non-static) class.</summary>
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
     public sealed class InnerAttribute : Attribute
     {
     }

@@ -1,0 +1,24 @@
+// Stand-in for the J# runtime (vjslib): java.lang.Number, the base of the numeric boxes.
+namespace java.lang
+{
+    public abstract class Number
+    {
+        public abstract int intValue();
+
+        public abstract long longValue();
+
+        public abstract float floatValue();
+
+        public abstract double doubleValue();
+
+        public virtual sbyte byteValue()
+        {
+            return (sbyte)intValue();
+        }
+
+        public virtual short shortValue()
+        {
+            return (short)intValue();
+        }
+    }
+}
