@@ -102,12 +102,30 @@ namespace java.lang
                 return BitConverter.DoubleToInt64Bits(d) < 0 ? "-0.0" : "0.0";
             }
             string r = null;
-            for (int precision = 15; precision <= 17; precision++)
+            int precision;
+            for (precision = 15; precision < 17; precision++)
             {
                 r = d.ToString("E" + (precision - 1), CultureInfo.InvariantCulture);
                 if (double.Parse(r, NumberStyles.Float, CultureInfo.InvariantCulture) == d)
                 {
                     break;
+                }
+            }
+            if (precision == 17)
+            {
+                r = d.ToString("E16", CultureInfo.InvariantCulture);
+            }
+            else if (precision == 15 && r[r.IndexOf('E') - 1] != '0')
+            {
+                // All 15 digits are significant: a value of less precision (a subnormal) may need fewer.
+                for (int fewer = 14; fewer >= 2; fewer--)
+                {
+                    string shorter = d.ToString("E" + (fewer - 1), CultureInfo.InvariantCulture);
+                    if (double.Parse(shorter, NumberStyles.Float, CultureInfo.InvariantCulture) != d)
+                    {
+                        break;
+                    }
+                    r = shorter;
                 }
             }
             return javaFormat(r);

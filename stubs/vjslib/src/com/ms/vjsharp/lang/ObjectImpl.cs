@@ -78,7 +78,14 @@ namespace com.ms.vjsharp.lang
         public static void wait(object obj)
         {
             checkOwner(obj);
-            Monitor.Wait(obj);
+            try
+            {
+                Monitor.Wait(obj);
+            }
+            catch (ThreadInterruptedException)
+            {
+                throw java.lang.Thread.interruptedException();
+            }
         }
 
         public static void wait(object obj, long timeout)
@@ -88,13 +95,20 @@ namespace com.ms.vjsharp.lang
             {
                 throw new java.lang.IllegalArgumentException("timeout value is negative");
             }
-            if (timeout == 0)
+            try
             {
-                Monitor.Wait(obj);
+                if (timeout == 0)
+                {
+                    Monitor.Wait(obj);
+                }
+                else
+                {
+                    Monitor.Wait(obj, TimeSpan.FromMilliseconds(timeout));
+                }
             }
-            else
+            catch (ThreadInterruptedException)
             {
-                Monitor.Wait(obj, TimeSpan.FromMilliseconds(timeout));
+                throw java.lang.Thread.interruptedException();
             }
         }
 
