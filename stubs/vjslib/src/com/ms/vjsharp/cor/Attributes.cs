@@ -65,4 +65,21 @@ namespace com.ms.vjsharp.cor
     public sealed class InnerAttribute : Attribute
     {
     }
+
+    /// <summary>The Java interface, as "pkg/Name", that a class or member implements.</summary>
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
+    public sealed class implementsAttribute : Attribute
+    {
+        private readonly string name;
+
+        public implementsAttribute(string name)
+        {
+            this.name = name;
+        }
+
+        public string Name
+        {
+            get { return name; }
+        }
+    }
 }
