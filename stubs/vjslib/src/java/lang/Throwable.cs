@@ -90,5 +90,15 @@ namespace java.lang
                 System.Console.Error.WriteLine(StackTrace);
             }
         }
+
+        public virtual void printStackTrace(java.io.PrintStream s)
+        {
+            s.println(StackTrace != null ? ToString() + System.Environment.NewLine + StackTrace : ToString());
+        }
+
+        public virtual void printStackTrace(java.io.PrintWriter s)
+        {
+            s.println(StackTrace != null ? ToString() + System.Environment.NewLine + StackTrace : ToString());
+        }
     }
 }
