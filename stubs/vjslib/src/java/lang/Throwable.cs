@@ -93,12 +93,12 @@ namespace java.lang
 
         public virtual void printStackTrace(java.io.PrintStream s)
         {
-            s.println(StackTrace != null ? ToString() + System.Environment.NewLine + StackTrace : ToString());
+            s.println(StackTrace != null ? ToString() + global::System.Environment.NewLine + StackTrace : ToString());
         }
 
         public virtual void printStackTrace(java.io.PrintWriter s)
         {
-            s.println(StackTrace != null ? ToString() + System.Environment.NewLine + StackTrace : ToString());
+            s.println(StackTrace != null ? ToString() + global::System.Environment.NewLine + StackTrace : ToString());
         }
     }
 }
