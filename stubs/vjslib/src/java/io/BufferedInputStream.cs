@@ -48,7 +48,7 @@ namespace java.io
                 if (markpos > 0)
                 {
                     int sz = pos - markpos;
-                    System.Array.Copy(buf, markpos, buf, 0, sz);
+                    System.Buffer.BlockCopy(buf, markpos, buf, 0, sz);
                     pos = sz;
                     markpos = 0;
                 }
@@ -61,7 +61,7 @@ namespace java.io
                 {
                     int nsz = System.Math.Min(pos * 2, marklimit);
                     sbyte[] nbuf = new sbyte[nsz];
-                    System.Array.Copy(buf, 0, nbuf, 0, pos);
+                    System.Buffer.BlockCopy(buf, 0, nbuf, 0, pos);
                     buf = nbuf;
                 }
             }
@@ -106,7 +106,7 @@ namespace java.io
                 }
             }
             int cnt = (avail < len) ? avail : len;
-            System.Array.Copy(buf, pos, b, off, cnt);
+            System.Buffer.BlockCopy(buf, pos, b, off, cnt);
             pos += cnt;
             return cnt;
         }

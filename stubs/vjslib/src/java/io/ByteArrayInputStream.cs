@@ -49,7 +49,7 @@ namespace java.io
                 {
                     return 0;
                 }
-                System.Array.Copy(buf, pos, b, off, len);
+                System.Buffer.BlockCopy(buf, pos, b, off, len);
                 pos += len;
                 return len;
             }

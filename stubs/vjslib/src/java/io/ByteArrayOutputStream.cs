@@ -24,7 +24,7 @@ namespace java.io
             if (minCapacity > buf.Length)
             {
                 sbyte[] bigger = new sbyte[System.Math.Max(buf.Length << 1, minCapacity)];
-                System.Array.Copy(buf, 0, bigger, 0, count);
+                System.Buffer.BlockCopy(buf, 0, bigger, 0, count);
                 buf = bigger;
             }
         }
@@ -45,7 +45,7 @@ namespace java.io
             lock (this)
             {
                 ensureCapacity(count + len);
-                System.Array.Copy(b, off, buf, count, len);
+                System.Buffer.BlockCopy(b, off, buf, count, len);
                 count += len;
             }
         }
@@ -71,7 +71,7 @@ namespace java.io
             lock (this)
             {
                 sbyte[] copy = new sbyte[count];
-                System.Array.Copy(buf, 0, copy, 0, count);
+                System.Buffer.BlockCopy(buf, 0, copy, 0, count);
                 return copy;
             }
         }

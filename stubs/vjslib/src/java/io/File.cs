@@ -398,6 +398,11 @@ namespace java.io
             }
         }
 
+        public virtual bool equals(object obj)
+        {
+            return Equals(obj);
+        }
+
         public override bool Equals(object obj)
         {
             File other = obj as File;

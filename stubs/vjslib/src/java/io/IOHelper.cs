@@ -75,6 +75,14 @@ namespace java.io
             return (byte[])(object)b;
         }
 
+        /// <summary>A true sbyte[] copy of .NET bytes, which callers may Array.Copy into their own arrays.</summary>
+        internal static sbyte[] sbytes(byte[] b, int len)
+        {
+            sbyte[] copy = new sbyte[len];
+            Buffer.BlockCopy(b, 0, copy, 0, len);
+            return copy;
+        }
+
         internal static void checkBounds(sbyte[] b, int off, int len)
         {
             if (b == null)

@@ -58,7 +58,7 @@ namespace java.io
         {
             if (nBytes > 0)
             {
-                @out.write((sbyte[])(object)bytes, 0, nBytes);
+                @out.write(IOHelper.sbytes(bytes, nBytes), 0, nBytes);
                 nBytes = 0;
             }
         }

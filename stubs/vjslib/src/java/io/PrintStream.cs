@@ -116,7 +116,8 @@ namespace java.io
                     {
                         s += System.Environment.NewLine;
                     }
-                    sbyte[] b = (sbyte[])(object)encoding.GetBytes(s);
+                    byte[] encoded = encoding.GetBytes(s);
+                    sbyte[] b = IOHelper.sbytes(encoded, encoded.Length);
                     @out.write(b, 0, b.Length);
                     if (autoFlush && (newLine || s.IndexOf('\n') >= 0))
                     {

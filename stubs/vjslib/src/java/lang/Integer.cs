@@ -1,8 +1,8 @@
-// Stand-in for the J# runtime (vjslib): java.lang.Integer, the box of an int (the members java.net needs; the fuller
+// Stand-in for the J# runtime (vjslib): java.lang.Integer, the box of an int (the members java.net and java.text need; the fuller
 // version of java.lang replaces this one).
 namespace java.lang
 {
-    public sealed class Integer
+    public sealed class Integer : Number
     {
         private readonly int value;
 
@@ -11,7 +11,22 @@ namespace java.lang
             this.value = value;
         }
 
-        public int intValue()
+        public override int intValue()
+        {
+            return value;
+        }
+
+        public override long longValue()
+        {
+            return value;
+        }
+
+        public override float floatValue()
+        {
+            return value;
+        }
+
+        public override double doubleValue()
         {
             return value;
         }

@@ -108,7 +108,10 @@ namespace java.net
 
         public sbyte[] getAddress()
         {
-            return (sbyte[])(object)address.GetAddressBytes();
+            byte[] bytes = address.GetAddressBytes();
+            sbyte[] copy = new sbyte[bytes.Length];
+            Buffer.BlockCopy(bytes, 0, copy, 0, bytes.Length);
+            return copy;
         }
 
         public override bool Equals(object obj)
