@@ -261,6 +261,55 @@ namespace java.lang
             return true;
         }
 
+        /// <summary>A resource beside the class: a name without a leading '/' is taken relative to the class's package.
+        /// It is looked for among the embedded resources of the class's assembly (path with '.' for '/'), then as a
+        /// file under the assembly's folder and the program's folder; null when it is nowhere.</summary>
+        public java.io.InputStream getResourceAsStream(string name)
+        {
+            if (name == null)
+            {
+                throw new NullPointerException();
+            }
+            string path;
+            if (name.StartsWith("/", StringComparison.Ordinal))
+            {
+                path = name.Substring(1);
+            }
+            else
+            {
+                Type outer = type;
+                while (outer.IsNested)
+                {
+                    outer = outer.DeclaringType;
+                }
+                path = string.IsNullOrEmpty(outer.Namespace) ? name : outer.Namespace.Replace('.', '/') + "/" + name;
+            }
+            Assembly assembly = type.Assembly;
+            string dotted = path.Replace('/', '.');
+            foreach (string resource in assembly.GetManifestResourceNames())
+            {
+                if (string.Equals(resource, dotted, StringComparison.OrdinalIgnoreCase) || string.Equals(resource, path, StringComparison.OrdinalIgnoreCase))
+                {
+                    return new java.io.StreamInputStream(assembly.GetManifestResourceStream(resource));
+                }
+            }
+            string relative = path.Replace('/', global::System.IO.Path.DirectorySeparatorChar);
+            string assemblyDir = string.IsNullOrEmpty(assembly.Location) ? null : global::System.IO.Path.GetDirectoryName(assembly.Location);
+            foreach (string dir in new string[] { assemblyDir, AppDomain.CurrentDomain.BaseDirectory })
+            {
+                if (dir == null)
+                {
+                    continue;
+                }
+                string file = global::System.IO.Path.Combine(dir, relative);
+                if (global::System.IO.File.Exists(file))
+                {
+                    return new java.io.StreamInputStream(global::System.IO.File.OpenRead(file));
+                }
+            }
+            return null;
+        }
+
         public object newInstance()
         {
             try

@@ -8,6 +8,9 @@ namespace java.lang
     {
         private static java.util.Properties props = initProperties();
 
+        public static readonly java.io.PrintStream @out = java.io.StreamOutputStream.console(false);
+        public static readonly java.io.PrintStream err = java.io.StreamOutputStream.console(true);
+
         private System()
         {
         }
