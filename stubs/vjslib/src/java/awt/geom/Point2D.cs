@@ -1,0 +1,163 @@
+// Stand-in for the J# runtime (vjslib): java.awt.geom.Point2D, a point in double coordinates, with its Float and
+// Double forms.
+namespace java.awt.geom
+{
+    public abstract class Point2D : java.lang.Cloneable
+    {
+        public class Float : Point2D
+        {
+            public float x;
+            public float y;
+
+            public Float()
+            {
+            }
+
+            public Float(float x, float y)
+            {
+                this.x = x;
+                this.y = y;
+            }
+
+            public override double getX()
+            {
+                return x;
+            }
+
+            public override double getY()
+            {
+                return y;
+            }
+
+            public virtual void setLocation(float x, float y)
+            {
+                this.x = x;
+                this.y = y;
+            }
+
+            public override void setLocation(double x, double y)
+            {
+                this.x = (float)x;
+                this.y = (float)y;
+            }
+
+            public override string ToString()
+            {
+                return "Point2D.Float[" + format(x) + ", " + format(y) + "]";
+            }
+        }
+
+        public class Double : Point2D
+        {
+            public double x;
+            public double y;
+
+            public Double()
+            {
+            }
+
+            public Double(double x, double y)
+            {
+                this.x = x;
+                this.y = y;
+            }
+
+            public override double getX()
+            {
+                return x;
+            }
+
+            public override double getY()
+            {
+                return y;
+            }
+
+            public override void setLocation(double x, double y)
+            {
+                this.x = x;
+                this.y = y;
+            }
+
+            public override string ToString()
+            {
+                return "Point2D.Double[" + format(x) + ", " + format(y) + "]";
+            }
+        }
+
+        protected Point2D()
+        {
+        }
+
+        public abstract double getX();
+
+        public abstract double getY();
+
+        public abstract void setLocation(double x, double y);
+
+        public virtual void setLocation(Point2D p)
+        {
+            setLocation(p.getX(), p.getY());
+        }
+
+        public static double distanceSq(double x1, double y1, double x2, double y2)
+        {
+            x1 -= x2;
+            y1 -= y2;
+            return x1 * x1 + y1 * y1;
+        }
+
+        public static double distance(double x1, double y1, double x2, double y2)
+        {
+            return System.Math.Sqrt(distanceSq(x1, y1, x2, y2));
+        }
+
+        public virtual double distance(double px, double py)
+        {
+            return distance(getX(), getY(), px, py);
+        }
+
+        public virtual double distance(Point2D pt)
+        {
+            return distance(getX(), getY(), pt.getX(), pt.getY());
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (obj is Point2D)
+            {
+                Point2D p = (Point2D)obj;
+                return getX() == p.getX() && getY() == p.getY();
+            }
+            return base.Equals(obj);
+        }
+
+        public override int GetHashCode()
+        {
+            long bits = doubleToLongBits(getX());
+            bits ^= doubleToLongBits(getY()) * 31;
+            return ((int)bits) ^ ((int)(bits >> 32));
+        }
+
+        /// <summary>Java's Double.doubleToLongBits: the IEEE bits, with every NaN as the one canonical NaN.</summary>
+        internal static long doubleToLongBits(double d)
+        {
+            return System.Double.IsNaN(d) ? 0x7ff8000000000000L : System.BitConverter.DoubleToInt64Bits(d);
+        }
+
+        /// <summary>A coordinate as Java prints a double: shortest round trip, and ".0" on a whole number.</summary>
+        internal static string format(double d)
+        {
+            return javaNumber(d.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        internal static string format(float f)
+        {
+            return javaNumber(f.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        private static string javaNumber(string s)
+        {
+            return char.IsDigit(s[s.Length - 1]) && s.IndexOf('.') < 0 && s.IndexOf('E') < 0 ? s + ".0" : s;
+        }
+    }
+}
