@@ -16,7 +16,6 @@ using lornevia.application.core.utilities;
 using System.ComponentModel;
 using java.awt;
 using java.awt.geom;
-using java.awt.image;
 using java.beans;
 using java.io;
 using java.lang;

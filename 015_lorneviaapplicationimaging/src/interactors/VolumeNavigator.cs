@@ -15,7 +15,6 @@ using lornevia.imaging.viewer.utilities;
 using lornevia.application.core.utilities;
 using java.awt;
 using java.awt.geom;
-using java.awt.image;
 using java.beans;
 using java.io;
 using java.lang;

@@ -2,7 +2,6 @@ using java.lang;
 
 using java.io;
 using java.awt;
-using java.awt.image;
 using java.util;
 namespace lornevia.application.imaging.utilities
 {

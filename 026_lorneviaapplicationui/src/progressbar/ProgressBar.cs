@@ -6,7 +6,6 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using com.ms.vjsharp.util;
 using java.awt;
-using java.awt.image;
 using java.io;
 using java.net;
 using java.text;

@@ -5,7 +5,6 @@ using java.lang;
 using java.util;
 using System.Xml;
 using com.ms.vjsharp.lang;
-using javax.xml.parsers;
 using lornevia.application.data.talvetro;
 using lornevia.application.data.dicom;
 using lornevia.application.ui.studylistbrowser.filters;

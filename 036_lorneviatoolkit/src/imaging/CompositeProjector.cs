@@ -6,7 +6,6 @@ namespace lornevia.toolkit.imaging
 	using System.Drawing;
 	
 	using java.awt;
-	using java.awt.image;
 	using java.lang;
 	using java.util;
 	using com.ms.vjsharp.cor;

@@ -1,8 +1,6 @@
 using java.io;
 using java.lang;
 using java.util;
-using java.awt.peer;
-using java.awt.image;
 using lornevia.toolkit.utility;
 using com.ms.lang;
 using com.ms.win32;
