@@ -25,6 +25,14 @@ namespace java.net
 		private InetAddress addr;
 		private int port;
 		
+		/// <summary>
+		/// ANY_IF is the wildcard address 0.0.0.0, given to a socket address made without one.
+		/// </summary>
+		static InetSocketAddress()
+		{
+			ANY_IF = InetAddress.getByName("0.0.0.0");
+		}
+		
 		/// <summary> Creates a socket address where the IP address is the wildcard address
 		/// and the port number a specified value.
 		/// <P>
@@ -78,6 +86,44 @@ namespace java.net
 			this.port = port;
 			// The host name is read once here and never refreshed.
 			this.hostname = addr.getHostName();
+		}
+		
+		/// <summary> Creates a socket address from a hostname and a port number.
+		/// <P>
+		/// The hostname is resolved into an InetAddress; if that fails, the address is
+		/// flagged as <I>unresolved</I> and keeps only the hostname.
+		/// <P>
+		/// A valid port value is between 0 and 65535.
+		/// 
+		/// </summary>
+		/// <param name="hostname">the Host name
+		/// </param>
+		/// <param name="port">The port number
+		/// </param>
+		/// <exception cref=""> java.lang.IllegalArgumentException if the port parameter is outside the range
+		/// of valid port values, or if the hostname parameter is <TT>null</TT>.
+		/// </exception>
+		[JavaThrownExceptions("1;java/lang/IllegalArgumentException;")]
+		public InetSocketAddress(System.String hostname, int port)
+		{
+			if (port < 0 || port > 65535)
+			{
+				throw new java.lang.IllegalArgumentException("Bad port number: " + port);
+			}
+			if (hostname == null)
+			{
+				throw new java.lang.IllegalArgumentException("hostname can't be null");
+			}
+			try
+			{
+				this.addr = InetAddress.getByName(hostname);
+			}
+			catch (java.net.UnknownHostException)
+			{
+				this.addr = null;
+			}
+			this.hostname = hostname;
+			this.port = port;
 		}
 		
 		/// <summary> Tests this instance for equality with another object. 

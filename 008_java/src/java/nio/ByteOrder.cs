@@ -8,9 +8,9 @@ namespace java.nio
     public partial class ByteOrder
     {
         
-        public static readonly ByteOrder BIG_ENDIAN;
+        public static readonly ByteOrder BIG_ENDIAN = new ByteOrder();
         
-        public static readonly ByteOrder LITTLE_ENDIAN;
+        public static readonly ByteOrder LITTLE_ENDIAN = new ByteOrder();
 
         /// <summary>
         /// Native order follows BitConverter.IsLittleEndian.

@@ -28,17 +28,28 @@ namespace java.nio
         
         /// <summary>
         /// RtlMoveMemory tolerates overlapping source and destination, which compact and transfer
-        /// depend on.
+        /// depend on; Buffer.MemoryCopy does the same move.
         /// </summary>
-        [DllImport("Kernel32.dll", EntryPoint="RtlMoveMemory")]
         [JavaFlags(266)]
-        private static extern void RtlMoveMemory(IntPtr dst, IntPtr src, int count);
+        private static unsafe void RtlMoveMemory(IntPtr dst, IntPtr src, int count)
+        {
+            System.Buffer.MemoryCopy((void*)src, (void*)dst, count, count);
+        }
         
         [JavaFlags(4)]
         public JsNativeByteBuffer(IntPtr address, int capacity) : 
                 base(capacity)
         {
             this.ptr = address;
+        }
+        
+        /// <summary>
+        /// A view that does not own its memory: index 0 sits offset bytes past address.
+        /// </summary>
+        [JavaFlags(4)]
+        public JsNativeByteBuffer(IntPtr address, int offset, int capacity) : 
+                this(new IntPtr(address.ToInt64() + offset), capacity)
+        {
         }
         
         public JsNativeByteBuffer(JsNativeBuffer inner) : 
@@ -285,8 +296,7 @@ namespace java.nio
         
         public override ByteBuffer duplicate()
         {
-            // This passes an address, an offset and a capacity, but none of the constructors shown
-            // here takes three arguments.
+            // The duplicate shares the same memory but does not own it.
             JsNativeByteBuffer jTemp = new JsNativeByteBuffer(this.ptr, 0, this.capacity());
             jTemp.alignWith(this);
             ByteBuffer jTemp0 = jTemp;
@@ -295,8 +305,7 @@ namespace java.nio
         
         public override ByteBuffer slice()
         {
-            // The slice is built from the base pointer plus the position as an offset, and the
-            // constructor it relies on is not among those shown.
+            // The slice is built from the base pointer plus the position as an offset.
             ByteBuffer jTemp = new JsNativeByteBuffer(this.ptr, this.position(), this.remaining());
             return jTemp;
         }

@@ -454,6 +454,35 @@ namespace java.nio
             return this;
         }
 
+        public override CharBuffer get(char[] dst, int offset, int length) { 
+            Buffer.assertArraySize(dst.Length, offset, length);
+            // Both checks run before any char is read, so a short buffer copies nothing.
+            assertUnderflow(length);
+            for (int i = 0; i < length; i++) {
+                dst[offset + i] = get();
+            }
+            return this;
+        }
+
+        public override CharBuffer put(char[] src, int offset, int length) { 
+            Buffer.assertArraySize(src.Length, offset, length);
+            assertOverflow(length);
+            for (int i = 0; i < length; i++) {
+                put(src[offset + i]);
+            }
+            return this;
+        }
+
+        public override CharBuffer put(String str, int start, int end) { 
+            // end is exclusive, as in put(String, int, int) of the array buffer.
+            Buffer.assertArraySize(com.ms.vjsharp.lang.StringImpl.length(str), start, end - start);
+            assertOverflow(end - start);
+            for (int i = start; i < end; i++) {
+                put(com.ms.vjsharp.lang.StringImpl.charAt(str, i));
+            }
+            return this;
+        }
+
         public override CharBuffer put(CharBuffer src) { 
             int length = src.remaining();
 
@@ -470,7 +499,6 @@ namespace java.nio
             char[] contents = new char[length];
 
             src.get(contents, 0, length);
-            // Writing goes through put(char[], int, int), which this class does not override.
             return put(contents, 0, contents.Length);
         }
     }

@@ -3,7 +3,7 @@ using java.lang;
 
 namespace java.awt.geom
 {
-    public abstract partial class Dimension2D : System.ICloneable
+    public abstract partial class Dimension2D : java.lang.Cloneable
     {
         public abstract double getWidth();
 

@@ -98,11 +98,11 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(41)]
         public class MapMode
         {
-            public static readonly java.nio.channels.FileChannel.MapMode READ_ONLY;
+            public static readonly java.nio.channels.FileChannel.MapMode READ_ONLY = new java.nio.channels.FileChannel.MapMode("READ_ONLY");
 
-            public static readonly java.nio.channels.FileChannel.MapMode READ_WRITE;
+            public static readonly java.nio.channels.FileChannel.MapMode READ_WRITE = new java.nio.channels.FileChannel.MapMode("READ_WRITE");
 
-            public static readonly java.nio.channels.FileChannel.MapMode PRIVATE;
+            public static readonly java.nio.channels.FileChannel.MapMode PRIVATE = new java.nio.channels.FileChannel.MapMode("PRIVATE");
 
             private readonly string name;
 

@@ -5,7 +5,7 @@ namespace talvetro.jsharp.nio
 	using System.Runtime.InteropServices;
 	using com.ms.vjsharp.cor;
 	using com.ms.vjsharp.lang;
-	using com.ms.vjsharp.@struct;
+	using System.IO.MemoryMappedFiles;
 	using talvetro.jsharp;
 
 	/// <summary>A JsharpScript version of FileChannelImpl, using
@@ -18,37 +18,113 @@ namespace talvetro.jsharp.nio
 	/// </summary>
 	public partial class JsFileChannel : java.nio.channels.FileChannel
 	{
-		[DllImport("Kernel32.dll", SetLastError = true)]
-		private static extern bool ReadFile(
-			IntPtr handle,
+		/// <summary>
+		/// The Win32 calls this channel was written against, done by the FileStream the file was
+		/// opened with. Each returns false on an I/O failure and leaves its message in lastError.
+		/// </summary>
+		[ThreadStatic]
+		private static string lastError;
+
+		private static bool fail(System.IO.IOException e)
+		{
+			lastError = e.Message;
+			return false;
+		}
+
+		private static bool ReadFile(
+			System.IO.FileStream handle,
 			IntPtr buf,
 			  int count,
 			[Out] int[] actual,
-			IntPtr overlapped);
+			IntPtr overlapped)
+		{
+			try
+			{
+				byte[] data = new byte[count];
+				actual[0] = handle.Read(data, 0, count);
+				Marshal.Copy(data, 0, buf, actual[0]);
+				return true;
+			}
+			catch (System.IO.IOException e)
+			{
+				return fail(e);
+			}
+		}
 
-		[DllImport("Kernel32.dll", SetLastError = true)]
-		private static extern bool WriteFile(
-			IntPtr handle,
+		/// <summary>
+		/// Like WriteFile, the bytes reach the file before this returns: the stream's buffer is
+		/// flushed.
+		/// </summary>
+		private static bool WriteFile(
+			System.IO.FileStream handle,
 			IntPtr buf,
 			  int count,
 			[Out] int[] actual,
-			IntPtr overlapped);
+			IntPtr overlapped)
+		{
+			try
+			{
+				byte[] data = new byte[count];
+				Marshal.Copy(buf, data, 0, count);
+				handle.Write(data, 0, count);
+				handle.Flush();
+				actual[0] = count;
+				return true;
+			}
+			catch (System.IO.IOException e)
+			{
+				return fail(e);
+			}
+		}
 
-		[DllImport("Kernel32.dll", SetLastError = true)]
-		private static extern bool SetEndOfFile(
-			IntPtr handle);
+		private static bool SetEndOfFile(
+			System.IO.FileStream handle)
+		{
+			try
+			{
+				handle.SetLength(handle.Position);
+				return true;
+			}
+			catch (System.IO.IOException e)
+			{
+				return fail(e);
+			}
+		}
 
-		[DllImport("Kernel32.dll", SetLastError = true)]
-		private static extern bool SetFilePointerEx(
-			IntPtr handle,
+		/// <summary>
+		/// The move methods FILE_BEGIN, FILE_CURRENT and FILE_END are the SeekOrigin values.
+		/// </summary>
+		private static bool SetFilePointerEx(
+			System.IO.FileStream handle,
 			  long distance,
 			  long[] newDistance,
-			  int moveMethod);
+			  int moveMethod)
+		{
+			try
+			{
+				newDistance[0] = handle.Seek(distance, (System.IO.SeekOrigin) moveMethod);
+				return true;
+			}
+			catch (System.IO.IOException e)
+			{
+				return fail(e);
+			}
+		}
 
-		[DllImport("Kernel32.dll", SetLastError = true)]
-		private static extern bool GetFileSizeEx(
-			IntPtr handle,
-			[Out] long[] size);
+		private static bool GetFileSizeEx(
+			System.IO.FileStream handle,
+			[Out] long[] size)
+		{
+			try
+			{
+				size[0] = handle.Length;
+				return true;
+			}
+			catch (System.IO.IOException e)
+			{
+				return fail(e);
+			}
+		}
 
 		[StructLayout(LayoutKind.Sequential)]
 		private class OVERLAPPED
@@ -66,55 +142,60 @@ namespace talvetro.jsharp.nio
 			}
 		}
 
-		[DllImport("Kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
-		private static extern IntPtr CreateFileMapping(
-			IntPtr fileHandle,
-			  IntPtr security,
-			  int dwFlags,
-			  int offsetHigh,
-			  int offsetLow,
-			[MarshalAs(UnmanagedType.LPTStr)] string lpName);
-
-		[DllImport("Kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
-		private static extern IntPtr OpenFileMapping(
-			int dwDesiredAccess,
-			  bool bInheritHandle,
-			[MarshalAs(UnmanagedType.LPTStr)] string lpName);
-
-		[DllImport("Kernel32.dll", SetLastError = true)]
-		private static extern IntPtr MapViewOfFileEx(
-			IntPtr handle,
-			int dwDesiredAccess,
-			int offsetHigh,
-			int offsetLow,
-			int bytes,
-			[Out] IntPtr[] baseAddress);
-
-		[DllImport("Kernel32.dll", SetLastError = true)]
-		private static extern bool LockFileEx(
-			IntPtr handle,
+		/// <summary>
+		/// FileStream.Lock never waits and its locks are exclusive, so a lock held elsewhere fails at
+		/// once whatever the flags ask.
+		/// </summary>
+		private static bool LockFileEx(
+			System.IO.FileStream handle,
 			int dwFlags,
 			int reserved,
 			int bytesLow,
 			int bytesHigh,
-			[In] OVERLAPPED overlapped);
+			[In] OVERLAPPED overlapped)
+		{
+			try
+			{
+				handle.Lock(toInt64(overlapped.offsetHigh, overlapped.offset), toInt64(bytesHigh, bytesLow));
+				return true;
+			}
+			catch (System.IO.IOException e)
+			{
+				return fail(e);
+			}
+		}
 
-		[DllImport("Kernel32.dll", SetLastError = true)]
-		private static extern bool UnlockFileEx(
-			IntPtr handle,
+		private static bool UnlockFileEx(
+			System.IO.FileStream handle,
 			int reserved,
 			int bytesLow,
 			int bytesHigh,
-			[In] OVERLAPPED overlapped);
+			[In] OVERLAPPED overlapped)
+		{
+			try
+			{
+				handle.Unlock(toInt64(overlapped.offsetHigh, overlapped.offset), toInt64(bytesHigh, bytesLow));
+				return true;
+			}
+			catch (System.IO.IOException e)
+			{
+				return fail(e);
+			}
+		}
 
-		[DllImport("Kernel32.dll", SetLastError = true)]
-		private static extern bool FlushFileBuffers(
-			IntPtr handle);
-
-		/// <summary>
-		/// This is the Win32 INVALID_HANDLE_VALUE, which is -1 cast to a handle.
-		/// </summary>
-		private static readonly IntPtr INVALID_HANDLE = new IntPtr(-1);
+		private static bool FlushFileBuffers(
+			System.IO.FileStream handle)
+		{
+			try
+			{
+				handle.Flush(true);
+				return true;
+			}
+			catch (System.IO.IOException e)
+			{
+				return fail(e);
+			}
+		}
 
 		private const int FILE_BEGIN = 0;
 		private const int FILE_CURRENT = 1;
@@ -152,7 +233,7 @@ namespace talvetro.jsharp.nio
 		private readonly bool canWrite;
 		private object peer;
 
-		private IntPtr handle;
+		private System.IO.FileStream handle;
 
 		/// <summary>
 		/// All file-pointer and lock operations lock this object, so seek, transfer and restore
@@ -169,11 +250,10 @@ namespace talvetro.jsharp.nio
 		private static FieldInfo fdField;
 
 		/// <summary>Returns an IOException whose message is
-		/// the last Win32 error code.</summary>
+		/// that of this thread's last I/O failure.</summary>
 		public static java.io.IOException w32Exception()
 		{
-			// The message is the numeric Win32 error code and nothing else.
-			java.io.IOException exc = new java.io.IOException("" + Marshal.GetLastWin32Error());
+			java.io.IOException exc = new java.io.IOException(lastError);
 			return exc;
 		}
 
@@ -184,7 +264,7 @@ namespace talvetro.jsharp.nio
 			lockList = new java.util.ArrayList();
 
 			handle = getHandle(stream.getFD());
-			if (handle.Equals(INVALID_HANDLE))
+			if (handle == null)
 			{
 				throw new java.lang.IllegalArgumentException();
 			}
@@ -201,7 +281,7 @@ namespace talvetro.jsharp.nio
 			lockList = new java.util.ArrayList();
 
 			handle = getHandle(stream.getFD());
-			if (handle.Equals(INVALID_HANDLE))
+			if (handle == null)
 			{
 				throw new java.lang.IllegalArgumentException();
 			}
@@ -218,7 +298,7 @@ namespace talvetro.jsharp.nio
 			lockList = new java.util.ArrayList();
 
 			handle = getHandle(file.getFD());
-			if (handle.Equals(INVALID_HANDLE))
+			if (handle == null)
 			{
 				throw new java.lang.IllegalArgumentException();
 			}
@@ -240,9 +320,8 @@ namespace talvetro.jsharp.nio
 				throw new java.lang.IllegalArgumentException();
 			}
 
-			// The raw handle is borrowed from the stream and not owned. It stays usable only while
-			// the stream is open.
-			handle = stream.SafeFileHandle.DangerousGetHandle();
+			// The stream is borrowed and not owned. It stays usable only while it is open.
+			handle = stream;
 			peer = stream;
 			canRead = stream.CanRead;
 			canWrite = stream.CanWrite;
@@ -253,21 +332,11 @@ namespace talvetro.jsharp.nio
 			fdField = typeof(java.io.FileDescriptor).GetField("fd");
 		}
 
-		private IntPtr getHandle(java.io.FileDescriptor fd)
+		private System.IO.FileStream getHandle(java.io.FileDescriptor fd)
 		{
-			if (Environment.Version.Major < 2)
-			{
-				// Before runtime version 2 the descriptor field holds a native struct whose handle
-				// sits 4 bytes past its address. From version 2 on it holds a FileStream, and a
-				// null stream yields IntPtr.Zero. That value is not INVALID_HANDLE, so it passes
-				// the constructor checks.
-				return Marshal.ReadIntPtr(((IJavaStruct) fdField.GetValue(fd)).getAddr(), 4);
-			}
-			else
-			{
-				System.IO.FileStream stream = ((System.IO.FileStream) fdField.GetValue(fd));
-				return stream == null ? IntPtr.Zero : stream.Handle;
-			}
+			// The descriptor's field holds the FileStream the file was opened with; a descriptor
+			// without one gives null, which the constructors refuse.
+			return (System.IO.FileStream) fdField.GetValue(fd);
 		}
 	
 		[JavaThrownExceptions ("1;java/io/IOException;")]
@@ -880,6 +949,24 @@ namespace talvetro.jsharp.nio
 			return low;
 		}
 
+		/// <summary>
+		/// The high DWORD: the upper 32 bits of the value.
+		/// </summary>
+		private static int highInt32(long value)
+		{
+			int high = (int)(value >> 32);
+			return high;
+		}
+
+		/// <summary>
+		/// Joins a high and a low DWORD into one 64-bit value; the low half counts as unsigned.
+		/// </summary>
+		private static long toInt64(int high, int low)
+		{
+			long value = ((long)high << 32) | (uint)low;
+			return value;
+		}
+
 		[JavaThrownExceptions ("1;java/io/IOException;")]
 		public override java.nio.MappedByteBuffer map(java.nio.channels.FileChannel.MapMode mode, long position, long size)
 		{
@@ -891,8 +978,7 @@ namespace talvetro.jsharp.nio
 				if (!isOpen())
 					throw new java.nio.channels.ClosedChannelException();
 
-				int protect = SEC_COMMIT;
-				int access = PAGE_READWRITE;
+				MemoryMappedFileAccess access = MemoryMappedFileAccess.ReadWrite;
 
 				if (mode == 
 						java.nio.channels.FileChannel.MapMode.READ_ONLY
@@ -901,8 +987,7 @@ namespace talvetro.jsharp.nio
 					if (!canRead)
 						throw 
 							new java.nio.channels.NonReadableChannelException();
-					protect |= PAGE_READONLY;
-					access = FILE_MAP_READ;
+					access = MemoryMappedFileAccess.Read;
 				}
 				else if (mode == 
 							java.nio.channels.FileChannel.MapMode.READ_WRITE
@@ -914,8 +999,7 @@ namespace talvetro.jsharp.nio
 					if (!canWrite)
 						throw 
 							new java.nio.channels.NonWritableChannelException();
-					protect |= PAGE_READWRITE;
-					access = FILE_MAP_READ | FILE_MAP_WRITE;
+					access = MemoryMappedFileAccess.ReadWrite;
 				}
 				else
 				{
@@ -925,8 +1009,7 @@ namespace talvetro.jsharp.nio
 					if (!canWrite)
 						throw 
 							new java.nio.channels.NonWritableChannelException();
-					protect |= PAGE_WRITECOPY;
-					access = FILE_MAP_COPY;
+					access = MemoryMappedFileAccess.CopyOnWrite;
 				}
 
 				if (position < 0 || size <= 0)
@@ -941,34 +1024,26 @@ namespace talvetro.jsharp.nio
 				long alignedSize = delta + size;
 				long end = position + size;
 
-				// The mapping's maximum size is the end of the requested region, not the view
-				// size. When end is past the current file size and the section is writable,
-				// Windows grows the file to that length.
-				IntPtr hMap = CreateFileMapping(
-					handle,
-					IntPtr.Zero,
-					protect,
-					highInt32(end),
-					lowInt32(end),
-					null
-					);
-				if (hMap.Equals(IntPtr.Zero))
-					throw w32Exception();
-				
-				IntPtr addr = MapViewOfFileEx(
-					hMap,
-					access,
-					highInt32(alignedPos),
-					lowInt32(alignedPos),
-					(int) alignedSize,
-					null);
-				if (addr.Equals(IntPtr.Zero))
-					throw w32Exception();
+				// When end is past the current file size and the mapping is writable, the file grows
+				// to that length first, as Windows does; the mapping then covers the whole file.
+				MemoryMappedFile hMap;
+				MemoryMappedViewAccessor view;
+				try
+				{
+					if (mode == java.nio.channels.FileChannel.MapMode.READ_WRITE && end > handle.Length)
+						handle.SetLength(end);
+					hMap = MemoryMappedFile.CreateFromFile(handle, null, 0L, access, null, System.IO.HandleInheritability.None, true);
+					view = hMap.CreateViewAccessor(alignedPos, alignedSize, access);
+				}
+				catch (System.SystemException e)
+				{
+					throw new java.io.IOException(e.Message);
+				}
 				
 				// The buffer is given the view base plus delta and size, so that index 0 of the
 				// buffer is the requested position and not the aligned start.
 				return JsRuntime.newNativeByteBuffer(
-					new talvetro.jsharp.JsRuntime.MappedFileBuffer(hMap, addr, (int) delta, (int) size));
+					new JsRuntime.MappedFileBuffer(hMap, view, (int) delta, (int) size));
 			}
 			finally
 			{

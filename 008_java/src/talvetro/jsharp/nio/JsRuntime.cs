@@ -2,6 +2,7 @@
 
 using System;
 using System.Diagnostics;
+using System.IO.MemoryMappedFiles;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using java.lang;
@@ -16,10 +17,15 @@ namespace talvetro.jsharp.nio
 
   /// <summary>
   /// GetSystemInfo fills a caller-supplied struct; SYSTEM_INFO is a class, so it is passed by
-  /// reference without an explicit ref.
+  /// reference without an explicit ref. The runtime supplies the values used here: mapped views
+  /// are aligned to pages.
   /// </summary>
-  [DllImport("Kernel32.dll")]
-  private static extern void GetSystemInfo(SYSTEM_INFO lpSystemInfo);
+  private static void GetSystemInfo(SYSTEM_INFO lpSystemInfo)
+  {
+   lpSystemInfo.dwPageSize = Environment.SystemPageSize;
+   lpSystemInfo.dwAllocationGranularity = Environment.SystemPageSize;
+   lpSystemInfo.dwNumberOfProcessors = Environment.ProcessorCount;
+  }
 
   /// <summary>
   /// Field order and sizes must match the native layout exactly, since Sequential layout maps each
@@ -70,6 +76,13 @@ namespace talvetro.jsharp.nio
   public static MappedByteBuffer newNativeByteBuffer(JsNativeBuffer inner)
   {
    return (MappedByteBuffer)JsRuntime.ctorNativeByteBuffer.Invoke(new object[] { inner });
+  }
+
+  static JsRuntime()
+  {
+   systemInfo = new SYSTEM_INFO();
+   GetSystemInfo(systemInfo);
+   ctorNativeByteBuffer = typeof(JsNativeByteBuffer).GetConstructor(new Type[] { typeof(JsNativeBuffer) });
   }
 
   public JsRuntime() : base()
@@ -197,37 +210,26 @@ namespace talvetro.jsharp.nio
   }
 
   /// <summary>
-  /// A window into a mapped file view; the buffer may start at an offset inside the view.
+  /// A window into a mapped file view; the buffer may start at an offset inside the view. The view
+  /// is held pinned from construction until dispose.
   /// </summary>
   public class MappedFileBuffer : JsNativeBuffer, JsRuntime.JsBufferMapping
   {
 
-   [DllImport("Kernel32.dll", SetLastError = true)]
-   [return: MarshalAs(UnmanagedType.Bool)]
-   private static extern bool FlushViewOfFile(IntPtr address, int size);
-
-
-   [DllImport("Kernel32.dll", SetLastError = true)]
-   [return: MarshalAs(UnmanagedType.Bool)]
-   private static extern bool UnmapViewOfFile(IntPtr baseAddress);
-
-
-   [DllImport("Kernel32.dll", SetLastError = true)]
-   [return: MarshalAs(UnmanagedType.Bool)]
-   private static extern bool CloseHandle(IntPtr handle);
-
-
-   IntPtr hMapping;
+   MemoryMappedFile hMapping;
+   MemoryMappedViewAccessor view;
    IntPtr baseAddr;
    IntPtr bufferAddress;
    int bufferCapacity;
 
-   public MappedFileBuffer(IntPtr hMapping, IntPtr baseAddr, int origin, int capacity) : base()
+   public unsafe MappedFileBuffer(MemoryMappedFile hMapping, MemoryMappedViewAccessor view, int origin, int capacity) : base()
    {
     this.hMapping = hMapping;
-    this.baseAddr = baseAddr;
-    // Example: a base of 0x10000 with origin 0x200 gives a buffer address of 0x10200, while
-    // unmapping still uses the base.
+    this.view = view;
+    byte* pointer = null;
+    view.SafeMemoryMappedViewHandle.AcquirePointer(ref pointer);
+    this.baseAddr = new IntPtr(pointer + view.PointerOffset);
+    // Example: a base of 0x10000 with origin 0x200 gives a buffer address of 0x10200.
     this.bufferAddress = new IntPtr(baseAddr.ToInt64()+origin);
     this.bufferCapacity = capacity;
    }
@@ -258,39 +260,30 @@ namespace talvetro.jsharp.nio
    /// </summary>
    public void flush()
    {
-    if (!JsRuntime.MappedFileBuffer.FlushViewOfFile(this.address(),this.capacity()))
+    try
+    {
+     this.view.Flush();
+    }
+    catch (System.IO.IOException)
     {
     }
    }
 
    /// <summary>
-   /// Unmaps the view before closing the mapping handle; a zero base marks the object as already
-   /// disposed.
+   /// Releases and closes the view before closing the mapping; a zero base marks the object as
+   /// already disposed.
    /// </summary>
    public void dispose()
    {
-    int win32Error;
     lock (this)
     {
      if (!this.baseAddr.Equals(IntPtr.Zero))
      {
-      win32Error = 0;
-      if (!JsRuntime.MappedFileBuffer.UnmapViewOfFile(this.baseAddr))
-      {
-       win32Error = Marshal.GetLastWin32Error();
-      }
-      // Cleared even when unmapping fails, so a later dispose never retries with a stale address.
+      // Cleared first, so a later dispose never releases the view again.
       this.baseAddr = IntPtr.Zero;
-      if (!JsRuntime.MappedFileBuffer.CloseHandle(this.hMapping))
-      {
-       win32Error = Marshal.GetLastWin32Error();
-      }
-      this.hMapping = IntPtr.Zero;
-      if (win32Error != 0)
-      {
-       // When both calls fail, only the error from CloseHandle is logged.
-       Trace.WriteLine(new java.lang.StringBuffer("win32 error: ").append(win32Error).ToString());
-      }
+      this.view.SafeMemoryMappedViewHandle.ReleasePointer();
+      this.view.Dispose();
+      this.hMapping.Dispose();
      }
     }
    }

@@ -16,6 +16,15 @@ namespace talvetro.jsharp.nio {
 	public class JsServerSocket : ServerSocket {
 		private static readonly FieldInfo _implField;
 		private static readonly FieldInfo _addressField;
+
+		/// <summary>
+		/// The base class's own fields, found by name: its impl and its local address.
+		/// </summary>
+		static JsServerSocket() {
+			_implField = typeof(ServerSocket).GetField("impl", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			_addressField = typeof(ServerSocket).GetField("address", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		}
+
 		private JsSocketImpl impl;
 
 		[JavaFlags(0)]

@@ -16,6 +16,15 @@ namespace talvetro.jsharp.nio {
 	public class JsSocket : Socket {
 		private static readonly FieldInfo _implField;
 		private static readonly FieldInfo _localAddrField;
+
+		/// <summary>
+		/// The base class's own fields, found by name: its impl and its local address.
+		/// </summary>
+		static JsSocket() {
+			_implField = typeof(Socket).GetField("impl", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			_localAddrField = typeof(Socket).GetField("localAddr", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		}
+
 		private JsSocketImpl impl;
 
 		[JavaThrownExceptions("1;java/net/SocketException;")]

@@ -36,16 +36,37 @@ namespace talvetro.jsharp.nio {
 		private System.IAsyncResult connectAsyncResult;
 
 		/// <summary>
-		/// send and recv are called directly on the raw handle so that unmanaged buffer addresses
-		/// can be passed without copying.
+		/// The Winsock error of this thread's last failed send or recv.
 		/// </summary>
-		[DllImport("Ws2_32.dll", EntryPoint="send", SetLastError=true)]
-		[JavaFlags(266)]
-		private static extern int socksend(IntPtr socket, IntPtr buf, int len, int flags);
+		[ThreadStatic]
+		private static int lastError;
 
-		[DllImport("Ws2_32.dll", EntryPoint="recv", SetLastError=true)]
+		/// <summary>
+		/// send and recv go through the .NET socket, staging the bytes at the unmanaged address in
+		/// an array; a failure returns -1 and leaves its Winsock code in lastError.
+		/// </summary>
 		[JavaFlags(266)]
-		private static extern int sockrecv(IntPtr socket, IntPtr buf, int len, int flags);
+		private static int socksend(WS.Socket socket, IntPtr buf, int len, int flags) {
+			byte[] data = new byte[len];
+			Marshal.Copy(buf, data, 0, len);
+			WS.SocketError error;
+			int sent = socket.Send(data, 0, len, (WS.SocketFlags)flags, out error);
+			lastError = (int)error;
+			return (error == WS.SocketError.Success) ? sent : -1;
+		}
+
+		[JavaFlags(266)]
+		private static int sockrecv(WS.Socket socket, IntPtr buf, int len, int flags) {
+			byte[] data = new byte[len];
+			WS.SocketError error;
+			int received = socket.Receive(data, 0, len, (WS.SocketFlags)flags, out error);
+			lastError = (int)error;
+			if (error != WS.SocketError.Success) {
+				return -1;
+			}
+			Marshal.Copy(data, 0, buf, received);
+			return received;
+		}
 
 		[JavaFlags(0)]
 		[JavaThrownExceptions("1;java/io/IOException;")]
@@ -247,12 +268,12 @@ namespace talvetro.jsharp.nio {
 				int thisTransferred;
 
 				begin();
-				thisTransferred = (int)socksend(netSocket.Handle, address, length, 0);
+				thisTransferred = (int)socksend(netSocket, address, length, 0);
 
 				// A negative result is an error; WSAEWOULDBLOCK counts as zero bytes sent, and any
 				// other error throws.
 				if (thisTransferred < 0) {
-					int error = Marshal.GetLastWin32Error();
+					int error = lastError;
 					if (error == WSAError.WSAEWOULDBLOCK.code) {
 						thisTransferred = 0;
 					} else {
@@ -389,10 +410,10 @@ namespace talvetro.jsharp.nio {
 				int thisTransferred;
 
 				begin();
-				thisTransferred = sockrecv(netSocket.Handle, address, length, 0);
+				thisTransferred = sockrecv(netSocket, address, length, 0);
 
 				if (thisTransferred < 0) {
-					int error = Marshal.GetLastWin32Error();
+					int error = lastError;
 					// WSAEWOULDBLOCK returns the bytes read so far, here always zero, and any
 					// other error returns -1 instead of throwing.
 					thisTransferred = (error == WSAError.WSAEWOULDBLOCK.code) ? transferred : -1;

@@ -12,7 +12,7 @@ namespace talvetro.jsharp.nio
     /// </summary>
     public sealed class WSAError
     {
-        public readonly java.io.IOException ak;
+        public readonly java.io.IOException ioe;
         public readonly int code;
 
         public static WSAError WSANOTINITIALISED;
@@ -38,10 +38,39 @@ namespace talvetro.jsharp.nio
 
         private static List errors;
 
+        /// <summary>
+        /// The Winsock codes the channels test for, each with its preset exception; an interrupted
+        /// call is an InterruptedIOException, every other one a SocketException.
+        /// </summary>
+        static WSAError()
+        {
+            errors = new ArrayList();
+            WSANOTINITIALISED = new WSAError(10093, new java.net.SocketException("Successful WSAStartup not yet performed"));
+            WSAENETDOWN = new WSAError(10050, new java.net.SocketException("Network is down"));
+            WSAEACCES = new WSAError(10013, new java.net.SocketException("Permission denied"));
+            WSAEINTR = new WSAError(10004, new java.io.InterruptedIOException("Interrupted function call"));
+            WSAEINPROGRESS = new WSAError(10036, new java.net.SocketException("Operation now in progress"));
+            WSAEFAULT = new WSAError(10014, new java.net.SocketException("Bad address"));
+            WSAENOTSOCK = new WSAError(10038, new java.net.SocketException("Socket operation on nonsocket"));
+            WSAENOPROTOOPT = new WSAError(10042, new java.net.SocketException("Bad protocol option"));
+            WSAENETRESET = new WSAError(10052, new java.net.SocketException("Network dropped connection on reset"));
+            WSAENOBUFS = new WSAError(10055, new java.net.SocketException("No buffer space available"));
+            WSAENOTCONN = new WSAError(10057, new java.net.SocketException("Socket is not connected"));
+            WSAEOPNOTSUPP = new WSAError(10045, new java.net.SocketException("Operation not supported"));
+            WSAESHUTDOWN = new WSAError(10058, new java.net.SocketException("Cannot send after socket shutdown"));
+            WSAEWOULDBLOCK = new WSAError(10035, new java.net.SocketException("Resource temporarily unavailable"));
+            WSAEMSGSIZE = new WSAError(10040, new java.net.SocketException("Message too long"));
+            WSAEHOSTUNREACH = new WSAError(10065, new java.net.SocketException("No route to host"));
+            WSAEINVAL = new WSAError(10022, new java.net.SocketException("Invalid argument"));
+            WSAECONNABORTED = new WSAError(10053, new java.net.SocketException("Software caused connection abort"));
+            WSAECONNRESET = new WSAError(10054, new java.net.SocketException("Connection reset by peer"));
+            WSAETIMEDOUT = new WSAError(10060, new java.net.SocketException("Connection timed out"));
+        }
+
         private WSAError(int code, java.io.IOException e)
         {
             this.code = code;
-            ak = e;
+            ioe = e;
             // Every construction grows the list, including the ones made on demand for unknown
             // codes.
             errors.add(this);
@@ -68,7 +97,7 @@ namespace talvetro.jsharp.nio
 
         public override string ToString()
         {
-            return ak.getMessage();
+            return ioe.getMessage();
         }
 
 
@@ -102,7 +131,7 @@ namespace talvetro.jsharp.nio
             // new SocketException with the .NET message.
             if (e.ErrorCode == WSAError.WSAEINTR.code)
             {
-                return WSAError.WSAEINTR.ak;
+                return WSAError.WSAEINTR.ioe;
             }
             else
             {
@@ -114,7 +143,7 @@ namespace talvetro.jsharp.nio
             int code)
         {
             // Throws NullReferenceException when the code was never registered.
-            return seek(code).ak;
+            return seek(code).ioe;
         }
 
         /* throws CloneNotSupportedException */

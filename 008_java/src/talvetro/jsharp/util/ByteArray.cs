@@ -12,8 +12,10 @@ namespace talvetro.jsharp.util
     /// </summary>
     public sealed class ByteArray
     {
-        [DllImport("Kernel32.dll")]
-        private static extern void RtlMoveMemory(IntPtr dst, IntPtr src, int count);
+        private static unsafe void RtlMoveMemory(IntPtr dst, IntPtr src, int count)
+        {
+            Buffer.MemoryCopy((void*)src, (void*)dst, count, count);
+        }
 
         public static void copy(IntPtr src, int srcoff, Array dst, int dstoff, int length)
         {
