@@ -1,4 +1,7 @@
 namespace talvetro.jsharp.nio {
+	// System here is the .NET namespace, not java.lang.System.
+	using System = global::System;
+
 	using System;
 	using WS = System.Net.Sockets;
 	using System.Runtime.InteropServices;
@@ -439,7 +442,12 @@ namespace talvetro.jsharp.nio {
 						address = new IntPtr(address.ToInt64() + thisTransferred);
 					}
 				} else {
-					// In non-blocking mode a zero result is returned as 0, not as end of stream.
+					// In non-blocking mode a socket without data gives WSAEWOULDBLOCK above, so zero
+					// bytes from recv is the end of stream here too.
+					if (thisTransferred == 0) {
+						end(false);
+						return -1;
+					}
 					end((thisTransferred == length) ? true : false);
 					return thisTransferred;
 				}
