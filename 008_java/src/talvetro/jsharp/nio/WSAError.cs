@@ -142,8 +142,8 @@ namespace talvetro.jsharp.nio
         public static java.io.IOException exception(
             int code)
         {
-            // Throws NullReferenceException when the code was never registered.
-            return seek(code).ioe;
+            // A code that was never registered is registered here, as fromErrno does.
+            return fromErrno(code).ioe;
         }
 
         /* throws CloneNotSupportedException */
