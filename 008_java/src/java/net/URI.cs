@@ -4,9 +4,6 @@ using com.ms.vjsharp.lang;
 
 namespace java.net
 {
-	// System here is the .NET namespace, not java.lang.System.
-	using System = global::System;
-
 	using java.lang;
 	/// <summary> jdk 1.4 class not available in .net
 	/// </summary>

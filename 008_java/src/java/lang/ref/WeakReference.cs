@@ -5,9 +5,6 @@ using com.ms.vjsharp.lang;
 
 namespace java.lang.@ref
 {
-	// System here is the .NET namespace, not java.lang.System.
-	using System = global::System;
-
 	
 	/// <summary>
 	/// A Java weak reference backed by System.WeakReference. Once no strong references remain, the

@@ -1,7 +1,4 @@
 namespace talvetro.jsharp.nio {
-	// System here is the .NET namespace, not java.lang.System.
-	using System = global::System;
-
 	using System;
 	using System.Net.Sockets;
 
