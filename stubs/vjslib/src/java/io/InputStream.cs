@@ -1,13 +1,9 @@
-// Stand-in for the J# runtime (vjslib): java.io.InputStream, a source of bytes (Java's byte is .NET's sbyte).
+// Stand-in for the J# runtime (vjslib): java.io.InputStream, the base of the byte input streams. read() gives an
+// unsigned byte 0-255, or -1 at the end; the array reads give the count read, or -1 at the end.
 namespace java.io
 {
     public abstract class InputStream
     {
-        protected InputStream()
-        {
-        }
-
-        /// <summary>The next byte (0-255), or -1 at the end of the stream.</summary>
         public abstract int read();
 
         public virtual int read(sbyte[] b)
@@ -54,8 +50,48 @@ namespace java.io
             return i;
         }
 
+        public virtual long skip(long n)
+        {
+            long remaining = n;
+            sbyte[] buffer = new sbyte[(int)System.Math.Min(2048, System.Math.Max(n, 0))];
+            while (remaining > 0)
+            {
+                int nr = read(buffer, 0, (int)System.Math.Min(buffer.Length, remaining));
+                if (nr < 0)
+                {
+                    break;
+                }
+                remaining -= nr;
+            }
+            return n - remaining;
+        }
+
+        public virtual int available()
+        {
+            return 0;
+        }
+
         public virtual void close()
         {
+        }
+
+        public virtual void mark(int readlimit)
+        {
+        }
+
+        public virtual void reset()
+        {
+            throw new IOException("mark/reset not supported");
+        }
+
+        public virtual bool markSupported()
+        {
+            return false;
+        }
+
+        public new virtual object MemberwiseClone()
+        {
+            return base.MemberwiseClone();
         }
     }
 }

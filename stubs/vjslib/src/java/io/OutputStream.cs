@@ -1,13 +1,9 @@
-// Stand-in for the J# runtime (vjslib): java.io.OutputStream, a sink of bytes (Java's byte is .NET's sbyte).
+// Stand-in for the J# runtime (vjslib): java.io.OutputStream, the base of the byte output streams; write(int) writes
+// the low eight bits.
 namespace java.io
 {
     public abstract class OutputStream
     {
-        protected OutputStream()
-        {
-        }
-
-        /// <summary>Writes the low 8 bits of b.</summary>
         public abstract void write(int b);
 
         public virtual void write(sbyte[] b)
@@ -37,6 +33,11 @@ namespace java.io
 
         public virtual void close()
         {
+        }
+
+        public new virtual object MemberwiseClone()
+        {
+            return base.MemberwiseClone();
         }
     }
 }
