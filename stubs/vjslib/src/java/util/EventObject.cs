@@ -1,4 +1,4 @@
-// Stand-in for the J# runtime (vjslib): java.util.EventObject, an event that knows its source.
+// Stand-in for the J# runtime (vjslib): java.util.EventObject, the root of event classes, holding their source.
 namespace java.util
 {
     public class EventObject
@@ -19,10 +19,15 @@ namespace java.util
             return source;
         }
 
-        /// <summary>Java's Object.clone as subclasses reach it: a shallow copy.</summary>
-        public virtual object MemberwiseClone()
+        /// <summary>J#'s clone(): a shallow copy.</summary>
+        public new virtual object MemberwiseClone()
         {
             return base.MemberwiseClone();
+        }
+
+        public override string ToString()
+        {
+            return com.ms.vjsharp.lang.ObjectImpl.javaClassName(GetType()) + "[source=" + source + "]";
         }
     }
 }
