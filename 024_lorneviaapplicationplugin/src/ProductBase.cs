@@ -51,7 +51,7 @@ namespace lornevia.application.plugin
 	
 	using AsyncResult = lornevia.c4.AsyncResult;
 	
-	using Controller = lornevia.c4.Controller;
+	using Controller = lornevia.c4.services.Controller;
 	
 	using Host = lornevia.c4.Host;
 	

@@ -44,7 +44,7 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public abstract lornevia.c4.AsyncResult addDecoration(System.String decoration);
 		public abstract lornevia.c4.AsyncResult addListener(lornevia.c4.Product.Listener listener);
-		public abstract lornevia.c4.AsyncResult addListener(lornevia.c4.Controller.Listener listener);
+		public abstract lornevia.c4.AsyncResult addListener(lornevia.c4.services.Controller.Listener listener);
 		public abstract lornevia.c4.AsyncResult addListener(lornevia.c4.Session.Listener listener);
 		public abstract void addListener(lornevia.core.Portal.Listener listener);
 		public abstract lornevia.c4.AsyncResult addListener(lornevia.c4.Host.Listener listener);
@@ -100,7 +100,7 @@ namespace lornevia.application.plugin
 		public abstract lornevia.c4.AsyncResult rateData(System.String identifier, System.String data);
 		public abstract lornevia.c4.AsyncResult removeDecoration(System.String decoration);
 		public abstract lornevia.c4.AsyncResult removeListener(lornevia.c4.Product.Listener listener);
-		public abstract lornevia.c4.AsyncResult removeListener(lornevia.c4.Controller.Listener listener);
+		public abstract lornevia.c4.AsyncResult removeListener(lornevia.c4.services.Controller.Listener listener);
 		public abstract lornevia.c4.AsyncResult removeListener(lornevia.c4.Session.Listener listener);
 		public abstract void removeListener(lornevia.core.Portal.Listener listener);
 		public abstract lornevia.c4.AsyncResult removeListener(lornevia.c4.Host.Listener listener);

@@ -11,7 +11,7 @@ namespace lornevia.application.core.interfaces
 	/// <summary>
 	/// Plug-in product contract; its data is addressed through the integer tags declared below.
 	/// </summary>
-	public interface Product:lornevia.c4.Product, lornevia.c4.Controller, lornevia.c4.Information, lornevia.c4.Session, lornevia.interop.Plug
+	public interface Product:lornevia.c4.Product, lornevia.c4.services.Controller, lornevia.c4.Information, lornevia.c4.Session, lornevia.interop.Plug
 	{
 		/// <summary>
 		/// Port names are '#'-prefixed strings; MODEL matches the Host's model port name.

@@ -90,6 +90,20 @@ namespace lornevia.c4.utilities {
             listeners.clear();
         }
 
+        /// <summary>
+        /// Calls every registered listener on the completing thread, from a copy of the list so a
+        /// listener may add or remove listeners while it runs.
+        /// </summary>
+        public virtual void invokeNotify()
+        {
+            java.util.List working = new java.util.ArrayList(listeners);
+            java.util.Iterator i = working.iterator();
+            while (i.hasNext())
+            {
+                ((AsyncResult.Listener)i.next()).complete(this);
+            }
+        }
+
         virtual protected java.util.List getListeners()
         {
             return listeners;

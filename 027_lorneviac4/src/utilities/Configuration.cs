@@ -4,6 +4,19 @@ namespace lornevia.c4.utilities
 	public class Configuration
 	{
 		private static java.util.Properties properties;
+		/// <summary>
+		/// The table holds the appSettings of the program's .config file, so a setting such as
+		/// lornevia.c4.Hub.Connect can be given there; a system property of the same name wins.
+		/// </summary>
+		static Configuration()
+		{
+			properties = new java.util.Properties();
+			System.Collections.Specialized.NameValueCollection settings = System.Configuration.ConfigurationManager.AppSettings;
+			foreach (string key in settings.AllKeys)
+			{
+				properties.put(key, settings[key]);
+			}
+		}
 		private Configuration()
 		{
 		}

@@ -29,9 +29,48 @@ namespace lornevia.c4.utilities
             this.name = name;
         }
 
+        /// <summary>
+        /// The root logger has an empty name. Log lines go to the file named by the
+        /// lornevia.c4.utilities.Logger.File setting; without it nothing is written.
+        /// </summary>
+        static Logger()
+        {
+            root = new Logger();
+            String file = Configuration.get("lornevia.c4.utilities.Logger.File");
+            if (file != null)
+            {
+                try
+                {
+                    logStream = new java.io.FileOutputStream(file, true);
+                }
+                catch (System.Exception)
+                {
+                    logStream = null;
+                }
+            }
+        }
+
         public static Logger getRootLogger()
         {
             return root;
+        }
+
+        /// <summary>
+        /// Writes one line "time level [thread] name: message". Lines of all threads go to the one
+        /// stream under its lock, so they never interleave.
+        /// </summary>
+        public virtual void log(String level, String msg)
+        {
+            if (logStream != null)
+            {
+                String line = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + level + " [" +
+                    System.Threading.Thread.CurrentThread.ManagedThreadId + "] " + name + ": " + msg + "\r\n";
+                lock (logStream)
+                {
+                    logStream.write((sbyte[])(object)System.Text.Encoding.UTF8.GetBytes(line));
+                    logStream.flush();
+                }
+            }
         }
 
         [JavaFlags(4227077)]

@@ -49,7 +49,7 @@ namespace lornevia.c4.utilities
         public static String getProcessId()
         {
             // The current process id as a decimal string.
-            return java.lang.Integer.toString(Process.GetCurrentProcess().Id);
+            return java.lang.Integer.toString(System.Diagnostics.Process.GetCurrentProcess().Id);
         }
 
         public static java.lang.Class[] getInterfaces(java.lang.Class klass)
@@ -220,6 +220,63 @@ namespace lornevia.c4.utilities
             else if (ObjectImpl.getClass(s) == java.lang.Short.TYPE)
                 result = (Int16)s;
             return result;
+        }
+
+        /// <summary>
+        /// Calls the public method of o with the given name whose parameters accept the given
+        /// arguments (a null type matches any reference parameter, a Java wrapper its primitive).
+        /// The return value goes to results[0] and its declared class is returned; a failure,
+        /// including no such method, leaves an InvokeFailure there and returns InvokeFailure's
+        /// class.
+        /// </summary>
+        public static java.lang.Class invoke(Object o, String name, java.lang.Class[] parameterTypes, Object[] parameters, Object[] results)
+        {
+            java.lang.Class resultType;
+            try
+            {
+                Object[] arguments = new Object[parameters.Length];
+                System.Reflection.MethodInfo found = null;
+                foreach (System.Reflection.MethodInfo method in o.GetType().GetMethods())
+                {
+                    System.Reflection.ParameterInfo[] formal = method.GetParameters();
+                    if (method.Name != name || formal.Length != parameters.Length)
+                        continue;
+                    bool matches = true;
+                    for (int i = 0; matches && i < formal.Length; i++)
+                    {
+                        Type type = formal[i].ParameterType;
+                        arguments[i] = type.IsPrimitive ? javaPrimitiveToDotNet(parameters[i]) : parameters[i];
+                        if (parameterTypes[i] == null)
+                            matches = !type.IsValueType;
+                        else
+                            matches = type.IsAssignableFrom(java.lang.Class.ToType(parameterTypes[i])) || type.IsInstanceOfType(arguments[i]);
+                    }
+                    if (matches)
+                    {
+                        found = method;
+                        break;
+                    }
+                }
+                if (found == null)
+                {
+                    throw new java.lang.NoSuchMethodException(name);
+                }
+                results[0] = found.Invoke(o, arguments);
+                resultType = java.lang.Class.FromType(found.ReturnType);
+            }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                log("warning", "invoke(): [" + name + "] threw " + e.InnerException);
+                results[0] = new InvokeFailure(e.InnerException);
+                resultType = java.lang.Class.FromType(typeof(InvokeFailure));
+            }
+            catch (System.Exception e)
+            {
+                log("warning", "invoke(): [" + name + "] could not be called (" + e + ").");
+                results[0] = new InvokeFailure(e);
+                resultType = java.lang.Class.FromType(typeof(InvokeFailure));
+            }
+            return resultType;
         }
 
         /// <summary>

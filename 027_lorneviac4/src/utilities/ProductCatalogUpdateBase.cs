@@ -4,6 +4,13 @@ namespace lornevia.c4.utilities
 	using MethodImplOptions = System.Runtime.CompilerServices.MethodImplOptions;
 	public class ProductCatalogUpdateBase : CatalogUpdate
 	{
+		/// <summary>
+		/// The change types dispatched to listeners, as CatalogUpdate.Listener.ChangeType numbers
+		/// them.
+		/// </summary>
+		public const int FILE_ADDED = CatalogUpdate.Listener.ChangeType.Created;
+		public const int FILE_MODIFIED = CatalogUpdate.Listener.ChangeType.Changed;
+		public const int FILE_DELETED = CatalogUpdate.Listener.ChangeType.Deleted;
 		public readonly AsyncResult voidResult;
 		public java.util.List listeners;
 		/// <summary>

@@ -7,14 +7,15 @@ namespace lornevia.c4.utilities
 	
 	using System;
 	
-    public class ProductFactory : ProductFactoryBase
+    public partial class ProductFactory : ProductFactoryBase
     {
         /// <summary>
         /// Validation listener that registers the product with the hub on success and otherwise
         /// reports the validator's error for the guid.
         /// </summary>
-        public class RegisteringValidatorListener : ProductFactory.ValidatorListener
+        private class RegisteringValidatorListener : ProductFactory.ValidatorListener
         {
+            private ProductFactory di;
             public override void complete(AsyncResult result)
             {
                 // The validation outcome is read as a boolean state.

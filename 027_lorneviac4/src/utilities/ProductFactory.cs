@@ -55,7 +55,7 @@ namespace lornevia.c4.utilities {
 				validator = new ProductValidator(product);
 				// Registration continues asynchronously in the listener once validation completes,
 				// so this method returns before the product is known to be valid.
-				validator.isValid().notify(new au(this, validator, product, identifier, guid));
+				validator.isValid().notify(new RegisteringValidatorListener(this, validator, product, identifier, guid));
 			}
 			catch (Exception exception)
 			{
@@ -323,7 +323,7 @@ namespace lornevia.c4.utilities {
 				try {
 					string jvm = VirtualMachine.findJVM();
 					string workingDirectory = this.productLocation;
-					string productArguments = this.guid + " " + this.productIdentifier + " " + java.lang.String.valueOf(this.productParent);
+					string productArguments = this.guid + " " + this.productIdentifier + " " + com.ms.vjsharp.lang.StringImpl.valueOf(this.productParent);
 					// The caller's arguments come first so they act as JVM options ahead of the
 					// main class.
 					string commandLine = this.arguments + " lornevia.c4.Main " + productArguments;
@@ -342,7 +342,7 @@ namespace lornevia.c4.utilities {
 					// The child runs this same executable from the product directory, identified
 					// by guid, identifier and parent window handle.
 					string executable = Path.GetFileName(executingAssemblyName.CodeBase);
-					string productArguments = this.guid + " " + this.productIdentifier + " " + java.lang.String.valueOf(this.productParent);
+					string productArguments = this.guid + " " + this.productIdentifier + " " + com.ms.vjsharp.lang.StringImpl.valueOf(this.productParent);
 					this.process = new Process(workingDirectory, executable, productArguments, false, true, this.listener);
 				}
 				catch (System.Exception exception)

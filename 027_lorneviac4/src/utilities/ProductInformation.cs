@@ -66,6 +66,7 @@ namespace lornevia.c4.utilities
 																																		, ProductName, ProductDescription, ProductVersion, ProductLocation
 																																		, ProductClass, ProductIcon, ProductContainer, ProductArguments
 																																		, ProductRemote, PlatformVersions };
+			logger = new Logger(typeof(ProductInformation).FullName);
 		}
 		
 		/// <summary>

@@ -24,7 +24,7 @@ namespace lornevia.c4.utilities
         /// Wraps an AsyncResult and becomes complete when the inner result does. State and identity
         /// are always read from the inner result.
         /// </summary>
-        private static Postmaster postmaster;
+        private static Postmaster postmaster = new Postmaster();
         private readonly Logger logger;
         private readonly AsyncResult inner;
         private readonly AsyncResult.Listener innerListener;
@@ -244,11 +244,31 @@ namespace lornevia.c4.utilities
         /// @exception IllegalStateException Throws an IllegalStateException since forcing
         /// completion is illegal.
         /// </summary>
-        public override void complete()
+        protected internal override void complete()
         {
             // Completion may only come from the inner result through the listener. Callers cannot
             // mark this result done early.
             throw new IllegalStateException("Cannot force completion of a Result.");
+        }
+
+        /// <summary>
+        /// Blocks until this result completes. On the toolkit's thread the postmaster is pumped
+        /// meanwhile, so results completed by posted jobs can finish; elsewhere it waits on this
+        /// object's monitor, which complete() pulses.
+        /// </summary>
+        public virtual void waitForCompletion()
+        {
+            while (!isComplete())
+            {
+                postmaster.yield();
+                lock (this)
+                {
+                    if (!isComplete())
+                    {
+                        System.Threading.Monitor.Wait(this, 10);
+                    }
+                }
+            }
         }
 
         /// <summary>

@@ -66,6 +66,87 @@ namespace lornevia.c4.utilities
                 this.output = new DataOutputStream(@out);
             }
 
+            public virtual void putBoolean(bool value)
+            {
+                output.writeBoolean(value);
+            }
+
+            public virtual void putByte(sbyte value)
+            {
+                output.writeByte(value);
+            }
+
+            public virtual void putChar(char value)
+            {
+                output.writeChar(value);
+            }
+
+            public virtual void putShort(short value)
+            {
+                output.writeShort(value);
+            }
+
+            public virtual void putInt(int value)
+            {
+                output.writeInt(value);
+            }
+
+            public virtual void putLong(long value)
+            {
+                output.writeLong(value);
+            }
+
+            public virtual void putFloat(float value)
+            {
+                output.writeFloat(value);
+            }
+
+            public virtual void putDouble(double value)
+            {
+                output.writeDouble(value);
+            }
+
+            /// <summary>
+            /// A length then the bytes; a null array is written as length -1.
+            /// </summary>
+            public virtual void putBytes(sbyte[] value)
+            {
+                if (value == null)
+                {
+                    output.writeInt(-1);
+                }
+                else
+                {
+                    output.writeInt(value.Length);
+                    output.write(value);
+                }
+            }
+
+            /// <summary>
+            /// The text in DEFAULT_TEXT_ENCODING (UTF-8), as a length and bytes; null stays null.
+            /// </summary>
+            public virtual void putString(String value)
+            {
+                putBytes(value == null ? null : (sbyte[])(object)System.Text.Encoding.UTF8.GetBytes(value));
+            }
+
+            /// <summary>
+            /// The class name, then the bytes the value serializes itself to; Deserializer
+            /// getSerializable builds the class by name and hands it those bytes.
+            /// </summary>
+            public virtual void putSerializable(lornevia.c4.Serializable value)
+            {
+                if (value == null)
+                {
+                    putString(null);
+                }
+                else
+                {
+                    putString(ObjectImpl.getClass(value).getName());
+                    putBytes(value.serialize());
+                }
+            }
+
             public virtual sbyte[] bytes()
             {
                 // toByteArray returns a copy of what has been written so far. Later writes do not
@@ -96,6 +177,76 @@ namespace lornevia.c4.utilities
                 this.logger = new Logger((com.ms.vjsharp.lang.ObjectImpl.getClass(this)).getName());
                 this.@in = new ByteArrayInputStream(bytes);
                 this.input = new DataInputStream(@in);
+            }
+
+            public virtual bool getBoolean()
+            {
+                return input.readBoolean();
+            }
+
+            public virtual sbyte getByte()
+            {
+                return input.readByte();
+            }
+
+            public virtual char getChar()
+            {
+                return input.readChar();
+            }
+
+            public virtual short getShort()
+            {
+                return input.readShort();
+            }
+
+            public virtual int getInt()
+            {
+                return input.readInt();
+            }
+
+            public virtual long getLong()
+            {
+                return input.readLong();
+            }
+
+            public virtual float getFloat()
+            {
+                return input.readFloat();
+            }
+
+            public virtual double getDouble()
+            {
+                return input.readDouble();
+            }
+
+            public virtual sbyte[] getBytes()
+            {
+                sbyte[] value = null;
+                int length = input.readInt();
+                if (length >= 0)
+                {
+                    value = new sbyte[length];
+                    input.readFully(value);
+                }
+                return value;
+            }
+
+            public virtual String getString()
+            {
+                sbyte[] value = getBytes();
+                return value == null ? null : System.Text.Encoding.UTF8.GetString((byte[])(object)value);
+            }
+
+            public virtual lornevia.c4.Serializable getSerializable()
+            {
+                lornevia.c4.Serializable value = null;
+                String className = getString();
+                if (className != null)
+                {
+                    value = (lornevia.c4.Serializable)java.lang.Class.forName(className).newInstance();
+                    value.deserialize(getBytes());
+                }
+                return value;
             }
         } //class Deserializer
     } //class Serialization

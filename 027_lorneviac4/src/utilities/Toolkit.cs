@@ -58,6 +58,24 @@ namespace lornevia.c4.utilities
             }
         }
 
+        /// <summary>
+        /// The toolkit named by setToolkitClass, or the platform's default, created on first use
+        /// and kept until another class is chosen. A short name picks the Windows Forms toolkit.
+        /// </summary>
+        public static Toolkit getInstance()
+        {
+            if (instance == null)
+            {
+                String name = klass == null ? Platform.getDefaultToolkitClass() : klass;
+                if (StringImpl.equalsIgnoreCase(name, TOOLKIT_FORMS_SHORT) || StringImpl.equalsIgnoreCase(name, TOOLKIT_CLR_SHORT))
+                {
+                    name = Platform.getDefaultToolkitClass();
+                }
+                instance = (Toolkit)java.lang.Class.forName(name).newInstance();
+            }
+            return instance;
+        }
+
         public abstract String name();
 
         public abstract String getImplementation();

@@ -69,7 +69,13 @@ namespace lornevia.c4.utilities
 				message.pt.Y = 0;
 
 				// Filter out VB Message IDs (so we don't dispatch Message Boxes etc.)
-				while (PeekMessage(message, IntPtr.Zero, 0xC000, 0xFFFF, PM_REMOVE))
+				// Without user32 (Mono) the posted jobs, which Windows delivers in this message
+				// range, are dispatched directly.
+				if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				{
+					this.dispatch();
+				}
+				else while (PeekMessage(message, IntPtr.Zero, 0xC000, 0xFFFF, PM_REMOVE))
 				{
 					DispatchMessage(message);
 				}

@@ -15,5 +15,13 @@ namespace java.lang.@ref
 		public WeakReference(object referent):base(referent)
 		{
 		}
+
+		/// <summary>
+		/// Returns the referent, or null once it has been collected.
+		/// </summary>
+		public virtual object get()
+		{
+			return Target;
+		}
 	}
 }

@@ -158,6 +158,53 @@ namespace java.lang.reflect
 		/// <summary>	The attributes of the type. </summary>
 		private static global::System.Reflection.TypeAttributes typeAttributes;
 
+		/// <summary>
+		/// One dynamic module in this domain holds every proxy class; the maps start empty and
+		/// opcodeTypeMap gives the indirect load for each primitive return type.
+		/// </summary>
+		static Proxy()
+		{
+			assemblyBuilder = global::System.AppDomain.CurrentDomain.DefineDynamicAssembly(
+				new global::System.Reflection.AssemblyName(PROXY_ASSEMBLY_NAME),
+				global::System.Reflection.Emit.AssemblyBuilderAccess.Run);
+			moduleBuilder = assemblyBuilder.DefineDynamicModule(PROXY_MODULE_NAME);
+			proxyClasses = new java.util.HashMap();
+			interfaceTypes = new java.util.HashMap();
+			opcodeTypeMap = new java.util.HashMap();
+			opcodeTypeMap.put(typeof(bool), global::System.Reflection.Emit.OpCodes.Ldind_U1);
+			opcodeTypeMap.put(typeof(sbyte), global::System.Reflection.Emit.OpCodes.Ldind_I1);
+			opcodeTypeMap.put(typeof(byte), global::System.Reflection.Emit.OpCodes.Ldind_U1);
+			opcodeTypeMap.put(typeof(char), global::System.Reflection.Emit.OpCodes.Ldind_U2);
+			opcodeTypeMap.put(typeof(short), global::System.Reflection.Emit.OpCodes.Ldind_I2);
+			opcodeTypeMap.put(typeof(ushort), global::System.Reflection.Emit.OpCodes.Ldind_U2);
+			opcodeTypeMap.put(typeof(int), global::System.Reflection.Emit.OpCodes.Ldind_I4);
+			opcodeTypeMap.put(typeof(uint), global::System.Reflection.Emit.OpCodes.Ldind_U4);
+			opcodeTypeMap.put(typeof(long), global::System.Reflection.Emit.OpCodes.Ldind_I8);
+			opcodeTypeMap.put(typeof(ulong), global::System.Reflection.Emit.OpCodes.Ldind_I8);
+			opcodeTypeMap.put(typeof(float), global::System.Reflection.Emit.OpCodes.Ldind_R4);
+			opcodeTypeMap.put(typeof(double), global::System.Reflection.Emit.OpCodes.Ldind_R8);
+			voidType = typeof(void);
+			proxyType = typeof(Proxy);
+			handlerType = typeof(InvocationHandler);
+			proxyCtorParameterTypes = new global::System.Type[] { handlerType };
+			typeAttributes = global::System.Reflection.TypeAttributes.Public | global::System.Reflection.TypeAttributes.Class | global::System.Reflection.TypeAttributes.Sealed;
+		}
+
+		/// <summary>
+		/// Returns an instance of the proxy class for the interfaces that dispatches every call
+		/// to the handler.
+		/// </summary>
+		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/IllegalArgumentException;")]
+		public static global::System.Object newProxyInstance(java.lang.ClassLoader loader, java.lang.Class[] interfaces, InvocationHandler h)
+		{
+			if (h == null)
+			{
+				throw new java.lang.NullPointerException();
+			}
+			java.lang.Class proxyClass = getProxyClass(loader, interfaces);
+			return global::System.Activator.CreateInstance(java.lang.Class.ToType(proxyClass), new global::System.Object[] { h });
+		}
+
 		/// <summary>	Returns the method at the given index of a registered interface type,
 		/// 			or null if the type is unknown or the index is out of range. </summary>
 		[com.ms.vjsharp.cor.JavaFlags(12)]
