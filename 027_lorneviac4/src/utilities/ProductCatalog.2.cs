@@ -20,6 +20,7 @@ namespace lornevia.c4.utilities
 
         /// <summary>
         /// The full paths of every catalog file, shared ones first; a missing folder adds none.
+        /// The name is joined with a backslash, as getProductIdentifier cuts it.
         /// </summary>
         String[] getCatalogFiles()
         {
@@ -32,7 +33,7 @@ namespace lornevia.c4.utilities
             String[] names = directory.list(xmlFilter);
             String[] files = new String[names == null ? 0 : names.Length];
             for (int i = 0; i < files.Length; i++)
-                files[i] = new java.io.File(directory, names[i]).getPath();
+                files[i] = folder + "\\" + names[i];
             return files;
         }
     }

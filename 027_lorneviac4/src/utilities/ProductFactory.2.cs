@@ -29,7 +29,7 @@ namespace lornevia.c4.utilities
                     this.di.productEnded(guid, validator.getError());
                 }
             }
-            public RegisteringValidatorListener(ProductFactory factory, ProductValidator validator, Product product, System.String identifier, System.String guid)
+            public RegisteringValidatorListener(ProductFactory factory, ProductValidator validator, Product product, string identifier, string guid)
                 : base(factory, validator, product, identifier, guid)
             {
                 // The factory is kept as the target of productEnded.

@@ -172,8 +172,8 @@ public partial class ProxyHouse {
             return;
         }
         Class klass = com.ms.vjsharp.lang.ObjectImpl.getClass(o);
-        if (o is System.Array) {
-            System.Array array = (System.Array)o;
+        if (o is global::System.Array) {
+            global::System.Array array = (global::System.Array)o;
             s.putByte(Types.Array);
             s.putString(o.GetType().GetElementType().FullName);
             s.putInt(array.Length);
@@ -215,8 +215,8 @@ public partial class ProxyHouse {
                 for (int i = 0; i < interfaces.size(); i++)
                     s.putString(((Class)interfaces.get(i)).getName());
             } else if (o.GetType().IsSerializable) {
-                System.IO.MemoryStream stream = new System.IO.MemoryStream();
-                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, o);
+                global::System.IO.MemoryStream stream = new global::System.IO.MemoryStream();
+                new global::System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, o);
                 s.putByte(Types.Serializable);
                 s.putBytes((sbyte[])(object)stream.ToArray());
             } else {
@@ -229,14 +229,14 @@ public partial class ProxyHouse {
         // A Java wrapper is unboxed by Platform, a .NET box converted.
         bool wrapper = boxed != 0;
         switch (code) {
-            case Types.Boolean: s.putBoolean(wrapper ? Platform.unboxBoolean(o) : System.Convert.ToBoolean(o)); break;
+            case Types.Boolean: s.putBoolean(wrapper ? Platform.unboxBoolean(o) : global::System.Convert.ToBoolean(o)); break;
             case Types.Byte: s.putByte(wrapper ? Platform.unboxByte(o) : o is byte ? (sbyte)(byte)o : (sbyte)o); break;
-            case Types.Char: s.putChar(wrapper ? Platform.unboxChar(o) : System.Convert.ToChar(o)); break;
-            case Types.Double: s.putDouble(wrapper ? Platform.unboxDouble(o) : System.Convert.ToDouble(o)); break;
-            case Types.Float: s.putFloat(wrapper ? Platform.unboxFloat(o) : System.Convert.ToSingle(o)); break;
-            case Types.Int: s.putInt(wrapper ? Platform.unboxInt(o) : System.Convert.ToInt32(o)); break;
-            case Types.Long: s.putLong(wrapper ? Platform.unboxLong(o) : System.Convert.ToInt64(o)); break;
-            case Types.Short: s.putShort(wrapper ? Platform.unboxShort(o) : System.Convert.ToInt16(o)); break;
+            case Types.Char: s.putChar(wrapper ? Platform.unboxChar(o) : global::System.Convert.ToChar(o)); break;
+            case Types.Double: s.putDouble(wrapper ? Platform.unboxDouble(o) : global::System.Convert.ToDouble(o)); break;
+            case Types.Float: s.putFloat(wrapper ? Platform.unboxFloat(o) : global::System.Convert.ToSingle(o)); break;
+            case Types.Int: s.putInt(wrapper ? Platform.unboxInt(o) : global::System.Convert.ToInt32(o)); break;
+            case Types.Long: s.putLong(wrapper ? Platform.unboxLong(o) : global::System.Convert.ToInt64(o)); break;
+            case Types.Short: s.putShort(wrapper ? Platform.unboxShort(o) : global::System.Convert.ToInt16(o)); break;
         }
     }
     /// <summary>
@@ -269,11 +269,11 @@ public partial class ProxyHouse {
             case Types.String: o = d.getString(); break;
             case Types.C4Serializable: o = d.getSerializable(); break;
             case Types.Serializable:
-                o = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(new System.IO.MemoryStream((byte[])(object)d.getBytes()));
+                o = new global::System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(new global::System.IO.MemoryStream((byte[])(object)d.getBytes()));
                 break;
             case Types.Array: {
-                System.Type element = Class.ToType(Class.forName(d.getString()));
-                System.Array array = System.Array.CreateInstance(element, d.getInt());
+                global::System.Type element = Class.ToType(Class.forName(d.getString()));
+                global::System.Array array = global::System.Array.CreateInstance(element, d.getInt());
                 for (int i = 0; i < array.Length; i++)
                     array.SetValue(readObject(conversation, d, hold, new Class[1]), i);
                 o = array;
@@ -353,7 +353,7 @@ public partial class ProxyHouse {
                         if (cache != null && state != null && !(state is InvokeFailure) && cache.containsKey(method.getName()))
                             cache.put(method.getName(), state);
                     }
-                } catch (System.Exception e) {
+                } catch (global::System.Exception e) {
                     state = new InvokeFailure(e);
                 }
                 Iterator iterator = parameters.iterator();

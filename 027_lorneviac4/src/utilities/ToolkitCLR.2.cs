@@ -1,7 +1,7 @@
 namespace lornevia.c4.utilities
 {
 	using System;
-	using System.Windows.Forms;
+	using global::System.Windows.Forms;
 	using java.lang;
 
 	public partial class ToolkitCLR
@@ -44,7 +44,7 @@ namespace lornevia.c4.utilities
 					{
 						job.run();
 					}
-					catch (System.Exception e)
+					catch (global::System.Exception e)
 					{
 						Logger.getRootLogger().log("error", "ToolkitCLR.dispatch(): job threw an exception (" + e + ").");
 					}

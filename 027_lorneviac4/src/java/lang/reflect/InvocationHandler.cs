@@ -21,6 +21,6 @@ namespace java.lang.reflect
 		/// on the proxy instance.
 		/// 
 		/// </returns>
-		System.Object invoke(System.Object proxy, Method method, System.Object[] args);
+		global::System.Object invoke(global::System.Object proxy, Method method, global::System.Object[] args);
 	}
 }

@@ -1,0 +1,301 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using lornevia.c4;
+using lornevia.c4.utilities;
+using Xunit;
+using Process = System.Diagnostics.Process;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// The c4 platform (part 027): the hub, calls through the hub between processes, the product catalog and the
+    /// product factory. This process's own hub talks to one master hub (lornevia.c4.exe) on free loopback ports; the
+    /// c4 toolkit runs on a thread of its own with a WinForms loop, as in the program.
+    /// </summary>
+    public class C4Tests
+    {
+        private const string ProductId = "c4-test-product";
+        private static readonly string Home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "c4-" + System.Guid.NewGuid())).FullName;
+        private static readonly int MasterPort;
+        private static readonly Process Master;
+
+        static C4Tests()
+        {
+            // The catalog folders lie under the application data folders, which Mono takes from XDG_CONFIG_HOME.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, "config"));
+            Directory.CreateDirectory(ProductCatalog.getUserCatalogLocation());
+            File.WriteAllText(Path.Combine(ProductCatalog.getUserCatalogLocation(), ProductId + ".xml"), CatalogXml(ProductId,
+                "ClassName=" + typeof(SampleProduct).FullName + ", Assembly=" + Path.GetFileName(typeof(SampleProduct).Assembly.Location) + ", Path=" + MonoProcess.Out));
+            ManualResetEvent started = new ManualResetEvent(false);
+            Thread ui = new Thread(() =>
+            {
+                Toolkit.getInstance();
+                started.Set();
+                System.Windows.Forms.Application.Run();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            started.WaitOne();
+            MasterPort = FreePorts(1);
+            Master = StartHub(MasterPort, "");
+            Hub.setConnect("127.0.0.1:" + MasterPort);
+        }
+
+        private static string CatalogXml(string identifier, string productClass)
+        {
+            return "<?xml version=\"1.0\"?><Product><Information><productIdentifier>" + identifier + "</productIdentifier>" +
+                   "<productName>Sample</productName><productVersion>1.0</productVersion><productLocation>" + MonoProcess.Out +
+                   "</productLocation><productClass>" + productClass + "</productClass></Information></Product>";
+        }
+
+        /// <summary>The first of count free consecutive loopback ports.</summary>
+        private static int FreePorts(int count)
+        {
+            Random random = new Random();
+            while (true)
+            {
+                int first = random.Next(20000, 60000);
+                bool free = true;
+                for (int port = first; free && port < first + count; port++)
+                {
+                    try
+                    {
+                        TcpListener listener = new TcpListener(IPAddress.Any, port);
+                        listener.Start();
+                        listener.Stop();
+                    }
+                    catch (SocketException)
+                    {
+                        free = false;
+                    }
+                }
+                if (free)
+                {
+                    return first;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs lornevia.c4.exe with a .config of its own whose appSettings give the hub's ports; the runtime
+        /// assemblies come from out/.
+        /// </summary>
+        private static Process StartHub(int port, string arguments)
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Home, "hub-" + port)).FullName;
+            File.Copy(Path.Combine(MonoProcess.Out, "lornevia.c4.exe"), Path.Combine(dir, "lornevia.c4.exe"), true);
+            int pool = FreePorts(4);
+            File.WriteAllText(Path.Combine(dir, "lornevia.c4.exe.config"),
+                "<?xml version=\"1.0\"?><configuration><appSettings>" +
+                "<add key=\"lornevia.c4.Hub.Connect\" value=\"127.0.0.1:" + port + "\"/>" +
+                "<add key=\"lornevia.c4.Hub.Ports\" value=\"" + pool + "-" + (pool + 3) + "\"/></appSettings></configuration>");
+            Process hub = MonoProcess.Start(Path.Combine(dir, "lornevia.c4.exe"), arguments, dir,
+                new Dictionary<string, string> { { "MONO_PATH", MonoProcess.Out } });
+            if (port > 0)
+            {
+                Until(() => !PortFree(port) || hub.HasExited, 30000);
+                Assert.False(hub.HasExited, hub.HasExited ? hub.StandardError.ReadToEnd() : "");
+            }
+            return hub;
+        }
+
+        private static bool PortFree(int port)
+        {
+            try
+            {
+                TcpListener listener = new TcpListener(IPAddress.Any, port);
+                listener.Start();
+                listener.Stop();
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
+        private static bool Until(Func<bool> condition, int timeoutMs)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < timeoutMs)
+            {
+                Thread.Sleep(50);
+            }
+            return condition();
+        }
+
+        [Fact]
+        public void HubListensAndExitsWhenItsLastConversationEnds()
+        {
+            int port = FreePorts(1);
+            Process hub = StartHub(port, "");
+            Channel channel = ChannelFactory.getInstance().create();
+            channel.setInitiator(true);
+            channel.start("127.0.0.1:" + port);
+            Assert.Single(channel.getConversations());
+            Thread.Sleep(500);
+            Assert.False(hub.HasExited);
+            channel.stop();
+            Assert.True(hub.WaitForExit(30000), "the hub did not exit after its last conversation ended");
+        }
+
+        [Fact]
+        public void EntityRegisteredByAnotherProcessIsCalledThroughTheMasterHub()
+        {
+            Hub hub = Hub.getInstance();
+            Assert.True(hub.isActive());
+            HubEvents events = new HubEvents();
+            hub.addListener(events);
+            AppDomain other = AppDomain.CreateDomain("c4-other", null, AppDomain.CurrentDomain.SetupInformation);
+            EntityHost host = (EntityHost)other.CreateInstanceAndUnwrap(typeof(EntityHost).Assembly.FullName, typeof(EntityHost).FullName);
+            string guid = host.Register("127.0.0.1:" + MasterPort);
+            Assert.True(Until(() => events.Has("+" + guid), 30000), "no Register event");
+            Assert.Equal("c4-test-entity", hub.getName(guid));
+
+            Information information = (Information)hub.getEntity(guid);
+            Assert.Equal("Sample", Result.resolveAsString(information.getProductName()));
+            Assert.Equal("1.0", Result.resolveAsString(information.getProductVersion()));
+
+            host.Unregister();
+            Assert.True(Until(() => events.Has("-" + guid), 30000), "no Unregister event");
+            Assert.DoesNotContain(guid, hub.getEntities());
+            hub.removeListener(events);
+        }
+
+        [Fact]
+        public void CatalogListsItsFilesAndFollowsOnesAddedAndRemoved()
+        {
+            ProductCatalog catalog = ProductCatalog.getInstance();
+            Assert.Equal("Sample", ProductInformation.getProductName((ProductInformation)catalog.getProductInformation(ProductId)));
+            CatalogEvents events = new CatalogEvents();
+            catalog.addListener(events);
+            string added = Path.Combine(ProductCatalog.getUserCatalogLocation(), "c4-added.xml");
+            File.WriteAllText(added, CatalogXml("c4-added", "x\\y\\Z"));
+            Assert.True(Until(() => events.Has("+c4-added"), 30000), "the added file was not reported");
+            Assert.NotNull(catalog.getProductInformation("c4-added"));
+            File.Delete(added);
+            Assert.True(Until(() => events.Has("-c4-added"), 30000), "the removed file was not reported");
+            Assert.Null(catalog.getProductInformation("c4-added"));
+            catalog.removeListener(events);
+        }
+
+        [Fact]
+        public void CreatedProductIsRefusedByTheValidator()
+        {
+            AsyncResult result = ProductFactory.getInstance().createProduct(ProductId);
+            Assert.True(Until(() => result.isComplete(), 60000), "creation did not complete");
+            Assert.Null(result.getState());
+            Assert.Contains("C4 Certificate is missing", ((ProductFactoryBase.CreateResult)result).getError());
+        }
+
+        [Fact]
+        public void RunProductWritesTheRefusalForItsParent()
+        {
+            string guid = System.Guid.NewGuid().ToString();
+            string dir = Path.Combine(Home, "hub-" + MasterPort);
+            string output;
+            MonoProcess.Run(Path.Combine(dir, "lornevia.c4.exe"), guid + " " + ProductId + " 0", out output, dir,
+                new Dictionary<string, string> { { "MONO_PATH", MonoProcess.Out } });
+            string errorFile = Path.Combine(Path.GetTempPath(), "c4-" + guid);
+            Assert.True(File.Exists(errorFile), output);
+            Assert.Contains("C4 Certificate is missing", File.ReadAllText(errorFile));
+            File.Delete(errorFile);
+        }
+
+        private class HubEvents : Hub.Listener
+        {
+            private readonly List<string> seen = new List<string>();
+
+            public bool Has(string e) { lock (seen) { return seen.Contains(e); } }
+            public void entityRegistered(Hub hub, string guid) { lock (seen) { seen.Add("+" + guid); } }
+            public void entityUnregistered(Hub hub, string guid) { lock (seen) { seen.Add("-" + guid); } }
+            public void conversationStarted(Hub hub, string name) { }
+            public void conversationEnded(Hub hub, string name) { }
+        }
+
+        private class CatalogEvents : ProductCatalog.Listener
+        {
+            private readonly List<string> seen = new List<string>();
+
+            public bool Has(string e) { lock (seen) { return seen.Contains(e); } }
+            public void productInstalled(ProductCatalog catalog, Information info) { lock (seen) { seen.Add("+" + ProductInformation.getProductIdentifier((ProductInformation)info)); } }
+            public void productRemoved(ProductCatalog catalog, Information info) { lock (seen) { seen.Add("-" + ProductInformation.getProductIdentifier((ProductInformation)info)); } }
+        }
+    }
+
+    /// <summary>The other process: its own hub and toolkit thread (in a domain of its own), serving one entity.</summary>
+    public class EntityHost : MarshalByRefObject
+    {
+        private string guid;
+
+        public string Register(string masterConnect)
+        {
+            ManualResetEvent registered = new ManualResetEvent(false);
+            Thread ui = new Thread(() =>
+            {
+                Toolkit.getInstance();
+                Hub.setConnect(masterConnect);
+                guid = Hub.getInstance().register(new SampleProduct(), "c4-test-entity");
+                registered.Set();
+                System.Windows.Forms.Application.Run();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            registered.WaitOne();
+            return guid;
+        }
+
+        public void Unregister()
+        {
+            Hub.getInstance().unregister(guid);
+        }
+    }
+
+    /// <summary>A product with no certificate, so ProductValidator refuses it.</summary>
+    public class SampleProduct : Product, Information
+    {
+        public SampleProduct() { }
+        public SampleProduct(object parent) { }
+        private AsyncResult Done(object state) { return new CompletedResult((object)this, state); }
+        public AsyncResult validate(string unused) { return Done(""); }
+        public AsyncResult getInformation() { return Done(this); }
+        public AsyncResult getController() { return Done(null); }
+        public AsyncResult initialize() { return Done(null); }
+        public AsyncResult uninitialize() { return Done(null); }
+        public AsyncResult getProducts() { return Done(null); }
+        public AsyncResult getProduct(string productIdentifier) { return Done(null); }
+        public AsyncResult rateData(string id, string data) { return Done(null); }
+        public AsyncResult getRatedData(string id) { return Done(null); }
+        public AsyncResult getRatedDataIdentifiers() { return Done(null); }
+        public AsyncResult useData(string id, string data) { return Done(null); }
+        public AsyncResult getUsedData(string id) { return Done(null); }
+        public AsyncResult getUsedDataIdentifiers() { return Done(null); }
+        public AsyncResult getRating(string type) { return Done(null); }
+        public AsyncResult setHost(Host host) { return Done(null); }
+        public AsyncResult getHost() { return Done(null); }
+        public AsyncResult addListener(Product.Listener listener) { return Done(null); }
+        public AsyncResult removeListener(Product.Listener listener) { return Done(null); }
+        public AsyncResult getCompanyName() { return Done(""); }
+        public AsyncResult getCompanyURL() { return Done(""); }
+        public AsyncResult getCompanyPhone() { return Done(""); }
+        public AsyncResult getProductFamily() { return Done(""); }
+        public AsyncResult getProductIdentifier() { return Done("c4-test-product"); }
+        public AsyncResult getProductName() { return Done("Sample"); }
+        public AsyncResult getProductDescription() { return Done(""); }
+        public AsyncResult getProductVersion() { return Done("1.0"); }
+        public AsyncResult getProductLocation() { return Done(""); }
+        public AsyncResult getProductClass() { return Done(""); }
+        public AsyncResult getProductIcon() { return Done(""); }
+        public AsyncResult getProductContainer() { return Done(""); }
+        public AsyncResult getProductArguments() { return Done(""); }
+        public AsyncResult getProductRemote() { return Done(""); }
+        public AsyncResult getPlatformVersions() { return Done(""); }
+    }
+}
