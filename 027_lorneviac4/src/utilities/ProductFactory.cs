@@ -55,7 +55,7 @@ namespace lornevia.c4.utilities {
 				validator = new ProductValidator(product);
 				// Registration continues asynchronously in the listener once validation completes,
 				// so this method returns before the product is known to be valid.
-				validator.isValid().notify(new au(this, validator, product, identifier, guid));
+				validator.isValid().notify(new RegisteringValidatorListener(this, validator, product, identifier, guid));
 			}
 			catch (Exception exception)
 			{
