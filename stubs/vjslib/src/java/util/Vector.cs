@@ -470,16 +470,21 @@ namespace java.util
             }
         }
 
-        /// <summary>A shallow copy (the elements themselves are shared).</summary>
-        public virtual object clone()
+        /// <summary>J#'s clone(): a shallow copy (the elements themselves are shared).</summary>
+        public new virtual object MemberwiseClone()
         {
             lock (this)
             {
-                Vector result = (Vector)MemberwiseClone();
+                Vector result = (Vector)base.MemberwiseClone();
                 result.elementData = new List<object>(elementData);
                 result.modCount = 0;
                 return result;
             }
+        }
+
+        public virtual object clone()
+        {
+            return MemberwiseClone();
         }
     }
 }
