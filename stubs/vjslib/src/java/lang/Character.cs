@@ -3,7 +3,7 @@ namespace java.lang
 {
     using global::System.Globalization;
 
-    [System.Serializable]
+    [global::System.Serializable]
     public sealed class Character : Comparable
     {
         public const int MIN_RADIX = 2;

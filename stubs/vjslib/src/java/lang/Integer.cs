@@ -4,7 +4,7 @@ namespace java.lang
 {
     using global::System;
 
-    [System.Serializable]
+    [global::System.Serializable]
     public sealed class Integer : Number, Comparable
     {
         public const int MIN_VALUE = int.MinValue;

@@ -4,7 +4,7 @@ namespace java.lang
 {
     using global::System;
 
-    [System.Serializable]
+    [global::System.Serializable]
     public sealed class Long : Number, Comparable
     {
         public const long MIN_VALUE = long.MinValue;

@@ -1,7 +1,7 @@
 // Stand-in for the J# runtime (vjslib): java.lang.Short, the box of a short.
 namespace java.lang
 {
-    [System.Serializable]
+    [global::System.Serializable]
     public sealed class Short : Number, Comparable
     {
         public const short MIN_VALUE = short.MinValue;

@@ -82,6 +82,12 @@ namespace java.lang
             return message != null ? name + ": " + message : name;
         }
 
+        /// <summary>Object.clone as J# classes declare it: the parts' exceptions override it.</summary>
+        public new virtual object MemberwiseClone()
+        {
+            return base.MemberwiseClone();
+        }
+
         public virtual void printStackTrace()
         {
             global::System.Console.Error.WriteLine(ToString());
