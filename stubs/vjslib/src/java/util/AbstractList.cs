@@ -85,7 +85,7 @@ namespace java.util
 
         public virtual ListIterator listIterator()
         {
-            return new Itr(this, 0);
+            return listIterator(0);
         }
 
         public virtual ListIterator listIterator(int index)
