@@ -1,6 +1,7 @@
 // Stand-in for the J# runtime (vjslib): java.lang.Boolean, the box of a boolean ("true"/"false" as Java spells them).
 namespace java.lang
 {
+    [global::System.Serializable]
     public sealed class Boolean
     {
         public static readonly Boolean TRUE = new Boolean(true);

@@ -2,6 +2,7 @@
 // byte, the form in which the callers box a primitive byte.
 namespace java.lang
 {
+    [global::System.Serializable]
     public sealed class Byte : Number, Comparable
     {
         public const sbyte MIN_VALUE = sbyte.MinValue;

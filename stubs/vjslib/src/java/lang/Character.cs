@@ -3,6 +3,7 @@ namespace java.lang
 {
     using global::System.Globalization;
 
+    [global::System.Serializable]
     public sealed class Character : Comparable
     {
         public const int MIN_RADIX = 2;

@@ -6,6 +6,7 @@ namespace java.lang
     using global::System.Globalization;
     using global::System.Text.RegularExpressions;
 
+    [global::System.Serializable]
     public sealed class Double : Number, Comparable
     {
         public const double MAX_VALUE = double.MaxValue;

@@ -4,6 +4,7 @@ namespace java.lang
     using global::System;
     using global::System.Globalization;
 
+    [global::System.Serializable]
     public sealed class Float : Number, Comparable
     {
         public const float MAX_VALUE = float.MaxValue;

@@ -4,6 +4,7 @@ namespace java.lang
 {
     using global::System;
 
+    [global::System.Serializable]
     public sealed class Integer : Number, Comparable
     {
         public const int MIN_VALUE = int.MinValue;

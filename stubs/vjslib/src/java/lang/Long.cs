@@ -4,6 +4,7 @@ namespace java.lang
 {
     using global::System;
 
+    [global::System.Serializable]
     public sealed class Long : Number, Comparable
     {
         public const long MIN_VALUE = long.MinValue;

@@ -1,6 +1,7 @@
 // Stand-in for the J# runtime (vjslib): java.lang.Number, the base of the numeric boxes.
 namespace java.lang
 {
+    [global::System.Serializable]
     public abstract class Number
     {
         public abstract int intValue();

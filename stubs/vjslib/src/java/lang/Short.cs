@@ -1,6 +1,7 @@
 // Stand-in for the J# runtime (vjslib): java.lang.Short, the box of a short.
 namespace java.lang
 {
+    [global::System.Serializable]
     public sealed class Short : Number, Comparable
     {
         public const short MIN_VALUE = short.MinValue;
