@@ -1,20 +1,22 @@
 namespace lornevia.c4.utilities
 {
 	using java.lang;
+	using System = global::System;
 	using java.net;
 	using java.util;
 	using lornevia.c4;
 	
 	using System;
 	
-    public class ProductFactory : ProductFactoryBase
+    public partial class ProductFactory : ProductFactoryBase
     {
         /// <summary>
         /// Validation listener that registers the product with the hub on success and otherwise
         /// reports the validator's error for the guid.
         /// </summary>
-        public class RegisteringValidatorListener : ProductFactory.ValidatorListener
+        private class RegisteringValidatorListener : ProductFactory.ValidatorListener
         {
+            private ProductFactory di;
             public override void complete(AsyncResult result)
             {
                 // The validation outcome is read as a boolean state.
@@ -28,7 +30,7 @@ namespace lornevia.c4.utilities
                     this.di.productEnded(guid, validator.getError());
                 }
             }
-            public RegisteringValidatorListener(ProductFactory factory, ProductValidator validator, Product product, System.String identifier, System.String guid)
+            public RegisteringValidatorListener(ProductFactory factory, ProductValidator validator, Product product, string identifier, string guid)
                 : base(factory, validator, product, identifier, guid)
             {
                 // The factory is kept as the target of productEnded.

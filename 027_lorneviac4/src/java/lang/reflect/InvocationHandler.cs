@@ -1,5 +1,6 @@
 namespace java.lang.reflect
 {
+    using System = global::System;
 
 	/// <summary> InvocationHandler is the interface implemented by the <i>invocation
 	/// handler</i> of a proxy instance.
@@ -21,6 +22,6 @@ namespace java.lang.reflect
 		/// on the proxy instance.
 		/// 
 		/// </returns>
-		System.Object invoke(System.Object proxy, Method method, System.Object[] args);
+		global::System.Object invoke(global::System.Object proxy, Method method, global::System.Object[] args);
 	}
 }
