@@ -58,7 +58,7 @@ namespace lornevia.data.dicom
 		{
 			// A tag with no definition is refused with false, so the caller must not follow it
 			// with endSequence.
-			SequenceDefinition def = (SequenceDefinition) dataset.infospace().getAttributeDefinition(tag);
+			AttributeDefinition def = dataset.infospace().getAttributeDefinition(tag);
 			if (def == null)
 			{
                 return false;
@@ -85,7 +85,7 @@ namespace lornevia.data.dicom
             else
             {
                 // Default for anonymous sequences is that it contains Code's
-                nested = ((SequenceDefinition) def).getInfoset().getDataSetDefinition("Code");
+                nested = ((EntityDefinitionImpl) def).getInfoset().getDataSetDefinition("Code");
             }
 			dataset = new DataSet(nested);
 

@@ -10,7 +10,7 @@ namespace lornevia.data.dicom
 {
 	/// <summary> DicomNavigator is Active Navigator for DICOM. </summary>
 	
-	public class DcmNavigator:DataSourceNavigator
+	public partial class DcmNavigator:DataSourceNavigator
 	{
 		/* --- Helper class: Relay ------------------------ */
 		

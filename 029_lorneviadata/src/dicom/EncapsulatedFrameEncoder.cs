@@ -5,10 +5,10 @@ namespace lornevia.data.dicom
 		private long frameLenOffset = -1;
 		private int frameLen = 0;
 		// (7FE0,0010) OB of undefined length, then the empty basic offset table item
-		private static readonly sbyte[] valueHeader = new sbyte[]{(sbyte) 0xE0, 0x7F, 0x10, 0x00, (sbyte) 'O', (sbyte) 'B', 0, 0, -1, -1, -1, -1, -2, -1, 0x00, (sbyte) 0xE0, 0, 0, 0, 0};
+		private static readonly sbyte[] valueHeader = new sbyte[]{unchecked((sbyte) 0xE0), 0x7F, 0x10, 0x00, (sbyte) 'O', (sbyte) 'B', 0, 0, -1, -1, -1, -1, -2, -1, 0x00, unchecked((sbyte) 0xE0), 0, 0, 0, 0};
 		private const int itemTag = unchecked((int) 0xFFFEE000);
 		// (FFFE,E0DD) of length 0
-		private static readonly sbyte[] sequenceDelim = new sbyte[]{-2, -1, (sbyte) 0xDD, (sbyte) 0xE0, 0, 0, 0, 0};
+		private static readonly sbyte[] sequenceDelim = new sbyte[]{-2, -1, unchecked((sbyte) 0xDD), unchecked((sbyte) 0xE0), 0, 0, 0, 0};
 		
 		public override void beginFrame(int size)
 		{

@@ -1,6 +1,5 @@
 using System;
 using lornevia.util;
-using lornevia.data.dicom.util;
 using lornevia.data.dicom;
 using System.IO;
 using lornevia.data.dicom.channels;
