@@ -56,7 +56,7 @@ namespace lornevia.data.dicom.codec
 					return null;
 				ValueRepresentation vr = def.getValueRepresentation();
 				if (el.isSequence() || vr == ValueRepresentation.SQ)
-					return infospace.createDataAttribute(def, TypeCode.Dataset);
+					return infospace.createDataAttribute(def, lornevia.data.model.TypeCode.Dataset);
 
 				int code = el.getVr();
 				if (code == DcmChannelCodec.DicomVr.VR_UNKNOWN || code == DcmChannelCodec.DicomVr.VR_US_SS || code == DcmChannelCodec.DicomVr.VR_CONFLICT)
@@ -66,9 +66,9 @@ namespace lornevia.data.dicom.codec
 				else if (code == DcmChannelCodec.DicomVr.VR_UNKNOWN || code == DcmChannelCodec.DicomVr.VR_US_SS || code == DcmChannelCodec.DicomVr.VR_CONFLICT)
 					code = codeOf(def.getTypeCode());
 
-				if (def.getTypeCode() == TypeCode.String)
+				if (def.getTypeCode() == lornevia.data.model.TypeCode.String)
 				{
-					currentAttribute = infospace.createDataAttribute(def, TypeCode.String);
+					currentAttribute = infospace.createDataAttribute(def, lornevia.data.model.TypeCode.String);
 					java.nio.ByteBuffer value = el.getValue();
 					if (value == null || value.remaining() == 0)
 					{
@@ -110,17 +110,17 @@ namespace lornevia.data.dicom.codec
 			{
 				switch (typeCode)
 				{
-					case TypeCode.Int16:
+					case lornevia.data.model.TypeCode.Int16:
 						return DcmChannelCodec.DicomVr.VR_SS;
-					case TypeCode.UInt16:
+					case lornevia.data.model.TypeCode.UInt16:
 						return DcmChannelCodec.DicomVr.VR_US;
-					case TypeCode.Int32:
+					case lornevia.data.model.TypeCode.Int32:
 						return DcmChannelCodec.DicomVr.VR_SL;
-					case TypeCode.UInt32:
+					case lornevia.data.model.TypeCode.UInt32:
 						return DcmChannelCodec.DicomVr.VR_UL;
-					case TypeCode.Float:
+					case lornevia.data.model.TypeCode.Float:
 						return DcmChannelCodec.DicomVr.VR_FL;
-					case TypeCode.Double:
+					case lornevia.data.model.TypeCode.Double:
 						return DcmChannelCodec.DicomVr.VR_FD;
 					default:
 						return DcmChannelCodec.DicomVr.VR_OB;
