@@ -17,14 +17,6 @@ namespace java.lang.@ref
         {
 		}
 		
-		/// <summary>
-		/// The referent, or null once it has been collected.
-		/// </summary>
-		public virtual System.Object get()
-		{
-			return this.Target;
-		}
-		
 		[JavaFlags(4227077)]
 		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		public virtual System.Object MemberwiseClone()
