@@ -1,0 +1,106 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace lornevia.data.dicom
+{
+    public partial class DcmIO
+    {
+        static DcmIO()
+        {
+            // The shared critical section is set up once, before any DcmIO instance or static
+            // member is used.
+            Module1.EnsureCriticalSection();
+        }
+
+        // Methods
+        public static void init()
+        {
+        }
+
+        public virtual unsafe long getPeer()
+        {
+            return (long)this.peer;
+        }
+
+        public virtual void close()
+        {
+            this.dispose();
+        }
+
+        /// <summary>
+        /// Finalization is suppressed before the native release so the finalizer does not free the
+        /// native object a second time.
+        /// </summary>
+        public void ReleaseResources()
+        {
+            GC.SuppressFinalize(this);
+            this.ReleaseNative();
+        }
+
+        // Nested Types
+        public class DcmIOSource
+        {
+            // Methods
+            public virtual int read(long buff, long len)
+            {
+                return -1;
+            }
+
+            [return: MarshalAs(UnmanagedType.U1)]
+            public virtual bool skip(long len)
+            {
+                return false;
+            }
+
+            [return: MarshalAs(UnmanagedType.U1)]
+            public virtual bool setPos(long pos)
+            {
+                return false;
+            }
+
+            public virtual long getPos()
+            {
+                return -1L;
+            }
+
+            public virtual long getLength()
+            {
+                return -1L;
+            }
+
+            public virtual long write(long buff, long len)
+            {
+                return -1L;
+            }
+
+            public virtual object getProperty(int id)
+            {
+                return null;
+            }
+        }
+
+        public enum IOType
+        {
+            JOENIO_TYPE_FILE,
+            JOENIO_TYPE_MEM,
+            JOENIO_TYPE_CMS,
+            JOENIO_TYPE_BLOCK,
+            JOENIO_TYPE_SAVED,
+            JOESTREAM_MEM_SHARED,
+            JOENIO_TYPE_BASE64,
+        }
+
+        public enum Port
+        {
+            DATA,
+            LOCAL_CERT,
+            PRIVATE_KEY,
+            RECIPIENT_CERT,
+            CONTENT_ALG,
+            SERIALIZE,
+        }
+
+        // Fields
+        private unsafe JoeStream* peer;
+    }
+}
