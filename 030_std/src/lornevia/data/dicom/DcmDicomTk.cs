@@ -3,12 +3,12 @@ using System.Runtime.InteropServices;
 
 namespace lornevia.data.dicom
 {
-    public class DcmDicomTk
+    public partial class DcmDicomTk
     {
         // Methods
         public static int msgGetDataLenToSend(long peer)
         {
-            return 0;
+            return Association.of(peer).dataLenToSend();
         }
 
         public static void msgSetIdle(long peer)
@@ -17,12 +17,12 @@ namespace lornevia.data.dicom
 
         public static unsafe void msgSetTrace(int level, [MarshalAs(UnmanagedType.U1)] bool on, long stream)
         {
-            Module1.SetMessageTrace(level, on, (JoeStream*)stream);
+            setTrace(level, on, stream);
         }
 
         public static void dcmDictBeginUpdate()
         {
-            Module1.BeginDictionaryUpdate();
+            System.Threading.Monitor.Enter(dictionaryUpdate);
         }
 
         public abstract class DcmMsgHandler
@@ -82,6 +82,12 @@ namespace lornevia.data.dicom
             public void setValue(int val)
             {
                 this.intval = val;
+            }
+
+            /// <summary>The value as text, as the callers read strings back.</summary>
+            public override string ToString()
+            {
+                return this.value == null ? "" : this.value.ToString();
             }
 
             // Fields

@@ -9,7 +9,7 @@ namespace lornevia.data.dicom
         {
             // The shared critical section is set up once, before any DcmIO instance or static
             // member is used.
-            Module1.EnsureCriticalSection();
+            sync = new object();
         }
 
         // Methods
@@ -88,6 +88,8 @@ namespace lornevia.data.dicom
             JOENIO_TYPE_SAVED,
             JOESTREAM_MEM_SHARED,
             JOENIO_TYPE_BASE64,
+            Stream = JOENIO_TYPE_MEM,
+            PIPE = JOENIO_TYPE_BLOCK,
         }
 
         public enum Port
@@ -98,9 +100,19 @@ namespace lornevia.data.dicom
             RECIPIENT_CERT,
             CONTENT_ALG,
             SERIALIZE,
+            // The names the callers use: a stream's data comes in (or a filter's data goes out)
+            // through DATA, and SERIALIZE writes a stream's content out to another.
+            IN = DATA,
+            OUT = DATA,
+            Source = DATA,
+            Target = SERIALIZE,
+            CERTIFICATE = LOCAL_CERT,
+            RECIPIENT_CERTIFICATE = RECIPIENT_CERT,
+            CONTENT_ALGORITHM = CONTENT_ALG,
         }
 
         // Fields
-        private unsafe JoeStream* peer;
+        private long peer;
+        private static object sync;
     }
 }

@@ -6,33 +6,12 @@ namespace lornevia.data.dicom
     public partial class DcmSocket
     {
         // Methods
-        public unsafe DcmSocket()
+        public DcmSocket()
         {
-            // The critical section is allocated and initialized before the native socket so
-            // syncSeed is set even if socket construction throws; 24 bytes matches the 32-bit
-            // CRITICAL_SECTION size.
-            _RTL_CRITICAL_SECTION* section = (_RTL_CRITICAL_SECTION*)Module1.@new(24u);
-            Module1.InitializeCriticalSection(section);
-            syncSeed = section;
-            JoeSocket* memory = (JoeSocket*)Module1.@new(4144u);
-            JoeSocket* socket;
-            bool constructed = false;
-            try
-            {
-                // A failed allocation leaves peer null instead of constructing into a null block.
-                socket = memory != null ? Module1.ConstructSocket(memory) : null;
-                constructed = true;
-            }
-            finally
-            {
-                // Only when ConstructSocket throws is the raw block released here; on success the
-                // constructed socket owns it and is kept in peer.
-                if (!constructed)
-                {
-                    Module1.delete(memory);
-                }
-            }
-            this.peer = socket;
+            // The lock is set up before the socket, so syncSeed is set even if the socket can not
+            // be made.
+            syncSeed = new object();
+            this.peer = new JoeSocket();
         }
 
         public void addEvent(int @event)
@@ -41,23 +20,10 @@ namespace lornevia.data.dicom
             this.events = this.events | @event;
         }
 
-        public static unsafe long CreateSSLHandle([MarshalAs(UnmanagedType.U1)] bool isClient, string chipers, string caCertFile, string caCertPath, string localCertPath, string secKeyPath, string secKeyPass, [MarshalAs(UnmanagedType.U1)] bool authenticatePeer)
+        public static long CreateSSLHandle([MarshalAs(UnmanagedType.U1)] bool isClient, string chipers, string caCertFile, string caCertPath, string localCertPath, string secKeyPath, string secKeyPass, [MarshalAs(UnmanagedType.U1)] bool authenticatePeer)
         {
-            // Each string is copied to unmanaged ANSI memory for the native call and freed right
-            // after it.
-            IntPtr chipersPtr = Marshal.StringToHGlobalAnsi(chipers);
-            IntPtr caCertFilePtr = Marshal.StringToHGlobalAnsi(caCertFile);
-            IntPtr caCertPathPtr = Marshal.StringToHGlobalAnsi(caCertPath);
-            IntPtr localCertPathPtr = Marshal.StringToHGlobalAnsi(localCertPath);
-            IntPtr secKeyPathPtr = Marshal.StringToHGlobalAnsi(secKeyPath);
-            IntPtr secKeyPassPtr = Marshal.StringToHGlobalAnsi(secKeyPass);
-            long result = Module1.CreateSslContext(isClient, (sbyte*)chipersPtr.ToPointer(), (sbyte*)caCertFilePtr.ToPointer(), (sbyte*)caCertPathPtr.ToPointer(), (sbyte*)localCertPathPtr.ToPointer(), (sbyte*)secKeyPathPtr.ToPointer(), (sbyte*)secKeyPassPtr.ToPointer(), authenticatePeer);
-            Marshal.FreeHGlobal(chipersPtr);
-            Marshal.FreeHGlobal(caCertFilePtr);
-            Marshal.FreeHGlobal(caCertPathPtr);
-            Marshal.FreeHGlobal(localCertPathPtr);
-            Marshal.FreeHGlobal(secKeyPathPtr);
-            Marshal.FreeHGlobal(secKeyPassPtr);
+            // The context is the managed TLS set-up (TlsContext) that the sockets it is given to use.
+            long result = new TlsContext(isClient, chipers, caCertFile, caCertPath, localCertPath, secKeyPath, secKeyPass, authenticatePeer).peer;
             return result;
         }
 
@@ -80,20 +46,18 @@ namespace lornevia.data.dicom
         }
 
         // Fields
-        protected unsafe JoeSocket* peer;
+        protected JoeSocket peer;
         protected int events;
-        protected unsafe void* syncSeed;
+        protected object syncSeed;
 
         /// <summary>
         /// Wraps an existing native socket, such as one taken from an accepted connection, without
         /// constructing a new one; it still gets its own critical section.
         /// </summary>
-        protected unsafe DcmSocket(long peer)
+        protected DcmSocket(long peer)
         {
-            _RTL_CRITICAL_SECTION* section = (_RTL_CRITICAL_SECTION*)Module1.@new(24u);
-            Module1.InitializeCriticalSection(section);
-            syncSeed = section;
-            this.peer = (JoeSocket*)peer;
+            syncSeed = new object();
+            this.peer = PeerTable.get<JoeSocket>(peer);
         }
 
         // Constants
