@@ -2473,5 +2473,12 @@ namespace lornevia.toolkit
 		{
 			void occurred(Proxy.Message message);
 		}
+
+		/// <summary> A reply, event, error or property reply as handed to a Listener. </summary>
+		[JavaInterface]
+		[JavaFlags(0x609)]
+		public interface Message
+		{
+		}
     }
 }

@@ -3,30 +3,30 @@ using System;
 namespace lornevia.toolkit.imaging
 {
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/imaging/Topology+RasterExporter;")]
-	public partial class Raster : lornevia.proxy.Proxy, lornevia.toolkit.imaging.Topology.RasterExporter
+	public partial class Raster : lornevia.toolkit.Proxy, lornevia.toolkit.imaging.Topology.RasterExporter
 	{
 		/// <summary>
 		/// Per-connection atom table used by stale(). It is resolved in both constructors.
 		/// </summary>
 		private readonly lornevia.toolkit.imaging.Raster.Names names;
 
-		public static lornevia.toolkit.imaging.Raster newInstance(lornevia.proxy.ImagingConnection connection)
+		public static lornevia.toolkit.imaging.Raster newInstance(lornevia.toolkit.imaging.ImagingConnection connection)
 		{
 			lornevia.toolkit.imaging.Raster
 				i = null;
 			i = new lornevia.toolkit.imaging.Raster(
-				(lornevia.proxy.Connection)connection);
+				(lornevia.toolkit.Connection)connection);
 			return i;
 		}
 
-		public Raster(lornevia.proxy.Connection connection)
+		public Raster(lornevia.toolkit.Connection connection)
 			: base(connection, 106)
 		{
 			names = lornevia.toolkit.imaging.Raster.Names.getInstance(connection);
 			names.init();
 		}
 
-		public Raster(lornevia.proxy.Connection connection, int handle)
+		public Raster(lornevia.toolkit.Connection connection, int handle)
 			: base(connection, 106, handle)
 		{
 			names = lornevia.toolkit.imaging.Raster.Names.getInstance(connection);
@@ -40,7 +40,7 @@ namespace lornevia.toolkit.imaging
 		private const int RAS_GET = 533;
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
-		public override lornevia.proxy.Proxy.Event constructEvent(int type, lornevia.java.nio.ReadBuffer
+		public override lornevia.toolkit.Proxy.Event constructEvent(int type, lornevia.toolkit.ReadBuffer
 			 message)
 		{
 			switch (type)
@@ -80,7 +80,7 @@ namespace lornevia.toolkit.imaging
 		private const int RAS_SET_FRAME = 536;
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
-		public override lornevia.proxy.Proxy.Reply constructReply(int type, lornevia.java.nio.ReadBuffer
+		public override lornevia.toolkit.Proxy.Reply constructReply(int type, lornevia.toolkit.ReadBuffer
 			 message)
 		{
 			switch (type)
@@ -123,8 +123,8 @@ namespace lornevia.toolkit.imaging
 		public virtual void setInput(lornevia.toolkit.imaging.Topology.RasterExporter source
 			)
 		{
-			this.source = (lornevia.toolkit.imaging.Topology.RasterExporter)setInput((lornevia.proxy.Proxy)this.
-				source, (lornevia.proxy.Proxy)source, 1);
+			this.source = (lornevia.toolkit.imaging.Topology.RasterExporter)setInput((lornevia.toolkit.Proxy)this.
+				source, (lornevia.toolkit.Proxy)source, 1);
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.RasterExporter getInput()
@@ -190,7 +190,7 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		public virtual void queryFrame(lornevia.proxy.Proxy.Listener listener, object token
+		public virtual void queryFrame(lornevia.toolkit.Proxy.Listener listener, object token
 			)
 		{
 			new lornevia.toolkit.imaging.Raster.Specific(this, lornevia.toolkit.imaging.Raster
@@ -208,7 +208,7 @@ namespace lornevia.toolkit.imaging
 		private const int RAS_REPLY_FRAME = 172;
 
 		[com.ms.vjsharp.cor.JavaFlags(41)]
-		public class FrameReply : lornevia.proxy.Proxy.Reply
+		public class FrameReply : lornevia.toolkit.Proxy.Reply
 		{
 			public readonly lornevia.toolkit.utility.Vector origin;
 
@@ -217,7 +217,7 @@ namespace lornevia.toolkit.imaging
 			public readonly lornevia.toolkit.utility.Vector column;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public FrameReply(lornevia.proxy.Proxy source, lornevia.java.nio.ReadBuffer message
+			public FrameReply(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message
 				)
 				: base(source, message)
 			{
@@ -253,13 +253,13 @@ namespace lornevia.toolkit.imaging
 			{
 				// The previous input is replaced on slot 5. setInput uses slot 1 for the raster
 				// source.
-				this.setInput((lornevia.proxy.Proxy)this.tx3Input, (lornevia.proxy.Proxy)value, 5);
+				this.setInput((lornevia.toolkit.Proxy)this.tx3Input, (lornevia.toolkit.Proxy)value, 5);
 				this.tx3Input = value;
 			}
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
-		public sealed class FrameEvent : lornevia.proxy.Proxy.Event
+		public sealed class FrameEvent : lornevia.toolkit.Proxy.Event
 		{
 			public readonly lornevia.toolkit.utility.Vector origin;
 
@@ -268,7 +268,7 @@ namespace lornevia.toolkit.imaging
 			public readonly lornevia.toolkit.utility.Vector column;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public FrameEvent(lornevia.proxy.Proxy source, lornevia.java.nio.ReadBuffer message
+			public FrameEvent(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message
 				)
 				: base(source, message)
 			{
@@ -278,13 +278,13 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		public virtual void addOrientListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void addOrientListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.addEventListener(lornevia.toolkit.imaging.Raster.PRE_RASFRAME,
 				listener);
 		}
 
-		public virtual void removeOrientListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void removeOrientListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.removeEventListener(lornevia.toolkit.imaging.Raster.PRE_RASFRAME,
 				listener);
@@ -296,20 +296,20 @@ namespace lornevia.toolkit.imaging
 		public sealed class CapturedEvent : lornevia.toolkit.imaging.Raster.InfoEvent
 		{
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public CapturedEvent(lornevia.proxy.Proxy source, lornevia.java.nio.ReadBuffer message
+			public CapturedEvent(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message
 				)
 				: base(source, message)
 			{
 			}
 		}
 
-		public virtual void addCapturedListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void addCapturedListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.addEventListener(lornevia.toolkit.imaging.Raster.PRE_RASCAPTURED,
 				listener);
 		}
 
-		public virtual void removeCapturedListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void removeCapturedListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.removeEventListener(lornevia.toolkit.imaging.Raster.PRE_RASCAPTURED,
 				listener);
@@ -318,7 +318,7 @@ namespace lornevia.toolkit.imaging
 		private const int PRE_RAS_FINISH = 274;
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
-		public sealed class FinishEvent : lornevia.proxy.Proxy.Event
+		public sealed class FinishEvent : lornevia.toolkit.Proxy.Event
 		{
 			public readonly int op;
 
@@ -333,7 +333,7 @@ namespace lornevia.toolkit.imaging
 			public readonly int size;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public FinishEvent(lornevia.proxy.Proxy source, lornevia.java.nio.ReadBuffer message
+			public FinishEvent(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message
 				)
 				: base(source, message)
 			{
@@ -346,13 +346,13 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		public virtual void addFinishListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void addFinishListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.addEventListener(lornevia.toolkit.imaging.Raster.PRE_RAS_FINISH,
 				listener);
 		}
 
-		public virtual void removeFinishListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void removeFinishListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.removeEventListener(lornevia.toolkit.imaging.Raster.PRE_RAS_FINISH,
 				listener);
@@ -406,20 +406,20 @@ namespace lornevia.toolkit.imaging
 		public sealed class NewEvent : lornevia.toolkit.imaging.Raster.InfoEvent
 		{
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public NewEvent(lornevia.proxy.Proxy source, lornevia.java.nio.ReadBuffer message
+			public NewEvent(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message
 				)
 				: base(source, message)
 			{
 			}
 		}
 
-		public virtual void addNewListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void addNewListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.addEventListener(lornevia.toolkit.imaging.Raster.PRE_RAS_NEW,
 				listener);
 		}
 
-		public virtual void removeNewListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void removeNewListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.removeEventListener(lornevia.toolkit.imaging.Raster.PRE_RAS_NEW,
 				listener);
@@ -431,7 +431,7 @@ namespace lornevia.toolkit.imaging
 				.RAS_SET_INFO).pack(options).send();
 		}
 
-		public virtual void queryInfo(lornevia.proxy.Proxy.Listener listener, object token
+		public virtual void queryInfo(lornevia.toolkit.Proxy.Listener listener, object token
 			)
 		{
 			new lornevia.toolkit.imaging.Raster.Specific(this, lornevia.toolkit.imaging.Raster
@@ -449,7 +449,7 @@ namespace lornevia.toolkit.imaging
 		private const int RAS_REPLY = 170;
 
 		[com.ms.vjsharp.cor.JavaFlags(41)]
-		public class InfoReply : lornevia.proxy.Proxy.Reply
+		public class InfoReply : lornevia.toolkit.Proxy.Reply
 		{
 			public readonly int total;
 
@@ -460,7 +460,7 @@ namespace lornevia.toolkit.imaging
 			public readonly lornevia.toolkit.imaging.RasterOptions opts;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public InfoReply(lornevia.proxy.Proxy source, lornevia.java.nio.ReadBuffer message
+			public InfoReply(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message
 				)
 				: base(source, message)
 			{
@@ -483,7 +483,7 @@ namespace lornevia.toolkit.imaging
 		private const string hook = "..oereserved.raster.hook.";
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
-		public sealed partial class ExportReply : lornevia.proxy.Proxy.Reply
+		public sealed partial class ExportReply : lornevia.toolkit.Proxy.Reply
 		{
 			private int key;
 
@@ -549,9 +549,9 @@ namespace lornevia.toolkit.imaging
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(56)]
-			public sealed class Decoder : lornevia.proxy.Proxy.ReplyDecoder
+			public sealed class Decoder : lornevia.toolkit.Proxy.ReplyDecoder
 			{
-				public override java.lang.StringBuffer decode(lornevia.java.nio.ReadBuffer message
+				public override java.lang.StringBuffer decode(lornevia.toolkit.ReadBuffer message
 					, java.lang.StringBuffer sb)
 				{
 					sb = base.decode(message, sb);
@@ -718,7 +718,7 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		public virtual void export(lornevia.proxy.Proxy.Listener listener, object token, lornevia.toolkit.imaging.RasterOptions
+		public virtual void export(lornevia.toolkit.Proxy.Listener listener, object token, lornevia.toolkit.imaging.RasterOptions
 			 options, lornevia.toolkit.imaging.Memory.Access mode)
 		{
 			// The access mode is stored under hook + key, so it can be found again when the
@@ -816,7 +816,7 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		public virtual void enablePull(lornevia.proxy.Proxy.Listener listener, object token
+		public virtual void enablePull(lornevia.toolkit.Proxy.Listener listener, object token
 			)
 		{
 			lock (this)
@@ -913,12 +913,12 @@ namespace lornevia.toolkit.imaging
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
-		public sealed class PullReply : lornevia.proxy.Proxy.Reply
+		public sealed class PullReply : lornevia.toolkit.Proxy.Reply
 		{
 			public readonly lornevia.toolkit.imaging.Raster.PullReply.Status status;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public PullReply(lornevia.proxy.Proxy proxy, lornevia.java.nio.ReadBuffer
+			public PullReply(lornevia.toolkit.Proxy proxy, lornevia.toolkit.ReadBuffer
 				 message)
 				: base(proxy, message)
 			{
@@ -954,7 +954,7 @@ namespace lornevia.toolkit.imaging
 				{
 					// Replies that arrive after pull was disabled on this side are logged and
 					// dropped.
-					lornevia.proxy.Connection.getLogger().debug("Pull disabled: no listener for PullReply@status: "
+					lornevia.toolkit.Connection.getLogger().debug("Pull disabled: no listener for PullReply@status: "
 						 + status);
 				}
 			}
@@ -986,9 +986,9 @@ namespace lornevia.toolkit.imaging
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(56)]
-			public sealed class Decoder : lornevia.proxy.Proxy.ReplyDecoder
+			public sealed class Decoder : lornevia.toolkit.Proxy.ReplyDecoder
 			{
-				public override java.lang.StringBuffer decode(lornevia.java.nio.ReadBuffer message
+				public override java.lang.StringBuffer decode(lornevia.toolkit.ReadBuffer message
 					, java.lang.StringBuffer sb)
 				{
 					sb = base.decode(message, sb);
@@ -1008,12 +1008,12 @@ namespace lornevia.toolkit.imaging
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
-		public sealed class DisposedEvent : lornevia.proxy.Proxy.Event
+		public sealed class DisposedEvent : lornevia.toolkit.Proxy.Event
 		{
 			public readonly lornevia.toolkit.imaging.Raster.DisposedEvent.Action action;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public DisposedEvent(lornevia.proxy.Proxy source, lornevia.java.nio.ReadBuffer
+			public DisposedEvent(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer
 				 message)
 				: base(source, message)
 			{
@@ -1046,9 +1046,9 @@ namespace lornevia.toolkit.imaging
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(56)]
-			public sealed class Decoder : lornevia.proxy.Proxy.ReplyDecoder
+			public sealed class Decoder : lornevia.toolkit.Proxy.ReplyDecoder
 			{
-				public override java.lang.StringBuffer decode(lornevia.java.nio.ReadBuffer message
+				public override java.lang.StringBuffer decode(lornevia.toolkit.ReadBuffer message
 					, java.lang.StringBuffer sb)
 				{
 					sb = base.decode(message, sb);
@@ -1071,13 +1071,13 @@ namespace lornevia.toolkit.imaging
 
 		private const int PRE_RAS_DISPOSED = 129;
 
-		public virtual void addDisposeListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void addDisposeListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.addEventListener(lornevia.toolkit.imaging.Raster.PRE_RAS_DISPOSED
 				, listener);
 		}
 
-		public virtual void removeDisposeListener(lornevia.proxy.Proxy.Listener listener)
+		public virtual void removeDisposeListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			this.removeEventListener(lornevia.toolkit.imaging.Raster.PRE_RAS_DISPOSED
 				, listener);
@@ -1112,13 +1112,13 @@ namespace lornevia.toolkit.imaging
 		private const int RAS_REPLY_IMPORT = 299;
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
-		public sealed class ImportReply : lornevia.proxy.Proxy.Reply
+		public sealed class ImportReply : lornevia.toolkit.Proxy.Reply
 		{
 			public readonly lornevia.toolkit.imaging.Raster.ImportReply.Status status;
 
 			public readonly bool @readonly;
 
-			public ImportReply(lornevia.proxy.Proxy source, lornevia.java.nio.ReadBuffer
+			public ImportReply(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer
 				 message)
 				: base(source, message)
 			{
@@ -1156,7 +1156,7 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		public virtual void importFile(lornevia.proxy.Proxy.Listener listener, object token
+		public virtual void importFile(lornevia.toolkit.Proxy.Listener listener, object token
 			, lornevia.toolkit.imaging.RasterOptions options, string file, long offset)
 		{
 			lornevia.toolkit.imaging.Raster raster = this;
@@ -1173,7 +1173,7 @@ namespace lornevia.toolkit.imaging
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(41)]
-		public class InfoEvent : lornevia.proxy.Proxy.Event
+		public class InfoEvent : lornevia.toolkit.Proxy.Event
 		{
 			public readonly int src_ext_han;
 
@@ -1184,7 +1184,7 @@ namespace lornevia.toolkit.imaging
 			public readonly int loaded;
 
 			[com.ms.vjsharp.cor.JavaFlags(4)]
-			public InfoEvent(lornevia.proxy.Proxy source, lornevia.java.nio.ReadBuffer
+			public InfoEvent(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer
 				 message)
 				: base(source, message)
 			{
@@ -1244,7 +1244,7 @@ namespace lornevia.toolkit.imaging
 			return outstanding > 0;
 		}
 
-		private static void engaged(lornevia.proxy.Proxy ras)
+		private static void engaged(lornevia.toolkit.Proxy ras)
 		{
 			((lornevia.toolkit.imaging.Raster) ras).outstanding += 1;
 		}
@@ -1258,7 +1258,7 @@ namespace lornevia.toolkit.imaging
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
-		public override lornevia.proxy.Proxy.Error constructError(int major, int minor, lornevia.java.nio.ReadBuffer
+		public override lornevia.toolkit.Proxy.Error constructError(int major, int minor, lornevia.toolkit.ReadBuffer
 			 message)
 		{
 			// Majors outside 401 to 414 go to the base proxy. Inside that range, majors without a
@@ -1305,7 +1305,7 @@ namespace lornevia.toolkit.imaging
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(41)]
-		public class BaseError : lornevia.proxy.Proxy.BaseError
+		public class BaseError : lornevia.toolkit.Proxy.BaseError
 		{
 			private const int PR_ERR_RAS = 400;
 
@@ -1339,7 +1339,7 @@ namespace lornevia.toolkit.imaging
 			public const int OperationFailure = 414;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public BaseError(lornevia.toolkit.imaging.Raster owner, lornevia.java.nio.ReadBuffer
+			public BaseError(lornevia.toolkit.imaging.Raster owner, lornevia.toolkit.ReadBuffer
 				 message)
 				: base(owner, message)
 			{
@@ -1350,7 +1350,7 @@ namespace lornevia.toolkit.imaging
 		public class OperationFailure : lornevia.toolkit.imaging.Raster.BaseError
 		{
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public OperationFailure(lornevia.toolkit.imaging.Raster owner, lornevia.java.nio.ReadBuffer
+			public OperationFailure(lornevia.toolkit.imaging.Raster owner, lornevia.toolkit.ReadBuffer
 				 message)
 				: base(owner, message)
 			{
@@ -1367,7 +1367,7 @@ namespace lornevia.toolkit.imaging
 		public class UnknownOptionWarning : lornevia.toolkit.imaging.Raster.BaseError
 		{
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public UnknownOptionWarning(lornevia.toolkit.imaging.Raster owner, lornevia.java.nio.ReadBuffer
+			public UnknownOptionWarning(lornevia.toolkit.imaging.Raster owner, lornevia.toolkit.ReadBuffer
 				 message)
 				: base(owner, message)
 			{
@@ -1384,7 +1384,7 @@ namespace lornevia.toolkit.imaging
 		public class InputConnectedWarning : lornevia.toolkit.imaging.Raster.BaseError
 		{
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public InputConnectedWarning(lornevia.toolkit.imaging.Raster owner, lornevia.java.nio.ReadBuffer
+			public InputConnectedWarning(lornevia.toolkit.imaging.Raster owner, lornevia.toolkit.ReadBuffer
 				 message)
 				: base(owner, message)
 			{
@@ -1401,7 +1401,7 @@ namespace lornevia.toolkit.imaging
 		public class OperationParameterError : lornevia.toolkit.imaging.Raster.BaseError
 		{
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public OperationParameterError(lornevia.toolkit.imaging.Raster owner, lornevia.java.nio.ReadBuffer
+			public OperationParameterError(lornevia.toolkit.imaging.Raster owner, lornevia.toolkit.ReadBuffer
 				 message)
 				: base(owner, message)
 			{
@@ -1416,7 +1416,7 @@ namespace lornevia.toolkit.imaging
 
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaFlags(34)]
-		private class Specific : lornevia.proxy.Proxy.Specific
+		private class Specific : lornevia.toolkit.Proxy.Specific
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -1446,7 +1446,7 @@ namespace lornevia.toolkit.imaging
 
 			public int IAP_INTEGER;
 
-			private Names(lornevia.proxy.Connection connection)
+			private Names(lornevia.toolkit.Connection connection)
 				: base(connection)
 			{
 				this.preload(lornevia.toolkit.imaging.Raster.Names.names);
@@ -1478,7 +1478,7 @@ namespace lornevia.toolkit.imaging
 				();
 
 			[com.ms.vjsharp.cor.JavaFlags(8)]
-			public static lornevia.toolkit.imaging.Raster.Names getInstance(lornevia.proxy.Connection
+			public static lornevia.toolkit.imaging.Raster.Names getInstance(lornevia.toolkit.Connection
 				 connection)
 			{
 				// One Names instance is shared per connection, looked up through the connection's
@@ -1495,7 +1495,7 @@ namespace lornevia.toolkit.imaging
 			{
 				public virtual object newInstance(string key, object args)
 				{
-					return new lornevia.toolkit.imaging.Raster.Names((lornevia.proxy.Connection)
+					return new lornevia.toolkit.imaging.Raster.Names((lornevia.toolkit.Connection)
 						args);
 				}
 
