@@ -16,7 +16,7 @@ namespace lornevia.toolkit.imaging
 
 	
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/imaging/Topology+RasterExporter;")]
-	public class CompositeProjector : lornevia.toolkit.imaging.Proxy, lornevia.toolkit.imaging.Topology.RasterExporter
+	public class CompositeProjector : lornevia.toolkit.Proxy, lornevia.toolkit.imaging.Topology.RasterExporter
 	{
 		public static CompositeProjector newInstance(ImagingConnection connection)
 		{
@@ -49,10 +49,10 @@ namespace lornevia.toolkit.imaging
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(0)]
-		public CompositeProjector(lornevia.toolkit.imaging.Connection connection) : base(connection, 134)
+		public CompositeProjector(lornevia.toolkit.Connection connection) : base(connection, 134)
 		{
-			this.volInputs = new lornevia.toolkit.imaging.Proxy.LinkMap(this, 18);
-			this.lightInputs = new lornevia.toolkit.imaging.Proxy.LinkMap(this, 6);
+			this.volInputs = new lornevia.toolkit.Proxy.LinkMap(this, 18);
+			this.lightInputs = new lornevia.toolkit.Proxy.LinkMap(this, 6);
 			this.lim3 = null;
 			this.xform = null;
 			this.ambient = null;
@@ -68,7 +68,7 @@ namespace lornevia.toolkit.imaging
 		}
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
-		public override lornevia.toolkit.imaging.Proxy.Event constructEvent(int type, lornevia.toolkit.imaging.ReadBuffer message)
+		public override lornevia.toolkit.Proxy.Event constructEvent(int type, lornevia.toolkit.ReadBuffer message)
 		{
 			switch (type)
 			{
@@ -90,7 +90,7 @@ namespace lornevia.toolkit.imaging
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
-		public override lornevia.toolkit.imaging.Proxy.Reply constructReply(int type, lornevia.toolkit.imaging.ReadBuffer message)
+		public override lornevia.toolkit.Proxy.Reply constructReply(int type, lornevia.toolkit.ReadBuffer message)
 		{
 			switch (type)
 			{
@@ -167,7 +167,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual void  setScene(lornevia.toolkit.imaging.Topology.RasterExporter raster)
 		{
-			this.scene = (lornevia.toolkit.imaging.Topology.RasterExporter) setInput((lornevia.toolkit.imaging.Proxy) this.scene, (lornevia.toolkit.imaging.Proxy) raster, 1);
+			this.scene = (lornevia.toolkit.imaging.Topology.RasterExporter) setInput((lornevia.toolkit.Proxy) this.scene, (lornevia.toolkit.Proxy) raster, 1);
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.RasterExporter getScene()
@@ -190,7 +190,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual void  setConstrainer(lornevia.toolkit.imaging.Topology.ConstraintExporter lim3)
 		{
-			this.lim3 = (lornevia.toolkit.imaging.Topology.ConstraintExporter) setInput((lornevia.toolkit.imaging.Proxy) this.lim3, (lornevia.toolkit.imaging.Proxy) lim3, 16);
+			this.lim3 = (lornevia.toolkit.imaging.Topology.ConstraintExporter) setInput((lornevia.toolkit.Proxy) this.lim3, (lornevia.toolkit.Proxy) lim3, 16);
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.ConstraintExporter getConstrainer()
@@ -201,7 +201,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual void  setTransformer3D(lornevia.toolkit.imaging.Topology.Transform3Exporter value_Renamed)
 		{
-			this.xform = (lornevia.toolkit.imaging.Topology.Transform3Exporter) setInput((lornevia.toolkit.imaging.Proxy) this.xform, (lornevia.toolkit.imaging.Proxy) value_Renamed, 5);
+			this.xform = (lornevia.toolkit.imaging.Topology.Transform3Exporter) setInput((lornevia.toolkit.Proxy) this.xform, (lornevia.toolkit.Proxy) value_Renamed, 5);
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.Transform3Exporter getTransformer3D()
@@ -261,10 +261,10 @@ namespace lornevia.toolkit.imaging
 		{
 			if (this.ambient == value_Renamed)
 				return ;
-			this.ambient = (lornevia.toolkit.imaging.Topology.LightExporter) setInput((lornevia.toolkit.imaging.Proxy) this.ambient, (lornevia.toolkit.imaging.Proxy) value_Renamed, 6);
+			this.ambient = (lornevia.toolkit.imaging.Topology.LightExporter) setInput((lornevia.toolkit.Proxy) this.ambient, (lornevia.toolkit.Proxy) value_Renamed, 6);
 			if (this.ambient != null)
 			{
-				new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_AMBIENT_LIGHT.value).pack(0).pack(((lornevia.toolkit.imaging.Proxy) value_Renamed).handle).send();
+				new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_AMBIENT_LIGHT.value).pack(0).pack(((lornevia.toolkit.Proxy) value_Renamed).handle).send();
 			}
 		}
 
@@ -288,7 +288,7 @@ namespace lornevia.toolkit.imaging
 
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaFlags(34)]
-		private class Specific : lornevia.toolkit.imaging.Proxy.Specific
+		private class Specific : lornevia.toolkit.Proxy.Specific
 		{
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -331,7 +331,7 @@ namespace lornevia.toolkit.imaging
 		{
 			if (containsVolume(vol))
 			{
-				new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_COMP.value).pack(0).pack(((lornevia.toolkit.imaging.Proxy) vol).handle).pack(comp.value).pack(order).send();
+				new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_COMP.value).pack(0).pack(((lornevia.toolkit.Proxy) vol).handle).pack(comp.value).pack(order).send();
 			}
 		}
 
@@ -454,13 +454,13 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		public virtual void  coordinateQuery(lornevia.toolkit.utility.Coordinate point, lornevia.toolkit.imaging.Proxy.Listener listener, object token)
+		public virtual void  coordinateQuery(lornevia.toolkit.utility.Coordinate point, lornevia.toolkit.Proxy.Listener listener, object token)
 		{
 			new CompositeProjector.Specific(this, COORDQUERY).pack(addListener(listener, token)).pack(point).send();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(41)]
-		public class CoordinateReply : lornevia.toolkit.imaging.Proxy.Reply
+		public class CoordinateReply : lornevia.toolkit.Proxy.Reply
 		{
 			public readonly int num_points;
 			public readonly lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.ReplyStatus status;
@@ -469,7 +469,7 @@ namespace lornevia.toolkit.imaging
 			public readonly java.util.Vector vdos;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public CoordinateReply(lornevia.toolkit.imaging.Proxy source, lornevia.toolkit.imaging.ReadBuffer message) : base(source, message)
+			public CoordinateReply(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message) : base(source, message)
 			{
 				message.skipInt();
 				this.num_points = message.getInt();
@@ -789,18 +789,18 @@ namespace lornevia.toolkit.imaging
 		}
 
 
-		public virtual void  addComputeListener(lornevia.toolkit.imaging.Proxy.Listener listener)
+		public virtual void  addComputeListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			addEventListener(138, listener);
 		}
 
-		public virtual void  removeComputeListener(lornevia.toolkit.imaging.Proxy.Listener listener)
+		public virtual void  removeComputeListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			removeEventListener(138, listener);
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
-		public sealed class ComputeEvent : lornevia.toolkit.imaging.Proxy.Event
+		public sealed class ComputeEvent : lornevia.toolkit.Proxy.Event
 		{
 			public readonly int current_warp;
 			public readonly int total_passes;
@@ -808,7 +808,7 @@ namespace lornevia.toolkit.imaging
 			public readonly int percentage_complete;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public ComputeEvent(lornevia.toolkit.imaging.Proxy source, lornevia.toolkit.imaging.ReadBuffer message) : base(source, message)
+			public ComputeEvent(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message) : base(source, message)
 			{
 				this.current_warp = message.getInt();
 				this.total_passes = message.getInt();
@@ -828,18 +828,18 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		public virtual void  addPixelFormatListener(lornevia.toolkit.imaging.Proxy.Listener listener)
+		public virtual void  addPixelFormatListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			addEventListener(133, listener);
 		}
 
-		public virtual void  removePixelFormatListener(lornevia.toolkit.imaging.Proxy.Listener listener)
+		public virtual void  removePixelFormatListener(lornevia.toolkit.Proxy.Listener listener)
 		{
 			removeEventListener(133, listener);
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
-		public sealed class PixelFormatEvent : lornevia.toolkit.imaging.Proxy.Event
+		public sealed class PixelFormatEvent : lornevia.toolkit.Proxy.Event
 		{
 			[com.ms.vjsharp.cor.JavaFlags(0)]
 			public lornevia.toolkit.imaging.CompositeProjector.PixelFormatEvent.Format format;
@@ -851,7 +851,7 @@ namespace lornevia.toolkit.imaging
 			public float scalar;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public PixelFormatEvent(lornevia.toolkit.imaging.Proxy source, lornevia.toolkit.imaging.ReadBuffer mess) : base(source, mess)
+			public PixelFormatEvent(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer mess) : base(source, mess)
 			{
 				this.format = lornevia.toolkit.imaging.CompositeProjector.PixelFormatEvent.Format.Grey;
 				int type = mess.getInt();
@@ -937,7 +937,7 @@ namespace lornevia.toolkit.imaging
 		public sealed class ColorCoordinateReply : lornevia.toolkit.imaging.CompositeProjector.CoordinateReply
 		{
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public ColorCoordinateReply(lornevia.toolkit.imaging.Proxy source, lornevia.toolkit.imaging.ReadBuffer message) : base(source, message)
+			public ColorCoordinateReply(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message) : base(source, message)
 			{
 			}
 		}
@@ -946,7 +946,7 @@ namespace lornevia.toolkit.imaging
 		public sealed class MonochromeCoordinateReply : lornevia.toolkit.imaging.CompositeProjector.CoordinateReply
 		{
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public MonochromeCoordinateReply(lornevia.toolkit.imaging.Proxy source, lornevia.toolkit.imaging.ReadBuffer message) : base(source, message)
+			public MonochromeCoordinateReply(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message) : base(source, message)
 			{
 			}
 
@@ -969,9 +969,9 @@ namespace lornevia.toolkit.imaging
 
 		private const double EPSILON = 1.0E-6;
 
-		private lornevia.toolkit.imaging.Proxy.LinkMap volInputs;
+		private lornevia.toolkit.Proxy.LinkMap volInputs;
 
-		private lornevia.toolkit.imaging.Proxy.LinkMap lightInputs;
+		private lornevia.toolkit.Proxy.LinkMap lightInputs;
 
 		private lornevia.toolkit.imaging.Topology.ConstraintExporter lim3;
 

@@ -6,7 +6,7 @@ using com.ms.vjsharp.lang;
 
 [JavaInterfaces(
 	"2;lornevia/toolkit/imaging/Topology+ClassificationExporter;lornevia/toolkit/imaging/Topology+VolumeExporter;")]
-public sealed class Multiclassifier : lornevia.toolkit.imaging.Proxy, Topology.ClassificationExporter,
+public sealed class Multiclassifier : lornevia.toolkit.Proxy, Topology.ClassificationExporter,
 	Topology.VolumeExporter
 {
 	private const int PR_MULTCLASSVOL = 152;

@@ -1,6 +1,6 @@
 namespace lornevia.toolkit.imaging
 {
-	using Specific = lornevia.toolkit.imaging.Proxy.Specific;
+	using Specific = lornevia.toolkit.Proxy.Specific;
 	using Ordinal = lornevia.toolkit.utility.Ordinal;
 	using ArrayList = java.util.ArrayList;
 	using Iterator = java.util.Iterator;

@@ -1,7 +1,7 @@
 namespace lornevia.toolkit.imaging
 {
     using java.awt;
-public sealed partial class PerspectiveProjector : lornevia.toolkit.imaging.Proxy, lornevia.toolkit.imaging.Topology.RasterExporter
+public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lornevia.toolkit.imaging.Topology.RasterExporter
 {
         private const int DEFAULT_SIZE = 256;
         private const double DEFAULT_QUALITY = 0.5d;

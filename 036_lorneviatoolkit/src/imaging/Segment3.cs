@@ -301,7 +301,7 @@ namespace lornevia.toolkit.imaging
 	/// The base is constructed with 600, and every message, reply, event and error code in this
 	/// class lies in the 600xxx range.
 	/// </summary>
-	public Segment3(lornevia.toolkit.imaging.Connection connection)
+	public Segment3(lornevia.toolkit.Connection connection)
 		: base(connection, 600)
 	{
 	}

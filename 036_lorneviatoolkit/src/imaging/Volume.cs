@@ -51,7 +51,7 @@ public sealed class Volume
     [JavaFlags(4)]
     public override Event constructEvent(
         int type,
-        lornevia.ReadBuffer message
+        lornevia.toolkit.ReadBuffer message
     )
     {
         // Only compute-progress messages are turned into events. Any other type yields null.
