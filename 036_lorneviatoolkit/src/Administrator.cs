@@ -1521,7 +1521,25 @@ namespace lornevia.toolkit
 				/* export to LorneVia_PkgVersion.h */
 				private const int IAP_BIG_ENDIAN = 66; /* 'B' */
 				private const int IAP_LITTLE_ENDIAN = 108; /* 'l' */
-				private static readonly int my_endian;
+				private static readonly int my_endian = System.BitConverter.IsLittleEndian ? IAP_LITTLE_ENDIAN : IAP_BIG_ENDIAN;
+				
+				/// <summary>
+				/// Each pool is its flags (the low 24 bits), its size and its file name length, then
+				/// the name as bytes or wide chars. A pool whose domain is marked in checkMask is
+				/// reported read-only.
+				/// </summary>
+				public Pool(ReadBuffer message, int domain, bool[] checkMask)
+				{
+					int flags = message.getInt();
+					flags &= UINT24_MASK;
+					this.size = message.getInt() & 0xffffffffL;
+					int length = message.getInt();
+					this.fname = (flags & CTL_IMPORT_WCHAR_FNAME) != 0 ? message.getWideString(length) : message.getString(length);
+					message.align(4);
+					this.offset = szHEADER;
+					this.mapped = (flags & CTL_IMPORT_MAPPED) != 0;
+					this.@readonly = (flags & CTL_IMPORT_READONLY) != 0 || (domain < checkMask.Length && checkMask[domain]);
+				}
 				
 				/// <summary>
 				/// We do not permit cloning.
@@ -1705,6 +1723,29 @@ namespace lornevia.toolkit
 			private static readonly Tier[] noMoreTiers = new Tier[0];
 			
 			/// <summary>
+			/// The body is the depth and the direction, then one Tier per level.
+			/// </summary>
+			public ConnectionPathReply(Proxy source, ReadBuffer message) : base(source, message)
+			{
+				if (status == Status.Okay)
+				{
+					this.depth = message.getInt();
+					this.direction = Flow.lookup(message.getInt());
+					this.tiers = depth > 0 ? new Tier[depth] : noMoreTiers;
+					for (int tier = 0; tier < tiers.Length; tier++)
+					{
+						tiers[tier] = new Tier(message);
+					}
+				}
+				else
+				{
+					this.depth = 0;
+					this.direction = null;
+					this.tiers = noMoreTiers;
+				}
+			}
+			
+			/// <summary>
 			/// A collecter class that identifies the Connections between Objects in
 			/// a ConnectionPathReply structure.
 			/// </summary>
@@ -1749,6 +1790,23 @@ namespace lornevia.toolkit
 				public readonly int handle;
 				public readonly Edge[] links;
 				
+				/// <summary>
+				/// A node is the MAGIC word, its type and handle, the number of its edges and the
+				/// edges.
+				/// </summary>
+				public Node(ReadBuffer message)
+				{
+					message.skipInt(); // MAGIC
+					this.type = message.getInt();
+					this.handle = message.getInt();
+					int num = message.getInt();
+					this.links = num > 0 ? new Edge[num] : noEdges;
+					for (int link = 0; link < links.Length; link++)
+					{
+						links[link] = new Edge(message);
+					}
+				}
+				
 				public override System.String ToString()
 				{
 					// Prints the object's handle and type only; links are not listed.
@@ -1772,6 +1830,20 @@ namespace lornevia.toolkit
 				public readonly Node[] nodes;
 				
 				public readonly int level;
+				
+				/// <summary>
+				/// A tier is its level, the number of its nodes and the nodes.
+				/// </summary>
+				public Tier(ReadBuffer message)
+				{
+					this.level = message.getInt();
+					int num = message.getInt();
+					this.nodes = num > 0 ? new Node[num] : noNodes;
+					for (int node = 0; node < nodes.Length; node++)
+					{
+						nodes[node] = new Node(message);
+					}
+				}
 				
 				/// <summary>
 				/// Tiers with no nodes total 0.

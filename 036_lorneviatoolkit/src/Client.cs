@@ -72,7 +72,7 @@ public override void destroy()
 public virtual Client setName(System.String name)
 {
 if ((((System.Object)name)== (null))){
-name = ((System.String)(property("application.name")));
+name = java.lang.System.getProperty("application.name");
 }
 if ((((System.Object)name)!= (null))){
 new Client.Specific(this, CLIENT_NAME).pack(name).send();
@@ -88,7 +88,7 @@ return this;
 public virtual Client setUser(System.String name)
 {
 if ((((System.Object)name)== (null))){
-name = ((System.String)(property("user.name")));
+name = java.lang.System.getProperty("user.name");
 }
 if ((((System.Object)name)== (null))){
 name = getUserName();
@@ -106,7 +106,7 @@ return this;
 public virtual Client setProcessId(System.String name)
 {
 if ((((System.Object)name)== (null))){
-name = ((System.String)(property("process.id")));
+name = java.lang.System.getProperty("process.id");
 }
 if ((((System.Object)name)== (null))){
 name = getProcessId();

@@ -1,4 +1,3 @@
-using lornevia.lang;
 using lornevia.util;
 
 using java.util;

@@ -75,6 +75,21 @@ public abstract partial class Connection : lornevia.util.Platform.Disposable
 	private static readonly java.lang.@ref.WeakReference nilReference;
 	private static TimerTask pesterTask;
 
+	/**
+	 * The connection list, the create retries after a launch (40 tries 250 ms apart) and the
+	 * toolkit path are set up once; the shutdown hook disposes every live connection on exit.
+	 */
+	static Connection()
+	{
+		retries = 40;
+		quiescent = 250;
+		connections = new ArrayList();
+		nilReference = new java.lang.@ref.WeakReference(null);
+		tkpath = getToolkitPath();
+		shutdownHook = new ShutdownHook();
+		Platform.addShutdownHook(shutdownHook);
+	}
+
 	[JavaFlags(1028)]
 	public abstract int getType();
 
@@ -1010,6 +1025,17 @@ int handle = getNextHandle(peer); return handle;
 		bool complete = (getExitCode(jconnection) == 0); return complete;
 	}
 
+	/**
+	 * The port of the service name, e.g. 5102 of "localhost:5102"; 0 when it names none.
+	 */
+	[JavaFlags(4)]
+	public virtual int getPort()
+	{
+		int colon = name.LastIndexOf(':');
+		int port = (colon < 0) ? 0 : Integer.parseInt(name.Substring(colon + 1));
+		return port;
+	}
+
 	[JavaFlags(4)]
 	public virtual String getPreference(String key, String def)
 	{
@@ -1111,7 +1137,7 @@ int handle = getNextHandle(peer); return handle;
 	{
 		// The lookup goes by the current peer, so this must run while peer still holds its live
 		// value.
-		java.lang.@ref.WeakReference weak = weak(peer);
+		java.lang.@ref.WeakReference weak = Connection.weak(peer);
 		if (weak != nilReference)
 			lock(connections) { connections.remove(weak); }
 	}
@@ -1306,7 +1332,7 @@ int handle = getNextHandle(peer); return handle;
     [JavaFlags(49)]
 	[InnerAttribute]
 	[JavaInterfaces("1;lornevia/toolkit/licensing/License+Invalid;")]
-	public sealed class UnlicensedException : BootstrapException, License.Invalid
+	public sealed class UnlicensedException : BootstrapException, lornevia.toolkit.licensing.License.Invalid
 	{
 		[JavaFlags(32772)]
 		[EditorBrowsable(EditorBrowsableState.Never)]

@@ -1,7 +1,6 @@
 #pragma warning disable 1591, 0109
 
 namespace lornevia.toolkit {
-    using lornevia.util.bitflags;
 
     /// <summary>
     /// Holds the core protocol message types as nested classes; it has no instances of its own.
@@ -30,7 +29,7 @@ namespace lornevia.toolkit {
         /// </summary>
         [com.ms.vjsharp.cor.JavaFlags(56)]
         public sealed class Create : CoreToServer {
-            private static int IAP_O_CREATE;
+            private static int IAP_O_CREATE = 101;
 
             public Create(int handle, int type) : base(IAP_O_CREATE) {
                 putInt(handle);
@@ -40,7 +39,7 @@ namespace lornevia.toolkit {
 
         [com.ms.vjsharp.cor.JavaFlags(56)]
         public sealed class Destroy : CoreToServer {
-            private static int IAP_O_DESTROY;
+            private static int IAP_O_DESTROY = 102;
 
             public Destroy(int handle) : base(IAP_O_DESTROY) {
                 putInt(handle);
@@ -52,7 +51,7 @@ namespace lornevia.toolkit {
         /// </summary>
         [com.ms.vjsharp.cor.JavaFlags(56)]
         public sealed class Watch : CoreToServer {
-            private static int IAP_O_WATCH;
+            private static int IAP_O_WATCH = 103;
 
             public Watch(int handle, bool add) : base(IAP_O_WATCH) {
                 putInt(handle);
@@ -246,7 +245,7 @@ namespace lornevia.toolkit {
         /// </summary>
         [com.ms.vjsharp.cor.JavaFlags(56)]
         public sealed class Select : CoreToServer {
-            private static int IAP_O_SELECT;
+            private static int IAP_O_SELECT = 104;
 
             public Select(int handle, bool add, int @event) : base(IAP_O_SELECT) {
                 putInt(handle);
@@ -299,13 +298,22 @@ namespace lornevia.toolkit {
         [com.ms.vjsharp.cor.JavaFlags(1064)]
         public abstract class Specific : CoreToServer {
             [com.ms.vjsharp.cor.JavaFlags(8)]
-            public static int IAP_O_MESS;
+            public static int IAP_O_MESS = 106;
             [com.ms.vjsharp.cor.JavaFlags(12)]
             public static int length;
 
             public Specific(int handle, int type) : base(IAP_O_MESS) {
                 putInt(handle);
                 putInt(type);
+            }
+
+            /// <summary>
+            /// Appends a string as 16-bit chars with a 16-bit zero at the end.
+            /// </summary>
+            public WriteBuffer putWideString(string value) {
+                putShort(com.ms.vjsharp.lang.StringImpl.toCharArray(value));
+                putShort((short)0);
+                return this;
             }
         }
 
@@ -354,7 +362,7 @@ namespace lornevia.toolkit {
         public class PropertySet : CoreToServer {
             private const int nil = 0;
             [com.ms.vjsharp.cor.JavaFlags(8)]
-            public static int IAP_O_PSET;
+            public static int IAP_O_PSET = 121;
             private const string EMPTY = "";
 
             public PropertySet(int handle, int name, int type, Core.Format format, int num) : base(IAP_O_PSET) {
@@ -503,7 +511,7 @@ namespace lornevia.toolkit {
         /// </summary>
         [com.ms.vjsharp.cor.JavaFlags(56)]
         public sealed class PropertyQuery : CoreToServer {
-            private static int IAP_O_PGET;
+            private static int IAP_O_PGET = 122;
 
             public PropertyQuery(int handle, int name, int type, int key) : base(IAP_O_PGET) {
                 putInt(handle);
@@ -767,7 +775,7 @@ namespace lornevia.toolkit {
         /// </summary>
         [com.ms.vjsharp.cor.JavaFlags(56)]
         public sealed class Ping : CoreToServer {
-            private static int IAP_S_PING;
+            private static int IAP_S_PING = 302;
 
             public Ping(int key, bool sync) : base(IAP_S_PING) {
                 putInt(key);
@@ -802,7 +810,7 @@ namespace lornevia.toolkit {
 
         [com.ms.vjsharp.cor.JavaFlags(56)]
         public sealed class Flush : CoreToServer {
-            private static int IAP_S_FLUSH;
+            private static int IAP_S_FLUSH = 303;
 
             public Flush() : base(IAP_S_FLUSH) {
             }
@@ -813,7 +821,7 @@ namespace lornevia.toolkit {
         /// </summary>
         [com.ms.vjsharp.cor.JavaFlags(56)]
         public sealed class Shutdown : CoreToServer {
-            private static int IAP_S_SHUTDOWN;
+            private static int IAP_S_SHUTDOWN = 301;
 
             public Shutdown(int grace, bool conditional) : base(IAP_S_SHUTDOWN) {
                 putInt(grace);

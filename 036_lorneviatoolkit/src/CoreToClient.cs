@@ -1,7 +1,6 @@
 #pragma warning disable 1591, 0109
 
 namespace lornevia.toolkit {
-    using lornevia.util.bitflags;
 
     /// <summary>
     /// Base for messages sent from the server to the client. The 8-byte header is a 16-bit major, a
@@ -16,7 +15,7 @@ namespace lornevia.toolkit {
         public new const int length = 8;
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
-        public CoreToClient(object source, ReadBuffer msg) : base(source, EType.C2C) {
+        public CoreToClient(object source, ReadBuffer msg) : base(source, 1 /* C2C */) {
             _major = msg.getShort();
             _minor = msg.getShort();
             _length4 = msg.getInt();

@@ -21,7 +21,7 @@ namespace lornevia.toolkit {
 
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-        public override object MemberwiseClone() {
+        public new virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
             object clone = base.MemberwiseClone();
             return (clone);

@@ -1,9 +1,9 @@
 using System;
-using lornevia.lang;
 using java.io;
 using java.lang;
 using java.nio;
 using lornevia.util;
+using lornevia.toolkit.imaging;
 using com.ms.vjsharp.cor;
 
 namespace lornevia.toolkit {

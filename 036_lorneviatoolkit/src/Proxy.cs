@@ -8,7 +8,7 @@ using java.util;
 using lornevia.toolkit;
 using lornevia.toolkit.utility;
 using lornevia.util;
-using lornevia.util.Platform;
+using static lornevia.util.Platform;
 
 
 namespace lornevia.toolkit
@@ -100,7 +100,7 @@ namespace lornevia.toolkit
 			/// </summary>
 			public override System.String ToString()
 			{
-				return new System.Text.StringBuilder(((java.util.EventObject) this).source.ToString()).Append("{").Append(base.ToString()).Append("}").Append(specific()).ToString();
+				return new System.Text.StringBuilder(this.source.ToString()).Append("{").Append(base.ToString()).Append("}").Append(specific()).ToString();
 			}
 
 			/// <summary>
@@ -791,7 +791,7 @@ namespace lornevia.toolkit
 			{
 				// Out-of-band replies are delivered only when raise is called. This removes the
 				// listener, which must be present.
-				Proxy.Listener listener = ((Proxy) ((java.util.EventObject) this).source).removeListener(key);
+				Proxy.Listener listener = ((Proxy) this.source).removeListener(key);
 				listener.occurred(this);
 			}
 			
@@ -1105,6 +1105,14 @@ namespace lornevia.toolkit
 			{
 				this.owner = owner;
 				this.name = name;
+			}
+            
+			/// <summary>
+			/// A single string goes as an 8-bit string list of one, NUL terminated.
+			/// </summary>
+			public Properties(Proxy owner, int name, int type, System.String value)
+				: this(owner, name, type, true, new System.String[] { value })
+			{
 			}
             
 			public Properties(Proxy owner, int name, int type, sbyte[] values, int ofs, int count)

@@ -21,6 +21,35 @@ namespace lornevia.toolkit
 		private static extern long select(long handle);
 
 		private readonly long peerHandle;
+		private static Selector single;
+
+		/// <summary>
+		/// The one selector of the process, created and started on the first call.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+		public static Selector instance()
+		{
+			if (single == null)
+			{
+				single = new Selector();
+				single.start();
+			}
+			return single;
+		}
+
+		/// <summary>
+		/// Waits for traffic on the attached connections and hands each connection peer that has
+		/// messages to Connection.available; a zero peer (the selector was destroyed) ends the
+		/// thread.
+		/// </summary>
+		public override void run()
+		{
+			long peer;
+			while ((peer = select(this.peerHandle)) != 0)
+			{
+				Connection.available(peer);
+			}
+		}
 
 		public Selector() : base("lornevia.toolkit.SELECTOR")
 		{

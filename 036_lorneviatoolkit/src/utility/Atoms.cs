@@ -38,6 +38,35 @@ public class Atoms
         }
       }
 
+    /// <summary>
+    /// The atom of a name, created on the server when it has none. A name the connection has not
+    /// seen yet is queried and waited for at most DELAY milliseconds; 0 when it stays unresolved.
+    /// </summary>
+    public virtual int get(
+        System.String name
+    ) {
+        if (!connection.hasAtom(name))
+        {
+            lornevia.util.AsyncResult result = connection.queryAtom(name, true);
+            connection.flush();
+            lock (result)
+            {
+                if (!result.isCompleted())
+                {
+                    try
+                    {
+                        System.Threading.Monitor.Wait(result, DELAY);
+                    }
+                    catch (System.Threading.ThreadInterruptedException)
+                    {
+                    }
+                }
+            }
+        }
+        int atom = connection.getAtom(name);
+        return atom;
+    }
+
     [JavaThrownExceptions(@"1;java/lang/CloneNotSupportedException;")] [JavaFlags(4227077)] public virtual object MemberwiseClone() { ObjectImpl.clone(this); return base.MemberwiseClone(); }
     [JavaFlags(4227073)] public override string ToString() { return ObjectImpl.jloToString(this); }
 }
