@@ -76,7 +76,7 @@ namespace lornevia.toolkit {
 					_connection.remoteflush();
 					RemoteTimer.getInstance(_connection).queryIdle(this, null);
 					// The query itself is expected to advance the serial by exactly one.
-					_signature = _connection.Serial + 1;
+					_signature = _connection.get_Serial() + 1;
 					_stage = Stage.Dispatch;
 				}
 				else if(_stage == Stage.Dispatch) {
@@ -88,7 +88,7 @@ namespace lornevia.toolkit {
 					_stage = Stage.Evaluate;
 				}
 				else if(_stage == Stage.Evaluate) {
-					_serial = _connection.Serial;
+					_serial = _connection.get_Serial();
 					_stage = Stage.Completed;
 					complete();
 				}

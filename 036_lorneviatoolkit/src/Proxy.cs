@@ -1660,7 +1660,7 @@ namespace lornevia.toolkit
 		
 		
 		
-		public override int compareTo(System.Object o)
+		public virtual int compareTo(System.Object o)
 		{
 			// Proxies order by handle. This matches Equals and GetHashCode, which also use the
 			// handle alone.

@@ -4,8 +4,6 @@ namespace lornevia.toolkit.hardcopy {
     using lornevia.core;
     using lornevia.toolkit;
     using lornevia.util;
-    using lornevia.util.bitflags;
-    using lornevia.util.iterators;
 
     /// <summary>
     /// Connection to the hardcopy service. It starts hcserver.exe, reads the settings and answers

@@ -7,7 +7,6 @@ namespace lornevia.toolkit.hardcopy
 	using System.Collections;
 	using System.Drawing;
 	
-	using lornevia.toolkit.core;
 	using lornevia.toolkit.utility;
 	
 	public sealed  class Job : Proxy

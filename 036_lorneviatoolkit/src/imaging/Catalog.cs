@@ -1,4 +1,3 @@
-using lornevia.toolkit.logging;
 using lornevia.toolkit.utility;
 
 namespace lornevia.toolkit.imaging

@@ -1,4 +1,3 @@
-using lornevia.toolkit.logging;
 
 namespace lornevia.toolkit.imaging
 {

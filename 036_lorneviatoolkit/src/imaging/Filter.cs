@@ -4,7 +4,6 @@ using System;
 using com.ms.vjsharp.lang;
 
 using lornevia.toolkit;
-using lornevia.toolkit.format;
 using lornevia.toolkit.utility;
 
 #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
-using lornevia.toolkit.security;
 using lornevia.toolkit.utility;
 
 namespace lornevia.toolkit.utility {
@@ -26,9 +25,9 @@ public abstract class AbstractEvent
     ) : base(source, 1999 + id) {}
 
     public abstract
-    override void dispatch();
+    void dispatch();
     
-    public override void run()
+    public virtual void run()
     {
         dispatch();
     }

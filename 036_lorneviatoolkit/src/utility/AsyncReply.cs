@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
-using lornevia.toolkit.security;
 using lornevia.toolkit;
 using lornevia.toolkit.utility;
 

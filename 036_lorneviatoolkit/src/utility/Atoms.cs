@@ -5,7 +5,6 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using lornevia;
 using lornevia.toolkit;
-using lornevia.toolkit.security;
 using lornevia.toolkit.utility;
 
 namespace lornevia.toolkit.utility {

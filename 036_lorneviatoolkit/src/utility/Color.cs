@@ -97,6 +97,22 @@ public partial class Color
         return (java.awt.Color) names.get(name);
     }
 
+    /// <summary>
+    /// The named colours of the platform (the X11/CSS names such as "navy" or "lightsteelblue"),
+    /// keyed by their exact names.
+    /// </summary>
+    private static java.util.Hashtable defaultNames()
+    {
+        java.util.Hashtable table = new java.util.Hashtable();
+        foreach (KnownColor known in Enum.GetValues(typeof(KnownColor)))
+        {
+            System.Drawing.Color c = System.Drawing.Color.FromKnownColor(known);
+            if (!c.IsSystemColor)
+                table.put(c.Name.ToLowerInvariant(), new java.awt.Color(c.R, c.G, c.B));
+        }
+        return table;
+    }
+
     [JavaThrownExceptions(@"1;java/lang/CloneNotSupportedException;")] [JavaFlags(4227077)] public virtual object MemberwiseClone() { ObjectImpl.clone(this); return base.MemberwiseClone(); }
     [JavaFlags(4227073)] public override string ToString() { return ObjectImpl.jloToString(this); }
 } // class Color

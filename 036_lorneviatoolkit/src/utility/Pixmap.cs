@@ -23,11 +23,14 @@ namespace lornevia.toolkit.utility
         /// </summary>
         private java.util.ArrayList picture;
         private const string TRANSPARENT = "-transparent-";
-        public static readonly Pixmap BackwardDiagonal;
-        public static readonly Pixmap ForwardDiagonal;
-        public static readonly Pixmap Transparent;
-        public static readonly Pixmap SemiTransparent;
-        public static readonly Pixmap Opaque;
+        /// <summary>
+        /// 4 x 4 stipple masks: "x" pixels are drawn, " " pixels are left TRANSPARENT.
+        /// </summary>
+        public static readonly Pixmap BackwardDiagonal = new Pixmap(4, 4, 1, 2, "backwarddiagonal", new String[] { " ", TRANSPARENT, "x", "#ffffff", "x   ", " x  ", "  x ", "   x" });
+        public static readonly Pixmap ForwardDiagonal = new Pixmap(4, 4, 1, 2, "forwarddiagonal", new String[] { " ", TRANSPARENT, "x", "#ffffff", "   x", "  x ", " x  ", "x   " });
+        public static readonly Pixmap Transparent = new Pixmap(4, 4, 1, 2, "transparent", new String[] { " ", TRANSPARENT, "x", "#ffffff", "x   ", "    ", "  x ", "    " });
+        public static readonly Pixmap SemiTransparent = new Pixmap(4, 4, 1, 2, "semitransparent", new String[] { " ", TRANSPARENT, "x", "#ffffff", "x x ", " x x", "x x ", " x x" });
+        public static readonly Pixmap Opaque = new Pixmap(4, 4, 1, 2, "opaque", new String[] { " ", TRANSPARENT, "x", "#ffffff", "xxxx", "xxxx", "xxxx", "xxxx" });
 
         /// <summary>
         /// Only sets the size; colours and rows must be added afterwards through addColor and
@@ -216,7 +219,7 @@ namespace lornevia.toolkit.utility
             /* if exact match not found then look for nearest */
             if (closest == 0) {
                 // Squared RGB distance is enough to compare, so no square root is taken.
-                float nearestDist = Single.MaxValue; 
+                float nearestDist = float.MaxValue; 
                 int nearestIndex = 0;
 
                 for (int ii=0; ii<colors.size(); ii+=2)
@@ -395,6 +398,13 @@ namespace lornevia.toolkit.utility
             }
         }
         
+        public static string color2string(int color)
+        {
+            // "#rrggbb" of the RGB bits, the form that Color.fromName reads back; alpha is dropped.
+            string name = "#" + java.lang.Integer.toHexString(0x1000000 | (color & 0xffffff)).Substring(1);
+            return name;
+        }
+
         /// <summary>
         /// Reads fields in the same order pixmap2bytes writes them: six ints, the name, the colour
         /// strings, then the rows.

@@ -3,7 +3,7 @@ namespace lornevia.toolkit.utility
 {
     public class Profile
     {
-        private readonly Vector points;
+        private readonly java.util.Vector points;
         private readonly ShapePolicy shape;
         private readonly BoundaryPolicy boundary;
 
@@ -11,8 +11,8 @@ namespace lornevia.toolkit.utility
 
         public sealed class ShapePolicy : Ordinal
         {
-            public static readonly ShapePolicy Constant;
-            public static readonly ShapePolicy Ramp;
+            public static readonly ShapePolicy Constant = new ShapePolicy("Constant", 0);
+            public static readonly ShapePolicy Ramp = new ShapePolicy("Ramp", 1);
 
             private ShapePolicy(string name, int value)
                 : base(name, value)
@@ -22,8 +22,8 @@ namespace lornevia.toolkit.utility
 
         public sealed class BoundaryPolicy : Ordinal
         {
-            public static readonly BoundaryPolicy Zero;
-            public static readonly BoundaryPolicy Continuous;
+            public static readonly BoundaryPolicy Zero = new BoundaryPolicy("Zero", 0);
+            public static readonly BoundaryPolicy Continuous = new BoundaryPolicy("Continuous", 1);
 
             private BoundaryPolicy(string name, int value)
                 : base(name, value)
@@ -54,12 +54,12 @@ namespace lornevia.toolkit.utility
         /// </summary>
         private sealed class ValueComparator : Comparator
         {
-            public Vector origPoints;
+            public java.util.Vector origPoints;
             
-            public ValueComparator(Vector points)
+            public ValueComparator(java.util.Vector points)
             {
                 // The snapshot is taken before sorting, because sorting reorders points in place.
-                origPoints = (Vector)(points.MemberwiseClone());
+                origPoints = (java.util.Vector)(points.MemberwiseClone());
             }
 
             public int compare(object o1, object o2)
@@ -80,7 +80,7 @@ namespace lornevia.toolkit.utility
 
         public Profile(ShapePolicy shape, BoundaryPolicy boundary, int capacity)
         {
-            points = new Vector(capacity);
+            points = new java.util.Vector(capacity);
             this.shape = shape;
             this.boundary = boundary;
         }

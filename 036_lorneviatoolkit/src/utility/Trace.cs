@@ -5,7 +5,7 @@ namespace lornevia.toolkit.utility
     {
         private static readonly object lockObj = new object();
 
-        public static java.io.PrintStream output;
+        public static java.io.PrintStream output = java.lang.System.@out;
 
         private const string hexDigits = "0123456789ABCDEF";
 
@@ -116,6 +116,27 @@ namespace lornevia.toolkit.utility
                     output.flush();
                 }
             }
+        }
+
+        /// <summary>
+        /// Appends the value as upper-case hex digits, high nibble first: two for a byte, four for a
+        /// short and eight for an int.
+        /// </summary>
+        private static void writeByte(java.lang.StringBuffer line, sbyte value)
+        {
+            line.append(hexDigits[(value >> 4) & 0xf]).append(hexDigits[value & 0xf]);
+        }
+
+        private static void writeShort(java.lang.StringBuffer line, short value)
+        {
+            writeByte(line, (sbyte)(value >> 8));
+            writeByte(line, (sbyte)value);
+        }
+
+        private static void writeInt(java.lang.StringBuffer line, int value)
+        {
+            writeShort(line, (short)(value >> 16));
+            writeShort(line, (short)value);
         }
 
         /// <summary>
