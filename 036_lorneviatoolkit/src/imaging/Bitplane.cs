@@ -402,7 +402,7 @@ namespace lornevia.toolkit.imaging
 		}
 		
 		[JavaFlags(34)][InnerAttribute]
-		private class Specific:Proxy.Specific
+		internal class Specific:Proxy.Specific
 		{
 			
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)] [JavaFlags(32770)] private Bitplane dc;
@@ -658,6 +658,7 @@ namespace lornevia.toolkit.imaging
 			public int total_bytes;
 			
 			private sbyte[] data;
+			private Bitplane.SegmentMap rle;
 			private Bitplane.Contour[] contours;
 			
 			[JavaFlags(0)]

@@ -6,6 +6,8 @@ namespace lornevia.toolkit.imaging {
 	public partial class Bitplane {
 		[com.ms.vjsharp.cor.JavaFlags(40)]
 		public partial class PackedMap {
+			private readonly java.awt.Rectangle de;
+			private readonly sbyte[] bits;
 			public virtual java.awt.Rectangle location() {
 				java.awt.Rectangle rectangle = new java.awt.Rectangle(this.de);
 				return rectangle;
@@ -34,7 +36,7 @@ namespace lornevia.toolkit.imaging {
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public virtual void pack(Bitplane.Specific mess) {
+			internal virtual void pack(Bitplane.Specific mess) {
 				// The byte count is written before the bytes, so a reader can find where the
 				// packed bits end.
 				mess.pack(Bitplane.Format.MapPacked.value).

@@ -6,6 +6,9 @@ namespace lornevia.toolkit.imaging {
 	public partial class Bitplane {
 		[com.ms.vjsharp.cor.JavaFlags(41)]
 		public partial class SegmentMap {
+			private readonly java.awt.Rectangle dd;
+			private readonly int[] len;
+			private readonly int[] pairs;
 
 			/// <summary>
 			/// Reads the region's run table: one int run count per row, then every row's start and
@@ -139,7 +142,7 @@ namespace lornevia.toolkit.imaging {
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public virtual void pack(Bitplane.Specific mess) {
+			internal virtual void pack(Bitplane.Specific mess) {
 				mess.pack(Bitplane.Format.Segment.value).
 					pack(this.dd.x).
 					pack(this.dd.y).

@@ -410,7 +410,7 @@ namespace lornevia.toolkit.imaging
 		
 		private class Names:Atoms
 		{
-			private static readonly string[] names;
+			private static readonly string[] names = { "CrossReference.setBasis", "CrossReference.setBasisPixelSize", "CrossReference.setCrossHairGap", "CrossReference.setCrossHairMarkSize", "CrossReference.setRasterPixelSize", "CrossReference.setRasterThickness", "CrossReference.setFrozen", "CrossReference.setStackPixelSize", "IAP_INTEGER", "IAP_FLOAT", "<property inputFormat=\"Float\"><value>x</value><value>y</value></property>" };
 			private static readonly System.String KEY = "..oereserved.CrossReference.Names";
 			private static readonly Association.Factory FACTORY;
 			public int XREF_PROP_SET_BASIS;

@@ -44,6 +44,7 @@ namespace lornevia.toolkit.imaging
         /// always kept at 0.
         /// </summary>
         private double[] twist;
+        private Transformation xform;
 
         [DllImport("ixtevio.dll", EntryPoint = "GeometricTransformer_GetTransforms")]
         extern private static long GetTransforms(double xzoom, double yzoom, double xshift, double yshift, int xsize, int ysize, double uzoom, double vzoom, double ushift, double vshift, int usize, int vsize, double xcentre, double ycentre, double rotation, int flip, int orientation, double[] fmat, double[] bmat);
@@ -431,7 +432,7 @@ namespace lornevia.toolkit.imaging
                 "<property inputFormat=\"Int\"><value>unused</value><value>de" +
                 "grees</value><value>cx</value><value>cy</value></property>");
             
-            private static readonly string[] names;
+            private static readonly string[] names = { "GeometricTransformer.devicePixelSpacing", "GeometricTransformer.rasterSize", "GeometricTransformer.presentationSizeMode", "GeometricTransformer.magnificationRatio", "GeometricTransformer.topLeftHandCorner", "GeometricTransformer.bottomRightHandCorner", "GeometricTransformer.topLeftBottomRightCorners", "GeometricTransformer.pixelSpacing", "GeometricTransformer.pixelAspectRatio", "GeometricTransformer.interpolation", "GeometricTransformer.horizontalFlip", "GeometricTransformer.imageRotation", "GeometricTransformer.twist", "GeometricTransformer.windowSize", "IAP_INTEGER", "IAP_FLOAT", "<property inputFormat=\"Int\"><value>Width</value><value>Height</value></property>", "<property inputFormat=\"Float\"><value>x</value><value>y</value></property>", "<property inputFormat=\"Float\"><value>x1</value><value>y1</value><value>x2</value><value>y2</value></property>", TWIST_TYPE };
             
             public int DEVICE_PXL_SPACING;
             

@@ -240,6 +240,25 @@ namespace lornevia.toolkit.imaging
             private readonly int name;
             private GreyLevelTransformer owner;
 
+            /// <summary>
+            /// A table goes as 32-bit ints: the first mapped value, the bits per entry and the
+            /// number of entries, then the entries two to an int, the even one in the low half.
+            /// </summary>
+            public Table(GreyLevelTransformer owner, int name, int type, int first, int bpp, short[] data, int size)
+                : base(owner.handle, name, type, Core.Format.Bits32, 3 + (size + 1) / 2)
+            {
+                this.owner = owner;
+                this.name = name;
+                putInt(first);
+                putInt(bpp);
+                putInt(size);
+                for (int i = 0; i < size; i += 2)
+                {
+                    int high = (i + 1 < size) ? (data[i + 1] & mask) : 0;
+                    putInt((data[i] & mask) | (high << shift));
+                }
+            }
+
             public virtual void post()
             {
                 owner.poster().post(name, this);
@@ -252,8 +271,8 @@ namespace lornevia.toolkit.imaging
             /// Association key under which a single Names instance is stored for each connection.
             /// </summary>
             private const string KEY = "..oereserved.GreyLevelTransformer.Names";
-            private static readonly string[] names;
-            private static readonly Association.Factory FACTORY;
+            private static readonly string[] names = { "GreyLevelTransformer.ModalityIntercept", "GreyLevelTransformer.ModalityScale", "GreyLevelTransformer.ModalityLUT", "GreyLevelTransformer.VOIWindowCenter", "GreyLevelTransformer.VOIWindowWidth", "GreyLevelTransformer.VOILUIData", "GreyLevelTransformer.PresentationLUIData", "GreyLevelTransformer.PresentationInvert", "IAP_INTEGER", "IAP_FLOAT", "IAP_INTEGERS" };
+            private static readonly Association.Factory FACTORY = new NamesFactory();
 
             public int IAP_INTEGER;
             public int IAP_FLOAT;

@@ -34,7 +34,7 @@ namespace lornevia.toolkit.imaging {
 
 		[com.ms.vjsharp.cor.JavaFlags(42)]
 		private class Names : Atoms {
-			private static readonly string[] names;
+			private static readonly string[] names = { "Masker.bitUnionPolicy", "IAP_INTEGER" };
 			public int BIT_UNION_POLICY;
 			public int INTEGER;
 			private const string KEY = "..oereserved.Masker.Names";

@@ -126,7 +126,7 @@ namespace lornevia.toolkit.imaging
 				far = toCopy.getFar();
 			}
 			
-			public lornevia.toolkit.imaging.PerspectiveProjector.Specific pack(lornevia.toolkit.imaging.PerspectiveProjector.Specific message)
+			internal lornevia.toolkit.imaging.PerspectiveProjector.Specific pack(lornevia.toolkit.imaging.PerspectiveProjector.Specific message)
 			{
 				// The fields are packed in the order left, right, top, bottom, near, far, and the
 				// reader must unpack them in this same order.

@@ -5,6 +5,11 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
 {
         private const int DEFAULT_SIZE = 256;
         private const double DEFAULT_QUALITY = 0.5d;
+        /// <summary>
+        /// The far plane a new Frustum gets, the same 3000 that the volume renderer falls back to.
+        /// </summary>
+        private const double DEFAULT_FAR = 3000.0d;
+        private Frustum frustum;
         private int deltaPriority;
         private LinkMap volInputs;
 
@@ -572,7 +577,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             return ret;
         }
 
-        private class Specific : Proxy.Specific
+        internal class Specific : Proxy.Specific
         {
             /// <summary>
             /// Commands are created against owner.me(), not against the owner directly.
@@ -936,7 +941,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 {
                     // Lookup goes through the shared ordinals list. An unknown value gives
                     // whatever Ordinal.lookup returns for it.
-                    ReplyStatus ret =  (ReplyStatus)Ordinal.lookup(value, ordinals);
+                    ReplyStatus ret =  (ReplyStatus)lornevia.toolkit.utility.Ordinal.lookup(value, ordinals);
 
                     return ret;
                 }
@@ -965,7 +970,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 /*package*/
                 public new static PixelFormat lookup(int value)
                 {
-                    PixelFormat ret = (PixelFormat) Ordinal.lookup(value, ordinals);
+                    PixelFormat ret = (PixelFormat) lornevia.toolkit.utility.Ordinal.lookup(value, ordinals);
 
                     return ret;
                 }

@@ -5,6 +5,7 @@ namespace lornevia.toolkit.imaging
 	using com.ms.vjsharp.lang;
 	using java.awt;
 	using java.util;
+	using Vector = java.util.Vector;
 
 	using lornevia.toolkit.utility;   // ordinals
 

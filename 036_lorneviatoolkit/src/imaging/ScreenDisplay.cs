@@ -7,6 +7,7 @@ using com.ms.vjsharp.cor;
 using System.ComponentModel;
 using java.lang;
 using java.util;
+using Vector = java.util.Vector;
 
 namespace lornevia.toolkit.imaging
 {

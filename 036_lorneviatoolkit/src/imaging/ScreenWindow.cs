@@ -7,6 +7,7 @@ using com.ms.vjsharp.lang;
 using java.awt;
 using java.lang;
 using java.util;
+using Vector = java.util.Vector;
 using lornevia.util;
 using lornevia.toolkit.utility;
 using Monitor = System.Threading.Monitor;
@@ -851,7 +852,7 @@ namespace lornevia.toolkit.imaging
 		{
 			private const System.String KEY = "..oereserved.ScreenWindow.Names";
 			
-			private static readonly Association.Factory FACTORY;
+			private static readonly Association.Factory FACTORY = new NamesFactory();
 			private const System.String _CANVAS = "Sw.CanvasSize";
 			private const System.String _TARGET = "Sw.UnderlayExternalHandles";
 			private const System.String _ROP = "Sw.UnderlayCompositingMode";

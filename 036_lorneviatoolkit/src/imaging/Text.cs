@@ -5,6 +5,7 @@ using com.ms.vjsharp.util;
 using java.awt;
 using java.lang;
 using java.util;
+using Vector = java.util.Vector;
 using lornevia.toolkit.utility;
 
 namespace lornevia.toolkit.imaging
