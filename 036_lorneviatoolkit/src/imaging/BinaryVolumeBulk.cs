@@ -101,6 +101,13 @@ namespace lornevia.toolkit.imaging {
 		}
 		
 		/// <summary>
+		/// Joins two unsigned shorts into one int, the first as the low half.
+		/// </summary>
+		private static int promote(int lo, int hi) {
+			return ((hi & 0xFFFF) << 16) | (lo & 0xFFFF);
+		}
+		
+		/// <summary>
 		/// Returns a view with position 0 and the limit set to size, keeping the source byte order.
 		/// A plain slice() would drop that order. A size of 0 returns NIL.
 		/// </summary>

@@ -652,14 +652,14 @@ namespace lornevia.toolkit.imaging
 				// line and each picture line, ending with 0.
 				pack(1).pack(pixmap.getHotX()).pack(pixmap.getHotY()).pack(pixmap.getWidth()).pack(pixmap.getHeight()).pack(pixmap.getNumberOfColors()).pack(pixmap.getDepth()).pack(pixmap.getName());
 				{
-					java.util.Vector colors = pixmap.getColors();
+					java.util.ArrayList colors = pixmap.getColors();
 					for (int b = 0; b < colors.size(); b++)
 					{
 						pack((System.String) colors.get(b));
 					}
 				}
 				{
-					java.util.Vector map = pixmap.getPicture();
+					java.util.ArrayList map = pixmap.getPicture();
 					for (int b = 0; b < map.size(); b++)
 					{
 						pack((System.String) map.get(b));

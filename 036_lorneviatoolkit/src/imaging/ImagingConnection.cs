@@ -167,6 +167,29 @@ namespace lornevia.toolkit.imaging
             cfg.flush();
         }
 
+        /// <summary>
+        /// Sizes the server memory to a share of the machine: the "memory.budget" preference (a
+        /// fraction, DEFAULT_BUDGET when unset) of the physical memory, but no more than the free
+        /// virtual memory. The pool keeps the share of it that the defaults give (70 of 128 MB). A
+        /// machine whose budget is below the defaults keeps them.
+        /// </summary>
+        private void tune(Configurator cfg)
+        {
+            float budget = java.lang.Float.parseFloat(getPreference("memory.budget", java.lang.Float.toString(DEFAULT_BUDGET)));
+            long max = (long)(getPhysicalMemory() * budget);
+            long available = getVirtualMemory();
+            if (available > 0 && max > available)
+            {
+                max = available;
+            }
+            if (max < 128 * MB)
+            {
+                return;
+            }
+            cfg.putItem("Mem.MaxMem", (max / MB) + "M");
+            cfg.putItem("Mem.Pool", (max * 70 / 128 / MB) + "M");
+        }
+
         public virtual string getMemMapPrefix()
         {
             // Uses the text after the first ':' in the name. For "host:5102" the prefix is

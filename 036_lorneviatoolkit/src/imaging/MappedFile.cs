@@ -1,5 +1,5 @@
 using java.util;
-using lornevia.util.Platform;
+using static lornevia.util.Platform;
 namespace lornevia.toolkit.imaging
 {
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/Mapping;")]

@@ -505,6 +505,34 @@ namespace lornevia.toolkit.imaging
 
 			private long address;
 
+			/// <summary>
+			/// After the reply key come the export key, the status, domain and mode, the option
+			/// byte count, a reserved int, the file name length, the offset and size of the data in
+			/// the file, the options, the file name (wide when the status is OkayUnicode) and, on a
+			/// peer connection, the address as hex text. The access mode is the one export() kept
+			/// under hook + the reply key.
+			/// </summary>
+			[com.ms.vjsharp.cor.JavaFlags(0)]
+			public ExportReply(lornevia.toolkit.Proxy proxy, lornevia.toolkit.ReadBuffer message)
+				: base(proxy, message)
+			{
+				message.skipInt();
+				this.key = message.getInt();
+				this.status = lornevia.toolkit.imaging.Raster.ExportReply.Status.lookup(message.getInt());
+				this.domain = lornevia.toolkit.imaging.Raster.ExportDomain.lookup(message.getInt());
+				this.xmode = lornevia.toolkit.imaging.Raster.ExportMode.lookup(message.getInt());
+				int bits = message.getInt();
+				message.skipInt();
+				int length = message.getInt();
+				this.offset = message.getInt();
+				this.size = message.getInt();
+				this.opts = lornevia.toolkit.imaging.RasterOptions.construct(message, bits);
+				this.file = status == lornevia.toolkit.imaging.Raster.ExportReply.Status.OkayUnicode ? message.getWideString(length) : message.getString(length);
+				string text = message.remaining() <= 0 ? "" : message.getString();
+				this.address = text.Length > 0 ? java.lang.Long.parseLong(text, 16) : 0;
+				this.mode = (lornevia.toolkit.imaging.Memory.Access)proxy.getAssociation().remove(Raster.hook + base.key);
+			}
+
 			public lornevia.toolkit.Mapping createMapping()
 			{
 				// Only Okay and OkayUnicode produce a mapping. Any other status, such as NoData or
@@ -1092,6 +1120,14 @@ namespace lornevia.toolkit.imaging
 		private static int loword(long offset)
 		{
 			return unchecked((int)(offset & 0xFFFFFFFFL));
+		}
+
+		/// <summary>
+		/// Keeps the high 32 bits of the offset. For example, 0x1_0000_0010 gives 0x1.
+		/// </summary>
+		private static int hiword(long offset)
+		{
+			return unchecked((int)(offset >> 32));
 		}
 
 		private const int szCARD32 = 4;

@@ -691,6 +691,21 @@ namespace lornevia.toolkit.imaging
                         public readonly int handle;
                         public readonly int tag;
                         public readonly Matrix forward;
+
+                        /// <summary>
+                        /// The handle and tag of the transformed object, then its forward 3x3
+                        /// matrix as nine doubles, row by row (the layout Matrix.pack writes).
+                        /// </summary>
+                        [JavaFlags(0)]
+                        public Transform(ReadBuffer message)
+                        {
+                            handle = message.getInt();
+                            tag = message.getInt();
+                            forward = Matrix.identity();
+                            for (int row = 0; row < 3; row++)
+                                for (int column = 0; column < 3; column++)
+                                    forward.matrix[row][column] = message.getDouble();
+                        }
                         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                         [com.ms.vjsharp.cor.JavaFlags(4227077)]
                         public virtual  object MemberwiseClone()

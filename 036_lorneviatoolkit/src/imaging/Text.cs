@@ -1682,6 +1682,27 @@ namespace lornevia.toolkit.imaging
                 return r;
             }
 
+            /// <summary>
+            /// The 14 numeric fields of a font string with blanks removed; fields the string lacks
+            /// or leaves empty stay "0".
+            /// </summary>
+            private static string[] getSettings(string font)
+            {
+                string[] e = new string[SETTINGS];
+                zero(e);
+                if (font != null)
+                {
+                    StringTokenizer t = new StringTokenizer(font, DEL);
+                    for (int i = 0; i < SETTINGS && t.hasMoreTokens(); i++)
+                    {
+                        string f = strip(t.nextToken());
+                        if (!StringImpl.equalsIgnoreCase(f, EMPTY))
+                            e[i] = f;
+                    }
+                }
+                return e;
+            }
+
             private static void zero(string[] arr)
             {
                 for (int i = 0; i < arr.Length; i++)
