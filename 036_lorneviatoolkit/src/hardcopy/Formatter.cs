@@ -14,7 +14,7 @@ namespace lornevia.toolkit.hardcopy
 		/// </summary>
 		private const string INSTANCE = "..oereserved.lornevia.toolkit.hardcopy.Formatter@instance";
 
-		private static readonly Association.Factory FACTORY;
+		private static readonly Association.Factory FACTORY = new InstanceFactory();
 
 		[com.ms.vjsharp.cor.JavaFlags(8)]
 		public static Formatter getInstance(HardcopyConnection connection)
@@ -64,6 +64,22 @@ namespace lornevia.toolkit.hardcopy
 			return id;
 		}
 		
+		/// <summary>
+		/// Printer events come from this formatter, dispatched under their monitor type; a
+		/// listener tells printers apart through Printer.Event.getPrinter.
+		/// </summary>
+		[com.ms.vjsharp.cor.JavaFlags(0)]
+		public virtual void addEventListener(Printer printer, Printer.Monitor type, Proxy.Listener listener)
+		{
+			addEventListener(type.value, listener);
+		}
+
+		[com.ms.vjsharp.cor.JavaFlags(0)]
+		public virtual void removeEventListener(Printer printer, Printer.Monitor type, Proxy.Listener listener)
+		{
+			removeEventListener(type.value, listener);
+		}
+
 		/// <summary>
 		/// Builder for a type-coded message addressed to the owning formatter. It wraps a
 		/// Proxy.Specific rather than extending it.

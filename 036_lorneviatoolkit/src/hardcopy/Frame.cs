@@ -263,15 +263,15 @@ namespace lornevia.toolkit.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(57)]
 			public sealed class Status : lornevia.toolkit.utility.Ordinal
 			{
-				private static readonly java.util.Vector ordinals;
+				private static readonly java.util.Vector ordinals = new java.util.Vector();
 				
-				public static readonly Frame.ImportReply.Status Okay;
+				public static readonly Frame.ImportReply.Status Okay = new Status("Okay");
 				
-				public static readonly Frame.ImportReply.Status MappingFailure;
+				public static readonly Frame.ImportReply.Status MappingFailure = new Status("MappingFailure");
 				
-				public static readonly Frame.ImportReply.Status AllocationFailure;
+				public static readonly Frame.ImportReply.Status AllocationFailure = new Status("AllocationFailure");
 				
-				public static readonly Frame.ImportReply.Status PermissionFailure;
+				public static readonly Frame.ImportReply.Status PermissionFailure = new Status("PermissionFailure");
 				
 				private Status(string name) : base(name, Frame.ImportReply.Status.ordinals)
 				{
@@ -308,11 +308,11 @@ namespace lornevia.toolkit.hardcopy
 		[com.ms.vjsharp.cor.JavaFlags(41)]
 		public class Horizontal : lornevia.toolkit.utility.Ordinal
 		{
-			public static readonly Frame.Horizontal Left;
+			public static readonly Frame.Horizontal Left = new Horizontal("Left", 0);
 			
-			public static readonly Frame.Horizontal Right;
+			public static readonly Frame.Horizontal Right = new Horizontal("Right", 1);
 			
-			public static readonly Frame.Horizontal Center;
+			public static readonly Frame.Horizontal Center = new Horizontal("Center", 2);
 			
 			private Horizontal(string name, int value) : base(name, value)
 			{
@@ -338,11 +338,11 @@ namespace lornevia.toolkit.hardcopy
 		[com.ms.vjsharp.cor.JavaFlags(41)]
 		public class Vertical : lornevia.toolkit.utility.Ordinal
 		{
-			public static readonly Frame.Vertical Upper;
+			public static readonly Frame.Vertical Upper = new Vertical("Upper", 0);
 			
-			public static readonly Frame.Vertical Lower;
+			public static readonly Frame.Vertical Lower = new Vertical("Lower", 1);
 			
-			public static readonly Frame.Vertical Center;
+			public static readonly Frame.Vertical Center = new Vertical("Center", 2);
 			
 			private Vertical(string name, int value) : base(name, value)
 			{
@@ -368,11 +368,11 @@ namespace lornevia.toolkit.hardcopy
 		[com.ms.vjsharp.cor.JavaFlags(41)]
 		public class Backing : lornevia.toolkit.utility.Ordinal
 		{
-			public static readonly Frame.Backing Transparent;
+			public static readonly Frame.Backing Transparent = new Backing("Transparent", 0);
 			
-			public static readonly Frame.Backing Solid;
+			public static readonly Frame.Backing Solid = new Backing("Solid", 1);
 			
-			public static readonly Frame.Backing Shadow;
+			public static readonly Frame.Backing Shadow = new Backing("Shadow", 2);
 			
 			private Backing(string name, int value) : base(name, value)
 			{
@@ -398,27 +398,27 @@ namespace lornevia.toolkit.hardcopy
 		[com.ms.vjsharp.cor.JavaFlags(57)]
 		public sealed class OrientationMode : lornevia.toolkit.utility.Ordinal
 		{
-			private static readonly java.util.Vector ordinals;
+			private static readonly java.util.Vector ordinals = new java.util.Vector();
 			
-			public static readonly Frame.OrientationMode Rotate_0;
+			public static readonly Frame.OrientationMode Rotate_0 = new OrientationMode("Rotate_0", 0);
 			
-			public static readonly Frame.OrientationMode Rotate_90;
+			public static readonly Frame.OrientationMode Rotate_90 = new OrientationMode("Rotate_90", 1);
 			
-			public static readonly Frame.OrientationMode Rotate_180;
+			public static readonly Frame.OrientationMode Rotate_180 = new OrientationMode("Rotate_180", 2);
 			
-			public static readonly Frame.OrientationMode Rotate_270;
+			public static readonly Frame.OrientationMode Rotate_270 = new OrientationMode("Rotate_270", 3);
 			
 			/// <summary>
 			/// The MRotate modes are listed separately from the plain Rotate modes. Lookup relies
 			/// on the values registered in ordinals.
 			/// </summary>
-			public static readonly Frame.OrientationMode MRotate_0;
+			public static readonly Frame.OrientationMode MRotate_0 = new OrientationMode("MRotate_0", 4);
 			
-			public static readonly Frame.OrientationMode MRotate_90;
+			public static readonly Frame.OrientationMode MRotate_90 = new OrientationMode("MRotate_90", 5);
 			
-			public static readonly Frame.OrientationMode MRotate_180;
+			public static readonly Frame.OrientationMode MRotate_180 = new OrientationMode("MRotate_180", 6);
 			
-			public static readonly Frame.OrientationMode MRotate_270;
+			public static readonly Frame.OrientationMode MRotate_270 = new OrientationMode("MRotate_270", 7);
 			
 			private OrientationMode(string name, int val) : base(name, val, Frame.OrientationMode.ordinals)
 			{

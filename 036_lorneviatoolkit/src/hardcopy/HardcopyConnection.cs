@@ -11,9 +11,9 @@ namespace lornevia.toolkit.hardcopy {
     /// </summary>
     public class HardcopyConnection : lornevia.toolkit.Connection {
         private static readonly string[] LICENSES;
-        private static bool blocking;
-        private static int failsafe;
-        private static readonly lornevia.util.LocaleResourceManager[] lrm;
+        private static bool blocking = false;
+        private static int failsafe = 30000;
+        private static readonly lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
         private const string resourceFileBaseName = "lornevia.toolkit.hardcopy.resources.HCerrors";
 
         public HardcopyConnection(string service, lornevia.toolkit.Postmaster postmaster, java.io.InputStream config) : base(service, 3, 8, postmaster, null) {
@@ -49,7 +49,7 @@ namespace lornevia.toolkit.hardcopy {
         public override string getProviderOptions(object[] args) {
             // The options are "-no_persist ", then the license options, then any bootstrap.extra
             // preference.
-            string val = lornevia.toolkit.hardcopy.HardcopyConnection.appendLicenseOptions(lornevia.toolkit.hardcopy.HardcopyConnection.LICENSES, new java.lang.StringBuffer().append("-no_persist ")).append(this.getPreference("bootstrap.extra", "")).ToString();
+            string val = appendLicenseOptions(lornevia.toolkit.hardcopy.HardcopyConnection.LICENSES, new java.lang.StringBuffer().append("-no_persist ")).append(this.getPreference("bootstrap.extra", "")).ToString();
             return (val);
         }
 
@@ -103,7 +103,7 @@ namespace lornevia.toolkit.hardcopy {
         /// Reordering these steps changes which value wins.
         /// </summary>
         private void bootstrap(java.io.InputStream @is) {
-            lornevia.toolkit.hardcopy.HardcopyConnection.Configurator config = lornevia.toolkit.hardcopy.HardcopyConnection.Configurator
+            lornevia.toolkit.Configurator config = lornevia.toolkit.Configurator
                 .getInstance(this);
             config.load(@is);
             consultPreferences(config, java.lang.Class.FromType(typeof(lornevia.toolkit.hardcopy.HardcopyConnection)));

@@ -120,11 +120,11 @@ namespace lornevia.toolkit.hardcopy
 			public class Status:Ordinal
 			{
 				
-				private static readonly System.Collections.ArrayList ordinals;
-				public static readonly Status Success;
-				public static readonly Status Retry;
-				public static readonly Status Error;
-				public static readonly Status Pending;
+				private static readonly java.util.Vector ordinals = new java.util.Vector();
+				public static readonly Status Success = new Status("Success");
+				public static readonly Status Retry = new Status("Retry");
+				public static readonly Status Error = new Status("Error");
+				public static readonly Status Pending = new Status("Pending");
 				public new object MemberwiseClone()
 				{
 					return base.MemberwiseClone();

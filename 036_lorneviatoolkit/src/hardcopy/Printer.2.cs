@@ -31,6 +31,9 @@ namespace lornevia.toolkit.hardcopy
     [JavaFlags(41)]
     public partial class FormatReply : Reply
     {
+      /// <summary>The formats the printer offers.</summary>
+      public readonly Format[] formats;
+
       /// <summary>
       /// The <code>Format</code> class is used to store a format's description and
       /// internal ID.
@@ -38,6 +41,10 @@ namespace lornevia.toolkit.hardcopy
       [JavaFlags(41)]
       public partial class Format
       {
+        /// <summary>The format's internal id and its description.</summary>
+        public readonly int id;
+        public readonly String description;
+
         [JavaFlags(0)]
         public Format(ReadBuffer message)
         {
@@ -104,6 +111,9 @@ namespace lornevia.toolkit.hardcopy
     [JavaFlags(41)]
     public partial class InfoReply : Reply
     {
+      /// <summary>The printer's information text.</summary>
+      public readonly String message;
+
       [JavaFlags(0)]
       public InfoReply(Proxy proxy, ReadBuffer message)
         : base(proxy, message)
@@ -122,6 +132,9 @@ namespace lornevia.toolkit.hardcopy
     [JavaFlags(57)]
     public sealed partial class StatusReply : Reply
     {
+      /// <summary>The printer's status text.</summary>
+      public readonly String message;
+
       [JavaFlags(0)]
       public StatusReply(Proxy proxy, ReadBuffer message)
         : base(proxy, message)
@@ -140,6 +153,9 @@ namespace lornevia.toolkit.hardcopy
     [JavaFlags(57)]
     public sealed partial class MediaTypesReply : Reply
     {
+      /// <summary>The medium types the printer supports.</summary>
+      public readonly String[] media;
+
       [JavaFlags(0)]
       public MediaTypesReply(Proxy proxy, ReadBuffer message)
         : base(proxy, message)
@@ -179,6 +195,10 @@ namespace lornevia.toolkit.hardcopy
     [JavaFlags(57)]
     public sealed partial class MediaSizesReply : Reply
     {
+      /// <summary>The medium type that was asked about and its sizes.</summary>
+      public readonly String type;
+      public readonly String[] sizes;
+
       [JavaFlags(0)]
       public MediaSizesReply(Proxy proxy, ReadBuffer message)
         : base(proxy, message)
@@ -229,6 +249,11 @@ namespace lornevia.toolkit.hardcopy
     [JavaFlags(57)]
     public sealed partial class MediaFormatsReply : Reply
     {
+      /// <summary>The medium type and size that were asked about and their formats.</summary>
+      public readonly String type;
+      public readonly String size;
+      public readonly String[] formats;
+
       [JavaFlags(0)]
       public MediaFormatsReply(Proxy proxy, ReadBuffer message)
         : base(proxy, message)
@@ -272,6 +297,9 @@ namespace lornevia.toolkit.hardcopy
     [JavaFlags(57)]
     public sealed partial class FrameReply : Reply
     {
+      /// <summary>The frame's geometry.</summary>
+      public readonly FrameInfo frameInfo;
+
       [JavaFlags(0)]
       public FrameReply(Proxy proxy, ReadBuffer message)
         : base(proxy, message)
@@ -288,6 +316,14 @@ namespace lornevia.toolkit.hardcopy
       [JavaFlags(41)]
       public partial class FrameInfo
       {
+        /// <summary>
+        /// The frame size in pixels, the pixel spacing in mm and the printable size in mm, each as
+        /// a pair of columns and rows.
+        /// </summary>
+        public readonly int[] framesize;
+        public readonly double[] mmpixel;
+        public readonly double[] printsize;
+
         [JavaFlags(0)]
         public FrameInfo(ReadBuffer message)
         {
@@ -368,6 +404,9 @@ namespace lornevia.toolkit.hardcopy
     [JavaFlags(57)]
     public sealed partial class MediumInfoReply : Reply
     {
+      /// <summary>The medium's geometry.</summary>
+      public readonly MediumInfo mediumInfo;
+
       [JavaFlags(0)]
       public MediumInfoReply(Proxy proxy, ReadBuffer message)
         : base(proxy, message)
@@ -386,6 +425,10 @@ namespace lornevia.toolkit.hardcopy
       [JavaFlags(41)]
       public partial class MediumInfo
       {
+        /// <summary>The medium's height to width ratio and its widths in mm.</summary>
+        public readonly double dimRatio;
+        public readonly double[] widthInMM;
+
         [JavaFlags(0)]
         public MediumInfo(ReadBuffer message)
         {

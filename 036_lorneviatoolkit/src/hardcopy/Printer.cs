@@ -90,6 +90,22 @@ namespace lornevia.toolkit.hardcopy {
       }
     }
 
+    /// <summary>
+    /// Printer type codes of the hardcopy server.
+    /// </summary>
+    internal const int IPR_PT_NULL = 0;
+    internal const int IPR_PT_DISK = 1;
+    internal const int IPR_PT_DICOM = 2;
+    internal const int IPR_PT_GDI = 3;
+    /// <summary>
+    /// Monitor types carried in printer events; each is the message type of its event, which is
+    /// the key the event is dispatched under.
+    /// </summary>
+    internal const int IPR_TYPE_MONITOR_FINISH = HCFO_MFINISH;
+    internal const int IPR_TYPE_MONITOR_ERROR = HCFO_MERROR;
+    internal const int IPR_TYPE_MONITOR_STATUS = HCFO_MSTAT;
+    internal const int IPR_TYPE_MONITOR_OPERATOR = HCFO_MOPERATOR;
+
     //
     //  Limits used while waiting for the server to assign an atom
     //
@@ -108,7 +124,7 @@ namespace lornevia.toolkit.hardcopy {
     ///
     /// Common base class for all replies sent via a printer object.
     /// 
-    internal abstract class Reply : Proxy.Reply {
+    public abstract class Reply : Proxy.Reply {
       /// <summary>
       /// The first integer of a reply is the listener atom that addListener packed into the
       /// request; it is peeked rather than read so the base class still sees the whole message.
