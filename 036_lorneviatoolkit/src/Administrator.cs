@@ -926,14 +926,14 @@ namespace lornevia.toolkit
 			public class Status : Ordinal
 			{
 				private static readonly Vector ordinals = new Vector();
-				public static readonly Status Okay;
-				public static readonly Status NoSpace;
-				public static readonly Status Unknown;
-				public static readonly Status NoPermission;
-				public static readonly Status NoClient;
-				public static readonly Status NoSuicide;
-				public static readonly Status ParameterError;
-				public static readonly Status Overflow;
+				public static readonly Status Okay = new Status("Okay");
+				public static readonly Status NoSpace = new Status("NoSpace");
+				public static readonly Status Unknown = new Status("Unknown");
+				public static readonly Status NoPermission = new Status("NoPermission");
+				public static readonly Status NoClient = new Status("NoClient");
+				public static readonly Status NoSuicide = new Status("NoSuicide");
+				public static readonly Status ParameterError = new Status("ParameterError");
+				public static readonly Status Overflow = new Status("Overflow");
 
 				private Status(System.String name):base(name, ordinals)
 				{
@@ -1685,9 +1685,9 @@ namespace lornevia.toolkit
 			private static readonly Vector ordinals = new Vector();
 			
 			/// <summary>Represents the upstream flow on the ConnectionPath type.</summary>
-			public static readonly Flow Upstream;
+			public static readonly Flow Upstream = new Flow("Upstream", 0);
 			/// <summary>Represents the downstream flow on the ConnectionPath type.</summary>
-			public static readonly Flow Downstream;
+			public static readonly Flow Downstream = new Flow("Downstream", 1);
 			
 			private Flow(System.String name, int value) : base(name, value, ordinals)
 			{
@@ -2015,11 +2015,11 @@ namespace lornevia.toolkit
 			public class Disposition : Ordinal
 			{
 				private static readonly Vector ordinals = new Vector();
-				public static readonly Disposition Freed;
-				public static readonly Disposition SwappedReadWrite;
-				public static readonly Disposition SwappedReadOnly;
-				public static readonly Disposition Kept;
-				public static readonly Disposition Locked;
+				public static readonly Disposition Freed = new Disposition("Freed", 0);
+				public static readonly Disposition SwappedReadWrite = new Disposition("SwappedReadWrite", 1);
+				public static readonly Disposition SwappedReadOnly = new Disposition("SwappedReadOnly", 2);
+				public static readonly Disposition Kept = new Disposition("Kept", 3);
+				public static readonly Disposition Locked = new Disposition("Locked", 4);
 				
 				private Disposition(System.String name, int value) : base(name, value, ordinals)
 				{
@@ -2079,14 +2079,14 @@ namespace lornevia.toolkit
 			private static readonly Vector ordinals = new Vector();
 			
 			/// <summary>Condition used to trigger events on a rising edge of value.</summary>
-			public static readonly Condition Rising;
+			public static readonly Condition Rising = new Condition("Rising", 1);
 			/// <summary>Condition used to trigger events on a falling edge of value.</summary>
-			public static readonly Condition Falling;
+			public static readonly Condition Falling = new Condition("Falling", 2);
 			/// <summary>
 			/// Condition used to trigger events on both
 			/// rising and falling edges of value.
 			/// </summary>
-			public static readonly Condition Either;
+			public static readonly Condition Either = new Condition("Either", 3);
 			
 			private Condition(System.String name, int value) : base(name, value, ordinals)
 			{

@@ -65,10 +65,10 @@ namespace lornevia.toolkit {
         /// </summary>
         [com.ms.vjsharp.cor.JavaFlags(57)]
         public sealed class Format : lornevia.toolkit.utility.Ordinal {
-            private static readonly java.util.Vector ordinals;
-            public static readonly Core.Format Bits8;
-            public static readonly Core.Format Bits16;
-            public static readonly Core.Format Bits32;
+            private static readonly java.util.Vector ordinals = new java.util.Vector();
+            public static readonly Core.Format Bits8 = new Format("Bits8");
+            public static readonly Core.Format Bits16 = new Format("Bits16");
+            public static readonly Core.Format Bits32 = new Format("Bits32");
 
             private Format(string name) : base(name, ordinals) {
             }
@@ -300,7 +300,7 @@ namespace lornevia.toolkit {
             [com.ms.vjsharp.cor.JavaFlags(8)]
             public static int IAP_O_MESS = 106;
             [com.ms.vjsharp.cor.JavaFlags(12)]
-            public static int length;
+            public static int length = 16;
 
             public Specific(int handle, int type) : base(IAP_O_MESS) {
                 putInt(handle);
@@ -539,7 +539,7 @@ namespace lornevia.toolkit {
             public readonly Core.Format format;
             private readonly int plen;
             private readonly java.nio.ByteBuffer storage;
-            private static readonly sbyte[] NIL;
+            private static readonly sbyte[] NIL = new sbyte[0];
             private const int ofsTarget = 8;
             private const int ofsKey = 12;
             private const int ofsName = 16;

@@ -8,7 +8,7 @@ namespace lornevia.toolkit {
     public abstract class CoreToServer : WriteBuffer {
 
         [com.ms.vjsharp.cor.JavaFlags(12)]
-        public new static int length;
+        public new static int length = 8;
 
         public CoreToServer(int type) {
             putInt(type);

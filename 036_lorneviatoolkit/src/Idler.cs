@@ -116,11 +116,11 @@ namespace lornevia.toolkit {
 
 			[JavaFlags(58)]
 			private sealed class Stage : IntEnum {
-				public static readonly Stage Query;
-				public static readonly Stage Dispatch;
-				public static readonly Stage Quiescent;
-				public static readonly Stage Evaluate;
-				public static readonly Stage Completed;
+				public static readonly Stage Query = new Stage("Query", 0);
+				public static readonly Stage Dispatch = new Stage("Dispatch", 1);
+				public static readonly Stage Quiescent = new Stage("Quiescent", 2);
+				public static readonly Stage Evaluate = new Stage("Evaluate", 3);
+				public static readonly Stage Completed = new Stage("Completed", 4);
 
 				[JavaFlags(4)]
 				public Stage(string name, int value) : base(name, value) {}

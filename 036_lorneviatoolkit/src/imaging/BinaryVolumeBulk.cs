@@ -176,7 +176,7 @@ namespace lornevia.toolkit.imaging {
 			private readonly int _z;
 			private readonly int _count;
 
-			public static readonly Plane EMPTY;
+			public static readonly Plane EMPTY = new Plane(null, 0, 0);
 	
 			public Plane(ByteBuffer volume, int z, int ofs) {
 				_z = z;

@@ -169,7 +169,7 @@ namespace lornevia.toolkit.imaging
 		[JavaFlags(58)]
 		private sealed class SetCommand:Ordinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
 			
 			
 			

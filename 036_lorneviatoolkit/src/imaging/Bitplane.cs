@@ -469,7 +469,7 @@ namespace lornevia.toolkit.imaging
 		[JavaFlags(57)]
 		public sealed class OperationType:Ordinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
 			
 			
 			
@@ -503,7 +503,7 @@ namespace lornevia.toolkit.imaging
 		[JavaFlags(57)]
 		public sealed class Mode:Ordinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
 			
 			
 			
@@ -531,7 +531,7 @@ namespace lornevia.toolkit.imaging
 		[JavaFlags(57)]
 		public sealed class Format:Ordinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
 			
 			
 			

@@ -44,14 +44,14 @@ namespace lornevia.toolkit.imaging
 		sealed public class Status : Ordinal
 		{
 			private static readonly java.util.Vector ordinals = new java.util.Vector(8);
-			public static readonly CoordinateTransformer.Status Okay;
-			public static readonly CoordinateTransformer.Status MallocError;
-			public static readonly CoordinateTransformer.Status BadDestination;
-			public static readonly CoordinateTransformer.Status BadSource;
-			public static readonly CoordinateTransformer.Status NoPath;
-			public static readonly CoordinateTransformer.Status NullPath;
-			public static readonly CoordinateTransformer.Status Unresolved;
-			public static readonly CoordinateTransformer.Status Unknown;
+			public static readonly CoordinateTransformer.Status Okay = new Status("Okay");
+			public static readonly CoordinateTransformer.Status MallocError = new Status("MallocError");
+			public static readonly CoordinateTransformer.Status BadDestination = new Status("BadDestination");
+			public static readonly CoordinateTransformer.Status BadSource = new Status("BadSource");
+			public static readonly CoordinateTransformer.Status NoPath = new Status("NoPath");
+			public static readonly CoordinateTransformer.Status NullPath = new Status("NullPath");
+			public static readonly CoordinateTransformer.Status Unresolved = new Status("Unresolved");
+			public static readonly CoordinateTransformer.Status Unknown = new Status("Unknown");
 			private Status(System.String name):base(name, ordinals)
 			{
 			}

@@ -180,13 +180,13 @@ namespace lornevia.toolkit.imaging
 		[com.ms.vjsharp.cor.JavaFlags(58)]
 		private sealed class Shape:Ordinal
 		{
-			private static readonly java.util.Vector ordinals;
+			private static readonly java.util.Vector ordinals = new java.util.Vector();
 			
-			public static readonly Shape Planar;
+			public static readonly Shape Planar = new Shape("Planar", 0);
 			
-			public static readonly Shape Polar;
+			public static readonly Shape Polar = new Shape("Polar", 1);
 
-			public static readonly Shape Extruded;
+			public static readonly Shape Extruded = new Shape("Extruded", 2);
 			
 			/// <summary>
 			/// Each shape registers itself in ordinals, which lookup searches by integer value.

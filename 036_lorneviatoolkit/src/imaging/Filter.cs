@@ -21,23 +21,24 @@ namespace lornevia.toolkit.imaging
 		public class Operation
 			: HashOrdinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
 
-			public static readonly Operation Unknown;
+			public static readonly Operation Unknown = new Operation("Unknown", -1);
 
+			// The kinds share Operation's list, so each is numbered in its own hundred.
 			public sealed class Spatial
 				: Operation
 			{
-				public static readonly Spatial Identity;
-				public static readonly Spatial Unsharp;
-				public static readonly Spatial EnhancedUnsharp;
-				public static readonly Spatial Sobel;
-				public static readonly Spatial EnhancedSobel;
-				public static readonly Spatial Median;
-				public static readonly Spatial Gaussian;
-				public static readonly Spatial Correlation;
-				public static readonly Spatial WeightedEnhancedUnsharp;
-				public static readonly Spatial Convolution;
+				public static readonly Spatial Identity = new Spatial("Identity", 1);
+				public static readonly Spatial Unsharp = new Spatial("Unsharp", 2);
+				public static readonly Spatial EnhancedUnsharp = new Spatial("EnhancedUnsharp", 3);
+				public static readonly Spatial Sobel = new Spatial("Sobel", 4);
+				public static readonly Spatial EnhancedSobel = new Spatial("EnhancedSobel", 5);
+				public static readonly Spatial Median = new Spatial("Median", 6);
+				public static readonly Spatial Gaussian = new Spatial("Gaussian", 7);
+				public static readonly Spatial Correlation = new Spatial("Correlation", 8);
+				public static readonly Spatial WeightedEnhancedUnsharp = new Spatial("WeightedEnhancedUnsharp", 9);
+				public static readonly Spatial Convolution = new Spatial("Convolution", 10);
 
 				private Spatial(string name, int value)
 					: base(name, value) {}
@@ -65,16 +66,16 @@ namespace lornevia.toolkit.imaging
 			public sealed class Statistical
 				: Operation
 			{
-				public static readonly Statistical Rank;
-				public static readonly Statistical Minimum;
-				public static readonly Statistical Erosion;
-				public static readonly Statistical Maximum;
-				public static readonly Statistical Dilation;
-				public static readonly Statistical Median;
-				public static readonly Statistical Mean;
-				public static readonly Statistical Sigma;
-				public static readonly Statistical GlobalHistogramEqualisation;
-				public static readonly Statistical LocalHistogramEqualisation;
+				public static readonly Statistical Rank = new Statistical("Rank", 101);
+				public static readonly Statistical Minimum = new Statistical("Minimum", 102);
+				public static readonly Statistical Erosion = new Statistical("Erosion", 103);
+				public static readonly Statistical Maximum = new Statistical("Maximum", 104);
+				public static readonly Statistical Dilation = new Statistical("Dilation", 105);
+				public static readonly Statistical Median = new Statistical("Median", 106);
+				public static readonly Statistical Mean = new Statistical("Mean", 107);
+				public static readonly Statistical Sigma = new Statistical("Sigma", 108);
+				public static readonly Statistical GlobalHistogramEqualisation = new Statistical("GlobalHistogramEqualisation", 109);
+				public static readonly Statistical LocalHistogramEqualisation = new Statistical("LocalHistogramEqualisation", 110);
 
 				private Statistical(string name, int value)
 					: base(name, value) {}
@@ -100,11 +101,11 @@ namespace lornevia.toolkit.imaging
 			public sealed class Functional
 				: Operation
 			{
-				public static readonly Functional PixelValueTransformation;
-				public static readonly Functional WindowDisk;
-				public static readonly Functional WindowHanning;
-				public static readonly Functional WindowBartlett;
-				public static readonly Functional WindowRadial;
+				public static readonly Functional PixelValueTransformation = new Functional("PixelValueTransformation", 201);
+				public static readonly Functional WindowDisk = new Functional("WindowDisk", 202);
+				public static readonly Functional WindowHanning = new Functional("WindowHanning", 203);
+				public static readonly Functional WindowBartlett = new Functional("WindowBartlett", 204);
+				public static readonly Functional WindowRadial = new Functional("WindowRadial", 205);
 
 				private Functional(string name, int value)
 					: base(name, value) {}
@@ -133,19 +134,19 @@ namespace lornevia.toolkit.imaging
 			public sealed class Frequency
 				: Operation
 			{
-				public static readonly Frequency IdealLowPass;
-				public static readonly Frequency IdealHighPass;
-				public static readonly Frequency ButterworthLowPass;
-				public static readonly Frequency ButterworthHighPass;
-				public static readonly Frequency HanningLowPass;
-				public static readonly Frequency HanningHighPass;
-				public static readonly Frequency Radial;
-				public static readonly Frequency HammingLowPass;
-				public static readonly Frequency HammingHighPass;
-				public static readonly Frequency GeneralHammingLowPass;
-				public static readonly Frequency GeneralHammingHighPass;
-				public static readonly Frequency HorizontalMultiplier;
-				public static readonly Frequency VerticalMultiplier;
+				public static readonly Frequency IdealLowPass = new Frequency("IdealLowPass", 301);
+				public static readonly Frequency IdealHighPass = new Frequency("IdealHighPass", 302);
+				public static readonly Frequency ButterworthLowPass = new Frequency("ButterworthLowPass", 303);
+				public static readonly Frequency ButterworthHighPass = new Frequency("ButterworthHighPass", 304);
+				public static readonly Frequency HanningLowPass = new Frequency("HanningLowPass", 305);
+				public static readonly Frequency HanningHighPass = new Frequency("HanningHighPass", 306);
+				public static readonly Frequency Radial = new Frequency("Radial", 307);
+				public static readonly Frequency HammingLowPass = new Frequency("HammingLowPass", 308);
+				public static readonly Frequency HammingHighPass = new Frequency("HammingHighPass", 309);
+				public static readonly Frequency GeneralHammingLowPass = new Frequency("GeneralHammingLowPass", 310);
+				public static readonly Frequency GeneralHammingHighPass = new Frequency("GeneralHammingHighPass", 311);
+				public static readonly Frequency HorizontalMultiplier = new Frequency("HorizontalMultiplier", 312);
+				public static readonly Frequency VerticalMultiplier = new Frequency("VerticalMultiplier", 313);
 
 				private Frequency(string name, int value)
 					: base(name, value) {}
@@ -258,9 +259,9 @@ namespace lornevia.toolkit.imaging
 		public class Policy
 			: HashOrdinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
 
-			public static readonly Policy Unknown;
+			public static readonly Policy Unknown = new Policy("Unknown", -1);
 
 			public Policy(string name, int value, java.util.Vector ordinals)
 				: base(name, value, ordinals) {}
@@ -271,13 +272,13 @@ namespace lornevia.toolkit.imaging
 			public sealed class Exception
 				: Policy
 			{
-				private static java.util.Vector ordinals;
+				private static java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly Exception Border;
-				public static readonly Exception Negative;
-				public static readonly Exception Overflow;
-				public static readonly Exception Underflow;
-				public static readonly Exception Precision;
+				public static readonly Exception Border = new Exception("Border", 0);
+				public static readonly Exception Negative = new Exception("Negative", 1);
+				public static readonly Exception Overflow = new Exception("Overflow", 2);
+				public static readonly Exception Underflow = new Exception("Underflow", 3);
+				public static readonly Exception Precision = new Exception("Precision", 4);
 
 				public Exception(string name, int value)
 					: base(name, value, ordinals) {}
@@ -304,12 +305,12 @@ namespace lornevia.toolkit.imaging
 			public sealed class Border
 				: Policy
 			{
-				private static java.util.Vector ordinals;
+				private static java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly Border Zero;
-				public static readonly Border Ignore;
-				public static readonly Border Extend;
-				public static readonly Border Wrap;
+				public static readonly Border Zero = new Border("Zero", 0);
+				public static readonly Border Ignore = new Border("Ignore", 1);
+				public static readonly Border Extend = new Border("Extend", 2);
+				public static readonly Border Wrap = new Border("Wrap", 3);
 
 				public Border(string name, int value)
 					: base(name, value, ordinals)
@@ -322,12 +323,12 @@ namespace lornevia.toolkit.imaging
 			public sealed class Negative
 				: Policy
 			{
-				private static java.util.Vector ordinals;
+				private static java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly Negative Ignore;
-				public static readonly Negative Zero;
-				public static readonly Negative Remap;
-				public static readonly Negative Shift;
+				public static readonly Negative Ignore = new Negative("Ignore", 0);
+				public static readonly Negative Zero = new Negative("Zero", 1);
+				public static readonly Negative Remap = new Negative("Remap", 2);
+				public static readonly Negative Shift = new Negative("Shift", 3);
 
 				public Negative(string name, int value)
 					: base(name, value, ordinals)
@@ -340,11 +341,11 @@ namespace lornevia.toolkit.imaging
 			public sealed class Overflow
 				: Policy
 			{
-				private static java.util.Vector ordinals;
+				private static java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly Overflow Truncate;
-				public static readonly Overflow Remap;
-				public static readonly Overflow Scale;
+				public static readonly Overflow Truncate = new Overflow("Truncate", 0);
+				public static readonly Overflow Remap = new Overflow("Remap", 1);
+				public static readonly Overflow Scale = new Overflow("Scale", 2);
 
 				public Overflow(string name, int value)
 				: base(name, value, ordinals)
@@ -357,11 +358,11 @@ namespace lornevia.toolkit.imaging
 			public sealed class Underflow
 				: Policy
 			{
-				private static java.util.Vector ordinals;
+				private static java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly Underflow Truncate;
-				public static readonly Underflow Remap;
-				public static readonly Underflow Scale;
+				public static readonly Underflow Truncate = new Underflow("Truncate", 0);
+				public static readonly Underflow Remap = new Underflow("Remap", 1);
+				public static readonly Underflow Scale = new Underflow("Scale", 2);
 
 				public Underflow(string name, int value)
 					: base(name, value, ordinals)
@@ -374,13 +375,13 @@ namespace lornevia.toolkit.imaging
 			public sealed class Precision
 				: Policy
 			{
-				private static java.util.Vector ordinals;
+				private static java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly Precision Ignore;
-				public static readonly Precision Scale1;
-				public static readonly Precision Scale2;
-				public static readonly Precision Scale4;
-				public static readonly Precision Scale8;
+				public static readonly Precision Ignore = new Precision("Ignore", 0);
+				public static readonly Precision Scale1 = new Precision("Scale1", 1);
+				public static readonly Precision Scale2 = new Precision("Scale2", 2);
+				public static readonly Precision Scale4 = new Precision("Scale4", 3);
+				public static readonly Precision Scale8 = new Precision("Scale8", 4);
 
 				public Precision(string name, int value)
 				: base(name, value, ordinals)

@@ -112,12 +112,12 @@ namespace lornevia.toolkit.imaging
 
             public sealed class Status : Ordinal
             {
-                private static java.util.Vector ordinals;
+                private static java.util.Vector ordinals = new java.util.Vector();
 
-                public static readonly Status Okay;
-                public static readonly Status Expired;
-                public static readonly Status BadSource;
-                public static readonly Status BadDestination;
+                public static readonly Status Okay = new Status("Okay");
+                public static readonly Status Expired = new Status("Expired");
+                public static readonly Status BadSource = new Status("BadSource");
+                public static readonly Status BadDestination = new Status("BadDestination");
 
                 private Status(string name) : base(name, ordinals)
                 {

@@ -100,10 +100,10 @@ namespace lornevia.toolkit.imaging {
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
 		public sealed class OperationType : Ordinal {
-			private static java.util.Vector ordinals;
-			public static readonly Masker.OperationType Add;
-			public static readonly Masker.OperationType Complement;
-			public static readonly Masker.OperationType Intersect;
+			private static java.util.Vector ordinals = new java.util.Vector();
+			public static readonly Masker.OperationType Add = new OperationType("Add", 0);
+			public static readonly Masker.OperationType Complement = new OperationType("Complement", 1);
+			public static readonly Masker.OperationType Intersect = new OperationType("Intersect", 2);
 
 			private OperationType(string name, int value)
 				: base(name, value, ordinals) {
@@ -127,8 +127,8 @@ namespace lornevia.toolkit.imaging {
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
 		public sealed class Policy : Ordinal {
-			public static readonly Masker.Policy Exclude;
-			public static readonly Masker.Policy Include;
+			public static readonly Masker.Policy Exclude = new Policy("Exclude", 0);
+			public static readonly Masker.Policy Include = new Policy("Include", 1);
 
 			private Policy(string name, int value)
 				: base(name, value) {

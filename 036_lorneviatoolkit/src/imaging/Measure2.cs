@@ -498,7 +498,7 @@ namespace lornevia.toolkit.imaging
 
 	new public class Type : Ordinal 
 	{
-		private static java.util.Vector ordinals;
+		private static java.util.Vector ordinals = new java.util.Vector();
 		/*
     	 * @param name
     	 * @param value
@@ -520,15 +520,15 @@ namespace lornevia.toolkit.imaging
 		}
 	}
 	public sealed class Shape : Type {
-		public static readonly Shape Count;
-		public static readonly Shape Perimeter;
-		public static readonly Shape Length;
-		public static readonly Shape Angle;
-		public static readonly Shape Extents;
-		public static readonly Shape Area;
-		public static readonly Shape Center;
-		public static readonly Shape Centroid;
-		public static readonly Shape Moment;
+		public static readonly Shape Count = new Shape("Count", 1);
+		public static readonly Shape Perimeter = new Shape("Perimeter", 2);
+		public static readonly Shape Length = new Shape("Length", 3);
+		public static readonly Shape Angle = new Shape("Angle", 4);
+		public static readonly Shape Extents = new Shape("Extents", 5);
+		public static readonly Shape Area = new Shape("Area", 6);
+		public static readonly Shape Center = new Shape("Center", 7);
+		public static readonly Shape Centroid = new Shape("Centroid", 8);
+		public static readonly Shape Moment = new Shape("Moment", 9);
 		/*
 		 * @param name
 		 * @param value
@@ -539,21 +539,21 @@ namespace lornevia.toolkit.imaging
 	}
 
 	public sealed class Pixel : Type {
-		public static readonly Pixel Value;
-		public static readonly Pixel Profile;
-		public static readonly Pixel Maxima;
-		public static readonly Pixel Minima;
-		public static readonly Pixel Location;
-		public static readonly Pixel Centroid;
-		public static readonly Pixel StandardDeviation;
-		public static readonly Pixel Count;
-		public static readonly Pixel Maximum;
-		public static readonly Pixel Minimum;
-		public static readonly Pixel Mean;
-		public static readonly Pixel Mode;
-		public static readonly Pixel Median;
-		public static readonly Pixel Histogram;
-		public static readonly Pixel BiasedMean;
+		public static readonly Pixel Value = new Pixel("Value", 101);
+		public static readonly Pixel Profile = new Pixel("Profile", 102);
+		public static readonly Pixel Maxima = new Pixel("Maxima", 103);
+		public static readonly Pixel Minima = new Pixel("Minima", 104);
+		public static readonly Pixel Location = new Pixel("Location", 105);
+		public static readonly Pixel Centroid = new Pixel("Centroid", 106);
+		public static readonly Pixel StandardDeviation = new Pixel("StandardDeviation", 107);
+		public static readonly Pixel Count = new Pixel("Count", 108);
+		public static readonly Pixel Maximum = new Pixel("Maximum", 109);
+		public static readonly Pixel Minimum = new Pixel("Minimum", 110);
+		public static readonly Pixel Mean = new Pixel("Mean", 111);
+		public static readonly Pixel Mode = new Pixel("Mode", 112);
+		public static readonly Pixel Median = new Pixel("Median", 113);
+		public static readonly Pixel Histogram = new Pixel("Histogram", 114);
+		public static readonly Pixel BiasedMean = new Pixel("BiasedMean", 115);
 		/*
 		 * @param name
 		 * @param value
@@ -839,25 +839,25 @@ namespace lornevia.toolkit.imaging
 
 		public sealed class Status : Ordinal 
 		{
-			private static readonly java.util.Vector ordinals;
+			private static readonly java.util.Vector ordinals = new java.util.Vector();
 			/*
 			* @param name
 			*/
 			private Status(string name): base(name, ordinals)
 			{
 			}
-			public static readonly Status Okay;
-			public static readonly Status BadMalloc;
-			public static readonly Status BadParameter;
-			public static readonly Status BadType;
-			public static readonly Status BadConnection;
-			public static readonly Status BadShape;
-			public static readonly Status BadRaster;
-			public static readonly Status SpaceMismatch;
-			public static readonly Status ShapeBounded;
-			public static readonly Status ShapeOutOfBounds;
-			public static readonly Status Failure;
-			public static readonly Status HistogramOverflow;
+			public static readonly Status Okay = new Status("Okay");
+			public static readonly Status BadMalloc = new Status("BadMalloc");
+			public static readonly Status BadParameter = new Status("BadParameter");
+			public static readonly Status BadType = new Status("BadType");
+			public static readonly Status BadConnection = new Status("BadConnection");
+			public static readonly Status BadShape = new Status("BadShape");
+			public static readonly Status BadRaster = new Status("BadRaster");
+			public static readonly Status SpaceMismatch = new Status("SpaceMismatch");
+			public static readonly Status ShapeBounded = new Status("ShapeBounded");
+			public static readonly Status ShapeOutOfBounds = new Status("ShapeOutOfBounds");
+			public static readonly Status Failure = new Status("Failure");
+			public static readonly Status HistogramOverflow = new Status("HistogramOverflow");
 			
 			/*
 			* @param value

@@ -75,23 +75,23 @@ public sealed class Measure3 : Proxy {
 	  private const int MEAS3_POLICY_REPLY = 214;
 	
 	  public sealed class Major : lornevia.toolkit.utility.Ordinal {
-	  	private static java.util.Vector ordinals;
+	  	private static java.util.Vector ordinals = new java.util.Vector();
   	  
-public static readonly Measure3.Major Statistics;
-public static readonly Measure3.Major Count;
-public static readonly Measure3.Major SurfaceDistance;
-public static readonly Measure3.Major SurfaceArea;
-public static readonly Measure3.Major Extents;
-public static readonly Measure3.Major Volume;
+public static readonly Measure3.Major Statistics = new Major("Statistics", 0);
+public static readonly Measure3.Major Count = new Major("Count", 1);
+public static readonly Measure3.Major SurfaceDistance = new Major("SurfaceDistance", 2);
+public static readonly Measure3.Major SurfaceArea = new Major("SurfaceArea", 3);
+public static readonly Measure3.Major Extents = new Major("Extents", 4);
+public static readonly Measure3.Major Volume = new Major("Volume", 5);
 private Major (string name, int value) : base(name, value, Measure3.Major.ordinals) {}
 
 		 public static Measure3.Major lookup (int value) { Measure3.Major result = (Measure3.Major) lornevia.toolkit.utility.Ordinal.lookup (value, Measure3.Major.ordinals); return result;}
 }
 
 	  public class Minor : lornevia.toolkit.utility.Ordinal {
-	  	private static java.util.Vector ordinals;
+	  	private static java.util.Vector ordinals = new java.util.Vector();
   	  
-public static readonly Measure3.Minor Zero;
+public static readonly Measure3.Minor Zero = new Minor("Zero", 0);
 
 		 public static Measure3.Minor lookup (int value) { Measure3.Minor result = (Measure3.Minor) lornevia.toolkit.utility.Ordinal.lookup (value, Measure3.Minor.ordinals); return result;}
 		
@@ -100,15 +100,15 @@ public static readonly Measure3.Minor Zero;
 
 	  public sealed class PixelStatistics : Minor {
 	
-public static readonly Measure3.PixelStatistics List;
-public static readonly Measure3.PixelStatistics Count;
-public static readonly Measure3.PixelStatistics Mean;
-public static readonly Measure3.PixelStatistics Mode;
-public static readonly Measure3.PixelStatistics Median;
-public static readonly Measure3.PixelStatistics Maximum;
-public static readonly Measure3.PixelStatistics Minimum;
-public static readonly Measure3.PixelStatistics StandardDeviation;
-public static readonly Measure3.PixelStatistics Histogram;
+public static readonly Measure3.PixelStatistics List = new PixelStatistics("List", 1);
+public static readonly Measure3.PixelStatistics Count = new PixelStatistics("Count", 2);
+public static readonly Measure3.PixelStatistics Mean = new PixelStatistics("Mean", 3);
+public static readonly Measure3.PixelStatistics Mode = new PixelStatistics("Mode", 4);
+public static readonly Measure3.PixelStatistics Median = new PixelStatistics("Median", 5);
+public static readonly Measure3.PixelStatistics Maximum = new PixelStatistics("Maximum", 6);
+public static readonly Measure3.PixelStatistics Minimum = new PixelStatistics("Minimum", 7);
+public static readonly Measure3.PixelStatistics StandardDeviation = new PixelStatistics("StandardDeviation", 8);
+public static readonly Measure3.PixelStatistics Histogram = new PixelStatistics("Histogram", 9);
 		 public static Measure3.PixelStatistics seek (int value) { Measure3.PixelStatistics result = (Measure3.PixelStatistics) Minor.lookup (value); return result;}
 		
 	private PixelStatistics (string name, int value) : base(name, value) {}
@@ -116,20 +116,20 @@ public static readonly Measure3.PixelStatistics Histogram;
 
 	  public sealed class SurfaceArea : Minor {
 	
-private static readonly Measure3.SurfaceArea Voxels;
-public static readonly Measure3.SurfaceArea Edges;
-public static readonly Measure3.SurfaceArea Coin;
-private static readonly Measure3.SurfaceArea BrepBlock;
-private static readonly Measure3.SurfaceArea BrepBevel;
+private static readonly Measure3.SurfaceArea Voxels = new SurfaceArea("Voxels", 101);
+public static readonly Measure3.SurfaceArea Edges = new SurfaceArea("Edges", 102);
+public static readonly Measure3.SurfaceArea Coin = new SurfaceArea("Coin", 103);
+private static readonly Measure3.SurfaceArea BrepBlock = new SurfaceArea("BrepBlock", 104);
+private static readonly Measure3.SurfaceArea BrepBevel = new SurfaceArea("BrepBevel", 105);
 		
 	private SurfaceArea (string name, int value) : base(name, value) {}
 }
 
 	  public sealed class Volume : Minor {
 	
-public static readonly Measure3.Volume Voxels;
-private static readonly Measure3.Volume Coin;
-private static readonly Measure3.Volume BrepBevel;
+public static readonly Measure3.Volume Voxels = new Volume("Voxels", 201);
+private static readonly Measure3.Volume Coin = new Volume("Coin", 202);
+private static readonly Measure3.Volume BrepBevel = new Volume("BrepBevel", 203);
 		 public static Measure3.Volume seek (int value) { Measure3.Volume result = (Measure3.Volume) Minor.lookup (value); return result;}
 		
 	private Volume (string name, int value) : base(name, value) {}
@@ -137,8 +137,8 @@ private static readonly Measure3.Volume BrepBevel;
 
 	  public sealed class SurfaceDistance : Minor {
 	
-public static readonly Measure3.SurfaceDistance Only;
-public static readonly Measure3.SurfaceDistance Path;
+public static readonly Measure3.SurfaceDistance Only = new SurfaceDistance("Only", 301);
+public static readonly Measure3.SurfaceDistance Path = new SurfaceDistance("Path", 302);
 		
 	private SurfaceDistance (string name, int value) : base(name, value) {}
 }
@@ -177,7 +177,7 @@ public static readonly Measure3.SurfaceDistance Path;
 	  
 	public Reply (Proxy proxy, ReadBuffer message) : base(proxy, message) { message.skipInt (); this.major = Measure3.Major.lookup (message.getInt ()); this.minor = Measure3.Minor.lookup (message.getInt ()); this.status = Measure3.Reply.Status.lookup (message.getInt ()); int count = message.getInt (); message.skipInt (); if ((this.status.value != Measure3.Reply.Status.Okay.value && this.status.value != Measure3.Reply.Status.ShapeBounded.value) || count == 0) {this.specific = null; } else if (this.major.value == Measure3.Major.Statistics.value) { Measure3.PixelStatistics pixMinor = (Measure3.PixelStatistics)this.minor; if (pixMinor.value == Measure3.PixelStatistics.Histogram.value) {this.specific = new Measure3.Reply.HistogramReply (message); } else {this.specific = new Measure3.Reply.StatisticsReply (this, message, count); } } else if (this.major.value == Measure3.Major.SurfaceArea.value) {this.specific = new Measure3.Reply.SurfaceAreaReply (this, message); } else if ( ReferenceEquals (this.major, Measure3.Major.Volume)) {this.specific = new Measure3.Reply.VolumeReply (this, message); } else if ( ReferenceEquals (this.major, Measure3.Major.SurfaceDistance)) { Measure3.SurfaceDistance sMinor = (Measure3.SurfaceDistance)this.minor; if (sMinor.value == Measure3.SurfaceDistance.Only.value) {this.specific = new Measure3.Reply.SurfaceDistanceReply (this, message); } else {this.specific = new Measure3.Reply.SurfacePathReply (this, message); } } else if ( ReferenceEquals (this.major, Measure3.Major.Extents)) {this.specific = new Measure3.Reply.ExtentsReply (this, message); } else {this.specific = null; } }
 	
-	  public sealed class Status : lornevia.toolkit.utility.Ordinal { private static readonly java.util.Vector ordinals; public static readonly Reply.Status Okay;public static readonly Reply.Status AllocationFailure;public static readonly Reply.Status ParameterError;public static readonly Reply.Status SlicestackError;public static readonly Reply.Status BinaryVolumeError;public static readonly Reply.Status ShapeBounded;public static readonly Reply.Status DisjointPath;public static readonly Reply.Status Failure;public static readonly Reply.Status EmptySlicestack;public static readonly Reply.Status HistogramOverflow;
+	  public sealed class Status : lornevia.toolkit.utility.Ordinal { private static readonly java.util.Vector ordinals = new java.util.Vector(); public static readonly Reply.Status Okay = new Status("Okay", 0);public static readonly Reply.Status AllocationFailure = new Status("AllocationFailure", 1);public static readonly Reply.Status ParameterError = new Status("ParameterError", 2);public static readonly Reply.Status SlicestackError = new Status("SlicestackError", 3);public static readonly Reply.Status BinaryVolumeError = new Status("BinaryVolumeError", 4);public static readonly Reply.Status ShapeBounded = new Status("ShapeBounded", 5);public static readonly Reply.Status DisjointPath = new Status("DisjointPath", 6);public static readonly Reply.Status Failure = new Status("Failure", 7);public static readonly Reply.Status EmptySlicestack = new Status("EmptySlicestack", 8);public static readonly Reply.Status HistogramOverflow = new Status("HistogramOverflow", 9);
 		
 		private Status (string name, int value) : base(name, value, ordinals) {}
 
@@ -269,7 +269,7 @@ public static readonly Measure3.SurfaceDistance Path;
 	  public lornevia.toolkit.utility.Vector[] getPath () { lornevia.toolkit.utility.Vector[] result = this.path; return result;}
 		}
 
-		  public sealed class PathDir : lornevia.toolkit.utility.Ordinal { private static java.util.Vector ordinals; public static readonly Reply.PathDir EAST;public static readonly Reply.PathDir SOUTHEAST;public static readonly Reply.PathDir SOUTH;public static readonly Reply.PathDir SOUTHWEST;public static readonly Reply.PathDir WEST;public static readonly Reply.PathDir NORTHWEST;public static readonly Reply.PathDir NORTH;public static readonly Reply.PathDir NORTHEAST;
+		  public sealed class PathDir : lornevia.toolkit.utility.Ordinal { private static java.util.Vector ordinals = new java.util.Vector(); public static readonly Reply.PathDir EAST = new PathDir("EAST", 0);public static readonly Reply.PathDir SOUTHEAST = new PathDir("SOUTHEAST", 1);public static readonly Reply.PathDir SOUTH = new PathDir("SOUTH", 2);public static readonly Reply.PathDir SOUTHWEST = new PathDir("SOUTHWEST", 3);public static readonly Reply.PathDir WEST = new PathDir("WEST", 4);public static readonly Reply.PathDir NORTHWEST = new PathDir("NORTHWEST", 5);public static readonly Reply.PathDir NORTH = new PathDir("NORTH", 6);public static readonly Reply.PathDir NORTHEAST = new PathDir("NORTHEAST", 7);
 		
 		private  PathDir (string name, int value) : base(name, value, ordinals) {}
 	}

@@ -43,13 +43,13 @@ public class Memory
 	[JavaFlags(0x000039)]
 	public sealed class Access : lornevia.toolkit.utility.Ordinal
 	{
-		private static java.util.Vector ordinals;
+		private static java.util.Vector ordinals = new java.util.Vector();
 
-		public static readonly Memory.Access ReadOnly;
+		public static readonly Memory.Access ReadOnly = new Access("ReadOnly");
 
-		public static readonly Memory.Access WriteOnce;
+		public static readonly Memory.Access WriteOnce = new Access("WriteOnce");
 
-		public static readonly Memory.Access ReadWrite;
+		public static readonly Memory.Access ReadWrite = new Access("ReadWrite");
 
 		private Access(string name)
 			: base(name, ordinals)
@@ -79,11 +79,11 @@ public class Memory
 	[JavaFlags(0x000039)]
 	public sealed class Domain : lornevia.toolkit.utility.Ordinal
 	{
-		private static java.util.Vector ordinals;
+		private static java.util.Vector ordinals = new java.util.Vector();
 
-		public static readonly Memory.Domain Host;
+		public static readonly Memory.Domain Host = new Domain("Host");
 
-		public static readonly Memory.Domain Accelerator;
+		public static readonly Memory.Domain Accelerator = new Domain("Accelerator");
 
 		private Domain(string name)
 			: base(name, ordinals)

@@ -399,11 +399,11 @@ public sealed class Multiclassifier : lornevia.toolkit.Proxy, Topology.Classific
 	[JavaFlags(0x000029)]
 	public class OperationPolicy : lornevia.toolkit.utility.Ordinal
 	{
-		private static java.util.Vector ordinals;
+		private static java.util.Vector ordinals = new java.util.Vector();
 
-		public static readonly Multiclassifier.OperationPolicy MinimumIndex;
+		public static readonly Multiclassifier.OperationPolicy MinimumIndex = new OperationPolicy("MinimumIndex", 0);
 
-		public static readonly Multiclassifier.OperationPolicy MaximumOpacityAverageColour;
+		public static readonly Multiclassifier.OperationPolicy MaximumOpacityAverageColour = new OperationPolicy("MaximumOpacityAverageColour", 1);
 
 		private OperationPolicy(string name, int value)
 			: base(name, value, ordinals)
@@ -423,11 +423,11 @@ public sealed class Multiclassifier : lornevia.toolkit.Proxy, Topology.Classific
 	[JavaFlags(0x000029)]
 	public class SurfaceIntersect : lornevia.toolkit.utility.Ordinal
 	{
-		private static java.util.Vector ordinals;
+		private static java.util.Vector ordinals = new java.util.Vector();
 
-		public static readonly Multiclassifier.SurfaceIntersect MinimumExposedIndex;
+		public static readonly Multiclassifier.SurfaceIntersect MinimumExposedIndex = new SurfaceIntersect("MinimumExposedIndex", 0);
 
-		public static readonly Multiclassifier.SurfaceIntersect OpacityWeightedAverage;
+		public static readonly Multiclassifier.SurfaceIntersect OpacityWeightedAverage = new SurfaceIntersect("OpacityWeightedAverage", 1);
 
 		private SurfaceIntersect(string name, int value)
 			: base(name, value, ordinals)

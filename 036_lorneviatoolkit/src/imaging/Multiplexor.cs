@@ -421,7 +421,7 @@ namespace lornevia.toolkit.imaging
 		#region Multiplexor.EnablePolicy class (enumeration)
 		public class EnablePolicy : Ordinal
 		{
-			private static Vector ordinals;
+			private static Vector ordinals = new java.util.Vector();
 			
 			#region Declarations
 			public static readonly EnablePolicy AllOn = new EnablePolicy("AllOn");
@@ -441,7 +441,7 @@ namespace lornevia.toolkit.imaging
 		#region Multiplexor.EndPolicy class (enumeration)
 		public class EndPolicy : Ordinal
 		{
-			private static Vector ordinals;
+			private static Vector ordinals = new java.util.Vector();
 			
 			#region Declarations
 			public static readonly EndPolicy Wrap = new EndPolicy("Wrap");
@@ -458,7 +458,7 @@ namespace lornevia.toolkit.imaging
 		#region Multiplexor.CineMode class (enumeration)
 		public class CineMode : Ordinal
 		{
-			private static Vector ordinals;
+			private static Vector ordinals = new java.util.Vector();
 			
 			#region Declarations
 			public static readonly CineMode Manual = new CineMode("Manual");
@@ -475,7 +475,7 @@ namespace lornevia.toolkit.imaging
 		#region Multiplexor.CineDirection class (enumeration)
 		public class CineDirection : Ordinal
 		{
-			private static Vector ordinals;
+			private static Vector ordinals = new java.util.Vector();
 			
 			#region Declarations
 			public static readonly CineDirection Forward = new CineDirection("Forward");

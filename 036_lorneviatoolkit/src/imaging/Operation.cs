@@ -9,7 +9,7 @@ namespace lornevia.toolkit.imaging
 	/// </summary>
 	public class Operation : Ordinal
 	{
-		private static readonly Vector ordinals;
+		private static readonly Vector ordinals = new java.util.Vector();
 		
 		#region Declarations
 		public static readonly Operation New = new Operation("New");

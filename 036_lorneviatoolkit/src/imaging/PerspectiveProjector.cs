@@ -595,23 +595,23 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
         }
         public sealed class ToServer : lornevia.toolkit.utility.Ordinal
         {
-           public static readonly ToServer TO_SERVER_BASE;
-           public static readonly ToServer DELTA_PRIORITY;
-           public static readonly ToServer ADD_LIGHT;
-           public static readonly ToServer SET_FRUSTUM;
-           public static readonly ToServer SET_SIZE;
-           public static readonly ToServer SET_QUALITY;
-           public static readonly ToServer SET_ZOOM;
-           public static readonly ToServer SET_ATOMIC;
-           public static readonly ToServer SET_RENDER;
-           public static readonly ToServer SET_COLOR;
-           public static readonly ToServer QUERY_COORD;
-           public static readonly ToServer QUERY_INFO;
-           public static readonly ToServer QUERY_PARAM;
-           public static readonly ToServer SET_OPTIONS;
-           public static readonly ToServer QUERY_OPTIONS;
-           public static readonly ToServer QUERY_PARAM_OLD_FORMAT;
-           public static readonly ToServer SET_BACKGROUND;
+           public static readonly ToServer TO_SERVER_BASE = new ToServer("TO_SERVER_BASE", 0);
+           public static readonly ToServer DELTA_PRIORITY = new ToServer("DELTA_PRIORITY", 1);
+           public static readonly ToServer ADD_LIGHT = new ToServer("ADD_LIGHT", 2);
+           public static readonly ToServer SET_FRUSTUM = new ToServer("SET_FRUSTUM", 3);
+           public static readonly ToServer SET_SIZE = new ToServer("SET_SIZE", 4);
+           public static readonly ToServer SET_QUALITY = new ToServer("SET_QUALITY", 5);
+           public static readonly ToServer SET_ZOOM = new ToServer("SET_ZOOM", 6);
+           public static readonly ToServer SET_ATOMIC = new ToServer("SET_ATOMIC", 7);
+           public static readonly ToServer SET_RENDER = new ToServer("SET_RENDER", 8);
+           public static readonly ToServer SET_COLOR = new ToServer("SET_COLOR", 9);
+           public static readonly ToServer QUERY_COORD = new ToServer("QUERY_COORD", 10);
+           public static readonly ToServer QUERY_INFO = new ToServer("QUERY_INFO", 11);
+           public static readonly ToServer QUERY_PARAM = new ToServer("QUERY_PARAM", 12);
+           public static readonly ToServer SET_OPTIONS = new ToServer("SET_OPTIONS", 13);
+           public static readonly ToServer QUERY_OPTIONS = new ToServer("QUERY_OPTIONS", 14);
+           public static readonly ToServer QUERY_PARAM_OLD_FORMAT = new ToServer("QUERY_PARAM_OLD_FORMAT", 15);
+           public static readonly ToServer SET_BACKGROUND = new ToServer("SET_BACKGROUND", 16);
 
             private ToServer(string name, int value) :
                 base(name, value)
@@ -628,11 +628,11 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
 
         public sealed class ToClient : lornevia.toolkit.utility.Ordinal
         {
-            public static readonly ToClient TO_CLIENT_BASE;
-            public static readonly ToClient REPLY_COORD;
-            public static readonly ToClient REPLY_INFO;
-            public static readonly ToClient REPLY_PARAM;
-            public static readonly ToClient REPLY_OPTIONS;
+            public static readonly ToClient TO_CLIENT_BASE = new ToClient("TO_CLIENT_BASE", 0);
+            public static readonly ToClient REPLY_COORD = new ToClient("REPLY_COORD", 1);
+            public static readonly ToClient REPLY_INFO = new ToClient("REPLY_INFO", 2);
+            public static readonly ToClient REPLY_PARAM = new ToClient("REPLY_PARAM", 3);
+            public static readonly ToClient REPLY_OPTIONS = new ToClient("REPLY_OPTIONS", 4);
 
             private ToClient(string name, int value) :
                 base(name, value)
@@ -648,11 +648,11 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
 
         public sealed class RenderMode : lornevia.toolkit.utility.Ordinal
         {
-            public static readonly RenderMode MaxIP;
-            public static readonly RenderMode MinIP;
-            public static readonly RenderMode Xray;
-            public static readonly RenderMode Unshaded;
-            public static readonly RenderMode Shaded;
+            public static readonly RenderMode MaxIP = new RenderMode("MaxIP", 0);
+            public static readonly RenderMode MinIP = new RenderMode("MinIP", 1);
+            public static readonly RenderMode Xray = new RenderMode("Xray", 2);
+            public static readonly RenderMode Unshaded = new RenderMode("Unshaded", 3);
+            public static readonly RenderMode Shaded = new RenderMode("Shaded", 4);
 
             private RenderMode(string name, int value) :
                 base(name, value)
@@ -668,8 +668,8 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
 
         public sealed class ColorMode : lornevia.toolkit.utility.Ordinal
         {
-            public static readonly ColorMode Monochrome;
-            public static readonly ColorMode Color;
+            public static readonly ColorMode Monochrome = new ColorMode("Monochrome", 0);
+            public static readonly ColorMode Color = new ColorMode("Color", 1);
                 
             private ColorMode(string name, int value) :
                 base(name, value)
@@ -684,13 +684,13 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
         }
         private sealed class RenderOptionConstants : lornevia.toolkit.utility.Ordinal
         {
-           public static readonly RenderOptionConstants RaySaturationThreshold;
-           public static readonly RenderOptionConstants EnableSpecularLighting;
-           public static readonly RenderOptionConstants MaximumLight;
-           public static readonly RenderOptionConstants SamplingSpacing;
-           public static readonly RenderOptionConstants ExportDepthBuffer;
-           public static readonly RenderOptionConstants EnablePproj;
-           public static readonly RenderOptionConstants EnableGpu;
+           public static readonly RenderOptionConstants RaySaturationThreshold = new RenderOptionConstants("RaySaturationThreshold", 0);
+           public static readonly RenderOptionConstants EnableSpecularLighting = new RenderOptionConstants("EnableSpecularLighting", 1);
+           public static readonly RenderOptionConstants MaximumLight = new RenderOptionConstants("MaximumLight", 2);
+           public static readonly RenderOptionConstants SamplingSpacing = new RenderOptionConstants("SamplingSpacing", 3);
+           public static readonly RenderOptionConstants ExportDepthBuffer = new RenderOptionConstants("ExportDepthBuffer", 4);
+           public static readonly RenderOptionConstants EnablePproj = new RenderOptionConstants("EnablePproj", 5);
+           public static readonly RenderOptionConstants EnableGpu = new RenderOptionConstants("EnableGpu", 6);
 
             private RenderOptionConstants(string name, int value) :
                 base(name, value)
@@ -920,11 +920,11 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             #region ReplyStatus enum
             public sealed class ReplyStatus : lornevia.toolkit.utility.Ordinal
             {
-                private static java.util.Vector ordinals;
+                private static java.util.Vector ordinals = new java.util.Vector();
 
-                public static readonly ReplyStatus NoPath;
-                public static readonly ReplyStatus Unresolved;
-                public static readonly ReplyStatus Okay;
+                public static readonly ReplyStatus NoPath = new ReplyStatus("NoPath");
+                public static readonly ReplyStatus Unresolved = new ReplyStatus("Unresolved");
+                public static readonly ReplyStatus Okay = new ReplyStatus("Okay");
 
 
                /// <summary>
@@ -956,11 +956,11 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             #region PixelFormat enum
             public sealed class PixelFormat : lornevia.toolkit.utility.Ordinal
             {
-                private static java.util.Vector ordinals;
+                private static java.util.Vector ordinals = new java.util.Vector();
 
-               public static readonly PixelFormat Unsigned8;
-               public static readonly PixelFormat Unsigned12;
-               public static readonly PixelFormat Unsigned16;
+               public static readonly PixelFormat Unsigned8 = new PixelFormat("Unsigned8", 0);
+               public static readonly PixelFormat Unsigned12 = new PixelFormat("Unsigned12", 1);
+               public static readonly PixelFormat Unsigned16 = new PixelFormat("Unsigned16", 2);
 
                 private PixelFormat(string name, int value) :
                     base(name, value, ordinals)
@@ -1231,12 +1231,12 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             #region Format enum
             public sealed class Format : lornevia.toolkit.utility.Ordinal
             {
-                private static java.util.Vector ordinals;
+                private static java.util.Vector ordinals = new java.util.Vector();
 
-                public static readonly Format Grey;
-                public static readonly Format TrueColor;
-                public static readonly Format GreyScalar;
-                public static readonly Format GreySigned;
+                public static readonly Format Grey = new Format("Grey", 0);
+                public static readonly Format TrueColor = new Format("TrueColor", 1);
+                public static readonly Format GreyScalar = new Format("GreyScalar", 2);
+                public static readonly Format GreySigned = new Format("GreySigned", 3);
 
                 private Format(string name, int value) :
                     base(name, value, ordinals)

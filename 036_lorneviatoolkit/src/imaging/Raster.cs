@@ -633,27 +633,27 @@ namespace lornevia.toolkit.imaging
 
 				private const int RASEXP_NO_PERM = 5;
 
-				private static readonly java.util.Vector ordinals;
+				private static readonly java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status Okay;
+				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status Okay = new Status("Okay", RASEXP_OK);
 
-				private static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status NoAccelerator;
+				private static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status NoAccelerator = new Status("NoAccelerator", RASEXP_NO_ACCELERATOR);
 
-				private static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status DomainError;
+				private static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status DomainError = new Status("DomainError", RASEXP_DOMAIN_ERROR);
 
-				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status MappingFailure;
+				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status MappingFailure = new Status("MappingFailure", RASEXP_MMAP_NOT);
 
-				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status AllocationFailure;
+				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status AllocationFailure = new Status("AllocationFailure", RASEXP_BAD_MALLOC);
 
-				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status PermissionFailure;
+				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status PermissionFailure = new Status("PermissionFailure", RASEXP_NO_PERM);
 
 				private const int RASEXP_OK_UNICODE_FNAME = 6;
 
-				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status OkayUnicode;
+				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status OkayUnicode = new Status("OkayUnicode", RASEXP_OK_UNICODE_FNAME);
 
 				private const int RASEXP_NO_DATA = 7;
 
-				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status NoData;
+				public static readonly lornevia.toolkit.imaging.Raster.ExportReply.Status NoData = new Status("NoData", RASEXP_NO_DATA);
 
 				private Status(string name, int value)
 					: base(name, value, lornevia.toolkit.imaging.Raster.ExportReply.Status.ordinals)
@@ -775,11 +775,11 @@ namespace lornevia.toolkit.imaging
 		[com.ms.vjsharp.cor.JavaFlags(58)]
 		private sealed class ExportMode : lornevia.toolkit.utility.Ordinal
 		{
-			private static readonly java.util.Vector ordinals;
+			private static readonly java.util.Vector ordinals = new java.util.Vector();
 
-			public static readonly lornevia.toolkit.imaging.Raster.ExportMode ReadOnly;
+			public static readonly lornevia.toolkit.imaging.Raster.ExportMode ReadOnly = new ExportMode("ReadOnly");
 
-			public static readonly lornevia.toolkit.imaging.Raster.ExportMode ReadWrite;
+			public static readonly lornevia.toolkit.imaging.Raster.ExportMode ReadWrite = new ExportMode("ReadWrite");
 
 			private ExportMode(string name)
 				: base(name, lornevia.toolkit.imaging.Raster.ExportMode.ordinals)
@@ -817,11 +817,11 @@ namespace lornevia.toolkit.imaging
 		[com.ms.vjsharp.cor.JavaFlags(57)]
 		public sealed class ExportDomain : lornevia.toolkit.utility.Ordinal
 		{
-			private static readonly java.util.Vector ordinals;
+			private static readonly java.util.Vector ordinals = new java.util.Vector();
 
-			public static readonly lornevia.toolkit.imaging.Raster.ExportDomain Host;
+			public static readonly lornevia.toolkit.imaging.Raster.ExportDomain Host = new ExportDomain("Host");
 
-			public static readonly lornevia.toolkit.imaging.Raster.ExportDomain Accelerator;
+			public static readonly lornevia.toolkit.imaging.Raster.ExportDomain Accelerator = new ExportDomain("Accelerator");
 
 			private ExportDomain(string name)
 				: base(name, lornevia.toolkit.imaging.Raster.ExportDomain.ordinals)
@@ -990,15 +990,15 @@ namespace lornevia.toolkit.imaging
 			[com.ms.vjsharp.cor.JavaFlags(57)]
 			public sealed class Status : lornevia.toolkit.utility.Ordinal
 			{
-				private static readonly java.util.Vector ordinals;
+				private static readonly java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly lornevia.toolkit.imaging.Raster.PullReply.Status Off;
+				public static readonly lornevia.toolkit.imaging.Raster.PullReply.Status Off = new Status("Off");
 
-				public static readonly lornevia.toolkit.imaging.Raster.PullReply.Status On;
+				public static readonly lornevia.toolkit.imaging.Raster.PullReply.Status On = new Status("On");
 
-				public static readonly lornevia.toolkit.imaging.Raster.PullReply.Status Engaged;
+				public static readonly lornevia.toolkit.imaging.Raster.PullReply.Status Engaged = new Status("Engaged");
 
-				public static readonly lornevia.toolkit.imaging.Raster.PullReply.Status Denied;
+				public static readonly lornevia.toolkit.imaging.Raster.PullReply.Status Denied = new Status("Denied");
 
 				private Status(string name)
 					: base(name, lornevia.toolkit.imaging.Raster.PullReply.Status.ordinals)
@@ -1052,11 +1052,11 @@ namespace lornevia.toolkit.imaging
 			[com.ms.vjsharp.cor.JavaFlags(57)]
 			public sealed class Action : lornevia.toolkit.utility.Ordinal
 			{
-				private static readonly java.util.Vector ordinals;
+				private static readonly java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly lornevia.toolkit.imaging.Raster.DisposedEvent.Action Discarded;
+				public static readonly lornevia.toolkit.imaging.Raster.DisposedEvent.Action Discarded = new Action("Discarded");
 
-				public static readonly lornevia.toolkit.imaging.Raster.DisposedEvent.Action Swapped;
+				public static readonly lornevia.toolkit.imaging.Raster.DisposedEvent.Action Swapped = new Action("Swapped");
 
 				private Action(string name)
 					: base(name, lornevia.toolkit.imaging.Raster.DisposedEvent.Action.ordinals)
@@ -1167,15 +1167,15 @@ namespace lornevia.toolkit.imaging
 			[com.ms.vjsharp.cor.JavaFlags(57)]
 			public sealed class Status : lornevia.toolkit.utility.Ordinal
 			{
-				private static readonly java.util.Vector ordinals;
+				private static readonly java.util.Vector ordinals = new java.util.Vector();
 
-				public static readonly lornevia.toolkit.imaging.Raster.ImportReply.Status Okay;
+				public static readonly lornevia.toolkit.imaging.Raster.ImportReply.Status Okay = new Status("Okay");
 
-				public static readonly lornevia.toolkit.imaging.Raster.ImportReply.Status MappingFailure;
+				public static readonly lornevia.toolkit.imaging.Raster.ImportReply.Status MappingFailure = new Status("MappingFailure");
 
-				public static readonly lornevia.toolkit.imaging.Raster.ImportReply.Status AllocationFailure;
+				public static readonly lornevia.toolkit.imaging.Raster.ImportReply.Status AllocationFailure = new Status("AllocationFailure");
 
-				public static readonly lornevia.toolkit.imaging.Raster.ImportReply.Status PermissionFailure;
+				public static readonly lornevia.toolkit.imaging.Raster.ImportReply.Status PermissionFailure = new Status("PermissionFailure");
 
 				private Status(string name)
 					: base(name, lornevia.toolkit.imaging.Raster.ImportReply.Status.ordinals)
@@ -1269,7 +1269,7 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		private static readonly int quiescent;
+		private static readonly int quiescent = 1000;
 
 		private static readonly java.lang.Runnable cleaner = new lornevia.toolkit.imaging.Raster.Cleaner
 			();

@@ -156,8 +156,8 @@ namespace lornevia.toolkit.imaging
         [JavaFlags(41)]
         public class Operation : HashOrdinal
         {
-            private static java.util.Vector ordinals;
-            public static readonly RasterMath.Operation Unknown;
+            private static java.util.Vector ordinals = new java.util.Vector();
+            public static readonly RasterMath.Operation Unknown = new Operation("Unknown", -1);
             public Operation(string name, int value)
                 : base(name, value, ordinals)
             {
@@ -194,19 +194,19 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(57)]
             public sealed class Single : RasterMath.Operation
             {
-                public static readonly RasterMath.Operation.Single Identity;
-                public static readonly RasterMath.Operation.Single Set;
-                public static readonly RasterMath.Operation.Single Add;
-                public static readonly RasterMath.Operation.Single Subtract;
-                public static readonly RasterMath.Operation.Single Multiply;
-                public static readonly RasterMath.Operation.Single Reciprocate;
-                public static readonly RasterMath.Operation.Single Divide;
-                public static readonly RasterMath.Operation.Single ScaledAddition;
-                public static readonly RasterMath.Operation.Single Clip;
-                public static readonly RasterMath.Operation.Single Absolute;
-                public static readonly RasterMath.Operation.Single Logarithm;
-                public static readonly RasterMath.Operation.Single SquareRoot;
-                public static readonly RasterMath.Operation.Single MappedClip;
+                public static readonly RasterMath.Operation.Single Identity = new Single("Identity", 1);
+                public static readonly RasterMath.Operation.Single Set = new Single("Set", 2);
+                public static readonly RasterMath.Operation.Single Add = new Single("Add", 3);
+                public static readonly RasterMath.Operation.Single Subtract = new Single("Subtract", 4);
+                public static readonly RasterMath.Operation.Single Multiply = new Single("Multiply", 5);
+                public static readonly RasterMath.Operation.Single Reciprocate = new Single("Reciprocate", 6);
+                public static readonly RasterMath.Operation.Single Divide = new Single("Divide", 7);
+                public static readonly RasterMath.Operation.Single ScaledAddition = new Single("ScaledAddition", 8);
+                public static readonly RasterMath.Operation.Single Clip = new Single("Clip", 9);
+                public static readonly RasterMath.Operation.Single Absolute = new Single("Absolute", 10);
+                public static readonly RasterMath.Operation.Single Logarithm = new Single("Logarithm", 11);
+                public static readonly RasterMath.Operation.Single SquareRoot = new Single("SquareRoot", 12);
+                public static readonly RasterMath.Operation.Single MappedClip = new Single("MappedClip", 13);
                 private Single(string name, int value)
                     : base(name, value)
                 {
@@ -216,15 +216,15 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(57)]
             public sealed class Double : RasterMath.Operation
             {
-                public static readonly RasterMath.Operation.Double Add;
-                public static readonly RasterMath.Operation.Double Subtract;
-                public static readonly RasterMath.Operation.Double Multiply;
-                public static readonly RasterMath.Operation.Double Divide;
-                public static readonly RasterMath.Operation.Double ScaledAdd;
-                public static readonly RasterMath.Operation.Double Maximum;
-                public static readonly RasterMath.Operation.Double Minimum;
-                public static readonly RasterMath.Operation.Double ScaledMultiply;
-                public static readonly RasterMath.Operation.Double ScaledDivide;
+                public static readonly RasterMath.Operation.Double Add = new Double("Add", 101);
+                public static readonly RasterMath.Operation.Double Subtract = new Double("Subtract", 102);
+                public static readonly RasterMath.Operation.Double Multiply = new Double("Multiply", 103);
+                public static readonly RasterMath.Operation.Double Divide = new Double("Divide", 104);
+                public static readonly RasterMath.Operation.Double ScaledAdd = new Double("ScaledAdd", 105);
+                public static readonly RasterMath.Operation.Double Maximum = new Double("Maximum", 106);
+                public static readonly RasterMath.Operation.Double Minimum = new Double("Minimum", 107);
+                public static readonly RasterMath.Operation.Double ScaledMultiply = new Double("ScaledMultiply", 108);
+                public static readonly RasterMath.Operation.Double ScaledDivide = new Double("ScaledDivide", 109);
                 private Double(string name, int value)
                     : base(name, value)
                 {
@@ -239,12 +239,12 @@ namespace lornevia.toolkit.imaging
         public sealed class Exception : Ordinal
         {
             [JavaFlags(12)]
-            public static java.util.Vector ordinals;
-            public static readonly RasterMath.Exception Negative;
-            public static readonly RasterMath.Exception DivideByZero;
-            public static readonly RasterMath.Exception Overflow;
-            public static readonly RasterMath.Exception Underflow;
-            public static readonly RasterMath.Exception Precision;
+            public static java.util.Vector ordinals = new java.util.Vector();
+            public static readonly RasterMath.Exception Negative = new Exception("Negative", 0);
+            public static readonly RasterMath.Exception DivideByZero = new Exception("DivideByZero", 1);
+            public static readonly RasterMath.Exception Overflow = new Exception("Overflow", 2);
+            public static readonly RasterMath.Exception Underflow = new Exception("Underflow", 3);
+            public static readonly RasterMath.Exception Precision = new Exception("Precision", 4);
             public Exception(string name, int value)
                 : base(name, value, ordinals)
             {
@@ -270,7 +270,7 @@ namespace lornevia.toolkit.imaging
         public class Policy : HashOrdinal
         {
             [JavaFlags(12)]
-            public static java.util.Vector ordinals;
+            public static java.util.Vector ordinals = new java.util.Vector();
             public Policy(string name, int value)
                 : base(name, value, ordinals)
             {
@@ -290,9 +290,9 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(57)]
             public sealed class DivideByZero : RasterMath.Policy
             {
-                public static readonly RasterMath.Policy.DivideByZero Largest;
-                public static readonly RasterMath.Policy.DivideByZero Smallest;
-                public static readonly RasterMath.Policy.DivideByZero Zero;
+                public static readonly RasterMath.Policy.DivideByZero Largest = new DivideByZero("Largest", 1);
+                public static readonly RasterMath.Policy.DivideByZero Smallest = new DivideByZero("Smallest", 2);
+                public static readonly RasterMath.Policy.DivideByZero Zero = new DivideByZero("Zero", 3);
                 private DivideByZero(string name, int value)
                     : base(name, value)
                 {
@@ -302,10 +302,10 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(57)]
             public sealed class Negative : RasterMath.Policy
             {
-                public static readonly RasterMath.Policy.Negative Ignore;
-                public static readonly RasterMath.Policy.Negative Zero;
-                public static readonly RasterMath.Policy.Negative Remap;
-                public static readonly RasterMath.Policy.Negative Shift;
+                public static readonly RasterMath.Policy.Negative Ignore = new Negative("Ignore", 101);
+                public static readonly RasterMath.Policy.Negative Zero = new Negative("Zero", 102);
+                public static readonly RasterMath.Policy.Negative Remap = new Negative("Remap", 103);
+                public static readonly RasterMath.Policy.Negative Shift = new Negative("Shift", 104);
                 private Negative(string name, int value)
                     : base(name, value)
                 {
@@ -315,9 +315,9 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(57)]
             public sealed class Overflow : RasterMath.Policy
             {
-                public static readonly RasterMath.Policy.Overflow Truncate;
-                public static readonly RasterMath.Policy.Overflow Remap;
-                public static readonly RasterMath.Policy.Overflow Scale;
+                public static readonly RasterMath.Policy.Overflow Truncate = new Overflow("Truncate", 201);
+                public static readonly RasterMath.Policy.Overflow Remap = new Overflow("Remap", 202);
+                public static readonly RasterMath.Policy.Overflow Scale = new Overflow("Scale", 203);
                 private Overflow(string name, int value)
                     : base(name, value)
                 {
@@ -327,9 +327,9 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(57)]
             public sealed class Underflow : RasterMath.Policy
             {
-                public static readonly RasterMath.Policy.Underflow Truncate;
-                public static readonly RasterMath.Policy.Underflow Remap;
-                public static readonly RasterMath.Policy.Underflow Scale;
+                public static readonly RasterMath.Policy.Underflow Truncate = new Underflow("Truncate", 301);
+                public static readonly RasterMath.Policy.Underflow Remap = new Underflow("Remap", 302);
+                public static readonly RasterMath.Policy.Underflow Scale = new Underflow("Scale", 303);
                 private Underflow(string name, int value)
                     : base(name, value)
                 {
@@ -339,11 +339,11 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(57)]
             public sealed class Precision : RasterMath.Policy
             {
-                public static readonly RasterMath.Policy.Precision Ignore;
-                public static readonly RasterMath.Policy.Precision Scale1;
-                public static readonly RasterMath.Policy.Precision Scale2;
-                public static readonly RasterMath.Policy.Precision Scale4;
-                public static readonly RasterMath.Policy.Precision Scale8;
+                public static readonly RasterMath.Policy.Precision Ignore = new Precision("Ignore", 401);
+                public static readonly RasterMath.Policy.Precision Scale1 = new Precision("Scale1", 402);
+                public static readonly RasterMath.Policy.Precision Scale2 = new Precision("Scale2", 403);
+                public static readonly RasterMath.Policy.Precision Scale4 = new Precision("Scale4", 404);
+                public static readonly RasterMath.Policy.Precision Scale8 = new Precision("Scale8", 405);
                 private Precision(string name, int value)
                     : base(name, value)
                 {
@@ -377,9 +377,9 @@ namespace lornevia.toolkit.imaging
         private sealed class Parameter : Ordinal
         {
             [JavaFlags(24)]
-            public static readonly RasterMath.Parameter Integer;
+            public static readonly RasterMath.Parameter Integer = new Parameter("Integer", 0);
             [JavaFlags(24)]
-            public static readonly RasterMath.Parameter Double;
+            public static readonly RasterMath.Parameter Double = new Parameter("Double", 1);
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             [JavaFlags(4227077)]
             public override object MemberwiseClone()

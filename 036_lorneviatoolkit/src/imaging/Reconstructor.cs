@@ -209,9 +209,9 @@ namespace lornevia.toolkit.imaging
         [JavaFlags(41)]
         public class Interpolation : Ordinal
         {
-            private static readonly java.util.Vector ordinals;
-            public static readonly Reconstructor.Interpolation NearestNeighbour;
-            public static readonly Reconstructor.Interpolation Cubic;
+            private static readonly java.util.Vector ordinals = new java.util.Vector();
+            public static readonly Reconstructor.Interpolation NearestNeighbour = new Interpolation("NearestNeighbour", 0);
+            public static readonly Reconstructor.Interpolation Cubic = new Interpolation("Cubic", 1);
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             [JavaFlags(4227077)]
             public override object MemberwiseClone()

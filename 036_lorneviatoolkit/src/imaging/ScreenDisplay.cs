@@ -340,43 +340,43 @@ namespace lornevia.toolkit.imaging
 		[JavaFlags(41)]
 		public class Scheme : Ordinal
 		{
-			private static Vector ordinals;
+			private static Vector ordinals = new java.util.Vector();
 
-			public static readonly Scheme Greyscale;
+			public static readonly Scheme Greyscale = new Scheme("Greyscale", 0);
 
-			public static readonly Scheme Pseudo1;
+			public static readonly Scheme Pseudo1 = new Scheme("Pseudo1", 1);
 
-			public static readonly Scheme Pseudo2;
+			public static readonly Scheme Pseudo2 = new Scheme("Pseudo2", 2);
 
-			public static readonly Scheme Pseudo3;
+			public static readonly Scheme Pseudo3 = new Scheme("Pseudo3", 3);
 
-			public static readonly Scheme Pseudo4;
+			public static readonly Scheme Pseudo4 = new Scheme("Pseudo4", 4);
 
-			public static readonly Scheme TrueColor;
+			public static readonly Scheme TrueColor = new Scheme("TrueColor", 5);
 
-			public static readonly Scheme Pseudo5;
+			public static readonly Scheme Pseudo5 = new Scheme("Pseudo5", 6);
 
-			public static readonly Scheme Pseudo6;
+			public static readonly Scheme Pseudo6 = new Scheme("Pseudo6", 7);
 
-			public static readonly Scheme Pseudo7;
+			public static readonly Scheme Pseudo7 = new Scheme("Pseudo7", 8);
 
-			public static readonly Scheme Pseudo8;
+			public static readonly Scheme Pseudo8 = new Scheme("Pseudo8", 9);
 
-			public static readonly Scheme Pseudo9;
+			public static readonly Scheme Pseudo9 = new Scheme("Pseudo9", 10);
 
-			public static readonly Scheme Pseudo10;
+			public static readonly Scheme Pseudo10 = new Scheme("Pseudo10", 11);
 
-			public static readonly Scheme Pseudo11;
+			public static readonly Scheme Pseudo11 = new Scheme("Pseudo11", 12);
 
-			public static readonly Scheme Pseudo12;
+			public static readonly Scheme Pseudo12 = new Scheme("Pseudo12", 13);
 
-			public static readonly Scheme Pseudo13;
+			public static readonly Scheme Pseudo13 = new Scheme("Pseudo13", 14);
 
-			public static readonly Scheme Pseudo14;
+			public static readonly Scheme Pseudo14 = new Scheme("Pseudo14", 15);
 
-			public static readonly Scheme Pseudo15;
+			public static readonly Scheme Pseudo15 = new Scheme("Pseudo15", 16);
 
-			public static readonly Scheme Pseudo16;
+			public static readonly Scheme Pseudo16 = new Scheme("Pseudo16", 17);
 
 			private Scheme(string name, int value) : base(name, value, ScreenDisplay.Scheme.ordinals)
 			{
@@ -406,11 +406,11 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		private static readonly bool sync;
+		private static readonly bool sync = false;
 
 		private const string INSTANCE = "..oereserved.lornevia.toolkit.imaging.ScreenDisplay@instance";
 
-		private static readonly Association.Factory FACTORY;
+		private static readonly Association.Factory FACTORY = new InstanceFactory();
 
 		private const int SW_SET_COLFRACS = 710;
 
@@ -422,9 +422,9 @@ namespace lornevia.toolkit.imaging
 
 		private const int FAILSAFE = 2000;
 
-		private static readonly string[] EMPTY;
+		private static readonly string[] EMPTY = new string[0];
 
-		private static readonly float[] NIL;
+		private static readonly float[] NIL = new float[0];
 
 		private readonly int me;
 

@@ -437,11 +437,11 @@ namespace lornevia.toolkit.imaging
 		public sealed class  BlankingPolicy:Ordinal
 		{
 			
-			private static readonly Vector ordinals;
+			private static readonly Vector ordinals = new java.util.Vector();
 			
-			public static readonly BlankingPolicy Noop;
+			public static readonly BlankingPolicy Noop = new BlankingPolicy("Noop");
 			public static readonly BlankingPolicy Blank;
-			public static readonly BlankingPolicy Idle;
+			public static readonly BlankingPolicy Idle = new BlankingPolicy("Idle");
 			
 			private BlankingPolicy(System.String name):base(name, ordinals)
 			{
@@ -452,12 +452,12 @@ namespace lornevia.toolkit.imaging
 		public sealed class  BackgroundPolicy:Ordinal
 		{
 			
-			private static readonly Vector ordinals;
+			private static readonly Vector ordinals = new java.util.Vector();
 			
-			public static readonly BackgroundPolicy Black;
-			public static readonly BackgroundPolicy Background;
-			public static readonly BackgroundPolicy BlackMetagraphics;
-			public static readonly BackgroundPolicy BackgroundMetagraphics;
+			public static readonly BackgroundPolicy Black = new BackgroundPolicy("Black");
+			public static readonly BackgroundPolicy Background = new BackgroundPolicy("Background");
+			public static readonly BackgroundPolicy BlackMetagraphics = new BackgroundPolicy("BlackMetagraphics");
+			public static readonly BackgroundPolicy BackgroundMetagraphics = new BackgroundPolicy("BackgroundMetagraphics");
 			
 			private BackgroundPolicy(System.String name):base(name, ordinals)
 			{
@@ -468,10 +468,10 @@ namespace lornevia.toolkit.imaging
 		public sealed class  UpdatePolicy:Ordinal
 		{
 			
-			private static readonly Vector ordinals;
+			private static readonly Vector ordinals = new java.util.Vector();
 			
-			public static readonly UpdatePolicy Smooth;
-			public static readonly UpdatePolicy Fast;
+			public static readonly UpdatePolicy Smooth = new UpdatePolicy("Smooth");
+			public static readonly UpdatePolicy Fast = new UpdatePolicy("Fast");
 			
 			private UpdatePolicy(System.String name):base(name, ordinals)
 			{
@@ -482,13 +482,13 @@ namespace lornevia.toolkit.imaging
 		public sealed class  ProbePolicy:Ordinal
 		{
 			
-			private static readonly Vector ordinals;
+			private static readonly Vector ordinals = new java.util.Vector();
 			
-			public static readonly ProbePolicy Nearest;
-			public static readonly ProbePolicy Inside;
-			public static readonly ProbePolicy Innermost;
-			public static readonly ProbePolicy Within;
-			public static readonly ProbePolicy Tolerant;
+			public static readonly ProbePolicy Nearest = new ProbePolicy("Nearest");
+			public static readonly ProbePolicy Inside = new ProbePolicy("Inside");
+			public static readonly ProbePolicy Innermost = new ProbePolicy("Innermost");
+			public static readonly ProbePolicy Within = new ProbePolicy("Within");
+			public static readonly ProbePolicy Tolerant = new ProbePolicy("Tolerant");
 			
 			private ProbePolicy(System.String name):base(name, ordinals)
 			{
@@ -499,11 +499,11 @@ namespace lornevia.toolkit.imaging
 		public sealed class  SearchPolicy:Ordinal
 		{
 			
-			private static readonly Vector ordinals;
+			private static readonly Vector ordinals = new java.util.Vector();
 			
-			public static readonly SearchPolicy All;
-			public static readonly SearchPolicy One;
-			public static readonly SearchPolicy Upstream;
+			public static readonly SearchPolicy All = new SearchPolicy("All");
+			public static readonly SearchPolicy One = new SearchPolicy("One");
+			public static readonly SearchPolicy Upstream = new SearchPolicy("Upstream");
 			
 			private SearchPolicy(System.String name):base(name, ordinals)
 			{
@@ -514,10 +514,10 @@ namespace lornevia.toolkit.imaging
 		public sealed class  VirtualVisual:Ordinal
 		{
 			
-			private static readonly Vector ordinals;
+			private static readonly Vector ordinals = new java.util.Vector();
 			
-			public static readonly VirtualVisual Grey8;
-			public static readonly VirtualVisual True32;
+			public static readonly VirtualVisual Grey8 = new VirtualVisual("Grey8");
+			public static readonly VirtualVisual True32 = new VirtualVisual("True32");
 			
 			private VirtualVisual(System.String name):base(name, ordinals)
 			{
@@ -802,12 +802,12 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x39)]
             public sealed class Status : Ordinal
             {
-                private static readonly Vector ordinals;
-                public static readonly Status Okay;
-                private static readonly Status BadSearchPolicy;
-                private static readonly Status BadProbePolicy;
-                public static readonly Status BadBaseObject;
-                public static readonly Status ProbeUnresolved;
+                private static readonly Vector ordinals = new java.util.Vector();
+                public static readonly Status Okay = new Status("Okay");
+                private static readonly Status BadSearchPolicy = new Status("BadSearchPolicy");
+                private static readonly Status BadProbePolicy = new Status("BadProbePolicy");
+                public static readonly Status BadBaseObject = new Status("BadBaseObject");
+                public static readonly Status ProbeUnresolved = new Status("ProbeUnresolved");
                 private Status(System.String name)
                     : base(name, ordinals)
                 {

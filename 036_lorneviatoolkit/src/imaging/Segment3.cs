@@ -49,9 +49,9 @@ namespace lornevia.toolkit.imaging
 
         sealed public class DistanceMeasurement : Ordinal
         {
-            public static readonly Segment3.DistanceMeasurement PathLength;
-            public static readonly Segment3.DistanceMeasurement Euclidean;
-            public static readonly Segment3.DistanceMeasurement None;
+            public static readonly Segment3.DistanceMeasurement PathLength = new DistanceMeasurement("PathLength", 0);
+            public static readonly Segment3.DistanceMeasurement Euclidean = new DistanceMeasurement("Euclidean", 1);
+            public static readonly Segment3.DistanceMeasurement None = new DistanceMeasurement("None", 2);
 
             private DistanceMeasurement (string name, int value) : base (name, value)
             {
@@ -61,8 +61,8 @@ namespace lornevia.toolkit.imaging
         /// <summary>Parameters specifying the voxel-voxel connectivity in a 3D segmentation</summary>
         sealed public class Neighbours : Ordinal
         {
-            public static readonly Segment3.Neighbours FiveEightFive;
-            public static readonly Segment3.Neighbours NineEightNine;
+            public static readonly Segment3.Neighbours FiveEightFive = new Neighbours("FiveEightFive", 0);
+            public static readonly Segment3.Neighbours NineEightNine = new Neighbours("NineEightNine", 1);
 
             private Neighbours (string name, int value) : base (name, value)
             {

@@ -35,7 +35,7 @@ namespace lornevia.toolkit.imaging
         /// Bytes per slice entry: the handle plus three floats for x, y and z.
         /// </summary>
         private const int sz_ssEach = 16;
-		private static readonly bool enablePosting;
+		private static readonly bool enablePosting = true;
 	
 		// construction
 	

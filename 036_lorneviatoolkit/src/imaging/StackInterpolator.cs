@@ -318,7 +318,7 @@ namespace lornevia.toolkit.imaging
 
 		public class ResampleRatio : Ordinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
             public static readonly StackInterpolator.ResampleRatio _21;
             public static readonly StackInterpolator.ResampleRatio _11;
 	
@@ -360,7 +360,7 @@ namespace lornevia.toolkit.imaging
 
 		public class InterpolationPolicy: Ordinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
             public static readonly StackInterpolator.InterpolationPolicy NearestNeighborLinear;
             public static readonly StackInterpolator.InterpolationPolicy LinearLinear;
             public static readonly StackInterpolator.InterpolationPolicy NearestNeighborCubic;
@@ -383,13 +383,13 @@ namespace lornevia.toolkit.imaging
 
 		public class ResampleFormat: Ordinal
 		{
-			private static java.util.Vector ordinals;
-            public static readonly StackInterpolator.ResampleFormat Unsigned8;
-            public static readonly StackInterpolator.ResampleFormat Unsigned12;
-            public static readonly StackInterpolator.ResampleFormat Unsigned16;
-            public static readonly StackInterpolator.ResampleFormat Signed16;
-            public static readonly StackInterpolator.ResampleFormat FloatScalar16;
-            public static readonly StackInterpolator.ResampleFormat NoChange;
+			private static java.util.Vector ordinals = new java.util.Vector();
+            public static readonly StackInterpolator.ResampleFormat Unsigned8 = new ResampleFormat("Unsigned8", 0);
+            public static readonly StackInterpolator.ResampleFormat Unsigned12 = new ResampleFormat("Unsigned12", 1);
+            public static readonly StackInterpolator.ResampleFormat Unsigned16 = new ResampleFormat("Unsigned16", 2);
+            public static readonly StackInterpolator.ResampleFormat Signed16 = new ResampleFormat("Signed16", 3);
+            public static readonly StackInterpolator.ResampleFormat FloatScalar16 = new ResampleFormat("FloatScalar16", 4);
+            public static readonly StackInterpolator.ResampleFormat NoChange = new ResampleFormat("NoChange", 5);
 	
 			private ResampleFormat( string name, int value): base (name, value, ordinals)
             {

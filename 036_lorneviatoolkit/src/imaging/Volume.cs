@@ -583,7 +583,7 @@ public sealed class Volume
         /// <summary>
         /// Each ordinal type keeps its own registry, which is passed to the Ordinal base.
         /// </summary>
-        static java.util.Vector ordinals;
+        static java.util.Vector ordinals = new java.util.Vector();
 
         EmptyClippingPolicy(
             string name
@@ -605,7 +605,7 @@ public sealed class Volume
 
         public static readonly InterpolationPolicy FastLinear = new InterpolationPolicy("FastLinear");
 
-        static java.util.Vector ordinals;
+        static java.util.Vector ordinals = new java.util.Vector();
 
         InterpolationPolicy(
             string name
@@ -633,7 +633,7 @@ public sealed class Volume
 
         public static readonly GradientPolicy AdaptiveSobel = new GradientPolicy("AdaptiveSobel");
 
-        static java.util.Vector ordinals;
+        static java.util.Vector ordinals = new java.util.Vector();
 
         GradientPolicy(
             string name

@@ -13,7 +13,7 @@ public sealed class ComputeMode
     /// <summary>
     /// This is the shared registry for the ordinals constructed below.
     /// </summary>
-    static readonly java.util.Vector ordinals;
+    static readonly java.util.Vector ordinals = new java.util.Vector();
 
     /// <summary>
     /// These fields are not readonly, so they can be reassigned.

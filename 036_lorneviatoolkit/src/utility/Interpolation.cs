@@ -9,7 +9,7 @@ namespace lornevia.toolkit.utility
 /// </summary>
 public class Interpolation : Ordinal
 {
-    private static readonly java.util.Vector ordinals;
+    private static readonly java.util.Vector ordinals = new java.util.Vector();
     public static readonly Interpolation Replicate, Bilinear, Bicubic;
 
     private Interpolation(String name) :

@@ -9,7 +9,7 @@ namespace lornevia.toolkit.utility
 /// </summary>
 public class Orientation : Ordinal
 {
-    private static readonly java.util.Vector ordinals;
+    private static readonly java.util.Vector ordinals = new java.util.Vector();
     public static readonly Orientation Identity, Rotate90, Rotate180, Rotate270,
     Mirror, Mirror90, Mirror180, Mirror270;
 

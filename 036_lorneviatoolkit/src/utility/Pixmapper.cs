@@ -23,9 +23,9 @@ namespace lornevia.toolkit.utility
 // *************************************************** 
 // *************************************************** 
 
-        private static readonly sbyte[] SYMBOLS;
+        private static readonly sbyte[] SYMBOLS = com.ms.vjsharp.lang.StringImpl.getBytes("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789");
         
-        private static readonly int MAX_SYMBOLS;
+        private static readonly int MAX_SYMBOLS = SYMBOLS.Length * SYMBOLS.Length;
 
 // *************************************************** 
 // *************************************************** 
