@@ -73,6 +73,21 @@ namespace lornevia.core
 		private readonly java.util.List portList;
 		private readonly EventMulticaster multi = new EventMulticaster();
 		private PortalImpl.Relay relay = null;
+		private lornevia.data.model.DataSet model = null;
+		
+		/// <summary> Returns the model data-set of this portal; subclasses that wire their
+		/// model through a port override this pair.
+		/// </summary>
+		public virtual lornevia.data.model.DataSet getModel()
+		{
+			return model;
+		}
+		
+		/// <summary> Replaces the model data-set of this portal.</summary>
+		public virtual void setModel(lornevia.data.model.DataSet model)
+		{
+			this.model = model;
+		}
 		
 		/// <summary> Same as {@link #ports}.</summary>
 		public virtual java.util.Iterator iterator()

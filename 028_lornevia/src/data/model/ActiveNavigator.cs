@@ -1,6 +1,5 @@
 namespace lornevia.data.model
 {
-    using lornevia.data.intf;
    /**
  * Implementation which expands nodes as they are visited.
  */

@@ -262,6 +262,25 @@ namespace lornevia.data.model
 
 
 		/**
+		 * Selects the entities that an XPath query finds from this entity,
+		 * in document order; the prefixes are those of the infospace.
+		 *
+		 * @see lornevia.data.model.XPathEngine#select
+		 **/
+		public virtual DataEntity[] select(string xpath)
+		{
+			List list = XPathEngine.select(this, xpath);
+			DataEntity[] entities = new DataEntity[list == null ? 0 : list.size()];
+
+			for (int i = 0; i < entities.Length; i++)
+			{
+				entities[i] = (DataEntity)list.get(i);
+			}
+			return entities;
+		}
+
+
+		/**
 		 * Reads a data entity from a text reader. The reader must provide an 
 		 * accurate <code>FormatTextEditor</code>. Optionally with a relay 
 		 * delegate for extra processing during the iterative consumption,

@@ -4,7 +4,6 @@ using com.ms.vjsharp.lang;
 using java.lang;
 using java.util;
 using lornevia.data.dicom;
-using lornevia.data.document;
 using lornevia.util;
 using Double=java.lang.Double;
 

@@ -2,7 +2,6 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using java.lang;
 using java.util;
-using lornevia.data.document;
 using lornevia.util;
 
 namespace lornevia.data.model {

@@ -1,6 +1,5 @@
 using com.ms.vjsharp.cor;
 using java.lang;
-using lornevia.data.document;
 using lornevia.util;
 
 namespace lornevia.data.model {

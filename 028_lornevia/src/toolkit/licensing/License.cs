@@ -69,6 +69,12 @@ namespace lornevia.toolkit.licensing {
 		}
 		
 		/**
+		* Marks a failure that was caused by a missing or refused license.
+		*/
+		public interface Invalid {
+		}
+
+		/**
 		* Defines the advice for a license termination event.
 		*/
 		public interface Listener : EventListener {

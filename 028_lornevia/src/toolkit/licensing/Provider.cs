@@ -16,10 +16,10 @@ namespace lornevia.toolkit.licensing {
         /// </summary>
         public class LicenseShare : Ordinal {
             private static int Shared;
-            public static readonly LicenseShare None;
-            public static readonly LicenseShare User;
-            public static readonly LicenseShare Host;
-            public static readonly LicenseShare UserAndHost;
+            public static readonly LicenseShare None = new LicenseShare("None", 0);
+            public static readonly LicenseShare User = new LicenseShare("User", 1);
+            public static readonly LicenseShare Host = new LicenseShare("Host", 2);
+            public static readonly LicenseShare UserAndHost = new LicenseShare("UserAndHost", 3);
 
             private LicenseShare(string name, int value) : base(name, value) {
             }
@@ -43,7 +43,7 @@ namespace lornevia.toolkit.licensing {
         private readonly int timeout;
         private readonly Postmaster postmaster;
         private readonly Runnable shutdown;
-        private static readonly ArrayList licences;
+        private static readonly ArrayList licences = new ArrayList();
 
         private Heartbeat dn;
 

@@ -1,7 +1,7 @@
 using System;
-namespace lornevia.data.dicom
+namespace lornevia.data.model
 {
-    using lornevia.data.intf;
+    using lornevia.data.dicom;
     using lornevia.util;
 
     using java.util;
