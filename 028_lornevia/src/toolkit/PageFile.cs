@@ -164,15 +164,11 @@ namespace lornevia.toolkit
             return size;
         }
 
-        /// <summary>
-        /// The instances are declared here but not assigned in this code, so they stay null unless
-        /// set elsewhere.
-        /// </summary>
         public class Access : IntEnum
         {
             private Access(String name, int value) : base(name, value) { } // Access
-            public readonly static Access ReadOnly;
-            public readonly static Access ReadWrite;
+            public readonly static Access ReadOnly = new Access("ReadOnly", 0);
+            public readonly static Access ReadWrite = new Access("ReadWrite", 1);
         } // class Access
 
         /// <summary>

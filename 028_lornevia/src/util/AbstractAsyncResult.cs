@@ -28,7 +28,7 @@ namespace lornevia.util
 		/// </summary>
 		public volatile AsyncResult.Listener listener;
 
-		public static readonly AbstractAsyncResult Null;
+		public static readonly AbstractAsyncResult Null = new NullAsyncResult();
 
 		public abstract object identity();
 		public abstract object state();
@@ -110,6 +110,16 @@ namespace lornevia.util
 			invokeNotify(invocation);
 		}
         
+		/// <summary>
+		/// Hands the completion to the listeners taken from this result (a Multicaster when there
+		/// are several); none is a no-op.
+		/// </summary>
+		private void invokeNotify(AsyncResult.Listener invocation)
+		{
+			if (invocation != null)
+				invocation.completed(owner());
+		}
+
 		/// <summary>
 		/// The returned group completes once every member has completed. An empty set completes
 		/// during construction.

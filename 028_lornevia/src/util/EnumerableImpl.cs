@@ -9,7 +9,7 @@ namespace lornevia.util
 	{
 		private Collection _collection;
 
-		public static readonly EnumerableIterable EMPTY;
+		public static readonly EnumerableIterable EMPTY = new EnumerableImpl(Collections.EMPTY_LIST);
 
 		public  EnumerableImpl(Collection collection)
 		{

@@ -11,7 +11,7 @@ namespace lornevia.util
 	{
 		private	Iterator	iterator;
 		private object cursor;
-		public static IEnumerator EMPTY;
+		public static IEnumerator EMPTY = new Enumerator(Collections.EMPTY_LIST);
 
 		public Enumerator(Iterator iterator)
 		{

@@ -18,7 +18,7 @@ namespace lornevia.util
 		/// Empty array used for list conversion purposes
 		/// </summary>
 		///
-		private static readonly EventListener[] empty;
+		private static readonly EventListener[] empty = new EventListener[0];
 
 		/// <summary>
 		/// Listeners of this event source

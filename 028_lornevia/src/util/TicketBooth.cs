@@ -15,9 +15,9 @@ namespace lornevia.util
 				private State(System.String name, int value) : base(name, value)
 				{
 				}
-				public static readonly State Idle;
-				public static readonly State Pending;
-				public static readonly State Returned;
+				public static readonly State Idle = new State("Idle", 0);
+				public static readonly State Pending = new State("Pending", 1);
+				public static readonly State Returned = new State("Returned", 2);
 			}
 			
 			public Ticket(TicketHolder patron, int stub, int duration, System.Object data)

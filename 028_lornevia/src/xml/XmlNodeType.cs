@@ -39,24 +39,24 @@ namespace lornevia.xml{
 		}
 
 
-		public static readonly XmlNodeType None;
-		public static readonly XmlNodeType Element;
-		public static readonly XmlNodeType Attribute;
-		public static readonly XmlNodeType Text;
-		public static readonly XmlNodeType CDATA;
-		public static readonly XmlNodeType EntityReference;
-		public static readonly XmlNodeType Entity;
-		public static readonly XmlNodeType ProcessingInstruction;
-		public static readonly XmlNodeType Comment;
-		public static readonly XmlNodeType Document;
-		public static readonly XmlNodeType DocumentType;
-		public static readonly XmlNodeType DocumentFragment;
-		public static readonly XmlNodeType Notation;
-		public static readonly XmlNodeType Whitespace;
-		public static readonly XmlNodeType SignificantWhitespace;
-		public static readonly XmlNodeType EndElement;
-		public static readonly XmlNodeType EndEntity;
-		public static readonly XmlNodeType XmlDeclaration;
+		public static readonly XmlNodeType None = new XmlNodeType("None", Code.UNDEFINED);
+		public static readonly XmlNodeType Element = new XmlNodeType("Element", Code.ELEMENT);
+		public static readonly XmlNodeType Attribute = new XmlNodeType("Attribute", Code.ATTRIBUTE);
+		public static readonly XmlNodeType Text = new XmlNodeType("Text", Code.TEXT);
+		public static readonly XmlNodeType CDATA = new XmlNodeType("CDATA", Code.CDATA_SECTION);
+		public static readonly XmlNodeType EntityReference = new XmlNodeType("EntityReference", Code.ENTITY_REFERENCE);
+		public static readonly XmlNodeType Entity = new XmlNodeType("Entity", Code.ENTITY);
+		public static readonly XmlNodeType ProcessingInstruction = new XmlNodeType("ProcessingInstruction", Code.PROCESSING_INSTRUCTION);
+		public static readonly XmlNodeType Comment = new XmlNodeType("Comment", Code.COMMENT);
+		public static readonly XmlNodeType Document = new XmlNodeType("Document", Code.DOCUMENT);
+		public static readonly XmlNodeType DocumentType = new XmlNodeType("DocumentType", Code.DOCUMENT_TYPE);
+		public static readonly XmlNodeType DocumentFragment = new XmlNodeType("DocumentFragment", Code.DOCUMENT_FRAGMENT);
+		public static readonly XmlNodeType Notation = new XmlNodeType("Notation", Code.NOTATION);
+		public static readonly XmlNodeType Whitespace = new XmlNodeType("Whitespace", Code.WHITESPACE);
+		public static readonly XmlNodeType SignificantWhitespace = new XmlNodeType("SignificantWhitespace", Code.SIGNIFICANT_WHITESPACE);
+		public static readonly XmlNodeType EndElement = new XmlNodeType("EndElement", Code.ELEMENT_END);
+		public static readonly XmlNodeType EndEntity = new XmlNodeType("EndEntity", Code.ENTITY_END);
+		public static readonly XmlNodeType XmlDeclaration = new XmlNodeType("XmlDeclaration", Code.XML_DECL);
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public XmlNodeType(System.String name, int value):base(name, value)

@@ -13,9 +13,9 @@ namespace lornevia.data.dicom
 	/// </seealso>
 	public sealed class ModuleRank:IntEnum
 	{
-		public static readonly ModuleRank M;
-		public static readonly ModuleRank C;
-		public static readonly ModuleRank U;
+		public static readonly ModuleRank M = new ModuleRank("M", 'M');
+		public static readonly ModuleRank C = new ModuleRank("C", 'C');
+		public static readonly ModuleRank U = new ModuleRank("U", 'U');
 		/// <param name="name">the human read-able name for this segment, from [UCM]
 		///
 		/// </param>
@@ -26,10 +26,6 @@ namespace lornevia.data.dicom
 		{
 		}
 		
-		/// <summary>
-		/// M, C and U are never assigned in the static code shown, so M.ToString() here would throw
-		/// unless they are set elsewhere.
-		/// </summary>
 		public static ModuleRank parse(System.String fmt)
 		{
 			ModuleRank temp_ModuleRank;

@@ -63,7 +63,7 @@ namespace lornevia.data.model {
 		/// to it.
 		/// </summary>
 		[JavaFlags(28)]
-		public static readonly Set empty;
+		public static readonly Set empty = Collections.EMPTY_SET;
 
 		private ExtendedDataSetDefinition _base;
 

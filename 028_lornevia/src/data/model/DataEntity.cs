@@ -394,7 +394,12 @@ namespace lornevia.data.model
 
 		public abstract bool contains(object value);
 
-		public abstract override object MemberwiseClone();
+		public abstract new object MemberwiseClone();
+
+		object System.ICloneable.Clone()
+		{
+			return MemberwiseClone();
+		}
 
 		public abstract DataEntity copy();
 

@@ -362,9 +362,16 @@ namespace lornevia.data.model
 			}
 		}
 
-		private static readonly DataEntity.Property[] ElementProperties;
+		private static readonly DataEntity.Property[] ElementProperties =
+		{
+			DataEntity.Property.ID, DataEntity.Property.entity, DataEntity.Property.@base, DataEntity.Property.parent
+		};
 
-		private static readonly DataEntity.Property[] AttributeProperties;
+		private static readonly DataEntity.Property[] AttributeProperties =
+		{
+			DataEntity.Property.ID, DataEntity.Property.entity, DataEntity.Property.tag, DataEntity.Property.occurs,
+			DataEntity.Property.type, DataEntity.Property.vr
+		};
 
 		[JavaFlags(4)]
 		public DataNavigator.Relay relay;
@@ -727,6 +734,55 @@ namespace lornevia.data.model
 		{
 			// A definition with no parent or base gives an empty string, not a bare colon.
 			return ded != null ? new java.lang.StringBuffer().append(infospace.getPrefix(ded.getInfoset().getNamespace())).append(":").append(ded.getName()).ToString() : "";
+		}
+
+		/// <summary>
+		/// Moves to the property attribute of the given name; the properties are in the base
+		/// namespace of the infospace (a null or empty namespace also finds them).
+		/// </summary>
+		public override bool moveToAttribute(string localName, string namespaceURI)
+		{
+			if (!this.type.Equals(XPathNodeType.Element) || (namespaceURI != null && namespaceURI.Length > 0 && !namespaceURI.Equals(this.relay.infospace.getBaseURI())))
+			{
+				return false;
+			}
+			DataEntity.Property[] props = this.properties();
+			for (int i = 0; i < props.Length; i++)
+			{
+				if (props[i].ToString().Equals(localName))
+				{
+					this.type = XPathNodeType.Attribute;
+					this.cursor = i;
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The ID of an entity is its ordinal in hexadecimal (see the ID property); the entity is
+		/// searched for from the root of the tree.
+		/// </summary>
+		public override bool moveToId(string id)
+		{
+			long ordinal;
+			try
+			{
+				ordinal = java.lang.Long.parseLong(id, 16);
+			}
+			catch (java.lang.NumberFormatException)
+			{
+				return false;
+			}
+			DataEntity entity = (DataEntity)this.relay.root.traverse(new OrdinalHandler(this), new Long(ordinal));
+			if (entity == null)
+			{
+				return false;
+			}
+			this.moveTo(entity);
+			this.type = XPathNodeType.Element;
+			this.cursor = 0;
+			return true;
 		}
 
 		public override bool moveToFirstAttribute()

@@ -43,7 +43,7 @@ namespace lornevia.data.model {
 			string toString(double value);
 		}
 
-		private static readonly double[] empty;
+		private static readonly double[] empty = new double[0];
 
 		private double[] values;
 

@@ -12,7 +12,7 @@ namespace lornevia.data.model {
 	/// narrowed to float on store.
 	/// </summary>
 	public sealed class FloatAttribute : DataAttribute {
-		private static readonly float[] empty;
+		private static readonly float[] empty = new float[0];
 
 		private float[] values;
 

@@ -12,7 +12,7 @@ namespace lornevia.data.model
         /// Shared zero-length placeholder for an attribute with no values. Because alloc replaces
         /// the array instead of writing into it, the shared instance is never written.
         /// </summary>
-        private static readonly int[] empty;
+        private static readonly int[] empty = new int[0];
         
         private int[] cw;
         

@@ -11,7 +11,7 @@ namespace lornevia.data.model
 	/// are spare capacity.
 	/// </summary>
 	public sealed class StringAttribute : DataAttribute {
-		private static readonly String[] empty;
+		private static readonly String[] empty = new String[0];
 		private String[] cz;
 
 		public StringAttribute(EntityDefinition definition)

@@ -32,7 +32,7 @@ namespace lornevia.data.model
          {
          }
 
-         public override Navigator navigator(XPathContext.Expression expr)
+         protected override Navigator navigator(XPathContext.Expression expr)
          {
             // Each evaluation gets its own engine navigator.
             return new XPathEngine(expr);
@@ -42,7 +42,7 @@ namespace lornevia.data.model
          /// Replaces DataNavigator results with their data entities; other values are returned
          /// unchanged.
          /// </summary>
-         public override Object convert(Object o)
+         protected internal override Object convert(Object o)
          {
             if (o is DataNavigator)
             {
@@ -73,7 +73,7 @@ namespace lornevia.data.model
          /// <summary>
          /// Unwraps a DataNavigator to its entity before building the Jaxen context.
          /// </summary>
-         public override org.jaxen.Context context(Object node)
+         protected override org.jaxen.Context context(Object node)
          {
             if (node is DataNavigator)
             {

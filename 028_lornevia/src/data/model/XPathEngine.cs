@@ -61,7 +61,9 @@ namespace lornevia.data.model {
 
 		private const String Empty = "";
 
-		private static Iterator nullIterator;
+		private static Iterator nullIterator = new EmptyIterator();
+
+		private readonly XPathContext.Expression expr;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="XPathEngine"/> class.
@@ -575,7 +577,7 @@ namespace lornevia.data.model {
         /// <param name="s">The string.</param>
         /// <returns>XPath.</returns>
         /// <exception cref="SAXPathException"></exception>
-		public override XPath parseXPath(String s) {
+		public override org.jaxen.XPath parseXPath(String s) {
 			throw new SAXPathException("not supported.");
 		}
 

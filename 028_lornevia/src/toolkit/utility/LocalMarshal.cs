@@ -12,7 +12,7 @@ namespace lornevia.toolkit.utility {
         /// Base for native buffer wrappers. A value of zero in buffer means no native buffer is
         /// held.
         /// </summary>
-        private abstract class Buffer {
+        public abstract class Buffer {
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public Buffer() {
                 this.buffer = 0L;
@@ -27,15 +27,15 @@ namespace lornevia.toolkit.utility {
         /// Native byte sizes of the primitive types. The copy methods use them to work out how many
         /// whole elements fit in a native region.
         /// </summary>
-        public static readonly int byteSize;
-        public static readonly int shortSize;
-        public static readonly int intSize;
-        public static readonly int longSize;
-        public static readonly int long_longSize;
-        public static readonly int doubleSize;
-        public static readonly int floatSize;
-        public static readonly int charSize;
-        public static readonly int pointerSize;
+        public static readonly int byteSize = size_jbyte();
+        public static readonly int shortSize = size_jshort();
+        public static readonly int intSize = size_jint();
+        public static readonly int longSize = size_jlong();
+        public static readonly int long_longSize = size_long_long();
+        public static readonly int doubleSize = size_jdouble();
+        public static readonly int floatSize = size_jfloat();
+        public static readonly int charSize = size_jchar();
+        public static readonly int pointerSize = size_pointer();
 
         [DllImport("ixtevio.dll", EntryPoint = "LocalMarshal_getReadBuffer")] private static extern long getReadBuffer(int size);
         [DllImport("ixtevio.dll", EntryPoint = "LocalMarshal_getReadBufferFromArray")] private static extern long getReadBufferFromArray(sbyte[] buffer, int size);

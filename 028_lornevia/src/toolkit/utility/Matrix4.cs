@@ -15,11 +15,9 @@ namespace lornevia.toolkit.utility {
         [com.ms.vjsharp.cor.JavaFlags(0)]
         public double[][] matrix;
         /// <summary>
-        /// Tolerance used by every approximate comparison in this class. It is never assigned here,
-        /// so it stays 0 and a strict less-than against it can never succeed unless it is set
-        /// elsewhere.
+        /// Tolerance used by every approximate comparison in this class.
         /// </summary>
-        private static double EPSILON;
+        private static double EPSILON = 1.0E-6;
         /// <summary>
         /// Gets whether a double is close to zero.
         /// </summary>

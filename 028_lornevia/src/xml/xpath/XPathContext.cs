@@ -557,9 +557,78 @@ public class XPathContext : XmlNamespaceScope
     {
         private Expression expr;
 
+        private static readonly java.util.Iterator empty=java.util.Collections.EMPTY_LIST.iterator();
+
         internal Skipper(Expression expr)
         {
             this.expr=expr;
+        }
+
+        /// <summary>
+        /// Compiles an expression whose prefixes are those in scope at the given navigator.
+        /// </summary>
+        public static XPathExpression compile(XPathNavigator model, string xpath)
+        {
+            try
+            {
+                return new ExpressionImpl(xpath, model);
+            }
+            catch (org.jaxen.JaxenException x)
+            {
+                throw new XPathException(x.ToString());
+            }
+        }
+
+        public static XPathExpression compile(XPathNavigator model, string xpath, XPathContext context)
+        {
+            try
+            {
+                return new ExpressionImpl(xpath, context);
+            }
+            catch (org.jaxen.JaxenException x)
+            {
+                throw new XPathException(x.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Evaluates a compiled expression from the given navigator; each expression adapts the
+        /// navigator to the nodes of its own engine.
+        /// </summary>
+        public static object evaluate(XPathNavigator context, XPathExpression expr)
+        {
+            try
+            {
+                return ((Expression)expr).evaluate(context);
+            }
+            catch (org.jaxen.JaxenException x)
+            {
+                throw new XPathException(x.ToString());
+            }
+        }
+
+        public static java.util.List select(XPathNavigator context, XPathExpression expr)
+        {
+            try
+            {
+                return ((Expression)expr).selectNodes(context);
+            }
+            catch (org.jaxen.JaxenException x)
+            {
+                throw new XPathException(x.ToString());
+            }
+        }
+
+        public static bool matches(XPathNavigator context, XPathExpression expr)
+        {
+            try
+            {
+                return ((Expression)expr).matches(context);
+            }
+            catch (org.jaxen.JaxenException x)
+            {
+                throw new XPathException(x.ToString());
+            }
         }
 
         public override org.jaxen.XPath parseXPath(string xpath)

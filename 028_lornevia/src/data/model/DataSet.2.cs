@@ -1,0 +1,38 @@
+namespace lornevia.data.model
+{
+	public partial class DataSet
+	{
+		/// <summary>
+		/// Binary search of the attributes by tag, in DICOM order (tags compare as unsigned
+		/// values). Returns the position of the tag, or -(insertion point + 1) when it is absent.
+		/// </summary>
+		private int index(int tag)
+		{
+			uint key = (uint)tag;
+			int low = 0;
+			int high = count - 1;
+			
+			while(low <= high)
+			{
+				int mid = (low + high) >> 1;
+				
+				uint midTag = (uint)attributes[mid].tag();
+				
+				if(midTag < key)
+				{
+					low = mid + 1;
+				}
+				else if(midTag > key)
+				{
+					high = mid - 1;
+				}
+				else
+				{
+					return mid;
+				}
+			}
+			
+			return -(low + 1);
+		}
+	}
+}
