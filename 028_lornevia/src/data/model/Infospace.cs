@@ -229,6 +229,45 @@ namespace lornevia.data.model
                         : urn);
         }
         
+        /// <summary>
+        /// Creates the infoset of a namespace that a document refers to, read from its infoset
+        /// document: the location set by the preference "Infospace@" + urn (a file: or http: URL
+        /// or a resource name), by default the resource named after the last segment of the URN
+        /// ("dicom.xml" for ".../dicom"). Returns null when there is no such document.
+        /// </summary>
+        public virtual Infoset loadInfoset(string prefix, string urn)
+        {
+            if ((prefix == null) || (urn == null))
+            {
+                return null;
+            }
+            string uri = this.stripAssemblyFromUrn(urn);
+            string location = lornevia.util.Preference.getString(Class.FromType(typeof(Infospace)), ("Infospace@" + uri), null);
+            if ((location == null))
+            {
+                location = (uri.Substring((uri.TrimEnd('/').LastIndexOf('/') + 1)).TrimEnd('/') + ".xml");
+            }
+            java.io.Reader reader;
+            try
+            {
+                reader = lornevia.util.Preference.getReader(Class.FromType(typeof(Infospace)), location);
+            }
+            catch (java.lang.Exception)
+            {
+                return null;
+            }
+            try
+            {
+                Infoset infoset = this.createInfoset(prefix, uri);
+                InfosetReader.read(infoset, reader);
+                return infoset;
+            }
+            finally
+            {
+                reader.close();
+            }
+        }
+        
         public virtual Infoset newInfoset(string urn)
         {
             return new Infoset(this, urn);
