@@ -3,7 +3,7 @@ namespace lornevia.toolkit
 	using System;
 	using java.lang;
 	using java.nio;
-	using lornevia.util.Platform;
+	using static lornevia.util.Platform;
 	public class ReadBuffer : Disposable
 	{
 		public readonly int length;

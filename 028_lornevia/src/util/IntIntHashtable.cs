@@ -247,8 +247,8 @@ namespace lornevia.util
 
             IntIntHashtable clone = (IntIntHashtable)base.MemberwiseClone();
 
-            values = (int[])__n3dd5e814ad6b667eca28007b.clone(values);
-            keyList = (int[])__n3dd5e814ad6b667eca28007b.clone(keyList);
+            values = (int[])ObjectImpl.clone(values);
+            keyList = (int[])ObjectImpl.clone(keyList);
 
             object rval = (object)clone;
             return rval;

@@ -230,7 +230,7 @@ namespace lornevia.util
 			int missingSatResourceFilesSize = missingSatResourceFiles.size();
 			if(!noResourceFileFound)
 			{
-				ResourceManager rm = new ResourceManager(fileBaseName, assembly);
+				System.Resources.ResourceManager rm = new System.Resources.ResourceManager(fileBaseName, assembly);
 				valueX = getResourceValue(rm, key);
 			}
 			
@@ -274,7 +274,7 @@ namespace lornevia.util
 			return valueX;
 		}
 
-		private object getResourceValue(ResourceManager rm, Key key)
+		private object getResourceValue(System.Resources.ResourceManager rm, Key key)
 		{
 			Object valueX = null;
 			bool resourceSetFound = false;
@@ -636,6 +636,24 @@ namespace lornevia.util
 		}
 	}
 
+	///<summary>
+	///Whether a locale is given as ll or ll_cc and names a culture known to the system.
+	///</summary>
+	private bool isValidLocale(string locale)
+	{
+		if(locale == null || getLanguage(locale).Length == 0)
+			return false;
+		try
+		{
+			new System.Globalization.CultureInfo(getCultureInfoName(getLanguage(locale), getCountry(locale)));
+			return true;
+		}
+		catch(ArgumentException)
+		{
+			return false;
+		}
+	}
+
 	private System.Globalization.CultureInfo extractCulture(string locale)
 	{
 		if (isValidLocale(locale))
@@ -701,7 +719,7 @@ namespace lornevia.util
 		}
 		if(assembly is java.lang.Class)
 		{
-			assembly = Assembly.GetAssembly( ((java.lang.Class)assembly).ToType() );
+			assembly = Assembly.GetAssembly( java.lang.Class.ToType((java.lang.Class)assembly) );
 		}
 		else if( !(assembly is System.Reflection.Assembly) )
 		{
@@ -915,7 +933,7 @@ namespace lornevia.util
 	/// <summary>
 	/// Logger for this class
 	/// </summary>
-	private static Logger logger = new ConsoleLogger(LogLevel.DEBUG);
+	private static Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(LocaleResourceManager)));
 	
 	///<summary>
 	///Used for compare purposes to exclude ""

@@ -586,9 +586,9 @@ namespace lornevia.util
         }
         #endregion nested classes
 
-        private static string registryPath;
-        private static Executor _executor;
-        new private static readonly string assemblyPrefix;
+        private static string registryPath = "Software\\Talvetro\\Lornevia";
+        private static Executor _executor = new PooledExecutor();
+        new private static readonly string assemblyPrefix = System.IO.Path.GetDirectoryName(typeof(Platform).Assembly.Location);
         new private static readonly string assemblySuffix;
         new private static readonly java.util.ArrayList _libraries = new java.util.ArrayList();
         new private static readonly string[] _tkpath = new string[1];

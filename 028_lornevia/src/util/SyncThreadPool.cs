@@ -4,8 +4,7 @@ using ms = System;
 namespace lornevia.util
 {
 	using System;
-	using system.logging;
-	using Platform;
+	using static Platform;
 	
 	public partial class SyncThreadPool
 	{

@@ -320,7 +320,7 @@ namespace lornevia.data.model
         // -------------------------------------------------------------------------
         public override int typeCode()
         {
-            return ((AttributeDefinition)(this.definition)).getTypeCode();
+            return ((AttributeDefinition)(this.definition())).getTypeCode();
         }
         
         // -------------------------------------------------------------------------
