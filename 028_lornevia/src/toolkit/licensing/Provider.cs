@@ -240,7 +240,7 @@ namespace lornevia.toolkit.licensing {
             /// </summary>
             public void start() {
                 if (timer == null) {
-                    timer=pm.post(this, (long)provider.zombie, (long)provider.zombie);
+                    timer=pm.post(this, provider.zombie, provider.zombie);
                 }
             }
             public void stop() {

@@ -287,7 +287,7 @@ namespace lornevia.xml.xpath
   /// One bit per XPathNodeType ordinal. Attributes are not in the mask, so a Root never holds
   /// attributes.
   /// </summary>
-  private static readonly  int validChildMask = XPathNodeTypeImpl.Text.valueBit() | XPathNodeTypeImpl.Element.valueBit() | XPathNodeTypeImpl.ProcessingInstruction.valueBit() | XPathNodeTypeImpl.Comment.valueBit();
+  private static readonly  int validChildMask = 1 << XPathNodeType.Text.intValue() | 1 << XPathNodeType.Element.intValue() | 1 << XPathNodeType.ProcessingInstruction.intValue() | 1 << XPathNodeType.Comment.intValue();
 
   public override XPathNodeType type() {
     XPathNodeType xpathnodetype = XPathNodeType.Root;
