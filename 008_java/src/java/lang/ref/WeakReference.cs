@@ -5,6 +5,7 @@ using com.ms.vjsharp.lang;
 
 namespace java.lang.@ref
 {
+    using System = global::System;
 	
 	/// <summary>
 	/// A Java weak reference backed by System.WeakReference. Once no strong references remain, the
@@ -14,6 +15,14 @@ namespace java.lang.@ref
 	{
 		public WeakReference(System.Object object_Renamed):base(object_Renamed)
         {
+		}
+		
+		/// <summary>
+		/// The referent, or null once it has been collected.
+		/// </summary>
+		public virtual System.Object get()
+		{
+			return this.Target;
 		}
 		
 		[JavaFlags(4227077)]
