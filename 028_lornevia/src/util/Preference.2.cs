@@ -1,9 +1,47 @@
 using System.Globalization;
+using lornevia.data.model;
 
 namespace lornevia.util
 {
     public partial class Preference
     {
+	/// <summary>
+	/// Reads the data entity of a resource: the one named by the preference key (of the relay's
+	/// root class), else the given resource. Nothing to read gives null; a resource that can't
+	/// be read or parsed is logged and gives null too.
+	/// </summary>
+	public static DataEntity getDataEntity(DataReader.Relay relay, string key, string resource) 
+	{
+		java.lang.Class klass = relay.root();
+		
+		string s = key == null ? resource : getString(klass, key, resource);
+		
+		if (s == null) 
+		{
+			return null;
+		}
+		
+		try 
+		{
+			java.io.Reader reader = getReader(klass, s);
+			
+			try 
+			{
+				return DataReader.read(reader, relay, null);
+			}
+			finally 
+			{
+				reader.close();
+			}
+		}
+		catch (java.lang.Exception e) 
+		{
+			logger(klass).error("unable to read " + s + ": " + Platform.toString(e));
+			
+			return null;
+		}
+	}
+	
 	/// <summary>
 	/// Returns the preference of the given class and key as a boolean: "true" or "false" in any
 	/// case, as setBoolean stores it. A missing or unreadable value gives def.

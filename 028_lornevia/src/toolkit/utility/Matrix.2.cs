@@ -1,7 +1,5 @@
 namespace lornevia.toolkit.utility
 {
-	using java.lang;
-
 	public sealed partial class Matrix
 	{
 		/// Identity - constructor.
@@ -68,7 +66,7 @@ namespace lornevia.toolkit.utility
 			r[2][2] = m[0][0] * m[1][1] - m[0][1] * m[1][0];
 			double det = m[0][0] * r[0][0] + m[0][1] * r[1][0] + m[0][2] * r[2][0];
 			if (Matrix.equalsZero(det))
-				throw new IllegalArgumentException("singular matrix");
+				throw new java.lang.IllegalArgumentException("singular matrix");
 			for (int i = 0; i < 3; i++)
 				for (int j = 0; j < 3; j++)
 					r[i][j] /= det;

@@ -425,7 +425,7 @@ namespace lornevia.xml.xpath
   public void @namespace(String value) {
     // The XML and XMLNS namespace URIs are reserved and rejected. Null is stored as the empty
     // namespace.
-    if (StringImpl.equals((Object) (XML), (Object) value) || StringImpl.equals((Object) (XMLNS), (Object) value)) {
+    if (StringImpl.equals(XML, (Object) value) || StringImpl.equals(XMLNS, (Object) value)) {
       throw new java.lang.IllegalArgumentException("reserved namespace");
     }
     elementNamespace = value == null ? BLANK : value;
@@ -528,7 +528,7 @@ namespace lornevia.xml.xpath
   }
 
   public void @namespace(String value) {
-    if (StringImpl.equals((Object) (XML), (Object) value) || StringImpl.equals((Object) (XMLNS), (Object) value)) {
+    if (StringImpl.equals(XML, (Object) value) || StringImpl.equals(XMLNS, (Object) value)) {
       throw new java.lang.IllegalArgumentException("reserved namespace");
     }
     attrNamespace = value == null ? BLANK : value;
@@ -781,7 +781,7 @@ namespace lornevia.xml.xpath
     public virtual String prefix(String @namespace) {
       String s;
       String s_1;
-      if (StringImpl.equals((Object) (@namespace), (Object) (""))) {
+      if (StringImpl.equals(@namespace, (Object) (""))) {
         s_1 = "";
       } else {
         // Namespaces without a prefix get generated prefixes ns0, ns1 and so on. ipfx keeps
