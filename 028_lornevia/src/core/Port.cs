@@ -812,6 +812,21 @@ namespace lornevia.core
             empty = new Pin[0];
         }
         
+        /// <summary> Kinds given to a definition built from a role and its wire type: how
+        /// many connections the port takes (SINGULAR, also named SINGLE, for one; COLLECTIVE for
+        /// any number), and what the port is to its actor (OPTIONAL or REQUIRED, CONTROLLED by
+        /// the actor, an INPUT, OUTPUT or SINK). Only the count changes how the port behaves.
+        /// </summary>
+        public const int SINGULAR = 1;
+        public const int SINGLE = SINGULAR;
+        public const int COLLECTIVE = 2;
+        public const int OPTIONAL = 4;
+        public const int REQUIRED = 8;
+        public const int CONTROLLED = 16;
+        public const int INPUT = 32;
+        public const int OUTPUT = 64;
+        public const int SINK = 128;
+        
         public class Definition
         {
             /// <*** requirements>
@@ -924,6 +939,36 @@ namespace lornevia.core
                 this.obligations = new Class[len];
                 if (this.obligations.Length > 0)
                     System.Array.Copy((System.Array) obligations, 0, (System.Array) this.obligations, 0, obligations.Length);
+            }
+            
+            /// <summary> Constructs an anonymous port definition for wires of the given class,
+            /// with the given kinds (see Port.SINGULAR and its siblings); the capacity is one for
+            /// a singular port and unlimited otherwise.
+            /// </summary>
+            public Definition(string role, Class wire, int kind) : this(role, true, (kind & SINGULAR) != 0 ? 1 : Unlimited, new Class[] { wire })
+            {
+            }
+            
+            /// <seealso cref="#Definition(string, Class, int)">
+            /// </seealso>
+            public Definition(string role, System.Type wire, int kind, int other) : this(role, Class.FromType(wire), kind | other)
+            {
+            }
+            
+            /// <summary> Constructs an anonymous port definition whose wires are described by
+            /// name only; it sets no obligations.
+            /// </summary>
+            public Definition(string role, string wire, int kind, int other) : this(role, true, ((kind | other) & SINGULAR) != 0 ? 1 : Unlimited, Anything)
+            {
+            }
+            
+            /// <returns> a copy of this definition with the given kinds applied: SINGULAR makes
+            /// its capacity one, COLLECTIVE unlimited.
+            /// </returns>
+            public virtual Definition with(int kind)
+            {
+                int count = (kind & SINGULAR) != 0 ? 1 : (kind & COLLECTIVE) != 0 ? Unlimited : capacity;
+                return new Definition(role, anonymous, count, obligations, privileged);
             }
             
             /// <summary> Copy constructor for port definitions

@@ -943,6 +943,11 @@ namespace lornevia.util
 	public const string EmptyString = "";
 	
 	///<summary>
+	///The alias under which the shared resource manager is bound (see ContextBroker).
+	///</summary>
+	public const string IDIOM = lornevia.core.ContextBroker.LOCALE_RESOURCE_MANAGER;
+	
+	///<summary>
 	/// Used to tally the number of calls this class has received.
 	///</summary>
 	private static int numCalls = 0;

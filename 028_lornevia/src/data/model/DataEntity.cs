@@ -267,6 +267,24 @@ namespace lornevia.data.model
 		 *
 		 * @see lornevia.data.model.XPathEngine#select
 		 **/
+		/**
+		 * Compiles an XPath query for this entity's data model, with the functions,
+		 * variables and prefixes of the given context.
+		 **/
+		public virtual XPathExpression compile(string xpath, XPathContext context)
+		{
+			return XPathEngine.compile(this, xpath, context);
+		}
+
+		/**
+		 * Evaluates a compiled query from this entity: the selected entities as a
+		 * list, or the string, number or boolean it gives.
+		 **/
+		public virtual object evaluate(XPathExpression xpath)
+		{
+			return XPathEngine.evaluate(this, xpath);
+		}
+
 		public virtual DataEntity[] select(string xpath)
 		{
 			List list = XPathEngine.select(this, xpath);

@@ -333,6 +333,12 @@ namespace lornevia.data.model
 			string r = nameSpace;
 			return r;
 		}
+		public virtual string @namespace()
+		{
+			string r = nameSpace;
+			return r;
+		}
+
 		public virtual Infospace getInfospace()
 		{
 			Infospace r = infospace;
