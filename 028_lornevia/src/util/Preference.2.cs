@@ -43,6 +43,24 @@ namespace lornevia.util
 	}
 	
 	/// <summary>
+	/// Copies every value stored in the preference node into all, keyed by its name.
+	/// </summary>
+	private static void extract(java.util.Map all, java.util.prefs.Preferences node) 
+	{
+		string[] keys = node.keys();
+		
+		for (int i = 0; i < keys.Length; i++) 
+		{
+			string value = node.get(keys[i], null);
+			
+			if (value != null) 
+			{
+				all.put(keys[i], value);
+			}
+		}
+	}
+	
+	/// <summary>
 	/// Returns the preference of the given class and key as a boolean: "true" or "false" in any
 	/// case, as setBoolean stores it. A missing or unreadable value gives def.
 	/// </summary>
