@@ -6,7 +6,7 @@ namespace lornevia.data.model
     /// </summary>
     public class ActiveNavigatorExpander : lornevia.util.AbstractEventDeputy, ActiveNavigator.Expander
     {
-      public ActiveNavigatorExpander(DataAttributeEventHandler handler) : base(handler)
+      public ActiveNavigatorExpander(ActiveNavigatorExpanderHandler handler) : base(handler)
       {
       }
 

@@ -391,7 +391,7 @@ public sealed partial class DataReader
          parentDef = null;
          if(reader.moveToAttribute("base"))
            { string baseName;
-            baseName = reader.name();
+            baseName = reader.value();
             baseDef = infoset.getDataSetDefinition(baseName);
             // A base or parent name is looked up in this infoset first and then across the whole
             // infospace.
@@ -402,7 +402,7 @@ public sealed partial class DataReader
            } 
          if(reader.moveToAttribute("parent"))
            { string parentName;
-             parentName = reader.name();
+             parentName = reader.value();
              parentDef = infoset.getDataSetDefinition(parentName);
              if(parentDef == null) parentDef=infospace.getDataSetDefinition(parentName);
              reader.moveToElement();
