@@ -57,9 +57,6 @@ namespace org.jaxen
         java.util.Iterator getAttributeAxisIterator(object contextNode);
         java.util.Iterator getNamespaceAxisIterator(object contextNode);
         object getDocumentNode(object contextNode);
-        object getDocument(string url);
-        string translateNamespacePrefixToUri(string prefix, object element);
-        XPath parseXPath(string xpath);
     }
 
     /// <summary>
@@ -182,11 +179,6 @@ namespace org.jaxen
         public virtual ContextSupport getContextSupport()
         {
             return support;
-        }
-
-        public virtual Navigator getNavigator()
-        {
-            return support.getNavigator();
         }
     }
 

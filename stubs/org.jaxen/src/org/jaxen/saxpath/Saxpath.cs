@@ -13,16 +13,8 @@ namespace org.jaxen.saxpath
     /// <summary>Raised when an expression is not well-formed XPath 1.0.</summary>
     public class XPathSyntaxException : SAXPathException
     {
-        private readonly string xpath;
-
-        public XPathSyntaxException(string xpath, string message) : base(message)
+        public XPathSyntaxException(string message) : base(message)
         {
-            this.xpath = xpath;
-        }
-
-        public virtual string getXPath()
-        {
-            return xpath;
         }
     }
 
@@ -103,7 +95,7 @@ namespace org.jaxen.saxpath.@base
             }
             catch (System.Xml.XPath.XPathException x)
             {
-                throw new XPathSyntaxException(xpath, x.Message);
+                throw new XPathSyntaxException(x.Message);
             }
             handler.startXPath(xpath);
             int i = 0;
