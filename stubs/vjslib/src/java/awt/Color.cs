@@ -107,6 +107,27 @@ namespace java.awt
             return value;
         }
 
+        /// <summary>The colour whose packed RGB (decoded as Integer.decode does) is the system property nm; null when
+        /// there is no such property or it isn't a number.</summary>
+        public static Color getColor(string nm)
+        {
+            string v = nm == null || nm.Length == 0 ? null : java.lang.System.getProperty(nm);
+            if (v == null)
+            {
+                return null;
+            }
+            int i;
+            try
+            {
+                i = java.lang.Integer.decode(v).intValue();
+            }
+            catch (java.lang.NumberFormatException)
+            {
+                return null;
+            }
+            return new Color((i >> 16) & 0xff, (i >> 8) & 0xff, i & 0xff);
+        }
+
         /// <summary>Hue, saturation and brightness (each 0..1) of an RGB colour, into hsbvals or a new array.</summary>
         public static float[] RGBtoHSB(int r, int g, int b, float[] hsbvals)
         {
