@@ -11,31 +11,20 @@ namespace java.awt
         public static readonly Color black = new Color(0, 0, 0);
         public static readonly Color BLACK = black;
         public static readonly Color red = new Color(255, 0, 0);
-        public static readonly Color RED = red;
         public static readonly Color pink = new Color(255, 175, 175);
         public static readonly Color orange = new Color(255, 200, 0);
         public static readonly Color yellow = new Color(255, 255, 0);
         public static readonly Color green = new Color(0, 255, 0);
-        public static readonly Color GREEN = green;
         public static readonly Color magenta = new Color(255, 0, 255);
         public static readonly Color cyan = new Color(0, 255, 255);
         public static readonly Color blue = new Color(0, 0, 255);
-        public static readonly Color BLUE = blue;
 
         private readonly int value;
 
-        public Color(int r, int g, int b) : this(r, g, b, 255)
-        {
-        }
-
         /// <summary>Each component 0..255; any other value is refused.</summary>
-        public Color(int r, int g, int b, int a)
+        public Color(int r, int g, int b)
         {
             string bad = "";
-            if (a < 0 || a > 255)
-            {
-                bad += " Alpha";
-            }
             if (r < 0 || r > 255)
             {
                 bad += " Red";
@@ -52,7 +41,7 @@ namespace java.awt
             {
                 throw new java.lang.IllegalArgumentException("Color parameter outside of expected range:" + bad);
             }
-            value = (a << 24) | (r << 16) | (g << 8) | b;
+            value = unchecked((int)0xff000000) | (r << 16) | (g << 8) | b;
         }
 
         /// <summary>Red in bits 16-23, green in 8-15, blue in 0-7; opaque.</summary>
@@ -61,19 +50,9 @@ namespace java.awt
             value = unchecked((int)0xff000000) | rgb;
         }
 
-        public Color(int rgba, bool hasalpha)
-        {
-            value = hasalpha ? rgba : unchecked((int)0xff000000) | rgba;
-        }
-
         /// <summary>Each component 0.0..1.0, rounded to the nearest of 0..255.</summary>
         public Color(float r, float g, float b)
             : this(toByte(r), toByte(g), toByte(b))
-        {
-        }
-
-        public Color(float r, float g, float b, float a)
-            : this(toByte(r), toByte(g), toByte(b), toByte(a))
         {
         }
 

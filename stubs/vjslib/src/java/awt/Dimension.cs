@@ -46,13 +46,6 @@ namespace java.awt
             this.height = height;
         }
 
-        /// <summary>Rounds each value up to the next int.</summary>
-        public virtual void setSize(double width, double height)
-        {
-            this.width = (int)System.Math.Ceiling(width);
-            this.height = (int)System.Math.Ceiling(height);
-        }
-
         public override bool Equals(object obj)
         {
             if (!(obj is Dimension))

@@ -42,7 +42,8 @@ namespace java.awt
 
         public virtual void setLocation(int x, int y)
         {
-            move(x, y);
+            this.x = x;
+            this.y = y;
         }
 
         /// <summary>Rounds each coordinate to the nearest int (halves up).</summary>
@@ -50,18 +51,6 @@ namespace java.awt
         {
             this.x = (int)System.Math.Floor(x + 0.5);
             this.y = (int)System.Math.Floor(y + 0.5);
-        }
-
-        public virtual void move(int x, int y)
-        {
-            this.x = x;
-            this.y = y;
-        }
-
-        public virtual void translate(int dx, int dy)
-        {
-            this.x += dx;
-            this.y += dy;
         }
 
         public override bool Equals(object obj)

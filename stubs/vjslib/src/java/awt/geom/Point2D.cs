@@ -111,11 +111,6 @@ namespace java.awt.geom
             return System.Math.Sqrt(distanceSq(x1, y1, x2, y2));
         }
 
-        public virtual double distance(double px, double py)
-        {
-            return distance(getX(), getY(), px, py);
-        }
-
         public virtual double distance(Point2D pt)
         {
             return distance(getX(), getY(), pt.getX(), pt.getY());
