@@ -158,10 +158,10 @@ namespace java.awt
 
         public override int GetHashCode()
         {
-            long bits = java.awt.geom.Point2D.doubleToLongBits(x);
-            bits += java.awt.geom.Point2D.doubleToLongBits(y) * 37;
-            bits += java.awt.geom.Point2D.doubleToLongBits(width) * 43;
-            bits += java.awt.geom.Point2D.doubleToLongBits(height) * 47;
+            long bits = java.lang.Double.doubleToLongBits(x);
+            bits += java.lang.Double.doubleToLongBits(y) * 37;
+            bits += java.lang.Double.doubleToLongBits(width) * 43;
+            bits += java.lang.Double.doubleToLongBits(height) * 47;
             return ((int)bits) ^ ((int)(bits >> 32));
         }
 

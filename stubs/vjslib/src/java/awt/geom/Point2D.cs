@@ -43,7 +43,7 @@ namespace java.awt.geom
 
             public override string ToString()
             {
-                return "Point2D.Float[" + format(x) + ", " + format(y) + "]";
+                return "Point2D.Float[" + global::java.lang.Float.toString(x) + ", " + global::java.lang.Float.toString(y) + "]";
             }
         }
 
@@ -80,7 +80,7 @@ namespace java.awt.geom
 
             public override string ToString()
             {
-                return "Point2D.Double[" + format(x) + ", " + format(y) + "]";
+                return "Point2D.Double[" + global::java.lang.Double.toString(x) + ", " + global::java.lang.Double.toString(y) + "]";
             }
         }
 
@@ -128,31 +128,9 @@ namespace java.awt.geom
 
         public override int GetHashCode()
         {
-            long bits = doubleToLongBits(getX());
-            bits ^= doubleToLongBits(getY()) * 31;
+            long bits = global::java.lang.Double.doubleToLongBits(getX());
+            bits ^= global::java.lang.Double.doubleToLongBits(getY()) * 31;
             return ((int)bits) ^ ((int)(bits >> 32));
-        }
-
-        /// <summary>Java's Double.doubleToLongBits: the IEEE bits, with every NaN as the one canonical NaN.</summary>
-        internal static long doubleToLongBits(double d)
-        {
-            return System.Double.IsNaN(d) ? 0x7ff8000000000000L : System.BitConverter.DoubleToInt64Bits(d);
-        }
-
-        /// <summary>A coordinate as Java prints a double: shortest round trip, and ".0" on a whole number.</summary>
-        internal static string format(double d)
-        {
-            return javaNumber(d.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
-        }
-
-        internal static string format(float f)
-        {
-            return javaNumber(f.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
-        }
-
-        private static string javaNumber(string s)
-        {
-            return char.IsDigit(s[s.Length - 1]) && s.IndexOf('.') < 0 && s.IndexOf('E') < 0 ? s + ".0" : s;
         }
     }
 }
