@@ -14,7 +14,7 @@ namespace lornevia.data
 		public const System.Int32 InvalidFrameNumber = - 1;
 
 		/// <summary> Invalid SOP reference instance.<br></summary>
-		public static readonly SopReference InvalidSopReference;
+		public static readonly SopReference InvalidSopReference = new SopReference(InvalidSopInstanceUid, InvalidFrameNumber);
 
 		/// <summary> Hashcode of this instance.</summary>
 		private readonly System.Int32 hashcode;
@@ -53,6 +53,24 @@ namespace lornevia.data
 			}
 			// The hash is computed once because both fields are readonly; Equals compares it first
 			// as a cheap reject.
+			this.hashcode = hash();
+		}
+		
+		/// <summary> Constructs reference from its text form, "uid" for the instance or
+		/// "uid@frame" for one of its frames; a null or empty text gives the invalid reference.</summary>
+		public SopReference(System.String reference)
+		{
+			int at = (reference == null) ? -1 : reference.IndexOf('@');
+			if (reference == null || reference.Length == 0 || at == 0)
+			{
+				sopInstance = SopReference.InvalidSopInstanceUid;
+				frame = SopReference.InvalidFrameNumber;
+			}
+			else
+			{
+				sopInstance = (at < 0) ? reference : reference.Substring(0, at);
+				frame = (at < 0) ? 0 : java.lang.Integer.parseInt(reference.Substring(at + 1));
+			}
 			this.hashcode = hash();
 		}
 		
