@@ -586,9 +586,9 @@ namespace lornevia.util
         }
         #endregion nested classes
 
-        private static string registryPath;
-        private static Executor _executor;
-        new private static readonly string assemblyPrefix;
+        private static string registryPath = "Software\\Talvetro\\Lornevia";
+        private static Executor _executor = new PooledExecutor();
+        new private static readonly string assemblyPrefix = System.IO.Path.GetDirectoryName(typeof(Platform).Assembly.Location);
         new private static readonly string assemblySuffix;
         new private static readonly java.util.ArrayList _libraries = new java.util.ArrayList();
         new private static readonly string[] _tkpath = new string[1];
@@ -703,7 +703,7 @@ namespace lornevia.util
 
         public static void setSystemProperty(String name, String value) {
             // Properties are read, changed and stored back as a whole.
-            Properties p = java.lang.System.getProperties();
+            java.util.Properties p = java.lang.System.getProperties();
             p.setProperty(name, value);
             java.lang.System.setProperties(p);
         }

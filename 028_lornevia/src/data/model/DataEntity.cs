@@ -262,6 +262,43 @@ namespace lornevia.data.model
 
 
 		/**
+		 * Selects the entities that an XPath query finds from this entity,
+		 * in document order; the prefixes are those of the infospace.
+		 *
+		 * @see lornevia.data.model.XPathEngine#select
+		 **/
+		/**
+		 * Compiles an XPath query for this entity's data model, with the functions,
+		 * variables and prefixes of the given context.
+		 **/
+		public virtual XPathExpression compile(string xpath, XPathContext context)
+		{
+			return XPathEngine.compile(this, xpath, context);
+		}
+
+		/**
+		 * Evaluates a compiled query from this entity: the selected entities as a
+		 * list, or the string, number or boolean it gives.
+		 **/
+		public virtual object evaluate(XPathExpression xpath)
+		{
+			return XPathEngine.evaluate(this, xpath);
+		}
+
+		public virtual DataEntity[] select(string xpath)
+		{
+			List list = XPathEngine.select(this, xpath);
+			DataEntity[] entities = new DataEntity[list == null ? 0 : list.size()];
+
+			for (int i = 0; i < entities.Length; i++)
+			{
+				entities[i] = (DataEntity)list.get(i);
+			}
+			return entities;
+		}
+
+
+		/**
 		 * Reads a data entity from a text reader. The reader must provide an 
 		 * accurate <code>FormatTextEditor</code>. Optionally with a relay 
 		 * delegate for extra processing during the iterative consumption,
@@ -375,7 +412,12 @@ namespace lornevia.data.model
 
 		public abstract bool contains(object value);
 
-		public abstract override object MemberwiseClone();
+		public abstract new object MemberwiseClone();
+
+		object System.ICloneable.Clone()
+		{
+			return MemberwiseClone();
+		}
 
 		public abstract DataEntity copy();
 
