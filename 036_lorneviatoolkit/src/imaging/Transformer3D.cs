@@ -130,6 +130,15 @@ namespace lornevia.toolkit.imaging
 			update();
 		}
 
+		/// <summary>
+		/// Sends the whole transform in one TX3_SET: the policy, the rotation (nine doubles, row by
+		/// row), the translation and the scale.
+		/// </summary>
+		private void update()
+		{
+			new Specific(this, TX3_SET).pack(policy.value).pack(rotation).pack(translation).pack(scale).send();
+		}
+
 		private class Specific:Proxy.Specific
 		{
 			[EditorBrowsableAttribute(EditorBrowsableState.Never)]

@@ -1,5 +1,6 @@
 using System;
 using java.util;
+using Vector = java.util.Vector;
 using java.awt;
 using java.lang;
 using lornevia.toolkit;

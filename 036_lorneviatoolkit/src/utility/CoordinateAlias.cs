@@ -12,7 +12,14 @@ public sealed class CoordinateAlias
 {
     public readonly String name;
     private Proxy proxy;
-    public static readonly CoordinateAlias Image, Window, WindowF, Display;
+    /// <summary>
+    /// The fixed aliases of the server: image pixels, absolute and fractional window positions and
+    /// display pixels (the COORD_ALIAS_* ids of the imaging catalog).
+    /// </summary>
+    public static readonly CoordinateAlias Image = new CoordinateAlias("Image", lornevia.toolkit.imaging.Catalog.COORD_ALIAS_IMAGE),
+        Window = new CoordinateAlias("Window", lornevia.toolkit.imaging.Catalog.COORD_ALIAS_ABS_SCREEN),
+        WindowF = new CoordinateAlias("WindowF", lornevia.toolkit.imaging.Catalog.COORD_ALIAS_FRAC_SCREEN),
+        Display = new CoordinateAlias("Display", lornevia.toolkit.imaging.Catalog.COORD_ALIAS_DISPLAY);
     public readonly int value;
     public CoordinateAlias(Proxy proxy)
     {

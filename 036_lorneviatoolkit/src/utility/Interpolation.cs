@@ -10,7 +10,7 @@ namespace lornevia.toolkit.utility
 public class Interpolation : Ordinal
 {
     private static readonly java.util.Vector ordinals = new java.util.Vector();
-    public static readonly Interpolation Replicate, Bilinear, Bicubic;
+    public static readonly Interpolation Replicate = new Interpolation("Replicate"), Bilinear = new Interpolation("Bilinear"), Bicubic = new Interpolation("Bicubic");
 
     private Interpolation(String name) :
         base(name, ordinals)

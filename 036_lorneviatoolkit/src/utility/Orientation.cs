@@ -10,8 +10,10 @@ namespace lornevia.toolkit.utility
 public class Orientation : Ordinal
 {
     private static readonly java.util.Vector ordinals = new java.util.Vector();
-    public static readonly Orientation Identity, Rotate90, Rotate180, Rotate270,
-    Mirror, Mirror90, Mirror180, Mirror270;
+    public static readonly Orientation Identity = new Orientation("Identity"), Rotate90 = new Orientation("Rotate90"),
+    Rotate180 = new Orientation("Rotate180"), Rotate270 = new Orientation("Rotate270"),
+    Mirror = new Orientation("Mirror"), Mirror90 = new Orientation("Mirror90"),
+    Mirror180 = new Orientation("Mirror180"), Mirror270 = new Orientation("Mirror270");
 
     private Orientation(String name) :
         base(name, ordinals)
