@@ -1,6 +1,6 @@
 namespace lornevia.imaging
 {
-	using DicomObject  = lornevia.data.dicom.DicomObject;
+	using DicomObject  = lornevia.data.dicom.Dicom;
 	using Administrator  = lornevia.toolkit.Administrator;
 	using AllocatedTrigger  = lornevia.toolkit.Administrator.AllocatedTrigger;
 	using SwapTrigger  = lornevia.toolkit.Administrator.SwapTrigger;
