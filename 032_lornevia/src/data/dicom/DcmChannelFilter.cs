@@ -25,7 +25,7 @@ namespace lornevia.data.dicom {
 		private const int stateDataset = 3;
 		private const int stateEndOfSet = 4;
 
-		static private readonly DcmChannelCodec.DataElement error = new DcmChannelCodec.DataElement(- 2, 0);
+		static private readonly DcmChannelCodec.DataElement error = new DcmChannelCodec.DataElement(- 2, 0, 0L, 0L);
 		public const int transferSyntaxUid = 131088;//'\u0002', '\u0010'
 		public const int undfinedLength = - 1;
 		private const int endOfSet = - 4113;
@@ -113,34 +113,34 @@ namespace lornevia.data.dicom {
 			}
 		}
 
-		private static VrTuple[] vr2VR = new VrTuple[]{new VrTuple(0, ValueRepresentation.None), new VrTuple(24, ValueRepresentation.AE), new VrTuple(6, ValueRepresentation.AS), new VrTuple(19, ValueRepresentation.AT), new VrTuple(17, ValueRepresentation.CS), new VrTuple(21, ValueRepresentation.DA), new VrTuple(5, ValueRepresentation.DS), new VrTuple(29, ValueRepresentation.DT), new VrTuple(7, ValueRepresentation.FL), new VrTuple(8, ValueRepresentation.FD), new VrTuple(26, ValueRepresentation.IS), new VrTuple(10, ValueRepresentation.LO), new VrTuple(0x4f4c, ValueRepresentation.LT), new VrTuple(9, ValueRepresentation.OB), new VrTuple(18, ValueRepresentation.OW), new VrTuple(14, ValueRepresentation.PN), new VrTuple(12, ValueRepresentation.SH), new VrTuple(22, ValueRepresentation.SL), new VrTuple(15, ValueRepresentation.SQ), new VrTuple(0, ValueRepresentation.SS), new VrTuple(23, ValueRepresentation.ST), new VrTuple(0, ValueRepresentation.TM), new VrTuple(16, ValueRepresentation.UI), new VrTuple(22, ValueRepresentation.UL), new VrTuple(20, ValueRepresentation.UN), new VrTuple(30, ValueRepresentation.US), new VrTuple(26, ValueRepresentation.UT),};
+		private static VrTuple[] vr2VR = new VrTuple[]{new VrTuple(DicomVr.VR_UNKNOWN, ValueRepresentation.None), new VrTuple(DicomVr.VR_AE, ValueRepresentation.AE), new VrTuple(DicomVr.VR_AS, ValueRepresentation.AS), new VrTuple(DicomVr.VR_AT, ValueRepresentation.AT), new VrTuple(DicomVr.VR_CS, ValueRepresentation.CS), new VrTuple(DicomVr.VR_DA, ValueRepresentation.DA), new VrTuple(DicomVr.VR_DS, ValueRepresentation.DS), new VrTuple(DicomVr.VR_DT, ValueRepresentation.DT), new VrTuple(DicomVr.VR_FL, ValueRepresentation.FL), new VrTuple(DicomVr.VR_FD, ValueRepresentation.FD), new VrTuple(DicomVr.VR_IS, ValueRepresentation.IS), new VrTuple(DicomVr.VR_LO, ValueRepresentation.LO), new VrTuple(DicomVr.VR_LT, ValueRepresentation.LT), new VrTuple(DicomVr.VR_OB, ValueRepresentation.OB), new VrTuple(DicomVr.VR_OW, ValueRepresentation.OW), new VrTuple(DicomVr.VR_PN, ValueRepresentation.PN), new VrTuple(DicomVr.VR_SH, ValueRepresentation.SH), new VrTuple(DicomVr.VR_SL, ValueRepresentation.SL), new VrTuple(DicomVr.VR_SQ, ValueRepresentation.SQ), new VrTuple(DicomVr.VR_SS, ValueRepresentation.SS), new VrTuple(DicomVr.VR_ST, ValueRepresentation.ST), new VrTuple(DicomVr.VR_TM, ValueRepresentation.TM), new VrTuple(DicomVr.VR_UI, ValueRepresentation.UI), new VrTuple(DicomVr.VR_UL, ValueRepresentation.UL), new VrTuple(DicomVr.VR_UN, ValueRepresentation.UN), new VrTuple(DicomVr.VR_US, ValueRepresentation.US), new VrTuple(DicomVr.VR_UT, ValueRepresentation.UT),};
 		private static RVTuple[] VR2vr =  {
-			new RVTuple(new VrTuple(24, ValueRepresentation.AE)),
-			new RVTuple(new VrTuple(6, ValueRepresentation.AS)),
-			new RVTuple(new VrTuple(19, ValueRepresentation.AT)),
-			new RVTuple(new VrTuple(17, ValueRepresentation.CS)),
-			new RVTuple(new VrTuple(21, ValueRepresentation.DA)),
-			new RVTuple(new VrTuple(5, ValueRepresentation.DS)),
-			new RVTuple(new VrTuple(29, ValueRepresentation.DT)),
-			new RVTuple(new VrTuple(7, ValueRepresentation.FL)),
-			new RVTuple(new VrTuple(8, ValueRepresentation.FD)),
-			new RVTuple(new VrTuple(26, ValueRepresentation.IS)),
-			new RVTuple(new VrTuple(10, ValueRepresentation.LO)),
-			new RVTuple(new VrTuple(0x4f4c, ValueRepresentation.LT)),
-			new RVTuple(new VrTuple(9, ValueRepresentation.OB)),
-			new RVTuple(new VrTuple(18, ValueRepresentation.OW)),
-			new RVTuple(new VrTuple(14, ValueRepresentation.PN)),
-			new RVTuple(new VrTuple(12, ValueRepresentation.SH)),
-			new RVTuple(new VrTuple(22, ValueRepresentation.SL)),
-			new RVTuple(new VrTuple(15, ValueRepresentation.SQ)),
-			new RVTuple(new VrTuple(0, ValueRepresentation.SS)),
-			new RVTuple(new VrTuple(23, ValueRepresentation.ST)),
-			new RVTuple(new VrTuple(0, ValueRepresentation.TM)),
-			new RVTuple(new VrTuple(16, ValueRepresentation.UI)),
-			new RVTuple(new VrTuple(22, ValueRepresentation.UL)),
-			new RVTuple(new VrTuple(20, ValueRepresentation.UN)),
-			new RVTuple(new VrTuple(30, ValueRepresentation.US)),
-			new RVTuple(new VrTuple(26, ValueRepresentation.UT)),
+			new RVTuple(new VrTuple(DicomVr.VR_AE, ValueRepresentation.AE)),
+			new RVTuple(new VrTuple(DicomVr.VR_AS, ValueRepresentation.AS)),
+			new RVTuple(new VrTuple(DicomVr.VR_AT, ValueRepresentation.AT)),
+			new RVTuple(new VrTuple(DicomVr.VR_CS, ValueRepresentation.CS)),
+			new RVTuple(new VrTuple(DicomVr.VR_DA, ValueRepresentation.DA)),
+			new RVTuple(new VrTuple(DicomVr.VR_DS, ValueRepresentation.DS)),
+			new RVTuple(new VrTuple(DicomVr.VR_DT, ValueRepresentation.DT)),
+			new RVTuple(new VrTuple(DicomVr.VR_FL, ValueRepresentation.FL)),
+			new RVTuple(new VrTuple(DicomVr.VR_FD, ValueRepresentation.FD)),
+			new RVTuple(new VrTuple(DicomVr.VR_IS, ValueRepresentation.IS)),
+			new RVTuple(new VrTuple(DicomVr.VR_LO, ValueRepresentation.LO)),
+			new RVTuple(new VrTuple(DicomVr.VR_LT, ValueRepresentation.LT)),
+			new RVTuple(new VrTuple(DicomVr.VR_OB, ValueRepresentation.OB)),
+			new RVTuple(new VrTuple(DicomVr.VR_OW, ValueRepresentation.OW)),
+			new RVTuple(new VrTuple(DicomVr.VR_PN, ValueRepresentation.PN)),
+			new RVTuple(new VrTuple(DicomVr.VR_SH, ValueRepresentation.SH)),
+			new RVTuple(new VrTuple(DicomVr.VR_SL, ValueRepresentation.SL)),
+			new RVTuple(new VrTuple(DicomVr.VR_SQ, ValueRepresentation.SQ)),
+			new RVTuple(new VrTuple(DicomVr.VR_SS, ValueRepresentation.SS)),
+			new RVTuple(new VrTuple(DicomVr.VR_ST, ValueRepresentation.ST)),
+			new RVTuple(new VrTuple(DicomVr.VR_TM, ValueRepresentation.TM)),
+			new RVTuple(new VrTuple(DicomVr.VR_UI, ValueRepresentation.UI)),
+			new RVTuple(new VrTuple(DicomVr.VR_UL, ValueRepresentation.UL)),
+			new RVTuple(new VrTuple(DicomVr.VR_UN, ValueRepresentation.UN)),
+			new RVTuple(new VrTuple(DicomVr.VR_US, ValueRepresentation.US)),
+			new RVTuple(new VrTuple(DicomVr.VR_UT, ValueRepresentation.UT)),
 		};
 
 		public DcmChannelFilter():this(emptyChannel)
@@ -771,7 +771,7 @@ namespace lornevia.data.dicom {
 
 		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		[JavaFlags(4227077)]
-		public override System.Object MemberwiseClone()
+		public new virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this) ;
 			return base.MemberwiseClone();

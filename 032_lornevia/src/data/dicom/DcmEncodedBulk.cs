@@ -198,7 +198,7 @@ namespace lornevia.data.dicom {
             private DcmEncodedBulk outer;
 
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
-            public abstract override int read(java.nio.ByteBuffer p0);
+            public abstract int read(java.nio.ByteBuffer p0);
 
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
             [com.ms.vjsharp.cor.JavaFlags(0)]

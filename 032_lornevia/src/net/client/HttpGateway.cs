@@ -24,7 +24,7 @@ using lornevia.util;
 
 namespace lornevia.net.client
 {
-    public class HttpGateway
+    public partial class HttpGateway
     {
         public interface Keeper : TransientBulkCache.Master
         {

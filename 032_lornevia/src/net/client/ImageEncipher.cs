@@ -70,6 +70,11 @@ namespace lornevia.net.client
 			host.set(attr);
 		}
 
+		/// <summary>Items name their tags in hexadecimal, so a namespace binds nothing here.</summary>
+		public override void bind(System.String prefix, System.String uri)
+		{
+		}
+
 		private Infospace infospace()
 		{
 			Infospace result = ContextBroker.infospace();

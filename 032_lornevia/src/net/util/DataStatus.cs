@@ -8,10 +8,12 @@ namespace lornevia.net.util {
    /// </summary>
    public class DataStatus : lornevia.util.IntEnum   {
     
-    public static readonly DataStatus Reading;
-    public static readonly DataStatus Loading;
-    public static readonly DataStatus Ready;
-    public static readonly DataStatus Error;
+    // The codes rise as loading goes on, so the least advanced of several states is the one with
+    // the lowest code; a failed one is below them all.
+    public static readonly DataStatus Reading = new DataStatus("Reading", 0);
+    public static readonly DataStatus Loading = new DataStatus("Loading", 1);
+    public static readonly DataStatus Ready = new DataStatus("Ready", 2);
+    public static readonly DataStatus Error = new DataStatus("Error", -1);
    
    
     private DataStatus(String name, int value): base(name, value) {

@@ -348,20 +348,20 @@ namespace lornevia.embryos.client.data {
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4)]
-            public override org.jaxen.Navigator navigator(lornevia.xml.xpath.XPathContext.Expression expr) {
+            protected override org.jaxen.Navigator navigator(lornevia.xml.xpath.XPathContext.Expression expr) {
                 org.jaxen.Navigator result = new DataNodeNavigator(expr);
                 return result;
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4)]
-            public override object convert(object o) {
+            protected internal override object convert(object o) {
                 object result = o;
                 return result;
             }
 
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
-            public override object MemberwiseClone() {
+            public new object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
                 object result = base.MemberwiseClone();
                 return result;

@@ -2,15 +2,10 @@ using lornevia.net.util.codecs;
 
 namespace lornevia.embryos.client.data
 {
-	using SocketFactory=lornevia.net.util.SocketFactory;
-	using lornevia.data.@base;
-	using lornevia.embryos.rsna;
-	using lornevia.imaging.util;
 	using lornevia.core;
 	using lornevia.net.client;
 	using lornevia.util;
 	using lornevia.net.util;
-	using lornevia.net.util.http;
 	using lornevia.toolkit;
 	using lornevia.data;
 	using lornevia.data.dicom;
@@ -33,5 +28,36 @@ namespace lornevia.embryos.client.data
 		[JavaFlags(4)]
 		public string version;
 		private sbyte[] image;
+
+		/// <summary>
+		/// A servlet on the gateway's channel master that hands the requests it is sent on to the
+		/// gateway; open(address) starts it listening.
+		/// </summary>
+		[JavaThrownExceptions("1;java/io/IOException;")]
+		public HttpRequestor(HttpGateway gateway):base(gateway.provider)
+		{
+			this.gateway = gateway;
+			this.version = "/";
+			// The answer to every request: a transparent 1x1 GIF, so that a page can pass a
+			// request in the source of an image.
+			this.image = new sbyte[]{71, 73, 70, 56, 57, 97, 1, 0, 1, 0, -128, 0, 0, 0, 0, 0, -1, -1, -1, 33, -7, 4, 1, 0, 0, 0, 0, 44, 0, 0, 0, 0, 1, 0, 1, 0, 0, 2, 2, 68, 1, 0, 59};
+		}
+
+		/// <summary>
+		/// Runs on the postmaster. A request under the version path, e.g.
+		/// "/?host=http://server&amp;uid=1.2.3", is passed on to the gateway with the path cut off;
+		/// any other path is refused.
+		/// </summary>
+		public override void process(HttpServlet.Request request)
+		{
+			string uri = request.uri();
+			if (uri == null || !uri.StartsWith(version))
+			{
+				request.error(uri);
+				return;
+			}
+			gateway.request(uri.Substring(version.Length));
+			request.respond("200 OK", "image/gif", image);
+		}
 	}
 }

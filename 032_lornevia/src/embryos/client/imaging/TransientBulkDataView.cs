@@ -26,7 +26,7 @@ namespace lornevia.embryos.client.imaging {
 
       abstract public  DataSet next(DataSet image, bool forward);
 
-      public abstract override String cipher(DataSet image);
+      public abstract String cipher(DataSet image);
 
       private readonly  PortalImpl portal;
       private readonly  Portal.Listener inputSink;
@@ -104,7 +104,7 @@ namespace lornevia.embryos.client.imaging {
          return series;
       }
 
-      public override bool current(DataSet image)
+      public virtual bool current(DataSet image)
       {
          return contains((DataNode)(object)image);
       }
@@ -150,22 +150,22 @@ namespace lornevia.embryos.client.imaging {
          }
       }
 
-      public override java.util.Iterator ports()
+      public virtual java.util.Iterator ports()
       {
          return portal.ports();
       }
 
-      public override Port port(String name)
+      public virtual Port port(String name)
       {
          return portal.port(name);
       }
 
-      public override void addPort(Port.Definition defn)
+      public virtual void addPort(Port.Definition defn)
       {
          portal.addPort(defn);
       }
 
-      public override bool containsPort(String role)
+      public virtual bool containsPort(String role)
       {
          return portal.containsPort(role);
       }
@@ -175,22 +175,22 @@ namespace lornevia.embryos.client.imaging {
          portal.clear();
       }
 
-      public override void addListener(Portal.Listener listener)
+      public virtual void addListener(Portal.Listener listener)
       {
          portal.addListener(listener);
       }
 
-      public override void removeListener(Portal.Listener listener)
+      public virtual void removeListener(Portal.Listener listener)
       {
          portal.removeListener(listener);
       }
 
-      public override DataSet getModel()
+      public virtual DataSet getModel()
       {
          return sentry.getDataSet();
       }
 
-      public override void setModel(DataSet val)
+      public virtual void setModel(DataSet val)
       {
          // Detaching the old data set before completing and attaching the new one.
          if(sentry.getDataSet() != null)
@@ -405,7 +405,7 @@ namespace lornevia.embryos.client.imaging {
             return (ImagingContext)ContextBroker.bindToObject("#ImagingContext");
          }
 
-      public override Object MemberwiseClone()
+      public new virtual Object MemberwiseClone()
       {
          ObjectImpl.clone(this);
          return base.MemberwiseClone();

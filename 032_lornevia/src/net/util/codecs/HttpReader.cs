@@ -161,7 +161,8 @@ namespace lornevia.net.util.codecs
 		public const String Http10 = "HTTP/1.0";
 		public const String Http11 = "HTTP/1.1";
 		public static readonly String UserAgentLine = HttpReader.UserAgent + HttpReader.Colon + HttpReader.UserAgentName + HttpReader.CRLF;
-		public static readonly String Xid = Debug.InfoLevel >= 100 ? "" : ("X-ID" + HttpReader.Colon + StringImpl.createString(HttpReader.niguid()) + HttpReader.CRLF);
+		/// <summary>This client's token, sent as the ".tk" item of its queries.</summary>
+		public static readonly String Xid = StringImpl.createString(HttpReader.niguid());
 
 		public HttpReader(ChannelMaster master) :
 			this(master, null)

@@ -1,9 +1,6 @@
-using lornevia.net.util.http;
-
 namespace lornevia.net.util.codecs
 {
 	using lornevia.core;
-	using lornevia.imaging.util;
 	using java.util;
 	using java.nio.channels;
 	using lornevia.toolkit;
@@ -205,6 +202,29 @@ namespace lornevia.net.util.codecs
 				[com.ms.vjsharp.cor.JavaFlags(32770)]
 				[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 				private Peer peer;
+				public RequestImpl(Peer peer, string uri, string version, sbyte[] content)
+				{
+					this.peer = peer;
+					requestUri = uri;
+					this.version = version;
+					requestContent = com.ms.vjsharp.lang.StringImpl.createString(content);
+				}
+				/// <summary>
+				/// Runs on the postmaster: the servlet processes the request; a failure is answered
+				/// as an error with its message.
+				/// </summary>
+				public virtual void run()
+				{
+					try
+					{
+						peer.servlet.process(this);
+					}
+					catch (java.lang.Exception e)
+					{
+						peer.servlet.logger().error(e);
+						error(e.getMessage());
+					}
+				}
 				private void respond(string status, string body)
 				{
 					string crlf;
@@ -287,6 +307,28 @@ namespace lornevia.net.util.codecs
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private HttpServlet servlet;
+			/// <summary>
+			/// Accepts every pending connection; each becomes a peer kept in the anchor until it
+			/// closes.
+			/// </summary>
+			public virtual void selected(SelectionKey key)
+			{
+				try
+				{
+					SocketChannel socket;
+					while ((socket = servlet.serverChannel.accept()) != null)
+					{
+						lock (servlet.anchor)
+						{
+							servlet.anchor.add(new HttpServlet.Peer(servlet, socket));
+						}
+					}
+				}
+				catch (java.io.IOException e)
+				{
+					servlet.logger().error(e);
+				}
+			}
 			public Acceptor(HttpServlet servlet)
 			{
 				this.servlet = servlet;
@@ -304,6 +346,10 @@ namespace lornevia.net.util.codecs
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			private HttpServlet servlet;
+			public virtual void run()
+			{
+				servlet.master.register(servlet.serverChannel, SelectionKey.OP_ACCEPT, servlet.acceptor);
+			}
 			public AcceptorRegistration(HttpServlet servlet)
 			{
 				this.servlet = servlet;
@@ -313,7 +359,7 @@ namespace lornevia.net.util.codecs
 				}
 			}
 		}
-		private static readonly string keepAliveKey;
+		private static readonly string keepAliveKey = "keep.alive";
 		private int keepAlive;
 		private readonly ChannelMaster.Selectable acceptor;
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
