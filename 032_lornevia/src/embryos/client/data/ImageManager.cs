@@ -30,7 +30,11 @@ namespace lornevia.embryos.client.data {
 		/// <summary>
 		/// DICOM hierarchy keys
 		/// </summary>
-		static readonly int[] keys;
+		static readonly int[] keys = {
+			0x0020000E,	// Series Instance UID, from the parent series
+			0x0020000D,	// Study Instance UID, from the study
+			0x00100020	// Patient ID, from the patient
+		};
 
 
 		// DICOM information space
@@ -83,7 +87,7 @@ namespace lornevia.embryos.client.data {
 		// Zero length input channel
 		readonly DcmInputByteBufferChannel empty;
 
-		static java.util.Comparator comparator;
+		static java.util.Comparator comparator = new FileNameComparator();
 
 		/// <summary>
 		/// Group 650910 constants. Private tags
@@ -372,6 +376,25 @@ namespace lornevia.embryos.client.data {
 		}
 
 		public virtual DataNode root() { return cluster.getRoot(); }
+
+		/// <summary>
+		/// Reads the files and subfolders of a folder in name order, ignoring case.
+		/// </summary>
+		void readDir(java.io.File dir) {
+			java.io.File[] files = dir.listFiles();
+			if (files==null) {
+				return;
+			}
+			java.util.Arrays.sort(files, comparator);
+			for (int i = 0; i<files.Length; i++) {
+				if (files[i].isDirectory()) {
+					readDir(files[i]);
+				}
+				else {
+					read(files[i]);
+				}
+			}
+		}
 
 		public virtual void read(java.io.File[] args) {
 			read(args, null, 0);

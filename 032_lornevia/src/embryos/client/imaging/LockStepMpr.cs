@@ -57,6 +57,8 @@ namespace lornevia.embryos.client.imaging
 		
 		public LinkedList lookAheadQueue;
 		
+		private Absorber scheduleAbsorber;
+		
 		public LockStepMpr():base()
 		{
 			this.lockStep = 0;
@@ -561,6 +563,22 @@ namespace lornevia.embryos.client.imaging
 		public class ImageStateChangeListener:StateChangeListener
 		{
 			private LockStepMpr enclosingInstance;
+			
+			/// <summary>
+			/// A changed attribute of an input image changes the volume, so the view is generated
+			/// again, once per event.
+			/// </summary>
+			public virtual void  occurred(object source, StateChangeEvent e)
+			{
+				for (int i = 0; i < e.size(); i++)
+				{
+					if (e.get(i) is AttributeStateChange)
+					{
+						enclosingInstance.absorber.postpone();
+						break;
+					}
+				}
+			}
 			
 			public ImageStateChangeListener(LockStepMpr enclosingInstance)
 			{

@@ -21,6 +21,51 @@ namespace lornevia.embryos.client.imaging
 				}
 		}
 		private lornevia.net.client.ImageEncipher encipher;
+		/// <summary>
+		/// The items of the render query of an image: its series, read from the parent, and its SOP
+		/// instance.
+		/// </summary>
+		private const String Items = "<codec><item name=\"id\" tag=\"0020000E\"/><item name=\"sop\" tag=\"00080018\"/></codec>";
+		public StackDataView()
+		{
+			this.encipher = new ParentSeriesEncipher(this, new java.io.StringReader(Items));
+			this.absorber = new UpdateAbsorber(this);
+		}
+		/// <summary>
+		/// Fills the view with the images of the input, each with its transient bulk, and takes the
+		/// geometry of the stack: the position of its first slice, its length to the last and
+		/// whether it runs along the normal of the slices.
+		/// </summary>
+		private void populate()
+		{
+			beginUpdate();
+			try
+			{
+				clearDataView();
+				origin = null;
+				stackLength = 0;
+				accending = true;
+				if (inputDv != null && inputDv.length(0) > 0)
+				{
+					for (int i = 0; i < inputDv.length(0); i++)
+					{
+						DataNode image = inputDv.image(new DataPoint(i));
+						updateImage(image);
+						put(image, null);
+					}
+					Vector[] first = new ImageCalculator(inputDv.image(new DataPoint(0))).patientposition();
+					Vector[] last = new ImageCalculator(inputDv.image(new DataPoint(inputDv.length(0) - 1))).patientposition();
+					Vector span = Vector.subtract(last[0], first[0]);
+					origin = first[0];
+					stackLength = span.magnitude();
+					accending = span.scalarproduct(Vector.vectorproduct(first[1], first[2])) >= 0;
+				}
+			}
+			finally
+			{
+				endUpdate();
+			}
+		}
 		public override void updateImage(DataNode image) {
 			base.updateImage(image);
 			((DataSet) image).aspects((Context) this).@set(
@@ -184,7 +229,7 @@ namespace lornevia.embryos.client.imaging
 		}
 		private static DataSet parent(DataSet image)
 		{
-			DataSet result = image.getParent();
+			DataSet result = ((DataNode) image).getParent();
 			return result;
 		}
 		public class ParentSeriesEncipher : lornevia.net.client.ImageEncipher {
@@ -219,7 +264,7 @@ namespace lornevia.embryos.client.imaging
 			Logger result = Logger.getLogger(java.lang.Class.FromType(typeof(StackDataView)));
 			return result;
 		}
-		private class UpdateAbsorber : lornevia.net.client.TransientBulkDataView.Absorber
+		private class UpdateAbsorber : TransientBulkDataView.Absorber
 		{
 			private StackDataView view;
 			public override void execute()
