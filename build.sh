@@ -15,7 +15,8 @@ done
 for d in stubs/native/*/; do
   [ -d "$d" ] || continue
   name=$(basename "$d")
-  gcc -shared -fPIC -O2 -o "out/lib$name.so" "$d"*.c -lm -lpthread
+  # A stand-in that hands on to Debian libraries names their -l flags in its file "libs".
+  gcc -shared -fPIC -O2 -o "out/lib$name.so" "$d"*.c -lm -lpthread $(cat "$d"libs 2>/dev/null || true)
 done
 [ "$1" = test ] || exit 0
 build tests/Lornevia.Tests/Lornevia.Tests.csproj

@@ -257,10 +257,19 @@ namespace lornevia.net.util.codecs
 		[DllImport("joeweb.dll", EntryPoint = "EncodedImage_nidecode")]
 		[com.ms.vjsharp.cor.JavaFlags(266)]
 		private static extern int nidecode(long srcaddr, int srclen, long dstadr, int dstlen);
+		/// <summary>
+		/// Fills offsets with up to size part offsets of the encoded block and answers with their
+		/// count (the array comes back through a plain buffer: Mono has no SAFEARRAY return).
+		/// </summary>
 		[DllImport("joeweb.dll", EntryPoint = "EncodedImage_nioffsets")]
 		[com.ms.vjsharp.cor.JavaFlags(266)]
-		[return : MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_I4)]
-		private static extern int[] nioffsets(long srcadr, int srclen);
+		private static extern int nioffsets(long srcadr, int srclen, [Out] int[] offsets, int size);
+		private static int[] nioffsets(long srcadr, int srclen)
+		{
+			int[] offsets = new int[nioffsets(srcadr, srclen, null, 0)];
+			nioffsets(srcadr, srclen, offsets, offsets.Length);
+			return offsets;
+		}
 		[DllImport("joeweb.dll", EntryPoint = "EncodedImage_nigeometry")]
 		[com.ms.vjsharp.cor.JavaFlags(266)]
 		private static extern void nigeometry(long srcadr, int srclen, int[] opts);

@@ -34,9 +34,11 @@ namespace lornevia.net.util.codecs
 		private int retryCount = 3;
 		private int cacheCapacity = 1;
 
-		[DllImport("joeweb.dll", EntryPoint = "HttpReader_niguid")]
-		[return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_I1)]
-		private static extern sbyte[] niguid();
+		/// <summary>A new GUID as 32 hex digits (the GUID that joeweb.dll's HttpReader_niguid gave).</summary>
+		private static sbyte[] niguid()
+		{
+			return StringImpl.getBytes(Guid.NewGuid().ToString("N"));
+		}
 
 		private int attempts;
 		private readonly LinkedList cache = new LinkedList();
