@@ -49,11 +49,12 @@ namespace lornevia.net.util
                     {
                         probe.probe();
                     }
+                    // The selector gives a new selected set at each select, so the keys are
+                    // only read here.
                     Iterator keys = selector.selectedKeys().iterator();
                     while (keys.hasNext())
                     {
                         SelectionKey key = (SelectionKey) keys.next();
-                        keys.remove();
                         if (key.isValid())
                         {
                             ((Selectable) key.attachment()).selected(key);
