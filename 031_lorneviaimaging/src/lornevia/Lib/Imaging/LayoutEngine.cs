@@ -1,12 +1,12 @@
-using LorneVia.Lib.Util;
-using LorneVia.Lib.XML;
+using lornevia.util;
+using lornevia.xml;
 using System;
 using System.Collections;
-using System.Drawing;
+using Rectangle = java.awt.Rectangle;
 using System.Text;
 using System.IO;
 
-namespace LorneVia.Lib.Imaging {
+namespace lornevia.imaging {
     public partial class LayoutEngine {
         private sealed class BeadType : IntEnum {
             public static readonly BeadType COLUMN = new BeadType("COLUMN", 1);
@@ -419,7 +419,7 @@ namespace LorneVia.Lib.Imaging {
             }
         }  //Parser
 
-        public interface ChangeListener : EventListener {
+        public interface ChangeListener : java.util.EventListener {
             void occurred(LayoutEngine sender);
         }
 
@@ -522,7 +522,7 @@ namespace LorneVia.Lib.Imaging {
             }
             // A column stacks its children vertically, so it shares out the height. A row shares
             // out the width.
-            int available = (b.type == BeadType.COLUMN) ? rc.Height : rc.Width;
+            int available = (b.type == BeadType.COLUMN) ? rc.height : rc.width;
             // Only space left after gaps and fixed spans is shared by weight. For example, a
             // height of 100 with gaps of 8 and one fixed span of 20 leaves 72, so weights 1 and 2
             // get 24 and 48.
@@ -535,35 +535,35 @@ namespace LorneVia.Lib.Imaging {
                 Bead b1 = (Bead) config.beads[node + i];
                 int size = (b1.@fixed)
                            ? (int) Math.Round(b1.hx, MidpointRounding.AwayFromZero)
-                           : LorneVia.Lib.Util.Utilities.floatToInt((available * b1.hx) / totalFloat);
+                           : com.ms.vjsharp.util.Utilities.floatToInt((available * b1.hx) / totalFloat);
                 i += b1.count;
-                Rectangle rc1 = rc;
+                Rectangle rc1 = new Rectangle(rc);
                 if(b.type == BeadType.COLUMN) {
-                    rc1.Y = rc1.Y + pos;
+                    rc1.y = rc1.y + pos;
                     if(!b1.@fixed) {
                         // For a stretchy child, the last one in the row or column, or one that
                         // would overrun the parent, is stretched or cut to end exactly at the
                         // parent's far edge. Rounding leftovers therefore land on the last child,
                         // and a fixed child is never clipped.
-                        if(i >= b.count || rc1.Y + size > rc.Y + rc.Height) {
-                            size = (rc.Y + rc.Height) - rc1.Y; // force it to fit
+                        if(i >= b.count || rc1.y + size > rc.y + rc.height) {
+                            size = (rc.y + rc.height) - rc1.y; // force it to fit
                         }
                         if(size < 0) {
                             size = 0;
                         }
                     }
-                    rc1.Height = size;
+                    rc1.height = size;
                 } else {
-                    rc1.X = rc1.X + pos;
+                    rc1.x = rc1.x + pos;
                     if(!b1.@fixed) {
-                        if(i >= b.count || rc1.X + size > rc.X + rc.Width) {
-                            size = (rc.X + rc.Width) - rc1.X; // force it to fit
+                        if(i >= b.count || rc1.x + size > rc.x + rc.width) {
+                            size = (rc.x + rc.width) - rc1.x; // force it to fit
                         }
                         if(size < 0) {
                             size = 0;
                         }
                     }
-                    rc1.Width = size;
+                    rc1.width = size;
                 }
                 if(b1.type == BeadType.CELL) {
                     handler.resize(this, b1.cell, rc1);
