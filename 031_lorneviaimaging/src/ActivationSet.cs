@@ -127,7 +127,7 @@ public abstract class ActivationSet : DataDomainSentry
 		sentryListener = new StateChangeListenerAnonymousInnerClassHelper(this);
 		portalListener = new PortalListenerAnonymousInnerClassHelper(this);
 		if (port == null)
-			throw new IllegalArgumentException();
+			throw new java.lang.IllegalArgumentException();
 		this.port = port;
 		addListener(sentryListener);
 
@@ -169,7 +169,7 @@ public abstract class ActivationSet : DataDomainSentry
 	{
 		// Only children of this sentry's own data set that are named as activation items belong
 		// here.
-		return parent == getDataSet() && dataset.name().equals(Config.Activation);
+		return parent == getDataSet() && dataset.name().Equals(Config.Activation);
 	}
 
 	public virtual Port getPort()
@@ -184,7 +184,7 @@ public abstract class ActivationSet : DataDomainSentry
 
 	public virtual Site getSite(DataSet dset)
 	{
-		if (dset != null && dset.name().equals(Config.Activation))
+		if (dset != null && dset.name().Equals(Config.Activation))
 		{
 			Site site = this.site(dset);
 			// Null unless the item resolves to a site that is currently active.
@@ -397,7 +397,7 @@ public abstract class ActivationSet : DataDomainSentry
 		base.setDataSet(activation);
 		// The relay happens after the unlock, so the state listener can run the single reconcile
 		// for the new data set.
-		relay(null);
+		relay((Context) null);
 	}
 
 	public virtual void reflect(StateChangeEvent @event)

@@ -1326,7 +1326,7 @@ public partial class Demographic : Activator {
 
 
     [com.ms.vjsharp.cor.JavaFlags(41)]
-    public class Model {
+    public partial class Model {
         public const string Name = "activator:Demographic";
         public const int layer = 1074222112;
         public const int block = 1074222080;
@@ -1382,7 +1382,7 @@ public partial class Demographic : Activator {
 
 
         [com.ms.vjsharp.cor.JavaFlags(41)]
-        public class Block {
+        public partial class Block {
             public const string Name = "activator:Block";
             public const int name = 1074221056;
             public const int origin = 1074222081;
@@ -1452,7 +1452,7 @@ public partial class Demographic : Activator {
 
 
             [com.ms.vjsharp.cor.JavaFlags(41)]
-            public class Line {
+            public partial class Line {
                 public const string Name = "activator:Line";
                 public const int value = 1074221060;
                 public static readonly int wsvalue;
