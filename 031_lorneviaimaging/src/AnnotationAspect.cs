@@ -177,7 +177,7 @@ namespace lornevia.imaging
 			}
 			// The ".loaded" marker in the proxy association tells whether the context was already
 			// built: if present, only show is called; otherwise setContext builds it from scratch.
-			if (this.proxy(parent).getAssociation().containsKey((Object)this.loaded()))
+			if (this.proxy(parent).getAssociation().containsKey(this.loaded()))
 			{
 				this.show(parent);
 			}
@@ -197,13 +197,13 @@ namespace lornevia.imaging
 			if (loaded)
 			{
 				// The key is stored as its own value; only its presence matters.
-				this.proxy(parent).getAssociation().put((Object)this.loaded(), (Object)this.loaded());
+				this.proxy(parent).getAssociation().put(this.loaded(), (Object)this.loaded());
 			}
 			else
 			{
-				if (this.proxy(parent).getAssociation().containsKey((Object)this.loaded()))
+				if (this.proxy(parent).getAssociation().containsKey(this.loaded()))
 				{
-					this.proxy(parent).getAssociation().remove((Object)this.loaded());
+					this.proxy(parent).getAssociation().remove(this.loaded());
 				}
 			}
 		}

@@ -105,7 +105,7 @@ namespace lornevia.imaging {
                         image.removeListener(imageSink);
                     }
                     ContextAspectFactory context = (ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext");
-                    ImagingAspect imgctx = ImagingAspect.seek(image, context);
+                    ImagingAspect imgctx = (ImagingAspect) ImagingAspect.seek(image, context);
                     if (imgctx != null) {
                         imgctx.removeParent(this);
                     }
@@ -149,7 +149,7 @@ namespace lornevia.imaging {
                     raster = (Raster) image.aspects(factory()).get(ModelAsRaster);
                 }
 
-                ImagingAspect imgctx = ImagingAspect.seek(image, (ContextAspectFactory) context);
+                ImagingAspect imgctx = (ImagingAspect) ImagingAspect.seek(image, (ContextAspectFactory) context);
                 if (imgctx != null) {
                     imgctx.addParent(this);
                 }

@@ -1,6 +1,5 @@
 using System;
-using lornevia.toolkit.imaging.Raster;
-using lornevia.util.Platform;
+using Disposable = lornevia.util.Platform.Disposable;
 using lornevia.data;
 
 namespace lornevia.imaging
@@ -14,27 +13,27 @@ namespace lornevia.imaging
     /// </summary>
     public abstract partial class ExportBase:Disposable, BulkMapping
     {
-        public abstract override bool canRead();
-        public abstract override bool canWrite();
+        public abstract bool canRead();
+        public abstract bool canWrite();
 
-        public override string getTransferSyntax()
+        public virtual string getTransferSyntax()
         {
             // This is a fixed transfer syntax UID reported for every export, whatever the reply
             // holds.
             return "1.2.840.10008.1.2";
         }
 
-        public override string getFileName()
+        public virtual string getFileName()
         {
             return reply.@file;
         }
 
-        public override int getOffset()
+        public virtual int getOffset()
         {
             return reply.offset;
         }
 
-        public override int getLength()
+        public virtual int getLength()
         {
             return reply.size;
         }
@@ -43,7 +42,7 @@ namespace lornevia.imaging
         /// Each call bumps the use count, and the first call creates the mapping lazily. Every
         /// successful call must be matched by one releaseAddress, or the reply is never disposed.
         /// </summary>
-        public override long obtainAddress()
+        public virtual long obtainAddress()
         {
             // The count is raised before the mapping is created. If createMapping throws, the
             // count stays raised without a matching address.
@@ -59,7 +58,7 @@ namespace lornevia.imaging
         /// When the count falls back to zero, the reply and its mapping are disposed. A later
         /// obtainAddress then finds reply null and cannot create a new mapping.
         /// </summary>
-        public override void releaseAddress()
+        public virtual void releaseAddress()
         {
             count -= 1;
             if (count == 0)

@@ -418,11 +418,11 @@ namespace lornevia.imaging
 			// connection. The list is created on first use.
 			lock (assoc )
 			{
-                System.Collections.IList list = (System.Collections.IList) assoc.get((Object)GUARD);
+                System.Collections.IList list = (System.Collections.IList) assoc.get(GUARD);
 				if (list == null)
 				{
                     list = new System.Collections.ArrayList();
-                    assoc.put((Object)GUARD, list);
+                    assoc.put(GUARD, list);
 				}
                 // Duplicates are allowed, so a token cached twice needs two clear calls.
                 list.Add(token);
@@ -438,7 +438,7 @@ namespace lornevia.imaging
             Association assoc = connection().getAssociation();
             lock (assoc)
             {
-                System.Collections.IList list = (System.Collections.IList)assoc.get((Object)GUARD);
+                System.Collections.IList list = (System.Collections.IList)assoc.get(GUARD);
                 // This assumes cache ran first on the same association. With no list registered,
                 // it throws NullReferenceException.
                 list.Remove(token);
@@ -446,7 +446,7 @@ namespace lornevia.imaging
                 // cache call creates a new one.
                 if (list.Count == 0)
                 {
-                    assoc.remove((Object)GUARD);
+                    assoc.remove(GUARD);
                 }
             }
         }

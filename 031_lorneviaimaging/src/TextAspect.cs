@@ -32,7 +32,7 @@ namespace lornevia.imaging
 			return Dicom.Text;
 		}
 
-		protected override Proxy proxy( ImagingAspect parent)
+		public override Proxy proxy( ImagingAspect parent)
 		{
 			return (Proxy) parent.get( 1074598154);
 		}
@@ -51,7 +51,7 @@ namespace lornevia.imaging
 				setContext( parents[ index]);
 		}
 
-		protected override void setContext( ImagingAspect parent)
+		public override void setContext( ImagingAspect parent)
 		{
 			/*
 			 * It is configuring the Text
@@ -399,7 +399,7 @@ namespace lornevia.imaging
 				parent.text().flush();
 			}
 
-			protected override Command[] init()
+			public override Command[] init()
 			{
 				Association assoc = ((Proxy) parent.text()).getAssociation();
 
@@ -472,7 +472,7 @@ namespace lornevia.imaging
 				parent.geom().flush();
 			}
 
-			protected override Command[] init()
+			public override Command[] init()
 			{
 				Association assoc = ((Proxy) parent.geom()).getAssociation();
 
@@ -536,7 +536,7 @@ namespace lornevia.imaging
 				return owner.parent.text();
 			}
 
-			protected override void noop()
+			public override void noop()
 			{
 				text().putNoop( id, Operation.Replace);
 			}
@@ -574,7 +574,7 @@ namespace lornevia.imaging
 				return owner.parent.geom();
 			}
 
-			protected override void noop()
+			public override void noop()
 			{
 				geom().putNoop( id, Operation.Replace);
 			}

@@ -1044,7 +1044,7 @@ namespace lornevia.imaging.activator
 		/// </summary>
 		public sealed class Infoset
 		{
-			public static lornevia.data.model.Infoset instance;
+			public static lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 			public static System.String prefix()
 			{

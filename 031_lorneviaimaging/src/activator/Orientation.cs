@@ -258,14 +258,14 @@ namespace lornevia.imaging.activator {
 
         private class Side : Ordinal {
             
-            private static java.util.Vector ordinals;
+            private static java.util.Vector ordinals = new java.util.Vector();
                           
             public static readonly Side
-                Left, 
-                Right,
-                Top, 
-                Bottom,
-                Unknown;
+                Left = new Side("Left", 0), 
+                Right = new Side("Right", 1),
+                Top = new Side("Top", 2), 
+                Bottom = new Side("Bottom", 3),
+                Unknown = new Side("Unknown", -1);
 
             private Side(string name, int value) : base(name, value, ordinals) {}
            
@@ -343,6 +343,46 @@ namespace lornevia.imaging.activator {
                     data.set(
                         ((DataEntity) data).infospace().createDataAttribute(7340033)); 
                 }
+            }
+
+            /// <summary>
+            /// The labels follow the orientation the viewport reports for the presentation (its
+            /// row and column directions); annotations are cached per viewer under the resolved
+            /// labels, so insets showing the same labels share one.
+            /// </summary>
+            public override void update(bool reset) {
+
+                if (reset)
+                    this.reset(false);
+                else if (!visible) {
+                    dirty = true;
+                    return;
+                }
+                if (!orientation.visibleLabel)
+                    return;
+
+                Matrix basis = null;
+                DataNode state = presentation();
+                Vector[] orient = state == null ? null : (Vector[]) ((DataSet) state).aspects(context()).get(537350928);
+                if (orient != null && orient.Length == 2 && orient[0] != null && orient[1] != null) {
+                    basis = new Matrix(orient[0], orient[1]);
+                    basis.transpose();
+                }
+                object key = getHashKey(basis);
+                DataSet ga = orientation.cachedAnnotations.get(viewer(), key);
+                if (ga == null) {
+                    OrientationGraphicAnnotation annotation = new OrientationGraphicAnnotation(orientation);
+                    annotation.setup((string) key);
+                    ga = annotation.data;
+                }
+                if (annotationKey == null || !annotationKey.Equals(key)) {
+                    if (!((SequenceAttribute) data.get(7340033)).contains(ga)) {
+                        this.reset(false);
+                        orientation.cachedAnnotations.add(viewer(), key, ga);
+                        ((SequenceAttribute) data.get(7340033)).add(ga);
+                    }
+                }
+                annotationKey = key;
             }
 
             public override void presentationChanged(object source, StateChangeEvent e) { 
@@ -473,12 +513,12 @@ namespace lornevia.imaging.activator {
         } // class.
 
         public class Model {
-            public static readonly string Name;
+            public static readonly string Name = "activator:Orientation";
             public const int value = 0x40075004;
-            public static readonly int preset;
-            public static readonly int separator;
+            public static readonly int preset = Activator.Infoset.tag("preset");
+            public static readonly int separator = Activator.Infoset.tag("separator");
 
-            static private readonly DataSet[] _template;
+            static private readonly DataSet[] _template = new DataSet[1];
 
             static public DataSet template() {
 

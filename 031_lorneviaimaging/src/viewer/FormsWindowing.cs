@@ -644,7 +644,7 @@ namespace lornevia.imaging.viewer {
 
         // FROM windowing
         
-         protected internal override InsetSite createInset(ContextAspectFactory context, 
+         public override InsetSite createInset(ContextAspectFactory context, 
                                          DataSet ds, 
                                          Windowing win) {
 
@@ -2164,7 +2164,7 @@ namespace lornevia.imaging.viewer {
             /// <summary>
             /// Valid means a non-null Control that is not being disposed.
             /// </summary>
-            protected internal override bool isControlValid(Object obj) {
+            public override bool isControlValid(Object obj) {
                 bool cond = true;
                 bool flag = false;
                 Control c;
@@ -2178,7 +2178,7 @@ namespace lornevia.imaging.viewer {
             /// <summary>
             /// The visibility is recorded as well, so a later resize keeps it through ensure().
             /// </summary>
-            protected internal override void setControlVisible(Object obj, bool visible) {
+            public override void setControlVisible(Object obj, bool visible) {
                 if (obj != null && obj is Control) {
                     this.isVisible = visible;
                     ((Control)obj).Visible = this.isVisible;
@@ -2189,7 +2189,7 @@ namespace lornevia.imaging.viewer {
             /// Saves the current visibility before hiding, so ensure() can restore it after
             /// placement.
             /// </summary>
-            protected internal override void prepareNewInset() {
+            public override void prepareNewInset() {
                 // hide the control
                 if (control != null) {
                     Control ctrl = (Control)control;
@@ -2202,7 +2202,7 @@ namespace lornevia.imaging.viewer {
             /// When the inset's host changes, the handler moves from the old host to the new one. A
             /// handler built fresh from the same method still removes the old subscription.
             /// </summary>
-            protected internal override void resize(Object o) {
+            public override void resize(Object o) {
                 Control ctrl = (Control)control;
                 Control cont = isControlValid(control) ? (Control)ctrl.Parent : null;
                 if ((parent == null && cont != null) || (parent != null && cont == null) ||
