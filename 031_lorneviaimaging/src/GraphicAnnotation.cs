@@ -11,7 +11,7 @@ namespace lornevia.imaging
 	using DataSet = lornevia.data.model.DataSet;
 	using StateChangeEvent = lornevia.data.model.StateChangeEvent;
 	using StateChangeListener = lornevia.data.model.StateChangeListener;
-	using Context = lornevia.core.Context;
+	using Context = lornevia.data.model.Context;
 	using ContextAspect = lornevia.core.ContextAspect;
 	using ContextAspectFactory = lornevia.core.ContextAspectFactory;
 	using ContextBroker = lornevia.core.ContextBroker;

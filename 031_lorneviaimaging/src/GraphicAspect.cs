@@ -11,6 +11,9 @@ namespace lornevia.imaging
 
 	public class GraphicAspect : AnnotationAspect, Measurable, AnnotationAspect.AnnotationEnabled
 	{
+		/// <summary>Association key of this aspect's command sets.</summary>
+		private readonly string COMMAND_SET_KEY;
+
 		public GraphicAspect(DataSet host, ContextAspectFactory factory):base(host, factory)
 		{
 			COMMAND_SET_KEY = new System.Text.StringBuilder().Append("Graphic.CommandSet:").Append(me()).ToString();
@@ -538,6 +541,12 @@ namespace lornevia.imaging
 		{
 			public Primitive(GraphicAspect aspect, CommandSet owner, int tag):base(aspect, owner, tag)
 			{
+			}
+
+			/// <summary>The coordinate space of the units attribute tag of the host.</summary>
+			public virtual CoordinateAlias @alias(int tag)
+			{
+				return TextUtility.alias(host(), tag);
 			}
 
 			public virtual Coordinate[] coordinates()

@@ -209,6 +209,37 @@ namespace lornevia.imaging
 			return (ImagingAspect[])list.ToArray(typeof(ImagingAspect));
 		}
 		
+		/// <summary>Rebuilds the children from the datasets found in the candidate sequences of the
+		/// host: datasets that left them lose this parent, and the others are bound through the
+		/// factory and get this aspect as a parent.</summary>
+		public virtual void  updateChildren()
+		{
+			System.Collections.ArrayList current = new System.Collections.ArrayList();
+			int[] tags = getCandidateTags();
+			for (int t = 0; t < tags.Length; t++)
+			{
+				SequenceAttribute items = source.get(tags[t]) as SequenceAttribute;
+				if (items == null)
+					continue;
+				for (int i = 0; i < items.size(); i++)
+				{
+					DataSet item = items.get(i);
+					if (item != null && !current.Contains(item))
+						current.Add(item);
+				}
+			}
+			ImagingAspect[] old = getChildren();
+			for (int i = 0; i < old.Length; i++)
+			{
+				if (!current.Contains(old[i].host()))
+					old[i].removeParent(this);
+			}
+			children = current;
+			ImagingAspect[] actual = getChildren();
+			for (int i = 0; i < actual.Length; i++)
+				actual[i].addParent(this);
+		}
+		
 		/// <summary>Returns a boolean indicating whether or not this ImagingAspect has children.</summary>
 		/// <returns><b>true</b> if this ImagingAspect has children; <b>false</b> if not.</returns>
 		virtual public bool hasChildren()

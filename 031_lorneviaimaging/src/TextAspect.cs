@@ -14,6 +14,9 @@ namespace lornevia.imaging
 {
 	public class TextAspect : AnnotationAspect, AnnotationAspect.AnnotationEnabled
 	{
+		/// <summary>Association key of this aspect's command sets.</summary>
+		private readonly string COMMAND_SET_KEY;
+
 		/**
 		 * Constructor. Do not call directly. Use newInstance() instead.
 		 * @see AnnotationAspect#newInstance
