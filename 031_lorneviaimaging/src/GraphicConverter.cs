@@ -3,7 +3,7 @@ using lornevia.core;
 using lornevia.data.model;
 using lornevia.data.dicom;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 namespace lornevia.imaging
 {
 	
@@ -13,7 +13,7 @@ namespace lornevia.imaging
 	{
 		public const string VIEWING_CONTEXT = "#ViewingContext";
 		
-		private static readonly lornevia.core.Port.Definition[] DEFN = new lornevia.core.Port.Definition[]{new lornevia.core.Port.Definition(Port.GRAPHIC, typeof(DataSet), lornevia.core.Port.SINK, lornevia.core.Port.OPTIONAL), new lornevia.core.Port.Definition(Port.REGION, typeof(DataSet), lornevia.core.Port.SINK, lornevia.core.Port.OPTIONAL)};
+		private static readonly lornevia.core.Port.Definition[] DEFN = new lornevia.core.Port.Definition[]{new lornevia.core.Port.Definition(Port.GRAPHIC, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(DataSet))}), new lornevia.core.Port.Definition(Port.REGION, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(DataSet))})};
 		
 		/// <summary> Aspect keys of the topology and the geometry. </summary>
 		private const int TOPOLOGY_ASPECT = 1074598152;

@@ -4,7 +4,6 @@ using lornevia.core;
 using lornevia.toolkit;
 using lornevia.toolkit.imaging;
 using lornevia.toolkit.utility;
-using lornevia.toolkit.behavior;
 using lornevia.data.model;
 using lornevia.data.dicom;
 using lornevia.util;
@@ -16,6 +15,15 @@ namespace lornevia.imaging
 	{
 		/// <summary>Association key of this aspect's command sets.</summary>
 		private readonly string COMMAND_SET_KEY;
+
+		/// <summary>Font scaling when the host leaves it unset: text in a bounding box scales with
+		/// the box, text at an anchor point keeps a fixed character size.</summary>
+		private static readonly string boundingBoxAutoScale = "Y";
+		private static readonly string anchorPointAutoScale = "N";
+
+		/// <summary>Bounding box orientation when the host leaves it unset: taken from the box
+		/// corners.</summary>
+		private static readonly string boundingBoxBias = "AUTOMATIC";
 
 		/**
 		 * Constructor. Do not call directly. Use newInstance() instead.

@@ -324,11 +324,11 @@ namespace lornevia.imaging.viewer {
     #endregion viewer model tags
     /// <summary> Viewer Core Viewer Core Conformance List </summary>
     public static readonly Port.Definition[] CONFORMANCE = new Port.Definition[] {
-      new Port.Definition(Port.Definition.Optionality.OPTIONAL, Port.Definition.COUNT_UNLIMIT, "#ModelPort", null),
-      new Port.Definition(Port.Definition.Optionality.OPTIONAL, Port.Definition.COUNT_UNLIMIT, "#DataPort", null),
-      new Port.Definition(Port.Definition.Optionality.REQUIRED,1, "#InteractorManagerPort", java.lang.Class.FromType(typeof(lornevia.imaging.viewer.InteractorManager)).getName()),
-      new Port.Definition(Port.Definition.Optionality.REQUIRED,1, "#InteractorArbitratorPort", java.lang.Class.FromType(typeof(lornevia.imaging.InteractorArbitrator)).getName()),
-      new Port.Definition(Port.Definition.Optionality.OPTIONAL, 1, "#CursorProviderPort", "lornevia.imaging.viewer.resources.CursorProvider")
+      new Port.Definition("#ModelPort", true, Port.Definition.Unlimited, Port.Definition.Anything),
+      new Port.Definition("#DataPort", false, Port.Definition.Unlimited, Port.Definition.Anything),
+      new Port.Definition("#InteractorManagerPort", false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.imaging.viewer.InteractorManager))}),
+      new Port.Definition("#InteractorArbitratorPort", false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.imaging.viewer.InteractorArbitrator))}),
+      new Port.Definition("#CursorProviderPort", false, 1, Port.Definition.Anything)
     };
     #region properties
     // property: decorator, LSTRING
