@@ -104,7 +104,7 @@ namespace lornevia.imaging
 			// A frame carries no spacing of its own, so the parent image is read instead.
 			if (image.contains(TAG_FRAME_NUMBER))
 			{
-				image = image.getParent();
+				image = ((lornevia.data.model.DataNode) image).getParent();
 			}
 			double[] result = ImagingUtility.getPixelSpacing(image, new double[]{1.0, 1.0}); //pixelsize
 			// Missing, wrong-length or non-positive spacing falls back to 1.0 by 1.0, which is
@@ -153,7 +153,7 @@ namespace lornevia.imaging
 			if (image.contains(TAG_FRAME_NUMBER))
 			{
 				walkImage = image;
-				image = image.getParent();
+				image = ((lornevia.data.model.DataNode) image).getParent();
 			}
 			Vector result = new Vector(Vector.Zero);
 			if (image.contains(TAG_IMAGE_POSITION_PATIENT))
@@ -217,7 +217,7 @@ namespace lornevia.imaging
 		{
 			if (image.contains(TAG_FRAME_NUMBER))
 			{
-				image = image.getParent();
+				image = ((lornevia.data.model.DataNode) image).getParent();
 			}
 			ValidOrientation result = new ValidOrientation();
 			

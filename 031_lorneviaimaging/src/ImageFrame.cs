@@ -842,7 +842,7 @@ namespace lornevia.imaging
                 return v;
             }
             
-            public override void run()
+            public virtual void run()
             {
                 this.venue().add(this);
             }
@@ -863,7 +863,7 @@ namespace lornevia.imaging
             /// Order matters: the cache entry is cleared and the result filled in by end() before
             /// the venue slot is released and listeners are told of completion.
             /// </summary>
-            public override void occurred(Proxy.Message m)
+            public virtual void occurred(Proxy.Message m)
             {
                 this.frame.clear(this);
                 this.end(m);
