@@ -209,6 +209,37 @@ namespace lornevia.imaging
 			return (ImagingAspect[])list.ToArray(typeof(ImagingAspect));
 		}
 		
+		/// <summary>Rebuilds the children from the datasets found in the candidate sequences of the
+		/// host: datasets that left them lose this parent, and the others are bound through the
+		/// factory and get this aspect as a parent.</summary>
+		public virtual void  updateChildren()
+		{
+			System.Collections.ArrayList current = new System.Collections.ArrayList();
+			int[] tags = getCandidateTags();
+			for (int t = 0; t < tags.Length; t++)
+			{
+				SequenceAttribute items = source.get(tags[t]) as SequenceAttribute;
+				if (items == null)
+					continue;
+				for (int i = 0; i < items.size(); i++)
+				{
+					DataSet item = items.get(i);
+					if (item != null && !current.Contains(item))
+						current.Add(item);
+				}
+			}
+			ImagingAspect[] old = getChildren();
+			for (int i = 0; i < old.Length; i++)
+			{
+				if (!current.Contains(old[i].host()))
+					old[i].removeParent(this);
+			}
+			children = current;
+			ImagingAspect[] actual = getChildren();
+			for (int i = 0; i < actual.Length; i++)
+				actual[i].addParent(this);
+		}
+		
 		/// <summary>Returns a boolean indicating whether or not this ImagingAspect has children.</summary>
 		/// <returns><b>true</b> if this ImagingAspect has children; <b>false</b> if not.</returns>
 		virtual public bool hasChildren()
@@ -418,11 +449,11 @@ namespace lornevia.imaging
 			// connection. The list is created on first use.
 			lock (assoc )
 			{
-                System.Collections.IList list = (System.Collections.IList) assoc.get((Object)GUARD);
+                System.Collections.IList list = (System.Collections.IList) assoc.get(GUARD);
 				if (list == null)
 				{
                     list = new System.Collections.ArrayList();
-                    assoc.put((Object)GUARD, list);
+                    assoc.put(GUARD, list);
 				}
                 // Duplicates are allowed, so a token cached twice needs two clear calls.
                 list.Add(token);
@@ -438,7 +469,7 @@ namespace lornevia.imaging
             Association assoc = connection().getAssociation();
             lock (assoc)
             {
-                System.Collections.IList list = (System.Collections.IList)assoc.get((Object)GUARD);
+                System.Collections.IList list = (System.Collections.IList)assoc.get(GUARD);
                 // This assumes cache ran first on the same association. With no list registered,
                 // it throws NullReferenceException.
                 list.Remove(token);
@@ -446,7 +477,7 @@ namespace lornevia.imaging
                 // cache call creates a new one.
                 if (list.Count == 0)
                 {
-                    assoc.remove((Object)GUARD);
+                    assoc.remove(GUARD);
                 }
             }
         }
