@@ -250,7 +250,7 @@ using Infospace = lornevia.data.model.Infospace ;
       }
 
       [com.ms.vjsharp.cor.JavaFlags(4227077)]
-      public override object MemberwiseClone()
+      public virtual object MemberwiseClone()
       {
         object jObject = base.MemberwiseClone();
         com.ms.vjsharp.lang.ObjectImpl.clone(this);
@@ -299,7 +299,7 @@ using Infospace = lornevia.data.model.Infospace ;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
-        public override object MemberwiseClone()
+        public virtual object MemberwiseClone()
         {
           object Activator_MemberwiseClone_rv = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
@@ -377,7 +377,7 @@ using Infospace = lornevia.data.model.Infospace ;
             bulk().suspend();
           }
           [com.ms.vjsharp.cor.JavaFlags(4227077)]
-          public override object MemberwiseClone()
+          public virtual object MemberwiseClone()
           {
             object Inset_MemberwiseClone_rv = base.MemberwiseClone();
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
@@ -496,7 +496,7 @@ using Infospace = lornevia.data.model.Infospace ;
         }
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
-        public override object MemberwiseClone(){
+        public virtual object MemberwiseClone(){
           object Anonymous_MemberwiseClone_rv = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
           return Anonymous_MemberwiseClone_rv;

@@ -32,7 +32,7 @@ namespace lornevia.xml
 
     [JavaFlags(4227077)]
     [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-    public override object MemberwiseClone()
+    public virtual object MemberwiseClone()
     {
       ObjectImpl.clone((object) this);
       return base.MemberwiseClone();

@@ -92,14 +92,14 @@ namespace lornevia.data.dbs
 
         public virtual AsyncResult exportPatient(string qualification, string path)
         {
-            Schema.Table table = ed.table(ContextBroker.infospace().getDataSetDefinition(Dicom.Patient));
+            Schema.Table table = m_dbsSchema.table(ContextBroker.infospace().getDataSetDefinition(Dicom.Patient));
             AsyncResult ret = new Worker(this, table, qualification, ensure(path));
             return ret;
         }
 
         public virtual AsyncResult exportStudy(string studyInstanceUid, string path)
         {
-            Schema.Table table = ed.table(ContextBroker.infospace().getDataSetDefinition(Dicom.Study));
+            Schema.Table table = m_dbsSchema.table(ContextBroker.infospace().getDataSetDefinition(Dicom.Study));
             // Single quotes are doubled so the UID stays one literal inside the query.
             string query = "dicom:studyInstanceUid='" + quote(studyInstanceUid) + "'";
             AsyncResult ret = new Worker(this, table, query, ensure(path));
@@ -108,7 +108,7 @@ namespace lornevia.data.dbs
 
         public virtual AsyncResult exportSeries(string seriesInstanceUid, string path)
         {
-            Schema.Table table = ed.table(DbsTransfer.dsdSeries);
+            Schema.Table table = m_dbsSchema.table(DbsTransfer.dsdSeries);
             string query = "dicom:seriesInstanceUid='" + quote(seriesInstanceUid) + "'";
             AsyncResult ret = new Worker(this, table, query, ensure(path));
             return ret;
@@ -193,14 +193,14 @@ namespace lornevia.data.dbs
             private readonly File path;
             private string charset;
             public Worker(DbsExporter outer, Record record, File path)
-                : base(outer, new DataCluster(outer.ee), record)
+                : base(outer, new DataCluster(outer.m_dcmSchema), record)
             {
                 charset = "";
                 this.path = path;
             }
 
             public Worker(DbsExporter outer, Schema.Table table, string query, File path)
-                : base(outer, new DataCluster(outer.ee), table, query)
+                : base(outer, new DataCluster(outer.m_dcmSchema), table, query)
             {
                 charset = "";
                 this.path = path;
@@ -371,7 +371,7 @@ namespace lornevia.data.dbs
                 {
                     // Non-verbose mode writes only the key attributes of the data set definition,
                     // skipping character set handling.
-                    int[] keys = outer().ee.getKeys(((DataSet)node).definition());
+                    int[] keys = outer().m_dcmSchema.getKeys(((DataSet)node).definition());
                     for (int index = 0; index < keys.Length; index++)
                     {
                         if (modality == null)

@@ -8,9 +8,9 @@ namespace lornevia.data.dbs
     {
         public class ID : IntEnum
         {
-            public static readonly ID Unspecified;
-            public static readonly ID SomeAudit;
-            public static readonly ID SomeError;
+            public static readonly ID Unspecified = new ID("Unspecified", 0);
+            public static readonly ID SomeAudit = new ID("SomeAudit", 1);
+            public static readonly ID SomeError = new ID("SomeError", 2);
 
             private ID(string name, int value)
                 : base(name, value)
@@ -47,23 +47,23 @@ namespace lornevia.data.dbs
         // AuditActions
         public class AuditActions
         {
-            public static readonly string Start;
-            public static readonly string Exit;
-            public static readonly string Load;
-            public static readonly string Print;
-            public static readonly string ModifyReviewStatus;
-            public static readonly string ModifyProtectedStatus;
-            public static readonly string Registration;
-            public static readonly string SecondaryCapture;
-            public static readonly string PresentationState;
-            public static readonly string ReadWithoutView;
-            public static readonly string DcTransfer;
-            public static readonly string UndeliveredTransfer;
-            public static readonly string Install;
-            public static readonly string Uninstall;
-            public static readonly string Delete;
-            public static readonly string Update;
-            public static readonly string Clean;
+            public static readonly string Start = "Start";
+            public static readonly string Exit = "Exit";
+            public static readonly string Load = "Load";
+            public static readonly string Print = "Print";
+            public static readonly string ModifyReviewStatus = "ModifyReviewStatus";
+            public static readonly string ModifyProtectedStatus = "ModifyProtectedStatus";
+            public static readonly string Registration = "Registration";
+            public static readonly string SecondaryCapture = "SecondaryCapture";
+            public static readonly string PresentationState = "PresentationState";
+            public static readonly string ReadWithoutView = "ReadWithoutView";
+            public static readonly string DcTransfer = "DcTransfer";
+            public static readonly string UndeliveredTransfer = "UndeliveredTransfer";
+            public static readonly string Install = "Install";
+            public static readonly string Uninstall = "Uninstall";
+            public static readonly string Delete = "Delete";
+            public static readonly string Update = "Update";
+            public static readonly string Clean = "Clean";
 
             public AuditActions()
             {
@@ -171,8 +171,8 @@ namespace lornevia.data.dbs
         private string text;
         private ID id;
         private Map extras;
-        private static LocaleResourceManager[] lrm;
-        private static java.lang.Class klass;
-        private static string fileBase;
+        private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
+        private static java.lang.Class klass = java.lang.Class.FromType(typeof(DbsLogMessage));
+        private static string fileBase = klass.getName();
     }
 }

@@ -5,7 +5,6 @@ using com.ms.vjsharp.util;
 using java.io;
 using java.lang;
 using java.util;
-using joedk.jdb;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.toolkit;
@@ -177,6 +176,37 @@ namespace lornevia.data.dbs
 					ObjectImpl.getClass(outer);
 				}
 			}
+			/// <summary>
+			/// Runs the oldest queued job; each queue() posts this task once per job.
+			/// </summary>
+			public virtual void run()
+			{
+				System.Threading.Monitor.Enter(outer.worklist);
+				try
+				{
+					if (outer.worklist.isEmpty())
+					{
+						return;
+					}
+					outer.current = (Runnable) outer.worklist.removeFirst();
+				}
+				finally
+				{
+					System.Threading.Monitor.Exit(outer.worklist);
+				}
+				try
+				{
+					outer.current.run();
+				}
+				catch (System.Exception e)
+				{
+					outer.logger.error(e);
+				}
+				finally
+				{
+					outer.current = null;
+				}
+			}
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")][JavaFlags(0x408005)]
 			public virtual object MemberwiseClone()
 			{
@@ -202,6 +232,30 @@ namespace lornevia.data.dbs
 				if(null == outer)
 				{
 					ObjectImpl.getClass(outer);
+				}
+			}
+			/// <summary>
+			/// The worker thread's loop: sleeps until jobs are posted, then dispatches them; after
+			/// stop() the jobs still waiting are run before the thread ends.
+			/// </summary>
+			public virtual void run()
+			{
+				try
+				{
+					while (outer.running)
+					{
+						outer.snooze();
+						while (outer.dispatch())
+						{
+						}
+					}
+					while (outer.dispatch())
+					{
+					}
+				}
+				catch (InterruptedException e)
+				{
+					outer.logger.debug(e);
 				}
 			}
 			[JavaFlags(0x408005)][JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -8,9 +8,9 @@ using lornevia.util;
 
 public class DbsNavigator : DataSourceNavigator {
 
-    private static int TIMEOUT;
-    private static int BUNCHSZ;
-    private static bool BLOCKUI;
+    private static int TIMEOUT = 30000;
+    private static int BUNCHSZ = 64;
+    private static bool BLOCKUI = false;
 
     // @java.lang.Override
     public  override System.Object MemberwiseClone() {
@@ -133,7 +133,7 @@ public class DbsNavigator : DataSourceNavigator {
     public sealed class DbsInfoset {
 
         public const string prefix = "dicom";
-        public static readonly lornevia.data.model.Infoset instance;
+        public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
         private const string infosetFile = "infoset.xml";
         public static void init() {
         }
@@ -575,7 +575,7 @@ public class DbsNavigator : DataSourceNavigator {
         }
 
         private DataNode replicate(DataNode node) {
-            DataNode copy = copy(node);
+            DataNode copy = this.copy(node);
             DataNode parent = node.getParent();
             if (parent != null) {
                 // The copy's parents are also fresh copies, made recursively up to the root, so

@@ -141,7 +141,7 @@ this.outer=outer;
 this.sink=sink;
 // A DataSource sink is written to non-verbosely; every other sink gets verbose transfers.
 verbose=(!(sink is DataSource));
-DataSetDefinition dsd=outer.ed.definition(table);
+DataSetDefinition dsd=outer.m_dbsSchema.definition(table);
 if (dsd == null)
 throw new java.lang.IllegalArgumentException("unknow IOD mapping for "+table.name);
 for (int i=0; i < 4; i++)
@@ -156,7 +156,7 @@ stage[current].selector=new SelectCommand(table).select(query);
 stage[current].selector.notify(ascendSelector);
 }
 public Worker(DbsReader outer,DataTransformer sink,Record record):this( outer,sink,record.table()) {
-stage[current].retriever=new RetrieveCommand(record.table()).add(outer.ef.hive(record.table())).retrieve(record);
+stage[current].retriever=new RetrieveCommand(record.table()).add(outer.m_columns.hive(record.table())).retrieve(record);
 stage[current].retriever.notify(ascendRetriever);
 }
 private System.Int32 level(DataSetDefinition dsd) {
@@ -180,7 +180,7 @@ __ret=null;
 else if (dsd == DbsReader.dsdSeries)
 {
 modality=(StringAttribute)attributes.get(DbsReader.dadModality);
-mdn=outer.ee.getModalityDefintion("\\"+modality.toDcmString());
+mdn=outer.m_dcmSchema.getModalityDefintion("\\"+modality.toDcmString());
 iod=mdn.getTerminal().getOrigin();
 if (iod == DbsReader.dsdFrame)
 iod=iod.getParent().getOrigin();
@@ -227,7 +227,7 @@ if (worker.stage[worker.current].records.hasNext())
 {
 Record record=(Record)worker.stage[worker.current].records.next();
 worker.stage[worker.current].verbose(true);
-worker.stage[worker.current].retriever=new RetrieveCommand(record.table()).add(worker.outer.ef.hive(record.table())).retrieve(record);
+worker.stage[worker.current].retriever=new RetrieveCommand(record.table()).add(worker.outer.m_columns.hive(record.table())).retrieve(record);
 worker.stage[worker.current].retriever.notify(worker.ascendRetriever);
 }
 else
@@ -294,7 +294,7 @@ if (worker.stage[worker.current].records != null && worker.stage[worker.current]
 {
 Record record=(Record)worker.stage[worker.current].records.next();
 worker.stage[worker.current].verbose(true);
-worker.stage[worker.current].retriever=new RetrieveCommand(record.table()).add(worker.outer.ef.hive(record.table())).retrieve(record);
+worker.stage[worker.current].retriever=new RetrieveCommand(record.table()).add(worker.outer.m_columns.hive(record.table())).retrieve(record);
 worker.stage[worker.current].retriever.notify(worker.descendRetriever);
 }
 else {
@@ -377,16 +377,16 @@ public WorkerTransferor(DbsReader.Worker worker) {
 this.worker=worker;
 }
 public override DcmSchema dcmSchema() {
-lornevia.data.dicom.DcmSchema __ret = (DcmSchema)worker.outer.ee;return __ret;
+lornevia.data.dicom.DcmSchema __ret = (DcmSchema)worker.outer.m_dcmSchema;return __ret;
 }
 public override Schema dbsSchema() {
-lornevia.toolkit.database.Schema __ret = (Schema)worker.outer.ed;return __ret;
+lornevia.toolkit.database.Schema __ret = (Schema)worker.outer.m_dbsSchema;return __ret;
 }
 public override DataTransformer sink() {
 lornevia.data.DataTransformer __ret = (DataTransformer)worker.sink;return __ret;
 }
 public override DbsTransfer.ColumnSet columns() {
-lornevia.data.dbs.DbsTransfer.ColumnSet __ret = (DbsTransfer.ColumnSet)worker.outer.ef;return __ret;
+lornevia.data.dbs.DbsTransfer.ColumnSet __ret = (DbsTransfer.ColumnSet)worker.outer.m_columns;return __ret;
 }
 /// <summary>
 /// Always true for every attribute.

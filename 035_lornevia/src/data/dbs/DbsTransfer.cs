@@ -55,6 +55,39 @@ namespace lornevia.data.dbs
         /** Dataset definition for frame info. */
         public static readonly DataSetDefinition dsdFrame;
 
+        static DbsTransfer()
+        {
+            Infospace space = ContextBroker.infospace();
+            dadModality = space.getAttributeDefinition(0x00080060);
+            dadSopClass = space.getAttributeDefinition(0x00080016);
+            dadSopInstance = space.getAttributeDefinition(0x00080018);
+            dadNumberOfFrames = space.getAttributeDefinition(0x00280008);
+            dadCharacterSet = space.getAttributeDefinition(0x00080005);
+            dsdSeries = space.getDataSetDefinition(Dicom.Series);
+            dsdImage = space.getDataSetDefinition(Dicom.Image);
+            dsdFrame = space.getDataSetDefinition(Dicom.Frame);
+
+            // Level 0 holds the SOP instances, level 3 the patients; the series level has no fixed
+            // child, its instance table follows from the modality.
+            DataSetDefinition dsdPatient = space.getDataSetDefinition(Dicom.Patient);
+            DataSetDefinition dsdStudy = space.getDataSetDefinition(Dicom.Study);
+            iod2level = new java.util.HashMap();
+            iod2level.put(dsdPatient, new java.lang.Integer(3));
+            iod2level.put(dsdStudy, new java.lang.Integer(2));
+            iod2level.put(dsdSeries, new java.lang.Integer(1));
+            string[] instances = { Dicom.Image, Dicom.PresentationState, Dicom.Document, Dicom.Waveform };
+            for (int i = 0; i < instances.Length; i++)
+            {
+                DataSetDefinition dsd = space.getDataSetDefinition(instances[i]);
+                if (dsd != null)
+                    iod2level.put(dsd, new java.lang.Integer(0));
+            }
+            iod2child = new java.util.HashMap();
+            iod2child.put(dsdPatient, dsdStudy);
+            iod2child.put(dsdStudy, dsdSeries);
+            iod2child.put(dsdSeries, dsdImage);
+        }
+
         /** Database schema to handle interaction with SQL database. */
         public readonly Schema m_dbsSchema;
 
@@ -478,6 +511,86 @@ namespace lornevia.data.dbs
 
             /** @return "expand" option value of the transferor. */
             abstract public bool expand();
+
+            /**
+             * Send the records of one SOP instance, one per level (0 = instance, 3 = patient),
+             * to the sink as one dataset. An instance kept as a P10 file in a volume is read from
+             * that file when expanding, with the database values merged in by the sink relay.
+             * @param stages records of the instance and its parents.
+             * @param verbose true to log a warning when the transfer fails.
+             */
+            public virtual void transfer(Stage[] stages, bool verbose)
+            {
+                java.util.Map leaf = stages[0].data();
+                String sopInstance = stringOf((DataAttribute)leaf.get(dadSopInstance));
+                try
+                {
+                    String file = p10file(leaf);
+                    if (file != null && expand())
+                    {
+                        new DcmReader().read(new SinkRelay(this, sopInstance, stages), file);
+                        return;
+                    }
+
+                    DataTransformer outer = sink();
+                    String type = stringOf((DataAttribute)leaf.get(dadSopClass));
+                    if (type == null && stages.Length > 1)
+                    {
+                        String modality = stringOf((DataAttribute)stages[1].data().get(dadModality));
+                        type = (modality == null) ? null : "\\" + modality;
+                    }
+                    outer.beginDataset(type);
+                    // Parents first, so each level's values precede those of its children.
+                    for (int i = stages.Length - 1; i >= 0; i--)
+                    {
+                        if (stages[i] == null || stages[i].table() == null)
+                            continue;
+                        for (java.util.Iterator e = stages[i].data().values().iterator(); e.hasNext(); )
+                        {
+                            DataAttribute da = (DataAttribute)e.next();
+                            if (da == null || da.isDBNull())
+                                continue;
+                            // Values of other infosets (storage bookkeeping) reach the sink only
+                            // when the closure does not take them aside.
+                            if ((object)((DataEntity)da).infoset() == (object)dcmSchema().getInfoset() || !skip(da))
+                                outer.addAttribute(da.tag(), da);
+                        }
+                    }
+                    complete(sopInstance, 0);
+                    outer.endDataset();
+                }
+                catch (java.lang.Exception e)
+                {
+                    if (verbose)
+                        lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(DbsTransfer))).warn("transfer of " + sopInstance + " failed: " + e);
+                    complete(e);
+                }
+            }
+
+            /** @return path of the P10 file kept for an instance record, or null. */
+            private String p10file(java.util.Map leaf)
+            {
+                DataAttribute volume = (DataAttribute)leaf.get(columns().dadVolumeId);
+                DataAttribute fileId = (DataAttribute)leaf.get(columns().dadFileId);
+                String id = stringOf(fileId);
+                if (id == null)
+                    return null;
+                String root = dbsSchema().getVolumePath(stringOf(volume));
+                if (root == null)
+                {
+                    // Volumes out of reach of this host are found below the shared folder.
+                    String shared = lornevia.util.Preference.getString(java.lang.Class.FromType(typeof(DbsTransfer)), SHARED_FOLDER_PREFERENCE, SHARED_FOLDER_DEFAULT);
+                    if (shared == null || shared.Length == 0)
+                        return null;
+                    root = shared + "/" + P10FILES_PREFIX;
+                }
+                return root + "/" + id;
+            }
+
+            private static String stringOf(DataAttribute da)
+            {
+                return (da == null || da.size() == 0 || da.getAt(0) == null) ? null : da.getAt(0).ToString();
+            }
 
             /** Shorthand. Look up Attribute definition from a tag. */
             private AttributeDefinition definition(int tag)

@@ -277,7 +277,7 @@ namespace lornevia.data.dbs
 
         private AttributeDefinition getAttributeDefinition(int tag)
         {
-            return this.ee.getInfoset().getAttributeDefinition(tag);
+            return this.m_dcmSchema.getInfoset().getAttributeDefinition(tag);
         }
 
         private DataAttribute getAttribute(AttributeDefinition dad, object value)
@@ -471,8 +471,8 @@ namespace lornevia.data.dbs
             {
                 if (this.frames == null)
                 {
-                    this.frames = new FrameVector((IntAttribute)this.parent.infospace.createDataAttribute(this.parent.ef.dadPixelBytes),
-                                                  (IntAttribute)this.parent.infospace.createDataAttribute(this.parent.ef.dadOffsetVector));
+                    this.frames = new FrameVector((IntAttribute)this.parent.infospace.createDataAttribute(this.parent.m_columns.dadPixelBytes),
+                                                  (IntAttribute)this.parent.infospace.createDataAttribute(this.parent.m_columns.dadOffsetVector));
                 }
                 this.frames.add(bulk);
             }
@@ -504,7 +504,7 @@ namespace lornevia.data.dbs
                         BulkAttribute bulks = (BulkAttribute)this.parent.infospace.createDataAttribute(0x7fe00010);
                         bulks.set(0, (Bulk)this.frames);
                         this.storeSet[0].set(bulks);
-                        StringAttribute ts = (StringAttribute)this.parent.infospace.createDataAttribute(this.parent.ef.dadTransferSyntax);
+                        StringAttribute ts = (StringAttribute)this.parent.infospace.createDataAttribute(this.parent.m_columns.dadTransferSyntax);
                         ts.set(0, this.frames.getTransferSyntax());
                         this.storeSet[0].set(ts);
                     }

@@ -265,7 +265,7 @@ namespace lornevia.data.dicom
 			
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[JavaFlags(4227077)]
-			public override System.Object MemberwiseClone()
+			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
 				System.Object obj = base.MemberwiseClone();

@@ -95,7 +95,7 @@ namespace lornevia.data.dicom {
             return this.assocInd;
         }
 
-        public override object MemberwiseClone() {
+        public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
@@ -252,7 +252,7 @@ namespace lornevia.data.dicom {
                 }
             }
 
-            public override object MemberwiseClone() {
+            public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }

@@ -78,7 +78,7 @@ namespace lornevia.services.utility
             return result;
         }
 
-        public override object MemberwiseClone()
+        public virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
             return base.MemberwiseClone();

@@ -74,7 +74,7 @@ namespace lornevia.toolkit.database
         {
         }
 
-        public override object MemberwiseClone()
+        public virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
             return base.MemberwiseClone();

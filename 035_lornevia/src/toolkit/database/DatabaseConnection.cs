@@ -540,7 +540,7 @@ namespace lornevia.toolkit.database
 					private const int FILESYS_INVALID_FTYPE = 2;
 					private const int FILESYS_CANNOT_READ = 3;
 					private const int FILESYS_CANNOT_WRITE = 4;
-					private static Vector ordinals = new Vector(5);
+					private static java.util.Vector ordinals = new java.util.Vector(5);
 					public static readonly CheckDirReply.Status Okay = new Status("OK", FILESYS_OK);
 					public static readonly CheckDirReply.Status CannotAccess = new Status("CANNOT_ACCESS", FILESYS_CANNOT_ACCESS);
 					public static readonly CheckDirReply.Status InvalidType = new Status("INVALID_FTYPE", FILESYS_INVALID_FTYPE);

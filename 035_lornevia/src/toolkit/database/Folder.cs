@@ -76,7 +76,7 @@ namespace lornevia.toolkit.database
 			/// Declared before Static and Dynamic so the vector exists when their static
 			/// initialisers run; moving it below them would leave it null at registration.
 			/// </summary>
-			private static Vector ordinals = new Vector();
+			private static java.util.Vector ordinals = new java.util.Vector();
 			public static readonly Type Static = new Type("Static", DBF_STATIC);
 			public static readonly Type Dynamic = new Type("Dynamic", DBF_DYNAMIC);
 			
@@ -553,7 +553,7 @@ namespace lornevia.toolkit.database
 				/// Must stay above the Cause instances for the same initialisation-order reason as
 				/// in Type.
 				/// </summary>
-				private static Vector ordinals = new Vector();
+				private static java.util.Vector ordinals = new java.util.Vector();
 				public static readonly Cause Added = new Cause("Added", DBF_ADDED);
 				public static readonly Cause Removed = new Cause("Removed", DBF_REMOVED);
 				public static readonly Cause Unchanged = new Cause("Unchanged", DBF_UNCHANGED);

@@ -253,7 +253,7 @@ namespace lornevia.toolkit.database
          /// Ordinals are registered in declaration order, so each status sits at the index equal to
          /// its value; lookup depends on this order.
          /// </summary>
-         private static Vector ordinals = new Vector();
+         private static java.util.Vector ordinals = new java.util.Vector();
          public static readonly Status Committed = new Status("Committed", TRANSACTION_COMMITTED);
          public static readonly Status Aborted = new Status("Aborted", TRANSACTION_ABORTED);
          public static readonly Status ServerError = new Status("ServerError", TRANSACTION_SERVER);
