@@ -10,6 +10,7 @@ using java.util;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.model;
+using lornevia.data.dicom;
 using lornevia.toolkit;
 using lornevia.toolkit.database;
 using lornevia.util;
@@ -141,6 +142,76 @@ namespace lornevia.data.dbs
 					ObjectImpl.getClass(monitor);
 				}
 			}
+			/// <summary>
+			/// Deletes the studies the policy selects, in the policy's order, until the volumes
+			/// fall below the low watermark. Locked studies and studies loaded within the policy's
+			/// last days are kept; each deletion is confirmed by the policy and audited.
+			/// </summary>
+			public virtual void run()
+			{
+				try
+				{
+					long low = monitor.policy.getLowWatermark();
+					long total = monitor.calcAllVolumesSize();
+					if (total <= low)
+					{
+						return;
+					}
+					DataCluster cluster = new DataCluster(new DcmSchema(monitor.infospace.getInfosetByPrefix("dicom")));
+					DbsNavigator navy = new DbsNavigator(cluster, new LoggingErrorHandler(monitor), monitor.connection);
+					java.util.List selection = navy.select(monitor.policy.getXpathForDeletion());
+					ArrayList studies = (selection == null) ? new ArrayList() : new ArrayList(selection);
+					Collections.sort(studies, new StudyComparator(monitor));
+					long now = monitor.getSystemCurrentTime() - startTime;
+					long keep = monitor.policy.getLastDays() * 86400L;
+					for (Iterator i = studies.iterator(); i.hasNext() && total > low; )
+					{
+						DataNode study = (DataNode) ((DbsNavigator) i.next()).dataEntity();
+						string uid = study.getStringAt(0x0020000D, 0, null);
+						if (uid == null)
+						{
+							continue;
+						}
+						SelectCommand.Result rs = new SelectCommand(monitor.studyTable).select("dicom:studyInstanceUid='" + uid.Replace("'", "''") + "'");
+						monitor.sync(rs);
+						if (!(rs.state() is Iterator) || !((Iterator) rs.state()).hasNext())
+						{
+							continue;
+						}
+						Record record = (Record) ((Iterator) rs.state()).next();
+						RetrieveCommand.Result values = new RetrieveCommand(monitor.studyTable).add(monitor.dadSid).add(monitor.dadPid).add(monitor.dadLocked).add(studyLoadTime).retrieve(record);
+						monitor.sync(values);
+						DataAttribute locked = values.get(monitor.dadLocked);
+						if (locked != null && locked.size() > 0 && !"0".Equals(locked.getAt(0).ToString()))
+						{
+							continue;
+						}
+						DataAttribute loaded = values.get(monitor.infospace.getAttributeDefinition(studyLoadTime));
+						if (keep > 0 && loaded != null && loaded.size() > 0 && now - Long.parseLong(loaded.getAt(0).ToString()) < keep)
+						{
+							continue;
+						}
+						if (!monitor.policy.confirmDeletion(study))
+						{
+							continue;
+						}
+						monitor.deleteStudy(record, values.get(monitor.dadSid), values.get(monitor.dadPid));
+						monitor.logger.info(new DbsLogMessage("DbsMonitor", DbsLogMessage.ID.SomeAudit, new string[]{"#Action", DbsLogMessage.AuditActions.Delete, "#PatientName", study.getParent() == null ? null : study.getParent().getStringAt(0x00100010, 0, null), "#StudyUid", uid}));
+						total = monitor.calcAllVolumesSize();
+					}
+				}
+				catch (System.Exception e)
+				{
+					monitor.logger.error(e);
+				}
+				finally
+				{
+					lock (monitor)
+					{
+						monitor.running = false;
+					}
+				}
+			}
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")][JavaFlags(0x408005)]
 			public virtual object MemberwiseClone()
 			{
@@ -209,7 +280,7 @@ namespace lornevia.data.dbs
 		[JavaFlags(0x0)]
 		public Schema.Table p10VolumeInfoTable;
 		private DbsMonitor.Policy policy;
-		private static readonly long startTime;
+		private static readonly long startTime = getSystemStartTime();
 		private const int studyLoadTime = 6627456;
 		private static LocaleResourceManager[] lrm = {null};
 		private static Class klass = Class.FromType(typeof (DbsMonitor));
@@ -343,6 +414,77 @@ namespace lornevia.data.dbs
 				started = true;
 			}
 			return started;
+		}
+
+		/// <summary>
+		/// Removes a study's instances (with their files), its series and the study; the patient
+		/// goes too when no other study refers to it. All in one update transaction.
+		/// </summary>
+		private void deleteStudy(Record study, DataAttribute sid, DataAttribute pid)
+		{
+			Transaction transaction = connection.beginTransaction(Transaction.Type.UPDATE);
+			try
+			{
+				SelectCommand.Result series = new SelectCommand(studyTable).selectChildren(sid, seriesTable);
+				sync(series);
+				for (Iterator s = (Iterator) series.state(); s.hasNext(); )
+				{
+					Record seriesRecord = (Record) s.next();
+					RetrieveCommand.Result seriesValues = new RetrieveCommand(seriesTable).add(dadSeriesid).retrieve(seriesRecord);
+					sync(seriesValues);
+					DataAttribute serid = seriesValues.get(dadSeriesid);
+					if (serid != null && serid.size() > 0)
+					{
+						IntAttribute imgSerid = (IntAttribute) infospace.createDataAttribute(dadImgSeriesid);
+						imgSerid.add(((IntAttribute) serid).get(0));
+						SelectCommand.Result sops = selectSop(imgSerid);
+						if (sops != null)
+						{
+							for (Iterator i = (Iterator) sops.state(); i.hasNext(); )
+							{
+								Record sop = (Record) i.next();
+								RetrieveCommand.Result files = new RetrieveCommand(sops.table).add(dadFileid).add(dadVolumeid).retrieve(sop);
+								sync(files);
+								DataAttribute fileId = files.get(dadFileid);
+								DataAttribute volumeId = files.get(dadVolumeid);
+								if (fileId != null && fileId.size() > 0 && volumeId != null && volumeId.size() > 0)
+								{
+									File directory = (File) volumes.get(volumeId.getAt(0).ToString());
+									if (directory != null)
+									{
+										new File(directory, fileId.getAt(0).ToString()).delete();
+									}
+								}
+								sop.delete();
+							}
+						}
+					}
+					seriesRecord.delete();
+				}
+				study.delete();
+				if (pid != null && pid.size() > 0)
+				{
+					SelectCommand.Result others = new SelectCommand(studyTable).select(pid);
+					sync(others);
+					if (!((Iterator) others.state()).hasNext())
+					{
+						IntAttribute patPid = (IntAttribute) infospace.createDataAttribute(dadPatPid);
+						patPid.add(((IntAttribute) pid).get(0));
+						SelectCommand.Result patients = new SelectCommand(patientTable).select(patPid);
+						sync(patients);
+						for (Iterator p = (Iterator) patients.state(); p.hasNext(); )
+						{
+							((Record) p.next()).delete();
+						}
+					}
+				}
+				transaction.commit();
+			}
+			catch (System.Exception e)
+			{
+				transaction.abort();
+				throw e;
+			}
 		}
 
 		/// <summary>

@@ -40,6 +40,10 @@ namespace lornevia.data.dbs
         /// </summary>
         private int seqtag;
         private bool overrideFlag;
+        /// <summary>
+        /// The worker of the dataset being written.
+        /// </summary>
+        private Worker job;
 
         public DbsWriter(lornevia.toolkit.database.DatabaseConnection connection)
             : this(connection, null)
@@ -65,9 +69,80 @@ namespace lornevia.data.dbs
             return res;
         }
 
+        /// <summary>
+        /// Adds a file to the batch; the first file of a batch opens its update transaction.
+        /// </summary>
+        public virtual void writeDataSet(string file)
+        {
+            if (this.update == 0)
+            {
+                this.beginUpdate();
+            }
+            this.write(file);
+        }
+
+        /// <summary>
+        /// Commits the batch written with writeDataSet; the listeners are told once, with the
+        /// transaction as the result, when the database has ended it.
+        /// </summary>
+        public virtual void execute()
+        {
+            if (this.update == 0)
+            {
+                return;
+            }
+            Transaction transaction = this.updateTransaction;
+            this.endUpdate();
+            transaction.notify(new BatchListener(this));
+        }
+
+        private class BatchListener : AsyncResult.Listener
+        {
+            private readonly DbsWriter writer;
+
+            internal BatchListener(DbsWriter writer)
+            {
+                this.writer = writer;
+            }
+
+            public virtual void completed(AsyncResult result)
+            {
+                if (this.writer.multicaster != null)
+                {
+                    this.writer.multicaster.completed(this.writer, result);
+                }
+            }
+        }
+
         public virtual void @override(bool @override)
         {
             this.overrideFlag = @override;
+        }
+
+        /// <summary>
+        /// Starts a dataset of the given SOP class (or "\\" and a modality); its modality decides the
+        /// tables the values go to.
+        /// </summary>
+        public virtual void beginDataset(string type)
+        {
+            if (this.current != null)
+            {
+                throw new java.lang.IllegalStateException();
+            }
+            ModalityDefinition modality = this.m_dcmSchema.getModalityDefintion(type);
+            if (modality == null)
+            {
+                throw new java.lang.IllegalArgumentException("unknown IOD " + type);
+            }
+            if (this.job == null)
+            {
+                this.job = new Worker(this, modality);
+            }
+            else
+            {
+                this.job.modality(modality);
+            }
+            this.current = new DataSet(modality.getTerminal());
         }
 
         public virtual bool @override()
@@ -531,6 +606,60 @@ namespace lornevia.data.dbs
                 return false;
             }
 
+            /// <summary>
+            /// Stores the levels one after another, patient first: each stored record's id becomes
+            /// the foreign key of the level below. Ends with the SOP references, or with the
+            /// exception that stopped it.
+            /// </summary>
+            public virtual void completed(AsyncResult r)
+            {
+                try
+                {
+                    if (r != null)
+                    {
+                        object outcome = r.state();
+                        if (!(outcome is IntAttribute))
+                        {
+                            this.finish((outcome is java.lang.Exception) ? outcome : new java.lang.IllegalStateException("store failed: " + outcome));
+                            return;
+                        }
+                        int stored = 4 - this.phase;
+                        if (stored > 0)
+                        {
+                            StoreCommand child = this.storeSet[stored - 1];
+                            Schema.Relation relation = child.table.relation(this.storeSet[stored].table);
+                            if (relation != null && relation.foreign != null)
+                            {
+                                IntAttribute fkey = (IntAttribute)this.parent.infospace.createDataAttribute(relation.foreign.definition);
+                                fkey.add(((IntAttribute)outcome).get(0));
+                                child.set(fkey);
+                            }
+                        }
+                    }
+                    if (this.phase == 4)
+                    {
+                        this.finish(Collections.unmodifiableList(this.soprefs));
+                        return;
+                    }
+                    this.phase++;
+                    StoreCommand command = this.storeSet[4 - this.phase];
+                    command.@override(this.parent.@override());
+                    this.result = command.store(null);
+                    this.result.notify(this);
+                }
+                catch (java.lang.Exception e)
+                {
+                    this.finish(e);
+                }
+            }
+
+            protected virtual void finish(object state)
+            {
+                this.stateValue = state;
+                this.parent.jobs.remove(this);
+                this.complete();
+            }
+
             public override object state()
             {
                 // The state stays hidden until the job has completed.
@@ -604,6 +733,87 @@ namespace lornevia.data.dbs
             public override int frameCount()
             {
                 return this.bulks == null ? 0 : this.bulks.size();
+            }
+
+            /// <summary>
+            /// The instance goes as a P10 file into the open volume (a copy of the file read, or
+            /// the cached values and bulks written anew); the image record keeps the volume and
+            /// file ids instead of the pixel data.
+            /// </summary>
+            public override bool submit()
+            {
+                IntAttribute num = (IntAttribute)this.storeSet[0].get(0x280008);
+                int frames = ((num == null) || (((DataAttribute)num).size() == 0)) ? this.frameCount() : num.get(0);
+                if (frames != this.frameCount())
+                {
+                    return false;
+                }
+                if (this.parent.multicaster != null)
+                {
+                    this.parent.multicaster.completing(parent, this);
+                }
+                this.parent.jobs.add(this);
+                try
+                {
+                    Schema schema = this.parent.dbsSchema();
+                    string volume = schema.getOpenVolumeId();
+                    if (volume == null)
+                    {
+                        throw new java.lang.IllegalStateException("no open volume");
+                    }
+                    string dir = schema.getVolumePath(volume);
+                    string path = this.createFileName(dir, (this.sopInstance == null) ? "instance" : this.sopInstance);
+                    if (this.file != null)
+                    {
+                        global::System.IO.File.Copy(this.file, path);
+                    }
+                    else
+                    {
+                        DcmIO io = this.parent.allocDcmIO(path);
+                        DcmWriter writer = new DcmWriter(io);
+                        writer.beginUpdate();
+                        writer.beginDataset(this.sopClass);
+                        for (int i = 0; i < this.cache.size(); i++)
+                        {
+                            DataAttribute da = (DataAttribute)this.cache.get(i);
+                            writer.addAttribute(da.tag(), da);
+                        }
+                        if (this.bulks != null)
+                        {
+                            writer.addAttribute(this.pixelDataTag, (Bulk[])this.bulks.toArray(new Bulk[this.bulks.size()]));
+                        }
+                        writer.endDataset();
+                        writer.endUpdate();
+                        this.parent.commitDcmIO(io);
+                    }
+                    StringAttribute volumeId = (StringAttribute)this.parent.infospace.createDataAttribute(this.parent.m_columns.dadVolumeId);
+                    volumeId.add(volume);
+                    this.storeSet[0].set(volumeId);
+                    StringAttribute fileId = (StringAttribute)this.parent.infospace.createDataAttribute(this.parent.m_columns.dadFileId);
+                    fileId.add(new File(path).getName());
+                    this.storeSet[0].set(fileId);
+                }
+                catch (java.lang.Exception e)
+                {
+                    this.finish(e);
+                    return true;
+                }
+                if (this.sopInstance != null)
+                {
+                    if (frames <= 1)
+                    {
+                        this.soprefs.add(new SopReference(this.sopInstance, 0));
+                    }
+                    else
+                    {
+                        for (int i = 0; i < frames; i++)
+                        {
+                            this.soprefs.add(new SopReference(this.sopInstance, i + 1));
+                        }
+                    }
+                }
+                this.completed(null);
+                return true;
             }
 
             public virtual string createFileName(string dir, string @base)
