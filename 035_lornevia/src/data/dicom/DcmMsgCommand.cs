@@ -285,7 +285,7 @@ namespace lornevia.data.dicom
 		/// <summary>Sets the message status to error and invokes confirm to
 		/// complete the message
 		/// </summary>
-		public override void  fail(java.lang.Exception ex)
+		public virtual void  fail(java.lang.Exception ex)
 		{
 			// The exception is stored before confirm so it is already set when completion is
 			// reported.
@@ -377,7 +377,7 @@ namespace lornevia.data.dicom
 			return isWarning;
 		}
 		
-		public override void  onPrimitive(int prim)
+		public virtual void  onPrimitive(int prim)
 		{
 			// ABORT_IND is the expected abort. Any other primitive arriving here is also recorded
 			// as an exception. Both cases abort the association and fail the command.
@@ -387,7 +387,7 @@ namespace lornevia.data.dicom
 			confirm(STATUS_FAILED, "Association aborted on " + this);
 		}
 		
-		public override void  setPeer(long peer)
+		public virtual void  setPeer(long peer)
 		{
 			this.peer = peer;
 			// The handle is stored before the primitive is sent because later transport events use
@@ -395,20 +395,20 @@ namespace lornevia.data.dicom
 			DcmDicomTk.msgSendAssocPrimitive(peer, type);
 		}
 		
-		public override void  onRead()
+		public virtual void  onRead()
 		{
 			DcmDicomTk.msgTransportEvent(peer, DcmDicomTk.TCONN_READABLE);
 		}
 		
-		public override void  onWrite()
+		public virtual void  onWrite()
 		{
 			DcmDicomTk.msgTransportEvent(peer, DcmDicomTk.TCONN_WRITEABLE);
 		}
-		public override void  onIdle()
+		public virtual void  onIdle()
 		{
 		}
 		
-		public override bool isActive()
+		public virtual bool isActive()
 		{
 			return (!isCompleted());
 		}

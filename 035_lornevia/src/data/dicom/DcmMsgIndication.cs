@@ -65,7 +65,7 @@ namespace lornevia.data.dicom {
 	    this.postDataNotify();
 	    this.processIndication();
 	}
-	public override void setPeer(long peer) {
+	public virtual void setPeer(long peer) {
 	    this.peer = peer;
 	    if (this.messageListener != null) {
 		this.messageListener.incomingMessage(this);
@@ -159,7 +159,7 @@ namespace lornevia.data.dicom {
 	    IndicationInfo _retval = this.indicationInfo;
 	    return _retval;
 	}
-	public override void onRead() {
+	public virtual void onRead() {
 	    // If the indication has not completed and there is no reader or it has finished,
 	    // readability is handed back to the transport. Otherwise the pending reader consumes the
 	    // bytes, and this assumes a reader exists whenever the first test fails.
@@ -169,7 +169,7 @@ namespace lornevia.data.dicom {
 	    }
 	    this.reader.read();
 	}
-	public override void onWrite() {
+	public virtual void onWrite() {
 	    if (this.isCompleted()) {
 		return ;
 	    }
@@ -207,7 +207,7 @@ namespace lornevia.data.dicom {
 	    Result _retval = next;
 	    return _retval;
 	}
-	public override void onPrimitive(int primitive) {
+	public virtual void onPrimitive(int primitive) {
 	    // Primitive 56 ends the indication as aborted. Any other primitive is only logged and
 	    // leaves the state unchanged.
 	    if (primitive == 56) {
@@ -221,7 +221,7 @@ namespace lornevia.data.dicom {
 	/// onIdle only starts writing when a result is waiting, so an empty queue never raises a
 	/// writable event from here.
 	/// </summary>
-	public override void onIdle() {
+	public virtual void onIdle() {
 	    if (this.currentResult == null) {
 		this.currentResult = this.getNextResult();
 	    }
@@ -255,7 +255,7 @@ namespace lornevia.data.dicom {
 	/// A failure stops further reading, records the exception so that state() reports it, aborts
 	/// the whole association and completes.
 	/// </summary>
-	public override void fail(java.lang.Exception ex) {
+	public virtual void fail(java.lang.Exception ex) {
 	    this.abortRead = true;
 	    this.exception = ex;
 	    ex.printStackTrace();
@@ -263,7 +263,7 @@ namespace lornevia.data.dicom {
 	    this.assoc.abort();
 	    this.complete();
 	}
-	public override bool isActive() {
+	public virtual bool isActive() {
 	    bool _retval = (this.isCompleted() ^ true) == true;
 	    return _retval;
 	}

@@ -31,7 +31,7 @@ namespace lornevia.data.dicom
 			/**
 			 * Individual relays are stored here against the AETitle of the DcmListener.
 			 */
-			private static Hashtable relays;
+			private static Hashtable relays = new Hashtable ();
 
 			/** The DcmListener that this object relays attachments to. */
 			private DcmListener listener;
