@@ -184,6 +184,23 @@ namespace lornevia.data.dicom
             }
         }
 		
+		/// <summary>
+		/// Reads the status of the response that came in, and whether a dataset follows it
+		/// (dataToReceive); the error comment, if any, goes to the result.
+		/// </summary>
+		[JavaFlags(0x4)]
+		public virtual int getConfirmationStatus()
+		{
+			DcmDicomTk.ReturnParam status = new DcmDicomTk.ReturnParam();
+			dataToReceive = DcmDicomTk.msgGetResponseInfo(peer, status);
+			if (msgResult == null)
+				msgResult = new DataSet(lornevia.core.ContextBroker.infospace().getDataSetDefinition(getDataSetName()));
+			System.String comment = DcmDicomTk.msgGetCommandElementString(peer, DCMDELEM_ERROR_COMMENT);
+			if (comment != null && comment.Length > 0)
+				msgResult.set(DcmDicomTk.TAG_ERROR_COMMENT, comment);
+			return status.getIntValue();
+		}
+		
 		/// <summary>sets up any pending cancel operation </summary>
 		private bool isCancelling()
 		{

@@ -84,6 +84,24 @@ namespace lornevia.data.dicom {
 		this.reader.notify(new ReadCompletedListener(this));
 	    }
 	}
+	/// <summary>
+	/// The indication data has been read (or the read was skipped): the data sink's update ends,
+	/// and the indication is processed unless an error response already ended it.
+	/// </summary>
+	public virtual void readCompleted() {
+	    if (this.dataSink != null) {
+		this.dataSink.endUpdate();
+	    }
+	    if (this.abortRead) {
+		return ;
+	    }
+	    Object state = (this.reader == null) ? null : this.reader.state();
+	    if (state is java.lang.Exception) {
+		this.fail((java.lang.Exception) state);
+		return ;
+	    }
+	    this.notifyAndProcess();
+	}
 	public virtual DcmReader.DcmReaderStatus readIndicationData() {
 	    DcmReader dcmReader = new DcmReader();
 	    dcmReader.setDicomContext(this.assoc.getDicomContext());

@@ -85,6 +85,40 @@ namespace lornevia.data.dicom
 			}
 		}
 
+		/// <summary>
+		/// Queues the commands on the association, which requests the association first when it
+		/// has not been requested yet; every command and every partial result reports to this
+		/// operation.
+		/// </summary>
+		private void  activate()
+		{
+			try
+			{
+				InnerListener listener = new InnerListener(this);
+				DcmAssocCmd ac = assoc.getAssocCommand();
+				if (ac == null)
+				{
+					throw new java.lang.IllegalStateException("The association has no request");
+				}
+				ac.notify(listener);
+				for (int i = 0; i < commands.size(); i++)
+				{
+					DcmMsgCommand cmd = (DcmMsgCommand) commands.get(i);
+					cmd.notify(listener);
+					ac.addCommand(cmd);
+				}
+				if (ac.association == null)
+				{
+					ac.send(assoc);
+				}
+			}
+			catch (System.Exception e)
+			{
+				operationException = e;
+				complete();
+			}
+		}
+
 		public virtual void  setProgressListener(AsyncResult.Listener listener)
 		{
 			lock(this)
@@ -233,6 +267,54 @@ namespace lornevia.data.dicom
 			public InnerListener(DcmOperationResult enclosingInstance)
 			{
 				this.enclosingInstance = enclosingInstance;
+			}
+
+			/// <summary>
+			/// Collects a command's result (or partial result) and passes it to the progress
+			/// listener; a failed association request counts as a result too. The operation
+			/// completes, releasing the association when asked, once all its commands are done.
+			/// </summary>
+			public virtual void  completed(AsyncResult result)
+			{
+				DcmOperationResult op = enclosingInstance;
+				bool done = false;
+				AsyncResult.Listener progress;
+				lock(mutex)
+				{
+					if (op.isCompleted())
+						return ;
+					if (result is DcmAssocCmd)
+					{
+						if (((DcmAssocCmd) result).succeded())
+							return ;
+						op.results.add(result);
+					}
+					else
+					{
+						op.results.add(result);
+					}
+					if (op.commands != null)
+					{
+						done = true;
+						for (int i = 0; i < op.commands.size(); i++)
+						{
+							if (!((AsyncResult) op.commands.get(i)).isCompleted())
+							{
+								done = false;
+								break;
+							}
+						}
+					}
+					progress = op.progressListener;
+				}
+				if (progress != null && !(result is DcmAssocCmd))
+					progress.completed(result);
+				if (done)
+				{
+					if (op.releaseOnCompletion && op.assoc != null)
+						op.assoc.release();
+					op.complete();
+				}
 			}
 		}
 

@@ -196,6 +196,74 @@ namespace lornevia.data.dicom
 			{
 				__DcmQuery__this = enclosing;
 			}
+			
+			/// <summary>
+			/// Runs the query from the top level down, then the per-series image counts; the query
+			/// completes once every result found has been handed to the cluster.
+			/// </summary>
+			public override void  run()
+			{
+				DcmQuery q = __DcmQuery__this;
+				try
+				{
+					// The study root model is used when the service offers it and the patient
+					// root model is not forced.
+					q.useStudyRootModel = false;
+					if (!q.forcePatientRootModel)
+					{
+						DicomContext.ServiceInfo service = q.ctx.getMessagingService("QueryRetrieveSCU");
+						java.util.Iterator it = (service == null) ? null : service.getPresContexts().iterator();
+						while (it != null && it.hasNext())
+						{
+							DicomContext.ServiceInfo.PresentationContext pc = (DicomContext.ServiceInfo.PresentationContext) it.next();
+							if (pc.abstractSyntax.Equals(DcmQueryRetrieveSCU.SOPCLASS_STUDY_ROOT_FIND))
+							{
+								q.useStudyRootModel = true;
+								break;
+							}
+						}
+					}
+					job = q.useStudyRootModel ? new StudyRootQueryJob(q) : new QueryJob(q);
+					job.execute();
+					for (int i = 0; i < q.instanceJobs.size() && !q.cancelled && q.exception == null; i++)
+					{
+						InstanceQueryJob count = (InstanceQueryJob) q.instanceJobs.get(i);
+						count.execute();
+						q.advanceProgress(count.series);
+					}
+					java.util.ArrayList pending;
+					lock(q.transferQueue)
+					{
+						pending = new java.util.ArrayList(q.transferQueue);
+					}
+					for (int i = 0; i < pending.size(); i++)
+					{
+						q.ctx.getPostmaster().wait((AsyncResult) pending.get(i), - 1, false);
+					}
+				}
+				catch (System.Exception e)
+				{
+					q.exception = com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(e) as java.lang.Exception;
+				}
+				finally
+				{
+					q.scu.release();
+					q.queryFinished();
+				}
+			}
+		}
+		
+		/// <summary>
+		/// Reports one more step done to the progress listener.
+		/// </summary>
+		private void  advanceProgress(DataNode result)
+		{
+			if (progressListener == null)
+			{
+				return ;
+			}
+			progressIndex++;
+			progressListener.onQueryProgress(this, result, progressIndex, totalResults);
 		}
 		
         public interface QueryProgressListener

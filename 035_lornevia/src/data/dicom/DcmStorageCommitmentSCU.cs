@@ -1,7 +1,6 @@
 using System;
 using lornevia.util;
 using lornevia.core;
-using lornevia.data.admin;
 using lornevia.data.model;
 using ms = com.ms.vjsharp.lang;
 
@@ -56,6 +55,17 @@ namespace lornevia.data.dicom
 		public virtual DcmOperationResult commit(DcmSCActionInfo instances)
 		{
 			DcmOperationResult result = commit(instances, null);
+			return result;
+		}
+
+		/// <summary>
+		/// Asks the remote AE (N-ACTION) to commit the storage of the listed instances; the
+		/// outcome comes later as an event report to the completion listener.
+		/// </summary>
+		public virtual DcmOperationResult commit(DcmSCActionInfo instances, AsyncResult.Listener progressListener)
+		{
+			DcmActionCmd cmd = new DcmActionCmd(SOPCLASS_STORAGE_COMMITMET_PUSH, SOPINST_STORAGE_COMMITMENT_PUSH, COMMIT_ACTION_ID);
+			DcmOperationResult result = sendCommand(cmd, instances.getDataset(), progressListener);
 			return result;
 		}
 

@@ -5,7 +5,6 @@ using ms = com.ms.vjsharp.lang;
 using lornevia.data.dicom;
 using lornevia.data;
 using lornevia.data.model;
-using lornevia.data.admin;
 using lornevia.core;
 using lornevia.util;
 
