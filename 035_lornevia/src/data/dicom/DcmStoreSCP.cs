@@ -353,8 +353,11 @@ namespace lornevia.data.dicom
                 private DcmStoreSCP.SerializedStorageProvider.InstanceInfo info;
                 private DicomContext context;
 
+                private readonly DcmStoreSCP.SerializedStorageProvider enclosing;
+
                 public SerialStorage(DcmStoreSCP.SerializedStorageProvider enclosing, String sopClassUID, String sopInstanceUID, DicomAssociation assoc)
                 {
+                    this.enclosing = enclosing;
 
                     info = new DcmStoreSCP.SerializedStorageProvider.InstanceInfo(enclosing, sopClassUID, sopInstanceUID, assoc.getRemoteAETitle());
                     context = assoc.getDicomContext();
@@ -382,6 +385,29 @@ namespace lornevia.data.dicom
                     // Because the wait has no time limit, a transfer that never completes holds up
                     // this store response.
                     thread.wait(this, -1, false);
+                }
+
+                /// <summary>
+                /// Runs on the postmaster's thread: plays the collected dataset into the
+                /// provider's target, tells the instance listener and ends the wait of endUpdate.
+                /// </summary>
+                public virtual void transferToSink()
+                {
+                    try
+                    {
+                        if (enclosing.destination != null && !isEmpty())
+                        {
+                            playback(enclosing.destination);
+                        }
+                    }
+                    finally
+                    {
+                        notify(enclosing.instListener);
+                        if (!isCompleted())
+                        {
+                            complete();
+                        }
+                    }
                 }
 
                 public virtual int getStatus()
