@@ -46,7 +46,7 @@ namespace lornevia.data.dicom
 		private const int PHOTO_YBR_ICT = 8;
 		private const int PHOTO_YBR_RCT = 9;
 
-		private static readonly HashMap _photoMap;
+		private static readonly HashMap _photoMap = new HashMap();
 		
 		private const int MIME_BYTES = 0;
 		private const int MIME_JPEG = 1;
@@ -54,7 +54,30 @@ namespace lornevia.data.dicom
 		private const int MIME_HDP = 3;
 		private const int MIME_RLE = 4;
 		
-		private static readonly HashMap _mimeMap;
+		private static readonly HashMap _mimeMap = new HashMap();
+
+		static DcmTranscoder()
+		{
+			_photoMap.put("MONOCHROME1", new Integer(PHOTO_MONO));
+			_photoMap.put("MONOCHROME2", new Integer(PHOTO_MONO));
+			_photoMap.put("PALETTE COLOR", new Integer(PHOTO_PALETTE));
+			_photoMap.put("YBR_FULL_422", new Integer(PHOTO_YBRFULL422));
+			_photoMap.put("YBR_FULL", new Integer(PHOTO_YBRFULL));
+			_photoMap.put("RGB", new Integer(PHOTO_RGB24));
+			_photoMap.put("YBR_PARTIAL_422", new Integer(PHOTO_YBRPARTIAL422));
+			_photoMap.put("YBR_ICT", new Integer(PHOTO_YBR_ICT));
+			_photoMap.put("YBR_RCT", new Integer(PHOTO_YBR_RCT));
+			_mimeMap.put("1.2.840.10008.1.2", new Integer(MIME_BYTES));
+			_mimeMap.put("1.2.840.10008.1.2.1", new Integer(MIME_BYTES));
+			_mimeMap.put("1.2.840.10008.1.2.4.50", new Integer(MIME_JPEG));
+			_mimeMap.put("1.2.840.10008.1.2.4.51", new Integer(MIME_JPEG));
+			_mimeMap.put("1.2.840.10008.1.2.4.57", new Integer(MIME_JPEG));
+			_mimeMap.put("1.2.840.10008.1.2.4.70", new Integer(MIME_JPEG));
+			_mimeMap.put("1.2.840.10008.1.2.4.90", new Integer(MIME_JP2));
+			_mimeMap.put("1.2.840.10008.1.2.4.91", new Integer(MIME_JP2));
+			_mimeMap.put("2.16.840.1.113669.0.1.2", new Integer(MIME_HDP));
+			_mimeMap.put("1.2.840.10008.1.2.5", new Integer(MIME_RLE));
+		}
 
 		/// <summary>
 		/// Uses the platform executor for frame conversions.
@@ -443,6 +466,19 @@ namespace lornevia.data.dicom
 					}
 				}
 				
+				/// <summary>
+				/// The converted frame (or the failure) once the group has finished.
+				/// </summary>
+				public  override object state()
+				{
+					if (!isCompleted())
+					{
+						return null;
+					}
+					Work work = this.enclosing._cbWorkGroup[this.enclosing._cbInputBulk];
+					return (work == null) ? null : work.state();
+				}
+
 				public  override object identity()
 				{
 					return this.enclosing._cbInputBulk;

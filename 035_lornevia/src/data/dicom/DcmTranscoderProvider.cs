@@ -5,7 +5,8 @@ namespace lornevia.data.dicom
 		/// <summary>
 		/// Returns null for any pair it cannot handle, including a null syntax.
 		/// </summary>
-		public virtual Transcoder get_Transcoder(string inSyntax, string outSyntax)
+		[System.Runtime.CompilerServices.IndexerName("Transcoder")]
+		public virtual Transcoder this[string inSyntax, string outSyntax] { get
 		{
 			Transcoder result;
 			if (inSyntax == null || outSyntax == null)
@@ -25,7 +26,7 @@ namespace lornevia.data.dicom
 				result = null;
 			}
 			return result;
-		}
+		} }
 	}
 
 }

@@ -52,7 +52,7 @@ namespace lornevia.data.dicom
 				
 				private lornevia.util.AsyncResult.Listener instListener;
 				
-				private static readonly int FAILSAFE;
+				private static readonly int FAILSAFE = 30000;
 				private readonly lornevia.core.ContextAspectFactory factory;
 		
 		[com.ms.vjsharp.cor.InnerAttribute]
@@ -319,6 +319,54 @@ namespace lornevia.data.dicom
 			{
 				DicomContext.BulkProvider self = this;
 				return self;
+			}
+			
+			/// <summary>
+			/// Each frame (numbered from 1) is received straight into a toolkit raster of the
+			/// image; a failure is kept for the store status and the frame is skipped.
+			/// </summary>
+			public virtual DicomContext.BulkProvider.ActiveBulk getBulk(int frame, int frameSize, string transferSyntax)
+			{
+				try
+				{
+					lornevia.data.model.DataNode leaf = this.getLeaf();
+					if (this.bulks == null)
+					{
+						this.frameCount = java.lang.Math.max(1, leaf.getIntAt(0x00280008, 0, 1));
+						this.bulks = new DirectStorageProvider.DirectStorage.RasterBulk[this.frameCount];
+					}
+					DirectStorageProvider.DirectStorage.RasterBulk bulk = new DirectStorageProvider.DirectStorage.RasterBulk(this);
+					bulk.init(transferSyntax, frameSize, leaf);
+					if (frame >= 1 && frame <= this.bulks.Length)
+						this.bulks[frame - 1] = bulk;
+					return bulk;
+				}
+				catch (java.lang.RuntimeException e)
+				{
+					this.exception = e;
+					return null;
+				}
+			}
+			
+			/// <summary>
+			/// Once the instance is complete, the image is handed to the destination on the
+			/// postmaster's thread.
+			/// </summary>
+			public override void  endDataset()
+			{
+				try
+				{
+					base.endDataset();
+				}
+				catch (java.lang.RuntimeException e)
+				{
+					this.exception = e;
+				}
+				if (!this.dataSetDone)
+				{
+					this.dataSetDone = true;
+					((lornevia.util.Postable) lornevia.core.ContextBroker.bindToObject("#Postmaster")).post(new DirectStorageProvider.DirectStorage.SinkTransfer(this));
+				}
 			}
 						
 			private lornevia.data.model.DataNode getLeaf()

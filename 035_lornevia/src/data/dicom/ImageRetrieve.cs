@@ -96,7 +96,7 @@ namespace lornevia.data.dicom
 				
 		private DirectDicomDeferredBulk.Retriever relay;
 				
-		private static ArrayList retrieves;
+		private static ArrayList retrieves = new ArrayList();
 				
 		private bool traced;
 		
@@ -305,6 +305,87 @@ namespace lornevia.data.dicom
 				this.notifyCompletion();
 			}
 						
+			/// <summary>
+			/// Moves the host image from the remote AE to a store SCP of its own, which receives
+			/// it into a private cluster; completion comes through completed().
+			/// </summary>
+			private void start()
+			{
+				try
+				{
+					this.cluster = new DataCluster(DicomContext.getDicomSchema());
+					DcmStoreSCP.SerializedStorageProvider provider = new DcmStoreSCP.SerializedStorageProvider();
+					provider.setTarget(this.cluster);
+					this.scp = new DcmStoreSCP(this.ctx);
+					this.scp.setStorageProvider(provider);
+					this.scp.setMessageListener(new DirectDicomDeferredBulk.Retriever.IndicationListener(this));
+					this.scp.activate();
+					this.scu = new DcmQueryRetrieveSCU(this.ctx);
+					this.scu.setRemoteAE(this.remoteAE);
+					this.scu.setKey(0x00080052, "IMAGE");
+					int[] keys = new int[]{0x00100020, 0x0020000D, 0x0020000E, 0x00080018};
+					for (DataNode n = this.host; n != null; n = n.getParent())
+					{
+						for (int i = 0; i < keys.Length; i++)
+						{
+							if (((DataSet) n).contains(keys[i]))
+								this.scu.setKey(keys[i], ((DataSet) n).get(keys[i]));
+						}
+					}
+					this.res = this.scu.move(this.ctx.getMessagingService("StoreSCP").getAETitle(), false, null, true);
+					this.res.notify(this);
+				}
+				catch (java.lang.Exception e)
+				{
+					this.ex = e;
+					if (this.scp != null)
+						this.scp.stop();
+					this.notifyCompletion();
+				}
+			}
+			
+			/// <summary>
+			/// Runs on the postmaster's thread once the move succeeded: the frames of the received
+			/// image become the bulks the deferred bulks hand out.
+			/// </summary>
+			private void retrieveFinished()
+			{
+				try
+				{
+					string uid = ((DataSet) this.host).getStringAt(0x00080018, 0, null);
+					DataNode image = DirectDicomDeferredBulk.Retriever.find((DataNode) this.cluster.getRoot(), uid);
+					if (image == null)
+						throw new java.lang.IllegalStateException("The image " + uid + " was not received");
+					DataAttribute pixels = ((DataSet) image).get(0x7FE00010);
+					for (int i = 0; pixels != null && i < pixels.size(); i++)
+						this.bulks.add(pixels.getAt(i));
+					for (int i = 0; this.bulks.size() == 0 && i < image.children().size(); i++)
+					{
+						DataAttribute frame = ((DataSet) image.children().get(i)).get(0x2001107D);
+						if (frame != null && frame.size() > 0)
+							this.bulks.add(frame.getAt(0));
+					}
+				}
+				catch (java.lang.Exception e)
+				{
+					this.ex = e;
+				}
+				this.notifyCompletion();
+			}
+			
+			private static DataNode find(DataNode node, string sopInstanceUID)
+			{
+				if (sopInstanceUID != null && sopInstanceUID.Equals(((DataSet) node).getStringAt(0x00080018, 0, null)))
+					return node;
+				for (int i = 0; i < node.children().size(); i++)
+				{
+					DataNode found = DirectDicomDeferredBulk.Retriever.find((DataNode) node.children().get(i), sopInstanceUID);
+					if (found != null)
+						return found;
+				}
+				return null;
+			}
+						
 			private void doNext()
 			{
 				// The retrieved flag makes dequeueing happen once even if completion is reported
@@ -413,7 +494,7 @@ namespace lornevia.data.dicom
 						
 			private ArrayList bulks;
 						
-			private static string defaultTransferSyntax;
+			private static string defaultTransferSyntax = "1.2.840.10008.1.2";
 						
 			private string transferSyntax;
 						
