@@ -47,13 +47,35 @@ namespace lornevia.data.dicom {
 		private const int PHOTO_YBRPARTIAL422 = 7;
 		private const int PHOTO_YBR_ICT = 8;
 		private const int PHOTO_YBR_RCT = 9;
-		private static readonly HashMap photoMap;
-		private static readonly HashMap mimeMap;
+		private static readonly HashMap photoMap = new HashMap();
+		private static readonly HashMap mimeMap = new HashMap();
 		private const int MIME_BYTES = 0;
 		private const int MIME_JPEG = 1;
 		private const int MIME_JP2 = 2;
 		private const int MIME_HDP = 3;
 		private const int MIME_RLE = 4;
+		
+		static DcmBulkTranscoder() {
+			photoMap.put("MONOCHROME1", new Integer(PHOTO_MONO));
+			photoMap.put("MONOCHROME2", new Integer(PHOTO_MONO));
+			photoMap.put("PALETTE COLOR", new Integer(PHOTO_PALETTE));
+			photoMap.put("YBR_FULL_422", new Integer(PHOTO_YBRFULL422));
+			photoMap.put("YBR_FULL", new Integer(PHOTO_YBRFULL));
+			photoMap.put("RGB", new Integer(PHOTO_RGB24));
+			photoMap.put("YBR_PARTIAL_422", new Integer(PHOTO_YBRPARTIAL422));
+			photoMap.put("YBR_ICT", new Integer(PHOTO_YBR_ICT));
+			photoMap.put("YBR_RCT", new Integer(PHOTO_YBR_RCT));
+			mimeMap.put("1.2.840.10008.1.2", new Integer(MIME_BYTES));
+			mimeMap.put("1.2.840.10008.1.2.1", new Integer(MIME_BYTES));
+			mimeMap.put("1.2.840.10008.1.2.4.50", new Integer(MIME_JPEG));
+			mimeMap.put("1.2.840.10008.1.2.4.51", new Integer(MIME_JPEG));
+			mimeMap.put("1.2.840.10008.1.2.4.57", new Integer(MIME_JPEG));
+			mimeMap.put("1.2.840.10008.1.2.4.70", new Integer(MIME_JPEG));
+			mimeMap.put("1.2.840.10008.1.2.4.90", new Integer(MIME_JP2));
+			mimeMap.put("1.2.840.10008.1.2.4.91", new Integer(MIME_JP2));
+			mimeMap.put("2.16.840.1.113669.0.1.2", new Integer(MIME_HDP));
+			mimeMap.put("1.2.840.10008.1.2.5", new Integer(MIME_RLE));
+		}
 		
 		
 		/// <summary> Create a bulk transcoder.</summary>

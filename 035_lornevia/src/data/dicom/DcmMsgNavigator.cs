@@ -459,7 +459,7 @@ namespace lornevia.data.dicom
 
 				public abstract void processResult();
 
-				public abstract override void run();
+				public abstract void run();
 
 				public MsgJob(DcmMsgNavigator.Relay owner, ActiveNavigator originator)
 				{
