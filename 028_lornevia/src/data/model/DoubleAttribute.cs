@@ -4,7 +4,6 @@ using com.ms.vjsharp.lang;
 using java.lang;
 using java.util;
 using lornevia.data.dicom;
-using lornevia.data.document;
 using lornevia.util;
 using Double=java.lang.Double;
 
@@ -44,7 +43,7 @@ namespace lornevia.data.model {
 			string toString(double value);
 		}
 
-		private static readonly double[] empty;
+		private static readonly double[] empty = new double[0];
 
 		private double[] values;
 
