@@ -14,6 +14,40 @@ namespace lornevia.data.imageio
             private readonly TiffReader tiffReader;
 
             /// <summary>
+            /// Reads the named files into the cluster: TIFF files through the TIFF reader (one
+            /// image per page), any other file as a JPEG image. A file that cannot be read is
+            /// reported to the error handler and skipped.
+            /// </summary>
+            public Relay(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, String[] dsn)
+                : base((DataEntity) cluster.getRoot(), (ActiveNavigator.Expander) null)
+            {
+                this.cluster = cluster;
+                this.errhan = errhan;
+                this.imageReader = ImageReader.newInstance(null);
+                this.tiffReader = TiffReader.newInstance(null);
+                cluster.beginUpdate();
+                try {
+                    for (int i = 0; dsn != null && i < dsn.Length; i++) {
+                        try {
+                            String name = dsn[i].ToLower();
+                            if (tiffReader != null && (name.EndsWith(".tif") || name.EndsWith(".tiff"))) {
+                                tiffReader.read(cluster, dsn[i]);
+                            }
+                            else {
+                                imageReader.read(cluster, dsn[i], i + 1);
+                            }
+                        }
+                        catch (java.lang.Exception e) {
+                            error(e);
+                        }
+                    }
+                }
+                finally {
+                    cluster.endUpdate();
+                }
+            }
+
+            /// <summary>
             /// Errors are reported only when a handler was supplied; with a null handler they are
             /// dropped.
             /// </summary>

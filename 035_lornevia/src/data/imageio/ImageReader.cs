@@ -23,15 +23,37 @@ namespace lornevia.data.imageio
             this.sequencer = sequencer != null ? sequencer : new DefaultSequencer();
         }
 
+        public static ImageReader newInstance(Sequencer sequencer)
+        {
+            return new ImageReader(sequencer);
+        }
+
         public virtual void read(DataTransformer cluster, String file)
         {
             read(cluster, file, 0);
         }
 
+        /// <summary>
+        /// Reads a JPEG file as one image: identified by the sequencer, numbered by instance
+        /// (when above 0), with the whole file as its encapsulated pixel data.
+        /// </summary>
+        public virtual void read(DataTransformer cluster, String file, int instance)
+        {
+            JpegImageBulk bulk = new JpegImageBulk(file);
+            cluster.beginDataset(sequencer.getSopClass());
+            sequencer.identify(cluster, file);
+            if (instance > 0)
+            {
+                cluster.addAttribute(0x00200013, new java.lang.Integer(instance));
+            }
+            bulk.addTo(cluster);
+            cluster.endDataset();
+        }
+
         public class DefaultSequencer : Sequencer
         {
             public readonly String sopClass;
-            public static DicomUIDGenerator uidFactory;
+            public static DicomUIDGenerator uidFactory = (DicomUIDGenerator) lornevia.core.ContextBroker.bindToObject("#UIDGenerator");
             public DefaultSequencer(String sopClass)
             {
                 this.sopClass = sopClass;

@@ -18,9 +18,9 @@ namespace lornevia.data.imageio
         public readonly int length;
         public readonly int rows;
         public readonly bool isGrayscale;
-        private static int MARKER_SOI;
-        private static int MARKER_JFIF;
-        private static int MARKER_FRAME;
+        private static int MARKER_SOI = 0xFFD8;
+        private static int MARKER_JFIF = 0xFFE0;
+        private static int MARKER_FRAME = 0xFFC0;
         /// <summary>
         /// Only the first 256 bytes are parsed, so the frame header must lie within them or
         /// construction fails with an IOException.

@@ -1,7 +1,7 @@
 namespace lornevia.data.imageio
 {
     using System;
-	using DataTransformer = lornevia.data.model.DataTransformer;
+	using DataTransformer = lornevia.data.DataTransformer;
 	public partial class TiffReader
 	{
 		/// <summary>

@@ -1,6 +1,6 @@
 namespace lornevia.data.imageio
 {
-	using DataTransformer = lornevia.data.model.DataTransformer;
+	using DataTransformer = lornevia.data.DataTransformer;
 	using Platform = lornevia.util.Platform;
 	using DicomUIDGenerator = lornevia.data.dicom.DicomUIDGenerator;
 	using ContextBroker = lornevia.core.ContextBroker;
@@ -248,14 +248,14 @@ namespace lornevia.data.imageio
 		
 		public const System.String DEFAULT = "TiffReader.Default";
 		
-		private static System.String klass;
+		private static System.String klass = lornevia.util.Preference.getString(java.lang.Class.FromType(typeof(TiffReader)), DEFAULT, typeof(TiffReader).FullName);
 		public bool enablePalette = false;
 		public int nplanes = 0;
 		
 		private const int UIC2Tag = 33629;
 		private const int UIC3Tag = 33630;
 		
-		private static readonly bool enableMapping;
+		private static readonly bool enableMapping = true;
 		
 		private const int TAG_SOP_CLASS_UID = 0x00080016;
 		private const int TAG_SOP_INSTANCE_UID = 0x00080018;
@@ -271,9 +271,9 @@ namespace lornevia.data.imageio
 		private const int TAG_PLANAR_CONFIGURATION = 0x00280006;
 		private const int TAG_HEIGHT = 0x00280010;
 		private const int TAG_WIDTH = 0x00280011;
-		private const int TAG_BITS_ALLOCATED = 0x00280100;
-		private const int TAG_BITS_STORED = 0x00280101;
-		private const int TAG_HIGH_BIT = 0x00280102;
+		protected const int TAG_BITS_ALLOCATED = 0x00280100;
+		protected const int TAG_BITS_STORED = 0x00280101;
+		protected const int TAG_HIGH_BIT = 0x00280102;
 		private const int TAG_SAMPLE_FORMAT = 0x00280103;
 		private const int TAG_R_PALETTE_DESC = 0x00281101;
 		private const int TAG_G_PALETTE_DESC = 0x00281102;
@@ -392,16 +392,16 @@ namespace lornevia.data.imageio
 				case 257:  cluster.addAttribute(TAG_HEIGHT, entry.value());
 					break;
 				
-				case 262:  cluster.addAttribute(TAG_PHOTOMETRIC_INTERPRETATION, Tiff.PhotometricInterpretation.toDicom(entry.gq, enablePalette));
+				case 262:  cluster.addAttribute(TAG_PHOTOMETRIC_INTERPRETATION, Tiff.PhotometricInterpretation.toDicom(entry.value_offset, enablePalette));
 					break;
 				
 				case 306:  cluster.addAttribute(TAG_ACQUISITION_DATE_TIME, dicomDateTime((System.String) entry.value()));
 					break;
 				
-				case 277:  cluster.addAttribute(TAG_SAMPLES_PER_PIXEL, new java.lang.Integer(entry.gq));
+				case 277:  cluster.addAttribute(TAG_SAMPLES_PER_PIXEL, new java.lang.Integer(entry.value_offset));
 					break;
 				
-				case 284:  cluster.addAttribute(TAG_PLANAR_CONFIGURATION, Tiff.PlanarConfiguration.toDicom(entry.gq));
+				case 284:  cluster.addAttribute(TAG_PLANAR_CONFIGURATION, Tiff.PlanarConfiguration.toDicom(entry.value_offset));
 					break;
 				
 				// The colormap is read as three consecutive 256-entry tables, red then green then
@@ -556,7 +556,7 @@ namespace lornevia.data.imageio
 			TiffDecoder.Entry entry = dir.seek(259); // CompressionTag
 			if (entry != null)
 			{
-				switch (entry.gq)
+				switch (entry.value_offset)
 				{
 					
 					case 2:  

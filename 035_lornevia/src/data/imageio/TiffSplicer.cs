@@ -23,6 +23,15 @@ namespace lornevia.data.imageio
   private bool split;
   private int channel;
 
+  // TIFF tags and values, and the DICOM attributes they become.
+  private const int TIFF_BITSPERSAMPLE   = Tiff.Tag.BitsPerSample;
+  private const int TIFF_PHOTOMETRIC     = Tiff.Tag.PhotometricInterpretation;
+  private const int TIFF_SAMPLESPERPIXEL = Tiff.Tag.SamplesPerPixel;
+  private const int PHOTOMETRIC_RGB      = 2;
+  private const int TAG_SAMPLES_PIXEL    = 0x00280002;
+  private const int TAG_PHOTO_INTERP     = 0x00280004;
+  private const int TAG_PIXEL_REP        = 0x00280103;
+
   /// <summary>
   /// begin is called before each image is added, with RED, GREEN, BLUE or MONOCHROME, so the
   /// sequencer can tell the images apart.
@@ -51,7 +60,7 @@ namespace lornevia.data.imageio
   static bool canSplit (TiffDecoder.Directory dir) {
     // Only photometric RGB is split; a directory with no photometric entry is never split.
     var entry = dir.seek(TIFF_PHOTOMETRIC);
-    return entry != null ? (PHOTOMETRIC_RGB == entry.number) : false;
+    return entry != null ? (PHOTOMETRIC_RGB == entry.value_offset) : false;
   }
 
   // TiffReader overrides
