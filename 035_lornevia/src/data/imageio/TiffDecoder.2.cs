@@ -94,7 +94,7 @@ namespace lornevia.data.imageio
                     }
                     return buf.ToString();
                 }
-                return String.valueOf(v);
+                return v == null ? "null" : v.ToString();
             }
         }
     }
