@@ -66,6 +66,16 @@ namespace lornevia.xml
       xmlSecureWriter.digest(text);
     }
 
+    /// <summary>
+    /// Adds the UTF-8 bytes of the text to the signature while signing.
+    /// </summary>
+    private void digest(string text)
+    {
+      if (!this.signing || text == null)
+        return;
+      this.signature.update(StringImpl.getBytes(text, charset));
+    }
+
     private void digest(string prefix, string localName)
     {
       XmlSecureWriter xmlSecureWriter = this;

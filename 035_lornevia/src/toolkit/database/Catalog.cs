@@ -74,7 +74,7 @@ namespace lornevia.toolkit.database
         {
         }
 
-        public virtual object MemberwiseClone()
+        public object MemberwiseClone()
         {
             ObjectImpl.clone(this);
             return base.MemberwiseClone();
