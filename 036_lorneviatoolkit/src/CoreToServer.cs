@@ -8,7 +8,7 @@ namespace lornevia.toolkit {
     public abstract class CoreToServer : WriteBuffer {
 
         [com.ms.vjsharp.cor.JavaFlags(12)]
-        public new static int length;
+        public new static int length = 8;
 
         public CoreToServer(int type) {
             putInt(type);
@@ -21,7 +21,7 @@ namespace lornevia.toolkit {
 
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-        public override object MemberwiseClone() {
+        public new virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
             object clone = base.MemberwiseClone();
             return (clone);
