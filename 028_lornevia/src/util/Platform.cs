@@ -703,7 +703,7 @@ namespace lornevia.util
 
         public static void setSystemProperty(String name, String value) {
             // Properties are read, changed and stored back as a whole.
-            Properties p = java.lang.System.getProperties();
+            java.util.Properties p = java.lang.System.getProperties();
             p.setProperty(name, value);
             java.lang.System.setProperties(p);
         }

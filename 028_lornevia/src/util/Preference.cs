@@ -230,7 +230,7 @@ namespace lornevia.util
 	
     			    	public class au : Preference.Expander 
 	{
-			public string expand(string key, string value, Properties props) 
+			public string expand(string key, string value, java.util.Properties props) 
 			{
 				return value;
 			}
@@ -913,7 +913,7 @@ namespace lornevia.util
 		// is used when that key is not set.
 		string s = getString(klass, template, resource);
 		
-		Properties properties = new Properties();
+		java.util.Properties properties = new java.util.Properties();
 		
 		properties.load(getInputStream(klass, s));
 		
@@ -983,7 +983,7 @@ namespace lornevia.util
 			systemString = resource;
 		}
 		
-		Properties properties = new Properties();
+		java.util.Properties properties = new java.util.Properties();
 
 		properties.load(getInputStream(klass, systemString));
 
@@ -1037,7 +1037,7 @@ namespace lornevia.util
 	
 	public interface Expander 
 	{
-		string expand(string key, string value, Properties props);
+		string expand(string key, string value, java.util.Properties props);
 	}
 }
 }
