@@ -25,9 +25,13 @@ namespace lornevia.xml
       return base.read();
     }
 
+    /// <summary>
+    /// True only when the document's signature checks out under the key. This runtime's keys carry
+    /// no key material (the product ships none and none is made), so no signature verifies.
+    /// </summary>
     public virtual bool verify(PublicKey publicKey)
     {
-      return true;
+      return false;
     }
 
     [JavaFlags(4227077)]

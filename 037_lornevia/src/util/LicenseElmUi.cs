@@ -169,6 +169,11 @@ namespace lornevia.util
             setShowOK(showok);
         }
 
+        public virtual void setImage(Image picture)
+        {
+            this.licensePictureBox.Image = picture;
+        }
+
         public virtual void setLocation(System.String location)
         {
             if (System.String.IsNullOrEmpty(location))
@@ -1765,10 +1770,10 @@ namespace lornevia.util
 
         public sealed class FeatureType
         {
-            public static readonly FeatureType Unknown;
-            public static readonly FeatureType Permanent;
-            public static readonly FeatureType Temporary;
-            public static readonly FeatureType Trial;
+            public static readonly FeatureType Unknown = new FeatureType("Unknown");
+            public static readonly FeatureType Permanent = new FeatureType("Permanent");
+            public static readonly FeatureType Temporary = new FeatureType("Temporary");
+            public static readonly FeatureType Trial = new FeatureType("Trial");
             public readonly System.String text;
 
             private FeatureType(System.String text)
@@ -1779,9 +1784,9 @@ namespace lornevia.util
 
         public sealed class FeatureRequired
         {
-            public static readonly FeatureRequired No;
-            public static readonly FeatureRequired Optional;
-            public static readonly FeatureRequired Yes;
+            public static readonly FeatureRequired No = new FeatureRequired("No");
+            public static readonly FeatureRequired Optional = new FeatureRequired("Optional");
+            public static readonly FeatureRequired Yes = new FeatureRequired("Yes");
             public readonly System.String text;
 
             private FeatureRequired(System.String text)
@@ -1792,10 +1797,10 @@ namespace lornevia.util
 
         public sealed class BrowseOptions
         {
-            public static readonly BrowseOptions None;
-            public static readonly BrowseOptions File;
-            public static readonly BrowseOptions Folder;
-            public static readonly BrowseOptions Both;
+            public static readonly BrowseOptions None = new BrowseOptions();
+            public static readonly BrowseOptions File = new BrowseOptions();
+            public static readonly BrowseOptions Folder = new BrowseOptions();
+            public static readonly BrowseOptions Both = new BrowseOptions();
 
             private BrowseOptions()
             { }

@@ -98,13 +98,19 @@ namespace lornevia.util
 			private ServerCodeSearch form;
 
 			/// <summary>
-			/// The form closes only if the runnable returns normally. An exception leaves the wait
-			/// dialog open.
+			/// The form closes however the runnable ends (a failed search, e.g. where WMI is not
+			/// there, leaves no adapters); the Postmaster logs an exception.
 			/// </summary>
 			virtual public void  run()
 			{
-				this.form.runnable.run();
-				this.form.Close();
+				try
+				{
+					this.form.runnable.run();
+				}
+				finally
+				{
+					this.form.Close();
+				}
 			}
 
 			public RunAndCloseTask(ServerCodeSearch form)
