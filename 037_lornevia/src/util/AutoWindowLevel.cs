@@ -1,6 +1,6 @@
 using System;
 using lornevia.imaging;
-using Org.Dcm4che.Data;
+using Tags = lornevia.data.dicom.Dicom;
 using System.Collections;
 using lornevia.toolkit.utility;
 using lornevia.core;
@@ -108,6 +108,8 @@ namespace lornevia.util
             /// Association Tag.
             /// </summary>
             public readonly string associationKey;
+
+            internal readonly DataPoint point;
 
             internal ListenerData(AutoWindowLevel parent, DataPoint point, string associationKey)
             {
@@ -399,6 +401,8 @@ namespace lornevia.util
             }
 
             public AsyncResult _inner;
+
+            private readonly DataPoint point;
 
             public AsyncResult.Listener _notify;
 

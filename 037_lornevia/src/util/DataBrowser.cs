@@ -8,7 +8,6 @@ using java.util;
 
 using lornevia.data;
 using lornevia.data.dicom;
-using lornevia.data.mapping;
 using lornevia.data.model;
 using lornevia.toolkit;
 
@@ -528,7 +527,7 @@ public virtual void raiseSelectionEvent() {
 	// Root items are not reported to listeners.
 	if (node.localName() == "Root") return;
 
-	java.util.Iterator i = selectionMulticaster.invocations().iterator();
+	java.util.Iterator i = java.util.Arrays.asList(selectionMulticaster.invocations()).iterator();
 	while (i.hasNext()) {
 		((SelectionListener)i.next()).occurred(this, (DataNode)node);
 	}

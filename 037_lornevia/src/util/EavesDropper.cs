@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using java.util;
-using lornevia.data.mapping;
 using lornevia.data.model;
 
 #pragma warning disable 1591

@@ -16,9 +16,10 @@ namespace lornevia.util
         /// "UITOOLKIT".  Supported values are:
         /// awt  : Sun API for AWT 1.2 
         /// swt  : IBM SWT plugin API
-        /// forms: MS .Net forms plugin API
+        /// forms: MS .Net forms plugin API (the one this .NET program has, so it is taken when
+        /// the property is not set)
         /// </summary>
-        public static readonly System.String toolkit = SystemProperties.get_Renamed("UITOOLKIT");
+        public static readonly System.String toolkit = java.lang.System.getProperty("UITOOLKIT", "forms");
 		/// <summary> the AWT implementation
 		/// </summary>
         public static readonly bool awtToolkit = (toolkit.Equals("awt"));
