@@ -297,6 +297,38 @@ namespace lornevia.data
 		{
 			[JavaFlags(32770)][System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			private AbstractLoadMaster enclInstance;
+			/// <summary>
+			/// The loader thread: runs each action set for it (a read, a transfer) and, when no bulk
+			/// is running and no update is open, starts reading the next unread bulk, the fast queue
+			/// before the (sorted) slow queue.
+			/// </summary>
+			public virtual void  run()
+			{
+				while (true)
+				{
+					Runnable job;
+					lock (enclInstance.mutex)
+					{
+						while (enclInstance.action == null && (enclInstance.running != null || enclInstance.updating > 0 || (enclInstance.fastQueue.isEmpty() && enclInstance.slowQueue.isEmpty())))
+						{
+							ObjectImpl.wait(enclInstance.mutex);
+						}
+						if (enclInstance.action == null)
+						{
+							DataNode node = (DataNode) (enclInstance.fastQueue.isEmpty()?enclInstance.slowQueue.remove(0):enclInstance.fastQueue.removeFirst());
+							AbstractBulk next = enclInstance.bulk(node);
+							if (next == null || next.isReadDone())
+							{
+								continue;
+							}
+							enclInstance.running = next;
+							enclInstance.action = enclInstance.reading;
+						}
+						job = enclInstance.action;
+					}
+					job.run();
+				}
+			}
 			public RunnerTask(AbstractLoadMaster enclInstance)
 			{
 				this.enclInstance = enclInstance;
@@ -326,6 +358,23 @@ namespace lornevia.data
 		{
 			[JavaFlags(32770)][System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			private AbstractLoadMaster enclInstance;
+			/// <summary>
+			/// Reads the running bulk on the loader thread; merging follows on the dispatch thread.
+			/// A failed read is logged and the bulk is merged as it stands.
+			/// </summary>
+			public virtual void  run()
+			{
+				enclInstance.action = null;
+				try
+				{
+					enclInstance.running.read();
+				}
+				catch (System.Exception e)
+				{
+					lornevia.util.Logger.getLogger(ObjectImpl.getClass(enclInstance)).error("cannot read " + enclInstance.running.getFileName() + " (" + ThrowableWrapper.wrapThrowable(e) + ")");
+				}
+				enclInstance.postmaster.post(enclInstance.merging);
+			}
 			public ReadingTask(AbstractLoadMaster enclInstance)
 			{
 				this.enclInstance = enclInstance;
@@ -536,7 +585,7 @@ namespace lornevia.data
 				return result_Renamed;
 			}
 			
-			public override System.String getFileName()
+			public virtual System.String getFileName()
 			{
 				// A stored reference URI takes precedence. Only a DICOM application reference
 				// yields a local file path; other kinds yield the referenced data URI.
@@ -564,7 +613,7 @@ namespace lornevia.data
 				return filePath;
 			}
 			
-			public override System.String getTransferSyntax()
+			public virtual System.String getTransferSyntax()
 			{
 				// Before a read finishes, a fixed placeholder syntax is reported instead of null.
 				System.String result_Renamed = (inner == null)?"0.0.0.0.0.0.0":inner.getTransferSyntax();
@@ -577,14 +626,14 @@ namespace lornevia.data
 				return result_Renamed;
 			}
 			
-			public override bool shouldImport()
+			public virtual bool shouldImport()
 			{
 				// Import applies only when streaming is off, so the two are never both in effect.
 				bool result_Renamed = enclInstance.shouldImport && !enclInstance.shouldStream ;
 				return result_Renamed;
 			}
 			
-			public override bool shouldStream()
+			public virtual bool shouldStream()
 			{
 				bool result_Renamed = enclInstance.shouldStream;
 				return result_Renamed;
@@ -630,13 +679,13 @@ namespace lornevia.data
 				return result_Renamed;
 			}
 			
-			public override void  engage(lornevia.imaging.BulkEngager.Reconfigurable owner)
+			public virtual void  engage(lornevia.imaging.BulkEngager.Reconfigurable owner)
 			{
 				this.aspect = (MemoryBulk) owner;
 				provide();
 			}
 			
-			public override lornevia.util.AsyncResult provide()
+			public virtual lornevia.util.AsyncResult provide()
 			{
 				// An unread bulk asks to be expedited. It is enqueued directly on the dispatch
 				// thread, otherwise posted there, so the fast queue is only fed from that thread.
@@ -661,18 +710,18 @@ namespace lornevia.data
 				base.complete();
 			}
 			
-			public override void  disengage()
+			public virtual void  disengage()
 			{
 				aspect = null;
 				transferred = false;
 			}
 			
-			public override void  transfer(Runnable job)
+			public virtual void  transfer(Runnable job)
 			{
 				enclInstance.transfer(this, job);
 			}
 			
-			public override bool isActive()
+			public virtual bool isActive()
 			{
 				bool result_Renamed = active;
 				return result_Renamed;

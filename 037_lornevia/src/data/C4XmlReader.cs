@@ -840,7 +840,7 @@ namespace lornevia.data
 
 
 			/// <exclude/>
-			public class SharedMemoryBulk : BulkMapping
+			public partial class SharedMemoryBulk : BulkMapping
 			{
 				private java.io.File file;
 

@@ -38,11 +38,16 @@ namespace lornevia.data
     {
         /// <summary>C4 tags writable by default</summary>
         [JavaFlags(28)]
-        public readonly static int[] defaultTags;
+        public readonly static int[] defaultTags = new int[]
+        {
+            // the keys of the patient, study, series, instance and frame levels, and what a reader
+            // needs to place an instance: SOP class, modality, number of frames
+            0x00100020, 0x0020000D, 0x0020000E, 0x00080018, 0x2001107C, 0x00080016, 0x00080060, 0x00280008
+        };
         /// <summary>DICOM element to parent map. This is used for write out elements' parents
         /// when the said parent is part of element's context and wasn't already written. </summary>
         [JavaFlags(28)]
-        public readonly static Map parentMap;
+        public readonly static Map parentMap = newParentMap();
         private bool lossless;
         private Set appendix;
         private int offset;

@@ -10,9 +10,27 @@ namespace lornevia.data
 {
 	public class CdmWriter
 	{
-		private static readonly Logger logger;
-		private static readonly int[] mandatoryTags;
-		private static readonly java.util.Map parent;
+		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(CdmWriter)));
+		/// <summary>
+		/// The keys of the patient, study, series, instance and frame levels, and what a reader
+		/// needs to place an instance: SOP class, modality, number of frames.
+		/// </summary>
+		private static readonly int[] mandatoryTags = new int[] { 0x00100020, 0x0020000D, 0x0020000E, 0x00080018, 0x2001107C, 0x00080016, 0x00080060, 0x00280008 };
+		/// <summary>The CDM node each CDM node is written within.</summary>
+		private static readonly java.util.Map parent = newParentMap();
+
+		private static java.util.Map newParentMap()
+		{
+			java.util.Map map = new java.util.HashMap();
+			map.put("FRAME", "IMAGE");
+			map.put("IMAGE", "SERIES");
+			map.put("PRESENTATION", "SERIES");
+			map.put("DOCUMENT", "SERIES");
+			map.put("SERIES", "STUDY");
+			map.put("STUDY", "PATIENT");
+			map.put("PATIENT", "PATIENTS");
+			return map;
+		}
 		
 		private bool offsetVectorEnabled = true;
 		private bool saveffh = false;
@@ -493,6 +511,48 @@ namespace lornevia.data
 			{
 				this.owner = owner;
 			}
+
+			/// <summary>Path depths of the elements this visitor has open.</summary>
+			private readonly java.util.Stack open = new java.util.Stack();
+
+			/// <summary>Whether the node whose attributes come next was written.</summary>
+			private bool writing;
+
+			/// <summary>
+			/// Writes the anchor and its subtree as the traversal reaches them: a node opens its
+			/// element after closing those of the nodes it does not lie within, its attributes
+			/// follow. Items of sequences are not visited.
+			/// </summary>
+			public virtual System.Object handle(DataEntity entity, System.Object relay, java.util.List path)
+			{
+				lornevia.xml.XmlWriter out_Renamed = (lornevia.xml.XmlWriter) relay;
+				if (entity is DataNode)
+				{
+					int depth = path.size();
+					if (depth == 0)
+						open.clear();
+					while (!open.empty() && ((java.lang.Integer) open.peek()).intValue() >= depth)
+					{
+						out_Renamed.writeEndElement();
+						open.pop();
+					}
+					DataNode node = (DataNode) entity;
+					writing = owner.translateNode(node) != null;
+					if (writing)
+					{
+						owner.writeStartElementChecked(out_Renamed, node);
+						open.push(new java.lang.Integer(depth));
+					}
+					return null;
+				}
+				if (entity is DataAttribute)
+				{
+					if (writing)
+						owner.writeAttributeChecked(out_Renamed, (DataAttribute) entity);
+					return null;
+				}
+				return DataEntity.Backtrack;
+			}
 		}
 
 		public class FfhEncoder : lornevia.data.dicom.DcmWriter
@@ -520,7 +580,7 @@ namespace lornevia.data
 	public class DataBundle : DataSource, lornevia.core.Actor, Clearable
 	{
 		
-		private static readonly Logger logger;
+		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(DataBundle)));
 		private const System.String NULL_STORAGE = "@@@NULL_STORAGE@@@";
 		
 		private readonly DataCluster inner;
@@ -591,6 +651,32 @@ namespace lornevia.data
 			}
 		}
 		
+		/// <summary>
+		/// An instance named in the model is read from its file the first time it is asked for;
+		/// one stored nowhere, or not named, gives null.
+		/// </summary>
+		public override DataNode sopInstance(SopReference sopref)
+		{
+			DataNode node = inner.sopInstance(sopref);
+			if (node == null)
+			{
+				System.String fileId = (System.String) refmap.get(new SopReference(sopref.sopInstance));
+				if (fileId != null && !StringImpl.equals(fileId, (System.Object) NULL_STORAGE))
+				{
+					try
+					{
+						new lornevia.data.dicom.DcmReader().read((DataTransformer) inner, fileId);
+					}
+					catch (System.Exception e)
+					{
+						logger.error("cannot read " + fileId + " (" + ThrowableWrapper.wrapThrowable(e) + ")");
+					}
+					node = inner.sopInstance(sopref);
+				}
+			}
+			return node;
+		}
+
 		virtual public DataNode root()
 		{
 			DataNode tmpRoot;
@@ -687,6 +773,21 @@ namespace lornevia.data
 				this.file = file;
 				this.cookie = cookie;
 				reader = loader.reader;
+			}
+			/// <summary>
+			/// Reads the file into this synchronizer on a pool thread; park plays it back. A
+			/// failed read is kept as the state.
+			/// </summary>
+			public void  run()
+			{
+				try
+				{
+					reader.read(this, file);
+				}
+				catch (java.lang.Exception e)
+				{
+					exception = e;
+				}
 			}
 			public void  park()
 			{
