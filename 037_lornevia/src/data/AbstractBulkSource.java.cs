@@ -12,7 +12,7 @@ namespace lornevia.data
 	[com.ms.vjsharp.cor.JavaFlags(1056)]
 	public abstract partial class AbstractBulkSource : java.lang.Runnable {
 		public abstract void  run();
-		private static readonly SyncThreadPool transferor;
+		private static readonly SyncThreadPool transferor = new SyncThreadPool();
 		[com.ms.vjsharp.cor.JavaFlags(20)]
 		public readonly lornevia.data.model.DataSet host;
 		[com.ms.vjsharp.cor.JavaFlags(20)]

@@ -148,7 +148,7 @@ return ret;
 
 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 [JavaFlags(4227077)]
-public override System.Object MemberwiseClone() {
+public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
 object ret = base.MemberwiseClone();
 return ret;
@@ -188,7 +188,7 @@ public Viewlet(ImageBundle b, Comparator comparator):
 
 [JavaFlags(4227077)]
 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-public override System.Object MemberwiseClone() {
+public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
 object ret = base.MemberwiseClone();
 return ret;

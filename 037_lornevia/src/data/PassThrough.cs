@@ -158,7 +158,7 @@ portal.removeListener(listener);
 
 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 [JavaFlags(4227077)]
-public override System.Object MemberwiseClone() {
+public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
 object ret = base.MemberwiseClone();
 return ret;

@@ -170,7 +170,7 @@ namespace lornevia.data
 
 		private Vector normal(DataNode image)
 		{
-			DataAttribute iop = ((DataSet) image).get(Attribute.ImageOrientationPatient);
+			DataAttribute iop = ((DataSet) image).get(Dicom.ImageOrientationPatient);
 			if (iop != null && iop.size() >= 6)
 			{
 				DataAttribute att = iop;
@@ -190,7 +190,7 @@ namespace lornevia.data
 
 		private Vector location(DataNode image)
 		{
-			DataAttribute att = ((DataSet) image).get(Attribute.ImagePositionPatient);
+			DataAttribute att = ((DataSet) image).get(Dicom.ImagePositionPatient);
 			if (att != null && att.size() >= 3)
 			{
 				double[] ippArray = (double[]) att.toArray(new double[3]);
