@@ -707,7 +707,7 @@ namespace lornevia.data
 			}
 			public class DataReference
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = "dicom:DataReference";
 				public const int referencedSopInstanceUid = 528725;
 				public const int referencedSopClassUid = 528720;
 				public const int referencedFileId = 267520;

@@ -6,9 +6,9 @@ using java.io;
 using lornevia.util;
 using java.util;
 using lornevia.data;
-using lornevia.imaging.protocol.PresentationEngine.Model;
+using Attachment = lornevia.imaging.protocol.PresentationEngine.Model.Attachment;
 using com.ms.vjsharp.lang;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.imaging;
 using lornevia.core;
 using lornevia.imaging.data;
@@ -29,7 +29,7 @@ namespace lornevia.imaging.hardcopy
         /// </summary>
         private static readonly object classLock = new object();
 
-        private static readonly Logger logger = new Logger(typeof(DataUtilities));
+        private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(DataUtilities)));
 
         public const string SECONDARY_CAPTURE_CUSTODIAN = "#SecondaryCaptureCustodian";
 
@@ -409,7 +409,7 @@ namespace lornevia.imaging.hardcopy
         /// <param name="image">the data set</param>
         private static void keepOnlyDicomAttributes(DataSet image)
         {
-            Infoset infoset = ContextBroker.infospace().getInfosetByNamespace("urn:lornevia.data.dicom.Dicom/Dicom.xml");
+            lornevia.data.model.Infoset infoset = ContextBroker.infospace().getInfosetByNamespace("urn:lornevia.data.dicom.Dicom/Dicom.xml");
             if (infoset == null)
             {
                 throw new IllegalStateException("Dicom infoset not found");

@@ -50,7 +50,7 @@ namespace lornevia.imaging.hardcopy
 		}
 
 		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(FilePrintJob)).getName());
-		private static int trace = Logger.NULL_LOGGER.getLevel().intValue();
+		private static int trace = Logger.getRootLogger().getLevel().intValue();
 		private Queue jobQueue;
 		private FilePrintJobModel model;
 		private java.util.HashMap openJobs;

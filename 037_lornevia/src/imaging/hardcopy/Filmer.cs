@@ -365,7 +365,7 @@ namespace lornevia.imaging.hardcopy
 			return tempVar;
 		}
 
-		private static readonly Logger logger = Logger.getInstance("lornevia.imaging.hardcopy.Filmer");
+		private static readonly Logger logger = Logger.getLogger("lornevia.imaging.hardcopy.Filmer");
 		
 		/// <summary>
 		/// isDebug compares against DEBUG, so debug logging depends only on this field, which

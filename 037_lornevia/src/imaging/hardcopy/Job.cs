@@ -9,7 +9,7 @@ namespace lornevia.imaging.hardcopy
 	{
 		public sealed class Infoset
 		{
-			private static lornevia.data.model.Infoset instance;
+			private static lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 			public static string prefix()
 			{
@@ -84,37 +84,37 @@ namespace lornevia.imaging.hardcopy
 			}
 			
 			/// <summary>Extended set of job options presented to destination in balance with the actual target. </summary>
-			public static readonly string JobOptions;
+			public static readonly string JobOptions = "job:JobOptions";
 			
 			/// <summary>Parameters exposed to destination for the purpose of restyling images and layout. </summary>
-			public static readonly string SheetOptions;
+			public static readonly string SheetOptions = "job:SheetOptions";
 			
 			/// <summary>Job specific value to identify it. </summary>
-			public static readonly string JobCookie;
+			public static readonly string JobCookie = "job:JobCookie";
 			
 			/// <summary>Sheet specific value to identify it. </summary>
-			public static readonly string SheetCookie;
+			public static readonly string SheetCookie = "job:SheetCookie";
 
 
 			/// <summary> Job states understood by the Job. It does not dictate how
 			/// transitions are handled - Job implementor must decide that. Status
 			/// text values ought not to be modified externally.
 			/// </summary>
-			public static readonly string Status;
+			public static readonly string Status = "job:Status";
 
-			public static readonly string Priority;
+			public static readonly string Priority = "job:Priority";
 
-			public static readonly int jobOptions;
+			public static readonly int jobOptions = Infoset.tag("jobOptions");
 			
-			public static readonly int sheetOptions;
+			public static readonly int sheetOptions = Infoset.tag("sheetOptions");
 			
-			public static readonly int jobCookie;
+			public static readonly int jobCookie = Infoset.tag("jobCookie");
 			
-			public static readonly int sheetCookie;
+			public static readonly int sheetCookie = Infoset.tag("sheetCookie");
 			
-			public static readonly int status;
+			public static readonly int status = Infoset.tag("status");
 			
-			public static readonly int priority;
+			public static readonly int priority = Infoset.tag("priority");
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ namespace lornevia.imaging.hardcopy
     // --------------------------------------------------------------------------------
     public sealed partial class PrintDataView : DataView, Actor, Portal
     {
-        private static readonly Logger logger = Logger.getLogger();
+        private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(PrintDataView)));
 
         private sealed class Tuple {
             public readonly DataNode image;

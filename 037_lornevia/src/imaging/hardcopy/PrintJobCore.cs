@@ -25,7 +25,7 @@ namespace lornevia.imaging.hardcopy
 	[JavaInterfaces("1;lornevia/imaging/hardcopy/PrintJob;")]
 	public abstract class PrintJobCore : PrintJob
 	{
-		private static readonly lornevia.util.Logger logger = new lornevia.util.Logger("lornevia.imaging.hardcopy.PrintJobCore");
+		private static readonly lornevia.util.Logger logger = lornevia.util.Logger.getLogger("lornevia.imaging.hardcopy.PrintJobCore");
 
 		#region Data
 		[JavaFlags(0x1C)]

@@ -17,7 +17,7 @@ namespace lornevia.imaging.hardcopy
         /// <summary>
         /// Shared by all instances; used only to write log output.
         /// </summary>
-        private static readonly Logger			logger	= Logger.getLogger();
+        private static readonly Logger			logger	= Logger.getLogger(java.lang.Class.FromType(typeof(PrintableProtocolGenerator)));
 
         private static java.lang.Class[]            exclusionListDefault;
 

@@ -24,7 +24,7 @@ namespace lornevia.imaging.hardcopy
 	[JavaInterfaces("1;lornevia/imaging/hardcopy/PrinterInfo;")]
 	public sealed class PrinterSync : PrinterInfo
 	{
-		private static readonly lornevia.util.Logger logger = new lornevia.util.Logger("lornevia.imaging.hardcopy.PrinterSync");
+		private static readonly lornevia.util.Logger logger = lornevia.util.Logger.getLogger("lornevia.imaging.hardcopy.PrinterSync");
 
 		private const string dicomMaxWidth = "max_width";
 

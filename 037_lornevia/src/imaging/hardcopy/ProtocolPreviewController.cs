@@ -14,7 +14,7 @@ using com.ms.vjsharp.cor;
 
 public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEditor {
 
-    private static readonly Logger logger = new Logger("ProtocolPreviewController");
+    private static readonly Logger logger = Logger.getLogger("ProtocolPreviewController");
 
     public interface WindowingWrapper {
         object getNewSite();

@@ -21,7 +21,7 @@ namespace lornevia.imaging.hardcopy
 {
 	public sealed partial class ProtocolWrapper
 	{
-		private static readonly Logger logger = Logger.getInstance();
+		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(ProtocolWrapper)));
 		
 		private static readonly Infospace infospace = ContextBroker.infospace();
 		
@@ -40,7 +40,7 @@ namespace lornevia.imaging.hardcopy
 		private DataSet dataBundle							= null;
 		public const string defaultDataBundleName = "ProtocolWrapper.DataBundle";
 
-		private static String contentLayout;
+		private static String contentLayout = "contentLayout";
 
 		public ProtocolWrapper()
 		{

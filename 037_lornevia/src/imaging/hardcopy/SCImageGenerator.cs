@@ -5,7 +5,7 @@ using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.imaging.protocol;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.util;
 
 namespace lornevia.imaging.hardcopy
@@ -111,7 +111,7 @@ namespace lornevia.imaging.hardcopy
 		public static DataNode createSCImage(DataSet imageModel)
 		{
 			DataNode scimage = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Image);
-			Infoset common = scimage.infoset();
+			lornevia.data.model.Infoset common = scimage.infoset();
 			validateImageModel(imageModel);
 			// When a definition repeats, iterating backwards lets the earliest attribute be set
 			// last, so it wins.

@@ -165,7 +165,7 @@ namespace lornevia.imaging.hardcopy
 			// Throws on an empty image list; the first image supplies the infoset used to sort
 			// option attributes.
 			DataNode sourceImage = (DataNode) refImageNodesList.get(0);
-			Infoset infoset = ((DataEntity)sourceImage).infoset();
+			lornevia.data.model.Infoset infoset = ((DataEntity)sourceImage).infoset();
 			ModalityDefinition modality = target.getSchema().getModalityDefintion("1.2.840.10008.5.1.4.1.1.7");
 			DataEntity de = options;
 

@@ -12,7 +12,7 @@ namespace lornevia.imaging.hardcopy
 	public class Submitter : lornevia.core.Actor
 	{
 		/// <summary> level of comments to be printed.  These match with Logger.Level</summary>
-		private static readonly Logger logger = Logger.getLogger();
+		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(Submitter)));
         /// <summary>
         /// Captured once at class load; with this value isDebug() always returns true, so every
         /// debug message below is always built and passed to the logger.
