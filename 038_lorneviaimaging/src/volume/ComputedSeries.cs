@@ -209,6 +209,7 @@ namespace lornevia.imaging.volume
 			this.imageListSink = new ComputedSeries.ImageListSink(this);
 			this.inputOrdinal = 0;
 			this.rescaleConstraintsChanged = new ComputedSeries.RescaleListener(this);
+			this.rescale.addListener(this.rescaleConstraintsChanged);
 			// baseInit runs last, as it can call initialize and initializeDispatcher, which use
 			// the listeners built above.
 			this.baseInit(host, factory);

@@ -49,6 +49,7 @@ namespace lornevia.imaging.volume
             onReadEvent = new onReadEventListener(this);
             inputOrdinal = 0;
             rescaleConstraintsChanged = new rescaleConstraintsChangedListener(this); 
+            rescale.addListener(rescaleConstraintsChanged);
             
             // Runs after all listener fields are assigned, so anything that base initialization
             // registers already finds them set.
