@@ -1,6 +1,6 @@
 using System;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.utility;
 using lornevia.data;
 using lornevia.data.model;

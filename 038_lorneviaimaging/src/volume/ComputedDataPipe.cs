@@ -1,5 +1,5 @@
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 
 namespace lornevia.imaging.volume
 {
@@ -10,7 +10,7 @@ namespace lornevia.imaging.volume
 public class ComputedDataPipe : DataPipe
 {
     private StackInterpolator interpolator;
-    private Volume volumeData;
+    private lornevia.toolkit.imaging.Volume volumeData;
     private Multiclassifier classifier;
     private bool agile;
     private bool disposed;
@@ -52,8 +52,8 @@ public class ComputedDataPipe : DataPipe
         interpolator = StackInterpolator.newInstance(connection);
         interpolator.setInteractivity(0.0);
 
-        volumeData = Volume.newInstance(connection);
-        volumeData.setEmptyClippingPolicy(Volume.EmptyClippingPolicy.All);
+        volumeData = lornevia.toolkit.imaging.Volume.newInstance(connection);
+        volumeData.setEmptyClippingPolicy(lornevia.toolkit.imaging.Volume.EmptyClippingPolicy.All);
         volumeData.addSlicestack((StackExporter)interpolator);
 
         classifier = Multiclassifier.newInstance(connection);
@@ -69,8 +69,8 @@ public class ComputedDataPipe : DataPipe
             interpolator.setInterpolationPolicy(StackInterpolator.InterpolationPolicy.LinearNone);
 
             volumeData.setDeltaPriority(1);
-            volumeData.setGradient(Volume.GradientPolicy.CentralDifference, null);
-            volumeData.setInterpolationPolicy(Volume.InterpolationPolicy.FastLinear);
+            volumeData.setGradient(lornevia.toolkit.imaging.Volume.GradientPolicy.CentralDifference, null);
+            volumeData.setInterpolationPolicy(lornevia.toolkit.imaging.Volume.InterpolationPolicy.FastLinear);
 
             classifier.setDeltaPriority(1);
         }
@@ -81,8 +81,8 @@ public class ComputedDataPipe : DataPipe
             interpolator.setInterpolationPolicy(StackInterpolator.InterpolationPolicy.LinearNone);
 
             volumeData.setDeltaPriority(-2);
-            volumeData.setGradient(Volume.GradientPolicy.CentralDifference, null);
-            volumeData.setInterpolationPolicy(Volume.InterpolationPolicy.FastLinear);
+            volumeData.setGradient(lornevia.toolkit.imaging.Volume.GradientPolicy.CentralDifference, null);
+            volumeData.setInterpolationPolicy(lornevia.toolkit.imaging.Volume.InterpolationPolicy.FastLinear);
 
             classifier.setDeltaPriority(-2);
         }
@@ -94,9 +94,9 @@ public class ComputedDataPipe : DataPipe
         return var_isAgile;
     }
 
-    public override Volume vol()
+    public override lornevia.toolkit.imaging.Volume vol()
     {
-        Volume var_vol = volumeData;
+        lornevia.toolkit.imaging.Volume var_vol = volumeData;
         return var_vol;
     }
 

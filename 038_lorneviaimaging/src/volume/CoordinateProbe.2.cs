@@ -4,7 +4,7 @@ using com.ms.vjsharp;
 using lornevia.core;
 using lornevia.toolkit.imaging;
 using lornevia.toolkit.utility;
-using lornevia.toolkit.Proxy;
+using static lornevia.toolkit.Proxy;
 using lornevia.data.model;
 
 namespace lornevia.imaging.volume

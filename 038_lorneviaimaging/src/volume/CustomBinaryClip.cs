@@ -1,6 +1,6 @@
 using lornevia.data.model;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 
 namespace lornevia.imaging.volume
 {

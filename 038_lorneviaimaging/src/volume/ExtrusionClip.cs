@@ -2,8 +2,6 @@ namespace lornevia.imaging.volume
 {
 	
 	using DataSet = lornevia.data.model.DataSet;
-	using AspectList = lornevia.imaging.volume.AspectList;
-	using StackTransform = lornevia.imaging.volume.StackTransform;
 	using Matrix = lornevia.toolkit.utility.Matrix;
 	using Vector = lornevia.toolkit.utility.Vector;
 	using ContextAspect = lornevia.core.ContextAspect;

@@ -2,11 +2,6 @@ namespace lornevia.imaging.volume
 {
 	
 	using DataSet = lornevia.data.model.DataSet;
-	using BinaryClipping = lornevia.imaging.volume.BinaryClipping;
-	using Clipping = lornevia.imaging.volume.Clipping;
-	using FuzzyRegionGrowClip = lornevia.imaging.volume.FuzzyRegionGrowClip;
-	using Series = lornevia.imaging.volume.Series;
-	using VolumeContext = lornevia.imaging.volume.VolumeContext;
 	using BinaryVolume = lornevia.toolkit.imaging.BinaryVolume;
 	using Extruder = lornevia.toolkit.imaging.Extruder;
 	using Segment = lornevia.toolkit.imaging.Segment;

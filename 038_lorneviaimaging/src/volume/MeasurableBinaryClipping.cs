@@ -3,7 +3,7 @@ namespace lornevia.imaging.volume
 
 using lornevia.toolkit.graphics;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.utility;
 using lornevia.data.model;
 using lornevia.core;

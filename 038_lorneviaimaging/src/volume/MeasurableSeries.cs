@@ -1,7 +1,7 @@
 using System;
 using lornevia.data.model;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.utility;
 
 namespace lornevia.imaging.volume

@@ -3,7 +3,7 @@ namespace lornevia.imaging.volume
 	using lornevia.core;
 	using lornevia.data.model;
 	using lornevia.toolkit.imaging;
-	using lornevia.toolkit.imaging.Topology;
+	using static lornevia.toolkit.imaging.Topology;
 	using lornevia.util;
 
 	/// <summary>

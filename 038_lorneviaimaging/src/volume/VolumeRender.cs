@@ -5,7 +5,7 @@ using lornevia.data.model;
 using lornevia.imaging.volume;
 using lornevia.toolkit;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.utility;
 
 namespace lornevia.imaging.volume
