@@ -13,7 +13,10 @@ namespace lornevia.imaging.volume
 	{
 		public partial class ErrorReplyArgs : ProbeReplyArgs
 		{
-			private ErrorReplyArgs(CoordinateProbe enclosing_instance, Reply args, CallData data)
+			private CoordinateProbe owner;
+			private Reply reply;
+
+			internal ErrorReplyArgs(CoordinateProbe enclosing_instance, Reply args, CallData data)
 				: base(enclosing_instance, data)
 			{
 				owner = enclosing_instance;
@@ -65,6 +68,8 @@ namespace lornevia.imaging.volume
 
 			public sealed partial class Code
 			{
+				private ErrorReplyArgs owner;
+
 				public Code(ErrorReplyArgs enclosing_instance)
 				{
 					owner = enclosing_instance;
@@ -74,7 +79,13 @@ namespace lornevia.imaging.volume
 
 		public partial class FinishReplyArgs : ProbeReplyArgs
 		{
-			private FinishReplyArgs(CoordinateProbe enclosing_instance, Reply args, CallData data)
+			private CoordinateProbe owner;
+			private Reply reply;
+			private bool pointCached;
+			private Vector probePoint;
+			private double probeDensity;
+
+			internal FinishReplyArgs(CoordinateProbe enclosing_instance, Reply args, CallData data)
 				: base(enclosing_instance, data)
 			{
 				owner = enclosing_instance;
@@ -87,7 +98,7 @@ namespace lornevia.imaging.volume
 			/// Builds a reply with no projector data. The point is the picked image point mapped
 			/// straight to patient space, and the density is NaN.
 			/// </summary>
-			private FinishReplyArgs(CoordinateProbe enclosing_instance, CallData data)
+			internal FinishReplyArgs(CoordinateProbe enclosing_instance, CallData data)
 				: base(enclosing_instance, data)
 			{
 				owner = enclosing_instance;

@@ -71,7 +71,7 @@ public partial class CoordinateProbe
     /// Sent with the query as its token and read back from the reply, so each reply carries the
     /// settings of its own call.
     /// </summary>
-    private class CallData
+    internal class CallData
     {
         public CallData(CoordinateProbe outer) {}
         public DataSet image;
@@ -85,7 +85,7 @@ public partial class CoordinateProbe
     {
         private CallData data;
 
-        private ProbeReplyArgs(CoordinateProbe outer, CallData data)
+        internal ProbeReplyArgs(CoordinateProbe outer, CallData data)
         {
             this.data = data;
         }
