@@ -38,7 +38,7 @@ namespace lornevia.imaging
 		private lornevia.data.model.DataSet.ContextAspects aspects;
 		
 		/// <summary>Object container for child ImagingAspects.</summary>
-		public System.Collections.IList children;
+		public java.util.ArrayList children;
 		
 		private System.Collections.ArrayList parents;
 
@@ -197,12 +197,12 @@ namespace lornevia.imaging
 		virtual public ImagingAspect[] getChildren()
 		{
 		    // Children are stored as datasets and bound through the factory on each call. Datasets
-		    // that yield no aspect are skipped, so the result can be shorter than children.Count.
+		    // that yield no aspect are skipped, so the result can be shorter than children.size().
 		    if(!hasChildren()) return empty;
 			System.Collections.ArrayList list = new System.Collections.ArrayList();
-			for(int i=0; i<children.Count; i++)
+			for(int i=0; i<children.size(); i++)
 			{
-				ImagingAspect aspect = (ImagingAspect)aspectFactory.bind((DataSet)children[i]);
+				ImagingAspect aspect = (ImagingAspect)aspectFactory.bind((DataSet)children.get(i));
 				if(aspect==null) continue;
 				list.Add(aspect);
 			}
@@ -213,7 +213,7 @@ namespace lornevia.imaging
 		/// <returns><b>true</b> if this ImagingAspect has children; <b>false</b> if not.</returns>
 		virtual public bool hasChildren()
 		{
-		    return children!=null && children.Count>0;
+		    return children!=null && children.size()>0;
 		}
 
 		/// <summary>Retrieves an aspect from the family column.</summary>

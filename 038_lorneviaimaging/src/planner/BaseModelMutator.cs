@@ -4,7 +4,6 @@ using com.ms.vjsharp.lang;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.model;
-using lornevia.toolkit.geometry;
 using lornevia.toolkit.utility;
 
 namespace lornevia.imaging.planner

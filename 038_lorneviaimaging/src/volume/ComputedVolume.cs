@@ -129,6 +129,7 @@ namespace lornevia.imaging.volume
 		public override void initializeDispatcher()
 		{
 		  base.initializeDispatcher();
+		  Dispatcher dispatcher_Renamed = dispatcher();
 
 		  // The pixel rescale listener is registered for four series events, and each of them
 		  // reruns the stack setup, display range and opacity maps.

@@ -1,7 +1,6 @@
 namespace lornevia.imaging.volume
 {
 
-using lornevia.toolkit.graphics;
 using lornevia.toolkit.imaging;
 using lornevia.toolkit.utility;
 using lornevia.data.model;
@@ -42,7 +41,7 @@ public abstract class ImagingAspect3D : ImagingAspect
     }
 
     [JavaFlags(4)]
-    public override void updateChildren()
+    public virtual void updateChildren()
     {
     }
 
@@ -87,7 +86,7 @@ public abstract class ImagingAspect3D : ImagingAspect
 
     [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
     [JavaFlags(4227077)]
-    public override object MemberwiseClone()
+    public new virtual object MemberwiseClone()
     {
         ObjectImpl.clone((object)this);
         return base.MemberwiseClone();

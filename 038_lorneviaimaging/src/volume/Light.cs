@@ -1,7 +1,6 @@
 namespace lornevia.imaging.volume
 {
 
-using lornevia.toolkit.graphics;
 using lornevia.toolkit.imaging;
 using lornevia.toolkit.utility;
 using lornevia.data.model;

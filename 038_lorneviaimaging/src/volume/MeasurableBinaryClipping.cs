@@ -1,7 +1,6 @@
 namespace lornevia.imaging.volume
 {
 
-using lornevia.toolkit.graphics;
 using lornevia.toolkit.imaging;
 using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.utility;

@@ -702,7 +702,7 @@ namespace lornevia.imaging.volume
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-			public override System.Object MemberwiseClone()
+			public new virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
 				object clone = base.MemberwiseClone();
@@ -1646,7 +1646,7 @@ namespace lornevia.imaging.volume
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-			public override System.Object MemberwiseClone()
+			public new virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
 				object clone = base.MemberwiseClone();
