@@ -7,7 +7,7 @@ namespace lornevia.imaging.volume
     /// </summary>
     public abstract class BinaryClipping : Clipping
     {
-        public static readonly int[] aspectSensors;
+        public static readonly int[] aspectSensors = new int[] { 2, 3 };
 
         public BinaryClipping(DataSet host, VolumeContext factory, int[] attributeSensors)
             : base(host, factory, aspectSensors, attributeSensors)

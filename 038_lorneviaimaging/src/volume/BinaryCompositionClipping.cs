@@ -11,7 +11,7 @@ namespace lornevia.imaging.volume
     {
         public const string hostName = "volume:BinaryCompositionClip";
 
-        public static readonly int[] attributeSensors;
+        public static readonly int[] attributeSensors = new int[] { 537350800, 537350801, 537350802, 537350803 };
 
         public BinaryCompositionClipping(DataSet host, VolumeContext factory)
             : base(host, factory, attributeSensors)

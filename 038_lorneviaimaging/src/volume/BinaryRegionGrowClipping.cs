@@ -4,8 +4,6 @@ namespace lornevia.imaging.volume
 
 	using ds = lornevia.data.model.DataSet;
 
-	using cons = lornevia.core.Constants;
-
 	/// <summary>
 	/// On a new series the clip shape is told to reset, so an earlier seed's region is not reused.
 	/// </summary>
@@ -49,6 +47,6 @@ namespace lornevia.imaging.volume
 		}
 
 		public const System.String hostName = "volume:BinaryRegionGrowClip";
-		public static readonly int[] attributeSensors = new int[]{cons.KEY_XML_CREATE, cons.KEY_XML_INSERT, cons.KEY_XML_SAMPLES, cons.KEY_XML_REMOVE, cons.KEY_XML_COLLIDE, cons.KEY_XML_PICK, cons.KEY_XML_DRAW};
+		public static readonly int[] attributeSensors = new int[]{537350880, 537350881, 537350882, 537350883, 537350884, 537350885, 537350886, 537350887};
 	}
 }

@@ -15,9 +15,9 @@ namespace lornevia.imaging.volume
 	{
 		public const String hostName = "volume:BoxClip";
 
-		public static readonly int[] attributeSensors;
+		public static readonly int[] attributeSensors = new int[] { 537350725 };
 
-		public static readonly int[] aspectSensors;
+		public static readonly int[] aspectSensors = new int[] { 0, 1 };
 
 		public BoxClipping(DataSet host, VolumeContext factory): base(host, factory, aspectSensors, attributeSensors)
 		{

@@ -30,12 +30,17 @@ namespace lornevia.imaging.volume {
 		/// Listener types to be invoked when any aspect of the
 		/// classification has changed.
 		/// </summary>
-		public static readonly int[] attributeSensors;
+		public static readonly int[] attributeSensors = new int[] { TAG_RED, TAG_GREEN, TAG_BLUE, TAG_OPACITY, TAG_VERTICES, TAG_WEDGE_CLIPPING, TAG_BOX_CLIPPING, TAG_BINARY_CLIPPING, 537350792, 537350793 };
 		/// <summary>
 		/// Listener types to be invoked when the agility or quality
 		/// classifiers has been changed.
 		/// </summary>
-		public static readonly int[] aspectSensors;
+		public static readonly int[] aspectSensors = new int[] { 0, 1 };
+		/// <summary>
+		/// The box and the binary clipping of the classification, which its measurable follows.
+		/// </summary>
+		public const int aspectSensor_Parents = TAG_BOX_CLIPPING;
+		public const int aspectSensor_Children = TAG_BINARY_CLIPPING;
 
 		/// <summary>
 		/// Tags of this classification's attributes.

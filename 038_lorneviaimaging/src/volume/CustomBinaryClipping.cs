@@ -6,11 +6,10 @@ namespace lornevia.imaging.volume
 public class CustomBinaryClipping : BinaryClipping
 {
     /// <summary>
-    /// Only changes to these two attributes are watched. The base constructor receives this same
-    /// array.
+    /// No attribute of its own is watched: the clip follows the binary volume set on aspect 2. The
+    /// base constructor receives this same array.
     /// </summary>
-    public static readonly int[] attributeSensors = new int[] {
-        INDEXES.BINARY_CLIP_POLICY, INDEXES.BINARY_CLIP_THRESHOLD };
+    public static readonly int[] attributeSensors = new int[0];
     public const string hostName = "volume:CustomBinaryClip";
 
     public CustomBinaryClipping(DataSet host, VolumeContext factory)

@@ -18,6 +18,10 @@ namespace lornevia.imaging.volume
         {
             2129418 
         };
+        /// <summary>
+        /// The box clip attribute, which the measurable geometry follows.
+        /// </summary>
+        public const int aspectSensor_Box = 537350837;
         [JavaFlags(24)]
         public readonly static int[] aspectSensors = new int[]
         {

@@ -980,8 +980,12 @@ namespace lornevia.imaging.volume
         public static readonly string[] defaultImageType = new string[] {"DERIVED", "PRIMARY", "AXIAL"};
         public static readonly string[] curvedImageType = new string[] {"DERIVED", "PRIMARY", "OTHER"};
 
-        public static readonly int[] attributeSensors = new int[] {Render3D.ENGINE, Render3D.CONTRAST, Render3D.BRIGHTNESS, Geometry.ORIENTATION, Geometry.ORIGIN};
-        public static readonly int[] aspectSensors = new int[] {Render3D.GEOMETRY_TAG};
+        public static readonly int[] attributeSensors = new int[] {537350473, 537350400, 537350403, 537350821, 537350822, 2621444, 2621456, 2621457, 2621488, 2097207, 2097202};
+        public static readonly int[] aspectSensors = new int[] {537350402};
+        public const int aspectSensor_Geometry = 537350402;
+        public const int aspectSensor_Reconstruction3D = 20;
+        public const int aspectSensor_StackTransform = 21;
+        public const int aspectSensor_PixelGroup = 22;
 
         private readonly AspectList ja;
         private readonly AspectList jb;

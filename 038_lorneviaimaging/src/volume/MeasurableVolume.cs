@@ -13,9 +13,9 @@ namespace lornevia.imaging.volume
 	/// </summary>
 	public class MeasurableVolume : MeasurableAspect
 	{
-		public static readonly int[] attributeSensors;
+		public static readonly int[] attributeSensors = new int[0];
 
-		public static readonly int[] aspectSensors;
+		public static readonly int[] aspectSensors = new int[] { 537350758, 537350762, 537350763 };
 
 		private BinaryVolume bv;
 

@@ -13,7 +13,7 @@ namespace lornevia.imaging.volume
     public class ThresholdClipping : BinaryClipping
     {
         new public const String hostName = "volume:ThresholdClip";
-        readonly new public static int[] attributeSensors;
+        readonly new public static int[] attributeSensors = new int[] { 537350864, 537350865 };
 
         /// <summary>
         /// The static attributeSensors are passed to the base before the clip exists; clip is

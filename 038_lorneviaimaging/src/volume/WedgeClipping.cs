@@ -47,8 +47,8 @@ namespace lornevia.imaging.volume
 
 		public const string ObliqueType = "OBLIQUE";
 
-		public static readonly int[] attributeSensors;
+		public static readonly int[] attributeSensors = new int[] { 537350723, 537350724, 537350725, 537350726 };
 
-		public static readonly int[] aspectSensors;
+		public static readonly int[] aspectSensors = new int[] { 5, 6 };
 	}
 }
