@@ -773,6 +773,32 @@ namespace lornevia.imaging.overlay
 		}
 
     
+		/// <summary>
+		/// Density and opacity pairs of the tissue: from its vertices ("colour density opacity"),
+		/// else from its opacity map, else the renderer's default ramp.
+		/// </summary>
+		private double[] getClassificationOpacityMap(DataSet tissue)
+		{
+			if (tissue.contains(537350788) && tissue.sizeOf(537350788) > 0)
+			{
+				String[] nodes = (String[])tissue.get(537350788).toArray();
+				double[] map = new double[nodes.Length * 2];
+				for (int i = 0; i < nodes.Length; i++)
+				{
+					java.util.StringTokenizer tokens = new java.util.StringTokenizer(nodes[i]);
+					tokens.nextToken();
+					map[i * 2] = java.lang.Double.parseDouble(tokens.nextToken());
+					map[i * 2 + 1] = java.lang.Double.parseDouble(tokens.nextToken());
+				}
+				return map;
+			}
+			if (tissue.contains(537350787) && tissue.sizeOf(537350787) > 0)
+			{
+				return (double[])tissue.get(537350787).toArray();
+			}
+			return (double[])Renderer3D.defaultValue(tissue, 537350787, this.context);
+		}
+
 		private void raiseEvent(OpacityChangeEvent e)
 		{
 			if (this.multicaster == null)

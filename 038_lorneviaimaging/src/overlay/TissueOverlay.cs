@@ -316,6 +316,20 @@ namespace lornevia.imaging.overlay
             ContextAspect.Factory e = TissueOverlay.aspectFactory;
             return e;
         }
+        /// <summary>
+        /// Only planar reformats (MPR) are overlaid: the render type is "REFORMAT" and the image
+        /// type is not the curved one ("OTHER" as third value).
+        /// </summary>
+        private bool overlayable(DataNode image)
+        {
+            DataSet render3D = image.getDataSetAt(537350401, 0, (DataSet)null);
+            if (render3D == (DataSet)null)
+                return false;
+            if (!String.Equals(render3D.getStringAt(PhotometricInterpretation, 0, ""), "REFORMAT", StringComparison.OrdinalIgnoreCase))
+                return false;
+            return !String.Equals(image.getStringAt(ImageType, 2, ""), Image.curvedImageType[2], StringComparison.OrdinalIgnoreCase);
+        }
+
         private void validateImage(DataSet image)
         {
         }

@@ -466,6 +466,16 @@ namespace lornevia.imaging.volume {
 			/// </summary>
 			public static readonly Classification.Lut Max;
 
+			static Lut() {
+				ordinals = new java.util.Vector();
+				R = new Classification.Lut("R", 0);
+				G = new Classification.Lut("G", 1);
+				B = new Classification.Lut("B", 2);
+				A = new Classification.Lut("A", 3);
+				Unknown = new Classification.Lut("Unknown", -1);
+				Max = new Classification.Lut("Max", 4);
+			}
+
 			/// <summary>
 			/// Responsible for defining the semantics of this super class.
 			/// </summary>
@@ -500,6 +510,41 @@ namespace lornevia.imaging.volume {
 		#region INNER_CLASSES
 		public partial class VerticesUpdater : lornevia.data.model.StateChangeListener {
 			private Classification owner;
+		/// <summary>
+		/// Vertices ("colour density opacity" each) set all four luts at once; once they are
+		/// gone, each lut follows its own map again.
+		/// </summary>
+		public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e) {
+			if (!owner.host().contains(TAG_VERTICES)) {
+				owner.updateLut(TAG_RED, Classification.Lut.R);
+				owner.updateLut(TAG_GREEN, Classification.Lut.G);
+				owner.updateLut(TAG_BLUE, Classification.Lut.B);
+				owner.updateLut(TAG_OPACITY, Classification.Lut.A);
+				return;
+			}
+			System.String[] nodes = (System.String[])owner.host().get(TAG_VERTICES).toArray();
+			if (nodes.Length == 0) {
+				return;
+			}
+			System.Double[] red = new double[nodes.Length * 2];
+			System.Double[] green = new double[nodes.Length * 2];
+			System.Double[] blue = new double[nodes.Length * 2];
+			System.Double[] opacity = new double[nodes.Length * 2];
+			for (int i = 0; i < nodes.Length; i++) {
+				java.util.StringTokenizer tokens = new java.util.StringTokenizer(nodes[i]);
+				java.awt.Color colour = ImagingUtility.toColor(tokens.nextToken());
+				double density = java.lang.Double.parseDouble(tokens.nextToken());
+				red[i * 2] = green[i * 2] = blue[i * 2] = opacity[i * 2] = density;
+				red[i * 2 + 1] = colour.getRed() / 255.0;
+				green[i * 2 + 1] = colour.getGreen() / 255.0;
+				blue[i * 2 + 1] = colour.getBlue() / 255.0;
+				opacity[i * 2 + 1] = java.lang.Double.parseDouble(tokens.nextToken());
+			}
+			owner.updateLut(owner.pvx[Classification.Lut.R.value], red);
+			owner.updateLut(owner.pvx[Classification.Lut.G.value], green);
+			owner.updateLut(owner.pvx[Classification.Lut.B.value], blue);
+			owner.updateLut(owner.pvx[Classification.Lut.A.value], opacity);
+		}
 			public VerticesUpdater(Classification classification) {
 				owner = classification;
 			}

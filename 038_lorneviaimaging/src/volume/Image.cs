@@ -245,6 +245,31 @@ namespace lornevia.imaging.volume
         }
 
         /// <summary>
+        /// A "REFORMAT" type (in any case) starts a reformat engine, any other a volume render
+        /// engine; the new engine is subscribed to the finish kinds that have listeners.
+        /// </summary>
+        private void startup(string type)
+        {
+            lastEngineType = type;
+            if(System.String.Equals(type, "REFORMAT", System.StringComparison.OrdinalIgnoreCase))
+            {
+                engine = new ReformatRender(this);
+            }
+            else
+            {
+                engine = new VolumeRender(this);
+            }
+            if(hasFinishListeners())
+            {
+                engine.subscribeForFinish();
+            }
+            if(hasAgileFinishListeners())
+            {
+                engine.subscribeForAgileFinish();
+            }
+        }
+
+        /// <summary>
         /// Rebinds every volume to the series with the same instance, keeping the rendered list to
         /// exactly the volumes that have a series, without duplicates.
         /// </summary>
@@ -527,9 +552,18 @@ namespace lornevia.imaging.volume
                 this.owner = owner;
             }
 
+            /// <summary>
+            /// The engine is replaced only when the type differs from the one it was started with.
+            /// </summary>
             public virtual void occurred(object source, StateChangeEvent e)
             {
+                string type = owner.host().getStringAt(537350473, 0, "VOLUME");
+                if((owner.engine != null) && System.String.Equals(type, owner.lastEngineType, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    return;
+                }
                 owner.shutdown();
+                owner.startup(type);
             }
         }
 

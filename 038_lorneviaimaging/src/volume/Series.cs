@@ -94,6 +94,11 @@ namespace lornevia.imaging.volume
 			}
 		}
 
+		public virtual String seriesInstance()
+		{
+			return host().getStringAt(537350471, 0, "0");
+		}
+
 		public virtual PixelRescale pixelRescale()
 		{
 			return rescale;

@@ -1001,6 +1001,33 @@ namespace lornevia.imaging.volume
                 }
 
             }
+            /// <summary>
+            /// A stored background density of the first volume is turned into a stored pixel value;
+            /// without one the series minimum is used, or 0 without a series. In colour the
+            /// volume's background colour is used instead.
+            /// </summary>
+            public virtual void occurred(System.Object source, StateChangeEvent e)
+            {
+                Volume volume = Enclosing_Instance.volumeList().size() > 0 ? (Volume) Enclosing_Instance.volumeList().get(0) : null;
+                int background = 0;
+                if (String.Equals(Enclosing_Instance.host().getStringAt(2621444, 0, "MONOCHROME2"), "RGB", StringComparison.OrdinalIgnoreCase))
+                {
+                    if (volume != null)
+                        background = volume.host().getIntAt(537350753, 0, 0);
+                }
+                else if (volume != null && volume.series() != null)
+                {
+                    PixelRescale rescale = volume.series().pixelRescale();
+                    if (volume.host().contains(537350754) && volume.host().sizeOf(537350754) > 0)
+                        background = rescale.storedFromModality(volume.host().getIntAt(537350754, 0));
+                    else
+                        background = rescale.minStoredValue();
+                }
+                Enclosing_Instance.agility.cproj().setBackground(background);
+                Enclosing_Instance.agility.pproj().setBackground(background);
+                Enclosing_Instance.quality.cproj().setBackground(background);
+                Enclosing_Instance.quality.pproj().setBackground(background);
+            }
             public RenderBackgroundListener(VolumeRender enclosing_instance)
             {
                 InitBlock(enclosing_instance);

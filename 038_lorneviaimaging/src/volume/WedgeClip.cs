@@ -66,17 +66,17 @@ namespace lornevia.imaging.volume
 
 		public override void initializeDispatcher()
 		{
-			if (listenerDispatcher == null)
+			if (ib == null)
 			{
-				listenerDispatcher = new Dispatcher(factory());
+				ib = new Dispatcher(factory());
 				// Changes to position, axis, extent and type each recompute the clip. Changes to
 				// the series transform redo both position and orientation.
-				listenerDispatcher.addListener("volume:WedgeClip", 537350723, updatePosition);
-				listenerDispatcher.addListener("volume:WedgeClip", 537350724, updateOrientation);
-				listenerDispatcher.addListener("volume:WedgeClip", 537350725, updateOrientation);
-				listenerDispatcher.addListener("volume:WedgeClip", 537350726, updateOrientation);
-				listenerDispatcher.addListener("volume:Series", 2, updateStackTransform);
-				listenerDispatcher.addListener("volume:Series", 3, updateStackTransform);
+				ib.addListener("volume:WedgeClip", 537350723, updatePosition);
+				ib.addListener("volume:WedgeClip", 537350724, updateOrientation);
+				ib.addListener("volume:WedgeClip", 537350725, updateOrientation);
+				ib.addListener("volume:WedgeClip", 537350726, updateOrientation);
+				ib.addListener("volume:Series", 2, updateStackTransform);
+				ib.addListener("volume:Series", 3, updateStackTransform);
 			}
 		}
 
