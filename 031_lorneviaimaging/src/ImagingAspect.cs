@@ -38,7 +38,7 @@ namespace lornevia.imaging
 		private lornevia.data.model.DataSet.ContextAspects aspects;
 		
 		/// <summary>Object container for child ImagingAspects.</summary>
-		public System.Collections.IList children;
+		public java.util.ArrayList children;
 		
 		private System.Collections.ArrayList parents;
 
@@ -197,23 +197,54 @@ namespace lornevia.imaging
 		virtual public ImagingAspect[] getChildren()
 		{
 		    // Children are stored as datasets and bound through the factory on each call. Datasets
-		    // that yield no aspect are skipped, so the result can be shorter than children.Count.
+		    // that yield no aspect are skipped, so the result can be shorter than children.size().
 		    if(!hasChildren()) return empty;
 			System.Collections.ArrayList list = new System.Collections.ArrayList();
-			for(int i=0; i<children.Count; i++)
+			for(int i=0; i<children.size(); i++)
 			{
-				ImagingAspect aspect = (ImagingAspect)aspectFactory.bind((DataSet)children[i]);
+				ImagingAspect aspect = (ImagingAspect)aspectFactory.bind((DataSet)children.get(i));
 				if(aspect==null) continue;
 				list.Add(aspect);
 			}
 			return (ImagingAspect[])list.ToArray(typeof(ImagingAspect));
 		}
 		
+		/// <summary>Rebuilds the children from the datasets found in the candidate sequences of the
+		/// host: datasets that left them lose this parent, and the others are bound through the
+		/// factory and get this aspect as a parent.</summary>
+		public virtual void  updateChildren()
+		{
+			System.Collections.ArrayList current = new System.Collections.ArrayList();
+			int[] tags = getCandidateTags();
+			for (int t = 0; t < tags.Length; t++)
+			{
+				SequenceAttribute items = source.get(tags[t]) as SequenceAttribute;
+				if (items == null)
+					continue;
+				for (int i = 0; i < items.size(); i++)
+				{
+					DataSet item = items.get(i);
+					if (item != null && !current.Contains(item))
+						current.Add(item);
+				}
+			}
+			ImagingAspect[] old = getChildren();
+			for (int i = 0; i < old.Length; i++)
+			{
+				if (!current.Contains(old[i].host()))
+					old[i].removeParent(this);
+			}
+			children = current;
+			ImagingAspect[] actual = getChildren();
+			for (int i = 0; i < actual.Length; i++)
+				actual[i].addParent(this);
+		}
+		
 		/// <summary>Returns a boolean indicating whether or not this ImagingAspect has children.</summary>
 		/// <returns><b>true</b> if this ImagingAspect has children; <b>false</b> if not.</returns>
 		virtual public bool hasChildren()
 		{
-		    return children!=null && children.Count>0;
+		    return children!=null && children.size()>0;
 		}
 
 		/// <summary>Retrieves an aspect from the family column.</summary>
@@ -418,11 +449,11 @@ namespace lornevia.imaging
 			// connection. The list is created on first use.
 			lock (assoc )
 			{
-                System.Collections.IList list = (System.Collections.IList) assoc.get((Object)GUARD);
+                System.Collections.IList list = (System.Collections.IList) assoc.get(GUARD);
 				if (list == null)
 				{
                     list = new System.Collections.ArrayList();
-                    assoc.put((Object)GUARD, list);
+                    assoc.put(GUARD, list);
 				}
                 // Duplicates are allowed, so a token cached twice needs two clear calls.
                 list.Add(token);
@@ -438,7 +469,7 @@ namespace lornevia.imaging
             Association assoc = connection().getAssociation();
             lock (assoc)
             {
-                System.Collections.IList list = (System.Collections.IList)assoc.get((Object)GUARD);
+                System.Collections.IList list = (System.Collections.IList)assoc.get(GUARD);
                 // This assumes cache ran first on the same association. With no list registered,
                 // it throws NullReferenceException.
                 list.Remove(token);
@@ -446,7 +477,7 @@ namespace lornevia.imaging
                 // cache call creates a new one.
                 if (list.Count == 0)
                 {
-                    assoc.remove((Object)GUARD);
+                    assoc.remove(GUARD);
                 }
             }
         }

@@ -402,7 +402,7 @@ namespace lornevia.toolkit.imaging
 		}
 		
 		[JavaFlags(34)][InnerAttribute]
-		private class Specific:Proxy.Specific
+		internal class Specific:Proxy.Specific
 		{
 			
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)] [JavaFlags(32770)] private Bitplane dc;
@@ -469,7 +469,7 @@ namespace lornevia.toolkit.imaging
 		[JavaFlags(57)]
 		public sealed class OperationType:Ordinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
 			
 			
 			
@@ -503,7 +503,7 @@ namespace lornevia.toolkit.imaging
 		[JavaFlags(57)]
 		public sealed class Mode:Ordinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
 			
 			
 			
@@ -531,7 +531,7 @@ namespace lornevia.toolkit.imaging
 		[JavaFlags(57)]
 		public sealed class Format:Ordinal
 		{
-			private static java.util.Vector ordinals;
+			private static java.util.Vector ordinals = new java.util.Vector();
 			
 			
 			
@@ -658,6 +658,7 @@ namespace lornevia.toolkit.imaging
 			public int total_bytes;
 			
 			private sbyte[] data;
+			private Bitplane.SegmentMap rle;
 			private Bitplane.Contour[] contours;
 			
 			[JavaFlags(0)]

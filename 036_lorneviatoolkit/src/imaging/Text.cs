@@ -5,6 +5,7 @@ using com.ms.vjsharp.util;
 using java.awt;
 using java.lang;
 using java.util;
+using Vector = java.util.Vector;
 using lornevia.toolkit.utility;
 
 namespace lornevia.toolkit.imaging
@@ -1679,6 +1680,27 @@ namespace lornevia.toolkit.imaging
                 }
                 string r = a.ToString();
                 return r;
+            }
+
+            /// <summary>
+            /// The 14 numeric fields of a font string with blanks removed; fields the string lacks
+            /// or leaves empty stay "0".
+            /// </summary>
+            private static string[] getSettings(string font)
+            {
+                string[] e = new string[SETTINGS];
+                zero(e);
+                if (font != null)
+                {
+                    StringTokenizer t = new StringTokenizer(font, DEL);
+                    for (int i = 0; i < SETTINGS && t.hasMoreTokens(); i++)
+                    {
+                        string f = strip(t.nextToken());
+                        if (!StringImpl.equalsIgnoreCase(f, EMPTY))
+                            e[i] = f;
+                    }
+                }
+                return e;
             }
 
             private static void zero(string[] arr)

@@ -1,9 +1,8 @@
 namespace lornevia.imaging.volume
 {
 
-using lornevia.toolkit.graphics;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.utility;
 using lornevia.data.model;
 using lornevia.core;
