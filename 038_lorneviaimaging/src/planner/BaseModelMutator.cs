@@ -174,9 +174,22 @@ namespace lornevia.imaging.planner
 			return result;
 		}
 		
+		/// <summary>
+		/// The rotation that turns the direction of V1 onto that of V2 about their common normal;
+		/// parallel or opposite directions give no rotation.
+		/// </summary>
+		public static lornevia.toolkit.utility.Matrix getMatrix(lornevia.toolkit.utility.Vector V1, lornevia.toolkit.utility.Vector V2)
+		{
+			lornevia.toolkit.utility.Vector axis = V1.vectorproduct(V2);
+			if (axis.isZero())
+				return lornevia.toolkit.utility.Matrix.identity();
+			lornevia.toolkit.utility.Matrix result = new lornevia.toolkit.utility.Matrix(axis, getAngle(V1, V2));
+			return result;
+		}
+		
 		public virtual double[] getPixelSpacing(lornevia.data.model.DataSet image)
 		{
-			double[] result = lornevia.imaging.planner.ImagingUtility.getPixelSpacing(image, (double[]) null);
+			double[] result = lornevia.imaging.ImagingUtility.getPixelSpacing(image, (double[]) null);
 			return result;
 		}
 		

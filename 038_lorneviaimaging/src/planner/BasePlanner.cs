@@ -412,7 +412,7 @@ namespace lornevia.imaging.planner {
          dataView.addListener(imagesChangedSink);
       }
 
-      public override void applyChange(Vector[] points, DataSet @base, DataSet reference, DataSet graphic, string hint) {
+      public virtual void applyChange(Vector[] points, DataSet @base, DataSet reference, DataSet graphic, string hint) {
          mutator.applyChange(points, @base, reference, graphic, hint);
       }
 
@@ -441,7 +441,7 @@ namespace lornevia.imaging.planner {
             port(Ports.MODEL).connect(model);
       }
 
-      public override void beginUpdate() {
+      public virtual void beginUpdate() {
          // Update brackets need a connected model and throw without one.
          if (modelSentry.getDataSet() == null)
             throw new IllegalStateException();
@@ -449,7 +449,7 @@ namespace lornevia.imaging.planner {
          modelSentry.beginUpdate();
       }
 
-      public override void endUpdate() {
+      public virtual void endUpdate() {
          if (modelSentry.getDataSet() == null)
             throw new IllegalStateException();
 

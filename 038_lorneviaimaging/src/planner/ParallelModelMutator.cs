@@ -26,8 +26,8 @@ namespace lornevia.imaging.planner {
 			else if ((this.index != 0) && (this.index != (this.planner.numberOfSlices - 1))) {
 				throw new global::java.lang.IllegalStateException();
 			}
-			global::lornevia.imaging.planner.ImageTransform
-				transform = new global::lornevia.imaging.planner.ImageTransform(this.baseImage);
+			global::lornevia.imaging.ImageTransform
+				transform = new global::lornevia.imaging.ImageTransform(this.baseImage);
 			global::lornevia.toolkit.utility.Vector
 				start_in_patient = transform.imageToPatient(this.points[0], true);
 			global::lornevia.toolkit.utility.Vector
@@ -104,8 +104,8 @@ namespace lornevia.imaging.planner {
 			if ((this.index != 0) && (this.index != (this.initialNumber - 1))) {
 				throw new global::java.lang.IllegalStateException();
 			}
-			global::lornevia.imaging.planner.ImageTransform
-				transform = new global::lornevia.imaging.planner.ImageTransform(this.baseImage);
+			global::lornevia.imaging.ImageTransform
+				transform = new global::lornevia.imaging.ImageTransform(this.baseImage);
 			global::lornevia.toolkit.utility.Vector
 				newCentre_in_patient = transform.imageToPatient(this.points[0], true);
 			global::lornevia.toolkit.utility.Vector

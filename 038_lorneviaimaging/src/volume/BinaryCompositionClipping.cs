@@ -41,7 +41,7 @@ namespace lornevia.imaging.volume
         public override void setSeries(Series series)
         {
             base.setSeries(series);
-            Iterator children = this.getChildren().iterator();
+            Iterator children = java.util.Arrays.asList(this.getChildren()).iterator();
             while(children.hasNext())
             {
                 ImagingAspect child = (ImagingAspect)children.next();

@@ -224,7 +224,7 @@ namespace lornevia.imaging.volume
 		{
 			if (this.computeListeners == null)
 				return ;
-			for (java.util.Iterator i = this.computeListeners.invocations(); i.hasNext(); )
+			for (java.util.Iterator i = java.util.Arrays.asList(this.computeListeners.invocations()).iterator(); i.hasNext(); )
 			{
 				((Renderer3D.BinaryRegionGrowClippingEventInterface.ProgressListener) i.next()).occurred(this, currentPass, totalPasses);
 			}

@@ -507,7 +507,7 @@ namespace lornevia.imaging.volume {
                 // The weight is given per patient axis. It is rotated and scaled into stack axes
                 // with the same transform that is used for the seeds.
                 lornevia.toolkit.utility.Vector ew = lornevia.toolkit.utility.Vector.multiply(_st.patientToStackMatrix(), new lornevia.toolkit.utility.Vector(euclideanWeight[0], euclideanWeight[1], euclideanWeight[2]));
-                if (!((lornevia.toolkit.utility.Vector)this.segment.getEuclideanWeight()).equals(((lornevia.toolkit.utility.Record)ew))) {
+                if (!((lornevia.toolkit.utility.Vector)this.segment.getEuclideanWeight()).equals(ew)) {
                     this.newOutputExpected = true;
                     this.segment.setEuclideanWeight(ew);
                 }
@@ -592,7 +592,7 @@ namespace lornevia.imaging.volume {
                     lornevia.toolkit.utility.Extents box = new lornevia.toolkit.utility.Extents(new lornevia.toolkit.utility.Vector(-dilateVoxels / 2.0, -dilateVoxels / 2.0, -dilateVoxels / 2.0), new lornevia.toolkit.utility.Vector(dilateVoxels / 2.0 + 1.0, dilateVoxels / 2.0 + 1.0, dilateVoxels / 2.0 + 1.0));
                     // The box is set only when it differs, so an unchanged magnitude does not
                     // trigger a new dilation.
-                    if (!((lornevia.toolkit.utility.Extents)this.dilateControl.getBoundingBox()).equals(((lornevia.toolkit.utility.Record)box))) {
+                    if (!((lornevia.toolkit.utility.Extents)this.dilateControl.getBoundingBox()).equals(box)) {
                         this.newOutputExpected = true;
                         this.dilateControl.setBoundingBox(box);
                     }
@@ -638,9 +638,9 @@ namespace lornevia.imaging.volume {
             // newOutputOccurred.
             this.freshPipeline = true;
             this.newOutputExpected = true;
-            this.opacity = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(((lornevia.toolkit.Connection)(object)this.connection()));
+            this.opacity = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());
             fuzzyRegionGrowClip.setOpacityValues();
-            this.segment = lornevia.toolkit.imaging.Segment3.newInstance(((lornevia.toolkit.Connection)(object)this.connection()));
+            this.segment = lornevia.toolkit.imaging.Segment3.newInstance(this.connection());
             ((lornevia.toolkit.Proxy)(object)this.segment).addErrorHandler(new FuzzyRegionGrowClip.ErrorHandler1(this));
             this.segment.addComputeProgressListener(new FuzzyRegionGrowClip.Listener1(this));
             this.segment.addFinishListener(new FuzzyRegionGrowClip.Listener2(this));
@@ -649,19 +649,19 @@ namespace lornevia.imaging.volume {
                 this.segment.setSliceStack((lornevia.toolkit.imaging.Topology.StackExporter)this.clipping().series().stack());
             }
             this.segment.setPixelValueTransformer(((lornevia.toolkit.imaging.Topology.PixelTableExporter)(object)this.opacity));
-            this.thresholdControl = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(((lornevia.toolkit.Connection)(object)this.connection()));
+            this.thresholdControl = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());
             fuzzyRegionGrowClip.setThresholdControlValues();
-            this.threshold = lornevia.toolkit.imaging.Threshold3.newInstance(((lornevia.toolkit.Connection)(object)this.connection()));
+            this.threshold = lornevia.toolkit.imaging.Threshold3.newInstance(this.connection());
             ((lornevia.toolkit.Proxy)(object)this.threshold).addErrorHandler(new FuzzyRegionGrowClip.ErrorHandler2(this));
             fuzzyRegionGrowClip.setThresholdValues();
             this.threshold.setSliceStack(((lornevia.toolkit.imaging.Topology.StackExporter)(object)this.segment));
             this.threshold.setPixelValueTransformer(((lornevia.toolkit.imaging.Topology.PixelTableExporter)(object)this.thresholdControl));
-            this.dilateControl = lornevia.toolkit.imaging.BinaryVolume.newInstance(((lornevia.toolkit.Connection)(object)this.connection()));
+            this.dilateControl = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             // The control volume starts as a static complement. setDilateControlValues then gives
             // it the bounding box that sets the dilation size.
             this.dilateControl.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Static);
             this.dilateControl.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Complement);
-            this.dilate = lornevia.toolkit.imaging.BinaryVolume.newInstance(((lornevia.toolkit.Connection)(object)this.connection()));
+            this.dilate = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             this.dilate.setSource(((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter)(object)this.threshold));
             this.dilate.setModifier(((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter)(object)this.dilateControl));
             // Dilation is the default operation. setDilateControlValues may switch it to a plain
@@ -1722,11 +1722,11 @@ namespace lornevia.imaging.volume {
             this.updateDilationMagnitude = new FuzzyRegionGrowClip.PropertyChangedListener12(this);
             this.updateInterpolation = new FuzzyRegionGrowClip.PropertyChangedListener13(this);
             this.updateOpacityMap = new FuzzyRegionGrowClip.PropertyChangedListener14(this);
-            this.bvQuality = lornevia.toolkit.imaging.BinaryVolume.newInstance(((lornevia.toolkit.Connection)(object)this.connection()));
+            this.bvQuality = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             this.bvQuality.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
             this.bvQuality.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Modify);
             this.bvQuality.addNewListener(new FuzzyRegionGrowClip.Listener0(this));
-            this.bvAgility = lornevia.toolkit.imaging.BinaryVolume.newInstance(((lornevia.toolkit.Connection)(object)this.connection()));
+            this.bvAgility = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             this.bvAgility.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
             this.bvAgility.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Static);
             this.bvAgility.setFactor(lornevia.toolkit.imaging.BinaryVolume.Shrink.ByHalf);

@@ -4,7 +4,6 @@ namespace lornevia.imaging.volume
 	using DataSet = lornevia.data.model.DataSet;
 	using BinaryVolume = lornevia.toolkit.imaging.BinaryVolume;
 	using Extruder = lornevia.toolkit.imaging.Extruder;
-	using Segment = lornevia.toolkit.imaging.Segment;
 	using Volume = lornevia.toolkit.imaging.Volume;
 	using RegionVolume = lornevia.toolkit.imaging.Topology.RegionVolume;
 	

@@ -27,9 +27,9 @@ public abstract class MeasurableAspect : ImagingAspect3D, Measurable3D
     }
 
     [JavaFlags(4)]
-    public virtual Context renderContext()
+    public virtual ContextAspectFactory renderContext()
     {
-        return (Context)factory().get("measurablevolume.volumecontext");
+        return (ContextAspectFactory)factory().get("measurablevolume.volumecontext");
     }
 
     [JavaFlags(20)]
@@ -86,7 +86,7 @@ public abstract class MeasurableAspect : ImagingAspect3D, Measurable3D
         return null;
     }
 
-    public override StackExporter getStack()
+    public virtual StackExporter getStack()
     {
         Series s = series();
         if (s != null)
@@ -95,7 +95,7 @@ public abstract class MeasurableAspect : ImagingAspect3D, Measurable3D
         return null;
     }
 
-    public override int[] getStackValueRange()
+    public virtual int[] getStackValueRange()
     {
         Series s = series();
         // This returns null when there is no series or no rescale, and callers must handle that.
@@ -109,7 +109,7 @@ public abstract class MeasurableAspect : ImagingAspect3D, Measurable3D
         return null;
     }
 
-    public override float getStackScale()
+    public virtual float getStackScale()
     {
         Series s = series();
         if (s != null && s.pixelRescale() != null)
@@ -119,7 +119,7 @@ public abstract class MeasurableAspect : ImagingAspect3D, Measurable3D
         return 1f;
     }
 
-    public override BinaryVolumeExporter getStackRegion()
+    public virtual BinaryVolumeExporter getStackRegion()
     {
         Series s = series();
         if (s != null)

@@ -39,7 +39,7 @@ public class MeasurableBinaryClipping : MeasurableAspect
 
     [JavaFlags(0)]
     public MeasurableBinaryClipping(DataSet host, MeasurableVolumeContext factory)
-    : base(host, (ContextAspectFactory)factory)
+    : base(host, factory)
     {
         bv = null;
         disposed = false;

@@ -42,7 +42,7 @@ public class MeasurableBoxClipping : MeasurableAspect
 
     [JavaFlags(0)]
     public MeasurableBoxClipping(DataSet host, MeasurableVolumeContext factory)
-    : base(host, (ContextAspectFactory)factory)
+    : base(host, factory)
     {
         bvBox = null;
         disposed = false;

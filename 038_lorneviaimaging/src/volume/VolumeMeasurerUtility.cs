@@ -37,7 +37,8 @@ public partial class VolumeMeasurerUtility : Context {
     /**
      * @brief Contains the context's aspect factory
      */
-    private static ContextAspectFactory volumeContext;
+    private static ContextAspectFactory volumeContext =
+      (ContextAspectFactory)ContextBroker.bindToObject ("#VolumeContext");
 
     /**
      * @brief Compares to rasters according to their position state
@@ -1106,6 +1107,24 @@ public partial class VolumeMeasurerUtility : Context {
         }
 
         /**
+         * @brief Measures the volume over the original slices, or over the interpolated, equally
+         * spaced slices; slices that are not equally spaced are measured both ways
+         * @param interpolated whether the interpolated slices are measured
+         */
+        public virtual void getMeasurement (bool interpolated) {
+            DataSet volume = this.volume ();
+            DataSet series = Renderer3D.series (volume);
+            if (series == null)
+                return;
+            bool equalSpaced = hasEqualSpacedSlices (series);
+            QueryToken token = new QueryToken (this, volume, drc (volume), equalSpaced);
+            token.interpolated = interpolated;
+            measure (token);
+            if (!interpolated && !equalSpaced)
+                getMeasurement (true);
+        }
+
+        /**
          * @brief It calculates the total volume of the data for which the respective histogram is available
          * @param histogram using which the measurement is calculated
          * @param token provides the query information
@@ -1391,6 +1410,26 @@ public partial class VolumeMeasurerUtility : Context {
             getMeasurement (false);
         }
 
+        /**
+         * @brief Measures the tissue, weighted by its opacity, over the original slices, or over
+         * the interpolated, equally spaced slices; slices that are not equally spaced are
+         * measured both ways
+         * @param interpolated whether the interpolated slices are measured
+         */
+        public virtual void getMeasurement (bool interpolated) {
+            DataSet classification = this.classification ();
+            DataSet series = Renderer3D.series (classification);
+            if (series == null || volume () == null)
+                return;
+            bool equalSpaced = hasEqualSpacedSlices (series);
+            QueryToken token = new QueryToken (this, classification, drc (volume ()),
+              new OpacityMap (classification, weightingMode), equalSpaced);
+            token.interpolated = interpolated;
+            measure (token);
+            if (!interpolated && !equalSpaced)
+                getMeasurement (true);
+        }
+
         // <summary>
         // It retrives the volume associated with the classification by retrieving
         // it from the ImagingAspect attached to the classification
@@ -1544,7 +1583,7 @@ public partial class VolumeMeasurerUtility : Context {
             /// Registry shared by all modes, filled by the static fields below, and searched by
             /// lookup().
             /// </summary>
-            private static java.util.Vector ordinals;
+            private static java.util.Vector ordinals = new java.util.Vector ();
             private OpacityWeightMode (String name, int value)
                 : base(name, value, ordinals) {
             }
@@ -1647,6 +1686,39 @@ public partial class VolumeMeasurerUtility : Context {
                 // (or past the end), and the next run is found from there.
                 pos = index - 2;
             }
+        }
+
+        /**
+         * @brief Builds the {density, opacity} map of the classification, from its vertices
+         * ("colour density opacity"), else its opacity map, else the renderer's default ramp;
+         * opacities are normalized for the normalized mode, densities turned into pixel values
+         * @param classification
+         * @return the map, or null without a classification
+         */
+        private double[] opacityMap (DataSet classification) {
+            if (classification == null)
+                return null;
+            double[] map;
+            if (classification.contains (tagClassificationTransferFunction) && classification.sizeOf (tagClassificationTransferFunction) > 0) {
+                String[] nodes = (String[]) classification.get (tagClassificationTransferFunction).toArray ();
+                map = new double[nodes.Length * 2];
+                for (int i = 0; i < nodes.Length; i++) {
+                    java.util.StringTokenizer tokens = new java.util.StringTokenizer (nodes[i]);
+                    tokens.nextToken ();
+                    map[i * 2] = java.lang.Double.parseDouble (tokens.nextToken ());
+                    map[i * 2 + 1] = java.lang.Double.parseDouble (tokens.nextToken ());
+                }
+            }
+            else if (classification.contains (tagClassificationEnabled) && classification.sizeOf (tagClassificationEnabled) > 0) {
+                map = (double[]) classification.get (tagClassificationEnabled).toArray ();
+            }
+            else {
+                map = (double[]) Renderer3D.defaultValue (classification, tagClassificationEnabled, volumeContext);
+            }
+            if (weightingMode == OpacityWeightMode.NormalizedOpacity)
+                normalize (map);
+            toPixelValues (map);
+            return map;
         }
 
         /**
