@@ -4,7 +4,7 @@ namespace lornevia.toolkit
 	using java.lang;
 	using System = global::System;
 	using java.nio;
-	using lornevia.util.Platform;
+	using static lornevia.util.Platform;
 	public class ReadBuffer : Disposable
 	{
 		public readonly int length;
