@@ -189,6 +189,14 @@ namespace lornevia.imaging.overlay
 			public const int MinValue = 0;
 			
 			private static java.util.Hashtable names;
+
+			static Parameter()
+			{
+				names = new java.util.Hashtable();
+				names.put(new java.lang.Integer(0), "red");
+				names.put(new java.lang.Integer(1), "green");
+				names.put(new java.lang.Integer(2), "blue");
+			}
 			private lornevia.data.model.DataSet dataSet;
 			
 			public lornevia.data.model.DataSet getDataSet()

@@ -5,7 +5,10 @@ namespace lornevia.imaging.overlay
 		public bool disposed;
 		private lornevia.data.model.DataNode dataNode;
 		private TissueOverlay overlay;
-		public static readonly int[] attributes;
+		/// <summary>
+		/// The image attributes the copy takes over: type, SOP class, geometry and pixel format.
+		/// </summary>
+		public static readonly int[] attributes = new int[]{524296, 524310, 2097202, 2097207, 2097234, 2621442, 2621444, 2621456, 2621457, 2621488, 2621696, 2621697, 2621698, 2621699};
 		
 		private static int instanceNumber = 0;
 		

@@ -54,9 +54,12 @@ namespace lornevia.imaging.overlay
         private OverlayColour colour;
         private OverlayOpacity opacity;
         private readonly OverlayOpacity.Listener opacityListener;
-        private static readonly Port.Definition[] DEFN;
+        private static readonly Port.Definition[] DEFN = new Port.Definition[] {
+            new Port.Definition(Ports.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+            new Port.Definition(Ports.INPUT, false, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }),
+            new Port.Definition(Ports.OUTPUT, false, 2, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataViewlet)) }) };
         private ContextAspectFactory myContext;
-        public static readonly ContextAspect.Factory aspectFactory;
+        public static readonly ContextAspect.Factory aspectFactory = new OverlayAspectFactory();
 
         public class Operation
         {
@@ -91,7 +94,7 @@ namespace lornevia.imaging.overlay
             public const int topOpacity = 1074222642;
             public const int opacityWeightMode = 1074222643;
             public const int overlay = 1074222644;
-            private static readonly DataSet _template;
+            private static readonly DataSet _template = ContextBroker.infospace().createDataSet(Name);
             public Model() { }
         }
         public sealed class OverlayContext

@@ -341,7 +341,16 @@ namespace lornevia.imaging.planner {
       private readonly StateChangeListener     modelChanged;
       public string                   name;
 
-      private static readonly int[] allTags;
+      /// <summary>
+      /// Every tag an image update reacts to: the stack geometry, the base plane, the curve and
+      /// the image size and spacing.
+      /// </summary>
+      private static readonly int[] allTags = {
+           Model.StackGeometry.numberOfSlices, Model.StackGeometry.sliceSeparation, Model.StackGeometry.currentSlice,
+           Model.StackGeometry.orientation, Model.StackGeometry.referenceSlice,
+           537350402, 537350408, 537350422, 537350423, 537350424, 537350840, 537350688, 537350689, 537350690,
+           2621456, 2621457, 2621488
+      };
 
 
       // Geometry

@@ -770,8 +770,8 @@ namespace lornevia.imaging.volume {
             }
             
             private int type;
-            private static int NO_VALID_SEEDS;
-            private static int OUT_OF_MEMORY;
+            private static int NO_VALID_SEEDS = 1;
+            private static int OUT_OF_MEMORY = 2;
         }
         
         [InnerAttribute]

@@ -1525,7 +1525,7 @@ namespace lornevia.imaging.volume
 				System.String prefix = "volume";
 				return prefix;
 			}
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 			public static void  init()
 			{
 			}
