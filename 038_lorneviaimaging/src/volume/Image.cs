@@ -557,7 +557,8 @@ namespace lornevia.imaging.volume
             /// </summary>
             public virtual void occurred(object source, StateChangeEvent e)
             {
-                string type = owner.host().getStringAt(537350473, 0, "VOLUME");
+                DataSet render3D = owner.render3D();
+                string type = (render3D == null) ? "VOLUME" : render3D.getStringAt(537350473, 0, "VOLUME");
                 if((owner.engine != null) && System.String.Equals(type, owner.lastEngineType, System.StringComparison.OrdinalIgnoreCase))
                 {
                     return;
@@ -1009,7 +1010,7 @@ namespace lornevia.imaging.volume
             }
         }
 
-        public static readonly string hostName = "volume:Render3D";
+        public static readonly string hostName = lornevia.data.dicom.Dicom.Image;
 
         public static readonly string[] defaultImageType = new string[] {"DERIVED", "PRIMARY", "AXIAL"};
         public static readonly string[] curvedImageType = new string[] {"DERIVED", "PRIMARY", "OTHER"};
