@@ -1,27 +1,28 @@
 namespace lornevia.data
 {
 	/// <summary>
-	/// Hands out the aspect tag of an aspect known by name: the same name gives the same tag for
-	/// the life of the process, and each new name the next tag of a range that no fixed aspect tag
-	/// uses.
+	/// Gives each aspect name one ordinal for the life of the process, to key the aspects that
+	/// carry that name on data sets.
 	/// </summary>
-	public class AspectRegistry
+	public sealed class AspectRegistry
 	{
-		private const int FIRST = 0x7f000000;
-		private static readonly java.util.HashMap ordinals = new java.util.HashMap();
+		private static readonly java.util.Map ordinals = new java.util.HashMap();
 
 		private AspectRegistry()
 		{
 		}
 
-		public static int getOrdinalForName(string name)
+		/// <summary>
+		/// The ordinal of the name: the one given before, or the next free one.
+		/// </summary>
+		public static int getOrdinalForName(System.String name)
 		{
 			lock (ordinals)
 			{
-				java.lang.Integer ordinal = (java.lang.Integer)ordinals.get(name);
+				java.lang.Integer ordinal = (java.lang.Integer) ordinals.get(name);
 				if (ordinal == null)
 				{
-					ordinal = new java.lang.Integer(FIRST + ordinals.size());
+					ordinal = new java.lang.Integer(ordinals.size() + 1);
 					ordinals.put(name, ordinal);
 				}
 				return ordinal.intValue();

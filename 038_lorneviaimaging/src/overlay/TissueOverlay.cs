@@ -54,9 +54,12 @@ namespace lornevia.imaging.overlay
         private OverlayColour colour;
         private OverlayOpacity opacity;
         private readonly OverlayOpacity.Listener opacityListener;
-        private static readonly Port.Definition[] DEFN;
+        private static readonly Port.Definition[] DEFN = new Port.Definition[] {
+            new Port.Definition(Ports.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+            new Port.Definition(Ports.INPUT, false, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }),
+            new Port.Definition(Ports.OUTPUT, false, 2, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataViewlet)) }) };
         private ContextAspectFactory myContext;
-        public static readonly ContextAspect.Factory aspectFactory;
+        public static readonly ContextAspect.Factory aspectFactory = new OverlayAspectFactory();
 
         public class Operation
         {
@@ -91,7 +94,7 @@ namespace lornevia.imaging.overlay
             public const int topOpacity = 1074222642;
             public const int opacityWeightMode = 1074222643;
             public const int overlay = 1074222644;
-            private static readonly DataSet _template;
+            private static readonly DataSet _template = ContextBroker.infospace().createDataSet(Name);
             public Model() { }
         }
         public sealed class OverlayContext
@@ -316,6 +319,20 @@ namespace lornevia.imaging.overlay
             ContextAspect.Factory e = TissueOverlay.aspectFactory;
             return e;
         }
+        /// <summary>
+        /// Only planar reformats (MPR) are overlaid: the render type is "REFORMAT" and the image
+        /// type is not the curved one ("OTHER" as third value).
+        /// </summary>
+        private bool overlayable(DataNode image)
+        {
+            DataSet render3D = image.getDataSetAt(537350401, 0, (DataSet)null);
+            if (render3D == (DataSet)null)
+                return false;
+            if (!String.Equals(render3D.getStringAt(PhotometricInterpretation, 0, ""), "REFORMAT", StringComparison.OrdinalIgnoreCase))
+                return false;
+            return !String.Equals(image.getStringAt(ImageType, 2, ""), Image.curvedImageType[2], StringComparison.OrdinalIgnoreCase);
+        }
+
         private void validateImage(DataSet image)
         {
         }
