@@ -82,6 +82,24 @@ return this;
 
 
 /// <summary>
+/// Tries the argument, then the "host.name" property, then the machine's name.
+/// </summary>
+public virtual Client setHost(System.String name)
+{
+if ((((System.Object)name)== (null))){
+name = java.lang.System.getProperty("host.name");
+}
+if ((((System.Object)name)== (null))){
+name = System.Environment.MachineName;
+}
+if ((((System.Object)name)!= (null))){
+new Client.Specific(this, CLIENT_HOST).pack(name).send();
+}
+return this;
+}
+
+
+/// <summary>
 /// Tries the argument, then the "user.name" property, then the native lookup; nothing is sent if
 /// all three are null.
 /// </summary>

@@ -529,6 +529,20 @@ namespace lornevia.toolkit.imaging
 				return result;
 			}
 
+			/// <summary>
+			/// A sample's density as the volume stores it: shaded rendering keeps it in the low 16
+			/// bits, and signed 16-bit volumes give it back with its sign.
+			/// </summary>
+			public static int decodeDensity(int density, lornevia.toolkit.imaging.CompositeProjector.CompositingType mode, lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.PixelFormat format)
+			{
+				int result = mode == lornevia.toolkit.imaging.CompositeProjector.CompositingType.Shaded ? density & 0xFFFF : density;
+				if (format == lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.PixelFormat.Signed16)
+				{
+					result = (short)result;
+				}
+				return result;
+			}
+
 			public virtual lornevia.toolkit.utility.Vector getCoordinate(int sampleNumber)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[sampleNumber];
@@ -940,6 +954,16 @@ namespace lornevia.toolkit.imaging
 			public ColorCoordinateReply(lornevia.toolkit.Proxy source, lornevia.toolkit.ReadBuffer message) : base(source, message)
 			{
 			}
+
+			/// <summary>
+			/// The colour accumulated along the ray, argb as four 8-bit channels.
+			/// </summary>
+			public lornevia.toolkit.imaging.PerspectiveProjector.Color getAccumulatedColor(int point)
+			{
+				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[point];
+				lornevia.toolkit.imaging.PerspectiveProjector.Color result = new lornevia.toolkit.imaging.PerspectiveProjector.Color((temp.argb >> 24) & 0xFF, (temp.argb >> 16) & 0xFF, (temp.argb >> 8) & 0xFF, temp.argb & 0xFF);
+				return result;
+			}
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -955,6 +979,16 @@ namespace lornevia.toolkit.imaging
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[point];
                 System.Int32 intRet = (Int32)temp.argb & (Int32)0xFFFF;
                 int result = (int)intRet;
+				return result;
+			}
+
+			/// <summary>
+			/// The opacity accumulated along the ray, the high 16 bits of argb.
+			/// </summary>
+			public int getAccumulatedOpacity(int point)
+			{
+				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[point];
+				int result = (temp.argb >> 16) & 0xFFFF;
 				return result;
 			}
 		}

@@ -42,6 +42,39 @@ namespace lornevia.toolkit.imaging
         {
         }
 
+        private static ImagingConnection instance;
+
+        /// <summary>
+        /// The connection the process shares, opened on first use (or after the last one closed)
+        /// to the server the "server" preference names, with the process postmaster.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+        public static ImagingConnection getInstance()
+        {
+            if (instance == null || !instance.isAlive())
+            {
+                instance = new ImagingConnection(null, (Postmaster)lornevia.core.ContextBroker.bindToObject(lornevia.core.ContextBroker.POSTMASTER));
+            }
+            return instance;
+        }
+
+        /// <summary>
+        /// Sends the whole server configuration again.
+        /// </summary>
+        public virtual void repair()
+        {
+            configure();
+        }
+
+        /// <summary>
+        /// Stops the server at once, whatever its clients, so that its files can be removed.
+        /// </summary>
+        public virtual void uninstall()
+        {
+            send(new Core.Shutdown(0, false));
+            flush();
+        }
+
         public override int getType()
         {
             return 1;

@@ -1088,6 +1088,16 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 int ret = voxel == null ? -1 : voxel.argb & 0xFFFF;
                 return ret;
             }
+
+            /// <summary>
+            /// The opacity accumulated along the ray, the high 16 bits of argb; -1 out of range.
+            /// </summary>
+            public int getAccumulatedOpacity(int point)
+            {
+                lornevia.toolkit.imaging.PerspectiveProjector.CoordinateReply.SampleVoxel voxel = getSampleVoxel(point);
+                int ret = voxel == null ? -1 : (voxel.argb >> 16) & 0xFFFF;
+                return ret;
+            }
         }
         public class Color
         {
@@ -1127,6 +1137,17 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             public ColorCoordinateReply(Proxy source, ReadBuffer message) :
                 base(source, message)
             {
+            }
+
+            /// <summary>
+            /// The colour accumulated along the ray, argb as four 8-bit channels; null out of
+            /// range.
+            /// </summary>
+            public Color getAccumulatedColor(int point)
+            {
+                lornevia.toolkit.imaging.PerspectiveProjector.CoordinateReply.SampleVoxel voxel = getSampleVoxel(point);
+                Color ret = voxel == null ? null : new Color((voxel.argb >> 24) & 0xFF, (voxel.argb >> 16) & 0xFF, (voxel.argb >> 8) & 0xFF, voxel.argb & 0xFF);
+                return ret;
             }
            
             
