@@ -4,7 +4,7 @@ namespace lornevia.imaging.hardcopy
 {
 	public abstract class CapturerBase : lornevia.core.PortalImpl, lornevia.data.model.Context
 	{
-		private static readonly lornevia.util.Logger logger;
+		private static readonly lornevia.util.Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(CapturerBase)));
 		private static readonly lornevia.core.Port.Definition[] DEFN;
 		public java.util.ArrayList imageCopyResults;
 		public lornevia.imaging.viewer.Viewer sourceViewer;

@@ -4,7 +4,7 @@ namespace lornevia.imaging.hardcopy
 {
 	public sealed partial class CellCapturer : lornevia.imaging.hardcopy.CapturerBase, lornevia.imaging.hardcopy.Capturer
 	{
-		private static readonly lornevia.util.Logger logger;
+		private static readonly lornevia.util.Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(CellCapturer)));
 		private lornevia.imaging.hardcopy.PrintJobEditor editor;
 		private lornevia.imaging.viewer.Viewer[] sourceViewers;
 		private lornevia.imaging.hardcopy.CellCapturer.Interactor interactor;

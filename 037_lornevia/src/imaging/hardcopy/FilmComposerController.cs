@@ -25,7 +25,7 @@ namespace lornevia.imaging.hardcopy
 	/// </seealso>
 	public partial class FilmComposerController:lornevia.core.Actor
 	{
-		private static readonly lornevia.util.Logger logger;
+		private static readonly lornevia.util.Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(FilmComposerController)));
 		
 		public lornevia.toolkit.hardcopy.HardcopyConnection hardcopy = null;
 		

@@ -17,7 +17,7 @@ namespace lornevia.imaging.hardcopy
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal;")]
 	public partial class FilmComposerUserControl : System.Windows.Forms.UserControl, lornevia.core.Portal
 	{
-		private static readonly Logger logger;
+		private static readonly Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(FilmComposerUserControl)));
 		private static readonly LocaleResourceManager[] lrm;
 
 		private System.Windows.Forms.Label label1;

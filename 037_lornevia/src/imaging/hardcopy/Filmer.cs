@@ -308,6 +308,33 @@ namespace lornevia.imaging.hardcopy
 			}
 		}
 		
+		/// <summary>Called by the sheet when it cannot be printed: clears up the display and
+		/// closes the job in a failure state.</summary>
+		public virtual void fail(Job.Sheet sheet, string reason)
+		{
+			lock (this)
+			{
+				// Calls from a sheet that is no longer current are ignored, as in finish.
+				if (sheet != currentSheet)
+				{
+					return ;
+				}
+				DataSet host = this.protocol;
+				cleanupSheet();
+				fail(host, reason);
+			}
+		}
+
+		/// <summary>Releases the current sheet.</summary>
+		private void cleanupSheet()
+		{
+			if (currentSheet != null)
+			{
+				currentSheet.dispose();
+				currentSheet = null;
+			}
+		}
+
 		/// <summary>Close the job in a failure state. </summary>
 		private void fail(DataSet host, string reason)
 		{
@@ -405,8 +432,8 @@ namespace lornevia.imaging.hardcopy
 				{
 					// The template is built once per process; Model.template hands out copies so
 					// callers cannot change it.
-					Filmer._template = (DataSet) lornevia.data.Config.instance.getGlobal().makeDataSet(Infoset.instance);
-					Filmer._template.set(Filmer.Model.autoRetrieve, new java.lang.Integer(Answer.yes));
+					Filmer._template = (DataSet) lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+					Filmer._template.set(Filmer.Model.autoRetrieve, new java.lang.Integer(1));
 					Filmer._template.set(2097443, new java.lang.Integer(5));
 				}
 			}

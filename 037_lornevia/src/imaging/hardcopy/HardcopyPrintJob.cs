@@ -229,7 +229,7 @@ namespace lornevia.imaging.hardcopy
         }
 
         /** Logger for debugging */
-        private static readonly Logger logger;
+        private static readonly Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(HardcopyPrintJob)));
         /** hardcopyMoniker tells where to access the HardcopyConnection object */
         public string hardcopyMoniker;
         /** Connection to the actual hardcopy device. */

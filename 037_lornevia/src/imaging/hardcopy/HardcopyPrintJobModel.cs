@@ -124,7 +124,7 @@ namespace lornevia.imaging.hardcopy
         /// <summary>
         /// Logger for debugging
         /// </summary>
-        private static readonly Logger logger;
+        private static readonly Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(HardcopyPrintJobModel)));
 
         /// <summary>
         /// A reference to a .ImagingContext object.

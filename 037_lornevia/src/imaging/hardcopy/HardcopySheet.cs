@@ -423,6 +423,22 @@ namespace lornevia.imaging.hardcopy
 			postmaster.post(instantator, POST_DELAY);
 		}
 		
+		/// <summary>
+		/// How the printer lays out a frame the size of this sheet's surface on the sheet's medium
+		/// (in its first format); null when the printer reports no formats or the sheet has no
+		/// surface size.
+		/// </summary>
+		private Printer.FrameReply.FrameInfo getFrameInfo()
+		{
+			PrinterSync printer = new PrinterSync(hardcopy, hpjModel.getPrinter());
+			Printer.FormatReply.Format[] formats = printer.getMediumFormats();
+			DataSet surface = new ProtocolWrapper(engine, null).getActiveComposite().getDataSetAt(PresentationEngine.Model.Composite.surface, 0, null);
+			if (formats == null || surface == null || !surface.contains(PresentationEngine.Model.Composite.Surface.size))
+				return null;
+			int[] size = new int[] { surface.getIntAt(PresentationEngine.Model.Composite.Surface.size, 0), surface.getIntAt(PresentationEngine.Model.Composite.Surface.size, 1) };
+			return printer.getFrameInfo(hpjModel.getMediumType(), hpjModel.getMediumSize(), formats[0].id, size);
+		}
+
 /// <summary> update the override image pixel spacing in protocol engine</summary>
 /// <param name="engine">the protocol engine
 		/// </param>

@@ -18,7 +18,7 @@ namespace lornevia.imaging.hardcopy
 	/// </summary>
 	public class JobProtocol
 	{
-		private static readonly Logger logger;
+		private static readonly Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(JobProtocol)));
 
 		/// <summary>
 		/// The name used to register and bind a contextual reference to a

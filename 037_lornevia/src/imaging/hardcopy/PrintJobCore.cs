@@ -243,7 +243,7 @@ namespace lornevia.imaging.hardcopy
 			}
 			else
 			{
-				test = (string[]) ConfigHelper.getProperty(jobOptions, Print.JobModel.defaults, "sharedFiles");
+				test = (string[]) ConfigHelper.getProperty(jobOptions, 1074221060, "sharedFiles");
 			}
 
 			if (test == null)
@@ -322,6 +322,22 @@ namespace lornevia.imaging.hardcopy
 			public DemographicLineParser()
 			{
 				this.tagMap = new HashMap();
+			}
+
+			/// <summary>
+			/// The single-byte form of a person name: its alphabetic component group (the part
+			/// before the first '='), with each added tag replaced by its value.
+			/// </summary>
+			public virtual string parse(string line)
+			{
+				int group = line.IndexOf('=');
+				string result = group < 0 ? line : line.Substring(0, group);
+				for (Iterator it = tagMap.entrySet().iterator(); it.hasNext();)
+				{
+					Map.Entry entry = (Map.Entry)it.next();
+					result = result.Replace((string)entry.getKey(), (string)entry.getValue());
+				}
+				return result;
 			}
 
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -11,7 +11,7 @@ namespace lornevia.imaging.hardcopy
 	public class PrintJoiner:lornevia.imaging.viewer.Joiner
 	{
 		
-		private static lornevia.util.Logger logger;
+		private static lornevia.util.Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(PrintJoiner)));
 		
 		private PrintJoiner.JoinerSync sync;
 		

@@ -11,7 +11,6 @@ namespace lornevia.imaging.hardcopy
 	using Printer = lornevia.toolkit.hardcopy.Printer;
 	using Proxy = lornevia.toolkit.Proxy;
 	using ContextBroker = lornevia.core.ContextBroker;
-	using InfoSpace = lornevia.data.InfoSpace;
 	using Config = lornevia.data.Config;
 	using DataSet = lornevia.data.model.DataSet;
 	using Ordinal = lornevia.toolkit.utility.Ordinal;
@@ -30,7 +29,7 @@ namespace lornevia.imaging.hardcopy
 		public const System.String PRINTER_MANAGER_INSTANCE = "PrinterManager";
 
 		///<summary>Logging instance</summary>
-		private static readonly Logger logger;
+		private static readonly Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(PrinterManager)));
 
 		//Data set key under which printer names are stored.
 		private const int PRINTER_NAME_TAG = 1074221060;
@@ -562,7 +561,7 @@ namespace lornevia.imaging.hardcopy
 	public abstract class Queue : lornevia.data.model.Context
 	{
 		//Logging instance
-		private static readonly Logger logger;
+		private static readonly Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(Queue)));
 
 		//operations code
 		public abstract System.String submit (DataSet[] sheets, DataSet[] sheetOptions, DataSet jobOptions);

@@ -9,7 +9,6 @@ namespace lornevia.imaging.hardcopy
 	using lornevia.core;
 	using lornevia.toolkit.utility;
 	using lornevia.toolkit;
-	using lornevia.toolkit.proxy;
 	using lornevia.toolkit.hardcopy;
 	using lornevia.util;
 
@@ -495,7 +494,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public Printer.FrameReply.FrameInfo getFrameInfo(string mediumType, string mediumSize, int format, int[] frameSize)
 		{
-			Job.Options options = new Job.Options();
+			lornevia.toolkit.hardcopy.Job.Options options = new lornevia.toolkit.hardcopy.Job.Options();
 			options.add("printer", printer.name);
 			// An empty medium type leaves "mediatype" out, so the printer applies its own choice.
 			if (StringImpl.length(mediumType) > 0)
@@ -505,7 +504,7 @@ namespace lornevia.imaging.hardcopy
 			options.add("mediasize", mediumSize);
 			options.add("format", "" + format);
 
-			Job job = this.printer.createJob(options);
+			lornevia.toolkit.hardcopy.Job job = this.printer.createJob(options);
 
 			// The static counter gives each probe frame a distinct name; it is not synchronized.
 			lornevia.toolkit.hardcopy.Frame frame1 = job.createFrame("PrinterSync." + PrinterSync.nextFrameNum++);

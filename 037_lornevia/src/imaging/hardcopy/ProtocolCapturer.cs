@@ -12,7 +12,7 @@ namespace lornevia.imaging.hardcopy
 		/// Captures a hanging-protocol viewer into a new layout while tracking which copied
 		/// component came from which original.
 		/// </summary>
-		private static lornevia.util.Logger logger;
+		private static lornevia.util.Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(ProtocolCapturer)));
 		
 		private ImagingContext context;
 		

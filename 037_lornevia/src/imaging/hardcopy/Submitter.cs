@@ -40,7 +40,7 @@ namespace lornevia.imaging.hardcopy
 		
 		//a job must be sent to a printer
         //a frame must be part of a job
-		private Job job = null;
+		private lornevia.toolkit.hardcopy.Job job = null;
         private Frame frame = null;
 		private PrinterManager.Device printer = null;
 		
@@ -114,6 +114,29 @@ namespace lornevia.imaging.hardcopy
             return device;
         }
 
+
+		/// <summary>
+		/// Submits a rendered picture to the model's printer: a job with the model's options and
+		/// one frame importing the picture; the frame joins the job and the job is submitted once
+		/// the import is done. The result completes with the submission or the failed import.
+		/// </summary>
+		public virtual Submitter.SubmitResult submit(Picture picture)
+		{
+			printer = findPrinter();
+			lornevia.toolkit.hardcopy.Job.Options options = new lornevia.toolkit.hardcopy.Job.Options();
+			System.String[] names = new System.String[] { "printer", "file", "mediatype", "mediasize", "orientation", "copies", "gamma" };
+			for (int i = 0; i < names.Length; i++)
+			{
+				System.String value = ConfigHelper.getString(model, 1074221089, names[i], null);
+				if (value != null)
+					options.add(names[i], value);
+			}
+			job = printer.printer().createJob(options);
+			frame = job.createFrame(getNextFrameLabel());
+			result = new SubmitResult(this, model);
+			frame.importFile(result.importer, null, getFrameOptions(picture), picture.getFileName(), picture.getOffset(), picture.getLength());
+			return result;
+		}
 
 		//turn an image into frame options
 		private Frame.Options getFrameOptions(Picture picture)
@@ -418,7 +441,7 @@ namespace lornevia.imaging.hardcopy
                 {
                     // The job id is stored before completion so it is visible once isCompleted is
                     // true.
-                    Job.SubmitReply reply = (Job.SubmitReply) m;
+                    lornevia.toolkit.hardcopy.Job.SubmitReply reply = (lornevia.toolkit.hardcopy.Job.SubmitReply) m;
                     owner.jobId = reply.jobid;
                     owner.submitter = null;
                     if (Submitter.isDebug())
