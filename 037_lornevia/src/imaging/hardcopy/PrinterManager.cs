@@ -583,18 +583,18 @@ namespace lornevia.imaging.hardcopy
 
 		public sealed class Status : lornevia.util.IntEnum
 		{
-			public static readonly Status UNKNOWN;
-			public static readonly Status PENDING;
-			public static readonly Status PRINTING;
-			public static readonly Status SHEET_COMPLETED;
-			public static readonly Status COMPLETED;
-			public static readonly Status FAILED;
-			public static readonly Status CANCELLED;
+			public static readonly Status UNKNOWN = new Status("UNKNOWN", 0);
+			public static readonly Status PENDING = new Status("PENDING", 1);
+			public static readonly Status PRINTING = new Status("PRINTING", 2);
+			public static readonly Status SHEET_COMPLETED = new Status("SHEET_COMPLETED", 3);
+			public static readonly Status COMPLETED = new Status("COMPLETED", 4);
+			public static readonly Status FAILED = new Status("FAILED", 5);
+			public static readonly Status CANCELLED = new Status("CANCELLED", 6);
 			/// <summary>
 			/// parse looks names up in this table, so a new Status value is found by parse only
 			/// once it is added here.
 			/// </summary>
-			private static readonly lornevia.util.IntEnum[] enums;
+			private static readonly lornevia.util.IntEnum[] enums = new lornevia.util.IntEnum[] { UNKNOWN, PENDING, PRINTING, SHEET_COMPLETED, COMPLETED, FAILED, CANCELLED };
 
 			public Status(System.String name, int value) : base(name, value)
 			{
@@ -615,7 +615,7 @@ namespace lornevia.imaging.hardcopy
 		}
 			
 		//Resource manipulation variables
-		private static readonly lornevia.util.LocaleResourceManager[] lrm;
+		private static readonly lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
 		private const System.String resourceFileBaseName = "lornevia.imaging.hardcopy.resources.HardCopyResource";
 		
 		/*
@@ -669,6 +669,21 @@ namespace lornevia.imaging.hardcopy
 			multicaster.add(listener);
 		}
 
+
+		/// <summary>
+		/// Tells the listeners that a job changed its status.
+		/// </summary>
+		protected virtual void fire(System.String jobCookie, Status status)
+		{
+			if (multicaster == null)
+			{
+				return ;
+			}
+			foreach (Listener listener in multicaster.invocations())
+			{
+				listener.occurred(this, jobCookie, status);
+			}
+		}
 
 		/// <summary>
 		/// Remove a listener from Queue events
