@@ -8,12 +8,8 @@ namespace lornevia.imaging.hardcopy
 	using ContextAspect = lornevia.core.ContextAspect;
 	using ContextAspectFactory = lornevia.core.ContextAspectFactory;
 	using ContextBroker = lornevia.core.ContextBroker;
-	using ContextBrokerException = lornevia.core.ContextBrokerException;
 	using Configurator = lornevia.toolkit.Configurator;
-	using PostmasterCallbackI = lornevia.toolkit.PostmasterCallbackI;
-	using VirtualCanvas = lornevia.imaging.protocol.VirtualCanvas;
 	using VirtualManager = lornevia.imaging.protocol.VirtualManager;
-	using ViewportComponent = lornevia.imaging.protocol.ComponentModel.ViewportComponent;
 	using ConfigHelper = lornevia.util.ConfigHelper;
 	using IntEnum = lornevia.util.IntEnum;
 	using LocaleResourceManager = lornevia.util.LocaleResourceManager;
@@ -46,6 +42,12 @@ namespace lornevia.imaging.hardcopy
 		{
 		    public AspectFactory():base()
 		    {
+		    }
+
+		    /// <summary>A job protocol in the imaging context is a file system sheet.</summary>
+		    public virtual ContextAspect instantiate(string moniker, DataSet host, ContextAspectFactory factory)
+		    {
+		        return new FileSystemSheet(host, (ImagingContext) factory);
 		    }
 		}
 
@@ -164,6 +166,49 @@ namespace lornevia.imaging.hardcopy
 			}
 		}
 
+		/// <summary>
+		/// Queues one sheet of an open job, with its sheet options, and reports the share of the
+		/// job's sheets queued so far.
+		/// </summary>
+		public void print(string jobCookie, DataSet sheet, DataSet sheetOptions)
+		{
+			FilePrintJob.JobData job = (FilePrintJob.JobData) this.openJobs.get(jobCookie);
+			if (job == null) {
+				throw new java.lang.IllegalArgumentException("job does not exist");
+			}
+			DataSet options = sheetOptions == null ? null : (DataSet) sheetOptions.copy();
+			if (options != null) {
+				pruneSheetOptions(options);
+				new FilePrintJobModel(job.jobOptions, options).setPageNumValue(job.nextSheet + 1);
+			}
+			((AsyncQueue) this.jobQueue).submit(jobCookie, sheet, options);
+			job.nextSheet++;
+			if (statusSync != null && job.numSheets > 0) {
+				statusSync.statusUpdate(100 * job.nextSheet / job.numSheets);
+			}
+		}
+
+		/// <summary>
+		/// Prints a whole job to files: opens it, queues every sheet and closes it. A failure
+		/// cancels what was queued and cleans the sheets and the job up.
+		/// </summary>
+		public override string print(DataSet[] sheets, DataSet[] sheetOptions, DataSet jobOptions)
+		{
+			string cookie = null;
+			try {
+				cookie = openJob(jobOptions);
+				for (int i = 0; i < sheets.Length; i++) {
+					print(cookie, sheets[i], sheetOptions == null ? null : sheetOptions[i]);
+				}
+				closeJob(cookie);
+				return cookie;
+			}
+			catch (System.Exception) {
+				fail(cookie, sheets, jobOptions);
+				throw;
+			}
+		}
+
 		private void fail(string cookie, DataSet[] sheets, DataSet jobOptions)
 		{
 			// A null cookie means the job never reached the queue, so only local cleanup is done.
@@ -212,29 +257,27 @@ namespace lornevia.imaging.hardcopy
 				[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never), com.ms.vjsharp.cor.JavaFlags(32770)]
 				private FilePrintJob.FileSystemSheet sheet;
 
+				/// <summary>
+				/// Instantiates the sheet's protocol in a presentation engine and posts the
+				/// generator; a failure fails the sheet.
+				/// </summary>
 				public virtual void run()
 				{
-					int loopTimeout = 100;
-					long startTime = (long) java.lang.System.currentTimeMillis();
-					VirtualCanvas canvas = this.sheet.manager(null).canvas();
-					canvas.repaint();
-					// Busy-waits on the calling thread for up to 100 ms of wall-clock time; any
-					// painting that needs longer is treated as a failure rather than awaited.
-					while (!(canvas.isDonePainting()) &&
-						(java.lang.System.currentTimeMillis() - startTime < loopTimeout)) {}
-					// Painting status is cleared before the result is checked, so it is reset on
-					// both the success and the timeout path.
-					this.sheet.engine.dispatchPaintingStatus(false);
-					if (canvas.isDonePainting()) {
-						FilePrintJob.logger.debug("painting done");
-
-						this.sheet.generator.run();
+					try {
+						if (this.sheet.isDisposed) {
+							return ;
+						}
+						this.sheet.engine = new lornevia.imaging.protocol.PresentationEngine(this.sheet.softcopy);
+						this.sheet.engine.setModel(this.sheet.host());
+						this.sheet.adjustFixedFontFamily();
+						this.sheet.adjustFixedLineWidthFamily();
+						lornevia.toolkit.Postmaster post = (lornevia.toolkit.Postmaster) this.sheet.factory().get("#Postmaster");
+						post.post(this.sheet.generator, POST_DELAY);
 					}
-					else {
-						FilePrintJob.logger.debug("painting timed out");
-						// A timeout is reported to the pump as a failure of this sheet, so the
-						// generator never runs for a sheet whose canvas did not finish painting.
-						this.sheet.pump.fail(this.sheet, FilePrintJob.annotation(this.sheet.factory(), "#HardCopy.Error.Painting"));
+					catch (System.Exception e) {
+						java.lang.Throwable t = com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(e);
+						FilePrintJob.logger.error(t);
+						this.sheet.pump.fail(this.sheet, t.ToString());
 					}
 				}
 
@@ -255,7 +298,6 @@ namespace lornevia.imaging.hardcopy
 					DataSet sheetOptions = this.sheet.sheetOptions();
 					DataSet jobOptions = this.sheet.jobOptions();
 
-					System.Drawing.Image image = this.sheet.engine.getCanvas(ViewportComponent.Type.COMMENT).getImage();
 					FilePrintJobModel printJobModel = new FilePrintJobModel(jobOptions, sheetOptions);
 					string path = printJobModel.getFilePathPrefix();
 					string name = printJobModel.getFileNamePrefix();
@@ -280,11 +322,8 @@ namespace lornevia.imaging.hardcopy
 					string file = path + name + pageNumber + suffix + comment;
 
 					string format = printJobModel.getFileFormat();
-					java.lang.Class printerClass = printJobModel.getPrinterClass();
-					DataSet shellSheetOptions = (DataSet) this.sheet.sheetOptions().copy();
-					shellSheetOptions.removeDataSets(Job.Model.jobOptions);
-
-					SheetSaver saver = new SheetSaver(this.sheet.engine, this.sheet.manager(null).canvas(), file, format);
+					// The saver renders the sheet and reports to the sheet's listener.
+					SheetSaver.save(this.sheet.engine, file, format, this.sheet.saverListener);
 				}
 
 				public GeneratorTask(FilePrintJob.FileSystemSheet sheet) :  base()
@@ -356,6 +395,7 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			static private readonly int POST_DELAY = 100;
 			private QueuePump pump;	// associated with a printerJob
+			private string softcopy;	// moniker of the imaging context the protocol is instantiated in
 			private bool isDisposed;
 			private lornevia.imaging.protocol.PresentationEngine engine; 
 			private readonly java.lang.Runnable instantator;
@@ -418,6 +458,7 @@ namespace lornevia.imaging.hardcopy
 				// The pump is stored before the postmaster lookup, so a missing postmaster leaves
 				// the sheet marked as submitted.
 				this.pump = pump;
+				this.softcopy = softcopy;
 				lornevia.toolkit.Postmaster post = (lornevia.toolkit.Postmaster) factory().get("#Postmaster");
 				if (post == null) {
 					throw new java.lang.IllegalStateException("postmaster not found");
@@ -464,7 +505,7 @@ namespace lornevia.imaging.hardcopy
 				this.manager(null).canvas().setFixedLineWidthFamily(lineWidths);
 			}
 
-			public override object MemberwiseClone()
+			public new object MemberwiseClone()
 			{
 				// The clone call is made and its result discarded; the returned object comes from
 				// the memberwise copy.

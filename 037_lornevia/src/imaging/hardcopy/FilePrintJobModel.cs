@@ -12,12 +12,12 @@ namespace lornevia.imaging.hardcopy
 	/// </summary>
 	public sealed class FilePrintJobModel : PrintJobModel
 	{
-		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(AbstractPrintJobModel)).getName());
+		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(FilePrintJobModel)).getName());
 		static private readonly string defaultPrefix = "c:/print_";
 		static private readonly string defaultSuffix = "";
 		static private readonly LocaleResourceManager[] lrm = new LocaleResourceManager[] {null};
 		static private readonly string resourceFileBaseName = "lornevia.imaging.hardcopy.resources.HardCopyResource";
-		static private readonly DataSet _template = null;
+		static private readonly DataSet _template = newTemplate();
 
 		/// <summary>
 		/// The model holds constants for File  print job.
@@ -37,6 +37,8 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			public const string FILE_FORMAT = "#FileFormat";
 			public const string RESOLUTION = "#Resolution";
+			public const string SHEET_COMMENT = "#SheetComment";
+			public const string PAGE_NUM = "#PageNum";
 
 			/// <summary>
 			/// Specifies values for the File Format Property key.
@@ -214,6 +216,56 @@ namespace lornevia.imaging.hardcopy
 		}
 
 		/// <summary>
+		/// The [width, height] of the files written: the resolution as "width x height", or
+		/// 800x600, 1600x1200 and 3200x2400 for low, normal and high quality.
+		/// </summary>
+		public int[] calculateResolution()
+		{
+			string resolution = getResolution();
+			if (resolution == Property.Resolution.LOW_QUALITY) {
+				return new int[] { 800, 600 };
+			}
+			if (resolution == Property.Resolution.HIGH_QUALITY) {
+				return new int[] { 3200, 2400 };
+			}
+			string[] size = resolution.Split(new char[] { 'x', 'X', '*', ',' });
+			int width, height;
+			if (size.Length == 2 && int.TryParse(size[0].Trim(), out width) && int.TryParse(size[1].Trim(), out height)) {
+				return new int[] { width, height };
+			}
+			return new int[] { 1600, 1200 };
+		}
+
+		/// <summary>
+		/// Text added to the name of the sheet's file; empty by default.
+		/// </summary>
+		public string getSheetComment()
+		{
+			return ConfigHelper.getString(this.sheetOptions, 1074221089, Property.SHEET_COMMENT, "");
+		}
+
+		/// <summary>
+		/// The number of the sheet's page in its job, from 1.
+		/// </summary>
+		public int getPageNumValue()
+		{
+			return ConfigHelper.getInt(this.sheetOptions, 1074221074, Property.PAGE_NUM, 1);
+		}
+
+		public void setPageNumValue(int page)
+		{
+			ConfigHelper.setProperty(this.sheetOptions, 1074221074, Property.PAGE_NUM, new int[] { page });
+		}
+
+		/// <summary>
+		/// A setting of file printing from the preferences, null when not set.
+		/// </summary>
+		public static string getPropertyValue(string name)
+		{
+			return lornevia.util.Preference.getString(java.lang.Class.FromType(typeof(FilePrintJobModel)), name, null);
+		}
+
+		/// <summary>
 		/// Gets the dimentions ratio.
 		/// </summary>
 		/// <returns>The dimensions ratio.</returns>
@@ -256,9 +308,9 @@ namespace lornevia.imaging.hardcopy
 				{
 					if (lrm[0] == null) 
                     {
-                        if (ContextBroker.containsKey(Hardcopy.LocaleResourceManagerKey))
+                        if (ContextBroker.isBound("#LocaleResourceManager"))
                         {
-                            lrm[0] = (LocaleResourceManager)lornevia.core.ContextBroker.bindToObject(Hardcopy.LocaleResourceManagerKey);
+                            lrm[0] = (LocaleResourceManager)lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
                         }
 					}
 				}

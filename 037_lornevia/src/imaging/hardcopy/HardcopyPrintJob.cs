@@ -116,6 +116,59 @@ namespace lornevia.imaging.hardcopy
         }
 
         /// <summary>
+        /// Queues one sheet of an open job, with its sheet options, and reports the share of the
+        /// job's sheets queued so far.
+        /// </summary>
+        public virtual void print(string jobCookie, DataSet sheet, DataSet sheetOptions)
+        {
+            JobData journal = (JobData)this.openJobs.get(jobCookie);
+            if (journal == null)
+            {
+                throw new IllegalArgumentException("job does not exist");
+            }
+            DataSet options = sheetOptions == null ? null : (DataSet)sheetOptions.copy();
+            if (options != null)
+            {
+                pruneSheetOptions(options);
+            }
+            ((AsyncQueue)this.jobQueue).submit(jobCookie, sheet, options);
+            journal.nextSheet++;
+            if (statusSync != null && journal.numSheets > 0)
+            {
+                statusSync.statusUpdate(100 * journal.nextSheet / journal.numSheets);
+            }
+        }
+
+        /// <summary>
+        /// Prints a whole job: opens it, queues every sheet and closes it. A failure cancels what
+        /// was queued and cleans the sheets and the job up. Returns the job cookie, null when the
+        /// printer is suspended.
+        /// </summary>
+        public override string print(DataSet[] sheets, DataSet[] sheetOptions, DataSet jobOptions)
+        {
+            string cookie = null;
+            try
+            {
+                cookie = openJob(jobOptions);
+                if (cookie == null)
+                {
+                    return null;
+                }
+                for (int i = 0; i < sheets.Length; i++)
+                {
+                    print(cookie, sheets[i], sheetOptions == null ? null : sheetOptions[i]);
+                }
+                closeJob(cookie);
+                return cookie;
+            }
+            catch (System.Exception)
+            {
+                fail(cookie, sheets, jobOptions);
+                throw;
+            }
+        }
+
+        /// <summary>
         /// Per-job state kept between openJob and closeJob, keyed by cookie in openJobs.
         /// </summary>
         private sealed class JobData
@@ -241,7 +294,7 @@ namespace lornevia.imaging.hardcopy
         private HashMap openJobs;
 
         /**@property private; Used to get access to io and toolkit interface properties*/
-        private static readonly ContextAspect.Factory manufacturer;
+        private static readonly ContextAspect.Factory manufacturer = new ImagingAspectFactory();
 
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/ContextAspect+Factory;")]
@@ -250,6 +303,12 @@ namespace lornevia.imaging.hardcopy
         {
             public ImagingAspectFactory()
             {
+            }
+
+            /// <summary>A job protocol in the imaging context is a hardcopy sheet.</summary>
+            public virtual ContextAspect instantiate(string moniker, DataSet host, ContextAspectFactory factory)
+            {
+                return new HardcopySheet(host, (ImagingContext)factory);
             }
         }
 

@@ -149,7 +149,7 @@ namespace lornevia.imaging.hardcopy
         /// <summary>
         /// The Hardcopy template DataSet.
         /// </summary>
-        private static readonly DataSet _template;
+        private static readonly DataSet _template = newTemplate();
 
         /// <summary>
         /// internal method used to retrieve the LocaleResourceManager instance.

@@ -39,6 +39,18 @@ namespace lornevia.imaging.hardcopy {
             jobOptions = options;
         }
         
+        /// <summary>
+        /// A job model template: empty job options and sheet options, whose getters give the
+        /// defaults.
+        /// </summary>
+        protected static lornevia.@data.model.DataSet newTemplate() {
+            lornevia.@data.model.Infospace infospace = lornevia.core.ContextBroker.infospace();
+            lornevia.@data.model.DataSet template = infospace.createDataSet(lornevia.@data.Config.Element);
+            template.set(Job.Model.jobOptions, infospace.createDataSet(lornevia.@data.Config.Element));
+            template.set(Job.Model.sheetOptions, infospace.createDataSet(lornevia.@data.Config.Element));
+            return template;
+        }
+
         public virtual lornevia.@data.model.DataSet getJobOptions() {
             lornevia.@data.model.DataSet ret = jobOptions;
             
