@@ -4,11 +4,11 @@ using java.util;
 using com.ms.vjsharp.lang;
 
 using lornevia.core;
-using lornevia.core.value;
+
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.imaging.protocol;
-using lornevia.imaging.renderer;
+
 using lornevia.util;
 
 namespace lornevia.imaging.hardcopy
@@ -23,7 +23,7 @@ namespace lornevia.imaging.hardcopy
 		private System.String format;
 		private System.String filename;
 		private SheetSaver.Listener listener;
-		private static Logger  logger;
+		private static Logger  logger = Logger.getLogger(java.lang.Class.FromType(typeof(SheetSaver)));
 		private readonly AsyncResult.Listener reader;
 		private readonly DataEntity.TraverseHandler mgrseeker;
 		/// <summary>
