@@ -245,7 +245,7 @@ namespace lornevia.imaging.hardcopy
 			return result;
 		}
 
-		public virtual void finishCopies(lornevia.imaging.hardcopy.ImagingContext context)
+		public virtual void finishCopies(lornevia.imaging.ImagingContext context)
 		{
 			lornevia.toolkit.imaging.ImagingConnection connection = (lornevia.toolkit.imaging.ImagingConnection)context.get("#Toolkit");
 			// A timeout of -1 is passed so finishing waits on all collected copies without the

@@ -494,7 +494,7 @@ namespace lornevia.imaging.hardcopy
 
 		private static readonly DataEntity.TraverseHandler mgrseeker = new AnonymousClassTraverseHandler();
 		private ImagingContext factory;
-		private static readonly UIDGenerator uids = new UIDGenerator();
+		private static readonly UIDGenerator uids = new DicomUIDGenerator();
 		private static readonly Logger logger = Logger.getLogger(typeof(SCImageGenerator));
 	}
 }

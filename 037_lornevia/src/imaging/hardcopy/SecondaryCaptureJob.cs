@@ -7,6 +7,8 @@ using com.ms.vjsharp.lang;
 using java.lang;
 using java.util;
 using lornevia.util;
+using dicom = lornevia.data.dicom.Dicom;
+using config = lornevia.data.Config;
 
 namespace lornevia.imaging.hardcopy
 {
@@ -459,7 +461,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			public DataNode foreign;
 			public readonly bool replaceStudy;
-			public readonly Infoset infoset;
+			public readonly lornevia.data.model.Infoset infoset;
 			public readonly ModalityDefinition modality;
 			public readonly DataNode patient;
 			public readonly DataNode series;
@@ -504,7 +506,7 @@ namespace lornevia.imaging.hardcopy
 				return ret;
 			}
 
-			public AttributeDistributor(DataNode series, bool replaceStudy, DataNode study, DataNode patient, Infoset infoset, ModalityDefinition modality)
+			public AttributeDistributor(DataNode series, bool replaceStudy, DataNode study, DataNode patient, lornevia.data.model.Infoset infoset, ModalityDefinition modality)
 			{
 				this.series = series;
 				this.replaceStudy = replaceStudy;
@@ -569,7 +571,15 @@ namespace lornevia.imaging.hardcopy
 		/// <summary>
 		/// Source of every default options set; template() hands out copies only.
 		/// </summary>
-		private static readonly DataSet _template;
-		private static readonly int Renderer3D_RenderContext_Series_dataView = Renderer3D.RenderContext.Series.dataView;
+		private static readonly DataSet _template = newTemplate();
+
+		/// <summary>The default options: captures join the source study.</summary>
+		private static DataSet newTemplate()
+		{
+			DataSet template = ContextBroker.infospace().createDataSet(Config.Element);
+			ConfigHelper.setProperty(template, Config.value, "NewStudy", new int[] { 0 });
+			return template;
+		}
+		private static readonly int Renderer3D_RenderContext_Series_dataView = lornevia.imaging.volume.Renderer3D.RenderContext.Series.dataView;
 	}
 }

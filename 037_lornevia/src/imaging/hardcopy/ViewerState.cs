@@ -1,11 +1,9 @@
 using lornevia.core;
-using lornevia.core.value;
 using lornevia.data.model;
 using lornevia.imaging.viewer;
 using java.lang;
 using java.util;
 using com.ms.vjsharp.lang;
-using lornevia.core.context;
 
 namespace lornevia.imaging.hardcopy
 {
