@@ -8,7 +8,6 @@ using lornevia.imaging.protocol;
 using lornevia.util;
 using lornevia.data.model;
 using lornevia.core;
-using lornevia.core.def;
 using lornevia.data;
 using com.ms.vjsharp.cor;
 
@@ -233,8 +232,8 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
     /// This flag is static, so it is shared by every controller instance in the process.
     /// </summary>
     private static bool updatingCurrency = false;
-    private static readonly DataSet _templatePJE;
-    private static readonly DataSet _templatePP;
+    private static readonly DataSet _templatePJE = newTemplate(PrintJobEditorModel.Property.Layout, new String[] { "1x1/0" });
+    private static readonly DataSet _templatePP = newTemplate(PrintPreviewModel.Property.currentSheet, new int[] { -1 });
         
     public class PrintPreviewModel {
         

@@ -18,7 +18,7 @@ namespace lornevia.imaging.hardcopy
 		/// <summary>
 		/// A snapshot of a viewer's ports and model that can be replayed onto another portal.
 		/// </summary>
-		private static readonly global::lornevia.core.Port.Definition[] DEFN;
+		private static readonly global::lornevia.core.Port.Definition[] DEFN = lornevia.imaging.viewer.ViewerCore.CONFORMANCE;
 		private DataSet viewerModel;
 		private bool applyCopies;
 		public ViewerState() : base(ViewerState.DEFN)
