@@ -5,7 +5,7 @@ namespace lornevia.imaging.hardcopy
 	public abstract class CapturerBase : lornevia.core.PortalImpl, lornevia.data.model.Context
 	{
 		private static readonly lornevia.util.Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(CapturerBase)));
-		private static readonly lornevia.core.Port.Definition[] DEFN;
+		private static readonly lornevia.core.Port.Definition[] DEFN = new lornevia.core.Port.Definition[] { new lornevia.core.Port.Definition(Ports.CONVERTER) };
 		public java.util.ArrayList imageCopyResults;
 		public lornevia.imaging.viewer.Viewer sourceViewer;
 		public lornevia.imaging.viewer.Viewer targetViewer;
@@ -218,6 +218,80 @@ namespace lornevia.imaging.hardcopy
 			}
 			logger.debug("activation not found");
 			return null;
+		}
+
+		/// <summary>
+		/// Builds an empty component (a viewer, a manager) of the class named, as the broker
+		/// knows it.
+		/// </summary>
+		public static lornevia.core.Portal constructPortal(String klass)
+		{
+			return (lornevia.core.Portal)lornevia.core.ContextBroker.construct(lornevia.core.ContextBroker.getClass(klass), null);
+		}
+
+		/// <summary>
+		/// For each of the source viewer's cells given, the pins showing data there with the point
+		/// each shows and the activation that draws it.
+		/// </summary>
+		public virtual lornevia.imaging.hardcopy.PrintJoiner.Pair[][] findSourcePairs(int[] cells)
+		{
+			lornevia.imaging.hardcopy.PrintJoiner.Pair[][] pairs = new lornevia.imaging.hardcopy.PrintJoiner.Pair[cells.Length][];
+			for (int c = 0; c < cells.Length; c++)
+			{
+				java.util.List found = new java.util.ArrayList();
+				for (int p = 0; p < sourcePins.Length; p++)
+				{
+					lornevia.data.model.DataSet dsIndexer = lornevia.imaging.hardcopy.DataUtilities.findIndexerDataSet(sourceRenderer, sourcePins[p].name());
+					lornevia.data.PointIndexer indexer = dsIndexer == null ? null : findPointIndexer(sourceViewer.context(), dsIndexer);
+					int[] indices = indexer == null ? null : indexer.getPointIndices(cells[c]);
+					for (int i = 0; indices != null && i < indices.Length; i++)
+					{
+						lornevia.data.DataPoint point = indexer.point(indices[i]);
+						found.add(new lornevia.imaging.hardcopy.PrintJoiner.Pair(sourcePins[p], point, findActivation(sourceViewer, sourcePins[p].name(), point)));
+					}
+				}
+				pairs[c] = (lornevia.imaging.hardcopy.PrintJoiner.Pair[])found.toArray(new lornevia.imaging.hardcopy.PrintJoiner.Pair[found.size()]);
+			}
+			return pairs;
+		}
+
+		/// <summary>
+		/// Lays the source pairs out in the target: source cell i goes to target cell indices[i],
+		/// each pair keeping its pin, its image made static (the copies are kept for getCopies)
+		/// and ranked (in the comparator's context) by its target cell. The target model's
+		/// indexers are set to show one point per cell from the first.
+		/// </summary>
+		public virtual lornevia.imaging.hardcopy.PrintJoiner.Pair[][] generateTargetPairs(lornevia.imaging.hardcopy.PrintJoiner.Pair[][] source, int[] indices, java.util.Comparator comparator, lornevia.data.model.DataSet targetModel)
+		{
+			lornevia.data.model.Context context = (lornevia.data.model.Context)this;
+			lornevia.imaging.hardcopy.PrintJoiner.Pair[][] target = new lornevia.imaging.hardcopy.PrintJoiner.Pair[source.Length][];
+			for (int c = 0; c < source.Length; c++)
+			{
+				target[c] = new lornevia.imaging.hardcopy.PrintJoiner.Pair[source[c].Length];
+				for (int i = 0; i < source[c].Length; i++)
+				{
+					lornevia.imaging.hardcopy.PrintJoiner.Pair pair = source[c][i];
+					lornevia.data.DataView view = (lornevia.data.DataView)pair.pin.wire();
+					lornevia.imaging.hardcopy.DataUtilities.ImageCopyResult copy = lornevia.imaging.hardcopy.DataUtilities.createStaticImageReference(view.image(pair.point), (lornevia.imaging.ImagingContext)sourceViewer.context());
+					if (copy != null)
+					{
+						imageCopyResults.add(copy);
+						((lornevia.data.model.DataSet)copy.getImage()).aspects(context).set(1074221057, new int[] { indices[c], i });
+					}
+					target[c][i] = new lornevia.imaging.hardcopy.PrintJoiner.Pair(pair.pin, new lornevia.data.DataPoint(indices[c]), pair.activation);
+				}
+			}
+			lornevia.data.model.DataSet renderer = targetModel.getDataSetAt(1074221312, 0, (lornevia.data.model.DataSet)null);
+			for (int p = 0; renderer != null && p < sourcePins.Length; p++)
+			{
+				lornevia.data.model.DataSet indexer = lornevia.imaging.hardcopy.DataUtilities.findIndexerDataSet(renderer, sourcePins[p].name());
+				if (indexer != null)
+				{
+					indexer.set(1074221329, (Object)new int[] { 1 });
+					indexer.set(1074221330, (Object)new int[] { 0 });
+				}
+			}
+			return target;
 		}
 
 		public virtual lornevia.imaging.hardcopy.Converter getConverter()

@@ -9,7 +9,7 @@ namespace lornevia.imaging.hardcopy
 		private lornevia.imaging.viewer.Viewer[] sourceViewers;
 		private lornevia.imaging.hardcopy.CellCapturer.Interactor interactor;
 		private java.util.ArrayList statusSyncs;
-		private static readonly lornevia.data.model.DataSet _template;
+		private static readonly lornevia.data.model.DataSet _template = lornevia.core.ContextBroker.infospace().createDataSet("interactor:Root");
 
 		public lornevia.imaging.hardcopy.CellCapturer.Interactor getInteractor()
 		{
@@ -94,6 +94,79 @@ namespace lornevia.imaging.hardcopy
 			return result;
 		}
 
+		/// <summary>Captures the viewer's current cell.</summary>
+		private Object captureCell(lornevia.imaging.viewer.Viewer viewer)
+		{
+			setReferences(viewer, null);
+			int cell = getCurrency();
+			return captureCells(viewer, new int[] { cell })[0];
+		}
+
+		/// <summary>Captures span cells of the viewer from its current cell, as far as it has cells.</summary>
+		private Object captureSpan(lornevia.imaging.viewer.Viewer viewer, int span)
+		{
+			setReferences(viewer, null);
+			int first = getCurrency();
+			int count = System.Math.Max(0, System.Math.Min(span, viewer.cellCount() - first));
+			int[] cells = new int[count];
+			for (int i = 0; i < count; i++)
+			{
+				cells[i] = first + i;
+			}
+			return captureCells(viewer, cells);
+		}
+
+		/// <summary>Captures every cell of the viewer.</summary>
+		private Object captureAll(lornevia.imaging.viewer.Viewer viewer)
+		{
+			int[] cells = new int[viewer.cellCount()];
+			for (int i = 0; i < cells.Length; i++)
+			{
+				cells[i] = i;
+			}
+			return captureCells(viewer, cells);
+		}
+
+		/// <summary>
+		/// Captures cells of a viewer, each as a one-cell viewer state showing what the cell
+		/// shows: the viewer's state with a one-cell layout and every pin's indexer starting at the
+		/// cell's point. Listeners hear of the progress.
+		/// </summary>
+		private lornevia.imaging.hardcopy.ViewerState[] captureCells(lornevia.imaging.viewer.Viewer viewer, int[] cells)
+		{
+			setReferences(viewer, null);
+			lornevia.imaging.hardcopy.ViewerState[] states = new lornevia.imaging.hardcopy.ViewerState[cells.Length];
+			fireCaptureBegun();
+			try
+			{
+				lornevia.imaging.hardcopy.PrintJoiner.Pair[][] pairs = findSourcePairs(cells);
+				for (int c = 0; c < cells.Length; c++)
+				{
+					lornevia.imaging.hardcopy.ViewerState state = new lornevia.imaging.hardcopy.ViewerState(viewer);
+					lornevia.data.model.DataSet model = state.getModel();
+					model.getDataSetAt(1074221313, 0).set(1074221073, (Object)"1x1/0");
+					lornevia.data.model.DataSet renderer = model.getDataSetAt(1074221312, 0, (lornevia.data.model.DataSet)null);
+					for (int i = 0; renderer != null && i < pairs[c].Length; i++)
+					{
+						lornevia.data.model.DataSet indexer = lornevia.imaging.hardcopy.DataUtilities.findIndexerDataSet(renderer, pairs[c][i].pin.name());
+						if (indexer != null && pairs[c][i].point != null)
+						{
+							indexer.set(1074221329, (Object)new int[] { 1 });
+							indexer.set(1074221330, (Object)new int[] { pairs[c][i].point.get(0) });
+						}
+					}
+					states[c] = state;
+					fireCaptureInProgress(100 * (c + 1) / cells.Length);
+				}
+			}
+			finally
+			{
+				setReferences(null, null);
+				fireCaptureComplete();
+			}
+			return states;
+		}
+
 		public void addListener(lornevia.imaging.hardcopy.CellCapturer.StatusListener listener)
 		{
 			// Listeners are kept once each, so adding the same listener twice still notifies it
@@ -158,6 +231,35 @@ namespace lornevia.imaging.hardcopy
 				model.complete(lornevia.imaging.hardcopy.CellCapturer._template);
 				lornevia.data.model.DataSet result = model;
 				return result;
+			}
+
+			/// <summary>
+			/// While enabled, a press on a cell and its release on the same cell capture that cell
+			/// into the print job editor.
+			/// </summary>
+			public override bool action(string mode, string phase)
+			{
+				lornevia.imaging.viewer.events.Event e = getEvent();
+				if (!enabled || e == null || e.cell() == null)
+				{
+					return false;
+				}
+				if (string.Equals(phase, "#start", StringComparison.OrdinalIgnoreCase))
+				{
+					sourceCell = e.cell();
+					return true;
+				}
+				if (string.Equals(phase, "#end", StringComparison.OrdinalIgnoreCase) && e.cell() == sourceCell)
+				{
+					lastCapture = owner.captureCells(sourceCell.getViewer(), new int[] { sourceCell.getIndex() });
+					if (owner.editor != null)
+					{
+						owner.editor.append(new Object[] { lastCapture[0] });
+					}
+					sourceCell = null;
+					return true;
+				}
+				return false;
 			}
 
 			public virtual void setEnabled(bool enabled)

@@ -206,6 +206,37 @@ namespace lornevia.imaging.hardcopy
 		}
 		
 		/// <summary>
+		/// Captures the named composite of an engine's protocol: a new engine shows the same
+		/// layout, every viewer of it rebuilt with static copies of what it shows. With finish,
+		/// the image copies are waited for. Returns the new engine.
+		/// </summary>
+		private System.Object capture(lornevia.imaging.protocol.PresentationEngine engine, bool finish, System.String compositeName)
+		{
+			componentInstanceTracker = new ProtocolCapturer.ComponentInstanceTracker(this);
+			ProtocolWrapper original = new ProtocolWrapper(engine, compositeName);
+			ProtocolWrapper layout = new ProtocolWrapper();
+			layout.add((lornevia.data.model.DataSet) original.getActiveComposite().copy());
+			lornevia.imaging.protocol.PresentationEngine target = new lornevia.imaging.protocol.PresentationEngine("#ImagingContext");
+			target.setModel(layout.getProtocol());
+			ProtocolWrapper captured = new ProtocolWrapper(target, compositeName);
+			java.util.ArrayList comps = original.getVisibleComponents();
+			for (int i = 0; i < comps.size(); i++)
+			{
+				System.String name = (System.String) comps.get(i);
+				object control = engine.getComponentControl(name);
+				if (control is lornevia.imaging.viewer.Viewer)
+				{
+					captureViewer(original, captured, original.findDataSet(name), (lornevia.imaging.viewer.Viewer) control);
+				}
+			}
+			if (finish && context != null)
+			{
+				finishCopies(context);
+			}
+			return target;
+		}
+
+		/// <summary>
 		/// Names increase on every call and are never reset, for example "a.B.0" and then "a.B.1".
 		/// </summary>
 		private System.String uniqueComponentName(System.String klass)
