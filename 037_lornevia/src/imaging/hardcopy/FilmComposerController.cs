@@ -60,19 +60,19 @@ namespace lornevia.imaging.hardcopy
 		
 		public lornevia.data.dicom.DicomContext ctx = null;
 		
-		private static java.lang.Class klass;
-		private static readonly lornevia.util.LocaleResourceManager[] lrm;
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(FilmComposerController));
+		private static readonly lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
 		private const System.String resourceFileBaseName = "lornevia.imaging.hardcopy.resources.FileComposerControllerResource";
 		
-		private static readonly System.String DEFAULT_CAPTURE_PATH;
-		public static readonly System.String DEFAULT_SERIES_DESC;
+		private static readonly System.String DEFAULT_CAPTURE_PATH = System.IO.Path.GetTempPath();
+		public static readonly System.String DEFAULT_SERIES_DESC = "Secondary Capture";
 		public const int DEFAULT_NEW_STUDY = 0;
 		private const System.String SAVE_EXTENSION = ".dcm";
-		private static readonly System.String TRUE_SIZE_PRINTER_ERROR_MSG;
-		private static readonly System.String TRUE_SIZE_IMAGE_ERROR_MSG;
-		private static readonly System.String SUSPENDED_ERROR_MSG;
-		private static readonly System.String PRINTER_UNAVAILABLE_ERROR_MSG;
-		private static readonly System.String NO_SHEETS_ERROR_MSG;
+		private static readonly System.String TRUE_SIZE_PRINTER_ERROR_MSG = "The printer and medium do not support printing in true size.";
+		private static readonly System.String TRUE_SIZE_IMAGE_ERROR_MSG = "An image has no pixel spacing, so it cannot be printed in true size.";
+		private static readonly System.String SUSPENDED_ERROR_MSG = "Printing is suspended.";
+		private static readonly System.String PRINTER_UNAVAILABLE_ERROR_MSG = "The printer is not available.";
+		private static readonly System.String NO_SHEETS_ERROR_MSG = "There are no sheets to print.";
 		private const System.String sMagnify = "MAGNIFY";
 		private const System.String sScaleToFit = "SCALE TO FIT";
 		private const System.String sTrueSize = "TRUE SIZE";
@@ -1672,14 +1672,14 @@ namespace lornevia.imaging.hardcopy
 		
 		public sealed class ParamIdentity
 		{
-			public static System.String PRINTER_LIST;
-			public static System.String MEDIUM_TYPE_LIST;
-			public static System.String MEDIUM_SIZE_LIST;
-			public static System.String PRINTER;
-			public static System.String MEDIUM_TYPE;
-			public static System.String MEDIUM_SIZE;
-			public static System.String TRUE_SIZE;
-			public static System.String PRINTING_STATE;
+			public static System.String PRINTER_LIST = "PrinterList";
+			public static System.String MEDIUM_TYPE_LIST = "MediumTypeList";
+			public static System.String MEDIUM_SIZE_LIST = "MediumSizeList";
+			public static System.String PRINTER = "Printer";
+			public static System.String MEDIUM_TYPE = "MediumType";
+			public static System.String MEDIUM_SIZE = "MediumSize";
+			public static System.String TRUE_SIZE = "TrueSize";
+			public static System.String PRINTING_STATE = "PrintingState";
 		}
 		
 		public sealed class OutputType

@@ -268,6 +268,19 @@ namespace lornevia.imaging.hardcopy
             return val;
         }
 
+        /// <summary>
+        /// The synchronous view of a printer of this job's connection; null for a printer the
+        /// connection does not have.
+        /// </summary>
+        public virtual PrinterInfo getPrinterInfo(string printer)
+        {
+            if (printer == null || PrinterManager.getInstance(this.hardcopy).getPrinter(printer) == null)
+            {
+                return null;
+            }
+            return new PrinterSync(this.hardcopy, printer);
+        }
+
         //--------------------------------------------------------------------
         //**Required for Hardcopy Print Job (used in HardcopyPrinterUI)
         //--------------------------------------------------------------------

@@ -46,8 +46,8 @@ namespace lornevia.imaging.hardcopy {
         protected static lornevia.@data.model.DataSet newTemplate() {
             lornevia.@data.model.Infospace infospace = lornevia.core.ContextBroker.infospace();
             lornevia.@data.model.DataSet template = infospace.createDataSet(lornevia.@data.Config.Element);
-            template.set(Job.Model.jobOptions, infospace.createDataSet(lornevia.@data.Config.Element));
-            template.set(Job.Model.sheetOptions, infospace.createDataSet(lornevia.@data.Config.Element));
+            template.set(Job.Model.jobOptions, infospace.createDataSet(Job.Model.JobOptions));
+            template.set(Job.Model.sheetOptions, infospace.createDataSet(Job.Model.SheetOptions));
             return template;
         }
 

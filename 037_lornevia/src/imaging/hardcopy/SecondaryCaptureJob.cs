@@ -573,11 +573,18 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		private static readonly DataSet _template = newTemplate();
 
-		/// <summary>The default options: captures join the source study.</summary>
+		/// <summary>
+		/// The default job: job options in which captures join the source study, and empty sheet
+		/// options.
+		/// </summary>
 		private static DataSet newTemplate()
 		{
-			DataSet template = ContextBroker.infospace().createDataSet(Config.Element);
-			ConfigHelper.setProperty(template, Config.value, "NewStudy", new int[] { 0 });
+			Infospace infospace = ContextBroker.infospace();
+			DataSet template = infospace.createDataSet(Config.Element);
+			DataSet jobOptions = infospace.createDataSet(Job.Model.JobOptions);
+			ConfigHelper.setProperty(jobOptions, 1074221074, "NewStudy", new int[] { 0 });
+			template.set(Job.Model.jobOptions, jobOptions);
+			template.set(Job.Model.sheetOptions, infospace.createDataSet(Job.Model.SheetOptions));
 			return template;
 		}
 		private static readonly int Renderer3D_RenderContext_Series_dataView = lornevia.imaging.volume.Renderer3D.RenderContext.Series.dataView;
