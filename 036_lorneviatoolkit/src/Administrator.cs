@@ -926,14 +926,14 @@ namespace lornevia.toolkit
 			public class Status : Ordinal
 			{
 				private static readonly Vector ordinals = new Vector();
-				public static readonly Status Okay;
-				public static readonly Status NoSpace;
-				public static readonly Status Unknown;
-				public static readonly Status NoPermission;
-				public static readonly Status NoClient;
-				public static readonly Status NoSuicide;
-				public static readonly Status ParameterError;
-				public static readonly Status Overflow;
+				public static readonly Status Okay = new Status("Okay");
+				public static readonly Status NoSpace = new Status("NoSpace");
+				public static readonly Status Unknown = new Status("Unknown");
+				public static readonly Status NoPermission = new Status("NoPermission");
+				public static readonly Status NoClient = new Status("NoClient");
+				public static readonly Status NoSuicide = new Status("NoSuicide");
+				public static readonly Status ParameterError = new Status("ParameterError");
+				public static readonly Status Overflow = new Status("Overflow");
 
 				private Status(System.String name):base(name, ordinals)
 				{
@@ -1521,7 +1521,25 @@ namespace lornevia.toolkit
 				/* export to LorneVia_PkgVersion.h */
 				private const int IAP_BIG_ENDIAN = 66; /* 'B' */
 				private const int IAP_LITTLE_ENDIAN = 108; /* 'l' */
-				private static readonly int my_endian;
+				private static readonly int my_endian = System.BitConverter.IsLittleEndian ? IAP_LITTLE_ENDIAN : IAP_BIG_ENDIAN;
+				
+				/// <summary>
+				/// Each pool is its flags (the low 24 bits), its size and its file name length, then
+				/// the name as bytes or wide chars. A pool whose domain is marked in checkMask is
+				/// reported read-only.
+				/// </summary>
+				public Pool(ReadBuffer message, int domain, bool[] checkMask)
+				{
+					int flags = message.getInt();
+					flags &= UINT24_MASK;
+					this.size = message.getInt() & 0xffffffffL;
+					int length = message.getInt();
+					this.fname = (flags & CTL_IMPORT_WCHAR_FNAME) != 0 ? message.getWideString(length) : message.getString(length);
+					message.align(4);
+					this.offset = szHEADER;
+					this.mapped = (flags & CTL_IMPORT_MAPPED) != 0;
+					this.@readonly = (flags & CTL_IMPORT_READONLY) != 0 || (domain < checkMask.Length && checkMask[domain]);
+				}
 				
 				/// <summary>
 				/// We do not permit cloning.
@@ -1667,9 +1685,9 @@ namespace lornevia.toolkit
 			private static readonly Vector ordinals = new Vector();
 			
 			/// <summary>Represents the upstream flow on the ConnectionPath type.</summary>
-			public static readonly Flow Upstream;
+			public static readonly Flow Upstream = new Flow("Upstream", 0);
 			/// <summary>Represents the downstream flow on the ConnectionPath type.</summary>
-			public static readonly Flow Downstream;
+			public static readonly Flow Downstream = new Flow("Downstream", 1);
 			
 			private Flow(System.String name, int value) : base(name, value, ordinals)
 			{
@@ -1703,6 +1721,29 @@ namespace lornevia.toolkit
 			/// <summary>The tiers array is an array of the set of edges that connects the Nodes.</summary>
 			public readonly Tier[] tiers;
 			private static readonly Tier[] noMoreTiers = new Tier[0];
+			
+			/// <summary>
+			/// The body is the depth and the direction, then one Tier per level.
+			/// </summary>
+			public ConnectionPathReply(Proxy source, ReadBuffer message) : base(source, message)
+			{
+				if (status == Status.Okay)
+				{
+					this.depth = message.getInt();
+					this.direction = Flow.lookup(message.getInt());
+					this.tiers = depth > 0 ? new Tier[depth] : noMoreTiers;
+					for (int tier = 0; tier < tiers.Length; tier++)
+					{
+						tiers[tier] = new Tier(message);
+					}
+				}
+				else
+				{
+					this.depth = 0;
+					this.direction = null;
+					this.tiers = noMoreTiers;
+				}
+			}
 			
 			/// <summary>
 			/// A collecter class that identifies the Connections between Objects in
@@ -1749,6 +1790,23 @@ namespace lornevia.toolkit
 				public readonly int handle;
 				public readonly Edge[] links;
 				
+				/// <summary>
+				/// A node is the MAGIC word, its type and handle, the number of its edges and the
+				/// edges.
+				/// </summary>
+				public Node(ReadBuffer message)
+				{
+					message.skipInt(); // MAGIC
+					this.type = message.getInt();
+					this.handle = message.getInt();
+					int num = message.getInt();
+					this.links = num > 0 ? new Edge[num] : noEdges;
+					for (int link = 0; link < links.Length; link++)
+					{
+						links[link] = new Edge(message);
+					}
+				}
+				
 				public override System.String ToString()
 				{
 					// Prints the object's handle and type only; links are not listed.
@@ -1772,6 +1830,20 @@ namespace lornevia.toolkit
 				public readonly Node[] nodes;
 				
 				public readonly int level;
+				
+				/// <summary>
+				/// A tier is its level, the number of its nodes and the nodes.
+				/// </summary>
+				public Tier(ReadBuffer message)
+				{
+					this.level = message.getInt();
+					int num = message.getInt();
+					this.nodes = num > 0 ? new Node[num] : noNodes;
+					for (int node = 0; node < nodes.Length; node++)
+					{
+						nodes[node] = new Node(message);
+					}
+				}
 				
 				/// <summary>
 				/// Tiers with no nodes total 0.
@@ -1943,11 +2015,11 @@ namespace lornevia.toolkit
 			public class Disposition : Ordinal
 			{
 				private static readonly Vector ordinals = new Vector();
-				public static readonly Disposition Freed;
-				public static readonly Disposition SwappedReadWrite;
-				public static readonly Disposition SwappedReadOnly;
-				public static readonly Disposition Kept;
-				public static readonly Disposition Locked;
+				public static readonly Disposition Freed = new Disposition("Freed", 0);
+				public static readonly Disposition SwappedReadWrite = new Disposition("SwappedReadWrite", 1);
+				public static readonly Disposition SwappedReadOnly = new Disposition("SwappedReadOnly", 2);
+				public static readonly Disposition Kept = new Disposition("Kept", 3);
+				public static readonly Disposition Locked = new Disposition("Locked", 4);
 				
 				private Disposition(System.String name, int value) : base(name, value, ordinals)
 				{
@@ -2007,14 +2079,14 @@ namespace lornevia.toolkit
 			private static readonly Vector ordinals = new Vector();
 			
 			/// <summary>Condition used to trigger events on a rising edge of value.</summary>
-			public static readonly Condition Rising;
+			public static readonly Condition Rising = new Condition("Rising", 1);
 			/// <summary>Condition used to trigger events on a falling edge of value.</summary>
-			public static readonly Condition Falling;
+			public static readonly Condition Falling = new Condition("Falling", 2);
 			/// <summary>
 			/// Condition used to trigger events on both
 			/// rising and falling edges of value.
 			/// </summary>
-			public static readonly Condition Either;
+			public static readonly Condition Either = new Condition("Either", 3);
 			
 			private Condition(System.String name, int value) : base(name, value, ordinals)
 			{

@@ -1,9 +1,8 @@
 namespace lornevia.imaging.volume
 {
 
-using lornevia.toolkit.graphics;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.utility;
 using lornevia.data.model;
 using lornevia.core;
@@ -43,7 +42,7 @@ public class MeasurableBoxClipping : MeasurableAspect
 
     [JavaFlags(0)]
     public MeasurableBoxClipping(DataSet host, MeasurableVolumeContext factory)
-    : base(host, (ContextAspectFactory)factory)
+    : base(host, factory)
     {
         bvBox = null;
         disposed = false;

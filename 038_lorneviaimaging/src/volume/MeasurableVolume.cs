@@ -3,7 +3,7 @@ namespace lornevia.imaging.volume
 	using lornevia.core;
 	using lornevia.data.model;
 	using lornevia.toolkit.imaging;
-	using lornevia.toolkit.imaging.Topology;
+	using static lornevia.toolkit.imaging.Topology;
 	using lornevia.util;
 
 	/// <summary>
@@ -13,9 +13,9 @@ namespace lornevia.imaging.volume
 	/// </summary>
 	public class MeasurableVolume : MeasurableAspect
 	{
-		public static readonly int[] attributeSensors;
+		public static readonly int[] attributeSensors = new int[0];
 
-		public static readonly int[] aspectSensors;
+		public static readonly int[] aspectSensors = new int[] { 537350758, 537350762, 537350763 };
 
 		private BinaryVolume bv;
 

@@ -702,7 +702,7 @@ namespace lornevia.imaging.volume
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-			public override System.Object MemberwiseClone()
+			public new virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
 				object clone = base.MemberwiseClone();
@@ -1525,7 +1525,7 @@ namespace lornevia.imaging.volume
 				System.String prefix = "volume";
 				return prefix;
 			}
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 			public static void  init()
 			{
 			}
@@ -1646,7 +1646,7 @@ namespace lornevia.imaging.volume
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-			public override System.Object MemberwiseClone()
+			public new virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
 				object clone = base.MemberwiseClone();
