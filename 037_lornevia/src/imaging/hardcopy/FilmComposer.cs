@@ -389,7 +389,7 @@ namespace lornevia.imaging.hardcopy
                 {
                     if (!disposed)
                     {
-                        this.filmComposerUserControl.Dispose(disposing);
+                        this.filmComposerUserControl.Dispose();
                     }
                     if (components != null)
                     {

@@ -249,19 +249,11 @@ namespace lornevia.imaging.hardcopy
 			}
 		}
 
-		/// <summary>Cancels the print jobs that wait or print.</summary>
-		public virtual void cancelJobs()
+		/// <summary>Cancels the print jobs named (by the cookies of the status table).</summary>
+		public virtual void cancelJobs(System.String[] jobs)
 		{
-			if (!(hardcopyPrintJob.queue() is JobQueue))
-				return;
-			JobQueue queue = (JobQueue) hardcopyPrintJob.queue();
-			System.String[] jobs = queue.getJobSet();
 			for (int i = 0; i < jobs.Length; i++)
-			{
-				Queue.Status status = queue.getJobDetails(jobs[i]).getStatus();
-				if (status == Queue.Status.PENDING || status == Queue.Status.PRINTING)
-					queue.cancel(jobs[i]);
-			}
+				hardcopyPrintJob.queue().cancel(jobs[i]);
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace lornevia.imaging.hardcopy
 	public partial class FilmComposerUserControl : System.Windows.Forms.UserControl, lornevia.core.Portal
 	{
 		private static readonly Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(FilmComposerUserControl)));
-		private static readonly LocaleResourceManager[] lrm;
+		private static readonly LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.TextBox txtDebugExistingSheet;
@@ -244,7 +244,7 @@ namespace lornevia.imaging.hardcopy
 		[com.ms.vjsharp.cor.JavaFlags(40)]
 		public partial class GUIInfoModel
 		{
-			private static readonly DataEntity.TraverseHandler propseeker;
+			private static readonly DataEntity.TraverseHandler propseeker = new PropertySeeker();
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
 			public DataSet guiLabelsModel;
