@@ -19,7 +19,7 @@ public const string INPUT = "#Input";
 
 private readonly PortalImpl portal;
 
-private static DataViewlet Empty;
+private static DataViewlet Empty = new DataViewlet();
 
 private DataView inner;
 

@@ -139,7 +139,7 @@ namespace lornevia.imaging.hardcopy
         /// <summary>
         /// A static array of LocaleResourceManager, using this ensures that we only have one LRM in the VM
         /// </summary>
-        private static readonly LocaleResourceManager[] lrm;
+        private static readonly LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 
         /// <summary>
         /// Base name of the resource file for this package.
