@@ -14,7 +14,7 @@ namespace lornevia.imaging.volume
 	public partial class ClassificationEditor : UserControl, lornevia.core.Actor, VolumeCurrencyAttachable
 	{
 		private System.ComponentModel.IContainer components;
-		private static readonly Logger logger = new Logger(typeof(ClassificationEditor));
+		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(ClassificationEditor)));
 		//--------------------------------------------------------------------------------------------------------
 		/// <summary>
 		/// Construct a new ClassificationEditor, indicate

@@ -7,6 +7,7 @@ using lornevia.data.model;
 using lornevia.imaging;
 using lornevia.toolkit.utility;
 using lornevia.util;
+using Color = java.awt.Color;
 using Math = java.lang.Math;
 using Utilities = com.ms.vjsharp.util.Utilities;
 
@@ -61,7 +62,7 @@ namespace lornevia.imaging.volume
             return lrm[0];
         }
 
-        private static readonly Logger logger;
+        private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(ClassificationEditorController)));
 
         // The Volume model that we are observing for user events; initialized later.
         private DataSet volumeModel = null;
@@ -183,9 +184,9 @@ namespace lornevia.imaging.volume
 
         private VolumeListener volumeListener;
 
-        private static readonly DataEntity.TraverseHandler propseeker;
+        private static readonly DataEntity.TraverseHandler propseeker = new PropertySeeker();
 
-        private static string[] toolTipFlags;
+        private static string[] toolTipFlags = {"%d", "%o", "%n", "%i"};
 
         public abstract class WidgetUIParams
         {
@@ -247,7 +248,7 @@ namespace lornevia.imaging.volume
 
             public MouseConfig mouseConfig = new MouseConfig();
 
-            public string[] tooltipFormats = new string[12];
+            public string[] tooltipFormats = new string[ItemType.count + 1];
 
             public bool hoverHighlightingEnabled = false;
             // Highlighting parameters
@@ -320,7 +321,9 @@ namespace lornevia.imaging.volume
 
         public class Model
         {
-            private static readonly DataSet _template;
+            private static readonly DataSet _template = Preference.getTemplate(
+                java.lang.Class.FromType(typeof(ClassificationEditorController)), "ClassificationEditor.model",
+                "ClassificationEditor.graft", "ClassificationEditor.xml");
 
             public sealed class Property
             {
@@ -1679,7 +1682,7 @@ namespace lornevia.imaging.volume
         /// Maps configuration names case-insensitively to button numbers 1-3; anything else, or
         /// null, gives -1, which matches no button.
         /// </summary>
-        private static int stringToMouseButton(String button)
+        internal static int stringToMouseButton(String button)
         {
             if (button == null)
                 return -1;

@@ -32,7 +32,7 @@ namespace lornevia.imaging.volume
 			return classification_;
 		}
 		
-		private static readonly Logger logger;
+		private static readonly Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(ClassificationProxy)));
 		public const System.String msg = "Invalid classification vertix definition.";
 		
 		private DataSet classification;

@@ -95,7 +95,7 @@ namespace lornevia.imaging.volume
 			return model;
 		}
 
-		private static readonly DataSet _template = new DataSet("element:Image");
+		private static readonly DataSet _template = new XDataSet("element:Image");
 		
 		private DataDomainSentry sentry;
 		

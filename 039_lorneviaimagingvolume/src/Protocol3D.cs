@@ -15,12 +15,14 @@ namespace lornevia.imaging.volume
 	{
 	 public const string MODEL = "#ModelPort";
 	 public const string DATAVIEW = "#DataViewPort";
-	 public static readonly Port.Definition[] CONFORMANCE;
+	 public static readonly Port.Definition[] CONFORMANCE = new Port.Definition[] {
+			new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+			new Port.Definition(DATAVIEW, false, int.MaxValue, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }) };
 	 private DataSet model;
 	 private DataSet currentProtocol;
 	 private Portal.Listener modelPortSink;
-	 private static readonly LocaleResourceManager[] lrm;
-	 private static readonly DataSet _template;
+	 private static readonly LocaleResourceManager[] lrm = new LocaleResourceManager[1];
+	 private static readonly DataSet _template = ContextBroker.infospace().createDataSet(Config.Element);
 
 	 /// <summary>
 	 /// Binds the locale resource manager lazily with a double check, so the context broker is

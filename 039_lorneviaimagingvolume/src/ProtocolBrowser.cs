@@ -25,7 +25,7 @@ namespace lornevia.imaging.volume
 
         private Portal.Listener currencyPortSink;
 
-        private static readonly DataSet _template;
+        private static readonly XDataSet _template;
 
         /// <summary>
         /// Double-checked lazy lookup of the shared resource manager; the one-element array serves

@@ -16,7 +16,7 @@ namespace lornevia.imaging.volume
 		private string protocolPath;
 		private static DataCluster protocolCluster;
 		private java.util.HashMap viewMap;
-		private static TissueType defaultTissueType;
+		private static TissueType defaultTissueType = new TissueType();
 		public class TissueType {
 			public TissueType() {
 				this.range = new double[] { 0, 6000 };
@@ -141,7 +141,7 @@ namespace lornevia.imaging.volume
 		}
 		private string[] defaultClassificationNodes;
 		private int[] defaultDRC;
-		private static readonly LocaleResourceManager[] lrm;
+		private static readonly LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		private static LocaleResourceManager getLrmInstance() {
 			// Double-checked lazy binding: the lock is taken only while the shared slot is still
 			// empty, and the second check stops two threads from both binding the resource
@@ -225,7 +225,7 @@ namespace lornevia.imaging.volume
 		}
 		public virtual void detached(Pin pin) {
 		}
-		private static readonly DataSet _template;
+		private static readonly DataSet _template = ContextBroker.infospace().createDataSet(Config.Element);
 		private void onModelChanged(DataSet ds, StateChangeEvent e) {
 			ProtocolContext self = this;
 			for(int j = 0; j < e.size(); j++) {
@@ -302,7 +302,7 @@ namespace lornevia.imaging.volume
 			DataSet view = result;
 			return view;
 		}
-		private static readonly string viewNodeType;
+		private static readonly string viewNodeType = Config.Element;
 		private void reconfigure(DataNode image, bool add) {
 			// The cluster change is raised before the cached view is touched. An image whose
 			// modality has no cached view only changes the cluster.

@@ -16,17 +16,19 @@ public class ProtocolSaver : PortalImpl, Actor, VolumeCurrencyAttachable {
     
     private DataSet currentProtocol;
     
-    private static readonly LocaleResourceManager[] lrm;
+    private static readonly LocaleResourceManager[] lrm = new LocaleResourceManager[1];
     
     public const string MODEL = "#ModelPort";
     
     public const string DATAVIEW = "#DataViewPort";
     
-    public static readonly Port.Definition[] CONFORMANCE;
+    public static readonly Port.Definition[] CONFORMANCE = new Port.Definition[] {
+        new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+        new Port.Definition(DATAVIEW, false, int.MaxValue, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }) };
     
     private Portal.Listener modelPortSink;
     
-    private static readonly DataSet _template;
+    private static readonly DataSet _template = ContextBroker.infospace().createDataSet(Config.Element);
     
     private static LocaleResourceManager getLrmInstance() {
         // Double-checked lazy lookup. The outer test skips the lock once the manager is bound, and
