@@ -34,9 +34,11 @@ namespace lornevia.net.util.codecs
 		private int retryCount = 3;
 		private int cacheCapacity = 1;
 
-		[DllImport("joeweb.dll", EntryPoint = "HttpReader_niguid")]
-		[return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_I1)]
-		private static extern sbyte[] niguid();
+		/// <summary>A new GUID as 32 hex digits (the GUID that joeweb.dll's HttpReader_niguid gave).</summary>
+		private static sbyte[] niguid()
+		{
+			return StringImpl.getBytes(Guid.NewGuid().ToString("N"));
+		}
 
 		private int attempts;
 		private readonly LinkedList cache = new LinkedList();
@@ -161,7 +163,8 @@ namespace lornevia.net.util.codecs
 		public const String Http10 = "HTTP/1.0";
 		public const String Http11 = "HTTP/1.1";
 		public static readonly String UserAgentLine = HttpReader.UserAgent + HttpReader.Colon + HttpReader.UserAgentName + HttpReader.CRLF;
-		public static readonly String Xid = Debug.InfoLevel >= 100 ? "" : ("X-ID" + HttpReader.Colon + StringImpl.createString(HttpReader.niguid()) + HttpReader.CRLF);
+		/// <summary>This client's token, sent as the ".tk" item of its queries.</summary>
+		public static readonly String Xid = StringImpl.createString(HttpReader.niguid());
 
 		public HttpReader(ChannelMaster master) :
 			this(master, null)
