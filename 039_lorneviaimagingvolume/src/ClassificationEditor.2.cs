@@ -417,7 +417,7 @@ namespace lornevia.imaging.volume
 		private void drawClassifications(Graphics g)
 		{
 			DataSet selected = controller.getSelectedClassification();
-			int count = controller.getNumClassifications();
+			int count = controller.classificationCount();
 			for (int i = 0; i < count; i++)
 			{
 				DataSet cl = controller.getClassification(i);

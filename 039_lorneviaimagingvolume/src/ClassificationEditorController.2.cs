@@ -20,6 +20,12 @@ namespace lornevia.imaging.volume
         // The opacity map of the classification as it was when a level or width drag began.
         private double[] levelMap = null;
 
+        /// The number of classifications of the volume; 0 without a volume or classifications.
+        internal int classificationCount()
+        {
+            return volumeModel != null && volumeModel.contains(VOLUME_CLASSIFICATION) ? getNumClassifications() : 0;
+        }
+
         /// <summary>
         /// The volume's own density range when it has one, the scale otherwise (setDRC removes the
         /// volume's range when it equals the scale).
@@ -49,7 +55,7 @@ namespace lornevia.imaging.volume
         private NormalizedColor[] generateHistogramColors(double[] hist)
         {
             NormalizedColor[] colours = new NormalizedColor[hist.Length];
-            int n = getNumClassifications();
+            int n = classificationCount();
             for (int i = 0; i < hist.Length; i++)
             {
                 colours[i] = new NormalizedColor(this);
@@ -434,7 +440,7 @@ namespace lornevia.imaging.volume
                 {
                     return null;
                 }
-                for (int i = delegate_this.getNumClassifications() - 1; i >= 0; i--)
+                for (int i = delegate_this.classificationCount() - 1; i >= 0; i--)
                 {
                     DataSet cl = delegate_this.getClassification(i);
                     if (delegate_this.ptInRect(ptPixels, calcClassificationHandle(cl)))
