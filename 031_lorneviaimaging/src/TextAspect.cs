@@ -4,7 +4,6 @@ using lornevia.core;
 using lornevia.toolkit;
 using lornevia.toolkit.imaging;
 using lornevia.toolkit.utility;
-using lornevia.toolkit.behavior;
 using lornevia.data.model;
 using lornevia.data.dicom;
 using lornevia.util;
@@ -14,6 +13,18 @@ namespace lornevia.imaging
 {
 	public class TextAspect : AnnotationAspect, AnnotationAspect.AnnotationEnabled
 	{
+		/// <summary>Association key of this aspect's command sets.</summary>
+		private readonly string COMMAND_SET_KEY;
+
+		/// <summary>Font scaling when the host leaves it unset: text in a bounding box scales with
+		/// the box, text at an anchor point keeps a fixed character size.</summary>
+		private static readonly string boundingBoxAutoScale = "Y";
+		private static readonly string anchorPointAutoScale = "N";
+
+		/// <summary>Bounding box orientation when the host leaves it unset: taken from the box
+		/// corners.</summary>
+		private static readonly string boundingBoxBias = "AUTOMATIC";
+
 		/**
 		 * Constructor. Do not call directly. Use newInstance() instead.
 		 * @see AnnotationAspect#newInstance
@@ -32,7 +43,7 @@ namespace lornevia.imaging
 			return Dicom.Text;
 		}
 
-		protected override Proxy proxy( ImagingAspect parent)
+		public override Proxy proxy( ImagingAspect parent)
 		{
 			return (Proxy) parent.get( 1074598154);
 		}
@@ -51,7 +62,7 @@ namespace lornevia.imaging
 				setContext( parents[ index]);
 		}
 
-		protected override void setContext( ImagingAspect parent)
+		public override void setContext( ImagingAspect parent)
 		{
 			/*
 			 * It is configuring the Text
@@ -399,7 +410,7 @@ namespace lornevia.imaging
 				parent.text().flush();
 			}
 
-			protected override Command[] init()
+			public override Command[] init()
 			{
 				Association assoc = ((Proxy) parent.text()).getAssociation();
 
@@ -472,7 +483,7 @@ namespace lornevia.imaging
 				parent.geom().flush();
 			}
 
-			protected override Command[] init()
+			public override Command[] init()
 			{
 				Association assoc = ((Proxy) parent.geom()).getAssociation();
 
@@ -536,7 +547,7 @@ namespace lornevia.imaging
 				return owner.parent.text();
 			}
 
-			protected override void noop()
+			public override void noop()
 			{
 				text().putNoop( id, Operation.Replace);
 			}
@@ -574,7 +585,7 @@ namespace lornevia.imaging
 				return owner.parent.geom();
 			}
 
-			protected override void noop()
+			public override void noop()
 			{
 				geom().putNoop( id, Operation.Replace);
 			}

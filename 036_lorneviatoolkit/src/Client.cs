@@ -72,10 +72,28 @@ public override void destroy()
 public virtual Client setName(System.String name)
 {
 if ((((System.Object)name)== (null))){
-name = ((System.String)(property("application.name")));
+name = java.lang.System.getProperty("application.name");
 }
 if ((((System.Object)name)!= (null))){
 new Client.Specific(this, CLIENT_NAME).pack(name).send();
+}
+return this;
+}
+
+
+/// <summary>
+/// Tries the argument, then the "host.name" property, then the machine's name.
+/// </summary>
+public virtual Client setHost(System.String name)
+{
+if ((((System.Object)name)== (null))){
+name = java.lang.System.getProperty("host.name");
+}
+if ((((System.Object)name)== (null))){
+name = System.Environment.MachineName;
+}
+if ((((System.Object)name)!= (null))){
+new Client.Specific(this, CLIENT_HOST).pack(name).send();
 }
 return this;
 }
@@ -88,7 +106,7 @@ return this;
 public virtual Client setUser(System.String name)
 {
 if ((((System.Object)name)== (null))){
-name = ((System.String)(property("user.name")));
+name = java.lang.System.getProperty("user.name");
 }
 if ((((System.Object)name)== (null))){
 name = getUserName();
@@ -106,7 +124,7 @@ return this;
 public virtual Client setProcessId(System.String name)
 {
 if ((((System.Object)name)== (null))){
-name = ((System.String)(property("process.id")));
+name = java.lang.System.getProperty("process.id");
 }
 if ((((System.Object)name)== (null))){
 name = getProcessId();

@@ -42,6 +42,39 @@ namespace lornevia.toolkit.imaging
         {
         }
 
+        private static ImagingConnection instance;
+
+        /// <summary>
+        /// The connection the process shares, opened on first use (or after the last one closed)
+        /// to the server the "server" preference names, with the process postmaster.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+        public static ImagingConnection getInstance()
+        {
+            if (instance == null || !instance.isAlive())
+            {
+                instance = new ImagingConnection(null, (Postmaster)lornevia.core.ContextBroker.bindToObject(lornevia.core.ContextBroker.POSTMASTER));
+            }
+            return instance;
+        }
+
+        /// <summary>
+        /// Sends the whole server configuration again.
+        /// </summary>
+        public virtual void repair()
+        {
+            configure();
+        }
+
+        /// <summary>
+        /// Stops the server at once, whatever its clients, so that its files can be removed.
+        /// </summary>
+        public virtual void uninstall()
+        {
+            send(new Core.Shutdown(0, false));
+            flush();
+        }
+
         public override int getType()
         {
             return 1;
@@ -165,6 +198,29 @@ namespace lornevia.toolkit.imaging
             // the whole set is flushed to the server.
             consultPreferences(cfg, java.lang.Class.FromType(typeof(ImagingConnection)));
             cfg.flush();
+        }
+
+        /// <summary>
+        /// Sizes the server memory to a share of the machine: the "memory.budget" preference (a
+        /// fraction, DEFAULT_BUDGET when unset) of the physical memory, but no more than the free
+        /// virtual memory. The pool keeps the share of it that the defaults give (70 of 128 MB). A
+        /// machine whose budget is below the defaults keeps them.
+        /// </summary>
+        private void tune(Configurator cfg)
+        {
+            float budget = java.lang.Float.parseFloat(getPreference("memory.budget", java.lang.Float.toString(DEFAULT_BUDGET)));
+            long max = (long)(getPhysicalMemory() * budget);
+            long available = getVirtualMemory();
+            if (available > 0 && max > available)
+            {
+                max = available;
+            }
+            if (max < 128 * MB)
+            {
+                return;
+            }
+            cfg.putItem("Mem.MaxMem", (max / MB) + "M");
+            cfg.putItem("Mem.Pool", (max * 70 / 128 / MB) + "M");
         }
 
         public virtual string getMemMapPrefix()

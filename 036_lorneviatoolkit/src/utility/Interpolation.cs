@@ -9,8 +9,8 @@ namespace lornevia.toolkit.utility
 /// </summary>
 public class Interpolation : Ordinal
 {
-    private static readonly java.util.Vector ordinals;
-    public static readonly Interpolation Replicate, Bilinear, Bicubic;
+    private static readonly java.util.Vector ordinals = new java.util.Vector();
+    public static readonly Interpolation Replicate = new Interpolation("Replicate"), Bilinear = new Interpolation("Bilinear"), Bicubic = new Interpolation("Bicubic");
 
     private Interpolation(String name) :
         base(name, ordinals)
