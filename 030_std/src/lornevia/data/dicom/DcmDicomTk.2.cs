@@ -245,7 +245,7 @@ namespace lornevia.data.dicom
             }
             try
             {
-                lornevia.data.dicom.AttributeDefinition ad = lornevia.core.ContextBroker.infospace().getAttributeDefinition(tag);
+                var ad = lornevia.core.ContextBroker.infospace().getAttributeDefinition(tag);
                 if (ad != null && ad.getValueRepresentation() != ValueRepresentation.None)
                 {
                     DictEntry d = new DictEntry();

@@ -186,7 +186,7 @@ namespace lornevia.data.dicom
         // The association
         // ------------------------------------------------------------------------------------
 
-        private class PresCtx
+        internal class PresCtx
         {
             internal int id;
             internal string abstractSyntax;
@@ -198,7 +198,7 @@ namespace lornevia.data.dicom
             internal string acceptedTS;
         }
 
-        private class Pdv
+        internal class Pdv
         {
             internal int pc;
             internal int control;

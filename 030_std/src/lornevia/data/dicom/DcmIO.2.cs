@@ -362,6 +362,16 @@ namespace lornevia.data.dicom
             this.stream().unmap();
         }
 
+        /// <summary>
+        /// Whether all of the stream's data is there: the toolkit hands out a message's data only
+        /// once it has come in full, and files and memory are whole.
+        /// </summary>
+        public virtual bool isComplete()
+        {
+            this.stream();
+            return true;
+        }
+
         /// <summary>Copies the rest of this stream to the sink.</summary>
         public virtual void readTo(DcmIO sink)
         {

@@ -21,8 +21,6 @@ namespace lornevia.data.dicom
         [ThreadStatic]
         internal static DcmSocket lastRead;
 
-        private const int CONNECT_TIMEOUT = 30000;
-
         public virtual void connect(int port, string host)
         {
             this.peer.connect(host, port);
@@ -100,6 +98,7 @@ namespace lornevia.data.dicom
     /// <summary>The toolkit's socket, in place of the native JoeSocket.</summary>
     public sealed class JoeSocket
     {
+        private const int CONNECT_TIMEOUT = 30000;
         internal readonly long peer;
         internal TlsContext tls;
         internal string remote;
