@@ -281,6 +281,7 @@ namespace lornevia.data.dicom
         /// </summary>
         private static void writeDirectory(DirMedia d)
         {
+            d.meta.put(0x00020001, VR_OB).value = new byte[] { 0, 1 };
             d.meta.setString(0x00020002, VR_UI, MEDIA_DIRECTORY_STORAGE);
             if (d.meta.find(0x00020003) == null)
             {
