@@ -438,6 +438,7 @@ namespace lornevia.data.dicom
         private readonly X509Certificate2 local;
         private readonly X509Certificate2Collection authorities = new X509Certificate2Collection();
         private readonly bool authenticatePeer;
+        private readonly string where;
 
         internal TlsContext(bool isClient, string ciphers, string caCertFile, string caCertPath, string localCertPath, string secKeyPath, string secKeyPass, bool authenticatePeer)
         {
@@ -472,10 +473,7 @@ namespace lornevia.data.dicom
                     }
                 }
             }
-            if (this.local == null && !isClient)
-            {
-                throw new java.lang.IllegalStateException("No certificate with its private key (PKCS#12) in " + localCertPath + " or " + secKeyPath);
-            }
+            this.where = localCertPath + " or " + secKeyPath;
             this.peer = PeerTable.add(this);
         }
 
@@ -524,6 +522,10 @@ namespace lornevia.data.dicom
             }
             else
             {
+                if (this.local == null)
+                {
+                    throw new java.lang.IllegalStateException("No certificate with its private key (PKCS#12) in " + this.where);
+                }
                 ssl.AuthenticateAsServer(this.local, this.authenticatePeer, protocols, false);
             }
             return ssl;
