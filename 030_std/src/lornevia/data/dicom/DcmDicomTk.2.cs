@@ -462,6 +462,8 @@ namespace lornevia.data.dicom
             internal JoeStream source;
             internal JoeStream sink;
             internal bool encoder;
+            // read from an inflated copy: nothing in it can be read from the stream given
+            internal bool inflated;
             internal List<byte[]> pixels;
 
             internal Root(Syntax syntax) : base(null)
@@ -1301,6 +1303,7 @@ namespace lornevia.data.dicom
                         m.addRef();
                         s.release();
                         root.source = m;
+                        root.inflated = true;
                         p = new Parser(m);
                     }
                     p.big = syntax.big;
@@ -1317,6 +1320,12 @@ namespace lornevia.data.dicom
                         p.readDataSet(root, -1, true);
                     }
                     p.sync();
+                    // what is read next is the pixel data, from where the stream stands
+                    Elem pixels = root.find(TAG_PIXEL_DATA);
+                    if (pixels != null && pixels.inStream)
+                    {
+                        root.source.position = pixels.offset;
+                    }
                 }
                 catch (java.io.EOFException)
                 {
@@ -1372,20 +1381,19 @@ namespace lornevia.data.dicom
         }
 
         /// <summary>
-        /// Puts the cursor on the element and the stream read on its value, when the value is
-        /// still there; past the last element, on the pixel data, which is what is read next.
+        /// Puts the cursor on the element; the stream read goes to its value when the value was
+        /// left there (the pixel data).
         /// </summary>
         private static int land(Node n)
         {
             Elem e = n.current();
-            Elem at = e != null ? e : (n is Root ? n.find(TAG_PIXEL_DATA) : null);
-            if (at != null && at.inStream && n.root.source != null)
-            {
-                n.root.source.position = at.offset;
-            }
             if (e == null)
             {
                 return 0;
+            }
+            if (e.inStream && n.root.source != null)
+            {
+                n.root.source.position = e.offset;
             }
             e.nextItem = 0;
             return e.tag;
@@ -1457,7 +1465,7 @@ namespace lornevia.data.dicom
             {
                 return 2;
             }
-            if (!e.inStream && e.value == null)
+            if ((!e.inStream && e.value == null) || ((Root)n.root).inflated)
             {
                 return 3;
             }
