@@ -7,8 +7,8 @@ namespace lornevia.services.messaging
     public abstract partial class Bus
     {
         public const string prefix = "dsb";
-        public static readonly Infoset infoset;
-        public static readonly string @namespace;
+        public static readonly Infoset infoset = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
+        public static readonly string @namespace = lornevia.core.ContextBroker.infospace().getNamespace(prefix);
         public sealed partial class Address
         {
 
@@ -108,7 +108,7 @@ namespace lornevia.services.messaging
         {
         }
 
-        private static char[] hexDigits;
+        private static char[] hexDigits = "0123456789abcdef".ToCharArray();
         public interface Listener : java.util.EventListener
         {
             void pending(object sender);

@@ -32,7 +32,7 @@ namespace lornevia.services.messaging
 		/// Set by a static initializer that is not part of this file; every new connection starts
 		/// polling at this pace.
 		/// </summary>
-		private static readonly int defaultPollPace;
+		private static readonly int defaultPollPace = lornevia.util.Preference.getInt(java.lang.Class.FromType(typeof(Connection)), POLL_PACE, 1000);
 		
 		[JavaThrownExceptions("1;java/rmi/RemoteException;")]
 		public abstract  DataSet transact(DataSet input);

@@ -15,9 +15,16 @@ namespace lornevia.services.messaging
 	
 	public abstract partial class Connector:Bus
 	{
-		private static java.util.HashMap knownConnectors;
+		private static java.util.HashMap knownConnectors = new java.util.HashMap();
 		
-		private static java.util.Map connectors;
+		private static java.util.Map connectors = new java.util.HashMap();
+
+		static Connector()
+		{
+			// The connector class serving each address scheme.
+			knownConnectors.put("local", typeof(lornevia.services.messaging.transport.LocalConnector).FullName);
+			knownConnectors.put("iap", typeof(lornevia.services.messaging.transport.IapConnector).FullName);
+		}
 		
 		private java.net.URI location;
 		
@@ -58,6 +65,29 @@ namespace lornevia.services.messaging
 				cds.add(Connector.Model.name, uri.ToString());
 				cds.add(Connector.Model.klass, knownConnectors.@get(uri.getScheme()));
 				return Connector.register(cds);
+			}
+		}
+		
+		/// <summary>
+		/// The connector for the configured address, made from the configured class (which
+		/// takes the configuration) when none is registered for it yet.
+		/// </summary>
+		public static Connector register(DataSet config)
+		{
+			lock (connectors)
+			{
+				System.String name = config.getStringAt(Connector.Model.name, 0);
+				Connector c = (Connector) connectors.@get(new Bus.Address(name).uri());
+				if (c == null)
+				{
+					System.String klass = config.getStringAt(Connector.Model.klass, 0, null);
+					if (klass == null)
+					{
+						throw new java.lang.IllegalArgumentException("no connector for " + name);
+					}
+					c = Connector.register((Connector) lornevia.core.ContextBroker.construct(klass, new System.Object[]{config}));
+				}
+				return c;
 			}
 		}
 		
@@ -256,8 +286,8 @@ namespace lornevia.services.messaging
 		[JavaFlags(41)]
 		public class Model
 		{
-			public static readonly int name;
-			public static readonly int klass;
+			public static readonly int name = Bus.tag("name");
+			public static readonly int klass = Bus.tag("klass");
             public Model()
             {
             }

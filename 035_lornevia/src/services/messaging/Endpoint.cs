@@ -45,9 +45,9 @@ namespace lornevia.services.messaging
         
         private readonly Runnable raiser;
         
-        private static readonly string secureHash;
+        private static readonly string secureHash = Bus.DEFAULT_DIGEST;
         
-        private static readonly string encryptor;
+        private static readonly string encryptor = Bus.DEFAULT_ENCRYPTION;
         
         private PublicKey publicKey;
         
@@ -55,13 +55,13 @@ namespace lornevia.services.messaging
         
         public class Model : Provider.Model
         {
-            public static readonly DataSetDefinition def;
-            public static readonly int name;
-            public static readonly int klass;
-            public static readonly int description;
-            public static readonly int rights;
-            public static readonly int pending;
-            public static readonly int suspended;
+            public static readonly DataSetDefinition def = Bus.def("Endpoint");
+            public static readonly int name = Bus.tag("name");
+            public static readonly int klass = Bus.tag("klass");
+            public static readonly int description = Bus.tag("description");
+            public static readonly int rights = Bus.tag("rights");
+            public static readonly int pending = Bus.tag("pending");
+            public static readonly int suspended = Bus.tag("suspended");
             public Model()
             {
             }
@@ -583,6 +583,24 @@ namespace lornevia.services.messaging
             return result;
         }
         
+        /// <summary>
+        /// Carries out a packet sent to this endpoint: the packet is checked against its
+        /// definition and executed; the response packet is returned.
+        /// </summary>
+        [JavaThrownExceptions("1;java/rmi/RemoteException;")]
+        public virtual DataSet transact(DataSet input)
+        {
+            try
+            {
+                Packet.validate(input);
+                return execute(input);
+            }
+            catch (java.lang.Exception e)
+            {
+                throw Provider.remote(e);
+            }
+        }
+
         [JavaFlags(8)]
         [JavaThrownExceptions("1;java/lang/Exception;")]
         public static XmlSecureReader reader(string input)
@@ -633,6 +651,18 @@ namespace lornevia.services.messaging
             public Raiser(client enclosing_instance)
             {
                 owner = enclosing_instance;
+            }
+
+            /// <summary>
+            /// Tells the listeners (on the bus's thread) that messages are pending.
+            /// </summary>
+            public virtual void run()
+            {
+                Bus.Listener listener = owner.multicaster;
+                if (listener != null)
+                {
+                    listener.pending(owner);
+                }
             }
         }
 

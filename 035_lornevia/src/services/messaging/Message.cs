@@ -12,16 +12,16 @@ namespace lornevia.services.messaging
     /// </summary>
     public class Message : Packet
     {
-        public new static readonly DataSetDefinition def;
-        public new static readonly int target;
-        public new static readonly int priority;
-        public new static readonly int status;
-        public new static readonly int msgid;
-        public new static readonly int refid;
-        public new static readonly int posted;
-        public new static readonly int completed;
-        public new static readonly int body;
-        public new static readonly java.text.DateFormat dateFormat;
+        public new static readonly DataSetDefinition def = Bus.def("Message");
+        public new static readonly int target = Bus.tag("target");
+        public new static readonly int priority = Bus.tag("priority");
+        public new static readonly int status = Bus.tag("status");
+        public new static readonly int msgid = Bus.tag("msgid");
+        public new static readonly int refid = Bus.tag("refid");
+        public new static readonly int posted = Bus.tag("posted");
+        public new static readonly int completed = Bus.tag("completed");
+        public new static readonly int body = Bus.tag("body");
+        public new static readonly java.text.DateFormat dateFormat = new java.text.SimpleDateFormat("yyyyMMddHHmmss.SSS");
         public Message()
             : base()
         {
@@ -33,9 +33,9 @@ namespace lornevia.services.messaging
         [JavaFlags(57)]
         sealed public class Priority : IntEnum, java.lang.Comparable
         {
-            public new static readonly Priority low;
-            public new static readonly Priority @normal;
-            public new static readonly Priority high;
+            public new static readonly Priority low = new Priority("low", 0);
+            public new static readonly Priority @normal = new Priority("normal", 1);
+            public new static readonly Priority high = new Priority("high", 2);
 
             private Priority(string name, int value)
                 : base(name, value)
@@ -82,10 +82,10 @@ namespace lornevia.services.messaging
         [JavaFlags(57)]
         sealed public class Status : IntEnum
         {
-            public new static readonly Status unknown;
-            public new static readonly Status pending;
-            public new static readonly Status suspended;
-            public new static readonly Status completed;
+            public new static readonly Status unknown = new Status("unknown", 0);
+            public new static readonly Status pending = new Status("pending", 1);
+            public new static readonly Status suspended = new Status("suspended", 2);
+            public new static readonly Status completed = new Status("completed", 3);
 
             private Status(string name, int value)
                 : base(name, value)

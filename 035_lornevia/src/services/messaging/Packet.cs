@@ -12,9 +12,9 @@ namespace lornevia.services.messaging
     /// </summary>
     public class Packet
     {
-        public new static readonly int source;
-        static readonly int maskIsMandatory;
-        static readonly int maskCanBeNull;
+        public new static readonly int source = Bus.tag("source");
+        static readonly int maskIsMandatory = (1 << lornevia.data.dicom.Mandatoriness._1.intValue()) | (1 << lornevia.data.dicom.Mandatoriness._2.intValue());
+        static readonly int maskCanBeNull = (1 << lornevia.data.dicom.Mandatoriness._.intValue()) | (1 << lornevia.data.dicom.Mandatoriness._2.intValue()) | (1 << lornevia.data.dicom.Mandatoriness._2C.intValue()) | (1 << lornevia.data.dicom.Mandatoriness._3.intValue());
         [JavaFlags(12)]
         public static DataSet create(DataSetDefinition def)
         {
@@ -117,8 +117,8 @@ namespace lornevia.services.messaging
         [JavaFlags(41)]
         public class Query : Packet
         {
-            public new static readonly DataSetDefinition def;
-            public new static readonly int query;
+            public new static readonly DataSetDefinition def = Bus.def("Query");
+            public new static readonly int query = Bus.tag("query");
             public Query()
                 : base()
             {
@@ -132,11 +132,11 @@ namespace lornevia.services.messaging
         [JavaFlags(41)]
         public class Respond : Packet
         {
-            public new static readonly DataSetDefinition def;
-            public new static readonly int text;
-            public new static readonly int number;
-            public new static readonly int @bool;
-            public new static readonly int set;
+            public new static readonly DataSetDefinition def = Bus.def("Respond");
+            public new static readonly int text = Bus.tag("text");
+            public new static readonly int number = Bus.tag("number");
+            public new static readonly int @bool = Bus.tag("bool");
+            public new static readonly int set = Bus.tag("set");
             public Respond()
                 : base()
             {
@@ -146,7 +146,7 @@ namespace lornevia.services.messaging
             [JavaFlags(41)]
             public class Set
             {
-                public new static readonly DataSetDefinition def;
+                public new static readonly DataSetDefinition def = Bus.def("Set");
                 public Set()
                 {
                 }
@@ -176,8 +176,8 @@ namespace lornevia.services.messaging
         [JavaFlags(41)]
         public class Complete : Packet
         {
-            public new static readonly DataSetDefinition def;
-            public new static readonly int refid;
+            public new static readonly DataSetDefinition def = Bus.def("Complete");
+            public new static readonly int refid = Bus.tag("refid");
             public Complete()
                 : base()
             {
@@ -191,9 +191,9 @@ namespace lornevia.services.messaging
         [JavaFlags(41)]
         public class Suspend : Packet
         {
-            public new static readonly DataSetDefinition def;
-            public new static readonly int delay;
-            public new static readonly int refid;
+            public new static readonly DataSetDefinition def = Bus.def("Suspend");
+            public new static readonly int delay = Bus.tag("delay");
+            public new static readonly int refid = Bus.tag("refid");
             public Suspend()
                 : base()
             {
@@ -207,8 +207,8 @@ namespace lornevia.services.messaging
         [JavaFlags(41)]
         public class Resume : Packet
         {
-            public new static readonly DataSetDefinition def;
-            public new static readonly int refid;
+            public new static readonly DataSetDefinition def = Bus.def("Resume");
+            public new static readonly int refid = Bus.tag("refid");
             public Resume()
                 : base()
             {
@@ -222,8 +222,8 @@ namespace lornevia.services.messaging
         [JavaFlags(41)]
         public class Ack : Packet
         {
-            public new static readonly DataSetDefinition def;
-            public new static readonly int refid;
+            public new static readonly DataSetDefinition def = Bus.def("Ack");
+            public new static readonly int refid = Bus.tag("refid");
             public Ack()
                 : base()
             {

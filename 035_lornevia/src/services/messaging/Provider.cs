@@ -156,14 +156,14 @@ namespace lornevia.services.messaging
         [JavaFlags(41)]
         public class Model
         {
-            public new static readonly DataSetDefinition def;
-            public static readonly int name;
-            public static readonly int klass;
-            public static readonly int description;
-            public static readonly int endpoint;
-            public static readonly int reader;
-            public static readonly int driver;
-            public static readonly int dsn;
+            public new static readonly DataSetDefinition def = Bus.def("Provider");
+            public static readonly int name = Bus.tag("name");
+            public static readonly int klass = Bus.tag("klass");
+            public static readonly int description = Bus.tag("description");
+            public static readonly int endpoint = Bus.tag("endpoint");
+            public static readonly int reader = Bus.tag("reader");
+            public static readonly int driver = Bus.tag("driver");
+            public static readonly int dsn = Bus.tag("dsn");
             public Model()
             {
             }

@@ -87,12 +87,12 @@ namespace lornevia.services.messaging
         [JavaFlags(41)]
         public class Model : Provider.Model
         {
-            public new static readonly DataSetDefinition kn;
-            public static readonly int name;
-            public static readonly int klass;
-            public static readonly int address;
-            public static readonly int capacity;
-            public static readonly int priority;
+            public new static readonly DataSetDefinition kn = Bus.def("Transport");
+            public static readonly int name = Bus.tag("name");
+            public static readonly int klass = Bus.tag("klass");
+            public static readonly int address = Bus.tag("address");
+            public static readonly int capacity = Bus.tag("capacity");
+            public static readonly int priority = Bus.tag("priority");
             public new static int tag(string name)
             {
                 int result = Bus.tag(name);

@@ -13,6 +13,16 @@ namespace lornevia.services.messaging.provider
             return endpoint;
         }
 
+        /// <summary>
+        /// Creates the endpoints the configuration lists.
+        /// </summary>
+        public override void bootstrap(DataSet config) {
+            DataAttribute endpoints = config.get(Provider.Model.endpoint);
+            for (int i = 0; endpoints != null && i < endpoints.size(); i++) {
+                newEndpoint((DataSet)endpoints.getAt(i));
+            }
+        }
+
         public override void store(Envelope envelope) {
         }
 

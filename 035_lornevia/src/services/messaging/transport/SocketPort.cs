@@ -84,7 +84,7 @@ namespace lornevia.services.messaging.transport
             }
         }
 
-        private class Worker : Thread
+        private partial class Worker : Thread
         {
             private SocketPort owner;
 
