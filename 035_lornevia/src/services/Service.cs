@@ -186,6 +186,39 @@ namespace lornevia.services
             }
         }
 
+        /// <summary>
+        /// Sends the queued packets, in order, through the connection of the service address;
+        /// afterwards the anchored relay runs. When the bus can't be reached, it tries again
+        /// after the service's reconnect pace.
+        /// </summary>
+        public virtual void run()
+        {
+            Runnable next;
+            lock (this.mutex)
+            {
+                try
+                {
+                    Connection connection = owner.context.connection(this.address);
+                    while (!this.respond.isEmpty())
+                    {
+                        connection.transact((DataSet)this.respond.getFirst());
+                        this.respond.removeFirst();
+                    }
+                }
+                catch (java.lang.Exception e)
+                {
+                    owner.logger.warn(e);
+                    ((Postable)owner.context).post(this, owner.reconnectPace);
+                    return;
+                }
+                next = this.relay;
+            }
+            if (next != null)
+            {
+                ((Postable)owner.context).post(next);
+            }
+        }
+
         public virtual Service.Sender reset()
         {
             lock (this.mutex)
