@@ -32,7 +32,7 @@ namespace lornevia.toolkit.database
         /// </summary>
         public const int offPayload = 32 - 16;
 
-        public static readonly DataSetDefinition dsdCode;
+        public static readonly DataSetDefinition dsdCode = lornevia.core.ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Code);
 
         public const short DT_INT8 = 1;
         public const short DT_INT16 = 2;
@@ -45,23 +45,23 @@ namespace lornevia.toolkit.database
         public const short DT_BULK = 11;
         public const short DT_UID = 12;
 
-        public static readonly int[] DT_size;
+        public static readonly int[] DT_size = { 1, 1, 2, 4, 8, 4, 8, 1, 1, 1, 1, 1, 1 };
 
-        private static readonly int maskAllowsBackslash;
+        private static readonly int maskAllowsBackslash = 1 << lornevia.data.dicom.ValueRepresentation.Code.LT | 1 << lornevia.data.dicom.ValueRepresentation.Code.ST | 1 << lornevia.data.dicom.ValueRepresentation.Code.UT;
 
-        private static readonly int maskAllowsTrimming;
+        private static readonly int maskAllowsTrimming = 1 << lornevia.data.dicom.ValueRepresentation.Code.AE | 1 << lornevia.data.dicom.ValueRepresentation.Code.AS | 1 << lornevia.data.dicom.ValueRepresentation.Code.CS | 1 << lornevia.data.dicom.ValueRepresentation.Code.DA | 1 << lornevia.data.dicom.ValueRepresentation.Code.DS | 1 << lornevia.data.dicom.ValueRepresentation.Code.DT | 1 << lornevia.data.dicom.ValueRepresentation.Code.IS | 1 << lornevia.data.dicom.ValueRepresentation.Code.LO | 1 << lornevia.data.dicom.ValueRepresentation.Code.PN | 1 << lornevia.data.dicom.ValueRepresentation.Code.SH | 1 << lornevia.data.dicom.ValueRepresentation.Code.TM | 1 << lornevia.data.dicom.ValueRepresentation.Code.UI;
 
-        private static readonly int maskIsByteStream;
+        private static readonly int maskIsByteStream = 1 << lornevia.data.dicom.ValueRepresentation.Code.OB | 1 << lornevia.data.dicom.ValueRepresentation.Code.OW | 1 << lornevia.data.dicom.ValueRepresentation.Code.OF | 1 << lornevia.data.dicom.ValueRepresentation.Code.UN | 1 << lornevia.data.dicom.ValueRepresentation.Code.OW_OB;
 
-        private static readonly int maskIsStringDT;
+        private static readonly int maskIsStringDT = 1 << DT_STR | 1 << DT_VSTR | 1 << DT_UID;
 
-        private static readonly int maskIsNumberVR;
+        private static readonly int maskIsNumberVR = 1 << lornevia.data.dicom.ValueRepresentation.Code.DS | 1 << lornevia.data.dicom.ValueRepresentation.Code.IS | 1 << lornevia.data.dicom.ValueRepresentation.Code.FL | 1 << lornevia.data.dicom.ValueRepresentation.Code.FD | 1 << lornevia.data.dicom.ValueRepresentation.Code.SL | 1 << lornevia.data.dicom.ValueRepresentation.Code.SS | 1 << lornevia.data.dicom.ValueRepresentation.Code.UL | 1 << lornevia.data.dicom.ValueRepresentation.Code.US | 1 << lornevia.data.dicom.ValueRepresentation.Code.US_SS;
 
-        private static readonly int maskIsNumberDT;
+        private static readonly int maskIsNumberDT = 1 << DT_INT8 | 1 << DT_INT16 | 1 << DT_INT32 | 1 << DT_INT64 | 1 << DT_FLOAT | 1 << DT_DOUBLE;
 
-        private static readonly int maskIsLocaleSpecific;
+        private static readonly int maskIsLocaleSpecific = 1 << lornevia.data.dicom.ValueRepresentation.Code.LO | 1 << lornevia.data.dicom.ValueRepresentation.Code.LT | 1 << lornevia.data.dicom.ValueRepresentation.Code.PN | 1 << lornevia.data.dicom.ValueRepresentation.Code.SH | 1 << lornevia.data.dicom.ValueRepresentation.Code.ST | 1 << lornevia.data.dicom.ValueRepresentation.Code.UT;
 
-        public static readonly Map EMPTY_MAP;
+        public static readonly Map EMPTY_MAP = java.util.Collections.unmodifiableMap(new java.util.HashMap());
 
         /// <summary>
         /// Builds "prefix:name" from the prefix its infospace gives the attribute's infoset.

@@ -269,6 +269,20 @@ namespace lornevia.toolkit.database
 		}
 
 		/// <summary>
+		/// The infoset the database columns are defined in: the "dicom" infoset of the current
+		/// infospace, extended by the definitions the reader (if any) supplies.
+		/// </summary>
+		private static Infoset readInfoset(Reader rdr)
+		{
+			Infoset infoset = ContextBroker.infospace().getInfosetByPrefix("dicom");
+			if (rdr != null)
+			{
+				InfosetReader.read(infoset, rdr);
+			}
+			return infoset;
+		}
+
+		/// <summary>
 		///  Makes a database connection using a infoset specific to the root.
 		///  If the infoset is null, one is provisioned.
 		/// </summary>
@@ -448,7 +462,7 @@ namespace lornevia.toolkit.database
 		}
 
 
-		private sealed class FileSystem : Proxy.Single
+		private sealed class FileSystem : Single
 		{
 			////////////////////////////////////////////////////////////////////
 			// 	Multiton (singleton per Connection ...		      //
@@ -500,7 +514,7 @@ namespace lornevia.toolkit.database
 			private class Specific : Proxy.Specific
 			{
 				public Specific(FileSystem owner, int type)
-					: base(owner.me(), type)
+					: base(owner, type)
 				{
 				}
 			}
@@ -585,7 +599,7 @@ namespace lornevia.toolkit.database
 			private class Specific : Proxy.Specific
 			{
 				public Specific(Session owner, int type)
-					: base(owner.me(), type)
+					: base(owner, type)
 				{
 				}
 			}

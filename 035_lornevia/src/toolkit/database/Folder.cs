@@ -272,7 +272,7 @@ namespace lornevia.toolkit.database
 			{
 				// Iteration is offered only after the final batch has arrived; before that the
 				// state is null, so a partial listing is never exposed as complete.
-				return isCompleted()?new ItemIterator(la):null;
+				return isCompleted()?new ItemIterator(replies):null;
 			}
 
 			sealed private class ItemIterator : java.util.Iterator

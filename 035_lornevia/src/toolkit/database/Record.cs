@@ -1086,7 +1086,7 @@ namespace lornevia.toolkit.database
                 // Results can only be iterated once the final packet is in; before that state
                 // returns null.
                 Object r0 = !isCompleted() ? 
-                    (Object) null : (Object) new RetrieveReply.ItemIterator(la);
+                    (Object) null : (Object) new RetrieveReply.ItemIterator(replies);
                 return r0;
             }
 
@@ -1418,28 +1418,28 @@ namespace lornevia.toolkit.database
             const int DBLOCK_USEERR = 7;
             const int DBLOCK_PARAMERR = 8;
             const int DBLOCK_SERVERR = 9;
-            private static readonly java.util.Vector ordinals;
+            private static readonly java.util.Vector ordinals = new java.util.Vector();
             // Locking status
             // The lock has been granted and is valid.
-            static public readonly LockStatus Granted;
+            static public readonly LockStatus Granted = new LockStatus("Granted", DBLOCK_GRANTED);
             // A lock has been requested by a client who already holds it.
-            static public readonly LockStatus Duplicate;
+            static public readonly LockStatus Duplicate = new LockStatus("Duplicate", DBLOCK_DUPLICATE);
             // The lock is unavailable.
-            static public readonly LockStatus Unavailable;
+            static public readonly LockStatus Unavailable = new LockStatus("Unavailable", DBLOCK_UNAVAIL);
             // The lock has been downgraded to Lock.Read because of insufficient permissions.
-            static public readonly LockStatus ReadOnly;
+            static public readonly LockStatus ReadOnly = new LockStatus("ReadOnly", DBLOCK_READONLY);
             // The lock has been granted but is unpromotable.
-            static public readonly LockStatus Unpromotable;
+            static public readonly LockStatus Unpromotable = new LockStatus("Unpromotable", DBLOCK_UNPROM);
             // The lock has expired since establishment.
-            static public readonly LockStatus Expired;
+            static public readonly LockStatus Expired = new LockStatus("Expired", DBLOCK_TIMEOUT);
             // The object was not bound when the lock request was made.
-            static public readonly LockStatus Unbound;
+            static public readonly LockStatus Unbound = new LockStatus("Unbound", DBLOCK_UNBOUND);
             // Improper usage of the request.
-            static public readonly LockStatus BadUsage;
+            static public readonly LockStatus BadUsage = new LockStatus("BadUsage", DBLOCK_USEERR);
             // Improper parameter of the request.
-            static public readonly LockStatus BadParam;
+            static public readonly LockStatus BadParam = new LockStatus("BadParam", DBLOCK_PARAMERR);
             // Internal server error.
-            static public readonly LockStatus InternalError;
+            static public readonly LockStatus InternalError = new LockStatus("InternalError", DBLOCK_SERVERR);
         }
         #endregion
 		
@@ -1464,13 +1464,13 @@ namespace lornevia.toolkit.database
             const int DBD_NOLOCK = 0;
             const int DBD_READLOCK = 1;
             const int DBD_WRITELOCK = 2;
-            private static readonly java.util.Vector ordinals;
+            private static readonly java.util.Vector ordinals = new java.util.Vector();
             // don't do any locking
-            static public readonly Lock None;
+            static public readonly Lock None = new Lock("None", DBD_NOLOCK);
             // Request non-exclusive record lock
-            static public readonly Lock Read;
+            static public readonly Lock Read = new Lock("Read", DBD_READLOCK);
             // Request exclusive record lock
-            static public readonly Lock Write;
+            static public readonly Lock Write = new Lock("Write", DBD_WRITELOCK);
         }
         #endregion
     }

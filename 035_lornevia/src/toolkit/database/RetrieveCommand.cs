@@ -140,6 +140,74 @@ namespace lornevia.toolkit.database
                     }
                 }
 
+                /// <summary>
+                /// Reads one batch of retrieved values: strings and numbers become attributes of
+                /// their column, bulk values are kept as buffers until the last batch (flagged
+                /// complete) has come, when they are unpacked.
+                /// </summary>
+                public virtual Proxy.Reply construct(DatabaseProxy proxy, ReadBuffer message)
+                {
+                    InternalReply reply = new InternalReply(proxy, message);
+                    message.skipInt();
+                    int count = message.getInt();
+                    reply.complete = message.getInt() != 0;
+                    message.skipInt();
+                    for (int i = 0; i < count; i++)
+                    {
+                        int tag = message.getInt();
+                        short type = message.getShort();
+                        message.getShort();
+                        message.getInt();
+                        int length = message.getInt();
+                        Schema.Column column = result.table.column(tag);
+                        if (column == null)
+                        {
+                            message.getBytes(length);
+                        }
+                        else if (Command.isStringDT(type))
+                        {
+                            sbyte[] text = result.getByteArray(length, message);
+                            message.getBytes(length);
+                            int end = 0;
+                            while (end < text.Length && text[end] != 0)
+                                end++;
+                            if (end > 0)
+                            {
+                                DataAttribute da = ContextBroker.infospace().createDataAttribute(column.definition);
+                                da.set(com.ms.vjsharp.lang.StringImpl.createString(text, 0, end));
+                                result.entries.put(column.definition, da);
+                            }
+                        }
+                        else if (Command.isNumberDT(type))
+                        {
+                            DataAttribute da = ContextBroker.infospace().createDataAttribute(column.definition);
+                            int n = length / Command.DT_size[type];
+                            for (int k = 0; k < n; k++)
+                            {
+                                if (da is FloatAttribute || da is DoubleAttribute)
+                                    da.add(new java.lang.Double(unpackDouble(message, type)));
+                                else
+                                    da.add(new Integer(unpackInt(message, type)));
+                            }
+                            result.entries.put(column.definition, da);
+                        }
+                        else
+                        {
+                            WriteBuffer bulk = (WriteBuffer) result.entries.get(column.definition);
+                            if (bulk == null)
+                            {
+                                bulk = new WriteBuffer(length);
+                                result.entries.put(column.definition, bulk);
+                            }
+                            bulk.put(message.getBytes(length));
+                        }
+                        message.align(8);
+                    }
+                    if (reply.complete)
+                        result.unpackBulks();
+                    return reply;
+                }
+
                 public Sink(Result result)
                 {
                     this.result = result;

@@ -308,6 +308,26 @@ public class SelectCommand : Command
             {
                 result = a;
             }
+
+            /// <summary>
+            /// Reads one batch of the listing: the handles of the matching records, kept as
+            /// integers until they are asked for; the last batch is flagged complete.
+            /// </summary>
+            public virtual Proxy.Reply construct(DatabaseProxy proxy, ReadBuffer message)
+            {
+                InternalReply reply = new InternalReply(proxy, message);
+                message.skipInt();
+                int count = message.getInt();
+                reply.complete = message.getInt() != 0;
+                lock (result)
+                {
+                    if (result.records == null)
+                        result.records = new java.util.ArrayList(count);
+                    for (int i = 0; i < count; i++)
+                        result.records.add(new Integer(message.getInt()));
+                }
+                return reply;
+            }
         }
 
         private class InternalReply : Proxy.Reply
