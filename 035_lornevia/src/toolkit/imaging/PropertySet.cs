@@ -15,12 +15,12 @@ namespace lornevia.toolkit.imaging {
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
-        public PropertySet(lornevia.toolkit.Connection connection, string klass, int handle) : base(connection, lornevia.toolkit.Registrar.getInstance(connection).token(klass).id(), handle) {
+        public PropertySet(lornevia.toolkit.Connection connection, string klass, int handle) : base(connection, lornevia.toolkit.imaging.Registrar.getInstance(connection).token(klass).id(), handle) {
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public virtual int name(string name) {
-            return lornevia.toolkit.Registrar.getInstance(connection).token(name).id();
+            return lornevia.toolkit.imaging.Registrar.getInstance(connection).token(name).id();
         }
 
         public virtual void link(lornevia.toolkit.Proxy parent, bool add) {

@@ -10,14 +10,14 @@ namespace lornevia.toolkit.imaging
 public class Registrar : Proxy
 {
 private const int KLASS = 20050525;
-private static int REQUEST;
-private static int REPLY;
-private static int SINGLETON;
+private static int REQUEST = 1001;
+private static int REPLY = 2001;
+private static int SINGLETON = 1002;
 private const string INSTANCE = "..oereserved.lornevia.toolkit.Registrar@instance";
-private static readonly Association.Factory FACTORY;
-private static int FAILSAFE;
+private static readonly Association.Factory FACTORY = new InstanceFactory();
+private static int FAILSAFE = 30000;
 private const string PREFIX = "..oereserved.lornevia.toolkit.Registrar@singleton";
-private static readonly Association.Factory SINGLES;
+private static readonly Association.Factory SINGLES = new SingletonFactory();
 private const int TIMEOUT = 5000;
 private List unknown;
 private Token[] known;
