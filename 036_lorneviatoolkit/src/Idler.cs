@@ -1,9 +1,9 @@
 using System;
-using lornevia.lang;
 using java.io;
 using java.lang;
 using java.nio;
 using lornevia.util;
+using lornevia.toolkit.imaging;
 using com.ms.vjsharp.cor;
 
 namespace lornevia.toolkit {
@@ -76,7 +76,7 @@ namespace lornevia.toolkit {
 					_connection.remoteflush();
 					RemoteTimer.getInstance(_connection).queryIdle(this, null);
 					// The query itself is expected to advance the serial by exactly one.
-					_signature = _connection.Serial + 1;
+					_signature = _connection.get_Serial() + 1;
 					_stage = Stage.Dispatch;
 				}
 				else if(_stage == Stage.Dispatch) {
@@ -88,7 +88,7 @@ namespace lornevia.toolkit {
 					_stage = Stage.Evaluate;
 				}
 				else if(_stage == Stage.Evaluate) {
-					_serial = _connection.Serial;
+					_serial = _connection.get_Serial();
 					_stage = Stage.Completed;
 					complete();
 				}
@@ -116,11 +116,11 @@ namespace lornevia.toolkit {
 
 			[JavaFlags(58)]
 			private sealed class Stage : IntEnum {
-				public static readonly Stage Query;
-				public static readonly Stage Dispatch;
-				public static readonly Stage Quiescent;
-				public static readonly Stage Evaluate;
-				public static readonly Stage Completed;
+				public static readonly Stage Query = new Stage("Query", 0);
+				public static readonly Stage Dispatch = new Stage("Dispatch", 1);
+				public static readonly Stage Quiescent = new Stage("Quiescent", 2);
+				public static readonly Stage Evaluate = new Stage("Evaluate", 3);
+				public static readonly Stage Completed = new Stage("Completed", 4);
 
 				[JavaFlags(4)]
 				public Stage(string name, int value) : base(name, value) {}

@@ -410,7 +410,7 @@ namespace lornevia.toolkit.imaging
 		
 		private class Names:Atoms
 		{
-			private static readonly string[] names;
+			private static readonly string[] names = { "CrossReference.setBasis", "CrossReference.setBasisPixelSize", "CrossReference.setCrossHairGap", "CrossReference.setCrossHairMarkSize", "CrossReference.setRasterPixelSize", "CrossReference.setRasterThickness", "CrossReference.setFrozen", "CrossReference.setStackPixelSize", "IAP_INTEGER", "IAP_FLOAT", "<property inputFormat=\"Float\"><value>x</value><value>y</value></property>" };
 			private static readonly System.String KEY = "..oereserved.CrossReference.Names";
 			private static readonly Association.Factory FACTORY;
 			public int XREF_PROP_SET_BASIS;
@@ -652,14 +652,14 @@ namespace lornevia.toolkit.imaging
 				// line and each picture line, ending with 0.
 				pack(1).pack(pixmap.getHotX()).pack(pixmap.getHotY()).pack(pixmap.getWidth()).pack(pixmap.getHeight()).pack(pixmap.getNumberOfColors()).pack(pixmap.getDepth()).pack(pixmap.getName());
 				{
-					java.util.Vector colors = pixmap.getColors();
+					java.util.ArrayList colors = pixmap.getColors();
 					for (int b = 0; b < colors.size(); b++)
 					{
 						pack((System.String) colors.get(b));
 					}
 				}
 				{
-					java.util.Vector map = pixmap.getPicture();
+					java.util.ArrayList map = pixmap.getPicture();
 					for (int b = 0; b < map.size(); b++)
 					{
 						pack((System.String) map.get(b));

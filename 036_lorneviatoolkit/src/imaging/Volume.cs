@@ -3,7 +3,6 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using lornevia;
 using lornevia.toolkit;
-using lornevia.toolkit.security;
 using lornevia.toolkit.utility;
 
 namespace lornevia.toolkit.imaging {
@@ -51,7 +50,7 @@ public sealed class Volume
     [JavaFlags(4)]
     public override Event constructEvent(
         int type,
-        lornevia.ReadBuffer message
+        lornevia.toolkit.ReadBuffer message
     )
     {
         // Only compute-progress messages are turned into events. Any other type yields null.
@@ -584,7 +583,7 @@ public sealed class Volume
         /// <summary>
         /// Each ordinal type keeps its own registry, which is passed to the Ordinal base.
         /// </summary>
-        static java.util.Vector ordinals;
+        static java.util.Vector ordinals = new java.util.Vector();
 
         EmptyClippingPolicy(
             string name
@@ -606,7 +605,7 @@ public sealed class Volume
 
         public static readonly InterpolationPolicy FastLinear = new InterpolationPolicy("FastLinear");
 
-        static java.util.Vector ordinals;
+        static java.util.Vector ordinals = new java.util.Vector();
 
         InterpolationPolicy(
             string name
@@ -634,7 +633,7 @@ public sealed class Volume
 
         public static readonly GradientPolicy AdaptiveSobel = new GradientPolicy("AdaptiveSobel");
 
-        static java.util.Vector ordinals;
+        static java.util.Vector ordinals = new java.util.Vector();
 
         GradientPolicy(
             string name

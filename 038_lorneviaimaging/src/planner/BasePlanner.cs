@@ -341,7 +341,16 @@ namespace lornevia.imaging.planner {
       private readonly StateChangeListener     modelChanged;
       public string                   name;
 
-      private static readonly int[] allTags;
+      /// <summary>
+      /// Every tag an image update reacts to: the stack geometry, the base plane, the curve and
+      /// the image size and spacing.
+      /// </summary>
+      private static readonly int[] allTags = {
+           Model.StackGeometry.numberOfSlices, Model.StackGeometry.sliceSeparation, Model.StackGeometry.currentSlice,
+           Model.StackGeometry.orientation, Model.StackGeometry.referenceSlice,
+           537350402, 537350408, 537350422, 537350423, 537350424, 537350840, 537350688, 537350689, 537350690,
+           2621456, 2621457, 2621488
+      };
 
 
       // Geometry
@@ -412,7 +421,7 @@ namespace lornevia.imaging.planner {
          dataView.addListener(imagesChangedSink);
       }
 
-      public override void applyChange(Vector[] points, DataSet @base, DataSet reference, DataSet graphic, string hint) {
+      public virtual void applyChange(Vector[] points, DataSet @base, DataSet reference, DataSet graphic, string hint) {
          mutator.applyChange(points, @base, reference, graphic, hint);
       }
 
@@ -441,7 +450,7 @@ namespace lornevia.imaging.planner {
             port(Ports.MODEL).connect(model);
       }
 
-      public override void beginUpdate() {
+      public virtual void beginUpdate() {
          // Update brackets need a connected model and throw without one.
          if (modelSentry.getDataSet() == null)
             throw new IllegalStateException();
@@ -449,7 +458,7 @@ namespace lornevia.imaging.planner {
          modelSentry.beginUpdate();
       }
 
-      public override void endUpdate() {
+      public virtual void endUpdate() {
          if (modelSentry.getDataSet() == null)
             throw new IllegalStateException();
 
