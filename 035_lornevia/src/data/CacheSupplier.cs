@@ -11,10 +11,10 @@ namespace lornevia.data
 public class CacheSupplier : BulkSupplier
 {
    private const int PRIORITY = 0;
-   private static readonly string CACHE_NAME;
+   private static readonly string CACHE_NAME = "BulkCache";
    private const string CACHE_CONNECTION = "BULK.CACHE.CONNECTION";
-   private static readonly bool enableMapping;
-   private static readonly int TIMEOUT;
+   private static readonly bool enableMapping = true;
+   private static readonly int TIMEOUT = 30000;
 
    [JavaFlags(8)]
    public static lornevia.toolkit.imaging.ImagingConnection cachex()

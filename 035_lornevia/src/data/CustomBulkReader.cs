@@ -12,8 +12,8 @@ public class CustomBulkReader : DataTransformer
    private int depth;
    private DataTransformer outer;
    private string sopInstanceUid;
-   private static lornevia.data.model.DataSetDefinition dsdImage;
-   private static lornevia.data.model.DataSetDefinition dsdFrame;
+   private static lornevia.data.model.DataSetDefinition dsdImage = lornevia.core.ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Image);
+   private static lornevia.data.model.DataSetDefinition dsdFrame = lornevia.core.ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Frame);
 
    public CustomBulkReader(Factory factory, lornevia.data.dicom.codec.DcmChannelReader reader)
       : this(factory, reader, null)

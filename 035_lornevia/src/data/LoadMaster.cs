@@ -176,6 +176,17 @@ namespace lornevia.data {
                 : this(cluster, null) {
         }
 
+        /// <summary>
+        /// Drops every queued image, so nothing more is read for the cluster; the loader
+        /// thread then waits idle.
+        /// </summary>
+        public virtual void stop() {
+            lock (mutex) {
+                fastQueue.clear();
+                slowQueue.clear();
+            }
+        }
+
         public override DeferredBulk newBulk(DataNode host) {
             DeferredBulk bulk = new Bulk(this, host);
 

@@ -114,6 +114,19 @@ public class DeferredBulkSource : ProgressiveBulkSource {
 			this.owner = owner;
 			this.header = header;
 		}
+
+		/// <summary>
+		/// Plays the parsed header back into the owner's transformer; the header ends at the pixel
+		/// data, so it is read as partial data.
+		/// </summary>
+		public virtual void run()  {
+			try {
+				new DcmChannelReader (new DcmInputByteBufferChannel (header)).transform (
+				    owner.transformer, null, true);
+			} catch (java.lang.Exception e) {
+				lornevia.util.Logger.getLogger (Class.FromType (typeof (ProgressiveBulkResolver))).error (e);
+			}
+		}
 	}
 }
 
@@ -133,6 +146,22 @@ private class BulkInfo
 	private static AttributeDefinition dadDerivationDescription;
 	private static AttributeDefinition dadImageType;
 
+	static BulkInfo()  {
+		Infoset dicom = infoset();
+		dadPhotometricInterpretation = dicom.getAttributeDefinition (2621444);
+		dadPlanarConfiguration = dicom.getAttributeDefinition (2621446);
+		dadSamplesPerPixel = dicom.getAttributeDefinition (2621442);
+		dadBitsAllocated = dicom.getAttributeDefinition (2621696);
+		dadBitsStored = dicom.getAttributeDefinition (2621697);
+		dadHighBit = dicom.getAttributeDefinition (2621698);
+		dadRows = dicom.getAttributeDefinition (2621456);
+		dadColumns = dicom.getAttributeDefinition (2621457);
+		dadRescaleSlope = dicom.getAttributeDefinition (2625619);
+		dadRescaleIntercept = dicom.getAttributeDefinition (2625618);
+		dadDerivationDescription = dicom.getAttributeDefinition (532753);
+		dadImageType = dicom.getAttributeDefinition (524296);
+	}
+
 
 	private static Infoset infoset()  {
 		Infoset result = lornevia.core.ContextBroker.infospace().getInfosetByPrefix("dicom");
@@ -148,7 +177,7 @@ private class BulkInfo
 	/// Maps each top-level header element onto a typed attribute; unrecognised tags are ignored
 	/// after the base class sees them.
 	/// </summary>
-	public override void set (DcmChannelCodec.DataElement el)  {
+	public new void set (DcmChannelCodec.DataElement el)  {
 		base.set (el);
 		switch (el.getTag()) {
 		case 131088:

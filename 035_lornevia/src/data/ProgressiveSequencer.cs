@@ -268,6 +268,12 @@ using Infospace = lornevia.data.model.Infospace ;
         
         private ProgressiveSequencer _outer ;
         
+        public _Activator(ProgressiveSequencer outer) {
+          _outer = outer;
+          // The model template is kept as XML text and read once per activator.
+          _template = (DataSet)lornevia.data.model.DataReader.read(new java.io.StringReader(_templateString), ContextBroker.infospace());
+        }
+        
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override bool onModelChange(object source,
           lornevia.data.model.AttributeStateChange asc)
