@@ -1,6 +1,6 @@
 namespace lornevia.data.imagemanager.sql
 {
-	public class VolumeInfo
+	public partial class VolumeInfo
 	{
 		public readonly string volumeID,
 			path,

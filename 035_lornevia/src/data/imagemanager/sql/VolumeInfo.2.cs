@@ -1,0 +1,14 @@
+namespace lornevia.data.imagemanager.sql
+{
+	public partial class VolumeInfo
+	{
+		/// <summary>
+		/// The data reference of an instance stored on this volume, e.g. "file://D:/img/1.2.3.dcm".
+		/// </summary>
+		public virtual string getVolumeRefUri(string instanceID)
+		{
+			string uri = "file://" + uriPath + "/" + instanceID + ".dcm";
+			return uri;
+		}
+	}
+}
