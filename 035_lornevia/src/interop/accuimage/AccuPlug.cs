@@ -156,11 +156,20 @@ namespace lornevia.interop.accuimage
 		public static extern void niaddseriesdoublew(long peer, int tag, double[] value, int length);
 		[System.Runtime.InteropServices.DllImport("accuniw.dll", EntryPoint = "AccuPlug_niaddseriesinteger")]
 		public static extern void niaddseriesintegerw(long peer, int tag, int[] value, int length);
+		/// <summary>
+		/// Creates the native peer in the ANSI or the wide library; the plug itself is the sink
+		/// through which AccuImage sends its requests back. The server is the one the "server"
+		/// preference names, or the library's default when it names none.
+		/// </summary>
+		public AccuPlug(System.String dllspath, bool unicode)
+		{
+			this.unicode = unicode;
+			this.peerHandle = nicreate(lornevia.util.Preference.getString(java.lang.Class.FromType(typeof(AccuPlug)), "server", null), dllspath, this);
+		}
+
 		/// <summary>Return native rendering context </summary>
 		public virtual long peer()
 		{
-			// peerHandle is never assigned in this class, so unless a subclass sets it this
-			// returns 0 and every native call below receives 0 as its peer.
 			long result = peerHandle;
 			return result;
 		}
@@ -179,15 +188,15 @@ namespace lornevia.interop.accuimage
 		/// The abstract request methods from the base are left to subclasses; this class only
 		/// supplies the native bridge.
 		/// </summary>
-		public abstract override void  AddReference(System.String uid, int frame, System.String pname);
+		public abstract void  AddReference(System.String uid, int frame, System.String pname);
 
-		public abstract override void  GetSeriesList(System.String patientId, System.String modality, System.String studyDate, System.String pname);
+		public abstract void  GetSeriesList(System.String patientId, System.String modality, System.String studyDate, System.String pname);
 
-		public abstract override void  ImportImages(System.String dirName);
+		public abstract void  ImportImages(System.String dirName);
 
-		public abstract override void  LoadSeries(System.String seriesUid, System.String studyUid, System.String pname);
+		public abstract void  LoadSeries(System.String seriesUid, System.String studyUid, System.String pname);
 
-		public abstract override void  RemoveReference(System.String pname);
+		public abstract void  RemoveReference(System.String pname);
 
 		/// <summary>Launch an AccuPlugin</summary>
 		public virtual void  launchPlugin(System.String pname)
@@ -269,7 +278,7 @@ namespace lornevia.interop.accuimage
 		}
 
 		/// <summary> get HWND of rendering window.</summary>
-		public override long handle(System.String pname)
+		public virtual long handle(System.String pname)
 		{
 			// A zero result can mean either the native call returned zero or no call was made.
 			// Callers cannot tell which from this value alone.

@@ -63,6 +63,70 @@ namespace lornevia.interop.accuimage
 	public static readonly int[] requiredImageTags;
 	public static readonly int[] requiredFrameTags;
 
+	static PLauncher()
+	{
+	    infospace = lornevia.core.ContextBroker.infospace();
+	    context = (ImagingContext) lornevia.core.ContextBroker.bindToObject("#ImagingContext");
+	    postmaster = (Postmaster) lornevia.core.ContextBroker.bindToObject("#Postmaster");
+	    iz = Logger.getLogger(java.lang.Class.FromType(typeof(PLauncher)));
+
+	    requiredPatientTags = new int[] {
+		0x00100010,	// PatientName
+		0x00100020,	// PatientID
+		0x00100030,	// PatientBirthDate
+		0x00100040	// PatientSex
+	    };
+	    requiredStudyTags = new int[] {
+		0x0020000D,	// StudyInstanceUID
+		0x00200010,	// StudyID
+		0x00080020,	// StudyDate
+		0x00080030,	// StudyTime
+		0x00080050,	// AccessionNumber
+		0x00080090,	// ReferringPhysicianName
+		0x00081030	// StudyDescription
+	    };
+	    requiredSeriesTags = new int[] {
+		0x0020000E,	// SeriesInstanceUID
+		0x00200011,	// SeriesNumber
+		0x00080060,	// Modality
+		0x0008103E,	// SeriesDescription
+		0x00200052,	// FrameOfReferenceUID
+		0x00180015	// BodyPartExamined
+	    };
+	    requiredImageTags = new int[] {
+		0x00080016,	// SOPClassUID
+		0x00080018,	// SOPInstanceUID
+		0x00080008,	// ImageType
+		0x00200013,	// InstanceNumber
+		0x00200032,	// ImagePositionPatient
+		0x00200037,	// ImageOrientationPatient
+		0x00201041,	// SliceLocation
+		0x00180050,	// SliceThickness
+		0x00280030,	// PixelSpacing
+		0x00280002,	// SamplesPerPixel
+		0x00280004,	// PhotometricInterpretation
+		0x00280006,	// PlanarConfiguration
+		0x00280008,	// NumberOfFrames
+		0x00280010,	// Rows
+		0x00280011,	// Columns
+		0x00280100,	// BitsAllocated
+		0x00280101,	// BitsStored
+		0x00280102,	// HighBit
+		0x00281053,	// RescaleSlope
+		0x00281050,	// WindowCenter
+		0x00281051,	// WindowWidth
+		0x00700041,	// ImageHorizontalFlip
+		0x00700042,	// ImageRotation
+		0x7FE00010	// PixelData (with RescaleIntercept and PixelRepresentation)
+	    };
+	    requiredFrameTags = new int[] {
+		0x00200032,	// ImagePositionPatient
+		0x00200037,	// ImageOrientationPatient
+		0x00201041,	// SliceLocation
+		0x00280030	// PixelSpacing
+	    };
+	}
+
  
 //---------------------------------------------------------------------
 // member methods

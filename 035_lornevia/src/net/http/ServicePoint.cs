@@ -97,6 +97,25 @@ namespace lornevia.net.http
 					lornevia.net.http.ServicePoint.nidispose(request);
 				}
 			}
+			/// <summary>
+			/// Hands the connection to the requestor, then returns it to the service point, which
+			/// keeps it for reuse or closes it and starts the next queued worker.
+			/// </summary>
+			public virtual void run()
+			{
+				try
+				{
+					requestor.proceed(this);
+				}
+				catch (System.Exception e)
+				{
+					lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(ServicePoint))).error(com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(e));
+				}
+				finally
+				{
+					enclosingInstance.park(this);
+				}
+			}
 			public virtual java.io.IOException error()
 			{
 				java.io.IOException error2 = failure;
