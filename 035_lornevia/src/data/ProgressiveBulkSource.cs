@@ -27,7 +27,22 @@ public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
 	private int nframes;
 	private int frameSize;
 	private int frame = 0;
-	private static int [] imageTags;
+	private static int [] imageTags = new int[] {
+		0x00080008,	// ImageType
+		0x00082111,	// DerivationDescription
+		0x00280002,	// SamplesPerPixel
+		0x00280004,	// PhotometricInterpretation
+		0x00280006,	// PlanarConfiguration
+		0x00280008,	// NumberOfFrames
+		0x00280010,	// Rows
+		0x00280011,	// Columns
+		0x00280100,	// BitsAllocated
+		0x00280101,	// BitsStored
+		0x00280102,	// HighBit
+		0x00280103,	// PixelRepresentation
+		0x00281052,	// RescaleIntercept
+		0x00281053	// RescaleSlope
+	};
 
 	public ProgressiveBulkSource (string uri, string syntax)  {
 		this.uri (uri);

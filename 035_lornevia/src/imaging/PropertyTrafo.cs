@@ -31,8 +31,8 @@ public class PropertyTrafo : ContextAspect {
   public readonly ContextAspectFactory aspectFactory;
   private readonly StateChangeListener listener;
   private PropertyTrafo[] children;
-  private static readonly PropertyTrafo.Factory DEFAULT_GENERATOR;
-  private static readonly PropertyTrafo[] CHILDLESS;
+  private static readonly PropertyTrafo.Factory DEFAULT_GENERATOR = new DefaultGenerator();
+  private static readonly PropertyTrafo[] CHILDLESS = new PropertyTrafo[0];
   
   
   public virtual ContextAspectFactory factory(){

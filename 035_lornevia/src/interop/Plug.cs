@@ -15,7 +15,7 @@ namespace lornevia.interop {
 			/// with Control.description and the port key written in PlugImpl.setup.
 			/// </summary>
 			public const string prefix = "plug";
-			public static readonly Infoset infoset;
+			public static readonly Infoset infoset = ContextBroker.infospace().getInfosetByPrefix(prefix);
 			public const int description = 1074221073;
 			/// <summary>
 			/// Key of the port-name field; setup writes "#Data" at this key, index 0.
@@ -24,9 +24,16 @@ namespace lornevia.interop {
 			/// <summary>
 			/// Key of the capacity field; setup sets it to 1 at index 0.
 			/// </summary>
-			public static readonly int capacity;
-			public static readonly int actor;
-			public static readonly int control;
+			public static readonly int capacity = tag("capacity");
+			public static readonly int actor = tag("actor");
+			public static readonly int control = tag("control");
+
+			/// <summary>
+			/// The tag of a name in the plug infoset.
+			/// </summary>
+			private static int tag(string name) {
+				return infoset.getAttributeDefinition(name).getTag();
+			}
 
 			public Model() {
 			}
@@ -54,14 +61,14 @@ namespace lornevia.interop {
 				/// Button, RadioButton and CheckBox each declare their own def, which hides this
 				/// one, so every control kind has its own definition.
 				/// </summary>
-				public static readonly DataSetDefinition def;
+				public static readonly DataSetDefinition def = infoset.getDataSetDefinition("Control");
 				public const int name = 1074221056;
 				public const int index = 1074221057;
 				public const int description = 1074221073;
-				public static readonly int group;
-				public static readonly int icon;
-				public static readonly int @checked;
-				public static readonly int enabled;
+				public static readonly int group = tag("group");
+				public static readonly int icon = tag("icon");
+				public static readonly int @checked = tag("checked");
+				public static readonly int enabled = tag("enabled");
 
 				public Control() {
 				}
@@ -83,7 +90,7 @@ namespace lornevia.interop {
 
 				[JavaFlags(41)]
 				public class Button : Control {
-					public static readonly DataSetDefinition def;
+					public static new readonly DataSetDefinition def = infoset.getDataSetDefinition("Button");
 
 					public Button() {
 					}
@@ -95,7 +102,7 @@ namespace lornevia.interop {
 				/// </summary>
 				[JavaFlags(41)]
 				public class RadioButton : Button {
-					public static readonly DataSetDefinition def;
+					public static new readonly DataSetDefinition def = infoset.getDataSetDefinition("RadioButton");
 
 					public RadioButton() {
 					}
@@ -104,7 +111,7 @@ namespace lornevia.interop {
 
 				[JavaFlags(41)]
 				public class CheckBox : Button {
-					public static readonly DataSetDefinition def;
+					public static new readonly DataSetDefinition def = infoset.getDataSetDefinition("CheckBox");
 
 					public CheckBox() {
 					}

@@ -12,7 +12,9 @@ namespace lornevia.interop {
 		public const string DATA = "#Data";
 		private readonly DataViewActor dataView;
 		private readonly DataDomainSentry modelSentry;
-		private static Port.Definition[] portDefs;
+		private static Port.Definition[] portDefs = new Port.Definition[] {
+			new Port.Definition(DATA, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSource)) })
+		};
 
 		[JavaFlags(4)]
 		public PlugImpl() : base(PlugImpl.portDefs) {

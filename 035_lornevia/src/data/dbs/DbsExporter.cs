@@ -181,11 +181,11 @@ namespace lornevia.data.dbs
 
         private const string DBS_CONTEXT_NAME = "DbsContext";
         private const char ESCAPE = '\u001B';
-        private static Handler defaultHandler;
+        private static Handler defaultHandler = new Handler();
         private Handler handler;
         private DicomContext context;
-        private static bool VALIDATE;
-        private static bool HANDLE_SPECIFIC_CHARSET;
+        private static bool VALIDATE = lornevia.util.Preference.getBoolean(java.lang.Class.FromType(typeof(DbsExporter)), "DbsExporter.validate", true);
+        private static bool HANDLE_SPECIFIC_CHARSET = lornevia.util.Preference.getBoolean(java.lang.Class.FromType(typeof(DbsExporter)), "DbsExporter.charset", true);
 
         // Worker
         private sealed class Worker : DbsReader.Worker
@@ -512,7 +512,7 @@ namespace lornevia.data.dbs
 
             private string sopClass;
             private java.util.Hashtable attributesMap;
-            private static Infoset dicomset;
+            private static Infoset dicomset = lornevia.core.ContextBroker.infospace().getInfosetByPrefix("dicom");
         }
     }
 }

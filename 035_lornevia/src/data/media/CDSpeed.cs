@@ -9,41 +9,41 @@ namespace lornevia.data.media {
     /// </summary>
     public class CDSpeed {
         
-        public readonly static CDSpeed CD_SPEED_1X;
+        public readonly static CDSpeed CD_SPEED_1X = new CDSpeed("CD_SPEED_1X", 1);
         
-        public readonly static CDSpeed CD_SPEED_2X;
+        public readonly static CDSpeed CD_SPEED_2X = new CDSpeed("CD_SPEED_2X", 2);
         
-        public readonly static CDSpeed CD_SPEED_4X;
+        public readonly static CDSpeed CD_SPEED_4X = new CDSpeed("CD_SPEED_4X", 4);
         
-        public readonly static CDSpeed CD_SPEED_6X;
+        public readonly static CDSpeed CD_SPEED_6X = new CDSpeed("CD_SPEED_6X", 6);
         
-        public readonly static CDSpeed CD_SPEED_8X;
+        public readonly static CDSpeed CD_SPEED_8X = new CDSpeed("CD_SPEED_8X", 8);
         
-        public readonly static CDSpeed CD_SPEED_10X;
+        public readonly static CDSpeed CD_SPEED_10X = new CDSpeed("CD_SPEED_10X", 10);
         
-        public readonly static CDSpeed CD_SPEED_12X;
+        public readonly static CDSpeed CD_SPEED_12X = new CDSpeed("CD_SPEED_12X", 12);
         
-        public readonly static CDSpeed CD_SPEED_14X;
+        public readonly static CDSpeed CD_SPEED_14X = new CDSpeed("CD_SPEED_14X", 14);
         
-        public readonly static CDSpeed CD_SPEED_16X;
+        public readonly static CDSpeed CD_SPEED_16X = new CDSpeed("CD_SPEED_16X", 16);
         
-        public readonly static CDSpeed CD_SPEED_18X;
+        public readonly static CDSpeed CD_SPEED_18X = new CDSpeed("CD_SPEED_18X", 18);
         
-        public readonly static CDSpeed CD_SPEED_20X;
+        public readonly static CDSpeed CD_SPEED_20X = new CDSpeed("CD_SPEED_20X", 20);
         
-        public readonly static CDSpeed CD_SPEED_24X;
+        public readonly static CDSpeed CD_SPEED_24X = new CDSpeed("CD_SPEED_24X", 24);
         
-        public readonly static CDSpeed CD_SPEED_32X;
+        public readonly static CDSpeed CD_SPEED_32X = new CDSpeed("CD_SPEED_32X", 32);
         
-        public readonly static CDSpeed CD_SPEED_40X;
+        public readonly static CDSpeed CD_SPEED_40X = new CDSpeed("CD_SPEED_40X", 40);
         
-        public readonly static CDSpeed CD_SPEED_44X;
+        public readonly static CDSpeed CD_SPEED_44X = new CDSpeed("CD_SPEED_44X", 44);
         
-        public readonly static CDSpeed CD_SPEED_48X;
+        public readonly static CDSpeed CD_SPEED_48X = new CDSpeed("CD_SPEED_48X", 48);
         
-        public readonly static CDSpeed CD_SPEED_52X;
+        public readonly static CDSpeed CD_SPEED_52X = new CDSpeed("CD_SPEED_52X", 52);
 
-        public readonly static CDSpeed CD_SPEED_MAX;
+        public readonly static CDSpeed CD_SPEED_MAX = new CDSpeed("CD_SPEED_MAX", 53);
         
         private readonly string myName;
         

@@ -8,27 +8,27 @@ namespace lornevia.data.media {
     /// </summary>
     public class DVDSpeed {
         
-        public readonly static DVDSpeed DVD_SPEED_1X;
+        public readonly static DVDSpeed DVD_SPEED_1X = new DVDSpeed("DVD_SPEED_1X", 1);
         
-        public readonly static DVDSpeed DVD_SPEED_2X;
+        public readonly static DVDSpeed DVD_SPEED_2X = new DVDSpeed("DVD_SPEED_2X", 2);
         
-        public readonly static DVDSpeed DVD_SPEED_2_4X;
+        public readonly static DVDSpeed DVD_SPEED_2_4X = new DVDSpeed("DVD_SPEED_2_4X", 3);
         
-        public readonly static DVDSpeed DVD_SPEED_4X;
+        public readonly static DVDSpeed DVD_SPEED_4X = new DVDSpeed("DVD_SPEED_4X", 4);
         
-        public readonly static DVDSpeed DVD_SPEED_6X;
+        public readonly static DVDSpeed DVD_SPEED_6X = new DVDSpeed("DVD_SPEED_6X", 6);
         
-        public readonly static DVDSpeed DVD_SPEED_8X;
+        public readonly static DVDSpeed DVD_SPEED_8X = new DVDSpeed("DVD_SPEED_8X", 8);
         
-        public readonly static DVDSpeed DVD_SPEED_10X;
+        public readonly static DVDSpeed DVD_SPEED_10X = new DVDSpeed("DVD_SPEED_10X", 10);
         
-        public readonly static DVDSpeed DVD_SPEED_12X;
+        public readonly static DVDSpeed DVD_SPEED_12X = new DVDSpeed("DVD_SPEED_12X", 12);
         
-        public readonly static DVDSpeed DVD_SPEED_16X;
+        public readonly static DVDSpeed DVD_SPEED_16X = new DVDSpeed("DVD_SPEED_16X", 16);
         
-        public readonly static DVDSpeed DVD_SPEED_20X;
+        public readonly static DVDSpeed DVD_SPEED_20X = new DVDSpeed("DVD_SPEED_20X", 20);
 
-        public readonly static DVDSpeed DVD_SPEED_MAX;
+        public readonly static DVDSpeed DVD_SPEED_MAX = new DVDSpeed("DVD_SPEED_MAX", 21);
         
         private readonly string myName;
         

@@ -8,45 +8,45 @@ namespace lornevia.data.media {
     /// </summary>
     public class DiscType {
         
-        public readonly static DiscType UNKNOWN;
+        public readonly static DiscType UNKNOWN = new DiscType("UNKNOWN", 0);
         
-        public readonly static DiscType CDROM;
+        public readonly static DiscType CDROM = new DiscType("CDROM", 1);
         
-        public readonly static DiscType CDR;
+        public readonly static DiscType CDR = new DiscType("CDR", 2);
         
-        public readonly static DiscType CDRW;
+        public readonly static DiscType CDRW = new DiscType("CDRW", 3);
         
-        public readonly static DiscType DVDROM;
+        public readonly static DiscType DVDROM = new DiscType("DVDROM", 4);
         
-        public readonly static DiscType DVDRAM;
+        public readonly static DiscType DVDRAM = new DiscType("DVDRAM", 5);
         
-        public readonly static DiscType DVDPLUSR;
+        public readonly static DiscType DVDPLUSR = new DiscType("DVDPLUSR", 6);
         
-        public readonly static DiscType DVDPLUSRW;
+        public readonly static DiscType DVDPLUSRW = new DiscType("DVDPLUSRW", 7);
         
-        public readonly static DiscType DVDPDUALLAYER;
+        public readonly static DiscType DVDPDUALLAYER = new DiscType("DVDPDUALLAYER", 8);
         
-        public readonly static DiscType DVDR;
+        public readonly static DiscType DVDR = new DiscType("DVDR", 9);
         
-        public readonly static DiscType DVDRW;
+        public readonly static DiscType DVDRW = new DiscType("DVDRW", 10);
         
-        public readonly static DiscType DVDDUALLAYER;
+        public readonly static DiscType DVDDUALLAYER = new DiscType("DVDDUALLAYER", 11);
         
-        public readonly static DiscType DISK;
+        public readonly static DiscType DISK = new DiscType("DISK", 12);
         
-        public readonly static DiscType DVDPLUSRWDUALLAYER;
+        public readonly static DiscType DVDPLUSRWDUALLAYER = new DiscType("DVDPLUSRWDUALLAYER", 13);
         
-        public readonly static DiscType HDDVDROM;
+        public readonly static DiscType HDDVDROM = new DiscType("HDDVDROM", 14);
         
-        public readonly static DiscType HDDVDR;
+        public readonly static DiscType HDDVDR = new DiscType("HDDVDR", 15);
         
-        public readonly static DiscType HDDVDRAM;
+        public readonly static DiscType HDDVDRAM = new DiscType("HDDVDRAM", 16);
         
-        public readonly static DiscType BDROM;
+        public readonly static DiscType BDROM = new DiscType("BDROM", 17);
         
-        public readonly static DiscType BDR;
+        public readonly static DiscType BDR = new DiscType("BDR", 18);
         
-        public readonly static DiscType BDRE;
+        public readonly static DiscType BDRE = new DiscType("BDRE", 19);
         
         private readonly string myName;
         

@@ -9,67 +9,67 @@ namespace lornevia.data.media {
     /// </summary>
     public class ProfileType {
         
-        public readonly static ProfileType INVALID;
+        public readonly static ProfileType INVALID = new ProfileType("INVALID", 0x0000);
         
-        public readonly static ProfileType NON_REMOVABLE_DISK;
+        public readonly static ProfileType NON_REMOVABLE_DISK = new ProfileType("NON_REMOVABLE_DISK", 0x0001);
         
-        public readonly static ProfileType REMOVABLE_DISK;
+        public readonly static ProfileType REMOVABLE_DISK = new ProfileType("REMOVABLE_DISK", 0x0002);
         
-        public readonly static ProfileType MO_ERASABLE;
+        public readonly static ProfileType MO_ERASABLE = new ProfileType("MO_ERASABLE", 0x0003);
         
-        public readonly static ProfileType MO_WRITE_ONCE;
+        public readonly static ProfileType MO_WRITE_ONCE = new ProfileType("MO_WRITE_ONCE", 0x0004);
 
-        public readonly static ProfileType AS_MO;
+        public readonly static ProfileType AS_MO = new ProfileType("AS_MO", 0x0005);
         
-        public readonly static ProfileType CDROM;
+        public readonly static ProfileType CDROM = new ProfileType("CDROM", 0x0008);
         
-        public readonly static ProfileType CD_RECORDABLE;
+        public readonly static ProfileType CD_RECORDABLE = new ProfileType("CD_RECORDABLE", 0x0009);
 
-        public readonly static ProfileType CD_REWRITABLE;
+        public readonly static ProfileType CD_REWRITABLE = new ProfileType("CD_REWRITABLE", 0x000A);
         
-        public readonly static ProfileType DVDROM;
+        public readonly static ProfileType DVDROM = new ProfileType("DVDROM", 0x0010);
         
-        public readonly static ProfileType DVD_DASH_RECORDABLE;
+        public readonly static ProfileType DVD_DASH_RECORDABLE = new ProfileType("DVD_DASH_RECORDABLE", 0x0011);
         
-        public readonly static ProfileType DVD_RAM;
+        public readonly static ProfileType DVD_RAM = new ProfileType("DVD_RAM", 0x0012);
         
-        public readonly static ProfileType DVD_DASH_REWRITABLE;
+        public readonly static ProfileType DVD_DASH_REWRITABLE = new ProfileType("DVD_DASH_REWRITABLE", 0x0013);
         
-        public readonly static ProfileType DVD_DASH_RW_SEQUENTIAL;
+        public readonly static ProfileType DVD_DASH_RW_SEQUENTIAL = new ProfileType("DVD_DASH_RW_SEQUENTIAL", 0x0014);
         
-        public readonly static ProfileType DVD_DASH_R_DUAL_SEQUENTIAL;
+        public readonly static ProfileType DVD_DASH_R_DUAL_SEQUENTIAL = new ProfileType("DVD_DASH_R_DUAL_SEQUENTIAL", 0x0015);
         
-        public readonly static ProfileType DVD_DASH_R_DUAL_LAYER_JUMP;
+        public readonly static ProfileType DVD_DASH_R_DUAL_LAYER_JUMP = new ProfileType("DVD_DASH_R_DUAL_LAYER_JUMP", 0x0016);
         
-        public readonly static ProfileType DVD_PLUS_RW;
+        public readonly static ProfileType DVD_PLUS_RW = new ProfileType("DVD_PLUS_RW", 0x001A);
         
-        public readonly static ProfileType DVD_PLUS_R;
+        public readonly static ProfileType DVD_PLUS_R = new ProfileType("DVD_PLUS_R", 0x001B);
         
-        public readonly static ProfileType DVD_PLUS_RW_DUAL;
+        public readonly static ProfileType DVD_PLUS_RW_DUAL = new ProfileType("DVD_PLUS_RW_DUAL", 0x002A);
         
-        public readonly static ProfileType DVD_PLUS_R_DUAL;
+        public readonly static ProfileType DVD_PLUS_R_DUAL = new ProfileType("DVD_PLUS_R_DUAL", 0x002B);
 
-        public readonly static ProfileType BD_ROM;
+        public readonly static ProfileType BD_ROM = new ProfileType("BD_ROM", 0x0040);
         
-        public readonly static ProfileType BD_R_SEQUENTIAL;
+        public readonly static ProfileType BD_R_SEQUENTIAL = new ProfileType("BD_R_SEQUENTIAL", 0x0041);
         
-        public readonly static ProfileType BD_R_RANDOM_RECORDING;
+        public readonly static ProfileType BD_R_RANDOM_RECORDING = new ProfileType("BD_R_RANDOM_RECORDING", 0x0042);
         
-        public readonly static ProfileType BD_REWRITABLE;
+        public readonly static ProfileType BD_REWRITABLE = new ProfileType("BD_REWRITABLE", 0x0043);
         
-        public readonly static ProfileType HD_DVD_ROM;
+        public readonly static ProfileType HD_DVD_ROM = new ProfileType("HD_DVD_ROM", 0x0050);
         
-        public readonly static ProfileType HD_DVD_RECORDABLE;
+        public readonly static ProfileType HD_DVD_RECORDABLE = new ProfileType("HD_DVD_RECORDABLE", 0x0051);
         
-        public readonly static ProfileType HD_DVD_RAM;
+        public readonly static ProfileType HD_DVD_RAM = new ProfileType("HD_DVD_RAM", 0x0052);
         
-        public readonly static ProfileType DDCDROM;
+        public readonly static ProfileType DDCDROM = new ProfileType("DDCDROM", 0x0020);
         
-        public readonly static ProfileType DDCD_RECORDABLE;
+        public readonly static ProfileType DDCD_RECORDABLE = new ProfileType("DDCD_RECORDABLE", 0x0021);
         
-        public readonly static ProfileType DDCD_REWRITABLE;
+        public readonly static ProfileType DDCD_REWRITABLE = new ProfileType("DDCD_REWRITABLE", 0x0022);
         
-        public readonly static ProfileType NON_STANDARD;
+        public readonly static ProfileType NON_STANDARD = new ProfileType("NON_STANDARD", 0xFFFF);
         
         private readonly string myName;
         

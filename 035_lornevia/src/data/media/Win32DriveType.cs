@@ -8,19 +8,19 @@ namespace lornevia.data.media {
     /// </summary>
     public class Win32DriveType {
         
-        public readonly static Win32DriveType DRIVE_UNKNOWN;
+        public readonly static Win32DriveType DRIVE_UNKNOWN = new Win32DriveType("DRIVE_UNKNOWN", 0);
 
-        public readonly static Win32DriveType DRIVE_NO_ROOT_DIR;
+        public readonly static Win32DriveType DRIVE_NO_ROOT_DIR = new Win32DriveType("DRIVE_NO_ROOT_DIR", 1);
 
-        public readonly static Win32DriveType DRIVE_REMOVABLE;
+        public readonly static Win32DriveType DRIVE_REMOVABLE = new Win32DriveType("DRIVE_REMOVABLE", 2);
 
-        public readonly static Win32DriveType DRIVE_FIXED;
+        public readonly static Win32DriveType DRIVE_FIXED = new Win32DriveType("DRIVE_FIXED", 3);
 
-        public readonly static Win32DriveType DRIVE_REMOTE;
+        public readonly static Win32DriveType DRIVE_REMOTE = new Win32DriveType("DRIVE_REMOTE", 4);
 
-        public readonly static Win32DriveType DRIVE_CDROM;
+        public readonly static Win32DriveType DRIVE_CDROM = new Win32DriveType("DRIVE_CDROM", 5);
 
-        public readonly static Win32DriveType DRIVE_RAMDISK;
+        public readonly static Win32DriveType DRIVE_RAMDISK = new Win32DriveType("DRIVE_RAMDISK", 6);
   
         
         private readonly string myName;

@@ -42,7 +42,11 @@ namespace lornevia.imaging.volume{
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public lornevia.data.model.DataDomainSentry modelSentry;
-		private static readonly lornevia.core.Port.Definition[] DEFN;
+		private static readonly lornevia.core.Port.Definition[] DEFN = new lornevia.core.Port.Definition[] {
+			new lornevia.core.Port.Definition("#ModelPort", true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.model.DataSet)) }),
+			new lornevia.core.Port.Definition("#InputPort", true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.DataSource)) }),
+			new lornevia.core.Port.Definition("#ImagesPort", true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.DataViewlet)) })
+		};
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
 		public sealed class Model
@@ -199,7 +203,7 @@ namespace lornevia.imaging.volume{
 					model.complete(Model.template());
 					this.outer.modelSentry.setDataSet(model);
 					// Relaying with no event makes listeners react to the new model as a whole.
-					this.outer.modelSentry.relay(null);
+					this.outer.modelSentry.relay((lornevia.data.model.Context) null);
 				}
 			}
 
