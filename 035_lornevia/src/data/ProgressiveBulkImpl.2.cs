@@ -155,7 +155,6 @@ namespace lornevia.data
 				}
 			}
 
-			[JavaFlags(0)]
 			public virtual int pixelSizeInBytes()
 			{
 				int a=(this.options.getBitsPerPixel()+7)/8;

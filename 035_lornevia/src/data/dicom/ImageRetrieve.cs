@@ -92,6 +92,20 @@ namespace lornevia.data.dicom
 			return "" + this.frameNo + "@" + this.relay.getReference();
 		}
 				
+		/// <summary>
+		/// Starts the retrieval of the image on first call; the result completes when the frame
+		/// has arrived.
+		/// </summary>
+		public virtual AsyncResult provide()
+		{
+			if (!this.traced)
+			{
+				this.traced = true;
+				this.relay.retrieve();
+			}
+			return this;
+		}
+				
 		private int frameNo;
 				
 		private DirectDicomDeferredBulk.Retriever relay;

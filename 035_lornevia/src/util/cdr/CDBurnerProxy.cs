@@ -17,6 +17,8 @@ namespace lornevia.util.cdr
     private const int TRUE = 1;
     private const int FALSE = 0;
     private static CDBurnerProxy.LogCB logger;
+    // The native side keeps the function pointer, so the delegate behind it must stay reachable.
+    private static Delegate loggerCallback;
 
     [JavaFlags(265)]
     [DllImport("CDBurnerProxy.dll", EntryPoint = "StartASPI")]
@@ -44,7 +46,7 @@ namespace lornevia.util.cdr
 
     [JavaFlags(265)]
     [DllImport("CDBurnerProxy.dll", EntryPoint = "GetLastBurnError")]
-    public static extern void GetLastBurnError(StringBuffer text, int size);
+    public static extern void GetLastBurnError(System.Text.StringBuilder text, int size);
 
     [DllImport("CDBurnerProxy.dll", EntryPoint = "IsReady")]
     [JavaFlags(265)]
@@ -52,7 +54,7 @@ namespace lornevia.util.cdr
 
     [JavaFlags(266)]
     [DllImport("CDBurnerProxy.dll", EntryPoint = "InitLogging")]
-    private static extern void InitLogging(CDBurnerProxy.LogCB pLog);
+    private static extern void InitLogging(Delegate pLog);
 
     [DllImport("CDBurnerProxy.dll", EntryPoint = "SetDVDWriteSpeed")]
     [JavaFlags(265)]
@@ -84,7 +86,7 @@ namespace lornevia.util.cdr
 
     [DllImport("CDBurnerProxy.dll", EntryPoint = "GetLogMessage")]
     [JavaFlags(266)]
-    private static extern void GetLogMessage(int messageID, StringBuffer text, int size);
+    private static extern void GetLogMessage(int messageID, System.Text.StringBuilder text, int size);
 
     [JavaFlags(266)]
     [DllImport("CDBurnerProxy.dll", EntryPoint = "getDriveType")]
@@ -135,8 +137,8 @@ namespace lornevia.util.cdr
 
     public static string getLastBurnError()
     {
-      StringBuffer stringBuffer = new StringBuffer(1024);
-      CDBurnerProxy.GetLastBurnError(stringBuffer, stringBuffer.capacity());
+      System.Text.StringBuilder stringBuffer = new System.Text.StringBuilder(1024);
+      CDBurnerProxy.GetLastBurnError(stringBuffer, stringBuffer.Capacity);
       return stringBuffer.ToString();
     }
 
@@ -183,7 +185,8 @@ namespace lornevia.util.cdr
     public static bool initLogging(CDWriterLog log)
     {
       CDBurnerProxy.logger = new CDBurnerProxy.LogCB(log);
-      CDBurnerProxy.InitLogging(CDBurnerProxy.logger);
+      CDBurnerProxy.loggerCallback = CDBurnerProxy.logger.createCallbackHelper();
+      CDBurnerProxy.InitLogging(CDBurnerProxy.loggerCallback);
       return true;
     }
 
@@ -222,8 +225,8 @@ namespace lornevia.util.cdr
 
       public virtual void callback(int errFlag, int messageID)
       {
-        StringBuffer stringBuffer = new StringBuffer(1024);
-        CDBurnerProxy.GetLogMessage(messageID, stringBuffer, stringBuffer.capacity());
+        System.Text.StringBuilder stringBuffer = new System.Text.StringBuilder(1024);
+        CDBurnerProxy.GetLogMessage(messageID, stringBuffer, stringBuffer.Capacity);
         if (errFlag == 0)
           this.outerLog.logProgress(stringBuffer.ToString());
         else
