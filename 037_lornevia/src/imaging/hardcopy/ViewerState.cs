@@ -1,11 +1,9 @@
 using lornevia.core;
-using lornevia.core.value;
 using lornevia.data.model;
 using lornevia.imaging.viewer;
 using java.lang;
 using java.util;
 using com.ms.vjsharp.lang;
-using lornevia.core.context;
 
 namespace lornevia.imaging.hardcopy
 {
@@ -20,7 +18,7 @@ namespace lornevia.imaging.hardcopy
 		/// <summary>
 		/// A snapshot of a viewer's ports and model that can be replayed onto another portal.
 		/// </summary>
-		private static readonly global::lornevia.core.Port.Definition[] DEFN;
+		private static readonly global::lornevia.core.Port.Definition[] DEFN = lornevia.imaging.viewer.ViewerCore.CONFORMANCE;
 		private DataSet viewerModel;
 		private bool applyCopies;
 		public ViewerState() : base(ViewerState.DEFN)
