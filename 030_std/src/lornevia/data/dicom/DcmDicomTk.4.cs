@@ -194,6 +194,8 @@ namespace lornevia.data.dicom
             internal int tsCursor;
             internal bool roleProposed;
             internal bool roleAccepted;
+            // the roles proposed (SCU, SCP), which an acceptance gives back
+            internal byte[] roles = { 1, 1 };
             internal int result = -1;
             internal string acceptedTS;
         }
@@ -703,8 +705,8 @@ namespace lornevia.data.dicom
                         r.WriteByte((byte)(uid.Length >> 8));
                         r.WriteByte((byte)uid.Length);
                         r.Write(uid, 0, uid.Length);
-                        r.WriteByte(1);
-                        r.WriteByte(1);
+                        r.WriteByte(pc.roles[0]);
+                        r.WriteByte(pc.roles[1]);
                         item(u, 0x54, r.ToArray());
                     }
                 }
@@ -798,6 +800,7 @@ namespace lornevia.data.dicom
                                 else
                                 {
                                     pc.roleProposed = true;
+                                    pc.roles = new byte[] { b[off + 2 + n], b[off + 2 + n + 1] };
                                 }
                             }
                             break;
