@@ -606,6 +606,10 @@ namespace lornevia.data.dicom
 
             internal byte[] bytes(long n)
             {
+                if (this.pos + n > this.s.length)
+                {
+                    throw new java.io.EOFException();
+                }
                 byte[] v = new byte[n];
                 int done = 0;
                 while (done < n)
@@ -666,11 +670,6 @@ namespace lornevia.data.dicom
                             len = this.u16();
                         }
                         vr = vrCode(name);
-                        if (name == "UN" && len == 0xFFFFFFFFL)
-                        {
-                            // an unknown sequence: its items are implicit VR little endian
-                            vr = VR_SQ;
-                        }
                     }
                     if (len == 0xFFFFFFFFL)
                     {
@@ -698,6 +697,7 @@ namespace lornevia.data.dicom
                         bool was = this.implicitVR;
                         if (vr == VR_UN || vr < 0)
                         {
+                            // an unknown sequence: its items are implicit VR little endian
                             this.implicitVR = true;
                         }
                         this.readItems(node.root, e, len);
@@ -958,7 +958,8 @@ namespace lornevia.data.dicom
             }
             else if (value is byte[] || value is sbyte[])
             {
-                b = (byte[])((byte[])(Array)value).Clone();
+                b = new byte[((Array)value).Length];
+                Buffer.BlockCopy((Array)value, 0, b, 0, b.Length);
             }
             else if (isText(vr) || vr == VR_OB || vr == VR_UN)
             {
@@ -1330,6 +1331,11 @@ namespace lornevia.data.dicom
                 catch (java.io.EOFException)
                 {
                     log(LOG_ERROR_ENC, "decoder", "Data set ends early", s.name);
+                }
+                catch (System.Exception)
+                {
+                    root.close();
+                    throw;
                 }
                 return root.peer;
             }

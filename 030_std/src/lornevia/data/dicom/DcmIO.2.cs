@@ -263,13 +263,8 @@ namespace lornevia.data.dicom
                     s.endOfData();
                     return 0;
                 }
-                byte[] b = (byte[])(Array)buffer;
-                if (count != b.Length)
-                {
-                    byte[] part = new byte[count];
-                    Array.Copy(b, part, count);
-                    b = part;
-                }
+                byte[] b = new byte[count];
+                Buffer.BlockCopy(buffer, 0, b, 0, count);
                 s.write(b);
                 return count;
             }
