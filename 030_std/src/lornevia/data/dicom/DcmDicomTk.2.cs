@@ -652,6 +652,7 @@ namespace lornevia.data.dicom
                     }
                     int vr;
                     long len;
+                    bool unknown = this.implicitVR;
                     if (this.implicitVR || group == 0xFFFE)
                     {
                         vr = dictVR(tag);
@@ -670,6 +671,13 @@ namespace lornevia.data.dicom
                             len = this.u16();
                         }
                         vr = vrCode(name);
+                        if (vr == VR_UN)
+                        {
+                            // an element written as unknown is read as the dictionary has it
+                            // (its value, or its items, in implicit VR little endian)
+                            unknown = true;
+                            vr = dictVR(tag);
+                        }
                     }
                     if (len == 0xFFFFFFFFL)
                     {
@@ -695,9 +703,8 @@ namespace lornevia.data.dicom
                         e.vr = VR_SQ;
                         e.items = new List<Node>();
                         bool was = this.implicitVR;
-                        if (vr == VR_UN || vr < 0)
+                        if (unknown)
                         {
-                            // an unknown sequence: its items are implicit VR little endian
                             this.implicitVR = true;
                         }
                         this.readItems(node.root, e, len);

@@ -59,7 +59,7 @@ namespace lornevia.data.dicom
         /// </summary>
         public virtual int waitEvent(int timeout)
         {
-            return this.peer.waitEvent(this.events, timeout);
+            return this.peer.waitEvent(() => this.events, timeout);
         }
 
         /// <summary>Ends the wait going on, or the next one.</summary>
@@ -330,13 +330,18 @@ namespace lornevia.data.dicom
             }
         }
 
-        internal int waitEvent(int events, int timeout)
+        /// <summary>
+        /// The events asked for are read anew whenever the wait wakes, and at least every 50 ms,
+        /// since the caller's other threads may change them while it waits.
+        /// </summary>
+        internal int waitEvent(Func<int> asked, int timeout)
         {
             long deadline = timeout < 0 ? long.MaxValue : Environment.TickCount + (long)timeout;
             lock (this.gate)
             {
                 for (; ; )
                 {
+                    int events = asked();
                     if ((events & DcmSocket.EVT_CONNECT) != 0 && this.connectResult != 0)
                     {
                         int r = this.connectResult;
@@ -374,7 +379,7 @@ namespace lornevia.data.dicom
                     {
                         return DcmSocket.EVT_TIMEOUT;
                     }
-                    Monitor.Wait(this.gate, left < 0 ? Timeout.Infinite : (int)Math.Min(left, int.MaxValue));
+                    Monitor.Wait(this.gate, (int)Math.Min(left < 0 ? 50 : left, 50));
                 }
             }
         }
