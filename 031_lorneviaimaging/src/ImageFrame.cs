@@ -46,6 +46,19 @@ namespace lornevia.imaging
         private static bool coupleWritePacing;
         private MemoryBulk.Supplier _supplier;
         
+        static ImageFrame()
+        {
+            // The raster keeps its image under HOST; the factories give the stored value, the
+            // empty-options marker and the venues of a connection on first use.
+            HOST = "..oereserved.imageframe.host";
+            HOSTING = new IdentityFactory();
+            EMPTY_OPTIONS = new RasterOptions();
+            LAST_FACTORY = new EmptyOptionsFactory();
+            FACTORY = new VenueFactory();
+            importDefault = Preference.getBoolean(Class.FromType(typeof(ImageFrame)), "imageframe.import", true);
+            coupleWritePacing = Preference.getBoolean(Class.FromType(typeof(ImageFrame)), "imageframe.pacing.coupled", false);
+        }
+        
         public ImageFrame(DataSet host, core.ContextAspectFactory factory) : 
                 base(host, factory)
         {

@@ -1,6 +1,6 @@
 namespace lornevia.imaging
 {
-	using DicomObject  = lornevia.data.dicom.DicomObject;
+	using DicomObject  = lornevia.data.dicom.Dicom;
 	using Administrator  = lornevia.toolkit.Administrator;
 	using AllocatedTrigger  = lornevia.toolkit.Administrator.AllocatedTrigger;
 	using SwapTrigger  = lornevia.toolkit.Administrator.SwapTrigger;
@@ -189,6 +189,48 @@ namespace lornevia.imaging
 			}
 		}
 
+		/// <summary>
+		/// The connections are made on first use, to the server named by the system property
+		/// "lornevia/imaging/ImagingContext." + kind (the alias of the connection when unset);
+		/// the hardcopy connection reads the configuration bound as "#Hardcopy.Configuration".
+		/// Any other service is what set() stored under its name.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+		public virtual System.Object get(System.String service)
+		{
+			if ("#Toolkit".Equals(service))
+			{
+				if (toolkit == null)
+				{
+					urlImaging = java.lang.System.getProperty("lornevia/imaging/ImagingContext.imaging");
+					set(service, new ImagingConnection(urlImaging, postmaster()));
+				}
+				return toolkit;
+			}
+			if ("#Postmaster".Equals(service))
+				return postmaster();
+			if ("#Toolkit.Hardcopy".Equals(service))
+			{
+				if (hardcopy == null)
+				{
+					urlHardcopy = java.lang.System.getProperty("lornevia/imaging/ImagingContext.hardcopy");
+					java.io.InputStream config = ContextBroker.isBound("#Hardcopy.Configuration") ? (java.io.InputStream) ContextBroker.bindToObject("#Hardcopy.Configuration") : null;
+					set(service, new HardcopyConnection(urlHardcopy, postmaster(), config));
+				}
+				return hardcopy;
+			}
+			if ("#Toolkit.Softcopy".Equals(service))
+			{
+				if (softcopy == null)
+				{
+					urlSoftcopy = java.lang.System.getProperty("lornevia/imaging/ImagingContext.softcopy");
+					set(service, new ImagingConnection(urlSoftcopy, postmaster()));
+				}
+				return softcopy;
+			}
+			return association.get(service);
+		}
+
         /// <summary>    Sets up. </summary>
         /// <param name="toolkit">  The toolkit. </param>
 		private void  setup(ImagingConnection toolkit)
@@ -297,6 +339,8 @@ namespace lornevia.imaging
 			static Cleaner()
 			{
 				sweeper = new bd();
+				sweep = true;
+				quiescent = Preference.getInt(java.lang.Class.FromType(typeof(ImagingContext)), "..oereserved.gc.quiescent", 1000);
 			}
 
             [com.ms.vjsharp.cor.InnerAttribute]
