@@ -12,7 +12,7 @@ namespace lornevia.imaging
     public class DisplayedArea : GeometricTransformationAspect
     {
         [com.ms.vjsharp.cor.JavaFlags(24)]
-        public static readonly int[] m_tags;
+        public static readonly int[] m_tags = new int[] { 7340288, 7340289, 7340290, 7340291, 7340115, 537350291, 7340114, 537350290, 536940607 };
 
         [com.ms.vjsharp.cor.JavaFlags(24)]
         public const string SCALE_TO_FIT = "SCALE TO FIT";

@@ -806,11 +806,11 @@ namespace lornevia.imaging
 		{
 			internal DataSet shape()
 			{
-				return weakShape == null?null:(DataSet) weakShape.get();
+				return weakShape == null?null:(DataSet) weakShape.Target;
 			}
 			internal DataSet image()
 			{
-				return weakImage == null?null:(DataSet) weakImage.get();
+				return weakImage == null?null:(DataSet) weakImage.Target;
 			}
 			
 			/// <summary> Create a Measure2 tuple object.</summary>

@@ -479,9 +479,9 @@ namespace lornevia.imaging
                         this._worker[0] = (Worker)lornevia.core.ContextBroker.bindToObject(WORKER);
                         // Once a worker is bound, the host's library entry is forced to the relay
                         // library.
-                        if ((System.String.Equals(((lornevia.data.model.DataEntity)this.host()).getStringAt(PREPROCESSING_LIBRARY, 0, ""), PreprocessingTrafo.LIBRARY) == false))
+                        if ((System.String.Equals(this.host().getStringAt(PREPROCESSING_LIBRARY, 0, ""), PreprocessingTrafo.LIBRARY) == false))
                         {
-                            ((lornevia.data.model.DataEntity)this.host()).setAt(PREPROCESSING_LIBRARY, 0, PreprocessingTrafo.LIBRARY);
+                            this.host().setAt(PREPROCESSING_LIBRARY, 0, PreprocessingTrafo.LIBRARY);
                         }
                     }
                 }

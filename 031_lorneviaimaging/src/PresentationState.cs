@@ -6,9 +6,7 @@ using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.toolkit;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.mesh;
-using lornevia.toolkit.imaging.surface;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.utility;
 using lornevia.util;
 
@@ -19,7 +17,10 @@ namespace lornevia.imaging
 {
 	public class PresentationState : PresentationStateBase, PresentationStateView
 	{
-		public static readonly int[] tags;
+		/// <summary>The sequences whose items become children, in pipeline order: modality, VOI and
+		/// presentation LUT, preprocessing, spatial transformation, displayed area, shutter,
+		/// graphic layers, annotations and overlays.</summary>
+		public static readonly int[] tags = new int[] { 536940648, 2634000, 542113808, 536940651, 536940650, 7340122, 536940649, 7340128, 7340033, 536940645 };
 
 		public DataNode image;
 

@@ -65,8 +65,8 @@ namespace lornevia.imaging
 		/// Shared by every instance: the constructor hands them to each context's ProxyMap, so one
 		/// factory serves all maps of a kind.
 		/// </summary>
-		private static readonly ProxyMap.Factory GT_FACTORY;
-		private static readonly ProxyMap.Factory GL_FACTORY;
+		private static readonly ProxyMap.Factory GT_FACTORY = new GeometricTransformerFactory();
+		private static readonly ProxyMap.Factory GL_FACTORY = new GreyLevelTransformerFactory();
 		[com.ms.vjsharp.cor.JavaFlags(56)]
 		public sealed class PresentationAspect
 		{
@@ -93,7 +93,20 @@ namespace lornevia.imaging
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(28)]
-		public static readonly PresentationStateBase.PresentationAspect[] prAspects;
+		public static readonly PresentationStateBase.PresentationAspect[] prAspects = new PresentationStateBase.PresentationAspect[]
+		{
+			// Grey level sequences (modality, VOI, presentation LUT) feed the grey level
+			// transformer, preprocessing the filter, spatial and displayed area the geometric
+			// transformer, shutters the shutter and annotations the geometry.
+			new PresentationStateBase.PresentationAspect(536940648, 1074598151),
+			new PresentationStateBase.PresentationAspect(2634000, 1074598151),
+			new PresentationStateBase.PresentationAspect(542113808, 1074598151),
+			new PresentationStateBase.PresentationAspect(536940651, 1074598149),
+			new PresentationStateBase.PresentationAspect(536940650, 1074598150),
+			new PresentationStateBase.PresentationAspect(7340122, 1074598150),
+			new PresentationStateBase.PresentationAspect(536940649, 1074598166),
+			new PresentationStateBase.PresentationAspect(7340033, 1074598153)
+		};
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public ToolkitHub hub;
 		/// <summary>

@@ -117,7 +117,7 @@ namespace lornevia.imaging
 			{
 				// A derived presentation state is cached so it stays reachable for as long as this
 				// capture uses it.
-				ps = lornevia.data.dicom.SoftcopyPresentation.derive(image);
+				ps = lornevia.data.dicom.SoftcopyPresentation.derive((lornevia.data.model.DataNode) image);
 				cache(ps);
 			}
 			PresentationStateView aspect = (PresentationStateView) factory().bind(ps);

@@ -11,7 +11,7 @@ namespace lornevia.imaging
     public class SpatialTrafo : GeometricTransformationAspect
     {
         [com.ms.vjsharp.cor.JavaFlags(24)]
-        public static readonly int[] m_tags;
+        public static readonly int[] m_tags = new int[] { 7340097, 7340098, 537350292 };
 
         public SpatialTrafo(DataSet host, ContextAspectFactory factory)
             : base(host, factory)

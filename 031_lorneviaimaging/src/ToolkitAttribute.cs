@@ -588,6 +588,28 @@ namespace lornevia.imaging {
 			return a;
 		}
 		
+		/// <summary>
+		/// Sets the raster background of every viewport, now and later: a number is taken as it
+		/// stands, a colour name or "#rrggbb" as its RGB value, and null as no background.
+		/// </summary>
+		public virtual void setViewportBackgroundColor(string color) {
+			double value;
+			if (color == null) {
+				value = double.NegativeInfinity;
+			}
+			else if (!double.TryParse(color, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value)) {
+				java.awt.Color c = lornevia.toolkit.utility.Color.fromName(color);
+				value = (c == null) ? double.NegativeInfinity : (double) (c.getRGB() & 0xffffff);
+			}
+			this.backgroundColor = value;
+			lock ((java.util.WeakHashMap) this.sockets) {
+				java.util.Iterator b = this.sockets.values().iterator();
+				while (b.hasNext()) {
+					((lornevia.imaging.ToolkitHub.Socket) b.next()).view.setRasterBackground(value);
+				}
+			}
+		}
+		
 		public virtual java.awt.Dimension getWindowSize(lornevia.toolkit.Proxy cookie) {
 			 lornevia.imaging.ToolkitHub b = this;
 			java.awt.Dimension a = b.socket(cookie).getWindowSize();
