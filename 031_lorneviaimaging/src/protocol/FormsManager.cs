@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using java.util;
 using lornevia.data.model;
-using PresentationEngine;
 using Rectangle = java.awt.Rectangle;
 
 namespace lornevia.imaging.protocol

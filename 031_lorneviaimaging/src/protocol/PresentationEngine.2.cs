@@ -10,6 +10,24 @@ namespace lornevia.imaging.protocol
         {
             private PresentationEngine engine;
 
+            /// <summary>
+            /// The component named here is going away and its instance is no longer an aspect, so
+            /// the instance kept here is taken off the port of each target it was wired to.
+            /// </summary>
+            public override void action(lornevia.data.model.DataSet d)
+            {
+                object target = engine.getInstance(d.getStringAt(PresentationEngine.Model.Attachment.target, 0), PresentationEngine.Model.Context.componentInstance);
+                if (this.obj == null || !(target is lornevia.core.Portal))
+                {
+                    return;
+                }
+                lornevia.core.Port port = ((lornevia.core.Portal)target).port(d.getStringAt(PresentationEngine.Model.Attachment.port, 0));
+                if (port != null && port.containsWire(this.obj))
+                {
+                    port.disconnect(this.obj);
+                }
+            }
+
             public TraverseAttachmentReferenceEx(PresentationEngine a, string name, object obj) : base(a)
             {
                 engine = a;

@@ -593,7 +593,7 @@ namespace lornevia.imaging.protocol
         private void componentInstanceAdded(lornevia.data.model.DataSet component)
         {
             string name = component.getStringAt(PresentationEngine.Model.Component.name, 0);
-            PresentationEngine.TraverseAttachmentReference reference = new PresentationEngine.dw(this);
+            PresentationEngine.TraverseAttachmentReference reference = new PresentationEngine.AttachTraverseReference(this);
             this.traverseAttachmentReferences(name, reference, reference);
             object instance = component.aspects(this).@get(PresentationEngine.Model.Context.componentInstance);
             java.util.Iterator keys = this.compositemap.keySet().iterator();
@@ -813,11 +813,11 @@ namespace lornevia.imaging.protocol
         public sealed class Model
         {
             public const string PROTOCOL = "#ProtocolPort";
-            public static readonly int description;
-            public static readonly int foregroundColor;
-            public static readonly int backgroundColor;
-            public static readonly int macros;
-            public static readonly int properties;
+            public static readonly int description = PresentationEngine.Infoset.tag("description");
+            public static readonly int foregroundColor = PresentationEngine.Infoset.tag("foregroundColor");
+            public static readonly int backgroundColor = PresentationEngine.Infoset.tag("backgroundColor");
+            public static readonly int macros = PresentationEngine.Infoset.tag("macros");
+            public static readonly int properties = PresentationEngine.Infoset.tag("properties");
 
             public static lornevia.data.model.DataSet template()
             {
@@ -846,11 +846,11 @@ namespace lornevia.imaging.protocol
 
             public sealed class Attachment
             {
-                public static readonly string Name;
-                public static readonly int target;
-                public static readonly int source;
-                public static readonly int port;
-                public static readonly int pin;
+                public static readonly string Name = "protocol:Attachment";
+                public static readonly int target = PresentationEngine.Infoset.tag("target");
+                public static readonly int source = PresentationEngine.Infoset.tag("source");
+                public static readonly int port = PresentationEngine.Infoset.tag("port");
+                public static readonly int pin = PresentationEngine.Infoset.tag("pin");
 
                 public Attachment()
                 {
@@ -859,11 +859,11 @@ namespace lornevia.imaging.protocol
 
             public sealed class Component
             {
-                public static readonly string Name;
-                public static readonly int name;
-                public static readonly int klass;
-                public static readonly int lazyInstantiation;
-                public static readonly int wires;
+                public static readonly string Name = "protocol:Component";
+                public static readonly int name = PresentationEngine.Infoset.tag("name");
+                public static readonly int klass = PresentationEngine.Infoset.tag("class");
+                public static readonly int lazyInstantiation = PresentationEngine.Infoset.tag("lazyInstantiation");
+                public static readonly int wires = PresentationEngine.Infoset.tag("wires");
 
                 public Component()
                 {
@@ -872,13 +872,13 @@ namespace lornevia.imaging.protocol
 
             public sealed class Composite
             {
-                public static readonly string Name;
-                public static readonly int name;
-                public static readonly int klass;
-                public static readonly int layout;
-                public static readonly int member;
-                public static readonly int surface;
-                public static readonly int content;
+                public static readonly string Name = "protocol:Composite";
+                public static readonly int name = PresentationEngine.Infoset.tag("name");
+                public static readonly int klass = PresentationEngine.Infoset.tag("class");
+                public static readonly int layout = PresentationEngine.Infoset.tag("layout");
+                public static readonly int member = PresentationEngine.Infoset.tag("member");
+                public static readonly int surface = PresentationEngine.Infoset.tag("surface");
+                public static readonly int content = PresentationEngine.Infoset.tag("content");
 
                 public Composite()
                 {
@@ -886,13 +886,13 @@ namespace lornevia.imaging.protocol
 
                 public sealed class Surface
                 {
-                    public static readonly string Name;
-                    public static readonly int unit;
-                    public static readonly int location;
-                    public static readonly int size;
-                    public static readonly int flocation;
-                    public static readonly int fsize;
-                    public static readonly int title;
+                    public static readonly string Name = "protocol:Surface";
+                    public static readonly int unit = PresentationEngine.Infoset.tag("unit");
+                    public static readonly int location = PresentationEngine.Infoset.tag("location");
+                    public static readonly int size = PresentationEngine.Infoset.tag("size");
+                    public static readonly int flocation = PresentationEngine.Infoset.tag("flocation");
+                    public static readonly int fsize = PresentationEngine.Infoset.tag("fsize");
+                    public static readonly int title = PresentationEngine.Infoset.tag("title");
 
                     public Surface()
                     {
@@ -903,7 +903,7 @@ namespace lornevia.imaging.protocol
 
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(PresentationEngine.Infoset.prefix());
 
             public static string prefix()
             {
@@ -929,7 +929,7 @@ namespace lornevia.imaging.protocol
             }
         }
 
-        private abstract class TraverseAttachmentReference
+        public abstract class TraverseAttachmentReference
         {
             public string name;
             public object obj;

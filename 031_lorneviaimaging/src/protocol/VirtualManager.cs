@@ -2,7 +2,6 @@ using System;
 using java.awt;
 using lornevia.core;
 using lornevia.data.model;
-using nous;
 using lornevia.toolkit;
 using lornevia.toolkit.imaging;
 using lornevia.util;
@@ -28,6 +27,17 @@ namespace lornevia.imaging.protocol
 		}
 
 		override public void removeControl(object child) {
+		}
+
+		/// <summary>
+		/// A virtual viewer is sized to its cell and its window placed at the cell on the canvas.
+		/// </summary>
+		override public void move(object child, Rectangle position) {
+			if (child is lornevia.imaging.viewer.VirtualViewer) {
+				lornevia.imaging.viewer.VirtualViewer viewer = (lornevia.imaging.viewer.VirtualViewer)child;
+				viewer.setSize(position.width, position.height);
+				viewer.window().setPosition(this.lb, position);
+			}
 		}
 
 		override public Rectangle getPosition(object site) {
