@@ -127,8 +127,8 @@ namespace lornevia.imaging.protocol
 			private readonly System.String name;
 			private java.lang.Class klass;
 			private int count;
-			static private readonly java.util.Map macros;
-			static private Relay[] relays;
+			static private readonly java.util.Map macros = new java.util.HashMap();
+			static private Relay[] relays = new Relay[0];
 		}
 		// Methods
 		abstract public void  updateForeColor(java.awt.Color fore);
@@ -214,7 +214,7 @@ namespace lornevia.imaging.protocol
 		private lornevia.data.model.DataSentry modelSentry;
 		private lornevia.data.model.StateChangeListener modelListener;
 		public const System.String FORE_COLOR = "ForeColor";
-		public static readonly lornevia.core.Port.Definition[] CONFORMANCE;
+		public static readonly lornevia.core.Port.Definition[] CONFORMANCE = new lornevia.core.Port.Definition[] { new lornevia.core.Port.Definition(INPUT, false, lornevia.core.Port.Definition.Unlimited, lornevia.core.Port.Definition.Anything) };
         public const System.String BLACK_COLOR = "Black";
 		public const System.String CONTAINER_COLOR = "Container";
 		public const System.String INPUT = "#Input";

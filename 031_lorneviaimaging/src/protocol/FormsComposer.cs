@@ -4,7 +4,7 @@ namespace lornevia.imaging.protocol
 	
 	public class FormsComposer:System.Windows.Forms.UserControl, Composer
 	{
-		public static readonly lornevia.core.Port.Definition[] CONFORMANCE;
+		public static readonly lornevia.core.Port.Definition[] CONFORMANCE = ComposerImpl.CONFORMANCE;
 		public const System.String INPUT = "#Input";
 		public readonly ComposerImpl inner;
 		public FormsComposer()

@@ -53,6 +53,15 @@ namespace lornevia.imaging.protocol
 		private static int _source;
 		private static int _content;
 		
+		static Repeater()
+		{
+			// Portals are known by the name of their protocol component; the repeater's own
+			// component names the source portal and lists the port roles relayed as content.
+			_name = PresentationEngine.Model.Component.name;
+			_source = PresentationEngine.Model.Attachment.source;
+			_content = PresentationEngine.Model.Composite.content;
+		}
+		
 		public virtual void  attached(Pin pin)
 		{
 			System.Object actor = pin.port().actor;
