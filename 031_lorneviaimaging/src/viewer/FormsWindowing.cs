@@ -1792,7 +1792,7 @@ namespace lornevia.imaging.viewer {
                 base.OnResize(e);
                 
                 this.updateImageAreaLocation();
-                fireActionEvent(Viewer.VIEWER_RESIZED, this, e);
+                fireActionEvent(lornevia.imaging.viewer.events.ActionEvent.RESIZE, this, e);
             }
 
             /// <summary>
@@ -1997,7 +1997,7 @@ namespace lornevia.imaging.viewer {
 
             protected override void OnMove(System.EventArgs e) {
                 base.OnMove(e);
-                fireActionEvent(Viewer.VIEWER_MOVED, this, e);
+                fireActionEvent(lornevia.imaging.viewer.events.ActionEvent.MOVE, this, e);
             }
 
 
@@ -2088,13 +2088,13 @@ namespace lornevia.imaging.viewer {
                 protected override void OnGotFocus(System.EventArgs e) {
                     base.OnGotFocus(e);
                     pane.decorator().decorate();
-                    pane.fireActionEvent(Viewer.VIEWER_FOCUSED, pane, e);
+                    pane.fireActionEvent(lornevia.imaging.viewer.events.ActionEvent.GET_FOCUS, pane, e);
                 }
 
                 protected override void OnLostFocus(System.EventArgs e) {
                     base.OnLostFocus(e);
                     pane.decorator().decorate();
-                    pane.fireActionEvent(Viewer.VIEWER_DEFOCUSED, pane, e);
+                    pane.fireActionEvent(lornevia.imaging.viewer.events.ActionEvent.LOSE_FOCUS, pane, e);
                 }
 
                 protected override void OnDragDrop(DragEventArgs e) {

@@ -11,13 +11,10 @@ namespace lornevia.imaging.viewer
 	using Iterator = java.util.Iterator;
 	using List = java.util.List;
 	
-	using Service          = lornevia.core.Service;
 	using ContextAspect    = lornevia.core.ContextAspect;
-	using ContextAspectKey = lornevia.core.ContextAspectKey;
 	using ContextAspectFactory = lornevia.core.ContextAspectFactory;
 	using Port = lornevia.core.Port;
 	using Pin = lornevia.core.Pin;
-	using Wire = lornevia.core.Wire;
 	using Portal = lornevia.core.Portal;
 	using PortalImpl = lornevia.core.PortalImpl;
 	
@@ -106,6 +103,20 @@ namespace lornevia.imaging.viewer
 		private InteractorArbitrator arbitrator = null;
 		
 		private lornevia.core.Portal.Listener interactorArbitratorPortSink;
+		
+		/// <summary>
+		/// The manager offers one port for an arbiter; until one is connected the shared default
+		/// arbiter decides. Its context is the imaging context.
+		/// </summary>
+		public InteractorManager() : base(new Port.Definition[] { new Port.Definition(INTERACTORARBITRATOR, false, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(InteractorArbitrator)) }) })
+		{
+			depressedKeys = new java.util.ArrayList();
+			interactorArbitratorPortSink = new InteractorArbitratorPortListener(this);
+			port(INTERACTORARBITRATOR).addListener(interactorArbitratorPortSink);
+			if (defaultContext == null)
+				defaultContext = lornevia.util.Preference.getString(java.lang.Class.FromType(typeof(InteractorManager)), "context", "#ImagingContext");
+			context = (ContextAspectFactory) lornevia.core.ContextBroker.bindToObject(defaultContext);
+		}
 		
 		public sealed class DefaultInteractorArbitrator : InteractorArbitrator
 		{
@@ -313,7 +324,7 @@ namespace lornevia.imaging.viewer
 			lornevia.imaging.viewer.Viewer viewer = ((Viewer.Cell) e.getSource()).getViewer();
 			if (viewer == null)
 				return null;
-			List ports = ((Portal) viewer).port(Interactor.INTERACTORPORT).pins();
+			List ports = ((Portal) viewer).port(Viewer.INTERACTOR).pins();
 			
 			Interactor chosen = null;
 			// Each soliciting interactor is offered to the arbiter against the current pick, so
@@ -363,7 +374,7 @@ namespace lornevia.imaging.viewer
 			Viewer viewer = ((Viewer.Cell) e.getSource()).getViewer();
 			if (viewer == null)
 				return;
-			List ports = ((Portal) viewer).port(Interactor.INTERACTORPORT).pins();
+			List ports = ((Portal) viewer).port(Viewer.INTERACTOR).pins();
 			
 			Interactor chosen = null;
 			System.String chosenCursor = null;
@@ -452,7 +463,7 @@ namespace lornevia.imaging.viewer
 		{
 			// ACTION_END releases a sticky handler only when the ending cell matches the cell
 			// where it was captured, or when either cell is unknown.
-			if (e.getType() == Interactor.ACTION_END)
+			if (e.getType() == ActionEvent.CANCEL)
 			{
 				Viewer.Cell cell = e.cell();
 				
@@ -514,11 +525,11 @@ namespace lornevia.imaging.viewer
 		{
 			if (mouseInteractor != null)
 			{
-				if (e.getType() == MouseEvent.MOUSE_PRESSED || e.getType() == MouseEvent.MOUSE_DOUBLECLICKED)
+				if (e.getType() == MouseEvent.MOUSE_PRESSED || e.getType() == MouseEvent.MOUSE_DOUBLE_CLICK)
 				{
 					// A double click arrives as an extra event in a press sequence and is not
 					// matched by its own release, so it does not raise the count.
-					if (e.getType() != MouseEvent.MOUSE_DOUBLECLICKED)
+					if (e.getType() != MouseEvent.MOUSE_DOUBLE_CLICK)
 					{
 						mousePressCount++;
 					}
@@ -555,8 +566,8 @@ namespace lornevia.imaging.viewer
 			{
 				// Presses and clicks skip cursor resolution here, because the cursor is set below
 				// from whichever handler becomes sticky.
-				Interactor actor = handleEvent(e, !(e.getType() == MouseEvent.MOUSE_PRESSED || e.getType() == MouseEvent.MOUSE_CLICKED));
-				if (e.getType() == MouseEvent.MOUSE_PRESSED || e.getType() == MouseEvent.MOUSE_CLICKED)
+				Interactor actor = handleEvent(e, !(e.getType() == MouseEvent.MOUSE_PRESSED || e.getType() == MouseEvent.MOUSE_DOUBLE_CLICK));
+				if (e.getType() == MouseEvent.MOUSE_PRESSED || e.getType() == MouseEvent.MOUSE_DOUBLE_CLICK)
 				{
 					// if event not consumed exclusively then set sticky to grab subsequent events, eg, drags
 					// and ups, or mouse-downs+ups as in multi-click.

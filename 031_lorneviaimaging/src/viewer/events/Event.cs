@@ -2,7 +2,7 @@ using System;
 
 using java.util;
 
-using Viewer;
+using Cell = lornevia.imaging.viewer.Viewer.Cell;
 
 namespace lornevia.imaging.viewer.events
 {
@@ -14,6 +14,12 @@ namespace lornevia.imaging.viewer.events
     {
 		///Event class definitions (to avoid Strings)
 		//non-printable control charachters
+		/// <summary>
+		/// Action type of the event that tells the interactor manager an interactor is gone; the
+		/// native event is that interactor. It follows the ActionEvent types.
+		/// </summary>
+		public const int KILLED = 7;
+		
 		public const char BS = (char)0x8;
 		/// <summary>
 		/// Control characters are given as raw code points so key handling can compare against a

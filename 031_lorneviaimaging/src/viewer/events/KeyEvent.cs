@@ -1,7 +1,7 @@
 using System;
 
 using java.lang;
-using Viewer;
+using Cell = lornevia.imaging.viewer.Viewer.Cell;
 
 namespace lornevia.imaging.viewer.events
 {
