@@ -431,7 +431,7 @@ namespace lornevia.imaging.viewer {
         /// <summary>
         /// True if the platform is Windows CE
         /// </summary>
-        private static readonly bool IsWinCE;
+        private static readonly bool IsWinCE = Environment.OSVersion.Platform == PlatformID.WinCE;
         /// <summary>
         /// True if the platform is PPC
         /// </summary>
@@ -451,7 +451,7 @@ namespace lornevia.imaging.viewer {
         /// unicode operations.
         /// (Never exposed outside of this class)
         /// </summary>
-        private static readonly bool IsDBLocale;
+        private static readonly bool IsDBLocale = !System.Text.Encoding.Default.IsSingleByte;
         /// <summary>
         /// True if the current platform supports Unicode
         /// (Never exposed outside of this class)
@@ -461,12 +461,12 @@ namespace lornevia.imaging.viewer {
         /// <summary>
         /// Windows majorVersion number
         /// </summary>
-        private static readonly int WIN32_MAJOR;
+        private static readonly int WIN32_MAJOR = Environment.OSVersion.Version.Major;
 
         /// <summary>
         /// Windows minorVersion number
         /// </summary>
-        private static readonly int WIN32_MINOR;
+        private static readonly int WIN32_MINOR = Environment.OSVersion.Version.Minor;
 
 		// Windows constants
 
@@ -1195,6 +1195,15 @@ namespace lornevia.imaging.viewer {
                 return sd;
             }
 
+            /// <summary>
+            /// The high 16 bits of lParam, read as a signed short like getLParamX.
+            /// </summary>
+            private short getLParamY(System.Windows.Forms.Message m) {
+                long ld = m.LParam.ToInt64();
+                short sd = ((short)(ld >> 16));
+                return sd;
+            }
+
 
             /// <summary>
             /// For mouse messages the low word of wParam carries the MK_ button and key flags.
@@ -1841,7 +1850,7 @@ namespace lornevia.imaging.viewer {
                                         getLParamY(m),
                                         getModifiers(m) & ~MBUTTON_MASK,
                                         this, _m);
-                            fireHighlightMouseEvent(BaseMouseProvider.MOUSE_DOUBLE_PRESSED, 
+                            fireHighlightMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_DOUBLE_CLICK, 
                                         BUTTON2, 
                                         getLParamX(m), 
                                         getLParamY(m),
@@ -1880,7 +1889,7 @@ namespace lornevia.imaging.viewer {
                                         getLParamY(m),
                                         getModifiers(m) & ~RBUTTON_MASK,
                                         this, _m);
-                            fireHighlightMouseEvent(BaseMouseProvider.MOUSE_DOUBLE_PRESSED, 
+                            fireHighlightMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_DOUBLE_CLICK, 
                                         BUTTON3, 
                                         getLParamX(m), 
                                         getLParamY(m),
@@ -1916,7 +1925,7 @@ namespace lornevia.imaging.viewer {
                                         getLParamY(m),
                                         getModifiers(m) & ~MK_LBUTTON,
                                         this, _m);
-                            fireHighlightMouseEvent(BaseMouseProvider.MOUSE_DOUBLE_PRESSED, 
+                            fireHighlightMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_DOUBLE_CLICK, 
                                         BUTTON1, 
                                         getLParamX(m), 
                                         getLParamY(m),
@@ -1965,7 +1974,7 @@ namespace lornevia.imaging.viewer {
 
                     // hover event over a window
                     case WM_MOUSEHOVER:
-                        fireHighlightMouseEvent(BaseMouseProvider.MOUSE_HOVERED, 
+                        fireHighlightMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_HOVERED, 
                                 NOBUTTON, 
                                 getLParamX(m), 
                                 getLParamY(m),
@@ -1980,19 +1989,19 @@ namespace lornevia.imaging.viewer {
 
             protected override void OnDragDrop(DragEventArgs e) {
                 base.OnDragDrop(e);
-                fireHighlightMouseEvent(BaseMouseProvider.MOUSE_DROPPED, 0, 
+                fireHighlightMouseEvent(lornevia.imaging.viewer.events.MouseEvent.DRAG_DROP, 0, 
 							e.X, e.Y,
 							nativeModifierToModifier(e), this, e);
             }
 
             protected override void OnMouseEnter(System.EventArgs e) {
                 base.OnMouseEnter(e);
-                fireHighlightMouseEvent(BaseMouseProvider.MOUSE_ENTERED, 0, -1, -1, 0, this, e);
+                fireHighlightMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_ENTERED, 0, -1, -1, 0, this, e);
             }
 
             protected override void OnMouseLeave(System.EventArgs e) {
                 base.OnMouseLeave(e);
-                fireHighlightMouseEvent(BaseMouseProvider.MOUSE_EXITED, 0, -1, -1, 0, this, e);
+                fireHighlightMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_EXITED, 0, -1, -1, 0, this, e);
             }
 
             protected override void OnMove(System.EventArgs e) {
@@ -2100,7 +2109,7 @@ namespace lornevia.imaging.viewer {
                 protected override void OnDragDrop(DragEventArgs e) {
                     base.OnDragDrop(e);
 
-			        pane.fireMouseEvent(BaseMouseProvider.MOUSE_DROPPED, 0, 
+			        pane.fireMouseEvent(lornevia.imaging.viewer.events.MouseEvent.DRAG_DROP, 0, 
 							e.X, e.Y,
 							pane.nativeModifierToModifier(e), pane, e);
                 }
@@ -2111,14 +2120,14 @@ namespace lornevia.imaging.viewer {
                     // redraw, so the decorator sees the new hover state.
                     pane.mouseInside = true;
                     pane.decorator().decorate();
-                    pane.fireMouseEvent(BaseMouseProvider.MOUSE_ENTERED, 0, -1, -1, 0, pane, e);
+                    pane.fireMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_ENTERED, 0, -1, -1, 0, pane, e);
                 }
 
                 protected override void OnMouseLeave(System.EventArgs e) {
                     base.OnMouseLeave(e);
                     pane.mouseInside = false;
                     pane.decorator().decorate();
-                    pane.fireMouseEvent(BaseMouseProvider.MOUSE_EXITED, 0, -1, -1, 0, pane, e);
+                    pane.fireMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_EXITED, 0, -1, -1, 0, pane, e);
                 }
             }      
         }
