@@ -1,9 +1,8 @@
 namespace lornevia.imaging.volume
 {
 
-using lornevia.toolkit.graphics;
 using lornevia.toolkit.imaging;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.toolkit.utility;
 using lornevia.data.model;
 using lornevia.core;
@@ -40,7 +39,7 @@ public class MeasurableBinaryClipping : MeasurableAspect
 
     [JavaFlags(0)]
     public MeasurableBinaryClipping(DataSet host, MeasurableVolumeContext factory)
-    : base(host, (ContextAspectFactory)factory)
+    : base(host, factory)
     {
         bv = null;
         disposed = false;

@@ -121,17 +121,6 @@ namespace java.awt
             this.height = height;
         }
 
-        public virtual void translate(int dx, int dy)
-        {
-            this.x += dx;
-            this.y += dy;
-        }
-
-        public virtual bool isEmpty()
-        {
-            return width <= 0 || height <= 0;
-        }
-
         public virtual bool contains(Point p)
         {
             return contains(p.x, p.y);
@@ -157,145 +146,6 @@ namespace java.awt
             return (w < x || w > X) && (h < y || h > Y);
         }
 
-        public virtual bool contains(Rectangle r)
-        {
-            return contains(r.x, r.y, r.width, r.height);
-        }
-
-        public virtual bool contains(int X, int Y, int W, int H)
-        {
-            int w = width;
-            int h = height;
-            if ((w | h | W | H) < 0)
-            {
-                return false;
-            }
-            if (X < x || Y < y)
-            {
-                return false;
-            }
-            w += x;
-            W += X;
-            if (W <= X)
-            {
-                if (w >= x || W > w)
-                {
-                    return false;
-                }
-            }
-            else if (w >= x && W > w)
-            {
-                return false;
-            }
-            h += y;
-            H += Y;
-            if (H <= Y)
-            {
-                if (h >= y || H > h)
-                {
-                    return false;
-                }
-            }
-            else if (h >= y && H > h)
-            {
-                return false;
-            }
-            return true;
-        }
-
-        public virtual bool intersects(Rectangle r)
-        {
-            int tw = width;
-            int th = height;
-            int rw = r.width;
-            int rh = r.height;
-            if (rw <= 0 || rh <= 0 || tw <= 0 || th <= 0)
-            {
-                return false;
-            }
-            int tx = x;
-            int ty = y;
-            int rx = r.x;
-            int ry = r.y;
-            rw += rx;
-            rh += ry;
-            tw += tx;
-            th += ty;
-            return (rw < rx || rw > tx) && (rh < ry || rh > ty) && (tw < tx || tw > rx) && (th < ty || th > ry);
-        }
-
-        /// <summary>The common part of both; empty (negative width or height) when they don't meet.</summary>
-        public virtual Rectangle intersection(Rectangle r)
-        {
-            int tx1 = x;
-            int ty1 = y;
-            long tx2 = (long)tx1 + width;
-            long ty2 = (long)ty1 + height;
-            long rx2 = (long)r.x + r.width;
-            long ry2 = (long)r.y + r.height;
-            if (tx1 < r.x)
-            {
-                tx1 = r.x;
-            }
-            if (ty1 < r.y)
-            {
-                ty1 = r.y;
-            }
-            if (tx2 > rx2)
-            {
-                tx2 = rx2;
-            }
-            if (ty2 > ry2)
-            {
-                ty2 = ry2;
-            }
-            tx2 -= tx1;
-            ty2 -= ty1;
-            return new Rectangle(tx1, ty1, (int)System.Math.Max(tx2, int.MinValue), (int)System.Math.Max(ty2, int.MinValue));
-        }
-
-        /// <summary>The smallest rectangle holding both; an empty one (negative size) counts for nothing.</summary>
-        public virtual Rectangle union(Rectangle r)
-        {
-            if ((width | height) < 0)
-            {
-                return new Rectangle(r);
-            }
-            if ((r.width | r.height) < 0)
-            {
-                return new Rectangle(this);
-            }
-            int tx1 = System.Math.Min(x, r.x);
-            int ty1 = System.Math.Min(y, r.y);
-            long tx2 = System.Math.Max((long)x + width, (long)r.x + r.width) - tx1;
-            long ty2 = System.Math.Max((long)y + height, (long)r.y + r.height) - ty1;
-            return new Rectangle(tx1, ty1, (int)System.Math.Min(tx2, int.MaxValue), (int)System.Math.Min(ty2, int.MaxValue));
-        }
-
-        public virtual void add(Point p)
-        {
-            add(p.x, p.y);
-        }
-
-        public virtual void add(int newx, int newy)
-        {
-            int x1 = System.Math.Min(x, newx);
-            int x2 = System.Math.Max(x + width, newx);
-            int y1 = System.Math.Min(y, newy);
-            int y2 = System.Math.Max(y + height, newy);
-            setBounds(x1, y1, x2 - x1, y2 - y1);
-        }
-
-        public virtual void add(Rectangle r)
-        {
-            setBounds(union(r));
-        }
-
-        public virtual void grow(int h, int v)
-        {
-            setBounds(x - h, y - v, width + 2 * h, height + 2 * v);
-        }
-
         public override bool Equals(object obj)
         {
             if (!(obj is Rectangle))
@@ -308,10 +158,10 @@ namespace java.awt
 
         public override int GetHashCode()
         {
-            long bits = java.awt.geom.Point2D.doubleToLongBits(x);
-            bits += java.awt.geom.Point2D.doubleToLongBits(y) * 37;
-            bits += java.awt.geom.Point2D.doubleToLongBits(width) * 43;
-            bits += java.awt.geom.Point2D.doubleToLongBits(height) * 47;
+            long bits = java.lang.Double.doubleToLongBits(x);
+            bits += java.lang.Double.doubleToLongBits(y) * 37;
+            bits += java.lang.Double.doubleToLongBits(width) * 43;
+            bits += java.lang.Double.doubleToLongBits(height) * 47;
             return ((int)bits) ^ ((int)(bits >> 32));
         }
 
