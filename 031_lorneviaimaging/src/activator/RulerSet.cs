@@ -241,29 +241,52 @@ namespace lornevia.imaging.activator
         {
             public class Graphic
             {
+                public const int name = 0x40075000;
             }
 
             public class Text
             {
                 public class Template
                 {
+                    public const int name = 0x40075000;
+                    public const string Name = "#Label.Template";
                 }
 
                 public class Label
                 {
+                    public const int name = 0x40075000;
                 }
             }
 
+            /// <summary>
+            /// A preset names, in its value list, the baseline graphic, the major and minor tick
+            /// graphics, the label text and the unit; its length is in the image's physical unit.
+            /// </summary>
             public class Preset
             {
+                public const string Name = "activator:Preset";
+                public const int name = 0x40075000;
+                public const int value = 0x40075004;
+                public static readonly int length = Activator.Infoset.tag("length");
+                public static readonly int majors = Activator.Infoset.tag("majors");
+                public static readonly int minors = Activator.Infoset.tag("minors");
             }
 
+            /// <summary>
+            /// A unit names the text shown after the length and the factor the length is divided by.
+            /// </summary>
             public class Unit
             {
+                public const string Name = "activator:Unit";
+                public const int name = 0x40075000;
+                public const int value = 0x40075004;
+                public static readonly int factor = Activator.Infoset.tag("factor");
             }
 
             public class Aspects
             {
+                public const int source = 0;
+
                 private Aspects()
                 {
                 }
