@@ -214,7 +214,7 @@ namespace lornevia.imaging
 		/// factory and get this aspect as a parent.</summary>
 		public virtual void  updateChildren()
 		{
-			System.Collections.ArrayList current = new System.Collections.ArrayList();
+			java.util.ArrayList current = new java.util.ArrayList();
 			int[] tags = getCandidateTags();
 			for (int t = 0; t < tags.Length; t++)
 			{
@@ -224,14 +224,14 @@ namespace lornevia.imaging
 				for (int i = 0; i < items.size(); i++)
 				{
 					DataSet item = items.get(i);
-					if (item != null && !current.Contains(item))
-						current.Add(item);
+					if (item != null && !current.contains(item))
+						current.add(item);
 				}
 			}
 			ImagingAspect[] old = getChildren();
 			for (int i = 0; i < old.Length; i++)
 			{
-				if (!current.Contains(old[i].host()))
+				if (!current.contains(old[i].host()))
 					old[i].removeParent(this);
 			}
 			children = current;

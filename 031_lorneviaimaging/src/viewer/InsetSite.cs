@@ -31,7 +31,7 @@ namespace lornevia.imaging.viewer
         
         private readonly StateChangeListener modelSink;
 
-        private static readonly string _alias;
+        private static readonly string _alias = "automatic";
 
         /// <summary>
         /// The cell starts at -1 and the control at null, so relocateInset ignores the inset until
@@ -63,6 +63,39 @@ namespace lornevia.imaging.viewer
         virtual public void refresh()
         {
             onModelChange(getDataSet(), null);
+        }
+
+        /// <summary>
+        /// Follows the inset's data set: its control (the aspect the context keeps for it), the
+        /// cell it sits in, its origin, size and pin. A control or cell that changed is taken out
+        /// of the old pane and put into the new one; the control then gets the visibility and
+        /// bounds the data set gives.
+        /// </summary>
+        virtual public void onModelChange(DataSet ds, StateChangeEvent e)
+        {
+            if (ds == null)
+                return;
+            Object nextControl = ds.aspects(context).get(Viewer.Model.InsetSite.Context.control);
+            int nextCell = ds.getIntAt(Viewer.Model.InsetSite.cell, 0, -1);
+            location = ds.contains(Viewer.Model.InsetSite.origin) ? (double[]) ds.get(Viewer.Model.InsetSite.origin).toArray(new double[0]) : new double[] { 0.0, 0.0 };
+            size = ds.contains(Viewer.Model.InsetSite.size) ? (double[]) ds.get(Viewer.Model.InsetSite.size).toArray(new double[0]) : new double[] { 1.0, 1.0 };
+            pin = ds.getStringAt(Viewer.Model.InsetSite.pin, 0, "");
+            if (nextControl != control || nextCell != cell)
+            {
+                host.relocateInset(this, cell, false);
+                if (nextControl != control)
+                {
+                    control = nextControl;
+                    prepareNewInset();
+                }
+                cell = nextCell;
+                host.relocateInset(this, cell, true);
+            }
+            if (isControlValid(control))
+            {
+                setControlVisible(control, ds.getBooleanAt(Viewer.Model.InsetSite.visible, 0, true));
+                resize(control);
+            }
         }
 
         virtual public Object getControl()

@@ -287,7 +287,7 @@ namespace lornevia.imaging.viewer {
             }
             DataSet[] insetdsa
                          = (DataSet[]) viewerModel.get(
-                                           Viewer.Model.InsetSite.Tag
+                                           Viewer.Model.insetSite
                                        ).toArray();
             if(insetdsa == null) {
                 insets.clear();
@@ -361,7 +361,7 @@ namespace lornevia.imaging.viewer {
                     pane.add(si.getControl());
                 } else {
                     si.getDataSet().setAt(
-                                 Viewer.Model.InsetSite.Cell, 
+                                 Viewer.Model.InsetSite.cell, 
                                      0, cell
                                  );
                 }
