@@ -10,7 +10,6 @@ namespace lornevia.imaging.viewer
 	using Portal = lornevia.core.Portal;
 	using Port = lornevia.core.Port;
 	using Pin = lornevia.core.Pin;
-	using Wire = lornevia.core.Wire;
 	
 	/* To assist in 'joining' two portals. Override some methods to handle wires
 	* different ways.

@@ -233,6 +233,27 @@ namespace lornevia.imaging.viewer
         }
 
         /// <summary>
+        /// A new switcher renders for the sink under the control model; the pins already on the
+        /// data port are connected to it, and the port listener brings the later ones.
+        /// </summary>
+        public virtual void connect(RenderSink sink, Port port, DataSet model)
+        {
+            switcher = new Switcher(sink);
+            switcher.setControlModel(model);
+            dataPort = port;
+            if (port != null)
+            {
+                Iterator pins = port.pins().iterator();
+                while (pins.hasNext())
+                {
+                    switcher.connect((Pin) pins.next());
+                }
+
+                port.addListener(dataPortSink);
+            }
+        }
+
+        /// <summary>
         /// The clone check runs before the copy is made. A type that does not allow cloning
         /// therefore throws CloneNotSupportedException and never returns a shallow copy.
         /// </summary>
@@ -1116,12 +1137,12 @@ namespace lornevia.imaging.viewer
         /// <summary>
         /// This is shared by every renderer. The logger() method returns it unchanged.
         /// </summary>
-        private static readonly Logger log;
+        private static readonly Logger log = Logger.getLogger(java.lang.Class.FromType(typeof(Renderer)));
         [JavaFlags(0)]
         public Portal.Listener dataPortSink;
         [JavaFlags(24)]
         public static readonly DataSet
-            rendererTemplate;
+            rendererTemplate = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(Renderer)), "Renderer.model", "Renderer.graft", "renderer.xml");
 
         /// <summary>
         /// Every public entry point except isCineActive and disconnect checks this field through
