@@ -14,7 +14,6 @@ namespace lornevia.imaging.viewer {
   using lornevia.data.model;
   using Dimension2DImpl = lornevia.imaging.Dimension2DImpl;
   using lornevia.imaging.viewer.events;
-  using lornevia.imaging.viewer.resources;
   using Color = java.awt.Color;
   using Dimension = java.awt.Dimension;
   using Point = java.awt.Point;
@@ -285,14 +284,14 @@ namespace lornevia.imaging.viewer {
     /// <summary>Expression of cell number for the expression service.</summary>
     private int index = -1;
     /// <summary> Static class overrides. </summary>
-    private static readonly Map propertyOverrides;
+    private static readonly Map propertyOverrides = new HashMap();
     #endregion
     /// <summary> The viewer logger </summary>
-    private static readonly Logger log;
+    private static readonly Logger log = Logger.getLogger(java.lang.Class.FromType(typeof(ViewerCore)));
     /// <summary> A size object with no dimension </summary>
-    private static readonly Dimension2D DIM0;
+    private static readonly Dimension2D DIM0 = new Dimension2DImpl.Double(0, 0);
     /// <summary> Millisecond timeout value for asynchronous operations </summary>
-    private static readonly int FAILSAFE;
+    private static readonly int FAILSAFE = Preference.getInt(java.lang.Class.FromType(typeof(ViewerCore)), "..oereserved.viewer.failsafe", 30000);
     #region viewer model tags
     private const int TAG_VIEWER = 1074221056;
     private const int TAG_VIEWER_INDEX = 1074221057;
@@ -337,7 +336,7 @@ namespace lornevia.imaging.viewer {
       String initializer=null;
 
       if(model.getDataSet()!=null){
-        initializer=Preference.getString(model.getDataSet(),"#decorator",(String)(null));
+        initializer=ConfigHelper.getString(model.getDataSet(),Config.textValue,"#decorator",(String)(null));
       }
 
       // The class-level override is read from preferences once per key and then cached for all
@@ -349,6 +348,39 @@ namespace lornevia.imaging.viewer {
       String value=(overrideValue!=(String)(null) && !"".Equals(overrideValue))?(overrideValue):(initializer);
 
       return value;
+    }
+    /// <summary> A viewer property: the class-level override when one is set, otherwise the model's value </summary>
+    private String property(String key){
+      String initializer=ConfigHelper.getString(model.getDataSet(),Config.textValue,key,(String)(null));
+
+      if(!propertyOverrides.containsKey(key)){cacheOverride(key);}
+      String overrideValue=(String)propertyOverrides.get(key);
+
+      return (overrideValue!=(String)(null) && !"".Equals(overrideValue))?(overrideValue):(initializer);
+    }
+    /// <summary> Applies the viewer properties of the model: the border colours and thickness,
+    /// the focus highlight and the configured pixel spacing </summary>
+    private void consultProperties(){
+      if(model.getDataSet()==null){
+        return;
+      }
+
+      String value;
+      if((value=property("#defaultColor"))!=(String)(null)){winman.setDefaultColor(parseColor(value,Color.BLACK));}
+      if((value=property("#selectColor"))!=(String)(null)){winman.setSelectColor(parseColor(value,Color.BLACK));}
+      if((value=property("#focusColor"))!=(String)(null)){winman.setFocusColor(parseColor(value,Color.BLACK));}
+      if((value=property("#borderThickness"))!=(String)(null)){winman.setBorderThickness(java.lang.Integer.parseInt(value.Trim()));}
+      if((value=property("#autoFocusHighlight"))!=(String)(null)){winman.setAutoFocusHighlight("true".Equals(value.Trim().ToLower()) || "y".Equals(value.Trim().ToLower()));}
+      if((value=property("#autoFocusHighlightFraction"))!=(String)(null)){winman.setAutoFocusHighlightFraction(java.lang.Double.parseDouble(value.Trim()));}
+      // Each property item is handed to the core and, for the pixel spacing, applied here.
+      DataSet[] items=model.getDataSet().contains(TAG_PROPERTY_ITEM)?(DataSet[])model.getDataSet().get(TAG_PROPERTY_ITEM).toArray():new DataSet[0];
+      for(int i=0;i<items.Length;i++){
+        if(items[i]==(DataSet)(null)){continue;}
+        String name=items[i].getStringAt(TAG_VIEWER,0,"");
+        updateProperty(name,items[i]);
+        if("#pixelSpacing".Equals(name)){applyPixelSpacing(items[i]);}
+      }
+      updater.charge();
     }
     #endregion properties
     #endregion core implementation }
@@ -730,7 +762,7 @@ namespace lornevia.imaging.viewer {
     /// <param name="prop">render via the access environment in viewer/cell  environment</param>
     private void applyPixelSpacing(DataSet prop) {
       #region implementation
-      double [] spacing=(double [])ConfigHelper.getProperty(prop,"#pixelSpacingValue");
+      double [] spacing=(double [])ConfigHelper.getProperty(prop,Config._doubles,"#pixelSpacingValue");
 
       if(spacing==(double [])(null)){
         return;
@@ -743,7 +775,7 @@ namespace lornevia.imaging.viewer {
       Point2D point2D=new Point2D.Double(spacing[0],spacing[1]);
       winman.setCustomPixelSpacing(point2D);
 
-      bool update=ConfigHelper.getInt(prop,"#pixelSpacingUpdate",1)!=0;
+      bool update=ConfigHelper.getInt(prop,Config._int,"#pixelSpacingUpdate",1)!=0;
 
       if(update){
         updater.charge();
@@ -2281,7 +2313,7 @@ namespace lornevia.imaging.viewer {
           Iterator iterator=viewer.activations(true);
 
           while(iterator.hasNext()){
-            bind(inset,true,(Viewer.Activation)iterator.next());
+            this.bind(inset,true,(Viewer.Activation)iterator.next());
           }
         }else{
           insets.remove(inset);
@@ -2291,7 +2323,7 @@ namespace lornevia.imaging.viewer {
             // A copy is iterated because bind removes entries from the live list.
             List snapshot = bound; Viewer.Activation [] activationarray=(Viewer.Activation[])snapshot.toArray(new Viewer.Activation [0]);
             for(int k=0;k<activationarray.Length;++k){
-              bind(inset,false,activationarray[k]);
+              this.bind(inset,false,activationarray[k]);
             }
           }
 
