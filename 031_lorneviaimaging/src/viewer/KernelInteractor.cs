@@ -10,7 +10,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 {
 	private readonly lornevia.data.model.DataDomainSentry model;
 	public const  System.String KERNEL_CONTEXT = "lornevia.imaging.reserved.kernel.context";
-	private static lornevia.data.model.Context _context;
+	private static lornevia.data.model.Context _context = new KernelInteractor.KernelContext();
     private readonly lornevia.data.model.Context context;
 	[com.ms.vjsharp.cor.JavaFlags(4)]
     public Viewer m_viewer;
@@ -33,10 +33,10 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 	
 	/// <summary> Workspace for matched event checking on model</summary>
 
-	private static KernelInteractor.EventArgsDict s_dictionary;
+	private static KernelInteractor.EventArgsDict s_dictionary = new KernelInteractor.EventArgsDict();
 	
 	/// <summary> The cache of the default interactor model definition</summary>
-	private static readonly lornevia.data.model.DataSet _template;
+	private static readonly lornevia.data.model.DataSet _template = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(KernelInteractor)), "Interactor.model", "Interactor.graft", "interactor.xml");
     private bool requireExclusive = false; // By default, not to exclusively consume the event(s)
 
     /// <summary> Flags on how to jump in the infoset</summary>
@@ -1984,7 +1984,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         [com.ms.vjsharp.cor.JavaFlags(57)]
         public sealed class InteractorModel
         {
-            public static readonly System.String Name;
+            public static readonly System.String Name = "interactor:Model";
             public const int currentMode = 1074221990;
             public const int enabled = 1074221993;
             public const int mode = 1074221986;
@@ -2013,7 +2013,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         [com.ms.vjsharp.cor.JavaFlags(57)]
         public sealed class Mode
         {
-            public static readonly System.String Name;
+            public static readonly System.String Name = "interactor:Mode";
             public const int name = 1074221056;
             public const int label = 1074221987;
             public const int priority = 1074221989;
@@ -2023,7 +2023,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             public const int step = 1074221996;
             public const int stepExpression = 1074221997;
             public const int nextStep = 1074221998;
-            public static readonly int wheelStep;
+            public static readonly int wheelStep = KernelInteractor.Infoset.tag("wheelStep");
             public Mode()
             {
             }
@@ -2051,7 +2051,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         [com.ms.vjsharp.cor.JavaFlags(57)]
         public sealed class Phase
         {
-            public static readonly System.String Name;
+            public static readonly System.String Name = "interactor:Phase";
             public const int name = 1074221056;
             public const int @event = 1074221992;
             public const int consumed = 1074221995;
@@ -2080,7 +2080,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         [com.ms.vjsharp.cor.JavaFlags(57)]
         public sealed class Step
         {
-            public static readonly System.String Name;
+            public static readonly System.String Name = "interactor:Step";
             public const int name = 1074221056;
             public const int phase = 1074221991;
             public Step()
@@ -2112,7 +2112,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
     {
         public const  System.String prefix = "interactor";
         public const  System.String phaseDataSet = "Phase";
-        public static readonly lornevia.data.model.Infoset instance;
+        public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
         [com.ms.vjsharp.cor.JavaFlags(8)]
         public static java.lang.Class klass()
         {
