@@ -28,7 +28,7 @@ namespace lornevia.imaging.viewer
         public const System.String PROP_COMPLETION = "lornevia.imaging.viewer.CineSynchronizer.ExCompletionList";
         public const System.String PROP_FILLGAPS = "lornevia.imaging.viewer.CineSynchronizer.FillGaps";
         public const System.String PROP_CONTROL_INDEXER = "lornevia.imaging.viewer.CineSynchronizer.ControlIndexer";
-        private static readonly lornevia.util.Logger logger;
+        private static readonly lornevia.util.Logger logger = lornevia.util.Logger.getLogger(Class.FromType(typeof(CineSynchronizer)));
         private StateChangeListener onSlaveChanged;
 		private bool slaveChangesInterrupted = false;
 		private StateChangeListener onSlaveCineChanged;
@@ -51,7 +51,7 @@ namespace lornevia.imaging.viewer
 			public const System.String PORT_SLAVE = "#SlavePort";
 			public const int gap = 1074221600;
 			public const int scrollPin = 1074221601;
-			public static readonly DataSet synchTemplate;
+			public static readonly DataSet synchTemplate = lornevia.util.LocaleResourceManager.getTemplate(Class.FromType(typeof(CineSynchronizer)), "CineSynchronizer.model", "CineSynchronizer.graft", "cinesynchronizer.xml");
 			
 			public class GapPolicy
 			{
@@ -112,7 +112,7 @@ namespace lornevia.imaging.viewer
 			return ty;
 		}
 		
-		private static readonly Port.Definition[] DEFN;
+		private static readonly Port.Definition[] DEFN = new Port.Definition[] { new Port.Definition(Model.DATA, true, 1, new Class[] { Class.FromType(typeof(DataSet)) }), new Port.Definition(Model.PORT_SLAVE, false, Port.Definition.Unlimited, new Class[] { Class.FromType(typeof(Actor)) }) };
 		
 		public interface Slave
 		{
