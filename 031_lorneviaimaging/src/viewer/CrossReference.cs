@@ -43,7 +43,7 @@ namespace lornevia.imaging.viewer
 
 		// ---------------- Static -----------------------------------
 
-		public static readonly Port.Definition[] CONFORMANCE;
+		public static readonly Port.Definition[] CONFORMANCE = new Port.Definition[] { new Port.Definition(INPUT, false, Port.Definition.Unlimited, Port.Definition.Anything) };
 
 
 
@@ -353,7 +353,7 @@ namespace lornevia.imaging.viewer
 
 		public sealed class Model
 		{
-			public static readonly System.String Name;
+			public static readonly System.String Name = "crossReference:CrossReference";
 
 
 			////////// Infoset ////////// 
@@ -365,7 +365,7 @@ namespace lornevia.imaging.viewer
 			public const int map		= 1074221872;
 
 			////////// Templates ////////// 
-			private static readonly DataSet templateCache;
+			private static readonly DataSet templateCache = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(CrossReference)), "CrossReference.model", "CrossReference.graft", "crossreference.xml");
 
 
 			public static DataSet template()
@@ -377,7 +377,7 @@ namespace lornevia.imaging.viewer
 
 			public sealed class Activation
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = Config.Activation;
 
 				////////// Infoset ////////// 
 
@@ -392,7 +392,7 @@ namespace lornevia.imaging.viewer
 				public const int frozen	= 1074221842;
 
 				public const int crossHairGap	= 1074221843;
-				public static readonly int crossHairMarkSize;
+				public static readonly int crossHairMarkSize = CrossReference.Infoset.tag("crossHairMarkSize");
 
 
 				public Activation()
@@ -402,10 +402,10 @@ namespace lornevia.imaging.viewer
 
 				public class IntersectionType
 				{
-					public static String LINE;
-					public static String THICKNESS;
-					public static String SURFACE;
-					public static String CROSSHAIR;
+					public static String LINE = "LINE";
+					public static String THICKNESS = "THICKNESS";
+					public static String SURFACE = "SURFACE";
+					public static String CROSSHAIR = "CROSSHAIR";
 
 
 					public IntersectionType()
@@ -416,7 +416,7 @@ namespace lornevia.imaging.viewer
 
 				public sealed class XReference
 				{
-					public static readonly System.String Name;
+					public static readonly System.String Name = "crossReference:XReference";
 
 
 					public XReference()
@@ -440,8 +440,8 @@ namespace lornevia.imaging.viewer
 
 			public sealed class Template
 			{
-				public static readonly System.String Name;
-				public static System.Int32 name;
+				public static readonly System.String Name = "crossReference:Template";
+				public static System.Int32 name = 1074221056;
 
 
 				public Template()
@@ -452,7 +452,7 @@ namespace lornevia.imaging.viewer
 			////////// Mapping //////////
 			public sealed class Map
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = "crossReference:Map";
 
 				////////// Infoset ////////// 
 
@@ -478,7 +478,7 @@ namespace lornevia.imaging.viewer
 
 			/** The cross reference infoset.
 			*/
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 
 			/** Obtain the standard namespace prefix for the Crossref -
@@ -1431,7 +1431,7 @@ namespace lornevia.imaging.viewer
 								continue;
 
 								if (originalSop.Equals(
-								new lornevia.data.SopReference(picture)) == false)
+								new lornevia.data.SopReference((DataNode) picture)) == false)
 								continue;
 
 								points = point.toArray();
