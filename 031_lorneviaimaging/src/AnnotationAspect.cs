@@ -650,12 +650,12 @@ namespace lornevia.imaging
 		private StateChangeListener attributeListener;
 
 		[JavaFlags(24)]
-		public static readonly float[] emptyFloatArray;
+		public static readonly float[] emptyFloatArray = new float[0];
 
 		[JavaFlags(24)]
-		public static readonly Coordinate[] emptyCoordinates;
+		public static readonly Coordinate[] emptyCoordinates = new Coordinate[0];
 
-		private static Map preferences;
+		private static Map preferences = new HashMap();
 
 		#endregion
 	}

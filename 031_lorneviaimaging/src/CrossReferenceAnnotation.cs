@@ -44,8 +44,8 @@ namespace lornevia.imaging {
         //remark: 2621457  corresponds to Number of columns: 0028,0011
         private const int ImageColumns = 2621457;
 
-        private static readonly int Renderer3D_RenderContext_Image_cutSurface;
-        private static readonly int Renderer3D_Render_render3D;
+        private static readonly int Renderer3D_RenderContext_Image_cutSurface = lornevia.imaging.volume.Renderer3D.RenderContext.Image.cutSurface;
+        private static readonly int Renderer3D_Render_render3D = lornevia.imaging.volume.Renderer3D.Render.render3D;
 
         private CrossReference xref;
 

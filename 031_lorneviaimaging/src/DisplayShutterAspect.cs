@@ -16,7 +16,7 @@ namespace lornevia.imaging
         /// </summary>
         private bool pending;
         private readonly java.lang.Runnable evaluator;
-        private static readonly lornevia.toolkit.Association.Factory ID_GENERATOR;
+        private static readonly lornevia.toolkit.Association.Factory ID_GENERATOR = new IdFactory();
 
         public DisplayShutterAspect(lornevia.data.model.DataSet host, lornevia.core.ContextAspectFactory factory)
             : base(host, factory)
@@ -481,7 +481,7 @@ namespace lornevia.imaging
         /// </summary>
         private class IntegerSet
         {
-            private static readonly int[] EMPTY;
+            private static readonly int[] EMPTY = new int[0];
             private int[] _array;
 
             public virtual int[] array()

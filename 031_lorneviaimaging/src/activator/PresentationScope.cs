@@ -46,7 +46,7 @@ namespace lornevia.imaging.activator
             /// <summary> A value attribute telling whether the listed attributes are to be cleared.
             /// The value is either 'Y' (for "yes") or 'N' (for "no"). The default is 'Y'.
             /// </summary>
-            public static readonly int clear;
+            public static readonly int clear = Activator.Infoset.tag("clear");
 
             /// <summary> Returns an instance of a <tt>DataSet</tt> which defines a template model
             /// for the <tt>PresentationScope</tt> mechanism.
@@ -69,11 +69,11 @@ namespace lornevia.imaging.activator
         public sealed class Policy : lornevia.util.IntEnum
         {
             [System.Obsolete()]
-            public static readonly lornevia.imaging.activator.PresentationScope.Policy Adaptive;
+            public static readonly lornevia.imaging.activator.PresentationScope.Policy Adaptive = new Policy("Adaptive", 0);
             [System.Obsolete()]
-            public static readonly lornevia.imaging.activator.PresentationScope.Policy Adhesive;
+            public static readonly lornevia.imaging.activator.PresentationScope.Policy Adhesive = new Policy("Adhesive", 1);
             [System.Obsolete()]
-            public static readonly lornevia.imaging.activator.PresentationScope.Policy Aggressive;
+            public static readonly lornevia.imaging.activator.PresentationScope.Policy Aggressive = new Policy("Aggressive", 2);
             private Policy(string name, int value) : base(name, value)
             {
             }

@@ -20,7 +20,7 @@ namespace lornevia.imaging.viewer
     [JavaInterfaces("2;lornevia/imaging/viewer/Viewer;lornevia/imaging/viewer/CineSynchronizer+Slave;")]
     public class FormsViewer : System.Windows.Forms.UserControl, Viewer, CineSynchronizer.Slave
     {
-        public static readonly Port.Definition[] CONFORMANCE;
+        public static readonly Port.Definition[] CONFORMANCE = ViewerCore.CONFORMANCE;
 
         [JavaFlags(20)]
         public readonly Windowing winman;

@@ -12,7 +12,7 @@ namespace lornevia.imaging.viewer {
     
         private java.awt.Dimension size = new java.awt.Dimension(256, 256);
         
-        private static readonly lornevia.data.model.DataSet extemplate;
+        private static readonly lornevia.data.model.DataSet extemplate = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(VirtualViewer)), "VirtualViewer.model", "VirtualViewer.graft", "virtualviewer.xml");
         
         private object nativeEvent = new Object();
     

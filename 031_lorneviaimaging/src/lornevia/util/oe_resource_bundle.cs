@@ -28,7 +28,7 @@ namespace lornevia.util
 		private static java.util.Hashtable resourceMap;
 		private static java.util.Hashtable pixMap;
 		private static java.util.Hashtable cursorMap;
-		private static String cultureClassName;
+		private static String cultureClassName = typeof(CultureInfo).ToString();
 		private EventMulticaster localeEvent = null;
 		private const String EmptyString = "";
 		private EventMulticaster registeredEvent = null;

@@ -12,7 +12,7 @@ namespace lornevia.imaging.viewer.events
     public class EventCache
     {
 		///static variables
-		private static java.util.ArrayList mouseEventList;
+		private static java.util.ArrayList mouseEventList = new java.util.ArrayList();
 		/// <summary>
 		/// The pooled objects at indexes below the Used count are handed out and those at or above
 		/// it are free. Each getNew call takes the entry at that index, and a release swaps the
@@ -20,13 +20,13 @@ namespace lornevia.imaging.viewer.events
 		/// </summary>
 		private static System.Int32 mouseEventUsed;
 		
-		private static java.util.ArrayList keyEventList;
+		private static java.util.ArrayList keyEventList = new java.util.ArrayList();
 		private static System.Int32 keyEventUsed;
 		
-		private static java.util.ArrayList actionEventList;
+		private static java.util.ArrayList actionEventList = new java.util.ArrayList();
 		private static System.Int32 actionEventUsed;
 		
-		private static java.util.ArrayList borderEventList;
+		private static java.util.ArrayList borderEventList = new java.util.ArrayList();
 		private static System.Int32 borderEventUsed;
 		
 		//methods that help monitor the cache
