@@ -124,7 +124,7 @@ namespace lornevia.imaging.hardcopy
         /// <summary>
         /// Logger for debugging
         /// </summary>
-        private static readonly Logger logger;
+        private static readonly Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(HardcopyPrintJobModel)));
 
         /// <summary>
         /// A reference to a .ImagingContext object.
@@ -139,7 +139,7 @@ namespace lornevia.imaging.hardcopy
         /// <summary>
         /// A static array of LocaleResourceManager, using this ensures that we only have one LRM in the VM
         /// </summary>
-        private static readonly LocaleResourceManager[] lrm;
+        private static readonly LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 
         /// <summary>
         /// Base name of the resource file for this package.
@@ -149,7 +149,7 @@ namespace lornevia.imaging.hardcopy
         /// <summary>
         /// The Hardcopy template DataSet.
         /// </summary>
-        private static readonly DataSet _template;
+        private static readonly DataSet _template = newTemplate();
 
         /// <summary>
         /// internal method used to retrieve the LocaleResourceManager instance.
