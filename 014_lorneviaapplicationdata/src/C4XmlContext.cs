@@ -254,7 +254,7 @@ namespace lornevia.application.data
 					ObjectImpl.getClass(enclosing_instance);
 			}
 
-			public override System.Object MemberwiseClone()
+			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
 				return base.MemberwiseClone();

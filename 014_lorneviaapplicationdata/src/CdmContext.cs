@@ -404,7 +404,7 @@ namespace lornevia.application.data
 				return base.translateValue(name, tag, value);
 			}
 
-			public override System.Object MemberwiseClone()
+			public virtual System.Object MemberwiseClone()
 			{
 				object t = ObjectImpl.clone(this);
 				return base.MemberwiseClone();

@@ -21,7 +21,7 @@ namespace lornevia.application.data
         public const string PRIMARY = "_-DataContextPrimary-_" ;
 
         // define Logger property variable to save on overhead
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
 
         private Map models ;
         private Map data ;
@@ -978,6 +978,27 @@ namespace lornevia.application.data
                 : base(context, name, p10s)
             {
             }
+
+            /// <summary>
+            /// The files are read into the new cluster on first use.
+            /// </summary>
+            protected override void initializeCluster()
+            {
+                if (cluster == null)
+                {
+                    base.initializeCluster();
+                    try
+                    {
+                        context().newNavigator(cluster, (string[])data).readTo(cluster);
+                    }
+                    catch (java.io.IOException ex)
+                    {
+                        throw new AppIOException("Could not load data [" + name + "].", ex);
+                    }
+                }
+                else
+                    base.initializeCluster();
+            }
         }
         
         private class DataCdm : Data
@@ -985,6 +1006,24 @@ namespace lornevia.application.data
             public DataCdm(DataContext context, string name, string cdm)
                 : base(context, name, cdm)
             {
+            }
+
+            protected override void initializeCluster()
+            {
+                if (cluster == null)
+                {
+                    base.initializeCluster();
+                    try
+                    {
+                        CdmContext.getInstance().load(cluster, (string)data);
+                    }
+                    catch (java.io.IOException ex)
+                    {
+                        throw new AppIOException("Could not load data [" + name + "].", ex);
+                    }
+                }
+                else
+                    base.initializeCluster();
             }
 
             /// <summary>
@@ -1002,6 +1041,24 @@ namespace lornevia.application.data
             public DataC4Xml(DataContext context, string name, string c4Xml)
                 : base(context, name, c4Xml)
             {
+            }
+
+            protected override void initializeCluster()
+            {
+                if (cluster == null)
+                {
+                    base.initializeCluster();
+                    try
+                    {
+                        C4XmlContext.getInstance().load(cluster, (string)data);
+                    }
+                    catch (java.io.IOException ex)
+                    {
+                        throw new AppIOException("Could not load data [" + name + "].", ex);
+                    }
+                }
+                else
+                    base.initializeCluster();
             }
 
             protected override void initializeC4Xml()
@@ -1049,6 +1106,26 @@ namespace lornevia.application.data
             public DataDataSourceNavigators(DataContext context, string name, DataSourceNavigator[] dsns)
                 : base(context, name, dsns)
             {
+            }
+
+            protected override void initializeCluster()
+            {
+                if (cluster == null)
+                {
+                    base.initializeCluster();
+                    try
+                    {
+                        DataSourceNavigator[] navigators = (DataSourceNavigator[])data;
+                        for (int i = 0 ; i < navigators.Length ; i++)
+                            navigators[i].readTo(cluster);
+                    }
+                    catch (java.io.IOException ex)
+                    {
+                        throw new AppIOException("Could not load data [" + name + "].", ex);
+                    }
+                }
+                else
+                    base.initializeCluster();
             }
         }
     }

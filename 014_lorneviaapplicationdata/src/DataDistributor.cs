@@ -431,8 +431,8 @@ namespace lornevia.application.data
 					DataScope scope = new DataScope();
 					// Each output scope gets an empty viewlet and an empty matcher; updateOutputs
 					// fills the viewlet and sets the criteria.
-					scope.port(DataScope.Ports.DATASOURCE).connect("DataDistributor", new DataViewlet());
-					scope.port(DataScope.Ports.MATCHER).connect("DataDistributor", new DataDistributorMatcher());
+					scope.port(DataScope.SOURCE).connect("DataDistributor", new DataViewlet());
+					scope.port(DataScope.MATCHER).connect("DataDistributor", new DataDistributorMatcher());
 					o.connect(pin, scope);
 				}
 			}
@@ -453,7 +453,7 @@ namespace lornevia.application.data
 				// Assumes createOutputs already connected a scope for this pin; an output
 				// definition with an empty pin name was skipped there, so it has no pin here.
 				DataScope scope = (DataScope) o.pin(pin).wire();
-				DataViewlet viewlet = (DataViewlet) scope.port(DataScope.Ports.DATASOURCE).pin(0).wire();
+				DataViewlet viewlet = (DataViewlet) scope.port(DataScope.SOURCE).pin(0).wire();
 				String[] inputs = (String[]) outputModel.get(Model.Output.inputPin).toArray();
 
 				// Build valid input node list on viewlet.
@@ -513,13 +513,13 @@ namespace lornevia.application.data
 				DataScope candidate = output.updateCandidates(viewlet, outputModel);
 
 				// grouping may have changed.
-				DataDistributorMatcher scopeMatcher = (DataDistributorMatcher) scope.port(DataScope.Ports.MATCHER).pin(0).wire();
+				DataDistributorMatcher scopeMatcher = (DataDistributorMatcher) scope.port(DataScope.MATCHER).pin(0).wire();
 				// The output scope's matcher mirrors the current candidate's criteria; reconfigure
 				// is called only when the criteria actually change, and null criteria make the
 				// matcher reject every node.
 				if (candidate != null)
 				{
-					DataDistributorMatcher candidateMatcher = (DataDistributorMatcher) candidate.port(DataScope.Ports.MATCHER).pin(0).wire();
+					DataDistributorMatcher candidateMatcher = (DataDistributorMatcher) candidate.port(DataScope.MATCHER).pin(0).wire();
 					if (candidateMatcher.getCriteria() != null)
 					{
 						// Compared by attribute values, not by reference, because each candidate
@@ -802,7 +802,7 @@ namespace lornevia.application.data
 				while (it.hasNext())
 				{
 					DataScope candidate1 = (DataScope) it.next();
-					DataSet criteria1 = ((DataDistributorMatcher) candidate1.port(DataScope.Ports.MATCHER).pin(0).wire()).getCriteria();
+					DataSet criteria1 = ((DataDistributorMatcher) candidate1.port(DataScope.MATCHER).pin(0).wire()).getCriteria();
 					if (DataDistributor.criteriaEqual(criteria, criteria1))
 					{
 						return candidate1;
@@ -818,8 +818,8 @@ namespace lornevia.application.data
 			{
 				DataScope candidate = new DataScope();
 				DataDistributorMatcher matcher = new DataDistributorMatcher(criteria);
-				candidate.port(DataScope.Ports.MATCHER).connect("DataDistributor", matcher);
-				candidate.port(DataScope.Ports.DATASOURCE).connect("DataDistributor", source);
+				candidate.port(DataScope.MATCHER).connect("DataDistributor", matcher);
+				candidate.port(DataScope.SOURCE).connect("DataDistributor", source);
 				return candidate;
 			}
 
@@ -828,8 +828,8 @@ namespace lornevia.application.data
 			 */
 			private void destroyCandidate(DataScope candidate)
 			{
-				candidate.port(DataScope.Ports.MATCHER).clear();
-				candidate.port(DataScope.Ports.DATASOURCE).clear();
+				candidate.port(DataScope.MATCHER).clear();
+				candidate.port(DataScope.SOURCE).clear();
 			}
 
 			/**

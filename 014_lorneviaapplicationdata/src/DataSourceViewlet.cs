@@ -363,7 +363,7 @@ namespace lornevia.application.data
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-		public override System.Object MemberwiseClone()
+		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone((System.Object)this);
 			return base.MemberwiseClone();

@@ -100,6 +100,35 @@ namespace lornevia.application.data
         private Portal.Listener outputPortSink;
         private DataSource.ChangeListener dataViewSink;
 
+        /// <summary>
+        /// One model, any number of input views on named pins, and one output viewlet per input
+        /// pin under the same name.
+        /// </summary>
+        public DataViewAligner()
+            : base(new Port.Definition[] {
+                new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+                new Port.Definition(INPUT, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }),
+                new Port.Definition(OUTPUT, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataViewlet)) }) })
+        {
+            this.logger = Log.getLogger(this);
+            this.logger.info("DataViewAligner instantiation started.");
+            this.postmaster = (Postmaster)ContextBroker.bindToObject("#Postmaster");
+            this.posted = false;
+            this.participants = new ArrayList();
+            this.useMaster = false;
+            this.model = new DataDomainSentry(new DataViewAligner.AcceptAllQualifier(this));
+            this.modelSink = new DataViewAligner.ModelStateSink(this);
+            this.modelPortSink = new DataViewAligner.ModelPortSink(this);
+            this.inputPortSink = new DataViewAligner.InputPortSink(this);
+            this.outputPortSink = new DataViewAligner.OutputPortSink(this);
+            this.dataViewSink = new DataViewAligner.DataViewSink(this);
+            this.model.addListener(this.modelSink);
+            this.port(MODEL).addListener(this.modelPortSink);
+            this.port(INPUT).addListener(this.inputPortSink);
+            this.port(OUTPUT).addListener(this.outputPortSink);
+            this.logger.info("DataViewAligner instantiation completed.");
+        }
+
         [JavaInterfaces("1;lornevia/data/model/DataDomainSentry+Qualifier;"), JavaFlags(32), InnerAttribute]
         public class AcceptAllQualifier : DataDomainSentry.Qualifier
         {
@@ -447,7 +476,7 @@ namespace lornevia.application.data
                             // A repeat gets a clone with the same parent and all aspect values
                             // copied over, plus a copied presentation, so each output entry is its
                             // own node.
-                            DataSet dataSet = (DataSet)dataNode.MemberwiseClone();
+                            DataNode dataSet = (DataNode)dataNode.MemberwiseClone();
                             dataSet.setParent(dataNode.getParent());
                             dataViewAligner.context().bind((DataSet)dataNode);
                             int[] array = ((DataSet)dataNode).aspects(dataViewAligner.context()).tags();

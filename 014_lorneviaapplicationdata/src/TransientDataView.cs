@@ -8,18 +8,14 @@ using java.util;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 using lornevia.application.data.utilities;
-using lornevia.context.pacs;
 using lornevia.core;
-using lornevia.core.descriptor;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.data.dicom;
 using lornevia.imaging;
 using lornevia.imaging.activator;
-using lornevia.imaging.protocol.PresentationEngine;
+using Model = lornevia.imaging.protocol.PresentationEngine.Model;
 using lornevia.imaging.viewer;
-using lornevia.terra.supply;
-using lornevia.tool.descriptor;
 using lornevia.util;
 
 namespace lornevia.application.data
@@ -58,7 +54,7 @@ namespace lornevia.application.data
 		/** placeholder for model state change listener */
 		private readonly StateChangeListener modelSink;
 		/** The current logger*/
-		private Logger logger = null;
+		private lornevia.application.core.interfaces.Logger logger = null;
 
 		/** Cluster of viewers that share data through this viewer (the context<br>
 		* for all viewers). This cluster is shared with the contained viewers.*/
@@ -204,7 +200,7 @@ namespace lornevia.application.data
 			Iterator it = viewers.keySet().iterator();
 			while (it.hasNext())
 			{
-				undecorate((imaging.viewer.Viewer)it.next());
+				undecorate((lornevia.imaging.viewer.Viewer)it.next());
 			}
 		}
 
@@ -222,7 +218,7 @@ namespace lornevia.application.data
 			Iterator it = viewers.keySet().iterator();
 			while (it.hasNext())
 			{
-				imaging.viewer.Viewer viewer = (imaging.viewer.Viewer)it.next();
+				lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer)it.next();
 				String name = viewer.getModel().getStringAt(Model.Component.name, 0, "");
 				if (StringImpl.equals(viewerName, name))
 				{
@@ -238,7 +234,7 @@ namespace lornevia.application.data
 		/// <param name="viewer">
 		///	The viewer that added the decorator that should be removed.
 		/// </param>
-		private void  undecorate(imaging.viewer.Viewer viewer)
+		private void  undecorate(lornevia.imaging.viewer.Viewer viewer)
 		{
 			undecorate(viewer, WireType.All);
 		}
@@ -257,7 +253,7 @@ namespace lornevia.application.data
 		///	If the wire type is not currently connected, it will not be connected to
 		///	TransientDataView's data model when <see CREF="TransientDataView.decorate()"/> is called.
 		/// </param>
-		private void  undecorate(imaging.viewer.Viewer viewer, int wireType)
+		private void  undecorate(lornevia.imaging.viewer.Viewer viewer, int wireType)
 		{
 			// This map belongs to the viewer and was created in attached. decorate reads it to
 			// reconnect the wires removed here.
@@ -317,7 +313,7 @@ namespace lornevia.application.data
 			Iterator it = viewers.keySet().iterator();
 			while (it.hasNext())
 			{
-				this.decorate((imaging.viewer.Viewer)it.next());
+				this.decorate((lornevia.imaging.viewer.Viewer)it.next());
 			}
 		}
 		/// <summary>
@@ -334,7 +330,7 @@ namespace lornevia.application.data
 			Iterator it = viewers.keySet().iterator();
 			while (it.hasNext())
 			{
-				imaging.viewer.Viewer viewer = (imaging.viewer.Viewer)it.next();
+				lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer)it.next();
 				String name = viewer.getModel().getStringAt(Model.Component.name, 0, "");
 				if (StringImpl.equals(viewerName, name))
 				{
@@ -346,7 +342,7 @@ namespace lornevia.application.data
 		/// Restores all of the connections that were lost from a single viewer
 		/// due to a call to <see cref="undecorate"/>.
 		/// </summary>
-		private void  decorate(imaging.viewer.Viewer viewer)
+		private void  decorate(lornevia.imaging.viewer.Viewer viewer)
 		{
 			Map decorators = (Map) this.viewers.get(viewer);
 			Iterator it = decorators.keySet().iterator();
@@ -456,7 +452,7 @@ namespace lornevia.application.data
 			// Only actors that are Viewers are tracked. Each gets an empty decorator map, and
 			// attaching the same viewer again replaces its map and loses any saved wires.
 			Portal viewer = pin.port().actor;
-			if (viewer is imaging.viewer.Viewer)
+			if (viewer is lornevia.imaging.viewer.Viewer)
 			{
 				viewers.put(viewer, new java.util.HashMap());
 			}
@@ -470,7 +466,7 @@ namespace lornevia.application.data
 		public virtual void  detached(Pin pin)
 		{
 			Portal viewer = pin.port().actor;
-			if (viewer is imaging.viewer.Viewer)
+			if (viewer is lornevia.imaging.viewer.Viewer)
 			{
 				viewers.remove(viewer);
 			}
