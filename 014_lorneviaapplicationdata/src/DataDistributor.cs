@@ -151,7 +151,7 @@ namespace lornevia.application.data
 			/**
 			 * Output definitions sequence.
 			 */
-			public static readonly int output;
+			public static readonly int output = getTag("output");
 
 			private static int getTag(String name)
 			{
@@ -166,22 +166,22 @@ namespace lornevia.application.data
 				/**
 				 * Attribute name.
 				 */
-				public static readonly String Name;
+				public static readonly String Name = Infoset.prefix + ":Output";
 
 				/**
 				 * Input pin names.
 				 */
-				public static readonly int inputPin;
+				public static readonly int inputPin = getTag("inputPin");
 
 				/**
 				 * Output pin name.
 				 */
-				public static readonly int outputPin;
+				public static readonly int outputPin = getTag("outputPin");
 
 				/**
 				 * Grouping criteria of candidates.
 				 */
-				public static readonly int grouping;
+				public static readonly int grouping = getTag("grouping");
 
 				/**
 				 * Output aspects.
@@ -203,12 +203,12 @@ namespace lornevia.application.data
 				/**
 				 * Attribute name.
 				 */
-				public static readonly String Name;
+				public static readonly String Name = Infoset.prefix + ":Grouping";
 
 				/**
 				 * Grouping criteria item.
 				 */
-				public static readonly int groupingNames;
+				public static readonly int groupingNames = getTag("groupingNames");
 			}
 		}
 
@@ -231,7 +231,7 @@ namespace lornevia.application.data
 			/**
 			 * Infoset.
 			 */
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(DataDistributor)), prefix, infosetFile);
 
 			/**
 			 * Ensures instance is initialized.
@@ -241,7 +241,10 @@ namespace lornevia.application.data
 			}
 		}
 
-		private static Port.Definition[] portDefinitions;
+		private static Port.Definition[] portDefinitions = new Port.Definition[] {
+			new Port.Definition(Ports.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+			new Port.Definition(Ports.INPUT, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSource)) }),
+			new Port.Definition(Ports.OUTPUT, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataScope)) }) };
 
 		/**
 		 * Port listener for model connect/disconnect.

@@ -615,10 +615,10 @@ namespace lornevia.application.data
 		public sealed partial class Model
 		{
 		    private static DataSet templateDataSet;
-		    public static readonly System.String Name;
-		    public static readonly int granularity;
-		    public static readonly int currentWorkItem;
-		    public static readonly int worklist;
+		    public static readonly System.String Name = Worklist.Infoset.prefix + ":Worklist";
+		    public static readonly int granularity = getTag("granularity");
+		    public static readonly int currentWorkItem = getTag("currentWorkItem");
+		    public static readonly int worklist = getTag("worklist");
 
 		    private static int getTag(System.String name)
 		    {
@@ -639,7 +639,7 @@ namespace lornevia.application.data
 		    /**
 		     * The infoset instance.
 		     */
-		    public static readonly lornevia.data.model.Infoset instance;
+		    public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(Worklist)), prefix, infosetFile);
 		    public static void init()
 		    {
 		    }

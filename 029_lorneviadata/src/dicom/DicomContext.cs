@@ -280,7 +280,7 @@ namespace lornevia.data.dicom
          }
       }
       
-      private DicomContext(string name)
+      protected DicomContext(string name)
       {
          this.name = name;
       }
