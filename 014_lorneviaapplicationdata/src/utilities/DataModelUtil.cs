@@ -21,7 +21,7 @@ namespace lornevia.application.data.utilities
 
 		private const int P10IMAGE = 1;
 
-		private static bool useChannelReader;
+		private static bool useChannelReader = lornevia.util.Preference.getBoolean(java.lang.Class.FromType(typeof(DataModelUtil)), "UseChannelReader", false);
 
 		public DataModelUtil()
 		{
