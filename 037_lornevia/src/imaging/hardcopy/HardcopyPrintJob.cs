@@ -116,6 +116,59 @@ namespace lornevia.imaging.hardcopy
         }
 
         /// <summary>
+        /// Queues one sheet of an open job, with its sheet options, and reports the share of the
+        /// job's sheets queued so far.
+        /// </summary>
+        public virtual void print(string jobCookie, DataSet sheet, DataSet sheetOptions)
+        {
+            JobData journal = (JobData)this.openJobs.get(jobCookie);
+            if (journal == null)
+            {
+                throw new IllegalArgumentException("job does not exist");
+            }
+            DataSet options = sheetOptions == null ? null : (DataSet)sheetOptions.copy();
+            if (options != null)
+            {
+                pruneSheetOptions(options);
+            }
+            ((AsyncQueue)this.jobQueue).submit(jobCookie, sheet, options);
+            journal.nextSheet++;
+            if (statusSync != null && journal.numSheets > 0)
+            {
+                statusSync.statusUpdate(100 * journal.nextSheet / journal.numSheets);
+            }
+        }
+
+        /// <summary>
+        /// Prints a whole job: opens it, queues every sheet and closes it. A failure cancels what
+        /// was queued and cleans the sheets and the job up. Returns the job cookie, null when the
+        /// printer is suspended.
+        /// </summary>
+        public override string print(DataSet[] sheets, DataSet[] sheetOptions, DataSet jobOptions)
+        {
+            string cookie = null;
+            try
+            {
+                cookie = openJob(jobOptions);
+                if (cookie == null)
+                {
+                    return null;
+                }
+                for (int i = 0; i < sheets.Length; i++)
+                {
+                    print(cookie, sheets[i], sheetOptions == null ? null : sheetOptions[i]);
+                }
+                closeJob(cookie);
+                return cookie;
+            }
+            catch (System.Exception)
+            {
+                fail(cookie, sheets, jobOptions);
+                throw;
+            }
+        }
+
+        /// <summary>
         /// Per-job state kept between openJob and closeJob, keyed by cookie in openJobs.
         /// </summary>
         private sealed class JobData
@@ -215,6 +268,19 @@ namespace lornevia.imaging.hardcopy
             return val;
         }
 
+        /// <summary>
+        /// The synchronous view of a printer of this job's connection; null for a printer the
+        /// connection does not have.
+        /// </summary>
+        public virtual PrinterInfo getPrinterInfo(string printer)
+        {
+            if (printer == null || PrinterManager.getInstance(this.hardcopy).getPrinter(printer) == null)
+            {
+                return null;
+            }
+            return new PrinterSync(this.hardcopy, printer);
+        }
+
         //--------------------------------------------------------------------
         //**Required for Hardcopy Print Job (used in HardcopyPrinterUI)
         //--------------------------------------------------------------------
@@ -229,7 +295,7 @@ namespace lornevia.imaging.hardcopy
         }
 
         /** Logger for debugging */
-        private static readonly Logger logger;
+        private static readonly Logger logger = lornevia.util.Logger.getLogger(java.lang.Class.FromType(typeof(HardcopyPrintJob)));
         /** hardcopyMoniker tells where to access the HardcopyConnection object */
         public string hardcopyMoniker;
         /** Connection to the actual hardcopy device. */
@@ -241,7 +307,7 @@ namespace lornevia.imaging.hardcopy
         private HashMap openJobs;
 
         /**@property private; Used to get access to io and toolkit interface properties*/
-        private static readonly ContextAspect.Factory manufacturer;
+        private static readonly ContextAspect.Factory manufacturer = new ImagingAspectFactory();
 
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/ContextAspect+Factory;")]
@@ -250,6 +316,12 @@ namespace lornevia.imaging.hardcopy
         {
             public ImagingAspectFactory()
             {
+            }
+
+            /// <summary>A job protocol in the imaging context is a hardcopy sheet.</summary>
+            public virtual ContextAspect instantiate(string moniker, DataSet host, ContextAspectFactory factory)
+            {
+                return new HardcopySheet(host, (ImagingContext)factory);
             }
         }
 
