@@ -24,7 +24,7 @@ namespace lornevia.application.data
 	/// data may be used/displayed in viewer "windows" throughout the application.
 	/// </summary>
 	[JavaInterfaces("3;lornevia/core/Actor;lornevia/core/Portal;lornevia/core/Attachable;")]
-	public class TransientDataView : DataViewlet, Actor, Portal, Attachable
+	public partial class TransientDataView : DataViewlet, Actor, Portal, Attachable
 	{
 		/// <summary> name of portal for model port</summary>
 		public const String MODEL = "#ModelPort";
