@@ -186,6 +186,45 @@ namespace lornevia.application.data.utilities
 		}
 
 
+		/// <summary> Stores the property in the install properties file, under the same key as
+		/// setProperty uses, so the value is kept for later installs and starts. Other entries of
+		/// the file are kept.
+		/// </summary>
+		public static void setInstallProperty(java.lang.Class klass, string key, string value)
+		{
+			string packageName = klass.getName();
+			if (packageName.LastIndexOf('.') >= 0)
+			{
+				packageName = packageName.Substring(0, packageName.LastIndexOf('.') - 0);
+			}
+			packageName = packageName.Replace('.','/');
+			string file = getInstallPropertiesFile();
+			java.util.Properties properties = new java.util.Properties();
+			if (File.Exists(file))
+			{
+				java.io.InputStream input = new java.io.FileInputStream(file);
+				try
+				{
+					properties.load(input);
+				}
+				finally
+				{
+					input.close();
+				}
+			}
+			properties.setProperty(new StringBuffer().append(packageName).append("/").append(key).ToString(), value);
+			java.io.OutputStream output = new java.io.FileOutputStream(file);
+			try
+			{
+				properties.store(output, null);
+			}
+			finally
+			{
+				output.close();
+			}
+		}
+
+
 		public static string getInstallPropertiesFile()
 		{
 			string absolutePath = Locator.getAbsolutePath("install.properties");
