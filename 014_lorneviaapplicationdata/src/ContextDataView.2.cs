@@ -82,14 +82,20 @@ namespace lornevia.application.data
 		}
 		
 		/// <summary>
-		/// The head scope of the chain takes the model as its own, so the model's filter and SOP
-		/// references select the images; a class named in the model (config:class) is made the
-		/// head scope's matcher.
+		/// The head scope of the chain selects the images by the model's filter, given to it in a
+		/// model of its own, and by the matcher of the class the model names (config:class).
 		/// </summary>
 		private void setScope()
 		{
 			DataScope scope = scopeChain.getScope();
-			scope.setModel(getModel());
+			string filter = (getModel() == null) ? null : getModel().getStringAt(DataScope.Model.filter, 0, null);
+			DataSet scopeModel = null;
+			if (filter != null)
+			{
+				scopeModel = ContextBroker.infospace().createDataSet(Config.Element);
+				scopeModel.setAt(DataScope.Model.filter, 0, filter);
+			}
+			scope.setModel(scopeModel);
 			scope.port(DataScope.MATCHER).clear();
 			string klass = (getModel() == null) ? null : getModel().getStringAt(Config.klass, 0, null);
 			if (klass != null && klass.Length > 0)
