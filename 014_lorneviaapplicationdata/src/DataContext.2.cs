@@ -83,7 +83,7 @@ namespace lornevia.application.data
             }
             catch (java.lang.Exception ex)
             {
-                throw new AppIOException("No navigator [" + naviker + "].", ex);
+                throw new AppIOException("Could not make navigator [" + naviker + "].", ex);
             }
         }
 
