@@ -26,7 +26,7 @@ namespace lornevia.application.core.interfaces
 		
 		public sealed class Model
 		{
-			public static readonly System.String Name;
+			public static readonly System.String Name = "host:Model";
 		}
 		
 		public sealed class Infoset
@@ -53,7 +53,7 @@ namespace lornevia.application.core.interfaces
 			public static void init() {
 			}
 
-		    private static readonly lornevia.data.model.Infoset instance;
+		    private static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 		}
 	}
 }

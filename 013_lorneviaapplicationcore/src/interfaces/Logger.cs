@@ -36,23 +36,23 @@ namespace lornevia.application.core.interfaces
 		/// </summary>
 		public sealed class Level:IntEnum
 		{			
-	        public static readonly Logger.Level ALL;
+	        public static readonly Logger.Level ALL = new Level("ALL", 0);
 
-	        public static readonly Logger.Level DEBUG;
+	        public static readonly Logger.Level DEBUG = new Level("DEBUG", 100);
 
-	        public static readonly Logger.Level PERFORMANCE;
+	        public static readonly Logger.Level PERFORMANCE = new Level("PERFORMANCE", 150);
 
-	        public static readonly Logger.Level INFO;
+	        public static readonly Logger.Level INFO = new Level("INFO", 200);
 
-	        public static readonly Logger.Level AUDIT;
+	        public static readonly Logger.Level AUDIT = new Level("AUDIT", 250);
 
-	        public static readonly Logger.Level WARNING;
+	        public static readonly Logger.Level WARNING = new Level("WARNING", 300);
 
-	        public static readonly Logger.Level ERROR;
+	        public static readonly Logger.Level ERROR = new Level("ERROR", 400);
 
-	        public static readonly Logger.Level FATAL;
+	        public static readonly Logger.Level FATAL = new Level("FATAL", 500);
 
-	        public static readonly Logger.Level OFF;
+	        public static readonly Logger.Level OFF = new Level("OFF", System.Int32.MaxValue);
 					
 			private Level(System.String name, int value):base(name, value)
 			{

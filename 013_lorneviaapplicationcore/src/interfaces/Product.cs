@@ -43,15 +43,15 @@ namespace lornevia.application.core.interfaces
 		/// </summary>
 		public sealed class Model
 		{
-		    public static readonly System.String Name;
+		    public static readonly System.String Name = "product:Model";
 			
-		    public static readonly int controller;
+		    public static readonly int controller = Infoset.tag("controller");
 
-		    public static readonly int information;
+		    public static readonly int information = Infoset.tag("information");
 
-		    public static readonly int rating;
+		    public static readonly int rating = Infoset.tag("rating");
 			
-		    public static readonly int child;
+		    public static readonly int child = Infoset.tag("child");
 			
 			/// <summary>
 			/// Tags for descriptive and launch data about a product, such as its class, container
@@ -59,37 +59,37 @@ namespace lornevia.application.core.interfaces
 			/// </summary>
 			public sealed class Information
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = "product:Information";
 						
-				public static readonly int companyName;
+				public static readonly int companyName = Infoset.tag("companyName");
 
-				public static readonly int companyURL;
+				public static readonly int companyURL = Infoset.tag("companyURL");
 
-				public static readonly int companyPhone;
+				public static readonly int companyPhone = Infoset.tag("companyPhone");
 
-				public static readonly int productFamily;
+				public static readonly int productFamily = Infoset.tag("productFamily");
 
-				public static readonly int productIdentifier;
+				public static readonly int productIdentifier = Infoset.tag("productIdentifier");
 
-				public static readonly int productName;
+				public static readonly int productName = Infoset.tag("productName");
 
-				public static readonly int productDescription;
+				public static readonly int productDescription = Infoset.tag("productDescription");
 
-				public static readonly int productVersion;
+				public static readonly int productVersion = Infoset.tag("productVersion");
 
-				public static readonly int productLocation;
+				public static readonly int productLocation = Infoset.tag("productLocation");
 
-				public static readonly int productClass;
+				public static readonly int productClass = Infoset.tag("productClass");
 
-				public static readonly int productIcon;
+				public static readonly int productIcon = Infoset.tag("productIcon");
 
-				public static readonly int productContainer;
+				public static readonly int productContainer = Infoset.tag("productContainer");
 
-				public static readonly int productArguments;
+				public static readonly int productArguments = Infoset.tag("productArguments");
 
-				public static readonly int productRemote;
+				public static readonly int productRemote = Infoset.tag("productRemote");
 								
-				public static readonly int platformVersions;
+				public static readonly int platformVersions = Infoset.tag("platformVersions");
 			}
 			
 			/// <summary>
@@ -98,27 +98,27 @@ namespace lornevia.application.core.interfaces
 			/// </summary>
 			public sealed class Controller
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = "product:Controller";
 						
-				public static readonly int owner;
+				public static readonly int owner = Infoset.tag("owner");
 
-				public static readonly int window;
+				public static readonly int window = Infoset.tag("window");
 
-				public static readonly int useable;
+				public static readonly int useable = Infoset.tag("useable");
 					
-				public static readonly int status;
+				public static readonly int status = Infoset.tag("status");
 
-				public static readonly int progress;
+				public static readonly int progress = Infoset.tag("progress");
 												
-				public static readonly int decorations;
+				public static readonly int decorations = Infoset.tag("decorations");
 
-				public static readonly int state;
+				public static readonly int state = Infoset.tag("state");
 				
-				public static readonly int shown;
+				public static readonly int shown = Infoset.tag("shown");
 
-				public static readonly int position;
+				public static readonly int position = Infoset.tag("position");
 
-				public static readonly int zOrder;
+				public static readonly int zOrder = Infoset.tag("zOrder");
 			}
 			
 			/// <summary>
@@ -127,26 +127,26 @@ namespace lornevia.application.core.interfaces
 			/// </summary>
 			public sealed class Rating
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = "product:Rating";
 						
-				public static readonly int type;
+				public static readonly int type = Infoset.tag("type");
 
-				public static readonly int granularity;
+				public static readonly int granularity = Infoset.tag("granularity");
 
-				public static readonly int score;
+				public static readonly int score = Infoset.tag("score");
 
-				public static readonly int accepted;
+				public static readonly int accepted = Infoset.tag("accepted");
 
-				public static readonly int validated;
+				public static readonly int validated = Infoset.tag("validated");
 				
-				public static readonly int rejected;
+				public static readonly int rejected = Infoset.tag("rejected");
 			}
 			
 			public sealed class Child
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = "product:Child";
 						
-				public static readonly int childName;
+				public static readonly int childName = Infoset.tag("childName");
 			}
 			
 			/// <summary>
@@ -164,25 +164,28 @@ namespace lornevia.application.core.interfaces
 				public const System.String Back = "back";
 			}
 			
+			/// <summary>
+			/// Aspect keys under which the product and its window are kept on the model.
+			/// </summary>
 			public sealed class Aspects
 			{
-				public static readonly int product;
+				public static readonly int product = 1;
 				
-				public static readonly int window;
+				public static readonly int window = 2;
 			}
 		}
 		
 		public sealed class Attributes
 		{
-			public static readonly int service;
+			public static readonly int service = Infoset.tag("service");
 			
 			public sealed class Service
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = "product:Service";
 						
-				public static readonly int serviceName;
+				public static readonly int serviceName = Infoset.tag("serviceName");
 				
-				public static readonly int serviceClass;
+				public static readonly int serviceClass = Infoset.tag("serviceClass");
 			}
 		}
 		
@@ -203,7 +206,7 @@ namespace lornevia.application.core.interfaces
 			public static void init() {
 			}
 
-		    private static readonly lornevia.data.model.Infoset instance;
+		    private static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 		}
 	}
 }

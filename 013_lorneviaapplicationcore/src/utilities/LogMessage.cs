@@ -36,9 +36,9 @@ namespace lornevia.application.core.utilities
 		public class ID : IntEnum
 		{
 			
-			public static readonly ID Unspecified;
-			public static readonly ID SomeAudit;
-			public static readonly ID SomeError;
+			public static readonly ID Unspecified = new ID("Unspecified", 0);
+			public static readonly ID SomeAudit = new ID("SomeAudit", 1);
+			public static readonly ID SomeError = new ID("SomeError", 2);
 
             private ID(System.String name, int value):base(name, value)
             {
@@ -216,22 +216,22 @@ namespace lornevia.application.core.utilities
 		/// </summary>
 		public class AuditActions: System.Object
 		{
-			public static readonly System.String Start;
-			public static readonly System.String Exit;
-			public static readonly System.String Load;
-			public static readonly System.String Print;
-			public static readonly System.String ModifyReviewStatus;
-			public static readonly System.String ModifyProtectedStatus;
-			public static readonly System.String Registration;
-			public static readonly System.String SecondaryCapture;
-			public static readonly System.String PresentationState;
-			public static readonly System.String ReadWithoutView;
-			public static readonly System.String DcTransfer;
-			public static readonly System.String UndeliveredTransfer;
-			public static readonly System.String Install;
-			public static readonly System.String Uninstall;
-			public static readonly System.String Delete;
-			public static readonly System.String Update;
+			public static readonly System.String Start = "Start";
+			public static readonly System.String Exit = "Exit";
+			public static readonly System.String Load = "Load";
+			public static readonly System.String Print = "Print";
+			public static readonly System.String ModifyReviewStatus = "ModifyReviewStatus";
+			public static readonly System.String ModifyProtectedStatus = "ModifyProtectedStatus";
+			public static readonly System.String Registration = "Registration";
+			public static readonly System.String SecondaryCapture = "SecondaryCapture";
+			public static readonly System.String PresentationState = "PresentationState";
+			public static readonly System.String ReadWithoutView = "ReadWithoutView";
+			public static readonly System.String DcTransfer = "DcTransfer";
+			public static readonly System.String UndeliveredTransfer = "UndeliveredTransfer";
+			public static readonly System.String Install = "Install";
+			public static readonly System.String Uninstall = "Uninstall";
+			public static readonly System.String Delete = "Delete";
+			public static readonly System.String Update = "Update";
 			
 			public new virtual System.Object MemberwiseClone()
 			{

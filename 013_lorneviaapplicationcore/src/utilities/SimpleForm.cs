@@ -21,7 +21,7 @@ namespace lornevia.application.core.utilities
     {
         private System.ComponentModel.Container components = null;
 
-        private readonly Postmaster postmaster;
+        private readonly lornevia.toolkit.Postmaster postmaster;
         private bool modal;
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace lornevia.application.core.utilities
         {
             components = null;
             InitializeComponent();
-            postmaster = ( Postmaster ) ( ( ContextAspectFactory ) ContextBroker.bindToObject( "#ImagingContext" ) ).get( "#Postmaster" );
+            postmaster = ( lornevia.toolkit.Postmaster ) ( ( ContextAspectFactory ) ContextBroker.bindToObject( "#ImagingContext" ) ).get( "#Postmaster" );
             this.modal = modal;
 
             System.String appName = "";

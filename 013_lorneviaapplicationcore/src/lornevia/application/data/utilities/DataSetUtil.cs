@@ -19,7 +19,7 @@ namespace lornevia.application.data.utilities
 		/// </summary>
 		public static DataSet readModel(System.String path)
 		{
-			return (DataSet) Preference.getDataEntity(null, null, ResourceHandler.asResource(path));
+			return (DataSet) Preference.getDataEntity((java.lang.Class) null, null, ResourceHandler.asResource(path));
 		}
 		
 		public static DataSet readModel(System.String path, java.util.Map resourceMap)
