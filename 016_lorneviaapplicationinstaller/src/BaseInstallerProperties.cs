@@ -37,22 +37,23 @@ namespace lornevia.application.installer
     public static readonly string BANNER_IPROPERTY = "Install_BANNER";
     /// <summary>
     /// The array length is fixed at 12 and must match the number of entries listed; adding a
-    /// property means adding it here and raising the size.
+    /// property means adding it here and raising the size. These are the bare setup names; their
+    /// preferences carry INSTALL_PREFIX in front.
     /// </summary>
     public static readonly string[] INSTALLER_PROPERTIES = new string[12]
     {
-      BaseInstallerProperties.DEBUGINSTALL_IPROPERTY,
-      BaseInstallerProperties.SOURCEDIR_IPROPERTY,
-      BaseInstallerProperties.TARGETDIR_IPROPERTY,
-      BaseInstallerProperties.ALLUSERS_IPROPERTY,
-      BaseInstallerProperties.UPDATEMODE_IPROPERTY,
-      BaseInstallerProperties.USERNAME_IPROPERTY,
-      BaseInstallerProperties.APPDATAFOLDER_IPROPERTY,
-      BaseInstallerProperties.COMMONAPPDATAFOLDER_IPROPERTY,
-      BaseInstallerProperties.COMMONPROGRAMFOLDER_IPROPERTY,
-      BaseInstallerProperties.QUIETMODE_IPROPERTY,
-      BaseInstallerProperties.RELEASEMODE_IPROPERTY,
-      BaseInstallerProperties.BANNER_IPROPERTY
+      BaseInstallerProperties.DEBUGINSTALL_PROPERTY,
+      BaseInstallerProperties.SOURCEDIR_PROPERTY,
+      BaseInstallerProperties.TARGETDIR_PROPERTY,
+      BaseInstallerProperties.ALLUSERS_PROPERTY,
+      BaseInstallerProperties.UPDATEMODE_PROPERTY,
+      BaseInstallerProperties.USERNAME_PROPERTY,
+      BaseInstallerProperties.APPDATAFOLDER_PROPERTY,
+      BaseInstallerProperties.COMMONAPPDATAFOLDER_PROPERTY,
+      BaseInstallerProperties.COMMONPROGRAMFOLDER_PROPERTY,
+      BaseInstallerProperties.QUIETMODE_PROPERTY,
+      BaseInstallerProperties.RELEASEMODE_PROPERTY,
+      BaseInstallerProperties.BANNER_PROPERTY
     };
   }
 }
