@@ -5,7 +5,6 @@ using lornevia.application.core.utilities;
 using lornevia.application.data;
 using lornevia.application.data.utilities;
 using lornevia.core;
-using lornevia.data.attributes;
 using lornevia.data.model;
 using lornevia.util;
 using com.ms.vjsharp.cor;

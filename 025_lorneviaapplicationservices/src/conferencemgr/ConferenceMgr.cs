@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Drawing;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
-using lornevia.application.interop;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using java.lang;

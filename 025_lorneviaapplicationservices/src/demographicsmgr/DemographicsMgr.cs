@@ -17,7 +17,7 @@ namespace lornevia.application.services.demographicsmgr
 	public partial class DemographicsMgr : lornevia.application.core.interfaces.Service
 	{
 		private DataSet root = null;
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 		public DataContext dcontext;
 		#region instance and static Infoset
 

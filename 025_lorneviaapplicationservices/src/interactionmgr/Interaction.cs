@@ -1,7 +1,6 @@
 using System;
 
 
-using lornevia.core.util.collection;
 
 using lornevia.imaging.viewer;
 

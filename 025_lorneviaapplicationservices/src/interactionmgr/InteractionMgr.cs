@@ -2,17 +2,14 @@ using System;
 using System.Threading;
 
 
-using lornevia.core.error;
 
 using lornevia.application.core.interfaces;
-using lornevia.application.core.template;
 using lornevia.application.core.utilities;
 
 using lornevia.data.model;
 
 using lornevia.util;
 
-using lornevia.imaging.annotation;
 using lornevia.imaging.viewer;
 
 namespace lornevia.application.services.interactionmgr

@@ -1,8 +1,6 @@
 using System;
 
 
-using lornevia.core.error;
-using lornevia.core.util.collection;
 
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
@@ -11,7 +9,7 @@ using lornevia.util;
 using lornevia.c4;
 namespace lornevia.application.services.licensemgr
 {	
-	public class LicenseMgrElm : LicenseManager, Service {
+	public class LicenseMgrElm : LicenseManager, lornevia.application.core.interfaces.Service {
 		private LicenseElm licenseHub;
 		private LicenseElmUi licenseGenerator;
 		private Context productContext;

@@ -1,21 +1,20 @@
 using System;
 using java.lang;
 using java.util;
-using lornevia.core.util.collection;
-using lornevia.core.error;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.exceptions;
 using lornevia.util;
-using lornevia.util.@event;
-using lornevia.application.core.template;
 using lornevia.application.core.utilities;
 using Logger = lornevia.application.core.interfaces.Logger;
 namespace lornevia.application.services.logger
 {	
 	public class Logger4n : LoggerBase {
-		private static System.String hostName;
+		private static System.String hostName = System.Environment.MachineName;
 		private log4net.Core.ILogger inner;
 		private static lornevia.xml.XmlNamespaceManager xmlNSManager;
+		static Logger4n() {
+			LoggerBase.root = new Logger4n();
+		}
 		private Logger4n() {
 			log4net.Repository.ILoggerRepository repository;
 			repository = log4net.LogManager.GetRepository();

@@ -8,7 +8,7 @@ namespace lornevia.application.services.logger {
         public const string CONFIG_FILE_PREFERENCE = "LoggerConfigFile";
 
         [com.ms.vjsharp.cor.JavaFlags(12)]
-        public static java.util.Map loggers;
+        public static java.util.Map loggers = new java.util.HashMap();
 
         [com.ms.vjsharp.cor.JavaFlags(12)]
         public static bool active;
@@ -17,7 +17,7 @@ namespace lornevia.application.services.logger {
         public static lornevia.application.core.interfaces.Logger root;
 
         [com.ms.vjsharp.cor.JavaFlags(12)]
-        public static java.util.ArrayList handlers;
+        public static java.util.ArrayList handlers = new java.util.ArrayList();
 
         /// <summary>
         /// Pending performance start times, keyed by message text; each instance has its own map,
@@ -266,7 +266,7 @@ namespace lornevia.application.services.logger {
 
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-            public override object MemberwiseClone() {
+            public new virtual object MemberwiseClone() {
                 object clone;
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 clone = base.MemberwiseClone();
