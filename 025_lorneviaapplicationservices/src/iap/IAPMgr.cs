@@ -255,7 +255,9 @@ namespace lornevia.application.services.iap
 		private static ServiceController findService(String name)
 		{
 			ServiceController service = null;
-			if (name != null && name.Length > 0)
+			// Mono on Unix has no service control manager (GetServices throws there), so no server
+			// is installed as a service and each one is started from its script in the toolkit folder.
+			if (name != null && name.Length > 0 && Environment.OSVersion.Platform != PlatformID.Unix)
 			{
 				ServiceController [] services = ServiceController.GetServices();
 				for (int i = 0; i < services.Length; i++)
