@@ -9,6 +9,12 @@ namespace lornevia.application.core.interfaces
 	/// </summary>
 	public interface SuvManager
 	{
+		/// <summary>
+		/// Context broker monikers of the sources whose PET images get SUV data: the application's
+		/// data backbone; other sources (none at first) are added one by one.
+		/// </summary>
+		public static readonly System.String[] defaultDataSourceDescriptors = new System.String[]{"@Application.DataBackbone"};
+		public static readonly System.String[] otherDataSourceDescriptors = new System.String[0];
 		
 		/// <summary>
 		/// Returns the scale factor that turns the image's pixel values into SUV for the current

@@ -3,14 +3,9 @@ using lornevia.application.core.interfaces;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.application.core;
-using lornevia.application.core.model;
-using lornevia.application.toolkit.model;
 using lornevia.application.data;
-using lornevia.application.data.DataMultiplexer;
-using lornevia.application.data.DataDictionary;
+using Attributes = lornevia.application.data.DataDictionary.Attributes;
 using lornevia.application.data.utilities;
-using lornevia.toolkit.util;
-using lornevia.toolkit.@event;
 using lornevia.toolkit;
 using lornevia.util;
 
@@ -48,7 +43,7 @@ namespace lornevia.application.services.suvmgr
 		private string currentSuvMode;
 		private bool correctGEDose;
 
-		private Logger logger = Logging.getLogStreamForClass(typeof(SuvMgr));
+		private lornevia.application.core.interfaces.Logger logger = lornevia.application.core.utilities.Log.getLogger(java.lang.Class.FromType(typeof(SuvMgr)));
 		private EventMulticaster multicaster = null;
 		private string savePath = null;
 		private string[] identifier = null;
@@ -310,7 +305,7 @@ namespace lornevia.application.services.suvmgr
 			{
 				return;
 			}
-			foreach (DataSet radiopharmaceutical in seriesData.get(TAG_RADIOPHARMACEUTICAL_INFO_SEQUENCE).toArray())
+			foreach (DataSet radiopharmaceutical in (object[])seriesData.get(TAG_RADIOPHARMACEUTICAL_INFO_SEQUENCE).toArray())
 			{
 				// A sequence item without a total dose is used only when the user has already
 				// entered a dose. In that case the header supplies the timing data and the entered
