@@ -394,10 +394,10 @@ namespace lornevia.application.services.suvmgr
 
 				if ("M".Equals(seriesRecord.patientSex))
 				{
-					// Lean body mass for males, with height in cm. Example: 80 kg and 180 cm give
-					// 88 - 120 * (0.444)² ≈ 64.3 kg. Any sex value other than "M" or "F" leaves
+					// Lean body mass for males (James), with height in cm. Example: 80 kg and 180 cm
+					// give 88 - 128 * (0.444)² ≈ 62.7 kg. Any sex value other than "M" or "F" leaves
 					// lean body mass unset, so the LBM scale stays -1.
-					leanBodyMass = 1.1 * weight - 120d * Math.Pow(weight / height, 2d);
+					leanBodyMass = 1.1 * weight - 128d * Math.Pow(weight / height, 2d);
 					hasLeanBodyMass = true;
 				}
 				else if ("F".Equals(seriesRecord.patientSex))
