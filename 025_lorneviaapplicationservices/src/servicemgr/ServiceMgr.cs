@@ -16,6 +16,19 @@ namespace lornevia.application.services.servicemgr {
             /// </summary>
             public const int service = 1695093120;
 
+            private static lornevia.data.model.DataSet _template = null;
+
+            /// <summary>
+            /// The model template, from the "ServiceMgr.model" preference or the servicemgr.xml
+            /// resource; callers get a copy, null when there is none.
+            /// </summary>
+            public static lornevia.data.model.DataSet template() {
+                if ((object)_template == null) {
+                    _template = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(ServiceMgr.Model)), "ServiceMgr.model", "ServiceMgr.graft", "servicemgr.xml");
+                }
+                return (object)_template == null ? null : (lornevia.data.model.DataSet)_template.copy();
+            }
+
             public Model() {
             }
 
