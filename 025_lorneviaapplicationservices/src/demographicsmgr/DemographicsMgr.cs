@@ -31,7 +31,7 @@ namespace lornevia.application.services.demographicsmgr
 			public const int positionList     = (1695093218);
 			public const int lineList     = (1695093219);
 			public static readonly int name  = 
-				Infoset_Fields.instance.getAttributeDefinition("name").getTag();
+				Infoset.instance.getAttributeDefinition("name").getTag();
 			public const int context           = (1695093220);
 
 			public const int style             = (1695093221);
@@ -45,7 +45,7 @@ namespace lornevia.application.services.demographicsmgr
 		public sealed class Infoset
 		{
 			public const string prefix = "demographics";
-			public static readonly lornevia.data.model.Infoset instance = Infoset_Fields.instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
 			public static int tag(string name)
 			{
 				return instance.getAttributeDefinition(name).getTag();
