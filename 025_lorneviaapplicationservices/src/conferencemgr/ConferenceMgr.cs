@@ -8,7 +8,6 @@ using com.ms.vjsharp.lang;
 using java.lang;
 using java.util;
 using joedk.util;
-using joedk.vfs;
 
 namespace lornevia.application.services.conferencemgr {
 

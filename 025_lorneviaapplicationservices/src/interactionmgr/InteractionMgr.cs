@@ -18,7 +18,7 @@ namespace lornevia.application.services.interactionmgr
 		private const System.String CONFIG_FILE_PREFERENCE = "InteractionModelFile";
 		private const System.String CONFIG_FILE_DEFAULT = "urn:lornevia.application.services.interactionmgr.InteractionMgr/resources/lornevia.application.interactionmodel.xml";
 		private lornevia.application.core.interfaces.Logger logger;
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		private System.String[] configFileList;
 		private java.util.HashMap interactionToDsMap;
 		private java.util.HashMap interactorConfigMap;

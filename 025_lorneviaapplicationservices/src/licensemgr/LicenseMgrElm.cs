@@ -14,7 +14,7 @@ namespace lornevia.application.services.licensemgr
 		private LicenseElmUi licenseGenerator;
 		private Context productContext;
 		private System.String licenseDirectory;
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		private java.lang.Class klass;
 		private System.String fileBase;
 		public LicenseMgrElm() : this((Context) null, (System.String) null) {
