@@ -139,7 +139,7 @@ namespace lornevia.application.services.interactionmgr
 		public sealed class Infoset {
 			
 			public const System.String prefix = "interaction";
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
 			/// <summary>
 			/// Throws if name is not defined in the infoset, because getAttributeDefinition is
 			/// dereferenced without a check.
@@ -155,18 +155,19 @@ namespace lornevia.application.services.interactionmgr
 
 		public sealed class InteractionAttribute {
 			
-			public static readonly int interaction;
-			public static readonly int interactor;
-			public static readonly int enable;
-			public static readonly int name;
-			public static readonly int klass;
-			public static readonly int xpath;
-			public static readonly int value;
-			public static readonly int disable;
+			public static readonly int interaction = Infoset.tag("interaction");
+			public static readonly int interactor = Infoset.tag("interactor");
+			public static readonly int enable = Infoset.tag("enable");
+			public static readonly int name = Infoset.tag("name");
+			public static readonly int klass = Infoset.tag("klass");
+			public static readonly int xpath = Infoset.tag("xpath");
+			public static readonly int value = Infoset.tag("value");
+			public static readonly int disable = Infoset.tag("disable");
 		}
 		
 		public class InteractionFactory : lornevia.data.model.Context {
 			private java.util.HashMap interactionsMap;
+			private java.util.HashMap interactors;
 			private InteractionMgr manager;
 			/// <summary>
 			/// The field is assigned before the null check, but the exception still prevents a
@@ -178,6 +179,47 @@ namespace lornevia.application.services.interactionmgr
 					throw new java.lang.NullPointerException();
 				}
 				interactionsMap = new java.util.HashMap();
+				interactors = new java.util.HashMap();
+			}
+
+			/// <summary>
+			/// The named interaction, made the first time it is asked for; null for a name that no
+			/// model lists. Interactions of one class share one interactor, configured from the
+			/// model, whose bindings (aspect INTERACTION_NAME in this context) map each
+			/// interaction's start event to its name.
+			/// </summary>
+			public virtual Interaction getInteraction(System.String name) {
+				Interaction interaction = (Interaction) interactionsMap.get(name);
+				if (interaction != null) {
+					return interaction;
+				}
+				DataSet interactionDs = manager.getInteractionModel(name);
+				if (interactionDs == null) {
+					return null;
+				}
+				System.String klass = interactionDs.getStringAt(InteractionMgr.InteractionAttribute.klass, 0);
+				KernelInteractor interactor = (KernelInteractor) interactors.get(klass);
+				if (interactor == null) {
+					interactor = (KernelInteractor) lornevia.util.Platform.getClass(klass).newInstance();
+					DataSet config = manager.getInteractorConfig(klass);
+					if (config != null) {
+						interactor.setModel((DataSet) config.copy());
+					}
+					interactors.put(klass, interactor);
+				}
+				System.String start = manager.getStartEvent(interactionDs);
+				if (start != null && interactor.getModel() != null) {
+					DataSet.ContextAspects aspects = interactor.getModel().aspects(this);
+					java.util.HashMap bindings = (java.util.HashMap) aspects.get(INTERACTION_NAME);
+					if (bindings == null) {
+						bindings = new java.util.HashMap();
+					}
+					bindings.put(start, name);
+					aspects.set(INTERACTION_NAME, bindings);
+				}
+				interaction = new Interaction(interactor, interactionDs);
+				interactionsMap.put(name, interaction);
+				return interaction;
 			}
 		}
 	}
