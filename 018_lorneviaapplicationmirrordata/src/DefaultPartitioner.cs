@@ -13,7 +13,7 @@ namespace lornevia.application.mirror.data
 
         /// <summary>The constant reviewOrder.</summary>
         [com.ms.vjsharp.cor.JavaFlags(28)]
-        public static readonly lornevia.application.mirror.data.ReviewOrder reviewOrder;
+        public static readonly lornevia.application.mirror.data.ReviewOrder reviewOrder = MirrorContext.reviewOrder;
         /// <summary>The member variable context.</summary>
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public lornevia.application.mirror.data.MirrorContext context;

@@ -77,12 +77,12 @@ namespace lornevia.application.mirror.data
 		private static bool enableLoadMasterFast;
 		private static string loaderType;
 		
-		private static readonly ReviewOrder reviewOrder;
+		internal static readonly ReviewOrder reviewOrder;
 		
 		static MirrorContext()
 		{
-			defSeries = new DataSetDefinition();
-			defImage = new DataSetDefinition();
+			defSeries = ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Series);
+			defImage = ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Image);
 			reviewOrder = new ReviewOrder();
 			// One review order is shared by all contexts. It is built once and applied to each
 			// load master before loading starts.
@@ -266,7 +266,7 @@ namespace lornevia.application.mirror.data
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4)]
-		public override DataCluster newDataCluster(Infospace infospace)
+		protected override DataCluster newDataCluster(Infospace infospace)
 		{
 			// With LoadMaster loading, a second cluster is not allowed while loading runs. The
 			// error is logged and a base cluster is returned.
@@ -754,7 +754,7 @@ namespace lornevia.application.mirror.data
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
-			public override object MemberwiseClone()
+			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
 				return base.MemberwiseClone();
@@ -800,7 +800,7 @@ namespace lornevia.application.mirror.data
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
-			public override object MemberwiseClone()
+			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
 				return base.MemberwiseClone();
@@ -1065,7 +1065,7 @@ namespace lornevia.application.mirror.data
 
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
-		public override object MemberwiseClone()
+		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
 			return base.MemberwiseClone();

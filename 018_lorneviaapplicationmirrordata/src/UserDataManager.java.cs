@@ -6,6 +6,7 @@ using lornevia.c4;
 using lornevia.c4.services;
 using lornevia.c4.utilities;
 using lornevia.toolkit;
+using Postmaster = lornevia.toolkit.Postmaster;
 namespace lornevia.application.mirror.data
 {
 

@@ -2,26 +2,18 @@ using System;
 using java.util;
 using System.Collections.Generic;
 using lornevia.application.core;
-using lornevia.application.core.protocol;
 using lornevia.application.core.utilities;
 using lornevia.application.data;
 using lornevia.application.data.utilities;
 using lornevia.application.imaging.utilities;
 using lornevia.application.services;
-using lornevia.application.services.protocol;
 using lornevia.application.imaging;
-using lornevia.c4.services.protocol;
 using lornevia.core;
-using lornevia.core.protocol;
 using lornevia.data;
-using lornevia.data.coding;
 using lornevia.data.dicom;
 using lornevia.data.model;
-using lornevia.data.utility;
-using lornevia.supply.data;
 using lornevia.util;
 using lornevia.imaging;
-using lornevia.supply.imaging;
 using lornevia.toolkit.utility;
 using com.ms.vjsharp.lang;
 using Vector = lornevia.toolkit.utility.Vector;
@@ -34,7 +26,7 @@ namespace lornevia.application.mirror.data.utilities
 	/// </summary>
 	public class RTUtils
 	{
-		private static readonly ContextAspectFactory contextAspect = ContextAspectFactory.getInstance();
+		private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
 		public const string RTTARGETCONTOURS_PREFERENCE = "RTTargetContours";
 		public const string RTTARGETCONTOURS_DEFAULT = "tumor/target/ctv/gtv";
 		private static string currentUser;
@@ -79,11 +71,11 @@ namespace lornevia.application.mirror.data.utilities
 			string sopInstanceUid = ((DataSet) image).getStringAt(Dicom.SOPInstanceUID, 0, "");
 			// The structure set must reference this image through the whole frame of reference,
 			// study, series and image chain. A mismatch at any level returns false.
-			if (rtStructureSet.contains(Dicom.ReferencedFrameOfReference))
+			if (rtStructureSet.contains(Dicom.referencedFrameOfReferenceSequence))
 			{
-				for (int i = 0; i < rtStructureSet.sizeOf(Dicom.ReferencedFrameOfReference); i++)
+				for (int i = 0; i < rtStructureSet.sizeOf(Dicom.referencedFrameOfReferenceSequence); i++)
 				{
-					DataSet f = rtStructureSet.getDataSetAt(Dicom.ReferencedFrameOfReference, i);
+					DataSet f = rtStructureSet.getDataSetAt(Dicom.referencedFrameOfReferenceSequence, i);
 					string frameInstanceUID = f.getStringAt(Dicom.FrameOfReferenceUID, 0, "");
 					// match frame of reference UID
 					if (StringImpl.equalsIgnoreCase(frameInstanceUID, frameOfReferenceUid) && f.contains(Dicom.RTReferencedStudy))
@@ -146,6 +138,25 @@ namespace lornevia.application.mirror.data.utilities
 		}
 		
 		/// <summary>
+		/// Adds to the presentation the contours of the target ROIs (preference RTTargetContours,
+		/// names separated by '/') of each RT structure set in the list that references the image.
+		/// The layers are named for the current user, when one is logged in.
+		/// </summary>
+		public static void importContours(DataNode image, DataNode presentation, List rtStructureSets)
+		{
+			targetContourNames = lornevia.util.StringUtil.split(Preference.getString(java.lang.Class.FromType(typeof(RTUtils)), RTTARGETCONTOURS_PREFERENCE, RTTARGETCONTOURS_DEFAULT), "/");
+			currentUser = ContextBroker.isBound("#UserRoleManager") ? ((UserRoleManager) ContextBroker.bindToObject("#UserRoleManager")).getCurrentUser() : null;
+			for (int i = 0; i < rtStructureSets.size(); i++)
+			{
+				DataNode rtStructureSet = (DataNode) rtStructureSets.get(i);
+				if (isRTStructureSet(rtStructureSet) && hasReference((DataSet) rtStructureSet, image))
+				{
+					importContours(image, presentation, rtStructureSet);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Adds a polygon annotation for every CLOSED_PLANAR contour of a target ROI that
 		/// references this image. ROIs in a different frame of reference than the image's series
 		/// are skipped. targetContourNames must already be set, because isTargetROI reads it.
@@ -156,11 +167,11 @@ namespace lornevia.application.mirror.data.utilities
 			DataNode series = DataModelUtil.getSeriesFromImage(image);
 			string frameOfReferenceUid = ((DataSet) series).getStringAt(Dicom.FrameOfReferenceUID, 0, "");
 			
-			if (((DataSet) rtStructureSet).contains(Dicom.StructureSetROI) && ((DataSet) rtStructureSet).contains(Dicom.ROIContour))
+			if (((DataSet) rtStructureSet).contains(Dicom.structureSetROISequence) && ((DataSet) rtStructureSet).contains(Dicom.ROIContour))
 			{
-				for (int rIdx = 0; rIdx < ((DataSet) rtStructureSet).sizeOf(Dicom.StructureSetROI); rIdx++)
+				for (int rIdx = 0; rIdx < ((DataSet) rtStructureSet).sizeOf(Dicom.structureSetROISequence); rIdx++)
 				{
-					DataSet roi = ((DataSet) rtStructureSet).getDataSetAt(Dicom.StructureSetROI, rIdx);
+					DataSet roi = ((DataSet) rtStructureSet).getDataSetAt(Dicom.structureSetROISequence, rIdx);
 					string roiFrameOfReferenceUid = roi.getStringAt(Dicom.ReferencedFrameOfReferenceUID, 0, "");
 					if (StringImpl.equalsIgnoreCase(roiFrameOfReferenceUid, frameOfReferenceUid))
 					{
@@ -183,7 +194,7 @@ namespace lornevia.application.mirror.data.utilities
 							if (!layerExists(presentation, layerId))
 							{
 								DataSet graphicLayer = ContextBroker.infospace().createDataSet(Dicom.GraphicLayer);
-								graphicLayer.setAt(Dicom.GraphicLayer, 0, layerId);
+								graphicLayer.setAt(Dicom.graphicLayer, 0, layerId);
 								graphicLayer.setAt(Dicom.GraphicLayerOrder, 0, 1);
 								// All three RGB components are at their maximum of 65535.
 								graphicLayer.setAt(Dicom.GraphicLayerRecommendedDisplayRGBValue, 0, 65535);
@@ -240,7 +251,7 @@ namespace lornevia.application.mirror.data.utilities
 			graphicAnnotation.setAt(ANNOTATION_KIND, 0, "contour");
 			graphicAnnotation.setAt(ANNOTATION_ID, 0, GraphicUtils.generateGraphicAnnotationID((DataSet) presentation));
 			graphicAnnotation.setAt(PrivateAttributes.graphicAnnotationType, 0, GRAPHIC_ANNOTATION_TYPE_ROI);
-			graphicAnnotation.setAt(Dicom.GraphicLayer, 0, layerId);
+			graphicAnnotation.setAt(Dicom.graphicLayer, 0, layerId);
 			
 			DataSet graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
 			
@@ -308,7 +319,7 @@ namespace lornevia.application.mirror.data.utilities
 			label.setAt(Dicom.UnformattedTextValue, 0, layerName + " " + java.lang.Integer.toString(roiNumber));
 			GraphicUtils.setLabelPosition(graphic, label);
 			graphicAnnotation.add(Dicom.GraphicObject, graphic);
-			((DataSet) presentation).add(Dicom.GraphicAnnotation, graphicAnnotation);
+			((DataSet) presentation).add(Dicom.GraphicAnnotationSequence, graphicAnnotation);
 		}
 		private static bool isTargetROI(string roiName)
 		{
@@ -432,7 +443,7 @@ namespace lornevia.application.mirror.data.utilities
 			int roiNumber = graphic.getIntAt(PrivateAttributes.roiContourROINumber, 0,1);
 			// The layer id is used as the ROI name. It is only stored when a new StructureSetROI
 			// is created.
-			string roiName = graphicAnnotation.getStringAt(Dicom.GraphicLayer, 0, "");
+			string roiName = graphicAnnotation.getStringAt(Dicom.graphicLayer, 0, "");
 
 			// Unlike hasReference, this uses the image's direct parent as the series. That is why
 			// merge swaps frame nodes for their parent image first.
@@ -491,11 +502,11 @@ namespace lornevia.application.mirror.data.utilities
 		private static DataSet updateReferencedFrameOfReference(DataNode rtStructureSet, string frameOfReferenceUid)
 		{
 			DataSet rtFrameOfRef = null;
-			if (((DataSet) rtStructureSet).contains(Dicom.ReferencedFrameOfReference))
+			if (((DataSet) rtStructureSet).contains(Dicom.referencedFrameOfReferenceSequence))
 			{
-				for (int i = 0; i < ((DataSet) rtStructureSet).sizeOf(Dicom.ReferencedFrameOfReference); i++)
+				for (int i = 0; i < ((DataSet) rtStructureSet).sizeOf(Dicom.referencedFrameOfReferenceSequence); i++)
 				{
-					DataSet f = ((DataSet) rtStructureSet).getDataSetAt(Dicom.ReferencedFrameOfReference, i);
+					DataSet f = ((DataSet) rtStructureSet).getDataSetAt(Dicom.referencedFrameOfReferenceSequence, i);
 					string uid = f.getStringAt(Dicom.FrameOfReferenceUID, 0, "");
 					if (StringImpl.equals(frameOfReferenceUid, uid))
 					{
@@ -508,7 +519,7 @@ namespace lornevia.application.mirror.data.utilities
 			{
 				rtFrameOfRef = ContextBroker.infospace().createDataSet(Dicom.ReferencedFrameOfReference);
 				rtFrameOfRef.setAt(Dicom.FrameOfReferenceUID, 0, frameOfReferenceUid);
-				((DataSet) rtStructureSet).add(Dicom.ReferencedFrameOfReference, rtFrameOfRef);
+				((DataSet) rtStructureSet).add(Dicom.referencedFrameOfReferenceSequence, rtFrameOfRef);
 			}
 			return rtFrameOfRef;
 		}
@@ -602,11 +613,11 @@ namespace lornevia.application.mirror.data.utilities
 			string roiName, string frameOfReferenceUid)
 		{
 			DataSet sROI = null;
-			if (((DataSet) rtStructureSet).contains(Dicom.StructureSetROI))
+			if (((DataSet) rtStructureSet).contains(Dicom.structureSetROISequence))
 			{
-				for (int i = 0; i < ((DataSet) rtStructureSet).sizeOf(Dicom.StructureSetROI); i++)
+				for (int i = 0; i < ((DataSet) rtStructureSet).sizeOf(Dicom.structureSetROISequence); i++)
 				{
-					DataSet roi = ((DataSet) rtStructureSet).getDataSetAt(Dicom.StructureSetROI, i);
+					DataSet roi = ((DataSet) rtStructureSet).getDataSetAt(Dicom.structureSetROISequence, i);
 					int number = roi.getIntAt(Dicom.ROINumber, 0, 0);
 					string uid = roi.getStringAt(Dicom.ReferencedFrameOfReferenceUID, 0, "");
 					// An ROI matches only when both its number and its frame of reference agree.
@@ -624,7 +635,7 @@ namespace lornevia.application.mirror.data.utilities
 				sROI.setAt(Dicom.ROINumber, 0, roiNumber);
 				sROI.setAt(Dicom.ReferencedFrameOfReferenceUID, 0, frameOfReferenceUid);
 				sROI.setAt(Dicom.ROIName, 0, roiName);
-				((DataSet) rtStructureSet).add(Dicom.StructureSetROI, sROI);
+				((DataSet) rtStructureSet).add(Dicom.structureSetROISequence, sROI);
 			}
 		}
 
@@ -713,7 +724,7 @@ namespace lornevia.application.mirror.data.utilities
 			}
 			if (matchedRTStructureSet == null)
 			{
-				matchedRTStructureSet = ContextBroker.infospace().createDataSet(Dicom.RTStructureSet);
+				matchedRTStructureSet = (DataNode) ContextBroker.infospace().createDataSet(Dicom.RTStructureSet);
 				((DataSet) matchedRTStructureSet).setAt(Dicom.StructureSetName, 0, layerId);
 				rtStructureSetList.add(matchedRTStructureSet);
 			}
@@ -728,7 +739,7 @@ namespace lornevia.application.mirror.data.utilities
 				for (int i = 0; i < ((DataSet) presentation).sizeOf(Dicom.GraphicLayerSequence); i++)
 				{
 					DataSet graphicLayer = ((DataSet) presentation).getDataSetAt(Dicom.GraphicLayerSequence, i);
-					string uid = graphicLayer.getStringAt(Dicom.GraphicLayer, 0, "");
+					string uid = graphicLayer.getStringAt(Dicom.graphicLayer, 0, "");
 					if (StringImpl.equals(uid, layerId))
 					{
 						return true;

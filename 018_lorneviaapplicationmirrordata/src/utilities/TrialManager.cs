@@ -16,7 +16,7 @@ namespace lornevia.application.mirror.data.utilities
     {
         private static readonly string DEFAULT_TRIAL = "Default";
 
-        private readonly Logger logger;
+        private readonly lornevia.application.core.interfaces.Logger logger;
 
         private DataSet model;
         private readonly PortalImpl portal;

@@ -19,7 +19,7 @@ namespace lornevia.application.mirror.data.utilities
 		private static bool DEFAULT_EDIT_OTHER_MEASUREMENTS;
 		private static bool DEFAULT_VIEW_OTHER_MEASUREMENTS;
 		private static System.String DEFAULT_ROLE;
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 		public DataSet model = null;
 		public PortalImpl portal;
 		public Portal.Listener modelPortSink;
