@@ -9,12 +9,9 @@ using java.util;
 
 using lornevia.application.core.utilities;
 using lornevia.application.data.utilities;
-using lornevia.application.interop.exceptions;
 using lornevia.c4;
 using lornevia.c4.utilities;
 using lornevia.data;
-using lornevia.data.dbf;
-using lornevia.data.esc;
 using lornevia.data.model;
 using lornevia.util;
 
@@ -22,6 +19,8 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 
 using Process = lornevia.c4.utilities.Process;
+using StringUtil = lornevia.util.StringUtil;
+using Platform = lornevia.util.Platform;
 
 #endregion
 

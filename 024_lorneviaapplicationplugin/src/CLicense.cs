@@ -8,9 +8,7 @@ using lornevia;
 using lornevia.data;
 using lornevia.core;
 using lornevia.application;
-using lornevia.application.security;
 using lornevia.application.services;
-using lornevia.application.interop;
 using lornevia.application.plugin;
 using lornevia.application.installer;
 

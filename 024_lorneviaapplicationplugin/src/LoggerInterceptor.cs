@@ -6,6 +6,8 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using System;
 using System.Collections;
+using Host = lornevia.c4.Host;
+using Product = lornevia.c4.Product;
 
 namespace lornevia.application.plugin
 {

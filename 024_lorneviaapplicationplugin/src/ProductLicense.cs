@@ -14,6 +14,9 @@ using lornevia.toolkit;
 using lornevia.toolkit.licensing;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
+using AsyncResult = lornevia.c4.AsyncResult;
+using Context = lornevia.c4.Context;
+using Host = lornevia.c4.Host;
 
 namespace lornevia.application.plugin
 {

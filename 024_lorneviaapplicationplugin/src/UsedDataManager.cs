@@ -5,6 +5,7 @@ using java.util;
 using lornevia.c4;
 using lornevia.c4.utilities;
 using lornevia.util;
+using AsyncResult = lornevia.c4.AsyncResult;
 
 namespace lornevia.application.plugin
 {

@@ -1,8 +1,6 @@
 using lornevia.c4;
 using lornevia.c4.utilities;
-using lornevia.c4.archive;
 using System.Runtime.InteropServices;
-using joedk.shared.console;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 using lornevia.application.installer;
@@ -10,6 +8,8 @@ using lornevia.util;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using System;
+using Product = lornevia.c4.Product;
+using Logger = lornevia.application.core.interfaces.Logger;
 
 namespace lornevia.application.plugin.installer
 {

@@ -3,10 +3,7 @@ using lornevia.c4.utilities;
 using lornevia.xml;
 using lornevia.xml.xpath;
 using lornevia.util;
-using lornevia.supply;
 using lornevia.core;
-using lornevia.core.process;
-using lornevia.core.archive;
 using lornevia.imaging;
 using System;
 using java.util;
@@ -16,13 +13,11 @@ using System.Xml.XPath;
 using System.Xml.Schema;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
-using lornevia.application.interop;
 using lornevia.application.data;
 using lornevia.application.services;
-using lornevia.toolkit.swing;
-using lornevia.util.jaws.hci;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
+using Product = lornevia.c4.Product;
 
 namespace lornevia.application.plugin.installer
 {
@@ -33,7 +28,7 @@ namespace lornevia.application.plugin.installer
 		/// </summary>
 		[JavaFlags(12)]public static lornevia.xml.XmlNamespaceManager xmlNSManager;
 
-		private static CatalogInstaller instance;
+		private static CatalogInstaller instance = new CatalogInstaller();
 
 		[JavaFlags(4)]public CatalogInstaller()
 		{

@@ -14,7 +14,7 @@ namespace lornevia.application.plugin.installer
     {
         #region variables
 
-        private static ConfigurationInstaller instance = null;
+        private static ConfigurationInstaller instance = new ConfigurationInstaller();
 
         #endregion
 

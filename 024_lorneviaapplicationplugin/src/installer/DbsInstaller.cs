@@ -20,7 +20,7 @@ namespace lornevia.application.plugin.installer
 		private static LocaleResourceManager[] lrm;
 		private java.lang.Class klass;
 		private string fileBase;
-		private static DbsInstaller instance;
+		private static DbsInstaller instance = new DbsInstaller();
 
 		public DbsInstaller() : base (java.lang.Class.FromType(typeof(DatabaseConnection)))
 		{

@@ -21,7 +21,7 @@ namespace lornevia.application.plugin.installer
 	/// </summary>
 	public class DbsMonitorInstaller : BaseInstaller
 	{
-        private static DbsMonitorInstaller instance = null;
+        private static DbsMonitorInstaller instance = new DbsMonitorInstaller();
 
         private const string DBS_ROOT = "DbsRoot";
         private const string DBS_PORT = "DbsPort";

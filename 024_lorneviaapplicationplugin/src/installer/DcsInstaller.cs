@@ -4,7 +4,6 @@ using com.ms.vjsharp.lang;
 using lornevia.c4;
 using lornevia.core;
 using lornevia.data.dbs;
-using lornevia.supply;
 using lornevia.util;
 using lornevia.toolkit.dicom;
 using lornevia.toolkit.hardcopy;
@@ -24,7 +23,7 @@ namespace lornevia.application.plugin.installer
         public const String DCIOD_PREFERENCE = "dc_server_iod_config";
         public const String DCBASE_LICENSE_KEY = "dcbase.license.key";
 
-        private static DcsInstaller instance;
+        private static DcsInstaller instance = new DcsInstaller();
 
         public DcsInstaller()
             : base(Class.FromType(typeof(DicomConnection)))
@@ -97,7 +96,7 @@ namespace lornevia.application.plugin.installer
         {
             DcsInstaller instanceRef = this;
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("DcsInstaller.install() called with [" + id + "].");
+            logger.debug("DcsInstaller.install() called with [" + id + "].");
 
             base.install(product);
 
@@ -126,19 +125,19 @@ namespace lornevia.application.plugin.installer
             }
             else
             {
-                IapInstaller.logger.debug("No DcsIod preference specified, nothing to do.");
+                logger.debug("No DcsIod preference specified, nothing to do.");
             }
 
             // create DC registry keys
             instanceRef.createRequiredDcRegistryKeys();
 
-            IapInstaller.logger.debug("DcsInstaller.install() for [" + id + "] complete.");
+            logger.debug("DcsInstaller.install() for [" + id + "] complete.");
         }
 
         private void doRepair(Product product)
         {
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("DcsInstaller.repair() called with [" + id + "].");
+            logger.debug("DcsInstaller.repair() called with [" + id + "].");
             base.repair(product);
 
             // DC Plugin does not save dcbase preference variable to the installer properties.
@@ -146,13 +145,13 @@ namespace lornevia.application.plugin.installer
             // Repeating the install steps will enable repair to retain the previous settings.
             this.install(product);
 
-            IapInstaller.logger.debug("DcsInstaller.repair() for [" + id + "] complete.");
+            logger.debug("DcsInstaller.repair() for [" + id + "] complete.");
         }
 
         private void doUninstall(Product product)
         {
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("DcsInstaller.uninstall() called with [" + id + "].");
+            logger.debug("DcsInstaller.uninstall() called with [" + id + "].");
 
             base.uninstall(product);
             String portStr = StringImpl.trim(Preference.getString(Class.FromType(typeof(IAPMgr)), "DcPort", "3456"));
@@ -160,7 +159,25 @@ namespace lornevia.application.plugin.installer
             // server.
             stopServer(Int32.Parse(portStr));
 
-            IapInstaller.logger.debug("DcsInstaller.uninstall() for [" + id + "] complete.");
+            logger.debug("DcsInstaller.uninstall() for [" + id + "] complete.");
+        }
+
+        /// <summary>
+        /// Creates the key under which the DICOM server records its named servers, so that it can
+        /// write its entry when it first starts.
+        /// </summary>
+        private void createRequiredDcRegistryKeys()
+        {
+            try
+            {
+                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("Software\\Talvetro\\CDMDcS\\named");
+                key.Close();
+                logger.debug("DC registry keys created.");
+            }
+            catch (Exception e)
+            {
+                logger.warning("Could not create DC registry keys (" + e + ").");
+            }
         }
     }
 }

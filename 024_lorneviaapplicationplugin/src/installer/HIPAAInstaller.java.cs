@@ -9,12 +9,12 @@ namespace lornevia.application.plugin.installer
 	/// Writes an audit entry through the base log method each time a product is installed, repaired
 	/// or uninstalled, using localized message text.
 	/// </summary>
-	public class HIPAAInstaller : lornevia.application.installer.BaseInstaller
+	public class HIPAAInstaller : lornevia.application.plugin.installer.BaseInstaller
 	{
-		private static lornevia.util.LocaleResourceManager[] lrm;
-		private static java.lang.Class klass;
-		private static string fileBase;
-		private static lornevia.application.plugin.installer.HIPAAInstaller instance;
+		private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[] { null };
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(lornevia.application.plugin.installer.HIPAAInstaller));
+		private static string fileBase = "lornevia.application.plugin.installer.PluginInstallerResource";
+		private static lornevia.application.plugin.installer.HIPAAInstaller instance = new lornevia.application.plugin.installer.HIPAAInstaller();
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public HIPAAInstaller() : base()
 		{

@@ -3,7 +3,6 @@ using System;
 using com.ms.vjsharp.lang;
 using lornevia.c4;
 using lornevia.core;
-using lornevia.supply;
 using lornevia.util;
 using lornevia.toolkit.hardcopy;
 
@@ -21,7 +20,7 @@ namespace lornevia.application.plugin.installer
     public class HcsInstaller : IapInstaller
     {
         public const String HCBASE_LICENSE_KEY = "hcbase.license.key";
-        private static HcsInstaller instance;
+        private static HcsInstaller instance = new HcsInstaller();
 
         public HcsInstaller()
             : base(Class.FromType(typeof(HardcopyConnection))) { }
@@ -68,7 +67,7 @@ namespace lornevia.application.plugin.installer
         private void doInstall(Product product)
         {
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("HcsInstaller.install() called with [" + id + "].");
+            logger.debug("HcsInstaller.install() called with [" + id + "].");
 
             base.install(product);
             String portNum = StringImpl.trim(Preference.getString(Class.FromType(typeof(IAPMgr)), "HcPort", "9876"));
@@ -88,23 +87,23 @@ namespace lornevia.application.plugin.installer
             setInstallProperty(Class.FromType(typeof(IAPMgr)), "StartHcS", startHc);
             setInstallProperty(Class.FromType(typeof(IAPMgr)), "HcDefaultsFile", defaultsFile);
 
-            IapInstaller.logger.debug("HcsInstaller.install() for [" + id + "] complete.");
+            logger.debug("HcsInstaller.install() for [" + id + "] complete.");
         }
 
         private void doRepair(Product product)
         {
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("HcsInstaller.repair() called with [" + id + "].");
+            logger.debug("HcsInstaller.repair() called with [" + id + "].");
             // Repair only repeats the base license step; the port and defaults properties are not
             // rewritten here.
             base.repair(product);
-            IapInstaller.logger.debug("HcsInstaller.repair() for [" + id + "] complete.");
+            logger.debug("HcsInstaller.repair() for [" + id + "] complete.");
         }
 
         private void doUninstall(Product product)
         {
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("HcsInstaller.uninstall() called with [" + id + "].");
+            logger.debug("HcsInstaller.uninstall() called with [" + id + "].");
 
             base.uninstall(product);
             String portNum = StringImpl.trim(Preference.getString(Class.FromType(typeof(IAPMgr)), "HcPort", "9876"));
@@ -112,7 +111,7 @@ namespace lornevia.application.plugin.installer
             // server.
             stopServer(Int32.Parse(portNum));
 
-            IapInstaller.logger.debug("HcsInstaller.uninstall() for [" + id + "] complete.");
+            logger.debug("HcsInstaller.uninstall() for [" + id + "] complete.");
         }
 
         /**

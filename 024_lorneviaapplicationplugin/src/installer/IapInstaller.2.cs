@@ -30,18 +30,18 @@ namespace lornevia.application.plugin.installer
         public override void install(Product product)
         {
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("IapInstaller.install() called with [" + id + "].");
+            logger.debug("IapInstaller.install() called with [" + id + "].");
 
             // An explicit licensePath preference wins; the product license is used only when that
             // preference is empty.
             String licensePath = StringImpl.trim(Preference.getString(connectionClass, IapInstaller.LICENSE_PATH_PREFERENCE, ""));
             if (StringImpl.equals(licensePath, ""))
             {
-                IapInstaller.logger.debug("No license path specified.");
+                logger.debug("No license path specified.");
                 // Using the product license is the default when the preference is absent.
                 if (Preference.getBoolean(ObjectImpl.getClass(product), IapInstaller.USE_PROD_LICENSE_FOR_IAP, true))
                 {
-                    IapInstaller.logger.debug("Product license to be used for IAP servers.");
+                    logger.debug("Product license to be used for IAP servers.");
                     if (product is ProductBase)
                     {
                         ProductBase prod = (ProductBase)product;
@@ -50,26 +50,26 @@ namespace lornevia.application.plugin.installer
                         if (!StringImpl.equals(prod.getLicenseIdentifier(), ""))
                         {
                             licensePath = prod.getLicenseLocation();
-                            IapInstaller.logger.debug("Product license location to be used is [" + licensePath + "].");
+                            logger.debug("Product license location to be used is [" + licensePath + "].");
                         }
                         else
                         {
-                            IapInstaller.logger.debug("Product has no license component, no action taken.");
+                            logger.debug("Product has no license component, no action taken.");
                         }
                     }
                     else
                     {
-                        IapInstaller.logger.debug("Product not derived from ProductBase, no action taken.");
+                        logger.debug("Product not derived from ProductBase, no action taken.");
                     }
                 }
                 else
                 {
-                    IapInstaller.logger.debug("Product license is not to be used for IAP servers.");
+                    logger.debug("Product license is not to be used for IAP servers.");
                 }
             }
             else
             {
-                IapInstaller.logger.debug("License preference is [" + licensePath + "].");
+                logger.debug("License preference is [" + licensePath + "].");
             }
 
             if (!StringImpl.equals(licensePath, ""))
@@ -83,11 +83,11 @@ namespace lornevia.application.plugin.installer
                 }
                 else
                 {
-                    IapInstaller.logger.warning("No connection class so can't set license.");
+                    logger.warning("No connection class so can't set license.");
                 }
             }
 
-            IapInstaller.logger.debug("IapInstaller.install() for [" + id + "] complete.");
+            logger.debug("IapInstaller.install() for [" + id + "] complete.");
         }
 
         public override void repair(Product product)
@@ -108,7 +108,7 @@ namespace lornevia.application.plugin.installer
             string iapctlPath = System.IO.Path.Combine(path, "iapctl.exe");
             string iapshutdownPath = System.IO.Path.Combine(path, "iapshutdown.exe");
 
-            IapInstaller.logger.debug("Stopping server on port [" + StringImpl.valueOf(port) + "].");
+            logger.debug("Stopping server on port [" + StringImpl.valueOf(port) + "].");
 
             // The -1 start value means a failed probe skips the shutdown step.
             int status = -1;
@@ -117,7 +117,7 @@ namespace lornevia.application.plugin.installer
                 String args = "-server localhost:" + portStr + " -alive";
 
                 ProcessStartInfo psi = new ProcessStartInfo();
-                IapInstaller.logger.debug("Running [" + iapctlPath + "] with args [" + args + "].");
+                logger.debug("Running [" + iapctlPath + "] with args [" + args + "].");
                 psi.FileName = iapctlPath;
                 psi.Arguments = args;
                 psi.CreateNoWindow = true;
@@ -133,7 +133,7 @@ namespace lornevia.application.plugin.installer
                 // If iapctl cannot be run, status is forced to 0 so a shutdown is still tried
                 // rather than leaving a server running.
                 status = 0;
-                IapInstaller.logger.warning("Could not use iapctl to close server on port [" + portStr + "] (" + e + ").");
+                logger.warning("Could not use iapctl to close server on port [" + portStr + "] (" + e + ").");
             }
 
             // Exit code 0 from the -alive probe means a server answered on the port; any other
@@ -146,7 +146,7 @@ namespace lornevia.application.plugin.installer
                     String args = "-grace 0 -server localhost:" + portStr;
 
                     ProcessStartInfo psi = new ProcessStartInfo();
-                    IapInstaller.logger.debug("Running [" + iapshutdownPath + "] with args [" + args + "].");
+                    logger.debug("Running [" + iapshutdownPath + "] with args [" + args + "].");
                     psi.FileName = iapshutdownPath;
                     psi.Arguments = args;
                     psi.CreateNoWindow = true;
@@ -160,7 +160,7 @@ namespace lornevia.application.plugin.installer
                 }
                 catch (Exception e)
                 {
-                    IapInstaller.logger.warning("Could not use iapshutdown to close server on port [" + portStr + "] (" + e + ").");
+                    logger.warning("Could not use iapshutdown to close server on port [" + portStr + "] (" + e + ").");
                 }
             }
         }

@@ -10,15 +10,15 @@ namespace lornevia.application.plugin.installer
 	public class LicenseInstaller : BaseInstaller
 	{
 		/// <summary>
-		/// These preference names are never assigned in this class; until set elsewhere they are
-		/// null.
+		/// Names of the licence provider's preferences (the options it hands to the licence
+		/// manager).
 		/// </summary>
-		public static string LICENSE_TIMEOUT_PREFERENCE;
-		public static string LICENSE_RETRIES_PREFERENCE;
-		public static string LICENSE_HOST_PREFERENCE;
+		public static string LICENSE_TIMEOUT_PREFERENCE = "LicenseTimeout";
+		public static string LICENSE_RETRIES_PREFERENCE = "LicenseRetries";
+		public static string LICENSE_HOST_PREFERENCE = "LicenseHost";
 
 		private const string INSTALL_LICENSE_PREFERENCE = "InstallLicense";
-		private static LicenseInstaller instance;
+		private static LicenseInstaller instance = new LicenseInstaller();
 		
 		public LicenseInstaller()
 		{

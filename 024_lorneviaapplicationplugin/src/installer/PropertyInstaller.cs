@@ -1,14 +1,12 @@
 using lornevia.application.core.interfaces;
-using joedk.shared.console;
 using lornevia.application.core.utilities;
 using lornevia.application.installer;
 using lornevia.c4;
 using lornevia.c4.utilities;
-using lornevia.supply;
-using lornevia.supply.plugin;
 using lornevia.util;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
+using Product = lornevia.c4.Product;
 
 namespace lornevia.application.plugin.installer
 {
@@ -18,7 +16,7 @@ namespace lornevia.application.plugin.installer
 	/// </summary>
 	public class PropertyInstaller : BaseInstaller
 	{
-		private static PropertyInstaller instance;
+		private static PropertyInstaller instance = new PropertyInstaller();
 		[JavaFlags(4)]public PropertyInstaller()
 		{
 		}

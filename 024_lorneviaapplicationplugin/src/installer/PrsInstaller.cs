@@ -4,7 +4,6 @@ using com.ms.vjsharp.lang;
 using lornevia.c4;
 using lornevia.core;
 using lornevia.data.dbs;
-using lornevia.supply;
 using lornevia.util;
 using lornevia.imaging;
 using lornevia.toolkit.dicom;
@@ -14,6 +13,7 @@ using lornevia.toolkit.imaging;
 using lornevia.application.core.utilities;
 
 using Class = java.lang.Class;
+using StringUtil = lornevia.util.StringUtil;
 
 namespace lornevia.application.plugin.installer
 {
@@ -29,7 +29,7 @@ namespace lornevia.application.plugin.installer
         public const String INPROCESS_PREFERENCE = "bootstrap.inproc";
         public const String INPROCESS_DEFAULT = "false";
 
-        private static PrsInstaller instance;
+        private static PrsInstaller instance = new PrsInstaller();
 
         public PrsInstaller() : base(Class.FromType(typeof(ImagingConnection))) { }
 
@@ -83,7 +83,7 @@ namespace lornevia.application.plugin.installer
         private void doInstall(Product product)
         {
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("PrsInstaller.install() called with [" + id + "].");
+            logger.debug("PrsInstaller.install() called with [" + id + "].");
 
             // The base install sets the license path first; the imaging settings below are written
             // after it.
@@ -101,21 +101,21 @@ namespace lornevia.application.plugin.installer
             setInstallProperty(Class.FromType(typeof(ImagingConnection)), MEMBOOTSTRAP_PREFERENCE, prsMemBootstrap);
             setInstallProperty(Class.FromType(typeof(ImagingConnection)), INPROCESS_PREFERENCE, prsInProcess);
 
-            IapInstaller.logger.debug("PrsInstaller.install() for [" + id + "] complete.");
+            logger.debug("PrsInstaller.install() for [" + id + "] complete.");
         }
 
         private void doRepair(Product product)
         {
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("PrsInstaller.repair() called with [" + id + "].");
+            logger.debug("PrsInstaller.repair() called with [" + id + "].");
             base.repair(product);
-            IapInstaller.logger.debug("PrsInstaller.repair() for [" + id + "] complete.");
+            logger.debug("PrsInstaller.repair() for [" + id + "] complete.");
         }
 
         private void doUninstall(Product product)
         {
             String id = productIdentifier(product);
-            IapInstaller.logger.debug("PrsInstaller.uninstall() called with [" + id + "].");
+            logger.debug("PrsInstaller.uninstall() called with [" + id + "].");
 
             base.uninstall(product);
             String prsImagingContext = StringImpl.trim(Preference.getString(Class.FromType(typeof(ImagingContext)), IMAGECONTEXT_PREFERENCE, IMAGECONTEXT_DEFAULT));
@@ -127,7 +127,7 @@ namespace lornevia.application.plugin.installer
             // logging completion.
             stopServer(Int32.Parse(prsPort));
 
-            IapInstaller.logger.debug("PrsInstaller.uninstall() for [" + id + "] complete.");
+            logger.debug("PrsInstaller.uninstall() for [" + id + "] complete.");
         }
     }
 }

@@ -9,11 +9,9 @@ using lornevia.application.data.utilities;
 using lornevia.application.installer;
 using lornevia.application.services;
 using lornevia.c4;
-using lornevia.c4.patterns;
 using lornevia.c4.utilities;
 using lornevia.toolkit.imaging;
 using lornevia.util;
-using DbUtilImpl = lornevia.application.data.db.DbUtilImpl;
 using IAPMgr = lornevia.application.services.iap.IAPMgr;
 
 namespace lornevia.application.plugin.installer
@@ -24,7 +22,7 @@ namespace lornevia.application.plugin.installer
 	/// </summary>
 	public class ServicesInstaller : IapInstaller
 	{
-        private static ServicesInstaller instance = null;
+        private static ServicesInstaller instance = new ServicesInstaller();
 
         [JavaFlags(4)]
         public ServicesInstaller() : base(java.lang.Class.FromType(typeof(ImagingConnection)))
@@ -127,6 +125,37 @@ namespace lornevia.application.plugin.installer
             // XOR with true negates the test. "true" gives false, and any other value gives true.
             bool included = Preference.getString(java.lang.Class.FromType(typeof(Root)), "Install_" + "EXCLUDE_DATABASE", "false").Equals("true") ^ isTrue;
             return included;
+        }
+
+        /// <summary>
+        /// Runs the named batch file of the toolkit folder in that folder and waits for it; true
+        /// when it exists and ends with exit code 0.
+        /// </summary>
+        private bool processBatch(string batchName)
+        {
+            string toolkitDir = lornevia.application.core.utilities.Locator.getApplicationPath() + java.io.File.separator + "toolkit";
+            string batchFile = toolkitDir + java.io.File.separator + batchName;
+            if (!System.IO.File.Exists(batchFile))
+            {
+                logger.warning("Batch file [" + batchFile + "] not found.");
+                return false;
+            }
+            try
+            {
+                System.Diagnostics.ProcessStartInfo info = new System.Diagnostics.ProcessStartInfo(batchFile);
+                info.WorkingDirectory = toolkitDir;
+                info.CreateNoWindow = true;
+                info.UseShellExecute = false;
+                logger.debug("Running [" + batchFile + "].");
+                System.Diagnostics.Process process = System.Diagnostics.Process.Start(info);
+                process.WaitForExit();
+                return process.ExitCode == 0;
+            }
+            catch (System.Exception e)
+            {
+                logger.error("Could not run [" + batchFile + "] (" + e + ").");
+                return false;
+            }
         }
 	}
 }

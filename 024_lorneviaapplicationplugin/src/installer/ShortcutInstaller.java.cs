@@ -13,7 +13,7 @@ namespace lornevia.application.plugin.installer
 	/// Creates desktop and start-menu shortcuts for a product and removes them again, using the
 	/// Windows Script Host shell, per user or for all users.
 	/// </summary>
-	public class ShortcutInstaller : lornevia.application.installer.BaseInstaller
+	public class ShortcutInstaller : lornevia.application.plugin.installer.BaseInstaller
 	{
 		[com.ms.vjsharp.cor.JavaFlags(28)]
 		public const string DESKTOP_SHORTCUT_PREFERENCE = "InstallDesktopShortcut";
@@ -21,7 +21,7 @@ namespace lornevia.application.plugin.installer
 		public const string STARTMENU_SHORTCUT_PREFERENCE = "InstallStartMenuShortcut";
 		[com.ms.vjsharp.cor.JavaFlags(28)]
 		public const string CONTAINER_PREFERENCE = "Install_EXCLUDE_CONTAINER";
-		private static lornevia.application.plugin.installer.ShortcutInstaller instance;
+		private static lornevia.application.plugin.installer.ShortcutInstaller instance = new lornevia.application.plugin.installer.ShortcutInstaller();
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public ShortcutInstaller() : base()
 		{
