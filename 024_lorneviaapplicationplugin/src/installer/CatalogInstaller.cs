@@ -26,7 +26,7 @@ namespace lornevia.application.plugin.installer
 		/// <summary>
 		/// A namespace manager shared by all catalog installers.
 		/// </summary>
-		[JavaFlags(12)]public static lornevia.xml.XmlNamespaceManager xmlNSManager;
+		[JavaFlags(12)]public static lornevia.xml.XmlNamespaceManager xmlNSManager = new lornevia.xml.XmlNamespaceManager();
 
 		private static CatalogInstaller instance = new CatalogInstaller();
 

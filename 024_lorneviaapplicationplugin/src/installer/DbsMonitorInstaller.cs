@@ -57,6 +57,78 @@ namespace lornevia.application.plugin.installer
             return instance;
         }
 
+        /// <summary>
+        /// Writes the database settings into the monitor's configuration file beside the
+        /// application and, when the monitor is to run as a service, registers and starts it.
+        /// </summary>
+        public override void install(Product product)
+        {
+            if (!databaseIncluded())
+                return ;
+
+            string tmpProductID = productIdentifier(product);
+            logger.debug("DbsMonitorInstaller.install() called with [" + tmpProductID + "].");
+
+            string configFileName = lornevia.application.core.utilities.Locator.getApplicationPath() + java.io.File.separator + DbsMonitorInstallUtil.CONFIG_FILE;
+            if (System.IO.File.Exists(configFileName))
+            {
+                updateServiceConfiguration(configFileName);
+            }
+            else
+            {
+                logger.debug("DbsMonitorService is missing configuration file:" + configFileName);
+            }
+
+            if (installService())
+            {
+                if (DbsMonitorInstallUtil.executeInstallUtil(installUtilArguments("")) != 0)
+                {
+                    logger.error("Failed to install DbsMonitor service.");
+                }
+                else
+                {
+                    start(product);
+                }
+            }
+
+            logger.debug("DbsMonitorInstaller.install() for [" + tmpProductID + "] complete.");
+        }
+
+        /// <summary>
+        /// Stops and unregisters the monitor service when it was set up as one.
+        /// </summary>
+        public override void uninstall(Product product)
+        {
+            if (!databaseIncluded())
+                return ;
+
+            string tmpProductID = productIdentifier(product);
+            logger.debug("DbsMonitorInstaller.uninstall() called with [" + tmpProductID + "].");
+
+            if (installService())
+            {
+                stop(product);
+                if (DbsMonitorInstallUtil.executeInstallUtil(installUtilArguments("/u ")) != 0)
+                {
+                    logger.error("Failed to uninstall DbsMonitor service.");
+                }
+            }
+
+            logger.debug("DbsMonitorInstaller.uninstall() for [" + tmpProductID + "] complete.");
+        }
+
+        /// <summary>
+        /// installutil's arguments for the monitor's executable beside the application, with its
+        /// log file when the DbsLogFile property names one.
+        /// </summary>
+        private string installUtilArguments(string action)
+        {
+            string exe = lornevia.application.core.utilities.Locator.getApplicationPath() + java.io.File.separator + "lornevia.DbsMonitorService.exe";
+            string log = DbsMonitorInstallUtil.getProperty(java.lang.Class.FromType(typeof(Root)), DBS_MONITOR_INSTALL_LOG, "");
+            string arguments = action + (log.Length > 0 ? "/LogFile=\"" + log + "\" " : "") + "\"" + exe + "\"";
+            return arguments;
+        }
+
         /**
          * @see lornevia.c4.Product#repair
          */
