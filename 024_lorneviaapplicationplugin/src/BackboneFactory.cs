@@ -42,6 +42,71 @@ namespace lornevia.application.plugin
             this.name = name;
         }
         #endregion
+
+        #region Interface Backbone.Factory
+        /// <summary>
+        /// Makes the singleton of an "@Application.*" identifier. An alias registered under the
+        /// identifier names the class to make instead of the default; the application is the
+        /// owner, the main window a page of the page maker titled with the name. Identifiers with
+        /// neither alias nor default give null, which the backbone skips.
+        /// </summary>
+        public virtual object construct(string identifier)
+        {
+            object singleton = null;
+            string className = ProductUtil.getClass(identifier, null);
+
+            if (className != null)
+            {
+                singleton = java.lang.Class.forName(className).newInstance();
+            }
+            else if (identifier == "@Application.Application")
+            {
+                singleton = owner;
+            }
+            else if (identifier == "@Application.SplashScreen")
+            {
+                singleton = new SplashScreenSimple();
+            }
+            else if (identifier == "@Application.Preferences")
+            {
+                singleton = Preferences.userRoot();
+            }
+            else if (identifier == "@Application.Logger")
+            {
+                singleton = LoggerInterceptor.getRoot();
+            }
+            else if (identifier == "@Application.InteractionManager")
+            {
+                singleton = new InteractionMgr(null);
+            }
+            else if (identifier == "@Application.ColourManager")
+            {
+                singleton = new lornevia.application.services.colourmgr.ColourMgr();
+            }
+            else if (identifier == "@Application.ConferenceManager")
+            {
+                singleton = new lornevia.application.services.conferencemgr.ConferenceMgr();
+            }
+            else if (identifier == "@Application.ShutdownManager")
+            {
+                singleton = new ShutdownManagerDialog();
+            }
+            else if (identifier == "@Application.PageMaker")
+            {
+                singleton = new PageMakerCLR();
+            }
+            else if (identifier == "@Application.MainWindow")
+            {
+                if (ContextBroker.isBound("@Application.PageMaker"))
+                {
+                    singleton = ((PageMaker) ContextBroker.bindToObject("@Application.PageMaker")).createPage(name);
+                }
+            }
+
+            logger.debug("Constructed [" + identifier + "] as [" + (singleton == null ? "nothing" : singleton.GetType().FullName) + "].");
+            return singleton;
+        }
+        #endregion
     }
     // End BackboneFactory
 }

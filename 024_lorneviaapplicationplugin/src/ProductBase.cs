@@ -111,11 +111,20 @@ namespace lornevia.application.plugin
 		
 		private static LocaleResourceManager[] lrm = new LocaleResourceManager[] { null };
 		
-		private static java.lang.Class klass;
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(ProductBase));
 		
-		private static System.String fileBase;
+		private static System.String fileBase = "lornevia.application.plugin.PluginResource";
 		
-		private static readonly Port.Definition[] portDefinitions;
+		private static readonly Port.Definition[] portDefinitions = new Port.Definition[] {
+			new Port.Definition("#ModelPort", true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+			new Port.Definition("#ControllerPort", true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }, true),
+			new Port.Definition("#InformationPort", true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }, true),
+			new Port.Definition("#RatePort", false, System.Int32.MaxValue, new java.lang.Class[] { java.lang.Class.FromType(typeof(System.String)) }),
+			new Port.Definition("#DataPort", false, System.Int32.MaxValue, new java.lang.Class[] { java.lang.Class.FromType(typeof(System.String)) }),
+			new Port.Definition("#RatingPort", false, 2, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }, true),
+			new Port.Definition("#HostPort", true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(Host)) }),
+			new Port.Definition("#ProductPort", false, System.Int32.MaxValue, new java.lang.Class[] { java.lang.Class.FromType(typeof(Product)) }, true),
+			new Port.Definition("#SessionPort", false, System.Int32.MaxValue, new java.lang.Class[] { java.lang.Class.FromType(typeof(Product)) }, true) };
 		
 		private readonly Portal.Listener modelPortSink;
 		
@@ -183,9 +192,9 @@ namespace lornevia.application.plugin
 		
 		public readonly bool oldSchool = true;
 		
-		public readonly DataScope dataScope = DataScope.OPERATION;
+		public readonly DataScope dataScope;
 		
-		public readonly DataFilter dataFilter = new DataFilter("default", -1, -1);
+		public readonly DataFilter dataFilter;
 		
 		public readonly java.util.Map dataMap = new java.util.HashMap();
 		
@@ -193,17 +202,17 @@ namespace lornevia.application.plugin
 		
 		public DataSource activeData = null;
 		public Rating[] rating = { null, null };
-		public readonly Port.Key controllerPortKey = new Port.Key("#ControllerPort");
-		public readonly Port.Key informationPortKey = new Port.Key("#InformationPort");
-		public readonly Port.Key ratingPortKey = new Port.Key("#RatingPort");
-		public readonly Port.Key productPortKey = new Port.Key("#ProductPort");
-		public readonly Port.Key sessionPortKey = new Port.Key("#SessionPort");
+		public readonly Port.Key controllerPortKey;
+		public readonly Port.Key informationPortKey;
+		public readonly Port.Key ratingPortKey;
+		public readonly Port.Key productPortKey;
+		public readonly Port.Key sessionPortKey;
 
 		public Context context = null;
 		
 		public lornevia.c4.Context hostContext = null;
 		
-		private readonly BackboneFactory backboneFactory = new BackboneFactory();
+		private readonly BackboneFactory backboneFactory;
 		
 		private bool constructedFlag = false;
 		

@@ -116,6 +116,7 @@ namespace lornevia.application.plugin
 		public abstract lornevia.c4.AsyncResult setUseable(System.Boolean useable);
 		public abstract lornevia.c4.AsyncResult uninitialize();
 		public abstract lornevia.c4.AsyncResult useData(System.String identifier, System.String data);
+		public abstract lornevia.c4.AsyncResult validate(System.String unused);
 
 		public virtual System.String getTempDir()
 		{
