@@ -57,9 +57,9 @@ namespace lornevia.application.plugin
 		private static lornevia.c4.services.PreferenceService service;
 		private static string klass;
 		private static java.util.prefs.PreferencesFactory factory;
-		private static lornevia.application.plugin.PreferencesInterceptor systemRootNode;
-		private static lornevia.application.plugin.PreferencesInterceptor userRootNode;
-		private static java.util.Map preferences;
+		private static lornevia.application.plugin.PreferencesInterceptor systemRootNode = new lornevia.application.plugin.PreferencesInterceptor(false);
+		private static lornevia.application.plugin.PreferencesInterceptor userRootNode = new lornevia.application.plugin.PreferencesInterceptor(true);
+		private static java.util.Map preferences = new java.util.HashMap();
 		private bool user;
 		private static bool hasPreferenceService(lornevia.c4.Host host)
 		{

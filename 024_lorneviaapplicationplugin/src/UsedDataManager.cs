@@ -117,6 +117,15 @@ namespace lornevia.application.plugin
                 complete();   
             }
 
+			/// <summary>
+			/// Hands the data to the product; the request completes with the product's result.
+			/// </summary>
+			public virtual void  start()
+			{
+				AsyncResult result = manager.product.useData(manager, id, data);
+				result.notify(new AnonymousClassAsyncResultListener0(this));
+			}
+
 			/// <summary>abort the sending process</summary>
 			public virtual void  abort()
 			{                
