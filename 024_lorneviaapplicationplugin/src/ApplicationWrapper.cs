@@ -229,6 +229,21 @@ namespace lornevia.application.plugin
         }
 
         /// <summary>
+        /// The file name of the application: the product container's name, with the executable
+        /// extension added when it lacks it.
+        /// </summary>
+        [JavaFlags(4)]
+        public virtual String getExecutable()
+        {
+            String executable = StringImpl.trim((String)this.getProductContainer().getState());
+
+            if(!StringImpl.endsWith(StringImpl.toLowerCase(executable), Process.getExecutableExtension()))
+                executable = executable + Process.getExecutableExtension();
+
+            return new File(executable).getName();
+        }
+
+        /// <summary>
         /// Quotes each name and separates them with spaces, for example "a.dcm" "b.dcm". An empty
         /// list gives "".
         /// </summary>

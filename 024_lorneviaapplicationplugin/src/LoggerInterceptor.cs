@@ -36,7 +36,7 @@ namespace lornevia.application.plugin
 		Logger.Level level = null;
 		java.util.List handlers = null;
 
-		private static LoggerInterceptor root = null;
+		private static LoggerInterceptor root = new LoggerInterceptor();
 
 		private static LoggingService service = null;
 		private static Logger logger = null;

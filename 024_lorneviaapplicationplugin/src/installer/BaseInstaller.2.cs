@@ -36,13 +36,14 @@ namespace lornevia.application.plugin.installer
 		}
 
 		/// <summary>
-		/// Stores the value under the preference path of klass and key, both in the running
-		/// system properties and in install.properties, whose other entries are kept.
+		/// Stores the value under the preference path of klass and key (the key alone without a
+		/// class), both in the running system properties and in install.properties, whose other
+		/// entries are kept.
 		/// </summary>
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public virtual void setInstallProperty(java.lang.Class klass, string key, string value)
 		{
-			string path = Preference.path(klass, key);
+			string path = (klass == null) ? key : Preference.path(klass, key);
 			logger.debug("Setting install property [" + path + "] to [" + value + "].");
 			Platform.setSystemProperty(path, value);
 			string file = getInstallPropertiesFile();
