@@ -1,6 +1,8 @@
 using lornevia.c4.services;
 using lornevia.c4.utilities;
 using Logger = lornevia.application.core.interfaces.Logger;
+using Host = lornevia.c4.Host;
+using Product = lornevia.c4.Product;
 
 namespace lornevia.application.plugin
 {
