@@ -420,7 +420,7 @@ namespace lornevia.application.plugin
 		private System.String user_identifier;
 		private System.String host_identifier;
 		private double timeout;
-		private static double DEFAULT_TIMEOUT;
+		private static double DEFAULT_TIMEOUT = 3600;
 		private System.String license_key;
 		private java.util.Date start_timestamp;
 		private java.util.Date expiry_timestamp;

@@ -9,10 +9,9 @@ namespace lornevia.application.plugin
 
     {
         /// <summary>
-        /// Passed to toArray only to fix the element type as string; it is never assigned, so it
-        /// stays null.
+        /// Passed to toArray only to fix the element type as string.
         /// </summary>
-        private static readonly string[] empty;
+        private static readonly string[] empty = new string[0];
 
 
         private DataSet dataset;

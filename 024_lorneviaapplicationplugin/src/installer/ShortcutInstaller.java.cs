@@ -26,10 +26,6 @@ namespace lornevia.application.plugin.installer
 		public ShortcutInstaller() : base()
 		{
 		}
-		/// <summary>
-		/// Returns the static instance field, which this class never sets, so the result can be
-		/// null.
-		/// </summary>
 		public static lornevia.application.plugin.installer.ShortcutInstaller getInstance()
 		{
 			lornevia.application.plugin.installer.ShortcutInstaller result = lornevia.application.plugin.installer.ShortcutInstaller.instance;
