@@ -7,7 +7,6 @@ using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 using lornevia.data.dbs;
 using lornevia.data.model;
-using lornevia.supply;
 using lornevia.toolkit.database;
 using lornevia.util;
 

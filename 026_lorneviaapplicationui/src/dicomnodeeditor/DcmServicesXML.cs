@@ -1,6 +1,5 @@
 using lornevia.xml.xpath.XPath;
 using lornevia.xml.xpath;
-using Microsoft.VisualJ.Runtime;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 

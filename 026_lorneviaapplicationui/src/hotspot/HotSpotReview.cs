@@ -7,7 +7,6 @@ using lornevia.util;
 using System;
 using System.Windows.Forms;
 using lornevia.application.core.interfaces;
-using lornevia.application.core.events;
 using com.ms.vjsharp.lang;
 using com.ms.vjsharp.cor;
 namespace lornevia.application.ui.hotspot

@@ -8,7 +8,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using lornevia.application.core.interfaces;
-using lornevia.application.core.events;
 using com.ms.vjsharp.lang;
 using com.ms.vjsharp.cor;
 

@@ -19,7 +19,6 @@ namespace lornevia.application.ui.manualregistration {
    using lornevia.imaging;
    using lornevia.toolkit.utility;
    using lornevia.util;
-   using lornevia.volume;
 
    [JavaInterfaces("1;lornevia/application/ui/manualregistration/ManualRegistration;")]
    public class ManualRegistrationCore : PortalImpl, ManualRegistration {

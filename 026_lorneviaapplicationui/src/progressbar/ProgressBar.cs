@@ -11,7 +11,6 @@ using java.net;
 using java.text;
 using java.util;
 using lornevia.application.ui;
-using lornevia.application.ui.imaging;
 using lornevia.core;
 using lornevia.data.model;
 using lornevia.imaging;

@@ -4,8 +4,6 @@ using java.text;
 using com.ms.vjsharp.lang;
 using lornevia.core;
 using lornevia.application.ui;
-using lornevia.application.ui.canvas;
-using lornevia.application.ui.camera;
 using lornevia.application.ui.registration;
 using lornevia.application.ui.registration.events;
 

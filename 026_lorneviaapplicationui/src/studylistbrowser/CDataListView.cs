@@ -4,15 +4,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
-using lornevia.application.configuration.settings;
-using lornevia.application.core.controls;
-using lornevia.application.core.server;
-using lornevia.application.core.notification;
-using lornevia.application.core.xml;
-using lornevia.application.ui.uicomponents;
 using lornevia.data.model;
 using lornevia.application.core;
-using lornevia.data.utilities;
 
 namespace lornevia.application.ui.studylistbrowser
 

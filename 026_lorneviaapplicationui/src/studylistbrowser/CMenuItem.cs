@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml;
 
-using lornevia.util.logging;
 using java.io;
 
 namespace lornevia.application.ui.studylistbrowser

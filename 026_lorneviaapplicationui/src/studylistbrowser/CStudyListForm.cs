@@ -17,9 +17,7 @@ using lornevia.core;
 using lornevia.data.dicom;
 using lornevia.toolkit;
 using lornevia.data.model;
-using lornevia.data.pmtf;
 using lornevia.data.dbs;
-using lornevia.toolkit.dicom.send;
 using lornevia.toolkit.database;
 using FilterToolbarButtonColl = lornevia.c4.Map;
 using AsyncResult = lornevia.util.AsyncResult;
@@ -30,8 +28,6 @@ using lornevia.application.ui.studylistbrowser.filters;
 using lornevia.application.core.interfaces;
 using lornevia.application.core;
 using Import = lornevia.import.Import;
-using lornevia.import;
-using lornevia.imaging.idb;
 using Boolean = java.lang.Boolean;
 using String = System.String;
 namespace lornevia.application.ui.studylistbrowser

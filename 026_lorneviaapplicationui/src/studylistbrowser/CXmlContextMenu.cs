@@ -7,7 +7,6 @@ using com.ms.vjsharp;
 using java;
 using java.lang;
 using java.util;
-using lornevia.core.action;
 
 
 namespace lornevia.application.ui.studylistbrowser

@@ -3,8 +3,6 @@ using System.Windows.Forms;
 
 using lornevia.core;
 using lornevia.util;
-using lornevia.util.logging;
-using lornevia.application.core.common;
 
 using StudyListBrowser.Common;
 using lornevia.application.core.utilities;

@@ -2,10 +2,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using lornevia.c4.support;
-using lornevia.application.core.common;
 using lornevia.core;
-using lornevia.util.logging;
 
 namespace lornevia.application.ui.studylistbrowser
 {

@@ -11,7 +11,6 @@ using lornevia.core;
 using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
-using Scripting;
 namespace lornevia.application.ui.studylistbrowser
 {
 	public partial class FormatUtil : Object

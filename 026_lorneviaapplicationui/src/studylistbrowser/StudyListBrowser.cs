@@ -5,15 +5,12 @@ using java.util;
 
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
-using lornevia.application.services.events;
-using lornevia.application.services.interfaces;
 using lornevia.application.services.iap;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.toolkit.database;
 using lornevia.util;
-using lornevia.volumeutil;
 
 namespace lornevia.application.ui.studylistbrowser
 {

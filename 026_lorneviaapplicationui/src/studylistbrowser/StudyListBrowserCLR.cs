@@ -3,24 +3,18 @@ using System;
 using java.lang;
 using java.util;
 
-using lornevia.application.core.visualizers.studylistbrowser;
 using lornevia.application.data;
 using lornevia.application.services.iap;
-using lornevia.application.services.interfaces;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 using lornevia.application.data.utilities;
-using lornevia.application.services.events;
 using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.util;
 using LogLevel = lornevia.application.core.interfaces.LogLevel;
-using lornevia.application.imaging.smarttool;
-using lornevia.application.imaging.smarttool.image;
 using System.Xml;
 using lornevia.toolkit.database;
-using lornevia.application.data.viewer.events;
 
 namespace lornevia.application.ui.studylistbrowser
 {

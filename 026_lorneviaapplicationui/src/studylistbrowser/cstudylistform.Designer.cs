@@ -5,25 +5,12 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Resources;
 
-using GAC_Dicom;
-using GAC_Imaging;
 
 using lornevia.application.core;
-using lornevia.application.data.controltypes;
-using lornevia.application.imaging.toolkit.renderer;
-using lornevia.application.ui.imagecontrols;
-using lornevia.application.ui.MyIdeas.Fonts;
 using lornevia.application.interop;
-using lornevia.application.data.studyarchiving;
 using lornevia.application.services;
-using lornevia.application.services.Eye;
 
 using lornevia.core;
-using lornevia.core.locale;
-using lornevia.core.datastore;
-using lornevia.core.usersettings;
-using lornevia.core.insurance;
-using lornevia.core.data;
 
 namespace lornevia.application.ui.studylistbrowser
 {
@@ -739,100 +726,6 @@ namespace lornevia.application.ui.studylistbrowser
             };   
             return menuItems;
         }
-        #endregion
-
-        #region declarations
-        private System.Windows.Forms.MenuItem m_DeleteMenuItem;
-        private System.Windows.Forms.MenuItem m_Separator;
-        private System.Windows.Forms.MenuItem m_ClearSelectionMenuItem;
-        private System.Windows.Forms.MenuItem m_MergePatientsMenuItem;
-        private System.Windows.Forms.MenuItem m_EditPatientMenuItem;
-        private System.Windows.Forms.MenuItem m_ContentsMenuItem;
-        private System.Windows.Forms.StatusBarPanel m_SBInfoPanel;
-        private System.Windows.Forms.ToolBarButton m_Interrupt;
-        private System.Windows.Forms.ToolBarButton m_ClearAll;
-        private System.Windows.Forms.ToolBarButton m_Sep4;
-        private System.Windows.Forms.ToolBarButton m_SelectAll;
-        private System.Windows.Forms.ToolBarButton m_Sep1;
-        private System.Windows.Forms.MenuItem m_FilterMenuItem;
-        private System.Windows.Forms.MenuItem m_AutoDeletionMenuItem;
-        private System.Windows.Forms.MenuItem m_HideCM;
-        private System.Windows.Forms.MenuItem m_CollapseAllMenuItem;
-        private System.Windows.Forms.MenuItem m_Separator3;
-        private System.Windows.Forms.MenuItem m_HelpMenuItem;
-        private System.Windows.Forms.StatusBarPanel m_SBDataSourcePanel;
-        private System.Windows.Forms.StatusBarPanel m_SBDisplayedItemsPanel;
-        private System.Windows.Forms.StatusBarPanel m_SBSTATItemsPanel;
-        private System.Windows.Forms.MainMenu m_MainMenu;
-        private System.Windows.Forms.MenuItem m_FileMenuItem;
-        private System.Windows.Forms.MenuItem m_LoadMenuItem;
-        private System.Windows.Forms.MenuItem m_LoadAllMenuItem;
-        private System.Windows.Forms.MenuItem m_LoadTaggedMenuItem;
-        private System.Windows.Forms.MenuItem m_Load2DCMI;
-        private System.Windows.Forms.MenuItem m_Compare2DCMI;
-        private System.Windows.Forms.StatusBarPanel m_SBQueryInProcessPanel;
-        private System.Windows.Forms.StatusBarPanel m_SBSelectedItemsPanel;
-        private System.Windows.Forms.MenuItem m_OpenP10FilesMenuItem;
-        private System.Windows.Forms.MenuItem m_AddStudiesToWorkListMenuItem;
-        private System.Windows.Forms.MenuItem m_DataSourceMenuItem;
-        private System.Windows.Forms.MenuItem menuItem4;
-        private System.Windows.Forms.MenuItem m_ArchiveMenuItem;
-        private System.Windows.Forms.MenuItem m_DicomNodesMenuItem;
-        private System.Windows.Forms.MenuItem m_TransferStudiesMenuItem;
-        private System.Windows.Forms.MenuItem m_DICOMMediaSubMenu;
-        private System.Windows.Forms.MenuItem m_ExportStudiesMenuItem;
-        private System.Windows.Forms.MenuItem m_ImportStudiesMenuItem;
-        private System.Windows.Forms.MenuItem m_DeleteStudiesMenuItem;
-        private System.Windows.Forms.MenuItem menuItem6;
-        private System.Windows.Forms.MenuItem m_ReturnToReviewPageMenuItem;
-        private System.Windows.Forms.MenuItem m_CloseMenuItem;
-        private System.Windows.Forms.MenuItem m_ExitMenuItem;
-        private System.Windows.Forms.MenuItem m_EditMenuItem;
-        private System.Windows.Forms.MenuItem m_SelectAllMenuItem;
-        private System.Windows.Forms.MenuItem m_SelectSameMenuItem;
-        private System.Windows.Forms.MenuItem m_ViewMenuItem;
-        private System.Windows.Forms.MenuItem m_ToolbarMenuItem;
-        private System.Windows.Forms.MenuItem m_SearchMenuItem;
-        private System.Windows.Forms.MenuItem m_StatusBarMenuItem;
-        private System.Windows.Forms.MenuItem m_SeriesListMenuItem;
-        private System.Windows.Forms.MenuItem m_ViewControlsSeparator;
-        private System.Windows.Forms.MenuItem m_ExpandAllMenuItem;
-        private System.Windows.Forms.MenuItem m_ExpandSelectedMenuItem;
-        private System.Windows.Forms.MenuItem m_CollapseSelectedMenuItem;
-        private System.Windows.Forms.MenuItem m_ToolsMenuItem;
-        private System.Windows.Forms.MenuItem m_PriorsMenuItem;
-        private System.Windows.Forms.MenuItem m_CustomizeFontMenuItem;
-        private System.Windows.Forms.MenuItem m_UserSettingsMenuItem;
-        private System.Windows.Forms.MenuItem m_CollapseAllCM;
-        private System.Windows.Forms.MenuItem m_Separator2;
-        private System.Windows.Forms.MenuItem m_GetAllPriorsCM;
-        private System.Windows.Forms.Timer m_StartQueryTimer;
-        private System.Windows.Forms.ToolTip m_ToolTip;
-        private System.Windows.Forms.ToolBar m_MainTb;
-        private System.Windows.Forms.ToolBarButton m_LoadBtn;
-        private System.Windows.Forms.ToolBarButton m_ArchiveBtn;
-        private System.Windows.Forms.ToolBarButton m_GetAllPriors;
-        private System.Windows.Forms.ToolBarButton m_Sep5;
-        private System.Windows.Forms.MenuItem m_SelectAllCM;
-        private System.Windows.Forms.MenuItem m_ClearAllCM;
-        private System.Windows.Forms.MenuItem m_CustomFilterCM;
-        private System.Windows.Forms.MenuItem m_ManageFiltersCM;
-        private System.Windows.Forms.MenuItem m_Separator1;
-        private System.Windows.Forms.MenuItem m_ExpandAllCM;
-        private System.Windows.Forms.ImageList m_ListViewImageList;
-        private System.Windows.Forms.MenuItem m_MarkAsMenuItem;
-        private System.Windows.Forms.MenuItem menuItem5;
-        private System.Windows.Forms.ToolBarButton m_Sep3;
-        private System.Windows.Forms.ContextMenu m_FilterContextMenu;
-        private System.Windows.Forms.ToolBarButton m_ManageFilters;
-        private System.Windows.Forms.ToolBarButton m_FilterList;
-        private System.Windows.Forms.ImageList m_FakeImageList;
-        private System.Windows.Forms.Panel m_Panel;
-        private System.Windows.Forms.ToolBarButton m_ExpandAll;
-        private System.Windows.Forms.ToolBarButton m_CollapseAll;
-        private System.Windows.Forms.FolderBrowserDialog m_P10FolderBrowserDialog;
-        private System.Windows.Forms.MenuItem m_ManageFiltersMenuItem;
-        private System.Windows.Forms.ContextMenu m_LoadContextMenu;
         #endregion
 
     }

@@ -6,8 +6,6 @@ using java.util;
 using lornevia.data.model;
 using lornevia.core;
 using lornevia.data.dicom;
-using lornevia.application.ui.components.pincombo;
-using lornevia.application.ui.components.pinlist;
 using lornevia.application.imaging.viewer;
 using lornevia.application.interop;
 using lornevia.application.imaging;

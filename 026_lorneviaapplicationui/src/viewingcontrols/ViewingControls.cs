@@ -8,7 +8,6 @@ namespace lornevia.application.ui.viewingcontrols
 	using lornevia.application.core;
 	using lornevia.application.core.interfaces;
 	using lornevia.application.data;
-	using lornevia.application.imaging.imaging;
 	using lornevia.application.imaging.interactors;
 	using lornevia.application.imaging.utilities;
 	using lornevia.c4;
@@ -16,8 +15,6 @@ namespace lornevia.application.ui.viewingcontrols
 	using lornevia.data;
 	using lornevia.data.model;
 	using lornevia.util;
-	using lornevia.volume;
-	using lornevia.volumeutil;
 
 	[JavaInterfaces("1;lornevia/core/Actor;")]
 	public abstract partial class ViewingControls : PortalImpl, Actor

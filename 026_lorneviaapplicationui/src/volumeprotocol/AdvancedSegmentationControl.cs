@@ -6,8 +6,6 @@ using lornevia.core;
 using lornevia.util;
 using lornevia.imaging;
 using com.ms.vjsharp.lang;
-using lornevia.volume.component.Selection;
-using lornevia.volume.utility.Segmentation;
 using lornevia.application.ui.volumeprotocol;
 
 namespace lornevia.application.ui.volumeprotocol

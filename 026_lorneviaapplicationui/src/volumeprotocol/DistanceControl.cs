@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using lornevia.application.ui.properties;
 using java.lang;
 using com.ms.vjsharp.lang;
 using com.ms.vjsharp.util;
