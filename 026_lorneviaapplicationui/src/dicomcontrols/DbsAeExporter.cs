@@ -15,7 +15,7 @@ namespace lornevia.application.ui.dicomcontrols {
     /// </summary>
     public class DbsAeExporter {
         
-        private static Logger logger;
+        private static lornevia.application.core.interfaces.Logger logger;
         
         [EditorBrowsable(EditorBrowsableState.Never)]
         public interface DcmResultHandler {
@@ -96,13 +96,13 @@ namespace lornevia.application.ui.dicomcontrols {
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        private static Logger getLogger() {
+        private static lornevia.application.core.interfaces.Logger getLogger() {
         
             // Created lazily on first use. This check-then-assign is not synchronized.
             if (DbsAeExporter.logger == null) {
                 logger = Log.getLogger(java.lang.Class.FromType(typeof(lornevia.application.ui.dicomcontrols.DbsAeExporter)).ToString());
             }
-            Logger result = lornevia.application.ui.dicomcontrols.DbsAeExporter.logger;
+            lornevia.application.core.interfaces.Logger result = lornevia.application.ui.dicomcontrols.DbsAeExporter.logger;
             return result;
         }
 

@@ -23,7 +23,7 @@ public class DbsP10importer : DicomImportControlsCore.P10Importer
 	private HashMap studyToFileCountMap;	
 	private DbsMaster master;
 	private bool abotImport;
-	private readonly Logger logger;
+	private readonly lornevia.application.core.interfaces.Logger logger;
 	private static int dbConnTimeout;
 	private bool addCaretsToName;
 

@@ -23,7 +23,7 @@ namespace lornevia.application.ui.dicomcontrols
 		private ImportWorker worker;
 		private int errorCount;
 		
-		private readonly Logger logger;
+		private readonly lornevia.application.core.interfaces.Logger logger;
 		
 		private HashMap jobMap;
 		private ArrayList jobs;

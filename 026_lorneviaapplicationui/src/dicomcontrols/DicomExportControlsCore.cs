@@ -983,7 +983,7 @@ namespace lornevia.application.ui.dicomcontrols
 		private Portal.Listener dicomContextPortSink;
 
 		//--- private internal members
-		private static Logger logger;
+		private static lornevia.application.core.interfaces.Logger logger;
 
 		private readonly DicomControlsUI ui;
 

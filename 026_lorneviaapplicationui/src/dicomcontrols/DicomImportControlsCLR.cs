@@ -99,7 +99,7 @@ namespace lornevia.application.ui.dicomcontrols {
 		private DicomImportControlsCore.DataClusterExt cluster;
 		private DataNavigator navigator = null;
 		private System.Windows.Forms.Timer updateCountsTimer;
-		private readonly Logger logger;
+		private readonly lornevia.application.core.interfaces.Logger logger;
 		private readonly Postmaster postmaster;
 		private readonly int delay;
 		private int maxQueryItems = -1;

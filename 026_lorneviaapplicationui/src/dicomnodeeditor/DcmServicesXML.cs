@@ -1,4 +1,4 @@
-using lornevia.xml.xpath.XPath;
+using static lornevia.xml.xpath.XPath;
 using lornevia.xml.xpath;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;

@@ -87,7 +87,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		private ShutdownManager.Blocker shutdownBlocker = null;
 		
 		// common logger object
-		private readonly Logger logger;
+		private readonly lornevia.application.core.interfaces.Logger logger;
 		
 		// localized messages
 		new private static LocaleResourceManager[] lrm = new LocaleResourceManager[]{null};
@@ -470,7 +470,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			{
 			// A layer to make the imaging Core runtime transparent
 			DicomContext ctx = DicomContext.getContext("DicomDefault").clone("NodeEditor_Verification");
-			Logger logger = Log.getLogger("NodeEditor_Verification");
+			lornevia.application.core.interfaces.Logger logger = Log.getLogger("NodeEditor_Verification");
 			System.String result = null;
 			
 			// The local AE is only needed so the context has a calling title; the "localhost:5555"

@@ -135,7 +135,7 @@ namespace lornevia.application.ui.hotspot
 
 
 
-		 private Logger logger = null;
+		 private lornevia.application.core.interfaces.Logger logger = null;
 
 		 private EventMulticaster multicaster = null;
 

@@ -210,7 +210,7 @@ namespace lornevia.application.ui.mainmenu
         /**
 		 *  the service log <BR>
 		 */
-        private readonly Logger logger;
+        private readonly lornevia.application.core.interfaces.Logger logger;
 
         /**
 		 *  the core <BR>

@@ -17,7 +17,7 @@ namespace lornevia.application.ui.manualregistration
 	{
 		private System.ComponentModel.Container components = null;
 		private readonly ManualRegistrationListener manualRegistrationSink;
-		private readonly Logger logger;
+		private readonly lornevia.application.core.interfaces.Logger logger;
 		private readonly ManualRegistrationCore core;
 		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		private java.lang.Class klass;

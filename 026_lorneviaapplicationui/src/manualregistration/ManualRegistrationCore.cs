@@ -47,7 +47,7 @@ namespace lornevia.application.ui.manualregistration {
       private readonly DataSentry model;
       private readonly StateChangeListener modelSink;
       private Portal.Listener registrationPortSink;
-      private readonly Logger logger;
+      private readonly lornevia.application.core.interfaces.Logger logger;
       private EventMulticaster multicaster;
       private java.util.Map cache;
       public virtual bool isAvailable() {

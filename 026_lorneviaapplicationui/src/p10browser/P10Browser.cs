@@ -303,7 +303,7 @@ namespace lornevia.application.ui.p10browser
             [JavaFlags(0)]
             public bool skipEmptyPatient;
             [JavaFlags(0)]
-            public Logger logger;
+            public lornevia.application.core.interfaces.Logger logger;
             [EditorBrowsable(EditorBrowsableState.Never), JavaFlags(0x8002)]
             private P10Browser browser;
 

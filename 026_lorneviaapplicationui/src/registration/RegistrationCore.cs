@@ -21,7 +21,7 @@ namespace lornevia.application.ui.registration
      */
 	public class RegistrationCore : PortalImpl, Registration
 	{
-        readonly Logger logger = ServiceProxy.getLogger();
+        readonly lornevia.application.core.interfaces.Logger logger = ServiceProxy.getLogger();
 
         /**
 	     * A collection of listeners for changes.

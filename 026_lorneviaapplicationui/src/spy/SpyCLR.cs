@@ -63,7 +63,7 @@ namespace lornevia.application.ui.spy
 		private System.ComponentModel.Container components = null;
 
 		private readonly SpyListener spySink;
-		private readonly Logger logger;
+		private readonly lornevia.application.core.interfaces.Logger logger;
 		private readonly SpyCore core;
 		
 		private ObjectBrowser browser;

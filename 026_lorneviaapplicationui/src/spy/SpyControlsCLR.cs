@@ -75,7 +75,7 @@ namespace lornevia.application.ui.spy
 		private const int MARGIN = 15;
 		
 		private readonly SpyControlsListener spyControlsSink;
-		private readonly Logger logger;
+		private readonly lornevia.application.core.interfaces.Logger logger;
 		private readonly SpyControlsCore core;
 		
 		private java.util.List selectionRadioButtons;

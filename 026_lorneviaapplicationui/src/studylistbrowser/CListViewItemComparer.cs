@@ -5,8 +5,6 @@ namespace lornevia.application.ui.studylistbrowser {
   using System.Windows.Forms;
   using java = global::java;
   using vjco = global::com.ms.vjsharp;
-  using joe = global::joe;
-  using joeso = global::joe.type;
 
 
   [vjco.cor.JavaInterfaces("1;System/Collections/IComparer;")]

@@ -19,15 +19,12 @@ using lornevia.toolkit;
 using lornevia.data.model;
 using lornevia.data.dbs;
 using lornevia.toolkit.database;
-using FilterToolbarButtonColl = lornevia.c4.Map;
 using AsyncResult = lornevia.util.AsyncResult;
 using LocaleResourceManager = lornevia.util.LocaleResourceManager;
 using Preference = lornevia.util.Preference;
-using Interface = lornevia.application.core.interfaces.Interface;
 using lornevia.application.ui.studylistbrowser.filters;
 using lornevia.application.core.interfaces;
 using lornevia.application.core;
-using Import = lornevia.import.Import;
 using Boolean = java.lang.Boolean;
 using String = System.String;
 namespace lornevia.application.ui.studylistbrowser
@@ -154,11 +151,11 @@ namespace lornevia.application.ui.studylistbrowser
 		private HashMap m_ToolTipTable = new HashMap();
 		private String m_strLengthyOpNotif;										// a message notifying the user of a lengthy operation
 
-		private readonly Postmaster postmaster = new Postmaster();
-		private readonly lornevia.c4.AsyncResult voidResult = new lornevia.c4.AsyncResult(null, null);
+		private readonly Postmaster postmaster = (Postmaster)((ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext")).get("#Postmaster");
+		private readonly lornevia.c4.utilities.SimpleResult voidResult = new lornevia.c4.utilities.SimpleResult();
 		private readonly int delay = 100;	// milliseconds
 		private DataSourceNavigator dsNavigator ;
-		private readonly Logger logger = Logger.getInstance();
+		private readonly Logger logger = lornevia.application.core.utilities.Log.getLogger();
 
 		private object m_oController;
 		private static java.lang.Class klass = java.lang.Class.FromType(typeof(CStudyListForm));
@@ -759,7 +756,7 @@ namespace lornevia.application.ui.studylistbrowser
 				// this study.
 				if (b && str == null)
 				{
-					String p1 = this.retrieveStringValue(node, "T00100010");
+					String p1 = retrieveStringValue(node, "T00100010");
 					String p2 = !((XmlElement)node).HasAttribute(FormatUtil.IntToHexString((int)0x0008_0005)) ? "" : node.Attributes.GetNamedItem(FormatUtil.IntToHexString((int)0x0008_0005)).Value;
 					p1 = "\"" + FormatUtil.TagSpecificFormat("T00100010", p1, p2, true, true) + "\"";
 					String p3 = "";

@@ -11,7 +11,7 @@ using lornevia.data.dbs;
 using lornevia.data.dicom;
 using lornevia.toolkit;
 using lornevia.toolkit.database;
-using lornevia.toolkit.database.Schema;
+using static lornevia.toolkit.database.Schema;
 using Console = System.Console;
 namespace lornevia.application.ui.studylistbrowser {
     public partial class CStudyListForm : UserControl {

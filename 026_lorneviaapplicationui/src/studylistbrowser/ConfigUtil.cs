@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using lornevia.core;
 using lornevia.util;
 
-using StudyListBrowser.Common;
 using lornevia.application.core.utilities;
 
 namespace lornevia.application.ui.studylistbrowser

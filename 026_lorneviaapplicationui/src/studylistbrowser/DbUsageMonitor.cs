@@ -29,7 +29,7 @@ namespace lornevia.application.ui.studylistbrowser
         private int m_nTimerWaitInMS;
         private static Hashtable s_listDeletedFiles;
         private EventMulticaster multicaster;
-        private static Logger logger;
+        private static lornevia.application.core.interfaces.Logger logger;
 
 		public DbUsageMonitor()
 		{

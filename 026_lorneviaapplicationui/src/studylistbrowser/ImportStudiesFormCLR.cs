@@ -11,12 +11,10 @@ namespace lornevia.application.ui.studylistbrowser {
   using lornevia.util;
   using lornevia.data.dicom;
   using lornevia.application.ui.dicomcontrols;
-  using lornevia.application.ui.dicomcontrols.DicomControls;
+  using static lornevia.application.ui.dicomcontrols.DicomControls;
 
-  using joeso = global::joe.type;
   using java = global::java;
   using vjco = global::com.ms.vjsharp;
-  using Utility = lornevia.application.core.Utility;
 
   /// <summary>
   /// Summary description for ImportStudiesForm.

@@ -28,7 +28,7 @@ namespace lornevia.application.ui.studylistbrowser
     {
         private readonly StudyListBrowserCore core;
 
-        private readonly Logger logger;
+        private readonly lornevia.application.core.interfaces.Logger logger;
 
         private CStudyListForm browser;
         private DataCluster cluster;

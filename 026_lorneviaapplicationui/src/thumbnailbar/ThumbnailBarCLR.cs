@@ -34,7 +34,7 @@ namespace lornevia.application.ui.thumbnailbar
         private static int GROUP_TITLE_SIZE = 20;
 
         // State
-        private readonly Logger logger;
+        private readonly lornevia.application.core.interfaces.Logger logger;
         private readonly ThumbnailBarCore core;
         private List unusedControls;
         private List barControls;          // Controls in current bar.

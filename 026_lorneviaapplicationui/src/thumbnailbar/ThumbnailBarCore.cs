@@ -581,7 +581,7 @@ namespace lornevia.application.ui.thumbnailbar
     private Portal.Listener groupPortSink;
     private static Infospace infospace;
     private readonly Postmaster postmaster;
-    private readonly Logger logger;
+    private readonly lornevia.application.core.interfaces.Logger logger;
     private readonly EventMulticaster multicaster;
     private List thumbnailGroups;
     private List selectors;

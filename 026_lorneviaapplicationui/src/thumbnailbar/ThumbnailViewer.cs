@@ -43,7 +43,7 @@ namespace lornevia.application.ui.thumbnailbar
 		
 		private System.ComponentModel.Container components = null;
 		
-		private readonly Logger logger;
+		private readonly lornevia.application.core.interfaces.Logger logger;
 		
 		private readonly ThumbnailBarCore core;
 		private DataSource thumbnailDataSource;

@@ -275,6 +275,6 @@ namespace lornevia.application.ui.utilities
             void wndProc(int m);
         }
 
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
     }
 }

@@ -24,8 +24,8 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		// LorneVia resource management
 		private static  LocaleResourceManager[] lrm = {null};
-		private static Type klass;
-		private static String fileBase;
+		private static Type klass = typeof(Filter);
+		private static String fileBase = "lornevia.application.ui.studylistbrowser.filters.FiltersResource";
 
 		private static String getStringResource(String key)
 		{
@@ -76,7 +76,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		private bool m_bSelected;
 
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 		public Filter(String strFilterName, FilterDescrHelper descHelper)
 		{
 			// The localized words are padded with spaces, so joining values gives text like "A Or
@@ -910,6 +910,16 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			public const int RemoveAll = 2;
 			public const int AddInnerValue = 3;
 			public const int RemoveInnerValue = 4;
+		}
+		/// <summary>
+		/// The value edits of the multi-value panes: a value checked, unchecked, or "any" (all
+		/// values of the field removed).
+		/// </summary>
+		public class FilterUpdateType
+		{
+			public const int FUT_Add = eEditType.AddValue;
+			public const int FUT_Remove = eEditType.RemoveValue;
+			public const int FUT_Any = eEditType.RemoveAll;
 		}
 	} // class Filter
 
