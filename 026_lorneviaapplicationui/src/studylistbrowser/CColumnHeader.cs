@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Xml;
 using com.ms.vjsharp.lang;
 using lornevia.data.model;
-using StudyListBrowser.Model;
+using static lornevia.application.ui.studylistbrowser.StudyListBrowser.Model;
 
 
 

@@ -96,6 +96,17 @@ namespace lornevia.application.ui.studylistbrowser {
       return true;
     }
     
+    /// <summary>Rewrites the text of every column (but the icon column) from the node.</summary>
+    public virtual void UpdateAllSubItems() {
+      if (this.ListView == null)
+        return;
+      foreach (ColumnHeader column in this.ListView.Columns)
+      {
+        if (column.Index > 0)
+          UpdateSubItem(((CColumnHeader)column).getIdent());
+      }
+    }
+
     public virtual bool HasPriors() {
       XmlNode node = (XmlNode)Tag;
       XmlNode nodePriors = node.SelectSingleNode("Priors");

@@ -623,6 +623,13 @@ namespace lornevia.application.ui.studylistbrowser
 			{
 				this.form = form;
 			}
+
+			/// <summary>Shows the new usage of the local database in the data source panel.</summary>
+			public virtual void occurred(DbUsageMonitor.DbUsageEvent e)
+			{
+				String text = String.Format(getStringResource("DataSourceSize"), new Object[] { "LOCAL", e.getPercentUsage() });
+				form.BeginInvoke(new SetDataSourcePanelText(form.doSetDataSourcePanelText), new Object[] { text });
+			}
 		}
 
 		public class RetrieveResultListener : lornevia.util.AsyncResult.Listener

@@ -201,7 +201,12 @@ namespace lornevia.application.ui.studylistbrowser
 
 		private const int WM_SELECTION_ITEMS_FINISHED = 32000;
 		private List lockedStudies;
-		private static readonly string[] mainMenuItems;
+		// The items this form puts on a c4 main menu service, as pairs of path and text, parents first.
+		private static readonly string[] mainMenuItems = {
+			"File", "&File", "File.Load", "&Load", "File.DicomNodes", "DICOM &Nodes...", "File.DicomMedia", "DICOM &Media",
+			"File.DicomMedia.ExportStudies", "&Export Studies...", "File.DicomMedia.ImportStudies", "&Import Studies...",
+			"Edit", "&Edit", "Edit.SelectAll", "Select &All", "Edit.SelectSamePatient", "Select &Same Patient",
+			"Edit.ClearSelection", "&Clear Selection", "Edit.DeleteStudies", "&Delete Studies", "Edit.EditPatient", "Edit &Patient..." };
 		private lornevia.c4.services.MainMenuService mainMenuService;
 		private lornevia.c4.services.MainMenuService.Listener mainMenuServiceListener;
 		private bool nv;
