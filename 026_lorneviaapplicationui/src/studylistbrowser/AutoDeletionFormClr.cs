@@ -333,6 +333,30 @@ namespace lornevia.application.ui.studylistbrowser
       return valid;
     }
 
+    /// <summary>The maximum size must be a positive number of GB.</summary>
+    private bool validDbSize()
+    {
+      double size;
+      if (!System.Double.TryParse(textBoxMaxDBSize.Text.Trim(), out size) || size <= 0)
+      {
+        MessageBox.Show(this, getStringResource("InvalidDbSize"), getStringResource("AutoDeletionTitle"), MessageBoxButtons.OK);
+        return false;
+      }
+      return true;
+    }
+
+    /// <summary>With deletion by age on, the number of days must be a positive whole number.</summary>
+    private bool validLastDays()
+    {
+      int days;
+      if (checkBoxLastDays.Checked && (!System.Int32.TryParse(textBoxDays.Text.Trim(), out days) || days <= 0))
+      {
+        MessageBox.Show(this, getStringResource("InvalidLastDays"), getStringResource("AutoDeletionTitle"), MessageBoxButtons.OK);
+        return false;
+      }
+      return true;
+    }
+
     private bool validWatermarks()
     {
       int stopVal = Integer.parseInt(comboBoxStop.SelectedItem.ToString());

@@ -450,6 +450,24 @@ namespace lornevia.application.ui.studylistbrowser
 			return strValue;
 		}
 
+		/// <summary>A DICOM date (yyyyMMdd, dots allowed) in the short date pattern of the culture; anything else as it is.</summary>
+		public static String DateFormat(String strValue)
+		{
+			String p = DateFormatStandard(strValue);
+			if (StringImpl.length(p) >= 8)
+			{
+				try
+				{
+					System.DateTime date = System.DateTime.ParseExact(p.Substring(0, 8), "yyyyMMdd", null, System.Globalization.DateTimeStyles.None);
+					strValue = date.ToString(System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern);
+				}
+				catch (System.Exception)
+				{
+				}
+			}
+			return strValue;
+		}
+
 		public static String DateFormatStandard(String strValue)
 		{
 			String result = strValue.Replace(".", "").Trim();

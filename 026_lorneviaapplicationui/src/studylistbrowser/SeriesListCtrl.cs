@@ -15,9 +15,11 @@ namespace lornevia.application.ui.studylistbrowser
         private System.Xml.XmlNode m_StudyNode = null;
         private Object m_oController = null;
         private bool iAmDestroyed = false;
-        private static readonly lornevia.core.ContextAspectFactory 
+        // The context under which the series data sets keep their selected mark.
+        private static readonly lornevia.data.model.Context 
                 contextAspect
-            = new lornevia.core.ContextAspectFactory();
+            = new SelectionContext();
+        private sealed class SelectionContext : lornevia.data.model.Context {}
         public const int selectedAspect = 500;
         lornevia.data.model.DataNavigator studyNavigator = null;
         java.util.HashMap modalityColumnDefinition = new java.util.HashMap();

@@ -12,7 +12,6 @@ using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.util;
-using LogLevel = lornevia.application.core.interfaces.LogLevel;
 using System.Xml;
 using lornevia.toolkit.database;
 
@@ -439,6 +438,16 @@ namespace lornevia.application.ui.studylistbrowser
         //
         // Tests visibility of all ancestors
         //
+        /// <summary>
+        /// The study list puts its menu on the main window while it is shown and takes it away
+        /// when it (or a control around it) is hidden.
+        /// </summary>
+        private void updateVisibility()
+        {
+            if (browser != null)
+                browser.showMainMenu(ancestorsVisible());
+        }
+
         private bool ancestorsVisible()
         {
             // A control counts as visible here only when it and every parent up to the root have
@@ -646,12 +655,12 @@ namespace lornevia.application.ui.studylistbrowser
             /// Changes without extra information are forwarded with null event info, which the
             /// handler treats as no payload.
             /// </summary>
-            protected override void refresh(StudyListBrowserCore.Change content)
+            public override void refresh(StudyListBrowserCore.Change content)
             {
                 vc.handleStudyListEvent(content, null);
             }
 
-            protected override void refresh(StudyListBrowserCore.Change content, Object eventInfo)
+            public override void refresh(StudyListBrowserCore.Change content, Object eventInfo)
             {
                 vc.handleStudyListEvent(content, eventInfo);
             }

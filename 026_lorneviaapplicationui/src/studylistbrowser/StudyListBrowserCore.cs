@@ -460,8 +460,8 @@ namespace lornevia.application.ui.studylistbrowser
 			{
 				lornevia.data.DataSourceNavigator dsNav = (lornevia.data.DataSourceNavigator) iter.next();
 				lornevia.data.model.DataSet img = (lornevia.data.model.DataSet) ((lornevia.data.model.DataNavigator) dsNav).dataEntity();
-				lornevia.data.model.DataSet ser = img.getParent();
-				lornevia.data.model.DataSet pat = ser.getParent();
+				lornevia.data.model.DataSet ser = ((lornevia.data.model.DataNode) img).getParent();
+				lornevia.data.model.DataSet pat = ((lornevia.data.model.DataNode) ser).getParent();
 				lornevia.application.core.utilities.LogMessage logMsg = new lornevia.application.core.utilities.LogMessage("", lornevia.application.core.utilities.LogMessage.ID.SomeAudit, new string[]{"#Action", lornevia.application.core.utilities.LogMessage.AuditActions.Load, "#PatientName", pat.getStringAt(lornevia.data.dicom.Dicom.PatName, 0, ""), "#StudyUid", ser.getStringAt(lornevia.data.dicom.Dicom.StudyUid, 0, ""), "#SeriesId", img.getStringAt(lornevia.data.dicom.Dicom.SeriesUid, 0, "")});
 				loggerHIPAA.audit(logMsg);
 			}
