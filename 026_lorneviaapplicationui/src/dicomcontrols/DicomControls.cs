@@ -37,7 +37,19 @@ namespace lornevia.application.ui.dicomcontrols
 		#region Features
 		[JavaFlags(0x39)]
 		public sealed class Model
-		{	
+		{
+			private static lornevia.data.model.DataSet templateData;
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				if (templateData == null)
+					templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				return new lornevia.data.model.DataSet(templateData);
+			}
+	
 			public static readonly string Name = "Model";
 			
 			/// <summary>

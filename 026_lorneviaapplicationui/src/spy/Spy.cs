@@ -51,6 +51,17 @@ namespace lornevia.application.ui.spy
         [JavaFlags(57)]
         public  sealed class Model
         {
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				if (modelData == null)
+					modelData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				return new lornevia.data.model.DataSet(modelData);
+			}
+
             private static lornevia.data.model.DataSet modelData;
             public static readonly string Name;
             public static readonly int showBrowser;

@@ -35,6 +35,18 @@ namespace lornevia.application.ui.spy
 		/// </summary>
 		public sealed class Model
 		{
+			private static lornevia.data.model.DataSet templateData;
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				if (templateData == null)
+					templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				return new lornevia.data.model.DataSet(templateData);
+			}
+
 			/// <summary>
 			/// Model keys for the permissions that show or hide the bookmark and dump groups; the
 			/// two values are consecutive and must stay distinct.

@@ -45,6 +45,18 @@ namespace lornevia.application.ui.studylistbrowser
          */
         public sealed class Model
         {
+			private static lornevia.data.model.DataSet templateData;
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				if (templateData == null)
+					templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				return new lornevia.data.model.DataSet(templateData);
+			}
+
             // our view is driven off a part10-based model
             public static readonly String Name = "part10.studylistbrowser.model";
             /// <summary>

@@ -222,7 +222,7 @@ namespace lornevia.application.ui.viewingcontrols
 			public static readonly int resetDemographicsLevel = ViewingControls.Infoset.tag( "resetDemographicsLevel");
 			public static readonly int hideControls = ViewingControls.Infoset.tag( "hide");
 			public static readonly int disableControls = ViewingControls.Infoset.tag( "disable");
-			static readonly DataSet of = new DataSet();
+			static readonly DataSet of = new DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
 
 			public static DataSet template()
 			{

@@ -253,6 +253,17 @@ namespace lornevia.application.ui.volumeprotocol{
 		/// The Class Model.
 		/// </summary>
 		public sealed partial class Model{
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				if (cachedTemplate == null)
+					cachedTemplate = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				return new lornevia.data.model.DataSet(cachedTemplate);
+			}
+
 			
 			/// <summary>
 			/// The cached template.

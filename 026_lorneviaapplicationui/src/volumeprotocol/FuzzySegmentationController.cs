@@ -453,6 +453,17 @@ public partial class FuzzySegmentationController : SegmentationController
 
         public sealed partial class Model
         {
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				if (model == null)
+					model = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				return new lornevia.data.model.DataSet(model);
+			}
+
             private static DataSet model;
 
             public Model()
