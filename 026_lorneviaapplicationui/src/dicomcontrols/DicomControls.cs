@@ -53,9 +53,9 @@ namespace lornevia.application.ui.dicomcontrols
 			public static readonly string Name = "Model";
 			
 			/// <summary>
-			/// The feature key merges DicomTag.AETitle with the flag bits 0x00010000 and 0x0002.
+			/// The feature key merges the AE title tag (0008,0054) with the flag bits 0x00010000 and 0x0002.
 			/// </summary>
-			public static readonly int localAETitle = DicomTag.AETitle	| 0x00010000 | 0x0002;
+			public static readonly int localAETitle = lornevia.data.dicom.Dicom.retrieveAeTitle	| 0x00010000 | 0x0002;
 		}
 		#endregion
 		

@@ -212,50 +212,50 @@ namespace lornevia.application.ui.patientinformation {
                                     // values
                     {
                         firstImage = false;
-                        patientName = patientNode.getStringAt(DicomAttributes.PatientName, 0, "");
-                        patientSex = patientNode.getStringAt(DicomAttributes.PatientSex, 0, "");
-                        patientID = patientNode.getStringAt(DicomAttributes.PatientID, 0, "");
-                        patientBirthDate = patientNode.getStringAt(DicomAttributes.PatientBirthDate, 0, "");
+                        patientName = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientName, 0, "");
+                        patientSex = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientSex, 0, "");
+                        patientID = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientId, 0, "");
+                        patientBirthDate = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientBirthDate, 0, "");
                         patientBirthDate = PatientInfoUtilities.setDicomDate(patientBirthDate);
-                        patientAge = patientNode.getStringAt(DicomAttributes.PatientAge, 0, "");
+                        patientAge = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientAge, 0, "");
                         // Weight and size are read from the study node with a default of 0, so a
                         // missing value shows as "0.0" rather than an empty string.
-                        double weight = studyNode.getDoubleAt(DicomAttributes.PatientWeight, 0, 0);
+                        double weight = studyNode.getDoubleAt(lornevia.data.dicom.Dicom.patientWeight, 0, 0);
                         patientWeight = java.lang.Double.toString(weight);
-                        double height = studyNode.getDoubleAt(DicomAttributes.PatientSize, 0, 0);
+                        double height = studyNode.getDoubleAt(lornevia.data.dicom.Dicom.patientSize, 0, 0);
                         patientHeight = java.lang.Double.toString(height);
-                        studyDate = studyNode.getStringAt(DicomAttributes.StudyDate, 0, "");
+                        studyDate = studyNode.getStringAt(lornevia.data.dicom.Dicom.studyDate, 0, "");
                         studyDate = PatientInfoUtilities.setDicomDate(studyDate);
-                        studyTime = studyNode.getStringAt(DicomAttributes.StudyTime, 0, "");
+                        studyTime = studyNode.getStringAt(lornevia.data.dicom.Dicom.studyTime, 0, "");
                         studyTime = PatientInfoUtilities.setDicomTime(studyTime);
-                        studyID = studyNode.getStringAt(DicomAttributes.StudyID, 0, "");
-                        accessionNum = studyNode.getStringAt(DicomAttributes.AccessionNumber, 0, "");
-                        referringPhys = studyNode.getStringAt(DicomAttributes.ReferringPhysiciansName, 0, "");
-                        institutionName = seriesNode.getStringAt(DicomAttributes.InstitutionName, 0, "");
-                        institutionAddress = seriesNode.getStringAt(DicomAttributes.InstitutionAddress, 0, "");
-                        departmentName = seriesNode.getStringAt(DicomAttributes.InstitutionalDepartmentName, 0, "");
-                        stationName = seriesNode.getStringAt(DicomAttributes.StationName, 0, "");
+                        studyID = studyNode.getStringAt(lornevia.data.dicom.Dicom.studyId, 0, "");
+                        accessionNum = studyNode.getStringAt(lornevia.data.dicom.Dicom.accessionNumber, 0, "");
+                        referringPhys = studyNode.getStringAt(lornevia.data.dicom.Dicom.referringPhysicianName, 0, "");
+                        institutionName = seriesNode.getStringAt(lornevia.data.dicom.Dicom.institutionName, 0, "");
+                        institutionAddress = seriesNode.getStringAt(lornevia.data.dicom.Dicom.institutionAddress, 0, "");
+                        departmentName = seriesNode.getStringAt(lornevia.data.dicom.Dicom.institutionalDepartmentName, 0, "");
+                        stationName = seriesNode.getStringAt(lornevia.data.dicom.Dicom.stationName, 0, "");
                         // The same attribute number is read from the study node here and from the
                         // series node for protocol further down, so the two fields can differ only
                         // by which node carries it.
                         procedure = studyNode.getStringAt(0x00181030, 0, "");
-                        procedureDesc = studyNode.getStringAt(DicomAttributes.StudyDescription, 0, "");
-                        radiologist = studyNode.getStringAt(DicomAttributes.NameOfPhysiciansReadingStudy, 0, "");
+                        procedureDesc = studyNode.getStringAt(lornevia.data.dicom.Dicom.studyDescription, 0, "");
+                        radiologist = studyNode.getStringAt(lornevia.data.dicom.Dicom.nameOfPhysiciansReadingStudy, 0, "");
                         scanner = seriesNode.getStringAt(0x00081090, 0, "");
-                        @operator = seriesNode.getStringAt(DicomAttributes.OperatorsName, 0, "");
-                        diagnosis = studyNode.getStringAt(DicomAttributes.AdmittingDiagnosesDescription, 0, "");
-                        seriesDate = seriesNode.getStringAt(DicomAttributes.SeriesDate, 0, "");
+                        @operator = seriesNode.getStringAt(lornevia.data.dicom.Dicom.operatorsName, 0, "");
+                        diagnosis = studyNode.getStringAt(lornevia.data.dicom.Dicom.admittingDiagnosesDescription, 0, "");
+                        seriesDate = seriesNode.getStringAt(lornevia.data.dicom.Dicom.seriesDate, 0, "");
                         seriesDate = PatientInfoUtilities.setDicomDate(seriesDate);
-                        seriesTime = seriesNode.getStringAt(DicomAttributes.SeriesTime, 0, "");
+                        seriesTime = seriesNode.getStringAt(lornevia.data.dicom.Dicom.seriesTime, 0, "");
                         seriesTime = PatientInfoUtilities.setDicomTime(seriesTime);
-                        int num = seriesNode.getIntAt(DicomAttributes.SeriesNumber, 0, 0);
+                        int num = seriesNode.getIntAt(lornevia.data.dicom.Dicom.seriesNumber, 0, 0);
                         seriesNum = Convert.ToString(num);
-                        seriesDesc = seriesNode.getStringAt(DicomAttributes.SeriesDescription, 0, "");
-                        modality = seriesNode.getStringAt(DicomAttributes.Modality, 0, "");
-                        patientPosition = seriesNode.getStringAt(DicomAttributes.PatientPosition, 0, "");
-                        bodyPart = seriesNode.getStringAt(DicomAttributes.BodyPartExamined, 0, "");
+                        seriesDesc = seriesNode.getStringAt(lornevia.data.dicom.Dicom.seriesDescription, 0, "");
+                        modality = seriesNode.getStringAt(lornevia.data.dicom.Dicom.modality, 0, "");
+                        patientPosition = seriesNode.getStringAt(lornevia.data.dicom.Dicom.patientPosition, 0, "");
+                        bodyPart = seriesNode.getStringAt(lornevia.data.dicom.Dicom.bodyPartExamined, 0, "");
                         protocol = seriesNode.getStringAt(0x00181030, 0, "");
-                        frameUID = seriesNode.getStringAt(DicomAttributes.FrameOfReferenceUID, 0, "");
+                        frameUID = seriesNode.getStringAt(lornevia.data.dicom.Dicom.frameOfReferenceUid, 0, "");
                         // Two values of the same attribute are joined with a single backslash,
                         // e.g. "A" and "P" give "A\P"; with no first value the backslash is left
                         // out and only the second value, or "", remains.
@@ -267,12 +267,12 @@ namespace lornevia.application.ui.patientinformation {
                         patientOrientation = patientOrientation + seriesNode.getStringAt(0x00200020, 1, "");
                         numberOfImages = PatientInfoUtilities.getNumImages(dataView, imageNode);
                         anatomicalRef = seriesNode.getStringAt(0x00201040, 0, "");
-                        contrast = seriesNode.getStringAt(DicomAttributes.ContrastBoluseAgent, 0, "");
+                        contrast = seriesNode.getStringAt(lornevia.data.dicom.Dicom.contrastBolusAgent, 0, "");
                         // Pixel spacing falls back to 1 x 1, so a missing spacing shows as "1.0 x
                         // 1.0".
                         double[] pixelSpacing = ImagingUtility.getPixelSpacing(imageNode, new double[] { 1, 1 });
                         pixelSize = java.lang.Double.toString(pixelSpacing[0]) + " x " + java.lang.Double.toString(pixelSpacing[1]);
-                        num = imageNode.getIntAt(DicomAttributes.InstanceNumber, 0, 0);
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.instanceNumber, 0, 0);
                         imageNumber = Convert.ToString(num);
                         double thick = imageNode.getDoubleAt(0x00180050, 0, 0);
                         thickness = java.lang.Double.toString(thick);
@@ -297,13 +297,13 @@ namespace lornevia.application.ui.patientinformation {
                         Position = PatientInfoUtilities.calculateImagePosition(imageNode);
                         matrix = PatientInfoUtilities.calculateMatrix(imageNode);
                         tilt = PatientInfoUtilities.calculateGantryTilt(imageNode);
-                        compression = imageNode.getStringAt(DicomAttributes.LossyImageCompression, 0, "");
+                        compression = imageNode.getStringAt(lornevia.data.dicom.Dicom.lossyImageCompression, 0, "");
                         double[] ratio = null;
 
                         // A ratio is built only when lossy compression is flagged "01" and the
                         // ratio attribute is present; e.g. a first value of 10 becomes "10.0:1".
-                        if (compression != null && !compression.Equals("") && compression.ToUpper().Equals("01") != false && imageNode.contains(DicomAttributes.LossyImageCompressionRatio) != false) {
-                            ratio = (double[]) imageNode.get(DicomAttributes.LossyImageCompressionRatio).toArray();
+                        if (compression != null && !compression.Equals("") && compression.ToUpper().Equals("01") != false && imageNode.contains(lornevia.data.dicom.Dicom.lossyImageCompressionRatio) != false) {
+                            ratio = (double[]) imageNode.get(lornevia.data.dicom.Dicom.lossyImageCompressionRatio).toArray();
                             if (ratio != null && ratio.Length > 0) {
                                 compressionRatio = java.lang.Double.toString(ratio[0]) + ":1";
                             }
@@ -316,29 +316,29 @@ namespace lornevia.application.ui.patientinformation {
                             compressionRatio = imageNode.getStringAt(0x00082111, 0, "");
                         }
 
-                        imageComments = imageNode.getStringAt(DicomAttributes.ImageComments, 0, "");
-                        photoInter = imageNode.getStringAt(DicomAttributes.PhotometricInterpretation, 0, "");
-                        num = imageNode.getIntAt(DicomAttributes.SamplesPerPixel, 0, 0);
+                        imageComments = imageNode.getStringAt(lornevia.data.dicom.Dicom.imageComments, 0, "");
+                        photoInter = imageNode.getStringAt(lornevia.data.dicom.Dicom.photometricInterpretation, 0, "");
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.samplesPerPixel, 0, 0);
                         samplesPixel = Convert.ToString(num);
                         // Aspect ratio parts default to 1, so a missing attribute shows as "1 x 1"
                         // rather than "0 x 0".
-                        int aspectWidth = imageNode.getIntAt(DicomAttributes.PixelAspectRatio, 0, 1);
-                        int aspectHeight = imageNode.getIntAt(DicomAttributes.PixelAspectRatio, 1, 1);
+                        int aspectWidth = imageNode.getIntAt(lornevia.data.dicom.Dicom.pixelAspectRatio, 0, 1);
+                        int aspectHeight = imageNode.getIntAt(lornevia.data.dicom.Dicom.pixelAspectRatio, 1, 1);
                         pixelAspectRatio = Convert.ToString(aspectWidth) + " x " + Convert.ToString(aspectHeight);
-                        num = imageNode.getIntAt(DicomAttributes.BitsAllocated, 0, 0);
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.bitsAllocated, 0, 0);
                         bitsAllocated = Convert.ToString(num);
-                        num = imageNode.getIntAt(DicomAttributes.BitsStored, 0, 0);
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.bitsStored, 0, 0);
                         bitsStored = Convert.ToString(num);
-                        num = imageNode.getIntAt(DicomAttributes.HighBit, 0, 0);
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.highBit, 0, 0);
                         highBit = Convert.ToString(num);
                         // Slope defaults to 1 and intercept to 0, the identity rescale, so missing
                         // values show as "1.0" and "0.0".
-                        double slope = imageNode.getDoubleAt(DicomAttributes.RescaleSlope, 0, 1);
+                        double slope = imageNode.getDoubleAt(lornevia.data.dicom.Dicom.rescaleSlope, 0, 1);
                         rescaleSlope = java.lang.Double.toString(slope);
-                        double intercept = imageNode.getDoubleAt(DicomAttributes.RescaleIntercept, 0, 0);
+                        double intercept = imageNode.getDoubleAt(lornevia.data.dicom.Dicom.rescaleIntercept, 0, 0);
                         rescaleIntercept = java.lang.Double.toString(intercept);
                         imageOrientation = PatientInfoUtilities.calculateOrientation(imageNode);
-                        manufacturer = seriesNode.getStringAt(DicomAttributes.Manufacturer, 0, "");
+                        manufacturer = seriesNode.getStringAt(lornevia.data.dicom.Dicom.manufacturer, 0, "");
                         double doseInCGY = PatientInfoUtilities.getDoseFromImage(imageNode);
                         // The dose is divided by one million before display; e.g. 2500000 becomes
                         // "2.5".
@@ -346,7 +346,7 @@ namespace lornevia.application.ui.patientinformation {
                     } else {
                         // Multiple patients are not handled so this code
                         // appends any new values to the patient field
-                        String name = patientNode.getStringAt(DicomAttributes.PatientName, 0, "");
+                        String name = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientName, 0, "");
                         // Each later value is compared only with the whole accumulated string, so
                         // after a join such as "A \ B" a third image with "A" no longer matches
                         // and gets appended again, giving "A \ B \ A".
@@ -354,95 +354,95 @@ namespace lornevia.application.ui.patientinformation {
                             patientName = patientName + SEPARATOR + name;
                         }
 
-                        String sex = patientNode.getStringAt(DicomAttributes.PatientSex, 0, "");
+                        String sex = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientSex, 0, "");
                         if (!sex.Equals(patientSex)) {
                             patientSex = patientSex + SEPARATOR + sex;
                         }
 
-                        double wTemp = studyNode.getDoubleAt(DicomAttributes.PatientWeight, 0, 0);
+                        double wTemp = studyNode.getDoubleAt(lornevia.data.dicom.Dicom.patientWeight, 0, 0);
                         String weight = java.lang.Double.toString(wTemp);
 
                         if (!weight.Equals(patientWeight)) {
                             patientWeight = patientWeight + SEPARATOR + weight;
                         }
 
-                        double hTemp = studyNode.getDoubleAt(DicomAttributes.PatientSize, 0, 0);
+                        double hTemp = studyNode.getDoubleAt(lornevia.data.dicom.Dicom.patientSize, 0, 0);
                         String height = java.lang.Double.toString(hTemp);
 
                         if (!height.Equals(patientHeight)) {
                             patientHeight = patientHeight + SEPARATOR + height;
                         }
 
-                        String id = patientNode.getStringAt(DicomAttributes.PatientID, 0, "");
+                        String id = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientId, 0, "");
 
                         if (!id.Equals(patientID)) {
                             patientID = patientID + SEPARATOR + id;
                         }
 
-                        String birthdate = patientNode.getStringAt(DicomAttributes.PatientBirthDate, 0, "");
+                        String birthdate = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientBirthDate, 0, "");
                         birthdate = PatientInfoUtilities.setDicomDate(birthdate);
 
                         if (!birthdate.Equals(patientBirthDate)) {
                             patientBirthDate = patientBirthDate + SEPARATOR + birthdate;
                         }
 
-                        String age = patientNode.getStringAt(DicomAttributes.PatientAge, 0, "");
+                        String age = patientNode.getStringAt(lornevia.data.dicom.Dicom.patientAge, 0, "");
 
                         if (!age.Equals(patientAge)) {
                             patientAge = patientAge + SEPARATOR + age;
                         }
 
-                        String sDate = studyNode.getStringAt(DicomAttributes.StudyDate, 0, "");
+                        String sDate = studyNode.getStringAt(lornevia.data.dicom.Dicom.studyDate, 0, "");
                         sDate = PatientInfoUtilities.setDicomDate(sDate);
 
                         if (!sDate.Equals(studyDate)) {
                             studyDate = studyDate + SEPARATOR + sDate;
                         }
 
-                        String sTime = studyNode.getStringAt(DicomAttributes.StudyTime, 0, "");
+                        String sTime = studyNode.getStringAt(lornevia.data.dicom.Dicom.studyTime, 0, "");
                         sTime = PatientInfoUtilities.setDicomTime(sTime);
 
                         if (!sTime.Equals(studyTime)) {
                             studyTime = studyTime + SEPARATOR + sTime;
                         }
 
-                        String studid = studyNode.getStringAt(DicomAttributes.StudyID, 0, "");
+                        String studid = studyNode.getStringAt(lornevia.data.dicom.Dicom.studyId, 0, "");
 
                         if (!studid.Equals(studyID)) {
                             studyID = studyID + SEPARATOR + studid;
                         }
 
-                        String accession = studyNode.getStringAt(DicomAttributes.AccessionNumber, 0, "");
+                        String accession = studyNode.getStringAt(lornevia.data.dicom.Dicom.accessionNumber, 0, "");
 
                         if (!accession.Equals(accessionNum)) {
                             accessionNum = accessionNum + SEPARATOR + accession;
                         }
 
-                        String referPhys = studyNode.getStringAt(DicomAttributes.ReferringPhysiciansName, 0, "");
+                        String referPhys = studyNode.getStringAt(lornevia.data.dicom.Dicom.referringPhysicianName, 0, "");
 
                         if (!referPhys.Equals(referringPhys)) {
                             referringPhys = referringPhys + SEPARATOR + referPhys;
                         }
 
-                        String iName = seriesNode.getStringAt(DicomAttributes.InstitutionName, 0, "");
+                        String iName = seriesNode.getStringAt(lornevia.data.dicom.Dicom.institutionName, 0, "");
 
                         if (!iName.Equals(institutionName)) {
                             institutionName = institutionName + SEPARATOR + iName;
                         }
 
-                        String sName = seriesNode.getStringAt(DicomAttributes.StationName, 0, "");
+                        String sName = seriesNode.getStringAt(lornevia.data.dicom.Dicom.stationName, 0, "");
 
                         if (!sName.Equals(stationName)) {
                             stationName = stationName + SEPARATOR + sName;
                         }
 
-                        String iAddress = seriesNode.getStringAt(DicomAttributes.InstitutionAddress, 0, "");
+                        String iAddress = seriesNode.getStringAt(lornevia.data.dicom.Dicom.institutionAddress, 0, "");
 
                         if (!iAddress.Equals(institutionAddress)) {
                             institutionAddress = institutionAddress + SEPARATOR + iAddress;
                         }
 
-                        String dName = seriesNode.getStringAt(DicomAttributes.InstitutionalDepartmentName, 0, "");
+                        String dName = seriesNode.getStringAt(lornevia.data.dicom.Dicom.institutionalDepartmentName, 0, "");
 
                         if (!dName.Equals(departmentName)) {
                             departmentName = departmentName + SEPARATOR + dName;
@@ -454,13 +454,13 @@ namespace lornevia.application.ui.patientinformation {
                             procedure = procedure + SEPARATOR + proc;
                         }
 
-                        String pDesc = studyNode.getStringAt(DicomAttributes.StudyDescription, 0, "");
+                        String pDesc = studyNode.getStringAt(lornevia.data.dicom.Dicom.studyDescription, 0, "");
 
                         if (!pDesc.Equals(procedureDesc)) {
                             procedureDesc = procedureDesc + SEPARATOR + pDesc;
                         }
 
-                        String radio = studyNode.getStringAt(DicomAttributes.NameOfPhysiciansReadingStudy, 0, "");
+                        String radio = studyNode.getStringAt(lornevia.data.dicom.Dicom.nameOfPhysiciansReadingStudy, 0, "");
 
                         if (!radio.Equals(radiologist)) {
                             radiologist = radiologist + SEPARATOR + radio;
@@ -472,57 +472,57 @@ namespace lornevia.application.ui.patientinformation {
                             scanner = scanner + SEPARATOR + scan;
                         }
 
-                        String oper = seriesNode.getStringAt(DicomAttributes.OperatorsName, 0, "");
+                        String oper = seriesNode.getStringAt(lornevia.data.dicom.Dicom.operatorsName, 0, "");
 
                         if (!oper.Equals(@operator)) {
                             @operator = @operator + SEPARATOR + oper;
                         }
 
-                        String diag = studyNode.getStringAt(DicomAttributes.AdmittingDiagnosesDescription, 0, "");
+                        String diag = studyNode.getStringAt(lornevia.data.dicom.Dicom.admittingDiagnosesDescription, 0, "");
 
                         if (!diag.Equals(diagnosis)) {
                             diagnosis = diagnosis + SEPARATOR + diag;
                         }
 
-                        String sDateTemp = seriesNode.getStringAt(DicomAttributes.SeriesDate, 0, "");
+                        String sDateTemp = seriesNode.getStringAt(lornevia.data.dicom.Dicom.seriesDate, 0, "");
                         sDateTemp = PatientInfoUtilities.setDicomDate(sDateTemp);
                         if (!sDateTemp.Equals(seriesDate)) {
                             seriesDate = seriesDate + SEPARATOR + sDateTemp;
                         }
 
-                        String sTimeTemp = seriesNode.getStringAt(DicomAttributes.SeriesTime, 0, "");
+                        String sTimeTemp = seriesNode.getStringAt(lornevia.data.dicom.Dicom.seriesTime, 0, "");
                         sTimeTemp = PatientInfoUtilities.setDicomTime(sTimeTemp);
 
                         if (!sTimeTemp.Equals(seriesTime)) {
                             seriesTime = seriesTime + SEPARATOR + sTimeTemp;
                         }
 
-                        int num = seriesNode.getIntAt(DicomAttributes.SeriesNumber, 0, 0);
+                        int num = seriesNode.getIntAt(lornevia.data.dicom.Dicom.seriesNumber, 0, 0);
                         String sNumber = Convert.ToString(num);
 
                         if (!sNumber.Equals(seriesNum)) {
                             seriesNum = seriesNum + SEPARATOR + sNumber;
                         }
 
-                        String sDesc = seriesNode.getStringAt(DicomAttributes.SeriesDescription, 0, "");
+                        String sDesc = seriesNode.getStringAt(lornevia.data.dicom.Dicom.seriesDescription, 0, "");
 
                         if (!sDesc.Equals(seriesDesc)) {
                             seriesDesc = seriesDesc + SEPARATOR + sDesc;
                         }
 
-                        String mod = seriesNode.getStringAt(DicomAttributes.Modality, 0, "");
+                        String mod = seriesNode.getStringAt(lornevia.data.dicom.Dicom.modality, 0, "");
 
                         if (!mod.Equals(modality)) {
                             modality = modality + SEPARATOR + mod;
                         }
 
-                        String pPosition = seriesNode.getStringAt(DicomAttributes.PatientPosition, 0, "");
+                        String pPosition = seriesNode.getStringAt(lornevia.data.dicom.Dicom.patientPosition, 0, "");
 
                         if (!pPosition.Equals(patientPosition)) {
                             patientPosition = patientPosition + SEPARATOR + pPosition;
                         }
 
-                        String body = seriesNode.getStringAt(DicomAttributes.BodyPartExamined, 0, "");
+                        String body = seriesNode.getStringAt(lornevia.data.dicom.Dicom.bodyPartExamined, 0, "");
 
                         if (!body.Equals(bodyPart)) {
                             bodyPart = bodyPart + SEPARATOR + body;
@@ -534,7 +534,7 @@ namespace lornevia.application.ui.patientinformation {
                             protocol = protocol + SEPARATOR + proto;
                         }
 
-                        String uid = seriesNode.getStringAt(DicomAttributes.FrameOfReferenceUID, 0, "");
+                        String uid = seriesNode.getStringAt(lornevia.data.dicom.Dicom.frameOfReferenceUid, 0, "");
 
                         if (!uid.Equals(frameUID)) {
                             frameUID = frameUID + SEPARATOR + uid;
@@ -573,13 +573,13 @@ namespace lornevia.application.ui.patientinformation {
                             anatomicalRef = anatomicalRef + SEPARATOR + refer;
                         }
 
-                        String cont = seriesNode.getStringAt(DicomAttributes.ContrastBoluseAgent, 0, "");
+                        String cont = seriesNode.getStringAt(lornevia.data.dicom.Dicom.contrastBolusAgent, 0, "");
 
                         if (!cont.Equals(contrast)) {
                             contrast = contrast + SEPARATOR + cont;
                         }
 
-                        num = imageNode.getIntAt(DicomAttributes.InstanceNumber, 0, 0);
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.instanceNumber, 0, 0);
                         String imgNumber = Convert.ToString(num);
 
                         if (!imgNumber.Equals(imageNumber)) {
@@ -638,14 +638,14 @@ namespace lornevia.application.ui.patientinformation {
                             tilt = tilt + SEPARATOR + til;
                         }
 
-                        String comp = imageNode.getStringAt(DicomAttributes.LossyImageCompression, 0, "");
+                        String comp = imageNode.getStringAt(lornevia.data.dicom.Dicom.lossyImageCompression, 0, "");
                         double[] ratioTemp = null;
                         // Starting from "" means an image with no ratio appends an empty entry
                         // whenever compressionRatio already holds a value.
                         String compressRatio = "";
 
-                        if (comp != null && !comp.Equals("") && comp.ToUpper().Equals("01") != false && imageNode.contains(DicomAttributes.LossyImageCompressionRatio) != false) {
-                            ratioTemp = (double[]) imageNode.get(DicomAttributes.LossyImageCompressionRatio).toArray();
+                        if (comp != null && !comp.Equals("") && comp.ToUpper().Equals("01") != false && imageNode.contains(lornevia.data.dicom.Dicom.lossyImageCompressionRatio) != false) {
+                            ratioTemp = (double[]) imageNode.get(lornevia.data.dicom.Dicom.lossyImageCompressionRatio).toArray();
                             if (ratioTemp != null && ratioTemp.Length > 0) {
                                 compressRatio = java.lang.Double.toString(ratioTemp[0]) + ":1";
                             }
@@ -666,62 +666,62 @@ namespace lornevia.application.ui.patientinformation {
                             compressionRatio = compressionRatio + SEPARATOR + compressRatio;
                         }
 
-                        String comments = imageNode.getStringAt(DicomAttributes.ImageComments, 0, "");
+                        String comments = imageNode.getStringAt(lornevia.data.dicom.Dicom.imageComments, 0, "");
 
                         if (!comments.Equals(imageComments)) {
                             imageComments = imageComments + SEPARATOR + comments;
                         }
 
-                        String photo = imageNode.getStringAt(DicomAttributes.PhotometricInterpretation, 0, "");
+                        String photo = imageNode.getStringAt(lornevia.data.dicom.Dicom.photometricInterpretation, 0, "");
 
                         if (!photo.Equals(photoInter)) {
                             photoInter = photoInter + SEPARATOR + photo;
                         }
 
-                        num = imageNode.getIntAt(DicomAttributes.SamplesPerPixel, 0, 0);
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.samplesPerPixel, 0, 0);
                         String pixels = Convert.ToString(num);
 
                         if (!pixels.Equals(samplesPixel)) {
                             samplesPixel = samplesPixel + SEPARATOR + pixels;
                         }
 
-                        int aWidth = imageNode.getIntAt(DicomAttributes.PixelAspectRatio, 0, 1);
-                        int aHeight = imageNode.getIntAt(DicomAttributes.PixelAspectRatio, 1, 1);
+                        int aWidth = imageNode.getIntAt(lornevia.data.dicom.Dicom.pixelAspectRatio, 0, 1);
+                        int aHeight = imageNode.getIntAt(lornevia.data.dicom.Dicom.pixelAspectRatio, 1, 1);
                         String aspect = Convert.ToString(aWidth) + " x " + Convert.ToString(aHeight);
 
                         if (!aspect.Equals(pixelAspectRatio)) {
                             pixelAspectRatio = pixelAspectRatio + SEPARATOR + aspect;
                         }
 
-                        num = imageNode.getIntAt(DicomAttributes.BitsAllocated, 0, 0);
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.bitsAllocated, 0, 0);
                         String allocated = Convert.ToString(num);
 
                         if (!allocated.Equals(bitsAllocated)) {
                             bitsAllocated = bitsAllocated + SEPARATOR + allocated;
                         }
 
-                        num = imageNode.getIntAt(DicomAttributes.BitsStored, 0, 0);
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.bitsStored, 0, 0);
                         String stored = Convert.ToString(num);
 
                         if (!stored.Equals(bitsStored)) {
                             bitsStored = bitsStored + SEPARATOR + stored;
                         }
 
-                        num = imageNode.getIntAt(DicomAttributes.HighBit, 0, 0);
+                        num = imageNode.getIntAt(lornevia.data.dicom.Dicom.highBit, 0, 0);
                         String high = Convert.ToString(num);
 
                         if (!high.Equals(highBit)) {
                             highBit = highBit + SEPARATOR + high;
                         }
 
-                        double slope = imageNode.getDoubleAt(DicomAttributes.RescaleSlope, 0, 1);
+                        double slope = imageNode.getDoubleAt(lornevia.data.dicom.Dicom.rescaleSlope, 0, 1);
                         String sloper = java.lang.Double.toString(slope);
 
                         if (!sloper.Equals(rescaleSlope)) {
                             rescaleSlope = rescaleSlope + SEPARATOR + sloper;
                         }
 
-                        double intercept = imageNode.getDoubleAt(DicomAttributes.RescaleIntercept, 0, 0);
+                        double intercept = imageNode.getDoubleAt(lornevia.data.dicom.Dicom.rescaleIntercept, 0, 0);
                         String interceptor = java.lang.Double.toString(intercept);
 
                         if (!interceptor.Equals(rescaleIntercept)) {
@@ -734,7 +734,7 @@ namespace lornevia.application.ui.patientinformation {
                             imageOrientation = imageOrientation + SEPARATOR + orient;
                         }
 
-                        String manu = seriesNode.getStringAt(DicomAttributes.Manufacturer, 0, "");
+                        String manu = seriesNode.getStringAt(lornevia.data.dicom.Dicom.manufacturer, 0, "");
 
                         if (!manu.Equals(manufacturer)) {
                             manufacturer = manufacturer + SEPARATOR + manu;
