@@ -142,6 +142,27 @@ namespace lornevia.application.ui.patientinformation
 		public PatientInfoUtilities()
 		{
 		}
+		/// <summary>A DICOM date (yyyyMMdd) in the short date pattern of the culture; other text as it is.</summary>
+		public static System.String setDicomDate(System.String date)
+		{
+			System.DateTime value;
+			if (date != null && System.DateTime.TryParseExact(date.Trim(), "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out value))
+				return value.ToString(System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern);
+			return date;
+		}
+
+		/// <summary>A DICOM time (HHmmss, fractions dropped) in the long time pattern of the culture; other text as it is.</summary>
+		public static System.String setDicomTime(System.String time)
+		{
+			System.DateTime value;
+			System.String t = time == null ? "" : time.Trim().Replace(":", "");
+			if (t.IndexOf('.') >= 0)
+				t = t.Substring(0, t.IndexOf('.'));
+			if (System.DateTime.TryParseExact(t.PadRight(6, '0'), "HHmmss", null, System.Globalization.DateTimeStyles.None, out value))
+				return value.ToString(System.Globalization.DateTimeFormatInfo.CurrentInfo.LongTimePattern);
+			return time;
+		}
+
 		public static System.String calculateMatrix(lornevia.data.model.DataNode image)
 		{
 			System.String ret = "";

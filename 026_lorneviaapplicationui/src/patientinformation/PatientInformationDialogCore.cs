@@ -802,7 +802,7 @@ namespace lornevia.application.ui.patientinformation {
 
             String[] aPinArray = null;
             // activePins must return a non-null array, since its Length is read without a check.
-            aPinArray = activePins(viewer);
+            aPinArray = ViewerInfo.getActivePins(viewer);
 
             for (int i = 0; i < aPinArray.Length; i++) {
                 // Pins that are active but not on the data port are skipped; the first matching
@@ -835,6 +835,11 @@ namespace lornevia.application.ui.patientinformation {
         /// The viewport counts as empty unless the selected cell shows a 2D image, or a 3D image
         /// whose volume view has at least one entry.
         /// </summary>
+        /// <summary>Whether a node under a cell carries an image (pixel rows), not only a volume around it.</summary>
+        private static bool hasImages(DataNode node) {
+            return node.getIntAt(lornevia.data.dicom.Dicom.rows, 0, 0) > 0;
+        }
+
         public static bool isViewportEmpty(Viewer viewer) {
             if (viewer != null) {
                 Viewer.Cell cell = ViewerInfo.getSelectedCell(viewer);
