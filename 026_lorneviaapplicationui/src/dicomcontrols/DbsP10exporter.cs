@@ -584,7 +584,7 @@ namespace lornevia.application.ui.dicomcontrols
 			return enclosingInstance.abortExport;
 		}
 		
-		public override System.Object MemberwiseClone()
+		public new virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
 			System.Object newObj = base.MemberwiseClone();

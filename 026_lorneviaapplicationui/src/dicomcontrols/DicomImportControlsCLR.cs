@@ -283,7 +283,7 @@ namespace lornevia.application.ui.dicomcontrols {
 			m_StudyListView.Items.Clear();
 			studyToImgCountMap.clear();
 			seriesToImgCountMap.clear();
-			seriesListCtrl.DisplaySeries(null, false);
+			seriesListCtrl.DisplaySeries((lornevia.data.model.DataNavigator)null, false);
 			if(importBtn.Enabled == true)
 				importBtn.Enabled = false;
 			if(stopImportBtn.Enabled == true)
@@ -636,7 +636,7 @@ namespace lornevia.application.ui.dicomcontrols {
 
 		private void reconfigureListView(SourceItem source)
 			{
-			seriesListCtrl.DisplaySeries(null, false);
+			seriesListCtrl.DisplaySeries((lornevia.data.model.DataNavigator)null, false);
 			if(source.getSourceType() == SourceType.DICOM_PACS) //PACS
 				{
 				}
@@ -1018,7 +1018,7 @@ namespace lornevia.application.ui.dicomcontrols {
 			m_StudyListView.Items.Clear();
 			studyToImgCountMap.clear();
 			seriesToImgCountMap.clear();
-			seriesListCtrl.DisplaySeries(null, false);
+			seriesListCtrl.DisplaySeries((lornevia.data.model.DataNavigator)null, false);
 			importBtn.Enabled = false;
 			stopImportBtn.Enabled = false;
 			queryBtn.Enabled = false;
@@ -1450,7 +1450,7 @@ namespace lornevia.application.ui.dicomcontrols {
 			m_StudyListView.Items.Clear();
 			studyToImgCountMap.clear();
 			seriesToImgCountMap.clear();
-			seriesListCtrl.DisplaySeries(null, false);
+			seriesListCtrl.DisplaySeries((lornevia.data.model.DataNavigator)null, false);
 
 			// Empty name parts become the wildcard "*" before the person-name value is built.
 			String fNm = !this.m_firstName.Text.Equals("") ? this.m_firstName.Text : "*";
@@ -1531,7 +1531,7 @@ namespace lornevia.application.ui.dicomcontrols {
 			m_toCheck.Checked = false;
 			toDatePicker.Value = DateTime.Today;
 			fromDatePicker.Value = DateTime.Today;
-			seriesListCtrl.DisplaySeries(null, false);
+			seriesListCtrl.DisplaySeries((lornevia.data.model.DataNavigator)null, false);
 			}
 
 		private void createUserControls()

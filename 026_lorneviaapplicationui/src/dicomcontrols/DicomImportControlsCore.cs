@@ -792,7 +792,7 @@ namespace lornevia.application.ui.dicomcontrols {
             return added;
         }
         
-        [com.ms.vjsharp.cor.JavaFlags(4227077)][com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")] public override object MemberwiseClone() {
+        [com.ms.vjsharp.cor.JavaFlags(4227077)][com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")] public new virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }

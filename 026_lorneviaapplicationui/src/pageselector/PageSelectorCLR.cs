@@ -421,12 +421,12 @@ namespace lornevia.application.ui.pageselector
 			 * forwards API changes
 			 */
 
-			protected internal override void reconfigure()
+			public override void reconfigure()
 			{
 				this.enclosingInstance.reconfigure();
 			}
 
-			protected internal override void reconfigureSingle(DataSet page)
+			public override void reconfigureSingle(DataSet page)
 			{
 				this.enclosingInstance.reconfigureSingle(page);
 			}

@@ -122,7 +122,7 @@ namespace lornevia.application.ui.volumeprotocol{
 		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
-		public override void  Dispose(bool disposing){
+		protected override void  Dispose(bool disposing){
 			if (disposing){
 				if (components != null){
 					components.Dispose();

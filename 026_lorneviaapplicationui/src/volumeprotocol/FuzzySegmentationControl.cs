@@ -109,7 +109,7 @@ public class FuzzySegmentationControl : SegmentationControl
 	/// <summary>
 	/// Clean up any resources being used.
 	/// </summary>
-	public override void Dispose(bool disposing)
+	protected override void Dispose(bool disposing)
 	{
 		if (disposing == true)
 		{
