@@ -70,7 +70,7 @@ namespace lornevia.application.ui.dicomcontrols
 		private System.String statusText;
 		private lornevia.data.dicom.DcmDirWriter.ConflictListener conflictListener;
 		
-		private static lornevia.util.LocaleResourceManager[] lrm;
+		private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
 		private static java.lang.Class klass;
 		private static System.String fileBase;
 		private BurnLogger burnlogger;

@@ -16,7 +16,7 @@ namespace lornevia.application.ui.dicomcontrols {
     private bool resultsUpdating;
     private bool cancelled;
     private lornevia.data.dicom.DcmQuery dcmQuery;
-    private static lornevia.util.LocaleResourceManager[] lrm;
+    private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
     private static java.lang.Class klass;
     private static string fileBase;
     private string errorString;

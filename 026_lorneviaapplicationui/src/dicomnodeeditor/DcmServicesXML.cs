@@ -430,7 +430,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		private System.Windows.Forms.ComboBox comboArchive;
 
 		private readonly DicomNodeEditorCore core;
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		private java.lang.Class klass;
 		private string fileBase;
 

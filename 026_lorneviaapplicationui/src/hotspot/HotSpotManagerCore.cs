@@ -65,7 +65,7 @@ namespace lornevia.application.ui.hotspot
         private bool uiVisible;
         private bool requestedHSV;
 
-        private static LocaleResourceManager[] lrm;
+        private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
         private static java.lang.Class klass;
         private static string fileBase;
         private static bool saveDirInitialized = false;

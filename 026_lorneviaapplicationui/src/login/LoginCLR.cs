@@ -293,7 +293,7 @@ namespace lornevia.application.ui.login
 	    /// the lock target.
 	    /// </summary>
 	    [JavaFlags(8)]
-	    private static lornevia.util.LocaleResourceManager[] lrm;
+	    private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
 	    private java.lang.Class klass;
 	    private string fileBase;
 	    [JavaFlags(128)]

@@ -14,7 +14,7 @@ namespace lornevia.application.ui.mainmenu
 		private lornevia.util.EventMulticaster multicaster;
 		private java.util.Map itemMap;
 		private lornevia.data.model.DataSet normalizedModel;
-		private static lornevia.util.LocaleResourceManager[] lrm;
+		private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
 		private static java.lang.Class klass;
 		private static string fileBase;
 		private static java.util.Comparator itemComparator;

@@ -22,7 +22,7 @@ namespace lornevia.application.ui.p10browser
         public const string CLUSTER = "#ClusterPort";
         public const string WORK_CLUSTER = "#WorkClusterPort";
         public const string OUTPUT = "#OutputPort";
-        private static LocaleResourceManager[] lrm;
+        private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
         private static Class klass;
         private static string fileBase;
         private static readonly DataSourceNavigator[] EMPTY_DATASOURCENAVIGATOR_ARRAY;

@@ -32,7 +32,7 @@ namespace lornevia.application.ui.splashscreen
         private Label lblMessage;
         private Timer timerTick;
         private IContainer components;
-        private static LocaleResourceManager[] lrm;
+        private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
         private java.lang.Class klass;
         private string fileBase;
 

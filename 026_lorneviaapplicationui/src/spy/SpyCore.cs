@@ -216,7 +216,7 @@ namespace lornevia.application.ui.spy
 		/// <java name="lrm" type="lornevia.util.LocaleResourceManager[]">
 		/// Resource codec.
 		/// </java>
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		/** My class Object */
 		/// <java name="klass" type="java.lang.Class" />
 		private static java.lang.Class klass;

@@ -25,7 +25,7 @@ namespace lornevia.application.ui.studylistbrowser
 		/// Single-slot array used both as the lazy holder and as the lock object for the
 		/// double-checked initialisation below.
 		/// </summary>
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 
 		private static LocaleResourceManager getLrmInstance()
 		{

@@ -36,7 +36,7 @@ namespace lornevia.application.ui.tagbrowser
 		/// context.
 		/// </summary>
 		private const int GROUP_COLLAPSED_ASPECT = 1;
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		private Class klass;
 		private String fileBase;
 		private System.ComponentModel.IContainer components;

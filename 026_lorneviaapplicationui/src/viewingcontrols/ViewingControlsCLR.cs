@@ -9,7 +9,7 @@ namespace lornevia.application.ui.viewingcontrols
     public partial class ViewingControlsCLR : System.Windows.Forms.UserControl, lornevia.core.Actor, lornevia.core.Portal, lornevia.core.Viewable, lornevia.application.imaging.utilities.CineControlCore.CineModelChangeListener, lornevia.application.imaging.utilities.ManagePresetsDialogCore.WLPresetsChangeEventListener
 	{
 		private  ViewingControls core;
-		private static lornevia.util.LocaleResourceManager[] lrm;
+		private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
 		private  string current;
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

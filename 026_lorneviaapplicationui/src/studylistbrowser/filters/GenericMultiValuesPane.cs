@@ -64,7 +64,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
             return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
-		private static lornevia.util.LocaleResourceManager[] lrm;
+		private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
         private static lornevia.util.LocaleResourceManager getLrmInstance()
         {
             // Double-checked lazy lookup of the shared resource manager, with the lock taken on
