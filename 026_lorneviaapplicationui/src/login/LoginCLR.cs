@@ -148,6 +148,24 @@ namespace lornevia.application.ui.login
 		} /*reset*/
 
 		/// <summary>
+		/// Shows the model's background image (a file, relative to the program) behind the
+		/// controls and clears the entries.
+		/// </summary>
+		public virtual void reconfigure()
+		{
+			lornevia.data.model.DataSet model=core.getModel();
+			string file=(model!=null ? model.getStringAt(Login.Model.backgroundImage,0,"") : "");
+			if(file.Length>0)
+			{
+				file=lornevia.application.core.utilities.Locator.getAbsolutePath(file);
+				if(System.IO.File.Exists(file))
+					this.BackgroundImage=System.Drawing.Image.FromFile(file);
+			}
+			reset();
+			updateButtons();
+		} /*reconfigure*/
+
+		/// <summary>
 		/// Required method for Designer support - do not modify the contents of this method with the code editor.
 		/// </summary>
 		private void InitializeComponent()

@@ -49,6 +49,33 @@ namespace lornevia.application.ui.login
 			return(resultID);
 		} /*validateUser*/
 
+		/// <summary>
+		/// Authenticates the user with the host's authentication service and, when accepted,
+		/// puts the user, the access token and the action (login or shutdown) into the model.
+		/// Returns false when the user is refused or no service answers.
+		/// </summary>
+		public virtual bool setAction(string userID,string password,string action)
+		{
+			string token;
+			try
+			{
+				token=validateUser(userID,password);
+			} catch(System.Exception)
+			{
+				token=null;
+			}
+			if(token==null || token.Length==0)
+				return(false);
+			lornevia.data.model.DataSet model=this.getModel();
+			if(model!=null)
+			{
+				model.setAt(Login.Model.userID,0,userID);
+				model.setAt(Login.Model.accessToken,0,token);
+				model.setAt(Login.Model.action,0,action);
+			}
+			return(true);
+		} /*setAction*/
+
 		public virtual java.util.Iterator ports()
 		{
 			java.util.Iterator it=portal.ports();

@@ -15,9 +15,9 @@ namespace lornevia.application.ui.mainmenu
 		private java.util.Map itemMap;
 		private lornevia.data.model.DataSet normalizedModel;
 		private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
-		private static java.lang.Class klass;
-		private static string fileBase;
-		private static java.util.Comparator itemComparator;
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(MainMenuCore));
+		private static string fileBase = "lornevia.application.ui.mainmenu.MainMenuResource";
+		private static java.util.Comparator itemComparator = new ItemIndexComparator();
 		public static string getStringResource(string key)
 		{
 			string str = getLrmInstance().getStringResource(klass, fileBase, key);
@@ -27,6 +27,24 @@ namespace lornevia.application.ui.mainmenu
 		/// Double-checked lock on the array; the second null test stops two threads from both
 		/// binding the manager.
 		/// </summary>
+		/// <summary>
+		/// A menu core on a model port; the connected model's items are kept in menu order and
+		/// every change of them is raised to the listeners.
+		/// </summary>
+		public MainMenuCore(lornevia.core.Portal owner)
+			: base(owner, new lornevia.core.Port.Definition[] {
+				new lornevia.core.Port.Definition(MainMenu.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.model.DataSet)) }) })
+		{
+			logger = lornevia.application.core.utilities.Log.getLogger(this);
+			itemMap = new java.util.HashMap();
+			modelPortSink = new ModelPortListener(this);
+			model = new lornevia.data.model.DataDomainSentry(new ItemQualifier(this));
+			modelSink = new ModelStateListener(this);
+			port(MainMenu.MODEL).addListener(modelPortSink);
+			model.addListener(modelSink);
+			MainMenu.Infoset.init();
+		}
+
 		private static lornevia.util.LocaleResourceManager getLrmInstance()
 		{
 			if (lrm[0] == null)

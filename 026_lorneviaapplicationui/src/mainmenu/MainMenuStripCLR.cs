@@ -283,7 +283,7 @@ namespace lornevia.application.ui.mainmenu
 
             // The postmaster is taken from the imaging context through the factory aspect. The
             // constructor depends on that context existing at this point.
-            ContextAspect contextAspect = ContextBroker.bindToObject("#ImagingContext");
+            ContextAspect contextAspect = (ContextAspect) ContextBroker.bindToObject("#ImagingContext");
 
 			postmaster = (Postmaster) ((ContextAspectFactory) contextAspect).get("#Postmaster");
             
