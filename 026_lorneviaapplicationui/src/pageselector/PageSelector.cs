@@ -22,7 +22,7 @@ namespace lornevia.application.ui.pageselector
 		/// Name of the single port through which the shared data model is connected.
 		/// </summary>
 		public const string MODEL = "#ModelPort";
-		private static readonly Port.Definition[] DEFN = new Port.Definition[]{new Port.Definition(MODEL, typeof(lornevia.data.model.DataSet))};
+		private static readonly Port.Definition[] DEFN = new Port.Definition[]{new Port.Definition(MODEL, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.data.model.DataSet))})};
 
 		/// <summary>Encapsulation of the data model and related resources used by this portal.</summary>
 		public sealed class Model
