@@ -8,9 +8,7 @@ using lornevia;
 using lornevia.data;
 using lornevia.core;
 using lornevia.application;
-using lornevia.application.security;
 using lornevia.application.services;
-using lornevia.application.interop;
 using lornevia.application.plugin;
 using lornevia.application.installer;
 
@@ -422,7 +420,7 @@ namespace lornevia.application.plugin
 		private System.String user_identifier;
 		private System.String host_identifier;
 		private double timeout;
-		private static double DEFAULT_TIMEOUT;
+		private static double DEFAULT_TIMEOUT = 3600;
 		private System.String license_key;
 		private java.util.Date start_timestamp;
 		private java.util.Date expiry_timestamp;
