@@ -27,6 +27,12 @@ namespace lornevia.application.mirror.data
 			public static readonly int calibrationUnits = Infoset.tag("calibration-units");
 			public static readonly int showMPRViewName = Infoset.tag("show-mpr-view-name");
 			public static readonly int cineFusedView = Infoset.tag("cine-fused-view");
+			public static readonly int patientName = lornevia.data.dicom.Dicom.patientName;
+			public static readonly int studyUID = lornevia.data.dicom.Dicom.studyInstanceUid;
+			public static readonly int studyDate = lornevia.data.dicom.Dicom.studyDate;
+			public static readonly int seriesUID = lornevia.data.dicom.Dicom.seriesInstanceUid;
+			public static readonly int seriesDescription = lornevia.data.dicom.Dicom.seriesDescription;
+			public static readonly int modality = lornevia.data.dicom.Dicom.modality;
 			
 		}
 		
@@ -36,7 +42,7 @@ namespace lornevia.application.mirror.data
 			/// Must stay declared before any use through tag(), since the Attributes initializers
 			/// call into this instance.
 			/// </summary>
-			private static lornevia.data.model.Infoset instance = new lornevia.data.model.Infoset("http://www.lornevia.org/mirror/infoset.xml", "main");
+			private static lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(MirrorDictionary)), "main", "MirrorInfoset.xml");
 			/// <java-name>
 			/// prefix
 			/// </java-name>

@@ -46,16 +46,24 @@ namespace lornevia.application.mirror.data.utilities
         /// </summary>
         public sealed class Model
         {
-            public static readonly int trial;
-            public static readonly int minRECISTValue;
-            public static readonly int maxRECISTValue;
-            public static readonly int minCrosshairValue;
-            public static readonly int maxCrosshairValue;
-            public static readonly int minVolumeValue;
-            public static readonly int maxVolumeValue;
-            public static readonly int maxNumRECIST;
-            public static readonly int maxNumCrosshair;
-            public static readonly int maxNumVolume;
+            public static readonly int trial = Infoset.getTag("trial");
+            public static readonly int minRECISTValue = Infoset.getTag("minRECISTValue");
+            public static readonly int maxRECISTValue = Infoset.getTag("maxRECISTValue");
+            public static readonly int minCrosshairValue = Infoset.getTag("minCrosshairValue");
+            public static readonly int maxCrosshairValue = Infoset.getTag("maxCrosshairValue");
+            public static readonly int minVolumeValue = Infoset.getTag("minVolumeValue");
+            public static readonly int maxVolumeValue = Infoset.getTag("maxVolumeValue");
+            public static readonly int maxNumRECIST = Infoset.getTag("maxNumRECIST");
+            public static readonly int maxNumCrosshair = Infoset.getTag("maxNumCrosshair");
+            public static readonly int maxNumVolume = Infoset.getTag("maxNumVolume");
+            /// <summary>
+            /// Tags of a trial entry (a data set of the trial attribute), which is named by its
+            /// config:name.
+            /// </summary>
+            public sealed class TrialData
+            {
+                public const int name = lornevia.data.Config.name;
+            }
             /// <summary>
             /// A one-element array serves as both the lock object and the lazily filled cache slot.
             /// </summary>
@@ -79,7 +87,7 @@ namespace lornevia.application.mirror.data.utilities
 
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "TrialManagerInfoset.xml");
 
             public static string prefix()
             {
@@ -318,6 +326,21 @@ namespace lornevia.application.mirror.data.utilities
         public class ModelPortListener : Portal.Listener
         {
             private TrialManager trialManager;
+
+            /// <summary>
+            /// The connected data set, completed from the template, becomes the model, and the
+            /// limits of the trial the preferences name are taken from it.
+            /// </summary>
+            public virtual void connected(Pin pin)
+            {
+                DataSet data = (DataSet) pin.wire();
+                if (data != null)
+                {
+                    data.complete(Model.template());
+                    trialManager.model = data;
+                    trialManager.initialize();
+                }
+            }
 
             public virtual void disconnected(Pin pin)
             {

@@ -10,15 +10,15 @@ namespace lornevia.application.mirror.data.utilities
 	
 	public partial class UserRoleManager : Actor, Portal
 	{
-		private static System.String DRAW_MEASUREMENTS;
-		private static System.String EDIT_OWN_MEASUREMENTS;
-		private static System.String EDIT_OTHER_MEASUREMENTS;
-		private static System.String VIEW_OTHER_MEASUREMENTS;
-		private static bool DEFAULT_DRAW_MEASUREMENTS;
-		private static bool DEFAULT_EDIT_OWN_MEASUREMENTS;
-		private static bool DEFAULT_EDIT_OTHER_MEASUREMENTS;
-		private static bool DEFAULT_VIEW_OTHER_MEASUREMENTS;
-		private static System.String DEFAULT_ROLE;
+		private static System.String DRAW_MEASUREMENTS = "drawMeasurements";
+		private static System.String EDIT_OWN_MEASUREMENTS = "editOwnMeasurements";
+		private static System.String EDIT_OTHER_MEASUREMENTS = "editOtherMeasurements";
+		private static System.String VIEW_OTHER_MEASUREMENTS = "viewOtherMeasurements";
+		private static bool DEFAULT_DRAW_MEASUREMENTS = true;
+		private static bool DEFAULT_EDIT_OWN_MEASUREMENTS = true;
+		private static bool DEFAULT_EDIT_OTHER_MEASUREMENTS = false;
+		private static bool DEFAULT_VIEW_OTHER_MEASUREMENTS = true;
+		private static System.String DEFAULT_ROLE = "Default";
 		private lornevia.application.core.interfaces.Logger logger;
 		public DataSet model = null;
 		public PortalImpl portal;
@@ -120,6 +120,18 @@ namespace lornevia.application.mirror.data.utilities
 			public static readonly int editOwnMeasurements = UserRoleManager.Infoset.getTag("editOwnMeasurements");
 			public static readonly int viewOtherMeasurements = UserRoleManager.Infoset.getTag("viewOtherMeasurements");
 			public static readonly int editOtherMeasurements = UserRoleManager.Infoset.getTag("editOtherMeasurements");
+
+			///<summary>
+			/// Tags of a role entry (a data set of the role attribute): the role's config:name,
+			/// its users with, index for index, their passwords, and its capabilities under the
+			/// model's own capability names.
+			///</summary>
+			public sealed class RoleData
+			{
+				public const int name = lornevia.data.Config.name;
+				public static readonly int user = UserRoleManager.Infoset.getTag("user");
+				public static readonly int password = UserRoleManager.Infoset.getTag("password");
+			}
 
 			/// <summary>
 			/// Array of DataSets used to find, intern, and cache the

@@ -216,6 +216,33 @@ namespace lornevia.data.model
         }
         
         /// <summary>
+        /// Binds a prefix to an infoset of this infospace that was made by its own constructor (an
+        /// infoset read from a resource), so that documents of its namespace resolve to it. The
+        /// prefix and the namespace must both be free.
+        /// </summary>
+        public virtual void addInfoset(string prefix, Infoset infoset)
+        {
+            lock (this.@lock)
+            {
+                if ((prefix == null) || (infoset.getInfospace() != this))
+                {
+                    throw new IllegalArgumentException();
+                }
+                else if ((this.nsman.lookupNamespace(this.nameTable.get(prefix)) != null))
+                {
+                    throw new IllegalArgumentException("Prefix collision.");
+                }
+                else if ((this.getInfosetByNamespace(infoset.getNamespace()) != null))
+                {
+                    throw new IllegalStateException("Namespace collision.");
+                }
+                this.infosets.put(prefix, infoset);
+                this.infolist.add(infoset);
+                this.nsman.addNamespace(prefix, infoset.getNamespace());
+            }
+        }
+        
+        /// <summary>
         /// Removes the text from the first comma up to the first slash. For example, "urn:a,Asm/x"
         /// becomes "urn:a/x". A comma with no slash after it makes IndexOf return -1, and Substring
         /// then throws.

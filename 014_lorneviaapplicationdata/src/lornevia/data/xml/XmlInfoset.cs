@@ -14,7 +14,8 @@ namespace lornevia.data.xml
 		/// <summary>
 		/// Reads the document held as the string resource "Infoset" of the resources. The infoset
 		/// belongs to the current infospace, under the namespace "urn:" and the resources' name
-		/// unless the document names its own.
+		/// unless the document names its own, and is bound there to the resources' name as prefix,
+		/// so that documents of its namespace (templates) resolve to it.
 		/// </summary>
 		public XmlInfoset(System.Resources.ResourceManager resources)
 			: base(ContextBroker.infospace(), "urn:" + resources.BaseName)
@@ -28,6 +29,7 @@ namespace lornevia.data.xml
 			{
 				reader.close();
 			}
+			getInfospace().addInfoset(resources.BaseName, this);
 		}
 
 		/// <summary>
