@@ -95,6 +95,8 @@ namespace lornevia.application.mirror.data
 		
 		public const string sliceLocationComparator = "SliceLocationMsg";
 		public const string instanceNumberComparator = "InstanceNumberMsg";
+		/// <summary> Aspect of a series node, in this context, holding its link relation (Integer). </summary>
+		public const int IS_SERIES_LINKED = Series.Aspects.link;
 		
 		private java.util.ArrayList sortComparatorList;
 		private string sortComparator;
@@ -176,6 +178,15 @@ namespace lornevia.application.mirror.data
 			addListener(dataBrokerSink);
 		}
 		
+		/// <summary>
+		/// Tells whether data was handed to the context before its workflow started (by the host,
+		/// through the data broker), so that review can open at once.
+		/// </summary>
+		public virtual bool preloadDicomData()
+		{
+			return getSource().content().size() > 0;
+		}
+
 		public virtual DataMatcherPET getPetMatcher()
 		{
 			// Created on first request and then reused.

@@ -137,7 +137,7 @@ namespace lornevia.application.telleren.net {
         #region Methods
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
-        public override lornevia.data.DataCluster newDataCluster(lornevia.data.model.Infospace infospace) {
+        protected override lornevia.data.DataCluster newDataCluster(lornevia.data.model.Infospace infospace) {
             // locals
             lornevia.data.DataCluster dataCluster = new lornevia.data.DataCluster();
             
