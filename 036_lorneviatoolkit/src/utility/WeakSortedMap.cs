@@ -85,7 +85,7 @@ namespace lornevia.toolkit.utility
 
       [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
       [JavaFlags(4227077)]
-      public override Object MemberwiseClone()
+      public new Object MemberwiseClone()
       {
         ObjectImpl.clone(this);
         return base.MemberwiseClone();
