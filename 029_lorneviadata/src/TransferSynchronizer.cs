@@ -108,6 +108,36 @@ namespace lornevia.data
 			return bulk.value;
 		}
 
+		/// <summary> Plays the recorded actions into the target, in order; a bulk that was stolen is
+		/// left out, and so is a sequence item that the target does not open (up to its end).
+		/// </summary>
+		public virtual void  playback(DataTransformer target)
+		{
+			int skipped = 0;
+			for (int i = 0; i < actions.size(); i++)
+			{
+				Command command = (Command) actions.get(i);
+				if (skipped > 0)
+				{
+					if (command.code == Command.beginSequence)
+						skipped++;
+					else if (command.code == Command.endSequence)
+						skipped--;
+					continue;
+				}
+				switch (command.code)
+				{
+					case Command.beginDataset: target.beginDataset((System.String) command.value); break;
+					case Command.endDataset: target.endDataset(); break;
+					case Command.beginSequence: if (!target.beginSequence(command.tag)) skipped = 1; break;
+					case Command.endSequence: target.endSequence(); break;
+					case Command.addAttribute: target.addAttribute(command.tag, command.value); break;
+					case Command.beginUpdate: target.beginUpdate(); break;
+					case Command.endUpdate: target.endUpdate(); break;
+				}
+			}
+		}
+
 		/// <summary> Command object.<br></summary>
 		private sealed class Command
 		{

@@ -961,6 +961,13 @@ namespace lornevia.core
             public Definition(string role, string wire, int kind, int other) : this(role, true, ((kind | other) & SINGULAR) != 0 ? 1 : Unlimited, Anything)
             {
             }
+
+            /// <summary> The same, with the kinds given as flags: whether the port is required and
+            /// whether it is singular (else collective).
+            /// </summary>
+            public Definition(string role, string wire, bool required, bool singular) : this(role, wire, singular ? SINGULAR : COLLECTIVE, required ? REQUIRED : OPTIONAL)
+            {
+            }
             
             /// <returns> a copy of this definition with the given kinds applied: SINGULAR makes
             /// its capacity one, COLLECTIVE unlimited.

@@ -255,6 +255,21 @@ namespace lornevia.toolkit
 			System.String result = getString(peer.remaining());
 			return result;
 		}
+		/// <summary>
+		/// Reads a NUL terminated string, as WriteBuffer.putString appends it (the platform's default
+		/// encoding), and moves past its NUL.
+		/// </summary>
+		public System.String pullString()
+		{
+			int end = peer.position();
+			while (end < peer.limit() && peer.get(end) != 0)
+				end++;
+			sbyte[] bytes = new sbyte[end - peer.position()];
+			peer.get(bytes);
+			if (peer.hasRemaining())
+				peer.get();
+			return com.ms.vjsharp.lang.StringImpl.createString(bytes);
+		}
 		public void  align(int multiple)
 		{
 			// Rounds the position up to the next multiple; for example, position 5 with multiple 4

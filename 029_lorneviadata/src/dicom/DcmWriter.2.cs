@@ -122,6 +122,13 @@ namespace lornevia.data.dicom
 				}
 			}
 
+			/// <summary>Goes on with the frames as far as they can be read and the encoder takes them.</summary>
+			public override bool write()
+			{
+				encode();
+				return isCompleted();
+			}
+
 			private abstract partial class BulkWriter
 			{
 				public abstract int getLength();

@@ -399,6 +399,9 @@ namespace lornevia.data.dicom
 			/// <summary>Tells the listener once every frame can be read.</summary>
 			public abstract void notifyOnFramesReady(DcmWriter.FramesReadyListener listener);
 			
+			/// <summary>Writes what can be written now; true once the write is complete.</summary>
+			public abstract bool write();
+			
 			[VJ.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[VJ.JavaFlags(0x408005) ]
 			public override System.Object MemberwiseClone()

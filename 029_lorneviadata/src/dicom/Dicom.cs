@@ -2723,7 +2723,19 @@ namespace lornevia.data.dicom
             BoundingBoxAutoScale = boundingBoxBottomRightHandCorner, BoundingBoxBias = textBoundingBoxBias,
             BoundingBoxVisibility = textBoundingBoxVisibility, GRAPHIC_PARENT_ID = graphicAnnotationParentId,
             DRAW_ORDER = textAttachmentOrder, ATTACH_CLIP = textAttachmentClip, ATTACH_SPACING = textAttachmentSpacing,
-            ATTACHMENT_OFFSET_POINTER = textAttachmentIndex;
+            ATTACHMENT_OFFSET_POINTER = textAttachmentIndex,
+            seriesInstanceUID = seriesInstanceUid, studyInstanceUID = studyInstanceUid, patientID = patientId,
+            WindowCenter = windowCenter, WindowWidth = windowWidth, VOILUTSequence = voiLutSequence,
+            QueryRetrieveLevel = queryRetrieveLevel, DirectoryRecordType = directoryRecordType;
+        /// <summary>
+        /// Keys of the text annotation's commands and of what they read: TextPosition, the command that places
+        /// the text (at its anchor point unless a bounding box or an attachment places it); END, the command
+        /// that closes the attachment block (the item delimitation tag); GraphicAnnotationChildren, the graphic
+        /// objects of an annotation that a text may be attached to; PersonNameComponentGroupSequence, the
+        /// content items of a demographic line, each holding a person name.
+        /// </summary>
+        public const int TextPosition = anchorPoint, END = unchecked((int)0xFFFEE00D),
+            GraphicAnnotationChildren = graphicObjectSequence, PersonNameComponentGroupSequence = contentSequence;
         /// <summary>Command status values (PS3.7 annex C).</summary>
         public const int Success = 0x0000, ProcessingFailure = 0x0110;
         /// <summary>

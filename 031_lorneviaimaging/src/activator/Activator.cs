@@ -192,6 +192,19 @@ namespace lornevia.imaging.activator
 			return insets;
 		}
 
+		/// <summary> The inset applied for the activation in any attached viewer, or null.
+		/// </summary>
+		public virtual Inset inset(Viewer.Activation activation)
+		{
+			for (java.util.Iterator it = vwr2pool.values().iterator(); it.hasNext(); )
+			{
+				Inset o = (Inset) ((java.util.HashMap) it.next()).get(activation);
+				if (o != null)
+					return o;
+			}
+			return null;
+		}
+
 		/*
 		 * (non-Javadoc)
 		 * 

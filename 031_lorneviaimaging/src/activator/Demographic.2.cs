@@ -21,6 +21,28 @@ public partial class Demographic {
 
 
     /// <summary>
+    /// The model of a printed copy: the model without its live layers and blocks, with one layer
+    /// for each activation of the map (activation to the selector of the image it shows), holding
+    /// the text its inset shows now and filtered by the selector, so each printed image keeps its
+    /// own text. Activations without an inset here are left out.
+    /// </summary>
+    public virtual lornevia.data.model.DataSet getPrintModel(java.util.Map activations) {
+        lornevia.data.model.DataSet model = getModel();
+        if (model == null) return null;
+        lornevia.data.model.DataSet printModel = (lornevia.data.model.DataSet) model.copy();
+        printModel.remove(Model.layer);
+        printModel.remove(Model.block);
+        for (java.util.Iterator it = activations.keySet().iterator(); it.hasNext();) {
+            lornevia.imaging.viewer.Viewer.Activation activation = (lornevia.imaging.viewer.Viewer.Activation) it.next();
+            Inset applied = inset(activation);
+            if (applied != null)
+                printModel.add(Model.layer, annotationWriter.createLayerPrintModel(applied, (string) activations.get(activation)));
+        }
+        return printModel;
+    }
+
+
+    /// <summary>
     /// Fills in what the blocks and lines of the model leave out from the template block and
     /// line.
     /// </summary>

@@ -450,6 +450,20 @@ namespace lornevia.imaging.viewer {
 			public const int insetSite = 0x40075321;
 			public const int property = 0x40075007;
 			/// <summary>
+			/// The displays of the viewer (each with its size and the data port it shows) and how cells are
+			/// arranged on them (a matrix such as "1x1/0"), and its headers (a name and the protocol of the
+			/// component that fills them). name is the name key shared by the viewer's parts.
+			/// </summary>
+			public const int name = 0x40075000;
+			public const int displays = 0x40075140;
+			public const int displayWidth = 0x40075141;
+			public const int displayHeight = 0x40075142;
+			public const int dataPort = 0x40075143;
+			public const int arrangements = 0x40075144;
+			public const int matrix = 0x40075145;
+			public const int headers = 0x40075146;
+			public const int protocol = 0x40075147;
+			/// <summary>
 			/// This key is allocated at run time instead of being a fixed hexadecimal constant, so
 			/// its value may differ between runs and must not be persisted or compared against
 			/// stored numbers.
@@ -457,7 +471,7 @@ namespace lornevia.imaging.viewer {
 			public static readonly int probePolicy = lornevia.core.Reference.alloc();
 
 			[com.ms.vjsharp.cor.JavaFlags(24)]
-			public static readonly DataSet viewerTemplate = ((DataSet)((DataSet)Infoset.instance.templateOf(Infoset.instance))).getProperty(Infoset.instance.root(), Infoset.instance.templateOf(Infoset.instance)).query("template", Infoset.instance.coderOf(Infoset.instance.templateOf(Infoset.instance)));
+			public static readonly DataSet viewerTemplate = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(Viewer)), "Viewer.model", "Viewer.graft", "viewer.xml");
 
 			[com.ms.vjsharp.cor.JavaFlags(25)]
 			public static DataSet template() {

@@ -495,7 +495,7 @@ namespace lornevia.imaging.volume
         weakShape = new java.lang.@ref.WeakReference (shape);
         // Binds through shape() rather than the argument so the aspect is taken from the same
         // object the weak reference holds.
-        MeasurableAspect measurable = (MeasurableAspect) outer.measurableContext.bind(shape());
+        MeasurableAspect measurable = (MeasurableAspect) outer.measurableContext.bind(this.shape());
         if (measurable == null)
           throw new IllegalStateException ("Shape cannot be measured");
         // A null stack falls back to the stack the measurable aspect supplies.

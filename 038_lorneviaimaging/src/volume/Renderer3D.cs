@@ -42,9 +42,9 @@ namespace lornevia.imaging.volume
 			DataSet tmp = null;
 			{
 				
-				tmp = new DataSetImpl();
-				tmp.define(1074221064, 536870922);
-				tmp.define(1074221066, 536870922, 1);
+				tmp = new DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				tmp.define(1074221064, lornevia.data.model.TypeCode.String);
+				tmp.define(1074221066, lornevia.data.model.TypeCode.String, 1);
 				tmp.set(1074221065, "volume:Volume");
 				tmp.set(1074221066, "#InputPort");
 				tmp.set(1074221067, 0);

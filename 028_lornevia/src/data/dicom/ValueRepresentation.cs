@@ -132,6 +132,17 @@ namespace lornevia.data.dicom
         public static readonly ValueRepresentation Wildcard =
             new ValueRepresentation(NAME_Wildcard, Code.Wildcard,
                 TypeCode.Bytes | TypeCode.Bulk, 0);
+        /// <summary>
+        /// Names under which the channel codec knows VRs that this table holds under another one: VS,
+        /// US or SS as the pixel representation decides, is US_SS; EV, a VR that the element does
+        /// not tell (implicit VR, not in the dictionary), is None; CI, a VR that conflicts with the
+        /// dictionary's, is Wildcard; UC and UR, text of unlimited length, are held as UT.
+        /// </summary>
+        public static readonly ValueRepresentation VS = US_SS;
+        public static readonly ValueRepresentation EV = None;
+        public static readonly ValueRepresentation CI = Wildcard;
+        public static readonly ValueRepresentation UC = UT;
+        public static readonly ValueRepresentation UR = UT;
         #endregion
 
         #region value representation masks

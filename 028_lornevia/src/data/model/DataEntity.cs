@@ -267,6 +267,18 @@ namespace lornevia.data.model
 		 *
 		 * @see lornevia.data.model.XPathEngine#select
 		 **/
+		public virtual DataEntity[] select(XPathExpression xpath)
+		{
+			List list = XPathEngine.select(this, xpath);
+			DataEntity[] entities = new DataEntity[list.size()];
+
+			for (int i = 0; i < entities.Length; i++)
+			{
+				entities[i] = (DataEntity)list.get(i);
+			}
+			return entities;
+		}
+
 		/**
 		 * Compiles an XPath query for this entity's data model, with the functions,
 		 * variables and prefixes of the given context.

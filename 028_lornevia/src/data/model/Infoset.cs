@@ -103,6 +103,22 @@ namespace lornevia.data.model
 			configured = false;
 		}
 
+		/// <summary>An infoset of the context's infospace (ContextBroker) whose namespace is the given
+		/// prefix; its names are given by bindData.</summary>
+		public Infoset(string prefix) : this(lornevia.core.ContextBroker.infospace(), prefix)
+		{
+		}
+
+		/// <summary>Binds a key to a local name in this infoset: the attribute that the infospace
+		/// defines under that tag is found here by the name too. A tag that the infospace does not
+		/// define stays unbound.</summary>
+		public virtual void bindData(int tag, string name)
+		{
+			AttributeDefinition dad = infospace.getAttributeDefinition(tag);
+			if (dad != null)
+				attributesByName.put(nameTable.add(name), dad);
+		}
+
 		/* ------ Tag creator & group predefinition mapping "dictionary" ------ */
 		/* Return private tag dictionary for the infospace that owns this infoset.
 		* Technical users may need it, beware of their irresponsibility. */

@@ -5,6 +5,7 @@ using lornevia.data.dicom;
 using System;
 using System.Collections;
 using System.IO;
+using Tags = lornevia.data.dicom.Dicom;
 
 	 namespace lornevia.data.dicom
 	{

@@ -655,7 +655,7 @@ namespace lornevia.imaging.hardcopy
             ((DataSet)image).setAt(Dicom.PhotometricInterpretation, 0, "MONOCHROME2");
             ((DataSet)image).set(Dicom.ImageOrientation, new double[] { 1, 0, 0, 0, 1, 0 });
             ((DataSet)image).set(Dicom.ImagePosition, new double[] { 0, 0, 0 });
-            ((DataSet)image).set(Dicom.PixelSpacing, new double[] { 1, 1 });
+            ((DataSet)image).set(Dicom.pixelSpacing, new double[] { 1, 1 });
             ((DataSet)image).set(Dicom.ImageType, new string[] { "DERIVED", "SECONDARY" });
             ((DataSet)image).set(Dicom.PixelAspectRatio, new int[] { 1, 1 });
             ((DataSet)image).setAt(Dicom.PixelData, 0, getBlankImageBulk());
@@ -691,7 +691,7 @@ namespace lornevia.imaging.hardcopy
             ((DataSet)image).setAt(Dicom.Columns, 0, imageData.columns());
             ((DataSet)image).set(Dicom.ImageOrientation, new double[] { 1, 0, 0, 0, 1, 0 });
             ((DataSet)image).set(Dicom.ImagePosition, new double[] { 0, 0, 0 });
-            ((DataSet)image).set(Dicom.PixelSpacing, new double[] { 1, 1 });
+            ((DataSet)image).set(Dicom.pixelSpacing, new double[] { 1, 1 });
             ((DataSet)image).set(Dicom.ImageType, new string[] { "DERIVED", "SECONDARY" });
             ((DataSet)image).setAt(Dicom.PhotometricInterpretation, 0, "RGB");
             ((DataSet)image).setAt(Dicom.PlanarConfiguration, 0, 0);

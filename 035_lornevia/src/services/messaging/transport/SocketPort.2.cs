@@ -27,7 +27,9 @@ namespace lornevia.services.messaging.transport
             this.selector = Selector.open();
             this.serverChannel = ServerSocketChannel.open();
             this.serverChannel.configureBlocking(false);
-            this.serverChannel.socket().bind(host == null ? new java.net.InetSocketAddress(port) : new java.net.InetSocketAddress(host, port));
+            // The channel's socket is 008's JsServerSocket, which binds the channel (the runtime's ServerSocket is
+            // bound when made and has no bind).
+            ((talvetro.jsharp.nio.JsServerSocket)this.serverChannel.socket()).bind(host == null ? new java.net.InetSocketAddress(port) : new java.net.InetSocketAddress(host, port));
             this.serverChannel.register(this.selector, SelectionKey.OP_ACCEPT, null);
             this.selectorThread = new Thread(this.runner, ObjectImpl.getClass(this).getName());
             this.selectorThread.setDaemon(true);

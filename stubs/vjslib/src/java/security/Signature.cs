@@ -29,6 +29,12 @@ namespace java.security
             return new Signature(algorithm);
         }
 
+        /// <summary>Adds data to sign; only a signature that initSign has readied takes it, and none is.</summary>
+        public void update(sbyte[] data)
+        {
+            throw new SignatureException("object not initialized for signature or verification");
+        }
+
         public void initSign(PrivateKey privateKey)
         {
             throw new InvalidKeyException(privateKey == null

@@ -20,6 +20,21 @@ namespace java.text
 
         internal abstract string formatDate(java.util.Date date);
 
+        /// <summary>The date that the text from its start gives; ParseException where it gives none.</summary>
+        public virtual java.util.Date parse(string source)
+        {
+            int[] pos = { 0 };
+            java.util.Date date = parseDate(source, pos);
+            if (date == null)
+            {
+                throw new ParseException("Unparseable date: \"" + source + "\"", pos[0]);
+            }
+            return date;
+        }
+
+        /// <summary>Parses from pos[0]; on failure gives null with pos[0] at the error.</summary>
+        internal abstract java.util.Date parseDate(string source, int[] pos);
+
         /// <summary>A Date, or a Number of milliseconds since 1970.</summary>
         internal override string formatObject(object obj)
         {
