@@ -20,7 +20,7 @@ namespace lornevia.data.dicom {
             /// </summary>
             public virtual void run() {
                 try {
-                    this.peer = DcmDicomTk.msgCreateAssociation(this);
+                    this.peer = this.outer.localAETitle == null ? DcmDicomTk.msgCreateAssociation(this) : DcmDicomTk.msgCreateAssociation(this, this.outer.localAETitle);
                     if (this.outer.providerSide) {
                         // An accepted connection: the toolkit waits for the association request,
                         // which is read once an indication listener is subscribed.
