@@ -19,7 +19,6 @@ namespace lornevia.application.ui.manualregistration {
    using lornevia.imaging;
    using lornevia.toolkit.utility;
    using lornevia.util;
-   using lornevia.volume;
 
    [JavaInterfaces("1;lornevia/application/ui/manualregistration/ManualRegistration;")]
    public class ManualRegistrationCore : PortalImpl, ManualRegistration {
@@ -48,7 +47,7 @@ namespace lornevia.application.ui.manualregistration {
       private readonly DataSentry model;
       private readonly StateChangeListener modelSink;
       private Portal.Listener registrationPortSink;
-      private readonly Logger logger;
+      private readonly lornevia.application.core.interfaces.Logger logger;
       private EventMulticaster multicaster;
       private java.util.Map cache;
       public virtual bool isAvailable() {

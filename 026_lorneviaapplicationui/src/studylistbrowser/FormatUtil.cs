@@ -11,7 +11,6 @@ using lornevia.core;
 using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
-using Scripting;
 namespace lornevia.application.ui.studylistbrowser
 {
 	public partial class FormatUtil : Object
@@ -443,6 +442,24 @@ namespace lornevia.application.ui.studylistbrowser
 					System.DateTime date = System.DateTime.ParseExact(p, formats, null, System.Globalization.DateTimeStyles
 						.None);
 					strValue = date.ToString(format);
+				}
+				catch (System.Exception)
+				{
+				}
+			}
+			return strValue;
+		}
+
+		/// <summary>A DICOM date (yyyyMMdd, dots allowed) in the short date pattern of the culture; anything else as it is.</summary>
+		public static String DateFormat(String strValue)
+		{
+			String p = DateFormatStandard(strValue);
+			if (StringImpl.length(p) >= 8)
+			{
+				try
+				{
+					System.DateTime date = System.DateTime.ParseExact(p.Substring(0, 8), "yyyyMMdd", null, System.Globalization.DateTimeStyles.None);
+					strValue = date.ToString(System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern);
 				}
 				catch (System.Exception)
 				{

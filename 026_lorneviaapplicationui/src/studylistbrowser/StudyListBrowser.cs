@@ -5,15 +5,12 @@ using java.util;
 
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
-using lornevia.application.services.events;
-using lornevia.application.services.interfaces;
 using lornevia.application.services.iap;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.toolkit.database;
 using lornevia.util;
-using lornevia.volumeutil;
 
 namespace lornevia.application.ui.studylistbrowser
 {
@@ -48,6 +45,18 @@ namespace lornevia.application.ui.studylistbrowser
          */
         public sealed class Model
         {
+			private static lornevia.data.model.DataSet templateData;
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				if (templateData == null)
+					templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				return new lornevia.data.model.DataSet(templateData);
+			}
+
             // our view is driven off a part10-based model
             public static readonly String Name = "part10.studylistbrowser.model";
             /// <summary>

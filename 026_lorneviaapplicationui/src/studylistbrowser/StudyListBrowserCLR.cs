@@ -3,24 +3,17 @@ using System;
 using java.lang;
 using java.util;
 
-using lornevia.application.core.visualizers.studylistbrowser;
 using lornevia.application.data;
 using lornevia.application.services.iap;
-using lornevia.application.services.interfaces;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 using lornevia.application.data.utilities;
-using lornevia.application.services.events;
 using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.util;
-using LogLevel = lornevia.application.core.interfaces.LogLevel;
-using lornevia.application.imaging.smarttool;
-using lornevia.application.imaging.smarttool.image;
 using System.Xml;
 using lornevia.toolkit.database;
-using lornevia.application.data.viewer.events;
 
 namespace lornevia.application.ui.studylistbrowser
 {
@@ -34,7 +27,7 @@ namespace lornevia.application.ui.studylistbrowser
     {
         private readonly StudyListBrowserCore core;
 
-        private readonly Logger logger;
+        private readonly lornevia.application.core.interfaces.Logger logger;
 
         private CStudyListForm browser;
         private DataCluster cluster;
@@ -445,6 +438,16 @@ namespace lornevia.application.ui.studylistbrowser
         //
         // Tests visibility of all ancestors
         //
+        /// <summary>
+        /// The study list puts its menu on the main window while it is shown and takes it away
+        /// when it (or a control around it) is hidden.
+        /// </summary>
+        private void updateVisibility()
+        {
+            if (browser != null)
+                browser.showMainMenu(ancestorsVisible());
+        }
+
         private bool ancestorsVisible()
         {
             // A control counts as visible here only when it and every parent up to the root have
@@ -652,12 +655,12 @@ namespace lornevia.application.ui.studylistbrowser
             /// Changes without extra information are forwarded with null event info, which the
             /// handler treats as no payload.
             /// </summary>
-            protected override void refresh(StudyListBrowserCore.Change content)
+            public override void refresh(StudyListBrowserCore.Change content)
             {
                 vc.handleStudyListEvent(content, null);
             }
 
-            protected override void refresh(StudyListBrowserCore.Change content, Object eventInfo)
+            public override void refresh(StudyListBrowserCore.Change content, Object eventInfo)
             {
                 vc.handleStudyListEvent(content, eventInfo);
             }
