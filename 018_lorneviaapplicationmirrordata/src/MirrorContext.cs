@@ -551,7 +551,7 @@ namespace lornevia.application.mirror.data
 			if (master != null)
 			{
 				((AbstractLoadMaster)master).removeListener(loadSink);
-				((AbstractLoadMaster)master).stop();
+				master.stop();
 				// Clearing the master here also clears it in the partitioner, so the next load
 				// must supply a new one.
 				setLoadMaster(null);
