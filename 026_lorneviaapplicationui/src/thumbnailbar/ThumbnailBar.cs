@@ -2,8 +2,6 @@ using System;
 
 using com.ms.vjsharp.cor;
 
-using joedk;
-
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.model;
@@ -168,13 +166,7 @@ namespace lornevia.application.ui.thumbnailbar {
 
             public static readonly int displayState = 16;
 
-            /// <summary>
-            /// Shared prototype of the model: attribute order must match the index constants above
-            /// (locationInSource 0 to applyAutoWindow 15), and displayState, defined in the
-            /// trailing array, takes index 16. Defaults are given as strings even for booleans,
-            /// e.g. "false" for allowGroupButton and "true" for applyAutoWindow.
-            /// </summary>
-            private static readonly DataSet nz = new joedk.Model("ThumbnailBarModel", new joedk.AttributeDefinition[] {new joedk.AttributeDefinition("locationInSource", DataType.STRING(), "rows"), new joedk.AttributeDefinition("leftClickPolicy", DataType.STRING(), null), new joedk.AttributeDefinition("rightClickPolicy", DataType.STRING(), null), new joedk.AttributeDefinition("allowGroupButton", DataType.BOOLEAN(), "false"), new joedk.AttributeDefinition("initialPolicy", DataType.STRING(), "bestfit"), new joedk.AttributeDefinition("groupPolicy", DataType.STRING(), null), new joedk.AttributeDefinition("titlePolicy", DataType.STRING(), "none"), new joedk.AttributeDefinition("highlightColor", DataType.initIntArray(), new int[] {-16737942}), new joedk.AttributeDefinition("selectedColor", DataType.initIntArray(), new int[] {-16777165}), new joedk.AttributeDefinition("tooltip", DataType.STRING(), null), new joedk.AttributeDefinition("groupTitle", DataType.STRING(), null), new joedk.AttributeDefinition("titleAlignment", DataType.STRING(), null), new joedk.AttributeDefinition("sopInstanceUID", DataType.STRING(), null), new joedk.AttributeDefinition("multipleOutputsPerThumbnail", DataType.BOOLEAN(), "true"), new joedk.AttributeDefinition("multipleSelection", DataType.BOOLEAN(), "false"), new joedk.AttributeDefinition("applyAutoWindow", DataType.BOOLEAN(), "true")}, new joedk.ActorDefinition("ThumbnailBarModel", lornevia.data.model.Infoset.instance.getActorDefinition("EyeDataElementModel")), new joedk.AttributeDefinition[] {new joedk.AttributeDefinition("displayState", DataType.INTEGER(), "0")});
+            private static DataSet nz;
             /// <summary>
             /// Port keys are the .NET string hash codes of the port names, computed at type
             /// initialisation. Compare them only within the running process and do not persist
@@ -192,8 +184,10 @@ namespace lornevia.application.ui.thumbnailbar {
             [JavaFlags(25)]
             public static DataSet template() {
 				// Hands out a copy so each caller can change its own model without altering the
-				// shared defaults in nz.
-				return (DataSet)(System.Object)nz.copy();
+				// shared one in nz; its defaults are those of the infoset's empty data set.
+				if (nz == null)
+					nz = new DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				return new DataSet(nz);
             } //template
 
 
@@ -509,7 +503,7 @@ namespace lornevia.application.ui.thumbnailbar {
             /// </summary>
             public const String prefix = "thumbnailbar";
 
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
 
             [JavaFlags(8)]
             public static java.lang.Class klass() {

@@ -134,11 +134,16 @@ namespace lornevia.application.ui.thumbnailbar
     /// </summary>
     public class ComparatorDate : Comparator
 	{
-		private ComparatorSeriesDateTime comparatorSeriesDateTime;
+		private Comparator comparatorSeriesDateTime;
 
-		public ComparatorDate()
+		public ComparatorDate() : this(new ComparatorSeriesDateTime())
         {
-			comparatorSeriesDateTime = new ComparatorSeriesDateTime();
+		}
+
+		/// <summary>Orders by the given comparator of the first images instead.</summary>
+		public ComparatorDate(Comparator imageComparator)
+        {
+			comparatorSeriesDateTime = imageComparator;
 		}
 
 		public virtual int compare(object o1, object o2)
@@ -592,7 +597,7 @@ namespace lornevia.application.ui.thumbnailbar
     private Map image2state;
     private ArrayList thumbnails;
     private Comparator imageComparator;
-    private static readonly Comparator thumbnailDateTimeComparator;
+    private static readonly Comparator thumbnailDateTimeComparator = new ComparatorDate();
     private Comparator comparator;
 
 	/// <summary>Create a new instance . </summary>
