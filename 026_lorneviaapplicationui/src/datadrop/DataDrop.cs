@@ -17,7 +17,7 @@ namespace lornevia.application.ui.datadrop
 	using System = global::System;
 
 	[JavaInterface]
-	public interface DataDrop {
+	public interface DataDrop : Portal {
 		
 		[JavaFlags(57)]
 		public sealed class Ports {
@@ -44,11 +44,17 @@ namespace lornevia.application.ui.datadrop
 		[JavaFlags(57)]
 		public sealed class Model {
 			private const int name = 1074221056;
-			public static readonly int viewer;
-			private static readonly DataSet kd;
+			public static readonly int viewer = Infoset.tag("viewer");
+			private static DataSet kd;
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
 			[JavaFlags(25)]
 			public static DataSet template() {
-				DataSet template = ((DataSet)(kd.copy()));
+				if (kd == null)
+					kd = new DataSet(ContextBroker.infospace().nullDataSet);
+				DataSet template = new DataSet(kd);
 				return template;
 			}
 			
@@ -70,10 +76,10 @@ namespace lornevia.application.ui.datadrop
 			
 			[JavaFlags(57)]
 			public sealed class Viewer {
-				public static readonly string Name;
-				public static readonly int viewerPin;
-				public static readonly int outputPin;
-				public static readonly int dataPin;
+				public static readonly string Name = Infoset.prefix + ":Viewer";
+				public static readonly int viewerPin = Infoset.tag("viewerPin");
+				public static readonly int outputPin = Infoset.tag("outputPin");
+				public static readonly int dataPin = Infoset.tag("dataPin");
 				public Viewer() {
 				}
 				[JavaFlags(4227077)]
@@ -94,7 +100,7 @@ namespace lornevia.application.ui.datadrop
 			[JavaFlags(57)]
 			public sealed class Infoset {
 				public const string prefix = "datadrop";
-				public static readonly lornevia.data.model.Infoset instance;
+				public static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix);
 				[JavaFlags(8)]
 				public static Class klass() {
 					Class type = Class.FromType(typeof(lornevia.application.ui.datadrop.DataDrop.Model.Infoset));

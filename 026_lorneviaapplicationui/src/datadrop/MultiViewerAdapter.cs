@@ -23,11 +23,26 @@ namespace lornevia.application.ui.datadrop {
         
         private readonly Portal.Listener multiViewerPortSink;
         
-        private DataDrop dataDrop;
+        private DataDropCore dataDrop;
         
         private readonly Portal.Listener dataDropPortSink;
         
         private readonly Portal.Listener viewerListSink;
+
+        /// <summary>
+        /// Joins the viewers of a multi-viewer (by its pin name) to a data drop: each viewer gets an
+        /// output of the drop's thumbnail bar and an entry in the drop's model.
+        /// </summary>
+        public MultiViewerAdapter() : base(new Port.Definition[] {
+            new Port.Definition(Ports.MULTIVIEWER, false, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(MultiViewer)) }),
+            new Port.Definition(Ports.DATADROP, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataDrop)) }) }) {
+            logger = lornevia.application.core.utilities.Log.getLogger(this);
+            multiViewerPortSink = new MultiViewerPortListener(this);
+            dataDropPortSink = new DataDropPortListener(this);
+            viewerListSink = new ViewerListListener(this);
+            port(Ports.MULTIVIEWER).addListener(multiViewerPortSink);
+            port(Ports.DATADROP).addListener(dataDropPortSink);
+        }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override object MemberwiseClone() {
@@ -136,7 +151,7 @@ namespace lornevia.application.ui.datadrop {
         
                 // Viewers seen before a data drop was attached were skipped by the sink, so they
                 // are replayed here once it is present.
-                adapter.dataDrop = ((DataDrop)pin.wire());
+                adapter.dataDrop = ((DataDropCore)pin.wire());
                 if (adapter.multiViewer != null) {
                     Port port = adapter.multiViewer.port("#ViewerList");
                     java.util.Iterator iterator = port.pins().iterator();
