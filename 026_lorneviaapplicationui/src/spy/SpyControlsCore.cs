@@ -149,7 +149,7 @@ namespace lornevia.application.ui.spy
 		{
 			SpyControlsCore _this = this;
             logger.debug((object)"Reconfiguring...");
-			_this.raiseEvent(new lornevia.application.ui.spy.events.SpyControlsChangedEvent((object)this));
+			_this.raiseEvent(new lornevia.application.ui.spy.events.SpyControlsChangedEvent(this));
             logger.debug((object)"Reconfigure complete.");
 		}
 
@@ -405,5 +405,27 @@ namespace lornevia.application.ui.spy
 			private readonly lornevia.application.core.interfaces.Logger logger;
 			private lornevia.core.Portal.Listener modelPortSink;
 			private EventMulticaster multicaster;
+
+		/// <summary>
+		/// The controls of a spy: their own model, and the spy (an actor) whose model they edit.
+		/// </summary>
+		public SpyControlsCore(lornevia.core.Portal owner)
+			: base(owner, new lornevia.core.Port.Definition[] {
+				new lornevia.core.Port.Definition(SpyControls.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+				new lornevia.core.Port.Definition(SpyControls.SPY, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.core.Actor)) }) })
+		{
+			logger = lornevia.application.core.utilities.Log.getLogger(this);
+			modelPortSink = new ModelPortListener(this);
+			model = new lornevia.data.model.DataDomainSentry(new ModelQualifier(this));
+			modelSink = new ModelStateListener(this);
+			spyPortSink = new SpyPortListener(this);
+			spyModelPortSink = new SpyModelPortListener(this);
+			spyModel = new lornevia.data.model.DataDomainSentry(new SpyModelQualifier(this));
+			spyModelSink = new SpyModelStateListener(this);
+			port(SpyControls.MODEL).addListener(modelPortSink);
+			port(SpyControls.SPY).addListener(spyPortSink);
+			model.addListener(modelSink);
+			spyModel.addListener(spyModelSink);
+		}
 	}
 }
