@@ -50,6 +50,25 @@ namespace lornevia.application.ui.manualregistration {
       private readonly lornevia.application.core.interfaces.Logger logger;
       private EventMulticaster multicaster;
       private java.util.Map cache;
+
+      /// <summary>
+      /// Manual registration on a model port and a data registration (the first one wired) whose
+      /// members it moves by hand.
+      /// </summary>
+      public ManualRegistrationCore(Portal owner)
+         : base(owner, new Port.Definition[] {
+            new Port.Definition(ManualRegistration.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.model.DataSet)) }),
+            new Port.Definition(ManualRegistration.REGISTRATION, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataRegistration)) }) }) {
+         logger = lornevia.application.core.utilities.Log.getLogger(this);
+         cache = new java.util.HashMap();
+         modelPortSink = new ModelPortListener(this);
+         model = new DataDomainSentry(new AnyQualifier(this));
+         modelSink = new ModelStateListener(this);
+         registrationPortSink = new RegistrationPortListener(this);
+         port(ManualRegistration.MODEL).addListener(modelPortSink);
+         port(ManualRegistration.REGISTRATION).addListener(registrationPortSink);
+         model.addListener(modelSink);
+      }
       public virtual bool isAvailable() {
          System.Boolean available;
          // Available only when both the model and a registration with its own model are connected.

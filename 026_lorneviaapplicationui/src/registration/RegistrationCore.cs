@@ -21,7 +21,7 @@ namespace lornevia.application.ui.registration
      */
 	public class RegistrationCore : PortalImpl, Registration
 	{
-        readonly lornevia.application.core.interfaces.Logger logger = ServiceProxy.getLogger();
+        readonly lornevia.application.core.interfaces.Logger logger = lornevia.application.core.utilities.Log.getLogger();
 
         /**
 	     * A collection of listeners for changes.
@@ -398,7 +398,7 @@ namespace lornevia.application.ui.registration
         /**
 		* A volume framework.
 		*/
-        private static readonly ContextAspectFactory volumeContext = new ContextAspectFactory("volume:Series");
+        private static readonly ContextAspectFactory volumeContext = (ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext");
 
         /**
          * Watches the model port for connections.
@@ -509,6 +509,32 @@ namespace lornevia.application.ui.registration
          * Watches model for changes.
          */
         private readonly StateChangeListener modelSink;
+
+        /**
+         * Point-pair registration of the two data views on the data port, kept in the model and in
+         * the data registration that is wired; the arbitrator's interaction scheme picks the points.
+         */
+        public RegistrationCore(Portal owner)
+            : base(owner, new Port.Definition[] {
+                new Port.Definition(Registration.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+                new Port.Definition(Registration.DATA, false, Int32.MaxValue, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }),
+                new Port.Definition(Registration.REGISTRATION, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataRegistration)) }),
+                new Port.Definition(Registration.ARBITRATOR, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(InteractionScheme)) }) })
+        {
+            cache = new HashMap();
+            participants = new Participant[2];
+            modelPortSink = new ModelPortListener(this);
+            registrationPortSink = new RegistrationPortListener(this);
+            dataPortSink = new DataPortListener(this);
+            model = new DataDomainSentry(new ModelQualifier());
+            modelSink = new ModelListener(this);
+            ppregistrationModelSink = new PPRegistrationModelListener(this);
+            port(Registration.MODEL).addListener(modelPortSink);
+            port(Registration.REGISTRATION).addListener(registrationPortSink);
+            port(Registration.DATA).addListener(dataPortSink);
+            model.addListener(modelSink);
+            ppregistrationModel.addListener(ppregistrationModelSink);
+        }
 
         public class ModelListener : StateChangeListener
         {
