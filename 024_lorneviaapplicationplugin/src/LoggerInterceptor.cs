@@ -6,6 +6,8 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using System;
 using System.Collections;
+using Host = lornevia.c4.Host;
+using Product = lornevia.c4.Product;
 
 namespace lornevia.application.plugin
 {
@@ -34,7 +36,7 @@ namespace lornevia.application.plugin
 		Logger.Level level = null;
 		java.util.List handlers = null;
 
-		private static LoggerInterceptor root = null;
+		private static LoggerInterceptor root = new LoggerInterceptor();
 
 		private static LoggingService service = null;
 		private static Logger logger = null;
