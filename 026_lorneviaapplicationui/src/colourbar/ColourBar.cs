@@ -27,18 +27,20 @@ namespace lornevia.application.ui.colourbar
 		{
 			public static DataSet template()
 			{
-				DataSet model = (DataSet)Model.prototype.copy();
+				if (Model.prototype == null)
+					Model.prototype = new DataSet(ContextBroker.infospace().nullDataSet);
+				DataSet model = new DataSet(Model.prototype);
 				return model;
 			}
 			
-			private static readonly DataSet prototype;
+			private static DataSet prototype;
 		}
 		
 		sealed class Infoset
 		{
 			public const String prefix = "colourbar";
 			
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix);
 			
 			public static java.lang.Class klass()
 			{

@@ -23,6 +23,24 @@ namespace lornevia.application.ui.colourbar
 		private java.util.Map viewerColourMaps;
 		private java.util.List colourMaps;
 
+		/// <summary>
+		/// A colour bar on a model port; the viewers it is attached to give the distinct colour maps
+		/// that it shows.
+		/// </summary>
+		public ColourBarCore(Portal owner)
+			: base(owner, new Port.Definition[] {
+				new Port.Definition(ColourBar.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }) })
+		{
+			viewerColourMaps = new java.util.HashMap();
+			colourMaps = new java.util.ArrayList();
+			modelPortSink = new ModelPortListener(this);
+			model = new DataDomainSentry(new ModelQualifier(this));
+			modelSink = new ModelStateListener(this);
+			viewerColourMapSink = new ColourMapListener(this);
+			port(ColourBar.MODEL).addListener(modelPortSink);
+			model.addListener(modelSink);
+		}
+
 		public virtual void addListener(Listener listener) {
 			if (listener != null) {
 				if ((multicaster == null)) {
