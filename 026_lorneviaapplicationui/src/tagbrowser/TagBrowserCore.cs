@@ -13,7 +13,7 @@ using lornevia.application.core;
 
 namespace lornevia.application.ui.tagbrowser
 {
-    public class TagBrowserCore : TagBrowser
+    public partial class TagBrowserCore : TagBrowser
     {
         public readonly Context context;
 	
