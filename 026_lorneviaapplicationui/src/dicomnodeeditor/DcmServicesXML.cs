@@ -8,7 +8,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 	public partial class DcmServicesXML
 	{
 		private string dcmservicesFile;
-		private Root dcmservicesDoc;
+		private lornevia.xml.xpath.XPath.Root dcmservicesDoc;
 		private Element root;
 		private readonly Logger logger;
 
@@ -196,7 +196,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// The services root is the first top-level element named "ServiceList", or null if there
 		/// is none.
 		/// </summary>
-		private Element getDcmServiceRoot(Root doc)
+		private Element getDcmServiceRoot(lornevia.xml.xpath.XPath.Root doc)
 		{
 			Element result = null;
 			java.util.Iterator children = doc.children();
@@ -391,7 +391,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 				}
 			}
 		}
-		public static readonly DicomNode NullNode;
+		public static readonly DicomNode NullNode = new DicomNode("");
 		private string title;
 		private string alias;
 		private string description;

@@ -24,7 +24,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// <summary> Descriptors for the ports defined by this Actor.
 		/// 
 		/// </summary>
-		private static readonly Port.Definition[] PORTS = new Port.Definition[]{new Port.Definition(MODEL, Class.FromType(typeof(DataSet)))};
+		private static readonly Port.Definition[] PORTS = new Port.Definition[]{new Port.Definition(MODEL, true, 1, new Class[]{Class.FromType(typeof(DataSet))})};
 		
 		/// <summary> Listener for the model port.
 		/// 
