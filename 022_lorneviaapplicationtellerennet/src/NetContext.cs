@@ -19,13 +19,10 @@ namespace lornevia.application.telleren.net {
     using lornevia.data.model;
     using lornevia.embryos.client.imaging;
     using lornevia.imaging;
-    using lornevia.imaging.model;
     using lornevia.imaging.protocol;
     using lornevia.net.client;
     using lornevia.net.util;
-    using lornevia.core.imaging;
     using lornevia.util;
-    using lornevia.volume;
     using lornevia.application.data.utilities;
     using lornevia.application.telleren.ui;
     using java.util;
@@ -37,12 +34,12 @@ namespace lornevia.application.telleren.net {
         /// <summary>
         /// view / 2Dmpr
         /// </summary>
-        private static System.String view2DMPR;
+        private static System.String view2DMPR = "#View.2Dmpr";
         
         /// <summary>
         /// view / 2D
         /// </summary>
-        private static System.String view2D;
+        private static System.String view2D = "#View.2D";
         
         /// <summary>
         /// refers to the layout defined in composite protocol for composer1 - descriptor_c1
@@ -133,7 +130,80 @@ namespace lornevia.application.telleren.net {
         private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel;
         private System.Windows.Forms.ToolStripProgressBar toolStripProgressBar;
 
+        /// <summary>
+        /// Where this context is bound: the data backbone of the application.
+        /// </summary>
+        public const System.String PATH = "@Application.DataBackbone";
+
+        /// <summary>
+        /// Tags of the markups (presentation states) as this context reads and writes them: the
+        /// graphic annotations, the graphic layers, the layer id ("layer@user") that names who drew
+        /// a layer, and the graphics of an annotation with their lesion number.
+        /// </summary>
+        public const int GRIPH_ANOTATION = lornevia.data.dicom.Dicom.GraphicAnnotationSequence;
+        public const int GRAPHIC_LAYER = lornevia.data.dicom.Dicom.GraphicLayerSequence;
+        public const int GRAPHIC_CREATED_BY = lornevia.data.dicom.Dicom.graphicLayer;
+        public const int MEASUREMENT_GROUP = lornevia.data.dicom.Dicom.GraphicObjectSequence;
+        public const int LESION_NUMBER = lornevia.data.dicom.Dicom.graphicNumber;
+
+        /// <summary>
+        /// The measurements saved with a markup: their sequence, and the type and values of each.
+        /// </summary>
+        public const int MEASUREMENT = lornevia.application.mirror.ui.measurecontrols.MeasureControls.Model.measurementSequence;
+        public const int MEASUREMENT_TYPE = lornevia.application.mirror.ui.measurecontrols.MeasureControls.Model.measurementType;
+        public const int MEASUREMENT_VALUE = lornevia.application.mirror.ui.measurecontrols.MeasureControls.Model.measurmentValue;
+
+        /// <summary>
+        /// Image ID, which a lock-step view sets on each of its images to the name of the input pin
+        /// the image was reflected from.
+        /// </summary>
+        public const int ACQUIRED_VIEW = lornevia.data.dicom.Dicom.imageId;
+
+        public const int SERIES_DESCRIPTION = lornevia.data.dicom.Dicom.SeriesDescription;
+        public const int OPERATORS = lornevia.data.dicom.Dicom.operatorsName;
+
+        /// <summary>
+        /// The value of a hidden graphic annotation.
+        /// </summary>
+        public const System.String NO = "N";
+
+        /// <summary>
+        /// What the server lets the current user do with the markups, published by setUser.
+        /// </summary>
+        private bool writable;
+        private bool readable;
+
         #endregion Fields
+        #region Constructors
+
+        /// <summary>
+        /// Creates the gateway, which loads the studies from the server with this context as its
+        /// keeper, and opens the requestor that takes the load requests ("?host=..&uid=..") on the
+        /// local address of its preferences (http.address, http.port) and hands them to the
+        /// gateway.
+        /// </summary>
+        public NetContext() : base() {
+            cacheMasters = new java.util.HashSet();
+            cachedPresentationStates = new java.util.HashMap();
+            allComposers = new java.util.ArrayList();
+            composers = new java.util.ArrayList(2);
+            layerControlsList = new java.util.ArrayList();
+            seriesList = new java.util.ArrayList();
+            dataDropModelSink = new NetContext.DataDropModelListener(this);
+            viewpageObjectsPortSink = new NetContext.ObjectsPortListener(this);
+            viewpageModelSink = new NetContext.ViewPageModelListener(this);
+            thumbnailMode = lornevia.util.Preference.getBoolean(java.lang.Class.FromType(typeof(NetContext)), "ThumbnailMode", false);
+            gateway = new lornevia.net.client.HttpGateway(this);
+            java.lang.Class requestor = java.lang.Class.FromType(typeof(lornevia.embryos.client.data.HttpRequestor));
+            try {
+                new lornevia.embryos.client.data.HttpRequestor(gateway).open(new java.net.InetSocketAddress(lornevia.util.Preference.getString(requestor, "http.address", "127.0.0.1"), lornevia.util.Preference.getInt(requestor, "http.port", 4478)));
+            }
+            catch (java.io.IOException e) {
+                logger().error("No requestor: " + e.getMessage());
+            }
+        }
+
+        #endregion Constructors
         #region Methods
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -157,6 +227,8 @@ namespace lornevia.application.telleren.net {
             if (!clearing) {
                 clearing = true;
                 errorStatus = false;
+                if (statusStrip1 == null)
+                    addStatusBar();
                 // Runs before the disconnects below, so the viewers are torn down after the base
                 // data has been cleared.
                 base.clear();
@@ -221,6 +293,10 @@ namespace lornevia.application.telleren.net {
         /// </param>
         public virtual void  status(lornevia.net.util.DataStatus status, int count, int total) {
             NetContext This = this;
+            // The status bar goes into the main window at the first use; the context is created
+            // before the main window.
+            if (statusStrip1 == null)
+                addStatusBar();
             
             // Progress can still arrive after the strip has been disposed; writing to it then
             // would throw.
@@ -263,6 +339,8 @@ namespace lornevia.application.telleren.net {
                 return;
             }
             errorDisplayed = true;
+            if (statusStrip1 == null)
+                addStatusBar();
             String eMessage = e.getMessage();
             // Falls back to the exception class name so the user never sees a blank message.
             if (eMessage == null || eMessage.Length == 0) {
@@ -877,6 +955,8 @@ namespace lornevia.application.telleren.net {
                         // overwritten by progress text.
                         if (!explanation.Equals("")) {
                             errorStatus = true;
+                            if (statusStrip1 == null)
+                                addStatusBar();
                             this.toolStripStatusLabel.Text = explanation;
                         }
                     }
@@ -1192,6 +1272,29 @@ namespace lornevia.application.telleren.net {
             userManager.getModel().setAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.currentUser, 0, user);
             updateUserPermissions();
             userManager.getModel().endUpdate();
+        }
+
+        /// <summary>
+        /// Takes what the server lets the user do with the markups of the loaded series: draw and
+        /// edit his own where he may write them, see the others' where they may be read.
+        /// </summary>
+        private void updateUserPermissions(System.String user) {
+            NetMarkupManager manager = getMarkupManager();
+            writable = manager.getWritable(user);
+            readable = manager.getReadable("*");
+        }
+
+        /// <summary>
+        /// Publishes the permissions taken for the current user in the role manager model; the
+        /// measurements of other users are never edited here.
+        /// </summary>
+        private void updateUserPermissions() {
+            UserRoleManager userManager = (UserRoleManager)ContextBroker.bindToObject("#UserRoleManager");
+            DataSet model = userManager.getModel();
+            model.setAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.drawMeasurements, 0, writable ? "true" : "false");
+            model.setAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.editOwnMeasurements, 0, writable ? "true" : "false");
+            model.setAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.viewOtherMeasurements, 0, readable ? "true" : "false");
+            model.setAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.editOtherMeasurements, 0, "false");
         }
 
         /// <summary>

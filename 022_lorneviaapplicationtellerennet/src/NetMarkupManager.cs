@@ -222,8 +222,8 @@ namespace lornevia.application.telleren.net
     		for (int i = 0; i < from.size(); i++)
     		{
     			DataAttribute attr = from.getAt(i);
-    			// don't copy anything with a context value.
-    			if (attr.definition().getTypeCode() == DataAttrDefinition.CONTEXT)
+    			// don't copy anything with a context value: bulk values are read through their source.
+    			if (attr.definition().getTypeCode() == lornevia.data.model.TypeCode.Bulk)
     				continue;
     			to.set(attr);
     		}
@@ -449,7 +449,7 @@ namespace lornevia.application.telleren.net
     	private int counter;
     	private lornevia.data.model.DataNode currentSeries;
     	
-    	private static readonly lornevia.toolkit.Postmaster postmaster = lornevia.toolkit.Postmaster.getInstance();
+    	private static readonly lornevia.toolkit.Postmaster postmaster = (lornevia.toolkit.Postmaster) lornevia.core.ContextBroker.bindToObject(lornevia.core.ContextBroker.POSTMASTER);
     	
     	private bool outputAIM;
     	public const System.String OUTPUT_AIM_PREFERENCE = "OutputAIM";

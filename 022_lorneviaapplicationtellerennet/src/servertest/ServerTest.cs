@@ -9,7 +9,6 @@ using lornevia.data.dicom;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using lornevia.imaging;
-using lornevia.imaging.fe;
 using lornevia.imaging.viewer;
 using lornevia.net.client;
 using lornevia.application.core.interfaces;

@@ -14,10 +14,10 @@ namespace lornevia.application.telleren.net.imaging.activators
 	{
 		private string message;
 		private int timeout;
-		private static readonly lornevia.toolkit.Postmaster postmaster;
-		private static readonly lornevia.net.client.TransientBulk.Cache cache;
-		private static readonly lornevia.data.model.DataSet annotationTemplate;
-		private static readonly lornevia.data.model.Context volumeContext;
+		private static readonly lornevia.toolkit.Postmaster postmaster = (lornevia.toolkit.Postmaster) lornevia.core.ContextBroker.bindToObject(lornevia.core.ContextBroker.POSTMASTER);
+		private static readonly lornevia.net.client.TransientBulk.Cache cache = (lornevia.net.client.TransientBulk.Cache) lornevia.core.ContextBroker.bindToObject(java.lang.Class.FromType(typeof(lornevia.net.client.TransientBulk.Cache)).getName());
+		private static readonly lornevia.data.model.DataSet annotationTemplate = newTemplate();
+		private static readonly lornevia.data.model.Context volumeContext = (lornevia.data.model.Context) lornevia.core.ContextBroker.bindToObject(lornevia.core.ContextBroker.VOLUME_CONTEXT);
 		private lornevia.data.model.DataDomainSentry.Qualifier qualifier;
 		private readonly java.lang.Runnable updater;
 		private bool charged;
@@ -189,7 +189,7 @@ namespace lornevia.application.telleren.net.imaging.activators
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
-			public override System.Object MemberwiseClone()
+			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
 				System.Object result = base.MemberwiseClone();
@@ -313,7 +313,7 @@ namespace lornevia.application.telleren.net.imaging.activators
 
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
-		public override System.Object MemberwiseClone()
+		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
 			System.Object result = base.MemberwiseClone();
@@ -339,6 +339,20 @@ namespace lornevia.application.telleren.net.imaging.activators
 			}
 			this.charged = true;
 			CompressionAnnotator.postmaster.post(this.updater, this.timeout);
+		}
+
+		/// <summary>
+		/// The model an annotator starts from: one text object, whose text the model or the
+		/// resources give.
+		/// </summary>
+		private static lornevia.data.model.DataSet newTemplate()
+		{
+			lornevia.data.model.Infospace infospace = lornevia.core.ContextBroker.infospace();
+			lornevia.data.model.DataSet model = infospace.createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+			lornevia.data.model.DataSet text = infospace.createDataSet(lornevia.data.dicom.Dicom.Text);
+			text.setAt(7340038, 0, "");
+			model.add(7340040, text);
+			return model;
 		}
 
 		private string getResourceString(string key)

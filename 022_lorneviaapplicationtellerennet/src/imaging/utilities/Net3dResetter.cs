@@ -116,6 +116,13 @@ namespace lornevia.application.telleren.net.imaging.utilities
 			applyAutoWL(image);
 		}
 		
+		/// <summary> Windows and levels the image shown in the 3D view from its own pixel values.
+		/// </summary>
+		private void  applyAutoWL(DataSet image)
+		{
+			lornevia.util.AutoWindowLevel.apply(image, this.renderView.presentation(getPoint(image)));
+		}
+		
 		/// <summary> Resets the size of the view in the 3D window.  Since its 3D this is automatically
 		/// handled.
 		/// 

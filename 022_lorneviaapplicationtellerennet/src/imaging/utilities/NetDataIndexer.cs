@@ -19,7 +19,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 	/// </summary>
 	public class NetDataIndexer:DataIndexer
 	{
-		private static readonly Context volumeContext;
+		private static readonly Context volumeContext = (Context) ContextBroker.bindToObject(ContextBroker.VOLUME_CONTEXT);
 		private LockStepDataViewReflector lockStepDataView;
 		/// <summary>
 		/// Stays -1 until a stack view is found; while negative, getNumPoints returns 0 and no MPR
@@ -30,8 +30,12 @@ namespace lornevia.application.telleren.net.imaging.utilities
 		private int offset = - 1;
 		private StateChangeListener imageListener;
 		private DataSource.ChangeListener dataListener;
-		private static int offsetContext;
-		private static int scrollingContext;
+		/// <summary>
+		/// Aspects of an MPR image in its own context: the offset of its stack image, and 1 while
+		/// an indexer is scrolling it.
+		/// </summary>
+		private static int offsetContext = 1;
+		private static int scrollingContext = 2;
 		
 		public NetDataIndexer(Viewer viewer):base(viewer)
 		{

@@ -174,7 +174,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 			DataNode mprImage = inputDataView.image(new DataPoint(index));
 			// Sets the selected point on the MPR image's base plane to the image centre, which
 			// moves that view to the image.
-			PlaneUtils.baseplane(mprImage).set(Viewer.SELECTED_POINT, Vector.toArray(PlaneUtils.imageCenter(image)));
+			PlaneUtils.baseplane(mprImage).set(537350422 /* centre */, Vector.toArray(PlaneUtils.imageCenter(image)));
 		}
 
 		public static java.util.List annotatedPresentations(LockStepDataViewReflector lockStepDataView)
@@ -265,11 +265,11 @@ namespace lornevia.application.telleren.net.imaging.utilities
 			return str;
 		}
 
-		public static double EPSILON;
+		public static double EPSILON = 1.0e-3;
 
-		private static String coronalText;
-		private static String sagittalText;
-		private static String axialText;
-		private static String obliqueText;
+		private static String coronalText = getResourceString("CoronalText");
+		private static String sagittalText = getResourceString("SagittalText");
+		private static String axialText = getResourceString("AxialText");
+		private static String obliqueText = getResourceString("ObliqueText");
 	}
 }

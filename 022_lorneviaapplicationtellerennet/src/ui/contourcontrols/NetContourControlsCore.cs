@@ -1,8 +1,5 @@
 using System;
 using lornevia.application.mirror.data;
-using lornevia.application.mirror.imaging.contourcreator.nodes;
-using lornevia.application.mirror.imaging.drawing.overlays;
-using lornevia.application.mirror.imaging.drawing.overlays.ecce;
 using lornevia.application.mirror.imaging.utilities;
 using lornevia.application.mirror.ui.contourcontrols;
 using lornevia.application.telleren.net.imaging.utilities;
@@ -13,7 +10,7 @@ using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.embryos.client.imaging;
 using lornevia.imaging.viewer;
-using lornevia.net.client.TransientBulk;
+using static lornevia.net.client.TransientBulk;
 using lornevia.toolkit;
 
 namespace lornevia.application.telleren.net.ui.contourcontrols
@@ -32,10 +29,10 @@ namespace lornevia.application.telleren.net.ui.contourcontrols
         /// <summary>
         /// Resolved once when the type loads and shared by every instance.
         /// </summary>
-        private static readonly Postmaster postmaster = ContextBroker.postmaster();
-        private static readonly Cache cache = ContextBroker.imageCache();
-        private static readonly Context volumeContext = (Context)ContextBroker.infospace().focus("volume");
-        private static readonly MirrorContext mirrorContext;
+        private static readonly Postmaster postmaster = (Postmaster)ContextBroker.bindToObject(ContextBroker.POSTMASTER);
+        private static readonly Cache cache = (Cache)ContextBroker.bindToObject(java.lang.Class.FromType(typeof(Cache)).getName());
+        private static readonly Context volumeContext = (Context)ContextBroker.bindToObject(ContextBroker.VOLUME_CONTEXT);
+        private static readonly MirrorContext mirrorContext = (MirrorContext)ContextBroker.bindToObject("@Application.DataBackbone");
 
         public NetContourControlsCore(ContourControlsUI ui) : base(ui)
         {
@@ -279,7 +276,7 @@ namespace lornevia.application.telleren.net.ui.contourcontrols
             return isFullyLoaded;
         }
 
-        public override Object MemberwiseClone() {
+        public virtual Object MemberwiseClone() {
             return base.MemberwiseClone();
         }
         

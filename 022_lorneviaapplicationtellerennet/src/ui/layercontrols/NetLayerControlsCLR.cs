@@ -30,7 +30,7 @@ namespace lornevia.application.telleren.net.ui.layercontrols
             return core;
         }
 
-        public override Object MemberwiseClone() {
+        public virtual Object MemberwiseClone() {
             return base.MemberwiseClone();
         }
     }

@@ -10,7 +10,6 @@ using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.embryos.client.imaging;
-using lornevia.imaging.tools;
 using lornevia.imaging.viewer;
 using lornevia.net.client;
 using lornevia.util;
@@ -24,9 +23,9 @@ namespace lornevia.application.telleren.net.ui.layercontrols
     /// </summary>
     public class NetLayerControlsCore : LayerControlsCore
     {
-        private static readonly NetContext netContext;
+        private static readonly NetContext netContext = (NetContext)ContextBroker.bindToObject(NetContext.PATH);
         private HashMap userMap;
-        private static string DATASCOPE;
+        private static string DATASCOPE = "#DataScopePort";
         private TransientBulkDataScope dataScope;
         private ArrayList mprDataViewList;
         private DataSource.ChangeListener mprDataViewSink;

@@ -76,7 +76,7 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
         public override void update()
         {
             ((NetMeasureControlsCore)core).getLesionManager().addListener(lesionChanged);
-            DataSet layerManager = ((NetMeasureControlsCore)core).getLayerManager().getModel();
+            DataSet layerManager = ((lornevia.core.Actor)((NetMeasureControlsCore)core).getLayerManager()).getModel();
             layerManager.addListener(layerManagerModelSink);
             if (core.lesions2D())
             {

@@ -45,6 +45,9 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// <summary> Java equivalent: MPR properties
 		/// </summary>
 		public const System.String MPR_PREFERENCE = "MPR properties";
+
+		/// <summary> The resources of the user readable labels below. </summary>
+		public const System.String RESOURCES = "lornevia.application.telleren.net.ui.mprcontrols.resources.MPRControlsRes";
 		
 		
 		/// <summary> Interface Member:  Provides access to the Locale Resource Manager
@@ -52,13 +55,13 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </summary>
 		/// <seealso cref="common.util.LocaleResourceManager">
 		/// </seealso>
-		public static readonly lornevia.util.LocaleResourceManager lrm;
+		public static readonly lornevia.util.LocaleResourceManager lrm = (lornevia.util.LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
 		
 		/// <summary> Interface Member:  Provides access to the user readable label
 		/// for the projection upon which all intensities along the parallel rays are
 		/// integrated, then averaged. (e.g., Average Intensity Projection)
 		/// </summary>
-		public static readonly System.String averageText;
+		public static readonly System.String averageText = lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), RESOURCES, "AverageText");
 
 		
 		/// <summary> Interface Member:  Provides access to the user readable label
@@ -67,7 +70,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// <p>
 		/// (e.g., Minimum Intensity Projection)
 		/// </summary>
-		public static readonly System.String minIntensProjText;
+		public static readonly System.String minIntensProjText = lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), RESOURCES, "MinIntensProjText");
 
 		
 		/// <summary> Interface Member:  Provides access to the user readable label
@@ -76,28 +79,28 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// <p>
 		/// (e.g., Maximum Intensity Projection)
 		/// </summary>
-		public static readonly System.String maxIntensProjText;
+		public static readonly System.String maxIntensProjText = lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), RESOURCES, "MaxIntensProjText");
 
 		
 		/// <summary> Interface Member:  Provides access to the user readable label
 		/// for the method of pixel intensity interpolation within the 3D DICOM volume.
 		/// (e.g., Nearest Neighbor)
 		/// </summary>
-		public static readonly System.String nearNeighbourText;
+		public static readonly System.String nearNeighbourText = lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), RESOURCES, "NearNeighbourText");
 
 		
 		/// <summary> Interface Member:  Provides access to the user readable label
 		/// for the method of pixel intensity interpolation within the 3D DICOM volume.
 		/// (e.g., Trilinear Volume Interpolation)
 		/// </summary>
-		public static readonly System.String linearText;
+		public static readonly System.String linearText = lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), RESOURCES, "LinearText");
 
 		
 		/// <summary> Interface Member:  Provides access to the user readable label
 		/// for the method of pixel intensity interpolation within the 3D DICOM volume.
 		/// (e.g., Tricubic Volume Interpolation)
 		/// </summary>
-		public static readonly System.String linearCubicText;
+		public static readonly System.String linearCubicText = lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), RESOURCES, "LinearCubicText");
 
 		
 		/// <summary> Interface Member:  Provides access to the user readable label
@@ -105,7 +108,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// (e.g., Nearest Neighbor Slice Plane Interpolation and Bilinear Slice
 		/// Plane Interpolation)
 		/// </summary>
-		public static readonly System.String linearNearNeighbourText;
+		public static readonly System.String linearNearNeighbourText = lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), RESOURCES, "LinearNearNeighbourText");
 
 		
 		
@@ -121,7 +124,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </seealso>
 		/// <seealso cref="ui.mprcontrols.QuadrantMPRconfigUI">
 		/// </seealso>
-		public static readonly System.String[] MPR_RENDER_MODE;
+		public static readonly System.String[] MPR_RENDER_MODE = {"AVERAGE", "MINIP", "MAXIP"};
 		
 		
 		/// <summary> Interface Member:  Defines a set of user readable labels that
@@ -135,7 +138,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </seealso>
 		/// <seealso cref="ui.mprcontrols.QuadrantMPRconfigUI">
 		/// </seealso>
-		public static readonly System.String[] MPR_RENDER_MODE_UI;
+		public static readonly System.String[] MPR_RENDER_MODE_UI = {averageText, minIntensProjText, maxIntensProjText};
 		
 		
 		/// <summary> Interface Member:  Defines a set of pixel intensity interpolation
@@ -149,7 +152,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </seealso>
 		/// <seealso cref="ui.mprcontrols.QuadrantMPRconfigUI">
 		/// </seealso>
-		public static readonly System.String[] MPR_RENDER_INTERP;
+		public static readonly System.String[] MPR_RENDER_INTERP = {"NN", "LINEAR", "LINEAR_CUBIC", "NN_LINEAR"};
 		
 		
 		/// <summary> Interface Member:  Defines a set of user readable labels that
@@ -163,6 +166,6 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </seealso>
 		/// <seealso cref="ui.mprcontrols.QuadrantMPRconfigUI">
 		/// </seealso>
-		public static readonly System.String[] MPR_RENDER_INTERP_UI;
+		public static readonly System.String[] MPR_RENDER_INTERP_UI = {nearNeighbourText, linearText, linearCubicText, linearNearNeighbourText};
 	}
 }

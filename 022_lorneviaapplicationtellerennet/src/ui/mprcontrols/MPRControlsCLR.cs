@@ -279,6 +279,14 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			mPRControlsCLR.setThickness();
 		}
 
+		/// <summary>
+		/// Writes the typed thickness into the inputs.
+		/// </summary>
+		private void setThickness()
+		{
+			this.core.setProperty(537350407, this.thicknessBox.Text);
+		}
+
 		private void setThicknessUI()
 		{
 			string property = this.core.getProperty(537350407);

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
-using java.beans;
 using java.lang;
 using java.util;
 using lornevia.data;
