@@ -31,7 +31,7 @@ namespace lornevia.application.telleren.net.servertest
 		private NetContext m_netContext;
 		private HttpGateway m_gateway;
 		private readonly PortalImpl m_portal;
-		private static readonly Postmaster m_postmaster;
+		private static readonly Postmaster m_postmaster = (Postmaster)ContextBroker.bindToObject(ContextBroker.POSTMASTER);
 		private DataSet m_model = null;
 		private DataView m_dataview;
 		private LayerControlsCLR m_layerControlsCLR;
@@ -792,7 +792,10 @@ namespace lornevia.application.telleren.net.servertest
 
 		#region ports
 
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[]{
+			new Port.Definition(Ports.MODEL, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(DataSet))}),
+			new Port.Definition(Ports.COMPOSER, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(Composer))}),
+			new Port.Definition(Ports.MEASURECONTROLS, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(MeasureControls))})};
 
 		[JavaFlags(57)]
 		public sealed class Ports
@@ -823,7 +826,7 @@ namespace lornevia.application.telleren.net.servertest
 		[JavaFlags(57)]
 		public sealed class Infoset
 		{
-			private static lornevia.data.model.Infoset instance;
+			private static lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(ServerTest)), prefix(), "ServerTestInfoset.xml");
 
 			public static string prefix()
 			{
@@ -875,11 +878,11 @@ namespace lornevia.application.telleren.net.servertest
 		public sealed class Model
 		{
 			private static readonly DataSet[] _template = new DataSet[1];
-			public static readonly int host;
-			public static readonly int sid;
-			public static readonly int usr;
-			public static readonly int archive;
-			public static readonly int uid;
+			public static readonly int host = ServerTest.Infoset.tag("host");
+			public static readonly int sid = ServerTest.Infoset.tag("sid");
+			public static readonly int usr = ServerTest.Infoset.tag("usr");
+			public static readonly int archive = ServerTest.Infoset.tag("archive");
+			public static readonly int uid = ServerTest.Infoset.tag("uid");
 
 			[JavaFlags(25)]
 			public static DataSet template()

@@ -12,9 +12,9 @@ namespace lornevia.application.telleren.net.imaging.utilities
 {
     public sealed class AIMUtils
     {
-        static string aimVersion;
-        static string aimComment;
-        static string aimName;
+        static string aimVersion = "3.0";
+        static string aimComment = "";
+        static string aimName = "Markup";
         const string aimPre = "aim";
         const string aimNameSpace = "gme://caCORE.caCORE/3.2/edu.northwestern.radiology.AIM";
         const string Reference3D = "Ref3D";
@@ -254,6 +254,67 @@ namespace lornevia.application.telleren.net.imaging.utilities
             var imageReference = new DicomImageReferenceProxy();
             imageReference.setImageStudy(study);
             return imageReference;
+        }
+
+        /// <summary>
+        /// Turns a presentation state into AIM annotations: one per graphic annotation, named by
+        /// its kind, commented with its layer and identified by its number, referencing its image
+        /// and carrying its shapes and texts; and one "Ref3D" annotation per pseudo image, holding
+        /// the plane of the 3D view (origin, X and Y vectors) that the pseudo image stands for.
+        /// </summary>
+        public static AnnotationProxy[] createAnnotationsFromPresentationState(DataNode presentationState)
+        {
+            ArrayList annotationsList = new ArrayList();
+            DataSet presentation = (DataSet)presentationState;
+            string seriesUid = getSeriesInstanceUid(presentation);
+            string studyUid = presentation.getStringAt(0x0020000D, 0, string.Empty);
+
+            if (presentation.contains(0x2007510A))
+            {
+                DataSet pseudoImagesPerSeries = presentation.getDataSetAt(0x2007510A, 0);
+                for (int i = 0; i < pseudoImagesPerSeries.sizeOf(0x2007510B, 0); i++)
+                {
+                    DataSet pseudoImgRef = pseudoImagesPerSeries.getDataSetAt(0x2007510B, i);
+                    ImageAnnotationProxy reference = newAnnotation(Reference3D, aimComment, Convert.ToString(pseudoImgRef.getIntAt(0x00200013, 0)));
+                    MultiPointProxy plane = new MultiPointProxy();
+                    plane.Set3DSpatialCoordinateCollection(get3DPlaneVectors(pseudoImgRef), 3);
+                    reference.AddGeometricShape(plane);
+                    annotationsList.Add(reference);
+                }
+            }
+
+            for (int i = 0; i < presentation.sizeOf(0x00700001, 0); i++)
+            {
+                DataSet ga = presentation.getDataSetAt(0x00700001, i);
+                int number = ga.getIntAt(0x65091700, 0, -1);
+                ImageAnnotationProxy annotation = newAnnotation(ga.getStringAt(0x65091800, 0, aimName), ga.getStringAt(0x00700002, 0, aimComment), number < 0 ? string.Empty : Convert.ToString(number));
+                annotation.SetImageReference(createDicomImageRef(studyUid, seriesUid, extractImageInformation(ga)));
+                for (int j = 0; j < ga.sizeOf(0x00700009, 0); j++)
+                {
+                    GeometricShapeProxy shape = extractGeometricShape(ga.getDataSetAt(0x00700009, j));
+                    if (shape != null)
+                    {
+                        annotation.AddGeometricShape(shape);
+                    }
+                }
+                for (int j = 0; j < ga.sizeOf(0x00700008, 0); j++)
+                {
+                    annotation.AddTextAnnotation(extractTextAnnotation(ga.getDataSetAt(0x00700008, j)));
+                }
+                annotationsList.Add(annotation);
+            }
+
+            return (AnnotationProxy[])annotationsList.ToArray(typeof(AnnotationProxy));
+        }
+
+        private static ImageAnnotationProxy newAnnotation(string name, string comment, string uid)
+        {
+            ImageAnnotationProxy annotation = new ImageAnnotationProxy();
+            annotation.SetAimVersion(aimVersion);
+            annotation.SetName(name);
+            annotation.SetComment(comment);
+            annotation.SetUID(uid);
+            return annotation;
         }
 
         public static string WriteAnnotationsToString(AnnotationProxy[] annotations)

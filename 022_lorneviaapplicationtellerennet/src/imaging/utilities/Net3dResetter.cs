@@ -120,7 +120,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 		/// </summary>
 		private void  applyAutoWL(DataSet image)
 		{
-			lornevia.util.AutoWindowLevel.apply(image, this.renderView.presentation(getPoint(image)));
+			lornevia.util.AutoWindowLevel.apply((DataNode) image, (DataNode) this.renderView.presentation(getPoint(image)));
 		}
 		
 		/// <summary> Resets the size of the view in the 3D window.  Since its 3D this is automatically

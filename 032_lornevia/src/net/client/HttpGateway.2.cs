@@ -245,6 +245,7 @@ namespace lornevia.net.client
                     }
                     else
                     {
+                        markup.content = result.state();
                         markup.isReady = true;
                     }
                 }
