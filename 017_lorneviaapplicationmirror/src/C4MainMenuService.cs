@@ -122,7 +122,7 @@ namespace lornevia.application.mirror
 			return result;
 		}
 		
-		public override AsyncResult setHost(Host host)
+		public override AsyncResult setHost(lornevia.c4.Host host)
 		{
 			AsyncResult result = mainMenuService.setHost(host);
 			
@@ -310,7 +310,7 @@ namespace lornevia.application.mirror
 				}
 			}
 			
-			public override void  complete()
+			protected internal override void  complete()
 			{
 				// Must happen before base.complete() so listeners see the item as no longer
 				// pending.
@@ -398,7 +398,7 @@ namespace lornevia.application.mirror
 					}
 				}
 				
-				public override void  complete()
+				protected internal override void  complete()
 				{
 					Enclosing_Instance.properties.remove(name);
 					

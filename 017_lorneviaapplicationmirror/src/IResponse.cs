@@ -27,7 +27,6 @@ namespace lornevia.application.mirror
 	using lornevia.data;
 	using lornevia.data.model;
 	using lornevia.imaging;
-	using lornevia.supply;
 	using lornevia.toolkit.licensing;
 	using lornevia.util;
 
@@ -36,6 +35,10 @@ namespace lornevia.application.mirror
 	using lornevia.application.mirror.ui.progress;
 	using lornevia.application.mirror.ui.syncscroller;
 	using lornevia.application.mirror.data;
+	using AsyncResult = lornevia.c4.AsyncResult;
+	using MainMenu = lornevia.application.ui.mainmenu.MainMenu;
+	using ProgressBar = lornevia.application.ui.progressbar.ProgressBar;
+	using Platform = lornevia.util.Platform;
 
     public partial class IResponse : ProductBase, IResponseProduct
 	{
@@ -367,7 +370,7 @@ namespace lornevia.application.mirror
 							&& browserActor.getModel().sizeOf(StudyListBrowser.Model.loadButtonSet) > 0)
 					{
 						WorkflowSelector wfSelector = this.mainUI.getWorkflowSelector();
-						DataSet[] loadButtons = (DataSet[]) ((DataSet) browserActor.getModel().get(StudyListBrowser.Model.loadButtonSet)).toArray();
+						DataSet[] loadButtons = (DataSet[]) browserActor.getModel().get(StudyListBrowser.Model.loadButtonSet).toArray();
 						for (int i = 0; i < loadButtons.Length; ++i)
 						{
 							System.String loadButtonName = loadButtons[i].getStringAt((int) StudyListBrowser.Model.LoadButton.loadButtonName, 0, "");
@@ -715,7 +718,7 @@ namespace lornevia.application.mirror
 			this.initializeWorkflowSelector();
 			this.initializeUserManual();
 			this.initializeMenu();
-			MirrorDictionary.Infoset.init();
+			lornevia.application.mirror.data.MirrorDictionary.Infoset.init();
 			SyncScroller.Infoset.init();
 			this.mainWorkflow.setProduct(this);
 		}
@@ -921,8 +924,8 @@ namespace lornevia.application.mirror
 
 		private void createMenuService()
 		{
-			Context context = (Context) Result.resolve(getContext());
-			Host host = (Host) Result.resolve(getHost());
+			lornevia.c4.Context context = (lornevia.c4.Context) Result.resolve(getContext());
+			lornevia.c4.Host host = (lornevia.c4.Host) Result.resolve(getHost());
 			// If the host has no main menu service, the product's own main menu model backs the
 			// menu service; otherwise the host's service is wrapped.
 			lornevia.c4.services.MainMenuService mainService = (lornevia.c4.services.MainMenuService) Result.resolve(host.getService("MainMenuService", context));
@@ -1188,10 +1191,10 @@ namespace lornevia.application.mirror
                         {
                             // Without Crystal Reports an empty report page model is still added,
                             // so later lookups of '#ReportPage' find a child.
-                            DataSet reportPageModel = ContextBroker.infospace().createDataSet(Product.Model.Child.Name);
-                            reportPageModel.setAt(Product.Model.Child.childName, 0, "#ReportPage");
+                            DataSet reportPageModel = ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Child.Name);
+                            reportPageModel.setAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, "#ReportPage");
                             reportPageModel.complete(lornevia.application.mirror.ui.reportpage.ReportPage.Model.template());
-                            this.getModel().add(Product.Model.child, reportPageModel);
+                            this.getModel().add(lornevia.application.core.interfaces.Product.Model.child, reportPageModel);
                         }
 
                         // Disable controls when no contour license
@@ -1214,7 +1217,7 @@ namespace lornevia.application.mirror
                         this.defaultWorkflow = this.updateWorkflows();
 						this.setCriteria(this.defaultWorkflow);
 						this.selectWorkflow(this.defaultWorkflow);
-                        ResourceHandler.registerResources("images");
+                        lornevia.application.mirror.imaging.utilities.ResourceHandler.registerResources("images");
                     }
                     else if (pageType == MainUI.Page.Spy)
                     {
@@ -1534,10 +1537,10 @@ namespace lornevia.application.mirror
 
         public class Workflows
         {
-            public static string FDM_ANALYSIS;
-            public static string PET_ANALYSIS;
-            public static string PET_CT_ANALYSIS;
-            public static string LESION_ANALYSIS;
+            public static string FDM_ANALYSIS = "fDM Analysis";
+            public static string PET_ANALYSIS = "PET Analysis";
+            public static string PET_CT_ANALYSIS = "PET-CT Analysis";
+            public static string LESION_ANALYSIS = "Lesion Analysis";
         }
 
         public class PageChangeListener:MainUI.Listener

@@ -2,14 +2,13 @@ using System;
 
 using lornevia.util;
 using lornevia.xml.xpath;
-using lornevia.supply;
 using lornevia.application.plugin.installer;
 
 namespace lornevia.application.mirror
 {
     public class IResponseCatalogInstaller : CatalogInstaller
     {
-        private static IResponseCatalogInstaller instance;
+        private static IResponseCatalogInstaller instance = new IResponseCatalogInstaller();
 
         public IResponseCatalogInstaller()
             : base()
@@ -55,11 +54,11 @@ namespace lornevia.application.mirror
         /// <returns>
         /// Returns 'false' unless the preference is set to true
         /// </returns>
-        public virtual Boolean excludeCatalog()
+        public override bool excludeCatalog()
         {
             // An unset preference falls back to "", which yields false; only a case-insensitive
             // "true" excludes the catalog.
-            return Preference.getString(java.lang.Class.FromType(typeof(lornevia.application.mirror.Root)), "Install_" + "EXCLUDE_CATALOG", "").Equals("true", StringComparison.InvariantCultureIgnoreCase);
+            return Preference.getString(java.lang.Class.FromType(typeof(lornevia.application.Root)), "Install_" + "EXCLUDE_CATALOG", "").Equals("true", StringComparison.InvariantCultureIgnoreCase);
         }
     }
 }

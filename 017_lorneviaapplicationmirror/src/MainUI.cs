@@ -26,7 +26,7 @@ using lornevia.application.ui.mainmenu;
 using lornevia.application.mirror.ui.reportpage;
 using lornevia.application.ui.spy;
 using lornevia.application.ui.statusbar;
-using lornevia.application.ui.progressbar.ProgressBar.Model;
+using static lornevia.application.ui.progressbar.ProgressBar.Model;
 
 namespace lornevia.application.mirror
 {
@@ -73,17 +73,24 @@ namespace lornevia.application.mirror
 			}
 
 			private string name; 
-			public static readonly Page None;
-			public static readonly Page Login;
-			public static readonly Page Load;
-			public static readonly Page Review;
-			public static readonly Page Spy;
-			public static readonly Page Report;
-			private static Map pages;
+			private static Map pages = new HashMap();
+			public static readonly Page None = add("None");
+			public static readonly Page Login = add("Login");
+			public static readonly Page Load = add("Load");
+			public static readonly Page Review = add("Review");
+			public static readonly Page Spy = add("Spy");
+			public static readonly Page Report = add("Report");
+
+			private static Page add(string name)
+			{
+				Page page = new Page(name);
+				pages.put(name, page);
+				return page;
+			}
 		}
 		#endregion
 
-		public MainUI(Product product): base()
+		public MainUI(lornevia.c4.Product product): base()
 		{
 			InitializeComponent();
 			this.product = product;
@@ -250,7 +257,7 @@ namespace lornevia.application.mirror
 		{
 			// Returns false when there is no product or no controller. The full UI depends only on
 			// the controller's "fullUI" decoration.
-			Controller controller = (product != null) ? (Controller)Result.resolve (product.getController ()) : null;
+			lornevia.c4.services.Controller controller = (product != null) ? (lornevia.c4.services.Controller)Result.resolve (product.getController ()) : null;
 
 			bool fullUI;
 			fullUI = (controller != null) && Result.resolveAsBoolean(controller.hasDecoration("fullUI"));
@@ -408,6 +415,15 @@ namespace lornevia.application.mirror
 					System.Threading.Thread.Sleep(200);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Takes the progress data set that showProgress fills from the product's progress hub
+		/// (see ProgressHub).
+		/// </summary>
+		public virtual void createProgressDataSet()
+		{
+			progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("MainUI");
 		}
 
 		public virtual void addListener (Listener listener)
@@ -673,7 +689,7 @@ namespace lornevia.application.mirror
 		private System.Windows.Forms.Panel viewingControlsPanel;
 
 		private System.ComponentModel.IContainer components;
-		private Product product;
+		private lornevia.c4.Product product;
 		private Page currentPage;
 		private Control login;
 		private Control mainMenu;
@@ -687,9 +703,9 @@ namespace lornevia.application.mirror
 		private DataSet progressDataSet;
 		private WorkflowSelector workflowSelector;
 		private bool newDataArrivedMsgPopped;
-		private static String caption;
+		private static String caption = "I-Response";
 		private List listeners;
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 		private String newSeriesReceived;
 		private String newSeriesWithDescriptionReceived;
 		private String selectFromStudyList;

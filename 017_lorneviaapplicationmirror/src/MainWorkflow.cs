@@ -7,8 +7,8 @@ namespace lornevia.application.mirror
 	[JavaInterfaces("1;lornevia/application/core/interfaces/Workflow;")]
 	public partial class MainWorkflow : lornevia.application.core.interfaces.Workflow
 	{
-		public static System.String DATADIRECTORY_PREFERENCE;
-		public static System.String DATADIRECTORY_DEFAULT;
+		public static System.String DATADIRECTORY_PREFERENCE = "DataDirectory";
+		public static System.String DATADIRECTORY_DEFAULT = "${ProductDataPath}/data";
 		
 		private readonly lornevia.data.model.StateChangeListener controlModelSink;
 		private lornevia.core.Portal.Listener outputPortSink;

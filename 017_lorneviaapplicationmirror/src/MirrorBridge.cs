@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using lornevia.c4;
 using lornevia.c4.utilities;
+using Controller = lornevia.c4.services.Controller;
 
 namespace lornevia.application.mirror
 {
@@ -46,7 +47,7 @@ public abstract partial class MirrorBridge : Product, Information
 
     public String m_defaultWorkflow;
 
-    private static String m_productDelimeter;
+    private static String m_productDelimeter = ";";
 
     public MirrorBridge()
     {
@@ -215,6 +216,12 @@ public abstract partial class MirrorBridge : Product, Information
     public virtual AsyncResult getUsedData(String id)
     {
         AsyncResult result = this.m_product.getUsedData(id);
+        return result;
+    }
+
+    public virtual AsyncResult useData(String id, String data)
+    {
+        AsyncResult result = this.m_product.useData(id, data);
         return result;
     }
 

@@ -20,7 +20,7 @@ namespace lornevia.application.mirror
 
 public partial class PerformanceTest
 {
-    private static readonly String[] files;
+    private static readonly String[] files = lornevia.util.Preference.getString(java.lang.Class.FromType(typeof(PerformanceTest)), "Files", "").Split(new char[]{';'}, StringSplitOptions.RemoveEmptyEntries);
 
     /// <summary>
     /// Declared alongside files but never read by the members shown.

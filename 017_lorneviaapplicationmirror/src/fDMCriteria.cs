@@ -1,6 +1,5 @@
 using System;
 
-using lornevia.application.imaging.responsecriteria;
 
 namespace lornevia.application.mirror
 {
