@@ -57,7 +57,6 @@ namespace lornevia.application.mirror
     {
         public static IResponsePropertyInstaller getInstance()
         {
-            // Returns the static field, which nothing in this class ever assigns.
             return IResponsePropertyInstaller.instance;
         }
 
@@ -227,7 +226,7 @@ namespace lornevia.application.mirror
             return System.String.Equals(Preference.getString(java.lang.Class.FromType(typeof(Root)), "Install_" + "EXCLUDE_LICENSE", ""), "true", StringComparison.OrdinalIgnoreCase);
         }
 
-		private static IResponsePropertyInstaller instance;
+		private static IResponsePropertyInstaller instance = new IResponsePropertyInstaller();
     }
 
 }

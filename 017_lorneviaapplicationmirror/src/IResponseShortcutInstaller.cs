@@ -28,7 +28,6 @@ namespace lornevia.application.mirror
 		/// </returns>
 		public static IResponseShortcutInstaller getInstance()
 		{
-			// Returns the static field, which nothing in this class ever assigns.
 			return IResponseShortcutInstaller.instance;
 		}
 		
@@ -63,6 +62,6 @@ namespace lornevia.application.mirror
 			return Preference.getString(java.lang.Class.FromType(typeof(Root)), "Install_" + "CUSTOMER", "");
 		}
 
-		private static IResponseShortcutInstaller instance;
+		private static IResponseShortcutInstaller instance = new IResponseShortcutInstaller();
 	}
 }
