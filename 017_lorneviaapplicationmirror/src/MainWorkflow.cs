@@ -464,7 +464,7 @@ namespace lornevia.application.mirror
 						for (int k = 0; k < seriesListSize; k++)
 						{
 							lornevia.data.model.DataNode countedNode = (lornevia.data.model.DataNode) studyNode.children().get(k);
-							System.String countedModality = ((lornevia.data.model.DataSet) countedNode).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.modality, 0, "");
+							System.String countedModality = ((lornevia.data.model.DataSet) countedNode).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
 							if (System.String.Compare(countedModality, "PR", StringComparison.OrdinalIgnoreCase) != 0)
 							{
 								seriesToSend++;
@@ -476,7 +476,7 @@ namespace lornevia.application.mirror
 						for (int k = 0; k < seriesListSize; k++)
 						{
 							lornevia.data.model.DataNode seriesNode = (lornevia.data.model.DataNode) studyNode.children().get(k);
-							System.String modality = ((lornevia.data.model.DataSet) seriesNode).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.modality, 0, "");
+							System.String modality = ((lornevia.data.model.DataSet) seriesNode).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
 							if (System.String.Compare(modality, "PR", StringComparison.OrdinalIgnoreCase) != 0)
 							{
 								System.String seriesXml = thisWorkFlow.getXmlString(seriesNode);
@@ -546,7 +546,7 @@ namespace lornevia.application.mirror
 			if (series == null)
 				return ;
 			
-			System.String seriesUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.seriesUID, 0, "");
+			System.String seriesUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID, 0, "");
 			// An empty series UID stops the request after a log entry.
 			if (seriesUID.Equals(""))
 			{
@@ -697,16 +697,16 @@ namespace lornevia.application.mirror
 			lornevia.data.model.DataNode study = series.getParent();
 			lornevia.data.model.DataNode patient = study.getParent();
 			
-			System.String studyDate = lornevia.application.mirror.imaging.utilities.ImageUtils.dicomDate(((lornevia.data.model.DataSet) study).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.studyDate, 0, ""), 3);
-			System.String seriesInfo = studyDate + " " + ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.seriesDescription, 0, "");
+			System.String studyDate = lornevia.application.mirror.imaging.utilities.ImageUtils.dicomDate(((lornevia.data.model.DataSet) study).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.studyDate, 0, ""), 3);
+			System.String seriesInfo = studyDate + " " + ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesDescription, 0, "");
 			lornevia.application.core.utilities.Log.getLogger(this).info("Saved series " + seriesInfo);
 			
-			System.String patientName = ((lornevia.data.model.DataSet) patient).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.patientName, 0, "");
-			System.String studyUID = ((lornevia.data.model.DataSet) study).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.studyUID, 0, "");
-			System.String seriesUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.seriesUID, 0, "");
+			System.String patientName = ((lornevia.data.model.DataSet) patient).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.patientName, 0, "");
+			System.String studyUID = ((lornevia.data.model.DataSet) study).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.studyUID, 0, "");
+			System.String seriesUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID, 0, "");
 			lornevia.application.core.utilities.LogMessage hipaaLogMsg;
 			
-			System.String modality = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.modality, 0, "");
+			System.String modality = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
 			System.String actions;
 			// PR series are audited as presentation states; every other modality uses the
 			// localised "new series created" text.
@@ -757,9 +757,9 @@ namespace lornevia.application.mirror
 						hipaaLogMsg = 
 							new lornevia.application.core.utilities.LogMessage("", lornevia.application.core.utilities.LogMessage.ID.SomeAudit, 
 							new System.String[]{"#Action", lornevia.application.core.utilities.LogMessage.AuditActions.SecondaryCapture, 
-												"#PatientName", ((lornevia.data.model.DataSet) patient).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.patientName,0, ""),
-												"#StudyUid", ((lornevia.data.model.DataSet) study).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.studyUID,0, ""),
-												"#SeriesId", ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.seriesUID,0, "")});
+												"#PatientName", ((lornevia.data.model.DataSet) patient).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.patientName,0, ""),
+												"#StudyUid", ((lornevia.data.model.DataSet) study).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.studyUID,0, ""),
+												"#SeriesId", ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID,0, "")});
 					}
 				}
 			}
@@ -942,7 +942,7 @@ namespace lornevia.application.mirror
 						Enclosing_Instance.logSeriesInfo(series);
 						((lornevia.data.model.DataSet) series).setAspect(Enclosing_Instance.mirrorContext, 4, new java.lang.Integer(1));
 						
-						System.String modality = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.modality, 0, "");
+						System.String modality = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
 						// Presentation-state series written to a directory get each child's file
 						// path stored, built as outputDir, a backslash, the child's attribute
 						// value and ".dcm".
@@ -1045,8 +1045,8 @@ namespace lornevia.application.mirror
 				Enclosing_Instance.mainUI.showProgress(progressMsg, 0, 0, false);
 				
 				// "unknown" is used for log and error text when the series has no UID.
-				System.String seriesUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.seriesUID, 0, "unknown");
-				System.String seriesDescription = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.data.MirrorDictionary.Attributes.seriesDescription, 0, "");
+				System.String seriesUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID, 0, "unknown");
+				System.String seriesDescription = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesDescription, 0, "");
 				// A successful send is only logged; a failure is logged and also shown to the
 				// user. Other statuses only reset the progress display.
 				if (System.String.Equals(status, (lornevia.application.c4.services.dicom.DicomStatus.Status.succeeded).ToString()))
