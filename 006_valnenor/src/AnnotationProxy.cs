@@ -1,45 +1,57 @@
 using System;
-using aim_lib;
+using System.Xml;
 using System.Security.Permissions;
 using System.Runtime.CompilerServices;
 
 namespace valnenor
 {   
     /// <summary>
-    /// Wraps a native Annotation. Only derived classes construct it, and they must set m_annotation
-    /// first, since every getter dereferences it unchecked.
+    /// Wraps an AIM Annotation element. Only derived classes construct it, and they must set m_annotation
+    /// first, since every getter reads it unchecked.
     /// </summary>
     public class AnnotationProxy
     {
-        protected unsafe Annotation* m_annotation;
-        public unsafe string GetAimVersion()
+        protected internal XmlElement m_annotation;
+        public string GetAimVersion()
         {
             System.String ret = null;
-            ret = new String(m_annotation->GetAimVersion());
+            ret = m_annotation.GetAttribute("aimVersion");
             return ret;
         }
-        public unsafe string GetComment()
+        public string GetComment()
         {
-            System.String ret = new String(m_annotation->GetComment());
+            System.String ret = m_annotation.GetAttribute("comment");
             return ret;
         }
-        public unsafe string GetName()
+        public string GetName()
         {
             System.String ret = null;
-            ret = new String(m_annotation->GetName());
+            ret = m_annotation.GetAttribute("name");
             return ret;
         }
-        public unsafe string GetUID()
+        public string GetUID()
         {
-            System.String ret = new String(m_annotation->GetUid());
+            System.String ret = m_annotation.GetAttribute("uniqueIdentifier");
             return ret;
+        }
+        public void SetComment(string comment)
+        {
+            m_annotation.SetAttribute("comment", comment);
+        }
+        public void SetName(string name)
+        {
+            m_annotation.SetAttribute("name", name);
+        }
+        public void SetUID(string uid)
+        {
+            m_annotation.SetAttribute("uniqueIdentifier", uid);
         }
         /// <summary>
-        /// Hands out the same native pointer, not a copy.
+        /// Hands out the same element, not a copy.
         /// </summary>
-        public unsafe Annotation* GetAnnotation()
+        public XmlElement GetAnnotation()
         {
-            Annotation* ret = m_annotation;
+            XmlElement ret = m_annotation;
             return ret;
         }
         protected AnnotationProxy()

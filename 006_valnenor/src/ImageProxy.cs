@@ -1,3 +1,4 @@
+using System.Xml;
 using System.Security.Permissions;
 using System.Runtime.CompilerServices;
 
@@ -5,14 +6,22 @@ namespace valnenor
 {
     public class ImageProxy
     {
-        unsafe protected aim_lib.Image* m_image;
+        protected XmlElement m_image = AimElement.add(new XmlDocument(), "Image", null, "sopClassUID", "sopInstanceUID");
         /// <summary>
-        /// Returns the wrapped native pointer itself, not a copy.
+        /// Returns the wrapped element itself, not a copy.
         /// </summary>
-        public unsafe aim_lib.Image* getImage()
+        public XmlElement getImage()
         {
-            aim_lib.Image* ret = m_image;
+            XmlElement ret = m_image;
             return ret;
+        }
+        public void setSopClassUID(string sopClassUID)
+        {
+            m_image.SetAttribute("sopClassUID", sopClassUID);
+        }
+        public void setSopInstanceUID(string sopInstanceUID)
+        {
+            m_image.SetAttribute("sopInstanceUID", sopInstanceUID);
         }
     }
 }

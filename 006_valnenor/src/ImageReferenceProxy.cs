@@ -1,3 +1,4 @@
+using System.Xml;
 using System.Security.Permissions;
 using System.Runtime.CompilerServices;
 
@@ -6,17 +7,17 @@ namespace valnenor
     public class ImageReferenceProxy
     {
         /// <summary>
-        /// DicomImageReferenceProxy casts this to a DICOMImageReference, so there it must point to
-        /// one.
+        /// An ImageReference element of the AIM type the derived class names.
         /// </summary>
-        unsafe protected aim_lib.ImageReference* m_imageReference;
-        public unsafe aim_lib.ImageReference* getImageReference()
+        protected XmlElement m_imageReference;
+        public XmlElement getImageReference()
         {
-            aim_lib.ImageReference* ret = this.m_imageReference;
+            XmlElement ret = this.m_imageReference;
             return ret;
         }
-        protected ImageReferenceProxy()
+        protected ImageReferenceProxy(string referenceType)
         {
+            m_imageReference = AimElement.add(new XmlDocument(), "ImageReference", referenceType);
         }
     };
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Xml;
 using System.Security.Permissions;
 using System.Runtime.CompilerServices;
 
@@ -5,14 +7,22 @@ namespace valnenor
 {
     public class ImageSeriesProxy
     {
-        unsafe protected aim_lib.ImageSeries* m_imageSeries;
+        protected XmlElement m_imageSeries = AimElement.add(new XmlDocument(), "ImageSeries", null, "instanceUID");
         /// <summary>
-        /// setSeries passes this native pointer straight to the study.
+        /// setSeries copies this element into the study.
         /// </summary>
-        public unsafe aim_lib.ImageSeries* getImageSeries()
+        public XmlElement getImageSeries()
         {
-            aim_lib.ImageSeries* ret = this.m_imageSeries;
+            XmlElement ret = this.m_imageSeries;
             return ret;
+        }
+        public void setInstanceUID(string instanceUID)
+        {
+            m_imageSeries.SetAttribute("instanceUID", instanceUID);
+        }
+        public void setImageCollection(ImageProxy[] images)
+        {
+            AimElement.setCollection(m_imageSeries, "imageCollection", "Image", Array.ConvertAll(images, i => i.getImage()));
         }
     }
 }

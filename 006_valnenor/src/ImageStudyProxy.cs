@@ -1,3 +1,4 @@
+using System.Xml;
 using System.Security.Permissions;
 using System.Runtime.CompilerServices;
 
@@ -5,29 +6,33 @@ namespace valnenor
 {
     public class ImageStudyProxy
     {
-        unsafe protected aim_lib.ImageStudy* m_imageStudy;
-        public unsafe aim_lib.ImageStudy* getImageStudy()
+        protected XmlElement m_imageStudy = AimElement.add(new XmlDocument(), "ImageStudy", null, "instanceUID");
+        public XmlElement getImageStudy()
         {
-            aim_lib.ImageStudy* ret = this.m_imageStudy;
+            XmlElement ret = this.m_imageStudy;
             return ret;
         }
-        /// <summary>
-        /// A null series throws NullReferenceException here, before any native call.
-        /// </summary>
-        public unsafe void setSeries(ImageSeriesProxy series)
+        public void setInstanceUID(string instanceUID)
         {
-            m_imageStudy ->SetSeries(series.getImageSeries());
+            m_imageStudy.SetAttribute("instanceUID", instanceUID);
+        }
+        /// <summary>
+        /// A null series throws NullReferenceException here, before anything is copied.
+        /// </summary>
+        public void setSeries(ImageSeriesProxy series)
+        {
+            AimElement.setCollection(m_imageStudy, "imageSeries", "ImageSeries", new XmlElement[] { series.getImageSeries() });
         }
     }
 
     public class DicomImageReferenceProxy : ImageReferenceProxy
     {
-        /// <summary>
-        /// Assumes m_imageReference points to a DICOMImageReference.
-        /// </summary>
-        public unsafe void setImageStudy(ImageStudyProxy study)
+        public DicomImageReferenceProxy() : base("DICOMImageReference")
         {
-            ((aim_lib.DICOMImageReference*)m_imageReference)->UseAsStudyHeader(study.getImageStudy());
+        }
+        public void setImageStudy(ImageStudyProxy study)
+        {
+            AimElement.setCollection(m_imageReference, "imageStudy", "ImageStudy", new XmlElement[] { study.getImageStudy() });
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Security.Permissions;
 using System.Runtime.CompilerServices;
 
@@ -6,23 +7,25 @@ namespace valnenor
 {
     public class TextAnnotationProxy
     {
-        protected unsafe aim_lib.TextAnnotation* m_textAnnotation;
-        public unsafe aim_lib.TextAnnotation* GetTextAnnotation()
+        protected XmlElement m_textAnnotation = AimElement.add(new XmlDocument(), "TextAnnotation", null, "text");
+        public XmlElement GetTextAnnotation()
         {
-            aim_lib.TextAnnotation* ret = m_textAnnotation;
+            XmlElement ret = m_textAnnotation;
             return ret;
         }
-        public unsafe string GetText()
+        public string GetText()
         {
             System.String ret = null;
-            ret = new String(m_textAnnotation->GetText());
+            ret = m_textAnnotation.GetAttribute("text");
             return ret;
         }
-        public unsafe void SetConnectorPoints(MultiPointProxy connectorPoints)
+        public void SetText(string text)
         {
-            // Reinterprets the proxy's shape pointer as a MultiPoint, so connectorPoints must
-            // actually wrap one.
-            m_textAnnotation->SetConnectorLinePoints((aim_lib.MultiPoint*)(connectorPoints.GetGeometricShape()));
+            m_textAnnotation.SetAttribute("text", text);
+        }
+        public void SetConnectorPoints(MultiPointProxy connectorPoints)
+        {
+            AimElement.setCollection(m_textAnnotation, "multiPoint", "MultiPoint", new XmlElement[] { connectorPoints.GetGeometricShape() });
         }
     };
 }

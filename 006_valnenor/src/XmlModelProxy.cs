@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using aim_lib;
+using System.Xml;
 using System.Security.Permissions;
 using System.Runtime.CompilerServices;
 
@@ -8,24 +8,23 @@ namespace valnenor
 {
     public class XmlModelProxy : BaseModelProxy
     {
-        unsafe public string WriteAnnotationToString(AnnotationProxy annotationProxy) {
-            // This is the first-try buffer size in bytes. A larger result gets one retry.
-            int maxlen = 501200;
-            sbyte* ret = (sbyte*)System.Runtime.InteropServices.Marshal.AllocHGlobal((int)maxlen);
-            int retval = ((XmlModel*)m_model)->WriteAnnotationToString(annotationProxy.GetAnnotation(), ret, maxlen);
-            // A larger return is taken as the size needed, so 600000 gives a 600010-byte buffer.
-            if (retval > maxlen)
-            {
-                maxlen = Math.Max(retval + 10, maxlen);
-                System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)ret);
-                ret = (sbyte*)System.Runtime.InteropServices.Marshal.AllocHGlobal((int)maxlen);
-                retval = ((XmlModel*)m_model)->WriteAnnotationToString(annotationProxy.GetAnnotation(), ret, maxlen);
-            }
-            // Copy the text before freeing the buffer. The copy stops at the first zero byte.
-            System.String s = (new String(ret));
-            System.Runtime.InteropServices.Marshal.FreeHGlobal((IntPtr)ret);
-            System.String result = s;
-            return result;
+        /// <summary>
+        /// The annotation as an AIM XML document, with its XML declaration.
+        /// </summary>
+        public string WriteAnnotationToString(AnnotationProxy annotationProxy) {
+            XmlDocument document = new XmlDocument();
+            document.AppendChild(document.CreateXmlDeclaration("1.0", "UTF-8", null));
+            document.AppendChild(document.ImportNode(annotationProxy.GetAnnotation(), true));
+            return document.OuterXml;
+        }
+        /// <summary>
+        /// Takes the annotation, whole, from an AIM XML document.
+        /// </summary>
+        public void ReadFromXmlString(AnnotationProxy annotationProxy, string xml)
+        {
+            XmlDocument document = new XmlDocument();
+            document.LoadXml(xml);
+            annotationProxy.m_annotation = document.DocumentElement;
         }
     }
 }

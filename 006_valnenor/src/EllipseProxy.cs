@@ -1,0 +1,9 @@
+namespace valnenor
+{
+    public class EllipseProxy : GeometricShapeProxy
+    {
+        public EllipseProxy() : base("Ellipse")
+        {
+        }
+    }
+}

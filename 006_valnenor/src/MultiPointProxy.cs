@@ -1,0 +1,9 @@
+namespace valnenor
+{
+    public class MultiPointProxy : GeometricShapeProxy
+    {
+        public MultiPointProxy() : base("MultiPoint")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace valnenor
+{
+    public class PolylineProxy : GeometricShapeProxy
+    {
+        public PolylineProxy() : base("Polyline")
+        {
+        }
+    }
+}
