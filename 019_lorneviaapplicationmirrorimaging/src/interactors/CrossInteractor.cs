@@ -1413,7 +1413,7 @@ namespace lornevia.application.mirror.imaging.interactors
         /// <summary>
         /// the logger object
         /// </summary>
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
 
         private DecimalFormat decimalFormat;
         private bool displayCrosshairMeasurement;

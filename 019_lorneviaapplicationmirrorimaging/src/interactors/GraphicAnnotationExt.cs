@@ -21,7 +21,7 @@ namespace lornevia.application.mirror.imaging.interactors
 {   
     
     [vjcor.JavaInterfaces("1;lornevia/core/Attachable;")]
-    public class GraphicAnnotationExt : GraphicAnnotation, Attachable
+    public class GraphicAnnotationExt : lornevia.application.imaging.interactors.GraphicAnnotation, Attachable
     {
         private readonly ContextAspectFactory contextAspect;
         private int defaultColor;

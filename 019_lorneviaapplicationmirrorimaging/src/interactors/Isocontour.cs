@@ -22,7 +22,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         private LesionManager lesionManager;
         private static int tolerance;
         private int defaultColor;
-        private static Logger logger;
+        private static lornevia.application.core.interfaces.Logger logger;
         private Point2D ptLast;
         private bool invalidLayer;
         private double defaultDensityFactor;
@@ -31,7 +31,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         public Isocontour()
             : base() {
             this.defaultColor = ImagingUtility.dicomRGB(255, 153, 0);
-            logger = (Logger)Log.getLogger((object)this);
+            logger = (lornevia.application.core.interfaces.Logger)Log.getLogger((object)this);
             this.layerManager = (LayerManager)null;
             this.lesionManager = (LesionManager)null;
             this.defaultDensityFactor = Preference.getDouble(java.lang.Class.FromType(typeof(IsocontourHotSpot)), "IsocontourDensityFactor", 0.8);

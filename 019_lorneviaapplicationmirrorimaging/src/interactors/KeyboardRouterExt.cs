@@ -5,7 +5,6 @@ using lornevia.imaging.viewer.events;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.data;
-using lornevia.data.types;
 using lornevia.application.mirror.data;
 using lornevia.application.mirror.imaging.utilities;
 using lornevia.application.imaging.utilities;

@@ -44,7 +44,7 @@ namespace lornevia.application.mirror.imaging.interactors
 		private bool registrationStarted = false;
 		private const string sModePan = "pan";
 		private const string sModeRotate = "rotate";
-		private Logger bpLogger;
+		private lornevia.application.core.interfaces.Logger bpLogger;
 
 		/// <summary>
 		/// Single-slot array used as the lock object and lazy holder; the template loads once and

@@ -12,10 +12,7 @@ namespace lornevia.application.mirror.imaging.interactors {
     using lornevia.application.mirror.imaging.utilities;
     using lornevia.application.imaging.utilities;
     using lornevia.application.mirror.data;
-    using lornevia.application.volume.utilities;
     using lornevia.application.mirror.data.utilities;
-    using lornevia.application.metadata;
-    using lornevia.data.metadata;
     using com.ms.vjsharp.util;
     using System;
     using System.Reflection;
@@ -215,7 +212,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             for (int g = 0; g < graphics.Length; g++) {
                 string type = graphics[g].getStringAt(7340067, 0, "");
                 string label = graphics[g].getStringAt(0x20011071, 0, "");
-                if (type.equalsIgnoreCase("POLYGON") && label.Equals(""))
+                if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(type, "POLYGON") && label.Equals(""))
                 {
                     DataSet[] result = new DataSet[1];
                     result[0] = graphics[g];
@@ -295,7 +292,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         
         private LayerManager m_layerManager = null;
         
-        private Logger logger = null;
+        private lornevia.application.core.interfaces.Logger logger = null;
         
         /// <summary>Source and destination of the contours'</summary>
         private Viewer m_srcViewer = null;

@@ -12,7 +12,6 @@ namespace lornevia.application.mirror.imaging.interactors {
     using lornevia.imaging;
     using lornevia.imaging.viewer;
     using lornevia.imaging.viewer.events;
-    using lornevia.imaging.viewer.tools;
     using lornevia.application.core.interfaces;
     using lornevia.application.core.utilities;
     using lornevia.application.data;
@@ -57,7 +56,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         private bool[] updateRequired;
         private Lornevia.Segmentation.PushTool.PushTool[] pushTools;
         private LayerManager layerManager;
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
         private bool pushing;
         private int[] lastMouseLocation;
         /// <summary>

@@ -55,7 +55,7 @@ namespace lornevia.application.mirror.imaging.interactors
         private int defaultColor;
         private bool invalidLayer;
         private readonly ContextAspectFactory contextAspect;
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
         private LesionManager lesionManager;
         private LayerManager layerManager;
         private Postmaster postmaster;

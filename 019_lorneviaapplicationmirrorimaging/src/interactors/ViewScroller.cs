@@ -8,7 +8,6 @@ namespace lornevia.application.mirror.imaging.interactors
 	using lornevia.application.mirror.data;
 	using lornevia.application.mirror.imaging.utilities;
 	using lornevia.core;
-	using lornevia.core.portal;
 	using lornevia.data;
 	using lornevia.data.model;
 	using lornevia.imaging.viewer;
@@ -28,7 +27,7 @@ namespace lornevia.application.mirror.imaging.interactors
 
 		private MirrorContext mirrorContext;
 
-		private Logger bpLogger;
+		private lornevia.application.core.interfaces.Logger bpLogger;
 
 		private static readonly DataSet[] _template = { null };
 

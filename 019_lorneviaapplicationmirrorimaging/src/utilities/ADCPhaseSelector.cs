@@ -2,11 +2,7 @@ namespace lornevia.application.mirror.imaging.utilities
 {
 	using lornevia.application.core.utilities;
 	using lornevia.application.mirror.data;
-	using lornevia.core.anatomy;
-	using lornevia.core.anatomy.excursion;
-	using lornevia.core.portal;
 	using lornevia.data.dicom;
-	using lornevia.data.dicom.etdrs;
 	using lornevia.data.model;
 	using lornevia.imaging;
 
@@ -14,12 +10,8 @@ namespace lornevia.application.mirror.imaging.utilities
 	using lornevia.data;
 	using lornevia.util;
 	using lornevia.imaging.activator;
-	using lornevia.imaging.ReportLogger.Attribute;
 	using lornevia.imaging.viewer;
-	using lornevia.imaging.report;
-	using lornevia.data.model.definition;
 	using lornevia.core;
-	using lornevia.imaging.vr;
 	public class ADCPhaseSelector : PhaseSelector, Portal, Actor
 	{
 		public ADCPhaseSelector() : base()

@@ -10,7 +10,7 @@ namespace lornevia.application.mirror.imaging.utilities
 	using lornevia.imaging.volume;
 	using lornevia.toolkit;
 	using lornevia.toolkit.imaging;
-	using lornevia.toolkit.imaging.Topology;
+	using static lornevia.toolkit.imaging.Topology;
 	using java.util;
     using System.ComponentModel;
 	public class BinaryVolumeExt : BinaryVolume

@@ -3,12 +3,10 @@ namespace lornevia.application.mirror.imaging.utilities
 	using lornevia.application.core.utilities;
 	using lornevia.application.data.utilities;
 	using lornevia.application.mirror.data;
-	using lornevia.core.anatomy;
-	using lornevia.core.portal;
 	using lornevia.data;
 	using lornevia.data.model;
 	using lornevia.imaging;
-	using lornevia.imaging.activator.Demographic;
+	using static lornevia.imaging.activator.Demographic;
 	using lornevia.imaging.viewer;
 	using lornevia.util;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using lang = System;
 using System.Drawing;
 using primitive = System.Single;
-using lornevia.segmentation;
 using Lornevia.Segmentation.LesionContouring;
 using boolean = System.Boolean;
 using Lornevia.Segmentation.Framework;
@@ -28,6 +27,7 @@ using lornevia.application.core.interfaces;
 using lornevia.imaging;
 using lornevia.application.mirror.data.utilities;
 using lornevia.application.core.utilities;
+using lornevia.application.data;
 
 namespace lornevia.application.mirror.imaging.utilities
 {
@@ -1318,8 +1318,8 @@ namespace lornevia.application.mirror.imaging.utilities
         public const int TEXT_ATTACHMENT_SPACING = 7;
         #endregion
         private SyncThreadPool pool;
-        private Logger logger;
-        private static readonly ContextAspectFactory contextAspect;
+        private lornevia.application.core.interfaces.Logger logger;
+        private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
         private static ContourUtils instance;
         private DataNode m_image;
         private ImagingContext m_imagingContext;

@@ -1,7 +1,5 @@
 using System;
-using lornevia.data.graphic;
 using lornevia.imaging.viewer;
-using lornevia.data.utility;
 namespace lornevia.application.mirror.imaging.utilities
 {
 	public class DensitySeedPoint:lornevia.application.imaging.utilities.SeedPoint

@@ -68,7 +68,7 @@ namespace lornevia.application.mirror.imaging.utilities
         public const String MEASUREMENTSDECIMALS_PREFERENCE = "MeasurementsDecimals";
         public const Int32 MEASUREMENTSDECIMALS_DEFAULT = 2;
 
-        private static Logger logger;
+        private static lornevia.application.core.interfaces.Logger logger;
 
         /** Measurement of 3D volumes (i.e. shapes) */
         private static Measurer3D measurer3D;

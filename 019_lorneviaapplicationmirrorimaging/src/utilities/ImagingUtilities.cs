@@ -7,7 +7,6 @@ using lornevia.core;
 using lornevia.application.data.utilities;
 using lornevia.imaging;
 using lornevia.toolkit.utility;
-using lornevia.application.ui.api;
 using lornevia.application.ui;
 
 namespace lornevia.application.mirror.imaging.utilities

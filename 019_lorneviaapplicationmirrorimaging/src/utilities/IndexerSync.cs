@@ -21,7 +21,7 @@ namespace lornevia.application.mirror.imaging.utilities
         public const string VIEWER = "#ViewerPort";
 
         private PortalImpl portal;
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
         private HashMap indexerViewerMap;
         private DataSet referenceIndexer;
         private readonly DataSentry model;

@@ -10,7 +10,6 @@ using lornevia.application.mirror.imaging.interactors;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.dicom;
-using lornevia.data.dicom.data;
 using lornevia.data.model;
 using lornevia.imaging;
 using lornevia.imaging.viewer;

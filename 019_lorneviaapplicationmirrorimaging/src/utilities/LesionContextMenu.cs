@@ -12,11 +12,8 @@ using lornevia.application.data;
 using lornevia.application.data.utilities;
 using lornevia.core;
 using lornevia.data.model;
-using lornevia.data.processing;
 using lornevia.imaging;
 using lornevia.imaging.viewer;
-using lornevia.toolkit.exception;
-using lornevia.toolkit.graphics;
 using lornevia.toolkit.utility;
 using lornevia.util;
 
@@ -202,7 +199,7 @@ namespace lornevia.application.mirror.imaging.utilities
 	/// </summary>
 	public class LesionContextMenuCore 
 	{
-		Logger logger;
+		lornevia.application.core.interfaces.Logger logger;
 
 		LesionManager lesionManager;
 		

@@ -15,8 +15,8 @@ namespace lornevia.application.mirror.imaging.utilities {
 		/// <summary>
 		/// Used to clear lesions too.
 		/// </summary>
-		private lornevia.segmentation.lesion.LesionManager lesionManager;
-		private lornevia.imaging.layer.LayerManager layerManager;
+		private LesionManager lesionManager;
+		private LayerManager layerManager;
 		
 		public MirrorImageContextMenuCore(lornevia.application.imaging.utilities.ImageContextMenuUI ui) : base(ui) {
 			lesionManager = null;
@@ -85,11 +85,11 @@ namespace lornevia.application.mirror.imaging.utilities {
 			return presentations;
 		}
 		
-		public virtual void  setLesionManager(lornevia.segmentation.lesion.LesionManager lesionManager) {
+		public virtual void  setLesionManager(LesionManager lesionManager) {
 			this.lesionManager = lesionManager;
 		}
 		
-		public virtual void  setLayerManager(lornevia.imaging.layer.LayerManager layerManager) {
+		public virtual void  setLayerManager(LayerManager layerManager) {
 			this.layerManager = layerManager;
 		}
 		

@@ -10,7 +10,6 @@ namespace lornevia.application.mirror.imaging.utilities
     using lornevia.data.model;
     using lornevia.imaging;
     using lornevia.imaging.viewer;
-    using lornevia.segmentation.interfaces;
     using lornevia.util;
     using java.lang.reflect;
     using java.util;

@@ -78,7 +78,7 @@ namespace lornevia.application.mirror.imaging.utilities
         private const int IMAGE_ROTATION_TAG = 7340098;
 
         private PortalImpl portal;
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
         private HashMap viewerPinMap;
         private HashMap viewerCurrencyMap;
         private HashMap viewerIndexerMap;

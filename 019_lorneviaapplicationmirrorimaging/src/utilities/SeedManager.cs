@@ -12,14 +12,13 @@ using lornevia.imaging;
 using lornevia.toolkit.utility;
 using lornevia.imaging.viewer;
 using lornevia.imaging.volume;
-using lornevia.toolkit.imaging.Topology;
+using static lornevia.toolkit.imaging.Topology;
 using lornevia.application.imaging.utilities;
 using lornevia.application.data;
 using lornevia.toolkit.imaging;
 using System.Drawing;
 using System.ComponentModel;
 using lornevia.application.imaging;
-using lornevia.application.imaging.ui;
 
 namespace lornevia.application.mirror.imaging.utilities
 {

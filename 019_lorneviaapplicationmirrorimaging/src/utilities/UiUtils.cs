@@ -6,9 +6,8 @@ using lornevia.data;
 using lornevia.data.model;
 using lornevia.imaging;
 using lornevia.imaging.viewer;
-using lornevia.imaging.activator.Demographic;
+using static lornevia.imaging.activator.Demographic;
 using lornevia.util;
-using lornevia.volume;
 using Microsoft.Win32;
 
 namespace lornevia.application.mirror.imaging.utilities

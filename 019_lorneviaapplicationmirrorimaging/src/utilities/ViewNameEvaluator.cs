@@ -3,7 +3,7 @@ using System;
 using lornevia.application.mirror.data;
 using lornevia.data;
 using lornevia.data.model;
-using lornevia.imaging.activator.Demographic;
+using static lornevia.imaging.activator.Demographic;
 using lornevia.imaging.viewer;
 
 namespace lornevia.application.mirror.imaging.utilities

@@ -4,7 +4,7 @@ using System.Reflection;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.model;
-using lornevia.imaging.activator.Demographic;
+using static lornevia.imaging.activator.Demographic;
 using lornevia.imaging.viewer;
 using lornevia.util;
 

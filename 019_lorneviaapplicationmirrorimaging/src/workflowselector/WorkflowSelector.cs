@@ -9,7 +9,7 @@ using lornevia.application.core.utilities;
 using lornevia.application.ui.viewpageselector;
 using lornevia.core;
 using lornevia.data.model;
-using lornevia.imaging.protocol.PresentationEngine;
+using static lornevia.imaging.protocol.PresentationEngine;
 using lornevia.imaging.viewer;
 using lornevia.util;
 using java.util;
@@ -653,7 +653,7 @@ namespace lornevia.application.mirror.imaging.workflowselector {
     private readonly DataSentry model;
     private Portal.Listener modelPortSink;
     private readonly StateChangeListener modelSink;
-    private Logger logger;
+    private lornevia.application.core.interfaces.Logger logger;
     private HashMap workflowNameDisplayNameMap;
     /// <summary>
     /// Static field, so the prefix is shared by every selector instance and the last workflow

@@ -1,7 +1,6 @@
 using System;
 using lornevia.core;
 using lornevia.data.model;
-using lornevia.imaging.dicom;
 using lornevia.data.dicom;
 using lornevia.toolkit.imaging;
 using lornevia.toolkit.utility;
@@ -23,7 +22,7 @@ namespace lornevia.imaging
 			volumeContext = (ContextAspectFactory) ContextBroker.bindToObject("#VolumeContext");
 			// The listener keeps the new slope in step with the raster scalar, the frame attribute
 			// and the series multiplier.
-			host().addListener(new PetImageFrame.ScaleFactorListener(this));
+			base.host().addListener(new PetImageFrame.ScaleFactorListener(this));
 		}
 		
 		public override ImageMarshaller.Hook hook()

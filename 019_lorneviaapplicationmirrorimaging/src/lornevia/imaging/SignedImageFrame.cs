@@ -1,7 +1,6 @@
 using System;
 using lornevia.core;
 using lornevia.data.model;
-using lornevia.imaging.dicom;
 using lornevia.data.dicom;
 using lornevia.toolkit.imaging;
 using lornevia.toolkit.utility;
