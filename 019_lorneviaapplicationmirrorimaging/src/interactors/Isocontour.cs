@@ -27,7 +27,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         private bool invalidLayer;
         private double defaultDensityFactor;
         private bool default3DMode;
-        private static readonly DataSet[] _template;
+        private static readonly DataSet[] _template = new DataSet[1];
         public Isocontour()
             : base() {
             this.defaultColor = ImagingUtility.dicomRGB(255, 153, 0);

@@ -186,7 +186,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             }
         }
         
-        private static readonly lornevia.data.model.DataSet[] _template;
+        private static readonly lornevia.data.model.DataSet[] _template = new lornevia.data.model.DataSet[1];
         
         private readonly lornevia.data.model.StateChangeListener modelSink;
         

@@ -44,7 +44,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         /// <summary>
         /// Lazily filled single-slot template cache, shared by all instances.
         /// </summary>
-        private static readonly DataSet[] _template;
+        private static readonly DataSet[] _template = new DataSet[1];
         private readonly ContextAspectFactory contextAspect;
         private ObjectContextMenu contextMenu;
         private LesionManager lesionManager;

@@ -425,7 +425,7 @@ namespace lornevia.application.mirror.imaging.utilities
 
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
             public static string prefix()
             {
@@ -461,9 +461,9 @@ namespace lornevia.application.mirror.imaging.utilities
                 return (DataSet)_template[0].copy();
             }
 
-            public static readonly string Name;
-            public static readonly int viewer;
-            private static readonly DataSet[] _template;
+            public static readonly string Name = "indexersync:Model";
+            public static readonly int viewer = Infoset.tag("viewer");
+            private static readonly DataSet[] _template = new DataSet[1];
 
             public Model()
             {
@@ -471,10 +471,10 @@ namespace lornevia.application.mirror.imaging.utilities
 
             public sealed class Viewer
             {
-                public static readonly string Name;
-                public static readonly int viewerPin;
-                public static readonly int indexerPin;
-                public static readonly int isReference;
+                public static readonly string Name = "indexersync:Viewer";
+                public static readonly int viewerPin = Infoset.tag("viewerPin");
+                public static readonly int indexerPin = Infoset.tag("indexerPin");
+                public static readonly int isReference = Infoset.tag("isReference");
 
                 public Viewer()
                 {

@@ -453,15 +453,15 @@ namespace lornevia.application.mirror.imaging.utilities
 
         private const string ISOCONTOURELLIPSECOLOUR_PREFERENCE = "IsocontourHotSpotColour";
 
-        private static readonly int ISOCONTOURELLIPSECOLOUR_DEFAULT;
+        private static readonly int ISOCONTOURELLIPSECOLOUR_DEFAULT = ImagingUtility.dicomRGB(255, 255, 0);
 
         private static readonly Context hotSpotContext = new IsocontourHotSpot.HotSpotContext();
 
-        private static readonly ContextAspectFactory imagingContext = (ContextAspectFactory)IsocontourHotSpot.hotSpotContext.aspect(ContextAspectFactory.type);
+        private static readonly ContextAspectFactory imagingContext = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
 
         private static readonly global::lornevia.toolkit.imaging.ImagingConnection connection = global::lornevia.toolkit.imaging.ImagingConnection.getInstance();
 
-        private static readonly Postmaster postmaster = Postmaster.getInstance();
+        private static readonly Postmaster postmaster = (Postmaster)IsocontourHotSpot.imagingContext.get("#Postmaster");
 
         private static global::lornevia.application.core.interfaces.Logger logger;
 

@@ -1098,8 +1098,8 @@ public class LesionAllChangedEvent: LesionEvent
 
 public sealed class Model
 {
-    public static readonly int associateMPRLesionToPlane;
-    public static readonly int allowMeasurementsOnMPR;
+    public static readonly int associateMPRLesionToPlane = Infoset.tag("associateMPRLesionToPlane");
+    public static readonly int allowMeasurementsOnMPR = Infoset.tag("allowMeasurementsOnMPR");
 
     private static readonly DataSet[] _template = new DataSet[ 1 ];
 
@@ -1124,7 +1124,7 @@ public sealed class Model
 
 public sealed class Infoset
 {
-    private static readonly lornevia.data.model.Infoset instance;
+    private static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
     public static java.lang.Class klass() { return java.lang.Class.FromType( typeof(LesionManager.Infoset) ); }
 
@@ -1138,7 +1138,7 @@ public const string LESIONINTERACTOR = "#LesionInteractorPort";
 
 private PortalImpl portal;
 
-public static ContextAspectFactory contextAspect;
+public static ContextAspectFactory contextAspect = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
 
 private EventMulticaster multicaster;
 

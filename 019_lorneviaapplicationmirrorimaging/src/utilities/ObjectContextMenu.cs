@@ -134,8 +134,8 @@ namespace lornevia.application.mirror.imaging.utilities
                 else
                 {
                     showMeasurementsMenuItem.Text = this.lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.utilities.resources.ImagingUtilsRes", "ShowMeasurementsText");
-                    DataSet measurement = (DataSet)selectedOverlay.aspects(contextAspect).get(807);
-                    DataSet image = (DataSet)selectedOverlay.aspects(contextAspect).get(806);
+                    DataNode measurement = (DataNode)selectedOverlay.aspects(contextAspect).get(807);
+                    DataNode image = (DataNode)selectedOverlay.aspects(contextAspect).get(806);
                     // Showing measurements needs a measurement set, a measurable graphic and an
                     // image that allows it; MPR contours are also blocked when the lesion manager
                     // ties MPR lesions to a plane.
@@ -288,7 +288,7 @@ namespace lornevia.application.mirror.imaging.utilities
             }
             else
             {
-                DataSet measurement = (DataSet)selectedOverlay.aspects(contextAspect).get(807);
+                DataNode measurement = (DataNode)selectedOverlay.aspects(contextAspect).get(807);
                 DataSet contour = (DataSet)selectedOverlay.aspects(contextAspect).get(800);
                 // The label text is read before removing the measurement and written back after,
                 // so the user's label survives the removal.
@@ -349,8 +349,8 @@ namespace lornevia.application.mirror.imaging.utilities
             bool flag = true;            
             GraphicUtils.unselectOverlayFromModel(this.interactor.getModel());
             DataSet graphic = (DataSet)selectedOverlay.aspects(contextAspect).get(800);
-            DataSet measurement = (DataSet)selectedOverlay.aspects(contextAspect).get(807);
-            DataSet image = (DataSet)selectedOverlay.aspects(contextAspect).get(806);
+            DataNode measurement = (DataNode)selectedOverlay.aspects(contextAspect).get(807);
+            DataNode image = (DataNode)selectedOverlay.aspects(contextAspect).get(806);
             int contourNumber = ContourUtils.getContourNumber(selectedOverlay);
             if (graphic == null || measurement == null)
             {
@@ -450,10 +450,10 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 MeasureUtils.modifyMeasurement(selectedOverlay);
             }
-            DataSet image = (DataSet)selectedOverlay.aspects(contextAspect).get(806);
+            DataNode image = (DataNode)selectedOverlay.aspects(contextAspect).get(806);
             if (this.lesionManager != null && this.lesionManager.allowMeasurementsOnImage(image))
             {
-                DataSet measurement = (DataSet)selectedOverlay.aspects(contextAspect).get(807);
+                DataNode measurement = (DataNode)selectedOverlay.aspects(contextAspect).get(807);
                 DataSet graphic = (DataSet)selectedOverlay.getAspect(contextAspect, 800);
                 string text = graphic.getStringAt(7340034, 0, "");
                 OverlayData.update(contextAspect, image, measurement, text, ContourUtils.getContourNumber(selectedOverlay));
@@ -482,12 +482,12 @@ namespace lornevia.application.mirror.imaging.utilities
                 }
                 DataSet graphic = (DataSet)selectedOverlay.getAspect(contextAspect, 800);                
                 ContourUtils.setContourNumber(graphic, this.selectedOverlay, this.labelForGraphic, newIndex);
-                DataSet image = (DataSet)this.selectedOverlay.aspects(contextAspect).get(806);                
+                DataNode image = (DataNode)this.selectedOverlay.aspects(contextAspect).get(806);                
                 if (this.lesionManager != null && this.lesionManager.allowMeasurementsOnImage(image))
                 {
                     DataView dataView = ImageUtils.getFirstDataView(this.viewer);
                     string text = graphic.getStringAt(7340034, 0, "");
-                    DataSet measurement = (DataSet)this.selectedOverlay.aspects(contextAspect).get(807);                    
+                    DataNode measurement = (DataNode)this.selectedOverlay.aspects(contextAspect).get(807);                    
                     // Both the old and the new number are refreshed, so lesions under each stay in
                     // step with the overlay data.
                     OverlayData.update(contextAspect, image, measurement, text, currentIndex);
@@ -575,12 +575,12 @@ namespace lornevia.application.mirror.imaging.utilities
                 }
                 label.setAt(7340038, 0, labelText);
             }
-            DataSet image = (DataSet)selectedOverlay.aspects(contextAspect).get(806);
+            DataNode image = (DataNode)selectedOverlay.aspects(contextAspect).get(806);
             if (this.lesionManager != null && this.lesionManager.allowMeasurementsOnImage(image))
             {
                 DataView dataView = ImageUtils.getFirstDataView(this.viewer);
                 string text = contour.getStringAt(7340034, 0, "");
-                DataSet measurement = (DataSet)selectedOverlay.aspects(contextAspect).get(807);
+                DataNode measurement = (DataNode)selectedOverlay.aspects(contextAspect).get(807);
                 OverlayData.update(contextAspect, image, measurement, text, ContourUtils.getContourNumber(selectedOverlay));
                 this.lesionManager.modifyLesion(dataView, contour, selectedOverlay);
             }
@@ -595,7 +595,7 @@ namespace lornevia.application.mirror.imaging.utilities
         }
 
         // Fields
-        private static Logger logger = IDisposableLoggerFactory<DotNetLoggerFactory>.GetCurrentClassLogger();
+        private static lornevia.application.core.interfaces.Logger logger = lornevia.application.core.utilities.Log.getLogger("lornevia.application.mirror.imaging.utilities.ObjectContextMenu");
         /// <summary>
         /// User preference key that decides whether the Exclude/Include item is offered; it is read
         /// once in the constructor.

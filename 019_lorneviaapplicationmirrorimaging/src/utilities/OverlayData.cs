@@ -22,9 +22,9 @@ namespace lornevia.application.mirror.imaging.utilities {
         
         private java.util.ArrayList bpList;
         
-        private static readonly lornevia.data.model.Context definedContext;
+        private static readonly lornevia.data.model.Context definedContext = new OverlayContext();
         
-        private static readonly int overlayColor;
+        private static readonly int overlayColor = java.lang.Integer.parseInt(lornevia.util.Preference.getString(java.lang.Class.FromType(typeof(OverlayData)), OVERLAYCOLOR_PREFERENCE, OVERLAYCOLOR_DEFAULT).Substring(1), 16);
         
         public const int OverlayDataAspect = 1;
         

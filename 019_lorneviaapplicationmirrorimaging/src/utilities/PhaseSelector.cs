@@ -199,7 +199,7 @@ namespace lornevia.application.mirror.imaging.utilities
 
 		public sealed class Infoset
 		{
-			private static lornevia.data.model.Infoset instance;
+			private static lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 			public static String prefix()
 			{
@@ -219,8 +219,8 @@ namespace lornevia.application.mirror.imaging.utilities
 
 		public sealed class Model
 		{
-			public static readonly String Name;
-			public static readonly int phase;
+			public static readonly String Name = "phaseselector:Model";
+			public static readonly int phase = Infoset.tag("phase");
 			private static readonly DataSet[] _template = new DataSet[1];
 
 			public static DataSet template()
@@ -238,9 +238,9 @@ namespace lornevia.application.mirror.imaging.utilities
 
 			public sealed class Phase
 			{
-				public static readonly String Name;
-				public static readonly int phasePin;
-				public static readonly int phaseIndex;
+				public static readonly String Name = "phaseselector:Phase";
+				public static readonly int phasePin = Infoset.tag("phasePin");
+				public static readonly int phaseIndex = Infoset.tag("phaseIndex");
 			}
 		}
 		#endregion

@@ -29,12 +29,12 @@ namespace lornevia.application.mirror.imaging.utilities
 		}
 		static ResourceHandler()
 		{
-			logger = lornevia.application.core.Logging.CreateProductionLogger();
+			logger = lornevia.application.core.utilities.Log.getLogger("lornevia.application.mirror.imaging.utilities.ResourceHandler");
 		}
 		
 		/// <summary>
 		/// The bundle is keyed to this class's Java Class object.
 		/// </summary>
-		private static readonly lornevia.util.ResourceBundler rb = new lornevia.util.ResourceBundler(java.lang.Class.FromType(typeof(lornevia.application.mirror.imaging.utilities.ResourceHandler)));
+		private static readonly lornevia.util.ResourceBundler rb = new lornevia.util.ResourceManager(java.lang.Class.FromType(typeof(lornevia.application.mirror.imaging.utilities.ResourceHandler)).getName());
 	}
 }

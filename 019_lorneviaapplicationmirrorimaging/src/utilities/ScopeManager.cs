@@ -749,19 +749,19 @@ namespace lornevia.application.mirror.imaging.utilities
 
         public sealed class Model
         {
-            public static readonly string Name;
+            public static readonly string Name = "scopemanager:Model";
 
-            public static readonly int aspectTags;
+            public static readonly int aspectTags = Infoset.tag("aspectTags");
 
-            public static readonly int scope;
+            public static readonly int scope = Infoset.tag("scope");
 
-            public static readonly int allowedScopes;
+            public static readonly int allowedScopes = Infoset.tag("allowedScopes");
 
-            public static readonly int autoApply;
+            public static readonly int autoApply = Infoset.tag("autoApply");
 
-            public static readonly int viewer;
+            public static readonly int viewer = Infoset.tag("viewer");
 
-            private static readonly DataSet[] _template;
+            private static readonly DataSet[] _template = new DataSet[1];
 
             public static DataSet template()
             {
@@ -778,13 +778,13 @@ namespace lornevia.application.mirror.imaging.utilities
             // Begin type safe container for the viewer infoset extension.
             public sealed class Viewer
             {
-                public static readonly string Name;
+                public static readonly string Name = "scopemanager:Viewer";
 
-                public static readonly int viewerPin;
+                public static readonly int viewerPin = Infoset.tag("viewerPin");
 
-                public static readonly int presentationScopePin;
+                public static readonly int presentationScopePin = Infoset.tag("presentationScopePin");
 
-                public static readonly int dataViewPin;
+                public static readonly int dataViewPin = Infoset.tag("dataViewPin");
             }
         } // class Model
 
@@ -792,7 +792,7 @@ namespace lornevia.application.mirror.imaging.utilities
         //
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
 
             public static string prefix()
             {
@@ -1120,6 +1120,28 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 this.outerInstance = outerInstance;
             }
+
+            /// <summary>
+            /// A watched aspect changed in the current viewer's presentation: that aspect is linked
+            /// into every viewer (each viewer then stops watching it).
+            /// </summary>
+            public virtual void occurred(object source, StateChangeEvent e)
+            {
+                DataSet presentation = outerInstance.presentationStateSentry.getDataSet();
+                DataSet origin = ((DataSentry)source).origin();
+                if (presentation == null || outerInstance.currentViewer == null || !outerInstance.watchedAspectsMap.containsKey(outerInstance.currentViewer))
+                    return;
+                ArrayList aspects = new ArrayList((ArrayList)outerInstance.watchedAspectsMap.get(outerInstance.currentViewer));
+                for (int i = 0; i < aspects.size(); i++)
+                {
+                    int aspectTag = ((Integer)aspects.get(i)).intValue();
+                    bool changed = origin != presentation && presentation.contains(aspectTag, origin);
+                    for (int j = 0; !changed && origin == presentation && j < e.size(); j++)
+                        changed = e.get(j) is AttributeStateChange && ((AttributeStateChange)e.get(j)).tag() == aspectTag;
+                    if (changed && presentation.contains(aspectTag))
+                        outerInstance.linkAspects(aspectTag, presentation.get(aspectTag));
+                }
+            }
         } // class PresentationStateListener
 
         public partial class ViewerStateListener : StateChangeListener
@@ -1129,6 +1151,22 @@ namespace lornevia.application.mirror.imaging.utilities
             public ViewerStateListener(ScopeManager outerInstance)
             {
                 this.outerInstance = outerInstance;
+            }
+
+            /// <summary>
+            /// The viewer's current image moved: its presentation becomes the watched one.
+            /// </summary>
+            public virtual void occurred(object source, StateChangeEvent e)
+            {
+                for (int i = 0; i < e.size(); i++)
+                {
+                    if (e.get(i) is AttributeStateChange && ((AttributeStateChange)e.get(i)).tag() == CURRENCY_INDEX_POINT_TAG)
+                    {
+                        Viewer viewer = (Viewer)outerInstance.viewerCurrencyMap.get(source);
+                        outerInstance.setCurrentPresentation(viewer, ((DataSet)source).getIntAt(CURRENCY_INDEX_POINT_TAG, 0, -1));
+                        break;
+                    }
+                }
             }
         } // class ViewerStateListener
 

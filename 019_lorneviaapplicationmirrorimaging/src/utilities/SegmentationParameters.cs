@@ -19,6 +19,16 @@ namespace lornevia.application.mirror.imaging.utilities
     {        
         public const string MODEL = "#ModelPort";
         
+        /// <summary>
+        /// One model port; the model connected there is completed from the template and watched.
+        /// </summary>
+        public SegmentationParameters() : base(new Port.Definition[] { new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }) })
+        {
+            model = new DataDomainSentry(new AcceptAllQualifier(this));
+            modelPortSink = new ModelPortListener(this);
+            port(MODEL).addListener(modelPortSink);
+        }
+        
         public static lornevia.application.mirror.imaging.utilities.SegmentationParameters getInstance()
         {
             // This lazy singleton has no lock, so two threads calling it at once could each create
@@ -131,17 +141,17 @@ namespace lornevia.application.mirror.imaging.utilities
                 return (DataSet)Model._template[0].copy();
             }
             
-            public static readonly string Name;
-            public static readonly int segmentParams;
-            public static readonly int current;
+            public static readonly string Name = "segmentationparameters:Model";
+            public static readonly int segmentParams = Infoset.tag("segmentParams");
+            public static readonly int current = Infoset.tag("current");
             public sealed class SegmentParams
             {
-                public static readonly int name;
-                public static readonly int text;
-                public static readonly int searchFixPointStep;
-                public static readonly int edgeCost;
-                public static readonly int nonEdgeCost;
-                public static readonly int lesionAppearance;
+                public static readonly int name = Infoset.tag("name");
+                public static readonly int text = Infoset.tag("text");
+                public static readonly int searchFixPointStep = Infoset.tag("searchFixPointStep");
+                public static readonly int edgeCost = Infoset.tag("edgeCost");
+                public static readonly int nonEdgeCost = Infoset.tag("nonEdgeCost");
+                public static readonly int lesionAppearance = Infoset.tag("lesionAppearance");
                 
                 public SegmentParams()
                 {
@@ -174,7 +184,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			{
 			}
 		    
-			private static readonly lornevia.data.model.Infoset instance;
+			private static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 			
 			public Infoset()
 			{

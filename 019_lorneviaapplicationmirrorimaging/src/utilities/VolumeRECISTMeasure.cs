@@ -152,7 +152,7 @@ namespace lornevia.application.mirror.imaging.utilities
 
 					// Takes a snapshot of the annotations with toArray so removing one does not
 					// disturb the loop.
-					object[] subEntities = ((DataSet)p).get(7340033).toArray();
+					object[] subEntities = (object[])((DataSet)p).get(7340033).toArray();
 					
 					for  (int j = 0; j < subEntities.Length; j++) 
 					{
@@ -178,7 +178,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			if  (((DataSet)presentation).sizeOf(7340033, 0) > 0)
 			{
 
-				object[] subEntities = ((DataSet)presentation).get(7340033).toArray();
+				object[] subEntities = (object[])((DataSet)presentation).get(7340033).toArray();
 				
 				for  (int j = 0; j < subEntities.Length; j++) 
 				{

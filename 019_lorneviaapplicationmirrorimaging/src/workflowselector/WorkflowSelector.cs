@@ -438,7 +438,7 @@ namespace lornevia.application.mirror.imaging.workflowselector {
 
     [JavaFlags(4227077)]
     [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-    public override Object MemberwiseClone() {
+    public new virtual Object MemberwiseClone() {
       ObjectImpl.clone(this);
       return base.MemberwiseClone();
     }
@@ -584,19 +584,19 @@ namespace lornevia.application.mirror.imaging.workflowselector {
         return ObjectImpl.jloToString(this);
       }
 
-      public static readonly String Name;
-      public static readonly int workflow;
-      private static readonly DataSet[] _template;
+      public static readonly String Name = "workflowselector:Model";
+      public static readonly int workflow = Infoset.tag("workflow");
+      private static readonly DataSet[] _template = new DataSet[1];
       [JavaFlags(57)]
       public sealed class Workflow {
-        public static readonly String Name;
-        public static readonly int name;
-        public static readonly int featureID;
-        public static readonly int protocols;
-        public static readonly int protocol;
-        public static readonly int modalities;
-        public static readonly int composite;
-        public static readonly int currentWorkflow;
+        public static readonly String Name = "workflowselector:Workflow";
+        public static readonly int name = Infoset.tag("name");
+        public static readonly int featureID = Infoset.tag("featureID");
+        public static readonly int protocols = Infoset.tag("protocols");
+        public static readonly int protocol = Infoset.tag("protocol");
+        public static readonly int modalities = Infoset.tag("modalities");
+        public static readonly int composite = Infoset.tag("composite");
+        public static readonly int currentWorkflow = Infoset.tag("currentWorkflow");
         [JavaFlags(4227077)]
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public Object MemberwiseClone() {
@@ -615,7 +615,7 @@ namespace lornevia.application.mirror.imaging.workflowselector {
       public static String prefix() {
         return "workflowselector";
       }
-      public static readonly lornevia.data.model.Infoset instance;
+      public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
       public static java.lang.Class klass() {
         return java.lang.Class.FromType(typeof(Infoset));
       }
