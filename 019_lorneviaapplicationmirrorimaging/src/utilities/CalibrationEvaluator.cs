@@ -3,6 +3,7 @@ namespace lornevia.application.mirror.imaging.utilities
 	using lornevia.application.core.utilities;
 	using lornevia.application.data.utilities;
 	using lornevia.application.mirror.data;
+	using lornevia.core;
 	using lornevia.data;
 	using lornevia.data.model;
 	using lornevia.imaging;

@@ -1,4 +1,5 @@
 using System;
+using lornevia.data.graphic;
 using lornevia.imaging.viewer;
 namespace lornevia.application.mirror.imaging.utilities
 {

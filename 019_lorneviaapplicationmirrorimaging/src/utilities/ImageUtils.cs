@@ -90,14 +90,13 @@ namespace lornevia.application.mirror.imaging.utilities
         static ImageUtils()
         {
             EPSILON = 0.0001;
-            logger = (Logger)ContextBroker.bindToObject(
-                lornevia.imaging.IMConstants.INT_LOGGER
-            );
-            measurer3D = (Measurer3D) ContextBroker.bindToObject(
-                lornevia.imaging.IMConstants.INT_MEASURER3D
-            );
+            logger = lornevia.application.core.utilities.Log.getLogger("lornevia.application.mirror.imaging.utilities.ImageUtils");
+            measurer3D = new Measurer3D();
+            imagingContext = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
 
-            imagingContext = (ContextAspectFactory)ContextBroker.bindToObject(lornevia.imaging.IMConstants.INT_IMAGINGCONTEXTASPECTFACTORY);
+            markerColor = java.lang.Integer.parseInt(Preference.getString(java.lang.Class.FromType(typeof(ImageUtils)), MARKERCOLOR_PREFERENCE, MARKERCOLOR_DEFAULT).Substring(1), 16);
+            measurementsDecimals = Preference.getInt(java.lang.Class.FromType(typeof(ImageUtils)), MEASUREMENTSDECIMALS_PREFERENCE, MEASUREMENTSDECIMALS_DEFAULT);
+            measurementsDecimalFormat = measurementsDecimals > 0 ? "0." + new String('0', measurementsDecimals) : "0";
 
             coronalText = getResourceString("coronalText");
             sagittalText = getResourceString("sagittalText");
@@ -365,7 +364,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 // A layer without the 0x20075001 flag counts as visible because the default is
                 // "Y".
                 Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(0x20075001, 0, "Y"), "Y");
-                String layerInfo = graphicLayerSeq.getStringAt(Dicom.GraphicLayer, 0, "");
+                String layerInfo = graphicLayerSeq.getStringAt(Dicom.graphicLayer, 0, "");
 
                 // If drawn by user
                 if (StringImpl.equalsIgnoreCase(LayerUtils.getUserInfo(layerInfo), userName))
@@ -433,7 +432,7 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 DataSet graphicLayerSeq = presentation.getDataSetAt(Dicom.GraphicAnnotationSequence, layerIndex);
                 Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(0x20075001, 0, "Y"), "Y");
-                String layerInfo = graphicLayerSeq.getStringAt(Dicom.GraphicLayer, 0, "");
+                String layerInfo = graphicLayerSeq.getStringAt(Dicom.graphicLayer, 0, "");
 
                 // If drawn by user
                 if (StringImpl.equalsIgnoreCase(userName, LayerUtils.getUserInfo(layerInfo)))
@@ -755,7 +754,7 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 DataSet anno = (DataSet) graphicAnnotations[iter];
 
-                String layerInfo = anno.getStringAt(Dicom.GraphicLayer, 0, "");
+                String layerInfo = anno.getStringAt(Dicom.graphicLayer, 0, "");
                 if (StringImpl.equalsIgnoreCase(userName, LayerUtils.getUserInfo(layerInfo)))
                 {
                     remove.add(anno);
@@ -768,7 +767,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 // detached from the sequence.
                 for (iter = 0; iter< remove.size(); iter++)
                 {
-                    ((DataSet)remove.get(iter)).remove(Dicom.GraphicLayer);
+                    ((DataSet)remove.get(iter)).remove(Dicom.graphicLayer);
                     ((DataSet) presentation).remove(Dicom.GraphicAnnotationSequence, remove.get(iter));
                 }
 
@@ -787,7 +786,7 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 DataSet vdm = (DataSet) graphicLayers[j];
 
-                String layerInfo = vdm.getStringAt(Dicom.GraphicLayer, 0, "");
+                String layerInfo = vdm.getStringAt(Dicom.graphicLayer, 0, "");
 
                 if (StringImpl.equalsIgnoreCase(userName, LayerUtils.getUserInfo(layerInfo)))
                 {
