@@ -6,6 +6,7 @@ using lornevia.core;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 using lornevia.application.data.utilities;
+using lornevia.application.imaging.viewpage;
 
 namespace lornevia.application.mirror.imaging.utilities
 {
@@ -32,6 +33,46 @@ namespace lornevia.application.mirror.imaging.utilities
 
 				// Resetting this flag lets a later composer be constructed.
 				constructingComposer = false;
+			}
+		}
+
+		/// <summary>
+		/// Opens the film composer on the view page's current protocol and composite: mode 0
+		/// (FilmComposerMode.print) prints, 1 (save) saves secondary captures. While one composer is
+		/// open (or being built) further requests are ignored; closePrintDialog ends it. The
+		/// composer is owned by the form holding the view page (or the product), through WinForms.
+		/// </summary>
+		public static void oeprint(int mode, Object viewPage, IResponseProduct product)
+		{
+			if (constructingComposer)
+				return;
+			constructingComposer = true;
+			PrintUtils.product = product;
+			filmComposerMode = mode;
+			ApplicationBusy busy = product != null ? product.getApplicationBusy() : null;
+			if (busy != null)
+				busy.push();
+			try
+			{
+				System.Windows.Forms.Control owner = viewPage as System.Windows.Forms.Control ?? product as System.Windows.Forms.Control;
+				filmComposer = new FilmComposer(owner != null ? owner.FindForm() : null);
+				controller = filmComposer.getController();
+				filmComposerListener = new ComposerClosedListener();
+				filmComposer.addListener(filmComposerListener);
+				secCaptureSavedListener = new SecondaryCaptureSavedListener();
+				controller.addSecCaptureSavedListener(secCaptureSavedListener);
+				outputListener = new OutputCompleteListener();
+				controller.addOutputListener(outputListener);
+				filmComposer.setMode(filmComposerMode);
+				ProtocolPage page = viewPage is ViewPageUI ? ((ViewPageUI)viewPage).getCurrentPage() : null;
+				if (page != null)
+					filmComposer.setSourceProtocol(page.getPresentationEngine(), page.getCurrentComposite());
+				filmComposer.Show();
+			}
+			finally
+			{
+				if (busy != null)
+					busy.pop();
 			}
 		}
 
@@ -100,6 +141,14 @@ namespace lornevia.application.mirror.imaging.utilities
 
 		public class SecondaryCaptureSavedListener : FilmComposerController.SecCaptureSavedListener
 		{
+			/// <summary>
+			/// A saved secondary capture goes into the HIPAA audit log with the patient it shows.
+			/// </summary>
+			public virtual void saved(FilmComposerController.SecCaptureSavedEvent e)
+			{
+				Logger log = lornevia.application.core.utilities.Log.getLogger("lornevia.application.HIPAA");
+				log.audit((object)new LogMessage("", LogMessage.ID.SomeAudit, new String[]{"#Action", LogMessage.AuditActions.SecondaryCapture, "#PatientName", e.getPatientName()}));
+			}
 		}
 
 		public class ComposerClosedListener : FilmComposerListener
