@@ -11,6 +11,8 @@ using lornevia.application.core.utilities;
 using lornevia.application.data;
 using lornevia.application.data.utilities;
 using lornevia.core;
+using lornevia.data;
+using lornevia.application.imaging.utilities;
 using lornevia.data.model;
 using lornevia.imaging;
 using lornevia.imaging.viewer;
@@ -163,7 +165,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			deleteAllMenuItem.Text = deleteAllMenuLabel + target;
 			// The menu is shown over the viewer, not over this control, so the point must already
 			// be in viewer coordinates.
-			contextMenu.Show(interactor.getViewer(), new System.Drawing.Point(point.x, point.y));
+			contextMenu.Show((Control)interactor.getViewer(), new System.Drawing.Point(point.x, point.y));
 		}
 		
 		public virtual void setLesionManager(LesionManager lesionManager) 
@@ -214,6 +216,32 @@ namespace lornevia.application.mirror.imaging.utilities
 		public virtual void setLesionManager(LesionManager lesionManager)
 		{
 			this.lesionManager = lesionManager;
+		}
+
+		/// <summary>
+		/// Unselects the graphic in the interactor's model, tells the lesion manager the lesion is
+		/// gone (while the annotation still holds its layer) and removes the graphic with its labels
+		/// from the presentation.
+		/// </summary>
+		public virtual void deleteLesion(DataSet model, Viewer viewer, DataNode presentation, DataNode image, DataSet graphicAnnotation, DataSet graphic)
+		{
+			GraphicUtils.unselectOverlayFromModel(model);
+			DataView dataView = lesionManager.getDataView(viewer, image);
+			lesionManager.removeLesion(dataView, graphicAnnotation, graphic);
+			lesionManager.deleteGraphic(dataView, presentation, graphicAnnotation, graphic);
+		}
+
+		/// <summary>
+		/// Removes every lesion of the given graphic annotation type (5 target, 7 crosshair, 9
+		/// non-target) that the user drew in the viewer's data, and tells the lesion manager.
+		/// </summary>
+		public virtual void deleteAllLesions(DataSet model, Viewer viewer, int lesionType, string userInfo)
+		{
+			GraphicUtils.unselectOverlayFromModel(model);
+			DataView dataView = lesionManager.getDataView(viewer);
+			lesionManager.deleteAllGraphic(dataView, userInfo, lesionType);
+			int measurementType = lesionType == 5 ? LesionManager.MeasurementType.recist : lesionType == 7 ? LesionManager.MeasurementType.crosshair : lesionType == 9 ? LesionManager.MeasurementType.nontarget : LesionManager.MeasurementType.none;
+			lesionManager.removeAllLesions(dataView, userInfo, measurementType);
 		}
 	}
 }

@@ -28,6 +28,66 @@ namespace lornevia.application.mirror.imaging.utilities {
         public System.EventHandler textInsetFocusListener;
         public MouseEventHandler textInsetClickListener;
 
+        private const int VIEWER_INSETS = 1074221857;
+
+        /// <summary>
+        /// Opens a text box holding text over the point position (image coordinates) of the
+        /// viewer's focused cell, as an inset of the viewer; at most maxChars can be typed. The
+        /// listener gets the text when the edit ends.
+        /// </summary>
+        public MirrorTextInset(lornevia.imaging.viewer.Viewer viewer, System.String text, float[] position, int maxChars, Listener listener) {
+            this.viewer = viewer;
+            this.textValue = text;
+            this.listener = listener;
+            this.bpLogger = lornevia.application.core.utilities.Log.getLogger(this);
+            this.contextAspect = (lornevia.core.ContextAspectFactory) lornevia.core.ContextBroker.bindToObject("#ImagingContext");
+            textInsetFocusListener = new System.EventHandler(TextInsetLostFocus);
+            textInsetClickListener = new MouseEventHandler(TextInsetClicked);
+            InitializeComponent();
+            clrText.MaxLength = maxChars;
+            clrText.Text = text;
+            clrText.KeyUp += new KeyEventHandler(textInsetKeyUp);
+
+            lornevia.imaging.viewer.Viewer.Cell cell = viewer.focusedCell();
+            lornevia.core.Pin pin = getPin();
+            java.awt.Point at = cell.imageToCell(new java.awt.geom.Point2D.Float(position[0], position[1]));
+            inset = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.imaging.viewer.Viewer.Model.InsetSite.Name);
+            inset.beginUpdate();
+            inset.setAspect(contextAspect, lornevia.imaging.viewer.Viewer.Model.InsetSite.Context.control, clrText);
+            inset.setAt(lornevia.imaging.viewer.Viewer.Model.InsetSite.cell, 0, cell.getIndex());
+            if (pin != null)
+                inset.setAt(lornevia.imaging.viewer.Viewer.Model.InsetSite.pin, 0, pin.name());
+            inset.set(lornevia.imaging.viewer.Viewer.Model.InsetSite.origin, new double[] { at.x, at.y });
+            inset.set(lornevia.imaging.viewer.Viewer.Model.InsetSite.size, new double[] { clrText.Width, clrText.Height });
+            inset.setAt(lornevia.imaging.viewer.Viewer.Model.InsetSite.visible, 0, true);
+            inset.endUpdate();
+            insetParent = viewer.getModel();
+            insetParent.add(VIEWER_INSETS, inset);
+
+            // The box takes the focus once it is shown in its cell.
+            focusTimer = new System.Windows.Forms.Timer();
+            focusTimer.Interval = 100;
+            focusTimer.Tick += new System.EventHandler(setFocus);
+            focusTimer.Start();
+        }
+
+        /// <summary>
+        /// Ends the edit (once): the text box leaves the viewer and the listener gets its text.
+        /// </summary>
+        public virtual void endEdit() {
+            if (inset == null)
+                return;
+            focusTimer.Stop();
+            clrText.LostFocus -= textInsetFocusListener;
+            clrText.MouseDown -= textInsetClickListener;
+            clrText.Capture = false;
+            textValue = clrText.Text;
+            insetParent.remove(VIEWER_INSETS, inset);
+            inset = null;
+            if (listener != null)
+                listener.occurred(new TextEditEvent(this, textValue));
+        }
+
 		/// <summary>
 		/// Runs once from the focus timer, which is stopped first so the text box is not refocused
 		/// and the listeners are not added twice.
