@@ -101,6 +101,29 @@ namespace lornevia.application.mirror.imaging.utilities
 			return null;
 		}
 
+		/// <summary>
+		/// Feeds the reconstructor: for every image of the data view, the bitplane of the user's
+		/// contours (includes less excludes) at the image's position in the stack; the reconstructor
+		/// is then the source of this volume.
+		/// </summary>
+		private void setInputGraphics(System.String userName, StackTransform stackTransform)
+		{
+			for (int i = 0; i < dataView.length(0); i++)
+			{
+				DataPoint point = new DataPoint(i);
+				DataNode image = dataView.image(point);
+				ArrayList bpIncludeList = new ArrayList();
+				ArrayList bpExcludeList = new ArrayList();
+				Bitplane bitplane = VolumeRECISTMeasure.getBitplane(imagingContext, dataView.presentation(point), userName, bpIncludeList, bpExcludeList);
+				if (bitplane == null)
+					continue;
+				bpInfoList.add(new BinaryVolumeExt.BitplaneInfo(this, image, bitplane, bpIncludeList, bpExcludeList));
+				double[] position = (double[]) image.get(Dicom.imagePositionPatient).toArray();
+				recon.addInput((BinaryExporter) bitplane, stackTransform.patientToStack(new lornevia.toolkit.utility.Vector(position[0], position[1], position[2])));
+			}
+			setSource((BinaryVolumeExporter) recon);
+		}
+
 		public virtual DataView getDataView()
 		{
 			return dataView;

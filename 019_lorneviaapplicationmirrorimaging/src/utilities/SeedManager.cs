@@ -240,6 +240,26 @@ namespace lornevia.application.mirror.imaging.utilities
             point.setDensity( min1, max1 );
         }
 
+        /// <summary>
+        /// Measures the density range of a 3D seed: the stack of the seed's series inside a cube of
+        /// side delta (stack units) centred on the seed. The reply goes to meas3Listener, which
+        /// sets the seed's density.
+        /// </summary>
+        private void setDensity3D(StackTransform transform, DensitySeedPoint point, DataNode ps)
+        {
+            ImagingConnection connection = (ImagingConnection)this.volumeContext.get("#Toolkit");
+            if (this.meas3 == null)
+                this.meas3 = Measure3.newInstance(connection);
+            Series series = (Series)this.volumeContext.bind(transform.series());
+            Vector centre = transform.patientToStack(point.getPoint());
+            Vector half = new Vector(delta / 2, delta / 2, delta / 2);
+            BinaryVolume cube = BinaryVolume.newInstance(connection);
+            cube.setBoundingBox(new Extents(Vector.subtract(centre, half), Vector.add(centre, half)));
+            this.meas3.setSliceStack((StackExporter)series.stack());
+            this.meas3.setShape((BinaryVolumeExporter)cube);
+            this.meas3.queryPixelStatistics(this.meas3Listener, new DensityQuery(this, point, ps), new Measure3.PixelStatistics[] { Measure3.PixelStatistics.Minimum, Measure3.PixelStatistics.Maximum }, short.MinValue, ushort.MaxValue + 1, 1);
+        }
+
         private int toModalityUnits(double pixelValue, DataSet ps)
         {
             // The conversion truncates to an int, so fractional modality values lose their
