@@ -87,6 +87,21 @@ namespace lornevia.application.mirror.imaging.utilities
 			return true;
 		}
 		
+		/// <summary>
+		/// Only volume rendering is handled: the pixel statistics of the volume are asked for, and
+		/// when they arrive its classification maps are spread over its minimum to maximum value.
+		/// Other modalities return false, meaning nothing was reset.
+		/// </summary>
+		public virtual bool resetPixelRange(lornevia.data.DataView dv, lornevia.data.DataPoint pt)
+		{
+			lornevia.data.model.DataSet render3D = this.render3D(dv.image(pt));
+			if (!System.String.Equals(render3D.getStringAt(537350473, 0), "VOLUME", System.StringComparison.OrdinalIgnoreCase))
+				return false;
+			lornevia.data.model.DataSet volume = render3D.getDataSetAt(537350403, 0);
+			m_Measurer3D.pixelStatistics(volume, volume).notify(statisticsListener);
+			return true;
+		}
+		
 		private lornevia.data.model.DataSet render3D(lornevia.data.model.DataSet image)
 		{
 			return image.getDataSetAt(537350401, 0);
@@ -141,6 +156,24 @@ namespace lornevia.application.mirror.imaging.utilities
 			private void  InitBlock(Render3DResetExt enclosingInstance)
 			{
 				this.enclosingInstance = enclosingInstance;
+			}
+			
+			/// <summary>
+			/// The red, green, blue and opacity maps of every classification of the measured
+			/// volume (the request's token) are reset to its pixel range.
+			/// </summary>
+			public virtual void completed(lornevia.util.AsyncResult result)
+			{
+				lornevia.data.model.DataSet volume = (lornevia.data.model.DataSet) ((lornevia.toolkit.imaging.Measure3.Reply) result.state()).token;
+				lornevia.imaging.volume.Measurer3D.Reply.Statistics statistics = Enclosing_Instance.m_Measurer3D.statistic(result);
+				int lo = (int) System.Math.Floor(statistics.getMinimum());
+				int hi = (int) System.Math.Ceiling(statistics.getMaximum());
+				for (int i = 0; i < volume.sizeOf(537350757, 0); i++)
+				{
+					lornevia.data.model.DataSet classification = volume.getDataSetAt(537350757, i);
+					for (int tag = 537350784; tag <= 537350787; tag++)
+						Enclosing_Instance.resetColorRange(classification, tag, lo, hi);
+				}
 			}
 		}
 	}
