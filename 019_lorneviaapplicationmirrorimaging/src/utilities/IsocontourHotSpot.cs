@@ -261,6 +261,46 @@ namespace lornevia.application.mirror.imaging.utilities
                     this.generator = generator;
                 }
 
+                /// <summary>
+                /// The longest exported contour (the region's outline, shifted by the reply's
+                /// origin into image pixels) becomes the generator's contour: a new contour
+                /// annotation on the first run, new points of the same graphic on later ones (which
+                /// keep the hot-spot link). The run then finishes on the postmaster.
+                /// </summary>
+                public virtual void occurred(Proxy.Message message)
+                {
+                    Bitplane.ExportReply reply = message as Bitplane.ExportReply;
+                    Bitplane.Contour outline = null;
+                    for (int i = 0; reply != null && reply.getContours() != null && i < reply.getContours().Length; i++)
+                    {
+                        if (outline == null || reply.getContours()[i].npoints > outline.npoints)
+                            outline = reply.getContours()[i];
+                    }
+                    if (outline != null && outline.npoints > 0)
+                    {
+                        float[] graphicData = new float[2 * outline.npoints];
+                        for (int i = 0; i < outline.npoints; i++)
+                        {
+                            graphicData[2 * i] = outline.xpoints[i] + reply.getX();
+                            graphicData[2 * i + 1] = outline.ypoints[i] + reply.getY();
+                        }
+                        if (generator.contourGraphic == null)
+                        {
+                            generator.contourAnnotation = generator.createContour(graphicData, generator.hotSpot.contourNumber);
+                        }
+                        else
+                        {
+                            generator.contourGraphic.removeListener(generator.hotSpot.contourGraphicChanged);
+                            generator.contourGraphic.beginUpdate();
+                            generator.contourGraphic.set(7340066, graphicData);
+                            generator.contourGraphic.setAt(7340065, 0, outline.npoints);
+                            generator.contourGraphic.endUpdate();
+                            generator.contourGraphic.addListener(generator.hotSpot.contourGraphicChanged);
+                        }
+                    }
+                    postmaster.post(new IsocontourHotSpot.IsoContourGenerator.BitplaneExportListener.SegmentationFinishedTask(this));
+                }
+
                 public class SegmentationFinishedTask : java.lang.Runnable
                 {
                     private IsocontourHotSpot.IsoContourGenerator.BitplaneExportListener listener;
