@@ -37,13 +37,25 @@ namespace lornevia.application.ui.dicomcontrols
 		#region Features
 		[JavaFlags(0x39)]
 		public sealed class Model
-		{	
+		{
+			private static lornevia.data.model.DataSet templateData;
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				if (templateData == null)
+					templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+				return new lornevia.data.model.DataSet(templateData);
+			}
+	
 			public static readonly string Name = "Model";
 			
 			/// <summary>
-			/// The feature key merges DicomTag.AETitle with the flag bits 0x00010000 and 0x0002.
+			/// The feature key merges the AE title tag (0008,0054) with the flag bits 0x00010000 and 0x0002.
 			/// </summary>
-			public static readonly int localAETitle = DicomTag.AETitle	| 0x00010000 | 0x0002;
+			public static readonly int localAETitle = lornevia.data.dicom.Dicom.retrieveAeTitle	| 0x00010000 | 0x0002;
 		}
 		#endregion
 		

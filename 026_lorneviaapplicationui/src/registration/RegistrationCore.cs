@@ -6,11 +6,9 @@ using lornevia.data;
 using lornevia.data.model;
 using lornevia.imaging;
 using lornevia.util;
-using lornevia.volumeutil;
 using lornevia.application.imaging.interactors;
 using lornevia.application.imaging.utilities;
 using lornevia.application.core.interfaces;
-using lornevia.application.core.beans;
 using lornevia.application.ui.registration.events;
 using lornevia.application.data.utilities;
 using Vector = lornevia.toolkit.utility.Vector;
@@ -23,7 +21,7 @@ namespace lornevia.application.ui.registration
      */
 	public class RegistrationCore : PortalImpl, Registration
 	{
-        readonly Logger logger = ServiceProxy.getLogger();
+        readonly lornevia.application.core.interfaces.Logger logger = ServiceProxy.getLogger();
 
         /**
 	     * A collection of listeners for changes.

@@ -5,20 +5,13 @@ using java.lang;
 using java.util;
 using System.Xml;
 using com.ms.vjsharp.lang;
-using lornevia.application.data.talvetro;
-using lornevia.application.data.dicom;
 using lornevia.application.ui.studylistbrowser.filters;
 using lornevia.core;
-using lornevia.core.data;
 using lornevia.data.dbs;
 using lornevia.data.dicom;
-using lornevia.data.dicom.model;
-using lornevia.data.dicomws;
-using lornevia.data.file;
-using lornevia.data.mix;
 using lornevia.toolkit;
 using lornevia.toolkit.database;
-using lornevia.toolkit.database.Schema;
+using static lornevia.toolkit.database.Schema;
 using Console = System.Console;
 namespace lornevia.application.ui.studylistbrowser {
     public partial class CStudyListForm : UserControl {
