@@ -15,6 +15,7 @@ namespace lornevia.application.mirror.imaging.interactors
 	using lornevia.imaging.viewer.events;
 	using lornevia.toolkit.utility;
 	using lornevia.util;
+	using BasePlane = lornevia.imaging.volume.Renderer3D.Render.BasePlane;
 	
 	/// <summary>
 	/// Interactor that pans or rotates the base plane of the image. When the drag ends the change
@@ -65,6 +66,15 @@ namespace lornevia.application.mirror.imaging.interactors
                     _template[0] = Preference.getTemplate(java.lang.Class.FromType(typeof(ManualRegistration)), "ManualRegistration.model", "ManualRegistration.graft", "resources/ManualRegistration.xml");
             }
             return (DataSet) _template[0].copy();
+        }
+
+        /// <summary>
+        /// Completes the interactor model from the template (its modes and config properties).
+        /// </summary>
+        public override DataSet complete(DataSet model)
+        {
+            model.complete(template());
+            return model;
         }
 
         /// <summary>
@@ -143,7 +153,7 @@ namespace lornevia.application.mirror.imaging.interactors
                         {
                             registrationStarted = true;
                             DataSet regFlag = (DataSet) getModel().select(".//config:Property[config:name='" + REGISTRATION + "']")[0];
-                            regFlag.setAt(config.Value, 0, STARTREGISTRATION);
+                            regFlag.setAt(Config.value, 0, STARTREGISTRATION);
                         }
                     }
                     if (string.Equals(mode, sModeRotate, StringComparison.OrdinalIgnoreCase))
@@ -167,7 +177,7 @@ namespace lornevia.application.mirror.imaging.interactors
                             pan(curPoint, true);
                         }
                         DataSet regFlag = (DataSet)getModel().select(".//config:Property[config:name='" + REGISTRATION + "']")[0];
-                        regFlag.setAt(config.Value, 0, STOPREGISTRATION);
+                        regFlag.setAt(Config.value, 0, STOPREGISTRATION);
                     }
                 }
             }
@@ -177,9 +187,9 @@ namespace lornevia.application.mirror.imaging.interactors
         private void getSourceBaseplaneParams()
         {
             DataSet baseplaneInfo = Render3dModel.getBasePlane((DataSet) image());
-            sourceOrigin = new Vector((double[]) baseplaneInfo.get(baseplaneinfo.Origin).toArray());
-            sourceUpVect = new Vector((double[]) baseplaneInfo.get(baseplaneinfo.UpVector).toArray());
-            sourceNormal = new Vector((double[]) baseplaneInfo.get(baseplaneinfo.Normal).toArray());
+            sourceOrigin = new Vector((double[]) baseplaneInfo.get(BasePlane.center).toArray());
+            sourceUpVect = new Vector((double[]) baseplaneInfo.get(BasePlane.upvect).toArray());
+            sourceNormal = new Vector((double[]) baseplaneInfo.get(BasePlane.normal).toArray());
             
             // Normalized again so the rotation axis and the up vector have unit length whatever
             // the stored values hold.
@@ -235,8 +245,8 @@ namespace lornevia.application.mirror.imaging.interactors
                     else
                     {
                         DataSet bP = Render3dModel.getBasePlane((DataSet) sliceImage);
-                        Vector upVect = new Vector((double[]) bP.get(baseplaneinfo.UpVector).toArray());
-                        Vector norm = new Vector((double[]) bP.get(baseplaneinfo.Normal).toArray());
+                        Vector upVect = new Vector((double[]) bP.get(BasePlane.upvect).toArray());
+                        Vector norm = new Vector((double[]) bP.get(BasePlane.normal).toArray());
                         norm.normalize();
                         upVect.normalize();
                         applyRotation(bP, upVect, norm, rot);
@@ -245,9 +255,21 @@ namespace lornevia.application.mirror.imaging.interactors
                 // Records the index of the current slice in the first view; if it is not found, 0
                 // is written.
                 DataSet dataPoints = (DataSet)getModel().select(".//config:Property[config:name='" + DATAPOINT + "']")[0];
-                dataPoints.setAt(config.Value, 0, currentImage);
+                dataPoints.setAt(Config.value, 0, currentImage);
             }
          }
+
+        /// <summary>
+        /// Turns a base plane by rot: its up vector and normal (as taken at drag start) are
+        /// rotated and written back in one update.
+        /// </summary>
+        private void applyRotation(DataSet basePlane, Vector upVect, Vector normal, Matrix rot)
+        {
+            basePlane.beginUpdate();
+            basePlane.set(BasePlane.upvect, Vector.toArray(Vector.multiply(rot, upVect)));
+            basePlane.set(BasePlane.normal, Vector.toArray(Vector.multiply(rot, normal)));
+            basePlane.endUpdate();
+        }
 
         private void pan(Point2D.Float currentPoint, bool updateAll)
         {
@@ -265,7 +287,7 @@ namespace lornevia.application.mirror.imaging.interactors
             DataSet basePlane = Render3dModel.getBasePlane((DataSet) image());
             // Added to the origin taken at drag start, so each update replaces the last one.
             lornevia.toolkit.utility.Vector newPoint = sourceOrigin.add(newDelta);
-            basePlane.set(baseplaneinfo.Origin, Vector.toArray(newPoint));
+            basePlane.set(BasePlane.center, Vector.toArray(newPoint));
             if (updateAll)
             { //for all slices!!!
                 int currentImage = 0;
@@ -279,15 +301,15 @@ namespace lornevia.application.mirror.imaging.interactors
                     else
                     {
                         DataSet bP = Render3dModel.getBasePlane((DataSet) sliceImage);
-                        Vector translateVect = new Vector((double[]) bP.get(baseplaneinfo.Origin).toArray());
+                        Vector translateVect = new Vector((double[]) bP.get(BasePlane.center).toArray());
                         // Other slices get the same patient-space offset added to their live
                         // origin; this runs once, at drag stop.
                         translateVect = translateVect.add(newDelta);
-                        bP.set(baseplaneinfo.Origin, Vector.toArray(translateVect));
+                        bP.set(BasePlane.center, Vector.toArray(translateVect));
                     }
                 }
                 DataSet dataPoints = (DataSet)getModel().select(".//config:Property[config:name='" + DATAPOINT + "']")[0];
-                dataPoints.setAt(config.Value, 0, currentImage);
+                dataPoints.setAt(Config.value, 0, currentImage);
             }
         }
     }

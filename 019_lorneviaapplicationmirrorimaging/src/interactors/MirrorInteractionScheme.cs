@@ -46,7 +46,7 @@ namespace lornevia.application.mirror.imaging.interactors
             // only the winner goes on.
             DataEntity[] interlockingNode = ((DataEntity) ((KernelInteractor) otherCandidate).getModel()).select(".//interactor:Model");
             if (interlockingNode != null && interlockingNode.Length>0)
-                ((DataSet) interlockingNode[0]).setAt(interactor_registry.Verb, 0, "");
+                ((DataSet) interlockingNode[0]).setAt(KernelInteractor.Model.InteractorModel.currentMode, 0, "");
             return candidateInteractor;
         }
 
@@ -56,19 +56,19 @@ namespace lornevia.application.mirror.imaging.interactors
         /// </summary>
         private int getPriority(Interactor interactor)
         {
-            DataSet interactorModel = ((Actor) interactor).getModel().getDataSetAt(interactor_registry.Interactor, 0, null);
+            DataSet interactorModel = ((Actor) interactor).getModel().getDataSetAt(KernelInteractor.Model.interactorModel, 0, null);
             if (interactorModel != null)
             {
                 // Get action candidate at cursor
-                String actionType = interactorModel.getStringAt(interactor_registry.Verb, 0, null);
+                String actionType = interactorModel.getStringAt(KernelInteractor.Model.InteractorModel.currentMode, 0, null);
                 if (actionType == null)
                     return 0;
-                for (int i = 0; i < interactorModel.sizeOf(interactor_registry.Mapping); i++)
+                for (int i = 0; i < interactorModel.sizeOf(KernelInteractor.Model.InteractorModel.mode); i++)
                 {
-                    DataSet mapping = interactorModel.getDataSetAt(interactor_registry.Mapping, i);
-                    String interactName = mapping.getStringAt(verb.Name, 0, "");
+                    DataSet mapping = interactorModel.getDataSetAt(KernelInteractor.Model.InteractorModel.mode, i);
+                    String interactName = mapping.getStringAt(KernelInteractor.Model.Mode.name, 0, "");
                     if (string.Equals(actionType, interactName, StringComparison.OrdinalIgnoreCase))
-                        return mapping.getIntAt(interactor_registry.Priority, 0, 0);
+                        return mapping.getIntAt(KernelInteractor.Model.Mode.priority, 0, 0);
                 }
             }
             return 0;
