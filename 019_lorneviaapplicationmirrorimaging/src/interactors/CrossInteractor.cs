@@ -682,6 +682,98 @@ namespace lornevia.application.mirror.imaging.interactors
         } //detached()
 
         /// <summary>
+        /// Completes the interactor model from the template and follows its active graphic.
+        /// </summary>
+        public override DataSet complete(DataSet model)
+        {
+            KernelInteractorExt.complete(model, template());
+            model.addListener(modelSink);
+            return model;
+        } //complete()
+
+        /// <summary>
+        /// Draws a crosshair (started on the first move away from the press), modifies the
+        /// crosshair, axis or handle hit by the press, or opens the lesion menu on the crosshair
+        /// hit. Drawing needs an editable layer and room for another crosshair; a refused drawing
+        /// is reported when the button is released. Always returns false.
+        /// </summary>
+        public override bool action(String mode, String phase)
+        {
+            lornevia.imaging.viewer.events.MouseEvent e = getEvent() as lornevia.imaging.viewer.events.MouseEvent;
+            if (e == null)
+                return false;
+            Viewer.Cell cell = e.cell();
+            java.awt.Point cellPoint = new java.awt.Point(e.getCellX(), e.getCellY());
+            Point2D imagePoint = cell.cellToImage(cellPoint);
+            bool draw = mode.Equals(Mode.drawTarget, StringComparison.OrdinalIgnoreCase);
+
+            if (phase.Equals("#start", StringComparison.OrdinalIgnoreCase))
+            {
+                reset();
+                ptLast = imagePoint;
+                if (draw)
+                {
+                    graphicAnnotationType = 7;
+                    String layerId = getLayerId();
+                    invalidLayer = layerId == null || lesionManager == null;
+                    tooManyLesions = !invalidLayer && LesionManager.getNumberOfLesions(ImageUtils.getFirstDataView(getViewer()), layerId, graphicAnnotationType) >= lesionManager.getMaximumLesions(graphicAnnotationType);
+                    return false;
+                }
+                DataSet[] hits = cell.probe(null, cellPoint, Viewer.Cell.ProbePolicy.Tolerant, tolerance);
+                if (!getHitCross(hits))
+                    return false;
+                if (mode.Equals(Mode.menu, StringComparison.OrdinalIgnoreCase))
+                {
+                    getContextMenu().show(new java.awt.Point(cellPoint.x + cell.getLocation().x, cellPoint.y + cell.getLocation().y), graphicAnnotation, graphic);
+                    reset();
+                }
+                else
+                    editHandle = getEditHandle(cell, imagePoint);
+            }
+            else if (phase.Equals("#continue", StringComparison.OrdinalIgnoreCase))
+            {
+                if (draw && graphic == null && !invalidLayer && !tooManyLesions && !closeEnough(imagePoint, ptLast))
+                    beginDraw(ptLast);
+                // While drawing, the crossing is kept in the middle of the major axis.
+                if (graphic != null)
+                {
+                    modify(imagePoint, draw);
+                    ptLast = imagePoint;
+                }
+            }
+            else if (phase.Equals("#stop", StringComparison.OrdinalIgnoreCase))
+            {
+                LocaleResourceManager lrm = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
+                if (draw && invalidLayer)
+                    UiUtils.displayWarning(lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes", "InvalidLayerMsg"));
+                else if (draw && tooManyLesions)
+                    UiUtils.displayWarning(string.Format(lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes", "TooManyLesionsMsg"), lesionManager.getMaximumLesions(graphicAnnotationType)));
+                else if (draw && graphic != null)
+                    endDraw();
+                else if (graphic != null && lesionManager != null)
+                {
+                    GraphicUtils.selectOverlay(getModel(), graphic);
+                    lesionManager.modifyLesion(ImageUtils.getFirstDataView(getViewer()), graphicAnnotation, graphic);
+                }
+                reset();
+            }
+            return false;
+        } //action()
+
+        /// <summary>
+        /// The lesion menu, made on first use with the lesion manager attached by then.
+        /// </summary>
+        private LesionContextMenu getContextMenu()
+        {
+            if (contextMenu == null)
+            {
+                contextMenu = new LesionContextMenu(this);
+                contextMenu.setLesionManager(lesionManager);
+            }
+            return contextMenu;
+        } //getContextMenu()
+
+        /// <summary>
         /// Called when the user starts drawing a cross marker
         /// </summary>
         public virtual void beginDraw(Point2D imagePoint)

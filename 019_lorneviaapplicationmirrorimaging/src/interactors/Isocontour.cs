@@ -51,6 +51,13 @@ namespace lornevia.application.mirror.imaging.interactors {
             return (DataSet)_template[0].copy();
         }
         /// <summary>
+        /// Completes the interactor model from the template.
+        /// </summary>
+        [com.ms.vjsharp.cor.JavaFlags(4)]
+        public override DataSet complete(DataSet model) {
+            return KernelInteractorExt.complete(model, template());
+        }
+        /// <summary>
         /// Either manager may be wired in any order; the tool keeps working with either reference
         /// still null and only reads the one it needs.
         /// </summary>

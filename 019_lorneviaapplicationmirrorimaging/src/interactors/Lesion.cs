@@ -266,6 +266,87 @@ namespace lornevia.application.mirror.imaging.interactors {
         }
         
         /// <summary>
+        /// Completes the interactor model from the template and follows its selection.
+        /// </summary>
+        [com.ms.vjsharp.cor.JavaFlags(4)] public override lornevia.data.model.DataSet complete(lornevia.data.model.DataSet model) {
+            lornevia.application.imaging.interactors.KernelInteractorExt.complete(model, template());
+            model.addListener(modelSink);
+            return model;
+        }
+        
+        /// <summary>
+        /// Draws a target line or non-target ellipse (started on the first move away from the
+        /// press), modifies the lesion or handle hit by the press, or opens the lesion menu on the
+        /// lesion hit. Drawing needs an editable layer and room for another lesion of the kind; a
+        /// refused drawing is reported when the button is released. Always returns false.
+        /// </summary>
+        [com.ms.vjsharp.cor.JavaFlags(4)] public override bool action(string mode, string phase) {
+            lornevia.imaging.viewer.events.MouseEvent e = this.getEvent() as lornevia.imaging.viewer.events.MouseEvent;
+            if (e == null) {
+                return false;
+            }
+            lornevia.imaging.viewer.Viewer.Cell cell = e.cell();
+            java.awt.Point cellPoint = new java.awt.Point(e.getCellX(), e.getCellY());
+            java.awt.geom.Point2D imagePoint = cell.cellToImage(cellPoint);
+            bool draw = com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, Mode.drawTarget) || com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, Mode.drawNonTarget);
+            if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#start")) {
+                reset();
+                ptLast = imagePoint;
+                if (draw) {
+                    graphicAnnotationType = com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, Mode.drawTarget) ? 5 : 9;
+                    string layerId = getLayerId(graphicAnnotationType == 5);
+                    invalidLayer = layerId == null || lesionManager == null;
+                    tooManyLesions = !invalidLayer && lornevia.application.mirror.imaging.utilities.LesionManager.getNumberOfLesions(lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(this.getViewer()), layerId, graphicAnnotationType) >= lesionManager.getMaximumLesions(graphicAnnotationType);
+                    return false;
+                }
+                lornevia.data.model.DataSet[] hits = cell.probe(null, cellPoint, lornevia.imaging.viewer.Viewer.Cell.ProbePolicy.Tolerant, tolerance);
+                if (!getHitLine(hits, true) && !getHitLine(hits, false)) {
+                    return false;
+                }
+                if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, Mode.menu)) {
+                    getContextMenu().show(new java.awt.Point(cellPoint.x + cell.getLocation().x, cellPoint.y + cell.getLocation().y), graphicAnnotation, graphic);
+                    reset();
+                } else {
+                    editHandle = getEditHandle(imagePoint);
+                }
+            } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#continue")) {
+                if (draw && graphic == null && !invalidLayer && !tooManyLesions && !closeEnough(imagePoint, ptLast)) {
+                    beginDraw(ptLast);
+                }
+                if (graphic != null) {
+                    modify(imagePoint);
+                    ptLast = imagePoint;
+                }
+            } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#stop")) {
+                lornevia.util.LocaleResourceManager resourceManager = (lornevia.util.LocaleResourceManager)lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
+                if (draw && invalidLayer) {
+                    lornevia.application.mirror.imaging.utilities.UiUtils.displayWarning(resourceManager.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes", "InvalidLayerMsg"));
+                } else if (draw && tooManyLesions) {
+                    string message = resourceManager.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes", "TooManyLesionsMsg");
+                    lornevia.application.mirror.imaging.utilities.UiUtils.displayWarning(string.Format(message, lesionManager.getMaximumLesions(graphicAnnotationType)));
+                } else if (draw && graphic != null) {
+                    endDraw();
+                } else if (graphic != null && lesionManager != null) {
+                    lornevia.application.imaging.utilities.GraphicUtils.selectOverlay(this.getModel(), graphic);
+                    lesionManager.modifyLesion(lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(this.getViewer()), graphicAnnotation, graphic);
+                }
+                reset();
+            }
+            return false;
+        }
+        
+        /// <summary>
+        /// The lesion menu, made on first use with the lesion manager attached by then.
+        /// </summary>
+        private lornevia.application.mirror.imaging.utilities.LesionContextMenu getContextMenu() {
+            if (contextMenu == null) {
+                contextMenu = new lornevia.application.mirror.imaging.utilities.LesionContextMenu(this);
+                contextMenu.setLesionManager(lesionManager);
+            }
+            return contextMenu;
+        }
+        
+        /// <summary>
         /// Begin drawing a new lesion at the given point
         /// </summary>
         /// <param name="imagePoint"> Current mouse point

@@ -57,6 +57,14 @@ namespace lornevia.application.mirror.imaging.interactors
 		}
 
 		/// <summary>
+		/// Completes the interactor model from the template.
+		/// </summary>
+		public override DataSet complete(DataSet model)
+		{
+			return KernelInteractorExt.complete(model, template());
+		}
+
+		/// <summary>
 		/// Only the first candidate is considered. A mouse event whose cell point does not map into
 		/// the image is declined with null.
 		/// </summary>
