@@ -242,6 +242,72 @@ namespace lornevia.application.mirror.imaging.interactors
         }
 
         /// <summary>
+        /// Completes the interactor model from the template.
+        /// </summary>
+        public override DataSet complete(DataSet model)
+        {
+            return KernelInteractorExt.complete(model, template());
+        }
+
+        /// <summary>
+        /// A press starts a rough measurement line on the active layer. In draw mode the line
+        /// follows the mouse and the contour is generated from it on release; in live mode a
+        /// contour is generated from the press to each new mouse position, the last one on release
+        /// (which also registers it with the lesion manager). Without an editable layer nothing is
+        /// drawn and the user is warned on release. Always returns false.
+        /// </summary>
+        public override bool action(string mode, string phase)
+        {
+            lornevia.imaging.viewer.events.MouseEvent e = getEvent() as lornevia.imaging.viewer.events.MouseEvent;
+            if (e == null)
+                return false;
+            Point2D imagePoint = e.cell().cellToImage(new Point(e.getCellX(), e.getCellY()));
+            bool live = string.Equals(mode, Mode.live, StringComparison.OrdinalIgnoreCase);
+            if (string.Equals(phase, "#start", StringComparison.OrdinalIgnoreCase))
+            {
+                reset();
+                string layerId = getLayerId();
+                invalidLayer = layerId == null;
+                if (invalidLayer)
+                    return false;
+                interactionComplete = false;
+                layerName = layerManager.getLayerName(layerId);
+                mousePosition = imagePoint;
+                graphic = beginDraw(imagePoint, imagePoint);
+                prepareSegmentation();
+            }
+            else if (string.Equals(phase, "#continue", StringComparison.OrdinalIgnoreCase))
+            {
+                if (invalidLayer || graphic == null)
+                    return false;
+                if (live)
+                    continueLive(imagePoint);
+                else
+                    continueDraw(imagePoint);
+            }
+            else if (string.Equals(phase, "#stop", StringComparison.OrdinalIgnoreCase))
+            {
+                if (invalidLayer)
+                {
+                    LocaleResourceManager resources = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
+                    UiUtils.displayWarning(resources.getStringResource(Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes", "InvalidLayerMsg"));
+                    return false;
+                }
+                if (graphic == null)
+                    return false;
+                interactionComplete = true;
+                if (live)
+                    continueLive(imagePoint);
+                else
+                {
+                    continueDraw(imagePoint);
+                    endDraw();
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// The tool is offered only for an image with a presentation and source series, to users
         /// allowed to draw measurements, and only when a layer manager is attached.
         /// </summary>
