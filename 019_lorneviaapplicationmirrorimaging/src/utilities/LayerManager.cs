@@ -27,5 +27,7 @@ namespace lornevia.application.mirror.imaging.utilities {
     String getLayerId(String layerName, String userName);
     bool getEditable(String layerName, String userName);
     int getActiveColor();
+    /// <summary>The model of the layers; it changes whenever a layer or the active layer does.</summary>
+    DataSet getModel();
   }
 }

@@ -42,6 +42,17 @@ namespace lornevia.application.mirror.imaging.utilities
 		}
 		
 		 /// <summary>
+		 /// The image stored in the file at the given path, read into memory so the file stays
+		 /// free; null when there is no such file.
+		 /// </summary>
+		 public static object getImageFromResource(String path)
+		{
+			if (!System.IO.File.Exists(path))
+				return null;
+			return new System.Drawing.Bitmap(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(path)));
+		}
+
+		 /// <summary>
 		 /// True only for OK; Cancel or closing the box gives false.
 		 /// </summary>
 		 public static bool displayConfirmation(String message)
