@@ -91,6 +91,26 @@ namespace lornevia.application.mirror.imaging.interactors {
             contextAspect = ((ContextAspectFactory)(ContextBroker.bindToObject("#ImagingContext")));
         }
         
+        /// <summary>Completes the interactor model from the EditContour template.</summary>
+        [JavaFlags(4)]
+        public override DataSet complete(DataSet model) {
+            return lornevia.application.imaging.interactors.KernelInteractorExt.complete(model, template());
+        }
+        
+        /// <summary>
+        /// In edit mode a drag moves the contour point nearest the press: the segmenter traces the
+        /// outline anew through the mouse position while the drag goes on, and the release keeps
+        /// the result. Always returns false.
+        /// </summary>
+        [JavaFlags(4)]
+        public override bool action(string mode, string phase) {
+            if (!com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, Mode.EDITCONTOUR) || graphic == null) return false;
+            if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#start")) this.beginEditPolygon(this.getMousePosition(true));
+            else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#continue")) this.continueEditPolygon();
+            else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#stop")) this.endEditPolygon();
+            return false;
+        }
+        
         /// <summary> Respond to pin attachment events to get information about the target
         /// <param name="pin">the attaching pin
         /// </param>

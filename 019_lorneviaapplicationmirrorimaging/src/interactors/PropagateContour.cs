@@ -89,6 +89,35 @@ namespace lornevia.application.mirror.imaging.interactors {
             contextAspect = ((ContextAspectFactory)(ContextBroker.bindToObject("#ImagingContext")));
         }
         
+        /// <summary>Completes the interactor model from the PropagateContour template.</summary>
+        [JavaFlags(4)]
+        public override DataSet complete(DataSet model) {
+            return lornevia.application.imaging.interactors.KernelInteractorExt.complete(model, template());
+        }
+        
+        /// <summary>
+        /// In propagate mode the contour picked by the press is dragged out of its viewer; dropped
+        /// on another attached viewer, it is handed to the propagation manager for that viewer's
+        /// series. Always returns false.
+        /// </summary>
+        [JavaFlags(4)]
+        public override bool action(string mode, string phase) {
+            if (!com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, Mode.PROPAGATECONTOUR)) return false;
+            if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#start")) {
+                m_srcViewer = this.getViewer();
+                m_dstViewer = null;
+            }
+            else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#continue")) {
+                this.drag(this.getEvent());
+            }
+            else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#stop")) {
+                this.drag(this.getEvent());
+                this.done();
+                m_graphic = null;
+            }
+            return false;
+        }
+        
         /// <summary> Respond to pin attachment events to get information about the target
         /// <param name="pin">the attaching pin
         /// </param>
