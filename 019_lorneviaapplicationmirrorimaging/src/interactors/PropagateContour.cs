@@ -12,10 +12,7 @@ namespace lornevia.application.mirror.imaging.interactors {
     using lornevia.application.mirror.imaging.utilities;
     using lornevia.application.imaging.utilities;
     using lornevia.application.mirror.data;
-    using lornevia.application.volume.utilities;
     using lornevia.application.mirror.data.utilities;
-    using lornevia.application.metadata;
-    using lornevia.data.metadata;
     using com.ms.vjsharp.util;
     using System;
     using System.Reflection;
@@ -90,6 +87,35 @@ namespace lornevia.application.mirror.imaging.interactors {
             logger.debug("Creating the Propagate Contour interactor");
             // The imaging context aspects are used to reach linked contour objects.
             contextAspect = ((ContextAspectFactory)(ContextBroker.bindToObject("#ImagingContext")));
+        }
+        
+        /// <summary>Completes the interactor model from the PropagateContour template.</summary>
+        [JavaFlags(4)]
+        public override DataSet complete(DataSet model) {
+            return lornevia.application.imaging.interactors.KernelInteractorExt.complete(model, template());
+        }
+        
+        /// <summary>
+        /// In propagate mode the contour picked by the press is dragged out of its viewer; dropped
+        /// on another attached viewer, it is handed to the propagation manager for that viewer's
+        /// series. Always returns false.
+        /// </summary>
+        [JavaFlags(4)]
+        public override bool action(string mode, string phase) {
+            if (!com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, Mode.PROPAGATECONTOUR)) return false;
+            if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#start")) {
+                m_srcViewer = this.getViewer();
+                m_dstViewer = null;
+            }
+            else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#continue")) {
+                this.drag(this.getEvent());
+            }
+            else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#stop")) {
+                this.drag(this.getEvent());
+                this.done();
+                m_graphic = null;
+            }
+            return false;
         }
         
         /// <summary> Respond to pin attachment events to get information about the target
@@ -215,7 +241,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             for (int g = 0; g < graphics.Length; g++) {
                 string type = graphics[g].getStringAt(7340067, 0, "");
                 string label = graphics[g].getStringAt(0x20011071, 0, "");
-                if (type.equalsIgnoreCase("POLYGON") && label.Equals(""))
+                if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(type, "POLYGON") && label.Equals(""))
                 {
                     DataSet[] result = new DataSet[1];
                     result[0] = graphics[g];
@@ -295,7 +321,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         
         private LayerManager m_layerManager = null;
         
-        private Logger logger = null;
+        private lornevia.application.core.interfaces.Logger logger = null;
         
         /// <summary>Source and destination of the contours'</summary>
         private Viewer m_srcViewer = null;

@@ -9,7 +9,7 @@ using lornevia.application.core.utilities;
 using lornevia.application.ui.viewpageselector;
 using lornevia.core;
 using lornevia.data.model;
-using lornevia.imaging.protocol.PresentationEngine;
+using static lornevia.imaging.protocol.PresentationEngine;
 using lornevia.imaging.viewer;
 using lornevia.util;
 using java.util;
@@ -438,7 +438,7 @@ namespace lornevia.application.mirror.imaging.workflowselector {
 
     [JavaFlags(4227077)]
     [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
-    public override Object MemberwiseClone() {
+    public new virtual Object MemberwiseClone() {
       ObjectImpl.clone(this);
       return base.MemberwiseClone();
     }
@@ -584,19 +584,19 @@ namespace lornevia.application.mirror.imaging.workflowselector {
         return ObjectImpl.jloToString(this);
       }
 
-      public static readonly String Name;
-      public static readonly int workflow;
-      private static readonly DataSet[] _template;
+      public static readonly String Name = "workflowselector:Model";
+      public static readonly int workflow = Infoset.tag("workflow");
+      private static readonly DataSet[] _template = new DataSet[1];
       [JavaFlags(57)]
       public sealed class Workflow {
-        public static readonly String Name;
-        public static readonly int name;
-        public static readonly int featureID;
-        public static readonly int protocols;
-        public static readonly int protocol;
-        public static readonly int modalities;
-        public static readonly int composite;
-        public static readonly int currentWorkflow;
+        public static readonly String Name = "workflowselector:Workflow";
+        public static readonly int name = Infoset.tag("name");
+        public static readonly int featureID = Infoset.tag("featureID");
+        public static readonly int protocols = Infoset.tag("protocols");
+        public static readonly int protocol = Infoset.tag("protocol");
+        public static readonly int modalities = Infoset.tag("modalities");
+        public static readonly int composite = Infoset.tag("composite");
+        public static readonly int currentWorkflow = Infoset.tag("currentWorkflow");
         [JavaFlags(4227077)]
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public Object MemberwiseClone() {
@@ -615,7 +615,7 @@ namespace lornevia.application.mirror.imaging.workflowselector {
       public static String prefix() {
         return "workflowselector";
       }
-      public static readonly lornevia.data.model.Infoset instance;
+      public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
       public static java.lang.Class klass() {
         return java.lang.Class.FromType(typeof(Infoset));
       }
@@ -653,7 +653,7 @@ namespace lornevia.application.mirror.imaging.workflowselector {
     private readonly DataSentry model;
     private Portal.Listener modelPortSink;
     private readonly StateChangeListener modelSink;
-    private Logger logger;
+    private lornevia.application.core.interfaces.Logger logger;
     private HashMap workflowNameDisplayNameMap;
     /// <summary>
     /// Static field, so the prefix is shared by every selector instance and the last workflow
