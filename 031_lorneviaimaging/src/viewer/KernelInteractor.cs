@@ -153,9 +153,10 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         }
 	}
 	
-	/// <summary> Completion of the interactor model based on interactor template</summary>
-	[com.ms.vjsharp.cor.JavaFlags(1028)]
-	public abstract lornevia.data.model.DataSet complete(lornevia.data.model.DataSet model);
+	/// <summary> Completion of the interactor model based on interactor template; an interactor
+	/// without a template of its own takes the model as it is.</summary>
+	[com.ms.vjsharp.cor.JavaFlags(4)]
+	public virtual lornevia.data.model.DataSet complete(lornevia.data.model.DataSet model) { return model; }
 
 	/// <summary> Performs the given phase of the given mode.</summary>
 	[com.ms.vjsharp.cor.JavaFlags(1028)]
