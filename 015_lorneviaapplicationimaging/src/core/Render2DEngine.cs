@@ -17,6 +17,26 @@ namespace lornevia.application.imaging.core
 		private java.util.List dataviews;
 		private java.util.List resetters;
 
+		public Render2DEngine() : base(new lornevia.core.Port.Definition[] {
+			new lornevia.core.Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.model.DataSet)) }),
+			new lornevia.core.Port.Definition(DATA, false, lornevia.core.Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }),
+			new lornevia.core.Port.Definition(RESETTER, false, lornevia.core.Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.application.core.interfaces.Render2DReset)) }) })
+		{
+			this.logger = lornevia.application.core.utilities.Log.getLogger(this);
+			this.dataviews = new java.util.ArrayList();
+			this.resetters = new java.util.ArrayList();
+			this.model = new lornevia.data.model.DataDomainSentry(new AcceptAllQualifier(this));
+			this.modelSink = new ModelChangeListener(this);
+			this.model.addListener(this.modelSink);
+			this.modelPortSink = new ModelPortListener(this);
+			this.dataChangeSink = new DataViewChangeListener(this);
+			this.dataPortSink = new DataPortListener(this);
+			this.resetterPortSink = new ResetterPortListener(this);
+			this.port(MODEL).addListener(this.modelPortSink);
+			this.port(DATA).addListener(this.dataPortSink);
+			this.port(RESETTER).addListener(this.resetterPortSink);
+		}
+
 		public virtual void reset(DataView dv)
 		{
 			if (this.dataviews.contains(dv))
@@ -68,6 +88,22 @@ namespace lornevia.application.imaging.core
 			{
 				lornevia.application.core.interfaces.Render2DReset resetter = (lornevia.application.core.interfaces.Render2DReset)resetterIterator.next();
 				if (resetter.resetWidthLevel(dv))
+				{
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// As with window/level, the first resetter that handles the view ends the search.
+		/// </summary>
+		private void resetRotation(DataView dv)
+		{
+			java.util.Iterator resetterIterator = this.resetters.iterator();
+			while (resetterIterator.hasNext())
+			{
+				lornevia.application.core.interfaces.Render2DReset resetter = (lornevia.application.core.interfaces.Render2DReset)resetterIterator.next();
+				if (resetter.resetRotation(dv))
 				{
 					break;
 				}

@@ -78,7 +78,7 @@ namespace lornevia.application.imaging.hardcopy
 		}
 
 		private static FilmComposerDlg composer;
-		private static Logger logger;
+		private static lornevia.application.core.interfaces.Logger logger;
 		private static ViewPage viewPage = null;
 		
 		private static readonly DataSentry viewPageModel;

@@ -70,7 +70,7 @@ namespace lornevia.application.imaging.hardcopy
         private bool savePres = false;
         private System.String saveSCPath = "";
         
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
         
 		/// <summary> This is a callback which is called when a PresState is saved to disk as a SecondaryCapture image.
 		/// On success the files in the given path are deleted.

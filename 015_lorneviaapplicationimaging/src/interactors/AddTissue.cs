@@ -8,7 +8,6 @@ namespace lornevia.application.imaging.interactors
     using lornevia.application.core.utilities;
     using lornevia.core;
     using lornevia.data.model;
-    using lornevia.data.mwl;
     using lornevia.imaging;
     using lornevia.imaging.viewer;
     using lornevia.imaging.volume;
@@ -166,7 +165,7 @@ namespace lornevia.application.imaging.interactors
 				}
 			}
 		}
-		private static Logger logger;
+		private static lornevia.application.core.interfaces.Logger logger;
 		private static readonly DataSet[] _template = new DataSet[1];
 		public CurrencySelection currencySelection;
 		public DataSet volume;

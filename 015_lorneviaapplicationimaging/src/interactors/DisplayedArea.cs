@@ -13,7 +13,6 @@ using lornevia.application.core.utilities;
 using com.ms.vjsharp.lang;
 using lornevia.application.imaging.utilities;
 using lornevia.application.data.utilities;
-using lornevia.application.services.search.matchers;
 using lornevia.data.dicom;
 using java.awt;
 

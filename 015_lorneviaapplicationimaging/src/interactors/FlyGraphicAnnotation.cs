@@ -1,14 +1,9 @@
 using System.Windows.Forms;
 using lornevia.core;
 using lornevia.data.model;
-using lornevia.data.pixelmap;
-using lornevia.data.utils;
 using lornevia.imaging;
-using lornevia.imaging.utils;
 using lornevia.imaging.viewer;
-using lornevia.imaging.viewer.admin;
 using lornevia.imaging.viewer.events;
-using lornevia.supply;
 
 namespace lornevia.application.imaging.interactors
 {

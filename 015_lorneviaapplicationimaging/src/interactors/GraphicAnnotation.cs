@@ -4,14 +4,12 @@ using java.awt;
 using java.awt.geom;
 using lornevia.core;
 using lornevia.util;
-using lornevia.volumeutil;
 using lornevia.imaging;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.data.dicom;
 using lornevia.imaging.viewer;
 using lornevia.application.data;
-using joedk;
 namespace lornevia.application.imaging.interactors
 {
 	public partial class GraphicAnnotation: KernelInteractorExt

@@ -6,7 +6,6 @@ using lornevia.data.model;
 using lornevia.imaging;
 using lornevia.imaging.viewer;
 using lornevia.imaging.viewer.events;
-using lornevia.imaging.viewer.graphics;
 
 namespace lornevia.application.imaging.interactors
 {

@@ -9,8 +9,6 @@ using global::lornevia.application.core.interfaces;
 using lornevia.core;
 using lornevia.imaging;
 using lornevia.imaging.viewer;
-using lornevia.imaging.viewer.toolbox;
-using lornevia.imaging.viewer.graphics;
 using lornevia.imaging.viewer.events;
 
 namespace lornevia.application.imaging.interactors

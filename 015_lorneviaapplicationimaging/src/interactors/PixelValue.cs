@@ -49,7 +49,7 @@ namespace lornevia.application.imaging.interactors
 
 		private IntAttribute tolerance;
 
-		private Logger bpLogger;
+		private lornevia.application.core.interfaces.Logger bpLogger;
 
 		private DataNode presentationState;
 

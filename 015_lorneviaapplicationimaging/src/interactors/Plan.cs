@@ -7,23 +7,14 @@ using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.toolkit;
-using lornevia.toolkit.awt;
-using lornevia.toolkit.component;
-using lornevia.toolkit.awt.appearance;
-using lornevia.toolkit.awt.behaviour;
-using lornevia.toolkit.awt.behaviour.responder;
 using lornevia.imaging;
 using lornevia.imaging.planner;
 using lornevia.imaging.viewer;
 using lornevia.imaging.viewer.events;
-using lornevia.imaging.viewer.controller;
-
-using lornevia.registration.imageregistration;
 
 
-using lornevia.application.core.core;
+
 using lornevia.application.core.exceptions;
-using lornevia.application.imaging.pipelines;
 
 
 using Vector = lornevia.toolkit.utility.Vector;

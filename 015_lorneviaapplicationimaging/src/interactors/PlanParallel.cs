@@ -2,7 +2,6 @@ using System;
 using com.ms.vjsharp.lang;
 using java.awt.geom;
 using lornevia.data.model;
-using lornevia.imaging.euclid;
 using lornevia.imaging.viewer;
 using Math = java.lang.Math;
 

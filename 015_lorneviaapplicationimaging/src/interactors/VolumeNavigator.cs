@@ -2,7 +2,6 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using lornevia.util;
 using lornevia.core;
-using lornevia.core.interfaces;
 using lornevia.application.core.interfaces;
 using lornevia.application.data.utilities;
 using lornevia.data.model;
@@ -10,12 +9,9 @@ using lornevia.data.dicom;
 using lornevia.imaging.viewer;
 using lornevia.imaging.viewer.events;
 using lornevia.application.imaging.utilities;
-using lornevia.application.imaging.graphics;
-using lornevia.imaging.viewer.utilities;
 using lornevia.application.core.utilities;
 using java.awt;
 using java.awt.geom;
-using java.beans;
 using java.io;
 using java.lang;
 using java.lang.reflect;
@@ -30,7 +26,7 @@ namespace lornevia.application.imaging.interactors
 	/// </summary>
 	public class VolumeNavigator : KernelInteractor
 	{
-		private static Logger logger;
+		private static lornevia.application.core.interfaces.Logger logger;
 		private const string VOLUME_ONLY = "volumeOnly";
 		private const int volumeOnly = 1074221977;
 		private const string MOVE_THROUGH = "moveThrough";

@@ -740,6 +740,58 @@ namespace lornevia.application.imaging.utilities
 		private CineSynchronizer synchronizer;
         
 		private CineController cineController;
+
+        /// <summary>
+        /// A cine starts stopped, looping, at 10 frames per second; a step moves MPR planes by one
+        /// slice and turns a volume by 5 degrees, and the minus and plus keys slow and speed it by
+        /// one frame per second. The model on the model port may change the rate, step and keys.
+        /// </summary>
+        public CineControlCore() : base(new Port.Definition[] {
+            new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+            new Port.Definition(SYNCH, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(CineSynchronizer)) }),
+            new Port.Definition(CONTROLLER, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(CineController)) }),
+            new Port.Definition(INTERACTOR, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(Interactor)) }) })
+        {
+            cineChangeListeners = new ArrayList();
+            mprPlaneMgr = new MPRPlaneMgr();
+            status = CineControlCore.CineStatus.stop;
+            cineType = CineControlCore.CineType.typeUnknown;
+            endPolicy = CineControlCore.CineEndPolicy.loop;
+            rate = 10.0;
+            increment = 1.0;
+            incSlice = 1.0;
+            incAngle = 5.0;
+            positive = true;
+            slowKey = (int) System.Windows.Forms.Keys.Subtract;
+            fastKey = (int) System.Windows.Forms.Keys.Add;
+            modelPortSink = new ModelPortListener(this);
+            synchronizerPortSink = new SynchronizerPortListener(this);
+            controllerPortSink = new ControllerPortListener(this);
+            interactorPortSink = new InteractorPortListener(this);
+            interactorModelSink = new InteractorModelListener(this);
+            port(MODEL).addListener(modelPortSink);
+            port(SYNCH).addListener(synchronizerPortSink);
+            port(CONTROLLER).addListener(controllerPortSink);
+            port(INTERACTOR).addListener(interactorPortSink);
+        }
+
+        /// <summary>
+        /// Tells every listener that the play status changed.
+        /// </summary>
+        private void  fireCineControlChanged() {
+            Object[] listeners;
+            lock (this) {
+                listeners = cineChangeListeners.toArray();
+            }
+            CineModelChangeEvent e = new CineModelChangeEvent(this, this);
+            for (int i = 0; i < listeners.Length; i++) {
+                ((CineControlCore.CineModelChangeListener) listeners[i]).cineModelChanged(e);
+            }
+        }
+
+        private static String[] activePins(Viewer viewer) {
+            return ViewerInfo.getActivePins(viewer);
+        }
         
         /// <summary>
         /// Attribute tags read from the model port. See ModelPortListener.

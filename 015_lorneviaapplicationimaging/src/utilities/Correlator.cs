@@ -2,14 +2,11 @@ using System;
 using com.ms.vjsharp.lang;
 using lornevia.application.data.utilities;
 using lornevia.application.imaging.viewer;
-using lornevia.application.imaging.util;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.imaging;
-using lornevia.imaging.navigator;
 using lornevia.imaging.viewer;
-using lornevia.registration;
 using lornevia.toolkit.utility;
 namespace lornevia.application.imaging.utilities
 {

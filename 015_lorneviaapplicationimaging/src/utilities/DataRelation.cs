@@ -1729,6 +1729,34 @@ namespace lornevia.application.imaging.utilities
         private Logger logger;
         private java.util.Map operations;
         private java.util.Map relationToOperands;
+
+        /// <summary>
+        /// The data port takes data sets and data views; the built-in operations are known by
+        /// their relation names.
+        /// </summary>
+        public DataRelation() : base(new Port.Definition[] {
+            new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+            new Port.Definition(DATA, false, Port.Definition.Unlimited, Port.Definition.Anything) })
+        {
+            logger = Log.getLogger(this);
+            operations = new java.util.HashMap();
+            operations.put(Model.Relation.Operations.Copy, operationCopy);
+            operations.put(Model.Relation.Operations.Translate, operationTranslate);
+            relationToOperands = new java.util.HashMap();
+            model = new DataDomainSentry(new AnonymousQualifier(this));
+            modelSink = new AnonymousStateChangeListener(this);
+            model.addListener(modelSink);
+            dataViewSink = new AnonymousChangeListener(this);
+            modelPortSink = new AnonymousPortalListener(this);
+            dataPortSink = new AnonymousDataPortalListener(this);
+            port(MODEL).addListener(modelPortSink);
+            port(DATA).addListener(dataPortSink);
+        }
+
+        private DataOperation getDataOperation(String key)
+        {
+            return (DataOperation) operations.get(key);
+        }
         /// <summary>
         /// The default activation name.
         /// </summary>
@@ -1736,11 +1764,11 @@ namespace lornevia.application.imaging.utilities
         /// <summary>
         /// Operation to copy values from one attribute to another.
         /// </summary>
-        private static readonly DataOperation operationCopy;
+        private static readonly DataOperation operationCopy = new OperationCopy();
         /// <summary>
         /// Operation to translate the origin of the displayed image.
         /// </summary>
-        private static readonly DataOperation operationTranslate;
+        private static readonly DataOperation operationTranslate = new OperationTranslate();
         /// <summary>
         /// State change listener for the data.
         /// </summary>

@@ -36,6 +36,22 @@ namespace lornevia.application.imaging.utilities
 		private readonly DataSentry modelSentry;
 		
 		private readonly lornevia.data.model.StateChangeListener modelSink;
+
+		/// <summary>
+		/// The scheme owns one demographic overlay, which it plugs into each attached viewer.
+		/// </summary>
+		public DemographicsScheme() : base(new lornevia.core.Port.Definition[] {
+			new lornevia.core.Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }) })
+		{
+			demographic = new Demographic();
+			viewers = new java.util.ArrayList();
+			contextToModel = new java.util.HashMap();
+			modelSentry = new DataDomainSentry(new ModelQualifier(this));
+			modelSink = new ModelChangeListener(this);
+			modelSentry.addListener(modelSink);
+			modelPortSink = new ModelPortListener(this);
+			port(MODEL).addListener(modelPortSink);
+		}
 		
 		public virtual DataSet getModel()
 		{

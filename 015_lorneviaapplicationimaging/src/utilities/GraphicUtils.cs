@@ -48,7 +48,7 @@ namespace lornevia.application.imaging.utilities {
         private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
         private static Class klass;
         private static string fileBase = "Overlay";
-        private static readonly ContextAspectFactory contextAspect = new ContextAspect();
+        private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
 
         [JavaFlags(33)]
         public   class AspectTypes {
@@ -83,7 +83,7 @@ namespace lornevia.application.imaging.utilities {
             public bool markerHit;
         }
 
-        private static Logger bpLogger;
+        private static lornevia.application.core.interfaces.Logger bpLogger;
         private static int maxLabelChars;
         private static int maxTextChars;
         private static string annotationFont;

@@ -924,7 +924,7 @@ namespace lornevia.application.imaging.utilities
 		// Timer
 		private Postmaster postmaster;
 		// Logger
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 		private java.util.Map sentryRender3DFinish;
 		private java.util.Map imagesForRenderFinish;
 		

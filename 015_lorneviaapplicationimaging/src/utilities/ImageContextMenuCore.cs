@@ -187,6 +187,11 @@ namespace lornevia.application.imaging.utilities
 
 
 
+		private static String[] activePins(Viewer viewer)
+		{
+			return ViewerInfo.getActivePins(viewer);
+		}
+
 		//======================================
 		private static DataView getDataView(Viewer viewer)
 		{
@@ -296,7 +301,7 @@ namespace lornevia.application.imaging.utilities
 		}
 
 
-		private static readonly ContextAspectFactory contextAspect = new ContextAspectFactory();
+		private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
 
 		//**********************************************************************************************************************
 		public virtual DataNode getCurrentImage()

@@ -2,14 +2,11 @@ using System;
 using java.util;
 using lornevia.application.core.utilities;
 using lornevia.core;
-using lornevia.core.interfaces;
 using lornevia.data.model;
 using lornevia.data.dicom;
 using lornevia.data;
 using lornevia.imaging.viewer;
-using lornevia.imaging.viewer.impl;
 using lornevia.imaging;
-using lornevia.imaging.ops;
 
 
 namespace lornevia.application.imaging.utilities

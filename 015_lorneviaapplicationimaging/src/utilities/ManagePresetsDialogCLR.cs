@@ -6,7 +6,6 @@ namespace lornevia.application.imaging.utilities
 	using System.Xml;
 	using lornevia.core;
 	using lornevia.util;
-	using lornevia.core.interfaces;
 	using lornevia.imaging.viewer;
 
 	public partial class ManagePresetsDialogCLR : System.Windows.Forms.Form, ManagePresetsDialogUI

@@ -2,16 +2,13 @@ using System;
 using java.util;
 
 using lornevia.core;
-using lornevia.core.interfaces;
 using lornevia.util;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.data.dicom;
 using lornevia.imaging.viewer;
-using lornevia.imaging.viewer.impl;
 using lornevia.imaging;
 using lornevia.application.services;
-using lornevia.application.services.serviceprovider;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 
@@ -24,7 +21,7 @@ namespace lornevia.application.imaging.utilities
 		private const int TagVoiLutTransformationSequence = 0x00283110;
 
 		private readonly ManagePresetsDialogUI ui;
-		private Logger bpLogger;
+		private lornevia.application.core.interfaces.Logger bpLogger;
 		private Viewer m_viewer;
 		private String modality="";
 		private String curPresetName;

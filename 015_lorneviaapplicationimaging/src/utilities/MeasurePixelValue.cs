@@ -3,13 +3,9 @@ using lornevia.data.model;
 using com.ms.vjsharp.lang;
 using lornevia.imaging;
 using lornevia.toolkit.utility;
-using lornevia.data.model.impl;
-using lornevia.imaging.osd;
 using lornevia.core;
 using java.lang;
 using lornevia.toolkit;
-using lornevia.c4.support;
-using lornevia.volume;
 using lornevia.util;
 using lornevia.application.core.utilities;
 using lornevia.application.core.interfaces;
@@ -26,7 +22,7 @@ namespace lornevia.application.imaging.utilities
 	public partial class Measure
 		: lornevia.data.model.Context
 	{
-		private static Logger logger;
+		private static lornevia.application.core.interfaces.Logger logger;
 		private static lornevia.util.LocaleResourceManager[] lrm;
 		private static java.lang.Class klass;
 		private static string fileBase;
@@ -596,7 +592,7 @@ namespace lornevia.application.imaging.utilities
             void complete(double result, System.String resultError);
 
         }
-        private readonly Logger logger;
+        private readonly lornevia.application.core.interfaces.Logger logger;
         private readonly lornevia.toolkit.Postmaster postmaster;
         private readonly lornevia.core.ContextAspectFactory contextAspect;
         private readonly Job job;

@@ -74,7 +74,7 @@ namespace lornevia.application.imaging.utilities
 
 		private static readonly ContextAspectFactory contextAspect;
 
-		private static Logger bpLogger;
+		private static lornevia.application.core.interfaces.Logger bpLogger = lornevia.application.core.utilities.Log.getLogger(typeof(MeasureUtils));
 
 		private static string lineLabel;
 

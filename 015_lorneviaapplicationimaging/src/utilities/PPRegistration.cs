@@ -185,6 +185,19 @@ namespace lornevia.application.imaging.utilities {
         }
         
         private lornevia.application.core.interfaces.Logger logger;
+
+        public PPRegistration() : base(new lornevia.core.Port.Definition[] {
+            new lornevia.core.Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.model.DataSet)) }),
+            new lornevia.core.Port.Definition(DATA, false, lornevia.core.Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.DataView)) }) }) {
+            this.logger = lornevia.application.core.utilities.Log.getLogger(this);
+            this.model = new lornevia.data.model.DataDomainSentry(new AllQualifier(this));
+            this.modelSink = new ModelListener(this);
+            this.model.addListener(this.modelSink);
+            this.modelPortSink = new ModelPortListener(this);
+            this.dataPortSink = new DataPortListener(this);
+            this.port(MODEL).addListener(this.modelPortSink);
+            this.port(DATA).addListener(this.dataPortSink);
+        }
         
         public class DataPortListener : lornevia.core.Portal.Listener {
             private lornevia.application.imaging.utilities.PPRegistration container;

@@ -3,7 +3,6 @@ namespace lornevia.application.imaging.utilities {
     using lornevia.core;
     using lornevia.data;
     using lornevia.data.model;
-    using lornevia.imaging.activator.Demographic;
     using lornevia.imaging.viewer;
     public class PersonNameEvaluator : lornevia.imaging.activator.Demographic.BaseEvaluator {
         public PersonNameEvaluator() {

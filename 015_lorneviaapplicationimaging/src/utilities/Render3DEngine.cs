@@ -14,6 +14,7 @@ using lornevia.imaging.volume;
 using lornevia.imaging.viewer;
 using lornevia.util;
 using Vector = lornevia.toolkit.utility.Vector;
+using StateChangeInfo = lornevia.data.model.StateChange;
 
 namespace lornevia.application.imaging.utilities
 {
@@ -134,7 +135,7 @@ namespace lornevia.application.imaging.utilities
         private ContextDataView.Validator inputValidator;
         private StateChangeListener inputModelSink;
 
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
         private Renderer3D renderer3D;
 
         /// <summary> 
@@ -185,6 +186,125 @@ namespace lornevia.application.imaging.utilities
 
         // This is the list of images that have been deferred and are waiting for optimization finish. 
         private List deferredListenerImages;
+
+        /// <summary> 
+        /// Watches the inputs of the associated Renderer3D as an observer of their load progress. 
+        /// </summary> 
+        public Render3DEngine() : base(new Port.Definition[] {
+            new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+            new Port.Definition(RENDERER3D, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(Renderer3D)) }),
+            new Port.Definition(RESETTER, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(Render3DReset)) }) })
+        {
+            logger = Log.getLogger(this);
+            resetters = new ArrayList();
+            renderPinsWatched = new HashMap();
+            renderImagesWatched = new HashMap();
+            inputPinsWatched = new HashMap();
+            inputsPending = new ArrayList();
+            inputsLoading = new HashMap();
+            inputsLoaded = new HashMap();
+            isAdvancer = false;
+            advanceQueue = new ArrayList();
+            advanceImages = new ArrayList();
+            waitingForAutoWL = new ArrayList();
+            imagesAutoWL = new ArrayList();
+            deferredListenerImages = new ArrayList();
+            model = new DataDomainSentry(new AllowAllQualifier(this));
+            modelSink = new ModelChangeListener(this);
+            model.addListener(modelSink);
+            render3dImageSourceSink = new ImageSourceListener(this);
+            imageSeriesSink = new ImageSeriesListener(this);
+            renderFinishSink = new RenderFinishListener(this);
+            deferredRenderFinishSink = new DeferredRenderFinishListener(this);
+            imageSink = new ImageListener(this);
+            inputAdvancer = new InputAdvancer(this);
+            inputValidator = new InputValidator(this);
+            inputModelSink = new InputModelListener(this);
+            sliceStackOptimizer = new SliceStackOptimizer(this);
+            modelPortSink = new ModelPortListener(this);
+            renderer3DPortSink = new Renderer3DPortListener(this);
+            resetterPortSink = new ResetterPortListener(this);
+            renderPortSink = new RenderPortListener(this);
+            inputPortSink = new InputPortListener(this);
+            port(MODEL).addListener(modelPortSink);
+            port(RENDERER3D).addListener(renderer3DPortSink);
+            port(RESETTER).addListener(resetterPortSink);
+        }
+
+        /// <summary> 
+        /// Applies the auto window/level policy of the model to a render image once its pixel 
+        /// format is known; until then the image waits for its BITS_ALLOCATED and HIGH_BIT. NM 
+        /// images get their fixed window instead. 
+        /// </summary> 
+        private void applyAutoWL(DataNode image)
+        {
+            if (image == null)
+            {
+                return;
+            }
+            if (!image.contains(BITS_ALLOCATED) || !image.contains(HIGH_BIT))
+            {
+                if (!waitingForAutoWL.contains(image))
+                {
+                    waitingForAutoWL.add(image);
+                    image.addListener(imageSink);
+                }
+                return;
+            }
+            if (!imagesAutoWL.contains(image))
+            {
+                imagesAutoWL.add(image);
+            }
+            if (String.Equals(getAutoWLPolicy(), "none", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+            DataNode ps = null;
+            Iterator i = renderImagesWatched.values().iterator();
+            while (i.hasNext() && ps == null)
+            {
+                ResetInfo ri = (ResetInfo) i.next();
+                if (ri.image() == image)
+                {
+                    ps = ri.presentation();
+                }
+            }
+            if (ps != null && !specialHandlingForNM(image, ps))
+            {
+                lornevia.util.AutoWindowLevel.apply(image, ps);
+            }
+        }
+
+        /// <summary> 
+        /// Makes the renderer draw the image again by restating its interactivity. 
+        /// </summary> 
+        private void forceRender(DataNode image)
+        {
+            DataSet render = render3D((DataSet) image);
+            if (render != null)
+            {
+                render.setAt(RENDER_SERIES_INTERACTIVITY, 0, render.getDoubleAt(RENDER_SERIES_INTERACTIVITY, 0, 1.0));
+            }
+        }
+
+        /// <summary> 
+        /// Lets the resetters reset the GL transforms of the 3D rendering; as with the pixel 
+        /// range there is no default. 
+        /// </summary> 
+        private void resetGLTrafos(DataSet series, ResetInfo info, Context context)
+        {
+            if (!resetReady(series, info, context)) return;
+
+            Iterator i = resetters.iterator();
+            while (i.hasNext())
+            {
+                Render3DReset tmp = (Render3DReset) i.next();
+                if (tmp.resetGLTrafos(info.dataView(), info.point()))
+                {
+                    break;
+                }
+            }
+        }
 
         private DataSet render3D(DataSet image)
         {
@@ -2008,6 +2128,10 @@ namespace lornevia.application.imaging.utilities
             }
 
             public virtual void sourceUpdated(Render3dImageSource source)
+            {
+            }
+
+            public virtual void sourceChanged(Render3dImageSource source)
             {
             }
         }

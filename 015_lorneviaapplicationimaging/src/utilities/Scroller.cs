@@ -5,12 +5,7 @@ using com.ms.vjsharp.lang;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 using lornevia.core;
-using lornevia.core.cues;
 using lornevia.data.model;
-using lornevia.data.model.delta;
-using lornevia.data.type;
-using lornevia.data.type.delta;
-using lornevia.data.type.signature;
 using lornevia.imaging.viewer;
 using ClassLiteral = java.lang.Class;
 namespace lornevia.application.imaging.utilities{

@@ -2,10 +2,7 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using lornevia.application.core.utilities;
 using lornevia.core;
-using lornevia.core.cues;
 using lornevia.data.model;
-using lornevia.data.type;
-using lornevia.data.type.delta;
 using lornevia.imaging.viewer;
 using ClassLiteral = java.lang.Class;
 namespace lornevia.application.imaging.utilities{

@@ -26,7 +26,7 @@ namespace lornevia.application.imaging.utilities {
         /// <summary>
         /// Only written to by the debug calls below; every manager-absent branch logs through it.
         /// </summary>
-        private static Logger bpLogger;
+        private static lornevia.application.core.interfaces.Logger bpLogger = lornevia.application.core.utilities.Log.getLogger(typeof(SuvUtils));
 
         public static String SUV_BW_MODE = "BW";
 

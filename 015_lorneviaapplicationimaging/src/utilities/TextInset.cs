@@ -34,7 +34,7 @@ namespace lornevia.application.imaging.utilities {
 
         private static readonly ContextAspectFactory contextAspect;
 
-        private Logger bpLogger;
+        private lornevia.application.core.interfaces.Logger bpLogger;
 
         private bool forceMeasurement;
 

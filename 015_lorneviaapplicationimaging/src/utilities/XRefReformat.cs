@@ -31,7 +31,7 @@ namespace lornevia.application.imaging.utilities
 {
     public class XRefReformat : PortalImpl , lornevia.core.Actor, Attachable
     {
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
 
 		// collection of viewers
 		private List viewers;

@@ -39,6 +39,24 @@ namespace lornevia.application.imaging.viewer
         private LayoutEngine.ChangeListener layoutSink;
 
         /// <summary>
+        /// The ports belong to the outer multi-viewer; viewers are listed on "#ViewerList" under
+        /// their index. The model sentry follows the layout element of the model.
+        /// </summary>
+        public MultiViewerCore(string context, MultiViewer multiViewer) : base((Portal) multiViewer, new Port.Definition[] {
+            new Port.Definition(MultiViewer.Ports.VIEWERLIST, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(Viewer)) }) })
+        {
+            this.viewers = new ArrayList();
+            this.multiViewer = multiViewer;
+            this.mg = (Context) ContextBroker.bindToObject(context);
+            this.outline = "";
+            this.portalListeners = new ArrayList();
+            this.modelSentry = new DataDomainSentry(new LayoutQualifier(this));
+            this.modelChanged = new ModelChangeListener(this);
+            this.modelSentry.addListener(this.modelChanged);
+            this.layoutSink = new LayoutChangeListener(this);
+        }
+
+        /// <summary>
         /// Watches a viewer's currency element and copies its index into the container model, so
         /// the container's current viewer follows the viewer that became current.
         /// </summary>
