@@ -78,12 +78,51 @@ namespace lornevia.application.imaging.hardcopy
 		}
 
 		private static FilmComposerDlg composer;
-		private static lornevia.application.core.interfaces.Logger logger;
+		private static lornevia.application.core.interfaces.Logger logger = Log.getLogger(typeof(OEPrintManager));
 		private static ViewPage viewPage = null;
 		
-		private static readonly DataSentry viewPageModel;
+		private static readonly DataSentry viewPageModel = new DataDomainSentry(new d());
 		
-		private static readonly StateChangeListener modelSink;
+		private static readonly StateChangeListener modelSink = new g();
+
+		static OEPrintManager()
+		{
+			viewPageModel.addListener(modelSink);
+		}
+
+		/// <summary>
+		/// Hands the film composer the presentation engine and composite of the view page's
+		/// current protocol page, and the viewers placed in that composite (those of a
+		/// multi-viewer too).
+		/// </summary>
+		private static void  updateProtocol()
+		{
+			if (composer == null || composer.isDisposed() || !(viewPage is ViewPageUI))
+				return ;
+			ProtocolPage page = ((ViewPageUI) viewPage).getCurrentPage();
+			if (page == null)
+				return ;
+			currentEngine = page.getPresentationEngine();
+			currentComposite = page.getCurrentComposite();
+			java.util.List list = new java.util.ArrayList();
+			java.util.Iterator it = page.getViewables().values().iterator();
+			while (it.hasNext())
+			{
+				System.Object viewable = it.next();
+				if (viewable is Viewer)
+					list.add(viewable);
+				else if (viewable is lornevia.application.imaging.viewer.MultiViewer)
+				{
+					java.util.Iterator pins = ((Portal) viewable).port(lornevia.application.imaging.viewer.MultiViewer.Ports.VIEWERLIST).pins().iterator();
+					while (pins.hasNext())
+						list.add(((Pin) pins.next()).wire());
+				}
+			}
+			viewers = (Viewer[]) list.toArray(new Viewer[list.size()]);
+			logger.debug("Film composer follows composite [" + currentComposite + "] with [" + viewers.Length + "] viewers.");
+			composer.setSourceProtocol(currentEngine, currentComposite);
+			composer.setSourceViewers(viewers);
+		}
 		private static PresentationEngine currentEngine = null;
 		private static System.String currentComposite = null;
 		private static Viewer[] viewers;

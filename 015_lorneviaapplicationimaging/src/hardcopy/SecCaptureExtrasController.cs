@@ -104,7 +104,7 @@ namespace lornevia.application.imaging.hardcopy
 			/// Clears the capture folder only when the output status resolves to "Succeeded" (any
 			/// case); other results keep the files.
 			/// </summary>
-			public virtual void  complete(AsyncResult result)
+			public virtual void  complete(lornevia.c4.AsyncResult result)
 			{
 			    object resultingState = result.getState();
 			    // A state that is not an OutputStatus is logged and nothing is deleted.
@@ -141,12 +141,43 @@ namespace lornevia.application.imaging.hardcopy
 			}
 		}
 
-		private static Host host;
-		private static Product product;
+		private static lornevia.c4.Host host;
+		private static lornevia.c4.Product product;
 
 		private static DICOMOutService dicomService;
 
 	
+		/// <summary>
+		/// After a capture is saved: with DICOM transfer on, the captures in the path go to the
+		/// hub's DICOM output service of the running product, and OutputResultListener deletes them
+		/// once the send succeeds; with the presentation launch on, the presentation file is opened
+		/// and the capture folder goes when it is closed.
+		/// </summary>
+		public virtual void  postSaveAction(FilmComposerController.SecCaptureSavedEvent e, System.String path)
+		{
+			saveSCPath = path != null ? path : e.getPath();
+			if (DICOMTransfer)
+			{
+				if (dicomService == null)
+				{
+					product = (lornevia.c4.Product) ContextBroker.bindToObject("@Application.Application");
+					host = (lornevia.c4.Host) lornevia.c4.utilities.Result.resolve(product.getHost());
+					dicomService = (DICOMOutService) lornevia.c4.utilities.Result.resolve(host.getService(DICOMOutService.SERVICE_NAME, (lornevia.c4.Context) null));
+				}
+				lornevia.c4.AsyncResult result = dicomService.output(saveSCPath, null);
+				result.notify(new OutputResultListener(this, saveSCPath));
+			}
+			if (launchPres && presFilename.Length > 0)
+			{
+				System.Diagnostics.Process process = new System.Diagnostics.Process();
+				process.StartInfo.FileName = presFilename;
+				process.StartInfo.UseShellExecute = true;
+				process.EnableRaisingEvents = true;
+				process.Exited += new System.EventHandler(exitSendAll);
+				process.Start();
+			}
+		}
+
 		/// <summary>
 		/// Process exit handler: closes the process, then removes the whole capture directory.
 		/// </summary>

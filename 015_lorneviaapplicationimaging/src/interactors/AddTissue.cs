@@ -30,7 +30,7 @@ namespace lornevia.application.imaging.interactors
 			{
 				if (_template[0] == null)
 				{
-					Infoset set = ContextBroker.infospace().getInfosetByPrefix("interactor");
+					lornevia.data.model.Infoset set = ContextBroker.infospace().getInfosetByPrefix("interactor");
 					if (set != null)
 					{
 						AttributeDefinition def = set.getAttributeDefinition("currentShape");

@@ -72,8 +72,9 @@ namespace lornevia.application.imaging.interactors
         HashMap viewerPinMap = new HashMap();
 
         private static readonly DataSet graft;
-        private static readonly Point ONE;
-        private static readonly Point ZERO;
+        /// <summary> One cell pixel along x from ZERO, the cell origin.</summary>
+        private static readonly Point ONE = new Point(1, 0);
+        private static readonly Point ZERO = new Point(0, 0);
 
         public DisplayedArea()
             : base()
@@ -177,6 +178,181 @@ namespace lornevia.application.imaging.interactors
                 }
             }
             return candidate;
+        }
+
+        /// <summary>
+        /// Pans and zooms the displayed areas of the current image (and of the images fused with
+        /// it when #zoomPanAllInFused is set). Drags pan or zoom by the mouse movement scaled to
+        /// image units; the wheel and key modes step by their wheel steps; zoomToROI fits the
+        /// dragged rectangle; scale to fit, true size and magnify set the presentation size mode.
+        /// </summary>
+        public override bool action(string mode, string phase)
+        {
+            lornevia.imaging.viewer.events.Event evt = getEvent();
+            lornevia.imaging.viewer.Viewer.Cell cell = evt == null ? null : evt.cell();
+            if (cell == null)
+            {
+                return false;
+            }
+            Point2D.Float mouse = null;
+            if (evt is MouseEvent)
+            {
+                mouse = new Point2D.Float(((MouseEvent)evt).getCellX(), ((MouseEvent)evt).getCellY());
+            }
+            if (StringImpl.equalsIgnoreCase(phase, START))
+            {
+                if (!setupPresentationAspects())
+                {
+                    return false;
+                }
+                setupZoomParameters();
+                cellDimension = cell.getSize();
+                float f = (float) zoomFactor(cell);
+                screen2ImageScale = new Point2D.Float(f, f);
+                lastMousePoint = mouse;
+                initialPan = true;
+            }
+            if (activeGT == null || activeGT.size() == 0)
+            {
+                return false;
+            }
+            if (StringImpl.equalsIgnoreCase(mode, sModePan))
+            {
+                if (StringImpl.equalsIgnoreCase(phase, CONTINUE) && mouse != null && lastMousePoint != null)
+                {
+                    // The image follows the pointer.
+                    pan(new Point2D.Float(mouse.x - lastMousePoint.x, mouse.y - lastMousePoint.y));
+                    initialPan = false;
+                }
+                drag = !StringImpl.equalsIgnoreCase(phase, STOP);
+            }
+            else if (StringImpl.equalsIgnoreCase(phase, START) && StringImpl.equalsIgnoreCase(mode, sModePanLeft))
+            {
+                pan(new Point2D.Float(-panLeftWheelStep * step.get(0), 0));
+            }
+            else if (StringImpl.equalsIgnoreCase(phase, START) && StringImpl.equalsIgnoreCase(mode, sModePanRight))
+            {
+                pan(new Point2D.Float(panRightWheelStep * step.get(0), 0));
+            }
+            else if (StringImpl.equalsIgnoreCase(phase, START) && StringImpl.equalsIgnoreCase(mode, sModePanUp))
+            {
+                pan(new Point2D.Float(0, -panUpWheelStep * step.get(0)));
+            }
+            else if (StringImpl.equalsIgnoreCase(phase, START) && StringImpl.equalsIgnoreCase(mode, sModePanDown))
+            {
+                pan(new Point2D.Float(0, panDownWheelStep * step.get(0)));
+            }
+            else if (StringImpl.equalsIgnoreCase(mode, sModeZoom) || StringImpl.equalsIgnoreCase(mode, sModeZoomAndPan))
+            {
+                if (StringImpl.equalsIgnoreCase(phase, START) && mouse != null)
+                {
+                    anchorZoomPanScreenPoint = mouse;
+                    anchorZoomPanImagePoint = cell.cellToImage(new Point((int) mouse.x, (int) mouse.y));
+                }
+                else if (StringImpl.equalsIgnoreCase(phase, CONTINUE) && mouse != null && lastMousePoint != null)
+                {
+                    // Dragging up zooms in, dragging down zooms out.
+                    zoom((lastMousePoint.y - mouse.y) * screen2ImageScale.y);
+                    if (StringImpl.equalsIgnoreCase(mode, sModeZoomAndPan) && anchorZoomPanImagePoint != null)
+                    {
+                        // The image point under the start of the drag stays under the pointer.
+                        Point2D now = cell.cellToImage(new Point((int) anchorZoomPanScreenPoint.x, (int) anchorZoomPanScreenPoint.y));
+                        if (now != null)
+                        {
+                            pan(new Point2D.Float((float) ((now.getX() - anchorZoomPanImagePoint.getX()) / screen2ImageScale.x),
+                                                  (float) ((now.getY() - anchorZoomPanImagePoint.getY()) / screen2ImageScale.y)));
+                        }
+                    }
+                }
+            }
+            else if (StringImpl.equalsIgnoreCase(phase, START) && StringImpl.equalsIgnoreCase(mode, sModeZoomIn))
+            {
+                zoom(zoomInWheelStep * step.get(0) * screen2ImageScale.y);
+            }
+            else if (StringImpl.equalsIgnoreCase(phase, START) && StringImpl.equalsIgnoreCase(mode, sModeZoomOut))
+            {
+                zoom(-zoomOutWheelStep * step.get(0) * screen2ImageScale.y);
+            }
+            else if (StringImpl.equalsIgnoreCase(mode, sModeZoomToROI))
+            {
+                Point2D pt = mouse == null ? null : cell.cellToImage(new Point((int) mouse.x, (int) mouse.y));
+                if (StringImpl.equalsIgnoreCase(phase, START))
+                {
+                    if (pt == null || !setUpAspects())
+                    {
+                        return false;
+                    }
+                    addPoint(pt);
+                }
+                else if (graphic != null && pt != null && StringImpl.equalsIgnoreCase(phase, CONTINUE))
+                {
+                    addPoint(pt);
+                }
+                else if (graphic != null && StringImpl.equalsIgnoreCase(phase, STOP))
+                {
+                    if (pt != null)
+                    {
+                        addPoint(pt);
+                    }
+                    endDraw();
+                }
+            }
+            else if (StringImpl.equalsIgnoreCase(phase, START) && (StringImpl.equalsIgnoreCase(mode, sScaleToFit) || StringImpl.equalsIgnoreCase(mode, sTrueSize) || StringImpl.equalsIgnoreCase(mode, sMagnify)))
+            {
+                for (int i = 0; i < activeGT.size(); i++)
+                {
+                    DataSet da = ((GeomTrafo)activeGT.get(i)).getDisplayedArea();
+                    if (da == null)
+                    {
+                        continue;
+                    }
+                    da.beginUpdate();
+                    da.setAt(7340288, 0, mode.ToUpper());
+                    if (StringImpl.equalsIgnoreCase(mode, sScaleToFit))
+                    {
+                        da.set(7340114, new int[] { 1, 1 });
+                        da.set(7340115, new int[] { columnRow[0], columnRow[1] });
+                    }
+                    else if (StringImpl.equalsIgnoreCase(mode, sMagnify))
+                    {
+                        da.setAt(7340291, 0, (float) maxZoomFactor.get(0));
+                    }
+                    da.endUpdate();
+                    GeomTrafo.correlate(da, ((GeomTrafo)activeGT.get(i)).getSpatialTransformation());
+                }
+            }
+            if (mouse != null)
+            {
+                lastMousePoint = mouse;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Zooms every active displayed area by the given image units per side, keeping its
+        /// aspect ratio; a zoom past the minimum or maximum zoom factor is not applied.
+        /// </summary>
+        private void zoom(float delta)
+        {
+            for (int i = 0; i < activeGT.size(); i++)
+            {
+                GeomTrafo gt = (GeomTrafo)activeGT.get(i);
+                DataSet da = gt.getDisplayedArea();
+                if (da == null)
+                {
+                    continue;
+                }
+                Point2D tlhc = GeomTrafo.getTLHC(da);
+                Point2D brhc = GeomTrafo.getBRHC(da);
+                gt.zoom(delta);
+                double width = Math.Abs(GeomTrafo.getBRHC(da).getX() - GeomTrafo.getTLHC(da).getX());
+                double height = Math.Abs(GeomTrafo.getBRHC(da).getY() - GeomTrafo.getTLHC(da).getY());
+                if (width < maxZoomSizeX || width > minZoomSizeX || height < maxZoomSizeY || height > minZoomSizeY)
+                {
+                    GeomTrafo.setCorners(da, tlhc, brhc);
+                }
+                GeomTrafo.correlate(da, gt.getSpatialTransformation());
+            }
         }
 
         // transforms the ZOOM factor on the screen to the ZOOM factor on the image

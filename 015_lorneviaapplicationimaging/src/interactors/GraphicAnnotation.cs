@@ -81,7 +81,7 @@ namespace lornevia.application.imaging.interactors
 		public const string currentShapeKey = "currentShape";
 		public const int curShapeTag = 1074221844;
 		private readonly ContextAspectFactory contextAspect;
-		private lornevia.application.imaging.utilities.ObjectContextMenu objectContextMenu;
+		private lornevia.application.mirror.imaging.utilities.ObjectContextMenu objectContextMenu;
 		private lornevia.application.core.interfaces.Logger bpLogger;
 		private DataSet editPolygonDs = null;
 		private int startEditIndex;
@@ -102,13 +102,13 @@ namespace lornevia.application.imaging.interactors
 			this.contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
 			this.bpLogger = lornevia.application.core.utilities.Log.getLogger(this);
 		}
-		public virtual lornevia.application.imaging.utilities.ObjectContextMenu  contextMenu()
+		public virtual lornevia.application.mirror.imaging.utilities.ObjectContextMenu  contextMenu()
 		{
 			if (this.objectContextMenu == null)
 			{
-				this.objectContextMenu = new lornevia.application.imaging.utilities.ObjectContextMenu(getViewer());
+				this.objectContextMenu = new lornevia.application.mirror.imaging.utilities.ObjectContextMenu(getViewer());
 			}
-			lornevia.application.imaging.utilities.ObjectContextMenu a = this.objectContextMenu;
+			lornevia.application.mirror.imaging.utilities.ObjectContextMenu a = this.objectContextMenu;
 			return a;
 		}
 		public virtual void  showContextMenu(Point pointInViewer, DataSet graphic)
@@ -914,7 +914,7 @@ namespace lornevia.application.imaging.interactors
 					}
 					else
 					{
-						float[] coords = (float[]) graphic.getAt(7340066 /* Tag.GraphicData */, 0);
+						float[] coords = (float[]) graphic.get(7340066 /* Tag.GraphicData */).toArray();
 						graphic.beginUpdate();
 						graphic.setAt(7340067 /* Tag.GraphicType */, 0, "POLYSEGMENT");
 						graphic.setAt(536940657, 0, "ARROW");

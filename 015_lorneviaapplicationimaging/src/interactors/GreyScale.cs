@@ -332,6 +332,16 @@ public class GreyScale : KernelInteractor
     }
 
     /// <summary>
+    /// The width or level change per cell pixel of drag: a 512th of the stored pixel range, so a
+    /// 12-bit image moves by 8 and an 8-bit one by 0.5.
+    /// </summary>
+    private double getRelativeChange(DataSet img)
+    {
+        int bs = img.getIntAt(BITS_STORED_UID, 0, img.getIntAt(BITS_ALLOCATED_UID, 0, 8));
+        return (double) (1L << bs) / 512.0;
+    }
+
+    /// <summary>
     /// 
     /// </summary>
     /// <param name="img"></param>

@@ -20,7 +20,7 @@ using StringBuffer = java.lang.StringBuffer;
 
 namespace lornevia.application.imaging.interactors
 {
-	public class PixelValue : KernelInteractorExt
+	public partial class PixelValue : KernelInteractorExt
 	{
 		[JavaFlags(0)]
 		public DataSet template;
@@ -31,11 +31,11 @@ namespace lornevia.application.imaging.interactors
 		[JavaFlags(0)]
 		public DataSet graphic;
 
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 
-		private static Class klass;
+		private static Class klass = Class.FromType(typeof(PixelValue));
 
-		private static String fileBase;
+		private static String fileBase = "lornevia.application.imaging.interactors.InteractorsResource";
 
 		private StringAttribute HULabel;
 
@@ -73,9 +73,9 @@ namespace lornevia.application.imaging.interactors
 
 		private const float defaultY = 0.9f;
 
-		public static readonly String defaultFont;
+		public static readonly String defaultFont = GraphicUtils.getAnnotationFont();
 
-		private static readonly ContextAspectFactory contextAspect;
+		private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
 
 		private Measurer measurer;
 

@@ -37,7 +37,7 @@ namespace lornevia.application.imaging.interactors
 			{
 				if (_template[0] == null)
 				{
-					Infoset set=ContextBroker.infospace().getInfosetByPrefix("interactor");
+					lornevia.data.model.Infoset set = ContextBroker.infospace().getInfosetByPrefix("interactor");
 					if (set!=null)
 					{
 						AttributeDefinition def=null;
@@ -82,6 +82,48 @@ namespace lornevia.application.imaging.interactors
 			inside=(StringAttribute) model.select(".//config:Property[config:name='#inside']/config:value")[0];
 
 			return model;
+		}
+
+		/// <summary>
+		/// The extrusion clip of the volume shown in the current image.
+		/// </summary>
+		private DataSet currentClip()
+		{
+			if (image() != null)
+			{
+				DataEntity[] clips = image().select(".//volume:ExtrusionClip");
+				extrusionClip = clips.Length > 0 ? (DataSet) clips[0] : null;
+			}
+			return extrusionClip;
+		}
+
+		/// <summary>
+		/// Takes the newest extrusion off the clip, keeping it for redo.
+		/// </summary>
+		private void undo()
+		{
+			DataSet clip = currentClip();
+			int operands = lornevia.imaging.volume.Renderer3D.Render.ExtrusionClip.operands;
+			if (clip == null || clip.sizeOf(operands) <= 0)
+			{
+				return;
+			}
+			int last = clip.sizeOf(operands) - 1;
+			redoList.add(clip.getDataSetAt(operands, last));
+			clip.remove(operands, last);
+		}
+
+		/// <summary>
+		/// Puts the extrusion taken off last back on the clip.
+		/// </summary>
+		private void redo()
+		{
+			DataSet clip = currentClip();
+			if (clip == null || redoList.size() == 0)
+			{
+				return;
+			}
+			clip.add(lornevia.imaging.volume.Renderer3D.Render.ExtrusionClip.operands, (DataSet) redoList.remove(redoList.size() - 1));
 		}
 
 		[JavaFlags(4)]

@@ -25,9 +25,9 @@ namespace lornevia.application.imaging.interactors
 	/// also remembers which "#DataPort" pin matches the name in that viewer's renderer settings,
 	/// and keeps that choice current as the renderer changes.
 	/// </summary>
-	public class Text : KernelInteractor
+	public partial class Text : KernelInteractor
 	{
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		private java.lang.Class klass;
 		private string fileBase;
 		public int tolerance;
@@ -491,7 +491,7 @@ namespace lornevia.application.imaging.interactors
 		[JavaFlags(4)]
 		public virtual void showContextMenu(Point pointInViewer, DataSet graphic)
 		{
-			ObjectContextMenu objectContextMenu = new ObjectContextMenu(this.getViewer());
+			lornevia.application.mirror.imaging.utilities.ObjectContextMenu objectContextMenu = new lornevia.application.mirror.imaging.utilities.ObjectContextMenu(this.getViewer());
 			objectContextMenu.show(this, pointInViewer, text, true);
 		}
 

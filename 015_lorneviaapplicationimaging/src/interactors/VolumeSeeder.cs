@@ -75,6 +75,24 @@ namespace lornevia.application.imaging.interactors{
 			prober.addFinishListener(new ProbeFinishListener(this));
 		}
 
+		/// <summary>
+		/// A press on the volume probes the volume point under the pointer; the probe's finish
+		/// places a seed there (with the probed density for density seeds).
+		/// </summary>
+		public override bool action(System.String mode, System.String phase) {
+			lornevia.imaging.viewer.events.Event evt = getEvent();
+			if (seedManager == null || !com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, START) || !(evt is lornevia.imaging.viewer.events.MouseEvent) || evt.cell() == null) {
+				return false;
+			}
+			lornevia.imaging.viewer.events.MouseEvent mouse = (lornevia.imaging.viewer.events.MouseEvent) evt;
+			java.awt.geom.Point2D pt = evt.cell().cellToImage(new java.awt.Point(mouse.getCellX(), mouse.getCellY()));
+			if (pt == null) {
+				return false;
+			}
+			prober.discover(image(), new Vector(pt.getX(), pt.getY()));
+			return true;
+		}
+
 		public override void attached(Pin pin) {
 			base.attached(pin);
 			lornevia.core.Portal portal = pin.port().actor;

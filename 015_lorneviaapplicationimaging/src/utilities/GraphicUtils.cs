@@ -46,7 +46,7 @@ namespace lornevia.application.imaging.utilities {
 
         public const int hotspotValueType = 0x000002ee;
         private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
-        private static Class klass;
+        private static Class klass = Class.FromType(typeof(GraphicUtils));
         private static string fileBase = "Overlay";
         private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
 
@@ -84,9 +84,9 @@ namespace lornevia.application.imaging.utilities {
         }
 
         private static lornevia.application.core.interfaces.Logger bpLogger;
-        private static int maxLabelChars;
-        private static int maxTextChars;
-        private static string annotationFont;
+        private static int maxLabelChars = Preference.getInt(klass, "MaxLabelChars", 64);
+        private static int maxTextChars = Preference.getInt(klass, "MaxTextChars", 1024);
+        private static string annotationFont = Preference.getString(klass, "AnnotationFont", "Arial");
 
         private static LocaleResourceManager getLrmInstance()
         {
@@ -317,6 +317,204 @@ namespace lornevia.application.imaging.utilities {
             {
                 inset.addEndEditListener(listener);
             }
+        }
+
+/// <summary>
+/// The graphic annotation holding an overlay (aspect 800); a nested graphic annotation stands for
+/// its parent.
+/// </summary>
+        private static DataSet annotationOf(DataSet overlay)
+        {
+            var annotation = (DataSet) overlay.aspects((Context) contextAspect).get(800);
+            if (annotation != null && annotation.contains(0x00700001))
+            {
+                annotation = annotation.getDataSetAt(0x00700001, 0);
+            }
+            return annotation;
+        }
+
+/// <summary>
+/// The label of a graphic: the text of its graphic annotation that carries the graphic's group
+/// id (0x2001109B), or null.
+/// </summary>
+        public static DataSet findLabel(DataSet graphic)
+        {
+            DataSet annotation = annotationOf(graphic);
+            if (annotation == null || !graphic.contains(0x2001109B) || !annotation.contains(0x00700008))
+            {
+                return null;
+            }
+            int id = graphic.getIntAt(0x2001109B, 0);
+            var texts = (DataSet[]) annotation.get(0x00700008).toArray(new DataSet[0]);
+            for (int i = 0; i < texts.Length; i++)
+            {
+                if (texts[i].getIntAt(0x2001109B, 0, -1) == id)
+                {
+                    return texts[i];
+                }
+            }
+            return null;
+        }
+
+/// <summary>
+/// The graphic a label belongs to (the reverse of findLabel); a graphic stands for itself.
+/// </summary>
+        public static DataSet findGraphic(DataSet label)
+        {
+            if (!StringImpl.equalsIgnoreCase(label.name(), Dicom.Text))
+            {
+                return label;
+            }
+            DataSet annotation = annotationOf(label);
+            if (annotation == null || !label.contains(0x2001109B) || !annotation.contains(0x00700009))
+            {
+                return null;
+            }
+            int id = label.getIntAt(0x2001109B, 0);
+            var graphics = (DataSet[]) annotation.get(0x00700009).toArray(new DataSet[0]);
+            for (int i = 0; i < graphics.Length; i++)
+            {
+                if (graphics[i].getIntAt(0x2001109B, 0, -1) == id && graphics[i].aspects((Context) contextAspect).get(802) == null)
+                {
+                    graphics[i].aspects((Context) contextAspect).set(800, label.aspects((Context) contextAspect).get(800));
+                    return graphics[i];
+                }
+            }
+            return null;
+        }
+
+/// <summary>
+/// Opens the text editor on the label of the graphic, making the label from the given template
+/// first when the graphic has none.
+/// </summary>
+        public static void editLabel(object viewer, DataSet graphic, DataSet label)
+        {
+            DataSet text = findLabel(graphic);
+            if (text == null)
+            {
+                text = generateLabelForGraphic(graphic, label, false);
+                setLabelPosition(graphic, text);
+            }
+            var constructorParams = new object[] {viewer, text, new Integer(maxLabelChars)};
+            ITextInset inset = newTextInset(constructorParams);
+            text.aspects((Context) contextAspect).set(804, inset);
+        }
+
+/// <summary>
+/// Writes the handle points of an overlay into its marker: the eight outline points (corners and
+/// edge middles, clockwise from the top left) of rectangles and ellipses, the vertices of other
+/// graphics, and the anchor point or the bounding box corners of a text.
+/// </summary>
+        public static void setMarkerData(DataSet graphic, DataSet marker)
+        {
+            if (marker == null)
+            {
+                return;
+            }
+            float[] points;
+            if (graphic.contains(0x00700022))
+            {
+                points = (float[]) graphic.get(0x00700022).toArray(new float[0]);
+                string type = (string) graphic.getAt(0x00700023, 0, "");
+                string subType = (string) graphic.getAt(0x20011071, 0, "");
+                if (points.Length >= 4 && (StringImpl.equalsIgnoreCase(type, "ELLIPSE") || StringImpl.equalsIgnoreCase(subType, "RECTANGLE")))
+                {
+                    float x0 = points[0], y0 = points[1], x1 = points[0], y1 = points[1];
+                    for (int i = 0; i + 1 < points.Length; i += 2)
+                    {
+                        x0 = System.Math.Min(x0, points[i]);
+                        x1 = System.Math.Max(x1, points[i]);
+                        y0 = System.Math.Min(y0, points[i + 1]);
+                        y1 = System.Math.Max(y1, points[i + 1]);
+                    }
+                    float xm = (x0 + x1) / 2, ym = (y0 + y1) / 2;
+                    points = new float[] {x0, y0, xm, y0, x1, y0, x1, ym, x1, y1, xm, y1, x0, y1, x0, ym};
+                }
+            }
+            else if (graphic.contains(0x00700014))
+            {
+                points = (float[]) graphic.get(0x00700014).toArray(new float[0]);
+            }
+            else if (graphic.contains(0x00700010) && graphic.contains(0x00700011))
+            {
+                float[] tl = (float[]) graphic.get(0x00700010).toArray(new float[0]);
+                float[] br = (float[]) graphic.get(0x00700011).toArray(new float[0]);
+                points = new float[] {tl[0], tl[1], br[0], tl[1], br[0], br[1], tl[0], br[1]};
+            }
+            else
+            {
+                return;
+            }
+            marker.beginUpdate();
+            marker.set(0x00700022, points);
+            marker.setAt(0x00700021, 0, points.Length / 2);
+            marker.endUpdate();
+        }
+
+/// <summary>
+/// Selects an overlay in an interactor model (aspect 803): its marker, a POINT graphic with the
+/// handle points, joins the overlay's graphic annotation until the overlay is unselected.
+/// </summary>
+        public static void selectOverlay(DataSet model, DataSet graphic)
+        {
+            unselectOverlayFromModel(model);
+            DataSet annotation = annotationOf(graphic);
+            if (annotation != null)
+            {
+                DataSet marker = ContextBroker.infospace().createDataSet(Dicom.Graphic);
+                marker.beginUpdate();
+                marker.setAt(0x00700005, 0, "PIXEL");
+                marker.setAt(0x00700020, 0, 2);
+                marker.setAt(0x00700023, 0, "POINT");
+                marker.setAt(0x20011050, 0, "marker.png");
+                marker.setAt(0x00700024, 0, "N");
+                marker.endUpdate();
+                setMarkerData(graphic, marker);
+                marker.aspects((Context) contextAspect).set(802, graphic);
+                graphic.aspects((Context) contextAspect).set(801, marker);
+                annotation.add(0x00700009, marker);
+            }
+            model.aspects((Context) contextAspect).set(803, graphic);
+        }
+
+/// <summary>
+/// Takes the marker of a selected overlay out of its graphic annotation.
+/// </summary>
+        public static void unselectOverlay(DataSet graphic)
+        {
+            var marker = (DataSet) graphic.aspects((Context) contextAspect).get(801);
+            if (marker == null)
+            {
+                return;
+            }
+            DataSet annotation = annotationOf(graphic);
+            if (annotation != null && annotation.contains(0x00700009, marker))
+            {
+                annotation.remove(0x00700009, marker);
+            }
+            graphic.aspects((Context) contextAspect).remove(801);
+        }
+
+/// <summary>
+/// A hit marker, standing for its overlay and reported as a marker hit, or else the first hit of
+/// the given data set name.
+/// </summary>
+        public static HitResults getHitObject(DataSet[] hits, string name)
+        {
+            var result = new HitResults();
+            for (int i = 0; hits != null && i < hits.Length && result.hitObject == null; i++)
+            {
+                result.hitObject = (DataSet) hits[i].aspects((Context) contextAspect).get(802);
+                result.markerHit = result.hitObject != null;
+            }
+            for (int i = 0; hits != null && i < hits.Length && result.hitObject == null; i++)
+            {
+                if (StringImpl.equalsIgnoreCase(hits[i].name(), name))
+                {
+                    result.hitObject = hits[i];
+                }
+            }
+            return result;
         }
 
 /**

@@ -358,6 +358,72 @@ namespace lornevia.application.imaging.utilities
 			addMeasurement(graphic, null, false);
 		}
 
+		/// <summary>
+		/// Makes the annotation of the graphic a measurement (type 1) with an annotation id, and
+		/// gives it its result line; modifyMeasurement fills in the values.
+		/// </summary>
+		public static void addMeasurement(DataSet graphic, DataSet label, bool sharePolicy)
+		{
+			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
+			DataSet presState = (DataSet)graphic.aspects((Context)contextAspect).@get(807);
+			if (annotation == null || presState == null)
+			{
+				return;
+			}
+			if (!annotation.contains(536940616))
+			{
+				annotation.setAt(536940616, 0, GraphicUtils.generateGraphicAnnotationID(presState));
+			}
+			annotation.setAt(PrivateAttributes.graphicAnnotationType, 0, GraphicUtils.GraphicTypes.measurement);
+			annotation.aspects((Context)contextAspect).@set(GraphicUtils.graphicsType, (object)new Integer(GraphicUtils.GraphicTypes.measurement));
+			getMeasurementText(graphic, false, label, sharePolicy);
+		}
+
+		/// <summary>
+		/// Measures the graphic on its image (and on the second image of a fused viewport) into
+		/// its result line.
+		/// </summary>
+		private static void modifyMeasurement(DataSet graphic, DataSet image, DataSet presState, DataSet imageSecond, DataSet presStateSecond, Measurer measurer, DataSet label, bool sharePolicy)
+		{
+			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
+			if (annotation == null || annotation.getIntAt(PrivateAttributes.graphicAnnotationType, 0, 0) != GraphicUtils.GraphicTypes.measurement)
+			{
+				return;
+			}
+			DataSet measurementText = getMeasurementText(graphic, false, label, sharePolicy);
+			modify(graphic, image, presState, imageSecond, presStateSecond, measurer, measurementText);
+		}
+
+		/// <summary>
+		/// The result lines of all measurements of the presentation state, in annotation order.
+		/// </summary>
+		private static DataSet[] getMeasurements(DataSet presState)
+		{
+			ArrayList lines = new ArrayList();
+			if (presState != null && presState.contains(7340033))
+			{
+				foreach (DataSet annotation in (DataSet[])presState.@get(7340033).toArray())
+				{
+					if (annotation.getIntAt(PrivateAttributes.graphicAnnotationType, 0, 0) != GraphicUtils.GraphicTypes.measurement)
+					{
+						continue;
+					}
+					DataSet graphicAnnotation = annotation.contains(7340033) ? annotation.getDataSetAt(7340033, 0) : annotation;
+					if (graphicAnnotation.contains(7340040))
+					{
+						foreach (DataSet text in (DataSet[])graphicAnnotation.@get(7340040).toArray())
+						{
+							if (!text.contains(536940699))
+							{
+								lines.add((object)text);
+							}
+						}
+					}
+				}
+			}
+			return (DataSet[])lines.toArray(new DataSet[0]);
+		}
+
 		private static void modify(DataSet graphic, DataSet image, DataSet presState, DataSet imageSecond, DataSet presStateSecond, Measurer measurer, DataSet measurementText)
 		{
 			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);

@@ -108,6 +108,107 @@ namespace lornevia.application.imaging.utilities {
             return true;
         }
         
+        /// <summary>
+        /// Singular value decomposition of a 3×3 matrix, a = U·diag(w)·Vᵀ, by one-sided Jacobi
+        /// rotations: the columns of a copy of a are rotated pairwise until orthogonal, the same
+        /// rotations build V, the column lengths are the singular values and the normalised
+        /// columns U (a null column is completed as the cross product of the other two).
+        /// </summary>
+        public static bool svdCompute(lornevia.toolkit.utility.Matrix a, lornevia.toolkit.utility.Matrix u, lornevia.toolkit.utility.Vector w, lornevia.toolkit.utility.Matrix v) {
+            if (a == null || u == null || w == null || v == null) {
+                return false;
+            }
+            double[,] b = new double[3, 3];
+            double[,] r = new double[3, 3];
+            for (int i = 0; i < 3; i++) {
+                for (int j = 0; j < 3; j++) {
+                    b[i, j] = a.get(i, j);
+                    r[i, j] = i == j ? 1.0 : 0.0;
+                }
+            }
+            for (int sweep = 0; sweep < 60; sweep++) {
+                bool rotated = false;
+                for (int p = 0; p < 2; p++) {
+                    for (int q = p + 1; q < 3; q++) {
+                        double alpha = 0.0, beta = 0.0, gamma = 0.0;
+                        for (int i = 0; i < 3; i++) {
+                            alpha += b[i, p] * b[i, p];
+                            beta += b[i, q] * b[i, q];
+                            gamma += b[i, p] * b[i, q];
+                        }
+                        if (Math.Abs(gamma) <= 1e-15 * Math.Sqrt(alpha * beta) || double_equals(gamma, 0.0)) {
+                            continue;
+                        }
+                        rotated = true;
+                        double zeta = (beta - alpha) / (2.0 * gamma);
+                        double t = sign(1.0, zeta) / (Math.Abs(zeta) + pythag(1.0, zeta));
+                        double c = 1.0 / pythag(1.0, t);
+                        double s = c * t;
+                        for (int i = 0; i < 3; i++) {
+                            double bp = b[i, p], bq = b[i, q];
+                            b[i, p] = c * bp - s * bq;
+                            b[i, q] = s * bp + c * bq;
+                            double rp = r[i, p], rq = r[i, q];
+                            r[i, p] = c * rp - s * rq;
+                            r[i, q] = s * rp + c * rq;
+                        }
+                    }
+                }
+                if (!rotated) {
+                    break;
+                }
+            }
+            bool[] empty = new bool[3];
+            for (int j = 0; j < 3; j++) {
+                double norm = pythag(pythag(b[0, j], b[1, j]), b[2, j]);
+                w.set(j, norm);
+                empty[j] = norm < 1e-12;
+                for (int i = 0; i < 3; i++) {
+                    u.set(i, j, empty[j] ? 0.0 : b[i, j] / norm);
+                    v.set(i, j, r[i, j]);
+                }
+            }
+            for (int j = 0; j < 3; j++) {
+                if (empty[j]) {
+                    // The other two columns are orthonormal (or also empty, then any unit axes do).
+                    int k = (j + 1) % 3, l = (j + 2) % 3;
+                    if (empty[k] || empty[l]) {
+                        u.set(j, j, 1.0);
+                        continue;
+                    }
+                    u.set(0, j, u.get(1, k) * u.get(2, l) - u.get(2, k) * u.get(1, l));
+                    u.set(1, j, u.get(2, k) * u.get(0, l) - u.get(0, k) * u.get(2, l));
+                    u.set(2, j, u.get(0, k) * u.get(1, l) - u.get(1, k) * u.get(0, l));
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Maps each align point by scale·R·p + tran and adds its distance to the matching ref point
+        /// to errors (as java.lang.Double); returns the root mean square of those distances, or -1
+        /// when there is no pair. Pairs with a missing point are skipped.
+        /// </summary>
+        public static double calculateRmsErrors(lornevia.toolkit.utility.Vector[] alignPoints, lornevia.toolkit.utility.Vector[] refPoints, java.util.List errors, double scale, lornevia.toolkit.utility.Vector tran, lornevia.toolkit.utility.Matrix rotmat) {
+            if (alignPoints == null || refPoints == null || errors == null) {
+                return -1.0;
+            }
+            double sum = 0.0;
+            int count = 0;
+            for (int i = 0; i < alignPoints.Length && i < refPoints.Length; i++) {
+                if (alignPoints[i] == null || refPoints[i] == null) {
+                    continue;
+                }
+                lornevia.toolkit.utility.Vector mapped = new lornevia.toolkit.utility.Vector(0, 0, 0);
+                transformPoint(alignPoints[i], mapped, scale, tran, rotmat);
+                double d = dist3D(mapped, refPoints[i]);
+                errors.add(new java.lang.Double(d));
+                sum += d * d;
+                count++;
+            }
+            return count == 0 ? -1.0 : Math.Sqrt(sum / count);
+        }
+
         public static bool rotationMatrix(lornevia.toolkit.utility.Matrix U, lornevia.toolkit.utility.Matrix V, lornevia.toolkit.utility.Matrix rotmatrix) {
             if (U == null || V == null || rotmatrix == null) {
                 return false;
