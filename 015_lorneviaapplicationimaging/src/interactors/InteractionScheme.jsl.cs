@@ -68,7 +68,7 @@ private Group rootConfiguration;
 private System.String current;
 private System.String intialInteraction;
 private int currentPriority;
-private static lornevia.imaging.viewer.KernelInteractor.EventArgsDict s_dictionary;
+private static lornevia.imaging.viewer.KernelInteractor.EventArgsDict s_dictionary = new lornevia.imaging.viewer.KernelInteractor.EventArgsDict();
 public virtual java.util.Iterator ports () {
     java.util.Iterator result = this.portal.ports();
     return result;
@@ -259,6 +259,33 @@ private void initialize () {
              }
     else {
              lornevia.util.Logger.getLogger("rootConfiguration not initialized");
+             }
+}
+
+/// <summary>
+/// Walks the tool tree: every grouped interaction is listed once in groupedInteractionsList, and
+/// the model of its interactor is listed once under tag 1074221062 (as availableInteractors).
+/// </summary>
+private void initializeInteractions (java.util.ArrayList items, java.util.ArrayList subGroups) {
+    int i = 0;
+    for (; i < items.size(); i += 1) {
+             System.String name = ((GroupItem)items.get(i)).getInteractionName();
+             if (!this.groupedInteractionsList.contains((System.Object)name)) {
+             this.groupedInteractionsList.add((System.Object)name);
+             }
+             lornevia.application.services.interactionmgr.Interaction interaction = this.factory.getInteraction(name);
+             if (((System.Object)interaction) == null) {
+             lornevia.util.Logger.getLogger("factory.getInteraction() failed for: " + name);
+             }
+             else if (!this.availableInteractors.contains((System.Object)interaction.getInteractor())) {
+             this.getModel().add(1074221062, (System.Object)interaction.getInteractor().getModel());
+             this.availableInteractors.add((System.Object)interaction.getInteractor());
+             }
+             }
+    int k = 0;
+    for (; k < subGroups.size(); k += 1) {
+             Group subGroup = (Group)subGroups.get(k);
+             this.initializeInteractions(subGroup.getItems(), subGroup.getSubGroups());
              }
 }
 

@@ -196,6 +196,25 @@ namespace lornevia.application.imaging.interactors{
 			}
 		}
 		
+		/// <summary>
+		/// Turns a base plane's up and normal vectors by the rotation, in one update.
+		/// </summary>
+		private void  applyRotation(DataSet basePlane, Vector up, Vector normal, Matrix rotationTransform)
+		{
+			if (basePlane == null) {
+				return;
+			}
+			basePlane.beginUpdate();
+			basePlane.set(RENDER3D_TRANSVERSE, Vector.toArray(Vector.multiply(rotationTransform, up)));
+			basePlane.set(RENDER3D_CORONAL, Vector.toArray(Vector.multiply(rotationTransform, normal)));
+			basePlane.endUpdate();
+		}
+
+		private static System.String[] activePins(lornevia.imaging.viewer.Viewer viewer)
+		{
+			return lornevia.application.imaging.utilities.ViewerInfo.getActivePins(viewer);
+		}
+
 		private void  getSourceBaseplaneParams()
 		{
 			DataSet basePlane = (DataSet) Render3dModel.getBasePlane((DataSet) image());
@@ -416,7 +435,7 @@ namespace lornevia.application.imaging.interactors{
 		private const int IMAGESTART_MODALITY = 524384;
 		private const int MODALITY = 1074221060;
 		
-		private static readonly lornevia.core.ContextAspectFactory volumeContext;
+		private static readonly lornevia.core.ContextAspectFactory volumeContext = lornevia.application.core.utilities.Singletons.getVolumeContext();
 
 		
 		/// <summary> define various update policies </summary>

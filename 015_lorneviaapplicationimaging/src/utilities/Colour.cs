@@ -92,6 +92,22 @@ namespace lornevia.application.imaging.utilities
       return Color.fromName(name);
     }
 
+    /// <summary>
+    /// The packed RGB value of a colour (no alpha).
+    /// </summary>
+    public static int colour(java.awt.Color colour)
+    {
+      return colour.getRGB() & 0xFFFFFF;
+    }
+
+    /// <summary>
+    /// The "#RRGGBB" name of a packed RGB value.
+    /// </summary>
+    public static string colour(int rgb)
+    {
+      return "#" + (rgb & 0xFFFFFF).ToString("X6");
+    }
+
     private static java.awt.Color blend(java.awt.Color a, java.awt.Color b, float f)
     {
       // Blends the packed ints as a whole, not per channel, so a carry from one channel can spill

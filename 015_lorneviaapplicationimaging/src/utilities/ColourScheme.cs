@@ -62,6 +62,15 @@ namespace lornevia.application.imaging.utilities
 
     private static ColourManager[] _manager = new ColourManager[1];
 
+    /// <summary>
+    /// The scheme model needs no completion: every entry it lacks (active, inherit, fusion) has
+    /// its default where it is read.
+    /// </summary>
+    private DataSet complete(DataSet model)
+    {
+      return model;
+    }
+
     private DataSet active()
     {
       return (DataSet)sentry.getDataSet().traverse(seeker, "#scheme.active");
@@ -217,7 +226,7 @@ namespace lornevia.application.imaging.utilities
 
     private static readonly Port.Definition[] PORTS =
     {
-      new Port.Definition(MODEL, typeof(DataSet))
+      new Port.Definition(MODEL, typeof(DataSet), Port.SINGULAR, Port.OPTIONAL)
     };
 
     public class Qualifier : DataDomainSentry.Qualifier

@@ -473,7 +473,7 @@ namespace lornevia.application.imaging.utilities
 			}
 			private static readonly lornevia.data.model.Context context = new CompressionEvaluator
 				.Deferral.TransferSyntaxContext();
-			private static readonly lornevia.data.model.DataSetDefinition klass = lornevia.data.dicom.Dicom.DICOM_DATA_SET_DEFINITION;
+			private static readonly lornevia.data.model.DataSetDefinition klass = lornevia.core.ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Composite);
 			private lornevia.data.model.DataSet dataNode;
 			private lornevia.data.model.DataSet image;
 			private static lornevia.data.model.DataNode anchor(lornevia.data.model.DataNode node)

@@ -43,6 +43,11 @@ namespace lornevia.application.imaging.utilities
         private const string RENDER_TYPE_VOLUME = "VOLUME";
         private const string RENDER_TYPE_REFORMAT = "REFORMAT";
         private const string RENDER_TYPE_2D = "2D";
+        private static string[] activePins(Viewer viewer)
+        {
+            return ViewerInfo.getActivePins(viewer);
+        }
+
         public Correlator()
         {
             Port.Definition[] p = new Port.Definition[4];
@@ -778,7 +783,7 @@ namespace lornevia.application.imaging.utilities
                 Interactor interactor = (Interactor) pin.wire();
                 if (interactor != null)
                 {
-                    DataSet model = interactor.getModel();
+                    DataSet model = ((Actor) interactor).getModel();
                     // add a data domain and state change listener for this pin-wire link
                     if (model != null)
                     {

@@ -165,6 +165,33 @@ namespace lornevia.application.imaging.utilities
 		}
 
 		/// <summary>
+		/// The little-endian unsigned value of two bytes.
+		/// </summary>
+		static int getIntFromBytes(byte[] b)
+		{
+			return b[0] | (b[1] << 8);
+		}
+
+		/// <summary>
+		/// The little-endian unsigned value of four bytes.
+		/// </summary>
+		static long getLongFromBytes(byte[] b)
+		{
+			return (long) b[0] | ((long) b[1] << 8) | ((long) b[2] << 16) | ((long) b[3] << 24);
+		}
+
+		/// <summary>
+		/// Makes a cursor with the given hotspot from the icon image that best fits the system
+		/// cursor size.
+		/// </summary>
+		Object iconToCursor(byte[] iconBuffer, int hotspotx, int hotspoty)
+		{
+			IconEntry entry = getBestFitIconEntry(extractIconEntries(iconBuffer));
+			byte[] cursorBuffer = createCursorBuffer(iconBuffer, entry, hotspotx, hotspoty);
+			return new System.Windows.Forms.Cursor(new System.IO.MemoryStream(cursorBuffer));
+		}
+
+		/// <summary>
 		/// Byte 2 holds the resource type: 1 is an icon and 2 is a cursor. Any other value falls
 		/// through to the cursor loader.
 		/// </summary>

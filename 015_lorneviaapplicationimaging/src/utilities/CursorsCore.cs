@@ -49,6 +49,30 @@ namespace lornevia.application.imaging.utilities
 			{
 				return "cursor." + name;
 			}
+
+			/// <summary>
+			/// The cursor made from the resource "cursors/" + name + ".cur" beside the cursor
+			/// class, with this reference's hotspot; made once. A missing resource gives null.
+			/// </summary>
+			public virtual Object cursor()
+			{
+				if (cached == null)
+				{
+					InputStream stream = lornevia.util.Platform.getResourceStream(com.ms.vjsharp.lang.ObjectImpl.getClass(owner), "cursors/" + name + ".cur");
+					if (stream != null)
+					{
+						try
+						{
+							cached = owner.newCursor(stream, x, y);
+						}
+						finally
+						{
+							stream.close();
+						}
+					}
+				}
+				return cached;
+			}
 		}
 		
 		/// <summary>
@@ -128,7 +152,7 @@ namespace lornevia.application.imaging.utilities
 		/// A linear search by exact key. A key that is unknown or null returns null, and so does a
 		/// stock name that newStockCursor does not map.
 		/// </summary>
-		public override Object getCursor(String key)
+		public virtual Object getCursor(String key)
 		{
 			Object result = null;
             

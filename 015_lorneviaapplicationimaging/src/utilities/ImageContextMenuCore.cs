@@ -229,6 +229,19 @@ namespace lornevia.application.imaging.utilities
 			return dataView;
 		}
 
+		/// <summary>
+		/// Applies auto window/level, from the image's pixels, to the image of the selected cell.
+		/// </summary>
+		public virtual void setAutoWL()
+		{
+			DataNode image = getCurrentImage();
+			DataNode presentation = getCurrentPresentationState();
+			if (image != null && presentation != null)
+			{
+				lornevia.util.AutoWindowLevel.apply(image, presentation);
+			}
+		}
+
 		//---------------------
 		/** Delete overlays from the current presentation state if exits*/
 		public virtual void deleteOverlays()

@@ -27,9 +27,9 @@ namespace lornevia.application.imaging.utilities
 		/// </summary>
 		private static lornevia.util.LocaleResourceManager[] lrm = {null};
 		/// <summary>
-		/// Class used for resource lookup is ManagePresetsDialog, not this type.
+		/// Class whose assembly holds the resources.
 		/// </summary>
-		private static java.lang.Class klass = java.lang.Class.FromType(typeof(ManagePresetsDialog));
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(ManagePresetsDialogCLR));
 		private static string fileBase = "lornevia.application.imaging.utilities";
 		private static readonly string[] EMPTY_PRESETS = new string[0];
 

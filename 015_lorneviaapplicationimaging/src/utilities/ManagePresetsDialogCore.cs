@@ -184,6 +184,49 @@ namespace lornevia.application.imaging.utilities
 			}
 		}
 
+		/// <summary>
+		/// The level and width of the first VOI LUT of the selected cell's presentation, or null.
+		/// </summary>
+		public virtual double[] getWL()
+		{
+			SequenceAttribute voiSeq = getSequenceSet(ViewerInfo.getSelectedCell(m_viewer));
+			if (voiSeq == null || voiSeq.size() == 0 || voiSeq.get(0) == null)
+			{
+				return null;
+			}
+			DataSet voi = voiSeq.get(0);
+			return new double[] {voi.getDoubleAt(TagWindowCenter, 0, 0.0), voi.getDoubleAt(TagWindowWidth, 0, 0.0)};
+		}
+
+		/// <summary>
+		/// A saved preset becomes the current one; the UI and the listeners hear of it.
+		/// </summary>
+		public virtual bool storePreset(String name, double level, double width)
+		{
+			if (name == null)
+			{
+				return false;
+			}
+			curPresetName = name;
+			ui.presetsUpdated();
+			firePresetChanged();
+			return true;
+		}
+
+		/// <summary>
+		/// Applies a preset's window to the cells the preset policy names.
+		/// </summary>
+		public virtual void setWLPreset(String name, double level, double width)
+		{
+			curPresetName = name;
+			applyWLPreset(level, width);
+		}
+
+		private static String[] activePins(Viewer viewer)
+		{
+			return ViewerInfo.getActivePins(viewer);
+		}
+
 		public virtual bool erasePreset(String name)
 		{
 			if (name == null) {

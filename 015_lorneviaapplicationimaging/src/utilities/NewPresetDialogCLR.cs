@@ -152,6 +152,39 @@ namespace lornevia.application.imaging.utilities {
 	}
 
 
+		/// <summary>
+		/// Stores the preset through the manage dialog and closes; a blank or taken name, or a
+		/// level or width that is not a number (or a width below 1), keeps the dialog open with a
+		/// message.
+		/// </summary>
+		private void saveButton_Click(object sender, System.EventArgs e)
+		{
+			string name = presetTextBox.Text.Trim();
+			double level, width;
+			bool taken = false;
+			for (int i = 0; presetList != null && i < presetList.Length; i++)
+			{
+				if (name.Equals(presetList[i]) && (m_bnewPreset || !name.Equals(oldPresetName)))
+				{
+					taken = true;
+				}
+			}
+			if (name.Length == 0 || taken)
+			{
+				MessageBox.Show(getStringResource("InvalidPresetName"));
+				return;
+			}
+			if (!System.Double.TryParse(levelTextBox.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out level)
+				|| !System.Double.TryParse(widthTextBox.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out width)
+				|| width < 1)
+			{
+				MessageBox.Show(getStringResource("InvalidPresetValues"));
+				return;
+			}
+			m_managePresets.storePreset(oldPresetName, name, level, width, m_bnewPreset);
+			Close();
+		}
+
 		private void cancelButton_Click(object sender, System.EventArgs e)
 		{
 			Close();

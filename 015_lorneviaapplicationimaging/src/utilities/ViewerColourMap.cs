@@ -20,6 +20,23 @@ namespace lornevia.application.imaging.utilities
 		private EventMulticaster multicaster;
 		private String[] fusionOperations;
 
+		/// <summary>
+		/// Follows the model of the viewer (through its model port) and takes its colour map at
+		/// once.
+		/// </summary>
+		public ViewerColourMap(Viewer viewer, String[] fusionOperations) : base(new String[0])
+		{
+			this.viewer = viewer;
+			this.fusionOperations = fusionOperations;
+			sentry = new DataDomainSentry(new AnyDataSetQualifier(this));
+			viewerModelSink = new ViewerModelChangeListener(this);
+			sentry.addListener(viewerModelSink);
+			viewerModelPortSink = new ViewerModelPortListener(this);
+			((Portal) viewer).port("#ModelPort").addListener(viewerModelPortSink);
+			watchViewerModel(viewer.getModel());
+			updateColourMap();
+		}
+
 		public override void setColourMap(String[] colourMap)
 		{
 			base.setColourMap(colourMap);
