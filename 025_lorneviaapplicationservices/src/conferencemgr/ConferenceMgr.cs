@@ -3,13 +3,11 @@ using System.Diagnostics;
 using System.Drawing;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
-using lornevia.application.interop;
 using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using java.lang;
 using java.util;
 using joedk.util;
-using joedk.vfs;
 
 namespace lornevia.application.services.conferencemgr {
 

@@ -3,14 +3,9 @@ using lornevia.application.core.interfaces;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.application.core;
-using lornevia.application.core.model;
-using lornevia.application.toolkit.model;
 using lornevia.application.data;
-using lornevia.application.data.DataMultiplexer;
-using lornevia.application.data.DataDictionary;
+using Attributes = lornevia.application.data.DataDictionary.Attributes;
 using lornevia.application.data.utilities;
-using lornevia.toolkit.util;
-using lornevia.toolkit.@event;
 using lornevia.toolkit;
 using lornevia.util;
 
@@ -48,7 +43,7 @@ namespace lornevia.application.services.suvmgr
 		private string currentSuvMode;
 		private bool correctGEDose;
 
-		private Logger logger = Logging.getLogStreamForClass(typeof(SuvMgr));
+		private lornevia.application.core.interfaces.Logger logger = lornevia.application.core.utilities.Log.getLogger(java.lang.Class.FromType(typeof(SuvMgr)));
 		private EventMulticaster multicaster = null;
 		private string savePath = null;
 		private string[] identifier = null;
@@ -310,7 +305,7 @@ namespace lornevia.application.services.suvmgr
 			{
 				return;
 			}
-			foreach (DataSet radiopharmaceutical in seriesData.get(TAG_RADIOPHARMACEUTICAL_INFO_SEQUENCE).toArray())
+			foreach (DataSet radiopharmaceutical in (object[])seriesData.get(TAG_RADIOPHARMACEUTICAL_INFO_SEQUENCE).toArray())
 			{
 				// A sequence item without a total dose is used only when the user has already
 				// entered a dose. In that case the header supplies the timing data and the entered
@@ -399,10 +394,10 @@ namespace lornevia.application.services.suvmgr
 
 				if ("M".Equals(seriesRecord.patientSex))
 				{
-					// Lean body mass for males, with height in cm. Example: 80 kg and 180 cm give
-					// 88 - 120 * (0.444)² ≈ 64.3 kg. Any sex value other than "M" or "F" leaves
+					// Lean body mass for males (James), with height in cm. Example: 80 kg and 180 cm
+					// give 88 - 128 * (0.444)² ≈ 62.7 kg. Any sex value other than "M" or "F" leaves
 					// lean body mass unset, so the LBM scale stays -1.
-					leanBodyMass = 1.1 * weight - 120d * Math.Pow(weight / height, 2d);
+					leanBodyMass = 1.1 * weight - 128d * Math.Pow(weight / height, 2d);
 					hasLeanBodyMass = true;
 				}
 				else if ("F".Equals(seriesRecord.patientSex))
