@@ -216,7 +216,7 @@ public class DefineBatch : KernelInteractor
             float[] locations = (float[]) updates[i].get(7340066).toArray();
             if (locations.Length != 2)
             {
-                throw new RuntimeException("Badly defined marker.");
+                throw new java.lang.RuntimeException("Badly defined marker.");
             }
             points[i] = new Point2D.Float(locations[0], locations[1]);
         }

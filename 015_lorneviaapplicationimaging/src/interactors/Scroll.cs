@@ -114,13 +114,13 @@ namespace lornevia.application.imaging.interactors
 						this.maxScrollValue = this.getMaximum();
 					}					
 
-					if (((MouseEvent)evt).getType() == MouseEvent.Type.Wheel)
+					if (((MouseEvent)evt).getType() == MouseEvent.MOUSE_WHEEL_UP || ((MouseEvent)evt).getType() == MouseEvent.MOUSE_WHEEL_DOWN)
 					{
 						// We record the cell Y coordinate if the event is wheel type
 						// but do not scroll yet.
 						this.lastMouseYCoord = ((MouseEvent)evt).getCellY();
 					}
-					else if (((MouseEvent)evt).getType() == MouseEvent.Type.Click
+					else if (((MouseEvent)evt).getType() == MouseEvent.MOUSE_PRESSED
 						&& (String.Equals(mode, SCROLL_UP, StringComparison.CurrentCultureIgnoreCase) || String.Equals(mode, SCROLL_DOWN, StringComparison.CurrentCultureIgnoreCase)))
 					{
 						int cellY = ((MouseEvent)evt).getCellY();

@@ -107,7 +107,7 @@ namespace lornevia.application.imaging.interactors
 					displayed.set(Dicom.PresentationSizeMode, new String("SCALE TO FIT".ToCharArray()));
 					displayed.set(7340114, new int[]{1, 1});
 					displayed.set(7340115, zoom);
-					presentation.set(Dicom.DisplayedAreaSelection, displayed);
+					presentation.set(7340122, displayed);
 				}
 				
 				for (int area = 0; area < ((SequenceAttribute) presentation.get(Dicom.DisplayedAreaSelection)).size(); area++)

@@ -173,14 +173,20 @@ namespace lornevia.application.imaging.utilities
 			return null;
 		}
 		
-		public HotSpot():base("lornevia.application.imaging.utilities.HotSpot") 
+		public HotSpot():base(new Port.Definition[] {
+			new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.model.DataSet)) }),
+			new Port.Definition(DATA, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.DataView)) }) }) 
 		{
 			// The listeners are built here because they call back into this instance through the
 			// reference passed in.
+			logger = lornevia.application.core.utilities.Log.getLogger(this);
 			modelSink = new dm(this );
-			model = new lornevia.data.model.DataSentry(new dl(this ));
+			model = new lornevia.data.model.DataDomainSentry(new dl(this ));
+			model.addListener(modelSink);
 			modelPortSink = new dk(this );
 			dataPortSink = new dn(this );
+			port(MODEL).addListener(modelPortSink);
+			port(DATA).addListener(dataPortSink);
 		}
 
 		public virtual lornevia.data.model.DataSet getModel()

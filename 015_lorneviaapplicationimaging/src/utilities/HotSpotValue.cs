@@ -28,8 +28,8 @@ namespace lornevia.application.imaging.utilities
 		
 		private static readonly Port.Definition[] PORTS =
 		{
-			new Port.Definition(MODEL, Model.Name),
-			new Port.Definition(DATA,  java.lang.Class.forName("lornevia.data.model.Model+Points"))
+			new Port.Definition(MODEL, Model.Name, Port.SINGULAR, Port.OPTIONAL),
+			new Port.Definition(DATA,  java.lang.Class.forName("lornevia.data.DataView"), Port.COLLECTIVE)
 		};
 		
 		//------------------------- attribute and aspect tags --------------------------
@@ -148,7 +148,7 @@ namespace lornevia.application.imaging.utilities
 		public sealed partial class Model
 		{
 			public static readonly String Name = lornevia.data.model.
-				Model.Name(java.lang.Class.forName("lornevia.application.imaging.utilities.HotSpotValue.Model"));
+				Model.Name(java.lang.Class.forName("lornevia.application.imaging.utilities.HotSpotValue$Model"));
 			public const int
 				HULabel      = 1695093304,
 				pixelValueLabel = 1695093305,
@@ -165,7 +165,7 @@ namespace lornevia.application.imaging.utilities
 			public sealed class Group
 			{
 				public static readonly String Name = lornevia.data.model.
-					Model.Name(java.lang.Class.forName("lornevia.application.imaging.utilities.HotSpotValue.Model$Group"));
+					Model.Name(java.lang.Class.forName("lornevia.application.imaging.utilities.HotSpotValue$Model$Group"));
 				public const int
 					name = 1695093314,
 					result = 1695093318,
@@ -175,7 +175,7 @@ namespace lornevia.application.imaging.utilities
 				public sealed class Member
 				{
 					public static readonly String Name = lornevia.data.model.
-						Model.Name(java.lang.Class.forName("lornevia.application.imaging.utilities.HotSpotValue.Model$Group$Member"));
+						Model.Name(java.lang.Class.forName("lornevia.application.imaging.utilities.HotSpotValue$Model$Group$Member"));
 					public const int
 						name = 1695093314,
 						enabled = 1695093325,
@@ -420,6 +420,31 @@ namespace lornevia.application.imaging.utilities
 			calculateHotSpotValue(groupName, members, dataNodes, presentationNodes);
 		}
 		
+		/// <summary>
+		/// Asks for the value under the centre of each enabled member's image, where its plane
+		/// passes through the hot spot; PET values are scaled to SUV. Each member keeps its
+		/// measuring worker (as its data) while the image stays the same; the results come back
+		/// through MeasurePixelValueSink.
+		/// </summary>
+		private void calculateHotSpotValue(string groupName, GroupMember[] members, DataNode[] dataNodes, DataNode[] presentationNodes)
+		{
+			for (int i = 0; i < members.Length; i++)
+			{
+				if (members[i] == null || !members[i].getEnabled() || dataNodes[i] == null)
+					continue;
+				DataSet image = (DataSet) dataNodes[i];
+				MeasurePixelValue measurer = members[i].getData() as MeasurePixelValue;
+				if (measurer == null || measurer.image() != dataNodes[i])
+				{
+					measurer = new MeasurePixelValue(dataNodes[i], presentationNodes[i], new MeasurePixelValueSink(this, groupName, members[i], dataNodes[i], presentationNodes[i]));
+					members[i].setData(measurer);
+				}
+				double scale = "PT".Equals(MeasureUtils.getModality(image)) ? SuvUtils.getCurrentPixelScaleValue(image) : 1.0;
+				lornevia.toolkit.utility.Vector centre = new lornevia.toolkit.utility.Vector(image.getIntAt(2621457, 0, 0) / 2, image.getIntAt(2621456, 0, 0) / 2);
+				measurer.request(centre, scale, this.getDelay());
+			}
+		}
+
 		private void removeHotSpotValue(string pinName)
 		{
 			if (!port(DATA).contains(pinName))

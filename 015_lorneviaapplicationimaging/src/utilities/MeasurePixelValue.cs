@@ -104,6 +104,8 @@ namespace lornevia.application.imaging.utilities
 		private int serial;
 		private readonly lornevia.util.SyncThreadPool pool = new lornevia.util.SyncThreadPool();
 		private lornevia.imaging.Measurer measurer = null;
+		private Worker current;
+		private Worker last;
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		public java.util.HashMap point2inset = new java.util.HashMap();
 
@@ -367,6 +369,95 @@ namespace lornevia.application.imaging.utilities
 				}
 
 				return retval;
+			}
+
+			/// <summary>
+			/// Waits (PACE at a time, up to FAILSAFE) for the measurer's replies, measures again
+			/// while the raster was not ready, then posts the result line: the "id:" label, the
+			/// length, area or angle with its unit column, and mean, min and max in their columns
+			/// (pixel values in modality units, scaled for SUV).
+			/// </summary>
+			public virtual void run()
+			{
+				for (int waited = 0; waited < FAILSAFE && !completed(); waited += PACE)
+				{
+					java.lang.Thread.sleep(PACE);
+				}
+				if (!completed())
+				{
+					return;
+				}
+				if (retry())
+				{
+					retries++;
+					init(sequence);
+					run();
+					return;
+				}
+				if (StringImpl.equals(measure.metrics[0], Metric.PixelValue))
+				{
+					updateOutput(reportPixelValueMeasurement());
+					return;
+				}
+				StringBuffer sb = new StringBuffer().append(text);
+				string[] columns = {"", "", "", ""};
+				for (int i = 0; i < results.Length; i++)
+				{
+					string metric = measure.metrics[i];
+					string value;
+					if (results[i] == null)
+					{
+						continue;
+					}
+					if (!results[i].isValid())
+					{
+						value = MeasureUtils.measurementNotAvailablePlaceholder;
+					}
+					else
+					{
+						double r = results[i] is lornevia.imaging.Measurer.IntegerResult ? ((lornevia.imaging.Measurer.IntegerResult)results[i]).value() : ((lornevia.imaging.Measurer.DoubleResult)results[i]).value();
+						if (StringImpl.equalsIgnoreCase(metric, Metric.Mean) || StringImpl.equalsIgnoreCase(metric, Metric.Min) || StringImpl.equalsIgnoreCase(metric, Metric.Max))
+						{
+							r = scaleValue * MeasureUtils.modalityValue(r, ps, image, graphic);
+						}
+						else
+						{
+							r = takeIntoAccoutPixelSize(r, metric);
+						}
+						value = MeasureUtils.measurementToString(image, metric, r);
+					}
+					int column = StringImpl.equalsIgnoreCase(metric, Metric.Mean) ? 1 : StringImpl.equalsIgnoreCase(metric, Metric.Min) ? 2 : StringImpl.equalsIgnoreCase(metric, Metric.Max) ? 3 : 0;
+					columns[column] = column == 0 ? " " + value : value;
+				}
+				// The pixel statistics carry their unit in the unit column, as the header leaves
+				// room for it.
+				bool statistics = columns[1].Length > 0 || columns[2].Length > 0 || columns[3].Length > 0;
+				string[] cells = {columns[0], statistics && units != null ? units : "", columns[1], columns[2], columns[3]};
+				int[] widths = {measColumns != null && measColumns.Length > 0 ? measColumns[0] : 0, unitColWidth,
+					measColumns != null && measColumns.Length > 1 ? measColumns[1] : 0,
+					measColumns != null && measColumns.Length > 2 ? measColumns[2] : 0,
+					measColumns != null && measColumns.Length > 3 ? measColumns[3] : 0};
+				for (int c = 0; c < cells.Length; c++)
+				{
+					sb.append(cells[c]);
+					for (int pad = StringImpl.length(cells[c]); pad < widths[c]; pad++)
+					{
+						sb.append(" ");
+					}
+				}
+				updateOutput(sb.ToString().TrimEnd());
+			}
+
+			private bool completed()
+			{
+				for (int i = 0; i < results.Length; i++)
+				{
+					if (results[i] != null && !results[i].isCompleted())
+					{
+						return false;
+					}
+				}
+				return true;
 			}
 
 			private bool retry()
@@ -736,6 +827,37 @@ namespace lornevia.application.imaging.utilities
             [com.ms.vjsharp.cor.JavaFlags(32770)]
             private MeasurePixelValue owner;
 
+            /// <summary>
+            /// Takes each submitted job (the newest replaces one not yet taken) and measures the
+            /// pixel at its location (row y, column x), in modality units times the job's scale;
+            /// the result, or the failure's message, goes to the listener through the
+            /// postmaster. A shutdown job ends the worker.
+            /// </summary>
+            public override void run()
+            {
+                while (true)
+                {
+                    MeasurePixelValue.Job job = dispatcher.retrieve();
+                    if (job.shutdown())
+                    {
+                        break;
+                    }
+                    double result = 0.0;
+                    string resultError = "";
+                    try
+                    {
+                        DataSet image = (DataSet) job.image();
+                        double pixel = measurer.pixelValue(image, com.ms.vjsharp.util.Utilities.doubleToInt(job.location().y()), com.ms.vjsharp.util.Utilities.doubleToInt(job.location().x()));
+                        result = job.scale() * MeasureUtils.modalityValue(pixel, (DataSet) job.state(), image);
+                    }
+                    catch (System.Exception e)
+                    {
+                        resultError = e.Message;
+                    }
+                    owner.postmaster.post(new MeasurePixelValue.Updater(owner, job.listener(), result, resultError));
+                }
+            }
+
             public Worker(MeasurePixelValue owner, MeasurePixelValue.Dispatcher dispatcher)
             {
                 if (owner == null) ObjectImpl.getClass(owner);
@@ -887,6 +1009,14 @@ namespace lornevia.application.imaging.utilities
             // an empty string when there is no image.
             string modality = job.image() != null ? (System.String)((lornevia.data.model.DataSet)job.image().getParent()).getStringAt((int)lornevia.data.DataModelAspectListModel.DataSet.DICOMMODALITY, 0, "") : "";
             this.log("ctor, modality [" + modality + "].");
+        }
+
+        /// <summary>
+        /// The image whose pixels are measured.
+        /// </summary>
+        public virtual DataNode image()
+        {
+            return job.image();
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace lornevia.application.imaging.utilities {
 
         private Viewer viewer;
 
-        private static readonly ContextAspectFactory contextAspect;
+        private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
 
         private lornevia.application.core.interfaces.Logger bpLogger;
 
@@ -91,6 +91,84 @@ namespace lornevia.application.imaging.utilities {
         public TextInset(Object i_viewer, DataSet text, int maxCharLimit,
                          System.Windows.Forms.Control userControl) : this(i_viewer, text, maxCharLimit,
             false, userControl) {
+        }
+
+        /// <summary>
+        /// <para>places a text box with the text's value over the viewer, at the text's anchor
+        /// point in the focused cell (the top left of the cell when it has none), and gives it
+        /// the focus; Return, Escape, a click outside it, losing the focus, a change of the
+        /// viewer's data or the text's state set to "N" end the edit.</para>
+        /// </summary>
+        public TextInset(Object i_viewer, DataSet text, int maxCharLimit, bool forceMeasurement,
+                         System.Windows.Forms.Control userControl) {
+            this.viewer = (Viewer) i_viewer;
+            this.text = text;
+            this.forceMeasurement = forceMeasurement;
+            this.userControl = userControl;
+            bpLogger = lornevia.application.core.utilities.Log.getLogger(this);
+            _endEditListeners = new System.Collections.ArrayList();
+            textInsetFocusListener = new System.EventHandler(TextInsetLostFocus);
+            textInsetClickListener = new System.Windows.Forms.MouseEventHandler(TextInsetClicked);
+            clrText = new System.Windows.Forms.TextBox();
+            if (maxCharLimit > 0) {
+                clrText.MaxLength = maxCharLimit;
+            }
+            clrText.Text = text.getStringAt(0x00700006, 0, "");
+            clrText.KeyUp += new System.Windows.Forms.KeyEventHandler(textInsetKeyUp);
+            Viewer.Cell cell = viewer.focusedCell() != null ? viewer.focusedCell() : viewer.cell(0);
+            java.awt.Point location = cell == null ? new java.awt.Point(0, 0) : cell.getLocation();
+            if (cell != null && text.contains(0x00700014)) {
+                float[] anchor = (float[]) text.get(0x00700014).toArray(new float[0]);
+                java.awt.Point p = cell.imageToCell(new java.awt.geom.Point2D.Float(anchor[0], anchor[1]));
+                if (p != null) {
+                    location = new java.awt.Point(location.x + p.x, location.y + p.y);
+                }
+            }
+            System.Windows.Forms.Control frame = userControl != null ? userControl : clrText;
+            if (userControl != null) {
+                userControl.Controls.Add(clrText);
+            }
+            frame.Location = new System.Drawing.Point(location.x, location.y);
+            if (viewer is System.Windows.Forms.Control) {
+                ((System.Windows.Forms.Control) viewer).Controls.Add(frame);
+                frame.BringToFront();
+            }
+            graphicSink = new TextStateListener(this);
+            text.addListener(graphicSink);
+            dataIndexerSink = new TextRemovedListener(this);
+            dataIndexer = new DataIndexer(viewer);
+            dataIndexer.setListener(dataIndexerSink);
+            focusTimer = new System.Windows.Forms.Timer();
+            focusTimer.Interval = 50;
+            focusTimer.Tick += new System.EventHandler(setFocus);
+            focusTimer.Start();
+        }
+
+        ///<summary>
+        ///<para>stores the typed text in the text object, takes the text box away and tells the
+        ///end edit listeners; later calls do nothing.</para>
+        ///</summary>
+        public virtual void endEdit() {
+            if (clrText == null) {
+                return;
+            }
+            System.Windows.Forms.TextBox box = clrText;
+            clrText = null;
+            focusTimer.Stop();
+            focusTimer.Dispose();
+            dataIndexer.setListener(null);
+            text.removeListener(graphicSink);
+            System.Windows.Forms.Control frame = userControl != null ? userControl : box;
+            frame.LostFocus -= textInsetFocusListener;
+            frame.Capture = false;
+            box.MouseDown -= textInsetClickListener;
+            text.setAt(0x00700006, 0, box.Text);
+            if (frame.Parent != null) {
+                frame.Parent.Controls.Remove(frame);
+            }
+            box.Dispose();
+            text.aspects((Context) contextAspect).remove(804);
+            endEditCompleted();
         }
 
         ///<summary>

@@ -5,7 +5,7 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 	public partial class SingleCellCine:lornevia.core.Actor, lornevia.core.Attachable
 	{
 		private lornevia.application.core.interfaces.Logger logger = null;
-		private static readonly lornevia.core.ContextAspectFactory contextAspect;
+		private static readonly lornevia.core.ContextAspectFactory contextAspect = (lornevia.core.ContextAspectFactory) lornevia.core.ContextBroker.bindToObject("#ImagingContext");
 		private lornevia.data.model.DataSentry controlModel = null;
 		private lornevia.imaging.viewer.Viewer attachedViewer = null;
 		private lornevia.imaging.viewer.Viewer cineViewer = null;
@@ -40,6 +40,21 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 			public CineChanged(SingleCellCine enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
+			}
+			/// <summary>
+			/// Forwards each change of a forwarded cine attribute to the cine viewer.
+			/// </summary>
+			virtual public void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e)
+			{
+				for (int i = 0; i < e.size(); i++)
+				{
+					if (e.get(i) is lornevia.data.model.AttributeStateChange)
+					{
+						int tag = ((lornevia.data.model.AttributeStateChange) e.get(i)).tag();
+						if (tag == 1074221348 || tag == 1074221347 || tag == 1074221350)
+							enclosingInstance.forwardCineAttribute(tag);
+					}
+				}
 			}
 		}
 		public class DataChanged : lornevia.core.Portal.Listener
@@ -205,6 +220,28 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 					changeActivation();
 				}
 			}
+		}
+		
+		/// <summary>
+		/// Copies a cine attribute of the model's cine to the cine of the cine viewer.
+		/// </summary>
+		private void  forwardCineAttribute(int tag)
+		{
+			lornevia.data.model.DataSet cine = getModel() == null ? null : getModel().getDataSetAt(Model.cine, 0, null);
+			lornevia.data.model.DataSet viewerModel = cineViewer.getModel();
+			if (cine == null || viewerModel == null || !cine.contains(tag))
+				return ;
+			lornevia.data.model.DataEntity[] viewerCine = viewerModel.select(".//viewer:Cine");
+			if (viewerCine.Length > 0 && viewerCine[0] != null)
+				((lornevia.data.model.DataSet) viewerCine[0]).set((lornevia.data.model.DataAttribute) cine.get(tag).copy());
+		}
+		
+		/// <summary>
+		/// The cine shows once there is a model with an inset site and a viewer to show it in.
+		/// </summary>
+		private bool canActivate()
+		{
+			return getModel() != null && getModel().getDataSetAt(Model.insetSite, 0, null) != null && attachedViewer != null;
 		}
 		
 		private bool isActivated()
