@@ -16,7 +16,7 @@ namespace lornevia.application.imaging.utilities {
     public partial class DataRegistration : PortalImpl, Actor, Render2DReset, Render3DReset {
         [com.ms.vjsharp.cor.InnerAttribute()]
     [com.ms.vjsharp.cor.JavaFlags(1060)]
-        public abstract partial class Member {
+        private abstract partial class Member {
             [com.ms.vjsharp.cor.InnerAttribute()]
     [com.ms.vjsharp.cor.JavaFlags(52)]
             public sealed partial class Gates {
