@@ -25,7 +25,7 @@ namespace lornevia.application.imaging.utilities
 		{
 			
 			public const int registration = 1695093140;
-			public static readonly int pair;
+			public static readonly int pair = DataRegistration.Infoset.tag("pair");
 			public sealed class Registration
 			{
 				public const string Name = "dataregistration:Registration";
@@ -35,9 +35,9 @@ namespace lornevia.application.imaging.utilities
 				public const int reset = 1695093144;
                 public const int activation = 1695093145;
                 public const int group = 1695093146;
-                public static readonly int matchModality;
-                public static readonly int linkDisplayedArea;
-                public static readonly int autoLoad;
+                public static readonly int matchModality = DataRegistration.Infoset.tag("matchModality");
+                public static readonly int linkDisplayedArea = DataRegistration.Infoset.tag("linkDisplayedArea");
+                public static readonly int autoLoad = DataRegistration.Infoset.tag("autoLoad");
 				public sealed class Activation
 				{
 					public const string Name = "dataregistration:Activation";
@@ -72,8 +72,8 @@ namespace lornevia.application.imaging.utilities
 			public sealed class Pair
 			{
 				public const string Name = "dataregistration:Pair";
-				public static readonly int referenceSeriesInstanceUid;
-                public static readonly int compareSeriesInstanceUid;
+				public static readonly int referenceSeriesInstanceUid = DataRegistration.Infoset.tag("referenceSeriesInstanceUid");
+                public static readonly int compareSeriesInstanceUid = DataRegistration.Infoset.tag("compareSeriesInstanceUid");
 			}
 		}
 
@@ -156,7 +156,9 @@ namespace lornevia.application.imaging.utilities
 			
 			public const string prefix = "dataregistration";
 			
-			private static readonly lornevia.data.model.Infoset instance;
+			private const string infosetFile = "DataRegistrationInfoset.xml";
+			
+			private static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(DataRegistration)), prefix, infosetFile);
 			
 			public static void  init()
 			{
@@ -2091,7 +2093,7 @@ namespace lornevia.application.imaging.utilities
 
         private static bool saveDirInitialized;
 		
-		private static readonly ContextAspectFactory volumeContext;
+		private static readonly ContextAspectFactory volumeContext = Singletons.getVolumeContext();
 		private readonly Postmaster postmaster;
 
 		private const double DEFAULT_MIN_NUMBER_OF_PIXELS_OF_SHORTEST_EDGE_LOAD = 2.0;
