@@ -194,11 +194,11 @@ namespace lornevia.application.imaging.utilities {
 
         public const string SCHEDULES_PREFERENCE = "RegistrationSchedulesDir";
 
-        public static readonly string SCHEDULES_DEFAULT;
+        public static readonly string SCHEDULES_DEFAULT = PATH_DEFAULT + "/schedules";
 
         public const string POINTS_PREFERENCE = "RegistrationPointsDir";
 
-        public static readonly string POINTS_DEFAULT;
+        public static readonly string POINTS_DEFAULT = lornevia.application.data.utilities.Janitor.REGISTRATION_POINTS_ID_DEFAULT;
 
         public const string AUTOSCHEDULES_SUBDIR = "/FullyAutomatic";
 
@@ -1874,7 +1874,7 @@ namespace lornevia.application.imaging.utilities {
         public sealed class Infoset {
             public const string prefix = "registrationmanager";
 
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(RegistrationManager)), prefix, "RegistrationManagerInfoset.xml");
 
             public static int tag(string name) {
                 int tag = instance.getAttributeDefinition(name).getTag();
@@ -1890,30 +1890,30 @@ namespace lornevia.application.imaging.utilities {
         }
 
         public sealed partial class Model {
-            public static readonly string Name;
+            public static readonly string Name = Infoset.prefix + ":RegistrationManager";
 
             // int: This attribute hold the flag for fully automated registration
-            public static readonly int fullyAutomated;
+            public static readonly int fullyAutomated = Infoset.tag("fullyAutomated");
 
             // int: This attribute hold the flag for doing the registration from the homologous to the reference or the other way
-            public static readonly int homologousToReference;
+            public static readonly int homologousToReference = Infoset.tag("homologousToReference");
 
             // int: The selected strategy for point matching during registration
-            public static readonly int pointStrategy;
+            public static readonly int pointStrategy = Infoset.tag("pointStrategy");
 
-            public static readonly int centroidFactor;
+            public static readonly int centroidFactor = Infoset.tag("centroidFactor");
 
             // int: This attribute hold the flag to explicitlety save the relevant points data
-            public static readonly int saveTestPointsData;
+            public static readonly int saveTestPointsData = Infoset.tag("saveTestPointsData");
 
             // Sequence of Model.Point
-            public static readonly int point;
+            public static readonly int point = Infoset.tag("point");
 
             public sealed class Point {
-                public static readonly string Name;
-                public static readonly int type;
-                public static readonly int id;
-                public static readonly int vector;
+                public static readonly string Name = Infoset.prefix + ":Point";
+                public static readonly int type = Infoset.tag("type");
+                public static readonly int id = Infoset.tag("id");
+                public static readonly int vector = Infoset.tag("vector");
             }
         }
 
