@@ -26,7 +26,7 @@ namespace lornevia.application.imaging.interactors
 			mprPlaneMgr = new utilities.MPRPlaneMgr();
             // Int32.MinValue marks that no drag is in progress; it is set again at #stop.
             lastMouseYCoord = Int32.MinValue;
-            bpLogger = core.utilities.Log.getLogger(this);
+            bpLogger = lornevia.application.core.utilities.Log.getLogger(this);
 		}
 
 		/* @see ohif.Interactor#solicit */
@@ -154,6 +154,20 @@ namespace lornevia.application.imaging.interactors
                 Vector pt = mprPlaneMgr.calBasePlaneCenter(node, t);
                 pt = mprPlaneMgr.fitToStack(pt);
                 mprPlaneMgr.movePlane(node, pt);
+            }
+        }
+
+        /// <summary>
+        /// Sets the render priority of the image's Render3D, which the reformat renderer reads.
+        /// </summary>
+        private void planePriority(double priority)
+        {
+            DataNode node = image();
+            if (node != null && ((DataSet)node).contains(537350401))
+            {
+                DataSet r3d = (DataSet)((DataEntity)node).select(".//volume:Render3D")[0];
+                if (r3d != null)
+                    r3d.setAt(537350822, 0, priority);
             }
         }
 

@@ -46,7 +46,7 @@ namespace lornevia.application.imaging.interactors
 
 		public MPRSeeder()
 		{
-            logger = core.utilities.Log.getLogger(this);
+            logger = lornevia.application.core.utilities.Log.getLogger(this);
 		}
 
 		// @see ohif.Interactor#solicit

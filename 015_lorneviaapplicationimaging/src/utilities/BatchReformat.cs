@@ -79,7 +79,7 @@ namespace lornevia.application.imaging.utilities {
                              new Port.Definition(PRESENTATIONSERIES, false, 1, new Class[] {Class.FromType(typeof(DataNode))}),
                              new Port.Definition(OUTPUT, true, int.MaxValue, new Class[] {Class.FromType(typeof(DataView))}),
                              new Port.Definition(PLAN, true, int.MaxValue, new Class[] {Class.FromType(typeof(DataView))}),
-	                         new Port.Definition(PLANNER, true, int.MaxValue, new Class[] {Class.FromType(typeof(Planner))}),
+	                         new Port.Definition(PLANNER, true, int.MaxValue, new Class[] {Class.FromType(typeof(BasePlanner))}),
 	                         new Port.Definition(ATTACHABLE_PORT, true, int.MaxValue, new Class[] {Class.FromType(typeof(Attachable))}),
                          };
         
@@ -209,7 +209,7 @@ namespace lornevia.application.imaging.utilities {
                     if (dataSet == null)
                     {
                         dataSet = ContextBroker.infospace().createDataSet("Property");
-                        this.basePlannerModel.add("config:Property", dataSet);
+                        this.basePlannerModel.add(lornevia.data.Config.property, dataSet);
                     }
                     dataSet.setAt(1074221060, 0, "Y");
                 }
@@ -559,6 +559,12 @@ namespace lornevia.application.imaging.utilities {
                     }
                 }
             }
+        }
+
+        /// <summary>The cross reference's own template, which completes the cross reference model.</summary>
+        private DataSet getXRefTemplate()
+        {
+            return lornevia.imaging.viewer.CrossReference.Model.template();
         }
 
         #region system.Object Members
@@ -980,21 +986,39 @@ namespace lornevia.application.imaging.utilities {
         [JavaFlags(57)]
         public sealed partial class Model
         {
-            public static readonly int active;
+            public static readonly int active = tag("active");
             
-            public static readonly int fov;
+            public static readonly int fov = tag("fov");
             
-            public static readonly int renderMode;
+            public static readonly int renderMode = tag("renderMode");
             
-            public static readonly int thickness;
+            public static readonly int thickness = tag("thickness");
             
-            public static readonly int basePlanner;
+            public static readonly int basePlanner = tag("basePlanner");
             
-            public static readonly int imageGenerator;
+            public static readonly int imageGenerator = tag("imageGenerator");
             
-            public static readonly int crossReference;
+            public static readonly int crossReference = tag("crossReference");
             
             private static DataSet master;
+
+            private static int tag(System.String name)
+            {
+                return Infoset.instance.getAttributeDefinition(name).getTag();
+            }
+
+            /// <summary>A copy of the empty BatchReformat data set that completes a connected model, made once.</summary>
+            public static DataSet template()
+            {
+                lock (typeof(Model))
+                {
+                    if (master == null)
+                    {
+                        master = ContextBroker.infospace().createDataSet(Infoset.prefix + ":BatchReformat");
+                    }
+                }
+                return (DataSet)master.copy();
+            }
 			
             public Model() {}
 			
@@ -1020,7 +1044,7 @@ namespace lornevia.application.imaging.utilities {
         {
             public const System.String prefix = "batchreformat";
             
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(Class.FromType(typeof(BatchReformat)), prefix, "BatchReformatInfoset.xml");
 			
             public static void  init()
             {

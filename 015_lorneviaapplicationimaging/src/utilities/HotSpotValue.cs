@@ -162,6 +162,22 @@ namespace lornevia.application.imaging.utilities
 				showText = 1695093312,
 				requests = 1695093324,
 				delay = 1695093326;
+			private static DataSet master;
+			/// <summary>
+			/// A copy of the empty model data set that completes a connected model, made once.
+			/// </summary>
+			public static DataSet template()
+			{
+				lock (typeof(Model))
+				{
+					if (master == null)
+					{
+						Infoset.init();
+						master = ContextBroker.infospace().createDataSet(Name);
+					}
+				}
+				return (DataSet) master.copy();
+			}
 			public sealed class Group
 			{
 				public static readonly String Name = lornevia.data.model.
@@ -194,6 +210,7 @@ namespace lornevia.application.imaging.utilities
 		public sealed class Infoset
 		{
 			public const string prefix = "hotspotvalue";
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(HotSpotValue)), prefix, "HotSpotValueInfoset.xml");
 			public static void init()
 			{
 				/* does nothing, just forces loading of this class */

@@ -11,7 +11,7 @@ using ClassLiteral = java.lang.Class;
 namespace lornevia.application.imaging.utilities{
 [JavaInterfaces("2;lornevia/core/Actor;lornevia/core/Attachable;")]
 public partial class Scroller : PortalImpl,Actor,Attachable{
-private static Port.Definition[] portDefinitions;
+private static Port.Definition[] portDefinitions = new Port.Definition[]{new Port.Definition(Ports.MODEL,true,1,new ClassLiteral[]{ClassLiteral.FromType(typeof(DataSet))})};
 private Portal.Listener modelPortSink;
 private readonly DataSentry model;
 private readonly StateChangeListener modelSink;
@@ -238,11 +238,22 @@ public Ports(){
 [JavaFlags(0x39)]
 public sealed partial class Model{
 private static DataSet mb;
-public static readonly int maximum;
-public static readonly int current;
-public static readonly int pagesize;
-public static readonly int tolerance;
-public static readonly int enabled;
+public static readonly int maximum=getTag("maximum");
+public static readonly int current=getTag("current");
+public static readonly int pagesize=getTag("pagesize");
+public static readonly int tolerance=getTag("tolerance");
+public static readonly int enabled=getTag("enabled");
+/// <summary>
+/// A copy of the empty Scroller data set that completes a connected model, made once.
+/// </summary>
+public static DataSet template(){
+lock (ClassLiteral.FromType(typeof(Model))){
+if (mb==null){
+mb=ContextBroker.infospace().createDataSet(Infoset.prefix+":Scroller");
+}
+}
+return (DataSet)mb.copy();
+}
 private static int getTag(string name){
 int tag=Infoset.instance.getAttributeDefinition(name).getTag();
 return tag;
@@ -253,7 +264,7 @@ public Model(){
 [JavaFlags(0x39)]
 public sealed class Infoset{
 public const string prefix="scroller";
-public static readonly lornevia.data.model.Infoset instance;
+public static readonly lornevia.data.model.Infoset instance=lornevia.data.xml.XmlInfoset.load(ClassLiteral.FromType(typeof(Scroller)),prefix,infosetFile);
 private const string infosetFile="ScrollerInfoset.xml";
 public static void init(){
 }

@@ -50,7 +50,10 @@ namespace lornevia.application.imaging.utilities
         private Resetter resetter;
 
 		// port keys specific to this application
-		private static Port.Definition[] portDefinitions;
+		private static Port.Definition[] portDefinitions = new Port.Definition[] {
+			new Port.Definition(Ports.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+			new Port.Definition(Ports.INPUT, false, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }),
+			new Port.Definition(Ports.OUTPUT, false, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }) };
 		// port for viewer
 		private Viewer viewer;
 		// output data view at this stage will have 'time' as at most a 5th dimension, maintained across time slices
@@ -499,23 +502,41 @@ namespace lornevia.application.imaging.utilities
 		/// <summary>Model as an infoset entity.</summary>
 		public sealed class Model
 		{
-			public static readonly int renderer3D;
+			public static readonly int renderer3D = tag("renderer3D");
 
-			public static readonly int crossReference;
+			public static readonly int crossReference = tag("crossReference");
 
-			public static readonly int transientDataView;
+			public static readonly int transientDataView = tag("transientDataView");
 
-			public static readonly int correlator;
+			public static readonly int correlator = tag("correlator");
 
-			public static readonly int cineControlCore;
+			public static readonly int cineControlCore = tag("cineControlCore");
 
-			public static readonly int alignment;
+			public static readonly int alignment = tag("alignment");
 
-			public static readonly int viewType;
+			public static readonly int viewType = tag("viewType");
 
-			public static readonly int reset;
+			public static readonly int reset = tag("reset");
 
 			private static DataSet master;
+
+			private static int tag(string name)
+			{
+				return Infoset.instance.getAttributeDefinition(name).getTag();
+			}
+
+			/// <summary>A copy of the empty XRefReformat data set that completes a connected model, made once.</summary>
+			public static DataSet template()
+			{
+				lock (typeof(Model))
+				{
+					if (master == null)
+					{
+						master = lornevia.core.ContextBroker.infospace().createDataSet(Infoset.prefix + ":XRefReformat");
+					}
+				}
+				return (DataSet)master.copy();
+			}
 
 			public Model()
 			{
@@ -542,7 +563,7 @@ namespace lornevia.application.imaging.utilities
 			public const string prefix = "xrefreformat";
 
 			///<summary> Infoset instance and tags.</summary>
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(XRefReformat)), prefix, "XRefReformatInfoset.xml");
 
 			/// <summary>Ensures the infoset class is initialised.</summary>
 			public static void init()

@@ -18,6 +18,13 @@ namespace lornevia.application
 			public class MPRPlaneMgr
 			{
 				/// <summary>
+				/// tags of the base plane: its offset (centre) and normal </summary>
+				private sealed class DataAspect
+				{
+					public const int OFFSET = 537350422;
+					public const int NORMAL = 537350423;
+				}
+				/// <summary>
 				/// aspect id of the stack transform of an image </summary>
 				private const int STACK_TRANSFORM_ASPECT = 21;
 				/// <summary>

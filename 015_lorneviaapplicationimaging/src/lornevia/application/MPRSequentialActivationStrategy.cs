@@ -44,6 +44,17 @@ namespace lornevia.application
 					/// <summary>
 					/// The tag of the second applied transform. </summary>
 					private const int SECONDARY_APPLY_TAG = 537350403;
+					/// <summary>
+					/// The tags of the renderer's activation links (name, render pin, slice, the
+					/// sequence of links) and of the input an applied transform reads. </summary>
+					private sealed class DataAspect
+					{
+						public const int PIN = 1074221056;
+						public const int TO = 1074221066;
+						public const int PRIORITY = 1074221067;
+						public const int LINK = 1074221088;
+						public const int ADDRESS = 537350471;
+					}
 					private readonly lornevia.data.model.StateChangeListener modelSink;
 					private lornevia.imaging.SecondaryCapture secCap;
 					private lornevia.imaging.volume.Renderer3D.FinishOperation.Listener renderFinishSink;

@@ -34,12 +34,32 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 
 		public sealed partial class Model
 		{
-			public static readonly int action;
-			public static readonly int currentSlice;
-			public static readonly int numberLiveSlices;
-			public static readonly int progress;
-			public static readonly int renderer3D;
+			public static readonly int action = tag("action");
+			public static readonly int currentSlice = tag("currentSlice");
+			public static readonly int numberLiveSlices = tag("numberLiveSlices");
+			public static readonly int progress = tag("progress");
+			public static readonly int renderer3D = tag("renderer3D");
 			private static DataSet master;
+
+			private static int tag(string name)
+			{
+				return Infoset.instance.getAttributeDefinition(name).getTag();
+			}
+
+			/// <summary>
+			/// A copy of the empty MPRImageGenerator data set that completes a connected model, made once.
+			/// </summary>
+			public static DataSet template()
+			{
+				lock (typeof(Model))
+				{
+					if (master == null)
+					{
+						master = ContextBroker.infospace().createDataSet(Infoset.prefix + ":MPRImageGenerator");
+					}
+				}
+				return (DataSet)master.copy();
+			}
 
 			public sealed class Actions
 			{
@@ -59,7 +79,13 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 		public const string SERIES = "#SeriesPort";
 		public const string PRESENTATIONSERIES = "#PRSeriesPort";
 		public const string OUTPUT = "#OutputPort";
-		private static Port.Definition[] portDefinitions;
+		private static Port.Definition[] portDefinitions = new Port.Definition[] {
+			new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+			new Port.Definition(INPUT, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }),
+			new Port.Definition(LIVE, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }),
+			new Port.Definition(SERIES, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataNode)) }),
+			new Port.Definition(PRESENTATIONSERIES, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataNode)) }),
+			new Port.Definition(OUTPUT, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView)) }) };
 
 		/// <summary>
 		/// Listeners are created before the ports are given them, and the renderer gets its own
@@ -225,7 +251,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 		public sealed class Infoset
 		{
 			public const string prefix = "mprimagegenerator";
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(MPRImageGenerator)), prefix, "MPRImageGeneratorInfoset.xml");
 
 			public static void init()
 			{

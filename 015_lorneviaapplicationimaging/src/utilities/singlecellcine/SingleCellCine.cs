@@ -15,16 +15,34 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 		
 		public sealed partial class Model
 		{
-			public static readonly int cineViewer;
-			public static readonly int insetSite;
-			public static readonly int cine;
+			public static readonly int cineViewer = tag("cineViewer");
+			public static readonly int insetSite = tag("insetSite");
+			public static readonly int cine = tag("cine");
 			private static lornevia.data.model.DataSet master;
+			private static int tag(System.String name)
+			{
+				return Infoset.instance.getAttributeDefinition(name).getTag();
+			}
+			/// <summary>
+			/// A copy of the empty SingleCellCine data set that completes a connected model, made once.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				lock (typeof(Model))
+				{
+					if (master == null)
+					{
+						master = lornevia.core.ContextBroker.infospace().createDataSet(Infoset.prefix + ":SingleCellCine");
+					}
+				}
+				return (lornevia.data.model.DataSet) master.copy();
+			}
 		}
 
 		public sealed class Infoset
 		{
 			public const System.String prefix = "singlecellcine";
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(SingleCellCine)), prefix, "SingleCellCineInfoset.xml");
 			public static void  init()
 			{
 			}
