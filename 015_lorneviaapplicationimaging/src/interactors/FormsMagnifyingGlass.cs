@@ -224,6 +224,7 @@ namespace lornevia.application.imaging.interactors
 	}
 
 
+   private Inner core;
    private bool applyRegion;
    private System.Windows.Forms.Control parentControl;
 	private System.ComponentModel.Container components;

@@ -126,6 +126,12 @@ namespace lornevia.application.imaging.interactors
 			absorber = new PropertyAbsorber(this);
 		}
 		
+		/// <summary>Builds the glass: a Forms magnifying glass over a viewer of its own. </summary>
+		private void  constructMagnifyingGlass()
+		{
+			magnifyingGlass = new FormsMagnifyingGlass().magnifier();
+		}
+		
 		/// <summary>Filter commands according to phase and invoke specifics.
 		/// 
 		/// </summary>

@@ -476,6 +476,32 @@ namespace lornevia.application.imaging.interactors
             return returnDimension;
         }
 
+        /// <summary>
+        /// Gives the glass viewer one filtered copy of each of the new source viewer's data pins,
+        /// in the same order and under the same names, and drops the old source cell.
+        /// </summary>
+        /// <returns>Whether there is a source viewer to magnify.</returns>
+        virtual public bool initNewSourceViewer(Viewer sourceViewer)
+        {
+            if (sourceCell != null)
+            {
+                sourceCell.unselect();
+                sourceCell = null;
+            }
+            ((Portal)glassViewer).port("#DataPort").clear();
+            if (sourceViewer == null)
+            {
+                return false;
+            }
+            List sourcePins = ((Portal)sourceViewer).port("#DataPort").pins();
+            for (int i = 0; i < sourcePins.size(); i++)
+            {
+                Pin pin = (Pin)sourcePins.get(i);
+                ((Portal)glassViewer).port("#DataPort").connect(pin.name(), new MagnifyingGlassDataView(this, (DataView)pin.wire()));
+            }
+            return true;
+        }
+
         virtual public void setZoomText(DataSet zoomText)
         {
             this.zoomText = zoomText;
@@ -804,7 +830,7 @@ namespace lornevia.application.imaging.interactors
                         {
                             remove(image2);
                         }
-                        put(image, presentation2);
+                        put(image, (DataNode)presentation2);
                         ((DataSource)this).endUpdate();
                         status = true;
                     }
@@ -814,7 +840,7 @@ namespace lornevia.application.imaging.interactors
                 return status;
             }
 
-            public override Object MemberwiseClone()
+            public new Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
                 Object o = base.MemberwiseClone();

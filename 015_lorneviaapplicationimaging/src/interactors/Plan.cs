@@ -224,7 +224,7 @@ namespace lornevia.application.imaging.interactors
 
 
             // Only the first pin of the xref port is read.
-            CrossReference xRef = (CrossReference)viewer.port(XREF_PORT).pin(0).wire();
+            lornevia.imaging.viewer.CrossReference xRef = (lornevia.imaging.viewer.CrossReference)viewer.port(XREF_PORT).pin(0).wire();
             ((PortalImpl)xRef).port("#InputPort").disconnect(REF_PIN);
 
             viewer.port(XREF_PORT).disconnect(xRef);
@@ -735,7 +735,7 @@ namespace lornevia.application.imaging.interactors
 
             for (int i = 0; i < xRefs.size(); i++)
             {
-                CrossReference item = (CrossReference)xRefs.get(i);
+                lornevia.imaging.viewer.CrossReference item = (lornevia.imaging.viewer.CrossReference)xRefs.get(i);
                 switchXRefTemp(item, active);
             }
         }
