@@ -103,6 +103,8 @@ namespace lornevia.application.imaging.utilities
         {
             public const string prefix = "imageassociator";
 
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(Class.FromType(typeof(ImageAssociator)), prefix, "ImageAssociatorInfoset.xml");
+
             public static void init()
             {
             }
@@ -131,7 +133,9 @@ namespace lornevia.application.imaging.utilities
         /// One port definition each for MODEL and DATA, passed to the base class by the
         /// constructor.
         /// </summary>
-        private static readonly lornevia.core.Port.Definition[] PORTS;
+        private static readonly lornevia.core.Port.Definition[] PORTS = new lornevia.core.Port.Definition[] {
+            new lornevia.core.Port.Definition(MODEL, true, 1, new Class[] { Class.FromType(typeof(DataSet)) }),
+            new lornevia.core.Port.Definition(DATA, false, lornevia.core.Port.Definition.Unlimited, new Class[] { Class.FromType(typeof(DataView)) }) };
 
         private Portal.Listener modelPortSink;
 

@@ -79,6 +79,13 @@ namespace lornevia.application.imaging.utilities
 				}
 			return seedMarker;
 		}
+		/// <summary>
+		/// A new stream on the resource of that name beside this class (null when there is none).
+		/// </summary>
+		private java.io.InputStream toStream(System.String name)
+		{
+			return lornevia.util.Platform.getResourceStream(com.ms.vjsharp.lang.ObjectImpl.getClass(this), name);
+		}
 		public override Enumeration getKeys()
 		{
 			java.util.Enumeration enumResult = new SeedMarkers.KeyEnumeration(this);

@@ -675,6 +675,38 @@ namespace lornevia.application.imaging.viewpage
         }
 
         /// <summary>
+        /// One step of construction. While the template holds components, the next ones (yield
+        /// of them, at least one) go back into the engine's description in index order. When none
+        /// are left the attachments follow, the components are cached, the current composite is
+        /// applied again so its views are selected, and the page is constructed. Every step reports
+        /// its progress.
+        /// </summary>
+        private void performNextConstructionStep()
+        {
+            DataSet model = this.engine.getModel();
+            if (this.template.size() > 0)
+            {
+                for (System.Int32 i = 0; i < java.lang.Math.max(1, this.@yield) && this.template.size() > 0; i++)
+                {
+                    model.add(PresentationEngine.Model.description, (DataSet) this.template.remove(0));
+                }
+                this.raiseEvent(new ProtocolPageConstructionProgressEvent(this, false));
+                return;
+            }
+            for (System.Int32 i = 0; i < this.attachments.size(); i++)
+            {
+                model.add(PresentationEngine.Model.description, (DataSet) this.attachments.get(i));
+            }
+            this.attachments.clear();
+            this.workProc.active(false);
+            this.state = ConstructionState.Constructed;
+            this.cacheComponents();
+            this.setCurrentComposite(this.currentComposite);
+            this.logger.info("ProtocolPage constructed.");
+            this.raiseEvent(new ProtocolPageConstructionProgressEvent(this, true));
+        }
+
+        /// <summary>
         /// Reapplying the current composite lets selectCompositeComponents pick up the new active
         /// flag. An inactive page deselects its views but never selects them.
         /// </summary>

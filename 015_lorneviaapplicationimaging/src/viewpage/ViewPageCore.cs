@@ -357,6 +357,22 @@ namespace lornevia.application.imaging.viewpage
 			return false;
 		}
 
+		/// <summary>
+		/// Reads the protocol's template the way the other templates are read (the preferences
+		/// "name.model" and "name.graft", else the resource "name.xml" beside this class), names it
+		/// after the protocol and adds it to the model's templates; a protocol without one is
+		/// logged by createPage.
+		/// </summary>
+		private void loadProtocolTemplate(string protocolName)
+		{
+			lornevia.data.model.DataSet template = lornevia.util.Preference.getTemplate(com.ms.vjsharp.lang.ObjectImpl.getClass(this), protocolName + ".model", protocolName + ".graft", protocolName + ".xml");
+			if (template != null && this.getModel() != null)
+			{
+				template.setAt(templateProtocolTag, 0, protocolName);
+				this.getModel().add(templatesTag, template);
+			}
+		}
+
 		private bool hasProtocolTemplate(string protocolName)
 		{
 			ViewPageCore this_ = this;
