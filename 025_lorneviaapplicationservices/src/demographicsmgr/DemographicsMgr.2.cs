@@ -39,5 +39,33 @@ namespace lornevia.application.services.demographicsmgr
 				contextToDemographicsMap.put(context, demographic);
 			}
 		}
+
+		/// <summary>
+		/// The demographic (layout of the demographic texts) of a context, or null when it has none.
+		/// </summary>
+		public virtual DataSet getDemographicModel(string context)
+		{
+			return (DataSet)contextToDemographicsMap.get(context);
+		}
+
+		/// <summary>
+		/// Makes the data set the demographic of its context, in the list as well: it replaces the
+		/// context's entry, or is added after the others.
+		/// </summary>
+		public virtual void setDemographicModel(string context, DataSet model)
+		{
+			DataSet old = getDemographicModel(context);
+			if ((object)old != null && root.contains(DemographicsAttribute.demographicsList))
+			{
+				root.remove(DemographicsAttribute.demographicsList, old);
+			}
+			root.add(DemographicsAttribute.demographicsList, model);
+			if (!demographicContexts.contains(context))
+			{
+				demographicContexts.add(context);
+			}
+			contextToDemographicsNameMap.put(context, model.getStringAt(DemographicsAttribute.name, 0, context));
+			contextToDemographicsMap.put(context, model);
+		}
 	}
 }
