@@ -7,17 +7,17 @@ namespace lornevia.application.imaging.interactors {
 public partial class InteractionScheme : lornevia.core.Actor, lornevia.core.Portal, lornevia.core.Attachable
 , lornevia.imaging.viewer.InteractorArbitrator {
 public sealed class Model {
-    public static readonly int group;
-    public static readonly int interaction;
-    public static readonly int current;
-    public static readonly int enable;
-    public static readonly int label;
-    public static readonly int priority;
-    public static readonly int configuration;
-    public static readonly int order;
-    public static readonly int omitlist;
-    public static readonly int enableUI;
-    private static readonly lornevia.data.model.DataSet templateData;
+    public static readonly int group = InteractionScheme.Infoset.tag("group");
+    public static readonly int interaction = InteractionScheme.Infoset.tag("interaction");
+    public static readonly int current = InteractionScheme.Infoset.tag("current");
+    public static readonly int enable = InteractionScheme.Infoset.tag("enable");
+    public static readonly int label = InteractionScheme.Infoset.tag("label");
+    public static readonly int priority = InteractionScheme.Infoset.tag("priority");
+    public static readonly int configuration = InteractionScheme.Infoset.tag("configuration");
+    public static readonly int order = InteractionScheme.Infoset.tag("order");
+    public static readonly int omitlist = InteractionScheme.Infoset.tag("omitlist");
+    public static readonly int enableUI = InteractionScheme.Infoset.tag("enableUI");
+    private static readonly lornevia.data.model.DataSet templateData = lornevia.core.ContextBroker.infospace().createDataSet(InteractionScheme.Infoset.prefix + ":InteractionScheme");
 [com.ms.vjsharp.cor.JavaFlags(25)]
 public static lornevia.data.model.DataSet template () {
     // Hands out a copy, so callers cannot change the shared template.
@@ -31,7 +31,7 @@ public Model () {
 
 public sealed class Infoset {
     public const System.String prefix = "interactionscheme";
-    public static readonly lornevia.data.model.Infoset instance;
+    public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "InteractionSchemeInfoset.xml");
     [com.ms.vjsharp.cor.JavaFlags(8)]
     public static java.lang.Class klass () {
         java.lang.Class type = java.lang.Class.FromType(typeof(InteractionScheme.Infoset));

@@ -799,10 +799,10 @@ namespace lornevia.application.imaging.utilities
         [JavaFlags(57)]
         public sealed class Model
         {
-            public static readonly int increment;
-            public static readonly int slowKey;
-            public static readonly int fastKey;
-            public static readonly int initialRate;
+            public static readonly int increment = Infoset.tag("increment");
+            public static readonly int slowKey = Infoset.tag("slowKey");
+            public static readonly int fastKey = Infoset.tag("fastKey");
+            public static readonly int initialRate = Infoset.tag("initialRate");
             [JavaFlags(4227077)]
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public Object MemberwiseClone()
@@ -824,7 +824,7 @@ namespace lornevia.application.imaging.utilities
         public sealed class Infoset
         {
             public const String prefix = "cinecontrol";
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "CineControlCoreInfoset.xml");
             [JavaFlags(8)]
             public static java.lang.Class klass()
             {

@@ -351,23 +351,23 @@ namespace lornevia.application.imaging.utilities
         [JavaFlags(0x39)]
         public sealed class Model
         {
-            public static readonly int name;
-            public static readonly int group;
+            public static readonly int name = Infoset.tag("name");
+            public static readonly int group = Infoset.tag("group");
 
             [JavaFlags(0x39)]
             public sealed class Group
             {
                 public const string Name = "cinecontroller:Group";
-                public static readonly int name;
-                public static readonly int member;
+                public static readonly int name = Infoset.tag("name");
+                public static readonly int member = Infoset.tag("member");
 
                 [JavaFlags(0x39)]
                 public sealed class Member
                 {
                     public const string Name = "cinecontroller:Member";
-                    public static readonly int name;
-                    public static readonly int pin;
-                    public static readonly int point;
+                    public static readonly int name = Infoset.tag("name");
+                    public static readonly int pin = Infoset.tag("pin");
+                    public static readonly int point = Infoset.tag("point");
                 }
             }
         }
@@ -376,7 +376,7 @@ namespace lornevia.application.imaging.utilities
         public sealed class Infoset
         {
             public const string prefix = "cinecontroller";
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(CineController)), prefix, "CineControllerInfoset.xml");
 
             public static int tag(string name) => 
                 instance.getAttributeDefinition(name).getTag();

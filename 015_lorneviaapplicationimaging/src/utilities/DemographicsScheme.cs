@@ -369,7 +369,7 @@ namespace lornevia.application.imaging.utilities
         public sealed class Infoset
         {
             public const string prefix = "demographicsscheme";
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "DemographicsSchemeInfoset.xml");
             public static java.lang.Class klass()
             {
                 return java.lang.Class.FromType(typeof(DemographicsScheme.Infoset));
@@ -392,7 +392,7 @@ namespace lornevia.application.imaging.utilities
 
         public sealed class Model
         {
-            private static readonly lornevia.data.model.DataSet prototype;
+            private static readonly lornevia.data.model.DataSet prototype = lornevia.core.ContextBroker.infospace().createDataSet(Infoset.prefix + ":DemographicsScheme");
             /// <summary>
             /// Returns a copy each time so completing a model never alters the shared prototype.
             /// </summary>
@@ -403,7 +403,7 @@ namespace lornevia.application.imaging.utilities
 
             public sealed class DemographicsSchemeAttribute
             {
-                public static readonly int context;
+                public static readonly int context = Infoset.tag("context");
             }
         }
         

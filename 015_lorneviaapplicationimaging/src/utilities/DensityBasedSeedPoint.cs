@@ -6,11 +6,11 @@ namespace lornevia.application.imaging.utilities
 	public class DensityBasedSeedPoint : lornevia.application.imaging.utilities.SeedPoint
 	{
 		
-		private static readonly int activeColour;
-		private static readonly int unknownColour;
-		private static readonly int validColour;
-		private static readonly int invalidColour;
-		private static readonly int black;
+		private static readonly int activeColour = Colour.colour(java.awt.Color.yellow);
+		private static readonly int unknownColour = Colour.colour(java.awt.Color.white);
+		private static readonly int validColour = Colour.colour(java.awt.Color.green);
+		private static readonly int invalidColour = Colour.colour(java.awt.Color.red);
+		private static readonly int black = Colour.colour(java.awt.Color.black);
 		private bool needDensity;
 		private double density;
 		private bool valid;

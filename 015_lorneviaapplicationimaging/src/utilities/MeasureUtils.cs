@@ -18,7 +18,7 @@ namespace lornevia.application.imaging.utilities
 {
 	public partial class MeasureUtils
 	{
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 
 		public MeasureUtils()
 		{
@@ -38,23 +38,23 @@ namespace lornevia.application.imaging.utilities
 			}
 		}
 
-		private static Class klass;
+		private static Class klass = Class.FromType(typeof(MeasureUtils));
 
-		private static string fileBase;
+		private static string fileBase = "lornevia.application.imaging.utilities.ImagingUtilitiesResource";
 
 		public const int measureMode = 9000;
 
-		public static int maxMeasurements;
+		public static int maxMeasurements = Preference.getInt(klass, "MaxMeasurements", 10);
 
 		public const string measurementNotAvailablePlaceholder = "---";
 
-		public static string notSupportedPhilipsScannerText;
+		public static string notSupportedPhilipsScannerText = getStringResource("NotSupportedPhilipsScannerText");
 
-		public static string notInBqMlText;
+		public static string notInBqMlText = getStringResource("NotInBqMlText");
 
-		public static string roiNotValidText;
+		public static string roiNotValidText = getStringResource("RoiNotValidText");
 
-		private static Measurer measurer;
+		private static Measurer measurer = new Measurer();
 
 		public const float defaultX = 0f;
 
@@ -62,61 +62,61 @@ namespace lornevia.application.imaging.utilities
 
 		public const float defaultSpacing = 0.04f;
 
-		public static readonly string defaultFontNoSize;
+		public static readonly string defaultFontNoSize = "-0-0-0-400-0-0-0-1-0-0-0-0-0-Arial-";
 
 		public const int headerGraphicNumber = 0;
 
 		private static DataSet applicationState;
 
-		private static double pixelSquarenessTolerance;
+		private static double pixelSquarenessTolerance = Preference.getDouble(klass, "PixelSquarenessTolerance", 0.01);
 
-		public static string OK;
+		public static string OK = "OK";
 
-		private static readonly ContextAspectFactory contextAspect;
+		private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
 
 		private static lornevia.application.core.interfaces.Logger bpLogger = lornevia.application.core.utilities.Log.getLogger(typeof(MeasureUtils));
 
-		private static string lineLabel;
+		private static string lineLabel = getStringResource("LineLabel");
 
-		private static string ROILabel;
+		private static string ROILabel = getStringResource("ROILabel");
 
-		private static string angleLabel;
+		private static string angleLabel = getStringResource("AngleLabel");
 
-		private static string areaLabel;
+		private static string areaLabel = getStringResource("AreaLabel");
 
-		private static string lengthUnit;
+		private static string lengthUnit = getStringResource("LengthUnit");
 
-		private static string laaLabel;
+		private static string laaLabel = getStringResource("LaaLabel");
 
-		private static string areaUnit;
+		private static string areaUnit = getStringResource("AreaUnit");
 
-		private static string maxLabel;
+		private static string maxLabel = getStringResource("MaxLabel");
 
-		private static string minLabel;
+		private static string minLabel = getStringResource("MinLabel");
 
-		private static string numberLabel;
+		private static string numberLabel = getStringResource("NumberLabel");
 
-		private static string unitLabel;
+		private static string unitLabel = getStringResource("UnitLabel");
 
 		public static string unit;
 
-		private static string meanLabel;
+		private static string meanLabel = getStringResource("MeanLabel");
 
-		private static string angleUnit;
+		private static string angleUnit = getStringResource("AngleUnit");
 
-		private static string suvLabel;
+		private static string suvLabel = getStringResource("SuvLabel");
 
-		private static string suvTypeBodyWeight;
+		private static string suvTypeBodyWeight = getStringResource("SuvTypeBodyWeight");
 
-		private static string suvTypeLeanBodyMass;
+		private static string suvTypeLeanBodyMass = getStringResource("SuvTypeLeanBodyMass");
 
-		private static string suvTypeBodySurfaceArea;
+		private static string suvTypeBodySurfaceArea = getStringResource("SuvTypeBodySurfaceArea");
 
-		private static int[] measColumns;
+		private static int[] measColumns = new int[] { 10, 9, 9, 9 };
 
-		private static int unitColumnWidth;
+		private static int unitColumnWidth = 6;
 
-		private static string invalidRescaleSlopeWarning;
+		private static string invalidRescaleSlopeWarning = getStringResource("InvalidRescaleSlopeWarning");
 
 		private static string invalidImageTypeWarning;
 

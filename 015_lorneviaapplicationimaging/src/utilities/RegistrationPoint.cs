@@ -9,10 +9,10 @@ namespace lornevia.application.imaging.utilities
 	/// </summary>
 	public class RegistrationPoint
 	{
-		private static readonly lornevia.core.ContextAspectFactory contextAspect;
-		private static readonly int inactiveColour;
-		private static readonly int activeColour;
-		private static readonly int pairedColour;
+		private static readonly lornevia.core.ContextAspectFactory contextAspect = (lornevia.core.ContextAspectFactory) lornevia.core.ContextBroker.bindToObject("#ImagingContext");
+		private static readonly int inactiveColour = Colour.colour(java.awt.Color.yellow);
+		private static readonly int activeColour = Colour.colour(java.awt.Color.red);
+		private static readonly int pairedColour = Colour.colour(java.awt.Color.green);
 		private readonly string markerImage;
 		public lornevia.data.model.DataSet[] graphics;
 		public lornevia.data.model.DataSet[] texts;

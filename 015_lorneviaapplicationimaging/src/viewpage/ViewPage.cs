@@ -28,21 +28,21 @@ namespace lornevia.application.imaging.viewpage
 		
 		sealed class Model
 		{
-			public static readonly System.String Name;
-			public static readonly int directory;
-			public static readonly int protocols;
-			public static readonly int protocol;
-			public static readonly int composite;
-			public static readonly int lazy;
-			public static readonly int delay;
-			public static readonly int yield;
-			public static readonly int complete;
-			public static readonly int index;
+			public static readonly System.String Name = Infoset.prefix + ":ViewPage";
+			public static readonly int directory = Infoset.tag("directory");
+			public static readonly int protocols = Infoset.tag("protocols");
+			public static readonly int protocol = Infoset.tag("protocol");
+			public static readonly int composite = Infoset.tag("composite");
+			public static readonly int lazy = Infoset.tag("lazy");
+			public static readonly int delay = Infoset.tag("delay");
+			public static readonly int yield = Infoset.tag("yield");
+			public static readonly int complete = Infoset.tag("complete");
+			public static readonly int index = Infoset.tag("index");
 			
-			public static readonly int enableContextDataViews;
+			public static readonly int enableContextDataViews = Infoset.tag("enableContextDataViews");
 			
 			
-			private static readonly DataSet mp;
+			private static readonly DataSet mp = lornevia.core.ContextBroker.infospace().createDataSet(Name);
 			
 			[com.ms.vjsharp.cor.JavaFlags(0x0019)]
 			public static DataSet template()
@@ -68,7 +68,7 @@ namespace lornevia.application.imaging.viewpage
 			
 			public const System.String prefix = "viewpage";
 			
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "ViewPageInfoset.xml");
 			
 			/// <summary>
 			/// Looks the attribute up by name in the shared instance and returns its tag; an

@@ -9,7 +9,12 @@ namespace lornevia.application.imaging.viewpage
 	[JavaFlags(0x20)]
 	public partial class ViewPageCore : lornevia.core.PortalImpl, ViewPage
 	{
-        private static lornevia.core.Port.Definition[] portDefinitions;
+        private static lornevia.core.Port.Definition[] portDefinitions = new lornevia.core.Port.Definition[] {
+            new lornevia.core.Port.Definition(ViewPage.Ports.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.model.DataSet)) }),
+            new lornevia.core.Port.Definition(ViewPage.Ports.DATA, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.DataSource)) }),
+            new lornevia.core.Port.Definition(ViewPage.Ports.VIEWER, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.imaging.viewer.Viewer)) }, true),
+            new lornevia.core.Port.Definition(ViewPage.Ports.OBJECTS, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(java.util.Map)) }, true),
+            new lornevia.core.Port.Definition(ViewPage.Ports.VIEWABLES, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(java.util.Map)) }, true) };
 
 		/// <summary>
 		/// Tags read from the model's sequence of protocol templates; each template names its
@@ -358,14 +363,15 @@ namespace lornevia.application.imaging.viewpage
 		}
 
 		/// <summary>
-		/// Reads the protocol's template the way the other templates are read (the preferences
-		/// "name.model" and "name.graft", else the resource "name.xml" beside this class), names it
-		/// after the protocol and adds it to the model's templates; a protocol without one is
-		/// logged by createPage.
+		/// Reads the protocol's template, the protocol file of that name in the model's directory
+		/// (a resource path beside this class or a file), names it after the protocol and adds it
+		/// to the model's templates; a protocol that can't be read is logged by createPage.
 		/// </summary>
 		private void loadProtocolTemplate(string protocolName)
 		{
-			lornevia.data.model.DataSet template = lornevia.util.Preference.getTemplate(com.ms.vjsharp.lang.ObjectImpl.getClass(this), protocolName + ".model", protocolName + ".graft", protocolName + ".xml");
+			string directory = this.getModel() == null ? "" : this.getModel().getStringAt(ViewPage.Model.directory, 0, "");
+			string path = directory.Length > 0 ? directory + "/" + protocolName : protocolName;
+			lornevia.data.model.DataSet template = (lornevia.data.model.DataSet) lornevia.util.Preference.getDataEntity(com.ms.vjsharp.lang.ObjectImpl.getClass(this), null, path);
 			if (template != null && this.getModel() != null)
 			{
 				template.setAt(templateProtocolTag, 0, protocolName);
