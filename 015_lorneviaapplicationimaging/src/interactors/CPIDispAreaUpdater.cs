@@ -397,12 +397,14 @@ namespace lornevia.application.imaging.interactors {
         }
         
         public sealed class Tags {
-            public static readonly int actualTopLeftHandCorner;
+            public static readonly int actualTopLeftHandCorner = Infoset.instance.getAttributeDefinition("actualTopLeftHandCorner").getTag();
             
-            public static readonly int actualBottomRightHandCorner;
+            public static readonly int actualBottomRightHandCorner = Infoset.instance.getAttributeDefinition("actualBottomRightHandCorner").getTag();
         }
         
         public sealed class Infoset {
+            public const string prefix = "cpidispareaupdater";
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(CPIDispAreaUpdater)), prefix, "CPIDispAreaUpdaterInfoset.xml");
             public static void init() {
             }
         }

@@ -30,7 +30,7 @@ namespace lornevia.application.imaging.interactors {
         /// <summary>
         /// Never assigned here, so it stays null unless set elsewhere.
         /// </summary>
-        private static readonly ContextAspectFactory contextAspect;
+        private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
         
         [JavaFlags(0)]
         public java.util.ArrayList graphicHits;

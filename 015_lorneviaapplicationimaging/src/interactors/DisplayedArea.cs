@@ -71,7 +71,7 @@ namespace lornevia.application.imaging.interactors
         HashMap viewerListenerMap = new HashMap();
         HashMap viewerPinMap = new HashMap();
 
-        private static readonly DataSet graft;
+        private static readonly DataSet graft = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(DisplayedArea)), "DisplayedArea.model", "DisplayedArea.graft", "displayedarea.xml");
         /// <summary> One cell pixel along x from ZERO, the cell origin.</summary>
         private static readonly Point ONE = new Point(1, 0);
         private static readonly Point ZERO = new Point(0, 0);

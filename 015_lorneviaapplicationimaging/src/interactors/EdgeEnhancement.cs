@@ -186,7 +186,7 @@ namespace lornevia.application.imaging.interactors
 	private const int PREPROCESSING_PARAMETER_FUNCTION = 537350661;
 	private const int PREPROCESSING_PARAMETER_VALUE = 537350669;
 
-  private static readonly DataSet graft;
+  private static readonly DataSet graft = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(EdgeEnhancement)), "EdgeEnhancement.model", "EdgeEnhancement.graft", "edgeenhancement.xml");
 
 	public DataSet m_ps;
 	public DataSet m_param;

@@ -39,7 +39,7 @@ namespace lornevia.application.imaging.interactors
     private double fusionValue;
 
     private Float lastMousePoint;
-    private static readonly DataSet graft;
+    private static readonly DataSet graft = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(Fusion)), "Fusion.model", "Fusion.graft", "fusion.xml");
 
     /* KernelInteractor methods */
 

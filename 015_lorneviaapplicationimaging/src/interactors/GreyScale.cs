@@ -68,7 +68,7 @@ public class GreyScale : KernelInteractor
 
 	private static Measurer measurer;
 
-	private static readonly DataSet graft;
+	private static readonly DataSet graft = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(GreyScale)), "GreyScale.model", "GreyScale.graft", "greyscale.xml");
 	
     public GreyScale()
     {

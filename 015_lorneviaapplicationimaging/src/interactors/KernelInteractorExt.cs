@@ -134,7 +134,7 @@ namespace lornevia.application.imaging.interactors
 
 
 		   
-		   private static readonly int[] UNIQUE;
+		   private static readonly int[] UNIQUE = lornevia.util.Preference.getCompletionTags();
         private Map viewerSentryMap;
         private Map sentryListenerMap;
         private Map viewerIndexerMap;

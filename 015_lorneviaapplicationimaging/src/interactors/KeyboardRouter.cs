@@ -21,7 +21,7 @@ public class KeyboardRouter : KernelInteractor
 
     public const int currentKeyTag = 1074221892;
     	
-	private static readonly DataSet graft;
+	private static readonly DataSet graft = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(KeyboardRouter)), "KeyboardRouter.model", "KeyboardRouter.graft", "keyboardrouter.xml");
 
     private Logger bpLogger = null;
 

@@ -96,7 +96,7 @@ namespace lornevia.application.imaging.interactors
 		/// interactor.
 		/// 
 		/// </summary>
-		private static readonly DataSet graft;
+		private static readonly DataSet graft = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(MagnificationInteractor)), "MagnificationInteractor.model", "MagnificationInteractor.graft", "magnificationinteractor.xml");
 		
 		/// <summary>The queued resync; blocks reentrance while it is pending.
 		/// 

@@ -91,7 +91,7 @@ namespace lornevia.application.imaging.interactors
 
 		private bool useViewerPresentation;
 
-		private static readonly DataSet graft;
+		private static readonly DataSet graft = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(PixelValue)), "PixelValue.model", "PixelValue.graft", "pixelvalue.xml");
 
 		/// <summary>
 		/// The resource manager is looked up lazily with double-checked locking on the holder

@@ -128,7 +128,7 @@ namespace lornevia.application.imaging.utilities {
         private int numRegPoints = 0;
         private int thinOutZ = 1;
         private static readonly lornevia.imaging.volume.VolumeContext volumeContext;
-        private static readonly java.util.Comparator comparator;
+        private static readonly java.util.Comparator comparator = new ComparatorDefault();
 
         public const string MODEL = "#ModelPort";
 

@@ -83,10 +83,9 @@ namespace lornevia.application.imaging.viewer
          }
          
          /// <summary>
-         /// Shared prototype data set that template() copies; no shown code assigns it, so
-         /// template() needs it set before use.
+         /// Shared prototype data set that template() copies, read like the viewer's template.
          /// </summary>
-         private static readonly DataSet me;
+         private static readonly DataSet me = lornevia.util.LocaleResourceManager.getTemplate(klass(), "MultiViewer.model", "MultiViewer.graft", "multiviewer.xml");
          
          public Model()
          {
