@@ -61,12 +61,12 @@ namespace lornevia.application.imaging.utilities
 		/// Each bound inset appears here once per bind call. The other lists are derived from it
 		/// and are rebuilt from it on every unbind.
 		/// </summary>
-		private static java.util.ArrayList boundInsets;
-		private static java.util.ArrayList dataViewsWithInsets;
-		private static java.util.ArrayList viewersWithInsets;
-		private static java.util.ArrayList shadows;
-		private static lornevia.data.DataSource.ChangeListener dataViewSink;
-		private static lornevia.core.Portal.Listener viewerDataPortSink;
+		private static java.util.ArrayList boundInsets = new java.util.ArrayList();
+		private static java.util.ArrayList dataViewsWithInsets = new java.util.ArrayList();
+		private static java.util.ArrayList viewersWithInsets = new java.util.ArrayList();
+		private static java.util.ArrayList shadows = new java.util.ArrayList();
+		private static lornevia.data.DataSource.ChangeListener dataViewSink = new DataViewChangeListener();
+		private static lornevia.core.Portal.Listener viewerDataPortSink = new ViewerDataPortListener();
 		
 		/// <summary>
 		/// Returns null when either argument is null. Otherwise it finds or creates exactly one

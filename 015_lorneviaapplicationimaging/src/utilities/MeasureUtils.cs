@@ -118,13 +118,13 @@ namespace lornevia.application.imaging.utilities
 
 		private static string invalidRescaleSlopeWarning = getStringResource("InvalidRescaleSlopeWarning");
 
-		private static string invalidImageTypeWarning;
+		private static string invalidImageTypeWarning = getStringResource("InvalidImageTypeWarning");
 
-		private static string invalidRescaleInterceptWarning;
+		private static string invalidRescaleInterceptWarning = getStringResource("InvalidRescaleInterceptWarning");
 
-		private static string okText;
+		private static string okText = getStringResource("OkText");
 
-		private static string notAvailableText;
+		private static string notAvailableText = getStringResource("NotAvailableText");
 
 		private static string suvMode;
 
@@ -132,9 +132,9 @@ namespace lornevia.application.imaging.utilities
 
 		private static bool enoughSuvInfo;
 
-		private static bool measurementsOn3DAllowed;
+		private static bool measurementsOn3DAllowed = Preference.getBoolean(klass, "MeasurementsOn3DAllowed", true);
 
-		private static bool measurementsOnSCAllowed;
+		private static bool measurementsOnSCAllowed = Preference.getBoolean(klass, "MeasurementsOnSCAllowed", false);
 
 		private static LocaleResourceManager getLrmInstance()
 		{
