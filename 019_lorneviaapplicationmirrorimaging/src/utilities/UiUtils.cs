@@ -6,9 +6,8 @@ using lornevia.data;
 using lornevia.data.model;
 using lornevia.imaging;
 using lornevia.imaging.viewer;
-using lornevia.imaging.activator.Demographic;
+using static lornevia.imaging.activator.Demographic;
 using lornevia.util;
-using lornevia.volume;
 using Microsoft.Win32;
 
 namespace lornevia.application.mirror.imaging.utilities
@@ -42,6 +41,17 @@ namespace lornevia.application.mirror.imaging.utilities
 			System.Windows.Forms.MessageBox.Show(message, caption, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 		}
 		
+		 /// <summary>
+		 /// The image stored in the file at the given path, read into memory so the file stays
+		 /// free; null when there is no such file.
+		 /// </summary>
+		 public static object getImageFromResource(String path)
+		{
+			if (!System.IO.File.Exists(path))
+				return null;
+			return new System.Drawing.Bitmap(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(path)));
+		}
+
 		 /// <summary>
 		 /// True only for OK; Cancel or closing the box gives false.
 		 /// </summary>
