@@ -18,7 +18,7 @@ namespace lornevia.application.imaging.utilities
 {
 	public partial class MeasureUtils
 	{
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 
 		public MeasureUtils()
 		{
@@ -38,23 +38,23 @@ namespace lornevia.application.imaging.utilities
 			}
 		}
 
-		private static Class klass;
+		private static Class klass = Class.FromType(typeof(MeasureUtils));
 
-		private static string fileBase;
+		private static string fileBase = "lornevia.application.imaging.utilities.ImagingUtilitiesResource";
 
 		public const int measureMode = 9000;
 
-		public static int maxMeasurements;
+		public static int maxMeasurements = Preference.getInt(klass, "MaxMeasurements", 10);
 
 		public const string measurementNotAvailablePlaceholder = "---";
 
-		public static string notSupportedPhilipsScannerText;
+		public static string notSupportedPhilipsScannerText = getStringResource("NotSupportedPhilipsScannerText");
 
-		public static string notInBqMlText;
+		public static string notInBqMlText = getStringResource("NotInBqMlText");
 
-		public static string roiNotValidText;
+		public static string roiNotValidText = getStringResource("RoiNotValidText");
 
-		private static Measurer measurer;
+		private static Measurer measurer = new Measurer();
 
 		public const float defaultX = 0f;
 
@@ -62,69 +62,69 @@ namespace lornevia.application.imaging.utilities
 
 		public const float defaultSpacing = 0.04f;
 
-		public static readonly string defaultFontNoSize;
+		public static readonly string defaultFontNoSize = "-0-0-0-400-0-0-0-1-0-0-0-0-0-Arial-";
 
 		public const int headerGraphicNumber = 0;
 
 		private static DataSet applicationState;
 
-		private static double pixelSquarenessTolerance;
+		private static double pixelSquarenessTolerance = Preference.getDouble(klass, "PixelSquarenessTolerance", 0.01);
 
-		public static string OK;
+		public static string OK = "OK";
 
-		private static readonly ContextAspectFactory contextAspect;
+		private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
 
-		private static Logger bpLogger;
+		private static lornevia.application.core.interfaces.Logger bpLogger = lornevia.application.core.utilities.Log.getLogger(typeof(MeasureUtils));
 
-		private static string lineLabel;
+		private static string lineLabel = getStringResource("LineLabel");
 
-		private static string ROILabel;
+		private static string ROILabel = getStringResource("ROILabel");
 
-		private static string angleLabel;
+		private static string angleLabel = getStringResource("AngleLabel");
 
-		private static string areaLabel;
+		private static string areaLabel = getStringResource("AreaLabel");
 
-		private static string lengthUnit;
+		private static string lengthUnit = getStringResource("LengthUnit");
 
-		private static string laaLabel;
+		private static string laaLabel = getStringResource("LaaLabel");
 
-		private static string areaUnit;
+		private static string areaUnit = getStringResource("AreaUnit");
 
-		private static string maxLabel;
+		private static string maxLabel = getStringResource("MaxLabel");
 
-		private static string minLabel;
+		private static string minLabel = getStringResource("MinLabel");
 
-		private static string numberLabel;
+		private static string numberLabel = getStringResource("NumberLabel");
 
-		private static string unitLabel;
+		private static string unitLabel = getStringResource("UnitLabel");
 
 		public static string unit;
 
-		private static string meanLabel;
+		private static string meanLabel = getStringResource("MeanLabel");
 
-		private static string angleUnit;
+		private static string angleUnit = getStringResource("AngleUnit");
 
-		private static string suvLabel;
+		private static string suvLabel = getStringResource("SuvLabel");
 
-		private static string suvTypeBodyWeight;
+		private static string suvTypeBodyWeight = getStringResource("SuvTypeBodyWeight");
 
-		private static string suvTypeLeanBodyMass;
+		private static string suvTypeLeanBodyMass = getStringResource("SuvTypeLeanBodyMass");
 
-		private static string suvTypeBodySurfaceArea;
+		private static string suvTypeBodySurfaceArea = getStringResource("SuvTypeBodySurfaceArea");
 
-		private static int[] measColumns;
+		private static int[] measColumns = new int[] { 10, 9, 9, 9 };
 
-		private static int unitColumnWidth;
+		private static int unitColumnWidth = 6;
 
-		private static string invalidRescaleSlopeWarning;
+		private static string invalidRescaleSlopeWarning = getStringResource("InvalidRescaleSlopeWarning");
 
-		private static string invalidImageTypeWarning;
+		private static string invalidImageTypeWarning = getStringResource("InvalidImageTypeWarning");
 
-		private static string invalidRescaleInterceptWarning;
+		private static string invalidRescaleInterceptWarning = getStringResource("InvalidRescaleInterceptWarning");
 
-		private static string okText;
+		private static string okText = getStringResource("OkText");
 
-		private static string notAvailableText;
+		private static string notAvailableText = getStringResource("NotAvailableText");
 
 		private static string suvMode;
 
@@ -132,9 +132,9 @@ namespace lornevia.application.imaging.utilities
 
 		private static bool enoughSuvInfo;
 
-		private static bool measurementsOn3DAllowed;
+		private static bool measurementsOn3DAllowed = Preference.getBoolean(klass, "MeasurementsOn3DAllowed", true);
 
-		private static bool measurementsOnSCAllowed;
+		private static bool measurementsOnSCAllowed = Preference.getBoolean(klass, "MeasurementsOnSCAllowed", false);
 
 		private static LocaleResourceManager getLrmInstance()
 		{
@@ -356,6 +356,72 @@ namespace lornevia.application.imaging.utilities
 		public static void addMeasurement(DataSet graphic)
 		{
 			addMeasurement(graphic, null, false);
+		}
+
+		/// <summary>
+		/// Makes the annotation of the graphic a measurement (type 1) with an annotation id, and
+		/// gives it its result line; modifyMeasurement fills in the values.
+		/// </summary>
+		public static void addMeasurement(DataSet graphic, DataSet label, bool sharePolicy)
+		{
+			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
+			DataSet presState = (DataSet)graphic.aspects((Context)contextAspect).@get(807);
+			if (annotation == null || presState == null)
+			{
+				return;
+			}
+			if (!annotation.contains(536940616))
+			{
+				annotation.setAt(536940616, 0, GraphicUtils.generateGraphicAnnotationID(presState));
+			}
+			annotation.setAt(PrivateAttributes.graphicAnnotationType, 0, GraphicUtils.GraphicTypes.measurement);
+			annotation.aspects((Context)contextAspect).@set(GraphicUtils.graphicsType, (object)new Integer(GraphicUtils.GraphicTypes.measurement));
+			getMeasurementText(graphic, false, label, sharePolicy);
+		}
+
+		/// <summary>
+		/// Measures the graphic on its image (and on the second image of a fused viewport) into
+		/// its result line.
+		/// </summary>
+		private static void modifyMeasurement(DataSet graphic, DataSet image, DataSet presState, DataSet imageSecond, DataSet presStateSecond, Measurer measurer, DataSet label, bool sharePolicy)
+		{
+			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
+			if (annotation == null || annotation.getIntAt(PrivateAttributes.graphicAnnotationType, 0, 0) != GraphicUtils.GraphicTypes.measurement)
+			{
+				return;
+			}
+			DataSet measurementText = getMeasurementText(graphic, false, label, sharePolicy);
+			modify(graphic, image, presState, imageSecond, presStateSecond, measurer, measurementText);
+		}
+
+		/// <summary>
+		/// The result lines of all measurements of the presentation state, in annotation order.
+		/// </summary>
+		private static DataSet[] getMeasurements(DataSet presState)
+		{
+			ArrayList lines = new ArrayList();
+			if (presState != null && presState.contains(7340033))
+			{
+				foreach (DataSet annotation in (DataSet[])presState.@get(7340033).toArray())
+				{
+					if (annotation.getIntAt(PrivateAttributes.graphicAnnotationType, 0, 0) != GraphicUtils.GraphicTypes.measurement)
+					{
+						continue;
+					}
+					DataSet graphicAnnotation = annotation.contains(7340033) ? annotation.getDataSetAt(7340033, 0) : annotation;
+					if (graphicAnnotation.contains(7340040))
+					{
+						foreach (DataSet text in (DataSet[])graphicAnnotation.@get(7340040).toArray())
+						{
+							if (!text.contains(536940699))
+							{
+								lines.add((object)text);
+							}
+						}
+					}
+				}
+			}
+			return (DataSet[])lines.toArray(new DataSet[0]);
 		}
 
 		private static void modify(DataSet graphic, DataSet image, DataSet presState, DataSet imageSecond, DataSet presStateSecond, Measurer measurer, DataSet measurementText)
