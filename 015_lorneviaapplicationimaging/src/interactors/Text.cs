@@ -3,20 +3,16 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using lornevia.util;
 using lornevia.core;
-using lornevia.core.interfaces;
 using lornevia.application.core.interfaces;
 using lornevia.data.model;
 using lornevia.data.dicom;
 using lornevia.imaging.viewer;
 using lornevia.imaging.viewer.events;
 using lornevia.application.imaging.utilities;
-using lornevia.application.imaging.graphics;
-using lornevia.imaging.viewer.utilities;
 using lornevia.application.core.utilities;
 using System.ComponentModel;
 using java.awt;
 using java.awt.geom;
-using java.beans;
 using java.io;
 using java.lang;
 using java.lang.reflect;
@@ -29,9 +25,9 @@ namespace lornevia.application.imaging.interactors
 	/// also remembers which "#DataPort" pin matches the name in that viewer's renderer settings,
 	/// and keeps that choice current as the renderer changes.
 	/// </summary>
-	public class Text : KernelInteractor
+	public partial class Text : KernelInteractor
 	{
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		private java.lang.Class klass;
 		private string fileBase;
 		public int tolerance;
@@ -45,7 +41,7 @@ namespace lornevia.application.imaging.interactors
 		private Point2D ptLast;
 		private string currentEnabledMode;
 		private readonly ContextAspectFactory contextAspect;
-		private Logger bpLogger;
+		private lornevia.application.core.interfaces.Logger bpLogger;
 		private HashMap viewerSentryMap;
 		private HashMap viewerListenerMap;
 		private HashMap viewerPinMap;
@@ -495,7 +491,7 @@ namespace lornevia.application.imaging.interactors
 		[JavaFlags(4)]
 		public virtual void showContextMenu(Point pointInViewer, DataSet graphic)
 		{
-			ObjectContextMenu objectContextMenu = new ObjectContextMenu(this.getViewer());
+			lornevia.application.mirror.imaging.utilities.ObjectContextMenu objectContextMenu = new lornevia.application.mirror.imaging.utilities.ObjectContextMenu(this.getViewer());
 			objectContextMenu.show(this, pointInViewer, text, true);
 		}
 

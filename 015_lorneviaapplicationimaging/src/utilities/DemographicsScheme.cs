@@ -36,6 +36,22 @@ namespace lornevia.application.imaging.utilities
 		private readonly DataSentry modelSentry;
 		
 		private readonly lornevia.data.model.StateChangeListener modelSink;
+
+		/// <summary>
+		/// The scheme owns one demographic overlay, which it plugs into each attached viewer.
+		/// </summary>
+		public DemographicsScheme() : base(new lornevia.core.Port.Definition[] {
+			new lornevia.core.Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }) })
+		{
+			demographic = new Demographic();
+			viewers = new java.util.ArrayList();
+			contextToModel = new java.util.HashMap();
+			modelSentry = new DataDomainSentry(new ModelQualifier(this));
+			modelSink = new ModelChangeListener(this);
+			modelSentry.addListener(modelSink);
+			modelPortSink = new ModelPortListener(this);
+			port(MODEL).addListener(modelPortSink);
+		}
 		
 		public virtual DataSet getModel()
 		{
@@ -353,7 +369,7 @@ namespace lornevia.application.imaging.utilities
         public sealed class Infoset
         {
             public const string prefix = "demographicsscheme";
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "DemographicsSchemeInfoset.xml");
             public static java.lang.Class klass()
             {
                 return java.lang.Class.FromType(typeof(DemographicsScheme.Infoset));
@@ -376,7 +392,7 @@ namespace lornevia.application.imaging.utilities
 
         public sealed class Model
         {
-            private static readonly lornevia.data.model.DataSet prototype;
+            private static readonly lornevia.data.model.DataSet prototype = lornevia.core.ContextBroker.infospace().createDataSet(Infoset.prefix + ":DemographicsScheme");
             /// <summary>
             /// Returns a copy each time so completing a model never alters the shared prototype.
             /// </summary>
@@ -387,7 +403,7 @@ namespace lornevia.application.imaging.utilities
 
             public sealed class DemographicsSchemeAttribute
             {
-                public static readonly int context;
+                public static readonly int context = Infoset.tag("context");
             }
         }
         
