@@ -258,7 +258,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 
         /// <summary>
         /// Turns a presentation state into AIM annotations: one per graphic annotation, named by
-        /// its kind, commented with its layer and identified by its number, referencing its image
+        /// its kind (0x65091800), commented with its layer and identified by its number, referencing its image
         /// and carrying its shapes and texts; and one "Ref3D" annotation per pseudo image, holding
         /// the plane of the 3D view (origin, X and Y vectors) that the pseudo image stands for.
         /// </summary>
@@ -277,8 +277,9 @@ namespace lornevia.application.telleren.net.imaging.utilities
                     DataSet pseudoImgRef = pseudoImagesPerSeries.getDataSetAt(0x2007510B, i);
                     ImageAnnotationProxy reference = newAnnotation(Reference3D, aimComment, Convert.ToString(pseudoImgRef.getIntAt(0x00200013, 0)));
                     MultiPointProxy plane = new MultiPointProxy();
-                    plane.Set3DSpatialCoordinateCollection(get3DPlaneVectors(pseudoImgRef), 3);
-                    reference.AddGeometricShape(plane);
+                    double[] vectors = get3DPlaneVectors(pseudoImgRef);
+                    plane.SetSpatialCoordinateCollection(vectors, vectors.Length);
+                    reference.SetGeometricShapeCollection(new GeometricShapeProxy[] { plane });
                     annotationsList.Add(reference);
                 }
             }
@@ -288,19 +289,23 @@ namespace lornevia.application.telleren.net.imaging.utilities
                 DataSet ga = presentation.getDataSetAt(0x00700001, i);
                 int number = ga.getIntAt(0x65091700, 0, -1);
                 ImageAnnotationProxy annotation = newAnnotation(ga.getStringAt(0x65091800, 0, aimName), ga.getStringAt(0x00700002, 0, aimComment), number < 0 ? string.Empty : Convert.ToString(number));
-                annotation.SetImageReference(createDicomImageRef(studyUid, seriesUid, extractImageInformation(ga)));
+                annotation.SetImageReferenceCollection(new ImageReferenceProxy[] { createDicomImageRef(studyUid, seriesUid, extractImageInformation(ga)) });
+                ArrayList shapes = new ArrayList();
                 for (int j = 0; j < ga.sizeOf(0x00700009, 0); j++)
                 {
                     GeometricShapeProxy shape = extractGeometricShape(ga.getDataSetAt(0x00700009, j));
                     if (shape != null)
                     {
-                        annotation.AddGeometricShape(shape);
+                        shapes.Add(shape);
                     }
                 }
+                annotation.SetGeometricShapeCollection((GeometricShapeProxy[])shapes.ToArray(typeof(GeometricShapeProxy)));
+                ArrayList texts = new ArrayList();
                 for (int j = 0; j < ga.sizeOf(0x00700008, 0); j++)
                 {
-                    annotation.AddTextAnnotation(extractTextAnnotation(ga.getDataSetAt(0x00700008, j)));
+                    texts.Add(extractTextAnnotation(ga.getDataSetAt(0x00700008, j)));
                 }
+                annotation.SetTextAnnotationCollection((TextAnnotationProxy[])texts.ToArray(typeof(TextAnnotationProxy)));
                 annotationsList.Add(annotation);
             }
 
@@ -310,7 +315,6 @@ namespace lornevia.application.telleren.net.imaging.utilities
         private static ImageAnnotationProxy newAnnotation(string name, string comment, string uid)
         {
             ImageAnnotationProxy annotation = new ImageAnnotationProxy();
-            annotation.SetAimVersion(aimVersion);
             annotation.SetName(name);
             annotation.SetComment(comment);
             annotation.SetUID(uid);
