@@ -995,8 +995,8 @@ namespace lornevia.application.telleren.net {
         /// </summary>
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override void  setComparator(java.util.Comparator comparator) {
-            // The composers list is null until a view page has been bound. Nothing is sorted
-            // before then.
+            // The composers list is null while the base context is being built. Nothing is
+            // sorted before then.
             if (composers == null)
                 return ;
             for (java.util.Iterator it = composers.iterator(); it.hasNext(); ) {

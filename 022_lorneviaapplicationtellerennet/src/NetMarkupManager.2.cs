@@ -85,7 +85,12 @@ namespace lornevia.application.telleren.net
 								manager.hideLayers((DataNode) state);
 						}
 						if (states.size() > 0)
+						{
+							// Once the scope has applied them, the status listener hands the user
+							// to the context.
+							manager.scope.addStatusListener(manager.scopeListener);
 							manager.scope.add(states);
+						}
 					}
 				}
 				catch (System.Exception e)
