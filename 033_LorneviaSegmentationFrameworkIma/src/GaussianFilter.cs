@@ -39,6 +39,25 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
             Run(pInImg, pOutImg, pTempImg, width, height, kernel);
         }
         /// <summary>
+        /// Runs the filter on an array indexed [x,y] and returns the smoothed copy.
+        /// </summary>
+        /// <param name="i_img">The image.</param>
+        /// <param name="i_sigma">The sigma.</param>
+        public unsafe static int[,] Run(int[,] i_img, double i_sigma)
+        {
+            int width = i_img.GetLength(0);
+            int height = i_img.GetLength(1);
+            int[,] outImg = new int[width, height];
+            double[] tempImg = new double[width * height];
+            // An [x,y] array lies x by x in memory, which is the column layout the pointer overload reads.
+            fixed (int* pInImg = i_img, pOutImg = outImg)
+            fixed (double* pTempImg = tempImg)
+            {
+                Run(pInImg, pOutImg, pTempImg, width, height, i_sigma);
+            }
+            return outImg;
+        }
+        /// <summary>
         /// Runs the specified p in img.
         /// </summary>
         /// <param name="pInImg">The p in img.</param>
