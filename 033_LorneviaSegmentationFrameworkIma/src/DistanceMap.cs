@@ -347,5 +347,80 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
             };
         }
         #endregion
+        #region Distance map
+        /// <summary>
+        /// The distance of every pixel to the nearest pixel set in the mask, by the chamfer method of the given kind:
+        /// a forward pass from the top-left with ForwardMask and a backward pass from the bottom-right with
+        /// BackwardMask, each pixel taking the least neighbour distance plus step cost. Distances are divided by the
+        /// mask's Scale (rounded); pixels that no set pixel reaches keep Infinity.
+        /// </summary>
+        public static Image2D Run(Mask2D i_mask, DistanceMask i_kind)
+        {
+            ChamferDistanceMask mask;
+            switch (i_kind)
+            {
+                case DistanceMask.CityBlock: mask = new CityBlockMask(); break;
+                case DistanceMask.ChessBoard: mask = new ChessBoardMask(); break;
+                case DistanceMask.ChamferThree: mask = new Chamfer34(); break;
+                case DistanceMask.ChamferFive: mask = new Chamfer5711(); break;
+                case DistanceMask.Euclidean: mask = new EuclideanMask(); break;
+                default: mask = new EDMMask(); break;
+            }
+            int width = i_mask.Width;
+            int height = i_mask.Height;
+            int[,] dist = new int[width, height];
+            for (int x = 0; x < width; x++)
+            {
+                for (int y = 0; y < height; y++)
+                {
+                    dist[x, y] = i_mask[x, y] ? 0 : Infinity;
+                }
+            }
+            Pass(dist, mask.ForwardMask, mask.NRows, mask.NCols, true);
+            Pass(dist, mask.BackwardMask, mask.NRows, mask.NCols, false);
+            Image2D result = new Image2D(width, height);
+            int scale = mask.Scale;
+            for (int x = 0; x < width; x++)
+            {
+                for (int y = 0; y < height; y++)
+                {
+                    result[x, y] = (ushort)(dist[x, y] >= Infinity ? Infinity : (dist[x, y] + scale / 2) / scale);
+                }
+            }
+            return result;
+        }
+
+        private static void Pass(int[,] dist, int[] costs, int nRows, int nCols, bool forward)
+        {
+            int width = dist.GetLength(0);
+            int height = dist.GetLength(1);
+            int rowRadius = nRows / 2;
+            int colRadius = nCols / 2;
+            for (int j = 0; j < height; j++)
+            {
+                int y = forward ? j : height - 1 - j;
+                for (int i = 0; i < width; i++)
+                {
+                    int x = forward ? i : width - 1 - i;
+                    int best = dist[x, y];
+                    for (int r = 0; r < nRows; r++)
+                    {
+                        int ny = y + r - rowRadius;
+                        if (ny < 0 || ny >= height)
+                            continue;
+                        for (int c = 0; c < nCols; c++)
+                        {
+                            int nx = x + c - colRadius;
+                            int cost = costs[r * nCols + c];
+                            if (nx < 0 || nx >= width || cost == Infinity || cost == 0)
+                                continue;
+                            best = System.Math.Min(best, dist[nx, ny] + cost);
+                        }
+                    }
+                    dist[x, y] = System.Math.Min(best, Infinity);
+                }
+            }
+        }
+        #endregion
     }
 }
