@@ -6,7 +6,6 @@ using lornevia.data.model;
 using lornevia.imaging;
 using lornevia.imaging.viewer;
 using lornevia.imaging.viewer.events;
-using lornevia.imaging.viewer.graphics;
 
 namespace lornevia.application.imaging.interactors
 {
@@ -69,7 +68,7 @@ public class GreyScale : KernelInteractor
 
 	private static Measurer measurer;
 
-	private static readonly DataSet graft;
+	private static readonly DataSet graft = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(GreyScale)), "GreyScale.model", "GreyScale.graft", "greyscale.xml");
 	
     public GreyScale()
     {
@@ -330,6 +329,16 @@ public class GreyScale : KernelInteractor
                 relativeChange.put(w, new java.lang.Double(cPC));
             }
         }
+    }
+
+    /// <summary>
+    /// The width or level change per cell pixel of drag: a 512th of the stored pixel range, so a
+    /// 12-bit image moves by 8 and an 8-bit one by 0.5.
+    /// </summary>
+    private double getRelativeChange(DataSet img)
+    {
+        int bs = img.getIntAt(BITS_STORED_UID, 0, img.getIntAt(BITS_ALLOCATED_UID, 0, 8));
+        return (double) (1L << bs) / 512.0;
     }
 
     /// <summary>

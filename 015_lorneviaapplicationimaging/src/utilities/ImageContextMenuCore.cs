@@ -187,6 +187,11 @@ namespace lornevia.application.imaging.utilities
 
 
 
+		private static String[] activePins(Viewer viewer)
+		{
+			return ViewerInfo.getActivePins(viewer);
+		}
+
 		//======================================
 		private static DataView getDataView(Viewer viewer)
 		{
@@ -222,6 +227,19 @@ namespace lornevia.application.imaging.utilities
 				return dataView;
 			}
 			return dataView;
+		}
+
+		/// <summary>
+		/// Applies auto window/level, from the image's pixels, to the image of the selected cell.
+		/// </summary>
+		public virtual void setAutoWL()
+		{
+			DataNode image = getCurrentImage();
+			DataNode presentation = getCurrentPresentationState();
+			if (image != null && presentation != null)
+			{
+				lornevia.util.AutoWindowLevel.apply(image, presentation);
+			}
 		}
 
 		//---------------------
@@ -296,7 +314,7 @@ namespace lornevia.application.imaging.utilities
 		}
 
 
-		private static readonly ContextAspectFactory contextAspect = new ContextAspectFactory();
+		private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
 
 		//**********************************************************************************************************************
 		public virtual DataNode getCurrentImage()

@@ -2,16 +2,13 @@ using System;
 using java.util;
 
 using lornevia.core;
-using lornevia.core.interfaces;
 using lornevia.util;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.data.dicom;
 using lornevia.imaging.viewer;
-using lornevia.imaging.viewer.impl;
 using lornevia.imaging;
 using lornevia.application.services;
-using lornevia.application.services.serviceprovider;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 
@@ -24,7 +21,7 @@ namespace lornevia.application.imaging.utilities
 		private const int TagVoiLutTransformationSequence = 0x00283110;
 
 		private readonly ManagePresetsDialogUI ui;
-		private Logger bpLogger;
+		private lornevia.application.core.interfaces.Logger bpLogger;
 		private Viewer m_viewer;
 		private String modality="";
 		private String curPresetName;
@@ -185,6 +182,49 @@ namespace lornevia.application.imaging.utilities
 				set.setAt(TagWindowCenter, 0, level);
 				set.endUpdate();
 			}
+		}
+
+		/// <summary>
+		/// The level and width of the first VOI LUT of the selected cell's presentation, or null.
+		/// </summary>
+		public virtual double[] getWL()
+		{
+			SequenceAttribute voiSeq = getSequenceSet(ViewerInfo.getSelectedCell(m_viewer));
+			if (voiSeq == null || voiSeq.size() == 0 || voiSeq.get(0) == null)
+			{
+				return null;
+			}
+			DataSet voi = voiSeq.get(0);
+			return new double[] {voi.getDoubleAt(TagWindowCenter, 0, 0.0), voi.getDoubleAt(TagWindowWidth, 0, 0.0)};
+		}
+
+		/// <summary>
+		/// A saved preset becomes the current one; the UI and the listeners hear of it.
+		/// </summary>
+		public virtual bool storePreset(String name, double level, double width)
+		{
+			if (name == null)
+			{
+				return false;
+			}
+			curPresetName = name;
+			ui.presetsUpdated();
+			firePresetChanged();
+			return true;
+		}
+
+		/// <summary>
+		/// Applies a preset's window to the cells the preset policy names.
+		/// </summary>
+		public virtual void setWLPreset(String name, double level, double width)
+		{
+			curPresetName = name;
+			applyWLPreset(level, width);
+		}
+
+		private static String[] activePins(Viewer viewer)
+		{
+			return ViewerInfo.getActivePins(viewer);
 		}
 
 		public virtual bool erasePreset(String name)

@@ -5,7 +5,7 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 	public partial class SingleCellCine:lornevia.core.Actor, lornevia.core.Attachable
 	{
 		private lornevia.application.core.interfaces.Logger logger = null;
-		private static readonly lornevia.core.ContextAspectFactory contextAspect;
+		private static readonly lornevia.core.ContextAspectFactory contextAspect = (lornevia.core.ContextAspectFactory) lornevia.core.ContextBroker.bindToObject("#ImagingContext");
 		private lornevia.data.model.DataSentry controlModel = null;
 		private lornevia.imaging.viewer.Viewer attachedViewer = null;
 		private lornevia.imaging.viewer.Viewer cineViewer = null;
@@ -15,16 +15,34 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 		
 		public sealed partial class Model
 		{
-			public static readonly int cineViewer;
-			public static readonly int insetSite;
-			public static readonly int cine;
+			public static readonly int cineViewer = tag("cineViewer");
+			public static readonly int insetSite = tag("insetSite");
+			public static readonly int cine = tag("cine");
 			private static lornevia.data.model.DataSet master;
+			private static int tag(System.String name)
+			{
+				return Infoset.instance.getAttributeDefinition(name).getTag();
+			}
+			/// <summary>
+			/// A copy of the empty SingleCellCine data set that completes a connected model, made once.
+			/// </summary>
+			public static lornevia.data.model.DataSet template()
+			{
+				lock (typeof(Model))
+				{
+					if (master == null)
+					{
+						master = lornevia.core.ContextBroker.infospace().createDataSet(Infoset.prefix + ":SingleCellCine");
+					}
+				}
+				return (lornevia.data.model.DataSet) master.copy();
+			}
 		}
 
 		public sealed class Infoset
 		{
 			public const System.String prefix = "singlecellcine";
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(SingleCellCine)), prefix, "SingleCellCineInfoset.xml");
 			public static void  init()
 			{
 			}
@@ -40,6 +58,21 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 			public CineChanged(SingleCellCine enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
+			}
+			/// <summary>
+			/// Forwards each change of a forwarded cine attribute to the cine viewer.
+			/// </summary>
+			virtual public void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e)
+			{
+				for (int i = 0; i < e.size(); i++)
+				{
+					if (e.get(i) is lornevia.data.model.AttributeStateChange)
+					{
+						int tag = ((lornevia.data.model.AttributeStateChange) e.get(i)).tag();
+						if (tag == 1074221348 || tag == 1074221347 || tag == 1074221350)
+							enclosingInstance.forwardCineAttribute(tag);
+					}
+				}
 			}
 		}
 		public class DataChanged : lornevia.core.Portal.Listener
@@ -205,6 +238,28 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 					changeActivation();
 				}
 			}
+		}
+		
+		/// <summary>
+		/// Copies a cine attribute of the model's cine to the cine of the cine viewer.
+		/// </summary>
+		private void  forwardCineAttribute(int tag)
+		{
+			lornevia.data.model.DataSet cine = getModel() == null ? null : getModel().getDataSetAt(Model.cine, 0, null);
+			lornevia.data.model.DataSet viewerModel = cineViewer.getModel();
+			if (cine == null || viewerModel == null || !cine.contains(tag))
+				return ;
+			lornevia.data.model.DataEntity[] viewerCine = viewerModel.select(".//viewer:Cine");
+			if (viewerCine.Length > 0 && viewerCine[0] != null)
+				((lornevia.data.model.DataSet) viewerCine[0]).set((lornevia.data.model.DataAttribute) cine.get(tag).copy());
+		}
+		
+		/// <summary>
+		/// The cine shows once there is a model with an inset site and a viewer to show it in.
+		/// </summary>
+		private bool canActivate()
+		{
+			return getModel() != null && getModel().getDataSetAt(Model.insetSite, 0, null) != null && attachedViewer != null;
 		}
 		
 		private bool isActivated()
