@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using lornevia.application.core.utilities;
 using lornevia.application.plugin;
-using lornevia.application.plugin.WorkStation;
 using lornevia.application.plugin.installer;
 using lornevia.application.ui.studylistbrowser;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using lornevia.application.utilities;
 using lornevia.application.plugin;
 using lornevia.application.plugin.installer;
 

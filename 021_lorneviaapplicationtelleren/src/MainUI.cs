@@ -28,14 +28,13 @@ namespace lornevia.application.telleren
 
         public sealed class Page
         {
-            public static readonly MainUI.Page None;
-            public static readonly MainUI.Page Login;
-            public static readonly MainUI.Page Load;
-            public static readonly MainUI.Page Review;
-            public static readonly MainUI.Page Spy;
-            public static readonly MainUI.Page Report;
-
-            private static java.util.Map pages;
+            private static java.util.Map pages = new java.util.HashMap();
+            public static readonly MainUI.Page None = add("None");
+            public static readonly MainUI.Page Login = add("Login");
+            public static readonly MainUI.Page Load = add("Load");
+            public static readonly MainUI.Page Review = add("Review");
+            public static readonly MainUI.Page Spy = add("Spy");
+            public static readonly MainUI.Page Report = add("Report");
             private String name;
 
             public static MainUI.Page getPage(String name)
@@ -54,6 +53,13 @@ namespace lornevia.application.telleren
             public String getName()
             {
                 return name;
+            }
+
+            private static MainUI.Page add(String name)
+            {
+                MainUI.Page page = new MainUI.Page(name);
+                pages.put(name, page);
+                return page;
             }
         }
 
@@ -78,7 +84,7 @@ namespace lornevia.application.telleren
         private lornevia.data.model.DataSet progressDataSet;
         private lornevia.application.mirror.imaging.workflowselector.WorkflowSelector workflowSelector;
         private bool newDataArrivedMsgPopped;
-        private static String caption;
+        private static String caption = "I-Response";
 
         private java.util.List listeners;
         private lornevia.application.core.interfaces.Logger logger;
@@ -259,7 +265,7 @@ namespace lornevia.application.telleren
                 mainPageStatusBarPanel.Visible = page != Page.Login;
 
                 //Notify event subscriber
-                util.Iterator iter = listeners.iterator();
+                java.util.Iterator iter = listeners.iterator();
                 while( iter.hasNext() ) {
                     Listener listener = (Listener)iter.next();
                     listener.currentPageChanged(old, currentPage);
@@ -438,6 +444,15 @@ namespace lornevia.application.telleren
                     System.Threading.Thread.Sleep(200);
                 }
             }
+        }
+
+        /// <summary>
+        /// Takes the progress data set that showProgress fills from the product's progress hub
+        /// (see ProgressHub).
+        /// </summary>
+        public virtual void createProgressDataSet()
+        {
+            progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("MainUI");
         }
 
         /// <summary>
@@ -694,7 +709,7 @@ namespace lornevia.application.telleren
         /// </summary>
         private static String getResourceString(String key)
         {
-            System.Type type = System.Type.GetType("lornevia.application.mirror.MainUI,lornevia.application.mirror");
+            System.Type type = System.Type.GetType("lornevia.application.mirror.MainUI");
             Assembly assembly = Assembly.GetAssembly(type);
 
             lornevia.util.LocaleResourceManager lrm = (lornevia.util.LocaleResourceManager)lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");

@@ -49,12 +49,12 @@ namespace lornevia.application.telleren
 		/// Each implementation of a MainWorkflow has its own OUTPUT directory.  This key represents the 
 		/// name of the java.util.Properties entry.
 		/// </summary>
-		public static String DATADIRECTORY_PREFERENCE;
+		public static String DATADIRECTORY_PREFERENCE = "DataDirectory";
 
 		/// <summary>
 		/// The default OUTPUT directory for each operating system.
 		/// </summary>
-		public static String DATADIRECTORY_DEFAULT;
+		public static String DATADIRECTORY_DEFAULT = "${ProductDataPath}/data";
 
 		#endregion
 
@@ -67,7 +67,7 @@ namespace lornevia.application.telleren
 		private readonly StateChangeListener controlModelSink;
 
 		/// <summary>The MainWorkflow's Logger</summary>
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 
 		///<summary>Reference to <code>Telleren</code> <code>Product</code> (the ResponseProduct and the Windows application)</summary>
 		private Telleren product;
@@ -292,7 +292,7 @@ namespace lornevia.application.telleren
 					// The review page name is split on dots: the third part is the modality and
 					// the fourth the study UID. For example "Review.Page.PT" gives modality "PT"
 					// and no study UID, and a name with two parts or fewer passes both as null.
-					String[] reviewNameComponents = StringUtil.split(reviewPage, ".");
+					String[] reviewNameComponents = lornevia.application.core.utilities.StringUtil.split(reviewPage, ".");
 					if (reviewNameComponents.Length > 2)
 					{
 						// needs to be at least 3
@@ -382,7 +382,7 @@ namespace lornevia.application.telleren
 			if (severInfo == null)
 				return;
 
-			String[] serverProp = StringUtil.split(severInfo, "/");
+			String[] serverProp = lornevia.application.core.utilities.StringUtil.split(severInfo, "/");
 
 			// The property must have exactly four "/"-separated parts, in this order: destination
 			// AE, destination address, source AE, source address. For example
@@ -883,7 +883,7 @@ namespace lornevia.application.telleren
 		{
 			// Resources are looked up in the assembly that holds the mirror MainWorkflow type and
 			// its MirrorRes bundle.
-			Type type = Type.GetType("lornevia.application.mirror.MainWorkflow,lornevia.application.mirror");
+			Type type = Type.GetType("lornevia.application.mirror.MainWorkflow");
 			System.Reflection.Assembly ass = System.Reflection.Assembly.GetAssembly(type);
 			LocaleResourceManager manager = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
 			return manager.getStringResource(ass, "lornevia.application.mirror.resources.MirrorRes", key);

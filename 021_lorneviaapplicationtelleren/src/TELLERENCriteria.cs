@@ -4,29 +4,12 @@ using com.ms.vjsharp.lang;
 using java.io;
 using java.util;
 using java.lang;
-using lornevia.core.graphics;
-using lornevia.core.geometry;
-using lornevia.core.anatomy;
-using lornevia.imaging.composite.prep;
-using lornevia.imaging.composite.prep.masking;
-using lornevia.imaging.composite.prep.polyline;
-using lornevia.imaging.composite.prep.transform;
-using lornevia.imaging.utilities;
 using lornevia.data.model;
 using lornevia.data;
 using lornevia.application.mirror;
-using lornevia.application.mirror.data.aim;
-using lornevia.application.mirror.data.aim.arrays;
-using lornevia.application.mirror.data.task;
 using lornevia.application.mirror.imaging;
 using lornevia.application.mirror.imaging.interactors;
-using lornevia.application.mirror.imaging.interfaces;
-using lornevia.application.mirror.imaging.processor;
-using lornevia.application.mirror.imaging.processor.functions;
 using lornevia.application.mirror.imaging.utilities;
-using lornevia.application.mirror.services.reviewtask;
-using lornevia.application.mirror.services.reviewtask.handlers;
-using lornevia.application.utilities;
 
 namespace lornevia.application.telleren {
 /// <summary>

@@ -36,13 +36,13 @@ public partial class Telleren : ProductBase,IResponseProduct
 {
 		private const string PRODUCT_IDENTIFIER = "i-response_cs";
 		private const string LICENSE_IDENTIFIER = "ir.basic 1.0";
-		private static readonly string[] IAP_LICENSE_IDENTIFIERS;
+		private static readonly string[] IAP_LICENSE_IDENTIFIERS = new string[] {"ir.basic 1.0", "iResponse In-App Purchase", "contouring.base 1.0"};
 		private const string DEFAULT_WORKFLOW = "fDM Analysis";
 		private const string DEFAULT_HTTP_WORKFLOW = "TELLEREN";
 		private const int MENU_ITEM_NAME = 1074221056;
 		private const int MENU_ITEM_INDEX = 1074221057;
 		
-		private static double pixelSquarenessTolerance;
+		private static double pixelSquarenessTolerance = java.lang.Double.MIN_VALUE;
 		private MainUI mainUI;
 		private MainWorkflow mainWorkflow;
 		private PortChain portChain;
@@ -557,7 +557,7 @@ public partial class Telleren : ProductBase,IResponseProduct
 			}
 		
 			// show the dicom export item only when a dicom server is configured
-   			System.String url = Platform.getSystemProperty("lornevia/application/iresponse/fromP10ToDicomServer");
+   			System.String url = lornevia.util.Platform.getSystemProperty("lornevia/application/iresponse/fromP10ToDicomServer");
 			DataEntity[] exportNode = menu.select(".//mainmenu:Item[config:name='#File.ExportToDicomNode']");
 			if (exportNode.Length > 0)
 			{
@@ -795,10 +795,10 @@ public partial class Telleren : ProductBase,IResponseProduct
 						}
 						else
 						{
-							DataSet reportModel = ContextBroker.infospace().createDataSet(Product.Model.Child.Name);
-							reportModel.setAt(Product.Model.Child.childName, 0, "#ReportPage");
+							DataSet reportModel = ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Child.Name);
+							reportModel.setAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, "#ReportPage");
 							reportModel.complete(ReportPage.Model.template());
-							getModel().add(Product.Model.child, reportModel);
+							getModel().add(lornevia.application.core.interfaces.Product.Model.child, reportModel);
 						}
 						connect(mainUI.getViewPage(), "#WorkflowSelectorPort", "0", mainUI.getWorkflowSelector());
 						connect(mainUI.getViewingControls(), "#ViewPagePort", "0", mainUI.getViewPage());
@@ -810,7 +810,7 @@ public partial class Telleren : ProductBase,IResponseProduct
 						pagesInitialized.add(MainUI.Page.Review);
 						defaultWorkflow = Preference.getString(java.lang.Class.FromType(typeof(IResponse)), "DefaultHttpWorkflow", DEFAULT_HTTP_WORKFLOW);
 						selectWorkflow(defaultWorkflow);
-						ResourceHandler.registerResources("images");
+						lornevia.application.mirror.imaging.utilities.ResourceHandler.registerResources("images");
 					}
 					else if (currentPage == MainUI.Page.Spy)
 					{
@@ -902,10 +902,8 @@ public partial class Telleren : ProductBase,IResponseProduct
 			DataSource activeDataStore = activeData;
 			System.Collections.IDictionary errorMessages = new System.Collections.Hashtable();
 			bool allClustersValid = true;
-			// pixelSquarenessTolerance is a static double and starts at 0, not
-			// java.lang.Double.MIN_VALUE (the smallest positive double), so this test fails at its
-			// initial value; unless something else sets the field to MIN_VALUE, the preference is
-			// not read here and 0 is passed on as the tolerance.
+			// The tolerance starts at java.lang.Double.MIN_VALUE, so the preference is read on
+			// first use only.
 			if (pixelSquarenessTolerance == java.lang.Double.MIN_VALUE)
 			{
 				pixelSquarenessTolerance = Preference.getDouble(java.lang.Class.FromType(typeof(lornevia.application.imaging.utilities.Render3DEngine)), "PixelSquarenessTolerance", 0.01);
@@ -934,7 +932,7 @@ public partial class Telleren : ProductBase,IResponseProduct
 				{
 					System.String invalidSeriesMessage = "";
 				
-					DataNode series = (DataNode) DataModelUtil.getSeriesFromImage((DataEntity)imageNode);
+					DataNode series = (DataNode) DataModelUtil.getSeriesFromImage(imageNode);
 					for (int i = 0; i < invalidImages.Length; ++i)
 					{
 						SeriesInfo seriesInfo = imageValidator.getSeriesInfo(series, invalidImages[i]);
@@ -1005,7 +1003,7 @@ public partial class Telleren : ProductBase,IResponseProduct
 		{
 			private Telleren owner;
 			
-			public virtual AsyncResult itemSelected(MainMenuService menuService, System.String item)
+			public virtual lornevia.c4.AsyncResult itemSelected(MainMenuService menuService, System.String item)
 			{
 				if (owner.mainWorkflow != null)
 				{

@@ -25,7 +25,7 @@ namespace lornevia.application.telleren
 		private System.String reason;
 		private System.String reasonParam;
 		private bool anyRejected;
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 		
 		/// <summary> Constructor</summary>
 		public TellerenDataValidator(Telleren product)
@@ -76,7 +76,7 @@ namespace lornevia.application.telleren
 			// set it to the product default
 			if (mainUI.getFullUI() && mainUI.getDataBrowser() != null)
 			{
-				DataSet model = mainUI.getDataBrowser().getModel();
+				DataSet model = ((Actor) mainUI.getDataBrowser()).getModel();
 				// When the full UI has a data browser, the study list's selected load button
 				// replaces the product default for currentWorkflow.
 				currentWorkflow = model.getStringAt(StudyListBrowser.Model.loadButtonSelected, 0, null);
@@ -144,7 +144,7 @@ namespace lornevia.application.telleren
 		private static System.String getResourceString(System.String key)
 		{
 			// get the assembly that has the loadable resources
-			Type assemblyFindingType = Type.GetType("lornevia.application.mirror.MirrorDataValidator,lornevia.application.mirror");
+			Type assemblyFindingType = Type.GetType("lornevia.application.mirror.MirrorDataValidator");
 			System.Reflection.Assembly resourceAssembly = Assembly.GetAssembly(assemblyFindingType);
 			
 			LocaleResourceManager resourceManager = (LocaleResourceManager) ContextBroker.bindToObject("#LocaleResourceManager");

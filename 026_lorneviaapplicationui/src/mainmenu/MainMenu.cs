@@ -60,6 +60,7 @@ namespace lornevia.application.ui.mainmenu
                 /// values at run time.
                 /// </summary>
                 public const int name = 0x40075000;
+                public const int label = lornevia.data.Config.label;
                 public const int index = 0x40075001;
                 public static readonly int disabled;
                 public static readonly int @checked;
