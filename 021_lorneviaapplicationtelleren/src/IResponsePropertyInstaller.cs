@@ -19,7 +19,7 @@ using lornevia.application.imaging.viewpage;
 namespace lornevia.application.telleren {
 public class IResponsePropertyInstaller : BaseInstaller
 {
-	private static IResponsePropertyInstaller instance;
+	private static IResponsePropertyInstaller instance = new IResponsePropertyInstaller();
 
 	public IResponsePropertyInstaller() :
 		base()

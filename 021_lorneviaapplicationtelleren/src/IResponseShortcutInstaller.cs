@@ -13,7 +13,7 @@ namespace lornevia.application.telleren {
 /// </summary>
 public class IResponseShortcutInstaller : ShortcutInstaller
 {
-	private static IResponseShortcutInstaller instance;
+	private static IResponseShortcutInstaller instance = new IResponseShortcutInstaller();
 
 	public IResponseShortcutInstaller() :
 		base()
