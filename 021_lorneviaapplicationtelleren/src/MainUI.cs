@@ -111,8 +111,8 @@ namespace lornevia.application.telleren
             workflowSelector = new lornevia.application.mirror.imaging.workflowselector.WorkflowSelector();
 
             newSeriesReceived = getResourceString("NewSeriesReceivedMsg");
-            newSeriesWithDescriptionReceived = getResourceString("SelectFromStudyListMsg");
-            selectFromStudyList = getResourceString("NewSeriesWithDescriptionReceivedMsg");
+            newSeriesWithDescriptionReceived = getResourceString("NewSeriesWithDescriptionReceivedMsg");
+            selectFromStudyList = getResourceString("SelectFromStudyListMsg");
 
             ProductUtil.addControl(product, this);
         }
