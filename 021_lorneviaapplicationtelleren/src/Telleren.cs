@@ -350,13 +350,14 @@ public partial class Telleren : ProductBase,IResponseProduct
 			base.modelConnected(pin);
 			this.addPort(new lornevia.core.Port.Definition("#OutputPort", true, Int32.MaxValue, new java.lang.Class [] { java.lang.Class.FromType(typeof (object))}));
 			
-			mainWorkflow.setProduct(this);
-			
 			initializeUserRoleManager();
 
 			initializeWorkflowSelector();
 			
 			initializeDataInOutServices();
+			
+			// Last, as in C4 it opens Review, which needs the role manager and the selector model.
+			mainWorkflow.setProduct(this);
 		}	
 	
 		public override void initializeCursors()
