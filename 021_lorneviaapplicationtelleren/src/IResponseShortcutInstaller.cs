@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using lornevia.application.utilities;
 using lornevia.application.plugin;
 using lornevia.application.plugin.installer;
 
@@ -14,7 +13,7 @@ namespace lornevia.application.telleren {
 /// </summary>
 public class IResponseShortcutInstaller : ShortcutInstaller
 {
-	private static IResponseShortcutInstaller instance;
+	private static IResponseShortcutInstaller instance = new IResponseShortcutInstaller();
 
 	public IResponseShortcutInstaller() :
 		base()
