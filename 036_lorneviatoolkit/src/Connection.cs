@@ -258,8 +258,17 @@ public abstract partial class Connection : lornevia.util.Platform.Disposable
 
     [DllImport("ixtevio.dll", EntryPoint="Connection_receive")]
     [JavaFlags(266)]
-    [return:MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I1)]
-    private static extern sbyte[] receive(long peer);
+    private static extern int receive(long peer, [Out] sbyte[] msg, int size);
+
+    // The next whole message, or null; Mono has no SAFEARRAY return, so its length comes first.
+    private static sbyte[] receive(long peer)
+    {
+        int length = receive(peer, null, 0);
+        if (length == 0) return null;
+        sbyte[] msg = new sbyte[length];
+        receive(peer, msg, length);
+        return msg;
+    }
     
     [DllImport("ixtevio.dll", EntryPoint="Connection_getNextHandle")]
     [JavaFlags(266)]

@@ -85,8 +85,15 @@ namespace lornevia.services.messaging
         public const string DEFAULT_ENCRYPTION = "DSA";
         public const string DEFAULT_DIGEST = "SHA1";
         [DllImport("ixtevio.dll", EntryPoint = "Bus_niNewGuid")]
-        [return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_I1)]
-        private static extern sbyte[] niNewGuid();
+        private static extern void niNewGuid([Out] sbyte[] guid);
+
+        // Mono has no SAFEARRAY return: the 16 bytes come back through the array handed in.
+        private static sbyte[] niNewGuid()
+        {
+            sbyte[] guid = new sbyte[16];
+            niNewGuid(guid);
+            return guid;
+        }
 
         /// <summary>
         /// Delegate for definition lookup
