@@ -71,7 +71,10 @@ namespace Toolkit.Server
         public static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
     }
 
-    /// <summary>A message to a client: 16-bit type and minor, the length word, then the fields.</summary>
+    /// <summary>
+    /// A message to a client: 16-bit type and minor, the length word, then the fields, each right
+    /// after the one before (the client reads them so); Align pads where the client aligns.
+    /// </summary>
     public sealed class Writer
     {
         private readonly MemoryStream stream = new MemoryStream();
@@ -99,12 +102,12 @@ namespace Toolkit.Server
         public Writer Int(int v) { stream.Write(BitConverter.GetBytes(v), 0, 4); return this; }
         public Writer Short(short v) { stream.Write(BitConverter.GetBytes(v), 0, 2); return this; }
         public Writer Byte(int v) { stream.WriteByte((byte)v); return this; }
-        public Writer Float(float v) { Align(4); stream.Write(BitConverter.GetBytes(v), 0, 4); return this; }
-        public Writer Double(double v) { Align(8); stream.Write(BitConverter.GetBytes(v), 0, 8); return this; }
+        public Writer Float(float v) { stream.Write(BitConverter.GetBytes(v), 0, 4); return this; }
+        public Writer Double(double v) { stream.Write(BitConverter.GetBytes(v), 0, 8); return this; }
         public Writer Bytes(byte[] b) { return Bytes(b, 0, b.Length); }
         public Writer Bytes(byte[] b, int ofs, int len) { stream.Write(b, ofs, len); return this; }
         public Writer String(string s) { Bytes(Message.Latin1.GetBytes(s ?? "")); return Byte(0); }
-        public Writer Long(long v) { Align(8); stream.Write(BitConverter.GetBytes(v), 0, 8); return this; }
+        public Writer Long(long v) { stream.Write(BitConverter.GetBytes(v), 0, 8); return this; }
 
         public Writer Align(int n)
         {
