@@ -1,0 +1,343 @@
+// Stands in for prserver.exe, the toolkit's imaging (rendering) server that
+// lornevia.toolkit.imaging.ImagingConnection starts. It renders nothing: it keeps the objects the
+// client makes and answers every request the client waits for with a reply of the shape the client
+// reads. What it keeps is real: a raster holds the pixels imported into it (from the file the client
+// names) and exports them again as a file the client maps; a virtual window exports a blank surface
+// of its size and format; a coordinate transformer maps points unchanged; the registrar numbers the
+// names it is asked for and makes the singletons asked for; timers, runs and queries report an idle
+// server with nothing found (no measurement, no seed, no region, no match). Licence options are
+// not read.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Toolkit.Server;
+
+namespace Imaging
+{
+    /// <summary>A raster: its options (size, pixel format) and the pixels imported into it.</summary>
+    public sealed class Raster : ServerObject
+    {
+        public readonly SortedDictionary<int, int> options = new SortedDictionary<int, int>();
+        public byte[] pixels;
+        private double[] frame = { 0, 0, 0, 1, 0, 0, 0, 1, 0 };
+
+        private int Option(int key, int def) { int v; return options.TryGetValue(key, out v) ? v : def; }
+        public int Width { get { return Option(16, 0); } }
+        public int Height { get { return Option(17, 0); } }
+        public int Bytes { get { return Width * Height * Math.Max(1, (Option(13, 8) + Option(14, 0) + 7) / 8); } }
+
+        /// <summary>Reads (key, type, value) options up to the end marker (key -1) or the byte count.</summary>
+        public static void ReadOptions(Message m, int bytes, IDictionary<int, int> into)
+        {
+            for (int end = m.pos + bytes; m.pos + 12 <= end; )
+            {
+                int key = m.Int(), type = m.Int();
+                int value = type == 29 ? (int)m.Float() : m.Int();
+                if (key == -1) break;
+                into[key] = value;
+            }
+        }
+
+        private Writer Options(Writer w)
+        {
+            foreach (KeyValuePair<int, int> o in options) w.Int(o.Key).Int(21).Int(o.Value);
+            return w.Int(-1).Int(21).Int(-1);
+        }
+
+        private int OptionBytes { get { return (options.Count + 1) * 12; } }
+
+        public override void Specific(int message, Message m, Client from)
+        {
+            switch (message)
+            {
+                case 298:                                                        // set info: options
+                    ReadOptions(m, m.Remaining, options);
+                    break;
+                case 532:                                                        // info
+                {
+                    Writer w = Reply(170, m.Int()).Int(OptionBytes).Int(Bytes).Int(0).Int(Bytes);
+                    from.Send(Options(w));
+                    break;
+                }
+                case 536:                                                        // frame: origin, row, column
+                    for (int i = 0; i < 9; i++) frame[i] = m.Double();
+                    break;
+                case 537:                                                        // frame query: vectors, then the key
+                {
+                    int key = m.Int();
+                    Writer w = Writer.Reply(handle, 172);
+                    foreach (double d in frame) w.Double(d);
+                    from.Send(w.Int(key));
+                    break;
+                }
+                case 554:                                                        // import from a file
+                {
+                    int key = m.Int();
+                    long offset = ((long)m.Int() << 32) | (uint)m.Int();
+                    int at = m.Int(), bytes = m.Int();
+                    m.Int();
+                    string file = m.WideString();
+                    m.pos = 16 + at;
+                    ReadOptions(m, bytes, options);
+                    int status = 0;
+                    try
+                    {
+                        using (FileStream fs = File.OpenRead(file))
+                        {
+                            fs.Position = offset;
+                            pixels = new byte[Bytes > 0 ? Bytes : (int)Math.Max(0, fs.Length - offset)];
+                            for (int got = 0, n; got < pixels.Length && (n = fs.Read(pixels, got, pixels.Length - got)) > 0; ) got += n;
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        server.Log("import " + file + ": " + e.Message);
+                        status = 1;
+                    }
+                    from.Send(Reply(299, key).Int(status).Int(0));
+                    // loading finished: operation, size, bits, skip, bytes
+                    Raise(274, Writer.Event(handle, 274).Int(0).Int(Width).Int(Height).Int(Option(13, 8)).Int(Option(14, 0)).Int(Bytes));
+                    break;
+                }
+                case 538:                                                        // export: key, domain, mode, options
+                {
+                    int key = m.Int(), domain = m.Int(), mode = m.Int(), bytes = m.Int();
+                    Dictionary<int, int> asked = new Dictionary<int, int>();
+                    ReadOptions(m, bytes, asked);
+                    string file = Prserver.Store(server, "R" + handle.ToString("x") + "." + key, pixels ?? new byte[Bytes]);
+                    int size = pixels != null ? pixels.Length : Bytes;
+                    Writer w = Reply(173, key).Int(key).Int(0).Int(domain).Int(mode).Int(OptionBytes).Int(0)
+                        .Int(file.Length + 1).Int(0).Int(size);
+                    from.Send(Options(w).String(file));
+                    break;
+                }
+                case 539:                                                        // export released
+                case 555:
+                    Prserver.Release(server, "R" + handle.ToString("x") + "." + m.Int());
+                    break;
+                case 294:                                                        // pull: key, on/off: on (never engaged)
+                {
+                    int key = m.Int();
+                    if (m.Int() != 0) from.Send(Reply(295, key).Int(1));
+                    break;
+                }
+            }
+        }
+    }
+
+    /// <summary>A virtual (off-screen) window: exports a blank surface of its size and format.</summary>
+    public sealed class VirtualWindow : ServerObject
+    {
+        private int width, height, format, bits;
+        private int exports;
+
+        public override void Specific(int message, Message m, Client from)
+        {
+            switch (message)
+            {
+                case 20030309:                                                   // open: size, format, bits
+                    width = m.Int();
+                    height = m.Int();
+                    format = m.Short();
+                    bits = m.Short();
+                    break;
+                case 20030306:                                                   // export: key, cookie, element
+                {
+                    int key = m.Int(), cookie = m.Int();
+                    int bytes = format == 4 ? 4 : format == 7 ? 3 : format == 2 || format == 0 ? 1 : 2;
+                    int ext = ++exports;
+                    byte[] surface = new byte[Math.Max(0, width * height * bytes)];
+                    string file = Prserver.Store(server, "V" + handle.ToString("x") + "." + ext, surface);
+                    // key, 0, cookie, no text, no geometry, 0; the image buffer; its size, format and pitch
+                    Writer w = Reply(20030307, key).Int(0).Int(cookie).Int(0).Int(0).Int(0);
+                    w.Int(ext).Long(0).String(file).Align(4).Int(surface.Length).Long(0);
+                    from.Send(w.Int(width).Int(height).Short((short)format).Short((short)bits).Int(width));
+                    break;
+                }
+                case 20019999:                                                   // export released: 1, buffer
+                    m.Int();
+                    Prserver.Release(server, "V" + handle.ToString("x") + "." + m.Int());
+                    break;
+            }
+        }
+    }
+
+    /// <summary>The classes whose requests are answered with an idle server or an empty result.</summary>
+    public sealed class Element : ServerObject
+    {
+        public override void Specific(int message, Message m, Client from)
+        {
+            switch (type * 1000000L + message)
+            {
+                case 103 * 1000000L + 2201:                                      // run: mode normal
+                    from.Send(Reply(500, m.Int()).Int(0));
+                    break;
+                case 200403 * 1000000L + 20043104:                               // remote timer: idle
+                    from.Send(Reply(20043202, m.Int()).Int(0).Int(0).Int(0).Int(0).Int(0).Int(0).Int(from.id));
+                    break;
+                case 200403 * 1000000L + 20043103:                               // timer: source, type, no samples
+                {
+                    int key = m.Int(), source = m.Int(), kind = m.Int();
+                    from.Send(Reply(20043201, key).Int(source).Int(kind).Int(0).Int(0).Float(0));
+                    break;
+                }
+                case 122 * 1000000L + 662:                                       // multiplexor position: none
+                    from.Send(Reply(154, m.Int()).Int(0).Int(0));
+                    break;
+                case 107 * 1000000L + 595:                                       // viewport orientation: the axes
+                    from.Send(Reply(265, m.Int()).Int(0).Double(1).Double(0).Double(0).Double(0).Double(1).Double(0));
+                    break;
+                case 145 * 1000000L + 525:                                       // window probe: no match
+                    from.Send(Reply(109, m.Int()).Int(0).Int(0).Int(0));
+                    break;
+                case 1007 * 1000000L + 100700:                                   // coordinates: unchanged
+                {
+                    int key = m.Int(), source = m.Int(), destination = m.Int(), count = m.Int();
+                    Writer w = Reply(100701, key).Int(source).Int(0).Int(destination).Int(0).Int(count).Int(0).Int(0);
+                    for (int i = 0; i < count; i++)
+                    {
+                        w.Double(m.Double()).Double(m.Double()).Double(m.Double());
+                        m.Int();
+                        m.Int();
+                    }
+                    from.Send(w);
+                    break;
+                }
+                case 200401 * 1000000L + 20041102:                               // capture: nothing captured
+                    from.Send(Reply(20041201, m.Int()).Int(0).Int(0).Int(1).Int(0).Int(0).Int(0).Int(0).Int(0));
+                    break;
+                case 121 * 1000000L + 593:                                       // geometry: no such element
+                {
+                    int key = m.Int();
+                    from.Send(Reply(594, key).Int(m.Int()).Int(0).Int(0));
+                    break;
+                }
+                case 118 * 1000000L + 640:                                       // 2D measurement: bad shape
+                {
+                    int key = m.Int();
+                    from.Send(Reply(120, key).Int(5).Int(m.Int()));
+                    break;
+                }
+                case 132 * 1000000L + 810:                                       // 3D measurement: nothing counted
+                {
+                    int key = m.Int(), major = m.Int(), minor = m.Int();
+                    from.Send(Reply(213, key).Int(major).Int(minor).Int(0).Int(0).Int(0));
+                    break;
+                }
+                case 113 * 1000000L + 973:                                       // binary volume extents: empty
+                    from.Send(Reply(185, m.Int()).Int(0).Int(0).Int(0).Int(0).Int(0).Int(0));
+                    break;
+                case 113 * 1000000L + 604:                                       // binary volume export: empty
+                    from.Send(Reply(180, m.Int()).Int(0).Int(0).Int(0).Int(0));
+                    break;
+                case 113 * 1000000L + 601:                                       // closest / inside: no points
+                    from.Send(Reply(181, m.Int()).Int(0));
+                    break;
+                case 113 * 1000000L + 970:
+                    from.Send(Reply(184, m.Int()).Int(0));
+                    break;
+                case 128 * 1000000L + 771:                                       // bit plane export: empty map
+                    from.Send(Reply(210, m.Int()).Int(4).Int(0).Int(0).Int(0).Int(0).Int(0));
+                    break;
+                case 133 * 1000000L + 732:                                       // fusion tags: none
+                    from.Send(Reply(165, m.Int()).Int(0));
+                    break;
+                case 133 * 1000000L + 736:                                       // fusion constant: 0
+                    from.Send(Reply(167, m.Int()).Int(290).Int(0));
+                    break;
+                case 136 * 1000000L + 0x343:                                     // seeds: none
+                    from.Send(Reply(0xe3, m.Int()).Int(0));
+                    break;
+                case 146 * 1000000L + 963:
+                    from.Send(Reply(290, m.Int()).Int(0).Int(0).Int(0));
+                    break;
+                case 600 * 1000000L + 600104:                                    // segmentation inputs: none
+                    from.Send(Reply(600201, m.Int()).Int(0).Int(0).Int(0));
+                    break;
+                case 900 * 1000000L + 900104:                                    // threshold inputs: none
+                    from.Send(Reply(900201, m.Int()).Int(0).Int(0).Int(0).Int(0).Int(0));
+                    break;
+                case 134 * 1000000L + 852:                                       // projector coordinates: none
+                    from.Send(Reply(216, m.Int()).Int(0).Int(0).Int(0));
+                    break;
+                case 700 * 1000000L + 10:
+                    from.Send(Writer.Reply(handle, 1).Int(m.Int()).Int(0).Int(0).Int(0).Double(0).Double(0).Double(0).Int(0).Int(0));
+                    break;
+            }
+        }
+    }
+
+    /// <summary>The registrar: numbers for class and message names, and named singletons.</summary>
+    public sealed class Registrar : ServerObject
+    {
+        private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        private static readonly Dictionary<string, int> singles = new Dictionary<string, int>();
+        private static int nextSingle = 0x7F000000;
+
+        public override void Specific(int message, Message m, Client from)
+        {
+            int key = m.Int();
+            if (message == 1001)                                                 // number of a name
+            {
+                m.Int();
+                string name = m.String();
+                int id;
+                lock (ids)
+                    if (!ids.TryGetValue(name, out id)) ids[name] = id = 30000 + ids.Count;
+                from.Send(Reply(2001, key).Int(id));
+            }
+            else if (message == 1002)                                            // singleton: class, name, permanent
+            {
+                int klass = m.Int(), name = m.Int(), permanent = m.Int();
+                int ext;
+                lock (singles)
+                {
+                    string k = klass + "/" + name;
+                    if (!singles.TryGetValue(k, out ext))
+                    {
+                        singles[k] = ext = nextSingle++;
+                        server.Adopt(new Element { handle = ext, type = klass }, null);
+                    }
+                }
+                from.Send(Reply(1002, key).Int(klass).Int(name).Int(permanent).Int(ext));
+            }
+        }
+    }
+
+    public static class Prserver
+    {
+        /// <summary>The folder of exported surfaces: the store folder the client configured, else the temp folder.</summary>
+        private static string Folder(Server server)
+        {
+            Property p = server.GetProperty(1023, server.Atom("RESOURCE_MANAGER", true));
+            if (p != null)
+                foreach (string line in Message.Latin1.GetString(p.data).Split('\n', '\0'))
+                    if (line.StartsWith("StoreDir:") && Directory.Exists(line.Substring(9).Trim())) return line.Substring(9).Trim();
+            return Path.GetTempPath();
+        }
+
+        public static string Store(Server server, string name, byte[] data)
+        {
+            string file = Path.Combine(Folder(server), "prs." + server.port + "." + name);
+            File.WriteAllBytes(file, data);
+            return file;
+        }
+
+        public static void Release(Server server, string name)
+        {
+            try { File.Delete(Path.Combine(Folder(server), "prs." + server.port + "." + name)); }
+            catch (Exception) { }
+        }
+
+        public static void Main(string[] args)
+        {
+            Server server = new Server(args);
+            server.factory = type =>
+                type == 106 ? new Raster() :
+                type == 200303 ? new VirtualWindow() :
+                type == 20050525 ? new Registrar() :
+                (ServerObject)new Element();
+            server.Run();
+        }
+    }
+}
