@@ -255,6 +255,14 @@ namespace lornevia.toolkit
 			System.String result = getString(peer.remaining());
 			return result;
 		}
+		/// A NUL-terminated string in a field padded to a multiple of 4 bytes, as the servers
+		/// write names inside fixed records.
+		public System.String pullString()
+		{
+			System.String result = getString();
+			align(4);
+			return result;
+		}
 		public void  align(int multiple)
 		{
 			// Rounds the position up to the next multiple; for example, position 5 with multiple 4
