@@ -9,12 +9,9 @@ using java.util;
 
 using lornevia.application.core.utilities;
 using lornevia.application.data.utilities;
-using lornevia.application.interop.exceptions;
 using lornevia.c4;
 using lornevia.c4.utilities;
 using lornevia.data;
-using lornevia.data.dbf;
-using lornevia.data.esc;
 using lornevia.data.model;
 using lornevia.util;
 
@@ -22,6 +19,8 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 
 using Process = lornevia.c4.utilities.Process;
+using StringUtil = lornevia.util.StringUtil;
+using Platform = lornevia.util.Platform;
 
 #endregion
 
@@ -227,6 +226,21 @@ namespace lornevia.application.plugin
                 directory = StringImpl.trim((String)this.getProductLocation().getState());
 
             return directory;
+        }
+
+        /// <summary>
+        /// The file name of the application: the product container's name, with the executable
+        /// extension added when it lacks it.
+        /// </summary>
+        [JavaFlags(4)]
+        public virtual String getExecutable()
+        {
+            String executable = StringImpl.trim((String)this.getProductContainer().getState());
+
+            if(!StringImpl.endsWith(StringImpl.toLowerCase(executable), Process.getExecutableExtension()))
+                executable = executable + Process.getExecutableExtension();
+
+            return new File(executable).getName();
         }
 
         /// <summary>

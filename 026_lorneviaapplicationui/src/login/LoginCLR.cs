@@ -148,6 +148,24 @@ namespace lornevia.application.ui.login
 		} /*reset*/
 
 		/// <summary>
+		/// Shows the model's background image (a file, relative to the program) behind the
+		/// controls and clears the entries.
+		/// </summary>
+		public virtual void reconfigure()
+		{
+			lornevia.data.model.DataSet model=core.getModel();
+			string file=(model!=null ? model.getStringAt(Login.Model.backgroundImage,0,"") : "");
+			if(file.Length>0)
+			{
+				file=lornevia.application.core.utilities.Locator.getAbsolutePath(file);
+				if(System.IO.File.Exists(file))
+					this.BackgroundImage=System.Drawing.Image.FromFile(file);
+			}
+			reset();
+			updateButtons();
+		} /*reconfigure*/
+
+		/// <summary>
 		/// Required method for Designer support - do not modify the contents of this method with the code editor.
 		/// </summary>
 		private void InitializeComponent()
@@ -293,7 +311,7 @@ namespace lornevia.application.ui.login
 	    /// the lock target.
 	    /// </summary>
 	    [JavaFlags(8)]
-	    private static lornevia.util.LocaleResourceManager[] lrm;
+	    private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
 	    private java.lang.Class klass;
 	    private string fileBase;
 	    [JavaFlags(128)]
