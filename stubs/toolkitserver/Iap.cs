@@ -293,7 +293,13 @@ namespace Toolkit.Server
         public void Run()
         {
             TcpListener listener = new TcpListener(IPAddress.Any, port);
-            listener.Start();
+            try { listener.Start(); }
+            catch (SocketException e)
+            {
+                // -2 to the client that started it: a communications setup error
+                Console.Error.WriteLine("port " + port + ": " + e.Message);
+                Environment.Exit(254);
+            }
             new Thread(() =>
             {
                 for (;;)
