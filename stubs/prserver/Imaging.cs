@@ -150,7 +150,7 @@ namespace Imaging
                     string file = Prserver.Store(server, "V" + handle.ToString("x") + "." + ext, surface);
                     // key, 0, cookie, no text, no geometry, 0; the image buffer; its size, format and pitch
                     Writer w = Reply(20030307, key).Int(0).Int(cookie).Int(0).Int(0).Int(0);
-                    w.Int(ext).Long(0).String(file).Align(4).Int(surface.Length).Long(0);
+                    w.Int(ext).Long(0).String(file).Int(surface.Length).Long(0);
                     from.Send(w.Int(width).Int(height).Short((short)format).Short((short)bits).Int(width));
                     break;
                 }

@@ -255,13 +255,20 @@ namespace lornevia.toolkit
 			System.String result = getString(peer.remaining());
 			return result;
 		}
-		/// A NUL-terminated string in a field padded to a multiple of 4 bytes, as the servers
-		/// write names inside fixed records.
+		/// <summary>
+		/// Reads a NUL terminated string, as WriteBuffer.putString appends it (the platform's default
+		/// encoding), and moves past its NUL.
+		/// </summary>
 		public System.String pullString()
 		{
-			System.String result = getString();
-			align(4);
-			return result;
+			int end = peer.position();
+			while (end < peer.limit() && peer.get(end) != 0)
+				end++;
+			sbyte[] bytes = new sbyte[end - peer.position()];
+			peer.get(bytes);
+			if (peer.hasRemaining())
+				peer.get();
+			return com.ms.vjsharp.lang.StringImpl.createString(bytes);
 		}
 		public void  align(int multiple)
 		{
