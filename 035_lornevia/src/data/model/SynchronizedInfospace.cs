@@ -11,10 +11,9 @@ namespace lornevia.data.model {
         /// Private and readonly, so no outside code can lock it. Only the overrides in this class
         /// contend for it, and every registry operation below is serialized on this one object.
         /// </summary>
-        private readonly Object mutex;
+        private readonly Object mutex = new Object();
 
         public SynchronizedInfospace() {
-            mutex = new Object();
         }
 
         public override string getNamespace(string prefix) {
@@ -138,16 +137,9 @@ namespace lornevia.data.model {
             /// Per-set lock object. It is private, so it is never shared with listeners or other
             /// sets.
             /// </summary>
-            private readonly Object mutex;
+            private readonly Object mutex = new Object();
 
-            /// <summary>
-            /// The base constructor runs before the mutex is assigned. The mutex is therefore still
-            /// null during that constructor, and no override here may be entered until construction
-            /// finishes.
-            /// </summary>
             public SynchronizedInfoset(Infospace infospace, String @namespace) : base(infospace, @namespace) {
-
-                mutex = new Object();
             }
             public override bool add(AttributeDefinition dad) {
                 lock(mutex) {
