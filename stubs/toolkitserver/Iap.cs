@@ -300,6 +300,7 @@ namespace Toolkit.Server
                 Console.Error.WriteLine("port " + port + ": " + e.Message);
                 Environment.Exit(254);
             }
+            bool ending = false;
             new Thread(() =>
             {
                 for (;;)
@@ -307,14 +308,19 @@ namespace Toolkit.Server
                     Thread.Sleep(1000);
                     lock (sync)
                     {
-                        if (daemon || clientCount > 0) continue;
-                        if (--linger <= 0) Environment.Exit(0);
+                        if (daemon || clientCount > 0 || --linger > 0) continue;
+                        ending = true;
                     }
+                    // ends the accepting below, and with it the server (its other threads are background ones)
+                    listener.Stop();
+                    return;
                 }
             }) { IsBackground = true }.Start();
             for (;;)
             {
-                Socket s = listener.AcceptSocket();
+                Socket s;
+                try { s = listener.AcceptSocket(); }
+                catch (Exception) when (ending) { return; }
                 s.NoDelay = true;
                 Client c;
                 lock (sync)

@@ -288,7 +288,7 @@ typedef void *(*fn_ptr)();
 EXPORT int PostWindow_postWM(void *hwnd, int msg)
 {
     static void *method;
-    static fn_ptr attach, domain, invoke;
+    static fn_ptr attach, domain, current, invoke;
     if (!method) {
         fn_ptr loaded = (fn_ptr)dlsym(RTLD_DEFAULT, "mono_assembly_loaded");
         fn_ptr image_of = (fn_ptr)dlsym(RTLD_DEFAULT, "mono_assembly_get_image");
@@ -296,8 +296,9 @@ EXPORT int PostWindow_postWM(void *hwnd, int msg)
         fn_ptr method_of = (fn_ptr)dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
         attach = (fn_ptr)dlsym(RTLD_DEFAULT, "mono_thread_attach");
         domain = (fn_ptr)dlsym(RTLD_DEFAULT, "mono_get_root_domain");
+        current = (fn_ptr)dlsym(RTLD_DEFAULT, "mono_domain_get");
         invoke = (fn_ptr)dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
-        if (!loaded || !image_of || !class_of || !method_of || !attach || !domain || !invoke) return 0;
+        if (!loaded || !image_of || !class_of || !method_of || !attach || !domain || !current || !invoke) return 0;
         fn_ptr name_of = (fn_ptr)dlsym(RTLD_DEFAULT, "mono_assembly_name_new");
         void *aname = name_of ? name_of("System.Windows.Forms") : NULL;
         void *assembly = aname ? loaded(aname) : NULL;
@@ -305,7 +306,8 @@ EXPORT int PostWindow_postWM(void *hwnd, int msg)
         method = klass ? method_of(klass, "PostMessage", 4) : NULL;
         if (!method) return 0;
     }
-    attach(domain());
+    /* a thread of the runtime keeps its application domain; any other thread joins the root one */
+    if (!current()) attach(domain());
     void *wparam = NULL, *lparam = NULL;
     void *args[4] = { &hwnd, &msg, &wparam, &lparam };
     void *exception = NULL;

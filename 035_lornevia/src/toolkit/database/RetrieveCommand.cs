@@ -185,9 +185,9 @@ namespace lornevia.toolkit.database
                             for (int k = 0; k < n; k++)
                             {
                                 if (da is FloatAttribute || da is DoubleAttribute)
-                                    da.add(new java.lang.Double(unpackDouble(message, type)));
+                                    da.add(unpackDouble(message, type));
                                 else
-                                    da.add(new Integer(unpackInt(message, type)));
+                                    da.add(unpackInt(message, type));
                             }
                             result.entries.put(column.definition, da);
                         }
