@@ -22,16 +22,16 @@ namespace lornevia.application.mirror.imaging.interactors {
         private LesionManager lesionManager;
         private static int tolerance;
         private int defaultColor;
-        private static Logger logger;
+        private static lornevia.application.core.interfaces.Logger logger;
         private Point2D ptLast;
         private bool invalidLayer;
         private double defaultDensityFactor;
         private bool default3DMode;
-        private static readonly DataSet[] _template;
+        private static readonly DataSet[] _template = new DataSet[1];
         public Isocontour()
             : base() {
             this.defaultColor = ImagingUtility.dicomRGB(255, 153, 0);
-            logger = (Logger)Log.getLogger((object)this);
+            logger = (lornevia.application.core.interfaces.Logger)Log.getLogger((object)this);
             this.layerManager = (LayerManager)null;
             this.lesionManager = (LesionManager)null;
             this.defaultDensityFactor = Preference.getDouble(java.lang.Class.FromType(typeof(IsocontourHotSpot)), "IsocontourDensityFactor", 0.8);
@@ -49,6 +49,13 @@ namespace lornevia.application.mirror.imaging.interactors {
                 }
             }
             return (DataSet)_template[0].copy();
+        }
+        /// <summary>
+        /// Completes the interactor model from the template.
+        /// </summary>
+        [com.ms.vjsharp.cor.JavaFlags(4)]
+        public override DataSet complete(DataSet model) {
+            return KernelInteractorExt.complete(model, template());
         }
         /// <summary>
         /// Either manager may be wired in any order; the tool keeps working with either reference
