@@ -8,7 +8,6 @@ using lornevia.data.model;
 using lornevia.util;
 using lornevia.imaging.viewer;
 using lornevia.core;
-using lornevia.segmentation.lesion.contouring;
 
 
 namespace lornevia.application.mirror.ui.autocontour
@@ -214,7 +213,7 @@ namespace lornevia.application.mirror.ui.autocontour
             // copyContoursButton
             // 
             this.copyContoursButton.BackColor = System.Drawing.Color.Transparent;
-            this.copyContoursButton.BackgroundImage = global::lornevia.application.mirror.ui.Properties.Resources.blackButton;
+            this.copyContoursButton.BackgroundImage = global::Properties.Resources.blackButton;
             resources.ApplyResources(this.copyContoursButton, "copyContoursButton");
             this.copyContoursButton.ForeColor = System.Drawing.Color.White;
             this.copyContoursButton.Name = "copyContoursButton";

@@ -253,7 +253,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			// Each call adds one to the pending count. The matching decrement happens in the
 			// completion runnable once the contour has been generated.
 			m_numContoursToPropagate++;
-			System.String contourLayer = currentGraphicAnnotation.getStringAt(DicomDict.GraphicLayer, 0, "");
+			System.String contourLayer = currentGraphicAnnotation.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "");
 			// The copy goes to the layer that the layer manager pairs with the source contour's
 			// layer. So a layer manager must be connected before propagation.
 			System.String propagatedLayer = layerManager.getLayerName(contourLayer);
@@ -328,7 +328,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			
 			Viewer viewer = (Viewer) graphicOverlay.getAspect(graphicOverlay, ContourUtils.MAIN_VIEWER);
 			
-			System.String graphicLayer = graphicOverlay.getStringAt(DicomDict.GraphicLayer, 0, "");
+			System.String graphicLayer = graphicOverlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "");
 			
 			DataView view = ImageUtils.getFirstDataView(viewer);
 			
@@ -390,7 +390,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			
 			Viewer viewer = (Viewer) graphicOverlay.getAspect(graphicOverlay, lornevia.application.mirror.imaging.utilities.ContourUtils.MAIN_VIEWER);
 			
-			System.String graphicLayer = graphicOverlay.getStringAt(DicomDict.GraphicLayer, 0, "");
+			System.String graphicLayer = graphicOverlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "");
 			
 			DataView view = lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer);
 			
@@ -452,7 +452,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 
 			DataSet selectedGraphicOverlay = (DataSet) (selectedGraphic.getAspect(imagingContext, lornevia.application.mirror.imaging.utilities.ContourUtils.CONTOURED_OVERLAY));
 
-			System.String graphicLayer = selectedGraphicOverlay.getStringAt(DicomDict.GraphicLayer, 0, "");
+			System.String graphicLayer = selectedGraphicOverlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "");
 
 			int srcContourNumber = lornevia.application.mirror.imaging.utilities.ContourUtils.getContourNumber(selectedGraphic);
 
@@ -1025,7 +1025,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
                             DataSet overlay = (DataSet) firstContour.getAspect(outer.imagingContext, ContourUtils.CONTOURED_OVERLAY);
                             DataNode currentImage = (DataNode) firstContour.aspects(outer.imagingContext).get(ContourUtils.CURRENT_IMAGE);
                             DataNode currentPresentation = (DataNode) firstContour.aspects(outer.imagingContext).get(ContourUtils.CURRENT_PRESENTATION);
-                            OverlayData.update(outer.imagingContext, currentImage, currentPresentation, overlay.getStringAt(DicomDict.GraphicLayer, 0, ""), ContourUtils.getContourNumber(firstContour));
+                            OverlayData.update(outer.imagingContext, currentImage, currentPresentation, overlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, ""), ContourUtils.getContourNumber(firstContour));
                             Viewer viewer = (Viewer) overlay.getAspect(overlay, ContourUtils.MAIN_VIEWER);
                             DataView view = ImageUtils.getFirstDataView(viewer);
                             outer.lesionManager.addLesion(view, overlay, firstContour);
@@ -1102,7 +1102,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
                                 DataSet contourOverlay = (DataSet) contour.getAspect(outer.imagingContext, ContourUtils.CONTOURED_OVERLAY);
                                 DataNode currentImage = (DataNode) contour.aspects(outer.imagingContext).get(ContourUtils.CURRENT_IMAGE);
                                 DataNode currentPresentation = (DataNode) contour.aspects(outer.imagingContext).get(ContourUtils.CURRENT_PRESENTATION);
-                                OverlayData.update(outer.imagingContext, currentImage, currentPresentation, contourOverlay.getStringAt(DicomDict.GraphicLayer, 0, ""), ContourUtils.getContourNumber(firstContour));
+                                OverlayData.update(outer.imagingContext, currentImage, currentPresentation, contourOverlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, ""), ContourUtils.getContourNumber(firstContour));
                             }
 
                             DataSet overlay = (DataSet) firstContour.getAspect(outer.imagingContext, ContourUtils.CONTOURED_OVERLAY);

@@ -23,7 +23,7 @@ namespace lornevia.application.mirror.ui.datadrop
             /// </summary>
             private const int name = 1074221056;
 
-            public static readonly int viewer = 0;
+            public static readonly int viewer = DataDrop.Model.Infoset.tag("viewer");
 
             /// <summary>
             /// Single-slot array so the lazily loaded template has a fixed object to lock on while
@@ -50,18 +50,18 @@ namespace lornevia.application.mirror.ui.datadrop
             public sealed class Viewer
             {
                 public static readonly String Name = "Name:StringAttribute";
-                public static readonly int viewerPin = 0;
-                public static readonly int outputPin = 1;
+                public static readonly int viewerPin = DataDrop.Model.Infoset.tag("viewerPin");
+                public static readonly int outputPin = DataDrop.Model.Infoset.tag("outputPin");
             }
 
             // Infoset
             public sealed class Infoset
             {
                 /// <summary>
-                /// Built once from this nested class's type; tag() resolves attribute names against
+                /// The infospace's infoset of this prefix; tag() resolves attribute names against
                 /// it.
                 /// </summary>
-                public static readonly lornevia.data.model.Infoset instance = lornevia.data.model.Infoset.FromClass(java.lang.Class.FromType(typeof(DataDrop.Model.Infoset)));
+                public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
                 public static String prefix()
                 {

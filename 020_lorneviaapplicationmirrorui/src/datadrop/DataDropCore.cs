@@ -69,7 +69,7 @@ namespace lornevia.application.mirror.ui.datadrop
 			private DataDropCore outer;
 		}
 		
-		private static readonly lornevia.core.Port.Definition[] PORT_DEFINITIONS = new lornevia.core.Port.Definition[]{new lornevia.core.Port.Definition(lornevia.data.model.DataSet.KLASS, "#ModelPort"), new lornevia.core.Port.Definition(lornevia.data.DataSource.KLASS, "#ThumbnailBarPort"), new lornevia.core.Port.Definition(lornevia.imaging.viewer.Viewer.KLASS, "#ViewerPort")};
+		private static readonly lornevia.core.Port.Definition[] PORT_DEFINITIONS = new lornevia.core.Port.Definition[]{new lornevia.core.Port.Definition("#ModelPort", typeof(lornevia.data.model.DataSet), lornevia.core.Port.SINGULAR, 0), new lornevia.core.Port.Definition("#ThumbnailBarPort", typeof(lornevia.application.mirror.ui.thumbnailbar.ThumbnailBar), lornevia.core.Port.SINGULAR, 0), new lornevia.core.Port.Definition("#ViewerPort", typeof(lornevia.imaging.viewer.Viewer), lornevia.core.Port.COLLECTIVE, 0)};
 		
 		public DataDropCore() : base(PORT_DEFINITIONS)
 		{

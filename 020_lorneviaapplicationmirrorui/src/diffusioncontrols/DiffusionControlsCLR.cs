@@ -525,7 +525,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
         private bool isLowBValueSet;
         private bool isScaleFactorSet;
         private bool isThresholdSet;
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
         private System.String patientName;
         private System.String studyId;
         private System.Windows.Forms.Label thresholdLabel;

@@ -8,20 +8,14 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 	using com.ms.vjsharp.cor;	
 	using com.ms.vjsharp.lang;
 
-	using lornevia.com;
-	using lornevia.gui.toolkit;
 	using lornevia.toolkit;
-	using lornevia.toolkit.drm;
 	using lornevia.toolkit.imaging;
 	using lornevia.toolkit.utility;
 
 	using lornevia.net;
-	using lornevia.net.data;
 
 	using lornevia.core;
 	using lornevia.imaging;
-	using lornevia.imaging.segmentation;
-	using lornevia.imaging.segmentation.framework;
 	
 	using lornevia.application.core.interfaces;
 	using lornevia.application.core.utilities;
@@ -30,7 +24,6 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 	using lornevia.application.mirror.data;
 	using lornevia.application.mirror.ui;
     using lornevia.application.data.utilities;
-	using lornevia.volume;
     using lornevia.util;
 
 	using lornevia.data;
@@ -50,7 +43,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
         private readonly PortalImpl portal;
 
         private DataCluster					m_adcDataCluster = null;
-        private Logger						m_logger;
+        private lornevia.application.core.interfaces.Logger						m_logger;
 
         private int m_highBValue;
         private int m_lowBValue;
@@ -71,10 +64,10 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
         public ContextAspectFactory imagingContext = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
 
 		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
-            new Port.Definition("#ModelPort", "application.mirror.model.DiffusionControls", "1;lornevia/data/model/DataSet;", Port.Kind.SINGLE, Port.CONNECTIVITY_ANY),
-            new Port.Definition("#ProductPort", "application.mirror.imaging.utilities.ResponseProduct", "1;lornevia/application/mirror/imaging/utilities/IResponseProduct;", Port.Kind.SINGLE, Port.CONNECTIVITY_ANY),
-            new Port.Definition("#DataView1Port", "application.mirror.model.DataView1", "1;lornevia/data/DataView;", Port.Kind.SINGLE, Port.CONNECTIVITY_ANY),
-            new Port.Definition("#DataView2Port", "application.mirror.model.DataView2", "1;lornevia/data/DataView;", Port.Kind.SINGLE, Port.CONNECTIVITY_ANY)
+            new Port.Definition("#ModelPort", typeof(lornevia.data.model.DataSet), Port.SINGLE, 0),
+            new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGLE, 0),
+            new Port.Definition("#DataView1Port", typeof(DataView), Port.SINGLE, 0),
+            new Port.Definition("#DataView2Port", typeof(DataView), Port.SINGLE, 0)
         };
 
         private const string outputDataViewPin = "0";
@@ -181,7 +174,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                 // The address is released before PixelData is replaced, so the mapping is no
                 // longer held when the new bulk is attached.
                 map.releaseAddress();
-                image.setAt(DicomDescriptions.PixelData, 0, new ImageBulk((DataNode)this.image, length));
+                image.setAt(lornevia.data.dicom.Dicom.PixelData, 0, new ImageBulk((DataNode)this.image, length));
             }
 
         }
@@ -629,7 +622,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                 image = m_inputDataView1.image(p);
 
                 DataNode adc_image = (DataNode)image.copy();
-                ((DataSet)adc_image).remove(DicomDescriptions.PixelData);
+                ((DataSet)adc_image).remove(lornevia.data.dicom.Dicom.PixelData);
 
                 // Each attribute is removed only if present. The contains check keeps remove from
                 // being called on a missing attribute.
@@ -655,12 +648,12 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                 adc_image.setParent(m_adcSeries);
                 
                 String SOPInstanceUID = Identifiers.DICOM.generateUID();
-                ((DataSet)adc_image).setAt(DicomDescriptions.SOPInstanceUID, 0, SOPInstanceUID);
+                ((DataSet)adc_image).setAt(lornevia.data.dicom.Dicom.SOPInstanceUID, 0, SOPInstanceUID);
             }
 
-            ((DataSet)m_adcSeries).setAt(DicomDescriptions.SeriesInstanceUID, 0, Identifiers.DICOM.generateUID());
+            ((DataSet)m_adcSeries).setAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0, Identifiers.DICOM.generateUID());
             String seriesDescription = "ADCSeries";
-            ((DataSet)m_adcSeries).setAt(DicomDescriptions.SeriesDescription, 0, seriesDescription);
+            ((DataSet)m_adcSeries).setAt(lornevia.data.dicom.Dicom.SeriesDescription, 0, seriesDescription);
             m_adcSeries.setParent(adc_study);
             adc_study.setParent(adc_entity);
             adc_entity.setParent(m_adcDataCluster.getRoot());
@@ -721,7 +714,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 
                 PixelDataProvider pdp = new PixelDataProvider (inputImage);
                 parentImages[i] = new fdm.Image(
-                    inputImage.getStringAt(DicomDescriptions.SOPInstanceUID, 0, ""),
+                    inputImage.getStringAt(lornevia.data.dicom.Dicom.SOPInstanceUID, 0, ""),
                     inputImage.getIntAt(Rows, 0), 
                     inputImage.getIntAt(Columns, 0),
                     inputImage.getIntAt(InstanceNumber, 0, -1), 
@@ -736,7 +729,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 
                 PixelDataProvider pdp2 = new PixelDataProvider (inputImage);
                 childImages[i] = new fdm.Image (
-                    inputImage.getStringAt(DicomDescriptions.SOPInstanceUID, 0, ""),
+                    inputImage.getStringAt(lornevia.data.dicom.Dicom.SOPInstanceUID, 0, ""),
                     inputImage.getIntAt(Rows, 0), 
                     inputImage.getIntAt(Columns, 0),
                     inputImage.getIntAt(InstanceNumber, 0, -1), 
@@ -835,7 +828,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                 DataNode series = (DataNode)DataModelUtil.getSeriesFromImage(image);
                 DataNode study = series.getParent();
                 DataNode entity = study.getParent();
-                patientName = entity.getStringAt(DicomDescriptions.PatientName, 0, "");
+                patientName = entity.getStringAt(lornevia.data.dicom.Dicom.PatientName, 0, "");
             }
             else patientName = "";
 
@@ -851,7 +844,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                 DataNode image = m_outputDataView.image(p);
                 DataNode series = (DataNode)DataModelUtil.getSeriesFromImage(image);
                 DataNode study = series.getParent();
-                studyID = study.getStringAt(DicomDescriptions.StudyInstanceUID, 0, "");
+                studyID = study.getStringAt(lornevia.data.dicom.Dicom.StudyInstanceUID, 0, "");
             }
             else 
                 studyID = "";

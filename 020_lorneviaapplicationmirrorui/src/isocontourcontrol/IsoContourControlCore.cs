@@ -37,16 +37,14 @@ namespace lornevia.application.mirror.ui.isocontourcontrol
     // the portal implementation that will be this object's delegate
     private readonly PortalImpl portal;
     /// <summary>
-    /// Both ports take the same definition flag; the interactor port is connected to two kinds of
-    /// interactor, told apart in InteractorPortSink.
+    /// One model; the interactor port is connected to two kinds of interactor, told apart in
+    /// InteractorPortSink.
     /// </summary>
     private static readonly Port.Definition[] PORT_DEFINITIONS = {
       new Port.Definition(IsoContourControl.MODEL,
-                          IsoContourControl.Model.template(),
-                          java.lang.Class.FromType(typeof(DataSet)), true),
+                          java.lang.Class.FromType(typeof(DataSet)), Port.SINGULAR),
       new Port.Definition(IsoContourControl.INTERACTOR,
-                          null,
-                          java.lang.Class.FromType(typeof(KernelInteractor)), true)
+                          java.lang.Class.FromType(typeof(KernelInteractor)), Port.COLLECTIVE)
     };
 
     // the portal listener that keeps track of the model port connections

@@ -13,9 +13,9 @@ namespace lornevia.application.mirror.ui.labelcontrol
          */
         public sealed class Model {
 
-            public static readonly int backgroundColor;
-            public static readonly int foregroundColor;
-            public static readonly int text;
+            public static readonly int backgroundColor = Infoset.tag("backgroundColor");
+            public static readonly int foregroundColor = Infoset.tag("foregroundColor");
+            public static readonly int text = Infoset.tag("text");
 
             public static DataSet template() {
 
@@ -42,7 +42,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
          */
         public sealed class Infoset {
 
-            private static readonly lornevia.data.model.Infoset instance;
+            private static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
             public static java.lang.Class
                     klass() {

@@ -5,8 +5,6 @@ namespace lornevia.application.mirror.ui.labelcontrol
 {
 
 
-	using LabelControl = lornevia.application.mirror.ui.labelcontrol.LabelControl;
-	using Core = lornevia.core.Core;
 	using DataDomainSentry = lornevia.data.model.DataDomainSentry;
 	using data_model_DataSentry = lornevia.data.model.DataSentry;
 	using data_model_DataSet = lornevia.data.model.DataSet;
@@ -31,8 +29,6 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			modelPortSink = new LabelControlCore.ModelPortListener(this);
 			model = new DataDomainSentry((DataDomainSentry.Qualifier)new LabelControlCore.ModelQualifier(this));
 			modelSink = new LabelControlCore.ModelStateListener(this);
-			// PORT_DEFINITIONS is declared here without an initializer, so the ports it defines
-			// must be set up elsewhere before "#ModelPort" is looked up.
 			this.portal = new PortalImpl((lornevia.core.Portal)(object)ui, PORT_DEFINITIONS);
 			// Registering before ui is assigned is harmless because reset() checks ui for null, so
 			// a connection made this early does not touch the view.
@@ -141,7 +137,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 		private LabelControlUI ui;
 		private PortalImpl portal;
 		[com.ms.vjsharp.cor.JavaFlags(25)]
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[]{new Port.Definition(LabelControl.MODEL, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(data_model_DataSet))})};
 		private lornevia.core.Portal.Listener modelPortSink;
 		private data_model_DataSentry model;
 		private StateChangeListener modelSink;

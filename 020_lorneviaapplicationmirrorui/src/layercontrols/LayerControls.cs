@@ -2,14 +2,10 @@ using System;
 using com.ms.vjsharp.cor;
 using java.lang;
 using java.util;
-using lornevia.application.mirror.data.Contour;
 using lornevia.application.mirror.imaging;
 using lornevia.application.mirror.imaging.utilities;
 using lornevia.core;
 using lornevia.data.model;
-using lornevia.data.session;
-using lornevia.segmentation.framework.data;
-using lornevia.segmentation.framework.ui;
 using lornevia.util;
 using Exception=java.lang.Exception;
 

@@ -135,7 +135,7 @@ namespace lornevia.application.mirror.ui.layercontrols
                     return "";
                 if (StringImpl.indexOf(user, "|") >= 0)
                 {
-                    string[] parts = StringUtil.split(user, "|");
+                    string[] parts = lornevia.util.StringUtil.split(user, "|");
                     return parts[0];
                 }
 
@@ -148,7 +148,7 @@ namespace lornevia.application.mirror.ui.layercontrols
                     return "";
                 if (StringImpl.indexOf(user, "|") >= 0)
                 {
-                    string[] strArray = StringUtil.split(user, "|");
+                    string[] strArray = lornevia.util.StringUtil.split(user, "|");
                     return strArray.Length >= 2 ? strArray[1] : "";
                 }
                 return user;
@@ -955,7 +955,7 @@ namespace lornevia.application.mirror.ui.layercontrols
         private static readonly Port.Definition[] PORT_DEFINITIONS;
 
         private const double EPSILON = 0.0001d;
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
         private DataSet progressDataSet;
         private ArrayList interactors;
 
@@ -1101,7 +1101,7 @@ namespace lornevia.application.mirror.ui.layercontrols
             // list. Both are '/'-separated.
             if (!StringImpl.equalsIgnoreCase(customDefaultLayers, "None"))
                 layers = customDefaultLayers;
-            defaultLayers = StringUtil.split(layers, "/");
+            defaultLayers = lornevia.util.StringUtil.split(layers, "/");
             // The XML directory is static, so it is set up at most once per process and only when
             // the system property is "true".
             if (saveMeasurementsAsXmlDir == null)
@@ -1468,7 +1468,7 @@ namespace lornevia.application.mirror.ui.layercontrols
                 str = user;
             else
             {
-                string[] strArray = StringUtil.split(user, "|");
+                string[] strArray = lornevia.util.StringUtil.split(user, "|");
                 if (strArray.Length != 3)
                     str = user;
                 else

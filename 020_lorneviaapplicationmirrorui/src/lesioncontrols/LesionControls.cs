@@ -3,7 +3,6 @@ using java.io;
 using java.lang;
 using java.util;
 using lornevia.core;
-using lornevia.core.session;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.util;

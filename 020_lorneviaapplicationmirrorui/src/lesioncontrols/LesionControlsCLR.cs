@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using lornevia.core;
 using java.util;
-using lornevia.application.core.ui;
 using lornevia.data.model;
 
 namespace lornevia.application.mirror.ui.lesioncontrols 
@@ -114,7 +113,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
             // compareButton
             // 
             this.compareButton.BackColor = System.Drawing.Color.Transparent;
-            this.compareButton.BackgroundImage = global::lornevia.application.mirror.ui.Properties.Resources.blackButton;
+            this.compareButton.BackgroundImage = global::Properties.Resources.blackButton;
             resources.ApplyResources(this.compareButton, "compareButton");
             this.compareButton.ForeColor = System.Drawing.Color.White;
             this.compareButton.Name = "compareButton";

@@ -14,7 +14,6 @@ using lornevia.application.mirror.imaging.interactors;
 using lornevia.application.mirror.imaging.utilities;
 using lornevia.application.mirror.ui.layercontrols;
 using lornevia.application.mirror.ui.measurecontrols;
-using lornevia.application.ui.imagecontrols;
 using lornevia.application.ui.progressbar;
 using lornevia.core;
 using lornevia.data;
@@ -47,7 +46,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 
 		private static readonly Port.Definition[] PORT_DEFINITIONS;
 
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 		private ArrayList viewerList;
 		private LesionManager lesionManager;
 		private DataSet m_progressDataSet;

@@ -63,18 +63,18 @@ public interface Login : lornevia.core.Actor, lornevia.core.Portal, lornevia.cor
     public sealed class Model
     {
         // Model domain tags.
-        public static readonly int backgroundImage;
-        public static readonly int logoImage;
-        public static readonly int action;
-        public static readonly int userID;
-        public static readonly int accessToken;
+        public static readonly int backgroundImage = Login.Infoset.tag("backgroundImage");
+        public static readonly int logoImage = Login.Infoset.tag("logoImage");
+        public static readonly int action = Login.Infoset.tag("action");
+        public static readonly int userID = Login.Infoset.tag("userID");
+        public static readonly int accessToken = Login.Infoset.tag("accessToken");
 
         // Action monikers.
         public const string loginMoniker    = "login";
         public const string shutdownMoniker = "shutdown";
 
         // Component model and its accessors.
-        private static readonly DataSet je;
+        private static readonly DataSet je = Preference.getTemplate(Login.Infoset.klass(), "Login.template", "Login.graft", "login.xml");
         /// <summary>
         /// Hands out a copy so that callers completing or editing the result never alter the shared
         /// template held in je.
@@ -101,7 +101,7 @@ public interface Login : lornevia.core.Actor, lornevia.core.Portal, lornevia.cor
         public static java.lang.Class klass() { return java.lang.Class.FromType(typeof(Login.Infoset)); }
 
         // Infoset definition.
-        public static readonly lornevia.data.model.Infoset instance;
+        public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
 
         // Infoset initialization.
         public static void init()
@@ -134,7 +134,7 @@ public class LoginCLR : System.Windows.Forms.UserControl, Login, LoginUI
     /// </summary>
     private readonly LoginCore core;
 
-    private readonly Logger logger;
+    private readonly lornevia.application.core.interfaces.Logger logger;
 
     public LoginCLR()
     {
@@ -408,6 +408,26 @@ public class LoginCLR : System.Windows.Forms.UserControl, Login, LoginUI
         core.setModel(model);
     }
 
+    /// <summary>
+    /// Shows the background and logo images that the model names (resource paths); with no model
+    /// or no name the picture stays empty.
+    /// </summary>
+    public virtual void reconfigure()
+    {
+        DataSet model = getModel();
+        this.splashPicBox.Image = getImage(model, Login.Model.backgroundImage);
+        this.mergeLogoPictureBox.Image = getImage(model, Login.Model.logoImage);
+        OnResize(System.EventArgs.Empty);
+    }
+
+    private Image getImage(DataSet model, int tag)
+    {
+        string path = (model == null) ? null : model.getStringAt(tag, 0, null);
+        if (path == null || path.Equals(""))
+            return null;
+        return (Image)lornevia.application.mirror.imaging.utilities.UiUtils.getImageFromResource(path);
+    }
+
     public virtual void reset()
     {
         // Clearing txtUserID raises TextChanged, which in turn disables the Login button through
@@ -468,7 +488,7 @@ public class LoginCore : Login
     {
         // Declares both ports. Their names must match the strings later passed to port(), and
         // wires are typed as DataSet for the model port and Host for the host port.
-        this.portal = new PortalImpl(this, new[] { new Port.Definition(Login.MODEL, true, 1, new[] { java.lang.Class.FromType(typeof(DataSet)) }), new Port.Definition(Login.HOST, true, 1, new[] { java.lang.Class.FromType(typeof(Host)) }) });
+        this.portal = new PortalImpl(this, new[] { new Port.Definition(Login.MODEL, true, 1, new[] { java.lang.Class.FromType(typeof(DataSet)) }), new Port.Definition(Login.HOST, true, 1, new[] { java.lang.Class.FromType(typeof(lornevia.c4.Host)) }) });
         modelPortSink = new ModelPortSink(this);
         hostPortSink = new HostPortSink(this);
         model = new DataDomainSentry(new ModelQualifier(this));
@@ -544,7 +564,7 @@ public class LoginCore : Login
         /// </summary>
         public virtual void connected(Pin pin)
         {
-            Host candidate = (Host)pin.wire();
+            lornevia.c4.Host candidate = (lornevia.c4.Host)pin.wire();
             if (candidate == null)
             {
                 // A connection carrying no host is handled as a disconnection, which drops any
@@ -553,8 +573,8 @@ public class LoginCore : Login
                 return;
             }
 
-            Service authService =
-                (Service)Result.resolve(candidate.getService("AuthenticationService", null));
+            lornevia.c4.Service authService =
+                (lornevia.c4.Service)Result.resolve(candidate.getService("AuthenticationService", null));
             // If the host offers no AuthenticationService, the field keeps whatever it held
             // before.
             if (authService != null)
@@ -618,6 +638,33 @@ public class LoginCore : Login
         private LoginCore outer;
     }
     #region Core Model Access
+
+    /// <summary>
+    /// Checks the credentials with the host's authentication service and, when they are accepted,
+    /// puts the user, the token and the action into the model (the action last, since the
+    /// workflow acts on its change). Returns false when they are refused or no model is connected.
+    /// </summary>
+    public virtual bool setAction(string userID, string password, string action)
+    {
+        DataSet dataSet = model.getDataSet();
+        if (dataSet == null)
+            return false;
+        string token;
+        try
+        {
+            token = validateUser(userID, password);
+        }
+        catch (System.Exception)
+        {
+            return false;
+        }
+        if (token == null)
+            return false;
+        dataSet.setAt(Login.Model.userID, 0, userID);
+        dataSet.setAt(Login.Model.accessToken, 0, token);
+        dataSet.setAt(Login.Model.action, 0, action);
+        return true;
+    }
 
     private string validateUser(string userID, string password)
     {

@@ -56,7 +56,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		/// Clean up any resources being used.
 		/// </summary>
 		[com.ms.vjsharp.cor.JavaFlags(4)]
-		public override void Dispose(bool disposing) 
+		protected override void Dispose(bool disposing) 
 		{
 			if(disposing && (components != null)) 
 			{
@@ -270,7 +270,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             // exportReportButton
             // 
             this.exportReportButton.BackColor = System.Drawing.Color.Transparent;
-            this.exportReportButton.BackgroundImage = global::lornevia.application.mirror.ui.measurecontrols.Properties.Resources.blackButton;
+            this.exportReportButton.BackgroundImage = global::Properties.Resources.blackButton;
             resources.ApplyResources(this.exportReportButton, "exportReportButton");
             this.exportReportButton.ForeColor = System.Drawing.Color.White;
             this.exportReportButton.Name = "exportReportButton";
@@ -280,7 +280,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             // printButton
             // 
             this.printButton.BackColor = System.Drawing.Color.Transparent;
-            this.printButton.BackgroundImage = global::lornevia.application.mirror.ui.measurecontrols.Properties.Resources.blackButton;
+            this.printButton.BackgroundImage = global::Properties.Resources.blackButton;
             resources.ApplyResources(this.printButton, "printButton");
             this.printButton.ForeColor = System.Drawing.Color.White;
             this.printButton.Name = "printButton";

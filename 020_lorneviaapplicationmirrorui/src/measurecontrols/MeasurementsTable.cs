@@ -27,7 +27,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		[JavaFlags(4)]
 		public ContextAspectFactory contextAspect;
 		[JavaFlags(4)]
-		public Logger logger;
+		public lornevia.application.core.interfaces.Logger logger;
 		[JavaFlags(4)]
 		public java.util.ArrayList seriesList;
 		[JavaFlags(4)]

@@ -19,7 +19,7 @@ namespace lornevia.application.mirror.ui.mprplanecontrols
 		/// <summary>
 		/// Three ports: model, viewers to drive, and the data source whose changes reset the plane.
 		/// </summary>
-		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[]{new PortDefinitionImpl(MPRPlaneControls.MODEL, "model", new Port.AspectInformer(DataSet.ASPECT_INFORMER_IMPL).informAspect(), 3), new PortDefinitionImpl(MPRPlaneControls.VIEWER, "viewer to manipulate", new Port.AspectInformer(Viewer.ASPECT_INFORMER_IMPL).informAspect(), 3), new PortDefinitionImpl(MPRPlaneControls.INPUT, "data source to query", new Port.AspectInformer(DataSource.ASPECT_INFORMER_IMPL).informAspect(), 3), };
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[]{new Port.Definition(MPRPlaneControls.MODEL, typeof(DataSet), Port.SINGULAR, 0), new Port.Definition(MPRPlaneControls.VIEWER, typeof(Viewer), Port.COLLECTIVE, 0), new Port.Definition(MPRPlaneControls.INPUT, typeof(DataSource), Port.SINGULAR, 0), };
 		private Portal.Listener modelPortSink;
 		
 		private readonly DataSentry model;

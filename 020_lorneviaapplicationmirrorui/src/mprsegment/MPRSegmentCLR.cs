@@ -61,7 +61,7 @@ namespace lornevia.application.mirror.ui.mprsegment
             // startButton
             // 
             this.startButton.BackColor = System.Drawing.Color.Transparent;
-            this.startButton.BackgroundImage = global::lornevia.application.mirror.ui.Properties.Resources.blackButton;
+            this.startButton.BackgroundImage = global::Properties.Resources.blackButton;
             resources.ApplyResources(this.startButton, "startButton");
             this.startButton.ForeColor = System.Drawing.Color.White;
             this.startButton.Name = "startButton";

@@ -46,7 +46,7 @@ namespace lornevia.application.mirror.ui.progress
 
 		// Class Ports
 
-		private static readonly Port.Definition []portDefinitions = {new Port.Definition("#ModelPort", "DataSet", 1), new Port.Definition("#ControllerModelPort", "DataSet", 1), new Port.Definition("#ProgressBarPort", "DataSet", 1)};
+		private static readonly Port.Definition []portDefinitions = {new Port.Definition("#ModelPort", "DataSet", Port.SINGULAR, 0), new Port.Definition("#ControllerModelPort", "DataSet", Port.SINGULAR, 0), new Port.Definition("#ProgressBarPort", "DataSet", Port.SINGULAR, 0)};
 		/// <summary>
 		/// The hub itself owns this wrapper, so progress is tracked even when no progress bar view
 		/// is wired to the port.

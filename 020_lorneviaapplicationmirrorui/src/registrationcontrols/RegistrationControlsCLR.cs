@@ -61,7 +61,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 			Enabled = false;
 		}
 
-		public override void Dispose(bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
 			{

@@ -19,7 +19,6 @@ using lornevia.application.mirror.imaging.utilities;
 using lornevia.application.mirror.ui.registrationcontrols;
 using lornevia.core;
 using lornevia.data;
-using lornevia.data.actions;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.imaging;

@@ -98,7 +98,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		private double m_threshold;
 		
 		/// <summary>Global logger </summary>
-		private Logger m_logger = null;
+		private lornevia.application.core.interfaces.Logger m_logger = null;
 		
 		/// <summary>Bitmaps of each series </summary>
 		private List<List<Image>> m_seriesImages = null;

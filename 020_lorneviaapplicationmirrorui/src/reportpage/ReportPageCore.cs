@@ -41,7 +41,7 @@ public partial class ReportPageCore : ReportPage
 	private bool m_showDetailsStatus;
 	private DataSet m_progressDataSet;
 	private IResponseProduct m_product;
-	private Logger m_logger;
+	private lornevia.application.core.interfaces.Logger m_logger;
 	private static readonly Port.Definition[] PORT_DEFINITIONS;
 	private Portal.Listener modelPortSink;
 	private readonly DataSentry model;

@@ -208,7 +208,7 @@ components.Dispose();
 			// singleSegmentButton
 			// 
 			this.singleSegmentButton.BackColor = System.Drawing.Color.Transparent;
-			this.singleSegmentButton.BackgroundImage = global::lornevia.application.mirror.ui.Properties.Resources.blackButton;
+			this.singleSegmentButton.BackgroundImage = global::Properties.Resources.blackButton;
 			resources.ApplyResources(this.singleSegmentButton, "singleSegmentButton");
 			this.singleSegmentButton.ForeColor = System.Drawing.Color.White;
 			this.singleSegmentButton.Name = "singleSegmentButton";
@@ -218,7 +218,7 @@ components.Dispose();
 			// resetButton
 			// 
 			this.resetButton.BackColor = System.Drawing.Color.Transparent;
-			this.resetButton.BackgroundImage = global::lornevia.application.mirror.ui.Properties.Resources.blackButton;
+			this.resetButton.BackgroundImage = global::Properties.Resources.blackButton;
 			resources.ApplyResources(this.resetButton, "resetButton");
 			this.resetButton.ForeColor = System.Drawing.Color.White;
 			this.resetButton.Name = "resetButton";
@@ -228,7 +228,7 @@ components.Dispose();
 			// multiSegmentButton
 			// 
 			this.multiSegmentButton.BackColor = System.Drawing.Color.Transparent;
-			this.multiSegmentButton.BackgroundImage = global::lornevia.application.mirror.ui.Properties.Resources.blackButton;
+			this.multiSegmentButton.BackgroundImage = global::Properties.Resources.blackButton;
 			resources.ApplyResources(this.multiSegmentButton, "multiSegmentButton");
 			this.multiSegmentButton.ForeColor = System.Drawing.Color.White;
 			this.multiSegmentButton.Name = "multiSegmentButton";

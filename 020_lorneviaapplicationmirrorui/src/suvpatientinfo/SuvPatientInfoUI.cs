@@ -83,7 +83,7 @@ namespace lornevia.application.mirror.ui.suvpatientinfo
 		/// Clean up any resources being used.
 		/// </summary>
 		[com.ms.vjsharp.cor.JavaFlags(4)]
-		public override void  Dispose(bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
 			{

@@ -4,8 +4,6 @@ using com.ms.vjsharp.cor;
 using com.ms.vjsharp.lang;
 using lornevia.core;
 using lornevia.application.core.interfaces;
-using lornevia.util.common.core;
-using lornevia.util.imageProcessing.core;
 using lornevia.application.imaging.utilities;
 using lornevia.application.mirror.data.utilities;
 using lornevia.data.model;

@@ -4,15 +4,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using lornevia.application.mirror.imaging;
-using lornevia.application.mirror.ui.dialogs;
 using lornevia.application.mirror.ui.thumbnailbar.events;
-using lornevia.application.mirror.ui.util;
 using lornevia.core;
-using lornevia.core.events;
 using lornevia.data;
 using lornevia.data.model;
 using lornevia.imaging;
-using lornevia.imaging.spi;
 using lornevia.util;
 using java.util;
 

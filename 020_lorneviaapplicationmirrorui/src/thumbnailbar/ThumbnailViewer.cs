@@ -71,7 +71,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
         private IContainer            components;        // required by designer
 
-        private readonly Logger logger;
+        private readonly lornevia.application.core.interfaces.Logger logger;
 
         private readonly ThumbnailBarCore core;
 

@@ -270,7 +270,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 		private readonly lornevia.data.model.StateChangeListener syncScrollerModelSink;
 		
 		[global::com.ms.vjsharp.cor.JavaFlags(4)]
-		public  override void Dispose(bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			if (disposing && (this.components != null))
 			{
