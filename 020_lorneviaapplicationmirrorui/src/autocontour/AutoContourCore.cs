@@ -67,7 +67,13 @@ namespace lornevia.application.mirror.ui.autocontour
         private readonly AutoContourUI ui;
         private readonly core.ContextAspectFactory contextAspect;
         private mirrorimgingutility.LayerManager m_layerManager;
-        private static readonly core.Port.Definition[] PORT_DEFINITIONS;
+        private static readonly core.Port.Definition[] PORT_DEFINITIONS = new core.Port.Definition[] {
+            new core.Port.Definition(AutoContour.MODEL, typeof(data.model.DataSet), core.Port.SINGULAR, 0),
+            new core.Port.Definition(AutoContour.VIEWER1, typeof(viewer.Viewer), core.Port.SINGULAR, 0),
+            new core.Port.Definition(AutoContour.VIEWER2, typeof(viewer.Viewer), core.Port.SINGULAR, 0),
+            new core.Port.Definition(AutoContour.DATAVIEW, typeof(data.DataView), core.Port.SINGULAR, 0),
+            new core.Port.Definition(AutoContour.DATAVIEW2, typeof(data.DataView), core.Port.SINGULAR, 0),
+            new core.Port.Definition(AutoContour.LAYERMANAGER, typeof(mirrorimgingutility.LayerManager), core.Port.SINGULAR, 0) };
 
         private core.Portal.Listener modelPortSink;
         private core.Portal.Listener dataviewPortSink;
@@ -97,7 +103,7 @@ namespace lornevia.application.mirror.ui.autocontour
             this.layerManagerModelSink = new LayerManagerModelSink(this);
 
             this.ui = ui;
-            this.portal = new core.PortalImpl(ui, PORT_DEFINITIONS);
+            this.portal = new core.PortalImpl((lornevia.core.Portal) ui, PORT_DEFINITIONS);
             this.portal.port("#ModelPort").addListener(modelPortSink);
             this.portal.port("#ViewerPort1").addListener(viewer1PortSink);
             this.portal.port("#ViewerPort2").addListener(viewer2PortSink);

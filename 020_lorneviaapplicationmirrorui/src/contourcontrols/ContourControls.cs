@@ -47,9 +47,9 @@ namespace lornevia.application.mirror.ui.contourcontrols
 
         public sealed class Model
         {
-            public static readonly int hideControls;
-            public static readonly int disableControls;
-            private static readonly data.model.DataSet[] _template;
+            public static readonly int hideControls = ContourControls.Infoset.tag("hideControls");
+            public static readonly int disableControls = ContourControls.Infoset.tag("disableControls");
+            private static readonly data.model.DataSet[] _template = new data.model.DataSet[1];
 
             public static data.model.DataSet template()
             {
@@ -70,7 +70,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 
         public sealed class Infoset
         {
-            private static readonly data.model.Infoset instance;
+            private static readonly data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
             public static java.lang.Class klass()
             {

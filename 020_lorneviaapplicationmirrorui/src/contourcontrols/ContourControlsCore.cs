@@ -44,7 +44,14 @@ namespace lornevia.application.mirror.ui.contourcontrols
 		private bool m_licensed;
 		private DataSet m_progressDataSet;
 		private static int MAX_NUM_VIEWERS;
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+			new Port.Definition(ContourControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+			new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),
+			new Port.Definition(ContourControls.INTERACTOR, typeof(KernelInteractor), Port.COLLECTIVE, 0),
+			new Port.Definition(ContourControls.VIEWER, typeof(Viewer), Port.COLLECTIVE, 0),
+			new Port.Definition(ContourControls.LESIONMANAGER, typeof(LesionManager), Port.SINGULAR, 0),
+			new Port.Definition(ContourControls.LAYERMANAGER, typeof(LayerManager), Port.SINGULAR, 0),
+			new Port.Definition(ContourControls.SYNCSCROLLER, typeof(SyncScroller), Port.COLLECTIVE, 0) };
 		private Portal.Listener modelPortSink;
 		private Portal.Listener productPortSink;
 		private readonly DataSentry model;
@@ -155,7 +162,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			propagateSeriesListener = new PropagateSeriesListener(this);
 			syncScrollerPortSink = new SyncScrollerPortListener(this);
 			this.ui = ui;
-			portal = new PortalImpl(ui, PORT_DEFINITIONS);
+			portal = new PortalImpl((lornevia.core.Portal) ui, PORT_DEFINITIONS);
 			lesionManager = null;
 
 			imagingContext = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
@@ -943,6 +950,14 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			propagateToSeries(srcViewer, dstViewer, graphic);
 		}
 		
+		/// <summary>
+		/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+		/// </summary>
+		private void createProgressDataSet()
+		{
+			m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("ContourControls");
+		}
+
 		private void  updateProgress(int count, int total)
 		{
 			// The progress model is created on first use. If it still cannot be made, progress

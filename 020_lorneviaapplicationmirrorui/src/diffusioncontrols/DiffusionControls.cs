@@ -7,7 +7,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 		[com.ms.vjsharp.cor.JavaFlags(57)]
 		public sealed class Model
 		{
-			public static readonly int thresholdPolicy;
+			public static readonly int thresholdPolicy = DiffusionControls.Infoset.tag("thresholdPolicy");
 			
 			public const string thrsPlcy_AbsLowMinusHigh_Str = "AbsLowMinusHigh";
 			
@@ -82,7 +82,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 		[com.ms.vjsharp.cor.JavaFlags(57)]
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 			
 			[com.ms.vjsharp.cor.JavaFlags(25)]
 			public static string prefix()

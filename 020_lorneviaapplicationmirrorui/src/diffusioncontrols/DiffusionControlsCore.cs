@@ -882,6 +882,14 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
         /// reset to 0 instead of showing a full bar. Nothing happens while no progress dataset
         /// exists.
         /// </summary>
+        /// <summary>
+        /// Takes this panel's progress data set from the progress hub (see ProgressHub).
+        /// </summary>
+        private void createProgressDataSet()
+        {
+        	m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("DiffusionControls");
+        }
+
         private void updateProgress(int total, int count)
         {
             if (m_progressDataSet != null)

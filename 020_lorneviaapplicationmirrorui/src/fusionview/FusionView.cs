@@ -23,7 +23,11 @@ namespace lornevia.application.mirror.ui.fusionview
         public const string MODEL = "#ModelPort";
         public const string VIEWER = "#ViewerPort";
         public const string SYNCSCROLLER = "#SyncScrollerPort";
-        private static readonly Port.Definition[] PORT_DEFINITIONS;
+        private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+            new Port.Definition(MODEL, typeof(DataSet), Port.SINGULAR, 0),
+            new Port.Definition(VIEWER, typeof(Viewer), Port.COLLECTIVE, 0),
+            new Port.Definition(SYNCSCROLLER, typeof(SyncScroller), Port.SINGULAR, 0),
+            new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0) };
 
         private readonly PortalImpl portal;
         private MirrorContext mirrorContext;
@@ -754,7 +758,7 @@ namespace lornevia.application.mirror.ui.fusionview
                 return klass;
             }
         
-            public static readonly InfosetModel instance;
+            public static readonly InfosetModel instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
         
             public static int tag(string name)
             {
@@ -783,13 +787,13 @@ namespace lornevia.application.mirror.ui.fusionview
         public sealed class Model
         {
             public static readonly string Name;
-            public static readonly int viewerPin1;
-            public static readonly int viewerPin2;
-            public static readonly int outputViewerPin;
-            public static readonly int dataPin1;
-            public static readonly int dataPin2;
-            public static readonly int outputDataPin1;
-            public static readonly int outputDataPin2;
+            public static readonly int viewerPin1 = FusionView.Infoset.tag("viewerPin1");
+            public static readonly int viewerPin2 = FusionView.Infoset.tag("viewerPin2");
+            public static readonly int outputViewerPin = FusionView.Infoset.tag("outputViewerPin");
+            public static readonly int dataPin1 = FusionView.Infoset.tag("dataPin1");
+            public static readonly int dataPin2 = FusionView.Infoset.tag("dataPin2");
+            public static readonly int outputDataPin1 = FusionView.Infoset.tag("outputDataPin1");
+            public static readonly int outputDataPin2 = FusionView.Infoset.tag("outputDataPin2");
             [JavaFlags(25)]
             public static DataSet template()
             {
@@ -804,7 +808,7 @@ namespace lornevia.application.mirror.ui.fusionview
                 return var_template;
             }
         
-            private static readonly DataSet[] _template;
+            private static readonly DataSet[] _template = new DataSet[1];
         
             [JavaFlags(4227077)]
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

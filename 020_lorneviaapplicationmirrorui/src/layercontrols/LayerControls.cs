@@ -48,15 +48,14 @@ namespace lornevia.application.mirror.ui.layercontrols
 		sealed class Model
 		{
 			/// <summary>
-			/// These are attribute tags in the model; they are read-only and get their values
-			/// outside these lines.
+			/// Attribute tags of the model.
 			/// </summary>
-			public static readonly int manageInput;
-			public static readonly int unselectAllGraphics;
-			public static readonly int activeGraphicsDeleted;
-			public static readonly int activeLayer;
-			public static readonly int activeUser;
-			public static readonly int userVisibility;
+			public static readonly int manageInput = LayerControls.Infoset.tag("manageInput");
+			public static readonly int unselectAllGraphics = LayerControls.Infoset.tag("unselectAllGraphics");
+			public static readonly int activeGraphicsDeleted = LayerControls.Infoset.tag("activeGraphicsDeleted");
+			public static readonly int activeLayer = LayerControls.Infoset.tag("activeLayer");
+			public static readonly int activeUser = LayerControls.Infoset.tag("activeUser");
+			public static readonly int userVisibility = LayerControls.Infoset.tag("userVisibility");
 
 			private static lornevia.data.model.DataSet[] _template = new lornevia.data.model.DataSet[1];
 
@@ -85,7 +84,7 @@ namespace lornevia.application.mirror.ui.layercontrols
 			{
 			}
 
-			private static lornevia.data.model.Infoset instance = null;
+			private static lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 			public static String prefix()
 			{
@@ -94,8 +93,7 @@ namespace lornevia.application.mirror.ui.layercontrols
 
 			public static int tag(String name)
 			{
-				// Throws if instance has not been set or the name is unknown; nothing in this
-				// class assigns instance.
+				// Throws if the name is unknown to the infoset.
 				return instance.getAttributeDefinition(name).getTag();
 			}
 

@@ -952,7 +952,16 @@ namespace lornevia.application.mirror.ui.layercontrols
             }
         }
 
-        private static readonly Port.Definition[] PORT_DEFINITIONS;
+        private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+            new Port.Definition(LayerControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+            new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),
+            new Port.Definition(LayerControls.INPUT, typeof(DataSource), Port.SINGULAR, 0),
+            new Port.Definition(LayerControls.INTERACTOR, typeof(KernelInteractor), Port.COLLECTIVE, 0),
+            new Port.Definition(LayerControls.VIEWER, typeof(Viewer), Port.COLLECTIVE, 0),
+            new Port.Definition(LayerControls.MEASURE, typeof(MeasureControlsUI), Port.SINGULAR, 0),
+            new Port.Definition(LayerControls.LESIONMANAGER, typeof(LesionManager), Port.SINGULAR, 0),
+            new Port.Definition(LayerControls.MPRDATA, typeof(TransientDataView), Port.COLLECTIVE, 0),
+            new Port.Definition(LayerControls.THUMBNAILBAR, typeof(ThumbnailBar), Port.SINGULAR, 0) };
 
         private const double EPSILON = 0.0001d;
         private lornevia.application.core.interfaces.Logger logger;
@@ -1279,6 +1288,14 @@ namespace lornevia.application.mirror.ui.layercontrols
             return StringImpl.equals(layerName, "")
                 ? false
                 : getUserData(userName) != null && getUserData(userName).getEditPermission();
+        }
+
+        /// <summary>
+        /// Takes this panel's progress data set from the progress hub (see ProgressHub).
+        /// </summary>
+        private void createProgressDataSet()
+        {
+        	progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("LayerControls");
         }
 
         public virtual void updateProgress(string message, int total, int count)

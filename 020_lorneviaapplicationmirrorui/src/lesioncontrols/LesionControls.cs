@@ -28,16 +28,16 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		/// </summary>
 		public sealed class Model
 		{
-			public static readonly System.String Name;
+			public static readonly System.String Name = "lesioncontrols:Model";
 
-			public static readonly int hideControls;
-			public static readonly int disableControls;
-			public static readonly int lesions2d;
-			public static readonly int reconfigure;
-			public static readonly int recistSet;
-			public static readonly int crosshairSet;
-			public static readonly int nonTargetSet;
-			public static readonly int volumeSet;
+			public static readonly int hideControls = LesionControls.Infoset.tag("hideControls");
+			public static readonly int disableControls = LesionControls.Infoset.tag("disableControls");
+			public static readonly int lesions2d = LesionControls.Infoset.tag("lesions2d");
+			public static readonly int reconfigure = LesionControls.Infoset.tag("reconfigure");
+			public static readonly int recistSet = LesionControls.Infoset.tag("recistSet");
+			public static readonly int crosshairSet = LesionControls.Infoset.tag("crosshairSet");
+			public static readonly int nonTargetSet = LesionControls.Infoset.tag("nonTargetSet");
+			public static readonly int volumeSet = LesionControls.Infoset.tag("volumeSet");
 
 			/// <summary>
 			/// A one-element array serves as the lock object and holds the template, which stays
@@ -71,12 +71,12 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 			/// </summary>
 			public sealed class MeasurementSet
 			{
-				public static readonly System.String Name;
+				public static readonly System.String Name = "lesioncontrols:MeasurementSet";
 
-				public static readonly int setId;
-				public static readonly int total;
-				public static readonly int ids;
-				public static readonly int values;
+				public static readonly int setId = LesionControls.Infoset.tag("setId");
+				public static readonly int total = LesionControls.Infoset.tag("total");
+				public static readonly int ids = LesionControls.Infoset.tag("ids");
+				public static readonly int values = LesionControls.Infoset.tag("values");
 			}
 		}
 
@@ -85,7 +85,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		/// </summary>
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 			public static System.String prefix()
 			{

@@ -44,7 +44,15 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		private const int TAG_CHILD_NAME					= 0x40075000;
 		private const int TAG_CELL_INDEX					= 0x4007500C;
 
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+			new Port.Definition(LesionControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.VIEWER, typeof(Viewer), Port.COLLECTIVE, 0),
+			new Port.Definition(LesionControls.INPUT, typeof(DataSource), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.LESIONMANAGER, typeof(LesionManager), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.INTERACTIONSCHEME, typeof(InteractionScheme), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.MEASURECONTROLS, typeof(MeasureControls), Port.SINGULAR, 0),
+			new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.LAYERMANAGER, typeof(LayerManager), Port.SINGULAR, 0) };
 
 		private lornevia.application.core.interfaces.Logger logger;
 		private ArrayList viewerList;
@@ -1067,6 +1075,14 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		/// The progress set is created lazily on first use. If creation fails, the update is
 		/// skipped silently.
 		/// </summary>
+		/// <summary>
+		/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+		/// </summary>
+		private void createProgressDataSet()
+		{
+			m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("LesionControls");
+		}
+
 		public virtual void updateProgress(String message, int total, int count)
 		{
 

@@ -45,9 +45,9 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 
 			public const int measurmentValue = 0x65091803;
 
-			public static readonly int lesions2d;
+			public static readonly int lesions2d = MeasureControls.Infoset.tag("lesions2d");
 
-			public static readonly int compareAll;
+			public static readonly int compareAll = MeasureControls.Infoset.tag("compareAll");
 
 			private static readonly DataSet[] _template = new DataSet[1];
 
@@ -93,7 +93,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 				return "measurecontrols";
 			}
 
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 			/**
 			 * Returns java.lang.Class instance of self.

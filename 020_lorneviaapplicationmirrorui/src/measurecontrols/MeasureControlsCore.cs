@@ -4,7 +4,14 @@ namespace lornevia.application.mirror.ui.measurecontrols
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/application/mirror/ui/measurecontrols/MeasureControls;")]
 	public partial class MeasureControlsCore : MeasureControls
 	{
-		private static readonly lornevia.core.Port.Definition[] PORT_DEFINITIONS;
+		private static readonly lornevia.core.Port.Definition[] PORT_DEFINITIONS = new lornevia.core.Port.Definition[] {
+			new lornevia.core.Port.Definition(MeasureControls.MODEL, typeof(lornevia.data.model.DataSet), lornevia.core.Port.SINGULAR, 0),
+			new lornevia.core.Port.Definition("#ProductPort", typeof(lornevia.application.mirror.imaging.utilities.IResponseProduct), lornevia.core.Port.SINGULAR, 0),
+			new lornevia.core.Port.Definition(MeasureControls.VIEWER, typeof(lornevia.imaging.viewer.Viewer), lornevia.core.Port.COLLECTIVE, 0),
+			new lornevia.core.Port.Definition(MeasureControls.LESIONMANAGER, typeof(lornevia.application.mirror.imaging.utilities.LesionManager), lornevia.core.Port.SINGULAR, 0),
+			new lornevia.core.Port.Definition(MeasureControls.SYNCSCROLLER, typeof(lornevia.application.mirror.ui.syncscroller.SyncScroller), lornevia.core.Port.COLLECTIVE, 0),
+			new lornevia.core.Port.Definition(MeasureControls.INPUT, typeof(lornevia.data.DataSource), lornevia.core.Port.SINGULAR, 0),
+			new lornevia.core.Port.Definition(MeasureControls.LAYERMANAGER, typeof(lornevia.application.mirror.imaging.utilities.LayerManager), lornevia.core.Port.SINGULAR, 0) };
 		[com.ms.vjsharp.cor.JavaFlags(20)]
 		public readonly MeasureControlsUI m_ui;
 		private readonly lornevia.core.PortalImpl portal;

@@ -25,7 +25,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 
         public sealed class Infoset
         {
-            private static readonly lornevia.data.model.Infoset instance;
+            private static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
 
             public static java.lang.Class klass()
             {
@@ -46,9 +46,9 @@ namespace lornevia.application.mirror.ui.mprsegment
 
         public sealed class Model
         {
-            public static readonly int viewerGroup;
+            public static readonly int viewerGroup = MPRSegment.Infoset.tag("viewerGroup");
 
-            private static readonly DataSet[] _template;
+            private static readonly DataSet[] _template = new DataSet[1];
 
             public static DataSet template()
             {
@@ -66,11 +66,11 @@ namespace lornevia.application.mirror.ui.mprsegment
 
             public sealed class ViewerGroup
             {
-                public static readonly string Name;
+                public static readonly string Name = "mprsegment:ViewerGroup";
 
-                public static readonly int twoDPin;
+                public static readonly int twoDPin = MPRSegment.Infoset.tag("twoDPin");
 
-                public static readonly int mprPin;
+                public static readonly int mprPin = MPRSegment.Infoset.tag("mprPin");
             }
         }
     }

@@ -34,7 +34,11 @@ namespace lornevia.application.mirror.ui.mprsegment
 		private readonly VolumeContext volumeContext;
 		private DataSet m_progressDataSet;
 
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+			new Port.Definition(MPRSegment.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+			new Port.Definition(MPRSegment.INTERACTOR, typeof(KernelInteractor), Port.COLLECTIVE, 0),
+			new Port.Definition(MPRSegment.VIEWER, typeof(Viewer), Port.COLLECTIVE, 0),
+			new Port.Definition(MPRSegment.LESIONMANAGER, typeof(LesionManager), Port.SINGULAR, 0) };
 		private Portal.Listener modelPortSink;
 		private readonly DataSentry model;
 		private Portal.Listener interactorPortSink;
@@ -55,7 +59,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 			segmentationListener = new SegmentationListener(this);
 			lesionManagerPortSink = new LesionManagerPortSink(this);
 			this.ui = ui;
-			portal = new PortalImpl(ui, PORT_DEFINITIONS);
+			portal = new PortalImpl((lornevia.core.Portal) ui, PORT_DEFINITIONS);
 			port("#ModelPort").addListener(modelPortSink);
 			portal.port("#InteractorPort").addListener(interactorPortSink);
 			portal.port("#ViewerPort").addListener(viewerPortSink);
@@ -547,6 +551,14 @@ namespace lornevia.application.mirror.ui.mprsegment
 				}
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+		/// </summary>
+		private void createProgressDataSet()
+		{
+			m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("MPRSegment");
 		}
 
 		public virtual void updateProgress(string message, int total, int count)

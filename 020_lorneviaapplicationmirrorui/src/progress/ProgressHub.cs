@@ -154,6 +154,26 @@ namespace lornevia.application.mirror.ui.progress
 		}
 		// class ProgressBarSink 
 
+		/// <summary>
+		/// The progress data set of the given name in the model of the hub bound as "#ProgressHub"
+		/// (the product binds its hub there), created on first use, so the progress bar shows its
+		/// count, total and message. Null when no hub or hub model is there.
+		/// </summary>
+		public static DataSet createProgressDataSet(string name)
+		{
+			ProgressHub hub = (ProgressHub) ContextBroker.bindToObject("#ProgressHub");
+			if (hub == null || hub.getModel() == null) return null;
+			SequenceAttribute sequence = (SequenceAttribute) hub.getModel().get(ProgressBar.Model.progress);
+			for (int i = 0; sequence != null && i < sequence.size(); i++)
+				if (name.Equals(sequence.get(i).getStringAt(ProgressBar.Model.Progress.name, 0, ""))) return sequence.get(i);
+			DataSet progressDataSet = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+			progressDataSet.setAt(ProgressBar.Model.Progress.name, 0, name);
+			progressDataSet.setAt(ProgressBar.Model.Progress.count, 0, 0);
+			progressDataSet.setAt(ProgressBar.Model.Progress.total, 0, 0);
+			hub.getModel().add(ProgressBar.Model.progress, progressDataSet);
+			return progressDataSet;
+		}
+
 		private void refresh()
 		{
 			// With no controller model wired, progress is dropped silently.

@@ -25,7 +25,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 
 		public sealed class Model
 		{
-			public static readonly int imageReset;
+			public static readonly int imageReset = RegistrationControls.Infoset.tag("imageReset");
 
 			public Model()
 			{
@@ -40,7 +40,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 		// class Model 
 		public sealed class Infoset
 		{
-			private static lornevia.data.model.Infoset instance;
+			private static lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 			public Infoset()
 			{
@@ -56,8 +56,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 
 			public static int tag(String name)
 			{
-				// Throws if instance was never set, and the lookup's result is used with no null
-				// check.
+				// The lookup's result is used with no null check.
 				return instance.getAttributeDefinition(name).getTag();
 			}
 			// tag()

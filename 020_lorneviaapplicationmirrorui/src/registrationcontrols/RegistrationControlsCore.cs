@@ -102,8 +102,8 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				private readonly PortalImpl portal;
 				private MirrorContext mirrorContext;
 				private IResponseProduct product;
-				private static readonly ContextAspectFactory contextAspect;
-				private static readonly VolumeContext volumeContext;
+				private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
+				private static readonly VolumeContext volumeContext = (VolumeContext) ContextBroker.bindToObject("#VolumeContext");
 				private const double EPSILON = 0.0001;
 				private DataView referenceDataView;
 				private DataView homologousDataView;
@@ -138,7 +138,21 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				private double[][] initialRefNormal;
 				private string registeredSeriesPrefix;
 				private ArrayList savedSeries;
-				private static readonly lornevia.core.Port.Definition[] PORT_DEFINITIONS;
+				private static readonly lornevia.core.Port.Definition[] PORT_DEFINITIONS = new lornevia.core.Port.Definition[] {
+					new lornevia.core.Port.Definition(RegistrationControls.MODEL, typeof(DataSet), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition("#ProductPort", typeof(IResponseProduct), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.DATAVIEW1, typeof(DataView), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.DATAVIEW2, typeof(DataView), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.VIEWER1, typeof(Viewer), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.VIEWER2, typeof(Viewer), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.VIEWER3, typeof(Viewer), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INPUT1, typeof(DataView), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INPUT2, typeof(DataView), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INPUT, typeof(DataSource), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.REGISTRATIONMANAGER, typeof(RegistrationManager), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.DATAREGISTRATION, typeof(DataRegistration), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INTERACTOR, typeof(KernelInteractor), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INTERACTIONSCHEME, typeof(InteractionScheme), lornevia.core.Port.SINGULAR, 0) };
 				private lornevia.application.core.interfaces.Persistence pointPersistor;
 				private readonly DataSentry model;
 				private lornevia.core.Portal.Listener modelPortSink;
@@ -952,6 +966,14 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				/// When count equals total, including 0/0, the bar is reset to zero, which hides it
 				/// while still setting the message.
 				/// </summary>
+				/// <summary>
+				/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+				/// </summary>
+				private void createProgressDataSet()
+				{
+					progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("RegistrationControls");
+				}
+
 				private void updateProgress( int total, int count, string message )
 				{
 					if ( progressDataSet != null )

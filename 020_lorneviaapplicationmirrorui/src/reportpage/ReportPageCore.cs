@@ -42,7 +42,9 @@ public partial class ReportPageCore : ReportPage
 	private DataSet m_progressDataSet;
 	private IResponseProduct m_product;
 	private lornevia.application.core.interfaces.Logger m_logger;
-	private static readonly Port.Definition[] PORT_DEFINITIONS;
+	private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+		new Port.Definition(ReportPage.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+		new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0) };
 	private Portal.Listener modelPortSink;
 	private readonly DataSentry model;
 	private readonly StateChangeListener controlModelSink;
@@ -484,6 +486,14 @@ public partial class ReportPageCore : ReportPage
 	/// <param name="count">Current step (zero-based).</param>
 	/// <param name="message">A message to display.</param>
 	
+	/// <summary>
+	/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+	/// </summary>
+	public virtual void createProgressDataSet()
+	{
+		m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("ReportPage");
+	}
+
 	public virtual void updateProgress(int total, int count, String  message)
 	{
 		// Progress is dropped silently when no progress data set is held.

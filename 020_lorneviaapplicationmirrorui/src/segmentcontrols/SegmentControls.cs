@@ -113,7 +113,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			/// four Single attributes under the "segmentcontrols" prefix. The prefix string must
 			/// match prefix().
 			/// </summary>
-			public static readonly lornevia.data.model.Infoset instance = InfosetHelper.addMethods(new lornevia.data.model.Infoset(prefix(), typeof(SegmentControls.Infoset), new object[][]{new object[]{"compare_date_offset_3", typeof(System.Single), 1}, new object[]{"compare_date_offset_36", typeof(System.Single), 1}, new object[]{"compare_date_offset_12", typeof(System.Single), 1}, new object[]{"compare_date_offset_24", typeof(System.Single), 1}}), "segmentcontrols");
+			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 			
 			//
 			// Methods:
@@ -162,73 +162,73 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			/// These readonly fields have no initializer here, so they hold 0 unless assigned
 			/// elsewhere.
 			/// </summary>
-			public static readonly System.Int32 referencePhysician;
-			public static readonly System.Int32 referenceInstitution;
-			public static readonly System.Int32 referenceStudyDate;
-			public static readonly System.Int32 referenceAccessionNum;
-			public static readonly System.Int32 referenceSeriesDescription;
-			public static readonly System.Int32 referenceStudyDescription;
+			public static readonly System.Int32 referencePhysician = SegmentControls.Infoset.tag("referencePhysician");
+			public static readonly System.Int32 referenceInstitution = SegmentControls.Infoset.tag("referenceInstitution");
+			public static readonly System.Int32 referenceStudyDate = SegmentControls.Infoset.tag("referenceStudyDate");
+			public static readonly System.Int32 referenceAccessionNum = SegmentControls.Infoset.tag("referenceAccessionNum");
+			public static readonly System.Int32 referenceSeriesDescription = SegmentControls.Infoset.tag("referenceSeriesDescription");
+			public static readonly System.Int32 referenceStudyDescription = SegmentControls.Infoset.tag("referenceStudyDescription");
 
-			public static readonly System.Int32 comparePhysician;
-			public static readonly System.Int32 compareInstitution;
-			public static readonly System.Int32 compareStudyDate;
-			public static readonly System.Int32 compareAccessionNum;
-			public static readonly System.Int32 compareSeriesDescription;
-			public static readonly System.Int32 compareStudyDescription;
+			public static readonly System.Int32 comparePhysician = SegmentControls.Infoset.tag("comparePhysician");
+			public static readonly System.Int32 compareInstitution = SegmentControls.Infoset.tag("compareInstitution");
+			public static readonly System.Int32 compareStudyDate = SegmentControls.Infoset.tag("compareStudyDate");
+			public static readonly System.Int32 compareAccessionNum = SegmentControls.Infoset.tag("compareAccessionNum");
+			public static readonly System.Int32 compareSeriesDescription = SegmentControls.Infoset.tag("compareSeriesDescription");
+			public static readonly System.Int32 compareStudyDescription = SegmentControls.Infoset.tag("compareStudyDescription");
 			/** Meas Model Keyword "tumorVolume" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 tumorVolume;
+			public static readonly System.Int32 tumorVolume = SegmentControls.Infoset.tag("tumorVolume");
 			
 			/** Meas Model Keyword "maxDiameter" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 maxDiameter;
+			public static readonly System.Int32 maxDiameter = SegmentControls.Infoset.tag("maxDiameter");
 			/** Meas Model Keyword "scatterPlotData" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 scatterPlotData;
+			public static readonly System.Int32 scatterPlotData = SegmentControls.Infoset.tag("scatterPlotData");
 			/** Meas Model Keyword "scatterPlotValues" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 scatterPlotValues;
+			public static readonly System.Int32 scatterPlotValues = SegmentControls.Infoset.tag("scatterPlotValues");
 			/** Meas Model Keyword "scatterPlotOffsets" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 scatterPlotOffsets;
+			public static readonly System.Int32 scatterPlotOffsets = SegmentControls.Infoset.tag("scatterPlotOffsets");
 			/** Meas Model Keyword "increasingTumorValues" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 increasingTumorValues;
+			public static readonly System.Int32 increasingTumorValues = SegmentControls.Infoset.tag("increasingTumorValues");
 			/** Meas Model Keyword "stableTumorValues" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 stableTumorValues;
+			public static readonly System.Int32 stableTumorValues = SegmentControls.Infoset.tag("stableTumorValues");
 			/** Meas Model Keyword "decreasingTumorValues" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 decreasingTumorValues;
+			public static readonly System.Int32 decreasingTumorValues = SegmentControls.Infoset.tag("decreasingTumorValues");
 			/** Meas Model Keyword "histogramStart" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 histogramStart;
+			public static readonly System.Int32 histogramStart = SegmentControls.Infoset.tag("histogramStart");
 			/** Meas Model Keyword "histogramStop" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 histogramStop;
+			public static readonly System.Int32 histogramStop = SegmentControls.Infoset.tag("histogramStop");
 			/** Meas Model Keyword "histogramBins" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 histogramBins;
+			public static readonly System.Int32 histogramBins = SegmentControls.Infoset.tag("histogramBins");
 			/** Meas Model Keyword "whoMeasurement" bound to file "segmentcontrols.xml". */
 			
-			public static readonly System.Int32 whoMeasurement;
+			public static readonly System.Int32 whoMeasurement = SegmentControls.Infoset.tag("whoMeasurement");
 			
 			/// <summary>
 			/// min value to be displayed in GUI
 			/// </summary>
-			public static readonly System.Int32 min;
+			public static readonly System.Int32 min = SegmentControls.Infoset.tag("min");
 			/// <summary>
 			/// max value to be displayed in GUI
 			/// </summary>
-			public static readonly System.Int32 max;
+			public static readonly System.Int32 max = SegmentControls.Infoset.tag("max");
 			/// <summary>
 			/// mean value to be displayed in GUI
 			/// </summary>
-			public static readonly System.Int32 mean;
+			public static readonly System.Int32 mean = SegmentControls.Infoset.tag("mean");
 			/// <summary>
 			/// std dev value to be displayed in GUI
 			/// </summary>
-			public static readonly System.Int32 standardDeviation;
+			public static readonly System.Int32 standardDeviation = SegmentControls.Infoset.tag("standardDeviation");
 			/** Access DataSet template.
 			*/
 			

@@ -215,7 +215,16 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private static int BLUE_SCATTER_OFFSET;
 		
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+			new Port.Definition(SegmentControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+			new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.VIEWER1, typeof(lornevia.imaging.viewer.Viewer), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.VIEWER2, typeof(lornevia.imaging.viewer.Viewer), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.INPUT, typeof(DataSource), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.DATAVIEW1, typeof(DataView), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.DATAVIEW2, typeof(DataView), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.RENDERER3D, typeof(Renderer3D), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.LAYERMANAGER, typeof(LayerManager), Port.SINGULAR, 0) };
 		
 		private const int DEFAULT_REPORT = 0;
 		
@@ -382,7 +391,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			compareDataViewSink = new CompareDataViewListener(this);
 			
 			this.ui = ui;
-			portal = new PortalImpl(ui, PORT_DEFINITIONS);
+			portal = new PortalImpl((lornevia.core.Portal) ui, PORT_DEFINITIONS);
 			mirrorContext = null;
 			
 			imagingContext = (ImagingContext) ContextBroker.bindToObject("#ImagingContext");

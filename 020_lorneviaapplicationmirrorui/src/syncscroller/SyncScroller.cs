@@ -61,7 +61,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// </summary>
 		public const System.String PERSISTENCE = "#PersistencePort";
 
-		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[]{new Port.Definition(SyncScroller.MODEL, typeof(lornevia.data.model.DataSet), true, false, false, true), new Port.Definition(SyncScroller.VIEWER, typeof(lornevia.imaging.viewer.Viewer), false, false, true, false), new Port.Definition(SyncScroller.INPUT, typeof(lornevia.data.DataSource), true, false, false, true), new Port.Definition(SyncScroller.PERSISTENCE, typeof(esc.venus.mobile.persistence.VeoPersistenceManager), true, false, false, true)}
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[]{new Port.Definition(SyncScroller.MODEL, typeof(lornevia.data.model.DataSet), Port.SINGULAR, 0), new Port.Definition(SyncScroller.VIEWER, typeof(lornevia.imaging.viewer.Viewer), Port.COLLECTIVE, 0), new Port.Definition(SyncScroller.INPUT, typeof(lornevia.data.DataSource), Port.SINGULAR, 0), new Port.Definition(SyncScroller.PERSISTENCE, "VeoPersistenceManager", Port.SINGULAR, 0), new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0)}
 		;
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		[JavaFlags(57)]
 		public sealed class Infoset
 		{
-			private static lornevia.data.model.Infoset instance;
+			private static lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
 
 			public static System.String prefix()
 			{
@@ -235,14 +235,14 @@ namespace lornevia.application.mirror.ui.syncscroller
 		[JavaFlags(57)]
 		public sealed class Model
 		{
-			public static readonly int enabled;
-			public static readonly int link;
-			public static readonly int policy;
-			public static readonly int defaultPolicy;
-			public static readonly int outOfSync;
-			public static readonly int performRegistration;
-			public static readonly int autoLink;
-			private static readonly DataSet[] _template;
+			public static readonly int enabled = SyncScroller.Infoset.tag("enabled");
+			public static readonly int link = SyncScroller.Infoset.tag("link");
+			public static readonly int policy = SyncScroller.Infoset.tag("policy");
+			public static readonly int defaultPolicy = SyncScroller.Infoset.tag("defaultPolicy");
+			public static readonly int outOfSync = SyncScroller.Infoset.tag("outOfSync");
+			public static readonly int performRegistration = SyncScroller.Infoset.tag("performRegistration");
+			public static readonly int autoLink = SyncScroller.Infoset.tag("autoLink");
+			private static readonly DataSet[] _template = new DataSet[1];
 			[JavaFlags(25)]
 			public static DataSet template()
 			{
@@ -871,6 +871,14 @@ namespace lornevia.application.mirror.ui.syncscroller
 			double imageLocation = linkInfo.getImageLocation(dataNode);
 			double result = imageLocation;
 			return result;
+		}
+
+		/// <summary>
+		/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+		/// </summary>
+		private void createProgressDataSet()
+		{
+			progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("SyncScroller");
 		}
 
 		private void updateProgress(int total, int count)

@@ -20,15 +20,15 @@ namespace lornevia.application.mirror.ui.tagbrowser
         public sealed class Model
         {
             /// <summary>
-            /// These hold attribute tags, used as keys when reading and writing a model's settings.
+            /// Attribute tags, used as keys when reading and writing a model's settings.
             /// </summary>
-            public static readonly int grouping;
-            public static readonly int sorting;
-            public static readonly int fontFamily;
-            public static readonly int fontSize;
-            public static readonly int collapseSubGroups;
-            public static readonly int filter;
-            public static readonly int view;
+            public static readonly int grouping = TagBrowser.Infoset.getTag("grouping");
+            public static readonly int sorting = TagBrowser.Infoset.getTag("sorting");
+            public static readonly int fontFamily = TagBrowser.Infoset.getTag("fontFamily");
+            public static readonly int fontSize = TagBrowser.Infoset.getTag("fontSize");
+            public static readonly int collapseSubGroups = TagBrowser.Infoset.getTag("collapseSubGroups");
+            public static readonly int filter = TagBrowser.Infoset.getTag("filter");
+            public static readonly int view = TagBrowser.Infoset.getTag("view");
 
             public sealed class Sorting
             {
@@ -72,7 +72,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
 
             /** The tag prefix */
             public static String prefix()

@@ -65,29 +65,29 @@ public interface ThumbnailBar :
    /// values.
    /// </summary>
    public sealed class Model {
-      public static readonly string Name ;
-      public static readonly int locationInSource ;
-      public static readonly int leftClickPolicy ;
-      public static readonly int rightClickPolicy ;
-      public static readonly int allowGroupButton ;
-      public static readonly int initialPolicy ;
-      public static readonly int titlePolicy ;
-      public static readonly int highlightColor ;
-      public static readonly int selectedColor ;
-      public static readonly int tooltip ;
-      public static readonly int groupTitle ;
-      public static readonly int titleAlignment ;
-      public static readonly int sopInstanceUid ;
-      public static readonly int multipleOutputsPerThumbnail ;
-      public static readonly int multipleSelection ;
-      public static readonly int allowPhaseChange ;
-      public static readonly int sopTypes ;
-      public static readonly int output ;
-      public static readonly int display ;
-      public static readonly int thumbnail ;
-      public static readonly int icon ;
+      public static readonly string Name = "thumbnailbar:Model" ;
+      public static readonly int locationInSource = ThumbnailBar.Infoset.tag( "locationInSource" ) ;
+      public static readonly int leftClickPolicy = ThumbnailBar.Infoset.tag( "leftClickPolicy" ) ;
+      public static readonly int rightClickPolicy = ThumbnailBar.Infoset.tag( "rightClickPolicy" ) ;
+      public static readonly int allowGroupButton = ThumbnailBar.Infoset.tag( "allowGroupButton" ) ;
+      public static readonly int initialPolicy = ThumbnailBar.Infoset.tag( "initialPolicy" ) ;
+      public static readonly int titlePolicy = ThumbnailBar.Infoset.tag( "titlePolicy" ) ;
+      public static readonly int highlightColor = ThumbnailBar.Infoset.tag( "highlightColor" ) ;
+      public static readonly int selectedColor = ThumbnailBar.Infoset.tag( "selectedColor" ) ;
+      public static readonly int tooltip = ThumbnailBar.Infoset.tag( "tooltip" ) ;
+      public static readonly int groupTitle = ThumbnailBar.Infoset.tag( "groupTitle" ) ;
+      public static readonly int titleAlignment = ThumbnailBar.Infoset.tag( "titleAlignment" ) ;
+      public static readonly int sopInstanceUid = ThumbnailBar.Infoset.tag( "sopInstanceUid" ) ;
+      public static readonly int multipleOutputsPerThumbnail = ThumbnailBar.Infoset.tag( "multipleOutputsPerThumbnail" ) ;
+      public static readonly int multipleSelection = ThumbnailBar.Infoset.tag( "multipleSelection" ) ;
+      public static readonly int allowPhaseChange = ThumbnailBar.Infoset.tag( "allowPhaseChange" ) ;
+      public static readonly int sopTypes = ThumbnailBar.Infoset.tag( "sopTypes" ) ;
+      public static readonly int output = ThumbnailBar.Infoset.tag( "output" ) ;
+      public static readonly int display = ThumbnailBar.Infoset.tag( "display" ) ;
+      public static readonly int thumbnail = ThumbnailBar.Infoset.tag( "thumbnail" ) ;
+      public static readonly int icon = ThumbnailBar.Infoset.tag( "icon" ) ;
 
-      private static readonly lornevia.data.model.DataSet[] _template ;
+      private static readonly lornevia.data.model.DataSet[] _template = new lornevia.data.model.DataSet[1] ;
       public static lornevia.data.model.DataSet template() {
          // The lock is taken on the holder array, so concurrent first callers load the template
          // only once and later callers see the stored result.
@@ -110,19 +110,19 @@ public interface ThumbnailBar :
       /// pin.
       /// </summary>
       public sealed class Output {
-         public static readonly string Name ;
-         public static readonly int inputPin ;
-         public static readonly int outputPin ;
-         public static readonly int thumbnailPin ;
-         public static readonly int progressive ;
-         public static readonly int active ;
-         public static readonly int thumbnailSelected ;
+         public static readonly string Name = "thumbnailbar:Output" ;
+         public static readonly int inputPin = ThumbnailBar.Infoset.tag( "inputPin" ) ;
+         public static readonly int outputPin = ThumbnailBar.Infoset.tag( "outputPin" ) ;
+         public static readonly int thumbnailPin = ThumbnailBar.Infoset.tag( "thumbnailPin" ) ;
+         public static readonly int progressive = ThumbnailBar.Infoset.tag( "progressive" ) ;
+         public static readonly int active = ThumbnailBar.Infoset.tag( "active" ) ;
+         public static readonly int thumbnailSelected = ThumbnailBar.Infoset.tag( "thumbnailSelected" ) ;
       }
 
       public sealed class Display {
-         public static readonly string Name ;
-         public static readonly int group ;
-         public static readonly int division ;
+         public static readonly string Name = "thumbnailbar:Display" ;
+         public static readonly int group = ThumbnailBar.Infoset.tag( "group" ) ;
+         public static readonly int division = ThumbnailBar.Infoset.tag( "division" ) ;
       }
 
       /// <summary>
@@ -130,21 +130,21 @@ public interface ThumbnailBar :
       /// inside its group.
       /// </summary>
       public sealed class Thumbnail {
-         public static readonly string Name ;
-         public static readonly int thumbnailPin ;
-         public static readonly int inputPin ;
-         public static readonly int groupNumber ;
-         public static readonly int numberInGroup ;
-         public static readonly int selected ;
+         public static readonly string Name = "thumbnailbar:Thumbnail" ;
+         public static readonly int thumbnailPin = ThumbnailBar.Infoset.tag( "thumbnailPin" ) ;
+         public static readonly int inputPin = ThumbnailBar.Infoset.tag( "inputPin" ) ;
+         public static readonly int groupNumber = ThumbnailBar.Infoset.tag( "groupNumber" ) ;
+         public static readonly int numberInGroup = ThumbnailBar.Infoset.tag( "numberInGroup" ) ;
+         public static readonly int selected = ThumbnailBar.Infoset.tag( "selected" ) ;
       }
 
       public sealed class Icon {
-         public static readonly string Name ;
-         public static readonly int imageChecked ;
-         public static readonly int imageUnchecked ;
-         public static readonly int origin ;
-         public static readonly int size ;
-         public static readonly int tag ;
+         public static readonly string Name = "thumbnailbar:Icon" ;
+         public static readonly int imageChecked = ThumbnailBar.Infoset.tag( "imageChecked" ) ;
+         public static readonly int imageUnchecked = ThumbnailBar.Infoset.tag( "imageUnchecked" ) ;
+         public static readonly int origin = ThumbnailBar.Infoset.tag( "origin" ) ;
+         public static readonly int size = ThumbnailBar.Infoset.tag( "size" ) ;
+         public static readonly int tag = ThumbnailBar.Infoset.tag( "tag" ) ;
       }
 
       /// <summary>
@@ -181,7 +181,7 @@ public interface ThumbnailBar :
    }
 
    public sealed class Infoset {
-      public static readonly lornevia.data.model.Infoset instance ;
+      public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix( prefix() ) ;
       public static string prefix() {
          return "thumbnailbar" ;
       }

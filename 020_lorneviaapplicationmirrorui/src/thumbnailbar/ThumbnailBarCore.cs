@@ -49,7 +49,13 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		private const string IMAGES_DIR_PREFERENCE = "ImagesDir";
 		private const string IMAGES_DIR_DEFAULT = "urn:lornevia.application.mirror.IResponse/resources/images/";
 
-		private static Port.Definition[] portDefinitions;
+		private static Port.Definition[] portDefinitions = new Port.Definition[] {
+		  new Port.Definition(ThumbnailBar.Ports.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+		  new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),
+		  new Port.Definition(ThumbnailBar.Ports.INPUT, typeof(DataSource), Port.COLLECTIVE, 0),
+		  new Port.Definition(ThumbnailBar.Ports.OUTPUT, typeof(DataSource), Port.COLLECTIVE, 0),
+		  new Port.Definition(ThumbnailBar.Ports.THUMBNAIL, typeof(DataSource), Port.COLLECTIVE, 0),
+		  new Port.Definition(ThumbnailBar.Ports.SELECTOR, typeof(CustomSelect), Port.COLLECTIVE, 0) };
 		private Portal.Listener modelPortSink;
 		private readonly DataBroker.Listener dataBrokerSink;
 		private Portal.Listener productPortSink;
@@ -80,7 +86,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		private static DataMatcherPETU petuMatcher;
 		private static DataMatcherPETA petaMatcher;
 		private static DataMatcherNM nmMatcher;
-		private static readonly Comparator thumbnailDateTimeComparator;
+		private static readonly Comparator thumbnailDateTimeComparator = new ThumbnailComparator();
 		private Comparator comparator;
 		private ReconcileAbsorber reconcileAbsorber;
 
@@ -1650,8 +1656,9 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 			public const string MR = "1.2.840.10008.5.1.4.1.1.4";
 			public const string SC = "1.2.840.10008.5.1.4.1.1.7";
 			public const string NM = "1.2.840.10008.5.1.4.1.1.20";
-			public static readonly string PTA;
-			public static readonly string PTU;
+			// PET images (1.2.840.10008.5.1.4.1.1.128), attenuation corrected or not.
+			public static readonly string PTA = "1.2.840.10008.5.1.4.1.1.128" + ".A";
+			public static readonly string PTU = "1.2.840.10008.5.1.4.1.1.128" + ".U";
 		}
 
 		/*

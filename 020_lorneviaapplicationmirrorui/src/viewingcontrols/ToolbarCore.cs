@@ -1478,11 +1478,11 @@ public partial class ToolbarCore : ViewingControls
 
   public sealed class ToolbarChange : IntEnum
   {
-    public static readonly ToolbarCore.ToolbarChange UserChange;
-    public static readonly ToolbarCore.ToolbarChange CloseAllDialogs;
-    public static readonly ToolbarCore.ToolbarChange CompositeChange;
-    public static readonly ToolbarCore.ToolbarChange MirrorContextSet;
-    public static readonly ToolbarCore.ToolbarChange WindowMinimize;
+    public static readonly ToolbarCore.ToolbarChange UserChange = new ToolbarCore.ToolbarChange("UserChange", 1001);
+    public static readonly ToolbarCore.ToolbarChange CloseAllDialogs = new ToolbarCore.ToolbarChange("CloseAllDialogs", 1002);
+    public static readonly ToolbarCore.ToolbarChange CompositeChange = new ToolbarCore.ToolbarChange("CompositeChange", 1003);
+    public static readonly ToolbarCore.ToolbarChange MirrorContextSet = new ToolbarCore.ToolbarChange("MirrorContextSet", 1004);
+    public static readonly ToolbarCore.ToolbarChange WindowMinimize = new ToolbarCore.ToolbarChange("WindowMinimize", 1006);
 
     private ToolbarChange(string name, int value)
       : base(name, value)
