@@ -43,7 +43,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 		private java.util.ArrayList m_syncScrollerList;
 		private bool m_licensed;
 		private DataSet m_progressDataSet;
-		private static int MAX_NUM_VIEWERS;
+		private static int MAX_NUM_VIEWERS = 16;
 		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
 			new Port.Definition(ContourControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),
 			new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),

@@ -14,10 +14,19 @@ namespace lornevia.application.mirror.ui.measurecontrols
 	{
 		private const int annotationSetId = 1074221062;
 		
-		private static System.String recistLabel;
-		private static System.String crosshairLabel;
-		private static System.String nonTargetLabel;
-		private static System.String volumeLabel;
+		private static System.String recistLabel = getLabel("RecistText");
+		private static System.String crosshairLabel = getLabel("CrosshairText");
+		private static System.String nonTargetLabel = getLabel("NonTargetText");
+		private static System.String volumeLabel = getLabel("VolumeText");
+
+		/// <summary>
+		/// The measurement type's name, as the measurements table shows it.
+		/// </summary>
+		private static System.String getLabel(System.String key)
+		{
+			lornevia.util.LocaleResourceManager manager = (lornevia.util.LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
+			return manager.getStringResource(typeof(MeasureReportUtils).Assembly, "lornevia.application.mirror.ui.measurecontrols.resources.UImeasurecontrolsRes", key);
+		}
 		
 		/*
 		* helper function to separate measurement data for construction of report

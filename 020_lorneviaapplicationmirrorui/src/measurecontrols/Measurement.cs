@@ -404,9 +404,9 @@ namespace lornevia.application.mirror.ui.measurecontrols
 
 		private DataSet myGraphicAnnotation;
 
-		private static RegistrationImageGenerator imageGenerator;
+		private static RegistrationImageGenerator imageGenerator = new RegistrationImageGenerator();
 
-		private static ArrayList measurementsQueue;
+		private static ArrayList measurementsQueue = new ArrayList();
 
 		private static bool generationInProgress;
 
@@ -420,7 +420,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 
 		private fDMCalculator.ProgressListener progressListener;
 
-		private static RegistrationImageGenerator.Listener imageGeneratorListener;
+		private static RegistrationImageGenerator.Listener imageGeneratorListener = new Measurement.ImageGeneratorListener();
 
 		public Measurement(LesionManager lesionManager, int measurementType, string layerId, string layerName, string userName, int lesionNumber, string setId, lornevia.data.DataView dataView)
 		{

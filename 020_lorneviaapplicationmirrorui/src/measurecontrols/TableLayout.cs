@@ -210,19 +210,19 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		/// hold a distinct value or the first matching branch wins in every lookup.
 		/// </summary>
 		public class ColumnID {
-			public static int studyDate;
-			public static int measurementType;
-			public static int label;
-			public static int seriesDescription;
-			public static int measurementValue;
-			public static int diameter;
-			public static int perpendicular;
-			public static int height;
-			public static int position;
-			public static int user;
-			public static int min;
-			public static int max;
-			public static int mean;
+			public static int studyDate = 0;
+			public static int measurementType = 1;
+			public static int label = 2;
+			public static int seriesDescription = 3;
+			public static int measurementValue = 4;
+			public static int diameter = 5;
+			public static int perpendicular = 6;
+			public static int height = 7;
+			public static int position = 8;
+			public static int user = 9;
+			public static int min = 10;
+			public static int max = 11;
+			public static int mean = 12;
 			
 			public ColumnID() : base() {
 			}

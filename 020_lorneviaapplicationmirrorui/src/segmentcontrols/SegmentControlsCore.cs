@@ -79,7 +79,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 
 	public partial class SegmentControlsCore : SegmentControls, Context
 	{
-		private static Context context;
+		private static Context context = new OverlayAspectContext();
 		
 		private readonly PortalImpl portal;
 		
@@ -205,15 +205,15 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private const int MIN_CONTOURS = 2;
 		
-		private static int MAX_SCATTER_POINTS;
+		private static int MAX_SCATTER_POINTS = 100000;
 		
 		private const int NUM_SCATTER_POINTS = 200;
 		
-		private static int RED_SCATTER_OFFSET;
+		private static int RED_SCATTER_OFFSET = 1000;
 		
-		private static int GREEN_SCATTER_OFFSET;
+		private static int GREEN_SCATTER_OFFSET = 2000;
 		
-		private static int BLUE_SCATTER_OFFSET;
+		private static int BLUE_SCATTER_OFFSET = 3000;
 		
 		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
 			new Port.Definition(SegmentControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),

@@ -44,7 +44,7 @@ namespace lornevia.application.mirror.ui.tagbrowser{
         /// Holds a single shared instance in element zero. It is filled lazily by getLrmInstance
         /// and shared by all browsers.
         /// </summary>
-        private static LocaleResourceManager[] lrm;
+        private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
         private System.ComponentModel.IContainer components;
         public TreeTagBrowserCLR(){
             this.defaultFontFamily=null;
