@@ -13,7 +13,6 @@ using lornevia.util;
 using CrystalDecisions.CrystalReports;
 using CrystalDecisions.Shared;
 using CrystalDecisions;
-using JOEMessaging;
 using lornevia.application.core.utilities;
 
 namespace lornevia.application.mirror.ui.reportpage {
