@@ -5,6 +5,7 @@ using java.util;
 using lornevia.c4;
 using lornevia.c4.utilities;
 using lornevia.util;
+using AsyncResult = lornevia.c4.AsyncResult;
 
 namespace lornevia.application.plugin
 {
@@ -115,6 +116,15 @@ namespace lornevia.application.plugin
                                 
                 complete();   
             }
+
+			/// <summary>
+			/// Hands the data to the product; the request completes with the product's result.
+			/// </summary>
+			public virtual void  start()
+			{
+				AsyncResult result = manager.product.useData(manager, id, data);
+				result.notify(new AnonymousClassAsyncResultListener0(this));
+			}
 
 			/// <summary>abort the sending process</summary>
 			public virtual void  abort()

@@ -7,7 +7,6 @@ using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 using lornevia.data.dbs;
 using lornevia.data.model;
-using lornevia.supply;
 using lornevia.toolkit.database;
 using lornevia.util;
 
@@ -24,7 +23,7 @@ public class DbsP10importer : DicomImportControlsCore.P10Importer
 	private HashMap studyToFileCountMap;	
 	private DbsMaster master;
 	private bool abotImport;
-	private readonly Logger logger;
+	private readonly lornevia.application.core.interfaces.Logger logger;
 	private static int dbConnTimeout;
 	private bool addCaretsToName;
 

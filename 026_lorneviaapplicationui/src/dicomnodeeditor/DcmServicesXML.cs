@@ -1,6 +1,5 @@
-using lornevia.xml.xpath.XPath;
+using static lornevia.xml.xpath.XPath;
 using lornevia.xml.xpath;
-using Microsoft.VisualJ.Runtime;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 
@@ -431,7 +430,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		private System.Windows.Forms.ComboBox comboArchive;
 
 		private readonly DicomNodeEditorCore core;
-		private static LocaleResourceManager[] lrm;
+		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 		private java.lang.Class klass;
 		private string fileBase;
 

@@ -3,10 +3,7 @@ using System.Windows.Forms;
 
 using lornevia.core;
 using lornevia.util;
-using lornevia.util.logging;
-using lornevia.application.core.common;
 
-using StudyListBrowser.Common;
 using lornevia.application.core.utilities;
 
 namespace lornevia.application.ui.studylistbrowser
