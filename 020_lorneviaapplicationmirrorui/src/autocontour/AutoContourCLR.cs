@@ -2,7 +2,6 @@ using System;
 
 using System.ComponentModel;
 using System.Drawing;
-using System.Data;
 using System.Windows.Forms;
 using lornevia.data.model;
 using lornevia.util;

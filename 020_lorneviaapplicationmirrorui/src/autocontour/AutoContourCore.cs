@@ -360,6 +360,30 @@ namespace lornevia.application.mirror.ui.autocontour
 
         #endregion
 
+        /// <summary>
+        /// Copies the active user's contours and annotations from the first data view's series
+        /// into the second's, image by image at the same positions, showing the progress. Views
+        /// of the same series, or of images of different matrix sizes, are left alone.
+        /// </summary>
+        public virtual void copyContours()
+        {
+            if (m_inputDataView1 == null || m_inputDataView2 == null
+                || isSameSeries(m_inputDataView1, m_inputDataView2) || !isSameMatrix(m_inputDataView1, m_inputDataView2))
+            {
+                return;
+            }
+            if (m_progressDataSet == null)
+            {
+                m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("AutoContour");
+            }
+            int total = Math.Min(m_inputDataView1.length(0), m_inputDataView2.length(0));
+            for (int i = 0; i < total; i++)
+            {
+                copyImageContours(m_inputDataView1, m_inputDataView2, i);
+                updateProgress(i + 1, total);
+            }
+        }
+
         #region Utilities
 
         /// <summary>

@@ -15,6 +15,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 	using lornevia.application.mirror.ui.syncscroller;
 	using lornevia.application.data.utilities;
 	using lornevia.application.imaging.utilities;
+	using Currency = lornevia.imaging.viewer.Viewer.Model.Currency;
 
     [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/application/mirror/ui/contourcontrols/ContourControls;")]
 	public partial class ContourControlsCore : ContourControls

@@ -1623,12 +1623,12 @@ namespace lornevia.application.mirror.ui.layercontrols
             if (localArrayList2.size() == 0 || localArrayList1.size() == 0)
                 return;
             var dataSet = (DataSet) localArrayList2.get(0);
-            var node1 = dataSet.getParent();
+            var node1 = ((DataNode) dataSet).getParent();
             var node2 = node1.getParent();
             var dicomUidGenerator =
                 (DicomUIDGenerator)
                 ContextBroker.bindToObject("#UIDGenerator");
-            var outputSeries = ContextBroker.infospace()
+            var outputSeries = (DataNode) ContextBroker.infospace()
                 .createDataSet(Dicom.Series);
             outputSeries.add(2097166, dicomUidGenerator.getNextUID());
             outputSeries.add(524384, "RTSTRUCT");

@@ -425,6 +425,20 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		/// needs columns.Length + 1 grid columns. extraInfo is read per data row by
 		/// cellDoubleClick, so it should hold one entry per row.
 		/// </summary>
+		/// <summary>
+		/// Asks for the file the results table is exported to; null when the user cancels.
+		/// </summary>
+		public virtual String SelectOutputFile()
+		{
+			using (SaveFileDialog dialog = new SaveFileDialog())
+			{
+				dialog.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
+				dialog.AddExtension = true;
+				dialog.RestoreDirectory = true;
+				return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+			}
+		}
+
 		public virtual void DisplayCustomTable(String contentTitle, String[] rows, String[] columns, String[][] values, String[] extraInfo)
 		{
 			m_measureResultsDataGridView.Rows.Clear();

@@ -61,7 +61,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 						if (layer.contains(type))
 						{
 							System.Object[] tempObjectArray;
-							tempObjectArray = layer.get(type).toArray();
+							tempObjectArray = (System.Object[]) layer.get(type).toArray();
 							DataSet[] structures = (DataSet[]) tempObjectArray;
 							
 							for (int j = 0; j < structures.Length; j++)
@@ -100,7 +100,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 									units = dataLayer.getStringAt(MirrorDictionary.Attributes.calibrationUnits, 0);
 								
 								System.Object[] tempObjectArray2;
-								tempObjectArray2 = dataLayer.get(type).toArray();
+								tempObjectArray2 = (System.Object[]) dataLayer.get(type).toArray();
 								DataSet[] measurements = (DataSet[]) tempObjectArray2;
 								
 								for (int measureind = 0; measureind < measurements.Length; measureind++)
@@ -120,10 +120,10 @@ namespace lornevia.application.mirror.ui.measurecontrols
 									if (measurements[measureind].contains(LesionControls.Model.MeasurementSet.ids))
 									{
 										System.Object[] tempObjectArray3;
-										tempObjectArray3 = measurements[measureind].get(LesionControls.Model.MeasurementSet.ids).toArray();
+										tempObjectArray3 = (System.Object[]) measurements[measureind].get(LesionControls.Model.MeasurementSet.ids).toArray();
 										System.String[] ids = (System.String[]) tempObjectArray3;
 										System.Object[] tempObjectArray4;
-										tempObjectArray4 = measurements[measureind].get(LesionControls.Model.MeasurementSet.values).toArray();
+										tempObjectArray4 = (System.Object[]) measurements[measureind].get(LesionControls.Model.MeasurementSet.values).toArray();
 										System.String[] values = (System.String[]) tempObjectArray4;
 										
 										for (int i = 0; i < ids.Length; i++)
@@ -221,7 +221,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			if (lesionDataSet.contains(type))
 			{
 				System.Object[] tempObjectArray;
-				tempObjectArray = lesionDataSet.get(type).toArray();
+				tempObjectArray = (System.Object[]) lesionDataSet.get(type).toArray();
 				DataSet[] structures = (DataSet[]) tempObjectArray;
 				
 				for (int structureind = 0; structureind < structures.Length; structureind++)

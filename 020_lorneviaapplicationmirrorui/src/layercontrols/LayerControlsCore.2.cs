@@ -1,0 +1,97 @@
+using System.Reflection;
+using com.ms.vjsharp.lang;
+using java.lang;
+using lornevia.application.mirror.data.utilities;
+using lornevia.application.mirror.imaging.utilities;
+using lornevia.core;
+using lornevia.data;
+using lornevia.util;
+using lornevia.data.model;
+using lornevia.imaging.viewer;
+
+namespace lornevia.application.mirror.ui.layercontrols
+{
+    public partial class LayerControlsCore
+    {
+        /// <summary>
+        /// Makes the directory that measurements are saved to as XML (the preference
+        /// SaveMeasurementsAsXmlDir, by default under the product's data path).
+        /// </summary>
+        private void initXmlSaveDirectory()
+        {
+            saveMeasurementsAsXmlDir = lornevia.application.core.utilities.Locator.getAbsolutePath(
+                Preference.getString(ObjectImpl.getClass(this), LayerControls.MEAS_XML_SAVE_DIR_PREFERENCE,
+                    LayerControls.MEAS_XML_SAVE_DIR_DEFAULT));
+            new java.io.File(saveMeasurementsAsXmlDir).mkdirs();
+        }
+
+        /// <summary>
+        /// Whether the product shows its full UI (login and study list), as it records in its
+        /// preference "FullUI".
+        /// </summary>
+        private bool isFullUI()
+        {
+            return Preference.getBoolean(Class.FromType(typeof(lornevia.application.mirror.IResponse)), "FullUI", true);
+        }
+
+        /// <summary>
+        /// With the preference "CustomMeasurementsTable" set (measurement names separated by '/'),
+        /// the measure controls show each user's (row) named measurement (column) on the current
+        /// viewer's images; a row's extra information is its user, by whom a double-click finds
+        /// the lesion.
+        /// </summary>
+        private void showCustomMeasurementsTable()
+        {
+            if (measureControls == null || currentViewer == null || customTable == null || StringImpl.equals(customTable, ""))
+                return;
+            DataView dataView = ImageUtils.getFirstDataView(currentViewer);
+            string[] columns = lornevia.util.StringUtil.split(customTable, "/");
+            string[] rows = new string[userList.size()];
+            string[] users = new string[userList.size()];
+            string[][] values = new string[userList.size()][];
+            for (int row = 0; row < rows.Length; row++)
+            {
+                users[row] = ((UserData) userList.get(row)).getUserName();
+                rows[row] = userTitle(users[row]);
+                values[row] = new string[columns.Length];
+                for (int column = 0; column < columns.Length; column++)
+                    values[row][column] = getNamedMeasurement(columns[column], dataView, users[row]);
+            }
+            var localeResourceManager = (LocaleResourceManager) ContextBroker.bindToObject("#LocaleResourceManager");
+            string title = localeResourceManager.getStringResource(Assembly.GetExecutingAssembly(),
+                "lornevia.application.mirror.ui.layercontrols.resources.UIlayercontrolsRes", "CustomTableTitle");
+            measureControls.DisplayCustomTable(title, rows, columns, values, users);
+        }
+
+        public partial class UserRoleChangeListener
+        {
+            /// <summary>
+            /// A change of the logged-in user or of the roles recomputes every user's rights for
+            /// the user now logged in.
+            /// </summary>
+            public virtual void occurred(object source, StateChangeEvent e)
+            {
+                outer.currentUser = ((UserRoleManager) ContextBroker.bindToObject("#UserRoleManager")).getCurrentUser();
+                outer.updateCurrentUser();
+            }
+        }
+
+        public partial class ViewerCurrencyChangeListener
+        {
+            /// <summary>
+            /// The viewer whose currency index becomes 0 or more is the current viewer.
+            /// </summary>
+            public virtual void occurred(object source, StateChangeEvent e)
+            {
+                if (((DataSet) source).getIntAt(1074221068, 0, -1) < 0)
+                    return;
+                for (int i = 0; i < outer.viewerList.size(); i++)
+                {
+                    var viewer = (Viewer) outer.viewerList.get(i);
+                    if (viewer.getModel().select("./viewer:currency/viewer:Currency")[0] == source)
+                        outer.currentViewer = viewer;
+                }
+            }
+        }
+    }
+}
