@@ -157,6 +157,14 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 
             private DataSet image;
 
+            public ImageWriter(DataSet image, object pixelValue, int bytePerPixel, int length)
+            {
+                this.image = image;
+                this.pixelValue = pixelValue;
+                this.bytePerPixel = bytePerPixel;
+                this.length = length;
+            }
+
             /// <summary>
             /// Copies the held pixel array into the mapped memory, then sets PixelData on the image
             /// as a new ImageBulk of the same length. When the pixel size equals
@@ -452,6 +460,11 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
             public void report(int total, int count)
             {
                 owner.updateProgress(total, count);
+            }
+
+            public void finished(lornevia.application.fdm.Image[] outputImages)
+            {
+                owner.writeADCImages(outputImages);
             }
         }
 
@@ -876,12 +889,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                 ((MirrorImageBundle)m_outputDataView).setSorter(mirrorContext.getComparator(
                    mirrorContext.getCurrentSortComparator()));
         }
-       
-        /// <summary>
-        /// Publishes progress in one update each time. When count reaches total, both values are
-        /// reset to 0 instead of showing a full bar. Nothing happens while no progress dataset
-        /// exists.
-        /// </summary>
+
         /// <summary>
         /// Takes this panel's progress data set from the progress hub (see ProgressHub).
         /// </summary>
@@ -890,6 +898,12 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
         	m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("DiffusionControls");
         }
 
+       
+        /// <summary>
+        /// Publishes progress in one update each time. When count reaches total, both values are
+        /// reset to 0 instead of showing a full bar. Nothing happens while no progress dataset
+        /// exists.
+        /// </summary>
         private void updateProgress(int total, int count)
         {
             if (m_progressDataSet != null)

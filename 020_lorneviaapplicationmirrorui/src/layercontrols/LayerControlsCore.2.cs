@@ -1,6 +1,7 @@
 using System.Reflection;
 using com.ms.vjsharp.lang;
 using java.lang;
+using lornevia.application.core.interfaces;
 using lornevia.application.mirror.data.utilities;
 using lornevia.application.mirror.imaging.utilities;
 using lornevia.core;
@@ -23,6 +24,43 @@ namespace lornevia.application.mirror.ui.layercontrols
                 Preference.getString(ObjectImpl.getClass(this), LayerControls.MEAS_XML_SAVE_DIR_PREFERENCE,
                     LayerControls.MEAS_XML_SAVE_DIR_DEFAULT));
             new java.io.File(saveMeasurementsAsXmlDir).mkdirs();
+        }
+
+        /// <summary>
+        /// Saves the annotations of one series: the presentations of its images in the current
+        /// viewer are merged into softcopy presentation states, which a new presentation (PR)
+        /// series of its study takes to the product's output port to be stored; the series is
+        /// marked as being saved.
+        /// </summary>
+        private void savePresentationStates(DataNode series)
+        {
+            DataView dataView = ImageUtils.getFirstDataView(currentViewer);
+            var points = new java.util.ArrayList();
+            for (int index = 0; index < dataView.length(0); ++index)
+            {
+                if (lornevia.application.data.utilities.DataModelUtil.getSourceSeriesFromImage(dataView.image(new DataPoint(index))) == series)
+                    points.add(new DataPoint(index));
+            }
+            var states = new java.util.ArrayList();
+            lornevia.data.dicom.SoftcopyPresentation.merge(dataView, (DataPoint[]) points.toArray(new DataPoint[0]), states);
+            if (states.size() == 0 || product == null)
+                return;
+            var uidGenerator = (lornevia.data.dicom.DicomUIDGenerator) ContextBroker.bindToObject("#UIDGenerator");
+            var presentationSeries = (DataNode) ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Series);
+            presentationSeries.add(lornevia.data.dicom.Dicom.SeriesInstanceUID, uidGenerator.getNextUID());
+            presentationSeries.add(lornevia.data.dicom.Dicom.Modality, "PR");
+            for (int index = 0; index < states.size(); ++index)
+            {
+                var state = (DataNode) states.get(index);
+                state.setAt(lornevia.data.dicom.Dicom.SOPClassUID, 0, "1.2.840.10008.5.1.4.1.1.11.1");
+                if (!state.contains(lornevia.data.dicom.Dicom.SOPInstanceUID))
+                    state.setAt(lornevia.data.dicom.Dicom.SOPInstanceUID, 0, uidGenerator.getNextUID());
+                presentationSeries.children().add(state);
+            }
+            presentationSeries.setParent(series.getParent());
+            ((DataSet) series).setAspect(mirrorContext, lornevia.application.mirror.data.Series.Aspects.saved,
+                new Integer(lornevia.application.mirror.data.Series.SaveStatus.saveInProgress));
+            ((Product) product).port("#OutputPort").connect(presentationSeries);
         }
 
         /// <summary>

@@ -1070,11 +1070,6 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 			return list;
 		}//mergeSortedIntegerLists
 
-
-		/// <summary>
-		/// The progress set is created lazily on first use. If creation fails, the update is
-		/// skipped silently.
-		/// </summary>
 		/// <summary>
 		/// Takes this panel's progress data set from the progress hub (see ProgressHub).
 		/// </summary>
@@ -1083,6 +1078,10 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 			m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("LesionControls");
 		}
 
+		/// <summary>
+		/// The progress set is created lazily on first use. If creation fails, the update is
+		/// skipped silently.
+		/// </summary>
 		public virtual void updateProgress(String message, int total, int count)
 		{
 

@@ -963,10 +963,6 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				}
 
 				/// <summary>
-				/// When count equals total, including 0/0, the bar is reset to zero, which hides it
-				/// while still setting the message.
-				/// </summary>
-				/// <summary>
 				/// Takes this panel's progress data set from the progress hub (see ProgressHub).
 				/// </summary>
 				private void createProgressDataSet()
@@ -974,6 +970,10 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 					progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("RegistrationControls");
 				}
 
+				/// <summary>
+				/// When count equals total, including 0/0, the bar is reset to zero, which hides it
+				/// while still setting the message.
+				/// </summary>
 				private void updateProgress( int total, int count, string message )
 				{
 					if ( progressDataSet != null )

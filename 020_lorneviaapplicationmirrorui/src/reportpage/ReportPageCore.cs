@@ -477,14 +477,6 @@ public partial class ReportPageCore : ReportPage
 		/// Reconfigure the display
         Reconfigure();
 	}
-
-	/// <summary>
-	/// Update the progress bar.
-	/// </summary>
-	/// <param name="total">Total number of steps.</param>
-	/// <param name="count">Current step (zero-based).</param>
-	/// <param name="message">A message to display.</param>
-	
 	/// <summary>
 	/// Takes this panel's progress data set from the progress hub (see ProgressHub).
 	/// </summary>
@@ -493,6 +485,14 @@ public partial class ReportPageCore : ReportPage
 		m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("ReportPage");
 	}
 
+
+	/// <summary>
+	/// Update the progress bar.
+	/// </summary>
+	/// <param name="total">Total number of steps.</param>
+	/// <param name="count">Current step (zero-based).</param>
+	/// <param name="message">A message to display.</param>
+	
 	public virtual void updateProgress(int total, int count, String  message)
 	{
 		// Progress is dropped silently when no progress data set is held.
