@@ -1547,9 +1547,9 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		private ArrayList getContours(DataNode presentation, String userName)
 		{
 			ArrayList contourList = new ArrayList();
-			for (int k = 0; k < presentation.sizeOf(Dicom.GraphicAnnotation, 0); k++)
+			for (int k = 0; k < presentation.sizeOf(Dicom.GraphicAnnotationSequence, 0); k++)
 			{
-				DataSet layer = presentation.getDataSetAt(Dicom.GraphicAnnotation, k);
+				DataSet layer = presentation.getDataSetAt(Dicom.GraphicAnnotationSequence, k);
 				// A missing active flag counts as active. Only the first graphic object of each
 				// layer is tested.
 				bool active = layer.getStringAt(LAYER_ACTIVE_TAG, 0, "Y").Equals("Y", StringComparison.OrdinalIgnoreCase);
@@ -1628,7 +1628,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				image.setAt(Dicom.Columns, 0, inputImage.getIntAt(Dicom.Columns, 0));
 				image.set(Dicom.ImagePositionPatient, refImagePosition);
 				image.set(Dicom.ImageOrientationPatient, refImageOrientation);
-				image.set(Dicom.PixelSpacing, refPixelSpacing);
+				image.set(Dicom.pixelSpacing, refPixelSpacing);
 				image.set(Dicom.ImageType, new String[]{"DERIVED", "SECONDARY"});
 				image.setAt(Dicom.PhotometricInterpretation, 0, "MONOCHROME2");
 				image.setAt(Dicom.SOPClassUID, 0, inputImage.getStringAt(Dicom.SOPClassUID, 0, ""));

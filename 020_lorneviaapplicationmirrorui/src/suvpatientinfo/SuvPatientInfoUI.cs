@@ -316,6 +316,21 @@ namespace lornevia.application.mirror.ui.suvpatientinfo
 		/// Dose is always reported in MBq, from doseUpDown. The mCi box only feeds it through the
 		/// Leave handlers.
 		/// </summary>
+		/// <summary>
+		/// Shows the given SUV type and patient values (each kept within its box's range, the dose
+		/// also in mCi) and enables the boxes that type needs.
+		/// </summary>
+		public virtual void setInfo(SuvUI.SUVdata info)
+		{
+			suvType = info.mode == null ? "" : info.mode;
+			sexComboBox.Text = info.patientSex;
+			doseUpDown.Value = Math.Max(doseUpDown.Minimum, Math.Min(doseUpDown.Maximum, new decimal(info.dose)));
+			weightUpDown.Value = Math.Max(weightUpDown.Minimum, Math.Min(weightUpDown.Maximum, new decimal(info.patientWeight)));
+			heightUpDown.Value = Math.Max(heightUpDown.Minimum, Math.Min(heightUpDown.Maximum, new decimal(info.patientHeight)));
+			doseCurieUpDown.Value = Math.Min(doseCurieUpDown.Maximum, doseUpDown.Value / 37);
+			DisableUnnecessaryInfo();
+		}
+		
 		public virtual SuvUI.SUVdata getInfo()
 		{
 			SuvUI.SUVdata suvData = new SuvUI.SUVdata();
