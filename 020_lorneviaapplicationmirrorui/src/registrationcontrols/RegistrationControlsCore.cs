@@ -29,6 +29,7 @@ using lornevia.toolkit.utility;
 using lornevia.util;
 using Point = lornevia.data.DataPoint;
 using Vector = lornevia.toolkit.utility.Vector;
+using Series = lornevia.application.mirror.data.Series;
 
 namespace lornevia.application.mirror.ui.registrationcontrols
 {
@@ -2444,6 +2445,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 						public virtual void connected(Pin pin)
 						{
 							outer.registrationManager = (RegistrationManager)pin.wire();
+							outer.registrationManager.port(RegistrationManager.PERSISTENCE).connect(outer.pointPersistor);
 							outer.schedules = outer.registrationManager.getSchedules();
 							// Applies the stored schedule preference; an index out of range leaves
 							// the current index as it was.

@@ -324,10 +324,10 @@ namespace lornevia.application.mirror.ui.suvpatientinfo
 		{
 			suvType = info.mode == null ? "" : info.mode;
 			sexComboBox.Text = info.patientSex;
-			doseUpDown.Value = Math.Max(doseUpDown.Minimum, Math.Min(doseUpDown.Maximum, new decimal(info.dose)));
-			weightUpDown.Value = Math.Max(weightUpDown.Minimum, Math.Min(weightUpDown.Maximum, new decimal(info.patientWeight)));
-			heightUpDown.Value = Math.Max(heightUpDown.Minimum, Math.Min(heightUpDown.Maximum, new decimal(info.patientHeight)));
-			doseCurieUpDown.Value = Math.Min(doseCurieUpDown.Maximum, doseUpDown.Value / 37);
+			doseUpDown.Value = System.Math.Max(doseUpDown.Minimum, System.Math.Min(doseUpDown.Maximum, new decimal(info.dose)));
+			weightUpDown.Value = System.Math.Max(weightUpDown.Minimum, System.Math.Min(weightUpDown.Maximum, new decimal(info.patientWeight)));
+			heightUpDown.Value = System.Math.Max(heightUpDown.Minimum, System.Math.Min(heightUpDown.Maximum, new decimal(info.patientHeight)));
+			doseCurieUpDown.Value = System.Math.Min(doseCurieUpDown.Maximum, doseUpDown.Value / 37);
 			DisableUnnecessaryInfo();
 		}
 		
