@@ -77,12 +77,12 @@ namespace lornevia.application.mirror.data
 		private static bool enableLoadMasterFast;
 		private static string loaderType;
 		
-		private static readonly ReviewOrder reviewOrder;
+		internal static readonly ReviewOrder reviewOrder;
 		
 		static MirrorContext()
 		{
-			defSeries = new DataSetDefinition();
-			defImage = new DataSetDefinition();
+			defSeries = ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Series);
+			defImage = ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Image);
 			reviewOrder = new ReviewOrder();
 			// One review order is shared by all contexts. It is built once and applied to each
 			// load master before loading starts.
@@ -95,6 +95,8 @@ namespace lornevia.application.mirror.data
 		
 		public const string sliceLocationComparator = "SliceLocationMsg";
 		public const string instanceNumberComparator = "InstanceNumberMsg";
+		/// <summary> Aspect of a series node, in this context, holding its link relation (Integer). </summary>
+		public const int IS_SERIES_LINKED = Series.Aspects.link;
 		
 		private java.util.ArrayList sortComparatorList;
 		private string sortComparator;
@@ -176,6 +178,15 @@ namespace lornevia.application.mirror.data
 			addListener(dataBrokerSink);
 		}
 		
+		/// <summary>
+		/// Tells whether data was handed to the context before its workflow started (by the host,
+		/// through the data broker), so that review can open at once.
+		/// </summary>
+		public virtual bool preloadDicomData()
+		{
+			return getSource().content().size() > 0;
+		}
+
 		public virtual DataMatcherPET getPetMatcher()
 		{
 			// Created on first request and then reused.
@@ -266,7 +277,7 @@ namespace lornevia.application.mirror.data
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4)]
-		public override DataCluster newDataCluster(Infospace infospace)
+		protected override DataCluster newDataCluster(Infospace infospace)
 		{
 			// With LoadMaster loading, a second cluster is not allowed while loading runs. The
 			// error is logged and a base cluster is returned.
@@ -540,7 +551,7 @@ namespace lornevia.application.mirror.data
 			if (master != null)
 			{
 				((AbstractLoadMaster)master).removeListener(loadSink);
-				((AbstractLoadMaster)master).stop();
+				master.stop();
 				// Clearing the master here also clears it in the partitioner, so the next load
 				// must supply a new one.
 				setLoadMaster(null);
@@ -754,7 +765,7 @@ namespace lornevia.application.mirror.data
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
-			public override object MemberwiseClone()
+			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
 				return base.MemberwiseClone();
@@ -800,7 +811,7 @@ namespace lornevia.application.mirror.data
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
-			public override object MemberwiseClone()
+			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
 				return base.MemberwiseClone();
@@ -1065,7 +1076,7 @@ namespace lornevia.application.mirror.data
 
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
-		public override object MemberwiseClone()
+		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
 			return base.MemberwiseClone();
