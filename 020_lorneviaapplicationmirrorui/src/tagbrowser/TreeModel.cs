@@ -8,7 +8,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 	/// Supplies the children for the tag browser tree from a source dataset and reads its view,
 	/// grouping, sorting and filter from a separate model dataset.
 	/// </summary>
-	public class TreeModel:ITreeModel,lornevia.core.Actor,lornevia.core.Portal,lornevia.application.mirror.ui.tagbrowser.TagBrowser
+	public partial class TreeModel:ITreeModel,lornevia.core.Actor,lornevia.core.Portal,lornevia.application.mirror.ui.tagbrowser.TagBrowser
 	{
 		public lornevia.data.model.DataSet model;
 		public lornevia.data.model.DataSet source;

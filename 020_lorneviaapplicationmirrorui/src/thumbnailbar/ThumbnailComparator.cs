@@ -7,7 +7,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
     /// </summary>
     [com.ms.vjsharp.cor.JavaInterfaces("1;java/util/Comparator;")]
     public class ThumbnailComparator : java.util.Comparator {
-        private lornevia.application.mirror.data.comparators.ComparatorDateTime dateTimeComparator;
+        private java.util.Comparator dateTimeComparator;
         
         public virtual int compare(object o1, object o2) {
             Thumbnail thumbnail1;
@@ -93,6 +93,11 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         /// </summary>
         public ThumbnailComparator() {
             this.dateTimeComparator = new lornevia.application.mirror.data.comparators.ComparatorDateTime();
+        }
+
+        /// <summary>Orders by the given comparator of series instead of their date and time.</summary>
+        public ThumbnailComparator(java.util.Comparator seriesComparator) {
+            this.dateTimeComparator = seriesComparator;
         }
         
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

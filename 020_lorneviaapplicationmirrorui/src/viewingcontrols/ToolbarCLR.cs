@@ -30,7 +30,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 		
 		private const string INTERACTION_PREFIX = "int";
 		
-		private static readonly System.Drawing.Image NULL_IMAGE;
+		private static readonly System.Drawing.Image NULL_IMAGE = new System.Drawing.Bitmap(1, 1);
 		
 		private lornevia.imaging.viewer.FormsViewer m_viewer;
 		

@@ -1610,7 +1610,7 @@ public partial class ToolbarCore : ViewingControls
     }
   }
 
-  public class ViewPagePortListener : Portal.Listener
+  public partial class ViewPagePortListener : Portal.Listener
   {
     private ToolbarCore outer;
 
@@ -1629,6 +1629,8 @@ public partial class ToolbarCore : ViewingControls
         return;
       ((Actor) this.outer.viewPage).getModel().removeListener(this.outer.viewpageModelSink);
       ((Portal) this.outer.viewPage).port("#DataPort").removeListener(this.outer.dataSourcePortSink);
+      if (this.outer.viewPage is System.Windows.Forms.Control)
+        ((System.Windows.Forms.Control) (object) this.outer.viewPage).Resize -= new System.EventHandler(this.outer.viewPageResize);
       this.outer.viewPage = (lornevia.application.imaging.viewpage.ViewPage) null;
     }
   }
@@ -1657,7 +1659,7 @@ public partial class ToolbarCore : ViewingControls
     }
   }
 
-  public class UserChangeListener : StateChangeListener
+  public partial class UserChangeListener : StateChangeListener
   {
     private ToolbarCore outer;
 
