@@ -9,8 +9,9 @@ namespace lornevia.application.mirror.ui.contourcontrols
 		public partial class ViewerChangeListener
 		{
 			/// <summary>
-			/// A viewer whose currency purpose becomes zero or more is now the current viewer,
-			/// the source for propagation to a series.
+			/// A viewer whose currency purpose becomes zero or more is now the current viewer
+			/// (and its slot the current one), the source for propagation to the next or previous
+			/// series.
 			/// </summary>
 			public virtual void occurred(System.Object source, StateChangeEvent e)
 			{
@@ -19,11 +20,13 @@ namespace lornevia.application.mirror.ui.contourcontrols
 					if (e.get(i) is AttributeStateChange && ((AttributeStateChange) e.get(i)).tag() == Currency.purpose
 						&& ((DataSet) source).getIntAt(Currency.purpose, 0, -1) >= 0)
 					{
-						foreach (Viewer viewer in outer.m_viewerList)
+						for (int n = 0; n < outer.m_viewerList.Length; n++)
 						{
+							Viewer viewer = outer.m_viewerList[n];
 							if (viewer != null && viewer.getModel().select("./viewer:currency/viewer:Currency")[0] == source)
 							{
 								outer.currentViewer = viewer;
+								outer.m_currentViewerNum = n;
 							}
 						}
 					}

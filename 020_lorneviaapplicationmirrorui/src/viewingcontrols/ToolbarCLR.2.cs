@@ -140,7 +140,8 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 
 		/// <summary>
 		/// Shows an image file on a tool, read once and kept; a file that can't be read is
-		/// remembered as missing (NULL_IMAGE) and the tool keeps its text.
+		/// remembered as missing (NULL_IMAGE) and the tool shows its text instead (the art did not
+		/// come with the code).
 		/// </summary>
 		private void setImage(ToolStripItem item, string imageFile)
 		{
@@ -157,7 +158,9 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 				}
 				this.imageCache.put(imageFile, image);
 			}
-			if (image != NULL_IMAGE && item.Image != image)
+			if (image == NULL_IMAGE)
+				item.DisplayStyle = ToolStripItemDisplayStyle.Text;
+			else if (item.Image != image)
 				item.Image = image;
 		}
 	}
