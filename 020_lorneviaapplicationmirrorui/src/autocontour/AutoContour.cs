@@ -47,7 +47,7 @@ namespace lornevia.application.mirror.ui.autocontour
 
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance =  lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+			public static readonly lornevia.data.model.Infoset instance =  lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "AutoContourInfoset.xml");
 			public static string prefix() { return  "autocontour"; }
 			public static java.lang.Class klass() { return java.lang.Class.FromType(typeof(AutoContour.Infoset)); }
 			public static int tag(string name) { return instance.getAttributeDefinition(name).getTag(); }

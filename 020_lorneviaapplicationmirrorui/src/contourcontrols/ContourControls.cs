@@ -70,7 +70,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 
         public sealed class Infoset
         {
-            private static readonly data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+            private static readonly data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "ContourControlsInfoset.xml");
 
             public static java.lang.Class klass()
             {

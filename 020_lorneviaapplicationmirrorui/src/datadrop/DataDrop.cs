@@ -58,10 +58,10 @@ namespace lornevia.application.mirror.ui.datadrop
             public sealed class Infoset
             {
                 /// <summary>
-                /// The infospace's infoset of this prefix; tag() resolves attribute names against
-                /// it.
+                /// The infoset of this prefix, read from DataDropInfoset.xml beside the class; tag()
+                /// resolves attribute names against it.
                 /// </summary>
-                public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+                public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "DataDropInfoset.xml");
 
                 public static String prefix()
                 {

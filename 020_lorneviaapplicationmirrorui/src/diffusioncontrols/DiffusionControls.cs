@@ -82,7 +82,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 		[com.ms.vjsharp.cor.JavaFlags(57)]
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "DiffusionControlsInfoset.xml");
 			
 			[com.ms.vjsharp.cor.JavaFlags(25)]
 			public static string prefix()

@@ -758,7 +758,7 @@ namespace lornevia.application.mirror.ui.fusionview
                 return klass;
             }
         
-            public static readonly InfosetModel instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
+            public static readonly InfosetModel instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "FusionViewInfoset.xml");
         
             public static int tag(string name)
             {

@@ -42,7 +42,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
          */
         public sealed class Infoset {
 
-            private static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+            private static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "LabelControlInfoset.xml");
 
             public static java.lang.Class
                     klass() {

@@ -84,7 +84,7 @@ namespace lornevia.application.mirror.ui.layercontrols
 			{
 			}
 
-			private static lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
+			private static lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "LayerControlsInfoset.xml");
 
 			public static String prefix()
 			{

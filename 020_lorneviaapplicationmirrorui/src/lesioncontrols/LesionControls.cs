@@ -85,7 +85,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		/// </summary>
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "LesionControlsInfoset.xml");
 
 			public static System.String prefix()
 			{

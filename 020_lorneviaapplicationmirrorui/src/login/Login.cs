@@ -101,7 +101,7 @@ public interface Login : lornevia.core.Actor, lornevia.core.Portal, lornevia.cor
         public static java.lang.Class klass() { return java.lang.Class.FromType(typeof(Login.Infoset)); }
 
         // Infoset definition.
-        public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
+        public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "LoginInfoset.xml");
 
         // Infoset initialization.
         public static void init()

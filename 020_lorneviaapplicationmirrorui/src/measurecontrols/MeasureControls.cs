@@ -93,7 +93,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 				return "measurecontrols";
 			}
 
-			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "MeasureControlsInfoset.xml");
 
 			/**
 			 * Returns java.lang.Class instance of self.

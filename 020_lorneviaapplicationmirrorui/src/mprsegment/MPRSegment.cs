@@ -25,7 +25,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 
         public sealed class Infoset
         {
-            private static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
+            private static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "MPRSegmentInfoset.xml");
 
             public static java.lang.Class klass()
             {

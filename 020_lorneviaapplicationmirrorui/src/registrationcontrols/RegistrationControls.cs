@@ -40,7 +40,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 		// class Model 
 		public sealed class Infoset
 		{
-			private static lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+			private static lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "RegistrationControlsInfoset.xml");
 
 			public Infoset()
 			{

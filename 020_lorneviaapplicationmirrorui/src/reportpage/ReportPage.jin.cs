@@ -65,7 +65,7 @@ namespace lornevia.application.mirror.ui.reportpage
 
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset   instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
+            public static readonly lornevia.data.model.Infoset   instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "ReportPageInfoset.xml");
 
             public static String prefix()
             {

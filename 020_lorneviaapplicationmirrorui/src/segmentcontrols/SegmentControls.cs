@@ -109,11 +109,11 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		sealed class Infoset
 		{
 			/// <summary>
-			/// Built once per type load; each row is name, value type and a count of 1, registering
-			/// four Single attributes under the "segmentcontrols" prefix. The prefix string must
-			/// match prefix().
+			/// Read once per type load from SegmentControlsInfoset.xml beside the class (the model's
+			/// attributes, with the four Single compare_date_offset attributes); the prefix string
+			/// must match prefix().
 			/// </summary>
-			public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "SegmentControlsInfoset.xml");
 			
 			//
 			// Methods:

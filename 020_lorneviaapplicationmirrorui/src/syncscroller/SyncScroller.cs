@@ -186,7 +186,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		[JavaFlags(57)]
 		public sealed class Infoset
 		{
-			private static lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
+			private static lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "SyncScrollerInfoset.xml");
 
 			public static System.String prefix()
 			{

@@ -72,7 +72,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "TagBrowserInfoset.xml");
 
             /** The tag prefix */
             public static String prefix()

@@ -181,7 +181,7 @@ public interface ThumbnailBar :
    }
 
    public sealed class Infoset {
-      public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix( prefix() ) ;
+      public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "ThumbnailBarInfoset.xml") ;
       public static string prefix() {
          return "thumbnailbar" ;
       }
