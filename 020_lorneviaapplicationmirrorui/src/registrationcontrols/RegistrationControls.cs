@@ -54,6 +54,12 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 			}
 			// prefix()
 
+			public static java.lang.Class klass()
+			{
+				return java.lang.Class.FromType(typeof(RegistrationControls.Infoset));
+			}
+			// klass()
+
 			public static int tag(String name)
 			{
 				// The lookup's result is used with no null check.
