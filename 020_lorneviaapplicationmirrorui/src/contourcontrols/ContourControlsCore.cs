@@ -15,6 +15,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 	using lornevia.application.mirror.ui.syncscroller;
 	using lornevia.application.data.utilities;
 	using lornevia.application.imaging.utilities;
+	using Currency = lornevia.imaging.viewer.Viewer.Model.Currency;
 
     [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/application/mirror/ui/contourcontrols/ContourControls;")]
 	public partial class ContourControlsCore : ContourControls
@@ -43,8 +44,15 @@ namespace lornevia.application.mirror.ui.contourcontrols
 		private java.util.ArrayList m_syncScrollerList;
 		private bool m_licensed;
 		private DataSet m_progressDataSet;
-		private static int MAX_NUM_VIEWERS;
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		private static int MAX_NUM_VIEWERS = 16;
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+			new Port.Definition(ContourControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+			new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),
+			new Port.Definition(ContourControls.INTERACTOR, typeof(KernelInteractor), Port.COLLECTIVE, 0),
+			new Port.Definition(ContourControls.VIEWER, typeof(Viewer), Port.COLLECTIVE, 0),
+			new Port.Definition(ContourControls.LESIONMANAGER, typeof(LesionManager), Port.SINGULAR, 0),
+			new Port.Definition(ContourControls.LAYERMANAGER, typeof(LayerManager), Port.SINGULAR, 0),
+			new Port.Definition(ContourControls.SYNCSCROLLER, typeof(SyncScroller), Port.COLLECTIVE, 0) };
 		private Portal.Listener modelPortSink;
 		private Portal.Listener productPortSink;
 		private readonly DataSentry model;
@@ -155,7 +163,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			propagateSeriesListener = new PropagateSeriesListener(this);
 			syncScrollerPortSink = new SyncScrollerPortListener(this);
 			this.ui = ui;
-			portal = new PortalImpl(ui, PORT_DEFINITIONS);
+			portal = new PortalImpl((lornevia.core.Portal) ui, PORT_DEFINITIONS);
 			lesionManager = null;
 
 			imagingContext = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
@@ -253,7 +261,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			// Each call adds one to the pending count. The matching decrement happens in the
 			// completion runnable once the contour has been generated.
 			m_numContoursToPropagate++;
-			System.String contourLayer = currentGraphicAnnotation.getStringAt(DicomDict.GraphicLayer, 0, "");
+			System.String contourLayer = currentGraphicAnnotation.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "");
 			// The copy goes to the layer that the layer manager pairs with the source contour's
 			// layer. So a layer manager must be connected before propagation.
 			System.String propagatedLayer = layerManager.getLayerName(contourLayer);
@@ -328,7 +336,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			
 			Viewer viewer = (Viewer) graphicOverlay.getAspect(graphicOverlay, ContourUtils.MAIN_VIEWER);
 			
-			System.String graphicLayer = graphicOverlay.getStringAt(DicomDict.GraphicLayer, 0, "");
+			System.String graphicLayer = graphicOverlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "");
 			
 			DataView view = ImageUtils.getFirstDataView(viewer);
 			
@@ -390,7 +398,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			
 			Viewer viewer = (Viewer) graphicOverlay.getAspect(graphicOverlay, lornevia.application.mirror.imaging.utilities.ContourUtils.MAIN_VIEWER);
 			
-			System.String graphicLayer = graphicOverlay.getStringAt(DicomDict.GraphicLayer, 0, "");
+			System.String graphicLayer = graphicOverlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "");
 			
 			DataView view = lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer);
 			
@@ -452,7 +460,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
 
 			DataSet selectedGraphicOverlay = (DataSet) (selectedGraphic.getAspect(imagingContext, lornevia.application.mirror.imaging.utilities.ContourUtils.CONTOURED_OVERLAY));
 
-			System.String graphicLayer = selectedGraphicOverlay.getStringAt(DicomDict.GraphicLayer, 0, "");
+			System.String graphicLayer = selectedGraphicOverlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "");
 
 			int srcContourNumber = lornevia.application.mirror.imaging.utilities.ContourUtils.getContourNumber(selectedGraphic);
 
@@ -943,6 +951,14 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			propagateToSeries(srcViewer, dstViewer, graphic);
 		}
 		
+		/// <summary>
+		/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+		/// </summary>
+		private void createProgressDataSet()
+		{
+			m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("ContourControls");
+		}
+
 		private void  updateProgress(int count, int total)
 		{
 			// The progress model is created on first use. If it still cannot be made, progress
@@ -1025,7 +1041,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
                             DataSet overlay = (DataSet) firstContour.getAspect(outer.imagingContext, ContourUtils.CONTOURED_OVERLAY);
                             DataNode currentImage = (DataNode) firstContour.aspects(outer.imagingContext).get(ContourUtils.CURRENT_IMAGE);
                             DataNode currentPresentation = (DataNode) firstContour.aspects(outer.imagingContext).get(ContourUtils.CURRENT_PRESENTATION);
-                            OverlayData.update(outer.imagingContext, currentImage, currentPresentation, overlay.getStringAt(DicomDict.GraphicLayer, 0, ""), ContourUtils.getContourNumber(firstContour));
+                            OverlayData.update(outer.imagingContext, currentImage, currentPresentation, overlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, ""), ContourUtils.getContourNumber(firstContour));
                             Viewer viewer = (Viewer) overlay.getAspect(overlay, ContourUtils.MAIN_VIEWER);
                             DataView view = ImageUtils.getFirstDataView(viewer);
                             outer.lesionManager.addLesion(view, overlay, firstContour);
@@ -1102,7 +1118,7 @@ namespace lornevia.application.mirror.ui.contourcontrols
                                 DataSet contourOverlay = (DataSet) contour.getAspect(outer.imagingContext, ContourUtils.CONTOURED_OVERLAY);
                                 DataNode currentImage = (DataNode) contour.aspects(outer.imagingContext).get(ContourUtils.CURRENT_IMAGE);
                                 DataNode currentPresentation = (DataNode) contour.aspects(outer.imagingContext).get(ContourUtils.CURRENT_PRESENTATION);
-                                OverlayData.update(outer.imagingContext, currentImage, currentPresentation, contourOverlay.getStringAt(DicomDict.GraphicLayer, 0, ""), ContourUtils.getContourNumber(firstContour));
+                                OverlayData.update(outer.imagingContext, currentImage, currentPresentation, contourOverlay.getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, ""), ContourUtils.getContourNumber(firstContour));
                             }
 
                             DataSet overlay = (DataSet) firstContour.getAspect(outer.imagingContext, ContourUtils.CONTOURED_OVERLAY);

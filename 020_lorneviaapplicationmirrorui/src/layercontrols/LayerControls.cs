@@ -2,14 +2,10 @@ using System;
 using com.ms.vjsharp.cor;
 using java.lang;
 using java.util;
-using lornevia.application.mirror.data.Contour;
 using lornevia.application.mirror.imaging;
 using lornevia.application.mirror.imaging.utilities;
 using lornevia.core;
 using lornevia.data.model;
-using lornevia.data.session;
-using lornevia.segmentation.framework.data;
-using lornevia.segmentation.framework.ui;
 using lornevia.util;
 using Exception=java.lang.Exception;
 
@@ -52,15 +48,14 @@ namespace lornevia.application.mirror.ui.layercontrols
 		sealed class Model
 		{
 			/// <summary>
-			/// These are attribute tags in the model; they are read-only and get their values
-			/// outside these lines.
+			/// Attribute tags of the model.
 			/// </summary>
-			public static readonly int manageInput;
-			public static readonly int unselectAllGraphics;
-			public static readonly int activeGraphicsDeleted;
-			public static readonly int activeLayer;
-			public static readonly int activeUser;
-			public static readonly int userVisibility;
+			public static readonly int manageInput = LayerControls.Infoset.tag("manageInput");
+			public static readonly int unselectAllGraphics = LayerControls.Infoset.tag("unselectAllGraphics");
+			public static readonly int activeGraphicsDeleted = LayerControls.Infoset.tag("activeGraphicsDeleted");
+			public static readonly int activeLayer = LayerControls.Infoset.tag("activeLayer");
+			public static readonly int activeUser = LayerControls.Infoset.tag("activeUser");
+			public static readonly int userVisibility = LayerControls.Infoset.tag("userVisibility");
 
 			private static lornevia.data.model.DataSet[] _template = new lornevia.data.model.DataSet[1];
 
@@ -89,7 +84,7 @@ namespace lornevia.application.mirror.ui.layercontrols
 			{
 			}
 
-			private static lornevia.data.model.Infoset instance = null;
+			private static lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "LayerControlsInfoset.xml");
 
 			public static String prefix()
 			{
@@ -98,8 +93,7 @@ namespace lornevia.application.mirror.ui.layercontrols
 
 			public static int tag(String name)
 			{
-				// Throws if instance has not been set or the name is unknown; nothing in this
-				// class assigns instance.
+				// Throws if the name is unknown to the infoset.
 				return instance.getAttributeDefinition(name).getTag();
 			}
 
