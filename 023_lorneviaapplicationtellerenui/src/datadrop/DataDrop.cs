@@ -9,14 +9,12 @@ using java.util;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.model;
-using lornevia.data.position;
 using lornevia.imaging;
 using lornevia.imaging.viewer;
 using lornevia.imaging.protocol;
 using lornevia.application.imaging;
 using lornevia.application.mirror.ui;
 using lornevia.util;
-using lornevia.application.telleren.ui.datadrop.cmd;
 
 namespace lornevia.application.telleren.ui.datadrop
 {
@@ -46,12 +44,12 @@ namespace lornevia.application.telleren.ui.datadrop
         public sealed class Model
         {
             private const int name = 1074221056;
-            public static readonly int viewer;
-            public static readonly int dataDropUpdated;
-            private static readonly DataSet[] _template;
+            public static readonly int viewer = DataDrop.Model.Infoset.tag("viewer");
+            public static readonly int dataDropUpdated = DataDrop.Model.Infoset.tag("dataDropUpdated");
+            private static readonly DataSet[] _template = new DataSet[1];
             [com.ms.vjsharp.cor.JavaFlags(25)]
             public static DataSet template()
-            { lock(_template) { if (_template[0] == null) _template[0] = Preference.getTemplate(DataDrop.Model.Infoset.klass(), "DataDrop.template", "DataDrop.graft", "datadrop.xml") as DataSet; } return (DataSet)((TemplateModel)_template[0]).copy(); }
+            { lock(_template) { if (_template[0] == null) _template[0] = Preference.getTemplate(DataDrop.Model.Infoset.klass(), "DataDrop.template", "DataDrop.graft", "datadrop.xml") as DataSet; } return (DataSet)_template[0].copy(); }
             public Model()
             {
             }
@@ -65,10 +63,10 @@ namespace lornevia.application.telleren.ui.datadrop
             [com.ms.vjsharp.cor.JavaFlags(57)]
             public sealed class Viewer
             {
-                public static readonly String Name;
-                public static readonly int viewerPin;
-                public static readonly int outputPin;
-                public static readonly int dataPin;
+                public static readonly String Name = DataDrop.Model.Infoset.prefix() + ":Viewer";
+                public static readonly int viewerPin = DataDrop.Model.Infoset.tag("viewerPin");
+                public static readonly int outputPin = DataDrop.Model.Infoset.tag("outputPin");
+                public static readonly int dataPin = DataDrop.Model.Infoset.tag("dataPin");
                 public Viewer()
                 {
                 }
@@ -83,7 +81,7 @@ namespace lornevia.application.telleren.ui.datadrop
             [com.ms.vjsharp.cor.JavaFlags(57)]
             public sealed class Infoset
             {
-                public static readonly lornevia.data.model.Infoset instance;
+                public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "DataDropInfoset.xml");
                 [com.ms.vjsharp.cor.JavaFlags(25)]
                 public static String prefix()
                 {

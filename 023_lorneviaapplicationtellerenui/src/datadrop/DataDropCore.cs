@@ -316,7 +316,13 @@ namespace lornevia.application.telleren.ui.datadrop
 
 		private DataSource.ChangeListener dataViewChanged;
 
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		// The model and the thumbnail bar are single anonymous wires; viewers and composers are
+		// wired by pin name (the names the model's viewer entries and the composers' pins give).
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+			new Port.Definition(DataDrop.Ports.MODEL, true, 1, new Class[] { Class.FromType(typeof(DataSet)) }),
+			new Port.Definition(DataDrop.Ports.THUMBNAILBAR, true, 1, new Class[] { Class.FromType(typeof(ThumbnailBar)) }),
+			new Port.Definition(DataDrop.Ports.VIEWER, false, Port.Definition.Unlimited, new Class[] { Class.FromType(typeof(Viewer)) }),
+			new Port.Definition(DataDrop.Ports.COMPOSER, false, Port.Definition.Unlimited, new Class[] { Class.FromType(typeof(Composer)) }) };
 
 		private readonly Logger logger;
 

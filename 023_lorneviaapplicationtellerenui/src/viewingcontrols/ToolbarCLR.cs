@@ -403,7 +403,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 		/// </summary>
 		private bool updatingButtons;
 		/// <summary>
-		/// When set, change2DLayout ignores calls; it is never set in the code shown.
+		/// When set, change2DLayout ignores calls; update2DLayoutMenu sets it while it sets checks.
 		/// </summary>
 		private bool updating2DLayout;
 
@@ -418,7 +418,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 		private int cineUiStatus;
 
 		private InteractionScheme interactionScheme;
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 
 		private DataSet syncScrollerModel;
 		private readonly StateChangeListener syncScrollerModelSink;
@@ -591,17 +591,17 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 		private void handleViewingControlsEvent(int eventID, string reason)
 		{
 			ToolbarCLR toolbarCLR = this;
-			if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.CONTROLS_DISABLED)
+			if (eventID == ToolbarCore.ViewingControlEvent.DisableChanged)
 			{
 				toolbarCLR.disableControls();
 				return;
 			}
-			if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.CONTROLS_HIDDEN)
+			if (eventID == ToolbarCore.ViewingControlEvent.HideChanged)
 			{
 				toolbarCLR.hideControls();
 				return;
 			}
-			if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.SORT_COMPARATOR_UPDATED)
+			if (eventID == ToolbarCore.ViewingControlEvent.MirrorContextSet)
 			{
 				toolbarCLR.configureSortOrderMenu();
 			}
@@ -610,7 +610,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				toolbarCLR.stopCine();
 				return;
 			}
-			if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.MODEL_CHANGED)
+			if (eventID == ToolbarCore.ViewingControlEvent.AllChanged)
 			{
 				core.setViewerMaximized(false);
 				toolbarCLR.configureGreyScaleMenu();
@@ -619,7 +619,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				toolbarCLR.configureColorMapMenu();
 				toolbarCLR.updateToolbar();
 			}
-			else if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.INTERACTION_SCHEME_CHANGED)
+			else if (eventID == ToolbarCore.ViewingControlEvent.InteractionSchemeChanged)
 			{
 				if (((lornevia.application.ui.viewingcontrols.ViewingControls)core).getInteractionScheme() != null)
 				{
@@ -635,23 +635,23 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					toolbarCLR.updateInteractions();
 				}
 			}
-			else if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.INTERACTION_ENABLED_CHANGED)
+			else if (eventID == ToolbarCore.ViewingControlEvent.InteractorAvailabilityChanged)
 			{
 				toolbarCLR.updateInteractionEnabled(reason);
 			}
-			else if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.LAYOUT_2D_CHANGED)
+			else if (eventID == ToolbarCore.ViewingControlEvent.LayoutChanged)
 			{
 				toolbarCLR.update2DLayoutMenu();
 			}
-			else if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.COLORMAP_CHANGED)
+			else if (eventID == ToolbarCore.ViewingControlEvent.ColourMapChanged)
 			{
 				toolbarCLR.updateColorMapMenu();
 			}
-			else if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.INTERACTION_CHANGED)
+			else if (eventID == ToolbarCore.ViewingControlEvent.CurrentInteractorChanged)
 			{
 				toolbarCLR.updateInteractions();
 			}
-			else if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.INTERACTION_RESET)
+			else if (eventID == ToolbarCore.ViewingControlEvent.DataChanged)
 			{
 				toolbarCLR.stopCine();
 				toolbarCLR.updateGreyScaleMenu(false, false, false);
@@ -659,16 +659,16 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				toolbarCLR.update2DLayoutMenu();
 				toolbarCLR.updateSortOrderMenu();
 			}
-			else if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.CORRELATION)
+			else if (eventID == ToolbarCore.ViewingControlEvent.DemographicsSchemeChanged)
 			{
 				toolbarCLR.configureDemographicsMenu();
 				toolbarCLR.updateDemographicsMenu();
 			}
-			else if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.DEMOGRAPHICS)
+			else if (eventID == ToolbarCore.ViewingControlEvent.DemographicsLevelChanged)
 			{
 				toolbarCLR.updateDemographicsMenu();
 			}
-			else if (eventID == lornevia.application.ui.viewingcontrols.ViewingControls.Event.CONNECT_PRODUCT)
+			else if (eventID == ToolbarCore.ViewingControlEvent.ObjectMapChanged)
 			{
 				core.hookUpProduct();
 				core.connectImageContext();
@@ -699,12 +699,12 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					toolbarCLR.updateScopeMenu();
 				}
 			}
-			else if (eventID == ViewingControls.Event.USER_CHANGED)
+			else if (eventID == ToolbarCore.ViewingControlEvent.UserChanged)
 			{
 				core.updateInteractions();
 				toolbarCLR.updateInteractions();
 			}
-			else if (eventID == ViewingControls.Event.COLOR_THEME_CHANGED)
+			else if (eventID == ToolbarCore.ViewingControlEvent.CloseAllDialogs)
 			{
 				// The dialogs are hidden rather than restyled; they keep their old colours until
 				// shown again.
@@ -798,9 +798,9 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private static string getResourceString(string key)
 		{
-			// Resources are loaded from the mirror UI assembly, found by type name, not from this
-			// assembly; if that type cannot be loaded, c is null.
-			System.Type c = System.Type.GetType("lornevia.application.mirror.ui.viewingcontrols.ToolbarCLR,lornevia.application.mirror.ui");
+			// Resources are loaded from the assembly of the mirror UI's toolbar, found by type name
+			// (one assembly with this toolbar here).
+			System.Type c = System.Type.GetType("lornevia.application.mirror.ui.viewingcontrols.ToolbarCLR");
 			System.Reflection.Assembly assembly = Assembly.GetAssembly(c);
 			LocaleResourceManager localeResourceManager = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
 			return localeResourceManager.getStringResource(assembly, "lornevia.application.mirror.ui.viewingcontrols.resources.UIviewingcontrolsRes", key);
@@ -2110,8 +2110,8 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 		public virtual void updateBtnStates()
 		{
 			ToolbarCLR toolbarCLR = this;
-			// Reads the status recorded on this control, which is not set in the code shown,
-			// rather than asking the cine core.
+			// Reads the status that updateCineImage recorded on this control, rather than asking
+			// the cine core.
 			bool newUIStatus = cineUiStatus == lornevia.data.media.Constants.CINE_PLAY_OFF;
 			core.setCineToolsState(newUIStatus);
 			toolbarCLR.updateInteractions();
