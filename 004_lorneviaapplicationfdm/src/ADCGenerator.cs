@@ -222,6 +222,23 @@ namespace lornevia.application.fdm
 				}
 				outputImage.setPixelData(adcPixels);
 			}
+			/// <summary>Makes the output images and the log table, then generates the ADC map of one slice after
+			/// another; count is advanced after each slice. The run is enabled only once total is set, so the timer
+			/// can't take the run for finished before it starts.</summary>
+			public override void run()
+			{
+				this.createOutputImages();
+				this.initializeLogeTable();
+				lock (this)
+				{
+					this.enclosing_instance.enabled = true;
+				}
+				for (int i = 0; i < this.enclosing_instance.total && this.enclosing_instance.enabled; i++)
+				{
+					this.generateImage(i);
+					this.enclosing_instance.count = i + 1;
+				}
+			}
 			/// <summary>Stops the generation process.</summary>
 			public virtual void stopGeneration()
 			{

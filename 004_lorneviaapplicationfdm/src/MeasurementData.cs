@@ -115,7 +115,8 @@ namespace lornevia.application.fdm
 		private Vector3D normal;
 		private bool finished;
 		private ArrayList pixelValuesInROI;
-		private static double EPSILON;
+		/// <summary>Tolerance of the perpendicular's geometry, in pixels.</summary>
+		private static double EPSILON = 0.01;
 		private int totalPixelsInROI;
 		private double min;
 		private double max;

@@ -24,9 +24,9 @@ namespace lornevia.application.fdm
 			/// <summary>Called when the threaded operation is complete.</summary>
 			/// <param name="measurementData">The measurements calculated from the input images.</param>
 			/// <param name="overlayData">The overlay slices.</param>
-			/// <param name="increasing">The number of pixels in region of interest whose values have increased.</param>
-			/// <param name="stable">The number of pixels in the region of interest whose have been constant.</param>
-			/// <param name="decreasing">The number of pixels in the region of interest whose values have decreased.</param>
+			/// <param name="increasing">The percentage of the pixels in the region of interest whose values have increased.</param>
+			/// <param name="stable">The percentage of the pixels in the region of interest whose values have been constant.</param>
+			/// <param name="decreasing">The percentage of the pixels in the region of interest whose values have decreased.</param>
 			/// <param name="referenceTumorValues">The reference pixel tumor values.</param>
 			/// <param name="compareTumorValues">The compare pixel tumor values.</param>
 			/// <param name="overlayColors">The overlay colors.</param>
@@ -61,6 +61,69 @@ namespace lornevia.application.fdm
 			public Calculator(fDMCalculator enclosing)
 			{
 				this.enclosing_instance = enclosing;
+			}
+
+			/// <summary>Measures the reference images (unless an earlier run already did) and, in a compare run, the
+			/// compare images, slice by slice, filling the overlay of each compare slice within its ROI; count is
+			/// advanced after each slice. At the end the changed and stable pixels are turned into percentages of the
+			/// ROI. A slice that can't be measured ends the run at once, so the timer reports error or errorCompare.</summary>
+			public override void run()
+			{
+				fDMCalculator calc = this.enclosing_instance;
+				lock (this)
+				{
+					calc.enabled = true;
+				}
+				try
+				{
+					bool measureReference = calc.referenceMeasurementData == null;
+					if (measureReference)
+					{
+						calc.referenceMeasurementData = new MeasurementData(calc.referenceImages);
+					}
+					if (calc.compareImages != null)
+					{
+						calc.compareMeasurementData = new MeasurementData(calc.compareImages);
+						calc.overlayData = new HashMap();
+						calc.referencePixelValuesInROI = new ArrayList();
+						calc.comparePixelValuesInROI = new ArrayList();
+						calc.overlayColorsInROI = new ArrayList();
+						calc.increasingPixels = 0.0;
+						calc.stablePixels = 0.0;
+						calc.decreasingPixels = 0.0;
+						this.totalPixels = 0;
+					}
+					for (int i = 0; i < calc.total && calc.enabled; i++)
+					{
+						if (measureReference && i < calc.referenceImages.Length)
+						{
+							calc.referenceMeasurementData.calculateMeasurements(i);
+						}
+						if (calc.compareImages != null && i < calc.compareImages.Length)
+						{
+							Image compareImage = calc.compareImages[i];
+							Mask2D mask = calc.compareMeasurementData.calculateMeasurements(i);
+							if (mask != null && i < calc.referenceImages.Length)
+							{
+								int[] overlay = new int[compareImage.getRows() * compareImage.getColumns()];
+								fillOverlayData(overlay, mask, calc.referenceImages[i].getPixelData(), compareImage.getPixelData());
+								// 020 looks the overlays up by the compare image's SOP Instance UID.
+								calc.overlayData.put(compareImage.getSopInstanceUid(), overlay);
+							}
+						}
+						if (i == calc.total - 1 && this.totalPixels > 0)
+						{
+							calc.increasingPixels = calc.increasingPixels * 100.0 / this.totalPixels;
+							calc.stablePixels = calc.stablePixels * 100.0 / this.totalPixels;
+							calc.decreasingPixels = calc.decreasingPixels * 100.0 / this.totalPixels;
+						}
+						calc.count = i + 1;
+					}
+				}
+				catch (System.Exception)
+				{
+					calc.count = calc.total;
+				}
 			}
 
 			/// <summary>Stops the current calculation.</summary>
