@@ -60,6 +60,11 @@ namespace lornevia.data
 			this.hashValue = this.hash();
 		}
 
+		/// <summary>The point of rank 0, which stands for the first entry of any view.</summary>
+		public DataPoint() : this((int[]) null)
+		{
+		}
+
 		/// <summary>
 		/// Shares the other point's array and hash without copying. Both instances stay unchanged
 		/// because no member writes to the array.

@@ -71,8 +71,8 @@ namespace lornevia.application.ui.dicomcontrols
 		private lornevia.data.dicom.DcmDirWriter.ConflictListener conflictListener;
 		
 		private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
-		private static java.lang.Class klass;
-		private static System.String fileBase;
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(DbsP10exporter));
+		private static System.String fileBase = "lornevia.application.ui.dicomcontrols.DicomControlsResource";
 		private BurnLogger burnlogger;
 		
 		public virtual void  setExtraFilesToBurn(System.String directoryPath)

@@ -48,6 +48,16 @@ public class DbsP10importer : DicomImportControlsCore.P10Importer
 	}
 
 	/// <summary>
+	/// Opens the local image database (DbS at localhost:dbPort, root dbRoot) that the files are
+	/// written into; with addCaretsToName, patient names are padded to five components.
+	/// </summary>
+	public virtual void connectDataSource(String dbRoot, String dbPort, bool addCaretsToName)
+	{
+		connection = new DatabaseConnection("localhost:" + dbPort, master, dbRoot, (java.io.Reader) null);
+		this.addCaretsToName = addCaretsToName;
+	}
+
+	/// <summary>
 	/// Resets the counts.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Synchronized)]

@@ -32,6 +32,10 @@ namespace lornevia.application.ui.dicomcontrols
 			public const string MODEL = "#ModelPort";
 			public const string DICOM_CONTEXT = "#DicomContextPort";
 		}
+
+		/// <summary>The model port takes one DataSet, the DICOM context port one DicomContext.</summary>
+		public static readonly Port.Definition modelPortDef = new Port.Definition(Ports.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) });
+		public static readonly Port.Definition dicomContextPortDef = new Port.Definition(Ports.DICOM_CONTEXT, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DicomContext)) });
 		#endregion
 
 		#region Features

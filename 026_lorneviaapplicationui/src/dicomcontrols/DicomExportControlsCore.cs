@@ -1006,9 +1006,9 @@ namespace lornevia.application.ui.dicomcontrols
 		private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 
 		//Class of this class. Needed to find the locale .bundle file resource
-		private static java.lang.Class klass;
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(DicomExportControlsCore));
 		// The root name of the locale .bundle file resource
-		private static String fileBase;
+		private static String fileBase = "lornevia.application.ui.dicomcontrols.DicomControlsResource";
 
 		// number of data size calculations currently running
 		private static int calcRunning = 0;

@@ -1750,7 +1750,7 @@ namespace lornevia.application.ui.dicomcontrols {
 				return output;
 			}
 
-			private NavigatorErrorHandler(DicomImportControlsCLR owner)
+			internal NavigatorErrorHandler(DicomImportControlsCLR owner)
 			{
 				this.owner = owner;
 			}
@@ -1910,7 +1910,7 @@ namespace lornevia.application.ui.dicomcontrols {
 			private void endUpdating()
 			{
 				owner.cluster.endUpdate();
-				updateListView();
+				owner.updateListView();
 				clusterUpdating = false;
 				owner.updateCountsTimer.Enabled = true;
 				}

@@ -1,6 +1,6 @@
 namespace lornevia.application.ui.dicomcontrols {
 [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/application/ui/dicomcontrols/DicomControls;")] public partial class DicomImportControlsCore : lornevia.core.PortalImpl, DicomControls {
-    private static lornevia.core.Port.Definition[] portDefinitions;
+    private static lornevia.core.Port.Definition[] portDefinitions = { DicomControls.modelPortDef, DicomControls.dicomContextPortDef };
     private lornevia.core.Portal.Listener modelPortSink;
     private readonly lornevia.data.model.DataSentry model;
     private readonly lornevia.data.model.StateChangeListener modelSink;
@@ -17,8 +17,8 @@ namespace lornevia.application.ui.dicomcontrols {
     private bool cancelled;
     private lornevia.data.dicom.DcmQuery dcmQuery;
     private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
-    private static java.lang.Class klass;
-    private static string fileBase;
+    private static java.lang.Class klass = java.lang.Class.FromType(typeof(DicomImportControlsCore));
+    private static string fileBase = "lornevia.application.ui.dicomcontrols.DicomControlsResource";
     private string errorString;
     private int totalP10Items;
     private int totalNetItems;
@@ -893,6 +893,12 @@ namespace lornevia.application.ui.dicomcontrols {
     
     [com.ms.vjsharp.cor.InnerAttribute][com.ms.vjsharp.cor.JavaFlags(32)][com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")] public class DicomContextPortListener : lornevia.core.Portal.Listener {
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)][com.ms.vjsharp.cor.JavaFlags(32770)] private DicomImportControlsCore owner;
+        public virtual void connected(lornevia.core.Pin pin) {
+            DicomImportControlsCore.logger.info((object) "DicomContext set.");
+            owner.dicomContext = (lornevia.data.dicom.DicomContext) pin.wire();
+            owner.reconfigure();
+        }
+        
         public virtual void disconnected(lornevia.core.Pin pin) {
             DicomImportControlsCore.logger.info((object) "DicomContext unset.");
             owner.dicomContext = null;

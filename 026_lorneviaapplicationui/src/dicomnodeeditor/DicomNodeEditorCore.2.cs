@@ -95,6 +95,64 @@ namespace lornevia.application.ui.dicomnodeeditor
 			services.save();
 		}
 
+		/// <summary>
+		/// The DICOM server's send-all script, when there is one: its other lines are kept, and
+		/// each node in memory other than the local one gets a line of its title, host and port.
+		/// </summary>
+		private void modifySendAllScript()
+		{
+			string file = configFile(SENDALLFILE);
+			if (configPath.StartsWith("urn:") || !System.IO.File.Exists(file))
+				return;
+			java.util.List old = new java.util.ArrayList(java.util.Arrays.asList(DicomNodeUtility.getAllTitles()));
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			foreach (string line in System.IO.File.ReadAllLines(file))
+			{
+				string[] tokens = line.Trim().Split(' ');
+				if (titles.contains(tokens[0]) || old.contains(tokens[0]))
+					continue;
+				text.Append(line).Append(NEWLINE);
+			}
+			java.util.Iterator iterator = titles.iterator();
+			while (iterator.hasNext())
+			{
+				string title = (string) iterator.next();
+				if (title.Equals(localAETitle))
+					continue;
+				text.Append(title).Append(SPACE).Append(hosts.get(title)).Append(SPACE).Append(ports.get(title)).Append(NEWLINE);
+			}
+			System.IO.File.WriteAllText(file, text.ToString());
+		}
+
+		/// <summary>
+		/// The model of the hub's DICOM output service (the StoreSCU file), when one is set: its
+		/// destination is the local AE title, at the local node's port when that node is configured.
+		/// </summary>
+		private void modifyC4DicomOutModel()
+		{
+			string file = Preference.getString(Class.FromType(typeof(DicomNodeEditorCore)), STORAGESERVICES_PREFERENCE, null);
+			if (file == null || localAETitle == null || !System.IO.File.Exists(file))
+				return;
+			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+			doc.Load(file);
+			System.Xml.XmlElement model = doc.DocumentElement;
+			setChildText(model, "destinationAE", localAETitle);
+			if (ports.get(localAETitle) != null)
+				setChildText(model, "destinationAddress", "localhost:" + ports.get(localAETitle));
+			doc.Save(file);
+		}
+
+		private static void setChildText(System.Xml.XmlElement parent, string name, string text)
+		{
+			System.Xml.XmlElement child = null;
+			foreach (System.Xml.XmlNode node in parent.ChildNodes)
+				if (node.LocalName.Equals(name))
+					child = (System.Xml.XmlElement) node;
+			if (child == null)
+				child = (System.Xml.XmlElement) parent.AppendChild(parent.OwnerDocument.CreateElement(name, parent.NamespaceURI));
+			child.InnerText = text;
+		}
+
 		private string configFile(string name)
 		{
 			return configPath + "/" + name;

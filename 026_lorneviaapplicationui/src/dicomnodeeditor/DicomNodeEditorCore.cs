@@ -113,6 +113,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		private const System.String CONFIGFILE = "DCconfig";
 		private const System.String CONFIGBASEFILE = "DCconfig_base";
 		private const System.String CONFIGFILETEMP = "DCconfigTemp";
+		private const System.String SENDALLFILE = "SendAll";
 		
 		private const System.String ALIAS = ".Alias:";
 		private const System.String DESCRIPTION = ".Description:";

@@ -66,12 +66,12 @@ namespace lornevia.application.ui.hotspot
         private bool requestedHSV;
 
         private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
-        private static java.lang.Class klass;
-        private static string fileBase;
+        private static java.lang.Class klass = java.lang.Class.FromType(typeof(HotSpotManagerCore));
+        private static string fileBase = "lornevia.application.ui.hotspot.HotSpotResource";
         private static bool saveDirInitialized = false;
 
         // A data context for assigning references
-        private static readonly ContextAspectFactory volumeContext = (ContextBroker.infospace().getSubspace(lornevia.application.data.imaging.utilities.SubSpaceUID.VIEWS_IMAGES)).factory();
+        private static readonly ContextAspectFactory volumeContext = (ContextAspectFactory) ContextBroker.bindToObject("#VolumeContext");
 
         /// <summary>
         /// Double-checked lock on the array, so the resource manager is bound once even with
@@ -1410,7 +1410,7 @@ namespace lornevia.application.ui.hotspot
                 Interactor interactor = (Interactor) pin.wire();
                 if (interactor != null)
                 {
-                    DataSet model = interactor.getModel();
+                    DataSet model = ((lornevia.core.Actor) interactor).getModel();
                     DataSet keyboard = (model != null ? model.getDataSetAt(1074221985,0) : null);
                     if (keyboard != null)
                     {

@@ -46,6 +46,15 @@ namespace lornevia.application.ui.hotspot
 				return new lornevia.data.model.DataSet(templateData);
 			}
 
+			/// <summary>
+			/// The defaults of a model as the named template resource beside this class holds
+			/// them; preferences "&lt;resource&gt;.model" and "&lt;resource&gt;.graft" may name others.
+			/// </summary>
+			public static lornevia.data.model.DataSet template(string resource)
+			{
+				return lornevia.util.Preference.getTemplate(java.lang.Class.FromType(typeof(HotSpotUI)), resource + ".model", resource + ".graft", resource);
+			}
+
             /// <summary>
             /// Default constructor - creates an empty instance of Model.
             /// </summary>
