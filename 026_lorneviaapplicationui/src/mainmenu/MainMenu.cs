@@ -13,7 +13,7 @@ namespace lornevia.application.ui.mainmenu
         {
             public const string prefix = "mainmenu";
 
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
 
             public static java.lang.Class klass()
             {
@@ -34,10 +34,10 @@ namespace lornevia.application.ui.mainmenu
 
         public sealed class Model
         {
-            public static readonly int visible;
-            public static readonly int chosen;
-            public static readonly int item;
-            private static readonly lornevia.data.model.DataSet templateDataSet;
+            public static readonly int visible = Infoset.tag("visible");
+            public static readonly int chosen = Infoset.tag("chosen");
+            public static readonly int item = Infoset.tag("item");
+            private static lornevia.data.model.DataSet templateDataSet;
 
             /// <summary>
             /// Each call returns a copy, so callers can change their template without touching the
@@ -45,6 +45,9 @@ namespace lornevia.application.ui.mainmenu
             /// </summary>
             public static lornevia.data.model.DataSet template()
             {
+                // Its defaults are those of the infoset's empty data set.
+                if (Model.templateDataSet == null)
+                    Model.templateDataSet = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
                 return (lornevia.data.model.DataSet) Model.templateDataSet.copy();
             }
 
@@ -61,12 +64,12 @@ namespace lornevia.application.ui.mainmenu
                 /// </summary>
                 public const int name = 0x40075000;
                 public const int index = 0x40075001;
-                public static readonly int disabled;
-                public static readonly int @checked;
-                public static readonly int text;
-                public static readonly int style;
-                public static readonly int image;
-                public static readonly int shortcut;
+                public static readonly int disabled = Infoset.tag("disabled");
+                public static readonly int @checked = Infoset.tag("checked");
+                public static readonly int text = Infoset.tag("text");
+                public static readonly int style = Infoset.tag("style");
+                public static readonly int image = Infoset.tag("image");
+                public static readonly int shortcut = Infoset.tag("shortcut");
             }
         }
     }

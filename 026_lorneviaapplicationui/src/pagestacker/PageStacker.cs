@@ -73,25 +73,22 @@ namespace lornevia.application.ui.pagestacker
 		// *********************************************************************
 		public sealed class Model
 		{
+			private static DataSet mi;
+
+			/// <summary>
+			/// A copy of the model template that connected models are completed from; its defaults
+			/// are those of the infoset's empty data set.
+			/// </summary>
 			public static DataSet template()
 			{
-				DataSet _return_temp = (DataSet) mi.copy();
+				if (mi == null)
+					mi = new DataSet(ContextBroker.infospace().nullDataSet);
+				DataSet _return_temp = new DataSet(mi);
 				return _return_temp;
 			}
 			
-			/// <summary>
-			/// Reading this tag needs the Infoset static constructor to have registered the
-			/// definition already.
-			/// </summary>
-			public static readonly int selected = Infoset.tag(Infoset.instance.PageStackerSelectedName);
-			
-			private static readonly DataSet mi = new DataSet();
-			static Model()
-			{
-				// Template holding one string attribute for the selected page; connected models
-				// are completed from a copy of it.
-				mi.addAt(Infoset.instance.PageStackerSelectedName, new SingletonAttributeSentry(new StringAttribute()));
-			}
+			/// <summary>The name of the page shown on top.</summary>
+			public static readonly int selected = Infoset.tag("selected");
 		}
 		private Portal.Listener pagePortSink;
 		private readonly DataSentry model;
@@ -103,23 +100,7 @@ namespace lornevia.application.ui.pagestacker
 		// *********************************************************************
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance = new lornevia.data.model.Infoset();
-			static Infoset()
-			{
-				Infoset.instance.setPrefix(prefix());
-				
-				Representation rep = lornevia.data.Representations.DICOM_CS;
-				// Every attribute definition declared on this Infoset class is given the DICOM CS
-				// representation and registered under the prefix.
-				java.util.Enumeration e = lornevia.data.Infoset.intern(klass()).enumerateAttributeDefinition();
-
-				while (e.hasMoreElements())
-				{
-					Definition defn = (AttributeDefinition) e.nextElement();
-					defn.associate(rep);
-					Infoset.instance.addAttributeDefinition(defn);
-				}
-			}
+			public static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
 			
 			public static String prefix()
 			{

@@ -4,7 +4,7 @@ namespace lornevia.application.ui.volumeprotocol {
     /// <summary>
     /// <para>A utility class used to build the volume protocol control.</para>
     /// </summary>
-    public class ProtocolControlCore {
+    public partial class ProtocolControlCore {
         /// <summary>
         /// <para>The interface for viewers of this control.</para>
         /// </summary>
