@@ -23,11 +23,19 @@ namespace lornevia.application.ui.p10browser
         public const string WORK_CLUSTER = "#WorkClusterPort";
         public const string OUTPUT = "#OutputPort";
         private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
-        private static Class klass;
-        private static string fileBase;
-        private static readonly DataSourceNavigator[] EMPTY_DATASOURCENAVIGATOR_ARRAY;
-        private static readonly string[] EMPTY_STRING_ARRAY;
-        private static readonly Port.Definition[] DEFN;
+        private static Class klass = Class.FromType(typeof(P10Browser));
+        private static string fileBase = "lornevia.application.ui.p10browser.P10BrowserResource";
+        private static readonly DataSourceNavigator[] EMPTY_DATASOURCENAVIGATOR_ARRAY = new DataSourceNavigator[0];
+        private static readonly string[] EMPTY_STRING_ARRAY = new string[0];
+        /// <summary>
+        /// One model; the cluster the browsed files are read into and the one loaded data goes
+        /// to; any number of outputs.
+        /// </summary>
+        private static readonly Port.Definition[] DEFN = new Port.Definition[] {
+            new Port.Definition(MODEL, true, 1, new Class[] { Class.FromType(typeof(DataSet)) }),
+            new Port.Definition(CLUSTER, true, 1, new Class[] { Class.FromType(typeof(DataCluster)) }),
+            new Port.Definition(WORK_CLUSTER, true, 1, new Class[] { Class.FromType(typeof(DataCluster)) }),
+            new Port.Definition(OUTPUT, false, int.MaxValue, new Class[] { Class.FromType(typeof(object)) }, true) };
         private Portal.Listener modelPortSink;
         private readonly DataSentry model;
         private readonly StateChangeListener modelSink;
@@ -189,30 +197,33 @@ namespace lornevia.application.ui.p10browser
         [JavaFlags(0x39)]
         public sealed class Model
 	{
-            public static readonly int outputMode;
-            public static readonly int sources;
-            public static readonly int selectedCount;
-            public static readonly int loadedCount;
-            public static readonly int status;
-            public static readonly int error;
-            public static readonly int loadComplete;
-            public static readonly string STATUS_UNINITIALIZED;
-            public static readonly string STATUS_LOADING;
-            public static readonly string STATUS_LOADED;
+            public static readonly int outputMode = Infoset.tag("outputMode");
+            public static readonly int sources = Infoset.tag("sources");
+            public static readonly int selectedCount = Infoset.tag("selectedCount");
+            public static readonly int loadedCount = Infoset.tag("loadedCount");
+            public static readonly int status = Infoset.tag("status");
+            public static readonly int error = Infoset.tag("error");
+            public static readonly int loadComplete = Infoset.tag("loadComplete");
+            public static readonly string STATUS_UNINITIALIZED = "Not initialized";
+            public static readonly string STATUS_LOADING = "Loading...";
+            public static readonly string STATUS_LOADED = "Loaded";
             public const string STATUS_READY = "";
-            public static readonly string ERROR_SOURCES;
-            public static readonly string ERROR_NAVIGATION;
-            public static readonly string ERROR_LOADING;
+            public static readonly string ERROR_SOURCES = "The selected files could not be read.";
+            public static readonly string ERROR_NAVIGATION = "The selected files could not be browsed.";
+            public static readonly string ERROR_LOADING = "The selected images could not be loaded.";
             public const string OUTPUT_NONE = "none";
             public const string OUTPUT_FILES = "files";
             public const string OUTPUT_CDM = "cdm";
             public const string OUTPUT_NAVIGATOR = "navigator";
             public const string OUTPUT_DATACLUSTER = "datacluster";
-            private static readonly DataSet md;
+            private static DataSet md;
 
             [JavaFlags(0x19)]
             public static DataSet template()
 	    {
+                // Its defaults are those of the infoset's empty data set.
+                if (md == null)
+                    md = new DataSet(ContextBroker.infospace().nullDataSet);
                 // Hands out a copy, so callers that complete or change it never alter the shared
                 // template.
                 DataSet copy = (DataSet) md.copy();
@@ -223,7 +234,7 @@ namespace lornevia.application.ui.p10browser
         [JavaFlags(0x39)]
         public sealed class Infoset
 	{
-            public static readonly global::lornevia.data.model.Infoset instance;
+            public static readonly global::lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
 
             public static string prefix()
 	    {

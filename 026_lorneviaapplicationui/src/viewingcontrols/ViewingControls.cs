@@ -46,7 +46,14 @@ namespace lornevia.application.ui.viewingcontrols
 		private readonly StateChangeListener colourSchemeModelSink;
 		private Portal.Listener viewpageObjectsPortSink;
 		public DataSource.ChangeListener dataSourceChange;
-		private static readonly Port.Definition[] DEFN;
+		/// <summary>
+		/// One model, one viewer, one map of the view page's objects and one worklist.
+		/// </summary>
+		private static readonly Port.Definition[] DEFN = new Port.Definition[] {
+			new Port.Definition( MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType( typeof( DataSet))}),
+			new Port.Definition( VIEWER, true, 1, new java.lang.Class[] { java.lang.Class.FromType( typeof( lornevia.imaging.viewer.Viewer))}),
+			new Port.Definition( VIEWPAGE_OBJECTS, true, 1, new java.lang.Class[] { java.lang.Class.FromType( typeof( Map))}),
+			new Port.Definition( WORKLIST, true, 1, new java.lang.Class[] { java.lang.Class.FromType( typeof( Worklist))})};
 		private static DataSet fusionGraft;
 		const System.String VIEWPAGE_OBJECTS_CINECONTROLCORE = "CineControlCore";
 		private ViewerInfo viewerInfo;
@@ -808,7 +815,7 @@ namespace lornevia.application.ui.viewingcontrols
 
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix( prefix());
 
 			public static String prefix()
 			{
