@@ -13,10 +13,7 @@ namespace lornevia.application.mirror.imaging.interactors {
     using lornevia.application.mirror.imaging.utilities;
     using lornevia.application.imaging.utilities;
     using lornevia.application.mirror.data;
-    using lornevia.application.volume.utilities;
     using lornevia.application.mirror.data.utilities;
-    using lornevia.application.metadata;
-    using lornevia.data.metadata;
     using com.ms.vjsharp.util;
     using System;
     using System.Reflection;
@@ -92,6 +89,26 @@ namespace lornevia.application.mirror.imaging.interactors {
             logger = Log.getLogger(this);
             logger.debug("Creating the Edit Contour interactor");
             contextAspect = ((ContextAspectFactory)(ContextBroker.bindToObject("#ImagingContext")));
+        }
+        
+        /// <summary>Completes the interactor model from the EditContour template.</summary>
+        [JavaFlags(4)]
+        public override DataSet complete(DataSet model) {
+            return lornevia.application.imaging.interactors.KernelInteractorExt.complete(model, template());
+        }
+        
+        /// <summary>
+        /// In edit mode a drag moves the contour point nearest the press: the segmenter traces the
+        /// outline anew through the mouse position while the drag goes on, and the release keeps
+        /// the result. Always returns false.
+        /// </summary>
+        [JavaFlags(4)]
+        public override bool action(string mode, string phase) {
+            if (!com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, Mode.EDITCONTOUR) || graphic == null) return false;
+            if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#start")) this.beginEditPolygon(this.getMousePosition(true));
+            else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#continue")) this.continueEditPolygon();
+            else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#stop")) this.endEditPolygon();
+            return false;
         }
         
         /// <summary> Respond to pin attachment events to get information about the target
@@ -460,7 +477,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             for (int g = 0; g < graphics.Length; g++) {
                 string type = graphics[g].getStringAt(7340067, 0, "");
                 string label = graphics[g].getStringAt(0x20011071, 0, "");
-                if (type.equalsIgnoreCase("POLYGON") && label.Equals(""))
+                if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(type, "POLYGON") && label.Equals(""))
                 {
                     DataSet[] result = new DataSet[1];
                     result[0] = graphics[g];
@@ -491,7 +508,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         
         private LayerManager layerManager = null;
         
-        private Logger logger = null;
+        private lornevia.application.core.interfaces.Logger logger = null;
         
         private bool screenSpace;
         
