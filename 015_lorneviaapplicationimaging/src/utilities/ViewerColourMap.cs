@@ -37,6 +37,14 @@ namespace lornevia.application.imaging.utilities
 			updateColourMap();
 		}
 
+		/// <summary>
+		/// A viewer's colour map outside a colour scheme, with the one fusion operation a viewer
+		/// has when no scheme names others ("fusopex").
+		/// </summary>
+		public ViewerColourMap(Viewer viewer) : this(viewer, new String[] { "fusopex" })
+		{
+		}
+
 		public override void setColourMap(String[] colourMap)
 		{
 			base.setColourMap(colourMap);
