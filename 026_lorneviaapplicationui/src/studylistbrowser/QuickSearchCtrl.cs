@@ -13,8 +13,8 @@ namespace lornevia.application.ui.studylistbrowser
 
 		private static lornevia.util.LocaleResourceManager[] lrm = new lornevia.util.LocaleResourceManager[1];
 
-		private static java.lang.Class klass;
-		private static System.String fileBase;
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(QuickSearchCtrl));
+		private static System.String fileBase = "lornevia.application.ui.studylistbrowser.StudyListResource";
 		public static System.String getStringResource(System.String key)
 		{
 			System.String s = getLrmInstance().getStringResource(klass, fileBase, key);
