@@ -14,7 +14,6 @@ using lornevia.application.mirror.imaging.interactors;
 using lornevia.application.mirror.imaging.utilities;
 using lornevia.application.mirror.ui.layercontrols;
 using lornevia.application.mirror.ui.measurecontrols;
-using lornevia.application.ui.imagecontrols;
 using lornevia.application.ui.progressbar;
 using lornevia.core;
 using lornevia.data;
@@ -45,9 +44,17 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		private const int TAG_CHILD_NAME					= 0x40075000;
 		private const int TAG_CELL_INDEX					= 0x4007500C;
 
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+			new Port.Definition(LesionControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.VIEWER, typeof(Viewer), Port.COLLECTIVE, 0),
+			new Port.Definition(LesionControls.INPUT, typeof(DataSource), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.LESIONMANAGER, typeof(LesionManager), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.INTERACTIONSCHEME, typeof(InteractionScheme), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.MEASURECONTROLS, typeof(MeasureControls), Port.SINGULAR, 0),
+			new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),
+			new Port.Definition(LesionControls.LAYERMANAGER, typeof(LayerManager), Port.SINGULAR, 0) };
 
-		private Logger logger;
+		private lornevia.application.core.interfaces.Logger logger;
 		private ArrayList viewerList;
 		private LesionManager lesionManager;
 		private DataSet m_progressDataSet;
@@ -1063,6 +1070,13 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 			return list;
 		}//mergeSortedIntegerLists
 
+		/// <summary>
+		/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+		/// </summary>
+		private void createProgressDataSet()
+		{
+			m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("LesionControls");
+		}
 
 		/// <summary>
 		/// The progress set is created lazily on first use. If creation fails, the update is

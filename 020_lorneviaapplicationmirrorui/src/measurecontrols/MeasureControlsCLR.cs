@@ -56,7 +56,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		/// Clean up any resources being used.
 		/// </summary>
 		[com.ms.vjsharp.cor.JavaFlags(4)]
-		public override void Dispose(bool disposing) 
+		protected override void Dispose(bool disposing) 
 		{
 			if(disposing && (components != null)) 
 			{
@@ -270,7 +270,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             // exportReportButton
             // 
             this.exportReportButton.BackColor = System.Drawing.Color.Transparent;
-            this.exportReportButton.BackgroundImage = global::lornevia.application.mirror.ui.measurecontrols.Properties.Resources.blackButton;
+            this.exportReportButton.BackgroundImage = global::Properties.Resources.blackButton;
             resources.ApplyResources(this.exportReportButton, "exportReportButton");
             this.exportReportButton.ForeColor = System.Drawing.Color.White;
             this.exportReportButton.Name = "exportReportButton";
@@ -280,7 +280,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             // printButton
             // 
             this.printButton.BackColor = System.Drawing.Color.Transparent;
-            this.printButton.BackgroundImage = global::lornevia.application.mirror.ui.measurecontrols.Properties.Resources.blackButton;
+            this.printButton.BackgroundImage = global::Properties.Resources.blackButton;
             resources.ApplyResources(this.printButton, "printButton");
             this.printButton.ForeColor = System.Drawing.Color.White;
             this.printButton.Name = "printButton";
@@ -425,6 +425,20 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		/// needs columns.Length + 1 grid columns. extraInfo is read per data row by
 		/// cellDoubleClick, so it should hold one entry per row.
 		/// </summary>
+		/// <summary>
+		/// Asks for the file the results table is exported to; null when the user cancels.
+		/// </summary>
+		public virtual String SelectOutputFile()
+		{
+			using (SaveFileDialog dialog = new SaveFileDialog())
+			{
+				dialog.Filter = "Text files (*.txt)|*.txt|All files (*.*)|*.*";
+				dialog.AddExtension = true;
+				dialog.RestoreDirectory = true;
+				return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+			}
+		}
+
 		public virtual void DisplayCustomTable(String contentTitle, String[] rows, String[] columns, String[][] values, String[] extraInfo)
 		{
 			m_measureResultsDataGridView.Rows.Clear();

@@ -19,7 +19,6 @@ using lornevia.application.mirror.imaging.utilities;
 using lornevia.application.mirror.ui.registrationcontrols;
 using lornevia.core;
 using lornevia.data;
-using lornevia.data.actions;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.imaging;
@@ -30,6 +29,7 @@ using lornevia.toolkit.utility;
 using lornevia.util;
 using Point = lornevia.data.DataPoint;
 using Vector = lornevia.toolkit.utility.Vector;
+using Series = lornevia.application.mirror.data.Series;
 
 namespace lornevia.application.mirror.ui.registrationcontrols
 {
@@ -103,8 +103,8 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				private readonly PortalImpl portal;
 				private MirrorContext mirrorContext;
 				private IResponseProduct product;
-				private static readonly ContextAspectFactory contextAspect;
-				private static readonly VolumeContext volumeContext;
+				private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
+				private static readonly VolumeContext volumeContext = (VolumeContext) ContextBroker.bindToObject("#VolumeContext");
 				private const double EPSILON = 0.0001;
 				private DataView referenceDataView;
 				private DataView homologousDataView;
@@ -139,7 +139,21 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				private double[][] initialRefNormal;
 				private string registeredSeriesPrefix;
 				private ArrayList savedSeries;
-				private static readonly lornevia.core.Port.Definition[] PORT_DEFINITIONS;
+				private static readonly lornevia.core.Port.Definition[] PORT_DEFINITIONS = new lornevia.core.Port.Definition[] {
+					new lornevia.core.Port.Definition(RegistrationControls.MODEL, typeof(DataSet), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition("#ProductPort", typeof(IResponseProduct), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.DATAVIEW1, typeof(DataView), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.DATAVIEW2, typeof(DataView), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.VIEWER1, typeof(Viewer), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.VIEWER2, typeof(Viewer), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.VIEWER3, typeof(Viewer), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INPUT1, typeof(DataView), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INPUT2, typeof(DataView), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INPUT, typeof(DataSource), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.REGISTRATIONMANAGER, typeof(RegistrationManager), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.DATAREGISTRATION, typeof(DataRegistration), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INTERACTOR, typeof(KernelInteractor), lornevia.core.Port.SINGULAR, 0),
+					new lornevia.core.Port.Definition(RegistrationControls.INTERACTIONSCHEME, typeof(InteractionScheme), lornevia.core.Port.SINGULAR, 0) };
 				private lornevia.application.core.interfaces.Persistence pointPersistor;
 				private readonly DataSentry model;
 				private lornevia.core.Portal.Listener modelPortSink;
@@ -947,6 +961,14 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 						Vector s = cd1.add( cd2.scale( pPlane.scalarproduct( cd2 ) ) );
 						basePlane.set( BASE_POINT, Vector.toArray( s ) );
 					}
+				}
+
+				/// <summary>
+				/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+				/// </summary>
+				private void createProgressDataSet()
+				{
+					progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("RegistrationControls");
 				}
 
 				/// <summary>
@@ -2423,6 +2445,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 						public virtual void connected(Pin pin)
 						{
 							outer.registrationManager = (RegistrationManager)pin.wire();
+							outer.registrationManager.port(RegistrationManager.PERSISTENCE).connect(outer.pointPersistor);
 							outer.schedules = outer.registrationManager.getSchedules();
 							// Applies the stored schedule preference; an index out of range leaves
 							// the current index as it was.

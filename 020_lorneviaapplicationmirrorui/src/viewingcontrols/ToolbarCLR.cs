@@ -30,7 +30,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 		
 		private const string INTERACTION_PREFIX = "int";
 		
-		private static readonly System.Drawing.Image NULL_IMAGE;
+		private static readonly System.Drawing.Image NULL_IMAGE = new System.Drawing.Bitmap(1, 1);
 		
 		private lornevia.imaging.viewer.FormsViewer m_viewer;
 		
@@ -270,7 +270,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 		private readonly lornevia.data.model.StateChangeListener syncScrollerModelSink;
 		
 		[global::com.ms.vjsharp.cor.JavaFlags(4)]
-		public  override void Dispose(bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			if (disposing && (this.components != null))
 			{

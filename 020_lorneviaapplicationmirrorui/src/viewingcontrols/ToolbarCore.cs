@@ -1478,11 +1478,11 @@ public partial class ToolbarCore : ViewingControls
 
   public sealed class ToolbarChange : IntEnum
   {
-    public static readonly ToolbarCore.ToolbarChange UserChange;
-    public static readonly ToolbarCore.ToolbarChange CloseAllDialogs;
-    public static readonly ToolbarCore.ToolbarChange CompositeChange;
-    public static readonly ToolbarCore.ToolbarChange MirrorContextSet;
-    public static readonly ToolbarCore.ToolbarChange WindowMinimize;
+    public static readonly ToolbarCore.ToolbarChange UserChange = new ToolbarCore.ToolbarChange("UserChange", 1001);
+    public static readonly ToolbarCore.ToolbarChange CloseAllDialogs = new ToolbarCore.ToolbarChange("CloseAllDialogs", 1002);
+    public static readonly ToolbarCore.ToolbarChange CompositeChange = new ToolbarCore.ToolbarChange("CompositeChange", 1003);
+    public static readonly ToolbarCore.ToolbarChange MirrorContextSet = new ToolbarCore.ToolbarChange("MirrorContextSet", 1004);
+    public static readonly ToolbarCore.ToolbarChange WindowMinimize = new ToolbarCore.ToolbarChange("WindowMinimize", 1006);
 
     private ToolbarChange(string name, int value)
       : base(name, value)
@@ -1610,7 +1610,7 @@ public partial class ToolbarCore : ViewingControls
     }
   }
 
-  public class ViewPagePortListener : Portal.Listener
+  public partial class ViewPagePortListener : Portal.Listener
   {
     private ToolbarCore outer;
 
@@ -1629,6 +1629,8 @@ public partial class ToolbarCore : ViewingControls
         return;
       ((Actor) this.outer.viewPage).getModel().removeListener(this.outer.viewpageModelSink);
       ((Portal) this.outer.viewPage).port("#DataPort").removeListener(this.outer.dataSourcePortSink);
+      if (this.outer.viewPage is System.Windows.Forms.Control)
+        ((System.Windows.Forms.Control) (object) this.outer.viewPage).Resize -= new System.EventHandler(this.outer.viewPageResize);
       this.outer.viewPage = (lornevia.application.imaging.viewpage.ViewPage) null;
     }
   }
@@ -1657,7 +1659,7 @@ public partial class ToolbarCore : ViewingControls
     }
   }
 
-  public class UserChangeListener : StateChangeListener
+  public partial class UserChangeListener : StateChangeListener
   {
     private ToolbarCore outer;
 
