@@ -192,5 +192,34 @@ namespace lornevia.application.c4.services.util
 				cmd.CommandText = sCmd;
 			return cmd;
 		}
+		
+		/// <summary>
+		/// Creates the table in the C4Schema schema of the database that the settings name, with the
+		/// given column definitions, unless the database has it already.
+		/// </summary>
+		/// <param name="table">  name of the table, without its schema
+		/// </param>
+		/// <param name="columns">  the column definitions of CREATE TABLE, in their parentheses
+		/// </param>
+		public static void dbSetup(System.String table, System.String columns)
+		{
+			System.String schema = getSchemaNameFromProperty();
+			DbConnection conn = getDBProviderFactory().CreateConnection();
+			conn.ConnectionString = connStrBuilder();
+			conn.Open();
+			try
+			{
+				if (conn.GetSchema("Tables", new System.String[] { null, schema, table, null }).Rows.Count == 0)
+				{
+					DbCommand cmd = CreateCommand(new System.Text.StringBuilder().Append("CREATE TABLE ").Append(schema).Append(".").Append(table).Append(" ").Append(columns).ToString());
+					cmd.Connection = conn;
+					cmd.ExecuteNonQuery();
+				}
+			}
+			finally
+			{
+				conn.Close();
+			}
+		}
     } // END class DataBaseUtilBaseImpl
 } // END namespace lornevia.application.c4.services.util

@@ -88,6 +88,10 @@ namespace lornevia.c4.services {
                 this.properties = properties;
             }
             
+            public UserInfo() : 
+                    this("", "", false, new AuthenticationManagerService.UserProperty[0]) {
+            }
+            
             public virtual sbyte[] serialize() {
                 Serializer serializer = new Serializer();
                 serializer.putString(this.userId);
