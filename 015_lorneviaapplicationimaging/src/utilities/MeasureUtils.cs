@@ -380,6 +380,22 @@ namespace lornevia.application.imaging.utilities
 		}
 
 		/// <summary>
+		/// Turns the graphic's measurement back into a plain graphic annotation: its result lines go
+		/// and its annotation type is reset, the reverse of addMeasurement.
+		/// </summary>
+		public static void removeMeasurement(DataSet graphic, DataSet presState)
+		{
+			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
+			if (annotation == null || presState == null)
+			{
+				return;
+			}
+			removeMeasurementsTextFromAnnotation(annotation);
+			annotation.setAt(PrivateAttributes.graphicAnnotationType, 0, GraphicUtils.GraphicTypes.graphicAnnotation);
+			annotation.aspects((Context)contextAspect).@set(GraphicUtils.graphicsType, (object)new Integer(GraphicUtils.GraphicTypes.graphicAnnotation));
+		}
+
+		/// <summary>
 		/// Measures the graphic on its image (and on the second image of a fused viewport) into
 		/// its result line.
 		/// </summary>

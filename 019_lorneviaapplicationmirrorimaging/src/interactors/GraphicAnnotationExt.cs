@@ -229,7 +229,7 @@ namespace lornevia.application.mirror.imaging.interactors
             {
                 label = GraphicUtils.findLabel(graphic);
                 GraphicUtils.setLabelPosition(graphic, label);
-                GraphicUtils.editLabel(this.getViewer(), graphic);
+                GraphicUtils.editLabel(this.getViewer(), graphic, label);
                 annotation.set(1695094784, (Object)"annotation");
             }
             else if ("DRAW".Equals(mode))
