@@ -16,6 +16,11 @@ namespace Lornevia.Segmentation.Framework
 
         private int m_minor = 0;
 
+        public TalvetroLicense(String registryKey, String name)
+        {
+            m_licName = name;
+        }
+
         public unsafe void Release()
         {
             IAGLicense._release_license(m_license);
