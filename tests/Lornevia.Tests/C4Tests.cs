@@ -139,7 +139,8 @@ namespace Lornevia.Tests
             channel.setInitiator(true);
             channel.start("127.0.0.1:" + port);
             Assert.Single(channel.getConversations());
-            Thread.Sleep(500);
+            // Gives the hub time to take the conversation in before it ends.
+            Thread.Sleep(2000);
             Assert.False(hub.HasExited);
             channel.stop();
             Assert.True(hub.WaitForExit(30000), "the hub did not exit after its last conversation ended");
@@ -158,7 +159,13 @@ namespace Lornevia.Tests
             Assert.True(Until(() => events.Has("+" + guid), 30000), "no Register event");
             Assert.Equal("c4-test-entity", hub.getName(guid));
 
-            Information information = (Information)hub.getEntity(guid);
+            // The master tells every hub of the entity at once, so its own hub may not serve it yet.
+            Information information = null;
+            Assert.True(Until(() =>
+            {
+                try { information = (Information)hub.getEntity(guid); } catch (java.net.ConnectException) { }
+                return information != null;
+            }, 30000), "the entity was not served");
             Assert.Equal("Sample", Result.resolveAsString(information.getProductName()));
             Assert.Equal("1.0", Result.resolveAsString(information.getProductVersion()));
 
