@@ -37,7 +37,7 @@ namespace lornevia.data.model
          */
         //JCS.Public
         public const int TRANSIENT_TAG = unchecked((int)0x80010000);
-        private static int _nextTransient = 0;
+        private static int _nextTransient = TRANSIENT_TAG;
 
 
         /**

@@ -197,8 +197,10 @@ namespace lornevia.data.model
 		}
 
 		/// <summary>
-		/// A private attribute is written with its original tag ("ptag") and its creator; a
-		/// sequence lists its item data sets, any other attribute its allowed values as text.
+		/// A private attribute is written with its original tag ("ptag") and its creator, and its
+		/// group is mapped as a DICOM private group; one written with a plain odd-group "tag" keeps
+		/// that tag (the unknown creator's group, unmapped, as the writer writes it). A sequence
+		/// lists its item data sets, any other attribute its allowed values as text.
 		/// </summary>
 		void readAttribute()
 		{
@@ -206,7 +208,7 @@ namespace lornevia.data.model
 			string ptag = attribute("ptag");
 			string creator = attribute("creator");
 			AttributeDefintionBuilder builder = new AttributeDefintionBuilder(infoset, required("name"),
-				ptag != null ? parseTag(ptag) : tag != null ? parseTag(tag) : AttributeDefinition.TRANSIENT_TAG, true);
+				ptag != null ? parseTag(ptag) : tag != null ? parseTag(tag) : AttributeDefinition.TRANSIENT_TAG, creator != null);
 			if (creator != null)
 			{
 				builder.setPrivateCreatorName(creator);

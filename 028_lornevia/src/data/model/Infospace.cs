@@ -232,8 +232,9 @@ namespace lornevia.data.model
         /// <summary>
         /// Creates the infoset of a namespace that a document refers to, read from its infoset
         /// document: the location set by the preference "Infospace@" + urn (a file: or http: URL
-        /// or a resource name), by default the resource named after the last segment of the URN
-        /// ("dicom.xml" for ".../dicom"). Returns null when there is no such document.
+        /// or a resource name), by default the URN itself, which names the document as the
+        /// resource beside a class ("urn:lornevia.data.Config/config.xml" is the resource
+        /// config.xml beside lornevia.data.Config). Returns null when there is no such document.
         /// </summary>
         public virtual Infoset loadInfoset(string prefix, string urn)
         {
@@ -245,7 +246,7 @@ namespace lornevia.data.model
             string location = lornevia.util.Preference.getString(Class.FromType(typeof(Infospace)), ("Infospace@" + uri), null);
             if ((location == null))
             {
-                location = (uri.Substring((uri.TrimEnd('/').LastIndexOf('/') + 1)).TrimEnd('/') + ".xml");
+                location = uri;
             }
             java.io.Reader reader;
             try
