@@ -139,7 +139,7 @@ namespace lornevia.data
 
 		private java.util.List changeEventItems;
 
-		private EventMulticaster multicaster;
+		private EventMulticaster multicaster = new EventMulticaster();
 
 		private static java.lang.reflect.Constructor enumiterFactoryCtor;
 

@@ -43,9 +43,10 @@ namespace lornevia.data.dicom
         /** Date string. */
         public static readonly ValueRepresentation DA =
             new ValueRepresentation(NAME_DA, Code.DA, TypeCode.String, 8);
-        /** Decimal string. */
+        /** Decimal string: a number in the data model (its users read and set doubles); the
+            codec writes it as text. */
         public static readonly ValueRepresentation DS =
-            new ValueRepresentation(NAME_DS, Code.DS, TypeCode.String, 16);
+            new ValueRepresentation(NAME_DS, Code.DS, TypeCode.Double, 16);
         /** Date time string. */
         public static readonly ValueRepresentation DT =
             new ValueRepresentation(NAME_DT, Code.DT, TypeCode.String, 26);
@@ -55,9 +56,10 @@ namespace lornevia.data.dicom
         /** Double precision float. */
         public static readonly ValueRepresentation FD =
             new ValueRepresentation(NAME_FD, Code.FD, TypeCode.Double, 8);
-        /** Integer string. */
+        /** Integer string: a number in the data model (its users read and set ints); the codec
+            writes it as text. */
         public static readonly ValueRepresentation IS =
-            new ValueRepresentation(NAME_IS, Code.IS, TypeCode.String, 12);
+            new ValueRepresentation(NAME_IS, Code.IS, TypeCode.Int, 12);
         /** Long string. */
         public static readonly ValueRepresentation LO =
             new ValueRepresentation(NAME_LO, Code.LO, TypeCode.String, 64);

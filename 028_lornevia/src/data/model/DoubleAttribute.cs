@@ -50,7 +50,7 @@ namespace lornevia.data.model {
 		/// <summary>
 		/// Shared by all instances for DICOM text output; setDcmFormatter ignores null.
 		/// </summary>
-		private static Formatter _formatter;
+		private static Formatter _formatter = new DefaultFormatter();
 
 		public DoubleAttribute(EntityDefinition definition) : base(definition) {
 			values = empty;

@@ -1564,8 +1564,9 @@ namespace lornevia.data.dicom
             o.flush();
         }
 
-        /// <summary>Takes len bytes of pixels at buffer; they are written with the data set.</summary>
-        public static long dcmEncWritePixels(long peer, long len, long buffer)
+        /// <summary>Takes len bytes of pixels at buffer (the address comes first, as DcmWriter's frame
+        /// writers pass it); they are written with the data set.</summary>
+        public static long dcmEncWritePixels(long peer, long buffer, long len)
         {
             Root root = node(peer).root;
             if (root.pixels == null)

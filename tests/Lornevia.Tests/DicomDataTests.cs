@@ -1,0 +1,300 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using lornevia.core;
+using lornevia.data;
+using lornevia.data.dicom;
+using lornevia.data.model;
+using lornevia.util;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// The data model and DICOM (issue 5, jobs 1-3 and 5) over the program's infospace (its setting binds
+    /// "#Dicom.Infospace" to DataSpace, which reads the infoset documents). DICOM reading and writing start just
+    /// behind DicomContext's licence check ("oe.dicom.base" 1.0), which the licence stand-in refuses: the context
+    /// is primed as getContext leaves it once the licence is granted.
+    /// </summary>
+    public class DicomDataTests
+    {
+        static DicomDataTests()
+        {
+            ContextBroker.supersede(ContextBroker.DEFAULT_INFOSPACE, java.lang.Class.FromType(typeof(DataSpace)));
+            typeof(DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+        }
+
+        private static Infospace Space => ContextBroker.infospace();
+
+        [Fact]
+        public void Part10FileIsReadIntoTheDataModelAndFoundByTagAndXPath()
+        {
+            string file = WriteImplicitFile("1.2.3.9", "7", "0.5\\0.25");
+            DataCluster cluster = new DataCluster(Space);
+            Assert.Null(((AsyncResult)new DcmReader().read(cluster, file)).state());
+
+            DataNode image = Assert.Single(Nodes(cluster.content()));
+            Assert.Equal("dicom:Image", image.name());
+            Assert.Equal("1.2.3.9", ((DataSet)image).getStringAt(Dicom.sopInstanceUid, 0));
+            Assert.Equal(2, ((DataSet)image).getIntAt(Dicom.rows, 0));
+            Assert.Equal(7, ((DataSet)image).getIntAt(Dicom.instanceNumber, 0));
+            Assert.Equal(0.25, ((DataSet)image).getDoubleAt(Dicom.pixelSpacing, 1));
+            DataSet patient = (DataSet)image.getParent().getParent().getParent();
+            Assert.Equal("Doe^Jane", patient.getStringAt(Dicom.patientName, 0));
+
+            DataEntity[] names = ((DataSet)cluster.getRoot()).select("dicom:Patient/dicom:patientName");
+            Assert.Equal("Doe^Jane", ((DataAttribute)Assert.Single(names)).getAt(0));
+            Assert.Same(image, Assert.Single(((DataSet)cluster.getRoot()).select("//dicom:Image[dicom:sopInstanceUid='1.2.3.9']")));
+        }
+
+        [Fact]
+        public void DataSetIsWrittenAsPart10FileReadBackEqualAndIndexedInADicomdir()
+        {
+            DataNode image = Chain("PID7", "1.2.3", "1.2.3.4");
+            ((DataSet)image).setAt(Dicom.sopClassUid, 0, StandardSOPClasses.SCImage);
+            ((DataSet)image).setAt(Dicom.sopInstanceUid, 0, "1.2.3.4.5");
+            ((DataSet)image).setAt(Dicom.instanceNumber, 0, 3);
+            ((DataSet)image).set(Dicom.imagePositionPatient, new double[] { 1.5, -2, 40 });
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string file = Path.Combine(dir, "IMG1");
+            new DcmWriter(file).encodeObject(image, null);
+
+            DataCluster cluster = new DataCluster(Space);
+            new DcmReader().read(cluster, file);
+            DataNode read = Assert.Single(Nodes(cluster.content()));
+            for (DataNode a = image, b = read; a != null; a = a.getParent(), b = b.getParent())
+            {
+                Assert.Equal(a.name(), b.name());
+                Assert.Equal(((DataSet)a).size(), ((DataSet)b).size());
+                for (int i = 0; i < ((DataSet)a).size(); i++)
+                    Assert.Equal(0, ((DataSet)a).getAt(i).compareTo(((DataSet)b).get(((DataSet)a).getAt(i).tag())));
+            }
+
+            Assert.Equal(0, Run("dcmmkdir", "--general-purpose +I IMG1", dir));
+            DcmDirReader dicomdir = new DcmDirReader(Path.Combine(dir, "DICOMDIR"));
+            List<string> records = new List<string>();
+            DataSet record = null;
+            for (object[] children = dicomdir.childRecords(); children.Length > 0; children = dicomdir.childRecords())
+            {
+                dicomdir.moveToChild(children[0]);
+                records.Add(dicomdir.name());
+                record = dicomdir.readRecord(null);
+                if (records.Count == 1)
+                    Assert.Equal("PID7", record.getStringAt(Dicom.patientId, 0));
+            }
+            dicomdir.close();
+            Assert.Equal(new[] { "PATIENT", "STUDY", "SERIES", "IMAGE" }, records);
+            Assert.Equal("dicom:Image", record.name());
+            Assert.Equal("IMG1", record.getStringAt(Dicom.referencedFileId, 0));
+        }
+
+        /// <summary>The steps of 026's TagBrowserDialogCLR.main, with 029's DataCluster drawing the tree out.</summary>
+        [Fact]
+        public void DataModelIsBuiltWiredToAPortAndItsPatientStudySeriesImageTreeExtracted()
+        {
+            DataSet config = Space.createDataSet(Config.Element);
+            config.setAt(Config._int, 0, 3);
+            DataNode image = (DataNode)Space.createDataSet(Dicom.Image);
+            ((DataSet)image).setAt(Dicom.rows, 0, 128);
+            ((DataSet)image).setAt(Dicom.columns, 0, 64);
+            ((DataSet)image).set(Config.element, new DataSet[] { config });
+            DataNode series = (DataNode)Space.createDataSet(Dicom.Series);
+            ((DataSet)series).setAt(Dicom.seriesNumber, 0, 123);
+            DataNode study = (DataNode)Space.createDataSet(Dicom.Study);
+            ((DataSet)study).setAt(Dicom.studyDate, 0, "XXXXXX");
+            DataNode patient = (DataNode)Space.createDataSet(Dicom.Patient);
+            ((DataSet)patient).setAt(Dicom.patientName, 0, "blah");
+            image.setParent(series);
+            series.setParent(study);
+            study.setParent(patient);
+            patient.setParent((DataNode)Space.createDataSet(Dicom.Root));
+
+            DataCluster cluster = new DataCluster(Space);
+            Assert.Equal("dicom:Image", cluster.adoptDataNode(image).name());
+            PortalImpl portal = new PortalImpl(new Port.Definition[] { new Port.Definition("#SourcePort", true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }) });
+            portal.port("#SourcePort").connect(cluster.getRoot());
+            DataSet root = (DataSet)portal.port("#SourcePort").pin(0).wire();
+
+            DataSet tree = (DataSet)Assert.Single(root.select("dicom:Patient[dicom:patientName='blah']/dicom:Study[dicom:studyDate='XXXXXX']/dicom:Series[dicom:seriesNumber=123]/dicom:Image"));
+            Assert.Equal(64, tree.getIntAt(Dicom.columns, 0));
+            Assert.Equal(3, tree.getDataSetAt(Config.element, 0).getIntAt(Config._int, 0));
+            Assert.NotSame(image, tree);
+        }
+
+        [Fact]
+        public void PreferencesOfEachTypeAreWrittenAndReadAndLogRecordsFollowLoggingConfig()
+        {
+            java.lang.Class klass = java.lang.Class.FromType(typeof(DicomDataTests));
+            Preference.setString(klass, "text", "a b");
+            Preference.setInt(klass, "count", -4);
+            Preference.setLong(klass, "size", 1L << 40);
+            Preference.setBoolean(klass, "on", true);
+            Preference.setDouble(klass, "scale", 0.125);
+            Assert.Equal("a b", Preference.getString(klass, "text", null));
+            Assert.Equal(-4, Preference.getInt(klass, "count", 0));
+            Assert.Equal((1L << 40).ToString(), Preference.getString(klass, "size", null));
+            Assert.True(Preference.getBoolean(klass, "on", false));
+            Assert.Equal(0.125, Preference.getDouble(klass, "scale", 0));
+            Assert.Equal(9, Preference.getInt(klass, "missing", 9));
+
+            string path = Path.GetTempFileName();
+            Logger logger = Logger.getLogger("lornevia.tests.info");
+            FileHandler handler = new FileHandler(path);
+            Logger.getRootLogger().addHandler(handler);
+            logger.debug("below the configured level");
+            logger.warn("record one");
+            Logger.getRootLogger().removeHandler(handler);
+            string log = File.ReadAllText(path);
+            Assert.Contains("WARN lornevia.tests.info record one\n", log);
+            Assert.DoesNotContain("below the configured level", log);
+        }
+
+        /// <summary>The rules the jobs rest on: the documents keep the tags the code fixes.</summary>
+        [Fact]
+        public void InfosetDocumentsKeepTheTagsTheCodeFixes()
+        {
+            Assert.Equal(Config.name, Space.getAttributeDefinition("config:name").getTag());
+            Assert.Equal("frameNumber", Space.getAttributeDefinition(Dicom.frameNumber).getName());
+            Assert.Equal(ValueRepresentation.OW_OB, Space.getAttributeDefinition("dicom:pixelData").getValueRepresentation());
+            AttributeDefinition scope = Space.getAttributeDefinition("config:scope");
+            Assert.True(scope.hasTransientTag());
+            Assert.Same(scope, Space.getAttributeDefinition(Config.scope));
+            Assert.Equal("affectedSOPClassUID", Space.getAttributeDefinition(Dicom.affectedSOPClassUID).getName());
+            Assert.Same(Space.getDataSetDefinition(Dicom.Series), Space.getDataSetDefinition(Dicom.Image).getParent());
+        }
+
+        [Fact]
+        public void ImagesOfOneSeriesShareTheirSeriesNode()
+        {
+            DataCluster cluster = new DataCluster(Space);
+            new DcmReader().read(cluster, WriteImplicitFile("1.2.3.9", "1", "1"));
+            new DcmReader().read(cluster, WriteImplicitFile("1.2.3.10", "2", "1"));
+            List<DataNode> images = Nodes(cluster.content());
+            Assert.Equal(2, images.Count);
+            Assert.Same(images[0].getParent(), images[1].getParent());
+            Assert.Single(((DataSet)cluster.getRoot()).select("dicom:Patient/dicom:Study/dicom:Series"));
+        }
+
+        private sealed class FileHandler : Logger.Handler
+        {
+            private readonly string path;
+
+            public FileHandler(string path)
+            {
+                this.path = path;
+            }
+
+            public override void handle(Logger.Event e)
+            {
+                File.AppendAllText(path, e.getLevel() + " " + e.getLoggerName() + " " + e.getMessage() + "\n");
+            }
+        }
+
+        private static DataNode Chain(string patientId, string study, string series)
+        {
+            DataNode image = (DataNode)Space.createDataSet(Dicom.Image);
+            DataNode seriesNode = (DataNode)Space.createDataSet(Dicom.Series);
+            ((DataSet)seriesNode).setAt(Dicom.seriesInstanceUid, 0, series);
+            ((DataSet)seriesNode).setAt(Dicom.modality, 0, "OT");
+            DataNode studyNode = (DataNode)Space.createDataSet(Dicom.Study);
+            ((DataSet)studyNode).setAt(Dicom.studyInstanceUid, 0, study);
+            ((DataSet)studyNode).setAt(Dicom.studyDate, 0, "20240102");
+            ((DataSet)studyNode).setAt(Dicom.studyTime, 0, "101500");
+            DataNode patient = (DataNode)Space.createDataSet(Dicom.Patient);
+            ((DataSet)patient).setAt(Dicom.patientId, 0, patientId);
+            ((DataSet)patient).setAt(Dicom.patientName, 0, "Doe^John");
+            image.setParent(seriesNode);
+            seriesNode.setParent(studyNode);
+            studyNode.setParent(patient);
+            return image;
+        }
+
+        private static List<DataNode> Nodes(java.util.Collection content)
+        {
+            List<DataNode> nodes = new List<DataNode>();
+            for (java.util.Iterator it = content.iterator(); it.hasNext(); )
+                nodes.Add((DataNode)it.next());
+            nodes.Sort((a, b) => string.CompareOrdinal(((DataSet)a).getStringAt(Dicom.sopInstanceUid, 0), ((DataSet)b).getStringAt(Dicom.sopInstanceUid, 0)));
+            return nodes;
+        }
+
+        /// <summary>A Part-10 file of a 2x2 secondary capture image whose data set is in implicit VR little endian.</summary>
+        private static string WriteImplicitFile(string sopInstance, string instanceNumber, string pixelSpacing)
+        {
+            MemoryStream meta = new MemoryStream();
+            Explicit(meta, 0x00020001, "OB", new byte[] { 0, 1 });
+            Explicit(meta, 0x00020002, "UI", Text(StandardSOPClasses.SCImage, '\0'));
+            Explicit(meta, 0x00020003, "UI", Text(sopInstance, '\0'));
+            Explicit(meta, 0x00020010, "UI", Text("1.2.840.10008.1.2", '\0'));
+            MemoryStream data = new MemoryStream();
+            Implicit(data, 0x00080016, Text(StandardSOPClasses.SCImage, '\0'));
+            Implicit(data, 0x00080018, Text(sopInstance, '\0'));
+            Implicit(data, 0x00080060, Text("OT", ' '));
+            Implicit(data, 0x00100010, Text("Doe^Jane", ' '));
+            Implicit(data, 0x00100020, Text("PID9", ' '));
+            Implicit(data, 0x0020000D, Text("1.2.3", '\0'));
+            Implicit(data, 0x0020000E, Text("1.2.3.4", '\0'));
+            Implicit(data, 0x00200013, Text(instanceNumber, ' '));
+            Implicit(data, 0x00280002, new byte[] { 1, 0 });
+            Implicit(data, 0x00280004, Text("MONOCHROME2", ' '));
+            Implicit(data, 0x00280010, new byte[] { 2, 0 });
+            Implicit(data, 0x00280011, new byte[] { 2, 0 });
+            Implicit(data, 0x00280030, Text(pixelSpacing, ' '));
+            Implicit(data, 0x00280100, new byte[] { 8, 0 });
+            Implicit(data, 0x00280101, new byte[] { 8, 0 });
+            Implicit(data, 0x00280102, new byte[] { 7, 0 });
+            Implicit(data, 0x00280103, new byte[] { 0, 0 });
+            Implicit(data, 0x7FE00010, new byte[] { 1, 2, 3, 4 });
+            string path = Path.GetTempFileName();
+            using (FileStream file = File.Create(path))
+            {
+                file.Write(new byte[128], 0, 128);
+                file.Write(Encoding.ASCII.GetBytes("DICM"), 0, 4);
+                Explicit(file, 0x00020000, "UL", System.BitConverter.GetBytes((int)meta.Length));
+                meta.WriteTo(file);
+                data.WriteTo(file);
+            }
+            return path;
+        }
+
+        private static byte[] Text(string value, char pad)
+        {
+            return Encoding.ASCII.GetBytes(value.Length % 2 == 0 ? value : value + pad);
+        }
+
+        private static void Explicit(Stream s, int tag, string vr, byte[] value)
+        {
+            Tag(s, tag);
+            s.Write(Encoding.ASCII.GetBytes(vr), 0, 2);
+            if (vr == "OB")
+                s.Write(new byte[2], 0, 2);
+            s.Write(vr == "OB" ? System.BitConverter.GetBytes(value.Length) : System.BitConverter.GetBytes((short)value.Length), 0, vr == "OB" ? 4 : 2);
+            s.Write(value, 0, value.Length);
+        }
+
+        private static void Implicit(Stream s, int tag, byte[] value)
+        {
+            Tag(s, tag);
+            s.Write(System.BitConverter.GetBytes(value.Length), 0, 4);
+            s.Write(value, 0, value.Length);
+        }
+
+        private static void Tag(Stream s, int tag)
+        {
+            s.Write(System.BitConverter.GetBytes((short)(tag >> 16)), 0, 2);
+            s.Write(System.BitConverter.GetBytes((short)tag), 0, 2);
+        }
+
+        private static int Run(string program, string arguments, string directory)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo(program, arguments) { WorkingDirectory = directory, UseShellExecute = false, RedirectStandardError = true }))
+            {
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+    }
+}
