@@ -7,17 +7,17 @@ namespace lornevia.application.imaging.interactors {
 public partial class InteractionScheme : lornevia.core.Actor, lornevia.core.Portal, lornevia.core.Attachable
 , lornevia.imaging.viewer.InteractorArbitrator {
 public sealed class Model {
-    public static readonly int group;
-    public static readonly int interaction;
-    public static readonly int current;
-    public static readonly int enable;
-    public static readonly int label;
-    public static readonly int priority;
-    public static readonly int configuration;
-    public static readonly int order;
-    public static readonly int omitlist;
-    public static readonly int enableUI;
-    private static readonly lornevia.data.model.DataSet templateData;
+    public static readonly int group = InteractionScheme.Infoset.tag("group");
+    public static readonly int interaction = InteractionScheme.Infoset.tag("interaction");
+    public static readonly int current = InteractionScheme.Infoset.tag("current");
+    public static readonly int enable = InteractionScheme.Infoset.tag("enable");
+    public static readonly int label = InteractionScheme.Infoset.tag("label");
+    public static readonly int priority = InteractionScheme.Infoset.tag("priority");
+    public static readonly int configuration = InteractionScheme.Infoset.tag("configuration");
+    public static readonly int order = InteractionScheme.Infoset.tag("order");
+    public static readonly int omitlist = InteractionScheme.Infoset.tag("omitlist");
+    public static readonly int enableUI = InteractionScheme.Infoset.tag("enableUI");
+    private static readonly lornevia.data.model.DataSet templateData = lornevia.core.ContextBroker.infospace().createDataSet(InteractionScheme.Infoset.prefix + ":InteractionScheme");
 [com.ms.vjsharp.cor.JavaFlags(25)]
 public static lornevia.data.model.DataSet template () {
     // Hands out a copy, so callers cannot change the shared template.
@@ -31,7 +31,7 @@ public Model () {
 
 public sealed class Infoset {
     public const System.String prefix = "interactionscheme";
-    public static readonly lornevia.data.model.Infoset instance;
+    public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "InteractionSchemeInfoset.xml");
     [com.ms.vjsharp.cor.JavaFlags(8)]
     public static java.lang.Class klass () {
         java.lang.Class type = java.lang.Class.FromType(typeof(InteractionScheme.Infoset));
@@ -68,7 +68,7 @@ private Group rootConfiguration;
 private System.String current;
 private System.String intialInteraction;
 private int currentPriority;
-private static lornevia.imaging.viewer.KernelInteractor.EventArgsDict s_dictionary;
+private static lornevia.imaging.viewer.KernelInteractor.EventArgsDict s_dictionary = new lornevia.imaging.viewer.KernelInteractor.EventArgsDict();
 public virtual java.util.Iterator ports () {
     java.util.Iterator result = this.portal.ports();
     return result;
@@ -259,6 +259,33 @@ private void initialize () {
              }
     else {
              lornevia.util.Logger.getLogger("rootConfiguration not initialized");
+             }
+}
+
+/// <summary>
+/// Walks the tool tree: every grouped interaction is listed once in groupedInteractionsList, and
+/// the model of its interactor is listed once under tag 1074221062 (as availableInteractors).
+/// </summary>
+private void initializeInteractions (java.util.ArrayList items, java.util.ArrayList subGroups) {
+    int i = 0;
+    for (; i < items.size(); i += 1) {
+             System.String name = ((GroupItem)items.get(i)).getInteractionName();
+             if (!this.groupedInteractionsList.contains((System.Object)name)) {
+             this.groupedInteractionsList.add((System.Object)name);
+             }
+             lornevia.application.services.interactionmgr.Interaction interaction = this.factory.getInteraction(name);
+             if (((System.Object)interaction) == null) {
+             lornevia.util.Logger.getLogger("factory.getInteraction() failed for: " + name);
+             }
+             else if (!this.availableInteractors.contains((System.Object)interaction.getInteractor())) {
+             this.getModel().add(1074221062, (System.Object)interaction.getInteractor().getModel());
+             this.availableInteractors.add((System.Object)interaction.getInteractor());
+             }
+             }
+    int k = 0;
+    for (; k < subGroups.size(); k += 1) {
+             Group subGroup = (Group)subGroups.get(k);
+             this.initializeInteractions(subGroup.getItems(), subGroup.getSubGroups());
              }
 }
 

@@ -96,7 +96,7 @@ namespace lornevia.application.imaging.interactors
 		/// interactor.
 		/// 
 		/// </summary>
-		private static readonly DataSet graft;
+		private static readonly DataSet graft = lornevia.util.LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(MagnificationInteractor)), "MagnificationInteractor.model", "MagnificationInteractor.graft", "magnificationinteractor.xml");
 		
 		/// <summary>The queued resync; blocks reentrance while it is pending.
 		/// 
@@ -124,6 +124,12 @@ namespace lornevia.application.imaging.interactors
 			rp = (ResourceProvider) ContextBroker.bindToObject("#ResourceManager");
 			mouseEventSink = new MouseEventListener(this);
 			absorber = new PropertyAbsorber(this);
+		}
+		
+		/// <summary>Builds the glass: a Forms magnifying glass over a viewer of its own. </summary>
+		private void  constructMagnifyingGlass()
+		{
+			magnifyingGlass = new FormsMagnifyingGlass().magnifier();
 		}
 		
 		/// <summary>Filter commands according to phase and invoke specifics.

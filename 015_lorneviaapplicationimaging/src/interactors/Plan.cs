@@ -7,23 +7,14 @@ using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.toolkit;
-using lornevia.toolkit.awt;
-using lornevia.toolkit.component;
-using lornevia.toolkit.awt.appearance;
-using lornevia.toolkit.awt.behaviour;
-using lornevia.toolkit.awt.behaviour.responder;
 using lornevia.imaging;
 using lornevia.imaging.planner;
 using lornevia.imaging.viewer;
 using lornevia.imaging.viewer.events;
-using lornevia.imaging.viewer.controller;
-
-using lornevia.registration.imageregistration;
 
 
-using lornevia.application.core.core;
+
 using lornevia.application.core.exceptions;
-using lornevia.application.imaging.pipelines;
 
 
 using Vector = lornevia.toolkit.utility.Vector;
@@ -233,7 +224,7 @@ namespace lornevia.application.imaging.interactors
 
 
             // Only the first pin of the xref port is read.
-            CrossReference xRef = (CrossReference)viewer.port(XREF_PORT).pin(0).wire();
+            lornevia.imaging.viewer.CrossReference xRef = (lornevia.imaging.viewer.CrossReference)viewer.port(XREF_PORT).pin(0).wire();
             ((PortalImpl)xRef).port("#InputPort").disconnect(REF_PIN);
 
             viewer.port(XREF_PORT).disconnect(xRef);
@@ -744,7 +735,7 @@ namespace lornevia.application.imaging.interactors
 
             for (int i = 0; i < xRefs.size(); i++)
             {
-                CrossReference item = (CrossReference)xRefs.get(i);
+                lornevia.imaging.viewer.CrossReference item = (lornevia.imaging.viewer.CrossReference)xRefs.get(i);
                 switchXRefTemp(item, active);
             }
         }

@@ -8,7 +8,6 @@ namespace lornevia.application.mirror.imaging.interactors
 	using lornevia.application.mirror.data;
 	using lornevia.application.mirror.imaging.utilities;
 	using lornevia.core;
-	using lornevia.core.portal;
 	using lornevia.data;
 	using lornevia.data.model;
 	using lornevia.imaging.viewer;
@@ -28,7 +27,7 @@ namespace lornevia.application.mirror.imaging.interactors
 
 		private MirrorContext mirrorContext;
 
-		private Logger bpLogger;
+		private lornevia.application.core.interfaces.Logger bpLogger;
 
 		private static readonly DataSet[] _template = { null };
 
@@ -55,6 +54,14 @@ namespace lornevia.application.mirror.imaging.interactors
 				// copy and can edit it freely.
 				return (DataSet) ((DataSet) _template[0].copy());
 			}
+		}
+
+		/// <summary>
+		/// Completes the interactor model from the template.
+		/// </summary>
+		public override DataSet complete(DataSet model)
+		{
+			return KernelInteractorExt.complete(model, template());
 		}
 
 		/// <summary>
