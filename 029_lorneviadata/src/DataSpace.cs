@@ -17,6 +17,24 @@ namespace lornevia.data
 		/// </summary>
 		private static readonly string[] infosets = {
 			"config", "urn:lornevia.data.Config/config.xml",
+			"indexer", "urn:lornevia.data.Indexer/IndexerInfoset.xml",
+			"trail", "urn:lornevia.data.Trail/TrailInfoset.xml",
+			"viewer", "urn:lornevia.imaging.viewer.Viewer/ViewerInfoset.xml",
+			"crossReference", "urn:lornevia.imaging.viewer.CrossReference/CrossReferenceInfoset.xml",
+			"interactor", "urn:lornevia.imaging.viewer.KernelInteractor/KernelInteractorInfoset.xml",
+			"activator", "urn:lornevia.imaging.activator.Activator/ActivatorInfoset.xml",
+			"protocol", "urn:lornevia.imaging.protocol.PresentationEngine/PresentationEngineInfoset.xml",
+			"volume", "urn:lornevia.imaging.volume.Renderer3D/Renderer3DInfoset.xml",
+			"overlay", "urn:lornevia.imaging.overlay.TissueOverlay/TissueOverlayInfoset.xml",
+			"planner", "urn:lornevia.imaging.planner.BasePlanner/BasePlannerInfoset.xml",
+			"job", "urn:lornevia.imaging.hardcopy.Job/JobInfoset.xml",
+			"sheet", "urn:lornevia.imaging.hardcopy.Infoset/SheetInfoset.xml",
+			"filmer", "urn:lornevia.imaging.hardcopy.Filmer/FilmerInfoset.xml",
+			"plug", "urn:lornevia.interop.Plug/PlugInfoset.xml",
+			"dsb", "urn:lornevia.services.messaging.Bus/BusInfoset.xml",
+			"blueprint", "urn:lornevia.application.data.DataDictionary/DataDictionaryInfoset.xml",
+			"product", "urn:lornevia.application.core.interfaces.Product/ProductInfoset.xml",
+			"host", "urn:lornevia.application.core.interfaces.Host/HostInfoset.xml",
 		};
 
 		private static readonly Infospace infospace = create();
