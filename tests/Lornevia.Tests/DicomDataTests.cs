@@ -165,6 +165,18 @@ namespace Lornevia.Tests
             Assert.Same(Space.getDataSetDefinition(Dicom.Series), Space.getDataSetDefinition(Dicom.Image).getParent());
         }
 
+        /// <summary>The holders' tags and templates come from the documents shipped beside them.</summary>
+        [Fact]
+        public void HoldersFindTheirInfosetsAndTemplates()
+        {
+            Assert.Equal(0x40075122, Space.getAttributeDefinition("indexer:trail").getTag());
+            Assert.Equal(Space.getAttributeDefinition("interactor:wheelStep").getTag(), lornevia.imaging.viewer.KernelInteractor.Infoset.tag("wheelStep"));
+            Assert.Equal("lornevia.imaging.viewer.Renderer", lornevia.imaging.viewer.Viewer.Model.template().getDataSetAt(lornevia.imaging.viewer.Viewer.Model.renderer, 0).getStringAt(Config.klass, 0));
+            Assert.Equal("1x1/0", ((DataSet)lornevia.imaging.viewer.Viewer.Model.template().getAt(lornevia.imaging.viewer.Viewer.Model.arrangements, 0)).getStringAt(lornevia.imaging.viewer.Viewer.Model.matrix, 0));
+            Assert.Equal(1, lornevia.imaging.planner.BasePlanner.Model.template().getDataSetAt(lornevia.imaging.planner.BasePlanner.Model.stackGeometry, 0).getIntAt(lornevia.imaging.planner.BasePlanner.Model.StackGeometry.numberOfSlices, 0));
+            Assert.Equal("volume:Render3D", lornevia.imaging.volume.Renderer3D.Render.template().name());
+        }
+
         [Fact]
         public void ImagesOfOneSeriesShareTheirSeriesNode()
         {
