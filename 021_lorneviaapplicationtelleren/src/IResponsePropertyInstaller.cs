@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using lornevia.application.core.utilities;
 using lornevia.application.plugin;
-using lornevia.application.plugin.WorkStation;
 using lornevia.application.plugin.installer;
 using lornevia.application.ui.studylistbrowser;
 
@@ -20,7 +19,7 @@ using lornevia.application.imaging.viewpage;
 namespace lornevia.application.telleren {
 public class IResponsePropertyInstaller : BaseInstaller
 {
-	private static IResponsePropertyInstaller instance;
+	private static IResponsePropertyInstaller instance = new IResponsePropertyInstaller();
 
 	public IResponsePropertyInstaller() :
 		base()

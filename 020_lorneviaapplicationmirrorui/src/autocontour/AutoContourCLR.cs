@@ -2,13 +2,11 @@ using System;
 
 using System.ComponentModel;
 using System.Drawing;
-using System.Data;
 using System.Windows.Forms;
 using lornevia.data.model;
 using lornevia.util;
 using lornevia.imaging.viewer;
 using lornevia.core;
-using lornevia.segmentation.lesion.contouring;
 
 
 namespace lornevia.application.mirror.ui.autocontour
@@ -214,7 +212,7 @@ namespace lornevia.application.mirror.ui.autocontour
             // copyContoursButton
             // 
             this.copyContoursButton.BackColor = System.Drawing.Color.Transparent;
-            this.copyContoursButton.BackgroundImage = global::lornevia.application.mirror.ui.Properties.Resources.blackButton;
+            this.copyContoursButton.BackgroundImage = global::Properties.Resources.blackButton;
             resources.ApplyResources(this.copyContoursButton, "copyContoursButton");
             this.copyContoursButton.ForeColor = System.Drawing.Color.White;
             this.copyContoursButton.Name = "copyContoursButton";

@@ -135,7 +135,7 @@ namespace lornevia.application.mirror.ui.layercontrols
                     return "";
                 if (StringImpl.indexOf(user, "|") >= 0)
                 {
-                    string[] parts = StringUtil.split(user, "|");
+                    string[] parts = lornevia.util.StringUtil.split(user, "|");
                     return parts[0];
                 }
 
@@ -148,7 +148,7 @@ namespace lornevia.application.mirror.ui.layercontrols
                     return "";
                 if (StringImpl.indexOf(user, "|") >= 0)
                 {
-                    string[] strArray = StringUtil.split(user, "|");
+                    string[] strArray = lornevia.util.StringUtil.split(user, "|");
                     return strArray.Length >= 2 ? strArray[1] : "";
                 }
                 return user;
@@ -952,10 +952,19 @@ namespace lornevia.application.mirror.ui.layercontrols
             }
         }
 
-        private static readonly Port.Definition[] PORT_DEFINITIONS;
+        private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+            new Port.Definition(LayerControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+            new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),
+            new Port.Definition(LayerControls.INPUT, typeof(DataSource), Port.SINGULAR, 0),
+            new Port.Definition(LayerControls.INTERACTOR, typeof(KernelInteractor), Port.COLLECTIVE, 0),
+            new Port.Definition(LayerControls.VIEWER, typeof(Viewer), Port.COLLECTIVE, 0),
+            new Port.Definition(LayerControls.MEASURE, typeof(MeasureControlsUI), Port.SINGULAR, 0),
+            new Port.Definition(LayerControls.LESIONMANAGER, typeof(LesionManager), Port.SINGULAR, 0),
+            new Port.Definition(LayerControls.MPRDATA, typeof(TransientDataView), Port.COLLECTIVE, 0),
+            new Port.Definition(LayerControls.THUMBNAILBAR, typeof(ThumbnailBar), Port.SINGULAR, 0) };
 
         private const double EPSILON = 0.0001d;
-        private Logger logger;
+        private lornevia.application.core.interfaces.Logger logger;
         private DataSet progressDataSet;
         private ArrayList interactors;
 
@@ -1101,7 +1110,7 @@ namespace lornevia.application.mirror.ui.layercontrols
             // list. Both are '/'-separated.
             if (!StringImpl.equalsIgnoreCase(customDefaultLayers, "None"))
                 layers = customDefaultLayers;
-            defaultLayers = StringUtil.split(layers, "/");
+            defaultLayers = lornevia.util.StringUtil.split(layers, "/");
             // The XML directory is static, so it is set up at most once per process and only when
             // the system property is "true".
             if (saveMeasurementsAsXmlDir == null)
@@ -1279,6 +1288,14 @@ namespace lornevia.application.mirror.ui.layercontrols
             return StringImpl.equals(layerName, "")
                 ? false
                 : getUserData(userName) != null && getUserData(userName).getEditPermission();
+        }
+
+        /// <summary>
+        /// Takes this panel's progress data set from the progress hub (see ProgressHub).
+        /// </summary>
+        private void createProgressDataSet()
+        {
+        	progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("LayerControls");
         }
 
         public virtual void updateProgress(string message, int total, int count)
@@ -1468,7 +1485,7 @@ namespace lornevia.application.mirror.ui.layercontrols
                 str = user;
             else
             {
-                string[] strArray = StringUtil.split(user, "|");
+                string[] strArray = lornevia.util.StringUtil.split(user, "|");
                 if (strArray.Length != 3)
                     str = user;
                 else
@@ -1606,12 +1623,12 @@ namespace lornevia.application.mirror.ui.layercontrols
             if (localArrayList2.size() == 0 || localArrayList1.size() == 0)
                 return;
             var dataSet = (DataSet) localArrayList2.get(0);
-            var node1 = dataSet.getParent();
+            var node1 = ((DataNode) dataSet).getParent();
             var node2 = node1.getParent();
             var dicomUidGenerator =
                 (DicomUIDGenerator)
                 ContextBroker.bindToObject("#UIDGenerator");
-            var outputSeries = ContextBroker.infospace()
+            var outputSeries = (DataNode) ContextBroker.infospace()
                 .createDataSet(Dicom.Series);
             outputSeries.add(2097166, dicomUidGenerator.getNextUID());
             outputSeries.add(524384, "RTSTRUCT");

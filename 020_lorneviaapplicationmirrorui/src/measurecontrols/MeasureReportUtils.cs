@@ -14,10 +14,19 @@ namespace lornevia.application.mirror.ui.measurecontrols
 	{
 		private const int annotationSetId = 1074221062;
 		
-		private static System.String recistLabel;
-		private static System.String crosshairLabel;
-		private static System.String nonTargetLabel;
-		private static System.String volumeLabel;
+		private static System.String recistLabel = getLabel("RecistText");
+		private static System.String crosshairLabel = getLabel("CrosshairText");
+		private static System.String nonTargetLabel = getLabel("NonTargetText");
+		private static System.String volumeLabel = getLabel("VolumeText");
+
+		/// <summary>
+		/// The measurement type's name, as the measurements table shows it.
+		/// </summary>
+		private static System.String getLabel(System.String key)
+		{
+			lornevia.util.LocaleResourceManager manager = (lornevia.util.LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
+			return manager.getStringResource(typeof(MeasureReportUtils).Assembly, "lornevia.application.mirror.ui.measurecontrols.resources.UImeasurecontrolsRes", key);
+		}
 		
 		/*
 		* helper function to separate measurement data for construction of report
@@ -52,7 +61,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 						if (layer.contains(type))
 						{
 							System.Object[] tempObjectArray;
-							tempObjectArray = layer.get(type).toArray();
+							tempObjectArray = (System.Object[]) layer.get(type).toArray();
 							DataSet[] structures = (DataSet[]) tempObjectArray;
 							
 							for (int j = 0; j < structures.Length; j++)
@@ -91,7 +100,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 									units = dataLayer.getStringAt(MirrorDictionary.Attributes.calibrationUnits, 0);
 								
 								System.Object[] tempObjectArray2;
-								tempObjectArray2 = dataLayer.get(type).toArray();
+								tempObjectArray2 = (System.Object[]) dataLayer.get(type).toArray();
 								DataSet[] measurements = (DataSet[]) tempObjectArray2;
 								
 								for (int measureind = 0; measureind < measurements.Length; measureind++)
@@ -111,10 +120,10 @@ namespace lornevia.application.mirror.ui.measurecontrols
 									if (measurements[measureind].contains(LesionControls.Model.MeasurementSet.ids))
 									{
 										System.Object[] tempObjectArray3;
-										tempObjectArray3 = measurements[measureind].get(LesionControls.Model.MeasurementSet.ids).toArray();
+										tempObjectArray3 = (System.Object[]) measurements[measureind].get(LesionControls.Model.MeasurementSet.ids).toArray();
 										System.String[] ids = (System.String[]) tempObjectArray3;
 										System.Object[] tempObjectArray4;
-										tempObjectArray4 = measurements[measureind].get(LesionControls.Model.MeasurementSet.values).toArray();
+										tempObjectArray4 = (System.Object[]) measurements[measureind].get(LesionControls.Model.MeasurementSet.values).toArray();
 										System.String[] values = (System.String[]) tempObjectArray4;
 										
 										for (int i = 0; i < ids.Length; i++)
@@ -212,7 +221,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			if (lesionDataSet.contains(type))
 			{
 				System.Object[] tempObjectArray;
-				tempObjectArray = lesionDataSet.get(type).toArray();
+				tempObjectArray = (System.Object[]) lesionDataSet.get(type).toArray();
 				DataSet[] structures = (DataSet[]) tempObjectArray;
 				
 				for (int structureind = 0; structureind < structures.Length; structureind++)

@@ -13,7 +13,6 @@ using lornevia.util;
 using CrystalDecisions.CrystalReports;
 using CrystalDecisions.Shared;
 using CrystalDecisions;
-using JOEMessaging;
 using lornevia.application.core.utilities;
 
 namespace lornevia.application.mirror.ui.reportpage {
@@ -41,8 +40,10 @@ public partial class ReportPageCore : ReportPage
 	private bool m_showDetailsStatus;
 	private DataSet m_progressDataSet;
 	private IResponseProduct m_product;
-	private Logger m_logger;
-	private static readonly Port.Definition[] PORT_DEFINITIONS;
+	private lornevia.application.core.interfaces.Logger m_logger;
+	private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+		new Port.Definition(ReportPage.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+		new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0) };
 	private Portal.Listener modelPortSink;
 	private readonly DataSentry model;
 	private readonly StateChangeListener controlModelSink;
@@ -476,6 +477,14 @@ public partial class ReportPageCore : ReportPage
 		/// Reconfigure the display
         Reconfigure();
 	}
+	/// <summary>
+	/// Takes this panel's progress data set from the progress hub (see ProgressHub).
+	/// </summary>
+	public virtual void createProgressDataSet()
+	{
+		m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("ReportPage");
+	}
+
 
 	/// <summary>
 	/// Update the progress bar.

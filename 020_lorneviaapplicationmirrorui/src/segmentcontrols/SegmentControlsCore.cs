@@ -79,7 +79,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 
 	public partial class SegmentControlsCore : SegmentControls, Context
 	{
-		private static Context context;
+		private static Context context = new OverlayAspectContext();
 		
 		private readonly PortalImpl portal;
 		
@@ -205,17 +205,26 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private const int MIN_CONTOURS = 2;
 		
-		private static int MAX_SCATTER_POINTS;
+		private static int MAX_SCATTER_POINTS = 100000;
 		
 		private const int NUM_SCATTER_POINTS = 200;
 		
-		private static int RED_SCATTER_OFFSET;
+		private static int RED_SCATTER_OFFSET = 1000;
 		
-		private static int GREEN_SCATTER_OFFSET;
+		private static int GREEN_SCATTER_OFFSET = 2000;
 		
-		private static int BLUE_SCATTER_OFFSET;
+		private static int BLUE_SCATTER_OFFSET = 3000;
 		
-		private static readonly Port.Definition[] PORT_DEFINITIONS;
+		private static readonly Port.Definition[] PORT_DEFINITIONS = new Port.Definition[] {
+			new Port.Definition(SegmentControls.MODEL, typeof(DataSet), Port.SINGULAR, 0),
+			new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.VIEWER1, typeof(lornevia.imaging.viewer.Viewer), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.VIEWER2, typeof(lornevia.imaging.viewer.Viewer), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.INPUT, typeof(DataSource), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.DATAVIEW1, typeof(DataView), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.DATAVIEW2, typeof(DataView), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.RENDERER3D, typeof(Renderer3D), Port.SINGULAR, 0),
+			new Port.Definition(SegmentControls.LAYERMANAGER, typeof(LayerManager), Port.SINGULAR, 0) };
 		
 		private const int DEFAULT_REPORT = 0;
 		
@@ -382,7 +391,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			compareDataViewSink = new CompareDataViewListener(this);
 			
 			this.ui = ui;
-			portal = new PortalImpl(ui, PORT_DEFINITIONS);
+			portal = new PortalImpl((lornevia.core.Portal) ui, PORT_DEFINITIONS);
 			mirrorContext = null;
 			
 			imagingContext = (ImagingContext) ContextBroker.bindToObject("#ImagingContext");
@@ -1538,9 +1547,9 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		private ArrayList getContours(DataNode presentation, String userName)
 		{
 			ArrayList contourList = new ArrayList();
-			for (int k = 0; k < presentation.sizeOf(Dicom.GraphicAnnotation, 0); k++)
+			for (int k = 0; k < presentation.sizeOf(Dicom.GraphicAnnotationSequence, 0); k++)
 			{
-				DataSet layer = presentation.getDataSetAt(Dicom.GraphicAnnotation, k);
+				DataSet layer = presentation.getDataSetAt(Dicom.GraphicAnnotationSequence, k);
 				// A missing active flag counts as active. Only the first graphic object of each
 				// layer is tested.
 				bool active = layer.getStringAt(LAYER_ACTIVE_TAG, 0, "Y").Equals("Y", StringComparison.OrdinalIgnoreCase);
@@ -1619,7 +1628,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				image.setAt(Dicom.Columns, 0, inputImage.getIntAt(Dicom.Columns, 0));
 				image.set(Dicom.ImagePositionPatient, refImagePosition);
 				image.set(Dicom.ImageOrientationPatient, refImageOrientation);
-				image.set(Dicom.PixelSpacing, refPixelSpacing);
+				image.set(Dicom.pixelSpacing, refPixelSpacing);
 				image.set(Dicom.ImageType, new String[]{"DERIVED", "SECONDARY"});
 				image.setAt(Dicom.PhotometricInterpretation, 0, "MONOCHROME2");
 				image.setAt(Dicom.SOPClassUID, 0, inputImage.getStringAt(Dicom.SOPClassUID, 0, ""));
