@@ -393,9 +393,9 @@ namespace lornevia.application.c4.services.LicenseGenerators
         }
 
         /// <summary>
-        /// Sealed so derived classes release their state only through Dispose(bool).
+        /// Not virtual, so derived classes release their state only through Dispose(bool).
         /// </summary>
-        public sealed override void Dispose()
+        public void Dispose()
         {
             Dispose(true);
             GC.SuppressFinalize(this);
