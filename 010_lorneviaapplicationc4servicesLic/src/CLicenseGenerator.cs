@@ -104,6 +104,6 @@ namespace lornevia.application.c4.services.LicenseGenerators
                 base.Dispose(false);
             }
         }
-        protected LicenseXMLParser m_parser;
+        protected LicenseXMLParser m_parser = new StandardLicenseXMLParser();
     }
 }
