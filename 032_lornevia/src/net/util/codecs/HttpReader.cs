@@ -904,9 +904,7 @@ namespace lornevia.net.util.codecs
 						continue;
 					}
 					nextToken();
-					nextToken();
-
-					position(position() - 1); // back up one character
+					pos += tsz; // the request URI follows the method, "/?a=1" as whole as "/a?b=1"
 
 					requestUri = restOfLine();
 					if (requestUri == null)
