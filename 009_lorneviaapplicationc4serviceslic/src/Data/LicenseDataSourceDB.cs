@@ -1524,7 +1524,7 @@ public class LicenseDataSourceDB:ILicenseDataSource, System.IDisposable
 		[JavaThrownExceptions("1;java/lang/Exception;")]
 		private Feature createFeature(DbFeature dbFeature)
 		{
-			System.String[] idChunks = lornevia.application.c4.services.licensing.Common.Feature.Split(dbFeature.id);
+			System.String[] idChunks = dbFeature.id.Split(' ');
 			int featureKey = lornevia.util.LicenseElm.instance().getLicenseFromKey(dbFeature.key);
 			if (featureKey == -1)
 			{
@@ -1561,7 +1561,7 @@ public class LicenseDataSourceDB:ILicenseDataSource, System.IDisposable
 		[JavaThrownExceptions("1;java/lang/Exception;")]
 		private Package createPackage(DbPackage dbPackage)
 		{
-			System.String[] idChunks = lornevia.application.c4.services.licensing.Common.Feature.Split(dbPackage.id);
+			System.String[] idChunks = dbPackage.id.Split(' ');
 			int packageKey = lornevia.util.LicenseElm.instance().getLicenseFromKey(dbPackage.key);
 			if (packageKey == -1)
 			{
