@@ -19,16 +19,16 @@ namespace lornevia.application.ui.tagbrowser
 
 		public sealed class Model
 		{
-			public static readonly int grouping;
-			public static readonly int sorting;
-			public static readonly int fontFamily;
-			public static readonly int fontSize;
+			public static readonly int grouping = Infoset.getTag("grouping");
+			public static readonly int sorting = Infoset.getTag("sorting");
+			public static readonly int fontFamily = Infoset.getTag("fontFamily");
+			public static readonly int fontSize = Infoset.getTag("fontSize");
 			/// <summary>
 			/// Single-slot array serving as both cache and lock for the shared template.
 			/// </summary>
 			private static readonly DataSet[] _template = new DataSet[1];
-			public static readonly int collapseSubGroups;
-			public static readonly int filter;
+			public static readonly int collapseSubGroups = Infoset.getTag("collapseSubGroups");
+			public static readonly int filter = Infoset.getTag("filter");
 
 			public sealed class Sorting
 			{
@@ -57,7 +57,7 @@ namespace lornevia.application.ui.tagbrowser
 
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "TagBrowserInfoset.xml");
 
 			public static String prefix()
 			{
