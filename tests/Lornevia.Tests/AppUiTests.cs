@@ -13,12 +13,13 @@ namespace Lornevia.Tests
     /// </summary>
     public class AppUiTests
     {
-        /// <summary>Runs open on a new STA thread, whose message loop (a modal dialog's or Application.Run) calls act
-        /// with the first open form of type T until act returns true; act then closes what it opened.</summary>
+        /// <summary>Runs open on the UI thread, whose message loop (a modal dialog's or its own) calls act with the first
+        /// open form of type T until act returns true; that form is then closed.</summary>
         private static void OnForm<T>(Action open, Func<T, bool> act) where T : Form
         {
             Exception error = null;
-            Thread ui = new Thread(() =>
+            ManualResetEvent closed = new ManualResetEvent(false);
+            Ui.Post(() =>
             {
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
                 timer.Tick += (s, e) =>
@@ -37,6 +38,7 @@ namespace Lornevia.Tests
                     }
                     timer.Stop();
                     form.Close();
+                    closed.Set();
                 };
                 timer.Start();
                 try
@@ -46,12 +48,10 @@ namespace Lornevia.Tests
                 catch (Exception x)
                 {
                     error = error ?? x;
+                    closed.Set();
                 }
             });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
-            Assert.True(ui.Join(120000), "the form did not close");
+            Assert.True(closed.WaitOne(120000), "the form did not close");
             if (error != null)
                 throw new Exception("on the UI thread", error);
         }
@@ -73,6 +73,76 @@ namespace Lornevia.Tests
                 Assert.Contains(rows, r => r.EndsWith("|0028,0010|128"));
                 return true;
             });
+        }
+    }
+}
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// The WinForms thread of the tests of parts 026 and 024: it runs a message loop, and the program's postmaster
+    /// ("#Postmaster"), which dispatches on the thread that makes it, is made there.
+    /// </summary>
+    internal static class Ui
+    {
+        private static readonly Control invoker;
+
+        static Ui()
+        {
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Control control = null;
+            Thread ui = new Thread(() =>
+            {
+                lornevia.core.ContextBroker.supersede("#Postmaster", lornevia.toolkit.PostmasterImpl.newInstance(null));
+                control = new Control();
+                control.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            ready.WaitOne();
+            invoker = control;
+        }
+
+        public static void Post(Action action)
+        {
+            invoker.BeginInvoke(action);
+        }
+
+        public static T Call<T>(Func<T> function)
+        {
+            T result = default(T);
+            Exception error = null;
+            invoker.Invoke((MethodInvoker)(() =>
+            {
+                try
+                {
+                    result = function();
+                }
+                catch (Exception x)
+                {
+                    error = x;
+                }
+            }));
+            if (error != null)
+                throw new Exception("on the UI thread", error);
+            return result;
+        }
+
+        public static void Call(Action action)
+        {
+            Call<object>(() => { action(); return null; });
+        }
+
+        /// <summary>Waits (off the UI thread) until the condition, checked on the UI thread, holds.</summary>
+        public static bool Until(Func<bool> condition, int timeoutMs = 60000)
+        {
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!Call(condition) && watch.ElapsedMilliseconds < timeoutMs)
+                Thread.Sleep(50);
+            return Call(condition);
         }
     }
 }

@@ -42,15 +42,143 @@ namespace lornevia.c4.utilities
         private static readonly IntPtr HWND_TOPMOST     = new IntPtr(-1);
         private static readonly IntPtr HWND_BOTTOM      = new IntPtr(1);
 
-		[DllImport("user32.dll")]private static extern bool ShowWindow(IntPtr window, int show);
-		[DllImport("user32.dll")]private static extern bool MoveWindow(IntPtr window, int x, int y, int width, int height, bool repaint);
-		[DllImport("user32.dll")]private static extern bool EnableWindow(IntPtr window, bool enable);
-		[DllImport("user32.dll")]private static extern int GetWindowLong(IntPtr window, int index);
-		[DllImport("user32.dll")]private static extern int SetWindowLong(IntPtr window, int index, int newLong);
-		[DllImport("user32.dll")]private static extern bool SetForegroundWindow(IntPtr window);
-		[DllImport("user32.dll")]private static extern bool SetWindowPos(IntPtr window, IntPtr insertAfter, int x, int y, int width, int height, int flags);
-		[DllImport("user32.dll")]private static extern IntPtr SetParent(IntPtr child, IntPtr parent);
-		[DllImport("user32.dll")]private static extern bool IsWindow(IntPtr window);
+		private const int WS_DISABLED    = 0x08000000;
+		private const int WS_VISIBLE     = 0x10000000;
+
+		/// <summary>
+		/// The user32 window calls this class was written against, answered through Windows Forms: the
+		/// window of a handle is the control of this process behind it, so that they work where no user32
+		/// is at hand. A handle of no control here is no window (false, 0).
+		/// </summary>
+		private static global::System.Windows.Forms.Control control(IntPtr window)
+		{
+			return global::System.Windows.Forms.Control.FromHandle(window);
+		}
+
+		private static bool ShowWindow(IntPtr window, int show)
+		{
+			global::System.Windows.Forms.Control control = WindowingUtil.control(window);
+			if (control == null)
+				return false;
+			bool wasVisible = control.Visible;
+			global::System.Windows.Forms.Form form = control as global::System.Windows.Forms.Form;
+			if (form != null && show != SW_HIDE && show != SW_SHOW)
+				form.WindowState = show == SW_SHOWMINIMIZED ? global::System.Windows.Forms.FormWindowState.Minimized : show == SW_SHOWMAXIMIZED ? global::System.Windows.Forms.FormWindowState.Maximized : global::System.Windows.Forms.FormWindowState.Normal;
+			control.Visible = show != SW_HIDE;
+			return wasVisible;
+		}
+
+		private static bool MoveWindow(IntPtr window, int x, int y, int width, int height, bool repaint)
+		{
+			global::System.Windows.Forms.Control control = WindowingUtil.control(window);
+			if (control == null)
+				return false;
+			control.Bounds = new global::System.Drawing.Rectangle(x, y, width, height);
+			if (repaint)
+				control.Invalidate();
+			return true;
+		}
+
+		/// <summary>True when the window was disabled before.</summary>
+		private static bool EnableWindow(IntPtr window, bool enable)
+		{
+			global::System.Windows.Forms.Control control = WindowingUtil.control(window);
+			if (control == null)
+				return false;
+			bool wasDisabled = !control.Enabled;
+			control.Enabled = enable;
+			return wasDisabled;
+		}
+
+		/// <summary>The style (GWL_STYLE) of the control: child or pop-up, visible, disabled and, for a
+		/// form, the frame and boxes of its border style.</summary>
+		private static int GetWindowLong(IntPtr window, int index)
+		{
+			global::System.Windows.Forms.Control control = WindowingUtil.control(window);
+			if (control == null || index != GWL_STYLE)
+				return 0;
+			int style = (control.Parent != null ? WS_CHILD : WS_POPUP) | (control.Visible ? WS_VISIBLE : 0) | (control.Enabled ? 0 : WS_DISABLED);
+			global::System.Windows.Forms.Form form = control as global::System.Windows.Forms.Form;
+			if (form != null && form.FormBorderStyle != global::System.Windows.Forms.FormBorderStyle.None)
+			{
+				bool sizeable = form.FormBorderStyle == global::System.Windows.Forms.FormBorderStyle.Sizable || form.FormBorderStyle == global::System.Windows.Forms.FormBorderStyle.SizableToolWindow;
+				style |= WS_CAPTION | (sizeable ? WS_THICKFRAME : 0) | (form.ControlBox ? WS_SYSMENU : 0) | (form.MaximizeBox ? WS_MAXIMIZEBOX : 0) | (form.MinimizeBox ? WS_MINIMIZEBOX : 0);
+			}
+			return style;
+		}
+
+		/// <summary>Sets the style (GWL_STYLE): visible and disabled, and a form's border style and boxes;
+		/// gives the style before.</summary>
+		private static int SetWindowLong(IntPtr window, int index, int newLong)
+		{
+			int old = GetWindowLong(window, index);
+			global::System.Windows.Forms.Control control = WindowingUtil.control(window);
+			if (control == null || index != GWL_STYLE)
+				return old;
+			global::System.Windows.Forms.Form form = control as global::System.Windows.Forms.Form;
+			if (form != null)
+			{
+				if ((newLong & (WS_CAPTION | WS_THICKFRAME)) == 0)
+					form.FormBorderStyle = global::System.Windows.Forms.FormBorderStyle.None;
+				else
+					form.FormBorderStyle = (newLong & WS_THICKFRAME) != 0 ? global::System.Windows.Forms.FormBorderStyle.Sizable : global::System.Windows.Forms.FormBorderStyle.FixedSingle;
+				form.ControlBox = (newLong & WS_SYSMENU) != 0;
+				form.MaximizeBox = (newLong & WS_MAXIMIZEBOX) != 0;
+				form.MinimizeBox = (newLong & WS_MINIMIZEBOX) != 0;
+			}
+			control.Enabled = (newLong & WS_DISABLED) == 0;
+			control.Visible = (newLong & WS_VISIBLE) != 0;
+			return old;
+		}
+
+		private static bool SetForegroundWindow(IntPtr window)
+		{
+			global::System.Windows.Forms.Control control = WindowingUtil.control(window);
+			if (control == null)
+				return false;
+			global::System.Windows.Forms.Form form = control.FindForm();
+			if (form != null)
+				form.Activate();
+			control.BringToFront();
+			return true;
+		}
+
+		private static bool SetWindowPos(IntPtr window, IntPtr insertAfter, int x, int y, int width, int height, int flags)
+		{
+			global::System.Windows.Forms.Control control = WindowingUtil.control(window);
+			if (control == null)
+				return false;
+			if ((flags & SWP_NOZORDER) == 0)
+			{
+				if (insertAfter.Equals(HWND_BOTTOM))
+					control.SendToBack();
+				else if (insertAfter.Equals(HWND_TOP) || insertAfter.Equals(HWND_TOPMOST))
+					control.BringToFront();
+			}
+			if ((flags & SWP_NOMOVE) == 0)
+				control.Location = new global::System.Drawing.Point(x, y);
+			if ((flags & SWP_NOSIZE) == 0)
+				control.Size = new global::System.Drawing.Size(width, height);
+			return true;
+		}
+
+		/// <summary>Makes the child a child control of the parent (or, with no parent, of none); gives the
+		/// parent before.</summary>
+		private static IntPtr SetParent(IntPtr child, IntPtr parent)
+		{
+			global::System.Windows.Forms.Control control = WindowingUtil.control(child);
+			if (control == null)
+				return IntPtr.Zero;
+			IntPtr old = control.Parent != null ? control.Parent.Handle : IntPtr.Zero;
+			control.Parent = WindowingUtil.control(parent);
+			return old;
+		}
+
+		private static bool IsWindow(IntPtr window)
+		{
+			global::System.Windows.Forms.Control control = WindowingUtil.control(window);
+			return control != null && !control.IsDisposed;
+		}
         [DllImport("user32.dll")]public static extern int EnumWindows(EnumWindowsCB cb, IntPtr param);
         [DllImport("user32.dll")]public static extern int FindWindow(string lpClassName, string lpWindowName);
         [DllImport("user32.dll")]public static extern int GetWindowText(int hwnd, StringBuilder title,int nMaxCount);
