@@ -34,6 +34,10 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public ProductBase(System.Object parent) : base(parent)
 		{
+			// The command line's -D properties (the installer's bootstrap hands its properties and
+			// the install action on so) are system properties of the product.
+			ProductUtil.parseCmdLineProperties();
+			checkForDebugger();
 			this.postmaster = (Postmaster) ContextBroker.bindToObject("#Postmaster");
 			this.voidResult = new CompletedResult(this, null);
 			this.productListeners = new java.util.ArrayList();
@@ -90,6 +94,65 @@ namespace lornevia.application.plugin
 			this.initializeController();
 			this.initializeInformation();
 			this.constructedFlag = true;
+			this.installAction();
+		}
+
+		/// <summary>
+		/// Runs the installers when the product is started for an install action (the
+		/// InstallAction property that the installer's bootstrap hands on): install, repair
+		/// (also the "Repair" an installer leaves for a retry) or uninstall. None runs nothing.
+		/// </summary>
+		public virtual void installAction()
+		{
+			System.String action = Preference.getString(java.lang.Class.FromType(typeof(lornevia.application.Root)), "InstallAction", "").Trim();
+			if (action.Equals("install", StringComparison.OrdinalIgnoreCase))
+			{
+				this.install();
+			}
+			else if (action.Equals("repair", StringComparison.OrdinalIgnoreCase))
+			{
+				this.repair();
+			}
+			else if (action.Equals("uninstall", StringComparison.OrdinalIgnoreCase))
+			{
+				this.uninstall();
+			}
+		}
+
+		/// <summary>
+		/// Installs with every installer, in their order.
+		/// </summary>
+		public virtual void install()
+		{
+			if (Preference.getString(java.lang.Class.FromType(typeof(lornevia.application.Root)), lornevia.application.installer.BaseInstallerProperties.DEBUGINSTALL_IPROPERTY, "") != "")
+			{
+				lornevia.application.core.utilities.SimpleForm.message(getStringResource("StartingInstall"));
+			}
+			java.util.ArrayList installers = this.getInstallers();
+			for (int index = 0; installers != null && index < installers.size(); index++)
+			{
+				BaseInstaller current = (BaseInstaller) installers.get(index);
+				if (current != null)
+				{
+					this.install(current);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Installs with one installer; a failure is logged so that the installers after it still
+		/// run.
+		/// </summary>
+		public virtual void install(BaseInstaller installer)
+		{
+			try
+			{
+				installer.install(this);
+			}
+			catch (System.Exception e)
+			{
+				logger.error("Install by [" + installer.GetType().FullName + "] failed (" + e + ").");
+			}
 		}
 
 		/// <summary>
