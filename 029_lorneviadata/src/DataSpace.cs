@@ -35,6 +35,7 @@ namespace lornevia.data
 			"blueprint", "urn:lornevia.application.data.DataDictionary/DataDictionaryInfoset.xml",
 			"product", "urn:lornevia.application.core.interfaces.Product/ProductInfoset.xml",
 			"host", "urn:lornevia.application.core.interfaces.Host/HostInfoset.xml",
+			"mainmenu", "urn:lornevia.application.ui.mainmenu.MainMenu/MainMenuInfoset.xml",
 		};
 
 		private static readonly Infospace infospace = create();

@@ -2,7 +2,16 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using lornevia.application.plugin;
+using lornevia.application.ui.studylistbrowser;
 using lornevia.application.ui.tagbrowser;
+using lornevia.core;
+using lornevia.data.model;
+using lornevia.toolkit;
+using lornevia.toolkit.database;
 using Xunit;
 
 namespace Lornevia.Tests
@@ -58,7 +67,72 @@ namespace Lornevia.Tests
 
         private static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
+            for (Type type = owner.GetType(); ; type = type.BaseType)
+            {
+                System.Reflection.FieldInfo field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+        }
+
+        /// <summary>A new DbS database (the dbserver stand-in on a free port, a new root) holding the given
+        /// patient/study/series/image levels, as the program's settings name it (DbPort, DbRoot).</summary>
+        internal static void Database(params string[][] images)
+        {
+            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-" + Guid.NewGuid())).FullName;
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbPort", "" + port);
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbRoot", root);
+            DatabaseConnection connection = new DatabaseConnection("localhost:" + port, PostmasterImpl.newInstance(null), root, (java.io.Reader)null);
+            foreach (string[] image in images)
+            {
+                int p = Store(connection, "Patient", Value(0x00100020, image[0]), Value(0x00100010, image[1]));
+                int s = Store(connection, "Study", Value(0x0020000D, image[2]), Value(0x00210020, p), Value(0x00100020, image[0]), Value(0x00100010, image[1]),
+                    Value(0x00081030, image[3]), Value(0x00080020, image[4]));
+                int r = Store(connection, "Series", Value(0x0020000E, image[2] + ".1"), Value(0x00310020, s), Value(0x0020000D, image[2]), Value(0x00080060, image[5]));
+                Store(connection, "Image", Value(0x00080018, image[2] + ".1.1"), Value(0x0020000E, image[2] + ".1"), Value(0x00290002, r));
+            }
+            Transaction flush = connection.beginTransaction(Transaction.Type.UPDATE);
+            flush.commit();
+            connection.wait(flush, 20000, false);
+            connection.dispose();
+        }
+
+        private static DataAttribute Value(int tag, object value)
+        {
+            DataAttribute attribute = ContextBroker.infospace().createDataAttribute(tag);
+            attribute.add(value);
+            return attribute;
+        }
+
+        private static int Store(DatabaseConnection connection, string table, params DataAttribute[] values)
+        {
+            StoreCommand command = new StoreCommand(connection.schema.table(table));
+            foreach (DataAttribute value in values)
+                command.set(value);
+            StoreCommand.Result result = command.store(null);
+            connection.wait(result, 20000, false);
+            return result.uid().get(0);
+        }
+
+        [Fact]
+        public void StudyListBrowserListsTheDatabasesStudies()
+        {
+            // A product registers with the server manager as it starts, which then answers the toolkit's connections.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
+            Database(new[] { "PAT1", "Doe^Jane", "1.2.1", "Head", "20240105", "CT" }, new[] { "PAT2", "Roe^Rick", "1.2.2", "Chest", "20240210", "MR" });
+            // The browser on a page of the product's main window, as the products place it.
+            Form form = StartedProduct.MainWindow;
+            Control page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("load", form));
+            StudyListBrowserCLR browser = Ui.Call(() => (StudyListBrowserCLR)ProductUtil.createControl(page, typeof(StudyListBrowserCLR).FullName));
+            Ui.Call(() => browser.setModel(ContextBroker.infospace().createDataSet("studylistbrowser:StudyListBrowser")));
+            CStudyListForm list = Field<CStudyListForm>(browser, "browser");
+            ListView rows = Field<ListView>(Field<CDataListView>(list, "m_DataListView"), "m_ListView");
+            Assert.True(Ui.Until(() => rows.Items.Count == 2), "rows: " + Ui.Call(() => rows.Items.Count) + " core nav " + Field<object>(Field<object>(browser, "core"), "dsNavigator") + " form nav " + Field<object>(list, "dsNavigator") + " conn " + Field<object>(Field<object>(browser, "core"), "connection"));
+            Ui.Call(() => page.Dispose());
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Runtime.CompilerServices;
 using lornevia.application.plugin;
 using lornevia.c4;
 using lornevia.c4.utilities;
@@ -19,17 +20,12 @@ namespace Lornevia.Tests
         static ProductBaseTests()
         {
             // The c4 set-up (catalog folders, toolkit thread, master hub) is the c4 tests'.
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(C4Tests).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(C4Tests).TypeHandle);
             File.WriteAllText(Path.Combine(ProductCatalog.getUserCatalogLocation(), PlugInProduct.Identifier + ".xml"),
                 "<?xml version=\"1.0\"?><Product><Information><productIdentifier>" + PlugInProduct.Identifier + "</productIdentifier>" +
                 "<productName>Plug-in</productName><productVersion>1.0</productVersion><productLocation>" + MonoProcess.Out +
                 "</productLocation><productClass>ClassName=" + typeof(PlugInProduct).FullName + ", Assembly=" +
                 Path.GetFileName(typeof(PlugInProduct).Assembly.Location) + ", Path=" + MonoProcess.Out + "</productClass></Information></Product>");
-        }
-
-        private static System.Windows.Forms.Form Splash()
-        {
-            return System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<lornevia.application.ui.splashscreen.SplashScreenImpl>(System.Windows.Forms.Application.OpenForms));
         }
 
         [Fact]
@@ -43,25 +39,48 @@ namespace Lornevia.Tests
             string refusal = ((ProductFactoryBase.CreateResult)created).getError();
             Assert.True(refusal.Contains("C4 Certificate is missing"), refusal);
 
-            PlugInProduct product = Ui.Call(() => new PlugInProduct());
-            // A full UI product shows the splash screen until its main window is shown.
-            Ui.Call(() => product.addDecoration("fullUI"));
-            AsyncResult initialized = Ui.Call(() => product.initialize());
-            Assert.True(Ui.Until(() => initialized.isComplete()), "initialization did not complete");
-
+            PlugInProduct product = StartedProduct.Product;
             DataSet model = Ui.Call(() => product.getModel());
             Assert.NotNull(model);
             DataSet information = model.getDataSetAt(ProductModel.information, 0, null);
             Assert.Equal(PlugInProduct.Identifier, information.getStringAt(ProductModel.Information.productIdentifier, 0, ""));
             Assert.Same(product, ContextBroker.bindToObject("@Application.Application"));
-            Assert.True(ContextBroker.isBound("@Application.SplashScreen"));
+            Assert.Same(product, ContextBroker.bindToObject("@Application.DataBackbone"));
             Assert.True(ContextBroker.isBound("@Application.ShutdownManager"));
             Assert.True(ContextBroker.isBound("@Application.PageMaker"));
-            System.Windows.Forms.Form mainWindow = Assert.IsAssignableFrom<System.Windows.Forms.Form>(ContextBroker.bindToObject("@Application.MainWindow"));
-            Assert.True(Ui.Until(() => Splash() != null), "no splash screen");
+            Assert.Same(StartedProduct.MainWindow, ContextBroker.bindToObject("@Application.MainWindow"));
+            // A full UI product shows the splash screen until its main window is shown.
+            Assert.True(StartedProduct.SplashShown, "no splash screen");
+            Assert.True(StartedProduct.SplashClosed, "the splash screen stayed");
+        }
+    }
+
+    /// <summary>
+    /// The plug-in product of the tests, made and initialized as the c4 product factory does for a product it
+    /// accepts (just behind ProductValidator, which refuses it), once per process: a full UI product, whose main
+    /// window is shown once its backbone has made it.
+    /// </summary>
+    internal static class StartedProduct
+    {
+        public static readonly PlugInProduct Product;
+        public static readonly System.Windows.Forms.Form MainWindow;
+        public static readonly bool SplashShown, SplashClosed;
+
+        static StartedProduct()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(ProductBaseTests).TypeHandle);
+            // Locals only on the UI thread: this class is being initialized on the test thread.
+            PlugInProduct product = Ui.Call(() => new PlugInProduct());
+            Ui.Call(() => product.addDecoration("fullUI"));
+            AsyncResult initialized = Ui.Call(() => product.initialize());
+            Assert.True(Ui.Until(() => initialized.isComplete()), "initialization did not complete");
+            System.Windows.Forms.Form mainWindow = (System.Windows.Forms.Form)ContextBroker.bindToObject("@Application.MainWindow");
+            System.Func<bool> splash = () => System.Linq.Enumerable.Any(System.Linq.Enumerable.OfType<lornevia.application.ui.splashscreen.SplashScreenImpl>(System.Windows.Forms.Application.OpenForms));
+            SplashShown = Ui.Until(splash);
             Ui.Call(() => mainWindow.Show());
-            Assert.True(Ui.Until(() => Splash() == null), "the splash screen stayed");
-            Ui.Call(() => mainWindow.Close());
+            SplashClosed = Ui.Until(() => !splash());
+            Product = product;
+            MainWindow = mainWindow;
         }
     }
 

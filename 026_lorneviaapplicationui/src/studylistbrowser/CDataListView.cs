@@ -382,7 +382,7 @@ namespace lornevia.application.ui.studylistbrowser
             
             // The XPath looks up the model entry whose identity equals the header's ident. If
             // nothing matches, nothing is stored.
-            DataEntity[] lookupResult = list.select(new java.lang.StringBuffer().append(".//studylistbrowser:ListColumn[studylistbrowser:identity = '").append(((CColumnHeader)col).getIdent()).append("']").ToString());   
+            DataEntity[] lookupResult = list.select(new java.lang.StringBuffer().append(".//studylistbrowser:ListColumn[studylistbrowser:studyListColumn.identity = '").append(((CColumnHeader)col).getIdent()).append("']").ToString());   
             if(lookupResult.Length > 0)
             {
 

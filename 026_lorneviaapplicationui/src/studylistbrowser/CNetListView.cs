@@ -154,7 +154,7 @@ namespace lornevia.application.ui.studylistbrowser
                     // Takes the first model column with the same identity; no match would throw on
                     // the index.
                     lornevia.data.model.DataSet listColumn = (lornevia.data.model.DataSet) studyListColumns.select(
-                            ".//studylistbrowser:ListColumn[studylistbrowser:identity = '" + nodeIdent + "']")[0];
+                            ".//studylistbrowser:ListColumn[studylistbrowser:studyListColumn.identity = '" + nodeIdent + "']")[0];
                     int	iWidth = listColumn.getIntAt(StudyListBrowser.Model.ListColumn.columnWidth, 0);
                     bool bVisible = listColumn.getBooleanAt(StudyListBrowser.Model.ListColumn.visibility, 0, false);
                     //--- table driven ---
@@ -1450,7 +1450,7 @@ namespace lornevia.application.ui.studylistbrowser
             lornevia.data.model.SequenceAttribute studyListColumns = (lornevia.data.model.SequenceAttribute)
                  ((CStudyListForm)m_oController).getModel().get(StudyListBrowser.Model.studyListColumns);
             lornevia.data.model.DataSet listColumn = (lornevia.data.model.DataSet) studyListColumns.select(
-                ".//studylistbrowser:ListColumn[studylistbrowser:identity = '" + temp.getIdent() + "']")[0];
+                ".//studylistbrowser:ListColumn[studylistbrowser:studyListColumn.identity = '" + temp.getIdent() + "']")[0];
             listColumn.setAt(StudyListBrowser.Model.ListColumn.visibility, 0, "FALSE");
             //--- table driven ---
 
@@ -1584,7 +1584,7 @@ namespace lornevia.application.ui.studylistbrowser
             lornevia.data.model.SequenceAttribute studyListColumns = (lornevia.data.model.SequenceAttribute)
                 ((CStudyListForm)m_oController).getModel().get(StudyListBrowser.Model.studyListColumns);
             lornevia.data.model.DataSet listColumn = (lornevia.data.model.DataSet) studyListColumns.select(
-                ".//studylistbrowser:ListColumn[studylistbrowser:identity = '" + c.getIdent() + "']")[0];
+                ".//studylistbrowser:ListColumn[studylistbrowser:studyListColumn.identity = '" + c.getIdent() + "']")[0];
             int width = listColumn.getIntAt(StudyListBrowser.Model.ListColumn.columnWidth, 0, 100); 
             listColumn.setAt(StudyListBrowser.Model.ListColumn.visibility, 0, "TRUE");
             //--- data driven ---

@@ -47,14 +47,15 @@ namespace lornevia.application.ui.studylistbrowser
         {
 			private static lornevia.data.model.DataSet templateData;
 			/// <summary>
-			/// A copy of the model template that connected models are completed from; its defaults
-			/// are those of the infoset's empty data set.
+			/// A copy of the model template that connected models are completed from: the one the
+			/// StudyListBrowser.template and StudyListBrowser.graft preferences name, by default
+			/// studylistbrowser.xml beside the class.
 			/// </summary>
 			public static lornevia.data.model.DataSet template()
 			{
 				if (templateData == null)
-					templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
-				return new lornevia.data.model.DataSet(templateData);
+					templateData = LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(Infoset)), "StudyListBrowser.template", "StudyListBrowser.graft", "studylistbrowser.xml");
+				return (lornevia.data.model.DataSet) templateData.copy();
 			}
 
             // our view is driven off a part10-based model
@@ -176,10 +177,10 @@ namespace lornevia.application.ui.studylistbrowser
          */
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance;
             public const String prefix = "studylistbrowser";
 
             private const String infosetFile = "infoset.xml";
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(Infoset)), prefix, infosetFile);
             /// <summary>
             /// Calling this empty method forces the static fields to initialise at a point the
             /// caller chooses, so a load failure surfaces there.

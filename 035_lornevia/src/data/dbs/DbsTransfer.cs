@@ -83,6 +83,8 @@ namespace lornevia.data.dbs
                     iod2level.put(dsd, new java.lang.Integer(0));
             }
             iod2child = new java.util.HashMap();
+            // The navigator's root (no table of its own) holds the patients.
+            iod2child.put(space.getDataSetDefinition(Dicom.Root), dsdPatient);
             iod2child.put(dsdPatient, dsdStudy);
             iod2child.put(dsdStudy, dsdSeries);
             iod2child.put(dsdSeries, dsdImage);
