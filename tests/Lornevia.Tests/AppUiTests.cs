@@ -118,12 +118,25 @@ namespace Lornevia.Tests
             return result.uid().get(0);
         }
 
+        /// <summary>Calls an event handler of a control as its event does.</summary>
+        private static void Raise(object owner, string handler, EventArgs e)
+        {
+            owner.GetType().GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(owner, new object[] { null, e });
+        }
+
+        private static string[] Column(ListView rows, string header)
+        {
+            int column = rows.Columns.Cast<ColumnHeader>().First(c => c.Text == header).Index;
+            return rows.Items.Cast<ListViewItem>().Select(i => i.SubItems[column].Text).ToArray();
+        }
+
         [Fact]
-        public void StudyListBrowserListsTheDatabasesStudies()
+        public void StudyListBrowserListsFiltersSortsAndGroupsTheDatabasesStudies()
         {
             // A product registers with the server manager as it starts, which then answers the toolkit's connections.
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
-            Database(new[] { "PAT1", "Doe^Jane", "1.2.1", "Head", "20240105", "CT" }, new[] { "PAT2", "Roe^Rick", "1.2.2", "Chest", "20240210", "MR" });
+            Database(new[] { "PAT1", "Doe^Jane", "1.2.1", "Head", "20240105", "CT" }, new[] { "PAT2", "Roe^Rick", "1.2.2", "Chest", "20240210", "MR" },
+                new[] { "PAT1", "Doe^Jane", "1.2.3", "Knee", "20240301", "MR" });
             // The browser on a page of the product's main window, as the products place it.
             Form form = StartedProduct.MainWindow;
             Control page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("load", form));
@@ -131,7 +144,32 @@ namespace Lornevia.Tests
             Ui.Call(() => browser.setModel(ContextBroker.infospace().createDataSet("studylistbrowser:StudyListBrowser")));
             CStudyListForm list = Field<CStudyListForm>(browser, "browser");
             ListView rows = Field<ListView>(Field<CDataListView>(list, "m_DataListView"), "m_ListView");
-            Assert.True(Ui.Until(() => rows.Items.Count == 2), "rows: " + Ui.Call(() => rows.Items.Count) + " core nav " + Field<object>(Field<object>(browser, "core"), "dsNavigator") + " form nav " + Field<object>(list, "dsNavigator") + " conn " + Field<object>(Field<object>(browser, "core"), "connection"));
+            Assert.True(Ui.Until(() => rows.Items.Count == 3), "rows: " + Ui.Call(() => rows.Items.Count));
+            Assert.Equal(new[] { "Head", "Knee", "Chest" }, Ui.Call(() => Column(rows, "Study Description")));
+
+            // Sorting by a column's header, one way, then the other on a second click.
+            ColumnClickEventArgs description = Ui.Call(() => new ColumnClickEventArgs(rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Study Description").Index));
+            Ui.Call(() => Raise(rows, "NetListView_ColumnClick", description));
+            string[] sorted = Ui.Call(() => Column(rows, "Study Description"));
+            Assert.Contains(sorted, new[] { new[] { "Chest", "Head", "Knee" }, new[] { "Knee", "Head", "Chest" } });
+            Ui.Call(() => Raise(rows, "NetListView_ColumnClick", description));
+            Assert.Equal(Enumerable.Reverse(sorted).ToArray(), Ui.Call(() => Column(rows, "Study Description")));
+
+            // The quick search by patient id filters the list, and an empty search shows every study again.
+            QuickSearchCtrl search = Field<QuickSearchCtrl>(list, "m_QuickSearchCtrl");
+            Ui.Call(() => { Field<TextBox>(search, "m_PatientIDEdit").Text = "PAT1"; Raise(search, "Search_Click", EventArgs.Empty); });
+            Assert.Equal(new[] { "Doe,Jane", "Doe,Jane" }, Ui.Call(() => Column(rows, "Patient Name")));
+            Ui.Call(() => { Field<TextBox>(search, "m_PatientIDEdit").Text = ""; Raise(search, "Search_Click", EventArgs.Empty); });
+            Assert.Equal(3, Ui.Call(() => rows.Items.Count));
+
+            // The studies of a patient are selected together.
+            Ui.Call(() =>
+            {
+                ListViewItem knee = rows.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(t => t.Text == "Knee"));
+                knee.Selected = true;
+                list.OnClick_ListViewItem_SelectSamePatient(knee, "SelectSamePatient");
+            });
+            Assert.Equal(new[] { "Doe,Jane", "Doe,Jane" }, Ui.Call(() => rows.SelectedItems.Cast<ListViewItem>().Select(i => i.SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Patient Name").Index].Text).ToArray()));
             Ui.Call(() => page.Dispose());
         }
 

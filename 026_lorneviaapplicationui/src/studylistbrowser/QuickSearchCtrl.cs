@@ -535,7 +535,7 @@ namespace lornevia.application.ui.studylistbrowser
 			mi = klass.GetMethod("ApplyFilter");
 
 			if (mi != null)
-				mi.Invoke(m_oController, new System.Object[]{curFilter, true});
+				mi.Invoke(m_oController, new System.Object[]{curFilter, java.lang.Boolean.TRUE});
 		}
 	
 		private void ClearAll_Click(System.Object sender, System.EventArgs e)
