@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using lornevia.application.plugin;
+using lornevia.application.ui.dicomnodeeditor;
 using lornevia.application.ui.studylistbrowser;
 using lornevia.application.ui.tagbrowser;
 using lornevia.core;
@@ -171,6 +172,173 @@ namespace Lornevia.Tests
             });
             Assert.Equal(new[] { "Doe,Jane", "Doe,Jane" }, Ui.Call(() => rows.SelectedItems.Cast<ListViewItem>().Select(i => i.SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Patient Name").Index].Text).ToArray()));
             Ui.Call(() => page.Dispose());
+        }
+
+        /// <summary>
+        /// Runs open on the UI thread; each step runs on a timer tick of the UI thread's message loop (a modal
+        /// dialog's too) until it returns true, and then the next step. Steps post their clicks, since a click may open
+        /// a modal dialog.
+        /// </summary>
+        private static void Script(Action open, params Func<bool>[] steps)
+        {
+            Exception error = null;
+            clickError = null;
+            int next = 0;
+            ManualResetEvent done = new ManualResetEvent(false);
+            Ui.Post(() =>
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    try
+                    {
+                        if (clickError != null)
+                            throw new Exception("a click failed", clickError);
+                        if (next < steps.Length && steps[next]())
+                            next++;
+                    }
+                    catch (Exception x)
+                    {
+                        error = x;
+                        next = steps.Length;
+                    }
+                    if (next == steps.Length)
+                    {
+                        timer.Stop();
+                        done.Set();
+                    }
+                };
+                timer.Start();
+                open();
+            });
+            Assert.True(done.WaitOne(120000), "stopped at step " + next + "; open: " + Ui.Call(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "'"))));
+            if (error != null)
+                throw new Exception("at step " + next, error);
+        }
+
+        private static T Open<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>The first failure of a posted click, which the running script reports.</summary>
+        private static Exception clickError;
+
+        private static void Click(Control owner, string handler)
+        {
+            owner.BeginInvoke((MethodInvoker)(() =>
+            {
+                try
+                {
+                    Raise(owner, handler, EventArgs.Empty);
+                }
+                catch (Exception x)
+                {
+                    clickError = clickError ?? x;
+                }
+            }));
+        }
+
+        private static void Type(Control owner, string box, string text)
+        {
+            TextBox field = Field<TextBox>(owner, box);
+            field.Text = text;
+            field.Modified = true;
+        }
+
+        [Fact]
+        public void DicomNodeEditorAddsEditsAndEchoesANode()
+        {
+            string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nodes-" + Guid.NewGuid())).FullName;
+            File.Copy(Path.Combine(MonoProcess.Out, "data", "config", "DCconfig"), Path.Combine(config, "DCconfig"));
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcConfigPath", config);
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            // The echo starts just behind DicomContext's licence check ("oe.dicom.base" 1.0), which the licence stand-in
+            // refuses: the context is primed as getContext leaves it once the licence is granted.
+            typeof(lornevia.data.dicom.DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+            System.Diagnostics.Process scp = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("storescp", "-aet ECHOSCP " + port) { UseShellExecute = false });
+            try
+            {
+                DicomNodesFormCLR nodes = null;
+                Control editor = null;
+                ListView list = null;
+                string message = null;
+                Script(() => new DicomNodesFormCLR(false).ShowDialog(),
+                    () => (nodes = Open<DicomNodesFormCLR>()) != null,
+                    () =>
+                    {
+                        editor = Field<Control>(nodes, "dicomNodeEditorCLR");
+                        list = Field<ListView>(editor, "listView1");
+                        Assert.Contains("LORNEVIA", list.Items.Cast<ListViewItem>().Select(i => i.Text));
+                        Click(editor, "buttonAdd_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        NewDicomNode node = Open<NewDicomNode>();
+                        if (node == null)
+                            return false;
+                        Type(node, "textBoxTitle", "ECHOSCP");
+                        Type(node, "textBoxHost", "127.0.0.1");
+                        Type(node, "textBoxPort", "" + port);
+                        Click(node, "buttonOK_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        ListViewItem added = list.Items.Cast<ListViewItem>().FirstOrDefault(i => i.Text == "ECHOSCP");
+                        if (added == null)
+                            return false;
+                        added.Selected = true;
+                        Click(editor, "buttonModify_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        NewDicomNode node = Open<NewDicomNode>();
+                        if (node == null)
+                            return false;
+                        Assert.Equal("" + port, Field<TextBox>(node, "textBoxPort").Text);
+                        Type(node, "textBoxDesc", "Echo peer");
+                        Click(node, "buttonOK_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        ListViewItem edited = list.Items.Cast<ListViewItem>().FirstOrDefault(i => i.Text == "ECHOSCP" && i.SubItems[2].Text == "Echo peer");
+                        if (edited == null)
+                            return false;
+                        edited.Selected = true;
+                        Click(editor, "buttonVerify_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        // The verification's message box.
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Verify");
+                        if (box == null)
+                            return false;
+                        message = string.Join("|", box.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+                            .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)));
+                        box.Close();
+                        return true;
+                    },
+                    () =>
+                    {
+                        nodes.Close();
+                        return true;
+                    });
+                Assert.Contains("Dicom node ECHOSCP -- Connection verified", message);
+            }
+            finally
+            {
+                scp.Kill();
+                scp.WaitForExit();
+            }
         }
 
         [Fact]
