@@ -14,6 +14,7 @@ using lornevia.application.imaging.utilities;
 using lornevia.toolkit.utility;
 using Lornevia.Segmentation.Framework;
 using Lornevia.Segmentation.LesionContouring;
+using DICOMTags = lornevia.data.dicom.Dicom;
 
 namespace lornevia.application.mirror.ui.mprsegment
 {
@@ -275,7 +276,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                                                             DataSet graphicAnnotation,
                                                             DataSet graphic)
             {
-                string layerId = graphicAnnotation.getStringAt(DICOMTags.GraphicLayer, 0, "");
+                string layerId = graphicAnnotation.getStringAt(DICOMTags.graphicLayer, 0, "");
                 for (int layerNumber = 0; layerNumber < this.sortedDataView.length(0); layerNumber++)
                 {
                     SegmentedMprImage segMprImageData = zStack[layerNumber];
@@ -310,7 +311,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                         if ((dataEntity == null) || (dataEntity.Length == 0))
                         {
                             DataSet presentationStateLayer = ContextBroker.infospace().createDataSet(Dicom.GraphicLayer);
-                            presentationStateLayer.setAt(DICOMTags.GraphicLayer, 0, layerId);
+                            presentationStateLayer.setAt(DICOMTags.graphicLayer, 0, layerId);
                             presentationStateLayer.setAt(DICOMTags.GraphicLayerOrder, 0, 1);
                             presentationStateLayer.setAt(DICOMTags.GraphicLayerRecommendedDisplayRGBValue, 0, 0xffff);
                             presentationStateLayer.setAt(DICOMTags.GraphicLayerRecommendedDisplayRGBValue, 1, 0xffff);

@@ -25,6 +25,13 @@ namespace lornevia.application.ui.viewingcontrols
 		private const String ANY_PORT = "#Any";
 		private const String ARBITRATOR_PORT = "#Arbitrator";
 		public const String WORKLIST = "#WorklistPort";
+		/// <summary>
+		/// The sync scroller's link policies (its model's policy): by registration, by image position
+		/// (in-plane only), by viewer (with the slice-location difference).
+		/// </summary>
+		public const int LINK_REGISTRATION = 0;
+		public const int LINK_IMAGE_POSITION = 1;
+		public const int LINK_VIEWER = 2;
 		private const String DATA_PORT = "#DataPort";
 		private const int NAME_TAG = 1074221056;
 		private const int VALUE_TAG = 1074221060;

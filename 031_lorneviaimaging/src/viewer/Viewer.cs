@@ -525,6 +525,16 @@ namespace lornevia.imaging.viewer {
 				public const int focused = 0x40075104;
 				public const int port = 0x40075009;
 				public const int grabbed = 0x40075103;
+				/// <summary>
+				/// The viewer's currency value, the key the page watches (the same key as cell): 0 or
+				/// more makes the viewer the page's current one, -1 gives currency up.
+				/// </summary>
+				public const int purpose = 0x4007500C;
+				/// <summary>
+				/// The flag ("Y") that a tool sets beside purpose when it makes the viewer current; a
+				/// run-time key like probePolicy (never stored).
+				/// </summary>
+				public static readonly int dirty = lornevia.core.Reference.alloc();
 
 				[com.ms.vjsharp.cor.JavaFlags(4227077)]
 				[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

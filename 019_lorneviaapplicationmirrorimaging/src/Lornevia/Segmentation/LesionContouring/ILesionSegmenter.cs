@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Drawing;
 using Lornevia.Segmentation.Framework;
 
@@ -30,5 +31,13 @@ namespace Lornevia.Segmentation.LesionContouring
         /// smoothed over smoothFactor neighbours on each side.
         /// </summary>
         void Propagate(SegmentedItem contour, Image2D image, int windowCenter, int windowWidth, int smoothFactor, ref SegmentedItem result);
+
+        /// <summary>
+        /// The outline of the lesion in each slice of zStack, from its outlines in the MPR planes
+        /// across the stack: xStack holds planes at a column of the slices (their image across
+        /// the slices' rows), yStack planes at a row (across the columns); a plane image's rows
+        /// are the slices' ZIndex. A slice that no plane outline reaches keeps no outline.
+        /// </summary>
+        void SegmentMpr(List<SegmentedMprImage> zStack, List<SegmentedMprImage> xStack, List<SegmentedMprImage> yStack);
     }
 }

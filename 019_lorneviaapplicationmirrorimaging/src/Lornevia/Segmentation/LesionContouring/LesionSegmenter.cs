@@ -120,6 +120,71 @@ namespace Lornevia.Segmentation.LesionContouring
             result = new SegmentedItem(contour.ToArray(), new int[] { newA, 0 });
         }
 
+        /// <summary>
+        /// Each slice is outlined as by Segment, from the longest chord that the plane outlines
+        /// cut at the slice's depth, windowed over the pixel values around that chord.
+        /// </summary>
+        public void SegmentMpr(List<SegmentedMprImage> zStack, List<SegmentedMprImage> xStack, List<SegmentedMprImage> yStack)
+        {
+            foreach (SegmentedMprImage slice in zStack)
+            {
+                PointF start = PointF.Empty, end = PointF.Empty;
+                double longest = 0;
+                foreach (SegmentedMprImage plane in xStack)
+                    longest = chord(plane, slice.ZIndex, true, longest, ref start, ref end);
+                foreach (SegmentedMprImage plane in yStack)
+                    longest = chord(plane, slice.ZIndex, false, longest, ref start, ref end);
+                if (longest == 0)
+                    continue;
+                int margin = (int)Math.Ceiling(longest / 2);
+                int x0 = Math.Max(0, (int)Math.Min(start.X, end.X) - margin), x1 = Math.Min(slice.Image.Width - 1, (int)Math.Max(start.X, end.X) + margin);
+                int y0 = Math.Max(0, (int)Math.Min(start.Y, end.Y) - margin), y1 = Math.Min(slice.Image.Height - 1, (int)Math.Max(start.Y, end.Y) + margin);
+                int min = int.MaxValue, max = int.MinValue;
+                for (int x = x0; x <= x1; x++)
+                {
+                    for (int y = y0; y <= y1; y++)
+                    {
+                        min = Math.Min(min, slice.Image[x, y]);
+                        max = Math.Max(max, slice.Image[x, y]);
+                    }
+                }
+                if (min > max)
+                    continue;
+                SegmentedItem item = null;
+                Segment(slice.Image, start, end, (min + max) / 2, Math.Max(1, max - min), ref item);
+                slice.Item = item;
+            }
+        }
+
+        /// <summary>
+        /// The chord that the plane's outline cuts at the given depth (the outermost crossings of
+        /// that row of the plane image), as points of the slice, when longer than the longest so
+        /// far; returns the longest length.
+        /// </summary>
+        private static double chord(SegmentedMprImage plane, double depth, bool xPlane, double longest, ref PointF start, ref PointF end)
+        {
+            PointF[] points = plane.Contour;
+            if (points == null || points.Length < 2)
+                return longest;
+            double low = double.MaxValue, high = double.MinValue;
+            for (int i = 0; i < points.Length; i++)
+            {
+                PointF a = points[i], b = points[(i + 1) % points.Length];
+                if ((a.Y <= depth && depth < b.Y) || (b.Y <= depth && depth < a.Y))
+                {
+                    double h = a.X + (b.X - a.X) * (depth - a.Y) / (b.Y - a.Y);
+                    low = Math.Min(low, h);
+                    high = Math.Max(high, h);
+                }
+            }
+            if (high - low <= longest)
+                return longest;
+            float at = (float)plane.ZIndex;
+            start = xPlane ? new PointF(at, (float)low) : new PointF((float)low, at);
+            end = xPlane ? new PointF(at, (float)high) : new PointF((float)high, at);
+            return high - low;
+        }
+
         /// <summary>The radius of the outline on each ray.</summary>
         private double[] outline(Image2D image, double cx, double cy, double[] rMin, double[] rMax, int windowCenter, int windowWidth)
         {
