@@ -29,7 +29,7 @@ namespace lornevia.application.mirror.services.authentication
 			return result;
 		}
 
-		public virtual AsyncResult setContext(Context context)
+		public virtual AsyncResult setContext(lornevia.c4.Context context)
 		{
 			AsyncResult result = this.serviceBase.setContext(context);
 			return result;
@@ -50,6 +50,18 @@ namespace lornevia.application.mirror.services.authentication
 		public virtual AsyncResult getName()
 		{
 			AsyncResult result = this.serviceBase.getName();
+			return result;
+		}
+
+		/// <summary>
+		/// Checks the user and password against the product's user roles (its "#UserRoleManager"):
+		/// an accepted user gets its id as token, a refused one none (null).
+		/// </summary>
+		public virtual AsyncResult authenticate(string userID, string password)
+		{
+			lornevia.application.mirror.data.utilities.UserRoleManager manager = (lornevia.application.mirror.data.utilities.UserRoleManager) lornevia.core.ContextBroker.bindToObject("#UserRoleManager");
+			string token = manager.authenticate(userID, password) ? userID : null;
+			AsyncResult result = new CompletedResult(this, token);
 			return result;
 		}
 

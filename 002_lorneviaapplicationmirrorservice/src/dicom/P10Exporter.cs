@@ -18,7 +18,7 @@ using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.toolkit;
-using lornevia.util.Platform.Nio;
+using static lornevia.util.Platform.Nio;
 using FileChannel = java.nio.channels.FileChannel;
 
 namespace lornevia.application.mirror.services.dicom
@@ -27,7 +27,7 @@ namespace lornevia.application.mirror.services.dicom
 	public partial class P10Exporter : MarshalByRefObject, DicomService
 	{
 		[InnerAttribute, JavaFlags(34), JavaInterfaces("1;java/lang/Runnable;")]
-		private partial class Worker : DicomStatus, Runnable
+		private partial class Worker : lornevia.application.c4.services.dicom.DicomStatus, Runnable
 		{
 			/// <summary>
 			/// Set by completeRequest under the queue lock so a waiter can learn when this request
@@ -55,7 +55,7 @@ namespace lornevia.application.mirror.services.dicom
 				base.cancel();
 				// Only a request that has not started yet is pulled from the queue and reported as
 				// removed; a running one just has its base cancel applied.
-				if (!this.completed && this.status == DicomStatus.Status.unknown)
+				if (!this.completed && this.status == lornevia.application.c4.services.dicom.DicomStatus.Status.unknown)
 				{
 					object lockObject = this.owner.requestsQueue;
 					Monitor.Enter(lockObject);
@@ -316,7 +316,7 @@ namespace lornevia.application.mirror.services.dicom
 			return result;
 		}
 
-		public virtual AsyncResult setHost(Host host)
+		public virtual AsyncResult setHost(lornevia.c4.Host host)
 		{
 			AsyncResult result = this.core.setHost(host);
 			return result;
@@ -328,7 +328,7 @@ namespace lornevia.application.mirror.services.dicom
 			return result;
 		}
 
-		public virtual AsyncResult setContext(Context context)
+		public virtual AsyncResult setContext(lornevia.c4.Context context)
 		{
 			AsyncResult result = this.core.setContext(context);
 			return result;
@@ -420,9 +420,9 @@ namespace lornevia.application.mirror.services.dicom
 			this.master = postmaster;
 		}
 
-		private Logger getLogger()
+		private lornevia.application.core.interfaces.Logger getLogger()
 		{
-			Logger result = this.core.logger;
+			lornevia.application.core.interfaces.Logger result = this.core.logger;
 			return result;
 		}
 

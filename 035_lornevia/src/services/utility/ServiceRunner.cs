@@ -45,8 +45,8 @@ namespace lornevia.services.utility
                     lock (this)
                     {
                         // peerNotify or stop wakes this wait; the running flag is read again at
-                        // the top of the loop.
-                        ObjectImpl.wait(this);
+                        // the top of the loop. A job posted since dispatch() looked is not waited for.
+                        if (this.empty() && this.running) ObjectImpl.wait(this);
                     }
                 }
                 catch (System.Exception ex)
