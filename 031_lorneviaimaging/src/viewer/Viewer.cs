@@ -531,10 +531,10 @@ namespace lornevia.imaging.viewer {
 				/// </summary>
 				public const int purpose = 0x4007500C;
 				/// <summary>
-				/// The flag ("Y") that a tool sets beside purpose when it makes the viewer current; a
-				/// run-time key like probePolicy (never stored).
+				/// The flag ("Y") that a tool sets beside purpose when it makes the viewer current (the
+				/// same key as focused, as the thumbnail selectors set it beside the currency value).
 				/// </summary>
-				public static readonly int dirty = lornevia.core.Reference.alloc();
+				public const int dirty = 0x40075104;
 
 				[com.ms.vjsharp.cor.JavaFlags(4227077)]
 				[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
