@@ -91,7 +91,7 @@ namespace lornevia.application.mirror.services.dicom
 
 			/// <summary>
 			/// The instances under the node: the images, documents, presentation states and the
-			/// like, which sit below their series (or straight below the root in a list of files).
+			/// like, which sit below their series.
 			/// </summary>
 			private static void collect(DataNode node, List instances)
 			{
