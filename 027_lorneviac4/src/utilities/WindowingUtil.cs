@@ -42,15 +42,160 @@ namespace lornevia.c4.utilities
         private static readonly IntPtr HWND_TOPMOST     = new IntPtr(-1);
         private static readonly IntPtr HWND_BOTTOM      = new IntPtr(1);
 
-		[DllImport("user32.dll")]private static extern bool ShowWindow(IntPtr window, int show);
-		[DllImport("user32.dll")]private static extern bool MoveWindow(IntPtr window, int x, int y, int width, int height, bool repaint);
-		[DllImport("user32.dll")]private static extern bool EnableWindow(IntPtr window, bool enable);
-		[DllImport("user32.dll")]private static extern int GetWindowLong(IntPtr window, int index);
-		[DllImport("user32.dll")]private static extern int SetWindowLong(IntPtr window, int index, int newLong);
-		[DllImport("user32.dll")]private static extern bool SetForegroundWindow(IntPtr window);
-		[DllImport("user32.dll")]private static extern bool SetWindowPos(IntPtr window, IntPtr insertAfter, int x, int y, int width, int height, int flags);
-		[DllImport("user32.dll")]private static extern IntPtr SetParent(IntPtr child, IntPtr parent);
-		[DllImport("user32.dll")]private static extern bool IsWindow(IntPtr window);
+		// The window-manager calls on the product's windows, which are this process's Windows Forms
+		// controls: answered through Windows Forms (the control behind a handle), so that they work
+		// where no user32 is at hand.
+		private static global::System.Windows.Forms.Control control(IntPtr window)
+		{
+			return global::System.Windows.Forms.Control.FromHandle(window);
+		}
+
+		private static bool ShowWindow(IntPtr window, int show)
+		{
+			global::System.Windows.Forms.Control c = control(window);
+			if (c == null)
+			{
+				return false;
+			}
+			bool wasVisible = c.Visible;
+			global::System.Windows.Forms.Form form = c as global::System.Windows.Forms.Form;
+			if (form != null && show != SW_HIDE && show != SW_SHOW)
+			{
+				form.WindowState = show == SW_SHOWMINIMIZED ? global::System.Windows.Forms.FormWindowState.Minimized
+					: show == SW_SHOWMAXIMIZED ? global::System.Windows.Forms.FormWindowState.Maximized : global::System.Windows.Forms.FormWindowState.Normal;
+			}
+			c.Visible = show != SW_HIDE;
+			return wasVisible;
+		}
+
+		private static bool MoveWindow(IntPtr window, int x, int y, int width, int height, bool repaint)
+		{
+			global::System.Windows.Forms.Control c = control(window);
+			if (c != null)
+			{
+				c.Bounds = new global::System.Drawing.Rectangle(x, y, width, height);
+			}
+			return c != null;
+		}
+
+		private static bool EnableWindow(IntPtr window, bool enable)
+		{
+			global::System.Windows.Forms.Control c = control(window);
+			bool wasDisabled = c != null && !c.Enabled;
+			if (c != null)
+			{
+				c.Enabled = enable;
+			}
+			return wasDisabled;
+		}
+
+		/// <summary>The style of a form from its frame and boxes; a child control has WS_CHILD.</summary>
+		private static int GetWindowLong(IntPtr window, int index)
+		{
+			global::System.Windows.Forms.Control c = control(window);
+			int style = 0;
+			global::System.Windows.Forms.Form form = c as global::System.Windows.Forms.Form;
+			if (form != null)
+			{
+				style |= form.TopLevel ? WS_POPUP : WS_CHILD;
+				if (form.FormBorderStyle != global::System.Windows.Forms.FormBorderStyle.None)
+				{
+					style |= WS_CAPTION;
+				}
+				if (form.FormBorderStyle == global::System.Windows.Forms.FormBorderStyle.Sizable || form.FormBorderStyle == global::System.Windows.Forms.FormBorderStyle.SizableToolWindow)
+				{
+					style |= WS_THICKFRAME;
+				}
+				style |= (form.ControlBox ? WS_SYSMENU : 0) | (form.MaximizeBox ? WS_MAXIMIZEBOX : 0) | (form.MinimizeBox ? WS_MINIMIZEBOX : 0);
+			}
+			else if (c != null && c.Parent != null)
+			{
+				style |= WS_CHILD;
+			}
+			return style;
+		}
+
+		/// <summary>A form takes the frame, boxes and child or top-level state of the style.</summary>
+		private static int SetWindowLong(IntPtr window, int index, int newLong)
+		{
+			int old = GetWindowLong(window, index);
+			global::System.Windows.Forms.Form form = control(window) as global::System.Windows.Forms.Form;
+			if (form != null)
+			{
+				form.FormBorderStyle = (newLong & WS_THICKFRAME) != 0 ? global::System.Windows.Forms.FormBorderStyle.Sizable
+					: (newLong & WS_BORDER) != 0 ? global::System.Windows.Forms.FormBorderStyle.FixedSingle : global::System.Windows.Forms.FormBorderStyle.None;
+				form.ControlBox = (newLong & WS_SYSMENU) != 0;
+				form.MaximizeBox = (newLong & WS_MAXIMIZEBOX) != 0;
+				form.MinimizeBox = (newLong & WS_MINIMIZEBOX) != 0;
+				bool child = (newLong & WS_CHILD) != 0;
+				if (form.TopLevel == child && (child || form.Parent == null))
+				{
+					form.TopLevel = !child;
+				}
+			}
+			return old;
+		}
+
+		private static bool SetForegroundWindow(IntPtr window)
+		{
+			global::System.Windows.Forms.Form form = control(window) as global::System.Windows.Forms.Form;
+			if (form != null)
+			{
+				form.Activate();
+			}
+			return form != null;
+		}
+
+		private static bool SetWindowPos(IntPtr window, IntPtr insertAfter, int x, int y, int width, int height, int flags)
+		{
+			global::System.Windows.Forms.Control c = control(window);
+			if (c == null)
+			{
+				return false;
+			}
+			if ((flags & SWP_NOMOVE) == 0)
+			{
+				c.Location = new global::System.Drawing.Point(x, y);
+			}
+			if ((flags & SWP_NOSIZE) == 0)
+			{
+				c.Size = new global::System.Drawing.Size(width, height);
+			}
+			if ((flags & SWP_NOZORDER) == 0)
+			{
+				if (insertAfter.Equals(HWND_BOTTOM))
+				{
+					c.SendToBack();
+				}
+				else
+				{
+					c.BringToFront();
+				}
+			}
+			return true;
+		}
+
+		private static IntPtr SetParent(IntPtr child, IntPtr parent)
+		{
+			global::System.Windows.Forms.Control c = control(child);
+			if (c == null)
+			{
+				return IntPtr.Zero;
+			}
+			IntPtr old = c.Parent != null ? c.Parent.Handle : IntPtr.Zero;
+			global::System.Windows.Forms.Form form = c as global::System.Windows.Forms.Form;
+			if (form != null)
+			{
+				form.TopLevel = false;
+			}
+			c.Parent = control(parent);
+			return old;
+		}
+
+		private static bool IsWindow(IntPtr window)
+		{
+			return control(window) != null;
+		}
         [DllImport("user32.dll")]public static extern int EnumWindows(EnumWindowsCB cb, IntPtr param);
         [DllImport("user32.dll")]public static extern int FindWindow(string lpClassName, string lpWindowName);
         [DllImport("user32.dll")]public static extern int GetWindowText(int hwnd, StringBuilder title,int nMaxCount);
