@@ -21,6 +21,9 @@ done
 [ "$1" = test ] || exit 0
 build tests/Lornevia.Tests/Lornevia.Tests.csproj
 export MONO_IOMAP=all
+# Mono takes its culture from the locale; C/POSIX gives the invariant culture, which names no language for the
+# program's locale resource lookups (a Windows user always has one): run under en_US then.
+case "${LC_ALL:-${LANG:-C}}" in C|C.*|POSIX) unset LC_ALL; export LANG=en_US.UTF-8 ;; esac
 run=(mono out/xunit/xunit.console.exe out/Lornevia.Tests.dll -noshadow -parallel none -xml out/test-results.xml)
 status=0
 if [ -z "$DISPLAY" ]; then
