@@ -615,7 +615,7 @@ namespace lornevia.application.mirror.imaging.workflowselector {
       public static String prefix() {
         return "workflowselector";
       }
-      public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+      public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "WorkflowSelectorInfoset.xml");
       public static java.lang.Class klass() {
         return java.lang.Class.FromType(typeof(Infoset));
       }

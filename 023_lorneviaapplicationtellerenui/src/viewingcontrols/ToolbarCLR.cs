@@ -1190,7 +1190,8 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					// before it is given to the new one, so it is not still tied to the removed
 					// item.
 					ToolStripDropDown oldDropDown = origItem.DropDown;
-					origItem.DropDown = null;
+					// An empty drop-down rather than none: Mono's ToolStripDropDownItem takes no null.
+					origItem.DropDown = new ToolStripDropDownMenu();
 					oldDropDown.Parent = null;
 					oldDropDown.OwnerItem = null;
 					convertItem.DropDown = oldDropDown;
@@ -1250,7 +1251,8 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					convertItem.AutoSize = origItem.AutoSize;
 					convertItem.Alignment = origItem.Alignment;
 					ToolStripDropDown oldDropDown = origItem.DropDown;
-					origItem.DropDown = null;
+					// An empty drop-down rather than none: Mono's ToolStripDropDownItem takes no null.
+					origItem.DropDown = new ToolStripDropDownMenu();
 					oldDropDown.Parent = null;
 					oldDropDown.OwnerItem = null;
 					convertItem.DropDown = oldDropDown;
