@@ -184,7 +184,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			{
 			}
 		    
-			private static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+			private static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "SegmentationParametersInfoset.xml");
 			
 			public Infoset()
 			{

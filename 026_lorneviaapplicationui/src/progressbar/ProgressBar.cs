@@ -361,13 +361,13 @@ namespace lornevia.application.ui.progressbar
 				return result;
 			}
 
-			public static readonly int interval;
+			public static readonly int interval = Infoset.tag("interval");
 
-			public static readonly int current;
+			public static readonly int current = Infoset.tag("current");
 
-			public static readonly int progress;
+			public static readonly int progress = Infoset.tag("progress");
 
-			private static readonly DataSet mq;
+			private static readonly DataSet mq = new DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
 
 	
             /// <summary>
@@ -393,13 +393,13 @@ namespace lornevia.application.ui.progressbar
 
 				public const String Name = "progressbar:Progress";
 
-				public static readonly int name;
+				public const int name = lornevia.data.Config.name;
 
-				public static readonly int count;
+				public static readonly int count = Infoset.tag("count");
 
-				public static readonly int total;
+				public static readonly int total = Infoset.tag("total");
 
-				public static readonly int message;
+				public static readonly int message = Infoset.tag("message");
 			}
 		}
 
@@ -669,7 +669,7 @@ namespace lornevia.application.ui.progressbar
                 return result;
             }
 
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "ProgressBarInfoset.xml");
         }
 
     }

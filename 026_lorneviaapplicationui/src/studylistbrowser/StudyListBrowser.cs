@@ -176,7 +176,7 @@ namespace lornevia.application.ui.studylistbrowser
          */
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(Infoset)), prefix, infosetFile);
             public const String prefix = "studylistbrowser";
 
             private const String infosetFile = "infoset.xml";
