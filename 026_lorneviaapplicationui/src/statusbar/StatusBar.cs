@@ -25,7 +25,7 @@ namespace lornevia.application.ui.statusbar
         public sealed class Infoset
         {
             public const String prefix = "statusbar";
-            public static readonly data.Infoset instance;
+            public static readonly data.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "StatusBarInfoset.xml");
 
             public static java.lang.Class klass()
             {
@@ -55,10 +55,10 @@ namespace lornevia.application.ui.statusbar
         [SuppressMessage("Microsoft.Design", "CA1034:NestedTypesShouldNotBeVisible", Justification = "Translated from a compatible Java class")]
         public sealed class Model
         {
-            public static readonly int panel;
-            public static readonly int bold;
-            public static readonly int fontSize;
-            private static readonly data.DataSet na;
+            public static readonly int panel = Infoset.tag("panel");
+            public static readonly int bold = Infoset.tag("bold");
+            public static readonly int fontSize = Infoset.tag("fontSize");
+            private static readonly data.DataSet na = lornevia.util.Preference.getTemplate(Infoset.klass(), "StatusBar.template", "StatusBar.graft", "statusbar.xml");
 
             [SuppressMessage("Microsoft.Design", "CA1034:NestedTypesShouldNotBeVisible", Justification = "Translated from a compatible Java class")]
             public sealed class Panel
@@ -66,10 +66,10 @@ namespace lornevia.application.ui.statusbar
                 public const String Name = "statusbar:Panel";
                 public const int name = 1074221056;
                 public const int index = 1074221057;
-                public static readonly int visible;
-                public static readonly int text;
-                public static readonly int klass;
-                public static readonly int width;
+                public static readonly int visible = Infoset.tag("visible");
+                public static readonly int text = Infoset.tag("text");
+                public static readonly int klass = Infoset.tag("klass");
+                public static readonly int width = Infoset.tag("width");
             }
 
             /// <summary>
@@ -89,7 +89,9 @@ namespace lornevia.application.ui.statusbar
 // ReSharper disable InconsistentNaming
         public const String PANEL = "#PanelPort";
 // ReSharper restore InconsistentNaming
-        static readonly core.Port.Definition[] DEFN;
+        static readonly core.Port.Definition[] DEFN = {
+            new core.Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(data.DataSet)) }),
+            new core.Port.Definition(PANEL, false, System.Int32.MaxValue, new java.lang.Class[] { java.lang.Class.FromType(typeof(System.Object)) }) };
         readonly data.DataSentry model;
         readonly data.StateChangeListener modelSink;
         private core.Portal.Listener modelPortSink;
