@@ -822,7 +822,7 @@ namespace lornevia.application.ui.viewingcontrols
 
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix( prefix());
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "ViewingControlsInfoset.xml");
 
 			public static String prefix()
 			{
@@ -855,20 +855,20 @@ namespace lornevia.application.ui.viewingcontrols
 
 		public sealed class Change : IntEnum
 		{
-			public static readonly Change All;
-			public static readonly Change InteractionScheme;
-			public static readonly Change ColourScheme;
-			public static readonly Change InteractorAvailability;
-			public static readonly Change CurrentInteractor;
-			public static readonly Change DemographicsScheme;
-			public static readonly Change DemographicsLevel;
-			public static readonly Change ViewingObjects;
-			public static readonly Change WorklistGranularity;
-			public static readonly Change Input;
-			public static readonly Change Data;
-			public static readonly Change Layout;
-			public static readonly Change Disable;
-			public static readonly Change Hide;
+			public static readonly Change All = new Change("All", 0);
+			public static readonly Change InteractionScheme = new Change("InteractionScheme", 1);
+			public static readonly Change ColourScheme = new Change("ColourScheme", 2);
+			public static readonly Change InteractorAvailability = new Change("InteractorAvailability", 3);
+			public static readonly Change CurrentInteractor = new Change("CurrentInteractor", 4);
+			public static readonly Change DemographicsScheme = new Change("DemographicsScheme", 5);
+			public static readonly Change DemographicsLevel = new Change("DemographicsLevel", 6);
+			public static readonly Change ViewingObjects = new Change("ViewingObjects", 7);
+			public static readonly Change WorklistGranularity = new Change("WorklistGranularity", 8);
+			public static readonly Change Input = new Change("Input", 9);
+			public static readonly Change Data = new Change("Data", 10);
+			public static readonly Change Layout = new Change("Layout", 11);
+			public static readonly Change Disable = new Change("Disable", 12);
+			public static readonly Change Hide = new Change("Hide", 13);
 
 			private Change( String name, int value) : base( name, value)
 			{
