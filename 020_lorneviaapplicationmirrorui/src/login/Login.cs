@@ -100,8 +100,8 @@ public interface Login : lornevia.core.Actor, lornevia.core.Portal, lornevia.cor
         // Infoset class.
         public static java.lang.Class klass() { return java.lang.Class.FromType(typeof(Login.Infoset)); }
 
-        // Infoset definition.
-        public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "LoginInfoset.xml");
+        // Infoset definition: the one of the application's login (prefix "login"), which both logins' models share.
+        public static readonly lornevia.data.model.Infoset instance = lornevia.application.ui.login.Login.Infoset.instance;
 
         // Infoset initialization.
         public static void init()

@@ -30,28 +30,28 @@ namespace lornevia.application.ui.login {
             /// <remarks>
             /// Static variable.
             /// </remarks>
-            public static readonly int backgroundImage;
+            public static readonly int backgroundImage = Infoset.tag("backgroundImage");
             /// <summary>
             /// Receiver of requests to perform Login.
             /// </summary>
             /// <remarks>
             /// Static variable.
             /// </remarks>
-            public static readonly int action;
+            public static readonly int action = Infoset.tag("action");
             /// <summary>
             /// Set and receive the userID.
             /// </summary>
             /// <remarks>
             /// Static variable.
             /// </remarks>
-            public static readonly int userID;
+            public static readonly int userID = Infoset.tag("userID");
             /// <summary>
             /// Get the accepted token.
             /// </summary>
             /// <remarks>
             /// Static variable.
             /// </remarks>
-            public static readonly int  accessToken;
+            public static readonly int  accessToken = Infoset.tag("accessToken");
             /// <summary>
             /// Static variable.
             /// </summary>
@@ -64,7 +64,7 @@ namespace lornevia.application.ui.login {
             /// Shared prototype DataSet; template hands out copies so callers never change this
             /// instance.
             /// </summary>
-            private static readonly lornevia.data.model.DataSet lx;
+            private static readonly lornevia.data.model.DataSet lx = lornevia.util.Preference.getTemplate(Infoset.klass(), "Login.template", "Login.graft", "login.xml");
             [JavaFlags(25)]
             public static lornevia.data.model.DataSet template()
             {
@@ -105,7 +105,7 @@ namespace lornevia.application.ui.login {
             /// <summary>
             /// Static variable.
             /// </summary>
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "LoginInfoset.xml");
             /// <summary>
             /// Returns the J# Class object for this nested Infoset type.
             /// </summary>

@@ -176,10 +176,10 @@ namespace lornevia.application.ui.studylistbrowser
          */
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(Infoset)), prefix, infosetFile);
             public const String prefix = "studylistbrowser";
 
             private const String infosetFile = "infoset.xml";
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(Infoset)), prefix, infosetFile);
             /// <summary>
             /// Calling this empty method forces the static fields to initialise at a point the
             /// caller chooses, so a load failure surfaces there.
