@@ -1470,7 +1470,8 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 					System.Windows.Forms.ToolStripDropDown splitDD = splitButton.DropDown;
 					// The drop-down is detached from the old button and from its owner before it
 					// is reattached. Otherwise it would stay tied to the removed button.
-					splitButton.DropDown = null;
+					// An empty drop-down rather than none: Mono's ToolStripDropDownItem takes no null.
+					splitButton.DropDown = new System.Windows.Forms.ToolStripDropDownMenu();
 					splitDD.Parent = null;
 					splitDD.OwnerItem = null;
 					newSplitButton.DropDown = splitDD;
@@ -1536,7 +1537,8 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 						newDDButton.AutoSize = ddButton.AutoSize;
 						newDDButton.Alignment = ddButton.Alignment;
 						System.Windows.Forms.ToolStripDropDown ddDropdown = ddButton.DropDown;
-						ddButton.DropDown = null;
+						// An empty drop-down rather than none: Mono's ToolStripDropDownItem takes no null.
+						ddButton.DropDown = new System.Windows.Forms.ToolStripDropDownMenu();
 						ddDropdown.Parent = null;
 						ddDropdown.OwnerItem = null;
 						newDDButton.DropDown = ddDropdown;
