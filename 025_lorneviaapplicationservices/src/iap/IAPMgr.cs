@@ -122,6 +122,15 @@ namespace lornevia.application.services.iap
 
 		private static List listeners = new ArrayList();
 
+		/// <summary>
+		/// Every toolkit connection that starts its server (DbS, HcS, PrS) asks this manager for
+		/// the last options of the server's command line, so that its listeners can add theirs.
+		/// </summary>
+		static IAPMgr()
+		{
+			Connection.notify(new ConnectionListener());
+		}
+
 		public static void addListener(Listener listener)
 		{
 			// Null and duplicate listeners are ignored, so each listener is called at most once

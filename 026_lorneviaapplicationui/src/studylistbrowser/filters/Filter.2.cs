@@ -24,7 +24,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		// LorneVia resource management
 		private static  LocaleResourceManager[] lrm = {null};
-		private static Type klass = typeof(Filter);
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(Filter));
 		private static String fileBase = "lornevia.application.ui.studylistbrowser.filters.FiltersResource";
 
 		private static String getStringResource(String key)
