@@ -13,7 +13,7 @@ namespace lornevia.application.ui.mainmenu
         {
             public const string prefix = "mainmenu";
 
-            public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "MainMenuInfoset.xml");
 
             public static java.lang.Class klass()
             {

@@ -37,6 +37,7 @@ namespace lornevia.application.ui.mainmenu
 		{
 			logger = lornevia.application.core.utilities.Log.getLogger(this);
 			itemMap = new java.util.HashMap();
+			normalizedModel = MainMenu.Model.template();
 			modelPortSink = new ModelPortListener(this);
 			model = new lornevia.data.model.DataDomainSentry(new ItemQualifier(this));
 			modelSink = new ModelStateListener(this);
