@@ -78,12 +78,8 @@ namespace Lornevia.Tests
             string catalog = lornevia.c4.utilities.ProductCatalog.getUserCatalogLocation();
             Directory.CreateDirectory(catalog);
             File.Copy(Path.Combine(MonoProcess.Out, "catalog", "i-response_cs.xml"), Path.Combine(catalog, "i-response_cs.xml"), true);
-            OnUi(() => new lornevia.application.telleren.ui.viewingcontrols.ToolbarCLR());
             Telleren product = OnUi(() => new Telleren());
             lornevia.c4.AsyncResult result = OnUi(() => product.initialize());
-            Thread.Sleep(3000);
-            Console.Error.WriteLine("DEBUG complete=" + result.isComplete() + " model=" + OnUi(() => product.getModel() != null));
-            OnUi(() => { ((java.lang.Runnable)result).run(); return 0; });
             for (int i = 0; i < 600 && !result.isComplete(); i++)
                 Thread.Sleep(100);
             Assert.True(result.isComplete());

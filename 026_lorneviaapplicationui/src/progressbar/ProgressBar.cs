@@ -309,7 +309,7 @@ namespace lornevia.application.ui.progressbar
 
         public const String MODEL = "#ModelPort";
 
-        private static readonly Port.Definition[] DEFN;
+        private static readonly Port.Definition[] DEFN = { new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }) };
 
         private Portal.Listener modelPortSink;
 
@@ -361,13 +361,13 @@ namespace lornevia.application.ui.progressbar
 				return result;
 			}
 
-			public static readonly int interval;
+			public static readonly int interval = Infoset.tag("interval");
 
-			public static readonly int current;
+			public static readonly int current = Infoset.tag("current");
 
-			public static readonly int progress;
+			public static readonly int progress = Infoset.tag("progress");
 
-			private static readonly DataSet mq;
+			private static readonly DataSet mq = lornevia.util.Preference.getTemplate(Infoset.klass(), "ProgressBar.template", "ProgressBar.graft", "progressbar.xml");
 
 	
             /// <summary>
@@ -393,13 +393,13 @@ namespace lornevia.application.ui.progressbar
 
 				public const String Name = "progressbar:Progress";
 
-				public static readonly int name;
+				public static readonly int name = Infoset.tag("name");
 
-				public static readonly int count;
+				public static readonly int count = Infoset.tag("count");
 
-				public static readonly int total;
+				public static readonly int total = Infoset.tag("total");
 
-				public static readonly int message;
+				public static readonly int message = Infoset.tag("message");
 			}
 		}
 
@@ -669,7 +669,7 @@ namespace lornevia.application.ui.progressbar
                 return result;
             }
 
-            public static readonly lornevia.data.model.Infoset instance;
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "ProgressBarInfoset.xml");
         }
 
     }
