@@ -309,7 +309,7 @@ namespace lornevia.application.ui.progressbar
 
         public const String MODEL = "#ModelPort";
 
-        private static readonly Port.Definition[] DEFN;
+        private static readonly Port.Definition[] DEFN = { new Port.Definition(MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }) };
 
         private Portal.Listener modelPortSink;
 
@@ -367,7 +367,7 @@ namespace lornevia.application.ui.progressbar
 
 			public static readonly int progress = Infoset.tag("progress");
 
-			private static readonly DataSet mq = new DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+			private static readonly DataSet mq = lornevia.util.Preference.getTemplate(Infoset.klass(), "ProgressBar.template", "ProgressBar.graft", "progressbar.xml");
 
 	
             /// <summary>
@@ -393,7 +393,7 @@ namespace lornevia.application.ui.progressbar
 
 				public const String Name = "progressbar:Progress";
 
-				public const int name = lornevia.data.Config.name;
+				public static readonly int name = Infoset.tag("name");
 
 				public static readonly int count = Infoset.tag("count");
 
