@@ -21,50 +21,40 @@ namespace lornevia.application.mirror
 			else if (data is java.util.ArrayList)
 			{
 				java.util.ArrayList seriesList = (java.util.ArrayList) data;
-				System.Xml.XmlDocument document = null;
 				dataSize = 0;
 				for (int i = 0; i < seriesList.size(); i++)
 				{
-					lornevia.data.model.DataNode series = (lornevia.data.model.DataNode) seriesList.get(i);
-					System.Xml.XmlDocument part = new System.Xml.XmlDocument();
-					part.LoadXml(this.getXmlString(series));
-					dataSize += series.children().size();
-					if (document == null)
-					{
-						document = part;
-					}
-					else
-					{
-						foreach (System.Xml.XmlNode patient in part.DocumentElement.ChildNodes)
-						{
-							document.DocumentElement.AppendChild(document.ImportNode(patient, true));
-						}
-					}
+					dataSize += ((lornevia.data.model.DataNode) seriesList.get(i)).children().size();
 				}
-				if (document == null)
-				{
-					return ;
-				}
-				xml = document.OuterXml;
+				xml = this.getXmlString(seriesList);
 			}
 			else if (data is System.String)
 			{
+				// The files of the folder (the secondary captures saved there), each read into a
+				// cluster of its own and referring to its file, which the output service takes as it is.
 				java.io.File[] files = new java.io.File((System.String) data).listFiles();
-				if (files == null || files.Length == 0)
+				java.util.ArrayList instances = new java.util.ArrayList();
+				for (int i = 0; files != null && i < files.Length; i++)
 				{
-					return ;
+					System.String path = files[i].getAbsolutePath();
+					lornevia.data.DataCluster cluster = new lornevia.application.data.DataClusterRelaxed(lornevia.core.ContextBroker.infospace());
+					if (((lornevia.util.AsyncResult) new lornevia.data.dicom.DcmReader().read(cluster, path)).state() == null)
+					{
+						lornevia.data.model.DataSet instance = (lornevia.data.model.DataSet) cluster.content().iterator().next();
+						instance.setAt(0x65092002, 0, path);
+						instances.add(instance);
+					}
 				}
-				System.String[] paths = new System.String[files.Length];
-				for (int i = 0; i < files.Length; i++)
-				{
-					paths[i] = files[i].getAbsolutePath();
-				}
-				xml = lornevia.application.data.utilities.C4XmlUtil.createDicomXmlString(paths);
-				dataSize = paths.Length;
+				dataSize = instances.size();
+				xml = this.getXmlString(instances);
 			}
 			else
 			{
 				this.logger.error("saveData(): cannot save a [" + ((data != null) ? com.ms.vjsharp.lang.ObjectImpl.getClass(data).getName() : "null") + "].");
+				return ;
+			}
+			if (xml == null)
+			{
 				return ;
 			}
 			
@@ -92,6 +82,32 @@ namespace lornevia.application.mirror
 			writer.setLossless(true);
 			writer.write(text, node);
 			return text.ToString();
+		}
+
+		/// <summary>
+		/// The C4 XML of several nodes in one document (each with the patient, study and series
+		/// above it); null when there are none.
+		/// </summary>
+		private System.String getXmlString(java.util.List nodes)
+		{
+			System.Xml.XmlDocument document = null;
+			for (int i = 0; i < nodes.size(); i++)
+			{
+				System.Xml.XmlDocument part = new System.Xml.XmlDocument();
+				part.LoadXml(this.getXmlString((lornevia.data.model.DataNode) nodes.get(i)));
+				if (document == null)
+				{
+					document = part;
+				}
+				else
+				{
+					foreach (System.Xml.XmlNode patient in part.DocumentElement.ChildNodes)
+					{
+						document.DocumentElement.AppendChild(document.ImportNode(patient, true));
+					}
+				}
+			}
+			return (document != null) ? document.OuterXml : null;
 		}
 	}
 }

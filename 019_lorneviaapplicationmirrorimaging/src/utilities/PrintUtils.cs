@@ -142,12 +142,12 @@ namespace lornevia.application.mirror.imaging.utilities
 		public class SecondaryCaptureSavedListener : FilmComposerController.SecCaptureSavedListener
 		{
 			/// <summary>
-			/// A saved secondary capture goes into the HIPAA audit log with the patient it shows.
+			/// The folder of the saved secondary captures goes to the product's output port, whose
+			/// workflow writes them out through its DICOM output service (and audits them once written).
 			/// </summary>
 			public virtual void saved(FilmComposerController.SecCaptureSavedEvent e)
 			{
-				Logger log = lornevia.application.core.utilities.Log.getLogger("lornevia.application.HIPAA");
-				log.audit((object)new LogMessage("", LogMessage.ID.SomeAudit, new String[]{"#Action", LogMessage.AuditActions.SecondaryCapture, "#PatientName", e.getPatientName()}));
+				((lornevia.core.Portal) PrintUtils.product).port("#OutputPort").connect(e.getPath());
 			}
 		}
 
