@@ -46,6 +46,19 @@ namespace Lornevia.Tests
             public override void handle(lornevia.util.Logger.Event e) { Console.Error.WriteLine("LOG " + e.getLevel() + " " + e.getLoggerName() + " " + e.getMessage()); }
         }
 
+        /// <summary>The product's parent in c4, which hosts it: its own context and no services of its own to hand out
+        /// (so the product uses its own menu and data services).</summary>
+        private class ParentHost : lornevia.c4.Host
+        {
+            private readonly lornevia.c4.utilities.Context context = new lornevia.c4.utilities.Context();
+            public lornevia.c4.AsyncResult getDescription() { return new lornevia.c4.utilities.CompletedResult(this, "parent"); }
+            public lornevia.c4.AsyncResult getServices() { return new lornevia.c4.utilities.CompletedResult(this, new string[0]); }
+            public lornevia.c4.AsyncResult getService(string name, lornevia.c4.Context context) { return new lornevia.c4.utilities.CompletedResult(this, null); }
+            public lornevia.c4.AsyncResult getContext() { return new lornevia.c4.utilities.CompletedResult(this, context); }
+            public lornevia.c4.AsyncResult addListener(lornevia.c4.Host.Listener listener) { return new lornevia.c4.utilities.CompletedResult(this, null); }
+            public lornevia.c4.AsyncResult removeListener(lornevia.c4.Host.Listener listener) { return new lornevia.c4.utilities.CompletedResult(this, null); }
+        }
+
         private class Job : java.lang.Runnable
         {
             private readonly Func<object> body;
@@ -79,7 +92,7 @@ namespace Lornevia.Tests
             Directory.CreateDirectory(catalog);
             File.Copy(Path.Combine(MonoProcess.Out, "catalog", "i-response_cs.xml"), Path.Combine(catalog, "i-response_cs.xml"), true);
             Telleren product = OnUi(() => new Telleren());
-            lornevia.c4.AsyncResult result = OnUi(() => product.initialize());
+            lornevia.c4.AsyncResult result = OnUi(() => { product.setHost(new ParentHost()); return product.initialize(); });
             for (int i = 0; i < 600 && !result.isComplete(); i++)
                 Thread.Sleep(100);
             Assert.True(result.isComplete());

@@ -792,7 +792,7 @@ namespace lornevia.application.mirror.imaging.utilities
         //
         public sealed class Infoset
         {
-            public static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix());
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "ScopeManagerInfoset.xml");
 
             public static string prefix()
             {
