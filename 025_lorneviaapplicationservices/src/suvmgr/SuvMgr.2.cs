@@ -56,6 +56,8 @@ namespace lornevia.application.services.suvmgr
 		private ContextDataView createDataView(DataScope dataScope, bool enabled)
 		{
 			ContextDataView dataView = new ContextDataView();
+			// The view's own model, which holds its enabled state.
+			dataView.setModel(lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
 			DataSource source = null;
 			if (dataScope.port(DataScope.SOURCE).count() > 0)
 			{
