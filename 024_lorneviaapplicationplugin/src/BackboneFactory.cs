@@ -73,7 +73,9 @@ namespace lornevia.application.plugin
             }
             else if (identifier == "@Application.Logger")
             {
-                singleton = LoggerInterceptor.getRoot();
+                // The application's own logger (log4net), which the interceptor that the product's
+                // loggers go through falls back on when the host has no logging service.
+                singleton = lornevia.application.services.logger.Logger4n.getRootLoggerInstance();
             }
             else if (identifier == "@Application.InteractionManager")
             {

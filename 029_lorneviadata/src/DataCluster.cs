@@ -197,8 +197,8 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 		{
 			bool isTrimValue = !preserveSpaces(dad);
 			// Attributes that allow backslashes keep the whole string as one value, so no
-			// splitting happens for them.
-			if (allowsBackslash(dad))
+			// splitting happens for them; a number (IS, DS) is split into its values.
+			if (allowsBackslash(dad) && !isNumberType(dad.getTypeCode()))
 			{
 				if (isTrimValue)
 				{
