@@ -105,6 +105,142 @@ namespace Lornevia.Tests
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
         }
 
+        /// <summary>Takes the application's log messages (HIPAA audit entries among them).</summary>
+        private sealed class Audit : lornevia.application.core.interfaces.Logger.Handler
+        {
+            public readonly System.Collections.Generic.List<lornevia.application.core.utilities.LogMessage> entries = new System.Collections.Generic.List<lornevia.application.core.utilities.LogMessage>();
+
+            public void handle(object message)
+            {
+                if (message is lornevia.application.core.utilities.LogMessage)
+                    lock (entries)
+                        entries.Add((lornevia.application.core.utilities.LogMessage)message);
+            }
+
+            public bool Has(string action, string key, string value)
+            {
+                lock (entries)
+                    return entries.Exists(m => action.Equals(m.getExtras().get("#Action")) && value.Equals(m.getExtras().get(key)));
+            }
+        }
+
+        /// <summary>Clicks OK in the folder dialogs that open on the UI thread, keeping the folder they propose.</summary>
+        private static void AcceptFolderDialogs()
+        {
+            Ui.Post(() =>
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (o, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                        if (form.Text == "Browse For Folder")
+                            foreach (Button button in Controls(form).OfType<Button>())
+                                if (button.Text == "OK")
+                                    button.PerformClick();
+                };
+                timer.Start();
+            });
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandchild in Controls(child))
+                    yield return grandchild;
+            }
+        }
+
+        /// <summary>The product, made as the factory makes a product it accepts and standalone (its own host), with the
+        /// series of the files loaded as the study list loads them (into its data context).</summary>
+        private static IResponse StartWithSeries(bool fullUI, params string[] files)
+        {
+            IResponse product = Ui.Call(() => new IResponse());
+            if (fullUI)
+                Ui.Call(() => product.addDecoration("fullUI"));
+            Ui.Call(() => product.setHost(product));
+            AsyncResult initialized = Ui.Call(() => product.initialize());
+            Assert.True(Ui.Until(() => initialized.isComplete()), "initialization did not complete");
+            Ui.Call(() => product.getDataContext().loadData(files));
+            return product;
+        }
+
+        [Fact]
+        public void SeriesIsSavedAndExportedToADicomNode()
+        {
+            string dir = TempDir(), data = TempDir(), received = TempDir();
+            string study = "1.2.826.0.1.3680043.9.7.2", series = study + ".1";
+            string[] files = new string[3];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = Image(dir, "MR", study, series, series + "." + (i + 1), i + 1, 16, 16);
+            lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/DataDirectory", data);
+            IResponse product = StartWithSeries(false, files);
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
+            Audit audit = new Audit();
+            Ui.Call(() => ((lornevia.application.core.interfaces.Logger)ContextBroker.bindToObject("@Application.Logger")).addHandler(audit));
+
+            // Save: a series handed to the product's output port (as the layer and diffusion controls hand theirs) is
+            // written as Part-10 files into the folder chosen (the data directory proposed), and audited.
+            AcceptFolderDialogs();
+            DataNode loaded = Ui.Call(() => ((DataNode)product.getMirrorContext().getSource().content().iterator().next()).getParent());
+            Ui.Call(() => product.port("#OutputPort").connect(loaded));
+            Assert.True(Ui.Until(() => Directory.GetFiles(data).Length == 3 && audit.Has("New series created", "#SeriesId", series)), "the series was not saved: " + string.Join(",", Directory.GetFiles(data)) + " / " + string.Join(";", audit.entries.Select(m => m.getExtras().ToString())));
+            Assert.Equal(Pixels(files[0]), Pixels(Path.Combine(data, series + ".1.dcm")));
+
+            // Export to the DICOM node that fromP10ToDicomServer names, chosen from the File menu.
+            int port = FreePort(), local = FreePort();
+            // The site's DICOM services, as DcmSCU.setServices reads them: the store SCU and what it offers.
+            string pc = "<transferSyntax name='1.2.840.10008.1.2.1'/><transferSyntax name='1.2.840.10008.1.2'/></presentationContext>";
+            lornevia.data.dicom.DcmSCU.setServices(lornevia.data.dicom.DicomContext.getContext(lornevia.data.dicom.DicomContext.DEFAULT), new java.io.StringReader("<ServiceList name='DicomDefault'>"
+                + "<service name='StoreSCU' aetitle='MIRROR'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.1.4'>" + pc + "</service></ServiceList>"));
+            lornevia.util.Platform.setSystemProperty("lornevia/application/iresponse/fromP10ToDicomServer", "NODE/127.0.0.1:" + port + "/MIRROR/localhost:" + local);
+            using (System.Diagnostics.Process node = StartPeer("storescp", "--aetitle NODE -od " + received + " " + port, port))
+            {
+                Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.ExportToDicomNode"));
+                Assert.True(Ui.Until(() => Directory.GetFiles(received).Length == 3), "the series did not reach the node");
+                node.Kill();
+            }
+            Assert.Equal(Pixels(files[1]), Pixels(Path.Combine(received, "MR." + series + ".2")));
+        }
+
+        /// <summary>The pixel data of a Part-10 file, as dcmtk's dcmdump writes it out.</summary>
+        private static byte[] Pixels(string file)
+        {
+            string dir = TempDir();
+            Assert.Equal(0, Run("dcmdump", "-q +W " + dir + " " + file));
+            return File.ReadAllBytes(Directory.GetFiles(dir, "*.raw").Single());
+        }
+
+        private static int FreePort()
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>A dcmtk peer, once it listens on its port.</summary>
+        private static System.Diagnostics.Process StartPeer(string program, string arguments, int port)
+        {
+            System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(program, arguments) { UseShellExecute = false });
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (new System.Net.Sockets.TcpClient("127.0.0.1", port))
+                        return process;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+            process.Kill();
+            throw new InvalidOperationException(program + " didn't start");
+        }
+
         private static string TempDir()
         {
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mirror-" + System.Guid.NewGuid())).FullName;
