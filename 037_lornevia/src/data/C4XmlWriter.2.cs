@@ -44,9 +44,7 @@ namespace lornevia.data
                 param.put(DataReference.Parameter.OFFSET, java.lang.Integer.toString(mapping.getOffset()));
                 param.put(DataReference.Parameter.LENGTH, java.lang.Integer.toString(mapping.getLength()));
                 param.put(DataReference.Parameter.TSC, ((EncodedBulk) mapping).getTransferSyntax());
-                // The path goes after a '/', as build puts it for a file, so that parse gives it back
-                // whole ("shm:///C:/a" or "shm:////tmp/a").
-                reference = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, "/" + StringImpl.replace(mapping.getFileName(), '\\', '/'), param);
+                reference = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, StringImpl.replace(mapping.getFileName(), '\\', '/'), param);
             }
             else if (bulk is BulkStreaming)
             {
