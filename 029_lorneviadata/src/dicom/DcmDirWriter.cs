@@ -226,6 +226,8 @@ namespace lornevia.data.dicom
 				writer.setDicomContext(context);
 			}
 			reset();
+			// reset() clears the depth; this update is still open.
+			deferCount = 1;
 			writer.beginUpdate();
 		}
 

@@ -54,8 +54,13 @@ namespace lornevia.data.dicom {
 					else
 						throw new UnsupportedOperationException("unsupported bulk type");
 					pixels = source;
-					if (mime != MIME_BYTES)
-						pixels = decoder(mime).decode(source);
+					if (mime != MIME_BYTES) {
+						// A codec without metadata (RLE) decodes into a buffer of the raster's size;
+						// the decoded pixels are read from their start.
+						ImageCodec codec = decoder(mime);
+						pixels = codec.hasMetadata() ? codec.decode(source) : codec.decode(source, ByteBuffer.allocateDirect(options.getColumns() * options.getRows() * (options.getBitsPerPixel() + options.getSkip()) / 8));
+						pixels.rewind();
+					}
 					ByteBuffer encoded = enclInstance.encoder.encode(pixels, options);
 					encoded.rewind();
 					DcmByteBufferBulk result = new DcmByteBufferBulk(encoded, enclInstance.encoder.transferSyntax(options));

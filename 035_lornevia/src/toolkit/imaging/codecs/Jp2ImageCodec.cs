@@ -54,8 +54,15 @@ namespace lornevia.toolkit.imaging.codecs {
 
         [DllImport("j2kodec.dll", EntryPoint = "Jp2ImageCodec_nilayout")]
         [com.ms.vjsharp.cor.JavaFlags(266)]
-        [return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType=VarEnum.VT_I4)]
-        private static extern int[] nilayout(long srcadr, int srclen);
+        private static extern int nilayout(long srcadr, int srclen, [Out] int[] layout, int capacity);
+
+        // Mono has no SAFEARRAY return: the lengths come back through the array handed in.
+        private static int[] nilayout(long srcadr, int srclen) {
+            int[] layout = new int[64];
+            int[] result = new int[nilayout(srcadr, srclen, layout, layout.Length)];
+            Array.Copy(layout, result, result.Length);
+            return result;
+        }
 
         [DllImport("j2kodec.dll", EntryPoint = "Jp2ImageCodec_nifree")]
         [com.ms.vjsharp.cor.JavaFlags(264)]
