@@ -1,0 +1,337 @@
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text;
+using lornevia.application.ui.dicomnodeeditor;
+using lornevia.core;
+using lornevia.data;
+using lornevia.data.dicom;
+using lornevia.data.dicom.codec;
+using lornevia.data.model;
+using lornevia.util;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// The DICOM network of part 035 (issue 6, job 1) over 030's upper layer, against dcmtk peers on 127.0.0.1:
+    /// the node editor's echo, a store as 017's StoreSCU worker sends it, the study list's DICOM source
+    /// (DcmMsgNavigator: C-FIND, then C-MOVE into its own store SCP) and the file storage node's store SCP. The
+    /// context is configured from a service list as DcmSCU.setServices reads it; DICOM starts just behind
+    /// DicomContext's licence check ("oe.dicom.base" 1.0, refused by the licence stand-in), primed as getContext
+    /// leaves it once the licence is granted.
+    /// </summary>
+    public class DicomNetworkTests
+    {
+        private static readonly int LocalPort = Dcmtk.FreePort();
+
+        static DicomNetworkTests()
+        {
+            Dcmtk.Prime();
+        }
+
+        private static DicomContext Configure(int peerPort)
+        {
+            DicomContext ctx = DicomContext.getContext(DicomContext.DEFAULT);
+            string pc = "<transferSyntax name='1.2.840.10008.1.2.1'/><transferSyntax name='1.2.840.10008.1.2'/></presentationContext>";
+            DcmSCU.setServices(ctx, new java.io.StringReader("<ServiceList name='DicomDefault'>"
+                + "<application name='LORNEVIA' presAddress='localhost:" + LocalPort + "'/>"
+                + "<application name='PEER' presAddress='127.0.0.1:" + peerPort + "'/>"
+                + "<application name='QRSCP' presAddress='127.0.0.1:" + peerPort + "'/>"
+                + "<service name='StoreSCU' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.1.1'>" + pc + "</service>"
+                + "<service name='StoreSCP' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.1.7'>" + pc + "</service>"
+                + "<service name='QueryRetrieveSCU' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.2.2.1'>" + pc
+                + "<presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.2.2.2'>" + pc + "</service>"
+                + "<service name='QueryRetrieveSCP' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.2.2.1'>" + pc + "</service>"
+                + "</ServiceList>"));
+            return ctx;
+        }
+
+        private static DataSet Read(string file)
+        {
+            DataCluster cluster = new DataCluster(ContextBroker.infospace());
+            Assert.Null(((AsyncResult)new DcmReader().read(cluster, file)).state());
+            java.util.Iterator it = cluster.content().iterator();
+            return (DataSet)it.next();
+        }
+
+        /// <summary>The instance stored as 017's StoreSCU worker stores it; the result once it has ended.</summary>
+        private static DcmOperationResult Store(DicomContext ctx, string file)
+        {
+            DcmStoreSCU scu = new DcmStoreSCU(ctx);
+            scu.setRemoteAE("PEER");
+            scu.setAutoNegotiation(true);
+            scu.addImage((DataNode)Read(file));
+            DcmOperationResult operation = scu.store(null, true);
+            ctx.getPostmaster().wait(operation, 20000, false);
+            Assert.True(operation.isCompleted());
+            return operation;
+        }
+
+        /// <summary>A dcmtk Q/R node (AE QRSCP) holding the given files, which moves to this AE.</summary>
+        private static Process QueryRetrieveNode(int port, params string[] files)
+        {
+            string dir = Dcmtk.TempDir();
+            Directory.CreateDirectory(Path.Combine(dir, "db"));
+            File.WriteAllText(Path.Combine(dir, "dcmqrscp.cfg"), "NetworkTCPPort = " + port + "\nMaxPDUSize = 16384\nMaxAssociations = 16\n"
+                + "HostTable BEGIN\nlornevia = (LORNEVIA, 127.0.0.1, " + LocalPort + ")\nHostTable END\nVendorTable BEGIN\nVendorTable END\n"
+                + "AETable BEGIN\nQRSCP " + Path.Combine(dir, "db") + " RW (200, 1024mb) ANY\nAETable END\n");
+            foreach (string file in files)
+            {
+                string copy = Path.Combine(dir, "db", Path.GetFileName(file));
+                File.Copy(file, copy);
+                Assert.Equal(0, Dcmtk.Run("dcmqridx", Path.Combine(dir, "db") + " " + copy));
+            }
+            return Dcmtk.Start("dcmqrscp", "-c " + Path.Combine(dir, "dcmqrscp.cfg"), port);
+        }
+
+        [Fact]
+        public void NodeEditorEchoReachesTheNode()
+        {
+            int port = Dcmtk.FreePort();
+            Configure(port);
+            using (Process peer = Dcmtk.Start("storescp", "--aetitle PEER " + port, port))
+            {
+                Assert.Null(DicomNodeEditorCore.doEcho("LORNEVIA", "PEER", "127.0.0.1:" + port));
+                Dcmtk.Stop(peer);
+            }
+        }
+
+        [Fact]
+        public void ImageIsStoredOnTheNode()
+        {
+            int port = Dcmtk.FreePort();
+            string dir = Dcmtk.TempDir();
+            byte[] pixels = Dcmtk.Pattern(16, 8);
+            string file = Dcmtk.Image(dir, "1.2.3.4.5.1", 16, 8, pixels);
+            Directory.CreateDirectory(dir + "/in");
+            using (Process peer = Dcmtk.Start("storescp", "--aetitle PEER -od " + dir + "/in " + port, port))
+            {
+                DcmOperationResult operation = Store(Configure(port), file);
+                Assert.True(operation.succeeded());
+                Dcmtk.Stop(peer);
+            }
+            DataSet stored = Read(Path.Combine(dir, "in", "SC.1.2.3.4.5.1"));
+            Assert.Equal("Doe^Jane", ((DataSet)((DataNode)stored).getParent().getParent().getParent()).getStringAt(0x00100010, 0));
+            Assert.Equal(pixels, Dcmtk.Pixels(stored.getBulkAt(0x7FE00010, 0, null)));
+        }
+
+        /// <summary>The study list's source for a remote archive: patients and studies found, the images moved in.</summary>
+        [Fact]
+        public void StudyListOfARemoteNodeFindsAndMovesItsImages()
+        {
+            int port = Dcmtk.FreePort();
+            byte[] pixels = Dcmtk.Pattern(8, 8);
+            string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.2", 8, 8, pixels);
+            Configure(port);
+            using (Process node = QueryRetrieveNode(port, file))
+            {
+                DcmMsgNavigator navigator = new DcmMsgNavigator(new DataCluster(ContextBroker.infospace()), null, "QRSCP");
+                Assert.True(navigator.moveToFirstChild());
+                Assert.True(navigator.moveToFirstChild());
+                Assert.Equal("PID9", ((DataSet)navigator.dataEntity()).getStringAt(0x00100020, 0));
+                Assert.True(navigator.moveToFirstChild());
+                Assert.Equal("1.2.3", ((DataSet)navigator.dataEntity()).getStringAt(0x0020000D, 0));
+
+                DataCluster images = new DataCluster(ContextBroker.infospace());
+                navigator.readTo(images);
+                java.util.Iterator it = images.content().iterator();
+                DataSet image = (DataSet)it.next();
+                Assert.Equal("1.2.3.4.5.2", image.getStringAt(0x00080018, 0));
+                Assert.Equal(pixels, Dcmtk.Pixels(image.getBulkAt(0x7FE00010, 0, null)));
+                navigator.releaseSource();
+                Dcmtk.Stop(node);
+            }
+        }
+
+        [Fact]
+        public void FileStorageNodeReceivesAStoreIntoItsDicomdir()
+        {
+            string dir = Dcmtk.TempDir();
+            byte[] pixels = Dcmtk.Pattern(8, 4);
+            string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.3", 8, 4, pixels);
+            DcmFileStorage storage = new DcmFileStorage(Path.Combine(dir, "DICOMDIR"), Configure(Dcmtk.FreePort()));
+            storage.open();
+            Assert.Equal(0, Dcmtk.Run("storescu", "-aec LORNEVIA 127.0.0.1 " + LocalPort + " " + file));
+            storage.close();
+
+            DcmDirReader dicomdir = new DcmDirReader(Path.Combine(dir, "DICOMDIR"));
+            DataSet record = null;
+            for (object[] children = dicomdir.childRecords(); children.Length > 0; children = dicomdir.childRecords())
+            {
+                dicomdir.moveToChild(children[0]);
+                record = dicomdir.readRecord(null);
+            }
+            dicomdir.close();
+            Assert.Equal("1.2.3.4.5.3", record.getStringAt(0x00080018, 0));
+            string stored = Path.Combine(dir, record.getStringAt(0x00041500, 0).Replace('\\', '/'));
+            Assert.Equal(pixels, Dcmtk.Pixels(Read(stored).getBulkAt(0x7FE00010, 0, null)));
+        }
+
+        /// <summary>Refusals end the operation with the peer's reason, and a query without match finds nothing.</summary>
+        [Fact]
+        public void RefusedAssociationsFailWithTheirReasonAndAQueryWithoutMatchFindsNothing()
+        {
+            string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.4", 4, 4, Dcmtk.Pattern(4, 4));
+            int port = Dcmtk.FreePort();
+            DicomContext ctx = Configure(port);
+            Assert.Contains("Connection refused", Store(ctx, file).getFailedResult().getErrorComment());
+            using (Process peer = Dcmtk.Start("storescp", "--refuse " + port, port))
+            {
+                Assert.Contains("Association Reject", Store(ctx, file).getFailedResult().getErrorComment());
+                Dcmtk.Stop(peer);
+            }
+            // dcmqrscp knows its own AE title only: PEER is rejected, QRSCP's archive holds no such patient.
+            using (Process node = QueryRetrieveNode(port))
+            {
+                Assert.Contains("Called AE title not recognized", Store(ctx, file).getFailedResult().getErrorComment());
+                DcmMsgNavigator navigator = new DcmMsgNavigator(new DataCluster(ContextBroker.infospace()), null, "QRSCP");
+                navigator.setFilter("0x00100020=NONE");
+                Assert.False(navigator.moveToFirstChild() && navigator.moveToFirstChild());
+                navigator.releaseSource();
+                Dcmtk.Stop(node);
+            }
+        }
+    }
+
+    /// <summary>dcmtk's tools as peers and image makers, and the pixels of the program's bulks.</summary>
+    internal static class Dcmtk
+    {
+        private static bool primed;
+
+        /// <summary>The program's infospace setting, and DicomContext as it is once its licence is granted.</summary>
+        public static void Prime()
+        {
+            lock (typeof(Dcmtk))
+            {
+                if (primed)
+                    return;
+                primed = true;
+                ContextBroker.supersede(ContextBroker.DEFAULT_INFOSPACE, java.lang.Class.FromType(typeof(DataSpace)));
+                typeof(DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+            }
+        }
+
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public static string TempDir()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dcm-" + System.Guid.NewGuid())).FullName;
+        }
+
+        /// <summary>Starts a peer and waits until it listens on the port.</summary>
+        public static Process Start(string tool, string arguments, int port)
+        {
+            Process process = Process.Start(new ProcessStartInfo(tool, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (TcpClient probe = new TcpClient("127.0.0.1", port))
+                        return process;
+                }
+                catch (SocketException)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+            return process;
+        }
+
+        public static void Stop(Process process)
+        {
+            if (!process.HasExited)
+                process.Kill();
+            process.WaitForExit();
+        }
+
+        public static int Run(string tool, string arguments)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo(tool, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            {
+                process.StandardError.ReadToEndAsync();
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
+        public static byte[] Pattern(int columns, int rows, int bits = 8)
+        {
+            byte[] pixels = new byte[columns * rows * (bits > 8 ? 2 : 1)];
+            for (int y = 0, i = 0; y < rows; y++)
+                for (int x = 0; x < columns; x++, i++)
+                {
+                    int v = ((x * 7 + y * 11) ^ (x * y)) & ((1 << bits) - 1);
+                    if (bits > 8)
+                    {
+                        pixels[2 * i] = (byte)v;
+                        pixels[2 * i + 1] = (byte)(v >> 8);
+                    }
+                    else
+                        pixels[i] = (byte)v;
+                }
+            return pixels;
+        }
+
+        /// <summary>A secondary capture image of patient PID9, study 1.2.3, series 1.2.3.4, written by dump2dcm.</summary>
+        public static string Image(string dir, string sopInstance, int columns, int rows, byte[] pixels, int bits = 8)
+        {
+            File.WriteAllBytes(Path.Combine(dir, "pixels.raw"), pixels);
+            int allocated = bits > 8 ? 16 : 8;
+            File.WriteAllText(Path.Combine(dir, "image.dump"),
+                "(0002,0001) OB 00\\01\n(0002,0002) UI =SecondaryCaptureImageStorage\n(0002,0003) UI [" + sopInstance + "]\n"
+                + "(0002,0010) UI =LittleEndianExplicit\n(0008,0016) UI =SecondaryCaptureImageStorage\n(0008,0018) UI [" + sopInstance + "]\n"
+                + "(0008,0020) DA [20240102]\n(0008,0060) CS [OT]\n(0010,0010) PN [Doe^Jane]\n(0010,0020) LO [PID9]\n"
+                + "(0020,000d) UI [1.2.3]\n(0020,000e) UI [1.2.3.4]\n(0020,0013) IS [1]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
+                + "(0028,0010) US " + rows + "\n(0028,0011) US " + columns + "\n(0028,0100) US " + allocated + "\n(0028,0101) US " + bits + "\n"
+                + "(0028,0102) US " + (bits - 1) + "\n(0028,0103) US 0\n(7fe0,0010) " + (bits > 8 ? "OW" : "OB") + " =" + Path.Combine(dir, "pixels.raw") + "\n");
+            string file = Path.Combine(dir, sopInstance + ".dcm");
+            Assert.Equal(0, Run("dump2dcm", Path.Combine(dir, "image.dump") + " " + file));
+            return file;
+        }
+
+        /// <summary>The bytes of a bulk as the program hands them on (mapped, streamed or in a buffer).</summary>
+        public static byte[] Pixels(Bulk bulk)
+        {
+            if (bulk is DcmByteBufferBulk)
+            {
+                java.nio.ByteBuffer buffer = ((DcmByteBufferBulk)bulk).getByteBuffer();
+                byte[] bytes = new byte[buffer.remaining()];
+                for (int i = 0; i < bytes.Length; i++)
+                    bytes[i] = (byte)buffer.get(buffer.position() + i);
+                return bytes;
+            }
+            if (bulk is BulkStreaming)
+            {
+                BulkStream stream = ((BulkStreaming)bulk).getStream();
+                byte[] bytes = new byte[stream.getLength()];
+                GCHandle pin = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+                try
+                {
+                    Assert.Equal(bytes.Length, stream.read(pin.AddrOfPinnedObject().ToInt64(), bytes.Length));
+                }
+                finally
+                {
+                    pin.Free();
+                }
+                return bytes;
+            }
+            BulkMapping mapping = (BulkMapping)bulk;
+            byte[] mapped = new byte[mapping.getLength()];
+            Marshal.Copy(new System.IntPtr(mapping.obtainAddress()), mapped, 0, mapped.Length);
+            mapping.releaseAddress();
+            return mapped;
+        }
+    }
+}
