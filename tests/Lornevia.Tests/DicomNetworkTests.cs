@@ -70,6 +70,16 @@ namespace Lornevia.Tests
             return operation;
         }
 
+        /// <summary>The first child node of the given name, as the study list walks the tree (the query runs on the way).</summary>
+        private static DataNavigator Child(DataNavigator parent, string name)
+        {
+            DataNavigator child = (DataNavigator)parent.MemberwiseClone();
+            Assert.True(child.moveToFirstChild());
+            while (child.name() != name)
+                Assert.True(child.moveToNext());
+            return child;
+        }
+
         /// <summary>A dcmtk Q/R node (AE QRSCP) holding the given files, which moves to this AE.</summary>
         private static Process QueryRetrieveNode(int port, params string[] files)
         {
@@ -130,13 +140,13 @@ namespace Lornevia.Tests
             {
                 DcmMsgNavigator navigator = new DcmMsgNavigator(new DataCluster(ContextBroker.infospace()), null, "QRSCP");
                 Assert.True(navigator.moveToFirstChild());
-                Assert.True(navigator.moveToFirstChild());
-                Assert.Equal("PID9", ((DataSet)navigator.dataEntity()).getStringAt(0x00100020, 0));
-                Assert.True(navigator.moveToFirstChild());
-                Assert.Equal("1.2.3", ((DataSet)navigator.dataEntity()).getStringAt(0x0020000D, 0));
+                DataNavigator patient = Child(navigator, "dicom:Patient");
+                Assert.Equal("PID9", ((DataSet)patient.dataEntity()).getStringAt(0x00100020, 0));
+                DataSourceNavigator study = (DataSourceNavigator)Child(patient, "dicom:Study");
+                Assert.Equal("1.2.3", ((DataSet)study.dataEntity()).getStringAt(0x0020000D, 0));
 
                 DataCluster images = new DataCluster(ContextBroker.infospace());
-                navigator.readTo(images);
+                study.readTo(images);
                 java.util.Iterator it = images.content().iterator();
                 DataSet image = (DataSet)it.next();
                 Assert.Equal("1.2.3.4.5.2", image.getStringAt(0x00080018, 0));
@@ -164,9 +174,9 @@ namespace Lornevia.Tests
                 dicomdir.moveToChild(children[0]);
                 record = dicomdir.readRecord(null);
             }
+            string stored = Path.Combine(dir, (string)dicomdir.getAttribute(0x00041500));
             dicomdir.close();
             Assert.Equal("1.2.3.4.5.3", record.getStringAt(0x00080018, 0));
-            string stored = Path.Combine(dir, record.getStringAt(0x00041500, 0).Replace('\\', '/'));
             Assert.Equal(pixels, Dcmtk.Pixels(Read(stored).getBulkAt(0x7FE00010, 0, null)));
         }
 
@@ -180,7 +190,7 @@ namespace Lornevia.Tests
             Assert.Contains("Connection refused", Store(ctx, file).getFailedResult().getErrorComment());
             using (Process peer = Dcmtk.Start("storescp", "--refuse " + port, port))
             {
-                Assert.Contains("Association Reject", Store(ctx, file).getFailedResult().getErrorComment());
+                Assert.Equal("Reject: source Service User, reason No reason given, result Permanent", Store(ctx, file).getFailedResult().getErrorComment());
                 Dcmtk.Stop(peer);
             }
             // dcmqrscp knows its own AE title only: PEER is rejected, QRSCP's archive holds no such patient.

@@ -230,7 +230,10 @@ namespace lornevia.data.dicom
 					text = context.getTextEncoder().decode(bytes, charset);
 				else
 					text = System.Text.Encoding.Default.GetString((byte[]) (System.Array) bytes).TrimEnd('\0');
-				if (valueVR == ValueRepresentation.LT || valueVR == ValueRepresentation.ST || valueVR == ValueRepresentation.UT || text.IndexOf('\\') < 0)
+				// An empty text is no value (a type 2 attribute left empty, e.g. an unknown series number).
+				if (text.Length == 0)
+					value = null;
+				else if (valueVR == ValueRepresentation.LT || valueVR == ValueRepresentation.ST || valueVR == ValueRepresentation.UT || text.IndexOf('\\') < 0)
 					value = text;
 				else
 					value = text.Split('\\');
