@@ -294,16 +294,18 @@ namespace Lornevia.Tests
             return pixels;
         }
 
-        /// <summary>A secondary capture image of patient PID9, study 1.2.3, series 1.2.3.4, written by dump2dcm.</summary>
-        public static string Image(string dir, string sopInstance, int columns, int rows, byte[] pixels, int bits = 8)
+        /// <summary>A secondary capture image (multi-frame with several frames) of patient PID9, study 1.2.3, series 1.2.3.4, written by dump2dcm.</summary>
+        public static string Image(string dir, string sopInstance, int columns, int rows, byte[] pixels, int bits = 8, int frames = 1)
         {
             File.WriteAllBytes(Path.Combine(dir, "pixels.raw"), pixels);
             int allocated = bits > 8 ? 16 : 8;
+            string sopClass = frames > 1 ? "=MultiframeGrayscaleByteSecondaryCaptureImageStorage" : "=SecondaryCaptureImageStorage";
             File.WriteAllText(Path.Combine(dir, "image.dump"),
-                "(0002,0001) OB 00\\01\n(0002,0002) UI =SecondaryCaptureImageStorage\n(0002,0003) UI [" + sopInstance + "]\n"
-                + "(0002,0010) UI =LittleEndianExplicit\n(0008,0016) UI =SecondaryCaptureImageStorage\n(0008,0018) UI [" + sopInstance + "]\n"
+                "(0002,0001) OB 00\\01\n(0002,0002) UI " + sopClass + "\n(0002,0003) UI [" + sopInstance + "]\n"
+                + "(0002,0010) UI =LittleEndianExplicit\n(0008,0016) UI " + sopClass + "\n(0008,0018) UI [" + sopInstance + "]\n"
                 + "(0008,0020) DA [20240102]\n(0008,0060) CS [OT]\n(0010,0010) PN [Doe^Jane]\n(0010,0020) LO [PID9]\n"
                 + "(0020,000d) UI [1.2.3]\n(0020,000e) UI [1.2.3.4]\n(0020,0013) IS [1]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
+                + (frames > 1 ? "(0028,0008) IS [" + frames + "]\n" : "")
                 + "(0028,0010) US " + rows + "\n(0028,0011) US " + columns + "\n(0028,0100) US " + allocated + "\n(0028,0101) US " + bits + "\n"
                 + "(0028,0102) US " + (bits - 1) + "\n(0028,0103) US 0\n(7fe0,0010) " + (bits > 8 ? "OW" : "OB") + " =" + Path.Combine(dir, "pixels.raw") + "\n");
             string file = Path.Combine(dir, sopInstance + ".dcm");

@@ -41,7 +41,10 @@ namespace lornevia.data.dicom
 					{
 						if (!decoder.readPixelData(DcmReader_me.bulkProvider))
 							return false;
-						addAttrib(DcmReader.PixelDataTag, decoder.getFrames());
+						// Several frames go to frame data sets under the frame pixel data tag, as the
+						// channel reader adds them; one frame stays the image's pixel data.
+						object frames = decoder.getFrames();
+						addAttrib(frames is Bulk[] ? 0x2001107D : DcmReader.PixelDataTag, frames);
 					}
 					destination.endDataset();
 				}
