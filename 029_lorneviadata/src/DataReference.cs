@@ -118,8 +118,9 @@ namespace lornevia.data
 
 		/// <summary>
 		/// Converts URL-style paths to Windows form: '/' becomes '\', and '|' becomes ':' as in
-		/// drive "c|". A single leading '\' is dropped, so "/c|/a" becomes "c:\a". A path without a
-		/// drive colon is treated as a share, e.g. "srv/x" becomes "\\srv\x".
+		/// drive "c|". A single leading '\' before a drive is dropped, so "/c|/a" becomes "c:\a";
+		/// without a drive it stays, so "/tmp/a" stays rooted as "\tmp\a". A path without a drive
+		/// colon or root is treated as a share, e.g. "srv/x" becomes "\\srv\x".
 		/// </summary>
 		public static string updateFilePath(string filePath)
 		{
@@ -134,7 +135,8 @@ namespace lornevia.data
 				filePath = filePath.Replace('|', ':');
 				if (filePath.StartsWith("\\", StringComparison.Ordinal))
 				{
-					filePath = filePath.Substring(1);
+					if (filePath.IndexOf(':') != -1)
+						filePath = filePath.Substring(1);
 				}
 				else if (filePath.IndexOf(':') == -1)
 				{
