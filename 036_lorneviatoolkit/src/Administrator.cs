@@ -912,10 +912,10 @@ namespace lornevia.toolkit
 			
 			public static int readInfoType(ReadBuffer message)
 			{
-				// Every CTL_INFO reply puts its structure type at byte 8. The value is peeked so
-				// the Reply constructor can still read the header from the start. Dispatch depends
-				// on that fixed offset.
-				int infoType = message.peekShort(ofsType);
+				// The structure type sits ofsType bytes into the reply from its type field (byte 12
+				// of the message), just after the key. The value is peeked so the Reply constructor
+				// can still read the header from the start.
+				int infoType = message.peekShort(12 + ofsType);
 				return infoType;
 			}
 			

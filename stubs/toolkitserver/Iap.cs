@@ -7,7 +7,8 @@
 // server) and a 32-bit length in 4-byte words. The server keeps, for every client, the objects it
 // creates (Create/Destroy/Watch), the events it selects, the links it makes, the properties it
 // sets and queries, the atoms it interns and names; it answers pings, hands out handle ranges and
-// passes object-specific messages (106) to the object's class. A server ends a few seconds after its
+// passes object-specific messages (106) to the object's class. Its administrator answers inquiries
+// about the run queue and connection paths. A server ends a few seconds after its
 // last client has gone (or when told to shut down), unless it was started as a daemon.
 using System;
 using System.Collections.Generic;
@@ -150,6 +151,38 @@ namespace Toolkit.Server
         }
     }
 
+    /// <summary>
+    /// The server's administrator (fixed handle 1014): its inquiries (499) about the run queue and the objects
+    /// upstream of one are answered for a server that runs nothing in the background: no entry is queued and
+    /// no path is traced.
+    /// </summary>
+    public sealed class Administrator : ServerObject
+    {
+        public override void Specific(int message, Message m, Client from)
+        {
+            if (message != 499) return;
+            int key = m.Int();
+            short inquiry = m.Short();
+            m.Short();                                                         // format
+            m.Short();                                                         // element count
+            m.Short();
+            m.Int();
+            // reply CTL_INFO: key, inquiry, format Bits32, element count, status Okay, 0
+            Writer w = Reply(51, key).Short(inquiry).Short(2);
+            if (inquiry == 13)                                                 // run queue: completed, canceled, waiting, entries
+                w.Short(4).Short(0).Int(0).Int(0).Int(0).Int(0).Int(0);
+            else if (inquiry == 9)                                             // connection path: depth, direction
+            {
+                m.Int();                                                       // start
+                m.Int();                                                       // depth
+                w.Short(2).Short(0).Int(0).Int(0).Int(m.Int());
+            }
+            else
+                w.Short(0).Short(2).Int(0);                                    // status Unknown
+            from.Send(w);
+        }
+    }
+
     /// <summary>One client connection.</summary>
     public sealed class Client
     {
@@ -265,6 +298,7 @@ namespace Toolkit.Server
             capacity = Int("msgsize", 65536);
             daemon = String("daemon", "no").Equals("yes", StringComparison.OrdinalIgnoreCase);
             verbose = Int("debug", 0) > 0;
+            Adopt(new Administrator { handle = 1014, type = 100 }, null);
         }
 
         public string String(string key, string def)

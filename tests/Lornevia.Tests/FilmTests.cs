@@ -1,15 +1,24 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using lornevia.application.data;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
+using lornevia.imaging;
+using lornevia.imaging.hardcopy;
+using lornevia.toolkit.hardcopy;
+using lornevia.toolkit.imaging;
 using lornevia.util;
 using Xunit;
 
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 6, job 4: the C4 XML and CDM documents that 014's DataContext builds from its cluster and loads back
+    /// Issue 6, job 4: a film sheet rendered on the imaging server's virtual window (prserver.exe's stand-in), handed by
+    /// 037's Submitter to a printer of the hardcopy server (hcserver.exe's stand-in, whose Disk printer writes each
+    /// film to a file); the C4 XML and CDM documents that 014's DataContext builds from its cluster and loads back
     /// (C4XmlContext and CdmContext over 037's writers and readers).
     /// </summary>
     public class FilmTests
@@ -17,6 +26,7 @@ namespace Lornevia.Tests
         static FilmTests()
         {
             Dcmtk.Prime();
+            lornevia.toolkit.Connection.notify(new lornevia.toolkit.Connection.DefaultInvokeListener());
         }
 
         private static DataCluster ReadImage(string file)
@@ -55,6 +65,54 @@ namespace Lornevia.Tests
             Assert.Equal("1.2.3.4.7.1", image.getStringAt(0x00080018, 0));
             Assert.Equal("PID9", ((DataSet)((DataNode)image).getParent().getParent().getParent()).getStringAt(0x00100020, 0));
             Assert.Equal(pixels, Dcmtk.Pixels(image.getBulkAt(0x7FE00010, 0, null)));
+        }
+
+        /// <summary>The submitter's model as a hardcopy sheet makes it: printer and output file of the job.</summary>
+        private static DataSet SheetModel(string printer, string file)
+        {
+            DataSet model = ContextBroker.infospace().createDataSet(Config.Element);
+            ConfigHelper.setProperty(model, 1074221089, "printer", printer);
+            ConfigHelper.setProperty(model, 1074221089, "file", file);
+            return model;
+        }
+
+        [Fact]
+        public void FilmSheetIsSubmittedToTheHardcopyPrinter()
+        {
+            lornevia.toolkit.Postmaster postmaster = lornevia.toolkit.PostmasterImpl.newInstance(null);
+            ImagingConnection imaging = new ImagingConnection("localhost:" + Dcmtk.FreePort(), postmaster);
+            HardcopyConnection hardcopy = new HardcopyConnection("localhost:" + Dcmtk.FreePort(), postmaster);
+            try
+            {
+                Picture sheet = Picture.grab(new VirtualWindow(imaging), new java.awt.Dimension(64, 48));
+                Assert.Equal(64, sheet.width());
+                Assert.Equal(48, sheet.height());
+
+                string film = Path.Combine(Dcmtk.TempDir(), "film.pnm");
+                Submitter submitter = new Submitter(hardcopy);
+                submitter.setModel(SheetModel("Disk", film));
+                Submitter.SubmitResult result = submitter.submit(sheet);
+                hardcopy.wait(result, 20000, false);
+                Assert.True(result.isSucceded());
+                Assert.True(result.getJobId() > 0);
+
+                // The printer writes the film when the job is done.
+                for (int i = 0; i < 100 && !File.Exists(film); i++)
+                    System.Threading.Thread.Sleep(100);
+                byte[] bytes = File.ReadAllBytes(film);
+                Assert.StartsWith("P", System.Text.Encoding.ASCII.GetString(bytes, 0, 2));
+                Assert.Contains("\n64 48\n255\n", System.Text.Encoding.ASCII.GetString(bytes, 0, 16));
+
+                // A printer the server doesn't have is refused before any job is made.
+                submitter.setModel(SheetModel("NoSuchPrinter", film));
+                Assert.Throws<java.lang.IllegalArgumentException>(() => submitter.submit(sheet));
+                sheet.dispose();
+            }
+            finally
+            {
+                hardcopy.dispose();
+                imaging.dispose();
+            }
         }
     }
 }
