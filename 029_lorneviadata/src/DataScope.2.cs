@@ -3,11 +3,16 @@ namespace lornevia.data
 	public partial class DataScope
 	{
 		/// <summary>
-		/// True when the image is in scope: when it matches the XPath filter the model holds, or
-		/// always when the model has none. The compiled filter is kept until the model changes.
+		/// True when the image is in scope: when the matcher wired to the matcher port, if any,
+		/// matches it, and it matches the XPath filter the model holds (always when the model has
+		/// none). The compiled filter is kept until the model changes.
 		/// </summary>
 		private bool isMatch(lornevia.data.model.DataNode image)
 		{
+			if (matcher_ != null && !matcher_.isMatch(image))
+			{
+				return false;
+			}
 			if (filter_ == null)
 			{
 				System.String xpath = getModel() == null ? null : getModel().getStringAt(Model.filter, 0, null);

@@ -16,9 +16,9 @@ namespace lornevia.data
 		public const System.String MATCHER = "#MatcherPort";
 		public static readonly lornevia.core.Port.Definition[] CONFORMANCE = new lornevia.core.Port.Definition[]{
 			new lornevia.core.Port.Definition(MODEL, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.data.model.DataSet))}),
-			new lornevia.core.Port.Definition(SOURCE, false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.data.DataSource))}),
+			new lornevia.core.Port.Definition(SOURCE, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.data.DataSource))}),
 			new lornevia.core.Port.Definition(CORRECTOR, false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(Corrector))}),
-			new lornevia.core.Port.Definition(MATCHER, false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(Matcher))})};
+			new lornevia.core.Port.Definition(MATCHER, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(Matcher))})};
 		
 		/// <summary>
 		/// Image-to-state list bindings.

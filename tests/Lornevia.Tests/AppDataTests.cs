@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using lornevia.application.data;
+using lornevia.application.data.comparators;
+using lornevia.application.data.matchers;
+using lornevia.data;
+using lornevia.data.dicom;
+using lornevia.data.model;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// 014's data store (issue 8, job 1): DICOM files loaded into the application's data context and seen through
+    /// its data views, each choosing images by the matcher its model names and ordering them by its comparator, as a
+    /// view page's protocol configures them.
+    /// </summary>
+    public class AppDataTests
+    {
+        private const string CT = "1.2.840.10008.5.1.4.1.1.2", PET = "1.2.840.10008.5.1.4.1.1.128";
+
+        /// <summary>A data view's model as a protocol gives it: enabled, its matcher and comparator, chunked loading.</summary>
+        internal static DataSet ViewModel(string matcher, string comparator, int chunk)
+        {
+            DataSet model = AppFixture.Space.createDataSet(DataDictionary.Element);
+            model.setAt(Config.klass, 0, matcher);
+            if (comparator != null)
+                model.setAt(DataDictionary.Attributes.comparatorClass, 0, comparator);
+            model.setAt(DataDictionary.Attributes.loadChunkInitial, 0, chunk);
+            model.setAt(DataDictionary.Attributes.loadChunk, 0, chunk);
+            model.setAt(DataDictionary.Attributes.loadDelayInitial, 0, 10);
+            model.setAt(DataDictionary.Attributes.loadDelay, 0, 10);
+            model.setAt(DataDictionary.Attributes.enabled, 0, 1);
+            return model;
+        }
+
+        /// <summary>Waits until the view has loaded what it waits for (its load progress back to none).</summary>
+        internal static List<DataSet> Loaded(ContextDataView view, int count)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            List<DataSet> images = null;
+            while (watch.ElapsedMilliseconds < 20000)
+            {
+                AppFixture.OnPostmaster(() => images = view.getModel().getIntAt(DataDictionary.Attributes.loadProgress, 1, 0) == 0
+                    ? AppFixture.Items<DataSet>(view.content()) : null);
+                if (images != null && images.Count == count)
+                    return images;
+                Thread.Sleep(20);
+            }
+            Assert.Equal(count, images == null ? -1 : images.Count);
+            return images;
+        }
+
+        [Fact]
+        public void DicomFilesLoadIntoTheDataContextAndEachViewTakesItsImagesInSliceOrder()
+        {
+            string dir = AppFixture.NewFolder();
+            string axial = "(0008,0008) CS [ORIGINAL\\PRIMARY\\AXIAL]";
+            string[] files =
+            {
+                AppFixture.Dicom(dir, "1.2.3.1.1", AppFixture.Image(CT, "CT", "1.2.3.1", 1, 20, axial), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.1.2", AppFixture.Image(CT, "CT", "1.2.3.1", 2, 0, axial), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.1.3", AppFixture.Image(CT, "CT", "1.2.3.1", 3, 10, axial), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.2.1", AppFixture.Image(CT, "CT", "1.2.3.2", 1, 0, "(0008,0008) CS [ORIGINAL\\PRIMARY\\LOCALIZER]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.5.1", AppFixture.Image(PET, "PT", "1.2.3.5", 1, 5, "(0028,0051) CS [ATTN\\DECY]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.5.2", AppFixture.Image(PET, "PT", "1.2.3.5", 2, -5, "(0028,0051) CS [ATTN\\DECY]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.6.1", AppFixture.Image(PET, "PT", "1.2.3.6", 1, 5, "(0028,0051) CS [DECY]"), 1, 2, 3, 4),
+            };
+
+            DataContext context = null;
+            ContextDataView ctView = null, petView = null;
+            AppFixture.OnPostmaster(() =>
+            {
+                context = AppFixture.NewDataContext();
+                context.loadData(files);
+                ctView = new ContextDataView();
+                ctView.setModel(ViewModel(typeof(DataMatcherCT).FullName, typeof(ComparatorPosition).FullName, 1));
+                petView = new ContextDataView();
+                petView.setModel(ViewModel(typeof(DataMatcherPETA).FullName, null, 1));
+            });
+            Assert.Equal(7, context.getSource().content().size());
+            DataNode patient = (DataNode)Assert.Single(AppFixture.Items<DataNode>(context.getCluster().getRoot().children()));
+            Assert.Equal("PID1", ((DataSet)patient).getStringAt(Dicom.patientId, 0));
+
+            // the axial CT slices, one chunk at a time, in their order along the slice normal
+            List<DataSet> ct = Loaded(ctView, 3);
+            Assert.Equal(new[] { "1.2.3.1.2", "1.2.3.1.3", "1.2.3.1.1" }, ct.ConvertAll(i => i.getStringAt(Dicom.sopInstanceUid, 0)));
+            // the attenuation corrected PET slices, by the default order (slice position, then instance)
+            List<DataSet> pet = Loaded(petView, 2);
+            Assert.Equal(new[] { "1.2.3.5.2", "1.2.3.5.1" }, pet.ConvertAll(i => i.getStringAt(Dicom.sopInstanceUid, 0)));
+
+            // new data in the context reaches the views; clearing it empties them
+            AppFixture.OnPostmaster(() => context.loadData(new[] { AppFixture.Dicom(dir, "1.2.3.1.4", AppFixture.Image(CT, "CT", "1.2.3.1", 4, 30, axial), 1, 2, 3, 4) }));
+            Assert.Equal("1.2.3.1.4", Loaded(ctView, 4)[3].getStringAt(Dicom.sopInstanceUid, 0));
+            AppFixture.OnPostmaster(() => context.clearData());
+            Loaded(ctView, 0);
+            Loaded(petView, 0);
+        }
+    }
+}
