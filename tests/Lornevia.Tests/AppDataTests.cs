@@ -68,11 +68,11 @@ namespace Lornevia.Tests
                 AppFixture.Dicom(dir, "1.2.3.6.1", AppFixture.Image(PET, "PT", "1.2.3.6", 1, 5, "(0028,0051) CS [DECY]"), 1, 2, 3, 4),
             };
 
-            DataContext context = null;
+            DataContext context = AppFixture.Context;
             ContextDataView ctView = null, petView = null;
             AppFixture.OnPostmaster(() =>
             {
-                context = AppFixture.NewDataContext();
+                context.clearData();
                 context.loadData(files);
                 ctView = new ContextDataView();
                 ctView.setModel(ViewModel(typeof(DataMatcherCT).FullName, typeof(ComparatorPosition).FullName, 1));

@@ -26,9 +26,12 @@ namespace Lornevia.Tests
             typeof(lornevia.data.dicom.DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
                 .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
             ManualResetEvent bound = new ManualResetEvent(false);
+            DataContext context = null;
             Thread ui = new Thread(() =>
             {
                 ContextBroker.bindToObject(ContextBroker.POSTMASTER);
+                context = new DataContext();
+                ContextBroker.supersede("@Application.DataBackbone", context);
                 bound.Set();
                 System.Windows.Forms.Application.Run();
             });
@@ -36,17 +39,13 @@ namespace Lornevia.Tests
             ui.IsBackground = true;
             ui.Start();
             bound.WaitOne();
+            Context = context;
         }
 
         public static Infospace Space => ContextBroker.infospace();
 
-        /// <summary>A new data context bound as the application's data backbone.</summary>
-        public static DataContext NewDataContext()
-        {
-            DataContext context = new DataContext();
-            ContextBroker.supersede("@Application.DataBackbone", context);
-            return context;
-        }
+        /// <summary>The product's data context, bound as the application's data backbone.</summary>
+        public static DataContext Context { get; private set; }
 
         public static string NewFolder()
         {

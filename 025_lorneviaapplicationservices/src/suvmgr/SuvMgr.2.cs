@@ -49,13 +49,14 @@ namespace lornevia.application.services.suvmgr
 		}
 
 		/// <summary>
-		/// A view over the scope's PET images. The scope's own source moves to the view's data source
-		/// port, where the scope chain reads it; a view over the backbone is enabled at once, one over
-		/// other sources when its first source is added.
+		/// A view over the scope's PET images, with a model of its own that enables it. The scope's
+		/// own source moves to the view's data source port, where the scope chain reads it; a view
+		/// over the backbone is enabled at once, one over other sources when its first source is added.
 		/// </summary>
 		private ContextDataView createDataView(DataScope dataScope, bool enabled)
 		{
 			ContextDataView dataView = new ContextDataView();
+			dataView.setModel(ContextBroker.infospace().createDataSet(DataDictionary.Element));
 			DataSource source = null;
 			if (dataScope.port(DataScope.SOURCE).count() > 0)
 			{
