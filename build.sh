@@ -12,6 +12,8 @@ build 007_BackupSettingsUtil/BackupSettingsUtil.csproj
 for p in stubs/*/*.csproj; do
   case "$p" in stubs/vjslib/*) ;; *) build "$p" ;; esac
 done
+# The toolkit's server scripts (stand-ins) go where IAPMgr looks for them: the folder "toolkit" beside the program.
+mkdir -p out/toolkit && cp -p stubs/toolkit/* out/toolkit/
 for d in stubs/native/*/; do
   [ -d "$d" ] || continue
   name=$(basename "$d")
