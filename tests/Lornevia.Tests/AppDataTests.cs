@@ -7,6 +7,7 @@ using lornevia.application.data.matchers;
 using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
+using lornevia.util;
 using Xunit;
 
 namespace Lornevia.Tests
@@ -96,6 +97,118 @@ namespace Lornevia.Tests
             AppFixture.OnPostmaster(() => context.clearData());
             Loaded(ctView, 0);
             Loaded(petView, 0);
+        }
+
+        private sealed class BrokerEvents : DataBroker.Listener
+        {
+            public readonly List<string> events = new List<string>();
+            public void modelAdded(string name, DataEntity entity) { events.Add("model+ " + name); }
+            public void modelRemoved(string name, DataEntity entity) { events.Add("model- " + name); }
+            public void dataAdded(string name, object data) { events.Add("data+ " + name); }
+            public void dataRemoved(string name, object data) { events.Add("data- " + name); }
+        }
+
+        [Fact]
+        public void NamedDataIsInTheSourceOnlyWhileLoadedAndItsListenersHearOfIt()
+        {
+            string dir = AppFixture.NewFolder();
+            string[] prior = { AppFixture.Dicom(dir, "1.2.5.1.1", AppFixture.Image(CT, "CT", "1.2.5.1", 1, 0), 1, 2, 3, 4) };
+            string[] current = { AppFixture.Dicom(dir, "1.2.5.2.1", AppFixture.Image(CT, "CT", "1.2.5.2", 1, 0), 1, 2, 3, 4) };
+            DataContext context = AppFixture.Context;
+            BrokerEvents events = new BrokerEvents();
+            List<string> uids = null;
+            System.Action source = () =>
+            {
+                uids = AppFixture.Items<DataSet>(context.getSource().content()).ConvertAll(i => i.getStringAt(Dicom.sopInstanceUid, 0));
+                uids.Sort(string.CompareOrdinal);
+            };
+            AppFixture.OnPostmaster(() =>
+            {
+                context.clearData();
+                context.addListener(events);
+                context.loadData(current);
+                context.addData("prior", prior, false);
+                source();
+            });
+            try
+            {
+                // added but not loaded: named, not seen
+                Assert.Equal(new[] { "1.2.5.2.1" }, uids);
+                Assert.Contains("prior", AppFixture.Items<string>(context.getDataNames()));
+                Assert.Null(context.getDataCluster("other"));
+                AppFixture.OnPostmaster(() => { context.loadData("prior"); source(); });
+                Assert.Equal(new[] { "1.2.5.1.1", "1.2.5.2.1" }, uids);
+                AppFixture.OnPostmaster(() => { context.unloadData("prior"); source(); });
+                Assert.Equal(new[] { "1.2.5.2.1" }, uids);
+                // the same data again under its name keeps its entry (loading it); other data replaces the entry
+                AppFixture.OnPostmaster(() => { context.addData("prior", prior, true); context.addData("prior", current, false); source(); });
+                Assert.Equal(new[] { "1.2.5.2.1" }, uids);
+                object removed = null;
+                AppFixture.OnPostmaster(() => { removed = context.removeData("prior"); source(); });
+                Assert.Same(current, removed);
+                Assert.Empty(AppFixture.Items<string>(context.getDataNames()));
+                Assert.Equal(new[] { "data+ prior", "data- prior", "data+ prior", "data- prior" }, events.events);
+                // filters belong to the other (new school) mode; the primary data is no one's to replace
+                Assert.Throws<java.lang.UnsupportedOperationException>(() => context.addFilter(null));
+                Assert.Throws<java.lang.IllegalArgumentException>(() => context.addModel(DataContext.PRIMARY, null));
+            }
+            finally
+            {
+                context.removeListener(events);
+            }
+        }
+
+        /// <summary>A PET matcher's preferences (of its own class).</summary>
+        private static void Expressions(System.Type matcher, string attenuated, string unattenuated, bool ignoreCorrectedImage)
+        {
+            java.lang.Class klass = java.lang.Class.FromType(matcher);
+            Preference.setString(klass, "PETAttenuatedExpression", attenuated);
+            Preference.setString(klass, "PETUnattenuatedExpression", unattenuated);
+            Preference.setBoolean(klass, "IgnoreCorrectedImageAttribute", ignoreCorrectedImage);
+        }
+
+        [Fact]
+        public void PetMatchersTellAttenuationCorrectedSeriesByDescriptionOrCorrectedImage()
+        {
+            string dir = AppFixture.NewFolder();
+            string[] files =
+            {
+                AppFixture.Dicom(dir, "1.2.6.1.1", AppFixture.Image(PET, "PT", "1.2.6.1", 1, 0, "(0008,103e) LO [WB CTAC]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.6.2.1", AppFixture.Image(PET, "PT", "1.2.6.2", 1, 0, "(0008,103e) LO [WB NAC]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.6.3.1", AppFixture.Image(PET, "PT", "1.2.6.3", 1, 0, "(0028,0051) CS [DECY\\ATTN]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.6.4.1", AppFixture.Image(CT, "CT", "1.2.6.4", 1, 0, "(0028,0051) CS [ATTN]"), 1, 2, 3, 4),
+            };
+            List<DataNode> images = null;
+            AppFixture.OnPostmaster(() =>
+            {
+                AppFixture.Context.clearData();
+                AppFixture.Context.loadData(files);
+                images = AppFixture.Items<DataNode>(AppFixture.Context.getSource().content());
+            });
+            images.Sort((a, b) => string.CompareOrdinal(((DataSet)a).getStringAt(Dicom.sopInstanceUid, 0), ((DataSet)b).getStringAt(Dicom.sopInstanceUid, 0)));
+            System.Func<DataScope.Matcher, string> matched = m => string.Concat(images.ConvertAll(i => m.isMatch(i) ? "y" : "n"));
+            try
+            {
+                // by the corrected image attribute (ATTN) alone
+                Assert.Equal("yyyn", matched(new DataMatcherPET()));
+                Assert.Equal("nnyn", matched(new DataMatcherPETA()));
+                Assert.Equal("yynn", matched(new DataMatcherPETU()));
+                // by the series description: what the expression finds is attenuation corrected, or (the other
+                // expression) what it doesn't find
+                Expressions(typeof(DataMatcherPETA), "CTAC", "", false);
+                Assert.Equal("ynyn", matched(new DataMatcherPETA()));
+                Expressions(typeof(DataMatcherPETU), "", "NAC", true);
+                Assert.Equal("nyyn", matched(new DataMatcherPETU()));
+                Expressions(typeof(DataMatcherPETA), "CTAC", "NAC", false);
+                Assert.Throws<lornevia.application.core.exceptions.AppIllegalStateException>(() => new DataMatcherPETA());
+                Expressions(typeof(DataMatcherPETA), "", "", true);
+                Assert.Throws<lornevia.application.core.exceptions.AppIllegalStateException>(() => new DataMatcherPETA());
+            }
+            finally
+            {
+                Expressions(typeof(DataMatcherPETA), "", "", false);
+                Expressions(typeof(DataMatcherPETU), "", "", false);
+            }
         }
     }
 }
