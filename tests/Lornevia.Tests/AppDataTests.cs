@@ -1,0 +1,214 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using lornevia.application.data;
+using lornevia.application.data.comparators;
+using lornevia.application.data.matchers;
+using lornevia.data;
+using lornevia.data.dicom;
+using lornevia.data.model;
+using lornevia.util;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// 014's data store (issue 8, job 1): DICOM files loaded into the application's data context and seen through
+    /// its data views, each choosing images by the matcher its model names and ordering them by its comparator, as a
+    /// view page's protocol configures them.
+    /// </summary>
+    public class AppDataTests
+    {
+        private const string CT = "1.2.840.10008.5.1.4.1.1.2", PET = "1.2.840.10008.5.1.4.1.1.128";
+
+        /// <summary>A data view's model as a protocol gives it: enabled, its matcher and comparator, chunked loading.</summary>
+        internal static DataSet ViewModel(string matcher, string comparator, int chunk)
+        {
+            DataSet model = AppFixture.Space.createDataSet(DataDictionary.Element);
+            model.setAt(Config.klass, 0, matcher);
+            if (comparator != null)
+                model.setAt(DataDictionary.Attributes.comparatorClass, 0, comparator);
+            model.setAt(DataDictionary.Attributes.loadChunkInitial, 0, chunk);
+            model.setAt(DataDictionary.Attributes.loadChunk, 0, chunk);
+            model.setAt(DataDictionary.Attributes.loadDelayInitial, 0, 10);
+            model.setAt(DataDictionary.Attributes.loadDelay, 0, 10);
+            model.setAt(DataDictionary.Attributes.enabled, 0, 1);
+            return model;
+        }
+
+        /// <summary>Waits until the view has loaded what it waits for (its load progress back to none).</summary>
+        internal static List<DataSet> Loaded(ContextDataView view, int count)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            List<DataSet> images = null;
+            while (watch.ElapsedMilliseconds < 20000)
+            {
+                AppFixture.OnPostmaster(() => images = view.getModel().getIntAt(DataDictionary.Attributes.loadProgress, 1, 0) == 0
+                    ? AppFixture.Items<DataSet>(view.content()) : null);
+                if (images != null && images.Count == count)
+                    return images;
+                Thread.Sleep(20);
+            }
+            Assert.Equal(count, images == null ? -1 : images.Count);
+            return images;
+        }
+
+        [Fact]
+        public void DicomFilesLoadIntoTheDataContextAndEachViewTakesItsImagesInSliceOrder()
+        {
+            string dir = AppFixture.NewFolder();
+            string axial = "(0008,0008) CS [ORIGINAL\\PRIMARY\\AXIAL]";
+            string[] files =
+            {
+                AppFixture.Dicom(dir, "1.2.3.1.1", AppFixture.Image(CT, "CT", "1.2.3.1", 1, 20, axial), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.1.2", AppFixture.Image(CT, "CT", "1.2.3.1", 2, 0, axial), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.1.3", AppFixture.Image(CT, "CT", "1.2.3.1", 3, 10, axial), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.2.1", AppFixture.Image(CT, "CT", "1.2.3.2", 1, 0, "(0008,0008) CS [ORIGINAL\\PRIMARY\\LOCALIZER]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.5.1", AppFixture.Image(PET, "PT", "1.2.3.5", 1, 5, "(0028,0051) CS [ATTN\\DECY]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.5.2", AppFixture.Image(PET, "PT", "1.2.3.5", 2, -5, "(0028,0051) CS [ATTN\\DECY]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.3.6.1", AppFixture.Image(PET, "PT", "1.2.3.6", 1, 5, "(0028,0051) CS [DECY]"), 1, 2, 3, 4),
+            };
+
+            DataContext context = AppFixture.Context;
+            ContextDataView ctView = null, petView = null;
+            AppFixture.OnPostmaster(() =>
+            {
+                context.clearData();
+                context.loadData(files);
+                ctView = new ContextDataView();
+                ctView.setModel(ViewModel(typeof(DataMatcherCT).FullName, typeof(ComparatorPosition).FullName, 1));
+                petView = new ContextDataView();
+                petView.setModel(ViewModel(typeof(DataMatcherPETA).FullName, null, 1));
+            });
+            Assert.Equal(7, context.getSource().content().size());
+            DataNode patient = (DataNode)Assert.Single(AppFixture.Items<DataNode>(context.getCluster().getRoot().children()));
+            Assert.Equal("PID1", ((DataSet)patient).getStringAt(Dicom.patientId, 0));
+
+            // the axial CT slices, one chunk at a time, in their order along the slice normal
+            List<DataSet> ct = Loaded(ctView, 3);
+            Assert.Equal(new[] { "1.2.3.1.2", "1.2.3.1.3", "1.2.3.1.1" }, ct.ConvertAll(i => i.getStringAt(Dicom.sopInstanceUid, 0)));
+            // the attenuation corrected PET slices, by the default order (slice position, then instance)
+            List<DataSet> pet = Loaded(petView, 2);
+            Assert.Equal(new[] { "1.2.3.5.2", "1.2.3.5.1" }, pet.ConvertAll(i => i.getStringAt(Dicom.sopInstanceUid, 0)));
+
+            // new data in the context reaches the views; clearing it empties them
+            AppFixture.OnPostmaster(() => context.loadData(new[] { AppFixture.Dicom(dir, "1.2.3.1.4", AppFixture.Image(CT, "CT", "1.2.3.1", 4, 30, axial), 1, 2, 3, 4) }));
+            Assert.Equal("1.2.3.1.4", Loaded(ctView, 4)[3].getStringAt(Dicom.sopInstanceUid, 0));
+            AppFixture.OnPostmaster(() => context.clearData());
+            Loaded(ctView, 0);
+            Loaded(petView, 0);
+        }
+
+        private sealed class BrokerEvents : DataBroker.Listener
+        {
+            public readonly List<string> events = new List<string>();
+            public void modelAdded(string name, DataEntity entity) { events.Add("model+ " + name); }
+            public void modelRemoved(string name, DataEntity entity) { events.Add("model- " + name); }
+            public void dataAdded(string name, object data) { events.Add("data+ " + name); }
+            public void dataRemoved(string name, object data) { events.Add("data- " + name); }
+        }
+
+        [Fact]
+        public void NamedDataIsInTheSourceOnlyWhileLoadedAndItsListenersHearOfIt()
+        {
+            string dir = AppFixture.NewFolder();
+            string[] prior = { AppFixture.Dicom(dir, "1.2.5.1.1", AppFixture.Image(CT, "CT", "1.2.5.1", 1, 0), 1, 2, 3, 4) };
+            string[] current = { AppFixture.Dicom(dir, "1.2.5.2.1", AppFixture.Image(CT, "CT", "1.2.5.2", 1, 0), 1, 2, 3, 4) };
+            DataContext context = AppFixture.Context;
+            BrokerEvents events = new BrokerEvents();
+            List<string> uids = null;
+            System.Action source = () =>
+            {
+                uids = AppFixture.Items<DataSet>(context.getSource().content()).ConvertAll(i => i.getStringAt(Dicom.sopInstanceUid, 0));
+                uids.Sort(string.CompareOrdinal);
+            };
+            AppFixture.OnPostmaster(() =>
+            {
+                context.clearData();
+                context.addListener(events);
+                context.loadData(current);
+                context.addData("prior", prior, false);
+                source();
+            });
+            try
+            {
+                // added but not loaded: named, not seen
+                Assert.Equal(new[] { "1.2.5.2.1" }, uids);
+                Assert.Contains("prior", AppFixture.Items<string>(context.getDataNames()));
+                Assert.Null(context.getDataCluster("other"));
+                AppFixture.OnPostmaster(() => { context.loadData("prior"); source(); });
+                Assert.Equal(new[] { "1.2.5.1.1", "1.2.5.2.1" }, uids);
+                AppFixture.OnPostmaster(() => { context.unloadData("prior"); source(); });
+                Assert.Equal(new[] { "1.2.5.2.1" }, uids);
+                // the same data again under its name keeps its entry (loading it); other data replaces the entry
+                AppFixture.OnPostmaster(() => { context.addData("prior", prior, true); context.addData("prior", current, false); source(); });
+                Assert.Equal(new[] { "1.2.5.2.1" }, uids);
+                object removed = null;
+                AppFixture.OnPostmaster(() => { removed = context.removeData("prior"); source(); });
+                Assert.Same(current, removed);
+                Assert.Empty(AppFixture.Items<string>(context.getDataNames()));
+                Assert.Equal(new[] { "data+ prior", "data- prior", "data+ prior", "data- prior" }, events.events);
+                // filters belong to the other (new school) mode; the primary data is no one's to replace
+                Assert.Throws<java.lang.UnsupportedOperationException>(() => context.addFilter(null));
+                Assert.Throws<java.lang.IllegalArgumentException>(() => context.addModel(DataContext.PRIMARY, null));
+            }
+            finally
+            {
+                context.removeListener(events);
+            }
+        }
+
+        /// <summary>A PET matcher's preferences (of its own class).</summary>
+        private static void Expressions(System.Type matcher, string attenuated, string unattenuated, bool ignoreCorrectedImage)
+        {
+            java.lang.Class klass = java.lang.Class.FromType(matcher);
+            Preference.setString(klass, "PETAttenuatedExpression", attenuated);
+            Preference.setString(klass, "PETUnattenuatedExpression", unattenuated);
+            Preference.setBoolean(klass, "IgnoreCorrectedImageAttribute", ignoreCorrectedImage);
+        }
+
+        [Fact]
+        public void PetMatchersTellAttenuationCorrectedSeriesByDescriptionOrCorrectedImage()
+        {
+            string dir = AppFixture.NewFolder();
+            string[] files =
+            {
+                AppFixture.Dicom(dir, "1.2.6.1.1", AppFixture.Image(PET, "PT", "1.2.6.1", 1, 0, "(0008,103e) LO [WB CTAC]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.6.2.1", AppFixture.Image(PET, "PT", "1.2.6.2", 1, 0, "(0008,103e) LO [WB NAC]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.6.3.1", AppFixture.Image(PET, "PT", "1.2.6.3", 1, 0, "(0028,0051) CS [DECY\\ATTN]"), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.6.4.1", AppFixture.Image(CT, "CT", "1.2.6.4", 1, 0, "(0028,0051) CS [ATTN]"), 1, 2, 3, 4),
+            };
+            List<DataNode> images = null;
+            AppFixture.OnPostmaster(() =>
+            {
+                AppFixture.Context.clearData();
+                AppFixture.Context.loadData(files);
+                images = AppFixture.Items<DataNode>(AppFixture.Context.getSource().content());
+            });
+            images.Sort((a, b) => string.CompareOrdinal(((DataSet)a).getStringAt(Dicom.sopInstanceUid, 0), ((DataSet)b).getStringAt(Dicom.sopInstanceUid, 0)));
+            System.Func<DataScope.Matcher, string> matched = m => string.Concat(images.ConvertAll(i => m.isMatch(i) ? "y" : "n"));
+            try
+            {
+                // by the corrected image attribute (ATTN) alone
+                Assert.Equal("yyyn", matched(new DataMatcherPET()));
+                Assert.Equal("nnyn", matched(new DataMatcherPETA()));
+                Assert.Equal("yynn", matched(new DataMatcherPETU()));
+                // by the series description: what the expression finds is attenuation corrected, or (the other
+                // expression) what it doesn't find
+                Expressions(typeof(DataMatcherPETA), "CTAC", "", false);
+                Assert.Equal("ynyn", matched(new DataMatcherPETA()));
+                Expressions(typeof(DataMatcherPETU), "", "NAC", true);
+                Assert.Equal("nyyn", matched(new DataMatcherPETU()));
+                Expressions(typeof(DataMatcherPETA), "CTAC", "NAC", false);
+                Assert.Throws<lornevia.application.core.exceptions.AppIllegalStateException>(() => new DataMatcherPETA());
+                Expressions(typeof(DataMatcherPETA), "", "", true);
+                Assert.Throws<lornevia.application.core.exceptions.AppIllegalStateException>(() => new DataMatcherPETA());
+            }
+            finally
+            {
+                Expressions(typeof(DataMatcherPETA), "", "", false);
+                Expressions(typeof(DataMatcherPETU), "", "", false);
+            }
+        }
+    }
+}
