@@ -81,7 +81,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>A dcmtk Q/R node (AE QRSCP) holding the given files, which moves to this AE.</summary>
-        private static Process QueryRetrieveNode(int port, params string[] files)
+        private static Peer QueryRetrieveNode(int port, params string[] files)
         {
             string dir = Dcmtk.TempDir();
             Directory.CreateDirectory(Path.Combine(dir, "db"));
@@ -102,10 +102,9 @@ namespace Lornevia.Tests
         {
             int port = Dcmtk.FreePort();
             Configure(port);
-            using (Process peer = Dcmtk.Start("storescp", "--aetitle PEER " + port, port))
+            using (Peer peer = Dcmtk.Start("storescp", "--aetitle PEER " + port, port))
             {
                 Assert.Null(DicomNodeEditorCore.doEcho("LORNEVIA", "PEER", "127.0.0.1:" + port));
-                Dcmtk.Stop(peer);
             }
         }
 
@@ -117,11 +116,10 @@ namespace Lornevia.Tests
             byte[] pixels = Dcmtk.Pattern(16, 8);
             string file = Dcmtk.Image(dir, "1.2.3.4.5.1", 16, 8, pixels);
             Directory.CreateDirectory(dir + "/in");
-            using (Process peer = Dcmtk.Start("storescp", "--aetitle PEER -od " + dir + "/in " + port, port))
+            using (Peer peer = Dcmtk.Start("storescp", "--aetitle PEER -od " + dir + "/in " + port, port))
             {
                 DcmOperationResult operation = Store(Configure(port), file);
                 Assert.True(operation.succeeded());
-                Dcmtk.Stop(peer);
             }
             DataSet stored = Read(Path.Combine(dir, "in", "SC.1.2.3.4.5.1"));
             Assert.Equal("Doe^Jane", ((DataSet)((DataNode)stored).getParent().getParent().getParent()).getStringAt(0x00100010, 0));
@@ -136,23 +134,28 @@ namespace Lornevia.Tests
             byte[] pixels = Dcmtk.Pattern(8, 8);
             string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.2", 8, 8, pixels);
             Configure(port);
-            using (Process node = QueryRetrieveNode(port, file))
+            using (Peer node = QueryRetrieveNode(port, file))
             {
                 DcmMsgNavigator navigator = new DcmMsgNavigator(new DataCluster(ContextBroker.infospace()), null, "QRSCP");
-                Assert.True(navigator.moveToFirstChild());
-                DataNavigator patient = Child(navigator, "dicom:Patient");
-                Assert.Equal("PID9", ((DataSet)patient.dataEntity()).getStringAt(0x00100020, 0));
-                DataSourceNavigator study = (DataSourceNavigator)Child(patient, "dicom:Study");
-                Assert.Equal("1.2.3", ((DataSet)study.dataEntity()).getStringAt(0x0020000D, 0));
+                try
+                {
+                    Assert.True(navigator.moveToFirstChild());
+                    DataNavigator patient = Child(navigator, "dicom:Patient");
+                    Assert.Equal("PID9", ((DataSet)patient.dataEntity()).getStringAt(0x00100020, 0));
+                    DataSourceNavigator study = (DataSourceNavigator)Child(patient, "dicom:Study");
+                    Assert.Equal("1.2.3", ((DataSet)study.dataEntity()).getStringAt(0x0020000D, 0));
 
-                DataCluster images = new DataCluster(ContextBroker.infospace());
-                study.readTo(images);
-                java.util.Iterator it = images.content().iterator();
-                DataSet image = (DataSet)it.next();
-                Assert.Equal("1.2.3.4.5.2", image.getStringAt(0x00080018, 0));
-                Assert.Equal(pixels, Dcmtk.Pixels(image.getBulkAt(0x7FE00010, 0, null)));
-                navigator.releaseSource();
-                Dcmtk.Stop(node);
+                    DataCluster images = new DataCluster(ContextBroker.infospace());
+                    study.readTo(images);
+                    java.util.Iterator it = images.content().iterator();
+                    DataSet image = (DataSet)it.next();
+                    Assert.Equal("1.2.3.4.5.2", image.getStringAt(0x00080018, 0));
+                    Assert.Equal(pixels, Dcmtk.Pixels(image.getBulkAt(0x7FE00010, 0, null)));
+                }
+                finally
+                {
+                    navigator.releaseSource();
+                }
             }
         }
 
@@ -164,8 +167,14 @@ namespace Lornevia.Tests
             string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.3", 8, 4, pixels);
             DcmFileStorage storage = new DcmFileStorage(Path.Combine(dir, "DICOMDIR"), Configure(Dcmtk.FreePort()));
             storage.open();
-            Assert.Equal(0, Dcmtk.Run("storescu", "-aec LORNEVIA 127.0.0.1 " + LocalPort + " " + file));
-            storage.close();
+            try
+            {
+                Assert.Equal(0, Dcmtk.Run("storescu", "-aec LORNEVIA 127.0.0.1 " + LocalPort + " " + file));
+            }
+            finally
+            {
+                storage.close();
+            }
 
             DcmDirReader dicomdir = new DcmDirReader(Path.Combine(dir, "DICOMDIR"));
             DataSet record = null;
@@ -188,21 +197,44 @@ namespace Lornevia.Tests
             int port = Dcmtk.FreePort();
             DicomContext ctx = Configure(port);
             Assert.Contains("Connection refused", Store(ctx, file).getFailedResult().getErrorComment());
-            using (Process peer = Dcmtk.Start("storescp", "--refuse " + port, port))
+            using (Peer peer = Dcmtk.Start("storescp", "--refuse " + port, port))
             {
                 Assert.Equal("Reject: source Service User, reason No reason given, result Permanent", Store(ctx, file).getFailedResult().getErrorComment());
-                Dcmtk.Stop(peer);
             }
             // dcmqrscp knows its own AE title only: PEER is rejected, QRSCP's archive holds no such patient.
-            using (Process node = QueryRetrieveNode(port))
+            using (Peer node = QueryRetrieveNode(port))
             {
                 Assert.Contains("Called AE title not recognized", Store(ctx, file).getFailedResult().getErrorComment());
                 DcmMsgNavigator navigator = new DcmMsgNavigator(new DataCluster(ContextBroker.infospace()), null, "QRSCP");
-                navigator.setFilter("0x00100020=NONE");
-                Assert.False(navigator.moveToFirstChild() && navigator.moveToFirstChild());
-                navigator.releaseSource();
-                Dcmtk.Stop(node);
+                try
+                {
+                    navigator.setFilter("0x00100020=NONE");
+                    Assert.False(navigator.moveToFirstChild() && navigator.moveToFirstChild());
+                }
+                finally
+                {
+                    navigator.releaseSource();
+                }
             }
+        }
+    }
+
+    /// <summary>A dcmtk peer process, ended when disposed (also when a test fails).</summary>
+    internal sealed class Peer : System.IDisposable
+    {
+        private readonly Process process;
+
+        public Peer(Process process)
+        {
+            this.process = process;
+        }
+
+        public void Dispose()
+        {
+            if (!process.HasExited)
+                process.Kill();
+            process.WaitForExit();
+            process.Dispose();
         }
     }
 
@@ -240,29 +272,22 @@ namespace Lornevia.Tests
         }
 
         /// <summary>Starts a peer and waits until it listens on the port.</summary>
-        public static Process Start(string tool, string arguments, int port)
+        public static Peer Start(string tool, string arguments, int port)
         {
-            Process process = Process.Start(new ProcessStartInfo(tool, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            Peer peer = new Peer(Process.Start(new ProcessStartInfo(tool, arguments) { UseShellExecute = false }));
             for (int i = 0; i < 100; i++)
             {
                 try
                 {
                     using (TcpClient probe = new TcpClient("127.0.0.1", port))
-                        return process;
+                        return peer;
                 }
                 catch (SocketException)
                 {
                     System.Threading.Thread.Sleep(100);
                 }
             }
-            return process;
-        }
-
-        public static void Stop(Process process)
-        {
-            if (!process.HasExited)
-                process.Kill();
-            process.WaitForExit();
+            return peer;
         }
 
         public static int Run(string tool, string arguments)
