@@ -130,8 +130,8 @@ namespace Lornevia.Segmentation.LesionContouring
                 for (int j = 0; j < Samples; j++)
                 {
                     double r = rMin[k] + (rMax[k] - rMin[k]) * j / (Samples - 1);
-                    double inside = windowed(image, cx + (r - 1) * cos, cy + (r - 1) * sin, windowCenter, windowWidth);
-                    double outside = windowed(image, cx + (r + 1) * cos, cy + (r + 1) * sin, windowCenter, windowWidth);
+                    double inside = windowed(image, cx + (r - 0.5) * cos, cy + (r - 0.5) * sin, windowCenter, windowWidth);
+                    double outside = windowed(image, cx + (r + 0.5) * cos, cy + (r + 0.5) * sin, windowCenter, windowWidth);
                     double edge = lesionAppearance == "bright" ? Math.Max(0, inside - outside) : lesionAppearance == "dark" ? Math.Max(0, outside - inside) : Math.Abs(inside - outside);
                     cost[k, j] = (1 - edge) * (edge > EdgeThreshold ? edgeCost : nonEdgeCost);
                 }
