@@ -32,14 +32,15 @@ namespace Lornevia.Segmentation.PushTool
 
         /// <summary>
         /// Moves the brush from one centre to the other in steps of at most half its radius,
-        /// pushing at each step. True when the outline changed.
+        /// pushing where it starts and at each step (so it never jumps over an edge it covers). True when
+        /// the outline changed.
         /// </summary>
         public bool Push(PointF from, PointF to)
         {
             double length = Math.Sqrt((to.X - from.X) * (to.X - from.X) + (to.Y - from.Y) * (to.Y - from.Y));
             int steps = Math.Max(1, (int)Math.Ceiling(2 * length / radius));
             bool changed = false;
-            for (int s = 1; s <= steps; s++)
+            for (int s = 0; s <= steps; s++)
                 changed |= pushAt(from.X + (to.X - from.X) * s / steps, from.Y + (to.Y - from.Y) * s / steps);
             return changed;
         }
