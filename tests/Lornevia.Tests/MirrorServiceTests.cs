@@ -37,11 +37,14 @@ namespace Lornevia.Tests
             typeof(DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
                 .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
             // The store SCU tells its progress on the application's postmaster, which runs its jobs on the message
-            // loop of the thread that makes it, as on the program's main thread.
+            // loop of the thread that makes it, as on the program's main thread. So does the c4 toolkit, which c4's
+            // Result (the services' results) makes on first use: made on a test thread, whose loop never runs, it
+            // would hold every job posted to it (the hub's events in C4Tests among them).
             ManualResetEvent bound = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
             {
                 ContextBroker.bindToObject(ContextBroker.POSTMASTER);
+                lornevia.c4.utilities.Toolkit.getInstance();
                 bound.Set();
                 System.Windows.Forms.Application.Run();
             });
