@@ -19,15 +19,25 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The Telleren product (parts 021, 022, 023, 005; issue 11).
+    /// The Telleren product (parts 021, 022, 023, 005; issue 11). It is made as c4's product factory makes it; its
+    /// certificate is refused by the factory's ProductValidator, so the test goes on just behind that check, as the
+    /// factory does with a valid product: its c4 parent hosts and initializes it. Its studies come over HTTP from a
+    /// server on 127.0.0.1 (the test's own, answering in the wire format of 032's HTTP client) named by the gateway's
+    /// setting http.context; the load request reaches the product's requestor on the local port of its setting
+    /// http.port. Reading the slices starts just behind DicomContext's licence check, which the licence stand-in
+    /// refuses: the context is primed as it stands once the licence is granted.
     /// </summary>
     public class TellerenTests
     {
+        private const string SeriesUid = "1.2.3.4", SopUid = "1.2.3.4.5";
+        private static readonly Postmaster postmaster;
+
         static TellerenTests()
         {
             ContextBroker.supersede(ContextBroker.DEFAULT_INFOSPACE, java.lang.Class.FromType(typeof(DataSpace)));
             typeof(lornevia.data.dicom.DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
                 .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+            // The product runs on the thread of the postmaster and its message loop, as on the program's main thread.
             ManualResetEvent bound = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
             {
@@ -39,15 +49,84 @@ namespace Lornevia.Tests
             ui.IsBackground = true;
             ui.Start();
             bound.WaitOne();
+            postmaster = (Postmaster)ContextBroker.bindToObject(ContextBroker.POSTMASTER);
         }
 
-        private class DebugHandler : lornevia.util.Logger.Handler
+        [Fact]
+        public void TellerenStartsLoadsAStudyFromTheServerAndShowsReview()
         {
-            public override void handle(lornevia.util.Logger.Event e) { Console.Error.WriteLine("LOG " + e.getLevel() + " " + e.getLoggerName() + " " + e.getMessage()); }
+            using (Server server = new Server(Archive))
+            {
+                Started started = Start(server);
+                Assert.Equal(MainUI.Page.Review, OnUi(() => started.product.getMainUI().getCurrentPage()));
+
+                Load(started, server, "");
+                Assert.Contains(server.requests, r => r.StartsWith("/stack?") && Get(r, "get") == "slices" && Get(r, "id") == SeriesUid);
+                OnUi(() =>
+                {
+                    // The study is the product's active data, wired to the review page's data port.
+                    DataSource active = started.product.getDataContext().getSource();
+                    Assert.True(active.content().size() > 0);
+                    Portal viewPage = (Portal)started.product.getMainUI().getViewPage();
+                    Assert.True(viewPage.port("#DataPort").containsWire(active));
+                    Assert.Equal(MainUI.Page.Review, started.product.getMainUI().getCurrentPage());
+                    return 0;
+                });
+            }
         }
 
-        /// <summary>The product's parent in c4, which hosts it: its own context and no services of its own to hand out
-        /// (so the product uses its own menu and data services).</summary>
+        /// <summary>The product as the factory makes it (new Telleren(parent)), hosted and initialized by its parent.</summary>
+        private static Started Start(Server server)
+        {
+            string catalog = lornevia.c4.utilities.ProductCatalog.getUserCatalogLocation();
+            Directory.CreateDirectory(catalog);
+            File.Copy(Path.Combine(MonoProcess.Out, "catalog", "i-response_cs.xml"), Path.Combine(catalog, "i-response_cs.xml"), true);
+            Preference.setString(java.lang.Class.FromType(typeof(HttpGateway)), "http.context", "http://127.0.0.1:" + server.port);
+            int requestor = FreePort();
+            Preference.setString(java.lang.Class.FromType(typeof(HttpRequestor)), "http.port", requestor.ToString());
+            Telleren product = OnUi(() => new Telleren());
+            lornevia.c4.AsyncResult result = OnUi(() => { product.setHost(new ParentHost()); return product.initialize(); });
+            for (int i = 0; i < 600 && !result.isComplete(); i++)
+                Thread.Sleep(100);
+            Assert.True(result.isComplete());
+            return new Started { product = product, requestorPort = requestor };
+        }
+
+        /// <summary>Asks the product's requestor to load the series, as a browser link does, and waits until it is read.</summary>
+        private static void Load(Started started, Server server, string extra)
+        {
+            byte[] gif = new WebClient().DownloadData("http://127.0.0.1:" + started.requestorPort + "/?host=http://127.0.0.1:" + server.port
+                + "&archive=http://127.0.0.1:" + server.port + "/archive" + extra + "&uid=" + SeriesUid);
+            Assert.Equal("GIF89a", Encoding.ASCII.GetString(gif, 0, 6));
+            // Once the markups of every series are read, the server's user is the current user.
+            for (int i = 0; i < 300 && !OnUi(() => CurrentUser() == "alice"); i++)
+                Thread.Sleep(100);
+            Assert.Equal("alice", OnUi(() => CurrentUser()));
+        }
+
+        private static string CurrentUser()
+        {
+            lornevia.application.mirror.data.utilities.UserRoleManager roles = (lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager");
+            return roles.getModel().getStringAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.currentUser, 0, "");
+        }
+
+        private class Started
+        {
+            public Telleren product;
+            public int requestorPort;
+        }
+
+        private static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>The product's parent in c4, which hosts it: its own context and no services to hand out (so the
+        /// product uses its own menu and data services).</summary>
         private class ParentHost : lornevia.c4.Host
         {
             private readonly lornevia.c4.utilities.Context context = new lornevia.c4.utilities.Context();
@@ -74,29 +153,195 @@ namespace Lornevia.Tests
             }
         }
 
+        /// <summary>Runs on the postmaster's thread, as the product's own jobs do.</summary>
         private static T OnUi<T>(Func<T> body)
         {
             Job job = new Job(() => body());
-            ((Postmaster)ContextBroker.bindToObject(ContextBroker.POSTMASTER)).post(job);
+            postmaster.post(job);
             Assert.True(job.done.Wait(60000), "the UI job didn't finish");
             if (job.error != null)
                 throw new Exception("on the UI thread", job.error);
             return (T)job.value;
         }
 
-        [Fact]
-        public void TellerenStartsLoadsAStudyFromTheServerAndShowsReview()
+        /// <summary>The server's answer: the series from /stack, and the markup of a series from the archive (none yet).</summary>
+        private static Response Archive(Request request)
         {
-            lornevia.util.Logger.getRootLogger().addHandler(new DebugHandler());
-            string catalog = lornevia.c4.utilities.ProductCatalog.getUserCatalogLocation();
-            Directory.CreateDirectory(catalog);
-            File.Copy(Path.Combine(MonoProcess.Out, "catalog", "i-response_cs.xml"), Path.Combine(catalog, "i-response_cs.xml"), true);
-            Telleren product = OnUi(() => new Telleren());
-            lornevia.c4.AsyncResult result = OnUi(() => { product.setHost(new ParentHost()); return product.initialize(); });
-            for (int i = 0; i < 600 && !result.isComplete(); i++)
-                Thread.Sleep(100);
-            Assert.True(result.isComplete());
-            Assert.Equal(MainUI.Page.Review, OnUi(() => product.getMainUI().getCurrentPage()));
+            if (request.target.StartsWith("/stack"))
+                return Stack(2, Get(request.target, "get") == "slices" ? Slices() : new byte[0]);
+            if (request.target.StartsWith("/archive"))
+                return new Response("text/plain", Encoding.ASCII.GetBytes("user=alice&write=true&save=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fsave%3Fid%3D" + SeriesUid));
+            return new Response("text/plain", new byte[0]);
+        }
+
+        private static string Get(string request, string key)
+        {
+            foreach (string item in request.Substring(request.IndexOf('?') + 1).Split('&'))
+                if (item.StartsWith(key + "="))
+                    return Uri.UnescapeDataString(item.Substring(key.Length + 1));
+            return null;
+        }
+
+        private static byte[] Ints(params int[] values)
+        {
+            MemoryStream stream = new MemoryStream();
+            foreach (int value in values)
+                stream.Write(BitConverter.GetBytes(value), 0, 4);
+            return stream.ToArray();
+        }
+
+        /// <summary>A /stack answer: status, count, total and the payload's length, then the payload.</summary>
+        private static Response Stack(int status, byte[] payload)
+        {
+            MemoryStream stream = new MemoryStream();
+            stream.Write(Ints(status, 1, 1, payload.Length), 0, 16);
+            stream.Write(payload, 0, payload.Length);
+            return new Response(null, stream.ToArray());
+        }
+
+        /// <summary>The slices of the series: one CT image of 4 x 3, "DICM", explicit little-endian elements, the end-of-set tag.</summary>
+        private static byte[] Slices()
+        {
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(stream);
+            writer.Write(Encoding.ASCII.GetBytes("DICM"));
+            Element(writer, 0x00080016, "UI", "1.2.840.10008.5.1.4.1.1.2");
+            Element(writer, 0x00080018, "UI", SopUid);
+            Element(writer, 0x00080060, "CS", "CT");
+            Element(writer, 0x00100010, "PN", "Doe^Jane");
+            Element(writer, 0x00100020, "LO", "PID5");
+            Element(writer, 0x0020000D, "UI", "1.2.3");
+            Element(writer, 0x0020000E, "UI", SeriesUid);
+            Element(writer, 0x00200013, "IS", "1");
+            Element(writer, 0x00280010, "US", BitConverter.GetBytes((short)3));
+            Element(writer, 0x00280011, "US", BitConverter.GetBytes((short)4));
+            Element(writer, unchecked((int)0xFFFFEFEF), "CS", new byte[0]);
+            return stream.ToArray();
+        }
+
+        private static void Element(BinaryWriter writer, int tag, string vr, string value)
+        {
+            Element(writer, tag, vr, Encoding.ASCII.GetBytes(value.Length % 2 == 0 ? value : value + (vr == "UI" ? "\0" : " ")));
+        }
+
+        private static void Element(BinaryWriter writer, int tag, string vr, byte[] value)
+        {
+            writer.Write((short)(tag >> 16));
+            writer.Write((short)tag);
+            writer.Write(Encoding.ASCII.GetBytes(vr));
+            writer.Write((short)value.Length);
+            writer.Write(value);
+        }
+
+        private class Request
+        {
+            public string method, target, type;
+            public byte[] body;
+            public int port;
+        }
+
+        private class Response
+        {
+            public readonly string type;
+            public readonly byte[] body;
+            public Response(string type, byte[] body) { this.type = type; this.body = body; }
+        }
+
+        /// <summary>An HTTP/1.1 server on 127.0.0.1 (a free port), keeping connections open; it records each request.</summary>
+        private class Server : IDisposable
+        {
+            public readonly int port;
+            public readonly List<string> requests = new List<string>();
+            public readonly List<Request> posts = new List<Request>();
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly Func<Request, Response> answer;
+
+            public Server(Func<Request, Response> answer)
+            {
+                this.answer = answer;
+                listener.Start();
+                port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                new Thread(Accept) { IsBackground = true }.Start();
+            }
+
+            private void Accept()
+            {
+                try
+                {
+                    for (; ; )
+                    {
+                        TcpClient client = listener.AcceptTcpClient();
+                        new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                    }
+                }
+                catch (SocketException)
+                {
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
+
+            private void Serve(TcpClient client)
+            {
+                using (client)
+                {
+                    try
+                    {
+                        NetworkStream stream = client.GetStream();
+                        for (string head; (head = Head(stream)) != null; )
+                        {
+                            string[] line = head.Split(' ');
+                            Request request = new Request { method = line[0], target = line[1], port = port, type = Header(head, "Content-Type") };
+                            string length = Header(head, "Content-Length");
+                            request.body = new byte[length == null ? 0 : int.Parse(length)];
+                            for (int read = 0; read < request.body.Length; )
+                                read += stream.Read(request.body, read, request.body.Length - read);
+                            lock (requests)
+                            {
+                                requests.Add(request.target);
+                                if (request.method == "POST")
+                                    posts.Add(request);
+                            }
+                            Response response = answer(request);
+                            byte[] bytes = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + response.body.Length + "\r\n"
+                                + (response.type == null ? "" : "Content-Type: " + response.type + "\r\n") + "\r\n");
+                            stream.Write(bytes, 0, bytes.Length);
+                            stream.Write(response.body, 0, response.body.Length);
+                        }
+                    }
+                    catch (IOException)
+                    {
+                    }
+                }
+            }
+
+            private static string Header(string head, string name)
+            {
+                foreach (string line in head.Split(new[] { "\r\n" }, StringSplitOptions.None))
+                    if (line.StartsWith(name + ":", StringComparison.OrdinalIgnoreCase))
+                        return line.Substring(name.Length + 1).Trim();
+                return null;
+            }
+
+            /// <summary>The request line and headers up to the empty line; null at the end of the stream.</summary>
+            private static string Head(Stream stream)
+            {
+                StringBuilder head = new StringBuilder();
+                while (!head.ToString().EndsWith("\r\n\r\n"))
+                {
+                    int b = stream.ReadByte();
+                    if (b < 0)
+                        return null;
+                    head.Append((char)b);
+                }
+                return head.ToString();
+            }
+
+            public void Dispose()
+            {
+                listener.Stop();
+            }
         }
     }
 }

@@ -122,6 +122,15 @@ namespace lornevia.application.services.iap
 
 		private static List listeners = new ArrayList();
 
+		/// <summary>
+		/// Every toolkit server a connection starts is started through the manager, which hands
+		/// its options to the listeners (the products' licences).
+		/// </summary>
+		static IAPMgr()
+		{
+			Connection.notify(new ConnectionListener());
+		}
+
 		public static void addListener(Listener listener)
 		{
 			// Null and duplicate listeners are ignored, so each listener is called at most once
