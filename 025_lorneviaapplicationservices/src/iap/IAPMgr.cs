@@ -123,8 +123,8 @@ namespace lornevia.application.services.iap
 		private static List listeners = new ArrayList();
 
 		/// <summary>
-		/// Every toolkit connection that starts its server (DbS, HcS, PrS) asks this manager for
-		/// the last options of the server's command line, so that its listeners can add theirs.
+		/// Every toolkit server a connection starts is started through the manager, which hands
+		/// its options to the listeners (the products' licences).
 		/// </summary>
 		static IAPMgr()
 		{
