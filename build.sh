@@ -26,20 +26,31 @@ export MONO_IOMAP=all
 # Mono takes its culture from the locale; C/POSIX gives the invariant culture, which names no language for the
 # program's locale resource lookups (a Windows user always has one): run under en_US then.
 case "${LC_ALL:-${LANG:-C}}" in C|C.*|POSIX) unset LC_ALL; export LANG=en_US.UTF-8 ;; esac
-run=(mono out/xunit/xunit.console.exe out/Lornevia.Tests.dll -noshadow -parallel none -xml out/test-results.xml)
-status=0
+# Each test class runs in a process of its own, as each product of the program does: the classes start the program's
+# singletons (hub, toolkit, products) in their own ways, which one process would share between them.
+# The test classes: the top-level classes named "...Tests".
+classes=$(sed -nE 's/^    public (sealed )?class (\w+Tests)\b.*/Lornevia.Tests.\2/p' tests/Lornevia.Tests/*.cs)
+rm -f out/test-results-*.xml
+runall='for c in "$@"; do
+  timeout 900 mono out/xunit/xunit.console.exe out/Lornevia.Tests.dll -noshadow -parallel none -class "$c" \
+    -xml "out/test-results-$c.xml" || echo "$c: exit $?" >> out/test-exits.txt
+done'
+rm -f out/test-exits.txt
 if [ -z "$DISPLAY" ]; then
-  timeout 3600 xvfb-run -a -s "-screen 0 1280x1024x24" "${run[@]}" || status=$?
+  xvfb-run -a -s "-screen 0 1280x1024x24" bash -c "$runall" runall $classes
 else
-  timeout 3600 "${run[@]}" || status=$?
+  bash -c "$runall" runall $classes
 fi
-python3 - "$status" <<'PY'
-import sys, xml.etree.ElementTree as ET
-try:
-    a = ET.parse("out/test-results.xml").getroot().find("assembly")
-    passed, failed = int(a.get("passed")), int(a.get("failed")) + int(a.get("errors", "0"))
-except Exception:
-    passed, failed = 0, 1
+python3 - $classes <<'PY'
+import sys, os, xml.etree.ElementTree as ET
+passed = failed = 0
+for c in sys.argv[1:]:
+    try:
+        a = ET.parse(f"out/test-results-{c}.xml").getroot().find("assembly")
+        passed += int(a.get("passed")); failed += int(a.get("failed")) + int(a.get("errors", "0"))
+    except Exception:
+        print(f"{c}: no results"); failed += 1
+if os.path.exists("out/test-exits.txt"): print(open("out/test-exits.txt").read(), end="")
 print(f"{passed} passed, {failed} failed")
-sys.exit(1 if failed or int(sys.argv[1]) else 0)
+sys.exit(1 if failed else 0)
 PY
