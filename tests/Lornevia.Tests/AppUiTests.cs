@@ -252,15 +252,15 @@ namespace Lornevia.Tests
             string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nodes-" + Guid.NewGuid())).FullName;
             File.Copy(Path.Combine(MonoProcess.Out, "data", "config", "DCconfig"), Path.Combine(config, "DCconfig"));
             lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcConfigPath", config);
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            // The echo starts just behind DicomContext's licence check ("oe.dicom.base" 1.0), which the licence stand-in
-            // refuses: the context is primed as getContext leaves it once the licence is granted.
-            typeof(lornevia.data.dicom.DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
-            System.Diagnostics.Process scp = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("storescp", "-aet ECHOSCP " + port) { UseShellExecute = false });
+            // The echo starts just behind DicomContext's licence check, on the program's DICOM services (the local AE
+            // and its store SCU, as DcmSCU.setServices reads them).
+            Dcmtk.Prime();
+            int port = Dcmtk.FreePort();
+            lornevia.data.dicom.DcmSCU.setServices(lornevia.data.dicom.DicomContext.getContext(lornevia.data.dicom.DicomContext.DEFAULT), new java.io.StringReader(
+                "<ServiceList name='DicomDefault'><application name='LORNEVIA' presAddress='localhost:" + Dcmtk.FreePort() + "'/>"
+                + "<service name='StoreSCU' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.1.1'>"
+                + "<transferSyntax name='1.2.840.10008.1.2'/></presentationContext></service></ServiceList>"));
+            Peer scp = Dcmtk.Start("storescp", "--aetitle ECHOSCP " + port, port);
             try
             {
                 DicomNodesFormCLR nodes = null;
@@ -336,8 +336,7 @@ namespace Lornevia.Tests
             }
             finally
             {
-                scp.Kill();
-                scp.WaitForExit();
+                scp.Dispose();
             }
         }
 
