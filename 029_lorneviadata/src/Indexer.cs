@@ -209,6 +209,8 @@ namespace lornevia.data
             {
                 cm.complete(Model.template());
                 cm.aspects(context).set(1074221059, this);
+                // The standard trail turns the model's trail node into the points.
+                this.trail = new Trail();
             }
             this.sentry.setDataSet(cm);
             if (cm != null)

@@ -24,6 +24,19 @@ namespace lornevia.imaging
 			Set entries = base.entrySet();
 			return entries;
 		}
+		/// <summary>
+		/// A key not yet in the map gets a new proxy from the factory, on the map's connection.
+		/// </summary>
+		public override Object get(Object key)
+		{
+			Object proxy = base.get(key);
+			if (proxy == null && !containsKey(key))
+			{
+				proxy = factory.newInstance(connection);
+				put(key, proxy);
+			}
+			return proxy;
+		}
 		
 		[JavaFlags(0x608)]
 		[JavaInterface()]

@@ -1,12 +1,13 @@
 // Stands in for prserver.exe, the toolkit's imaging (rendering) server that
-// lornevia.toolkit.imaging.ImagingConnection starts. It renders nothing: it keeps the objects the
-// client makes and answers every request the client waits for with a reply of the shape the client
-// reads. What it keeps is real: a raster holds the pixels imported into it (from the file the client
-// names) and exports them again as a file the client maps; a virtual window exports a blank surface
-// of its size and format; a coordinate transformer maps points unchanged; the registrar numbers the
-// names it is asked for and makes the singletons asked for; timers, runs and queries report an idle
-// server with nothing found (no measurement, no seed, no region, no match). Licence options are
-// not read.
+// lornevia.toolkit.imaging.ImagingConnection starts. It keeps the objects the client makes and
+// answers every request the client waits for with a reply of the shape the client reads. What it
+// keeps is real: a raster holds the pixels imported into it (from the file the client names, asking
+// the client for them when a display needs them) and exports them again as a file the client maps;
+// a virtual window exports a blank surface of its size and format; a coordinate transformer maps
+// points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
+// for. Screen windows show their viewports in the client's windows (Display.cs, Screen.cs). Timers,
+// runs and the queries not named there report an idle server with nothing found. Licence options
+// are not read.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,7 +22,32 @@ namespace Imaging
         public byte[] pixels;
         private double[] frame = { 0, 0, 0, 1, 0, 0, 0, 1, 0 };
 
-        private int Option(int key, int def) { int v; return options.TryGetValue(key, out v) ? v : def; }
+        private int pullKey;
+        private Client puller;
+        private bool engaged;
+
+        /// <summary>
+        /// The pixels for a display: when there are none yet and the client lets the raster pull them,
+        /// the client is told once that the raster is engaged (it then imports them).
+        /// </summary>
+        public byte[] Need()
+        {
+            Client to = null;
+            int key = 0;
+            lock (this)
+            {
+                if (pixels == null && pullKey != 0 && !engaged)
+                {
+                    engaged = true;
+                    to = puller;
+                    key = pullKey;
+                }
+            }
+            if (to != null) to.Send(Reply(295, key).Int(2));
+            return pixels;
+        }
+
+        public int Option(int key, int def) { int v; return options.TryGetValue(key, out v) ? v : def; }
         public int Width { get { return Option(16, 0); } }
         public int Height { get { return Option(17, 0); } }
         public int Bytes { get { return Width * Height * Math.Max(1, (Option(13, 8) + Option(14, 0) + 7) / 8); } }
@@ -115,10 +141,17 @@ namespace Imaging
                 case 555:
                     Prserver.Release(server, "R" + handle.ToString("x") + "." + m.Int());
                     break;
-                case 294:                                                        // pull: key, on/off: on (never engaged)
+                case 294:                                                        // pull: key, on/off: on
                 {
                     int key = m.Int();
-                    if (m.Int() != 0) from.Send(Reply(295, key).Int(1));
+                    bool on = m.Int() != 0;
+                    lock (this)
+                    {
+                        pullKey = on ? key : 0;
+                        puller = on ? from : null;
+                        engaged = false;
+                    }
+                    if (on) from.Send(Reply(295, key).Int(1));
                     break;
                 }
             }
@@ -163,7 +196,7 @@ namespace Imaging
     }
 
     /// <summary>The classes whose requests are answered with an idle server or an empty result.</summary>
-    public sealed class Element : ServerObject
+    public class Element : ServerObject
     {
         public override void Specific(int message, Message m, Client from)
         {
@@ -334,9 +367,14 @@ namespace Imaging
             Server server = new Server(args);
             server.factory = type =>
                 type == 106 ? new Raster() :
+                type == 107 ? new Viewport() :
+                type == 145 ? new ScreenWindow() :
+                type == 1001 ? new Geometric() :
+                type == 1002 ? new GreyLevel() :
                 type == 200303 ? new VirtualWindow() :
                 type == 20050525 ? new Registrar() :
                 (ServerObject)new Element();
+            Screen.Start(server);
             server.Run();
         }
     }

@@ -222,11 +222,18 @@ namespace Toolkit.Server
         }
     }
 
-    /// <summary>A property of an object: its type, element width (Core.Format 0, 1, 2) and elements.</summary>
+    /// <summary>
+    /// A property of an object: its type, element width (Core.Format 0, 1, 2) and elements, and when
+    /// it was set (properties set later have higher serials).
+    /// </summary>
     public sealed class Property
     {
         public int type, format, count;
         public byte[] data;
+        public long serial;
+
+        public int Int(int i) { return 4 * i + 4 <= data.Length ? BitConverter.ToInt32(data, 4 * i) : 0; }
+        public float Float(int i) { return 4 * i + 4 <= data.Length ? BitConverter.ToSingle(data, 4 * i) : 0; }
     }
 
     public class Server
@@ -357,6 +364,12 @@ namespace Toolkit.Server
             }
         }
 
+        /// <summary>The objects the clients made, as they are now.</summary>
+        public List<ServerObject> Objects()
+        {
+            lock (sync) return new List<ServerObject>(objects.Values);
+        }
+
         /// <summary>Puts an object the server made itself (e.g. for a Watch) under its handle.</summary>
         public void Adopt(ServerObject o, Client owner)
         {
@@ -402,6 +415,13 @@ namespace Toolkit.Server
             }
         }
 
+        /// <summary>A property of an object by the name of its atom (null when unset).</summary>
+        public Property GetProperty(int handle, string name)
+        {
+            int atom = Atom(name, false);
+            return atom == 0 ? null : GetProperty(handle, atom);
+        }
+
         public Property GetProperty(int handle, int name)
         {
             lock (sync)
@@ -411,10 +431,13 @@ namespace Toolkit.Server
             }
         }
 
+        private long propertySerial;
+
         public void SetProperty(int handle, int name, Property p)
         {
             lock (sync)
             {
+                if (p != null) p.serial = ++propertySerial;
                 if (p == null) properties.Remove(Key(handle, name));
                 else properties[Key(handle, name)] = p;
             }
@@ -426,9 +449,13 @@ namespace Toolkit.Server
         /// <summary>Hook for messages the core does not know; true when handled.</summary>
         public Func<Client, int, Message, bool> extra = (c, type, m) => false;
 
+        /// <summary>Counts the messages dispatched, so that a renderer can tell when something may have changed.</summary>
+        public int changes;
+
         public void Dispatch(Client c, Message m)
         {
             int type = m.Type;
+            Interlocked.Increment(ref changes);
             switch (type)
             {
                 case 101:   // create: handle, type

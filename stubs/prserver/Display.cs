@@ -1,0 +1,312 @@
+// Stands in for prserver.exe (see Imaging.cs): the 2D display pipeline. A viewport shows its raster
+// through its grey level transformer (modality rescale, VOI window, presentation inversion) and its
+// geometric transformer (displayed area, zoom, pan, flip and turns as the client's
+// GeometricTransformer computes them), with the texts and graphics of its overlays on top; a screen
+// window draws the viewport it is given into the client's window (Screen.cs).
+using System;
+using System.Collections.Generic;
+using Toolkit.Server;
+
+namespace Imaging
+{
+    /// <summary>A server object with inputs: the objects linked into it, by link type.</summary>
+    public class Node : Element
+    {
+        public readonly Dictionary<int, ServerObject> inputs = new Dictionary<int, ServerObject>();
+
+        public override void Linked(int type, ServerObject other, bool asSource, bool add)
+        {
+            if (asSource) return;
+            lock (inputs)
+            {
+                if (add && other != null) inputs[type] = other;
+                else if (!add) inputs.Remove(type);
+            }
+        }
+
+        public ServerObject Input(int type)
+        {
+            lock (inputs)
+            {
+                ServerObject o;
+                return inputs.TryGetValue(type, out o) && o.server != null && server.Find(o.handle) == o ? o : null;
+            }
+        }
+
+        public Property Prop(string name) { return server.GetProperty(handle, name); }
+
+        public float Float(string name, float def)
+        {
+            Property p = Prop(name);
+            return p == null || p.count < 1 ? def : p.Float(0);
+        }
+
+        public int Int(string name, int def)
+        {
+            Property p = Prop(name);
+            return p == null || p.count < 1 ? def : p.Int(0);
+        }
+    }
+
+    /// <summary>The grey level transformer (1002): modality rescale, then the VOI window, then inversion.</summary>
+    public sealed class GreyLevel : Node
+    {
+        /// <summary>The display level (0-255) of a stored pixel value.</summary>
+        public Func<double, int> Lut(int bits)
+        {
+            double slope = Float("GreyLevelTransformer.ModalityScale", 1), intercept = Float("GreyLevelTransformer.ModalityIntercept", 0);
+            Property c = Prop("GreyLevelTransformer.VOIWindowCenter"), w = Prop("GreyLevelTransformer.VOIWindowWidth");
+            bool invert = Int("GreyLevelTransformer.PresentationInvert", 0) != 0;
+            double top = Math.Pow(2, bits) - 1;
+            double center = c != null ? c.Float(0) : (top * slope + intercept + intercept) / 2;
+            double width = w != null ? w.Float(0) : Math.Max(1, top * Math.Abs(slope));
+            return v =>
+            {
+                // the linear VOI function of DICOM PS3.3 C.11.2.1.2
+                double x = v * slope + intercept, y;
+                if (x <= center - 0.5 - (width - 1) / 2) y = 0;
+                else if (x > center - 0.5 + (width - 1) / 2) y = 255;
+                else y = ((x - (center - 0.5)) / (width - 1) + 0.5) * 255;
+                int level = (int)Math.Round(y);
+                return invert ? 255 - level : level;
+            };
+        }
+    }
+
+    /// <summary>
+    /// The geometric transformer (1001): the image to window matrix of the displayed area, computed as
+    /// the client's GeometricTransformer computes it from the same properties.
+    /// </summary>
+    public sealed class Geometric : Node
+    {
+        private float[] Floats(string name, params float[] def)
+        {
+            Property p = Prop(name);
+            if (p == null) return def;
+            float[] v = new float[def.Length];
+            for (int i = 0; i < v.Length; i++) v[i] = p.Float(i);
+            return v;
+        }
+
+        /// <summary>The forward (image to window) matrix, in column order, for a window of the given size.</summary>
+        public double[] Forward(int width, int height)
+        {
+            Property size = Prop("GeometricTransformer.rasterSize");
+            int rw = size != null ? size.Int(0) : 0, rh = size != null ? size.Int(1) : 0;
+            float[] tl = Floats("GeometricTransformer.topLeftHandCorner", 1, 1), br = Floats("GeometricTransformer.bottomRightHandCorner", rw, rh);
+            Property both = Prop("GeometricTransformer.topLeftBottomRightCorners");
+            Property ptl = Prop("GeometricTransformer.topLeftHandCorner");
+            if (both != null && (ptl == null || both.serial > ptl.serial))
+            {
+                tl = new[] { both.Float(0), both.Float(1) };
+                br = new[] { both.Float(2), both.Float(3) };
+            }
+            // the normalized aspect: from the pixel spacing once set, else from the aspect ratio
+            double ax = 1, ay = 1;
+            Property spacing = Prop("GeometricTransformer.pixelSpacing"), aspect = Prop("GeometricTransformer.pixelAspectRatio");
+            float[] ps = Floats("GeometricTransformer.pixelSpacing", 1, 1);
+            if (spacing != null) { double max = Math.Max(ps[0], ps[1]); ax = ps[0] / max; ay = ps[1] / max; }
+            else if (aspect != null) { double max = Math.Max(aspect.Int(0), aspect.Int(1)); ax = aspect.Int(0) / max; ay = aspect.Int(1) / max; }
+            int policy = Int("GeometricTransformer.presentationSizeMode", 0);
+            int turn = Int("GeometricTransformer.imageRotation", 0);
+            bool flip = Int("GeometricTransformer.horizontalFlip", 0) != 0;
+            bool turn90 = turn == 90 || turn == 270;
+            double xzoom, yzoom, uzoom = 1, vzoom = 1;
+            if (policy == 0)                                                     // scale to fit
+            {
+                double dw = (Math.Abs(br[0] - tl[0]) + 1) * ax, dh = (Math.Abs(br[1] - tl[1]) + 1) * ay;
+                double ww = turn90 ? height : width, wh = turn90 ? width : height;
+                double ratio = Math.Min(ww / dw, wh / dh);
+                xzoom = ratio * ax;
+                yzoom = ratio * ay;
+            }
+            else if (policy == 2)                                                // magnify
+            {
+                float magnification = Float("GeometricTransformer.magnificationRatio", 1);
+                xzoom = magnification * ax;
+                yzoom = magnification * ay;
+            }
+            else                                                                 // true size
+            {
+                float[] device = Floats("GeometricTransformer.devicePixelSpacing", 1, 1);
+                xzoom = ps[0];
+                yzoom = ps[1];
+                uzoom = 1.0 / device[0];
+                vzoom = 1.0 / device[1];
+            }
+            double xshift = Shift(tl[0], br[0], rw / 2.0), yshift = Shift(tl[1], br[1], rh / 2.0);
+            float[] twist = Floats("GeometricTransformer.twist", 0, 0, 0, 0);
+            double rotation = 0, xc = 0, yc = 0;
+            if (twist[1] != 0 && turn == 0)
+            {
+                rotation = twist[1];
+                xc = twist[2] - rw * 0.5;
+                yc = twist[3] - rh * 0.5;
+            }
+            int orientation = turn == 0 ? 0 : turn == 90 ? (flip ? -90 : 90) : turn == 180 ? 180 : (flip ? 90 : -90);
+            // as the client's GetTransforms: from the raster centre, twisted, panned, zoomed, turned,
+            // mirrored, device-zoomed and put at the window centre
+            double[] m = { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
+            Apply(m, 1, 0, 0, 1, width / 2.0, height / 2.0);
+            Apply(m, uzoom, 0, 0, vzoom, 0, 0);
+            Apply(m, flip ? -1 : 1, 0, 0, 1, 0, 0);
+            Rotate(m, orientation);
+            Apply(m, xzoom, 0, 0, yzoom, 0, 0);
+            Apply(m, 1, 0, 0, 1, xshift, yshift);
+            Apply(m, 1, 0, 0, 1, xc, yc);
+            Rotate(m, rotation);
+            Apply(m, 1, 0, 0, 1, -xc, -yc);
+            Apply(m, 1, 0, 0, 1, -rw / 2.0, -rh / 2.0);
+            return m;
+        }
+
+        private static double Shift(double nearest, double farthest, double center)
+        {
+            return center == 0 ? 0 : -(nearest - 1 + (farthest - (nearest - 1)) / 2 - center);
+        }
+
+        private static void Apply(double[] m, double a, double b, double c, double d, double tx, double ty)
+        {
+            double[] t = { a, b, 0, c, d, 0, tx, ty, 1 }, r = new double[9];
+            for (int col = 0; col < 3; col++)
+                for (int row = 0; row < 3; row++)
+                    r[col * 3 + row] = m[row] * t[col * 3] + m[3 + row] * t[col * 3 + 1] + m[6 + row] * t[col * 3 + 2];
+            Array.Copy(r, m, 9);
+        }
+
+        private static void Rotate(double[] m, double degrees)
+        {
+            double r = degrees * Math.PI / 180.0, c = Math.Cos(r), s = Math.Sin(r);
+            if (Math.Abs(c) < 1e-12) c = 0;
+            if (Math.Abs(s) < 1e-12) s = 0;
+            Apply(m, c, s, -s, c, 0, 0);
+        }
+
+        /// <summary>The inverse of a forward matrix (null when it has none).</summary>
+        public static double[] Invert(double[] m)
+        {
+            double det = m[0] * m[4] - m[3] * m[1];
+            if (det == 0) return null;
+            double[] inv = { m[4] / det, -m[1] / det, 0, -m[3] / det, m[0] / det, 0, 0, 0, 1 };
+            inv[6] = -(inv[0] * m[6] + inv[3] * m[7]);
+            inv[7] = -(inv[1] * m[6] + inv[4] * m[7]);
+            return inv;
+        }
+    }
+
+    /// <summary>
+    /// A viewport (107): its raster (link 1) through its transformer (3) and grey levels (4), and the
+    /// texts (10) and graphics (12) over it.
+    /// </summary>
+    public sealed class Viewport : Node
+    {
+        private double background = double.NegativeInfinity;
+
+        public override void Specific(int message, Message m, Client from)
+        {
+            if (message == 598) background = m.Double();                        // raster background
+            else base.Specific(message, m, from);
+        }
+
+        /// <summary>The raster this viewport shows: its input, or the raster a filter in between takes.</summary>
+        public Raster Source()
+        {
+            ServerObject o = Input(1);
+            for (int i = 0; i < 8 && o is Node; i++) o = ((Node)o).Input(1);
+            return o as Raster;
+        }
+
+        /// <summary>Draws the viewport into a window of the given size (RGB pixels, 0xRRGGBB).</summary>
+        public void Render(int[] rgb, int width, int height, int sink)
+        {
+            Raster raster = Source();
+            byte[] pixels = raster == null ? null : raster.Need();
+            if (background > double.NegativeInfinity)
+            {
+                int bg = (int)background & 0xFF;
+                for (int i = 0; i < rgb.Length; i++) rgb[i] = bg * 0x010101;
+            }
+            if (pixels == null || raster.Width <= 0 || raster.Height <= 0) return;
+            Geometric gt = Input(3) as Geometric;
+            int display = (width + 3) / 4 * 4;
+            double[] fwd;
+            if (gt != null)
+            {
+                // the window the client sized this viewport's transformer to (the display is its width rounded up to 4)
+                Property size = server.GetProperty(gt.handle, "GeometricTransformer.windowSize");
+                if (size != null && size.type == handle) display = (size.Int(0) + 3) / 4 * 4;
+                fwd = gt.Forward(display, size != null && size.type == handle ? size.Int(1) : height);
+            }
+            else fwd = new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
+            double[] inv = Geometric.Invert(fwd);
+            if (inv == null) return;
+            int bits = raster.Option(13, 8), step = Math.Max(1, (bits + raster.Option(14, 0) + 7) / 8);
+            int format = raster.Option(12, 0), rw = raster.Width, rh = raster.Height;
+            GreyLevel gl = Input(4) as GreyLevel;
+            Func<double, int> lut = gl != null ? gl.Lut(bits) : (v => (int)Math.Max(0, Math.Min(255, v * 255 / (Math.Pow(2, bits) - 1))));
+            bool smooth = gt != null && gt.Int("GeometricTransformer.interpolation", 1) != 0;
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    double u = inv[0] * (x + 0.5) + inv[3] * (y + 0.5) + inv[6], v = inv[1] * (x + 0.5) + inv[4] * (y + 0.5) + inv[7];
+                    if (u < 0 || v < 0 || u >= rw || v >= rh) continue;
+                    if (format == 1)                                             // true colour
+                    {
+                        int at = ((int)v * rw + (int)u) * step;
+                        if (at + 2 < pixels.Length) rgb[y * width + x] = (pixels[at] << 16) | (pixels[at + 1] << 8) | pixels[at + 2];
+                        continue;
+                    }
+                    double value;
+                    if (smooth)
+                    {
+                        // bilinear between the centres of the four nearest pixels
+                        double fu = Math.Max(0, u - 0.5), fv = Math.Max(0, v - 0.5);
+                        int u0 = Math.Min((int)fu, rw - 1), v0 = Math.Min((int)fv, rh - 1), u1 = Math.Min(u0 + 1, rw - 1), v1 = Math.Min(v0 + 1, rh - 1);
+                        double du = fu - u0, dv = fv - v0;
+                        value = (Value(pixels, v0 * rw + u0, step, bits, format) * (1 - du) + Value(pixels, v0 * rw + u1, step, bits, format) * du) * (1 - dv)
+                              + (Value(pixels, v1 * rw + u0, step, bits, format) * (1 - du) + Value(pixels, v1 * rw + u1, step, bits, format) * du) * dv;
+                    }
+                    else value = Value(pixels, (int)v * rw + (int)u, step, bits, format);
+                    rgb[y * width + x] = lut(value) * 0x010101;
+                }
+            }
+        }
+
+        /// <summary>A stored pixel value: unsigned or signed (format 5) integers, or floats (format 3).</summary>
+        private static double Value(byte[] pixels, int index, int step, int bits, int format)
+        {
+            int at = index * step;
+            if (at + step > pixels.Length) return 0;
+            if (format == 3 && step == 4) return BitConverter.ToSingle(pixels, at);
+            long v = 0;
+            for (int i = step - 1; i >= 0; i--) v = (v << 8) | pixels[at + i];
+            v &= (1L << Math.Min(bits, 32)) - 1;
+            if (format == 5 && bits > 0 && (v & (1L << (bits - 1))) != 0) v -= 1L << bits;
+            return v;
+        }
+    }
+
+    /// <summary>A screen window (145): the client's window it draws into and the viewport it shows (link 2).</summary>
+    public sealed class ScreenWindow : Node
+    {
+        public int window;
+
+        public override void Specific(int message, Message m, Client from)
+        {
+            if (message == 520) window = m.Int();                                // the client's window (0: none)
+            else base.Specific(message, m, from);
+        }
+
+        public override void Destroyed() { window = 0; }
+
+        /// <summary>The window's picture: black, with the viewport it shows drawn in.</summary>
+        public int[] Render(int width, int height)
+        {
+            int[] rgb = new int[width * height];
+            Viewport view = Input(2) as Viewport;
+            if (view != null) view.Render(rgb, width, height, handle);
+            return rgb;
+        }
+    }
+}
