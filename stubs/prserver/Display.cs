@@ -5,6 +5,9 @@
 // window draws the viewport it is given into the client's window (Screen.cs).
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using Toolkit.Server;
 
 namespace Imaging
@@ -12,25 +15,33 @@ namespace Imaging
     /// <summary>A server object with inputs: the objects linked into it, by link type.</summary>
     public class Node : Element
     {
-        public readonly Dictionary<int, ServerObject> inputs = new Dictionary<int, ServerObject>();
+        private readonly List<KeyValuePair<int, ServerObject>> inputs = new List<KeyValuePair<int, ServerObject>>();
 
         public override void Linked(int type, ServerObject other, bool asSource, bool add)
         {
-            if (asSource) return;
+            if (asSource || other == null) return;
             lock (inputs)
             {
-                if (add && other != null) inputs[type] = other;
-                else if (!add) inputs.Remove(type);
+                inputs.RemoveAll(p => p.Key == type && p.Value == other);
+                if (add) inputs.Add(new KeyValuePair<int, ServerObject>(type, other));
             }
         }
 
+        /// <summary>The objects linked in under a link type that are still there, oldest first.</summary>
+        public List<ServerObject> All(int type)
+        {
+            List<ServerObject> all = new List<ServerObject>();
+            lock (inputs)
+                foreach (KeyValuePair<int, ServerObject> p in inputs)
+                    if (p.Key == type && server.Find(p.Value.handle) == p.Value) all.Add(p.Value);
+            return all;
+        }
+
+        /// <summary>The object linked in last under a link type (null when none).</summary>
         public ServerObject Input(int type)
         {
-            lock (inputs)
-            {
-                ServerObject o;
-                return inputs.TryGetValue(type, out o) && o.server != null && server.Find(o.handle) == o ? o : null;
-            }
+            List<ServerObject> all = All(type);
+            return all.Count == 0 ? null : all[all.Count - 1];
         }
 
         public Property Prop(string name) { return server.GetProperty(handle, name); }
@@ -216,8 +227,11 @@ namespace Imaging
             return o as Raster;
         }
 
-        /// <summary>Draws the viewport into a window of the given size (RGB pixels, 0xRRGGBB).</summary>
-        public void Render(int[] rgb, int width, int height, int sink)
+        /// <summary>
+        /// Draws the viewport's image into a window of the given size (RGB pixels, 0xRRGGBB) and
+        /// gives how its overlays map to the window.
+        /// </summary>
+        public Mapping Render(int[] rgb, int width, int height)
         {
             Raster raster = Source();
             byte[] pixels = raster == null ? null : raster.Need();
@@ -226,7 +240,6 @@ namespace Imaging
                 int bg = (int)background & 0xFF;
                 for (int i = 0; i < rgb.Length; i++) rgb[i] = bg * 0x010101;
             }
-            if (pixels == null || raster.Width <= 0 || raster.Height <= 0) return;
             Geometric gt = Input(3) as Geometric;
             int display = (width + 3) / 4 * 4;
             double[] fwd;
@@ -238,8 +251,13 @@ namespace Imaging
                 fwd = gt.Forward(display, size != null && size.type == handle ? size.Int(1) : height);
             }
             else fwd = new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
+            double[] f = fwd;
+            Mapping map = (x, y, space) =>
+                space == 1020 || space == 1016 ? new PointF((float)x, (float)y) :
+                space == 1019 ? new PointF((float)(x * width), (float)(y * height)) :
+                new PointF((float)(f[0] * x + f[3] * y + f[6]), (float)(f[1] * x + f[4] * y + f[7]));
             double[] inv = Geometric.Invert(fwd);
-            if (inv == null) return;
+            if (inv == null || pixels == null || raster.Width <= 0 || raster.Height <= 0) return map;
             int bits = raster.Option(13, 8), step = Math.Max(1, (bits + raster.Option(14, 0) + 7) / 8);
             int format = raster.Option(12, 0), rw = raster.Width, rh = raster.Height;
             GreyLevel gl = Input(4) as GreyLevel;
@@ -271,6 +289,14 @@ namespace Imaging
                     rgb[y * width + x] = lut(value) * 0x010101;
                 }
             }
+            return map;
+        }
+
+        /// <summary>The stored value of a raster's pixel (by its index in the raster).</summary>
+        public static double Value(Raster raster, int index)
+        {
+            int bits = raster.Option(13, 8);
+            return Value(raster.pixels, index, Math.Max(1, (bits + raster.Option(14, 0) + 7) / 8), bits, raster.Option(12, 0));
         }
 
         /// <summary>A stored pixel value: unsigned or signed (format 5) integers, or floats (format 3).</summary>
@@ -300,12 +326,33 @@ namespace Imaging
 
         public override void Destroyed() { window = 0; }
 
-        /// <summary>The window's picture: black, with the viewport it shows drawn in.</summary>
+        /// <summary>The window's picture: black, with the viewport it shows drawn in, its graphics and texts over it.</summary>
         public int[] Render(int width, int height)
         {
             int[] rgb = new int[width * height];
             Viewport view = Input(2) as Viewport;
-            if (view != null) view.Render(rgb, width, height, handle);
+            if (view == null) return rgb;
+            Mapping map = view.Render(rgb, width, height);
+            List<DisplayList> overlays = new List<DisplayList>();
+            foreach (ServerObject o in view.All(12)) if (o is DisplayList) overlays.Add((DisplayList)o);
+            foreach (ServerObject o in view.All(10)) if (o is DisplayList) overlays.Add((DisplayList)o);
+            if (overlays.Count == 0) return rgb;
+            using (Bitmap picture = new Bitmap(width, height, PixelFormat.Format32bppRgb))
+            {
+                Rectangle all = new Rectangle(0, 0, width, height);
+                BitmapData bits = picture.LockBits(all, ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
+                Marshal.Copy(rgb, 0, bits.Scan0, rgb.Length);
+                picture.UnlockBits(bits);
+                using (Graphics g = Graphics.FromImage(picture))
+                {
+                    g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
+                    foreach (DisplayList overlay in overlays) overlay.Draw(g, map, 0);
+                }
+                bits = picture.LockBits(all, ImageLockMode.ReadOnly, PixelFormat.Format32bppRgb);
+                Marshal.Copy(bits.Scan0, rgb, 0, rgb.Length);
+                picture.UnlockBits(bits);
+            }
+            for (int i = 0; i < rgb.Length; i++) rgb[i] &= 0xFFFFFF;
             return rgb;
         }
     }

@@ -5,9 +5,10 @@
 // the client for them when a display needs them) and exports them again as a file the client maps;
 // a virtual window exports a blank surface of its size and format; a coordinate transformer maps
 // points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
-// for. Screen windows show their viewports in the client's windows (Display.cs, Screen.cs). Timers,
-// runs and the queries not named there report an idle server with nothing found. Licence options
-// are not read.
+// for. Screen windows show their viewports, with their texts and graphics, in the client's windows
+// (Display.cs, Overlay.cs, Screen.cs); 2D measurements measure shapes and pixels (Measure.cs).
+// Timers, runs and the queries not named there report an idle server with nothing found. Licence
+// options are not read.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -245,12 +246,6 @@ namespace Imaging
                     from.Send(Reply(594, key).Int(m.Int()).Int(0).Int(0));
                     break;
                 }
-                case 118 * 1000000L + 640:                                       // 2D measurement: bad shape
-                {
-                    int key = m.Int();
-                    from.Send(Reply(120, key).Int(5).Int(m.Int()));
-                    break;
-                }
                 case 132 * 1000000L + 810:                                       // 3D measurement: nothing counted
                 {
                     int key = m.Int(), major = m.Int(), minor = m.Int();
@@ -368,6 +363,9 @@ namespace Imaging
             server.factory = type =>
                 type == 106 ? new Raster() :
                 type == 107 ? new Viewport() :
+                type == 118 ? new Measure() :
+                type == 120 ? new Text() :
+                type == 121 ? new Graphic() :
                 type == 145 ? new ScreenWindow() :
                 type == 1001 ? new Geometric() :
                 type == 1002 ? new GreyLevel() :

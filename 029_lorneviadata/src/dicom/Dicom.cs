@@ -2790,7 +2790,8 @@ namespace lornevia.data.dicom
         public static readonly string ContrastBolusAdministrationRouteReference = "dicom:ContrastBolusAdministrationRouteReference";
         public static readonly string ContrastBolusUsage = "dicom:ContrastBolusUsage";
         public static readonly string ControlPoint = "dicom:ControlPoint";
-        public static readonly string CrossReferenceAnnotation = "dicom:CrossReferenceAnnotation";
+        // the name the cross reference creates its insets under (CrossReference.Model.Activation.XReference)
+        public static readonly string CrossReferenceAnnotation = "crossReference:XReference";
         public static readonly string Curve = "dicom:Curve";
         public static readonly string DXComposite = "dicom:DXComposite";
         public static readonly string DXImage = "dicom:DXImage";
@@ -2850,7 +2851,8 @@ namespace lornevia.data.dicom
         public static readonly string ImageFrameType = "dicom:ImageFrameType";
         public static readonly string ImageReference = "dicom:ImageReference";
         public static readonly string ImagesPerSeriesReference = "dicom:ImagesPerSeriesReference";
-        public static readonly string InsetAnnotation = "dicom:InsetAnnotation";
+        // the name activators and annotators create their insets under (Viewer.Model.InsetAnnotation)
+        public static readonly string InsetAnnotation = "viewer:InsetAnnotation";
         public static readonly string InterventionDrugInformation = "dicom:InterventionDrugInformation";
         public static readonly string InterventionReference = "dicom:InterventionReference";
         public static readonly string KOComposite = "dicom:KOComposite";

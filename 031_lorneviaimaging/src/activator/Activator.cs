@@ -6,7 +6,7 @@ using lornevia.imaging.viewer.events;
 
 namespace lornevia.imaging.activator
 {
-	public abstract class Activator : ActivatorBase, lornevia.core.Actor, Activatable, lornevia.data.model.Context
+	public abstract class Activator : ActivatorBase, lornevia.core.Actor, lornevia.core.Attachable, Activatable, lornevia.data.model.Context
 	{
 		private readonly java.util.HashSet modelPins = new java.util.HashSet();
 
