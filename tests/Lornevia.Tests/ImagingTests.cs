@@ -1,0 +1,336 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using lornevia.core;
+using lornevia.data;
+using lornevia.data.dicom;
+using lornevia.data.model;
+using lornevia.imaging;
+using lornevia.imaging.viewer;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// 2D imaging (issue 7, jobs 1 and 2) through the imaging context the program binds ("#ImagingContext"), whose
+    /// toolkit connection starts the imaging server (prserver.exe, the stand-in) on a free port named by the
+    /// context's setting. Images are Part 10 files the tests write and the DICOM reader reads (just behind
+    /// DicomContext's licence check, primed as getContext leaves it once the licence is granted).
+    /// </summary>
+    public class ImagingTests
+    {
+        private const int Size = 64;
+
+        static ImagingTests()
+        {
+            ContextBroker.supersede(ContextBroker.DEFAULT_INFOSPACE, java.lang.Class.FromType(typeof(DataSpace)));
+            typeof(DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+            lornevia.toolkit.Connection.notify(new lornevia.toolkit.Connection.DefaultInvokeListener());
+            Ui.Run(() => { });
+            if (java.lang.System.getProperty("lornevia/imaging/ImagingContext.imaging") == null)
+                java.lang.System.setProperty("lornevia/imaging/ImagingContext.imaging", "localhost:" + FreePort());
+        }
+
+        private static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>A 64x64 12-bit image of 0.5 mm pixels: value(x, y) in the pixel of column x, row y.</summary>
+        internal static DataNode Image(Func<int, int, int> value)
+        {
+            ushort[] pixels = new ushort[Size * Size];
+            for (int y = 0; y < Size; y++)
+                for (int x = 0; x < Size; x++)
+                    pixels[y * Size + x] = (ushort)value(x, y);
+            string file = Part10.Write("1.2.3.4.5", 0, Size, Size, pixels, "500", "1000");
+            DataCluster cluster = new DataCluster(ContextBroker.infospace());
+            new DcmReader().read(cluster, file);
+            return (DataNode)cluster.content().iterator().next();
+        }
+
+        /// <summary>Runs a job on the UI thread (see <see cref="Ui"/>).</summary>
+        private static void OnUiThread(Action job)
+        {
+            Ui.Run(job);
+        }
+
+        /// <summary>Pumps messages until the condition holds (or the time is up).</summary>
+        private static bool Until(Func<bool> condition, int seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                if (condition())
+                    return true;
+                Thread.Sleep(50);
+            }
+            return condition();
+        }
+
+        /// <summary>What the screen shows of a control (its client area).</summary>
+        private static Bitmap Screenshot(Control control)
+        {
+            Bitmap shot = new Bitmap(control.ClientSize.Width, control.ClientSize.Height);
+            using (Graphics g = Graphics.FromImage(shot))
+                g.CopyFromScreen(control.PointToScreen(Point.Empty), Point.Empty, shot.Size);
+            return shot;
+        }
+
+        private static int Grey(Bitmap shot, double fx, double fy)
+        {
+            Color c = shot.GetPixel((int)(fx * shot.Width), (int)(fy * shot.Height));
+            return (c.R + c.G + c.B) / 3;
+        }
+
+        [Fact]
+        public void ViewerShowsTheImageThroughItsWindowLevelZoomPanAndTextOverlay()
+        {
+            // a bright square (900) in the middle quarter of a dark image (100)
+            DataNode image = Image((x, y) => x >= 24 && x < 40 && y >= 24 && y < 40 ? 900 : 100);
+            OnUiThread(() =>
+            {
+                Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+                FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };
+                form.Controls.Add(viewer);
+                viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                viewer.port(FormsViewer.DATA).connect("0", new DataViewlet());
+                // an activator port, as a viewable joined onto the viewer gives it, with the patient's name on it
+                viewer.addPort(new Port.Definition(FormsViewer.ACTIVATOR, true));
+                lornevia.imaging.activator.Demographic demographic = new lornevia.imaging.activator.Demographic();
+                DataSet model = lornevia.imaging.activator.Demographic.Model.template();
+                ((DataSet)((DataEntity)model).select(".//activator:Line")[0]).set(Config.value, new[] { "Patient {0}", "dicom:patientName" });
+                demographic.setModel(model);
+                form.Show();
+                DataNode presentation = SoftcopyPresentation.derive(image);
+                DataViewlet viewlet = (DataViewlet)viewer.port(FormsViewer.DATA).pin(0).wire();
+                viewlet.beginUpdate();
+                viewlet.clear();
+                viewlet.put(image, presentation);
+                viewlet.endUpdate();
+                viewer.port(FormsViewer.ACTIVATOR).connect("Demographic", demographic);
+
+                // the cell's screen window is drawn in the window of its image area
+                Control area = null;
+                Assert.True(Until(() =>
+                {
+                    lornevia.toolkit.imaging.ScreenWindow window = viewer.portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+                    area = window == null ? null : Control.FromHandle((IntPtr)window.getWindowHandle());
+                    return area != null && area.Width > 100;
+                }, 20), "no screen window");
+                double w = area.ClientSize.Width, h = area.ClientSize.Height, unit = h / Size;
+                // column x, row y of the image (scaled to fit the square image into the area's height)
+                Func<Bitmap, double, double, int> at = (shot, x, y) => Grey(shot, (w / 2 + (x - 32) * unit) / w, (h / 2 + (y - 32) * unit) / h);
+
+                // window centre 500, width 1000: 100 shows as 26, 900 as 229 (PS3.3 C.11.2.1.2)
+                Assert.True(Until(() => { using (Bitmap s = Screenshot(area)) return Math.Abs(at(s, 32, 32) - 229) <= 3 && Math.Abs(at(s, 12, 32) - 26) <= 3; }, 30), "image not shown");
+                using (Bitmap shot = Screenshot(area))
+                {
+                    Assert.InRange(at(shot, 44, 32), 23, 29);
+                    // the demographic text at the top left of the cell
+                    int bright = 0;
+                    for (int y = 0; y < 16; y++)
+                        for (int x = 0; x < w / 2; x++)
+                            if (shot.GetPixel(x, y).R > 200)
+                                bright++;
+                    Assert.True(bright > 20, "no text overlay");
+                }
+
+                // window/level as the W/L tool sets it: centre 100, width 200 shows 100 as 128 and 900 as white
+                DataSet voi = ((DataSet)presentation).getDataSetAt(Dicom.softcopyVoiLutSequence, 0, null);
+                voi.setAt(Dicom.windowCenter, 0, "100");
+                voi.setAt(Dicom.windowWidth, 0, "200");
+                Assert.True(Until(() => { using (Bitmap s = Screenshot(area)) return Math.Abs(at(s, 12, 32) - 128) <= 3 && at(s, 32, 32) >= 252; }, 20), "window/level not applied");
+
+                // zoom (the displayed area shrinks by 16 pixels each side) and pan (8 pixels to the right)
+                GeomTrafo trafo = new GeomTrafo(((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null),
+                    ((DataSet)presentation).getDataSetAt(Dicom.spatialTransformationSequence, 0, null));
+                trafo.zoom(16f);
+                // twice the size: what was 6 pixels right of the centre (in the square) now lies 12 pixels out
+                Assert.True(Until(() => { using (Bitmap s = Screenshot(area)) return at(s, 44, 32) >= 252 && Math.Abs(at(s, 52, 32) - 128) <= 3; }, 20), "zoom not applied");
+                trafo.pan(new java.awt.geom.Point2D.Double(8, 0));
+                // the image moves right by 8 of its pixels (16 at this zoom): the square's left part now lies right of the centre
+                Assert.True(Until(() => { using (Bitmap s = Screenshot(area)) return Math.Abs(at(s, 14, 32) - 128) <= 3 && at(s, 52, 32) >= 252; }, 20), "pan not applied");
+                form.Close();
+            });
+        }
+
+        /// <summary>A presentation of the image with one graphic annotation holding the given graphics.</summary>
+        internal static DataSet Annotated(DataNode image, params DataSet[] graphics)
+        {
+            DataSet presentation = (DataSet)SoftcopyPresentation.derive(image);
+            DataSet annotation = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
+            annotation.setAt(Dicom.graphicLayer, 0, "MEASURE");
+            foreach (DataSet graphic in graphics)
+                annotation.add(Dicom.graphicObjectSequence, graphic);
+            presentation.add(Dicom.graphicAnnotationSequence, annotation);
+            ((ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext")).bind(presentation);
+            return presentation;
+        }
+
+        /// <summary>A graphic in image pixels (column, row pairs).</summary>
+        internal static DataSet Graphic(string type, params float[] points)
+        {
+            DataSet graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
+            graphic.setAt(Dicom.graphicAnnotationUnits, 0, "PIXEL");
+            graphic.setAt(Dicom.graphicDimensions, 0, 2);
+            graphic.setAt(Dicom.numberOfGraphicPoints, 0, points.Length / 2);
+            graphic.set(Dicom.graphicData, points);
+            graphic.setAt(Dicom.graphicType, 0, type);
+            return graphic;
+        }
+
+        [Fact]
+        public void DistanceAngleAndRoiStatisticsOfAKnownImage()
+        {
+            // value = 10 * column + row
+            DataNode image = Image((x, y) => 10 * x + y);
+            DataSet line = Graphic("POLYLINE", 10, 10, 40, 50);
+            DataSet angle = Graphic("ANGLE", 20, 10, 10, 10, 20, 20);
+            DataSet roi = Graphic("POLYGON", 10, 20, 20, 20, 20, 30, 10, 30, 10, 20);
+            Annotated(image, line, angle, roi);
+            Measurer measurer = new Measurer();
+
+            Assert.Equal(50, measurer.length(line), 6);
+            Assert.Equal(45, measurer.angle(angle), 6);
+            // the ROI holds the pixels of columns 10-19 and rows 20-29
+            Assert.Equal(100, measurer.area(roi), 6);
+            Assert.Equal(100, measurer.pixelCount((DataSet)image, roi));
+            Assert.Equal(10 * 14.5 + 24.5, measurer.pixelMean((DataSet)image, roi), 6);
+            Assert.Equal(120, measurer.pixelMinimum((DataSet)image, roi), 6);
+            Assert.Equal(219, measurer.pixelMaximum((DataSet)image, roi), 6);
+            Assert.Equal(Math.Sqrt(100 * 8.25 + 8.25), measurer.pixelStandardDeviation((DataSet)image, roi), 6);
+        }
+    }
+
+    /// <summary>
+    /// The program's UI thread: a thread with a message loop that owns the postmaster the imaging context posts
+    /// through (the program binds "#Postmaster" on its main thread, as the service daemon does), so that the jobs
+    /// posted by viewers and toolkit connections run. Viewer jobs run on it, pumping its messages while they wait.
+    /// </summary>
+    internal static class Ui
+    {
+        private static readonly Control owner = Start();
+
+        private static Control Start()
+        {
+            Control control = null;
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                control = new Control();
+                control.CreateControl();
+                ContextBroker.supersede(ContextBroker.POSTMASTER, lornevia.toolkit.PostmasterImpl.newInstance(null));
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true, Name = "ui" };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            return control;
+        }
+
+        public static void Run(Action job)
+        {
+            Exception failure = null;
+            owner.Invoke((MethodInvoker)(() =>
+            {
+                try { job(); }
+                catch (Exception e) { failure = e; }
+            }));
+            if (failure != null)
+                throw new Exception("UI job failed", failure);
+        }
+    }
+
+    /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
+    internal static class Part10
+    {
+        public static string Write(string sopInstance, int instance, int rows, int columns, ushort[] pixels, string center, string width,
+            double[] position = null, string seriesUid = "1.2.3.4")
+        {
+            MemoryStream meta = new MemoryStream();
+            Explicit(meta, 0x00020001, "OB", new byte[] { 0, 1 });
+            Explicit(meta, 0x00020002, "UI", Text(StandardSOPClasses.SCImage, '\0'));
+            Explicit(meta, 0x00020003, "UI", Text(sopInstance, '\0'));
+            Explicit(meta, 0x00020010, "UI", Text("1.2.840.10008.1.2", '\0'));
+            MemoryStream data = new MemoryStream();
+            Implicit(data, 0x00080016, Text(StandardSOPClasses.SCImage, '\0'));
+            Implicit(data, 0x00080018, Text(sopInstance, '\0'));
+            Implicit(data, 0x00080060, Text("OT", ' '));
+            Implicit(data, 0x00100010, Text("Doe^Jane", ' '));
+            Implicit(data, 0x00100020, Text("PID7", ' '));
+            Implicit(data, 0x0020000D, Text("1.2.3", '\0'));
+            Implicit(data, 0x0020000E, Text(seriesUid, '\0'));
+            Implicit(data, 0x00200013, Text(instance.ToString(), ' '));
+            if (position != null)
+            {
+                Implicit(data, 0x00200032, Text(string.Join("\\", Array.ConvertAll(position, p => p.ToString(System.Globalization.CultureInfo.InvariantCulture))), ' '));
+                Implicit(data, 0x00200037, Text("1\\0\\0\\0\\1\\0", ' '));
+            }
+            Implicit(data, 0x00280002, new byte[] { 1, 0 });
+            Implicit(data, 0x00280004, Text("MONOCHROME2", ' '));
+            Implicit(data, 0x00280010, BitConverter.GetBytes((short)rows));
+            Implicit(data, 0x00280011, BitConverter.GetBytes((short)columns));
+            Implicit(data, 0x00280030, Text("0.5\\0.5", ' '));
+            Implicit(data, 0x00280100, new byte[] { 16, 0 });
+            Implicit(data, 0x00280101, new byte[] { 12, 0 });
+            Implicit(data, 0x00280102, new byte[] { 11, 0 });
+            Implicit(data, 0x00280103, new byte[] { 0, 0 });
+            Implicit(data, 0x00281050, Text(center, ' '));
+            Implicit(data, 0x00281051, Text(width, ' '));
+            byte[] bytes = new byte[pixels.Length * 2];
+            Buffer.BlockCopy(pixels, 0, bytes, 0, bytes.Length);
+            Implicit(data, 0x7FE00010, bytes);
+            string path = Path.GetTempFileName();
+            using (FileStream file = File.Create(path))
+            {
+                file.Write(new byte[128], 0, 128);
+                file.Write(Encoding.ASCII.GetBytes("DICM"), 0, 4);
+                Explicit(file, 0x00020000, "UL", BitConverter.GetBytes((int)meta.Length));
+                meta.WriteTo(file);
+                data.WriteTo(file);
+            }
+            return path;
+        }
+
+        private static byte[] Text(string value, char pad)
+        {
+            return Encoding.ASCII.GetBytes(value.Length % 2 == 0 ? value : value + pad);
+        }
+
+        private static void Explicit(Stream s, int tag, string vr, byte[] value)
+        {
+            Tag(s, tag);
+            s.Write(Encoding.ASCII.GetBytes(vr), 0, 2);
+            if (vr == "OB")
+                s.Write(new byte[2], 0, 2);
+            s.Write(vr == "OB" ? BitConverter.GetBytes(value.Length) : BitConverter.GetBytes((short)value.Length), 0, vr == "OB" ? 4 : 2);
+            s.Write(value, 0, value.Length);
+        }
+
+        private static void Implicit(Stream s, int tag, byte[] value)
+        {
+            Tag(s, tag);
+            s.Write(BitConverter.GetBytes(value.Length), 0, 4);
+            s.Write(value, 0, value.Length);
+        }
+
+        private static void Tag(Stream s, int tag)
+        {
+            s.Write(BitConverter.GetBytes((short)(tag >> 16)), 0, 2);
+            s.Write(BitConverter.GetBytes((short)tag), 0, 2);
+        }
+    }
+}
