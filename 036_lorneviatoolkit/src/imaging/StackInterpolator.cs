@@ -319,8 +319,8 @@ namespace lornevia.toolkit.imaging
 		public class ResampleRatio : Ordinal
 		{
 			private static java.util.Vector ordinals = new java.util.Vector();
-            public static readonly StackInterpolator.ResampleRatio _21;
-            public static readonly StackInterpolator.ResampleRatio _11;
+            public static readonly StackInterpolator.ResampleRatio _21 = new ResampleRatio("_21", Ratio._21);
+            public static readonly StackInterpolator.ResampleRatio _11 = new ResampleRatio("_11", Ratio._11);
 	
 			private ResampleRatio( string name, int value): base (name, value, ordinals)
             {
@@ -361,18 +361,18 @@ namespace lornevia.toolkit.imaging
 		public class InterpolationPolicy: Ordinal
 		{
 			private static java.util.Vector ordinals = new java.util.Vector();
-            public static readonly StackInterpolator.InterpolationPolicy NearestNeighborLinear;
-            public static readonly StackInterpolator.InterpolationPolicy LinearLinear;
-            public static readonly StackInterpolator.InterpolationPolicy NearestNeighborCubic;
-            public static readonly StackInterpolator.InterpolationPolicy LinearCubic;
-            public static readonly StackInterpolator.InterpolationPolicy CubicCubic;
-            public static readonly StackInterpolator.InterpolationPolicy CubicNone;
-            public static readonly StackInterpolator.InterpolationPolicy NearestNeighborNearestNeighbor;
-            public static readonly StackInterpolator.InterpolationPolicy NearestNeighborNone;
-            public static readonly StackInterpolator.InterpolationPolicy CubicLinear;
-            public static readonly StackInterpolator.InterpolationPolicy CubicNearestNeighbor;
-            public static readonly StackInterpolator.InterpolationPolicy LinearNone;
-            public static readonly StackInterpolator.InterpolationPolicy LinearNearestNeighbor;
+            public static readonly StackInterpolator.InterpolationPolicy NearestNeighborLinear = new InterpolationPolicy("NearestNeighborLinear", Interpolation.NearestNeighborLinear);
+            public static readonly StackInterpolator.InterpolationPolicy LinearLinear = new InterpolationPolicy("LinearLinear", Interpolation.LinearLinear);
+            public static readonly StackInterpolator.InterpolationPolicy NearestNeighborCubic = new InterpolationPolicy("NearestNeighborCubic", Interpolation.NearestNeighborCubic);
+            public static readonly StackInterpolator.InterpolationPolicy LinearCubic = new InterpolationPolicy("LinearCubic", Interpolation.LinearCubic);
+            public static readonly StackInterpolator.InterpolationPolicy CubicCubic = new InterpolationPolicy("CubicCubic", Interpolation.CubicCubic);
+            public static readonly StackInterpolator.InterpolationPolicy CubicNone = new InterpolationPolicy("CubicNone", Interpolation.CubicNone);
+            public static readonly StackInterpolator.InterpolationPolicy NearestNeighborNearestNeighbor = new InterpolationPolicy("NearestNeighborNearestNeighbor", Interpolation.NearestNeighborNearestNeighbor);
+            public static readonly StackInterpolator.InterpolationPolicy NearestNeighborNone = new InterpolationPolicy("NearestNeighborNone", Interpolation.NearestNeighborNone);
+            public static readonly StackInterpolator.InterpolationPolicy CubicLinear = new InterpolationPolicy("CubicLinear", Interpolation.CubicLinear);
+            public static readonly StackInterpolator.InterpolationPolicy CubicNearestNeighbor = new InterpolationPolicy("CubicNearestNeighbor", Interpolation.CubicNearestNeighbor);
+            public static readonly StackInterpolator.InterpolationPolicy LinearNone = new InterpolationPolicy("LinearNone", Interpolation.LinearNone);
+            public static readonly StackInterpolator.InterpolationPolicy LinearNearestNeighbor = new InterpolationPolicy("LinearNearestNeighbor", Interpolation.LinearNearestNeighbor);
 	
 			private InterpolationPolicy( string name, int value): base (name, value, ordinals)
             {

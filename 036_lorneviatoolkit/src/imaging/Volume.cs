@@ -576,14 +576,15 @@ public sealed class Volume
         :
             Ordinal
     {
+        /// <summary>
+        /// Each ordinal type keeps its own registry, which is passed to the Ordinal base. It is
+        /// made before the instances below, which add themselves to it.
+        /// </summary>
+        static java.util.Vector ordinals = new java.util.Vector();
+
         public static readonly EmptyClippingPolicy None = new EmptyClippingPolicy("None");
 
         public static readonly EmptyClippingPolicy All = new EmptyClippingPolicy("All");
-
-        /// <summary>
-        /// Each ordinal type keeps its own registry, which is passed to the Ordinal base.
-        /// </summary>
-        static java.util.Vector ordinals = new java.util.Vector();
 
         EmptyClippingPolicy(
             string name
@@ -599,13 +600,15 @@ public sealed class Volume
         :
             Ordinal
     {
+        // The list is made before the instances below, which add themselves to it.
+        static java.util.Vector ordinals = new java.util.Vector();
+
         public static readonly InterpolationPolicy None = new InterpolationPolicy("None");
 
         public static readonly InterpolationPolicy Linear = new InterpolationPolicy("Linear");
 
         public static readonly InterpolationPolicy FastLinear = new InterpolationPolicy("FastLinear");
 
-        static java.util.Vector ordinals = new java.util.Vector();
 
         InterpolationPolicy(
             string name
@@ -621,6 +624,9 @@ public sealed class Volume
         :
             Ordinal
     {
+        // The list is made before the instances below, which add themselves to it.
+        static java.util.Vector ordinals = new java.util.Vector();
+
         public static readonly GradientPolicy CentralDifference = new GradientPolicy("CentralDifference");
 
         public static readonly GradientPolicy PlanarSobel = new GradientPolicy("PlanarSobel");
@@ -633,7 +639,6 @@ public sealed class Volume
 
         public static readonly GradientPolicy AdaptiveSobel = new GradientPolicy("AdaptiveSobel");
 
-        static java.util.Vector ordinals = new java.util.Vector();
 
         GradientPolicy(
             string name

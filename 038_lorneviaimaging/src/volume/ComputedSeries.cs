@@ -393,7 +393,7 @@ namespace lornevia.imaging.volume
 		{
 			// An explicit two-value density range takes priority; otherwise the smallest and
 			// largest stored limits across all images are used, with each image falling back to
-			// the running value.
+			// the running value. Without images the rescale keeps its limits.
 			int minValue = this.rescale.minStoredValue();
 			int maxValue = this.rescale.maxStoredValue();
 			if (this.host().contains(537350772) && this.host().sizeOf(537350772) == 2)
@@ -401,7 +401,7 @@ namespace lornevia.imaging.volume
 				minValue = this.host().getIntAt(537350772, 0);
 				maxValue = this.host().getIntAt(537350772, 1);
 			}
-			else
+			else if (this.images.size() > 0)
 			{
 				lornevia.core.ContextAspect image = (lornevia.core.ContextAspect)this.images.get(0);
 				minValue = ComputedSeries.getIntAt(image.host(), 2621702, 0, minValue);

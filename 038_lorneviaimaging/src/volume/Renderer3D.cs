@@ -50,9 +50,10 @@ namespace lornevia.imaging.volume
 				tmp.set(1074221067, 0);
 			}
 			_templateModel = tmp;
-			// Port definitions as name, type string, and minimum and maximum pin counts. MODEL and
-			// RENDER take at most one pin, while INPUT and SOURCE accept any number.
-			CONFORMANCE = new Port.Definition[]{new Port.Definition(MODEL, "-", 0, 1), new Port.Definition(INPUT, "--d", 1, System.Int32.MaxValue), new Port.Definition(SOURCE, "--s", 1, System.Int32.MaxValue), new Port.Definition(RENDER, "---", 0, 1)};
+			// MODEL and RENDER take at most one pin, while INPUT and SOURCE accept any number. The
+			// model pin is unnamed; input, source and render pins are found by name (a series'
+			// instance, an activation's pin).
+			CONFORMANCE = new Port.Definition[]{new Port.Definition(MODEL, true, 1, Port.Definition.Anything), new Port.Definition(INPUT, false, Port.Definition.Unlimited, Port.Definition.Anything), new Port.Definition(SOURCE, false, Port.Definition.Unlimited, Port.Definition.Anything), new Port.Definition(RENDER, false, 1, Port.Definition.Anything)};
 		}
 		public Renderer3D():this((ContextAspectFactory) null)
 		{
