@@ -6,7 +6,8 @@
 // a virtual window exports a blank surface of its size and format; a coordinate transformer maps
 // points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
 // for. Screen windows show their viewports, with their texts and graphics, in the client's windows
-// (Display.cs, Overlay.cs, Screen.cs); 2D measurements measure shapes and pixels (Measure.cs).
+// (Display.cs, Overlay.cs, Screen.cs); 2D measurements measure shapes and pixels (Measure.cs);
+// slice stacks are reformatted and measured in 3D (Volume3D.cs).
 // Timers, runs and the queries not named there report an idle server with nothing found. Licence
 // options are not read.
 using System;
@@ -17,11 +18,15 @@ using Toolkit.Server;
 namespace Imaging
 {
     /// <summary>A raster: its options (size, pixel format) and the pixels imported into it.</summary>
-    public sealed class Raster : ServerObject
+    public sealed class Raster : Node
     {
         public readonly SortedDictionary<int, int> options = new SortedDictionary<int, int>();
         public byte[] pixels;
         private double[] frame = { 0, 0, 0, 1, 0, 0, 0, 1, 0 };
+        private int computed = -1;
+
+        /// <summary>Where the raster lies: its origin, row and column directions (origin in units of the column spacing).</summary>
+        public double[] Frame { get { return frame; } }
 
         private int pullKey;
         private Client puller;
@@ -33,6 +38,33 @@ namespace Imaging
         /// </summary>
         public byte[] Need()
         {
+            Reformat input = Input(1) as Reformat;
+            if (input != null)
+            {
+                // a raster fed by a reformat holds its image, made again after any change
+                int changes = server.changes;
+                if (computed != changes)
+                {
+                    computed = changes;
+                    Raster like;
+                    double[] values = input.Compute(out like);
+                    if (values == null) return pixels = null;
+                    int bits = like.Option(13, 16), skip = like.Option(14, 0), step = Math.Max(1, (bits + skip + 7) / 8);
+                    byte[] image = new byte[values.Length * step];
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        long v = (long)Math.Round(values[i]);
+                        for (int b = 0; b < step; b++) image[i * step + b] = (byte)(v >> (8 * b));
+                    }
+                    options[16] = input.width;
+                    options[17] = input.height;
+                    options[13] = bits;
+                    options[14] = skip;
+                    options[12] = like.Option(12, 0);
+                    pixels = image;
+                }
+                return pixels;
+            }
             Client to = null;
             int key = 0;
             lock (this)
@@ -364,8 +396,14 @@ namespace Imaging
                 type == 106 ? new Raster() :
                 type == 107 ? new Viewport() :
                 type == 118 ? new Measure() :
+                type == 112 ? new Transform3D() :
+                type == 113 ? new BinaryVolume() :
                 type == 120 ? new Text() :
                 type == 121 ? new Graphic() :
+                type == 123 ? new SliceStack() :
+                type == 124 ? new CutSurface() :
+                type == 125 ? new Reformat() :
+                type == 132 ? new Measure3D() :
                 type == 145 ? new ScreenWindow() :
                 type == 1001 ? new Geometric() :
                 type == 1002 ? new GreyLevel() :

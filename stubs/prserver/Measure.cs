@@ -58,7 +58,7 @@ namespace Imaging
                 // the pixels are being pulled from the client: answer once they are in
                 new Thread(() =>
                 {
-                    for (int i = 0; i < 200 && raster.pixels == null; i++) Thread.Sleep(50);
+                    for (int i = 0; i < 200 && raster.Need() == null; i++) Thread.Sleep(50);
                     from.Send(Answer(key, type, shapes, raster, ints, reals));
                 }) { IsBackground = true }.Start();
                 return;
