@@ -223,7 +223,7 @@ namespace Imaging
         public Raster Source()
         {
             ServerObject o = Input(1);
-            for (int i = 0; i < 8 && o is Node; i++) o = ((Node)o).Input(1);
+            for (int i = 0; i < 8 && o is Node && !(o is Raster); i++) o = ((Node)o).Input(1);
             return o as Raster;
         }
 

@@ -258,7 +258,7 @@ namespace Lornevia.Tests
     internal static class Part10
     {
         public static string Write(string sopInstance, int instance, int rows, int columns, ushort[] pixels, string center, string width,
-            double[] position = null, string seriesUid = "1.2.3.4")
+            double[] position = null, string seriesUid = "1.2.3.4", string spacing = "0.5\\0.5")
         {
             MemoryStream meta = new MemoryStream();
             Explicit(meta, 0x00020001, "OB", new byte[] { 0, 1 });
@@ -283,7 +283,7 @@ namespace Lornevia.Tests
             Implicit(data, 0x00280004, Text("MONOCHROME2", ' '));
             Implicit(data, 0x00280010, BitConverter.GetBytes((short)rows));
             Implicit(data, 0x00280011, BitConverter.GetBytes((short)columns));
-            Implicit(data, 0x00280030, Text("0.5\\0.5", ' '));
+            Implicit(data, 0x00280030, Text(spacing, ' '));
             Implicit(data, 0x00280100, new byte[] { 16, 0 });
             Implicit(data, 0x00280101, new byte[] { 12, 0 });
             Implicit(data, 0x00280102, new byte[] { 11, 0 });

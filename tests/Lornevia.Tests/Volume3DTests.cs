@@ -1,0 +1,253 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using lornevia.core;
+using lornevia.data;
+using lornevia.data.dicom;
+using lornevia.data.model;
+using lornevia.imaging;
+using lornevia.imaging.volume;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// 3D imaging and the volume UI (issue 7, jobs 3 and 4), set up as a 3D protocol sets them up: the slices of a
+    /// series on a 3D renderer's input, images carrying a render (a volume, its series and a base plane) on its render
+    /// port, activated by its model. The renderer's context ("#VolumeContext") builds the volume from the slices
+    /// on the imaging server (the stand-in), which reformats and measures it.
+    /// </summary>
+    public class Volume3DTests
+    {
+        private const int Series = 537350400, Volume = 537350403, Geometry = 537350402, Render3D = 537350401, Type = 537350473;
+        private const int BasePlane = 537350408, Center = 537350422, Normal = 537350423, Up = 537350424;
+        private const int Instance = 537350471, BoxClip = 537350758, BoxExtents = 537350725, Classification = 537350757;
+
+        static Volume3DTests()
+        {
+            // the imaging tests' set-up: the infospace, the licence primed, the toolkit's invoke listener, the UI thread
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ImagingTests).TypeHandle);
+        }
+
+        /// <summary>An 8-slice series of 16x16 slices, 1 mm apart and 1 mm pixels: value = 100 slice + 10 row + column.</summary>
+        private static DataViewlet Slices(params int[] order)
+        {
+            DataCluster cluster = new DataCluster(ContextBroker.infospace());
+            foreach (int z in order)
+            {
+                ushort[] pixels = new ushort[16 * 16];
+                for (int y = 0; y < 16; y++)
+                    for (int x = 0; x < 16; x++)
+                        pixels[y * 16 + x] = (ushort)(100 * z + 10 * y + x);
+                new DcmReader().read(cluster, Part10.Write("1.2.3.5." + (z + 1), z + 1, 16, 16, pixels, "400", "800", new double[] { 0, 0, z }, "1.2.3.5", "1\\1"));
+            }
+            DataViewlet slices = new DataViewlet();
+            slices.beginUpdate();
+            for (java.util.Iterator it = cluster.content().iterator(); it.hasNext(); )
+            {
+                DataNode image = (DataNode)it.next();
+                slices.put(image, SoftcopyPresentation.derive(image));
+            }
+            slices.endUpdate();
+            return slices;
+        }
+
+        /// <summary>An image rendering the volume of the series: a reformat or a volume render, on a base plane.</summary>
+        private static DataSet Rendered(DataSet series, DataSet volume, string type, int rows, int columns, double[] center, double[] normal, double[] up)
+        {
+            Infospace space = ContextBroker.infospace();
+            DataSet image = space.createDataSet(Dicom.Image);
+            image.setAt(Dicom.rows, 0, rows);
+            image.setAt(Dicom.columns, 0, columns);
+            image.set(Dicom.pixelSpacing, new double[] { 1, 1 });
+            DataSet plane = space.createDataSet("volume:BasePlane");
+            plane.set(Center, center);
+            plane.set(Normal, normal);
+            plane.set(Up, up);
+            DataSet geometry = space.createDataSet("volume:Geometry");
+            geometry.add(BasePlane, plane);
+            DataSet render = space.createDataSet("volume:Render3D");
+            render.add(Geometry, geometry);
+            render.setAt(Series, 0, series);
+            render.setAt(Volume, 0, volume);
+            if (type != null)
+                render.setAt(Type, 0, type);
+            image.add(Render3D, render);
+            return image;
+        }
+
+        /// <summary>A 3D renderer with the slices on its input and the images on its render port, all activated.</summary>
+        private static DataViewlet Render(DataViewlet slices, params DataSet[] images)
+        {
+            Renderer3D renderer = new Renderer3D();
+            DataSet model = ContextBroker.infospace().createDataSet(Config.Element);
+            for (int i = 0; i < images.Length; i++)
+            {
+                DataSet activation = ContextBroker.infospace().createDataSet(Config.Activation);
+                activation.setAt(Config.pin, 0, "0");
+                activation.set(Config.point, new[] { i });
+                model.add(Config.activation, activation);
+            }
+            renderer.setModel(model);
+            renderer.port(Renderer3D.INPUT).connect("0", slices);
+            DataViewlet output = new DataViewlet();
+            renderer.port(Renderer3D.RENDER).connect("0", output);
+            output.beginUpdate();
+            foreach (DataSet image in images)
+                output.put((DataNode)image, SoftcopyPresentation.derive((DataNode)image));
+            output.endUpdate();
+            return output;
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        private static DataSet Named(string name, string instance)
+        {
+            DataSet set = ContextBroker.infospace().createDataSet(name);
+            set.setAt(Instance, 0, instance);
+            return set;
+        }
+
+        [Fact]
+        public void VolumeFromSlicesGivesItsMprPlaneBoxClippedStatisticsAndAVolumeRender()
+        {
+            Ui.Run(() =>
+            {
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                // a coronal plane through row 5 (its rows run down the slices, its columns right to left), and a volume render
+                DataSet mpr = Rendered(series, volume, "REFORMAT", 8, 16, new[] { 7.5, 5, 3.5 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 });
+                DataSet vr = Rendered(series, volume, null, 32, 32, new[] { 7.5, 7.5, 3.5 }, new double[] { 0, 0, 1 }, new double[] { 0, 1, 0 });
+                Render(Slices(0, 1, 2, 3, 4, 5, 6, 7), mpr, vr);
+                Pump(500);
+                ContextAspectFactory context = (ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext");
+
+                // the series' 3D geometry, from the slices' positions and spacing
+                Assert.Equal(new[] { 8 }, (int[])series.aspects(context).get(20));
+                Assert.Equal(new double[] { 1, 1, 1 }, (double[])series.aspects(context).get(3));
+                Assert.Equal(new double[] { 0, 0, 0, 15, 15, 7 }, (double[])series.aspects(context).get(5));
+
+                // the plane through the volume
+                Measurer measurer = new Measurer();
+                foreach (int[] at in new[] { new[] { 0, 0 }, new[] { 3, 4 }, new[] { 7, 15 } })
+                    Assert.Equal(100 * at[0] + 50 + (15 - at[1]), measurer.pixelValue(mpr, at[0], at[1]), 6);
+
+                // the volume render reaches the imaging server: its image is the render pipe's refinement
+                ContextAspectFactory imaging = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
+                lornevia.toolkit.imaging.Raster raster = (lornevia.toolkit.imaging.Raster)((ImagingAspect)imaging.bind(vr)).get(ToolkitAttribute.Raster);
+                Assert.IsType<lornevia.toolkit.imaging.Prefine>(raster.getInput());
+
+                // a box clip of the volume (columns 2-5, rows 3-6, slices 1-4) measured in 3D
+                DataSet box = ContextBroker.infospace().createDataSet("volume:BoxClip");
+                box.set(BoxExtents, new double[] { 2, 3, 1, 5, 6, 4 });
+                volume.add(BoxClip, box);
+                Pump(200);
+                Measurer3D measurer3D = new Measurer3D();
+                Measurer3D.Reply.Statistics statistics = measurer3D.pixelStatistics(box);
+                Assert.Equal(64, statistics.getCount());
+                Assert.Equal(100 * 2.5 + 10 * 4.5 + 3.5, statistics.getMean(), 6);
+                Assert.Equal(132, statistics.getMinimum());
+                Assert.Equal(465, statistics.getMaximum());
+                Assert.Equal(64, measurer3D.shapeVolume(box).getVolume());
+            });
+        }
+
+        [Fact]
+        public void ClassificationEditorColourDialogAndBrowsersOpenOnAVolume()
+        {
+            Ui.Run(() =>
+            {
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                DataSet vr = Rendered(series, volume, null, 32, 32, new[] { 7.5, 7.5, 3.5 }, new double[] { 0, 0, 1 }, new double[] { 0, 1, 0 });
+                DataViewlet output = Render(Slices(0, 1, 2, 3, 4, 5, 6, 7), vr);
+                // one red tissue, transparent at density 0 and opaque at 1000
+                DataSet tissue = ContextBroker.infospace().createDataSet("volume:Classification");
+                tissue.setAt(Config.name, 0, "bone");
+                tissue.set(537350784, new double[] { 0, 1, 1000, 1 });
+                tissue.set(537350785, new double[] { 0, 0, 1000, 0 });
+                tissue.set(537350786, new double[] { 0, 0, 1000, 0 });
+                tissue.set(537350787, new double[] { 0, 0, 1000, 1 });
+                volume.set(537350752, new[] { 0, 1000 });
+                volume.add(Classification, tissue);
+                Form form = new Form { ClientSize = new Size(700, 480), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+                form.Show();
+
+                // the classification editor draws the tissue's opacity curve in its colour
+                ClassificationEditor editor = new ClassificationEditor();
+                editor.setVolumeModel(volume);
+                editor.Dock = DockStyle.Left;
+                form.Controls.Add(editor);
+                Pump(300);
+                int red = 0;
+                using (Bitmap shot = new Bitmap(editor.Width, editor.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(shot))
+                        g.CopyFromScreen(editor.PointToScreen(Point.Empty), Point.Empty, shot.Size);
+                    for (int y = 0; y < shot.Height; y++)
+                        for (int x = 0; x < shot.Width; x++)
+                        {
+                            Color c = shot.GetPixel(x, y);
+                            if (c.R > 150 && c.G < 80 && c.B < 80)
+                                red++;
+                        }
+                }
+                Assert.True(red > 100, "no tissue curve drawn");
+
+                // its colour dialog opens with the tissue's colours (and is taken as it stands)
+                java.awt.Color[] shown = null;
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    MultiColorDialog dialog = Application.OpenForms.OfType<MultiColorDialog>().FirstOrDefault(d => d.Visible);
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    shown = dialog.getNodeColors();
+                    dialog.DialogResult = DialogResult.OK;
+                };
+                timer.Start();
+                editor.changeClassificationColor(tissue);
+                Assert.NotNull(shown);
+                Assert.All(shown, c => Assert.Equal(new[] { 255, 0, 0 }, new[] { c.getRed(), c.getGreen(), c.getBlue() }));
+
+                // the image browser lists the rendered image and its tissue
+                ImageBrowser images = new ImageBrowser();
+                images.port(BaseBrowser.DATA).connect("0", output);
+                DataSet browse = ContextBroker.infospace().createDataSet(Config.Element);
+                DataSet activation = ContextBroker.infospace().createDataSet(Config.Activation);
+                activation.setAt(Config.pin, 0, "0");
+                activation.set(Config.point, new[] { 0 });
+                browse.add(Config.activation, activation);
+                images.setModel(browse);
+                form.Controls.Add((Control)images.getControl());
+                TreeView tree = ((Control)images.getControl()).Controls.OfType<TreeView>().Single();
+                Assert.Contains("bone", Texts(tree.Nodes));
+
+                // the protocol browser lists a protocol's CT image and its new tissue
+                ProtocolContext protocol = new ProtocolContext();
+                protocol.createImage("CT", true);
+                ProtocolBrowser protocols = new ProtocolBrowser();
+                protocols.port(BaseBrowser.PROTOCOL).connect(protocol);
+                protocols.setModel(ContextBroker.infospace().createDataSet(Config.Element));
+                ((DataSet)((DataEntity)protocols.getModel()).select(".//config:Property[config:name='#modality']")[0]).setAt(Config.value, 0, "CT");
+                TreeView protocolTree = ((Control)protocols.getControl()).Controls.OfType<TreeView>().Single();
+                Assert.Equal(new[] { "CT", "new protocol", "new tissue" }, Texts(protocolTree.Nodes));
+                form.Close();
+            });
+        }
+
+        private static string[] Texts(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n.Text }.Concat(Texts(n.Nodes))).ToArray();
+        }
+    }
+}
