@@ -35,6 +35,7 @@ namespace lornevia.data
 			"blueprint", "urn:lornevia.application.data.DataDictionary/DataDictionaryInfoset.xml",
 			"product", "urn:lornevia.application.core.interfaces.Product/ProductInfoset.xml",
 			"host", "urn:lornevia.application.core.interfaces.Host/HostInfoset.xml",
+			"interaction", "urn:lornevia.application.services.interactionmgr.InteractionMgr/InteractionInfoset.xml",
 		};
 
 		private static readonly Infospace infospace = create();

@@ -63,7 +63,10 @@ namespace lornevia.application.services.interactionmgr
 				{
 					if (targets[i] is DataAttribute)
 					{
-						DataReader.readAttributeValue((DataAttribute)targets[i], (System.String)instructions.get(xpath));
+						// the value replaces what the attribute held
+						DataAttribute attribute = (DataAttribute)targets[i];
+						attribute.remove(0, attribute.size());
+						DataReader.readAttributeValue(attribute, (System.String)instructions.get(xpath));
 					}
 				}
 			}

@@ -1,0 +1,127 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using lornevia.application.imaging.interactors;
+using lornevia.core;
+using lornevia.data;
+using lornevia.data.dicom;
+using lornevia.data.model;
+using lornevia.imaging;
+using lornevia.imaging.viewer;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// Issue 8 job 2: the tools of an interaction scheme act on a viewer. The scheme's interactions come from the
+    /// default interaction model (InteractionMgr), their interactors' modes from the interactors' templates; the scheme
+    /// joins the viewer on its interactor port (and makes itself its arbitrator), and a left drag in the viewer's pane (as its window messages fire it)
+    /// goes to the current interaction's interactor. Viewer and image as in <see cref="ImagingTests"/>.
+    /// </summary>
+    public class InteractionTests
+    {
+        private const string Scheme =
+            "<interactionscheme:InteractionScheme xmlns:interactionscheme=\"urn:lornevia.application.imaging.interactors.InteractionScheme$Infoset/InteractionSchemeInfoset.xml\" xmlns:config=\"urn:lornevia.data.Config/config.xml\">" +
+            "<interactionscheme:configuration><interactionscheme:Configuration><interactionscheme:current>WindowLevel</interactionscheme:current>" +
+            "<interactionscheme:group><interactionscheme:Group><config:name>Tools</config:name><config:index>0</config:index><interactionscheme:label>Tools</interactionscheme:label>" +
+            "<interactionscheme:interaction>{0}</interactionscheme:interaction></interactionscheme:Group></interactionscheme:group>" +
+            "</interactionscheme:Configuration></interactionscheme:configuration></interactionscheme:InteractionScheme>";
+
+        private const string Item =
+            "<interactionscheme:Interaction><config:name>{0}</config:name><config:index>{1}</config:index><interactionscheme:label>{0}</interactionscheme:label></interactionscheme:Interaction>";
+
+        /// <summary>Pumps messages until the condition holds (or the time is up).</summary>
+        private static bool Until(Func<bool> condition, int seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                if (condition())
+                    return true;
+                System.Threading.Thread.Sleep(50);
+            }
+            return condition();
+        }
+
+        /// <summary>A left drag in the pane from one cell point to another, as its window messages fire it.</summary>
+        private static void Drag(Control pane, int x0, int y0, int x1, int y1)
+        {
+            System.Reflection.MethodInfo fire = pane.GetType().GetMethod("fireHighlightMouseEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+            // pressed (5) without its button in the modifiers, dragged (1) and released (6) with it (MK_LBUTTON)
+            fire.Invoke(pane, new object[] { 5, 1, x0, y0, 0, pane, null });
+            for (int i = 1; i <= 4; i++)
+                fire.Invoke(pane, new object[] { 1, 1, x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4, 1, pane, null });
+            fire.Invoke(pane, new object[] { 6, 1, x1, y1, 1, pane, null });
+        }
+
+        [Fact]
+        public void WindowLevelZoomAndPanToolsActOnTheViewerThroughTheScheme()
+        {
+            DataNode image = ImagingTests.Image((x, y) => x >= 24 && x < 40 && y >= 24 && y < 40 ? 900 : 100);
+            InteractionScheme.Model.template();
+            Console.WriteLine("NS " + InteractionScheme.Infoset.instance.getNamespace());
+            string file = Path.Combine(AppFixture.NewFolder(), "scheme.xml");
+            File.WriteAllText(file, string.Format(Scheme, string.Format(Item, "WindowLevel", 0) + string.Format(Item, "Zoom", 1) + string.Format(Item, "Pan", 2)));
+            Ui.Run(() =>
+            {
+                Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+                FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };
+                form.Controls.Add(viewer);
+                viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                viewer.port(FormsViewer.DATA).connect("0", new DataViewlet());
+                form.Show();
+                DataNode presentation = SoftcopyPresentation.derive(image);
+                DataViewlet viewlet = (DataViewlet)viewer.port(FormsViewer.DATA).pin(0).wire();
+                viewlet.beginUpdate();
+                viewlet.clear();
+                viewlet.put(image, presentation);
+                viewlet.endUpdate();
+
+                // the interactor port, as a page joined onto the viewer gives it
+                viewer.addPort(new Port.Definition(FormsViewer.INTERACTOR, false, Port.Definition.Unlimited, Port.Definition.Anything));
+                InteractionScheme scheme = new InteractionScheme();
+                Console.WriteLine("READ " + lornevia.application.data.utilities.DataSetUtil.readModel(file));
+                scheme.setModel(lornevia.application.data.utilities.DataSetUtil.readModel(file));
+                viewer.port(FormsViewer.INTERACTOR).connect("scheme", scheme);
+                foreach (object o in AppFixture.Items<object>(viewer.port(FormsViewer.INTERACTOR).pins())) Console.WriteLine("PIN " + ((Pin)o).name() + " " + ((Pin)o).wire());
+                Console.WriteLine("MODEL " + scheme.getModel().name() + " " + scheme.getModel().contains(InteractionScheme.Model.configuration) + " " + lornevia.application.services.interactionmgr.InteractionMgr.getGlobalInstance().getInteractionFactory().getInteraction("WindowLevel"));
+                Assert.True(viewer.port(FormsViewer.INTERACTOR).contains(typeof(GreyScale).FullName));
+                Assert.True(viewer.port(FormsViewer.INTERACTOR).contains(typeof(lornevia.application.imaging.interactors.DisplayedArea).FullName));
+
+                Control pane = null;
+                Assert.True(Until(() =>
+                {
+                    lornevia.toolkit.imaging.ScreenWindow window = viewer.portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+                    Control area = window == null ? null : Control.FromHandle((IntPtr)window.getWindowHandle());
+                    pane = area?.Parent;
+                    return area != null && area.Width > 100;
+                }, 20), "no screen window");
+                int cx = pane.Width / 2, cy = pane.Height / 2;
+
+                // window/level: the current interaction (a left drag changes the presentation's window)
+                DataSet voi = ((DataSet)presentation).getDataSetAt(Dicom.softcopyVoiLutSequence, 0, null);
+                string center = voi.getStringAt(Dicom.windowCenter, 0, null), width = voi.getStringAt(Dicom.windowWidth, 0, null);
+                Drag(pane, cx, cy, cx + 40, cy + 20);
+                Assert.True(Until(() => voi.getStringAt(Dicom.windowCenter, 0, null) != center && voi.getStringAt(Dicom.windowWidth, 0, null) != width, 10), "window/level unchanged");
+
+                // zoom: the displayed area shrinks under a drag
+                DataSet area0 = ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null);
+                string before = area0.ToString();
+                scheme.setCurrentInteraction("Zoom");
+                center = voi.getStringAt(Dicom.windowCenter, 0, null);
+                Drag(pane, cx, cy, cx, cy - 40);
+                Assert.True(Until(() => ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null).ToString() != before, 10), "zoom unchanged");
+                Assert.Equal(center, voi.getStringAt(Dicom.windowCenter, 0, null));
+
+                // pan: the displayed area moves under a drag
+                before = ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null).ToString();
+                scheme.setCurrentInteraction("Pan");
+                Drag(pane, cx, cy, cx + 30, cy);
+                Assert.True(Until(() => ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null).ToString() != before, 10), "pan unchanged");
+                form.Close();
+            });
+        }
+    }
+}
