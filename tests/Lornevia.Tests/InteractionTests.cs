@@ -45,7 +45,12 @@ namespace Lornevia.Tests
             return condition();
         }
 
-        /// <summary>A left drag in the pane from one cell point to another, as its window messages fire it.</summary>
+        private static string Value(DataSet ds, int tag)
+        {
+            return ds.get(tag).getAt(0).ToString();
+        }
+
+        /// <summary>A left drag in the pane from one cell point to another, then a move, as its window messages fire them.</summary>
         private static void Drag(Control pane, int x0, int y0, int x1, int y1)
         {
             System.Reflection.MethodInfo fire = pane.GetType().GetMethod("fireHighlightMouseEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
@@ -54,6 +59,8 @@ namespace Lornevia.Tests
             for (int i = 1; i <= 4; i++)
                 fire.Invoke(pane, new object[] { 1, 1, x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4, 1, pane, null });
             fire.Invoke(pane, new object[] { 6, 1, x1, y1, 1, pane, null });
+            // and the pointer moves on (moved, 4, no button)
+            fire.Invoke(pane, new object[] { 4, 0, x1 + 1, y1, 0, pane, null });
         }
 
         [Fact]
@@ -61,7 +68,6 @@ namespace Lornevia.Tests
         {
             DataNode image = ImagingTests.Image((x, y) => x >= 24 && x < 40 && y >= 24 && y < 40 ? 900 : 100);
             InteractionScheme.Model.template();
-            Console.WriteLine("NS " + InteractionScheme.Infoset.instance.getNamespace());
             string file = Path.Combine(AppFixture.NewFolder(), "scheme.xml");
             File.WriteAllText(file, string.Format(Scheme, string.Format(Item, "WindowLevel", 0) + string.Format(Item, "Zoom", 1) + string.Format(Item, "Pan", 2)));
             Ui.Run(() =>
@@ -82,11 +88,8 @@ namespace Lornevia.Tests
                 // the interactor port, as a page joined onto the viewer gives it
                 viewer.addPort(new Port.Definition(FormsViewer.INTERACTOR, false, Port.Definition.Unlimited, Port.Definition.Anything));
                 InteractionScheme scheme = new InteractionScheme();
-                Console.WriteLine("READ " + lornevia.application.data.utilities.DataSetUtil.readModel(file));
                 scheme.setModel(lornevia.application.data.utilities.DataSetUtil.readModel(file));
                 viewer.port(FormsViewer.INTERACTOR).connect("scheme", scheme);
-                foreach (object o in AppFixture.Items<object>(viewer.port(FormsViewer.INTERACTOR).pins())) Console.WriteLine("PIN " + ((Pin)o).name() + " " + ((Pin)o).wire());
-                Console.WriteLine("MODEL " + scheme.getModel().name() + " " + scheme.getModel().contains(InteractionScheme.Model.configuration) + " " + lornevia.application.services.interactionmgr.InteractionMgr.getGlobalInstance().getInteractionFactory().getInteraction("WindowLevel"));
                 Assert.True(viewer.port(FormsViewer.INTERACTOR).contains(typeof(GreyScale).FullName));
                 Assert.True(viewer.port(FormsViewer.INTERACTOR).contains(typeof(lornevia.application.imaging.interactors.DisplayedArea).FullName));
 
@@ -102,24 +105,27 @@ namespace Lornevia.Tests
 
                 // window/level: the current interaction (a left drag changes the presentation's window)
                 DataSet voi = ((DataSet)presentation).getDataSetAt(Dicom.softcopyVoiLutSequence, 0, null);
-                string center = voi.getStringAt(Dicom.windowCenter, 0, null), width = voi.getStringAt(Dicom.windowWidth, 0, null);
+                string center = Value(voi, Dicom.windowCenter), width = Value(voi, Dicom.windowWidth);
                 Drag(pane, cx, cy, cx + 40, cy + 20);
-                Assert.True(Until(() => voi.getStringAt(Dicom.windowCenter, 0, null) != center && voi.getStringAt(Dicom.windowWidth, 0, null) != width, 10), "window/level unchanged");
+                Assert.True(Until(() => Value(voi, Dicom.windowCenter) != center && Value(voi, Dicom.windowWidth) != width, 10), "window/level unchanged");
 
-                // zoom: the displayed area shrinks under a drag
-                DataSet area0 = ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null);
-                string before = area0.ToString();
+                // zoom: dragging up shrinks the displayed area (1,1)-(64,64) about its centre
+                DataSet area = ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null);
+                Func<int[]> corners = () => new[] { area.getIntAt(Dicom.displayedAreaTopLeftHandCorner, 0), area.getIntAt(Dicom.displayedAreaBottomRightHandCorner, 0) };
+                Assert.Equal(new[] { 1, 64 }, corners());
                 scheme.setCurrentInteraction("Zoom");
-                center = voi.getStringAt(Dicom.windowCenter, 0, null);
-                Drag(pane, cx, cy, cx, cy - 40);
-                Assert.True(Until(() => ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null).ToString() != before, 10), "zoom unchanged");
-                Assert.Equal(center, voi.getStringAt(Dicom.windowCenter, 0, null));
+                center = Value(voi, Dicom.windowCenter);
+                Drag(pane, cx, cy, cx, cy - 8);
+                Assert.True(Until(() => corners()[0] > 1 && corners()[1] < 64, 10), "zoom unchanged");
+                Assert.Equal(65, corners()[0] + corners()[1]);
+                Assert.Equal(center, Value(voi, Dicom.windowCenter));
 
-                // pan: the displayed area moves under a drag
-                before = ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null).ToString();
+                // pan: dragging right moves the displayed area left over the image, keeping its size
+                int[] zoomed = corners();
                 scheme.setCurrentInteraction("Pan");
-                Drag(pane, cx, cy, cx + 30, cy);
-                Assert.True(Until(() => ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null).ToString() != before, 10), "pan unchanged");
+                Drag(pane, cx, cy, cx + 120, cy);
+                Assert.True(Until(() => corners()[0] < zoomed[0], 10), "pan unchanged");
+                Assert.Equal(zoomed[1] - zoomed[0], corners()[1] - corners()[0]);
                 form.Close();
             });
         }
