@@ -2,7 +2,8 @@
 // lornevia.toolkit.imaging.ImagingConnection starts. It keeps the objects the client makes and
 // answers every request the client waits for with a reply of the shape the client reads. What it
 // keeps is real: a raster holds the pixels imported into it (from the file the client names, asking
-// the client for them when a display needs them) and exports them again as a file the client maps;
+// the client for them when a display or an export needs them) and exports them again as a file the
+// client maps (an export of pixels still to be pulled is answered once they are imported);
 // a virtual window exports a blank surface of its size and format; a coordinate transformer maps
 // points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
 // for. Screen windows show their viewports, with their texts and graphics, in the client's windows
@@ -73,6 +74,18 @@ namespace Imaging
 
         private int OptionBytes { get { return (options.Count + 1) * 12; } }
 
+        private readonly List<Action> waiting = new List<Action>();
+
+        /// <summary>Exports the pixels (blank when there are none) as a file the client maps.</summary>
+        private void Export(Client from, int key, int domain, int mode)
+        {
+            string file = Prserver.Store(server, "R" + handle.ToString("x") + "." + key, pixels ?? new byte[Bytes]);
+            int size = pixels != null ? pixels.Length : Bytes;
+            Writer w = Reply(173, key).Int(key).Int(0).Int(domain).Int(mode).Int(OptionBytes).Int(0)
+                .Int(file.Length + 1).Int(0).Int(size);
+            from.Send(Options(w).String(file));
+        }
+
         public override void Specific(int message, Message m, Client from)
         {
             switch (message)
@@ -124,6 +137,13 @@ namespace Imaging
                     from.Send(Reply(299, key).Int(status).Int(0));
                     // loading finished: operation, size, bits, skip, bytes
                     Raise(274, Writer.Event(handle, 274).Int(0).Int(Width).Int(Height).Int(Option(13, 8)).Int(Option(14, 0)).Int(Bytes));
+                    List<Action> exports;
+                    lock (this)
+                    {
+                        exports = new List<Action>(waiting);
+                        waiting.Clear();
+                    }
+                    foreach (Action export in exports) export();
                     break;
                 }
                 case 538:                                                        // export: key, domain, mode, options
@@ -131,11 +151,15 @@ namespace Imaging
                     int key = m.Int(), domain = m.Int(), mode = m.Int(), bytes = m.Int();
                     Dictionary<int, int> asked = new Dictionary<int, int>();
                     ReadOptions(m, bytes, asked);
-                    string file = Prserver.Store(server, "R" + handle.ToString("x") + "." + key, pixels ?? new byte[Bytes]);
-                    int size = pixels != null ? pixels.Length : Bytes;
-                    Writer w = Reply(173, key).Int(key).Int(0).Int(domain).Int(mode).Int(OptionBytes).Int(0)
-                        .Int(file.Length + 1).Int(0).Int(size);
-                    from.Send(Options(w).String(file));
+                    // pixels the raster may still pull from the client: exported once they are imported
+                    bool defer;
+                    lock (this)
+                    {
+                        defer = pixels == null && pullKey != 0;
+                        if (defer) waiting.Add(() => Export(from, key, domain, mode));
+                    }
+                    if (defer) Need();
+                    else Export(from, key, domain, mode);
                     break;
                 }
                 case 539:                                                        // export released
