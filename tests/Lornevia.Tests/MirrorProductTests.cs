@@ -1,0 +1,285 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using lornevia.application.mirror;
+using lornevia.c4;
+using lornevia.c4.utilities;
+using lornevia.core;
+using lornevia.data.model;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    public class MirrorProductTests : IDisposable
+    {
+        public MirrorProductTests()
+        {
+            Unbind();
+        }
+
+        public void Dispose()
+        {
+            Unbind();
+        }
+
+        /// <summary>
+        /// A product runs in a process (or domain) of its own, where the application singletons ("@Application.*")
+        /// and the product's own bindings are its own: those another product made in this process are dropped.
+        /// </summary>
+        private static void Unbind()
+        {
+            java.util.Map known = (java.util.Map)typeof(ContextBroker).GetField("knownObjects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            foreach (object key in ((java.util.Set)Ui.Call(() => new java.util.HashSet(known.keySet()))).toArray())
+            {
+                string name = (string)key;
+                if (name.StartsWith("@Application.") || name == "#UserRoleManager" || name == "#TrialManager" || name == "#ProgressHub")
+                    Ui.Call(() => ContextBroker.supersede(name, null));
+            }
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
+        }
+
+        static MirrorProductTests()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(C4Tests).TypeHandle);
+            // DICOM as it is once DicomContext's licence ("oe.dicom.base" 1.0, refused by the licence stand-in) is granted.
+            typeof(lornevia.data.dicom.DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+            File.WriteAllText(Path.Combine(ProductCatalog.getUserCatalogLocation(), "i-response.xml"),
+                File.ReadAllText(Path.Combine(MonoProcess.Out, "catalog", "i-response.xml")).Replace("Path=.", "Path=" + MonoProcess.Out).Replace("<productLocation>.<", "<productLocation>" + MonoProcess.Out + "<"));
+            // The site's user roles, added to the role manager's template by its graft.
+            string roles = Path.Combine(Path.GetTempPath(), "roles-" + System.Guid.NewGuid() + ".xml");
+            File.WriteAllText(roles, "<userrolemanager:UserRoleManager xmlns:userrolemanager='urn:UserRoleManager_InfosetStrings' xmlns:config='urn:lornevia.data.Config/config.xml'>"
+                + "<userrolemanager:role><userrolemanager:Role><config:name>Reader</config:name><userrolemanager:user>alice</userrolemanager:user>"
+                + "<userrolemanager:password>secret</userrolemanager:password><userrolemanager:drawMeasurements>true</userrolemanager:drawMeasurements>"
+                + "</userrolemanager:Role></userrolemanager:role></userrolemanager:UserRoleManager>");
+            lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/data/utilities/UserRoleManager.graft", "file://" + roles);
+        }
+
+        private class DebugHandler : lornevia.util.Logger.Handler
+        {
+            public override void handle(lornevia.util.Logger.Event e) { Console.Error.WriteLine("LOG " + e.getLevel() + " " + e.getLoggerName() + " " + e.getMessage()); }
+        }
+
+        [Fact]
+        public void ProductStartsOnLoginAndLoad()
+        {
+            lornevia.util.Logger.getRootLogger().addHandler(new DebugHandler());
+            AsyncResult created = ProductFactory.getInstance().createProduct("i-response", null, ProductFactoryBase.CreatePolicy.Internal);
+            Assert.True(Ui.Until(() => created.isComplete()), "creation did not complete");
+            string refusal = ((ProductFactoryBase.CreateResult)created).getError();
+            Assert.True(refusal.Contains("C4 Certificate is missing"), refusal);
+
+            IResponse product = Ui.Call(() => new IResponse());
+            Ui.Call(() => product.addDecoration("fullUI"));
+            Ui.Call(() => product.setModel(ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Name)));
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Login), "no login page");
+
+            Control login = Ui.Call(() => product.getMainUI().getLogin());
+            Ui.Call(() =>
+            {
+                Field<TextBox>(login, "txtUserID").Text = "alice";
+                Field<TextBox>(login, "txtPassword").Text = "secret";
+                Field<Button>(login, "btnLogin").PerformClick();
+            });
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Load), "no load page");
+        }
+    
+        [Fact]
+        public void ReviewOfLoadedSeries()
+        {
+            lornevia.util.Logger.getRootLogger().addHandler(new DebugHandler());
+            string dir = TempDir();
+            string[] files = new string[4];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = Image(dir, "MR", "1.2.826.0.1.3680043.9.7.1", "1.2.826.0.1.3680043.9.7.1.1", "1.2.826.0.1.3680043.9.7.1.1." + (i + 1), i + 1, 16, 16);
+            IResponse product = Ui.Call(() => new IResponse());
+            Ui.Call(() => product.setHost(product));
+            Ui.Call(() => product.setModel(ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Name)));
+            Ui.Call(() => product.getDataContext().loadData(files));
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
+        }
+
+        /// <summary>Takes the application's log messages (HIPAA audit entries among them).</summary>
+        private sealed class Audit : lornevia.application.core.interfaces.Logger.Handler
+        {
+            public readonly System.Collections.Generic.List<lornevia.application.core.utilities.LogMessage> entries = new System.Collections.Generic.List<lornevia.application.core.utilities.LogMessage>();
+
+            public void handle(object message)
+            {
+                if (message is lornevia.application.core.utilities.LogMessage)
+                    lock (entries)
+                        entries.Add((lornevia.application.core.utilities.LogMessage)message);
+            }
+
+            public bool Has(string action, string key, string value)
+            {
+                lock (entries)
+                    return entries.Exists(m => action.Equals(m.getExtras().get("#Action")) && value.Equals(m.getExtras().get(key)));
+            }
+        }
+
+        /// <summary>Clicks OK in the folder dialogs that open on the UI thread, keeping the folder they propose.</summary>
+        private static void AcceptFolderDialogs()
+        {
+            Ui.Post(() =>
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (o, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                        if (form.Text == "Browse For Folder")
+                            foreach (Button button in Controls(form).OfType<Button>())
+                                if (button.Text == "OK")
+                                    button.PerformClick();
+                };
+                timer.Start();
+            });
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Controls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandchild in Controls(child))
+                    yield return grandchild;
+            }
+        }
+
+        /// <summary>The product, made as the factory makes a product it accepts and standalone (its own host), with the
+        /// series of the files loaded as the study list loads them (into its data context).</summary>
+        private static IResponse StartWithSeries(bool fullUI, params string[] files)
+        {
+            IResponse product = Ui.Call(() => new IResponse());
+            if (fullUI)
+                Ui.Call(() => product.addDecoration("fullUI"));
+            Ui.Call(() => product.setHost(product));
+            AsyncResult initialized = Ui.Call(() => product.initialize());
+            Assert.True(Ui.Until(() => initialized.isComplete()), "initialization did not complete");
+            Ui.Call(() => product.getDataContext().loadData(files));
+            return product;
+        }
+
+        [Fact]
+        public void SeriesIsSavedAndExportedToADicomNode()
+        {
+            string dir = TempDir(), data = TempDir(), received = TempDir();
+            string study = "1.2.826.0.1.3680043.9.7.2", series = study + ".1";
+            string[] files = new string[3];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = Image(dir, "MR", study, series, series + "." + (i + 1), i + 1, 16, 16);
+            lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/DataDirectory", data);
+            IResponse product = StartWithSeries(false, files);
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
+            Audit audit = new Audit();
+            Ui.Call(() => ((lornevia.application.core.interfaces.Logger)ContextBroker.bindToObject("@Application.Logger")).addHandler(audit));
+
+            // Save: a series handed to the product's output port (as the layer and diffusion controls hand theirs) is
+            // written as Part-10 files into the folder chosen (the data directory proposed), and audited.
+            AcceptFolderDialogs();
+            DataNode loaded = Ui.Call(() => ((DataNode)product.getMirrorContext().getSource().content().iterator().next()).getParent());
+            Ui.Call(() => product.port("#OutputPort").connect(loaded));
+            Assert.True(Ui.Until(() => Directory.GetFiles(data).Length == 3 && audit.Has("New series created", "#SeriesId", series)), "the series was not saved: " + string.Join(",", Directory.GetFiles(data)) + " / " + string.Join(";", audit.entries.Select(m => m.getExtras().ToString())));
+            Assert.Equal(Pixels(files[0]), Pixels(Path.Combine(data, series + ".1.dcm")));
+
+            // Export to the DICOM node that fromP10ToDicomServer names, chosen from the File menu.
+            int port = FreePort(), local = FreePort();
+            // The site's DICOM services, as DcmSCU.setServices reads them: the store SCU and what it offers.
+            string pc = "<transferSyntax name='1.2.840.10008.1.2.1'/><transferSyntax name='1.2.840.10008.1.2'/></presentationContext>";
+            lornevia.data.dicom.DcmSCU.setServices(lornevia.data.dicom.DicomContext.getContext(lornevia.data.dicom.DicomContext.DEFAULT), new java.io.StringReader("<ServiceList name='DicomDefault'>"
+                + "<service name='StoreSCU' aetitle='MIRROR'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.1.4'>" + pc + "</service></ServiceList>"));
+            lornevia.util.Platform.setSystemProperty("lornevia/application/iresponse/fromP10ToDicomServer", "NODE/127.0.0.1:" + port + "/MIRROR/localhost:" + local);
+            using (System.Diagnostics.Process node = StartPeer("storescp", "--aetitle NODE -od " + received + " " + port, port))
+            {
+                Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.ExportToDicomNode"));
+                Assert.True(Ui.Until(() => Directory.GetFiles(received).Length == 3), "the series did not reach the node");
+                node.Kill();
+            }
+            Assert.Equal(Pixels(files[1]), Pixels(Path.Combine(received, "MR." + series + ".2")));
+        }
+
+        /// <summary>The pixel data of a Part-10 file, as dcmtk's dcmdump writes it out.</summary>
+        private static byte[] Pixels(string file)
+        {
+            string dir = TempDir();
+            Assert.Equal(0, Run("dcmdump", "-q +W " + dir + " " + file));
+            return File.ReadAllBytes(Directory.GetFiles(dir, "*.raw").Single());
+        }
+
+        private static int FreePort()
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>A dcmtk peer, once it listens on its port.</summary>
+        private static System.Diagnostics.Process StartPeer(string program, string arguments, int port)
+        {
+            System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(program, arguments) { UseShellExecute = false });
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (new System.Net.Sockets.TcpClient("127.0.0.1", port))
+                        return process;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+            process.Kill();
+            throw new InvalidOperationException(program + " didn't start");
+        }
+
+        private static string TempDir()
+        {
+            return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mirror-" + System.Guid.NewGuid())).FullName;
+        }
+
+        private static int Run(string program, string arguments)
+        {
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            {
+                process.StandardError.ReadToEndAsync();
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
+        /// <summary>An image of the given modality (16 bit, a ramp), written by dcmtk's dump2dcm.</summary>
+        private static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows)
+        {
+            byte[] pixels = new byte[columns * rows * 2];
+            for (int i = 0; i < columns * rows; i++)
+            {
+                pixels[2 * i] = (byte)(i * 7);
+                pixels[2 * i + 1] = (byte)((i * 7) >> 8 & 0x0F);
+            }
+            string raw = Path.Combine(dir, sop + ".raw");
+            File.WriteAllBytes(raw, pixels);
+            string sopClass = modality == "PT" ? "=PositronEmissionTomographyImageStorage" : modality == "CT" ? "=CTImageStorage" : "=MRImageStorage";
+            string dump = Path.Combine(dir, sop + ".dump");
+            File.WriteAllText(dump, "(0002,0001) OB 00\\01\n(0002,0002) UI " + sopClass + "\n(0002,0003) UI [" + sop + "]\n(0002,0010) UI =LittleEndianExplicit\n"
+                + "(0008,0016) UI " + sopClass + "\n(0008,0018) UI [" + sop + "]\n(0008,0020) DA [20240102]\n(0008,0060) CS [" + modality + "]\n"
+                + "(0008,103e) LO [" + modality + " series]\n(0010,0010) PN [Doe^Jane]\n(0010,0020) LO [PID9]\n(0020,000d) UI [" + study + "]\n"
+                + "(0020,000e) UI [" + series + "]\n(0020,0011) IS [1]\n(0020,0013) IS [" + number + "]\n(0020,0032) DS [0\\0\\" + (number * 5) + "]\n"
+                + "(0020,0037) DS [1\\0\\0\\0\\1\\0]\n(0020,1041) DS [" + (number * 5) + "]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
+                + "(0028,0010) US " + rows + "\n(0028,0011) US " + columns + "\n(0028,0030) DS [1\\1]\n(0018,0050) DS [5]\n(0028,0100) US 16\n(0028,0101) US 12\n"
+                + "(0028,0102) US 11\n(0028,0103) US 0\n(7fe0,0010) OW =" + raw + "\n");
+            string file = Path.Combine(dir, sop + ".dcm");
+            Assert.Equal(0, Run("dump2dcm", dump + " " + file));
+            return file;
+        }
+}
+}
