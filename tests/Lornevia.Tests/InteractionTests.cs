@@ -70,7 +70,7 @@ namespace Lornevia.Tests
             InteractionScheme.Model.template();
             string file = Path.Combine(AppFixture.NewFolder(), "scheme.xml");
             File.WriteAllText(file, string.Format(Scheme, string.Format(Item, "WindowLevel", 0) + string.Format(Item, "Zoom", 1) + string.Format(Item, "Pan", 2)));
-            Ui.Run(() =>
+            Ui.Call(() =>
             {
                 Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
                 FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };

@@ -52,7 +52,7 @@ namespace Lornevia.Tests
             ImagingTests.Image((x, y) => 0);
             Assert.NotNull(AppFixture.Context);
             DataViewlet reference = Series("1.2.3.10", 8), homologous = Series("1.2.3.20", 12);
-            Ui.Run(() =>
+            Ui.Call(() =>
             {
                 RegistrationManager manager = new RegistrationManager();
                 DataSet model = RegistrationManager.Model.template();

@@ -121,7 +121,7 @@ namespace Lornevia.Tests
         [Fact]
         public void VolumeFromSlicesGivesItsMprPlaneBoxClippedStatisticsAndAVolumeRender()
         {
-            Ui.Run(() =>
+            Ui.Call(() =>
             {
                 DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
                 // a coronal plane through row 5 (its rows run down the slices, its columns right to left), and a volume render
@@ -164,7 +164,7 @@ namespace Lornevia.Tests
         [Fact]
         public void ClassificationEditorColourDialogAndBrowsersOpenOnAVolume()
         {
-            Ui.Run(() =>
+            Ui.Call(() =>
             {
                 DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
                 DataSet vr = Rendered(series, volume, null, 32, 32, new[] { 7.5, 7.5, 3.5 }, new double[] { 0, 0, 1 }, new double[] { 0, 1, 0 });
