@@ -136,6 +136,12 @@ namespace Lornevia.Tests
             Call<object>(() => { action(); return null; });
         }
 
+        /// <summary>Runs a job on the UI thread (the imaging tests' name for Call).</summary>
+        public static void Run(Action action)
+        {
+            Call(action);
+        }
+
         /// <summary>Waits (off the UI thread) until the condition, checked on the UI thread, holds.</summary>
         public static bool Until(Func<bool> condition, int timeoutMs = 60000)
         {
