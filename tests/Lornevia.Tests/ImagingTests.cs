@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -211,6 +212,34 @@ namespace Lornevia.Tests
             Assert.Equal(120, measurer.pixelMinimum((DataSet)image, roi), 6);
             Assert.Equal(219, measurer.pixelMaximum((DataSet)image, roi), 6);
             Assert.Equal(Math.Sqrt(100 * 8.25 + 8.25), measurer.pixelStandardDeviation((DataSet)image, roi), 6);
+        }
+
+        [Fact]
+        public void GraphicTypesAreMeasuredAsTheShapesTheyStandFor()
+        {
+            DataNode image = Image((x, y) => 10 * x + y);
+            // a polyline ending where it starts is a polygon: the pixels of columns 10-19, rows 20-29
+            DataSet ring = Graphic("POLYLINE", 10, 20, 20, 20, 20, 30, 10, 30, 10, 20);
+            // a polygon constrained to a rectangle is its points' bounding box: columns 1-3, rows 2-6 (not the triangle)
+            DataSet rectangle = Graphic("POLYGON", 1, 5, 4, 2, 3, 7);
+            rectangle.setAt(Dicom.graphicConstraint, 0, "RECTANGLE");
+            // a circle by its centre and a point on its rim (radius 5)
+            DataSet circle = Graphic("CIRCLE", 30, 30, 33, 34);
+            // an ellipse by its major axis (points 0-1, upright: 20 long) and its minor axis (points 2-3: 10 long)
+            DataSet ellipse = Graphic("ELLIPSE", 40, 30, 40, 50, 35, 40, 45, 40);
+            Annotated(image, ring, rectangle, circle, ellipse);
+            Measurer measurer = new Measurer();
+
+            Assert.Equal(100, measurer.pixelCount((DataSet)image, ring));
+            Assert.Equal(10 * 14.5 + 24.5, measurer.pixelMean((DataSet)image, ring), 6);
+            Assert.Equal(15, measurer.area(rectangle), 6);
+            Assert.Equal(15, measurer.pixelCount((DataSet)image, rectangle));
+            Assert.Equal(10 * 2 + 4, measurer.pixelMean((DataSet)image, rectangle), 6);
+            Assert.Equal(25 * Math.PI, measurer.area(circle), 6);
+            Assert.Equal(50 * Math.PI, measurer.area(ellipse), 6);
+            // the ellipse lies along its major axis: 10 wide, 20 high
+            lornevia.toolkit.utility.Extents extents = measurer.extents(ellipse);
+            Assert.Equal(new[] { 35.0, 30, 45, 50 }, new[] { extents.getCorner().x(), extents.getCorner().y(), extents.getOtherCorner().x(), extents.getOtherCorner().y() }.Select(v => Math.Round(v, 6)));
         }
     }
 
