@@ -162,6 +162,36 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void SeriesDensityRangeSpansItsSlicesStoredRangesThroughTheirRescale()
+        {
+            Ui.Run(() =>
+            {
+                // three slices declaring their smallest and largest stored values, rescaled by 1000 - stored
+                DataViewlet slices = Slices(0, 1, 2);
+                int[][] ranges = { new[] { 40, 900 }, new[] { 10, 700 }, new[] { 60, 1200 } };
+                int i = 0;
+                for (java.util.Iterator it = slices.content().iterator(); it.hasNext(); i++)
+                {
+                    DataSet image = (DataSet)it.next();
+                    image.setAt(Dicom.smallestImagePixelValue, 0, ranges[i][0]);
+                    image.setAt(Dicom.largestImagePixelValue, 0, ranges[i][1]);
+                    image.setAt(Dicom.rescaleIntercept, 0, 1000.0);
+                    image.setAt(Dicom.rescaleSlope, 0, -1.0);
+                }
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                Render(slices, Rendered(series, volume, "REFORMAT", 8, 16, new[] { 7.5, 5, 1 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 }));
+                Pump(500);
+                ContextAspectFactory context = (ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext");
+
+                // stored: the smallest and largest of all slices; modality: the same through the falling rescale
+                Assert.Equal(new[] { 10 }, (int[])series.aspects(context).get(7));
+                Assert.Equal(new[] { 1200 }, (int[])series.aspects(context).get(8));
+                Assert.Equal(new[] { 1000 - 1200 }, (int[])series.aspects(context).get(12));
+                Assert.Equal(new[] { 1000 - 10 }, (int[])series.aspects(context).get(13));
+            });
+        }
+
+        [Fact]
         public void ClassificationEditorColourDialogAndBrowsersOpenOnAVolume()
         {
             Ui.Run(() =>
