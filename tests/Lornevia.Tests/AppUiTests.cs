@@ -80,7 +80,7 @@ namespace Lornevia.Tests
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The WinForms thread of the tests of parts 026 and 024: it runs a message loop, and the program's postmaster
+    /// The program's UI thread in the tests: it runs a message loop, and the program's postmaster
     /// ("#Postmaster"), which dispatches on the thread that makes it, is made there.
     /// </summary>
     internal static class Ui
@@ -134,12 +134,6 @@ namespace Lornevia.Tests
         public static void Call(Action action)
         {
             Call<object>(() => { action(); return null; });
-        }
-
-        /// <summary>Runs a job on the UI thread (the imaging tests' name for Call).</summary>
-        public static void Run(Action action)
-        {
-            Call(action);
         }
 
         /// <summary>Waits (off the UI thread) until the condition, checked on the UI thread, holds.</summary>
