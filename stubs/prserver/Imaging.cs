@@ -1,12 +1,16 @@
 // Stands in for prserver.exe, the toolkit's imaging (rendering) server that
-// lornevia.toolkit.imaging.ImagingConnection starts. It renders nothing: it keeps the objects the
-// client makes and answers every request the client waits for with a reply of the shape the client
-// reads. What it keeps is real: a raster holds the pixels imported into it (from the file the client
-// names) and exports them again as a file the client maps; a virtual window exports a blank surface
-// of its size and format; a coordinate transformer maps points unchanged; the registrar numbers the
-// names it is asked for and makes the singletons asked for; timers, runs and queries report an idle
-// server with nothing found (no measurement, no seed, no region, no match). Licence options are
-// not read.
+// lornevia.toolkit.imaging.ImagingConnection starts. It keeps the objects the client makes and
+// answers every request the client waits for with a reply of the shape the client reads. What it
+// keeps is real: a raster holds the pixels imported into it (from the file the client names, asking
+// the client for them when a display or an export needs them) and exports them again as a file the
+// client maps (an export of pixels still to be pulled is answered once they are imported);
+// a virtual window exports a blank surface of its size and format; a coordinate transformer maps
+// points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
+// for. Screen windows show their viewports, with their texts and graphics, in the client's windows
+// (Display.cs, Overlay.cs, Screen.cs); 2D measurements measure shapes and pixels (Measure.cs);
+// slice stacks are reformatted and measured in 3D (Volume3D.cs).
+// Timers, runs and the queries not named there report an idle server with nothing found. Licence
+// options are not read.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,13 +19,69 @@ using Toolkit.Server;
 namespace Imaging
 {
     /// <summary>A raster: its options (size, pixel format) and the pixels imported into it.</summary>
-    public sealed class Raster : ServerObject
+    public sealed class Raster : Node
     {
         public readonly SortedDictionary<int, int> options = new SortedDictionary<int, int>();
         public byte[] pixels;
         private double[] frame = { 0, 0, 0, 1, 0, 0, 0, 1, 0 };
+        private int computed = -1;
 
-        private int Option(int key, int def) { int v; return options.TryGetValue(key, out v) ? v : def; }
+        /// <summary>Where the raster lies: its origin, row and column directions (origin in units of the column spacing).</summary>
+        public double[] Frame { get { return frame; } }
+
+        private int pullKey;
+        private Client puller;
+        private bool engaged;
+
+        /// <summary>
+        /// The pixels for a display: when there are none yet and the client lets the raster pull them,
+        /// the client is told once that the raster is engaged (it then imports them).
+        /// </summary>
+        public byte[] Need()
+        {
+            Reformat input = Input(1) as Reformat;
+            if (input != null)
+            {
+                // a raster fed by a reformat holds its image, made again after any change
+                int changes = server.changes;
+                if (computed != changes)
+                {
+                    computed = changes;
+                    Raster like;
+                    double[] values = input.Compute(out like);
+                    if (values == null) return pixels = null;
+                    int bits = like.Option(13, 16), skip = like.Option(14, 0), step = Math.Max(1, (bits + skip + 7) / 8);
+                    byte[] image = new byte[values.Length * step];
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        long v = (long)Math.Round(values[i]);
+                        for (int b = 0; b < step; b++) image[i * step + b] = (byte)(v >> (8 * b));
+                    }
+                    options[16] = input.width;
+                    options[17] = input.height;
+                    options[13] = bits;
+                    options[14] = skip;
+                    options[12] = like.Option(12, 0);
+                    pixels = image;
+                }
+                return pixels;
+            }
+            Client to = null;
+            int key = 0;
+            lock (this)
+            {
+                if (pixels == null && pullKey != 0 && !engaged)
+                {
+                    engaged = true;
+                    to = puller;
+                    key = pullKey;
+                }
+            }
+            if (to != null) to.Send(Reply(295, key).Int(2));
+            return pixels;
+        }
+
+        public int Option(int key, int def) { int v; return options.TryGetValue(key, out v) ? v : def; }
         public int Width { get { return Option(16, 0); } }
         public int Height { get { return Option(17, 0); } }
         public int Bytes { get { return Width * Height * Math.Max(1, (Option(13, 8) + Option(14, 0) + 7) / 8); } }
@@ -45,6 +105,18 @@ namespace Imaging
         }
 
         private int OptionBytes { get { return (options.Count + 1) * 12; } }
+
+        private readonly List<Action> waiting = new List<Action>();
+
+        /// <summary>Exports the pixels (blank when there are none) as a file the client maps.</summary>
+        private void Export(Client from, int key, int domain, int mode)
+        {
+            string file = Prserver.Store(server, "R" + handle.ToString("x") + "." + key, pixels ?? new byte[Bytes]);
+            int size = pixels != null ? pixels.Length : Bytes;
+            Writer w = Reply(173, key).Int(key).Int(0).Int(domain).Int(mode).Int(OptionBytes).Int(0)
+                .Int(file.Length + 1).Int(0).Int(size);
+            from.Send(Options(w).String(file));
+        }
 
         public override void Specific(int message, Message m, Client from)
         {
@@ -97,6 +169,13 @@ namespace Imaging
                     from.Send(Reply(299, key).Int(status).Int(0));
                     // loading finished: operation, size, bits, skip, bytes
                     Raise(274, Writer.Event(handle, 274).Int(0).Int(Width).Int(Height).Int(Option(13, 8)).Int(Option(14, 0)).Int(Bytes));
+                    List<Action> exports;
+                    lock (this)
+                    {
+                        exports = new List<Action>(waiting);
+                        waiting.Clear();
+                    }
+                    foreach (Action export in exports) export();
                     break;
                 }
                 case 538:                                                        // export: key, domain, mode, options
@@ -104,21 +183,32 @@ namespace Imaging
                     int key = m.Int(), domain = m.Int(), mode = m.Int(), bytes = m.Int();
                     Dictionary<int, int> asked = new Dictionary<int, int>();
                     ReadOptions(m, bytes, asked);
-                    string file = Prserver.Store(server, "R" + handle.ToString("x") + "." + key, pixels ?? new byte[Bytes]);
-                    int size = pixels != null ? pixels.Length : Bytes;
-                    Writer w = Reply(173, key).Int(key).Int(0).Int(domain).Int(mode).Int(OptionBytes).Int(0)
-                        .Int(file.Length + 1).Int(0).Int(size);
-                    from.Send(Options(w).String(file));
+                    // pixels the raster may still pull from the client: exported once they are imported
+                    bool defer;
+                    lock (this)
+                    {
+                        defer = pixels == null && pullKey != 0;
+                        if (defer) waiting.Add(() => Export(from, key, domain, mode));
+                    }
+                    if (defer) Need();
+                    else Export(from, key, domain, mode);
                     break;
                 }
                 case 539:                                                        // export released
                 case 555:
                     Prserver.Release(server, "R" + handle.ToString("x") + "." + m.Int());
                     break;
-                case 294:                                                        // pull: key, on/off: on (never engaged)
+                case 294:                                                        // pull: key, on/off: on
                 {
                     int key = m.Int();
-                    if (m.Int() != 0) from.Send(Reply(295, key).Int(1));
+                    bool on = m.Int() != 0;
+                    lock (this)
+                    {
+                        pullKey = on ? key : 0;
+                        puller = on ? from : null;
+                        engaged = false;
+                    }
+                    if (on) from.Send(Reply(295, key).Int(1));
                     break;
                 }
             }
@@ -163,7 +253,7 @@ namespace Imaging
     }
 
     /// <summary>The classes whose requests are answered with an idle server or an empty result.</summary>
-    public sealed class Element : ServerObject
+    public class Element : ServerObject
     {
         public override void Specific(int message, Message m, Client from)
         {
@@ -210,12 +300,6 @@ namespace Imaging
                 {
                     int key = m.Int();
                     from.Send(Reply(594, key).Int(m.Int()).Int(0).Int(0));
-                    break;
-                }
-                case 118 * 1000000L + 640:                                       // 2D measurement: bad shape
-                {
-                    int key = m.Int();
-                    from.Send(Reply(120, key).Int(5).Int(m.Int()));
                     break;
                 }
                 case 132 * 1000000L + 810:                                       // 3D measurement: nothing counted
@@ -334,9 +418,23 @@ namespace Imaging
             Server server = new Server(args);
             server.factory = type =>
                 type == 106 ? new Raster() :
+                type == 107 ? new Viewport() :
+                type == 118 ? new Measure() :
+                type == 112 ? new Transform3D() :
+                type == 113 ? new BinaryVolume() :
+                type == 120 ? new Text() :
+                type == 121 ? new Graphic() :
+                type == 123 ? new SliceStack() :
+                type == 124 ? new CutSurface() :
+                type == 125 ? new Reformat() :
+                type == 132 ? new Measure3D() :
+                type == 145 ? new ScreenWindow() :
+                type == 1001 ? new Geometric() :
+                type == 1002 ? new GreyLevel() :
                 type == 200303 ? new VirtualWindow() :
                 type == 20050525 ? new Registrar() :
                 (ServerObject)new Element();
+            Screen.Start(server);
             server.Run();
         }
     }
