@@ -31,17 +31,9 @@ namespace Lornevia.Tests
             Directory.CreateDirectory(ProductCatalog.getUserCatalogLocation());
             File.WriteAllText(Path.Combine(ProductCatalog.getUserCatalogLocation(), ProductId + ".xml"), CatalogXml(ProductId,
                 "ClassName=" + typeof(SampleProduct).FullName + ", Assembly=" + Path.GetFileName(typeof(SampleProduct).Assembly.Location) + ", Path=" + MonoProcess.Out));
-            ManualResetEvent started = new ManualResetEvent(false);
-            Thread ui = new Thread(() =>
-            {
-                Toolkit.getInstance();
-                started.Set();
-                System.Windows.Forms.Application.Run();
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
-            started.WaitOne();
+            // The toolkit on the tests' one UI thread: Mono's X11 driver hangs when two threads pump the display's
+            // events (a window's scroll waits for an expose event that the other thread took).
+            Ui.Call(() => Toolkit.getInstance());
             MasterPort = FreePorts(1);
             Master = StartHub(MasterPort, "");
             Hub.setConnect("127.0.0.1:" + MasterPort);

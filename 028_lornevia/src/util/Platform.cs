@@ -48,6 +48,8 @@ namespace lornevia.util
             Shutdown()
             {
                   AppDomain.CurrentDomain.DomainUnload += shutdownHook;
+                  // The default domain never unloads: its hooks run as the process ends.
+                  AppDomain.CurrentDomain.ProcessExit += shutdownHook;
             }
 
             /// <summary>
