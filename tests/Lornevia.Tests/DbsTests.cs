@@ -80,8 +80,8 @@ namespace Lornevia.Tests
         private static void StoreImage(DatabaseConnection connection, string patient, string study, string series, string sop)
         {
             int p = Store(connection, "Patient", Value(PatientId, patient), Value(PatientName, "Doe^Jane"));
-            int s = Store(connection, "Study", Value(StudyUid, study), Value(StudyPatient, p), Value(StudyDescription, "Head"));
-            int r = Store(connection, "Series", Value(SeriesUid, series), Value(SeriesStudy, s), Value(Modality, "OT"));
+            int s = Store(connection, "Study", Value(StudyUid, study), Value(StudyPatient, p), Value(PatientId, patient), Value(StudyDescription, "Head"));
+            int r = Store(connection, "Series", Value(SeriesUid, series), Value(SeriesStudy, s), Value(StudyUid, study), Value(Modality, "OT"));
             Store(connection, "Image", Value(SopUid, sop), Value(SeriesUid, series), Value(ImageSeries, r));
         }
 

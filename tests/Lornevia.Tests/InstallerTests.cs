@@ -36,8 +36,11 @@ namespace Lornevia.Tests
             File.WriteAllText(Path.Combine(config, "user-dirs.dirs"), "XDG_DESKTOP_DIR=\"" + Desktop + "\"\n");
             File.WriteAllText(Path.Combine(ProductCatalog.getUserCatalogLocation(), Identifier + ".xml"), CatalogEntry());
 
-            // The program as installed in TARGETDIR, with its settings and a hub of its own; its runtime comes from out/.
+            // The program as installed in TARGETDIR (with its native stand-ins), with its settings and a hub of its own;
+            // its managed runtime comes from out/.
             File.Copy(Path.Combine(MonoProcess.Out, "lornevia.c4.exe"), Path.Combine(Target, "lornevia.c4.exe"));
+            foreach (string native in Directory.GetFiles(MonoProcess.Out, "lib*.so"))
+                File.Copy(native, Path.Combine(Target, Path.GetFileName(native)));
             XmlDocument settings = new XmlDocument();
             settings.Load(Path.Combine(MonoProcess.Out, "lornevia.c4.exe.config"));
             XmlNode appSettings = settings.SelectSingleNode("/configuration/appSettings");

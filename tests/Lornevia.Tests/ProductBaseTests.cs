@@ -45,7 +45,7 @@ namespace Lornevia.Tests
             DataSet information = model.getDataSetAt(ProductModel.information, 0, null);
             Assert.Equal(PlugInProduct.Identifier, information.getStringAt(ProductModel.Information.productIdentifier, 0, ""));
             Assert.Same(product, ContextBroker.bindToObject("@Application.Application"));
-            Assert.Same(product, ContextBroker.bindToObject("@Application.DataBackbone"));
+            Assert.Same(Ui.Call(() => product.getDataContext()), ContextBroker.bindToObject("@Application.DataBackbone"));
             Assert.True(ContextBroker.isBound("@Application.ShutdownManager"));
             Assert.True(ContextBroker.isBound("@Application.PageMaker"));
             Assert.Same(StartedProduct.MainWindow, ContextBroker.bindToObject("@Application.MainWindow"));
