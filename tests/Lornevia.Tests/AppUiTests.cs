@@ -171,6 +171,9 @@ namespace Lornevia.Tests
                 list.OnClick_ListViewItem_SelectSamePatient(knee, "SelectSamePatient");
             });
             Assert.Equal(new[] { "Doe,Jane", "Doe,Jane" }, Ui.Call(() => rows.SelectedItems.Cast<ListViewItem>().Select(i => i.SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Patient Name").Index].Text).ToArray()));
+            // Leaving the page (hidden, as the products leave a page) takes the study list's menu off the main window.
+            Ui.Call(() => page.Visible = false);
+            Assert.True(Ui.Until(() => form.Menu == null || !form.Menu.MenuItems.Cast<MenuItem>().Any()), "the study list's menu stayed");
             Ui.Call(() => page.Dispose());
         }
 
@@ -338,6 +341,86 @@ namespace Lornevia.Tests
             {
                 scp.Dispose();
             }
+        }
+
+        /// <summary>
+        /// The login, the main menu and the status bar with its progress panel on a page of the product's main window, as
+        /// the products place them (ProductUtil.createControl), each on its model; the login asks the product's
+        /// authentication service of the local setup, over the user roles that a product binds (#UserRoleManager).
+        /// </summary>
+        [Fact]
+        public void LoginMainMenuStatusAndProgressBarsOpenAndAct()
+        {
+            string roles = Path.Combine(Path.GetTempPath(), "roles-" + Guid.NewGuid() + ".xml");
+            File.WriteAllText(roles, "<userrolemanager:UserRoleManager xmlns:userrolemanager='urn:UserRoleManager_InfosetStrings' xmlns:config='urn:lornevia.data.Config/config.xml'>"
+                + "<userrolemanager:role><userrolemanager:Role><config:name>Reader</config:name><userrolemanager:user>alice</userrolemanager:user>"
+                + "<userrolemanager:password>secret</userrolemanager:password></userrolemanager:Role></userrolemanager:role></userrolemanager:UserRoleManager>");
+            lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/data/utilities/UserRoleManager.graft", "file://" + roles);
+            Form form = StartedProduct.MainWindow;
+            PlugInProduct product = StartedProduct.Product;
+            Control page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("main", form));
+            Ui.Call(() =>
+            {
+                lornevia.application.mirror.data.utilities.UserRoleManager manager = new lornevia.application.mirror.data.utilities.UserRoleManager();
+                manager.setModel(lornevia.application.mirror.data.utilities.UserRoleManager.Model.template());
+                ContextBroker.supersede("#UserRoleManager", manager);
+            });
+
+            // A user of the site's roles logs in.
+            Control login = Ui.Call(() => (Control)ProductUtil.createControl(page, typeof(lornevia.application.ui.login.LoginCLR).FullName));
+            DataSet credentials = lornevia.application.ui.login.Login.Model.template();
+            Ui.Call(() =>
+            {
+                ((Portal)login).port(lornevia.application.ui.login.Login.HOST).connect(product);
+                ((Actor)login).setModel(credentials);
+                Field<TextBox>(login, "txtUserID").Text = "alice";
+                Field<TextBox>(login, "txtPassword").Text = "secret";
+            });
+            Ui.Post(() => Field<Button>(login, "btnLogin").PerformClick());
+            Assert.True(Ui.Until(() => credentials.getStringAt(lornevia.application.ui.login.Login.Model.action, 0, "") == "login", 20000), "not logged in");
+            Assert.Equal("alice", credentials.getStringAt(lornevia.application.ui.login.Login.Model.userID, 0, ""));
+
+            // The main menu's items become the window's menu; choosing one names it in the model.
+            Control menu = Ui.Call(() => (Control)ProductUtil.createControl(page, typeof(lornevia.application.ui.mainmenu.MainMenuCLR).FullName));
+            DataSet items = Ui.Call(() =>
+            {
+                DataSet model = ContextBroker.infospace().createDataSet("mainmenu:MainMenu");
+                DataSet file = ContextBroker.infospace().createDataSet("mainmenu:Item");
+                file.setAt(lornevia.data.Config.name, 0, "File");
+                file.setAt(lornevia.application.ui.mainmenu.MainMenu.Model.Item.text, 0, "File");
+                DataSet exit = ContextBroker.infospace().createDataSet("mainmenu:Item");
+                exit.setAt(lornevia.data.Config.name, 0, "Exit");
+                exit.setAt(lornevia.application.ui.mainmenu.MainMenu.Model.Item.text, 0, "Exit");
+                file.add(lornevia.application.ui.mainmenu.MainMenu.Model.item, exit);
+                model.add(lornevia.application.ui.mainmenu.MainMenu.Model.item, file);
+                ((Actor)menu).setModel(model);
+                return model;
+            });
+            Assert.True(Ui.Until(() => form.Menu != null && form.Menu.MenuItems.Count == 1 && form.Menu.MenuItems[0].MenuItems.Count == 1), "no menu");
+            Assert.Equal("Exit", Ui.Call(() => form.Menu.MenuItems[0].MenuItems[0].Text));
+            Ui.Call(() => form.Menu.MenuItems[0].MenuItems[0].PerformClick());
+            Assert.True(Ui.Until(() => items.getStringAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "") != ""), "nothing chosen");
+            Assert.Contains("Exit", items.getStringAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, ""));
+
+            // The status bar's progress panel shows the progress of an entry of its model.
+            Control status = Ui.Call(() => (Control)ProductUtil.createControl(page, typeof(lornevia.application.ui.statusbar.StatusBarCLR).FullName));
+            Ui.Call(() => ((Actor)status).setModel(lornevia.application.ui.statusbar.StatusBar.Model.template()));
+            Assert.True(Ui.Until(() => ((Portal)status).port("#PanelPort").pin("#Progress").wire() != null), "no progress panel");
+            Control progress = Ui.Call(() => (Control)((Portal)status).port("#PanelPort").pin("#Progress").wire());
+            Ui.Call(() =>
+            {
+                DataSet bar = lornevia.application.ui.progressbar.ProgressBar.Model.template();
+                ((Actor)progress).setModel(bar);
+                DataSet loading = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+                loading.setAt(lornevia.application.ui.progressbar.ProgressBar.Model.Progress.name, 0, "DataLoading");
+                loading.setAt(lornevia.application.ui.progressbar.ProgressBar.Model.Progress.count, 0, 3);
+                loading.setAt(lornevia.application.ui.progressbar.ProgressBar.Model.Progress.total, 0, 10);
+                loading.setAt(lornevia.application.ui.progressbar.ProgressBar.Model.Progress.message, 0, "Loading: {c} of {t}, {p}%");
+                bar.add(lornevia.application.ui.progressbar.ProgressBar.Model.progress, loading);
+            });
+            lornevia.application.ui.progressbar.ProgressBar core = Field<lornevia.application.ui.progressbar.ProgressBar>(progress, "core");
+            Assert.True(Ui.Until(() => core.getMessage() == "Loading: 3 of 10, 30%"), "progress: " + Ui.Call(() => core.getMessage()));
+            Ui.Call(() => page.Dispose());
         }
 
         [Fact]
