@@ -9,12 +9,14 @@ namespace lornevia.core
     {
         /// <summary>
         /// The licence provider and the postmaster are bound from the start, through references
-        /// that create them on first use.
+        /// that create them on first use; the window toolkit by its name (the program's windows
+        /// are Windows Forms).
         /// </summary>
         static ContextBroker()
         {
             knownObjects.put(LICENSE_PROVIDER, _licreference);
             knownObjects.put(POSTMASTER, new PostmasterReference());
+            knownObjects.put(WINDOW_TOOLKIT, FORMS_WINDOW_TOOLKIT);
         }
 
         /// <summary>

@@ -23,9 +23,9 @@ namespace lornevia.imaging.viewer
         private partial class IndexationSwitcher
         {
             /// <summary>
-            /// An indexer takes the '#Indexer' property of the control model as its model (the
-            /// indexer template when the model has none); a pin that goes away drops its scroll
-            /// and offset bookkeeping.
+            /// An indexer takes as its model the renderer's indexer node of its pin (by the pin's
+            /// name), which is added when the renderer has none; a pin that goes away drops its
+            /// scroll and offset bookkeeping.
             /// </summary>
             private void setIndexerModel(Indexer indexer, lornevia.core.Pin pin, bool attach)
             {
@@ -38,8 +38,19 @@ namespace lornevia.imaging.viewer
                 DataSet model = this.owner.sentry.getDataSet();
                 if (indexer == null || model == null)
                     return;
-                DataEntity[] found = ((DataEntity) model).select("config:property/config:Property[config:name='#Indexer']");
-                indexer.setModel(found.Length > 0 ? (DataSet) found[0] : Indexer.Model.template());
+                DataSet node = null;
+                for (int i = 0; i < model.sizeOf(Renderer.Model.indexer, 0) && node == null; i++)
+                {
+                    if (pin.name().Equals(model.getDataSetAt(Renderer.Model.indexer, i).getStringAt(Indexer.Model.pin, 0, "")))
+                        node = model.getDataSetAt(Renderer.Model.indexer, i);
+                }
+                if (node == null)
+                {
+                    node = (DataSet) lornevia.core.ContextBroker.infospace().createDataSet(Renderer.Model.Indexer.Name);
+                    node.setAt(Indexer.Model.pin, 0, pin.name());
+                    model.add(Renderer.Model.indexer, node);
+                }
+                indexer.setModel(node);
             }
         }
 

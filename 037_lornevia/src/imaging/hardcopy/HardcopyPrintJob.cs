@@ -60,6 +60,16 @@ namespace lornevia.imaging.hardcopy
             {
                 this.jobQueue = queue;
             }
+
+            // The imaging context makes the hardcopy sheets of the queued job protocols.
+            lock (manufacturer)
+            {
+                if (!contexts.contains(this.imaging))
+                {
+                    contexts.add(this.imaging);
+                    this.imaging.add(manufacturer);
+                }
+            }
         }
 
         #endregion Default constructors
@@ -131,7 +141,11 @@ namespace lornevia.imaging.hardcopy
             {
                 pruneSheetOptions(options);
             }
-            ((AsyncQueue)this.jobQueue).submit(jobCookie, sheet, options);
+            // The queue holds the sheet as a hardcopy sheet with the protocol's content, which
+            // the imaging context binds to a HardcopySheet.
+            DataSet host = (DataSet)ContextBroker.infospace().createDataSet(Infoset.Model.HardcopySheet);
+            host.replace(sheet);
+            ((AsyncQueue)this.jobQueue).submit(jobCookie, host, options);
             journal.nextSheet++;
             if (statusSync != null && journal.numSheets > 0)
             {
@@ -309,6 +323,9 @@ namespace lornevia.imaging.hardcopy
         /**@property private; Used to get access to io and toolkit interface properties*/
         private static readonly ContextAspect.Factory manufacturer = new ImagingAspectFactory();
 
+        /** The imaging contexts the manufacturer is added to. */
+        private static readonly List contexts = new ArrayList();
+
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/ContextAspect+Factory;")]
         [com.ms.vjsharp.cor.InnerAttribute]
@@ -318,10 +335,10 @@ namespace lornevia.imaging.hardcopy
             {
             }
 
-            /// <summary>A job protocol in the imaging context is a hardcopy sheet.</summary>
+            /// <summary>A hardcopy sheet in the imaging context is a HardcopySheet; others are not made here.</summary>
             public virtual ContextAspect instantiate(string moniker, DataSet host, ContextAspectFactory factory)
             {
-                return new HardcopySheet(host, (ImagingContext)factory);
+                return Infoset.Model.HardcopySheet.Equals(moniker) ? new HardcopySheet(host, (ImagingContext)factory) : null;
             }
         }
 

@@ -75,21 +75,29 @@ public sealed partial class ProtocolPreviewController {
             throw new java.lang.IllegalArgumentException("invalid sheet index");
         }
         Page page = (Page)pages.get(index);
+        // The renderings of the sheet's cells, which the print job completes before the sheet
+        // goes out: the protocol's aspect in the preview's context.
+        DataUtilities.AsyncResults results = new DataUtilities.AsyncResults((ImagingContext)ContextBroker.bindToObject("#ImagingContext"));
+        DataSet protocol;
         if (page.externalProtocol) {
-            return page.wrapper.getProtocol();
+            protocol = page.wrapper.getProtocol();
         }
-        ProtocolWrapper printable = new ProtocolWrapper();
-        printable.addPrintableComposite(page.compositeName);
-        printable.setAbsoluteLayout(page.layout);
-        String[] cells = printable.getCellNames();
-        for (int i = 0; i < cells.Length && i < page.cellOccupied.Length; i++) {
-            if (!page.cellOccupied[i]) {
-                continue;
+        else {
+            ProtocolWrapper printable = new ProtocolWrapper();
+            printable.addPrintableComposite(page.compositeName);
+            printable.setAbsoluteLayout(page.layout);
+            String[] cells = printable.getCellNames();
+            for (int i = 0; i < cells.Length && i < page.cellOccupied.Length; i++) {
+                if (!page.cellOccupied[i]) {
+                    continue;
+                }
+                results.add(new AsyncResult[] { convertViewer(printable, page.currencyListeners[i].viewer, getContentName(i)) });
+                printable.setCellContent(cells[i], getContentName(i));
             }
-            convertViewer(printable, page.currencyListeners[i].viewer, getContentName(i)).complete();
-            printable.setCellContent(cells[i], getContentName(i));
+            protocol = printable.getProtocol();
         }
-        return printable.getProtocol();
+        protocol.setAspect((Context)parent, 0, results);
+        return protocol;
     }
 
     /// <summary>The printable protocols of all sheets, reporting the share done.</summary>

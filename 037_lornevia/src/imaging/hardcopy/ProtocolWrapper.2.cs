@@ -23,11 +23,11 @@ namespace lornevia.imaging.hardcopy
 
 		/// <summary>
 		/// Gives every cell of the active composite's layout an empty content slot; without a
-		/// layout there is no table.
+		/// layout (or with the empty one a new composite is given) there is no table.
 		/// </summary>
 		private void generateContentTable()
 		{
-			if (getAbsoluteLayout() == null)
+			if (getAbsoluteLayout() == null || getAbsoluteLayout().Trim().Length == 0)
 				return;
 			String[] cells = getCellNames();
 			String[] content = new String[cells.Length * 2];

@@ -22,15 +22,41 @@ namespace java.lang
         public Throwable(string message, global::System.Exception cause) : base(message, cause)
         {
             detailMessage = message;
-            this.cause = com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause);
+            this.cause = javaCause(cause);
             causeSet = true;
         }
 
         public Throwable(global::System.Exception cause) : base(cause == null ? null : cause.ToString(), cause)
         {
-            detailMessage = cause == null ? null : com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause).ToString();
-            this.cause = com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause);
+            this.cause = javaCause(cause);
+            detailMessage = cause == null ? null : this.cause != null ? this.cause.ToString() : cause.ToString();
             causeSet = true;
+        }
+
+        /// <summary>The .NET exception being turned into its Java counterpart on this thread.</summary>
+        [global::System.ThreadStatic]
+        private static global::System.Exception wrapping;
+
+        /// <summary>
+        /// The cause as a Java throwable. The Java counterpart made of a .NET exception (which holds that exception as
+        /// its cause) gets no Java cause of its own, so the wrapping ends.
+        /// </summary>
+        private static Throwable javaCause(global::System.Exception cause)
+        {
+            if (cause == null || cause == wrapping)
+            {
+                return null;
+            }
+            global::System.Exception outer = wrapping;
+            wrapping = cause;
+            try
+            {
+                return com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(cause);
+            }
+            finally
+            {
+                wrapping = outer;
+            }
         }
 
         /// <summary>The detail message, or null when none was given (unlike Exception.Message).</summary>
