@@ -360,9 +360,10 @@ namespace lornevia.imaging.viewer
     private void defineState(int name, Proxy up, Proxy down)
     {
       Multiplexor.Links links = new Multiplexor.Links(2);
-      // mx_disp routes the connection through multiplexor links. Otherwise the site is fed
-      // directly and the links stay empty.
-      if (Switcher.mx_disp)
+      // mx_disp routes the connection through multiplexor links, as does a virtual (off-screen)
+      // site, which takes no direct input. Otherwise the site is fed directly and the links stay
+      // empty.
+      if (Switcher.mx_disp || down is VirtualWindow)
         links.append(up, down);
       else
         ((ScreenWindow) down).setInput((Topology.DisplayExporter) up);

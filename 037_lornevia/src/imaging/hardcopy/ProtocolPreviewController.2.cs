@@ -86,6 +86,11 @@ public sealed partial class ProtocolPreviewController {
             ProtocolWrapper printable = new ProtocolWrapper();
             printable.addPrintableComposite(page.compositeName);
             printable.setAbsoluteLayout(page.layout);
+            // The images of the sheet are cached for the print in a folder of their own under the
+            // toolkit's temporary folder (which the sheet's cleanup empties).
+            String cache = lornevia.toolkit.Connection.getTempPath() + '/' + DataUtilities.getNextUid();
+            new java.io.File(cache).mkdirs();
+            new DataUtilities(printable).setCacheDir(cache);
             String[] cells = printable.getCellNames();
             for (int i = 0; i < cells.Length && i < page.cellOccupied.Length; i++) {
                 if (!page.cellOccupied[i]) {
