@@ -52,7 +52,7 @@ namespace Lornevia.Tests
             postmaster = (Postmaster)ContextBroker.bindToObject(ContextBroker.POSTMASTER);
         }
 
-        [Fact(Skip = "in progress: the login's user does not reach Review yet (branch tel)")]
+        [Fact]
         public void TellerenStartsLoadsAStudyFromTheServerAndShowsReview()
         {
             using (Server server = new Server(Archive))
@@ -213,8 +213,16 @@ namespace Lornevia.Tests
             Element(writer, 0x0020000D, "UI", "1.2.3");
             Element(writer, 0x0020000E, "UI", SeriesUid);
             Element(writer, 0x00200013, "IS", "1");
+            Element(writer, 0x00200032, "DS", "0\\0\\0");
+            Element(writer, 0x00200037, "DS", "1\\0\\0\\0\\1\\0");
+            Element(writer, 0x00280004, "CS", "MONOCHROME2");
             Element(writer, 0x00280010, "US", BitConverter.GetBytes((short)3));
             Element(writer, 0x00280011, "US", BitConverter.GetBytes((short)4));
+            Element(writer, 0x00280030, "DS", "1\\1");
+            Element(writer, 0x00280100, "US", BitConverter.GetBytes((short)16));
+            Element(writer, 0x00280101, "US", BitConverter.GetBytes((short)12));
+            Element(writer, 0x00280102, "US", BitConverter.GetBytes((short)11));
+            Element(writer, 0x00280103, "US", BitConverter.GetBytes((short)0));
             Element(writer, unchecked((int)0xFFFFEFEF), "CS", new byte[0]);
             return stream.ToArray();
         }

@@ -99,9 +99,8 @@ namespace lornevia.data.dicom.codec
 					return currentAttribute;
 				}
 				object values = DcmChannelCodec.Convert.toArray(el, code);
-				// Text of a numeric attribute is parsed by the data model, one value per part.
-				if (values is string[])
-					values = string.Join("\\", (string[]) values);
+				// Text of a numeric attribute (IS, DS) comes as its parts, each parsed by its attribute
+				// (a part may keep its padding space).
 				return DataCluster.createAttribute(def, values);
 			}
 
