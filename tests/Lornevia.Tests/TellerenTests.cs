@@ -31,6 +31,9 @@ namespace Lornevia.Tests
     {
         private const string SeriesUid = "1.2.3.4", SopUid = "1.2.3.4.5";
         private static readonly Postmaster postmaster;
+        /// <summary>The server of the tests, and the product, started once: c4 hosts one Telleren in a process.</summary>
+        private static readonly Server server = new Server(Archive);
+        private static Started started;
 
         static TellerenTests()
         {
@@ -55,28 +58,92 @@ namespace Lornevia.Tests
         [Fact]
         public void TellerenStartsLoadsAStudyFromTheServerAndShowsReview()
         {
-            using (Server server = new Server(Archive))
-            {
-                Started started = Start(server);
-                Assert.Equal(MainUI.Page.Review, OnUi(() => started.product.getMainUI().getCurrentPage()));
+            Started started = Product();
+            Assert.Equal(MainUI.Page.Review, OnUi(() => started.product.getMainUI().getCurrentPage()));
 
-                Load(started, server, "");
-                Assert.Contains(server.requests, r => r.StartsWith("/stack?") && Get(r, "get") == "slices" && Get(r, "id") == SeriesUid);
-                OnUi(() =>
-                {
-                    // The study is the product's active data, wired to the review page's data port.
-                    DataSource active = started.product.getDataContext().getSource();
-                    Assert.True(active.content().size() > 0);
-                    Portal viewPage = (Portal)started.product.getMainUI().getViewPage();
-                    Assert.True(viewPage.port("#DataPort").containsWire(active));
-                    Assert.Equal(MainUI.Page.Review, started.product.getMainUI().getCurrentPage());
-                    return 0;
-                });
-            }
+            Load(started);
+            Assert.Contains(server.requests, r => r.StartsWith("/stack?") && Get(r, "get") == "slices" && Get(r, "id") == SeriesUid);
+            OnUi(() =>
+            {
+                // The study is the product's active data, wired to the review page's data port.
+                DataSource active = started.product.getDataContext().getSource();
+                Assert.True(active.content().size() > 0);
+                Portal viewPage = (Portal)started.product.getMainUI().getViewPage();
+                Assert.True(viewPage.port("#DataPort").containsWire(active));
+                Assert.Equal(MainUI.Page.Review, started.product.getMainUI().getCurrentPage());
+                return 0;
+            });
+        }
+
+        [Fact]
+        public void MarkupsDrawnOnReviewAreSavedToTheServerAsGspsAndAimAndLoadBack()
+        {
+            Preference.setBoolean(java.lang.Class.FromType(typeof(NetMarkupManager)), NetMarkupManager.OUTPUT_AIM_PREFERENCE, true);
+            Started started = Product();
+            Load(started);
+            OnUi(() =>
+            {
+                // A line on the review page's image, in the current user's layer, as the drawing tools leave it.
+                DataSet presentation = (DataSet)Review(started).presentation(Review(started).image(new DataPoint(0)));
+                DataSet annotation = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+                annotation.setAt(NetContext.GRAPHIC_CREATED_BY, 0, "MEASURE@alice");
+                DataSet line = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Graphic);
+                line.setAt(lornevia.data.dicom.Dicom.graphicAnnotationUnits, 0, "PIXEL");
+                line.setAt(lornevia.data.dicom.Dicom.graphicDimensions, 0, 2);
+                line.setAt(lornevia.data.dicom.Dicom.numberOfGraphicPoints, 0, 2);
+                line.set(lornevia.data.dicom.Dicom.graphicData, new float[] { 0.5f, 1, 2.5f, 2 });
+                line.setAt(lornevia.data.dicom.Dicom.graphicType, 0, "POLYLINE");
+                annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, line);
+                presentation.add(NetContext.GRIPH_ANOTATION, annotation);
+                // Saved as NetContext.saveMarkups saves the series of each review composer (the review protocols, and
+                // so their composers, are not in the tree).
+                ((NetContext)started.product.getDataContext()).getMarkupManager().save(lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(Review(started).image(new DataPoint(0))));
+                return 0;
+            });
+            for (int i = 0; i < 100 && Saved("text/xml") == null; i++)
+                Thread.Sleep(100);
+            byte[] gsps = Saved("application/dicom");
+            Assert.Contains("1.2.840.10008.5.1.4.1.1.11.1", Encoding.ASCII.GetString(gsps));
+            string aim = Encoding.UTF8.GetString(Saved("text/xml"));
+            Assert.Contains("MEASURE@alice", aim);
+            Assert.Contains("xsi:type=\"Polyline\"", aim);
+            Assert.Contains("sopInstanceUID=\"" + SopUid + "\"", aim);
+
+            // Loaded again, the series has the saved line on its image.
+            Load(started);
+            OnUi(() =>
+            {
+                DataSet presentation = (DataSet)Review(started).presentation(Review(started).image(new DataPoint(0)));
+                DataSet annotation = presentation.getDataSetAt(NetContext.GRIPH_ANOTATION, 0, null);
+                Assert.Equal("MEASURE@alice", annotation.getStringAt(NetContext.GRAPHIC_CREATED_BY, 0, ""));
+                DataSet line = annotation.getDataSetAt(lornevia.data.dicom.Dicom.graphicObjectSequence, 0, null);
+                Assert.Equal(new float[] { 0.5f, 1, 2.5f, 2 }, (float[])line.get(lornevia.data.dicom.Dicom.graphicData).toArray());
+                return 0;
+            });
+        }
+
+        /// <summary>The review page's view of the loaded series.</summary>
+        private static DataView Review(Started started)
+        {
+            NetContext context = (NetContext)started.product.getDataContext();
+            lornevia.application.mirror.data.Study study = (lornevia.application.mirror.data.Study)context.studies().iterator().next();
+            return ((lornevia.application.mirror.data.Series)study.series().iterator().next()).review();
+        }
+
+        /// <summary>The last body of the given type that the server was sent.</summary>
+        private static byte[] Saved(string type)
+        {
+            lock (server.requests)
+                return server.posts.FindLast(p => p.type == type)?.body;
+        }
+
+        private static Started Product()
+        {
+            return started ?? (started = Start());
         }
 
         /// <summary>The product as the factory makes it (new Telleren(parent)), hosted and initialized by its parent.</summary>
-        private static Started Start(Server server)
+        private static Started Start()
         {
             string catalog = lornevia.c4.utilities.ProductCatalog.getUserCatalogLocation();
             Directory.CreateDirectory(catalog);
@@ -93,15 +160,22 @@ namespace Lornevia.Tests
         }
 
         /// <summary>Asks the product's requestor to load the series, as a browser link does, and waits until it is read.</summary>
-        private static void Load(Started started, Server server, string extra)
+        private static void Load(Started started)
         {
+            DataView before = OnUi(() => ReviewOrNull(started));
             byte[] gif = new WebClient().DownloadData("http://127.0.0.1:" + started.requestorPort + "/?host=http://127.0.0.1:" + server.port
-                + "&archive=http://127.0.0.1:" + server.port + "/archive" + extra + "&uid=" + SeriesUid);
+                + "&archive=http://127.0.0.1:" + server.port + "/archive&uid=" + SeriesUid);
             Assert.Equal("GIF89a", Encoding.ASCII.GetString(gif, 0, 6));
             // Once the markups of every series are read, the server's user is the current user.
-            for (int i = 0; i < 300 && !OnUi(() => CurrentUser() == "alice"); i++)
+            for (int i = 0; i < 300 && !OnUi(() => ReviewOrNull(started) != before && CurrentUser() == "alice"); i++)
                 Thread.Sleep(100);
+            Assert.NotSame(before, OnUi(() => ReviewOrNull(started)));
             Assert.Equal("alice", OnUi(() => CurrentUser()));
+        }
+
+        private static DataView ReviewOrNull(Started started)
+        {
+            return ((NetContext)started.product.getDataContext()).studies().size() == 0 ? null : Review(started);
         }
 
         private static string CurrentUser()
@@ -164,13 +238,18 @@ namespace Lornevia.Tests
             return (T)job.value;
         }
 
-        /// <summary>The server's answer: the series from /stack, and the markup of a series from the archive (none yet).</summary>
+        /// <summary>The server's answer: the series from /stack, and the markup of a series from the archive, with the
+        /// GSPS saved last (if any) to read.</summary>
         private static Response Archive(Request request)
         {
             if (request.target.StartsWith("/stack"))
                 return Stack(2, Get(request.target, "get") == "slices" ? Slices() : new byte[0]);
+            byte[] gsps = Saved("application/dicom");
             if (request.target.StartsWith("/archive"))
-                return new Response("text/plain", Encoding.ASCII.GetBytes("user=alice&write=true&save=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fsave%3Fid%3D" + SeriesUid));
+                return new Response("text/plain", Encoding.ASCII.GetBytes("user=alice&write=true&save=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fsave%3Fid%3D" + SeriesUid
+                    + (gsps == null ? "" : "&read=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fmarkup%3Fid%3D" + SeriesUid)));
+            if (request.target.StartsWith("/markup"))
+                return new Response(null, gsps);
             return new Response("text/plain", new byte[0]);
         }
 
