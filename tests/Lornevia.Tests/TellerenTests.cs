@@ -25,7 +25,9 @@ namespace Lornevia.Tests
     /// server on 127.0.0.1 (the test's own, answering in the wire format of 032's HTTP client) named by the gateway's
     /// setting http.context; the load request reaches the product's requestor on the local port of its setting
     /// http.port. Reading the slices starts just behind DicomContext's licence check, which the licence stand-in
-    /// refuses: the context is primed as it stands once the licence is granted.
+    /// refuses: the context is primed as it stands once the licence is granted. The archive of the request tells the
+    /// markup's user, permissions and save address (and, once a GSPS was saved there, its read address); markups go to
+    /// the server as GSPS and AIM XML (parts 022, 006).
     /// </summary>
     public class TellerenTests
     {
@@ -34,6 +36,8 @@ namespace Lornevia.Tests
         /// <summary>The server of the tests, and the product, started once: c4 hosts one Telleren in a process.</summary>
         private static readonly Server server = new Server(Archive);
         private static Started started;
+        /// <summary>Whether the archive lets the user write the markup.</summary>
+        private static volatile bool writable = true;
 
         static TellerenTests()
         {
@@ -120,6 +124,30 @@ namespace Lornevia.Tests
                 Assert.Equal(new float[] { 0.5f, 1, 2.5f, 2 }, (float[])line.get(lornevia.data.dicom.Dicom.graphicData).toArray());
                 return 0;
             });
+        }
+
+        [Fact]
+        public void OnlyAUserTheServerLetsWriteMarkupsMayDrawMeasurements()
+        {
+            Started started = Product();
+            Load(started);
+            Assert.True(OnUi(() => DrawMeasurements()));
+            writable = false;
+            try
+            {
+                Load(started);
+                Assert.False(OnUi(() => DrawMeasurements()));
+            }
+            finally
+            {
+                writable = true;
+            }
+        }
+
+        private static bool DrawMeasurements()
+        {
+            lornevia.application.mirror.data.utilities.UserRoleManager roles = (lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager");
+            return roles.getModel().getBooleanAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.drawMeasurements, 0, false);
         }
 
         /// <summary>The review page's view of the loaded series.</summary>
@@ -246,7 +274,7 @@ namespace Lornevia.Tests
                 return Stack(2, Get(request.target, "get") == "slices" ? Slices() : new byte[0]);
             byte[] gsps = Saved("application/dicom");
             if (request.target.StartsWith("/archive"))
-                return new Response("text/plain", Encoding.ASCII.GetBytes("user=alice&write=true&save=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fsave%3Fid%3D" + SeriesUid
+                return new Response("text/plain", Encoding.ASCII.GetBytes("user=alice&write=" + (writable ? "true" : "false") + "&save=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fsave%3Fid%3D" + SeriesUid
                     + (gsps == null ? "" : "&read=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fmarkup%3Fid%3D" + SeriesUid)));
             if (request.target.StartsWith("/markup"))
                 return new Response(null, gsps);
