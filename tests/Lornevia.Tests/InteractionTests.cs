@@ -129,5 +129,84 @@ namespace Lornevia.Tests
                 form.Close();
             });
         }
+
+        /// <summary>Images of one series (a bright block on each), as a data view; each a CT image (a secondary capture takes no measures).</summary>
+        private static DataNode[] Stack(int count)
+        {
+            ImagingTests.Image((x, y) => 0);
+            DataNode[] images = new DataNode[count];
+            for (int z = 0; z < count; z++)
+            {
+                ushort[] pixels = new ushort[64 * 64];
+                for (int i = 0; i < pixels.Length; i++)
+                    pixels[i] = (ushort)(i % 64 >= 24 && i % 64 < 40 && i / 64 >= 24 && i / 64 < 40 ? 900 : 100);
+                DataCluster cluster = new DataCluster(ContextBroker.infospace());
+                new DcmReader().read(cluster, Part10.Write("1.2.3.30." + (z + 1), z + 1, 64, 64, pixels, "500", "1000", new double[] { 0, 0, z * 2.0 }, "1.2.3.30"));
+                images[z] = (DataNode)cluster.content().iterator().next();
+                ((DataSet)images[z]).setAt(Dicom.sopClassUid, 0, "1.2.840.10008.5.1.4.1.1.2");
+            }
+            return images;
+        }
+
+        [Fact]
+        public void MeasureAndScrollToolsActOnTheViewerThroughTheScheme()
+        {
+            DataNode[] images = Stack(4);
+            InteractionScheme.Model.template();
+            string file = Path.Combine(AppFixture.NewFolder(), "scheme.xml");
+            File.WriteAllText(file, string.Format(Scheme, string.Format(Item, "WindowLevel", 0) + string.Format(Item, "graphicannotation.measure", 1) + string.Format(Item, "scroll.down", 2)));
+            Ui.Call(() =>
+            {
+                Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+                FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };
+                form.Controls.Add(viewer);
+                viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                viewer.port(FormsViewer.DATA).connect("0", new DataViewlet());
+                form.Show();
+                DataViewlet viewlet = (DataViewlet)viewer.port(FormsViewer.DATA).pin(0).wire();
+                DataNode presentation = SoftcopyPresentation.derive(images[0]);
+                viewlet.beginUpdate();
+                viewlet.clear();
+                viewlet.put(images[0], presentation);
+                for (int z = 1; z < images.Length; z++)
+                    viewlet.put(images[z], SoftcopyPresentation.derive(images[z]));
+                viewlet.endUpdate();
+                viewer.addPort(new Port.Definition(FormsViewer.INTERACTOR, false, Port.Definition.Unlimited, Port.Definition.Anything));
+                InteractionScheme scheme = new InteractionScheme();
+                scheme.setModel(lornevia.application.data.utilities.DataSetUtil.readModel(file));
+                viewer.port(FormsViewer.INTERACTOR).connect("scheme", scheme);
+                Assert.True(viewer.port(FormsViewer.INTERACTOR).contains(typeof(lornevia.application.imaging.interactors.GraphicAnnotation).FullName));
+                Assert.True(viewer.port(FormsViewer.INTERACTOR).contains(typeof(Scroll).FullName));
+
+                Control pane = null;
+                Assert.True(Until(() =>
+                {
+                    lornevia.toolkit.imaging.ScreenWindow window = viewer.portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+                    Control area = window == null ? null : Control.FromHandle((IntPtr)window.getWindowHandle());
+                    pane = area?.Parent;
+                    return area != null && area.Width > 100;
+                }, 20), "no screen window");
+                int cx = pane.Width / 2, cy = pane.Height / 2;
+
+                // measure: a left drag draws a line on the image, made a measurement with its result text
+                scheme.setCurrentInteraction("graphicannotation.measure");
+                Drag(pane, cx - 40, cy, cx + 40, cy);
+                Assert.True(Until(() => ((DataSet)presentation).sizeOf(Dicom.graphicAnnotationSequence) > 0, 10), "no measurement");
+                DataSet annotation = ((DataSet)presentation).getDataSetAt(Dicom.graphicAnnotationSequence, 0, null);
+                Assert.Equal(lornevia.application.imaging.utilities.GraphicUtils.GraphicTypes.measurement, annotation.getIntAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, 0));
+                // its result line (measured in the background) gives the line's length
+                Func<string> lines = () => string.Join("|", Array.ConvertAll(annotation.select(".//dicom:Text"), t => ((DataSet)t).getStringAt(Dicom.unformattedTextValue, 0, "")));
+                Assert.True(Until(() => lines().Contains("mm"), 10), lines());
+
+                // scroll: dragging down pages the viewer on through the series, an image a step
+                lornevia.application.imaging.utilities.DataIndexer indexer = new lornevia.application.imaging.utilities.DataIndexer(viewer);
+                Assert.Equal(0, indexer.getOffset());
+                scheme.setCurrentInteraction("scroll.down");
+                Drag(pane, cx, cy - 20, cx, cy + 20);
+                Assert.True(Until(() => indexer.getOffset() > 0, 10), "scroll unchanged");
+                Assert.InRange(indexer.getOffset(), 1, images.Length - 1);
+                form.Close();
+            });
+        }
     }
 }

@@ -21,7 +21,10 @@ namespace lornevia.application.imaging.interactors
 		private const String SCROLL_MOUSEWHEEL_UP = "scrollMouseWheelUp";
 		private const String SCROLL_MOUSEWHEEL_DOWN = "scrollMouseWheelDown";
 
-		private int scrollIncrement;
+		/// <summary>
+		/// A step moves one image.
+		/// </summary>
+		private int scrollIncrement = 1;
 		/// <summary>
 		/// -1 is below minScrollValue, marking the maximum as not yet read; it is fetched on the
 		/// first start or continue event.
