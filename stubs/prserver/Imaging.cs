@@ -8,7 +8,8 @@
 // points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
 // for. Screen windows show their viewports, with their texts and graphics, in the client's windows
 // (Display.cs, Overlay.cs, Screen.cs); 2D measurements measure shapes and pixels (Measure.cs);
-// slice stacks are reformatted and measured in 3D (Volume3D.cs).
+// slice stacks are reformatted and measured in 3D (Volume3D.cs); an interposer captures a raster's
+// image into another raster (once its pixels are in).
 // Timers, runs and the queries not named there report an idle server with nothing found. Licence
 // options are not read.
 using System;
@@ -79,6 +80,25 @@ namespace Imaging
             }
             if (to != null) to.Send(Reply(295, key).Int(2));
             return pixels;
+        }
+
+        /// <summary>Whether the image is in: its pixels, and those of the slices a reformat feeding it cuts.</summary>
+        public bool Ready()
+        {
+            Reformat input = Input(1) as Reformat;
+            SliceStack stack = input == null ? null : input.Input(14) as SliceStack;
+            return (stack == null || stack.Ready()) && Need() != null;
+        }
+
+        /// <summary>Takes another raster's image: its options and a copy of its pixels.</summary>
+        public void Take(Raster other)
+        {
+            byte[] image = other.Need();
+            lock (this)
+            {
+                foreach (KeyValuePair<int, int> o in other.options) options[o.Key] = o.Value;
+                pixels = image == null ? null : (byte[])image.Clone();
+            }
         }
 
         public int Option(int key, int def) { int v; return options.TryGetValue(key, out v) ? v : def; }
@@ -262,8 +282,9 @@ namespace Imaging
                 case 103 * 1000000L + 2201:                                      // run: mode normal
                     from.Send(Reply(500, m.Int()).Int(0));
                     break;
-                case 200403 * 1000000L + 20043104:                               // remote timer: idle
-                    from.Send(Reply(20043202, m.Int()).Int(0).Int(0).Int(0).Int(0).Int(0).Int(0).Int(from.id));
+                case 200403 * 1000000L + 20043104:                               // remote timer: idle (nothing waiting,
+                    // running, timed out, queued or pending from the client)
+                    from.Send(Reply(20043202, m.Int()).Int(0).Int(0).Int(0).Int(0).Int(0).Int(0).Int(0));
                     break;
                 case 200403 * 1000000L + 20043103:                               // timer: source, type, no samples
                 {
@@ -293,9 +314,26 @@ namespace Imaging
                     from.Send(w);
                     break;
                 }
-                case 200401 * 1000000L + 20041102:                               // capture: nothing captured
-                    from.Send(Reply(20041201, m.Int()).Int(0).Int(0).Int(1).Int(0).Int(0).Int(0).Int(0).Int(0));
+                case 200401 * 1000000L + 20041102:                               // capture: key, source, destination
+                {
+                    int key = m.Int();
+                    Raster source = server.Find(m.Int()) as Raster, target = server.Find(m.Int()) as Raster;
+                    if (source == null || target == null)
+                    {
+                        // anything but a raster into a raster: nothing captured (expired)
+                        from.Send(Reply(20041201, key).Int(0).Int(0).Int(1).Int(0).Int(0).Int(0).Int(0).Int(0));
+                        break;
+                    }
+                    // the source's image (once its pixels are in) becomes the target's: status okay, size, format, bits, skip
+                    new System.Threading.Thread(() =>
+                    {
+                        for (int i = 0; i < 200 && !source.Ready(); i++) System.Threading.Thread.Sleep(50);
+                        target.Take(source);
+                        from.Send(Reply(20041201, key).Int(0).Int(0).Int(0).Int(target.Width).Int(target.Height)
+                            .Int(target.Option(12, 0)).Int(target.Option(13, 8)).Int(target.Option(14, 0)));
+                    }) { IsBackground = true }.Start();
                     break;
+                }
                 case 121 * 1000000L + 593:                                       // geometry: no such element
                 {
                     int key = m.Int();

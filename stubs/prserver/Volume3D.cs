@@ -163,7 +163,8 @@ namespace Imaging
         }
     }
 
-    /// <summary>A reformat: its slice stack (link 14) cut by its surface (link 13) into an image of its size.</summary>
+    /// <summary>A reformat: its slice stack (link 14) cut by its surface (link 13) into an image of its size. It is
+    /// finished (event 48, with interpolation 0) once it has both, and again after each change of it.</summary>
     public sealed class Reformat : Node
     {
         public int width = 256, height = 256, render;
@@ -172,10 +173,30 @@ namespace Imaging
         {
             switch (message)
             {
-                case 693: width = m.Int(); height = m.Int(); break;
-                case 2103: render = m.Int(); break;
+                case 693: width = m.Int(); height = m.Int(); Finished(null); break;
+                case 2103: render = m.Int(); Finished(null); break;
                 default: base.Specific(message, m, from); break;
             }
+        }
+
+        public override void Linked(int type, ServerObject other, bool asSource, bool add)
+        {
+            base.Linked(type, other, asSource, add);
+            Finished(null);
+        }
+
+        public override void Selected(int type, Client c)
+        {
+            if (type == 48) Finished(c);
+        }
+
+        /// <summary>Tells the client (or all that selected it) that the reformat is finished, when it can cut.</summary>
+        private void Finished(Client c)
+        {
+            CutSurface surface = Input(13) as CutSurface;
+            if (!(Input(14) is SliceStack) || surface == null || !(surface.Input(5) is Transform3D)) return;
+            Writer finish = Writer.Event(handle, 48).Int(0);
+            if (c != null) c.Send(finish); else Raise(48, finish);
         }
 
         /// <summary>

@@ -141,6 +141,9 @@ namespace Toolkit.Server
 
         public virtual void Destroyed() { }
 
+        /// <summary>A client has selected (asked to be sent) the events of a type of this object.</summary>
+        public virtual void Selected(int type, Client c) { }
+
         /// <summary>The key every request that waits for a reply carries first.</summary>
         public Writer Reply(int type, int key) { return Writer.Reply(handle, type).Int(key); }
 
@@ -534,6 +537,8 @@ namespace Toolkit.Server
                         if (add && !l.Contains(c)) l.Add(c);
                         if (!add) l.Remove(c);
                     }
+                    ServerObject o = add ? Find(handle) : null;
+                    if (o != null) o.Selected(evt, c);
                     break;
                 }
                 case 106:   // object specific: handle, message type, payload

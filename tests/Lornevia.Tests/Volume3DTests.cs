@@ -32,7 +32,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An 8-slice series of 16x16 slices, 1 mm apart and 1 mm pixels: value = 100 slice + 10 row + column.</summary>
-        private static DataViewlet Slices(params int[] order)
+        internal static DataViewlet Slices(params int[] order)
         {
             DataCluster cluster = new DataCluster(ContextBroker.infospace());
             foreach (int z in order)
@@ -55,7 +55,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An image rendering the volume of the series: a reformat or a volume render, on a base plane.</summary>
-        private static DataSet Rendered(DataSet series, DataSet volume, string type, int rows, int columns, double[] center, double[] normal, double[] up)
+        internal static DataSet Rendered(DataSet series, DataSet volume, string type, int rows, int columns, double[] center, double[] normal, double[] up)
         {
             Infospace space = ContextBroker.infospace();
             DataSet image = space.createDataSet(Dicom.Image);
@@ -101,7 +101,7 @@ namespace Lornevia.Tests
             return output;
         }
 
-        private static void Pump(int milliseconds)
+        internal static void Pump(int milliseconds)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
             while (DateTime.Now < end)
@@ -111,7 +111,7 @@ namespace Lornevia.Tests
             }
         }
 
-        private static DataSet Named(string name, string instance)
+        internal static DataSet Named(string name, string instance)
         {
             DataSet set = ContextBroker.infospace().createDataSet(name);
             set.setAt(Instance, 0, instance);

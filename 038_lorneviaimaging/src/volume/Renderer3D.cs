@@ -50,10 +50,11 @@ namespace lornevia.imaging.volume
 				tmp.set(1074221067, 0);
 			}
 			_templateModel = tmp;
-			// MODEL and RENDER take at most one pin, while INPUT and SOURCE accept any number. The
-			// model pin is unnamed; input, source and render pins are found by name (a series'
-			// instance, an activation's pin).
-			CONFORMANCE = new Port.Definition[]{new Port.Definition(MODEL, true, 1, Port.Definition.Anything), new Port.Definition(INPUT, false, Port.Definition.Unlimited, Port.Definition.Anything), new Port.Definition(SOURCE, false, Port.Definition.Unlimited, Port.Definition.Anything), new Port.Definition(RENDER, false, 1, Port.Definition.Anything)};
+			// MODEL takes at most one pin, while INPUT, SOURCE and RENDER accept any number (an MPR
+			// generator renders its plan and its output on two render pins). The model pin is
+			// unnamed; input, source and render pins are found by name (a series' instance, an
+			// activation's pin).
+			CONFORMANCE = new Port.Definition[]{new Port.Definition(MODEL, true, 1, Port.Definition.Anything), new Port.Definition(INPUT, false, Port.Definition.Unlimited, Port.Definition.Anything), new Port.Definition(SOURCE, false, Port.Definition.Unlimited, Port.Definition.Anything), new Port.Definition(RENDER, false, Port.Definition.Unlimited, Port.Definition.Anything)};
 		}
 		public Renderer3D():this((ContextAspectFactory) null)
 		{
