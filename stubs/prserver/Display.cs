@@ -2,7 +2,8 @@
 // through its grey level transformer (modality rescale, VOI window, presentation inversion) and its
 // geometric transformer (displayed area, zoom, pan, flip and turns as the client's
 // GeometricTransformer computes them), with the texts and graphics of its overlays on top; a screen
-// window draws the viewport it is given into the client's window (Screen.cs).
+// window draws the viewport it is given into the client's window (Screen.cs), or the fusion of the
+// viewports a fusion is given (a colour blend by its alpha, or one of them passed).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -313,7 +314,94 @@ namespace Imaging
         }
     }
 
-    /// <summary>A screen window (145): the client's window it draws into and the viewport it shows (link 2).</summary>
+    /// <summary>
+    /// A fusion (133): the displays linked into it (link 2), in the order of the tags the client gives them, fused by
+    /// its operation: PASS.n (101..109) shows the n-th; an operation the client named in its configuration
+    /// ("Fusion.op.Name") ColorBlend mixes the first and the second, the second weighted by constant 0 (alpha,
+    /// 0.5 when unset); any other shows the first.
+    /// </summary>
+    public sealed class Fusion : Node
+    {
+        private readonly SortedDictionary<int, int> tags = new SortedDictionary<int, int>();   // tag -> display
+        private readonly Dictionary<int, double> constants = new Dictionary<int, double>();
+        private int operation;
+
+        public override void Specific(int message, Message m, Client from)
+        {
+            switch (message)
+            {
+                case 731:                                                        // tags: count, (display, tag) each
+                    lock (tags)
+                    {
+                        tags.Clear();
+                        for (int i = m.Int(); i > 0; i--)
+                        {
+                            int display = m.Int();
+                            tags[m.Int()] = display;
+                        }
+                    }
+                    break;
+                case 733: operation = m.Int(); break;
+                case 735:                                                        // constant: index, kind, value
+                {
+                    int index = m.Int(), kind = m.Int();
+                    if (kind == 290) constants[index] = m.Int();
+                    else if (kind == 291) constants[index] = m.Double();
+                    break;
+                }
+                default: base.Specific(message, m, from); break;
+            }
+        }
+
+        /// <summary>The viewports fused, in tag order.</summary>
+        public List<Viewport> Views()
+        {
+            List<Viewport> views = new List<Viewport>();
+            List<ServerObject> linked = All(2);
+            lock (tags)
+                foreach (int display in tags.Values)
+                {
+                    Viewport v = server.Find(display) as Viewport;
+                    if (v != null && linked.Contains(v)) views.Add(v);
+                }
+            return views;
+        }
+
+        /// <summary>The name the client gave the operation in its configuration (lines "key:value").</summary>
+        private string Name()
+        {
+            Property config = server.GetProperty(1023, "RESOURCE_MANAGER");
+            if (config == null || config.data == null) return null;
+            string key = "Fusion." + operation + ".Name:";
+            foreach (string line in Message.Latin1.GetString(config.data).Split('\n'))
+                if (line.StartsWith(key)) return line.Substring(key.Length).Trim('\0', ' ');
+            return null;
+        }
+
+        public Mapping Render(int[] rgb, int width, int height)
+        {
+            List<Viewport> views = Views();
+            if (views.Count == 0) return null;
+            if (operation >= 101 && operation <= 109)
+                return views[Math.Min(operation - 101, views.Count - 1)].Render(rgb, width, height);
+            Mapping map = views[0].Render(rgb, width, height);
+            if (views.Count < 2 || Name() != "ColorBlend") return map;
+            int[] second = new int[rgb.Length];
+            views[1].Render(second, width, height);
+            double alpha;
+            if (!constants.TryGetValue(0, out alpha)) alpha = 0.5;
+            for (int i = 0; i < rgb.Length; i++)
+            {
+                int mixed = 0;
+                for (int shift = 0; shift < 24; shift += 8)
+                    mixed |= (int)Math.Round(((rgb[i] >> shift) & 0xFF) * (1 - alpha) + ((second[i] >> shift) & 0xFF) * alpha) << shift;
+                rgb[i] = mixed;
+            }
+            return map;
+        }
+    }
+
+    /// <summary>A screen window (145): the client's window it draws into and the viewport (or fusion) it shows (link 2).</summary>
     public sealed class ScreenWindow : Node
     {
         public int window;
@@ -330,9 +418,11 @@ namespace Imaging
         public int[] Render(int width, int height)
         {
             int[] rgb = new int[width * height];
-            Viewport view = Input(2) as Viewport;
+            Fusion fusion = Input(2) as Fusion;
+            List<Viewport> fused = fusion == null ? null : fusion.Views();
+            Viewport view = fused == null ? Input(2) as Viewport : fused.Count > 0 ? fused[0] : null;
             if (view == null) return rgb;
-            Mapping map = view.Render(rgb, width, height);
+            Mapping map = fusion == null ? view.Render(rgb, width, height) : fusion.Render(rgb, width, height);
             List<DisplayList> overlays = new List<DisplayList>();
             foreach (ServerObject o in view.All(12)) if (o is DisplayList) overlays.Add((DisplayList)o);
             foreach (ServerObject o in view.All(10)) if (o is DisplayList) overlays.Add((DisplayList)o);

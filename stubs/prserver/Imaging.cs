@@ -466,6 +466,7 @@ namespace Imaging
                 type == 124 ? new CutSurface() :
                 type == 125 ? new Reformat() :
                 type == 132 ? new Measure3D() :
+                type == 133 ? new Fusion() :
                 type == 145 ? new ScreenWindow() :
                 type == 1001 ? new Geometric() :
                 type == 1002 ? new GreyLevel() :

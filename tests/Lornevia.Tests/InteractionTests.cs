@@ -21,18 +21,18 @@ namespace Lornevia.Tests
     /// </summary>
     public class InteractionTests
     {
-        private const string Scheme =
+        internal const string Scheme =
             "<interactionscheme:InteractionScheme xmlns:interactionscheme=\"urn:lornevia.application.imaging.interactors.InteractionScheme$Infoset/InteractionSchemeInfoset.xml\" xmlns:config=\"urn:lornevia.data.Config/config.xml\">" +
             "<interactionscheme:configuration><interactionscheme:Configuration><interactionscheme:current>WindowLevel</interactionscheme:current>" +
             "<interactionscheme:group><interactionscheme:Group><config:name>Tools</config:name><config:index>0</config:index><interactionscheme:label>Tools</interactionscheme:label>" +
             "<interactionscheme:interaction>{0}</interactionscheme:interaction></interactionscheme:Group></interactionscheme:group>" +
             "</interactionscheme:Configuration></interactionscheme:configuration></interactionscheme:InteractionScheme>";
 
-        private const string Item =
+        internal const string Item =
             "<interactionscheme:Interaction><config:name>{0}</config:name><config:index>{1}</config:index><interactionscheme:label>{0}</interactionscheme:label></interactionscheme:Interaction>";
 
         /// <summary>Pumps messages until the condition holds (or the time is up).</summary>
-        private static bool Until(Func<bool> condition, int seconds)
+        internal static bool Until(Func<bool> condition, int seconds)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (DateTime.Now < end)
@@ -51,7 +51,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>A left drag in the pane from one cell point to another, then a move, as its window messages fire them.</summary>
-        private static void Drag(Control pane, int x0, int y0, int x1, int y1)
+        internal static void Drag(Control pane, int x0, int y0, int x1, int y1)
         {
             System.Reflection.MethodInfo fire = pane.GetType().GetMethod("fireHighlightMouseEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
             // pressed (5) without its button in the modifiers, dragged (1) and released (6) with it (MK_LBUTTON)

@@ -1,24 +1,103 @@
 using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using lornevia.application.imaging.interactors;
 using lornevia.application.imaging.utilities.mprimagegenerator;
 using lornevia.core;
 using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using lornevia.imaging;
+using lornevia.imaging.viewer;
 using Xunit;
 
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 8 job 4, the rest of it: an MPR image series generated from a plan (the MPR image generator's batch: each
-    /// planned plane reformatted by its 3D renderer and captured into an image of the output series). The volume, the
-    /// planes and the imaging server as in <see cref="Volume3DTests"/>.
+    /// Issue 8 job 4, the rest of it: two series fused in one view (a viewer showing both of its inputs through its
+    /// renderer's colour blend, as the viewing controls set it, the fusion tool of an interaction scheme changing the
+    /// blend), and an MPR image series generated from a plan (the MPR image generator's batch: each planned plane
+    /// reformatted by its 3D renderer and captured into an image of the output series). Viewer, scheme and images as
+    /// in <see cref="InteractionTests"/>, the volume, the planes and the imaging server as in <see cref="Volume3DTests"/>.
     /// </summary>
     public class RegistrationFusionTests
     {
         static RegistrationFusionTests()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ImagingTests).TypeHandle);
+        }
+
+        private static Bitmap Screenshot(Control control)
+        {
+            Bitmap shot = new Bitmap(control.ClientSize.Width, control.ClientSize.Height);
+            using (Graphics g = Graphics.FromImage(shot))
+                g.CopyFromScreen(control.PointToScreen(Point.Empty), Point.Empty, shot.Size);
+            return shot;
+        }
+
+        /// <summary>A series' image: 900 left of column 32 (or right of it), 100 elsewhere.</summary>
+        private static DataNode Image(string uid, bool left)
+        {
+            ushort[] pixels = new ushort[64 * 64];
+            for (int i = 0; i < pixels.Length; i++)
+                pixels[i] = (ushort)((i % 64 < 32) == left ? 900 : 100);
+            DataCluster cluster = new DataCluster(ContextBroker.infospace());
+            new DcmReader().read(cluster, Part10.Write(uid + ".1", 1, 64, 64, pixels, "500", "1000", new double[] { 0, 0, 0 }, uid));
+            return (DataNode)cluster.content().iterator().next();
+        }
+
+        [Fact]
+        public void TwoSeriesFuseInOneViewWhichTheFusionToolBlends()
+        {
+            ImagingTests.Image((x, y) => 0);
+            DataNode reference = Image("1.2.3.40", true), homologous = Image("1.2.3.41", false);
+            InteractionScheme.Model.template();
+            string file = Path.Combine(AppFixture.NewFolder(), "scheme.xml");
+            File.WriteAllText(file, string.Format(InteractionTests.Scheme, string.Format(InteractionTests.Item, "Fusion", 0)).Replace(">WindowLevel<", ">Fusion<"));
+            Ui.Call(() =>
+            {
+                Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+                FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };
+                form.Controls.Add(viewer);
+                viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                foreach (DataNode image in new[] { reference, homologous })
+                {
+                    DataViewlet view = new DataViewlet();
+                    view.put(image, SoftcopyPresentation.derive(image));
+                    viewer.port(FormsViewer.DATA).connect(image == reference ? "0" : "1", view);
+                }
+                form.Show();
+                viewer.addPort(new Port.Definition(FormsViewer.INTERACTOR, false, Port.Definition.Unlimited, Port.Definition.Anything));
+                InteractionScheme scheme = new InteractionScheme();
+                scheme.setModel(lornevia.application.data.utilities.DataSetUtil.readModel(file));
+                viewer.port(FormsViewer.INTERACTOR).connect("scheme", scheme);
+
+                Control area = null;
+                Assert.True(InteractionTests.Until(() =>
+                {
+                    lornevia.toolkit.imaging.ScreenWindow window = viewer.portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+                    area = window == null ? null : Control.FromHandle((IntPtr)window.getWindowHandle());
+                    return area != null && area.Width > 100;
+                }, 20), "no screen window");
+                // both inputs through the colour blend (the viewing controls' fused input)
+                DataSet renderer = (DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
+                renderer.setAt(1074221569, 0, "ColorBlend");
+                renderer.set(1074221570, new[] { "0", "1" });
+                // the left and right of the image: 900 shows as 229, 100 as 26 (window 500/1000), half of each blended
+                Func<Bitmap, double, int> at = (shot, fx) => shot.GetPixel((int)(area.ClientSize.Width / 2 + fx * area.ClientSize.Height), area.ClientSize.Height / 2).G;
+                Func<int, int, bool> shows = (left, right) => { using (Bitmap s = Screenshot(area)) return Math.Abs(at(s, -0.25) - left) <= 3 && Math.Abs(at(s, 0.25) - right) <= 3; };
+                Assert.True(InteractionTests.Until(() => shows(128, 128), 30), "no blend of the two series");
+
+                // the fusion tool: a drag down (a third of the cell's height) turns the blend to the second series
+                Control pane = area.Parent;
+                InteractionTests.Drag(pane, pane.Width / 2, pane.Height / 2 - pane.Height / 6, pane.Width / 2, pane.Height / 2 + pane.Height / 6);
+                DataSet alpha = (DataSet)viewer.getModel().select("//viewer:Renderer/viewer:fusion/viewer:Fusion/config:element/viewer:Operation[config:name='ColorBlend']/config:parameter/config:Parameter[config:name='alpha']")[0];
+                Assert.True(InteractionTests.Until(() => double.Parse(alpha.getStringAt(Config.value, 0), System.Globalization.CultureInfo.InvariantCulture) > 0.7, 10), "blend unchanged");
+                double weight = double.Parse(alpha.getStringAt(Config.value, 0), System.Globalization.CultureInfo.InvariantCulture);
+                Assert.True(InteractionTests.Until(() => shows((int)Math.Round(229 * (1 - weight) + 26 * weight), (int)Math.Round(26 * (1 - weight) + 229 * weight)), 10), "blend not shown");
+                form.Close();
+            });
         }
 
         [Fact]

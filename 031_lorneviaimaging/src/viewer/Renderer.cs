@@ -670,11 +670,7 @@ namespace lornevia.imaging.viewer
                 [JavaFlags(57)]
                 public sealed class Parameter
                 {
-                    /// <summary>
-                    /// This field is never assigned here, so unlike the other Name fields it holds
-                    /// null.
-                    /// </summary>
-                    public static readonly string Name;
+                    public static readonly string Name = Config.Parameter;
                     public const int index = 1074221057;
                     public const int value = 1074221060;
                     public const int _int = 1074221074;
