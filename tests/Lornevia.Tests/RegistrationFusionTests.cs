@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using lornevia.application.imaging.interactors;
+using lornevia.application.imaging.utilities;
 using lornevia.application.imaging.utilities.mprimagegenerator;
 using lornevia.core;
 using lornevia.data;
@@ -15,7 +16,8 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 8 job 4, the rest of it: two series fused in one view (a viewer showing both of its inputs through its
+    /// Issue 8 job 4, the rest of it: two series registered by hand (the registration manager guided by the landmarks
+    /// placed on a 3D viewer of each series, its schedule naming their number), two series fused in one view (a viewer showing both of its inputs through its
     /// renderer's colour blend, as the viewing controls set it, the fusion tool of an interaction scheme changing the
     /// blend), and an MPR image series generated from a plan (the MPR image generator's batch: each planned plane
     /// reformatted by its 3D renderer and captured into an image of the output series). Viewer, scheme and images as
@@ -45,6 +47,68 @@ namespace Lornevia.Tests
             DataCluster cluster = new DataCluster(ContextBroker.infospace());
             new DcmReader().read(cluster, Part10.Write(uid + ".1", 1, 64, 64, pixels, "500", "1000", new double[] { 0, 0, 0 }, uid));
             return (DataNode)cluster.content().iterator().next();
+        }
+
+        /// <summary>A viewer of a series' volume: an axial reformat through its middle (the 3D renderer on its slices).</summary>
+        private static FormsViewer Viewer3D(DataViewlet slices)
+        {
+            DataSet series = Volume3DTests.Named("volume:Series", "0"), volume = Volume3DTests.Named("volume:Volume", "0");
+            DataSet reformat = Volume3DTests.Rendered(series, volume, "REFORMAT", 32, 32, new[] { 8, 8, 7.0 }, new double[] { 0, 0, 1 }, new double[] { 0, 1, 0 });
+            FormsViewer viewer = new FormsViewer();
+            viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+            viewer.port(FormsViewer.DATA).connect("0", Volume3DTests.Render(slices, reformat));
+            return viewer;
+        }
+
+        [Fact]
+        public void ManualRegistrationFromLandmarksFindsTheShiftBetweenTwoSeries()
+        {
+            ImagingTests.Image((x, y) => 0);
+            Assert.NotNull(AppFixture.Context);
+            // a schedule of the manual registrations: its third line's seventh value is the number of landmark pairs
+            string schedules = lornevia.application.core.utilities.Locator.getAbsolutePath(RegistrationManager.SCHEDULES_DEFAULT);
+            Directory.CreateDirectory(schedules);
+            File.WriteAllText(Path.Combine(schedules, "landmarks4"), "landmarks\nrigid\n1 1 1 0 0 0 4\n");
+            DataViewlet reference = RegistrationTests.Series("1.2.3.50", 8), homologous = RegistrationTests.Series("1.2.3.51", 12);
+            Ui.Call(() =>
+            {
+                FormsViewer viewer1 = Viewer3D(reference), viewer2 = Viewer3D(homologous);
+                Volume3DTests.Pump(300);
+                RegistrationManager manager = new RegistrationManager();
+                manager.setModel(RegistrationManager.Model.template());
+                manager.port(RegistrationManager.INPUT1).connect("0", reference);
+                manager.port(RegistrationManager.INPUT2).connect("0", homologous);
+                manager.setSchedule("landmarks4");
+                Assert.Equal(4, manager.getnumRegPoints());
+
+                // the block's corners in each (columns 8-17 or 12-21 of 0.5 mm, rows 10-21, slices 2-5 of 2 mm)
+                double[][] corners = { new[] { 4.0, 5, 4 }, new[] { 8.5, 5, 4 }, new[] { 4.0, 10.5, 10 }, new[] { 8.5, 10.5, 7 } };
+                foreach (double[] c in corners)
+                {
+                    foreach (FormsViewer viewer in new[] { viewer1, viewer2 })
+                    {
+                        RegistrationPoint point = manager.getNewPoint(viewer);
+                        point.setPoint(new lornevia.toolkit.utility.Vector(c[0] + (viewer == viewer2 ? 2 : 0), c[1], c[2]));
+                        manager.updatePoint(point);
+                    }
+                }
+                Assert.Equal(4, manager.getNumberOfPoints(viewer1));
+                Assert.Equal(4, manager.getNumberOfPoints(viewer2));
+
+                RegistrationTests.Finished finished = new RegistrationTests.Finished();
+                manager.addListener(finished);
+                manager.startRegistration();
+                DateTime end = DateTime.Now.AddSeconds(60);
+                while (finished.Result == null && DateTime.Now < end)
+                    Volume3DTests.Pump(20);
+                Assert.NotNull(finished.Result);
+                Assert.True(finished.Result.succeeded(), finished.Result.getErrorMessage());
+                double[] t = manager.getTranslation();
+                // the landmarks (and the block) lie 2 mm further right in the homologous series
+                Assert.InRange(Math.Abs(t[0]), 1.5, 2.5);
+                Assert.InRange(Math.Abs(t[1]), 0, 0.5);
+                Assert.InRange(Math.Abs(t[2]), 0, 0.5);
+            });
         }
 
         [Fact]

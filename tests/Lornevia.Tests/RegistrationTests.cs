@@ -18,7 +18,7 @@ namespace Lornevia.Tests
         private const int Size = 32, Slices = 8;
 
         /// <summary>A series of a bright block (900 on 100) whose columns start at x0, as a data view.</summary>
-        private static DataViewlet Series(string uid, int x0)
+        internal static DataViewlet Series(string uid, int x0)
         {
             DataViewlet view = new DataViewlet();
             view.beginUpdate();
@@ -38,7 +38,7 @@ namespace Lornevia.Tests
             return view;
         }
 
-        private sealed class Finished : RegistrationManager.Listener
+        internal sealed class Finished : RegistrationManager.Listener
         {
             public RegistrationManager.RegistrationEvent Result;
             public void occurred(RegistrationManager.PointEvent e) { }

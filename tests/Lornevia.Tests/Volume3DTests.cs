@@ -79,7 +79,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>A 3D renderer with the slices on its input and the images on its render port, all activated.</summary>
-        private static DataViewlet Render(DataViewlet slices, params DataSet[] images)
+        internal static DataViewlet Render(DataViewlet slices, params DataSet[] images)
         {
             Renderer3D renderer = new Renderer3D();
             DataSet model = ContextBroker.infospace().createDataSet(Config.Element);
