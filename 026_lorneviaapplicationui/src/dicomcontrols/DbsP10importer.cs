@@ -271,7 +271,8 @@ public class DbsP10importer : DicomImportControlsCore.P10Importer
 			public override void addAttribute(int tag, Object value)
 			{
 				// 0x00100010 is the Patient's Name tag
-				if (tag == 0x00100010 && task.importer.addCaretsToName) value = updateCarets((StringAttribute) value);
+				// The reader hands the name as its value (a string or strings) or as an attribute.
+				if (tag == 0x00100010 && task.importer.addCaretsToName) value = updateCarets(value as StringAttribute ?? (StringAttribute) lornevia.data.DataCluster.createAttribute(lornevia.core.ContextBroker.infospace().getAttributeDefinition(tag), value));
 				base.addAttribute(tag, value);
 			}
 		}

@@ -67,7 +67,7 @@ namespace lornevia.application.ui.dicomcontrols
 		[JavaFlags(0x39)]
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(java.lang.Class.FromType(typeof(Infoset)), prefix, infosetFile);
 			
 			/// <summary>
 			/// Empty body; calling it forces the class's static fields to be set up.

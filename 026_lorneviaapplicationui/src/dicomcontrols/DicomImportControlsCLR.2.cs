@@ -132,7 +132,13 @@ namespace lornevia.application.ui.dicomcontrols {
 				if(files.hasNext())
 					postmaster.post(this);
 				else if(iterator == files)
+					{
+					// The files' data sets are merged into the cluster, not added to it: their patients go to the
+					// list as the nodes added from a DICOMDIR or a query do.
+					for(Iterator patients = owner.cluster.getRoot().children().iterator(); patients.hasNext(); )
+						owner.nodeAdded((DataNode) patients.next());
 					endUpdating();
+					}
 				}
 			}
 

@@ -197,7 +197,7 @@ namespace lornevia.application.ui.utilities
         private System.Windows.Forms.ListBox listBox1;
         private System.Windows.Forms.Button button1;
         private System.ComponentModel.IContainer components;
-        private static ShutdownManager.Blocker[] EMPTY_BLOCKER_ARRAY;
+        private static ShutdownManager.Blocker[] EMPTY_BLOCKER_ARRAY = new ShutdownManager.Blocker[0];
         private ArrayList listeners;
         private ArrayList blockers;
     }
