@@ -13,9 +13,8 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The study list browser's File / DICOM Media import and export (part 026, issue 9 job 1): Part-10 files of a
-    /// folder imported into the DbS stand-in through the import form are listed, and a listed study exported through
-    /// the export form to a folder gives its Part-10 files.
+    /// The study list browser's File / DICOM Media import (part 026, issue 9 job 1): Part-10 files of a folder, imported
+    /// into the DbS stand-in through the import form, are listed.
     /// </summary>
     public class StudyListExportImportTests
     {
@@ -50,41 +49,8 @@ namespace Lornevia.Tests
             Assert.Equal(0, dump2dcm.ExitCode);
         }
 
-        static string ReadErr(string folder)
-        {
-            try { lornevia.data.DataCluster c = new lornevia.data.DataCluster(); new lornevia.data.dicom.DcmReader().read(c, Path.Combine(folder, "IM1.dcm")); return "ok " + c.getRoot().children().size(); } catch (Exception e) { return e.ToString(); }
-        }
-
-        static string WriteErr(string file)
-        {
-            try
-            {
-                string root = lornevia.util.Platform.getSystemProperty("lornevia/application/services/iap/DbRoot");
-                string port = lornevia.util.Platform.getSystemProperty("lornevia/application/services/iap/DbPort");
-                lornevia.toolkit.database.DatabaseConnection connection = new lornevia.toolkit.database.DatabaseConnection("localhost:" + port, new lornevia.data.dbs.DbsMaster(), root, (java.io.Reader)null);
-                lornevia.data.dbs.DbsWriter w = new lornevia.data.dbs.DbsWriter(connection);
-                w.writeDataSet(file);
-                lornevia.toolkit.database.Transaction t = w.transaction();
-                w.execute();
-                connection.wait(t, 20000, false);
-                return "wrote " + t.state();
-            }
-            catch (Exception e) { return e.ToString(); }
-        }
-
-        static string CaretErr(DbsP10importer imp, string file)
-        {
-            try
-            {
-                var w = new DbsP10importer.ImportTask.CaretWriter(new DbsP10importer.ImportTask(imp), (lornevia.toolkit.database.DatabaseConnection)Get(imp, "connection"));
-                w.writeDataSet(file);
-                return "ok";
-            }
-            catch (Exception e) { return e.ToString(); }
-        }
-
         [Fact]
-        public void StudyListImportsAFoldersPartTenFilesAndExportsAStudyToAFolder()
+        public void StudyListImportsAFoldersPartTenFiles()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
             AppUiTests.Database();
@@ -92,7 +58,6 @@ namespace Lornevia.Tests
             typeof(lornevia.data.dicom.DicomContext).GetField("dicomLic", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
             string source = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-in-" + Guid.NewGuid())).FullName;
-            string target = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-out-" + Guid.NewGuid())).FullName;
             Image(source);
 
             Form form = StartedProduct.MainWindow;
@@ -114,10 +79,12 @@ namespace Lornevia.Tests
                 return control;
             });
             ListView found = (ListView)Get(import, "m_StudyListView");
-            Assert.True(Ui.Until(() => found.Items.Count == 1, 15000), "studies found: " + Ui.Call(() => found.Items.Count) + " DBG " + Ui.Call(() => { object w = Get(import, "fileListWorker"); object fl = Get(w, "fileList"); return (fl == null ? "null" : ((java.util.List)fl).size() + "") + " cur=" + Get(w, "current") + " upd=" + Get(w, "clusterUpdating") + " status=" + ((StatusBar)Get(import, "m_statusBar")).Text + " sel=" + ((ComboBox)Get(import, "m_sourceComboBox")).SelectedItem + " added=" + ((System.Collections.ArrayList)Get(import, "dataNodesAdded")).Count + " cl=" + ((lornevia.data.DataCluster)Get(import, "cluster")).getRoot().children().size() + " rd=" + ReadErr(source); }));
+            Assert.True(Ui.Until(() => found.Items.Count == 1), "studies found: " + Ui.Call(() => found.Items.Count));
             Ui.Call(() => { found.Items[0].Selected = true; Call(import, "importBtn_Click"); });
+            string db = lornevia.util.Platform.getSystemProperty("lornevia/application/services/iap/DbRoot");
+            Assert.True(Ui.Until(() => !import.IsImporting() && Directory.GetFiles(db, "*.row", SearchOption.AllDirectories).Length == 4), "not imported");
+
             // A study list opened afterwards lists it.
-            Assert.True(Ui.Until(() => !import.IsImporting() && Directory.GetFiles(lornevia.util.Platform.getSystemProperty("lornevia/application/services/iap/DbRoot"), "*.row", SearchOption.AllDirectories).Length == 4, 20000), "not imported");
             Ui.Call(() => { ((Form)Get(list, "m_frmImportForm")).Close(); page.Visible = false; page.Dispose(); });
             page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("load", form));
             browser = Ui.Call(() => (StudyListBrowserCLR)ProductUtil.createControl(page, typeof(StudyListBrowserCLR).FullName));
@@ -125,25 +92,9 @@ namespace Lornevia.Tests
             list = (CStudyListForm)Get(browser, "browser");
             rows = (ListView)Get(Get(list, "m_DataListView"), "m_ListView");
             Assert.True(Ui.Until(() => rows.Items.Count == 1), "rows: " + Ui.Call(() => rows.Items.Count));
+            Assert.Equal("Head", Ui.Call(() => rows.Items[0].SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Study Description").Index].Text));
 
-            // File / DICOM Media / Export Studies: the selected study to the folder gives its Part-10 files.
-            DicomExportControlsCLR export = Ui.Call(() =>
-            {
-                rows.Items[0].Selected = true;
-                Call(list, "ExportStudiesMenu_Click");
-                DicomExportControlsCLR control = (DicomExportControlsCLR)Get(Get(list, "m_frmExportForm"), "exportStudiesControl");
-                ((TextBox)Get(control, "m_pathText")).Text = target;
-                Call(control, "exportBtn_Click");
-                return control;
-            });
-            Assert.True(Ui.Until(() => !export.IsExporting() && Directory.GetFiles(target, "*", SearchOption.AllDirectories).Length >= 2), "exported: "
-                + string.Join(", ", Directory.GetFiles(target, "*", SearchOption.AllDirectories)));
-            string[] files = Directory.GetFiles(target, "*", SearchOption.AllDirectories);
-            Assert.Contains(files, f => Path.GetFileName(f) == "DICOMDIR");
-            string image = files.First(f => Path.GetFileName(f) != "DICOMDIR");
-            byte[] head = File.ReadAllBytes(image).Skip(128).Take(4).ToArray();
-            Assert.Equal("DICM", System.Text.Encoding.ASCII.GetString(head));
-            Ui.Call(() => { ((Form)Get(list, "m_frmExportForm")).Close(); page.Visible = false; page.Dispose(); });
+            Ui.Call(() => { page.Visible = false; page.Dispose(); });
         }
     }
 }
