@@ -13,8 +13,9 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The study list browser's File / DICOM Media import (part 026, issue 9 job 1): Part-10 files of a folder, imported
-    /// into the DbS stand-in through the import form, are listed.
+    /// The study list browser's File / DICOM Media import and export (part 026, issue 9 job 1): a folder's Part-10 file,
+    /// imported into the DbS stand-in through the import form, is listed; the listed study, exported through the export
+    /// form to a folder, gives its Part-10 file (under DICOM, with a DICOMDIR).
     /// </summary>
     public class StudyListExportImportTests
     {
@@ -49,8 +50,14 @@ namespace Lornevia.Tests
             Assert.Equal(0, dump2dcm.ExitCode);
         }
 
+        private static bool Part10(string file)
+        {
+            byte[] bytes = File.ReadAllBytes(file);
+            return bytes.Length > 132 && System.Text.Encoding.ASCII.GetString(bytes, 128, 4) == "DICM";
+        }
+
         [Fact]
-        public void StudyListImportsAFoldersPartTenFiles()
+        public void StudyListImportsAFoldersPartTenFilesAndExportsTheStudyToAFolder()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
             AppUiTests.Database();
@@ -94,7 +101,22 @@ namespace Lornevia.Tests
             Assert.True(Ui.Until(() => rows.Items.Count == 1), "rows: " + Ui.Call(() => rows.Items.Count));
             Assert.Equal("Head", Ui.Call(() => rows.Items[0].SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Study Description").Index].Text));
 
-            Ui.Call(() => { page.Visible = false; page.Dispose(); });
+            // File / DICOM Media / Export Studies: the selected study to a folder gives its Part-10 file and a DICOMDIR.
+            string target = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-out-" + Guid.NewGuid())).FullName;
+            DicomExportControlsCLR export = Ui.Call(() =>
+            {
+                rows.Items[0].Selected = true;
+                Call(list, "ExportStudiesMenu_Click");
+                DicomExportControlsCLR control = (DicomExportControlsCLR)Get(Get(list, "m_frmExportForm"), "exportStudiesControl");
+                ((TextBox)Get(control, "m_pathText")).Text = target;
+                Call(control, "exportBtn_Click");
+                return control;
+            });
+            string folder = Path.Combine(target, "DICOM");
+            Assert.True(Ui.Until(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == 1 && Part10(Directory.GetFiles(folder)[0])), "exported: "
+                + Ui.Call(() => ((DicomExportControlsCore)Get(export, "core")).getStatusText()) + " " + string.Join(", ", Directory.GetFiles(target, "*", SearchOption.AllDirectories)));
+            Assert.True(File.Exists(Path.Combine(target, "DICOMDIR")));
+            Ui.Call(() => { ((Form)Get(list, "m_frmExportForm")).Close(); page.Visible = false; page.Dispose(); });
         }
     }
 }

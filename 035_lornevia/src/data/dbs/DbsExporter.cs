@@ -206,6 +206,43 @@ namespace lornevia.data.dbs
                 this.path = path;
             }
 
+            /// <summary>
+            /// Once the records are read, each instance is written as a part 10 file (its attributes and its
+            /// ancestors', with its pixel data) to the file the handler names for it, series by series; the
+            /// handler is told before and after each file. The first failure ends the export.
+            /// </summary>
+            public override void complete(object state)
+            {
+                if (!isCompleted() && !(state is java.lang.Exception))
+                {
+                    try
+                    {
+                        for (java.util.Iterator patients = ((DataCluster)sink).getRoot().children().iterator(); patients.hasNext(); )
+                            for (java.util.Iterator studies = ((DataNode)patients.next()).children().iterator(); studies.hasNext(); )
+                                for (java.util.Iterator series = ((DataNode)studies.next()).children().iterator(); series.hasNext(); )
+                                {
+                                    java.util.List instances = ((DataNode)series.next()).children();
+                                    for (int n = 0; n < instances.size(); n++)
+                                    {
+                                        DataNode instance = (DataNode)instances.get(n);
+                                        string sop = ((DataSet)instance).getStringAt(Dicom.sopInstanceUid, 0, "");
+                                        File file = outer().handler.file(instance, n, path);
+                                                        DcmWriter writer = new DcmWriter(file.getPath());
+                                        writer.setDicomContext(getContext());
+                                        outer().handler.committing(file, sop, writer);
+                                        outer().connection().wait(writer.encodeObject(instance, null), -1, false);
+                                        outer().handler.commited(file, sop);
+                                    }
+                                }
+                    }
+                    catch (java.lang.Exception e)
+                    {
+                        state = e;
+                    }
+                }
+                base.complete(state);
+            }
+
             private DbsExporter outer()
             {
                 DbsExporter ret = (DbsExporter)base.outer;
