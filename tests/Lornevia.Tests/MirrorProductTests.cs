@@ -37,6 +37,8 @@ namespace Lornevia.Tests
                 if (name.StartsWith("@Application.") || name == "#UserRoleManager" || name == "#TrialManager" || name == "#ProgressHub")
                     Ui.Call(() => ContextBroker.supersede(name, null));
             }
+            // The SUV manager watches the data context of the product that made it.
+            typeof(lornevia.application.services.suvmgr.SuvMgr).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
         private static T Field<T>(object owner, string name)
