@@ -47,14 +47,15 @@ namespace lornevia.application.ui.studylistbrowser
         {
 			private static lornevia.data.model.DataSet templateData;
 			/// <summary>
-			/// A copy of the model template that connected models are completed from; its defaults
-			/// are those of the infoset's empty data set.
+			/// A copy of the model template that connected models are completed from: the one the
+			/// StudyListBrowser.template and StudyListBrowser.graft preferences name, by default
+			/// studylistbrowser.xml beside the class.
 			/// </summary>
 			public static lornevia.data.model.DataSet template()
 			{
 				if (templateData == null)
-					templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
-				return new lornevia.data.model.DataSet(templateData);
+					templateData = LocaleResourceManager.getTemplate(java.lang.Class.FromType(typeof(Infoset)), "StudyListBrowser.template", "StudyListBrowser.graft", "studylistbrowser.xml");
+				return (lornevia.data.model.DataSet) templateData.copy();
 			}
 
             // our view is driven off a part10-based model
