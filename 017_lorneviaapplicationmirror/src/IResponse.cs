@@ -642,6 +642,7 @@ namespace lornevia.application.mirror
 		{
 			base.hostConnected(pin);
 			Preference.setBoolean((typeof(lornevia.application.mirror.IResponse)), "FullUI", !isC4());
+			MirrorContext.setRunMode(isC4());
 			this.hostUserId = Result.resolveAsString(this.context.get("User.Id"));
 			if (this.hostUserId != null)
 			{

@@ -68,20 +68,84 @@ namespace Lornevia.Tests
             public override void handle(lornevia.util.Logger.Event e) { Console.Error.WriteLine("LOG " + e.getLevel() + " " + e.getLoggerName() + " " + e.getMessage()); }
         }
 
+        /// <summary>Answers the message boxes that open on the UI thread with the given button, keeping their texts.</summary>
+        private sealed class Dialogs : IDisposable
+        {
+            public readonly System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
+            private readonly System.Windows.Forms.Timer timer = Ui.Call(() => new System.Windows.Forms.Timer { Interval = 200 });
+            public string answer;
+
+            public Dialogs(string answer)
+            {
+                this.answer = answer;
+                Ui.Call(() =>
+                {
+                    timer.Tick += (o, e) =>
+                    {
+                        foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                            if (form.GetType().Name.Contains("MessageBox"))
+                            {
+                                // Mono's message box draws its text, which it keeps in a field of its own.
+                                string text = string.Join(" ", form.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                                    .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(form)));
+                                lock (texts)
+                                    texts.Add(text);
+                                Button button = Controls(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == this.answer);
+                                if (button != null)
+                                    button.PerformClick();
+                            }
+                    };
+                    timer.Start();
+                });
+            }
+
+            public string[] Texts()
+            {
+                lock (texts)
+                    return texts.ToArray();
+            }
+
+            public void Dispose()
+            {
+                Ui.Call(() => timer.Stop());
+            }
+        }
+
+        /// <summary>The product made as the factory makes a product it accepts, standalone (its own host), initialized.</summary>
+        private static IResponse Start(bool fullUI)
+        {
+            IResponse product = Ui.Call(() => new IResponse());
+            if (fullUI)
+                Ui.Call(() => product.addDecoration("fullUI"));
+            Ui.Call(() => product.setHost(product));
+            AsyncResult initialized = Ui.Call(() => product.initialize());
+            Assert.True(Ui.Until(() => initialized.isComplete()), "initialization did not complete");
+            return product;
+        }
+
+        /// <summary>
+        /// Job 1: the product (refused by ProductValidator when the factory makes it; started just behind that check)
+        /// opens on the Login page; a user of the site's roles logs in and gets the Load page: the study list of the
+        /// DbS database with one load choice per workflow. A study loaded with a workflow whose criteria it misses is
+        /// refused (the workflow's modalities told) and cleared; loaded with one it meets, its images are checked for
+        /// validity and it is reviewed.
+        /// </summary>
         [Fact]
         public void ProductStartsOnLoginAndLoad()
         {
-            lornevia.util.Logger.getRootLogger().addHandler(new DebugHandler());
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
+            string dir = TempDir(), study = "1.2.826.0.1.3680043.9.7.5";
+            string[] files = new string[3];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = Image(dir, "PT", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
+            Database(study, "PT", files);
             AsyncResult created = ProductFactory.getInstance().createProduct("i-response", null, ProductFactoryBase.CreatePolicy.Internal);
             Assert.True(Ui.Until(() => created.isComplete()), "creation did not complete");
             string refusal = ((ProductFactoryBase.CreateResult)created).getError();
             Assert.True(refusal.Contains("C4 Certificate is missing"), refusal);
 
-            IResponse product = Ui.Call(() => new IResponse());
-            Ui.Call(() => product.addDecoration("fullUI"));
-            Ui.Call(() => product.setModel(ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Name)));
+            IResponse product = Start(true);
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Login), "no login page");
-
             Control login = Ui.Call(() => product.getMainUI().getLogin());
             Ui.Call(() =>
             {
@@ -90,8 +154,34 @@ namespace Lornevia.Tests
                 Field<Button>(login, "btnLogin").PerformClick();
             });
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Load), "no load page");
+
+            lornevia.application.ui.studylistbrowser.CStudyListForm list = Field<lornevia.application.ui.studylistbrowser.CStudyListForm>(product.getMainUI().getDataBrowser(), "browser");
+            MenuItem load = Field<MenuItem>(list, "m_LoadMenuItem");
+            Assert.Equal(new[] { "fDM Analysis", "PET Analysis", "PET/CT Analysis", "Lesion Analysis" }, Ui.Call(() => load.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray()));
+            ListView rows = Field<ListView>(Field<lornevia.application.ui.studylistbrowser.CDataListView>(list, "m_DataListView"), "m_ListView");
+            Assert.True(Ui.Until(() => rows.Items.Count == 1), "no study listed");
+
+            // A load choice is stored as the selected one, and the study's files are loaded, as the study list loads
+            // the files of the selected study (LoadImagesWithP10s).
+            lornevia.application.ui.studylistbrowser.StudyListBrowserCLR browser = (lornevia.application.ui.studylistbrowser.StudyListBrowserCLR)Ui.Call(() => product.getMainUI().getDataBrowser());
+            Action<string> loadWith = workflow => Ui.Call(() =>
+            {
+                browser.getModel().setAt(lornevia.application.ui.studylistbrowser.StudyListBrowser.Model.loadButtonSelected, 0, workflow);
+                browser.LoadImagesWithP10s(files);
+            });
+            using (Dialogs dialogs = new Dialogs("OK"))
+            {
+                loadWith("fDM Analysis");
+                Assert.True(Ui.Until(() => dialogs.Texts().Length > 0), "no refusal");
+                Assert.Contains("fDM Analysis", dialogs.Texts()[0]);
+                Assert.Equal(MainUI.Page.Load, Ui.Call(() => product.getMainUI().getCurrentPage()));
+                Assert.Equal(0, Ui.Call(() => product.getMirrorContext().getSource().content().size()));
+
+                loadWith("PET Analysis");
+                Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "the study was not reviewed");
+            }
         }
-    
+
         [Fact]
         public void ReviewOfLoadedSeries()
         {
@@ -100,9 +190,7 @@ namespace Lornevia.Tests
             string[] files = new string[4];
             for (int i = 0; i < files.Length; i++)
                 files[i] = Image(dir, "MR", "1.2.826.0.1.3680043.9.7.1", "1.2.826.0.1.3680043.9.7.1.1", "1.2.826.0.1.3680043.9.7.1.1." + (i + 1), i + 1, 16, 16);
-            IResponse product = Ui.Call(() => new IResponse());
-            Ui.Call(() => product.setHost(product));
-            Ui.Call(() => product.setModel(ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Name)));
+            IResponse product = Start(false);
             Ui.Call(() => product.getDataContext().loadData(files));
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
         }
@@ -154,16 +242,10 @@ namespace Lornevia.Tests
             }
         }
 
-        /// <summary>The product, made as the factory makes a product it accepts and standalone (its own host), with the
-        /// series of the files loaded as the study list loads them (into its data context).</summary>
+        /// <summary>The product with the series of the files loaded as the study list loads them (into its data context).</summary>
         private static IResponse StartWithSeries(bool fullUI, params string[] files)
         {
-            IResponse product = Ui.Call(() => new IResponse());
-            if (fullUI)
-                Ui.Call(() => product.addDecoration("fullUI"));
-            Ui.Call(() => product.setHost(product));
-            AsyncResult initialized = Ui.Call(() => product.initialize());
-            Assert.True(Ui.Until(() => initialized.isComplete()), "initialization did not complete");
+            IResponse product = Start(fullUI);
             Ui.Call(() => product.getDataContext().loadData(files));
             return product;
         }
@@ -212,6 +294,48 @@ namespace Lornevia.Tests
             string dir = TempDir();
             Assert.Equal(0, Run("dcmdump", "-q +W " + dir + " " + file));
             return File.ReadAllBytes(Directory.GetFiles(dir, "*.raw").Single());
+        }
+
+        /// <summary>
+        /// A new DbS database (the dbserver stand-in on a free port, a new root, as the program's settings name it:
+        /// DbPort, DbRoot) holding a study of one series whose images are the given files (their file ids, in a
+        /// volume rooted at the file system's root).
+        /// </summary>
+        private static void Database(string study, string modality, params string[] files)
+        {
+            string root = TempDir();
+            int port = FreePort();
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbPort", "" + port);
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbRoot", root);
+            lornevia.toolkit.database.DatabaseConnection connection = new lornevia.toolkit.database.DatabaseConnection("localhost:" + port, lornevia.toolkit.PostmasterImpl.newInstance(null), root, (java.io.Reader)null);
+            int p = Store(connection, "Patient", Value(0x00100020, "PID9"), Value(0x00100010, "Doe^Jane"));
+            int st = Store(connection, "Study", Value(0x0020000D, study), Value(0x00210020, p), Value(0x00100020, "PID9"), Value(0x00100010, "Doe^Jane"),
+                Value(0x00081030, "Brain"), Value(0x00080020, "20240102"));
+            int se = Store(connection, "Series", Value(0x0020000E, study + ".1"), Value(0x00310020, st), Value(0x0020000D, study), Value(0x00080060, modality));
+            for (int i = 0; i < files.Length; i++)
+                Store(connection, "Image", Value(0x00080018, study + ".1." + (i + 1)), Value(0x0020000E, study + ".1"), Value(0x00290002, se),
+                    Value(0x00651340, files[i].TrimStart('/')), Value(0x00041130, "V1"));
+            lornevia.toolkit.database.Transaction flush = connection.beginTransaction(lornevia.toolkit.database.Transaction.Type.UPDATE);
+            flush.commit();
+            connection.wait(flush, 20000, false);
+            connection.dispose();
+        }
+
+        private static DataAttribute Value(int tag, object value)
+        {
+            DataAttribute attribute = ContextBroker.infospace().createDataAttribute(tag);
+            attribute.add(value);
+            return attribute;
+        }
+
+        private static int Store(lornevia.toolkit.database.DatabaseConnection connection, string table, params DataAttribute[] values)
+        {
+            lornevia.toolkit.database.StoreCommand command = new lornevia.toolkit.database.StoreCommand(connection.schema.table(table));
+            foreach (DataAttribute value in values)
+                command.set(value);
+            lornevia.toolkit.database.StoreCommand.Result result = command.store(null);
+            connection.wait(result, 20000, false);
+            return result.uid().get(0);
         }
 
         private static int FreePort()

@@ -161,7 +161,8 @@ namespace lornevia.application.core.utilities
 		{
             if (logger != null)
             {
-                Logger namedLogger = logger.getLogger(name);
+                // The root's messages (no name) go to the backend's root, which is the logger set here.
+                Logger namedLogger = (name.Length == 0) ? logger : logger.getLogger(name);
                 log(namedLogger, level, message);
             }
             else
@@ -258,7 +259,7 @@ namespace lornevia.application.core.utilities
                     overflow = false;
 
                     // log message to named logger
-                    Logger namedLogger = logger.getLogger(msg.name);
+                    Logger namedLogger = (msg.name.Length == 0) ? logger : logger.getLogger(msg.name);
                     // The named logger's level is raised to ALL for the replay so the spooled
                     // message is not filtered, then restored.
                     Logger.Level currentLevel = namedLogger.getLevel();

@@ -15,6 +15,8 @@ namespace lornevia.core
         {
             knownObjects.put(LICENSE_PROVIDER, _licreference);
             knownObjects.put(POSTMASTER, new PostmasterReference());
+            // The window toolkit of this (.NET) build: Windows Forms.
+            knownObjects.put(WINDOW_TOOLKIT, FORMS_WINDOW_TOOLKIT);
         }
 
         /// <summary>
