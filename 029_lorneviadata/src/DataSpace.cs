@@ -36,6 +36,7 @@ namespace lornevia.data
 			"product", "urn:lornevia.application.core.interfaces.Product/ProductInfoset.xml",
 			"host", "urn:lornevia.application.core.interfaces.Host/HostInfoset.xml",
 			"mainmenu", "urn:lornevia.application.ui.mainmenu.MainMenu$Infoset/MainMenuInfoset.xml",
+			"interaction", "urn:lornevia.application.services.interactionmgr.InteractionMgr/InteractionInfoset.xml",
 		};
 
 		private static readonly Infospace infospace = create();
