@@ -214,46 +214,6 @@ namespace Lornevia.Tests
         }
     }
 
-    /// <summary>
-    /// The program's UI thread: a thread with a message loop that owns the postmaster the imaging context posts
-    /// through (the program binds "#Postmaster" on its main thread, as the service daemon does), so that the jobs
-    /// posted by viewers and toolkit connections run. Viewer jobs run on it, pumping its messages while they wait.
-    /// </summary>
-    internal static class Ui
-    {
-        private static readonly Control owner = Start();
-
-        private static Control Start()
-        {
-            Control control = null;
-            ManualResetEvent ready = new ManualResetEvent(false);
-            Thread thread = new Thread(() =>
-            {
-                control = new Control();
-                control.CreateControl();
-                ContextBroker.supersede(ContextBroker.POSTMASTER, lornevia.toolkit.PostmasterImpl.newInstance(null));
-                ready.Set();
-                Application.Run();
-            }) { IsBackground = true, Name = "ui" };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            ready.WaitOne();
-            return control;
-        }
-
-        public static void Run(Action job)
-        {
-            Exception failure = null;
-            owner.Invoke((MethodInvoker)(() =>
-            {
-                try { job(); }
-                catch (Exception e) { failure = e; }
-            }));
-            if (failure != null)
-                throw new Exception("UI job failed", failure);
-        }
-    }
-
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
     internal static class Part10
     {
