@@ -61,6 +61,14 @@ namespace Lornevia.Tests
                 + "<userrolemanager:password>secret</userrolemanager:password><userrolemanager:drawMeasurements>true</userrolemanager:drawMeasurements>"
                 + "</userrolemanager:Role></userrolemanager:role></userrolemanager:UserRoleManager>");
             lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/data/utilities/UserRoleManager.graft", "file://" + roles);
+            // The site's clinical trials, added to the trial manager's template by its graft.
+            string trials = Path.Combine(Path.GetTempPath(), "trials-" + System.Guid.NewGuid() + ".xml");
+            File.WriteAllText(trials, "<trialmanager:TrialManager xmlns:trialmanager='urn:lornevia.application.mirror.data.utilities.TrialManager$Infoset/TrialManagerInfoset.xml' "
+                + "xmlns:config='urn:lornevia.data.Config/config.xml'><trialmanager:trial>"
+                + "<trialmanager:Trial><config:name>PhaseII</config:name><trialmanager:minRECISTValue>10</trialmanager:minRECISTValue>"
+                + "<trialmanager:maxRECISTValue>100</trialmanager:maxRECISTValue><trialmanager:maxNumRECIST>2</trialmanager:maxNumRECIST></trialmanager:Trial>"
+                + "</trialmanager:trial></trialmanager:TrialManager>");
+            lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/data/utilities/TrialManager.graft", "file://" + trials);
         }
 
         private class DebugHandler : lornevia.util.Logger.Handler
@@ -367,6 +375,78 @@ namespace Lornevia.Tests
             throw new InvalidOperationException(program + " didn't start");
         }
 
+        /// <summary>
+        /// Image validity: a series whose pixels aren't square is reviewed only when the user accepts the warning (it
+        /// names the problem); refused, the data is cleared. With the data problems warning turned off it is refused
+        /// without asking.
+        /// </summary>
+        [Fact]
+        public void InvalidImagesAreReviewedOnlyWhenTheUserAcceptsThem()
+        {
+            string dir = TempDir(), study = "1.2.826.0.1.3680043.9.7.6";
+            string[] files = new string[2];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16, "1\\2");
+            IResponse product = Start(false);
+            Func<int> loaded = () => Ui.Call(() => product.getMirrorContext().getSource().content().size());
+            using (Dialogs dialogs = new Dialogs("No"))
+            {
+                Ui.Call(() => product.getDataContext().loadData(files));
+                Assert.True(Ui.Until(() => dialogs.Texts().Length > 0), "no warning");
+                Assert.Equal(0, loaded());
+
+                dialogs.answer = "Yes";
+                Ui.Call(() => product.getDataContext().loadData(files));
+                Assert.Equal(2, dialogs.Texts().Length);
+                Assert.Equal(2, loaded());
+                Assert.Equal(MainUI.Page.Review, Ui.Call(() => product.getMainUI().getCurrentPage()));
+
+                Ui.Call(() => product.getDataContext().clearData());
+                lornevia.util.Preference.setString(java.lang.Class.FromType(typeof(IResponse)), IResponse.DATAWARNING_PREFERENCE, "false");
+                try
+                {
+                    Ui.Call(() => product.getDataContext().loadData(files));
+                    Assert.Equal(0, loaded());
+                    Assert.Equal(2, dialogs.Texts().Length);
+                }
+                finally
+                {
+                    lornevia.util.Preference.setString(java.lang.Class.FromType(typeof(IResponse)), IResponse.DATAWARNING_PREFERENCE, "true");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The clinical trial rule that the host sets on the product (TrialsRules) gives the lesion measurements its
+        /// limits: the number of RECIST lesions and their allowed lengths. A rule the site doesn't define leaves the
+        /// limits as they were; without a rule none apply but the lesion count preference.
+        /// </summary>
+        [Fact]
+        public void HostsTrialRuleLimitsTheLesions()
+        {
+            IResponse product = Start(false);
+            lornevia.application.mirror.imaging.utilities.LesionManager free = Ui.Call(() => new lornevia.application.mirror.imaging.utilities.LesionManager());
+            Assert.Equal(10, free.getMaxNumRECIST());
+            Assert.True(free.isRECISTValid(5));
+
+            Ui.Call(() => product.setProperty(IResponse.TRIALS_RULES_PROPERTY, "PhaseII"));
+            lornevia.application.mirror.imaging.utilities.LesionManager trial = Ui.Call(() => new lornevia.application.mirror.imaging.utilities.LesionManager());
+            Assert.Equal(2, trial.getMaxNumRECIST());
+            Assert.False(trial.isRECISTValid(5));
+            Assert.True(trial.isRECISTValid(50));
+            Assert.False(trial.isRECISTValid(150));
+            Assert.Equal("PhaseII", Lornevia.Tests.MirrorProductTests.Choices(product, IResponse.TRIALS_RULES_PROPERTY).Single());
+
+            Ui.Call(() => product.setProperty(IResponse.TRIALS_RULES_PROPERTY, "PhaseIII"));
+            Assert.Equal(2, trial.getMaxNumRECIST());
+            Assert.False(trial.isRECISTValid(5));
+        }
+
+        private static string[] Choices(IResponse product, string property)
+        {
+            return (string[])Result.resolve(Ui.Call(() => product.getPropertyChoices(property)));
+        }
+
         private static string TempDir()
         {
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mirror-" + System.Guid.NewGuid())).FullName;
@@ -384,7 +464,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An image of the given modality (16 bit, a ramp), written by dcmtk's dump2dcm.</summary>
-        private static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows)
+        private static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows, string spacing = "1\\1")
         {
             byte[] pixels = new byte[columns * rows * 2];
             for (int i = 0; i < columns * rows; i++)
@@ -401,7 +481,7 @@ namespace Lornevia.Tests
                 + "(0008,103e) LO [" + modality + " series]\n(0010,0010) PN [Doe^Jane]\n(0010,0020) LO [PID9]\n(0020,000d) UI [" + study + "]\n"
                 + "(0020,000e) UI [" + series + "]\n(0020,0011) IS [1]\n(0020,0013) IS [" + number + "]\n(0020,0032) DS [0\\0\\" + (number * 5) + "]\n"
                 + "(0020,0037) DS [1\\0\\0\\0\\1\\0]\n(0020,1041) DS [" + (number * 5) + "]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
-                + "(0028,0010) US " + rows + "\n(0028,0011) US " + columns + "\n(0028,0030) DS [1\\1]\n(0018,0050) DS [5]\n(0028,0100) US 16\n(0028,0101) US 12\n"
+                + "(0028,0010) US " + rows + "\n(0028,0011) US " + columns + "\n(0028,0030) DS [" + spacing + "]\n(0018,0050) DS [5]\n(0028,0100) US 16\n(0028,0101) US 12\n"
                 + "(0028,0102) US 11\n(0028,0103) US 0\n(7fe0,0010) OW =" + raw + "\n");
             string file = Path.Combine(dir, sop + ".dcm");
             Assert.Equal(0, Run("dump2dcm", dump + " " + file));
