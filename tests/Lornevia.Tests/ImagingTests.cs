@@ -32,7 +32,7 @@ namespace Lornevia.Tests
             typeof(DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
                 .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
             lornevia.toolkit.Connection.notify(new lornevia.toolkit.Connection.DefaultInvokeListener());
-            Ui.Run(() => { });
+            Ui.Call(() => { });
             if (java.lang.System.getProperty("lornevia/imaging/ImagingContext.imaging") == null)
                 java.lang.System.setProperty("lornevia/imaging/ImagingContext.imaging", "localhost:" + FreePort());
         }
@@ -62,7 +62,7 @@ namespace Lornevia.Tests
         /// <summary>Runs a job on the UI thread (see <see cref="Ui"/>).</summary>
         private static void OnUiThread(Action job)
         {
-            Ui.Run(job);
+            Ui.Call(job);
         }
 
         /// <summary>Pumps messages until the condition holds (or the time is up).</summary>
