@@ -185,19 +185,6 @@ namespace Lornevia.Tests
             invoker.BeginInvoke(action);
         }
 
-        /// <summary>Runs a job on the UI thread (the imaging tests' viewer jobs, which pump its messages while they wait).</summary>
-        public static void Run(Action job)
-        {
-            Exception failure = null;
-            invoker.Invoke((MethodInvoker)(() =>
-            {
-                try { job(); }
-                catch (Exception e) { failure = e; }
-            }));
-            if (failure != null)
-                throw new Exception("UI job failed", failure);
-        }
-
         public static T Call<T>(Func<T> function)
         {
             T result = default(T);
