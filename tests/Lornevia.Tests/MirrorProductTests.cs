@@ -71,11 +71,6 @@ namespace Lornevia.Tests
             lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/data/utilities/TrialManager.graft", "file://" + trials);
         }
 
-        private class DebugHandler : lornevia.util.Logger.Handler
-        {
-            public override void handle(lornevia.util.Logger.Event e) { Console.Error.WriteLine("LOG " + e.getLevel() + " " + e.getLoggerName() + " " + e.getMessage()); }
-        }
-
         /// <summary>Answers the message boxes that open on the UI thread with the given button, keeping their texts.</summary>
         private sealed class Dialogs : IDisposable
         {
@@ -190,10 +185,15 @@ namespace Lornevia.Tests
             }
         }
 
+        /// <summary>
+        /// Job 2, as far as the program joins it without the review protocols (see the README): the loaded series is
+        /// the product's active data, wired to the review page's data port; the view page is given the chosen
+        /// workflow's protocol; the viewing controls keep the contouring tools off (the "contouring.base" licence,
+        /// refused by the licence stand-in, stays in force).
+        /// </summary>
         [Fact]
         public void ReviewOfLoadedSeries()
         {
-            lornevia.util.Logger.getRootLogger().addHandler(new DebugHandler());
             string dir = TempDir();
             string[] files = new string[4];
             for (int i = 0; i < files.Length; i++)
@@ -201,6 +201,18 @@ namespace Lornevia.Tests
             IResponse product = Start(false);
             Ui.Call(() => product.getDataContext().loadData(files));
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
+            Ui.Call(() =>
+            {
+                lornevia.data.DataSource active = product.getDataContext().getSource();
+                Assert.Equal(4, active.content().size());
+                Assert.True(((Portal)product.getMainUI().getViewPage()).port("#DataPort").containsWire(active));
+                lornevia.data.model.DataSet viewPage = ((lornevia.core.Actor)product.getMainUI().getViewPage()).getModel();
+                Assert.Equal("2D", viewPage.getStringAt(lornevia.application.imaging.viewpage.ViewPage.Model.protocol, 0, ""));
+                java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
+                foreach (string contouring in new[] { "segment.draw", "segment.live", "pushtool" })
+                    Assert.False(((ToolStripItem)tools.get(contouring)).Enabled, contouring);
+                Assert.True(((ToolStripItem)tools.get("recist.drawtarget")).Enabled);
+            });
         }
 
         /// <summary>Takes the application's log messages (HIPAA audit entries among them).</summary>
@@ -288,11 +300,15 @@ namespace Lornevia.Tests
                 + "<service name='StoreSCU' aetitle='MIRROR'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.1.4'>" + pc + "</service></ServiceList>"));
             lornevia.util.Platform.setSystemProperty("lornevia/application/iresponse/fromP10ToDicomServer", "NODE/127.0.0.1:" + port + "/MIRROR/localhost:" + local);
             using (System.Diagnostics.Process node = StartPeer("storescp", "--aetitle NODE -od " + received + " " + port, port))
-            {
-                Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.ExportToDicomNode"));
-                Assert.True(Ui.Until(() => Directory.GetFiles(received).Length == 3), "the series did not reach the node");
-                node.Kill();
-            }
+                try
+                {
+                    Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.ExportToDicomNode"));
+                    Assert.True(Ui.Until(() => Directory.GetFiles(received).Length == 3), "the series did not reach the node");
+                }
+                finally
+                {
+                    node.Kill();
+                }
             Assert.Equal(Pixels(files[1]), Pixels(Path.Combine(received, "MR." + series + ".2")));
         }
 
