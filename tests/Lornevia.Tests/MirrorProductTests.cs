@@ -115,7 +115,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>The product made as the factory makes a product it accepts, standalone (its own host), initialized.</summary>
-        private static IResponse Start(bool fullUI)
+        internal static IResponse Start(bool fullUI)
         {
             IResponse product = Ui.Call(() => new IResponse());
             if (fullUI)
@@ -463,7 +463,7 @@ namespace Lornevia.Tests
             return (string[])Result.resolve(Ui.Call(() => product.getPropertyChoices(property)));
         }
 
-        private static string TempDir()
+        internal static string TempDir()
         {
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mirror-" + System.Guid.NewGuid())).FullName;
         }
@@ -480,7 +480,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An image of the given modality (16 bit, a ramp), written by dcmtk's dump2dcm.</summary>
-        private static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows, string spacing = "1\\1")
+        internal static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows, string spacing = "1\\1")
         {
             byte[] pixels = new byte[columns * rows * 2];
             for (int i = 0; i < columns * rows; i++)
