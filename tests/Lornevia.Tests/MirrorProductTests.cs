@@ -235,7 +235,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>Clicks OK in the folder dialogs that open on the UI thread, keeping the folder they propose.</summary>
-        private static void AcceptFolderDialogs()
+        internal static void AcceptFolderDialogs()
         {
             Ui.Post(() =>
             {
@@ -313,7 +313,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>The pixel data of a Part-10 file, as dcmtk's dcmdump writes it out.</summary>
-        private static byte[] Pixels(string file)
+        internal static byte[] Pixels(string file)
         {
             string dir = TempDir();
             Assert.Equal(0, Run("dcmdump", "-q +W " + dir + " " + file));
@@ -480,14 +480,17 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An image of the given modality (16 bit, a ramp), written by dcmtk's dump2dcm.</summary>
-        internal static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows, string spacing = "1\\1")
+        internal static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows, string spacing = "1\\1", int value = -1, int location = 0)
         {
             byte[] pixels = new byte[columns * rows * 2];
             for (int i = 0; i < columns * rows; i++)
             {
-                pixels[2 * i] = (byte)(i * 7);
-                pixels[2 * i + 1] = (byte)((i * 7) >> 8 & 0x0F);
+                int pixel = value < 0 ? i * 7 : value;
+                pixels[2 * i] = (byte)pixel;
+                pixels[2 * i + 1] = (byte)(pixel >> 8 & 0x0F);
             }
+            if (location == 0)
+                location = number * 5;
             string raw = Path.Combine(dir, sop + ".raw");
             File.WriteAllBytes(raw, pixels);
             string sopClass = modality == "PT" ? "=PositronEmissionTomographyImageStorage" : modality == "CT" ? "=CTImageStorage" : "=MRImageStorage";
@@ -495,8 +498,8 @@ namespace Lornevia.Tests
             File.WriteAllText(dump, "(0002,0001) OB 00\\01\n(0002,0002) UI " + sopClass + "\n(0002,0003) UI [" + sop + "]\n(0002,0010) UI =LittleEndianExplicit\n"
                 + "(0008,0016) UI " + sopClass + "\n(0008,0018) UI [" + sop + "]\n(0008,0020) DA [20240102]\n(0008,0060) CS [" + modality + "]\n"
                 + "(0008,103e) LO [" + modality + " series]\n(0010,0010) PN [Doe^Jane]\n(0010,0020) LO [PID9]\n(0020,000d) UI [" + study + "]\n"
-                + "(0020,000e) UI [" + series + "]\n(0020,0011) IS [1]\n(0020,0013) IS [" + number + "]\n(0020,0032) DS [0\\0\\" + (number * 5) + "]\n"
-                + "(0020,0037) DS [1\\0\\0\\0\\1\\0]\n(0020,1041) DS [" + (number * 5) + "]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
+                + "(0020,000e) UI [" + series + "]\n(0020,0011) IS [1]\n(0020,0013) IS [" + number + "]\n(0020,0032) DS [0\\0\\" + location + "]\n"
+                + "(0020,0037) DS [1\\0\\0\\0\\1\\0]\n(0020,1041) DS [" + location + "]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
                 + "(0028,0010) US " + rows + "\n(0028,0011) US " + columns + "\n(0028,0030) DS [" + spacing + "]\n(0018,0050) DS [5]\n(0028,0100) US 16\n(0028,0101) US 12\n"
                 + "(0028,0102) US 11\n(0028,0103) US 0\n(7fe0,0010) OW =" + raw + "\n");
             string file = Path.Combine(dir, sop + ".dcm");

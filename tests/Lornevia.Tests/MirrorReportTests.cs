@@ -11,7 +11,7 @@ namespace Lornevia.Tests
 {
     public class MirrorReportTests
     {
-        private static T Field<T>(object owner, string name)
+        internal static T Field<T>(object owner, string name)
         {
             for (Type type = owner.GetType(); type != null; type = type.BaseType)
             {

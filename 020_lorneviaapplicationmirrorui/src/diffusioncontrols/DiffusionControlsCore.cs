@@ -67,7 +67,8 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
             new Port.Definition("#ModelPort", typeof(lornevia.data.model.DataSet), Port.SINGLE, 0),
             new Port.Definition("#ProductPort", typeof(IResponseProduct), Port.SINGLE, 0),
             new Port.Definition("#DataView1Port", typeof(DataView), Port.SINGLE, 0),
-            new Port.Definition("#DataView2Port", typeof(DataView), Port.SINGLE, 0)
+            new Port.Definition("#DataView2Port", typeof(DataView), Port.SINGLE, 0),
+            new Port.Definition("#OutputPort", typeof(DataView), Port.SINGLE, 0)
         };
 
         private const string outputDataViewPin = "0";
