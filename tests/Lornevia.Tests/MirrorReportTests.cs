@@ -25,9 +25,10 @@ namespace Lornevia.Tests
         /// <summary>
         /// Job 4: with Crystal Reports installed (its installer path set) the product makes the report page and connects
         /// it to itself. The lesion controls of a review protocol (made and wired here as a protocol wires them: the
-        /// product, the layer controls as layer manager) measure the loaded series when Compare is clicked and mark the
-        /// report data; the report page then fills the lesion report's data set (the patient of the series) and hands
-        /// it to the report, which the Crystal viewer shows. The View menu's Report item shows the page.
+        /// product, a lesion manager, the layer controls on the loaded data as layer manager) measure the user's RECIST
+        /// lesion in the loaded series when Compare is clicked and mark the report data; the report page then fills the
+        /// lesion report's data set (the patient, user, the lesion's length and the series' total) and hands it to the
+        /// report, which the Crystal viewer shows. The View menu's Report item shows the page.
         /// </summary>
         [Fact]
         public void ReportPageFillsItsDataSetsAndHandsThemToTheReport()
@@ -47,6 +48,26 @@ namespace Lornevia.Tests
                 lornevia.application.mirror.ui.reportpage.ReportPageCLR page = (lornevia.application.mirror.ui.reportpage.ReportPageCLR)Ui.Call(() => product.getMainUI().getReportPage());
                 Assert.NotNull(page);
 
+                // Reader alice logs in and measures a RECIST lesion on her layer "Lesion" in the first image of the
+                // series (its presentation in the series' review view): a line 5 pixels (of 1 mm) long.
+                Ui.Call(() =>
+                {
+                    ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader");
+                    lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
+                    lornevia.data.DataView review = context.getPartition((DataNode)context.seriesList().get(0)).review();
+                    DataSet annotation = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+                    annotation.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "Lesion@alice");
+                    annotation.setAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, 5);
+                    DataSet line = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Graphic);
+                    line.setAt(lornevia.data.dicom.Dicom.graphicAnnotationUnits, 0, "PIXEL");
+                    line.setAt(lornevia.data.dicom.Dicom.graphicDimensions, 0, 2);
+                    line.setAt(lornevia.data.dicom.Dicom.numberOfGraphicPoints, 0, 2);
+                    line.set(lornevia.data.dicom.Dicom.graphicData, new float[] { 2, 2, 5, 6 });
+                    line.setAt(lornevia.data.dicom.Dicom.graphicType, 0, "POLYLINE");
+                    line.setAt(0x2001109B, 0, 1);
+                    annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, line);
+                    ((DataSet)review.presentation(new lornevia.data.DataPoint(0))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
+                });
                 Form protocol = Ui.Call(() =>
                 {
                     Form form = new Form();
@@ -56,6 +77,7 @@ namespace Lornevia.Tests
                     form.Controls.Add(lesions);
                     layers.port("#ModelPort").connect(ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
                     layers.port("#ProductPort").connect(product);
+                    layers.port("#InputPort").connect(product.getDataContext().getSource());
                     lesions.port("#ModelPort").connect(ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
                     lesions.port("#ProductPort").connect(product);
                     lesions.port("#LayerManagerPort").connect(layers);
@@ -72,7 +94,12 @@ namespace Lornevia.Tests
                         System.Data.DataSet data = core.getLesionDataSet();
                         Assert.NotNull(data);
                         Assert.Same(data, core.getCurrentDataSet());
-                        Assert.Contains(data.Tables.Cast<System.Data.DataTable>().SelectMany(t => t.Rows.Cast<System.Data.DataRow>()).SelectMany(r => r.ItemArray), v => "Doe^Jane".Equals(v));
+                        object[] values = data.Tables.Cast<System.Data.DataTable>().SelectMany(t => t.Rows.Cast<System.Data.DataRow>()).SelectMany(r => r.ItemArray).ToArray();
+                        Assert.Contains(values, v => "Doe^Jane".Equals(v));
+                        Assert.Contains(values, v => "Lesion 1".Equals(v));
+                        Assert.Contains(values, v => "alice".Equals(v));
+                        Assert.Contains(values, v => "5.00".Equals(v));
+                        Assert.Contains(values, v => "5.00 mm".Equals(v));
                         CrystalDecisions.CrystalReports.Engine.ReportClass report = core.getCurrentReport();
                         Assert.IsType<lornevia.application.mirror.ui.reportpage.LesionReport>(report);
                         Assert.Same(report, Field<CrystalDecisions.Windows.Forms.CrystalReportViewer>(page, "crystalReportViewer1").ReportSource);
