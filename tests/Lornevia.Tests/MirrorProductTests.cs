@@ -186,10 +186,10 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// Job 2, as far as the program joins it without the review protocols (see the README): the loaded series is
-        /// the product's active data, wired to the review page's data port; the view page is given the chosen
-        /// workflow's protocol; the viewing controls keep the contouring tools off (the "contouring.base" licence,
-        /// refused by the licence stand-in, stays in force).
+        /// Job 2: the loaded series is the product's active data, wired to the review page's data port; the view page
+        /// is given the chosen workflow's protocol (2D) and builds its page: the viewer shows the series, the lesion
+        /// controls beside it measure it; the viewing controls keep the contouring tools off (the "contouring.base"
+        /// licence, refused by the licence stand-in, stays in force).
         /// </summary>
         [Fact]
         public void ReviewOfLoadedSeries()
@@ -212,6 +212,43 @@ namespace Lornevia.Tests
                 foreach (string contouring in new[] { "segment.draw", "segment.live", "pushtool" })
                     Assert.False(((ToolStripItem)tools.get(contouring)).Enabled, contouring);
                 Assert.True(((ToolStripItem)tools.get("recist.drawtarget")).Enabled);
+            });
+
+            // The 2D protocol's page: its viewer shows the loaded series (the data view the page links to the product's
+            // data), the layer and lesion controls beside it.
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
+            Assert.True(Ui.Until(() => viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "the 2D protocol's page was not built");
+            lornevia.application.imaging.viewpage.ProtocolPage page = Ui.Call(() => viewPage.getCurrentPage());
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            Assert.NotNull(viewer);
+            lornevia.data.DataView data = Ui.Call(() => (lornevia.data.DataView)viewer.port("#DataPort").pin(0).wire());
+            Assert.True(Ui.Until(() => data.content().size() == 4 && viewer.cellCount() > 0), "the viewer does not show the series: " + Ui.Call(() => data.content().size()));
+            Control lesions = (Control)Ui.Call(() => page.getObjects().get("LesionControls"));
+            Ui.Call(() =>
+            {
+                Assert.True(viewer.Visible && viewer.Width > 0 && lesions.Visible && lesions.Width > 0);
+                Assert.True(lesions.Left >= viewer.Right, viewer.Bounds + " " + lesions.Bounds);
+            });
+
+            // The protocol's lesion controls (given the product by the viewing controls) measure the RECIST lesion that
+            // reader alice drew on her layer in the series' first image, a line 5 pixels (of 1 mm) long, into the
+            // report's lesion data.
+            Ui.Call(() =>
+            {
+                ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader");
+                lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
+                lornevia.data.DataView review = context.getPartition((DataNode)context.seriesList().get(0)).review();
+                DataSet annotation = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+                annotation.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "Lesion@alice");
+                annotation.setAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, 5);
+                annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, ImagingTests.Graphic("POLYLINE", 2, 2, 5, 6));
+                ((DataSet)annotation.getDataSetAt(lornevia.data.dicom.Dicom.graphicObjectSequence, 0)).setAt(0x2001109B, 0, 1);
+                ((DataSet)review.presentation(new lornevia.data.DataPoint(0))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
+                Field<Button>(lesions, "compareButton").PerformClick();
+                object core = Field<object>(lesions, "core");
+                DataSet report = (DataSet)core.GetType().GetMethod("getReportDataSet", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(core, null);
+                DataSet recist = report.getDataSetAt(0x40075006, 0).getDataSetAt(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.recistSet, 0);
+                Assert.Equal(5.0, recist.getDoubleAt(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.MeasurementSet.total, 0), 2);
             });
         }
 
