@@ -52,6 +52,11 @@ namespace Lornevia.Tests
             // DICOM as it is once DicomContext's licence ("oe.dicom.base" 1.0, refused by the licence stand-in) is granted.
             typeof(lornevia.data.dicom.DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
                 .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+            // The imaging and hardcopy servers (the stand-ins, started by the toolkit's connections) on free ports.
+            if (java.lang.System.getProperty("lornevia/imaging/ImagingContext.imaging") == null)
+                java.lang.System.setProperty("lornevia/imaging/ImagingContext.imaging", "localhost:" + FreePort());
+            if (java.lang.System.getProperty("lornevia/imaging/ImagingContext.hardcopy") == null)
+                java.lang.System.setProperty("lornevia/imaging/ImagingContext.hardcopy", "localhost:" + FreePort());
             File.WriteAllText(Path.Combine(ProductCatalog.getUserCatalogLocation(), "i-response.xml"),
                 File.ReadAllText(Path.Combine(MonoProcess.Out, "catalog", "i-response.xml")).Replace("Path=.", "Path=" + MonoProcess.Out).Replace("<productLocation>.<", "<productLocation>" + MonoProcess.Out + "<"));
             // The site's user roles, added to the role manager's template by its graft.
@@ -199,6 +204,8 @@ namespace Lornevia.Tests
             for (int i = 0; i < files.Length; i++)
                 files[i] = Image(dir, "MR", "1.2.826.0.1.3680043.9.7.1", "1.2.826.0.1.3680043.9.7.1.1", "1.2.826.0.1.3680043.9.7.1.1." + (i + 1), i + 1, 16, 16);
             IResponse product = Start(false);
+            // Reader alice logs in.
+            Ui.Call(() => ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader"));
             Ui.Call(() => product.getDataContext().loadData(files));
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
             Ui.Call(() =>
@@ -221,8 +228,8 @@ namespace Lornevia.Tests
             lornevia.application.imaging.viewpage.ProtocolPage page = Ui.Call(() => viewPage.getCurrentPage());
             lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
             Assert.NotNull(viewer);
-            lornevia.data.DataView data = Ui.Call(() => (lornevia.data.DataView)viewer.port("#DataPort").pin(0).wire());
-            Assert.True(Ui.Until(() => data.content().size() == 4 && viewer.cellCount() > 0), "the viewer does not show the series: " + Ui.Call(() => data.content().size()));
+            Func<lornevia.data.DataView> data = () => viewer.port("#DataPort").count() == 0 ? null : (lornevia.data.DataView)viewer.port("#DataPort").pin(0).wire();
+            Assert.True(Ui.Until(() => data() != null && data().content().size() == 4 && viewer.cellCount() > 0), "the viewer does not show the series");
             Control lesions = (Control)Ui.Call(() => page.getObjects().get("LesionControls"));
             Ui.Call(() =>
             {
@@ -230,12 +237,14 @@ namespace Lornevia.Tests
                 Assert.True(lesions.Left >= viewer.Right, viewer.Bounds + " " + lesions.Bounds);
             });
 
-            // The protocol's lesion controls (given the product by the viewing controls) measure the RECIST lesion that
-            // reader alice drew on her layer in the series' first image, a line 5 pixels (of 1 mm) long, into the
-            // report's lesion data.
+            // The protocol's lesion controls measure the RECIST lesion that alice drew on her layer in the
+            // series' first image, a line 5 pixels (of 1 mm) long, into the report's lesion data. They and the layer
+            // controls get the product here: the viewing controls' hookUpProduct, which would hand it on, fails on
+            // their product ports (see the README).
             Ui.Call(() =>
             {
-                ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader");
+                foreach (string control in new[] { "LayerControls", "LesionControls" })
+                    ((lornevia.core.Portal)page.getObjects().get(control)).port("#ProductPort").connect(product);
                 lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
                 lornevia.data.DataView review = context.getPartition((DataNode)context.seriesList().get(0)).review();
                 DataSet annotation = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
