@@ -6,6 +6,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using lornevia.application.plugin;
+using lornevia.application.ui.dicomnodeeditor;
 using lornevia.application.ui.studylistbrowser;
 using lornevia.application.ui.tagbrowser;
 using lornevia.core;
@@ -118,12 +119,25 @@ namespace Lornevia.Tests
             return result.uid().get(0);
         }
 
+        /// <summary>Calls an event handler of a control as its event does.</summary>
+        private static void Raise(object owner, string handler, EventArgs e)
+        {
+            owner.GetType().GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(owner, new object[] { null, e });
+        }
+
+        private static string[] Column(ListView rows, string header)
+        {
+            int column = rows.Columns.Cast<ColumnHeader>().First(c => c.Text == header).Index;
+            return rows.Items.Cast<ListViewItem>().Select(i => i.SubItems[column].Text).ToArray();
+        }
+
         [Fact]
-        public void StudyListBrowserListsTheDatabasesStudies()
+        public void StudyListBrowserListsFiltersSortsAndGroupsTheDatabasesStudies()
         {
             // A product registers with the server manager as it starts, which then answers the toolkit's connections.
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
-            Database(new[] { "PAT1", "Doe^Jane", "1.2.1", "Head", "20240105", "CT" }, new[] { "PAT2", "Roe^Rick", "1.2.2", "Chest", "20240210", "MR" });
+            Database(new[] { "PAT1", "Doe^Jane", "1.2.1", "Head", "20240105", "CT" }, new[] { "PAT2", "Roe^Rick", "1.2.2", "Chest", "20240210", "MR" },
+                new[] { "PAT1", "Doe^Jane", "1.2.3", "Knee", "20240301", "MR" });
             // The browser on a page of the product's main window, as the products place it.
             Form form = StartedProduct.MainWindow;
             Control page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("load", form));
@@ -131,7 +145,281 @@ namespace Lornevia.Tests
             Ui.Call(() => browser.setModel(ContextBroker.infospace().createDataSet("studylistbrowser:StudyListBrowser")));
             CStudyListForm list = Field<CStudyListForm>(browser, "browser");
             ListView rows = Field<ListView>(Field<CDataListView>(list, "m_DataListView"), "m_ListView");
-            Assert.True(Ui.Until(() => rows.Items.Count == 2), "rows: " + Ui.Call(() => rows.Items.Count) + " core nav " + Field<object>(Field<object>(browser, "core"), "dsNavigator") + " form nav " + Field<object>(list, "dsNavigator") + " conn " + Field<object>(Field<object>(browser, "core"), "connection"));
+            Assert.True(Ui.Until(() => rows.Items.Count == 3), "rows: " + Ui.Call(() => rows.Items.Count));
+            Assert.Equal(new[] { "Head", "Knee", "Chest" }, Ui.Call(() => Column(rows, "Study Description")));
+
+            // Sorting by a column's header, one way, then the other on a second click.
+            ColumnClickEventArgs description = Ui.Call(() => new ColumnClickEventArgs(rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Study Description").Index));
+            Ui.Call(() => Raise(rows, "NetListView_ColumnClick", description));
+            string[] sorted = Ui.Call(() => Column(rows, "Study Description"));
+            Assert.Contains(sorted, new[] { new[] { "Chest", "Head", "Knee" }, new[] { "Knee", "Head", "Chest" } });
+            Ui.Call(() => Raise(rows, "NetListView_ColumnClick", description));
+            Assert.Equal(Enumerable.Reverse(sorted).ToArray(), Ui.Call(() => Column(rows, "Study Description")));
+
+            // The quick search by patient id filters the list, and an empty search shows every study again.
+            QuickSearchCtrl search = Field<QuickSearchCtrl>(list, "m_QuickSearchCtrl");
+            Ui.Call(() => { Field<TextBox>(search, "m_PatientIDEdit").Text = "PAT1"; Raise(search, "Search_Click", EventArgs.Empty); });
+            Assert.Equal(new[] { "Doe,Jane", "Doe,Jane" }, Ui.Call(() => Column(rows, "Patient Name")));
+            Ui.Call(() => { Field<TextBox>(search, "m_PatientIDEdit").Text = ""; Raise(search, "Search_Click", EventArgs.Empty); });
+            Assert.Equal(3, Ui.Call(() => rows.Items.Count));
+
+            // The studies of a patient are selected together.
+            Ui.Call(() =>
+            {
+                ListViewItem knee = rows.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(t => t.Text == "Knee"));
+                knee.Selected = true;
+                list.OnClick_ListViewItem_SelectSamePatient(knee, "SelectSamePatient");
+            });
+            Assert.Equal(new[] { "Doe,Jane", "Doe,Jane" }, Ui.Call(() => rows.SelectedItems.Cast<ListViewItem>().Select(i => i.SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Patient Name").Index].Text).ToArray()));
+            // Leaving the page (hidden, as the products leave a page) takes the study list's menu off the main window.
+            Ui.Call(() => page.Visible = false);
+            Assert.True(Ui.Until(() => form.Menu == null || !form.Menu.MenuItems.Cast<MenuItem>().Any()), "the study list's menu stayed");
+            Ui.Call(() => page.Dispose());
+        }
+
+        /// <summary>
+        /// Runs open on the UI thread; each step runs on a timer tick of the UI thread's message loop (a modal
+        /// dialog's too) until it returns true, and then the next step. Steps post their clicks, since a click may open
+        /// a modal dialog.
+        /// </summary>
+        private static void Script(Action open, params Func<bool>[] steps)
+        {
+            Exception error = null;
+            clickError = null;
+            int next = 0;
+            ManualResetEvent done = new ManualResetEvent(false);
+            Ui.Post(() =>
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    try
+                    {
+                        if (clickError != null)
+                            throw new Exception("a click failed", clickError);
+                        if (next < steps.Length && steps[next]())
+                            next++;
+                    }
+                    catch (Exception x)
+                    {
+                        error = x;
+                        next = steps.Length;
+                    }
+                    if (next == steps.Length)
+                    {
+                        timer.Stop();
+                        done.Set();
+                    }
+                };
+                timer.Start();
+                open();
+            });
+            Assert.True(done.WaitOne(120000), "stopped at step " + next + "; open: " + Ui.Call(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "'"))));
+            if (error != null)
+                throw new Exception("at step " + next, error);
+        }
+
+        private static T Open<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().FirstOrDefault();
+        }
+
+        /// <summary>The first failure of a posted click, which the running script reports.</summary>
+        private static Exception clickError;
+
+        private static void Click(Control owner, string handler)
+        {
+            owner.BeginInvoke((MethodInvoker)(() =>
+            {
+                try
+                {
+                    Raise(owner, handler, EventArgs.Empty);
+                }
+                catch (Exception x)
+                {
+                    clickError = clickError ?? x;
+                }
+            }));
+        }
+
+        private static void Type(Control owner, string box, string text)
+        {
+            TextBox field = Field<TextBox>(owner, box);
+            field.Text = text;
+            field.Modified = true;
+        }
+
+        [Fact]
+        public void DicomNodeEditorAddsEditsAndEchoesANode()
+        {
+            string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nodes-" + Guid.NewGuid())).FullName;
+            File.Copy(Path.Combine(MonoProcess.Out, "data", "config", "DCconfig"), Path.Combine(config, "DCconfig"));
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcConfigPath", config);
+            // The echo starts just behind DicomContext's licence check, on the program's DICOM services (the local AE
+            // and its store SCU, as DcmSCU.setServices reads them).
+            Dcmtk.Prime();
+            int port = Dcmtk.FreePort();
+            lornevia.data.dicom.DcmSCU.setServices(lornevia.data.dicom.DicomContext.getContext(lornevia.data.dicom.DicomContext.DEFAULT), new java.io.StringReader(
+                "<ServiceList name='DicomDefault'><application name='LORNEVIA' presAddress='localhost:" + Dcmtk.FreePort() + "'/>"
+                + "<service name='StoreSCU' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.1.1'>"
+                + "<transferSyntax name='1.2.840.10008.1.2'/></presentationContext></service></ServiceList>"));
+            Peer scp = Dcmtk.Start("storescp", "--aetitle ECHOSCP " + port, port);
+            try
+            {
+                DicomNodesFormCLR nodes = null;
+                Control editor = null;
+                ListView list = null;
+                string message = null;
+                Script(() => new DicomNodesFormCLR(false).ShowDialog(),
+                    () => (nodes = Open<DicomNodesFormCLR>()) != null,
+                    () =>
+                    {
+                        editor = Field<Control>(nodes, "dicomNodeEditorCLR");
+                        list = Field<ListView>(editor, "listView1");
+                        Assert.Contains("LORNEVIA", list.Items.Cast<ListViewItem>().Select(i => i.Text));
+                        Click(editor, "buttonAdd_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        NewDicomNode node = Open<NewDicomNode>();
+                        if (node == null)
+                            return false;
+                        Type(node, "textBoxTitle", "ECHOSCP");
+                        Type(node, "textBoxHost", "127.0.0.1");
+                        Type(node, "textBoxPort", "" + port);
+                        Click(node, "buttonOK_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        ListViewItem added = list.Items.Cast<ListViewItem>().FirstOrDefault(i => i.Text == "ECHOSCP");
+                        if (added == null)
+                            return false;
+                        added.Selected = true;
+                        Click(editor, "buttonModify_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        NewDicomNode node = Open<NewDicomNode>();
+                        if (node == null)
+                            return false;
+                        Assert.Equal("" + port, Field<TextBox>(node, "textBoxPort").Text);
+                        Type(node, "textBoxDesc", "Echo peer");
+                        Click(node, "buttonOK_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        ListViewItem edited = list.Items.Cast<ListViewItem>().FirstOrDefault(i => i.Text == "ECHOSCP" && i.SubItems[2].Text == "Echo peer");
+                        if (edited == null)
+                            return false;
+                        edited.Selected = true;
+                        Click(editor, "buttonVerify_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        // The verification's message box.
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Verify");
+                        if (box == null)
+                            return false;
+                        message = string.Join("|", box.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+                            .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)));
+                        box.Close();
+                        return true;
+                    },
+                    () =>
+                    {
+                        nodes.Close();
+                        return true;
+                    });
+                Assert.Contains("Dicom node ECHOSCP -- Connection verified", message);
+            }
+            finally
+            {
+                scp.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The login, the main menu and the status bar with its progress panel on a page of the product's main window, as
+        /// the products place them (ProductUtil.createControl), each on its model; the login asks the product's
+        /// authentication service of the local setup, over the user roles that a product binds (#UserRoleManager).
+        /// </summary>
+        [Fact]
+        public void LoginMainMenuStatusAndProgressBarsOpenAndAct()
+        {
+            string roles = Path.Combine(Path.GetTempPath(), "roles-" + Guid.NewGuid() + ".xml");
+            File.WriteAllText(roles, "<userrolemanager:UserRoleManager xmlns:userrolemanager='urn:UserRoleManager_InfosetStrings' xmlns:config='urn:lornevia.data.Config/config.xml'>"
+                + "<userrolemanager:role><userrolemanager:Role><config:name>Reader</config:name><userrolemanager:user>alice</userrolemanager:user>"
+                + "<userrolemanager:password>secret</userrolemanager:password></userrolemanager:Role></userrolemanager:role></userrolemanager:UserRoleManager>");
+            lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/data/utilities/UserRoleManager.graft", "file://" + roles);
+            Form form = StartedProduct.MainWindow;
+            PlugInProduct product = StartedProduct.Product;
+            Control page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("main", form));
+            Ui.Call(() =>
+            {
+                lornevia.application.mirror.data.utilities.UserRoleManager manager = new lornevia.application.mirror.data.utilities.UserRoleManager();
+                manager.setModel(lornevia.application.mirror.data.utilities.UserRoleManager.Model.template());
+                ContextBroker.supersede("#UserRoleManager", manager);
+            });
+
+            // A user of the site's roles logs in.
+            Control login = Ui.Call(() => (Control)ProductUtil.createControl(page, typeof(lornevia.application.ui.login.LoginCLR).FullName));
+            DataSet credentials = lornevia.application.ui.login.Login.Model.template();
+            Ui.Call(() =>
+            {
+                ((Portal)login).port(lornevia.application.ui.login.Login.HOST).connect(product);
+                ((Actor)login).setModel(credentials);
+                Field<TextBox>(login, "txtUserID").Text = "alice";
+                Field<TextBox>(login, "txtPassword").Text = "secret";
+            });
+            Ui.Post(() => Field<Button>(login, "btnLogin").PerformClick());
+            Assert.True(Ui.Until(() => credentials.getStringAt(lornevia.application.ui.login.Login.Model.action, 0, "") == "login", 20000), "not logged in");
+            Assert.Equal("alice", credentials.getStringAt(lornevia.application.ui.login.Login.Model.userID, 0, ""));
+
+            // The main menu's items become the window's menu; choosing one names it in the model.
+            Control menu = Ui.Call(() => (Control)ProductUtil.createControl(page, typeof(lornevia.application.ui.mainmenu.MainMenuCLR).FullName));
+            DataSet items = Ui.Call(() =>
+            {
+                DataSet model = ContextBroker.infospace().createDataSet("mainmenu:MainMenu");
+                DataSet file = ContextBroker.infospace().createDataSet("mainmenu:Item");
+                file.setAt(lornevia.data.Config.name, 0, "File");
+                file.setAt(lornevia.application.ui.mainmenu.MainMenu.Model.Item.text, 0, "File");
+                DataSet exit = ContextBroker.infospace().createDataSet("mainmenu:Item");
+                exit.setAt(lornevia.data.Config.name, 0, "Exit");
+                exit.setAt(lornevia.application.ui.mainmenu.MainMenu.Model.Item.text, 0, "Exit");
+                file.add(lornevia.application.ui.mainmenu.MainMenu.Model.item, exit);
+                model.add(lornevia.application.ui.mainmenu.MainMenu.Model.item, file);
+                ((Actor)menu).setModel(model);
+                return model;
+            });
+            Assert.True(Ui.Until(() => form.Menu != null && form.Menu.MenuItems.Count == 1 && form.Menu.MenuItems[0].MenuItems.Count == 1), "no menu");
+            Assert.Equal("Exit", Ui.Call(() => form.Menu.MenuItems[0].MenuItems[0].Text));
+            Ui.Call(() => form.Menu.MenuItems[0].MenuItems[0].PerformClick());
+            Assert.True(Ui.Until(() => items.getStringAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "") != ""), "nothing chosen");
+            Assert.Contains("Exit", items.getStringAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, ""));
+
+            // The status bar's progress panel shows the progress of an entry of its model.
+            Control status = Ui.Call(() => (Control)ProductUtil.createControl(page, typeof(lornevia.application.ui.statusbar.StatusBarCLR).FullName));
+            Ui.Call(() => ((Actor)status).setModel(lornevia.application.ui.statusbar.StatusBar.Model.template()));
+            Assert.True(Ui.Until(() => ((Portal)status).port("#PanelPort").pin("#Progress").wire() != null), "no progress panel");
+            Control progress = Ui.Call(() => (Control)((Portal)status).port("#PanelPort").pin("#Progress").wire());
+            Ui.Call(() =>
+            {
+                DataSet bar = lornevia.application.ui.progressbar.ProgressBar.Model.template();
+                ((Actor)progress).setModel(bar);
+                DataSet loading = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+                loading.setAt(lornevia.application.ui.progressbar.ProgressBar.Model.Progress.name, 0, "DataLoading");
+                loading.setAt(lornevia.application.ui.progressbar.ProgressBar.Model.Progress.count, 0, 3);
+                loading.setAt(lornevia.application.ui.progressbar.ProgressBar.Model.Progress.total, 0, 10);
+                loading.setAt(lornevia.application.ui.progressbar.ProgressBar.Model.Progress.message, 0, "Loading: {c} of {t}, {p}%");
+                bar.add(lornevia.application.ui.progressbar.ProgressBar.Model.progress, loading);
+            });
+            lornevia.application.ui.progressbar.ProgressBar core = Field<lornevia.application.ui.progressbar.ProgressBar>(progress, "core");
+            Assert.True(Ui.Until(() => core.getMessage() == "Loading: 3 of 10, 30%"), "progress: " + Ui.Call(() => core.getMessage()));
             Ui.Call(() => page.Dispose());
         }
 
