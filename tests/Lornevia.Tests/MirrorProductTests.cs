@@ -37,6 +37,8 @@ namespace Lornevia.Tests
                 if (name.StartsWith("@Application.") || name == "#UserRoleManager" || name == "#TrialManager" || name == "#ProgressHub")
                     Ui.Call(() => ContextBroker.supersede(name, null));
             }
+            // The SUV manager watches the data context of the product that made it.
+            typeof(lornevia.application.services.suvmgr.SuvMgr).GetField("singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         }
 
         private static T Field<T>(object owner, string name)
@@ -50,6 +52,11 @@ namespace Lornevia.Tests
             // DICOM as it is once DicomContext's licence ("oe.dicom.base" 1.0, refused by the licence stand-in) is granted.
             typeof(lornevia.data.dicom.DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
                 .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+            // The imaging and hardcopy servers (the stand-ins, started by the toolkit's connections) on free ports.
+            if (java.lang.System.getProperty("lornevia/imaging/ImagingContext.imaging") == null)
+                java.lang.System.setProperty("lornevia/imaging/ImagingContext.imaging", "localhost:" + FreePort());
+            if (java.lang.System.getProperty("lornevia/imaging/ImagingContext.hardcopy") == null)
+                java.lang.System.setProperty("lornevia/imaging/ImagingContext.hardcopy", "localhost:" + FreePort());
             File.WriteAllText(Path.Combine(ProductCatalog.getUserCatalogLocation(), "i-response.xml"),
                 File.ReadAllText(Path.Combine(MonoProcess.Out, "catalog", "i-response.xml")).Replace("Path=.", "Path=" + MonoProcess.Out).Replace("<productLocation>.<", "<productLocation>" + MonoProcess.Out + "<"));
             // The site's user roles, added to the role manager's template by its graft.
@@ -59,27 +66,94 @@ namespace Lornevia.Tests
                 + "<userrolemanager:password>secret</userrolemanager:password><userrolemanager:drawMeasurements>true</userrolemanager:drawMeasurements>"
                 + "</userrolemanager:Role></userrolemanager:role></userrolemanager:UserRoleManager>");
             lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/data/utilities/UserRoleManager.graft", "file://" + roles);
+            // The site's clinical trials, added to the trial manager's template by its graft.
+            string trials = Path.Combine(Path.GetTempPath(), "trials-" + System.Guid.NewGuid() + ".xml");
+            File.WriteAllText(trials, "<trialmanager:TrialManager xmlns:trialmanager='urn:lornevia.application.mirror.data.utilities.TrialManager$Infoset/TrialManagerInfoset.xml' "
+                + "xmlns:config='urn:lornevia.data.Config/config.xml'><trialmanager:trial>"
+                + "<trialmanager:Trial><config:name>PhaseII</config:name><trialmanager:minRECISTValue>10</trialmanager:minRECISTValue>"
+                + "<trialmanager:maxRECISTValue>100</trialmanager:maxRECISTValue><trialmanager:maxNumRECIST>2</trialmanager:maxNumRECIST></trialmanager:Trial>"
+                + "</trialmanager:trial></trialmanager:TrialManager>");
+            lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/data/utilities/TrialManager.graft", "file://" + trials);
         }
 
-        private class DebugHandler : lornevia.util.Logger.Handler
+        /// <summary>Answers the message boxes that open on the UI thread with the given button, keeping their texts.</summary>
+        private sealed class Dialogs : IDisposable
         {
-            public override void handle(lornevia.util.Logger.Event e) { Console.Error.WriteLine("LOG " + e.getLevel() + " " + e.getLoggerName() + " " + e.getMessage()); }
+            public readonly System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
+            private readonly System.Windows.Forms.Timer timer = Ui.Call(() => new System.Windows.Forms.Timer { Interval = 200 });
+            public string answer;
+
+            public Dialogs(string answer)
+            {
+                this.answer = answer;
+                Ui.Call(() =>
+                {
+                    timer.Tick += (o, e) =>
+                    {
+                        foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                            if (form.GetType().Name.Contains("MessageBox"))
+                            {
+                                // Mono's message box draws its text, which it keeps in a field of its own.
+                                string text = string.Join(" ", form.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                                    .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(form)));
+                                lock (texts)
+                                    texts.Add(text);
+                                Button button = Controls(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == this.answer);
+                                if (button != null)
+                                    button.PerformClick();
+                            }
+                    };
+                    timer.Start();
+                });
+            }
+
+            public string[] Texts()
+            {
+                lock (texts)
+                    return texts.ToArray();
+            }
+
+            public void Dispose()
+            {
+                Ui.Call(() => timer.Stop());
+            }
         }
 
-        [Fact(Skip = "in progress: the product's data views are not all joined yet (branch jobs10)")]
+        /// <summary>The product made as the factory makes a product it accepts, standalone (its own host), initialized.</summary>
+        internal static IResponse Start(bool fullUI)
+        {
+            IResponse product = Ui.Call(() => new IResponse());
+            if (fullUI)
+                Ui.Call(() => product.addDecoration("fullUI"));
+            Ui.Call(() => product.setHost(product));
+            AsyncResult initialized = Ui.Call(() => product.initialize());
+            Assert.True(Ui.Until(() => initialized.isComplete()), "initialization did not complete");
+            return product;
+        }
+
+        /// <summary>
+        /// Job 1: the product (refused by ProductValidator when the factory makes it; started just behind that check)
+        /// opens on the Login page; a user of the site's roles logs in and gets the Load page: the study list of the
+        /// DbS database with one load choice per workflow. A study loaded with a workflow whose criteria it misses is
+        /// refused (the workflow's modalities told) and cleared; loaded with one it meets, its images are checked for
+        /// validity and it is reviewed.
+        /// </summary>
+        [Fact]
         public void ProductStartsOnLoginAndLoad()
         {
-            lornevia.util.Logger.getRootLogger().addHandler(new DebugHandler());
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
+            string dir = TempDir(), study = "1.2.826.0.1.3680043.9.7.5";
+            string[] files = new string[3];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = Image(dir, "PT", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
+            Database(study, "PT", files);
             AsyncResult created = ProductFactory.getInstance().createProduct("i-response", null, ProductFactoryBase.CreatePolicy.Internal);
             Assert.True(Ui.Until(() => created.isComplete()), "creation did not complete");
             string refusal = ((ProductFactoryBase.CreateResult)created).getError();
             Assert.True(refusal.Contains("C4 Certificate is missing"), refusal);
 
-            IResponse product = Ui.Call(() => new IResponse());
-            Ui.Call(() => product.addDecoration("fullUI"));
-            Ui.Call(() => product.setModel(ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Name)));
+            IResponse product = Start(true);
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Login), "no login page");
-
             Control login = Ui.Call(() => product.getMainUI().getLogin());
             Ui.Call(() =>
             {
@@ -88,21 +162,103 @@ namespace Lornevia.Tests
                 Field<Button>(login, "btnLogin").PerformClick();
             });
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Load), "no load page");
+
+            lornevia.application.ui.studylistbrowser.CStudyListForm list = Field<lornevia.application.ui.studylistbrowser.CStudyListForm>(product.getMainUI().getDataBrowser(), "browser");
+            MenuItem load = Field<MenuItem>(list, "m_LoadMenuItem");
+            Assert.Equal(new[] { "fDM Analysis", "PET Analysis", "PET/CT Analysis", "Lesion Analysis" }, Ui.Call(() => load.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray()));
+            ListView rows = Field<ListView>(Field<lornevia.application.ui.studylistbrowser.CDataListView>(list, "m_DataListView"), "m_ListView");
+            Assert.True(Ui.Until(() => rows.Items.Count == 1), "no study listed");
+
+            // A load choice is stored as the selected one, and the study's files are loaded, as the study list loads
+            // the files of the selected study (LoadImagesWithP10s).
+            lornevia.application.ui.studylistbrowser.StudyListBrowserCLR browser = (lornevia.application.ui.studylistbrowser.StudyListBrowserCLR)Ui.Call(() => product.getMainUI().getDataBrowser());
+            Action<string> loadWith = workflow => Ui.Call(() =>
+            {
+                browser.getModel().setAt(lornevia.application.ui.studylistbrowser.StudyListBrowser.Model.loadButtonSelected, 0, workflow);
+                browser.LoadImagesWithP10s(files);
+            });
+            using (Dialogs dialogs = new Dialogs("OK"))
+            {
+                loadWith("fDM Analysis");
+                Assert.True(Ui.Until(() => dialogs.Texts().Length > 0), "no refusal");
+                Assert.Contains("fDM Analysis", dialogs.Texts()[0]);
+                Assert.Equal(MainUI.Page.Load, Ui.Call(() => product.getMainUI().getCurrentPage()));
+                Assert.Equal(0, Ui.Call(() => product.getMirrorContext().getSource().content().size()));
+
+                loadWith("PET Analysis");
+                Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "the study was not reviewed");
+            }
         }
-    
+
+        /// <summary>
+        /// Job 2: the loaded series is the product's active data, wired to the review page's data port; the view page
+        /// is given the chosen workflow's protocol (2D) and builds its page: the viewer shows the series, the lesion
+        /// controls beside it measure it; the viewing controls keep the contouring tools off (the "contouring.base"
+        /// licence, refused by the licence stand-in, stays in force).
+        /// </summary>
         [Fact]
         public void ReviewOfLoadedSeries()
         {
-            lornevia.util.Logger.getRootLogger().addHandler(new DebugHandler());
             string dir = TempDir();
             string[] files = new string[4];
             for (int i = 0; i < files.Length; i++)
                 files[i] = Image(dir, "MR", "1.2.826.0.1.3680043.9.7.1", "1.2.826.0.1.3680043.9.7.1.1", "1.2.826.0.1.3680043.9.7.1.1." + (i + 1), i + 1, 16, 16);
-            IResponse product = Ui.Call(() => new IResponse());
-            Ui.Call(() => product.setHost(product));
-            Ui.Call(() => product.setModel(ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Name)));
+            IResponse product = Start(false);
+            // Reader alice logs in.
+            Ui.Call(() => ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader"));
             Ui.Call(() => product.getDataContext().loadData(files));
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
+            Ui.Call(() =>
+            {
+                lornevia.data.DataSource active = product.getDataContext().getSource();
+                Assert.Equal(4, active.content().size());
+                Assert.True(((Portal)product.getMainUI().getViewPage()).port("#DataPort").containsWire(active));
+                lornevia.data.model.DataSet viewPage = ((lornevia.core.Actor)product.getMainUI().getViewPage()).getModel();
+                Assert.Equal("2D", viewPage.getStringAt(lornevia.application.imaging.viewpage.ViewPage.Model.protocol, 0, ""));
+                java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
+                foreach (string contouring in new[] { "segment.draw", "segment.live", "pushtool" })
+                    Assert.False(((ToolStripItem)tools.get(contouring)).Enabled, contouring);
+                Assert.True(((ToolStripItem)tools.get("recist.drawtarget")).Enabled);
+            });
+
+            // The 2D protocol's page: its viewer shows the loaded series (the data view the page links to the product's
+            // data), the layer and lesion controls beside it.
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
+            Assert.True(Ui.Until(() => viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "the 2D protocol's page was not built");
+            lornevia.application.imaging.viewpage.ProtocolPage page = Ui.Call(() => viewPage.getCurrentPage());
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            Assert.NotNull(viewer);
+            Func<lornevia.data.DataView> data = () => viewer.port("#DataPort").count() == 0 ? null : (lornevia.data.DataView)viewer.port("#DataPort").pin(0).wire();
+            Assert.True(Ui.Until(() => data() != null && data().content().size() == 4 && viewer.cellCount() > 0), "the viewer does not show the series");
+            Control lesions = (Control)Ui.Call(() => page.getObjects().get("LesionControls"));
+            Ui.Call(() =>
+            {
+                Assert.True(viewer.Visible && viewer.Width > 0 && lesions.Visible && lesions.Width > 0);
+                Assert.True(lesions.Left >= viewer.Right, viewer.Bounds + " " + lesions.Bounds);
+            });
+
+            // The protocol's lesion controls measure the RECIST lesion that alice drew on her layer in the
+            // series' first image, a line 5 pixels (of 1 mm) long, into the report's lesion data. They and the layer
+            // controls get the product here: the viewing controls' hookUpProduct, which would hand it on, fails on
+            // their product ports (see the README).
+            Ui.Call(() =>
+            {
+                foreach (string control in new[] { "LayerControls", "LesionControls" })
+                    ((lornevia.core.Portal)page.getObjects().get(control)).port("#ProductPort").connect(product);
+                lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
+                lornevia.data.DataView review = context.getPartition((DataNode)context.seriesList().get(0)).review();
+                DataSet annotation = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+                annotation.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "Lesion@alice");
+                annotation.setAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, 5);
+                annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, ImagingTests.Graphic("POLYLINE", 2, 2, 5, 6));
+                ((DataSet)annotation.getDataSetAt(lornevia.data.dicom.Dicom.graphicObjectSequence, 0)).setAt(0x2001109B, 0, 1);
+                ((DataSet)review.presentation(new lornevia.data.DataPoint(0))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
+                Field<Button>(lesions, "compareButton").PerformClick();
+                object core = Field<object>(lesions, "core");
+                DataSet report = (DataSet)core.GetType().GetMethod("getReportDataSet", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(core, null);
+                DataSet recist = report.getDataSetAt(0x40075006, 0).getDataSetAt(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.recistSet, 0);
+                Assert.Equal(5.0, recist.getDoubleAt(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.MeasurementSet.total, 0), 2);
+            });
         }
 
         /// <summary>Takes the application's log messages (HIPAA audit entries among them).</summary>
@@ -125,7 +281,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>Clicks OK in the folder dialogs that open on the UI thread, keeping the folder they propose.</summary>
-        private static void AcceptFolderDialogs()
+        internal static void AcceptFolderDialogs()
         {
             Ui.Post(() =>
             {
@@ -152,21 +308,15 @@ namespace Lornevia.Tests
             }
         }
 
-        /// <summary>The product, made as the factory makes a product it accepts and standalone (its own host), with the
-        /// series of the files loaded as the study list loads them (into its data context).</summary>
+        /// <summary>The product with the series of the files loaded as the study list loads them (into its data context).</summary>
         private static IResponse StartWithSeries(bool fullUI, params string[] files)
         {
-            IResponse product = Ui.Call(() => new IResponse());
-            if (fullUI)
-                Ui.Call(() => product.addDecoration("fullUI"));
-            Ui.Call(() => product.setHost(product));
-            AsyncResult initialized = Ui.Call(() => product.initialize());
-            Assert.True(Ui.Until(() => initialized.isComplete()), "initialization did not complete");
+            IResponse product = Start(fullUI);
             Ui.Call(() => product.getDataContext().loadData(files));
             return product;
         }
 
-        [Fact(Skip = "in progress: the product's data views are not all joined yet (branch jobs10)")]
+        [Fact]
         public void SeriesIsSavedAndExportedToADicomNode()
         {
             string dir = TempDir(), data = TempDir(), received = TempDir();
@@ -196,20 +346,66 @@ namespace Lornevia.Tests
                 + "<service name='StoreSCU' aetitle='MIRROR'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.1.4'>" + pc + "</service></ServiceList>"));
             lornevia.util.Platform.setSystemProperty("lornevia/application/iresponse/fromP10ToDicomServer", "NODE/127.0.0.1:" + port + "/MIRROR/localhost:" + local);
             using (System.Diagnostics.Process node = StartPeer("storescp", "--aetitle NODE -od " + received + " " + port, port))
-            {
-                Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.ExportToDicomNode"));
-                Assert.True(Ui.Until(() => Directory.GetFiles(received).Length == 3), "the series did not reach the node");
-                node.Kill();
-            }
+                try
+                {
+                    Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.ExportToDicomNode"));
+                    Assert.True(Ui.Until(() => Directory.GetFiles(received).Length == 3), "the series did not reach the node");
+                }
+                finally
+                {
+                    node.Kill();
+                }
             Assert.Equal(Pixels(files[1]), Pixels(Path.Combine(received, "MR." + series + ".2")));
         }
 
         /// <summary>The pixel data of a Part-10 file, as dcmtk's dcmdump writes it out.</summary>
-        private static byte[] Pixels(string file)
+        internal static byte[] Pixels(string file)
         {
             string dir = TempDir();
             Assert.Equal(0, Run("dcmdump", "-q +W " + dir + " " + file));
             return File.ReadAllBytes(Directory.GetFiles(dir, "*.raw").Single());
+        }
+
+        /// <summary>
+        /// A new DbS database (the dbserver stand-in on a free port, a new root, as the program's settings name it:
+        /// DbPort, DbRoot) holding a study of one series whose images are the given files (their file ids, in a
+        /// volume rooted at the file system's root).
+        /// </summary>
+        private static void Database(string study, string modality, params string[] files)
+        {
+            string root = TempDir();
+            int port = FreePort();
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbPort", "" + port);
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbRoot", root);
+            lornevia.toolkit.database.DatabaseConnection connection = new lornevia.toolkit.database.DatabaseConnection("localhost:" + port, lornevia.toolkit.PostmasterImpl.newInstance(null), root, (java.io.Reader)null);
+            int p = Store(connection, "Patient", Value(0x00100020, "PID9"), Value(0x00100010, "Doe^Jane"));
+            int st = Store(connection, "Study", Value(0x0020000D, study), Value(0x00210020, p), Value(0x00100020, "PID9"), Value(0x00100010, "Doe^Jane"),
+                Value(0x00081030, "Brain"), Value(0x00080020, "20240102"));
+            int se = Store(connection, "Series", Value(0x0020000E, study + ".1"), Value(0x00310020, st), Value(0x0020000D, study), Value(0x00080060, modality));
+            for (int i = 0; i < files.Length; i++)
+                Store(connection, "Image", Value(0x00080018, study + ".1." + (i + 1)), Value(0x0020000E, study + ".1"), Value(0x00290002, se),
+                    Value(0x00651340, files[i].TrimStart('/')), Value(0x00041130, "V1"));
+            lornevia.toolkit.database.Transaction flush = connection.beginTransaction(lornevia.toolkit.database.Transaction.Type.UPDATE);
+            flush.commit();
+            connection.wait(flush, 20000, false);
+            connection.dispose();
+        }
+
+        private static DataAttribute Value(int tag, object value)
+        {
+            DataAttribute attribute = ContextBroker.infospace().createDataAttribute(tag);
+            attribute.add(value);
+            return attribute;
+        }
+
+        private static int Store(lornevia.toolkit.database.DatabaseConnection connection, string table, params DataAttribute[] values)
+        {
+            lornevia.toolkit.database.StoreCommand command = new lornevia.toolkit.database.StoreCommand(connection.schema.table(table));
+            foreach (DataAttribute value in values)
+                command.set(value);
+            lornevia.toolkit.database.StoreCommand.Result result = command.store(null);
+            connection.wait(result, 20000, false);
+            return result.uid().get(0);
         }
 
         private static int FreePort()
@@ -241,7 +437,79 @@ namespace Lornevia.Tests
             throw new InvalidOperationException(program + " didn't start");
         }
 
-        private static string TempDir()
+        /// <summary>
+        /// Image validity: a series whose pixels aren't square is reviewed only when the user accepts the warning (it
+        /// names the problem); refused, the data is cleared. With the data problems warning turned off it is refused
+        /// without asking.
+        /// </summary>
+        [Fact]
+        public void InvalidImagesAreReviewedOnlyWhenTheUserAcceptsThem()
+        {
+            string dir = TempDir(), study = "1.2.826.0.1.3680043.9.7.6";
+            string[] files = new string[2];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16, "1\\2");
+            IResponse product = Start(false);
+            Func<int> loaded = () => Ui.Call(() => product.getMirrorContext().getSource().content().size());
+            using (Dialogs dialogs = new Dialogs("No"))
+            {
+                Ui.Call(() => product.getDataContext().loadData(files));
+                Assert.True(Ui.Until(() => dialogs.Texts().Length > 0), "no warning");
+                Assert.Equal(0, loaded());
+
+                dialogs.answer = "Yes";
+                Ui.Call(() => product.getDataContext().loadData(files));
+                Assert.Equal(2, dialogs.Texts().Length);
+                Assert.Equal(2, loaded());
+                Assert.Equal(MainUI.Page.Review, Ui.Call(() => product.getMainUI().getCurrentPage()));
+
+                Ui.Call(() => product.getDataContext().clearData());
+                lornevia.util.Preference.setString(java.lang.Class.FromType(typeof(IResponse)), IResponse.DATAWARNING_PREFERENCE, "false");
+                try
+                {
+                    Ui.Call(() => product.getDataContext().loadData(files));
+                    Assert.Equal(0, loaded());
+                    Assert.Equal(2, dialogs.Texts().Length);
+                }
+                finally
+                {
+                    lornevia.util.Preference.setString(java.lang.Class.FromType(typeof(IResponse)), IResponse.DATAWARNING_PREFERENCE, "true");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The clinical trial rule that the host sets on the product (TrialsRules) gives the lesion measurements its
+        /// limits: the number of RECIST lesions and their allowed lengths. A rule the site doesn't define leaves the
+        /// limits as they were; without a rule none apply but the lesion count preference.
+        /// </summary>
+        [Fact]
+        public void HostsTrialRuleLimitsTheLesions()
+        {
+            IResponse product = Start(false);
+            lornevia.application.mirror.imaging.utilities.LesionManager free = Ui.Call(() => new lornevia.application.mirror.imaging.utilities.LesionManager());
+            Assert.Equal(10, free.getMaxNumRECIST());
+            Assert.True(free.isRECISTValid(5));
+
+            Ui.Call(() => product.setProperty(IResponse.TRIALS_RULES_PROPERTY, "PhaseII"));
+            lornevia.application.mirror.imaging.utilities.LesionManager trial = Ui.Call(() => new lornevia.application.mirror.imaging.utilities.LesionManager());
+            Assert.Equal(2, trial.getMaxNumRECIST());
+            Assert.False(trial.isRECISTValid(5));
+            Assert.True(trial.isRECISTValid(50));
+            Assert.False(trial.isRECISTValid(150));
+            Assert.Equal("PhaseII", Lornevia.Tests.MirrorProductTests.Choices(product, IResponse.TRIALS_RULES_PROPERTY).Single());
+
+            Ui.Call(() => product.setProperty(IResponse.TRIALS_RULES_PROPERTY, "PhaseIII"));
+            Assert.Equal(2, trial.getMaxNumRECIST());
+            Assert.False(trial.isRECISTValid(5));
+        }
+
+        private static string[] Choices(IResponse product, string property)
+        {
+            return (string[])Result.resolve(Ui.Call(() => product.getPropertyChoices(property)));
+        }
+
+        internal static string TempDir()
         {
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mirror-" + System.Guid.NewGuid())).FullName;
         }
@@ -258,14 +526,17 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An image of the given modality (16 bit, a ramp), written by dcmtk's dump2dcm.</summary>
-        private static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows)
+        internal static string Image(string dir, string modality, string study, string series, string sop, int number, int columns, int rows, string spacing = "1\\1", int value = -1, int location = 0)
         {
             byte[] pixels = new byte[columns * rows * 2];
             for (int i = 0; i < columns * rows; i++)
             {
-                pixels[2 * i] = (byte)(i * 7);
-                pixels[2 * i + 1] = (byte)((i * 7) >> 8 & 0x0F);
+                int pixel = value < 0 ? i * 7 : value;
+                pixels[2 * i] = (byte)pixel;
+                pixels[2 * i + 1] = (byte)(pixel >> 8 & 0x0F);
             }
+            if (location == 0)
+                location = number * 5;
             string raw = Path.Combine(dir, sop + ".raw");
             File.WriteAllBytes(raw, pixels);
             string sopClass = modality == "PT" ? "=PositronEmissionTomographyImageStorage" : modality == "CT" ? "=CTImageStorage" : "=MRImageStorage";
@@ -273,9 +544,9 @@ namespace Lornevia.Tests
             File.WriteAllText(dump, "(0002,0001) OB 00\\01\n(0002,0002) UI " + sopClass + "\n(0002,0003) UI [" + sop + "]\n(0002,0010) UI =LittleEndianExplicit\n"
                 + "(0008,0016) UI " + sopClass + "\n(0008,0018) UI [" + sop + "]\n(0008,0020) DA [20240102]\n(0008,0060) CS [" + modality + "]\n"
                 + "(0008,103e) LO [" + modality + " series]\n(0010,0010) PN [Doe^Jane]\n(0010,0020) LO [PID9]\n(0020,000d) UI [" + study + "]\n"
-                + "(0020,000e) UI [" + series + "]\n(0020,0011) IS [1]\n(0020,0013) IS [" + number + "]\n(0020,0032) DS [0\\0\\" + (number * 5) + "]\n"
-                + "(0020,0037) DS [1\\0\\0\\0\\1\\0]\n(0020,1041) DS [" + (number * 5) + "]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
-                + "(0028,0010) US " + rows + "\n(0028,0011) US " + columns + "\n(0028,0030) DS [1\\1]\n(0018,0050) DS [5]\n(0028,0100) US 16\n(0028,0101) US 12\n"
+                + "(0020,000e) UI [" + series + "]\n(0020,0011) IS [1]\n(0020,0013) IS [" + number + "]\n(0020,0032) DS [0\\0\\" + location + "]\n"
+                + "(0020,0037) DS [1\\0\\0\\0\\1\\0]\n(0020,1041) DS [" + location + "]\n(0028,0002) US 1\n(0028,0004) CS [MONOCHROME2]\n"
+                + "(0028,0010) US " + rows + "\n(0028,0011) US " + columns + "\n(0028,0030) DS [" + spacing + "]\n(0018,0050) DS [5]\n(0028,0100) US 16\n(0028,0101) US 12\n"
                 + "(0028,0102) US 11\n(0028,0103) US 0\n(7fe0,0010) OW =" + raw + "\n");
             string file = Path.Combine(dir, sop + ".dcm");
             Assert.Equal(0, Run("dump2dcm", dump + " " + file));
