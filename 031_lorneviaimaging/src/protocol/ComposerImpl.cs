@@ -153,6 +153,7 @@ namespace lornevia.imaging.protocol
 			// from the non-dynamic constructor
 			modelSentry = new lornevia.data.model.DataSentry();
 			modelSentry.addListener(modelListener);
+			this.site = parent;
 		}
 		/// <summary>
 		/// Applies the preference colours; must run before any model is set, since later colours
@@ -168,6 +169,20 @@ namespace lornevia.imaging.protocol
 		{
 			lornevia.data.model.DataSet m = engine.getModel();
 			return m;
+		}
+		/// <summary>
+		/// The engine builds the composition of the model's description, whose composites are
+		/// shown in the composer's own control (its parent portal); the sentry follows the model's
+		/// colours, and the input pins are bound to the new parts.
+		/// </summary>
+		public override void  setModel(lornevia.data.model.DataSet model)
+		{
+			engine.setModel(model);
+			modelSentry.setDataSet(model);
+			java.util.Iterator names = engine.getCompositeNames().iterator();
+			while (names.hasNext())
+				engine.setWindowControl((System.String) names.next(), site);
+			admitter.charge();
 		}
 		public virtual void  anchor(System.String name)
 		{
@@ -207,6 +222,7 @@ namespace lornevia.imaging.protocol
 		}
 		private System.String backColor;
 		private ComposerImpl.Absorber admitter;
+		private readonly lornevia.core.Portal site;
 		public readonly PresentationEngine engine;
 		private System.String foreColor;
 		public const System.String BACK_COLOR = "BackColor";
