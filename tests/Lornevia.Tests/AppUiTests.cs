@@ -90,33 +90,16 @@ namespace Lornevia.Tests
             DatabaseConnection connection = new DatabaseConnection("localhost:" + port, PostmasterImpl.newInstance(null), root, (java.io.Reader)null);
             foreach (string[] image in images)
             {
-                int p = Store(connection, "Patient", Value(0x00100020, image[0]), Value(0x00100010, image[1]));
-                int s = Store(connection, "Study", Value(0x0020000D, image[2]), Value(0x00210020, p), Value(0x00100020, image[0]), Value(0x00100010, image[1]),
-                    Value(0x00081030, image[3]), Value(0x00080020, image[4]));
-                int r = Store(connection, "Series", Value(0x0020000E, image[2] + ".1"), Value(0x00310020, s), Value(0x0020000D, image[2]), Value(0x00080060, image[5]));
-                Store(connection, "Image", Value(0x00080018, image[2] + ".1.1"), Value(0x0020000E, image[2] + ".1"), Value(0x00290002, r));
+                int p = DbsTests.Store(connection, "Patient", DbsTests.Value(0x00100020, image[0]), DbsTests.Value(0x00100010, image[1]));
+                int s = DbsTests.Store(connection, "Study", DbsTests.Value(0x0020000D, image[2]), DbsTests.Value(0x00210020, p), DbsTests.Value(0x00100020, image[0]), DbsTests.Value(0x00100010, image[1]),
+                    DbsTests.Value(0x00081030, image[3]), DbsTests.Value(0x00080020, image[4]));
+                int r = DbsTests.Store(connection, "Series", DbsTests.Value(0x0020000E, image[2] + ".1"), DbsTests.Value(0x00310020, s), DbsTests.Value(0x0020000D, image[2]), DbsTests.Value(0x00080060, image[5]));
+                DbsTests.Store(connection, "Image", DbsTests.Value(0x00080018, image[2] + ".1.1"), DbsTests.Value(0x0020000E, image[2] + ".1"), DbsTests.Value(0x00290002, r));
             }
             Transaction flush = connection.beginTransaction(Transaction.Type.UPDATE);
             flush.commit();
             connection.wait(flush, 20000, false);
             connection.dispose();
-        }
-
-        private static DataAttribute Value(int tag, object value)
-        {
-            DataAttribute attribute = ContextBroker.infospace().createDataAttribute(tag);
-            attribute.add(value);
-            return attribute;
-        }
-
-        private static int Store(DatabaseConnection connection, string table, params DataAttribute[] values)
-        {
-            StoreCommand command = new StoreCommand(connection.schema.table(table));
-            foreach (DataAttribute value in values)
-                command.set(value);
-            StoreCommand.Result result = command.store(null);
-            connection.wait(result, 20000, false);
-            return result.uid().get(0);
         }
 
         /// <summary>Calls an event handler of a control as its event does.</summary>

@@ -50,14 +50,14 @@ namespace Lornevia.Tests
             return new DatabaseConnection("localhost:" + FreePort(), PostmasterImpl.newInstance(null), root, (java.io.Reader)null);
         }
 
-        private static DataAttribute Value(int tag, object value)
+        internal static DataAttribute Value(int tag, object value)
         {
             DataAttribute attribute = ContextBroker.infospace().createDataAttribute(tag);
             attribute.add(value);
             return attribute;
         }
 
-        private static int Store(DatabaseConnection connection, string table, params DataAttribute[] values)
+        internal static int Store(DatabaseConnection connection, string table, params DataAttribute[] values)
         {
             StoreCommand command = new StoreCommand(connection.schema.table(table));
             foreach (DataAttribute value in values)

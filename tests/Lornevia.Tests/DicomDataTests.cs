@@ -236,67 +236,39 @@ namespace Lornevia.Tests
         private static string WriteImplicitFile(string sopInstance, string instanceNumber, string pixelSpacing)
         {
             MemoryStream meta = new MemoryStream();
-            Explicit(meta, 0x00020001, "OB", new byte[] { 0, 1 });
-            Explicit(meta, 0x00020002, "UI", Text(StandardSOPClasses.SCImage, '\0'));
-            Explicit(meta, 0x00020003, "UI", Text(sopInstance, '\0'));
-            Explicit(meta, 0x00020010, "UI", Text("1.2.840.10008.1.2", '\0'));
+            Part10.Explicit(meta, 0x00020001, "OB", new byte[] { 0, 1 });
+            Part10.Explicit(meta, 0x00020002, "UI", Part10.Text(StandardSOPClasses.SCImage, '\0'));
+            Part10.Explicit(meta, 0x00020003, "UI", Part10.Text(sopInstance, '\0'));
+            Part10.Explicit(meta, 0x00020010, "UI", Part10.Text("1.2.840.10008.1.2", '\0'));
             MemoryStream data = new MemoryStream();
-            Implicit(data, 0x00080016, Text(StandardSOPClasses.SCImage, '\0'));
-            Implicit(data, 0x00080018, Text(sopInstance, '\0'));
-            Implicit(data, 0x00080060, Text("OT", ' '));
-            Implicit(data, 0x00100010, Text("Doe^Jane", ' '));
-            Implicit(data, 0x00100020, Text("PID9", ' '));
-            Implicit(data, 0x0020000D, Text("1.2.3", '\0'));
-            Implicit(data, 0x0020000E, Text("1.2.3.4", '\0'));
-            Implicit(data, 0x00200013, Text(instanceNumber, ' '));
-            Implicit(data, 0x00280002, new byte[] { 1, 0 });
-            Implicit(data, 0x00280004, Text("MONOCHROME2", ' '));
-            Implicit(data, 0x00280010, new byte[] { 2, 0 });
-            Implicit(data, 0x00280011, new byte[] { 2, 0 });
-            Implicit(data, 0x00280030, Text(pixelSpacing, ' '));
-            Implicit(data, 0x00280100, new byte[] { 8, 0 });
-            Implicit(data, 0x00280101, new byte[] { 8, 0 });
-            Implicit(data, 0x00280102, new byte[] { 7, 0 });
-            Implicit(data, 0x00280103, new byte[] { 0, 0 });
-            Implicit(data, 0x7FE00010, new byte[] { 1, 2, 3, 4 });
+            Part10.Implicit(data, 0x00080016, Part10.Text(StandardSOPClasses.SCImage, '\0'));
+            Part10.Implicit(data, 0x00080018, Part10.Text(sopInstance, '\0'));
+            Part10.Implicit(data, 0x00080060, Part10.Text("OT", ' '));
+            Part10.Implicit(data, 0x00100010, Part10.Text("Doe^Jane", ' '));
+            Part10.Implicit(data, 0x00100020, Part10.Text("PID9", ' '));
+            Part10.Implicit(data, 0x0020000D, Part10.Text("1.2.3", '\0'));
+            Part10.Implicit(data, 0x0020000E, Part10.Text("1.2.3.4", '\0'));
+            Part10.Implicit(data, 0x00200013, Part10.Text(instanceNumber, ' '));
+            Part10.Implicit(data, 0x00280002, new byte[] { 1, 0 });
+            Part10.Implicit(data, 0x00280004, Part10.Text("MONOCHROME2", ' '));
+            Part10.Implicit(data, 0x00280010, new byte[] { 2, 0 });
+            Part10.Implicit(data, 0x00280011, new byte[] { 2, 0 });
+            Part10.Implicit(data, 0x00280030, Part10.Text(pixelSpacing, ' '));
+            Part10.Implicit(data, 0x00280100, new byte[] { 8, 0 });
+            Part10.Implicit(data, 0x00280101, new byte[] { 8, 0 });
+            Part10.Implicit(data, 0x00280102, new byte[] { 7, 0 });
+            Part10.Implicit(data, 0x00280103, new byte[] { 0, 0 });
+            Part10.Implicit(data, 0x7FE00010, new byte[] { 1, 2, 3, 4 });
             string path = Path.GetTempFileName();
             using (FileStream file = File.Create(path))
             {
                 file.Write(new byte[128], 0, 128);
                 file.Write(Encoding.ASCII.GetBytes("DICM"), 0, 4);
-                Explicit(file, 0x00020000, "UL", System.BitConverter.GetBytes((int)meta.Length));
+                Part10.Explicit(file, 0x00020000, "UL", System.BitConverter.GetBytes((int)meta.Length));
                 meta.WriteTo(file);
                 data.WriteTo(file);
             }
             return path;
-        }
-
-        private static byte[] Text(string value, char pad)
-        {
-            return Encoding.ASCII.GetBytes(value.Length % 2 == 0 ? value : value + pad);
-        }
-
-        private static void Explicit(Stream s, int tag, string vr, byte[] value)
-        {
-            Tag(s, tag);
-            s.Write(Encoding.ASCII.GetBytes(vr), 0, 2);
-            if (vr == "OB")
-                s.Write(new byte[2], 0, 2);
-            s.Write(vr == "OB" ? System.BitConverter.GetBytes(value.Length) : System.BitConverter.GetBytes((short)value.Length), 0, vr == "OB" ? 4 : 2);
-            s.Write(value, 0, value.Length);
-        }
-
-        private static void Implicit(Stream s, int tag, byte[] value)
-        {
-            Tag(s, tag);
-            s.Write(System.BitConverter.GetBytes(value.Length), 0, 4);
-            s.Write(value, 0, value.Length);
-        }
-
-        private static void Tag(Stream s, int tag)
-        {
-            s.Write(System.BitConverter.GetBytes((short)(tag >> 16)), 0, 2);
-            s.Write(System.BitConverter.GetBytes((short)tag), 0, 2);
         }
 
         private static int Run(string program, string arguments, string directory)

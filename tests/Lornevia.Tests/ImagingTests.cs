@@ -294,12 +294,12 @@ namespace Lornevia.Tests
             return path;
         }
 
-        private static byte[] Text(string value, char pad)
+        internal static byte[] Text(string value, char pad)
         {
             return Encoding.ASCII.GetBytes(value.Length % 2 == 0 ? value : value + pad);
         }
 
-        private static void Explicit(Stream s, int tag, string vr, byte[] value)
+        internal static void Explicit(Stream s, int tag, string vr, byte[] value)
         {
             Tag(s, tag);
             s.Write(Encoding.ASCII.GetBytes(vr), 0, 2);
@@ -309,14 +309,14 @@ namespace Lornevia.Tests
             s.Write(value, 0, value.Length);
         }
 
-        private static void Implicit(Stream s, int tag, byte[] value)
+        internal static void Implicit(Stream s, int tag, byte[] value)
         {
             Tag(s, tag);
             s.Write(BitConverter.GetBytes(value.Length), 0, 4);
             s.Write(value, 0, value.Length);
         }
 
-        private static void Tag(Stream s, int tag)
+        internal static void Tag(Stream s, int tag)
         {
             s.Write(BitConverter.GetBytes((short)(tag >> 16)), 0, 2);
             s.Write(BitConverter.GetBytes((short)tag), 0, 2);
