@@ -67,8 +67,8 @@ public sealed partial class ProtocolPreviewController {
     }
 
     /// <summary>
-    /// The printable protocol of a sheet: an external sheet's own protocol, or the sheet's
-    /// layout with a printable copy of the viewer of every occupied cell.
+    /// The printable protocol of a sheet: a printable copy of an external sheet's protocol, or the
+    /// sheet's layout with a printable copy of the viewer of every occupied cell.
     /// </summary>
     public DataSet getProtocol(int index) {
         if (index < 0 || index >= pages.size()) {
@@ -79,17 +79,17 @@ public sealed partial class ProtocolPreviewController {
         // goes out: the protocol's aspect in the preview's context.
         DataUtilities.AsyncResults results = new DataUtilities.AsyncResults((ImagingContext)ContextBroker.bindToObject("#ImagingContext"));
         DataSet protocol;
+        // The images of the sheet are cached for the print in a folder of their own under the
+        // toolkit's temporary folder (which the sheet's cleanup empties).
+        String cache = lornevia.toolkit.Connection.getTempPath() + '/' + DataUtilities.getNextUid();
+        new java.io.File(cache).mkdirs();
         if (page.externalProtocol) {
-            protocol = page.wrapper.getProtocol();
+            protocol = new PrintableProtocolGenerator().generate(page.wrapper.getEngine(), cache);
         }
         else {
             ProtocolWrapper printable = new ProtocolWrapper();
             printable.addPrintableComposite(page.compositeName);
             printable.setAbsoluteLayout(page.layout);
-            // The images of the sheet are cached for the print in a folder of their own under the
-            // toolkit's temporary folder (which the sheet's cleanup empties).
-            String cache = lornevia.toolkit.Connection.getTempPath() + '/' + DataUtilities.getNextUid();
-            new java.io.File(cache).mkdirs();
             new DataUtilities(printable).setCacheDir(cache);
             String[] cells = printable.getCellNames();
             for (int i = 0; i < cells.Length && i < page.cellOccupied.Length; i++) {
@@ -133,8 +133,9 @@ public sealed partial class ProtocolPreviewController {
             external.cellOccupied = new bool[0];
             external.currencyListeners = new CurrencyListener[0];
             external.selectedCell = -1;
-            external.wrapper.renameComponent(external.wrapper.getComponentName(external.wrapper.getActiveComposite()), external.compositeName);
-            external.wrapper.replaceInstance(external.compositeName, external.site, external.compositeName);
+            String origName = external.wrapper.getComponentName(external.wrapper.getActiveComposite());
+            external.wrapper.renameComponent(origName, external.compositeName);
+            external.wrapper.replaceInstance(external.compositeName, external.site, origName);
             parent.setActiveSite(external.site);
             _setViewedSheet(pages.indexOf(external));
         }

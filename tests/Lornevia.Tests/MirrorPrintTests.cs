@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using lornevia.application.mirror;
+using lornevia.application.mirror.imaging.utilities;
+using lornevia.core;
+using lornevia.data.model;
+using lornevia.imaging.hardcopy;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    public class MirrorPrintTests
+    {
+        private static T Field<T>(object owner, string name)
+        {
+            Type type = owner as Type ?? owner.GetType();
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance).GetValue(owner is Type ? null : owner);
+        }
+
+        private static void Click(object control, string button)
+        {
+            control.GetType().GetMethod(button + "_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// Job 3, print: File > Print on the 2D review page opens the film composer on the page's protocol. The
+        /// protocol captured (the composer's "protocol" capture choice) is a sheet of its own, printed as a
+        /// printable copy of that protocol by the filmer to the hardcopy server's Disk printer, into the film file.
+        /// </summary>
+        [Fact]
+        public void ReviewPageIsPrintedOnFilm()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.11", film = Path.Combine(MirrorProductTests.TempDir(), "review.pnm");
+            string[] files = new string[2];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
+            IResponse product = MirrorProductTests.Start(false);
+            Ui.Call(() => product.getDataContext().loadData(files));
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review && viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "no 2D review page");
+
+            Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.Print"));
+            FilmComposer composer = Ui.Call(() => Field<FilmComposer>(typeof(PrintUtils), "filmComposer"));
+            Assert.NotNull(composer);
+            Ui.Call(() =>
+            {
+                FilmComposerUserControl control = (FilmComposerUserControl)composer.Controls[0];
+                FilmComposerController controller = composer.getController();
+                ComboBox choices = Field<ComboBox>(control, "cmbCapture");
+                choices.SelectedItem = choices.Items.Cast<string>().Last(choice => choice.Contains("Protocol"));
+                Click(control, "cmdCapture");
+                Assert.Equal(1, controller.getPageCount());
+
+                controller.setPrinter("Disk");
+                controller.hpjModel.setFile(film);
+                Click(control, "cmdPrint");
+            });
+            JobQueue queue = (JobQueue)ContextBroker.bindToObject("#Hardcopy.Queue");
+            Assert.True(Ui.Until(() => queue.getJobSet().Length == 1 && queue.getJobDetails(queue.getJobSet()[0]).getStatus() == Queue.Status.COMPLETED, 30000), "job not completed");
+            Assert.Null(Ui.Call(() => Field<FilmComposer>(typeof(PrintUtils), "filmComposer")));
+            // The frame the printer received, as a colour image.
+            Assert.StartsWith("P6\n", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(film), 0, 3));
+        }
+    }
+}
