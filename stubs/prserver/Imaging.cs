@@ -3,7 +3,8 @@
 // answers every request the client waits for with a reply of the shape the client reads. What it
 // keeps is real: a raster holds the pixels imported into it (from the file the client names, asking
 // the client for them when a display or an export needs them) and exports them again as a file the
-// client maps (an export of pixels still to be pulled is answered once they are imported);
+// client maps (an export of pixels still to be pulled is answered once they are imported; what the
+// client writes into a writable export are the raster's pixels once it releases it);
 // a virtual window exports a blank surface of its size and format; a coordinate transformer maps
 // points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
 // for. Screen windows show their viewports, with their texts and graphics, in the client's windows
@@ -128,9 +129,14 @@ namespace Imaging
 
         private readonly List<Action> waiting = new List<Action>();
 
+        /// <summary>The keys of the exports the client may write into (mode WriteOnce or ReadWrite).</summary>
+        private readonly HashSet<int> writable = new HashSet<int>();
+
         /// <summary>Exports the pixels (blank when there are none) as a file the client maps.</summary>
         private void Export(Client from, int key, int domain, int mode)
         {
+            if (mode != 0)
+                lock (this) writable.Add(key);
             string file = Prserver.Store(server, "R" + handle.ToString("x") + "." + key, pixels ?? new byte[Bytes]);
             int size = pixels != null ? pixels.Length : Bytes;
             Writer w = Reply(173, key).Int(key).Int(0).Int(domain).Int(mode).Int(OptionBytes).Int(0)
@@ -216,8 +222,16 @@ namespace Imaging
                 }
                 case 539:                                                        // export released
                 case 555:
-                    Prserver.Release(server, "R" + handle.ToString("x") + "." + m.Int());
+                {
+                    // what the client wrote into a writable export are the raster's pixels
+                    int key = m.Int();
+                    string name = "R" + handle.ToString("x") + "." + key;
+                    lock (this)
+                        if (writable.Remove(key))
+                            pixels = Prserver.Load(server, name);
+                    Prserver.Release(server, name);
                     break;
+                }
                 case 294:                                                        // pull: key, on/off: on
                 {
                     int key = m.Int();
@@ -443,6 +457,11 @@ namespace Imaging
             string file = Path.Combine(Folder(server), "prs." + server.port + "." + name);
             File.WriteAllBytes(file, data);
             return file;
+        }
+
+        public static byte[] Load(Server server, string name)
+        {
+            return File.ReadAllBytes(Path.Combine(Folder(server), "prs." + server.port + "." + name));
         }
 
         public static void Release(Server server, string name)

@@ -59,7 +59,7 @@ namespace Lornevia.Tests
         /// 368), is loaded and split by the product into its two phases. The diffusion controls of a review protocol
         /// (made and wired here as a protocol wires them: the product, the high b phase as view 1, the low b phase as
         /// view 2) create the ADC series on Create from the phases' pixels: ln(1000/368)/(1000 - 0) scaled by 100000 is
-        /// 100 in every pixel of each slice's map.
+        /// 100 in every pixel of each slice's map. Once the maps are in the series' images, Save stores the series.
         /// </summary>
         [Fact]
         public void DiffusionControlsCreateTheAdcSeries()
@@ -69,6 +69,8 @@ namespace Lornevia.Tests
             string[] files = new string[4];
             for (int i = 0; i < files.Length; i++)
                 files[i] = MirrorProductTests.Image(dir, "MR", study, series, series + "." + (i + 1), i + 1, 16, 16, value: i < 2 ? 1000 : 368, location: 5 + 5 * (i % 2));
+            string data = MirrorProductTests.TempDir();
+            lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/DataDirectory", data);
             IResponse product = MirrorProductTests.Start(false);
             Ui.Call(() => product.getDataContext().loadData(files));
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
@@ -106,6 +108,15 @@ namespace Lornevia.Tests
                     Assert.Equal(16 * 16, map.Length);
                     Assert.All(map, value => Assert.Equal(100, (int)Math.Round(value)));
                 }
+
+                // Saved (Save): the ADC series, handed to the product's output port, is written as Part-10 files into
+                // the folder chosen (the data directory proposed), its pixels the maps' values.
+                MirrorProductTests.AcceptFolderDialogs();
+                Ui.Call(() => MirrorReportTests.Field<Button>(adc, "saveADCButton").PerformClick());
+                Assert.True(Ui.Until(() => Directory.GetFiles(data, "*.dcm").Length == 2), "the ADC series was not saved");
+                byte[] pixels = MirrorProductTests.Pixels(Directory.GetFiles(data, "*.dcm")[0]);
+                Assert.Equal(16 * 16 * 2, pixels.Length);
+                Assert.All(Enumerable.Range(0, 16 * 16), i => Assert.Equal(100, BitConverter.ToInt16(pixels, 2 * i)));
             }
             finally
             {

@@ -10,7 +10,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 		/// <summary>
 		/// Writes the generated ADC maps into the images of the ADC series, in the order the
 		/// images were made (that of view 1): each map's values, rounded to shorts, go into the
-		/// image's pixel memory through its imaging bulk.
+		/// image's pixel memory (its length in bytes) through its imaging bulk. The series can then be saved.
 		/// </summary>
 		private void writeADCImages(lornevia.application.fdm.Image[] outputImages)
 		{
@@ -26,8 +26,9 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 				DataNode image = (DataNode) images.get(i);
 				imagingContext.bind(image);
 				BulkMappingAsync bulk = (BulkMappingAsync) ((DataSet) image).aspects((Context) imagingContext).get(0x400D1001);
-				bulk.obtain(new ImageWriter((DataSet) image, values, lornevia.toolkit.utility.LocalMarshal.shortSize, values.Length), null);
+				bulk.obtain(new ImageWriter((DataSet) image, values, lornevia.toolkit.utility.LocalMarshal.shortSize, values.Length * lornevia.toolkit.utility.LocalMarshal.shortSize), null);
 			}
+			ui.Reset();
 		}
 
 		/// <summary>
