@@ -378,34 +378,17 @@ namespace Lornevia.Tests
             lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbPort", "" + port);
             lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbRoot", root);
             lornevia.toolkit.database.DatabaseConnection connection = new lornevia.toolkit.database.DatabaseConnection("localhost:" + port, lornevia.toolkit.PostmasterImpl.newInstance(null), root, (java.io.Reader)null);
-            int p = Store(connection, "Patient", Value(0x00100020, "PID9"), Value(0x00100010, "Doe^Jane"));
-            int st = Store(connection, "Study", Value(0x0020000D, study), Value(0x00210020, p), Value(0x00100020, "PID9"), Value(0x00100010, "Doe^Jane"),
-                Value(0x00081030, "Brain"), Value(0x00080020, "20240102"));
-            int se = Store(connection, "Series", Value(0x0020000E, study + ".1"), Value(0x00310020, st), Value(0x0020000D, study), Value(0x00080060, modality));
+            int p = DbsTests.Store(connection, "Patient", DbsTests.Value(0x00100020, "PID9"), DbsTests.Value(0x00100010, "Doe^Jane"));
+            int st = DbsTests.Store(connection, "Study", DbsTests.Value(0x0020000D, study), DbsTests.Value(0x00210020, p), DbsTests.Value(0x00100020, "PID9"), DbsTests.Value(0x00100010, "Doe^Jane"),
+                DbsTests.Value(0x00081030, "Brain"), DbsTests.Value(0x00080020, "20240102"));
+            int se = DbsTests.Store(connection, "Series", DbsTests.Value(0x0020000E, study + ".1"), DbsTests.Value(0x00310020, st), DbsTests.Value(0x0020000D, study), DbsTests.Value(0x00080060, modality));
             for (int i = 0; i < files.Length; i++)
-                Store(connection, "Image", Value(0x00080018, study + ".1." + (i + 1)), Value(0x0020000E, study + ".1"), Value(0x00290002, se),
-                    Value(0x00651340, files[i].TrimStart('/')), Value(0x00041130, "V1"));
+                DbsTests.Store(connection, "Image", DbsTests.Value(0x00080018, study + ".1." + (i + 1)), DbsTests.Value(0x0020000E, study + ".1"), DbsTests.Value(0x00290002, se),
+                    DbsTests.Value(0x00651340, files[i].TrimStart('/')), DbsTests.Value(0x00041130, "V1"));
             lornevia.toolkit.database.Transaction flush = connection.beginTransaction(lornevia.toolkit.database.Transaction.Type.UPDATE);
             flush.commit();
             connection.wait(flush, 20000, false);
             connection.dispose();
-        }
-
-        private static DataAttribute Value(int tag, object value)
-        {
-            DataAttribute attribute = ContextBroker.infospace().createDataAttribute(tag);
-            attribute.add(value);
-            return attribute;
-        }
-
-        private static int Store(lornevia.toolkit.database.DatabaseConnection connection, string table, params DataAttribute[] values)
-        {
-            lornevia.toolkit.database.StoreCommand command = new lornevia.toolkit.database.StoreCommand(connection.schema.table(table));
-            foreach (DataAttribute value in values)
-                command.set(value);
-            lornevia.toolkit.database.StoreCommand.Result result = command.store(null);
-            connection.wait(result, 20000, false);
-            return result.uid().get(0);
         }
 
         private static int FreePort()
