@@ -720,6 +720,7 @@ namespace lornevia.application.mirror
 			this.initializeUserManual();
 			this.initializeMenu();
 			lornevia.application.mirror.data.MirrorDictionary.Infoset.init();
+			lornevia.application.mirror.data.MirrorExtensions.init();
 			SyncScroller.Infoset.init();
 			this.mainWorkflow.setProduct(this);
 		}

@@ -17,17 +17,15 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		/// the reference alone (single-study report with its histogram), or the reference and the
 		/// selected series of its modality (with functional data the fDM change compare, otherwise
 		/// the volumes of each). Series that can't be compared are named in a warning. Nothing
-		/// starts without contours on the reference, or when a segmentation is running.
+		/// starts without two contours inside the reference (hasContours warns), or when a
+		/// segmentation is running.
 		/// </summary>
 		public virtual void startSegment(bool multiple)
 		{
 			if (m_inProgress || m_inputDataView1 == null || m_inputDataView1.length(0) == 0)
 				return;
-			if (hasContours(m_inputDataView1))
-			{
-				UiUtils.displayWarning(getMessage("NoContoursMsg"));
+			if (!hasContours(m_inputDataView1))
 				return;
-			}
 			cleanReport();
 			clearCompareLists();
 			m_reportType = !multiple ? SINGLE_REPORT : (m_showFunctionalData ? DIFFUSION_REPORT : DEFAULT_REPORT);

@@ -1,0 +1,244 @@
+using System;
+using System.Windows.Forms;
+using lornevia.application.fdm;
+using lornevia.application.mirror;
+using lornevia.application.mirror.ui.segmentcontrols;
+using lornevia.core;
+using lornevia.data.model;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// Issue 10, job 2: the segmentation panel (SegmentControls) of a review protocol, made and wired here as a protocol
+    /// wires it (the product, the layer controls on the loaded data as layer manager, the series' review views), on
+    /// series that the product loaded and that reader alice contoured on her layer. Its calculator checks the "fdm.base"
+    /// licence, which the licence stand-in refuses (the mirror panels' own assembly, which the check let pass, is now
+    /// the program's one assembly): the panel refuses, and the tests go on just behind that check.
+    /// </summary>
+    public class MirrorPanelsTests
+    {
+        private const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
+        private static object Call(object owner, string method, params object[] arguments)
+        {
+            foreach (System.Reflection.MethodInfo info in owner.GetType().GetMethods(Any))
+                if (info.Name == method && info.GetParameters().Length == arguments.Length && (arguments.Length == 0 || info.GetParameters()[0].ParameterType.IsInstanceOfType(arguments[0])))
+                    return info.Invoke(owner, arguments);
+            throw new MissingMethodException(owner.GetType().Name, method);
+        }
+
+        private static void Set(object owner, string field, object value)
+        {
+            owner.GetType().GetField(field, Any).SetValue(owner, value);
+        }
+
+        /// <summary>
+        /// What the core's initSegmentation does once its calculator is made: the calculator as its constructor leaves
+        /// it past the licence check, the reference's series data, the units and change threshold, the reference's
+        /// images (their pixels and alice's contours) started alone, or set as reference and the first compare started.
+        /// </summary>
+        private static void Granted(SegmentControlsCore core, string units, bool diffusion)
+        {
+            fDMCalculator calculator = (fDMCalculator)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(fDMCalculator));
+            Set(calculator, "listeners", new java.util.ArrayList());
+            Set(calculator, "threshold", typeof(fDMCalculator).GetField("defaultThreshold", Any).GetValue(null));
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = (int)typeof(fDMCalculator).GetField("timerInterval", Any).GetValue(null) };
+            timer.Tick += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), calculator, "timerTick");
+            Set(calculator, "timer", timer);
+            Set(core, "m_calculator", calculator);
+
+            Call(core, "getSeriesInfo", core.m_inputDataView1);
+            Set(core, "m_units", units);
+            Set(core, "m_unitDecimals", 0);
+            double threshold = lornevia.util.Preference.getDouble(java.lang.Class.FromType(typeof(SegmentControlsCore)), "DiffusionThreshold", 55.0);
+            Set(core, "m_scatterThreshold", threshold);
+            calculator.setThreshold(threshold);
+            Image[] images = (Image[])Call(core, "getImages", core.m_inputDataView1);
+            calculator.addListener(MirrorReportTests.Field<fDMCalculator.ProgressListener>(core, "progressListener"));
+            Call(core, "updateSegmentationProgress");
+            if (diffusion)
+            {
+                calculator.setReferenceImages(images);
+                Call(core, "startCompare");
+            }
+            else
+                calculator.start(images);
+        }
+
+        /// <summary>Alice's contour, the square [4, 12) x [4, 12), on her layer "Lesion" in the image of the view.</summary>
+        private static void Contour(lornevia.data.DataView view, int image)
+        {
+            DataSet annotation = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+            annotation.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "Lesion@alice");
+            annotation.setAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, 0);
+            annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, ImagingTests.Graphic("POLYGON", 4, 4, 12, 4, 12, 12, 4, 12));
+            ((DataSet)view.presentation(new lornevia.data.DataPoint(image))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
+        }
+
+        /// <summary>
+        /// The product with the MR series loaded (one a study, each slice of the value given), alice logged in and her
+        /// contour in the first two slices of each; the report page made (Crystal Reports installed), whose report
+        /// data the panel fills.
+        /// </summary>
+        private static IResponse Loaded(params int[][] seriesValues)
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
+            string dir = MirrorProductTests.TempDir();
+            System.Collections.Generic.List<string> files = new System.Collections.Generic.List<string>();
+            for (int s = 0; s < seriesValues.Length; s++)
+            {
+                string study = "1.2.826.0.1.3680043.9.7.1" + (s + 1), series = study + ".1";
+                for (int i = 0; i < seriesValues[s].Length; i++)
+                    files.Add(MirrorProductTests.Image(dir, "MR", study, series, series + "." + (i + 1), i + 1, 16, 16, value: seriesValues[s][i]));
+            }
+            // The pixel values of the tumour go into text files there.
+            lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/ui/segmentcontrols/PixelDataDirectory", dir);
+            IResponse product = MirrorProductTests.Start(false);
+            Ui.Call(() => ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader"));
+            Ui.Call(() => product.getDataContext().loadData(files.ToArray()));
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review && product.getMirrorContext().seriesList().size() == seriesValues.Length), "no review page");
+            Ui.Call(() =>
+            {
+                for (int s = 0; s < seriesValues.Length; s++)
+                {
+                    Contour(Review(product, s), 0);
+                    Contour(Review(product, s), 1);
+                }
+            });
+            return product;
+        }
+
+        private static lornevia.data.DataView Review(IResponse product, int series)
+        {
+            lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
+            return context.getPartition((DataNode)context.seriesList().get(series)).review();
+        }
+
+        /// <summary>The panel beside the layer controls, wired as a protocol wires them, in a form shown.</summary>
+        private static SegmentControlsCLR Panel(IResponse product, Form form)
+        {
+            lornevia.application.mirror.ui.layercontrols.LayerControlsCLR layers = new lornevia.application.mirror.ui.layercontrols.LayerControlsCLR();
+            SegmentControlsCLR panel = new SegmentControlsCLR();
+            form.Controls.Add(layers);
+            form.Controls.Add(panel);
+            layers.port("#ModelPort").connect(ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
+            layers.port("#ProductPort").connect(product);
+            layers.port("#InputPort").connect(product.getDataContext().getSource());
+            panel.port("#ProductPort").connect(product);
+            panel.port("#LayerManagerPort").connect(layers);
+            panel.port("#DataViewPort1").connect(Review(product, 0));
+            panel.port("#ModelPort").connect(ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
+            form.Show();
+            return panel;
+        }
+
+        /// <summary>The report data (of the product's report page) that the panel filled, once it has.</summary>
+        private static DataSet Report(IResponse product)
+        {
+            DataSet report = null;
+            Assert.True(Ui.Until(() =>
+            {
+                DataEntity[] data = product.getModel().select("//config:element/config:Element[config:name='ReportData']");
+                report = data.Length == 0 ? null : (DataSet)data[0];
+                return report != null && report.contains(SegmentControls.Model.tumorVolume);
+            }), "no report data");
+            return report;
+        }
+
+        private static void Installed(bool crystal)
+        {
+            lornevia.util.Preference.setString(java.lang.Class.FromType(typeof(lornevia.application.Root)), "Install_CrystalReportsInstallerPath", crystal ? "crystal" : "");
+        }
+
+        /// <summary>
+        /// The segmentation of a lesion: alice's contour in two 5 mm slices of 1 mm pixels, all of value 300, is the
+        /// tumour of 2 x 64 voxels, 0.64 ml, of mean 300, its values written out; Single segment refuses at the
+        /// calculator's licence.
+        /// </summary>
+        [Fact]
+        public void SegmentationPanelMeasuresTheContouredLesion()
+        {
+            Installed(true);
+            try
+            {
+                IResponse product = Loaded(new[] { 300, 300, 300 });
+                Form form = Ui.Call(() => new Form());
+                try
+                {
+                    SegmentControlsCLR panel = Ui.Call(() => Panel(product, form));
+                    Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "singleSegmentButton").PerformClick()));
+                    Assert.Contains("fDM.base license", refusal.InnerException.Message);
+
+                    Ui.Call(() => Granted(panel.getCore(), "", false));
+                    DataSet report = Report(product);
+                    Ui.Call(() =>
+                    {
+                        Assert.Equal(0.64, report.getDoubleAt(SegmentControls.Model.tumorVolume, 0), 6);
+                        Assert.Equal(300.0, report.getDoubleAt(SegmentControls.Model.mean, 0), 6);
+                        Assert.Equal(300, report.getIntAt(SegmentControls.Model.histogramStart, 0));
+                        Assert.Equal(new[] { 128 }, (int[])report.get(SegmentControls.Model.histogramBins).toArray());
+                        Assert.False(panel.getCore().inProgress());
+                        string values = System.IO.Path.Combine(lornevia.util.Platform.getSystemProperty("lornevia/application/mirror/ui/segmentcontrols/PixelDataDirectory"), "1.2.826.0.1.3680043.9.7.11.1_reference_0.txt");
+                        Assert.Equal(System.Linq.Enumerable.Repeat("300", 128), System.IO.File.ReadAllLines(values));
+                    });
+                }
+                finally
+                {
+                    Ui.Call(() => form.Dispose());
+                }
+            }
+            finally
+            {
+                Installed(false);
+            }
+        }
+
+        /// <summary>
+        /// The fDM panel: two MR studies of the lesion, the later one's first slice 100 brighter (above the change
+        /// threshold of 55) and its second slice the same; Multiple segment with functional data compares the later
+        /// series with the reference: half of the lesion's voxels increase, half stay.
+        /// </summary>
+        [Fact]
+        public void FdmPanelMapsTheChangeBetweenTwoSeries()
+        {
+            Installed(true);
+            try
+            {
+                IResponse product = Loaded(new[] { 1000, 1000, 1000 }, new[] { 1100, 1000, 1000 });
+                Form form = Ui.Call(() => new Form());
+                try
+                {
+                    SegmentControlsCLR panel = Ui.Call(() => Panel(product, form));
+                    Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "multiSegmentButton").PerformClick()));
+                    Assert.Contains("fDM.base license", refusal.InnerException.Message);
+
+                    Ui.Call(() => Granted(panel.getCore(), "ADC", true));
+                    DataSet report = Report(product);
+                    Ui.Call(() =>
+                    {
+                        Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.increasingTumorValues).toArray());
+                        Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.stableTumorValues).toArray());
+                        Assert.Equal(new[] { 0.0, 0.0 }, (double[])report.get(SegmentControls.Model.decreasingTumorValues).toArray());
+                        Assert.Equal(new[] { 0.64, 0.64 }, (double[])report.get(SegmentControls.Model.tumorVolume).toArray());
+                        Assert.Equal("ADC", report.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.units, 0, ""));
+                        // The map over the later series: red where the lesion rose, green where it stayed, clear outside.
+                        lornevia.data.DataView map = panel.getCore().getOverlayDataView(Review(product, 1));
+                        Func<int, int[]> colours = image => MirrorReportTests.Field<int[]>(map.image(new lornevia.data.DataPoint(image)).getBulkAt(lornevia.data.dicom.Dicom.PixelData, 0), "pixels");
+                        Assert.Equal(new[] { fDMCalculator.OverlayColor.TRANSPARENT, fDMCalculator.OverlayColor.RED }, new[] { colours(0)[0], colours(0)[8 * 16 + 8] });
+                        Assert.Equal(fDMCalculator.OverlayColor.GREEN, colours(1)[8 * 16 + 8]);
+                        Assert.Equal(new int[16 * 16], colours(2));
+                    });
+                }
+                finally
+                {
+                    Ui.Call(() => form.Dispose());
+                }
+            }
+            finally
+            {
+                Installed(false);
+            }
+        }
+    }
+}
