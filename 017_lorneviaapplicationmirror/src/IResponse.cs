@@ -717,6 +717,8 @@ namespace lornevia.application.mirror
 			this.initializeUserRoleManager();
 			this.initializeTrialManager();
 			this.initializeWorkflowSelector();
+			// The segmentation parameter sets, read by the menu and by the contouring tools.
+			ProductUtil.setChildModel(this, lornevia.application.mirror.imaging.utilities.SegmentationParameters.getInstance(), "#SegmentationParameters");
 			this.initializeUserManual();
 			this.initializeMenu();
 			lornevia.application.mirror.data.MirrorDictionary.Infoset.init();

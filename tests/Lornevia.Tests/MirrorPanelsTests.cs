@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using lornevia.application.fdm;
 using lornevia.application.mirror;
@@ -78,8 +79,7 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// The product with the MR series loaded (one a study, each slice of the value given), alice logged in and her
-        /// contour in the first two slices of each; the report page made (Crystal Reports installed), whose report
-        /// data the panel fills.
+        /// contour in the first two slices of each.
         /// </summary>
         private static IResponse Loaded(params int[][] seriesValues)
         {
@@ -146,11 +146,6 @@ namespace Lornevia.Tests
             return report;
         }
 
-        private static void Installed(bool crystal)
-        {
-            lornevia.util.Preference.setString(java.lang.Class.FromType(typeof(lornevia.application.Root)), "Install_CrystalReportsInstallerPath", crystal ? "crystal" : "");
-        }
-
         /// <summary>
         /// The segmentation of a lesion: alice's contour in two 5 mm slices of 1 mm pixels, all of value 300, is the
         /// tumour of 2 x 64 voxels, 0.64 ml, of mean 300, its values written out; Single segment refuses at the
@@ -159,86 +154,135 @@ namespace Lornevia.Tests
         [Fact]
         public void SegmentationPanelMeasuresTheContouredLesion()
         {
-            Installed(true);
+            IResponse product = Loaded(new[] { 300, 300, 300 });
+            Form form = Ui.Call(() => new Form());
             try
             {
-                IResponse product = Loaded(new[] { 300, 300, 300 });
-                Form form = Ui.Call(() => new Form());
-                try
-                {
-                    SegmentControlsCLR panel = Ui.Call(() => Panel(product, form));
-                    Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "singleSegmentButton").PerformClick()));
-                    Assert.Contains("fDM.base license", refusal.InnerException.Message);
+                SegmentControlsCLR panel = Ui.Call(() => Panel(product, form));
+                Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "singleSegmentButton").PerformClick()));
+                Assert.Contains("fDM.base license", refusal.InnerException.Message);
 
-                    Ui.Call(() => Granted(panel.getCore(), "", false));
-                    DataSet report = Report(product);
-                    Ui.Call(() =>
-                    {
-                        Assert.Equal(0.64, report.getDoubleAt(SegmentControls.Model.tumorVolume, 0), 6);
-                        Assert.Equal(300.0, report.getDoubleAt(SegmentControls.Model.mean, 0), 6);
-                        Assert.Equal(300, report.getIntAt(SegmentControls.Model.histogramStart, 0));
-                        Assert.Equal(new[] { 128 }, (int[])report.get(SegmentControls.Model.histogramBins).toArray());
-                        Assert.False(panel.getCore().inProgress());
-                        string values = System.IO.Path.Combine(lornevia.util.Platform.getSystemProperty("lornevia/application/mirror/ui/segmentcontrols/PixelDataDirectory"), "1.2.826.0.1.3680043.9.7.11.1_reference_0.txt");
-                        Assert.Equal(System.Linq.Enumerable.Repeat("300", 128), System.IO.File.ReadAllLines(values));
-                    });
-                }
-                finally
+                Ui.Call(() => Granted(panel.getCore(), "", false));
+                DataSet report = Report(product);
+                Ui.Call(() =>
                 {
-                    Ui.Call(() => form.Dispose());
-                }
+                    Assert.Equal(0.64, report.getDoubleAt(SegmentControls.Model.tumorVolume, 0), 6);
+                    Assert.Equal(300.0, report.getDoubleAt(SegmentControls.Model.mean, 0), 6);
+                    Assert.Equal(300, report.getIntAt(SegmentControls.Model.histogramStart, 0));
+                    Assert.Equal(new[] { 128 }, (int[])report.get(SegmentControls.Model.histogramBins).toArray());
+                    Assert.False(panel.getCore().inProgress());
+                    string values = System.IO.Path.Combine(lornevia.util.Platform.getSystemProperty("lornevia/application/mirror/ui/segmentcontrols/PixelDataDirectory"), "1.2.826.0.1.3680043.9.7.11.1_reference_0.txt");
+                    Assert.Equal(System.Linq.Enumerable.Repeat("300", 128), System.IO.File.ReadAllLines(values));
+                });
             }
             finally
             {
-                Installed(false);
+                Ui.Call(() => form.Dispose());
             }
         }
 
         /// <summary>
         /// The fDM panel: two MR studies of the lesion, the later one's first slice 100 brighter (above the change
         /// threshold of 55) and its second slice the same; Multiple segment with functional data compares the later
-        /// series with the reference: half of the lesion's voxels increase, half stay.
+        /// series with the reference: half of the lesion's voxels increase, half stay, as its map shows.
         /// </summary>
         [Fact]
         public void FdmPanelMapsTheChangeBetweenTwoSeries()
         {
-            Installed(true);
+            IResponse product = Loaded(new[] { 1000, 1000, 1000 }, new[] { 1100, 1000, 1000 });
+            Form form = Ui.Call(() => new Form());
             try
             {
-                IResponse product = Loaded(new[] { 1000, 1000, 1000 }, new[] { 1100, 1000, 1000 });
-                Form form = Ui.Call(() => new Form());
-                try
-                {
-                    SegmentControlsCLR panel = Ui.Call(() => Panel(product, form));
-                    Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "multiSegmentButton").PerformClick()));
-                    Assert.Contains("fDM.base license", refusal.InnerException.Message);
+                SegmentControlsCLR panel = Ui.Call(() => Panel(product, form));
+                Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "multiSegmentButton").PerformClick()));
+                Assert.Contains("fDM.base license", refusal.InnerException.Message);
 
-                    Ui.Call(() => Granted(panel.getCore(), "ADC", true));
-                    DataSet report = Report(product);
-                    Ui.Call(() =>
-                    {
-                        Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.increasingTumorValues).toArray());
-                        Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.stableTumorValues).toArray());
-                        Assert.Equal(new[] { 0.0, 0.0 }, (double[])report.get(SegmentControls.Model.decreasingTumorValues).toArray());
-                        Assert.Equal(new[] { 0.64, 0.64 }, (double[])report.get(SegmentControls.Model.tumorVolume).toArray());
-                        Assert.Equal("ADC", report.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.units, 0, ""));
-                        // The map over the later series: red where the lesion rose, green where it stayed, clear outside.
-                        lornevia.data.DataView map = panel.getCore().getOverlayDataView(Review(product, 1));
-                        Func<int, int[]> colours = image => MirrorReportTests.Field<int[]>(map.image(new lornevia.data.DataPoint(image)).getBulkAt(lornevia.data.dicom.Dicom.PixelData, 0), "pixels");
-                        Assert.Equal(new[] { fDMCalculator.OverlayColor.TRANSPARENT, fDMCalculator.OverlayColor.RED }, new[] { colours(0)[0], colours(0)[8 * 16 + 8] });
-                        Assert.Equal(fDMCalculator.OverlayColor.GREEN, colours(1)[8 * 16 + 8]);
-                        Assert.Equal(new int[16 * 16], colours(2));
-                    });
-                }
-                finally
+                Ui.Call(() => Granted(panel.getCore(), "ADC", true));
+                DataSet report = Report(product);
+                Ui.Call(() =>
                 {
-                    Ui.Call(() => form.Dispose());
-                }
+                    Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.increasingTumorValues).toArray());
+                    Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.stableTumorValues).toArray());
+                    Assert.Equal(new[] { 0.0, 0.0 }, (double[])report.get(SegmentControls.Model.decreasingTumorValues).toArray());
+                    Assert.Equal(new[] { 0.64, 0.64 }, (double[])report.get(SegmentControls.Model.tumorVolume).toArray());
+                    Assert.Equal("ADC", report.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.units, 0, ""));
+                    // The map over the later series: red where the lesion rose, green where it stayed, clear outside.
+                    lornevia.data.DataView map = panel.getCore().getOverlayDataView(Review(product, 1));
+                    Func<int, int[]> colours = image => MirrorReportTests.Field<int[]>(map.image(new lornevia.data.DataPoint(image)).getBulkAt(lornevia.data.dicom.Dicom.PixelData, 0), "pixels");
+                    Assert.Equal(new[] { fDMCalculator.OverlayColor.TRANSPARENT, fDMCalculator.OverlayColor.RED }, new[] { colours(0)[0], colours(0)[8 * 16 + 8] });
+                    Assert.Equal(fDMCalculator.OverlayColor.GREEN, colours(1)[8 * 16 + 8]);
+                    Assert.Equal(new int[16 * 16], colours(2));
+                });
             }
             finally
             {
-                Installed(false);
+                Ui.Call(() => form.Dispose());
             }
+        }
+
+        /// <summary>
+        /// The segmentation of the contouring tools (segment.live: a lesion outlined from its rough diameter) with the
+        /// product's segmentation parameters: the Tools menu offers the parameter sets (the template's Default), the
+        /// one chosen is current, and the contour generation segments with it. The tools stay off (the
+        /// "contouring.base" licence, refused by the licence stand-in); the generation's segmentation runs as the tool
+        /// starts it, just behind that check, on the loaded image of a lesion of radius 6 and its presentation at the
+        /// viewer's window.
+        /// </summary>
+        [Fact]
+        public void ContouringSegmentsWithTheChosenParameters()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
+            string study = "1.2.826.0.1.3680043.9.7.21", series = study + ".1";
+            string file = MirrorProductTests.Image(MirrorProductTests.TempDir(), "MR", study, series, series + ".1", 1, 32, 32, value: 100);
+            // The lesion, of value 1000 round (16, 16), in the pixel data that ends the file.
+            byte[] bytes = System.IO.File.ReadAllBytes(file);
+            for (int x = 0; x < 32; x++)
+                for (int y = 0; y < 32; y++)
+                    if ((x - 16) * (x - 16) + (y - 16) * (y - 16) <= 36)
+                    {
+                        bytes[bytes.Length - 2 * 32 * 32 + 2 * (32 * y + x)] = 1000 & 0xFF;
+                        bytes[bytes.Length - 2 * 32 * 32 + 2 * (32 * y + x) + 1] = 1000 >> 8;
+                    }
+            System.IO.File.WriteAllBytes(file, bytes);
+            IResponse product = MirrorProductTests.Start(false);
+            Ui.Call(() => product.getDataContext().loadData(new[] { file }));
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
+            Assert.False(Ui.Call(() => product.checkFeatureLicense("contouring.base 1.0")));
+
+            lornevia.application.mirror.imaging.utilities.SegmentationParameters parameters = lornevia.application.mirror.imaging.utilities.SegmentationParameters.getInstance();
+            Ui.Call(() =>
+            {
+                DataSet menu = (DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0];
+                DataEntity[] sets = menu.select(".//mainmenu:Item[config:name='#Tools.SegmentationParams']/mainmenu:item/mainmenu:Item");
+                Assert.Equal("Default", ((DataSet)sets.Single()).getStringAt(lornevia.application.ui.mainmenu.MainMenu.Model.Item.text, 0, ""));
+                parameters.getModel().setAt(lornevia.application.mirror.imaging.utilities.SegmentationParameters.Model.current, 0, "");
+                menu.setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#Tools.SegmentationParams.2-E1");
+            });
+            Assert.True(Ui.Until(() => parameters.getModel().getStringAt(lornevia.application.mirror.imaging.utilities.SegmentationParameters.Model.current, 0, "") == "2-E1"), "the parameter set was not chosen");
+
+            System.Drawing.PointF[] outline = Ui.Call(() =>
+            {
+                lornevia.data.DataView review = Review(product, 0);
+                DataNode image = review.image(new lornevia.data.DataPoint(0));
+                DataNode presentation = review.presentation(image);
+                DataSet window = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.VOIGLTrafo);
+                window.setAt(lornevia.data.dicom.Dicom.windowCenter, 0, 550.0);
+                window.setAt(lornevia.data.dicom.Dicom.windowWidth, 0, 900.0);
+                ((DataSet)presentation).set(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, window);
+                // The rough diameter, drawn across the lesion from (9, 16) to (23, 16) on alice's layer.
+                DataSet annotation = lornevia.application.imaging.utilities.GraphicUtils.getGraphicAnnotation(presentation);
+                annotation.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "Lesion@alice");
+                DataSet graphic = ImagingTests.Graphic("POLYLINE", 9, 16, 23, 16);
+                annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, graphic);
+                lornevia.application.mirror.imaging.utilities.ContourUtils.GenerationParameters generation = new lornevia.application.mirror.imaging.utilities.ContourUtils.GenerationParameters(image, presentation, annotation, graphic, "snake1", null);
+                // As the generator segments it.
+                Lornevia.Segmentation.LesionContouring.SegmentedItem item = new Lornevia.Segmentation.LesionContouring.SegmentedItem();
+                generation.lesionSegmenter.Segment(generation.getImage2D(), new System.Drawing.PointF(9, 16), new System.Drawing.PointF(23, 16), generation.getWindowCenter(), generation.getWindowWidth(), ref item);
+                return item.GetContour();
+            });
+            Assert.True(outline.Length >= 8);
+            foreach (System.Drawing.PointF p in outline)
+                Assert.InRange(Math.Sqrt((p.X - 16) * (p.X - 16) + (p.Y - 16) * (p.Y - 16)), 5, 7.5);
         }
     }
 }
