@@ -12,10 +12,12 @@ namespace Lornevia.Tests
 {
     /// <summary>
     /// Issue 10, job 2: the segmentation panel (SegmentControls) of a review protocol, made and wired here as a protocol
-    /// wires it (the product, the layer controls on the loaded data as layer manager, the series' review views), on
-    /// series that the product loaded and that reader alice contoured on her layer. Its calculator checks the "fdm.base"
-    /// licence, which the licence stand-in refuses (the mirror panels' own assembly, which the check let pass, is now
-    /// the program's one assembly): the panel refuses, and the tests go on just behind that check.
+    /// wires it (the product, the layer controls on the loaded data as layer manager, the series' review views; its
+    /// model last, whose connection configures it for the reference series), on series that the product loaded and that
+    /// reader alice contoured on her layer. Its calculator checks the "fdm.base" licence, which the licence stand-in
+    /// refuses (the mirror panels' own assembly, which the check let pass, is now the program's one assembly): the panel
+    /// refuses, and the tests go on just behind that check. And the contouring tools' segmentation with the product's
+    /// segmentation parameters.
     /// </summary>
     public class MirrorPanelsTests
     {
