@@ -72,12 +72,13 @@ namespace Lornevia.Tests
             control.GetType().GetMethod(button + "_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, EventArgs.Empty });
         }
 
-        /// <summary>Closes the message boxes that open on the UI thread, keeping what they said.</summary>
-        private static System.Collections.Generic.List<string> CloseMessageBoxes()
+        /// <summary>Closes the message boxes that open on the UI thread (until the timer is stopped), keeping what they said.</summary>
+        private static System.Collections.Generic.List<string> CloseMessageBoxes(out System.Windows.Forms.Timer timer)
         {
             System.Collections.Generic.List<string> said = new System.Collections.Generic.List<string>();
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (o, e) =>
+            timer = new System.Windows.Forms.Timer { Interval = 200 };
+            System.Windows.Forms.Timer closer = timer;
+            closer.Tick += (o, e) =>
             {
                 foreach (Form form in new System.Collections.Generic.List<Form>(Application.OpenForms.Cast<Form>()))
                     if (form.GetType().Name.Contains("MessageBox"))
@@ -86,7 +87,7 @@ namespace Lornevia.Tests
                         form.Close();
                     }
             };
-            timer.Start();
+            closer.Start();
             return said;
         }
 
@@ -110,7 +111,8 @@ namespace Lornevia.Tests
                 viewlet.put(image, SoftcopyPresentation.derive(image));
                 viewlet.endUpdate();
 
-                System.Collections.Generic.List<string> said = CloseMessageBoxes();
+                System.Windows.Forms.Timer closer;
+                System.Collections.Generic.List<string> said = CloseMessageBoxes(out closer);
                 // The filming service, as the application backbone makes it from the products' aliases.
                 lornevia.application.core.utilities.Aliases.getInstance().addClasses(java.lang.Class.FromType(typeof(lornevia.application.mirror.IResponse)));
                 Filmer filmer = (Filmer)new BackboneFactory(this, "Film").construct("@Application.Filming");
@@ -138,6 +140,7 @@ namespace Lornevia.Tests
                 Assert.True(Until(() => queue.getJobDetails(queue.getJobSet()[0]).getStatus() == Queue.Status.COMPLETED, 30), "job not completed");
                 Assert.Equal(1, queue.getJobDetails(queue.getJobSet()[0]).getNumSheets());
                 Assert.Empty(said);
+                closer.Stop();
                 filmer.dispose();
                 form.Close();
             });

@@ -111,9 +111,12 @@ namespace Lornevia.Tests
 
                 // Saved (Save): the ADC series, handed to the product's output port, is written as Part-10 files into
                 // the folder chosen (the data directory proposed), its pixels the maps' values.
+                MirrorProductTests.Audit audit = new MirrorProductTests.Audit();
+                Ui.Call(() => ((lornevia.application.core.interfaces.Logger)ContextBroker.bindToObject("@Application.Logger")).addHandler(audit));
+                string adcSeries = Ui.Call(() => ((DataSet)MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries")).getStringAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0));
                 MirrorProductTests.AcceptFolderDialogs();
                 Ui.Call(() => MirrorReportTests.Field<Button>(adc, "saveADCButton").PerformClick());
-                Assert.True(Ui.Until(() => Directory.GetFiles(data, "*.dcm").Length == 2), "the ADC series was not saved");
+                Assert.True(Ui.Until(() => Directory.GetFiles(data, "*.dcm").Length == 2 && audit.Has("New series created", "#SeriesId", adcSeries)), "the ADC series was not saved");
                 byte[] pixels = MirrorProductTests.Pixels(Directory.GetFiles(data, "*.dcm")[0]);
                 Assert.Equal(16 * 16 * 2, pixels.Length);
                 Assert.All(Enumerable.Range(0, 16 * 16), i => Assert.Equal(100, BitConverter.ToInt16(pixels, 2 * i)));

@@ -43,6 +43,8 @@ namespace Lornevia.Tests
             lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review && viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "no 2D review page");
 
+            // The jobs of the hardcopy queue printed before.
+            string[] printed = ContextBroker.isBound("#Hardcopy.Queue") ? ((JobQueue)ContextBroker.bindToObject("#Hardcopy.Queue")).getJobSet() : new string[0];
             Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.Print"));
             FilmComposer composer = Ui.Call(() => Field<FilmComposer>(typeof(PrintUtils), "filmComposer"));
             Assert.NotNull(composer);
@@ -60,7 +62,7 @@ namespace Lornevia.Tests
                 Click(control, "cmdPrint");
             });
             JobQueue queue = (JobQueue)ContextBroker.bindToObject("#Hardcopy.Queue");
-            Assert.True(Ui.Until(() => queue.getJobSet().Length == 1 && queue.getJobDetails(queue.getJobSet()[0]).getStatus() == Queue.Status.COMPLETED, 30000), "job not completed");
+            Assert.True(Ui.Until(() => queue.getJobSet().Except(printed).Count(job => queue.getJobDetails(job).getStatus() == Queue.Status.COMPLETED) == 1, 30000), "job not completed");
             Assert.Null(Ui.Call(() => Field<FilmComposer>(typeof(PrintUtils), "filmComposer")));
             // The frame the printer received, as a colour image.
             Assert.StartsWith("P6\n", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(film), 0, 3));

@@ -262,7 +262,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>Takes the application's log messages (HIPAA audit entries among them).</summary>
-        private sealed class Audit : lornevia.application.core.interfaces.Logger.Handler
+        internal sealed class Audit : lornevia.application.core.interfaces.Logger.Handler
         {
             public readonly System.Collections.Generic.List<lornevia.application.core.utilities.LogMessage> entries = new System.Collections.Generic.List<lornevia.application.core.utilities.LogMessage>();
 
