@@ -99,9 +99,8 @@ namespace Lornevia.Tests
                 line.setAt(lornevia.data.dicom.Dicom.graphicType, 0, "POLYLINE");
                 annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, line);
                 presentation.add(NetContext.GRIPH_ANOTATION, annotation);
-                // Saved as NetContext.saveMarkups saves the series of each review composer (the review protocols, and
-                // so their composers, are not in the tree).
-                ((NetContext)started.product.getDataContext()).getMarkupManager().save(lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(Review(started).image(new DataPoint(0))));
+                // Saved as the layer controls save (unconfirmed): the series of each review composer of the page.
+                ((NetContext)started.product.getDataContext()).saveMarkups(false);
                 return 0;
             });
             for (int i = 0; i < 100 && Saved("text/xml") == null; i++)
@@ -150,6 +149,15 @@ namespace Lornevia.Tests
             return roles.getModel().getBooleanAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.drawMeasurements, 0, false);
         }
 
+        /// <summary>Gives the 2D protocol's measure controls the product, as the viewing controls' hookUpProduct would
+        /// (it fails on their product ports, see the README).</summary>
+        internal static int HookUpProduct(Telleren product)
+        {
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)product.getMainUI().getViewPage();
+            ((Portal)viewPage.getCurrentPage().getObjects().get("MeasureControls")).port("#ProductPort").connect(product);
+            return 0;
+        }
+
         /// <summary>The review page's view of the loaded series.</summary>
         private static DataView Review(Started started)
         {
@@ -184,6 +192,7 @@ namespace Lornevia.Tests
             for (int i = 0; i < 600 && !result.isComplete(); i++)
                 Thread.Sleep(100);
             Assert.True(result.isComplete());
+            OnUi(() => HookUpProduct(product));
             return new Started { product = product, requestorPort = requestor };
         }
 
