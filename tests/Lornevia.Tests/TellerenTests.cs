@@ -31,10 +31,10 @@ namespace Lornevia.Tests
     /// </summary>
     public class TellerenTests
     {
-        private const string SeriesUid = "1.2.3.4", SopUid = "1.2.3.4.5";
+        internal const string SeriesUid = "1.2.3.4", SopUid = "1.2.3.4.5";
         private static readonly Postmaster postmaster;
         /// <summary>The server of the tests, and the product, started once: c4 hosts one Telleren in a process.</summary>
-        private static readonly Server server = new Server(Archive);
+        internal static readonly Server server = new Server(Archive);
         private static Started started;
         /// <summary>Whether the archive lets the user write the markup.</summary>
         private static volatile bool writable = true;
@@ -173,7 +173,7 @@ namespace Lornevia.Tests
                 return server.posts.FindLast(p => p.type == type)?.body;
         }
 
-        private static Started Product()
+        internal static Started Product()
         {
             return started ?? (started = Start());
         }
@@ -221,7 +221,7 @@ namespace Lornevia.Tests
             return roles.getModel().getStringAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.currentUser, 0, "");
         }
 
-        private class Started
+        internal class Started
         {
             public Telleren product;
             public int requestorPort;
@@ -265,7 +265,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>Runs on the postmaster's thread, as the product's own jobs do.</summary>
-        private static T OnUi<T>(Func<T> body)
+        internal static T OnUi<T>(Func<T> body)
         {
             Job job = new Job(() => body());
             postmaster.post(job);
@@ -357,14 +357,14 @@ namespace Lornevia.Tests
             writer.Write(value);
         }
 
-        private class Request
+        internal class Request
         {
             public string method, target, type;
             public byte[] body;
             public int port;
         }
 
-        private class Response
+        internal class Response
         {
             public readonly string type;
             public readonly byte[] body;
@@ -372,11 +372,13 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An HTTP/1.1 server on 127.0.0.1 (a free port), keeping connections open; it records each request.</summary>
-        private class Server : IDisposable
+        internal class Server : IDisposable
         {
             public readonly int port;
             public readonly List<string> requests = new List<string>();
             public readonly List<Request> posts = new List<Request>();
+            /// <summary>Reset, the server holds its answers until it is set again.</summary>
+            public readonly ManualResetEvent answering = new ManualResetEvent(true);
             private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly Func<Request, Response> answer;
 
@@ -427,6 +429,7 @@ namespace Lornevia.Tests
                                 if (request.method == "POST")
                                     posts.Add(request);
                             }
+                            answering.WaitOne();
                             Response response = answer(request);
                             byte[] bytes = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + response.body.Length + "\r\n"
                                 + (response.type == null ? "" : "Content-Type: " + response.type + "\r\n") + "\r\n");
