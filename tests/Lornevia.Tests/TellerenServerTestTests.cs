@@ -46,7 +46,7 @@ namespace Lornevia.Tests
             TellerenTests.server.answering.Set();
 
             Assert.StartsWith("Starting GALVOTIX tests on ", File.ReadAllText(results));
-            Assert.True(log.Has("Starting GALVOTIX tests on "), string.Join(" / ", log.messages));
+            Assert.True(log.Has("Starting GALVOTIX tests on "), log.ToString());
             Assert.True(log.Has("Loading host=http://127.0.0.1:" + port + "&sid=&usr=&archive=http://127.0.0.1:" + port + "/archive&uid=" + TellerenTests.SeriesUid));
             // Its first check draws the ROI on the series it loaded, shown in the review composer's viewer.
             Func<bool> drawn = () => TellerenTests.OnUi(() =>
@@ -71,6 +71,12 @@ namespace Lornevia.Tests
             {
                 lock (messages)
                     messages.Add(message.ToString());
+            }
+
+            public override string ToString()
+            {
+                lock (messages)
+                    return string.Join(" / ", messages);
             }
 
             public bool Has(string text)
