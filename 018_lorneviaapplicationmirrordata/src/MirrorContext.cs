@@ -81,9 +81,6 @@ namespace lornevia.application.mirror.data
 		
 		static MirrorContext()
 		{
-			// The private attributes of the loaded data (an ROI's include flag, ...) are defined
-			// before any data set reads them.
-			MirrorExtensions.init();
 			defSeries = ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Series);
 			defImage = ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Image);
 			reviewOrder = new ReviewOrder();

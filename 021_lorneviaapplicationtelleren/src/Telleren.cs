@@ -355,6 +355,7 @@ public partial class Telleren : ProductBase,IResponseProduct
 			initializeWorkflowSelector();
 			
 			initializeDataInOutServices();
+			lornevia.application.mirror.data.MirrorExtensions.init();
 			
 			// Last, as in C4 it opens Review, which needs the role manager and the selector model.
 			mainWorkflow.setProduct(this);
