@@ -8,6 +8,7 @@ using lornevia.application.plugin;
 using lornevia.application.ui.dicomcontrols;
 using lornevia.application.ui.studylistbrowser;
 using lornevia.core;
+using lornevia.toolkit.database;
 using Xunit;
 
 namespace Lornevia.Tests
@@ -15,7 +16,8 @@ namespace Lornevia.Tests
     /// <summary>
     /// The study list browser's File / DICOM Media import and export (part 026, issue 9 job 1): a folder's Part-10 file,
     /// imported into the DbS stand-in through the import form, is listed; the listed study, exported through the export
-    /// form to a folder, gives its Part-10 file (under DICOM, with a DICOMDIR).
+    /// form to a folder, gives its Part-10 file (under DICOM, with a DICOMDIR); a study that the DbS takes in while the
+    /// list is open appears in it.
     /// </summary>
     public class StudyListExportImportTests
     {
@@ -116,7 +118,22 @@ namespace Lornevia.Tests
             Assert.True(Ui.Until(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == 1 && Part10(Directory.GetFiles(folder)[0])), "exported: "
                 + Ui.Call(() => ((DicomExportControlsCore)Get(export, "core")).getStatusText()) + " " + string.Join(", ", Directory.GetFiles(target, "*", SearchOption.AllDirectories)));
             Assert.True(File.Exists(Path.Combine(target, "DICOMDIR")));
-            Ui.Call(() => { ((Form)Get(list, "m_frmExportForm")).Close(); page.Visible = false; page.Dispose(); });
+            Ui.Call(() => ((Form)Get(list, "m_frmExportForm")).Close());
+
+            // An image that the DbS takes in (its record on a volume, as the DbS's storage writes it) while the list is
+            // open: the list shows its study.
+            DatabaseConnection connection = new DatabaseConnection("localhost:" + lornevia.util.Platform.getSystemProperty("lornevia/application/services/iap/DbPort"),
+                lornevia.toolkit.PostmasterImpl.newInstance(null), db, (java.io.Reader)null);
+            int patient = DbsTests.Store(connection, "Patient", DbsTests.Value(0x00100020, "PAT2"), DbsTests.Value(0x00100010, "Roe^Rick"));
+            int study = DbsTests.Store(connection, "Study", DbsTests.Value(0x0020000D, "1.2.2"), DbsTests.Value(0x00210020, patient), DbsTests.Value(0x00100020, "PAT2"),
+                DbsTests.Value(0x00100010, "Roe^Rick"), DbsTests.Value(0x00081030, "Chest"));
+            int series = DbsTests.Store(connection, "Series", DbsTests.Value(0x0020000E, "1.2.2.1"), DbsTests.Value(0x00310020, study), DbsTests.Value(0x0020000D, "1.2.2"));
+            DbsTests.Store(connection, "Image", DbsTests.Value(0x00080018, "1.2.2.1.1"), DbsTests.Value(0x0020000E, "1.2.2.1"), DbsTests.Value(0x00290002, series),
+                DbsTests.Value(0x00041130, "V1"));
+            Assert.True(Ui.Until(() => rows.Items.Count == 2), "rows: " + Ui.Call(() => rows.Items.Count));
+            Assert.Contains("Chest", Ui.Call(() => rows.Items.Cast<ListViewItem>().Select(i => i.SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Study Description").Index].Text).ToArray()));
+            connection.dispose();
+            Ui.Call(() => { page.Visible = false; page.Dispose(); });
         }
     }
 }

@@ -1108,9 +1108,9 @@ namespace lornevia.application.ui.studylistbrowser
 		[com.ms.vjsharp.cor.JavaFlags(42)]
 		private class UpdateCache
 		{
-			private static lornevia.toolkit.Postmaster postmaster;
+			private static lornevia.toolkit.Postmaster postmaster = (lornevia.toolkit.Postmaster) ((lornevia.core.ContextAspectFactory) lornevia.core.ContextBroker.bindToObject("#ImagingContext")).get("#Postmaster");
 			
-			private static int waitTimeout;
+			private static int waitTimeout = 1000;
 			
 			private readonly Worker worker;
 			private readonly java.util.Map imagesAdded;
