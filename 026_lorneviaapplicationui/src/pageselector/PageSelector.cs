@@ -31,18 +31,20 @@ namespace lornevia.application.ui.pageselector
 			/// Tags of the model attributes; they are read-only and are compared against change
 			/// tags in ModelChangeListener.
 			/// </summary>
-			public static readonly int page;
-			public static readonly int selectedPage;
-			public static readonly int orientation;
-			public static readonly int height;
-			public static readonly int width;
-			public static readonly int background;
-			private static readonly DataSet mg;
+			public static readonly int page = Infoset.tag("page");
+			public static readonly int selectedPage = Infoset.tag("selectedPage");
+			public static readonly int orientation = Infoset.tag("orientation");
+			public static readonly int height = Infoset.tag("height");
+			public static readonly int width = Infoset.tag("width");
+			public static readonly int background = Infoset.tag("background");
+			private static DataSet mg;
 			
 			public static DataSet template()
 			{
 				// Returns a copy so callers can fill in a model without altering the shared
-				// template.
+				// template; its defaults are those of the infoset's empty data set.
+				if (mg == null)
+					mg = new DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
 				return (DataSet) mg.copy();
 			}
 			
@@ -55,16 +57,16 @@ namespace lornevia.application.ui.pageselector
 				public const string Name = "pageselector:Page";
 				public const int name = 0x40075000;
 				public const int index = 0x40075001;
-				public static readonly int visible;
-				public static readonly int disabled;
-				public static readonly int highlighted;
-				public static readonly int selected;
-				public static readonly int text;
-				public static readonly int normalImage;
-				public static readonly int disabledImage;
-				public static readonly int highlightedImage;
-				public static readonly int selectedImage;
-				public static readonly int toolTip;
+				public static readonly int visible = Infoset.tag("visible");
+				public static readonly int disabled = Infoset.tag("disabled");
+				public static readonly int highlighted = Infoset.tag("highlighted");
+				public static readonly int selected = Infoset.tag("selected");
+				public static readonly int text = Infoset.tag("text");
+				public static readonly int normalImage = Infoset.tag("normalImage");
+				public static readonly int disabledImage = Infoset.tag("disabledImage");
+				public static readonly int highlightedImage = Infoset.tag("highlightedImage");
+				public static readonly int selectedImage = Infoset.tag("selectedImage");
+				public static readonly int toolTip = Infoset.tag("toolTip");
 				
 				public Page()
 				{
@@ -74,7 +76,7 @@ namespace lornevia.application.ui.pageselector
 		
 		public sealed class Infoset
 		{
-			public static readonly lornevia.data.model.Infoset instance;
+			public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "PageSelectorInfoset.xml");
 			
 			public static string prefix()
 			{
