@@ -4,16 +4,19 @@ using System.Windows.Forms;
 using lornevia.application.imaging.viewpage;
 using lornevia.application.plugin;
 using lornevia.application.ui.pageselector;
+using lornevia.application.ui.thumbnailbar;
 using lornevia.application.ui.viewpageselector;
 using lornevia.core;
+using lornevia.data;
+using lornevia.data.dicom;
 using lornevia.data.model;
 using Xunit;
 
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The application UI's selectors (part 026, issue 9 job 3): the page selector and the view page selector, on a page
-    /// of the product's main window, as the products place their controls.
+    /// The application UI's selectors (part 026, issue 9 job 3): the thumbnail bar, the page selector and the view page
+    /// selector, on a page of the product's main window, as the products place their controls.
     /// </summary>
     public class AppUiSelectorsTests
     {
@@ -103,6 +106,62 @@ namespace Lornevia.Tests
             Ui.Call(() => protocols.SelectedIndex = 0);
             Assert.Equal("2D", Ui.Call(() => model.getStringAt(ViewPage.Model.protocol, 0, "")));
             Assert.Equal("2D", Ui.Call(() => model.getStringAt(ViewPage.Model.composite, 0, "")));
+            Ui.Call(() => page.Dispose());
+        }
+
+        /// <summary>A data view of one image of the given series (a Part-10 file as the DICOM reader reads it).</summary>
+        private static DataViewlet Series(string seriesUid, int value)
+        {
+            ushort[] pixels = Enumerable.Repeat((ushort)value, 16 * 16).ToArray();
+            string file = Part10.Write(seriesUid + ".1", 1, 16, 16, pixels, "500", "1000", null, seriesUid);
+            DataCluster cluster = new DataCluster(ContextBroker.infospace());
+            new DcmReader().read(cluster, file);
+            DataNode image = (DataNode)cluster.content().iterator().next();
+            DataViewlet view = new DataViewlet();
+            view.put(image, SoftcopyPresentation.derive(image));
+            return view;
+        }
+
+        [Fact]
+        public void ThumbnailBarShowsAThumbnailPerSeriesAndSelectsTheClickedOne()
+        {
+            // DICOM as it is once DicomContext's licence ("oe.dicom.base" 1.0, refused by the licence stand-in) is granted.
+            typeof(DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+            Control page = Page();
+            ThumbnailBarCLR bar = Ui.Call(() => (ThumbnailBarCLR)ProductUtil.createControl(page, typeof(ThumbnailBarCLR).FullName));
+            Ui.Call(() =>
+            {
+                bar.Dock = DockStyle.Top;
+                bar.Height = 100;
+                // A thumbnail for each series; the chosen one goes out on the output "viewer".
+                DataSet model = ThumbnailBar.Model.template();
+                DataSet display = ContextBroker.infospace().createDataSet(ThumbnailBar.Model.Display.Name);
+                display.add(ThumbnailBar.Model.Display.group, "dicom:seriesInstanceUid");
+                model.add(ThumbnailBar.Model.display, display);
+                DataSet output = ContextBroker.infospace().createDataSet(ThumbnailBar.Model.Output.Name);
+                output.setAt(ThumbnailBar.Model.Output.outputPin, 0, "viewer");
+                output.setAt(ThumbnailBar.Model.Output.active, 0, "true");
+                model.add(ThumbnailBar.Model.output, output);
+                bar.setModel(model);
+                bar.port(ThumbnailBar.Ports.INPUT).connect("0", Series("1.2.3.4.1", 100));
+                bar.port(ThumbnailBar.Ports.INPUT).connect("1", Series("1.2.3.4.2", 900));
+            });
+            ThumbnailBarCore core = Field<ThumbnailBarCore>(bar, "core");
+            Func<ThumbnailViewer[]> viewers = () => bar.Controls.OfType<ThumbnailViewer>().Where(v => v.Visible).ToArray();
+            Assert.True(Ui.Until(() => viewers().Length == 2), "thumbnails: " + Ui.Call(() => viewers().Length));
+
+            // A left click on a thumbnail selects it (the default left click policy loads the thumbnail).
+            ThumbnailViewer second = Ui.Call(() => viewers()[1]);
+            Ui.Call(() => typeof(ThumbnailViewer).GetMethod("mouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(second, new object[] { second, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) }));
+            Assert.True(Ui.Until(() => core.isThumbnailSelected(second.getGroup(), second.getThumbnail())), "not selected");
+            Assert.False(Ui.Call(() => core.isThumbnailSelected(viewers()[0].getGroup(), viewers()[0].getThumbnail())));
+            // Its series' image is the output's content.
+            Func<DataSource, string[]> sops = source => source.content().toArray().Cast<DataSet>().Select(i => i.getStringAt(0x00080018, 0, "")).ToArray();
+            string[] clicked = Ui.Call(() => sops(core.getThumbnailSource(second.getGroup(), second.getThumbnail())));
+            Assert.Single(clicked);
+            Assert.Equal(clicked, Ui.Call(() => sops((DataSource)bar.port(ThumbnailBar.Ports.OUTPUT).pin("viewer").wire())));
             Ui.Call(() => page.Dispose());
         }
     }

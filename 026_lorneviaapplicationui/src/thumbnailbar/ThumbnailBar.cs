@@ -129,56 +129,53 @@ namespace lornevia.application.ui.thumbnailbar {
             public static readonly String Name = "ThumbnailBarModel";
 
             /// <summary>
-            /// Index constants into the model's attributes. Reordering or inserting attributes in
-            /// nz shifts every index after the change, so keep the two lists in step.
+            /// Tags of the model's attributes, as the infoset names them.
             /// </summary>
-            public static readonly int locationInSource = 0;
+            public static readonly int locationInSource = ThumbnailBar.Infoset.tag("locationInSource");
 
-            public static readonly int leftClickPolicy = 1;
+            public static readonly int leftClickPolicy = ThumbnailBar.Infoset.tag("leftClickPolicy");
 
-            public static readonly int rightClickPolicy = 2;
+            public static readonly int rightClickPolicy = ThumbnailBar.Infoset.tag("rightClickPolicy");
 
-            public static readonly int allowGroupButton = 3;
+            public static readonly int allowGroupButton = ThumbnailBar.Infoset.tag("allowGroupButton");
 
-            public static readonly int initialPolicy = 4;
+            public static readonly int initialPolicy = ThumbnailBar.Infoset.tag("initialPolicy");
 
-            public static readonly int groupPolicy = 5;
+            public static readonly int groupPolicy = ThumbnailBar.Infoset.tag("groupPolicy");
 
-            public static readonly int titlePolicy = 6;
+            public static readonly int titlePolicy = ThumbnailBar.Infoset.tag("titlePolicy");
 
-            public static readonly int highlightColor = 7;
+            public static readonly int highlightColor = ThumbnailBar.Infoset.tag("highlightColor");
 
-            public static readonly int selectedColor = 8;
+            public static readonly int selectedColor = ThumbnailBar.Infoset.tag("selectedColor");
 
-            public static readonly int tooltip = 9;
+            public static readonly int tooltip = ThumbnailBar.Infoset.tag("tooltip");
 
-            public static readonly int groupTitle = 10;
+            public static readonly int groupTitle = ThumbnailBar.Infoset.tag("groupTitle");
 
-            public static readonly int titleAlignment = 11;
+            public static readonly int titleAlignment = ThumbnailBar.Infoset.tag("titleAlignment");
 
-            public static readonly int sopInstanceUid = 12;
+            public static readonly int sopInstanceUid = ThumbnailBar.Infoset.tag("sopInstanceUid");
 
-            public static readonly int multipleOutputsPerThumbnail = 13;
+            public static readonly int multipleOutputsPerThumbnail = ThumbnailBar.Infoset.tag("multipleOutputsPerThumbnail");
 
-            public static readonly int multipleSelection = 14;
+            public static readonly int multipleSelection = ThumbnailBar.Infoset.tag("multipleSelection");
 
-            public static readonly int applyAutoWindow = 15;
+            public static readonly int applyAutoWindow = ThumbnailBar.Infoset.tag("applyAutoWindow");
 
-            public static readonly int displayState = 16;
+            public static readonly int displayState = ThumbnailBar.Infoset.tag("displayState");
 
             private static DataSet nz;
             /// <summary>
-            /// Port keys are the .NET string hash codes of the port names, computed at type
-            /// initialisation. Compare them only within the running process and do not persist
-            /// them, since String.GetHashCode is not guaranteed stable across runtimes.
+            /// Tags of the model's outputs, display, thumbnails and output-to-SOP pairs.
             /// </summary>
-            public static readonly int output = ThumbnailBar.Model.Output.Name.GetHashCode();
+            public static readonly int output = ThumbnailBar.Infoset.tag("output");
 
-            public static readonly int display = ThumbnailBar.Model.Display.Name.GetHashCode();
+            public static readonly int display = ThumbnailBar.Infoset.tag("display");
 
-            public static readonly int thumbnail = ThumbnailBar.Model.Thumbnail.Name.GetHashCode();
+            public static readonly int thumbnail = ThumbnailBar.Infoset.tag("thumbnail");
 
-            public static readonly int output2sop = ThumbnailBar.Model.Output2Sop.Name.GetHashCode();
+            public static readonly int output2sop = ThumbnailBar.Infoset.tag("output2sop");
 
 
             [JavaFlags(25)]
@@ -194,22 +191,20 @@ namespace lornevia.application.ui.thumbnailbar {
             [JavaFlags(57)]
             public sealed class Output {
                 /// <summary>
-                /// Same string as Ports.OUTPUT; both must change together so lookups by either name
-                /// still match.
+                /// The qualified name of an output's data set.
                 /// </summary>
-                public static readonly String Name = "#OutputPort";
+                public static readonly String Name = "thumbnailbar:Output";
 
                 /// <summary>
-                /// Attribute indexes for entries on the output port, counted from 0 within this
-                /// port.
+                /// Tags of an output's attributes.
                 /// </summary>
-                public static readonly int inputPin = 0;
+                public static readonly int inputPin = ThumbnailBar.Infoset.tag("inputPin");
 
-                public static readonly int outputPin = 1;
+                public static readonly int outputPin = ThumbnailBar.Infoset.tag("outputPin");
 
-                public static readonly int thumbnailPin = 2;
+                public static readonly int thumbnailPin = ThumbnailBar.Infoset.tag("thumbnailPin");
 
-                public static readonly int active = 3;
+                public static readonly int active = ThumbnailBar.Infoset.tag("active");
 
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
@@ -232,9 +227,9 @@ namespace lornevia.application.ui.thumbnailbar {
 
             [JavaFlags(57)]
             public sealed class Output2Sop {
-                public static readonly String Name = "#Output2SopPort";
+                public static readonly String Name = "thumbnailbar:Output2Sop";
 
-                public static readonly int sop = ThumbnailBar.Model.Output.Name.GetHashCode();
+                public static readonly int sop = ThumbnailBar.Infoset.tag("sop");
 
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
@@ -257,14 +252,14 @@ namespace lornevia.application.ui.thumbnailbar {
 
             [JavaFlags(57)]
             public sealed class Display {
-                public static readonly String Name = "#DisplayPort";
+                public static readonly String Name = "thumbnailbar:Display";
 
                 /// <summary>
-                /// Attribute indexes for entries on the display port.
+                /// Tags of the display's attributes.
                 /// </summary>
-                public static readonly int group = 0;
+                public static readonly int group = ThumbnailBar.Infoset.tag("group");
 
-                public static readonly int division = 1;
+                public static readonly int division = ThumbnailBar.Infoset.tag("division");
 
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
@@ -288,23 +283,23 @@ namespace lornevia.application.ui.thumbnailbar {
             [JavaFlags(57)]
             public sealed class Thumbnail {
                 /// <summary>
-                /// Same string as Ports.THUMBNAIL; keep the two in step.
+                /// The qualified name of a thumbnail's data set.
                 /// </summary>
-                public static readonly String Name = "#ThumbnailPort";
+                public static readonly String Name = "thumbnailbar:Thumbnail";
 
                 /// <summary>
-                /// Attribute indexes for each thumbnail entry; groupNumber and numberInGroup place
+                /// Tags of each thumbnail's attributes; groupNumber and numberInGroup place
                 /// a thumbnail inside its group.
                 /// </summary>
-                public static readonly int thumbnailPin = 0;
+                public static readonly int thumbnailPin = ThumbnailBar.Infoset.tag("thumbnailPin");
 
-                public static readonly int inputPin = 1;
+                public static readonly int inputPin = ThumbnailBar.Infoset.tag("inputPin");
 
-                public static readonly int groupNumber = 2;
+                public static readonly int groupNumber = ThumbnailBar.Infoset.tag("groupNumber");
 
-                public static readonly int numberInGroup = 3;
+                public static readonly int numberInGroup = ThumbnailBar.Infoset.tag("numberInGroup");
 
-                public static readonly int selected = 4;
+                public static readonly int selected = ThumbnailBar.Infoset.tag("selected");
 
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
@@ -503,7 +498,7 @@ namespace lornevia.application.ui.thumbnailbar {
             /// </summary>
             public const String prefix = "thumbnailbar";
 
-            public static readonly lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix);
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "ThumbnailBarInfoset.xml");
 
             [JavaFlags(8)]
             public static java.lang.Class klass() {

@@ -575,7 +575,16 @@ namespace lornevia.application.ui.thumbnailbar
         }
     }
 
-    private static Port.Definition[] portDefinitions;
+    // The model and the custom group are wired without a name; inputs, outputs, thumbnails, selectors
+    // and the spy pin by name.
+    private static Port.Definition[] portDefinitions = new Port.Definition[] {
+        new Port.Definition(ThumbnailBar.Ports.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet)) }),
+        new Port.Definition(ThumbnailBar.Ports.INPUT, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSource)) }),
+        new Port.Definition(ThumbnailBar.Ports.OUTPUT, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSource)) }),
+        new Port.Definition(ThumbnailBar.Ports.THUMBNAIL, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSource)) }),
+        new Port.Definition(ThumbnailBar.Ports.SELECTOR, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(CustomSelect)) }),
+        new Port.Definition(ThumbnailBar.Ports.GROUP, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(CustomGroup)) }),
+        new Port.Definition(ThumbnailBar.Ports.SPY, false, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSource)) }) };
     private Portal.Listener modelPortSink;
     private Portal.Listener inputPortSink;
     private readonly DataSource.ChangeListener inputSink;

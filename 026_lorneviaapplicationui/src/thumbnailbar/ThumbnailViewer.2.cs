@@ -132,7 +132,7 @@ namespace lornevia.application.ui.thumbnailbar
 			thumbnailViewer.Bounds = new Rectangle(MARGIN, MARGIN, Width - 2 * MARGIN, Height - 2 * MARGIN);
 			thumbnailViewer.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom
 				| System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-			thumbnailViewer.port("#DataPort").connect(new DataViewlet());
+			thumbnailViewer.port("#DataPort").connect("0", new DataViewlet());
 			Controls.Add(thumbnailViewer);
 			addMouseUp(thumbnailViewer);
 			addMouseDown(thumbnailViewer);
