@@ -28,7 +28,7 @@ namespace Lornevia.Tests
         /// A product runs in a process (or domain) of its own, where the application singletons ("@Application.*")
         /// and the product's own bindings are its own: those another product made in this process are dropped.
         /// </summary>
-        private static void Unbind()
+        internal static void Unbind()
         {
             java.util.Map known = (java.util.Map)typeof(ContextBroker).GetField("knownObjects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
             foreach (object key in ((java.util.Set)Ui.Call(() => new java.util.HashSet(known.keySet()))).toArray())
@@ -238,13 +238,12 @@ namespace Lornevia.Tests
             });
 
             // The protocol's lesion controls measure the RECIST lesion that alice drew on her layer in the
-            // series' first image, a line 5 pixels (of 1 mm) long, into the report's lesion data. They and the layer
-            // controls get the product here: the viewing controls' hookUpProduct, which would hand it on, fails on
-            // their product ports (see the README).
+            // series' first image, a line 5 pixels (of 1 mm) long, into the report's lesion data (the viewing
+            // controls hand them and the layer controls the product).
+            Assert.True(Ui.Until(() => new[] { "LayerControls", "LesionControls" }.All(control => ((Portal)page.getObjects().get(control)).port("#ProductPort").containsWire(product))),
+                "the viewing controls did not hand the product on");
             Ui.Call(() =>
             {
-                foreach (string control in new[] { "LayerControls", "LesionControls" })
-                    ((lornevia.core.Portal)page.getObjects().get(control)).port("#ProductPort").connect(product);
                 lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
                 lornevia.data.DataView review = context.getPartition((DataNode)context.seriesList().get(0)).review();
                 DataSet annotation = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);

@@ -43,7 +43,7 @@ namespace lornevia.application.services.colourmgr {
         /// Holds a single slot used as a lazily filled holder; the array object is also the lock
         /// target in getLrmInstance().
         /// </summary>
-        private static LocaleResourceManager[] lrm;
+        private static LocaleResourceManager[] lrm = new LocaleResourceManager[1];
 
         /// <summary>
         /// Double-checked lazy binding: the unlocked check skips the lock once the slot is filled,

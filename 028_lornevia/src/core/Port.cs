@@ -418,13 +418,8 @@ namespace lornevia.core
         public Pin pin(string name)
         {
             Pin temp_Pin;
-            // Anonymous ports store unnamed pins, so lookup by name is refused outright and does
-            // not return null.
-            if (defn.anonymous)
-            {
-                throw new IllegalArgumentException("anonymous ports have unnamed pins");
-            }
-            else
+            // An anonymous port also keeps the names of the pins connected by name, so they are
+            // found by name as on a named port.
             {
                 Pin temp = null;
                 lock (this.connections)

@@ -327,7 +327,11 @@ namespace lornevia.imaging.viewer {
       new Port.Definition("#DataPort", false, Port.Definition.Unlimited, Port.Definition.Anything),
       new Port.Definition("#InteractorManagerPort", false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.imaging.viewer.InteractorManager))}),
       new Port.Definition("#InteractorArbitratorPort", false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.imaging.viewer.InteractorArbitrator))}),
-      new Port.Definition("#CursorProviderPort", false, 1, Port.Definition.Anything)
+      new Port.Definition("#CursorProviderPort", false, 1, Port.Definition.Anything),
+      // The ports that the application's parts wire to a viewer by name: its interaction scheme
+      // and anything else (a demographics scheme, the annotator's shadows).
+      new Port.Definition("#Arbitrator", false, 1, Port.Definition.Anything),
+      new Port.Definition("#Any", false, Port.Definition.Unlimited, Port.Definition.Anything)
     };
     #region properties
     // property: decorator, LSTRING
