@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using lornevia.application.mirror;
+using lornevia.core;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// Issue 10 job 2, the review page's controls on the loaded series: the layout, the layer and measure controls,
+    /// sync scrolling and the registration controls, as the review protocol and the viewing controls wire them.
+    /// </summary>
+    public class MirrorReviewTests : IDisposable
+    {
+        public MirrorReviewTests()
+        {
+            MirrorProductTests.Unbind();
+        }
+
+        public void Dispose()
+        {
+            MirrorProductTests.Unbind();
+        }
+
+        /// <summary>The product reviewing a series of the given number of MR images, reader alice logged in, its review page built.</summary>
+        private static IResponse Review(int images, out lornevia.application.imaging.viewpage.ProtocolPage page)
+        {
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.10";
+            string[] files = new string[images];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
+            IResponse product = MirrorProductTests.Start(false);
+            Ui.Call(() => ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader"));
+            Ui.Call(() => product.getDataContext().loadData(files));
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
+            Assert.True(Ui.Until(() => viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "the review page was not built");
+            page = Ui.Call(() => viewPage.getCurrentPage());
+            return product;
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
+        }
+
+        /// <summary>
+        /// The viewing controls' layout menu: choosing 2x2 for the review page's viewer (the current one, handed on by
+        /// the port chain) lays it out in four cells, which show the series' first four images.
+        /// </summary>
+        [Fact]
+        public void LayoutChoiceChangesTheViewersCells()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(5, out page);
+            lornevia.imaging.viewer.Viewer viewer = Ui.Call(() => page.getCurrentViewer());
+            java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
+            Assert.True(Ui.Until(() => viewer.cellCount() == 1 && tools.get("layout@2x2") != null), "no layout menu for the viewer");
+            Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get("layout@2x2")).PerformClick());
+            Assert.True(Ui.Until(() => viewer.cellCount() == 4), "the viewer was not laid out in 2x2: " + Ui.Call(() => viewer.cellCount()));
+            Assert.Equal(new[] { 0, 1, 2, 3 }, Ui.Call(() => Enumerable.Range(0, 4).Select(i => viewer.cell(i).getDataPoint().get(0)).ToArray()));
+        }
+    }
+}
