@@ -77,7 +77,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>Answers the message boxes that open on the UI thread with the given button, keeping their texts.</summary>
-        private sealed class Dialogs : IDisposable
+        internal sealed class Dialogs : IDisposable
         {
             public readonly System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
             private readonly System.Windows.Forms.Timer timer = Ui.Call(() => new System.Windows.Forms.Timer { Interval = 200 });

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using lornevia.application.mirror;
 using lornevia.core;
+using lornevia.data.model;
 using Xunit;
 
 namespace Lornevia.Tests
@@ -22,7 +23,8 @@ namespace Lornevia.Tests
             MirrorProductTests.Unbind();
         }
 
-        /// <summary>The product reviewing a series of the given number of MR images, reader alice logged in, its review page built.</summary>
+        /// <summary>The product reviewing a series of the given number of MR images, reader alice logged in, its review page built
+        /// (the viewing controls have handed its panels the product).</summary>
         private static IResponse Review(int images, out lornevia.application.imaging.viewpage.ProtocolPage page)
         {
             string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.10";
@@ -35,6 +37,8 @@ namespace Lornevia.Tests
             lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
             Assert.True(Ui.Until(() => viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "the review page was not built");
             page = Ui.Call(() => viewPage.getCurrentPage());
+            Portal layers = (Portal)Ui.Call(() => viewPage.getCurrentPage().getObjects().get("LayerControls"));
+            Assert.True(Ui.Until(() => layers.port("#ProductPort").containsWire(product)), "the viewing controls did not hand the product on");
             return product;
         }
 
@@ -58,6 +62,51 @@ namespace Lornevia.Tests
             Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get("layout@2x2")).PerformClick());
             Assert.True(Ui.Until(() => viewer.cellCount() == 4), "the viewer was not laid out in 2x2: " + Ui.Call(() => viewer.cellCount()));
             Assert.Equal(new[] { 0, 1, 2, 3 }, Ui.Call(() => Enumerable.Range(0, 4).Select(i => viewer.cell(i).getDataPoint().get(0)).ToArray()));
+        }
+
+        /// <summary>
+        /// The layer controls beside the viewer: alice's Delete (her active layer's "delete all graphics", confirmed)
+        /// takes her lesion lines out of every image of the loaded series (the partition the viewer shows), and
+        /// leaves bob's.
+        /// </summary>
+        [Fact]
+        public void LayerControlsDeleteTheUsersGraphicsOfTheSeries()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(2, out page);
+            lornevia.data.DataView review = Ui.Call(() =>
+            {
+                lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
+                return context.getPartition((DataNode)context.seriesList().get(0)).review();
+            });
+            Func<int, string[]> layers = image => Ui.Call(() =>
+            {
+                DataSet presentation = (DataSet)review.presentation(new lornevia.data.DataPoint(image));
+                return Enumerable.Range(0, presentation.sizeOf(lornevia.data.dicom.Dicom.graphicAnnotationSequence, 0))
+                    .Select(i => presentation.getDataSetAt(lornevia.data.dicom.Dicom.graphicAnnotationSequence, i).getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "")).ToArray();
+            });
+            Ui.Call(() =>
+            {
+                foreach (string layer in new[] { "Lesion@alice", "Lesion@bob" })
+                    for (int image = 0; image < 2; image++)
+                    {
+                        DataSet line = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+                        line.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, layer);
+                        line.add(lornevia.data.dicom.Dicom.graphicObjectSequence, ImagingTests.Graphic("POLYLINE", 2, 2, 5, 6));
+                        ((DataSet)review.presentation(new lornevia.data.DataPoint(image))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, line);
+                    }
+            });
+            object controls = Ui.Call(() => page.getObjects().get("LayerControls"));
+            // alice works in the viewer (its first cell takes the focus), which makes it the layer controls' current one.
+            Ui.Call(() => page.getCurrentViewer().cell(0).focus());
+            Assert.True(Ui.Until(() => Field<System.Windows.Forms.Button>(controls, "clearButton").Enabled), "Delete is not offered");
+            using (MirrorProductTests.Dialogs dialogs = new MirrorProductTests.Dialogs("OK"))
+            {
+                Ui.Call(() => Field<System.Windows.Forms.Button>(controls, "clearButton").PerformClick());
+                Assert.Single(dialogs.Texts());
+            }
+            Assert.Equal(new[] { "Lesion@bob" }, layers(0));
+            Assert.Equal(new[] { "Lesion@bob" }, layers(1));
         }
     }
 }

@@ -117,7 +117,8 @@ namespace lornevia.application.mirror.ui.layercontrols
         public partial class ViewerCurrencyChangeListener
         {
             /// <summary>
-            /// The viewer whose currency index becomes 0 or more is the current viewer.
+            /// The viewer whose currency index becomes 0 or more is the current viewer; the controls
+            /// then offer what it allows.
             /// </summary>
             public virtual void occurred(object source, StateChangeEvent e)
             {
@@ -129,6 +130,8 @@ namespace lornevia.application.mirror.ui.layercontrols
                     if (viewer.getModel().select("./viewer:currency/viewer:Currency")[0] == source)
                         outer.currentViewer = viewer;
                 }
+                if (outer.ui != null)
+                    outer.ui.Reset();
             }
         }
     }
