@@ -108,5 +108,20 @@ namespace Lornevia.Tests
             Assert.Equal(new[] { "Lesion@bob" }, layers(0));
             Assert.Equal(new[] { "Lesion@bob" }, layers(1));
         }
+
+        /// <summary>
+        /// The mirror's thumbnail bar on the review page: the viewing controls give it the page's data (the loaded
+        /// series), and it shows one group holding one thumbnail of the series, whose source is the series' review.
+        /// </summary>
+        [Fact]
+        public void ThumbnailBarShowsTheLoadedSeries()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(3, out page);
+            object bar = Ui.Call(() => page.getObjects().get("ThumbnailBar"));
+            lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore core = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(bar, "core");
+            Assert.True(Ui.Until(() => core.groupCount() == 1 && core.thumbnailCount(0) == 1), "no thumbnail of the series");
+            Assert.Equal(3, Ui.Call(() => core.getThumbnailSource(0, 0).content().size()));
+        }
     }
 }
