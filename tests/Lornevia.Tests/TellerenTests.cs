@@ -31,10 +31,10 @@ namespace Lornevia.Tests
     /// </summary>
     public class TellerenTests
     {
-        private const string SeriesUid = "1.2.3.4", SopUid = "1.2.3.4.5";
+        internal const string SeriesUid = "1.2.3.4", SopUid = "1.2.3.4.5";
         private static readonly Postmaster postmaster;
         /// <summary>The server of the tests, and the product, started once: c4 hosts one Telleren in a process.</summary>
-        private static readonly Server server = new Server(Archive);
+        internal static readonly Server server = new Server(Archive);
         private static Started started;
         /// <summary>Whether the archive lets the user write the markup.</summary>
         private static volatile bool writable = true;
@@ -99,9 +99,8 @@ namespace Lornevia.Tests
                 line.setAt(lornevia.data.dicom.Dicom.graphicType, 0, "POLYLINE");
                 annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, line);
                 presentation.add(NetContext.GRIPH_ANOTATION, annotation);
-                // Saved as NetContext.saveMarkups saves the series of each review composer (the review protocols, and
-                // so their composers, are not in the tree).
-                ((NetContext)started.product.getDataContext()).getMarkupManager().save(lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(Review(started).image(new DataPoint(0))));
+                // Saved as the layer controls save (unconfirmed): the series of each review composer of the page.
+                ((NetContext)started.product.getDataContext()).saveMarkups(false);
                 return 0;
             });
             for (int i = 0; i < 100 && Saved("text/xml") == null; i++)
@@ -150,6 +149,15 @@ namespace Lornevia.Tests
             return roles.getModel().getBooleanAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.drawMeasurements, 0, false);
         }
 
+        /// <summary>Gives the 2D protocol's measure controls the product, as the viewing controls' hookUpProduct would
+        /// (it fails on their product ports, see the README).</summary>
+        internal static int HookUpProduct(Telleren product)
+        {
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)product.getMainUI().getViewPage();
+            ((Portal)viewPage.getCurrentPage().getObjects().get("MeasureControls")).port("#ProductPort").connect(product);
+            return 0;
+        }
+
         /// <summary>The review page's view of the loaded series.</summary>
         private static DataView Review(Started started)
         {
@@ -165,7 +173,7 @@ namespace Lornevia.Tests
                 return server.posts.FindLast(p => p.type == type)?.body;
         }
 
-        private static Started Product()
+        internal static Started Product()
         {
             return started ?? (started = Start());
         }
@@ -184,6 +192,7 @@ namespace Lornevia.Tests
             for (int i = 0; i < 600 && !result.isComplete(); i++)
                 Thread.Sleep(100);
             Assert.True(result.isComplete());
+            OnUi(() => HookUpProduct(product));
             return new Started { product = product, requestorPort = requestor };
         }
 
@@ -212,7 +221,7 @@ namespace Lornevia.Tests
             return roles.getModel().getStringAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.currentUser, 0, "");
         }
 
-        private class Started
+        internal class Started
         {
             public Telleren product;
             public int requestorPort;
@@ -256,7 +265,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>Runs on the postmaster's thread, as the product's own jobs do.</summary>
-        private static T OnUi<T>(Func<T> body)
+        internal static T OnUi<T>(Func<T> body)
         {
             Job job = new Job(() => body());
             postmaster.post(job);
@@ -348,14 +357,14 @@ namespace Lornevia.Tests
             writer.Write(value);
         }
 
-        private class Request
+        internal class Request
         {
             public string method, target, type;
             public byte[] body;
             public int port;
         }
 
-        private class Response
+        internal class Response
         {
             public readonly string type;
             public readonly byte[] body;
@@ -363,11 +372,13 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An HTTP/1.1 server on 127.0.0.1 (a free port), keeping connections open; it records each request.</summary>
-        private class Server : IDisposable
+        internal class Server : IDisposable
         {
             public readonly int port;
             public readonly List<string> requests = new List<string>();
             public readonly List<Request> posts = new List<Request>();
+            /// <summary>Reset, the server holds its answers until it is set again.</summary>
+            public readonly ManualResetEvent answering = new ManualResetEvent(true);
             private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly Func<Request, Response> answer;
 
@@ -418,6 +429,7 @@ namespace Lornevia.Tests
                                 if (request.method == "POST")
                                     posts.Add(request);
                             }
+                            answering.WaitOne();
                             Response response = answer(request);
                             byte[] bytes = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + response.body.Length + "\r\n"
                                 + (response.type == null ? "" : "Content-Type: " + response.type + "\r\n") + "\r\n");
