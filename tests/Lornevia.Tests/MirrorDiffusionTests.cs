@@ -117,7 +117,11 @@ namespace Lornevia.Tests
                 MirrorProductTests.AcceptFolderDialogs();
                 Ui.Call(() => MirrorReportTests.Field<Button>(adc, "saveADCButton").PerformClick());
                 Assert.True(Ui.Until(() => Directory.GetFiles(data, "*.dcm").Length == 2 && audit.Has("New series created", "#SeriesId", adcSeries)), "the ADC series was not saved");
-                byte[] pixels = MirrorProductTests.Pixels(Directory.GetFiles(data, "*.dcm")[0]);
+                // (a file is there once opened: read it when it is written out)
+                byte[] pixels = null;
+                for (int tries = 0; pixels == null; tries++)
+                    try { pixels = MirrorProductTests.Pixels(Directory.GetFiles(data, "*.dcm")[0]); }
+                    catch (Exception) when (tries < 100) { System.Threading.Thread.Sleep(100); }
                 Assert.Equal(16 * 16 * 2, pixels.Length);
                 Assert.All(Enumerable.Range(0, 16 * 16), i => Assert.Equal(100, BitConverter.ToInt16(pixels, 2 * i)));
             }
