@@ -144,8 +144,8 @@ namespace Lornevia.Tests
                 filmer.dispose();
                 form.Close();
             });
-            // The frame the printer received, as a colour image.
-            Assert.StartsWith("P6\n", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(film), 0, 3));
+            // The frame the printer received, as a colour image of the printer's frame size (the Disk printer's 2048x2560).
+            Assert.StartsWith("P6\n2048 2560\n", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(film), 0, 13));
         }
     }
 }

@@ -64,8 +64,8 @@ namespace Lornevia.Tests
             JobQueue queue = (JobQueue)ContextBroker.bindToObject("#Hardcopy.Queue");
             Assert.True(Ui.Until(() => queue.getJobSet().Except(printed).Count(job => queue.getJobDetails(job).getStatus() == Queue.Status.COMPLETED) == 1, 30000), "job not completed");
             Assert.Null(Ui.Call(() => Field<FilmComposer>(typeof(PrintUtils), "filmComposer")));
-            // The frame the printer received, as a colour image.
-            Assert.StartsWith("P6\n", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(film), 0, 3));
+            // The frame the printer received, as a colour image of the printer's frame size (the Disk printer's 2048x2560).
+            Assert.StartsWith("P6\n2048 2560\n", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(film), 0, 13));
         }
     }
 }

@@ -141,6 +141,13 @@ namespace lornevia.imaging.hardcopy
             {
                 pruneSheetOptions(options);
             }
+            // The sheet is drawn at the printer's frame size for its medium (in its first format),
+            // as far as the toolkit's memory pool holds a picture of that shape.
+            HardcopyPrintJobModel model = new HardcopyPrintJobModel(this.imaging, this.hardcopy, journal.jobOptions, options);
+            PrinterSync printer = new PrinterSync(this.hardcopy, model.getPrinter());
+            int[] frame = printer.getFrameInfo(model.getMediumType(), model.getMediumSize(), printer.getMediumFormats()[0].id, new int[] { 0, 0 }).framesize;
+            int[] limit = determineMemoryLimitedResolution((double) frame[1] / frame[0], lornevia.toolkit.imaging.VirtualWindow.Format.TrueColor32);
+            new ProtocolWrapper(sheet, null).setResolution(System.Math.Min(frame[0], limit[0]), System.Math.Min(frame[1], limit[1]));
             // The queue holds the sheet as a hardcopy sheet with the protocol's content, which
             // the imaging context binds to a HardcopySheet.
             DataSet host = (DataSet)ContextBroker.infospace().createDataSet(Infoset.Model.HardcopySheet);

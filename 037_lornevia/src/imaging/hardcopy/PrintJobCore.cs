@@ -98,8 +98,7 @@ namespace lornevia.imaging.hardcopy
 			}
 			int poolScale = Integer.parseInt(StringImpl.substring(prop, 0, look));
 
-			// The int arithmetic overflows from 2048 MB upwards.
-			int total = poolScale * 1024 * 1024;
+			long total = (long) poolScale * 1024 * 1024;
 			// conservativeness is added however, leaving 2048 bytes out of the pool
 			total = total - 2048; // to account for FileInputStream read storage.
 
