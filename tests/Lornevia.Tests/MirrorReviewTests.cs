@@ -1,0 +1,127 @@
+using System;
+using System.Linq;
+using lornevia.application.mirror;
+using lornevia.core;
+using lornevia.data.model;
+using Xunit;
+
+namespace Lornevia.Tests
+{
+    /// <summary>
+    /// Issue 10 job 2, the review page's controls on the loaded series: the layout, the layer and measure controls,
+    /// sync scrolling and the registration controls, as the review protocol and the viewing controls wire them.
+    /// </summary>
+    public class MirrorReviewTests : IDisposable
+    {
+        public MirrorReviewTests()
+        {
+            MirrorProductTests.Unbind();
+        }
+
+        public void Dispose()
+        {
+            MirrorProductTests.Unbind();
+        }
+
+        /// <summary>The product reviewing a series of the given number of MR images, reader alice logged in, its review page built
+        /// (the viewing controls have handed its panels the product).</summary>
+        private static IResponse Review(int images, out lornevia.application.imaging.viewpage.ProtocolPage page)
+        {
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.10";
+            string[] files = new string[images];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
+            IResponse product = MirrorProductTests.Start(false);
+            Ui.Call(() => ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader"));
+            Ui.Call(() => product.getDataContext().loadData(files));
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
+            Assert.True(Ui.Until(() => viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "the review page was not built");
+            page = Ui.Call(() => viewPage.getCurrentPage());
+            Portal layers = (Portal)Ui.Call(() => viewPage.getCurrentPage().getObjects().get("LayerControls"));
+            Assert.True(Ui.Until(() => layers.port("#ProductPort").containsWire(product)), "the viewing controls did not hand the product on");
+            return product;
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
+        }
+
+        /// <summary>
+        /// The viewing controls' layout menu: choosing 2x2 for the review page's viewer (the current one, handed on by
+        /// the port chain) lays it out in four cells, which show the series' first four images.
+        /// </summary>
+        [Fact]
+        public void LayoutChoiceChangesTheViewersCells()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(5, out page);
+            lornevia.imaging.viewer.Viewer viewer = Ui.Call(() => page.getCurrentViewer());
+            java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
+            Assert.True(Ui.Until(() => viewer.cellCount() == 1 && tools.get("layout@2x2") != null), "no layout menu for the viewer");
+            Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get("layout@2x2")).PerformClick());
+            Assert.True(Ui.Until(() => viewer.cellCount() == 4), "the viewer was not laid out in 2x2: " + Ui.Call(() => viewer.cellCount()));
+            Assert.Equal(new[] { 0, 1, 2, 3 }, Ui.Call(() => Enumerable.Range(0, 4).Select(i => viewer.cell(i).getDataPoint().get(0)).ToArray()));
+        }
+
+        /// <summary>
+        /// The layer controls beside the viewer: alice's Delete (her active layer's "delete all graphics", confirmed)
+        /// takes her lesion lines out of every image of the loaded series (the partition the viewer shows), and
+        /// leaves bob's.
+        /// </summary>
+        [Fact]
+        public void LayerControlsDeleteTheUsersGraphicsOfTheSeries()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(2, out page);
+            lornevia.data.DataView review = Ui.Call(() =>
+            {
+                lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
+                return context.getPartition((DataNode)context.seriesList().get(0)).review();
+            });
+            Func<int, string[]> layers = image => Ui.Call(() =>
+            {
+                DataSet presentation = (DataSet)review.presentation(new lornevia.data.DataPoint(image));
+                return Enumerable.Range(0, presentation.sizeOf(lornevia.data.dicom.Dicom.graphicAnnotationSequence, 0))
+                    .Select(i => presentation.getDataSetAt(lornevia.data.dicom.Dicom.graphicAnnotationSequence, i).getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "")).ToArray();
+            });
+            Ui.Call(() =>
+            {
+                foreach (string layer in new[] { "Lesion@alice", "Lesion@bob" })
+                    for (int image = 0; image < 2; image++)
+                    {
+                        DataSet line = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+                        line.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, layer);
+                        line.add(lornevia.data.dicom.Dicom.graphicObjectSequence, ImagingTests.Graphic("POLYLINE", 2, 2, 5, 6));
+                        ((DataSet)review.presentation(new lornevia.data.DataPoint(image))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, line);
+                    }
+            });
+            object controls = Ui.Call(() => page.getObjects().get("LayerControls"));
+            // alice works in the viewer (its first cell takes the focus), which makes it the layer controls' current one.
+            Ui.Call(() => page.getCurrentViewer().cell(0).focus());
+            Assert.True(Ui.Until(() => Field<System.Windows.Forms.Button>(controls, "clearButton").Enabled), "Delete is not offered");
+            using (MirrorProductTests.Dialogs dialogs = new MirrorProductTests.Dialogs("OK"))
+            {
+                Ui.Call(() => Field<System.Windows.Forms.Button>(controls, "clearButton").PerformClick());
+                Assert.Single(dialogs.Texts());
+            }
+            Assert.Equal(new[] { "Lesion@bob" }, layers(0));
+            Assert.Equal(new[] { "Lesion@bob" }, layers(1));
+        }
+
+        /// <summary>
+        /// The mirror's thumbnail bar on the review page: the viewing controls give it the page's data (the loaded
+        /// series), and it shows one group holding one thumbnail of the series, whose source is the series' review.
+        /// </summary>
+        [Fact]
+        public void ThumbnailBarShowsTheLoadedSeries()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(3, out page);
+            object bar = Ui.Call(() => page.getObjects().get("ThumbnailBar"));
+            lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore core = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(bar, "core");
+            Assert.True(Ui.Until(() => core.groupCount() == 1 && core.thumbnailCount(0) == 1), "no thumbnail of the series");
+            Assert.Equal(3, Ui.Call(() => core.getThumbnailSource(0, 0).content().size()));
+        }
+    }
+}
