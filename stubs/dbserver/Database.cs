@@ -125,6 +125,17 @@ namespace Dbs
             ReadSchema(System.IO.File.ReadAllLines(schema));
             MakeMeta();
             foreach (Table t in tables.Values.Where(t => !t.meta).ToList()) Load(t);
+            Table volumes;
+            if (tables.TryGetValue("P10VolumeInfo", out volumes) && volumes.rows.Count == 0)
+            {
+                // the storage volume of a new root: volume 1, open, in p10files beside the root
+                string p10files = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(root).TrimEnd('/', '\\')), "p10files");
+                Directory.CreateDirectory(p10files);
+                Row volume = Create(volumes, null);
+                volume.values[0x00041130] = Text("1");
+                volume.values[0x00041131] = Text(p10files);
+                volume.values[0x00041132] = Int(1);
+            }
             new Thread(() => { for (;;) { Thread.Sleep(300); Flush(); } }) { IsBackground = true }.Start();
         }
 

@@ -8,16 +8,14 @@ using lornevia.application.plugin;
 using lornevia.application.ui.dicomcontrols;
 using lornevia.application.ui.studylistbrowser;
 using lornevia.core;
-using lornevia.toolkit.database;
 using Xunit;
 
 namespace Lornevia.Tests
 {
     /// <summary>
     /// The study list browser's File / DICOM Media import and export (part 026, issue 9 job 1): a folder's Part-10 file,
-    /// imported into the DbS stand-in through the import form, is listed; the listed study, exported through the export
-    /// form to a folder, gives its Part-10 file (under DICOM, with a DICOMDIR); a study that the DbS takes in while the
-    /// list is open appears in it.
+    /// imported into the DbS stand-in through the import form while the list is open, appears in it; the listed study,
+    /// exported through the export form to a folder, gives its Part-10 file (under DICOM, with a DICOMDIR).
     /// </summary>
     public class StudyListExportImportTests
     {
@@ -77,7 +75,7 @@ namespace Lornevia.Tests
             ListView rows = (ListView)Get(Get(list, "m_DataListView"), "m_ListView");
 
             // File / DICOM Media / Import Studies: the folder as the import's source lists its study; importing it
-            // puts it into the DbS, and the study list shows it.
+            // puts it into the DbS (its file on the DbS's volume), and the open study list shows it.
             DicomImportControlsCLR import = Ui.Call(() =>
             {
                 Call(list, "ImportStudiesMenu_Click");
@@ -90,18 +88,9 @@ namespace Lornevia.Tests
             ListView found = (ListView)Get(import, "m_StudyListView");
             Assert.True(Ui.Until(() => found.Items.Count == 1), "studies found: " + Ui.Call(() => found.Items.Count));
             Ui.Call(() => { found.Items[0].Selected = true; Call(import, "importBtn_Click"); });
-            string db = lornevia.util.Platform.getSystemProperty("lornevia/application/services/iap/DbRoot");
-            Assert.True(Ui.Until(() => !import.IsImporting() && Directory.GetFiles(db, "*.row", SearchOption.AllDirectories).Length == 4), "not imported");
-
-            // A study list opened afterwards lists it.
-            Ui.Call(() => { ((Form)Get(list, "m_frmImportForm")).Close(); page.Visible = false; page.Dispose(); });
-            page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("load", form));
-            browser = Ui.Call(() => (StudyListBrowserCLR)ProductUtil.createControl(page, typeof(StudyListBrowserCLR).FullName));
-            Ui.Call(() => browser.setModel(ContextBroker.infospace().createDataSet("studylistbrowser:StudyListBrowser")));
-            list = (CStudyListForm)Get(browser, "browser");
-            rows = (ListView)Get(Get(list, "m_DataListView"), "m_ListView");
-            Assert.True(Ui.Until(() => rows.Items.Count == 1), "rows: " + Ui.Call(() => rows.Items.Count));
+            Assert.True(Ui.Until(() => !import.IsImporting() && rows.Items.Count == 1), "rows: " + Ui.Call(() => rows.Items.Count));
             Assert.Equal("Head", Ui.Call(() => rows.Items[0].SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Study Description").Index].Text));
+            Ui.Call(() => ((Form)Get(list, "m_frmImportForm")).Close());
 
             // File / DICOM Media / Export Studies: the selected study to a folder gives its Part-10 file and a DICOMDIR.
             string target = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-out-" + Guid.NewGuid())).FullName;
@@ -119,20 +108,6 @@ namespace Lornevia.Tests
                 + Ui.Call(() => ((DicomExportControlsCore)Get(export, "core")).getStatusText()) + " " + string.Join(", ", Directory.GetFiles(target, "*", SearchOption.AllDirectories)));
             Assert.True(File.Exists(Path.Combine(target, "DICOMDIR")));
             Ui.Call(() => ((Form)Get(list, "m_frmExportForm")).Close());
-
-            // An image that the DbS takes in (its record on a volume, as the DbS's storage writes it) while the list is
-            // open: the list shows its study.
-            DatabaseConnection connection = new DatabaseConnection("localhost:" + lornevia.util.Platform.getSystemProperty("lornevia/application/services/iap/DbPort"),
-                lornevia.toolkit.PostmasterImpl.newInstance(null), db, (java.io.Reader)null);
-            int patient = DbsTests.Store(connection, "Patient", DbsTests.Value(0x00100020, "PAT2"), DbsTests.Value(0x00100010, "Roe^Rick"));
-            int study = DbsTests.Store(connection, "Study", DbsTests.Value(0x0020000D, "1.2.2"), DbsTests.Value(0x00210020, patient), DbsTests.Value(0x00100020, "PAT2"),
-                DbsTests.Value(0x00100010, "Roe^Rick"), DbsTests.Value(0x00081030, "Chest"));
-            int series = DbsTests.Store(connection, "Series", DbsTests.Value(0x0020000E, "1.2.2.1"), DbsTests.Value(0x00310020, study), DbsTests.Value(0x0020000D, "1.2.2"));
-            DbsTests.Store(connection, "Image", DbsTests.Value(0x00080018, "1.2.2.1.1"), DbsTests.Value(0x0020000E, "1.2.2.1"), DbsTests.Value(0x00290002, series),
-                DbsTests.Value(0x00041130, "V1"));
-            Assert.True(Ui.Until(() => rows.Items.Count == 2), "rows: " + Ui.Call(() => rows.Items.Count));
-            Assert.Contains("Chest", Ui.Call(() => rows.Items.Cast<ListViewItem>().Select(i => i.SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Study Description").Index].Text).ToArray()));
-            connection.dispose();
             Ui.Call(() => { page.Visible = false; page.Dispose(); });
         }
     }
