@@ -114,14 +114,12 @@ namespace Lornevia.Tests
                 MirrorProductTests.Audit audit = new MirrorProductTests.Audit();
                 Ui.Call(() => ((lornevia.application.core.interfaces.Logger)ContextBroker.bindToObject("@Application.Logger")).addHandler(audit));
                 string adcSeries = Ui.Call(() => ((DataSet)MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries")).getStringAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0));
+                // (the maps are written into the series' images asynchronously: Save once they hold them)
+                Assert.True(Ui.Until(() => MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries").children().toArray().All(image => ((DataSet)image).getAt(lornevia.data.dicom.Dicom.PixelData, 0, null) != null)));
                 MirrorProductTests.AcceptFolderDialogs();
                 Ui.Call(() => MirrorReportTests.Field<Button>(adc, "saveADCButton").PerformClick());
                 Assert.True(Ui.Until(() => Directory.GetFiles(data, "*.dcm").Length == 2 && audit.Has("New series created", "#SeriesId", adcSeries)), "the ADC series was not saved");
-                // (a file is there once opened: read it when it is written out)
-                byte[] pixels = null;
-                for (int tries = 0; pixels == null; tries++)
-                    try { pixels = MirrorProductTests.Pixels(Directory.GetFiles(data, "*.dcm")[0]); }
-                    catch (Exception) when (tries < 100) { System.Threading.Thread.Sleep(100); }
+                byte[] pixels = MirrorProductTests.Pixels(Directory.GetFiles(data, "*.dcm")[0]);
                 Assert.Equal(16 * 16 * 2, pixels.Length);
                 Assert.All(Enumerable.Range(0, 16 * 16), i => Assert.Equal(100, BitConverter.ToInt16(pixels, 2 * i)));
             }
