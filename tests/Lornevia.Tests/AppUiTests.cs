@@ -80,7 +80,7 @@ namespace Lornevia.Tests
         /// patient/study/series/image levels, as the program's settings name it (DbPort, DbRoot).</summary>
         internal static void Database(params string[][] images)
         {
-            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-" + Guid.NewGuid())).FullName;
+            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-" + Guid.NewGuid(), "dbase")).FullName;
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
