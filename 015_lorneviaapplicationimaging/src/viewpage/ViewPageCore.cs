@@ -456,16 +456,14 @@ namespace lornevia.application.imaging.viewpage
 		}
 
 		/// <summary>
-		/// Keeps shared data links, the published ports and the completion flag in step as a page
-		/// builds; when a page finishes, the next page to build is chosen.
+		/// Keeps the published ports, the completion flag and shared data links in step as a page
+		/// builds (the objects are published before the data views are linked, so the panels that
+		/// the objects' receivers hand on have them when the data comes); when a page finishes, the
+		/// next page to build is chosen.
 		/// </summary>
 		private void pageConstructionProgress(ProtocolPage page, bool complete)
 		{
 			ViewPageCore this_ = this;
-			if (this.port("#DataPort").count() == 1)
-			{
-				this_.updateSourceConnections(page);
-			}
 			if (page == this.currentPage)
 			{
 				this_.updateMap(this.objectsPortKey, page.getObjects());
@@ -475,6 +473,10 @@ namespace lornevia.application.imaging.viewpage
 				{
 					this.getModel().setAt(ViewPage.Model.complete, 0, completeInt);
 				}
+			}
+			if (this.port("#DataPort").count() == 1)
+			{
+				this_.updateSourceConnections(page);
 			}
 			if (complete)
 			{
