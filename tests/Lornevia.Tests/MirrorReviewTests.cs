@@ -123,5 +123,36 @@ namespace Lornevia.Tests
             Assert.True(Ui.Until(() => core.groupCount() == 1 && core.thumbnailCount(0) == 1), "no thumbnail of the series");
             Assert.Equal(3, Ui.Call(() => core.getThumbnailSource(0, 0).content().size()));
         }
+        /// <summary>
+        /// The measure controls beside the viewer: a lesion line (numbered) that alice draws on an image of the loaded
+        /// series (the lesion manager told of it) shows in her measurements table as a row, measured on
+        /// that image (4 by 3 pixels of 1 mm: 5 mm).
+        /// </summary>
+        [Fact]
+        public void MeasureControlsMeasureTheLesionsOfTheSeries()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(2, out page);
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(Ui.Call(() => page.getObjects().get("MeasureControls")), "core");
+            Assert.True(Ui.Until(() => core.hasInput()), "the measure controls have no input");
+            Ui.Call(() =>
+            {
+                lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
+                lornevia.data.DataView review = context.getPartition((DataNode)context.seriesList().get(0)).review();
+                DataSet line = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+                line.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "Lesion@alice");
+                line.setAt(lornevia.application.data.PrivateAttributes.graphicElementType, 0, "lesion");
+                DataSet graphic = ImagingTests.Graphic("POLYLINE", 2, 2, 6, 5);
+                graphic.setAt(0x2001109B, 0, 1);
+                line.add(lornevia.data.dicom.Dicom.graphicObjectSequence, graphic);
+                ((DataSet)review.presentation(new lornevia.data.DataPoint(1))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, line);
+                // The page's lesion manager told that the series' lesions changed (as the image context menu tells it).
+                ((lornevia.application.mirror.imaging.utilities.LesionManager)page.getObjects().get("LesionManager")).updateLesions(review);
+            });
+            Assert.True(Ui.Until(() => core.getNumberOfRows() == 2), "no row for the lesion");
+            string[] row = Ui.Call(() => Enumerable.Range(0, core.getNumberOfColumns()).Select(c => core.getCellValue(1, c)).ToArray());
+            Assert.Contains("Lesion 1", row);
+            Assert.Contains(row, v => v.StartsWith("5.00 m"));
+        }
     }
 }
