@@ -31,6 +31,11 @@ namespace Lornevia.Tests
             string[] files = new string[images];
             for (int i = 0; i < files.Length; i++)
                 files[i] = MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
+            return Review(files, out page);
+        }
+
+        private static IResponse Review(string[] files, out lornevia.application.imaging.viewpage.ProtocolPage page)
+        {
             IResponse product = MirrorProductTests.Start(false);
             Ui.Call(() => ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader"));
             Ui.Call(() => product.getDataContext().loadData(files));
@@ -153,6 +158,47 @@ namespace Lornevia.Tests
             string[] row = Ui.Call(() => Enumerable.Range(0, core.getNumberOfColumns()).Select(c => core.getCellValue(1, c)).ToArray());
             Assert.Contains("Lesion 1", row);
             Assert.Contains(row, v => v.StartsWith("5.00 m"));
+        }
+
+        /// <summary>
+        /// Sync scrolling on the review page's Compare view (the View menu's Compare): two series of the study
+        /// (slices at 5-15 mm and at 10-20 mm), the thumbnail bar's two thumbnails put in its two viewers, linked by
+        /// image position with the viewing controls' link menu; scrolling the left viewer to its third slice
+        /// (15 mm) scrolls the right one to its slice at 15 mm, its second.
+        /// </summary>
+        [Fact]
+        public void SyncScrollerScrollsTheComparedSeriesTogether()
+        {
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.11";
+            string[] files = new string[6];
+            for (int i = 0; i < 3; i++)
+            {
+                files[i] = MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
+                files[3 + i] = MirrorProductTests.Image(dir, "MR", study, study + ".2", study + ".2." + (i + 1), i + 1, 16, 16, location: (i + 2) * 5);
+            }
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(files, out page);
+            Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#View.Compare"));
+            Assert.True(Ui.Until(() => "Compare".Equals(page.getCurrentComposite())), "the Compare view was not chosen");
+            Portal scroller = (Portal)Ui.Call(() => page.getObjects().get("SyncScroller"));
+            Assert.True(Ui.Until(() => scroller.port("#ViewerPort").count() == 2), "the viewers were not given to the sync scroller");
+            lornevia.imaging.viewer.Viewer left = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("LeftViewer"));
+            lornevia.imaging.viewer.Viewer right = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("RightViewer"));
+            lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
+            Assert.True(Ui.Until(() => bar.groupCount() == 1 && bar.thumbnailCount(0) == 2), "no thumbnails of the two series");
+            Ui.Call(() =>
+            {
+                left.port("#DataPort").connect("0", bar.getThumbnailSource(0, 0));
+                right.port("#DataPort").connect("0", bar.getThumbnailSource(0, 1));
+            });
+            java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
+            Assert.True(Ui.Until(() => tools.get("linkviewers.imageposition") != null), "no link menu");
+            Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get("linkviewers.imageposition")).PerformClick());
+            Func<lornevia.imaging.viewer.Viewer, double> location = viewer => Ui.Call(() => lornevia.application.mirror.imaging.utilities.ImageUtils.getSliceLocation(
+                lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer).image(new lornevia.data.DataPoint(viewer.cell(0).getDataPoint().get(0)))));
+            Assert.True(Ui.Until(() => location(left) == 5 && location(right) == 10), "the viewers do not start at their first slices");
+            Ui.Call(() => lornevia.application.mirror.imaging.utilities.ImageUtils.scrollToOffset(left, 2));
+            Assert.True(Ui.Until(() => location(left) == 15 && location(right) == 15), "the right viewer did not follow: " + location(left) + " / " + location(right));
         }
     }
 }
