@@ -161,13 +161,12 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// Sync scrolling on the review page's Compare view (the View menu's Compare): two series of the study
-        /// (slices at 5-15 mm and at 10-20 mm), the thumbnail bar's two thumbnails put in its two viewers, linked by
-        /// image position with the viewing controls' link menu; scrolling the left viewer to its third slice
-        /// (15 mm) scrolls the right one to its slice at 15 mm, its second.
+        /// The review page's Compare view (the View menu's Compare) on two series of the study, slices at 5-15 mm and
+        /// at 10-20 mm, the same pixels in each slice: the thumbnail bar's two thumbnails put in its two viewers,
+        /// which the viewing controls' link menu item (the given one) links; then the left viewer scrolled to its third slice (15 mm).
+        /// Gives the slice location each viewer then shows.
         /// </summary>
-        [Fact]
-        public void SyncScrollerScrollsTheComparedSeriesTogether()
+        private static Func<double[]> Compare(string link)
         {
             string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.11";
             string[] files = new string[6];
@@ -186,19 +185,43 @@ namespace Lornevia.Tests
             lornevia.imaging.viewer.Viewer right = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("RightViewer"));
             lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
             Assert.True(Ui.Until(() => bar.groupCount() == 1 && bar.thumbnailCount(0) == 2), "no thumbnails of the two series");
+            // Each viewer is given its thumbnail's source, the series' review (what a drop of the thumbnail on the viewer stands for).
             Ui.Call(() =>
             {
                 left.port("#DataPort").connect("0", bar.getThumbnailSource(0, 0));
                 right.port("#DataPort").connect("0", bar.getThumbnailSource(0, 1));
             });
             java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
-            Assert.True(Ui.Until(() => tools.get("linkviewers.imageposition") != null), "no link menu");
-            Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get("linkviewers.imageposition")).PerformClick());
+            Assert.True(Ui.Until(() => tools.get(link) != null), "no link menu");
+            Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get(link)).PerformClick());
             Func<lornevia.imaging.viewer.Viewer, double> location = viewer => Ui.Call(() => lornevia.application.mirror.imaging.utilities.ImageUtils.getSliceLocation(
                 lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer).image(new lornevia.data.DataPoint(viewer.cell(0).getDataPoint().get(0)))));
             Assert.True(Ui.Until(() => location(left) == 5 && location(right) == 10), "the viewers do not start at their first slices");
             Ui.Call(() => lornevia.application.mirror.imaging.utilities.ImageUtils.scrollToOffset(left, 2));
-            Assert.True(Ui.Until(() => location(left) == 15 && location(right) == 15), "the right viewer did not follow: " + location(left) + " / " + location(right));
+            return () => new[] { location(left), location(right) };
+        }
+
+        /// <summary>
+        /// Sync scrolling, the viewers linked by image position: the right viewer follows the left one to the slice at the
+        /// same location, 15 mm (its second).
+        /// </summary>
+        [Fact]
+        public void SyncScrollerScrollsTheComparedSeriesTogether()
+        {
+            Func<double[]> locations = Compare("linkviewers.imageposition");
+            Assert.True(Ui.Until(() => locations().SequenceEqual(new double[] { 15, 15 })), "the right viewer did not follow: " + string.Join(" / ", locations()));
+        }
+
+        /// <summary>
+        /// The registration controls: the viewers linked by registration (the link menu's Registration) follow the
+        /// registration of the two series (the same pixels in every slice), which lays the right stack on the left one
+        /// (not by location, as image position does): the right viewer follows the left one to its third slice, at 20 mm.
+        /// </summary>
+        [Fact]
+        public void RegistrationLinksTheComparedSeriesByTheirContent()
+        {
+            Func<double[]> locations = Compare("linkviewers.registration");
+            Assert.True(Ui.Until(() => locations().SequenceEqual(new double[] { 15, 20 })), "the right viewer did not follow the registration: " + string.Join(" / ", locations()));
         }
     }
 }
