@@ -25,7 +25,7 @@ namespace Lornevia.Tests
 
         /// <summary>The product reviewing a series of the given number of MR images, reader alice logged in, its review page built
         /// (the viewing controls have handed its panels the product).</summary>
-        private static IResponse Review(int images, out lornevia.application.imaging.viewpage.ProtocolPage page)
+        internal static IResponse Review(int images, out lornevia.application.imaging.viewpage.ProtocolPage page)
         {
             string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.10";
             string[] files = new string[images];
@@ -34,7 +34,7 @@ namespace Lornevia.Tests
             return Review(files, out page);
         }
 
-        private static IResponse Review(string[] files, out lornevia.application.imaging.viewpage.ProtocolPage page)
+        internal static IResponse Review(string[] files, out lornevia.application.imaging.viewpage.ProtocolPage page)
         {
             IResponse product = MirrorProductTests.Start(false);
             Ui.Call(() => ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader"));

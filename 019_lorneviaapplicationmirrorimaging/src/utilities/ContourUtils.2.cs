@@ -86,7 +86,8 @@ namespace lornevia.application.mirror.imaging.utilities
             /// Outlines the lesion in the next image, searched near the next graphic (the current
             /// contour as it lies in the next image's matrix): a copy of it becomes a contour of a
             /// new annotation on the current contour's layer in the next presentation, with the
-            /// current contour's number and a label with the layer name. The listener gets it, or
+            /// current contour's number, a label with the layer name and this utility's mark
+            /// (Aspects.propagatedContour) of the contour it came from. The listener gets it, or
             /// null when the outline could not be made.
             /// </summary>
             public virtual void run()
@@ -118,6 +119,7 @@ namespace lornevia.application.mirror.imaging.utilities
                     graphic.setAspect(contextAspect, CONTOURED_OVERLAY, annotation);
                     graphic.setAspect(contextAspect, CURRENT_IMAGE, nextImage);
                     graphic.setAspect(contextAspect, CURRENT_PRESENTATION, nextPresentation);
+                    graphic.setAspect(cx, Aspects.propagatedContour, currentGraphic);
                     setContourNumber(annotation, graphic, null, getContourNumber(currentGraphic));
                     generateLabel(annotation, graphic, layerName);
                     annotation.add(7340041, graphic);
