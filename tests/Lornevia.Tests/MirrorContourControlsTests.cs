@@ -79,6 +79,8 @@ namespace Lornevia.Tests
                     annotation.setAspect((Context)annotation, ContourUtils.MAIN_VIEWER, viewer);
                     lornevia.application.imaging.utilities.GraphicUtils.selectOverlay(interactor.getModel(), contour);
 
+                    // Next Image stays off without the licence.
+                    Assert.False(((System.Windows.Forms.Button)controls.GetType().GetField("nextImageButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(controls)).Enabled);
                     controls.GetType().GetMethod("nextImageButton_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(controls, new object[] { null, EventArgs.Empty });
                 });
                 lornevia.application.mirror.ui.contourcontrols.ContourControlsCore core = (lornevia.application.mirror.ui.contourcontrols.ContourControlsCore)controls.GetType()
