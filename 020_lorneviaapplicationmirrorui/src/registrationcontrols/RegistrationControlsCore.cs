@@ -2445,7 +2445,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 						public virtual void connected(Pin pin)
 						{
 							outer.registrationManager = (RegistrationManager)pin.wire();
-							outer.registrationManager.port(RegistrationManager.PERSISTENCE).connect(outer.pointPersistor);
+							outer.registrationManager.port(RegistrationManager.PERSISTENCE).connect("RegistrationControls", outer.pointPersistor);
 							outer.schedules = outer.registrationManager.getSchedules();
 							// Applies the stored schedule preference; an index out of range leaves
 							// the current index as it was.
