@@ -34,7 +34,7 @@ namespace Lornevia.Tests
             return Review(files, out page);
         }
 
-        private static IResponse Review(string[] files, out lornevia.application.imaging.viewpage.ProtocolPage page)
+        internal static IResponse Review(string[] files, out lornevia.application.imaging.viewpage.ProtocolPage page)
         {
             IResponse product = MirrorProductTests.Start(false);
             Ui.Call(() => ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader"));
