@@ -526,7 +526,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		
 		public sealed class Infoset
 		{
-			private static lornevia.data.model.Infoset instance = lornevia.core.ContextBroker.infospace().getInfosetByPrefix(prefix());
+			private static lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "RegistrationImageGeneratorInfoset.xml");
 			/// <summary> Prefix of infoset that the user has control over
 			/// </summary>
 			public static System.String prefix()

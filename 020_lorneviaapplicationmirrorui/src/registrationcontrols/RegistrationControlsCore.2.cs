@@ -51,6 +51,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 					schedules = new string[ 0 ];
 					postmaster = (Postmaster) contextAspect.get( "#Postmaster" );
 					imageGenerator = new RegistrationImageGenerator();
+					imageGenerator.setModel( RegistrationImageGenerator.Model.template() );
 					pointPersistor = new PointPersistence( this );
 
 					this.ui = ui;
