@@ -77,6 +77,7 @@ namespace lornevia.application.mirror.ui.datadrop
 			this.model = new lornevia.data.model.DataDomainSentry(new DataDropCore.DataDomainSentryImpl(this));
 			this.modelSink = new DataDropCore.ModelSink(this);
 			this.thumbnailBarPortSink = new DataDropCore.ThumbnailBarPortListener(this);
+			this.outputPortSink = new DataDropCore.OutputPortListener(this);
 			this.viewerPortSink = new DataDropCore.ViewerPortListener(this);
 			this.viewerPortListenerMap = new java.util.HashMap();
 			this.logger = lornevia.application.core.utilities.Log.getLogger(this);
@@ -195,6 +196,7 @@ namespace lornevia.application.mirror.ui.datadrop
 				}
 				
 				outer.thumbnailBar = (lornevia.application.mirror.ui.thumbnailbar.ThumbnailBar) wiredTo;
+				((lornevia.core.Portal) outer.thumbnailBar).port("#OutputPort").addListener(outer.outputPortSink);
 				
 				// A viewer can become current before the bar is wired; its active flag is replayed
 				// here because setActive has no output to write to while thumbnailBar is null.
@@ -207,6 +209,7 @@ namespace lornevia.application.mirror.ui.datadrop
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{
 				outer.logger.info("Thumbnail Bar disconnected.");
+				((lornevia.core.Portal) pin.wire()).port("#OutputPort").removeListener(outer.outputPortSink);
 				
 				outer.thumbnailBar = null;
 			}
@@ -254,6 +257,36 @@ namespace lornevia.application.mirror.ui.datadrop
 			private DataDropCore outer;
 		}
 		
+		[com.ms.vjsharp.cor.InnerAttribute]
+		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
+		[com.ms.vjsharp.cor.JavaFlags(32)]
+		public class OutputPortListener : lornevia.core.Portal.Listener
+		{
+			public OutputPortListener(DataDropCore owner)
+			{
+				outer = owner;
+				if (owner == null) com.ms.vjsharp.lang.ObjectImpl.getClass(owner);
+			}
+			
+			/// <summary>
+			/// An output of the thumbnail bar wired (a thumbnail dropped on its viewer) or unwired hands its data on
+			/// to the viewers on that output.
+			/// </summary>
+			public virtual void connected(lornevia.core.Pin pin)
+			{
+				outer.connectOutput(pin.name());
+			}
+			
+			public virtual void disconnected(lornevia.core.Pin pin)
+			{
+				outer.connectOutput(pin.name());
+			}
+			
+			[com.ms.vjsharp.cor.JavaFlags(32770)]
+			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+			private DataDropCore outer;
+		}
+		
 		private lornevia.core.Portal.Listener modelPortSink;
 		
 		[com.ms.vjsharp.cor.JavaFlags(4)]
@@ -268,6 +301,8 @@ namespace lornevia.application.mirror.ui.datadrop
 		private lornevia.core.Portal.Listener thumbnailBarPortSink;
 		
 		private lornevia.core.Portal.Listener viewerPortSink;
+		
+		private lornevia.core.Portal.Listener outputPortSink;
 		
 		private java.util.HashMap viewerPortListenerMap;
 		
@@ -598,6 +633,33 @@ namespace lornevia.application.mirror.ui.datadrop
 			}
 			lornevia.data.DataSource output = (lornevia.data.DataSource) ((lornevia.core.Portal) thumbnailBar).port("#OutputPort").pin(outputPin).wire();
 			return output;
+		}
+		
+		/// <summary>
+		/// Puts the data of the thumbnail bar's output on the data pin ("0") of each viewer whose entry names that
+		/// output, or takes it off when the output has none.
+		/// </summary>
+		[com.ms.vjsharp.cor.JavaFlags(4)]
+		public virtual void connectOutput(string outputPin)
+		{
+			lornevia.data.DataSource data = getOutputData(outputPin);
+			java.util.List pins = port("#ViewerPort").pins();
+			for (int i = 0; i < pins.size(); i++)
+			{
+				lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer) ((lornevia.core.Pin) pins.get(i)).wire();
+				if (!com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(outputPin, getPin(viewer, DataDrop.Model.Viewer.outputPin)))
+				{
+					continue;
+				}
+				if (data != null)
+				{
+					viewer.port("#DataPort").connect("0", data);
+				}
+				else
+				{
+					viewer.port("#DataPort").disconnect("0");
+				}
+			}
 		}
 		
 		private java.util.ArrayList getArray(lornevia.data.model.StringAttribute att)
