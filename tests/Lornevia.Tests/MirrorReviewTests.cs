@@ -162,7 +162,7 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// The review page's Compare view (the View menu's Compare) on two series of the study, slices at 5-15 mm and
-        /// at 10-20 mm, the same pixels in each slice: the thumbnail bar's two thumbnails put in its two viewers,
+        /// at 10-20 mm, the same pixels in each slice: the thumbnail bar's two thumbnails dropped on its two viewers,
         /// which the viewing controls' link menu item (the given one) links; then the left viewer scrolled to its third slice (15 mm).
         /// Gives the slice location each viewer then shows.
         /// </summary>
@@ -185,12 +185,18 @@ namespace Lornevia.Tests
             lornevia.imaging.viewer.Viewer right = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("RightViewer"));
             lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
             Assert.True(Ui.Until(() => bar.groupCount() == 1 && bar.thumbnailCount(0) == 2), "no thumbnails of the two series");
-            // Each viewer is given its thumbnail's source, the series' review (what a drop of the thumbnail on the viewer stands for).
-            Ui.Call(() =>
+            // Each thumbnail (its source, the series' review, as the thumbnail drags it) dropped on its viewer.
+            lornevia.application.mirror.ui.datadrop.DataDropCLR drop = (lornevia.application.mirror.ui.datadrop.DataDropCLR)Ui.Call(() => page.getObjects().get("DataDrop"));
+            lornevia.imaging.viewer.Viewer[] viewers = { left, right };
+            for (int i = 0; i < 2; i++)
             {
-                left.port("#DataPort").connect("0", bar.getThumbnailSource(0, 0));
-                right.port("#DataPort").connect("0", bar.getThumbnailSource(0, 1));
-            });
+                int thumbnail = i;
+                System.Windows.Forms.DragEventArgs e = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject("DataSource", Ui.Call(() => bar.getThumbnailSource(0, thumbnail))),
+                    0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.None);
+                Ui.Call(() => drop.viewerDragEnter(viewers[thumbnail], e));
+                Assert.Equal(System.Windows.Forms.DragDropEffects.Copy, e.Effect);
+                Ui.Call(() => drop.viewerDragDrop(viewers[thumbnail], e));
+            }
             java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
             Assert.True(Ui.Until(() => tools.get(link) != null), "no link menu");
             Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get(link)).PerformClick());
@@ -222,6 +228,23 @@ namespace Lornevia.Tests
         {
             Func<double[]> locations = Compare("linkviewers.registration");
             Assert.True(Ui.Until(() => locations().SequenceEqual(new double[] { 15, 20 })), "the right viewer did not follow the registration: " + string.Join(" / ", locations()));
+        }
+
+        /// <summary>
+        /// The data drop takes on a viewer only a thumbnail of the bar whose inputs the viewer's output takes: the
+        /// page's data (all images, no thumbnail's) dragged on the Compare view's left viewer is refused.
+        /// </summary>
+        [Fact]
+        public void DataDropRefusesDataThatIsNoThumbnail()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(2, out page);
+            lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
+            Assert.True(Ui.Until(() => bar.groupCount() == 1 && bar.thumbnailCount(0) == 1), "no thumbnail of the series");
+            System.Windows.Forms.DragEventArgs e = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject("DataSource", Ui.Call(() => page.getObjects().get("Data"))),
+                0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy);
+            Ui.Call(() => ((lornevia.application.mirror.ui.datadrop.DataDropCLR)page.getObjects().get("DataDrop")).viewerDragEnter(page.getObjects().get("LeftViewer"), e));
+            Assert.Equal(System.Windows.Forms.DragDropEffects.None, e.Effect);
         }
     }
 }
