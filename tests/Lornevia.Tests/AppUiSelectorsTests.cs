@@ -100,10 +100,12 @@ namespace Lornevia.Tests
                 return m;
             });
             ComboBox protocols = Field<ComboBox>(selector, "protocolCombo");
-            Assert.True(Ui.Until(() => protocols.Items.Count == 1 && protocols.Enabled), "protocols: " + Ui.Call(() => protocols.Items.Count));
-            Assert.Equal("2D", Ui.Call(() => protocols.Items[0].ToString()));
-            // Choosing it shows that protocol and its composite on the view page.
-            Ui.Call(() => protocols.SelectedIndex = 0);
+            // The protocol's two composites (the review and its Compare view), each named with its protocol.
+            Assert.True(Ui.Until(() => protocols.Items.Count == 2 && protocols.Enabled), "protocols: " + Ui.Call(() => protocols.Items.Count));
+            string[] items = Ui.Call(() => protocols.Items.Cast<object>().Select(i => i.ToString()).ToArray());
+            Assert.Equal(new[] { "2D: 2D", "2D: Compare" }, items.OrderBy(i => i).ToArray());
+            // Choosing the review shows that protocol and its composite on the view page.
+            Ui.Call(() => protocols.SelectedIndex = Array.IndexOf(items, "2D: 2D"));
             Assert.Equal("2D", Ui.Call(() => model.getStringAt(ViewPage.Model.protocol, 0, "")));
             Assert.Equal("2D", Ui.Call(() => model.getStringAt(ViewPage.Model.composite, 0, "")));
             Ui.Call(() => page.Dispose());

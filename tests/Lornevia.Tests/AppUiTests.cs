@@ -436,6 +436,7 @@ namespace Lornevia.Tests
         {
             ManualResetEvent ready = new ManualResetEvent(false);
             Control control = null;
+            ManualResetEvent stopped = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
             {
                 lornevia.core.ContextBroker.supersede("#Postmaster", lornevia.toolkit.PostmasterImpl.newInstance(null));
@@ -443,12 +444,21 @@ namespace Lornevia.Tests
                 control.CreateControl();
                 ready.Set();
                 Application.Run();
+                stopped.Set();
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
             ui.Start();
             ready.WaitOne();
             invoker = control;
+            // The loop ends before the test domain unloads: the products' pages, still building in the background, would
+            // otherwise go on working on the UI thread while the unload aborts threads and the shutdown hooks close
+            // the program's connections.
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) =>
+            {
+                invoker.BeginInvoke((MethodInvoker)Application.ExitThread);
+                stopped.WaitOne(10000);
+            };
         }
 
         public static void Post(Action action)

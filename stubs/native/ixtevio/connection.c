@@ -289,6 +289,7 @@ EXPORT int Connection_receive(int64_t peer, int8_t *buffer, int size)
 EXPORT int Connection_getNextHandle(int64_t peer)
 {
     channel *ch = (channel *)(intptr_t)peer;
+    if (!ch) return 0;
     pthread_mutex_lock(&lock);
     if (ch->next > ch->last && ch->alive) {
         char request[8] = {0};
