@@ -185,17 +185,22 @@ namespace Lornevia.Tests
             lornevia.imaging.viewer.Viewer right = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("RightViewer"));
             lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
             Assert.True(Ui.Until(() => bar.groupCount() == 1 && bar.thumbnailCount(0) == 2), "no thumbnails of the two series");
-            // Each thumbnail (its source, the series' review, as the thumbnail drags it) dropped on its viewer.
+            // Each thumbnail (its source, the series' review, as the thumbnail drags it) dropped on its viewer; the page's
+            // data (all images, no thumbnail's) is refused.
             lornevia.application.mirror.ui.datadrop.DataDropCLR drop = (lornevia.application.mirror.ui.datadrop.DataDropCLR)Ui.Call(() => page.getObjects().get("DataDrop"));
+            Func<lornevia.imaging.viewer.Viewer, object, System.Windows.Forms.DragEventArgs> drag = (viewer, source) =>
+            {
+                System.Windows.Forms.DragEventArgs e = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject("DataSource", source), 0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy);
+                Ui.Call(() => drop.viewerDragEnter(viewer, e));
+                return e;
+            };
+            Assert.Equal(System.Windows.Forms.DragDropEffects.None, drag(left, Ui.Call(() => page.getObjects().get("Data"))).Effect);
             lornevia.imaging.viewer.Viewer[] viewers = { left, right };
             for (int i = 0; i < 2; i++)
             {
-                int thumbnail = i;
-                System.Windows.Forms.DragEventArgs e = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject("DataSource", Ui.Call(() => bar.getThumbnailSource(0, thumbnail))),
-                    0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.None);
-                Ui.Call(() => drop.viewerDragEnter(viewers[thumbnail], e));
+                System.Windows.Forms.DragEventArgs e = drag(viewers[i], Ui.Call(() => bar.getThumbnailSource(0, i)));
                 Assert.Equal(System.Windows.Forms.DragDropEffects.Copy, e.Effect);
-                Ui.Call(() => drop.viewerDragDrop(viewers[thumbnail], e));
+                Ui.Call(() => drop.viewerDragDrop(viewers[i], e));
             }
             java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
             Assert.True(Ui.Until(() => tools.get(link) != null), "no link menu");
@@ -228,23 +233,6 @@ namespace Lornevia.Tests
         {
             Func<double[]> locations = Compare("linkviewers.registration");
             Assert.True(Ui.Until(() => locations().SequenceEqual(new double[] { 15, 20 })), "the right viewer did not follow the registration: " + string.Join(" / ", locations()));
-        }
-
-        /// <summary>
-        /// The data drop takes on a viewer only a thumbnail of the bar whose inputs the viewer's output takes: the
-        /// page's data (all images, no thumbnail's) dragged on the Compare view's left viewer is refused.
-        /// </summary>
-        [Fact]
-        public void DataDropRefusesDataThatIsNoThumbnail()
-        {
-            lornevia.application.imaging.viewpage.ProtocolPage page;
-            Review(2, out page);
-            lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
-            Assert.True(Ui.Until(() => bar.groupCount() == 1 && bar.thumbnailCount(0) == 1), "no thumbnail of the series");
-            System.Windows.Forms.DragEventArgs e = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject("DataSource", Ui.Call(() => page.getObjects().get("Data"))),
-                0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy);
-            Ui.Call(() => ((lornevia.application.mirror.ui.datadrop.DataDropCLR)page.getObjects().get("DataDrop")).viewerDragEnter(page.getObjects().get("LeftViewer"), e));
-            Assert.Equal(System.Windows.Forms.DragDropEffects.None, e.Effect);
         }
     }
 }
