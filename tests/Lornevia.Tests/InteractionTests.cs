@@ -85,8 +85,6 @@ namespace Lornevia.Tests
                 viewlet.put(image, presentation);
                 viewlet.endUpdate();
 
-                // the interactor port, as a page joined onto the viewer gives it
-                viewer.addPort(new Port.Definition(FormsViewer.INTERACTOR, false, Port.Definition.Unlimited, Port.Definition.Anything));
                 InteractionScheme scheme = new InteractionScheme();
                 scheme.setModel(lornevia.application.data.utilities.DataSetUtil.readModel(file));
                 viewer.port(FormsViewer.INTERACTOR).connect("scheme", scheme);
@@ -171,7 +169,6 @@ namespace Lornevia.Tests
                 for (int z = 1; z < images.Length; z++)
                     viewlet.put(images[z], SoftcopyPresentation.derive(images[z]));
                 viewlet.endUpdate();
-                viewer.addPort(new Port.Definition(FormsViewer.INTERACTOR, false, Port.Definition.Unlimited, Port.Definition.Anything));
                 InteractionScheme scheme = new InteractionScheme();
                 scheme.setModel(lornevia.application.data.utilities.DataSetUtil.readModel(file));
                 viewer.port(FormsViewer.INTERACTOR).connect("scheme", scheme);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using lornevia.application.mirror;
 using lornevia.application.mirror.imaging.utilities;
@@ -29,8 +28,8 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// alice's contour (number 1, on her layer) on the first image of the loaded series, selected in the viewer's
-        /// graphic annotation interactor (joined to the panel's interactor port, as the page's interaction scheme would
-        /// join it; the review page has none), as the interactor selects a contour it hits. The panel's Next Image
+        /// graphic annotation interactor (the page's, which the review protocol joins to the viewer and the panel's
+        /// interactor port), as the interactor selects a contour it hits. The panel's Next Image
         /// (offered only with the refused "contouring.base" licence: its click is driven just behind that check)
         /// propagates it to the series' second image: that image's presentation gets a contour annotation on alice's
         /// layer. (The propagated outline itself stays out of it: the known label fault of ContourUtils.generateLabel.)
@@ -44,8 +43,6 @@ namespace Lornevia.Tests
             Assert.True(Ui.Until(() => ((Portal)controls).port("#ProductPort").containsWire(product)), "the contour controls have no product");
             lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("Viewer"));
             DataView view = Ui.Call(() => ImageUtils.getFirstDataView(viewer));
-            string file = Path.Combine(AppFixture.NewFolder(), "interactor.xml");
-            File.WriteAllText(file, "<interactor:Root xmlns:interactor=\"urn:lornevia.imaging.viewer.KernelInteractor/KernelInteractorInfoset.xml\"/>");
             Func<int, string[]> contours = image => Ui.Call(() =>
             {
                 DataSet presentation = (DataSet)view.presentation(new DataPoint(image));
@@ -68,9 +65,10 @@ namespace Lornevia.Tests
                     annotation.add(Dicom.graphicObjectSequence, contour);
                     presentation.add(Dicom.graphicAnnotationSequence, annotation);
 
-                    lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt interactor = new lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt();
-                    interactor.setModel(lornevia.application.data.utilities.DataSetUtil.readModel(file));
-                    ((Portal)controls).port("#InteractorPort").connect(interactor);
+                    // the page's graphic annotation interactor, which the protocol joins to the viewer and the panel
+                    lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt interactor = (lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt)page.getObjects().get("GraphicAnnotation");
+                    Assert.True(((Portal)controls).port("#InteractorPort").containsWire(interactor));
+                    Assert.True(((Portal)viewer).port("#InteractorPort").containsWire(interactor));
                     // alice clicks the contour: the interactor links it to its annotation, image, presentation and viewer, and selects it.
                     Context imaging = (Context)ContextBroker.bindToObject("#ImagingContext");
                     contour.setAspect(imaging, ContourUtils.CONTOURED_OVERLAY, annotation);

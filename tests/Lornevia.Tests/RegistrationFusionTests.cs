@@ -132,7 +132,6 @@ namespace Lornevia.Tests
                     viewer.port(FormsViewer.DATA).connect(image == reference ? "0" : "1", view);
                 }
                 form.Show();
-                viewer.addPort(new Port.Definition(FormsViewer.INTERACTOR, false, Port.Definition.Unlimited, Port.Definition.Anything));
                 InteractionScheme scheme = new InteractionScheme();
                 scheme.setModel(lornevia.application.data.utilities.DataSetUtil.readModel(file));
                 viewer.port(FormsViewer.INTERACTOR).connect("scheme", scheme);

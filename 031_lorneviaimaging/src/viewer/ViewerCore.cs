@@ -325,6 +325,7 @@ namespace lornevia.imaging.viewer {
     public static readonly Port.Definition[] CONFORMANCE = new Port.Definition[] {
       new Port.Definition("#ModelPort", true, Port.Definition.Unlimited, Port.Definition.Anything),
       new Port.Definition("#DataPort", false, Port.Definition.Unlimited, Port.Definition.Anything),
+      new Port.Definition("#InteractorPort", false, Port.Definition.Unlimited, Port.Definition.Anything),
       new Port.Definition("#InteractorManagerPort", false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.imaging.viewer.InteractorManager))}),
       new Port.Definition("#InteractorArbitratorPort", false, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.imaging.viewer.InteractorArbitrator))}),
       new Port.Definition("#CursorProviderPort", false, 1, Port.Definition.Anything),
