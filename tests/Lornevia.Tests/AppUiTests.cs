@@ -456,8 +456,9 @@ namespace Lornevia.Tests
             // the program's connections.
             AppDomain.CurrentDomain.DomainUnload += (sender, e) =>
             {
+                // A job still running on it (a toolkit call waiting on its server) finishes first: up to half a minute.
                 invoker.BeginInvoke((MethodInvoker)Application.ExitThread);
-                stopped.WaitOne(10000);
+                stopped.WaitOne(30000);
             };
         }
 
