@@ -637,7 +637,8 @@ namespace lornevia.application.mirror.ui.datadrop
 		
 		/// <summary>
 		/// Puts the data of the thumbnail bar's output on the data pin ("0") of each viewer whose entry names that
-		/// output, or takes it off when the output has none.
+		/// output, or takes it off when the output has none. A viewer showing a 3D view on that pin keeps it: the
+		/// output's images become the input its volume is made from.
 		/// </summary>
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public virtual void connectOutput(string outputPin)
@@ -651,7 +652,19 @@ namespace lornevia.application.mirror.ui.datadrop
 				{
 					continue;
 				}
-				if (data != null)
+				lornevia.data.DataViewlet volumeInput = getVolumeInput(viewer);
+				if (volumeInput != null)
+				{
+					volumeInput.beginUpdate();
+					volumeInput.clear();
+					for (java.util.Iterator images = data == null ? java.util.Collections.EMPTY_LIST.iterator() : data.content().iterator(); images.hasNext(); )
+					{
+						lornevia.data.model.DataNode image = (lornevia.data.model.DataNode) images.next();
+						volumeInput.put(image, ((lornevia.data.DataView) data).presentation(image));
+					}
+					volumeInput.endUpdate();
+				}
+				else if (data != null)
 				{
 					viewer.port("#DataPort").connect("0", data);
 				}
@@ -660,6 +673,21 @@ namespace lornevia.application.mirror.ui.datadrop
 					viewer.port("#DataPort").disconnect("0");
 				}
 			}
+		}
+		
+		/// <summary>
+		/// The view a viewer's 3D view (the render images on its data pin "0") makes its volume from, or null when
+		/// the viewer shows no 3D view.
+		/// </summary>
+		private lornevia.data.DataViewlet getVolumeInput(lornevia.imaging.viewer.Viewer viewer)
+		{
+			lornevia.core.Pin pin = viewer.port("#DataPort").pin("0");
+			lornevia.data.DataView shown = pin == null ? null : (lornevia.data.DataView) pin.wire();
+			if (shown == null || shown.length(0) == 0 || lornevia.application.data.utilities.Render3dModel.getRender3D(shown.image(new lornevia.data.DataPoint(0))) == null)
+			{
+				return null;
+			}
+			return lornevia.application.data.utilities.Render3dImageSource.getSourceDataView(shown.image(new lornevia.data.DataPoint(0))) as lornevia.data.DataViewlet;
 		}
 		
 		private java.util.ArrayList getArray(lornevia.data.model.StringAttribute att)
