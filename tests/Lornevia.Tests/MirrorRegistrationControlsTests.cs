@@ -67,7 +67,7 @@ namespace Lornevia.Tests
         /// series' volume (the 3D renderer on the dropped images, its engine centring the planes), the registration
         /// controls are enabled. Two landmark pairs placed (as the point tool places them), the homologous viewer
         /// focused, choosing the first landmark in the controls moves the homologous plane through it, and leaves the
-        /// reference plane.
+        /// reference plane; the viewing controls' reset centres it again.
         /// </summary>
         [Fact]
         public void RegistrationControlsMoveTheHomologousPlaneOfTheDroppedSeries()
@@ -123,6 +123,9 @@ namespace Lornevia.Tests
             Ui.Call(() => list.SelectedIndex = 0);
             Assert.Equal(17, centre(right)[2]);
             Assert.Equal(before, centre(left));
+            // the viewing controls' reset of the focused (homologous) viewer goes through the page's render engine
+            Ui.Call(() => ((lornevia.application.mirror.ui.viewingcontrols.ToolbarCore)ContextBroker.bindToObject("@Application.ToolbarCore")).resetCurrentImage());
+            Assert.Equal(15, centre(right)[2]);
         }
     }
 }
