@@ -76,6 +76,11 @@ namespace Lornevia.Tests
             Directory.CreateDirectory(schedules);
             File.WriteAllText(Path.Combine(schedules, "Quality.par"), "landmarks\nrigid\n1 1 1 0 0 0 6\n");
             string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.13";
+            // a registration of these series saved by an earlier run would be loaded in place of the initial one
+            string saved = lornevia.application.core.utilities.Locator.getAbsolutePath(lornevia.application.data.utilities.Janitor.REGISTRATION_PATH_DEFAULT);
+            if (Directory.Exists(saved))
+                foreach (string file in Directory.GetFiles(saved, study + ".*", SearchOption.AllDirectories))
+                    File.Delete(file);
             string[] files = new string[6];
             for (int i = 0; i < 3; i++)
             {
@@ -123,9 +128,30 @@ namespace Lornevia.Tests
             Ui.Call(() => list.SelectedIndex = 0);
             Assert.Equal(17, centre(right)[2]);
             Assert.Equal(before, centre(left));
-            // the viewing controls' reset of the focused (homologous) viewer goes through the page's render engine
+            // the viewing controls' reset of the focused (homologous) viewer goes through the page's render engine and
+            // its resetter, the controls, whose data registration puts the homologous plane where the initial
+            // registration (the series' centres 5 mm apart) puts the reference's
             Ui.Call(() => ((lornevia.application.mirror.ui.viewingcontrols.ToolbarCore)ContextBroker.bindToObject("@Application.ToolbarCore")).resetCurrentImage());
-            Assert.Equal(15, centre(right)[2]);
+            Assert.Equal(centre(left)[2] + 5, centre(right)[2]);
+
+            // Register with six landmark pairs (the same points in both series): the computed registration is applied
+            // to the homologous view, whose plane now follows the reference's with no offset
+            Ui.Call(() =>
+            {
+                foreach (double[] landmark in new[] { new double[] { 3, 10, 11 }, new double[] { 12, 4, 13 }, new double[] { 7, 12, 14 }, new double[] { 11, 11, 10 } })
+                    foreach (lornevia.imaging.viewer.Viewer viewer in viewers)
+                    {
+                        RegistrationPoint point = manager.getNewPoint(viewer);
+                        point.setPoint(new lornevia.toolkit.utility.Vector(landmark[0], landmark[1], landmark[2]));
+                        manager.updatePoint(point);
+                    }
+            });
+            System.Windows.Forms.Button start = Field<System.Windows.Forms.Button>(controls, "startButton");
+            Ui.Call(() => start.PerformClick());
+            Assert.True(Ui.Until(() => Field<System.Windows.Forms.Button>(controls, "saveTransformationButton").Enabled), "the registration did not finish");
+            double[] reference = centre(left), homologous = centre(right);
+            for (int i = 0; i < 3; i++)
+                Assert.True(Math.Abs(reference[i] - homologous[i]) < 0.01, "the homologous plane does not follow the reference's: " + string.Join(" ", reference) + " / " + string.Join(" ", homologous));
         }
     }
 }
