@@ -67,7 +67,8 @@ namespace Lornevia.Tests
         /// series' volume (the 3D renderer on the dropped images, its engine centring the planes), the registration
         /// controls are enabled. Two landmark pairs placed (as the point tool places them), the homologous viewer
         /// focused, choosing the first landmark in the controls moves the homologous plane through it, and leaves the
-        /// reference plane; the viewing controls' reset centres it again.
+        /// reference plane; the viewing controls' reset puts it where the data registration's initial registration puts
+        /// the reference's, and Register with six landmark pairs links it to the reference's by the computed one.
         /// </summary>
         [Fact]
         public void RegistrationControlsMoveTheHomologousPlaneOfTheDroppedSeries()
