@@ -32,7 +32,7 @@ namespace Lornevia.Tests
         /// interactor port), as the interactor selects a contour it hits. The panel's Next Image
         /// (offered only with the refused "contouring.base" licence: its click is driven just behind that check)
         /// propagates it to the series' second image: that image's presentation gets a contour annotation on alice's
-        /// layer. (The propagated outline itself stays out of it: the known label fault of ContourUtils.generateLabel.)
+        /// layer, holding the propagated outline and its label, and alice is told of no failure.
         /// </summary>
         [Fact]
         public void NextImagePropagatesTheSelectedContourToTheSeriesNextImage()
@@ -85,8 +85,17 @@ namespace Lornevia.Tests
                     .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(controls);
                 // (the panel tells alice when the propagation brings no contour back; the dialogs answer it)
                 Assert.True(Ui.Until(() => !core.inProgress() && !System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Any(f => f.GetType().Name.Contains("MessageBox"))), "the propagation did not finish");
+                Assert.Empty(dialogs.Texts());
             }
             Assert.Equal(new[] { "Lesion@alice" }, contours(1));
+            Ui.Call(() =>
+            {
+                DataSet annotation = Enumerable.Range(0, ((DataSet)view.presentation(new DataPoint(1))).sizeOf(Dicom.graphicAnnotationSequence, 0))
+                    .Select(i => ((DataSet)view.presentation(new DataPoint(1))).getDataSetAt(Dicom.graphicAnnotationSequence, i))
+                    .Single(a => "contour".Equals(a.getStringAt(lornevia.application.data.PrivateAttributes.graphicElementType, 0, null)));
+                Assert.Equal("POLYGON", annotation.getDataSetAt(Dicom.graphicObjectSequence, 0).getStringAt(Dicom.graphicType, 0, null));
+                Assert.Equal(1, annotation.sizeOf(Dicom.textObjectSequence, 0));
+            });
         }
     }
 }

@@ -538,7 +538,7 @@ namespace lornevia.application.mirror.imaging.utilities
             // set only after the label text, and the attachment index last.
             DataSet text = GraphicUtils.generateLabelForGraphic(graphic);
             text.beginUpdate();
-            text.setAt(PrivateAttributes.anchorPointAnnotationUnits, 0, 7);
+            text.setAt(PrivateAttributes.anchorPointAnnotationUnits, 0, "PIXEL");
             text.setAt(PrivateAttributes.unformattedTextValue, 0, "IGNORE");
             setGraphicLabel(graphicAnnotation, graphic, text, layerName);
             GraphicUtils.setLabelPosition(graphic, text);
