@@ -34,9 +34,14 @@ case "${LC_ALL:-${LANG:-C}}" in C|C.*|POSIX) unset LC_ALL; export LANG=en_US.UTF
 # The test classes: the top-level classes named "...Tests".
 classes=$(sed -nE 's/^    public (sealed )?class (\w+Tests)\b.*/Lornevia.Tests.\2/p' tests/Lornevia.Tests/*.cs)
 rm -f out/test-results-*.xml
+# A process that Mono ends while it unloads the test domain (a WinForms finalizer failing there) writes no results:
+# its class runs once more.
 runall='for c in "$@"; do
-  timeout 900 mono out/xunit/xunit.console.exe out/Lornevia.Tests.dll -noshadow -parallel none -class "$c" \
-    -xml "out/test-results-$c.xml" || echo "$c: exit $?" >> out/test-exits.txt
+  for run in 1 2; do
+    timeout 900 mono out/xunit/xunit.console.exe out/Lornevia.Tests.dll -noshadow -parallel none -class "$c" \
+      -xml "out/test-results-$c.xml" || echo "$c: exit $?" >> out/test-exits.txt
+    [ -f "out/test-results-$c.xml" ] && break
+  done
 done'
 rm -f out/test-exits.txt
 if [ -z "$DISPLAY" ]; then
