@@ -182,6 +182,7 @@ namespace Lornevia.Tests
                 loadWith("fDM Analysis");
                 Assert.True(Ui.Until(() => dialogs.Texts().Length > 0), "no refusal");
                 Assert.Contains("fDM Analysis", dialogs.Texts()[0]);
+                Assert.Contains("\t- MR\n", dialogs.Texts()[0]);
                 Assert.Equal(MainUI.Page.Load, Ui.Call(() => product.getMainUI().getCurrentPage()));
                 Assert.Equal(0, Ui.Call(() => product.getMirrorContext().getSource().content().size()));
 

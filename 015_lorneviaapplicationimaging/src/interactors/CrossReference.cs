@@ -28,7 +28,7 @@ namespace lornevia.application.imaging.interactors {
         private int tolerance;
         
         /// <summary>
-        /// Never assigned here, so it stays null unless set elsewhere.
+        /// The imaging context, bound as #ImagingContext.
         /// </summary>
         private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext");
         

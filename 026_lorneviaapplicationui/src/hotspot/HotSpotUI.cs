@@ -34,26 +34,26 @@ namespace lornevia.application.ui.hotspot
         [JavaFlags(57)]
         public sealed class Model
         {
-			private static lornevia.data.model.DataSet templateData;
-			/// <summary>
-			/// A copy of the model template that connected models are completed from; its defaults
-			/// are those of the infoset's empty data set.
-			/// </summary>
-			public static lornevia.data.model.DataSet template()
-			{
-				if (templateData == null)
-					templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
-				return new lornevia.data.model.DataSet(templateData);
-			}
+            private static lornevia.data.model.DataSet templateData;
+            /// <summary>
+            /// A copy of the model template that connected models are completed from; its defaults
+            /// are those of the infoset's empty data set.
+            /// </summary>
+            public static lornevia.data.model.DataSet template()
+            {
+                if (templateData == null)
+                    templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+                return new lornevia.data.model.DataSet(templateData);
+            }
 
-			/// <summary>
-			/// The defaults of a model as the named template resource beside this class holds
-			/// them; preferences "&lt;resource&gt;.model" and "&lt;resource&gt;.graft" may name others.
-			/// </summary>
-			public static lornevia.data.model.DataSet template(string resource)
-			{
-				return lornevia.util.Preference.getTemplate(java.lang.Class.FromType(typeof(HotSpotUI)), resource + ".model", resource + ".graft", resource);
-			}
+            /// <summary>
+            /// The defaults of a model as the named template resource beside this class holds
+            /// them; preferences "&lt;resource&gt;.model" and "&lt;resource&gt;.graft" may name others.
+            /// </summary>
+            public static lornevia.data.model.DataSet template(string resource)
+            {
+                return lornevia.util.Preference.getTemplate(java.lang.Class.FromType(typeof(HotSpotUI)), resource + ".model", resource + ".graft", resource);
+            }
 
             /// <summary>
             /// Default constructor - creates an empty instance of Model.

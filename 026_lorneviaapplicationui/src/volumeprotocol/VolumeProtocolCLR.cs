@@ -497,17 +497,17 @@ namespace lornevia.application.ui.volumeprotocol
   [JavaFlags(57)]
   public sealed partial class Model
   {
-			private static lornevia.data.model.DataSet templateData;
-			/// <summary>
-			/// A copy of the model template that connected models are completed from; its defaults
-			/// are those of the infoset's empty data set.
-			/// </summary>
-			public static lornevia.data.model.DataSet template()
-			{
-				if (templateData == null)
-					templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
-				return new lornevia.data.model.DataSet(templateData);
-			}
+    private static lornevia.data.model.DataSet templateData;
+    /// <summary>
+    /// A copy of the model template that connected models are completed from; its defaults
+    /// are those of the infoset's empty data set.
+    /// </summary>
+    public static lornevia.data.model.DataSet template()
+    {
+      if (templateData == null)
+        templateData = new lornevia.data.model.DataSet(lornevia.core.ContextBroker.infospace().nullDataSet);
+      return new lornevia.data.model.DataSet(templateData);
+    }
 
     /**
      * Whether or not to show overlays.

@@ -160,20 +160,20 @@ namespace lornevia.data.dicom
 
 		private class CommitmentNotifier:DcmSCU
 		{
-            public CommitmentNotifier(DicomContext ctx, string serviceName)
-                : base(ctx, serviceName) { }
+			public CommitmentNotifier(DicomContext ctx, string serviceName)
+				: base(ctx, serviceName) { }
 
-            /// <summary>
-            /// Reports the commitment result (N-EVENT-REPORT) to the requesting AE on an
-            /// association of its own, released when done: event type 1 when all instances
-            /// were committed, 2 when some failed.
-            /// </summary>
-            public virtual DcmOperationResult notifyCommitment(string remoteAE, DcmSCEventInfo result, AsyncResult.Listener progressListener)
-            {
-                setRemoteAE(remoteAE);
-                DcmEventCmd cmd = new DcmEventCmd(DcmStorageCommitmentSCU.SOPCLASS_STORAGE_COMMITMET_PUSH, DcmStorageCommitmentSCU.SOPINST_STORAGE_COMMITMENT_PUSH, result.hasFailures() ? 2 : 1);
-                return sendCommand(cmd, result.getDataset(), progressListener, true);
-            }
+			/// <summary>
+			/// Reports the commitment result (N-EVENT-REPORT) to the requesting AE on an
+			/// association of its own, released when done: event type 1 when all instances
+			/// were committed, 2 when some failed.
+			/// </summary>
+			public virtual DcmOperationResult notifyCommitment(string remoteAE, DcmSCEventInfo result, AsyncResult.Listener progressListener)
+			{
+				setRemoteAE(remoteAE);
+				DcmEventCmd cmd = new DcmEventCmd(DcmStorageCommitmentSCU.SOPCLASS_STORAGE_COMMITMET_PUSH, DcmStorageCommitmentSCU.SOPINST_STORAGE_COMMITMENT_PUSH, result.hasFailures() ? 2 : 1);
+				return sendCommand(cmd, result.getDataset(), progressListener, true);
+			}
 		}
 	}
 }
