@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using lornevia.c4;
 using lornevia.c4.utilities;
 using Xunit;
@@ -127,9 +128,11 @@ namespace Lornevia.Tests
         {
             int port = FreePorts(1);
             Process hub = StartHub(port, "");
+            // A connection that closes at once (a port probe) is dropped; the hub goes on taking conversations.
+            new TcpClient("127.0.0.1", port).Close();
             Channel channel = ChannelFactory.getInstance().create();
             channel.setInitiator(true);
-            channel.start("127.0.0.1:" + port);
+            Assert.True(Task.Run(() => channel.start("127.0.0.1:" + port)).Wait(30000), "the hub took no conversation after one that closed at once");
             Assert.Single(channel.getConversations());
             // Gives the hub time to take the conversation in before it ends.
             Thread.Sleep(2000);

@@ -98,7 +98,17 @@ namespace lornevia.c4.utilities
 				while (socket == serverSocket)
 				{
 					java.net.Socket accepted = serverSocket.accept();
-					Conversation c = new Conversation(this, accepted);
+					Conversation c;
+					try
+					{
+						c = new Conversation(this, accepted);
+					}
+					catch (System.Exception e)
+					{
+						// A conversation that fails while it is being made is dropped; the channel goes on listening.
+						logger.log("trace", "serverListen(): Conversation on [" + connect + "] dropped (" + e + ").");
+						continue;
+					}
 					object lockObject = conversations;
 					System.Threading.Monitor.Enter(lockObject);
 					try
