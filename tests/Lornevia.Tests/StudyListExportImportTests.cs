@@ -34,7 +34,7 @@ namespace Lornevia.Tests
             owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new object[] { null, EventArgs.Empty });
         }
 
-        /// <summary>A CT image as a Part-10 file, written by dcmtk's dump2dcm.</summary>
+        /// <summary>A CT image (its Pixel Spacing and Image Position (Patient) multi-valued DS) as a Part-10 file, by dcmtk's dump2dcm.</summary>
         private static void Image(string folder)
         {
             string dump = Path.Combine(folder, "image.dump");
@@ -42,7 +42,8 @@ namespace Lornevia.Tests
                 "(0008,0016) UI =CTImageStorage", "(0008,0018) UI [1.2.826.0.1.3680043.9.7.1.1.1]", "(0008,0020) DA [20240105]",
                 "(0008,0060) CS [CT]", "(0008,1030) LO [Head]", "(0010,0010) PN [Doe^Jane]", "(0010,0020) LO [PAT1]",
                 "(0020,000d) UI [1.2.826.0.1.3680043.9.7.1]", "(0020,000e) UI [1.2.826.0.1.3680043.9.7.1.1]", "(0020,0010) SH [1]",
-                "(0020,0013) IS [1]", "(0028,0002) US 1", "(0028,0004) CS [MONOCHROME2]", "(0028,0010) US 2", "(0028,0011) US 2",
+                "(0020,0013) IS [1]", "(0020,0032) DS [-125\\-125\\40.5]", "(0028,0002) US 1", "(0028,0004) CS [MONOCHROME2]",
+                "(0028,0010) US 2", "(0028,0011) US 2", "(0028,0030) DS [0.5\\0.5]",
                 "(0028,0100) US 16", "(0028,0101) US 12", "(0028,0102) US 11", "(0028,0103) US 0", "(7fe0,0010) OW 0001\\0002\\0003\\0004", ""));
             Process dump2dcm = Process.Start(new ProcessStartInfo("dump2dcm", "\"" + dump + "\" \"" + Path.Combine(folder, "IM1.dcm") + "\"") { UseShellExecute = false });
             dump2dcm.WaitForExit();
@@ -107,6 +108,8 @@ namespace Lornevia.Tests
             Assert.True(Ui.Until(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == 1 && Part10(Directory.GetFiles(folder)[0])), "exported: "
                 + Ui.Call(() => ((DicomExportControlsCore)Get(export, "core")).getStatusText()) + " " + string.Join(", ", Directory.GetFiles(target, "*", SearchOption.AllDirectories)));
             Assert.True(File.Exists(Path.Combine(target, "DICOMDIR")));
+            // Its multi-valued DS (Pixel Spacing), retrieved from the DbS as text, comes back as its values.
+            Assert.Contains("0.5\\0.5", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(Directory.GetFiles(folder)[0])));
             Ui.Call(() => ((Form)Get(list, "m_frmExportForm")).Close());
             Ui.Call(() => { page.Visible = false; page.Dispose(); });
         }

@@ -174,7 +174,7 @@ namespace lornevia.toolkit.database
                             if (end > 0)
                             {
                                 DataAttribute da = ContextBroker.infospace().createDataAttribute(column.definition);
-                                da.set(com.ms.vjsharp.lang.StringImpl.createString(text, 0, end));
+                                DataCluster.addValueToAttribute(da, com.ms.vjsharp.lang.StringImpl.createString(text, 0, end));
                                 result.entries.put(column.definition, da);
                             }
                         }
