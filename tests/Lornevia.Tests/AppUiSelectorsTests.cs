@@ -87,6 +87,8 @@ namespace Lornevia.Tests
             // viewing controls.
             Control page = Page();
             Ui.Call(() => page.Visible = false);
+            // The application UI's thumbnail bar, opened first, loads the thumbnail bar infoset that the protocol names.
+            Ui.Call(() => ProductUtil.createControl(page, typeof(ThumbnailBarCLR).FullName));
             ViewPageCLR viewPage = Ui.Call(() => (ViewPageCLR)ProductUtil.createControl(page, typeof(ViewPageCLR).FullName));
             ViewPageSelectorCLR selector = Ui.Call(() => (ViewPageSelectorCLR)ProductUtil.createControl(page, typeof(ViewPageSelectorCLR).FullName));
             DataSet model = Ui.Call(() =>

@@ -498,7 +498,8 @@ namespace lornevia.application.ui.thumbnailbar {
             /// </summary>
             public const String prefix = "thumbnailbar";
 
-            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix, "ThumbnailBarInfoset.xml");
+            // Under the mirror bar's namespace (the one the 2D protocol names), so whichever bar comes first loads it for both.
+            public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(lornevia.application.mirror.ui.thumbnailbar.ThumbnailBar.Infoset.klass(), prefix, "ThumbnailBarInfoset.xml");
 
             [JavaFlags(8)]
             public static java.lang.Class klass() {
