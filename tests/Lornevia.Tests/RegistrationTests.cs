@@ -71,11 +71,13 @@ namespace Lornevia.Tests
                 }
                 Assert.NotNull(finished.Result);
                 Assert.True(finished.Result.succeeded(), finished.Result.getErrorMessage());
-                double[] t = manager.getTranslation();
-                // the block lies 4 columns (of 0.5 mm) further right in the homologous series
-                Assert.InRange(Math.Abs(t[0]), 1.5, 2.5);
-                Assert.InRange(Math.Abs(t[1]), 0, 1);
-                Assert.InRange(Math.Abs(t[2]), 0, 1);
+                double[] t = manager.getTranslation(), angles = manager.getAngles();
+                // the uniform block lies 4 columns (of 0.5 mm) further right in the homologous series, turned not at all
+                Assert.InRange(Math.Abs(t[0]), 1.75, 2.25);
+                Assert.InRange(Math.Abs(t[1]), 0, 0.25);
+                Assert.InRange(Math.Abs(t[2]), 0, 0.25);
+                foreach (double angle in angles)
+                    Assert.InRange(Math.Abs(angle), 0, 1);
             });
         }
     }

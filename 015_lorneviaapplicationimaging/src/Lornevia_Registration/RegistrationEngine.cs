@@ -217,7 +217,10 @@ namespace Lornevia_Registration {
             b = new double[] { m[0] + b0[0] + p[3], m[1] + b0[1] + p[4], m[2] + b0[2] + p[5] };
         }
 
-        /// <summary> Normalized mutual information (H(R) + H(H)) / H(R, H) of the samples and the homologous values under the transform.</summary>
+        /// <summary>
+        /// Normalized mutual information (H(R) + H(H)) / H(R, H) of the samples and the homologous values under the transform;
+        /// a single joint bin (H(R, H) = 0: each value matches one value, as a perfect match of a two-valued image) scores the most, 2.
+        /// </summary>
         private double evaluate(Samples samples, Grid homGrid, double[] a0, double[] b0, double[] c, double[] p) {
             evaluations++;
             double[] a;
@@ -260,7 +263,7 @@ namespace Lornevia_Registration {
                 if (pr[i] > 0) hr -= pr[i] * Math.Log(pr[i]);
                 if (ph[i] > 0) hh -= ph[i] * Math.Log(ph[i]);
             }
-            return hj > 0.0 ? (hr + hh) / hj : 0.0;
+            return hj > 0.0 ? (hr + hh) / hj : 2.0;
         }
 
         private static double[] angles(double ax, double ay, double az) {
