@@ -109,21 +109,25 @@ namespace Lornevia.Tests
 
                 // zoom: dragging up shrinks the displayed area (1,1)-(64,64) about its centre
                 DataSet area = ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null);
-                Func<int[]> corners = () => new[] { area.getIntAt(Dicom.displayedAreaTopLeftHandCorner, 0), area.getIntAt(Dicom.displayedAreaBottomRightHandCorner, 0) };
-                Assert.Equal(new[] { 1, 64 }, corners());
+                Func<double[]> corners = () => new[] { GeomTrafo.getTLHC(area).getX(), GeomTrafo.getBRHC(area).getX() };
+                Assert.Equal(new[] { 1.0, 64 }, corners());
                 scheme.setCurrentInteraction("Zoom");
                 center = Value(voi, Dicom.windowCenter);
                 Drag(pane, cx, cy, cx, cy - 8);
                 Assert.True(Until(() => corners()[0] > 1 && corners()[1] < 64, 10), "zoom unchanged");
-                Assert.Equal(65, corners()[0] + corners()[1]);
+                Assert.Equal(65, corners()[0] + corners()[1], 3);
                 Assert.Equal(center, Value(voi, Dicom.windowCenter));
 
-                // pan: dragging right moves the displayed area left over the image, keeping its size
-                int[] zoomed = corners();
+                // pan: dragging right moves the displayed area left over the image by the image pixels the drag covers at
+                // this zoom (some 4.6 screen pixels an image pixel), keeping its size: the image follows the pointer
+                double[] zoomed = corners();
+                Func<int, double> imageX = x => viewer.cell(0).cellToImage(new java.awt.Point(x, cy)).getX();
+                double covered = imageX(cx + 120) - imageX(cx);
                 scheme.setCurrentInteraction("Pan");
                 Drag(pane, cx, cy, cx + 120, cy);
                 Assert.True(Until(() => corners()[0] < zoomed[0], 10), "pan unchanged");
-                Assert.Equal(zoomed[1] - zoomed[0], corners()[1] - corners()[0]);
+                Assert.InRange(corners()[0], zoomed[0] - covered - 0.5, zoomed[0] - covered + 0.5);
+                Assert.Equal(zoomed[1] - zoomed[0], corners()[1] - corners()[0], 3);
                 form.Close();
             });
         }
