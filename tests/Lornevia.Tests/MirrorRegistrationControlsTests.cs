@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using lornevia.application.imaging.utilities;
 using lornevia.application.mirror;
 using lornevia.core;
@@ -32,16 +31,11 @@ namespace Lornevia.Tests
         /// <summary>
         /// The registration manager handed to the controls (the review page built with two series loaded) keeps their
         /// registration points through the controls' point persistence and takes the stored schedule (by default
-        /// Quality.par, here one of six landmark pairs among the schedules on offer), which the controls' schedule list
-        /// shows chosen.
+        /// Quality.par, shipped with six landmark pairs), which the controls' schedule list shows chosen.
         /// </summary>
         [Fact]
         public void RegistrationControlsGiveTheirManagerTheStoredScheduleAndTheirPointStore()
         {
-            string schedules = lornevia.application.core.utilities.Locator.getAbsolutePath(RegistrationManager.SCHEDULES_DEFAULT);
-            Directory.CreateDirectory(schedules);
-            File.WriteAllText(Path.Combine(schedules, "Fast.par"), "landmarks\nrigid\n1 1 1 0 0 0 3\n");
-            File.WriteAllText(Path.Combine(schedules, "Quality.par"), "landmarks\nrigid\n1 1 1 0 0 0 6\n");
             string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.12";
             string[] files = new string[6];
             for (int i = 0; i < 3; i++)
@@ -58,7 +52,6 @@ namespace Lornevia.Tests
             Assert.Equal(6, Ui.Call(() => manager.getnumRegPoints()));
             System.Windows.Forms.ComboBox list = Field<System.Windows.Forms.ComboBox>(controls, "scheduleComboBox");
             Assert.Equal("Quality.par", Ui.Call(() => (string)list.SelectedItem));
-            Assert.Contains("Fast.par", Ui.Call(() => list.Items.Cast<string>().ToArray()));
         }
 
         /// <summary>
@@ -73,9 +66,6 @@ namespace Lornevia.Tests
         [Fact]
         public void RegistrationControlsMoveTheHomologousPlaneOfTheDroppedSeries()
         {
-            string schedules = lornevia.application.core.utilities.Locator.getAbsolutePath(RegistrationManager.SCHEDULES_DEFAULT);
-            Directory.CreateDirectory(schedules);
-            File.WriteAllText(Path.Combine(schedules, "Quality.par"), "landmarks\nrigid\n1 1 1 0 0 0 6\n");
             string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.13";
             // a registration of these series saved by an earlier run would be loaded in place of the initial one
             string saved = lornevia.application.core.utilities.Locator.getAbsolutePath(lornevia.application.data.utilities.Janitor.REGISTRATION_PATH_DEFAULT);

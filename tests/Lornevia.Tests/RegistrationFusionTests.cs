@@ -65,10 +65,6 @@ namespace Lornevia.Tests
         {
             ImagingTests.Image((x, y) => 0);
             Assert.NotNull(AppFixture.Context);
-            // a schedule of the manual registrations: its third line's seventh value is the number of landmark pairs
-            string schedules = lornevia.application.core.utilities.Locator.getAbsolutePath(RegistrationManager.SCHEDULES_DEFAULT);
-            Directory.CreateDirectory(schedules);
-            File.WriteAllText(Path.Combine(schedules, "landmarks4"), "landmarks\nrigid\n1 1 1 0 0 0 4\n");
             DataViewlet reference = RegistrationTests.Series("1.2.3.50", 8), homologous = RegistrationTests.Series("1.2.3.51", 12);
             Ui.Call(() =>
             {
@@ -78,11 +74,12 @@ namespace Lornevia.Tests
                 manager.setModel(RegistrationManager.Model.template());
                 manager.port(RegistrationManager.INPUT1).connect("0", reference);
                 manager.port(RegistrationManager.INPUT2).connect("0", homologous);
-                manager.setSchedule("landmarks4");
-                Assert.Equal(4, manager.getnumRegPoints());
+                // the shipped schedule of the manual registrations: its third line's seventh value is the number of landmark pairs
+                manager.setSchedule("Quality.par");
+                Assert.Equal(6, manager.getnumRegPoints());
 
                 // the block's corners in each (columns 8-17 or 12-21 of 0.5 mm, rows 10-21, slices 2-5 of 2 mm)
-                double[][] corners = { new[] { 4.0, 5, 4 }, new[] { 8.5, 5, 4 }, new[] { 4.0, 10.5, 10 }, new[] { 8.5, 10.5, 7 } };
+                double[][] corners = { new[] { 4.0, 5, 4 }, new[] { 8.5, 5, 4 }, new[] { 4.0, 10.5, 10 }, new[] { 8.5, 10.5, 7 }, new[] { 4.0, 10.5, 4 }, new[] { 8.5, 5, 10 } };
                 foreach (double[] c in corners)
                 {
                     foreach (FormsViewer viewer in new[] { viewer1, viewer2 })
@@ -92,8 +89,8 @@ namespace Lornevia.Tests
                         manager.updatePoint(point);
                     }
                 }
-                Assert.Equal(4, manager.getNumberOfPoints(viewer1));
-                Assert.Equal(4, manager.getNumberOfPoints(viewer2));
+                Assert.Equal(6, manager.getNumberOfPoints(viewer1));
+                Assert.Equal(6, manager.getNumberOfPoints(viewer2));
 
                 RegistrationTests.Finished finished = new RegistrationTests.Finished();
                 manager.addListener(finished);
