@@ -238,14 +238,9 @@ namespace Lornevia.Tests
             string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nodes-" + Guid.NewGuid())).FullName;
             File.Copy(Path.Combine(MonoProcess.Out, "data", "config", "DCconfig"), Path.Combine(config, "DCconfig"));
             lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcConfigPath", config);
-            // The echo starts just behind DicomContext's licence check, on the program's DICOM services (the local AE
-            // and its store SCU, as DcmSCU.setServices reads them).
+            // The echo starts just behind DicomContext's licence check, on the DICOM services that the program ships.
             Dcmtk.Prime();
             int port = Dcmtk.FreePort();
-            lornevia.data.dicom.DcmSCU.setServices(lornevia.data.dicom.DicomContext.getContext(lornevia.data.dicom.DicomContext.DEFAULT), new java.io.StringReader(
-                "<ServiceList name='DicomDefault'><application name='LORNEVIA' presAddress='localhost:" + Dcmtk.FreePort() + "'/>"
-                + "<service name='StoreSCU' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.1.1'>"
-                + "<transferSyntax name='1.2.840.10008.1.2'/></presentationContext></service></ServiceList>"));
             Peer scp = Dcmtk.Start("storescp", "--aetitle ECHOSCP " + port, port);
             try
             {

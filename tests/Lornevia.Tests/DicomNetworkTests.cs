@@ -19,34 +19,33 @@ namespace Lornevia.Tests
     /// The DICOM network of part 035 (issue 6, job 1) over 030's upper layer, against dcmtk peers on 127.0.0.1:
     /// the node editor's echo, a store as 017's StoreSCU worker sends it, the study list's DICOM source
     /// (DcmMsgNavigator: C-FIND, then C-MOVE into its own store SCP) and the file storage node's store SCP. The
-    /// context is configured from a service list as DcmSCU.setServices reads it; DICOM starts just behind
-    /// DicomContext's licence check ("oe.dicom.base" 1.0, refused by the licence stand-in), primed as getContext
-    /// leaves it once the licence is granted.
+    /// program loads its default context from the services file that DcmServicesFile names: here a copy of the one it
+    /// ships, holding this AE's port and the peers (PEER, QRSCP, at one port) as the node editor writes them. DICOM
+    /// starts just behind DicomContext's licence check ("oe.dicom.base" 1.0, refused by the licence stand-in), primed
+    /// as getContext leaves it once the licence is granted.
     /// </summary>
     public class DicomNetworkTests
     {
-        private static readonly int LocalPort = Dcmtk.FreePort();
+        private static readonly int LocalPort = Dcmtk.FreePort(), PeerPort = Dcmtk.FreePort();
 
         static DicomNetworkTests()
         {
             Dcmtk.Prime();
+            string file = Path.Combine(Dcmtk.TempDir(), "dcmservices.xml");
+            using (Stream shipped = typeof(DicomNodeEditorCore).Assembly.GetManifestResourceStream("lornevia.application.ui.dicomnodeeditor.resources.lornevia.application.dcmservices.xml"))
+            using (Stream copy = File.Create(file))
+                shipped.CopyTo(copy);
+            DcmServicesXML services = new DcmServicesXML(file);
+            services.updateTitle("LORNEVIA", "localhost", "" + LocalPort);
+            services.updateTitle("PEER", "127.0.0.1", "" + PeerPort);
+            services.updateTitle("QRSCP", "127.0.0.1", "" + PeerPort);
+            services.save();
+            Platform.setSystemProperty("lornevia/application/ui/dicomnodeeditor/DcmServicesFile", file);
         }
 
-        private static DicomContext Configure(int peerPort)
+        private static DicomContext Context()
         {
-            DicomContext ctx = DicomContext.getContext(DicomContext.DEFAULT);
-            string pc = "<transferSyntax name='1.2.840.10008.1.2.1'/><transferSyntax name='1.2.840.10008.1.2'/></presentationContext>";
-            DcmSCU.setServices(ctx, new java.io.StringReader("<ServiceList name='DicomDefault'>"
-                + "<application name='LORNEVIA' presAddress='localhost:" + LocalPort + "'/>"
-                + "<application name='PEER' presAddress='127.0.0.1:" + peerPort + "'/>"
-                + "<application name='QRSCP' presAddress='127.0.0.1:" + peerPort + "'/>"
-                + "<service name='StoreSCU' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.1.1'>" + pc + "</service>"
-                + "<service name='StoreSCP' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.1.7'>" + pc + "</service>"
-                + "<service name='QueryRetrieveSCU' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.2.2.1'>" + pc
-                + "<presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.2.2.2'>" + pc + "</service>"
-                + "<service name='QueryRetrieveSCP' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.2.2.1'>" + pc + "</service>"
-                + "</ServiceList>"));
-            return ctx;
+            return DicomContext.getContext(DicomContext.DEFAULT);
         }
 
         private static DataSet Read(string file)
@@ -100,8 +99,7 @@ namespace Lornevia.Tests
         [Fact]
         public void NodeEditorEchoReachesTheNode()
         {
-            int port = Dcmtk.FreePort();
-            Configure(port);
+            int port = PeerPort;
             using (Peer peer = Dcmtk.Start("storescp", "--aetitle PEER " + port, port))
             {
                 Assert.Null(DicomNodeEditorCore.doEcho("LORNEVIA", "PEER", "127.0.0.1:" + port));
@@ -111,14 +109,14 @@ namespace Lornevia.Tests
         [Fact]
         public void ImageIsStoredOnTheNode()
         {
-            int port = Dcmtk.FreePort();
+            int port = PeerPort;
             string dir = Dcmtk.TempDir();
             byte[] pixels = Dcmtk.Pattern(16, 8);
             string file = Dcmtk.Image(dir, "1.2.3.4.5.1", 16, 8, pixels);
             Directory.CreateDirectory(dir + "/in");
             using (Peer peer = Dcmtk.Start("storescp", "--aetitle PEER -od " + dir + "/in " + port, port))
             {
-                DcmOperationResult operation = Store(Configure(port), file);
+                DcmOperationResult operation = Store(Context(), file);
                 Assert.True(operation.succeeded());
             }
             DataSet stored = Read(Path.Combine(dir, "in", "SC.1.2.3.4.5.1"));
@@ -130,10 +128,9 @@ namespace Lornevia.Tests
         [Fact]
         public void StudyListOfARemoteNodeFindsAndMovesItsImages()
         {
-            int port = Dcmtk.FreePort();
+            int port = PeerPort;
             byte[] pixels = Dcmtk.Pattern(8, 8);
             string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.2", 8, 8, pixels);
-            Configure(port);
             using (Peer node = QueryRetrieveNode(port, file))
             {
                 DcmMsgNavigator navigator = new DcmMsgNavigator(new DataCluster(ContextBroker.infospace()), null, "QRSCP");
@@ -165,7 +162,7 @@ namespace Lornevia.Tests
             string dir = Dcmtk.TempDir();
             byte[] pixels = Dcmtk.Pattern(8, 4);
             string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.3", 8, 4, pixels);
-            DcmFileStorage storage = new DcmFileStorage(Path.Combine(dir, "DICOMDIR"), Configure(Dcmtk.FreePort()));
+            DcmFileStorage storage = new DcmFileStorage(Path.Combine(dir, "DICOMDIR"), Context());
             storage.open();
             try
             {
@@ -194,8 +191,8 @@ namespace Lornevia.Tests
         public void RefusedAssociationsFailWithTheirReasonAndAQueryWithoutMatchFindsNothing()
         {
             string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.4", 4, 4, Dcmtk.Pattern(4, 4));
-            int port = Dcmtk.FreePort();
-            DicomContext ctx = Configure(port);
+            int port = PeerPort;
+            DicomContext ctx = Context();
             Assert.Contains("Connection refused", Store(ctx, file).getFailedResult().getErrorComment());
             using (Peer peer = Dcmtk.Start("storescp", "--refuse " + port, port))
             {

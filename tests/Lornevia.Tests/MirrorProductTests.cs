@@ -339,10 +339,6 @@ namespace Lornevia.Tests
 
             // Export to the DICOM node that fromP10ToDicomServer names, chosen from the File menu.
             int port = FreePort(), local = FreePort();
-            // The site's DICOM services, as DcmSCU.setServices reads them: the store SCU and what it offers.
-            string pc = "<transferSyntax name='1.2.840.10008.1.2.1'/><transferSyntax name='1.2.840.10008.1.2'/></presentationContext>";
-            lornevia.data.dicom.DcmSCU.setServices(lornevia.data.dicom.DicomContext.getContext(lornevia.data.dicom.DicomContext.DEFAULT), new java.io.StringReader("<ServiceList name='DicomDefault'>"
-                + "<service name='StoreSCU' aetitle='MIRROR'><presentationContext abstractSyntax='1.2.840.10008.5.1.4.1.1.4'>" + pc + "</service></ServiceList>"));
             lornevia.util.Platform.setSystemProperty("lornevia/application/iresponse/fromP10ToDicomServer", "NODE/127.0.0.1:" + port + "/MIRROR/localhost:" + local);
             using (System.Diagnostics.Process node = StartPeer("storescp", "--aetitle NODE -od " + received + " " + port, port))
                 try

@@ -84,9 +84,6 @@ namespace Lornevia.Tests
         public void StudyIsSentToADicomNode()
         {
             int port = FreePort(), local = FreePort();
-            string pc = "<transferSyntax name='1.2.840.10008.1.2.1'/><transferSyntax name='1.2.840.10008.1.2'/></presentationContext>";
-            DcmSCU.setServices(DicomContext.getContext(DicomContext.DEFAULT), new java.io.StringReader("<ServiceList name='DicomDefault'>"
-                + "<service name='StoreSCU' aetitle='MIRROR'><presentationContext abstractSyntax='" + SC + "'>" + pc + "</service></ServiceList>"));
             string dir = TempDir();
             using (Process node = Start("storescp", "--aetitle NODE -od " + dir + " " + port, port))
             {

@@ -126,6 +126,15 @@ namespace lornevia.data.dicom
             if (!contexts.containsKey(name))
             {
                contexts.put(name, new DicomContext(name));
+               // The default context gets the AEs and services of the file that the node editor's DcmServicesFile
+               // preference names (by default the one that ships beside the node editor).
+               if (DEFAULT.Equals(name))
+               {
+                  Reader services = Preference.getReader(lornevia.application.core.utilities.ResourceHandler.asResource(lornevia.application.core.utilities.Locator.getAbsolutePath(
+                     Preference.getString(Class.FromType(typeof(lornevia.application.ui.dicomnodeeditor.DicomNodeEditorCore)), lornevia.application.ui.dicomnodeeditor.DicomNodeEditorCore.DCMSERVICES_PREFERENCE, lornevia.application.ui.dicomnodeeditor.DicomNodeEditorCore.DCMSERVICES_DEFAULT))));
+                  DcmSCU.setServices((DicomContext) contexts.get(name), services);
+                  services.close();
+               }
             }
             return (DicomContext) contexts.get(name);
          }
