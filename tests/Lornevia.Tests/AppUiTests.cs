@@ -233,11 +233,18 @@ namespace Lornevia.Tests
         }
 
         [Fact]
-        public void DicomNodeEditorAddsEditsAndEchoesANode()
+        public void DicomNodeEditorAddsEditsEchoesAndSavesANode()
         {
             string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nodes-" + Guid.NewGuid())).FullName;
             File.Copy(Path.Combine(MonoProcess.Out, "data", "config", "DCconfig"), Path.Combine(config, "DCconfig"));
             lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcConfigPath", config);
+            int dcs = Dcmtk.FreePort();
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcPort", "" + dcs);
+            // The site's DICOM services file, a copy of the one that the program ships, into which the editor saves its nodes.
+            string services = Path.Combine(config, "dcmservices.xml");
+            using (Stream shipped = typeof(DicomNodeEditorCore).Assembly.GetManifestResourceStream("lornevia.application.ui.dicomnodeeditor.resources.lornevia.application.dcmservices.xml"), copy = File.Create(services))
+                shipped.CopyTo(copy);
+            lornevia.util.Platform.setSystemProperty("lornevia/application/ui/dicomnodeeditor/DcmServicesFile", services);
             // The echo starts just behind DicomContext's licence check, on the DICOM services that the program ships.
             Dcmtk.Prime();
             int port = Dcmtk.FreePort();
@@ -310,14 +317,26 @@ namespace Lornevia.Tests
                     },
                     () =>
                     {
-                        nodes.Close();
+                        Click(nodes, "buttonOK_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        // Save the changes: the editor restarts the DcS and rewrites the node files.
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Dicom nodes confirmation");
+                        if (box == null)
+                            return false;
+                        box.DialogResult = DialogResult.Yes;
                         return true;
                     });
                 Assert.Contains("Dicom node ECHOSCP -- Connection verified", message);
+                Assert.True(Ui.Until(() => File.ReadAllText(services).Contains("<application name=\"ECHOSCP\" presAddress=\"127.0.0.1:" + port + "\"")), "the node was not saved into the services file");
+                Assert.True(Ui.Until(() => { try { new TcpClient("127.0.0.1", dcs).Close(); return true; } catch (SocketException) { return false; } }), "the DcS did not restart");
             }
             finally
             {
                 scp.Dispose();
+                lornevia.application.services.iap.IAPMgr.stopDcS();
             }
         }
 
