@@ -233,19 +233,21 @@ namespace Lornevia.Tests
         }
 
         [Fact]
-        public void DicomNodeEditorAddsEditsAndEchoesANode()
+        public void DicomNodeEditorAddsEditsEchoesAndSavesANode()
         {
             string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nodes-" + Guid.NewGuid())).FullName;
             File.Copy(Path.Combine(MonoProcess.Out, "data", "config", "DCconfig"), Path.Combine(config, "DCconfig"));
             lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcConfigPath", config);
-            // The echo starts just behind DicomContext's licence check, on the program's DICOM services (the local AE
-            // and its store SCU, as DcmSCU.setServices reads them).
+            int dcs = Dcmtk.FreePort();
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcPort", "" + dcs);
+            // The site's DICOM services file, a copy of the one that the program ships, into which the editor saves its nodes.
+            string services = Path.Combine(config, "dcmservices.xml");
+            using (Stream shipped = typeof(DicomNodeEditorCore).Assembly.GetManifestResourceStream("lornevia.application.ui.dicomnodeeditor.resources.lornevia.application.dcmservices.xml"), copy = File.Create(services))
+                shipped.CopyTo(copy);
+            lornevia.util.Platform.setSystemProperty("lornevia/application/ui/dicomnodeeditor/DcmServicesFile", services);
+            // The echo starts just behind DicomContext's licence check, on the DICOM services that the program ships.
             Dcmtk.Prime();
             int port = Dcmtk.FreePort();
-            lornevia.data.dicom.DcmSCU.setServices(lornevia.data.dicom.DicomContext.getContext(lornevia.data.dicom.DicomContext.DEFAULT), new java.io.StringReader(
-                "<ServiceList name='DicomDefault'><application name='LORNEVIA' presAddress='localhost:" + Dcmtk.FreePort() + "'/>"
-                + "<service name='StoreSCU' aetitle='LORNEVIA'><presentationContext abstractSyntax='1.2.840.10008.1.1'>"
-                + "<transferSyntax name='1.2.840.10008.1.2'/></presentationContext></service></ServiceList>"));
             Peer scp = Dcmtk.Start("storescp", "--aetitle ECHOSCP " + port, port);
             try
             {
@@ -315,14 +317,26 @@ namespace Lornevia.Tests
                     },
                     () =>
                     {
-                        nodes.Close();
+                        Click(nodes, "buttonOK_Click");
+                        return true;
+                    },
+                    () =>
+                    {
+                        // Save the changes: the editor restarts the DcS and rewrites the node files.
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Dicom nodes confirmation");
+                        if (box == null)
+                            return false;
+                        box.DialogResult = DialogResult.Yes;
                         return true;
                     });
                 Assert.Contains("Dicom node ECHOSCP -- Connection verified", message);
+                Assert.True(Ui.Until(() => File.ReadAllText(services).Contains("<application name=\"ECHOSCP\" presAddress=\"127.0.0.1:" + port + "\"")), "the node was not saved into the services file");
+                Assert.True(Ui.Until(() => { try { new TcpClient("127.0.0.1", dcs).Close(); return true; } catch (SocketException) { return false; } }), "the DcS did not restart");
             }
             finally
             {
                 scp.Dispose();
+                lornevia.application.services.iap.IAPMgr.stopDcS();
             }
         }
 
