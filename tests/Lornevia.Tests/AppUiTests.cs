@@ -331,6 +331,8 @@ namespace Lornevia.Tests
                     });
                 Assert.Contains("Dicom node ECHOSCP -- Connection verified", message);
                 Assert.True(Ui.Until(() => File.ReadAllText(services).Contains("<application name=\"ECHOSCP\" presAddress=\"127.0.0.1:" + port + "\"")), "the node was not saved into the services file");
+                // The saved node reads back as a valid node (as the editor reads it when it opens again).
+                Assert.True(DicomNodeUtility.getDicomNode(Path.Combine(config, "DCconfig"), "ECHOSCP").isValidNode(), "the saved node does not read back");
                 Assert.True(Ui.Until(() => { try { new TcpClient("127.0.0.1", dcs).Close(); return true; } catch (SocketException) { return false; } }), "the DcS did not restart");
             }
             finally

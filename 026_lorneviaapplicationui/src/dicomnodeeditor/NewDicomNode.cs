@@ -260,7 +260,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		private bool   uiChangeOnly = false;
 
 		// The following values should be returned in resource.
-		private static string DEFAULT_LEVEL      = "STUDY";
+		private static string DEFAULT_LEVEL      = "1"; // STUDY, as the node's Level line reads it (a number)
 
 		private void buttonOK_Click(object sender, System.EventArgs e)
 		{
@@ -309,7 +309,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			core.getPorts().put(title, textBoxPort.Text);
 			core.getHosts().put(title, textBoxHost.Text);
 			// The level is not shown in the dialog. It is always reset from the preference, or
-			// STUDY if unset, so an edit replaces any earlier level.
+			// STUDY (1) if unset, so an edit replaces any earlier level.
 			core.getLevels().put(title, lornevia.util.Preference.getString(java.lang.Class.FromType(typeof(lornevia.application.ui.dicomnodeeditor.NewDicomNode)), "DcConfig.NewDicomNode.Level", DEFAULT_LEVEL));
 		
 			core.updateDicomNodes(false);
