@@ -3,8 +3,9 @@
 // answers every request the client waits for with a reply of the shape the client reads. What it
 // keeps is real: a raster holds the pixels imported into it (from the file the client names, asking
 // the client for them when a display or an export needs them) and exports them again as a file the
-// client maps (an export of pixels still to be pulled is answered once they are imported; what the
-// client writes into a writable export are the raster's pixels once it releases it);
+// client maps (an export of pixels still to be pulled is answered once they are imported, a writable
+// one at once when the raster has asked the client for them: that is how the client hands them over;
+// what the client writes into a writable export are the raster's pixels once it releases it);
 // a virtual window exports a blank surface of its size and format; a coordinate transformer maps
 // points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
 // for. Screen windows show their viewports, with their texts and graphics, in the client's windows
@@ -209,11 +210,12 @@ namespace Imaging
                     int key = m.Int(), domain = m.Int(), mode = m.Int(), bytes = m.Int();
                     Dictionary<int, int> asked = new Dictionary<int, int>();
                     ReadOptions(m, bytes, asked);
-                    // pixels the raster may still pull from the client: exported once they are imported
+                    // pixels the raster may still pull from the client: exported once they are imported (a
+                    // writable export once the raster asked for them is how the client hands them over: at once)
                     bool defer;
                     lock (this)
                     {
-                        defer = pixels == null && pullKey != 0;
+                        defer = pixels == null && pullKey != 0 && (mode == 0 || !engaged);
                         if (defer) waiting.Add(() => Export(from, key, domain, mode));
                     }
                     if (defer) Need();
