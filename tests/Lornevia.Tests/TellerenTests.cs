@@ -31,7 +31,8 @@ namespace Lornevia.Tests
     /// </summary>
     public class TellerenTests
     {
-        internal const string SeriesUid = "1.2.3.4", SopUid = "1.2.3.4.5";
+        internal const string SeriesUid = "1.2.3.4", SopUid = "1.2.3.4.5", SopUid2 = "1.2.3.4.6";
+        private const int Size = 64;
         private static readonly Postmaster postmaster;
         /// <summary>The server of the tests, and the product, started once: c4 hosts one Telleren in a process.</summary>
         internal static readonly Server server = new Server(Archive);
@@ -77,6 +78,33 @@ namespace Lornevia.Tests
                 Assert.Equal(MainUI.Page.Review, started.product.getMainUI().getCurrentPage());
                 return 0;
             });
+            // The viewer's first image, its pixels fetched over /render, drawn by the imaging server in the viewer's
+            // screen window (window centre 500, width 1000): its bright square (900) as 229, the dark rest (100) as 26.
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229) && Shows(started, 12, 32, 26)); i++)
+                Thread.Sleep(100);
+            Assert.Contains(server.requests, r => r.StartsWith("/render?") && Get(r, "sop") == SopUid);
+            Assert.True(OnUi(() => Shows(started, 32, 32, 229) && Shows(started, 12, 32, 26)), "the image is not drawn");
+        }
+
+        /// <summary>Whether the review viewer's screen window shows the grey at the image's column x, row y (the
+        /// square image fit into the window).</summary>
+        private static bool Shows(Started started, int x, int y, int grey)
+        {
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage();
+            lornevia.imaging.protocol.Composer review = (lornevia.imaging.protocol.Composer)viewPage.getCurrentPage().getObjects().get("Review.1");
+            lornevia.toolkit.imaging.ScreenWindow window = ((lornevia.imaging.viewer.FormsViewer)review.component("Viewer.2D")).portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+            System.Windows.Forms.Control area = window == null ? null : System.Windows.Forms.Control.FromHandle((IntPtr)window.getWindowHandle());
+            if (area == null || Math.Min(area.ClientSize.Width, area.ClientSize.Height) < Size)
+                return false;
+            double w = area.ClientSize.Width, h = area.ClientSize.Height, unit = Math.Min(w, h) / Size;
+            System.Drawing.Point at = area.PointToScreen(new System.Drawing.Point((int)(w / 2 + (x - Size / 2) * unit), (int)(h / 2 + (y - Size / 2) * unit)));
+            using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(1, 1))
+            {
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(shot))
+                    g.CopyFromScreen(at, System.Drawing.Point.Empty, shot.Size);
+                System.Drawing.Color c = shot.GetPixel(0, 0);
+                return Math.Abs((c.R + c.G + c.B) / 3 - grey) <= 3;
+            }
         }
 
         [Fact]
@@ -275,12 +303,14 @@ namespace Lornevia.Tests
             return (T)job.value;
         }
 
-        /// <summary>The server's answer: the series from /stack, and the markup of a series from the archive, with the
-        /// GSPS saved last (if any) to read.</summary>
+        /// <summary>The server's answer: the series from /stack, an image's pixels from /render, and the markup of a
+        /// series from the archive, with the GSPS saved last (if any) to read.</summary>
         private static Response Archive(Request request)
         {
             if (request.target.StartsWith("/stack"))
                 return Stack(2, Get(request.target, "get") == "slices" ? Slices() : new byte[0]);
+            if (request.target.StartsWith("/render"))
+                return Render(Get(request.target, "sop"), int.Parse(Get(request.target, "of")), int.Parse(Get(request.target, "sz")));
             byte[] gsps = Saved("application/dicom");
             if (request.target.StartsWith("/archive"))
                 return new Response("text/plain", Encoding.ASCII.GetBytes("user=alice&write=" + (writable ? "true" : "false") + "&save=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fsave%3Fid%3D" + SeriesUid
@@ -310,37 +340,60 @@ namespace Lornevia.Tests
         private static Response Stack(int status, byte[] payload)
         {
             MemoryStream stream = new MemoryStream();
-            stream.Write(Ints(status, 1, 1, payload.Length), 0, 16);
+            stream.Write(Ints(status, 2, 2, payload.Length), 0, 16);
             stream.Write(payload, 0, payload.Length);
             return new Response(null, stream.ToArray());
         }
 
-        /// <summary>The slices of the series: one CT image of 4 x 3, "DICM", explicit little-endian elements, the end-of-set tag.</summary>
+        /// <summary>A /render answer: the requested range of the image's pixels, raw (OCTET: width, height, bits, then
+        /// the 16-bit pixels), whose one part ends at its length. The first image holds a bright square (900) in the
+        /// middle quarter of a dark image (100), the second is dark.</summary>
+        private static Response Render(string sop, int offset, int size)
+        {
+            MemoryStream stream = new MemoryStream();
+            stream.Write(Ints(5330, Size, Size, 16), 0, 16);
+            for (int y = 0; y < Size; y++)
+                for (int x = 0; x < Size; x++)
+                    stream.Write(BitConverter.GetBytes((short)(sop == SopUid && x >= 24 && x < 40 && y >= 24 && y < 40 ? 900 : 100)), 0, 2);
+            byte[] encoded = stream.ToArray(), range = new byte[Math.Min(size, encoded.Length - offset)];
+            Array.Copy(encoded, offset, range, 0, range.Length);
+            return new Response(null, range, "X-Content-Layout: " + encoded.Length + "\r\n");
+        }
+
+        /// <summary>The slices of the series: two CT images of 64 x 64, each "DICM", explicit little-endian elements, the end-of-set tag.</summary>
         private static byte[] Slices()
         {
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream);
+            Slice(writer, SopUid, 1);
+            Slice(writer, SopUid2, 2);
+            return stream.ToArray();
+        }
+
+        private static void Slice(BinaryWriter writer, string sop, int number)
+        {
             writer.Write(Encoding.ASCII.GetBytes("DICM"));
             Element(writer, 0x00080016, "UI", "1.2.840.10008.5.1.4.1.1.2");
-            Element(writer, 0x00080018, "UI", SopUid);
+            Element(writer, 0x00080018, "UI", sop);
             Element(writer, 0x00080060, "CS", "CT");
             Element(writer, 0x00100010, "PN", "Doe^Jane");
             Element(writer, 0x00100020, "LO", "PID5");
             Element(writer, 0x0020000D, "UI", "1.2.3");
             Element(writer, 0x0020000E, "UI", SeriesUid);
-            Element(writer, 0x00200013, "IS", "1");
-            Element(writer, 0x00200032, "DS", "0\\0\\0");
+            Element(writer, 0x00200013, "IS", number.ToString());
+            Element(writer, 0x00200032, "DS", "0\\0\\" + number);
             Element(writer, 0x00200037, "DS", "1\\0\\0\\0\\1\\0");
             Element(writer, 0x00280004, "CS", "MONOCHROME2");
-            Element(writer, 0x00280010, "US", BitConverter.GetBytes((short)3));
-            Element(writer, 0x00280011, "US", BitConverter.GetBytes((short)4));
+            Element(writer, 0x00280010, "US", BitConverter.GetBytes((short)Size));
+            Element(writer, 0x00280011, "US", BitConverter.GetBytes((short)Size));
             Element(writer, 0x00280030, "DS", "1\\1");
             Element(writer, 0x00280100, "US", BitConverter.GetBytes((short)16));
             Element(writer, 0x00280101, "US", BitConverter.GetBytes((short)12));
             Element(writer, 0x00280102, "US", BitConverter.GetBytes((short)11));
             Element(writer, 0x00280103, "US", BitConverter.GetBytes((short)0));
+            Element(writer, 0x00281050, "DS", "500");
+            Element(writer, 0x00281051, "DS", "1000");
             Element(writer, unchecked((int)0xFFFFEFEF), "CS", new byte[0]);
-            return stream.ToArray();
         }
 
         private static void Element(BinaryWriter writer, int tag, string vr, string value)
@@ -366,9 +419,9 @@ namespace Lornevia.Tests
 
         internal class Response
         {
-            public readonly string type;
+            public readonly string type, headers;
             public readonly byte[] body;
-            public Response(string type, byte[] body) { this.type = type; this.body = body; }
+            public Response(string type, byte[] body, string headers = "") { this.type = type; this.body = body; this.headers = headers; }
         }
 
         /// <summary>An HTTP/1.1 server on 127.0.0.1 (a free port), keeping connections open; it records each request.</summary>
@@ -432,7 +485,7 @@ namespace Lornevia.Tests
                             answering.WaitOne();
                             Response response = answer(request);
                             byte[] bytes = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + response.body.Length + "\r\n"
-                                + (response.type == null ? "" : "Content-Type: " + response.type + "\r\n") + "\r\n");
+                                + (response.type == null ? "" : "Content-Type: " + response.type + "\r\n") + response.headers + "\r\n");
                             stream.Write(bytes, 0, bytes.Length);
                             stream.Write(response.body, 0, response.body.Length);
                         }

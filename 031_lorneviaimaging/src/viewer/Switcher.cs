@@ -517,6 +517,10 @@ namespace lornevia.imaging.viewer
       // increment of 5 and start 10 it covers 10..14 forward or 6..10 in reverse.
       int stop = !this.cine.isForward() ? Math.Max(start - (num - 1), 0) : Math.Min(start + num - 1, totalStates - 1);
       this.incrActivateStates(start, stop);
+      // Sites fed directly (no multiplexor links) show the state defined last, a preloaded one: the start
+      // position's state feeds them again.
+      if (!Switcher.mx_disp)
+        this.activate(this.controlPin(), start);
       TreeSet treeSet = (TreeSet) this.activeStates.get((Object) this.controlPin());
       // Once all states are active in gated mode, the extra end state is activated too.
       if (treeSet == null || treeSet.size() != totalStates || !this.cine.isGated())
