@@ -2,7 +2,8 @@
 // shapes the filter names (items of geometries, by id) or, without a filter, the measure's own
 // geometry or its whole raster: the shape's length, perimeter, angle, area, extents, centre and
 // centroid in image pixels, and the statistics of the raster's stored pixel values whose centres lie
-// inside it. Replies come as the client's Measure2.Reply reads them.
+// inside it (a biased mean is answered as their mean, its divisions and bias not applied). Replies
+// come as the client's Measure2.Reply reads them.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -28,7 +29,7 @@ namespace Imaging
             int start = m.pos;
             int[] ints = new int[Math.Max(0, bytes / 4)];
             double[] reals = new double[0];
-            if (type == 114 || type == 105 || type == 115)
+            if (bytes > 0 && (type == 114 || type == 105 || type == 115))
             {
                 // histogram: bins, 0, interval, start; locations: value, max, 0; biased mean: x, y divisions, bias
                 reals = type == 114 ? new double[] { m.Int(), m.Int(), m.Double(), m.Double() } : type == 105 ? new double[] { m.Double(), m.Int() } : new double[] { m.Int(), m.Int(), m.Double() };
@@ -125,7 +126,7 @@ namespace Imaging
                 case 106: return Point(w, cx / values.Count, cy / values.Count, 1021);
                 case 109: return w.Double(values[values.Count - 1]);
                 case 110: return w.Double(values[0]);
-                case 111: return w.Double(mean);
+                case 111: case 115: return w.Double(mean);                       // mean; biased mean (as the mean)
                 case 107:
                 {
                     double sum = 0;
