@@ -100,10 +100,10 @@ namespace Lornevia.Tests
                 return m;
             });
             ComboBox protocols = Field<ComboBox>(selector, "protocolCombo");
-            // The protocol's three composites (the review, its Compare and its Registration view), each named with its protocol.
-            Assert.True(Ui.Until(() => protocols.Items.Count == 3 && protocols.Enabled), "protocols: " + Ui.Call(() => protocols.Items.Count));
+            // The protocol's four composites (the review, its Compare, Registration and Segmentation view), each named with its protocol.
+            Assert.True(Ui.Until(() => protocols.Items.Count == 4 && protocols.Enabled), "protocols: " + Ui.Call(() => protocols.Items.Count));
             string[] items = Ui.Call(() => protocols.Items.Cast<object>().Select(i => i.ToString()).ToArray());
-            Assert.Equal(new[] { "2D: 2D", "2D: Compare", "2D: Registration" }, items.OrderBy(i => i).ToArray());
+            Assert.Equal(new[] { "2D: 2D", "2D: Compare", "2D: Registration", "2D: Segmentation" }, items.OrderBy(i => i).ToArray());
             // Choosing the review shows that protocol and its composite on the view page.
             Ui.Call(() => protocols.SelectedIndex = Array.IndexOf(items, "2D: 2D"));
             Assert.Equal("2D", Ui.Call(() => model.getStringAt(ViewPage.Model.protocol, 0, "")));

@@ -9,8 +9,18 @@ using Xunit;
 
 namespace Lornevia.Tests
 {
-    public class MirrorDiffusionTests
+    public class MirrorDiffusionTests : IDisposable
     {
+        public MirrorDiffusionTests()
+        {
+            MirrorProductTests.Unbind();
+        }
+
+        public void Dispose()
+        {
+            MirrorProductTests.Unbind();
+        }
+
         /// <summary>
         /// The ADC generator as it is past its licence check ("fdm.base", refused by the licence stand-in; the mirror
         /// panels' own assembly, which the check let pass, is now the program's one assembly): what its constructor
@@ -56,10 +66,11 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// Job 2, the ADC panel: a diffusion series of two slices, each taken at b 0 (signal 1000) and b 1000 (signal
-        /// 368), is loaded and split by the product into its two phases. The diffusion controls of a review protocol
-        /// (made and wired here as a protocol wires them: the product, the high b phase as view 1, the low b phase as
-        /// view 2) create the ADC series on Create from the phases' pixels: ln(1000/368)/(1000 - 0) scaled by 100000 is
-        /// 100 in every pixel of each slice's map. Once the maps are in the series' images, Save stores the series.
+        /// 368), is loaded and split by the product into its two phases. Its thumbnail dropped on the reference viewer of
+        /// the review page's Segmentation view, the diffusion controls there (given by the protocol's phase selector the
+        /// series' high b phase as view 1, its low b phase as view 2) create the ADC series on Create from the phases'
+        /// pixels: ln(1000/368)/(1000 - 0) scaled by 100000 is 100 in every pixel of each slice's map. Once the maps are
+        /// in the series' images, Save stores the series.
         /// </summary>
         [Fact]
         public void DiffusionControlsCreateTheAdcSeries()
@@ -71,62 +82,45 @@ namespace Lornevia.Tests
                 files[i] = MirrorProductTests.Image(dir, "MR", study, series, series + "." + (i + 1), i + 1, 16, 16, value: i < 2 ? 1000 : 368, location: 5 + 5 * (i % 2));
             string data = MirrorProductTests.TempDir();
             lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/DataDirectory", data);
-            IResponse product = MirrorProductTests.Start(false);
-            Ui.Call(() => product.getDataContext().loadData(files));
-            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = MirrorReviewTests.Review(files, out page);
+            lornevia.application.mirror.data.Partition partition = Ui.Call(() => product.getMirrorContext().getPartition((DataNode)product.getMirrorContext().seriesList().get(0)));
+            lornevia.application.mirror.ui.diffusioncontrols.DiffusionControlsCLR adc = MirrorPanelsTests.Segmentation<lornevia.application.mirror.ui.diffusioncontrols.DiffusionControlsCLR>(product, page, "DiffusionControls", Tuple.Create(Ui.Call(() => partition.review()), "ReferenceViewer"));
+            Assert.True(Ui.Until(() => adc.port("#DataView1Port").containsWire(partition.review(1)) && adc.port("#DataView2Port").containsWire(partition.review(0))), "the controls were not given the series' phases");
 
-            lornevia.application.mirror.ui.diffusioncontrols.DiffusionControlsCLR adc = null;
             System.Collections.Generic.List<float[]> maps = new System.Collections.Generic.List<float[]>();
-            Form protocol = Ui.Call(() =>
+            Ui.Call(() =>
             {
-                lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
-                lornevia.application.mirror.data.Partition partition = context.getPartition((DataNode)context.seriesList().get(0));
-                Form form = new Form();
-                adc = new lornevia.application.mirror.ui.diffusioncontrols.DiffusionControlsCLR();
-                form.Controls.Add(adc);
-                adc.port("#ProductPort").connect(product);
-                adc.port("#DataView1Port").connect(partition.review(1));
-                adc.port("#DataView2Port").connect(partition.review(0));
-                adc.port("#ModelPort").connect(ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
-                form.Show();
                 Granted(adc.getCore()).addListener(new Maps(maps));
                 MirrorReportTests.Field<Button>(adc, "createADCButton").PerformClick();
-                return form;
             });
-            try
+            Assert.True(Ui.Until(() => maps.Count == 2), "no ADC maps");
+            Ui.Call(() =>
             {
-                Assert.True(Ui.Until(() => maps.Count == 2), "no ADC maps");
-                Ui.Call(() =>
-                {
-                    // The ADC series: a copy of the high b phase's images, which take the maps.
-                    DataNode adcSeries = MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries");
-                    Assert.Equal("ADCSeries", ((DataSet)adcSeries).getStringAt(lornevia.data.dicom.Dicom.SeriesDescription, 0, ""));
-                    Assert.Equal(2, adcSeries.children().size());
-                });
-                foreach (float[] map in maps)
-                {
-                    Assert.Equal(16 * 16, map.Length);
-                    Assert.All(map, value => Assert.Equal(100, (int)Math.Round(value)));
-                }
+                // The ADC series: a copy of the high b phase's images, which take the maps.
+                DataNode adcSeries = MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries");
+                Assert.Equal("ADCSeries", ((DataSet)adcSeries).getStringAt(lornevia.data.dicom.Dicom.SeriesDescription, 0, ""));
+                Assert.Equal(2, adcSeries.children().size());
+            });
+            foreach (float[] map in maps)
+            {
+                Assert.Equal(16 * 16, map.Length);
+                Assert.All(map, value => Assert.Equal(100, (int)Math.Round(value)));
+            }
 
-                // Saved (Save): the ADC series, handed to the product's output port, is written as Part-10 files into
-                // the folder chosen (the data directory proposed), its pixels the maps' values.
-                MirrorProductTests.Audit audit = new MirrorProductTests.Audit();
-                Ui.Call(() => ((lornevia.application.core.interfaces.Logger)ContextBroker.bindToObject("@Application.Logger")).addHandler(audit));
-                string adcSeries = Ui.Call(() => ((DataSet)MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries")).getStringAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0));
-                // (the maps are written into the series' images asynchronously: Save once they hold them)
-                Assert.True(Ui.Until(() => MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries").children().toArray().All(image => ((DataSet)image).getAt(lornevia.data.dicom.Dicom.PixelData, 0, null) != null)));
-                MirrorProductTests.AcceptFolderDialogs();
-                Ui.Call(() => MirrorReportTests.Field<Button>(adc, "saveADCButton").PerformClick());
-                Assert.True(Ui.Until(() => Directory.GetFiles(data, "*.dcm").Length == 2 && audit.Has("New series created", "#SeriesId", adcSeries)), "the ADC series was not saved");
-                byte[] pixels = MirrorProductTests.Pixels(Directory.GetFiles(data, "*.dcm")[0]);
-                Assert.Equal(16 * 16 * 2, pixels.Length);
-                Assert.All(Enumerable.Range(0, 16 * 16), i => Assert.Equal(100, BitConverter.ToInt16(pixels, 2 * i)));
-            }
-            finally
-            {
-                Ui.Call(() => protocol.Dispose());
-            }
+            // Saved (Save): the ADC series, handed to the product's output port, is written as Part-10 files into
+            // the folder chosen (the data directory proposed), its pixels the maps' values.
+            MirrorProductTests.Audit audit = new MirrorProductTests.Audit();
+            Ui.Call(() => ((lornevia.application.core.interfaces.Logger)ContextBroker.bindToObject("@Application.Logger")).addHandler(audit));
+            string adcSeries = Ui.Call(() => ((DataSet)MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries")).getStringAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0));
+            // (the maps are written into the series' images asynchronously: Save once they hold them)
+            Assert.True(Ui.Until(() => MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries").children().toArray().All(image => ((DataSet)image).getAt(lornevia.data.dicom.Dicom.PixelData, 0, null) != null)));
+            MirrorProductTests.AcceptFolderDialogs();
+            Ui.Call(() => MirrorReportTests.Field<Button>(adc, "saveADCButton").PerformClick());
+            Assert.True(Ui.Until(() => Directory.GetFiles(data, "*.dcm").Length == 2 && audit.Has("New series created", "#SeriesId", adcSeries)), "the ADC series was not saved");
+            byte[] pixels = MirrorProductTests.Pixels(Directory.GetFiles(data, "*.dcm")[0]);
+            Assert.Equal(16 * 16 * 2, pixels.Length);
+            Assert.All(Enumerable.Range(0, 16 * 16), i => Assert.Equal(100, BitConverter.ToInt16(pixels, 2 * i)));
         }
     }
 }

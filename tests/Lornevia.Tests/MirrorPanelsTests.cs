@@ -11,16 +11,26 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 10, job 2: the segmentation panel (SegmentControls) of a review protocol, made and wired here as a protocol
-    /// wires it (the product, the layer controls on the loaded data as layer manager, the series' review views; its
-    /// model last, whose connection configures it for the reference series), on series that the product loaded and that
-    /// reader alice contoured on her layer. Its calculator checks the "fdm.base" licence, which the licence stand-in
-    /// refuses (the mirror panels' own assembly, which the check let pass, is now the program's one assembly): the panel
-    /// refuses, and the tests go on just behind that check. And the contouring tools' segmentation with the product's
-    /// segmentation parameters.
+    /// Issue 10, job 2: the segmentation panel (SegmentControls) of the review page's Segmentation view (the View menu's
+    /// Segmentation), as the review protocol places and wires it (the product, the layer controls as layer manager, the
+    /// reference and compare viewers and the series dropped on them), on series that the product loaded and that reader
+    /// alice contoured on her layer. Its calculator checks the "fdm.base" licence, which the licence stand-in refuses (the
+    /// mirror panels' own assembly, which the check let pass, is now the program's one assembly): the panel refuses, and
+    /// the tests go on just behind that check. And the contouring tools' segmentation with the product's segmentation
+    /// parameters.
     /// </summary>
-    public class MirrorPanelsTests
+    public class MirrorPanelsTests : IDisposable
     {
+        public MirrorPanelsTests()
+        {
+            MirrorProductTests.Unbind();
+        }
+
+        public void Dispose()
+        {
+            MirrorProductTests.Unbind();
+        }
+
         private const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
 
         private static object Call(object owner, string method, params object[] arguments)
@@ -81,9 +91,9 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// The product with the MR series loaded (one a study, each slice of the value given), alice logged in and her
-        /// contour in the first two slices of each.
+        /// contour in the first two slices of each, its review page built.
         /// </summary>
-        private static IResponse Loaded(params int[][] seriesValues)
+        private static IResponse Loaded(out lornevia.application.imaging.viewpage.ProtocolPage page, params int[][] seriesValues)
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
             string dir = MirrorProductTests.TempDir();
@@ -96,10 +106,8 @@ namespace Lornevia.Tests
             }
             // The pixel values of the tumour go into text files there.
             lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/ui/segmentcontrols/PixelDataDirectory", dir);
-            IResponse product = MirrorProductTests.Start(false);
-            Ui.Call(() => ((lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager")).login("alice", "Reader"));
-            Ui.Call(() => product.getDataContext().loadData(files.ToArray()));
-            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review && product.getMirrorContext().seriesList().size() == seriesValues.Length), "no review page");
+            IResponse product = MirrorReviewTests.Review(files.ToArray(), out page);
+            Assert.True(Ui.Until(() => product.getMirrorContext().seriesList().size() == seriesValues.Length), "the series were not loaded");
             Ui.Call(() =>
             {
                 for (int s = 0; s < seriesValues.Length; s++)
@@ -117,22 +125,28 @@ namespace Lornevia.Tests
             return context.getPartition((DataNode)context.seriesList().get(series)).review();
         }
 
-        /// <summary>The panel beside the layer controls, wired as a protocol wires them, in a form shown.</summary>
-        private static SegmentControlsCLR Panel(IResponse product, Form form)
+        /// <summary>
+        /// The review page's Segmentation view, chosen in the View menu, with the thumbnail of each series given (its
+        /// source, the series' review) dropped on the viewer named with it; its panel of the name given, once the viewing
+        /// controls have handed it the product.
+        /// </summary>
+        internal static T Segmentation<T>(IResponse product, lornevia.application.imaging.viewpage.ProtocolPage page, string panel, params Tuple<lornevia.data.DataView, string>[] drops)
         {
-            lornevia.application.mirror.ui.layercontrols.LayerControlsCLR layers = new lornevia.application.mirror.ui.layercontrols.LayerControlsCLR();
-            SegmentControlsCLR panel = new SegmentControlsCLR();
-            form.Controls.Add(layers);
-            form.Controls.Add(panel);
-            layers.port("#ModelPort").connect(ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
-            layers.port("#ProductPort").connect(product);
-            layers.port("#InputPort").connect(product.getDataContext().getSource());
-            panel.port("#ProductPort").connect(product);
-            panel.port("#LayerManagerPort").connect(layers);
-            panel.port("#DataViewPort1").connect(Review(product, 0));
-            panel.port("#ModelPort").connect(ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
-            form.Show();
-            return panel;
+            Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#View.Segmentation"));
+            Assert.True(Ui.Until(() => "Segmentation".Equals(page.getCurrentComposite())), "the Segmentation view was not chosen");
+            lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = MirrorReportTests.Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
+            lornevia.application.mirror.ui.datadrop.DataDropCLR drop = (lornevia.application.mirror.ui.datadrop.DataDropCLR)Ui.Call(() => page.getObjects().get("DataDrop"));
+            foreach (Tuple<lornevia.data.DataView, string> series in drops)
+            {
+                Assert.True(Ui.Until(() => Enumerable.Range(0, bar.groupCount()).Any(g => Enumerable.Range(0, bar.thumbnailCount(g)).Any(t => bar.getThumbnailSource(g, t) == series.Item1))), "no thumbnail of the series");
+                lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get(series.Item2));
+                DragEventArgs e = new DragEventArgs(new DataObject("DataSource", series.Item1), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+                Ui.Call(() => drop.viewerDragEnter(viewer, e));
+                Ui.Call(() => drop.viewerDragDrop(viewer, e));
+            }
+            Portal portal = (Portal)Ui.Call(() => page.getObjects().get(panel));
+            Assert.True(Ui.Until(() => portal.port("#ProductPort").containsWire(product)), "the viewing controls did not hand the panel the product");
+            return (T)portal;
         }
 
         /// <summary>The report data (of the product's report page) that the panel filled, once it has.</summary>
@@ -149,77 +163,66 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// The segmentation of a lesion: alice's contour in two 5 mm slices of 1 mm pixels, all of value 300, is the
-        /// tumour of 2 x 64 voxels, 0.64 ml, of mean 300, its values written out; Single segment refuses at the
-        /// calculator's licence.
+        /// The segmentation of a lesion: the series dropped on the reference viewer, alice's contour in two 5 mm slices of
+        /// 1 mm pixels, all of value 300, is the tumour of 2 x 64 voxels, 0.64 ml, of mean 300, its values written out;
+        /// Single segment refuses at the calculator's licence.
         /// </summary>
         [Fact]
         public void SegmentationPanelMeasuresTheContouredLesion()
         {
-            IResponse product = Loaded(new[] { 300, 300, 300 });
-            Form form = Ui.Call(() => new Form());
-            try
-            {
-                SegmentControlsCLR panel = Ui.Call(() => Panel(product, form));
-                Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "singleSegmentButton").PerformClick()));
-                Assert.Contains("fDM.base license", refusal.InnerException.Message);
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Loaded(out page, new[] { 300, 300, 300 });
+            SegmentControlsCLR panel = Segmentation<SegmentControlsCLR>(product, page, "SegmentControls", Tuple.Create(Review(product, 0), "ReferenceViewer"));
+            Assert.True(Ui.Until(() => panel.getCore().m_inputDataView1 == Review(product, 0)), "the panel was not given the reference series");
+            Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "singleSegmentButton").PerformClick()));
+            Assert.Contains("fDM.base license", refusal.InnerException.Message);
 
-                Ui.Call(() => Granted(panel.getCore(), "", false));
-                DataSet report = Report(product);
-                Ui.Call(() =>
-                {
-                    Assert.Equal(0.64, report.getDoubleAt(SegmentControls.Model.tumorVolume, 0), 6);
-                    Assert.Equal(300.0, report.getDoubleAt(SegmentControls.Model.mean, 0), 6);
-                    Assert.Equal(300, report.getIntAt(SegmentControls.Model.histogramStart, 0));
-                    Assert.Equal(new[] { 128 }, (int[])report.get(SegmentControls.Model.histogramBins).toArray());
-                    Assert.False(panel.getCore().inProgress());
-                    string values = System.IO.Path.Combine(lornevia.util.Platform.getSystemProperty("lornevia/application/mirror/ui/segmentcontrols/PixelDataDirectory"), "1.2.826.0.1.3680043.9.7.11.1_reference_0.txt");
-                    Assert.Equal(System.Linq.Enumerable.Repeat("300", 128), System.IO.File.ReadAllLines(values));
-                });
-            }
-            finally
+            Ui.Call(() => Granted(panel.getCore(), "", false));
+            DataSet report = Report(product);
+            Ui.Call(() =>
             {
-                Ui.Call(() => form.Dispose());
-            }
+                Assert.Equal(0.64, report.getDoubleAt(SegmentControls.Model.tumorVolume, 0), 6);
+                Assert.Equal(300.0, report.getDoubleAt(SegmentControls.Model.mean, 0), 6);
+                Assert.Equal(300, report.getIntAt(SegmentControls.Model.histogramStart, 0));
+                Assert.Equal(new[] { 128 }, (int[])report.get(SegmentControls.Model.histogramBins).toArray());
+                Assert.False(panel.getCore().inProgress());
+                string values = System.IO.Path.Combine(lornevia.util.Platform.getSystemProperty("lornevia/application/mirror/ui/segmentcontrols/PixelDataDirectory"), "1.2.826.0.1.3680043.9.7.11.1_reference_0.txt");
+                Assert.Equal(System.Linq.Enumerable.Repeat("300", 128), System.IO.File.ReadAllLines(values));
+            });
         }
 
         /// <summary>
-        /// The fDM panel: two MR studies of the lesion, the later one's first slice 100 brighter (above the change
-        /// threshold of 55) and its second slice the same; Multiple segment with functional data compares the later
-        /// series with the reference: half of the lesion's voxels increase, half stay, as its map shows.
+        /// The fDM panel: two MR studies of the lesion, the earlier one dropped on the reference viewer, the later one on
+        /// the compare viewer, the later one's first slice 100 brighter (above the change threshold of 55) and its second
+        /// slice the same; Multiple segment with functional data compares the later series with the reference: half of
+        /// the lesion's voxels increase, half stay, as its map shows.
         /// </summary>
         [Fact]
         public void FdmPanelMapsTheChangeBetweenTwoSeries()
         {
-            IResponse product = Loaded(new[] { 1000, 1000, 1000 }, new[] { 1100, 1000, 1000 });
-            Form form = Ui.Call(() => new Form());
-            try
-            {
-                SegmentControlsCLR panel = Ui.Call(() => Panel(product, form));
-                Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "multiSegmentButton").PerformClick()));
-                Assert.Contains("fDM.base license", refusal.InnerException.Message);
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Loaded(out page, new[] { 1000, 1000, 1000 }, new[] { 1100, 1000, 1000 });
+            SegmentControlsCLR panel = Segmentation<SegmentControlsCLR>(product, page, "SegmentControls", Tuple.Create(Review(product, 0), "ReferenceViewer"), Tuple.Create(Review(product, 1), "CompareViewer"));
+            Assert.True(Ui.Until(() => panel.getCore().m_inputDataView1 == Review(product, 0)), "the panel was not given the reference series");
+            Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "multiSegmentButton").PerformClick()));
+            Assert.Contains("fDM.base license", refusal.InnerException.Message);
 
-                Ui.Call(() => Granted(panel.getCore(), "ADC", true));
-                DataSet report = Report(product);
-                Ui.Call(() =>
-                {
-                    Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.increasingTumorValues).toArray());
-                    Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.stableTumorValues).toArray());
-                    Assert.Equal(new[] { 0.0, 0.0 }, (double[])report.get(SegmentControls.Model.decreasingTumorValues).toArray());
-                    Assert.Equal(new[] { 0.64, 0.64 }, (double[])report.get(SegmentControls.Model.tumorVolume).toArray());
-                    Assert.Equal("ADC", report.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.units, 0, ""));
-                    // The map over the later series: red where the lesion rose, green where it stayed, clear outside.
-                    lornevia.data.DataView map = panel.getCore().getOverlayDataView(Review(product, 1));
-                    Func<int, int[]> colours = image => MirrorReportTests.Field<int[]>(map.image(new lornevia.data.DataPoint(image)).getBulkAt(lornevia.data.dicom.Dicom.PixelData, 0), "pixels");
-                    Assert.Equal(new[] { fDMCalculator.OverlayColor.TRANSPARENT, fDMCalculator.OverlayColor.RED }, new[] { colours(0)[0], colours(0)[8 * 16 + 8] });
-                    Assert.Equal(fDMCalculator.OverlayColor.GREEN, colours(1)[8 * 16 + 8]);
-                    Assert.Equal(new int[16 * 16], colours(2));
-                });
-            }
-            finally
+            Ui.Call(() => Granted(panel.getCore(), "ADC", true));
+            DataSet report = Report(product);
+            Ui.Call(() =>
             {
-                Ui.Call(() => form.Dispose());
-            }
+                Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.increasingTumorValues).toArray());
+                Assert.Equal(new[] { 0.0, 50.0 }, (double[])report.get(SegmentControls.Model.stableTumorValues).toArray());
+                Assert.Equal(new[] { 0.0, 0.0 }, (double[])report.get(SegmentControls.Model.decreasingTumorValues).toArray());
+                Assert.Equal(new[] { 0.64, 0.64 }, (double[])report.get(SegmentControls.Model.tumorVolume).toArray());
+                Assert.Equal("ADC", report.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.units, 0, ""));
+                // The map over the later series: red where the lesion rose, green where it stayed, clear outside.
+                lornevia.data.DataView map = panel.getCore().getOverlayDataView(Review(product, 1));
+                Func<int, int[]> colours = image => MirrorReportTests.Field<int[]>(map.image(new lornevia.data.DataPoint(image)).getBulkAt(lornevia.data.dicom.Dicom.PixelData, 0), "pixels");
+                Assert.Equal(new[] { fDMCalculator.OverlayColor.TRANSPARENT, fDMCalculator.OverlayColor.RED }, new[] { colours(0)[0], colours(0)[8 * 16 + 8] });
+                Assert.Equal(fDMCalculator.OverlayColor.GREEN, colours(1)[8 * 16 + 8]);
+                Assert.Equal(new int[16 * 16], colours(2));
+            });
         }
 
         /// <summary>

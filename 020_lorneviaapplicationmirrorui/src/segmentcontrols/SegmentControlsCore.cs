@@ -562,7 +562,8 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private DataSet getVolumeImage()
 		{
-			Port renderPort = ((PortalImpl) m_renderer3D).port("#RenderPort");
+			// A panel given no renderer has no render port either.
+			Port renderPort = (m_renderer3D == null) ? null : ((PortalImpl) m_renderer3D).port("#RenderPort");
 			if (renderPort == null)
 			{
 				return null;
