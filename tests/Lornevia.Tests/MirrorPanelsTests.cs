@@ -195,7 +195,9 @@ namespace Lornevia.Tests
         /// The fDM panel: two MR studies of the lesion, the earlier one dropped on the reference viewer, the later one on
         /// the compare viewer, the later one's first slice 100 brighter (above the change threshold of 55) and its second
         /// slice the same; Multiple segment with functional data compares the later series with the reference: half of
-        /// the lesion's voxels increase, half stay, as its map shows.
+        /// the lesion's voxels increase, half stay, as its map shows. A refused Multiple segment leaves the panel as it
+        /// was: not in progress, its buttons on, Reset goes through, Single segment and Multiple segment refuse at the
+        /// licence again.
         /// </summary>
         [Fact]
         public void FdmPanelMapsTheChangeBetweenTwoSeries()
@@ -204,8 +206,15 @@ namespace Lornevia.Tests
             IResponse product = Loaded(out page, new[] { 1000, 1000, 1000 }, new[] { 1100, 1000, 1000 });
             SegmentControlsCLR panel = Segmentation<SegmentControlsCLR>(product, page, "SegmentControls", Tuple.Create(Review(product, 0), "ReferenceViewer"), Tuple.Create(Review(product, 1), "CompareViewer"));
             Assert.True(Ui.Until(() => panel.getCore().m_inputDataView1 == Review(product, 0)), "the panel was not given the reference series");
-            Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "multiSegmentButton").PerformClick()));
+            Button single = MirrorReportTests.Field<Button>(panel, "singleSegmentButton"), multiple = MirrorReportTests.Field<Button>(panel, "multiSegmentButton");
+            Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => multiple.PerformClick()));
             Assert.Contains("fDM.base license", refusal.InnerException.Message);
+            Assert.False(Ui.Call(() => panel.getCore().inProgress()));
+            Assert.True(Ui.Call(() => single.Enabled && multiple.Enabled));
+            Ui.Call(() => MirrorReportTests.Field<Button>(panel, "resetButton").PerformClick());
+            Assert.Contains("fDM.base license", Assert.Throws<Exception>(() => Ui.Call(() => single.PerformClick())).InnerException.Message);
+            // (Multiple segment's click again sets up the compare, which it does before the licence check)
+            Assert.Contains("fDM.base license", Assert.Throws<Exception>(() => Ui.Call(() => multiple.PerformClick())).InnerException.Message);
 
             Ui.Call(() => Granted(panel.getCore(), "ADC", true));
             DataSet report = Report(product);

@@ -76,6 +76,9 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			{
 				m_pixelValueReferenceArray = new float[1][];
 			}
+			// The calculator (its licence check) is made before the panel goes in progress, so a
+			// refusal leaves the panel as it was.
+			m_calculator = new lornevia.application.fdm.fDMCalculator();
 			m_inProgress = true;
 			if (m_progressDataSet == null)
 				m_progressDataSet = lornevia.application.mirror.ui.progress.ProgressHub.createProgressDataSet("SegmentControls");

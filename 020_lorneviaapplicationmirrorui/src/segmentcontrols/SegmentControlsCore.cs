@@ -620,8 +620,6 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		{
 			SegmentControlsCore _this = this;
 			
-			m_calculator = new fDMCalculator();
-			
 			m_currentCompareDataViewIndex = 0;
 			
 			// This runs while the index is 0, so the reference metadata goes into slot 0 of each
