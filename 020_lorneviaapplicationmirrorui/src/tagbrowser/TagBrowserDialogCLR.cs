@@ -50,6 +50,9 @@ namespace lornevia.application.mirror.ui.tagbrowser
             //{{Init(CLR_Java_Mix.TagBrowserDialogCLR)
             // Required for Form Designer support
             InitializeComponent();
+            // Mono sizes a tool strip's text box by its text: the filter box keeps the width its
+            // resources give it.
+            tstxtFilter.TextBox.MinimumSize = new System.Drawing.Size(tstxtFilter.Size.Width, 0);
             // Resource strings are applied after InitializeComponent so they replace the
             // designer's resource texts.
             Text = getStringResource("PatientInformation");

@@ -69,6 +69,9 @@ namespace lornevia.application.ui.tagbrowser
 		public TagBrowserDialogCLR() 
 		{
 			InitializeComponent();
+			// Mono sizes a tool strip's text box by its text: the filter box keeps the width its
+			// resources give it.
+			tstxtFilter.TextBox.MinimumSize = new System.Drawing.Size(tstxtFilter.Size.Width, 0);
 
 			// klass and fileBase must be set before the first getStringResource call below, which
 			// passes them on to the resource manager.
