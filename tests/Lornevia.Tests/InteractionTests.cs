@@ -50,17 +50,18 @@ namespace Lornevia.Tests
             return ds.get(tag).getAt(0).ToString();
         }
 
-        /// <summary>A left drag in the pane from one cell point to another, then a move, as its window messages fire them.</summary>
+        /// <summary>A left drag in the pane from one cell point to another, then a move, as window messages through its WndProc.</summary>
         internal static void Drag(Control pane, int x0, int y0, int x1, int y1)
         {
-            System.Reflection.MethodInfo fire = pane.GetType().GetMethod("fireHighlightMouseEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
-            // pressed (5) without its button in the modifiers, dragged (1) and released (6) with it (MK_LBUTTON)
-            fire.Invoke(pane, new object[] { 5, 1, x0, y0, 0, pane, null });
+            System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Action<int, int, int, int> send = (msg, keys, x, y) => wndProc.Invoke(pane, new object[] { Message.Create(pane.Handle, msg, (IntPtr)keys, (IntPtr)((y << 16) | (x & 0xFFFF))) });
+            // WM_LBUTTONDOWN (0x201) and WM_MOUSEMOVE (0x200) with the button held (MK_LBUTTON), WM_LBUTTONUP (0x202)
+            send(0x201, 1, x0, y0);
             for (int i = 1; i <= 4; i++)
-                fire.Invoke(pane, new object[] { 1, 1, x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4, 1, pane, null });
-            fire.Invoke(pane, new object[] { 6, 1, x1, y1, 1, pane, null });
-            // and the pointer moves on (moved, 4, no button)
-            fire.Invoke(pane, new object[] { 4, 0, x1 + 1, y1, 0, pane, null });
+                send(0x200, 1, x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4);
+            send(0x202, 0, x1, y1);
+            // and the pointer moves on (no button)
+            send(0x200, 0, x1 + 1, y1);
         }
 
         [Fact]

@@ -475,7 +475,21 @@ namespace lornevia.imaging.viewer {
 		private const int VER_PLATFORM_WIN32_NT = 2;
 		private const int VER_PLATFORM_WIN32_CE = 3;
 
-        [DllImport("user32")] private static extern short GetKeyState(int nVirtKey);
+        /// <summary>
+        /// The state of a modifier key or mouse button, answered through Windows Forms as Mono has no
+        /// user32: negative while it is held.
+        /// </summary>
+        private static short GetKeyState(int nVirtKey) {
+            Keys keys = Control.ModifierKeys;
+            MouseButtons buttons = Control.MouseButtons;
+            bool held = nVirtKey == VK_MENU ? (keys & Keys.Alt) != 0
+                : nVirtKey == VK_SHIFT ? (keys & Keys.Shift) != 0
+                : nVirtKey == VK_CONTROL ? (keys & Keys.Control) != 0
+                : nVirtKey == VK_LBUTTON ? (buttons & MouseButtons.Left) != 0
+                : nVirtKey == VK_MBUTTON ? (buttons & MouseButtons.Middle) != 0
+                : nVirtKey == VK_RBUTTON && (buttons & MouseButtons.Right) != 0;
+            return (short)(held ? -128 : 0);
+        }
         [DllImport("user32")] private static extern int MapVirtualKey(int uCode, int uMapType);
         [DllImport("user32")] private static extern short VkKeyScan(short ch);
         // Be sure to create an array before calling these methods,
