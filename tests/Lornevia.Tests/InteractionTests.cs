@@ -16,7 +16,7 @@ namespace Lornevia.Tests
     /// <summary>
     /// Issue 8 job 2: the tools of an interaction scheme act on a viewer. The scheme's interactions come from the
     /// default interaction model (InteractionMgr), their interactors' modes from the interactors' templates; the scheme
-    /// joins the viewer on its interactor port (and makes itself its arbitrator), and a left drag in the viewer's pane (as its window messages fire it)
+    /// joins the viewer on its interactor port (and makes itself its arbitrator), and a left drag in the viewer's pane (as its image area's window messages fire it)
     /// goes to the current interaction's interactor. Viewer and image as in <see cref="ImagingTests"/>.
     /// </summary>
     public class InteractionTests
@@ -50,11 +50,12 @@ namespace Lornevia.Tests
             return ds.get(tag).getAt(0).ToString();
         }
 
-        /// <summary>A left drag in the pane from one cell point to another, then a move, as window messages through its WndProc.</summary>
+        /// <summary>A left drag in the pane from one point to another, then a move, as window messages through its image area's WndProc (in the area's coordinates).</summary>
         internal static void Drag(Control pane, int x0, int y0, int x1, int y1)
         {
+            Control area = pane.Controls["imageArea"];
             System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            Action<int, int, int, int> send = (msg, keys, x, y) => wndProc.Invoke(pane, new object[] { Message.Create(pane.Handle, msg, (IntPtr)keys, (IntPtr)((y << 16) | (x & 0xFFFF))) });
+            Action<int, int, int, int> send = (msg, keys, x, y) => wndProc.Invoke(area, new object[] { Message.Create(area.Handle, msg, (IntPtr)keys, (IntPtr)(((y - area.Top) << 16) | ((x - area.Left) & 0xFFFF))) });
             // WM_LBUTTONDOWN (0x201) and WM_MOUSEMOVE (0x200) with the button held (MK_LBUTTON), WM_LBUTTONUP (0x202)
             send(0x201, 1, x0, y0);
             for (int i = 1; i <= 4; i++)

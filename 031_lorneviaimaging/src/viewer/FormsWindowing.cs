@@ -490,18 +490,52 @@ namespace lornevia.imaging.viewer {
                 : nVirtKey == VK_RBUTTON && (buttons & MouseButtons.Right) != 0;
             return (short)(held ? -128 : 0);
         }
-        [DllImport("user32")] private static extern int MapVirtualKey(int uCode, int uMapType);
+        /// <summary>
+        /// The keyboard calls of the key handlers, answered for a US layout as Mono has no user32: the
+        /// character of a virtual key (MapVirtualKey's type 2 gives it unshifted, a letter in upper case;
+        /// ToAscii with the Shift and Control of the key state), the key state from GetKeyState. No key
+        /// is dead, and Mono's default encodings have no DBCS lead bytes.
+        /// </summary>
+        private static int keyChar(int vk, bool shift) {
+            String plain = "0123456789;=,-./`[\\]'", shifted = ")!@#$%^&*(:+<_>?~{|}\"";
+            int i = '0' <= vk && vk <= '9' ? vk - '0' : 0xBA <= vk && vk <= 0xC0 ? vk - 0xBA + 10
+                : 0xDB <= vk && vk <= 0xDE ? vk - 0xDB + 17 : -1;
+            if (i >= 0)
+                return shift ? shifted[i] : plain[i];
+            if ('A' <= vk && vk <= 'Z')
+                return shift ? vk : vk + 32;
+            if (VK_NUMPAD0 <= vk && vk <= VK_DIVIDE)
+                return "0123456789*+\0-./"[vk - VK_NUMPAD0];
+            return vk == VK_BACK || vk == VK_TAB || vk == VK_RETURN || vk == VK_ESCAPE || vk == VK_SPACE ? vk : 0;
+        }
+        private static int MapVirtualKey(int uCode, int uMapType) {
+            return Char.ToUpper((char)keyChar(uCode, false));
+        }
+        private static bool GetKeyboardState(sbyte[] lpKeyState) {
+            for (int vk = 0; vk < lpKeyState.Length; vk++)
+                lpKeyState[vk] = (sbyte)GetKeyState(vk);
+            return true;
+        }
+        private static int ToAscii(int uVirtKey, int uScanCode, sbyte[] lpKeyState, short[] lpChar, int wFlags) {
+            int c = keyChar(uVirtKey, lpKeyState[VK_SHIFT] < 0);
+            if (lpKeyState[VK_CONTROL] < 0 && c >= 64)
+                c &= 0x1F;
+            lpChar[0] = (short)c;
+            return c == 0 ? 0 : 1;
+        }
+        private static short CharLowerA(short ch) {
+            return (short)Char.ToLower((char)ch);
+        }
+        private static bool IsDBCSLeadByte(sbyte TestChar) {
+            return false;
+        }
         [DllImport("user32")] private static extern short VkKeyScan(short ch);
         // Be sure to create an array before calling these methods,
         // a null array does not work correctly
-        [DllImport("user32")] private static extern bool GetKeyboardState(sbyte[] lpKeyState);
         [DllImport("user32")] private static extern int ToUnicode(int wVirtKey, int wScanCode, sbyte[] lpKeyState, [Out, MarshalAs(UnmanagedType.LPArray, SizeConst=1)] char[] pwszBuff, int cchBuff, int wFlags);
-        [DllImport("user32")] private static extern int ToAscii(int uVirtKey, int uScanCode, sbyte[] lpKeyState, [Out, MarshalAs(UnmanagedType.LPArray, SizeConst=1)] short[] lpChar, int wFlags);
         [DllImport("kernel32")] private static extern bool GetVersionExA(/*OSVERSIONINFOA*/ IntPtr lpVersionInfo);
         [DllImport("kernel32")] private static extern bool GetVersionExW(/*OSVERSIONINFOW*/ IntPtr lpsz);
-        [DllImport("kernel32")] private static extern bool IsDBCSLeadByte(sbyte TestChar);
         [DllImport("user32")] private static extern short CharLowerW(short ch);
-        [DllImport("user32")] private static extern short CharLowerA(short ch);
         [DllImport("kernel32")] private static extern short OutputDebugString(String msg);
 
 		/// <summary>
@@ -2118,6 +2152,83 @@ namespace lornevia.imaging.viewer {
                     base.OnLostFocus(e);
                     pane.decorator().decorate();
                     pane.fireActionEvent(lornevia.imaging.viewer.events.ActionEvent.LOSE_FOCUS, pane, e);
+                }
+
+                /// <summary>
+                /// The image area's messages are the viewer's mouse events, in cell coordinates, with
+                /// the pane's press/release pairing of the button in the modifiers; its key messages
+                /// go to the pane's key handlers.
+                /// </summary>
+                protected override void OnNotifyMessage(Message m) {
+                    int button = NOBUTTON, mask = 0;
+                    switch (m.Msg) {
+                        case WM_LBUTTONDOWN: case WM_LBUTTONUP: case WM_LBUTTONDBLCLK:
+                            button = BUTTON1; mask = MK_LBUTTON; break;
+                        case WM_MBUTTONDOWN: case WM_MBUTTONUP: case WM_MBUTTONDBLCLK:
+                            button = BUTTON2; mask = MBUTTON_MASK; break;
+                        case WM_RBUTTONDOWN: case WM_RBUTTONUP: case WM_RBUTTONDBLCLK:
+                            button = BUTTON3; mask = RBUTTON_MASK; break;
+                    }
+                    switch (m.Msg) {
+                        case WM_LBUTTONDOWN: case WM_MBUTTONDOWN: case WM_RBUTTONDOWN:
+                            pane.fireMouseEvent(RAW_MOUSE_PRESSED, button, pane.getLParamX(m), pane.getLParamY(m),
+                                                pane.getModifiers(m) & ~mask, pane, m);
+                            break;
+                        case WM_LBUTTONUP: case WM_MBUTTONUP: case WM_RBUTTONUP:
+                            pane.fireMouseEvent(RAW_MOUSE_RELEASED, button, pane.getLParamX(m), pane.getLParamY(m),
+                                                pane.getModifiers(m) | mask, pane, m);
+                            break;
+                        // a press (as the button-down the double click stands for) before the double click
+                        case WM_LBUTTONDBLCLK: case WM_MBUTTONDBLCLK: case WM_RBUTTONDBLCLK:
+                            pane.fireMouseEvent(RAW_MOUSE_PRESSED, button, pane.getLParamX(m), pane.getLParamY(m),
+                                                pane.getModifiers(m) & ~mask, pane,
+                                                System.Windows.Forms.Message.Create(m.HWnd, m.Msg - 2, m.WParam, m.LParam));
+                            pane.fireMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_DOUBLE_CLICK, button,
+                                                pane.getLParamX(m), pane.getLParamY(m), pane.getModifiers(m) & ~mask, pane, m);
+                            break;
+                        // a drag with the held button (right before middle before left), else a move
+                        case WM_MOUSEMOVE: {
+                            int modifiers = pane.getModifiers(m);
+                            button = (modifiers & RBUTTON_MASK) != 0 ? BUTTON3 : (modifiers & MBUTTON_MASK) != 0 ? BUTTON2
+                                : (modifiers & MK_LBUTTON) != 0 ? BUTTON1 : NOBUTTON;
+                            pane.fireMouseEvent(button == NOBUTTON ? RAW_MOUSE_MOVED : RAW_MOUSE_DRAGGED, button,
+                                                pane.getLParamX(m), pane.getLParamY(m), modifiers, pane, m);
+                            // a move after a hover re-arms hover tracking (one hover a stay)
+                            if (hoverFired) {
+                                ResetMouseEventArgs();
+                                hoverFired = false;
+                            }
+                            break;
+                        }
+                        case WM_MOUSEHOVER:
+                            pane.fireMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_HOVERED, NOBUTTON,
+                                                pane.getLParamX(m), pane.getLParamY(m), pane.getModifiers(m), pane, m);
+                            hoverFired = true;
+                            break;
+                        // the wheel's delta (high word of wParam) builds up to whole notches of 120, each
+                        // a wheel event (up for a turn away from the user), at the pointer (lParam has it
+                        // on the screen under Windows, on the window under Mono)
+                        case WM_MOUSEWHEEL: {
+                            System.Drawing.Point p = PointToClient(Control.MousePosition);
+                            delta += (short)(m.WParam.ToInt64() >> 16);
+                            for (; delta >= 120; delta -= 120)
+                                pane.fireMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_WHEEL_UP, NOBUTTON,
+                                                    p.X, p.Y, pane.getModifiers(m), pane, m);
+                            for (; delta <= -120; delta += 120)
+                                pane.fireMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_WHEEL_DOWN, NOBUTTON,
+                                                    p.X, p.Y, pane.getModifiers(m), pane, m);
+                            break;
+                        }
+                        case WM_KEYDOWN:
+                            pane.handleWM_KEYDOWN(m);
+                            break;
+                        case WM_CHAR:
+                            pane.handleWM_CHAR(m);
+                            break;
+                        case WM_KEYUP:
+                            pane.handleWM_KEYUP(m);
+                            break;
+                    }
                 }
 
                 protected override void OnDragDrop(DragEventArgs e) {
