@@ -323,7 +323,7 @@ namespace Lornevia.Tests
                     () =>
                     {
                         // Save the changes: the editor restarts the DcS and rewrites the node files.
-                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Dicom nodes confirmation");
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox") && f.Text == "DICOM nodes");
                         if (box == null)
                             return false;
                         box.DialogResult = DialogResult.Yes;
