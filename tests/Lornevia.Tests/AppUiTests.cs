@@ -21,8 +21,15 @@ namespace Lornevia.Tests
     /// The application UI components (part 026, issue 9 jobs 1-3) as the program opens them, on a WinForms thread of
     /// their own under Xvfb, over the program's infospace and locale resource manager (its settings bind both).
     /// </summary>
-    public class AppUiTests
+    public class AppUiTests : IDisposable
     {
+        private readonly DcServer dcs = new DcServer();
+
+        public void Dispose()
+        {
+            dcs.Dispose();
+        }
+
         /// <summary>Runs open on the UI thread, whose message loop (a modal dialog's or its own) calls act with the first
         /// open form of type T until act returns true; that form is then closed.</summary>
         private static void OnForm<T>(Action open, Func<T, bool> act) where T : Form
@@ -238,8 +245,6 @@ namespace Lornevia.Tests
             string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nodes-" + Guid.NewGuid())).FullName;
             File.Copy(Path.Combine(MonoProcess.Out, "data", "config", "DCconfig"), Path.Combine(config, "DCconfig"));
             lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcConfigPath", config);
-            int dcs = Dcmtk.FreePort();
-            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcPort", "" + dcs);
             // The site's DICOM services file, a copy of the one that the program ships, into which the editor saves its nodes.
             string services = Path.Combine(config, "dcmservices.xml");
             using (Stream shipped = typeof(DicomNodeEditorCore).Assembly.GetManifestResourceStream("lornevia.application.ui.dicomnodeeditor.resources.lornevia.application.dcmservices.xml"), copy = File.Create(services))
@@ -333,12 +338,11 @@ namespace Lornevia.Tests
                 Assert.True(Ui.Until(() => File.ReadAllText(services).Contains("<application name=\"ECHOSCP\" presAddress=\"127.0.0.1:" + port + "\"")), "the node was not saved into the services file");
                 // The saved node reads back as a valid node (as the editor reads it when it opens again).
                 Assert.True(DicomNodeUtility.getDicomNode(Path.Combine(config, "DCconfig"), "ECHOSCP").isValidNode(), "the saved node does not read back");
-                Assert.True(Ui.Until(() => { try { new TcpClient("127.0.0.1", dcs).Close(); return true; } catch (SocketException) { return false; } }), "the DcS did not restart");
+                Assert.True(Ui.Until(() => { try { new TcpClient("127.0.0.1", dcs.Port).Close(); return true; } catch (SocketException) { return false; } }), "the DcS did not restart");
             }
             finally
             {
                 scp.Dispose();
-                lornevia.application.services.iap.IAPMgr.stopDcS();
             }
         }
 
@@ -515,6 +519,43 @@ namespace Lornevia.Tests
             while (!Call(condition) && watch.ElapsedMilliseconds < timeoutMs)
                 Thread.Sleep(50);
             return Call(condition);
+        }
+    }
+
+    /// <summary>
+    /// The DcS DICOM server that a study list on the DbS starts (IAPMgr.startDcS, its stand-in dcmtk's storescp), at a
+    /// free port (DcPort) rather than the default; a test that makes one stops it when it ends.
+    /// </summary>
+    internal sealed class DcServer : lornevia.application.services.iap.IAPMgr.Listener, IDisposable
+    {
+        public readonly int Port = Dcmtk.FreePort();
+        private volatile bool started;
+
+        public DcServer()
+        {
+            lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DcPort", "" + Port);
+            lornevia.application.services.iap.IAPMgr.addListener(this);
+        }
+
+        public string serverStarting(lornevia.application.services.iap.IAPMgr.Server server, string options)
+        {
+            started |= server == lornevia.application.services.iap.IAPMgr.Server.DcS;
+            return options;
+        }
+
+        public void Dispose()
+        {
+            lornevia.application.services.iap.IAPMgr.removeListener(this);
+            if (!started)
+                return;
+            // Its start script (run on its own) ends once the DcS listens; the stop script stops the one it started.
+            Func<bool> running = lornevia.application.services.iap.IAPMgr.isDcServerRunning;
+            for (int i = 0; i < 200 && !running(); i++)
+                Thread.Sleep(100);
+            lornevia.application.services.iap.IAPMgr.stopDcS();
+            for (int i = 0; i < 200 && running(); i++)
+                Thread.Sleep(100);
+            Assert.False(running(), "the DcS at " + Port + " did not stop");
         }
     }
 }

@@ -79,7 +79,8 @@ namespace Lornevia.Tests
             return child;
         }
 
-        /// <summary>A dcmtk Q/R node (AE QRSCP) holding the given files, which moves to this AE.</summary>
+        /// <summary>A dcmtk Q/R node (AE QRSCP) holding the given files, which moves to this AE (in one process, so that
+        /// no forked child outlives it).</summary>
         private static Peer QueryRetrieveNode(int port, params string[] files)
         {
             string dir = Dcmtk.TempDir();
@@ -93,7 +94,7 @@ namespace Lornevia.Tests
                 File.Copy(file, copy);
                 Assert.Equal(0, Dcmtk.Run("dcmqridx", Path.Combine(dir, "db") + " " + copy));
             }
-            return Dcmtk.Start("dcmqrscp", "-c " + Path.Combine(dir, "dcmqrscp.cfg"), port);
+            return Dcmtk.Start("dcmqrscp", "--single-process -c " + Path.Combine(dir, "dcmqrscp.cfg"), port);
         }
 
         [Fact]

@@ -14,6 +14,8 @@ namespace Lornevia.Tests
 {
     public class MirrorProductTests : IDisposable
     {
+        private readonly DcServer dcs = new DcServer();
+
         public MirrorProductTests()
         {
             Unbind();
@@ -22,6 +24,7 @@ namespace Lornevia.Tests
         public void Dispose()
         {
             Unbind();
+            dcs.Dispose();
         }
 
         /// <summary>

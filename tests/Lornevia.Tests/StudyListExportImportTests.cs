@@ -17,8 +17,15 @@ namespace Lornevia.Tests
     /// imported into the DbS stand-in through the import form while the list is open, appears in it; the listed study,
     /// exported through the export form to a folder, gives its Part-10 file (under DICOM, with a DICOMDIR).
     /// </summary>
-    public class StudyListExportImportTests
+    public class StudyListExportImportTests : IDisposable
     {
+        private readonly DcServer dcs = new DcServer();
+
+        public void Dispose()
+        {
+            dcs.Dispose();
+        }
+
         private static object Get(object owner, string name)
         {
             for (Type type = owner.GetType(); ; type = type.BaseType)

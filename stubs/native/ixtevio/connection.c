@@ -312,12 +312,14 @@ EXPORT int Connection_getNextHandle(int64_t peer)
 
 EXPORT int Connection_getCapacity(int64_t peer)
 {
-    return ((channel *)(intptr_t)peer)->capacity;
+    channel *ch = (channel *)(intptr_t)peer;
+    return ch ? ch->capacity : 0;
 }
 
 EXPORT int Connection_getClientHandle(int64_t peer)
 {
-    return ((channel *)(intptr_t)peer)->client;
+    channel *ch = (channel *)(intptr_t)peer;
+    return ch ? ch->client : 0;
 }
 
 EXPORT void Connection_destroy(int64_t peer)
