@@ -106,6 +106,30 @@ namespace Lornevia.Tests
             }
         }
 
+        /// <summary>
+        /// A services file that can't be read fails each use of the default context (the node editor's Verify too),
+        /// naming the file, until it can be read. The context is taken out first, as a new process finds it.
+        /// </summary>
+        [Fact]
+        public void AMissingServicesFileFailsEachUseUntilItCanBeRead()
+        {
+            string file = Platform.getSystemProperty("lornevia/application/ui/dicomnodeeditor/DcmServicesFile");
+            string missing = Path.Combine(Dcmtk.TempDir(), "missing.xml");
+            ((java.util.Hashtable)typeof(DicomContext).GetField("contexts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .GetValue(null)).remove(DicomContext.DEFAULT);
+            Platform.setSystemProperty("lornevia/application/ui/dicomnodeeditor/DcmServicesFile", missing);
+            try
+            {
+                Assert.Contains(missing, Assert.ThrowsAny<System.Exception>(() => Context()).Message);
+                Assert.Contains(missing, Assert.ThrowsAny<System.Exception>(() => DicomNodeEditorCore.doEcho("LORNEVIA", "PEER", "127.0.0.1:" + PeerPort)).Message);
+            }
+            finally
+            {
+                Platform.setSystemProperty("lornevia/application/ui/dicomnodeeditor/DcmServicesFile", file);
+            }
+            Assert.NotNull(Context().getAE("PEER"));
+        }
+
         [Fact]
         public void ImageIsStoredOnTheNode()
         {

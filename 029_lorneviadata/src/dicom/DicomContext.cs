@@ -125,16 +125,18 @@ namespace lornevia.data.dicom
             // instance.
             if (!contexts.containsKey(name))
             {
-               contexts.put(name, new DicomContext(name));
+               DicomContext context = new DicomContext(name);
                // The default context gets the AEs and services of the file that the node editor's DcmServicesFile
-               // preference names (by default the one that ships beside the node editor).
+               // preference names (by default the one that ships beside the node editor), before it is stored, so a
+               // file that can't be read fails every use until it can.
                if (DEFAULT.Equals(name))
                {
                   Reader services = Preference.getReader(lornevia.application.core.utilities.ResourceHandler.asResource(lornevia.application.core.utilities.Locator.getAbsolutePath(
                      Preference.getString(Class.FromType(typeof(lornevia.application.ui.dicomnodeeditor.DicomNodeEditorCore)), lornevia.application.ui.dicomnodeeditor.DicomNodeEditorCore.DCMSERVICES_PREFERENCE, lornevia.application.ui.dicomnodeeditor.DicomNodeEditorCore.DCMSERVICES_DEFAULT))));
-                  DcmSCU.setServices((DicomContext) contexts.get(name), services);
+                  DcmSCU.setServices(context, services);
                   services.close();
                }
+               contexts.put(name, context);
             }
             return (DicomContext) contexts.get(name);
          }
