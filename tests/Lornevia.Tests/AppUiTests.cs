@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using lornevia.application.plugin;
 using lornevia.application.ui.dicomnodeeditor;
 using lornevia.application.ui.studylistbrowser;
+using lornevia.application.ui.studylistbrowser.filters;
 using lornevia.application.ui.tagbrowser;
 using lornevia.core;
 using lornevia.data.model;
@@ -119,6 +120,12 @@ namespace Lornevia.Tests
         {
             // A product registers with the server manager as it starts, which then answers the toolkit's connections.
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
+            // The study list's configuration (its columns, filters and filter fields), a copy of the one the program
+            // ships, into which it saves its filters.
+            string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-config-" + Guid.NewGuid())).FullName;
+            foreach (string file in Directory.GetFiles(Path.Combine(MonoProcess.Out, "data", "config")))
+                File.Copy(file, Path.Combine(config, Path.GetFileName(file)));
+            lornevia.util.Platform.setSystemProperty("lornevia/application/ui/studylistbrowser/data/config", config);
             Database(new[] { "PAT1", "Doe^Jane", "1.2.1", "Head", "20240105", "CT" }, new[] { "PAT2", "Roe^Rick", "1.2.2", "Chest", "20240210", "MR" },
                 new[] { "PAT1", "Doe^Jane", "1.2.3", "Knee", "20240301", "MR" });
             // The browser on a page of the product's main window, as the products place it.
@@ -154,6 +161,39 @@ namespace Lornevia.Tests
                 list.OnClick_ListViewItem_SelectSamePatient(knee, "SelectSamePatient");
             });
             Assert.Equal(new[] { "Doe,Jane", "Doe,Jane" }, Ui.Call(() => rows.SelectedItems.Cast<ListViewItem>().Select(i => i.SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Patient Name").Index].Text).ToArray()));
+            // Manage filters > New...: the new filter (with its priors) opens in the filter editor, whose summary reads
+            // its fields in words; with one modality chosen, Save keeps the filter, which the manager then lists with
+            // its summary.
+            ManageFiltersForm manage = null;
+            FilterEditorForm editor = null;
+            string[] summary = null;
+            Func<Control, string[]> words = owner => Field<RichTextBox>(Field<FilterDescriptionControl>(owner, "m_FilterDescription"), "m_Description").Text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            Script(() => Raise(list, "ManageFiltersMenuItem_Click", EventArgs.Empty),
+                () =>
+                {
+                    if ((manage = Open<ManageFiltersForm>()) == null)
+                        return false;
+                    Click(manage, "m_NewBtn_Click");
+                    return true;
+                },
+                () =>
+                {
+                    if ((editor = Open<FilterEditorForm>()) == null)
+                        return false;
+                    ModalityPane modality = Field<ModalityPane>(editor, "m_ModalityPane");
+                    modality.m_JustThese.Checked = true;
+                    modality.m_List.SetItemChecked(modality.m_List.Items.IndexOf("CT"), true);
+                    summary = words(editor);
+                    Click(editor, "m_SaveBtn_Click");
+                    return true;
+                },
+                () => Open<FilterEditorForm>() == null && Field<ListView>(manage, "m_FiltersListView").SelectedItems.Cast<ListViewItem>().Any(i => i.Text == "Filter 1"));
+            Assert.Equal(new[] { "Modality is CT", "With priors" }, summary);
+            Assert.Equal(summary, Ui.Call(() => words(manage)));
+            Ui.Call(() => Raise(manage, "m_OK_Click", EventArgs.Empty));
+            System.Xml.XmlDocument saved = new System.Xml.XmlDocument();
+            saved.Load(Path.Combine(config, "Filter.xml"));
+            Assert.Equal("CT", saved.SelectSingleNode("/Filters/Filter[@Name='Filter 1']/T00080060").InnerText);
             // Leaving the page (hidden, as the products leave a page) takes the study list's menu off the main window.
             Ui.Call(() => page.Visible = false);
             Assert.True(Ui.Until(() => form.Menu == null || !form.Menu.MenuItems.Cast<MenuItem>().Any()), "the study list's menu stayed");
