@@ -343,7 +343,7 @@ private void updateVisibility() {
       if ( currentMenu != desiredMenu ) {
          // A menu the host form set itself is never replaced.
          if ( ( currentMenu == null ) || ( currentMenu == mainMenu ) || ( currentMenu == emptyMainMenu ) ) {
-            topLevel.Menu = desiredMenu;
+            lornevia.application.interop.Win32.SetMenu(topLevel, desiredMenu);
          }
       }
    }

@@ -304,7 +304,7 @@ namespace lornevia.application.ui.studylistbrowser
 						if (show && frame.Menu != m_MainMenu)
 						{
 							m_MainMenuOld = frame.Menu;
-							frame.Menu = m_MainMenu;
+							lornevia.application.interop.Win32.SetMenu(frame, m_MainMenu);
 							if (mainMenu != null && (((lornevia.core.Actor) mainMenu).getModel()) != null)
 							{
 								((lornevia.core.Actor) mainMenu).getModel().setAt(lornevia.application.ui.mainmenu.MainMenu.Model.visible, 0, 0);
@@ -312,7 +312,7 @@ namespace lornevia.application.ui.studylistbrowser
 						}
 						else if (!show && frame.Menu == m_MainMenu)
 						{
-							frame.Menu = m_MainMenuOld;
+							lornevia.application.interop.Win32.SetMenu(frame, m_MainMenuOld);
 							m_MainMenuOld = null;
 							if (mainMenu != null && (((lornevia.core.Actor) mainMenu).getModel()) != null)
 							{

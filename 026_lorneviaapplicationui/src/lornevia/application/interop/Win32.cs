@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
@@ -111,6 +112,18 @@ namespace lornevia.application.interop
                 left += column.Width;
             }
             return info.iItem;
+        }
+
+        /// <summary>
+        /// SetMenu: gives the form its menu bar and lays the form out in the client area below the bar, as Windows
+        /// does. Mono's Form.Menu takes the bar's height off the client size it last knew, at every menu set, and
+        /// lays nothing out, so the docked pages ran below the window: the client size is read again from the window.
+        /// </summary>
+        public static void SetMenu(Form form, MainMenu menu)
+        {
+            form.Menu = menu;
+            typeof(Control).GetMethod("UpdateBounds", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(form, null);
+            form.PerformLayout();
         }
 
         /// <summary>Brings the form behind a window handle of this process to the front.</summary>
