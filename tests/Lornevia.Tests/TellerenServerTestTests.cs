@@ -39,11 +39,8 @@ namespace Lornevia.Tests
             File.Delete(results);
             Log log = new Log();
             lornevia.application.services.logger.Logger4n.getRootLoggerInstance().addHandler(log);
-            // The self test loads as soon as the protocol is built, at the start; the server answers once the measure
-            // controls have the product (TellerenTests.HookUpProduct).
-            TellerenTests.server.answering.Reset();
+            // The self test loads as soon as the protocol is built, at the start.
             TellerenTests.Started started = TellerenTests.Product();
-            TellerenTests.server.answering.Set();
 
             Assert.StartsWith("Starting GALVOTIX tests on ", File.ReadAllText(results));
             Assert.True(log.Has("Starting GALVOTIX tests on "), log.ToString());
@@ -59,7 +56,7 @@ namespace Lornevia.Tests
             for (int i = 0; i < 300 && !drawn(); i++)
                 Thread.Sleep(100);
             Assert.True(drawn());
-            Assert.Contains(TellerenTests.server.requests, r => r.StartsWith("/stack?") && r.Contains("id=" + TellerenTests.SeriesUid));
+            Assert.Contains(TellerenTests.Requests(), r => r.StartsWith("/stack?") && r.Contains("id=" + TellerenTests.SeriesUid));
         }
 
         /// <summary>Takes the application's log messages.</summary>

@@ -32,6 +32,8 @@ namespace Lornevia.Tests
     public class TellerenTests
     {
         internal const string SeriesUid = "1.2.3.4", SopUid = "1.2.3.4.5", SopUid2 = "1.2.3.4.6";
+        /// <summary>A second series of the study, and its first image.</summary>
+        private const string NextSeriesUid = "1.2.3.7", NextSopUid = "1.2.3.7.5";
         private const int Size = 64;
         private static readonly Postmaster postmaster;
         /// <summary>The server of the tests, and the product, started once: c4 hosts one Telleren in a process.</summary>
@@ -67,7 +69,7 @@ namespace Lornevia.Tests
             Assert.Equal(MainUI.Page.Review, OnUi(() => started.product.getMainUI().getCurrentPage()));
 
             Load(started);
-            Assert.Contains(server.requests, r => r.StartsWith("/stack?") && Get(r, "get") == "slices" && Get(r, "id") == SeriesUid);
+            Assert.Contains(Requests(), r => r.StartsWith("/stack?") && Get(r, "get") == "slices" && Get(r, "id") == SeriesUid);
             OnUi(() =>
             {
                 // The study is the product's active data, wired to the review page's data port.
@@ -82,7 +84,7 @@ namespace Lornevia.Tests
             // screen window (window centre 500, width 1000): its bright square (900) as 229, the dark rest (100) as 26.
             for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229) && Shows(started, 12, 32, 26)); i++)
                 Thread.Sleep(100);
-            Assert.Contains(server.requests, r => r.StartsWith("/render?") && Get(r, "sop") == SopUid);
+            Assert.Contains(Requests(), r => r.StartsWith("/render?") && Get(r, "sop") == SopUid);
             Assert.True(OnUi(() => Shows(started, 32, 32, 229) && Shows(started, 12, 32, 26)), "the image is not drawn");
         }
 
@@ -177,21 +179,19 @@ namespace Lornevia.Tests
             return roles.getModel().getBooleanAt(lornevia.application.mirror.data.utilities.UserRoleManager.Model.drawMeasurements, 0, false);
         }
 
-        /// <summary>Gives the 2D protocol's measure controls the product, as the viewing controls' hookUpProduct would
-        /// (it fails on their product ports, see the README).</summary>
-        internal static int HookUpProduct(Telleren product)
-        {
-            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)product.getMainUI().getViewPage();
-            ((Portal)viewPage.getCurrentPage().getObjects().get("MeasureControls")).port("#ProductPort").connect(product);
-            return 0;
-        }
-
         /// <summary>The review page's view of the loaded series.</summary>
         private static DataView Review(Started started)
         {
             NetContext context = (NetContext)started.product.getDataContext();
             lornevia.application.mirror.data.Study study = (lornevia.application.mirror.data.Study)context.studies().iterator().next();
             return ((lornevia.application.mirror.data.Series)study.series().iterator().next()).review();
+        }
+
+        /// <summary>The requests the server was sent so far, copied under the lock its threads take.</summary>
+        internal static List<string> Requests()
+        {
+            lock (server.requests)
+                return new List<string>(server.requests);
         }
 
         /// <summary>The last body of the given type that the server was sent.</summary>
@@ -220,16 +220,15 @@ namespace Lornevia.Tests
             for (int i = 0; i < 600 && !result.isComplete(); i++)
                 Thread.Sleep(100);
             Assert.True(result.isComplete());
-            OnUi(() => HookUpProduct(product));
             return new Started { product = product, requestorPort = requestor };
         }
 
         /// <summary>Asks the product's requestor to load the series, as a browser link does, and waits until it is read.</summary>
-        private static void Load(Started started)
+        private static void Load(Started started, string series = SeriesUid)
         {
             DataView before = OnUi(() => ReviewOrNull(started));
             byte[] gif = new WebClient().DownloadData("http://127.0.0.1:" + started.requestorPort + "/?host=http://127.0.0.1:" + server.port
-                + "&archive=http://127.0.0.1:" + server.port + "/archive&uid=" + SeriesUid);
+                + "&archive=http://127.0.0.1:" + server.port + "/archive&uid=" + series);
             Assert.Equal("GIF89a", Encoding.ASCII.GetString(gif, 0, 6));
             // Once the markups of every series are read, the server's user is the current user.
             for (int i = 0; i < 300 && !OnUi(() => ReviewOrNull(started) != before && CurrentUser() == "alice"); i++)
@@ -308,13 +307,14 @@ namespace Lornevia.Tests
         private static Response Archive(Request request)
         {
             if (request.target.StartsWith("/stack"))
-                return Stack(2, Get(request.target, "get") == "slices" ? Slices() : new byte[0]);
+                return Stack(2, Get(request.target, "get") == "slices" ? Slices(Get(request.target, "id")) : new byte[0]);
             if (request.target.StartsWith("/render"))
                 return Render(Get(request.target, "sop"), int.Parse(Get(request.target, "of")), int.Parse(Get(request.target, "sz")));
             byte[] gsps = Saved("application/dicom");
+            string id = Get(request.target, "id");
             if (request.target.StartsWith("/archive"))
-                return new Response("text/plain", Encoding.ASCII.GetBytes("user=alice&write=" + (writable ? "true" : "false") + "&save=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fsave%3Fid%3D" + SeriesUid
-                    + (gsps == null ? "" : "&read=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fmarkup%3Fid%3D" + SeriesUid)));
+                return new Response("text/plain", Encoding.ASCII.GetBytes("user=alice&write=" + (writable ? "true" : "false") + "&save=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fsave%3Fid%3D" + id
+                    + (gsps == null || id != SeriesUid ? "" : "&read=http%3A%2F%2F127.0.0.1%3A" + request.port + "%2Fmarkup%3Fid%3D" + SeriesUid)));
             if (request.target.StartsWith("/markup"))
                 return new Response(null, gsps);
             return new Response("text/plain", new byte[0]);
@@ -347,30 +347,31 @@ namespace Lornevia.Tests
 
         /// <summary>A /render answer: the requested range of the image's pixels, raw (OCTET: width, height, bits, then
         /// the 16-bit pixels), whose one part ends at its length. The first image holds a bright square (900) in the
-        /// middle quarter of a dark image (100), the second is dark.</summary>
+        /// middle quarter of a dark image (100), the second is dark; the next series' first image is bright.</summary>
         private static Response Render(string sop, int offset, int size)
         {
             MemoryStream stream = new MemoryStream();
             stream.Write(Ints(5330, Size, Size, 16), 0, 16);
             for (int y = 0; y < Size; y++)
                 for (int x = 0; x < Size; x++)
-                    stream.Write(BitConverter.GetBytes((short)(sop == SopUid && x >= 24 && x < 40 && y >= 24 && y < 40 ? 900 : 100)), 0, 2);
+                    stream.Write(BitConverter.GetBytes((short)(sop == SopUid && x >= 24 && x < 40 && y >= 24 && y < 40 || sop == NextSopUid ? 900 : 100)), 0, 2);
             byte[] encoded = stream.ToArray(), range = new byte[Math.Min(size, encoded.Length - offset)];
             Array.Copy(encoded, offset, range, 0, range.Length);
             return new Response(null, range, "X-Content-Layout: " + encoded.Length + "\r\n");
         }
 
-        /// <summary>The slices of the series: two CT images of 64 x 64, each "DICM", explicit little-endian elements, the end-of-set tag.</summary>
-        private static byte[] Slices()
+        /// <summary>The slices of the series: two CT images of 64 x 64 (instances .5 and .6 of the series' uid), each
+        /// "DICM", explicit little-endian elements, the end-of-set tag.</summary>
+        private static byte[] Slices(string series)
         {
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream);
-            Slice(writer, SopUid, 1);
-            Slice(writer, SopUid2, 2);
+            Slice(writer, series, series + ".5", 1);
+            Slice(writer, series, series + ".6", 2);
             return stream.ToArray();
         }
 
-        private static void Slice(BinaryWriter writer, string sop, int number)
+        private static void Slice(BinaryWriter writer, string series, string sop, int number)
         {
             writer.Write(Encoding.ASCII.GetBytes("DICM"));
             Element(writer, 0x00080016, "UI", "1.2.840.10008.5.1.4.1.1.2");
@@ -379,7 +380,7 @@ namespace Lornevia.Tests
             Element(writer, 0x00100010, "PN", "Doe^Jane");
             Element(writer, 0x00100020, "LO", "PID5");
             Element(writer, 0x0020000D, "UI", "1.2.3");
-            Element(writer, 0x0020000E, "UI", SeriesUid);
+            Element(writer, 0x0020000E, "UI", series);
             Element(writer, 0x00200013, "IS", number.ToString());
             Element(writer, 0x00200032, "DS", "0\\0\\" + number);
             Element(writer, 0x00200037, "DS", "1\\0\\0\\0\\1\\0");
@@ -430,8 +431,6 @@ namespace Lornevia.Tests
             public readonly int port;
             public readonly List<string> requests = new List<string>();
             public readonly List<Request> posts = new List<Request>();
-            /// <summary>Reset, the server holds its answers until it is set again.</summary>
-            public readonly ManualResetEvent answering = new ManualResetEvent(true);
             private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly Func<Request, Response> answer;
 
@@ -482,7 +481,6 @@ namespace Lornevia.Tests
                                 if (request.method == "POST")
                                     posts.Add(request);
                             }
-                            answering.WaitOne();
                             Response response = answer(request);
                             byte[] bytes = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + response.body.Length + "\r\n"
                                 + (response.type == null ? "" : "Content-Type: " + response.type + "\r\n") + response.headers + "\r\n");

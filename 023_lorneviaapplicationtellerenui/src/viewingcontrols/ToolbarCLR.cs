@@ -605,7 +605,9 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			{
 				toolbarCLR.configureSortOrderMenu();
 			}
-			if (((lornevia.application.ui.viewingcontrols.ViewingControls)core).getViewer() == null)
+			// The view page hands on a page's objects before its viewer, so the objects map is
+			// taken (the product hooked up) with no viewer yet; every other change needs one.
+			if (((lornevia.application.ui.viewingcontrols.ViewingControls)core).getViewer() == null && eventID != ToolbarCore.ViewingControlEvent.ObjectMapChanged)
 			{
 				toolbarCLR.stopCine();
 				return;
