@@ -86,6 +86,14 @@ namespace Lornevia.Tests
                 Thread.Sleep(100);
             Assert.Contains(Requests(), r => r.StartsWith("/render?") && Get(r, "sop") == SopUid);
             Assert.True(OnUi(() => Shows(started, 32, 32, 229) && Shows(started, 12, 32, 26)), "the image is not drawn");
+
+            // A second series loaded the same way takes the viewer's place of the first: its first image, bright all
+            // over, is drawn from its pixels.
+            Load(started, NextSeriesUid);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 12, 32, 229)); i++)
+                Thread.Sleep(100);
+            Assert.Contains(Requests(), r => r.StartsWith("/render?") && Get(r, "sop") == NextSopUid);
+            Assert.True(OnUi(() => Shows(started, 12, 32, 229) && Shows(started, 32, 32, 229)), "the second series is not drawn");
         }
 
         /// <summary>Whether the review viewer's screen window shows the grey at the image's column x, row y (the

@@ -11,8 +11,8 @@ namespace lornevia.imaging.protocol
             private PresentationEngine engine;
 
             /// <summary>
-            /// The component named here is going away and its instance is no longer an aspect, so
-            /// the instance kept here is taken off the port of each target it was wired to.
+            /// The component named here is going away or its instance is being replaced, so the
+            /// instance kept here is taken off the port of each target it was wired to.
             /// </summary>
             public override void action(lornevia.data.model.DataSet d)
             {

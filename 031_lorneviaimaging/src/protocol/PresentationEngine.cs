@@ -697,6 +697,14 @@ namespace lornevia.imaging.protocol
                 throw new java.lang.IllegalArgumentException(new java.lang.StringBuffer().append("unknown name [").append(name).append("]").ToString());
             }
 
+            // A replaced instance is first taken off the ports of its targets, which would
+            // otherwise still hold it when its successor is attached.
+            object old = component.aspects(this).@get(PresentationEngine.Model.Context.componentInstance);
+            if (old != null && old != control)
+            {
+                this.traverseAttachmentReferences(name, new PresentationEngine.TraverseAttachmentReferenceEx(this, name, old), null);
+            }
+
             component.aspects(this).@set(PresentationEngine.Model.Context.componentInstance, control);
         }
 
