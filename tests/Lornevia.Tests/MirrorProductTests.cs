@@ -134,9 +134,9 @@ namespace Lornevia.Tests
         /// <summary>
         /// Job 1: the product (refused by ProductValidator when the factory makes it; started just behind that check)
         /// opens on the Login page; a user of the site's roles logs in and gets the Load page: the study list of the
-        /// DbS database with one load choice per workflow. A study loaded with a workflow whose criteria it misses is
-        /// refused (the workflow's modalities told) and cleared; loaded with one it meets, its images are checked for
-        /// validity and it is reviewed.
+        /// DbS database with one load choice per workflow. A study chosen there (its series shown as chosen in the
+        /// series list) and loaded with a workflow whose criteria it misses is refused (the workflow's modalities told)
+        /// and cleared; loaded with one it meets, its images are checked for validity and it is reviewed.
         /// </summary>
         [Fact]
         public void ProductStartsOnLoginAndLoad()
@@ -167,16 +167,18 @@ namespace Lornevia.Tests
             MenuItem load = Field<MenuItem>(list, "m_LoadMenuItem");
             Assert.Equal(new[] { "fDM Analysis", "PET Analysis", "PET/CT Analysis", "Lesion Analysis" }, Ui.Call(() => load.MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray()));
             ListView rows = Field<ListView>(Field<lornevia.application.ui.studylistbrowser.CDataListView>(list, "m_DataListView"), "m_ListView");
-            Assert.True(Ui.Until(() => rows.Items.Count == 1), "no study listed");
+            Assert.True(Ui.Until(() => rows.Items.Count == 1 && ((System.Xml.XmlNode)rows.Items[0].Tag).SelectNodes("Series/Image").Count == files.Length), "no study listed with its images");
 
-            // A load choice is stored as the selected one, and the study's files are loaded, as the study list loads
-            // the files of the selected study (LoadImagesWithP10s).
-            lornevia.application.ui.studylistbrowser.StudyListBrowserCLR browser = (lornevia.application.ui.studylistbrowser.StudyListBrowserCLR)Ui.Call(() => product.getMainUI().getDataBrowser());
-            Action<string> loadWith = workflow => Ui.Call(() =>
+            // The study's row clicked (selected), View > Series list shows its series, ticked as chosen; a load choice
+            // of File > Load loads the chosen series of the selected study with that workflow.
+            ListView series = Field<ListView>(Field<lornevia.application.ui.studylistbrowser.SeriesListCtrl>(list, "m_SeriesListCtrl"), "m_ListView");
+            Ui.Call(() =>
             {
-                browser.getModel().setAt(lornevia.application.ui.studylistbrowser.StudyListBrowser.Model.loadButtonSelected, 0, workflow);
-                browser.LoadImagesWithP10s(files);
+                rows.Items[0].Selected = true;
+                Field<MenuItem>(list, "m_SeriesListMenuItem").PerformClick();
             });
+            Assert.True(Ui.Call(() => series.Visible && series.Items.Count == 1 && series.Items[0].Checked), "the series list does not show the study's series as chosen");
+            Action<string> loadWith = workflow => Ui.Call(() => load.MenuItems.Cast<MenuItem>().Single(m => m.Text == workflow).PerformClick());
             using (Dialogs dialogs = new Dialogs("OK"))
             {
                 loadWith("fDM Analysis");
@@ -188,6 +190,7 @@ namespace Lornevia.Tests
 
                 loadWith("PET Analysis");
                 Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "the study was not reviewed");
+                Assert.Equal(files.Length, Ui.Call(() => product.getMirrorContext().getSource().content().size()));
             }
         }
 
@@ -364,12 +367,14 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// A new DbS database (the dbserver stand-in on a free port, a new root, as the program's settings name it:
-        /// DbPort, DbRoot) holding a study of one series whose images are the given files (their file ids, in a
-        /// volume rooted at the file system's root).
+        /// DbPort, DbRoot) holding a study of one series whose images are the given files, copied onto the DbS's storage
+        /// volume (1, the folder p10files beside the root) as its writer files them.
         /// </summary>
         private static void Database(string study, string modality, params string[] files)
         {
-            string root = TempDir();
+            string root = Path.Combine(TempDir(), "dbs"), volume = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(root), "p10files")).FullName;
+            foreach (string file in files)
+                File.Copy(file, Path.Combine(volume, Path.GetFileName(file)));
             int port = FreePort();
             lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbPort", "" + port);
             lornevia.util.Platform.setSystemProperty("lornevia/application/services/iap/DbRoot", root);
@@ -380,7 +385,7 @@ namespace Lornevia.Tests
             int se = DbsTests.Store(connection, "Series", DbsTests.Value(0x0020000E, study + ".1"), DbsTests.Value(0x00310020, st), DbsTests.Value(0x0020000D, study), DbsTests.Value(0x00080060, modality));
             for (int i = 0; i < files.Length; i++)
                 DbsTests.Store(connection, "Image", DbsTests.Value(0x00080018, study + ".1." + (i + 1)), DbsTests.Value(0x0020000E, study + ".1"), DbsTests.Value(0x00290002, se),
-                    DbsTests.Value(0x00651340, files[i].TrimStart('/')), DbsTests.Value(0x00041130, "V1"));
+                    DbsTests.Value(0x00651340, Path.GetFileName(files[i])), DbsTests.Value(0x00041130, "1"));
             lornevia.toolkit.database.Transaction flush = connection.beginTransaction(lornevia.toolkit.database.Transaction.Type.UPDATE);
             flush.commit();
             connection.wait(flush, 20000, false);

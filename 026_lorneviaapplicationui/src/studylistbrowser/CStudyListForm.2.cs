@@ -608,7 +608,8 @@ namespace lornevia.application.ui.studylistbrowser
                     // reaches the catch in LoadAllSelectedPatients and aborts the whole load.
                     String seriesUid = xmlNode.Attributes.GetNamedItem("T0020000E").Value;
 
-                    if (clientAttribute != null && clientAttribute.Attributes.GetNamedItem("SELECTED") != null && clientAttribute.Attributes.GetNamedItem("SELECTED").Value.Equals("Y"))
+                    // A series without a ClientNode (the series list shows it ticked) is loaded, as by the navigator loader.
+                    if (clientAttribute == null || clientAttribute.Attributes.GetNamedItem("SELECTED") != null && clientAttribute.Attributes.GetNamedItem("SELECTED").Value.Equals("Y"))
                     {
                             System.Xml.XmlNodeList images = xmlNode.SelectNodes("Image");
                             // Only the first image of the series supplies the volume ID, so every
