@@ -169,15 +169,15 @@ namespace Lornevia.Tests
             ListView rows = Field<ListView>(Field<lornevia.application.ui.studylistbrowser.CDataListView>(list, "m_DataListView"), "m_ListView");
             Assert.True(Ui.Until(() => rows.Items.Count == 1 && ((System.Xml.XmlNode)rows.Items[0].Tag).SelectNodes("Series/Image").Count == files.Length), "no study listed with its images");
 
-            // The study's row clicked (selected), View > Series list shows its series, ticked as chosen; a load choice
-            // of File > Load loads the chosen series of the selected study with that workflow.
+            // The study's row clicked (selected), View > Series list shows its series (its modality), ticked as chosen; a
+            // load choice of File > Load loads the chosen series of the selected study with that workflow.
             ListView series = Field<ListView>(Field<lornevia.application.ui.studylistbrowser.SeriesListCtrl>(list, "m_SeriesListCtrl"), "m_ListView");
             Ui.Call(() =>
             {
                 rows.Items[0].Selected = true;
                 Field<MenuItem>(list, "m_SeriesListMenuItem").PerformClick();
             });
-            Assert.True(Ui.Call(() => series.Visible && series.Items.Count == 1 && series.Items[0].Checked), "the series list does not show the study's series as chosen");
+            Assert.True(Ui.Call(() => series.Visible && series.Items.Count == 1 && series.Items[0].Checked && series.Items[0].SubItems[2].Text == "PT"), "the series list does not show the study's series as chosen");
             Action<string> loadWith = workflow => Ui.Call(() => load.MenuItems.Cast<MenuItem>().Single(m => m.Text == workflow).PerformClick());
             using (Dialogs dialogs = new Dialogs("OK"))
             {
