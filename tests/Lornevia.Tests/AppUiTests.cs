@@ -201,6 +201,10 @@ namespace Lornevia.Tests
             System.Xml.XmlDocument saved = new System.Xml.XmlDocument();
             saved.Load(Path.Combine(config, "Filter.xml"));
             Assert.Equal("CT", saved.SelectSingleNode("/Filters/Filter[@Name='Filter 1']/T00080060").InnerText);
+            // Chosen from the filter list button's menu, the saved filter lists the CT study alone: its priors ask for
+            // other studies of the patient, no condition on the study.
+            Ui.Call(() => Field<ContextMenu>(list, "m_FilterContextMenu").MenuItems.Cast<MenuItem>().First(i => i.Text == "Filter 1").PerformClick());
+            Assert.Equal(new[] { "Head" }, Ui.Call(() => Column(rows, "Study Description")));
             // Leaving the page (hidden, as the products leave a page) takes the study list's menu off the main window.
             Ui.Call(() => page.Visible = false);
             Assert.True(Ui.Until(() => form.Menu == null || !form.Menu.MenuItems.Cast<MenuItem>().Any()), "the study list's menu stayed");
