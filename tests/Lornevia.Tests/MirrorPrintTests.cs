@@ -29,6 +29,7 @@ namespace Lornevia.Tests
         /// Job 3, print: File > Print on the 2D review page opens the film composer on the page's protocol. The
         /// protocol captured (the composer's "protocol" capture choice) is a sheet of its own, printed as a
         /// printable copy of that protocol by the filmer to the hardcopy server's Disk printer, into the film file.
+        /// The composer's texts come from the hardcopy resource bundle: its title, its capture choices and its sheet label.
         /// </summary>
         [Fact]
         public void ReviewPageIsPrintedOnFilm()
@@ -52,10 +53,15 @@ namespace Lornevia.Tests
             {
                 FilmComposerUserControl control = (FilmComposerUserControl)composer.Controls[0];
                 FilmComposerController controller = composer.getController();
+                Assert.Equal("Print", composer.Text);
                 ComboBox choices = Field<ComboBox>(control, "cmbCapture");
-                choices.SelectedItem = choices.Items.Cast<string>().Last(choice => choice.Contains("Protocol"));
+                Assert.Equal(new[] { "Capture Cell", "Capture Page", "Capture All", "Quick Capture", "Capture Protocol" }, choices.Items.Cast<string>());
+                Assert.Equal("Capture Cell", choices.Text);
+                choices.SelectedItem = "Capture Protocol";
+                Assert.Equal("Capture Protocol", Field<Button>(control, "cmdCapture").Text);
                 Click(control, "cmdCapture");
                 Assert.Equal(1, controller.getPageCount());
+                Assert.Equal("Sheet 1 of 1", Field<Label>(control, "lblSheet").Text);
 
                 controller.setPrinter("Disk");
                 controller.hpjModel.setFile(film);

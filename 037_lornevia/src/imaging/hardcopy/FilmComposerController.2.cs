@@ -21,14 +21,17 @@ namespace lornevia.imaging.hardcopy
 			}
 
 			/// <summary>
-			/// The dialog defaults: printing to a printer, and the sheet layouts offered, named by
-			/// their columns and rows.
+			/// The dialog defaults: printing to a printer, the capture choices' labels (from the
+			/// hardcopy resource bundle), and the sheet layouts offered, named by their columns and rows.
 			/// </summary>
 			private static DataSet newModel()
 			{
 				DataSet defaults = lornevia.core.ContextBroker.infospace().createDataSet(Config.Element);
 				ConfigHelper.setProperty(defaults, 1074221074, Property.IS_PRINT_TO_FILE, new int[] { 0 });
 				ConfigHelper.setProperty(defaults, 1074221074, Property.IS_SECONDARY_CAPTURE, new int[] { 0 });
+				string[] captures = new string[] { Property.CAPTURE_CELL, Property.CAPTURE_PAGE, Property.CAPTURE_ALL, Property.CAPTURE_QUICK, Property.CAPTURE_PROTOCOL };
+				for (int i = 0; i < captures.Length; i++)
+					ConfigHelper.setProperty(defaults, 1074221089, captures[i], getLrmInstance().getStringResource(klass, "lornevia.imaging.hardcopy.resources.HardCopyResource", captures[i]));
 				DataSet layouts = ConfigHelper.create(Property.LAYOUTS);
 				string[] names = new string[] { "1x1", "1x2", "2x2", "2x3", "3x3", "3x4", "4x5" };
 				for (int i = 0; i < names.Length; i++)

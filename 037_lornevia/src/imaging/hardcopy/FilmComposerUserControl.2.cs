@@ -13,26 +13,15 @@ namespace lornevia.imaging.hardcopy
 		public partial class GUIInfoModel
 		{
 			/// <summary>
-			/// Holds a label for every GUI label key: its localized text, or the key itself made
-			/// readable ("#Print_to_File" reads "Print to File") where there is none.
+			/// Holds a label for every GUI label key: its localized text from the hardcopy resource bundle.
 			/// </summary>
 			private void loadModel()
 			{
 				this.guiLabelsModel = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
 				foreach (System.Reflection.FieldInfo field in typeof(GUILabels).GetFields())
 				{
-					string key = field.GetValue(null) as string;
-					if (key == null)
-						continue;
-					string text = null;
-					try
-					{
-						text = FilmComposerUserControl.getLrmInstance().getStringResource(java.lang.Class.FromType(typeof(FilmComposerUserControl)), resourceFileBaseName, key);
-					}
-					catch (System.Exception)
-					{
-					}
-					ConfigHelper.setProperty(this.guiLabelsModel, 1074221089, key, text != null ? text : key.TrimStart('#').Replace('_', ' '));
+					string key = (string) field.GetValue(null);
+					ConfigHelper.setProperty(this.guiLabelsModel, 1074221089, key, FilmComposerUserControl.getLrmInstance().getStringResource(java.lang.Class.FromType(typeof(FilmComposerUserControl)), resourceFileBaseName, key));
 				}
 			}
 		}

@@ -775,7 +775,7 @@ namespace lornevia.imaging.hardcopy
 		/// <summary>
 		/// Rebuilds the capture and delete choices according to the configuration. "Capture cell"
 		/// and "Delete all" are always offered, and cmdDelete takes the first delete choice that is
-		/// enabled.
+		/// enabled; each choice box shows the choice its button takes.
 		/// </summary>
 		private void updateGUILabels()
 		{
@@ -808,6 +808,7 @@ namespace lornevia.imaging.hardcopy
 			}
 
 			this.cmdCapture.Text = this.getConfigString("#Capture_Cell");
+			this.cmbCapture.SelectedIndex = 0;
 
 			this.cmbDelete.Items.Clear();
 			string defaultString = null;
@@ -843,6 +844,7 @@ namespace lornevia.imaging.hardcopy
 				defaultString = temp;
 			}
 			this.cmdDelete.Text = defaultString;
+			this.cmbDelete.SelectedIndex = 0;
 
 			this.tpCompose.Text = (string)(this.guiModel().getProperty(
 					FilmComposerUserControl.GUIInfoModel.GUILabels.COMPOSE));
