@@ -45,7 +45,10 @@ runall='for c in "$@"; do
 done'
 rm -f out/test-exits.txt
 if [ -z "$DISPLAY" ]; then
-  xvfb-run -a -s "-screen 0 1280x1024x24" bash -c "$runall" runall $classes
+  # The pointer rests in the screen's corner, off the splash screen that a product opens at the centre (where Xvfb puts
+  # the pointer) on a thread of its own: Mono's X11 driver fails when two threads pump the hover of the one pointer
+  # (the splash's loop ended with an ArgumentNullException in its hover timer, and it never closed).
+  xvfb-run -a -s "-screen 0 1280x1024x24" bash -c "xdotool mousemove 1279 1023; $runall" runall $classes
 else
   bash -c "$runall" runall $classes
 fi

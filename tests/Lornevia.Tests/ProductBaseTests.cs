@@ -21,6 +21,9 @@ namespace Lornevia.Tests
         {
             // The c4 set-up (catalog folders, toolkit thread, master hub) is the c4 tests'.
             RuntimeHelpers.RunClassConstructor(typeof(C4Tests).TypeHandle);
+            // The imaging server (the stand-in, started by the toolkit's connection) on a free port, as for the mirror.
+            if (java.lang.System.getProperty("lornevia/imaging/ImagingContext.imaging") == null)
+                java.lang.System.setProperty("lornevia/imaging/ImagingContext.imaging", "localhost:" + Dcmtk.FreePort());
             File.WriteAllText(Path.Combine(ProductCatalog.getUserCatalogLocation(), PlugInProduct.Identifier + ".xml"),
                 "<?xml version=\"1.0\"?><Product><Information><productIdentifier>" + PlugInProduct.Identifier + "</productIdentifier>" +
                 "<productName>Plug-in</productName><productVersion>1.0</productVersion><productLocation>" + MonoProcess.Out +

@@ -47,6 +47,9 @@ namespace Lornevia.Tests
             ContextBroker.supersede(ContextBroker.DEFAULT_INFOSPACE, java.lang.Class.FromType(typeof(DataSpace)));
             typeof(lornevia.data.dicom.DicomContext).GetField("dicomLic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
                 .SetValue(null, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(lornevia.toolkit.licensing.License)));
+            // The imaging server (the stand-in, started by the toolkit's connection) on a free port, not on the default
+            // one, where the server of a product that has just ended may still be going.
+            java.lang.System.setProperty("lornevia/imaging/ImagingContext.imaging", "localhost:" + FreePort());
             // The product runs on the thread of the postmaster and its message loop, as on the program's main thread.
             ManualResetEvent bound = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
