@@ -96,18 +96,63 @@ namespace Lornevia.Tests
             Assert.True(OnUi(() => Shows(started, 12, 32, 229) && Shows(started, 32, 32, 229)), "the second series is not drawn");
         }
 
-        /// <summary>Whether the review viewer's screen window shows the grey at the image's column x, row y (the
-        /// square image fit into the window).</summary>
-        private static bool Shows(Started started, int x, int y, int grey)
+        /// <summary>
+        /// A user draws a lesion line: RECIST (offered by the viewer's interaction scheme) chosen on the toolbar (its click
+        /// handler), a left drag on the viewer's image across the bright square (16 pixels of 1 mm), made of the image
+        /// area's window messages. The measure controls give the line a row in alice's active layer: Tumor 1 (the lesion
+        /// controls' first lesion), some 16 mm (the drag's ends are screen pixels).
+        /// </summary>
+        [Fact]
+        public void ALesionLineDrawnWithTheToolbarsRecistToolIsMeasured()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            object measure = OnUi(() => ((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("MeasureControls"));
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = (lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore)typeof(lornevia.application.mirror.ui.measurecontrols.MeasureControlsCLR)
+                .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(measure);
+            OnUi(() =>
+            {
+                object toolbar = started.product.getMainUI().getViewingControls();
+                System.Windows.Forms.ToolStripItem recist = (System.Windows.Forms.ToolStripItem)((java.util.HashMap)toolbar.GetType().GetField("toolMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toolbar)).get("recist.drawtarget");
+                Assert.True(recist.Enabled);
+                toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { recist, EventArgs.Empty });
+                System.Windows.Forms.Control area = Area(started);
+                System.Drawing.Point from = At(area, 24, 32), to = At(area, 40, 32);
+                InteractionTests.Drag(area.Parent, from.X + area.Left, from.Y + area.Top, to.X + area.Left, to.Y + area.Top);
+                return 0;
+            });
+            for (int i = 0; i < 100 && OnUi(() => core.getNumberOfRows()) < 2; i++)
+                Thread.Sleep(100);
+            string[] row = OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, core.getNumberOfColumns()), c => core.getCellValue(1, c))));
+            Assert.Contains("Tumor 1", row);
+            Assert.Contains(row, v => v.EndsWith(" mm") && Math.Abs(double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) - 16) < 1);
+        }
+
+        /// <summary>The review viewer's screen window (its image area).</summary>
+        private static System.Windows.Forms.Control Area(Started started)
         {
             lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage();
             lornevia.imaging.protocol.Composer review = (lornevia.imaging.protocol.Composer)viewPage.getCurrentPage().getObjects().get("Review.1");
             lornevia.toolkit.imaging.ScreenWindow window = ((lornevia.imaging.viewer.FormsViewer)review.component("Viewer.2D")).portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
-            System.Windows.Forms.Control area = window == null ? null : System.Windows.Forms.Control.FromHandle((IntPtr)window.getWindowHandle());
+            return window == null ? null : System.Windows.Forms.Control.FromHandle((IntPtr)window.getWindowHandle());
+        }
+
+        /// <summary>Where the image's column x, row y lies in the image area (the square image fit into it).</summary>
+        private static System.Drawing.Point At(System.Windows.Forms.Control area, int x, int y)
+        {
+            double w = area.ClientSize.Width, h = area.ClientSize.Height, unit = Math.Min(w, h) / Size;
+            return new System.Drawing.Point((int)(w / 2 + (x - Size / 2) * unit), (int)(h / 2 + (y - Size / 2) * unit));
+        }
+
+        /// <summary>Whether the review viewer's screen window shows the grey at the image's column x, row y.</summary>
+        private static bool Shows(Started started, int x, int y, int grey)
+        {
+            System.Windows.Forms.Control area = Area(started);
             if (area == null || Math.Min(area.ClientSize.Width, area.ClientSize.Height) < Size)
                 return false;
-            double w = area.ClientSize.Width, h = area.ClientSize.Height, unit = Math.Min(w, h) / Size;
-            System.Drawing.Point at = area.PointToScreen(new System.Drawing.Point((int)(w / 2 + (x - Size / 2) * unit), (int)(h / 2 + (y - Size / 2) * unit)));
+            System.Drawing.Point at = area.PointToScreen(At(area, x, y));
             using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(1, 1))
             {
                 using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(shot))

@@ -16,6 +16,10 @@ namespace lornevia.application.ui.viewingcontrols
 			viewerInfo.setViewer( viewer);
 			getViewer().port( ANY_PORT).addListener( anyPortSink);
 			getViewer().port( ARBITRATOR_PORT).addListener( arbitratorPortSink);
+			// A scheme the viewer was given before it came here (as a page's scheme is) is taken up
+			// as its connection would be.
+			if (getViewer().port( ARBITRATOR_PORT).count() > 0)
+				arbitratorPortSink.connected( getViewer().port( ARBITRATOR_PORT).pin( 0));
 			DataEntity[] schemes = getViewerModel() != null ? getViewerModel().select( ".//viewer:Scheme") : new DataEntity[ 0];
 			colourSchemeModelSentry.setDataSet( schemes.Length > 0 ? ( DataSet) schemes[ 0] : null);
 			if (currentDataView != null)
