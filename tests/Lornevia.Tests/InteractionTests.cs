@@ -23,7 +23,7 @@ namespace Lornevia.Tests
     {
         internal const string Scheme =
             "<interactionscheme:InteractionScheme xmlns:interactionscheme=\"urn:lornevia.application.imaging.interactors.InteractionScheme$Infoset/InteractionSchemeInfoset.xml\" xmlns:config=\"urn:lornevia.data.Config/config.xml\">" +
-            "<interactionscheme:configuration><interactionscheme:Configuration><interactionscheme:current>WindowLevel</interactionscheme:current>" +
+            "<interactionscheme:configuration><interactionscheme:Configuration><interactionscheme:current>greyscale.wl</interactionscheme:current>" +
             "<interactionscheme:group><interactionscheme:Group><config:name>Tools</config:name><config:index>0</config:index><interactionscheme:label>Tools</interactionscheme:label>" +
             "<interactionscheme:interaction>{0}</interactionscheme:interaction></interactionscheme:Group></interactionscheme:group>" +
             "</interactionscheme:Configuration></interactionscheme:configuration></interactionscheme:InteractionScheme>";
@@ -71,7 +71,7 @@ namespace Lornevia.Tests
             DataNode image = ImagingTests.Image((x, y) => x >= 24 && x < 40 && y >= 24 && y < 40 ? 900 : 100);
             InteractionScheme.Model.template();
             string file = Path.Combine(AppFixture.NewFolder(), "scheme.xml");
-            File.WriteAllText(file, string.Format(Scheme, string.Format(Item, "WindowLevel", 0) + string.Format(Item, "Zoom", 1) + string.Format(Item, "Pan", 2)));
+            File.WriteAllText(file, string.Format(Scheme, string.Format(Item, "greyscale.wl", 0) + string.Format(Item, "displayedarea.zoom", 1) + string.Format(Item, "displayedarea.pan", 2)));
             Ui.Call(() =>
             {
                 Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
@@ -113,7 +113,7 @@ namespace Lornevia.Tests
                 DataSet area = ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null);
                 Func<double[]> corners = () => new[] { GeomTrafo.getTLHC(area).getX(), GeomTrafo.getBRHC(area).getX() };
                 Assert.Equal(new[] { 1.0, 64 }, corners());
-                scheme.setCurrentInteraction("Zoom");
+                scheme.setCurrentInteraction("displayedarea.zoom");
                 center = Value(voi, Dicom.windowCenter);
                 Drag(pane, cx, cy, cx, cy - 8);
                 Assert.True(Until(() => corners()[0] > 1 && corners()[1] < 64, 10), "zoom unchanged");
@@ -125,7 +125,7 @@ namespace Lornevia.Tests
                 double[] zoomed = corners();
                 Func<int, double> imageX = x => viewer.cell(0).cellToImage(new java.awt.Point(x, cy)).getX();
                 double covered = imageX(cx + 120) - imageX(cx);
-                scheme.setCurrentInteraction("Pan");
+                scheme.setCurrentInteraction("displayedarea.pan");
                 Drag(pane, cx, cy, cx + 120, cy);
                 Assert.True(Until(() => corners()[0] < zoomed[0], 10), "pan unchanged");
                 Assert.InRange(corners()[0], zoomed[0] - covered - 0.5, zoomed[0] - covered + 0.5);
@@ -158,7 +158,7 @@ namespace Lornevia.Tests
             DataNode[] images = Stack(4);
             InteractionScheme.Model.template();
             string file = Path.Combine(AppFixture.NewFolder(), "scheme.xml");
-            File.WriteAllText(file, string.Format(Scheme, string.Format(Item, "WindowLevel", 0) + string.Format(Item, "graphicannotation.measure", 1) + string.Format(Item, "scroll.down", 2)));
+            File.WriteAllText(file, string.Format(Scheme, string.Format(Item, "greyscale.wl", 0) + string.Format(Item, "graphicannotation.measure", 1) + string.Format(Item, "scroll.down", 2)));
             Ui.Call(() =>
             {
                 Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };

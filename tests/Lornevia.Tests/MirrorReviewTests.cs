@@ -54,7 +54,8 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// The viewing controls' layout menu: choosing 2x2 for the review page's viewer (the current one, handed on by
-        /// the port chain) lays it out in four cells, which show the series' first four images.
+        /// the port chain) lays it out in four cells, which show the series' first four images. Its zoom, pan and
+        /// window/level buttons are enabled and make their interactions the current ones of the viewer's scheme.
         /// </summary>
         [Fact]
         public void LayoutChoiceChangesTheViewersCells()
@@ -67,6 +68,18 @@ namespace Lornevia.Tests
             Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get("layout@2x2")).PerformClick());
             Assert.True(Ui.Until(() => viewer.cellCount() == 4), "the viewer was not laid out in 2x2: " + Ui.Call(() => viewer.cellCount()));
             Assert.Equal(new[] { 0, 1, 2, 3 }, Ui.Call(() => Enumerable.Range(0, 4).Select(i => viewer.cell(i).getDataPoint().get(0)).ToArray()));
+            lornevia.application.imaging.interactors.InteractionScheme scheme = Ui.Call(() => (lornevia.application.imaging.interactors.InteractionScheme)page.getObjects().get("InteractionScheme"));
+            foreach (string tool in new[] { "displayedarea.zoom", "displayedarea.pan", "greyscale.wl" })
+                Ui.Call(() =>
+                {
+                    System.Windows.Forms.ToolStripItem button = (System.Windows.Forms.ToolStripItem)tools.get(tool);
+                    Assert.True(button.Enabled, tool);
+                    if (button is System.Windows.Forms.ToolStripSplitButton)
+                        ((System.Windows.Forms.ToolStripSplitButton)button).PerformButtonClick();
+                    else
+                        button.PerformClick();
+                    Assert.Equal(tool, scheme.getCurrentInteraction());
+                });
         }
 
         /// <summary>

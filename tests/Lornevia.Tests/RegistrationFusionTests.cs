@@ -115,7 +115,7 @@ namespace Lornevia.Tests
             DataNode reference = Image("1.2.3.40", true), homologous = Image("1.2.3.41", false);
             InteractionScheme.Model.template();
             string file = Path.Combine(AppFixture.NewFolder(), "scheme.xml");
-            File.WriteAllText(file, string.Format(InteractionTests.Scheme, string.Format(InteractionTests.Item, "Fusion", 0)).Replace(">WindowLevel<", ">Fusion<"));
+            File.WriteAllText(file, string.Format(InteractionTests.Scheme, string.Format(InteractionTests.Item, "Fusion", 0)).Replace(">greyscale.wl<", ">Fusion<"));
             Ui.Call(() =>
             {
                 Form form = new Form { ClientSize = new Size(300, 280), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };

@@ -103,7 +103,8 @@ namespace Lornevia.Tests
         /// A user draws a lesion line: RECIST (offered by the viewer's interaction scheme) chosen on the toolbar (its click
         /// handler), a left drag on the viewer's image across the bright square (16 pixels of 1 mm), made of the image
         /// area's window messages. The measure controls give the line a row in alice's active layer: Tumor 1 (the lesion
-        /// controls' first lesion), some 16 mm (the drag's ends are screen pixels).
+        /// controls' first lesion), some 16 mm (the drag's ends are screen pixels). Window/level chosen back on the
+        /// toolbar: the same drag widens the shown image's window.
         /// </summary>
         [Fact]
         public void ALesionLineDrawnWithTheToolbarsRecistToolIsMeasured()
@@ -115,30 +116,47 @@ namespace Lornevia.Tests
             object measure = OnUi(() => ((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("MeasureControls"));
             lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = (lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore)typeof(lornevia.application.mirror.ui.measurecontrols.MeasureControlsCLR)
                 .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(measure);
-            OnUi(() =>
+            Func<string, int> dragWith = tool => OnUi(() =>
             {
                 object toolbar = started.product.getMainUI().getViewingControls();
-                System.Windows.Forms.ToolStripItem recist = (System.Windows.Forms.ToolStripItem)((java.util.HashMap)toolbar.GetType().GetField("toolMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toolbar)).get("recist.drawtarget");
-                Assert.True(recist.Enabled);
-                toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { recist, EventArgs.Empty });
+                System.Windows.Forms.ToolStripItem button = (System.Windows.Forms.ToolStripItem)((java.util.HashMap)toolbar.GetType().GetField("toolMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toolbar)).get(tool);
+                Assert.True(button.Enabled, tool);
+                toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty });
                 System.Windows.Forms.Control area = Area(started);
                 System.Drawing.Point from = At(area, 24, 32), to = At(area, 40, 32);
                 InteractionTests.Drag(area.Parent, from.X + area.Left, from.Y + area.Top, to.X + area.Left, to.Y + area.Top);
                 return 0;
             });
+            dragWith("recist.drawtarget");
             for (int i = 0; i < 100 && OnUi(() => core.getNumberOfRows()) < 2; i++)
                 Thread.Sleep(100);
             string[] row = OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, core.getNumberOfColumns()), c => core.getCellValue(1, c))));
             Assert.Contains("Tumor 1", row);
             Assert.Contains(row, v => v.EndsWith(" mm") && Math.Abs(double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) - 16) < 1);
+
+            // Back to window/level on the toolbar: the same drag widens the window (width 1000) of the image the viewer shows.
+            dragWith("greyscale.wl");
+            Func<bool> widened = () => OnUi(() =>
+            {
+                DataView shown = (DataView)Viewer(started).port("#DataPort").pin(0).wire();
+                return ((DataSet)shown.presentation(shown.image(Viewer(started).cell(0).getDataPoint()))).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0) > 1000;
+            });
+            for (int i = 0; i < 100 && !widened(); i++)
+                Thread.Sleep(100);
+            Assert.True(widened(), "window/level unchanged");
+        }
+
+        /// <summary>The review viewer.</summary>
+        private static lornevia.imaging.viewer.FormsViewer Viewer(Started started)
+        {
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage();
+            return (lornevia.imaging.viewer.FormsViewer)((lornevia.imaging.protocol.Composer)viewPage.getCurrentPage().getObjects().get("Review.1")).component("Viewer.2D");
         }
 
         /// <summary>The review viewer's screen window (its image area).</summary>
         private static System.Windows.Forms.Control Area(Started started)
         {
-            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage();
-            lornevia.imaging.protocol.Composer review = (lornevia.imaging.protocol.Composer)viewPage.getCurrentPage().getObjects().get("Review.1");
-            lornevia.toolkit.imaging.ScreenWindow window = ((lornevia.imaging.viewer.FormsViewer)review.component("Viewer.2D")).portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+            lornevia.toolkit.imaging.ScreenWindow window = Viewer(started).portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
             return window == null ? null : System.Windows.Forms.Control.FromHandle((IntPtr)window.getWindowHandle());
         }
 
