@@ -47,8 +47,9 @@ rm -f out/test-exits.txt
 if [ -z "$DISPLAY" ]; then
   # The pointer rests in the screen's corner, off the splash screen that a product opens at the centre (where Xvfb puts
   # the pointer) on a thread of its own: Mono's X11 driver fails when two threads pump the hover of the one pointer
-  # (the splash's loop ended with an ArgumentNullException in its hover timer, and it never closed).
-  xvfb-run -a -s "-screen 0 1280x1024x24" bash -c "xdotool mousemove 1279 1023; $runall" runall $classes
+  # (the splash's loop ended with an ArgumentNullException in its hover timer, and it never closed). -noreset: else the
+  # server resets when its last client (xdotool, then each test process) leaves, and the pointer is back at the centre.
+  xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" bash -c "xdotool mousemove 1279 1023; $runall" runall $classes
 else
   bash -c "$runall" runall $classes
 fi
@@ -59,6 +60,8 @@ for c in sys.argv[1:]:
     try:
         a = ET.parse(f"out/test-results-{c}.xml").getroot().find("assembly")
         passed += int(a.get("passed")); failed += int(a.get("failed")) + int(a.get("errors", "0"))
+        for t in a.iter("test"):
+            if t.get("result") == "Fail": print(f"FAILED {t.get('name')}: {t.findtext('failure/message', '').strip()}")
     except Exception:
         print(f"{c}: no results"); failed += 1
 if os.path.exists("out/test-exits.txt"): print(open("out/test-exits.txt").read(), end="")
