@@ -50,14 +50,40 @@ namespace Lornevia.Tests
             return ds.get(tag).getAt(0).ToString();
         }
 
-        /// <summary>A left drag in the pane from one point to another, then a move, as window messages through its image area's WndProc (in the area's coordinates).</summary>
-        internal static void Drag(Control pane, int x0, int y0, int x1, int y1)
+        /// <summary>A window message through the image area's WndProc.</summary>
+        internal static void Send(Control area, int msg, int wParam, int lParam)
+        {
+            typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(area, new object[] { Message.Create(area.Handle, msg, (IntPtr)wParam, (IntPtr)lParam) });
+        }
+
+        /// <summary>A wheel turn by delta (toward the user below 0) on the image area, the pointer (where the area takes
+        /// the turn) resting on the area's centre, then in the screen's corner again.</summary>
+        internal static void Wheel(Control area, int delta)
+        {
+            Cursor.Position = area.PointToScreen(new Point(area.Width / 2, area.Height / 2));
+            // WM_MOUSEWHEEL, the delta in wParam's high word
+            Send(area, 0x20A, delta << 16, 0);
+            Cursor.Position = new Point(Screen.PrimaryScreen.Bounds.Right - 1, Screen.PrimaryScreen.Bounds.Bottom - 1);
+        }
+
+        /// <summary>A key pressed and let go on the image area (WM_KEYDOWN, WM_KEYUP of its virtual key).</summary>
+        internal static void Key(Control area, int vk)
+        {
+            Send(area, 0x100, vk, 1);
+            Send(area, 0x101, vk, unchecked((int)0xC0000001));
+        }
+
+        /// <summary>A left drag in the pane from one point to another, then a move, as window messages through its image area's WndProc (in the area's coordinates);
+        /// with rest, the pointer rests a moment after the press (the hover that Mono then posts, the button held).</summary>
+        internal static void Drag(Control pane, int x0, int y0, int x1, int y1, bool rest = false)
         {
             Control area = pane.Controls["imageArea"];
-            System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            Action<int, int, int, int> send = (msg, keys, x, y) => wndProc.Invoke(area, new object[] { Message.Create(area.Handle, msg, (IntPtr)keys, (IntPtr)(((y - area.Top) << 16) | ((x - area.Left) & 0xFFFF))) });
+            Action<int, int, int, int> send = (msg, keys, x, y) => Send(area, msg, keys, ((y - area.Top) << 16) | ((x - area.Left) & 0xFFFF));
             // WM_LBUTTONDOWN (0x201) and WM_MOUSEMOVE (0x200) with the button held (MK_LBUTTON), WM_LBUTTONUP (0x202)
             send(0x201, 1, x0, y0);
+            if (rest)
+                send(0x2A1, 1, x0, y0);
             for (int i = 1; i <= 4; i++)
                 send(0x200, 1, x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4);
             send(0x202, 0, x1, y1);

@@ -83,6 +83,34 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// Paging through the loaded series (three images) on the review viewer, whatever the tool: a wheel notch toward
+        /// the user over the image (the image area's wheel message) shows the second image, PageDown (its key messages)
+        /// the last, the Up arrow the second again.
+        /// </summary>
+        [Fact]
+        public void TheWheelAndKeysOnTheImagePageThroughTheSeries()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(3, out page);
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            System.Windows.Forms.Control area = null;
+            Assert.True(Ui.Until(() =>
+            {
+                lornevia.toolkit.imaging.ScreenWindow window = viewer.portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+                area = window == null ? null : System.Windows.Forms.Control.FromHandle((IntPtr)window.getWindowHandle());
+                return area != null && area.Width > 8 && viewer.cell(0).getDataPoint() != null;
+            }), "no screen window");
+            Func<int, bool> shows = image => Ui.Until(() => viewer.cell(0).getDataPoint().get(0) == image, 10000);
+            Ui.Call(() => InteractionTests.Wheel(area, -120));
+            Assert.True(shows(1), "the wheel did not page on");
+            // VK_NEXT, VK_UP
+            Ui.Call(() => InteractionTests.Key(area, 0x22));
+            Assert.True(shows(2), "PageDown did not page to the last image");
+            Ui.Call(() => InteractionTests.Key(area, 0x26));
+            Assert.True(shows(1), "Up did not page back");
+        }
+
+        /// <summary>
         /// The layer controls beside the viewer: alice's Delete (her active layer's "delete all graphics", confirmed)
         /// takes her lesion lines out of every image of the loaded series (the partition the viewer shows), and
         /// leaves bob's.

@@ -116,18 +116,7 @@ namespace Lornevia.Tests
             object measure = OnUi(() => ((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("MeasureControls"));
             lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = (lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore)typeof(lornevia.application.mirror.ui.measurecontrols.MeasureControlsCLR)
                 .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(measure);
-            Func<string, int> dragWith = tool => OnUi(() =>
-            {
-                object toolbar = started.product.getMainUI().getViewingControls();
-                System.Windows.Forms.ToolStripItem button = (System.Windows.Forms.ToolStripItem)((java.util.HashMap)toolbar.GetType().GetField("toolMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toolbar)).get(tool);
-                Assert.True(button.Enabled, tool);
-                toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty });
-                System.Windows.Forms.Control area = Area(started);
-                System.Drawing.Point from = At(area, 24, 32), to = At(area, 40, 32);
-                InteractionTests.Drag(area.Parent, from.X + area.Left, from.Y + area.Top, to.X + area.Left, to.Y + area.Top);
-                return 0;
-            });
-            dragWith("recist.drawtarget");
+            DragWith(started, "recist.drawtarget", 24, 32, 40, 32);
             for (int i = 0; i < 100 && OnUi(() => core.getNumberOfRows()) < 2; i++)
                 Thread.Sleep(100);
             string[] row = OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, core.getNumberOfColumns()), c => core.getCellValue(1, c))));
@@ -135,7 +124,7 @@ namespace Lornevia.Tests
             Assert.Contains(row, v => v.EndsWith(" mm") && Math.Abs(double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) - 16) < 1);
 
             // Back to window/level on the toolbar: the same drag widens the window (width 1000) of the image the viewer shows.
-            dragWith("greyscale.wl");
+            DragWith(started, "greyscale.wl", 24, 32, 40, 32);
             Func<bool> widened = () => OnUi(() =>
             {
                 DataView shown = (DataView)Viewer(started).port("#DataPort").pin(0).wire();
@@ -144,6 +133,74 @@ namespace Lornevia.Tests
             for (int i = 0; i < 100 && !widened(); i++)
                 Thread.Sleep(100);
             Assert.True(widened(), "window/level unchanged");
+        }
+
+        /// <summary>
+        /// Zoom chosen on the toolbar (its click handler): the first drag up the image, the pointer resting a moment after
+        /// the press, zooms in (the shown image's displayed area, 64 pixels wide, narrows).
+        /// </summary>
+        [Fact]
+        public void AZoomDragRightAfterTheToolbarClickZooms()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            Func<double> width = () => OnUi(() =>
+            {
+                DataView shown = (DataView)Viewer(started).port("#DataPort").pin(0).wire();
+                DataSet area = ((DataSet)shown.presentation(shown.image(Viewer(started).cell(0).getDataPoint()))).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, null);
+                return area == null ? 64 : lornevia.imaging.GeomTrafo.getBRHC(area).getX() - lornevia.imaging.GeomTrafo.getTLHC(area).getX() + 1;
+            });
+            Assert.Equal(64, width(), 3);
+            DragWith(started, "displayedarea.zoom", 32, 40, 32, 24, true);
+            for (int i = 0; i < 100 && width() > 63; i++)
+                Thread.Sleep(100);
+            Assert.InRange(width(), 8, 63);
+        }
+
+        /// <summary>
+        /// Paging through the loaded series (its two images) on the review viewer, whatever the tool: a wheel notch toward
+        /// the user (the image area's wheel message, the pointer resting on the image) shows image 2 (dark all over), a
+        /// notch away image 1 again, and PageDown (the image area's key messages) the series' last image, 2.
+        /// </summary>
+        [Fact]
+        public void TheWheelAndPageDownOnTheImagePageThroughTheSeries()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            Func<int, bool> shows = image => OnUi(() => Viewer(started).cell(0).getDataPoint().get(0) == image && Shows(started, 32, 32, image == 0 ? 229 : 26));
+            OnUi(() => { InteractionTests.Wheel(Area(started), -120); return 0; });
+            for (int i = 0; i < 100 && !shows(1); i++)
+                Thread.Sleep(100);
+            Assert.True(shows(1), "the wheel did not page on");
+            OnUi(() => { InteractionTests.Wheel(Area(started), 120); return 0; });
+            for (int i = 0; i < 100 && !shows(0); i++)
+                Thread.Sleep(100);
+            Assert.True(shows(0), "the wheel did not page back");
+            // VK_NEXT
+            OnUi(() => { InteractionTests.Key(Area(started), 0x22); return 0; });
+            for (int i = 0; i < 100 && !shows(1); i++)
+                Thread.Sleep(100);
+            Assert.True(shows(1), "PageDown did not page on");
+        }
+
+        /// <summary>The tool chosen on the toolbar (its click handler), then a left drag on the review viewer's image from one of its pixels to another.</summary>
+        private static void DragWith(Started started, string tool, int x0, int y0, int x1, int y1, bool rest = false)
+        {
+            OnUi(() =>
+            {
+                object toolbar = started.product.getMainUI().getViewingControls();
+                System.Windows.Forms.ToolStripItem button = (System.Windows.Forms.ToolStripItem)((java.util.HashMap)toolbar.GetType().GetField("toolMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toolbar)).get(tool);
+                Assert.True(button.Enabled, tool);
+                toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty });
+                System.Windows.Forms.Control area = Area(started);
+                System.Drawing.Point from = At(area, x0, y0), to = At(area, x1, y1);
+                InteractionTests.Drag(area.Parent, from.X + area.Left, from.Y + area.Top, to.X + area.Left, to.Y + area.Top, rest);
+                return 0;
+            });
         }
 
         /// <summary>The review viewer.</summary>

@@ -37,8 +37,8 @@ namespace lornevia.application.imaging.interactors
 		/// </summary>
 		private HashMap viewerToIndexer = new HashMap();
 		/// <summary>
-		/// Int32.MinValue means no position has been recorded yet, so the first click always
-		/// scrolls forward.
+		/// Int32.MinValue means no position has been recorded yet, so a drag with no press before
+		/// it scrolls forward.
 		/// </summary>
 		private int lastMouseYCoord = Int32.MinValue;
 		private Scroller scroller = null;
@@ -117,19 +117,19 @@ namespace lornevia.application.imaging.interactors
 						this.maxScrollValue = this.getMaximum();
 					}					
 
-					if (((MouseEvent)evt).getType() == MouseEvent.MOUSE_WHEEL_UP || ((MouseEvent)evt).getType() == MouseEvent.MOUSE_WHEEL_DOWN)
+					if (((MouseEvent)evt).getType() == MouseEvent.MOUSE_PRESSED)
 					{
-						// We record the cell Y coordinate if the event is wheel type
+						// We record the cell Y coordinate if the event is a press
 						// but do not scroll yet.
 						this.lastMouseYCoord = ((MouseEvent)evt).getCellY();
 					}
-					else if (((MouseEvent)evt).getType() == MouseEvent.MOUSE_PRESSED
+					else if (((MouseEvent)evt).getType() == MouseEvent.MOUSE_DRAGGED
 						&& (String.Equals(mode, SCROLL_UP, StringComparison.CurrentCultureIgnoreCase) || String.Equals(mode, SCROLL_DOWN, StringComparison.CurrentCultureIgnoreCase)))
 					{
 						int cellY = ((MouseEvent)evt).getCellY();
 						int increment = this.scrollIncrement;
 
-						// Click scrolling follows drag direction: same Y does not move, a smaller
+						// Drag scrolling follows drag direction: same Y does not move, a smaller
 						// Y than last time scrolls back, anything else scrolls forward by the
 						// increment.
 						if (cellY == this.lastMouseYCoord)

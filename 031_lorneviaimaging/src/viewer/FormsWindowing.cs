@@ -1400,12 +1400,13 @@ namespace lornevia.imaging.viewer {
             /// Answer a ioc key
             /// </summary>
             protected internal virtual int translateKey(int key) {
-                // Linear search of KeyTable by the first column. It answers 0 when the key is not
+                // The virtual key is looked up in KeyTable's VK column and answered with its SWT key
+                // code (the code of the interactors' Keys bindings). It answers 0 when the key is not
                 // listed, and translateKeyState treats 0 as an unmapped key.
                 int i;
                 for (i=0;i<KeyTable.Length;i++) {
-                    if (KeyTable[i][0] == key)
-                        return KeyTable[i][1];
+                    if (KeyTable[i][1] == key)
+                        return KeyTable[i][0];
                 }
                 return 0;
             }
@@ -2200,7 +2201,12 @@ namespace lornevia.imaging.viewer {
                             }
                             break;
                         }
+                        // no hover while a button is held (Mono posts one after any half second's rest of the
+                        // pointer, also in a press): no phase of the pressed tool takes it, so it ended the
+                        // tool's hold on the drag that followed
                         case WM_MOUSEHOVER:
+                            if ((pane.getModifiers(m) & (MK_LBUTTON | MBUTTON_MASK | RBUTTON_MASK)) != 0)
+                                break;
                             pane.fireMouseEvent(lornevia.imaging.viewer.events.MouseEvent.MOUSE_HOVERED, NOBUTTON,
                                                 pane.getLParamX(m), pane.getLParamY(m), pane.getModifiers(m), pane, m);
                             hoverFired = true;
