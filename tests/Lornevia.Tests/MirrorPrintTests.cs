@@ -26,7 +26,8 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// Job 3, print: File > Print on the 2D review page opens the film composer on the page's protocol. The
+        /// Job 3, print: File > Print on the 2D review page opens the film composer on the page's protocol and viewers.
+        /// The viewer's current cell captured (Capture Cell, the default) is the first sheet, shown ("Sheet 1 of 1"); the
         /// protocol captured (the composer's "protocol" capture choice) is a sheet of its own, printed as a
         /// printable copy of that protocol by the filmer to the hardcopy server's Disk printer, into the film file.
         /// The composer's texts come from the hardcopy resource bundle: its title, its capture choices and its sheet label.
@@ -57,11 +58,14 @@ namespace Lornevia.Tests
                 ComboBox choices = Field<ComboBox>(control, "cmbCapture");
                 Assert.Equal(new[] { "Capture Cell", "Capture Page", "Capture All", "Quick Capture", "Capture Protocol" }, choices.Items.Cast<string>());
                 Assert.Equal("Capture Cell", choices.Text);
-                choices.SelectedItem = "Capture Protocol";
-                Assert.Equal("Capture Protocol", Field<Button>(control, "cmdCapture").Text);
                 Click(control, "cmdCapture");
                 Assert.Equal(1, controller.getPageCount());
                 Assert.Equal("Sheet 1 of 1", Field<Label>(control, "lblSheet").Text);
+                choices.SelectedItem = "Capture Protocol";
+                Assert.Equal("Capture Protocol", Field<Button>(control, "cmdCapture").Text);
+                Click(control, "cmdCapture");
+                Assert.Equal(2, controller.getPageCount());
+                Assert.Equal("Sheet 2 of 2", Field<Label>(control, "lblSheet").Text);
 
                 controller.setPrinter("Disk");
                 controller.hpjModel.setFile(film);

@@ -6,7 +6,7 @@ using lornevia.core;
 using lornevia.application.core.interfaces;
 using lornevia.application.core.utilities;
 using lornevia.application.data.utilities;
-using lornevia.application.imaging.viewpage;
+using lornevia.application.imaging.hardcopy;
 
 namespace lornevia.application.mirror.imaging.utilities
 {
@@ -37,7 +37,8 @@ namespace lornevia.application.mirror.imaging.utilities
 		}
 
 		/// <summary>
-		/// Opens the film composer on the view page's current protocol and composite: mode 0
+		/// Opens the film composer on the view page's current protocol, composite and viewers, which
+		/// the print manager hands it as the page changes: mode 0
 		/// (FilmComposerMode.print) prints, 1 (save) saves secondary captures. While one composer is
 		/// open (or being built) further requests are ignored; closePrintDialog ends it. The
 		/// composer is owned by the form holding the view page (or the product), through WinForms.
@@ -64,9 +65,8 @@ namespace lornevia.application.mirror.imaging.utilities
 				outputListener = new OutputCompleteListener();
 				controller.addOutputListener(outputListener);
 				filmComposer.setMode(filmComposerMode);
-				ProtocolPage page = viewPage is ViewPageUI ? ((ViewPageUI)viewPage).getCurrentPage() : null;
-				if (page != null)
-					filmComposer.setSourceProtocol(page.getPresentationEngine(), page.getCurrentComposite());
+				OEPrintManager.setViewPage(viewPage);
+				OEPrintManager.setProtocol(filmComposer);
 				filmComposer.Show();
 			}
 			finally

@@ -25,9 +25,9 @@ namespace lornevia.imaging.viewer
 		
 		public Joiner()
 		{
-			// By default the model and interactor ports are not copied, so a target such as a
-			// viewer keeps its own.
-			excludes = java.util.Arrays.asList(new System.String[]{"#ModelPort", "#InteractorPort", "#InteractorManagerPort"});
+			// By default the model and interactor ports (and the interaction scheme that arbitrates
+			// the viewer's interactors) are not copied, so a target such as a viewer keeps its own.
+			excludes = java.util.Arrays.asList(new System.String[]{"#ModelPort", "#InteractorPort", "#InteractorManagerPort", "#Arbitrator"});
 		}
 		
 		public Joiner(List exclude)

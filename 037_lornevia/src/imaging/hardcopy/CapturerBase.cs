@@ -116,8 +116,9 @@ namespace lornevia.imaging.hardcopy
 			if (state != null)
 			{
 				// A negative stored currency is clamped to 0, so callers always get an index of
-				// zero or more; a missing state set also yields 0.
-				currency = state.getIntAt(1074221068, 0);
+				// zero or more; a missing state set, or a state with no cell yet (none focused),
+				// also yields 0, as the viewer reads its currency.
+				currency = state.getIntAt(1074221068, 0, 0);
 			}
 			int result = currency >= 0 ? currency : 0;
 			return result;

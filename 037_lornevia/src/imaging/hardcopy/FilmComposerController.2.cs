@@ -152,12 +152,15 @@ namespace lornevia.imaging.hardcopy
 			return ConfigHelper.getInt(dialogModel, 1074221074, Model.Property.IS_SECONDARY_CAPTURE, 0) != 0;
 		}
 
-		/// <summary>Shows the sheets again in the shape of the selected output.</summary>
+		/// <summary>
+		/// Shows the sheets again in the shape of the selected output, at the viewed sheet (the
+		/// first when none is viewed yet), through the preview options the sheet label reads.
+		/// </summary>
 		private void updatePreview()
 		{
 			updateSheetDimensionRatio();
 			if (preview != null && preview.getSheetCount() > 0)
-				preview.setViewedSheet(System.Math.Max(preview.getViewedSheet(), 0));
+				setCurPage(System.Math.Max(preview.getViewedSheet(), 0));
 		}
 
 		/// <summary>

@@ -166,6 +166,7 @@ namespace lornevia.imaging.hardcopy
 					for (int i = 0; i < all.Length; i++)
 						this.editor.append(new Object[] { all[i] });
 				}
+				this.controller.postCapture();
 			}
 			catch (System.Exception ex)
 			{
@@ -213,7 +214,7 @@ namespace lornevia.imaging.hardcopy
 		private void goToSheet(int sheet)
 		{
 			if (sheet >= 0 && sheet < this.preview.getSheetCount())
-				this.preview.setViewedSheet(sheet);
+				this.controller.setCurPage(sheet);
 			this.updateSheetLabel();
 		}
 
