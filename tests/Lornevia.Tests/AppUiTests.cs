@@ -189,7 +189,11 @@ namespace Lornevia.Tests
                         return false;
                     ModalityPane modality = Field<ModalityPane>(editor, "m_ModalityPane");
                     modality.m_JustThese.Checked = true;
-                    modality.m_List.SetItemChecked(modality.m_List.Items.IndexOf("CT"), true);
+                    // A click on CT in the pane's list: its mouse messages, WM_LBUTTONDOWN (0x201) and WM_LBUTTONUP (0x202).
+                    System.Drawing.Rectangle ct = modality.m_List.GetItemRectangle(modality.m_List.Items.IndexOf("CT"));
+                    foreach (int message in new[] { 0x201, 0x202 })
+                        typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                            .Invoke(modality.m_List, new object[] { Message.Create(modality.m_List.Handle, message, (IntPtr)(message == 0x201 ? 1 : 0), (IntPtr)(((ct.Y + ct.Height / 2) << 16) | (ct.X + 30))) });
                     summary = words(editor);
                     Click(editor, "m_SaveBtn_Click");
                     return true;

@@ -462,7 +462,6 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			this.m_List.Name = "m_List";
 			this.m_List.SelectionMode = System.Windows.Forms.SelectionMode.None;
 			this.m_List.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.List_ItemCheck);
-			this.m_List.MouseDown += new System.Windows.Forms.MouseEventHandler(this.List_MouseDown);
 
 			resources.ApplyResources(this.m_JustThese, "m_JustThese");
 			this.m_JustThese.Name = "m_JustThese";
@@ -580,19 +579,6 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				{
 					m_List.SetItemChecked(i, true);
 				}
-			}
-		}
-
-		private void List_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
-		{
-			bool setCheck = true;
-
-			int index = m_List.IndexFromPoint(e.X, e.Y);
-			if (index >= 0)
-			{
-				// With setCheck true this toggles the item under the pointer. Since CheckOnClick
-				// is also set, the click may toggle the item a second time.
-				m_List.SetItemChecked(index, !m_List.GetItemChecked(index) == setCheck);
 			}
 		}
 
