@@ -65,6 +65,35 @@ namespace Lornevia.Tests
             send(0x200, 0, x1 + 1, y1);
         }
 
+        /// <summary>
+        /// The viewing controls' tool chosen through the toolbar's click handler (its button enabled), then a left drag
+        /// made of the image area's window messages on the viewer's image (square, of the given size) from column x0,
+        /// row y0 to x1, y1.
+        /// </summary>
+        internal static void DragWith(object toolbar, string tool, FormsViewer viewer, int size, int x0, int y0, int x1, int y1)
+        {
+            ToolStripItem button = (ToolStripItem)((java.util.HashMap)toolbar.GetType().GetField("toolMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toolbar)).get(tool);
+            Assert.True(button.Enabled, tool);
+            toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty });
+            Control area = Area(viewer);
+            Point from = At(area, x0, y0, size), to = At(area, x1, y1, size);
+            Drag(area.Parent, from.X + area.Left, from.Y + area.Top, to.X + area.Left, to.Y + area.Top);
+        }
+
+        /// <summary>A viewer's screen window (its image area).</summary>
+        internal static Control Area(FormsViewer viewer)
+        {
+            lornevia.toolkit.imaging.ScreenWindow window = viewer.portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+            return window == null ? null : Control.FromHandle((IntPtr)window.getWindowHandle());
+        }
+
+        /// <summary>Where the image's column x, row y lies in the image area (the square image, of the given size, fit into it).</summary>
+        internal static Point At(Control area, int x, int y, int size)
+        {
+            double w = area.ClientSize.Width, h = area.ClientSize.Height, unit = Math.Min(w, h) / size;
+            return new Point((int)(w / 2 + (x - size / 2) * unit), (int)(h / 2 + (y - size / 2) * unit));
+        }
+
         [Fact]
         public void WindowLevelZoomAndPanToolsActOnTheViewerThroughTheScheme()
         {

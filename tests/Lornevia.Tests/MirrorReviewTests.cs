@@ -174,6 +174,37 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// The toolbar's lesion tools on the review page's viewer: RECIST, crosshair and non-target, each chosen through
+        /// the toolbar's click handler, then a left drag across the series' image (8 pixels of 1 mm) made of the image
+        /// area's window messages. alice's measurements table shows a row of each kind: the RECIST line some 8 mm, the
+        /// crosshair some 8 by 4 mm, the non-target lesion NT 1.
+        /// </summary>
+        [Fact]
+        public void LesionToolsOfTheToolbarAddTheirRowsToTheMeasureControls()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(2, out page);
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(Ui.Call(() => page.getObjects().get("MeasureControls")), "core");
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            Assert.True(Ui.Until(() => core.hasInput() && InteractionTests.Area(viewer) != null), "the viewer shows no image");
+            // alice works in the viewer: its first cell takes the focus, as her first click gives it.
+            Ui.Call(() => viewer.cell(0).focus());
+            string[] tools = { "recist.drawtarget", "crosshair.drawtarget", "lesion.drawnontarget" };
+            for (int i = 0; i < 3; i++)
+            {
+                Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), tools[i], viewer, 16, 4, 3 + 5 * i, 12, 3 + 5 * i));
+                Assert.True(Ui.Until(() => core.getNumberOfRows() == i + 2), "no row for " + tools[i]);
+            }
+            string[][] rows = Ui.Call(() => Enumerable.Range(1, 3).Select(r => Enumerable.Range(0, core.getNumberOfColumns()).Select(c => core.getCellValue(r, c)).ToArray()).ToArray());
+            Func<string, string, double> value = (kind, unit) => rows.Where(row => row.Contains(kind)).SelectMany(row => row).Where(v => v.EndsWith(" " + unit))
+                .Select(v => double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture)).First();
+            // The drag's ends are screen pixels; a new crosshair's minor axis is half its major one.
+            Assert.InRange(value("RECIST", "mm"), 7, 9);
+            Assert.InRange(value("Crosshair", "mm²"), 28, 36);
+            Assert.Contains(rows, row => row.Contains("Non-target") && row.Contains("NT 1"));
+        }
+
+        /// <summary>
         /// The review page's Compare view (the View menu's Compare) on two series of the study, slices at 5-15 mm and
         /// at 10-20 mm, the same pixels in each slice: the thumbnail bar's two thumbnails dropped on its two viewers,
         /// which the viewing controls' link menu item (the given one) links; then the left viewer scrolled to its third slice (15 mm).

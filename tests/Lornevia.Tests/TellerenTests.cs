@@ -103,8 +103,8 @@ namespace Lornevia.Tests
         /// A user draws a lesion line: RECIST (offered by the viewer's interaction scheme) chosen on the toolbar (its click
         /// handler), a left drag on the viewer's image across the bright square (16 pixels of 1 mm), made of the image
         /// area's window messages. The measure controls give the line a row in alice's active layer: Tumor 1 (the lesion
-        /// controls' first lesion), some 16 mm (the drag's ends are screen pixels). Window/level chosen back on the
-        /// toolbar: the same drag widens the shown image's window.
+        /// controls' first lesion, also when window/level was dragged first), some 16 mm (the drag's ends are screen
+        /// pixels). Window/level chosen back on the toolbar: the same drag widens the shown image's window again.
         /// </summary>
         [Fact]
         public void ALesionLineDrawnWithTheToolbarsRecistToolIsMeasured()
@@ -118,15 +118,21 @@ namespace Lornevia.Tests
                 .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(measure);
             Func<string, int> dragWith = tool => OnUi(() =>
             {
-                object toolbar = started.product.getMainUI().getViewingControls();
-                System.Windows.Forms.ToolStripItem button = (System.Windows.Forms.ToolStripItem)((java.util.HashMap)toolbar.GetType().GetField("toolMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toolbar)).get(tool);
-                Assert.True(button.Enabled, tool);
-                toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty });
-                System.Windows.Forms.Control area = Area(started);
-                System.Drawing.Point from = At(area, 24, 32), to = At(area, 40, 32);
-                InteractionTests.Drag(area.Parent, from.X + area.Left, from.Y + area.Top, to.X + area.Left, to.Y + area.Top);
+                InteractionTests.DragWith(started.product.getMainUI().getViewingControls(), tool, Viewer(started), Size, 24, 32, 40, 32);
                 return 0;
             });
+            Func<double> width = () => OnUi(() =>
+            {
+                DataView shown = (DataView)Viewer(started).port("#DataPort").pin(0).wire();
+                return ((DataSet)shown.presentation(shown.image(Viewer(started).cell(0).getDataPoint()))).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0);
+            });
+            // Window/level first, the image's cell taking the focus as a click gives it: the lesion controls number the
+            // next lesion for window/level (none), then follow the change to RECIST.
+            dragWith("greyscale.wl");
+            OnUi(() => { Viewer(started).cell(0).focus(); return 0; });
+            for (int i = 0; i < 100 && width() <= 1000; i++)
+                Thread.Sleep(100);
+            double first = width();
             dragWith("recist.drawtarget");
             for (int i = 0; i < 100 && OnUi(() => core.getNumberOfRows()) < 2; i++)
                 Thread.Sleep(100);
@@ -134,16 +140,11 @@ namespace Lornevia.Tests
             Assert.Contains("Tumor 1", row);
             Assert.Contains(row, v => v.EndsWith(" mm") && Math.Abs(double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) - 16) < 1);
 
-            // Back to window/level on the toolbar: the same drag widens the window (width 1000) of the image the viewer shows.
+            // Back to window/level on the toolbar: the same drag widens the window of the image the viewer shows again.
             dragWith("greyscale.wl");
-            Func<bool> widened = () => OnUi(() =>
-            {
-                DataView shown = (DataView)Viewer(started).port("#DataPort").pin(0).wire();
-                return ((DataSet)shown.presentation(shown.image(Viewer(started).cell(0).getDataPoint()))).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0) > 1000;
-            });
-            for (int i = 0; i < 100 && !widened(); i++)
+            for (int i = 0; i < 100 && width() <= first; i++)
                 Thread.Sleep(100);
-            Assert.True(widened(), "window/level unchanged");
+            Assert.True(first > 1000 && width() > first, "window/level unchanged");
         }
 
         /// <summary>The review viewer.</summary>
@@ -156,15 +157,7 @@ namespace Lornevia.Tests
         /// <summary>The review viewer's screen window (its image area).</summary>
         private static System.Windows.Forms.Control Area(Started started)
         {
-            lornevia.toolkit.imaging.ScreenWindow window = Viewer(started).portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
-            return window == null ? null : System.Windows.Forms.Control.FromHandle((IntPtr)window.getWindowHandle());
-        }
-
-        /// <summary>Where the image's column x, row y lies in the image area (the square image fit into it).</summary>
-        private static System.Drawing.Point At(System.Windows.Forms.Control area, int x, int y)
-        {
-            double w = area.ClientSize.Width, h = area.ClientSize.Height, unit = Math.Min(w, h) / Size;
-            return new System.Drawing.Point((int)(w / 2 + (x - Size / 2) * unit), (int)(h / 2 + (y - Size / 2) * unit));
+            return InteractionTests.Area(Viewer(started));
         }
 
         /// <summary>Whether the review viewer's screen window shows the grey at the image's column x, row y.</summary>
@@ -173,7 +166,7 @@ namespace Lornevia.Tests
             System.Windows.Forms.Control area = Area(started);
             if (area == null || Math.Min(area.ClientSize.Width, area.ClientSize.Height) < Size)
                 return false;
-            System.Drawing.Point at = area.PointToScreen(At(area, x, y));
+            System.Drawing.Point at = area.PointToScreen(InteractionTests.At(area, x, y, Size));
             using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(1, 1))
             {
                 using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(shot))

@@ -11,22 +11,22 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		public partial class InteractionSchemePortListener
 		{
 			/// <summary>
-			/// Follows the connected interaction scheme's current interaction, which decides the
-			/// current lesion's kind.
+			/// Follows the connected interaction scheme's current interaction (kept in its
+			/// configuration), which decides the current lesion's kind.
 			/// </summary>
 			public virtual void connected(Pin pin)
 			{
 				enclosingInstance.interactionScheme = (InteractionScheme)pin.wire();
 				if (enclosingInstance.interactionScheme == null)
 					return;
-				enclosingInstance.interactionScheme.getModel().addListener(enclosingInstance.interactionSchemeChanged);
+				enclosingInstance.interactionScheme.getModel().getDataSetAt(InteractionScheme.Model.configuration, 0).addListener(enclosingInstance.interactionSchemeChanged);
 				enclosingInstance.updateCurrentLesion();
 			}
 
 			public virtual void disconnected(Pin pin)
 			{
 				if (enclosingInstance.interactionScheme != null)
-					enclosingInstance.interactionScheme.getModel().removeListener(enclosingInstance.interactionSchemeChanged);
+					enclosingInstance.interactionScheme.getModel().getDataSetAt(InteractionScheme.Model.configuration, 0).removeListener(enclosingInstance.interactionSchemeChanged);
 				enclosingInstance.interactionScheme = null;
 			}
 		}
