@@ -7,7 +7,8 @@ namespace lornevia.imaging
 	{
 		/// <summary>
 		/// The coordinate space named by an annotation units attribute: PIXEL (the default) is the
-		/// image, DISPLAY the displayed area and WINDOW the window the image is shown in.
+		/// image, DISPLAY the displayed area and WINDOW the window the image is shown in, in fractions of
+		/// it (the measurement lines stack from 0.85 up, the magnifier's zoom sits at 0.05 0.1).
 		/// </summary>
 		public static CoordinateAlias alias(DataSet host, int tag)
 		{
@@ -15,7 +16,7 @@ namespace lornevia.imaging
 			if (units.Equals("DISPLAY", System.StringComparison.OrdinalIgnoreCase))
 				return CoordinateAlias.Display;
 			if (units.Equals("WINDOW", System.StringComparison.OrdinalIgnoreCase))
-				return CoordinateAlias.Window;
+				return CoordinateAlias.WindowF;
 			return CoordinateAlias.Image;
 		}
 	}

@@ -50,19 +50,71 @@ namespace Lornevia.Tests
             return ds.get(tag).getAt(0).ToString();
         }
 
-        /// <summary>A left drag in the pane from one point to another, then a move, as window messages through its image area's WndProc (in the area's coordinates).</summary>
-        internal static void Drag(Control pane, int x0, int y0, int x1, int y1)
+        /// <summary>A left drag in the pane from one point to another, then a move, as window messages through its image area's WndProc (in the area's coordinates);
+        /// without release, the button stays held at the end (<see cref="Release"/>).</summary>
+        internal static void Drag(Control pane, int x0, int y0, int x1, int y1, bool release = true)
+        {
+            // WM_LBUTTONDOWN (0x201) and WM_MOUSEMOVE (0x200) with the button held (MK_LBUTTON), WM_LBUTTONUP (0x202)
+            Send(pane, 0x201, 1, x0, y0);
+            for (int i = 1; i <= 4; i++)
+                Send(pane, 0x200, 1, x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4);
+            if (release)
+                Release(pane, x1, y1);
+        }
+
+        /// <summary>The left button released at a point of the pane, and the pointer moves on (no button).</summary>
+        internal static void Release(Control pane, int x, int y)
+        {
+            Send(pane, 0x202, 0, x, y);
+            Send(pane, 0x200, 0, x + 1, y);
+        }
+
+        /// <summary>A viewer's screen window (its image area), once it has one.</summary>
+        internal static Control Area(FormsViewer viewer)
+        {
+            lornevia.toolkit.imaging.ScreenWindow window = viewer.portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+            return window == null ? null : Control.FromHandle((IntPtr)window.getWindowHandle());
+        }
+
+        /// <summary>Where the image's column x, row y lies in the image area (a square image of 64 x 64 fit into it).</summary>
+        internal static Point At(Control area, int x, int y)
+        {
+            double w = area.ClientSize.Width, h = area.ClientSize.Height, unit = Math.Min(w, h) / 64;
+            return new Point((int)(w / 2 + (x - 32) * unit), (int)(h / 2 + (y - 32) * unit));
+        }
+
+        /// <summary>The grey a control shows on the screen at a point of it.</summary>
+        internal static int Grey(Control control, Point point)
+        {
+            using (Bitmap shot = new Bitmap(1, 1))
+            {
+                using (Graphics g = Graphics.FromImage(shot))
+                    g.CopyFromScreen(control.PointToScreen(point), Point.Empty, shot.Size);
+                Color c = shot.GetPixel(0, 0);
+                return (c.R + c.G + c.B) / 3;
+            }
+        }
+
+        /// <summary>Clicks a viewing controls toolbar's item (enabled) of the given action through its click handler.</summary>
+        internal static void Click(object toolbar, string tool)
+        {
+            ToolStripItem button = (ToolStripItem)((java.util.HashMap)toolbar.GetType().GetField("toolMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toolbar)).get(tool);
+            Assert.True(button.Enabled, tool);
+            toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty });
+        }
+
+        /// <summary>The presentation of the image a viewer shows (in its first cell).</summary>
+        internal static DataSet Shown(FormsViewer viewer)
+        {
+            DataView shown = (DataView)viewer.port(FormsViewer.DATA).pin(0).wire();
+            return (DataSet)shown.presentation(shown.image(viewer.cell(0).getDataPoint()));
+        }
+
+        private static void Send(Control pane, int msg, int keys, int x, int y)
         {
             Control area = pane.Controls["imageArea"];
-            System.Reflection.MethodInfo wndProc = typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            Action<int, int, int, int> send = (msg, keys, x, y) => wndProc.Invoke(area, new object[] { Message.Create(area.Handle, msg, (IntPtr)keys, (IntPtr)(((y - area.Top) << 16) | ((x - area.Left) & 0xFFFF))) });
-            // WM_LBUTTONDOWN (0x201) and WM_MOUSEMOVE (0x200) with the button held (MK_LBUTTON), WM_LBUTTONUP (0x202)
-            send(0x201, 1, x0, y0);
-            for (int i = 1; i <= 4; i++)
-                send(0x200, 1, x0 + (x1 - x0) * i / 4, y0 + (y1 - y0) * i / 4);
-            send(0x202, 0, x1, y1);
-            // and the pointer moves on (no button)
-            send(0x200, 0, x1 + 1, y1);
+            typeof(Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(area, new object[] { Message.Create(area.Handle, msg, (IntPtr)keys, (IntPtr)(((y - area.Top) << 16) | ((x - area.Left) & 0xFFFF))) });
         }
 
         [Fact]

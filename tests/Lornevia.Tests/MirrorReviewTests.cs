@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Windows.Forms;
 using lornevia.application.mirror;
 using lornevia.core;
 using lornevia.data.model;
@@ -20,6 +21,9 @@ namespace Lornevia.Tests
 
         public void Dispose()
         {
+            // The focus leaves the product's viewers before its services are unbound: a viewer that had it would tell its
+            // controls (which ask for the user's roles) once the next product's window takes it.
+            Ui.Call(() => Application.OpenForms.Cast<Form>().ToList().ForEach(form => form.Focus()));
             MirrorProductTests.Unbind();
         }
 
@@ -80,6 +84,101 @@ namespace Lornevia.Tests
                         button.PerformClick();
                     Assert.Equal(tool, scheme.getCurrentInteraction());
                 });
+        }
+
+        /// <summary>
+        /// The product reviewing one 64 x 64 MR image (pixel i's value 7 i, 12 bits stored; 1 mm pixels) in its window made
+        /// large enough to show it; the toolbar's tool chosen through its click handler and the left button pressed and
+        /// held at the centre of the image's pixel (x, y) (the image area's window messages). Gives the page's viewer, its
+        /// image area and the point pressed (in the area's parent, the viewer's pane), where Release lets go.
+        /// </summary>
+        private static lornevia.imaging.viewer.FormsViewer Press(string tool, int x, int y, out Control area, out System.Drawing.Point at)
+        {
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.12";
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(new[] { MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1.1", 1, 64, 64) }, out page);
+            Assert.True(Ui.Until(() => page.getCurrentViewer() != null), "no viewer");
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            Control shown = null;
+            Assert.True(Ui.Until(() => (shown = InteractionTests.Area(viewer)) != null && viewer.FindForm() != null), "the viewer is not shown");
+            Ui.Call(() => viewer.FindForm().Size = new System.Drawing.Size(1100, 900));
+            Assert.True(Ui.Until(() => shown.Height > 300 && InteractionTests.Grey(shown, InteractionTests.At(shown, 32, 32)) > 10), "the image is not shown");
+            area = shown;
+            System.Drawing.Point corner = InteractionTests.At(shown, x, y);
+            int half = shown.ClientSize.Height / 128;
+            System.Drawing.Point point = at = new System.Drawing.Point(corner.X + half + shown.Left, corner.Y + half + shown.Top);
+            Ui.Call(() =>
+            {
+                InteractionTests.Click(product.getMainUI().getViewingControls(), tool);
+                InteractionTests.Drag(shown.Parent, point.X, point.Y, point.X, point.Y, false);
+            });
+            return viewer;
+        }
+
+        /// <summary>The texts of the presentation of the image a viewer shows.</summary>
+        private static string[] Texts(lornevia.imaging.viewer.FormsViewer viewer)
+        {
+            return Ui.Call(() => InteractionTests.Shown(viewer).select(".//dicom:Text").Select(t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "")).ToArray());
+        }
+
+        /// <summary>
+        /// The toolbar's Pixel Value: while the button is held on the image, its value under the pointer is shown on it (the
+        /// raw value of an MR image); the release takes it away.
+        /// </summary>
+        [Fact]
+        public void PixelValueToolShowsTheValueUnderThePointer()
+        {
+            Control area;
+            System.Drawing.Point at;
+            lornevia.imaging.viewer.FormsViewer viewer = Press("pixelvalue.report", 30, 20, out area, out at);
+            java.awt.geom.Point2D point = Ui.Call(() => viewer.cell(0).cellToImage(new java.awt.Point(at.X, at.Y)));
+            string value = "Value  " + (((int)point.getY() * 64 + (int)point.getX()) * 7 & 0xFFF);
+            Assert.True(Ui.Until(() => Texts(viewer).Contains(value)), value + " not in " + string.Join("|", Texts(viewer)));
+            Ui.Call(() => InteractionTests.Release(area.Parent, at.X, at.Y));
+            Assert.True(Ui.Until(() => !Texts(viewer).Contains(value)), "the value stays");
+        }
+
+        /// <summary>
+        /// The toolbar's Correlate (the coordinate prober): while the button is held on the image, the patient coordinates
+        /// (mm) of the image point under the pointer are shown beside it; the release takes them away.
+        /// </summary>
+        [Fact]
+        public void CoordinateProberShowsThePatientCoordinatesUnderThePointer()
+        {
+            Control area;
+            System.Drawing.Point at;
+            lornevia.imaging.viewer.FormsViewer viewer = Press("coordinateprober.query", 30, 20, out area, out at);
+            java.awt.geom.Point2D point = Ui.Call(() => viewer.cell(0).cellToImage(new java.awt.Point(at.X, at.Y)));
+            Func<string> coordinates = () => Texts(viewer).FirstOrDefault(t => t.StartsWith("("));
+            Assert.True(Ui.Until(() => coordinates() != null), "no coordinates");
+            double[] xyz = coordinates().Trim('(', ')').Split(',').Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            // (the pointer's image point, at 1 mm a pixel, give or take the image area's border; the slice at 5 mm)
+            Assert.InRange(xyz[0], point.getX() - 0.5, point.getX() + 0.5);
+            Assert.InRange(xyz[1], point.getY() - 0.5, point.getY() + 0.5);
+            Assert.Equal(5, xyz[2], 3);
+            Ui.Call(() => InteractionTests.Release(area.Parent, at.X, at.Y));
+            Assert.True(Ui.Until(() => coordinates() == null), "the coordinates stay");
+        }
+
+        /// <summary>
+        /// The toolbar's Magnify: while the button is held on the image, the magnifying glass (a viewer of its own, its zoom
+        /// written in it) is drawn over the viewer centred on the pointer, showing the image point under the pointer
+        /// magnified (at the glass's centre the grey that the image shows there once the release has taken the glass away).
+        /// </summary>
+        [Fact]
+        public void MagnifierShowsTheImageUnderThePointerMagnified()
+        {
+            Control area;
+            System.Drawing.Point at;
+            lornevia.imaging.viewer.FormsViewer viewer = Press("magnification.glass", 30, 20, out area, out at);
+            Func<lornevia.application.imaging.interactors.FormsMagnifyingGlass> glass = () => viewer.Parent.Controls.OfType<lornevia.application.imaging.interactors.FormsMagnifyingGlass>().FirstOrDefault();
+            Func<int> centre = () => InteractionTests.Grey(glass(), new System.Drawing.Point(glass().Width / 2, glass().Height / 2));
+            int grey = 0;
+            Assert.True(Ui.Until(() => glass() != null && glass().Visible && glass().Width > 100 && (grey = centre()) > 10), "no glass drawn");
+            Assert.Contains("2x", Texts(Ui.Call(() => (lornevia.imaging.viewer.FormsViewer)glass().Controls[0])));
+            Ui.Call(() => InteractionTests.Release(area.Parent, at.X, at.Y));
+            Assert.True(Ui.Until(() => glass() == null), "the glass stays");
+            Assert.True(Ui.Until(() => Math.Abs(InteractionTests.Grey(area.Parent, at) - grey) <= 4), "the glass showed " + grey + ", the image " + Ui.Call(() => InteractionTests.Grey(area.Parent, at)));
         }
 
         /// <summary>

@@ -116,18 +116,7 @@ namespace Lornevia.Tests
             object measure = OnUi(() => ((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("MeasureControls"));
             lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = (lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore)typeof(lornevia.application.mirror.ui.measurecontrols.MeasureControlsCLR)
                 .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(measure);
-            Func<string, int> dragWith = tool => OnUi(() =>
-            {
-                object toolbar = started.product.getMainUI().getViewingControls();
-                System.Windows.Forms.ToolStripItem button = (System.Windows.Forms.ToolStripItem)((java.util.HashMap)toolbar.GetType().GetField("toolMap", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toolbar)).get(tool);
-                Assert.True(button.Enabled, tool);
-                toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty });
-                System.Windows.Forms.Control area = Area(started);
-                System.Drawing.Point from = At(area, 24, 32), to = At(area, 40, 32);
-                InteractionTests.Drag(area.Parent, from.X + area.Left, from.Y + area.Top, to.X + area.Left, to.Y + area.Top);
-                return 0;
-            });
-            dragWith("recist.drawtarget");
+            Use(started, "recist.drawtarget", 24, 32, 40, 32);
             for (int i = 0; i < 100 && OnUi(() => core.getNumberOfRows()) < 2; i++)
                 Thread.Sleep(100);
             string[] row = OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, core.getNumberOfColumns()), c => core.getCellValue(1, c))));
@@ -135,15 +124,87 @@ namespace Lornevia.Tests
             Assert.Contains(row, v => v.EndsWith(" mm") && Math.Abs(double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) - 16) < 1);
 
             // Back to window/level on the toolbar: the same drag widens the window (width 1000) of the image the viewer shows.
-            dragWith("greyscale.wl");
-            Func<bool> widened = () => OnUi(() =>
-            {
-                DataView shown = (DataView)Viewer(started).port("#DataPort").pin(0).wire();
-                return ((DataSet)shown.presentation(shown.image(Viewer(started).cell(0).getDataPoint()))).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0) > 1000;
-            });
+            Use(started, "greyscale.wl", 24, 32, 40, 32);
+            Func<bool> widened = () => OnUi(() => InteractionTests.Shown(Viewer(started)).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0) > 1000);
             for (int i = 0; i < 100 && !widened(); i++)
                 Thread.Sleep(100);
             Assert.True(widened(), "window/level unchanged");
+        }
+
+        /// <summary>
+        /// The graphic tools of the toolbar (Measure, Graphics and Telleren's Contours menus, from the viewer's scheme): the
+        /// graphic annotation interactor draws the shape that the chosen interaction names. Measure > Line dragged along the
+        /// image's dark top (32 pixels of 1 mm) is labelled some 32 mm; Graphics > Arrow draws an arrow (its line and head,
+        /// six points). Telleren's own Contours > Freehand item and its coordinate probe choose the interactions
+        /// they name without their "telleren." prefix.
+        /// </summary>
+        [Fact]
+        public void TheToolbarsMeasureAndDrawToolsDrawTheirShapesOnTheImage()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            Use(started, "graphicannotation.measure.line", 16, 8, 48, 8);
+            Func<string[]> texts = () => OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, ""))));
+            Func<string, bool> measured = v => System.Text.RegularExpressions.Regex.IsMatch(v, "^[0-9]+: [0-9.]+ mm$") && Math.Abs(double.Parse(v.Split(' ')[1], System.Globalization.CultureInfo.InvariantCulture) - 32) < 1.5;
+            for (int i = 0; i < 100 && !System.Linq.Enumerable.Any(texts(), measured); i++)
+                Thread.Sleep(100);
+            Assert.Contains(texts(), v => measured(v));
+
+            Use(started, "graphicannotation.draw.arrow", 16, 56, 48, 56);
+            Assert.True(OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(0x20011071, 0, "") == "ARROW"
+                && ((DataSet)g).getIntAt(lornevia.data.dicom.Dicom.numberOfGraphicPoints, 0, 0) == 6)), "no arrow");
+
+            lornevia.application.imaging.interactors.InteractionScheme scheme = OnUi(() => (lornevia.application.imaging.interactors.InteractionScheme)Viewer(started).port("#Arbitrator").pin(0).wire());
+            foreach (string tool in new[] { "telleren.graphicannotation.draw.polygon", "telleren.coordinateprober.query" })
+                Assert.Equal(tool.Substring("telleren.".Length), OnUi(() =>
+                {
+                    InteractionTests.Click(started.product.getMainUI().getViewingControls(), tool);
+                    return scheme.getCurrentInteraction();
+                }));
+        }
+
+        /// <summary>
+        /// The text tool (Graphics > Text): a click on the image opens the text's editor there; the typed text, ended with
+        /// Return, is the text of the image's presentation, anchored where it was clicked.
+        /// </summary>
+        [Fact]
+        public void ATextAddedWithTheToolbarsTextToolIsOnTheImage()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            Use(started, "textannotation.add", 20, 12, 20, 12);
+            OnUi(() =>
+            {
+                System.Windows.Forms.TextBox box = System.Linq.Enumerable.Last(System.Linq.Enumerable.OfType<System.Windows.Forms.TextBox>(Viewer(started).Controls));
+                box.Text = "Hello";
+                // WM_KEYUP (0x101) of Return
+                typeof(System.Windows.Forms.Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(box, new object[] { System.Windows.Forms.Message.Create(box.Handle, 0x101, (IntPtr)0x0D, IntPtr.Zero) });
+                return 0;
+            });
+            DataSet text = OnUi(() => (DataSet)System.Linq.Enumerable.FirstOrDefault(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == "Hello"));
+            Assert.NotNull(text);
+            float[] anchor = OnUi(() => (float[])text.get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]));
+            Assert.InRange(anchor[0], 19, 21);
+            Assert.InRange(anchor[1], 11, 13);
+        }
+
+        /// <summary>The toolbar's tool chosen through its click handler, then a left drag on the review image from column x0,
+        /// row y0 to column x1, row y1 (the image area's window messages), the button held at its end unless released.</summary>
+        private static void Use(Started started, string tool, int x0, int y0, int x1, int y1, bool release = true)
+        {
+            OnUi(() =>
+            {
+                InteractionTests.Click(started.product.getMainUI().getViewingControls(), tool);
+                System.Windows.Forms.Control area = Area(started);
+                System.Drawing.Point from = InteractionTests.At(area, x0, y0), to = InteractionTests.At(area, x1, y1);
+                InteractionTests.Drag(area.Parent, from.X + area.Left, from.Y + area.Top, to.X + area.Left, to.Y + area.Top, release);
+                return 0;
+            });
         }
 
         /// <summary>The review viewer.</summary>
@@ -156,31 +217,14 @@ namespace Lornevia.Tests
         /// <summary>The review viewer's screen window (its image area).</summary>
         private static System.Windows.Forms.Control Area(Started started)
         {
-            lornevia.toolkit.imaging.ScreenWindow window = Viewer(started).portal.getRenderSource()?.getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
-            return window == null ? null : System.Windows.Forms.Control.FromHandle((IntPtr)window.getWindowHandle());
-        }
-
-        /// <summary>Where the image's column x, row y lies in the image area (the square image fit into it).</summary>
-        private static System.Drawing.Point At(System.Windows.Forms.Control area, int x, int y)
-        {
-            double w = area.ClientSize.Width, h = area.ClientSize.Height, unit = Math.Min(w, h) / Size;
-            return new System.Drawing.Point((int)(w / 2 + (x - Size / 2) * unit), (int)(h / 2 + (y - Size / 2) * unit));
+            return InteractionTests.Area(Viewer(started));
         }
 
         /// <summary>Whether the review viewer's screen window shows the grey at the image's column x, row y.</summary>
         private static bool Shows(Started started, int x, int y, int grey)
         {
             System.Windows.Forms.Control area = Area(started);
-            if (area == null || Math.Min(area.ClientSize.Width, area.ClientSize.Height) < Size)
-                return false;
-            System.Drawing.Point at = area.PointToScreen(At(area, x, y));
-            using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(1, 1))
-            {
-                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(shot))
-                    g.CopyFromScreen(at, System.Drawing.Point.Empty, shot.Size);
-                System.Drawing.Color c = shot.GetPixel(0, 0);
-                return Math.Abs((c.R + c.G + c.B) / 3 - grey) <= 3;
-            }
+            return area != null && Math.Min(area.ClientSize.Width, area.ClientSize.Height) >= Size && Math.Abs(InteractionTests.Grey(area, InteractionTests.At(area, x, y)) - grey) <= 3;
         }
 
         [Fact]

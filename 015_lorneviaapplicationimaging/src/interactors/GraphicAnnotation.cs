@@ -839,6 +839,7 @@ namespace lornevia.application.imaging.interactors
 					dataPoints[i + 1] = (float) pt2.getY();
 				}
 				graphic.set(7340066 /* Tag.GraphicData */, dataPoints);
+				graphic.setAt(7340065 /* Tag.NumberOfGraphicPoints */, 0, dataPoints.Length / 2);
 			}
 			else
 			{
@@ -860,6 +861,7 @@ namespace lornevia.application.imaging.interactors
 				dataPoints[10] = (float) pt1.getX() + dX * w - dX1 * u;
 				dataPoints[11] = (float) pt1.getY() + dY * w - dY1 * u;
 				graphic.set(7340066 /* Tag.GraphicData */, dataPoints);
+				graphic.setAt(7340065 /* Tag.NumberOfGraphicPoints */, 0, dataPoints.Length / 2);
 			}
 		}
 		private bool closeEnough(java.awt.geom.Point2D pt1, java.awt.geom.Point2D pt2)

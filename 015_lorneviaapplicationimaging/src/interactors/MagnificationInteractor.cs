@@ -126,10 +126,12 @@ namespace lornevia.application.imaging.interactors
 			absorber = new PropertyAbsorber(this);
 		}
 		
-		/// <summary>Builds the glass: a Forms magnifying glass over a viewer of its own. </summary>
+		/// <summary>Builds the glass: a Forms magnifying glass over a viewer of its own, whose model is the viewer
+		/// template (its renderer draws the glass's copies of the source images). </summary>
 		private void  constructMagnifyingGlass()
 		{
 			magnifyingGlass = new FormsMagnifyingGlass().magnifier();
+			((Portal) magnifyingGlass.getGlassViewer()).port("#ModelPort").connect(Viewer.Model.template());
 		}
 		
 		/// <summary>Filter commands according to phase and invoke specifics.
