@@ -123,12 +123,12 @@ namespace Lornevia.Tests
             });
             // Window/level first, the image's cell taking the focus as a click gives it: the lesion controls number the
             // next lesion for window/level (none), then follow the change to RECIST.
-            DragWith(started, "greyscale.wl", 24, 32, 40, 32);
+            Use(started, "greyscale.wl", 24, 32, 40, 32);
             OnUi(() => { Viewer(started).cell(0).focus(); return 0; });
             for (int i = 0; i < 100 && width() <= 1000; i++)
                 Thread.Sleep(100);
             double first = width();
-            DragWith(started, "recist.drawtarget", 24, 32, 40, 32);
+            Use(started, "recist.drawtarget", 24, 32, 40, 32);
             for (int i = 0; i < 100 && OnUi(() => core.getNumberOfRows()) < 2; i++)
                 Thread.Sleep(100);
             string[] row = OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, core.getNumberOfColumns()), c => core.getCellValue(1, c))));
@@ -136,7 +136,7 @@ namespace Lornevia.Tests
             Assert.Contains(row, v => v.EndsWith(" mm") && Math.Abs(double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) - 16) < 1);
 
             // Back to window/level on the toolbar: the same drag widens the window of the image the viewer shows again.
-            DragWith(started, "greyscale.wl", 24, 32, 40, 32);
+            Use(started, "greyscale.wl", 24, 32, 40, 32);
             for (int i = 0; i < 100 && width() <= first; i++)
                 Thread.Sleep(100);
             Assert.True(first > 1000 && width() > first, "window/level unchanged");
@@ -160,7 +160,7 @@ namespace Lornevia.Tests
                 return area == null ? 64 : lornevia.imaging.GeomTrafo.getBRHC(area).getX() - lornevia.imaging.GeomTrafo.getTLHC(area).getX() + 1;
             });
             Assert.Equal(64, width(), 3);
-            DragWith(started, "displayedarea.zoom", 32, 40, 32, 24, true);
+            Use(started, "displayedarea.zoom", 32, 40, 32, 24, true);
             for (int i = 0; i < 100 && width() > 63; i++)
                 Thread.Sleep(100);
             Assert.InRange(width(), 8, 63);
@@ -194,8 +194,71 @@ namespace Lornevia.Tests
             Assert.True(shows(1), "PageDown did not page on");
         }
 
-        /// <summary>The tool chosen on the toolbar (its click handler), then a left drag on the review viewer's image from one of its pixels to another.</summary>
-        private static void DragWith(Started started, string tool, int x0, int y0, int x1, int y1, bool rest = false)
+        /// <summary>
+        /// The graphic tools of the toolbar (Measure, Graphics and Telleren's Contours menus, from the viewer's scheme): the
+        /// graphic annotation interactor draws the shape that the chosen interaction names. Measure > Line dragged along the
+        /// image's dark top (32 pixels of 1 mm) is labelled some 32 mm; Graphics > Arrow draws an arrow (its line and head,
+        /// six points). Telleren's own Contours > Freehand item and its coordinate probe choose the interactions
+        /// they name without their "telleren." prefix.
+        /// </summary>
+        [Fact]
+        public void TheToolbarsMeasureAndDrawToolsDrawTheirShapesOnTheImage()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            Use(started, "graphicannotation.measure.line", 16, 8, 48, 8);
+            Func<string[]> texts = () => OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, ""))));
+            Func<string, bool> measured = v => System.Text.RegularExpressions.Regex.IsMatch(v, "^[0-9]+: [0-9.]+ mm$") && Math.Abs(double.Parse(v.Split(' ')[1], System.Globalization.CultureInfo.InvariantCulture) - 32) < 1.5;
+            for (int i = 0; i < 100 && !System.Linq.Enumerable.Any(texts(), measured); i++)
+                Thread.Sleep(100);
+            Assert.Contains(texts(), v => measured(v));
+
+            Use(started, "graphicannotation.draw.arrow", 16, 56, 48, 56);
+            Assert.True(OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(0x20011071, 0, "") == "ARROW"
+                && ((DataSet)g).getIntAt(lornevia.data.dicom.Dicom.numberOfGraphicPoints, 0, 0) == 6)), "no arrow");
+
+            lornevia.application.imaging.interactors.InteractionScheme scheme = OnUi(() => (lornevia.application.imaging.interactors.InteractionScheme)Viewer(started).port("#Arbitrator").pin(0).wire());
+            foreach (string tool in new[] { "telleren.graphicannotation.draw.polygon", "telleren.coordinateprober.query" })
+                Assert.Equal(tool.Substring("telleren.".Length), OnUi(() =>
+                {
+                    InteractionTests.Click(started.product.getMainUI().getViewingControls(), tool);
+                    return scheme.getCurrentInteraction();
+                }));
+        }
+
+        /// <summary>
+        /// The text tool (Graphics > Text): a click on the image opens the text's editor there; the typed text, ended with
+        /// Return, is the text of the image's presentation, anchored where it was clicked.
+        /// </summary>
+        [Fact]
+        public void ATextAddedWithTheToolbarsTextToolIsOnTheImage()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            Use(started, "textannotation.add", 20, 12, 20, 12);
+            OnUi(() =>
+            {
+                System.Windows.Forms.TextBox box = System.Linq.Enumerable.Last(System.Linq.Enumerable.OfType<System.Windows.Forms.TextBox>(Viewer(started).Controls));
+                box.Text = "Hello";
+                // WM_KEYUP (0x101) of Return
+                typeof(System.Windows.Forms.Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(box, new object[] { System.Windows.Forms.Message.Create(box.Handle, 0x101, (IntPtr)0x0D, IntPtr.Zero) });
+                return 0;
+            });
+            DataSet text = OnUi(() => (DataSet)System.Linq.Enumerable.FirstOrDefault(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == "Hello"));
+            Assert.NotNull(text);
+            float[] anchor = OnUi(() => (float[])text.get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]));
+            Assert.InRange(anchor[0], 19, 21);
+            Assert.InRange(anchor[1], 11, 13);
+        }
+
+        /// <summary>The toolbar's tool chosen through its click handler, then a left drag on the review image from column x0,
+        /// row y0 to column x1, row y1 (the image area's window messages); with rest, the pointer rests a moment after the press.</summary>
+        private static void Use(Started started, string tool, int x0, int y0, int x1, int y1, bool rest = false)
         {
             OnUi(() =>
             {
@@ -221,16 +284,7 @@ namespace Lornevia.Tests
         private static bool Shows(Started started, int x, int y, int grey)
         {
             System.Windows.Forms.Control area = Area(started);
-            if (area == null || Math.Min(area.ClientSize.Width, area.ClientSize.Height) < Size)
-                return false;
-            System.Drawing.Point at = area.PointToScreen(InteractionTests.At(area, x, y, Size));
-            using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(1, 1))
-            {
-                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(shot))
-                    g.CopyFromScreen(at, System.Drawing.Point.Empty, shot.Size);
-                System.Drawing.Color c = shot.GetPixel(0, 0);
-                return Math.Abs((c.R + c.G + c.B) / 3 - grey) <= 3;
-            }
+            return area != null && Math.Min(area.ClientSize.Width, area.ClientSize.Height) >= Size && Math.Abs(InteractionTests.Grey(area, InteractionTests.At(area, x, y)) - grey) <= 3;
         }
 
         [Fact]
