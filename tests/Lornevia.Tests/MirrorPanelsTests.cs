@@ -234,6 +234,73 @@ namespace Lornevia.Tests
             });
         }
 
+        /// <summary>An MR image (32 x 32 of value 100) of the study's series 1 with a lesion of value 1000 round (16, 16), radius 6.</summary>
+        private static string Lesion(string dir, string study, int number)
+        {
+            string series = study + ".1";
+            string file = MirrorProductTests.Image(dir, "MR", study, series, series + "." + number, number, 32, 32, value: 100);
+            // The lesion in the pixel data that ends the file.
+            byte[] bytes = System.IO.File.ReadAllBytes(file);
+            for (int x = 0; x < 32; x++)
+                for (int y = 0; y < 32; y++)
+                    if ((x - 16) * (x - 16) + (y - 16) * (y - 16) <= 36)
+                    {
+                        bytes[bytes.Length - 2 * 32 * 32 + 2 * (32 * y + x)] = 1000 & 0xFF;
+                        bytes[bytes.Length - 2 * 32 * 32 + 2 * (32 * y + x) + 1] = 1000 >> 8;
+                    }
+            System.IO.File.WriteAllBytes(file, bytes);
+            return file;
+        }
+
+        /// <summary>
+        /// A contour drawn on the Segmentation view reaches the segmentation panel: the lesion's series dropped on the
+        /// reference viewer, whose interaction scheme offers the contouring tools (the toolbar keeps Segment off: the
+        /// "contouring.base" licence, refused, stays in force; the test chooses it in the scheme, as the toolbar would,
+        /// just behind that check). A left drag across the lesion (its rough diameter) on the reference viewer's image
+        /// area outlines it on alice's active layer, Tumor (the scheme's segment interactor is handed the layer controls,
+        /// the panel's layer manager); the panel, just behind its own licence check, measures the outlines drawn so in
+        /// two slices: a tumour of some 2 x 113 voxels of 5 mm, of mean 1000.
+        /// </summary>
+        [Fact]
+        public void ContourDrawnOnTheSegmentationViewReachesThePanel()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
+            string dir = MirrorProductTests.TempDir();
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = MirrorReviewTests.Review(new[] { Lesion(dir, "1.2.826.0.1.3680043.9.7.22", 1), Lesion(dir, "1.2.826.0.1.3680043.9.7.22", 2) }, out page);
+            Assert.True(Ui.Until(() => product.getMirrorContext().seriesList().size() == 1), "the series was not loaded");
+            SegmentControlsCLR panel = Segmentation<SegmentControlsCLR>(product, page, "SegmentControls", Tuple.Create(Review(product, 0), "ReferenceViewer"));
+            Assert.True(Ui.Until(() => panel.getCore().m_inputDataView1 == Review(product, 0)), "the panel was not given the reference series");
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getObjects().get("ReferenceViewer"));
+            lornevia.application.imaging.interactors.InteractionScheme scheme = (lornevia.application.imaging.interactors.InteractionScheme)Ui.Call(() => page.getObjects().get("SegmentationScheme"));
+            java.util.HashMap tools = MirrorReportTests.Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
+            Assert.True(Ui.Until(() => page.getCurrentViewer() == viewer && ((ToolStripItem)tools.get("greyscale.wl")).Enabled), "the toolbar does not follow the reference viewer's scheme");
+            Assert.False(Ui.Call(() => ((ToolStripItem)tools.get("segment.draw")).Enabled));
+            Ui.Call(() => scheme.setCurrentInteraction("segment.draw"));
+            for (int image = 0; image < 2; image++)
+            {
+                Ui.Call(() =>
+                {
+                    lornevia.application.mirror.imaging.utilities.ImageUtils.scrollToOffset(viewer, image);
+                    lornevia.toolkit.imaging.ScreenWindow window = viewer.portal.getRenderSource().getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+                    Control area = Control.FromHandle((IntPtr)window.getWindowHandle());
+                    java.awt.Point from = viewer.cell(0).imageToCell(new java.awt.geom.Point2D.Double(9, 16)), to = viewer.cell(0).imageToCell(new java.awt.geom.Point2D.Double(23, 16));
+                    InteractionTests.Drag(area.Parent, from.x + area.Left, from.y + area.Top, to.x + area.Left, to.y + area.Top);
+                });
+                DataSet presentation = Ui.Call(() => (DataSet)Review(product, 0).presentation(new lornevia.data.DataPoint(image)));
+                Assert.True(Ui.Until(() => presentation.select(".//dicom:GraphicAnnotation[dicom:graphicLayer='Tumor@alice']//dicom:Graphic[dicom:graphicType='POLYGON']").Length == 1), "no contour on alice's layer in image " + image);
+            }
+            Exception refusal = Assert.Throws<Exception>(() => Ui.Call(() => MirrorReportTests.Field<Button>(panel, "singleSegmentButton").PerformClick()));
+            Assert.Contains("fDM.base license", refusal.InnerException.Message);
+            Ui.Call(() => Granted(panel.getCore(), "", false));
+            DataSet report = Report(product);
+            Ui.Call(() =>
+            {
+                Assert.InRange(report.getDoubleAt(SegmentControls.Model.tumorVolume, 0), 0.8, 1.6);
+                Assert.Equal(1000.0, report.getDoubleAt(SegmentControls.Model.mean, 0), 6);
+            });
+        }
+
         /// <summary>
         /// The segmentation of the contouring tools (segment.live: a lesion outlined from its rough diameter) with the
         /// product's segmentation parameters: the Tools menu offers the parameter sets (the template's Default), the
@@ -246,18 +313,7 @@ namespace Lornevia.Tests
         public void ContouringSegmentsWithTheChosenParameters()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
-            string study = "1.2.826.0.1.3680043.9.7.21", series = study + ".1";
-            string file = MirrorProductTests.Image(MirrorProductTests.TempDir(), "MR", study, series, series + ".1", 1, 32, 32, value: 100);
-            // The lesion, of value 1000 round (16, 16), in the pixel data that ends the file.
-            byte[] bytes = System.IO.File.ReadAllBytes(file);
-            for (int x = 0; x < 32; x++)
-                for (int y = 0; y < 32; y++)
-                    if ((x - 16) * (x - 16) + (y - 16) * (y - 16) <= 36)
-                    {
-                        bytes[bytes.Length - 2 * 32 * 32 + 2 * (32 * y + x)] = 1000 & 0xFF;
-                        bytes[bytes.Length - 2 * 32 * 32 + 2 * (32 * y + x) + 1] = 1000 >> 8;
-                    }
-            System.IO.File.WriteAllBytes(file, bytes);
+            string file = Lesion(MirrorProductTests.TempDir(), "1.2.826.0.1.3680043.9.7.21", 1);
             IResponse product = MirrorProductTests.Start(false);
             Ui.Call(() => product.getDataContext().loadData(new[] { file }));
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");

@@ -57,16 +57,12 @@ namespace Lornevia.Tests
         /// <summary>
         /// The review page's Registration view (the View menu's Registration) on two series of the study, slices at
         /// 5-15 mm and at 10-20 mm: their thumbnails dropped on its two volume viewers, which show a reformat of each
-        /// series' volume (the 3D renderer on the dropped images, its engine centring the planes), the registration
-        /// controls are enabled. Two landmark pairs placed (as the point tool places them), the homologous viewer
-        /// focused, choosing the first landmark in the controls moves the homologous plane through it, and leaves the
-        /// reference plane; the viewing controls' reset puts it where the data registration's initial registration puts
-        /// the reference's, and Register with six landmark pairs links it to the reference's by the computed one.
+        /// series' volume (the 3D renderer on the dropped images, its engine centring the planes); the registration
+        /// controls enabled. Gives the centre of the plane a viewer shows.
         /// </summary>
-        [Fact]
-        public void RegistrationControlsMoveTheHomologousPlaneOfTheDroppedSeries()
+        private static IResponse Registration(string study, out lornevia.application.imaging.viewpage.ProtocolPage page, out lornevia.imaging.viewer.Viewer left, out lornevia.imaging.viewer.Viewer right, out Func<lornevia.imaging.viewer.Viewer, double[]> centre)
         {
-            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.13";
+            string dir = MirrorProductTests.TempDir();
             // a registration of these series saved by an earlier run would be loaded in place of the initial one
             string saved = lornevia.application.core.utilities.Locator.getAbsolutePath(lornevia.application.data.utilities.Janitor.REGISTRATION_PATH_DEFAULT);
             if (Directory.Exists(saved))
@@ -78,16 +74,14 @@ namespace Lornevia.Tests
                 files[i] = MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
                 files[3 + i] = MirrorProductTests.Image(dir, "MR", study, study + ".2", study + ".2." + (i + 1), i + 1, 16, 16, location: (i + 2) * 5);
             }
-            lornevia.application.imaging.viewpage.ProtocolPage page;
             IResponse product = MirrorReviewTests.Review(files, out page);
+            lornevia.application.imaging.viewpage.ProtocolPage shown = page;
             Ui.Call(() => ((lornevia.data.model.DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#View.Registration"));
-            Assert.True(Ui.Until(() => "Registration".Equals(page.getCurrentComposite())), "the Registration view was not chosen");
-            lornevia.imaging.viewer.Viewer left = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("LeftVolumeViewer"));
-            lornevia.imaging.viewer.Viewer right = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("RightVolumeViewer"));
-            lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
+            Assert.True(Ui.Until(() => "Registration".Equals(shown.getCurrentComposite())), "the Registration view was not chosen");
+            lornevia.imaging.viewer.Viewer[] viewers = { (lornevia.imaging.viewer.Viewer)Ui.Call(() => shown.getObjects().get("LeftVolumeViewer")), (lornevia.imaging.viewer.Viewer)Ui.Call(() => shown.getObjects().get("RightVolumeViewer")) };
+            lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => shown.getObjects().get("ThumbnailBar")), "core");
             Assert.True(Ui.Until(() => bar.groupCount() == 1 && bar.thumbnailCount(0) == 2), "no thumbnails of the two series");
-            lornevia.application.mirror.ui.datadrop.DataDropCLR drop = (lornevia.application.mirror.ui.datadrop.DataDropCLR)Ui.Call(() => page.getObjects().get("DataDrop"));
-            lornevia.imaging.viewer.Viewer[] viewers = { left, right };
+            lornevia.application.mirror.ui.datadrop.DataDropCLR drop = (lornevia.application.mirror.ui.datadrop.DataDropCLR)Ui.Call(() => shown.getObjects().get("DataDrop"));
             for (int i = 0; i < 2; i++)
             {
                 System.Windows.Forms.DragEventArgs e = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject("DataSource", Ui.Call(() => bar.getThumbnailSource(0, i))), 0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy);
@@ -96,10 +90,31 @@ namespace Lornevia.Tests
             }
             // each viewer shows a reformat of its series' volume, through the middle of its slices (the engine's reset)
             Func<lornevia.imaging.viewer.Viewer, lornevia.data.model.DataSet> plane = viewer => Ui.Call(() => (lornevia.data.model.DataSet)((lornevia.data.DataView)viewer.port("#DataPort").pin("0").wire()).image(new lornevia.data.DataPoint(0)).select(".//volume:BasePlane")[0]);
-            Func<lornevia.imaging.viewer.Viewer, double[]> centre = viewer => Ui.Call(() => (double[])plane(viewer).get(537350422).toArray());
-            Assert.True(Ui.Until(() => centre(left)[2] == 10 && centre(right)[2] == 15), "the volumes' planes were not centred: " + string.Join(" ", centre(left)) + " / " + string.Join(" ", centre(right)));
-            Portal controls = (Portal)Ui.Call(() => page.getObjects().get("RegistrationControls"));
+            Func<lornevia.imaging.viewer.Viewer, double[]> at = viewer => Ui.Call(() => (double[])plane(viewer).get(537350422).toArray());
+            Assert.True(Ui.Until(() => at(viewers[0])[2] == 10 && at(viewers[1])[2] == 15), "the volumes' planes were not centred: " + string.Join(" ", at(viewers[0])) + " / " + string.Join(" ", at(viewers[1])));
+            Portal controls = (Portal)Ui.Call(() => shown.getObjects().get("RegistrationControls"));
             Assert.True(Ui.Until(() => ((System.Windows.Forms.Control)controls).Enabled), "the registration controls are not enabled");
+            left = viewers[0];
+            right = viewers[1];
+            centre = at;
+            return product;
+        }
+
+        /// <summary>
+        /// The Registration view on the two series (see <see cref="Registration"/>). Two landmark pairs placed (as the point tool places them), the homologous viewer
+        /// focused, choosing the first landmark in the controls moves the homologous plane through it, and leaves the
+        /// reference plane; the viewing controls' reset puts it where the data registration's initial registration puts
+        /// the reference's, and Register with six landmark pairs links it to the reference's by the computed one.
+        /// </summary>
+        [Fact]
+        public void RegistrationControlsMoveTheHomologousPlaneOfTheDroppedSeries()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            lornevia.imaging.viewer.Viewer left, right;
+            Func<lornevia.imaging.viewer.Viewer, double[]> centre;
+            IResponse product = Registration("1.2.826.0.1.3680043.9.7.13", out page, out left, out right, out centre);
+            lornevia.imaging.viewer.Viewer[] viewers = { left, right };
+            Portal controls = (Portal)Ui.Call(() => page.getObjects().get("RegistrationControls"));
 
             RegistrationManager manager = (RegistrationManager)Ui.Call(() => page.getObjects().get("RegistrationManager"));
             Ui.Call(() =>
@@ -143,6 +158,59 @@ namespace Lornevia.Tests
             double[] reference = centre(left), homologous = centre(right);
             for (int i = 0; i < 3; i++)
                 Assert.True(Math.Abs(reference[i] - homologous[i]) < 0.01, "the homologous plane does not follow the reference's: " + string.Join(" ", reference) + " / " + string.Join(" ", homologous));
+        }
+        /// <summary>The toolbar's button of the tool (enabled), clicked through its click handler.</summary>
+        private static void Choose(IResponse product, string tool)
+        {
+            object toolbar = product.getMainUI().getViewingControls();
+            System.Windows.Forms.ToolStripItem button = (System.Windows.Forms.ToolStripItem)Field<java.util.HashMap>(toolbar, "toolMap").get(tool);
+            Assert.True(Ui.Until(() => button.Enabled), tool + " is not enabled");
+            Ui.Call(() => toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty }));
+        }
+
+        /// <summary>A left drag across the viewer's image area, by the given screen pixels from its centre, as its window messages.</summary>
+        private static void Drag(lornevia.imaging.viewer.Viewer viewer, int dx, int dy)
+        {
+            Ui.Call(() =>
+            {
+                lornevia.toolkit.imaging.ScreenWindow window = ((lornevia.imaging.viewer.FormsViewer)viewer).portal.getRenderSource().getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+                System.Windows.Forms.Control area = System.Windows.Forms.Control.FromHandle((IntPtr)window.getWindowHandle());
+                int x = area.Left + area.Width / 2, y = area.Top + area.Height / 2;
+                InteractionTests.Drag(area.Parent, x, y, x + dx, y + dy);
+            });
+        }
+
+        /// <summary>
+        /// The Registration view's tools, chosen on the toolbar (the volume viewers' interaction scheme offers them): with
+        /// Reg. Points a drag on each volume viewer places a landmark there (the registration manager's, handed the
+        /// point interactor), which makes the controls' first landmark pair. With Reg. Pan a drag on the homologous
+        /// (right) viewer moves its plane against the drag, and leaves the reference plane; at the drag's end the
+        /// controls take the manual registration and link the viewers by it.
+        /// </summary>
+        [Fact]
+        public void RegistrationToolsPlaceLandmarksAndPanTheHomologousPlane()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            lornevia.imaging.viewer.Viewer left, right;
+            Func<lornevia.imaging.viewer.Viewer, double[]> centre;
+            IResponse product = Registration("1.2.826.0.1.3680043.9.7.14", out page, out left, out right, out centre);
+            Portal controls = (Portal)Ui.Call(() => page.getObjects().get("RegistrationControls"));
+            RegistrationManager manager = (RegistrationManager)Ui.Call(() => page.getObjects().get("RegistrationManager"));
+            System.Windows.Forms.ComboBox list = Field<System.Windows.Forms.ComboBox>(controls, "registrationPointsComboBox");
+
+            Choose(product, "registration.point");
+            Drag(left, 10, 5);
+            Drag(right, -5, 10);
+            Assert.True(Ui.Until(() => list.Items.Count == 1), "no landmark pair: " + Ui.Call(() => list.Items.Count));
+            Assert.Equal(new[] { 1, 1 }, Ui.Call(() => new[] { manager.getNumberOfPoints(left), manager.getNumberOfPoints(right) }));
+
+            double[] reference = centre(left), homologous = centre(right);
+            Choose(product, "registration.pan");
+            Drag(right, 40, 0);
+            Assert.True(Ui.Until(() => centre(right)[0] < homologous[0] - 1), "the homologous plane did not move: " + string.Join(" ", centre(right)));
+            Assert.Equal(homologous[1], centre(right)[1], 3);
+            Assert.Equal(reference, centre(left));
+            Assert.True(Ui.Until(() => Field<lornevia.application.mirror.ui.registrationcontrols.RegistrationControlsCore>(controls, "core").viewersLinked()), "the viewers are not linked");
         }
     }
 }

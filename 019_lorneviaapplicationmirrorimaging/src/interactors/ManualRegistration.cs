@@ -153,7 +153,7 @@ namespace lornevia.application.mirror.imaging.interactors
                         {
                             registrationStarted = true;
                             DataSet regFlag = (DataSet) getModel().select(".//config:Property[config:name='" + REGISTRATION + "']")[0];
-                            regFlag.setAt(Config.value, 0, STARTREGISTRATION);
+                            regFlag.setAt(Config._int, 0, STARTREGISTRATION);
                         }
                     }
                     if (string.Equals(mode, sModeRotate, StringComparison.OrdinalIgnoreCase))
@@ -177,7 +177,7 @@ namespace lornevia.application.mirror.imaging.interactors
                             pan(curPoint, true);
                         }
                         DataSet regFlag = (DataSet)getModel().select(".//config:Property[config:name='" + REGISTRATION + "']")[0];
-                        regFlag.setAt(Config.value, 0, STOPREGISTRATION);
+                        regFlag.setAt(Config._int, 0, STOPREGISTRATION);
                     }
                 }
             }
@@ -255,7 +255,7 @@ namespace lornevia.application.mirror.imaging.interactors
                 // Records the index of the current slice in the first view; if it is not found, 0
                 // is written.
                 DataSet dataPoints = (DataSet)getModel().select(".//config:Property[config:name='" + DATAPOINT + "']")[0];
-                dataPoints.setAt(Config.value, 0, currentImage);
+                dataPoints.setAt(Config._int, 0, currentImage);
             }
          }
 
@@ -309,7 +309,7 @@ namespace lornevia.application.mirror.imaging.interactors
                     }
                 }
                 DataSet dataPoints = (DataSet)getModel().select(".//config:Property[config:name='" + DATAPOINT + "']")[0];
-                dataPoints.setAt(Config.value, 0, currentImage);
+                dataPoints.setAt(Config._int, 0, currentImage);
             }
         }
     }

@@ -208,20 +208,26 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				public partial class InteractorPortSink
 				{
 						/// <summary>
-						/// Follows the manual registration interactor's mode (see ManualRegistrationSink).
+						/// Follows the manual registration interactor's registration flag, its
+						/// #registration property (see ManualRegistrationSink).
 						/// </summary>
 						public virtual void connected( Pin pin )
 						{
 							outer.manualRegistration = (KernelInteractor) pin.wire();
 							if ( outer.manualRegistration != null )
-								outer.manualRegistration.getModel().addListener( outer.manualRegistrationSink );
+								registrationFlag().addListener( outer.manualRegistrationSink );
 						}
 
 						public virtual void disconnected( Pin pin )
 						{
 							if ( outer.manualRegistration != null )
-								outer.manualRegistration.getModel().removeListener( outer.manualRegistrationSink );
+								registrationFlag().removeListener( outer.manualRegistrationSink );
 							outer.manualRegistration = null;
+						}
+
+						private DataSet registrationFlag()
+						{
+							return (DataSet) outer.manualRegistration.getModel().select( ".//config:Property[config:name='#registration']" )[ 0 ];
 						}
 				}
 		}

@@ -419,7 +419,7 @@ namespace lornevia.core
         {
             Pin temp_Pin;
             // An anonymous port also keeps the names of the pins connected by name, so they are
-            // found by name as on a named port.
+            // found by name as on a named port; its unnamed pins match no name.
             {
                 Pin temp = null;
                 lock (this.connections)
@@ -430,7 +430,7 @@ namespace lornevia.core
                         {
                             temp_Pin = (Pin) it.next();
                             {
-                                if (StringImpl.equals(temp_Pin.name(), name))
+                                if (StringImpl.equals(name, temp_Pin.name()))
                                 {
                                     temp = temp_Pin;
                                     break;
