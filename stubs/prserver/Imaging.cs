@@ -10,8 +10,9 @@
 // points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
 // for. Screen windows show their viewports, with their texts and graphics, in the client's windows
 // (Display.cs, Overlay.cs, Screen.cs); 2D measurements measure shapes and pixels (Measure.cs);
-// slice stacks are reformatted and measured in 3D (Volume3D.cs); an interposer captures a raster's
-// image into another raster (once its pixels are in).
+// slice stacks are reformatted and measured in 3D (Volume3D.cs); thresholds, seeds and bit planes
+// make binary planes of a raster and export their outlines (Bitplane.cs); an interposer captures a
+// raster's image into another raster (once its pixels are in).
 // Timers, runs and the queries not named there report an idle server with nothing found. Licence
 // options are not read.
 using System;
@@ -374,9 +375,6 @@ namespace Imaging
                 case 113 * 1000000L + 970:
                     from.Send(Reply(184, m.Int()).Int(0));
                     break;
-                case 128 * 1000000L + 771:                                       // bit plane export: empty map
-                    from.Send(Reply(210, m.Int()).Int(4).Int(0).Int(0).Int(0).Int(0).Int(0));
-                    break;
                 case 133 * 1000000L + 732:                                       // fusion tags: none
                     from.Send(Reply(165, m.Int()).Int(0));
                     break;
@@ -478,6 +476,7 @@ namespace Imaging
             server.factory = type =>
                 type == 106 ? new Raster() :
                 type == 107 ? new Viewport() :
+                type == 109 ? new PixelTable() :
                 type == 118 ? new Measure() :
                 type == 112 ? new Transform3D() :
                 type == 113 ? new BinaryVolume() :
@@ -486,8 +485,11 @@ namespace Imaging
                 type == 123 ? new SliceStack() :
                 type == 124 ? new CutSurface() :
                 type == 125 ? new Reformat() :
+                type == 128 ? new Bitplane() :
+                type == 129 ? new Threshold() :
                 type == 132 ? new Measure3D() :
                 type == 133 ? new Fusion() :
+                type == 136 ? new Seed() :
                 type == 145 ? new ScreenWindow() :
                 type == 1001 ? new Geometric() :
                 type == 1002 ? new GreyLevel() :

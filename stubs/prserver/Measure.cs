@@ -2,8 +2,8 @@
 // shapes the filter names (items of geometries, by id) or, without a filter, the measure's own
 // geometry or its whole raster: the shape's length, perimeter, angle, area, extents, centre and
 // centroid in image pixels, and the statistics of the raster's stored pixel values whose centres lie
-// inside it (a biased mean is answered as their mean, its divisions and bias not applied). Replies
-// come as the client's Measure2.Reply reads them.
+// inside it, and where their maximum lies (a biased mean is answered as their mean, its divisions and
+// bias not applied). Replies come as the client's Measure2.Reply reads them.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -106,12 +106,14 @@ namespace Imaging
                 return w.Double(Viewport.Value(raster, row * width + col));
             }
             List<double> values = new List<double>();
+            List<int> inside = new List<int>();
             double cx = 0, cy = 0;
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
                 {
                     if (shapes.Count > 0 && !shapes.Exists(s => Inside(s, x + 0.5, y + 0.5))) continue;
                     values.Add(Viewport.Value(raster, y * width + x));
+                    inside.Add(y * width + x);
                     cx += x + 0.5;
                     cy += y + 0.5;
                 }
@@ -121,6 +123,17 @@ namespace Imaging
             double mean = 0;
             foreach (double v in values) mean += v;
             mean /= values.Count;
+            if (type == 103)                                                     // maxima: the largest value, a pixel (column, row) of each region holding it
+            {
+                Plane top = new Plane(0, 0, width, height);
+                foreach (int i in inside) top.bits[i] = Viewport.Value(raster, i) == values[values.Count - 1];
+                List<int> sizes = new List<int>();
+                int[] labels = top.Regions(sizes), first = new int[sizes.Count];
+                for (int i = labels.Length - 1; i >= 0; i--) first[labels[i]] = i;
+                w.Double(values[values.Count - 1]).Int(raster.handle).Int(sizes.Count - 1);
+                for (int label = 1; label < sizes.Count; label++) w.Short((short)(first[label] % width)).Short((short)(first[label] / width));
+                return w;
+            }
             switch (type)
             {
                 case 106: return Point(w, cx / values.Count, cy / values.Count, 1021);
@@ -178,7 +191,7 @@ namespace Imaging
         }
 
         /// <summary>A shape's points: a line's or polygon's vertices, the outline of a circle, ellipse or rectangle.</summary>
-        private static List<double[]> Outline(Item s)
+        internal static List<double[]> Outline(Item s)
         {
             List<double[]> points = new List<double[]>();
             double[] n = s.numbers;
@@ -246,7 +259,7 @@ namespace Imaging
         }
 
         /// <summary>Whether a point lies inside a closed shape (even-odd rule over its outline).</summary>
-        private static bool Inside(Item s, double x, double y)
+        internal static bool Inside(Item s, double x, double y)
         {
             if (s.command == 3 || s.command == 5 || s.command == 6) return false;
             if (s.command == 8 && s.numbers.Length >= 3)

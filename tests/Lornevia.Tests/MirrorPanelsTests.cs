@@ -259,7 +259,9 @@ namespace Lornevia.Tests
         /// just behind that check). A left drag across the lesion (its rough diameter) on the reference viewer's image
         /// area outlines it on alice's active layer, Tumor (the scheme's segment interactor is handed the layer controls,
         /// the panel's layer manager); the panel, just behind its own licence check, measures the outlines drawn so in
-        /// two slices: a tumour of some 2 x 113 voxels of 5 mm, of mean 1000.
+        /// two slices: a tumour of some 2 x 113 voxels of 5 mm, of mean 1000. Then Isocontour, which the toolbar offers (no
+        /// licence check), outlines the lesion within the ellipse a drag spans (the imaging server finds the maximum in it
+        /// and grows the bright region from there).
         /// </summary>
         [Fact]
         public void ContourDrawnOnTheSegmentationViewReachesThePanel()
@@ -299,6 +301,29 @@ namespace Lornevia.Tests
                 Assert.InRange(report.getDoubleAt(SegmentControls.Model.tumorVolume, 0), 0.8, 1.6);
                 Assert.Equal(1000.0, report.getDoubleAt(SegmentControls.Model.mean, 0), 6);
             });
+            // Isocontour (no licence check: the toolbar offers it): a drag from corner to corner of an ellipse round the
+            // lesion in image 0 outlines the bright region in it, the lesion's 113 pixels, on alice's layer.
+            Ui.Call(() => ((ToolStripItem)tools.get("isocontour.select")).PerformClick());
+            Assert.Equal("isocontour.select", Ui.Call(() => scheme.getCurrentInteraction()));
+            Ui.Call(() =>
+            {
+                lornevia.application.mirror.imaging.utilities.ImageUtils.scrollToOffset(viewer, 0);
+                lornevia.toolkit.imaging.ScreenWindow window = viewer.portal.getRenderSource().getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
+                Control area = Control.FromHandle((IntPtr)window.getWindowHandle());
+                java.awt.Point from = viewer.cell(0).imageToCell(new java.awt.geom.Point2D.Double(2, 2)), to = viewer.cell(0).imageToCell(new java.awt.geom.Point2D.Double(30, 30));
+                InteractionTests.Drag(area.Parent, from.x + area.Left, from.y + area.Top, to.x + area.Left, to.y + area.Top);
+            });
+            DataSet first = Ui.Call(() => (DataSet)Review(product, 0).presentation(new lornevia.data.DataPoint(0)));
+            Func<DataEntity[]> outlines = () => first.select(".//dicom:GraphicAnnotation[dicom:graphicLayer='Tumor@alice']//dicom:Graphic[dicom:graphicType='POLYGON']");
+            Assert.True(Ui.Until(() => outlines().Length == 2), "no isocontour on alice's layer");
+            float[] points = Ui.Call(() => (float[])((DataSet)outlines()[1]).get(lornevia.data.dicom.Dicom.graphicData).toArray());
+            double twiceArea = 0;
+            for (int i = 0; i < points.Length; i += 2)
+            {
+                Assert.InRange(Math.Sqrt(Math.Pow(points[i] - 16.5, 2) + Math.Pow(points[i + 1] - 16.5, 2)), 4, 7);
+                twiceArea += points[i] * points[(i + 3) % points.Length] - points[(i + 2) % points.Length] * points[i + 1];
+            }
+            Assert.Equal(113, Math.Abs(twiceArea) / 2, 3);
         }
 
         /// <summary>

@@ -45,12 +45,15 @@ namespace lornevia.toolkit.imaging
         private static ImagingConnection instance;
 
         /// <summary>
-        /// The connection the process shares, opened on first use (or after the last one closed)
-        /// to the server the "server" preference names, with the process postmaster.
+        /// The connection the process shares: the imaging context's (where its images and graphics
+        /// are), else one opened on first use (or after the last one closed) to the server the
+        /// "server" preference names, with the process postmaster.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static ImagingConnection getInstance()
         {
+            if (lornevia.core.ContextBroker.isBound("#ImagingContext"))
+                return (ImagingConnection)((lornevia.core.ContextAspectFactory)lornevia.core.ContextBroker.bindToObject("#ImagingContext")).get("#Toolkit");
             if (instance == null || !instance.isAlive())
             {
                 instance = new ImagingConnection(null, (Postmaster)lornevia.core.ContextBroker.bindToObject(lornevia.core.ContextBroker.POSTMASTER));
