@@ -35,10 +35,11 @@ case "${LC_ALL:-${LANG:-C}}" in C|C.*|POSIX) unset LC_ALL; export LANG=en_US.UTF
 classes=$(sed -nE 's/^    public (sealed )?class (\w+Tests)\b.*/Lornevia.Tests.\2/p' tests/Lornevia.Tests/*.cs)
 rm -f out/test-results-*.xml
 # A process that Mono ends while it unloads the test domain (a WinForms finalizer failing there) writes no results:
-# its class runs once more.
+# its class runs once more. A process that ignores the timeout's TERM (seen once: Mono stuck in libgdiplus after a SIGABRT) is
+# killed 30 s later.
 runall='for c in "$@"; do
   for run in 1 2; do
-    timeout 900 mono out/xunit/xunit.console.exe out/Lornevia.Tests.dll -noshadow -parallel none -class "$c" \
+    timeout -k 30 900 mono out/xunit/xunit.console.exe out/Lornevia.Tests.dll -noshadow -parallel none -class "$c" \
       -xml "out/test-results-$c.xml" || echo "$c: exit $?" >> out/test-exits.txt
     [ -f "out/test-results-$c.xml" ] && break
   done
