@@ -231,9 +231,10 @@ namespace Imaging
                 }
             if (x0 > x1) return new Plane(0, 0, 0, 0);
             Plane p = new Plane((int)Math.Floor(x0), (int)Math.Floor(y0), (int)Math.Ceiling(x1) - (int)Math.Floor(x0), (int)Math.Ceiling(y1) - (int)Math.Floor(y0));
+            Func<double, double, bool> inside = Measure.Inside(shapes, new int[4]);
             for (int py = p.y; py < p.y + p.height; py++)
                 for (int px = p.x; px < p.x + p.width; px++)
-                    p[px, py] = shapes.Exists(s => Measure.Inside(s, px + 0.5, py + 0.5));
+                    p[px, py] = inside(px + 0.5, py + 0.5);
             return p;
         }
 

@@ -108,10 +108,13 @@ namespace Imaging
             List<double> values = new List<double>();
             List<int> inside = new List<int>();
             double cx = 0, cy = 0;
-            for (int y = 0; y < height; y++)
-                for (int x = 0; x < width; x++)
+            // the pixels of the shapes' box (the whole raster without shapes)
+            int[] box = { 0, 0, width, height };
+            Func<double, double, bool> within = shapes.Count > 0 ? Inside(shapes, box) : null;
+            for (int y = Math.Max(0, box[1]); y < Math.Min(height, box[3]); y++)
+                for (int x = Math.Max(0, box[0]); x < Math.Min(width, box[2]); x++)
                 {
-                    if (shapes.Count > 0 && !shapes.Exists(s => Inside(s, x + 0.5, y + 0.5))) continue;
+                    if (within != null && !within(x + 0.5, y + 0.5)) continue;
                     values.Add(Viewport.Value(raster, y * width + x));
                     inside.Add(y * width + x);
                     cx += x + 0.5;
@@ -258,13 +261,35 @@ namespace Imaging
             return Math.Abs(area) / 2;
         }
 
-        /// <summary>Whether a point lies inside a closed shape (even-odd rule over its outline).</summary>
-        internal static bool Inside(Item s, double x, double y)
+        /// <summary>
+        /// Whether a point lies inside any of the shapes; their outlines are made here once, not for every point
+        /// asked about (an ellipse's has 360 points). The box gets the pixels (x0, y0, x1, y1) that hold the outlines.
+        /// </summary>
+        internal static Func<double, double, bool> Inside(List<Item> shapes, int[] box)
+        {
+            List<List<double[]>> outlines = shapes.ConvertAll(Outline);
+            box[0] = box[1] = int.MaxValue;
+            box[2] = box[3] = int.MinValue;
+            foreach (List<double[]> outline in outlines)
+                foreach (double[] q in outline)
+                {
+                    box[0] = Math.Min(box[0], (int)Math.Floor(q[0])); box[1] = Math.Min(box[1], (int)Math.Floor(q[1]));
+                    box[2] = Math.Max(box[2], (int)Math.Ceiling(q[0]) + 1); box[3] = Math.Max(box[3], (int)Math.Ceiling(q[1]) + 1);
+                }
+            return (x, y) =>
+            {
+                for (int i = 0; i < shapes.Count; i++)
+                    if (Inside(shapes[i], outlines[i], x, y)) return true;
+                return false;
+            };
+        }
+
+        /// <summary>Whether a point lies inside a closed shape (even-odd rule over its outline p).</summary>
+        private static bool Inside(Item s, List<double[]> p, double x, double y)
         {
             if (s.command == 3 || s.command == 5 || s.command == 6) return false;
             if (s.command == 8 && s.numbers.Length >= 3)
                 return (x - s.numbers[0]) * (x - s.numbers[0]) + (y - s.numbers[1]) * (y - s.numbers[1]) <= s.numbers[2] * s.numbers[2];
-            List<double[]> p = Outline(s);
             bool inside = false;
             for (int i = 0, j = p.Count - 1; i < p.Count; j = i++)
                 if ((p[i][1] > y) != (p[j][1] > y) && x < (p[j][0] - p[i][0]) * (y - p[i][1]) / (p[j][1] - p[i][1]) + p[i][0])

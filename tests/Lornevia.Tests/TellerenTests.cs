@@ -229,6 +229,25 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// Measure > Ellipse ROI dragged inside the image's bright square (900, pixels of 1 mm) over 14 x 14 pixels: its
+        /// result line gives the area, about 154 mm², and the mean, minimum and maximum of the pixels inside, 900, which the
+        /// imaging server takes from the pixels it holds (within the measurement worker's wait of a second).
+        /// </summary>
+        [Fact]
+        public void AnEllipseMeasuredWithTheToolbarsRoiToolGivesItsAreaAndStatistics()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            Use(started, "graphicannotation.measure.ellipse", 25, 25, 39, 39);
+            Func<string> texts = () => OnUi(() => string.Join("|", System.Linq.Enumerable.Select(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, ""))));
+            for (int i = 0; i < 100 && !texts().Contains("900"); i++)
+                Thread.Sleep(100);
+            Assert.Matches(@"1: 1[56]\d mm2 +HU +900 +900 +900", texts());
+        }
+
+        /// <summary>
         /// The text tool (Graphics > Text): a click on the image opens the text's editor there; the typed text, ended with
         /// Return, is the text of the image's presentation, anchored where it was clicked.
         /// </summary>
