@@ -327,6 +327,24 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// Isocontour on the review page (the toolbar's Contours > Isocontour, through its click handler): a drag spanning an
+        /// ellipse round the lesion on the viewer's image area outlines it on alice's active layer, Tumor (the lesion
+        /// chain hands the viewer's isocontour interactor to the layer controls).
+        /// </summary>
+        [Fact]
+        public void IsocontourOnTheReviewPageOutlinesTheLesion()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = MirrorReviewTests.Review(new[] { Lesion(MirrorProductTests.TempDir(), "1.2.826.0.1.3680043.9.7.23", 1) }, out page);
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            Assert.True(Ui.Until(() => InteractionTests.Area(viewer) != null && viewer.cell(0).getDataPoint() != null), "the viewer shows no image");
+            Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "isocontour.select", viewer, 32, 2, 2, 30, 30));
+            DataSet presentation = Ui.Call(() => InteractionTests.Shown(viewer));
+            Assert.True(Ui.Until(() => presentation.select(".//dicom:GraphicAnnotation[dicom:graphicLayer='Tumor@alice']//dicom:Graphic[dicom:graphicType='POLYGON']").Length == 1), "no isocontour on alice's layer");
+        }
+
+        /// <summary>
         /// The segmentation of the contouring tools (segment.live: a lesion outlined from its rough diameter) with the
         /// product's segmentation parameters: the Tools menu offers the parameter sets (the template's Default), the
         /// one chosen is current, and the contour generation segments with it. The tools stay off (the
