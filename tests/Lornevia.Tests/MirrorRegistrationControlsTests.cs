@@ -168,14 +168,15 @@ namespace Lornevia.Tests
             Ui.Call(() => toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty }));
         }
 
-        /// <summary>A left drag across the viewer's image area, by the given screen pixels from its centre, as its window messages.</summary>
-        private static void Drag(lornevia.imaging.viewer.Viewer viewer, int dx, int dy)
+        /// <summary>A left drag across the viewer's image area, by the given screen pixels from its centre (or from fromX pixels
+        /// right of it), as its window messages.</summary>
+        private static void Drag(lornevia.imaging.viewer.Viewer viewer, int dx, int dy, int fromX = 0)
         {
             Ui.Call(() =>
             {
                 lornevia.toolkit.imaging.ScreenWindow window = ((lornevia.imaging.viewer.FormsViewer)viewer).portal.getRenderSource().getCookie(0) as lornevia.toolkit.imaging.ScreenWindow;
                 System.Windows.Forms.Control area = System.Windows.Forms.Control.FromHandle((IntPtr)window.getWindowHandle());
-                int x = area.Left + area.Width / 2, y = area.Top + area.Height / 2;
+                int x = area.Left + area.Width / 2 + fromX, y = area.Top + area.Height / 2;
                 InteractionTests.Drag(area.Parent, x, y, x + dx, y + dy);
             });
         }
@@ -185,7 +186,9 @@ namespace Lornevia.Tests
         /// Reg. Points a drag on each volume viewer places a landmark there (the registration manager's, handed the
         /// point interactor), which makes the controls' first landmark pair. With Reg. Pan a drag on the homologous
         /// (right) viewer moves its plane against the drag, and leaves the reference plane; at the drag's end the
-        /// controls take the manual registration and link the viewers by it.
+        /// controls take the manual registration and link the viewers by it. With Reg. Rotate a drag an eighth of a turn
+        /// round the homologous viewer's centre turns its plane's up vector so, and with Rotate a drag down the reference
+        /// viewer tilts its plane's normal.
         /// </summary>
         [Fact]
         public void RegistrationToolsPlaceLandmarksAndPanTheHomologousPlane()
@@ -211,6 +214,16 @@ namespace Lornevia.Tests
             Assert.Equal(homologous[1], centre(right)[1], 3);
             Assert.Equal(reference, centre(left));
             Assert.True(Ui.Until(() => Field<lornevia.application.mirror.ui.registrationcontrols.RegistrationControlsCore>(controls, "core").viewersLinked()), "the viewers are not linked");
+
+            // the plane's normal (2007,5117) and up vector (2007,5118)
+            Func<lornevia.imaging.viewer.Viewer, int, double[]> vector = (viewer, tag) => Ui.Call(() => (double[])((lornevia.data.model.DataSet)((lornevia.data.DataView)viewer.port("#DataPort").pin("0").wire()).image(new lornevia.data.DataPoint(0)).select(".//volume:BasePlane")[0]).get(tag).toArray());
+            Choose(product, "registration.rotate");
+            Drag(right, 0, 40, fromX: 40);
+            Assert.True(Ui.Until(() => Math.Abs(vector(right, 0x20075118)[0] - Math.Sqrt(0.5)) < 0.01), "the homologous plane did not turn: " + string.Join(" ", vector(right, 0x20075118)));
+            Assert.Equal(new double[] { 0, 1, 0 }, vector(left, 0x20075118));
+            Choose(product, "volume.tilt");
+            Drag(left, 0, 40);
+            Assert.True(Ui.Until(() => vector(left, 0x20075117)[1] > 0.1), "the reference plane did not tilt: " + string.Join(" ", vector(left, 0x20075117)));
         }
     }
 }
