@@ -96,8 +96,8 @@ namespace Lornevia.Tests
                 Assert.True(result.isSucceded());
                 Assert.True(result.getJobId() > 0);
 
-                // The printer writes the film when the job is done.
-                for (int i = 0; i < 100 && !File.Exists(film); i++)
+                // The printer writes the film when the job is done (its header first).
+                for (int i = 0; i < 100 && !(File.Exists(film) && new FileInfo(film).Length >= 16); i++)
                     System.Threading.Thread.Sleep(100);
                 byte[] bytes = File.ReadAllBytes(film);
                 Assert.StartsWith("P", System.Text.Encoding.ASCII.GetString(bytes, 0, 2));
