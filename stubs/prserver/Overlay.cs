@@ -2,7 +2,8 @@
 // geometry (121) are display lists: items under the ids the client picks, each made (New),
 // replaced (Replace) or cut (Cut) by one request, with the items of the texts and geometries linked
 // into them drawn after their own. Drawing attributes (colour, font, justification, line width)
-// hold for the items after them; positions are in window pixels, window fractions or image pixels.
+// hold for the items after them; positions are in window pixels, window fractions or image pixels, or
+// the point of a geometry's item that a text is attached to.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -195,7 +196,7 @@ namespace Imaging
             Font font = FontOf(null);
             Color color = Color.White;
             int xmode = 0, ymode = 1, xinc = 0, yinc = 2, backing = 0;
-            PointF at = PointF.Empty;
+            PointF at = PointF.Empty, attached = new PointF(float.NaN, float.NaN);
             foreach (Item item in Items())
             {
                 if (!item.visible) continue;
@@ -210,6 +211,15 @@ namespace Imaging
                     case 9: case 10: case 27:
                         at = map(item.numbers[0], item.numbers[1], item.space);
                         break;
+                    case 15:                                                     // attachment: geometry, its item, Index (2), the item's point
+                    {
+                        // the string goes at that point, or on by the increment when the one before was attached there too
+                        Item shape = item.ints.Length > 3 && item.ints[2] == 2 && server.Find(item.ints[0]) is Graphic source ? source.Items().Find(i => i.id == item.ints[1]) : null;
+                        if (shape == null || shape.numbers.Length <= 2 * item.ints[3] + 1) break;
+                        PointF point = map(shape.numbers[2 * item.ints[3]], shape.numbers[2 * item.ints[3] + 1], shape.space);
+                        if (point != attached) at = attached = point;
+                        break;
+                    }
                     case 11:
                         if (item.ints.Length > 1) { xmode = item.ints[0]; ymode = item.ints[1]; }
                         break;

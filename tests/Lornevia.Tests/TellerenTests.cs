@@ -104,7 +104,8 @@ namespace Lornevia.Tests
         /// handler), a left drag on the viewer's image across the bright square (16 pixels of 1 mm), made of the image
         /// area's window messages. The measure controls give the line a row in alice's active layer: Tumor 1 (the lesion
         /// controls' first lesion, also when window/level was dragged first), some 16 mm (the drag's ends are screen
-        /// pixels). Window/level chosen back on the toolbar: the same drag widens the shown image's window again.
+        /// pixels), its length and its label under it drawn beside the line's end. Window/level chosen back on the
+        /// toolbar: the same drag widens the shown image's window again.
         /// </summary>
         [Fact]
         public void ALesionLineDrawnWithTheToolbarsRecistToolIsMeasured()
@@ -134,6 +135,11 @@ namespace Lornevia.Tests
             string[] row = OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, core.getNumberOfColumns()), c => core.getCellValue(1, c))));
             Assert.Contains("Tumor 1", row);
             Assert.Contains(row, v => v.EndsWith(" mm") && Math.Abs(double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) - 16) < 1);
+            // Its length and, under it, its label are drawn at the line's end (both attached there), right of the square.
+            Func<int, bool> lit = top => OnUi(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(0, 192), p => InteractionTests.Grey(Area(started), InteractionTests.At(Area(started), 44 + p % 16, top + p / 16)) > 150));
+            for (int i = 0; i < 100 && !lit(34); i++)
+                Thread.Sleep(100);
+            Assert.True(lit(19) && lit(34), "no length and label beside the line");
 
             // Back to window/level on the toolbar: the same drag widens the window of the image the viewer shows again.
             Use(started, "greyscale.wl", 24, 32, 40, 32);

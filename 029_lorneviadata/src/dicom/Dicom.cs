@@ -2721,7 +2721,7 @@ namespace lornevia.data.dicom
             BoundingBoxJustification = boundingBoxTextHorizontalJustification,
             BoundingBoxPosition = boundingBoxTopLeftHandCorner,
             BoundingBoxAutoScale = boundingBoxBottomRightHandCorner, BoundingBoxBias = textBoundingBoxBias,
-            BoundingBoxVisibility = textBoundingBoxVisibility, GRAPHIC_PARENT_ID = graphicAnnotationParentId,
+            BoundingBoxVisibility = textBoundingBoxVisibility, GRAPHIC_PARENT_ID = graphicNumber,
             DRAW_ORDER = textAttachmentOrder, ATTACH_CLIP = textAttachmentClip, ATTACH_SPACING = textAttachmentSpacing,
             ATTACHMENT_OFFSET_POINTER = textAttachmentIndex,
             seriesInstanceUID = seriesInstanceUid, studyInstanceUID = studyInstanceUid, patientID = patientId,
