@@ -261,7 +261,7 @@ namespace Lornevia.Tests
         /// the panel's layer manager); the panel, just behind its own licence check, measures the outlines drawn so in
         /// two slices: a tumour of some 2 x 113 voxels of 5 mm, of mean 1000. Then Isocontour, which the toolbar offers (no
         /// licence check), outlines the lesion within the ellipse a drag spans (the imaging server finds the maximum in it
-        /// and grows the bright region from there).
+        /// and grows the bright region from there). Then a Freehand loop lands on the layer too.
         /// </summary>
         [Fact]
         public void ContourDrawnOnTheSegmentationViewReachesThePanel()
@@ -324,12 +324,38 @@ namespace Lornevia.Tests
                 twiceArea += points[i] * points[(i + 3) % points.Length] - points[(i + 2) % points.Length] * points[i + 1];
             }
             Assert.Equal(113, Math.Abs(twiceArea) / 2, 3);
+            Freehand(product, viewer, () => outlines().Length == 3);
+        }
+
+        /// <summary>
+        /// Contours > Freehand chosen through the toolbar's click handler, a closed loop in the image's top left corner
+        /// dragged on the viewer's image area: the polygon lands on alice's active layer (the viewer's mirror graphic
+        /// annotation interactor, handed to the layer controls) and reaches the lesion manager, whose measure controls
+        /// take it at once (their volume's fDM calculator, refused, leaves its row without values).
+        /// </summary>
+        private static void Freehand(IResponse product, lornevia.imaging.viewer.FormsViewer viewer, Func<bool> drawn)
+        {
+            Ui.Call(() =>
+            {
+                InteractionTests.Click(product.getMainUI().getViewingControls(), "graphicannotation.draw.polygon");
+                Control area = InteractionTests.Area(viewer);
+                double[] loop = { 2, 2, 10, 2, 10, 10, 2, 10, 2, 3 };
+                int at = 0;
+                for (int i = 0; i < loop.Length; i += 2)
+                {
+                    java.awt.Point point = viewer.cell(0).imageToCell(new java.awt.geom.Point2D.Double(loop[i], loop[i + 1]));
+                    at = (point.y << 16) | point.x;
+                    InteractionTests.Send(area, i == 0 ? 0x201 : 0x200, 1, at);
+                }
+                InteractionTests.Send(area, 0x202, 0, at);
+            });
+            Assert.True(Ui.Until(drawn), "no freehand contour on alice's layer");
         }
 
         /// <summary>
         /// Isocontour on the review page (the toolbar's Contours > Isocontour, through its click handler): a drag spanning an
         /// ellipse round the lesion on the viewer's image area outlines it on alice's active layer, Tumor (the lesion
-        /// chain hands the viewer's isocontour interactor to the layer controls).
+        /// chain hands the viewer's isocontour interactor to the layer controls); then a Freehand loop.
         /// </summary>
         [Fact]
         public void IsocontourOnTheReviewPageOutlinesTheLesion()
@@ -342,6 +368,7 @@ namespace Lornevia.Tests
             Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "isocontour.select", viewer, 32, 2, 2, 30, 30));
             DataSet presentation = Ui.Call(() => InteractionTests.Shown(viewer));
             Assert.True(Ui.Until(() => presentation.select(".//dicom:GraphicAnnotation[dicom:graphicLayer='Tumor@alice']//dicom:Graphic[dicom:graphicType='POLYGON']").Length == 1), "no isocontour on alice's layer");
+            Freehand(product, viewer, () => presentation.select(".//dicom:GraphicAnnotation[dicom:graphicLayer='Tumor@alice']//dicom:Graphic[dicom:graphicType='POLYGON']").Length == 2);
         }
 
         /// <summary>

@@ -53,7 +53,16 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				return;
 			}
 			this.createSortedDataView();
-			this.calculator = new fDMCalculator();
+			try
+			{
+				this.calculator = new fDMCalculator();
+			}
+			catch (java.lang.IllegalStateException)
+			{
+				// A calculator refused by its licence fails as a failing one does: the row without values.
+				this.progressListener.error();
+				return;
+			}
 			this.calculator.addListener(this.progressListener);
 			this.calculator.start(this.getImages(this.sortedDataView));
 		}
