@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using lornevia.application.imaging.interactors;
 using lornevia.core;
@@ -94,6 +95,23 @@ namespace Lornevia.Tests
         {
             Send(pane, 0x202, 0, x, y);
             Send(pane, 0x200, 0, x + 1, y);
+        }
+
+        /// <summary>
+        /// The thumbnail bar's tile of the given thumbnail dragged with the pointer onto the viewer and dropped there:
+        /// xdotool's input to the X server, so the tile's own mouse handlers start the drag and Mono's X11 drag loop
+        /// carries it to the viewer's drop handlers. Gives the tile.
+        /// </summary>
+        internal static Control DragTile(Control bar, int group, int thumbnail, Control viewer)
+        {
+            Control tile = null;
+            Assert.True(Ui.Until(() => (tile = bar.Controls.OfType<lornevia.application.mirror.ui.thumbnailbar.ThumbnailViewer>().FirstOrDefault(t => t.Visible && t.getGroup() == group && t.getThumbnail() == thumbnail)) != null), "no tile of thumbnail " + thumbnail);
+            Point from = Ui.Call(() => tile.PointToScreen(new Point(tile.Width / 2, tile.Height / 2))), to = Ui.Call(() => viewer.PointToScreen(new Point(viewer.Width / 2, viewer.Height / 2)));
+            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", string.Format(
+                "mousemove {0} {1} sleep 0.3 mousedown 1 sleep 0.3 mousemove {2} {1} sleep 0.3 mousemove {3} {4} sleep 0.5 mousemove {5} {4} sleep 0.5 mouseup 1 sleep 0.5 mousemove 1279 1023",
+                from.X, from.Y, from.X + 10, to.X, to.Y, to.X + 2)))
+                xdotool.WaitForExit();
+            return tile;
         }
 
         /// <summary>A viewer's screen window (its image area), once it has one.</summary>

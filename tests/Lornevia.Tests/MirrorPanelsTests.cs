@@ -126,8 +126,8 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// The review page's Segmentation view, chosen in the View menu, with the thumbnail of each series given (its
-        /// source, the series' review) dropped on the viewer named with it; its panel of the name given, once the viewing
+        /// The review page's Segmentation view, chosen in the View menu, with the bar's tile of each series given (its
+        /// source, the series' review) dragged with the pointer onto the viewer named with it; its panel of the name given, once the viewing
         /// controls have handed it the product.
         /// </summary>
         internal static T Segmentation<T>(IResponse product, lornevia.application.imaging.viewpage.ProtocolPage page, string panel, params Tuple<lornevia.data.DataView, string>[] drops)
@@ -135,14 +135,11 @@ namespace Lornevia.Tests
             Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#View.Segmentation"));
             Assert.True(Ui.Until(() => "Segmentation".Equals(page.getCurrentComposite())), "the Segmentation view was not chosen");
             lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = MirrorReportTests.Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
-            lornevia.application.mirror.ui.datadrop.DataDropCLR drop = (lornevia.application.mirror.ui.datadrop.DataDropCLR)Ui.Call(() => page.getObjects().get("DataDrop"));
             foreach (Tuple<lornevia.data.DataView, string> series in drops)
             {
-                Assert.True(Ui.Until(() => Enumerable.Range(0, bar.groupCount()).Any(g => Enumerable.Range(0, bar.thumbnailCount(g)).Any(t => bar.getThumbnailSource(g, t) == series.Item1))), "no thumbnail of the series");
-                lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get(series.Item2));
-                DragEventArgs e = new DragEventArgs(new DataObject("DataSource", series.Item1), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
-                Ui.Call(() => drop.viewerDragEnter(viewer, e));
-                Ui.Call(() => drop.viewerDragDrop(viewer, e));
+                int[] at = null;
+                Assert.True(Ui.Until(() => (at = Enumerable.Range(0, bar.groupCount()).SelectMany(g => Enumerable.Range(0, bar.thumbnailCount(g)).Where(t => bar.getThumbnailSource(g, t) == series.Item1).Select(t => new[] { g, t })).FirstOrDefault()) != null), "no thumbnail of the series");
+                InteractionTests.DragTile((Control)Ui.Call(() => page.getObjects().get("ThumbnailBar")), at[0], at[1], (Control)Ui.Call(() => page.getObjects().get(series.Item2)));
             }
             Portal portal = (Portal)Ui.Call(() => page.getObjects().get(panel));
             Assert.True(Ui.Until(() => portal.port("#ProductPort").containsWire(product)), "the viewing controls did not hand the panel the product");

@@ -56,7 +56,7 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// The review page's Registration view (the View menu's Registration) on two series of the study, slices at
-        /// 5-15 mm and at 10-20 mm: their thumbnails dropped on its two volume viewers, which show a reformat of each
+        /// 5-15 mm and at 10-20 mm: their thumbnails (the bar's tiles, each showing its series' image) dragged with the pointer onto its two volume viewers, which show a reformat of each
         /// series' volume (the 3D renderer on the dropped images, its engine centring the planes); the registration
         /// controls enabled. Gives the centre of the plane a viewer shows.
         /// </summary>
@@ -81,12 +81,11 @@ namespace Lornevia.Tests
             lornevia.imaging.viewer.Viewer[] viewers = { (lornevia.imaging.viewer.Viewer)Ui.Call(() => shown.getObjects().get("LeftVolumeViewer")), (lornevia.imaging.viewer.Viewer)Ui.Call(() => shown.getObjects().get("RightVolumeViewer")) };
             lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => shown.getObjects().get("ThumbnailBar")), "core");
             Assert.True(Ui.Until(() => bar.groupCount() == 1 && bar.thumbnailCount(0) == 2), "no thumbnails of the two series");
-            lornevia.application.mirror.ui.datadrop.DataDropCLR drop = (lornevia.application.mirror.ui.datadrop.DataDropCLR)Ui.Call(() => shown.getObjects().get("DataDrop"));
             for (int i = 0; i < 2; i++)
             {
-                System.Windows.Forms.DragEventArgs e = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject("DataSource", Ui.Call(() => bar.getThumbnailSource(0, i))), 0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy);
-                Ui.Call(() => drop.viewerDragEnter(viewers[i], e));
-                Ui.Call(() => drop.viewerDragDrop(viewers[i], e));
+                System.Windows.Forms.Control tile = InteractionTests.DragTile((System.Windows.Forms.Control)Ui.Call(() => shown.getObjects().get("ThumbnailBar")), 0, i, (System.Windows.Forms.Control)viewers[i]);
+                // the tile shows its series' image, dark at the top, light at the bottom
+                Assert.True(Ui.Call(() => InteractionTests.Grey(tile, new System.Drawing.Point(tile.Width / 2, tile.Height / 4)) + 60 < InteractionTests.Grey(tile, new System.Drawing.Point(tile.Width / 2, tile.Height * 3 / 4))), "no image on the tile");
             }
             // each viewer shows a reformat of its series' volume, through the middle of its slices (the engine's reset)
             Func<lornevia.imaging.viewer.Viewer, lornevia.data.model.DataSet> plane = viewer => Ui.Call(() => (lornevia.data.model.DataSet)((lornevia.data.DataView)viewer.port("#DataPort").pin("0").wire()).image(new lornevia.data.DataPoint(0)).select(".//volume:BasePlane")[0]);

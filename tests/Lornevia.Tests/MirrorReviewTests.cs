@@ -333,7 +333,7 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// The review page's Compare view (the View menu's Compare) on two series of the study, slices at 5-15 mm and
-        /// at 10-20 mm, the same pixels in each slice: the thumbnail bar's two thumbnails dropped on its two viewers,
+        /// at 10-20 mm, the same pixels in each slice: the thumbnail bar's two tiles dragged with the pointer onto its two viewers,
         /// which the viewing controls' link menu item (the given one) links; then the left viewer scrolled to its third slice (15 mm).
         /// Gives the slice location each viewer then shows.
         /// </summary>
@@ -356,8 +356,7 @@ namespace Lornevia.Tests
             lornevia.imaging.viewer.Viewer right = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("RightViewer"));
             lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore bar = Field<lornevia.application.mirror.ui.thumbnailbar.ThumbnailBarCore>(Ui.Call(() => page.getObjects().get("ThumbnailBar")), "core");
             Assert.True(Ui.Until(() => bar.groupCount() == 1 && bar.thumbnailCount(0) == 2), "no thumbnails of the two series");
-            // Each thumbnail (its source, the series' review, as the thumbnail drags it) dropped on its viewer; the page's
-            // data (all images, no thumbnail's) is refused.
+            // The page's data (all images, no thumbnail's) is refused; each thumbnail's tile dragged onto its viewer.
             lornevia.application.mirror.ui.datadrop.DataDropCLR drop = (lornevia.application.mirror.ui.datadrop.DataDropCLR)Ui.Call(() => page.getObjects().get("DataDrop"));
             Func<lornevia.imaging.viewer.Viewer, object, System.Windows.Forms.DragEventArgs> drag = (viewer, source) =>
             {
@@ -368,11 +367,7 @@ namespace Lornevia.Tests
             Assert.Equal(System.Windows.Forms.DragDropEffects.None, drag(left, Ui.Call(() => page.getObjects().get("Data"))).Effect);
             lornevia.imaging.viewer.Viewer[] viewers = { left, right };
             for (int i = 0; i < 2; i++)
-            {
-                System.Windows.Forms.DragEventArgs e = drag(viewers[i], Ui.Call(() => bar.getThumbnailSource(0, i)));
-                Assert.Equal(System.Windows.Forms.DragDropEffects.Copy, e.Effect);
-                Ui.Call(() => drop.viewerDragDrop(viewers[i], e));
-            }
+                InteractionTests.DragTile((System.Windows.Forms.Control)Ui.Call(() => page.getObjects().get("ThumbnailBar")), 0, i, (System.Windows.Forms.Control)viewers[i]);
             java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
             Assert.True(Ui.Until(() => tools.get(link) != null), "no link menu");
             Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get(link)).PerformClick());
