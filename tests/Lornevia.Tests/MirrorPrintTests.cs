@@ -26,7 +26,8 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// Job 3, print: File > Print on the 2D review page opens the film composer on the page's protocol and viewers.
+        /// Job 3, print: File > Print on the 2D review page (a study of two series of 8 images) opens the film composer on
+        /// the page's protocol and viewers.
         /// The viewer's current cell captured (Capture Cell, the default) is the first sheet, shown ("Sheet 1 of 1"); the
         /// protocol captured (the composer's "protocol" capture choice) is a sheet of its own, printed as a
         /// printable copy of that protocol by the filmer to the hardcopy server's Disk printer, into the film file.
@@ -37,13 +38,16 @@ namespace Lornevia.Tests
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
             string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.11", film = Path.Combine(MirrorProductTests.TempDir(), "review.pnm");
-            string[] files = new string[2];
+            string[] files = new string[16];
             for (int i = 0; i < files.Length; i++)
-                files[i] = MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1." + (i + 1), i + 1, 16, 16);
+                files[i] = MirrorProductTests.Image(dir, "MR", study, study + "." + (i / 8 + 1), study + "." + (i / 8 + 1) + "." + (i % 8 + 1), i % 8 + 1, 32, 32);
             IResponse product = MirrorProductTests.Start(false);
             Ui.Call(() => product.getDataContext().loadData(files));
             lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
             Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review && viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "no 2D review page");
+            // The viewer's data view holds every image, more than the viewer has shown (and so bound).
+            lornevia.imaging.viewer.Viewer viewer = Ui.Call(() => viewPage.getCurrentPage().getCurrentViewer());
+            Assert.True(Ui.Until(() => viewer.port("#DataPort").count() > 0 && ((lornevia.data.DataView)viewer.port("#DataPort").pin(0).wire()).content().size() == files.Length), "the viewer does not hold the series");
 
             // The jobs of the hardcopy queue printed before.
             string[] printed = ContextBroker.isBound("#Hardcopy.Queue") ? ((JobQueue)ContextBroker.bindToObject("#Hardcopy.Queue")).getJobSet() : new string[0];
@@ -69,8 +73,9 @@ namespace Lornevia.Tests
 
                 controller.setPrinter("Disk");
                 controller.hpjModel.setFile(film);
-                Click(control, "cmdPrint");
+                Ui.Post(() => Click(control, "cmdPrint"));
             });
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => File.Exists(film), 30000), "no film");
             JobQueue queue = (JobQueue)ContextBroker.bindToObject("#Hardcopy.Queue");
             Assert.True(Ui.Until(() => queue.getJobSet().Except(printed).Count(job => queue.getJobDetails(job).getStatus() == Queue.Status.COMPLETED) == 1, 30000), "job not completed");
             Assert.Null(Ui.Call(() => Field<FilmComposer>(typeof(PrintUtils), "filmComposer")));

@@ -56,6 +56,9 @@ namespace lornevia.imaging.hardcopy
             for (int i = 0; i < n; i++)
             {
                 DataPoint point = new DataPoint(i);
+                // An image the viewer has not shown is bound as an image first: bound under the
+                // static reference's "SecondaryCapture" hint, its pixels would be a capture with no source.
+                context.bind((DataSet)dv.image(point));
                 ImageCopyResult copy = createStaticImageReference(dv.image(point), context);
                 DataNode state = copyPresentationState(dv.presentation(point));
                 pairs[2 * i] = ((DataSet)copy.getImage()).getStringAt(Dicom.SOPInstanceUID, 0);
