@@ -248,8 +248,9 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// The text tool (Graphics > Text): a click on the image opens the text's editor there; the typed text, ended with
-        /// Return, is the text of the image's presentation, anchored where it was clicked.
+        /// The text tool (Graphics > Text): a click on the image opens the text's editor there, which takes the focus; the
+        /// typed text, ended with Return, is the text of the image's presentation, anchored where it was clicked. Then a
+        /// click on the image (window/level) gives it the focus (where Mono sends the wheel), and a wheel notch pages on.
         /// </summary>
         [Fact]
         public void ATextAddedWithTheToolbarsTextToolIsOnTheImage()
@@ -262,6 +263,7 @@ namespace Lornevia.Tests
             OnUi(() =>
             {
                 System.Windows.Forms.TextBox box = System.Linq.Enumerable.Last(System.Linq.Enumerable.OfType<System.Windows.Forms.TextBox>(Viewer(started).Controls));
+                Assert.True(InteractionTests.Until(() => box.Focused, 10), "the text box did not take the focus");
                 box.Text = "Hello";
                 // WM_KEYUP (0x101) of Return
                 typeof(System.Windows.Forms.Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
@@ -273,6 +275,12 @@ namespace Lornevia.Tests
             float[] anchor = OnUi(() => (float[])text.get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]));
             Assert.InRange(anchor[0], 19, 21);
             Assert.InRange(anchor[1], 11, 13);
+            Use(started, "greyscale.wl", 40, 40, 40, 40);
+            Assert.True(OnUi(() => Area(started).Focused), "the click did not give the image the focus");
+            OnUi(() => { InteractionTests.Wheel(Area(started), -120); return 0; });
+            for (int i = 0; i < 100 && OnUi(() => Viewer(started).cell(0).getDataPoint().get(0)) != 1; i++)
+                Thread.Sleep(100);
+            Assert.Equal(1, OnUi(() => Viewer(started).cell(0).getDataPoint().get(0)));
         }
 
         /// <summary>The toolbar's tool chosen through its click handler, then a left drag on the review image from column x0,

@@ -32,6 +32,8 @@ namespace lornevia.application.imaging.utilities {
 
         private Viewer viewer;
 
+        private Viewer.Cell cell;
+
         private static readonly ContextAspectFactory contextAspect = (ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext");
 
         private lornevia.application.core.interfaces.Logger bpLogger;
@@ -115,7 +117,7 @@ namespace lornevia.application.imaging.utilities {
             }
             clrText.Text = text.getStringAt(0x00700006, 0, "");
             clrText.KeyUp += new System.Windows.Forms.KeyEventHandler(textInsetKeyUp);
-            Viewer.Cell cell = viewer.focusedCell() != null ? viewer.focusedCell() : viewer.cell(0);
+            cell = viewer.focusedCell() != null ? viewer.focusedCell() : viewer.cell(0);
             java.awt.Point location = cell == null ? new java.awt.Point(0, 0) : cell.getLocation();
             if (cell != null && text.contains(0x00700014)) {
                 float[] anchor = (float[]) text.get(0x00700014).toArray(new float[0]);
@@ -145,8 +147,8 @@ namespace lornevia.application.imaging.utilities {
         }
 
         ///<summary>
-        ///<para>stores the typed text in the text object, takes the text box away and tells the
-        ///end edit listeners; later calls do nothing.</para>
+        ///<para>stores the typed text in the text object, takes the text box away (giving the focus
+        ///it had back to the text's cell) and tells the end edit listeners; later calls do nothing.</para>
         ///</summary>
         public virtual void endEdit() {
             if (clrText == null) {
@@ -163,6 +165,9 @@ namespace lornevia.application.imaging.utilities {
             frame.Capture = false;
             box.MouseDown -= textInsetClickListener;
             text.setAt(0x00700006, 0, box.Text);
+            if (box.Focused && cell != null) {
+                cell.focus();
+            }
             if (frame.Parent != null) {
                 frame.Parent.Controls.Remove(frame);
             }
