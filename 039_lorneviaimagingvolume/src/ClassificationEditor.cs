@@ -422,9 +422,10 @@ namespace lornevia.imaging.volume
 				tooltip = null;
 				control = null;
 				tooltip = new ToolTip();
-				// All delays are zero so the text appears as soon as it is set, and it stays until
-				// hide clears it. ShowAlways lets it appear even when the form is not active.
-				tooltip.AutoPopDelay = 0;
+				// The text appears as soon as it is set (no initial or reshow delay), and it stays until
+				// hide clears it: Mono's timer takes no zero, so the pop-down waits the longest it can.
+				// ShowAlways lets it appear even when the form is not active.
+				tooltip.AutoPopDelay = int.MaxValue;
 				tooltip.InitialDelay = 0;
 				tooltip.ReshowDelay = 0;
 				tooltip.ShowAlways = true;

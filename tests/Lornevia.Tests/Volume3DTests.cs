@@ -231,6 +231,12 @@ namespace Lornevia.Tests
                         }
                 }
                 Assert.True(red > 100, "no tissue curve drawn");
+                // the pointer rests on it (its hover) and moves on: the tooltip's timer raises nothing
+                Cursor.Position = editor.PointToScreen(new Point(editor.Width / 2, editor.Height / 2));
+                Pump(700);
+                InteractionTests.Send(editor, 0x200, 0, (editor.Height / 2 << 16) | (editor.Width / 2));
+                Pump(300);
+                Cursor.Position = new Point(Screen.PrimaryScreen.Bounds.Right - 1, Screen.PrimaryScreen.Bounds.Bottom - 1);
 
                 // its colour dialog opens with the tissue's colours (and is taken as it stands)
                 java.awt.Color[] shown = null;
