@@ -5,8 +5,8 @@
 // The printers come from the server settings the client sends (Configurator): "Printers: a,b"
 // names them and "<name>.Type: Disk|DICOM|GDI|Null" gives each its kind; with none named there is
 // one Disk printer, "Disk". A Disk printer writes each frame of a submitted job as an image file
-// (PGM for grey, PPM for colour) built from the pictures imported into it: to the job's "file"
-// option, else to <temp>/hcserver. Other kinds accept jobs and report them finished without
+// (PGM for grey, PPM for colour, its bytes in the order the client names) built from the pictures
+// imported into it: to the job's "file" option, else to <temp>/hcserver. Other kinds accept jobs and report them finished without
 // output (no film printer or Windows printer is behind them). Licence options are not read.
 using System;
 using System.Collections.Generic;
@@ -27,6 +27,7 @@ namespace Hardcopy
     public sealed class Picture
     {
         public int key, format, bits, skip, columns, rows;
+        public int[] order = { 0, 1, 2 };                                      // the red, green and blue bytes of a colour pixel
         public byte[] pixels;
     }
 
@@ -63,6 +64,7 @@ namespace Hardcopy
                     int v = t == 29 ? (int)m.Float() : m.Int();
                     if (k == 20) offset = v;
                     if (k == 21) length = v;
+                    if (k == 27) p.order = new[] { v / 100, v / 10 % 10, v % 10 };
                 }
                 if (m.Remaining >= 8) { m.Int(); m.Int(); }                    // the terminator's type and value
                 string file = m.String();
@@ -106,7 +108,7 @@ namespace Hardcopy
                         if (at + bytes > p.pixels.Length) continue;
                         int to = (y * w + x0 + x) * channels;
                         if (colour && p.format == 51)
-                            for (int c = 0; c < 3; c++) image[to + c] = p.pixels[at + c];
+                            for (int c = 0; c < 3; c++) image[to + c] = p.pixels[at + p.order[c]];
                         else
                         {
                             // grey: the top 8 of the sample's bits

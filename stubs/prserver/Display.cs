@@ -414,13 +414,13 @@ namespace Imaging
 
         public override void Destroyed() { window = 0; }
 
-        /// <summary>The window's picture: black, with the viewport it shows drawn in, its graphics and texts over it.</summary>
-        public int[] Render(int width, int height)
+        /// <summary>A window's picture: black, with the viewport it shows drawn in, its graphics and texts over it.</summary>
+        public static int[] Render(Node window, int width, int height)
         {
             int[] rgb = new int[width * height];
-            Fusion fusion = Input(2) as Fusion;
+            Fusion fusion = window.Input(2) as Fusion;
             List<Viewport> fused = fusion == null ? null : fusion.Views();
-            Viewport view = fused == null ? Input(2) as Viewport : fused.Count > 0 ? fused[0] : null;
+            Viewport view = fused == null ? window.Input(2) as Viewport : fused.Count > 0 ? fused[0] : null;
             if (view == null) return rgb;
             Mapping map = fusion == null ? view.Render(rgb, width, height) : fusion.Render(rgb, width, height);
             List<DisplayList> overlays = new List<DisplayList>();

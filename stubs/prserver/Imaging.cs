@@ -6,7 +6,8 @@
 // client maps (an export of pixels still to be pulled is answered once they are imported, a writable
 // one at once when the raster has asked the client for them: that is how the client hands them over;
 // what the client writes into a writable export are the raster's pixels once it releases it);
-// a virtual window exports a blank surface of its size and format; a coordinate transformer maps
+// a virtual window exports its picture (its viewport and the virtual windows placed in it, drawn as
+// a screen window's); a multiplexor links the state at its position; a coordinate transformer maps
 // points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
 // for. Screen windows show their viewports, with their texts and graphics, in the client's windows
 // (Display.cs, Overlay.cs, Screen.cs); 2D measurements measure shapes and pixels (Measure.cs);
@@ -252,11 +253,40 @@ namespace Imaging
         }
     }
 
-    /// <summary>A virtual (off-screen) window: exports a blank surface of its size and format.</summary>
-    public sealed class VirtualWindow : ServerObject
+    /// <summary>
+    /// A virtual (off-screen) window: exports its picture at its size and format, as a screen window draws
+    /// it (the viewport linked into it), with the virtual windows placed in it drawn at their places.
+    /// </summary>
+    public sealed class VirtualWindow : Node
     {
         private int width, height, format, bits;
         private int exports;
+        private VirtualWindow parent;
+        private int x, y, w, h;
+
+        /// <summary>The window's picture: its viewport, then the windows placed in it, each at its place.</summary>
+        public int[] Render(int width, int height)
+        {
+            int[] rgb = ScreenWindow.Render(this, width, height);
+            foreach (ServerObject o in server.Objects())
+            {
+                VirtualWindow c = o as VirtualWindow;
+                if (c == null || c.parent != this || c.w <= 0 || c.h <= 0) continue;
+                int[] inner = c.Render(c.w, c.h);
+                for (int j = Math.Max(0, -c.y); j < c.h && c.y + j < height; j++)
+                    for (int i = Math.Max(0, -c.x); i < c.w && c.x + i < width; i++) rgb[(c.y + j) * width + c.x + i] = inner[j * c.w + i];
+            }
+            return rgb;
+        }
+
+        /// <summary>Whether the images it shows are in (asking for them): its viewport's and those of the windows in it.</summary>
+        private bool Ready()
+        {
+            Viewport view = Input(2) as Viewport;
+            foreach (ServerObject o in server.Objects())
+                if (o is VirtualWindow && ((VirtualWindow)o).parent == this && !((VirtualWindow)o).Ready()) return false;
+            return view == null || view.Source() == null || view.Source().Ready();
+        }
 
         public override void Specific(int message, Message m, Client from)
         {
@@ -268,23 +298,96 @@ namespace Imaging
                     format = m.Short();
                     bits = m.Short();
                     break;
+                case 20030004:                                                   // position: place, the window it concerns
+                {
+                    int px = m.Int(), py = m.Int(), pw = m.Int(), ph = m.Int();
+                    VirtualWindow up = server.Find(m.Int()) as VirtualWindow;
+                    if (up == null) break;
+                    // the window linked into the other is placed in it (a viewer's pane in its canvas), else this one in up
+                    VirtualWindow child = All(2).Contains(up) ? up : this;
+                    child.parent = child == this ? up : this;
+                    child.x = px; child.y = py; child.w = pw; child.h = ph;
+                    break;
+                }
                 case 20030306:                                                   // export: key, cookie, element
                 {
                     int key = m.Int(), cookie = m.Int();
                     int bytes = format == 4 ? 4 : format == 7 ? 3 : format == 2 || format == 0 ? 1 : 2;
                     int ext = ++exports;
-                    byte[] surface = new byte[Math.Max(0, width * height * bytes)];
-                    string file = Prserver.Store(server, "V" + handle.ToString("x") + "." + ext, surface);
-                    // key, 0, cookie, no text, no geometry, 0; the image buffer; its size, format and pitch
-                    Writer w = Reply(20030307, key).Int(0).Int(cookie).Int(0).Int(0).Int(0);
-                    w.Int(ext).Long(0).String(file).Int(surface.Length).Long(0);
-                    from.Send(w.Int(width).Int(height).Short((short)format).Short((short)bits).Int(width));
+                    // exported once the images it shows are in (asked for while waiting)
+                    new System.Threading.Thread(() =>
+                    {
+                        for (int i = 0; i < 200 && !Ready(); i++) System.Threading.Thread.Sleep(50);
+                        byte[] surface = new byte[Math.Max(0, width * height * bytes)];
+                        int[] rgb = Render(width, height);
+                        // the pixels as 0xRRGGBB in the surface's bytes, lowest first (blue, green, red)
+                        for (int i = 0; i < rgb.Length; i++)
+                            for (int b = 0; b < bytes && b < 3; b++) surface[i * bytes + b] = (byte)(rgb[i] >> (8 * b));
+                        string file = Prserver.Store(server, "V" + handle.ToString("x") + "." + ext, surface);
+                        // key, 0, cookie, no text, no geometry, 0; the image buffer; its size, format and pitch
+                        Writer w = Reply(20030307, key).Int(0).Int(cookie).Int(0).Int(0).Int(0);
+                        w.Int(ext).Long(0).String(file).Int(surface.Length).Long(0);
+                        from.Send(w.Int(width).Int(height).Short((short)format).Short((short)bits).Int(width));
+                    }) { IsBackground = true }.Start();
                     break;
                 }
                 case 20019999:                                                   // export released: 1, buffer
                     m.Int();
                     Prserver.Release(server, "V" + handle.ToString("x") + "." + m.Int());
                     break;
+                default: base.Specific(message, m, from); break;
+            }
+        }
+    }
+
+    /// <summary>A multiplexor (122): its states' links (upstream, downstream, link type); the state at its position is linked.</summary>
+    public sealed class Multiplexor : Node
+    {
+        private readonly Dictionary<int, List<int[]>> states = new Dictionary<int, List<int[]>>();
+        private int position = int.MinValue;
+
+        public override void Specific(int message, Message m, Client from)
+        {
+            if (message == 656)                                                  // connect: count, define, the state, its links
+            {
+                int count = m.Short(), define = m.Short();
+                m.Int();
+                int name = m.Int();
+                List<int[]> links;
+                lock (states)
+                    if (!states.TryGetValue(name, out links)) states[name] = links = new List<int[]>();
+                for (int i = 0; i < count; i++)
+                {
+                    int[] link = { m.Int(), m.Int(), m.Int() };
+                    lock (states)
+                    {
+                        links.RemoveAll(l => l[0] == link[0] && l[1] == link[1] && l[2] == link[2]);
+                        if (define != 0) links.Add(link);
+                    }
+                }
+                if (name == position) Show(name);
+            }
+            else if (message == 660)                                             // position: the state shown
+            {
+                m.Int();
+                Show(position = m.Int());
+            }
+            else if (message == 664)                                             // clear
+                lock (states) states.Clear();
+            else base.Specific(message, m, from);
+        }
+
+        /// <summary>Links a state's upstream objects into its downstream ones, last (so they are the ones shown).</summary>
+        private void Show(int name)
+        {
+            List<int[]> links;
+            lock (states)
+                if (!states.TryGetValue(name, out links)) return;
+                else links = new List<int[]>(links);
+            foreach (int[] l in links)
+            {
+                ServerObject up = server.Find(l[0]), down = server.Find(l[1]);
+                if (up != null && down != null) down.Linked(l[2], up, false, true);
             }
         }
     }
@@ -494,6 +597,7 @@ namespace Imaging
                 type == 1001 ? new Geometric() :
                 type == 1002 ? new GreyLevel() :
                 type == 200303 ? new VirtualWindow() :
+                type == 122 ? new Multiplexor() :
                 type == 20050525 ? new Registrar() :
                 (ServerObject)new Element();
             Screen.Start(server);

@@ -112,7 +112,7 @@ namespace Imaging
                     if (p.drawn == changes && !p.exposed) continue;
                     p.drawn = changes;
                     p.exposed = false;
-                    Draw(p, sw.Render((int)Math.Max(1, w), (int)Math.Max(1, h)));
+                    Draw(p, ScreenWindow.Render(sw, (int)Math.Max(1, w), (int)Math.Max(1, h)));
                 }
                 XFlush(display);
                 Thread.Sleep(40);

@@ -80,7 +80,10 @@ namespace Lornevia.Tests
             Assert.True(Ui.Until(() => queue.getJobSet().Except(printed).Count(job => queue.getJobDetails(job).getStatus() == Queue.Status.COMPLETED) == 1, 30000), "job not completed");
             Assert.Null(Ui.Call(() => Field<FilmComposer>(typeof(PrintUtils), "filmComposer")));
             // The frame the printer received, as a colour image of the printer's frame size (the Disk printer's 2048x2560).
-            Assert.StartsWith("P6\n2048 2560\n", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(film), 0, 13));
+            byte[] pixels = File.ReadAllBytes(film);
+            Assert.StartsWith("P6\n2048 2560\n", System.Text.Encoding.ASCII.GetString(pixels, 0, 13));
+            // It holds the image through its window (its grey levels up to white), not a black sheet.
+            Assert.True(pixels.Skip(17).Count(b => b >= 250) > 10000, "black film");
         }
     }
 }

@@ -44,6 +44,9 @@ namespace lornevia.imaging.hardcopy
                     continue;
                 }
                 DataSet copy = (DataSet) node.copy();
+                // a viewer is printed as a printable (virtual) viewer, which draws into the sheet's canvas
+                if (control is lornevia.imaging.viewer.Viewer)
+                    copy.set(proto.PresentationEngine.Model.Component.klass, new string[] { "lornevia.imaging.viewer.VirtualViewer" });
                 if (control is Actor && ((Actor) control).getModel() != null)
                 {
                     copy.complete((DataSet) ((Actor) control).getModel().copy());
