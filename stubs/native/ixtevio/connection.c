@@ -271,6 +271,7 @@ EXPORT int Connection_receive(int64_t peer, int8_t *buffer, int size)
 {
     channel *ch = (channel *)(intptr_t)peer;
     int length = 0;
+    if (!ch) return 0;
     pthread_mutex_lock(&lock);
     message *m = ch->head;
     if (m) {
