@@ -102,15 +102,22 @@ namespace Lornevia.Tests
         /// xdotool's input to the X server, so the tile's own mouse handlers start the drag and Mono's X11 drag loop
         /// carries it to the viewer's drop handlers. Gives the tile.
         /// </summary>
-        internal static Control DragTile(Control bar, int group, int thumbnail, Control viewer)
+        internal static Control DragTile(Control bar, int group, int thumbnail, Control viewer, Func<bool> dropped = null)
         {
             Control tile = null;
-            Assert.True(Ui.Until(() => (tile = bar.Controls.OfType<lornevia.application.mirror.ui.thumbnailbar.ThumbnailViewer>().FirstOrDefault(t => t.Visible && t.getGroup() == group && t.getThumbnail() == thumbnail)) != null), "no tile of thumbnail " + thumbnail);
-            Point from = Ui.Call(() => tile.PointToScreen(new Point(tile.Width / 2, tile.Height / 2))), to = Ui.Call(() => viewer.PointToScreen(new Point(viewer.Width / 2, viewer.Height / 2)));
-            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", string.Format(
-                "mousemove {0} {1} sleep 0.3 mousedown 1 sleep 0.3 mousemove {2} {1} sleep 0.3 mousemove {3} {4} sleep 0.5 mousemove {5} {4} sleep 0.5 mouseup 1 sleep 0.5 mousemove 1279 1023",
-                from.X, from.Y, from.X + 10, to.X, to.Y, to.X + 2)))
-                xdotool.WaitForExit();
+            // a drag that the bar's rebuilding of its tiles (as more images come) cut short is made again
+            for (int attempt = 0; attempt < 3; attempt++)
+            {
+                Assert.True(Ui.Until(() => (tile = bar.Controls.OfType<lornevia.application.mirror.ui.thumbnailbar.ThumbnailViewer>().FirstOrDefault(t => t.Visible && t.getGroup() == group && t.getThumbnail() == thumbnail)) != null), "no tile of thumbnail " + thumbnail);
+                Point from = Ui.Call(() => tile.PointToScreen(new Point(tile.Width / 2, tile.Height / 2))), to = Ui.Call(() => viewer.PointToScreen(new Point(viewer.Width / 2, viewer.Height / 2)));
+                using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", string.Format(
+                    "mousemove {0} {1} sleep 0.3 mousedown 1 sleep 0.3 mousemove {2} {1} sleep 0.3 mousemove {3} {4} sleep 0.5 mousemove {5} {4} sleep 0.5 mouseup 1 sleep 0.5 mousemove 1279 1023",
+                    from.X, from.Y, from.X + 10, to.X, to.Y, to.X + 2)))
+                    xdotool.WaitForExit();
+                if (dropped == null || Ui.Until(dropped, 10000))
+                    return tile;
+            }
+            Assert.True(false, "the tile's drag did not reach the viewer");
             return tile;
         }
 

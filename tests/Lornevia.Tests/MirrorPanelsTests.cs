@@ -139,7 +139,8 @@ namespace Lornevia.Tests
             {
                 int[] at = null;
                 Assert.True(Ui.Until(() => (at = Enumerable.Range(0, bar.groupCount()).SelectMany(g => Enumerable.Range(0, bar.thumbnailCount(g)).Where(t => bar.getThumbnailSource(g, t) == series.Item1).Select(t => new[] { g, t })).FirstOrDefault()) != null), "no thumbnail of the series");
-                InteractionTests.DragTile((Control)Ui.Call(() => page.getObjects().get("ThumbnailBar")), at[0], at[1], (Control)Ui.Call(() => page.getObjects().get(series.Item2)));
+                lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get(series.Item2));
+                InteractionTests.DragTile((Control)Ui.Call(() => page.getObjects().get("ThumbnailBar")), at[0], at[1], (Control)viewer, () => viewer.port("#DataPort").pin("0")?.wire() == series.Item1);
             }
             Portal portal = (Portal)Ui.Call(() => page.getObjects().get(panel));
             Assert.True(Ui.Until(() => portal.port("#ProductPort").containsWire(product)), "the viewing controls did not hand the panel the product");

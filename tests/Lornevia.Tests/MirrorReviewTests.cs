@@ -367,7 +367,7 @@ namespace Lornevia.Tests
             Assert.Equal(System.Windows.Forms.DragDropEffects.None, drag(left, Ui.Call(() => page.getObjects().get("Data"))).Effect);
             lornevia.imaging.viewer.Viewer[] viewers = { left, right };
             for (int i = 0; i < 2; i++)
-                InteractionTests.DragTile((System.Windows.Forms.Control)Ui.Call(() => page.getObjects().get("ThumbnailBar")), 0, i, (System.Windows.Forms.Control)viewers[i]);
+                InteractionTests.DragTile((System.Windows.Forms.Control)Ui.Call(() => page.getObjects().get("ThumbnailBar")), 0, i, (System.Windows.Forms.Control)viewers[i], () => viewers[i].port("#DataPort").pin("0")?.wire() == bar.getThumbnailSource(0, i));
             java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
             Assert.True(Ui.Until(() => tools.get(link) != null), "no link menu");
             Ui.Call(() => ((System.Windows.Forms.ToolStripItem)tools.get(link)).PerformClick());
