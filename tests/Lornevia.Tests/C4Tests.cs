@@ -47,13 +47,19 @@ namespace Lornevia.Tests
                    "</productLocation><productClass>" + productClass + "</productClass></Information></Product>";
         }
 
-        /// <summary>The first of count free consecutive loopback ports.</summary>
+        /// <summary>
+        /// The first of count free consecutive loopback ports, from 20000 up to the ports the system hands to outgoing
+        /// connections (the start of Linux's ip_local_port_range; elsewhere 32768, below the usual ranges): a port
+        /// in that range could be taken by another program's connection before the hub binds it.
+        /// </summary>
         private static int FreePorts(int count)
         {
+            const string outgoing = "/proc/sys/net/ipv4/ip_local_port_range";
+            int below = File.Exists(outgoing) ? int.Parse(File.ReadAllText(outgoing).Split()[0]) : 32768;
             Random random = new Random();
             while (true)
             {
-                int first = random.Next(20000, 60000);
+                int first = random.Next(20000, below - count + 1);
                 bool free = true;
                 for (int port = first; free && port < first + count; port++)
                 {
