@@ -201,12 +201,25 @@ namespace Lornevia.Tests
             lornevia.imaging.viewer.FormsViewer viewer = Press("magnification.glass", 30, 20, out area, out at);
             Func<lornevia.application.imaging.interactors.FormsMagnifyingGlass> glass = () => viewer.Parent.Controls.OfType<lornevia.application.imaging.interactors.FormsMagnifyingGlass>().FirstOrDefault();
             Func<int> centre = () => InteractionTests.Grey(glass(), new System.Drawing.Point(glass().Width / 2, glass().Height / 2));
+            // The glass drawn and still: its centre's grey above 10 and the same in every read for 300 ms.
             int grey = 0;
-            Assert.True(Ui.Until(() => glass() != null && glass().Visible && glass().Width > 100 && (grey = centre()) > 10), "no glass drawn");
+            System.Diagnostics.Stopwatch still = System.Diagnostics.Stopwatch.StartNew();
+            Assert.True(Ui.Until(() =>
+            {
+                int now = glass() != null && glass().Visible && glass().Width > 100 ? centre() : 0;
+                if (now != grey)
+                    still.Restart();
+                return (grey = now) > 10 && still.ElapsedMilliseconds >= 300;
+            }), "no glass drawn");
             Assert.Contains("2x", Texts(Ui.Call(() => (lornevia.imaging.viewer.FormsViewer)glass().Controls[0])));
             Ui.Call(() => InteractionTests.Release(area.Parent, at.X, at.Y));
             Assert.True(Ui.Until(() => glass() == null), "the glass stays");
-            Assert.True(Ui.Until(() => Math.Abs(InteractionTests.Grey(area.Parent, at) - grey) <= 4), "the glass showed " + grey + ", the image " + Ui.Call(() => InteractionTests.Grey(area.Parent, at)));
+            // The glass's displayed area lies on whole image pixels, and the image's grey steps by a tenth of the range a
+            // row: its centre shows the image within a pixel of the pointer, between the greys a pixel above and below.
+            int pixel = area.ClientSize.Height / 64;
+            Func<int, int> image = dy => InteractionTests.Grey(area.Parent, new System.Drawing.Point(at.X, at.Y + dy));
+            Assert.True(Ui.Until(() => Math.Min(image(-pixel), image(pixel)) - 4 <= grey && grey <= Math.Max(image(-pixel), image(pixel)) + 4),
+                "the glass showed " + grey + ", the image " + Ui.Call(() => image(-pixel) + " to " + image(pixel)) + " a pixel above and below the pointer");
         }
 
         /// <summary>
