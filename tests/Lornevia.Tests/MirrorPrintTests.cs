@@ -25,6 +25,31 @@ namespace Lornevia.Tests
             control.GetType().GetMethod(button + "_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, EventArgs.Empty });
         }
 
+        /// <summary>A study of two series of 8 images of 32x32 loaded, the 2D review page's viewer holding all 16.</summary>
+        private static IResponse Review(out lornevia.imaging.viewer.Viewer viewer)
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.11";
+            string[] files = new string[16];
+            for (int i = 0; i < files.Length; i++)
+                files[i] = MirrorProductTests.Image(dir, "MR", study, study + "." + (i / 8 + 1), study + "." + (i / 8 + 1) + "." + (i % 8 + 1), i % 8 + 1, 32, 32);
+            IResponse product = MirrorProductTests.Start(false);
+            Ui.Call(() => product.getDataContext().loadData(files));
+            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review && viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "no 2D review page");
+            // The viewer's data view holds every image, more than the viewer has shown (and so bound).
+            lornevia.imaging.viewer.Viewer shown = viewer = Ui.Call(() => viewPage.getCurrentPage().getCurrentViewer());
+            Assert.True(Ui.Until(() => shown.port("#DataPort").count() > 0 && ((lornevia.data.DataView)shown.port("#DataPort").pin(0).wire()).content().size() == files.Length), "the viewer does not hold the series");
+            return product;
+        }
+
+        /// <summary>File > Print from the product's main menu: the film composer it opens.</summary>
+        private static FilmComposer Print(IResponse product)
+        {
+            Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.Print"));
+            return Ui.Call(() => Field<FilmComposer>(typeof(PrintUtils), "filmComposer"));
+        }
+
         /// <summary>
         /// Job 3, print: File > Print on the 2D review page (a study of two series of 8 images) opens the film composer on
         /// the page's protocol and viewers.
@@ -36,23 +61,13 @@ namespace Lornevia.Tests
         [Fact]
         public void ReviewPageIsPrintedOnFilm()
         {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
-            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.11", film = Path.Combine(MirrorProductTests.TempDir(), "review.pnm");
-            string[] files = new string[16];
-            for (int i = 0; i < files.Length; i++)
-                files[i] = MirrorProductTests.Image(dir, "MR", study, study + "." + (i / 8 + 1), study + "." + (i / 8 + 1) + "." + (i % 8 + 1), i % 8 + 1, 32, 32);
-            IResponse product = MirrorProductTests.Start(false);
-            Ui.Call(() => product.getDataContext().loadData(files));
-            lornevia.application.imaging.viewpage.ViewPageUI viewPage = (lornevia.application.imaging.viewpage.ViewPageUI)Ui.Call(() => product.getMainUI().getViewPage());
-            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review && viewPage.getCurrentPage() != null && viewPage.getCurrentPage().isConstructed()), "no 2D review page");
-            // The viewer's data view holds every image, more than the viewer has shown (and so bound).
-            lornevia.imaging.viewer.Viewer viewer = Ui.Call(() => viewPage.getCurrentPage().getCurrentViewer());
-            Assert.True(Ui.Until(() => viewer.port("#DataPort").count() > 0 && ((lornevia.data.DataView)viewer.port("#DataPort").pin(0).wire()).content().size() == files.Length), "the viewer does not hold the series");
+            lornevia.imaging.viewer.Viewer viewer;
+            IResponse product = Review(out viewer);
+            string film = Path.Combine(MirrorProductTests.TempDir(), "review.pnm");
 
             // The jobs of the hardcopy queue printed before.
             string[] printed = ContextBroker.isBound("#Hardcopy.Queue") ? ((JobQueue)ContextBroker.bindToObject("#Hardcopy.Queue")).getJobSet() : new string[0];
-            Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#File.Print"));
-            FilmComposer composer = Ui.Call(() => Field<FilmComposer>(typeof(PrintUtils), "filmComposer"));
+            FilmComposer composer = Print(product);
             Assert.NotNull(composer);
             Ui.Call(() =>
             {
@@ -84,6 +99,33 @@ namespace Lornevia.Tests
             Assert.StartsWith("P6\n2048 2560\n", System.Text.Encoding.ASCII.GetString(pixels, 0, 13));
             // It holds the image through its window (its grey levels up to white), not a black sheet.
             Assert.True(pixels.Skip(17).Count(b => b >= 250) > 10000, "black film");
+        }
+
+        /// <summary>
+        /// Capture All from the review viewer laid out in 4x4 (its toolbar's layout menu) onto a 2x2 film: four sheets
+        /// whose cells show the viewer's 16 images in the viewer's order, sheet 1 its first four cells.
+        /// </summary>
+        [Fact]
+        public void EveryCellOfTheViewerIsCapturedInOrder()
+        {
+            lornevia.imaging.viewer.Viewer viewer;
+            IResponse product = Review(out viewer);
+            java.util.HashMap tools = Field<java.util.HashMap>(product.getMainUI().getViewingControls(), "toolMap");
+            Assert.True(Ui.Until(() => tools.get("layout@4x4") != null), "no layout menu for the viewer");
+            Ui.Call(() => ((ToolStripItem)tools.get("layout@4x4")).PerformClick());
+            Assert.True(Ui.Until(() => viewer.cellCount() == 16), "the viewer was not laid out in 4x4");
+            FilmComposer composer = Print(product);
+            Ui.Call(() =>
+            {
+                FilmComposerUserControl control = (FilmComposerUserControl)composer.Controls[0];
+                Field<ComboBox>(control, "cmbLayout").SelectedItem = "2x2";
+                Field<ComboBox>(control, "cmbCapture").SelectedItem = "Capture All";
+                Click(control, "cmdCapture");
+                Assert.Equal("Sheet 1 of 4", Field<Label>(control, "lblSheet").Text);
+                ProtocolPreview preview = (ProtocolPreview)composer.getController().getPreview();
+                Assert.Equal(Enumerable.Range(0, 16).Select(i => viewer.cell(i).getDataPoint().get(0)), Enumerable.Range(0, 16).Select(i => preview.getViewer(i / 4, i % 4).cell(0).getDataPoint().get(0)));
+                Click(control, "cmdCancel");
+            });
         }
     }
 }

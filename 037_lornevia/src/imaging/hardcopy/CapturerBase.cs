@@ -244,7 +244,9 @@ namespace lornevia.imaging.hardcopy
 				{
 					lornevia.data.model.DataSet dsIndexer = lornevia.imaging.hardcopy.DataUtilities.findIndexerDataSet(sourceRenderer, sourcePins[p].name());
 					lornevia.data.PointIndexer indexer = dsIndexer == null ? null : findPointIndexer(sourceViewer.context(), dsIndexer);
-					int[] indices = indexer == null ? null : indexer.getPointIndices(cells[c]);
+					// From its offset the indexer shows one point a cell, in the cells' order (the switcher's sites): the cell's is the cell-th.
+					int[] shown = indexer == null ? null : indexer.getPointIndices(dsIndexer.getIntAt(lornevia.data.Indexer.Model.offset, 0, 0));
+					int[] indices = shown == null || cells[c] >= shown.Length ? null : new int[] { shown[cells[c]] };
 					for (int i = 0; indices != null && i < indices.Length; i++)
 					{
 						lornevia.data.DataPoint point = indexer.point(indices[i]);
