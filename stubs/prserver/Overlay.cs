@@ -194,7 +194,7 @@ namespace Imaging
         protected override void Paint(Graphics g, Mapping map)
         {
             Font font = FontOf(null);
-            Color color = Color.White;
+            Color color = Color.White, back = Color.Black;
             int xmode = 0, ymode = 1, xinc = 0, yinc = 2, backing = 0;
             PointF at = PointF.Empty, attached = new PointF(float.NaN, float.NaN);
             foreach (Item item in Items())
@@ -207,6 +207,9 @@ namespace Imaging
                         break;
                     case 6:
                         color = ColorOf(item.text, color);
+                        break;
+                    case 7:
+                        back = ColorOf(item.text, back);
                         break;
                     case 9: case 10: case 27:
                         at = map(item.numbers[0], item.numbers[1], item.space);
@@ -237,9 +240,9 @@ namespace Imaging
                         float x = xmode == 1 ? at.X - size.Width : xmode == 2 ? at.X - size.Width / 2 : at.X;
                         float y = ymode == 0 ? at.Y - size.Height : ymode == 2 ? at.Y - size.Height / 2 : ymode == 3 ? at.Y - font.Size : at.Y;
                         if (backing == 3)
-                            using (Brush shadow = new SolidBrush(Color.Black)) g.DrawString(item.text, font, shadow, x + 1, y + 1, StringFormat.GenericTypographic);
+                            using (Brush shadow = new SolidBrush(back)) g.DrawString(item.text, font, shadow, x + 1, y + 1, StringFormat.GenericTypographic);
                         else if (backing == 1)
-                            using (Brush solid = new SolidBrush(Color.Black)) g.FillRectangle(solid, x, y, size.Width, size.Height);
+                            using (Brush solid = new SolidBrush(back)) g.FillRectangle(solid, x, y, size.Width, size.Height);
                         using (Brush brush = new SolidBrush(color)) g.DrawString(item.text, font, brush, x, y, StringFormat.GenericTypographic);
                         // the next string goes on by the increment
                         at = new PointF(at.X + (xinc == 1 ? -size.Width : xinc == 2 ? size.Width : 0), at.Y + (yinc == 1 ? -size.Height : yinc == 2 ? size.Height : 0));

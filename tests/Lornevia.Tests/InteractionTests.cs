@@ -138,12 +138,18 @@ namespace Lornevia.Tests
         /// <summary>The grey a control shows on the screen at a point of it.</summary>
         internal static int Grey(Control control, Point point)
         {
+            Color c = Colour(control, point);
+            return (c.R + c.G + c.B) / 3;
+        }
+
+        /// <summary>The colour a control shows on the screen at a point of it.</summary>
+        internal static Color Colour(Control control, Point point)
+        {
             using (Bitmap shot = new Bitmap(1, 1))
             {
                 using (Graphics g = Graphics.FromImage(shot))
                     g.CopyFromScreen(control.PointToScreen(point), Point.Empty, shot.Size);
-                Color c = shot.GetPixel(0, 0);
-                return (c.R + c.G + c.B) / 3;
+                return shot.GetPixel(0, 0);
             }
         }
 

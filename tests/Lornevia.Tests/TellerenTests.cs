@@ -104,7 +104,8 @@ namespace Lornevia.Tests
         /// handler), a left drag on the viewer's image across the bright square (16 pixels of 1 mm), made of the image
         /// area's window messages. The measure controls give the line a row in alice's active layer: Tumor 1 (the lesion
         /// controls' first lesion, also when window/level was dragged first), some 16 mm (the drag's ends are screen
-        /// pixels), its length and its label under it drawn beside the line's end. Window/level chosen back on the
+        /// pixels), its length and its label under it drawn beside the line's end, they and the line in the layer's colour
+        /// that the line carries (the imaging server is given it as a hex colour). Window/level chosen back on the
         /// toolbar: the same drag widens the shown image's window again.
         /// </summary>
         [Fact]
@@ -135,11 +136,17 @@ namespace Lornevia.Tests
             string[] row = OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, core.getNumberOfColumns()), c => core.getCellValue(1, c))));
             Assert.Contains("Tumor 1", row);
             Assert.Contains(row, v => v.EndsWith(" mm") && Math.Abs(double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) - 16) < 1);
-            // Its length and, under it, its label are drawn at the line's end (both attached there), right of the square.
-            Func<int, bool> lit = top => OnUi(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(0, 192), p => InteractionTests.Grey(Area(started), InteractionTests.At(Area(started), 44 + p % 16, top + p / 16)) > 150));
+            // Its length and, under it, its label are drawn at the line's end (both attached there), right of the square;
+            // they and the line across the square are drawn in the colour of alice's layer that the line carries (the labels
+            // take the line's colour).
+            System.Drawing.Color layer = System.Drawing.Color.FromArgb(OnUi(() => ((DataSet)System.Linq.Enumerable.First(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"))).getIntAt(lornevia.data.dicom.Dicom.graphicLineColor, 0)));
+            Func<System.Drawing.Point, bool> coloured = at => { System.Drawing.Color c = InteractionTests.Colour(Area(started), at); return Math.Abs(c.R - layer.R) + Math.Abs(c.G - layer.G) + Math.Abs(c.B - layer.B) < 60; };
+            Func<int, bool> lit = top => OnUi(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(0, 192), p => coloured(InteractionTests.At(Area(started), 44 + p % 16, top + p / 16))));
             for (int i = 0; i < 100 && !lit(34); i++)
                 Thread.Sleep(100);
-            Assert.True(lit(19) && lit(34), "no length and label beside the line");
+            Assert.True(lit(19) && lit(34), "no length and label beside the line in its layer's colour " + layer);
+            System.Drawing.Point middle = OnUi(() => InteractionTests.At(Area(started), 32, 32));
+            Assert.True(OnUi(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(-8, 17), d => coloured(new System.Drawing.Point(middle.X, middle.Y + d)))), "the line is not in its layer's colour " + layer);
 
             // Back to window/level on the toolbar: the same drag widens the window of the image the viewer shows again.
             Use(started, "greyscale.wl", 24, 32, 40, 32);
