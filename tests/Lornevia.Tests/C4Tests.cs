@@ -98,19 +98,21 @@ namespace Lornevia.Tests
                 new Dictionary<string, string> { { "MONO_PATH", MonoProcess.Out } });
             if (port > 0)
             {
-                Until(() => !PortFree(port) || hub.HasExited, 30000);
+                Until(() => Listening(port) || hub.HasExited, 30000);
                 Assert.False(hub.HasExited, hub.HasExited ? hub.StandardError.ReadToEnd() : "");
             }
             return hub;
         }
 
-        private static bool PortFree(int port)
+        /// <summary>
+        /// Whether the hub takes a connection at the port (one that closes at once, which the hub drops): a probe that
+        /// bound the port itself could hold it just when the hub binds it.
+        /// </summary>
+        private static bool Listening(int port)
         {
             try
             {
-                TcpListener listener = new TcpListener(IPAddress.Any, port);
-                listener.Start();
-                listener.Stop();
+                new TcpClient("127.0.0.1", port).Close();
                 return true;
             }
             catch (SocketException)
