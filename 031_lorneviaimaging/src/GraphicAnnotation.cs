@@ -692,7 +692,7 @@ namespace lornevia.imaging
 			case 7340135: 
 				if (m_gl.GraphicLayer.host().contains(tag))
 				{
-					setting = ImagingUtility.dicomRGB(m_gl.GraphicLayer.host().getIntAt(tag, 0, 65535), m_gl.GraphicLayer.host().getIntAt(tag, 1, 65535), m_gl.GraphicLayer.host().getIntAt(tag, 2, 65535));
+					setting = ImagingUtility.dicomRGB((long) m_gl.GraphicLayer.host().getIntAt(tag, 0, 65535), (long) m_gl.GraphicLayer.host().getIntAt(tag, 1, 65535), (long) m_gl.GraphicLayer.host().getIntAt(tag, 2, 65535));
 				}
 				break;
 			}

@@ -210,9 +210,10 @@ namespace Lornevia.Tests
         /// <summary>
         /// The graphic tools of the toolbar (Measure, Graphics and Telleren's Contours menus, from the viewer's scheme): the
         /// graphic annotation interactor draws the shape that the chosen interaction names. Measure > Line dragged along the
-        /// image's dark top (32 pixels of 1 mm) is labelled some 32 mm; Graphics > Arrow draws an arrow (its line and head,
-        /// six points). Telleren's own Contours > Freehand item and its coordinate probe choose the interactions
-        /// they name without their "telleren." prefix.
+        /// image's dark top (32 pixels of 1 mm) is labelled some 32 mm and drawn in the colour of alice's active layer that
+        /// the layer controls give the interactor (the lesion chain hands it to them); Graphics > Arrow draws an arrow (its
+        /// line and head, six points). Telleren's own Contours > Freehand item and its coordinate probe choose the
+        /// interactions they name without their "telleren." prefix.
         /// </summary>
         [Fact]
         public void TheToolbarsMeasureAndDrawToolsDrawTheirShapesOnTheImage()
@@ -227,6 +228,16 @@ namespace Lornevia.Tests
             for (int i = 0; i < 100 && !System.Linq.Enumerable.Any(texts(), measured); i++)
                 Thread.Sleep(100);
             Assert.Contains(texts(), v => measured(v));
+            System.Drawing.Color layer = System.Drawing.Color.FromArgb(OnUi(() => ((lornevia.application.mirror.imaging.utilities.LayerManager)((lornevia.imaging.protocol.Composer)((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("Review.1")).component("LayerControlsCLR")).getActiveColor()));
+            System.Drawing.Point middle = OnUi(() => InteractionTests.At(Area(started), 32, 8));
+            Func<bool> drawn = () => OnUi(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(-8, 17), d =>
+            {
+                System.Drawing.Color c = InteractionTests.Colour(Area(started), new System.Drawing.Point(middle.X, middle.Y + d));
+                return Math.Abs(c.R - layer.R) + Math.Abs(c.G - layer.G) + Math.Abs(c.B - layer.B) < 60;
+            }));
+            for (int i = 0; i < 100 && !drawn(); i++)
+                Thread.Sleep(100);
+            Assert.True(drawn(), "the measured line is not drawn in alice's layer colour " + layer);
 
             Use(started, "graphicannotation.draw.arrow", 16, 56, 48, 56);
             Assert.True(OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(0x20011071, 0, "") == "ARROW"
