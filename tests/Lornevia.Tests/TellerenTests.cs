@@ -272,6 +272,78 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// A right press on a drawn object opens its menu, whose Delete removes it (issue 58): a Contours > Freehand loop
+        /// (the image area's window messages) round the bright square, labelled Tumor 1 in the measure controls; the right
+        /// button pressed on its right side with xdotool's pointer (through the viewer's own event path, window/level the
+        /// current tool) opens the graphic annotation interactor's object menu there, and Delete, clicked with the pointer,
+        /// takes the loop off the image's presentation and its row out of the measure controls.
+        /// </summary>
+        [Fact]
+        public void DeleteOnADrawnContoursMenuRemovesIt()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            object measure = OnUi(() => ((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("MeasureControls"));
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = (lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore)typeof(lornevia.application.mirror.ui.measurecontrols.MeasureControlsCLR)
+                .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(measure);
+            int rows = OnUi(() => core.getNumberOfRows());
+            Func<int> loops = () => OnUi(() => System.Linq.Enumerable.Count(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(lornevia.data.dicom.Dicom.graphicType, 0, "") == "POLYGON"));
+            OnUi(() =>
+            {
+                InteractionTests.Click(started.product.getMainUI().getViewingControls(), "telleren.graphicannotation.draw.polygon");
+                System.Windows.Forms.Control area = Area(started);
+                // WM_LBUTTONDOWN, WM_MOUSEMOVE (the button held) round the square's corners, WM_LBUTTONUP
+                int[] corners = { 20, 20, 44, 20, 44, 44, 20, 44, 20, 21 };
+                for (int c = 0; c < corners.Length; c += 2)
+                    for (int s = c == 0 ? 0 : 1; s <= (c == 0 ? 0 : 4); s++)
+                    {
+                        System.Drawing.Point p = c == 0 ? InteractionTests.At(area, corners[0], corners[1])
+                            : InteractionTests.At(area, corners[c - 2] + (corners[c] - corners[c - 2]) * s / 4, corners[c - 1] + (corners[c + 1] - corners[c - 1]) * s / 4);
+                        InteractionTests.Send(area, c == 0 ? 0x201 : 0x200, 1, (p.Y << 16) | p.X);
+                    }
+                System.Drawing.Point end = InteractionTests.At(area, 20, 21);
+                InteractionTests.Send(area, 0x202, 0, (end.Y << 16) | end.X);
+                InteractionTests.Click(started.product.getMainUI().getViewingControls(), "greyscale.wl");
+                return 0;
+            });
+            for (int i = 0; i < 100 && OnUi(() => core.getNumberOfRows()) == rows; i++)
+                Thread.Sleep(100);
+            Assert.True(loops() > 0, "no loop drawn");
+            Assert.True(OnUi(() => core.getNumberOfRows()) > rows, "no row for the loop");
+
+            lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt interactor = OnUi(() => (lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt)Viewer(started).port("#InteractorPort").pin(typeof(lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt).FullName).wire());
+            System.Drawing.Point side = OnUi(() => Area(started).PointToScreen(InteractionTests.At(Area(started), 44, 32)));
+            Xdotool("mousemove " + side.X + " " + side.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
+            System.Windows.Forms.MenuItem delete = OnUi(() => (System.Windows.Forms.MenuItem)typeof(lornevia.application.mirror.imaging.utilities.ObjectContextMenu)
+                .GetField("deleteObjectMenuItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(interactor.getContextMenu()));
+            // Mono's popup window of the menu, while it is shown
+            System.Windows.Forms.Control popup = null;
+            for (int i = 0; i < 100 && popup == null; i++, Thread.Sleep(100))
+                popup = OnUi(() => typeof(System.Windows.Forms.Menu).GetField("Wnd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(delete.Parent) as System.Windows.Forms.Control);
+            Assert.True(popup != null, "no menu on the contour");
+            Assert.Equal("Delete", delete.Text);
+            System.Drawing.Point item = OnUi(() =>
+            {
+                System.Drawing.Rectangle bounds = (System.Drawing.Rectangle)typeof(System.Windows.Forms.MenuItem).GetField("bounds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(delete);
+                return popup.PointToScreen(new System.Drawing.Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2));
+            });
+            Xdotool("mousemove " + item.X + " " + item.Y + " sleep 0.3 click 1 sleep 0.3 mousemove 1279 1023");
+            for (int i = 0; i < 100 && loops() > 0; i++)
+                Thread.Sleep(100);
+            Assert.Equal(0, loops());
+            Assert.Equal(rows, OnUi(() => core.getNumberOfRows()));
+        }
+
+        /// <summary>xdotool's pointer (and keys), as a user's.</summary>
+        private static void Xdotool(string actions)
+        {
+            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", actions))
+                xdotool.WaitForExit();
+        }
+
+        /// <summary>
         /// The text tool (Graphics > Text): a click on the image opens the text's editor there, which takes the focus; the
         /// typed text, ended with Return, is the text of the image's presentation, anchored where it was clicked. Then a
         /// click on the image (window/level) gives it the focus (where Mono sends the wheel), and a wheel notch pages on.
@@ -283,19 +355,7 @@ namespace Lornevia.Tests
             Load(started);
             for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
                 Thread.Sleep(100);
-            Use(started, "textannotation.add", 20, 12, 20, 12);
-            OnUi(() =>
-            {
-                System.Windows.Forms.TextBox box = System.Linq.Enumerable.Last(System.Linq.Enumerable.OfType<System.Windows.Forms.TextBox>(Viewer(started).Controls));
-                Assert.True(InteractionTests.Until(() => box.Focused, 10), "the text box did not take the focus");
-                box.Text = "Hello";
-                // WM_KEYUP (0x101) of Return
-                typeof(System.Windows.Forms.Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(box, new object[] { System.Windows.Forms.Message.Create(box.Handle, 0x101, (IntPtr)0x0D, IntPtr.Zero) });
-                return 0;
-            });
-            DataSet text = OnUi(() => (DataSet)System.Linq.Enumerable.FirstOrDefault(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == "Hello"));
-            Assert.NotNull(text);
+            DataSet text = AddText(started, 20, 12, "Hello");
             float[] anchor = OnUi(() => (float[])text.get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]));
             Assert.InRange(anchor[0], 19, 21);
             Assert.InRange(anchor[1], 11, 13);
@@ -305,6 +365,51 @@ namespace Lornevia.Tests
             for (int i = 0; i < 100 && OnUi(() => Viewer(started).cell(0).getDataPoint().get(0)) != 1; i++)
                 Thread.Sleep(100);
             Assert.Equal(1, OnUi(() => Viewer(started).cell(0).getDataPoint().get(0)));
+        }
+
+        /// <summary>
+        /// A text on the image is dragged to another place (issue 58): added with the text tool, it is pressed and dragged
+        /// with window/level the current tool (the image area's window messages), and its anchor follows the drag (25 image
+        /// pixels right, 3 down); the shown image's window is unchanged: the press on the text moved the text.
+        /// </summary>
+        [Fact]
+        public void ATextIsDraggedToAnotherPlace()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            DataSet text = AddText(started, 12, 50, "Note");
+            Func<double> width = () => OnUi(() => InteractionTests.Shown(Viewer(started)).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0));
+            Func<float[]> anchor = () => OnUi(() => (float[])text.get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]));
+            double window = width();
+            float[] from = anchor();
+            Use(started, "greyscale.wl", 15, 53, 40, 56);
+            for (int i = 0; i < 100 && anchor()[0] < from[0] + 20; i++)
+                Thread.Sleep(100);
+            Assert.InRange(anchor()[0] - from[0], 24, 26);
+            Assert.InRange(anchor()[1] - from[1], 2, 4);
+            Assert.Equal(window, width());
+        }
+
+        /// <summary>The text tool (Graphics > Text) clicked at the image's column x, row y (the image area's window messages),
+        /// the value typed into the editor it opens there and ended with Return: the text the presentation then holds.</summary>
+        private static DataSet AddText(Started started, int x, int y, string value)
+        {
+            Use(started, "textannotation.add", x, y, x, y);
+            OnUi(() =>
+            {
+                System.Windows.Forms.TextBox box = System.Linq.Enumerable.Last(System.Linq.Enumerable.OfType<System.Windows.Forms.TextBox>(Viewer(started).Controls));
+                Assert.True(InteractionTests.Until(() => box.Focused, 10), "the text box did not take the focus");
+                box.Text = value;
+                // WM_KEYUP (0x101) of Return
+                typeof(System.Windows.Forms.Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(box, new object[] { System.Windows.Forms.Message.Create(box.Handle, 0x101, (IntPtr)0x0D, IntPtr.Zero) });
+                return 0;
+            });
+            DataSet text = OnUi(() => (DataSet)System.Linq.Enumerable.FirstOrDefault(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == value));
+            Assert.NotNull(text);
+            return text;
         }
 
         /// <summary>The toolbar's tool chosen through its click handler, then a left drag on the review image from column x0,

@@ -221,6 +221,27 @@ namespace lornevia.application.imaging.interactors
 		}
 
 		/// <summary>
+		/// DRAW and MEASURE are offered wherever the pointer is; the other modes act on the graphic
+		/// under it, so they are offered only when the event hits one (and not while an angle waits
+		/// for its third point), and a press on empty image goes to the drawing tools.
+		/// </summary>
+		public override string solicit(string[] candidates)
+		{
+			Event evt = getEvent();
+			bool onGraphic = !angleInProgress && evt is MouseEvent && evt.cell() != null
+				&& GraphicUtils.getHitObject(getGraphics(getWorkingPresentation(), getHitGraphics(evt.cell(), new Point(((MouseEvent) evt).getCellX(), ((MouseEvent) evt).getCellY()), tolerance)), Dicom.Graphic).hitObject != null;
+			java.util.ArrayList offered = new java.util.ArrayList();
+			for (int i = 0; i < candidates.Length; i++)
+			{
+				if (onGraphic || StringImpl.equalsIgnoreCase(candidates[i], Mode.Draw) || StringImpl.equalsIgnoreCase(candidates[i], Mode.Measure))
+				{
+					offered.add(candidates[i]);
+				}
+			}
+			return base.solicit((string[]) offered.toArray(new string[0]));
+		}
+
+		/// <summary>
 		/// Takes the graphic under the cell point (a hit marker stands for its graphic) as the
 		/// current graphic, with its annotation.
 		/// </summary>

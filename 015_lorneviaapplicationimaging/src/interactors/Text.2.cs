@@ -128,14 +128,35 @@ namespace lornevia.application.imaging.interactors
 		}
 
 		/// <summary>
-		/// The first text of the working presentation under the cell point.
+		/// "add" is offered wherever the pointer is; the other modes act on the text under it, so
+		/// they are offered only when the event hits one, and a press on empty image adds a text.
+		/// </summary>
+		public override string solicit(string[] candidates)
+		{
+			Event evt = getEvent();
+			bool onText = evt is MouseEvent && evt.cell() != null
+				&& hitText(evt.cell(), new Point(((MouseEvent) evt).getCellX(), ((MouseEvent) evt).getCellY())) != null;
+			java.util.ArrayList offered = new java.util.ArrayList();
+			for (int i = 0; i < candidates.Length; i++)
+			{
+				if (onText || StringImpl.equalsIgnoreCase(candidates[i], Mode.Add))
+				{
+					offered.add(candidates[i]);
+				}
+			}
+			return base.solicit((string[]) offered.toArray(new string[0]));
+		}
+
+		/// <summary>
+		/// The first text of the working presentation under the cell point; a graphic's label is
+		/// its graphic's (the graphic's menu shows, hides and edits it), not a text of its own.
 		/// </summary>
 		private DataSet hitText(Viewer.Cell cell, Point cellPoint)
 		{
 			DataSet[] hits = getTexts(getWorkingPresentation(), cell.probe((DataSet) null, cellPoint, Viewer.Cell.ProbePolicy.Within, tolerance));
 			for (int i = 0; i < hits.Length; i++)
 			{
-				if (StringImpl.equalsIgnoreCase(hits[i].name(), Dicom.Text))
+				if (StringImpl.equalsIgnoreCase(hits[i].name(), Dicom.Text) && GraphicUtils.findGraphic(hits[i]) == null)
 				{
 					return hits[i];
 				}

@@ -2582,7 +2582,8 @@ namespace lornevia.imaging.viewer {
                 if(!layoutDone){viewer.consultLayout(); layoutDone=true;}
                 break;
               case TAG_INSET_SITE:
-                if(!insetsDone){viewer.winman.consultInsets(viewer.contextFactory,viewer.model.getDataSet()); insetsDone=true;}
+                // Added insets are refreshed, so they take up what their data sets already hold.
+                if(!insetsDone){viewer.winman.consultInsets(viewer.contextFactory,viewer.model.getDataSet()); viewer.winman.refreshInsets(); insetsDone=true;}
                 break;
             }
           }else if(e.get(i) is AspectStateChange){
