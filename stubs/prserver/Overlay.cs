@@ -1,7 +1,7 @@
 // Stands in for prserver.exe (see Imaging.cs): the overlays of a viewport. A text (120) and a
 // geometry (121) are display lists: items under the ids the client picks, each made (New),
 // replaced (Replace) or cut (Cut) by one request, with the items of the texts and geometries linked
-// into them drawn after their own. Drawing attributes (colour, font, justification, line width)
+// into them drawn after their own. Drawing attributes (colour, font, justification, line width and style)
 // hold for the items after them; positions are in window pixels, window fractions or image pixels, or
 // the point of a geometry's item that a text is attached to.
 using System;
@@ -297,6 +297,13 @@ namespace Imaging
                 case 13:                                                         // foreground
                     item.text = Chars(m, end);
                     break;
+                case 15:                                                         // line style: Solid (0) or OnOffDash, then the dash lengths (bytes)
+                {
+                    item.ints = new[] { m.Int() };
+                    item.numbers = new double[Math.Max(0, m.Int())];
+                    for (int i = 0; i < item.numbers.Length && m.pos < end; i++) item.numbers[i] = m.Byte();
+                    break;
+                }
                 default:
                 {
                     List<int> ints = new List<int>();
@@ -312,6 +319,7 @@ namespace Imaging
             Color color = Color.White;
             float width = 1;
             bool fill = false;
+            float[] dashes = null;
             g.SmoothingMode = SmoothingMode.None;
             foreach (Item item in Items())
             {
@@ -319,9 +327,12 @@ namespace Imaging
                 using (Pen pen = new Pen(color, width))
                 using (Brush brush = new SolidBrush(color))
                 {
+                    // dash lengths are pixels, a pen's dash pattern counts in line widths
+                    if (dashes != null) pen.DashPattern = Array.ConvertAll(dashes, d => Math.Max(1, d) / width);
                     switch (item.command)
                     {
                         case 13: color = ColorOf(item.text, color); break;
+                        case 15: dashes = item.ints[0] != 0 && item.numbers.Length > 0 ? Array.ConvertAll(item.numbers, d => (float)d) : null; break;
                         case 14: fill = item.ints.Length > 0 && item.ints[0] != 0; break;
                         case 16: width = item.ints.Length > 0 ? Math.Max(1, item.ints[0]) : 1; break;
                         case 3: case 4: case 5: case 6:

@@ -75,6 +75,17 @@ namespace Lornevia.Tests
             Send(area, 0x101, vk, unchecked((int)0xC0000001));
         }
 
+        /// <summary>Types into the text box that a viewer's tool opened last (a text's or a graphic's label editor) once it has
+        /// the focus, and ends the edit with Return.</summary>
+        internal static void Type(FormsViewer viewer, string text)
+        {
+            TextBox box = viewer.Controls.OfType<TextBox>().LastOrDefault();
+            Assert.True(box != null && Until(() => box.Focused, 10), "no text box took the focus");
+            box.Text = text;
+            // WM_KEYUP (0x101) of Return
+            Send(box, 0x101, 0x0D, 0);
+        }
+
         /// <summary>A left drag in the pane from one point to another, then a move, as window messages through its image area's WndProc (in the area's coordinates);
         /// with rest, the pointer rests a moment after the press (the hover that Mono then posts, the button held); without
         /// release, the button stays held at the end (<see cref="Release"/>).</summary>

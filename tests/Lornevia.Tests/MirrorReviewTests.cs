@@ -317,7 +317,8 @@ namespace Lornevia.Tests
         /// The toolbar's lesion tools on the review page's viewer: RECIST, crosshair and non-target, each chosen through
         /// the toolbar's click handler, then a left drag across the series' image (8 pixels of 1 mm) made of the image
         /// area's window messages. alice's measurements table shows a row of each kind: the RECIST line some 8 mm, the
-        /// crosshair some 8 by 4 mm, the non-target lesion NT 1.
+        /// crosshair some 8 by 4 mm, the non-target lesion NT 1. A Measure > Freehand ROI beside them is a measurement,
+        /// not a lesion: its result line gives its area, its label's editor opens (alice types R1), and no row is added.
         /// </summary>
         [Fact]
         public void LesionToolsOfTheToolbarAddTheirRowsToTheMeasureControls()
@@ -342,6 +343,24 @@ namespace Lornevia.Tests
             Assert.InRange(value("RECIST", "mm"), 7, 9);
             Assert.InRange(value("Crosshair", "mm²"), 28, 36);
             Assert.Contains(rows, row => row.Contains("Non-target") && row.Contains("NT 1"));
+            Ui.Call(() =>
+            {
+                InteractionTests.Click(product.getMainUI().getViewingControls(), "graphicannotation.measure.polygon");
+                Control area = InteractionTests.Area(viewer);
+                double[] loop = { 13, 5, 15, 5, 15, 11, 13, 11, 13, 6 };
+                int at = 0;
+                for (int i = 0; i < loop.Length; i += 2)
+                {
+                    java.awt.Point point = viewer.cell(0).imageToCell(new java.awt.geom.Point2D.Double(loop[i], loop[i + 1]));
+                    at = (point.y << 16) | point.x;
+                    InteractionTests.Send(area, i == 0 ? 0x201 : 0x200, 1, at);
+                }
+                InteractionTests.Send(area, 0x202, 0, at);
+                InteractionTests.Type(viewer, "R1");
+            });
+            Assert.True(Ui.Until(() => Texts(viewer).Any(t => t.Contains(" mm2 "))), "the ROI's area is not shown");
+            Assert.Contains("R1", Texts(viewer));
+            Assert.Equal(4, Ui.Call(() => core.getNumberOfRows()));
         }
 
         /// <summary>

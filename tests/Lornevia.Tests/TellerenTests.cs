@@ -210,8 +210,9 @@ namespace Lornevia.Tests
         /// <summary>
         /// The graphic tools of the toolbar (Measure, Graphics and Telleren's Contours menus, from the viewer's scheme): the
         /// graphic annotation interactor draws the shape that the chosen interaction names. Measure > Line dragged along the
-        /// image's dark top (32 pixels of 1 mm) is labelled some 32 mm and drawn in the colour of alice's active layer that
-        /// the layer controls give the interactor (the lesion chain hands it to them); Graphics > Arrow draws an arrow (its
+        /// image's dark top (32 pixels of 1 mm) is labelled some 32 mm and drawn dashed in the colour of alice's active layer
+        /// that the layer controls give the interactor (the lesion chain hands it to them), and the editor of its own label
+        /// opens, where alice types M1; Graphics > Arrow draws an arrow (its
         /// line and head, six points). Telleren's own Contours > Freehand item and its coordinate probe choose the
         /// interactions they name without their "telleren." prefix.
         /// </summary>
@@ -230,14 +231,20 @@ namespace Lornevia.Tests
             Assert.Contains(texts(), v => measured(v));
             System.Drawing.Color layer = System.Drawing.Color.FromArgb(OnUi(() => ((lornevia.application.mirror.imaging.utilities.LayerManager)((lornevia.imaging.protocol.Composer)((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("Review.1")).component("LayerControlsCLR")).getActiveColor()));
             System.Drawing.Point middle = OnUi(() => InteractionTests.At(Area(started), 32, 8));
-            Func<bool> drawn = () => OnUi(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(-8, 17), d =>
+            // dashed, as measurements are: 13 columns hold a dash
+            Func<bool> drawn = () => OnUi(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(0, 13 * 17), d =>
             {
-                System.Drawing.Color c = InteractionTests.Colour(Area(started), new System.Drawing.Point(middle.X, middle.Y + d));
+                System.Drawing.Color c = InteractionTests.Colour(Area(started), new System.Drawing.Point(middle.X + d / 17 - 6, middle.Y + d % 17 - 8));
                 return Math.Abs(c.R - layer.R) + Math.Abs(c.G - layer.G) + Math.Abs(c.B - layer.B) < 60;
             }));
             for (int i = 0; i < 100 && !drawn(); i++)
                 Thread.Sleep(100);
             Assert.True(drawn(), "the measured line is not drawn in alice's layer colour " + layer);
+            // The measurement's own label: its editor opens at the line's end; alice types M1.
+            OnUi(() => { InteractionTests.Type(Viewer(started), "M1"); return 0; });
+            Assert.True(OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:GraphicAnnotation"), a =>
+                System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == "M1")
+                && System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(lornevia.data.dicom.Dicom.graphicLineStyle, 0, "") == "DASHED"))), "no dashed line labelled M1");
 
             Use(started, "graphicannotation.draw.arrow", 16, 56, 48, 56);
             Assert.True(OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(0x20011071, 0, "") == "ARROW"
@@ -284,16 +291,7 @@ namespace Lornevia.Tests
             for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
                 Thread.Sleep(100);
             Use(started, "textannotation.add", 20, 12, 20, 12);
-            OnUi(() =>
-            {
-                System.Windows.Forms.TextBox box = System.Linq.Enumerable.Last(System.Linq.Enumerable.OfType<System.Windows.Forms.TextBox>(Viewer(started).Controls));
-                Assert.True(InteractionTests.Until(() => box.Focused, 10), "the text box did not take the focus");
-                box.Text = "Hello";
-                // WM_KEYUP (0x101) of Return
-                typeof(System.Windows.Forms.Control).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                    .Invoke(box, new object[] { System.Windows.Forms.Message.Create(box.Handle, 0x101, (IntPtr)0x0D, IntPtr.Zero) });
-                return 0;
-            });
+            OnUi(() => { InteractionTests.Type(Viewer(started), "Hello"); return 0; });
             DataSet text = OnUi(() => (DataSet)System.Linq.Enumerable.FirstOrDefault(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == "Hello"));
             Assert.NotNull(text);
             float[] anchor = OnUi(() => (float[])text.get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]));

@@ -232,8 +232,9 @@ namespace lornevia.application.imaging.utilities {
             var graphicData = new float[0];
             graphicData = (float[]) graphic.get(0x00700022).toArray(graphicData);
 
-            // Point data is x, y pairs, so at least one point is needed to place a label.
-            if (graphicData.Length < 2)
+            // Point data is x, y pairs, so at least one point is needed to place a label; a graphic
+            // without a label yet (a new measurement, whose label editLabel then makes) has none to place.
+            if (text == null || graphicData.Length < 2)
             {
                 return;
             }
