@@ -223,6 +223,56 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// A right press on the review viewer's image (the image area's window message) opens the image's menu (the
+        /// scheme's always-on imagecontext.menu): the page's tools, Auto W/L, W/L Presets and Delete All. W/L Presets
+        /// holds the presets of the image's modality (CT); Abdomen, chosen on it, gives the shown image its window, level
+        /// 40 and width 400.
+        /// </summary>
+        [Fact]
+        public void ARightPressOnTheImageOpensItsMenuWhosePresetSetsTheWindow()
+        {
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.57";
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(new[] { MirrorProductTests.Image(dir, "CT", study, study + ".1", study + ".1.1", 1, 64, 64) }, out page);
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            Control area = null;
+            Assert.True(Ui.Until(() => (area = InteractionTests.Area(viewer)) != null && area.Width > 8 && viewer.cell(0).getDataPoint() != null), "no screen window");
+            object interactor = Ui.Call(() => ((lornevia.application.imaging.interactors.InteractionScheme)page.getObjects().get("InteractionScheme")).getInteractor("imagecontext.menu"));
+            Func<double[]> window = () => Ui.Call(() =>
+            {
+                DataSet voi = InteractionTests.Shown(viewer).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0);
+                return new[] { voi.getDoubleAt(lornevia.data.dicom.Dicom.windowCenter, 0), voi.getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0) };
+            });
+            Assert.NotEqual(new[] { 40.0, 400 }, window());
+            // WM_RBUTTONDOWN (MK_RBUTTON) at the area's centre: the press returns once the menu, which runs its own message
+            // loop, is closed.
+            int centre = (area.Height / 2 << 16) | area.Width / 2;
+            bool pressed = false;
+            Ui.Post(() => { InteractionTests.Send(area, 0x204, 2, centre); pressed = true; });
+            ContextMenu menu = null;
+            Assert.True(Ui.Until(() =>
+            {
+                object shown = Field<object>(interactor, "contextMenu");
+                menu = shown == null ? null : Field<ContextMenu>(shown, "contextMenu");
+                return menu != null && menu.MenuItems.Count > 0 || pressed;
+            }) && !pressed, "no menu opened");
+            Ui.Call(() =>
+            {
+                string[] items = menu.MenuItems.Cast<MenuItem>().Select(item => item.Text).ToArray();
+                foreach (string text in new[] { "WindowLevel", "RECIST", "Annotations", "Auto W/L", "W/L Presets", "Delete All" })
+                    Assert.Contains(text, items);
+                MenuItem presets = menu.MenuItems.Cast<MenuItem>().Single(item => item.Text == "W/L Presets");
+                Assert.Equal(new[] { "Abdomen", "Lung", "Bone", "Brain" }, presets.MenuItems.Cast<MenuItem>().Select(item => item.Text).ToArray());
+                // as a click on the item does (Mono's menu tracker): the item's click, and the menu closes
+                presets.MenuItems.Cast<MenuItem>().Single(item => item.Text == "Abdomen").PerformClick();
+                typeof(ContextMenu).GetMethod("Hide", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(menu, null);
+            });
+            Assert.True(Ui.Until(() => pressed), "the menu stays open");
+            Ui.Call(() => InteractionTests.Send(area, 0x205, 0, centre));
+            Assert.Equal(new[] { 40.0, 400 }, window());
+        }
+
+        /// <summary>
         /// The layer controls beside the viewer: alice's Delete (her active layer's "delete all graphics", confirmed)
         /// takes her lesion lines out of every image of the loaded series (the partition the viewer shows), and
         /// leaves bob's.

@@ -26,7 +26,9 @@ public class ImageContext : KernelInteractor
 
 	private const int INTERACTION_OF_CURSOR_UID = 1074221988;
                 
-	public static String configuration, group, interactionName;
+	public static String configuration = "interactionscheme:configuration/interactionscheme:Configuration",
+		group = "/interactionscheme:group/interactionscheme:Group",
+		interactionName = "/interactionscheme:interaction/interactionscheme:Interaction[config:name='";
 
 	public ImageContext() {
 		bpLogger = Log.getLogger(this);

@@ -99,6 +99,20 @@ namespace lornevia.application.mirror.imaging.interactors
 			return base.action(mode, phase);
 		}
 
+		/// <summary>
+		/// The mirror's image menu, made on first use with the managers attached by then.
+		/// </summary>
+		public override void showContextMenu(MouseEvent @event)
+		{
+			if (contextMenu == null)
+			{
+				contextMenu = new ImageContextMenu(this);
+				contextMenu.setLesionManager(lesionManager);
+				contextMenu.setLayerManager(layerManager);
+			}
+			contextMenu.show(getViewer(), @event);
+		}
+
 		public ImageContextExt()
 			: base()
 		{
