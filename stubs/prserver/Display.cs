@@ -229,14 +229,14 @@ namespace Imaging
         }
 
         /// <summary>
-        /// Draws the viewport's image into a window of the given size (RGB pixels, 0xRRGGBB) and
+        /// Draws the viewport's image into a window of the given size (RGB pixels, 0xRRGGBB; none drawn for null) and
         /// gives how its overlays map to the window.
         /// </summary>
         public Mapping Render(int[] rgb, int width, int height)
         {
             Raster raster = Source();
-            byte[] pixels = raster == null ? null : raster.Need();
-            if (background > double.NegativeInfinity)
+            byte[] pixels = raster == null || rgb == null ? null : raster.Need();
+            if (background > double.NegativeInfinity && rgb != null)
             {
                 int bg = (int)background & 0xFF;
                 for (int i = 0; i < rgb.Length; i++) rgb[i] = bg * 0x010101;
@@ -258,7 +258,7 @@ namespace Imaging
                 space == 1019 ? new PointF((float)(x * width), (float)(y * height)) :
                 new PointF((float)(f[0] * x + f[3] * y + f[6]), (float)(f[1] * x + f[4] * y + f[7]));
             double[] inv = Geometric.Invert(fwd);
-            if (inv == null || pixels == null || raster.Width <= 0 || raster.Height <= 0) return map;
+            if (inv == null || rgb == null || pixels == null || raster.Width <= 0 || raster.Height <= 0) return map;
             int bits = raster.Option(13, 8), step = Math.Max(1, (bits + raster.Option(14, 0) + 7) / 8);
             int format = raster.Option(12, 0), rw = raster.Width, rh = raster.Height;
             GreyLevel gl = Input(4) as GreyLevel;
@@ -401,14 +401,47 @@ namespace Imaging
         }
     }
 
-    /// <summary>A screen window (145): the client's window it draws into and the viewport (or fusion) it shows (link 2).</summary>
+    /// <summary>
+    /// A screen window (145): the client's window it draws into and the viewport (or fusion) it shows (link 2). A probe
+    /// finds the items of the texts (120) or geometries (121) shown in it within a tolerance of a window point, in
+    /// the size it was last drawn at: nearest first, the nearest only for the Nearest policy.
+    /// </summary>
     public sealed class ScreenWindow : Node
     {
-        public int window;
+        public int window, width = 1, height = 1;
 
         public override void Specific(int message, Message m, Client from)
         {
             if (message == 520) window = m.Int();                                // the client's window (0: none)
+            else if (message == 525)                                             // probe: key, point, type, base, search, policy, 4, tolerance
+            {
+                int key = m.Int(), x = m.Int(), y = m.Int(), kind = m.Int();
+                m.Int();
+                m.Int();
+                int policy = m.Int();
+                m.Int();
+                float tolerance = m.Float();
+                Fusion fusion = Input(2) as Fusion;
+                List<Viewport> fused = fusion == null ? null : fusion.Views();
+                Viewport view = fused == null ? Input(2) as Viewport : fused.Count > 0 ? fused[0] : null;
+                List<Tuple<double, DisplayList, int>> hits = new List<Tuple<double, DisplayList, int>>();
+                if (view != null)
+                {
+                    Mapping map = view.Render(null, width, height);
+                    foreach (ServerObject o in view.All(kind == 120 ? 10 : 12))
+                        if (o is DisplayList && o.type == kind) ((DisplayList)o).Probe(map, new PointF(x, y), tolerance, hits, 0);
+                }
+                hits.Sort((a, b) => a.Item1.CompareTo(b.Item1));
+                if (policy == 0 && hits.Count > 1) hits.RemoveRange(1, hits.Count - 1);    // Nearest
+                // status Okay; each match: the list, its id, and for a geometry one more
+                Writer w = Reply(109, key).Int(hits.Count).Int(0).Int(kind);
+                foreach (Tuple<double, DisplayList, int> hit in hits)
+                {
+                    w.Int(hit.Item2.handle).Int(0).Int(hit.Item3);
+                    if (kind == 121) w.Int(0);
+                }
+                from.Send(w);
+            }
             else base.Specific(message, m, from);
         }
 

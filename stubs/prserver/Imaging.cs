@@ -9,8 +9,8 @@
 // a virtual window exports its picture (its viewport and the virtual windows placed in it, drawn as
 // a screen window's); a multiplexor links the state at its position; a coordinate transformer maps
 // points unchanged; the registrar numbers the names it is asked for and makes the singletons asked
-// for. Screen windows show their viewports, with their texts and graphics, in the client's windows
-// (Display.cs, Overlay.cs, Screen.cs); 2D measurements measure shapes and pixels (Measure.cs);
+// for. Screen windows show their viewports, with their texts and graphics, in the client's windows,
+// and find the texts and graphics near a point of theirs (Display.cs, Overlay.cs, Screen.cs); 2D measurements measure shapes and pixels (Measure.cs);
 // slice stacks are reformatted and measured in 3D (Volume3D.cs); thresholds, seeds and bit planes
 // make binary planes of a raster and export their outlines (Bitplane.cs); an interposer captures a
 // raster's image into another raster (once its pixels are in).

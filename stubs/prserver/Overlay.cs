@@ -83,13 +83,40 @@ namespace Imaging
             return lists;
         }
 
+        /// <summary>Held while drawing or probing: libgdiplus measures and draws on one thread at a time.</summary>
+        public static readonly object Gdi = new object();
+
         public void Draw(Graphics g, Mapping map, int depth)
         {
-            Paint(g, map);
+            lock (Gdi) Paint(g, map);
             if (depth < 8) foreach (DisplayList l in Inputs()) l.Draw(g, map, depth + 1);
         }
 
         protected abstract void Paint(Graphics g, Mapping map);
+
+        /// <summary>
+        /// Adds the shown items of this list and of the lists of its type linked into it that lie within the
+        /// tolerance (window pixels) of a window point: their distance, list and id.
+        /// </summary>
+        public void Probe(Mapping map, PointF at, float tolerance, List<Tuple<double, DisplayList, int>> hits, int depth)
+        {
+            List<KeyValuePair<Item, double>> distances;
+            lock (Gdi) distances = Distances(map, at);
+            foreach (KeyValuePair<Item, double> d in distances)
+                if (d.Value <= tolerance) hits.Add(Tuple.Create(d.Value, this, d.Key.id));
+            if (depth < 8) foreach (DisplayList l in Inputs()) if (l.type == type) l.Probe(map, at, tolerance, hits, depth + 1);
+        }
+
+        /// <summary>The distance (window pixels) of each shown item that draws something from a window point.</summary>
+        protected abstract List<KeyValuePair<Item, double>> Distances(Mapping map, PointF at);
+
+        /// <summary>The distance of a point from a segment.</summary>
+        protected static double Distance(PointF p, PointF a, PointF b)
+        {
+            double dx = b.X - a.X, dy = b.Y - a.Y, t = dx == 0 && dy == 0 ? 0 : ((p.X - a.X) * dx + (p.Y - a.Y) * dy) / (dx * dx + dy * dy);
+            t = Math.Max(0, Math.Min(1, t));
+            return Math.Sqrt(Math.Pow(p.X - a.X - t * dx, 2) + Math.Pow(p.Y - a.Y - t * dy, 2));
+        }
 
         /// <summary>A colour as the client names it: "#rgb" in 4, 8 or 16 bits a channel, or a colour name.</summary>
         public static Color ColorOf(string name, Color def)
@@ -193,6 +220,23 @@ namespace Imaging
 
         protected override void Paint(Graphics g, Mapping map)
         {
+            Lay(g, map, null);
+        }
+
+        /// <summary>A string's distance from the point: none inside the box it is drawn in.</summary>
+        protected override List<KeyValuePair<Item, double>> Distances(Mapping map, PointF at)
+        {
+            List<KeyValuePair<Item, RectangleF>> boxes = new List<KeyValuePair<Item, RectangleF>>();
+            using (Bitmap scratch = new Bitmap(1, 1))
+            using (Graphics g = Graphics.FromImage(scratch))
+                Lay(g, map, boxes);
+            return boxes.ConvertAll(b => new KeyValuePair<Item, double>(b.Key, Math.Sqrt(Math.Pow(Math.Max(0, Math.Max(b.Value.Left - at.X, at.X - b.Value.Right)), 2)
+                + Math.Pow(Math.Max(0, Math.Max(b.Value.Top - at.Y, at.Y - b.Value.Bottom)), 2))));
+        }
+
+        /// <summary>Draws the strings, and gives the box each is drawn in when asked.</summary>
+        private void Lay(Graphics g, Mapping map, List<KeyValuePair<Item, RectangleF>> boxes)
+        {
             Font font = FontOf(null);
             Color color = Color.White, back = Color.Black;
             int xmode = 0, ymode = 1, xinc = 0, yinc = 2, backing = 0;
@@ -244,6 +288,7 @@ namespace Imaging
                         else if (backing == 1)
                             using (Brush solid = new SolidBrush(back)) g.FillRectangle(solid, x, y, size.Width, size.Height);
                         using (Brush brush = new SolidBrush(color)) g.DrawString(item.text, font, brush, x, y, StringFormat.GenericTypographic);
+                        if (boxes != null) boxes.Add(new KeyValuePair<Item, RectangleF>(item, new RectangleF(x, y, size.Width, size.Height)));
                         // the next string goes on by the increment
                         at = new PointF(at.X + (xinc == 1 ? -size.Width : xinc == 2 ? size.Width : 0), at.Y + (yinc == 1 ? -size.Height : yinc == 2 ? size.Height : 0));
                         break;
@@ -305,6 +350,70 @@ namespace Imaging
                     break;
                 }
             }
+        }
+
+        /// <summary>
+        /// A shape's distance from the point: from its lines, a marker's cross, a circle's, ellipse's or rectangle's
+        /// outline; none inside a filled shape.
+        /// </summary>
+        protected override List<KeyValuePair<Item, double>> Distances(Mapping map, PointF at)
+        {
+            List<KeyValuePair<Item, double>> distances = new List<KeyValuePair<Item, double>>();
+            bool fill = false;
+            foreach (Item item in Items())
+            {
+                if (!item.visible) continue;
+                double d = double.PositiveInfinity;
+                switch (item.command)
+                {
+                    case 14: fill = item.ints.Length > 0 && item.ints[0] != 0; break;
+                    case 3: case 4: case 5: case 6:
+                    {
+                        PointF[] p = new PointF[item.numbers.Length / 2];
+                        for (int i = 0; i < p.Length; i++) p[i] = map(item.numbers[2 * i], item.numbers[2 * i + 1], item.space);
+                        if (item.command == 6)
+                        {
+                            float m = Math.Max(2, item.ints[0]);
+                            foreach (PointF q in p)
+                                d = Math.Min(d, Math.Min(Distance(at, new PointF(q.X - m, q.Y), new PointF(q.X + m, q.Y)), Distance(at, new PointF(q.X, q.Y - m), new PointF(q.X, q.Y + m))));
+                        }
+                        else
+                            for (int i = 0; i + 1 < p.Length; i += item.command == 5 ? 2 : 1) d = Math.Min(d, Distance(at, p[i], p[i + 1]));
+                        if (item.command == 4 && p.Length > 2)
+                        {
+                            d = Math.Min(d, Distance(at, p[p.Length - 1], p[0]));
+                            if (fill)
+                                using (GraphicsPath path = new GraphicsPath())
+                                {
+                                    path.AddPolygon(p);
+                                    if (path.IsVisible(at)) d = 0;
+                                }
+                        }
+                        else if (p.Length == 1) d = Math.Min(d, Distance(at, p[0], p[0]));
+                        break;
+                    }
+                    case 8: case 9: case 10: case 11:
+                    {
+                        if (item.numbers.Length < 3) break;
+                        PointF c = map(item.numbers[0], item.numbers[1], item.space);
+                        PointF r = map(item.numbers[0] + item.numbers[2], item.numbers[1] + (item.command == 8 ? item.numbers[2] : item.numbers.Length > 3 ? item.numbers[3] : 0), item.space);
+                        float rx = Math.Abs(r.X - c.X), ry = Math.Abs(r.Y - c.Y);
+                        if (item.command == 8) rx = ry = Math.Max(rx, ry);
+                        using (GraphicsPath path = new GraphicsPath())
+                        {
+                            if (item.command == 11) path.AddRectangle(new RectangleF(Math.Min(c.X, r.X), Math.Min(c.Y, r.Y), rx, ry));
+                            else path.AddEllipse(c.X - rx, c.Y - ry, 2 * rx, 2 * ry);
+                            path.Flatten();
+                            PointF[] p = path.PathPoints;
+                            for (int i = 0; i < p.Length; i++) d = Math.Min(d, Distance(at, p[i], p[(i + 1) % p.Length]));
+                            if (fill && path.IsVisible(at)) d = 0;
+                        }
+                        break;
+                    }
+                }
+                if (!double.IsInfinity(d)) distances.Add(new KeyValuePair<Item, double>(item, d));
+            }
+            return distances;
         }
 
         protected override void Paint(Graphics g, Mapping map)

@@ -112,6 +112,8 @@ namespace Imaging
                     if (p.drawn == changes && !p.exposed) continue;
                     p.drawn = changes;
                     p.exposed = false;
+                    sw.width = (int)Math.Max(1, w);
+                    sw.height = (int)Math.Max(1, h);
                     Draw(p, ScreenWindow.Render(sw, (int)Math.Max(1, w), (int)Math.Max(1, h)));
                 }
                 XFlush(display);
