@@ -67,7 +67,7 @@ namespace Lornevia.Tests
             File.WriteAllText(roles, "<userrolemanager:UserRoleManager xmlns:userrolemanager='urn:UserRoleManager_InfosetStrings' xmlns:config='urn:lornevia.data.Config/config.xml'>"
                 + "<userrolemanager:role><userrolemanager:Role><config:name>Reader</config:name><userrolemanager:user>alice</userrolemanager:user>"
                 + "<userrolemanager:password>secret</userrolemanager:password><userrolemanager:drawMeasurements>true</userrolemanager:drawMeasurements>"
-                + "</userrolemanager:Role></userrolemanager:role></userrolemanager:UserRoleManager>");
+                + "<userrolemanager:editOwnMeasurements>true</userrolemanager:editOwnMeasurements></userrolemanager:Role></userrolemanager:role></userrolemanager:UserRoleManager>");
             lornevia.util.Platform.setSystemProperty("lornevia/application/mirror/data/utilities/UserRoleManager.graft", "file://" + roles);
             // The site's clinical trials, added to the trial manager's template by its graft.
             string trials = Path.Combine(Path.GetTempPath(), "trials-" + System.Guid.NewGuid() + ".xml");

@@ -345,6 +345,80 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// A RECIST line's end dragged on: the line drawn with the toolbar's RECIST tool across the review image (24 pixels
+        /// of 1 mm), then window/level chosen; a left drag from the line's end (a handle: the line is selected since it was
+        /// drawn) 12 pixels on, made of the image area's window messages, modifies the line rather than the window: its
+        /// row in alice's measurements table (no new one) grows from some 24 mm to some 36 mm, the length drawn beside the
+        /// line with it (no other is left), and the image's window stays as it was.
+        /// </summary>
+        [Fact]
+        public void DraggingARecistLinesEndChangesItsLength()
+        {
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.12";
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(new[] { MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1.1", 1, 64, 64) }, out page);
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(Ui.Call(() => page.getObjects().get("MeasureControls")), "core");
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            Control area = null;
+            Assert.True(Ui.Until(() => (area = InteractionTests.Area(viewer)) != null && viewer.FindForm() != null), "the viewer is not shown");
+            Ui.Call(() => viewer.FindForm().Size = new System.Drawing.Size(1100, 900));
+            Assert.True(Ui.Until(() => area.Height > 300 && InteractionTests.Grey(area, InteractionTests.At(area, 32, 32)) > 10), "the image is not shown");
+            Func<string, double> number = v => { double d; return double.TryParse(v.Trim().Split(' ')[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) ? d : double.NaN; };
+            Func<double, bool> measured = mm => Ui.Call(() => core.getNumberOfRows() == 2 && Enumerable.Range(0, core.getNumberOfColumns()).Any(c => core.getCellValue(1, c).EndsWith(" mm") && Math.Abs(number(core.getCellValue(1, c)) - mm) < 1));
+            Func<double> width = () => Ui.Call(() => InteractionTests.Shown(viewer).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0));
+            Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "recist.drawtarget", viewer, 64, 16, 20, 40, 20));
+            Assert.True(Ui.Until(() => measured(24)), "no row of the line");
+            double window = width();
+            Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "greyscale.wl", viewer, 64, 40, 20, 52, 20));
+            Assert.True(Ui.Until(() => measured(36)), "the line's row does not follow its end");
+            double[] lengths = Texts(viewer).Select(number).ToArray();
+            Assert.Contains(lengths, v => Math.Abs(v - 36) < 1);
+            Assert.DoesNotContain(lengths, v => Math.Abs(v - 24) < 1);
+            Assert.Equal(window, width());
+        }
+
+        /// <summary>
+        /// The lesion menu of a RECIST line: the line drawn with the toolbar's RECIST tool across the series' image, then
+        /// window/level chosen; a right press on the line (the image area's window message) opens the lesion menu over
+        /// the viewer, whose Delete, clicked with the pointer (xdotool), takes the line, its length and label off the
+        /// image and its row out of alice's measurements table.
+        /// </summary>
+        [Fact]
+        public void TheLesionMenusDeleteRemovesARecistLineAndItsRow()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(2, out page);
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(Ui.Call(() => page.getObjects().get("MeasureControls")), "core");
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            Assert.True(Ui.Until(() => core.hasInput() && InteractionTests.Area(viewer) != null), "the viewer shows no image");
+            Ui.Call(() => viewer.cell(0).focus());
+            Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "recist.drawtarget", viewer, 16, 4, 8, 12, 8));
+            Assert.True(Ui.Until(() => core.getNumberOfRows() == 2), "no row for the line");
+            Ui.Call(() => InteractionTests.Click(product.getMainUI().getViewingControls(), "greyscale.wl"));
+            Func<int> overlays = () => Ui.Call(() => InteractionTests.Shown(viewer).select(".//dicom:Graphic").Length + InteractionTests.Shown(viewer).select(".//dicom:Text").Length);
+            Assert.True(overlays() > 0);
+            System.Windows.Forms.Control area = Ui.Call(() => InteractionTests.Area(viewer));
+            System.Drawing.Point on = Ui.Call(() => InteractionTests.At(area, 8, 8, 16));
+            lornevia.application.mirror.imaging.interactors.Lesion lesion = Ui.Call(() => Enumerable.Range(0, viewer.port("#InteractorPort").count())
+                .Select(i => viewer.port("#InteractorPort").pin(i).wire()).OfType<lornevia.application.mirror.imaging.interactors.Lesion>().First());
+            // WM_RBUTTONDOWN with MK_RBUTTON; the menu shows until it is chosen from
+            Ui.Post(() => InteractionTests.Send(area, 0x204, 2, (on.Y << 16) | on.X));
+            // (read off the UI thread, which the menu's loop holds)
+            for (int i = 0; i < 100 && Field<object>(lesion, "contextMenu") == null; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.NotNull(Field<object>(lesion, "contextMenu"));
+            System.Threading.Thread.Sleep(1000);
+            System.Drawing.Point menu = area.PointToScreen(on);
+            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", string.Format("mousemove {0} {1} sleep 0.3 click 1 sleep 0.3 mousemove 1279 1023", menu.X + 20, menu.Y + 10)))
+                xdotool.WaitForExit();
+            // WM_RBUTTONUP
+            Ui.Call(() => InteractionTests.Send(area, 0x205, 0, (on.Y << 16) | on.X));
+            // (no row left: an empty table has no header row either)
+            Assert.True(Ui.Until(() => core.getNumberOfRows() == 0), "the line's row is still there");
+            Assert.Equal(0, overlays());
+        }
+
+        /// <summary>
         /// The review page's Compare view (the View menu's Compare) on two series of the study, slices at 5-15 mm and
         /// at 10-20 mm, the same pixels in each slice: the thumbnail bar's two tiles dragged with the pointer onto its two viewers,
         /// which the viewing controls' link menu item (the given one) links; then the left viewer scrolled to its third slice (15 mm).

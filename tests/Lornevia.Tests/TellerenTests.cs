@@ -106,7 +106,7 @@ namespace Lornevia.Tests
         /// controls' first lesion, also when window/level was dragged first), some 16 mm (the drag's ends are screen
         /// pixels), its length and its label under it drawn beside the line's end, they and the line in the layer's colour
         /// that the line carries (the imaging server is given it as a hex colour). Window/level chosen back on the
-        /// toolbar: the same drag widens the shown image's window again.
+        /// toolbar: a drag below the line widens the shown image's window again.
         /// </summary>
         [Fact]
         public void ALesionLineDrawnWithTheToolbarsRecistToolIsMeasured()
@@ -139,7 +139,8 @@ namespace Lornevia.Tests
             // Its length and, under it, its label are drawn at the line's end (both attached there), right of the square;
             // they and the line across the square are drawn in the colour of alice's layer that the line carries (the labels
             // take the line's colour).
-            System.Drawing.Color layer = System.Drawing.Color.FromArgb(OnUi(() => ((DataSet)System.Linq.Enumerable.First(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"))).getIntAt(lornevia.data.dicom.Dicom.graphicLineColor, 0)));
+            System.Drawing.Color layer = System.Drawing.Color.FromArgb(OnUi(() => ((DataSet)System.Linq.Enumerable.First(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"),
+                g => ((DataSet)g).contains(lornevia.data.dicom.Dicom.graphicLineColor))).getIntAt(lornevia.data.dicom.Dicom.graphicLineColor, 0)));
             Func<System.Drawing.Point, bool> coloured = at => { System.Drawing.Color c = InteractionTests.Colour(Area(started), at); return Math.Abs(c.R - layer.R) + Math.Abs(c.G - layer.G) + Math.Abs(c.B - layer.B) < 60; };
             Func<int, bool> lit = top => OnUi(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(0, 192), p => coloured(InteractionTests.At(Area(started), 44 + p % 16, top + p / 16))));
             for (int i = 0; i < 100 && !lit(34); i++)
@@ -148,8 +149,9 @@ namespace Lornevia.Tests
             System.Drawing.Point middle = OnUi(() => InteractionTests.At(Area(started), 32, 32));
             Assert.True(OnUi(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Range(-8, 17), d => coloured(new System.Drawing.Point(middle.X, middle.Y + d)))), "the line is not in its layer's colour " + layer);
 
-            // Back to window/level on the toolbar: the same drag widens the window of the image the viewer shows again.
-            Use(started, "greyscale.wl", 24, 32, 40, 32);
+            // Back to window/level on the toolbar: a drag below the line (a press on it would modify it) widens the window
+            // of the image the viewer shows again.
+            Use(started, "greyscale.wl", 24, 48, 40, 48);
             for (int i = 0; i < 100 && width() <= first; i++)
                 Thread.Sleep(100);
             Assert.True(first > 1000 && width() > first, "window/level unchanged");

@@ -692,6 +692,33 @@ namespace lornevia.application.mirror.imaging.interactors
         } //complete()
 
         /// <summary>
+        /// Offers the drawing mode on any press, the modify and menu modes only on a press that
+        /// hits a crosshair (an axis, a handle or its label) that the user may edit: a press
+        /// elsewhere goes on to drawing or to another interactor.
+        /// </summary>
+        public override String solicit(String[] candidates)
+        {
+            lornevia.imaging.viewer.events.MouseEvent e = getEvent() as lornevia.imaging.viewer.events.MouseEvent;
+            java.util.ArrayList offered = new java.util.ArrayList();
+            for (int i = 0; i < candidates.Length; i++)
+            {
+                if (candidates[i].Equals(Mode.drawTarget, StringComparison.OrdinalIgnoreCase) || e != null && hitCross(e))
+                    offered.add(candidates[i]);
+            }
+            reset();
+            return base.solicit((String[])offered.toArray(new String[offered.size()]));
+        } //solicit()
+
+        /// <summary>
+        /// Whether the press hits a crosshair that the user may edit; the hit crosshair is then
+        /// the current graphic.
+        /// </summary>
+        private bool hitCross(lornevia.imaging.viewer.events.MouseEvent e)
+        {
+            return getHitCross(e.cell().probe(null, new java.awt.Point(e.getCellX(), e.getCellY()), Viewer.Cell.ProbePolicy.Tolerant, tolerance));
+        } //hitCross()
+
+        /// <summary>
         /// Draws a crosshair (started on the first move away from the press), modifies the
         /// crosshair, axis or handle hit by the press, or opens the lesion menu on the crosshair
         /// hit. Drawing needs an editable layer and room for another crosshair; a refused drawing
@@ -719,8 +746,7 @@ namespace lornevia.application.mirror.imaging.interactors
                     tooManyLesions = !invalidLayer && LesionManager.getNumberOfLesions(ImageUtils.getFirstDataView(getViewer()), layerId, graphicAnnotationType) >= lesionManager.getMaximumLesions(graphicAnnotationType);
                     return false;
                 }
-                DataSet[] hits = cell.probe(null, cellPoint, Viewer.Cell.ProbePolicy.Tolerant, tolerance);
-                if (!getHitCross(hits))
+                if (!hitCross(e))
                     return false;
                 if (mode.Equals(Mode.menu, StringComparison.OrdinalIgnoreCase))
                 {
@@ -728,7 +754,11 @@ namespace lornevia.application.mirror.imaging.interactors
                     reset();
                 }
                 else
+                {
                     editHandle = getEditHandle(cell, imagePoint);
+                    // the lengths drawn with the crosshair follow it
+                    setTextObjects(graphic);
+                }
             }
             else if (phase.Equals("#continue", StringComparison.OrdinalIgnoreCase))
             {

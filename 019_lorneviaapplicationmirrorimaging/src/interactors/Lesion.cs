@@ -275,6 +275,32 @@ namespace lornevia.application.mirror.imaging.interactors {
         }
         
         /// <summary>
+        /// Offers the drawing modes on any press, the modify and menu modes only on a press that
+        /// hits a lesion (its line or ellipse, a handle or its label) that the user may edit: a
+        /// press elsewhere goes on to drawing or to another interactor.
+        /// </summary>
+        [com.ms.vjsharp.cor.JavaFlags(4)] public override string solicit(string[] candidates) {
+            lornevia.imaging.viewer.events.MouseEvent e = this.getEvent() as lornevia.imaging.viewer.events.MouseEvent;
+            java.util.ArrayList offered = new java.util.ArrayList();
+            for (int i = 0; i < candidates.Length; i++) {
+                if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(candidates[i], Mode.drawTarget) || com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(candidates[i], Mode.drawNonTarget) || e != null && hitLesion(e)) {
+                    offered.add(candidates[i]);
+                }
+            }
+            reset();
+            return base.solicit((string[])offered.toArray(new string[offered.size()]));
+        }
+        
+        /// <summary>
+        /// Whether the press hits a target or non-target lesion that the user may edit; the hit
+        /// lesion is then the current graphic.
+        /// </summary>
+        private bool hitLesion(lornevia.imaging.viewer.events.MouseEvent e) {
+            lornevia.data.model.DataSet[] hits = e.cell().probe(null, new java.awt.Point(e.getCellX(), e.getCellY()), lornevia.imaging.viewer.Viewer.Cell.ProbePolicy.Tolerant, tolerance);
+            return getHitLine(hits, true) || getHitLine(hits, false);
+        }
+        
+        /// <summary>
         /// Draws a target line or non-target ellipse (started on the first move away from the
         /// press), modifies the lesion or handle hit by the press, or opens the lesion menu on the
         /// lesion hit. Drawing needs an editable layer and room for another lesion of the kind; a
@@ -299,8 +325,7 @@ namespace lornevia.application.mirror.imaging.interactors {
                     tooManyLesions = !invalidLayer && lornevia.application.mirror.imaging.utilities.LesionManager.getNumberOfLesions(lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(this.getViewer()), layerId, graphicAnnotationType) >= lesionManager.getMaximumLesions(graphicAnnotationType);
                     return false;
                 }
-                lornevia.data.model.DataSet[] hits = cell.probe(null, cellPoint, lornevia.imaging.viewer.Viewer.Cell.ProbePolicy.Tolerant, tolerance);
-                if (!getHitLine(hits, true) && !getHitLine(hits, false)) {
+                if (!hitLesion(e)) {
                     return false;
                 }
                 if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, Mode.menu)) {
@@ -308,6 +333,8 @@ namespace lornevia.application.mirror.imaging.interactors {
                     reset();
                 } else {
                     editHandle = getEditHandle(imagePoint);
+                    // the length drawn with the lesion follows it
+                    setTextObject(graphic);
                 }
             } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#continue")) {
                 if (draw && graphic == null && !invalidLayer && !tooManyLesions && !closeEnough(imagePoint, ptLast)) {
@@ -866,10 +893,12 @@ namespace lornevia.application.mirror.imaging.interactors {
             if (annotation.contains(7340040)) {
                 for (int i = 0; i < annotation.sizeOf(7340040); i++) {
                     lornevia.data.model.DataSet text = annotation.getDataSetAt(7340040, i);
-                    // Only measurement texts that carry the same lesion number are matched. If
-                    // more than one matches, the last one found is kept.
+                    // Only measurement texts that carry the same lesion number are matched. The
+                    // first one found is kept: the lesion's label, made after it, is attached to
+                    // the same point of the line.
                     if (text.getIntAt(536940699, 0) == lesionNumber && text.getIntAt(537350197, 0, 0) == 1) {
                         measurementText = text;
+                        break;
                     }
                 }
             }

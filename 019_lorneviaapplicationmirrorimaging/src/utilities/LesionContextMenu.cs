@@ -219,16 +219,18 @@ namespace lornevia.application.mirror.imaging.utilities
 		}
 
 		/// <summary>
-		/// Unselects the graphic in the interactor's model, tells the lesion manager the lesion is
-		/// gone (while the annotation still holds its layer) and removes the graphic with its labels
-		/// from the presentation.
+		/// Unselects the graphic in the interactor's model, removes the graphic with its labels from
+		/// the presentation and then tells the lesion manager the lesion is gone (a table that
+		/// rebuilds itself on the removal, Telleren's, reads the presentations again), naming it by
+		/// the annotation as it was: with its last graphic the manager takes the annotation's layer.
 		/// </summary>
 		public virtual void deleteLesion(DataSet model, Viewer viewer, DataNode presentation, DataNode image, DataSet graphicAnnotation, DataSet graphic)
 		{
 			GraphicUtils.unselectOverlayFromModel(model);
 			DataView dataView = lesionManager.getDataView(viewer, image);
-			lesionManager.removeLesion(dataView, graphicAnnotation, graphic);
+			DataSet annotation = (DataSet)graphicAnnotation.copy();
 			lesionManager.deleteGraphic(dataView, presentation, graphicAnnotation, graphic);
+			lesionManager.removeLesion(dataView, annotation, graphic);
 		}
 
 		/// <summary>

@@ -32,8 +32,9 @@ namespace lornevia.embryos.client.imaging
 			this.absorber = new UpdateAbsorber(this);
 		}
 		/// <summary>
-		/// Fills the view with the images of the input, each with its transient bulk, and takes the
-		/// geometry of the stack: the position of its first slice, its length to the last and
+		/// Fills the view with the images of the input, each with its transient bulk and the
+		/// input's presentation of it (what is drawn on the image shown is the input's), and takes
+		/// the geometry of the stack: the position of its first slice, its length to the last and
 		/// whether it runs along the normal of the slices.
 		/// </summary>
 		private void populate()
@@ -51,7 +52,7 @@ namespace lornevia.embryos.client.imaging
 					{
 						DataNode image = inputDv.image(new DataPoint(i));
 						updateImage(image);
-						put(image, null);
+						put(image, inputDv.presentation(image));
 					}
 					Vector[] first = new ImageCalculator(inputDv.image(new DataPoint(0))).patientposition();
 					Vector[] last = new ImageCalculator(inputDv.image(new DataPoint(inputDv.length(0) - 1))).patientposition();
