@@ -369,6 +369,8 @@ namespace Lornevia.Tests
         /// area's window messages. alice's measurements table shows a row of each kind: the RECIST line some 8 mm, the
         /// crosshair some 8 by 4 mm, the non-target lesion NT 1. A Measure > Freehand ROI beside them is a measurement,
         /// not a lesion: its result line gives its area, its label's editor opens (alice types R1), and no row is added.
+        /// The product's window is made large enough that the lesions' lengths and labels leave the ROI's place free (a
+        /// press on them modifies their lesion).
         /// </summary>
         [Fact]
         public void LesionToolsOfTheToolbarAddTheirRowsToTheMeasureControls()
@@ -377,7 +379,9 @@ namespace Lornevia.Tests
             IResponse product = Review(2, out page);
             lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(Ui.Call(() => page.getObjects().get("MeasureControls")), "core");
             lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
-            Assert.True(Ui.Until(() => core.hasInput() && InteractionTests.Area(viewer) != null), "the viewer shows no image");
+            Assert.True(Ui.Until(() => core.hasInput() && InteractionTests.Area(viewer) != null && viewer.FindForm() != null), "the viewer shows no image");
+            Ui.Call(() => viewer.FindForm().Size = new System.Drawing.Size(1100, 900));
+            Assert.True(Ui.Until(() => InteractionTests.Area(viewer).Height > 300), "the viewer is not enlarged");
             // alice works in the viewer: its first cell takes the focus, as her first click gives it.
             Ui.Call(() => viewer.cell(0).focus());
             string[] tools = { "recist.drawtarget", "crosshair.drawtarget", "lesion.drawnontarget" };
@@ -415,10 +419,10 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// A RECIST line's end dragged on: the line drawn with the toolbar's RECIST tool across the review image (24 pixels
-        /// of 1 mm), then window/level chosen; a left drag from the line's end (a handle: the line is selected since it was
-        /// drawn) 12 pixels on, made of the image area's window messages, modifies the line rather than the window: its
-        /// row in alice's measurements table (no new one) grows from some 24 mm to some 36 mm, the length drawn beside the
-        /// line with it (no other is left), and the image's window stays as it was.
+        /// of 1 mm), then the crosshair tool chosen; a left drag from the line's end (a handle: the line is selected since
+        /// it was drawn) 12 pixels on, made of the image area's window messages, modifies the line rather than drawing a
+        /// crosshair: its row in alice's measurements table (no new one) grows from some 24 mm to some 36 mm, the length
+        /// drawn beside the line with it (no other is left).
         /// </summary>
         [Fact]
         public void DraggingARecistLinesEndChangesItsLength()
@@ -434,16 +438,13 @@ namespace Lornevia.Tests
             Assert.True(Ui.Until(() => area.Height > 300 && InteractionTests.Grey(area, InteractionTests.At(area, 32, 32)) > 10), "the image is not shown");
             Func<string, double> number = v => { double d; return double.TryParse(v.Trim().Split(' ')[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) ? d : double.NaN; };
             Func<double, bool> measured = mm => Ui.Call(() => core.getNumberOfRows() == 2 && Enumerable.Range(0, core.getNumberOfColumns()).Any(c => core.getCellValue(1, c).EndsWith(" mm") && Math.Abs(number(core.getCellValue(1, c)) - mm) < 1));
-            Func<double> width = () => Ui.Call(() => InteractionTests.Shown(viewer).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0));
             Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "recist.drawtarget", viewer, 64, 16, 20, 40, 20));
             Assert.True(Ui.Until(() => measured(24)), "no row of the line");
-            double window = width();
-            Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "greyscale.wl", viewer, 64, 40, 20, 52, 20));
+            Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "crosshair.drawtarget", viewer, 64, 40, 20, 52, 20));
             Assert.True(Ui.Until(() => measured(36)), "the line's row does not follow its end");
             double[] lengths = Texts(viewer).Select(number).ToArray();
             Assert.Contains(lengths, v => Math.Abs(v - 36) < 1);
             Assert.DoesNotContain(lengths, v => Math.Abs(v - 24) < 1);
-            Assert.Equal(window, width());
         }
 
         /// <summary>
