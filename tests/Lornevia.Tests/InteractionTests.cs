@@ -76,14 +76,15 @@ namespace Lornevia.Tests
         }
 
         /// <summary>Types into the text box that a viewer's tool opened last (a text's or a graphic's label editor) once it has
-        /// the focus, and ends the edit with Return.</summary>
-        internal static void Type(FormsViewer viewer, string text)
+        /// the focus, and ends the edit with Return (unless told not to).</summary>
+        internal static void Type(FormsViewer viewer, string text, bool end = true)
         {
             TextBox box = viewer.Controls.OfType<TextBox>().LastOrDefault();
             Assert.True(box != null && Until(() => box.Focused, 10), "no text box took the focus");
             box.Text = text;
             // WM_KEYUP (0x101) of Return
-            Send(box, 0x101, 0x0D, 0);
+            if (end)
+                Send(box, 0x101, 0x0D, 0);
         }
 
         /// <summary>A left drag in the pane from one point to another, then a move, as window messages through its image area's WndProc (in the area's coordinates);

@@ -214,7 +214,10 @@ namespace Lornevia.Tests
         /// graphic annotation interactor draws the shape that the chosen interaction names. Measure > Line dragged along the
         /// image's dark top (32 pixels of 1 mm) is labelled some 32 mm and drawn dashed in the colour of alice's active layer
         /// that the layer controls give the interactor (the lesion chain hands it to them), and the editor of its own label
-        /// opens, where alice types M1; Graphics > Arrow draws an arrow (its
+        /// opens, where alice types M1 and clicks on empty image with xdotool's pointer, which ends the edit; a right press on
+        /// the line then opens its object menu, whose Delete takes it away (the editor held the pointer, and the click's
+        /// release, reported to it, was lost with it: the left button stayed held and no right press matched a mode until
+        /// another left click); Graphics > Arrow draws an arrow (its
         /// line and head, six points). Telleren's own Contours > Freehand item and its coordinate probe choose the
         /// interactions they name without their "telleren." prefix.
         /// </summary>
@@ -242,11 +245,20 @@ namespace Lornevia.Tests
             for (int i = 0; i < 100 && !drawn(); i++)
                 Thread.Sleep(100);
             Assert.True(drawn(), "the measured line is not drawn in alice's layer colour " + layer);
-            // The measurement's own label: its editor opens at the line's end; alice types M1.
-            OnUi(() => { InteractionTests.Type(Viewer(started), "M1"); return 0; });
-            Assert.True(OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:GraphicAnnotation"), a =>
+            // The measurement's own label: its editor opens at the line's end; alice types M1 and clicks on empty image.
+            OnUi(() => { InteractionTests.Type(Viewer(started), "M1", false); return 0; });
+            System.Drawing.Point empty = OnUi(() => Area(started).PointToScreen(InteractionTests.At(Area(started), 32, 48)));
+            Xdotool("mousemove " + empty.X + " " + empty.Y + " sleep 0.3 click 1");
+            Func<bool> labelled = () => OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:GraphicAnnotation"), a =>
                 System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == "M1")
-                && System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(lornevia.data.dicom.Dicom.graphicLineStyle, 0, "") == "DASHED"))), "no dashed line labelled M1");
+                && System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(lornevia.data.dicom.Dicom.graphicLineStyle, 0, "") == "DASHED")));
+            for (int i = 0; i < 50 && !labelled(); i++)
+                Thread.Sleep(100);
+            Assert.True(labelled(), "no dashed line labelled M1");
+            DeleteWithTheMenu(started, 32, 8);
+            for (int i = 0; i < 50 && labelled(); i++)
+                Thread.Sleep(100);
+            Assert.False(labelled(), "the measured line is still there");
 
             Use(started, "graphicannotation.draw.arrow", 16, 56, 48, 56);
             Assert.True(OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(0x20011071, 0, "") == "ARROW"
@@ -265,6 +277,7 @@ namespace Lornevia.Tests
         /// Measure > Ellipse ROI dragged inside the image's bright square (900, pixels of 1 mm) over 14 x 14 pixels: its
         /// result line gives the area, about 154 mm², and the mean, minimum and maximum of the pixels inside, 900, which the
         /// imaging server takes from the pixels it holds (within the measurement worker's wait of a second).
+        /// The header of the result lines is anchored one line above the first of them.
         /// </summary>
         [Fact]
         public void AnEllipseMeasuredWithTheToolbarsRoiToolGivesItsAreaAndStatistics()
@@ -278,6 +291,15 @@ namespace Lornevia.Tests
             for (int i = 0; i < 100 && !texts().Contains("900"); i++)
                 Thread.Sleep(100);
             Assert.Matches(@"1: 1[56]\d mm2 +HU +900 +900 +900", texts());
+            // the lines' header (graphic number 0) has a place of its own, one line above the first of them (it went on from
+            // whichever string the imaging server drew before it, e.g. under the measured line's label)
+            Assert.True(OnUi(() =>
+            {
+                DataSet[] shown = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<DataSet>(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text")));
+                DataSet header = Array.Find(shown, t => t.getIntAt(lornevia.data.dicom.Dicom.graphicNumber, 0, -1) == 0), line = Array.Find(shown, t => t.getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "").StartsWith("1: "));
+                Func<DataSet, float> y = t => ((float[])t.get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]))[1];
+                return header != null && header.contains(lornevia.data.dicom.Dicom.anchorPoint) && Math.Abs(y(header) - y(line) + lornevia.application.imaging.utilities.MeasureUtils.defaultSpacing) < 0.001;
+            }), "the result lines' header has no place above them");
         }
 
         /// <summary>
@@ -322,8 +344,19 @@ namespace Lornevia.Tests
             Assert.True(loops() > 0, "no loop drawn");
             Assert.True(OnUi(() => core.getNumberOfRows()) > rows, "no row for the loop");
 
+            DeleteWithTheMenu(started, 44, 32);
+            for (int i = 0; i < 100 && loops() > 0; i++)
+                Thread.Sleep(100);
+            Assert.Equal(0, loops());
+            Assert.Equal(rows, OnUi(() => core.getNumberOfRows()));
+        }
+
+        /// <summary>The right button pressed with xdotool's pointer on the review image's column x, row y opens the graphic
+        /// annotation interactor's object menu there, and its Delete is clicked with the pointer.</summary>
+        private static void DeleteWithTheMenu(Started started, int x, int y)
+        {
             lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt interactor = OnUi(() => (lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt)Viewer(started).port("#InteractorPort").pin(typeof(lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt).FullName).wire());
-            System.Drawing.Point side = OnUi(() => Area(started).PointToScreen(InteractionTests.At(Area(started), 44, 32)));
+            System.Drawing.Point side = OnUi(() => Area(started).PointToScreen(InteractionTests.At(Area(started), x, y)));
             Xdotool("mousemove " + side.X + " " + side.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
             System.Windows.Forms.MenuItem delete = OnUi(() => (System.Windows.Forms.MenuItem)typeof(lornevia.application.mirror.imaging.utilities.ObjectContextMenu)
                 .GetField("deleteObjectMenuItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(interactor.getContextMenu()));
@@ -331,7 +364,7 @@ namespace Lornevia.Tests
             System.Windows.Forms.Control popup = null;
             for (int i = 0; i < 100 && popup == null; i++, Thread.Sleep(100))
                 popup = OnUi(() => typeof(System.Windows.Forms.Menu).GetField("Wnd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(delete.Parent) as System.Windows.Forms.Control);
-            Assert.True(popup != null, "no menu on the contour");
+            Assert.True(popup != null, "no menu on the object");
             Assert.Equal("Delete", delete.Text);
             System.Drawing.Point item = OnUi(() =>
             {
@@ -339,10 +372,6 @@ namespace Lornevia.Tests
                 return popup.PointToScreen(new System.Drawing.Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2));
             });
             Xdotool("mousemove " + item.X + " " + item.Y + " sleep 0.3 click 1 sleep 0.3 mousemove 1279 1023");
-            for (int i = 0; i < 100 && loops() > 0; i++)
-                Thread.Sleep(100);
-            Assert.Equal(0, loops());
-            Assert.Equal(rows, OnUi(() => core.getNumberOfRows()));
         }
 
         /// <summary>xdotool's pointer (and keys), as a user's.</summary>

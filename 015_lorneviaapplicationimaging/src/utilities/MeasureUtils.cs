@@ -1273,6 +1273,8 @@ namespace lornevia.application.imaging.utilities
 				header.setAt(536940699, 0, 0);
 				header.aspects((Context)contextAspect).@set(800, (object)graphicAnnotation);
 			}
+			// The header's own anchor: one line above the first result line, as alignMeasurements stacks them.
+			header.@set(7340052, (object)new float[] { defaultX, defaultY - getMeasurements(presState).Length * defaultSpacing });
 			// Every text is removed and re-added so that the header always ends up first in
 			// 7340040, ahead of the result lines. beginUpdate/endUpdate wrap the rebuild as a
 			// single change.

@@ -171,7 +171,10 @@ namespace lornevia.application.imaging.utilities {
             if (frame.Parent != null) {
                 frame.Parent.Controls.Remove(frame);
             }
-            box.Dispose();
+            // disposed once the event that ended the edit is handled: a press outside the box ends it while the
+            // box holds the pointer, so the press's release is reported to the box, and Mono drops a release for
+            // a window already gone (the button then stays held in every later pointer event)
+            box.BeginInvoke(new System.Windows.Forms.MethodInvoker(box.Dispose));
             text.aspects((Context) contextAspect).remove(804);
             endEditCompleted();
         }
