@@ -422,7 +422,8 @@ namespace Lornevia.Tests
         /// of 1 mm), then the crosshair tool chosen; a left drag from the line's end (a handle: the line is selected since
         /// it was drawn) 12 pixels on, made of the image area's window messages, modifies the line rather than drawing a
         /// crosshair: its row in alice's measurements table (no new one) grows from some 24 mm to some 36 mm, the length
-        /// drawn beside the line with it (no other is left).
+        /// drawn beside the line with it (no other is left), and its label, Tumor 1, placed at the new end (its anchor
+        /// point, the place the program gives it and a saved presentation keeps).
         /// </summary>
         [Fact]
         public void DraggingARecistLinesEndChangesItsLength()
@@ -445,6 +446,10 @@ namespace Lornevia.Tests
             double[] lengths = Texts(viewer).Select(number).ToArray();
             Assert.Contains(lengths, v => Math.Abs(v - 36) < 1);
             Assert.DoesNotContain(lengths, v => Math.Abs(v - 24) < 1);
+            float[] label = Ui.Call(() => (float[])((DataSet)InteractionTests.Shown(viewer).select(".//dicom:Text").First(t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == "Tumor 1"))
+                .get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]));
+            Assert.InRange(label[0], 51, 53);
+            Assert.InRange(label[1], 19, 21);
         }
 
         /// <summary>

@@ -147,6 +147,7 @@ namespace lornevia.application.imaging.interactors
 				updateSecondaryPoint(cell, cellPoint);
 				modifyGraphic(pt);
 				GraphicUtils.setMarkerData(graphic, (DataSet) graphic.aspects(contextAspect).get(801));
+				GraphicUtils.setLabelPosition(graphic);
 				ptLast = pt;
 				secondaryPtLast = secondaryPointInCell;
 				if (stop)

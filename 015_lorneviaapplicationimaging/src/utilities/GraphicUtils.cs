@@ -335,8 +335,9 @@ namespace lornevia.application.imaging.utilities {
         }
 
 /// <summary>
-/// The label of a graphic: the text of its graphic annotation that carries the graphic's group
-/// id (0x2001109B), or null.
+/// The label of a graphic: the last text of its graphic annotation that carries the graphic's
+/// group id (0x2001109B), or null. A lesion's length texts carry it too and come first (its label
+/// is made when its drawing ends), so while it is drawn this gives a length text.
 /// </summary>
         public static DataSet findLabel(DataSet graphic)
         {
@@ -347,7 +348,7 @@ namespace lornevia.application.imaging.utilities {
             }
             int id = graphic.getIntAt(0x2001109B, 0);
             var texts = (DataSet[]) annotation.get(0x00700008).toArray(new DataSet[0]);
-            for (int i = 0; i < texts.Length; i++)
+            for (int i = texts.Length - 1; i >= 0; i--)
             {
                 if (texts[i].getIntAt(0x2001109B, 0, -1) == id)
                 {
