@@ -215,9 +215,9 @@ namespace Lornevia.Tests
         /// image's dark top (32 pixels of 1 mm) is labelled some 32 mm and drawn dashed in the colour of alice's active layer
         /// that the layer controls give the interactor (the lesion chain hands it to them), and the editor of its own label
         /// opens, where alice types M1 and clicks on empty image with xdotool's pointer, which ends the edit; a right press on
-        /// the line then opens its object menu, whose Delete takes it away (the editor held the pointer, and the click's
-        /// release, reported to it, was lost with it: the left button stayed held and no right press matched a mode until
-        /// another left click); Graphics > Arrow draws an arrow (its
+        /// the line then opens its object menu, whose Delete takes it away (the editor held the pointer, and a quick click's
+        /// release, reported to it, was lost when it was gone before the release came in: the left button stayed held and
+        /// no right press matched a mode until another left click); Graphics > Arrow draws an arrow (its
         /// line and head, six points). Telleren's own Contours > Freehand item and its coordinate probe choose the
         /// interactions they name without their "telleren." prefix.
         /// </summary>
@@ -248,7 +248,8 @@ namespace Lornevia.Tests
             // The measurement's own label: its editor opens at the line's end; alice types M1 and clicks on empty image.
             OnUi(() => { InteractionTests.Type(Viewer(started), "M1", false); return 0; });
             System.Drawing.Point empty = OnUi(() => Area(started).PointToScreen(InteractionTests.At(Area(started), 32, 48)));
-            Xdotool("mousemove " + empty.X + " " + empty.Y + " sleep 0.3 click 1");
+            // a quick click: the button up a millisecond after it went down
+            Xdotool("mousemove " + empty.X + " " + empty.Y + " sleep 0.3 mousedown 1 sleep 0.001 mouseup 1");
             Func<bool> labelled = () => OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:GraphicAnnotation"), a =>
                 System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == "M1")
                 && System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(lornevia.data.dicom.Dicom.graphicLineStyle, 0, "") == "DASHED")));

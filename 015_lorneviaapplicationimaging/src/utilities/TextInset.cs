@@ -171,10 +171,18 @@ namespace lornevia.application.imaging.utilities {
             if (frame.Parent != null) {
                 frame.Parent.Controls.Remove(frame);
             }
-            // disposed once the event that ended the edit is handled: a press outside the box ends it while the
-            // box holds the pointer, so the press's release is reported to the box, and Mono drops a release for
+            // disposed once the pointer's buttons are up: a press outside the box ends the edit while the box
+            // holds the pointer, so the press's release may be reported to the box, and Mono drops a release for
             // a window already gone (the button then stays held in every later pointer event)
-            box.BeginInvoke(new System.Windows.Forms.MethodInvoker(box.Dispose));
+            System.Windows.Forms.Timer disposeTimer = new System.Windows.Forms.Timer();
+            disposeTimer.Interval = 50;
+            disposeTimer.Tick += delegate {
+                if (System.Windows.Forms.Control.MouseButtons == System.Windows.Forms.MouseButtons.None) {
+                    disposeTimer.Dispose();
+                    box.Dispose();
+                }
+            };
+            disposeTimer.Start();
             text.aspects((Context) contextAspect).remove(804);
             endEditCompleted();
         }
