@@ -513,6 +513,63 @@ namespace Lornevia.Tests
             });
         }
 
+        /// <summary>
+        /// A RECIST line drawn across the square (16 pixels of 1 mm) and the layer controls' Save All clicked with xdotool's
+        /// pointer (the product's window enlarged, so that the button shows): the server is sent the series' GSPS, whose
+        /// measurement sequence (6509,1801, items of the data set dicom:Measurement), read as a markup is read, holds the
+        /// line: its series and image, type 0 (a lesion), alice's layer, lesion number 1 and its length, some 16 mm (issue 65:
+        /// the data set was defined nowhere, Save threw and sent nothing). The server then serves what it served before.
+        /// </summary>
+        [Fact]
+        public void SaveAllAfterARecistLinePostsAGspsWhoseMeasurementsHoldItsLength()
+        {
+            Started started = Product();
+            Load(started);
+            for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
+                Thread.Sleep(100);
+            System.Windows.Forms.Form form = OnUi(() => Viewer(started).FindForm());
+            System.Drawing.Size size = OnUi(() => form.Size);
+            int posts;
+            lock (server.requests)
+                posts = server.posts.Count;
+            try
+            {
+                OnUi(() => form.Size = new System.Drawing.Size(1100, 900));
+                for (int i = 0; i < 100 && !OnUi(() => Shows(started, 32, 32, 229) && Area(started).Height > 300); i++)
+                    Thread.Sleep(100);
+                Use(started, "recist.drawtarget", 24, 32, 40, 32);
+                System.Windows.Forms.Control save = OnUi(() => form.Controls.Find("saveButton", true)[0]);
+                // enabled once the layer controls have the viewer, which a click on the image gives them
+                OnUi(() => { Viewer(started).cell(0).focus(); return 0; });
+                for (int i = 0; i < 100 && !OnUi(() => save.Enabled); i++)
+                    Thread.Sleep(100);
+                System.Drawing.Point button = OnUi(() => save.PointToScreen(new System.Drawing.Point(save.Width / 2, save.Height / 2)));
+                Xdotool("mousemove " + button.X + " " + button.Y + " sleep 0.3 click 1 sleep 0.3 mousemove 1279 1023");
+                byte[] gsps = null;
+                for (int i = 0; i < 100 && gsps == null; i++, Thread.Sleep(100))
+                    lock (server.requests)
+                        gsps = server.posts.Count > posts ? server.posts.FindLast(p => p.type == "application/dicom")?.body : null;
+                Assert.True(gsps != null, "no GSPS posted");
+                DataCluster cluster = new DataCluster();
+                new lornevia.data.dicom.codec.DcmChannelReader().read(cluster, new lornevia.data.dicom.channels.DcmInputByteBufferChannel(java.nio.ByteBuffer.wrap((sbyte[])(Array)gsps)));
+                DataSet state = (DataSet)cluster.select(new DataSetDefinition[] { ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.PresentationState) }).get(0);
+                DataSet measurement = state.getDataSetAt(NetContext.MEASUREMENT, 0, null);
+                Assert.True(measurement != null, "no measurement sequence");
+                Assert.Equal(SeriesUid, measurement.getStringAt(lornevia.data.dicom.Dicom.SERIES_INSTANCE_UID, 0, ""));
+                Assert.Equal(1, measurement.getIntAt(lornevia.data.dicom.Dicom.INSTANCE_NUMBER, 0, -1));
+                Assert.Equal(0, measurement.getIntAt(NetContext.MEASUREMENT_TYPE, 0, -1));
+                Assert.EndsWith("@alice", measurement.getStringAt(NetContext.GRAPHIC_CREATED_BY, 0, ""));
+                Assert.Equal(1, measurement.getIntAt(NetContext.LESION_NUMBER, 0, -1));
+                Assert.InRange(measurement.getDoubleAt(NetContext.MEASUREMENT_VALUE, 0), 15, 17);
+            }
+            finally
+            {
+                lock (server.requests)
+                    server.posts.RemoveRange(posts, server.posts.Count - posts);
+                OnUi(() => form.Size = size);
+            }
+        }
+
         [Fact]
         public void OnlyAUserTheServerLetsWriteMarkupsMayDrawMeasurements()
         {

@@ -1069,7 +1069,8 @@ namespace lornevia.data.dicom.codec
 
 		/// <summary>
 		/// This returns false for tags whose definition is missing or is not a sequence, so the
-		/// caller can write them some other way. Private tags are translated back before writing.
+		/// caller can write them some other way. Tags of a mapped private group are translated
+		/// back before writing (as addAttribute does); an unmapped one keeps its tag.
 		/// </summary>
 		public virtual bool beginSequence(int tag)
 		{
@@ -1077,7 +1078,7 @@ namespace lornevia.data.dicom.codec
 			AttributeDefinition attribDef = infospace.getAttributeDefinition(tag);
 			if (attribDef == null || attribDef.getValueRepresentation() != ValueRepresentation.SQ)
 				return false;
-			if (attribDef.getPrivateGroupDefinition() != null)
+			if (attribDef.getPrivateGroupDefinition() != null && attribDef.getPrivateGroupDefinition().isTagMappable())
 				tag = translatePrivateTag(attribDef.getPrivateGroupDefinition(), tag);
 			DataContext dataContext = (DataContext)writer.getDataContext().MemberwiseClone();
 			if (!sequenceStack.isEmpty())
