@@ -75,12 +75,12 @@ namespace Lornevia.Tests
             Send(area, 0x101, vk, unchecked((int)0xC0000001));
         }
 
-        /// <summary>Types into the text box that a viewer's tool opened last (a text's or a graphic's label editor) once it has
-        /// the focus, and ends the edit with Return (unless told not to).</summary>
+        /// <summary>Types into the text box that a viewer's tool opened last (a text's or a graphic's label editor; the object
+        /// menu's label editor, an inset of its image area) once it has the focus, and ends the edit with Return (unless told not to).</summary>
         internal static void Type(FormsViewer viewer, string text, bool end = true)
         {
-            TextBox box = viewer.Controls.OfType<TextBox>().LastOrDefault();
-            Assert.True(box != null && Until(() => box.Focused, 10), "no text box took the focus");
+            TextBox box = null;
+            Assert.True(Until(() => (box = viewer.Controls.OfType<TextBox>().Concat(Area(viewer).Controls.OfType<TextBox>()).LastOrDefault()) != null && box.Focused, 10), "no text box took the focus");
             box.Text = text;
             // WM_KEYUP (0x101) of Return
             if (end)

@@ -217,7 +217,9 @@ namespace Lornevia.Tests
         /// opens, where alice types M1 and clicks on empty image with xdotool's pointer, which ends the edit; a right press on
         /// the line then opens its object menu, whose Delete takes it away (the editor held the pointer, and a quick click's
         /// release, reported to it, was lost when it was gone before the release came in: the left button stayed held and
-        /// no right press matched a mode until another left click); Graphics > Arrow draws an arrow (its
+        /// no right press matched a mode until another left click); its Edit Label, chosen twice with the focus off the viewer,
+        /// opens the label's editor each time, and the typed label is the line's (the editor's cell was the viewer's focused
+        /// one, none without the focus, which the first editor took and did not give back); Graphics > Arrow draws an arrow (its
         /// line and head, six points). Telleren's own Contours > Freehand item and its coordinate probe choose the
         /// interactions they name without their "telleren." prefix.
         /// </summary>
@@ -250,16 +252,28 @@ namespace Lornevia.Tests
             System.Drawing.Point empty = OnUi(() => Area(started).PointToScreen(InteractionTests.At(Area(started), 32, 48)));
             // a quick click: the button up a millisecond after it went down
             Xdotool("mousemove " + empty.X + " " + empty.Y + " sleep 0.3 mousedown 1 sleep 0.001 mouseup 1");
-            Func<bool> labelled = () => OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:GraphicAnnotation"), a =>
-                System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == "M1")
+            Func<string, bool> labelled = label => OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:GraphicAnnotation"), a =>
+                System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Text"), t => ((DataSet)t).getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "") == label)
                 && System.Linq.Enumerable.Any(((DataSet)a).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(lornevia.data.dicom.Dicom.graphicLineStyle, 0, "") == "DASHED")));
-            for (int i = 0; i < 50 && !labelled(); i++)
+            for (int i = 0; i < 50 && !labelled("M1"); i++)
                 Thread.Sleep(100);
-            Assert.True(labelled(), "no dashed line labelled M1");
-            DeleteWithTheMenu(started, 32, 8);
-            for (int i = 0; i < 50 && labelled(); i++)
+            Assert.True(labelled("M1"), "no dashed line labelled M1");
+            // Edit Label on the line's menu, twice: alice types L2, then L3, each ended with Return; the focus is off the viewer
+            // first (the window's own, as another control's), where the first edit had left it
+            foreach (string label in new[] { "L2", "L3" })
+            {
+                OnUi(() => Viewer(started).FindForm().Focus());
+                WithTheMenu(started, 32, 8, "addEditLabelMenuItem", "Edit Label");
+                OnUi(() => { InteractionTests.Type(Viewer(started), label); return 0; });
+                for (int i = 0; i < 50 && !labelled(label); i++)
+                    Thread.Sleep(100);
+                Assert.True(labelled(label), "no dashed line labelled " + label);
+            }
+            Assert.True(OnUi(() => Area(started).Focused), "the label's editor did not give the image its focus back");
+            WithTheMenu(started, 32, 8);
+            for (int i = 0; i < 50 && labelled("L3"); i++)
                 Thread.Sleep(100);
-            Assert.False(labelled(), "the measured line is still there");
+            Assert.False(labelled("L3"), "the measured line is still there");
 
             Use(started, "graphicannotation.draw.arrow", 16, 56, 48, 56);
             Assert.True(OnUi(() => System.Linq.Enumerable.Any(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(0x20011071, 0, "") == "ARROW"
@@ -278,7 +292,8 @@ namespace Lornevia.Tests
         /// Measure > Ellipse ROI dragged inside the image's bright square (900, pixels of 1 mm) over 14 x 14 pixels: its
         /// result line gives the area, about 154 mm², and the mean, minimum and maximum of the pixels inside, 900, which the
         /// imaging server takes from the pixels it holds (within the measurement worker's wait of a second).
-        /// The header of the result lines is anchored one line above the first of them.
+        /// The header of the result lines is anchored one line above the first of them, and a window/level drag begun on it
+        /// changes the window (the text interactor took the press, as if the header were a user's text to move).
         /// </summary>
         [Fact]
         public void AnEllipseMeasuredWithTheToolbarsRoiToolGivesItsAreaAndStatistics()
@@ -301,6 +316,25 @@ namespace Lornevia.Tests
                 Func<DataSet, float> y = t => ((float[])t.get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]))[1];
                 return header != null && header.contains(lornevia.data.dicom.Dicom.anchorPoint) && Math.Abs(y(header) - y(line) + lornevia.application.imaging.utilities.MeasureUtils.defaultSpacing) < 0.001;
             }), "the result lines' header has no place above them");
+            // a drag that begins on the header goes to the current tool, window/level, and leaves the header where it is (the
+            // text interactor moved it, adding the drag's image pixels to its place in fractions of the window)
+            Func<float[]> header = () => OnUi(() => (float[])System.Linq.Enumerable.First(System.Linq.Enumerable.Cast<DataSet>(InteractionTests.Shown(Viewer(started)).select(".//dicom:Text")),
+                t => t.getIntAt(lornevia.data.dicom.Dicom.graphicNumber, 0, -1) == 0).get(lornevia.data.dicom.Dicom.anchorPoint).toArray(new float[0]));
+            Func<double> width = () => OnUi(() => InteractionTests.Shown(Viewer(started)).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0));
+            float[] at = (float[])header().Clone();
+            double window = width();
+            OnUi(() =>
+            {
+                System.Windows.Forms.Control area = Area(started);
+                int y = area.Top + (int)(at[1] * area.ClientSize.Height) + 5;
+                InteractionTests.Click(started.product.getMainUI().getViewingControls(), "greyscale.wl");
+                InteractionTests.Drag(area.Parent, area.Left + 20, y, area.Left + 60, y);
+                return 0;
+            });
+            for (int i = 0; i < 50 && width() == window; i++)
+                Thread.Sleep(100);
+            Assert.Equal(at, header());
+            Assert.True(width() != window, "the drag on the result lines did not reach window/level");
         }
 
         /// <summary>
@@ -345,7 +379,7 @@ namespace Lornevia.Tests
             Assert.True(loops() > 0, "no loop drawn");
             Assert.True(OnUi(() => core.getNumberOfRows()) > rows, "no row for the loop");
 
-            DeleteWithTheMenu(started, 44, 32);
+            WithTheMenu(started, 44, 32);
             for (int i = 0; i < 100 && loops() > 0; i++)
                 Thread.Sleep(100);
             Assert.Equal(0, loops());
@@ -353,23 +387,23 @@ namespace Lornevia.Tests
         }
 
         /// <summary>The right button pressed with xdotool's pointer on the review image's column x, row y opens the graphic
-        /// annotation interactor's object menu there, and its Delete is clicked with the pointer.</summary>
-        private static void DeleteWithTheMenu(Started started, int x, int y)
+        /// annotation interactor's object menu there, and its item (Delete unless told) is clicked with the pointer.</summary>
+        private static void WithTheMenu(Started started, int x, int y, string field = "deleteObjectMenuItem", string text = "Delete")
         {
             lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt interactor = OnUi(() => (lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt)Viewer(started).port("#InteractorPort").pin(typeof(lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt).FullName).wire());
             System.Drawing.Point side = OnUi(() => Area(started).PointToScreen(InteractionTests.At(Area(started), x, y)));
             Xdotool("mousemove " + side.X + " " + side.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
-            System.Windows.Forms.MenuItem delete = OnUi(() => (System.Windows.Forms.MenuItem)typeof(lornevia.application.mirror.imaging.utilities.ObjectContextMenu)
-                .GetField("deleteObjectMenuItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(interactor.getContextMenu()));
+            System.Windows.Forms.MenuItem chosen = OnUi(() => (System.Windows.Forms.MenuItem)typeof(lornevia.application.mirror.imaging.utilities.ObjectContextMenu)
+                .GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(interactor.getContextMenu()));
             // Mono's popup window of the menu, while it is shown
             System.Windows.Forms.Control popup = null;
             for (int i = 0; i < 100 && popup == null; i++, Thread.Sleep(100))
-                popup = OnUi(() => typeof(System.Windows.Forms.Menu).GetField("Wnd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(delete.Parent) as System.Windows.Forms.Control);
+                popup = OnUi(() => typeof(System.Windows.Forms.Menu).GetField("Wnd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(chosen.Parent) as System.Windows.Forms.Control);
             Assert.True(popup != null, "no menu on the object");
-            Assert.Equal("Delete", delete.Text);
+            Assert.Equal(text, chosen.Text);
             System.Drawing.Point item = OnUi(() =>
             {
-                System.Drawing.Rectangle bounds = (System.Drawing.Rectangle)typeof(System.Windows.Forms.MenuItem).GetField("bounds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(delete);
+                System.Drawing.Rectangle bounds = (System.Drawing.Rectangle)typeof(System.Windows.Forms.MenuItem).GetField("bounds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(chosen);
                 return popup.PointToScreen(new System.Drawing.Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2));
             });
             Xdotool("mousemove " + item.X + " " + item.Y + " sleep 0.3 click 1 sleep 0.3 mousemove 1279 1023");

@@ -149,14 +149,17 @@ namespace lornevia.application.imaging.interactors
 
 		/// <summary>
 		/// The first text of the working presentation under the cell point; a graphic's label is
-		/// its graphic's (the graphic's menu shows, hides and edits it), not a text of its own.
+		/// its graphic's (the graphic's menu shows, hides and edits it), not a text of its own, and a
+		/// text in WINDOW units (the measurements' result lines and their header, placed in fractions
+		/// of the window) is the program's, not one the user moves (move adds image pixels).
 		/// </summary>
 		private DataSet hitText(Viewer.Cell cell, Point cellPoint)
 		{
 			DataSet[] hits = getTexts(getWorkingPresentation(), cell.probe((DataSet) null, cellPoint, Viewer.Cell.ProbePolicy.Within, tolerance));
 			for (int i = 0; i < hits.Length; i++)
 			{
-				if (StringImpl.equalsIgnoreCase(hits[i].name(), Dicom.Text) && GraphicUtils.findGraphic(hits[i]) == null)
+				if (StringImpl.equalsIgnoreCase(hits[i].name(), Dicom.Text) && GraphicUtils.findGraphic(hits[i]) == null
+					&& !StringImpl.equalsIgnoreCase(hits[i].getStringAt(7340036, 0, ""), "WINDOW"))
 				{
 					return hits[i];
 				}

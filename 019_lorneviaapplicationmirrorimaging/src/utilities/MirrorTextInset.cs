@@ -16,6 +16,7 @@ namespace lornevia.application.mirror.imaging.utilities {
 		
 		private System.Windows.Forms.Timer focusTimer;
         private lornevia.imaging.viewer.Viewer viewer;
+        private lornevia.imaging.viewer.Viewer.Cell cell;
 
         private lornevia.application.core.interfaces.Logger bpLogger;
 
@@ -32,8 +33,9 @@ namespace lornevia.application.mirror.imaging.utilities {
 
         /// <summary>
         /// Opens a text box holding text over the point position (image coordinates) of the
-        /// viewer's focused cell, as an inset of the viewer; at most maxChars can be typed. The
-        /// listener gets the text when the edit ends.
+        /// viewer's focused cell (its first cell when the viewer has no focus: the right press
+        /// that opened the menu does not give it), as an inset of the viewer; at most maxChars
+        /// can be typed. The listener gets the text when the edit ends.
         /// </summary>
         public MirrorTextInset(lornevia.imaging.viewer.Viewer viewer, System.String text, float[] position, int maxChars, Listener listener) {
             this.viewer = viewer;
@@ -48,7 +50,7 @@ namespace lornevia.application.mirror.imaging.utilities {
             clrText.Text = text;
             clrText.KeyUp += new KeyEventHandler(textInsetKeyUp);
 
-            lornevia.imaging.viewer.Viewer.Cell cell = viewer.focusedCell();
+            cell = viewer.focusedCell() != null ? viewer.focusedCell() : viewer.cell(0);
             lornevia.core.Pin pin = getPin();
             java.awt.Point at = cell.imageToCell(new java.awt.geom.Point2D.Float(position[0], position[1]));
             inset = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.imaging.viewer.Viewer.Model.InsetSite.Name);
@@ -72,7 +74,8 @@ namespace lornevia.application.mirror.imaging.utilities {
         }
 
         /// <summary>
-        /// Ends the edit (once): the text box leaves the viewer and the listener gets its text.
+        /// Ends the edit (once): the text box leaves the viewer, giving the focus it had back to
+        /// its cell, and the listener gets its text.
         /// </summary>
         public virtual void endEdit() {
             if (inset == null)
@@ -82,6 +85,8 @@ namespace lornevia.application.mirror.imaging.utilities {
             clrText.MouseDown -= textInsetClickListener;
             clrText.Capture = false;
             textValue = clrText.Text;
+            if (clrText.Focused)
+                cell.focus();
             insetParent.remove(VIEWER_INSETS, inset);
             inset = null;
             if (listener != null)
