@@ -173,6 +173,37 @@ namespace Lornevia.Tests
             toolbar.GetType().GetMethod("onToolbarClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(toolbar, new object[] { button, EventArgs.Empty });
         }
 
+        /// <summary>The right button pressed with xdotool's pointer on the viewer's image (square, of the given size) at column
+        /// x, row y opens the graphic annotation interactor's object menu there, and its Delete is clicked with the pointer;
+        /// onUi runs a call on the product's UI thread.</summary>
+        internal static void DeleteWithTheMenu(Func<Func<object>, object> onUi, FormsViewer viewer, int x, int y, int size)
+        {
+            lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt interactor = (lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt)onUi(() => viewer.port("#InteractorPort").pin(typeof(lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt).FullName).wire());
+            Point side = (Point)onUi(() => Area(viewer).PointToScreen(At(Area(viewer), x, y, size)));
+            Xdotool("mousemove " + side.X + " " + side.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
+            MenuItem delete = (MenuItem)onUi(() => typeof(lornevia.application.mirror.imaging.utilities.ObjectContextMenu)
+                .GetField("deleteObjectMenuItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(interactor.getContextMenu()));
+            // Mono's popup window of the menu, while it is shown
+            Control popup = null;
+            for (int i = 0; i < 100 && popup == null; i++, System.Threading.Thread.Sleep(100))
+                popup = onUi(() => typeof(Menu).GetField("Wnd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(delete.Parent)) as Control;
+            Assert.True(popup != null, "no menu on the object");
+            Assert.Equal("Delete", delete.Text);
+            Point item = (Point)onUi(() =>
+            {
+                Rectangle bounds = (Rectangle)typeof(MenuItem).GetField("bounds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(delete);
+                return popup.PointToScreen(new Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2));
+            });
+            Xdotool("mousemove " + item.X + " " + item.Y + " sleep 0.3 click 1 sleep 0.3 mousemove 1279 1023");
+        }
+
+        /// <summary>xdotool's pointer (and keys), as a user's.</summary>
+        internal static void Xdotool(string actions)
+        {
+            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", actions))
+                xdotool.WaitForExit();
+        }
+
         /// <summary>The presentation of the image a viewer shows (in its first cell).</summary>
         internal static DataSet Shown(FormsViewer viewer)
         {

@@ -326,6 +326,32 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// The object menu of a contour on the Segmentation view (issue 63): a Contours > Freehand loop on the reference
+        /// viewer (its scheme's own graphic annotation interactor; the loop's row in the measure controls), then
+        /// window/level chosen; a right press on the loop's right side with xdotool's pointer opens the loop's menu, whose
+        /// Delete, clicked with the pointer, takes the loop off the image and its row out of the measure controls.
+        /// </summary>
+        [Fact]
+        public void DeleteOnTheSegmentationViewsContourMenuRemovesIt()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MirrorProductTests).TypeHandle);
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = MirrorReviewTests.Review(new[] { Lesion(MirrorProductTests.TempDir(), "1.2.826.0.1.3680043.9.7.24", 1) }, out page);
+            Segmentation<SegmentControlsCLR>(product, page, "SegmentControls", Tuple.Create(Review(product, 0), "ReferenceViewer"));
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getObjects().get("ReferenceViewer"));
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = MirrorReportTests.Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(Ui.Call(() => page.getObjects().get("MeasureControls")), "core");
+            Assert.True(Ui.Until(() => InteractionTests.Area(viewer) != null && viewer.cell(0).getDataPoint() != null), "the viewer shows no image");
+            DataSet presentation = Ui.Call(() => InteractionTests.Shown(viewer));
+            Func<int> loops = () => Ui.Call(() => presentation.select(".//dicom:Graphic[dicom:graphicType='POLYGON']").Length);
+            Freehand(product, viewer, () => loops() == 1);
+            Assert.True(Ui.Until(() => core.getNumberOfRows() == 2), "no row for the loop");
+            Ui.Call(() => InteractionTests.Click(product.getMainUI().getViewingControls(), "greyscale.wl"));
+            InteractionTests.DeleteWithTheMenu(body => Ui.Call(body), viewer, 10, 6, 32);
+            Assert.True(Ui.Until(() => loops() == 0), "the loop is still on the image");
+            Assert.True(Ui.Until(() => core.getNumberOfRows() == 0), "the loop's row is still there");
+        }
+
+        /// <summary>
         /// Contours > Freehand chosen through the toolbar's click handler, a closed loop in the image's top left corner
         /// dragged on the viewer's image area: the polygon lands on alice's active layer (the viewer's mirror graphic
         /// annotation interactor, handed to the layer controls) and reaches the lesion manager, whose measure controls

@@ -356,30 +356,13 @@ namespace Lornevia.Tests
         /// annotation interactor's object menu there, and its Delete is clicked with the pointer.</summary>
         private static void DeleteWithTheMenu(Started started, int x, int y)
         {
-            lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt interactor = OnUi(() => (lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt)Viewer(started).port("#InteractorPort").pin(typeof(lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt).FullName).wire());
-            System.Drawing.Point side = OnUi(() => Area(started).PointToScreen(InteractionTests.At(Area(started), x, y)));
-            Xdotool("mousemove " + side.X + " " + side.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
-            System.Windows.Forms.MenuItem delete = OnUi(() => (System.Windows.Forms.MenuItem)typeof(lornevia.application.mirror.imaging.utilities.ObjectContextMenu)
-                .GetField("deleteObjectMenuItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(interactor.getContextMenu()));
-            // Mono's popup window of the menu, while it is shown
-            System.Windows.Forms.Control popup = null;
-            for (int i = 0; i < 100 && popup == null; i++, Thread.Sleep(100))
-                popup = OnUi(() => typeof(System.Windows.Forms.Menu).GetField("Wnd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(delete.Parent) as System.Windows.Forms.Control);
-            Assert.True(popup != null, "no menu on the object");
-            Assert.Equal("Delete", delete.Text);
-            System.Drawing.Point item = OnUi(() =>
-            {
-                System.Drawing.Rectangle bounds = (System.Drawing.Rectangle)typeof(System.Windows.Forms.MenuItem).GetField("bounds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(delete);
-                return popup.PointToScreen(new System.Drawing.Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2));
-            });
-            Xdotool("mousemove " + item.X + " " + item.Y + " sleep 0.3 click 1 sleep 0.3 mousemove 1279 1023");
+            InteractionTests.DeleteWithTheMenu(body => OnUi(body), OnUi(() => Viewer(started)), x, y, Size);
         }
 
         /// <summary>xdotool's pointer (and keys), as a user's.</summary>
         private static void Xdotool(string actions)
         {
-            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", actions))
-                xdotool.WaitForExit();
+            InteractionTests.Xdotool(actions);
         }
 
         /// <summary>
