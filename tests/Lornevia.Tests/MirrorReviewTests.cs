@@ -273,6 +273,69 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// The review viewer on a series of the given number of images in the product's window made large, the tool
+        /// chosen on the toolbar; gives the centre of its image area on the screen and whether the image menu is shown.
+        /// </summary>
+        private static lornevia.imaging.viewer.FormsViewer Shown(int images, string tool, out System.Drawing.Point centre, out Func<bool> menu)
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            IResponse product = Review(images, out page);
+            lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
+            Control area = null;
+            Assert.True(Ui.Until(() => (area = InteractionTests.Area(viewer)) != null && viewer.FindForm() != null && viewer.cell(0).getDataPoint() != null), "no screen window");
+            Ui.Call(() => viewer.FindForm().Size = new System.Drawing.Size(1100, 900));
+            Assert.True(Ui.Until(() => area.Height > 300), "the viewer was not enlarged");
+            centre = Ui.Call(() => area.PointToScreen(new System.Drawing.Point(area.Width / 2, area.Height / 2)));
+            Ui.Call(() => InteractionTests.Click(product.getMainUI().getViewingControls(), tool));
+            object interactor = Ui.Call(() => ((lornevia.application.imaging.interactors.InteractionScheme)page.getObjects().get("InteractionScheme")).getInteractor("imagecontext.menu"));
+            // Mono's popup window of the menu, while it is shown
+            menu = () => Ui.Call(() => Field<object>(interactor, "contextMenu") != null && typeof(Menu).GetField("Wnd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .GetValue(Field<ContextMenu>(Field<object>(interactor, "contextMenu"), "contextMenu")) is Control popup && popup.Visible);
+            return viewer;
+        }
+
+        /// <summary>
+        /// The wheel turned over the image as the X server sends it (xdotool's button 5) pages on after the image menu,
+        /// opened by a right press (xdotool's), was closed with Escape (issue 64): the menu, shown inside the press, took
+        /// the press's release, and the viewer kept the press pending, its menu interactor taking every wheel turn.
+        /// </summary>
+        [Fact]
+        public void TheWheelPagesOnAfterTheImageMenuWasClosed()
+        {
+            System.Drawing.Point centre;
+            Func<bool> menu;
+            lornevia.imaging.viewer.FormsViewer viewer = Shown(3, "greyscale.wl", out centre, out menu);
+            TellerenTests.Xdotool("mousemove " + centre.X + " " + centre.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
+            Assert.True(Ui.Until(menu, 10000), "no menu opened");
+            TellerenTests.Xdotool("key Escape");
+            Assert.True(Ui.Until(() => !menu(), 10000), "the menu stays open");
+            TellerenTests.Xdotool("click 5 sleep 0.3 mousemove 1279 1023");
+            Assert.True(Ui.Until(() => viewer.cell(0).getDataPoint().get(0) == 1, 10000), "the wheel did not page on");
+        }
+
+        /// <summary>
+        /// With Zoom current (the toolbar's), a right press on the image (xdotool's) opens the image menu, also after it
+        /// was closed with Escape and a zoom drag made (issue 64; before, the viewer still waited for the menu's press's
+        /// release, so the zoom kept the pointer after its drag and took the next right press).
+        /// </summary>
+        [Fact]
+        public void ARightPressOnTheImageOpensItsMenuWithZoomCurrent()
+        {
+            System.Drawing.Point centre;
+            Func<bool> menu;
+            Shown(1, "displayedarea.zoom", out centre, out menu);
+            for (int i = 0; i < 2; i++)
+            {
+                TellerenTests.Xdotool("mousemove " + centre.X + " " + centre.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
+                Assert.True(Ui.Until(menu, 10000), "no menu opened, time " + (i + 1));
+                TellerenTests.Xdotool("key Escape");
+                Assert.True(Ui.Until(() => !menu(), 10000), "the menu stays open");
+                TellerenTests.Xdotool("mousedown 1 sleep 0.2 mousemove " + centre.X + " " + (centre.Y + 40) + " sleep 0.2 mouseup 1 sleep 0.3");
+            }
+            TellerenTests.Xdotool("mousemove 1279 1023");
+        }
+
+        /// <summary>
         /// The layer controls beside the viewer: alice's Delete (her active layer's "delete all graphics", confirmed)
         /// takes her lesion lines out of every image of the loaded series (the partition the viewer shows), and
         /// leaves bob's.

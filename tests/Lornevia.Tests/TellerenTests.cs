@@ -376,7 +376,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>xdotool's pointer (and keys), as a user's.</summary>
-        private static void Xdotool(string actions)
+        internal static void Xdotool(string actions)
         {
             using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", actions))
                 xdotool.WaitForExit();

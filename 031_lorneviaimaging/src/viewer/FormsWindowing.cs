@@ -2237,6 +2237,23 @@ namespace lornevia.imaging.viewer {
                     }
                 }
 
+                /// <summary>
+                /// A press whose button came up while it was handled (a menu it opened, with a message loop of its
+                /// own, took the release) gets that release here: else the viewer kept the pressed interactor as the
+                /// pointer's, a press pending (later wheel turns, drags and presses went to it), and the area the
+                /// capture Mono takes once the press's handlers have run.
+                /// </summary>
+                protected override void WndProc(ref Message m) {
+                    MouseButtons button = m.Msg == WM_LBUTTONDOWN ? MouseButtons.Left : m.Msg == WM_RBUTTONDOWN ? MouseButtons.Right
+                        : m.Msg == WM_MBUTTONDOWN ? MouseButtons.Middle : MouseButtons.None;
+                    bool held = button != MouseButtons.None && (Control.MouseButtons & button) != 0;
+                    base.WndProc(ref m);
+                    if (held && (Control.MouseButtons & button) == 0 && !IsDisposed) {
+                        Message up = Message.Create(m.HWnd, m.Msg + 1, (IntPtr)(m.WParam.ToInt64() & ~(MK_LBUTTON | MK_RBUTTON | MK_MBUTTON)), m.LParam);
+                        base.WndProc(ref up);
+                    }
+                }
+
                 protected override void OnDragDrop(DragEventArgs e) {
                     base.OnDragDrop(e);
 
