@@ -48,7 +48,32 @@ namespace Lornevia.Tests
             page = Ui.Call(() => viewPage.getCurrentPage());
             Portal layers = (Portal)Ui.Call(() => viewPage.getCurrentPage().getObjects().get("LayerControls"));
             Assert.True(Ui.Until(() => layers.port("#ProductPort").containsWire(product)), "the viewing controls did not hand the product on");
+            // With no host window, the product goes into a window of its own once its grace period is over (ProductBasePlatform,
+            // 0.5 to 1 s after it is made; the review page can be built before that): until then it is on no screen.
+            Assert.True(Ui.Until(() => product.FindForm() != null && product.FindForm().Visible), "the product's window is not shown");
             return product;
+        }
+
+        /// <summary>
+        /// The product's window, at the screen's corner, made large enough (1100 x 900) to show the viewer's image (square, of
+        /// the given size) well. Gives the viewer's image area once the imaging server has drawn the image at the area's new
+        /// size: the server maps the area's points to the image (its probes, which find what a press hits) by the size it
+        /// last drew at. The area, painted anew, is black wherever the server's picture is not, and only a picture of the new
+        /// size reaches the image's bottom right corner.
+        /// </summary>
+        private static Control Enlarge(lornevia.imaging.viewer.FormsViewer viewer, int size)
+        {
+            Control area = null;
+            Assert.True(Ui.Until(() => (area = InteractionTests.Area(viewer)) != null && viewer.FindForm() != null), "the viewer is not shown");
+            Ui.Call(() => viewer.FindForm().Bounds = new System.Drawing.Rectangle(0, 0, 1100, 900));
+            Assert.True(Ui.Until(() =>
+            {
+                if (area.Height <= 300)
+                    return false;
+                area.Refresh();
+                return InteractionTests.Grey(area, InteractionTests.At(area, size * 15 / 16, size * 15 / 16, size)) > 10;
+            }), "the image is not shown");
+            return area;
         }
 
         private static T Field<T>(object owner, string name)
@@ -127,11 +152,7 @@ namespace Lornevia.Tests
             IResponse product = Review(new[] { MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1.1", 1, 64, 64) }, out page);
             Assert.True(Ui.Until(() => page.getCurrentViewer() != null), "no viewer");
             lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
-            Control shown = null;
-            Assert.True(Ui.Until(() => (shown = InteractionTests.Area(viewer)) != null && viewer.FindForm() != null), "the viewer is not shown");
-            Ui.Call(() => viewer.FindForm().Size = new System.Drawing.Size(1100, 900));
-            Assert.True(Ui.Until(() => shown.Height > 300 && InteractionTests.Grey(shown, InteractionTests.At(shown, 32, 32)) > 10), "the image is not shown");
-            area = shown;
+            Control shown = area = Enlarge(viewer, 64);
             System.Drawing.Point corner = InteractionTests.At(shown, x, y);
             int half = shown.ClientSize.Height / 128;
             System.Drawing.Point point = at = new System.Drawing.Point(corner.X + half + shown.Left, corner.Y + half + shown.Top);
@@ -379,9 +400,8 @@ namespace Lornevia.Tests
             IResponse product = Review(2, out page);
             lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(Ui.Call(() => page.getObjects().get("MeasureControls")), "core");
             lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
-            Assert.True(Ui.Until(() => core.hasInput() && InteractionTests.Area(viewer) != null && viewer.FindForm() != null), "the viewer shows no image");
-            Ui.Call(() => viewer.FindForm().Size = new System.Drawing.Size(1100, 900));
-            Assert.True(Ui.Until(() => InteractionTests.Area(viewer).Height > 300), "the viewer is not enlarged");
+            Assert.True(Ui.Until(() => core.hasInput()), "the measure controls have no input");
+            Enlarge(viewer, 16);
             // alice works in the viewer: its first cell takes the focus, as her first click gives it.
             Ui.Call(() => viewer.cell(0).focus());
             string[] tools = { "recist.drawtarget", "crosshair.drawtarget", "lesion.drawnontarget" };
@@ -433,10 +453,7 @@ namespace Lornevia.Tests
             IResponse product = Review(new[] { MirrorProductTests.Image(dir, "MR", study, study + ".1", study + ".1.1", 1, 64, 64) }, out page);
             lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(Ui.Call(() => page.getObjects().get("MeasureControls")), "core");
             lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
-            Control area = null;
-            Assert.True(Ui.Until(() => (area = InteractionTests.Area(viewer)) != null && viewer.FindForm() != null), "the viewer is not shown");
-            Ui.Call(() => viewer.FindForm().Size = new System.Drawing.Size(1100, 900));
-            Assert.True(Ui.Until(() => area.Height > 300 && InteractionTests.Grey(area, InteractionTests.At(area, 32, 32)) > 10), "the image is not shown");
+            Control area = Enlarge(viewer, 64);
             Func<string, double> number = v => { double d; return double.TryParse(v.Trim().Split(' ')[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) ? d : double.NaN; };
             Func<double, bool> measured = mm => Ui.Call(() => core.getNumberOfRows() == 2 && Enumerable.Range(0, core.getNumberOfColumns()).Any(c => core.getCellValue(1, c).EndsWith(" mm") && Math.Abs(number(core.getCellValue(1, c)) - mm) < 1));
             Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "recist.drawtarget", viewer, 64, 16, 20, 40, 20));
@@ -453,10 +470,10 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// The lesion menu of a RECIST line: the line drawn with the toolbar's RECIST tool across the series' image, then
-        /// window/level chosen; a right press on the line (the image area's window message) opens the lesion menu over
-        /// the viewer, whose Delete, clicked with the pointer (xdotool), takes the line, its length and label off the
-        /// image and its row out of alice's measurements table.
+        /// The lesion menu of a RECIST line: the line drawn with the toolbar's RECIST tool across the series' image (the
+        /// product's window enlarged), then window/level chosen; a right press on the line (the image area's window message)
+        /// opens the lesion menu over the viewer, whose Delete, clicked with the pointer (xdotool) once the menu's window is
+        /// shown, takes the line, its length and label off the image and its row out of alice's measurements table.
         /// </summary>
         [Fact]
         public void TheLesionMenusDeleteRemovesARecistLineAndItsRow()
@@ -465,27 +482,25 @@ namespace Lornevia.Tests
             IResponse product = Review(2, out page);
             lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(Ui.Call(() => page.getObjects().get("MeasureControls")), "core");
             lornevia.imaging.viewer.FormsViewer viewer = (lornevia.imaging.viewer.FormsViewer)Ui.Call(() => page.getCurrentViewer());
-            Assert.True(Ui.Until(() => core.hasInput() && InteractionTests.Area(viewer) != null), "the viewer shows no image");
+            Assert.True(Ui.Until(() => core.hasInput()), "the measure controls have no input");
+            System.Windows.Forms.Control area = Enlarge(viewer, 16);
             Ui.Call(() => viewer.cell(0).focus());
             Ui.Call(() => InteractionTests.DragWith(product.getMainUI().getViewingControls(), "recist.drawtarget", viewer, 16, 4, 8, 12, 8));
             Assert.True(Ui.Until(() => core.getNumberOfRows() == 2), "no row for the line");
             Ui.Call(() => InteractionTests.Click(product.getMainUI().getViewingControls(), "greyscale.wl"));
             Func<int> overlays = () => Ui.Call(() => InteractionTests.Shown(viewer).select(".//dicom:Graphic").Length + InteractionTests.Shown(viewer).select(".//dicom:Text").Length);
             Assert.True(overlays() > 0);
-            System.Windows.Forms.Control area = Ui.Call(() => InteractionTests.Area(viewer));
             System.Drawing.Point on = Ui.Call(() => InteractionTests.At(area, 8, 8, 16));
-            lornevia.application.mirror.imaging.interactors.Lesion lesion = Ui.Call(() => Enumerable.Range(0, viewer.port("#InteractorPort").count())
-                .Select(i => viewer.port("#InteractorPort").pin(i).wire()).OfType<lornevia.application.mirror.imaging.interactors.Lesion>().First());
             // WM_RBUTTONDOWN with MK_RBUTTON; the menu shows until it is chosen from
             Ui.Post(() => InteractionTests.Send(area, 0x204, 2, (on.Y << 16) | on.X));
-            // (read off the UI thread, which the menu's loop holds)
-            for (int i = 0; i < 100 && Field<object>(lesion, "contextMenu") == null; i++)
-                System.Threading.Thread.Sleep(100);
-            Assert.NotNull(Field<object>(lesion, "contextMenu"));
-            System.Threading.Thread.Sleep(1000);
-            System.Drawing.Point menu = area.PointToScreen(on);
-            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", string.Format("mousemove {0} {1} sleep 0.3 click 1 sleep 0.3 mousemove 1279 1023", menu.X + 20, menu.Y + 10)))
-                xdotool.WaitForExit();
+            // Delete, its first item, clicked once the menu's window (Mono's "Menu PopUp") is on the screen
+            using (System.Diagnostics.Process xdotool = System.Diagnostics.Process.Start("xdotool", "search --sync --onlyvisible --name \"^Menu PopUp$\" mousemove --window %1 20 10 sleep 0.3 click 1 sleep 0.3 mousemove 1279 1023"))
+            {
+                bool shown = xdotool.WaitForExit(60000);
+                if (!shown)
+                    xdotool.Kill();
+                Assert.True(shown, "no menu opened");
+            }
             // WM_RBUTTONUP
             Ui.Call(() => InteractionTests.Send(area, 0x205, 0, (on.Y << 16) | on.X));
             // (no row left: an empty table has no header row either)
