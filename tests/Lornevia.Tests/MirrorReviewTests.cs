@@ -326,11 +326,11 @@ namespace Lornevia.Tests
             System.Drawing.Point centre;
             Func<bool> menu;
             lornevia.imaging.viewer.FormsViewer viewer = Shown(3, "greyscale.wl", out centre, out menu);
-            TellerenTests.Xdotool("mousemove " + centre.X + " " + centre.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
+            InteractionTests.Xdotool("mousemove " + centre.X + " " + centre.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
             Assert.True(Ui.Until(menu, 10000), "no menu opened");
-            TellerenTests.Xdotool("key Escape");
+            InteractionTests.Xdotool("key Escape");
             Assert.True(Ui.Until(() => !menu(), 10000), "the menu stays open");
-            TellerenTests.Xdotool("click 5 sleep 0.3 mousemove 1279 1023");
+            InteractionTests.Xdotool("click 5 sleep 0.3 mousemove 1279 1023");
             Assert.True(Ui.Until(() => viewer.cell(0).getDataPoint().get(0) == 1, 10000), "the wheel did not page on");
         }
 
@@ -347,13 +347,13 @@ namespace Lornevia.Tests
             Shown(1, "displayedarea.zoom", out centre, out menu);
             for (int i = 0; i < 2; i++)
             {
-                TellerenTests.Xdotool("mousemove " + centre.X + " " + centre.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
+                InteractionTests.Xdotool("mousemove " + centre.X + " " + centre.Y + " sleep 0.3 mousedown 3 sleep 0.2 mouseup 3");
                 Assert.True(Ui.Until(menu, 10000), "no menu opened, time " + (i + 1));
-                TellerenTests.Xdotool("key Escape");
+                InteractionTests.Xdotool("key Escape");
                 Assert.True(Ui.Until(() => !menu(), 10000), "the menu stays open");
-                TellerenTests.Xdotool("mousedown 1 sleep 0.2 mousemove " + centre.X + " " + (centre.Y + 40) + " sleep 0.2 mouseup 1 sleep 0.3");
+                InteractionTests.Xdotool("mousedown 1 sleep 0.2 mousemove " + centre.X + " " + (centre.Y + 40) + " sleep 0.2 mouseup 1 sleep 0.3");
             }
-            TellerenTests.Xdotool("mousemove 1279 1023");
+            InteractionTests.Xdotool("mousemove 1279 1023");
         }
 
         /// <summary>

@@ -394,7 +394,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>xdotool's pointer (and keys), as a user's.</summary>
-        internal static void Xdotool(string actions)
+        private static void Xdotool(string actions)
         {
             InteractionTests.Xdotool(actions);
         }
