@@ -37,6 +37,8 @@ namespace Lornevia.Tests
             Ui.Call(() => Toolkit.getInstance());
             MasterPort = FreePorts(1);
             Master = StartHub(MasterPort, "");
+            // A hub that no conversation reached does not end by itself: it ends with the tests that started it.
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => { if (!Master.HasExited) Master.Kill(); };
             Hub.setConnect("127.0.0.1:" + MasterPort);
         }
 
