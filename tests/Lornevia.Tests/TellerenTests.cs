@@ -115,9 +115,7 @@ namespace Lornevia.Tests
             Load(started);
             for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
                 Thread.Sleep(100);
-            object measure = OnUi(() => ((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("MeasureControls"));
-            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = (lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore)typeof(lornevia.application.mirror.ui.measurecontrols.MeasureControlsCLR)
-                .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(measure);
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Measure(started);
             Func<double> width = () => OnUi(() =>
             {
                 DataView shown = (DataView)Viewer(started).port("#DataPort").pin(0).wire();
@@ -351,9 +349,7 @@ namespace Lornevia.Tests
             Load(started);
             for (int i = 0; i < 300 && !OnUi(() => Shows(started, 32, 32, 229)); i++)
                 Thread.Sleep(100);
-            object measure = OnUi(() => ((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("MeasureControls"));
-            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = (lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore)typeof(lornevia.application.mirror.ui.measurecontrols.MeasureControlsCLR)
-                .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(measure);
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Measure(started);
             int rows = OnUi(() => core.getNumberOfRows());
             Func<int> loops = () => OnUi(() => System.Linq.Enumerable.Count(InteractionTests.Shown(Viewer(started)).select(".//dicom:Graphic"), g => ((DataSet)g).getStringAt(lornevia.data.dicom.Dicom.graphicType, 0, "") == "POLYGON"));
             OnUi(() =>
@@ -462,6 +458,14 @@ namespace Lornevia.Tests
                 InteractionTests.DragWith(started.product.getMainUI().getViewingControls(), tool, Viewer(started), Size, x0, y0, x1, y1, rest);
                 return 0;
             });
+        }
+
+        /// <summary>The review page's measure controls.</summary>
+        private static lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore Measure(Started started)
+        {
+            object measure = OnUi(() => ((lornevia.application.imaging.viewpage.ViewPageUI)started.product.getMainUI().getViewPage()).getCurrentPage().getObjects().get("MeasureControls"));
+            return (lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore)typeof(lornevia.application.mirror.ui.measurecontrols.MeasureControlsCLR)
+                .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(measure);
         }
 
         /// <summary>The review viewer.</summary>
@@ -578,6 +582,18 @@ namespace Lornevia.Tests
                 Assert.EndsWith("@alice", measurement.getStringAt(NetContext.GRAPHIC_CREATED_BY, 0, ""));
                 Assert.Equal(1, measurement.getIntAt(NetContext.LESION_NUMBER, 0, -1));
                 Assert.InRange(measurement.getDoubleAt(NetContext.MEASUREMENT_VALUE, 0), 15, 17);
+
+                // Loaded again after the next series (no markup: no rows), the series lists its saved
+                // lesion in the measure table (issue 68: a load after the product's first listed none).
+                lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Measure(started);
+                Load(started, NextSeriesUid);
+                Assert.Equal(0, OnUi(() => core.getNumberOfRows()));
+                Load(started);
+                for (int i = 0; i < 100 && OnUi(() => core.getNumberOfRows()) < 2; i++)
+                    Thread.Sleep(100);
+                string[] row = OnUi(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, core.getNumberOfColumns()), c => core.getNumberOfRows() < 2 ? "" : core.getCellValue(1, c))));
+                Assert.Contains("Tumor 1", row);
+                Assert.Contains(row, v => v.EndsWith(" mm") && Math.Abs(double.Parse(v.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) - 16) < 1);
             }
             finally
             {
