@@ -40,17 +40,21 @@ namespace lornevia.application.c4.services.security.authenticator.jsl
 			lock(m_DbConn){
 				try
 				{
-					System.Data.Common.DbCommand dbComm = DataBaseUtilBaseImpl.getDBProviderFactory().CreateCommand();  
+					using (System.Data.Common.DbCommand dbComm = DataBaseUtilBaseImpl.getDBProviderFactory().CreateCommand())
+					{
 					System.String quotedUserID = userID == null ? null : userID.Replace("'", "''");
 					dbComm.CommandText = "SELECT Passwd, Enabled FROM "+m_table+" WHERE UserID ='"+quotedUserID+"'";
 					dbComm.Connection = m_DbConn; 
-					System.Data.Common.DbDataReader dr = dbComm.ExecuteReader(); 
+					using (System.Data.Common.DbDataReader dr = dbComm.ExecuteReader())
+					{
 			
 					while (dr.Read())
 					{
 						pd = dr.GetString(0);
 						bEnabled = dr.GetBoolean(1);
 						break;
+					}
+					}
 					}
 		 
 				}
