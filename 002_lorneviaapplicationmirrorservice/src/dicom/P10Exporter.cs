@@ -80,9 +80,21 @@ namespace lornevia.application.mirror.services.dicom
 					{
 						Monitor.Exit(lockObject2);
 					}
-					// Completing here releases the busy flag and posts the queue runner, so the
-					// next request can start after a cancel.
-					this.completeRequest();
+					// Completing here finishes the removed request only; the busy flag and the
+					// queue runner belong to the export that is running.
+					this.complete();
+					Monitor.Enter(lockObject);
+					try
+					{
+						if (this.handle != null)
+						{
+							this.handle.Set();
+						}
+					}
+					finally
+					{
+						Monitor.Exit(lockObject);
+					}
 				}
 				AsyncResult result2 = this.owner.voidResult;
 				return result2;
