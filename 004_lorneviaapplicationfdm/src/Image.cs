@@ -87,9 +87,8 @@ namespace lornevia.application.fdm
 		}
 
 		/// <summary>
-		/// Null leaves any earlier contour array in place and only clears the included flag. The
-		/// flag is never reset to false for a non-null array, so after a set with an included
-		/// contour it stays true even if later contours all exclude.
+		/// Null leaves any earlier contour array in place and only clears the included flag. A
+		/// non-null array sets the flag from its own contours alone.
 		/// </summary>
 		virtual public void setContours(Contour[] contours)
 		{
@@ -100,6 +99,7 @@ namespace lornevia.application.fdm
 				// The copy is stored before validation, so when a contour is rejected the stored
 				// array already holds the rejected set.
 				this.m_contours = (Contour[])contours.Clone();
+				this.m_hasIncludedContours = false;
 				for (int i = 0; i < contours.Length; ++i)
 				{
 					// Every point must lie in [0, columns) by [0, rows), in pixel coordinates; for
