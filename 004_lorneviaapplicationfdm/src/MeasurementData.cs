@@ -246,7 +246,7 @@ namespace lornevia.application.fdm
 				}
 			}
 			
-			if (index == images.Length - 1)
+			if (index == images.Length - 1 && !finished)
 			{
 				if (previousImage != null)
 				{
