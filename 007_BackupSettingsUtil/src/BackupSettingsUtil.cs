@@ -375,7 +375,7 @@ namespace BackupSettingsUtil
             }
             else
             {
-                XmlNode xName = inXmlNode.Attributes.GetNamedItem("name");
+                XmlNode xName = inXmlNode.Attributes == null ? null : inXmlNode.Attributes.GetNamedItem("name");
                 if (xName != null)
                 {
                     relativePath = relativePath + @"\";
