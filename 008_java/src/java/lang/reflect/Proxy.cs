@@ -32,6 +32,7 @@ namespace java.lang.reflect
 		private static System.Type handlerType;
 		private static System.Type[] proxyCtorParameterTypes;
 		private static TypeAttributes typeAttributes;
+		private static Set definedSignatures;
 		[JavaFlags(4)]
 		public InvocationHandler h;
 		
@@ -61,14 +62,17 @@ namespace java.lang.reflect
 			// the same interfaces given in a different order produce a separate key and a separate
 			// generated class.
 			ProxyInfo proxyInfo = new ProxyInfo(loader, verifyProxyArguments(loader, interfaces));
-			if (proxyClasses.containsKey(proxyInfo))
+			lock (proxyClasses)
 			{
-				class_Renamed = (java.lang.Class) proxyClasses.get(proxyInfo);
-			}
-			else
-			{
-				class_Renamed = createClass(proxyInfo);
-				proxyClasses.put(proxyInfo, class_Renamed);
+				if (proxyClasses.containsKey(proxyInfo))
+				{
+					class_Renamed = (java.lang.Class) proxyClasses.get(proxyInfo);
+				}
+				else
+				{
+					class_Renamed = createClass(proxyInfo);
+					proxyClasses.put(proxyInfo, class_Renamed);
+				}
 			}
 			java.lang.Class tempClass;
 			tempClass = class_Renamed;
@@ -180,6 +184,7 @@ namespace java.lang.reflect
 			System.Type[] interfaceTypes = proxyInfo.getInterfaceTypes();
 			TypeBuilder typeBuilder = moduleBuilder.DefineType(className, typeAttributes, proxyType, interfaceTypes);
 			generateConstructor(typeBuilder);
+			definedSignatures = new HashSet();
 			for (int loop = 0; loop < interfaceTypes.Length; loop++)
 			{
 				generateMethods(typeBuilder, interfaceTypes[loop]);
@@ -218,10 +223,19 @@ namespace java.lang.reflect
 					System.Reflection.MethodInfo methodInfo = methodInfos[loop];
 					System.Reflection.ParameterInfo[] parameterInfos = methodInfo.GetParameters();
 					System.Type[] methodParameterTypes = new System.Type[parameterInfos.Length];
+					System.String signature = methodInfo.Name;
 					for (int loop2 = 0; loop2 < parameterInfos.Length; loop2++)
 					{
 						methodParameterTypes[loop2] = parameterInfos[loop2].ParameterType;
+						signature = signature + ";" + methodParameterTypes[loop2].AssemblyQualifiedName;
 					}
+					// A method with the same name and parameters already defined on the type also
+					// implements this interface method, so it is not defined again.
+					if (definedSignatures.contains(signature))
+					{
+						continue;
+					}
+					definedSignatures.add(signature);
 					// The method is public virtual with the interface method's name and signature,
 					// so the runtime maps it to the interface method implicitly.
 					MethodBuilder methodBuilder = typeBuilder.DefineMethod(methodInfo.Name, MethodAttributes.Public | MethodAttributes.Virtual, CallingConventions.Standard, methodInfo.ReturnType, methodParameterTypes);
