@@ -129,9 +129,9 @@ namespace java.nio
 			{
 				throw new java.lang.IllegalArgumentException();
 			}
-			// The mark is dropped when the new position is at or before it, including exactly at
-			// it.
-			if (newPosition <= _mark)
+			// The mark is dropped when the new position is before it; a position exactly at it
+			// keeps it.
+			if (newPosition < _mark)
 			{
 				_mark = - 1;
 			}
