@@ -707,8 +707,22 @@ namespace java.nio.channels
         {
             java.nio.channels.SocketChannel sockChannel;
             sockChannel = java.nio.channels.SocketChannel.open();
-            // The boolean from connect is dropped; the caller gets only the channel.
-            sockChannel.connect(remote);
+            try
+            {
+                // The boolean from connect is dropped; the caller gets only the channel.
+                sockChannel.connect(remote);
+            }
+            catch (java.io.IOException)
+            {
+                try
+                {
+                    sockChannel.close();
+                }
+                catch (java.io.IOException)
+                {
+                }
+                throw;
+            }
             java.nio.channels.SocketChannel socketChannel = sockChannel;
             return socketChannel;
         }
