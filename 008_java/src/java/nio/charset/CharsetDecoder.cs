@@ -56,9 +56,9 @@ namespace java.nio.charset
 				@in.@get(bytes, 0, available);
 				tmpin = ByteArray.convert(bytes, 0, available);
 			}
-			// The Decoder keeps state between calls, so a trailing partial sequence from one call
-			// can carry into the next; reset does not clear it.
-			outlen = this.decoder.GetChars(tmpin, 0, available, tmpout, 0);
+			// The Decoder is flushed on each call, so a trailing partial sequence from one call
+			// is decoded here and does not carry into the next; reset does not touch the Decoder.
+			outlen = this.decoder.GetChars(tmpin, 0, available, tmpout, 0, true);
 
 			CharBuffer result = CharBuffer.wrap(tmpout, 0, outlen);
 
