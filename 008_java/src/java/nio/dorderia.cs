@@ -185,7 +185,7 @@ namespace java.nio
         public override CharBuffer asReadOnlyBuffer() { 
             // The view wraps the same array, so later writes through this buffer are visible in
             // it.
-            CharBuffer result = new JsCharSequenceBuffer( new talvetro.jsharp.util.ArrayCharSequence(ap), offset, capacity());
+            CharBuffer result = new JsCharSequenceBuffer( new talvetro.jsharp.util.ArrayCharSequence(ap), offset, offset + capacity());
             result.alignWith(this);
             return result;
         }
@@ -345,7 +345,7 @@ namespace java.nio
                 } 
 
             [com.ms.vjsharp.cor.JavaFlags(4)]
-            public JsCharByteBuffer(ByteBuffer outer,int offset,int length): base(length) { 
+            public JsCharByteBuffer(ByteBuffer outer,int offset,int length): base(length / 2) { 
                 // offset and length are byte counts. The caller's buffer is left cleared
                 // afterwards, and its former position and limit are not restored.
                 outer.clear();
@@ -396,7 +396,7 @@ namespace java.nio
             outer.position(position() * 2);
             outer.compact();
             limit(outer.limit() / 2);
-            position(0);
+            position(outer.position() / 2);
             return this;
         }
 
