@@ -77,9 +77,8 @@ namespace java.util.concurrent.atomic
 
 		public long get()
 		{
-			// Plain 64-bit read; on a 32-bit process it can tear against concurrent writers,
-			// unlike Interlocked.Read.
-			long result = this.value;
+			// Interlocked.Read keeps the 64-bit read whole on a 32-bit process.
+			long result = System.Threading.Interlocked.Read(ref this.value);
 
 			return result;
 		}
