@@ -779,7 +779,8 @@ namespace talvetro.jsharp.nio
 				if (!this.isOpen())
 					throw new java.nio.channels.ClosedChannelException();
 
-				FlushFileBuffers(handle);
+				if (!FlushFileBuffers(handle))
+					throw JsFileChannel.w32Exception();
 
 			}
 			finally
@@ -875,8 +876,8 @@ namespace talvetro.jsharp.nio
 
 					long pos = srcc.position();
 					// Copying starts at the source channel's current position, and the source
-					// position is never advanced. The count is cut to the bytes left in the
-					// source.
+					// position is advanced by the bytes copied. The count is cut to the bytes
+					// left in the source.
 					if (count > srcc.size() - pos)
 						count = srcc.size() - pos;
 					while (tot < count)
@@ -891,6 +892,7 @@ namespace talvetro.jsharp.nio
 							write(buf, position);
 							tot += nr;
 							pos += nr;
+							srcc.position(pos);
 							position += nr;
 						}
 						finally
@@ -902,14 +904,15 @@ namespace talvetro.jsharp.nio
 				else
 				{
 					// Only one direct FRAME_SIZE buffer is used for a non-file source, and it is
-					// disposed in the finally. Each read is capped at 8M but is not cut to the
-					// count still left.
+					// disposed in the finally. Each read is capped at 8M and cut to the count
+					// still left.
 					java.nio.ByteBuffer buf = java.nio.ByteBuffer.allocateDirect((int) FRAME_SIZE);
 					try
 					{
 						while (tot < count)
 						{
 							buf.clear();
+							buf.limit((int) java.lang.Math.min((long) (count - tot), (long) FRAME_SIZE));
 							int nr = src.read(buf);
 							if (nr < 0)
 								break;
@@ -1087,9 +1090,23 @@ namespace talvetro.jsharp.nio
 				// LockFileEx takes the start offset from the OVERLAPPED structure, with the 64-bit
 				// position split into two 32-bit halves.
 				OVERLAPPED overlapped = new OVERLAPPED(position);
-				if (!JsFileChannel.LockFileEx(handle, options, 0, 
+				// A blocking call waits without holding opSync, so other operations on this
+				// channel can go on meanwhile.
+				if (block)
+					System.Threading.Monitor.Exit(obj);
+				bool locked;
+				try
+				{
+					locked = JsFileChannel.LockFileEx(handle, options, 0, 
 						lowInt32(size), 
-						highInt32(size), overlapped))
+						highInt32(size), overlapped);
+				}
+				finally
+				{
+					if (block)
+						System.Threading.Monitor.Enter(obj);
+				}
+				if (!locked)
 				{
 					if (block)
 						throw JsFileChannel.w32Exception();
