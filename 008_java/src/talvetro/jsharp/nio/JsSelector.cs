@@ -138,7 +138,11 @@ namespace talvetro.jsharp.nio
 
   public override Selector wakeup()
   {
-   this.@event.set();
+   JsSelectorEvent ev = this.@event;
+   if (ev!=null)
+   {
+    ev.set();
+   }
    return this;
   }
 
