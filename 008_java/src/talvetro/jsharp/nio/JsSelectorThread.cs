@@ -51,9 +51,9 @@ namespace talvetro.jsharp.nio
     this.read = read;
     this.write = write;
     this.error = error;
-    // The timeout is in milliseconds and converted to microseconds; the int cast happens before
-    // the multiplication.
-    this.timeout = (int)timeout*1000;
+    // The timeout is in milliseconds and converted to microseconds; the infinite value waits
+    // without end and values beyond the int range are capped.
+    this.timeout = timeout == JsSelector.INFINITE ? -1 : (timeout > int.MaxValue / 1000 ? int.MaxValue : (int)(timeout * 1000));
     this.ready = false;
     ObjectImpl.notifyAll(this.runSync);
    }
@@ -86,6 +86,11 @@ namespace talvetro.jsharp.nio
         if (this.isInterrupted())
         {
          this.e = new InterruptedException();
+         lock (this)
+         {
+          this.ready = true;
+          ObjectImpl.notifyAll(this);
+         }
          break;
         }
        }
