@@ -432,7 +432,7 @@ namespace talvetro.jsharp.nio {
 
 					transferred += thisTransferred;
 					length -= thisTransferred;
-					if (length == 0) {
+					if (length == 0 || thisTransferred > 0) {
 						end(true);
 						return transferred;
 					} else {
