@@ -100,7 +100,7 @@ namespace lornevia.application.c4.services.licensing.Common
 			CryptoStream cs = new CryptoStream(ms, ic, CryptoStreamMode.Read);
 			
 			byte[] plainByte = new byte[((System.Int32) ms.Length)];
-			cs.Read(plainByte, 0, plainByte.Length);
+			int read = cs.Read(plainByte, 0, plainByte.Length);
 			
 			int length = 0;
 			System.String plaintext = null;
@@ -110,9 +110,9 @@ namespace lornevia.application.c4.services.licensing.Common
 			}
 			else
 			{
-				length = Encoding.UTF8.GetCharCount(plainByte, 0, plainByte.Length);
+				length = Encoding.UTF8.GetCharCount(plainByte, 0, read);
 				char[] unicodechars = new char[length];
-				Encoding.UTF8.GetChars(plainByte, 0, plainByte.Length, unicodechars, 0);
+				Encoding.UTF8.GetChars(plainByte, 0, read, unicodechars, 0);
 				plaintext = new System.String(unicodechars);
 			}
 			cs.Close();
