@@ -222,7 +222,7 @@ namespace lornevia.application.core.utilities
             {
                 System.String name = values[i];
 
-                Object objValue = reg.GetValue(name);
+                Object objValue = reg.GetValue(name, null, Microsoft.Win32.RegistryValueOptions.DoNotExpandEnvironmentNames);
                 Microsoft.Win32.RegistryValueKind type = reg.GetValueKind(name);
                 // Binary values are stored as Base64 text so they survive as an attribute;
                 // readValue decodes them back.
