@@ -26,7 +26,12 @@ namespace lornevia.application.core.utilities
 			public void  run(WorkProcedure sender)
 			{
 				WorkProcedure.OneShotListener nextListener = (WorkProcedure.OneShotListener) sender.data();
-				object kluge = sender.oneShotData;
+				object kluge;
+				// fireOneShot holds this lock until oneShotData is set.
+				lock (oneShots)
+				{
+					kluge = sender.oneShotData;
+				}
 				// fireOneShot stores the nullData sentinel in place of null. Here it is turned
 				// back into null before the user sees it.
 				if (System.Object.ReferenceEquals(kluge, nullData))
