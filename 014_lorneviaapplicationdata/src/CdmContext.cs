@@ -395,8 +395,7 @@ namespace lornevia.application.data
 						// bytes are decoded with the node's charset.
 						if (decode)
 						{
-							value = StringImpl.createString(Base64Codec.decode(value));
-							value = context.getTextEncoder().decode(StringImpl.getBytes(value), charset);
+							value = context.getTextEncoder().decode(Base64Codec.decode(value), charset);
 						}
 						break;
 					}
