@@ -38,6 +38,7 @@ namespace lornevia.application.data
 				if (owner.port("#DataSourcePort").count() == 0)
 				{
 					owner.scopeChain.setRoot(owner.dataContext.getSource());
+					((DataSource) pin.wire()).removeListener(owner.localDataSourceSink);
 					owner.localDataSource.clear();
 				}
 				else
