@@ -455,6 +455,10 @@ namespace lornevia.application.data
 				String pin = outputModel.getStringAt(Model.Output.outputPin, 0, "");
 				// Assumes createOutputs already connected a scope for this pin; an output
 				// definition with an empty pin name was skipped there, so it has no pin here.
+				if (String.Equals(pin, ""))
+				{
+					continue;
+				}
 				DataScope scope = (DataScope) o.pin(pin).wire();
 				DataViewlet viewlet = (DataViewlet) scope.port(DataScope.SOURCE).pin(0).wire();
 				String[] inputs = (String[]) outputModel.get(Model.Output.inputPin).toArray();
@@ -971,14 +975,16 @@ namespace lornevia.application.data
 				return;
 			}
 			reconciling = true;
+			try
+			{
 			do
 			{
 				// Cleared before the pass so that any change signalled during this pass triggers
 				// one more iteration rather than being lost.
 				reconcilePending = false;
-				// Nothing is built while no output pin is connected, so createOutputs is only ever
-				// reached once the output port already holds at least one pin.
-				if (port(Ports.OUTPUT).count() > 0)
+				// Nothing is built while no output pin is connected and the model defines no
+				// outputs.
+				if (port(Ports.OUTPUT).count() > 0 || getOutputModels().size() > 0)
 				{
 					// Order matters: outputs must exist before updateOutputs looks up each pin's
 					// wire, and trimming runs last so pins dropped from the model are disconnected
@@ -989,7 +995,11 @@ namespace lornevia.application.data
 				}
 			}
 			while (reconcilePending);
-			reconciling = false;
+			}
+			finally
+			{
+				reconciling = false;
+			}
 		}
 	}
 }
