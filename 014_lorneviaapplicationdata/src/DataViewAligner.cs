@@ -561,8 +561,9 @@ namespace lornevia.application.data
                         int lastOffset = dataViewAligner.getLastOffset(member2);
                         int num2 = lastOffset + 1;
                         // No slice taken yet: take slice 0 if it matches, or if it lies before the
-                        // reference in the view's sort direction. Otherwise add -1 so the view
-                        // waits, and -1 is later clamped to 0.
+                        // reference in the view's sort direction, or if the view has no sort
+                        // direction. Otherwise add -1 so the view waits, and -1 is later clamped
+                        // to 0.
                         if (lastOffset == -1)
                         {
                             double position = dataViewAligner.getPosition(member2, num2);
@@ -575,6 +576,10 @@ namespace lornevia.application.data
                                 num = num2;
                             }
                             else if (member2.getOrder() == Participant.SortOrder.Ascending && position < nextPosition)
+                            {
+                                num = num2;
+                            }
+                            else if (member2.getOrder() == Participant.SortOrder.Unknown)
                             {
                                 num = num2;
                             }
