@@ -526,7 +526,7 @@ namespace lornevia.application.data
 				//i.e. Image Plane, Image, Sopcinstance, Series, Study, Patient
 				//Do not remove Root since Root is used in the "datasets" member
 				//as a key
-				Collection attributes = imageAttributes;
+				Collection attributes = getImageAttributes();
 				// The walk goes from the image up through its parents and stops before the node
 				// named Root, which stays intact because the datasets map uses root nodes as keys.
 				for (DataNode node = image; (node != null) && !StringImpl.equals(node.localName(), "Root"); node = node.getParent())
