@@ -38,7 +38,7 @@ namespace lornevia.application.data.comparators {
 				// A series missing its date or time sorts after one that has both. These early
 				// returns skip the reverse flip, so they stay last even in reverse order.
 				if( !ds1.contains(524321) || !ds1.contains(524337) ) {
-					return 1;
+					return ( !ds2.contains(524321) || !ds2.contains(524337) ) ? 0 : 1;
 				}
 				if( !ds2.contains(524321) || !ds2.contains(524337) ) {
 					return -1;
