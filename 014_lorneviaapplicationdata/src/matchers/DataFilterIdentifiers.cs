@@ -28,6 +28,10 @@ namespace lornevia.application.data.matchers {
 			nodeFilter = new DataFilterIdentifiers.IdentifierNodeFilter(this);
 			this.set(level, identifiers);
 		}
+		private DataFilterIdentifiers(int level, string[] identifiers, bool unused) {
+			this.level = level;
+			this.identifiers = identifiers;
+		}
 		/// <summary>
 		/// Set the identifiers.
 		/// </summary>
@@ -48,7 +52,7 @@ namespace lornevia.application.data.matchers {
 		public virtual bool set(int level, string[] identifiers) {
 			bool changed = false;
 			// The hash starts at the level only when it lies in 0 to 4, so an out-of-range level
-			// hashes the same as level 0 and can be taken as no change.
+			// hashes the same as level 0.
 			int newHash = 0;
 			if (level >= 0 && level <= 4) {
 				newHash = level;
@@ -60,9 +64,9 @@ namespace lornevia.application.data.matchers {
 					newHash += identifiers[i].GetHashCode();
 				}
 			}
-			// Change is detected by hash alone, so two different settings whose sums collide are
-			// treated as unchanged and the fields keep their old values.
-			if (newHash != hash) {
+			// Change is detected by comparing the level and identifiers, so two different settings
+			// whose sums collide are still treated as changed.
+			if (newHash != hash || !new DataFilterIdentifiers(level, identifiers, false).Equals(this)) {
 				this.level = level;
 				this.identifiers = identifiers;
 				hash = newHash;
