@@ -24,7 +24,7 @@ namespace lornevia.application.data.matchers {
 				}
 			}
 			bool changed;
-			if (newHash != hash) {
+			if (newHash != hash || (identifiers == null) != (this.identifiers == null)) {
 				this.level = level;
 				this.identifiers = identifiers;
 				hash = newHash;
