@@ -331,8 +331,8 @@ namespace lornevia.application.data.utilities
 			return result;
 		}
 		/// <summary>
-		/// Propagates only after both width and center have changed. The flags are never reset, so
-		/// every later change propagates at once.
+		/// Propagates only after both width and center have changed. The flags are cleared on each
+		/// propagation.
 		/// </summary>
 		[com.ms.vjsharp.cor.InnerAttribute, com.ms.vjsharp.cor.JavaFlags(34)]
 		private class VoiLutStateChangeListener : lornevia.data.model.StateChangeListener
@@ -358,6 +358,8 @@ namespace lornevia.application.data.utilities
 						}
 						if (this.widthChanged && this.centerChanged)
 						{
+							this.widthChanged = false;
+							this.centerChanged = false;
 							this.outer.propagateAutoWL((lornevia.data.model.DataDomainSentry) source);
 						}
 					}
@@ -597,7 +599,7 @@ namespace lornevia.application.data.utilities
 		public class Histogram : lornevia.util.AutoWindowLevel.IntervalEvaluator
 		{
 			/// <summary>
-			/// total is not reset, so calling this again adds to the previous count.
+			/// total is recounted on each call.
 			/// </summary>
 			public virtual void  setHistogram(int[] hists)
 			{
@@ -607,6 +609,7 @@ namespace lornevia.application.data.utilities
 				}
 				this.bins = new java.util.ArrayList();
 				this.histogram = new java.util.ArrayList();
+				this.total = 0;
 				for (int i = 0; i < hists.Length; i++)
 				{
 					if (hists[i] >= this.cutOff)
