@@ -8,9 +8,9 @@ namespace lornevia.application.data.utilities
 {
 	public sealed class DicomUtil
 	{
-		private static readonly Char[] componentDelimeters = new Char[]{'^'};
+		private static readonly Char[] componentDelimeters = new Char[]{'='};
 
-		private static readonly Char[] nameDelimeters = new Char[]{'='};
+		private static readonly Char[] nameDelimeters = new Char[]{'^'};
 
 		private const int MAX_NUM_COMPONENTS = 3;
 
@@ -37,8 +37,8 @@ namespace lornevia.application.data.utilities
 
 		/// <summary>
 		/// Each index in nameFormat selects one of the 15 parsed parts, and empty parts are
-		/// skipped. "Doe^John" parses to part 0 "Doe" and part 5 "John", so the default format
-		/// yields "Doe".
+		/// skipped. "Doe^John" parses to part 0 "Doe" and part 1 "John", so the default format
+		/// yields "Doe John".
 		/// </summary>
 		public static string personNameToDisplay(string personName, int[] nameFormat)
 		{
@@ -100,8 +100,8 @@ namespace lornevia.application.data.utilities
 
 
 		/// <summary>
-		/// The result always has 15 slots: 3 components split on '^', each holding up to 5 parts
-		/// split on '='. Part k of component j is stored at j*5+k. Anything beyond those limits is
+		/// The result always has 15 slots: 3 components split on '=', each holding up to 5 parts
+		/// split on '^'. Part k of component j is stored at j*5+k. Anything beyond those limits is
 		/// logged and dropped.
 		/// </summary>
 		private static string[] parsePersonName(string personName)
