@@ -81,7 +81,8 @@ namespace lornevia.application.imaging.interactors
                 if (candidates.Length > 0)
                 {
                     // Only the first candidate is ever looked at.
-                    localActivation = (DataSet)getModel().select(".//interactor:Mode[config:name='" + candidates[0] + "'][1]")[0];
+                    DataEntity[] modes = getModel().select(".//interactor:Mode[config:name='" + candidates[0] + "'][1]");
+                    localActivation = modes.Length > 0 ? (DataSet)modes[0] : null;
                     if (localActivation != null)
                     {
                         displayedImages = image().select("volume:render3D/volume:Render3D[1]");
