@@ -67,10 +67,9 @@ namespace lornevia.application.imaging.interactors {
                 Iterator e = a.port("#DataPort").pins().iterator();
                 while (e.hasNext()) {
                     lornevia.core.Pin f = (lornevia.core.Pin) e.next();
-                    // Assumes every pin on the port has a list here; a pin set up by the watch
-                    // pass always has one, even if it is empty.
+                    // A pin with no watched items may have no list here.
                     List i = (List) this.pinDADSListMap.remove(f);
-                    Iterator l = i.iterator();
+                    Iterator l = (i != null) ? i.iterator() : Collections.EMPTY_LIST.iterator();
                     while (l.hasNext()) {
                         lornevia.data.model.DataSet m = (lornevia.data.model.DataSet) l.next();
                         CPIDispAreaUpdater.DADSListener o = (CPIDispAreaUpdater.DADSListener) this.dadsListenerMap.remove(m);
@@ -138,6 +137,9 @@ namespace lornevia.application.imaging.interactors {
             Iterator m = viewer.activations();
             while (m.hasNext()) {
                 lornevia.imaging.viewer.Viewer.Activation o = (lornevia.imaging.viewer.Viewer.Activation) m.next();
+                if (o.pin() != pin) {
+                    continue;
+                }
                 lornevia.data.model.DataNode p = ((lornevia.data.DataView) o.pin().wire()).presentation(o.point());
                 x.updateAndWatchPresentationState(o.cell(), o.pin(), p);
                 // The activation's point is removed from a list that holds only pins, so this call
@@ -178,7 +180,7 @@ namespace lornevia.application.imaging.interactors {
             }
             // Only presentations holding this sequence get displayed-area listeners; each item in
             // it gets its own listener, keyed by the item in the shared map.
-            if (((lornevia.data.model.DataSet) ps).contains(7340122)) {
+            if ((ps != null) && ((lornevia.data.model.DataSet) ps).contains(7340122)) {
                 for (int b = 0; b < ((lornevia.data.model.SequenceAttribute) ((lornevia.data.model.DataSet) ps).get(7340122)).size(); b++) {
                     lornevia.data.model.DataSet c = ((lornevia.data.model.SequenceAttribute) ((lornevia.data.model.DataSet) ps).get(7340122)).get(b);
                     // Each listener keeps the cell, pin and whole presentation, so a change to one
@@ -290,7 +292,7 @@ namespace lornevia.application.imaging.interactors {
             /// </summary>
             public virtual void disconnected(lornevia.core.Pin p) {
                 List a = (List) this.updater.pinDADSListMap.remove(p);
-                Iterator b = a.iterator();
+                Iterator b = (a != null) ? a.iterator() : Collections.EMPTY_LIST.iterator();
                 while (b.hasNext()) {
                     lornevia.data.model.DataSet c = (lornevia.data.model.DataSet) b.next();
                     CPIDispAreaUpdater.DADSListener e = (CPIDispAreaUpdater.DADSListener) this.updater.dadsListenerMap.remove(c);
