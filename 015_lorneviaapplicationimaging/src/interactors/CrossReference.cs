@@ -399,10 +399,10 @@ namespace lornevia.application.imaging.interactors {
                     // so the plane only moves along the direction across its visible line.
                     rowOfRefPlaneInPatSpace = this.transform.imageRow().scale(rowOfRefPlaneInPatSpace.scalarproduct(this.transform.imageRow())).add(this.transform.imageColumn().scale(rowOfRefPlaneInPatSpace.scalarproduct(this.transform.imageColumn())));
                     // When the row stands perpendicular to the view there is no visible direction
-                    // to move along; the whole step is then dropped, and planes earlier in the
-                    // list keep the shift already applied.
+                    // to move along; that plane is then left in place while the other planes
+                    // in the list still take the step.
                     if (rowOfRefPlaneInPatSpace.isZero()) {
-                        return false;
+                        continue;
                     }
                     rowOfRefPlaneInPatSpace.normalize();
                     curDiff = rowOfRefPlaneInPatSpace.scale(diffVec.scalarproduct(rowOfRefPlaneInPatSpace));
