@@ -107,6 +107,11 @@ namespace lornevia.application.imaging.interactors
 		if (evt is MouseEvent)
 		{
 			Viewer.Cell cell = evt.cell();
+			if (cell == null)
+			{
+				setExclusive(false);
+				return false;
+			}
 			java.awt.Point point = cell.cellToScreen(new java.awt.Point(((MouseEvent) evt).getCellX(), ((MouseEvent) evt).getCellY()));
 			Float screenPoint = new Float(point.x, point.y);
 			double cellHeight = (double) cell.getSize().height;
