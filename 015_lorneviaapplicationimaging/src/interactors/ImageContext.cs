@@ -63,6 +63,7 @@ public class ImageContext : KernelInteractor
 	public override String queryCursor(Event e) {
 
 		InteractionScheme smgr = getInteractionScheme();
+		if(smgr == null) return null;
 		String name = smgr.getCurrentInteraction();
 		// The query is assembled from the static configuration, group and interactionName strings;
 		// a second query repeats group, and the first one that matches gives the cursor.
