@@ -179,8 +179,11 @@ namespace lornevia.application.imaging.interactors
                     this.sentryListenerMap.put(ticker, this.currencySink);
                 }
             }
-            // A second attach on the same viewer replaces the map entry, and the earlier indexer
-            // keeps its listener.
+            // A second attach on the same viewer replaces the map entry after the earlier indexer's
+            // listener is cleared.
+            if (this.viewerIndexerMap.containsKey((Viewer)portal)) {
+                ((DataIndexer)this.viewerIndexerMap.get((Viewer)portal)).setListener(null);
+            }
             DataIndexer index = new DataIndexer((Viewer)portal);
             index.setListener(this.dataIndexerSink);
             this.viewerIndexerMap.put((Viewer)portal, index);
