@@ -125,8 +125,8 @@ namespace lornevia.application.imaging.interactors
 
             if (presentation() == null || image() == null)
             {
-                // Returns with processing still true, so later setup and cleanup calls return
-                // early until something resets it.
+                // Leaves no current seed, so the rest of this gesture does nothing.
+                processing = false;
                 return;
             }
 
@@ -172,6 +172,10 @@ namespace lornevia.application.imaging.interactors
 
         private void moveSeed(int x, int y)
         {
+            if (currentSeed == null)
+            {
+                return;
+            }
             java.awt.Dimension dim = getEvent().cell().getSize();
 
             // Out-of-cell coordinates are clamped to the nearest edge pixel, and offEdge makes
@@ -225,7 +229,7 @@ namespace lornevia.application.imaging.interactors
 
         private void cleanup()
         {
-            if (processing)
+            if (processing || currentSeed == null)
             {
                 return;
             }
