@@ -157,9 +157,10 @@ namespace lornevia.application.imaging.interactors
 				if (string.Equals(phase, "#start", StringComparison.OrdinalIgnoreCase) && (!magEngaged))
 				{
 					start((MouseEvent) event_Renamed);
-					// Runs even when start returned early (no model, or source viewer refused), so
-					// the viewers can be captured while magEngaged is still false.
-					captureInteraction();
+					// Runs only when start engaged the glass, so the viewers are never captured
+					// while magEngaged is still false.
+					if (magEngaged)
+						captureInteraction();
 				}
 				else if (string.Equals(phase, "#continue", StringComparison.OrdinalIgnoreCase) && magEngaged)
 				{
