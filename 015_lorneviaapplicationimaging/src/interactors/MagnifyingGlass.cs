@@ -758,6 +758,7 @@ namespace lornevia.application.imaging.interactors
                                             || StringImpl.equalsIgnoreCase(units, "DISPLAY"))
                                     {
                                         list.add(ds);
+                                        break;
                                     }
                                 }
                             }
