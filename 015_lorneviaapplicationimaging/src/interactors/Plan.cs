@@ -428,9 +428,9 @@ namespace lornevia.application.imaging.interactors
                         {
                             if (belongsToPlanner(graphics[i]))
                             {
-                                String mode = graphics[i].getStringAt(0x40075011, 0, null);
-                                // getStringAt is given a null default here, so a marker without
-                                // this attribute would fail at Equals. isValidGraphic checks
+                                String mode = graphics[i].getStringAt(0x40075011, 0, "");
+                                // getStringAt is given an empty default here, so a marker without
+                                // this attribute matches no mode. isValidGraphic checks
                                 // contains first for this reason.
                                 if (mode.Equals(Plan.MODE.Rotate, StringComparison.OrdinalIgnoreCase))
                                 {
@@ -456,7 +456,7 @@ namespace lornevia.application.imaging.interactors
                         }
                         else
                         {
-                            String theMode = graphics[i].getStringAt(0x40075011, 0, null);
+                            String theMode = graphics[i].getStringAt(0x40075011, 0, "");
                             if (theMode.Equals(Plan.MODE.Rotate, StringComparison.OrdinalIgnoreCase))
                             {
                                 result = Plan.MODE.Rotate;
