@@ -214,11 +214,11 @@ namespace lornevia.application.imaging.interactors
 		{
 			base.detached(pin);
 			
-			// Unlike attach, which checks the port actor, this checks the wire, so an indexer
-			// added in attach may stay in the map.
-			if (pin.wire() is Viewer)
+			// As in attach, this checks the port actor, so the indexer added in attach is
+			// removed from the map.
+			if (pin.port().actor is Viewer)
 			{
-				Viewer viewer = (Viewer)pin.wire();
+				Viewer viewer = (Viewer)pin.port().actor;
 				viewerToIndexer.remove(viewer);
 			}
 		}
