@@ -117,8 +117,10 @@ namespace lornevia.application.imaging.interactors
 					if (presentation.contains(536940650))
 					{
 						// An existing spatial transformation is read per displayed area; if the
-						// sequence has fewer items than areas, null may be passed on.
+						// sequence has fewer items than areas, the area is skipped.
 						spatialTransformation = presentation.getDataSetAt(536940650, area, null);
+						if (spatialTransformation == null)
+							continue;
 					}
 					else
 					{
