@@ -88,9 +88,9 @@ namespace lornevia.application.imaging.interactors{
 				return false;
 			} else {
 				cell = evt.cell();
-				// The cast comes before the type check, so an event that is not a MouseEvent fails
-				// here rather than being skipped below.
-				mouseEvent = (lornevia.imaging.viewer.events.MouseEvent) evt;
+				// The conversion gives null for an event that is not a MouseEvent, and such an
+				// event is skipped below.
+				mouseEvent = evt as lornevia.imaging.viewer.events.MouseEvent;
 
 				if (evt is lornevia.imaging.viewer.events.MouseEvent) {
 					java.awt.Point point = cell.cellToScreen(new java.awt.Point(mouseEvent.getCellX(), mouseEvent.getCellY()));
