@@ -36,20 +36,24 @@ namespace lornevia.application.imaging.interactors{
 		public class ProbeFinishListener:lornevia.imaging.volume.CoordinateProbe.Listener {
 			/// <summary>
 			/// Each finished probe creates a new seed for the viewer, then stores it back. The
-			/// density is set only on density-based seeds. There is no null check on seedManager,
-			/// so a probe finishing after detach fails here.
+			/// density is set only on density-based seeds. When no seedManager is attached,
+			/// the finished probe is ignored.
 			/// </summary>
 			virtual public void  occurred(CoordinateProbe source, CoordinateProbe.ProbeReplyArgs args)
 			{
 				CoordinateProbe.FinishReplyArgs reply = (CoordinateProbe.FinishReplyArgs) args;
 					
-				SeedPoint seed = enclosingInstance.seedManager.getNewSeedPoint(enclosingInstance.getViewer());
+				lornevia.application.imaging.utilities.SeedManager manager = enclosingInstance.seedManager;
+				if (manager == null) {
+					return;
+				}
+				SeedPoint seed = manager.getNewSeedPoint(enclosingInstance.getViewer());
 				if (seed is DensityBasedSeedPoint) {
 					((DensityBasedSeedPoint) seed).setDensity(reply.probedDensity());
 				}
 				seed.setPoint(reply.probedPoint());
 				
-				enclosingInstance.seedManager.updateSeedPoint(seed);
+				manager.updateSeedPoint(seed);
 			}
 			public ProbeFinishListener(VolumeSeeder enclosingInstance)
 			{
