@@ -165,15 +165,14 @@ namespace lornevia.application
 						if (Math.Abs(xAxis.scalarproduct(normal)) > 0)
 						{
 							// Solves for the offset t where the line startPoint + t*normal crosses
-							// the x = fovMin.x face. The numerator subtracts normal·startPoint,
-							// not the x coordinate of the start point; the two agree only in some
-							// cases.
-							distance = (fovMin.x() - normal.scalarproduct(startPoint)) / normal.scalarproduct(xAxis);
+							// the x = fovMin.x face. The numerator subtracts the x coordinate of
+							// the start point.
+							distance = (fovMin.x() - startPoint.x()) / normal.scalarproduct(xAxis);
 							if (mgr.withinStack(distance))
 							{
 								intersections.add(new java.lang.Double(distance));
 							}
-							distance = (fovMax.x() - normal.scalarproduct(startPoint)) / normal.scalarproduct(xAxis);
+							distance = (fovMax.x() - startPoint.x()) / normal.scalarproduct(xAxis);
 							if (mgr.withinStack(distance))
 							{
 								intersections.add(new java.lang.Double(distance));
@@ -181,12 +180,12 @@ namespace lornevia.application
 						}
 						if (Math.Abs(yAxis.scalarproduct(normal)) > 0)
 						{
-							distance = (fovMin.y() - normal.scalarproduct(startPoint)) / normal.scalarproduct(yAxis);
+							distance = (fovMin.y() - startPoint.y()) / normal.scalarproduct(yAxis);
 							if (mgr.withinStack(distance))
 							{
 								intersections.add(new java.lang.Double(distance));
 							}
-							distance = (fovMax.y() - normal.scalarproduct(startPoint)) / normal.scalarproduct(yAxis);
+							distance = (fovMax.y() - startPoint.y()) / normal.scalarproduct(yAxis);
 							if (mgr.withinStack(distance))
 							{
 								intersections.add(new java.lang.Double(distance));
@@ -194,12 +193,12 @@ namespace lornevia.application
 						}
 						if (Math.Abs(zAxis.scalarproduct(normal)) > 0)
 						{
-							distance = (fovMin.z() - normal.scalarproduct(startPoint)) / normal.scalarproduct(zAxis);
+							distance = (fovMin.z() - startPoint.z()) / normal.scalarproduct(zAxis);
 							if (mgr.withinStack(distance))
 							{
 								intersections.add(new java.lang.Double(distance));
 							}
-							distance = (fovMax.z() - normal.scalarproduct(startPoint)) / normal.scalarproduct(zAxis);
+							distance = (fovMax.z() - startPoint.z()) / normal.scalarproduct(zAxis);
 							if (mgr.withinStack(distance))
 							{
 								intersections.add(new java.lang.Double(distance));
