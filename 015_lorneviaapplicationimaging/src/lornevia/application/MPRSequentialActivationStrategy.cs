@@ -236,8 +236,8 @@ namespace lornevia.application
 								if (StringImpl.equalsIgnoreCase(linkSets[i].getStringAt(DataAspect.PIN, 0, ""), OUTPUT))
 								{
 									rendererModel.remove(DataAspect.LINK, linkSets[i]);
+									break;
 								}
-								break;
 							}
 						}
 						// Drops the view; createRenderDataView must run again before the next
@@ -269,9 +269,9 @@ namespace lornevia.application
 					private DataNode createOutputPresentation()
 					{
 						DataNode presentation = null;
-						// The presentation comes from the model's current slice, not from
-						// currentIndex.
-						int slice = generator.getModel().getIntAt(MPRImageGenerator.Model.currentSlice, 0, 0);
+						// The presentation comes from the slice at currentIndex, the same slice
+						// as currentImage.
+						int slice = currentIndex;
 						presentation = (DataNode) generator.getPlan().presentation(new DataPoint(slice)).copy();
 						DataNode result = presentation;
 						return result;
