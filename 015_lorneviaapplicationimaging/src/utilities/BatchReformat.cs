@@ -470,10 +470,11 @@ namespace lornevia.application.imaging.utilities {
         /// <summary>
         /// The reverse of updateFOV: it takes the planner's rows and columns and derives fov =
         /// round(count x spacing). With 400 columns at 0.5 this gives 200. It always stores a
-        /// two-value FOV. Unlike updateFOV it reads pin 0 without checking for null.
+        /// two-value FOV. Like updateFOV it does nothing when pin 0 is absent.
         /// </summary>
         private void refreshFOV() {
-            DataView inputView = ((DataView) this.port("#InputPort").pin(0).wire());
+            Pin inputPin = this.port("#InputPort").pin(0);
+            DataView inputView = ((object)inputPin != null) ? ((DataView) inputPin.wire()) : null;
             if ((object)inputView != null) {
 
                 DataNode imageWrap = inputView.image(new DataPoint(0));
