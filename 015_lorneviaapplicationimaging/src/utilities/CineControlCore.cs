@@ -115,7 +115,7 @@ namespace lornevia.application.imaging.utilities
         }
         
 		public virtual bool hasCurrentViewer() {
-            bool hasViewer = getViewerType(viewer) == CineControlCore.ViewerType.NoViewer?false:true;
+            bool hasViewer = viewer == null || getViewerType(viewer) == CineControlCore.ViewerType.NoViewer?false:true;
             return hasViewer;
         }
         
@@ -296,8 +296,10 @@ namespace lornevia.application.imaging.utilities
                 } else if (cineType == CineControlCore.CineType.typeMPR || cineType == CineControlCore.CineType.type3D) {
                     // Listening and hiding measurements happen before the timer starts, so the
                     // first tick already runs with measurements hidden.
-                    listenToFinishOperation(true);
-                    hideMeasurements(true);
+                    if (status == CineControlCore.CineStatus.stop) {
+                        listenToFinishOperation(true);
+                        hideMeasurements(true);
+                    }
                     ui.startTimer();
                 }
                 status = CineControlCore.CineStatus.play;
@@ -445,6 +447,8 @@ namespace lornevia.application.imaging.utilities
                     if (count > 0) {
                         DataSet synchronizerModel = synchronizer.getModel();
                         synchronizerModel.setAt(1074221347, 0, end);
+                    } else {
+                        cineModel.setAt(1074221347, 0, end);
                     }
                 } else {
                     cineModel.setAt(1074221347, 0, end);
@@ -543,7 +547,7 @@ namespace lornevia.application.imaging.utilities
                             {
                                 for (int j = 0; j < count; j++) {
                                     DataView cineData = (DataView) ((Pin) dataViews.@get(j)).wire();
-                                    if (viewerData.Equals(cineData)) {
+                                    if (viewerData != null && viewerData.Equals(cineData)) {
                                         inCine = true;
                                         break;
                                     }
