@@ -46,9 +46,9 @@ namespace lornevia.application.imaging.utilities
             DataSet model = this.getModel();
             if (model != null)
             {
-                // The group map is rebuilt from scratch on every call, but pinNameToGroupName is
-                // not cleared here.
+                // The group map and pinNameToGroupName are rebuilt from scratch on every call.
                 this.cineGroupMap.clear();
+                this.pinNameToGroupName.clear();
                 if (model.contains(Model.group))
                 {
                     SequenceAttribute att = (SequenceAttribute) model.get(Model.group);
@@ -76,9 +76,8 @@ namespace lornevia.application.imaging.utilities
                                 {
                                     list.add(meu);
                                 }
-                                // A pin keeps the first group it was assigned to, because the map
-                                // is never cleared. Even after the model changes, a pin listed in
-                                // several groups stays tied to the earliest one.
+                                // A pin keeps the first group it was assigned to, so a pin listed
+                                // in several groups stays tied to the earliest one.
                                 if (!this.pinNameToGroupName.containsKey(pinName))
                                 {
                                     this.pinNameToGroupName.put(pinName, stringAt);
@@ -216,8 +215,11 @@ namespace lornevia.application.imaging.utilities
                             }
                             for (int j = 0; j < pinArray.Length; j++)
                             {
-                                // This assumes every member pin name matched a connected data view
-                                // pin; an unmatched member leaves a null slot in pinArray.
+                                // An unmatched member leaves a null slot in pinArray and is skipped.
+                                if (pinArray[j] == null)
+                                {
+                                    continue;
+                                }
                                 DataView view = (DataView) pinArray[j].wire();
                                 if (view != null)
                                 {
