@@ -110,10 +110,11 @@ namespace lornevia.application.imaging.utilities
 
     private static java.awt.Color blend(java.awt.Color a, java.awt.Color b, float f)
     {
-      // Blends the packed ints as a whole, not per channel, so a carry from one channel can spill
-      // into the next.
-      int blendedColour = (int)(a.getRGB() + f * (b.getRGB() - a.getRGB()));
-      return new java.awt.Color(blendedColour) ;
+      // Blends each channel separately, so no channel can spill into the next.
+      int red = (int)(a.getRed() + f * (b.getRed() - a.getRed()));
+      int green = (int)(a.getGreen() + f * (b.getGreen() - a.getGreen()));
+      int blue = (int)(a.getBlue() + f * (b.getBlue() - a.getBlue()));
+      return new java.awt.Color(red, green, blue) ;
     }
   }
 }
