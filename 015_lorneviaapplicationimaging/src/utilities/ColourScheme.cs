@@ -73,7 +73,8 @@ namespace lornevia.application.imaging.utilities
 
     private DataSet active()
     {
-      return (DataSet)sentry.getDataSet().traverse(seeker, "#scheme.active");
+      return sentry.getDataSet() == null? (DataSet)null: 
+        (DataSet)sentry.getDataSet().traverse(seeker, "#scheme.active");
     }
 
     private DataSet inherit()
@@ -83,7 +84,8 @@ namespace lornevia.application.imaging.utilities
 
     private DataSet fusion()
     { 
-      return (DataSet)sentry.getDataSet().traverse(seeker, "#scheme.fusion");
+      return sentry.getDataSet() == null? (DataSet)null: 
+        (DataSet)sentry.getDataSet().traverse(seeker, "#scheme.fusion");
     }
 
     private DataSet current(string name)
