@@ -464,7 +464,7 @@ namespace lornevia.application.imaging.utilities
             if (bestIndex >= 0)
             {
                 // check the latest offset is in range
-                int maxOffest = indexer.getNumPoints() - viewer.cellCount();
+                int maxOffest = java.lang.Math.max(0, indexer.getNumPoints() - viewer.cellCount());
                 indexer.setOffset(java.lang.Math.min(bestIndex, maxOffest));
             }
         }
