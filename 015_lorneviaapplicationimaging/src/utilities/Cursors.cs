@@ -101,15 +101,21 @@ namespace lornevia.application.imaging.utilities
 		
 
 		/// <summary>
-		/// Reads whatever the stream reports as available in one call. Icon data is converted into
+		/// Reads the stream to its end. Icon data is converted into
 		/// a cursor with the given hotspot; anything else is handed to the Windows Forms cursor
 		/// loader unchanged.
 		/// </summary>
 		public override Object newCursor(InputStream	 @is, int x, int y)
 		{
 			Cursors		thisp = this;
-			byte[]	buff = new byte[@is.available()];
-			@is.read((sbyte[])(object)buff,0,buff.Length);
+			ByteArrayOutputStream	bout = new ByteArrayOutputStream();
+			sbyte[]	chunk = new sbyte[4096];
+			int	n;
+			while ((n = @is.read(chunk, 0, chunk.Length)) > 0)
+			{
+				bout.write(chunk, 0, n);
+			}
+			byte[]	buff = (byte[])(object)bout.toByteArray();
 			if (thisp.isIcon(buff))
 			{
 				return thisp.iconToCursor(buff, x, y);
