@@ -751,6 +751,10 @@ namespace lornevia.application.imaging.utilities {
             public virtual void removeListeners() {
                 displayedAreaSentry.removeListener(displayedAreaSink);
                 registration.port(DataRegistration.DATA).removeListener(dataPortSink);
+                member.removeListener(memberSink);
+                if (view != null) {
+                    view.removeListener(dataViewSink);
+                }
             }
             /// <summary>
             /// With no member data there is no pin or point to resolve, so nothing is bound.
@@ -900,8 +904,16 @@ namespace lornevia.application.imaging.utilities {
             public Member3d(DataRegistration a, DataRegistration.Group group, DataSet member) : base(a, group, member) {
                 registration3d = a;
                 baseplaneSink = new DataRegistration.Member3d.BaseplaneSink(this);
-                baseplaneSentry = new DataSentry();
+                if (baseplaneSentry == null) {
+                    baseplaneSentry = new DataSentry();
+                }
                 baseplaneSentry.addListener(baseplaneSink);
+            }
+            public override void removeListeners() {
+                base.removeListeners();
+                if (baseplaneSentry != null) {
+                    baseplaneSentry.removeListener(baseplaneSink);
+                }
             }
             private DataSet baseplane() {
                 DataSet a = Render3dModel.getBasePlane(imageNode);
