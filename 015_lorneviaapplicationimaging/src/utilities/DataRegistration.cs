@@ -1254,7 +1254,7 @@ namespace lornevia.application.imaging.utilities
                     numberOfRowsAndColumns++;
 				
 				//If this member doesn't have Size set yet or the size has changed
-				if (member.isOperationInitialized(Operations.Size) && member.size().x() == numberOfRowsAndColumns)
+				if (member.isOperationInitialized(Operations.Size) && member.size().x() == imageSize && member.dimensions().x() == numberOfRowsAndColumns)
 					continue;
 				
 				outerInstance.logger.debug("Member: " + member.name() + ", PixelSpacing=" + System.Convert.ToString(pixelSpacing) + ", Columns&Rows=" + System.Convert.ToString(numberOfRowsAndColumns) + ".");
