@@ -279,7 +279,7 @@ namespace lornevia.application.imaging.utilities
                 System.Collections.IDictionary d = getDataSets(activations[index], pin.name());
                 // We only want to do Presentation State re-sync, and copying of
                 // starting location once. After that its in the DataView.
-                bool first = true;
+                bool first = getReferenceOperand(getRelation(activations[index])) == null;
                 System.Collections.IDictionaryEnumerator enumerator = d.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
@@ -478,6 +478,7 @@ namespace lornevia.application.imaging.utilities
                 }
                 if (!found || (removeDefault && ds == defaultActivation))
                 {
+                    o.release();
                     ops.remove(o);
                 }
             }
@@ -533,14 +534,13 @@ namespace lornevia.application.imaging.utilities
         {
             logger.debug("initializeAll() called.");
             DataSet[] relations = getRelations();
-            // An empty model returns early without clearing, so operands from a previous model
-            // stay in place.
+            // Operands from a previous model are cleared first, also when the model is empty.
+            clearOperands();
             if (relations.Length == 0)
             {
                 logger.debug("initializeAll() has no relations to initialize.");
                 return ;
             }
-            clearOperands();
             logger.debug(relations.Length + " relations to initialize.");
             for (int i = 0; i < relations.Length; i++)
             {
@@ -571,7 +571,7 @@ namespace lornevia.application.imaging.utilities
             }
             logger.debug("Initializing relation " + relationName + ".");
             // The entry must exist before initializeAllActivations runs, because initializeOperand
-            // adds to this list without checking for null.
+            // skips a relation that has none.
             relationToOperands.put(relation, new java.util.ArrayList());
             initializeAllActivations(relation);
         }
@@ -649,6 +649,11 @@ namespace lornevia.application.imaging.utilities
                 logger.warning("initializeOperand() could not find relation for activation.");
                 return ;
             }
+            if (!relationToOperands.containsKey(relation))
+            {
+                logger.warning("initializeOperand() found no operand list for relation.");
+                return ;
+            }
             String key = relation.getStringAt(Model.Relation.operation, 0, "");
             if (key.Equals(""))
             {
@@ -661,8 +666,8 @@ namespace lornevia.application.imaging.utilities
                 logger.warning("initializeOperand() encountered invalid operation [" + key + "] for relation.");
                 return ;
             }
-            // Each xpath has to select exactly one attribute. If it does not, its slot in
-            // attributes stays null, and apply later passes it to the operation as it is.
+            // Each xpath has to select exactly one attribute. If it does not, the dataset gets
+            // no operand, since the operations read every slot of attributes.
             String[] xpaths = (String[]) relation.get(Model.Relation.xpath).toArray();
             if (xpaths == null || xpaths.Length == 0)
             {
@@ -689,6 +694,10 @@ namespace lornevia.application.imaging.utilities
                     {
                         attributes[i] = (DataAttribute) nodes[0];
                     }
+                }
+                if (attributes[i] == null)
+                {
+                    return ;
                 }
             }
             // Only the first dataset of a reference activation becomes the reference operand. This
@@ -908,9 +917,22 @@ namespace lornevia.application.imaging.utilities
             while (operands_enumerator.hasNext())
             {
                 java.util.List ops = (java.util.List) operands_enumerator.next();
+                releaseOperands(ops);
                 ops.clear();
             }
             relationToOperands.clear();
+        }
+
+        /// <summary>
+        /// Detaches the attribute listeners of the specified Operands.
+        /// </summary>
+        private void  releaseOperands(java.util.List ops)
+        {
+            java.util.Iterator e = ops.iterator();
+            while (e.hasNext())
+            {
+                ((Operand) e.next()).release();
+            }
         }
 
         /// <summary>
@@ -921,6 +943,7 @@ namespace lornevia.application.imaging.utilities
             if (relationToOperands.containsKey(relation))
             {
                 java.util.List v = (java.util.List) relationToOperands.get(relation);
+                releaseOperands(v);
                 v.clear();
             }
         }
@@ -939,6 +962,7 @@ namespace lornevia.application.imaging.utilities
                 Operand o = (Operand) e.next();
                 if (o.getActivation() == activation)
                 {
+                    o.release();
                     v.remove(o);
                 }
             }
@@ -961,6 +985,7 @@ namespace lornevia.application.imaging.utilities
                     Operand o = (Operand) e2.next();
                     if (o.getDataSet() == wire || o.getDataView() == wire)
                     {
+                        o.release();
                         v.remove(o);
                     }
                 }
@@ -1323,6 +1348,15 @@ namespace lornevia.application.imaging.utilities
             }
 
 
+            /// <summary>
+            /// Stops watching the attributes of this operand.
+            /// </summary>
+            internal void  release()
+            {
+                unwatchAttributes();
+            }
+
+
             private bool ready()
             {
                 if (!enabled())
@@ -1482,13 +1516,14 @@ namespace lornevia.application.imaging.utilities
                     logger.warning("OperationTranslate received invalid number of factors.");
                     return ;
                 }
+                int offset = 0;
                 for (int i = 0; i < srcAttributes.Length; i++)
                 {
                     double[] src = getValues(srcAttributes[i]);
                     if (factors.Length > 0)
                     {
-                        // The index j starts again at zero for each attribute, so with more than
-                        // one attribute only the first src.Length factors are used each time.
+                        // The factors are read at a running offset, so each attribute uses the
+                        // factors that belong to its own values.
                         for (int j = 0; j < src.Length; j++)
                         {
                             if (isReference)
@@ -1497,14 +1532,15 @@ namespace lornevia.application.imaging.utilities
                                 // source has it added. For example, with factor 5, a reference
                                 // value of 100 becomes 95, and a linked value of 95 becomes 100
                                 // again.
-                                src[j] -= factors[j];
+                                src[j] -= factors[offset + j];
                             }
                             else
                             {
-                                src[j] += factors[j];
+                                src[j] += factors[offset + j];
                             }
                         }
                     }
+                    offset += src.Length;
                     setValues(dstAttributes[i], src);
                 }
             }
@@ -1595,7 +1631,7 @@ namespace lornevia.application.imaging.utilities
             {
                 this.owner.logger.info("Model unset.");
                 // Relations are re-initialized while the old model is still set. With no pin left,
-                // getModel returns null and initializeAllRelations returns early.
+                // getModel returns null and initializeAllRelations only clears the operands.
                 this.owner.initializeAllRelations();
                 this.owner.model.setDataSet((DataSet) null);
             }
