@@ -85,7 +85,8 @@ namespace lornevia.application.imaging.utilities
 			string context = getCurrentContext();
 			if (context != null && contextToModel.containsKey(context))
 			{
-				demographic.setModel((DataSet) contextToModel.get(context));
+				DataSet src = (DataSet) contextToModel.get(context);
+				demographic.setModel(src == null ? null : (DataSet) src.copy());
 			}
 		}
 		
