@@ -254,10 +254,11 @@ namespace lornevia.application.imaging.utilities {
             // 1; other shapes keep the first point and leave the stored index unchanged.
             if (StringImpl.equalsIgnoreCase(location, "start"))
             {
-                if (StringImpl.equalsIgnoreCase(graphicType, "ARROW") || StringImpl.equalsIgnoreCase(graphicType, "LINE"))
+                if ((StringImpl.equalsIgnoreCase(graphicType, "ARROW") || StringImpl.equalsIgnoreCase(graphicType, "LINE")) &&
+                    graphicData.Length >= 4)
                 {
-                    // This reads indices 2 and 3, so an arrow or line with a single point would
-                    // fail here.
+                    // This reads indices 2 and 3, so an arrow or line with a single point keeps
+                    // the first point.
                     labelPoint.setLocation(graphicData[2], graphicData[3]);
                     text.setAt(0x20075035, 0, 1);
                 }
