@@ -96,7 +96,7 @@ namespace lornevia.application.imaging.utilities
 				
 				int[] point = (int[]) activation.@get(Model.Activation.point).toArray();
 				System.String viewName = activation.getStringAt(Model.Activation.selected, 0, "");
-				DataSet view = getHotSpotView(viewName, hotSpotName);
+				DataSet view = getHotSpotView(hotSpotName, viewName);
 				// bak out if we can't find the right hotspot in the model
 				
 				if (!pin.Equals("") && point != null && !viewName.Equals("") && view != null && port(DATA).contains(pin))
