@@ -317,7 +317,7 @@ namespace lornevia.application.imaging.utilities
 				{
 					List<GroupMember> groupMembersForPin = getGroupMembers(pinName);
 					// find the matching GroupMember in this pin's groupMembers list (in this port)
-					for(int member = 0; member < 3; member++)
+					for(int member = 0; member < groupMembersForPin.Count; member++)
 					{
 						string memberPinName = ((GroupMember)(groupMembersForPin[member])).getPinName();
 						if (memberPinName.Equals( pinName ))
@@ -413,7 +413,7 @@ namespace lornevia.application.imaging.utilities
 			DataNode[] presentationNodes = new DataNode[3] {null,null,null};
 			
 			// create tmp variables to make calculateHotSpotValue easier to break up into multiple functions
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < 3 && i < membersForGroup.Count; i++)
 			{
 				GroupMember gm = (GroupMember)membersForGroup[i];
 				String pinName = gm.getPinName();
@@ -472,8 +472,10 @@ namespace lornevia.application.imaging.utilities
 				return;
 			
 			List<GroupMember> groupMembersForPin = getGroupMembers(pinName);
+			if (groupMembersForPin == null)
+				return;
 			// find the matching GroupMember in this pin's groupMembers list
-			for(int member = 0; member < 3; member++)
+			for(int member = 0; member < groupMembersForPin.Count; member++)
 			{
 				String memberPinName = ((GroupMember)(groupMembersForPin[member])).getPinName();
 				if (memberPinName.Equals( pinName ))
@@ -618,9 +620,9 @@ namespace lornevia.application.imaging.utilities
 					}
 				}
 			}
-			else
+			if (annotationText == null)
 			{
-				// there is no overlayAnnotation in the presentation, so this is a first update
+				// there is no text for this group in the presentation, so this is a first update
 				//create annotation
 				DataSet overlayAnnotationDS = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
 				presentationState.add(OVERLAY_ANNOTATION, overlayAnnotationDS);
