@@ -249,9 +249,12 @@ namespace lornevia.application.imaging.utilities
 					}
 				}
 			}
-			// This runs even when the viewer aspect is missing, so that the shadow state follows
+			// This runs whenever the viewer aspect is present, so that the shadow state follows
 			// the bound set.
-			updateShadow(viewer);
+			if (viewer != null)
+			{
+				updateShadow(viewer);
+			}
 		}
 		
 		private static void  unbindDataViewInsetAnnotations(DataView dv)
