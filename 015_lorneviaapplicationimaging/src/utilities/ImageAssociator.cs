@@ -374,6 +374,10 @@ namespace lornevia.application.imaging.utilities
         private void associate(DataView dvIn, DataView dvOut, global::System.String[] xpaths)
         {
             DataNode imgIn = dvIn.image(new DataPoint(0));
+            if (imgIn == null)
+            {
+                return;
+            }
             DataNode imgOut = dvOut.image(new DataPoint(0));
             // With no paths, no values are copied, but the images are still linked by the aspect
             // below.
