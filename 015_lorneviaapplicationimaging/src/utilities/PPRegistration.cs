@@ -89,7 +89,7 @@ namespace lornevia.application.imaging.utilities {
             while (ai.hasNext()) {
                 lornevia.data.model.DataSet activation = (lornevia.data.model.DataSet)(ai.next());
                 System.String value_1 = activation.getStringAt(tag, 0, "");
-                if (value == null || value.Equals(value_1)) {
+                if (value == null || value.Equals(value_1) || value.Equals(activation.getStringAt(tag, 1, ""))) {
                     this.applyActivation(activation);
                 }
             }
@@ -277,6 +277,7 @@ namespace lornevia.application.imaging.utilities {
                             break;
                         }
                         
+                        case 1695093253:
                         case 1695093254:
                         case 1695093255:
                         case 1695093256:
