@@ -54,7 +54,8 @@ namespace lornevia.application.imaging.utilities {
                 bool inLoop = true;
                 // Returning the delimiters as tokens lets the loop count empty components, so
                 // "Doe^^Jr" keeps "Jr" in the middle-name slot.
-                java.util.StringTokenizer t = new java.util.StringTokenizer(personName, "^", true);
+                int groupEnd = personName.IndexOf('=');
+                java.util.StringTokenizer t = new java.util.StringTokenizer(groupEnd >= 0 ? personName.Substring(0, groupEnd) : personName, "^", true);
                 while (t.hasMoreTokens()) {
                     System.String s = t.nextToken();
                     if (s.CompareTo("^") == 0) {
