@@ -586,8 +586,8 @@ namespace lornevia.application.imaging.utilities
                 if (isAdvancer)
                 {
                     logger.info("Removing ourselves as advancer for ContextDataView on pin [" + pin.name() + "].");
-                    // Only the advancer port is disconnected here. The validator connection made
-                    // in watchInputPin is not touched.
+                    // Both connections made in watchInputPin are disconnected here.
+                    cdv.port(VALIDATOR_PORT).disconnect(inputValidator);
                     cdv.port(ADVANCER_PORT).disconnect(inputAdvancer);
                 }
                 else
