@@ -211,9 +211,11 @@ namespace lornevia.application.imaging.utilities
 		    viewType = "AXIAL";
 
 		// For oblique views, the orientation is rebuilt from the stored normal and view direction.
-		// Both must already be present in the base plane, or the toArray calls fail.
+		// When either is missing from the base plane, no matrix is recorded.
 		if( viewType.Equals("OBLIQUE") ) {
 		    DataSet basePlane = Resetter.getBasePlane( image );
+		    if( basePlane.get( NormalDirectionTag ) == null || basePlane.get( ViewDirectionTag ) == null )
+			return;
 		    Vector normal = new Vector( (double[]) basePlane.get( NormalDirectionTag ).toArray() );
 		    Vector v = new Vector( (double[]) basePlane.get( ViewDirectionTag ).toArray() );
 		    Vector y = v.vectorproduct( normal );
