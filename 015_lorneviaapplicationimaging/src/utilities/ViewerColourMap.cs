@@ -253,6 +253,7 @@ namespace lornevia.application.imaging.utilities
 			if (schemeDataset == null && create)
 			{
 				schemeDataset = viewerDataSet.infospace().createDataSet("viewer:Scheme");
+				viewerDataSet.set(1074221573, schemeDataset);
 			}
 			return schemeDataset;
 		}
