@@ -181,10 +181,12 @@ namespace lornevia.application.imaging.utilities
 				viewers.remove(viewer);
 				viewer.port(viewerXRefPort).disconnect(crossReference);
 				viewer.port("#DataPort").disconnect(outputDataView);
-                // Removing any viewer disconnects the shared cross reference input, even when
-                // other viewers are still attached. It is reconnected only when the list next
-                // grows to exactly one viewer.
-                crossReference.port("#InputPort").disconnect(outputDataView);
+                // Removing the last viewer disconnects the shared cross reference input. It is
+                // reconnected when the list next grows to exactly one viewer.
+                if (viewers.isEmpty())
+                {
+                    crossReference.port("#InputPort").disconnect(outputDataView);
+                }
 			}
 		}
 
@@ -341,7 +343,8 @@ namespace lornevia.application.imaging.utilities
 		private void getCrossReferencePrefs(DataSet model)
 		{
 			// --- crossReference default behavior
-			DataSet[] xrefs = (DataSet[])model.@get(CROSS_REFERENCE_TAG).toArray();
+			DataAttribute xrefAttribute = model.@get(CROSS_REFERENCE_TAG);
+			DataSet[] xrefs = (xrefAttribute == null) ? null : (DataSet[])xrefAttribute.toArray();
 			// The entries are changed in place, so the defaults become part of the model that is
 			// later passed to crossReference.
 			if (xrefs != null)
@@ -609,6 +612,7 @@ namespace lornevia.application.imaging.utilities
 					model.setAt(Model.alignment, 0, XRefReformat.PATIENT_ALIGNMENT);
 				}
 
+				outer.feetFirstProperty = null;
 				DataAttribute feetFirst = model.@get(PROPERTY_TAG);
 				if (feetFirst != null)
 				{
@@ -651,7 +655,8 @@ namespace lornevia.application.imaging.utilities
 					model.setAt(Model.renderer3D, 0, dataSet);
 				}
 				// point the renderer entries at the output data pin
-				DataSet[] renderers = (DataSet[])dataSet.@get(CROSS_REFERENCE_TAG).toArray(new DataSet[0]);
+				DataAttribute rendererAttribute = dataSet.@get(CROSS_REFERENCE_TAG);
+				DataSet[] renderers = (rendererAttribute == null) ? new DataSet[0] : (DataSet[])rendererAttribute.toArray(new DataSet[0]);
 				for (int nrendrs = 0; nrendrs < renderers.Length; nrendrs++)
 				{
 					renderers[nrendrs].setAt(OUTPUT_DATA_NAME_TAG, 0, outer.outputDataPin);
@@ -687,7 +692,8 @@ namespace lornevia.application.imaging.utilities
 				// --- crossReference needs a behavior, defaults etc
 				outer.getCrossReferencePrefs(dataSet);
 				outer.crossReference.setModel(dataSet);
-				DataSet[] maps = (DataSet[])dataSet.@get(MAPS_TAG).toArray();
+				DataAttribute mapsAttribute = dataSet.@get(MAPS_TAG);
+				DataSet[] maps = (mapsAttribute == null) ? new DataSet[0] : (DataSet[])mapsAttribute.toArray();
 				// The maps are deep copied, so later edits to the model do not change the cached
 				// values.
 				outer.cachedMaps = new lornevia.data.model.DataSet[maps.Length];
@@ -1094,7 +1100,7 @@ namespace lornevia.application.imaging.utilities
         /// <summary>
         /// Predefined alignments
         /// </summary>
-        public static string PATIENT_ALIGNMENT = null;
+        public static string PATIENT_ALIGNMENT = Alignment.Patient;
 
         /// <summary>
         /// used to hold the current settings of the apps data
