@@ -129,8 +129,8 @@ namespace lornevia.application.imaging.utilities
 			double[] ro = getRotation();
 			for (int i = 0; i < inv_rotation.Length; i++)
 			{
-			    // Diagonal entries (0, 4, 8) are kept and every off-diagonal entry is negated; for
-			    // example, xy = 0.3 becomes -0.3.
+			    // Diagonal entries (0, 4, 8) are kept and every off-diagonal entry takes its mirror
+			    // across the diagonal; for example, xy takes the value of yx.
 			    switch (i)
 			    {
 				case 0:
@@ -139,7 +139,7 @@ namespace lornevia.application.imaging.utilities
 				    inv_rotation[i] = ro[i];
 				    break;
 				default:
-				    inv_rotation[i] = -ro[i];
+				    inv_rotation[i] = ro[(i % 3) * 3 + i / 3];
 				    break;
 			    }
 			}
