@@ -386,7 +386,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 				this.owner.logger.info("Output series unset.");
 				this.owner.batchActivationStrategy.deactivate();
 				// Dropping the series also discards the current output viewlet.
-				this.owner.output = null;
+				this.owner.invalidateOutput();
 				this.owner.outputSeries = null;
 			}
 
