@@ -146,6 +146,8 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 					currentCine.removeListener(cineChanged);
 				
 				// remove the model
+				if (isActivated())
+					deactivate();
 				controlModel.setDataSet(null);
 				
 				// changes means a change in activation status
@@ -232,6 +234,8 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 					}
 					
 					// remove current viewer
+					if (isActivated())
+						deactivate();
 					attachedViewer = null;
 					
 					// changes means a change in activation status
