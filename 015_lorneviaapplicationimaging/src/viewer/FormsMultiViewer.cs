@@ -254,7 +254,7 @@ namespace lornevia.application.imaging.viewer
          {
             viewerControl.disable();
          }
-         this.redraw(viewer);
+         this.redraw();
       }
       
       public virtual void enableViewerControl(lornevia.imaging.viewer.Viewer viewer, lornevia.application.imaging.viewer.MultiViewer.ViewerControl viewerControl)
@@ -263,7 +263,7 @@ namespace lornevia.application.imaging.viewer
          {
             viewerControl.enable();
          }
-         this.redraw(viewer);
+         this.redraw();
       }
       
       public virtual void removeControlFromViewer(lornevia.imaging.viewer.Viewer viewer, lornevia.application.imaging.viewer.MultiViewer.ViewerControl viewerControl)
@@ -274,13 +274,13 @@ namespace lornevia.application.imaging.viewer
             list.remove(viewerControl);
             if (list.isEmpty())
             {
-               // The list entry is dropped once empty, so redraw(viewer) below returns at once and
-               // the viewer's bounds are not restored for the removed strip.
+               // The list entry is dropped once empty; the full relayout below then gives the
+               // viewer its whole cell again.
                viewer2controls.remove(viewer);
             }
          }
          this.Controls.Remove((System.Windows.Forms.UserControl) viewerControl.control);
-         this.redraw(viewer);
+         this.redraw();
       }
       
       public virtual lornevia.imaging.viewer.Viewer getViewer(int index)
