@@ -479,8 +479,8 @@ namespace lornevia.application.imaging.viewer
                 return ;
             // Removing shifts later viewers down by one, but their model indices and "#ViewerList"
             // pin names keep their old values.
-            viewers.remove(index);
             deleteViewer(viewer);
+            viewers.remove(index);
         }
         #endregion
         #region Method getIndex
@@ -529,7 +529,10 @@ namespace lornevia.application.imaging.viewer
             if (model != null)
                 model.complete(MultiViewer.Model.template());
             else if (layout != null)
+            {
                 layout.removeListener(layoutSink);
+                layout = null;
+            }
 
             modelSentry.setDataSet(model);
             modelSentry.relay(context());
