@@ -305,8 +305,8 @@ namespace lornevia.application.imaging.viewpage
 		}
 
 		/// <summary>
-		/// A page is created only alongside a newly loaded template; a protocol whose template
-		/// already exists gets no new page here.
+		/// A page is created for every listed protocol that has no page yet, whether its template
+		/// was just loaded or already existed.
 		/// </summary>
 		private void loadMissingTemplates()
 		{
@@ -322,6 +322,9 @@ namespace lornevia.application.imaging.viewpage
 					if (!this_.hasProtocolTemplate(protocolName))
 					{
 						this_.loadProtocolTemplate(protocolName);
+					}
+					if (!this.pages.containsKey(protocolName))
+					{
 						this_.createPage(protocolName);
 					}
 				}
