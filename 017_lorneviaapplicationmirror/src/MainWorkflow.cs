@@ -170,7 +170,7 @@ namespace lornevia.application.mirror
 					
 					// Load and Review share this setup, and the entry added below blocks a second
 					// registration when the user moves between them.
-					if ((current == MainUI.Page.Review) || (current == MainUI.Page.Load))
+					if (((current == MainUI.Page.Review) || (current == MainUI.Page.Load)) && !pagesInitialized.Contains(MainUI.Page.Review))
 					{
 						product.port("#OutputPort").addListener(outputPortSink);
 						lornevia.application.imaging.utilities.SuvUtils.addListenerForSuvUpdates(new AnonymousSuvManagerListener(this));
