@@ -433,7 +433,12 @@ public abstract partial class MirrorBridge : Product, Information
     /// </summary>
     public virtual void setProduct(Product product)
     {
-        this.m_product = product;
+        Session session = 
+            ((Session)(Result.resolve(
+                ((Session)product).openSession(
+                    this.m_productIdentifier, lornevia.c4.utilities.Guid.generate()))));
+        this.m_product = 
+            (Product)session;
         this.m_results = new Dictionary<String, AsyncResult>();
         this.m_results.Add("productIdentifier", 
                          new CompletedResult(this, this.m_productIdentifier));
