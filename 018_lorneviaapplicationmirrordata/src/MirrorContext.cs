@@ -891,7 +891,13 @@ namespace lornevia.application.mirror.data
 
 					// all series from the data source are added to the arraylist
 					// containing a list of all existing series:
-					outer.allSeries.addAll(result01);
+					for (int i = 0; i < result01.size(); i++)
+					{
+						if (!outer.allSeries.contains(result01.get(i)))
+						{
+							outer.allSeries.add(result01.get(i));
+						}
+					}
 					// Steps run in a fixed order. Studies are partitioned and the image total is
 					// added up first, then the review order is applied to the master, then start
 					// begins loading. start does nothing if loading was already started.
