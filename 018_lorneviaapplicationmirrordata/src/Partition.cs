@@ -94,9 +94,9 @@ namespace lornevia.application.mirror.data
 			mirrorContext = context;
 
 			this.seriesList = new java.util.ArrayList(seriesList);
-			// This sorts the caller's list, not the copy kept in this.seriesList, so the stored
-			// series order is the input order.
-			java.util.Collections.sort(seriesList, seriesComparator);
+			// This sorts the copy kept in this.seriesList; the caller's list is left in its
+			// input order.
+			java.util.Collections.sort(this.seriesList, seriesComparator);
 
 			generateNewViews(imageComparator);
 
