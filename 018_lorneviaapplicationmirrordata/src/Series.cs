@@ -186,8 +186,9 @@ namespace lornevia.application.mirror.data
 			// Create the mpr presentation list
 			if (prSeriesNode != null)
 			{
-				// This loop reads the same children as the earlier one, so each matching state is
-				// added to the list again.
+				// This loop reads the same children as the earlier one, so the list is emptied
+				// first and each matching state appears once.
+				mprPresentationStates.clear();
 				psList = prSeriesNode.children();
 				for (int i = 0; i < psList.size(); i++)
 				{
