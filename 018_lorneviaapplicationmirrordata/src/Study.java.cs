@@ -17,7 +17,7 @@ namespace lornevia.application.mirror.data
     /// </param>
 	  public Study(MirrorContext context, lornevia.data.model.DataNode study, java.util.List series, java.util.List partitions)
 	  {
-		  // Counted once here; series added later through addPartition do not update the count.
+		  // Counted here; series added later through addPartition add to the count.
 		  imageCount = 0;
 		  this.seriesMap = new java.util.HashMap();
 		  this.context = context;
@@ -128,6 +128,7 @@ namespace lornevia.application.mirror.data
 		  // both.
 		  seriesMap.put(series.node(), series);
 		  partitionList.add(partition);
+		  imageCount += series.imageSequence().members().size();
 	  }
 
     public readonly lornevia.data.model.DataNode study;
