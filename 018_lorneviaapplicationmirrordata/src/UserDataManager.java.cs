@@ -221,21 +221,20 @@ namespace lornevia.application.mirror.data
                 if (ExportStatus.Status.succeeded.ToString().Equals(status))
                 {
                     enclosingInstance.enclosingInstance.logger.info("store succeeded for user=" + enclosingInstance.user + ", key=" + enclosingInstance.key);
-                    // This removes the listener, not the request; the listener never equals an
-                    // OutputRequest, so the pending list is not changed by it.
-                    enclosingInstance.enclosingInstance.pendingOutputs.remove(this);
+                    // This removes the request from the pending list.
+                    enclosingInstance.enclosingInstance.pendingOutputs.remove(enclosingInstance);
                     enclosingInstance.status = ExportStatus.Status.succeeded;
                 }
                 else if (ExportStatus.Status.failed.ToString().Equals(status))
                 {
                     enclosingInstance.enclosingInstance.logger.error("store failed for user=" + enclosingInstance.user + ", key=" + enclosingInstance.key);
-                    enclosingInstance.enclosingInstance.pendingOutputs.remove(this);
+                    enclosingInstance.enclosingInstance.pendingOutputs.remove(enclosingInstance);
                     enclosingInstance.status = ExportStatus.Status.failed;
                 }
                 else if (ExportStatus.Status.cancelled.ToString().Equals(status))
                 {
                     enclosingInstance.enclosingInstance.logger.info("store cancelled for user=" + enclosingInstance.user + ", key=" + enclosingInstance.key);
-                    enclosingInstance.enclosingInstance.pendingOutputs.remove(this);
+                    enclosingInstance.enclosingInstance.pendingOutputs.remove(enclosingInstance);
                     enclosingInstance.status = ExportStatus.Status.cancelled;
                 }
                 else if (ExportStatus.Status.inprocess.ToString().Equals(status))
