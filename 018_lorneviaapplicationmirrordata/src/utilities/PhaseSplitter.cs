@@ -78,7 +78,8 @@ namespace lornevia.application.mirror.data.utilities
             // location means the next phase.
             Collections.sort(list, new ImageComparator(this));
             DataNode previousImage;
-            var phaseIndex = 0;
+            var firstSortedPhase = phases.size();
+            var phaseIndex = firstSortedPhase;
             var currentLocation = getSliceLocation(previousImage = (DataNode) list.get(0));
             var currentList = new ArrayList();
             currentList.add(previousImage);
@@ -88,7 +89,7 @@ namespace lornevia.application.mirror.data.utilities
                 DataNode thisImage = (DataNode) list.get(i);
                 double thisLocation = getSliceLocation(thisImage);
                 // The same location as the run's first image moves the image to the next phase,
-                // adding a phase when needed; a new location starts again at phase 0 and becomes
+                // adding a phase when needed; a new location starts again at the first sorted phase and becomes
                 // the reference. For locations 0,0,5,5 phases are [0,5],[0,5].
                 if (closeEnough(thisLocation, currentLocation))
                 {
@@ -105,10 +106,9 @@ namespace lornevia.application.mirror.data.utilities
                 }
                 else
                 {
-                    phaseIndex = 0;
-                    // Phase 0 is the list of stereo, multiframe or the first sorted image,
-                    // depending on which groups were added first, so sorted images may join those
-                    // lists.
+                    phaseIndex = firstSortedPhase;
+                    // The first sorted phase follows any stereo and multiframe phases, so sorted
+                    // images stay out of those lists.
                     currentList = (ArrayList) phases.get(phaseIndex);
                     currentLocation = thisLocation;
                 }
