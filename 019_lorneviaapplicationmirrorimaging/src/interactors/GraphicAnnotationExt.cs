@@ -335,7 +335,7 @@ namespace lornevia.application.mirror.imaging.interactors
                 graphic.aspects((Context)ContourUtils.getInstance()).remove(0);
 
             DataNode image = this.image();
-            if (ContourUtils.isContour(annotation, graphic) && lesionManager != null &&
+            if (ContourUtils.isContour((DataSet)graphic.getAspect((Context)contextAspect, 800), graphic) && lesionManager != null &&
                 lesionManager.allowMeasurementsOnImage(image))
             {
                 OverlayData.update(contextAspect, image, presentation(), ga.getLayerId(), ContourUtils.getContourNumber(graphic));
