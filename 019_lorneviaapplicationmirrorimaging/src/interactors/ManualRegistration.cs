@@ -212,11 +212,13 @@ namespace lornevia.application.mirror.imaging.interactors
             //Find the angle we have rotated in the plane of the cell
             double theta = 0;
             // Equal vectors give a zero angle and skip acos. A point at the exact center gives a
-            // zero magnitude and a NaN angle.
+            // zero magnitude and a zero angle.
             if (!startVec.equals(curVec))
             {
                 // Unsigned angle between the vectors, in degrees; e.g. (10,0) to (0,10) gives 90.
-                theta = Math.Abs(Math.Acos(startVec.scalarproduct(curVec) / startVec.magnitude() / curVec.magnitude())) * convertToDegrees;
+                double mags = startVec.magnitude() * curVec.magnitude();
+                if (mags > 0)
+                    theta = Math.Abs(Math.Acos(Math.Max(-1.0, Math.Min(1.0, startVec.scalarproduct(curVec) / mags)))) * convertToDegrees;
             }
             //Work out direction of rotation   
             lornevia.toolkit.utility.Vector crossProd = startVec.vectorproduct(curVec.subtract(startVec));
