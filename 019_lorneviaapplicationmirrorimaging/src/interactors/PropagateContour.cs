@@ -291,7 +291,10 @@ namespace lornevia.application.mirror.imaging.interactors {
             // of other viewers, each of which has its own cell space.
             java.awt.Point screenPoint = mouseEvent.cell().cellToScreen(new java.awt.Point(mouseEvent.getCellX(), mouseEvent.getCellY()));
             Viewer.Cell cell = m_srcViewer.cell(screenPoint);
-            if (cell != null) return;
+            if (cell != null) {
+                m_dstViewer = null;
+                return;
+            }
             // The attached viewers are searched in attach order, and the first one with a cell
             // under the pointer becomes the destination. If none matches, the destination is
             // cleared, so done does nothing.
