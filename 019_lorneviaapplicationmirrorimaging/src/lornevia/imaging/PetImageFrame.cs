@@ -40,9 +40,8 @@ namespace lornevia.imaging
 			{
 				opts.remove(RAS_PIX_FMT);
 				opts.setGreyFloatScalar();
-				// Zero pixels are mapped to this tiny positive value so that zero stays reserved
-				// for the background colour.
-				opts.setScalar(MIN_POSITIVE_FLOAT);
+				// The host's rescale slope is used as the scalar; a missing slope reads as 1.0.
+				opts.setScalar((float) host().getDoubleAt(RESCALE_SLOPE, 0, 1.0));
 			}
 			
 			return opts;
