@@ -597,7 +597,7 @@ namespace lornevia.application.mirror.imaging.utilities
             Point2D c2 = null;
             // Walks the edges between stored vertices. The closing edge from the last vertex back
             // to the first is tested separately after the loop.
-            for (int i1 = 0; i1 < contourPoints.Length - 4; i1 += 2)
+            for (int i1 = 0; i1 < contourPoints.Length - 2; i1 += 2)
             {
                 c1 = new Point2D.Double(contourPoints[i1], contourPoints[i1 + 1]);
                 c2 = new Point2D.Double(contourPoints[i1 + 2], contourPoints[i1 + 3]);
