@@ -210,6 +210,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				// fail.
 				enclosingFusionView.inputDataView = (DataView) pin.wire();
 				enclosingFusionView.inputDataView.addListener(enclosingFusionView.dataViewChanged);
+				enclosingFusionView.reconfigure();
 			}
 			
 			public virtual void  disconnected(Pin pin)
