@@ -235,9 +235,9 @@ public partial class ImageContextMenu : UserControl, lornevia.application.imagin
 	/// case. When it differs, it clears all checks and ticks the item whose interaction matches.
 	/// </summary>
 	public virtual void reconfigureActiveMenuItem() {
-		// getCurrentInteraction() is called on this line before the null check below, so that
-		// check only protects the later lookup.
-		if (core != null && !core.getInteractionScheme().getCurrentInteraction().Equals(current, StringComparison.OrdinalIgnoreCase)) {
+		// getCurrentInteraction() may return null here. The static comparison allows that, and the
+		// null check below then stops the lookup.
+		if (core != null && !String.Equals(core.getInteractionScheme().getCurrentInteraction(), current, StringComparison.OrdinalIgnoreCase)) {
 			uncheckAllMenuItems();
 
 			String current_mode = core.getInteractionScheme().getCurrentInteraction();
