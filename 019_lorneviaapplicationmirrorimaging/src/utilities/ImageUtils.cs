@@ -144,11 +144,12 @@ namespace lornevia.application.mirror.imaging.utilities
             if (matcher.isMatch((DataNode)image))
             {
                 suvScale = SuvUtils.getCurrentPixelScaleValue(image);
-                // A non-positive scale is only logged. It is still used in the multiplication
-                // below, so such values scale PET pixels by zero or by a negative number.
+                // A non-positive scale is logged and replaced by 1, so such PET pixels are left
+                // unscaled.
                 if (suvScale <= 0)
                 {
                     logger.info("getPixelValuesInModalityUnits(): no suv scale information.");
+                    suvScale = 1d;
                 }
             }
 
@@ -589,6 +590,10 @@ namespace lornevia.application.mirror.imaging.utilities
         {
             DataView dataView = null;
             DataSet renderer = getRendererDataSet(viewer);
+            if (renderer == null)
+            {
+                return dataView;
+            }
             // An empty master id means the first pin on the data port is used. A named master that
             // has no pin leaves the result null.
             String masterId = renderer.getStringAt(0x40075202, 0, "");
