@@ -67,8 +67,8 @@ namespace lornevia.application.mirror.imaging.utilities
         public virtual DataSet getModel()
         {
             Port modelPort = port(MODEL);
-            // Returns null when nothing is wired, and callers such as getViewerDataSet call select
-            // on the result without a null check.
+            // Returns null when nothing is wired, so callers such as getViewerDataSet check the
+            // result before calling select on it.
             return modelPort.count() <= 0 ? null : (DataSet)modelPort.pin(0).wire();
         }
 
@@ -223,12 +223,15 @@ namespace lornevia.application.mirror.imaging.utilities
         private void addViewer(Viewer viewer, string pinName)
         {
             DataSet viewerConfig = this.getViewerDataSet(pinName);
-            string indexerPinName = viewerConfig.getStringAt(Model.Viewer.indexerPin, 0, "");
-            bool isReference = viewerConfig.getIntAt(Model.Viewer.isReference, 0, 0) == 1;
-            // Covers a viewer whose indexer is already wired; the listener added after it covers
-            // one wired later.
-            if (viewer.port("#DataPort").contains(indexerPinName))
-                this.addIndexer(viewer, indexerPinName, isReference);
+            if (viewerConfig != null)
+            {
+                string indexerPinName = viewerConfig.getStringAt(Model.Viewer.indexerPin, 0, "");
+                bool isReference = viewerConfig.getIntAt(Model.Viewer.isReference, 0, 0) == 1;
+                // Covers a viewer whose indexer is already wired; the listener added after it covers
+                // one wired later.
+                if (viewer.port("#DataPort").contains(indexerPinName))
+                    this.addIndexer(viewer, indexerPinName, isReference);
+            }
             viewer.port("#DataPort").addListener(new DataPortListener(this, viewer));
         }
 
@@ -238,6 +241,8 @@ namespace lornevia.application.mirror.imaging.utilities
             // equality matches the one added in addViewer.
             viewer.port("#DataPort").removeListener(new DataPortListener(this, viewer));
             DataSet viewerConfig = this.getViewerDataSet(pinName);
+            if (viewerConfig == null)
+                return;
             string indexerPinName = viewerConfig.getStringAt(Model.Viewer.indexerPin, 0, "");
             // Drops every map entry for this viewer whose indexer pin name matches, including the
             // reference one.
@@ -293,7 +298,10 @@ namespace lornevia.application.mirror.imaging.utilities
             DataSet ret = null;
             // The pin name is placed in the query as-is, so a name containing a quote changes the
             // expression.
-            DataEntity[] result = this.getModel().select(".//indexersync:Viewer[indexersync:viewerPin='" + pinName + "']");
+            DataSet model = this.getModel();
+            if (model == null)
+                return ret;
+            DataEntity[] result = model.select(".//indexersync:Viewer[indexersync:viewerPin='" + pinName + "']");
             if (result != null && result.Length > 0)
                 ret = (DataSet)result[0];
             return ret;
