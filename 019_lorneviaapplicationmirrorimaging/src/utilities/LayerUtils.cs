@@ -28,12 +28,12 @@ namespace lornevia.application.mirror.imaging.utilities
 			
 			//it helps to decompsoe the layer info in the form layername@userinfo
 			int index = layerId.IndexOf((System.String) "@");
-			// An index of 0 (a leading "@") is treated the same as no "@", so "@bob" yields an
-			// empty layer name.
-			if (index > 0)
+			// An index of 0 (a leading "@") gives an empty layer name, so "@bob" yields an
+			// empty layer name; an id with no "@" is the layer name itself.
+			if (index >= 0)
 				return layerId.Substring(0, (System.Int32) (index) - (0));
 			else
-				return "";
+				return layerId;
 		}
 		
 		public static System.String getUserInfo(System.String layerId)
