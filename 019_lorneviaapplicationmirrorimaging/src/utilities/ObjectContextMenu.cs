@@ -118,7 +118,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 }
                 // Aspect 804 is set by editLabel while an inline editor is open, so a second
                 // editor cannot be opened on the same graphic.
-                if (selectedOverlay.aspects(contextAspect).get(808) != null)
+                if (selectedOverlay.aspects(contextAspect).get(804) != null)
                 {
                     addEditLabelMenuItem.Enabled = false;
                 }
