@@ -62,12 +62,12 @@ namespace lornevia.application.mirror.imaging.utilities {
             if ((updater == null)) {
                 updater = new OverlayPlaneUpdater(this.factory, this.image, this.presentation, layerId, contourNumber);
                 this.overlayPlaneUpdaterList.add(updater);
+                // Visibility is forced on before addOverlay, because getBitplane returns null while
+                // hidden and the chain needs a real bitplane. It is set to the requested state only
+                // after linking.
+                updater.setVisible(true);
+                this.addOverlay(updater);
             }
-            // Visibility is forced on before addOverlay, because getBitplane returns null while
-            // hidden and the chain needs a real bitplane. It is set to the requested state only
-            // after linking.
-            updater.setVisible(true);
-            this.addOverlay(updater);
             updater.setVisible(isVisible);
             return updater;
         }
@@ -282,11 +282,11 @@ namespace lornevia.application.mirror.imaging.utilities {
             // search overlay planes for one with our aspect
             lornevia.data.model.DataSet overlayPlane = null;
             // The loop stops at the first plane that carries this aspect. If none carries it,
-            // overlayPlane still holds the last plane scanned, so it is null only when the
-            // presentation has no overlay planes at all.
+            // overlayPlane stays null.
             for (int i = 0; (i < ((lornevia.data.model.DataSet)(presentation)).sizeOf(536940645, 0)); i++) {
-                overlayPlane = ((lornevia.data.model.DataSet)(presentation)).getDataSetAt(536940645, i);
-                if (overlayPlane.aspects(context()).contains(1)) {
+                lornevia.data.model.DataSet candidate = ((lornevia.data.model.DataSet)(presentation)).getDataSetAt(536940645, i);
+                if (candidate.aspects(context()).contains(1)) {
+                    overlayPlane = candidate;
                     break;
                 }
             }
