@@ -104,7 +104,7 @@ namespace lornevia.application.mirror.imaging.utilities {
             // The level starts at -1, meaning not set yet. A stored positive level is reapplied to
             // the new transformer after a rebuild.
             if ((this.level > 0)) {
-                this.setLevel(this.level);
+                this.pvx.set(this.level, 0);
             }
         }
         
