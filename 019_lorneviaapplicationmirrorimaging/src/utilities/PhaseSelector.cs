@@ -303,6 +303,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				// reconfigurePhases does nothing while the context is null, so phases need this
 				// context before they can connect.
 				owner.mirrorContext = prod.getMirrorContext();
+				owner.reconfigurePhases();
 			}
 
 			public virtual void disconnected(Pin pin)
