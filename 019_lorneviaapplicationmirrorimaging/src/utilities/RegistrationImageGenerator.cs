@@ -195,6 +195,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			
 			// Only the first input view is connected here; the capture sink rebinds the renderer
 			// when it moves on to the next view.
+			renderer3D.port(INPUT).clear();
 			renderer3D.port(INPUT).connect("0", dataView);
 			densityRange = getDensityRange(dataView);
 			// generate the images
