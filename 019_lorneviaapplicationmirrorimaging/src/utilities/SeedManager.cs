@@ -146,6 +146,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			portal.port(SEED_INTERACTOR).addListener(interactorPortSink);
 			// get from user preferences
 			this.seedBoundingBox = Preference.getInt(ObjectImpl.getClass(this), "SeedBoundingBoxSize", 8);
+			this.delta = this.seedBoundingBox;
         }
         
         public override SeedPoint getNewSeedPoint(Viewer viewer)
