@@ -651,6 +651,10 @@ namespace lornevia.application.mirror.ui.contourcontrols
 			{
 				int childCount;
 				Viewer nextViewer = m_viewerList[m_currentViewerNum + 1];
+				if (nextViewer == null)
+				{
+					return false;
+				}
 				DataView nextView = lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(nextViewer);
 				childCount = nextView.length(0);
 				// A next viewer with no images cannot take contours.
