@@ -374,7 +374,7 @@ namespace lornevia.application.mirror.ui.datadrop
 		{
 			lornevia.data.model.DataSet m = getModel();
 			string pin = null;
-			if (m.contains(DataDrop.Model.viewer))
+			if (m != null && m.contains(DataDrop.Model.viewer))
 			{
 				int size = m.get(DataDrop.Model.viewer).size();
 				for (int i = 0; i < size; i++)
