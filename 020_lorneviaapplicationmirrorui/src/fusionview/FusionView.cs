@@ -978,7 +978,10 @@ namespace lornevia.application.mirror.ui.fusionview
 
             public virtual void connected(Pin pin)
             {
-                fusionView.getDataView((Viewer)pin.port().actor, pin.name());
+                Viewer viewer = (Viewer)pin.port().actor;
+                string dataPin = (viewer == fusionView.viewer1) ? fusionView.getDataPin1() : fusionView.getDataPin2();
+                if (!pin.name().Equals(dataPin)) return;
+                fusionView.getDataView(viewer, pin.name());
             }
 
             public virtual void disconnected(Pin pin)
