@@ -1901,7 +1901,7 @@ namespace lornevia.application.mirror.ui.layercontrols
                         for (int index = 0; index < series.getViewCount(); ++index)
                         {
                             modifyGraphics(series.review(index), userName, visible);
-                            updateOverlays(series.review(index), userName);
+                            updateAllOverlays(series.review(index), userName);
                         }
                     }
                 }
@@ -1967,7 +1967,7 @@ namespace lornevia.application.mirror.ui.layercontrols
                 activeUserName != null && !StringImpl.equals(activeUserName, ""))
             {
                 var userData = getUserData(activeUserName);
-                if (!userData.getVisible())
+                if (userData != null && !userData.getVisible())
                     setLayersVisibility(activeUserName, true);
             }
 
@@ -1994,10 +1994,11 @@ namespace lornevia.application.mirror.ui.layercontrols
             // inactive colour before the new user's turn active.
             string activeUserName = this.activeUserName;
             this.activeUserName = userName;
-            modifyGraphics(activeUserName, true);
+            var previousUserData = getUserData(activeUserName);
+            modifyGraphics(activeUserName, previousUserData == null || previousUserData.getVisible());
             var userData =
                 getUserData(userName);
-            if (!userData.getVisible())
+            if (userData != null && !userData.getVisible())
                 setLayersVisibility(userName, true);
             else
                 modifyGraphics(this.activeUserName, true);
