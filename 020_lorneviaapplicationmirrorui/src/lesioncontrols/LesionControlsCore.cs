@@ -320,7 +320,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		{
 			DataSet data = null;
 
-			if (reportPageData == null)
+			if (reportPageData == null && product != null)
 			{
 
 				DataSet dataSet = ((Actor)product).getModel();
