@@ -389,7 +389,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		}
 
 		/// <summary>
-		/// The row array is sized from the grid, but it is filled from the model's column count.
+		/// The row array is sized from the grid; model columns beyond the grid's are left out.
 		/// </summary>
 		private void addRow(int row)
 		{
@@ -397,7 +397,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 			String[] rowStrings;
 			rowStrings = new String[nCols];
 			int colsInModel = this.core.getNumberOfColumns();			
-			for(int c = 0;c < colsInModel;c++)
+			for(int c = 0;c < colsInModel && c < nCols;c++)
 			{
 				rowStrings[c] = this.core.getCellValue(row, c);
 			}
@@ -716,7 +716,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 					// Does more columns exist to be printed on the next page?
 					if((printColumnLeft[sections + 1] - printColumnLeft[currentPageBaseColumn] + dataAreaBaseOffset) > rightMargin)
 					{
-						newPageBaseColumn = sections;
+						newPageBaseColumn = (sections > currentPageBaseColumn) ? sections : sections + 1;
 						break;
 					}
 				}
