@@ -70,6 +70,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			if (m_measurementsTable != null)
 			{
 				m_measurementsTable.dispose();
+				m_measurementsTable = null;
 			}
 			
 			if (m_inputDataSource != null && m_inputDataSource.content().size() > 0)
