@@ -105,9 +105,9 @@ namespace lornevia.application.mirror.ui.measurecontrols
 								
 								for (int measureind = 0; measureind < measurements.Length; measureind++)
 								{
-									// A measurement with no structure id falls back to index 0, so
-									// it is merged into the first structure's rows.
-									int index = 0;
+									// A measurement with no structure id goes to the null
+									// structure group gathered in the first pass.
+									int index = sortedStructureIds.indexOf(null);
 									System.String identifier = null;
 									if (measurements[measureind].contains(LesionControls.Model.MeasurementSet.setId))
 									{
