@@ -207,7 +207,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 					// A measurement found in the queue again was restarted during generation. Its
 					// results would be stale, so it is not calculated here and will regenerate
 					// when its turn comes.
-					if (!Measurement.measurementsQueue.contains(Measurement.currentMeasurement))
+					if (Measurement.currentMeasurement != null && !Measurement.measurementsQueue.contains(Measurement.currentMeasurement))
 					{
 						Measurement.currentMeasurement.calculateMPRVolumeMeasurements();
 						Measurement.currentMeasurement = null;
@@ -1186,7 +1186,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		/// Finds this lesion's contour and starts a new calculation. A non-lockstep MPR view uses
 		/// only the MPR image and does nothing until that image is set. Other views use the first
 		/// image, in view order, that holds a matching contour. With no contour nothing is
-		/// calculated and the earlier results stay cleared by stop().
+		/// calculated and the earlier results are cleared.
 		/// </summary>
 		public virtual void recalculate()
 		{
@@ -1221,6 +1221,10 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			{
 				DataSet graphicObject = graphicAnnotation.getDataSetAt(7340041, 0);
 				this.calculateMeasurements(image, presentation, graphicAnnotation, graphicObject);
+			}
+			else
+			{
+				this.clearMeasurements();
 			}
 		}
 
