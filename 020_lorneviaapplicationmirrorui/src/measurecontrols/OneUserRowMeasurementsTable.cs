@@ -284,6 +284,9 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             } else {
                 lornevia.data.DataView sourceDataView = DataModelUtil.getSourceDataViewFromImage(image);
                 lornevia.data.model.DataNode sourceSeries = DataModelUtil.getSourceSeriesFromImage(image);
+                if (sourceSeries == null) {
+                    return false;
+                }
                 int size = sourceSeries.children().size();
                 Partition partition = mirrorContext.getPartition(sourceSeries);
                 if (partition != null) {
