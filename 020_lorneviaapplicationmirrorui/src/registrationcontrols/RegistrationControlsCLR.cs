@@ -491,7 +491,8 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				// registration tools.
 				this.fullyAutomatedCheckBox.Checked = false;
 			}
-			// automated holds the mode as read before the checkbox was unchecked above.
+			// automated is read again so it reflects the mode after the checkbox was unchecked above.
+			automated = this.fullyAutomatedCheckBox.Checked;
 			this.scheduleGroupBox.Enabled = automated ^ invert;
 			this.pointsGroupBox.Enabled = automated ^ invert;
 		}
