@@ -583,7 +583,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 						// At most three images are restored; the memorized arrays are indexed by
 						// the same position i.
 						if ( i == 3 )
-							return;
+							break;
 
 						DataNode image = referenceDataView.image( new Point( i ) );
 						DataSet basePlane = (DataSet) image.select( ".//volume:BasePlane" )[ 0 ];
