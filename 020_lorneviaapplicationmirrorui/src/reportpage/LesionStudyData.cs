@@ -343,10 +343,10 @@ namespace lornevia.application.mirror.ui.reportpage
                 row["StudyDate"] = (string)m_studyDateList[i];
 
                 // Institution
-                row["Institution"] = m_institutionLabel;
+                row["Institution"] = m_institution;
 
                 // Physician
-                row["Physician"] = m_physicianLabel;
+                row["Physician"] = m_physician;
 
                 // SeriesDescription
                 String serieDescription = FormattingUtils.getFormattedDate((String)m_studyDateList[i]) + " "
@@ -354,7 +354,7 @@ namespace lornevia.application.mirror.ui.reportpage
                 row["SeriesDescription"] = serieDescription;
 
                 // StudyDescription
-                row["StudyDescription"] = m_studyDescriptionLabel;
+                row["StudyDescription"] = m_studyDescription;
 
                 m_lesionSeriesDt.Rows.Add(row); // Add this Serie to the table.
 
