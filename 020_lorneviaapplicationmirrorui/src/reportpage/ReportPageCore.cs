@@ -420,7 +420,7 @@ public partial class ReportPageCore : ReportPage
 					rowReportInfo = tableReportInfo.Rows[0];
 					try
 					{
-						String notes = (String)rowReportInfo["DoctorsNotes"];
+						String notes = rowReportInfo.IsNull("DoctorsNotes") ? "" : (String)rowReportInfo["DoctorsNotes"];
 						return notes;
 					} //	end try
 					catch(System.Data.StrongTypingException)
