@@ -16,7 +16,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			
 			/** Port role for overlay image loading. */
 			
-			public const System.Int32 OVERLAYIMAGE = 0;
+			public const System.Int32 OVERLAYIMAGE = 1;
 			
 		}
 		
