@@ -204,6 +204,11 @@ namespace lornevia.application.mirror.ui.syncscroller
 			
 			DataNode series = (DataNode) viewerSeriesMap.get(viewer);
 			viewerSeriesMap.remove(viewer);
+			if ((System.Object) viewer == (System.Object) referenceViewer)
+			{
+				// The reference passes to a viewer still linked, if any.
+				referenceViewer = viewerSeriesMap.isEmpty() ? null : (Viewer) viewerSeriesMap.keySet().iterator().next();
+			}
 			
 			if (viewerSeriesMap.containsValue(series))
 			{
