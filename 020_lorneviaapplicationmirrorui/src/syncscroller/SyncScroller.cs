@@ -934,6 +934,17 @@ namespace lornevia.application.mirror.ui.syncscroller
 				this.getModel().setAt(SyncScroller.Model.policy, 0, intAt);
 				return ;
 			}
+			// drop series and groups from the previous input before adding the current ones
+			for (int p = 0; p < this.seriesList.size(); p++)
+			{
+				((DataNode)this.seriesList.get(p)).removeListener(this.seriesSink);
+			}
+			this.seriesList.clear();
+			for (int q = 0; q < this.linkGroupList.size(); q++)
+			{
+				((LinkGroup)this.linkGroupList.get(q)).unlinkAllViewers();
+			}
+			this.linkGroupList.clear();
 			// add series from input
 			java.util.Iterator iterator = this.mirrorContext.studies().iterator();
 			while (iterator.hasNext())
@@ -975,6 +986,14 @@ namespace lornevia.application.mirror.ui.syncscroller
 			// before use. With 3 groups, the next new group gets index 4.
 			this.newGroupIndex = this.linkGroupList.size();
 			DataSet model = this.getModel();
+			// While link is already on, the rebuilt groups are relinked here.
+			if (model.getIntAt(SyncScroller.Model.link, 0, 0) == 1)
+			{
+				for (int n = 0; n < this.linkGroupList.size(); n++)
+				{
+					syncScroller.linkAllViewers((LinkGroup)this.linkGroupList.get(n));
+				}
+			}
 			// autoLink only sets link. The model listener then performs the actual linking.
 			int intAt2 = model.getIntAt(SyncScroller.Model.autoLink, 0, 0);
 			if (intAt2 == 1)
