@@ -402,7 +402,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
             }
         }
 
-        /** Resyncs the toolbar when the grouping attribute of the model changes */
+        /** Resyncs the toolbar when the grouping or view attribute of the model changes */
         private class ModelChangeListener : StateChangeListener
         {
             private readonly TagBrowserDialogCLR owner;
@@ -417,9 +417,9 @@ namespace lornevia.application.mirror.ui.tagbrowser
                 bool groupingChanged = false;
                 for (int i = 0; i < e.size(); ++i)
                 {
-                    // Only attribute changes on the grouping tag trigger a resync; filter or view
+                    // Only attribute changes on the grouping or view tags trigger a resync; filter
                     // changes alone do not.
-                    if ((e.get(i) is AttributeStateChange) && (((ContentStateChange)e.get(i)).tag() == TagBrowser.Model.grouping))
+                    if ((e.get(i) is AttributeStateChange) && ((((ContentStateChange)e.get(i)).tag() == TagBrowser.Model.grouping) || (((ContentStateChange)e.get(i)).tag() == TagBrowser.Model.view)))
                     {
                         groupingChanged = true;
                     }
