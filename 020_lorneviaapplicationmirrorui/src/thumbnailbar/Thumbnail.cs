@@ -57,10 +57,10 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                     if(differences){
                         for(int j=0;j<viewCount;j++){
                             DataNode image=this.partition.review(j).image(p);
-                            // The first null image ends the whole pass, leaving any later
-                            // positions unmarked.
+                            // A null image is skipped; the remaining views and positions
+                            // are still marked.
                             if(image==null)
-                                return;
+                                continue;
                             LocaleResourceManager lrm=(LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
                             String s=lrm.getStringResource(Assembly.GetExecutingAssembly(),"lornevia.application.mirror.ui.thumbnailbar.resources.UIthumbnailbarRes","PartitionText");
                             ((DataSet)this.partition.review(j).image(p)).setAt(MirrorDictionary.Attributes.dataPartition,0,s);
@@ -70,8 +70,8 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             }
         }
         /// <summary>
-        /// Whether a position gets cleared is decided only by view zero's image, so positions
-        /// marked only in other views keep their attribute.
+        /// Clears the mark from every image that holds it; views without an image at a position
+        /// are skipped.
         /// </summary>
         public virtual void clearPartitionAttribute(){
             if(!this.partitioningEnabled)
@@ -81,10 +81,11 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                 int length=this.partition.review().length(0);
                 for(int i=0;i<length;i++){
                     DataPoint p=new DataPoint(i);
-                    DataNode image0=this.partition.review(0).image(p);
-                    if(((DataSet)image0).contains(MirrorDictionary.Attributes.dataPartition))
-                        for(int j=0;j<viewCount;j++)
-                            ((DataSet)this.partition.review(j).image(p)).remove(MirrorDictionary.Attributes.dataPartition);
+                    for(int j=0;j<viewCount;j++){
+                        DataNode image=this.partition.review(j).image(p);
+                        if(image!=null&&((DataSet)image).contains(MirrorDictionary.Attributes.dataPartition))
+                            ((DataSet)image).remove(MirrorDictionary.Attributes.dataPartition);
+                    }
                 }
             }
         }
