@@ -503,9 +503,8 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 		public virtual Control getControl(int position)
 		{
 			Control control;
-			// Position 0 gives null as well as positions out of range, so the first control can
-			// never be returned from here.
-			if (position <= 0 || position >= this.barControls.size())
+			// Positions out of range give null.
+			if (position < 0 || position >= this.barControls.size())
 			{
 				control = null;
 			}
