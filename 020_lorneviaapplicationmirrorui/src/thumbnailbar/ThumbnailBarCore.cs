@@ -1800,11 +1800,17 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 				IResponseProduct product = (IResponseProduct)pin.wire();
 				// The data broker listener is added to the new context, which makes new data call
 				// createNewThumbnails.
+				if (outerInstance.mirrorContext != null) {
+					((lornevia.application.data.DataContext)outerInstance.mirrorContext).removeListener(outerInstance.dataBrokerSink);
+				}
 				outerInstance.mirrorContext = product.getMirrorContext();
 				((lornevia.application.data.DataContext)outerInstance.mirrorContext).addListener(outerInstance.dataBrokerSink);
 			}
 
 			public virtual void disconnected(Pin pin) {
+				if (outerInstance.mirrorContext != null) {
+					((lornevia.application.data.DataContext)outerInstance.mirrorContext).removeListener(outerInstance.dataBrokerSink);
+				}
 				outerInstance.mirrorContext = null;
 			}
 		}
