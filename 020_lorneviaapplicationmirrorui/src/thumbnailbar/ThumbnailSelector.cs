@@ -181,11 +181,10 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                             thumbnailbar.selectThumbnail(nextSelection);
                             activeSelection.setAt(ThumbnailBar.Model.Output.active, 0, "false");
                         }
-                        // numThumbnailsInGroup still holds the size of the group where the scan
-                        // stopped, not the size of groupCount after it has moved on. At the last
-                        // thumbnail of the last group the position stays put, and later viewers
-                        // get that same thumbnail again.
-                        if ((colCount < (numThumbnailsInGroup - 1))) {
+                        // The size of the group at groupCount decides when the walk moves on. At
+                        // the last thumbnail of the last group the position stays put, and later
+                        // viewers get that same thumbnail again.
+                        if ((colCount < (((ThumbnailGroup)(thumbGroups.get(groupCount))).getThumbnails().size() - 1))) {
                             colCount = (colCount + 1);
                         }
                         else {
