@@ -323,7 +323,7 @@ public partial class ToolbarCore : ViewingControls
       return;
     DataSet dataSet2 = sequenceAttribute2.@get(0);
     SequenceAttribute sequenceAttribute3 = (SequenceAttribute) dataSet2.@get(InteractionScheme.Model.interaction);
-    for (int index = 0; index < ((DataAttribute) sequenceAttribute3).size(); ++index)
+    for (int index = 0; sequenceAttribute3 != null && index < ((DataAttribute) sequenceAttribute3).size(); ++index)
     {
       DataSet dataSet3 = sequenceAttribute3.@get(index);
       string stringAt = dataSet3.getStringAt(1074221056, 0);
@@ -339,7 +339,7 @@ public partial class ToolbarCore : ViewingControls
     {
       DataSet dataSet3 = sequenceAttribute4.@get(index1);
       SequenceAttribute sequenceAttribute5 = (SequenceAttribute) dataSet3.@get(InteractionScheme.Model.interaction);
-      for (int index2 = 0; index2 < ((DataAttribute) sequenceAttribute5).size(); ++index2)
+      for (int index2 = 0; sequenceAttribute5 != null && index2 < ((DataAttribute) sequenceAttribute5).size(); ++index2)
       {
         DataSet dataSet4 = sequenceAttribute5.@get(index2);
         string stringAt = dataSet4.getStringAt(1074221056, 0);
