@@ -196,7 +196,7 @@ namespace lornevia.application.telleren
 					// Load and Review share one output port listener and one SUV listener. Review
 					// is marked as initialized when either page first appears, so showing the
 					// other page later does not add them a second time.
-					if (page == MainUI.Page.Review || page == MainUI.Page.Load)
+					if ((page == MainUI.Page.Review || page == MainUI.Page.Load) && !pagesInitialized.contains(MainUI.Page.Review))
 					{
 						this.product.port("#OutputPort").addListener(outputPortSink);
 						SuvUtils.addListenerForSuvUpdates(new SuvManagerListenerInnerClass(this));
