@@ -624,7 +624,7 @@ public partial class Telleren : ProductBase,IResponseProduct
 			// Only visible items whose label contains "host" are put on the host menu. Their names
 			// are recorded so removeMenuFromHost can remove exactly these.
 			DataEntity[] hostItems = menu.select("//mainmenu:Item[fn:contains(config:label, 'host') and mainmenu:visible=1]");
-			if (hostItems != null && hostItems.Length > 0)
+			if (hostItems != null && hostItems.Length > 0 && hostMenuItems.size() == 0)
 			{
 				getMenuService().addListener(hostMenuListener);
 				for (int i = 0; i < hostItems.Length; ++i)
@@ -782,7 +782,7 @@ public partial class Telleren : ProductBase,IResponseProduct
 					
 					// After Load, reaching Review again does nothing, because Review was recorded
 					// as set up; this avoids a second PortChain or second connections.
-					if (currentPage == MainUI.Page.Review || currentPage == MainUI.Page.Load)
+					if ((currentPage == MainUI.Page.Review || currentPage == MainUI.Page.Load) && !pagesInitialized.contains(MainUI.Page.Review))
 					{
 						initializeProgress();
 						portChain = new PortChain();
