@@ -109,6 +109,7 @@ namespace lornevia.application.telleren
 			
 			// get the mappable modalities so they can be included in the reject reason.
 			System.String[] modalities = workflowSelector.getModalities();
+			reasonParam = "";
 			for (int i = 0; i < modalities.Length; i++)
 			{
 				// The list reads "A and B" for two modalities and "A, B, and C" for three or more.
@@ -128,9 +129,8 @@ namespace lornevia.application.telleren
 				}
 				reasonParam += modalities[i];
 			}
-			// Each rejected node appends its modality list to reasonParam and then wraps it in the
-			// message format again, so two rejections before reset() nest the first message inside
-			// the second.
+			// Each rejected node rebuilds reasonParam from its modality list and then wraps it in the
+			// message format, so the reason reflects the latest rejection.
 			reasonParam = System.String.Format(getResourceString("ReasonParamMsg"), new System.Object[]{workflow, reasonParam});
 			
 			// The cast assumes every node that reaches this point is a DataSet.
