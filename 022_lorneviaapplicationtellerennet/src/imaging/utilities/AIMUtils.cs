@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using lornevia.core;
@@ -106,19 +107,19 @@ namespace lornevia.application.telleren.net.imaging.utilities
             basePlane.add(m_basePlaneGeometry);
             
             double[] originVector = new double[] {
-				Convert.ToDouble(origin.Attributes["x"].Value), 
-				Convert.ToDouble(origin.Attributes["y"].Value), 
-				Convert.ToDouble(origin.Attributes["z"].Value) 
+				Convert.ToDouble(origin.Attributes["x"].Value, CultureInfo.InvariantCulture), 
+				Convert.ToDouble(origin.Attributes["y"].Value, CultureInfo.InvariantCulture), 
+				Convert.ToDouble(origin.Attributes["z"].Value, CultureInfo.InvariantCulture) 
 			};
             double[] vectorXVector = new double[] {
-				Convert.ToDouble(vectorX.Attributes["x"].Value), 
-				Convert.ToDouble(vectorX.Attributes["y"].Value), 
-				Convert.ToDouble(vectorX.Attributes["z"].Value) 
+				Convert.ToDouble(vectorX.Attributes["x"].Value, CultureInfo.InvariantCulture), 
+				Convert.ToDouble(vectorX.Attributes["y"].Value, CultureInfo.InvariantCulture), 
+				Convert.ToDouble(vectorX.Attributes["z"].Value, CultureInfo.InvariantCulture) 
 			};
             double[] vectorYVector = new double[] {
-				Convert.ToDouble(vectorY.Attributes["x"].Value), 
-				Convert.ToDouble(vectorY.Attributes["y"].Value), 
-				Convert.ToDouble(vectorY.Attributes["z"].Value) 
+				Convert.ToDouble(vectorY.Attributes["x"].Value, CultureInfo.InvariantCulture), 
+				Convert.ToDouble(vectorY.Attributes["y"].Value, CultureInfo.InvariantCulture), 
+				Convert.ToDouble(vectorY.Attributes["z"].Value, CultureInfo.InvariantCulture) 
 			};
 
             // 3D plane
@@ -408,7 +409,10 @@ namespace lornevia.application.telleren.net.imaging.utilities
                 XmlDocument singleAnnotDoc = new XmlDocument();
 
                 // Append XML header that some serializer require
-                singleAnnotDoc.AppendChild(singleAnnotDoc.ImportNode(xmlDec, true));
+                if (xmlDec != null)
+                {
+                    singleAnnotDoc.AppendChild(singleAnnotDoc.ImportNode(xmlDec, true));
+                }
                 singleAnnotDoc.AppendChild(singleAnnotDoc.ImportNode(n, true));
                 string singleAnnotString = getXmlDocString(singleAnnotDoc);
 
@@ -664,8 +668,8 @@ namespace lornevia.application.telleren.net.imaging.utilities
                 for (int j = 0; j < pointCount; j += 2)
                 {
                     XmlNode point = (XmlNode)points[j / 2];
-                    float x = (float)Convert.ToDouble(point.Attributes["x"].Value);
-                    float y = (float)Convert.ToDouble(point.Attributes["y"].Value);
+                    float x = (float)Convert.ToDouble(point.Attributes["x"].Value, CultureInfo.InvariantCulture);
+                    float y = (float)Convert.ToDouble(point.Attributes["y"].Value, CultureInfo.InvariantCulture);
                     pointData[j] = x;
                     pointData[j + 1] = y;
                 }
@@ -744,8 +748,8 @@ namespace lornevia.application.telleren.net.imaging.utilities
                 XmlNode coord = text.SelectSingleNode(".//" + aimPre + ":SpatialCoordinate", nsm);
                 if (coord != null)
                 {
-                    float x = (float)Convert.ToDouble(coord.Attributes["x"].Value);
-                    float y = (float)Convert.ToDouble(coord.Attributes["y"].Value);
+                    float x = (float)Convert.ToDouble(coord.Attributes["x"].Value, CultureInfo.InvariantCulture);
+                    float y = (float)Convert.ToDouble(coord.Attributes["y"].Value, CultureInfo.InvariantCulture);
                     textSpec.set(0x00700014, new float[] { x, y });
                 }
                 textSet.add(textSpec);
