@@ -229,7 +229,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 			DataSet contour = null;
 			// Images of the view holding the current image are searched in order; the first
 			// matching contour is returned, or null.
-			for (int i = 0; i < localDataView.length(0); i++)
+			for (int i = 0; localDataView != null && i < localDataView.length(0); i++)
 			{
 				DataNode image = localDataView.image(new DataPoint(i));
 				DataNode presentation = localDataView.presentation(image);
