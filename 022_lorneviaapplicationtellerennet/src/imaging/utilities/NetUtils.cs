@@ -196,9 +196,11 @@ namespace lornevia.application.telleren.net.imaging.utilities
 
         private static void appendAnnotatedPresentations(LockStepDataViewReflector lockStepDataView, DataSet mprImage, java.util.List presentations)
 		{
-			// dataView returns null when the image lacks an acquired-view tag, and view is used
-			// here without a check.
+			// dataView returns null when the image lacks an acquired-view tag; such an image
+			// adds no presentations.
 			DataView view = dataView(lockStepDataView, mprImage);
+			if (view == null)
+				return;
 			for (int i = 0; i < view.length(0); i++)
 			{
 				DataPoint at = new DataPoint(i);
