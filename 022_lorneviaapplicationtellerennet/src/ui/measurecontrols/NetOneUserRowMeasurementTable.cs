@@ -89,6 +89,10 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 			((NetMeasureControlsCore) core).getLesionManager().removeListener(lesionChanged);
 			if (!this.core.lesions2D())
 			{
+				for (int i = 0; i < dataViewList.size(); i++)
+				{
+					((DataSource) dataViewList.get(i)).removeListener(this.dataViewChanged);
+				}
 				dataViewList = new ArrayList();
 			}
 			DataSet dataSet = ((Actor) ((NetMeasureControlsCore) core).getLayerManager()).getModel();
@@ -104,6 +108,7 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 		{
 			NetOneUserRowMeasurementTable instance = this;
 			this.core.ClearTable();
+			stopMeasurements(rowList);
 			rowList.clear();
 			tableUserName = core.getActiveUserName();
 			if (!core.hasInput())
@@ -135,6 +140,11 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 						for (int j = 0; j < lockstepDataView.length(0); j++)
 						{
 							DataView reviewView = NetUtils.dataView(lockstepDataView, (DataSet) lockstepDataView.image(new DataPoint(j)));
+							// An image without the acquired-view tag has no member view.
+							if (reviewView == null)
+							{
+								continue;
+							}
 							// Lesion data is created for lock-step MPR members before rows are
 							// built for the same view.
 							if (reviewView is LockStepMpr)
@@ -221,6 +231,10 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 			{
 				DataNode series = ImageUtils.getSeries((DataSource) dataView);
 				partition = mirrorContext.getPartition(series);
+				if (partition == null)
+				{
+					return ;
+				}
 				givenDataView = partition.review();
 			}
 			else if (dataView is LockStepDataViewReflector)
