@@ -252,12 +252,18 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 
 		private void modeComboBox_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			this.core.setProperty(537350416, MPRControls.MPR_RENDER_MODE[this.modeComboBox.SelectedIndex]);
+			if (this.modeComboBox.SelectedIndex >= 0)
+			{
+				this.core.setProperty(537350416, MPRControls.MPR_RENDER_MODE[this.modeComboBox.SelectedIndex]);
+			}
 		}
 
 		private void interpolationComboBox_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			this.core.setProperty(537350405, MPRControls.MPR_RENDER_INTERP[this.interpolationComboBox.SelectedIndex]);
+			if (this.interpolationComboBox.SelectedIndex >= 0)
+			{
+				this.core.setProperty(537350405, MPRControls.MPR_RENDER_INTERP[this.interpolationComboBox.SelectedIndex]);
+			}
 		}
 
 		/// <summary>
