@@ -517,7 +517,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 					else
 					{
 						DataAttribute dataAttribute = mPRControlsCore.get(dataSet, tag);
-						str1 = dataAttribute.getAt(0).ToString();
+						str1 = (dataAttribute == null ? str : dataAttribute.getAt(0).ToString());
 					}
 				}
 			}
