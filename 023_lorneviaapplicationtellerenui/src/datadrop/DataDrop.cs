@@ -94,7 +94,7 @@ namespace lornevia.application.telleren.ui.datadrop
                 {
                     return java.lang.Class.FromType(typeof(DataDrop.Model.Infoset));
                 }
-                [com.ms.vjsharp.cor.JavaFlags(10), com.ms.vjsharp.cor.JavaFlags(10)]
+                [com.ms.vjsharp.cor.JavaFlags(10)]
                 public static int tag(String name)
                 {
                     // The tag comes from the attribute definition registered under this name in
