@@ -370,6 +370,10 @@ namespace lornevia.application.telleren.ui.datadrop
 		{
 			string pin = this.getPin(viewer, DataDrop.Model.Viewer.outputPin);
 			DataSet output = this.getOutput(pin);
+			if (output == null)
+			{
+				return false;
+			}
 			DataAttribute dataAttribute = output.get(ThumbnailBar.Model.Output.inputPin);
 			ArrayList array = this.getArray((StringAttribute)((System.Object)dataAttribute));
 			// An output with no declared input pins accepts any drop, even one that does not come
@@ -701,7 +705,7 @@ namespace lornevia.application.telleren.ui.datadrop
 			while (i < num)
 			{
 				DataSet output = this.getOutput(pins[i]);
-				string stringAt = output.getStringAt(ThumbnailBar.Model.Output.active, 0, Boolean.FALSE.ToString());
+				string stringAt = (output == null) ? active : output.getStringAt(ThumbnailBar.Model.Output.active, 0, Boolean.FALSE.ToString());
 				// The value is written only when it differs ignoring case, so an unchanged flag
 				// does not raise another model change event. A missing value counts as false.
 				if (!StringImpl.equalsIgnoreCase(stringAt, active))
@@ -904,9 +908,14 @@ namespace lornevia.application.telleren.ui.datadrop
 		[JavaFlags(4)]
 		public virtual void connectOutputData()
 		{
-			// This expects a model on the model port; the model port listener calls it only after
-			// a data set has been connected.
-			DataAttribute dataAttribute = this.getModel().get(DataDrop.Model.viewer);
+			// Nothing is done without a model on the model port; the model port listener calls it
+			// only after a data set has been connected.
+			DataSet model = this.getModel();
+			if (model == null)
+			{
+				return;
+			}
+			DataAttribute dataAttribute = model.get(DataDrop.Model.viewer);
 			if (dataAttribute == null)
 			{
 				return;
