@@ -1147,7 +1147,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			while (enum_Renamed.MoveNext())
 			{
 				ToolStripItem item = (ToolStripItem)enum_Renamed.Current;
-				updateImage(item, true);
+				updateImage(item, getChecked(item));
 			}
 		}
 
@@ -1637,13 +1637,13 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			}
 			if (@checked)
 			{
-				// Only the checked state updates the image; unchecking restores the back colour
-				// but leaves the down image in place.
+				// Both states update the image; unchecking also restores the back colour.
 				updateImage(item, @checked);
 				item.BackColor = buttonPressedBackColour;
 			}
 			else
 			{
+				updateImage(item, @checked);
 				item.BackColor = buttonBackColour;
 			}
 		}
