@@ -2948,7 +2948,7 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public override AsyncResult getDescription()
 		{
-			return new lornevia.c4.utilities.CompletedResult(this, getProductDescription() + " Host");
+			return new lornevia.c4.utilities.CompletedResult(this, Result.resolveAsString(getProductDescription()) + " Host");
 		}
 		
 		/// <summary>
