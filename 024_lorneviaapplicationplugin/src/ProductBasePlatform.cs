@@ -747,11 +747,13 @@ namespace lornevia.application.plugin
 				if (platform.windowShouldFill())
 				{
 					
-					// Writes into the array received from the watcher; the zeroed origin is what
-					// windowPositionChanged receives below.
-					position[0] = 0;
-					position[1] = 0;
-					platform.windowPlacement.setPosition(position);
+					// Writes into a copy of the array received from the watcher, so
+					// windowPositionChanged below receives the parent's real origin.
+					System.Int32[] childPosition = (System.Int32[])position.Clone();
+
+					childPosition[0] = 0;
+					childPosition[1] = 0;
+					platform.windowPlacement.setPosition(childPosition);
 				}
 				
 				if (platform.parentHasControl())
