@@ -229,13 +229,13 @@ namespace lornevia.application.plugin.installer
                 Preference.getString(java.lang.Class.FromType(typeof(Root)),
                 BaseInstallerProperties.SOURCEDIR_IPROPERTY,
                 "").Trim();
-            // For example, source "D:\setup" runs cmd /c "D:\setup\SetupCertificates.bat" Client
-            // D:\setup. Only the batch path is quoted.
+            // For example, source "D:\setup" runs cmd /c ""D:\setup\SetupCertificates.bat" Client
+            // "D:\setup"". The batch path and the source directory are both quoted.
             String batch = sourceDir + "\\SetupCertificates.bat";
             String args =
-                "/c \"" + batch + "\" " +
+                "/c \"\"" + batch + "\" " +
                 "Client" + " " +
-                sourceDir;
+                "\"" + sourceDir + "\"\"";
             System.Diagnostics.Process p = System.Diagnostics.Process.Start("cmd.exe", args);
             // The step blocks until the certificate batch ends. Its exit code is not read.
             p.WaitForExit();
