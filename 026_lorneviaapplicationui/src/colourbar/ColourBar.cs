@@ -123,6 +123,7 @@ namespace lornevia.application.ui.colourbar
 			if (scheme == null)
 			{
 				scheme = root.infospace().createDataSet("viewer:Scheme");
+				root.setAt(1074221573, 0, scheme);
 			}
 			scheme.set(1074221060, colourMap);
 		}
@@ -255,9 +256,10 @@ namespace lornevia.application.ui.colourbar
 			
 			public  virtual int read(long buffer,int count)
 			{
-				// The position is not advanced here, so repeated reads return the same bytes until
-				// setPosition is called.
+				// The position advances by the bytes fetched, so repeated reads walk through the
+				// stream until 0 bytes are returned at the end.
 				int numberOfFetchedBytes = hub.read(buffer, position, count);
+				position += numberOfFetchedBytes;
 				return numberOfFetchedBytes;
 			}
 			
