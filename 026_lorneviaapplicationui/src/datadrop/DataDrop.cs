@@ -112,7 +112,6 @@ namespace lornevia.application.ui.datadrop
 				}
 				
 				[JavaFlags(10)]
-				[JavaFlags(10)]
 				public static int tag(string name) {
 					int value = instance.getAttributeDefinition(name).getTag();
 					return value;
