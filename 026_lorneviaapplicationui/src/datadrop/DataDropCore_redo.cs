@@ -36,6 +36,7 @@ namespace lornevia.application.ui.datadrop
 		/// it.
 		/// </summary>
 		java.util.HashMap dvListenerMap;
+		java.util.HashMap currencyListenerMap = new java.util.HashMap();
 		public ThumbnailBar thumbnailBar;
 		#endregion
 
@@ -56,6 +57,9 @@ namespace lornevia.application.ui.datadrop
 			//For e.g. is a PD Macula thumbnail data allowed to be output on the Cfp output pin
 			String outpin = getPin(viewer, DataDrop.Model.Viewer.outputPin);
 			DataSet vOutputSet = c.getOutput(outpin);
+			if (vOutputSet == null)
+			{ return false;
+			}
 
 			DataAttribute att = vOutputSet.get(ThumbnailBar.Model.Output.inputPin);
 			ArrayList allowedPinArray = c.getArray((StringAttribute)att);
@@ -207,6 +211,10 @@ namespace lornevia.application.ui.datadrop
 		 */
 		public virtual void connectOutputData() 
 		{
+			if (getModel() == null)
+			{
+				return;
+			}
 			
 			DataAttribute viewerAttribute = getModel().get(DataDrop.Model.viewer);
 			if (viewerAttribute == null)
@@ -240,6 +248,10 @@ namespace lornevia.application.ui.datadrop
 		/// </summary>
 		public virtual void connectOutputData(Viewer viewer) 
 		{
+			if (getModel() == null)
+			{
+				return;
+			}
 			DataAttribute viewerAttribute = getModel().get(DataDrop.Model.viewer);
 			if (viewerAttribute == null)
 			{
@@ -321,17 +333,33 @@ namespace lornevia.application.ui.datadrop
 			// Takes the first currency node; this assumes the viewer model always has one.
 			DataSet currency = (DataSet)(viewer.getModel().select( "./viewer:currency/viewer:Currency")[0]);
 			currency.addListener(curListener);
+			currencyListenerMap.put(viewer, curListener);
 			// Reacting to currency changes starts now; the output is connected after the listener
 			// is in place.
 			connectOutputData(viewer);
 		}
 		
 		/// <summary>
-		/// Only the data-port listener is detached here; the currency and data-view listeners stay
-		/// attached.
+		/// Detaches the data-port, currency and data-view listeners added for this viewer.
 		/// </summary>
 		public virtual void removeViewer(Viewer viewer) 
 		{
+			if (currencyListenerMap.containsKey(viewer))
+			{
+				DataSet currency = (DataSet)(viewer.getModel().select( "./viewer:currency/viewer:Currency")[0]);
+				currency.removeListener((CurrencyListener)currencyListenerMap.get(viewer));
+				currencyListenerMap.remove(viewer);
+			}
+			java.util.Iterator iterator = viewer.port("#DataPort").pins().iterator();
+			while (iterator.hasNext())
+			{
+				Object dvObj = ((Pin)iterator.next()).wire();
+				if (dvObj is DataView && dvListenerMap.containsKey(dvObj))
+				{
+					((DataView)dvObj).removeListener((DataViewListener)dvListenerMap.get(dvObj));
+					dvListenerMap.remove(dvObj);
+				}
+			}
 			if (viewerPortListenerMap.containsKey(viewer)) 
 			{
 				DataPortListener dataPortListener = (DataPortListener)
@@ -573,6 +601,10 @@ namespace lornevia.application.ui.datadrop
 			//set the output model active attribute
 			String viewerOutputPin = getPin(viewer, DataDrop.Model.Viewer.outputPin);
 			DataSet outputModel = c.getOutput(viewerOutputPin);
+			if (outputModel == null)
+			{
+				return;
+			}
 			// An output without an active flag counts as false, so setting false on it causes no
 			// write.
 			String curActive = outputModel.getStringAt(ThumbnailBar.Model.Output.active, 0, java.lang.Boolean.FALSE.ToString());
@@ -618,6 +650,10 @@ namespace lornevia.application.ui.datadrop
 			}
 			String viewerOutputPin = getPin(viewer, DataDrop.Model.Viewer.outputPin);
 			DataSet outputModel = c.getOutput(viewerOutputPin);
+			if (outputModel == null)
+			{
+				return;
+			}
 			outputModel.setAt(ThumbnailBar.Model.Output.thumbnailPin, 0, thumbnailPin);
 		}
 
@@ -741,6 +777,10 @@ namespace lornevia.application.ui.datadrop
 				}
 				// The active pin is marked before the listener is attached.
 				outer.setActivePin(viewer, pin.name());
+				if (!(pin.wire() is DataView))
+				{
+					return;
+				}
 				DataView dv = (DataView)pin.wire();
 				dv.addListener(listener);
 				outer.dvListenerMap.put(dv, listener);
@@ -749,8 +789,13 @@ namespace lornevia.application.ui.datadrop
 			public virtual void disconnected(Pin pin) 
 			{
 				outer.removeActivePin(viewer, pin.name());
+				if (!(pin.wire() is DataView))
+				{
+					return;
+				}
 				DataView dv = (DataView)pin.wire();
-				dv.removeListener(listener);
+				DataViewListener dvl = (DataViewListener)outer.dvListenerMap.get(dv);
+				dv.removeListener(dvl != null ? dvl : listener);
 				outer.dvListenerMap.remove(dv);
 			}
 		} // class DataPortListener
