@@ -68,18 +68,18 @@ namespace lornevia.application.ui.dicomcontrols {
                     cursor = cursor.getParent();
                 }
 
-                // When no usable key is found, a wildcard value is set on this tag so the request
-                // still carries a key.
+                // When no usable key is found, no move is requested.
                 if (!found) {
-                    node.setKey(0x00100020, "*");
+                    getLogger().error("No key found on source record, transfer not requested");
+                    node.abort();
+                    return;
                 }
                 
                 try {  
                     DcmOperationResult moveOp = node.move(destAE, progressLogger);
-                    // The association is released right after the move is issued. The result is
-                    // then awaited through the handler.
-                    node.release();
+                    // The result is awaited through the handler, then the association is released.
                     handler.waitResult(moveOp);
+                    node.release();
 
                     if (handler.validateOperation(moveOp)) {
                         getLogger().debug("Transfer completed");
