@@ -85,6 +85,7 @@ public class DbsP10importer : DicomImportControlsCore.P10Importer
 	{
 		lock (fileQueue) {
 			fileQueue.clear();
+			studyToFileCountMap.clear();
 		}
 		master.stop();
 	}
@@ -173,8 +174,10 @@ public class DbsP10importer : DicomImportControlsCore.P10Importer
 			if (studyUID != null && studyUID.Length > 0)
 			{
 				int n = fileList.size();
-				// The count is replaced, not added, so a second call for the same study overwrites
-				// the earlier total, and the value is never lowered as files are written.
+				if (studyToFileCountMap.containsKey(studyUID))
+					n += ((java.lang.Integer) studyToFileCountMap.get(studyUID)).intValue();
+				// The count is added to any earlier total for the study, and it is lowered as files
+				// are taken from the queue.
 				studyToFileCountMap.put(studyUID, new java.lang.Integer(n));
 			}
 
@@ -221,22 +224,38 @@ public class DbsP10importer : DicomImportControlsCore.P10Importer
 
 		public void run()
 		{
-			// The queue stays locked while files are written and executed, so callers that query
-			// or add to the queue wait for the whole batch.
+			// The queue is locked only while a batch is taken from it; files are written and
+			// executed outside the lock, so callers that query or add to the queue do not wait.
+			ArrayList batch = new ArrayList();
 			lock (importer.fileQueue)
 			{
-				if (importer.fileQueue.size() > 0)
+				int remaining = importer.fileQueue.size();
+				// Stops at the batch limit or when the queue is empty; files left beyond the
+				// limit are taken by a follow-up task.
+				for (int num = 0; (importer.maxFilesPerTransaction < 0 || num < importer.maxFilesPerTransaction) && remaining > 0; num++, remaining--)
+				{
+					QueueEntry entry = (QueueEntry) importer.fileQueue.remove(0);
+					batch.add(entry);
+					if (entry.studyUid != null && importer.studyToFileCountMap.containsKey(entry.studyUid))
+					{
+						int c = ((java.lang.Integer) importer.studyToFileCountMap.get(entry.studyUid)).intValue() - 1;
+						if (c > 0)
+							importer.studyToFileCountMap.put(entry.studyUid, new java.lang.Integer(c));
+						else
+							importer.studyToFileCountMap.remove(entry.studyUid);
+					}
+				}
+			}
+			{
+				if (batch.size() > 0)
 				{
 					CaretWriter writer = new CaretWriter(this, importer.connection);
                                     
 					writer.addListener(new ImportListener(this));
                                     
-					int remaining = importer.fileQueue.size();
-					// Stops at the batch limit or when the queue is empty; files left beyond the
-					// limit wait for a later task.
-					for (int num = 0; (importer.maxFilesPerTransaction < 0 || num < importer.maxFilesPerTransaction) && remaining > 0; num++, remaining--)
+					for (int i = 0; i < batch.size(); i++)
 					{
-						QueueEntry entry = (QueueEntry) importer.fileQueue.remove(0);
+						QueueEntry entry = (QueueEntry) batch.get(i);
                                         
 						try
 						{
@@ -254,6 +273,8 @@ public class DbsP10importer : DicomImportControlsCore.P10Importer
 					writer.execute(); 
 				}
 			}
+			if (importer.maxFilesPerTransaction > 0 && importer.getNumQueueItems() > 0)
+				importer.master.queue(new ImportTask(importer));
 		}
 
 		public class CaretWriter : DbsWriter
