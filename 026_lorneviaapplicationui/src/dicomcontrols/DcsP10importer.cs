@@ -169,9 +169,8 @@ private class ImportWorker : java.lang.Runnable
 	{
 		while (!terminated) {
 			// The finished job is removed from the head here, so it stays counted while it runs.
-			importer.jobs.remove(currentJob);
-
 			lock(importer.jobs) {
+				importer.jobs.remove(currentJob);
 				if (importer.jobs.size() == 0) {
 					started = false;
 					// started is cleared under the lock so that a submit racing with exit starts a
@@ -184,10 +183,16 @@ private class ImportWorker : java.lang.Runnable
 			currentJob.execute();
 		}
 		lock(importer.jobs) {
-			importer.jobs.clear();
+			// terminate already emptied the queue; any job found here was submitted since then.
+			started = false;
+			terminated = false;
+			if (importer.jobs.size() > 0) {
+				thread = new java.lang.Thread(this);
+				thread.setDaemon(true);
+				thread.start();
+				started = true;
+			}
 		}
-		started = false;
-		terminated = false;
 	}
 	
 	public ImportWorker(DcsP10importer enclosing_instance)
