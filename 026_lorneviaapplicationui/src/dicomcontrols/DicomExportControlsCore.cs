@@ -249,9 +249,9 @@ namespace lornevia.application.ui.dicomcontrols
 			// block
 			connection.wait(countSelectResult, 20000, false);
 
-			// size() is never negative, so after the wait this always returns the result size. -1
-			// remains only as the initial value.
-			if (countSelectResult.size() >= 0)
+			// The result size is returned only when the query completed within the wait;
+			// otherwise -1 is returned.
+			if (countSelectResult.isCompleted())
 			{ 
 				returnValue = countSelectResult.size();
 			}
@@ -510,11 +510,11 @@ namespace lornevia.application.ui.dicomcontrols
 			public virtual void run()
 			{
 				DbSizeCalculator parentThis = this;
-				calcRunning++;
+				System.Threading.Interlocked.Increment(ref calcRunning);
 				// Each calculator bumps the shared static counter and waits in 100 ms steps while
 				// another calculation is still running, so only one sizing query runs at a time.
 				// An aborted waiter skips the query and never completes its result. The counter is
-				// not locked, and returning on interrupt skips the decrement at the end.
+				// updated atomically, but returning on interrupt skips the decrement at the end.
 				while (calcRunning > 1 && !parentThis.isAborted())
 				{ 
 					try
@@ -538,7 +538,7 @@ namespace lornevia.application.ui.dicomcontrols
 						result.setCompleted(totalSize);
 					}
 				}
-				calcRunning--;
+				System.Threading.Interlocked.Decrement(ref calcRunning);
 			}
 
 			// "synchronized" prevents isAborted() from changing state in the middle of
