@@ -380,7 +380,7 @@ namespace lornevia.application.ui.dicomcontrols {
 					String countStr = (String) seriesToImgCountMap.get(uid);
 					if(completedSuboperations == Integer.parseInt(countStr))
 						{
-						break;
+						continue;
 						}
 					seriesToImgCountMap.remove(uid);
 					}
