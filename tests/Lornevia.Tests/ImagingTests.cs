@@ -241,6 +241,14 @@ namespace Lornevia.Tests
             lornevia.toolkit.utility.Extents extents = measurer.extents(ellipse);
             Assert.Equal(new[] { 35.0, 30, 45, 50 }, new[] { extents.getCorner().x(), extents.getCorner().y(), extents.getOtherCorner().x(), extents.getOtherCorner().y() }.Select(v => Math.Round(v, 6)));
         }
+
+        [Fact]
+        public void ColourMapBlendsEachChannelOnItsOwn()
+        {
+            // red to blue over the 256 entries: halfway is half red and half blue, no green
+            string[] map = lornevia.application.imaging.utilities.Colour.expandMap(new[] { "#FF0000", "#0000FF" });
+            Assert.Equal("#7F007F", map[128]);
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
