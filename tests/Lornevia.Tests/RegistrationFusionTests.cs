@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using lornevia.application.imaging.interactors;
 using lornevia.application.imaging.utilities;
@@ -210,6 +211,42 @@ namespace Lornevia.Tests
                     foreach (int[] at in new[] { new[] { 0, 0 }, new[] { 3, 4 }, new[] { 7, 15 } })
                         Assert.Equal(100 * at[0] + 10 * y + (15 - at[1]), pixels[at[0] * 16 + at[1]]);
                 }
+            });
+        }
+
+        [Fact]
+        public void MprImageGeneratorFilesEachImageWithItsPlanesPresentation()
+        {
+            Ui.Call(() =>
+            {
+                DataViewlet slices = Volume3DTests.Slices(0, 1, 2, 3, 4, 5, 6, 7);
+                DataSet series = Volume3DTests.Named("volume:Series", "plan"), volume = Volume3DTests.Named("volume:Volume", "0");
+                // two coronal planes, through rows 5 and 9, each with a presentation labelled by its plane
+                DataViewlet plan = new DataViewlet();
+                plan.beginUpdate();
+                foreach (double row in new[] { 5.0, 9.0 })
+                {
+                    DataNode planned = (DataNode)Volume3DTests.Rendered(series, volume, "REFORMAT", 8, 16, new[] { 7.5, row, 3.5 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 });
+                    DataNode presentation = SoftcopyPresentation.derive(planned);
+                    presentation.setAt(Dicom.presentationLabel, 0, "ROW" + row);
+                    plan.put(planned, presentation);
+                }
+                plan.endUpdate();
+                DataNode output = new DataNode(ContextBroker.infospace().getDataSetDefinition(Dicom.Series));
+
+                MPRImageGenerator generator = new MPRImageGenerator();
+                generator.port(MPRImageGenerator.INPUT).connect(slices);
+                generator.port(MPRImageGenerator.LIVE).connect(plan);
+                generator.port(MPRImageGenerator.SERIES).connect(output);
+                generator.setModel(MPRImageGenerator.Model.template());
+                generator.getModel().setAt(MPRImageGenerator.Model.action, 0, MPRImageGenerator.Model.Actions.start);
+                DateTime end = DateTime.Now.AddSeconds(30);
+                while (generator.getModel().getStringAt(MPRImageGenerator.Model.action, 0, "") != MPRImageGenerator.Model.Actions.none && DateTime.Now < end)
+                    Volume3DTests.Pump(50);
+                Assert.Equal(2, generator.getOutput().length(0));
+
+                // each image of the series comes with (a copy of) its own plane's presentation
+                Assert.Equal(new[] { "ROW5", "ROW9" }, new[] { 0, 1 }.Select(i => generator.getOutput().presentation(new DataPoint(i)).getStringAt(Dicom.presentationLabel, 0, "")));
             });
         }
     }
