@@ -281,6 +281,23 @@ namespace Lornevia.Tests
             });
         }
 
+        [Fact]
+        public void MprPlaneSpanAlongATiltedNormalIsTheStacksChordThroughThePlane()
+        {
+            Ui.Call(() =>
+            {
+                // a plane through (5, 5, 5) of a stack spanning 0-10 mm on each axis, its normal tilted (0.6, 0, 0.8):
+                // the normal's line meets the faces z = 0 and z = 10 at -6.25 and 6.25, a span of 12.5
+                DataSet series = Named("volume:Series", "span"), volume = Named("volume:Volume", "span");
+                DataSet image = Rendered(series, volume, "REFORMAT", 8, 8, new double[] { 5, 5, 5 }, new double[] { 0.6, 0, 0.8 }, new double[] { 0, 1, 0 });
+                ContextAspectFactory context = (ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext");
+                series.aspects(context).set(5, new double[] { 0, 0, 0, 10, 10, 10 });
+                lornevia.application.imaging.utilities.MPRPlaneMgr planes = new lornevia.application.imaging.utilities.MPRPlaneMgr();
+                planes.calBasePlaneCenter((DataNode)image, 0);
+                Assert.Equal(12.5, planes.tSpan, 6);
+            });
+        }
+
         private static string[] Texts(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n.Text }.Concat(Texts(n.Nodes))).ToArray();
