@@ -249,6 +249,13 @@ namespace Lornevia.Tests
             string[] map = lornevia.application.imaging.utilities.Colour.expandMap(new[] { "#FF0000", "#0000FF" });
             Assert.Equal("#7F007F", map[128]);
         }
+
+        [Fact]
+        public void CineWithNoViewerSelectedHasNoCurrentViewer()
+        {
+            // the cine dialog's play asks this before any viewer was selected, to tell the user so
+            Assert.False(new lornevia.application.imaging.utilities.CineControlCore().hasCurrentViewer());
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
