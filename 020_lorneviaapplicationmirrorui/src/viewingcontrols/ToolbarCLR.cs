@@ -1430,7 +1430,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			while (enumerator.MoveNext())
 			{
 				System.Windows.Forms.ToolStripItem item = (System.Windows.Forms.ToolStripItem) enumerator.Current;
-				updateImage(item, true);
+				updateImage(item, this.getChecked(item));
 			}
 		}
 		
@@ -1913,13 +1913,12 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			}
 			if (@checked)
 			{
-				// The "_Up" image is never set here when an item is unchecked. Only the back
-				// colour goes back to normal.
 				this.updateImage(item, @checked);
 				item.BackColor = this.buttonPressedBackColour;
 			}
 			else
 			{
+				this.updateImage(item, @checked);
 				item.BackColor = this.buttonBackColour;
 			}
 		}
