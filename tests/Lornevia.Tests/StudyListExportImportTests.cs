@@ -65,6 +65,27 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void DbsImporterWritesEveryQueuedFileBeyondOneTransactionsLimit()
+        {
+            // Five files of one study at two files a transaction: the queue drains (three transactions), and the
+            // study's queued count comes down to 0.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
+            AppUiTests.Database();
+            string source = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-in-" + Guid.NewGuid())).FullName;
+            Image(source);
+            java.lang.Class iap = java.lang.Class.FromType(typeof(lornevia.application.services.iap.IAPMgr));
+            DbsP10importer importer = new DbsP10importer();
+            importer.connectDataSource(lornevia.util.Preference.getString(iap, "DbRoot", ""), lornevia.util.Preference.getString(iap, "DbPort", ""), false);
+            importer.setMaxFilesPerTransaction(2);
+            java.util.ArrayList files = new java.util.ArrayList();
+            for (int i = 0; i < 5; i++)
+                files.add(Path.Combine(source, "IM1.dcm"));
+            importer.asyncImportFiles(files, "1.2.826.0.1.3680043.9.7.1");
+            Assert.True(Ui.Until(() => importer.getNumQueueItems() == 0, 30000), "queued: " + importer.getNumQueueItems());
+            Assert.Equal(0, importer.countFilesInQueue("1.2.826.0.1.3680043.9.7.1"));
+        }
+
+        [Fact]
         public void StudyListImportsAFoldersPartTenFilesAndExportsTheStudyToAFolder()
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
