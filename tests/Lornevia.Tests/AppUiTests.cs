@@ -487,6 +487,28 @@ namespace Lornevia.Tests
                 return true;
             });
         }
+
+        [Fact]
+        public void ColourBarImageStreamReadsOnToItsEnd()
+        {
+            // The colour bar's 2 by 2 image (4 bytes) read 3 bytes at a time: 3, then 1, then 0 at the end.
+            lornevia.data.BulkStream stream = new lornevia.application.ui.colourbar.ColourBarCell.ColourBarCellImageStreaming().getStream();
+            IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
+            try
+            {
+                int total = 0, n, reads = 0;
+                while ((n = stream.read(buffer.ToInt64() + total, 3)) > 0 && ++reads < 10)
+                    total += n;
+                Assert.Equal(4, total);
+                byte[] bytes = new byte[4];
+                System.Runtime.InteropServices.Marshal.Copy(buffer, bytes, 0, 4);
+                Assert.Equal(new byte[] { 255, 255, 0, 0 }, bytes);
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
+            }
+        }
     }
 }
 
