@@ -56,6 +56,14 @@ namespace Lornevia.Tests
             Assert.True(StartedProduct.SplashShown, "no splash screen");
             Assert.True(StartedProduct.SplashClosed, "the splash screen stayed");
         }
+
+        [Fact]
+        public void DescriptionIsTheProductDescriptionAsHost()
+        {
+            PlugInProduct product = StartedProduct.Product;
+            string description = Ui.Call(() => Result.resolveAsString(product.getProductDescription()));
+            Assert.Equal(description + " Host", Ui.Call(() => Result.resolveAsString(product.getDescription())));
+        }
     }
 
     /// <summary>
