@@ -621,6 +621,15 @@ namespace Lornevia.Tests
             }
         }
 
+        [Fact]
+        public void DataDropWithoutAModelConnectsNoOutputs()
+        {
+            // The thumbnail bar's connection before any model: there is nothing to connect yet.
+            lornevia.application.telleren.ui.datadrop.DataDropCore drop = OnUi(() => new lornevia.application.telleren.ui.datadrop.DataDropCore());
+            OnUi(() => { drop.connectOutputData(); return true; });
+            Assert.Null(drop.getModel());
+        }
+
         private static bool DrawMeasurements()
         {
             lornevia.application.mirror.data.utilities.UserRoleManager roles = (lornevia.application.mirror.data.utilities.UserRoleManager)ContextBroker.bindToObject("#UserRoleManager");
