@@ -312,14 +312,17 @@ namespace java.lang.reflect
 			ProxyInfo info = new ProxyInfo(loader, interfaceList);
 			// Equal loader and interface order reuse one generated type; the same interfaces in
 			// another order build a new type.
-			if (proxyClasses.containsKey(info))
+			lock (proxyClasses)
 			{
-				proxy = (java.lang.Class) proxyClasses.get(info);
-			}
-			else
-			{
-				proxy = createClass(info);
-				proxyClasses.put(info, proxy);
+				if (proxyClasses.containsKey(info))
+				{
+					proxy = (java.lang.Class) proxyClasses.get(info);
+				}
+				else
+				{
+					proxy = createClass(info);
+					proxyClasses.put(info, proxy);
+				}
 			}
 			return proxy;
 		}
@@ -492,6 +495,7 @@ namespace java.lang.reflect
 		/// <param name="interfaceTypes">  Collection of interface types. </param>
 		private static void generateMethods(global::System.Reflection.Emit.TypeBuilder typeBuilder, global::System.Type[] interfaceTypes)
 		{
+			java.util.Set definedSignatures = new java.util.HashSet();
 			for (int itc = 0; itc < interfaceTypes.Length; itc++)
 			{
 				global::System.Type itfType = interfaceTypes[itc];
@@ -515,9 +519,17 @@ namespace java.lang.reflect
 						global::System.Reflection.ParameterInfo[] parameters =
 							itfMethodInfo.GetParameters();
 						global::System.Type[] paraTypes = new global::System.Type[ parameters.Length ];
+						global::System.String signature = itfMethodInfo.Name;
 						for (int i = 0; i < parameters.Length; i++)
 						{
 							paraTypes[i] = parameters[i].ParameterType;
+							signature = signature + ";" + paraTypes[i].AssemblyQualifiedName;
+						}
+						// A method with the same name and parameters already defined on the type also
+						// implements this interface method, so it is not defined again.
+						if (!definedSignatures.add(signature))
+						{
+							continue;
 						}
 						// define the current method and implement it
 						global::System.Reflection.Emit.MethodBuilder methodBuilder =
