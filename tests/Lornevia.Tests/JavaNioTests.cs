@@ -92,6 +92,63 @@ namespace Lornevia.Tests
             selector.close();
         }
 
+        [Fact]
+        public void MovingToTheMarkKeepsIt()
+        {
+            ByteBuffer buffer = ByteBuffer.allocate(8);
+            buffer.position(3);
+            buffer.mark();
+            buffer.position(3);
+            buffer.position(6);
+            buffer.reset();
+            Assert.Equal(3, buffer.position());
+        }
+
+        [Fact]
+        public void CharBufferViewsKeepTheirOffsetCharCountAndKeptChars()
+        {
+            CharBuffer tail = CharBuffer.wrap("abcdef".ToCharArray(), 2, 4);
+            Assert.Equal("cdef", tail.asReadOnlyBuffer().ToString());
+
+            CharBuffer chars = ByteBuffer.allocate(8).asCharBuffer();
+            Assert.Equal(4, chars.duplicate().capacity());
+            chars.put('a').put('b').put('c').flip();
+            chars.get();
+            chars.compact().put('d').flip();
+            Assert.Equal("bcd", chars.ToString());
+        }
+
+        [Fact]
+        public void DecoderDecodesEachBufferWhole()
+        {
+            java.nio.charset.CharsetDecoder decoder = java.nio.charset.Charset.forName("UTF-8").newDecoder();
+            Assert.Equal("A\uFFFD", decoder.decode(ByteBuffer.wrap(new sbyte[] { 0x41, unchecked((sbyte)0xC3) })).ToString());
+            Assert.Equal("B", decoder.decode(ByteBuffer.wrap(new sbyte[] { 0x42 })).ToString());
+        }
+
+        [Fact]
+        public void TransferFromAFileChannelMovesItsPosition()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[] { 1, 2, 3, 4, 5, 6 });
+            FileChannel source = new JsFileChannel(new java.io.RandomAccessFile(path, "r"));
+            string copy = Path.GetTempFileName();
+            FileChannel target = new JsFileChannel(new java.io.FileOutputStream(copy));
+            Assert.Equal(4L, target.transferFrom(source.position(1L), 0L, 4L));
+            Assert.Equal(5L, source.position());
+            target.close();
+            source.close();
+            Assert.Equal(new byte[] { 2, 3, 4, 5 }, File.ReadAllBytes(copy));
+        }
+
+        [Fact]
+        public void WakingAClosedSelectorDoesNothing()
+        {
+            Selector selector = Selector.open();
+            selector.close();
+            selector.wakeup();
+        }
+
         private static sbyte[] Bytes(ByteBuffer buffer, int count)
         {
             sbyte[] bytes = new sbyte[count];
