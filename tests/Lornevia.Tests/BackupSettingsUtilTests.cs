@@ -64,6 +64,22 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void ACommentAmongTheFilesIsPassedOver()
+        {
+            string app = Directory.CreateDirectory(Path.Combine(home, "app", "cfg")).Parent.FullName;
+            string backup = Path.Combine(home, "backup");
+            File.WriteAllText(Path.Combine(app, "cfg", "a.ini"), "settings");
+            string desc = Path.Combine(home, "desc.xml");
+            File.WriteAllText(desc, "<APPLICATION name=\"Viewer\"><BACKUP><FILES><!-- the viewer's files -->" +
+                "<cfg><FILE name=\"a.ini\"/></cfg></FILES></BACKUP></APPLICATION>");
+            string output;
+            MonoProcess.Run("BackupSettingsUtil.exe", $"\"{desc}\" \"{app}\" \"{backup}\" backup", out output,
+                environment: new Dictionary<string, string> { { "HOME", home }, { "XDG_CONFIG_HOME", Path.Combine(home, ".config") } }, timeoutMs: 20000);
+            Assert.Contains("Backup succeeded", output);
+            Assert.Equal("settings", File.ReadAllText(Path.Combine(backup, "app", "cfg", "a.ini")));
+        }
+
+        [Fact]
         public void TooFewArgumentsPrintUsageAndAnUnknownModeIsNamed()
         {
             string output;
