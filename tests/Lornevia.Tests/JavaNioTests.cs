@@ -142,6 +142,29 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void ABlockingReadReturnsTheBytesThatCame()
+        {
+            ServerSocketChannel server = ServerSocketChannel.open();
+            ((JsServerSocketChannel)server).bind(new java.net.InetSocketAddress("127.0.0.1", 0), 0);
+            SocketChannel client = SocketChannel.open(new java.net.InetSocketAddress("127.0.0.1", server.socket().getLocalPort()));
+            SocketChannel accepted = server.accept();
+            ByteBuffer message = ByteBuffer.allocateDirect(4).putInt(0x0A0B0C0D);
+            message.flip();
+            Assert.Equal(4, accepted.write(message));
+
+            ByteBuffer received = ByteBuffer.allocate(8);
+            System.Threading.Tasks.Task<int> read = System.Threading.Tasks.Task.Run(() => client.read(received));
+            bool returned = read.Wait(10000);
+            accepted.close();
+            read.Wait(10000);
+            client.close();
+            server.close();
+            Assert.True(returned, "the read waited for more than came");
+            Assert.Equal(4, read.Result);
+            Assert.Equal(0x0A0B0C0D, received.getInt(0));
+        }
+
+        [Fact]
         public void WakingAClosedSelectorDoesNothing()
         {
             Selector selector = Selector.open();
