@@ -210,5 +210,75 @@ namespace Lornevia.Tests
                 Expressions(typeof(DataMatcherPETU), "", "", false);
             }
         }
+
+        /// <summary>An image under a series of its own, the series with the given date and time (null: none).</summary>
+        private static DataNode SeriesImage(string date, string time)
+        {
+            DataNode image = new DataNode(AppFixture.Space.getDataSetDefinition(Dicom.Image));
+            DataNode series = new DataNode(AppFixture.Space.getDataSetDefinition(Dicom.Series));
+            if (date != null)
+                series.setAt(0x00080021, 0, date);
+            if (time != null)
+                series.setAt(0x00080031, 0, time);
+            image.setParent(series);
+            return image;
+        }
+
+        [Fact]
+        public void SeriesWithoutDateOrTimeCompareEqualAndSortAfterDatedOnes()
+        {
+            ComparatorSeriesDateTime comparator = new ComparatorSeriesDateTime();
+            DataNode undated1 = SeriesImage(null, null), undated2 = SeriesImage("20200101", null), dated = SeriesImage("20200101", "120000");
+            Assert.Equal(0, comparator.compare(undated1, undated2));
+            Assert.Equal(0, comparator.compare(undated2, undated1));
+            Assert.Equal(1, comparator.compare(undated1, dated));
+            Assert.Equal(-1, comparator.compare(dated, undated1));
+        }
+
+        [Fact]
+        public void IdentifierFilterAndMatcherTakeAnEmptyListAfterNoneAsAChange()
+        {
+            DataFilterIdentifiers filter = new DataFilterIdentifiers();
+            Assert.Null(filter.identifiers);
+            Assert.True(filter.set(0, new string[0]));
+            Assert.NotNull(filter.identifiers);
+            Assert.False(filter.set(0, new string[0]));
+            Assert.True(filter.set(3, new[] { "1.2.3" }));
+            Assert.False(filter.set(3, new[] { "1.2.3" }));
+            Assert.True(filter.set(3, null));
+            Assert.Null(filter.identifiers);
+
+            DataMatcherIdentifiers matcher = new DataMatcherIdentifiers("series", null);
+            Assert.True(matcher.set("series", new string[0]));
+            Assert.NotNull(matcher.identifiers);
+            Assert.True(matcher.set("series", null));
+            Assert.Null(matcher.identifiers);
+        }
+
+        [Fact]
+        public void AutoWLHistogramGivesTheSameWindowWhenSetAgain()
+        {
+            int[] counts = new int[100];
+            for (int i = 0; i < counts.Length; i++)
+                counts[i] = 1;
+            lornevia.application.data.utilities.AutoWL.Histogram once = new lornevia.application.data.utilities.AutoWL.Histogram(null);
+            once.setHistogram(counts);
+            lornevia.application.data.utilities.AutoWL.Histogram twice = new lornevia.application.data.utilities.AutoWL.Histogram(null);
+            twice.setHistogram(counts);
+            twice.setHistogram(counts);
+            Assert.Equal(1, once.minimum());
+            Assert.Equal(98, once.maximum());
+            Assert.Equal(once.minimum(), twice.minimum());
+            Assert.Equal(once.maximum(), twice.maximum());
+        }
+
+        [Fact]
+        public void PersonNamesSplitIntoGroupsOnEqualsAndPartsOnCaret()
+        {
+            Assert.Equal("Doe John", lornevia.application.data.utilities.DicomUtil.personNameToDisplay("Doe^John"));
+            Assert.Equal("Jr Dr Doe John M", lornevia.application.data.utilities.DicomUtil.personNameToDisplay("Doe^John^M^Dr^Jr"));
+            Assert.Equal("Doe John", lornevia.application.data.utilities.DicomUtil.personNameToDisplay("Doe^John=Yamada^Taro", new[] { 0, 1 }));
+            Assert.Equal("Yamada Taro", lornevia.application.data.utilities.DicomUtil.personNameToDisplay("Doe^John=Yamada^Taro", new[] { 5, 6 }));
+        }
     }
 }
