@@ -280,5 +280,48 @@ namespace Lornevia.Tests
             Assert.Equal("Doe John", lornevia.application.data.utilities.DicomUtil.personNameToDisplay("Doe^John=Yamada^Taro", new[] { 0, 1 }));
             Assert.Equal("Yamada Taro", lornevia.application.data.utilities.DicomUtil.personNameToDisplay("Doe^John=Yamada^Taro", new[] { 5, 6 }));
         }
+
+        [Fact]
+        public void AlignerEndsWithAOneSliceViewBeforeADescendingViewFarFromIt()
+        {
+            string dir = AppFixture.NewFolder();
+            string[] files =
+            {
+                AppFixture.Dicom(dir, "1.2.7.1.1", AppFixture.Image(CT, "CT", "1.2.7.1", 1, 100), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.7.2.1", AppFixture.Image(CT, "CT", "1.2.7.2", 1, 30), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.7.2.2", AppFixture.Image(CT, "CT", "1.2.7.2", 2, 20), 1, 2, 3, 4),
+                AppFixture.Dicom(dir, "1.2.7.2.3", AppFixture.Image(CT, "CT", "1.2.7.2", 3, 10), 1, 2, 3, 4),
+            };
+            List<DataNode> images = null;
+            AppFixture.OnPostmaster(() =>
+            {
+                AppFixture.Context.clearData();
+                AppFixture.Context.loadData(files);
+                images = AppFixture.Items<DataNode>(AppFixture.Context.getSource().content());
+            });
+            images.Sort((a, b) => string.CompareOrdinal(((DataSet)a).getStringAt(Dicom.sopInstanceUid, 0), ((DataSet)b).getStringAt(Dicom.sopInstanceUid, 0)));
+            DataViewlet one = new DataViewlet(), descending = new DataViewlet();
+            one.put(images[0], null);
+            for (int i = 1; i < 4; i++)
+                descending.put(images[i], null);
+            DataViewAligner aligner = null;
+            AppFixture.OnPostmaster(() =>
+            {
+                aligner = new DataViewAligner();
+                aligner.port(DataViewAligner.INPUT).connect("one", one);
+                aligner.port(DataViewAligner.INPUT).connect("descending", descending);
+            });
+            System.Exception failure = null;
+            Thread realign = new Thread(() =>
+            {
+                try { typeof(DataViewAligner).GetMethod("reconfigure", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(aligner, null); }
+                catch (System.Exception e) { failure = e; }
+            }) { IsBackground = true };
+            realign.Start();
+            Assert.True(realign.Join(20000), "the aligner's realignment does not end");
+            Assert.Null(failure);
+            Assert.Equal(3, ((DataViewlet)aligner.port(DataViewAligner.OUTPUT).pin("one").wire()).length(0));
+            Assert.Equal(3, ((DataViewlet)aligner.port(DataViewAligner.OUTPUT).pin("descending").wire()).length(0));
+        }
     }
 }
