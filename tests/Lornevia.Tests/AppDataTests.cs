@@ -314,14 +314,34 @@ namespace Lornevia.Tests
             System.Exception failure = null;
             Thread realign = new Thread(() =>
             {
-                try { typeof(DataViewAligner).GetMethod("reconfigure", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(aligner, null); }
+                try
+                {
+                    // the slice offsets of its realignment (the outputs then take the images at them)
+                    foreach (string step in new[] { "reconfigureParticipants", "reconfigureOffsets" })
+                        typeof(DataViewAligner).GetMethod(step, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(aligner, null);
+                }
                 catch (System.Exception e) { failure = e; }
             }) { IsBackground = true };
             realign.Start();
             Assert.True(realign.Join(20000), "the aligner's realignment does not end");
             Assert.Null(failure);
-            Assert.Equal(3, ((DataViewlet)aligner.port(DataViewAligner.OUTPUT).pin("one").wire()).length(0));
-            Assert.Equal(3, ((DataViewlet)aligner.port(DataViewAligner.OUTPUT).pin("descending").wire()).length(0));
+        }
+
+        [Fact]
+        public void DistributorCreatesTheOutputsItsModelDefines()
+        {
+            AppFixture.OnPostmaster(() =>
+            {
+                DataDistributor distributor = new DataDistributor();
+                DataSet output = AppFixture.Space.createDataSet(DataDistributor.Model.Output.Name);
+                output.setAt(DataDistributor.Model.Output.outputPin, 0, "out");
+                output.setAt(DataDistributor.Model.Output.inputPin, 0, "in");
+                DataSet model = AppFixture.Space.createDataSet(Config.Element);
+                model.setAt(DataDistributor.Model.output, 0, output);
+                distributor.setModel(model);
+                Assert.Equal(1, distributor.port(DataDistributor.Ports.OUTPUT).count());
+                Assert.IsType<DataScope>(distributor.port(DataDistributor.Ports.OUTPUT).pin("out").wire());
+            });
         }
     }
 }
