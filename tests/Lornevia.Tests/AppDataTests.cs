@@ -343,5 +343,34 @@ namespace Lornevia.Tests
                 Assert.IsType<DataScope>(distributor.port(DataDistributor.Ports.OUTPUT).pin("out").wire());
             });
         }
+
+        [Fact]
+        public void TransientViewClearsARenderedImageButKeepsWhatItsModelGives()
+        {
+            AppFixture.OnPostmaster(() =>
+            {
+                DataSet item = AppFixture.Space.createDataSet(Config.Element);
+                item.setAt(0x00080060, 0, "OT");
+                DataSet model = AppFixture.Space.createDataSet(Config.Element);
+                model.setAt(Config.element, 0, item);
+                TransientDataView view = new TransientDataView();
+                view.setModel(model);
+                DataNode image = AppFixture.Items<DataNode>(view.content())[0];
+                string series = DataModelUtilSeries(image);
+                image.setAt(0x00180050, 0, "2.5");
+                image.setAt(0x00080016, 0, CT);
+                typeof(TransientDataView).GetMethod("clearAllAttributes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { image });
+                // what the model gives and what only the image-only attributes don't name stay; the image-only go
+                Assert.Equal("OT", ((DataSet)image).getStringAt(0x00080060, 0, null));
+                Assert.True(image.contains(0x00180050));
+                Assert.False(image.contains(0x00080016));
+                Assert.NotEqual(series, DataModelUtilSeries(image));
+            });
+        }
+
+        private static string DataModelUtilSeries(DataNode image)
+        {
+            return ((DataSet)lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image)).getStringAt(Dicom.SeriesInstanceUID, 0, null);
+        }
     }
 }
