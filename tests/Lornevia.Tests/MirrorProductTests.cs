@@ -491,6 +491,22 @@ namespace Lornevia.Tests
             Assert.False(trial.isRECISTValid(5));
         }
 
+        /// <summary>
+        /// A series loaded and then a second series of its study loaded beside it (the data source changing a second
+        /// time): the product's series list holds each series once.
+        /// </summary>
+        [Fact]
+        public void SeriesLoadedBesideEarlierOnesAreListedOnce()
+        {
+            string dir = TempDir(), study = "1.2.826.0.1.3680043.9.7.13";
+            Func<string, string[]> series = uid => new[] { Image(dir, "MR", study, uid, uid + ".1", 1, 16, 16), Image(dir, "MR", study, uid, uid + ".2", 2, 16, 16) };
+            IResponse product = StartWithSeries(false, series(study + ".1"));
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
+            Ui.Call(() => product.getDataContext().loadData(series(study + ".2")));
+            Assert.True(Ui.Until(() => product.getMirrorContext().getSource().content().size() == 4), "the second series was not loaded");
+            Assert.Equal(2, Ui.Call(() => product.getMirrorContext().seriesList().size()));
+        }
+
         private static string[] Choices(IResponse product, string property)
         {
             return (string[])Result.resolve(Ui.Call(() => product.getPropertyChoices(property)));
