@@ -507,6 +507,29 @@ namespace Lornevia.Tests
             Assert.Equal(2, Ui.Call(() => product.getMirrorContext().seriesList().size()));
         }
 
+        /// <summary>
+        /// A series' phases: an image without position (a phase of its own, as a multiframe image's) and two images at
+        /// 5 and 10 mm; the two positioned images make one phase, apart from the unpositioned one.
+        /// </summary>
+        [Fact]
+        public void PositionedImagesMakeAPhaseApartFromTheUnpositionedOnes()
+        {
+            DataNode series = (DataNode)ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Series);
+            DataNode unpositioned = (DataNode)ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Image);
+            unpositioned.setParent(series);
+            foreach (double z in new[] { 5.0, 10 })
+            {
+                DataNode image = (DataNode)ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Image);
+                ((DataSet)image).set(lornevia.data.dicom.Dicom.imagePositionPatient, new double[] { 0, 0, z });
+                ((DataSet)image).set(lornevia.data.dicom.Dicom.imageOrientationPatient, new double[] { 1, 0, 0, 0, 1, 0 });
+                image.setParent(series);
+            }
+            lornevia.application.mirror.data.utilities.PhaseSplitter phases = new lornevia.application.mirror.data.utilities.PhaseSplitter(series);
+            Assert.Equal(2, phases.getPhaseCount());
+            Assert.Equal(new[] { 1, 2 }, new[] { phases.getPhaseImages(0).size(), phases.getPhaseImages(1).size() });
+            Assert.True(phases.getPhaseImages(0).contains(unpositioned));
+        }
+
         private static string[] Choices(IResponse product, string property)
         {
             return (string[])Result.resolve(Ui.Call(() => product.getPropertyChoices(property)));
