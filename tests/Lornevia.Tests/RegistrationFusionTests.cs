@@ -161,6 +161,26 @@ namespace Lornevia.Tests
             });
         }
 
+        /// <summary>
+        /// The review's fusion data view, its input connected to a view that already holds an image: it shows that image
+        /// at once, without waiting for the input to change.
+        /// </summary>
+        [Fact]
+        public void FusionDataViewShowsTheImagesOfTheViewConnectedToIt()
+        {
+            ImagingTests.Image((x, y) => 0);
+            DataNode image = Image("1.2.3.42", true);
+            Ui.Call(() =>
+            {
+                DataViewlet view = new DataViewlet();
+                view.put(image, SoftcopyPresentation.derive(image));
+                lornevia.application.mirror.imaging.utilities.FusionDataView fusion = new lornevia.application.mirror.imaging.utilities.FusionDataView();
+                fusion.port(lornevia.application.mirror.imaging.utilities.FusionDataView.INPUT).connect(view);
+                Assert.Equal(1, fusion.length(0));
+                Assert.Same(image, fusion.image(new DataPoint(0)));
+            });
+        }
+
         [Fact]
         public void MprImageGeneratorMakesASeriesOfThePlannedPlanes()
         {
