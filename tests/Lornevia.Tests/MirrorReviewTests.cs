@@ -572,6 +572,35 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// The product started; a PET image with no SUV information (no patient weight, dose or units): its pixel values in modality units are
+        /// its stored ones (a ramp of 7 a pixel, 12 bits), not scaled by the missing SUV factor.
+        /// </summary>
+        [Fact]
+        public void PetPixelsWithoutSuvInformationKeepTheirValues()
+        {
+            MirrorProductTests.Start(false);
+            string dir = MirrorProductTests.TempDir(), study = "1.2.826.0.1.3680043.9.7.58";
+            lornevia.data.DataCluster cluster = new lornevia.data.DataCluster(ContextBroker.infospace());
+            new lornevia.data.dicom.DcmReader().read(cluster, MirrorProductTests.Image(dir, "PT", study, study + ".1", study + ".1.1", 1, 4, 4));
+            DataSet image = (DataSet)cluster.content().iterator().next();
+            float[] values = Ui.Call(() => lornevia.application.mirror.imaging.utilities.ImageUtils.getPixelValuesInModalityUnits(image, ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Image)));
+            Assert.Equal(new float[] { 0, 7, 14, 21 }, values.Take(4).ToArray());
+        }
+
+        /// <summary>The product started; a viewer with no model yet: scrolling it to a layer's contour finds no data view and leaves it as it is.</summary>
+        [Fact]
+        public void ScrollingAViewerWithoutModelToAContourDoesNothing()
+        {
+            MirrorProductTests.Start(false);
+            Ui.Call(() =>
+            {
+                lornevia.imaging.viewer.FormsViewer viewer = new lornevia.imaging.viewer.FormsViewer();
+                Assert.Null(lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer));
+                lornevia.application.mirror.imaging.utilities.ImageUtils.scrollToContour(viewer, "Lesion@alice");
+            });
+        }
+
+        /// <summary>
         /// The review page's Compare view (the View menu's Compare) on two series of the study, slices at 5-15 mm and
         /// at 10-20 mm, the same pixels in each slice: the thumbnail bar's two tiles dragged with the pointer onto its two viewers,
         /// which the viewing controls' link menu item (the given one) links; then the left viewer scrolled to its third slice (15 mm).
