@@ -1178,8 +1178,8 @@ namespace lornevia.application.mirror
                         this.pagesInitialized.add(pageType);
                     }
                     // Load and Review share one setup; it marks Review as done, so a later switch
-                    // to Review does not repeat it, but Load can run it again after Review.
-                    if (pageType == MainUI.Page.Review || pageType == MainUI.Page.Load)
+                    // to either page does not repeat it.
+                    if ((pageType == MainUI.Page.Review || pageType == MainUI.Page.Load) && !this.pagesInitialized.contains(MainUI.Page.Review))
                     {
                         this.initializeProgress();
                         this.portChain = new PortChain();
