@@ -492,6 +492,28 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// The full product reviewing a series (its Review page the first built), then its Load page opened for the first
+        /// time: the workflow listens to the product's output port (where it saves the data) once.
+        /// </summary>
+        [Fact]
+        public void OutputPortIsListenedToOnceWhenLoadFollowsReview()
+        {
+            string dir = TempDir(), study = "1.2.826.0.1.3680043.9.7.14";
+            IResponse product = StartWithSeries(true, Image(dir, "MR", study, study + ".1", study + ".1.1", 1, 16, 16));
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Review), "no review page");
+            object sink = Field<object>(Field<MainWorkflow>(product, "mainWorkflow"), "outputPortSink");
+            Func<int> listening = () => Ui.Call(() =>
+            {
+                object multi = typeof(Port).GetField("multi", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(product.port("#OutputPort"));
+                return ((object[])multi.GetType().GetMethod("invocations").Invoke(multi, null)).Count(l => l == sink);
+            });
+            Assert.Equal(1, listening());
+            Ui.Call(() => product.getMainUI().selectPage(MainUI.Page.Load));
+            Assert.True(Ui.Until(() => product.getMainUI().getCurrentPage() == MainUI.Page.Load), "no load page");
+            Assert.Equal(1, listening());
+        }
+
+        /// <summary>
         /// A series loaded and then a second series of its study loaded beside it (the data source changing a second
         /// time): the product's series list holds each series once.
         /// </summary>
