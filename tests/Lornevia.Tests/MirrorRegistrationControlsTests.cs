@@ -158,6 +158,27 @@ namespace Lornevia.Tests
             for (int i = 0; i < 3; i++)
                 Assert.True(Math.Abs(reference[i] - homologous[i]) < 0.01, "the homologous plane does not follow the reference's: " + string.Join(" ", reference) + " / " + string.Join(" ", homologous));
         }
+        /// <summary>
+        /// The Registration view on the two series (see <see cref="Registration"/>), Reg. Rotate chosen: a drag on the
+        /// homologous viewer that starts at its centre (no angle to turn by) leaves its plane's up vector as it was.
+        /// </summary>
+        [Fact]
+        public void RegistrationRotateFromTheCentreLeavesThePlane()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            lornevia.imaging.viewer.Viewer left, right;
+            Func<lornevia.imaging.viewer.Viewer, double[]> centre;
+            IResponse product = Registration("1.2.826.0.1.3680043.9.7.15", out page, out left, out right, out centre);
+            // the plane's up vector (2007,5118)
+            Func<double[]> up = () => Ui.Call(() => (double[])((lornevia.data.model.DataSet)((lornevia.data.DataView)right.port("#DataPort").pin("0").wire()).image(new lornevia.data.DataPoint(0)).select(".//volume:BasePlane")[0]).get(0x20075118).toArray());
+            double[] before = up();
+            Choose(product, "registration.rotate");
+            Drag(right, 40, 0);
+            double[] after = up();
+            for (int i = 0; i < 3; i++)
+                Assert.True(Math.Abs(after[i] - before[i]) < 1e-6, "the up vector turned: " + string.Join(" ", after));
+        }
+
         /// <summary>The toolbar's button of the tool (enabled), clicked through its click handler.</summary>
         private static void Choose(IResponse product, string tool)
         {
