@@ -158,9 +158,10 @@ namespace lornevia.application.imaging.interactors{
 			
 			double rotationAngle = 0.0;
 			// Equal directions skip acos, leaving a zero angle. A point exactly on the centre
-			// gives a zero magnitude and a NaN angle.
-			if (!oldmousedir.equals(curmousedir)) {
-				rotationAngle = System.Math.Abs(System.Math.Acos(((System.Double) oldmousedir.scalarproduct(curmousedir)) / ((System.Double) oldmousedir.magnitude()) / ((System.Double) curmousedir.magnitude())) * ((System.Double) convertToDegrees));
+			// gives a zero magnitude and a zero angle.
+			double magnitudes = oldmousedir.magnitude() * curmousedir.magnitude();
+			if (!oldmousedir.equals(curmousedir) && magnitudes > 0) {
+				rotationAngle = System.Math.Abs(System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, ((System.Double) oldmousedir.scalarproduct(curmousedir)) / magnitudes))) * ((System.Double) convertToDegrees));
 			}
 			
 			// The sign of the z component of the cross product tells clockwise from
