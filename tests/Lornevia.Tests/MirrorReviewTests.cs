@@ -448,6 +448,69 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// The layer controls' model makes a layer of bob, whom the controls do not list yet, the active one: bob becomes
+        /// the active user, which the model records.
+        /// </summary>
+        [Fact]
+        public void LayerControlsTakeTheActiveLayerOfAUserNotListedYet()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(1, out page);
+            lornevia.application.mirror.ui.layercontrols.LayerControlsCore core = Field<lornevia.application.mirror.ui.layercontrols.LayerControlsCore>(Ui.Call(() => page.getObjects().get("LayerControls")), "core");
+            Assert.Null(Ui.Call(() => core.getUserData("bob")));
+            Ui.Call(() => core.getModel().setAt(lornevia.application.mirror.ui.layercontrols.LayerControls.Model.activeLayer, 0, "Lesion@bob"));
+            Assert.Equal("bob", Ui.Call(() => core.getActiveUserName()));
+            Assert.Equal("bob", Ui.Call(() => core.getModel().getStringAt(lornevia.application.mirror.ui.layercontrols.LayerControls.Model.activeUser, 0, "")));
+        }
+
+        /// <summary>
+        /// A data drop that no model is wired to knows no output pin of the review page's viewer connected to it.
+        /// </summary>
+        [Fact]
+        public void DataDropWithoutAModelKnowsNoPinOfItsViewer()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(1, out page);
+            lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer)Ui.Call(() => page.getObjects().get("Viewer"));
+            Assert.Null(Ui.Call(() =>
+            {
+                lornevia.application.mirror.ui.datadrop.DataDropCore drop = new lornevia.application.mirror.ui.datadrop.DataDropCore();
+                drop.port("#ViewerPort").connect("0", viewer);
+                return drop.getPin(viewer, lornevia.application.mirror.ui.datadrop.DataDrop.Model.Viewer.outputPin);
+            }));
+        }
+
+        /// <summary>
+        /// The measurement report of a layer whose RECIST lesions 1 (of structure S1) and 2 (of none) are measured: lesion 2
+        /// is listed on its own, not as one of S1.
+        /// </summary>
+        [Fact]
+        public void MeasureReportListsALesionOfNoStructureOnItsOwn()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(1, out page);
+            string[] labels = Ui.Call(() =>
+            {
+                DataSet report = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+                DataSet layer = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+                foreach (string[] lesion in new[] { new[] { "S1", "1", "10" }, new[] { null, "2", "20" } })
+                {
+                    DataSet set = ContextBroker.infospace().createDataSet(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.MeasurementSet.Name);
+                    if (lesion[0] != null)
+                        set.set(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.MeasurementSet.setId, lesion[0]);
+                    set.setAt(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.MeasurementSet.ids, 0, lesion[1]);
+                    set.set(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.MeasurementSet.values, new[] { lesion[2] });
+                    layer.add(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.recistSet, set);
+                }
+                report.add(0x40075006, layer);
+                java.util.ArrayList rows = new java.util.ArrayList();
+                lornevia.application.mirror.ui.measurecontrols.MeasureReportUtils.extractMeasurementValues(lornevia.application.mirror.ui.lesioncontrols.LesionControls.Model.recistSet, report, rows, false);
+                return Enumerable.Range(0, rows.size()).Select(i => ((string[])rows.get(i))[1] + "=" + ((string[])rows.get(i))[2]).ToArray();
+            });
+            Assert.Equal(new[] { "1 S1=10", "2=20" }, labels);
+        }
+
+        /// <summary>
         /// The toolbar's lesion tools on the review page's viewer: RECIST, crosshair and non-target, each chosen through
         /// the toolbar's click handler, then a left drag across the series' image (8 pixels of 1 mm) made of the image
         /// area's window messages. alice's measurements table shows a row of each kind: the RECIST line some 8 mm, the
