@@ -97,5 +97,26 @@ namespace Lornevia.Tests
                 Assert.Equal(1, annotation.sizeOf(Dicom.textObjectSequence, 0));
             });
         }
+
+        /// <summary>
+        /// A second viewer (the page's left viewer) connected to the contour controls in the slot after the review viewer's,
+        /// then disconnected: the series after the current one can no longer be contoured.
+        /// </summary>
+        [Fact]
+        public void NoNextSeriesAfterTheViewerAboveWasDisconnected()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            MirrorReviewTests.Review(1, out page);
+            object controls = Ui.Call(() => page.getObjects().get("ContourControls"));
+            lornevia.application.mirror.ui.contourcontrols.ContourControlsCore core = (lornevia.application.mirror.ui.contourcontrols.ContourControlsCore)controls.GetType()
+                .GetField("core", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(controls);
+            Assert.False(Ui.Call(() =>
+            {
+                lornevia.imaging.viewer.Viewer left = (lornevia.imaging.viewer.Viewer)page.getObjects().get("LeftViewer");
+                ((Portal)controls).port("#ViewerPort").connect("1", left);
+                ((Portal)controls).port("#ViewerPort").disconnect(left);
+                return core.canPropagateToNextSeries();
+            }));
+        }
     }
 }
