@@ -511,6 +511,46 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// The measure controls print their table, whose value column is wider than the page right of the two repeated
+        /// columns: it is printed, cut at the page's edge, on one page, and printing ends.
+        /// </summary>
+        [Fact]
+        public void PrintingTheMeasurementsEndsWhenAColumnIsWiderThanThePage()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(1, out page);
+            object controls = Ui.Call(() => page.getObjects().get("MeasureControls"));
+            lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Field<lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore>(controls, "core");
+            Assert.True(Ui.Until(() => core.hasInput()), "the measure controls have no input");
+            int pages = Ui.Call(() =>
+            {
+                java.util.ArrayList lines = new java.util.ArrayList();
+                lines.add(new[] { "Type", "Lesion", "Value" });
+                lines.add(new[] { "RECIST", "Lesion 1", new string('8', 400) });
+                System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                controls.GetType().GetField("printLesionValues", any).SetValue(controls, lines);
+                controls.GetType().GetField("printRow", any).SetValue(controls, 0);
+                controls.GetType().GetField("printPage", any).SetValue(controls, 0);
+                controls.GetType().GetField("printNumLines", any).SetValue(controls, lines.size());
+                System.Reflection.MethodInfo onPrintPage = controls.GetType().GetMethod("onPrintPage", any);
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(850, 1100))
+                using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap))
+                {
+                    int printed = 0;
+                    System.Drawing.Printing.PrintPageEventArgs e;
+                    do
+                    {
+                        e = new System.Drawing.Printing.PrintPageEventArgs(graphics, new System.Drawing.Rectangle(100, 100, 650, 900), new System.Drawing.Rectangle(0, 0, 850, 1100), null);
+                        onPrintPage.Invoke(controls, new object[] { null, e });
+                        printed++;
+                    } while (e.HasMorePages && printed < 20);
+                    return printed;
+                }
+            });
+            Assert.Equal(1, pages);
+        }
+
+        /// <summary>
         /// The toolbar's lesion tools on the review page's viewer: RECIST, crosshair and non-target, each chosen through
         /// the toolbar's click handler, then a left drag across the series' image (8 pixels of 1 mm) made of the image
         /// area's window messages. alice's measurements table shows a row of each kind: the RECIST line some 8 mm, the
