@@ -119,6 +119,54 @@ namespace Lornevia.Tests
             return product;
         }
 
+        /// <summary>
+        /// The overlay plane of the image the review viewer shows, made for the overlays (see below), whose updater for alice's
+        /// Tumor contour 1 is asked for twice: the plane's graphics show its mask once, the chain holds no second copy.
+        /// </summary>
+        [Fact]
+        public void AnOverlayUpdaterAskedForAgainIsChainedOnce()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            MirrorReviewTests.Review(1, out page);
+            lornevia.imaging.viewer.Viewer viewer = Ui.Call(() => page.getCurrentViewer());
+            Assert.True(Ui.Until(() => viewer.cell(0).getDataPoint() != null), "the viewer shows no image");
+            Assert.True(Ui.Call(() =>
+            {
+                lornevia.data.DataView view = lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer);
+                DataNode image = view.image(new lornevia.data.DataPoint(0));
+                ContextAspectFactory factory = (ContextAspectFactory)viewer.context();
+                DataSet plane = lornevia.application.mirror.imaging.utilities.OverlayData.getOverlayPlane(factory, image, view.presentation(image), true);
+                lornevia.application.mirror.imaging.utilities.OverlayData data = (lornevia.application.mirror.imaging.utilities.OverlayData)plane.getAspect(lornevia.application.mirror.imaging.utilities.OverlayData.context(), 1);
+                data.createOverlayPlaneUpdater("Tumor@alice", 1, true);
+                data.createOverlayPlaneUpdater("Tumor@alice", 1, true);
+                lornevia.toolkit.imaging.Bitplane graphics = (lornevia.toolkit.imaging.Bitplane)plane.aspects((Context)factory).get(1074598152);
+                return graphics.getSource() != null && graphics.getModifier() == null;
+            }), "the updater's mask is chained twice");
+        }
+
+        /// <summary>
+        /// The presentation of the image the review viewer shows holds an overlay plane of its own: the overlays get a plane
+        /// of their own, which carries their overlay data, and leave that one alone.
+        /// </summary>
+        [Fact]
+        public void TheOverlaysMakeTheirOwnPlaneBesideAnotherOne()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            MirrorReviewTests.Review(1, out page);
+            lornevia.imaging.viewer.Viewer viewer = Ui.Call(() => page.getCurrentViewer());
+            Assert.True(Ui.Until(() => viewer.cell(0).getDataPoint() != null), "the viewer shows no image");
+            Assert.True(Ui.Call(() =>
+            {
+                lornevia.data.DataView view = lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer);
+                DataNode image = view.image(new lornevia.data.DataPoint(0));
+                DataSet presentation = (DataSet)view.presentation(image);
+                DataSet other = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.OverlayPlane);
+                presentation.add(536940645, other);
+                DataSet plane = lornevia.application.mirror.imaging.utilities.OverlayData.getOverlayPlane((ContextAspectFactory)viewer.context(), image, (DataNode)presentation, true);
+                return plane != other && plane.getAspect(lornevia.application.mirror.imaging.utilities.OverlayData.context(), 1) != null;
+            }), "the overlays took the presentation's other plane");
+        }
+
         private static lornevia.data.DataView Review(IResponse product, int series)
         {
             lornevia.application.mirror.data.MirrorContext context = product.getMirrorContext();
