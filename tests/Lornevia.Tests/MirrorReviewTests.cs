@@ -464,6 +464,20 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
+        /// As above, after alice chose no layer in the layer controls: bob's layer becomes the active one.
+        /// </summary>
+        [Fact]
+        public void LayerControlsWithNoLayerChosenTakeTheActiveLayerOfAUserNotListedYet()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(1, out page);
+            lornevia.application.mirror.ui.layercontrols.LayerControlsCore core = Field<lornevia.application.mirror.ui.layercontrols.LayerControlsCore>(Ui.Call(() => page.getObjects().get("LayerControls")), "core");
+            Ui.Call(() => core.setActiveLayerName(""));
+            Ui.Call(() => core.getModel().setAt(lornevia.application.mirror.ui.layercontrols.LayerControls.Model.activeLayer, 0, "Lesion@bob"));
+            Assert.Equal("Lesion@bob", Ui.Call(() => core.getActiveLayerId()));
+        }
+
+        /// <summary>
         /// A data drop that no model is wired to knows no output pin of the review page's viewer connected to it.
         /// </summary>
         [Fact]
@@ -548,6 +562,26 @@ namespace Lornevia.Tests
                 }
             });
             Assert.Equal(1, pages);
+        }
+
+        /// <summary>
+        /// A volume measurement's image generation ends after the measurement that started it was stopped (none is
+        /// current, none queued): the generator is free again for the next one.
+        /// </summary>
+        [Fact]
+        public void AnImageGenerationEndingAfterItsMeasurementStoppedFreesTheGenerator()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            Review(1, out page);
+            Type measurement = typeof(lornevia.application.mirror.ui.measurecontrols.Measurement);
+            System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+            Ui.Call(() =>
+            {
+                measurement.GetField("generationInProgress", any).SetValue(null, true);
+                measurement.GetField("currentMeasurement", any).SetValue(null, null);
+                new lornevia.application.mirror.ui.measurecontrols.Measurement.ImageGeneratorListener().completed();
+            });
+            Assert.False((bool)measurement.GetField("generationInProgress", any).GetValue(null));
         }
 
         /// <summary>
