@@ -245,5 +245,25 @@ namespace Lornevia.Tests
             Drag(left, 0, 40);
             Assert.True(Ui.Until(() => vector(left, 0x20075117)[1] > 0.1), "the reference plane did not tilt: " + string.Join(" ", vector(left, 0x20075117)));
         }
+
+        /// <summary>
+        /// The Registration view on the two series (see <see cref="Registration"/>), fully automatic registration on: Load
+        /// (no landmarks placed) turns it off, and the schedule and landmark editors are offered again.
+        /// </summary>
+        [Fact]
+        public void LoadingLandmarksInFullyAutomaticModeOffersTheirEditors()
+        {
+            lornevia.application.imaging.viewpage.ProtocolPage page;
+            lornevia.imaging.viewer.Viewer left, right;
+            Func<lornevia.imaging.viewer.Viewer, double[]> centre;
+            Registration("1.2.826.0.1.3680043.9.7.15", out page, out left, out right, out centre);
+            Portal controls = (Portal)Ui.Call(() => page.getObjects().get("RegistrationControls"));
+            System.Windows.Forms.CheckBox automatic = Field<System.Windows.Forms.CheckBox>(controls, "fullyAutomatedCheckBox");
+            Ui.Call(() => automatic.Checked = true);
+            Assert.False(Ui.Call(() => Field<System.Windows.Forms.GroupBox>(controls, "pointsGroupBox").Enabled));
+            Ui.Call(() => controls.GetType().GetMethod("loadPointsButton_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(controls, new object[] { null, EventArgs.Empty }));
+            Assert.False(Ui.Call(() => automatic.Checked));
+            Assert.True(Ui.Call(() => Field<System.Windows.Forms.GroupBox>(controls, "pointsGroupBox").Enabled && Field<System.Windows.Forms.GroupBox>(controls, "scheduleGroupBox").Enabled), "the editors stay off");
+        }
     }
 }
