@@ -473,9 +473,9 @@ namespace lornevia.application.telleren.ui.datadrop
 		public virtual string getPin(Viewer viewer, int tag)
 		{
 			DataSet model = this.getModel();
-			// An empty string means no match; it is returned both when the model has no viewer
+			// An empty string means no match; it is returned when there is no model, when it has no viewer
 			// entries and when no entry is wired to this viewer.
-			if (!model.contains(DataDrop.Model.viewer))
+			if (model == null || !model.contains(DataDrop.Model.viewer))
 			{
 				return "";
 			}
@@ -509,7 +509,7 @@ namespace lornevia.application.telleren.ui.datadrop
 			// Starts as an empty array so callers can always loop over the result without a null
 			// check.
 			string[] result = new string[0];
-			if (model.contains(DataDrop.Model.viewer))
+			if (model != null && model.contains(DataDrop.Model.viewer))
 			{
 				int count = model.get(DataDrop.Model.viewer).size();
 				int i = 0;
