@@ -256,6 +256,50 @@ namespace Lornevia.Tests
             // the cine dialog's play asks this before any viewer was selected, to tell the user so
             Assert.False(new lornevia.application.imaging.utilities.CineControlCore().hasCurrentViewer());
         }
+
+        [Fact]
+        public void PersonNameOfSeveralComponentGroupsFormatsItsFirstGroup()
+        {
+            // five components in the alphabetic group, then an ideographic group
+            Assert.Equal("Doe, John", lornevia.application.imaging.utilities.PersonNameEvaluator.formatPersonName("Doe^John^A^Dr^Jr=Do^Jo", "FAMILY_NAME, GIVEN_NAME"));
+        }
+
+        [Fact]
+        public void LabelOfAnArrowOfOnePointSitsOnThatPoint()
+        {
+            DataSet arrow = Graphic("POLYLINE", 10, 20);
+            arrow.setAt(0x20011071, 0, "ARROW");
+            DataSet text = ContextBroker.infospace().createDataSet(Dicom.Text);
+            lornevia.application.imaging.utilities.GraphicUtils.setLabelPosition(arrow, text);
+            Assert.Equal(new float[] { 10, 20 }, (float[])text.get(Dicom.anchorPoint).toArray());
+        }
+
+        [Fact]
+        public void SingleCellCineLetsGoOfItsInsetWhenItsViewerOrModelGoes()
+        {
+            OnUiThread(() =>
+            {
+                ContextBroker.supersede("VIEWER_ALIAS", java.lang.Class.FromType(typeof(FormsViewer)));
+                lornevia.application.imaging.utilities.singlecellcine.SingleCellCine cine = new lornevia.application.imaging.utilities.singlecellcine.SingleCellCine();
+                DataSet model = lornevia.application.imaging.utilities.singlecellcine.SingleCellCine.Model.template();
+                DataSet site = ContextBroker.infospace().createDataSet("viewer:InsetSite");
+                model.setAt(lornevia.application.imaging.utilities.singlecellcine.SingleCellCine.Model.insetSite, 0, site);
+                cine.setModel(model);
+                FormsViewer viewer = new FormsViewer();
+                viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                viewer.addPort(new Port.Definition("Cine"));
+                // the inset site (4007,5321) joins the viewer's model while the cine is attached
+                Func<int> sites = () => viewer.getModel().contains(1074221857) ? viewer.getModel().sizeOf(1074221857) : 0;
+                viewer.port("Cine").connect("cine", cine);
+                Assert.Equal(1, sites());
+                viewer.port("Cine").disconnect(cine);
+                Assert.Equal(0, sites());
+                viewer.port("Cine").connect("cine", cine);
+                Assert.Equal(1, sites());
+                cine.setModel(null);
+                Assert.Equal(0, sites());
+            });
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>

@@ -162,6 +162,24 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void ResetterTakesAnObliqueImageWhosePlaneHasNoDirectionsYet()
+        {
+            Ui.Call(() =>
+            {
+                // an image of no view type (so oblique) without a base plane yet, its series without geometry yet
+                DataSet image = ContextBroker.infospace().createDataSet(Dicom.Image);
+                image.setAt(Dicom.rows, 0, 8);
+                image.setAt(Dicom.columns, 0, 8);
+                DataViewlet view = new DataViewlet();
+                view.put((DataNode)image, SoftcopyPresentation.derive((DataNode)image));
+                lornevia.application.imaging.utilities.Resetter resetter = new lornevia.application.imaging.utilities.Resetter(new Renderer3D(), view);
+                resetter.resetAllVOIGLTrafo();
+                resetter.resetOrientation(image);
+                Assert.False(lornevia.application.imaging.utilities.Resetter.getBasePlane(image).contains(Normal));
+            });
+        }
+
+        [Fact]
         public void SeriesDensityRangeSpansItsSlicesStoredRangesThroughTheirRescale()
         {
             Ui.Call(() =>
