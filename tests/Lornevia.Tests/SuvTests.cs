@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Threading;
 using lornevia.application.imaging.utilities;
 using lornevia.application.services.suvmgr;
+using lornevia.data;
 using lornevia.data.dicom;
 using lornevia.data.model;
 using Xunit;
@@ -133,6 +134,33 @@ namespace Lornevia.Tests
             Assert.Equal(10000 * 70000 / 370e6, Suv(LoadPet(admin), SuvMgr.BodyWeightString), 9);
             // no dose, no SUV
             Assert.Equal(-1, Suv(LoadPet("(0010,1030) DS [70]"), SuvMgr.BodyWeightString));
+        }
+
+        [Fact]
+        public void HotSpotValueTakesAGroupOfOneMemberBesideAPinOfNoGroup()
+        {
+            AppFixture.OnPostmaster(() =>
+            {
+                DataNode image = (DataNode)AppFixture.Space.createDataSet(Dicom.Image);
+                DataViewlet view = new DataViewlet();
+                view.put(image, SoftcopyPresentation.derive(image));
+                HotSpotValue hotSpot = new HotSpotValue();
+                // pin 0 is the one member of group "spot"; pin 9 is in no group
+                hotSpot.port(HotSpotValue.DATA).connect("0", view);
+                hotSpot.port(HotSpotValue.DATA).connect("9", view);
+                DataSet model = HotSpotValue.Model.template();
+                DataSet group = AppFixture.Space.createDataSet(HotSpotValue.Model.Group.Name);
+                group.setAt(HotSpotValue.Model.Group.name, 0, "spot");
+                DataSet member = AppFixture.Space.createDataSet(HotSpotValue.Model.Group.Member.Name);
+                member.setAt(HotSpotValue.Model.Group.Member.name, 0, "a");
+                member.setAt(HotSpotValue.Model.Group.Member.pin, 0, "0");
+                member.set(HotSpotValue.Model.Group.Member.point, new[] { 0 });
+                group.add(HotSpotValue.Model.Group.member, member);
+                model.add(HotSpotValue.Model.group, group);
+                hotSpot.setModel(model);
+                Assert.Same(model, hotSpot.getModel());
+                hotSpot.setModel(null);
+            });
         }
     }
 }
