@@ -182,6 +182,26 @@ namespace Lornevia.Tests
         }
 
         [Fact]
+        public void MprImageGeneratorLetsGoOfItsOutputWithItsSeries()
+        {
+            Ui.Call(() =>
+            {
+                MPRImageGenerator generator = new MPRImageGenerator();
+                generator.setModel(MPRImageGenerator.Model.template());
+                DataNode output = new DataNode(ContextBroker.infospace().getDataSetDefinition(Dicom.Series));
+                generator.port(MPRImageGenerator.SERIES).connect(output);
+                generator.startReformat();
+                generator.port(MPRImageGenerator.SERIES).disconnect(output);
+                Assert.Null(generator.getOutput());
+                Assert.Equal(0, generator.port(MPRImageGenerator.OUTPUT).count());
+                // the next reformat wires its own viewlet alone
+                generator.startReformat();
+                Assert.Equal(1, generator.port(MPRImageGenerator.OUTPUT).count());
+                Assert.Same(generator.getOutput(), generator.port(MPRImageGenerator.OUTPUT).pin(0).wire());
+            });
+        }
+
+        [Fact]
         public void MprImageGeneratorMakesASeriesOfThePlannedPlanes()
         {
             Ui.Call(() =>
