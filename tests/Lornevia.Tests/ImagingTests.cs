@@ -300,6 +300,24 @@ namespace Lornevia.Tests
                 Assert.Equal(0, sites());
             });
         }
+
+        [Fact]
+        public void ViewerColourMapKeepsAMapSetWhileTheViewerHasNoScheme()
+        {
+            OnUiThread(() =>
+            {
+                FormsViewer viewer = new FormsViewer();
+                viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                // the viewer's renderer without a scheme (4007,5205) and without fusion
+                DataSet renderer = viewer.getModel().getDataSetAt(1074221312, 0);
+                renderer.remove(1074221573);
+                renderer.remove(1074221569);
+                new lornevia.application.imaging.utilities.ViewerColourMap(viewer).setColourMap(new[] { "#000000", "#FF0000" });
+                DataSet scheme = renderer.getDataSetAt(1074221573, 0, null);
+                Assert.NotNull(scheme);
+                Assert.Equal(new[] { "#000000", "#FF0000" }, (string[])scheme.get(1074221060).toArray());
+            });
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
