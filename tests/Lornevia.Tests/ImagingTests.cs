@@ -318,6 +318,21 @@ namespace Lornevia.Tests
                 Assert.Equal(new[] { "#000000", "#FF0000" }, (string[])scheme.get(1074221060).toArray());
             });
         }
+
+        [Fact]
+        public void ClearingAPresentationPassesOverAnAnnotationOfNoViewer()
+        {
+            OnUiThread(() =>
+            {
+                DataNode image = Image((x, y) => x);
+                DataSet presentation = (DataSet)SoftcopyPresentation.derive(image);
+                // the presentation is shown in a viewer (aspect 809); its one graphic annotation is in none
+                presentation.aspects(presentation).set(809, new FormsViewer());
+                presentation.add(Dicom.graphicAnnotationSequence, ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation));
+                lornevia.application.imaging.utilities.ImageAnnotator.clearGraphicAnnotations(presentation);
+                Assert.False(presentation.contains(Dicom.graphicAnnotationSequence));
+            });
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
