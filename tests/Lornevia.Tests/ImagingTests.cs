@@ -333,6 +333,33 @@ namespace Lornevia.Tests
                 Assert.False(presentation.contains(Dicom.graphicAnnotationSequence));
             });
         }
+
+        [Fact]
+        public void ImageAssociatorWaitsForAnInputImage()
+        {
+            OnUiThread(() =>
+            {
+                lornevia.application.imaging.utilities.ImageAssociator.Infoset.init();
+                lornevia.application.imaging.utilities.ImageAssociator associator = new lornevia.application.imaging.utilities.ImageAssociator();
+                DataSet model = ContextBroker.infospace().createDataSet("imageassociator:ImageAssociator");
+                DataSet association = ContextBroker.infospace().createDataSet("imageassociator:Association");
+                association.setAt(lornevia.application.imaging.utilities.ImageAssociator.Model.Association.pinIn, 0, "in");
+                association.setAt(lornevia.application.imaging.utilities.ImageAssociator.Model.Association.pinOut, 0, "out");
+                model.add(lornevia.application.imaging.utilities.ImageAssociator.Model.association, association);
+                associator.setModel(model);
+                DataNode outImage = Image((x, y) => x);
+                DataViewlet input = new DataViewlet(), output = new DataViewlet();
+                output.put(outImage, SoftcopyPresentation.derive(outImage));
+                associator.port(lornevia.application.imaging.utilities.ImageAssociator.DATA).connect("out", output);
+                // the input view holds no image yet
+                associator.port(lornevia.application.imaging.utilities.ImageAssociator.DATA).connect("in", input);
+                DataNode inImage = Image((x, y) => y);
+                input.put(inImage, SoftcopyPresentation.derive(inImage));
+                associator.setModel(null);
+                associator.setModel(model);
+                Assert.Same(outImage, inImage.aspects(inImage).get(lornevia.application.imaging.utilities.ImageAssociator.Model.association));
+            });
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
