@@ -457,6 +457,8 @@ namespace lornevia.application.imaging.utilities
 					members[i].setData(measurer);
 				}
 				double scale = "PT".Equals(MeasureUtils.getModality(image)) ? SuvUtils.getCurrentPixelScaleValue(image) : 1.0;
+				// A PET image without SUV information (scale -1) is left unscaled.
+				if (scale <= 0) scale = 1.0;
 				lornevia.toolkit.utility.Vector centre = new lornevia.toolkit.utility.Vector(image.getIntAt(2621457, 0, 0) / 2, image.getIntAt(2621456, 0, 0) / 2);
 				measurer.request(centre, scale, this.getDelay());
 			}
