@@ -322,7 +322,7 @@ private void setEnableStates (Group group, lornevia.data.model.DataSet ds) {
              if ((((System.Object)groups) != null) && (groups.size() == 1)) {
              lornevia.data.model.SequenceAttribute interactions = (lornevia.data.model.SequenceAttribute)(System.Object)ds.get(InteractionScheme.Model.interaction);
              int i = 0;
-             for (; i < interactions.size(); i += 1) {
+             for (; (System.Object)interactions != null && i < interactions.size(); i += 1) {
              lornevia.data.model.DataSet interactionSet = interactions.get(i);
              System.String name = interactionSet.getStringAt(1074221056, 0);
              // An interaction without enableUI counts as enabled (1).
@@ -362,7 +362,7 @@ private void parseConfiguration (Group group, lornevia.data.model.DataSet ds) {
     group.groupLabel = ds.getStringAt(InteractionScheme.Model.label, 0, null);
     group.index = ds.getIntAt(1074221057, 0);
     int i = 0;
-    for (; i < interactions.size(); i += 1) {
+    for (; (System.Object)interactions != null && i < interactions.size(); i += 1) {
              lornevia.data.model.DataSet interactionSet = interactions.get(i);
              System.String name = interactionSet.getStringAt(1074221056, 0);
              this.listOfCurrentInteractions.add((System.Object)name);
