@@ -534,6 +534,55 @@ namespace Lornevia.Tests
             });
         }
 
+        /// <summary>AIM XML without an XML declaration is read: each annotation under its Annotations root.</summary>
+        [Fact]
+        public void AimAnnotationsWithoutAnXmlDeclarationAreRead()
+        {
+            valnenor.AnnotationProxy[] annotations = lornevia.application.telleren.net.imaging.utilities.AIMUtils.ReadAnnotationsFromString(
+                "<Annotations><ImageAnnotation name=\"a\"/><ImageAnnotation name=\"b\"/></Annotations>");
+            Assert.Equal(2, annotations.Length);
+        }
+
+        /// <summary>
+        /// A markup line with fractional points, written as AIM, reads back with the same points where the culture's
+        /// decimal separator is a comma (AIM writes its numbers in XML's invariant form).
+        /// </summary>
+        [Fact]
+        public void AMarkupsFractionalPointsReadBackFromAimUnderACommaCulture()
+        {
+            Product();
+            Infospace infospace = ContextBroker.infospace();
+            DataSet state = infospace.createDataSet(lornevia.data.dicom.Dicom.PresentationState);
+            state.set(0x0020000D, "1.2.3");
+            DataSet series = infospace.createDataSet(lornevia.data.dicom.Dicom.ImagesPerSeriesReference);
+            series.set(0x0020000E, SeriesUid);
+            state.add(0x00081115, series);
+            DataSet annotation = infospace.createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+            DataSet image = infospace.createDataSet(lornevia.data.dicom.Dicom.ImageReference);
+            image.set(0x00081150, "1.2.840.10008.5.1.4.1.1.2");
+            image.set(0x00081155, SopUid);
+            annotation.add(0x00081140, image);
+            DataSet line = infospace.createDataSet(lornevia.data.dicom.Dicom.Graphic);
+            line.setAt(lornevia.data.dicom.Dicom.graphicType, 0, "POLYLINE");
+            line.set(lornevia.data.dicom.Dicom.graphicData, new float[] { 0.5f, 1, 2.5f, 2 });
+            annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, line);
+            state.add(0x00700001, annotation);
+            string aim = lornevia.application.telleren.net.imaging.utilities.AIMUtils.WriteAnnotationsToString(
+                lornevia.application.telleren.net.imaging.utilities.AIMUtils.createAnnotationsFromPresentationState((DataNode)state));
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                DataSet read = (DataSet)lornevia.application.telleren.net.imaging.utilities.AIMUtils.createPresentationStateFromAim(aim);
+                DataSet readLine = read.getDataSetAt(0x00700001, 0, null).getDataSetAt(lornevia.data.dicom.Dicom.graphicObjectSequence, 0, null);
+                Assert.Equal(new float[] { 0.5f, 1, 2.5f, 2 }, (float[])readLine.get(lornevia.data.dicom.Dicom.graphicData).toArray());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         /// <summary>
         /// A RECIST line drawn across the square (16 pixels of 1 mm) and the layer controls' Save All clicked with xdotool's
         /// pointer (the product's window enlarged, so that the button shows): the server is sent the series' GSPS, whose
