@@ -754,6 +754,7 @@ namespace Lornevia.Tests
             }
             lornevia.application.imaging.viewpage.ProtocolPage page;
             IResponse product = Review(files, out page);
+            compared = page;
             Ui.Call(() => ((DataSet)product.getModel().select("product:child/product:Child[product:childName='#MainMenu']")[0]).setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "#View.Compare"));
             Assert.True(Ui.Until(() => "Compare".Equals(page.getCurrentComposite())), "the Compare view was not chosen");
             Portal scroller = (Portal)Ui.Call(() => page.getObjects().get("SyncScroller"));
@@ -782,6 +783,30 @@ namespace Lornevia.Tests
             Assert.True(Ui.Until(() => location(left) == 5 && location(right) == 10), "the viewers do not start at their first slices");
             Ui.Call(() => lornevia.application.mirror.imaging.utilities.ImageUtils.scrollToOffset(left, 2));
             return () => new[] { location(left), location(right) };
+        }
+
+        /// <summary>The review page of the last Compare.</summary>
+        private static lornevia.application.imaging.viewpage.ProtocolPage compared;
+
+        /// <summary>
+        /// The compared series linked by image position, the sync scroller's input tells of a change while it holds the
+        /// same two series: each series is still once in the scroller and in its one link group, and the right viewer
+        /// still follows the left one, to its first slice (10 mm).
+        /// </summary>
+        [Fact]
+        public void SyncScrollerKeepsTheSeriesOnceWhenItsInputChanges()
+        {
+            Func<double[]> locations = Compare("linkviewers.imageposition");
+            Assert.True(Ui.Until(() => locations().SequenceEqual(new double[] { 15, 15 })), "the right viewer did not follow: " + string.Join(" / ", locations()));
+            object scroller = Ui.Call(() => compared.getObjects().get("SyncScroller"));
+            Ui.Call(() => Field<lornevia.data.DataSource.ChangeListener>(scroller, "inputSourceChanged").occurred(null, null));
+            java.util.ArrayList groups = Field<java.util.ArrayList>(scroller, "linkGroupList");
+            Assert.Equal(2, Ui.Call(() => Field<java.util.ArrayList>(scroller, "seriesList").size()));
+            Assert.Equal(1, Ui.Call(() => groups.size()));
+            Assert.Equal(2, Ui.Call(() => ((lornevia.application.mirror.ui.syncscroller.LinkGroup)groups.get(0)).getSeriesList().size()));
+            lornevia.imaging.viewer.Viewer left = (lornevia.imaging.viewer.Viewer)Ui.Call(() => compared.getObjects().get("LeftViewer"));
+            Ui.Call(() => lornevia.application.mirror.imaging.utilities.ImageUtils.scrollToOffset(left, 1));
+            Assert.True(Ui.Until(() => locations().SequenceEqual(new double[] { 10, 10 })), "the right viewer did not follow: " + string.Join(" / ", locations()));
         }
 
         /// <summary>
