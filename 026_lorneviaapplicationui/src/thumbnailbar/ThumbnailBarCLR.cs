@@ -529,7 +529,7 @@ namespace lornevia.application.ui.thumbnailbar
             // Check range.
             Control control;
             // Returns null for out-of-range positions instead of throwing.
-            if (position <= 0 || position >= barControls.size())
+            if (position < 0 || position >= barControls.size())
             {
                 control = null;
             }
