@@ -206,6 +206,9 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             if (this.core.lesions2D() == true && ImageUtils.isMPRImage(dataView.image(new lornevia.data.DataPoint(0))) == false) {
                 lornevia.data.model.DataNode series = ImageUtils.getSeries(dataView);
                 partition = mirrorContext.getPartition(series);
+                if (partition == null) {
+                    return;
+                }
                 reviewDataView = partition.review();
             } else {
                 reviewDataView = dataView;
@@ -308,6 +311,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
         /// </summary>
         public virtual void updateAllMeasurements() {
             this.core.ClearTable();
+            this.stopMeasurements(this.rowList);
             this.rowList.clear();
             this.tableUserName = this.core.getActiveUserName();
             if (!this.core.hasInput()) {
