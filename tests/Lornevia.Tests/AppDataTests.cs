@@ -178,14 +178,7 @@ namespace Lornevia.Tests
                 AppFixture.Dicom(dir, "1.2.6.3.1", AppFixture.Image(PET, "PT", "1.2.6.3", 1, 0, "(0028,0051) CS [DECY\\ATTN]"), 1, 2, 3, 4),
                 AppFixture.Dicom(dir, "1.2.6.4.1", AppFixture.Image(CT, "CT", "1.2.6.4", 1, 0, "(0028,0051) CS [ATTN]"), 1, 2, 3, 4),
             };
-            List<DataNode> images = null;
-            AppFixture.OnPostmaster(() =>
-            {
-                AppFixture.Context.clearData();
-                AppFixture.Context.loadData(files);
-                images = AppFixture.Items<DataNode>(AppFixture.Context.getSource().content());
-            });
-            images.Sort((a, b) => string.CompareOrdinal(((DataSet)a).getStringAt(Dicom.sopInstanceUid, 0), ((DataSet)b).getStringAt(Dicom.sopInstanceUid, 0)));
+            List<DataNode> images = LoadSorted(files);
             System.Func<DataScope.Matcher, string> matched = m => string.Concat(images.ConvertAll(i => m.isMatch(i) ? "y" : "n"));
             try
             {
@@ -212,6 +205,20 @@ namespace Lornevia.Tests
         }
 
         /// <summary>An image under a series of its own, the series with the given date and time (null: none).</summary>
+        /// <summary>The application context's images after it loaded only these files, in SOP instance UID order.</summary>
+        private static List<DataNode> LoadSorted(string[] files)
+        {
+            List<DataNode> images = null;
+            AppFixture.OnPostmaster(() =>
+            {
+                AppFixture.Context.clearData();
+                AppFixture.Context.loadData(files);
+                images = AppFixture.Items<DataNode>(AppFixture.Context.getSource().content());
+            });
+            images.Sort((a, b) => string.CompareOrdinal(((DataSet)a).getStringAt(Dicom.sopInstanceUid, 0), ((DataSet)b).getStringAt(Dicom.sopInstanceUid, 0)));
+            return images;
+        }
+
         private static DataNode SeriesImage(string date, string time)
         {
             DataNode image = new DataNode(AppFixture.Space.getDataSetDefinition(Dicom.Image));
@@ -292,14 +299,7 @@ namespace Lornevia.Tests
                 AppFixture.Dicom(dir, "1.2.7.2.2", AppFixture.Image(CT, "CT", "1.2.7.2", 2, 20), 1, 2, 3, 4),
                 AppFixture.Dicom(dir, "1.2.7.2.3", AppFixture.Image(CT, "CT", "1.2.7.2", 3, 10), 1, 2, 3, 4),
             };
-            List<DataNode> images = null;
-            AppFixture.OnPostmaster(() =>
-            {
-                AppFixture.Context.clearData();
-                AppFixture.Context.loadData(files);
-                images = AppFixture.Items<DataNode>(AppFixture.Context.getSource().content());
-            });
-            images.Sort((a, b) => string.CompareOrdinal(((DataSet)a).getStringAt(Dicom.sopInstanceUid, 0), ((DataSet)b).getStringAt(Dicom.sopInstanceUid, 0)));
+            List<DataNode> images = LoadSorted(files);
             DataViewlet one = new DataViewlet(), descending = new DataViewlet();
             one.put(images[0], null);
             for (int i = 1; i < 4; i++)
