@@ -154,8 +154,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			logger = Log.getLogger(this);
 			
 			this.ui = (DicomNodeEditorUI) ui;
-			// Archive starts as the empty string, not null, because removeNode calls
-			// archive.Equals and would throw on null.
+			// Archive starts as the empty string, not null.
 			archive = "";
 			// The blocker is built once here so that addShutdownBlocker and removeShutdownBlocker
 			// pass the same instance to the shutdown manager.
@@ -249,7 +248,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			{
 			// Clearing the archive title when its node is removed keeps the archive from pointing
 			// at a node that no longer exists.
-			if (archive.Equals(title))
+			if (archive != null && archive.Equals(title))
 				archive = "";
 			
 			
