@@ -449,14 +449,16 @@ namespace lornevia.application.ui.hotspot
 		{
 			try
 			{
-				// The flag is cleared before saving. On AppIOException only the error box is
-				// shown; the success note is skipped.
+				// The flag is cleared before saving. On AppIOException it is set again and the
+				// error box is shown; the success note is skipped.
 				isChanged = false;
 				this.core.saveHotSpots();
 				this.updateSaveButton();
 			}
 			catch (lornevia.application.core.exceptions.AppIOException)
 			{
+				isChanged = true;
+				this.updateSaveButton();
 				MessageBox.Show(
 					HotSpotManagerCore.getStringResource("HotSpotsSaveError"),
 					HotSpotManagerCore.getStringResource("Error"));
