@@ -177,9 +177,9 @@ namespace lornevia.application.ui.hotspot
                     }
                     hotspotModel.addListener(hotspotModelSink);
 
-                    lornevia.application.imaging.utilities.HotSpotValue hsv = 
-                        (lornevia.application.imaging.utilities.HotSpotValue)this.port(HOTSPOTVALUE).pin(0).wire();
-                    DataSet hsv_ds = hsv.getModel();
+                    lornevia.application.imaging.utilities.HotSpotValue hsv = this.port(HOTSPOTVALUE).count() > 0 ?
+                        (lornevia.application.imaging.utilities.HotSpotValue)this.port(HOTSPOTVALUE).pin(0).wire() : null;
+                    DataSet hsv_ds = hsv != null ? hsv.getModel() : null;
                     if (hsv_ds != null)
                     {
                         // This shared counter tracks how many managers currently want hot spot
