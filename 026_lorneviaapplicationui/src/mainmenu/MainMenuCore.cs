@@ -69,7 +69,7 @@ namespace lornevia.application.ui.mainmenu
 		}
 		/// <summary>
 		/// Check items flip between 0 and 1 and are copied to their configured items at once. Radio
-		/// items are only set to 1; the state listener clears their siblings. Any other style only
+		/// items are only set to 1 and copied likewise; the state listener clears their siblings. Any other style only
 		/// records the choice. The item name is written to chosen last, whatever the style.
 		/// </summary>
 		public virtual void itemSelected(lornevia.data.model.DataSet item)
@@ -95,6 +95,7 @@ namespace lornevia.application.ui.mainmenu
 			else if (str.Equals("radio"))
 			{
 				item.setAt(MainMenu.Model.Item.@checked, 0, 1);
+				core.updateOriginal(item);
 			}
 			string chosen = item.getStringAt(MainMenu.Model.Item.name, 0, "");
 			getModel().setAt(MainMenu.Model.chosen, 0, chosen);
@@ -174,8 +175,8 @@ namespace lornevia.application.ui.mainmenu
 		}
 		/// <summary>
 		/// Walks the configured tree depth first and records each configured item against its
-		/// merged item in itemMap. A child whose name is blank adds only separators, so its path
-		/// trims to empty and that child and its whole subtree are skipped.
+		/// merged item in itemMap. A child whose name is blank is skipped together with its whole
+		/// subtree.
 		/// </summary>
 		private void traverse(lornevia.data.model.DataSet item, string path)
 		{
@@ -188,7 +189,7 @@ namespace lornevia.application.ui.mainmenu
 				{
 					lornevia.data.model.DataSet child = (lornevia.data.model.DataSet)children_enum.next();
 					string childPath = path + "\\" + child.getStringAt(MainMenu.Model.Item.name, 0, "");
-					if (!new string(((string)childPath).ToCharArray()).Trim().Equals(""))
+					if (!child.getStringAt(MainMenu.Model.Item.name, 0, "").Trim().Equals(""))
 					{
 						lornevia.data.model.DataSet normalItem = core.getOrCreateNormalItem(childPath, child);
 						itemMap.put(child, normalItem);
