@@ -447,10 +447,9 @@ namespace lornevia.application.ui.mainmenu
 					menuItems.Sort(new MenuItemComparer(this));
 
 					// Remove separators from the concrete ToolStripItemCollection as this will be rebuilt below
-					IEnumerator itemsEnumerator = mainMenu.Items.GetEnumerator();
-					while (itemsEnumerator.MoveNext())
+					for (int j = mainMenu.Items.Count - 1; j >= 0; j--)
 					{
-						object item = itemsEnumerator.Current;
+						object item = mainMenu.Items[j];
 						if (item is ToolStripSeparator)
 						{
 							mainMenu.Items.Remove((ToolStripItem) item);
@@ -460,9 +459,9 @@ namespace lornevia.application.ui.mainmenu
 					// Negative when the strip holds fewer items than the model's non-separator
 					// entries, positive when it holds more. Separators were already removed from
 					// the strip above, so only menu items are counted. Example: 3 strip items, 5
-					// model entries and 1 separator gives 3 - 5 - 1 = -3, so three new items are
+					// model entries and 1 separator gives 3 - (5 - 1) = -1, so one new item is
 					// added.
-					int excessCount = mainMenu.Items.Count - topLevelItemCount - separators;
+					int excessCount = mainMenu.Items.Count - (topLevelItemCount - separators);
 					if (excessCount < 0)
 					{
 						// Add more ToolStripMenuItems if we don't have enough
@@ -507,13 +506,12 @@ namespace lornevia.application.ui.mainmenu
 						}
 					}
 					
-					for (int i = 0; i < topLevelItemCount; i++)
+					for (int i = 0; i < menuItems.Count; i++)
 					{
 						DataSet modelItem = (DataSet) menuItems[i];
 
-						// The separator test reads the unsorted model sequence at index i, while
-						// the item it refers to comes from the sorted list.
-						if (items.get(i).getStringAt(MainMenu.Model.Item.style, 0, "normal").Equals("separator"))
+						// The separator test reads the same sorted entry that the item refers to.
+						if (modelItem.getStringAt(MainMenu.Model.Item.style, 0, "normal").Equals("separator"))
 						{
 							continue;
 						}
@@ -530,9 +528,15 @@ namespace lornevia.application.ui.mainmenu
 					}
 					
 					// Insert any separators previously excluded from handling the accurate insertion of the whole list
+					ArrayList allItems = new ArrayList(topLevelItemCount);
 					for (int i = 0; i < topLevelItemCount; i++)
 					{
-						DataSet modelItem = (DataSet) menuItems[i];
+						allItems.Add(items.get(i));
+					}
+					allItems.Sort(new MenuItemComparer(this));
+					for (int i = 0; i < topLevelItemCount; i++)
+					{
+						DataSet modelItem = (DataSet) allItems[i];
 						if (modelItem.getStringAt(MainMenu.Model.Item.style, 0, "normal").Equals("separator"))
 						{
 							// Separators are created fresh on each rebuild because all strip
@@ -554,7 +558,9 @@ namespace lornevia.application.ui.mainmenu
         private void clearMenu(MenuStrip menu)
         {
             ToolStripItemCollection items = menu.Items;
-            IEnumerator itemEnumerator = items.GetEnumerator();
+            ToolStripItem[] itemArray = new ToolStripItem[items.Count];
+            items.CopyTo(itemArray, 0);
+            IEnumerator itemEnumerator = itemArray.GetEnumerator();
 
             while (itemEnumerator.MoveNext())
             {
