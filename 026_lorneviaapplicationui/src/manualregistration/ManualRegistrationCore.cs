@@ -113,7 +113,7 @@ namespace lornevia.application.ui.manualregistration {
       }
       /// <summary>
       /// The first wired registration is used; with no pin the result is null, which the start and
-      /// stop paths do not check.
+      /// stop paths check.
       /// </summary>
       private DataRegistration getRegistration() {
          System.Object registration;
@@ -157,7 +157,7 @@ namespace lornevia.application.ui.manualregistration {
          this.enableRegistration(false);
          // For every member the current plane origin, axes and display window are copied; the live
          // attributes are the cache keys, so later lookups must reach the same attribute objects.
-         lornevia.data.model.DataEntity[] queried = this.getRegistration().getModel().select("//dataregistration:Member");
+         lornevia.data.model.DataEntity[] queried = ((this.getRegistration() == null) || (this.getRegistration().getModel() == null)) ? null : this.getRegistration().getModel().select("//dataregistration:Member");
          if (queried != null) {
             for (System.Int32 i = 0; i < queried.Length; i++) {
                lornevia.data.model.DataSet member = ((lornevia.data.model.DataSet)(queried[i]));
@@ -198,7 +198,7 @@ namespace lornevia.application.ui.manualregistration {
       /// is skipped so a member is never corrected against itself.
       /// </summary>
       private void stopRegistration() {
-         lornevia.data.model.SequenceAttribute members = ((lornevia.data.model.SequenceAttribute)(this.getRegistration().getModel().get(MEMBERS)));
+         lornevia.data.model.SequenceAttribute members = ((this.getRegistration() == null) || (this.getRegistration().getModel() == null)) ? null : ((lornevia.data.model.SequenceAttribute)(this.getRegistration().getModel().get(MEMBERS)));
          if (members != null) {
             for (System.Int32 i = 0; i < members.size(); i++) {
                lornevia.data.model.DataSet member = members.get(i);
