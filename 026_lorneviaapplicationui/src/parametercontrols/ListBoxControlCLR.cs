@@ -88,9 +88,10 @@ namespace lornevia.application.ui.parametercontrols
 			}
 			else if (tag == ListBoxControl.Model.listItems)
 			{
-				// Items are appended, not replaced, so each change of the list attribute adds to
-				// what is already shown.
-				this.comboBox.Items.AddRange((System.String[]) (System.Object) model.get(ListBoxControl.Model.listItems).toArray());
+				// Items are replaced, so each change of the list attribute shows only the
+				// current list.
+				this.comboBox.Items.Clear();
+				this.comboBox.Items.AddRange((System.Object[]) model.get(ListBoxControl.Model.listItems).toArray());
 			}
 		}
 		
