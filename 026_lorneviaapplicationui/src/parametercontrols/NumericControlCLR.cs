@@ -58,11 +58,11 @@ namespace lornevia.application.ui.parametercontrols
 			}
 			else if (tag == NumericControl.Model.minimumValue)
 			{
-				numericUpDown.Minimum = new decimal(getMinimum());
+				numericUpDown.Minimum = new decimal(getMinimum() * getScaleFactor());
 			}
 			else if (tag == NumericControl.Model.maximumValue)
 			{
-				numericUpDown.Maximum = new decimal(getMaximum());
+				numericUpDown.Maximum = new decimal(getMaximum() * getScaleFactor());
 			}
 		}
 		
