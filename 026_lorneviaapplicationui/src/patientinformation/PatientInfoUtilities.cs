@@ -181,14 +181,14 @@ namespace lornevia.application.ui.patientinformation
 		public static System.String getNumImages(lornevia.data.DataView dv, lornevia.data.model.DataNode image)
 		{
 			System.String numImages = "";
-			System.Int32 count = 0;
+			System.Int32 count = 1;
 			
-			// Sums the lengths of every dimension of the view, so a 2 x 30 view gives 32, not 60.
+			// Multiplies the lengths of every dimension of the view, so a 2 x 30 view gives 60.
 			// The image argument is not used, and a rank of zero returns an empty string rather
 			// than "0".
 			for (System.Int32 i = 0; i < dv.rank(); i++)
 			{
-				count += dv.length(i);
+				count *= dv.length(i);
 				// Rewritten on each pass so the string always holds the running total once the
 				// loop ends.
 				numImages = java.lang.Integer.toString(count);
