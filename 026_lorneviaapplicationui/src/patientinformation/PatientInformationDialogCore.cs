@@ -299,6 +299,7 @@ namespace lornevia.application.ui.patientinformation {
                         tilt = PatientInfoUtilities.calculateGantryTilt(imageNode);
                         compression = imageNode.getStringAt(lornevia.data.dicom.Dicom.lossyImageCompression, 0, "");
                         double[] ratio = null;
+                        compressionRatio = "";
 
                         // A ratio is built only when lossy compression is flagged "01" and the
                         // ratio attribute is present; e.g. a first value of 10 becomes "10.0:1".
@@ -310,8 +311,8 @@ namespace lornevia.application.ui.patientinformation {
                         }
 
                         // When no ratio array was read, the text of a different attribute is used
-                        // instead. If neither source supplies a value, compressionRatio keeps its
-                        // earlier value, which may be left from a previous call.
+                        // instead. If neither source supplies a value, compressionRatio stays
+                        // empty.
                         if (ratio == null && imageNode.contains(0x00082111) != false) {
                             compressionRatio = imageNode.getStringAt(0x00082111, 0, "");
                         }
