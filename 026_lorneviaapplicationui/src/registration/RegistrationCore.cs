@@ -635,7 +635,7 @@ namespace lornevia.application.ui.registration
             Participant part = owner.participants[which];
             // The participant is dropped when the pin was either its reference pin or its aligned
             // pin.
-            if (part != null && (part.getPin(true).Equals(pin.name()) || part.getPin(false).Equals(pin.name())))
+            if (part != null && (pin.name().Equals(part.getPin(true)) || pin.name().Equals(part.getPin(false))))
             {
                 owner.logger.debug("Participant [" + which + "] part of disconnected view, removing...");
                 owner.disconnectParticipant(which);
@@ -810,9 +810,9 @@ namespace lornevia.application.ui.registration
             // again.
             enableRegistration(false);
 
-            // This assumes a registration object with a model is connected. Unlike
-            // enableRegistration, there is no null check here.
-            SequenceAttribute activations = (SequenceAttribute)getRegistration().getModel().get(1695093140 /*DataRegistration.Activations*/);
+            // Without a connected registration object that has a model, there are no activations
+            // to cache.
+            SequenceAttribute activations = (getRegistration() != null && getRegistration().getModel() != null) ? (SequenceAttribute)getRegistration().getModel().get(1695093140 /*DataRegistration.Activations*/) : null;
             if (activations != null)
             {
             for (int i = 0; i < activations.size(); i++)
@@ -877,7 +877,7 @@ namespace lornevia.application.ui.registration
             // point pairs.
             if (mode().Equals("manual", StringComparison.OrdinalIgnoreCase))
             {
-            SequenceAttribute activations = (SequenceAttribute)getRegistration().getModel().get(1695093140 /*DataRegistration.Activations*/);
+            SequenceAttribute activations = (getRegistration() != null && getRegistration().getModel() != null) ? (SequenceAttribute)getRegistration().getModel().get(1695093140 /*DataRegistration.Activations*/) : null;
             if (activations != null)
             {
                 for (int i = 0; i < activations.size(); i++)
@@ -1473,7 +1473,7 @@ namespace lornevia.application.ui.registration
                     // Only participants that already hold an activation are retargeted. The
                     // baseplane listener is removed while the pin is rewritten and then added
                     // back.
-                    if (participants[i].getActivation() != null)
+                    if (participants[i] != null && participants[i].getActivation() != null)
                     {
                     participants[i].deactivate();
                     participants[i].getActivation().setAt(1695093256 /*Activation.pin*/, 0, name);
