@@ -181,8 +181,14 @@ namespace lornevia.application.ui.splashscreen
             /// </summary>
             public override void run()
             {
-                owner.splashScreen.open();
+                // A window that closeSplashScreen dropped before this thread began is not opened.
+                if (owner.splashScreen == this.splashScreen)
+                {
+                    this.splashScreen.open();
+                }
             }
+
+            private readonly SplashScreenImpl splashScreen;
 
             public SplashScreenThread(SplashScreenCore owner)
             {
@@ -191,6 +197,7 @@ namespace lornevia.application.ui.splashscreen
                 {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(owner);
                 }
+                this.splashScreen = owner.splashScreen;
             }
 
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
