@@ -267,7 +267,7 @@ namespace lornevia.application.ui.spy
 			}
 			rbOther.Checked = true;
 			
-			if (lbOthers.Items.Contains(selectedName))
+			if (selectedName != null && lbOthers.Items.Contains(selectedName))
 			{
 				lbOthers.SelectedItem = selectedName;
 			}
