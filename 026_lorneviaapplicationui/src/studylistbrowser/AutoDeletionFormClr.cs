@@ -307,7 +307,7 @@ namespace lornevia.application.ui.studylistbrowser
       // Nothing is stored unless the user confirms with Yes.
       if (DialogResult.Yes.Equals(MessageBox.Show(this, q, t, MessageBoxButtons.YesNo)))
       {
-        double valueInGB = java.lang.Double.parseDouble(textBoxMaxDBSize.Text.Trim());
+        double valueInGB = System.Double.Parse(textBoxMaxDBSize.Text.Trim());
         string maxDbSizeG = dFormatter.format(valueInGB);
         // The monitor's size is only updated when the value differs after rounding to two
         // decimals; entering 1.951 against 1.95 counts as no change.
@@ -420,7 +420,7 @@ namespace lornevia.application.ui.studylistbrowser
 
     private void updateServiceConfiguration(string configFileName)
     {
-      double valueInGB = java.lang.Double.parseDouble(maxDbSize);
+      double valueInGB = System.Double.Parse(maxDbSize);
       // For example, 1.95 GB rounds to 1997 MB.
       string valueInMB = "" + gbToMb(valueInGB);
 
@@ -513,7 +513,13 @@ namespace lornevia.application.ui.studylistbrowser
         textBoxDays.Enabled = false;
         // Remembers the typed number so that ticking the box again brings it back, and shows 0 to
         // mean the rule is off.
-        lastDays = Integer.parseInt(textBoxDays.Text.Trim());
+        try
+        {
+          lastDays = Integer.parseInt(textBoxDays.Text.Trim());
+        }
+        catch (NumberFormatException)
+        {
+        }
         textBoxDays.Text = "0";
       }
     }
