@@ -201,19 +201,28 @@ namespace lornevia.application.ui.studylistbrowser
                 String strPatName = selectedNode.Attributes.GetNamedItem("T00100010").Value;
                 String strPatID = selectedNode.Attributes.GetNamedItem("T00100020").Value;
 
-                // Matches on both patient name and patient ID. A value containing a double quote
-                // would end the XPath literal early.
-                String xpath = new java.lang.StringBuffer().append("//Patient/Study[@T00100010 = \"").append(strPatName).append("\" and @T00100020 = \"").append(strPatID).append("\"]").ToString();
+                // Matches on both patient name and patient ID. Values are written as XPath
+                // literals, so quote characters in them are kept as data.
+                String xpath = new java.lang.StringBuffer().append("//Patient/Study[@T00100010 = ").append(XPathLiteral(strPatName)).append(" and @T00100020 = ").append(XPathLiteral(strPatID)).append("]").ToString();
 
                 XmlNodeList nodes = rootNode.SelectNodes(xpath);
                 SelectNodes(nodes);
 
                 // Priors sit in a separate branch, so a second query is needed to select them too.
-                xpath = new java.lang.StringBuffer().append("//Patient/Priors/Study[@T00100010 = \"").append(strPatName).append("\" and @T00100020 = \"").append(strPatID).append("\"]").ToString();
+                xpath = new java.lang.StringBuffer().append("//Patient/Priors/Study[@T00100010 = ").append(XPathLiteral(strPatName)).append(" and @T00100020 = ").append(XPathLiteral(strPatID)).append("]").ToString();
                 XmlNodeList priorNodes = rootNode.SelectNodes(xpath);
                 SelectNodes(priorNodes);
             }
             m_ListView.setSelectSamePatient(false);
+        }
+
+        private static String XPathLiteral(String s)
+        {
+            if (s.IndexOf('"') < 0)
+                return "\"" + s + "\"";
+            if (s.IndexOf('\'') < 0)
+                return "'" + s + "'";
+            return "concat(\"" + s.Replace("\"", "\", '\"', \"") + "\")";
         }
 
         public virtual void ClearSelection()
