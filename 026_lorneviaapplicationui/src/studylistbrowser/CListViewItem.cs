@@ -38,16 +38,16 @@ namespace lornevia.application.ui.studylistbrowser {
             return;
 
         // create a dummy, we need to insert the sub item at the right position
-        if (nIndex < 0 || nIndex >= this.SubItems.Count)
+        if (nIndex < 0 || nIndex > this.SubItems.Count)
             return;
-        // Tag must already hold a node with at least one Series child; otherwise the attribute
-        // lookups below throw.
+        // Tag must already hold a study or series node; the first Series (or Image) child, when
+        // present, supplies the fallback attributes.
         XmlNode node = (XmlNode)Tag;
         XmlAttributeCollection mainAttrs = node.Attributes;
         XmlNodeList nodes = node.SelectNodes("Series");
 
-        XmlNode n = nodes.Item(0);
-        XmlAttributeCollection innerAttrs = n.Attributes;
+        XmlNode n = (nodes.Count > 0) ? nodes.Item(0) : node.SelectSingleNode("Image");
+        XmlAttributeCollection innerAttrs = (n == null) ? null : n.Attributes;
         ListViewItem.ListViewSubItem item = new ListViewItem.ListViewSubItem(this, GetItemValue(listView, nIndex, mainAttrs, innerAttrs));
         item.BackColor = this.BackColor;
         item.ForeColor = this.ForeColor;
