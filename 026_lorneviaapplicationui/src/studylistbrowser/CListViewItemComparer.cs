@@ -32,7 +32,7 @@ namespace lornevia.application.ui.studylistbrowser {
 
       // Prevent unnecessary sorting
       if (m_nColumn >= listViewItemX.SubItems.Count || m_nColumn >= listViewItemY.SubItems.Count)
-        return -1;
+        return (m_nColumn >= listViewItemX.SubItems.Count ? -1 : 0) + (m_nColumn >= listViewItemY.SubItems.Count ? 1 : 0);
 
       int result = 0;
 
@@ -60,7 +60,7 @@ namespace lornevia.application.ui.studylistbrowser {
             // Empty and unparsable dates sort after valid ones in both orders, because these
             // returns bypass the sort-order check.
             if (sX.Length == 0)
-                return 1;
+                return sY.Length == 0 ? 0 : 1;
             if (sY.Length == 0)
                 return -1;
 
@@ -71,6 +71,14 @@ namespace lornevia.application.ui.studylistbrowser {
             }
             catch (Exception x)
             {
+                try
+                {
+                    System.DateTime.ParseExact(sY, formats, (IFormatProvider)null, System.Globalization.DateTimeStyles.AllowWhiteSpaces);
+                }
+                catch (Exception y)
+                {
+                    return 0;
+                }
                 return 1;
             }
             
