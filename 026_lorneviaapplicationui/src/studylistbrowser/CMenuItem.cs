@@ -70,7 +70,7 @@ namespace lornevia.application.ui.studylistbrowser
 					}
 					
 					// Create menu item for extended review Status
-					if( strSource.Equals("TagStudyReviewStatus ") ) 
+					if( strSource.Equals("TagStudyReviewStatus") ) 
 					{
 						// Get the extended ReviewStatus list
 						XmlNodeList reviewStatusList = getExtendedReviewStatus().SelectNodes("Lists/" + strSource + "/Item");
