@@ -338,6 +338,7 @@ namespace lornevia.application.ui.studylistbrowser {
                         m_FilterToolbarBtnCollection.Pushed(null);
                     }
                     m_FilterCollection.MarkAsSelected(filter);
+                    appliedFilter = filter;
                 }
             }
             else {
@@ -352,8 +353,7 @@ namespace lornevia.application.ui.studylistbrowser {
         public virtual void ApplySelectedFilter() {
             m_QuickSearchCtrl.Clear();  //clear the search info before applying filters
             Filter filter = m_FilterCollection.SelectedFilter();
-            // appliedFilter is set here, whereas ApplyFilter with a regular filter only marks the
-            // filter as selected.
+            // appliedFilter is set here, as it is by ApplyFilter with a regular filter.
             appliedFilter = filter;
             this.filterStudyList(filter);
         }
