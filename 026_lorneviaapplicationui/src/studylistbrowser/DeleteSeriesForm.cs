@@ -123,7 +123,10 @@ namespace lornevia.application.ui.studylistbrowser
 
 				// Is this Item visible ?
 				if( m_ListView.Columns.Count == 0 )
+				{
+					m_Delete.Enabled=false;
 					return ;
+				}
 
 				// Get the used settings for views
 				String uidModification = "Series";
@@ -141,7 +144,7 @@ namespace lornevia.application.ui.studylistbrowser
 					uidModification += " | KO_Series";
 
 				// Rows are filled only when the list view has columns; with none the constructor
-				// returns early and the font and Delete state below are left as designed.
+				// disables Delete, returns early and leaves the font below as designed.
 				XmlNodeList list = studyNode.SelectNodes(uidModification);
 				m_ListView.StartQuerying();
 
