@@ -55,7 +55,7 @@ namespace lornevia.application.ui.studylistbrowser
 			s_DICOMCharsets.put("ISO_IR 13", new CharsetEncoding(null, 0));
 			s_DICOMCharsets.put("ISO_IR 166", new CharsetEncoding(null, 0));
 			s_DICOMCharsets.put("ISO 2022 IR 6", new CharsetEncoding(new String[] { "\u001b(B" }, 1));
-			s_DICOMCharsets.put("ISO 2022 IR 100", new CharsetEncoding(new String[] { "\u001b-\u00041", "\u001b(\u00042" }, 2));
+			s_DICOMCharsets.put("ISO 2022 IR 100", new CharsetEncoding(new String[] { "\u001b-A", "\u001b(B" }, 2));
 			s_DICOMCharsets.put("ISO 2022 IR 101", new CharsetEncoding(new String[] { "\u001b-B", "\u001b(B" }, 2));
 			s_DICOMCharsets.put("ISO 2022 IR 109", new CharsetEncoding(new String[] { "\u001b-C", "\u001b(B" }, 2));
 			s_DICOMCharsets.put("ISO 2022 IR 110", new CharsetEncoding(new String[] { "\u001b-D", "\u001b(B" }, 2));
