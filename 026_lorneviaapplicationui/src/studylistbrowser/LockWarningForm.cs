@@ -104,6 +104,7 @@ namespace lornevia.application.ui.studylistbrowser
             // m_OK
             // 
             resources.ApplyResources(this.m_OK, "m_OK");
+            this.m_OK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.m_OK.Name = "m_OK";
             // 
             // m_WarnLabel
