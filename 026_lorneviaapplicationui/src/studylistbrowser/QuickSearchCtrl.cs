@@ -274,7 +274,7 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 
 		/// <summary>
-		/// Every path returns false, so the priors box stays disabled whatever the inputs hold.
+		/// The priors box is enabled once an accession number, a date bound or an extra-field value is given.
 		/// </summary>
 		private bool IsPriorsCBEnabled()
 		{
@@ -283,7 +283,7 @@ namespace lornevia.application.ui.studylistbrowser
 				|| m_ToCB.Checked
 				|| (System.String.Copy(m_ExtraFieldsEdit.Text).Trim().Length > 0))
 			{
-				return false;
+				return true;
 			}
 
 			return false;
