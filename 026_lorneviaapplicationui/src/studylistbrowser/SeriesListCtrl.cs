@@ -86,9 +86,9 @@ namespace lornevia.application.ui.studylistbrowser
                 // Picks the column set from the first series' modality only; every row uses that
                 // one set, even in a study of mixed types.
                 series = m_StudyNode.SelectSingleNode("Series | PR_Series | SR_Series | KO_Series");
-                // Reads the attribute directly, so a first series without T00080060, or a study
-                // with no series at all, throws here; the overload below uses getModality instead.
-                magalityValue = series.Attributes.GetNamedItem("T00080060").Value;
+                // Reads the modality through getModality, so a first series without T00080060, or
+                // a study with no series at all, gives an empty value and falls back to DEFAULT.
+                magalityValue = (series != null) ? getModality(series) : "";
                 if (modalityColumnDefinition.containsKey
                         (magalityValue.ToUpper())) {
                     modalityCD 
@@ -164,8 +164,7 @@ namespace lornevia.application.ui.studylistbrowser
                 System.Xml.XmlNode currentXmlNode = null;
                 currentXmlNode = seriesList.Item(i);
 
-                String value = currentXmlNode.Attributes.GetNamedItem
-                        ("T00080060").Value;
+                String value = getModality(currentXmlNode);
                 // Series whose modality the study list hides get no row.
                 if (!StudyListBrowserCore.isModalityVisible(value)) {
                     continue;
@@ -253,12 +252,11 @@ namespace lornevia.application.ui.studylistbrowser
             }
             System.Windows.Forms.ListView.CheckedListViewItemCollection 
                     checkedItems = m_ListView.CheckedItems;
-            for (int i = 0; i < checkedItems.Count; i++) {
-                // The loop always resets index 0, never index i: lowering the first checked item
-                // drops it from CheckedItems and shifts the next one into index 0, so with select
-                // false every checked row ends unticked; with select true nothing changes. The
-                // bound re-reads Count each pass, so it shrinks as items are unticked.
-                checkedItems[0].Checked = select;
+            for (int i = checkedItems.Count - 1; i >= 0; i--) {
+                // The loop walks from the last checked item down: unticking one drops it from
+                // CheckedItems without shifting the items still to visit, so with select false
+                // every checked row is unticked; with select true nothing changes.
+                checkedItems[i].Checked = select;
             }
             // Runs after the select pass, so if everything was unticked above, the first row is
             // ticked again.
@@ -280,7 +278,7 @@ namespace lornevia.application.ui.studylistbrowser
             System.Xml.XmlNode series = null;
             if (m_StudyNode != null) {
                 series = m_StudyNode.SelectSingleNode("Series | PR_Series | SR_Series | KO_Series");
-                magalityValue = getModality(series);
+                magalityValue = (series != null) ? getModality(series) : "";
                 if (modalityColumnDefinition.containsKey
                         (magalityValue.ToUpper())) {
                     modalityCD 
@@ -320,7 +318,7 @@ namespace lornevia.application.ui.studylistbrowser
             columnDefinition.Sort(new 
                     SeriesListCtrl.ListColumnComparer(this));
             // If several columns are marked sortable, the last one in ordinal order is used. If
-            // none is, sortableColumn stays null and the sort step below throws.
+            // none is, sortableColumn stays null and the rows are added unsorted.
             lornevia.data.model.DataSet sortableColumn = null;
             for (int i = 0; i < columnDefinition.Count; i++) {
                 lornevia.data.model.DataSet currentColumn 
@@ -449,6 +447,7 @@ namespace lornevia.application.ui.studylistbrowser
                 listEntries.Add(lvItem);
             }
             //sort
+            if (sortableColumn != null) {
             int colIndex 
                 = sortableColumn.getIntAt
                         (StudyListBrowser.Model.ListColumn.ordinal, 0, 0);
@@ -476,6 +475,7 @@ namespace lornevia.application.ui.studylistbrowser
             }
             listEntries.Sort(new CListViewItemComparer
                     (colIndex + 1, comparerType, sortOrder));
+            }
 
             for (int i = 0; i < listEntries.Count; i++) {
                 m_ListView.Items.Add((ListViewItem) listEntries[i]);
