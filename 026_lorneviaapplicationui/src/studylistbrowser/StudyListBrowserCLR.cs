@@ -53,8 +53,7 @@ namespace lornevia.application.ui.studylistbrowser
 
             // create core
             core = new fw(this);
-            // The navigator is cached here and refreshed only on a DataSource change event; the
-            // NewModel path reuses the cached one.
+            // The navigator is cached here and refreshed on DataSource and NewModel change events.
             dsNavigator = core.getNavigator();
             // start DCS if data all comes via IAP 
             if (core.isDBConnection())
@@ -286,6 +285,7 @@ namespace lornevia.application.ui.studylistbrowser
                 if (eventInfo != null && eventInfo is String)
                 {
                     // Load data in corresponding dicomsource on current form.
+                    dsNavigator = core.getNavigator();
                     browser.LoadDataSource((String)eventInfo, false);
                     browser.UpdateUI();
                     browser.PopulateStudyList(dsNavigator);
