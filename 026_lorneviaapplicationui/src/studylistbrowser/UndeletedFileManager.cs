@@ -41,9 +41,18 @@ namespace lornevia.application.ui.studylistbrowser
         public virtual void AddUndeletedFile(String strFilePath)
         {
             // Paths are compared without regard to case. Adding the same path twice, in any case,
-            // throws from Hashtable.Add, as does adding two paths whose hash codes are equal.
-            int nHashCode = (strFilePath.ToUpper()).GetHashCode();
-            m_listUndeletedFiles.Add(new java.lang.Integer(nHashCode), strFilePath.ToUpper());
+            // keeps a single entry; a path whose hash code is already taken by another path gets the next free key.
+            String strUpperPath = strFilePath.ToUpper();
+            int nHashCode = strUpperPath.GetHashCode();
+            lock (m_listUndeletedFiles.SyncRoot)
+            {
+                while (m_listUndeletedFiles.ContainsKey(new java.lang.Integer(nHashCode))
+                    && !strUpperPath.Equals(m_listUndeletedFiles[new java.lang.Integer(nHashCode)]))
+                {
+                    nHashCode = unchecked(nHashCode + 1);
+                }
+                m_listUndeletedFiles[new java.lang.Integer(nHashCode)] = strUpperPath;
+            }
         }
 
         private void TimerCB(Object oObject)
