@@ -28,6 +28,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
             // Required for Windows Form Designer support
             //
             InitializeComponent();
+            m_FirstName.Enabled = m_LastName.Text.Length > 0;
             m_oController = controller;
             Visible = false;
             Text = strTitle;
