@@ -685,7 +685,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					// Looks up the old entry by the name held on the saved node, which is the name
 					// before this save. root must contain that entry. The replacement is appended,
 					// so a saved filter moves to the end of root.
-					String xpath = new System.Text.StringBuilder().Append("Filter[@Name=\"").Append(m_SerializableNode.Attributes.GetNamedItem("Name").Value).Append("\"]").ToString();
+					String xpath = new System.Text.StringBuilder().Append("Filter[@Name=").Append(ToXPathLiteral(m_SerializableNode.Attributes.GetNamedItem("Name").Value)).Append("]").ToString();
 					XmlNode elementToDel = root.SelectSingleNode(xpath);
 
 					root.RemoveChild(elementToDel);
@@ -695,6 +695,19 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				m_bSerialized = true;
 				m_bIsNew = false;
 			}
+		}
+
+		private static String ToXPathLiteral(String value)
+		{
+			if (value.IndexOf('"') < 0)
+			{
+				return "\"" + value + "\"";
+			}
+			if (value.IndexOf('\'') < 0)
+			{
+				return "'" + value + "'";
+			}
+			return "concat(\"" + value.Replace("\"", "\",'\"',\"") + "\")";
 		}
 
 		public override String ToString()
