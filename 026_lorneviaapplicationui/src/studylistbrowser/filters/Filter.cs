@@ -113,9 +113,9 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					XmlNode attr = xFilter.Attributes.GetNamedItem("SetToDefault");
 					if (attr == null)
 					{
-						// The attribute comes from a separate document, while Append requires the
-						// owner document of xFilter.
-						XmlDataDocument doc = new XmlDataDocument();
+						// The attribute comes from the owner document of xFilter, as Append
+						// requires.
+						System.Xml.XmlDocument doc = xFilter.OwnerDocument;
 						attr = doc.CreateAttribute("SetToDefault");
 						attr.Value = "true";
 						xFilter.Attributes.Append((XmlAttribute) attr);
@@ -155,7 +155,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					XmlNode attr = xFilter.Attributes.GetNamedItem("ShowOnToolbar");
 					if (attr == null)
 					{
-						XmlDataDocument doc = new XmlDataDocument();
+						System.Xml.XmlDocument doc = xFilter.OwnerDocument;
 						attr = doc.CreateAttribute("ShowOnToolbar");
 						attr.Value = "true";
 						xFilter.Attributes.Append((XmlAttribute) attr);
@@ -211,11 +211,11 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					XmlNodeList list = xFilter.SelectNodes("Tag[@Ident=\"" + ident + "\"]");
 					if (list.Count == 0)
 					{
-						XmlDataDocument doc = new XmlDataDocument();
+						System.Xml.XmlDocument doc = xFilter.OwnerDocument;
 						elmTag = doc.CreateElement("Tag");
 						elmTag.SetAttribute("Ident", ident);
-						// This appends a node created in another document, which throws unless
-						// both nodes share an owner.
+						// This appends a node created by the owner document of xFilter, so both
+						// nodes share an owner.
 						xFilter.AppendChild(elmTag);
 					}
 					else
@@ -280,7 +280,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					XmlElement elmTag;
 					if (tags.Count == 0)
 					{
-						XmlDataDocument doc = new XmlDataDocument();
+						System.Xml.XmlDocument doc = xFilter.OwnerDocument;
 						elmTag = (XmlElement) doc.CreateElement("Tag");
 						elmTag.SetAttribute("Ident", ident);
 						xFilter.AppendChild(elmTag);
