@@ -31,7 +31,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			filterXmlDoc.XmlResolver = null;
 			string filterFile = ConfigUtil.GetFile("Filter.xml");
 			
-			// When Filter.xml does not exist the document stays empty. Serialize then finds no
+			// When Filter.xml does not exist the document stays empty. Serialize then adds the
 			// /Filters root.
 			if ((new java.io.File(filterFile).exists()))
 			{
@@ -171,13 +171,18 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		
 		public virtual void  Serialize()
 		{
+			XmlNode xRoot = filterXmlDoc.SelectSingleNode("/Filters");
+			if (xRoot == null)
+			{
+				xRoot = filterXmlDoc.AppendChild(filterXmlDoc.CreateElement("Filters"));
+			}
 			for (int i = 0; i < m_Filters.Count; i++)
 			{
 				Filter filter = (Filter) m_Filters[i];
 				
 				// Each filter receives the same /Filters root. Only new ones append to it before
 				// the whole document is saved.
-				filter.Serialize(filterXmlDoc.SelectSingleNode("/Filters"));
+				filter.Serialize(xRoot);
 			}
 			
 			filterXmlDoc.Save(ConfigUtil.GetFile("Filter.xml"));
@@ -239,7 +244,11 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				filterXmlDoc.Save(ConfigUtil.GetFile("Filter.xml"));
 			}
 			m_Filters.Remove(filter);
-			// Throws when the last filter has just been deleted.
+			// When the last filter has just been deleted, a new "All" filter takes its place.
+			if (m_Filters.Count == 0)
+			{
+				AddNewFilter("All", null);
+			}
 			return (Filter) m_Filters[0];
 		}
 		
