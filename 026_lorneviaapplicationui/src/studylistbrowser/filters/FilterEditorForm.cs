@@ -616,6 +616,10 @@ namespace lornevia.application.ui.studylistbrowser.filters {
                 m_NewFilterName = newName;
                 m_SaveBtn.Enabled = true;
             }
+            else
+            {
+                m_NewFilterName = null;
+            }
         }
 
         private void m_DefaultCB_CheckedChanged(object sender, System.EventArgs e)
