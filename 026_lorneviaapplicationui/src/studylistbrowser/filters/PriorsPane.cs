@@ -199,21 +199,29 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				{
 					m_Institution.Checked = true;
 				}
+				else
+					m_Institution.Checked = false;
 				strPriors = m_Filter.GetSingleInnerValue(this.getFieldIdent(), "T00080060");
 				if (strPriors != null)
 				{
 					m_Modality.Checked = true;
 				}
+				else
+					m_Modality.Checked = false;
 				strPriors = m_Filter.GetSingleInnerValue(this.getFieldIdent(), "T00080090");
 				if (strPriors != null)
 				{
 					m_Physician.Checked = true;
 				}
+				else
+					m_Physician.Checked = false;
 				strPriors = m_Filter.GetSingleInnerValue(this.getFieldIdent(), "T00081030");
 				if (strPriors != null)
 				{
 					m_Procedure.Checked = true;
 				}
+				else
+					m_Procedure.Checked = false;
 				strPriors = m_Filter.GetSingleInnerValue(this.getFieldIdent(), "LastNMonths");
 				if (strPriors != null)
 				{
@@ -221,6 +229,8 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					// Maximum range (Maximum 99), or the conversion or the Value setter throws.
 					m_LastNMonths.Value = System.Convert.ToDecimal(strPriors);
 				}
+				else
+					m_LastNMonths.Value = 0;
 			}
 		}
 		
@@ -340,6 +350,10 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 			if (m_NoPriors.Checked)
 			{
+				m_Modality.Checked = false;
+				m_Institution.Checked = false;
+				m_Physician.Checked = false;
+				m_Procedure.Checked = false;
 				m_Modality.Enabled = false;
 				m_Institution.Enabled = false;
 				m_Physician.Enabled = false;
@@ -363,6 +377,10 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 			if (m_All.Checked)
 			{
+				m_Modality.Checked = false;
+				m_Institution.Checked = false;
+				m_Physician.Checked = false;
+				m_Procedure.Checked = false;
 				m_Modality.Enabled = false;
 				m_Institution.Enabled = false;
 				m_Physician.Enabled = false;
