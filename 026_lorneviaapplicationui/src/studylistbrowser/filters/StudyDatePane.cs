@@ -234,6 +234,18 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			return "StudyDateTimeRange";
 		}
 
+		private static bool IsDigitsOnly(string text)
+		{
+			for (int i = 0; i < text.Length; i++)
+			{
+				if (!char.IsDigit(text, i))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
 		/// <summary> 
 		/// Clean up any resources being used.
 		/// </summary>
@@ -399,7 +411,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				m_Filter.UpdateField(this.getFieldIdent(), 2, "", true);
 				// With an empty box the field stays cleared, so choosing this option before typing
 				// a number filters on any date.
-				if (m_LastNHoursEdit.Text != null && m_LastNHoursEdit.Text.Length > 0)
+				if (m_LastNHoursEdit.Text != null && m_LastNHoursEdit.Text.Length > 0 && IsDigitsOnly(m_LastNHoursEdit.Text))
 				{
 					m_Filter.UpdateField(this.getFieldIdent(), 3, "<LastNHours>" + m_LastNHoursEdit.Text + "</LastNHours>", true);
 				}
@@ -419,7 +431,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			if (m_LastNDaysEdit.Enabled == true)
 			{
 				m_Filter.UpdateField(this.getFieldIdent(), 2, "", true);
-				if (m_LastNDaysEdit.Text != null && m_LastNDaysEdit.Text.Length > 0)
+				if (m_LastNDaysEdit.Text != null && m_LastNDaysEdit.Text.Length > 0 && IsDigitsOnly(m_LastNDaysEdit.Text))
 				{
 					m_Filter.UpdateField(this.getFieldIdent(), 3, "<LastNDays>" + m_LastNDaysEdit.Text + "</LastNDays>", true);
 				}
