@@ -618,10 +618,9 @@ namespace lornevia.application.ui.tagbrowser
 						if (e.get(index) is AttributeStateChange)
 						{
 							AttributeStateChange asc = (AttributeStateChange) e.get(index);
-							// Only changes to font, grouping, sorting or filter trigger a rebuild;
-							// the collapse flag is not in this list, so changing it alone does not
-							// reconfigure the UI here.
-							if (asc.tag() == TagBrowser.Model.fontFamily || asc.tag() == TagBrowser.Model.fontSize || asc.tag() == TagBrowser.Model.grouping || asc.tag() == TagBrowser.Model.sorting || asc.tag() == TagBrowser.Model.filter)
+							// Only changes to font, grouping, collapse, sorting or filter trigger a
+							// rebuild.
+							if (asc.tag() == TagBrowser.Model.fontFamily || asc.tag() == TagBrowser.Model.fontSize || asc.tag() == TagBrowser.Model.grouping || asc.tag() == TagBrowser.Model.collapseSubGroups || asc.tag() == TagBrowser.Model.sorting || asc.tag() == TagBrowser.Model.filter)
 							{
 								refresh = true;
 							}
