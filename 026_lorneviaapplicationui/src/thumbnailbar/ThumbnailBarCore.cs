@@ -2103,7 +2103,7 @@ namespace lornevia.application.ui.thumbnailbar
         {
 			DataSet om = (DataSet)iter3.next();
 			List matched = getThumbnailsFromOutput(om);
-			if (matched.size() > 0)
+			if (matched != null && matched.size() > 0)
             {
 				Collections.sort(matched, getComparator());
                 selectThumbnail((Thumbnail)matched.get(matched.size() - 1));
@@ -2122,7 +2122,7 @@ namespace lornevia.application.ui.thumbnailbar
         {
 			DataSet om = (DataSet)iter.next();
 			List matched = getThumbnailsFromOutput(om);
-			if (matched.size() > 0)
+			if (matched != null && matched.size() > 0)
             {
 				// A null SOP, or a SOP that is not found, falls back to the first candidate.
 				int index = ((sopInstanceUid == null) ? 0 : getThumbnailIndex(matched, sopInstanceUid));
