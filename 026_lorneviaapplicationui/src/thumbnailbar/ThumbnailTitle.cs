@@ -165,9 +165,9 @@ namespace lornevia.application.ui.thumbnailbar
 		}
 
 		private void titleClicked( object sender, System.EventArgs e ){
-			if( button.getClickable() ){
-				// The listener can be null after unset; only the clickable check guards this call,
-				// and clickable is false while the group is -1.
+			if( button.getClickable() && listener != null ){
+				// The listener can be null after unset or when set without one, so it is checked
+				// along with clickable, which is false while the group is -1.
 				listener.clicked( this );
 			}
 		}
