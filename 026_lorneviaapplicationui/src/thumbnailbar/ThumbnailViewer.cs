@@ -51,6 +51,8 @@ namespace lornevia.application.ui.thumbnailbar
 		private FormsViewer thumbnailViewer;
 		private ToolTip tooltip;
 		private ThumbnailViewerListener listener;
+		/** The most recent icon request; results of earlier requests are ignored. */
+		private AsyncResult pendingIconResult;
 		
 		/** the group of this thumbnail. */
 		private int group;
@@ -201,6 +203,7 @@ namespace lornevia.application.ui.thumbnailbar
 				// from the former thumbnail.
 				if (source == null || source.content().size() <= 0)
 				{
+					pendingIconResult = null;
 					cleanupViewer();
 					cleanupBitmap();
 				}
@@ -210,6 +213,7 @@ namespace lornevia.application.ui.thumbnailbar
 					AsyncResult result = getIconFromImage(image);
 					// The icon arrives asynchronously; IconListener either installs a bitmap or
 					// falls back to an embedded viewer when the result comes in.
+					pendingIconResult = result;
 					result.notify(new IconListener(this));
 					string tooltip = getThumbnailTooltip(image);
 					setToolTip(this, tooltip);
@@ -836,6 +840,8 @@ namespace lornevia.application.ui.thumbnailbar
 			
 			public void completed(AsyncResult ar)
 			{
+				if (ar != viewer.pendingIconResult)
+					return;
 				IconAsyncResult iconResult = (IconAsyncResult) ar;
 				DataNode image = iconResult.getNode();
 				
