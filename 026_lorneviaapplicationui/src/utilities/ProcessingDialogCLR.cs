@@ -63,6 +63,7 @@ namespace lornevia.application.ui.utilities
             cancelled = false;
             exception = null;
             this.InitializeComponent();
+            this.Shown += closeIfEnded;
             this.job = job;
             // Hiding the button also leaves Escape with no visible way to cancel, though
             // CancelButton stays set.
@@ -188,10 +189,10 @@ namespace lornevia.application.ui.utilities
             if (!cancelled)
             {
                 cancelled = true;
-                if (InvokeRequired)
+                if (InvokeRequired || !IsHandleCreated)
                 {
                     // With no handle yet the form was never shown, so there is nothing to close.
-                    // Setting cancelled already keeps start from showing it.
+                    // Setting cancelled keeps start from showing it, or closes it once shown.
                     if (IsHandleCreated)
                     {
                         FormCallback formCallback = Close;
@@ -208,6 +209,14 @@ namespace lornevia.application.ui.utilities
         private void updateStatus(String stat)
         {
             statusTxt.Text = stat;
+        }
+
+        private void closeIfEnded(Object sender, EventArgs e)
+        {
+            if (cancelled)
+            {
+                Close();
+            }
         }
 
         /// <summary>
