@@ -780,7 +780,7 @@ namespace lornevia.application.ui.viewingcontrols
 				String savedAnnotLevel = getSavedDemographicsLevelFromUserPref();
 				// With no saved level, fall back to the scheme's current context, and to "Basic"
 				// if that is unset as well.
-				if (savedAnnotLevel.Equals( ""))
+				if (savedAnnotLevel.Equals( "") && demographicsScheme != null && demographicsScheme.getModel() != null)
 					savedAnnotLevel = demographicsScheme.getModel().getStringAt( DemographicsScheme.Model.DemographicsSchemeAttribute.context
 						, 0, "Basic");
 				// Forced, so the level is reapplied and refreshed even when it equals the current
@@ -799,7 +799,8 @@ namespace lornevia.application.ui.viewingcontrols
 		{
 			// A missing attribute means "true". Only "true" in any case enables the reset; every
 			// other value disables it.
-			String includeAnnotAnimation = getModel().getStringAt( Model.resetDemographicsLevel, 0, "true");
+			DataSet resetModel = getModel();
+			String includeAnnotAnimation = resetModel == null ? "true" : resetModel.getStringAt( Model.resetDemographicsLevel, 0, "true");
 			bool includeAnnotAnimationBool = includeAnnotAnimation.ToLower().Equals("true");
 			return includeAnnotAnimationBool;
 		}
