@@ -508,8 +508,8 @@ namespace lornevia.application.ui.viewingcontrols
             // The set of viewing objects changed, so the cine dialog must follow the new viewer's
             // cine core. Playback stops, and the dialog is hidden if the new viewer has none. The
             // change listener moves from the old core to the new one, so events from a stale core
-            // no longer reach cineModelChanged. With no dialog yet, only the button's enabled
-            // state tracks whether a cine core exists.
+            // no longer reach cineModelChanged. While no dialog is shown, the button's enabled state
+            // tracks whether a cine core exists.
             if (e == ViewingControls.Change.ViewingObjects)
             {
             	lornevia.application.imaging.utilities.CineControlCore viewerCineCore = core.getCineCore();
@@ -525,6 +525,8 @@ namespace lornevia.application.ui.viewingcontrols
             			if (viewerCineCore == null)
             				cineDialog.Visible = false;
             		}
+            		if (cineDialog.Visible == false)
+            			cineButton.Enabled = (viewerCineCore != null) ? true : false;
             		
             		if (cineDialog.getCineCore() != null)
             			cineDialog.getCineCore().removeCineControlChangeListener(this);
