@@ -24,6 +24,7 @@ namespace lornevia.application.ui.viewpageselector
 		private System.Windows.Forms.Label protocolLabel;
 
 		private readonly ViewPageSelector core;
+		private bool writingSelection;
 
         /// <summary>
         /// UserControl for selecting between composites and protocols.
@@ -181,11 +182,21 @@ namespace lornevia.application.ui.viewpageselector
 		private void protocolCombo_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			ProtocolItem selected = (ProtocolItem)this.protocolCombo.SelectedItem;
+			if (selected == null || writingSelection)
+				return;
 
 			// Protocol is written before composite; each write raises currentProtocolChanged, so
 			// the combo is resynced between the two writes.
-			core.setProtocolByName(selected.getProtocol());
-			core.setCompositeByName(selected.getComposite());
+			writingSelection = true;
+			try
+			{
+				core.setProtocolByName(selected.getProtocol());
+				core.setCompositeByName(selected.getComposite());
+			}
+			finally
+			{
+				writingSelection = false;
+			}
 		}
 
 		public class SelectorCore : ViewPageSelector
