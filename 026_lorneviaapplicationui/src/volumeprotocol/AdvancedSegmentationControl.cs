@@ -163,9 +163,9 @@ namespace lornevia.application.ui.volumeprotocol
 				//dock the control
 				control.Location = new System.Drawing.Point(border, border);
 				
-				// Escape fires this control's own cancel button, since the title bar close box is
+				// Escape fires the dialog control's own cancel button, since the title bar close box is
 				// turned off below.
-				fuzzyForm.CancelButton = cancelButton;
+				fuzzyForm.CancelButton = control.cancelButton;
 				
 				//disable close from titlebar
 				fuzzyForm.ControlBox = false;
