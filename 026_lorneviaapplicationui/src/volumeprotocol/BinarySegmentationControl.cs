@@ -149,8 +149,8 @@ this.panel.PerformLayout();
 			if (show){
 				double bridgeThickness = ((BinarySegmentationController) controller).getBridgeThickness();
 				// This converts millimetres back to slider steps, truncating: 2.57 mm becomes 25.
-				// A stored value above 10 mm or below 0.1 mm falls outside the slider's range.
-				bridgeThicknessScale.Value = (int) (bridgeThickness * 10.0);
+				// A stored value above 10 mm or below 0.1 mm is held to the slider's range.
+				bridgeThicknessScale.Value = Math.Max(bridgeThicknessScale.Minimum, Math.Min(bridgeThicknessScale.Maximum, (int) (bridgeThickness * 10.0)));
 				// The label shows the stored value as it is, not the truncated slider value.
 				bridgeThicknessCurLabel.Text = new java.lang.StringBuffer().append(java.lang.Double.toString(bridgeThickness)).append(" mm").ToString();
 			}
