@@ -191,7 +191,7 @@ namespace lornevia.application.ui.volumeprotocol
 				try
 				{
 					DataSet var_bo = var_ct.getBinaryOpRoot(false);
-					if ((var_bo != null))
+					if ((var_bo != null) && (var_bo.sizeOf(537350800, 0) > 0))
 					{
 						DataSet var_operation = var_bo.getDataSetAt(537350800, 0);
 						if (StringImpl.equalsIgnoreCase(var_operation.name(), "volume:BinaryCompositionClip"))
