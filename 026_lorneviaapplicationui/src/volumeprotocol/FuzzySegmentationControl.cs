@@ -503,9 +503,9 @@ public class FuzzySegmentationControl : SegmentationControl
     {
         busyForm.Hide();
         busyTimer.Stop();
-        // This re-enables Parent, while setBusy disables and re-enables TopLevelControl. isBusy
+        // This re-enables TopLevelControl, the same window that setBusy disables. isBusy
         // stays true here, so a later setBusy(true) does nothing until setBusy(false) is called.
-        Parent.Enabled = true;
+        TopLevelControl.Enabled = true;
     }
 
     public virtual void noValidSeedsMessage()
