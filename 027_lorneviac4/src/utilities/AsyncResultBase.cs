@@ -44,21 +44,26 @@ namespace lornevia.c4.utilities {
             if (listener != null)
             {
                 // A listener that arrives after completion is called at once on the caller's
-                // thread. One registered while complete() runs could be missed if it is added
-                // after invokeNotify and before clear.
+                // thread. One registered while complete() runs is either added before the flag
+                // is set, or called at once.
                 if (isComplete())
                 {
                     listener.complete(this);
                 }
                 else
                 {
+                    bool completedMeanwhile = false;
                     System.Object SyncObj = listeners;
                     System.Threading.Monitor.Enter(SyncObj);
                     try
                     {
                         // A listener is registered only once, so adding it again does not lead to
                         // duplicate notifications.
-                        if (!listeners.contains(listener))
+                        if (isComplete())
+                        {
+                            completedMeanwhile = true;
+                        }
+                        else if (!listeners.contains(listener))
                         {
                             listeners.add(listener);
                         }
@@ -66,6 +71,10 @@ namespace lornevia.c4.utilities {
                     finally
                     {
                         System.Threading.Monitor.Exit(SyncObj);
+                    }
+                    if (completedMeanwhile)
+                    {
+                        listener.complete(this);
                     }
                 }
             }
@@ -81,7 +90,10 @@ namespace lornevia.c4.utilities {
             // they see the result as complete.
             lock (this)
             {
-                completed = true;
+                lock (listeners)
+                {
+                    completed = true;
+                }
                 System.Threading.Monitor.PulseAll(this);
             }
             // Listeners run outside the lock. The list is cleared afterwards, so a second call to
