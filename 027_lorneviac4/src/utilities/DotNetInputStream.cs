@@ -34,24 +34,24 @@ namespace lornevia.c4.utilities
             chunks = new java.util.ArrayList();
             int n_read = 1;
             int fullLength = 0;
-            // Reading stops at end of stream, when read returns zero or less, or after the first
-            // short read.
+            // Reading stops at end of stream, when read returns zero or less.
             while (n_read > 0)
             {
                 sbyte[] chunk = new sbyte[this.chunkSize];
-                n_read = javaStream.read(chunk, 0, chunk.Length);
-                if (n_read > 0)
+                int filled = 0;
+                // Each chunk is filled completely before the next one, so short reads lose nothing.
+                do
                 {
-                    fullLength += n_read;
-                    chunks.add(chunk);
-                    // A short read is taken as the end of data, so a stream that returns fewer
-                    // bytes before its real end gets cut short.
-                    if (n_read < chunk.Length)
+                    n_read = javaStream.read(chunk, filled, chunk.Length - filled);
+                    if (n_read > 0)
                     {
-                        // javaStream.read fills the array by default.
-                        // We don't need to call it again.
-                        break;
+                        filled += n_read;
                     }
+                } while (n_read > 0 && filled < chunk.Length);
+                if (filled > 0)
+                {
+                    fullLength += filled;
+                    chunks.add(chunk);
                 }
             }
             length = fullLength;
