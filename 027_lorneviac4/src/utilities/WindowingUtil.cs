@@ -322,6 +322,7 @@ namespace lornevia.c4.utilities
 			IntPtr hWnd = WindowingUtil.objectToWindow(window);
 			if (!hWnd.Equals(IntPtr.Zero))
 			{
+                SetWindowPos(hWnd, HWND_TOPMOST, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE);
                 SetForegroundWindow(hWnd);
 			}
 		}
@@ -400,7 +401,7 @@ namespace lornevia.c4.utilities
 				}
 				else
 				{
-					style &= ~(WS_BORDER | WS_THICKFRAME);
+					style &= list.contains("title") ? ~WS_THICKFRAME : ~(WS_BORDER | WS_THICKFRAME);
 				}
 				SetWindowLong(hWnd, GWL_STYLE, style);
 			}
