@@ -420,9 +420,9 @@ namespace lornevia
                         {
                             padFirst = new PadLongLong(this);
                         }
-                        // The offset uses long-long alignment from getPad_long_long, but the bytes
-                        // reserved are longSize, the same field used for jlong.
-                        size = getPad_long_long(size) + longSize;
+                        // The offset uses long-long alignment from getPad_long_long, and the bytes
+                        // reserved are the full 64-bit width of a long long.
+                        size = getPad_long_long(size) + sizeof(long);
                     }
 
                     /**
@@ -436,9 +436,9 @@ namespace lornevia
                         {
                             padFirst = new PadLongLong(this);
                         }
-                        // This reserves longSize per element, so the space taken matches
-                        // allocateLong(count) whenever longSize is the amount used.
-                        size = getPad_long_long(size) + longSize * count;
+                        // This reserves the full 64-bit width per element, whatever the
+                        // platform's jlong width is.
+                        size = getPad_long_long(size) + sizeof(long) * count;
                     }
 
                     /**
