@@ -70,7 +70,7 @@ namespace lornevia
                         // allocateBuffer call throws "No elements allocated".
                         size = 0;
                         // This reads the source's buffer field directly, so a Writer that has been
-                        // reset or disposed passes a handle of 0.
+                        // disposed passes a handle of 0.
                         this.buffer = getReadBufferFromWriteBuffer(source.buffer);
                     }
 

@@ -39,7 +39,7 @@ namespace lornevia
                      */
                     public virtual long getAddress()
                     {
-                        // Unlike the Reader, this never allocates. After reset or dispose it
+                        // Unlike the Reader, this never allocates. After dispose it
                         // passes a handle of 0.
                         long address = getWriteBufferAddress(buffer);
                         return address;
@@ -50,18 +50,18 @@ namespace lornevia
                      */
                     public virtual void reset()
                     {
-                        // The handle is released only when one is held, and the field is then
-                        // zeroed, so a second reset or dispose does nothing.
+                        // The handle is released only when one is held, and a new empty write
+                        // buffer is then obtained, so later puts keep working.
                         if (buffer != 0L)
                         {
                             releaseWriteBuffer(buffer);
                         }
-                        buffer = 0L;
+                        buffer = getWriteBuffer();
                     }
 
                     /// <summary>
-                    /// Does the same as reset. No new buffer is obtained, so any put after this
-                    /// works on a handle of 0.
+                    /// Releases the buffer like reset, but no new buffer is obtained, so any put
+                    /// after this works on a handle of 0.
                     /// </summary>
                     public override void dispose()
                     {
