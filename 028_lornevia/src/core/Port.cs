@@ -76,8 +76,8 @@ namespace lornevia.core
         public readonly Portal actor;
         private readonly Port.Definition defn;
         /// <summary>
-        /// Guarded by its own monitor for lookups, but attach, detach and clear modify it without
-        /// taking that lock.
+        /// Guarded by its own monitor for lookups and in attach, but detach and clear modify it
+        /// without taking that lock.
         /// </summary>
         private readonly java.util.List connections = new java.util.ArrayList();
         private readonly EventMulticaster multi = new EventMulticaster();
@@ -556,7 +556,7 @@ namespace lornevia.core
         {
             // On a port that is not privileged, any key, including null, passes. On a privileged
             // port, only the exact instance from acquireKey passes.
-            if (defn.privileged && key != this.key)
+            if (defn.privileged && (key == null || key != this.key))
                 throw new IllegalStateException(
                     "port is sealed - proper key required for connection change");
         }
@@ -601,21 +601,21 @@ namespace lornevia.core
             if (!isConnectable(ObjectImpl.getClass(pin.wire())))
                 throw new IllegalArgumentException(
                     "connection must meet all " + "required obligations");
-            // Tested before the name lookup, so on a full port even a rename of an existing pin is
-            // refused.
-            if (connections.size() == defn.capacity)
-                throw new IndexOutOfBoundsException("port is at capacity");
             Pin conn = null;
-            // A named port treats a pin with an existing name as a replacement. For example,
-            // connect("a", w2) when "a" holds w1 rewires that pin to w2 and does not add a second
-            // entry.
-            if (!defn.anonymous)
+            lock (this.connections)
             {
-                if (pin.name() == null)
-                    throw new IllegalArgumentException(
-                        "anonymous connection not allowed");
-                lock (this.connections)
+                // Tested before the name lookup, so on a full port even a rename of an existing pin is
+                // refused.
+                if (connections.size() == defn.capacity)
+                    throw new IndexOutOfBoundsException("port is at capacity");
+                // A named port treats a pin with an existing name as a replacement. For example,
+                // connect("a", w2) when "a" holds w1 rewires that pin to w2 and does not add a second
+                // entry.
+                if (!defn.anonymous)
                 {
+                    if (pin.name() == null)
+                        throw new IllegalArgumentException(
+                            "anonymous connection not allowed");
                     Iterator it = connections.iterator();
                     {
                         while (it.hasNext())
@@ -628,6 +628,11 @@ namespace lornevia.core
                             }
                         }
                     }
+                }
+                if (conn == null)
+                {
+                    // Anonymous ports always append, so the same wire may occupy several slots.
+                    connections.add(pin);
                 }
             }
             if (conn != null)
@@ -643,11 +648,6 @@ namespace lornevia.core
                 raise(conn, false);
                 conn.rewire(pin.wire());
                 pin = conn;
-            }
-            else
-            {
-                // Anonymous ports always append, so the same wire may occupy several slots.
-                connections.add(pin);
             }
             // attached and the connect event fire for both new and rewired pins.
             if (pin.wire() is Attachable)
