@@ -269,6 +269,7 @@ namespace lornevia.core
 		/// <seealso cref="#addListener">
 		///
 		/// </seealso>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public virtual void  addListener(Portal.Listener listener)
 		{
 			if (listener == null)
@@ -291,6 +292,7 @@ namespace lornevia.core
 		/// <seealso cref="#removeListener">
 		///
 		/// </seealso>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public virtual void  removeListener(Portal.Listener listener)
 		{
 			if (listener == null)
