@@ -191,11 +191,12 @@ namespace lornevia.data.dicom
                 | (1 << Code.UI);
 
         /// <summary>
-        /// This is a superset of maskPreservesLeadingSpaces plus OW. Adding a VR to either earlier
-        /// mask also marks it locale specific.
+        /// This holds the character-set dependent text VRs, none of which is in
+        /// maskPreservesLeadingSpaces.
         /// </summary>
-        private static readonly int maskIsLocaleSpecific = maskPreservesLeadingSpaces
-                | (1 << Code.OW);
+        private static readonly int maskIsLocaleSpecific = (1 << Code.LO)
+                | (1 << Code.LT) | (1 << Code.PN) | (1 << Code.SH)
+                | (1 << Code.ST) | (1 << Code.UT);
         #endregion
 
 
