@@ -492,7 +492,7 @@ namespace lornevia.data.model
 		{
 			// Only an attribute entity with no children counts as empty. Every other position,
 			// including the root, reports false.
-			return !(this.node != null && this.node.dataEntity is DataAttribute && !this.hasChildren());
+			return this.node != null && this.node.dataEntity is DataAttribute && !this.hasChildren();
 		}
 
 		public override string xmlLang()
@@ -958,6 +958,7 @@ namespace lornevia.data.model
 					this.cursor = nav.cursor;
 					if (this.type.Equals(XPathNodeType.Root))
 					{
+						this.node = null;
 						return true;
 					}
 					else
