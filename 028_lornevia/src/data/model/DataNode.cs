@@ -431,11 +431,15 @@ namespace lornevia.data.model
 					java.util.Iterator it = c.iterator();
 					while (it.hasNext())
 					{
-						// Every element goes in at the same index, so the collection ends up in
-						// reverse order. modified becomes true even when an element is skipped as
-						// a duplicate.
+						// Each inserted element moves the index on, so the collection keeps its
+						// order. Elements skipped as duplicates do not count as a modification.
+						int before = size();
 						add(index, it.next());
-						modified = true;
+						if (size() > before)
+						{
+							index++;
+							modified = true;
+						}
 					}
 				}
 				finally
@@ -591,9 +595,13 @@ namespace lornevia.data.model
 					{
 						// Removes the incoming node from its current position in this list first,
 						// so set never leaves it in the list twice. After that removal, an index
-						// greater than the node's old position points one slot further on than the
-						// caller asked.
-						this.remove(n);
+						// greater than the node's old position is moved back one slot so it still
+						// names the slot the caller asked for.
+						int old = indexOf(n);
+						if (old == index)
+							return n;
+						if (this.remove(n) && old < index)
+							index--;
 					}
 					System.Object o = children.set(index, n);
 					// If the slot already held this node, nothing changed, so no events are
