@@ -103,8 +103,9 @@ public class DataSentry
      if(!isEngaged() || e == null) return; 
      // Events that arrive while forwarding is in progress are dropped unless recursive is set.
      if (this.recurrency > 0 && this.recursive == false) return;
-     // origin() returns this source only while the listeners are being called; it is reset to null
-     // afterwards, even when a listener throws.
+     // origin() returns this source only while the listeners are being called; it is restored to
+     // its previous value afterwards, even when a listener throws.
+     DataSet prior = this.cd;
      this.cd = (DataSet)source;
      code = access.sinkCache();
      try
@@ -114,7 +115,7 @@ public class DataSentry
        }
      finally
       { this.recurrency--; 
-        this.cd = null;
+        this.cd = prior;
       }
    } 
  
