@@ -719,16 +719,25 @@ namespace lornevia.data.model
 			
 			try
 			{
-				// Both conditions test the depth before it is decreased. That is why
-				// raiseChangeEvent() returns only when updating is above 1, not above 0.
+				// The depth is tested before it is decreased. raiseChangeEvent() returns when
+				// updating is above 1, so the depth is held at 1 while the batch is sent.
 				if(updating-count == 0)
 				{
-					this.raiseChangeEvent();
-				}
-				
-				if(updating-count == 0 && deferred != null)
-				{
-					this.raiseChangeEvent();
+					int depth = updating;
+					updating = 1;
+					try
+					{
+						this.raiseChangeEvent();
+						
+						if(deferred != null)
+						{
+							this.raiseChangeEvent();
+						}
+					}
+					finally
+					{
+						updating = depth;
+					}
 				}
 			}
 			catch(System.Exception t)
@@ -1695,6 +1704,10 @@ namespace lornevia.data.model
 									
 									visit(ds);
 								}
+							}
+							else
+							{
+								visit(ds);
 							}
 						}
 					}
