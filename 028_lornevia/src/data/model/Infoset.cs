@@ -206,9 +206,8 @@ namespace lornevia.data.model
 					logger.error(b);
 					return false;
 				}
-				// The name goes into the name map before the private-group check, so an attribute
-				// refused for a conflicting creator and group stays findable by name but not by
-				// tag.
+				// The name goes into the name map before the private-group check; an attribute
+				// refused for a conflicting creator and group is removed from it again.
 				attributesByName.put(nameTable.add(dad.getName()), dad);
 				// For some groups definition may not be known
 				if (dad.isPrivate() && !dad.hasTransientTag())
@@ -239,6 +238,7 @@ namespace lornevia.data.model
 							b.append(" - conflicting private creator&group.");
 							Logger logger = Logger.getLogger("lornevia.data.model");
 							logger.error(b);
+							attributesByName.remove(dad.getName());
 							return false;
 						}
 						// The tag may be rewritten here, so it must happen before the put below,
