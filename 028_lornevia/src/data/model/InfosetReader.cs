@@ -218,7 +218,7 @@ namespace lornevia.data.model
 					}
 				}
 
-				if (result[0] > 0 || result[0] <= result[1] || result[1] % result[2] == 0)
+				if (result[0] >= 0 && result[0] <= result[1])
 				{
 					return result;
 				}
