@@ -45,9 +45,9 @@ namespace lornevia.data.model
         public void setCreatorName(string creatorName)
         {
             this.creatorName = creatorName;
-            // This rename uses the block-masked group, so the hex part here can carry the block
-            // byte as well as the group.
-            base.setName(new java.lang.StringBuffer().append(creatorName).append("_").append(java.lang.Integer.toString(originalGroup, 16)).ToString());
+            // This rename uses the group only, matching the name built by the constructor, so the
+            // hex part here carries no block byte.
+            base.setName(new java.lang.StringBuffer().append(creatorName).append("_").append(java.lang.Integer.toString(originalGroup & PRIV_GROUP_MASK, 16)).ToString());
         }
 
         public int getOriginalGroup()
