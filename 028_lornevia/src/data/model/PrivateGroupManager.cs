@@ -10,8 +10,8 @@ namespace lornevia.data.model
         public const int LAST_DPG = -393472;
         private readonly Infospace infospace;
         /// <summary>
-        /// This map is keyed by hex original group plus creator name. The other map is keyed by the
-        /// new group-and-block. An entry must be present in both maps or in neither.
+        /// This map is keyed by hex original group-and-block plus creator name. The other map is
+        /// keyed by the new group-and-block. An entry must be present in both maps or in neither.
         /// </summary>
         private readonly java.util.Map groupsByOldTagCreator;
         private readonly java.util.Map groupsByNewTag;
@@ -83,9 +83,9 @@ namespace lornevia.data.model
 
         private static string createKey(int tag, string creatorName)
         {
-            // Only the group (high 16 bits) enters the key. Different blocks of one group with the
-            // same creator therefore share a definition.
-            return new java.lang.StringBuffer().append(java.lang.Integer.toString(tag & -65536, 16)).append(creatorName).ToString();
+            // The group and block (high 24 bits) enter the key. Different blocks of one group with
+            // the same creator therefore get separate definitions.
+            return new java.lang.StringBuffer().append(java.lang.Integer.toString(tag & -256, 16)).append(creatorName).ToString();
         }
 
         /// <summary>
@@ -175,16 +175,28 @@ namespace lornevia.data.model
             }
             string key = createKey(origTag, creatorName);
             // Without mapping, the original block is also the new block. An existing owner of that
-            // block is adopted only while it still has the placeholder creator; otherwise the
-            // clash throws.
+            // block is returned when it is already the definition for this key, and adopted while it
+            // still has the placeholder creator; otherwise the clash throws.
             if (noMapping)
             {
                 PrivateGroupDefinition existing = findDefinition(origTag);
                 if (existing != null)
                 {
+                    lock (groupsByOldTagCreator)
+                    {
+                        if (groupsByOldTagCreator.get(key) == existing)
+                        {
+                            return existing;
+                        }
+                    }
                     if ((object)existing.getCreatorName() == (object)"OE Unknown Creator")
                     {
-                        existing.setCreatorName(creatorName);
+                        lock (groupsByOldTagCreator)
+                        {
+                            groupsByOldTagCreator.remove(createKey(existing.getOriginalGroup(), existing.getCreatorName()));
+                            existing.setCreatorName(creatorName);
+                            groupsByOldTagCreator.put(createKey(existing.getOriginalGroup(), creatorName), existing);
+                        }
                         return existing;
                     }
                     throw new java.lang.IllegalStateException(new java.lang.StringBuffer().append("Private group space conflict with\n existing group").append(existing.ToString()).append("\n and: tag:").append(java.lang.Integer.toHexString(origTag)).append("creator:").append(creatorName).ToString());
