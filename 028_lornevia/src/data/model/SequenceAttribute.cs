@@ -126,6 +126,10 @@ namespace lornevia.data.model
             else if (val is DataSet)
             {
                 // A single DataSet replaces the whole contents, leaving exactly one item.
+                if (_count > 0)
+                {
+                    revoke(0, _count - 1);
+                }
                 alloc(0);
                 add(val);
             }
@@ -137,6 +141,10 @@ namespace lornevia.data.model
                 if (values.Length > maxOccurs())
                 {
                     throw new java.lang.IndexOutOfBoundsException();
+                }
+                if (_count > 0)
+                {
+                    revoke(0, _count - 1);
                 }
                 alloc(0);
                 add((object)values);
