@@ -23,7 +23,7 @@ namespace lornevia.toolkit
         /// </summary>
         /// <param name="name">the name of the file-mapping object.</param>
         /// <returns>a pointer to the underlying CreateFileMapping() handle.</returns>
-        [System.Runtime.InteropServices.DllImport("ixtevio.dll", EntryPoint = "PageFile_niopenmapping")]
+        [System.Runtime.InteropServices.DllImport("ixtevio.dll", EntryPoint = "PageFile_niopenmapping", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
         public static extern long niopenmapping(String name, int access);
 
         /// <summary>

@@ -157,11 +157,11 @@ EXPORT int64_t PageFile_nicreatemapping(const wchar16 *name, int64_t size)
     return h;
 }
 
-EXPORT int64_t PageFile_niopenmapping(const char *name, int access)
+EXPORT int64_t PageFile_niopenmapping(const wchar16 *name, int access)
 {
-    char *path = pf_path(name ? name : "");
+    char *n = ix_utf8(name), *path = pf_path(n ? n : "");
     int64_t h = pf_handle(open(path, access ? O_RDWR : O_RDONLY), "open mapping");
-    free(path);
+    free(path); free(n);
     return h;
 }
 
