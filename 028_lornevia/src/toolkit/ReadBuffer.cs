@@ -174,9 +174,9 @@ namespace lornevia.toolkit
 		}
 		public sbyte[] getBytes(int maxlength)
 		{
-			// At most length bytes are requested, but fewer may remain after the current position,
-			// in which case reading throws.
-			int length2 = maxlength < length?maxlength:length;
+			// At most maxlength bytes are read, but no more than remain after the current position,
+			// so fewer may be returned.
+			int length2 = maxlength < peer.remaining()?maxlength:peer.remaining();
 			sbyte[] data = new sbyte[length2];
 			int i = 0;
             while (i < length2)
