@@ -359,10 +359,11 @@ namespace lornevia.toolkit {
 				throw new java.lang.IllegalArgumentException();
 			}
 			ensure(length);
-			// A duplicate keeps the caller's position and limit untouched; the copy starts at the
-			// source's current position, not at offset.
+			// A duplicate keeps the caller's position and limit untouched; the copy starts at
+			// offset in the source.
 			ByteBuffer duplicate = (ByteBuffer) blob.duplicate();
 			duplicate.limit(offset + length);
+			duplicate.position(offset);
 			peer.put(duplicate);
 			return this;
 		}
