@@ -223,13 +223,13 @@ namespace lornevia.toolkit.utility
 			double len = getColumnSqrLength(Matrix.toArray(mtx), col);
 			return len;
 		}
-		/// Returns row's vector length.
+		/// Returns row's vector squared length.
 		private static double getRowSqrLength(Matrix mtx, int rowInd)
 		{
 			Vector rowVect = mtx.row(rowInd);
-			// This returns the norm, not its square, although the comparison factor in
-			// isRotationValid is the same for rows and columns.
-			double len = rowVect.norm();
+			// This returns the squared norm, matching the column lengths compared in
+			// isRotationValid.
+			double len = rowVect.scalarproduct(rowVect);
 			return len;
 		}
 		/// Decomposes into angles in degrees, of the matrix or of its inverse.
@@ -258,8 +258,9 @@ namespace lornevia.toolkit.utility
 			// matrix[2][0] holds minus the sine of the pitch, so r0 is that sine and _sy is the
 			// absolute cosine.
 			double r0 = - matrix[2][0];
-			// Values of r0 slightly above 1 in magnitude make the square root NaN, and then the
-			// general branch is taken.
+			// Clamping keeps the square root defined when rounding pushes r0 just beyond 1 in
+			// magnitude.
+			r0 = clipIt(- 1.0, r0, 1.0);
 			_sy = System.Math.Sqrt(1 - r0 * r0);
 			double r1, r2, r10, r20, r22;
 			
