@@ -290,14 +290,14 @@ namespace lornevia.util
             int multiplier = 1362796821;
             for (int i = 0; i < keyList.Length; i++)
             {
-                result = result * multiplier + 1;
-                result += keyList[i];
+                if (keyList[i] > DELETED)
+                    result += keyList[i] * multiplier;
             }
 
             for (int index = 0; index < values.Length; index++)
             {
-                result = result * multiplier + 1;
-                result += values[index] is System.String ? StringImpl.hashCode((System.String)values[index]) : ObjectImpl.hashCode(values[index]);
+                if (values[index] != null)
+                    result += values[index] is System.String ? StringImpl.hashCode((System.String)values[index]) : ObjectImpl.hashCode(values[index]);
             }
 
             return result;
@@ -417,7 +417,7 @@ namespace lornevia.util
             // table.
             IntHashtable enclosingInstance = this;
             int idx = enclosingInstance.find(key);
-            if (keyList[idx] < DELETED)
+            if (keyList[idx] <= DELETED)
             {
                 keyList[idx] = key;
                 count++;
