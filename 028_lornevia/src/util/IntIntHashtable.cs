@@ -398,14 +398,18 @@ namespace lornevia.util
                 }
                 if (increment == 0)
                 {
-                    // Step is from 1 to length - 1 and the length is prime, so the probe can reach
-                    // every slot.
+                    // Step is from 1 to length - 1 and shares no factor with the length, so the
+                    // probe can reach every slot.
                     increment = (key % (keyList.Length - 1));
                     if (increment < 0)
                     {
                         increment = (- increment);
                     }
                     increment++;
+                    if (gcd(increment, keyList.Length) != 1)
+                    {
+                        increment = 1;
+                    }
                 }
                 index = (index + increment) % keyList.Length;
                 // Returning to the first tombstone means the whole cycle was walked with no EMPTY
@@ -436,6 +440,17 @@ namespace lornevia.util
 			// Index of the largest prime not above source; a source below 5 gives 0.
 			int r = i != 0 ? i - 1 : 0;
 			return r;
+		}
+
+		private static int gcd(int a, int b)
+		{
+			while (b != 0)
+			{
+				int t = a % b;
+				a = b;
+				b = t;
+			}
+			return a;
 		}
 
 		[JavaFlags(4227073)]
