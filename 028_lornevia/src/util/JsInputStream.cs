@@ -51,8 +51,8 @@ namespace lornevia.util
         }
 
         /// <summary>
-        /// Follows the Java convention: -1 means end of stream or a read error, not 0 as Stream
-        /// callers expect.
+        /// Returns 0 at end of stream as Stream callers expect; -1 means a read error or no
+        /// underlying stream.
         /// </summary>
         public override int Read([In, Out] byte[] buffer, int offset, int count)
         {
@@ -66,10 +66,14 @@ namespace lornevia.util
                 // The same array is viewed as signed bytes so the Java read fills the caller's
                 // buffer directly.
                 num = stream.read((sbyte[])(object)buffer, offset, count);
+                if (num < 0)
+                {
+                    num = 0;
+                }
             }
             catch (java.io.IOException)
             {
-                // An IOException is swallowed and reported as -1, the same as end of stream.
+                // An IOException is swallowed and reported as -1.
                 num = -1;
             }
             return num;
