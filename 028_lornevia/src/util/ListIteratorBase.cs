@@ -25,13 +25,13 @@ namespace lornevia.util
         /// </summary>
         /// <param name="outer">The list backing this <see cref="Iterator"/>.</param>
         /// <param name="index">The index to start looking in outer.</param>
-        /// <exception cref="IllegalArgumentException">If index is not in the range [0, outer.size()).</exception>
+        /// <exception cref="IllegalArgumentException">If index is not in the range [0, outer.size()].</exception>
         public ListIteratorBase(List outer, int index)
             : base(outer)
         {
-            // Checked against the size taken at construction; an empty list always throws, and
-            // index == size is rejected.
-            if (index < 0 || index >= this.count)
+            // Checked against the size taken at construction; index == size is accepted,
+            // including 0 for an empty list.
+            if (index < 0 || index > this.count)
             {
                 throw new IllegalArgumentException();
             }
