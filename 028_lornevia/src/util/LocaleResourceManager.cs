@@ -235,7 +235,7 @@ namespace lornevia.util
 			}
 			
 			bool noResourceBundlenFound = missingResourceBundleFiles.contains(key.getQualifiedBaseName());
-			if(valueX == null && checkResourceBundles && missingSatResourceFilesSize != missingSatResourceFiles.size() && !noResourceBundlenFound )
+			if(valueX == null && checkResourceBundles && missingSatResourceFiles.contains(key.getQualifiedBaseName()) && !noResourceBundlenFound )
 			{
 				///Hack to get a method that will grab the resource when no satellite
 				///assemblies have been compiled, this will only run the first time each
@@ -896,7 +896,7 @@ namespace lornevia.util
 		}
 		else
 		{
-			newFileName = className + "." +  modifiedString;
+			newFileName = className + "." +  modifiedString.TrimStart('/');
 		}
 		newFileName = newFileName.Replace('/', '.'); //tokenSeparator
 
