@@ -42,7 +42,8 @@ namespace lornevia.util
 
 			// The configuration must be loaded before the root logger is built, because every
 			// Logger constructor reads its ".level" property from it.
-			configuration.load(java.lang.Class.FromType(typeof(Logger)).getResourceAsStream(configFile));
+			java.io.InputStream configStream = java.lang.Class.FromType(typeof(Logger)).getResourceAsStream(configFile);
+			if (configStream != null) configuration.load(configStream);
 			root = new Logger("");
 
 			// Unless "loadClassLog" is set to something other than "true", the logger named after
