@@ -752,10 +752,11 @@ namespace lornevia.util
 					// as the path.
 					if (cp.StartsWith("/"))
 					{
-						def = Platform.getSystemProperty(cp.Substring(1) + "/" + key);
+						string sp = Platform.getSystemProperty(cp.Substring(1) + "/" + key);
 
-						if (def != null)
+						if (sp != null)
 						{
+							def = sp;
 							bl = false;
 						}
 					}
