@@ -297,6 +297,10 @@ namespace lornevia.util
 					// callback is skipped, though it is still counted here.
 					returned++;
 					Ticket ticket = (Ticket) expired[i];
+					if (ticket.state == Ticket.State.Pending)
+					{
+						pending--;
+					}
 					ticket.eject(this);
 				}
 			}
