@@ -185,6 +185,9 @@ namespace lornevia.util{
 				}
 			}
 
+			if (i < eventListeners.Length)
+				Array.Resize(ref eventListeners, i);
+
 			return eventListeners;
 		}
 		
@@ -219,6 +222,9 @@ namespace lornevia.util{
 					prev = ref_Renamed;
 				}
 			}
+
+			if (i < references.Length)
+				Array.Resize(ref references, i);
 
 			return references;
 		}

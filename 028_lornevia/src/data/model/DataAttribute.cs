@@ -497,7 +497,6 @@ namespace lornevia.data.model
         public void raiseChangedEvent()
         {
             java.lang.@ref.WeakReference[] sinks = sinkCache();
-            // The snapshot may be padded with nulls, so the loop stops at the first null entry.
             // Listeners that have been collected return null from get() and are skipped.
             for (int i = 0; i < sinks.Length && sinks[i] != null; i++)
             {
