@@ -30,9 +30,9 @@ namespace lornevia.xml{
 		
 		public virtual void  addNamespace(System.String prefix, System.String uri)
 		{
-			// The cached prefix for this URI is dropped before the change so lookupPrefix cannot
-			// return a stale one.
-			hashByUri.Remove(uri);
+			// The whole cache is dropped before the change, since rebinding a prefix can alter
+			// the prefix of any URI, so lookupPrefix cannot return a stale one.
+			hashByUri.Clear();
 			AddNamespace(prefix, uri);
 		}
 		public virtual void  removeNamespace(System.String prefix, System.String uri)
