@@ -214,7 +214,7 @@ namespace lornevia.xml
                     {
                         writeAttributeStringInternal(XMLNS, prefix, ns);
                     }
-                    else if ((System.Object)ns != "")
+                    else if ((System.Object)ns != EMPTY || nsmgr.lookupNamespace(prefix) != null)
                     {
                         writeAttributeStringInternal(EMPTY, XMLNS, ns);
                     }
@@ -300,7 +300,7 @@ namespace lornevia.xml
 				{
 					throw new System.ArgumentException("Prefixes beginning with 'xml' are reserved for use by XML.");
 				}
-				if (ns == null)
+				if (ns == null || (System.Object) ns == (System.Object) EMPTY)
 				{
 					ns = XmlNamespaceManager.xmlnsUri();
 				}
@@ -352,7 +352,7 @@ namespace lornevia.xml
 						// find any declared prefix of this uri
 						prefix = xmlns.lookupPrefix(nameTable.get(ns));
 						// otherwise generate a unique prefix
-						if (prefix == null)
+						if (prefix == null || prefix.Equals(EMPTY))
 						{
 							// For example, at depth 2 the first generated prefix is "d2p1" and the
 							// next is "d2p2".
@@ -480,6 +480,10 @@ namespace lornevia.xml
 					
 				}
 				int x = (int)c;
+				if (char.IsHighSurrogate(c) && i + 1 < text.Length && char.IsLowSurrogate(text[i + 1]))
+				{
+					x = char.ConvertToUtf32(c, text[++i]);
+				}
 				// Control characters below 0x20, including tab and newline, and every non-ASCII
 				// character become hex references, for example é becomes "&#xe9;".
 				if ((x >= 0 && x <= 0x1F) || (0x80 <= x))
