@@ -676,7 +676,7 @@ namespace lornevia.xml.xpath
           if (s_1 == null) {
             nsman.addNamespace(reader.localName(), s);
           }
-        } else {
+        } else if (!StringImpl.equals(reader.@namespace(), (Object) XML)) {
           element.@add(new Attribute(reader.localName(), reader.@namespace(), reader.value()));
         }
         flag = reader.moveToNextAttribute();
@@ -862,7 +862,7 @@ namespace lornevia.xml.xpath
     public override String name() {
       // This does not check for a missing prefix. A null result is appended as the text "null",
       // giving for example "null:item".
-      String s = new java.lang.StringBuffer().append(nsman.lookupPrefix(current.@namespace())).append(":").append(current.name()).ToString();
+      String s = new java.lang.StringBuffer().append(prefix()).append(":").append(current.name()).ToString();
       return s;
     }
 
