@@ -745,6 +745,9 @@ public class XPathContext : XmlNamespaceScope
 
         public override java.util.Iterator getAttributeAxisIterator(object contextNode)
         {
+            // The synthetic text node has no attributes.
+            if (!(contextNode is XPathNavigator))
+                return empty;
             XPathNavigator n=(XPathNavigator)contextNode;
             // Only elements have an attribute axis. Other node kinds return null.
             return n.nodeType()!=XPathNodeType.Element ? null : new AttributeAxisIterator(n);
