@@ -231,7 +231,14 @@ namespace lornevia.data
 
 			public virtual bool hasNext()
 			{
-				return this._dim < this._point.Length && this._point[this._dim] < this._length[this._dim];
+				for (int index = 0; index < this._point.Length; index++)
+				{
+					if (this._point[index] >= this._length[index])
+					{
+						return false;
+					}
+				}
+				return this._point.Length > 0;
 			}
 
 			public virtual object next()
@@ -239,14 +246,13 @@ namespace lornevia.data
 				// A snapshot is taken before stepping. The DataPoint constructor copies _point, so
 				// advancing it later does not change the returned point.
 				DataPoint current = new DataPoint(this._point);
-				if (this._point[this._dim] == this._length[this._dim])
+				this._dim = this._point.Length - 1;
+				while (this._dim > 0 && this._point[this._dim] + 1 >= this._length[this._dim])
 				{
-					this._dim++;
+					this._point[this._dim] = 0;
+					this._dim--;
 				}
-				else
-				{
-					this._point[this._dim] = this._point[this._dim] + 1;
-				}
+				this._point[this._dim] = this._point[this._dim] + 1;
 				return current;
 			}
 
