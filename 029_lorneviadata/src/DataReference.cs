@@ -589,9 +589,10 @@ namespace lornevia.data
 						quoted = false;
 						if (this.originalQueryEndIndex >= 0 && index == 0)
 						{
-							// Jumps past the marker. The loop increment then skips one more
-							// character, which is the separator before the first parameter.
-							index = this.originalQueryEndIndex + Parameter.MARKER.ToString().Length;
+							// Jumps to the marker's last character, which then stands as the
+							// separator before the first parameter.
+							index = this.originalQueryEndIndex + Parameter.MARKER.ToString().Length - 1;
+							start = index;
 							continue;
 						}
 						if (current == ' ' || current == '&')
