@@ -958,7 +958,11 @@ namespace lornevia.data
 							// coupler_ is the EventCoupler here only if applyScope ran and
 							// switched to it. applyScope always sets coupler_ before it returns,
 							// even when it returns false.
-							this_.coupler_.couple((lornevia.data.model.DataNode)iter.next(), null);
+							lornevia.data.model.DataNode instance = (lornevia.data.model.DataNode)iter.next();
+							if (isFrame(instance) || (isImage(instance) && instance.children().isEmpty()))
+							{
+								this_.coupler_.couple(instance, null);
+							}
 						}
 					}
 				}
