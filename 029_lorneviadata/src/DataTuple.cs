@@ -74,9 +74,9 @@ namespace lornevia.data
 					return null;
 				}
 				DataEntity.TraverseHandler handler = new NameMatchHandler(this, name);
-				// The presentation is not checked for null here, so a tuple with an image but no
-				// presentation cannot use this lookup.
-				DataEntity entity = (DataEntity)((DataEntity) presentation()).traverse(handler, null);
+				// A tuple with an image but no presentation is searched from the image upward only.
+				DataNode presentationNode = presentation();
+				DataEntity entity = (presentationNode == null) ? null : (DataEntity)((DataEntity) presentationNode).traverse(handler, null);
 				if (entity == null)
 				{
 					entity = (DataEntity)(image()).traverseUpward(handler, null, (java.util.List) null);
