@@ -203,7 +203,7 @@ public partial class DataViewActor : DataView, Actor, Portal
                 // unsigned 32-bit value stored negative (for example -1) compares and hashes as
                 // 4294967295 instead of sorting below zero.
                 if (value != null && attr.typeCode() == 16) value = new java.lang.Long(((java.lang.Number) value).longValue() & uint32mask);
-                h = 37 * h + (value != null ? (value is string ? ((string) value).GetHashCode() : value.GetHashCode()) : 0);
+                if (value != null) h = 37 * h + (value is string ? ((string) value).GetHashCode() : value.GetHashCode());
                 values[i] = value;
                 break;
               }
@@ -226,7 +226,7 @@ public partial class DataViewActor : DataView, Actor, Portal
                 // descending order, because the sign flips the whole result.
                 if (cmp1) result = ((value2 == null) ? 1 : compare(value1, value2)) * sign;
                 else if (cmp2) result = ((value1 == null) ? -1 : compare(value1, value2)) * sign;
-                else result = (value1 != value2) ? ((value1 == null) ? sign : -sign) : 0;
+                else result = (value1 != value2) ? ((value1 == null) ? sign : (value2 == null) ? -sign : System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(value1).CompareTo(System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(value2)) * sign) : 0;
               }
             return result;
           }
@@ -430,7 +430,8 @@ public partial class DataViewActor : DataView, Actor, Portal
           // is still set and forces a full rebuild on next access.
           if (rank == 0) { this.dimlens[0] = this.image2tuple.size(); this.pointMap.put(new DataPoint(this.dimlens[0] - 1), tuple); this.shuffled = true; }
           else 
-             for (int i = 0; i < rank; ++i) { DataViewActor.Dimension dimension = this.dimension(i); this.shuffled = dimension.add(image) || this.shuffled; }
+             for (int i = 0; i < rank; ++i) { DataViewActor.Dimension dimension = this.dimension(i); dimension.add(image); this.dimlens[i] = dimension.length(); }
+          this.shuffled = true;
           // Added is recorded even when no grid coordinate moved.
           recordChange(model.StateTransition.Added, image); // not needed unless actual change (but careful for collection create)
 
