@@ -241,11 +241,11 @@ namespace lornevia.data
                     if (count > 0)
                     {
                         // A zero step or a step longer than the run still yields one point. For
-                        // example, a run of 10 with step 3 gives 10 / 3 = 3 points.
+                        // example, a run of 10 with step 3 gives offsets 0, 3, 6, 9, so 4 points.
                         if (step == 0 || Math.abs(step) > count)
                             count = 1;
                         else
-                            count /= Math.abs(step);
+                            count = (count + Math.abs(step) - 1) / Math.abs(step);
                     }
 
                     // dimension scale
