@@ -164,6 +164,8 @@ namespace lornevia.data.dicom
 			bu = new sbyte[size];
 			tdio.read(0, size, bu);
 			tdio.close();
+			if (state != io)
+				state.close();
 			
 			return bu;
 		}
