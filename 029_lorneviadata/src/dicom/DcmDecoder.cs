@@ -375,7 +375,8 @@ namespace lornevia.data.dicom
 			
 			// set the async state provider that should live through all frames
 			bulkProvider = provider;
-			return getFrameDecoder().decode();
+			FrameDecoder decoder = getFrameDecoder();
+			return decoder == null || decoder.decode();
 		}
 		
 		public virtual System.Object getFrames()
