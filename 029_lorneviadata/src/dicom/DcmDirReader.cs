@@ -277,7 +277,7 @@ namespace lornevia.data.dicom
 				// Collects the file IDs of this record and its whole subtree before the native
 				// records are deleted.
 				if (getDataset().moveToTag(Dicom.IMAGE_FILE_ID))
-					ids.add(getDataset().getValue());
+					ids.add(getValue(Dicom.IMAGE_FILE_ID));
 				for (int i = 0; i < getChildren().size(); i++)
 					((ReadRecord) getChildren().get(i)).getReferencedFileIDs(ids);
 			}
