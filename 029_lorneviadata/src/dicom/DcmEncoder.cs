@@ -264,7 +264,7 @@ namespace lornevia.data.dicom
 						for (int i = 0; i < sat.size(); i++)
 						{
 							System.String t = (System.String) sat.get(i);
-							t = t.Trim();
+							t = t == null ? null : t.Trim();
 							if (t != null && t.Length > 0)
 								characterSets.add(t);
 							else
