@@ -250,9 +250,11 @@ namespace lornevia.data.dicom
 				throw new java.lang.IllegalArgumentException("Invalid Path:" + path);
 			}
 			
-			// File.list returns null when the path is not a directory, so in that case the loop
-			// fails.
+			// File.list returns null when the path is not a directory or cannot be read, so in
+			// that case there is nothing to search.
 			System.String[] list = dir.list();
+			if (list == null)
+				return true;
 			for (int i = 0; i < list.Length; i++)
 			{
 				File f = new File(dir, list[i]);
