@@ -54,10 +54,17 @@ namespace lornevia.data.dicom
 		public virtual lornevia.data.dicom.DcmReader.DcmReaderStatus read(DataTransformer cluster, String file)
 		{
 			DcmIO dcmio = new DcmIO(file, true, false);
-			DcmReader.DcmReaderStatus reader = read(cluster, dcmio);
-			// The DcmIO is disposed even when the read is still running, so the returned status
-			// must not depend on this stream afterwards.
-			dcmio.dispose();
+			DcmReader.DcmReaderStatus reader;
+			try
+			{
+				reader = read(cluster, dcmio);
+			}
+			finally
+			{
+				// The DcmIO is disposed even when the read is still running, so the returned status
+				// must not depend on this stream afterwards.
+				dcmio.dispose();
+			}
 			return reader;
 		}
 
