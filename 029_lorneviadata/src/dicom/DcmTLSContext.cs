@@ -86,6 +86,11 @@ namespace lornevia.data.dicom
 					// other value turns it off.
 					authPeer = StringImpl.equalsIgnoreCase("true", reader.readString());
 				}
+				else
+				{
+					reader.moveToContent();
+					reader.readString();
+				}
 			}
 			_this.init(ciphers, caCertFile, caCertPath, localCertPath, secKeyPath, secKeyPass, authPeer);
 		}
