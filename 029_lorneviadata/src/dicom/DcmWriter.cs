@@ -1192,6 +1192,10 @@ namespace lornevia.data.dicom
 		{
             frameWriter.clear();
 			_cache.reset();
+			if (ownSink && destination != null)
+			{
+				destination.dispose();
+			}
 			destination = null;
         }
 		
@@ -1322,7 +1326,10 @@ namespace lornevia.data.dicom
 
             for (int i = 0; b != null && i < b.Length; i++)
 			{
-				fwriter.setFrame(b[i], i + 1);
+				if (b[i] != null)
+				{
+					fwriter.setFrame(b[i], i + 1);
+				}
 			}
 		}
 
@@ -1479,7 +1486,8 @@ namespace lornevia.data.dicom
 				peer = destination.getPeer();
 			}
 			encoder = new dicom.DcmEncoder(peer, transferSyntax, context);
-			dw.encodeValues(encoder, _cache);
+			caches._ffh = _cache._ffh;
+			dw.encodeValues(encoder, caches);
 			// With a zero peer there is nowhere to write frames, so the encoder stays with this
 			// writer; otherwise the frame writer takes it over and disposes it when done.
 			if (peer != 0)
