@@ -67,6 +67,9 @@ public class EncapsulatedFrameDecoder : lornevia.data.dicom.FrameDecoder, lornev
                 throw new java.lang.IllegalStateException("Invalid frame index " + index);
             }
             while (decodedFrames[index] == null) {
+                if (frameIndex >= frameCount) {
+                    throw new java.lang.IllegalStateException("Invalid frame index " + index);
+                }
                 decodeNextFrame();
             }
             return decodedFrames[index];
