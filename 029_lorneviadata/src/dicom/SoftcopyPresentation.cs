@@ -368,11 +368,11 @@ namespace lornevia.data.dicom
 				
 				for (int i = 0; i < MAX_OVERLAY_PLANES; i++)
 				{
-					string text = i * 2 + "";
+					string text = java.lang.Integer.toHexString(i * 2);
 					
-					// Pads the offset to two hex digits; offsets 10 and above are already two
-					// digits and offsets 0 to 8 need a leading zero.
-					if (i < 5)
+					// Pads the offset to two hex digits; offsets 0x10 and above are already two
+					// digits and offsets 0 to 0xE need a leading zero.
+					if (i < 8)
 					{
 						text = "0" + text;
 					}
@@ -2792,7 +2792,7 @@ namespace lornevia.data.dicom
 
 								if (l == destFrames.Length)
 								{
-									destItem.setAt(528736, destFrames.Length, frame);
+									destItem.setAt(528736, destItem.get(528736).size(), frame);
 								}
 							}
 
