@@ -114,7 +114,7 @@ namespace lornevia.data.dicom.channels {
 					num = DcmInputNativeFileChannel.nireadAddress(this.handle, (lornevia.util.Platform.Nio.address(buffer) + start), num);
 				}
 				// Zero bytes read means end of file and maps to -1; an empty buffer returns 0.
-				if (num != 0) {
+				if (num > 0) {
 					buffer.position(start + num);
 					start = num;
 				} else {
