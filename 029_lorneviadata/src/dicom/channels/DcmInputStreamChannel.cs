@@ -74,10 +74,10 @@ namespace lornevia.data.dicom.channels {
 			bool more = dst.remaining() > 0;
 			while (more) {
 				int count = this.input.read(((sbyte[])dst.array()), (dst.arrayOffset() + dst.position()), dst.remaining());
-				// At end of stream -1 is returned even if some bytes were already copied into dst
-				// in this call.
+				// At end of stream -1 is returned only if no bytes were copied into dst in this
+				// call; otherwise the number of bytes copied is returned.
 				if (count < 0) {
-					int num2 = count;
+					int num2 = (num - dst.remaining() > 0) ? (num - dst.remaining()) : count;
 					return num2;
 				}
 				dst.position((dst.position() + count));
