@@ -140,10 +140,9 @@ namespace lornevia.data.dicom.codec {
 			}
 			
 			public virtual int getLength() {
-				// Length is the capacity, which counts the whole buffer, not only the bytes up to
-				// the limit.
-				int capacity = this.inner.capacity();
-				return capacity;
+				// Length is the limit, which counts only the bytes that can be read.
+				int limit = this.inner.limit();
+				return limit;
 			}
 			
 			public virtual void setLength(int length) {
