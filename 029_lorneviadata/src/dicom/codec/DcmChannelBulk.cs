@@ -698,6 +698,7 @@ namespace lornevia.data.dicom.codec
 					refCount++;
 					if (memBuf == null)
 					{
+						RandomAccessFile rf = null;
 						try
 						{
 							if (owner.input is DcmInputFileChannel)
@@ -707,7 +708,7 @@ namespace lornevia.data.dicom.codec
 							else
 							{
 								File f = new File(owner.input.uri());
-								RandomAccessFile rf = new RandomAccessFile(f, "r");
+								rf = new RandomAccessFile(f, "r");
 								channel = Platform.Nio.Channels.getChannel(rf);
 							}
 							if (channel.size() < (long) getOffset() + getLength())
@@ -726,6 +727,20 @@ namespace lornevia.data.dicom.codec
 						{
 							Logger.getLogger(ObjectImpl.getClass(this)).error(e.ToString());
 							throw new IllegalStateException(e.getMessage());
+						}
+						finally
+						{
+							if (rf != null)
+							{
+								try
+								{
+									rf.close();
+								}
+								catch (IOException ce)
+								{
+									Logger.getLogger(ObjectImpl.getClass(this)).error(ce.ToString());
+								}
+							}
 						}
 					}
 					return Platform.Nio.address(memBuf);
