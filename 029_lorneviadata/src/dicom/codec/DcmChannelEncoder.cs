@@ -279,7 +279,8 @@ namespace lornevia.data.dicom.codec
             {
                headerBuffer.putShort((short)((element.getGroup() & 65535)));
                headerBuffer.putShort((short)((element.getTag() & 65535)));
-               headerBuffer.putShort((short)((element.getVr() & 65535)));
+               headerBuffer.put((sbyte)(element.getVr() & 255));
+               headerBuffer.put((sbyte)((element.getVr() >> 8) & 255));
                int vr = element.getVr();
                // For the VRs listed below, the explicit header has 2 reserved bytes and a 32-bit
                // length, 12 bytes in all. Other VRs have a 16-bit length, 8 bytes in all, so their
@@ -431,7 +432,8 @@ namespace lornevia.data.dicom.codec
                DataElementNode pixelChild = new DataElementNode(this, parent, element, cloneElement);
                parent.addChild(pixelChild);
                parent = pixelChild;
-               pixelElement = pixelChild;
+               if (currentLevel == 1)
+                  pixelElement = pixelChild;
             }
             else if (element.getType() == DataElement.Type.PIXEL_FRAME)
             {
@@ -502,7 +504,7 @@ namespace lornevia.data.dicom.codec
                }
             }
             // The result is stored as a 4-byte UL in the dataset byte order. Note that for group 2
-            // this order is the dataset's order and not always little endian.
+            // this order is always little endian.
             elementNode.putULvalue(groupLength);
          }
       }
@@ -622,10 +624,10 @@ namespace lornevia.data.dicom.codec
                if (element.getTag() == 2145386512)
                {
                   writeState = WriteState.PIXELDATA;
-                  // Pixel data with a defined length is checked to be uncompressed. Pixel data of
-                  // undefined length is written like any other header, and its frames follow as
-                  // child items.
-                  if (!element.isUndefinedLength())
+                  // The root pixel data with a defined length is checked to be uncompressed. Pixel
+                  // data of undefined length is written like any other header, and its frames
+                  // follow as child items.
+                  if (!element.isUndefinedLength() && pixelElement != null && pixelElement.getInnerElement() == element)
                   {
                      WritePixelData(element);
                      break;
@@ -752,8 +754,8 @@ namespace lornevia.data.dicom.codec
                // afterwards.
                pixels.put(frames[i]);
             }
-            // This value has not been rewound after the puts. Its remaining bytes at this point
-            // are the ones the size and write code will use.
+            // setValue rewinds this value after the puts, so all of its bytes are the ones the
+            // size and write code will use.
             pixelData.setValue(pixels);
             writeNext(pixelData, true, false);
          }
@@ -988,7 +990,7 @@ namespace lornevia.data.dicom.codec
          public void putULvalue(long value)
          {
             ByteBuffer valBuf = ByteBuffer.allocate(4);
-            valBuf.order(_enclosing.encoding.order);
+            valBuf.order(innerElement.getGroup() == 2 ? ByteOrder.LITTLE_ENDIAN : _enclosing.encoding.order);
             valBuf.putInt((int)(value & 4294967295L));
             valBuf.rewind();
             innerElement.setValue(valBuf);
