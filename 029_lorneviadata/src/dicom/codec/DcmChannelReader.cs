@@ -30,7 +30,7 @@ namespace lornevia.data.dicom.codec
 		{
 			this.adapter = adapter ?? new DcmChannelReader.Adapter();
 			infospace = lornevia.core.ContextBroker.infospace();
-			decoder = new DcmChannelTransformer(adapter, adapter);
+			decoder = new DcmChannelTransformer(this.adapter, this.adapter);
 		}
 		
 		/// <exception cref="java.io.IOException"></exception>
