@@ -438,8 +438,8 @@ namespace lornevia.data.dicom.codec
                             if (base.getElement().getType() == DcmChannelCodec.DataElement.Type.SEQUENCE)
                             {
                                 // Save the enclosing sequence's item count so nested sequences
-                                // count their own items. The SEQUENCE_END_MARK branch pops it
-                                // back, so pushes and pops must stay paired.
+                                // count their own items. The SEQUENCE_END_MARK branch, or the skip
+                                // below, pops it back, so pushes and pops must stay paired.
                                 this.items.push(new Integer(itemCount));
                                 itemCount = 0;
                                 DataAttribute attribute = (DataAttribute) this.attrFactory.createAttribute();
@@ -450,6 +450,7 @@ namespace lornevia.data.dicom.codec
                                     // branches, or endSequence would run without a matching
                                     // beginSequence.
                                     this.skipSequence();
+                                    itemCount = ((Integer) this.items.pop()).intValue();
                                 }
                                 else
                                 {
