@@ -862,6 +862,8 @@ namespace lornevia.data.dicom.codec
 			writer.encode(data);
 			writer.endDataset();
 			writer.endUpdate();
+			if (!writer.jobScheduler.isQueueEmpty())
+				writer.jobScheduler.dispatch();
 		}
 
         public static AsyncResult encodeImage(DataNode image, WritableByteChannel output)
