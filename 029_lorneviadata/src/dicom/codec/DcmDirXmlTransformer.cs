@@ -163,7 +163,7 @@ namespace lornevia.data.dicom.codec
 						{
 							str.append(stringValueSeparator);
 						}
-						str.append(el.getUsValue(2 * i)).append(el.getUsValue(2 * i + 1));
+						str.append(el.getUsValue(2 * i)).append(",").append(el.getUsValue(2 * i + 1));
 					}
 					return str.ToString();
 				}
