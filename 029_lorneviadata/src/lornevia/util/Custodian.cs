@@ -118,7 +118,7 @@ namespace lornevia.util
                     return ;
                 running = true;
                 // The first cleanup runs 10 ms after start rather than waiting a full interval;
-                // this is a one-shot schedule, so only one pass is shown to run per start.
+                // each pass then schedules the next one interval later while the service runs.
                 timer.schedule(cleaner, 10);
                 if (isInfo()) {
                     logger.info("cleanup service enabled");
@@ -149,6 +149,9 @@ namespace lornevia.util
                 // File.list returns null when the path cannot be listed, for example a directory
                 // removed between the isDirectory check and this call.
                 System.String[] children = file.list();
+                if (children == null) {
+                    return false;
+                }
                 // Children are deleted depth first because a directory can only be removed once
                 // empty; the first failure stops the walk, leaving the remaining children and the
                 // directory itself in place.
