@@ -35,9 +35,18 @@ namespace lornevia.util
 			}
 			else
 			{
-				// Replacing the sentry drops the listeners registered on the old one; p.listeners
-				// is kept but they are not added to the new sentry.
+				// Replacing the sentry moves the listeners registered on the old one to the new
+				// sentry and detaches the old one from its dataset.
+				DataDomainSentry old = p.sentry;
 				p.sentry = new DataDomainSentry(findProperty(property), qualifier);
+				Iterator it = p.listeners.iterator();
+				while (it.hasNext())
+				{
+					StateChangeListener l = (StateChangeListener) it.next();
+					old.removeListener(l);
+					p.sentry.addListener(l);
+				}
+				old.setDataSet(null);
 			}
 		}
 		
