@@ -394,7 +394,7 @@ internal partial class Module1
     }
     internal static unsafe bool IsAsnTagMatch(ASNObject* b, int tag, bool constructed, int klass)
     {
-        return (tag == (*(int*)((nint)b + 12))) && ((constructed ? 1 : 0) == (((*(SByte*)((nint)b + 32)) == 0) ? 1 : 0)) && (klass == (*(int*)((nint)b + 28)));
+        return (tag == (*(int*)((nint)b + 12))) && ((constructed ? 1 : 0) == (((*(SByte*)((nint)b + 32)) != 0) ? 1 : 0)) && (klass == (*(int*)((nint)b + 28)));
     }
     internal static unsafe bool HasAsnMinCount(ASNObject* b, int minCount)
     {
