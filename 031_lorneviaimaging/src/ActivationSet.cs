@@ -97,7 +97,7 @@ public abstract class ActivationSet : DataDomainSentry
 		}
 		public virtual void  connected(Pin pin)
 		{
-			if (pin.wire() is DataView)
+			if (pin.wire() is DataView && !outerInstance.pins.containsKey(pin))
 			{
 				lornevia.imaging.ActivationSet.DataViewListener vl = new DataViewListener(outerInstance, pin);
 				outerInstance.pins.put(pin, vl);
@@ -110,8 +110,9 @@ public abstract class ActivationSet : DataDomainSentry
 		{
 			if (pin.wire() is DataView)
 			{
-				lornevia.imaging.ActivationSet.DataViewListener vl = (lornevia.imaging.ActivationSet.DataViewListener) outerInstance.pins.get(pin);
-				((DataView) pin.wire()).removeListener(vl);
+				lornevia.imaging.ActivationSet.DataViewListener vl = (lornevia.imaging.ActivationSet.DataViewListener) outerInstance.pins.remove(pin);
+				if (vl != null)
+					((DataView) pin.wire()).removeListener(vl);
 				if (!(outerInstance.locked))
 					outerInstance.reconcile();
 			}
@@ -145,7 +146,7 @@ public abstract class ActivationSet : DataDomainSentry
 		}
 		public virtual void  connected(Pin pin)
 		{
-			if (pin.wire() is DataView)
+			if (pin.wire() is DataView && !outerInstance.pins.containsKey(pin))
 			{
 				lornevia.imaging.ActivationSet.DataViewListener vl = new DataViewListener(outerInstance, pin);
 				outerInstance.pins.put(pin, vl);
@@ -157,8 +158,9 @@ public abstract class ActivationSet : DataDomainSentry
 		{
 			if (pin.wire() is DataView)
 			{
-				lornevia.imaging.ActivationSet.DataViewListener vl = (lornevia.imaging.ActivationSet.DataViewListener) outerInstance.pins.get(pin);
-				((DataView) pin.wire()).removeListener(vl);
+				lornevia.imaging.ActivationSet.DataViewListener vl = (lornevia.imaging.ActivationSet.DataViewListener) outerInstance.pins.remove(pin);
+				if (vl != null)
+					((DataView) pin.wire()).removeListener(vl);
 				outerInstance.reconcile();
 			}
 		}
@@ -317,7 +319,7 @@ public abstract class ActivationSet : DataDomainSentry
 		    DataSet dset = (DataSet) sid.next();
 		    Site site = this.site(dset);
 		    // Items that resolve to no site are skipped rather than failing the rebuild.
-		    if (site == null)
+		    if (site == null || inner.containsKey(site))
 			    continue;
 		    if (saved.containsKey(site))
 		    {
