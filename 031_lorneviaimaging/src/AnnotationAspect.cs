@@ -287,9 +287,8 @@ namespace lornevia.imaging
 		[JavaFlags(4)]
 		public virtual bool validParent(ImagingAspect parent)
 		{
-			// The cast throws for a non-null parent that is not a GraphicAnnotation; only null
-			// reaches the logging branch.
-			GraphicAnnotation a = (GraphicAnnotation)parent;
+			// A null parent or one that is not a GraphicAnnotation reaches the logging branch.
+			GraphicAnnotation a = parent as GraphicAnnotation;
 			if (a == null)
 			{
 				Logger.getLogger("lornevia.imaging").info("Invalid parent " + parent + " for " + this.me());
