@@ -42,6 +42,13 @@ namespace lornevia.imaging {
                 this.height = height;
             }
 
+            public override int GetHashCode() {
+                // Adding 0.0 maps -0.0 to 0.0, since the two compare equal.
+                long bits = BitConverter.DoubleToInt64Bits(width + 0.0);
+                bits = unchecked(bits * 31 + BitConverter.DoubleToInt64Bits(height + 0.0));
+                return unchecked((int) bits ^ (int) (bits >> 32));
+            }
+
             /// <summary>
             /// Determines whether this <code>Dimension2D</code> object is equal to
             /// the specified <code>Object</code>.
@@ -114,7 +121,7 @@ namespace lornevia.imaging {
 
             /// <summary>
             /// This hash uses float bits while Equals compares as doubles. It therefore stays
-            /// consistent only among Float instances, and Double does not override it.
+            /// consistent only among Float instances.
             /// </summary>
             public override int GetHashCode() {
                 // The hash combines the raw float bits of width and height with multiplier 37 and
