@@ -104,9 +104,9 @@ namespace lornevia.imaging
 						return ;
 					}
 				}
-				// The stored copy is what later lookups compare against, so the sequence holds the
-				// copy and never the wired graphic itself.
-				DataSet g = (DataSet) graphic.MemberwiseClone();
+				// The wired graphic itself is what later lookups compare against, so the sequence
+				// holds that object.
+				DataSet g = graphic;
 				DataSet[] semp;
 				if (this.owner.graphicAnnotation().contains(0x700009))
 				{
@@ -133,7 +133,7 @@ namespace lornevia.imaging
 			public virtual void  disconnected(Pin pin)
 			{
 				DataSet graphic = ((DataSet) pin.wire());
-				DataSet t = ((DataSet) graphic.MemberwiseClone());
+				DataSet t = graphic;
 				for (int i = 0, n = this.owner.graphics.size(); i < n; i++)
 				{
 					if ((object) this.owner.graphics.get(i) == (object) graphic)
@@ -160,8 +160,7 @@ namespace lornevia.imaging
 							int k = 0;
 							for (int j = 0; j < oldgs.Length; j++)
 							{
-								// Entries are matched by reference against a fresh copy made on
-								// this call.
+								// Entries are matched by reference against the wired graphic.
 								if ((object) oldgs[j] != (object) t)
 								{
 									ngs[k++] = oldgs[j];
