@@ -226,7 +226,7 @@ namespace lornevia.imaging
         private void configure()
         {
             // The flag is set before reconfigure runs, so a reentrant call during reconfiguration
-            // returns at once; setup and reconnect after teardown do not reconfigure again.
+            // returns at once; teardown clears it so setup after teardown reconfigures the new raster.
             if (this.configured)
             {
                 return;
@@ -323,6 +323,7 @@ namespace lornevia.imaging
             this.raster().clear();
             this.host().aspects(this.factory()).@remove(1074598148);
             this.host().aspects(this.factory()).@remove(1074597890);
+            this.configured = false;
         }
         
         private void disposed(Raster.DisposedEvent.Action action)
