@@ -100,6 +100,7 @@ namespace lornevia.imaging
                     this.m_geom.removeInput(this.m_bp);
                 }
             }
+            this.host().removeListener(this.attributeListener);
             this.m_geom = null;
             this.m_bp = null;
         }
@@ -837,6 +838,7 @@ namespace lornevia.imaging
                 {
                     Stream Stream = new Stream(_enclosing_instance._enclosing_instance, export.getData());
                     Stream.read(mapping.obtainAddress(), mapping.getLength());
+                    Stream.setPosition(0);
                     // X and Y are written back as given by the export reply; setBitdata later
                     // subtracts 1 from them when reading.
                     _enclosing_instance._enclosing_instance.host().setAt(0x60000050, 0, export.getX());
