@@ -511,12 +511,12 @@ namespace lornevia.imaging
         
         private int subscribe(Filter filter)
         {
-            // Reading HOST with the binder factory creates the relay transformer on first access
-            // and stores this trafo for the callback listener. Only the side effect is needed.
-            filter.getAssociation().get(HOST, _binder, this);
-            // The subscription is one per connection. The subscriber factory stores the connection
-            // itself, and its handle is returned.
-            Proxy subscription = (Proxy)filter.connection.getAssociation().get(SUBSCRIPTION, _subscriber, filter.connection);
+            // Reading HOST with the subscriber factory stores this trafo for the callback
+            // listener. Only the side effect is needed.
+            filter.getAssociation().get(HOST, _subscriber, this);
+            // The subscription is one per connection. The binder factory creates the relay
+            // transformer on first access, and its handle is returned.
+            Proxy subscription = (Proxy)filter.connection.getAssociation().get(SUBSCRIPTION, _binder, filter.connection);
             int result = subscription.handle;
             return result;
         }
@@ -833,6 +833,10 @@ namespace lornevia.imaging
                         RasterOptions opts = (RasterOptions)cap.token;
                         // Use null as a local request identifier
                         sink.export(this, null, opts, Memory.Access.ReadOnly);
+                    }
+                    else
+                    {
+                        complete();
                     }
                     
                     interposer = null;
