@@ -40,10 +40,11 @@ namespace lornevia.imaging
 		private Raster bind(ImagingConnection connection, System.String instanceuid)
 		{
 			WeakReference wr = (WeakReference) cache.get(instanceuid);
+			Raster raster = wr == null ? null : (Raster) wr.get();
 			
 			// A cleared weak reference counts as absent and its stale entry is removed before a
 			// new raster is made.
-			if (wr == null || wr.get() == null)
+			if (raster == null)
 			{
 				if (wr != null)
 					cache.remove(instanceuid);
@@ -57,11 +58,11 @@ namespace lornevia.imaging
 				
 				wr = new WeakReference(instance);
 				cache.put(instanceuid, wr);
+				raster = instance;
 			}
 			
-			// Read back from the reference; the local instance variable keeps it strongly
-			// reachable only inside the branch.
-			Raster raster = (Raster) wr.get();
+			// The local raster variable keeps the instance strongly reachable until it is
+			// returned.
 			return raster;
 		}
 		
