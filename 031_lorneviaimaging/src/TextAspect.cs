@@ -191,6 +191,7 @@ namespace lornevia.imaging
 						tcmds( parent).draw( Dicom.BoundingBoxJustification);
 						tcmds( parent).draw( Dicom.TextPosition);
 						tcmds( parent).draw( Dicom.Font);
+						gcmds( parent).draw( Dicom.BoundingBoxPosition);
 						break;
 
 					case Dicom.TextPrimitive:
