@@ -301,9 +301,9 @@ namespace lornevia.imaging {
 			/// </summary>
 			public virtual void clean() {
 				this.view.setRasterInput(null);
-				// The shared filter's input is cleared too, which affects every other viewport
-				// reading from that filter.
-				if (( this.kb.filt != null )) {
+				// The shared filter's input is cleared only when no other viewport still reads
+				// from that filter.
+				if (( this.kb.filt != null ) && ( this.kb.sockets.size() <= 1 )) {
 					this.kb.filt.setInput(null);
 				}
 				if (( this.kb.text != null )) {
