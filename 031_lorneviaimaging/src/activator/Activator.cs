@@ -338,8 +338,8 @@ namespace lornevia.imaging.activator
 				it.remove();
 			}
 
-			// The visible list is dropped too; getVisible for this viewer then wraps null until
-			// updateVisible runs again.
+			// The visible list is dropped too; getVisible for this viewer then returns an empty list
+			// until updateVisible runs again.
 			vwr2VisibleInsets.remove(viewer);
 		}
 		
@@ -393,7 +393,8 @@ namespace lornevia.imaging.activator
 		/// </summary>
 		public virtual java.util.Collection getVisible(Viewer viewer)
 		{
-			java.util.Collection visible = java.util.Collections.unmodifiableList((java.util.ArrayList) vwr2VisibleInsets.get(viewer));
+			java.util.ArrayList list = (java.util.ArrayList) vwr2VisibleInsets.get(viewer);
+			java.util.Collection visible = java.util.Collections.unmodifiableList(list != null ? list : new java.util.ArrayList(0));
 			return visible;
 		}
 		
