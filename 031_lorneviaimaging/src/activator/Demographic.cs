@@ -31,10 +31,10 @@ public partial class Demographic : Activator {
 
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override lornevia.data.model.DataSet template() {
-        // The result of the template call is dropped, and this method always returns null.
-        lornevia.imaging.activator.Demographic.Model.template();
+        // Returns a copy of the model template, or null when no template is set.
+        lornevia.data.model.DataSet ret0 = lornevia.imaging.activator.Demographic.Model.template();
 
-        lornevia.data.model.DataSet ret0 = null; return ret0;
+        return ret0;
     }
 
 
