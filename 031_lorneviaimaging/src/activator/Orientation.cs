@@ -47,17 +47,16 @@ namespace lornevia.imaging.activator {
             
             bool eat = false;
             // Relayed changes are left unconsumed so they keep passing on; any other change
-            // rebuilds either the sides or the presets, depending on its tag.
+            // rebuilds the presets, and the sides as well, depending on its tag.
             if (((StateChange) asc).transition() == StateTransition.Relayed) {
                 eat =  false;
             }
             else {
-                // Model.value and Model.Preset.value share one tag, so a preset value change lands
-                // here and rebuilds the sides instead of the presets.
+                // Model.value and Model.Preset.value share one tag, so a change under that tag
+                // rebuilds both the sides and the presets.
                 if (((ContentStateChange) asc).tag() == Model.value)
                     sidesChanged(); 
-                else
-                    presetsChanged();
+                presetsChanged();
                 eat = true;
             }
             return eat;
@@ -476,12 +475,14 @@ namespace lornevia.imaging.activator {
                     DataSet e = ContextBroker.infospace().createDataSet(Dicom.Text);
 
                     // The shared label definition is copied before it is merged into e; if no
-                    // label exists for a shown side, seek yields null and this line throws.
-                    DataSet s = (DataSet) Activator.seek(orientation.getModel(), Dicom.Text, Model.Text.Label.name, "#Label." + orientation.sides.get(side)).MemberwiseClone();
+                    // label exists for a shown side, only the template is applied.
+                    DataSet found = Activator.seek(orientation.getModel(), Dicom.Text, Model.Text.Label.name, "#Label." + orientation.sides.get(side));
+                    DataSet s = found != null ? (DataSet) found.MemberwiseClone() : null;
 
                     // complete is called with the side's own label first and the template after,
                     // so the side settings are applied first and the template fills in the rest.
-                    e.complete(s);
+                    if (s != null)
+                        e.complete(s);
                     e.complete(d);
                     e.setAt(7340036, 0, "WINDOW");
                     data.add(7340040, e);
@@ -494,8 +495,9 @@ namespace lornevia.imaging.activator {
                 DataSet[] list =
                     (DataSet[]) data.get(7340040).toArray();
 
-                java.util.StringTokenizer tokenizer = new java.util.StringTokenizer(key, DELIMITER);
+                string[] tokens = key.Split(DELIMITER.ToCharArray());
                 int ix = 0;
+                int tx = 0;
                 for (int side = 0; side < 4; ++side) {
                     
                     if (orientation.sides.get(side) == null)
@@ -504,10 +506,10 @@ namespace lornevia.imaging.activator {
                     // Tokens are paired in order with the non-null sides, matching the order the
                     // constructor added Text items, so both loops have to skip the same empty
                     // sides.
-                    if (ix >= list.Length || !tokenizer.hasMoreTokens())
+                    if (ix >= list.Length || tx >= tokens.Length)
                         break;
                     
-                    list[ix++].setAt(7340038, 0, tokenizer.nextToken());
+                    list[ix++].setAt(7340038, 0, tokens[tx++]);
                 }
             }
         } // class.
