@@ -84,7 +84,7 @@ namespace lornevia.imaging {
         public partial class Outline {
             public readonly IList beads;
 
-            private static readonly System.Globalization.NumberFormatInfo format = System.Globalization.NumberFormatInfo.CurrentInfo;
+            private static readonly System.Globalization.NumberFormatInfo format = System.Globalization.NumberFormatInfo.InvariantInfo;
             public static String convert(String description) {
                 description = description.Trim();
                 // Grid shorthand "CxR" or "CxR/inset" becomes a column of R rows with C cells
