@@ -57,12 +57,18 @@ namespace lornevia.util
                     throw new java.lang.NegativeArraySizeException();
                 }
                 sbyte[] buffer = new sbyte[chunk];
-                bytesRead = stream.read(buffer, 0, buffer.Length);
+                int filled = 0;
+                int got;
+                while (filled < buffer.Length && (got = stream.read(buffer, filled, buffer.Length - filled)) > 0)
+                {
+                    filled += got;
+                }
+                bytesRead = filled;
                 if (bytesRead > 0)
                 {
                     written += bytesRead;
                     this.chunks.add(buffer);
-                    // A short read is taken as end of input. Any later chunk index would assume
+                    // A partly filled chunk means end of input. Any later chunk index would assume
                     // every earlier chunk was full, and the arithmetic in Get relies on that.
                     if (bytesRead < buffer.Length)
                     {
