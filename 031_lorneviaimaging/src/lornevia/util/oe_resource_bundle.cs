@@ -49,13 +49,13 @@ namespace lornevia.util
 			}if (culture == null) {
 				culture = CultureInfo.CurrentCulture;
 			}}
-		public ResourceManager(String @base) {
+		public ResourceManager(String @base) : this() {
 			if (rm == null) {
 				rm = new System.Resources.ResourceManager(@base, Assembly.GetCallingAssembly());
 			}if (culture == null) {
 				culture = CultureInfo.CurrentCulture;
 			}}
-		public ResourceManager(String @base, Assembly assembly) {
+		public ResourceManager(String @base, Assembly assembly) : this() {
 			if (rm == null) {
 				rm = new System.Resources.ResourceManager(@base, assembly);
 			}if (culture == null) {
@@ -469,7 +469,23 @@ namespace lornevia.util
 				throw new java.lang.IllegalArgumentException();
 			}
 			Key key = new Key(this, @base, assembly);
-			if (((key == null) || assemblyMap.containsKey(key))) {
+			if (((key == null) || !assemblyMap.containsKey(key))) {
+				return ;
+			}
+			// A registered bundle gives up the names it still supplies.
+			Object entry = assemblyMap.get(key);
+			if ((entry is java.util.ResourceBundle)) {
+				java.util.Enumeration keys = ((java.util.ResourceBundle) entry).getKeys();
+				while (keys.hasMoreElements()) {
+					Object name = keys.nextElement();
+					if ((resourceMap.get(name) == entry)) {
+						resourceMap.remove(name);
+						resourceId.remove(name);
+						pixMap.remove(name);
+					}
+				}
+				assemblyMap.remove(key);
+				this.revokedResourcesEvent(@base, assembly);
 				return ;
 			}
 			// The map entry is cast to System.Resources.ResourceManager, so this release applies
