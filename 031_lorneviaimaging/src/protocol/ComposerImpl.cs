@@ -78,6 +78,8 @@ namespace lornevia.imaging.protocol
 						tmp[Relay.relays.Length] = p;
 						Relay.relays = tmp;
 					}
+					if (p.map == null)
+						p.map = new java.util.HashMap();
 					p.klass = klass;
 					p.count++;
 					return p;
