@@ -366,13 +366,14 @@ namespace lornevia.imaging.protocol
         }
 
         /// <summary>
-        /// Groups every three entries as source, port, pin. For example, 6 entries give (6+2)/3 = 2
-        /// groups, and 7 entries give 3 groups. The pin is taken only while entries remain.
+        /// Groups every three entries as source, port, pin. For example, 6 entries give (6+1)/3 = 2
+        /// groups, and 8 entries give 3 groups; a last source without a port is left out. The pin
+        /// is taken only while entries remain.
         /// </summary>
         private static lornevia.data.model.DataSet[] bestguess(lornevia.data.model.DataSet component)
         {
             int count = component.sizeOf(PresentationEngine.Model.Component.wires, 0);
-            int groups = (count + 2) / 3;
+            int groups = (count + 1) / 3;
             lornevia.data.model.StringAttribute specification = (lornevia.data.model.StringAttribute)component.@get(PresentationEngine.Model.Component.wires);
             string target = com.ms.vjsharp.lang.StringImpl.trim(component.getStringAt(PresentationEngine.Model.Component.name, 0));
             lornevia.data.model.DataSet[] attachments = new lornevia.data.model.DataSet[groups];
