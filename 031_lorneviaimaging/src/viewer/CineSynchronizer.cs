@@ -201,7 +201,7 @@ namespace lornevia.imaging.viewer
 					queue.removeListener(this.onSlaveCineChanged);
 				}
 			}
-			if (added)
+			if (added && queue != null)
 			{
 				bool greed = model.getDataSet() == null || model.getDataSet().getIntAt(1074221455, 0) == 0?false:true;
 				if (queue.aspects(context).contains(12) && !((java.lang.Boolean) queue.aspects(context).get(12)).Equals(new java.lang.Boolean(greed)))
@@ -544,7 +544,8 @@ namespace lornevia.imaging.viewer
                                     {
                                         DataSentry dss = (DataSentry)enclosingInstance.slaves.get(j);
                                         DataSentry queuess = new DataSentry(enclosingInstance.selectDataSet(dss.getDataSet(), ".//viewer:Cine[1]"));
-                                        queuess.getDataSet().aspects(enclosingInstance.context).set(12, new java.lang.Boolean(enclosingInstance.active));
+                                        if (queuess.getDataSet() != null)
+                                            queuess.getDataSet().aspects(enclosingInstance.context).set(12, new java.lang.Boolean(enclosingInstance.active));
                                     }
                                 }
                                 break;
