@@ -932,9 +932,9 @@ namespace lornevia.imaging.viewer
 						}
 					}
 					else if ((xpathExp != null)
-					&& (((DataEntity)image).select(xpathExp).Length == 0))
+					&& (((DataEntity)image).select(xpathExp).Length > 0))
 					{
-						retValue = false;
+						retValue = true;
 					}
 					else
 					{
@@ -1557,6 +1557,7 @@ namespace lornevia.imaging.viewer
 				{
 					// A stored value of zero, or no value, means not frozen; any other integer
 					// freezes the cross reference.
+					if (xref != null)
 					xref.setFrozen((siteData.getIntAt(tag, 0, 0) == 0) ? false : true);
 				}
 				else if ((tag == Model.Activation.crossHairGap) ||
