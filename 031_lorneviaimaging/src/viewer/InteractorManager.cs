@@ -237,6 +237,7 @@ namespace lornevia.imaging.viewer
 
 			virtual public void  disconnected(Pin pin)
 			{
+				outerInstance.arbitrator = null;
 				outerInstance.setInteractorArbitrator(InteractorManager.defaultInteractorArbitrator);
 			}
 
