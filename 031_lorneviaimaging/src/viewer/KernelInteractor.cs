@@ -918,6 +918,10 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             }
         }
 
+        if (evs == null)
+        {
+            return;
+        }
         java.util.ArrayList eventinfos = new java.util.ArrayList();
 		bool[] grouped = new bool[]{false, false, false};
 		for (int j = 0; j < evs.Length; j++)
