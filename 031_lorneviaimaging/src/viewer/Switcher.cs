@@ -1514,9 +1514,9 @@ namespace lornevia.imaging.viewer
       {
         float[] hsb1 = java.awt.Color.RGBtoHSB(a.getRed(), a.getGreen(), a.getBlue(), (float[]) null);
         float[] hsb2 = java.awt.Color.RGBtoHSB(b.getRed(), b.getGreen(), b.getBlue(), (float[]) null);
-        hsb1[0] = hsb1[0] + f * hsb2[0];
-        hsb1[1] = hsb1[1] + f * hsb2[1];
-        hsb1[2] = hsb1[2] + f * hsb2[2];
+        hsb1[0] = hsb1[0] + f * (hsb2[0] - hsb1[0]);
+        hsb1[1] = hsb1[1] + f * (hsb2[1] - hsb1[1]);
+        hsb1[2] = hsb1[2] + f * (hsb2[2] - hsb1[2]);
         java.awt.Color color = new java.awt.Color(java.awt.Color.HSBtoRGB(hsb1[0], hsb1[1], hsb1[2]));
         return color;
       }
@@ -2225,6 +2225,18 @@ namespace lornevia.imaging.viewer
         this.sentry.relay(this.owner.context());
       }
 
+      private string canonicalName(string name)
+      {
+        Iterator iterator = this.property.keySet().iterator();
+        while (((Iterator) iterator).hasNext())
+        {
+          string key = (string) ((Iterator) iterator).next();
+          if (StringImpl.equalsIgnoreCase(name, key))
+            return key;
+        }
+        return name;
+      }
+
       public class PropertyQualifier : DataDomainSentry.Qualifier
       {
         private Switcher.Property owner;
@@ -2259,7 +2271,7 @@ namespace lornevia.imaging.viewer
               // The property name is read from the origin node's name attribute, with "" when it
               // is missing. An empty or unknown name matches none of the branches below, so
               // nothing is stored for it.
-              string str1 = (string) this.owner.sentry.origin().getAt(1074221056, 0, (Object) "");
+              string str1 = this.owner.canonicalName((string) this.owner.sentry.origin().getAt(1074221056, 0, (Object) ""));
               string[] strArray = (string[]) this.owner.sentry.origin().get(tag).toArray();
               for (int index1 = 0; index1 < 2 && index1 < strArray.Length; ++index1)
               {
@@ -2346,7 +2358,7 @@ namespace lornevia.imaging.viewer
               // "Always" } sets index 0 and then copies it into index 1. With two or more values,
               // index 0 is the idle value, index 1 is the cine value, and any extra entries are
               // never read.
-              if (strArray.Length == 1)
+              if (strArray.Length == 1 && this.owner.property.containsKey((Object) str1))
                 ((Object[]) this.owner.property.get((Object) str1))[1] = ((Object[]) this.owner.property.get((Object) str1))[0];
             }
           }
