@@ -875,7 +875,7 @@ namespace lornevia.imaging.viewer {
     /// <summary> Gets the active pin in the viewer model if any </summary>
     /// <returns>The active pin, or null if none exists</returns>
     private Pin getDefaultPin() {
-      if(model==(DataSentry)(null)){
+      if(model.getDataSet()==(DataSet)(null)){
         return null;
       }
       DataSet rendererSet=(DataSet)model.getDataSet().getAt(TAG_RENDERER,0,(Object)(null));
@@ -2460,7 +2460,7 @@ namespace lornevia.imaging.viewer {
       }
       public virtual void disconnected(Pin pin) {
         viewer.model.setDataSet(null);
-        if(viewer.layout!=(LayoutEngine)(null)){viewer.layout.removeListener(viewer.layoutSink);}
+        if(viewer.layout!=(LayoutEngine)(null)){viewer.layout.removeListener(viewer.layoutSink); viewer.layout=(LayoutEngine)(null);}
         // On disconnect, insets are cleared and the renderer is unbound.
         viewer.winman.consultInsets(viewer.contextFactory,null);
         viewer.unbindRenderer();
