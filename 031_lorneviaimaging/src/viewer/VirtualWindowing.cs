@@ -228,7 +228,8 @@ namespace lornevia.imaging.viewer {
             /// </summary>
             public virtual bool isHit(java.awt.Point screenp) {
                 bool hit;
-                if (inner.x > screenp.x || screenp.x > inner.x + inner.width || inner.y > screenp.y || screenp.y > inner.y + inner.height) {
+                java.awt.Point cellp = screenToCell(screenp);
+                if (inner.x > cellp.x || cellp.x > inner.x + inner.width || inner.y > cellp.y || cellp.y > inner.y + inner.height) {
                     hit = false;
                 }
                 else {
