@@ -441,7 +441,7 @@ namespace lornevia.data.dicom {
 				ByteBuffer syntax = ByteBuffer.allocate(StringImpl.length(syntaxUid) + 1 & ~ 1);
 				syntax.put(StringImpl.getBytes(syntaxUid));
 				syntax.position(0);
-				writeHeader(channel, transferSyntaxUid, 18773, StringImpl.length(syntaxUid), true);
+				writeHeader(channel, transferSyntaxUid, 18773, syntax.capacity(), true);
 				writeValue(channel, syntax);
 			}
 		}
