@@ -264,9 +264,9 @@ namespace java.lang.reflect
 			{
 				parameterTypes[i] = java.lang.Class.FromType(paras[i].ParameterType);
 			}
-			// The handler gets the Method looked up by name and parameter types on the proxy class
-			// itself, not on the interface.
-			java.lang.reflect.Method method = java.lang.Class.FromType(this.GetType()).getMethod(methodName, parameterTypes);
+			// The handler gets the Method looked up by name and parameter types on the declaring
+			// interface.
+			java.lang.reflect.Method method = java.lang.Class.FromType(methodInfo.DeclaringType).getMethod(methodName, parameterTypes);
 			global::System.Object ret = h.invoke(this, method, args);
 			return ret;
 		}
