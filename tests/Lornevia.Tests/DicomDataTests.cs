@@ -280,5 +280,13 @@ namespace Lornevia.Tests
                 return process.ExitCode;
             }
         }
+
+        [Fact]
+        public void XmlWithAnXmlLangAttributeIsRead()
+        {
+            lornevia.xml.xpath.XPath.Root root = lornevia.xml.xpath.XPath.Root.read(
+                new java.io.StringReader("<a xml:lang=\"en\"><b>t</b></a>"), new lornevia.xml.XmlNamespaceManager());
+            Assert.Equal("t", root.element().child("b").value());
+        }
     }
 }
