@@ -288,5 +288,25 @@ namespace Lornevia.Tests
                 new java.io.StringReader("<a xml:lang=\"en\"><b>t</b></a>"), new lornevia.xml.XmlNamespaceManager());
             Assert.Equal("t", root.element().child("b").value());
         }
+
+        [Fact]
+        public void XmlWriterKeepsEachNodeInItsNamespaceAndWritesCharactersBeyondTheBasicPlane()
+        {
+            java.io.StringWriter text = new java.io.StringWriter();
+            lornevia.xml.XmlWriter writer = new lornevia.xml.XmlWriter(text);
+            writer.writeStartElement("p", "urn:a");
+            writer.writeAttributeString("n", "urn:a", "1");
+            writer.writeStartElement("c");
+            writer.writeString("\U0001F600");
+            writer.writeEndElement();
+            writer.writeStartElement("d");
+            writer.writeAttributeString("xmlns", "urn:b");
+            writer.writeEndDocument();
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml(text.ToString());
+            Assert.NotNull(doc.DocumentElement.GetAttributeNode("n", "urn:a"));
+            Assert.Contains("<c xmlns=\"\">&#x1f600;</c>", text.ToString());
+            Assert.Equal("urn:b", doc.DocumentElement.LastChild.NamespaceURI);
+        }
     }
 }
