@@ -239,6 +239,20 @@ namespace Lornevia.Tests
             public void productInstalled(ProductCatalog catalog, Information info) { lock (seen) { seen.Add("+" + ProductInformation.getProductIdentifier((ProductInformation)info)); } }
             public void productRemoved(ProductCatalog catalog, Information info) { lock (seen) { seen.Add("-" + ProductInformation.getProductIdentifier((ProductInformation)info)); } }
         }
+
+        [Fact]
+        public void CatalogFromAStreamThatReadsInPartsIsReadWhole()
+        {
+            byte[] xml = System.Text.Encoding.UTF8.GetBytes(CatalogXml(ProductId, "x"));
+            Assert.Equal("Sample", ProductInformation.getProductName(new ProductInformation(new PartReads((sbyte[])(object)xml))));
+        }
+
+        /// <summary>Hands out at most 64 bytes a read, as a socket or pipe may.</summary>
+        private sealed class PartReads : java.io.ByteArrayInputStream
+        {
+            public PartReads(sbyte[] data) : base(data) { }
+            public override int read(sbyte[] b, int off, int len) { return base.read(b, off, Math.Min(len, 64)); }
+        }
     }
 
     /// <summary>The other process: its own hub and toolkit thread (in a domain of its own), serving one entity.</summary>
