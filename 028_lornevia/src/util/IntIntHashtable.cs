@@ -336,9 +336,9 @@ namespace lornevia.util
 		public virtual void putInternal(int key, int value)
 		{
 			int slot = find(key);
-			// Uses a strict compare, unlike put: only EMPTY (0x80000000) counts as fresh here, and
-			// a reused DELETED slot is not counted.
-			if (keyList[slot] < MAX_UNUSED)
+			// As in put, EMPTY and a reused DELETED slot both count as fresh, so the key is stored
+			// and counted.
+			if (keyList[slot] <= MAX_UNUSED)
 			{
 				keyList[slot] = key;
 				count++;
