@@ -308,5 +308,48 @@ namespace Lornevia.Tests
             Assert.Contains("<c xmlns=\"\">&#x1f600;</c>", text.ToString());
             Assert.Equal("urn:b", doc.DocumentElement.LastChild.NamespaceURI);
         }
+
+        /// <summary>A batch that closes a nested update in one call (endUpdate(2)) still reaches the listeners.</summary>
+        [Fact]
+        public void ChangesOfANestedUpdateReachListenersWhenItEndsInOneCall()
+        {
+            DataSet image = (DataSet)Space.createDataSet(Dicom.Image);
+            EventCounter counter = new EventCounter();
+            image.addListener(counter);
+            image.beginUpdate(2);
+            image.setAt(Dicom.instanceNumber, 0, 4);
+            image.endUpdate(2);
+            Assert.Equal(1, counter.count);
+        }
+
+        /// <summary>An occurs range whose minimum exceeds its maximum is refused; zero minimums stay valid.</summary>
+        [Fact]
+        public void OccursRangeWithMinimumAboveMaximumIsRefused()
+        {
+            Assert.Equal(new[] { 0, int.MaxValue, 1 }, InfosetReader.parseOccurs("0-n"));
+            Assert.Throws<java.text.ParseException>(() => InfosetReader.parseOccurs("3-1"));
+        }
+
+        /// <summary>Nodes inserted at an index keep their order, and setting a node into its own slot keeps its siblings.</summary>
+        [Fact]
+        public void ChildNodesInsertedAtAnIndexKeepTheirOrder()
+        {
+            DataNode series = (DataNode)Space.createDataSet(Dicom.Series);
+            DataNode a = (DataNode)Space.createDataSet(Dicom.Image), b = (DataNode)Space.createDataSet(Dicom.Image), c = (DataNode)Space.createDataSet(Dicom.Image);
+            series.children().add(a);
+            Assert.True(series.children().addAll(0, java.util.Arrays.asList(new object[] { b, c })));
+            series.children().set(0, b);
+            Assert.Equal(new object[] { b, c, a }, series.children().toArray());
+        }
+
+        private sealed class EventCounter : StateChangeListener
+        {
+            public int count;
+
+            public void occurred(object source, StateChangeEvent e)
+            {
+                count++;
+            }
+        }
     }
 }
