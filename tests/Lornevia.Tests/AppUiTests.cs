@@ -509,6 +509,36 @@ namespace Lornevia.Tests
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
             }
         }
+
+        /// <summary>Choosing a radio item of the main menu checks it in the configured menu and clears its sibling.</summary>
+        [Fact]
+        public void MainMenuRadioChoiceClearsItsSibling()
+        {
+            Control menu = Ui.Call(() => new lornevia.application.ui.mainmenu.MainMenuCLR());
+            DataSet[] radios = Ui.Call(() =>
+            {
+                DataSet model = ContextBroker.infospace().createDataSet("mainmenu:MainMenu");
+                DataSet view = ContextBroker.infospace().createDataSet("mainmenu:Item");
+                view.setAt(lornevia.data.Config.name, 0, "View");
+                DataSet[] items = new DataSet[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    items[i] = ContextBroker.infospace().createDataSet("mainmenu:Item");
+                    items[i].setAt(lornevia.data.Config.name, 0, "Layout" + i);
+                    items[i].setAt(lornevia.application.ui.mainmenu.MainMenu.Model.Item.style, 0, "radio");
+                    items[i].setAt(lornevia.application.ui.mainmenu.MainMenu.Model.Item.@checked, 0, 1 - i);
+                    view.add(lornevia.application.ui.mainmenu.MainMenu.Model.item, items[i]);
+                }
+                model.add(lornevia.application.ui.mainmenu.MainMenu.Model.item, view);
+                ((Actor)menu).setModel(model);
+                return items;
+            });
+            lornevia.application.ui.mainmenu.MainMenuCore core = Field<lornevia.application.ui.mainmenu.MainMenuCore>(menu, "core");
+            // As a click on the menu item does: the merged item is selected.
+            Ui.Call(() => core.itemSelected(core.getNormalizedModel().getDataSetAt(lornevia.application.ui.mainmenu.MainMenu.Model.item, 0).getDataSetAt(lornevia.application.ui.mainmenu.MainMenu.Model.item, 1)));
+            Assert.Equal(new[] { 0, 1 }, Ui.Call(() => radios.Select(r => r.getIntAt(lornevia.application.ui.mainmenu.MainMenu.Model.Item.@checked, 0, -1)).ToArray()));
+            Ui.Call(() => menu.Dispose());
+        }
     }
 }
 
