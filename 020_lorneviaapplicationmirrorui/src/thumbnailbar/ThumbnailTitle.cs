@@ -126,9 +126,8 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         }
         
         private void titleClicked(object sender, EventArgs e) {
-            // Clicks are ignored unless the button is clickable. If it is clickable with no
-            // listener set, this throws.
-            if (this.button.getClickable()) {
+            // Clicks are ignored unless the button is clickable and a listener is set.
+            if (this.button.getClickable() && this.listener != null) {
                 this.listener.clicked(this);
             }
         }
