@@ -77,9 +77,13 @@ namespace lornevia.application.ui.splashscreen
             private SplashScreenSimple owner;
 
 
+            private readonly SplashScreenImpl splashScreen;
+
             public override void run()
             {
-                this.owner.splashScreen.open();
+                // A window that close() dropped before this thread began is not opened.
+                if (this.owner.splashScreen == this.splashScreen)
+                    this.splashScreen.open();
             }
 
             public SplashThread(SplashScreenSimple splashScreenSimple)
@@ -87,6 +91,7 @@ namespace lornevia.application.ui.splashscreen
                 this.owner = splashScreenSimple;
                 if (splashScreenSimple == null)
                     ObjectImpl.getClass((object)splashScreenSimple);
+                this.splashScreen = splashScreenSimple.splashScreen;
             }
 
             [JavaFlags(4227077)]
