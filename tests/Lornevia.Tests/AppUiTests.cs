@@ -539,6 +539,53 @@ namespace Lornevia.Tests
             Assert.Equal(new[] { 0, 1 }, Ui.Call(() => radios.Select(r => r.getIntAt(lornevia.application.ui.mainmenu.MainMenu.Model.Item.@checked, 0, -1)).ToArray()));
             Ui.Call(() => menu.Dispose());
         }
+
+        /// <summary>
+        /// The volume protocol's segmentation controls on a page of the product's main window: the busy dialog's Cancel
+        /// enables the window again when the control sits in a panel, and Escape in the advanced segmentation dialog
+        /// presses that dialog's own Cancel.
+        /// </summary>
+        [Fact]
+        public void SegmentationDialogsCancelTheirOwnSession()
+        {
+            Form form = StartedProduct.MainWindow;
+            Control page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("segmentation", form));
+            Func<Form> dialog = () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Controls.OfType<lornevia.application.ui.volumeprotocol.SegmentationControl>().Any());
+            try
+            {
+                lornevia.application.ui.volumeprotocol.FuzzySegmentationControl fuzzy = Ui.Call(() =>
+                {
+                    Panel panel = new Panel();
+                    page.Controls.Add(panel);
+                    lornevia.application.ui.volumeprotocol.FuzzySegmentationControl control = new lornevia.application.ui.volumeprotocol.FuzzySegmentationControl();
+                    panel.Controls.Add(control);
+                    control.setBusy(true);
+                    return control;
+                });
+                Assert.False(Ui.Call(() => form.Enabled));
+                Ui.Call(() => Raise(fuzzy, "cancelBusy", EventArgs.Empty));
+                Assert.True(Ui.Call(() => form.Enabled), "the window stays disabled");
+
+                lornevia.application.ui.volumeprotocol.AdvancedSegmentationControl advanced = Ui.Call(() =>
+                {
+                    lornevia.application.ui.volumeprotocol.AdvancedSegmentationControl control = new lornevia.application.ui.volumeprotocol.AdvancedSegmentationControl();
+                    page.Controls.Add(control);
+                    return control;
+                });
+                Ui.Post(() => Raise(advanced, "advancedSelected", EventArgs.Empty));
+                Assert.True(Ui.Until(() => dialog() != null, 20000), "no dialog");
+                Assert.Same(Ui.Call(() => dialog().Controls.OfType<lornevia.application.ui.volumeprotocol.SegmentationControl>().Single().cancelButton), Ui.Call(() => dialog().CancelButton));
+            }
+            finally
+            {
+                Ui.Call(() =>
+                {
+                    dialog()?.Close();
+                    form.Enabled = true;
+                    page.Dispose();
+                });
+            }
+        }
     }
 }
 
