@@ -351,5 +351,49 @@ namespace Lornevia.Tests
                 count++;
             }
         }
+
+        /// <summary>A view sorted by instance number and by the second pixel spacing: an image read after the others,
+        /// whose two values each have a place already, takes its point, and the view's tuples walk its whole grid.</summary>
+        [Fact]
+        public void ImageReadIntoATwoDimensionalViewTakesItsPointAndTheTuplesWalkTheGrid()
+        {
+            DataCluster cluster = new DataCluster(Space);
+            DataScope scope = new DataScope();
+            scope.port(DataScope.SOURCE).connect(cluster);
+            DataViewActor view = new DataViewActor();
+            view.port(DataViewActor.SCOPE).connect("scope", scope);
+            DataSet model = Space.createDataSet(Config.Element);
+            view.setModel(model);
+            foreach (int[] sort in new[] { new[] { Dicom.instanceNumber, 0 }, new[] { Dicom.pixelSpacing, 1 } })
+            {
+                // Taken up as the model changes; no sorting order, so ascending.
+                DataSet dimension = Space.createDataSet(Dicom.Dimension);
+                dimension.set(DataViewActor.Model.Dimension.sortingTag, new[] { sort[0] });
+                dimension.set(DataViewActor.Model.Dimension.sortingIndex, new[] { sort[1] });
+                model.add(DataViewActor.Model.dimensionSequence, dimension);
+            }
+            new DcmReader().read(cluster, WriteImplicitFile("1.2.3.9", "1", "1\\1"));
+            new DcmReader().read(cluster, WriteImplicitFile("1.2.3.10", "2", "1\\2"));
+            Assert.Equal("1.2.3.10", ((DataSet)view.image(new DataPoint(1, 1))).getStringAt(Dicom.sopInstanceUid, 0));
+            new DcmReader().read(cluster, WriteImplicitFile("1.2.3.11", "1", "1\\2"));
+            List<string> walked = new List<string>();
+            for (java.util.Iterator it = view.tuples().iterator(); it.hasNext(); )
+            {
+                DataTuple tuple = (DataTuple)it.next();
+                walked.Add(tuple.isEmpty() ? "-" : ((DataSet)tuple.image()).getStringAt(Dicom.sopInstanceUid, 0));
+            }
+            Assert.Equal(new[] { "1.2.3.9", "1.2.3.11", "-", "1.2.3.10" }, walked);
+        }
+
+        /// <summary>A web address with a query of its own keeps it, and the reference's parameters after it are read back.</summary>
+        [Fact]
+        public void WebReferenceWithItsOwnQueryIsReadBackWithItsParameters()
+        {
+            java.util.HashMap parameters = new java.util.HashMap();
+            parameters.put(DataReference.Parameter.OFFSET, "5");
+            DataReference reference = DataReference.parse(DataReference.build(DataReference.Type.APPLICATION_DICOM, DataReference.Scheme.HTTP, "http://host/wado?a=b", parameters));
+            Assert.Equal("http://host/wado?a=b", reference.getFilePath());
+            Assert.Equal(5, reference.getOffset());
+        }
     }
 }
