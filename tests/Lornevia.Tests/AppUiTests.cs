@@ -586,6 +586,34 @@ namespace Lornevia.Tests
                 });
             }
         }
+
+        [Fact]
+        public void FiltersAreSavedOnAFirstRunUnderAQuotedNameAndTheLastDeletedLeavesOne()
+        {
+            // A first run: the study list's configuration without its Filter.xml.
+            string config = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "slb-config-" + Guid.NewGuid())).FullName;
+            foreach (string file in Directory.GetFiles(Path.Combine(MonoProcess.Out, "data", "config")).Where(f => Path.GetFileName(f) != "Filter.xml"))
+                File.Copy(file, Path.Combine(config, Path.GetFileName(file)));
+            lornevia.util.Platform.setSystemProperty("lornevia/application/ui/studylistbrowser/data/config", config);
+            FilterCollection filters = new FilterCollection();
+            filters.LoadFilters();
+            Filter quoted = filters.AddNewFilter("Say \"CT\"", null);
+            filters.Serialize();
+            // Saved again once it exists, the filter is found by its name.
+            quoted.setDefault(true);
+            filters.Serialize();
+            Func<string[]> saved = () =>
+            {
+                System.Xml.XmlDocument file = new System.Xml.XmlDocument();
+                file.Load(Path.Combine(config, "Filter.xml"));
+                return file.SelectNodes("/Filters/Filter").Cast<System.Xml.XmlElement>().Select(f => f.GetAttribute("Name") + (f.HasAttribute("Default") ? " (*)" : "")).ToArray();
+            };
+            Assert.Equal(new[] { "All", "Say \"CT\" (*)" }, saved());
+            foreach (Filter filter in filters.Cast<Filter>().ToArray())
+                filters.DeleteFilter(filter);
+            Assert.Equal(new[] { "All" }, filters.Cast<Filter>().Select(f => f.getName()).ToArray());
+            Assert.Empty(saved());
+        }
     }
 }
 
