@@ -614,6 +614,16 @@ namespace Lornevia.Tests
             Assert.Equal(new[] { "All" }, filters.Cast<Filter>().Select(f => f.getName()).ToArray());
             Assert.Empty(saved());
         }
+
+        [Fact]
+        public void StudyListComparerTiesRowsLackingTheColumnOrADate()
+        {
+            // Either order gives the same tie: rows without the sorted column, and rows whose dates are empty or unreadable.
+            CListViewItemComparer byDate = new CListViewItemComparer(1, CListViewItemComparer.eComparerType.DateComparer, SortOrder.Ascending);
+            ListViewItem[][] ties = { new[] { new ListViewItem("a"), new ListViewItem("b") }, new[] { new ListViewItem(new[] { "c", "" }), new ListViewItem(new[] { "d", "" }) },
+                new[] { new ListViewItem(new[] { "e", "n/a" }), new ListViewItem(new[] { "f", "?" }) } };
+            Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, ties.SelectMany(t => new[] { byDate.Compare(t[0], t[1]), byDate.Compare(t[1], t[0]) }).ToArray());
+        }
     }
 }
 
