@@ -624,6 +624,29 @@ namespace Lornevia.Tests
                 new[] { new ListViewItem(new[] { "e", "n/a" }), new ListViewItem(new[] { "f", "?" }) } };
             Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, ties.SelectMany(t => new[] { byDate.Compare(t[0], t[1]), byDate.Compare(t[1], t[0]) }).ToArray());
         }
+
+        [Fact]
+        public void StudyListSelectsTheStudiesOfAPatientWhoseNameHoldsAQuote()
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(lornevia.application.services.iap.IAPMgr).TypeHandle);
+            Database(new[] { "PAT7", "O\"Neil^Pat", "1.2.7", "Head", "20240105", "CT" }, new[] { "PAT8", "Roe^Rick", "1.2.8", "Chest", "20240210", "MR" },
+                new[] { "PAT7", "O\"Neil^Pat", "1.2.9", "Knee", "20240301", "MR" });
+            Form form = StartedProduct.MainWindow;
+            Control page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("load", form));
+            StudyListBrowserCLR browser = Ui.Call(() => (StudyListBrowserCLR)ProductUtil.createControl(page, typeof(StudyListBrowserCLR).FullName));
+            Ui.Call(() => browser.setModel(ContextBroker.infospace().createDataSet("studylistbrowser:StudyListBrowser")));
+            CStudyListForm list = Field<CStudyListForm>(browser, "browser");
+            ListView rows = Field<ListView>(Field<CDataListView>(list, "m_DataListView"), "m_ListView");
+            Assert.True(Ui.Until(() => rows.Items.Count == 3), "rows: " + Ui.Call(() => rows.Items.Count));
+            Ui.Call(() =>
+            {
+                ListViewItem knee = rows.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(t => t.Text == "Knee"));
+                knee.Selected = true;
+                list.OnClick_ListViewItem_SelectSamePatient(knee, "SelectSamePatient");
+            });
+            Assert.Equal(new[] { "Head", "Knee" }, Ui.Call(() => rows.SelectedItems.Cast<ListViewItem>().Select(i => i.SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Study Description").Index].Text).OrderBy(t => t).ToArray()));
+            Ui.Call(() => page.Dispose());
+        }
     }
 }
 
