@@ -395,5 +395,24 @@ namespace Lornevia.Tests
             Assert.Equal("http://host/wado?a=b", reference.getFilePath());
             Assert.Equal(5, reference.getOffset());
         }
+
+        /// <summary>An image whose pixel data element is empty is read whole, without pixel data.</summary>
+        [Fact]
+        public void ImageWithEmptyPixelDataIsReadWithoutIt()
+        {
+            string file = WriteImplicitFile("1.2.3.11", "1", "1");
+            // The pixel data (7FE0,0010) ends the file: its 4 bytes go and its length becomes 0.
+            byte[] bytes = File.ReadAllBytes(file);
+            System.Array.Resize(ref bytes, bytes.Length - 4);
+            bytes[bytes.Length - 4] = 0;
+            File.WriteAllBytes(file, bytes);
+            DataCluster cluster = new DataCluster(Space);
+            AsyncResult read = (AsyncResult)new DcmReader().read(cluster, file);
+            Assert.True(read.isCompleted());
+            Assert.Null(read.state());
+            DataSet image = (DataSet)Assert.Single(Nodes(cluster.content()));
+            Assert.Equal(2, image.getIntAt(Dicom.rows, 0));
+            Assert.False(image.contains(Dicom.pixelData));
+        }
     }
 }
