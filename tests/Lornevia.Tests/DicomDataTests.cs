@@ -414,5 +414,26 @@ namespace Lornevia.Tests
             Assert.Equal(2, image.getIntAt(Dicom.rows, 0));
             Assert.False(image.contains(Dicom.pixelData));
         }
+
+        /// <summary>
+        /// The channel writer's explicit VR big endian as dcmtk reads it: each header's VR in its order, and the file
+        /// meta information's group length little endian as the rest of group 2.
+        /// </summary>
+        [Fact]
+        public void DataSetWrittenInExplicitBigEndianIsReadByDcmtk()
+        {
+            DataSet image = Space.createDataSet(Dicom.Image);
+            image.setAt(Dicom.sopClassUid, 0, StandardSOPClasses.SCImage);
+            image.setAt(Dicom.sopInstanceUid, 0, "1.2.3.4.6");
+            image.setAt(Dicom.rows, 0, 258);
+            ByteBufferWriter output = new ByteBufferWriter(8192);
+            lornevia.data.dicom.codec.DcmChannelWriter.encodeComposite(image, "1.2.840.10008.1.2.2", output);
+            java.nio.ByteBuffer written = output.toByteBuffer();
+            sbyte[] bytes = new sbyte[written.remaining()];
+            written.get(bytes);
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, (byte[])(System.Array)bytes);
+            Assert.Equal(0, Run("dcmdump", "-dc " + file, Path.GetTempPath()));
+        }
     }
 }
