@@ -360,6 +360,25 @@ namespace Lornevia.Tests
                 Assert.Same(outImage, inImage.aspects(inImage).get(lornevia.application.imaging.utilities.ImageAssociator.Model.association));
             });
         }
+
+        [Fact]
+        public void ViewerWhoseModelIsConnectedAgainFollowsItsLayout()
+        {
+            OnUiThread(() =>
+            {
+                FormsViewer viewer = new FormsViewer();
+                DataSet model = Viewer.Model.template();
+                viewer.port(FormsViewer.MODEL).connect(model);
+                viewer.port(FormsViewer.MODEL).disconnect(model);
+                // with no model a point lies in no cell
+                Assert.Equal(-1, viewer.pointToCell(new DataPoint(new int[] { 0 })));
+                viewer.port(FormsViewer.MODEL).connect(model);
+                // the outline (4007,5011) of the model's layout (4007,5101) set to three cells
+                model.getDataSetAt(1074221313, 0).setAt(1074221073, 0, "3x1/0");
+                Assert.Equal(3, viewer.cellCount());
+            });
+        }
+
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
