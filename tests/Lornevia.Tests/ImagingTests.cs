@@ -379,6 +379,28 @@ namespace Lornevia.Tests
             });
         }
 
+        [Fact]
+        public void CineSynchronizerTakesAViewerWithoutCineAndStillStartsTheOthers()
+        {
+            OnUiThread(() =>
+            {
+                CineSynchronizer synchronizer = new CineSynchronizer();
+                DataSet model = CineSynchronizer.Model.template();
+                // its active flag (4007,518F) off
+                model.setAt(1074221455, 0, 0);
+                synchronizer.port(CineSynchronizer.Model.DATA).connect(model);
+                // a viewer whose renderer (4007,5100) has no cine section (4007,5203), then one that has
+                FormsViewer bare = new FormsViewer(), other = new FormsViewer();
+                bare.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                bare.getModel().getDataSetAt(1074221312, 0).remove(1074221571);
+                other.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                synchronizer.port(CineSynchronizer.Model.PORT_SLAVE).connect("bare", bare);
+                synchronizer.port(CineSynchronizer.Model.PORT_SLAVE).connect("other", other);
+                model.setAt(1074221455, 0, 1);
+                DataSet cine = other.getModel().getDataSetAt(1074221312, 0).getDataSetAt(1074221571, 0);
+                Assert.Equal(java.lang.Boolean.TRUE, cine.aspects((Context)ContextBroker.bindToObject("#ImagingContext")).get(12));
+            });
+        }
     }
 
     /// <summary>Part 10 files of monochrome images (implicit VR little endian), written as a modality would.</summary>
