@@ -203,26 +203,17 @@ namespace lornevia.application.ui.studylistbrowser
 
                 // Matches on both patient name and patient ID. Values are written as XPath
                 // literals, so quote characters in them are kept as data.
-                String xpath = new java.lang.StringBuffer().append("//Patient/Study[@T00100010 = ").append(XPathLiteral(strPatName)).append(" and @T00100020 = ").append(XPathLiteral(strPatID)).append("]").ToString();
+                String xpath = new java.lang.StringBuffer().append("//Patient/Study[@T00100010 = ").append(filters.Filter.ToXPathLiteral(strPatName)).append(" and @T00100020 = ").append(filters.Filter.ToXPathLiteral(strPatID)).append("]").ToString();
 
                 XmlNodeList nodes = rootNode.SelectNodes(xpath);
                 SelectNodes(nodes);
 
                 // Priors sit in a separate branch, so a second query is needed to select them too.
-                xpath = new java.lang.StringBuffer().append("//Patient/Priors/Study[@T00100010 = ").append(XPathLiteral(strPatName)).append(" and @T00100020 = ").append(XPathLiteral(strPatID)).append("]").ToString();
+                xpath = new java.lang.StringBuffer().append("//Patient/Priors/Study[@T00100010 = ").append(filters.Filter.ToXPathLiteral(strPatName)).append(" and @T00100020 = ").append(filters.Filter.ToXPathLiteral(strPatID)).append("]").ToString();
                 XmlNodeList priorNodes = rootNode.SelectNodes(xpath);
                 SelectNodes(priorNodes);
             }
             m_ListView.setSelectSamePatient(false);
-        }
-
-        private static String XPathLiteral(String s)
-        {
-            if (s.IndexOf('"') < 0)
-                return "\"" + s + "\"";
-            if (s.IndexOf('\'') < 0)
-                return "'" + s + "'";
-            return "concat(\"" + s.Replace("\"", "\", '\"', \"") + "\")";
         }
 
         public virtual void ClearSelection()

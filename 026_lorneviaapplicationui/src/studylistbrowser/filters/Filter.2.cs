@@ -697,7 +697,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			}
 		}
 
-		private static String ToXPathLiteral(String value)
+		internal static String ToXPathLiteral(String value)
 		{
 			if (value.IndexOf('"') < 0)
 			{
