@@ -60,7 +60,10 @@ namespace lornevia.data.dicom
 		public virtual void  endDataset()
 		{
 			if (expand)
+			{
 				endDataset((DataSet) context);
+				context = ContextBroker.infospace().createDataSet(Dicom.Code);
+			}
 			else if (context != null)
 			{
 				DataNode node = (DataNode) context;
@@ -101,6 +104,8 @@ namespace lornevia.data.dicom
 		public virtual void  reset()
 		{
 			stack.clear();
+			if (expand)
+				context = ContextBroker.infospace().createDataSet(Dicom.Code);
 			outer.reset();
 		}
 		
