@@ -312,6 +312,7 @@ namespace lornevia.embryos.client.data {
 		/// </summary>
 		public void restore(java.io.Reader reader) {
 			cluster.beginUpdate();
+			try {
 			cluster.clear();
 			// collect only adds to the UID maps, so they are emptied here; otherwise removed nodes
 			// would stay reachable through study() and series().
@@ -333,7 +334,10 @@ namespace lornevia.embryos.client.data {
 			// Runs before endUpdate so the restored tree is configured when endUpdate rebuilds the
 			// indexes.
 			cluster.reconfigure();
-			cluster.endUpdate();
+			}
+			finally {
+				cluster.endUpdate();
+			}
 		}
 
 		/// <summary>
@@ -402,6 +406,7 @@ namespace lornevia.embryos.client.data {
 
 		public virtual void read(java.io.File[] args, String modality, int limit) {
 			beginUpdate();
+			try {
 
 			// Read all given files and folders
 			for (int i = 0; i<args.Length; i++) {
@@ -454,7 +459,10 @@ namespace lornevia.embryos.client.data {
 				}
 			}
 
-			endUpdate();
+			}
+			finally {
+				endUpdate();
+			}
 		}
 
 		/// <summary>
