@@ -548,6 +548,7 @@ namespace lornevia.embryos.client.imaging
 					else if (((StateChange) c).transition() == StateTransition.Removed)
 					{
 						image.removeListener(enclosingInstance.imageListener);
+						enclosingInstance.absorber.postpone();
 					}
 				}
 				
