@@ -77,17 +77,23 @@ namespace lornevia.embryos.client.imaging
 					column = new Vector(orientation[2]);
 					row.normalize();
 					column.normalize();
-					// Both in-plane extents are scaled by spacing[0]. The far corner sits
+					// The row extent uses spacing[1] and the column extent uses spacing[0]. The far corner sits
 					// (columns-1) steps along the row direction and (rows-1) steps down the column
 					// direction from the first pixel.
-					corner = position.@add(row.scale((columns - 1) * spacing[0])).@add(column.scale((rows - 1) * spacing[0]));
-					// Only the first-pixel position and the far corner are folded in. For a
+					Vector rowEnd = new Vector(position).@add(new Vector(row).scale((columns - 1) * spacing[1]));
+					Vector columnEnd = new Vector(position).@add(new Vector(column).scale((rows - 1) * spacing[0]));
+					corner = position.@add(row.scale((columns - 1) * spacing[1])).@add(column.scale((rows - 1) * spacing[0]));
+					// All four in-plane corners are folded in. For a
 					// 512x512 slice at spacing 0.5 the corner is 255.5 mm along each in-plane
 					// axis.
 					min.minimize(corner);
 					min.minimize(position);
 					max.maximize(corner);
 					max.maximize(position);
+					min.minimize(rowEnd);
+					min.minimize(columnEnd);
+					max.maximize(rowEnd);
+					max.maximize(columnEnd);
 					index++;
 				}
 				Vector[] result = new Vector[2];
@@ -113,7 +119,7 @@ namespace lornevia.embryos.client.imaging
 			column.normalize();
 			// Moves half of (n-1) steps along each axis. For 256 columns at spacing 1.0 that is
 			// 127.5 mm along the row.
-			Vector center = position.@add(row.scale((columns - 1) * spacing[0] / 2)).@add(column.scale((rows - 1) * spacing[0] / 2));
+			Vector center = position.@add(row.scale((columns - 1) * spacing[1] / 2)).@add(column.scale((rows - 1) * spacing[0] / 2));
 			return center;
 		}
 		public static void fixPlannerOrientation(DataSet plannerBaseplane, DataSet image)
