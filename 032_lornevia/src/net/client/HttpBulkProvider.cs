@@ -252,9 +252,12 @@ namespace lornevia.net.client
 					{
 						Logger.getLogger(java.lang.Class.FromType(typeof(HttpBulkProvider))).error(response.error());
 					}
-					else if (inner() == null && response.data != null)
+					else if (response.data != null)
 					{
-						attach(response.data, response.offsets);
+						if (inner() == null)
+						{
+							attach(response.data, response.offsets);
+						}
 						response.data = null;
 					}
 					
