@@ -647,7 +647,9 @@ namespace lornevia.net.client
                 // The header holds four ints: status, count, total, then either the error text
                 // length or the payload length.
                 ByteBuffer buffer = ChannelMaster.allocate(16);
-                input.read(buffer);
+                while (buffer.hasRemaining() && input.read(buffer) > 0)
+                {
+                }
                 buffer.flip();
                 this.status = DataStatus.fromCode(buffer.getInt());
                 this.count = buffer.getInt();
@@ -805,7 +807,7 @@ namespace lornevia.net.client
             {
                 // The caller gets a shallow copy, so changes to the returned map do not reach this
                 // markup. The keys and values are shared.
-                return (java.util.HashMap)this.permissionMap.MemberwiseClone();
+                return new java.util.HashMap(this.permissionMap);
             }
 
             public virtual void abort()
