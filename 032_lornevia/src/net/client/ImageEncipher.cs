@@ -46,7 +46,7 @@ namespace lornevia.net.client
 			if ((item.tag < 0))
 				return item.defval!=null?item.defval:null;
 
-			DataAttribute attr = this.get((DataNode) state, item.tag);
+			DataAttribute attr = this.get((DataSet) state, item.tag);
 			return (attr!=null? attr.toXmlString():null);
 		}
 
