@@ -159,7 +159,7 @@ using lornevia.toolkit.imaging;
                     }
                     else
                     {
-                        this.update();
+                        this.cache.promote(this.host());
                     }
                 }
             }
