@@ -311,13 +311,19 @@ namespace lornevia.net.util.codecs
 		{
 			// With no offsets attached, length and available report zero even when a buffer is
 			// present.
-			return ce.Length <= 0?0:cd.limit();
+			lock (@lock)
+			{
+				return ce.Length <= 0?0:cd.limit();
+			}
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(17)]
 		public int available()
 		{
-			return ce.Length <= 0?0:cd.position();
+			lock (@lock)
+			{
+				return ce.Length <= 0?0:cd.position();
+			}
 		}
 
 		public virtual bool incomplete()
