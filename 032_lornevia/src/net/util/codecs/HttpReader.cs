@@ -722,6 +722,7 @@ namespace lornevia.net.util.codecs
 				stream.position(position());
 				stream.compact();
 				this.eos = stream.position();
+				this.pos = 0;
 			}
 
 			/// <summary>
@@ -1270,7 +1271,7 @@ namespace lornevia.net.util.codecs
 								return false;
 							}
 
-							ByteBuffer hbuf = ChannelMaster.allocate(parser.position());
+							ByteBuffer hbuf = ChannelMaster.allocate(chunk.capacity());
 
 							chunk.flip();
 							chunk.position(parser.position());
