@@ -240,7 +240,7 @@ namespace lornevia.net.util.codecs
 						header.append(' ').append(status).append(crlf);
 						header.append("Server: joe/0.1").append(crlf);
 						header.append("Content-Type: text/html").append(crlf);
-						header.append("Content-Length: ").append(com.ms.vjsharp.lang.StringImpl.length(body)).append(crlf);
+						header.append("Content-Length: ").append(com.ms.vjsharp.lang.StringImpl.getBytes(body).Length).append(crlf);
 						header.append(crlf);
 						header.append(body);
 						peer.outbound.addLast(ByteBuffer.wrap(com.ms.vjsharp.lang.StringImpl.getBytes(header.ToString())));
