@@ -68,6 +68,8 @@ public abstract class SerializableQueryCodec : lornevia.net.util.codecs.TaggedQu
 
       String k = aname.value();
       XPath.Attribute atag = e.attribute("tag");
+      if ( atag == null )
+         return null;
 
       // The tag is parsed as hexadecimal after trimming, so "0010" yields 16.
       int v = java.lang.Integer.parseInt(atag.value().Trim(), 16);
