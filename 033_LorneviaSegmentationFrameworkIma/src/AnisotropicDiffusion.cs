@@ -246,19 +246,19 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
 			{
 				for (int y = 0; y < image.YDim; y++)
 				{
-					// These entries hold only the diffusivity coefficient, not the coefficient
-					// times delta that the other variants use.
-					fluxN[x,y] = (1.0 / (1.0 + Math.Pow(Math.Abs(deltaN[x,y]) / k, 2)));
-					fluxE[x,y] = (1.0 / (1.0 + Math.Pow(Math.Abs(deltaE[x,y]) / k, 2)));
+					// These entries hold the diffusivity coefficient times delta, as the other
+					// variants do.
+					fluxN[x,y] = deltaN[x,y] * (1.0 / (1.0 + Math.Pow(Math.Abs(deltaN[x,y]) / k, 2)));
+					fluxE[x,y] = deltaE[x,y] * (1.0 / (1.0 + Math.Pow(Math.Abs(deltaE[x,y]) / k, 2)));
 
 					if (x != (image.XDim - 1))
 					{
-						fluxS[x,y] = (1.0 / (1.0 + Math.Pow(Math.Abs(deltaN[x+1,y]) / k, 2)));
+						fluxS[x,y] = -deltaN[x+1,y] * (1.0 / (1.0 + Math.Pow(Math.Abs(deltaN[x+1,y]) / k, 2)));
 					}
 
 					if (y != (image.YDim - 1))
 					{
-						fluxW[x,y] = (1.0 / (1.0 + Math.Pow(Math.Abs(deltaE[x,y+1]) / k, 2)));
+						fluxW[x,y] = -deltaE[x,y+1] * (1.0 / (1.0 + Math.Pow(Math.Abs(deltaE[x,y+1]) / k, 2)));
 					}
 				}
 			}
@@ -310,7 +310,7 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
 			{
 				double diff = val / k;
 				diff = 1.0 - diff * diff;
-				result = .5 * (diff * diff);
+				result = .5 * val * (diff * diff);
 			}
 
 			return result;
@@ -349,7 +349,7 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
 		}
 
 		/// <summary>
-		/// Only the North and East fluxes are set; South and West stay at the zero from Reset.
+		/// All four fluxes are set; border entries without a neighbour stay at the zero from Reset.
 		/// </summary>
 		private static void ComputeDiffusion_Default(DataMatrix image, DataMatrices data, double k)
 		{
@@ -357,12 +357,24 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
 			DataMatrix deltaE = data.deltaE;
 			DataMatrix fluxN = data.fluxN;
 			DataMatrix fluxE = data.fluxE;
+			DataMatrix fluxS = data.fluxS;
+			DataMatrix fluxW = data.fluxW;
 			for (int x = 0; x < image.XDim; x++)
 			{
 				for (int y = 0; y < image.YDim; y++)
 				{
 					fluxN[x,y] = deltaN[x,y] * Math.Exp(-((1.0 / k) * Math.Abs(deltaN[x,y])));
 					fluxE[x,y] = deltaE[x,y] * Math.Exp(-((1.0 / k) * Math.Abs(deltaE[x,y])));
+
+					if (x != (image.XDim - 1))
+					{
+						fluxS[x,y] = -deltaN[x+1,y] * Math.Exp(-((1.0 / k) * Math.Abs(deltaN[x+1,y])));
+					}
+
+					if (y != (image.YDim - 1))
+					{
+						fluxW[x,y] = -deltaE[x,y+1] * Math.Exp(-((1.0 / k) * Math.Abs(deltaE[x,y+1])));
+					}
 				}
 			}
 		}
