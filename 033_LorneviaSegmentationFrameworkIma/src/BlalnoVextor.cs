@@ -72,7 +72,12 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
                                         // Visited voxels are shared with FindPeaks, so a plateau
                                         // grown here is never started again from another of its
                                         // voxels.
-                                        if (!visited[kx, ky, z])
+                                        if (visited[kx, ky, z])
+                                        {
+                                            if (levelAtLocation < imgData[z][kx, ky])
+                                                isMaximumRegion = false;
+                                        }
+                                        else
                                         {
                                             //Unvisited pixel
                                             int newLevel = imgData[z][kx, ky];
@@ -374,7 +379,7 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
             // (r+1)^2/r is the tr^2/det value of an ellipse with axis ratio r, so r = 1 gives 4
             // and r = 3 gives 16/3, about 5.33.
             double threshold = ((major_to_minor_ratio + 1) * (major_to_minor_ratio + 1)) / major_to_minor_ratio;
-            if (edgeobjetMeasure < threshold)
+            if (det > 0 && edgeobjetMeasure < threshold)
                 return true;
             else
                 return false;
