@@ -120,13 +120,13 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
             }
 
             /// <summary>
-            /// Only the four direct neighbours cost 1 and diagonals are excluded.
+            /// All eight neighbours, direct and diagonal, cost 1.
             /// </summary>
             private static int[] m_chessBoardMask = new int[]
             {
-                Infinity, 1, Infinity,
+                1, 1, 1,
                 1, 0, 1,
-                Infinity, 1, Infinity
+                1, 1, 1
             };
         }
         #endregion
@@ -272,6 +272,14 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
             public override int NCols
             {
                 get { return 5; }
+            }
+
+            /// <summary>
+            /// Gets the scale.
+            /// </summary>
+            public override int Scale
+            {
+                get { return 2; }
             }
 
             /// <summary>
