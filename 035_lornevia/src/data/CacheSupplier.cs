@@ -256,8 +256,12 @@ public class CacheSupplier : BulkSupplier
                throw new java.lang.IllegalStateException("TIMEOUT expired " + outer);
             }
          }
-         // This can still be null when resolve declined the provided bulk, and callers would then
-         // fail on it.
+         // This can still be null when resolve declined the provided bulk, leaving no result to
+         // delegate to.
+         if (dv == null)
+         {
+            throw new java.lang.IllegalStateException("Bulk not resolvable " + outer);
+         }
          return dv;
       }
 
