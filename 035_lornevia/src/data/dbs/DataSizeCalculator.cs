@@ -54,10 +54,10 @@ public partial class DataSizeCalculator
             if (fileSet.isEmpty() || updateCache)
             {
                logger.debug("Traversing...");
+               updateCache = false;
                fileSet.clear();
                dataSize = 0L;
                _this.traverse(folder);
-               updateCache = false;
             }
             else
             {
@@ -73,6 +73,10 @@ public partial class DataSizeCalculator
    {
       DataSizeCalculator _this = this;
       string[] list = folder.list();
+      if (list == null)
+      {
+         return;
+      }
       for (int i = 0; i < list.Length; i++)
       {
          java.io.File f = new java.io.File(folder, list[i]);
