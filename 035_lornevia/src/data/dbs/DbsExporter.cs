@@ -328,6 +328,7 @@ namespace lornevia.data.dbs
                         // The stream length read back replaces the expected one in case fewer
                         // bytes were available.
                         length = stream.getStream().read(Platform.Nio.address(bbin), length);
+                        bbin.limit(length);
                         HdpImageCodec codec = new HdpImageCodec();
                         ByteBuffer bbout = codec.decode(bbin);
                         Platform.Nio.dispose(bbin);
@@ -399,7 +400,7 @@ namespace lornevia.data.dbs
                             attribute = toWrite;
                         }
                         if (modality == null)
-                            writer.addAttribute(attribute.tag(), attribute);
+                            writer.addAttribute(attribute.tag(), attribute, node, null);
                         else
                             writer.addAttribute(attribute.tag(), attribute, node, modality);
                     }
@@ -412,7 +413,7 @@ namespace lornevia.data.dbs
                     for (int index = 0; index < keys.Length; index++)
                     {
                         if (modality == null)
-                            writer.addAttribute(keys[index], ((DataSet)node).get(keys[index]));
+                            writer.addAttribute(keys[index], ((DataSet)node).get(keys[index]), node, null);
                         else
                             writer.addAttribute(keys[index], ((DataSet)node).get(keys[index]), node, modality);
                     }
@@ -510,7 +511,7 @@ namespace lornevia.data.dbs
             public virtual void addAttribute(int tag, object value, DataNode node, ModalityDefinition modality)
             {
                 // With validation off every attribute is written regardless of modality affinity.
-                if (valid(tag, node, modality) || !VALIDATE)
+                if (!VALIDATE || modality == null || valid(tag, node, modality))
                 {
                     base.addAttribute(tag, value);
                     if (attributesMap != null && attributesMap.containsKey(new java.lang.Integer(tag)))
