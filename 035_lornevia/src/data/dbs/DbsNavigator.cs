@@ -278,6 +278,7 @@ public class DbsNavigator : DataSourceNavigator {
             // The finally block always marks the node expanded, removes the job and releases
             // waiters, even when a query fails and the method returns early; a failed expand is
             // therefore not retried unless reset() clears the aspects.
+            lock (transferor) {
             cluster.beginUpdate();
             try {
                 java.util.Iterator igiIterator = igiSet.iterator();
@@ -376,6 +377,7 @@ public class DbsNavigator : DataSourceNavigator {
     
                 job.done();
             }
+            }
         }
 
         public lornevia.data.dbs.DbsNavigator.Relay.TransferImpl transferor;
@@ -440,8 +442,11 @@ public class DbsNavigator : DataSourceNavigator {
             DataNode node = (DataNode) navy.dataEntity();
             // Priming expands the whole subtree inside one update of the source cluster before the
             // node is adopted into the target.
-            prime(node);
-            cluster.endUpdate();
+            try {
+                prime(node);
+            } finally {
+                cluster.endUpdate();
+            }
             
             DataNode copy = target.adoptDataNode(node);
             // The resolver runs only when frames were not expanded inline, which matches the case
@@ -853,13 +858,17 @@ public class DbsNavigator : DataSourceNavigator {
                     SelectCommand.Result res = (SelectCommand.Result)result;
                     if (res.state() is java.lang.Exception) {
                         expando.relay.error((java.lang.Exception)res.state());
+                        expando.complete();
+                        return;
                     }
 
-                    // An error is reported here but execution goes on, so an empty result still
-                    // reaches get(0).
+                    // An error is reported here and the Expando completes, so an empty result
+                    // never reaches get(0).
                     if (res.size() != 1) {
                         // impossible
                         expando.relay.error(new java.lang.IllegalStateException("series not found."));
+                        expando.complete();
+                        return;
                     }
 
                     RetrieveCommand.Result r = new RetrieveCommand(expando.series).add(expando.relation.primary).retrieve(res.get(0));
@@ -877,6 +886,8 @@ public class DbsNavigator : DataSourceNavigator {
                     RetrieveCommand.Result res = (RetrieveCommand.Result)result;
                     if (res.state() is java.lang.Exception) {
                         expando.relay.error((java.lang.Exception)res.state());
+                        expando.complete();
+                        return;
                     }
                     
                     // find the link, construct query
@@ -908,6 +919,7 @@ public class DbsNavigator : DataSourceNavigator {
                     SelectCommand.Result resultSet = (SelectCommand.Result)result;
                     if (resultSet.state() is java.lang.Exception) {
                         expando.relay.error((java.lang.Exception)resultSet.state());
+                        expando.complete();
                         return;
                     }
                     // When the series has no instances, the Expando completes at once so sync
@@ -967,7 +979,6 @@ public class DbsNavigator : DataSourceNavigator {
                 RetrieveCommand.Result res = (RetrieveCommand.Result)result;
                     if (res.state() is java.lang.Exception) {
                         relay.error((java.lang.Exception)res.state());
-                        relay.transferor.complete((java.lang.Exception)res.state());
                     } else {
                         relay.transferor.transfer(res);
                     }
