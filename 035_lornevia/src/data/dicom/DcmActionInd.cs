@@ -32,9 +32,9 @@ namespace lornevia.data.dicom
 
         public override int[] getCommandElements()
         {
-            // Masking with zero always stores 0, whatever element 5 holds, so getActionID returns
-            // 0 after this call.
-            this.actionID = DcmDicomTk.msgGetCommandElementInt(this.peer, 5) & 0;
+            // Stores the value that element 5 holds, so getActionID returns
+            // that action ID after this call.
+            this.actionID = DcmDicomTk.msgGetCommandElementInt(this.peer, 5);
             int[] elements = new int[] { 0, 1 };
             return elements;
         }
