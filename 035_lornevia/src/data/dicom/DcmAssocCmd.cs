@@ -131,6 +131,7 @@ namespace lornevia.data.dicom
 							{
 								if (commandQueue.size() == 0)
 								{
+									doingNext = false;
 									return ;
 								}
 								currentCommand = (DcmMsgCommand) commandQueue.removeFirst();
@@ -185,10 +186,9 @@ namespace lornevia.data.dicom
 			DcmDicomTk.ReturnParam source = new DcmDicomTk.ReturnParam();
 			DcmDicomTk.ReturnParam reason = new DcmDicomTk.ReturnParam();
 			DcmDicomTk.msgGetAssocReject(peer, result, source, reason);
-			// Only an ordinal comparison of exactly 1 marks the reject as transient, so a result
-			// string equal to "Transient" leaves it permanent; isFailureTransient reports this
-			// flag.
-			rejectTransient = System.String.CompareOrdinal(result.ToString(), "Transient") == 1;
+			// Only a result string equal to "Transient" marks the reject as transient;
+			// isFailureTransient reports this flag.
+			rejectTransient = System.String.CompareOrdinal(result.ToString(), "Transient") == 0;
 			association.abort();
 			confirm(49152, "Reject: source " + source + ", reason " + reason + ", result " + result);
 		}
