@@ -357,7 +357,7 @@ namespace lornevia.data.dicom
 		{
 			// A command that is completed with a released association is the last result.
 			// Otherwise a parent decides, and without a parent the answer is true.
-			if (isCompleted() && association.released())
+			if (isCompleted() && association != null && association.released())
 			{
 				return true;
 			}
