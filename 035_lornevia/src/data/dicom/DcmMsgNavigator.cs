@@ -476,14 +476,14 @@ namespace lornevia.data.dicom
 
 				public override void complete()
 				{
+					object jobList = this.owner.jobList;
+					lock (jobList)
+					{
+						this.owner.jobList.remove((object) this);
+					}
 					object mutex = this.mutex;
 					lock (mutex)
 					{
-						object jobList = this.owner.jobList;
-						lock (jobList)
-						{
-							this.owner.jobList.remove((object) this);
-						}
 						base.complete();
 					}
 				}
@@ -641,6 +641,8 @@ namespace lornevia.data.dicom
 								this.processStudyRootResult(dataSet);
 								continue;
 							}
+							if (this.childDefs.size() != 1)
+								indexRecordDef = null;
 							if (indexRecordDef == null)
 							{
 								string sopClass = dataSet.getStringAt(524310, 0, (string) null);
