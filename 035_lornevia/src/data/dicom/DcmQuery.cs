@@ -755,7 +755,8 @@ namespace lornevia.data.dicom
 				while (it.hasNext())
 				{
 					DataNode result = (DataNode) it.next();
-					if (result.children().size() > 0)
+					// Patients already posted incrementally were detached from root and are skipped.
+					if (result.children().size() > 0 && result.getParent() == __DcmQuery__this.root)
 					{
 						postResult(result);
 					}
