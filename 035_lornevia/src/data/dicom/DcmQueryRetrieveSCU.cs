@@ -51,7 +51,7 @@ namespace lornevia.data.dicom
 			if (ad == null)
 				return ;
 			
-			// When the preference is on (the default), an empty or null patient name is not added
+			// When the preference is on (the default), the specific character set is not added
 			// as a key at all.
 			if (tag == 0x80005 && Preference.getBoolean(java.lang.Class.FromType(typeof(DcmQueryRetrieveSCU)), "DcmQueryIgnoreCharSet", true))
 			{
@@ -59,8 +59,7 @@ namespace lornevia.data.dicom
 				// character set with escape sequences (ISO-2022-3) which
 				// stops DICOM ui recognition, thus no results will ever be returned.
 				// This is assumed to be a temporary solution.
-				if (value == null || (value is System.String && ((System.String) value).Length == 0))
-					return ;
+				return ;
 			}
 			keys.put(new java.lang.Integer(tag), value);
 			
@@ -77,8 +76,8 @@ namespace lornevia.data.dicom
 					{
 						AttributeDefinition.AffinityMapping aff = (AttributeDefinition.AffinityMapping) iter.next();
 						// Only the first affinity mapping counts. The level is the depth of its
-						// base definition, for example a definition with 3 ancestors gives depth
-						// 3, which is QLEVEL_SERIES.
+						// base definition, for example the Study definition, under Patient, Root
+						// and Null, gives depth 3, which is QLEVEL_STUDY.
 						DataSetDefinition def = aff.@base();
 						// calculate data nodedefinition depth.
 						int depth = 0;
