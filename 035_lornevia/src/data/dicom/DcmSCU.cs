@@ -530,9 +530,8 @@ namespace lornevia.data.dicom
                                 "Missing 'abstractSyntax' attribute at line " + @in.line());
                         }
                         string asName = @in.value();
-                        // The reused copy is built with asName as it appears in the XML, while
-                        // readPC stores the resolved UID. The two paths therefore store different
-                        // forms of the abstract syntax.
+                        // The reused copy and readPC both store the resolved UID of the abstract
+                        // syntax.
                         DicomContext.ServiceInfo.PresentationContext presctx = null;
                         if (id != null)
                         {
@@ -549,9 +548,14 @@ namespace lornevia.data.dicom
                         }
                         else
                         {
+                            string asUID = (string)abs.get(asName);
+                            if (asUID == null)
+                            {
+                                asUID = StandardSOPClasses.lookup(asName);
+                            }
                             service.addPresContext(
                                 new DicomContext.ServiceInfo.PresentationContext(
-                                asName, presctx.ts, presctx.roleReversalSupported));
+                                asUID, presctx.ts, presctx.roleReversalSupported));
                         }
                     }
                     else if (String.CompareOrdinal(tag, "param") == 0)
