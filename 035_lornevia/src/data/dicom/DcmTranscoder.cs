@@ -370,7 +370,7 @@ namespace lornevia.data.dicom
 			{
 				photo = new Integer(PHOTO_MONO);
 			}
-			_tRasterOptions.add(PHOTO_INTERPRETATION, 1);
+			_tRasterOptions.add(PHOTO_INTERPRETATION, photo.intValue());
 			// Only monochrome and palette images go on to use pixel representation; every other
 			// interpretation is marked true colour.
 			switch (photo.intValue())
