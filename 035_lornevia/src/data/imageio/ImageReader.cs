@@ -83,7 +83,7 @@ namespace lornevia.data.imageio
                 cluster.addAttribute(0x00080018, uidFactory.getNextUID());
                 cluster.addAttribute(0x00080016, this.sopClass);
                 cluster.addAttribute(0x00080060, "OT");
-                cluster.addAttribute(0x00080008, new String[1] { "DERIVED,SECONDARY" });
+                cluster.addAttribute(0x00080008, new String[2] { "DERIVED", "SECONDARY" });
             }
             /// <summary>
             /// Strips directory and everything from the first dot, e.g. "/scans/knee.left.jpg"
