@@ -215,7 +215,7 @@ namespace lornevia.data.imageio
                     return "";
                 }
                 sbyte[] buf = new sbyte[count - 1];
-                this.decoder._in.seek(this.offset());
+                this.decoder._in.seek(count <= 4 ? pos + 8 : this.offset());
                 this.decoder._in.read(buf);
                 return StringImpl.createString(buf);
             }
