@@ -74,6 +74,10 @@ namespace lornevia.data.imageio
                     {
                         try
                         {
+                            if (channel == null)
+                            {
+                                channel = lornevia.util.Platform.Nio.Channels.getChannel(new java.io.RandomAccessFile(file, "r"));
+                            }
                             // Rejects a window that would reach past the end of the file, e.g. ofs
                             // 1000, length 4096 and skip 4096 need a file of at least 9192 bytes.
                             if (skip < 0 || skip + ofs + length > channel.size())
@@ -130,6 +134,8 @@ namespace lornevia.data.imageio
                     }
                     lornevia.util.Platform.Nio.dispose(mapping);
                     mapping = null;
+                    channel.close();
+                    channel = null;
                 }
                 finally
                 {
@@ -321,7 +327,7 @@ namespace lornevia.data.imageio
 			{
 				// Created on first use and cached, so every read through this reader shares one
 				// series and study UID.
-				_sequencer = new DefaultSequencer(this, "1.2.840.10008.5.1.4.1.1.7");
+				_sequencer = new DefaultSequencer(this, "1.2.840.10008.5.1.4.1.1.7", "");
 			}
 			return _sequencer;
 
@@ -404,25 +410,26 @@ namespace lornevia.data.imageio
 				case 284:  cluster.addAttribute(TAG_PLANAR_CONFIGURATION, Tiff.PlanarConfiguration.toDicom(entry.value_offset));
 					break;
 				
-				// The colormap is read as three consecutive 256-entry tables, red then green then
-				// blue, so it needs at least 768 values. Each descriptor says 256 entries, first
-				// mapped value 0, 16 bits per entry.
+				// The colormap is read as three consecutive tables of equal size, red then green
+				// then blue, each one third of the values. Each descriptor gives that entry count,
+				// first mapped value 0, 16 bits per entry.
 				case 320:  /*ColormapTag*/
 					if (enablePalette)
 					{
 						short[] rgb = (short[]) entry.value();
-						short[] data = new short[]{(short) 256, (short) 0, (short) 16};
+						int size = rgb.Length / 3;
+						short[] data = new short[]{(short) size, (short) 0, (short) 16};
 						cluster.addAttribute(TAG_R_PALETTE_DESC, data);
 						cluster.addAttribute(TAG_G_PALETTE_DESC, data);
 						cluster.addAttribute(TAG_B_PALETTE_DESC, data);
-						short[] red = new short[256];
-						System.Array.Copy(rgb, 0, red, 0, 256);
+						short[] red = new short[size];
+						System.Array.Copy(rgb, 0, red, 0, size);
 						cluster.addAttribute(TAG_R_PALETTE_DATA, red);
-						short[] green = new short[256];
-						System.Array.Copy(rgb, 256, green, 0, 256);
+						short[] green = new short[size];
+						System.Array.Copy(rgb, size, green, 0, size);
 						cluster.addAttribute(TAG_G_PALETTE_DATA, green);
-						short[] blue = new short[256];
-						System.Array.Copy(rgb, 512, blue, 0, 256);
+						short[] blue = new short[size];
+						System.Array.Copy(rgb, 2 * size, blue, 0, size);
 						cluster.addAttribute(TAG_B_PALETTE_DATA, blue);
 					}
 					break;
@@ -483,6 +490,7 @@ namespace lornevia.data.imageio
 		/// </summary>
 		public virtual void  start(DataTransformer cluster, TiffDecoder.Directory dir, Sequencer sequencer)
 		{
+			nplanes = 0;
 			cluster.beginDataset(sequencer.getSopClass());
 			sequencer.identify(cluster, dir);
 		}
@@ -506,9 +514,9 @@ namespace lornevia.data.imageio
 				BulkMapping[] list = new BulkMapping[nplanes];
 				for (int i = 0; i < nplanes; i++)
 				{
-					// All planes share one TiffBulkMapping, so they share its single mapping and
-					// reference count.
-					list[i] = new TiffIndexedBulkMapping(this, (TiffBulkMapping) target, i);
+					// Each plane has its own TiffBulkMapping, so each maps its own window and
+					// keeps its own reference count.
+					list[i] = new TiffIndexedBulkMapping(this, i == 0 ? (TiffBulkMapping) target : (TiffBulkMapping) newBulkInstance(dir), i);
 				}
 				TAG = TAG_PIXEL_DATA_PLANES;
 				target = list;
@@ -793,9 +801,14 @@ namespace lornevia.data.imageio
 						int l = (int) (pixLen > r?r:pixLen);
 						enclosingInstance.channel.read(lornevia.util.Platform.Nio.wrap(buffer + total, l), position);
 						total += l;
-						// After each step the position jumps to the start of the next strip, or to
-						// -1 after the last one, even when a strip was only partly read.
-						position = i == enclosingInstance.ofs.Length - 1?- 1:enclosingInstance.ofs[i + 1];
+						// After each step the position moves past the bytes read; once a strip is
+						// read to its end it jumps to the start of the next strip, or to -1 after
+						// the last one.
+						position += l;
+						if (position >= end)
+						{
+							position = i == enclosingInstance.ofs.Length - 1?- 1:enclosingInstance.ofs[i + 1];
+						}
 					}
 					return total;
 				}
