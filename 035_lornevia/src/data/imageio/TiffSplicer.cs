@@ -134,11 +134,15 @@ namespace lornevia.data.imageio
 
     if (split) {
       var other = base.newBulkInstance(dir);
+      // Separate planes (PlanarConfiguration 2) hold red, green and blue one after another, so a
+      // channel's bulk is its own third of the data.
+      var entry = dir.seek(Tiff.Tag.PlanarConfiguration);
+      bool planar = entry != null && entry.value_offset == Tiff.PlanarConfiguration.Planar;
       // Anything that is not a BulkMapping is cast to BulkStreaming, so the base reader must
       // return one of the two.
       return other is BulkMapping ?
-        (Bulk)new SplitMapping((BulkMapping)other,channel) :
-        (Bulk)new SplitStreamer((BulkStreaming)other,channel);
+        (Bulk)new SplitMapping((BulkMapping)other,channel,planar) :
+        (Bulk)new SplitStreamer((BulkStreaming)other,channel,planar);
     } else {
       return base.newBulkInstance(dir);
     }
@@ -165,13 +169,13 @@ namespace lornevia.data.imageio
           int planar = outer.image().getIntAt(TAG_PLANAR_CONFIG,0,0);
           opts.replaceBitsPerPixel(8);
           opts.replaceSkip(0);
-          // The whole source length is kept as the total, since the channel is extracted from the
-          // full RGB data.
+          // The total is the bulk's length: the full RGB data that an interleaved channel is
+          // extracted from, or the channel's own plane.
           opts.replaceTotalBytes(getLength());
           opts.replace(TAG_BITS_ALLOCATED,planar != 0 ? 8 : 24);
-          // The high bit picks the channel inside the 24-bit pixel: 7 for red, 15 for green, 23
-          // for blue.
-          opts.replace(TAG_HIGH_BIT,channel() == 0 ? 7 : channel() == 1 ? 15 : 23);
+          // The high bit picks the channel inside an interleaved 24-bit pixel: 7 for red, 15 for
+          // green, 23 for blue; in a plane of its own it is 7.
+          opts.replace(TAG_HIGH_BIT,planar != 0 || channel() == 0 ? 7 : channel() == 1 ? 15 : 23);
           opts.replace(TAG_BITS_STORED,8);
           opts.replace(TAG_PIXEL_REP,0);
           opts.replace(TAG_PLANAR_CONFIG,planar);
@@ -188,10 +192,12 @@ namespace lornevia.data.imageio
 
         private readonly BulkMapping inner;
         private readonly int index;
+        private readonly bool planar;
 
-        public SplitMapping (BulkMapping inner, int channel)   {
+        public SplitMapping (BulkMapping inner, int channel, bool planar)   {
           this.inner = inner;
           index = channel;
+          this.planar = planar;
         }
 
         public String getTransferSyntax () {
@@ -205,16 +211,16 @@ namespace lornevia.data.imageio
           return inner.canWrite();
         }
         public override int getLength () {
-          return inner.getLength();
+          return planar ? inner.getLength() / 3 : inner.getLength();
         }
         public int getOffset () {
-          return inner.getOffset();
+          return inner.getOffset() + (planar ? index * getLength() : 0);
         }
         public String getFileName () {
           return inner.getFileName();
         }
         public long obtainAddress () {
-          return inner.obtainAddress();
+          return inner.obtainAddress() + (planar ? index * getLength() : 0);
         }
         public void releaseAddress () {
           inner.releaseAddress();
@@ -234,10 +240,12 @@ namespace lornevia.data.imageio
 
         private readonly BulkStreaming inner;
         private readonly int channel;
+        private readonly bool planar;
 
-        public SplitStreamer (BulkStreaming inner, int channel) {
+        public SplitStreamer (BulkStreaming inner, int channel, bool planar) {
           this.inner = inner;
           this.channel = channel;
+          this.planar = planar;
         }
         public String getTransferSyntax () {
           return ((EncodedBulk)inner).getTransferSyntax();
@@ -253,6 +261,7 @@ namespace lornevia.data.imageio
 
           private readonly BulkStream inner;
           private readonly SplitStreamer outer;
+          private int done;
       
           public Stream (SplitStreamer outer, BulkStream inner) {
             this.outer = outer;
@@ -271,7 +280,7 @@ namespace lornevia.data.imageio
             return ((EncodedBulk)inner).getTransferSyntax();
           }
           public override int getLength () {
-            return inner.getLength();
+            return outer.planar ? inner.getLength() / 3 : inner.getLength();
           }
           public void setPosition (int pos) {
             inner.setPosition(pos);
@@ -283,7 +292,18 @@ namespace lornevia.data.imageio
             inner.setLength(length);
           }
           public int read (long buffer, int count) {
-            return inner.read(buffer,count);
+            if (!outer.planar) {
+              return inner.read(buffer,count);
+            }
+            // The planes before the channel's are read and dropped, and the read ends with its plane.
+            for (int n; done < outer.channel * getLength(); done += n) {
+              if ((n = inner.read(buffer,Math.Min(count,outer.channel * getLength() - done))) <= 0) {
+                return 0;
+              }
+            }
+            int r = inner.read(buffer,Math.Min(count,(outer.channel + 1) * getLength() - done));
+            done += r > 0 ? r : 0;
+            return r;
           }
           public void write (long buffer, int count) {
             inner.write(buffer,count);
