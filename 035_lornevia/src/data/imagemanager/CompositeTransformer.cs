@@ -83,6 +83,7 @@ namespace lornevia.data.imagemanager
       if (def == null) {
         // A tag without a definition is refused, and the count stays incremented until
         // endSequence.
+        sequences.push(dataSet);
         return false;
       } 
       SequenceAttribute seq = (SequenceAttribute)
