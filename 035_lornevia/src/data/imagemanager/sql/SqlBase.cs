@@ -249,12 +249,12 @@ namespace lornevia.data.imagemanager.sql
 				{
 					if (charsetCols[i] == - 1)
 						continue;
-					// A NULL column gives a null charset. Once val is set, a null here would fail
-					// at charset.Length.
+					// A NULL column gives a null charset. Once val is set, a null here is
+					// skipped like an empty value.
 					System.String charset = getString(charsetCols[i] + 1);
 					if (val != null)
 					{
-						if (charset.Length > 0)
+						if (charset != null && charset.Length > 0)
 						{
 							if (!val.Equals(charset, System.StringComparison.OrdinalIgnoreCase))
 							{
