@@ -116,10 +116,10 @@ namespace lornevia.data.imagemanager.sql
 				// "Doe^John=X".
 				if(tag == 0x00100010)
 				{
-					// A missing component arrives here as the text "null", not as a null
-					// reference.
-					string phoneticName = ToText(vs0.getValue(db0.getColumn("phoneticName", 1)));
-					string ideographicName = ToText(vs0.getValue(db0.getColumn("ideographicName", 1)));
+					// A missing component arrives here as a null reference, not as the text
+					// "null".
+					string phoneticName = vs0.getValue(db0.getColumn("phoneticName", 1))?.ToString();
+					string ideographicName = vs0.getValue(db0.getColumn("ideographicName", 1))?.ToString();
 					PersonName patientName = new PersonName(ToText(val), ideographicName, phoneticName);
 					val = patientName.getFullName();
 				}
