@@ -581,9 +581,11 @@ namespace lornevia.interop.accuimage
 
 	    // Set the original image 
 	    if (repr == 1 && inPlace && convert) {
-		int bitsAlloc = node.getIntAt(0x00280101, 0, 8);
-		int offset = Utilities.doubleToInt(java.lang.Math.pow(2, bitsAlloc - 1));
-		intercept -= offset;
+		if (!isConverted(node, sopRef)) {
+		    int bitsAlloc = node.getIntAt(0x00280101, 0, 8);
+		    int offset = Utilities.doubleToInt(java.lang.Math.pow(2, bitsAlloc - 1));
+		    intercept -= offset;
+		}
 		node.setAt(0x00281052, 0, intercept);
 	    }
 	}
