@@ -198,7 +198,12 @@ namespace lornevia.services.dicom
                 else if (message.definition() == DcmSvc.CommitTransaction.def)
                 {
                     string uid = message.getStringAt(DcmSvc.CommitTransaction.transactionUid, 0);
-                    waiters.put(uid, message);
+                    Worker waiter = (Worker)cache.get(message.getStringAt(Message.refid, 0));
+                    if (waiter != null)
+                    {
+                        waiter.wait(message);
+                        waiters.put(uid, waiter);
+                    }
                 }
                 else
                 {
