@@ -351,7 +351,7 @@ namespace lornevia.services.messaging
 		
 		public virtual void postmaster(Postmaster postmaster)
 		{
-			if (postmaster != null)
+			if (postmaster == null)
 			{
 				throw new IllegalArgumentException();
 			}
