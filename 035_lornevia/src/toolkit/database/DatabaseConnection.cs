@@ -214,13 +214,14 @@ namespace lornevia.toolkit.database
 
 			public static Status fromCode(int code)
 			{
-				// fromCode relies on hive being sorted by code, because binarySearch over an
-				// unsorted list gives undefined results. Statuses are added in declaration order,
-				// and the MEM block (3840..3846) sits before QUAL (2048..) and RECMAN, so that
-				// order is not ascending by code. Reorder the declarations or sort hive before you
-				// depend on a lookup.
-				int index = Collections.binarySearch(hive, new Status(code), comparator);
-				return (index < 0) ? null : (Status) hive.get(index);
+				// binarySearch needs a list sorted by code. Statuses are added to hive in
+				// declaration order, and the MEM block (3840..3846) sits before QUAL (2048..) and
+				// RECMAN, so that order is not ascending by code. A sorted copy is searched instead,
+				// leaving hive in declaration order for fromString.
+				ArrayList sorted = new ArrayList(hive);
+				Collections.sort(sorted, comparator);
+				int index = Collections.binarySearch(sorted, new Status(code), comparator);
+				return (index < 0) ? null : (Status) sorted.get(index);
 			}
 
 			public static Status fromString(string name)
