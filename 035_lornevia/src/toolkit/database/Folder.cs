@@ -191,14 +191,18 @@ namespace lornevia.toolkit.database
 		**/
 		public void setFolderType(Type type)
 		{
-		    // Setting the type it already holds sends nothing. The cached type starts as Static on
+		    // Once a type has been sent through this method, setting the type it already holds
+		    // sends nothing. The cached type starts as Static on
 		    // both constructors and is only updated through this method, so it need not match the
 		    // server's view; typeof asks the server directly.
-		    if (this.type == type)
+		    if (this.type == type && this.typeSent)
 		        return;
 		    this.type = type;
 		    new Specific(this, DBF_TYPE).pack(type.value).send();
+		    this.typeSent = true;
 		}
+
+		private bool typeSent;
 
 		/**
 		* List the type of the folder.
