@@ -636,11 +636,10 @@ namespace lornevia.toolkit.database
                         l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
-                        // The second part restarts at start + i2 + i4 with count - i2 - i4
-                        // elements, which assumes i2 and start relate as the first pass sets them;
-                        // keep these two calls in step with each other.
-                        l0.append(tag, vr, value, start + i2 + i4, 
-                            count - i2 - i4);
+                        // The second part restarts at i2 + i4 and runs to the end of this pass's
+                        // range; keep these two calls in step with each other.
+                        l0.append(tag, vr, value, i2 + i4,
+                            i1 - i2 - i4);
                         // Setting the loop index to its end stops this pass, because the recursive
                         // calls have already packed the remaining elements.
                         i2 = i1;
@@ -654,6 +653,7 @@ namespace lornevia.toolkit.database
                         this.inner.pack((short) i2);
                         this.inner.pack(0);
                         this.inner.pack(value[i2]);
+                        this.nstructs++;
                     }
                 }
             }
@@ -677,8 +677,8 @@ namespace lornevia.toolkit.database
                         l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
-                        l0.append(tag, vr, value, start + i2 + i4, 
-                            count - i2 - i4);
+                        l0.append(tag, vr, value, i2 + i4,
+                            i1 - i2 - i4);
                         i2 = i1;
                     }
                     else
@@ -688,6 +688,7 @@ namespace lornevia.toolkit.database
                         this.inner.pack((short) i2);
                         this.inner.pack(0);
                         this.inner.pack(value[i2]);
+                        this.nstructs++;
                     }
                 }
             }
@@ -711,8 +712,8 @@ namespace lornevia.toolkit.database
                         l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
-                        l0.append(tag, vr, value, start + i2 + i4, 
-                            count - i2 - i4);
+                        l0.append(tag, vr, value, i2 + i4,
+                            i1 - i2 - i4);
                         i2 = i1;
                     }
                     else
@@ -722,6 +723,7 @@ namespace lornevia.toolkit.database
                         this.inner.pack((short) i2);
                         this.inner.pack(0);
                         this.inner.pack(value[i2]);
+                        this.nstructs++;
                     }
                 }
             }
@@ -742,11 +744,11 @@ namespace lornevia.toolkit.database
                     if (i3 < i0 * count)
                     {
                         int i4 = (i3 + i0 - 1) / i0;
-                        l0.append(tag, vr, value, start, i4);
+                        l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
-                        l0.append(tag, vr, value, start + i2 + i4, 
-                            count - i2 - i4);
+                        l0.append(tag, vr, value, i2 + i4,
+                            i1 - i2 - i4);
                         i2 = i1;
                     }
                     else
@@ -756,6 +758,7 @@ namespace lornevia.toolkit.database
                         this.inner.pack((short) i2);
                         this.inner.pack(0);
                         this.inner.pack(value[i2]);
+                        this.nstructs++;
                     }
                 }
             }
@@ -768,9 +771,9 @@ namespace lornevia.toolkit.database
             void append(int tag, short vr, double[] value, int start, int count)
             {
                 AttributeList l0 = this;
-                // This overload uses four bytes per element when it reserves room for the split,
-                // even though a double is sizeof eight.
-                int i0 = 4;
+                // This overload uses eight bytes per element when it reserves room for the split,
+                // as a double is sizeof eight.
+                int i0 = 8;
                 int i1 = start + count;
                 for (int i2 = start; i2 < i1; i2++)
                 {
@@ -778,11 +781,11 @@ namespace lornevia.toolkit.database
                     if (i3 < i0 * count)
                     {
                         int i4 = (i3 + i0 - 1) / i0;
-                        l0.append(tag, vr, value, start, i4);
+                        l0.append(tag, vr, value, i2, i4);
                         this.seal();
                         this.reset();
-                        l0.append(tag, vr, value, start + i2 + i4, 
-                            count - i2 - i4);
+                        l0.append(tag, vr, value, i2 + i4,
+                            i1 - i2 - i4);
                         i2 = i1;
                     }
                     else
@@ -792,6 +795,7 @@ namespace lornevia.toolkit.database
                         this.inner.pack((short) i2);
                         this.inner.pack(0);
                         this.inner.pack(value[i2]);
+                        this.nstructs++;
                     }
                 }
             }
@@ -817,7 +821,7 @@ namespace lornevia.toolkit.database
                         this.reset();
                         // A single string is never split, so one that is longer than an empty
                         // message can hold keeps sealing and resetting.
-                        l0.append(tag, vr, value, start + i1, count - i1);
+                        l0.append(tag, vr, value, i1, i0 - i1);
                         i1 = i0;
                     }
                     else
@@ -827,6 +831,7 @@ namespace lornevia.toolkit.database
                         this.inner.pack((short) i1);
                         this.inner.pack(0);
                         this.inner.pack(value[i1]);
+                        this.nstructs++;
                     }
                 }
             }
@@ -858,6 +863,7 @@ namespace lornevia.toolkit.database
                     // always zero.
                     this.inner.pack(ofs);
                     this.inner.put(blob.array(), ofs, len);
+                    this.nstructs++;
                 }
             }
 
@@ -886,7 +892,7 @@ namespace lornevia.toolkit.database
             {
                 // The count is written into the header of the message being sent, just before it
                 // goes out, so each split message carries its own count.
-                this.inner.poke(this.start + 0, this.nstructs);
+                this.inner.poke(this.start - 8, this.nstructs);
                 base.seal();
             }
 
@@ -927,9 +933,12 @@ namespace lornevia.toolkit.database
 				this.inner.pack(0);
 				this.inner.pack(0);
 				this.nstructs = 0;
-				// Reset also makes a new reply list, so after a split the reply returned by
-				// complete belongs only to the last message.
-				this.async = new Record.RetrieveReply(this.outer);
+				// The reply list is made only once, so after a split the reply returned by
+				// complete collects every message.
+				if (this.async == null)
+				{
+					this.async = new Record.RetrieveReply(this.outer);
+				}
 			}
 
 			virtual public Retrieve append(int tag, int sub, int count)
@@ -1005,9 +1014,9 @@ namespace lornevia.toolkit.database
 
             public override void seal()
             {
-                this.inner.poke(this.start + 0, 
+                this.inner.poke(this.start - 16, 
                     this.outer.addListener(this.async, this.token));
-                this.inner.poke(this.start + 8, this.nstructs);
+                this.inner.poke(this.start - 8, this.nstructs);
                 base.seal();
             }
 
