@@ -256,8 +256,15 @@ namespace lornevia.toolkit.database
                     specific = result.pack(specific, column);
                 }
                 // The last batch is still open after the loop and is sent here. With an empty
-                // column set, specific stays null when it is passed on.
-                result.send(specific);
+                // column set there is no batch, and the result completes with an empty map.
+                if (specific != null)
+                {
+                    result.send(specific);
+                }
+                else
+                {
+                    result.complete();
+                }
             }
 
             public override void complete()
