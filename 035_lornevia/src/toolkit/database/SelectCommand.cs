@@ -251,6 +251,12 @@ public class SelectCommand : Command
                 // identifier, not past it.
                 i = e - 1;
 
+                if (id == "T" || id == "true" || id == "F" || id == "false")
+                {
+                    sb.append(id);
+                    continue;
+                }
+
                 // Identifiers are resolved by attribute name, not by column of this table; an
                 // unknown name throws instead of passing through into the query.
                 var attdef = lornevia.core.ContextBroker.infospace().getAttributeDefinition(id);
@@ -271,7 +277,12 @@ public class SelectCommand : Command
                     c = inp[i];
                     // Only the opening delimiter ends the literal, so the other quote character is
                     // copied as is.
-                    if (c == delim)
+                    if (c == '\\' && i + 1 < len)
+                    {
+                        sb.append(c);
+                        c = inp[++i];
+                    }
+                    else if (c == delim)
                         break;
                     sb.append(c);
                 }
