@@ -448,10 +448,10 @@ namespace lornevia.toolkit.database
 				{
 					inner = rslt.packHeader(inner, column, 0, pos);
 					int n = rslt.available(inner, column);
-					bool cond3 = n > max;
+					bool cond3 = n > max - pos;
 					if (cond3)
 					{
-						n = max;
+						n = max - pos;
 					}
 					for (int i = 0; i < n; i++)
 					{
@@ -853,6 +853,11 @@ namespace lornevia.toolkit.database
 
 			private double getDouble(DataAttribute att, int i)
 			{
+				// Indices past the attribute's size yield 0, which pads short attributes.
+				if (i >= att.size())
+				{
+					return 0.0;
+				}
 				int num = att.typeCode();
 				double result;
 				switch (num)
