@@ -43,7 +43,7 @@ namespace lornevia.toolkit.imaging.codecs {
                 else if (JPEG.intValue() == value) {
                     mime = JPEG;
                 }
-                else if ((16777215 & value) == HDP.intValue()) {
+                else if ((16777215 & value) == (16777215 & HDP.intValue())) {
                     mime = HDP;
                 }
                 else if (RLE.intValue() == value) {
