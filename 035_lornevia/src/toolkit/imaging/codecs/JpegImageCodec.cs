@@ -51,7 +51,7 @@ namespace lornevia.toolkit.imaging.codecs {
         }
 
         public override bool canEncode() {
-            return (Jp2ImageCodec.nifeatures() & Jp2ImageCodec.CanEncode) != 0;
+            return false;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
