@@ -859,9 +859,9 @@ namespace lornevia.toolkit.utility
 			double y = q.mY;
 			double z = q.mZ;
 
-			if (java.lang.Math.abs(w) < 1.0)
+			if (java.lang.Math.abs(q.mW) < 1.0)
 			{
-				double theta = java.lang.Math.acos(w);
+				double theta = java.lang.Math.acos(q.mW);
 				double sinTheta = java.lang.Math.sin(theta);
 
 				if (java.lang.Math.abs(sinTheta) >= EPSILON)
