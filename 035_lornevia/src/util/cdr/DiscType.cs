@@ -63,6 +63,8 @@ namespace lornevia.util.cdr
         return DiscType.CDROM;
       if (value == DiscType.DDCDROM.value)
         return DiscType.DDCDROM;
+      if (value == DiscType.DVDROM.value)
+        return DiscType.DVDROM;
       return value == DiscType.NODISC.value ? DiscType.NODISC : DiscType.UNKNOWN;
     }
 
