@@ -109,7 +109,7 @@ resolve();
 private void resolve()
 {
 // The first resolve looks up the atoms and loads the server's current settings; name stays set
-// afterwards, so this runs only once.
+// once they are loaded, so this runs until the server replies in time.
 if ((name== (0))){
 Atoms atom=new Atoms(connection);
 atom.preload(new System.String[] { Catalog.IAP_STRING, Catalog.RESOURCE_PROPERTY_NAME, Catalog.IAP_INTEGER, Catalog.IAP_FLOAT, Catalog.IAP_INTEGERS, Catalog.IAP_SIZE, Catalog.IAP_POINT, Catalog.IAP_RECTANGLE });
@@ -133,16 +133,20 @@ Proxy.PropertyReply reply=(Proxy.PropertyReply)promise.state();
 // Loading marks every key it reads as dirty, so the merged set is written straight back below.
 load(new java.io.ByteArrayInputStream(reply.getByteBuffer().array()));
 }
+else{
+name = 0;
+return;
+}
 }
 if ((dirty== (0))){
 return;
 }
-// Reset before serializing so that changes made during the write are seen by the check at the end.
-dirty = 0;
 // Writes one "key:value\n" line per entry, for example {a=1, b=2} becomes "a:1\nb:2\n".
 System.Text.StringBuilder resourceBuffer=new System.Text.StringBuilder();
-lock(options)
+lock(this)
 {
+// Reset before serializing so that changes made during the write are seen by the check at the end.
+dirty = 0;
 Iterator entryKeys = ((Map)options).keySet().iterator();
 Iterator entryValues = ((Map)options).values().iterator();
 while (entryKeys.hasNext())
