@@ -435,10 +435,10 @@ namespace lornevia.toolkit {
             }
 
             /// <summary>
-            /// A null string counts as 1 unit.
+            /// A null string counts as 0 units.
             /// </summary>
             private static int safelen(string s) {
-                int val = (s != null ? ((int)com.ms.vjsharp.lang.StringImpl.length(s)) : 1);
+                int val = (s != null ? ((int)com.ms.vjsharp.lang.StringImpl.length(s)) : 0);
                 return (val);
             }
 
@@ -446,12 +446,11 @@ namespace lornevia.toolkit {
             /// Element count for a string list: each string plus its terminator, plus one final
             /// terminator. For example, {"ab","c"} gives (2+1)+(1+1)+1 = 6.
             /// </summary>
-            private static int total(string[] values) {
+            private static int total(string[] values, int ofs, int count) {
                 int num = 0;
-                int count;
 
-                for (count = 0; count < values.Length; count++) {
-                    num += Core.PropertySet.safelen(values[count]);
+                for (int i = 0; i < count; i++) {
+                    num += Core.PropertySet.safelen(values[ofs + i]);
                     num++;
                 }
                 num++;
@@ -486,7 +485,7 @@ namespace lornevia.toolkit {
             /// Bits8 writes each string as bytes. Any other format writes 16-bit chars. Either way
             /// the list ends with an extra zero element.
             /// </summary>
-            public PropertySet(int handle, int name, int type, Core.Format format, string[] values, int ofs, int count) : this(handle, name, type, format, Core.PropertySet.total(values)) {
+            public PropertySet(int handle, int name, int type, Core.Format format, string[] values, int ofs, int count) : this(handle, name, type, format, Core.PropertySet.total(values, ofs, count)) {
                 Core.PropertySet cto = this;
                 if ((object)format == (object)Core.Format.Bits8) {
                     for (int i = 0; i < count; i++) {
