@@ -28,8 +28,6 @@ namespace lornevia.toolkit
 		    id = list.size() + 1;
 	    }
  
-	    // Sends before the instance is queued, so a very fast reply may find no match in dequeue.
-	    connection.send(new Core.Ping(id, sync));
 	  }
 
     private static List pending(Connection connection)
@@ -80,15 +78,23 @@ namespace lornevia.toolkit
 
     public static Ping newInstance(Connection connection, bool sync)
     {
-      Ping instance = new Ping(connection, sync);
-      List list = pending(connection);
+      Ping instance = null;
+      object assoc = connection.getAssociation();
+      lock (assoc)
+      {
+		List list = pending(connection);
 
 		object obj = list;
 		lock (obj)
 		{
+		  instance = new Ping(connection, sync);
 		  list.add(instance);
-		  return instance;
 		}
+      }
+
+      // Sends once the instance is queued, so the reply always finds its match in dequeue.
+      connection.send(new Core.Ping(instance.id, sync));
+      return instance;
     }
 	
     public static void dequeue(Connection connection, ReadBuffer message)
