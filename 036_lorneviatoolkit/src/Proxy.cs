@@ -1822,6 +1822,12 @@ namespace lornevia.toolkit
                 bool result = (o != null && (o is DecoderKey) && key.equals((DecoderKey)o));
                 return result;
             }
+
+            public override int GetHashCode()
+            {
+                int result = (server * 31 + subclass) * 31 + type;
+                return result;
+            }
         }
 
         [JavaFlags(0xC)]
