@@ -140,9 +140,8 @@ namespace lornevia.toolkit.hardcopy
 		
 		public void setClip(java.awt.Rectangle r)
 		{
-			// This sends 617, which is HCF_VIEWPORT, the same code and payload that setViewport
-			// sends. HCF_CLIP is 605.
-			new Frame.Specific(this, 617).pack(r.x).pack(r.y).pack(r.width).pack(r.height).send();
+			// Sends code 605 (HCF_CLIP) with x, y, width and height in that order.
+			new Frame.Specific(this, HCF_CLIP).pack(r.x).pack(r.y).pack(r.width).pack(r.height).send();
 		}
 		
 		public void setJustify(Frame.Horizontal h, Frame.Vertical v)
