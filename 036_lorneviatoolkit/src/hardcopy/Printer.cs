@@ -208,11 +208,13 @@ namespace lornevia.toolkit.hardcopy {
       /// Reads the monitor type and atom fields in order so that subclasses begin reading at their
       /// own payload; the atom value itself is not used here.
       /// </summary>
-      public Event(Printer prn, Proxy proxy, ReadBuffer message) : base(prn, proxy, message) {
+      public Event(Printer prn, Proxy proxy, ReadBuffer message) : base((object)prn ?? proxy, proxy, message) {
         type = Printer.Monitor.lookup(message.getInt());
         int atom = message.getInt();
         // waits until the printer has been registered under its atom
-        prn.atom();
+        if (prn != null) {
+          prn.atom();
+        }
       }
 
       /// <summary>
@@ -220,7 +222,7 @@ namespace lornevia.toolkit.hardcopy {
       /// was registered under the event's atom.
       /// </summary>
       public virtual Printer getPrinter() {
-        return (Printer)source;
+        return source as Printer;
       }
 
       /// <summary>
