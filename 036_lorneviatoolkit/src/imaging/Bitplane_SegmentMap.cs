@@ -105,7 +105,7 @@ namespace lornevia.toolkit.imaging {
 							if (inside) {
 								buffer[count++] = start;
 								buffer[count++] = location.width;
-								this.len[currentRow]++;
+								this.len[currentRow] += 2;
 							}
 
 							currentRow = y;
@@ -120,7 +120,7 @@ namespace lornevia.toolkit.imaging {
 							} else {
 								buffer[count++] = start;
 								buffer[count++] = x;
-								this.len[y]++;
+								this.len[y] += 2;
 							}
 							inside = set;
 						}
@@ -131,7 +131,7 @@ namespace lornevia.toolkit.imaging {
 				if (inside) {
 					buffer[count++] = start;
 					buffer[count++] = location.width;
-					this.len[currentRow]++;
+					this.len[currentRow] += 2;
 				}
 
 				int size = count;
@@ -152,7 +152,9 @@ namespace lornevia.toolkit.imaging {
 				// known.
 				int position = mess.length();
 				mess.pack(0);
-				mess.pack(this.len);
+				for (int row = 0;row < this.len.Length;row++) {
+					mess.pack(this.len[row] / 2);
+				}
 				for (int index = 0;index < this.pairs.Length;index++) {
 					mess.pack((short) this.pairs[index]);
 				}
