@@ -249,7 +249,7 @@ namespace lornevia.toolkit.imaging
 		// Set true colour shift
 		
 		public virtual int[] ColorShift { set { if (value == null) removeProperty(_names.get(COLORSHIFT));
-										 else		       setProperty(_names.get(COLORSHIFT), _names.get("IAP_INTEGER"), value);
+										 else		       setProperty(_names.get(COLORSHIFT), _names.get("IAP_INTEGERS"), value);
 									  }
 								  }
 
