@@ -172,9 +172,9 @@ namespace lornevia.toolkit.imaging
 		{
 			/// <summary>
 			/// The payload holds orientation and translation values plus the zoom and two trailing
-			/// ints; with a 3x3 matrix and 3-vector that is 9 + 3 + 1 + 1 = 14 words.
+			/// ints; with a 3x3 matrix and 3-vector that is 9 + 3 + 1 + 2 = 15 words.
 			/// </summary>
-			public Geometry(int type, int source, int sink, bool add, int labelName, int labelType, float[] orientation, float[] translation, float zoomFactor) : base(type, source, sink, add, labelName, labelType, Core.Format.Bits32, orientation.Length + translation.Length + 1 + 1)
+			public Geometry(int type, int source, int sink, bool add, int labelName, int labelType, float[] orientation, float[] translation, float zoomFactor) : base(type, source, sink, add, labelName, labelType, Core.Format.Bits32, orientation.Length + translation.Length + 1 + 2)
 			{
 				for (int i = 0; i < orientation.Length; i++)
 					putFloat(orientation[i]);
