@@ -694,6 +694,8 @@ namespace lornevia.toolkit.imaging
 
             private java.awt.Dimension window;
 
+            private bool display;
+
             private double[] forward;
 
             private double[] reverse;
@@ -725,14 +727,15 @@ namespace lornevia.toolkit.imaging
              private void evaluate(java.awt.Dimension window, bool isDisplay) 
              {
                 // The matrices are recomputed only when a setter has bumped serial since the last
-                // evaluation or the window size changed; otherwise the cached forward and reverse
+                // evaluation, or the window size or display mode changed; otherwise the cached forward and reverse
                 // arrays are reused. Because sequence starts at -1 and serial at 0, the first call
                 // always computes.
-                if(sequence == (this.dt.serial) && this.window.Equals(window)) 
+                if(sequence == (this.dt.serial) && this.window.Equals(window) && this.display == isDisplay) 
                 {
                     return;
                 }
                 sequence = this.dt.serial;
+                this.display = isDisplay;
                 this.window.setSize(window);
                 calculate();
                 // When isDisplay is true the width goes through ScreenWindow.adjustWidth, so the
