@@ -131,7 +131,7 @@ namespace lornevia.toolkit.imaging
             // The prefix comes from the connection name, so that several connections sharing one
             // store directory do not clash over memory-map files.
             cfg.putItem("Mem.mmap.prefix", getMemMapPrefix());
-            cfg.putItem("Mem.StoreType", getMemMapPrefix() + "swap");
+            cfg.putItem("Mem.StoreType", "swap");
             cfg.putItem("Mem.swap.delete", "no");
             cfg.putItem("Mem.swap.max", "0");
             cfg.putItem("Run.Max", "4");
