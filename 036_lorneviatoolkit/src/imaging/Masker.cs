@@ -3,10 +3,9 @@ namespace lornevia.toolkit.imaging {
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/imaging/Topology+RasterExporter;")]
 	public sealed class Masker : Proxy, Topology.RasterExporter {
 		/// <summary>
-		/// Static, so the first connection used fills the cache and every later Masker reuses its
-		/// property ids.
+		/// Per instance, so each Masker caches the property ids of its own connection.
 		/// </summary>
-		private static Masker.Names cachedNames;
+		private Masker.Names cachedNames;
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		public Topology.RasterExporter input;
 		[com.ms.vjsharp.cor.JavaFlags(0)]
