@@ -506,7 +506,7 @@ namespace lornevia.toolkit.imaging
 			private const int MXEX_CINE_OPTION_BASE = Multiplexor.Options.MXEX_CINE_OPTION_BASE;
 			#endregion // Data
 			#region Declarations
-			public static readonly Completion cine = new Completion("cine", Multiplexor.CineMode.Manual.value);
+			public static readonly Completion cine = new Completion("cine", MXEX_POLICY_BASE+100);
 			#endregion // Declarations
 			
 			#region Enumeration-array classes
