@@ -536,14 +536,17 @@ namespace lornevia.toolkit.imaging
 					Administrator.UserInfoReply info=(Administrator.UserInfoReply) reply.state();
 					int free=-1;
 					// If this is the only connected user, every lock is stale, so all slots are
-					// cleared and slot 0 is reused.
+					// cleared and the first slot not in local use is reused.
 					if (info.users.Length == 1)
 					{
 						for (int j=0; j < this.schemes.Length; j++)
 						{
 							this.schemes[j].owner=0;
+							if (free < 0 && this.schemes[j].isAvailable())
+							{
+								free=j;
+							}
 						}
-						free=0;
 					}
 					else
 					{
@@ -561,8 +564,11 @@ namespace lornevia.toolkit.imaging
 							if (!owned)
 							{
 								this.schemes[k].owner=0;
-								// If several slots are reclaimed, the last one wins.
-								free=k;
+								// If several slots are reclaimed, the last one not in local use wins.
+								if (this.schemes[k].isAvailable())
+								{
+									free=k;
+								}
 							}
 						}
 					}
