@@ -73,6 +73,11 @@ public class Spline3D {
         != 0L) {
       okay(Spline1Copy(getHandle(), spline.getHandle()));
     }
+    spline.shape = shape;
+    spline.type = type;
+    spline.order = order;
+    spline.dimensions = dimensions;
+    spline.tension = tension;
     return spline;
   }
 
@@ -80,6 +85,11 @@ public class Spline3D {
     */
 
   public virtual Spline3D copy(Spline3D source) {
+    shape = source.shape;
+    type = source.type;
+    order = source.order;
+    dimensions = source.dimensions;
+    tension = source.tension;
     // given a non-zero spline definition handle...
     if (source.handle != 0L) {
 
