@@ -85,6 +85,7 @@ namespace lornevia.toolkit.imaging
 			// Pending additions are flushed first, so a queued entry for this input is sent before
 			// the map changes.
 			this.purge();
+			new Stack.SsConnect(this, false).pack((Proxy) input, Vector.Zero).run();
 			this.inputs.remove(input);
 		} // ( Topology.RasterExporter )
 		
@@ -92,6 +93,13 @@ namespace lornevia.toolkit.imaging
 		{
 			// Queued additions are flushed first, so they are sent before the map is emptied.
 			this.purge();
+			Stack.SsConnect drop = new Stack.SsConnect(this, false);
+			for (int i = 0; i < this.getInputCount(); i++)
+			{
+				if (this.getInput(i) != null)
+					drop.pack((Proxy) this.getInput(i), this.getOffset(i));
+			}
+			drop.run();
 			this.inputs.clear();
 		} // ()
 		
