@@ -712,7 +712,7 @@ namespace lornevia.toolkit.imaging
             if (inputs == null || inputs.size() == 0)
                 return;
             Enumeration e;
-            for (e = inputs.elements(); e.hasMoreElements(); )
+            for (e = ((Vector)inputs.clone()).elements(); e.hasMoreElements(); )
             {
                 removeInput((Topology.TextExporter)e.nextElement());
             }
