@@ -78,11 +78,12 @@ namespace lornevia.toolkit.imaging
 		}
 
 		/// <summary>
-		/// Only sends the request; the delta field is not updated here, so getDeltaPriority keeps
-		/// returning its last stored value (zero from the constructor).
+		/// Stores the delta field and sends the request, so getDeltaPriority returns the value
+		/// last set (zero from the constructor until then).
 		/// </summary>
 		public void setDeltaPriority(int delta)
 		{
+			this.delta = delta;
 			new Threshold2.Specific(this, THRESH2_DELTA_PRIORITY).pack(delta).send();
 		}
 

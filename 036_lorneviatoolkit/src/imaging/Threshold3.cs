@@ -74,8 +74,8 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual void setDeltaPriority(int deltaPriority)
 		{
-			// Unlike Threshold2, the local copy is stored before sending, so the getter reflects
-			// the request even if the server has not applied it yet.
+			// The local copy is stored before sending, so the getter reflects the request even if
+			// the server has not applied it yet.
 			this.deltaPriority = deltaPriority;
 			new Threshold3.Specific(this, ToServerMessages.DELTA_PRIORITY).pack(deltaPriority).send();
 		}
