@@ -175,7 +175,7 @@ namespace lornevia.toolkit.imaging
 
 		public override Proxy.Error constructError(int major, int minor, ReadBuffer message)
 		{
-			// Unknown error codes return null here instead of deferring to the base proxy.
+			// Unknown error codes are deferred to the base proxy.
 			if (major == AsyncError.THR3_ERR_BAD_SLICES)
 			{
 				return new Threshold3.BadSlicesError(this, this, message);
@@ -190,7 +190,7 @@ namespace lornevia.toolkit.imaging
 			}
 			else
 			{
-				return null;
+				return base.constructError(major, minor, message);
 			}
 		}
 
