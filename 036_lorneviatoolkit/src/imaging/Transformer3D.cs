@@ -55,9 +55,9 @@ namespace lornevia.toolkit.imaging
 
 		public void setPolicy(TransformPolicy value)
 		{
-			// Changing the policy sends nothing to the server; it only takes effect with the next
-			// update.
+			// Changing the policy sends an update to the server at once.
 			this.policy = value;
+			update();
 		}
 
 		private lornevia.toolkit.utility.Matrix validate(lornevia.toolkit.utility.Matrix mtx)
