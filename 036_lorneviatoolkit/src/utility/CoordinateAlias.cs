@@ -41,12 +41,11 @@ public sealed class CoordinateAlias
         return s;
     }
     /// <summary>
-    /// Casts to Ordinal, not CoordinateAlias; the subtraction can overflow for values of opposite
-    /// sign far apart.
+    /// Orders aliases by value.
     /// </summary>
     public int compareTo(Object o)
     {
-        return this.value - ((Ordinal)o).value;
+        return this.value.CompareTo(((CoordinateAlias)o).value);
     }
     public override bool Equals(Object obj)
     {
