@@ -350,13 +350,20 @@ public class Options
             Option. */
         public void update(java.util.zip.Adler32 checksum)
         {
-            // Adler32.update(int) adds only the low byte, so values that differ only above the low
-            // 8 bits give the same checksum.
+            // Adler32.update(int) adds only the low byte, so each of the four bytes of the value
+            // is added in turn.
             if (value is java.lang.Integer)
-                checksum.update(((java.lang.Integer)value).intValue());
+                updateInt(checksum, ((java.lang.Integer)value).intValue());
             else
-                checksum.update(java.lang.Float.floatToIntBits
+                updateInt(checksum, java.lang.Float.floatToIntBits
                 (((java.lang.Float)value).floatValue()));
+        }
+        private static void updateInt(java.util.zip.Adler32 checksum, int v)
+        {
+            checksum.update(v >> 24);
+            checksum.update(v >> 16);
+            checksum.update(v >> 8);
+            checksum.update(v);
         }
 
         public new Object MemberwiseClone()
