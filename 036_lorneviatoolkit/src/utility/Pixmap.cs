@@ -244,7 +244,7 @@ namespace lornevia.toolkit.utility
                     }
                 }
                 // If every entry is TRANSPARENT, nearestIndex stays 0 and entry 0 is chosen.
-                closest = nearestIndex+1; 
+                closest = 2*nearestIndex+1; 
             }            
             
             /*
@@ -264,11 +264,11 @@ namespace lornevia.toolkit.utility
                     String tmp = (string)colors.get(0);
                     // The swap must move both halves of the pair, so the symbol and the colour
                     // name of entry 0 and of the match trade places.
-                    colors.set(0, (string)colors.get(closest));
-                    colors.set(closest, tmp);
+                    colors.set(0, (string)colors.get(closest-1));
+                    colors.set(closest-1, tmp);
                     tmp = (string)colors.get(1);
-                    colors.set(1, (string)colors.get(closest+1));
-                    colors.set(closest+1, tmp);
+                    colors.set(1, (string)colors.get(closest));
+                    colors.set(closest, tmp);
                 }
                 
             } else {
