@@ -145,10 +145,10 @@ namespace lornevia.toolkit.utility
       public override bool Equals(Object o)
       {
         WeakEntry test = (WeakEntry)o;
-        // Throws if either entry has a null key wrapper or a null value, as the no-argument
-        // constructor leaves them. Comparing with an object that is not a WeakEntry throws on the
-        // cast rather than returning false.
-        if (test == null || !(test.key.equals(key) && test.value.Equals(value)))
+        // Throws if either entry has a null key wrapper, as the no-argument constructor leaves it.
+        // Comparing with an object that is not a WeakEntry throws on the cast rather than
+        // returning false.
+        if (test == null || !(Object.Equals(test.getKey(), getKey()) && Object.Equals(test.value, value)))
         {
           return false;
         }
@@ -302,9 +302,8 @@ namespace lornevia.toolkit.utility
 
       public override bool Equals(Object o)
       {
-        // A view is equal to whatever its owning map is equal to, so a key set and a value set of
-        // the same map compare equal to each other.
-        return owner.Equals(o);
+        // A view is equal to a view of the same kind whose owning map is equal to this owner.
+        return o is PrivateContainerBase && GetType() == o.GetType() && owner.Equals(((PrivateContainerBase)o).owner);
       }
 
       public override int GetHashCode()
@@ -983,6 +982,7 @@ namespace lornevia.toolkit.utility
     /// </summary>
     /// <param name="key"> </param>
     /// <returns></returns>
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public virtual Object/*JavaToDotNetGenerics*/ remove(Object/*JavaToDotNetGenerics*/ key)
     {
       if (key == null)
@@ -1038,6 +1038,7 @@ namespace lornevia.toolkit.utility
     /// <param name="key"> </param>
     /// <param name="value"> </param>
     /// <returns></returns>
+    [MethodImpl(MethodImplOptions.Synchronized)]
     public virtual Object/*JavaToDotNetGenerics*/ put(Object/*JavaToDotNetGenerics*/ key, Object/*JavaToDotNetGenerics*/ value)
     {
       if (key == null)
