@@ -589,6 +589,13 @@ public virtual void resolve(DataCluster cluster, DataNode node)
             }
         }
         else if (payload != null || embedded != null) {
+            if (payload == null) {
+                DataReference reference
+                    = DataReference.parse(embedded);
+                if (reference.getType() == DataReference.Type.APPLICATION_DICOM) {
+                    payload = reference.getFilePath();
+                }
+            }
             readReference(cluster, payload);
         }
     }
