@@ -15,9 +15,9 @@ namespace lornevia.data
 		/// </summary>
 		virtual public bool @required(MemoryBulk target, lornevia.data.model.DataSet host, lornevia.data.model.DataSet options) {
 			couple(host, newInstance(host, target, options));
-			// Uses the static default policy. The static free method, by contrast, lets a bulk
-			// that implements Policy override it.
-			bool val = policy.free(host, options);
+			// Uses the static free method, which lets a bulk that implements Policy override the
+			// default policy.
+			bool val = BulkSupplier.free(host, options);
 			return val;
 		}
 		virtual public void  failure(MemoryBulk target, lornevia.data.model.DataSet host) {
