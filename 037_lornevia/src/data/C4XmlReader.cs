@@ -237,7 +237,7 @@ namespace lornevia.data
 				{
 					// Skip the prolog, comments and whitespace so that the first element read is
 					// the root, which has no parent element.
-					while (nodeType() != XmlNodeType.Element)
+					while (!isEof() && nodeType() != XmlNodeType.Element)
 					{
 						read();
 					}
