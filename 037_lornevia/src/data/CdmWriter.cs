@@ -129,7 +129,7 @@ namespace lornevia.data
 		/// anchor goes through the visitor and every ancestor is opened and counted in offset but
 		/// never closed here. With a non-empty list only the anchor and nodes below it recurse into
 		/// children. Returns false when the node's translated name is not in the list, which makes
-		/// the caller stop at that sibling.
+		/// the caller skip that sibling.
 		/// </summary>
 		private bool writeElement(lornevia.xml.XmlWriter out_Renamed, DataNode node, bool anchorAndAbove, java.util.List include)
 		{
@@ -179,7 +179,7 @@ namespace lornevia.data
 						{
 							if (!writeElement(out_Renamed, (DataNode) children.next(), false, include))
 							{
-								break;
+								continue;
 							}
 						}
 					}
