@@ -489,7 +489,10 @@ namespace lornevia.imaging.hardcopy
 			{
 				fireJobGenerationBegun();
 				if (!prePrint())
+				{
+					fireJobGenerationComplete();
 					return false;
+				}
 				sources = editor.getProtocols(getProtocols_StatusSync);
 			}
 			catch (System.Exception e)
@@ -992,9 +995,9 @@ namespace lornevia.imaging.hardcopy
 		{
 			System.String printer = getPrinter();
 			System.String[] printers = getPrinters();
-			// Iterating printers before the null check means a null list throws here. An unmatched
+			// A null list is not iterated here. An unmatched
 			// printer falls back to the first one available, or null if the list is empty.
-			for (int i = 0; i < printers.Length; i++)
+			for (int i = 0; printers != null && i < printers.Length; i++)
 			{
 				if (printers[i].Equals(printer))
 					return ;
@@ -1453,15 +1456,14 @@ namespace lornevia.imaging.hardcopy
 				lornevia.data.model.DataAttribute next = (lornevia.data.model.DataAttribute) itr.next();
 				if (next is lornevia.data.model.SequenceAttribute)
 				{
-					// The sequence is begun before each item is taken. If beginSequence returns
-					// false, next() is not called, so this loop does not advance while
-					// beginSequence keeps returning false.
+					// Each item is taken before its sequence is begun. If beginSequence returns
+					// false, that item is skipped and the loop moves on.
 					java.util.Iterator iter = next.iterator();
 					while (iter.hasNext())
 					{
+						lornevia.data.model.DataSet item = (lornevia.data.model.DataSet) iter.next();
 						if (wrt.beginSequence(next.tag()))
 						{
-							lornevia.data.model.DataSet item = (lornevia.data.model.DataSet) iter.next();
 							if (item != null)
 								writeDataSet(wrt, item);
 							wrt.endSequence();
@@ -1600,7 +1602,8 @@ namespace lornevia.imaging.hardcopy
 				this.viewer = viewer;
 				this.index = index;
 				this.currency = (lornevia.data.model.DataSet) ((lornevia.core.Actor) viewer).getModel().getAt(1074221314, 0);
-				currency.addListener(this);
+				if (currency != null)
+					currency.addListener(this);
 			}
 			/// <summary>
 			/// The static updatingCurrency flag stops this listener, and all the others, from
@@ -1622,7 +1625,8 @@ namespace lornevia.imaging.hardcopy
 			}
 			public virtual void  dispose()
 			{
-				currency.removeListener(this);
+				if (currency != null)
+					currency.removeListener(this);
 			}
 			/// <summary>
 			/// Only a "Y" flag selects the viewer. Clearing the flag never deselects it.
