@@ -203,10 +203,26 @@ namespace lornevia.imaging.hardcopy
 					logger.debug("bulk available");
 				// The async state is the rendered picture; it is kept so that dispose can release
 				// it.
-				Enclosing_Instance.picture = (Picture) ar.state();
+				Picture pic = (Picture) ar.state();
+				if (Enclosing_Instance.isDisposed)
+				{
+					if (pic != null)
+						pic.dispose();
+					return ;
+				}
+				Enclosing_Instance.picture = pic;
 				// The result is stored so jobFinish can match the printer's job id against it;
 				// until it is set, finish events are ignored.
-				Enclosing_Instance.result = Enclosing_Instance.hcSubmitter.submit(Enclosing_Instance.picture);
+				try
+				{
+					Enclosing_Instance.result = Enclosing_Instance.hcSubmitter.submit(Enclosing_Instance.picture);
+				}
+				catch (System.Exception t)
+				{
+					java.lang.Throwable t2 = com.ms.vjsharp.lang.ThrowableWrapper.wrapThrowable(t);
+					logger.error(t2);
+					Enclosing_Instance.pump.fail(Enclosing_Instance, t2.ToString());
+				}
 			}
 			public BulkReader(HardcopySheet enclosingInstance)
 			{
