@@ -145,7 +145,7 @@ namespace lornevia.imaging.hardcopy
             {
                 var buff = "";
                 int contentPosition = 0;
-                while (true)
+                while (contentPosition < content.Length)
                 {
                     // Letters are uppercased and gathered into a buffer, and any non-letter clears
                     // it. The scan stops at the first whole word that equals ROW, COLUMN or CELL,
@@ -218,8 +218,8 @@ namespace lornevia.imaging.hardcopy
 
         private DataSet generateCombinerModel(State state)
         {
-            // Without a data file there is nothing to combine, so no combiner model is built.
-            if (state.dataFileData == null) return null;
+            // Without a data file or an image file there is nothing to combine, so no combiner model is built.
+            if (state.dataFileData == null || state.imageFileData == null) return null;
 
             DataSet model = ContextBroker.infospace().createDataSet(Config.Property);
             ConfigHelper.setProperty(model, ConfigStringValue, "image", state.imageFileData.sopInstanceUID);
@@ -314,10 +314,11 @@ namespace lornevia.imaging.hardcopy
             if (state.dataFileData != null)
                 wrapper.attach(bundleName, combinerName, Combiner.Ports.DATA_BUNDLE, null);
 
-            // The image and PS files are always placed in the bundle, and the data file is added
-            // only when present.
-            ProtocolWrapper.updateBundle(bundle, state.imageFileData.filePath, state.imageFileData.sopClassUID, state.imageFileData.sopInstanceUID);
-            ProtocolWrapper.updateBundle(bundle, state.psFileData.filePath, state.psFileData.sopClassUID, state.psFileData.sopInstanceUID);
+            // The image, PS and data files are each placed in the bundle only when present.
+            if (state.imageFileData != null)
+                ProtocolWrapper.updateBundle(bundle, state.imageFileData.filePath, state.imageFileData.sopClassUID, state.imageFileData.sopInstanceUID);
+            if (state.psFileData != null)
+                ProtocolWrapper.updateBundle(bundle, state.psFileData.filePath, state.psFileData.sopClassUID, state.psFileData.sopInstanceUID);
             if (state.dataFileData != null)
                 ProtocolWrapper.updateBundle(bundle, state.dataFileData.filePath, state.dataFileData.sopClassUID, state.dataFileData.sopInstanceUID);
         }
