@@ -182,14 +182,15 @@ namespace lornevia.imaging.hardcopy
 					object wire = pin.wire();
 
 					Actor model = (Actor) wire;
-					// A wired actor without a model is skipped, while an unwired pin still gets a
-					// description and attachment.
+					// Unwired pins and wired actors without a model are skipped.
+					if (wire == null)
+						continue;
 					if ((model != null) && (model.getModel() == null))
 						continue;
 
 					DataSet part = (DataSet) infospace.createDataSet(Model.Component.Name);
 					part.add(Model.Component.name, pin.name());
-					// Runs even when the pin has no wire, calling GetType() on a null reference.
+					// Only reached for wired pins, so the wire's class is always available.
 					part.add(Model.Component.klass, Class.FromType(wire.GetType()).getName());
 					if (model != null)
 						part.complete(model.getModel());
