@@ -141,6 +141,14 @@ namespace lornevia.imaging.hardcopy
 			resumeTimer = null;
 			// After dispose, devices is null, so getPrinters and getPrinter throw if called on
 			// this instance.
+			if (devices != null)
+			{
+				for (int i = 0; i < devices.Length; i++)
+				{
+					if (devices[i] != null)
+						devices[i].dispose();
+				}
+			}
 			devices = null;
 			resumeTask = null;
 			suspendedPrinters = null;
