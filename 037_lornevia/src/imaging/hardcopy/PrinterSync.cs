@@ -269,23 +269,25 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public Printer.Status getStatus()
 		{
-			this.printer = this.queryPrinter(this.printer.name);
-			if (this.printer == null)
+			Printer p = this.queryPrinter(this.printer.name);
+			if (p == null)
 			{
 				throw new IllegalStateException("printer query failed");
 			}
+			this.printer = p;
 			Printer.Status status = this.printer.status;
 			return status;
 		}
 
 		/// <summary>
-		/// Sizes are cached after the first successful reply, whatever argument later calls pass. A
+		/// DICOM sizes are cached after the first successful reply, whatever argument later calls pass;
+		/// GDI sizes are read for the given format on each call. A
 		/// timed-out DICOM query or a non-DICOM, non-GDI printer leaves the cache null and returns
 		/// null.
 		/// </summary>
 		public string[] getMediumSizes(string dicomTypeOrGDIFormat)
 		{
-			if (this.mediumSizes == null)
+			if (this.mediumSizes == null || this.printer.type == ((Ordinal)Printer.PrinterType.GDI).value)
 			{
 				if (this.printer.type == ((Ordinal)Printer.PrinterType.DICOM).value)
 				{
