@@ -574,14 +574,13 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
             int cellIndex = -1;
             if (@params[0] is java.lang.Integer) {
                 cellIndex = ((java.lang.Integer)@params[0]).intValue();
-                // The cell index is bounded by the page count here, not by the cell count of the
-                // sheet.
-                if (cellIndex < 0 || cellIndex >= this.pages.size()) {
+                // The cell index is bounded by the cell count of the sheet.
+                if (cellIndex < 0 || cellIndex >= ((Page)this.pages.get(sheetIndex)).currencyListeners.Length) {
                     throw new java.lang.IllegalArgumentException("invalid cell index");
                 }
             }
             else if (@params[0] is String) {
-                cellIndex = curPageIndex;
+                cellIndex = ((Page)this.pages.get(sheetIndex)).selectedCell;
                 if (cellIndex == -1) {
                     cellIndex = 0;
                 }
@@ -593,25 +592,29 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
             state_list.add(@params[2]);
             occupied_list.add(true);
             int i = cellIndex;
-            int lastPageIndex = 0;
+            int lastPageIndex = sheetIndex - 1;
             // Collection stops at the first external sheet, because its cells are not owned by
             // this controller.
             for (int j = sheetIndex; j < this.pages.size(); j++) {
-                lastPageIndex = j;
                 Page page = (Page)this.pages.get(j);
                 if (page.externalProtocol) {
                     break;
                 }
+                lastPageIndex = j;
                 for (int k = i; k < page.currencyListeners.Length; k++) {
                     state_list.add(new ViewerState(page.currencyListeners[k].viewer));
                     occupied_list.add(page.cellOccupied[k]);
                 }
                 i = 0;
             }
-            // If the last collected cell is unoccupied, a page is inserted at lastPageIndex before
-            // the states are rewritten.
-            if (!(bool)occupied_list.get(occupied_list.size()-1)) {
-                insertPage(lastPageIndex);
+            // If the last collected cell is occupied, a page is added after the last collected
+            // sheet; otherwise the trailing empty state is dropped before the states are rewritten.
+            if ((bool)occupied_list.get(occupied_list.size()-1)) {
+                _addPage(lastPageIndex + 1);
+            }
+            else {
+                state_list.remove(state_list.size()-1);
+                occupied_list.remove(occupied_list.size()-1);
             }
 
             // insert a cell in a page
@@ -653,9 +656,9 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
             page.wrapper.renameComponent(page.wrapper.getComponentName(page.wrapper.getActiveComposite()), page.compositeName);
             page.wrapper.replaceInstance(page.compositeName, page.site, page.compositeName);
             parent.setActiveSite(page.site);
-            // Makes the new sheet current. The site was activated just above, and _setViewedSheet
-            // only activates it again when the index changes.
-            _setViewedSheet(pages.indexOf(page));
+            // Makes the new sheet current. The site was activated just above.
+            this.curPage = page;
+            this.curPageIndex = pages.indexOf(page);
         }
 
         // commit print model changes
@@ -706,6 +709,9 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
         else if (@params[0] is String && "current".Equals((String)@params[0], StringComparison.OrdinalIgnoreCase)) {
             cellIndex = page.selectedCell;
         }
+        if (cellIndex < 0) {
+            return false;
+        }
         bool shift = ((java.lang.Boolean)@params[2]).booleanValue();
         
         // Cleanup the values in the cell for all pages following this.
@@ -718,7 +724,7 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
             for (int k = j; k < page.currencyListeners.Length-1; k++) {
                 page.clearCell(k);
                 page.cellOccupied[k] = page.cellOccupied[k+1];
-                page.setContent(page.currencyListeners[k].viewer, k);
+                page.setContent(page.currencyListeners[k+1].viewer, k);
             }
             page.clearCell(page.currencyListeners.Length-1);
             page.cellOccupied[page.currencyListeners.Length-1] = false;
@@ -796,8 +802,8 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
             cellIndex = ((java.lang.Integer)@params[1]).intValue();
         }
         else {
-            // A non-Integer cell argument takes the viewed sheet index as the cell index.
-            cellIndex = curPageIndex;
+            // A non-Integer cell argument takes the selected cell of the sheet.
+            cellIndex = page.selectedCell;
         }
         if (cellIndex < 0 || cellIndex >= page.cellOccupied.Length) {
             throw new java.lang.IllegalArgumentException();
@@ -1154,10 +1160,11 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
         updatingPreviewModel = true;
         int[] index = (int[])ConfigHelper.getProperty(previewSentry.getDataSet(), 1074221074, PrintPreviewModel.Property.currentSheet);
         if (index != null && index.Length == 1) { 
-            // A negative request while a page is viewed is written back as -1. It then reaches
-            // _setViewedSheet, which rejects it because pages exist.
+            // A negative request while a page is viewed is written back as the viewed sheet index,
+            // which stays viewed.
             if (index[0] < 0 && this.curPage != null) {
-                ConfigHelper.setProperty(previewSentry.getDataSet(), 1074221074, PrintPreviewModel.Property.currentSheet, new java.lang.Integer(-1));
+                ConfigHelper.setProperty(previewSentry.getDataSet(), 1074221074, PrintPreviewModel.Property.currentSheet, new java.lang.Integer(curPageIndex));
+                index[0] = curPageIndex;
             }
             else if (index[0] >= this.pages.size()) {
                 ConfigHelper.setProperty(previewSentry.getDataSet(), 1074221074, PrintPreviewModel.Property.currentSheet, new java.lang.Integer(pages.size()-1));
