@@ -211,7 +211,7 @@ namespace lornevia.imaging.hardcopy
 				String dsetName = dset.name();
 				if (dsetName.Equals(PresentationEngine.Model.Component.Name) != true)
 					continue;
-				if (dset.getStringAt(PresentationEngine.Model.Composite.klass, 0, "").Equals(className) != true)
+				if (dset.getStringAt(PresentationEngine.Model.Component.klass, 0, "").Equals(className) != true)
 					continue;
 				dsList.add(dset);
 			}
@@ -243,11 +243,11 @@ namespace lornevia.imaging.hardcopy
 			DataSet composite = findDataSet(name);
 			if (composite == null)
 				return;
-			// The active composite is cleared first, so that its removal does not leave a dangling
-			// active reference.
+			protocol.remove(PresentationEngine.Model.description, composite);
+			// The active composite is cleared after its removal, so that no dangling active
+			// reference is left.
 			if (composite == getActiveComposite())
 				setActiveComposite((DataSet)null);
-			protocol.remove(PresentationEngine.Model.description, composite);
 			// This runs after the active composite may have been cleared. getActiveComposite then
 			// falls back to the first remaining composite, and the cell is looked up there.
 			string cellName = this.findContentCell(name);
@@ -904,7 +904,8 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public static void updateBundle(DataSet bundle, DataNode node, String filename)
 		{
-			filename = filename.Replace('\\', '/');
+			if (filename != null)
+				filename = filename.Replace('\\', '/');
 			// Add a data reference node to the bundle.
 			DataSetDefinition imageDef = node.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Image);
 			DataSetDefinition frameDef = node.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Frame);
