@@ -238,7 +238,7 @@ namespace lornevia.imaging.hardcopy
 							// also absent, the value 0 falls into the 8-bit case below.
 							nbits = sbits;
 						}
-						if (nbits < 8)
+						if (nbits <= 8)
 						{
 							nbits = 8;
 							sbits = 8;
