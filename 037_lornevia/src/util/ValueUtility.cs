@@ -35,7 +35,7 @@ namespace lornevia.util
 		/// <summary>
 		/// Checks the value count against the definition's minOccurs and maxOccurs, and rejects
 		/// bulk attributes, before anything changes. A value that fails to parse throws after
-		/// beginUpdate, so endUpdate is then never called.
+		/// beginUpdate, and endUpdate is still called.
 		/// </summary>
 		public static void  setValue(DataEntity reference, String[] value)
 		{
@@ -62,6 +62,8 @@ namespace lornevia.util
 				parent = (DataSet) navigator.dataEntity();
 				parent.beginUpdate();
 			}
+			try
+			{
 			if (attribute is IntAttribute)
 			{
 				int num = value.Length;
@@ -117,9 +119,13 @@ namespace lornevia.util
 			{
 				attribute.set(value);
 			}
+			}
+			finally
+			{
 			if (parent != (DataSet) null)
 			{
 				parent.endUpdate();
+			}
 			}
 		}
 		
