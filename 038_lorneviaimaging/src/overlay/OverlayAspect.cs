@@ -48,6 +48,10 @@ namespace lornevia.imaging.overlay
 			lornevia.data.model.DataSet tissueOverlay = host().getDataSetAt(1074222644, 0);
 			lornevia.data.model.DataSet classification = tissueOverlay.getDataSetAt(537350402, 0);
 			classification.removeListener(interpolationListener);
+			if (this.rf != null)
+			{
+				this.rf.removeSizeChangedListener(this.sizeChangeListener);
+			}
 			destroyPipeline();
 		}
 
@@ -219,11 +223,18 @@ namespace lornevia.imaging.overlay
 			// 1 placeholder.
 			if (rf != this.rf)
 			{
+				if (this.rf != null)
+				{
+					this.rf.removeSizeChangedListener(this.sizeChangeListener);
+				}
 				if (rf == null)
 				{
 					//reset when the reformat is removed
-					this.rf.removeSizeChangedListener(this.sizeChangeListener);
 					this.brf.setSize(new java.awt.Dimension(1, 1));
+				}
+				else
+				{
+					rf.addSizeChangedListener(this.sizeChangeListener);
 				}
 			}
 			
@@ -232,7 +243,6 @@ namespace lornevia.imaging.overlay
 			if (rf != null)
 			{
 				this.brf.setSize(rf.getSize());
-				rf.addSizeChangedListener(this.sizeChangeListener);
 				// Masked-out pixels take the reformat's background so the overlay blends with the
 				// slice.
 				this.mask2.setBackground(rf.getBackground());
