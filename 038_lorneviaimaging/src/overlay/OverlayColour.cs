@@ -31,6 +31,7 @@ namespace lornevia.imaging.overlay
 		public virtual void  setViewer(lornevia.imaging.viewer.Viewer viewer)
 		{
 			//first clear the fusionOp if it has been already set
+			this.fusionOp = null;
 			if (viewer == null)
 			{
 				this.fusionOp = null;
