@@ -203,6 +203,7 @@ namespace lornevia.imaging.overlay
 
 						map.getPwl(j).setFx(fx / max);
 					}
+					break;
 				}
 			}
 
