@@ -950,9 +950,10 @@ namespace lornevia.imaging.overlay
                         // again.
                         if (asc.tag() == ImageType || asc.tag() == PhotometricInterpretation)
                         {
-                            if (!this.owner.overlayable(image))
+                            if (!this.owner.overlayable(image) && this.owner.original.contains(image))
                             {
-                                this.owner.deactivateImage(image);
+                                if (this.owner.isActivated())
+                                    this.owner.deactivateImage(image);
 
                                 image.removeListener(this.owner.imageChangeListener);
 
