@@ -232,8 +232,8 @@ namespace lornevia.imaging.planner {
             // division, assuming the samples are spread evenly per segment. For example, 3 control
             // points and 21 samples give 20 / 2 = 10 samples per segment, so sample 14 gives 14 /
             // 10 + 1 = 2 and the new point goes in before control point 2.
-            int hitIndex = hitDistIndex / ((interpLenght - 1) / (resLenght - 1)) + 
-                    1;
+            int hitIndex = Math.Min(hitDistIndex / ((interpLenght - 1) / (resLenght - 1)) + 
+                    1, resLenght - 1);
             Vector[] curvePoints = new Vector[resLenght + 1];
             int k = 0;
             for (int j = 0; j < resLenght; j++) {
