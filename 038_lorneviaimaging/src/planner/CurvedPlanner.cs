@@ -213,7 +213,7 @@ namespace lornevia.imaging.planner {
 			#region javacode
 			CurvedPlanner
 				_this = this;
-			return (base.validateGeometrySet() || _this.validateCurveSet());
+			return (base.validateGeometrySet() | _this.validateCurveSet());
 			#endregion
 		}
 		
@@ -226,9 +226,9 @@ namespace lornevia.imaging.planner {
 			if (this.geometrySet.contains(537350840)) {
 				this.curveSet = this.geometrySet.getDataSetAt(537350840, 0);
 			}
-			// This returns true as soon as a new, non-null curve set appears. Short-circuit
-			// evaluation then skips re-reading the order and type.
-			return (((this.curveSet != oldCurve) && (this.curveSet != null)) || _this.validateInterpOrder() || _this.validateInterpType());
+			// This returns true when a new, non-null curve set appears. The order and type are
+			// always re-read.
+			return (((this.curveSet != oldCurve) && (this.curveSet != null)) | _this.validateInterpOrder() | _this.validateInterpType());
 			#endregion
 		}
 		
