@@ -88,9 +88,9 @@ namespace lornevia.imaging.planner
 		public override bool validateGeometrySet()
 		{
 			bool retVal = false;
-			// The orientation is checked only when the base check reports no change, because of
-			// the short-circuit.
-			if (base.validateGeometrySet() || validateOrientation())
+			// The orientation is always reloaded, whether or not the base check reports a change.
+			bool baseChanged = base.validateGeometrySet();
+			if (validateOrientation() || baseChanged)
 				retVal = true;
 			return retVal;
 		}
@@ -103,6 +103,8 @@ namespace lornevia.imaging.planner
 			// All writes to the image are grouped in one update so it is notified once.
 			DataSentry dataSentry = new DataSentry((DataSet) image);
 			dataSentry.beginUpdate();
+			try
+			{
 			base.updateImage(index, tags);
 			bool changed = false;
 			if (tags.contains(new java.lang.Integer(2621456)))
@@ -133,7 +135,11 @@ namespace lornevia.imaging.planner
 				imagePlaneSet.set(537350424, Vector.toArray(aPlane.upvect));
 			}
 			
-			dataSentry.endUpdate();
+			}
+			finally
+			{
+				dataSentry.endUpdate();
+			}
 		}
 		
 		public override void  updateProperty(DataSet property, java.util.List tags)
