@@ -91,9 +91,9 @@ namespace lornevia.imaging.planner
 		public virtual bool pointInPlane(Vector point, Vector inPlane)
 		{
 			bool inplane;
-			// Only positive distances above the tolerance fail; a point far on the negative side
-			// still counts as in the plane.
-			if (distance(point) > 0.0001)
+			// Points farther than the tolerance from the plane, on either side, are not in the
+			// plane.
+			if (System.Math.Abs(distance(point)) > 0.0001)
 				inplane = false;
 			else
 			{
@@ -123,7 +123,7 @@ namespace lornevia.imaging.planner
 			double length = pt2.subtract(pt1).magnitude();
 			// Finds where the centre's perpendicular meets the axis line; the centre offset from
 			// that foot is rotated, so the centre circles the axis.
-			double t1 = (pt1.subtract(centreVec)).scalarproduct(pt2.subtract(pt1)) / (length * length);
+			double t1 = (centreVec.subtract(pt1)).scalarproduct(pt2.subtract(pt1)) / (length * length);
 			double x = pt1.x() + (pt2.x() - pt1.x()) * t1;
 			double y = pt1.y() + (pt2.y() - pt1.y()) * t1;
 			double z = pt1.z() + (pt2.z() - pt1.z()) * t1;
