@@ -72,6 +72,24 @@ namespace lornevia.imaging.volume
             if(!this.disposed)
             {
                 this.disposed = true;
+                if(this.operatorA != null)
+                {
+                    this.operatorA.removeParent(this.clipping());
+                    this.operatorA.setSeries((Series)null);
+                    this.operatorA.dispatcher().removeListener(this.operatorA.host().name(), 2, this.updateBvA);
+                    this.operatorA.dispatcher().removeListener(this.operatorA.host().name(), 3, this.updateBvA);
+                    this.operatorA = null;
+                }
+
+                if(this.operatorB != null)
+                {
+                    this.operatorB.removeParent(this.clipping());
+                    this.operatorB.setSeries((Series)null);
+                    this.operatorB.dispatcher().removeListener(this.operatorB.host().name(), 2, this.updateBvB);
+                    this.operatorB.dispatcher().removeListener(this.operatorB.host().name(), 3, this.updateBvB);
+                    this.operatorB = null;
+                }
+
                 base.dispose();
                 this.dispatcher().clear();
                 this.bvAgility.setSource((BinaryVolumeExporter)null);
