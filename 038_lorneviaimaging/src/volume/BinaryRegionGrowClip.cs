@@ -123,6 +123,12 @@ namespace lornevia.imaging.volume
 			if (!this.disposed)
 			{
 				this.disposed = true;
+				if (this.binaryInput != null)
+				{
+					this.binaryInput.removeParent(this.clipping());
+					this.binaryInput.dispatcher().removeListener(this.binaryInput.host().name(), 2, this.updateInputBv);
+					this.binaryInput = null;
+				}
 				base.dispose();
 				// Listeners are dropped right after the base dispose, so no setting change reaches
 				// the nulled stages below.
