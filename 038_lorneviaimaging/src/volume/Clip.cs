@@ -17,12 +17,13 @@ namespace lornevia.imaging.volume
 
 		public virtual void dispose()
 		{
-			// The flag makes a repeated dispose harmless. This only removes the host-name listener
+			// The flag makes a repeated dispose harmless. This removes the host-name and series listeners
 			// and assumes sync ran first, because ib is still null until then.
 			if (!this.disposed)
 			{
 				this.disposed = true;
 				this.owner.dispatcher().removeListener(this.owner.getHostName(), this.ib.listenerHub);
+				this.owner.dispatcher().removeListener("volume:Series", this.ib.listenerHub);
 			}
 		}
 
