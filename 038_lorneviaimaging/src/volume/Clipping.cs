@@ -35,6 +35,11 @@ namespace lornevia.imaging.volume
 					this.clip = null;
 				}
 
+				if (this.attachedSeries != null)
+				{
+					this.attachedSeries.dispatcher().removeListener("volume:Series", this.sentryDispatcher.listenerHub);
+				}
+
 				// The base is disposed and the clip released before the dispatcher is cleared and
 				// loses the sentry; the flag stops a second call from clearing it again.
 				this.sentryDispatcher.clear();
