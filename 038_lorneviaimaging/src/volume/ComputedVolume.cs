@@ -300,6 +300,11 @@ namespace lornevia.imaging.volume
 		  {
 		    binaryClipping_Renamed.setSeries(series);
 		  }
+
+		  if (binaryClippingPostProcess_Renamed != null)
+		  {
+		    binaryClippingPostProcess_Renamed.setSeries(series);
+		  }
 		}
 
 		public override void assignSeries(Series series)
