@@ -189,6 +189,9 @@ public partial class CoordinateProbe
         {
             DataSet _volume = (DataSet)calldata.image.getAt(537350401, 0);
 
+            if (null == _volume)
+                return false;
+
             DataSet volume = (DataSet)_volume.getAt(537350400, 0);
 
             if (null == volume)
