@@ -125,11 +125,12 @@ public class Light : ImagingAspect3D
             StateChangeEvent e
         )
         {
-            // Only components 0 and 1 of the stored position are read. They become the light's
+            // Components 0, 1 and 2 of the stored position are read. They become the light's
             // source vector.
             Vector v = new Vector(
                            enclosingInstance.host().getDoubleAt(537350704, 0, 0),
-                           enclosingInstance.host().getDoubleAt(537350704, 1, 0)
+                           enclosingInstance.host().getDoubleAt(537350704, 1, 0),
+                           enclosingInstance.host().getDoubleAt(537350704, 2, 0)
                        );
 
             enclosingInstance.toolkitLight.setSource(v);
