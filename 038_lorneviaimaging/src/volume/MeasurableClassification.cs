@@ -105,6 +105,12 @@ namespace lornevia.imaging.volume
                 }
                 bvIntermediate = null;
 
+                // stop forwarding events from the parent volume
+                if (volume != null)
+                {
+                    volume.dispatcher().removeListener("volume:Volume", jk.listenerHub);
+                }
+
                 // destroy dispatcher
                 jk.clear();
                 jk.removeSentry(sentry());
