@@ -532,7 +532,7 @@ namespace lornevia.imaging.volume
 			// A fresh presentation state carries the modality grey-level transform into
 			// GreyLevel.scaleGLTrafos. It is built even when no scaling follows.
 			DataNode presentation = ((DataNode) ContextBroker.infospace().createDataSet(Dicom.PresentationState));
-			DataSet series = Renderer3D.series(outputImage);
+			DataSet series = Renderer3D.series(outputImage, contextFactory);
 			if (series != null && series.contains(contextFactory, 6))  // volume.Series.pixelRescale
 			{
 				PixelRescale glRescale = (PixelRescale) series.aspects(contextFactory).get(6);  // volume.Series.pixelRescale
@@ -1768,8 +1768,8 @@ namespace lornevia.imaging.volume
 			private Renderer3D renderer;
 			/// <summary>
 			/// Before sources are bound, the shared volume context is marked as using stored
-			/// volumes. Every connect sets the flag and every disconnect clears it, whatever the
-			/// number of SOURCE pins.
+			/// volumes. Every connect sets the flag, and a disconnect clears it only when no other
+			/// SOURCE pin remains.
 			/// </summary>
 			public virtual void  connected(Pin pin)
 			{
@@ -1784,7 +1784,18 @@ namespace lornevia.imaging.volume
 			public virtual void  disconnected(Pin pin)
 			{
 				
-				((VolumeContext) renderer.contextFactory).set("volume.stored", java.lang.Boolean.FALSE);
+				bool stillWired = false;
+				for (int k = 0; k < renderer.port(SOURCE).count(); ++k)
+				{
+					if (renderer.port(SOURCE).pin(k) != pin)
+					{
+						stillWired = true;
+					}
+				}
+				if (!stillWired)
+				{
+					((VolumeContext) renderer.contextFactory).set("volume.stored", java.lang.Boolean.FALSE);
+				}
 				for (Iterator i = renderer.model.iterator(); i.hasNext(); )
 				{
 					ActivationSet.Site site = (ActivationSet.Site) i.next();
