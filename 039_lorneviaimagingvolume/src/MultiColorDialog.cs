@@ -562,7 +562,7 @@ namespace lornevia.imaging.volume {
         
         private void MCT_checkBox_CheckedChanged(object sender, System.EventArgs e) {
             if (((System.Windows.Forms.CheckBox)(sender)).Checked) {
-                for (int i = 1; (i < this.nodeColors.Length); i++) {
+                for (int i = 1; ((this.nodeColors != null) && (i < this.nodeColors.Length)); i++) {
                     // This restores full opacity over the RGB that was kept while the box was
                     // hidden. The node colours come back exactly as they were before shared mode
                     // was switched on.
@@ -572,7 +572,7 @@ namespace lornevia.imaging.volume {
                 this.TissueColors_groupBox.Text = "Tissue Nodes Colors";
             }
             else {
-                for (int i = 1; (i < this.nodeColors.Length); i++) {
+                for (int i = 1; ((this.nodeColors != null) && (i < this.nodeColors.Length)); i++) {
                     // Alpha is set to 0 but the RGB is left alone. The checked branch can then
                     // restore the same colour with alpha 255, and getNodeColorsFromPictureBoxList
                     // reads only box 0 in this mode anyway.
@@ -580,7 +580,9 @@ namespace lornevia.imaging.volume {
                     this.nodeColors[i].Enabled = false;
                 }
                 this.TissueColors_groupBox.Text = "Tissue Color";
-                this.selectNode(0);
+                if ((this.nodeColors != null)) {
+                    this.selectNode(0);
+                }
             }
         }
         
