@@ -181,7 +181,7 @@ namespace lornevia.imaging.volume
 
 	/// <summary>
 	/// Only the first volume found in the protocol is used; every selected target volume is cleared
-	/// and refilled from one shared copy of it.
+	/// and refilled from its own fresh copy of it.
 	/// </summary>
 	private void applyProtocol(DataSet paramDataSet1, DataSet paramDataSet2, string[] paramArrayOfString)
 	{
@@ -202,8 +202,9 @@ namespace lornevia.imaging.volume
 		}
 		for (int i = 0; i < arrayOfDataSet.Length; i++)
 		{
-			// The shared copy is completed from each target in turn before it replaces that
-			// target, so values a target has and the protocol lacks can carry into later targets.
+			// A fresh copy is completed from each target before it replaces that target, so
+			// values one target has and the protocol lacks stay with that target.
+			localDataSet2 = (DataSet)localDataSet1.copy();
 			localDataSet2.complete(arrayOfDataSet[i]);
 			// The clear and replace sit inside one update bracket per volume.
 			arrayOfDataSet[i].beginUpdate();
