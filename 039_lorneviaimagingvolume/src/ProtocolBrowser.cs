@@ -122,8 +122,11 @@ namespace lornevia.imaging.volume
                         {
                             strModality = dataSet.getStringAt(VALUE_TAG, 0, null);
                             // Needs protocol to be connected; before the protocol port connects
-                            // this line fails.
-                            setDataSource(protocol.protocolView(strModality));
+                            // only the modality is stored and the data source is set on connect.
+                            if (protocol != null)
+                            {
+                                setDataSource(protocol.protocolView(strModality));
+                            }
                         }
                         else if (StringImpl.equalsIgnoreCase(name, "#authoring"))
                         {
