@@ -376,10 +376,9 @@ namespace lornevia.imaging.volume
 			}
 			DataNode protocol = this.createImage(modality, false);
 			// Copies window settings, DRC and tissues from the viewed image into the new protocol.
-			// The return value is always null, so callers reach the protocol only through the view
-			// or the cluster.
+			// The new protocol is returned to the caller.
 			ProtocolContext.save(image, presentation, null, protocol);
-			DataNode dataNode2 = null;
+			DataNode dataNode2 = protocol;
 			return dataNode2;
 		}
 		public static void save(DataSet image, DataSet presentation, string volName, DataSet protocol) {
