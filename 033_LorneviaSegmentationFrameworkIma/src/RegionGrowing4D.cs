@@ -98,9 +98,12 @@ namespace Lornevia.Segmentation.Framework.ImageProcessing
 
 
                                             int cx = cp.X + x;
-                                            // Visited voxels are skipped, so a brighter neighbour
-                                            // that was already visited does not clear the maximum
-                                            // flag.
+                                            // A brighter neighbour clears the maximum flag even
+                                            // when it was already visited.
+                                            if (cx >= 0 && cx < sx && visited[cx, cy, cz, cw] && testColor < imgData[cw][cx, cy, cz])
+                                            {
+                                                isMaximumRegion = false;
+                                            }
                                             if (cx >= 0 && cx < sx && !visited[cx, cy, cz, cw])
                                             {
                                                 Int32 c = imgData[cw][cx, cy, cz];
