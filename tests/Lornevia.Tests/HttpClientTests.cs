@@ -303,5 +303,18 @@ namespace Lornevia.Tests
                 listener.Stop();
             }
         }
+
+        [Fact]
+        public void ImageCentreStepsAlongARowByTheColumnSpacing()
+        {
+            // 3 rows 2 mm apart and 5 columns 0.5 mm apart (Pixel Spacing names the row spacing first)
+            DataSet image = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Image);
+            image.set(0x00200032, new double[] { 10, 20, 30 });
+            image.set(0x00200037, new double[] { 1, 0, 0, 0, 1, 0 });
+            image.setAt(0x00280010, 0, 3);
+            image.setAt(0x00280011, 0, 5);
+            image.set(0x00280030, new double[] { 2, 0.5 });
+            Assert.Equal(new double[] { 11, 22, 30 }, lornevia.toolkit.utility.Vector.toArray(PlaneUtils.imageCenter(image)));
+        }
     }
 }
