@@ -143,5 +143,15 @@ namespace Lornevia.Tests
             Assert.Equal("Doe^Jane", patient.get(ContextBroker.infospace().getAttributeDefinition(PatientName)).toDcmString());
             second.dispose();
         }
+
+        /// <summary>A volume whose folder is gone (unmounted, removed) holds no bytes, as the DbS monitor sums its volumes.</summary>
+        [Fact]
+        public void AVolumeWhoseFolderIsGoneHoldsNoBytes()
+        {
+            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dbs-" + System.Guid.NewGuid())).FullName;
+            lornevia.data.dbs.DataSizeCalculator calculator = new lornevia.data.dbs.DataSizeCalculator(PostmasterImpl.newInstance(null), root);
+            Directory.Delete(root);
+            Assert.Equal(0L, calculator.calcSize());
+        }
     }
 }
