@@ -435,5 +435,45 @@ namespace Lornevia.Tests
             File.WriteAllBytes(file, (byte[])(System.Array)bytes);
             Assert.Equal(0, Run("dcmdump", "-dc " + file, Path.GetTempPath()));
         }
+
+        /// <summary>A TIFF reader that has read a multi-plane (MetaMorph) file reads a later single-plane file's pixels as its pixel data.</summary>
+        [Fact]
+        public void TiffReaderReadsASinglePlaneFileAfterAMultiPlaneOneAsItsPixelData()
+        {
+            byte[] pixels = { 1, 2, 3, 4, 5, 6, 7, 8 };
+            lornevia.data.imageio.TiffReader reader = lornevia.data.imageio.TiffReader.newInstance();
+            reader.read(new DataCluster(Space), WriteTiff(new byte[8], new[] { 33629, 4, 2, 0 }));
+            DataCluster cluster = new DataCluster(Space);
+            reader.read(cluster, WriteTiff(pixels));
+            DataSet image = (DataSet)Assert.Single(Nodes(cluster.content()));
+            Assert.Equal(pixels, Dcmtk.Pixels(image.getBulkAt(Dicom.pixelData, 0, null)));
+        }
+
+        /// <summary>A little endian TIFF of a 4x2 image, its one strip at offset 256, with the further entries given
+        /// ({tag, type: 3 short or 4 long, count, value: in the entry, a short in its first two bytes}).</summary>
+        private static string WriteTiff(byte[] pixels, params int[][] entries)
+        {
+            List<int[]> all = new List<int[]> { new[] { 256, 3, 1, 4 }, new[] { 257, 3, 1, 2 }, new[] { 273, 4, 1, 256 }, new[] { 279, 4, 1, pixels.Length } };
+            all.AddRange(entries);
+            MemoryStream tiff = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(tiff);
+            writer.Write(0x002A4949);
+            writer.Write(8);
+            writer.Write((short)all.Count);
+            foreach (int[] entry in all)
+            {
+                writer.Write((short)entry[0]);
+                writer.Write((short)entry[1]);
+                writer.Write(entry[2]);
+                writer.Write(entry[3]);
+            }
+            writer.Write(0);
+            tiff.SetLength(256);
+            tiff.Position = 256;
+            writer.Write(pixels);
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, tiff.ToArray());
+            return path;
+        }
     }
 }
