@@ -449,6 +449,43 @@ namespace Lornevia.Tests
             Assert.Equal(pixels, Dcmtk.Pixels(image.getBulkAt(Dicom.pixelData, 0, null)));
         }
 
+        /// <summary>The TIFF splicer makes an image of each of the red, green and blue planes of a file whose planes are apart.</summary>
+        [Fact]
+        public void TiffSplicerSplitsAnRgbFileOfSeparatePlanesIntoItsPlanes()
+        {
+            byte[] planes = new byte[24];
+            for (int i = 0; i < planes.Length; i++)
+                planes[i] = (byte)i;
+            DataCluster cluster = new DataCluster(Space);
+            new lornevia.data.imageio.TiffSplicer(new PlaneSequencer()).read(cluster, WriteTiff(planes, new[] { 262, 3, 1, 2 }, new[] { 284, 3, 1, 2 }));
+            List<DataNode> images = Nodes(cluster.content());
+            Assert.Equal(3, images.Count);
+            for (int i = 0; i < 3; i++)
+                Assert.Equal<byte>(new System.ArraySegment<byte>(planes, 8 * i, 8), Dcmtk.Pixels(((DataSet)images[i]).getBulkAt(Dicom.pixelData, 0, null)));
+        }
+
+        private sealed class PlaneSequencer : lornevia.data.imageio.TiffSplicer.Sequencer
+        {
+            private int images;
+
+            public string getSopClass()
+            {
+                return StandardSOPClasses.SCImage;
+            }
+
+            public void identify(DataTransformer cluster, lornevia.data.imageio.TiffDecoder.Directory dir)
+            {
+                cluster.addAttribute(Dicom.patientId, "PID9");
+                cluster.addAttribute(Dicom.studyInstanceUid, "1.2.3");
+                cluster.addAttribute(Dicom.seriesInstanceUid, "1.2.3.4");
+                cluster.addAttribute(Dicom.sopInstanceUid, "1.2.3.4." + ++images);
+            }
+
+            public void begin(string channel)
+            {
+            }
+        }
+
         /// <summary>A little endian TIFF of a 4x2 image, its one strip at offset 256, with the further entries given
         /// ({tag, type: 3 short or 4 long, count, value: in the entry, a short in its first two bytes}).</summary>
         private static string WriteTiff(byte[] pixels, params int[][] entries)
