@@ -239,6 +239,25 @@ namespace Lornevia.Tests
                 }
             }
         }
+
+        /// <summary>A study root find by a patient's and a study's keys asks at the study's level: the node answers the study.</summary>
+        [Fact]
+        public void AFindByPatientAndStudyKeysAsksAtTheStudyLevel()
+        {
+            string file = Dcmtk.Image(Dcmtk.TempDir(), "1.2.3.4.5.5", 4, 4, Dcmtk.Pattern(4, 4));
+            using (Peer node = QueryRetrieveNode(PeerPort, file))
+            {
+                DcmQueryRetrieveSCU scu = new DcmQueryRetrieveSCU(Context());
+                scu.setRemoteAE("QRSCP");
+                scu.setKey(0x00100020, "PID9");
+                scu.setKey(0x0020000D, "");
+                DcmOperationResult operation = scu.find(true, null);
+                Context().getPostmaster().wait(operation, 20000, false);
+                DcmAsyncResult found = Assert.Single(operation.getResults(15));
+                Assert.Equal("STUDY", ((DataSet)found.state()).getStringAt(0x00080052, 0));
+                Assert.Equal("1.2.3", ((DataSet)found.state()).getStringAt(0x0020000D, 0));
+            }
+        }
     }
 
     /// <summary>A dcmtk peer process, ended when disposed (also when a test fails).</summary>
