@@ -153,5 +153,23 @@ namespace Lornevia.Tests
             Directory.Delete(root);
             Assert.Equal(0L, calculator.calcSize());
         }
+
+        [Fact]
+        public void ACommentLongerThanOneMessageIsStoredAndReadBack()
+        {
+            // PatientComments (0010,4000) is text without a length limit; 70000 characters go out in two messages
+            // of the server's 64 KB, the second from where the first ended
+            const int PatientComments = 0x00104000;
+            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dbs-" + System.Guid.NewGuid())).FullName;
+            DatabaseConnection connection = Open(root);
+            string comment = new string('a', 40000) + new string('b', 30000);
+            Store(connection, "Patient", Value(PatientId, "PAT005"), Value(PatientComments, comment));
+            SelectCommand.Result patients = Select(connection, "Patient", "dicom:patientId='PAT005'");
+            Assert.Equal(1, patients.size());
+            RetrieveCommand.Result patient = new RetrieveCommand(patients.get(0).table()).add(PatientComments).retrieve(patients.get(0));
+            connection.wait(patient, 20000, false);
+            Assert.Equal(comment, patient.get(ContextBroker.infospace().getAttributeDefinition(PatientComments)).toDcmString());
+            connection.dispose();
+        }
     }
 }
