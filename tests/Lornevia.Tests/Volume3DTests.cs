@@ -320,5 +320,22 @@ namespace Lornevia.Tests
         {
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n.Text }.Concat(Texts(n.Nodes))).ToArray();
         }
+
+        [Fact]
+        public void ProtocolBrowserGivenItsModalityBeforeItsProtocolListsTheProtocolOnceConnected()
+        {
+            Ui.Call(() =>
+            {
+                // the browser's model names the modality first; the protocol port connects after it
+                ProtocolContext protocol = new ProtocolContext();
+                protocol.createImage("MR", true);
+                ProtocolBrowser protocols = new ProtocolBrowser();
+                protocols.setModel(ContextBroker.infospace().createDataSet(Config.Element));
+                ((DataSet)((DataEntity)protocols.getModel()).select(".//config:Property[config:name='#modality']")[0]).setAt(Config.value, 0, "MR");
+                protocols.port(BaseBrowser.PROTOCOL).connect(protocol);
+                TreeView protocolTree = ((Control)protocols.getControl()).Controls.OfType<TreeView>().Single();
+                Assert.Equal(new[] { "MR", "new protocol", "new tissue" }, Texts(protocolTree.Nodes));
+            });
+        }
     }
 }
