@@ -337,5 +337,36 @@ namespace Lornevia.Tests
                 Assert.Equal(new[] { "MR", "new protocol", "new tissue" }, Texts(protocolTree.Nodes));
             });
         }
+
+        [Fact]
+        public void SliceTakenOutOfTheSeriesLeavesItsVolume()
+        {
+            Ui.Call(() =>
+            {
+                // the first test's coronal plane through row 5: its row 7 is slice 7, until that slice leaves the series
+                DataSet series = Named("volume:Series", "0"), volume = Named("volume:Volume", "0");
+                DataSet mpr = Rendered(series, volume, "REFORMAT", 8, 16, new[] { 7.5, 5, 3.5 }, new double[] { 0, 1, 0 }, new double[] { 0, 0, 1 });
+                DataViewlet slices = Slices(0, 1, 2, 3, 4, 5, 6, 7);
+                Render(slices, mpr);
+                Pump(500);
+                ContextAspectFactory context = (ContextAspectFactory)ContextBroker.bindToObject("#VolumeContext");
+                Assert.Equal(new[] { 8 }, (int[])series.aspects(context).get(20));
+                Measurer measurer = new Measurer();
+                Assert.Equal(100 * 7 + 50 + 15, measurer.pixelValue(mpr, 7, 0), 6);
+                DataNode last = null;
+                for (java.util.Iterator it = slices.content().iterator(); it.hasNext(); )
+                {
+                    DataNode image = (DataNode)it.next();
+                    if (((double[])image.get(Dicom.imagePositionPatient).toArray())[2] == 7)
+                        last = image;
+                }
+                slices.remove(last);
+                Pump(500);
+                Assert.Equal(new[] { 7 }, (int[])series.aspects(context).get(20));
+                // slice 6 stays; beyond it the plane is outside the stack (0)
+                Assert.Equal(100 * 6 + 50 + 15, measurer.pixelValue(mpr, 6, 0), 6);
+                Assert.Equal(0, measurer.pixelValue(mpr, 7, 0), 6);
+            });
+        }
     }
 }
