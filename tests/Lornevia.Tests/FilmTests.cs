@@ -114,5 +114,27 @@ namespace Lornevia.Tests
                 imaging.dispose();
             }
         }
+
+        [Fact]
+        public void StringListPropertyOfPartOfAnArrayIsStoredAsThatPart()
+        {
+            lornevia.toolkit.Postmaster postmaster = lornevia.toolkit.PostmasterImpl.newInstance(null);
+            ImagingConnection imaging = new ImagingConnection("localhost:" + Dcmtk.FreePort(), postmaster);
+            try
+            {
+                VirtualWindow window = new VirtualWindow(imaging);
+                int name = new lornevia.toolkit.utility.Atoms(imaging).get("Strings");
+                // the first two strings of three: each with its terminator, then the list's terminator
+                window.setProperty(name, 0, true, new[] { "ab", "cd", "efgh" }, 0, 2);
+                AsyncResult result = window.queryProperty(name, 0, null);
+                imaging.wait(result, 20000, false);
+                sbyte[] stored = ((lornevia.toolkit.Proxy.PropertyReply)result.state()).getByteBuffer().array();
+                Assert.Equal(new sbyte[] { 97, 98, 0, 99, 100, 0, 0 }, stored);
+            }
+            finally
+            {
+                imaging.dispose();
+            }
+        }
     }
 }
