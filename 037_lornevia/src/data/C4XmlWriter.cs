@@ -222,7 +222,7 @@ namespace lornevia.data
                         while (elements.hasNext())
                         {
                             if (!writeElement(out_Renamed, (DataNode) elements.next(), false, include))
-                                break;
+                                continue;
                         }
                     }
 
