@@ -147,5 +147,38 @@ namespace Lornevia.Tests
             // The frame the printer received, as a colour image of the printer's frame size (the Disk printer's 2048x2560).
             Assert.StartsWith("P6\n2048 2560\n", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(film), 0, 13));
         }
+
+        [Fact]
+        public void DeleteCellWithNoCellSelectedKeepsTheCapturedCell()
+        {
+            DataNode image = ImagingTests.Image((x, y) => x < 32 ? 100 : 900);
+            Ui.Call(() =>
+            {
+                Form form = new Form { ClientSize = new System.Drawing.Size(300, 280) };
+                FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };
+                form.Controls.Add(viewer);
+                viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+                viewer.port(FormsViewer.DATA).connect("0", new DataViewlet());
+                form.Show();
+                DataViewlet viewlet = (DataViewlet)viewer.port(FormsViewer.DATA).pin(0).wire();
+                viewlet.beginUpdate();
+                viewlet.clear();
+                viewlet.put(image, SoftcopyPresentation.derive(image));
+                viewlet.endUpdate();
+
+                PrintUtils.oeprint(0, null, null);
+                FilmComposer composer = Field<FilmComposer>(typeof(PrintUtils), "filmComposer");
+                composer.setSourceViewers(new Viewer[] { viewer });
+                FilmComposerUserControl control = (FilmComposerUserControl)composer.Controls[0];
+                FilmComposerController controller = composer.getController();
+                Click(control, "cmdCapture");
+                // The Delete button's default choice (the current cell), while no cell of the sheet is selected.
+                Click(control, "cmdDelete");
+                Assert.Equal(1, controller.getPageCount());
+                Assert.Same(image, controller.getHeaderFooterData((ProtocolPreview)controller.getPrintJobEditor(), 0));
+                PrintUtils.closePrintDialog();
+                form.Close();
+            });
+        }
     }
 }
