@@ -779,13 +779,13 @@ namespace lornevia.imaging.planner {
             geometrySet = geom.getDataSetAt(Model.stackGeometry, 0);
 
          // This returns false only when the geometry set is unchanged or absent and every
-         // validator also reports no change. The validators stop at the first one that reports a
-         // change, because && short-circuits.
-         if ((geometrySet == oldGeom || geometrySet == null) &&
-             !this.validateNumber() &&
-             !this.validateBasePlaneSet() &&
-             !this.validateColumns() &&
-             !this.validateRows() &&
+         // validator also reports no change. Every validator runs, so a new geometry set's
+         // values are all reloaded.
+         if ((geometrySet == oldGeom || geometrySet == null) &
+             !this.validateNumber() &
+             !this.validateBasePlaneSet() &
+             !this.validateColumns() &
+             !this.validateRows() &
              !this.validateSliceSeparation())
             return false;
 
