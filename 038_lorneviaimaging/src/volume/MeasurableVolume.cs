@@ -201,6 +201,11 @@ namespace lornevia.imaging.volume
 				bvIntersectBinaryClip.setSource(null);
 				bvIntersectBinaryClip.setModifier(null);
 				bvIntersectBinaryClip = null;
+				// Image events stop reaching this volume's hub.
+				if (image != null)
+				{
+					image.dispatcher().removeListener(Image.hostName, eventDispatcher.listenerHub);
+				}
 				eventDispatcher.clear();
 				eventDispatcher.removeSentry(sentry());
 			}
