@@ -316,6 +316,17 @@ namespace Lornevia.Tests
             });
         }
 
+        [Fact]
+        public void TissueOverlayOpacityIsScaledOnceByTheCurvesPeak()
+        {
+            // a tissue curve rising to 0.5 and falling to 0.25 before it ends: its peak becomes 1, the rest keeps its ratio
+            lornevia.imaging.overlay.OverlayOpacity.OpacityMap.PwlVector map = new lornevia.imaging.overlay.OverlayOpacity.OpacityMap.PwlVector(4);
+            foreach (float[] point in new[] { new float[] { 0, 0 }, new float[] { 100, 0.5f }, new float[] { 200, 0.25f }, new float[] { 300, 0 } })
+                map.add(new lornevia.imaging.overlay.OverlayOpacity.OpacityMap.PwlElement(point[0], point[1]));
+            lornevia.imaging.overlay.OverlayOpacity.OpacityMap.normalizedMap(map);
+            Assert.Equal(new[] { 0f, 1f, 0.5f, 0f }, Enumerable.Range(0, 4).Select(i => map.getPwl(i).getFx()).ToArray());
+        }
+
         private static string[] Texts(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().SelectMany(n => new[] { n.Text }.Concat(Texts(n.Nodes))).ToArray();
