@@ -137,12 +137,9 @@ namespace Lornevia.Tests
                 new[] { "PAT1", "Doe^Jane", "1.2.3", "Knee", "20240301", "MR" });
             // The browser on a page of the product's main window, as the products place it.
             Form form = StartedProduct.MainWindow;
-            Control page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("load", form));
-            StudyListBrowserCLR browser = Ui.Call(() => (StudyListBrowserCLR)ProductUtil.createControl(page, typeof(StudyListBrowserCLR).FullName));
-            Ui.Call(() => browser.setModel(ContextBroker.infospace().createDataSet("studylistbrowser:StudyListBrowser")));
-            CStudyListForm list = Field<CStudyListForm>(browser, "browser");
-            ListView rows = Field<ListView>(Field<CDataListView>(list, "m_DataListView"), "m_ListView");
-            Assert.True(Ui.Until(() => rows.Items.Count == 3), "rows: " + Ui.Call(() => rows.Items.Count));
+            Control page;
+            CStudyListForm list;
+            ListView rows = StudyListRows(form, out page, out list);
             Assert.Equal(new[] { "Head", "Knee", "Chest" }, Ui.Call(() => Column(rows, "Study Description")));
 
             // Sorting by a column's header, one way, then the other on a second click.
@@ -632,12 +629,9 @@ namespace Lornevia.Tests
             Database(new[] { "PAT7", "O\"Neil^Pat", "1.2.7", "Head", "20240105", "CT" }, new[] { "PAT8", "Roe^Rick", "1.2.8", "Chest", "20240210", "MR" },
                 new[] { "PAT7", "O\"Neil^Pat", "1.2.9", "Knee", "20240301", "MR" });
             Form form = StartedProduct.MainWindow;
-            Control page = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("load", form));
-            StudyListBrowserCLR browser = Ui.Call(() => (StudyListBrowserCLR)ProductUtil.createControl(page, typeof(StudyListBrowserCLR).FullName));
-            Ui.Call(() => browser.setModel(ContextBroker.infospace().createDataSet("studylistbrowser:StudyListBrowser")));
-            CStudyListForm list = Field<CStudyListForm>(browser, "browser");
-            ListView rows = Field<ListView>(Field<CDataListView>(list, "m_DataListView"), "m_ListView");
-            Assert.True(Ui.Until(() => rows.Items.Count == 3), "rows: " + Ui.Call(() => rows.Items.Count));
+            Control page;
+            CStudyListForm list;
+            ListView rows = StudyListRows(form, out page, out list);
             Ui.Call(() =>
             {
                 ListViewItem knee = rows.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(t => t.Text == "Knee"));
@@ -646,6 +640,19 @@ namespace Lornevia.Tests
             });
             Assert.Equal(new[] { "Head", "Knee" }, Ui.Call(() => rows.SelectedItems.Cast<ListViewItem>().Select(i => i.SubItems[rows.Columns.Cast<ColumnHeader>().First(c => c.Text == "Study Description").Index].Text).OrderBy(t => t).ToArray()));
             Ui.Call(() => page.Dispose());
+        }
+
+        /// <summary>The study list browser on a page of the main window, as the products place it, once it lists the three rows.</summary>
+        private static ListView StudyListRows(Form form, out Control page, out CStudyListForm list)
+        {
+            Control subPage = Ui.Call(() => (Control)((lornevia.application.ui.utilities.PageMaker)ContextBroker.bindToObject("@Application.PageMaker")).createSubPage("load", form));
+            StudyListBrowserCLR browser = Ui.Call(() => (StudyListBrowserCLR)ProductUtil.createControl(subPage, typeof(StudyListBrowserCLR).FullName));
+            Ui.Call(() => browser.setModel(ContextBroker.infospace().createDataSet("studylistbrowser:StudyListBrowser")));
+            list = Field<CStudyListForm>(browser, "browser");
+            ListView rows = Field<ListView>(Field<CDataListView>(list, "m_DataListView"), "m_ListView");
+            Assert.True(Ui.Until(() => rows.Items.Count == 3), "rows: " + Ui.Call(() => rows.Items.Count));
+            page = subPage;
+            return rows;
         }
     }
 }

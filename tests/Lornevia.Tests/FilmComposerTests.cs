@@ -99,17 +99,8 @@ namespace Lornevia.Tests
             string film = Path.Combine(Dcmtk.TempDir(), "composed.pnm");
             Ui.Call(() =>
             {
-                Form form = new Form { ClientSize = new System.Drawing.Size(300, 280) };
-                FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };
-                form.Controls.Add(viewer);
-                viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
-                viewer.port(FormsViewer.DATA).connect("0", new DataViewlet());
-                form.Show();
-                DataViewlet viewlet = (DataViewlet)viewer.port(FormsViewer.DATA).pin(0).wire();
-                viewlet.beginUpdate();
-                viewlet.clear();
-                viewlet.put(image, SoftcopyPresentation.derive(image));
-                viewlet.endUpdate();
+                Form form;
+                FormsViewer viewer = Showing(image, out form);
 
                 System.Windows.Forms.Timer closer;
                 System.Collections.Generic.List<string> said = CloseMessageBoxes(out closer);
@@ -154,17 +145,8 @@ namespace Lornevia.Tests
             DataNode image = ImagingTests.Image((x, y) => x < 32 ? 100 : 900);
             Ui.Call(() =>
             {
-                Form form = new Form { ClientSize = new System.Drawing.Size(300, 280) };
-                FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };
-                form.Controls.Add(viewer);
-                viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
-                viewer.port(FormsViewer.DATA).connect("0", new DataViewlet());
-                form.Show();
-                DataViewlet viewlet = (DataViewlet)viewer.port(FormsViewer.DATA).pin(0).wire();
-                viewlet.beginUpdate();
-                viewlet.clear();
-                viewlet.put(image, SoftcopyPresentation.derive(image));
-                viewlet.endUpdate();
+                Form form;
+                FormsViewer viewer = Showing(image, out form);
 
                 PrintUtils.oeprint(0, null, null);
                 FilmComposer composer = Field<FilmComposer>(typeof(PrintUtils), "filmComposer");
@@ -179,6 +161,23 @@ namespace Lornevia.Tests
                 PrintUtils.closePrintDialog();
                 form.Close();
             });
+        }
+
+        /// <summary>A form's viewer showing the image, as the source viewer of the print manager.</summary>
+        private static FormsViewer Showing(DataNode image, out Form form)
+        {
+            form = new Form { ClientSize = new System.Drawing.Size(300, 280) };
+            FormsViewer viewer = new FormsViewer { Dock = DockStyle.Fill };
+            form.Controls.Add(viewer);
+            viewer.port(FormsViewer.MODEL).connect(Viewer.Model.template());
+            viewer.port(FormsViewer.DATA).connect("0", new DataViewlet());
+            form.Show();
+            DataViewlet viewlet = (DataViewlet)viewer.port(FormsViewer.DATA).pin(0).wire();
+            viewlet.beginUpdate();
+            viewlet.clear();
+            viewlet.put(image, SoftcopyPresentation.derive(image));
+            viewlet.endUpdate();
+            return viewer;
         }
     }
 }

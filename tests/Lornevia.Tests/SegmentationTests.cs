@@ -174,6 +174,13 @@ namespace Lornevia.Tests
             Assert.InRange((int)result[15, 0], 64000, 65534);
             // a flat image stays flat (all 0)
             Assert.Equal(0, AnisotropicDiffusion.Run(Square(4, 4, 0, 0, 4, 4, 9, 9), 20, 3).Max);
+            // through 1 / (1 + (d/k)^2) and Tukey's biweight the spike is smoothed too
+            foreach (AnisotropicDiffusion.Diffusivity diffusivity in new[] { AnisotropicDiffusion.Diffusivity.WideSmallerRegions, AnisotropicDiffusion.Diffusivity.Biweight })
+            {
+                result = AnisotropicDiffusion.Run(image, 20, 20, 0.25, diffusivity);
+                Assert.InRange((int)result[4, 8], 0, 2000);
+                Assert.InRange((int)result[15, 0], 64000, 65534);
+            }
         }
 
         [Fact]
@@ -194,6 +201,15 @@ namespace Lornevia.Tests
             Image2D chamfer = DistanceMap.Run(point, DistanceMask.ChamferThree);
             Assert.Equal(6, chamfer[5, 3]);
             Assert.Equal(8, chamfer[3, 3]);
+            // a chess board's diagonal step costs 1, as a straight one does
+            Image2D chessBoard = DistanceMap.Run(point, DistanceMask.ChessBoard);
+            Assert.Equal(1, chessBoard[6, 6]);
+            Assert.Equal(3, chessBoard[8, 8]);
+            Assert.Equal(5, chessBoard[0, 0]);
+            // the Euclidean mask's steps (2 a pixel) come out in pixels
+            Image2D euclidean = DistanceMap.Run(point, DistanceMask.Euclidean);
+            Assert.Equal(1, euclidean[6, 5]);
+            Assert.Equal(3, euclidean[5, 8]);
             // no set pixel: nothing is reached
             Assert.Equal(65535, DistanceMap.Run(new Mask2D(3, 3), DistanceMask.EDM)[1, 1]);
         }
@@ -257,36 +273,6 @@ namespace Lornevia.Tests
             Assert.InRange(balls[0].center.X, 10, 14);
             Assert.InRange(balls[0].center.Y, 16, 20);
             Assert.InRange(balls[0].center.Z, 12, 16);
-        }
-
-        [Fact]
-        public void AnisotropicDiffusionOfTheOtherDiffusivitiesSmoothsTheSpike()
-        {
-            // the image of AnisotropicDiffusionSmoothsRegionsAndKeepsTheEdge, through 1 / (1 + (d/k)^2) and Tukey's biweight
-            foreach (AnisotropicDiffusion.Diffusivity diffusivity in new[] { AnisotropicDiffusion.Diffusivity.WideSmallerRegions, AnisotropicDiffusion.Diffusivity.Biweight })
-            {
-                Image2D image = Square(16, 16, 8, 0, 16, 16, 200, 100);
-                image[4, 8] = 110;
-                Image2D result = AnisotropicDiffusion.Run(image, 20, 20, 0.25, diffusivity);
-                Assert.InRange((int)result[4, 8], 0, 2000);
-                Assert.InRange((int)result[15, 0], 64000, 65534);
-            }
-        }
-
-        [Fact]
-        public void ChessBoardAndEuclideanDistanceMapsOfASinglePoint()
-        {
-            Mask2D point = new Mask2D(11, 11);
-            point[5, 5] = true;
-            // a diagonal step costs 1, as a straight one does
-            Image2D chessBoard = DistanceMap.Run(point, DistanceMask.ChessBoard);
-            Assert.Equal(1, chessBoard[6, 6]);
-            Assert.Equal(3, chessBoard[8, 8]);
-            Assert.Equal(5, chessBoard[0, 0]);
-            // the Euclidean mask's steps (2 a pixel) come out in pixels
-            Image2D euclidean = DistanceMap.Run(point, DistanceMask.Euclidean);
-            Assert.Equal(1, euclidean[6, 5]);
-            Assert.Equal(3, euclidean[5, 8]);
         }
     }
 }
