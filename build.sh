@@ -8,7 +8,7 @@ root=$(pwd)
 mkdir -p out
 build() { dotnet build "$1" -nologo -v q -clp:ErrorsOnly -p:WarningLevel=0; }
 build lornevia.csproj
-build 007_BackupSettingsUtil/BackupSettingsUtil.csproj
+build BackupSettingsUtil/BackupSettingsUtil.csproj
 for p in stubs/*/*.csproj; do
   case "$p" in stubs/vjslib/*) ;; *) build "$p" ;; esac
 done

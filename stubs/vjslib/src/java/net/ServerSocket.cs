@@ -1,5 +1,5 @@
 // Stand-in for the J# runtime (vjslib): java.net.ServerSocket, a listening TCP socket over a System.Net.Sockets
-// socket. The private fields `impl` and `address` (the bound address) keep the names that 008_java sets by reflection.
+// socket. The private fields `impl` and `address` (the bound address) keep the names that the program's src/java sets by reflection.
 namespace java.net
 {
     public class ServerSocket

@@ -1,6 +1,6 @@
 // Stand-in for the J# runtime (vjslib): java.net.Socket, a TCP client socket. The work is done by its SocketImpl
 // (a System.Net.Sockets socket unless a subclass hands its own); the private fields `impl` and `localAddr` keep the
-// names that 008_java sets by reflection.
+// names that the program's src/java sets by reflection.
 namespace java.net
 {
     public class Socket
