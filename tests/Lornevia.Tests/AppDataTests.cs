@@ -13,7 +13,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// 014's data store (issue 8, job 1): DICOM files loaded into the application's data context and seen through
+    /// 014's data store: DICOM files loaded into the application's data context and seen through
     /// its data views, each choosing images by the matcher its model names and ordering them by its comparator, as a
     /// view page's protocol configures them.
     /// </summary>

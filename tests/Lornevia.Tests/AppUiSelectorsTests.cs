@@ -15,7 +15,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The application UI's selectors (part 026, issue 9 job 3): the thumbnail bar, the page selector and the view page
+    /// The application UI's selectors (part 026): the thumbnail bar, the page selector and the view page
     /// selector, on a page of the product's main window, as the products place their controls.
     /// </summary>
     public class AppUiSelectorsTests

@@ -19,7 +19,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The application UI components (part 026, issue 9 jobs 1-3) as the program opens them, on a WinForms thread of
+    /// The application UI components (part 026) as the program opens them, on a WinForms thread of
     /// their own under Xvfb, over the program's infospace and locale resource manager (its settings bind both).
     /// </summary>
     public class AppUiTests : IDisposable

@@ -12,7 +12,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Compressed pixel data (issue 6, job 3): images that dcmtk compresses (JPEG baseline, RLE) or that the program
+    /// Compressed pixel data: images that dcmtk compresses (JPEG baseline, RLE) or that the program
     /// compresses itself (JPEG 2000), read by the program's DICOM reader and decoded by the codec of their transfer
     /// syntax as 035's DcmBulkTranscoder picks it (j2kodec.dll's stand-in over libjpeg and OpenJPEG, ixtevio.dll's
     /// RLE decoder), then compressed again as lossless JPEG 2000 and decoded back.

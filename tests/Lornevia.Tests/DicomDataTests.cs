@@ -12,7 +12,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The data model and DICOM (issue 5, jobs 1-3 and 5) over the program's infospace (its setting binds
+    /// The data model and DICOM over the program's infospace (its setting binds
     /// "#Dicom.Infospace" to DataSpace, which reads the infoset documents). DICOM reading and writing start just
     /// behind DicomContext's licence check ("oe.dicom.base" 1.0), which the licence stand-in refuses: the context
     /// is primed as getContext leaves it once the licence is granted.

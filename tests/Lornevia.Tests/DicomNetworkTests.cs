@@ -16,7 +16,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The DICOM network of part 035 (issue 6, job 1) over 030's upper layer, against dcmtk peers on 127.0.0.1:
+    /// The DICOM network of part 035 over 030's upper layer, against dcmtk peers on 127.0.0.1:
     /// the node editor's echo, a store as 017's StoreSCU worker sends it, the study list's DICOM source
     /// (DcmMsgNavigator: C-FIND, then C-MOVE into its own store SCP) and the file storage node's store SCP. The
     /// program loads its default context from the services file that DcmServicesFile names: here a copy of the one it

@@ -20,7 +20,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 6, job 4: the film composer as the products' Print command opens it (019's PrintUtils.oeprint): a cell of
+    /// The film composer as the products' Print command opens it (019's PrintUtils.oeprint): a cell of
     /// the source viewer captured onto the film layout and printed as a HardcopyPrintJob through the hardcopy queue,
     /// whose filmer (the application backbone's "@Application.Filming") renders the sheet and hands it to the
     /// hardcopy server (hcserver.exe's stand-in, whose Disk printer writes the film it receives to a file).

@@ -16,7 +16,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 6, job 4: a film sheet rendered on the imaging server's virtual window (prserver.exe's stand-in), handed by
+    /// A film sheet rendered on the imaging server's virtual window (prserver.exe's stand-in), handed by
     /// 037's Submitter to a printer of the hardcopy server (hcserver.exe's stand-in, whose Disk printer writes each
     /// film to a file); the C4 XML and CDM documents that 014's DataContext builds from its cluster and loads back
     /// (C4XmlContext and CdmContext over 037's writers and readers).

@@ -18,7 +18,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The HTTP client of part 032 (issue 5, job 4) as 022's NetContext sets it up: an HttpGateway with the context as
+    /// The HTTP client of part 032 as 022's NetContext sets it up: an HttpGateway with the context as
     /// its keeper, pointed by its setting (http.context) at a server on 127.0.0.1, loads the series of a request from
     /// /stack (status, slices, ready) and renders an image from /render. The server is the test's own: it answers in
     /// the wire format the client reads (four little-endian ints then the payload for /stack; the parts' end offsets

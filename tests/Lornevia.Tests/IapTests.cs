@@ -15,7 +15,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The helper servers (issue 8, job 5): IAPMgr, made as the application backbone makes its "@Application.Database"
+    /// The helper servers: IAPMgr, made as the application backbone makes its "@Application.Database"
     /// singleton (the class its alias names), starts the DbS study store and then the DcS DICOM server through the
     /// toolkit's scripts (their stand-ins in out/toolkit: dbserver.exe and dcmtk's storescp), learns through
     /// iapctl whether DcS runs, and stops both.

@@ -18,7 +18,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// 2D imaging (issue 7, jobs 1 and 2) through the imaging context the program binds ("#ImagingContext"), whose
+    /// 2D imaging through the imaging context the program binds ("#ImagingContext"), whose
     /// toolkit connection starts the imaging server (prserver.exe, the stand-in) on a free port named by the
     /// context's setting. Images are Part 10 files the tests write and the DICOM reader reads (just behind
     /// DicomContext's licence check, primed as getContext leaves it once the licence is granted).

@@ -17,7 +17,7 @@ using Guid = System.Guid;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The installers of a product on the plug-in base (parts 016 and 024, issue 9 job 5). The installer's bootstrap
+    /// The installers of a product on the plug-in base (parts 016 and 024). The installer's bootstrap
     /// (an Installer as Windows Installer runs it) reads Bootstrap.ini in TARGETDIR, the program's folder, and runs
     /// the program there with the install action: it runs the product through c4, whose constructor runs the
     /// product's installers before ProductValidator refuses it. Repair runs the program with the repair action.

@@ -15,7 +15,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 8 job 2: the tools of an interaction scheme act on a viewer. The scheme's interactions come from the
+    /// The tools of an interaction scheme act on a viewer. The scheme's interactions come from the
     /// default interaction model (InteractionMgr), their interactors' modes from the interactors' templates; the scheme
     /// joins the viewer on its interactor port (and makes itself its arbitrator), and a left drag in the viewer's pane (as its image area's window messages fire it)
     /// goes to the current interaction's interactor. Viewer and image as in <see cref="ImagingTests"/>.

@@ -9,7 +9,7 @@ using Brush = Lornevia.Segmentation.PushTool.PushTool;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Lesion contouring and the push tool (issue 12, job 4) on lesions the tests draw: the segmenter as
+    /// Lesion contouring and the push tool on lesions the tests draw: the segmenter as
     /// ContourUtils' contour generation makes it for a lesion type (when no parameter set is chosen), outlines edited
     /// as the EditContour interactor edits them (its anchors a quarter and three quarters round from the dragged point)
     /// and pushed as the PushTool interactor pushes them (its brush moved from the last mouse position to the new one).

@@ -6,7 +6,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// A product's licence request through the c4 LicenseService (issue 13 job 3). The hub offers no LicenseService (no
+    /// A product's licence request through the c4 LicenseService. The hub offers no LicenseService (no
     /// client of the remote licence contract is in the tree), so the product's own ProductLicense serves it, over the
     /// licence manager, whose stand-in refuses.
     /// </summary>

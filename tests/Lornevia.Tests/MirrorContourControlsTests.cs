@@ -11,7 +11,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 10 job 2, the review page's contour controls (beside the layer, lesion and measure controls) on the loaded
+    /// The review page's contour controls (beside the layer, lesion and measure controls) on the loaded
     /// series, as the review protocol and the viewing controls wire them.
     /// </summary>
     public class MirrorContourControlsTests : IDisposable

@@ -65,7 +65,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// Job 2, the ADC panel: a diffusion series of two slices, each taken at b 0 (signal 1000) and b 1000 (signal
+        /// The ADC panel: a diffusion series of two slices, each taken at b 0 (signal 1000) and b 1000 (signal
         /// 368), is loaded and split by the product into its two phases. Its thumbnail dropped on the reference viewer of
         /// the review page's Segmentation view, the diffusion controls there (given by the protocol's phase selector the
         /// series' high b phase as view 1, its low b phase as view 2) create the ADC series on Create from the phases'

@@ -11,7 +11,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 10, job 2: the segmentation panel (SegmentControls) of the review page's Segmentation view (the View menu's
+    /// The segmentation panel (SegmentControls) of the review page's Segmentation view (the View menu's
     /// Segmentation), as the review protocol places and wires it (the product, the layer controls as layer manager, the
     /// reference and compare viewers and the series dropped on them), on series that the product loaded and that reader
     /// alice contoured on her layer. Its calculator checks the "fdm.base" licence, which the licence stand-in refuses (the
@@ -374,7 +374,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// The object menu of a contour on the Segmentation view (issue 63): a Contours > Freehand loop on the reference
+        /// The object menu of a contour on the Segmentation view: a Contours > Freehand loop on the reference
         /// viewer (its scheme's own graphic annotation interactor; the loop's row in the measure controls), then
         /// window/level chosen; a right press on the loop's right side with xdotool's pointer opens the loop's menu, whose
         /// Delete, clicked with the pointer, takes the loop off the image and its row out of the measure controls.

@@ -51,7 +51,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// Job 3, print: File > Print on the 2D review page (a study of two series of 8 images) opens the film composer on
+        /// Print: File > Print on the 2D review page (a study of two series of 8 images) opens the film composer on
         /// the page's protocol and viewers.
         /// The viewer's current cell captured (Capture Cell, the default) is the first sheet, shown ("Sheet 1 of 1"); the
         /// protocol captured (the composer's "protocol" capture choice) is a sheet of its own, printed as a

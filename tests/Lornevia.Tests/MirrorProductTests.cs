@@ -135,7 +135,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// Job 1: the product (refused by ProductValidator when the factory makes it; started just behind that check)
+        /// The product (refused by ProductValidator when the factory makes it; started just behind that check)
         /// opens on the Login page; a user of the site's roles logs in and gets the Load page: the study list of the
         /// DbS database with one load choice per workflow. A study chosen there (its series shown as chosen in the
         /// series list) and loaded with a workflow whose criteria it misses is refused (the workflow's modalities told)
@@ -198,7 +198,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// Job 2: the loaded series is the product's active data, wired to the review page's data port; the view page
+        /// The loaded series is the product's active data, wired to the review page's data port; the view page
         /// is given the chosen workflow's protocol (2D) and builds its page: the viewer shows the series, the lesion
         /// controls beside it measure it; the viewing controls keep the contouring tools off (the "contouring.base"
         /// licence, refused by the licence stand-in, stays in force).

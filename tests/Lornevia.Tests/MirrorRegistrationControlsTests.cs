@@ -8,7 +8,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 10 job 2, the registration controls of the review page's Compare view, as the review protocol builds them
+    /// The registration controls of the review page's Compare view, as the review protocol builds them
     /// beside the two viewers with their registration manager.
     /// </summary>
     public class MirrorRegistrationControlsTests : IDisposable

@@ -23,7 +23,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// Job 4: with Crystal Reports installed (its installer path set) the product makes the report page and connects
+        /// With Crystal Reports installed (its installer path set) the product makes the report page and connects
         /// it to itself. The lesion controls of a review protocol (made and wired here as a protocol wires them: the
         /// product, a lesion manager, the layer controls on the loaded data as layer manager) measure the user's RECIST
         /// lesion in the loaded series when Compare is clicked and mark the report data; the report page then fills the

@@ -9,7 +9,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 10 job 2, the review page's controls on the loaded series: the layout, the layer and measure controls,
+    /// The review page's controls on the loaded series: the layout, the layer and measure controls,
     /// sync scrolling and the registration controls, as the review protocol and the viewing controls wire them.
     /// </summary>
     public class MirrorReviewTests : IDisposable
@@ -317,7 +317,7 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// The wheel turned over the image as the X server sends it (xdotool's button 5) pages on after the image menu,
-        /// opened by a right press (xdotool's), was closed with Escape (issue 64): the menu, shown inside the press, took
+        /// opened by a right press (xdotool's), was closed with Escape: the menu, shown inside the press, took
         /// the press's release, and the viewer kept the press pending, its menu interactor taking every wheel turn.
         /// </summary>
         [Fact]
@@ -336,7 +336,7 @@ namespace Lornevia.Tests
 
         /// <summary>
         /// With Zoom current (the toolbar's), a right press on the image (xdotool's) opens the image menu, also after it
-        /// was closed with Escape and a zoom drag made (issue 64; before, the viewer still waited for the menu's press's
+        /// was closed with Escape and a zoom drag made (before, the viewer still waited for the menu's press's
         /// release, so the zoom kept the pointer after its drag and took the next right press).
         /// </summary>
         [Fact]

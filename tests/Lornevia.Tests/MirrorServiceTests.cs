@@ -21,7 +21,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Part 002, the mirror services (issue 13, job 1): the product's DICOM output services take the C4 XML of a study
+    /// Part 002, the mirror services: the product's DICOM output services take the C4 XML of a study
     /// as 017's MainWorkflow writes it and queue it; the P10 exporter writes it as Part-10 files into a folder, the
     /// store SCU sends it to a DICOM node (dcmtk's storescp on 127.0.0.1). DICOM starts just behind DicomContext's
     /// licence check ("oe.dicom.base" 1.0), which the licence stand-in refuses: the context is primed as getContext

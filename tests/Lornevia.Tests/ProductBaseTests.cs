@@ -11,7 +11,7 @@ using ProductModel = lornevia.application.core.interfaces.Product.Model;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// A product built on the plug-in base (part 024, issue 9 job 4), in the catalog that the c4 tests set up. The c4
+    /// A product built on the plug-in base (part 024), in the catalog that the c4 tests set up. The c4
     /// product factory refuses it (no product certificate, no C4 CA); the tests start just behind that check, with the
     /// product made and initialized as the factory does for a product it accepts.
     /// </summary>

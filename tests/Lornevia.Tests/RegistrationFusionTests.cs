@@ -17,7 +17,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 8 job 4, the rest of it: two series registered by hand (the registration manager guided by the landmarks
+    /// Two series registered by hand (the registration manager guided by the landmarks
     /// placed on a 3D viewer of each series, its schedule naming their number), two series fused in one view (a viewer showing both of its inputs through its
     /// renderer's colour blend, as the viewing controls set it, the fusion tool of an interaction scheme changing the
     /// blend), and an MPR image series generated from a plan (the MPR image generator's batch: each planned plane

@@ -9,7 +9,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 8 job 4: automatic registration of two series by the registration manager (its engine,
+    /// Automatic registration of two series by the registration manager (its engine,
     /// Lornevia_Registration), on the program's imaging context and data backbone (<see cref="AppFixture"/>,
     /// <see cref="ImagingTests"/>). Series are Part 10 files the test writes.
     /// </summary>

@@ -13,7 +13,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The study list browser's File / DICOM Media import and export (part 026, issue 9 job 1): a folder's Part-10 file,
+    /// The study list browser's File / DICOM Media import and export (part 026): a folder's Part-10 file,
     /// imported into the DbS stand-in through the import form while the list is open, appears in it; the listed study,
     /// exported through the export form to a folder, gives its Part-10 file (under DICOM, with a DICOMDIR).
     /// </summary>

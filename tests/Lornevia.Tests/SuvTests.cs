@@ -12,7 +12,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// SUV of PET images (issue 8, job 3): the SUV manager (025) watches the PET images of the application's data
+    /// SUV of PET images: the SUV manager (025) watches the PET images of the application's data
     /// context and keeps, per series, the scale that turns a pixel's activity concentration (Bq/ml) into SUV by
     /// body weight, lean body mass (James) or body surface area (DuBois), from the dose decayed to the series time;
     /// the imaging parts ask it through SuvUtils (015), as the pixel value and measurement tools do.

@@ -11,7 +11,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Telleren's built-in self test (part 022, issue 11 job 3), switched on by its Enabled setting, on the server of
+    /// Telleren's built-in self test (part 022), switched on by its Enabled setting, on the server of
     /// TellerenTests (in a process of its own, as each test class runs). Telleren's 2D protocol makes it beside the
     /// review composer and the measure controls; it logs its start to C:\NIHtest.txt and to the application's logger,
     /// loads the series of its model (its template, the setting ServerTest.template) from that server and, once the

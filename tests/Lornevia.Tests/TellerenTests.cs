@@ -19,7 +19,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// The Telleren product (parts 021, 022, 023, 005; issue 11). It is made as c4's product factory makes it; its
+    /// The Telleren product (parts 021, 022, 023, 005). It is made as c4's product factory makes it; its
     /// certificate is refused by the factory's ProductValidator, so the test goes on just behind that check, as the
     /// factory does with a valid product: its c4 parent hosts and initializes it. Its studies come over HTTP from a
     /// server on 127.0.0.1 (the test's own, answering in the wire format of 032's HTTP client) named by the gateway's
@@ -336,7 +336,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// A right press on a drawn object opens its menu, whose Delete removes it (issue 58): a Contours > Freehand loop
+        /// A right press on a drawn object opens its menu, whose Delete removes it: a Contours > Freehand loop
         /// (the image area's window messages) round the bright square, labelled Tumor 1 in the measure controls; the right
         /// button pressed on its right side with xdotool's pointer (through the viewer's own event path, window/level the
         /// current tool) opens the graphic annotation interactor's object menu there, and Delete, clicked with the pointer,
@@ -423,7 +423,7 @@ namespace Lornevia.Tests
         }
 
         /// <summary>
-        /// A text on the image is dragged to another place (issue 58): added with the text tool, it is pressed and dragged
+        /// A text on the image is dragged to another place: added with the text tool, it is pressed and dragged
         /// with window/level the current tool (the image area's window messages), and its anchor follows the drag (25 image
         /// pixels right, 3 down); the shown image's window is unchanged: the press on the text moved the text.
         /// </summary>
@@ -587,8 +587,8 @@ namespace Lornevia.Tests
         /// A RECIST line drawn across the square (16 pixels of 1 mm) and the layer controls' Save All clicked with xdotool's
         /// pointer (the product's window enlarged, so that the button shows): the server is sent the series' GSPS, whose
         /// measurement sequence (6509,1801, items of the data set dicom:Measurement), read as a markup is read, holds the
-        /// line: its series and image, type 0 (a lesion), alice's layer, lesion number 1 and its length, some 16 mm (issue 65:
-        /// the data set was defined nowhere, Save threw and sent nothing). The server then serves what it served before.
+        /// line: its series and image, type 0 (a lesion), alice's layer, lesion number 1 and its length, some 16 mm.
+        /// The server then serves what it served before.
         /// </summary>
         [Fact]
         public void SaveAllAfterARecistLinePostsAGspsWhoseMeasurementsHoldItsLength()
@@ -633,7 +633,7 @@ namespace Lornevia.Tests
                 Assert.InRange(measurement.getDoubleAt(NetContext.MEASUREMENT_VALUE, 0), 15, 17);
 
                 // Loaded again after the next series (no markup: no rows), the series lists its saved
-                // lesion in the measure table (issue 68: a load after the product's first listed none).
+                // lesion in the measure table.
                 lornevia.application.mirror.ui.measurecontrols.MeasureControlsCore core = Measure(started);
                 Load(started, NextSeriesUid);
                 Assert.Equal(0, OnUi(() => core.getNumberOfRows()));

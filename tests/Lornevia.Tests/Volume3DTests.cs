@@ -14,7 +14,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// 3D imaging and the volume UI (issue 7, jobs 3 and 4), set up as a 3D protocol sets them up: the slices of a
+    /// 3D imaging and the volume UI, set up as a 3D protocol sets them up: the slices of a
     /// series on a 3D renderer's input, images carrying a render (a volume, its series and a base plane) on its render
     /// port, activated by its model. The renderer's context ("#VolumeContext") builds the volume from the slices
     /// on the imaging server (the stand-in), which reformats and measures it.
