@@ -58,13 +58,13 @@ namespace lornevia.util
 		
 		public virtual string option(string key)
 		{
-			string result = com.ms.vjsharp.lang.__n214b0f1c28eed475ce67c68b.genCastToString(this.options.get(key));
+			string result = com.ms.vjsharp.lang.StringCasts.genCastToString(this.options.get(key));
 			return result;
 		}
 		
 		public virtual string param(int i)
 		{
-			string result = com.ms.vjsharp.lang.__n214b0f1c28eed475ce67c68b.genCastToString(this.@params.get(i));
+			string result = com.ms.vjsharp.lang.StringCasts.genCastToString(this.@params.get(i));
 			return result;
 		}
 		

@@ -222,7 +222,7 @@ namespace lornevia.net.util.codecs
 
 		public virtual String header(String name)
 		{
-			return __n214b0f1c28eed475ce67c68b.genCastToString(headerMap.get(name));
+			return StringCasts.genCastToString(headerMap.get(name));
 		}
 
 		public virtual void header(String name, String value)
@@ -410,10 +410,10 @@ namespace lornevia.net.util.codecs
 			public override String getMessage()
 			{
 				String str;
-				if (__n214b0f1c28eed475ce67c68b.isInstanceOfString(
+				if (StringCasts.isInstanceOfString(
 					this.content))
 				{
-					str = __n214b0f1c28eed475ce67c68b.genCastToString(
+					str = StringCasts.genCastToString(
 						this.content);
 					str = StringImpl.trim(str);
 					if (StringImpl.length(str) > 0 && StringImpl.charAt(str, 0) != '<')
@@ -831,12 +831,12 @@ namespace lornevia.net.util.codecs
 						return false;
 
 					contentLength = HttpReader.toUInt(
-						__n214b0f1c28eed475ce67c68b.genCastToString(
+						StringCasts.genCastToString(
 						headerTable.get(HttpReader.ContentLengthKey)));
 
 					if (contentLength < 0)
 					{
-						String str = __n214b0f1c28eed475ce67c68b.genCastToString(
+						String str = StringCasts.genCastToString(
 							headerTable.get(HttpReader.TransferEncodingKey));
 
 						chunkedEncoding =
@@ -928,7 +928,7 @@ namespace lornevia.net.util.codecs
 						return false;
 
 					contentLength = HttpReader.toUInt(
-						__n214b0f1c28eed475ce67c68b.genCastToString(
+						StringCasts.genCastToString(
 						headerTable.get(HttpReader.ContentLengthKey)));
 
 					if (contentLength < 0)
@@ -968,7 +968,7 @@ namespace lornevia.net.util.codecs
 
 			public virtual String header(String name)
 			{
-				return __n214b0f1c28eed475ce67c68b.genCastToString(
+				return StringCasts.genCastToString(
 					headerTable.get(name));
 			}
 
@@ -1056,13 +1056,13 @@ namespace lornevia.net.util.codecs
 				{
 					java.util.Map.Entry entry = (java.util.Map.Entry)i.next();
 
-					String key = __n214b0f1c28eed475ce67c68b.genCastToString(entry.getKey());
+					String key = StringCasts.genCastToString(entry.getKey());
 
 					if (StringImpl.compareToIgnoreCase(ContentLength, key) == 0)
 						continue;
 
 					httpRequest.append(key).append(Colon). // assumes there's no spaces in
-					append(__n214b0f1c28eed475ce67c68b.genCastToString(
+					append(StringCasts.genCastToString(
 						entry.getValue())).			// keys, and value spaces are meant
 						append(CRLF);										// to be semantically important.
 				}

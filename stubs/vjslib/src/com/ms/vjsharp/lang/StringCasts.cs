@@ -2,9 +2,9 @@
 // assemblies it built (Java's cast to String and instanceof String on any object).
 namespace com.ms.vjsharp.lang
 {
-    public sealed class __n214b0f1c28eed475ce67c68b
+    public sealed class StringCasts
     {
-        private __n214b0f1c28eed475ce67c68b()
+        private StringCasts()
         {
         }
 
