@@ -450,7 +450,7 @@ namespace lornevia.imaging.volume {
                     }
                     // New seeds are applied only when they differ element by element, so that
                     // re-sending the same seeds does not start another compute.
-                    if (!com.ms.vjsharp.lang.__n3dd5e814ad6b667eca28007b.equals((object)this.segment.getSeeds(), (object)seeds)) {
+                    if (!com.ms.vjsharp.lang.ObjectMethods.equals((object)this.segment.getSeeds(), (object)seeds)) {
                         this.newOutputExpected = true;
                         this.segment.setSeeds(seeds);
                     }

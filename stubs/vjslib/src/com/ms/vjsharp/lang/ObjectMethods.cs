@@ -2,9 +2,9 @@
 // assemblies it built (Object's clone and equals on arrays and other objects).
 namespace com.ms.vjsharp.lang
 {
-    public sealed class __n3dd5e814ad6b667eca28007b
+    public sealed class ObjectMethods
     {
-        private __n3dd5e814ad6b667eca28007b()
+        private ObjectMethods()
         {
         }
 
