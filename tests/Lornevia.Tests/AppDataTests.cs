@@ -81,8 +81,8 @@ namespace Lornevia.Tests
                 petView.setModel(ViewModel(typeof(DataMatcherPETA).FullName, null, 1));
             });
             Assert.Equal(7, context.getSource().content().size());
-            DataNode patient = (DataNode)Assert.Single(AppFixture.Items<DataNode>(context.getCluster().getRoot().children()));
-            Assert.Equal("PID1", ((DataSet)patient).getStringAt(Dicom.patientId, 0));
+            DataNode patient = Assert.Single(AppFixture.Items<DataNode>(context.getCluster().getRoot().children()));
+            Assert.Equal("PID1", patient.getStringAt(Dicom.patientId, 0));
 
             // the axial CT slices, one chunk at a time, in their order along the slice normal
             List<DataSet> ct = Loaded(ctView, 3);
@@ -215,7 +215,7 @@ namespace Lornevia.Tests
                 AppFixture.Context.loadData(files);
                 images = AppFixture.Items<DataNode>(AppFixture.Context.getSource().content());
             });
-            images.Sort((a, b) => string.CompareOrdinal(((DataSet)a).getStringAt(Dicom.sopInstanceUid, 0), ((DataSet)b).getStringAt(Dicom.sopInstanceUid, 0)));
+            images.Sort((a, b) => string.CompareOrdinal(a.getStringAt(Dicom.sopInstanceUid, 0), b.getStringAt(Dicom.sopInstanceUid, 0)));
             return images;
         }
 
@@ -361,7 +361,7 @@ namespace Lornevia.Tests
                 image.setAt(0x00080016, 0, CT);
                 typeof(TransientDataView).GetMethod("clearAllAttributes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { image });
                 // what the model gives and what only the image-only attributes don't name stay; the image-only go
-                Assert.Equal("OT", ((DataSet)image).getStringAt(0x00080060, 0, null));
+                Assert.Equal("OT", image.getStringAt(0x00080060, 0, null));
                 Assert.True(image.contains(0x00180050));
                 Assert.False(image.contains(0x00080016));
                 Assert.NotEqual(series, DataModelUtilSeries(image));
@@ -370,7 +370,7 @@ namespace Lornevia.Tests
 
         private static string DataModelUtilSeries(DataNode image)
         {
-            return ((DataSet)lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image)).getStringAt(Dicom.SeriesInstanceUID, 0, null);
+            return lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image).getStringAt(Dicom.SeriesInstanceUID, 0, null);
         }
     }
 }

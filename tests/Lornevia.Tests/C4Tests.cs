@@ -289,7 +289,7 @@ namespace Lornevia.Tests
     {
         public SampleProduct() { }
         public SampleProduct(object parent) { }
-        private AsyncResult Done(object state) { return new CompletedResult((object)this, state); }
+        private AsyncResult Done(object state) { return new CompletedResult(this, state); }
         public AsyncResult validate(string unused) { return Done(""); }
         public AsyncResult getInformation() { return Done(this); }
         public AsyncResult getController() { return Done(null); }

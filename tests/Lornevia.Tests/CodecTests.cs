@@ -27,9 +27,9 @@ namespace Lornevia.Tests
         private static DataNode ReadImage(string file)
         {
             DataCluster cluster = new DataCluster(ContextBroker.infospace());
-            AsyncResult read = (AsyncResult)new DcmReader().read(cluster, file);
+            AsyncResult read = new DcmReader().read(cluster, file);
             Assert.Null(read.state());
-            return (DataNode)((DataSet)cluster.getRoot()).select("//dicom:Image")[0];
+            return (DataNode)cluster.getRoot().select("//dicom:Image")[0];
         }
 
         /// <summary>The image (or frame) compressed by the transcoder into lossless JPEG 2000; the state of the work.</summary>

@@ -33,30 +33,30 @@ namespace Lornevia.Tests
         {
             string file = WriteImplicitFile("1.2.3.9", "7", "0.5\\0.25");
             DataCluster cluster = new DataCluster(Space);
-            Assert.Null(((AsyncResult)new DcmReader().read(cluster, file)).state());
+            Assert.Null(new DcmReader().read(cluster, file).state());
 
             DataNode image = Assert.Single(Nodes(cluster.content()));
             Assert.Equal("dicom:Image", image.name());
-            Assert.Equal("1.2.3.9", ((DataSet)image).getStringAt(Dicom.sopInstanceUid, 0));
-            Assert.Equal(2, ((DataSet)image).getIntAt(Dicom.rows, 0));
-            Assert.Equal(7, ((DataSet)image).getIntAt(Dicom.instanceNumber, 0));
-            Assert.Equal(0.25, ((DataSet)image).getDoubleAt(Dicom.pixelSpacing, 1));
-            DataSet patient = (DataSet)image.getParent().getParent().getParent();
+            Assert.Equal("1.2.3.9", image.getStringAt(Dicom.sopInstanceUid, 0));
+            Assert.Equal(2, image.getIntAt(Dicom.rows, 0));
+            Assert.Equal(7, image.getIntAt(Dicom.instanceNumber, 0));
+            Assert.Equal(0.25, image.getDoubleAt(Dicom.pixelSpacing, 1));
+            DataSet patient = image.getParent().getParent().getParent();
             Assert.Equal("Doe^Jane", patient.getStringAt(Dicom.patientName, 0));
 
-            DataEntity[] names = ((DataSet)cluster.getRoot()).select("dicom:Patient/dicom:patientName");
+            DataEntity[] names = cluster.getRoot().select("dicom:Patient/dicom:patientName");
             Assert.Equal("Doe^Jane", ((DataAttribute)Assert.Single(names)).getAt(0));
-            Assert.Same(image, Assert.Single(((DataSet)cluster.getRoot()).select("//dicom:Image[dicom:sopInstanceUid='1.2.3.9']")));
+            Assert.Same(image, Assert.Single(cluster.getRoot().select("//dicom:Image[dicom:sopInstanceUid='1.2.3.9']")));
         }
 
         [Fact]
         public void DataSetIsWrittenAsPart10FileReadBackEqualAndIndexedInADicomdir()
         {
             DataNode image = Chain("PID7", "1.2.3", "1.2.3.4");
-            ((DataSet)image).setAt(Dicom.sopClassUid, 0, StandardSOPClasses.SCImage);
-            ((DataSet)image).setAt(Dicom.sopInstanceUid, 0, "1.2.3.4.5");
-            ((DataSet)image).setAt(Dicom.instanceNumber, 0, 3);
-            ((DataSet)image).set(Dicom.imagePositionPatient, new double[] { 1.5, -2, 40 });
+            image.setAt(Dicom.sopClassUid, 0, StandardSOPClasses.SCImage);
+            image.setAt(Dicom.sopInstanceUid, 0, "1.2.3.4.5");
+            image.setAt(Dicom.instanceNumber, 0, 3);
+            image.set(Dicom.imagePositionPatient, new double[] { 1.5, -2, 40 });
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             string file = Path.Combine(dir, "IMG1");
             new DcmWriter(file).encodeObject(image, null);
@@ -67,9 +67,9 @@ namespace Lornevia.Tests
             for (DataNode a = image, b = read; a != null; a = a.getParent(), b = b.getParent())
             {
                 Assert.Equal(a.name(), b.name());
-                Assert.Equal(((DataSet)a).size(), ((DataSet)b).size());
-                for (int i = 0; i < ((DataSet)a).size(); i++)
-                    Assert.Equal(0, ((DataSet)a).getAt(i).compareTo(((DataSet)b).get(((DataSet)a).getAt(i).tag())));
+                Assert.Equal(a.size(), b.size());
+                for (int i = 0; i < a.size(); i++)
+                    Assert.Equal(0, a.getAt(i).compareTo(b.get(a.getAt(i).tag())));
             }
 
             Assert.Equal(0, Run("dcmmkdir", "--general-purpose +I IMG1", dir));
@@ -97,15 +97,15 @@ namespace Lornevia.Tests
             DataSet config = Space.createDataSet(Config.Element);
             config.setAt(Config._int, 0, 3);
             DataNode image = (DataNode)Space.createDataSet(Dicom.Image);
-            ((DataSet)image).setAt(Dicom.rows, 0, 128);
-            ((DataSet)image).setAt(Dicom.columns, 0, 64);
-            ((DataSet)image).set(Config.element, new DataSet[] { config });
+            image.setAt(Dicom.rows, 0, 128);
+            image.setAt(Dicom.columns, 0, 64);
+            image.set(Config.element, new DataSet[] { config });
             DataNode series = (DataNode)Space.createDataSet(Dicom.Series);
-            ((DataSet)series).setAt(Dicom.seriesNumber, 0, 123);
+            series.setAt(Dicom.seriesNumber, 0, 123);
             DataNode study = (DataNode)Space.createDataSet(Dicom.Study);
-            ((DataSet)study).setAt(Dicom.studyDate, 0, "XXXXXX");
+            study.setAt(Dicom.studyDate, 0, "XXXXXX");
             DataNode patient = (DataNode)Space.createDataSet(Dicom.Patient);
-            ((DataSet)patient).setAt(Dicom.patientName, 0, "blah");
+            patient.setAt(Dicom.patientName, 0, "blah");
             image.setParent(series);
             series.setParent(study);
             study.setParent(patient);
@@ -186,7 +186,7 @@ namespace Lornevia.Tests
             List<DataNode> images = Nodes(cluster.content());
             Assert.Equal(2, images.Count);
             Assert.Same(images[0].getParent(), images[1].getParent());
-            Assert.Single(((DataSet)cluster.getRoot()).select("dicom:Patient/dicom:Study/dicom:Series"));
+            Assert.Single(cluster.getRoot().select("dicom:Patient/dicom:Study/dicom:Series"));
         }
 
         private sealed class FileHandler : Logger.Handler
@@ -208,15 +208,15 @@ namespace Lornevia.Tests
         {
             DataNode image = (DataNode)Space.createDataSet(Dicom.Image);
             DataNode seriesNode = (DataNode)Space.createDataSet(Dicom.Series);
-            ((DataSet)seriesNode).setAt(Dicom.seriesInstanceUid, 0, series);
-            ((DataSet)seriesNode).setAt(Dicom.modality, 0, "OT");
+            seriesNode.setAt(Dicom.seriesInstanceUid, 0, series);
+            seriesNode.setAt(Dicom.modality, 0, "OT");
             DataNode studyNode = (DataNode)Space.createDataSet(Dicom.Study);
-            ((DataSet)studyNode).setAt(Dicom.studyInstanceUid, 0, study);
-            ((DataSet)studyNode).setAt(Dicom.studyDate, 0, "20240102");
-            ((DataSet)studyNode).setAt(Dicom.studyTime, 0, "101500");
+            studyNode.setAt(Dicom.studyInstanceUid, 0, study);
+            studyNode.setAt(Dicom.studyDate, 0, "20240102");
+            studyNode.setAt(Dicom.studyTime, 0, "101500");
             DataNode patient = (DataNode)Space.createDataSet(Dicom.Patient);
-            ((DataSet)patient).setAt(Dicom.patientId, 0, patientId);
-            ((DataSet)patient).setAt(Dicom.patientName, 0, "Doe^John");
+            patient.setAt(Dicom.patientId, 0, patientId);
+            patient.setAt(Dicom.patientName, 0, "Doe^John");
             image.setParent(seriesNode);
             seriesNode.setParent(studyNode);
             studyNode.setParent(patient);
@@ -228,7 +228,7 @@ namespace Lornevia.Tests
             List<DataNode> nodes = new List<DataNode>();
             for (java.util.Iterator it = content.iterator(); it.hasNext(); )
                 nodes.Add((DataNode)it.next());
-            nodes.Sort((a, b) => string.CompareOrdinal(((DataSet)a).getStringAt(Dicom.sopInstanceUid, 0), ((DataSet)b).getStringAt(Dicom.sopInstanceUid, 0)));
+            nodes.Sort((a, b) => string.CompareOrdinal(a.getStringAt(Dicom.sopInstanceUid, 0), b.getStringAt(Dicom.sopInstanceUid, 0)));
             return nodes;
         }
 
@@ -313,7 +313,7 @@ namespace Lornevia.Tests
         [Fact]
         public void ChangesOfANestedUpdateReachListenersWhenItEndsInOneCall()
         {
-            DataSet image = (DataSet)Space.createDataSet(Dicom.Image);
+            DataSet image = Space.createDataSet(Dicom.Image);
             EventCounter counter = new EventCounter();
             image.addListener(counter);
             image.beginUpdate(2);
@@ -374,13 +374,13 @@ namespace Lornevia.Tests
             }
             new DcmReader().read(cluster, WriteImplicitFile("1.2.3.9", "1", "1\\1"));
             new DcmReader().read(cluster, WriteImplicitFile("1.2.3.10", "2", "1\\2"));
-            Assert.Equal("1.2.3.10", ((DataSet)view.image(new DataPoint(1, 1))).getStringAt(Dicom.sopInstanceUid, 0));
+            Assert.Equal("1.2.3.10", view.image(new DataPoint(1, 1)).getStringAt(Dicom.sopInstanceUid, 0));
             new DcmReader().read(cluster, WriteImplicitFile("1.2.3.11", "1", "1\\2"));
             List<string> walked = new List<string>();
             for (java.util.Iterator it = view.tuples().iterator(); it.hasNext(); )
             {
                 DataTuple tuple = (DataTuple)it.next();
-                walked.Add(tuple.isEmpty() ? "-" : ((DataSet)tuple.image()).getStringAt(Dicom.sopInstanceUid, 0));
+                walked.Add(tuple.isEmpty() ? "-" : tuple.image().getStringAt(Dicom.sopInstanceUid, 0));
             }
             Assert.Equal(new[] { "1.2.3.9", "1.2.3.11", "-", "1.2.3.10" }, walked);
         }
@@ -407,10 +407,10 @@ namespace Lornevia.Tests
             bytes[bytes.Length - 4] = 0;
             File.WriteAllBytes(file, bytes);
             DataCluster cluster = new DataCluster(Space);
-            AsyncResult read = (AsyncResult)new DcmReader().read(cluster, file);
+            AsyncResult read = new DcmReader().read(cluster, file);
             Assert.True(read.isCompleted());
             Assert.Null(read.state());
-            DataSet image = (DataSet)Assert.Single(Nodes(cluster.content()));
+            DataSet image = Assert.Single(Nodes(cluster.content()));
             Assert.Equal(2, image.getIntAt(Dicom.rows, 0));
             Assert.False(image.contains(Dicom.pixelData));
         }
@@ -445,7 +445,7 @@ namespace Lornevia.Tests
             reader.read(new DataCluster(Space), WriteTiff(new byte[8], new[] { 33629, 4, 2, 0 }));
             DataCluster cluster = new DataCluster(Space);
             reader.read(cluster, WriteTiff(pixels));
-            DataSet image = (DataSet)Assert.Single(Nodes(cluster.content()));
+            DataSet image = Assert.Single(Nodes(cluster.content()));
             Assert.Equal(pixels, Dcmtk.Pixels(image.getBulkAt(Dicom.pixelData, 0, null)));
         }
 
@@ -461,7 +461,7 @@ namespace Lornevia.Tests
             List<DataNode> images = Nodes(cluster.content());
             Assert.Equal(3, images.Count);
             for (int i = 0; i < 3; i++)
-                Assert.Equal<byte>(new System.ArraySegment<byte>(planes, 8 * i, 8), Dcmtk.Pixels(((DataSet)images[i]).getBulkAt(Dicom.pixelData, 0, null)));
+                Assert.Equal<byte>(new System.ArraySegment<byte>(planes, 8 * i, 8), Dcmtk.Pixels(images[i].getBulkAt(Dicom.pixelData, 0, null)));
         }
 
         private sealed class PlaneSequencer : lornevia.data.imageio.TiffSplicer.Sequencer

@@ -51,7 +51,7 @@ namespace Lornevia.Tests
         private static DataSet Read(string file)
         {
             DataCluster cluster = new DataCluster(ContextBroker.infospace());
-            Assert.Null(((AsyncResult)new DcmReader().read(cluster, file)).state());
+            Assert.Null(new DcmReader().read(cluster, file).state());
             java.util.Iterator it = cluster.content().iterator();
             return (DataSet)it.next();
         }
@@ -145,7 +145,7 @@ namespace Lornevia.Tests
                 Assert.True(operation.succeeded());
             }
             DataSet stored = Read(Path.Combine(dir, "in", "SC.1.2.3.4.5.1"));
-            Assert.Equal("Doe^Jane", ((DataSet)((DataNode)stored).getParent().getParent().getParent()).getStringAt(0x00100010, 0));
+            Assert.Equal("Doe^Jane", ((DataNode)stored).getParent().getParent().getParent().getStringAt(0x00100010, 0));
             Assert.Equal(pixels, Dcmtk.Pixels(stored.getBulkAt(0x7FE00010, 0, null)));
         }
 

@@ -32,13 +32,13 @@ namespace Lornevia.Tests
         private static DataCluster ReadImage(string file)
         {
             DataCluster cluster = new DataCluster(ContextBroker.infospace());
-            Assert.Null(((AsyncResult)new DcmReader().read(cluster, file)).state());
+            Assert.Null(new DcmReader().read(cluster, file).state());
             return cluster;
         }
 
         private static DataSet Image(DataCluster cluster)
         {
-            DataEntity[] images = ((DataSet)cluster.getRoot()).select("//dicom:Image");
+            DataEntity[] images = cluster.getRoot().select("//dicom:Image");
             Assert.Single(images);
             return (DataSet)images[0];
         }
@@ -55,7 +55,7 @@ namespace Lornevia.Tests
             DataSet image = Image(c4);
             Assert.Equal("1.2.3.4.7.1", image.getStringAt(0x00080018, 0));
             Assert.Equal(8, image.getIntAt(0x00280010, 0, 0));
-            Assert.Equal("Doe^Jane", ((DataSet)((DataNode)image).getParent().getParent().getParent()).getStringAt(0x00100010, 0));
+            Assert.Equal("Doe^Jane", ((DataNode)image).getParent().getParent().getParent().getStringAt(0x00100010, 0));
             Assert.Equal(pixels, Dcmtk.Pixels(image.getBulkAt(0x7FE00010, 0, null)));
 
             string cdm = CdmContext.getInstance().build(source);
@@ -63,7 +63,7 @@ namespace Lornevia.Tests
             CdmContext.getInstance().load(fromCdm, cdm);
             image = Image(fromCdm);
             Assert.Equal("1.2.3.4.7.1", image.getStringAt(0x00080018, 0));
-            Assert.Equal("PID9", ((DataSet)((DataNode)image).getParent().getParent().getParent()).getStringAt(0x00100020, 0));
+            Assert.Equal("PID9", ((DataNode)image).getParent().getParent().getParent().getStringAt(0x00100020, 0));
             Assert.Equal(pixels, Dcmtk.Pixels(image.getBulkAt(0x7FE00010, 0, null)));
         }
 

@@ -81,7 +81,7 @@ namespace Lornevia.Tests
                     Assert.True(gateway.is3D(series));
                     DataSet image = (DataSet)series.children().get(0);
                     Assert.Equal(SopUid, image.getStringAt(0x00080018, 0));
-                    Assert.Equal("PID5", ((DataSet)series.getParent().getParent()).getStringAt(0x00100020, 0));
+                    Assert.Equal("PID5", series.getParent().getParent().getStringAt(0x00100020, 0));
 
                     // The image's bulk, as a stack view gives it to the images it shows.
                     image.set(0x7FE00010, new TransientBulk(gateway.cache));

@@ -111,7 +111,7 @@ namespace Lornevia.Tests
                 viewer.addPort(new Port.Definition(FormsViewer.ACTIVATOR, true));
                 lornevia.imaging.activator.Demographic demographic = new lornevia.imaging.activator.Demographic();
                 DataSet model = lornevia.imaging.activator.Demographic.Model.template();
-                ((DataSet)((DataEntity)model).select(".//activator:Line")[0]).set(Config.value, new[] { "Patient {0}", "dicom:patientName" });
+                ((DataSet)model.select(".//activator:Line")[0]).set(Config.value, new[] { "Patient {0}", "dicom:patientName" });
                 demographic.setModel(model);
                 form.Show();
                 DataNode presentation = SoftcopyPresentation.derive(image);
@@ -149,14 +149,14 @@ namespace Lornevia.Tests
                 }
 
                 // window/level as the W/L tool sets it: centre 100, width 200 shows 100 as 128 and 900 as white
-                DataSet voi = ((DataSet)presentation).getDataSetAt(Dicom.softcopyVoiLutSequence, 0, null);
+                DataSet voi = presentation.getDataSetAt(Dicom.softcopyVoiLutSequence, 0, null);
                 voi.setAt(Dicom.windowCenter, 0, "100");
                 voi.setAt(Dicom.windowWidth, 0, "200");
                 Assert.True(Until(() => { using (Bitmap s = Screenshot(area)) return Math.Abs(at(s, 12, 32) - 128) <= 3 && at(s, 32, 32) >= 252; }, 20), "window/level not applied");
 
                 // zoom (the displayed area shrinks by 16 pixels each side) and pan (8 pixels to the right)
-                GeomTrafo trafo = new GeomTrafo(((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null),
-                    ((DataSet)presentation).getDataSetAt(Dicom.spatialTransformationSequence, 0, null));
+                GeomTrafo trafo = new GeomTrafo(presentation.getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null),
+                    presentation.getDataSetAt(Dicom.spatialTransformationSequence, 0, null));
                 trafo.zoom(16f);
                 // twice the size: what was 6 pixels right of the centre (in the square) now lies 12 pixels out
                 Assert.True(Until(() => { using (Bitmap s = Screenshot(area)) return at(s, 44, 32) >= 252 && Math.Abs(at(s, 52, 32) - 128) <= 3; }, 20), "zoom not applied");
@@ -170,7 +170,7 @@ namespace Lornevia.Tests
         /// <summary>A presentation of the image with one graphic annotation holding the given graphics.</summary>
         internal static DataSet Annotated(DataNode image, params DataSet[] graphics)
         {
-            DataSet presentation = (DataSet)SoftcopyPresentation.derive(image);
+            DataSet presentation = SoftcopyPresentation.derive(image);
             DataSet annotation = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
             annotation.setAt(Dicom.graphicLayer, 0, "MEASURE");
             foreach (DataSet graphic in graphics)
@@ -207,11 +207,11 @@ namespace Lornevia.Tests
             Assert.Equal(45, measurer.angle(angle), 6);
             // the ROI holds the pixels of columns 10-19 and rows 20-29
             Assert.Equal(100, measurer.area(roi), 6);
-            Assert.Equal(100, measurer.pixelCount((DataSet)image, roi));
-            Assert.Equal(10 * 14.5 + 24.5, measurer.pixelMean((DataSet)image, roi), 6);
-            Assert.Equal(120, measurer.pixelMinimum((DataSet)image, roi), 6);
-            Assert.Equal(219, measurer.pixelMaximum((DataSet)image, roi), 6);
-            Assert.Equal(Math.Sqrt(100 * 8.25 + 8.25), measurer.pixelStandardDeviation((DataSet)image, roi), 6);
+            Assert.Equal(100, measurer.pixelCount(image, roi));
+            Assert.Equal(10 * 14.5 + 24.5, measurer.pixelMean(image, roi), 6);
+            Assert.Equal(120, measurer.pixelMinimum(image, roi), 6);
+            Assert.Equal(219, measurer.pixelMaximum(image, roi), 6);
+            Assert.Equal(Math.Sqrt(100 * 8.25 + 8.25), measurer.pixelStandardDeviation(image, roi), 6);
         }
 
         [Fact]
@@ -230,11 +230,11 @@ namespace Lornevia.Tests
             Annotated(image, ring, rectangle, circle, ellipse);
             Measurer measurer = new Measurer();
 
-            Assert.Equal(100, measurer.pixelCount((DataSet)image, ring));
-            Assert.Equal(10 * 14.5 + 24.5, measurer.pixelMean((DataSet)image, ring), 6);
+            Assert.Equal(100, measurer.pixelCount(image, ring));
+            Assert.Equal(10 * 14.5 + 24.5, measurer.pixelMean(image, ring), 6);
             Assert.Equal(15, measurer.area(rectangle), 6);
-            Assert.Equal(15, measurer.pixelCount((DataSet)image, rectangle));
-            Assert.Equal(10 * 2 + 4, measurer.pixelMean((DataSet)image, rectangle), 6);
+            Assert.Equal(15, measurer.pixelCount(image, rectangle));
+            Assert.Equal(10 * 2 + 4, measurer.pixelMean(image, rectangle), 6);
             Assert.Equal(25 * Math.PI, measurer.area(circle), 6);
             Assert.Equal(50 * Math.PI, measurer.area(ellipse), 6);
             // the ellipse lies along its major axis: 10 wide, 20 high
@@ -325,7 +325,7 @@ namespace Lornevia.Tests
             OnUiThread(() =>
             {
                 DataNode image = Image((x, y) => x);
-                DataSet presentation = (DataSet)SoftcopyPresentation.derive(image);
+                DataSet presentation = SoftcopyPresentation.derive(image);
                 // the presentation is shown in a viewer (aspect 809); its one graphic annotation is in none
                 presentation.aspects(presentation).set(809, new FormsViewer());
                 presentation.add(Dicom.graphicAnnotationSequence, ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation));

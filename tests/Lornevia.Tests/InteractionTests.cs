@@ -208,7 +208,7 @@ namespace Lornevia.Tests
         internal static DataSet Shown(FormsViewer viewer)
         {
             DataView shown = (DataView)viewer.port(FormsViewer.DATA).pin(0).wire();
-            return (DataSet)shown.presentation(shown.image(viewer.cell(0).getDataPoint()));
+            return shown.presentation(shown.image(viewer.cell(0).getDataPoint()));
         }
 
         private static void Send(Control pane, int msg, int keys, int x, int y)
@@ -269,13 +269,13 @@ namespace Lornevia.Tests
                 int cx = pane.Width / 2, cy = pane.Height / 2;
 
                 // window/level: the current interaction (a left drag changes the presentation's window)
-                DataSet voi = ((DataSet)presentation).getDataSetAt(Dicom.softcopyVoiLutSequence, 0, null);
+                DataSet voi = presentation.getDataSetAt(Dicom.softcopyVoiLutSequence, 0, null);
                 string center = Value(voi, Dicom.windowCenter), width = Value(voi, Dicom.windowWidth);
                 Drag(pane, cx, cy, cx + 40, cy + 20);
                 Assert.True(Until(() => Value(voi, Dicom.windowCenter) != center && Value(voi, Dicom.windowWidth) != width, 10), "window/level unchanged");
 
                 // zoom: dragging up shrinks the displayed area (1,1)-(64,64) about its centre
-                DataSet area = ((DataSet)presentation).getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null);
+                DataSet area = presentation.getDataSetAt(Dicom.displayedAreaSelectionSequence, 0, null);
                 Func<double[]> corners = () => new[] { GeomTrafo.getTLHC(area).getX(), GeomTrafo.getBRHC(area).getX() };
                 Assert.Equal(new[] { 1.0, 64 }, corners());
                 scheme.setCurrentInteraction("displayedarea.zoom");
@@ -312,7 +312,7 @@ namespace Lornevia.Tests
                 DataCluster cluster = new DataCluster(ContextBroker.infospace());
                 new DcmReader().read(cluster, Part10.Write("1.2.3.30." + (z + 1), z + 1, 64, 64, pixels, "500", "1000", new double[] { 0, 0, z * 2.0 }, "1.2.3.30"));
                 images[z] = (DataNode)cluster.content().iterator().next();
-                ((DataSet)images[z]).setAt(Dicom.sopClassUid, 0, "1.2.840.10008.5.1.4.1.1.2");
+                images[z].setAt(Dicom.sopClassUid, 0, "1.2.840.10008.5.1.4.1.1.2");
             }
             return images;
         }
@@ -359,8 +359,8 @@ namespace Lornevia.Tests
                 // measure: a left drag draws a line on the image, made a measurement with its result text
                 scheme.setCurrentInteraction("graphicannotation.measure");
                 Drag(pane, cx - 40, cy, cx + 40, cy);
-                Assert.True(Until(() => ((DataSet)presentation).sizeOf(Dicom.graphicAnnotationSequence) > 0, 10), "no measurement");
-                DataSet annotation = ((DataSet)presentation).getDataSetAt(Dicom.graphicAnnotationSequence, 0, null);
+                Assert.True(Until(() => presentation.sizeOf(Dicom.graphicAnnotationSequence) > 0, 10), "no measurement");
+                DataSet annotation = presentation.getDataSetAt(Dicom.graphicAnnotationSequence, 0, null);
                 Assert.Equal(lornevia.application.imaging.utilities.GraphicUtils.GraphicTypes.measurement, annotation.getIntAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, 0));
                 // its result line (measured in the background) gives the line's length
                 Func<string> lines = () => string.Join("|", Array.ConvertAll(annotation.select(".//dicom:Text"), t => ((DataSet)t).getStringAt(Dicom.unformattedTextValue, 0, "")));

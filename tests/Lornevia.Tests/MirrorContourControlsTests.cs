@@ -45,7 +45,7 @@ namespace Lornevia.Tests
             DataView view = Ui.Call(() => ImageUtils.getFirstDataView(viewer));
             Func<int, string[]> contours = image => Ui.Call(() =>
             {
-                DataSet presentation = (DataSet)view.presentation(new DataPoint(image));
+                DataSet presentation = view.presentation(new DataPoint(image));
                 return Enumerable.Range(0, presentation.sizeOf(Dicom.graphicAnnotationSequence, 0)).Select(i => presentation.getDataSetAt(Dicom.graphicAnnotationSequence, i))
                     .Where(a => "contour".Equals(a.getStringAt(lornevia.application.data.PrivateAttributes.graphicElementType, 0, null)))
                     .Select(a => a.getStringAt(Dicom.graphicLayer, 0, "")).ToArray();
@@ -56,7 +56,7 @@ namespace Lornevia.Tests
                 Ui.Call(() =>
                 {
                     DataNode image = view.image(new DataPoint(0));
-                    DataSet presentation = (DataSet)view.presentation(image);
+                    DataSet presentation = view.presentation(image);
                     DataSet annotation = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
                     annotation.setAt(Dicom.graphicLayer, 0, "Lesion@alice");
                     annotation.setAt(lornevia.application.data.PrivateAttributes.graphicElementType, 0, "contour");
@@ -68,13 +68,13 @@ namespace Lornevia.Tests
                     // the page's graphic annotation interactor, which the protocol joins to the viewer and the panel
                     lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt interactor = (lornevia.application.mirror.imaging.interactors.GraphicAnnotationExt)page.getObjects().get("GraphicAnnotation");
                     Assert.True(((Portal)controls).port("#InteractorPort").containsWire(interactor));
-                    Assert.True(((Portal)viewer).port("#InteractorPort").containsWire(interactor));
+                    Assert.True(viewer.port("#InteractorPort").containsWire(interactor));
                     // alice clicks the contour: the interactor links it to its annotation, image, presentation and viewer, and selects it.
                     Context imaging = (Context)ContextBroker.bindToObject("#ImagingContext");
                     contour.setAspect(imaging, ContourUtils.CONTOURED_OVERLAY, annotation);
                     contour.setAspect(imaging, ContourUtils.CURRENT_IMAGE, image);
                     contour.setAspect(imaging, ContourUtils.CURRENT_PRESENTATION, presentation);
-                    annotation.setAspect((Context)annotation, ContourUtils.MAIN_VIEWER, viewer);
+                    annotation.setAspect(annotation, ContourUtils.MAIN_VIEWER, viewer);
                     lornevia.application.imaging.utilities.GraphicUtils.selectOverlay(interactor.getModel(), contour);
 
                     // Next Image stays off without the licence.
@@ -90,8 +90,8 @@ namespace Lornevia.Tests
             Assert.Equal(new[] { "Lesion@alice" }, contours(1));
             Ui.Call(() =>
             {
-                DataSet annotation = Enumerable.Range(0, ((DataSet)view.presentation(new DataPoint(1))).sizeOf(Dicom.graphicAnnotationSequence, 0))
-                    .Select(i => ((DataSet)view.presentation(new DataPoint(1))).getDataSetAt(Dicom.graphicAnnotationSequence, i))
+                DataSet annotation = Enumerable.Range(0, view.presentation(new DataPoint(1)).sizeOf(Dicom.graphicAnnotationSequence, 0))
+                    .Select(i => view.presentation(new DataPoint(1)).getDataSetAt(Dicom.graphicAnnotationSequence, i))
                     .Single(a => "contour".Equals(a.getStringAt(lornevia.application.data.PrivateAttributes.graphicElementType, 0, null)));
                 Assert.Equal("POLYGON", annotation.getDataSetAt(Dicom.graphicObjectSequence, 0).getStringAt(Dicom.graphicType, 0, null));
                 Assert.Equal(1, annotation.sizeOf(Dicom.textObjectSequence, 0));

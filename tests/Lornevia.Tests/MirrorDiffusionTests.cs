@@ -99,7 +99,7 @@ namespace Lornevia.Tests
             {
                 // The ADC series: a copy of the high b phase's images, which take the maps.
                 DataNode adcSeries = MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries");
-                Assert.Equal("ADCSeries", ((DataSet)adcSeries).getStringAt(lornevia.data.dicom.Dicom.SeriesDescription, 0, ""));
+                Assert.Equal("ADCSeries", adcSeries.getStringAt(lornevia.data.dicom.Dicom.SeriesDescription, 0, ""));
                 Assert.Equal(2, adcSeries.children().size());
             });
             foreach (float[] map in maps)
@@ -112,7 +112,7 @@ namespace Lornevia.Tests
             // the folder chosen (the data directory proposed), its pixels the maps' values.
             MirrorProductTests.Audit audit = new MirrorProductTests.Audit();
             Ui.Call(() => ((lornevia.application.core.interfaces.Logger)ContextBroker.bindToObject("@Application.Logger")).addHandler(audit));
-            string adcSeries = Ui.Call(() => ((DataSet)MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries")).getStringAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0));
+            string adcSeries = Ui.Call(() => MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries").getStringAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0));
             // (the maps are written into the series' images asynchronously: Save once they hold them)
             Assert.True(Ui.Until(() => MirrorReportTests.Field<DataNode>(adc.getCore(), "m_adcSeries").children().toArray().All(image => ((DataSet)image).getAt(lornevia.data.dicom.Dicom.PixelData, 0, null) != null)));
             MirrorProductTests.AcceptFolderDialogs();

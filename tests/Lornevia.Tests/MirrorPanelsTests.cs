@@ -86,7 +86,7 @@ namespace Lornevia.Tests
             annotation.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "Lesion@alice");
             annotation.setAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, 0);
             annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, ImagingTests.Graphic("POLYGON", 4, 4, 12, 4, 12, 12, 4, 12));
-            ((DataSet)view.presentation(new lornevia.data.DataPoint(image))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
+            view.presentation(new lornevia.data.DataPoint(image)).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Lornevia.Tests
                 lornevia.application.mirror.imaging.utilities.OverlayData data = (lornevia.application.mirror.imaging.utilities.OverlayData)plane.getAspect(lornevia.application.mirror.imaging.utilities.OverlayData.context(), 1);
                 data.createOverlayPlaneUpdater("Tumor@alice", 1, true);
                 data.createOverlayPlaneUpdater("Tumor@alice", 1, true);
-                lornevia.toolkit.imaging.Bitplane graphics = (lornevia.toolkit.imaging.Bitplane)plane.aspects((Context)factory).get(1074598152);
+                lornevia.toolkit.imaging.Bitplane graphics = (lornevia.toolkit.imaging.Bitplane)plane.aspects(factory).get(1074598152);
                 return graphics.getSource() != null && graphics.getModifier() == null;
             }), "the updater's mask is chained twice");
         }
@@ -159,7 +159,7 @@ namespace Lornevia.Tests
             {
                 lornevia.data.DataView view = lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer);
                 DataNode image = view.image(new lornevia.data.DataPoint(0));
-                DataSet presentation = (DataSet)view.presentation(image);
+                DataSet presentation = view.presentation(image);
                 DataSet other = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.OverlayPlane);
                 presentation.add(536940645, other);
                 DataSet plane = lornevia.application.mirror.imaging.utilities.OverlayData.getOverlayPlane((ContextAspectFactory)viewer.context(), image, (DataNode)presentation, true);
@@ -480,7 +480,7 @@ namespace Lornevia.Tests
                 DataSet window = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.VOIGLTrafo);
                 window.setAt(lornevia.data.dicom.Dicom.windowCenter, 0, 550.0);
                 window.setAt(lornevia.data.dicom.Dicom.windowWidth, 0, 900.0);
-                ((DataSet)presentation).set(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, window);
+                presentation.set(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, window);
                 // The rough diameter, drawn across the lesion from (9, 16) to (23, 16) on alice's layer.
                 DataSet annotation = lornevia.application.imaging.utilities.GraphicUtils.getGraphicAnnotation(presentation);
                 annotation.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "Lesion@alice");

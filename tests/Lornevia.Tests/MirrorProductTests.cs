@@ -257,8 +257,8 @@ namespace Lornevia.Tests
                 annotation.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "Lesion@alice");
                 annotation.setAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, 5);
                 annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, ImagingTests.Graphic("POLYLINE", 2, 2, 5, 6));
-                ((DataSet)annotation.getDataSetAt(lornevia.data.dicom.Dicom.graphicObjectSequence, 0)).setAt(0x2001109B, 0, 1);
-                ((DataSet)review.presentation(new lornevia.data.DataPoint(0))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
+                annotation.getDataSetAt(lornevia.data.dicom.Dicom.graphicObjectSequence, 0).setAt(0x2001109B, 0, 1);
+                review.presentation(new lornevia.data.DataPoint(0)).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
                 Field<Button>(lesions, "compareButton").PerformClick();
                 object core = Field<object>(lesions, "core");
                 DataSet report = (DataSet)core.GetType().GetMethod("getReportDataSet", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(core, null);
@@ -542,8 +542,8 @@ namespace Lornevia.Tests
             foreach (double z in new[] { 5.0, 10 })
             {
                 DataNode image = (DataNode)ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Image);
-                ((DataSet)image).set(lornevia.data.dicom.Dicom.imagePositionPatient, new double[] { 0, 0, z });
-                ((DataSet)image).set(lornevia.data.dicom.Dicom.imageOrientationPatient, new double[] { 1, 0, 0, 0, 1, 0 });
+                image.set(lornevia.data.dicom.Dicom.imagePositionPatient, new double[] { 0, 0, z });
+                image.set(lornevia.data.dicom.Dicom.imageOrientationPatient, new double[] { 1, 0, 0, 0, 1, 0 });
                 image.setParent(series);
             }
             lornevia.application.mirror.data.utilities.PhaseSplitter phases = new lornevia.application.mirror.data.utilities.PhaseSplitter(series);

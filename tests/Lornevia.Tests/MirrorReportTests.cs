@@ -66,7 +66,7 @@ namespace Lornevia.Tests
                     line.setAt(lornevia.data.dicom.Dicom.graphicType, 0, "POLYLINE");
                     line.setAt(0x2001109B, 0, 1);
                     annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, line);
-                    ((DataSet)review.presentation(new lornevia.data.DataPoint(0))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
+                    review.presentation(new lornevia.data.DataPoint(0)).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
                 });
                 Form protocol = Ui.Call(() =>
                 {

@@ -373,7 +373,7 @@ namespace Lornevia.Tests
             });
             Func<int, string[]> layers = image => Ui.Call(() =>
             {
-                DataSet presentation = (DataSet)review.presentation(new lornevia.data.DataPoint(image));
+                DataSet presentation = review.presentation(new lornevia.data.DataPoint(image));
                 return Enumerable.Range(0, presentation.sizeOf(lornevia.data.dicom.Dicom.graphicAnnotationSequence, 0))
                     .Select(i => presentation.getDataSetAt(lornevia.data.dicom.Dicom.graphicAnnotationSequence, i).getStringAt(lornevia.data.dicom.Dicom.graphicLayer, 0, "")).ToArray();
             });
@@ -385,7 +385,7 @@ namespace Lornevia.Tests
                         DataSet line = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
                         line.setAt(lornevia.data.dicom.Dicom.graphicLayer, 0, layer);
                         line.add(lornevia.data.dicom.Dicom.graphicObjectSequence, ImagingTests.Graphic("POLYLINE", 2, 2, 5, 6));
-                        ((DataSet)review.presentation(new lornevia.data.DataPoint(image))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, line);
+                        review.presentation(new lornevia.data.DataPoint(image)).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, line);
                     }
             });
             object controls = Ui.Call(() => page.getObjects().get("LayerControls"));
@@ -437,7 +437,7 @@ namespace Lornevia.Tests
                 DataSet graphic = ImagingTests.Graphic("POLYLINE", 2, 2, 6, 5);
                 graphic.setAt(0x2001109B, 0, 1);
                 line.add(lornevia.data.dicom.Dicom.graphicObjectSequence, graphic);
-                ((DataSet)review.presentation(new lornevia.data.DataPoint(1))).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, line);
+                review.presentation(new lornevia.data.DataPoint(1)).add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, line);
                 // The page's lesion manager told that the series' lesions changed (as the image context menu tells it).
                 ((lornevia.application.mirror.imaging.utilities.LesionManager)page.getObjects().get("LesionManager")).updateLesions(review);
             });

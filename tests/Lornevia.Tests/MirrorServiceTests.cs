@@ -75,7 +75,7 @@ namespace Lornevia.Tests
                 Assert.Equal(0, Run("dcmftest", file));
                 DataSet image = Read(file);
                 Assert.Equal(SC, image.getStringAt(Dicom.sopClassUid, 0));
-                Assert.Equal("1.2.826.0.1.7", ((DataSet)((DataNode)image).getParent().getParent()).getStringAt(Dicom.studyInstanceUid, 0));
+                Assert.Equal("1.2.826.0.1.7", ((DataNode)image).getParent().getParent().getStringAt(Dicom.studyInstanceUid, 0));
             }
             Assert.Equal(2, Directory.GetFiles(dir).Length);
         }
@@ -210,14 +210,14 @@ namespace Lornevia.Tests
         {
             Infospace space = ContextBroker.infospace();
             DataNode patient = (DataNode)space.createDataSet(Dicom.Patient);
-            ((DataSet)patient).setAt(Dicom.patientId, 0, "PID2");
-            ((DataSet)patient).setAt(Dicom.patientName, 0, "Doe^Jane");
+            patient.setAt(Dicom.patientId, 0, "PID2");
+            patient.setAt(Dicom.patientName, 0, "Doe^Jane");
             DataNode studyNode = (DataNode)space.createDataSet(Dicom.Study);
-            ((DataSet)studyNode).setAt(Dicom.studyInstanceUid, 0, study);
+            studyNode.setAt(Dicom.studyInstanceUid, 0, study);
             studyNode.setParent(patient);
             DataNode seriesNode = (DataNode)space.createDataSet(Dicom.Series);
-            ((DataSet)seriesNode).setAt(Dicom.seriesInstanceUid, 0, series);
-            ((DataSet)seriesNode).setAt(Dicom.modality, 0, "OT");
+            seriesNode.setAt(Dicom.seriesInstanceUid, 0, series);
+            seriesNode.setAt(Dicom.modality, 0, "OT");
             seriesNode.setParent(studyNode);
             for (int i = 1; i <= images; i++)
             {
@@ -243,7 +243,7 @@ namespace Lornevia.Tests
         private static DataSet Read(string file)
         {
             DataCluster cluster = new DataCluster(ContextBroker.infospace());
-            Assert.Null(((lornevia.util.AsyncResult)new DcmReader().read(cluster, file)).state());
+            Assert.Null(new DcmReader().read(cluster, file).state());
             java.util.Iterator it = cluster.content().iterator();
             return (DataSet)it.next();
         }

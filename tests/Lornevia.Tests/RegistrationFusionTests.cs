@@ -237,7 +237,7 @@ namespace Lornevia.Tests
                 // row y is slice r's value at row y, column 15 - c
                 for (int i = 0; i < 2; i++)
                 {
-                    DataSet image = (DataSet)generator.getOutput().image(new DataPoint(i));
+                    DataSet image = generator.getOutput().image(new DataPoint(i));
                     Assert.Equal(new[] { 8, 16 }, new[] { image.getIntAt(Dicom.rows, 0), image.getIntAt(Dicom.columns, 0) });
                     lornevia.util.AsyncResult result = ((DeferredBulk)image.getAt(Dicom.pixelData, 0)).provide();
                     end = DateTime.Now.AddSeconds(10);

@@ -168,18 +168,18 @@ namespace Lornevia.Tests
             image[4, 8] = 110;
             Image2D result = AnisotropicDiffusion.Run(image, 20, 20, 0.25, AnisotropicDiffusion.Diffusivity.HighLowContrast);
             // the output is stretched to 0..65534: the spike is almost gone from the dark half, the edge stays a step
-            Assert.InRange((int)result[4, 8], 0, 1000);
-            Assert.InRange((int)result[7, 8], 0, 1000);
-            Assert.InRange((int)result[8, 8], 64000, 65534);
-            Assert.InRange((int)result[15, 0], 64000, 65534);
+            Assert.InRange(result[4, 8], 0, 1000);
+            Assert.InRange(result[7, 8], 0, 1000);
+            Assert.InRange(result[8, 8], 64000, 65534);
+            Assert.InRange(result[15, 0], 64000, 65534);
             // a flat image stays flat (all 0)
             Assert.Equal(0, AnisotropicDiffusion.Run(Square(4, 4, 0, 0, 4, 4, 9, 9), 20, 3).Max);
             // through 1 / (1 + (d/k)^2) and Tukey's biweight the spike is smoothed too
             foreach (AnisotropicDiffusion.Diffusivity diffusivity in new[] { AnisotropicDiffusion.Diffusivity.WideSmallerRegions, AnisotropicDiffusion.Diffusivity.Biweight })
             {
                 result = AnisotropicDiffusion.Run(image, 20, 20, 0.25, diffusivity);
-                Assert.InRange((int)result[4, 8], 0, 2000);
-                Assert.InRange((int)result[15, 0], 64000, 65534);
+                Assert.InRange(result[4, 8], 0, 2000);
+                Assert.InRange(result[15, 0], 64000, 65534);
             }
         }
 

@@ -35,7 +35,7 @@ namespace Lornevia.Tests
                 AppFixture.Context.clearData();
                 AppFixture.Context.loadData(new[] { file });
             });
-            return (DataSet)Assert.Single(AppFixture.Items<DataNode>(AppFixture.Context.getSource().content()));
+            return Assert.Single(AppFixture.Items<DataNode>(AppFixture.Context.getSource().content()));
         }
 
         /// <summary>

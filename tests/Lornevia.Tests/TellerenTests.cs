@@ -119,7 +119,7 @@ namespace Lornevia.Tests
             Func<double> width = () => OnUi(() =>
             {
                 DataView shown = (DataView)Viewer(started).port("#DataPort").pin(0).wire();
-                return ((DataSet)shown.presentation(shown.image(Viewer(started).cell(0).getDataPoint()))).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0);
+                return shown.presentation(shown.image(Viewer(started).cell(0).getDataPoint())).getDataSetAt(lornevia.data.dicom.Dicom.softcopyVoiLutSequence, 0).getDoubleAt(lornevia.data.dicom.Dicom.windowWidth, 0);
             });
             // Window/level first, the image's cell taking the focus as a click gives it: the lesion controls number the
             // next lesion for window/level (none), then follow the change to RECIST.
@@ -169,7 +169,7 @@ namespace Lornevia.Tests
             Func<double> width = () => OnUi(() =>
             {
                 DataView shown = (DataView)Viewer(started).port("#DataPort").pin(0).wire();
-                DataSet area = ((DataSet)shown.presentation(shown.image(Viewer(started).cell(0).getDataPoint()))).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, null);
+                DataSet area = shown.presentation(shown.image(Viewer(started).cell(0).getDataPoint())).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, null);
                 return area == null ? 64 : lornevia.imaging.GeomTrafo.getBRHC(area).getX() - lornevia.imaging.GeomTrafo.getTLHC(area).getX() + 1;
             });
             Assert.Equal(64, width(), 3);
@@ -497,7 +497,7 @@ namespace Lornevia.Tests
             OnUi(() =>
             {
                 // A line on the review page's image, in the current user's layer, as the drawing tools leave it.
-                DataSet presentation = (DataSet)Review(started).presentation(Review(started).image(new DataPoint(0)));
+                DataSet presentation = Review(started).presentation(Review(started).image(new DataPoint(0)));
                 DataSet annotation = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
                 annotation.setAt(NetContext.GRAPHIC_CREATED_BY, 0, "MEASURE@alice");
                 DataSet line = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Graphic);
@@ -525,7 +525,7 @@ namespace Lornevia.Tests
             Load(started);
             OnUi(() =>
             {
-                DataSet presentation = (DataSet)Review(started).presentation(Review(started).image(new DataPoint(0)));
+                DataSet presentation = Review(started).presentation(Review(started).image(new DataPoint(0)));
                 DataSet annotation = presentation.getDataSetAt(NetContext.GRIPH_ANOTATION, 0, null);
                 Assert.Equal("MEASURE@alice", annotation.getStringAt(NetContext.GRAPHIC_CREATED_BY, 0, ""));
                 DataSet line = annotation.getDataSetAt(lornevia.data.dicom.Dicom.graphicObjectSequence, 0, null);
@@ -573,7 +573,7 @@ namespace Lornevia.Tests
             Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             try
             {
-                DataSet read = (DataSet)lornevia.application.telleren.net.imaging.utilities.AIMUtils.createPresentationStateFromAim(aim);
+                DataSet read = lornevia.application.telleren.net.imaging.utilities.AIMUtils.createPresentationStateFromAim(aim);
                 DataSet readLine = read.getDataSetAt(0x00700001, 0, null).getDataSetAt(lornevia.data.dicom.Dicom.graphicObjectSequence, 0, null);
                 Assert.Equal(new float[] { 0.5f, 1, 2.5f, 2 }, (float[])readLine.get(lornevia.data.dicom.Dicom.graphicData).toArray());
             }

@@ -292,7 +292,7 @@ namespace Lornevia.Tests
                 ProtocolBrowser protocols = new ProtocolBrowser();
                 protocols.port(BaseBrowser.PROTOCOL).connect(protocol);
                 protocols.setModel(ContextBroker.infospace().createDataSet(Config.Element));
-                ((DataSet)((DataEntity)protocols.getModel()).select(".//config:Property[config:name='#modality']")[0]).setAt(Config.value, 0, "CT");
+                ((DataSet)protocols.getModel().select(".//config:Property[config:name='#modality']")[0]).setAt(Config.value, 0, "CT");
                 TreeView protocolTree = ((Control)protocols.getControl()).Controls.OfType<TreeView>().Single();
                 Assert.Equal(new[] { "CT", "new protocol", "new tissue" }, Texts(protocolTree.Nodes));
                 form.Close();
@@ -342,7 +342,7 @@ namespace Lornevia.Tests
                 protocol.createImage("MR", true);
                 ProtocolBrowser protocols = new ProtocolBrowser();
                 protocols.setModel(ContextBroker.infospace().createDataSet(Config.Element));
-                ((DataSet)((DataEntity)protocols.getModel()).select(".//config:Property[config:name='#modality']")[0]).setAt(Config.value, 0, "MR");
+                ((DataSet)protocols.getModel().select(".//config:Property[config:name='#modality']")[0]).setAt(Config.value, 0, "MR");
                 protocols.port(BaseBrowser.PROTOCOL).connect(protocol);
                 TreeView protocolTree = ((Control)protocols.getControl()).Controls.OfType<TreeView>().Single();
                 Assert.Equal(new[] { "MR", "new protocol", "new tissue" }, Texts(protocolTree.Nodes));
