@@ -130,7 +130,7 @@ namespace Lornevia.Tests
 
             DataNode image = ReadImage(jpeg);
             Bulk before = image.getBulkAt(0x7FE00010, 0, null);
-            java.lang.IllegalStateException error = Assert.IsType<java.lang.IllegalStateException>(Transcode(image));
+            Assert.IsType<java.lang.IllegalStateException>(Transcode(image));
             Assert.Same(before, image.getBulkAt(0x7FE00010, 0, null));
         }
     }
