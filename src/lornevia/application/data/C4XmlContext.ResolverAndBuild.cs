@@ -23,8 +23,7 @@ namespace lornevia.application.data
 					resolver = new C4XmlReader.Resolver();
 				}
 			}
-			C4XmlReader.Resolver var_return_getResolver = resolver;
-			return var_return_getResolver;
+			return resolver;
 		}
 
 		/// <summary>Returns a C4 XML document representing the specified cluster properties.

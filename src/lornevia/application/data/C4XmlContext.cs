@@ -30,8 +30,7 @@ namespace lornevia.application.data
 			{
 				tags = new int[]{528432, 528446, 524321, 2621521, 2621488, 524296, 2625617, 2625616, 2101313, 2625618, 2625619, 2625620};
 			}
-			int[] var_return_getTags = tags;
-			return var_return_getTags;
+			return tags;
 		}
 		
 		/// <summary>Sets the writer metadata element tag attributes.</summary>
@@ -57,8 +56,7 @@ namespace lornevia.application.data
 					writer.append(t[i]);
 				}
 			}
-			C4XmlWriter var_return_getWriter = writer;
-			return var_return_getWriter;
+			return writer;
 		}
 		
 		/// <summary>Sets the component within this service, of type C4XmlWriter</summary>
@@ -117,8 +115,7 @@ namespace lornevia.application.data
 		public virtual C4XmlReader.Resolver setResolver(C4XmlReader.Resolver resolver)
 		{
 			this.resolver = resolver;
-			C4XmlReader.Resolver var_return_setResolver = resolver;
-			return var_return_setResolver;
+			return resolver;
 		}
 		
 		/// <summary>Sets the DataCluster properties to reflect the CDM metadata and relational properties.
@@ -201,8 +198,7 @@ namespace lornevia.application.data
 		/// <exception cref="IllegalArgumentException">If the cluster contains no code nodes.</exception>
 		public virtual System.String build(DataCluster cluster)
 		{
-			System.String var_return_build = build(cluster, null);
-			return var_return_build;
+			return build(cluster, null);
 		}
 
 		/// <returns>The application wide instance, bound on first use.</returns>
@@ -214,8 +210,7 @@ namespace lornevia.application.data
 				// reused.
 				ContextBroker.supersede("@Application.C4XmlContext", new C4XmlContext());
 			}
-			C4XmlContext var_return_getInstance = (C4XmlContext) ContextBroker.bindToObject("@Application.C4XmlContext");
-			return var_return_getInstance;
+			return (C4XmlContext) ContextBroker.bindToObject("@Application.C4XmlContext");
 		}
 
 		public virtual System.Object MemberwiseClone()
@@ -298,20 +293,17 @@ namespace lornevia.application.data
 			public virtual bool render(DataNode host, ProgressiveBulk bulk)
 			{
 				// Always returns true, for every host and bulk.
-				bool var_return_render = true;
-				return var_return_render;
+				return true;
 			}
 			
 			public virtual Postmaster postmaster()
 			{
-				Postmaster var_return_postmaster = (Postmaster) ContextBroker.bindToObject("#Postmaster");
-				return var_return_postmaster;
+				return (Postmaster) ContextBroker.bindToObject("#Postmaster");
 			}
 			
 			public virtual Executor executor()
 			{
-				Executor var_return_executor = Platform.executor();
-				return var_return_executor;
+				return Platform.executor();
 			}
 			
 			public ProgressiveRelay(C4XmlContext enclosing_instance)

@@ -23,8 +23,7 @@ namespace lornevia.application.data
 		{
 			// Plain accessor; changing the flag goes through setOffsetVector so the cached writer
 			// is rebuilt.
-			bool var_return_getOffsetVector = offsetVector;
-			return var_return_getOffsetVector;
+			return offsetVector;
 		}
 		
 		/// <summary>Sets whether the writer should use cluster offsets.</summary>
@@ -44,8 +43,7 @@ namespace lornevia.application.data
 			{
 				tags = new int[]{528432, 528446, 524321, 2621521, 2621488, 524296, 2625617, 2625616, 2101313, 2625618, 2625619, 2625620};
 			}
-			int[] var_return_getTags = tags;
-			return var_return_getTags;
+			return tags;
 		}
 		
 		/// <summary>Sets the writer metadata element tag attributes.</summary>
@@ -74,8 +72,7 @@ namespace lornevia.application.data
 				}
 				writer.offsetVector(getOffsetVector());
 			}
-			CdmWriter var_return_getWriter = writer;
-			return var_return_getWriter;
+			return writer;
 		}
 		
 		/// <summary>Sets the component within this service, of type CdmWriter</summary>
@@ -97,8 +94,7 @@ namespace lornevia.application.data
 				// the cached schema sees the new entries.
 				schema = new Base64Schema(patientCharsetMap);
 			}
-			CdmReader.CdmSchema var_return_getSchema = schema;
-			return var_return_getSchema;
+			return schema;
 		}
 		
 		/// <summary>Sets the CDM schema for this context.
@@ -124,8 +120,7 @@ namespace lornevia.application.data
 				// Built once on first use and shared by every later load.
 				resolver = new CdmDeferredBulk.Resolver(new DataLoader());
 			}
-			CdmReader.Resolver var_return_getResolver = resolver;
-			return var_return_getResolver;
+			return resolver;
 		}
 		
 		/// <summary>Sets the bulk data resolver.
@@ -137,8 +132,7 @@ namespace lornevia.application.data
 		public virtual CdmReader.Resolver setResolver(CdmReader.Resolver resolver)
 		{
 			this.resolver = resolver;
-			CdmReader.Resolver var_return_setResolver = resolver;
-			return var_return_setResolver;
+			return resolver;
 		}
 		
 		/// <summary>Sets the DataCluster properties to reflect the CDM metadata and relational properties.
@@ -271,8 +265,7 @@ namespace lornevia.application.data
 		/// <exception cref="IllegalArgumentException">If the cluster contains no code nodes.</exception>
 		public virtual System.String build(DataCluster cluster)
 		{
-			System.String var_return_build = build(cluster, null);
-			return var_return_build;
+			return build(cluster, null);
 		}
 
 		/// <returns>The application wide instance, bound on first use with the preferred offset vector setting.</returns>
@@ -286,8 +279,7 @@ namespace lornevia.application.data
 				instance.setOffsetVector(Preference.getBoolean(ObjectImpl.getClass(instance), "OffsetVector", false));
 				ContextBroker.supersede("@Application.CdmContext", instance);
 			}
-			CdmContext var_return_getInstance = (CdmContext) ContextBroker.bindToObject("@Application.CdmContext");
-			return var_return_getInstance;
+			return (CdmContext) ContextBroker.bindToObject("@Application.CdmContext");
 		}
 
 		public CdmContext()

@@ -47,8 +47,7 @@ namespace lornevia.application.core.utilities
             public override System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object tempClone = base.MemberwiseClone();
-                return tempClone;
+                return base.MemberwiseClone();
             }
 		}
         /// <summary>
@@ -97,18 +96,15 @@ namespace lornevia.application.core.utilities
         }
         virtual public System.String getText()
 		{
-			System.String ret_Renamed = text;
-			return ret_Renamed;
+			return text;
 		}
 		virtual public ID getID()
 		{
-			ID ret_Renamed = id;
-			return ret_Renamed;
+			return id;
 		}
 		virtual public Map getExtras()
 		{
-			Map ret_Renamed = extras;
-			return ret_Renamed;
+			return extras;
 		}
 		/// <summary>
 		/// Produces "text ( &lt;MessageID tag&gt; = 3; &lt;key tag&gt; = value;)". Each tag comes
@@ -166,8 +162,7 @@ namespace lornevia.application.core.utilities
         public new virtual System.Object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            System.Object tempClone = base.MemberwiseClone();
-            return tempClone;
+            return base.MemberwiseClone();
         }
 
         /// <summary>
@@ -201,14 +196,12 @@ namespace lornevia.application.core.utilities
 			public new virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object tempClone = base.MemberwiseClone();
-				return tempClone;
+				return base.MemberwiseClone();
 			}
 			
 			public override System.String ToString()
 			{
-				System.String temp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return temp;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		/// <summary>
@@ -236,14 +229,12 @@ namespace lornevia.application.core.utilities
 			public new virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object tempClone = base.MemberwiseClone();
-				return tempClone;
+				return base.MemberwiseClone();
 			}
 			
 			public override System.String ToString()
 			{
-				System.String temp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return temp;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -32,14 +32,12 @@ namespace lornevia.application.core.utilities
 		public new virtual System.Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object tempClone = base.MemberwiseClone();
-			return tempClone;
+			return base.MemberwiseClone();
 		}
 		
 		public override System.String ToString()
 		{
-			System.String temp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return temp;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -52,8 +52,7 @@ namespace lornevia.application.core.utilities
         public new virtual System.Object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            System.Object tempClone = base.MemberwiseClone();
-            return tempClone;
+            return base.MemberwiseClone();
         }
 
         protected override void Dispose(bool disposing)
@@ -218,14 +217,12 @@ namespace lornevia.application.core.utilities
             public new System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object tempClone = base.MemberwiseClone();
-                return tempClone;
+                return base.MemberwiseClone();
             }
 
             public override System.String ToString()
             {
-                System.String temp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return temp;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
         

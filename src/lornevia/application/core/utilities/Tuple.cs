@@ -46,14 +46,12 @@ namespace lornevia.application.core.utilities
         public new virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object tempClone = base.MemberwiseClone();
-            return tempClone;
+            return base.MemberwiseClone();
         }
 
         public override string ToString()
         {
-            string temp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return temp;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

@@ -792,8 +792,7 @@ namespace lornevia.application.imaging.interactors
             public virtual bool belongs(DataSet dataset,
                            DataSet parent)
             {
-                bool tempvar = true;
-                return tempvar;
+                return true;
             }
 
         }

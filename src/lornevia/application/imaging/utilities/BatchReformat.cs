@@ -88,8 +88,7 @@ namespace lornevia.application.imaging.utilities {
         public System.Object MemberwiseClone()
         {
             ObjectImpl.clone((System.Object)this);
-            System.Object tempObjectImplClone = base.MemberwiseClone();
-            return tempObjectImplClone;
+            return base.MemberwiseClone();
         }
 		
         /// <summary>
@@ -972,15 +971,13 @@ namespace lornevia.application.imaging.utilities {
             public object MemberwiseClone()
             {
                 ObjectImpl.clone((System.Object)this);
-                System.Object tempObjectImplClone = base.MemberwiseClone();
-                return tempObjectImplClone;
+                return base.MemberwiseClone();
             }
 			
             [JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String tempObjecttoString = ObjectImpl.jloToString((System.Object) this);
-                return tempObjecttoString;
+                return ObjectImpl.jloToString((System.Object) this);
             }
         }
         
@@ -1028,15 +1025,13 @@ namespace lornevia.application.imaging.utilities {
             public object MemberwiseClone()
             {
                 ObjectImpl.clone((System.Object)this);
-                System.Object tempObjectImplClone = base.MemberwiseClone();
-                return tempObjectImplClone;
+                return base.MemberwiseClone();
             }
 			
             [JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String tempObjecttoString = ObjectImpl.jloToString((System.Object) this);
-                return tempObjecttoString;
+                return ObjectImpl.jloToString((System.Object) this);
             }
         }
         
@@ -1059,15 +1054,13 @@ namespace lornevia.application.imaging.utilities {
             public object MemberwiseClone()
             {
                 ObjectImpl.clone((System.Object)this);
-                System.Object tempObjectImplClone = base.MemberwiseClone();
-                return tempObjectImplClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String tempObjecttoString = ObjectImpl.jloToString((System.Object) this);
-                return tempObjecttoString;
+                return ObjectImpl.jloToString((System.Object) this);
             }
         }
     }

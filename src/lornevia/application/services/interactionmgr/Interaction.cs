@@ -64,8 +64,7 @@ namespace lornevia.application.services.interactionmgr
 		}
 		
 		public virtual bool enabled() {
-			bool enabled_new = n;
-			return enabled_new;
+			return n;
 		}
 		
 		/// <summary>
@@ -78,9 +77,7 @@ namespace lornevia.application.services.interactionmgr
 			if (viewer != default(Viewer)) {
 				for (java.util.Iterator iterator = ((lornevia.core.Portal) viewer).port("#InteractorPort").pins().iterator(); iterator.hasNext(); ) {
 					System.Object o = ((lornevia.core.Pin)iterator.next()).wire();
-					System.Object tempObject;
-					tempObject = o;
-					System.Type type = tempObject.GetType();
+					System.Type type = o.GetType();
 					if (type.FullName.Equals(klass)) {
 						kernelInteractor = (KernelInteractor) o;
 						break;
@@ -92,8 +89,7 @@ namespace lornevia.application.services.interactionmgr
 		}
 		
 		public virtual System.String getKlass() {
-			System.String getKlass_new = klass;
-			return getKlass_new;
+			return klass;
 		}
 		
 		/// <summary>
@@ -107,13 +103,11 @@ namespace lornevia.application.services.interactionmgr
 		}
 		
 		public virtual DataSet getModel() {
-			DataSet getModel_new = interactionModel;
-			return getModel_new;
+			return interactionModel;
 		}
 		
 		public virtual KernelInteractor getInteractor() {
-			KernelInteractor getInteractor_new = interactor;
-			return getInteractor_new;
+			return interactor;
 		}
 	}
 }

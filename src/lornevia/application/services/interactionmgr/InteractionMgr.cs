@@ -57,19 +57,15 @@ namespace lornevia.application.services.interactionmgr
 					System.Threading.Monitor.Exit(lockObject);
 				}
 			}
-			LocaleResourceManager getLrmInstance_ret = lrm[0];
-			return getLrmInstance_ret;
+			return lrm[0];
 		}
 		
 		public static InteractionMgr getGlobalInstance() {
-			InteractionMgr tempInteractionManagerReference;
-			tempInteractionManagerReference = globalInstance;
-			return tempInteractionManagerReference;
+			return globalInstance;
 		}
 		
 		public virtual InteractionMgr.InteractionFactory getInteractionFactory() {
-			InteractionMgr.InteractionFactory getInteractionFactory_new = new InteractionMgr.InteractionFactory(this);
-			return getInteractionFactory_new;
+			return new InteractionMgr.InteractionFactory(this);
 		}
 		
 		public virtual void  start() {
@@ -132,8 +128,7 @@ namespace lornevia.application.services.interactionmgr
 					}
 				}
 			}
-			System.String getStartEvent_ret = startEvent;
-			return getStartEvent_ret;
+			return startEvent;
 		}
 		
 		public sealed class Infoset {

@@ -29,8 +29,7 @@ namespace lornevia.application.services.logger
 		/// necessarily a Logger4n.
 		/// </summary>
 		public static Logger getRootLoggerInstance() {
-			Logger getRootLoggerInstance_ret = LoggerBase.getRootLoggerInstance();
-			return getRootLoggerInstance_ret;
+			return LoggerBase.getRootLoggerInstance();
 		}
 		/// <summary>
 		/// Caches one wrapper per name under the shared loggers lock. The check and the insert
@@ -51,8 +50,7 @@ namespace lornevia.application.services.logger
 					result = new Logger4n(((log4net.Core.ILoggerWrapper) ilog).Logger);
 					LoggerBase.loggers.put(name,result);
 				}
-				Logger getLogger_ret = result;
-				return getLogger_ret;
+				return result;
 			}
 			finally {
 				System.Threading.Monitor.Exit(lockObject);
@@ -75,8 +73,7 @@ namespace lornevia.application.services.logger
 		public override Logger.Level getLevel() {
 			Logger4n tempLogger4n;
 			tempLogger4n = this;
-			Logger.Level getLevel_ret = tempLogger4n.getLoggerLevel((log4net.Repository.Hierarchy.Logger) inner);
-			return getLevel_ret;
+			return tempLogger4n.getLoggerLevel((log4net.Repository.Hierarchy.Logger) inner);
 		}
 		/// <summary>
 		/// The mapping must stay the inverse of levelToLoggerLevel: PERFORMANCE goes to Trace and
