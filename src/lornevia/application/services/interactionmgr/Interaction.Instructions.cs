@@ -9,13 +9,13 @@ namespace lornevia.application.services.interactionmgr
 		/// </summary>
 		public virtual void enable()
 		{
-			n = true;
+			isEnabled = true;
 			apply(enableInteractionInstructions);
 		}
 
 		public virtual void disable()
 		{
-			n = false;
+			isEnabled = false;
 			apply(disableInteractionInstructions);
 		}
 

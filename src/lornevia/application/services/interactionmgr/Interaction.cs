@@ -13,7 +13,7 @@ namespace lornevia.application.services.interactionmgr
 		private System.String klass;
 		private KernelInteractor interactor;
 		private Viewer viewer;
-		private bool n;
+		private bool isEnabled;
 		private DataSet interactionModel;
 		public java.util.HashMap enableInteractionInstructions;
 		public java.util.HashMap disableInteractionInstructions;
@@ -23,7 +23,7 @@ namespace lornevia.application.services.interactionmgr
 		/// by the two calls that follow.
 		/// </summary>
 		public Interaction(KernelInteractor i_interactor,DataSet i_interactionModel) {
-			n = false;
+			isEnabled = false;
 			enableInteractionInstructions = new java.util.HashMap();
 			disableInteractionInstructions = new java.util.HashMap();
 			interactor = i_interactor;
@@ -64,7 +64,7 @@ namespace lornevia.application.services.interactionmgr
 		}
 		
 		public virtual bool enabled() {
-			return n;
+			return isEnabled;
 		}
 		
 		/// <summary>
