@@ -20,7 +20,7 @@ namespace lornevia.application.data
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/Clearable;")]
 	public class DataSourceViewlet:DataSource, Clearable
 	{
-		private Infospace bl = null;
+		private Infospace infospaceInstance = null;
 		
         /// <summary>
         /// This object contains an ordered list of nodes that
@@ -54,12 +54,12 @@ namespace lornevia.application.data
 			// commonInitialize must run before the definition lookups, because the lists and maps
 			// must exist before any later call uses them.
 			DataSourceViewlet z = this;
-			bl = ContextBroker.infospace();
+			infospaceInstance = ContextBroker.infospace();
 			z.commonInitialize();
-            rootDef = bl.getDataSetDefinition(Dicom.Root);
-            frameDef = bl.getDataSetDefinition(Dicom.Frame);
-            imageDef = bl.getDataSetDefinition(Dicom.Image);
-            seriesDef = bl.getDataSetDefinition(Dicom.Series);
+            rootDef = infospaceInstance.getDataSetDefinition(Dicom.Root);
+            frameDef = infospaceInstance.getDataSetDefinition(Dicom.Frame);
+            imageDef = infospaceInstance.getDataSetDefinition(Dicom.Image);
+            seriesDef = infospaceInstance.getDataSetDefinition(Dicom.Series);
 		} //method lornevia.application.data.DataSourceViewlet
 		
         /// <summary>
@@ -69,12 +69,12 @@ namespace lornevia.application.data
 		public DataSourceViewlet(Infospace inInfospace)
 		{
 			DataSourceViewlet z = this;
-			bl = inInfospace;
+			infospaceInstance = inInfospace;
 			z.commonInitialize();
-            rootDef = bl.getDataSetDefinition(Dicom.Root);
-            frameDef = bl.getDataSetDefinition(Dicom.Frame);
-            imageDef = bl.getDataSetDefinition(Dicom.Image);
-            seriesDef = bl.getDataSetDefinition(Dicom.Series);
+            rootDef = infospaceInstance.getDataSetDefinition(Dicom.Root);
+            frameDef = infospaceInstance.getDataSetDefinition(Dicom.Frame);
+            imageDef = infospaceInstance.getDataSetDefinition(Dicom.Image);
+            seriesDef = infospaceInstance.getDataSetDefinition(Dicom.Series);
 		} //method lornevia.application.data.DataSourceViewlet
 		
         /// <summary>
@@ -94,7 +94,7 @@ namespace lornevia.application.data
         /// </summary>
 		public override Infospace infospace()
 		{
-			return bl;
+			return infospaceInstance;
 		} //method infospace
 		
         /// <summary>
