@@ -31,7 +31,7 @@ namespace lornevia.application.data
         /// being posted.
         /// </summary>
         private bool posted;
-        private ImagingContext bw;
+        private ImagingContext imagingContextCache;
 
         public  const String MODEL = "#ModelPort";
         public const String INPUT = "#InputPort";
@@ -85,11 +85,11 @@ namespace lornevia.application.data
         private ImagingContext context()
         {
             // The imaging context is looked up on first use and kept for later calls.
-            if (this.bw == null)
+            if (this.imagingContextCache == null)
             {
-                this.bw = (ImagingContext)ContextBroker.bindToObject("#ImagingContext");
+                this.imagingContextCache = (ImagingContext)ContextBroker.bindToObject("#ImagingContext");
             }
-            ImagingContext imagingContext = this.bw;
+            ImagingContext imagingContext = this.imagingContextCache;
             return imagingContext;
         }
 
