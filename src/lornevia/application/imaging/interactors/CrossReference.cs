@@ -544,12 +544,12 @@ namespace lornevia.application.imaging.interactors {
             #region Shadow Variables
             
             [EditorBrowsable(EditorBrowsableState.Never), JavaFlags(32770)]
-            private CrossReference hs;
+            private CrossReference outer;
             #endregion
             #region Methods
             
             private MODE(CrossReference A_1) {
-                this.hs = A_1;
+                this.outer = A_1;
                 if ((A_1 == null)) {
                     ObjectImpl.getClass(A_1);
                 }
