@@ -319,7 +319,7 @@ public class DefineBatch : KernelInteractor
     {
         public AnonymousStateChangeListener(DefineBatch enclosingInstance)
         {
-            mw = enclosingInstance;
+            outer = enclosingInstance;
             if (enclosingInstance == null)
             {
                 // The field is assigned before this check, but the throw still stops a listener
@@ -345,18 +345,18 @@ public class DefineBatch : KernelInteractor
                             // The annotation is left bound here; the next click on the same frame
                             // adds to its existing layer, so the point count starts from that
                             // layer's markers rather than from zero.
-                            mw.points = new Point2D[0];
-                            mw.prevPoint = null;
+                            outer.points = new Point2D[0];
+                            outer.prevPoint = null;
                         }
                         else
                         {
-                            mw.deleteGraphicAnnotation();
+                            outer.deleteGraphicAnnotation();
                         }
                     }
                 }
             }
         }
-        private DefineBatch mw;
+        private DefineBatch outer;
     }
 
     ///
