@@ -19,7 +19,7 @@ namespace lornevia.application.imaging.interactors
         private lornevia.application.core.interfaces.Logger bpLogger;
         private int lastMouseYCoord;
         private double planeIncrement;
-        private double ig = 0;
+        private double gesturePriority = 0;
 
 		public MPRPlane() 
         {
@@ -82,7 +82,7 @@ namespace lornevia.application.imaging.interactors
                     }
 
                     // Raised priority lasts only for the gesture; #stop sets it back to 0.
-                    planePriority(ig);
+                    planePriority(gesturePriority);
 
                     // Type 5 only records the starting row, and the plane moves on later #continue
                     // events.
