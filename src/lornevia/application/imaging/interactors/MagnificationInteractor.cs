@@ -48,7 +48,7 @@ namespace lornevia.application.imaging.interactors
 		private Viewer magnifyingGlassViewer;
 		
 		/// <summary>The resource provider for cursors </summary>
-		private ResourceProvider rp;
+		private ResourceProvider resourceProvider;
 		
 		/// <summary>Text specification for dynamic magnifying glass zoom </summary>
 		private DataSet zoomText;
@@ -121,7 +121,7 @@ namespace lornevia.application.imaging.interactors
 			magnifyingGlass = null;
 			magnifyingGlassViewer = null;
 			// Can yield null; start then leaves the glass cursor null instead of looking it up.
-			rp = (ResourceProvider) ContextBroker.bindToObject("#ResourceManager");
+			resourceProvider = (ResourceProvider) ContextBroker.bindToObject("#ResourceManager");
 			mouseEventSink = new MouseEventListener(this);
 			absorber = new PropertyAbsorber(this);
 		}
@@ -545,7 +545,7 @@ namespace lornevia.application.imaging.interactors
             ((Portal)magnifyingGlassViewer).port("#InteractorPort").connect("MI2", this);
 			reset();
 			System.String newCursor = queryCursor(null);
-			System.Object cursor = (rp == null)?null:rp.getObject(newCursor);
+			System.Object cursor = (resourceProvider == null)?null:resourceProvider.getObject(newCursor);
 			glassCursor = cursor;
 			magnifyingGlass.setCursor(glassCursor);
 			// A refused source viewer returns before magEngaged is set, so later phases are
