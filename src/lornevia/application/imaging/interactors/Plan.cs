@@ -765,7 +765,7 @@ namespace lornevia.application.imaging.interactors
         }
 
 
-        private bool ih = false;
+        private bool hasCurrentSlice = false;
         private void onModelChanged(DataSet source, lornevia.data.model.StateChangeEvent @event)
         {
             for (int i = 0; i < @event.size(); i++)
@@ -786,7 +786,7 @@ namespace lornevia.application.imaging.interactors
                         String mode = source.getStringAt(0x40075000, 0, "");
                         if (mode.Equals("#updateCurrency", StringComparison.OrdinalIgnoreCase))
                         {
-                            ih = updateCurrency();
+                            hasCurrentSlice = updateCurrency();
                         }
                     }
                 }
