@@ -110,7 +110,7 @@ namespace lornevia.application.imaging.utilities
 			pinNameToGroupName = new java.util.HashMap();
 			submitters = new java.util.HashMap();
 			imagesForRenderFinish = new java.util.HashMap();
-			ki = false;
+			resultsUpdating = false;
 			
 			logger = Log.getLogger(this);
 			postmaster = (Postmaster)((ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext")).get("#Postmaster");
@@ -369,7 +369,7 @@ namespace lornevia.application.imaging.utilities
 		/////////////////////// actually calculating value and setting text ////////////////
 		private bool individualResults;
 		private int requests;
-		private bool ki;
+		private bool resultsUpdating;
 		
 		private void calculateHotSpotValueForPin(string pinName)
 		{
@@ -751,7 +751,7 @@ namespace lornevia.application.imaging.utilities
 		}
 
 		/// <summary>
-		/// Brackets the writes to the group and member results. ki is raised before beginUpdate, so
+		/// Brackets the writes to the group and member results. resultsUpdating is raised before beginUpdate, so
 		/// the result-change events fired while the datasets update are accepted by modelSinkClass.
 		/// It is cleared only after endUpdate, so events flushed at that point are still accepted.
 		/// Changing this order makes modelSinkClass throw AppIllegalStateException for this
@@ -761,7 +761,7 @@ namespace lornevia.application.imaging.utilities
 		{
 			if (updating)
 			{
-				this.ki = true;//let the datasets update
+				this.resultsUpdating = true;//let the datasets update
 			}
 			for (int i = 0; i < datasets.Length; i++)
 			{
@@ -772,7 +772,7 @@ namespace lornevia.application.imaging.utilities
 			}
 			if (!updating)
 			{
-				this.ki = false;//make sure the datasets can no longer update
+				this.resultsUpdating = false;//make sure the datasets can no longer update
 			}
 		}
 
@@ -1115,7 +1115,7 @@ namespace lornevia.application.imaging.utilities
 						else if (attribute == Model.Group.result || attribute == Model.Group.resultError)
 						{
 							// this software updates the result
-							if (!__enclosingInstance.ki)
+							if (!__enclosingInstance.resultsUpdating)
 							{
 								// if the result has been updated, this is not allowed
 								throw new AppIllegalStateException("Results cannot be modified externally.");
