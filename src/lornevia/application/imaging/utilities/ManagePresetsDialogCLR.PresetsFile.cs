@@ -20,7 +20,7 @@ namespace lornevia.application.imaging.utilities
 		{
 			lock (EMPTY_PRESETS)
 			{
-				if (km == null)
+				if (presetsDocument == null)
 				{
 					String location = Preference.getString(klass, CONFIG_FILE_PREFERENCE, CONFIG_FILE_DEFAULT);
 					java.io.Reader reader = Preference.getReader(klass, location);
@@ -36,7 +36,7 @@ namespace lornevia.application.imaging.utilities
 						XmlReaderSettings settings = new XmlReaderSettings();
 						settings.DtdProcessing = DtdProcessing.Parse;
 						doc.Load(XmlReader.Create(new System.IO.StringReader(text.ToString()), settings));
-						km = doc;
+						presetsDocument = doc;
 					}
 					finally
 					{
@@ -44,7 +44,7 @@ namespace lornevia.application.imaging.utilities
 					}
 					fileName = location.StartsWith("urn:") ? location.Substring(location.LastIndexOf('/') + 1) : location;
 				}
-				return km;
+				return presetsDocument;
 			}
 		}
 

@@ -18,10 +18,10 @@ namespace lornevia.application.imaging.utilities
 			"lornevia.application.WLpresets.xml";
 	
 		/// <summary>
-		/// Shared across all dialog instances. deletePreset saves to fileName and reads from km.
+		/// Shared across all dialog instances. deletePreset saves to fileName and reads from presetsDocument.
 		/// </summary>
 		private static string fileName;
-		private static XmlDocument km;
+		private static XmlDocument presetsDocument;
 		/// <summary>
 		/// One-element array so the lazy singleton has a stable object to lock on.
 		/// </summary>
@@ -48,7 +48,7 @@ namespace lornevia.application.imaging.utilities
 
 		private static XmlDocument xmlDoc() 
 		{
-			return km;
+			return presetsDocument;
 		}
 
 		/// <summary>
