@@ -237,7 +237,7 @@ public Ports(){
 }
 [JavaFlags(0x39)]
 public sealed partial class Model{
-private static DataSet mb;
+private static DataSet templateDataSet;
 public static readonly int maximum=getTag("maximum");
 public static readonly int current=getTag("current");
 public static readonly int pagesize=getTag("pagesize");
@@ -248,11 +248,11 @@ public static readonly int enabled=getTag("enabled");
 /// </summary>
 public static DataSet template(){
 lock (ClassLiteral.FromType(typeof(Model))){
-if (mb==null){
-mb=ContextBroker.infospace().createDataSet(Infoset.prefix+":Scroller");
+if (templateDataSet==null){
+templateDataSet=ContextBroker.infospace().createDataSet(Infoset.prefix+":Scroller");
 }
 }
-return (DataSet)mb.copy();
+return (DataSet)templateDataSet.copy();
 }
 private static int getTag(string name){
 int tag=Infoset.instance.getAttributeDefinition(name).getTag();
