@@ -77,15 +77,15 @@ namespace lornevia.application.imaging.viewer
          public static lornevia.data.model.DataSet template()
          {
             // Callers get a copy, so changing the returned template never alters the shared
-            // prototype in me.
-            lornevia.data.model.DataSet _Rettype31 = (lornevia.data.model.DataSet) me.copy();
+            // prototype in templateDataSet.
+            lornevia.data.model.DataSet _Rettype31 = (lornevia.data.model.DataSet) templateDataSet.copy();
             return _Rettype31;
          }
          
          /// <summary>
          /// Shared prototype data set that template() copies, read like the viewer's template.
          /// </summary>
-         private static readonly DataSet me = lornevia.util.LocaleResourceManager.getTemplate(klass(), "MultiViewer.model", "MultiViewer.graft", "multiviewer.xml");
+         private static readonly DataSet templateDataSet = lornevia.util.LocaleResourceManager.getTemplate(klass(), "MultiViewer.model", "MultiViewer.graft", "multiviewer.xml");
          
          public Model()
          {
