@@ -30,7 +30,7 @@ namespace lornevia.application.imaging.viewer
     #region Copied Java members
         private List viewers;
         private MultiViewer multiViewer;
-        private Context mg;
+        private Context viewerContext;
         private LayoutEngine layout;
         private string outline;
         private ArrayList portalListeners;
@@ -47,7 +47,7 @@ namespace lornevia.application.imaging.viewer
         {
             this.viewers = new ArrayList();
             this.multiViewer = multiViewer;
-            this.mg = (Context) ContextBroker.bindToObject(context);
+            this.viewerContext = (Context) ContextBroker.bindToObject(context);
             this.outline = "";
             this.portalListeners = new ArrayList();
             this.modelSentry = new DataDomainSentry(new LayoutQualifier(this));
@@ -389,7 +389,7 @@ namespace lornevia.application.imaging.viewer
 
         public virtual Context context()
         {
-            return this.mg;
+            return this.viewerContext;
 
         }
 
@@ -551,7 +551,7 @@ namespace lornevia.application.imaging.viewer
             {
                 // A layout engine is cached as an aspect of the layout element within this
                 // context, so it is built only once per element.
-                layout = (LayoutEngine)model.aspects(mg).get(1074221059);
+                layout = (LayoutEngine)model.aspects(viewerContext).get(1074221059);
 
                 if (layout == null)
                 {
@@ -560,7 +560,7 @@ namespace lornevia.application.imaging.viewer
                     {
                         layout = (LayoutEngine) ContextBroker.construct(layoutId, null);
 
-                        model.aspects(mg).set(1074221059, layout);
+                        model.aspects(viewerContext).set(1074221059, layout);
                     }
                 }
             }
