@@ -42,14 +42,14 @@ namespace lornevia.application.imaging.viewpage
 			public static readonly int enableContextDataViews = Infoset.tag("enableContextDataViews");
 			
 			
-			private static readonly DataSet mp = lornevia.core.ContextBroker.infospace().createDataSet(Name);
+			private static readonly DataSet templateDataSet = lornevia.core.ContextBroker.infospace().createDataSet(Name);
 			
 			[com.ms.vjsharp.cor.JavaFlags(0x0019)]
 			public static DataSet template()
 			{
 				// Returns a copy, so callers can change their template without altering the shared
-				// model held in mp.
-				return (DataSet) mp.copy();
+				// model held in templateDataSet.
+				return (DataSet) templateDataSet.copy();
 			}
 		}
 		
