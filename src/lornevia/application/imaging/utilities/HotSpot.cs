@@ -183,7 +183,7 @@ namespace lornevia.application.imaging.utilities
 			modelSink = new dm(this );
 			model = new lornevia.data.model.DataDomainSentry(new dl(this ));
 			model.addListener(modelSink);
-			modelPortSink = new dk(this );
+			modelPortSink = new ModelPortListener(this );
 			dataPortSink = new dn(this );
 			port(MODEL).addListener(modelPortSink);
 			port(DATA).addListener(dataPortSink);
@@ -288,7 +288,7 @@ namespace lornevia.application.imaging.utilities
 			}
 		}
 		
-		public class dk : Portal.Listener
+		public class ModelPortListener : Portal.Listener
 		{
 			public virtual void  connected(Pin pin)
 			{
@@ -310,7 +310,7 @@ namespace lornevia.application.imaging.utilities
 				// gone. Planes already oriented keep their values.
 				outerInstance.model.setDataSet((DataSet) null);
 			}
-			public dk(HotSpot enclosingInstance)
+			public ModelPortListener(HotSpot enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}
