@@ -181,7 +181,7 @@ namespace lornevia.application.imaging.utilities
 			// reference passed in.
 			logger = lornevia.application.core.utilities.Log.getLogger(this);
 			modelSink = new dm(this );
-			model = new lornevia.data.model.DataDomainSentry(new dl(this ));
+			model = new lornevia.data.model.DataDomainSentry(new AcceptAllQualifier(this ));
 			model.addListener(modelSink);
 			modelPortSink = new ModelPortListener(this );
 			dataPortSink = new dn(this );
@@ -323,7 +323,7 @@ namespace lornevia.application.imaging.utilities
 		}
 		
 		/// <summary>	used by model data sentry </summary>
-		public class dl : DataDomainSentry.Qualifier
+		public class AcceptAllQualifier : DataDomainSentry.Qualifier
 		{
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
@@ -331,7 +331,7 @@ namespace lornevia.application.imaging.utilities
 				// including those in nested spots, views and activations.
 				return true;
 			}
-			public dl(HotSpot enclosingInstance)
+			public AcceptAllQualifier(HotSpot enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}
