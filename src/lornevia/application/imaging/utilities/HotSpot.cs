@@ -180,7 +180,7 @@ namespace lornevia.application.imaging.utilities
 			// The listeners are built here because they call back into this instance through the
 			// reference passed in.
 			logger = lornevia.application.core.utilities.Log.getLogger(this);
-			modelSink = new dm(this );
+			modelSink = new ModelChangeListener(this );
 			model = new lornevia.data.model.DataDomainSentry(new AcceptAllQualifier(this ));
 			model.addListener(modelSink);
 			modelPortSink = new ModelPortListener(this );
@@ -344,7 +344,7 @@ namespace lornevia.application.imaging.utilities
 		}
 		
 		/// <summary>	Applies changes from contained spots in the model </summary>
-		public class dm : lornevia.data.model.StateChangeListener
+		public class ModelChangeListener : lornevia.data.model.StateChangeListener
 		{
 			public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e)
 			{
@@ -387,7 +387,7 @@ namespace lornevia.application.imaging.utilities
 					}
 				}
 			}
-			public dm(HotSpot enclosingInstance)
+			public ModelChangeListener(HotSpot enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}
