@@ -184,7 +184,7 @@ namespace lornevia.application.imaging.utilities
 			model = new lornevia.data.model.DataDomainSentry(new AcceptAllQualifier(this ));
 			model.addListener(modelSink);
 			modelPortSink = new ModelPortListener(this );
-			dataPortSink = new dn(this );
+			dataPortSink = new DataPortListener(this );
 			port(MODEL).addListener(modelPortSink);
 			port(DATA).addListener(dataPortSink);
 		}
@@ -399,7 +399,7 @@ namespace lornevia.application.imaging.utilities
 			private HotSpot outerInstance;
 		}
 		
-		public class dn : Portal.Listener
+		public class DataPortListener : Portal.Listener
 		{
 			public virtual void  connected(Pin pin)
 			{
@@ -411,7 +411,7 @@ namespace lornevia.application.imaging.utilities
 			public virtual void  disconnected(Pin pin)
 			{
 			}
-			public dn(HotSpot enclosingInstance)
+			public DataPortListener(HotSpot enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}
