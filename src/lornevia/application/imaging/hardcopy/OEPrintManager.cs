@@ -81,7 +81,7 @@ namespace lornevia.application.imaging.hardcopy
 		private static lornevia.application.core.interfaces.Logger logger = Log.getLogger(typeof(OEPrintManager));
 		private static ViewPage viewPage = null;
 		
-		private static readonly DataSentry viewPageModel = new DataDomainSentry(new d());
+		private static readonly DataSentry viewPageModel = new DataDomainSentry(new AcceptAllQualifier());
 		
 		private static readonly StateChangeListener modelSink = new g();
 
@@ -129,14 +129,14 @@ namespace lornevia.application.imaging.hardcopy
 		/// <summary>
 		/// Qualifier that accepts every candidate data set regardless of parent.
 		/// </summary>
-		public class  d : DataDomainSentry.Qualifier
+		public class  AcceptAllQualifier : DataDomainSentry.Qualifier
 		{
 			public virtual bool  belongs(DataSet candidate, DataSet parent)
 			{
 				bool a = true;
 				return a;
 			}
-			public d()
+			public AcceptAllQualifier()
 			{
 			}
 			new public virtual object MemberwiseClone()
