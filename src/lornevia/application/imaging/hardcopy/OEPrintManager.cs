@@ -83,7 +83,7 @@ namespace lornevia.application.imaging.hardcopy
 		
 		private static readonly DataSentry viewPageModel = new DataDomainSentry(new AcceptAllQualifier());
 		
-		private static readonly StateChangeListener modelSink = new g();
+		private static readonly StateChangeListener modelSink = new ModelChangeListener();
 
 		static OEPrintManager()
 		{
@@ -153,7 +153,7 @@ namespace lornevia.application.imaging.hardcopy
 		}
 		
 		/// <summary>An inner class that responds to changes in the data model </summary>
-		public class  g : StateChangeListener
+		public class  ModelChangeListener : StateChangeListener
 		{
 			/// <summary>
 			/// Scans the changes in the event but refreshes at most once, stopping at the first
@@ -174,7 +174,7 @@ namespace lornevia.application.imaging.hardcopy
 					}
 				}
 			}
-			public g()
+			public ModelChangeListener()
 			{
 			}
 			new public virtual object MemberwiseClone()
