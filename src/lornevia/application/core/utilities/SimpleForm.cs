@@ -77,8 +77,7 @@ namespace lornevia.application.core.utilities
         /// </summary>
         public static bool showModal(SimpleForm simpleForm)
         {
-            bool ret = (!simpleForm.ShowDialog().Equals(DialogResult.OK)) ? false : true;
-            return ret;
+            return (!simpleForm.ShowDialog().Equals(DialogResult.OK)) ? false : true;
         }
 
         private void InitializeComponent()
@@ -97,8 +96,7 @@ namespace lornevia.application.core.utilities
         /// </summary>
         public static System.Object create()
         {
-            System.Object ret = new SimpleForm(false);
-            return ret;
+            return new SimpleForm(false);
         }
 
         /// <summary>
@@ -106,8 +104,7 @@ namespace lornevia.application.core.utilities
         /// </summary>
         public static System.Object createModal()
         {
-            System.Object ret = new SimpleForm(true);
-            return ret;
+            return new SimpleForm(true);
         }
 
         /// <summary>

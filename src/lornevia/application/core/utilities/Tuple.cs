@@ -33,14 +33,12 @@ namespace lornevia.application.core.utilities
         
         public virtual object getFirst()
         {
-            object ret = first;
-            return ret;
+            return first;
         }
         
         public virtual object getSecond()
         {
-            object ret = this.second;
-            return ret;
+            return this.second;
         }
 
         public new virtual object MemberwiseClone()

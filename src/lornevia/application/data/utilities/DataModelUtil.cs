@@ -78,8 +78,7 @@ namespace lornevia.application.data.utilities
 			// The tags are read as numbers as they stand. When either lookup finds nothing the
 			// result is null, and callers then fall back to the image's own series.
 			DataSet source = ((DataSet)image).getDataSetAt(537350401,0,null);
-			DataView ret = source != null ? (top = source.getDataSetAt(537350400,0,null)) != null ? (DataView)top.aspects(lornevia.application.core.utilities.Singletons.getVolumeContext()).get(1) : null : null;
-			return ret;
+			return source != null ? (top = source.getDataSetAt(537350400,0,null)) != null ? (DataView)top.aspects(lornevia.application.core.utilities.Singletons.getVolumeContext()).get(1) : null : null;
 		}
 
 

@@ -31,20 +31,17 @@ namespace lornevia.application.data.utilities
 			
 			public virtual System.String localName()
 			{
-				System.String tmp = nodeName;
-				return tmp;
+				return nodeName;
 			}
 			
 			public virtual int tag()
 			{
-				int tmp = nodeTag;
-				return tmp;
+				return nodeTag;
 			}
 			
 			public virtual System.String value()
 			{
-				System.String tmp = nodeValue;
-				return tmp;
+				return nodeValue;
 			}
 		}
 		

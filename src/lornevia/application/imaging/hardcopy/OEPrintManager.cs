@@ -26,13 +26,11 @@ namespace lornevia.application.imaging.hardcopy
 		new public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object a = base.MemberwiseClone();
-			return a;
+			return base.MemberwiseClone();
 		}
 		public override System.String ToString()
 		{
-			System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return a;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		public const System.String FCMODEL_FILE_PREFERENCE = "FilmComposerModelFile";
 		public const System.String FCMODEL_FILE_DEFAULT = "urn:lornevia.imaging.hardcopy.FilmComposer/resources/FilmComposer.xml";
@@ -133,8 +131,7 @@ namespace lornevia.application.imaging.hardcopy
 		{
 			public virtual bool  belongs(DataSet candidate, DataSet parent)
 			{
-				bool a = true;
-				return a;
+				return true;
 			}
 			public AcceptAllQualifier()
 			{
@@ -142,13 +139,11 @@ namespace lornevia.application.imaging.hardcopy
 			new public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object a = base.MemberwiseClone();
-				return a;
+				return base.MemberwiseClone();
 			}
 			public override System.String ToString()
 			{
-				System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return a;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -180,13 +175,11 @@ namespace lornevia.application.imaging.hardcopy
 			new public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object a = base.MemberwiseClone();
-				return a;
+				return base.MemberwiseClone();
 			}
 			public override System.String ToString()
 			{
-				System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return a;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -103,8 +103,7 @@ namespace lornevia.application.imaging.hardcopy
 		public new virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object a = base.MemberwiseClone();
-			return a;
+			return base.MemberwiseClone();
 		}
 		protected override void  Dispose(bool disposing)
 		{

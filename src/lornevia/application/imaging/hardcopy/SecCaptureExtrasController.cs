@@ -31,8 +31,7 @@ namespace lornevia.application.imaging.hardcopy
 		}
 		public virtual bool  getDICOMTransfer()
 		{
-			bool a = DICOMTransfer;
-			return a;
+			return DICOMTransfer;
 		}
 		public virtual void  setLaunchPres(bool val)
 		{
@@ -56,13 +55,11 @@ namespace lornevia.application.imaging.hardcopy
 		public new virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object a = base.MemberwiseClone();
-			return a;
+			return base.MemberwiseClone();
 		}
 		public override System.String ToString()
 		{
-			System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return a;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		private bool DICOMTransfer = true;
 		private bool launchPres = false;
@@ -80,13 +77,11 @@ namespace lornevia.application.imaging.hardcopy
 			new public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object a = base.MemberwiseClone();
-				return a;
+				return base.MemberwiseClone();
 			}
 			public override System.String ToString()
 			{
-				System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return a;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 			private System.String path;
 			private SecCaptureExtrasController owner;

@@ -525,14 +525,12 @@ namespace lornevia.application.imaging.interactors {
         [JavaFlags(4227077)]
         public override object MemberwiseClone() {
             ObjectImpl.clone(this);
-            object MemberwiseClone_ = base.MemberwiseClone();
-            return MemberwiseClone_;
+            return base.MemberwiseClone();
         }
         
         [JavaFlags(4227073)]
         public override string ToString() {
-            string ToString_ = ObjectImpl.jloToString(this);
-            return ToString_;
+            return ObjectImpl.jloToString(this);
         }
         
         /// <summary>
@@ -559,14 +557,12 @@ namespace lornevia.application.imaging.interactors {
             [JavaFlags(4227077)]
             public virtual object MemberwiseClone() {
                 ObjectImpl.clone(this);
-                object MemberwiseClone_ = base.MemberwiseClone();
-                return MemberwiseClone_;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString() {
-                string ToString_ = ObjectImpl.jloToString(this);
-                return ToString_;
+                return ObjectImpl.jloToString(this);
             }
             #endregion
             #region Constants

@@ -108,8 +108,7 @@ namespace lornevia.application.imaging.interactors
 			{
 				this.objectContextMenu = new lornevia.application.mirror.imaging.utilities.ObjectContextMenu(getViewer());
 			}
-			lornevia.application.mirror.imaging.utilities.ObjectContextMenu a = this.objectContextMenu;
-			return a;
+			return this.objectContextMenu;
 		}
 		public virtual void  showContextMenu(Point pointInViewer, DataSet graphic)
 		{

@@ -304,14 +304,12 @@ namespace lornevia.application.imaging.utilities
 		public new virtual System.Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object tmp = base.MemberwiseClone();
-			return tmp;
+			return base.MemberwiseClone();
 		}
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String tmp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return tmp;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 
 		/// <summary>
@@ -431,14 +429,12 @@ namespace lornevia.application.imaging.utilities
 			public new virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object tmp = base.MemberwiseClone();
-				return tmp;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String tmp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return tmp;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -461,14 +457,12 @@ namespace lornevia.application.imaging.utilities
 				public new virtual System.Object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					System.Object tmp = base.MemberwiseClone();
-					return tmp;
+					return base.MemberwiseClone();
 				}
 				[JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					System.String tmp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return tmp;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 				}
 			}
 			private static readonly lornevia.data.model.Context context = new CompressionEvaluator
@@ -546,14 +540,12 @@ namespace lornevia.application.imaging.utilities
 			public new System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object tmp = base.MemberwiseClone();
-				return tmp;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String tmp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return tmp;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -261,12 +261,10 @@ namespace lornevia.application.imaging.utilities {
                 e.reconcile();
             }
             public virtual DataSet dataset() {
-                DataSet a = member.getDataSet();
-                return a;
+                return member.getDataSet();
             }
             public virtual DataRegistration.Group group() {
-                DataRegistration.Group a = memberGroup;
-                return a;
+                return memberGroup;
             }
             public virtual string name() {
                 string a;
@@ -281,8 +279,7 @@ namespace lornevia.application.imaging.utilities {
             public virtual bool isReference() {
                 // The reference is the member whose uses() value matches the reference's name, so
                 // two members with the same value both count as reference.
-                bool a = com.ms.vjsharp.lang.StringImpl.equals(uses(), memberGroup.registration().reference().name());
-                return a;
+                return com.ms.vjsharp.lang.StringImpl.equals(uses(), memberGroup.registration().reference().name());
             }
             public virtual string pin() {
                 string a;
@@ -296,17 +293,14 @@ namespace lornevia.application.imaging.utilities {
             }
             public virtual DataView dataView() {
                 checkImage();
-                DataView a = view;
-                return a;
+                return view;
             }
             public virtual DataNode image() {
                 checkImage();
-                DataNode a = imageNode;
-                return a;
+                return imageNode;
             }
             public virtual DataNode presentation() {
-                DataNode a = presentationNode;
-                return a;
+                return presentationNode;
             }
             public virtual string uses() {
                 string a;
@@ -351,13 +345,11 @@ namespace lornevia.application.imaging.utilities {
                 else {
                     b = 1;
                 }
-                bool a = b != 0;
-                return a;
+                return b != 0;
             }
             public virtual bool isOperationInitialized(string operation) {
                 DataRegistration.Member b = this;
-                bool a = b.checkOperation(checkpoints[0], operation);
-                return a;
+                return b.checkOperation(checkpoints[0], operation);
             }
             /// <summary>
             /// Slot 1 is always cleared. The original in slot 0 only when both is true. The current
@@ -577,40 +569,31 @@ namespace lornevia.application.imaging.utilities {
                 return a;
             }
             public virtual DataRegistration.Activation activation() {
-                DataRegistration.Activation a = memberGroup.registration().activation(uses());
-                return a;
+                return memberGroup.registration().activation(uses());
             }
             public virtual Vector center() {
-                Vector a = checkpoints[2].center;
-                return a;
+                return checkpoints[2].center;
             }
             public virtual Vector size() {
-                Vector a = checkpoints[2].size;
-                return a;
+                return checkpoints[2].size;
             }
             public virtual Vector dimensions() {
-                Vector a = checkpoints[2].dimensions;
-                return a;
+                return checkpoints[2].dimensions;
             }
             public virtual Vector pixelSpacing() {
-                Vector a = checkpoints[2].pixelSpacing;
-                return a;
+                return checkpoints[2].pixelSpacing;
             }
             public virtual Vector upvect() {
-                Vector a = checkpoints[2].upvect;
-                return a;
+                return checkpoints[2].upvect;
             }
             public virtual Vector normal() {
-                Vector a = checkpoints[2].normal;
-                return a;
+                return checkpoints[2].normal;
             }
             public virtual java.lang.Double scale() {
-                java.lang.Double a = checkpoints[2].scale;
-                return a;
+                return checkpoints[2].scale;
             }
             public virtual Vector daCenter() {
-                Vector a = checkpoints[2].daCenter;
-                return a;
+                return checkpoints[2].daCenter;
             }
             /// <summary>
             /// Setters store a copy, so later changes to the caller's vector do not move this
@@ -672,8 +655,7 @@ namespace lornevia.application.imaging.utilities {
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public virtual Vector checkedDaCenter() {
-                Vector a = lastDaCenter;
-                return a;
+                return lastDaCenter;
             }
             /// <summary>
             /// The pan since the last snapshot, as current minus snapshot. Example: snapshot (5,5)
@@ -731,8 +713,7 @@ namespace lornevia.application.imaging.utilities {
                 updateDisplayedArea();
             }
             public virtual DataSet displayedArea() {
-                DataSet a = displayedAreaSentry.getDataSet();
-                return a;
+                return displayedAreaSentry.getDataSet();
             }
             /// <summary>
             /// Lets callers stop the sink while they write corners themselves, and reconnect it
@@ -916,8 +897,7 @@ namespace lornevia.application.imaging.utilities {
                 }
             }
             private DataSet baseplane() {
-                DataSet a = Render3dModel.getBasePlane(imageNode);
-                return a;
+                return Render3dModel.getBasePlane(imageNode);
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public virtual DataPoint point() {
@@ -1159,18 +1139,15 @@ namespace lornevia.application.imaging.utilities {
                 if (firstPoint == null) {
                     firstPoint = new DataPoint(0);
                 }
-                DataPoint a = firstPoint;
-                return a;
+                return firstPoint;
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public virtual double[] rasterSize() {
-                double[] a = rasterSizeArray;
-                return a;
+                return rasterSizeArray;
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public virtual Vector stackCenter() {
-                Vector a = stackCenterVector;
-                return a;
+                return stackCenterVector;
             }
             public override void center(Vector center) {
                 base.center(center);
@@ -1197,8 +1174,7 @@ namespace lornevia.application.imaging.utilities {
                 base.daCenter(daCenter);
             }
             public override DataNode sourceImage() {
-                DataNode a = imageNode;
-                return a;
+                return imageNode;
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public override void clearCheckpoint(int checkpoint) {

@@ -55,8 +55,7 @@ namespace lornevia.application.imaging.utilities
 		
 		public virtual DataSet getModel()
 		{
-			DataSet functionReturnValue = modelSentry.getDataSet();
-			return functionReturnValue;
+			return modelSentry.getDataSet();
 		}
 		
 		/// <summary>
@@ -131,14 +130,12 @@ namespace lornevia.application.imaging.utilities
 		
 		public virtual java.lang.Class getActorClass()
 		{
-			java.lang.Class functionReturnValue = java.lang.Class.FromType(typeof(lornevia.application.imaging.utilities.DemographicsScheme.ShadowActor));
-			return functionReturnValue;
+			return java.lang.Class.FromType(typeof(lornevia.application.imaging.utilities.DemographicsScheme.ShadowActor));
 		}
 		
 		public virtual DataSet getModel(Viewer.Activation activation)
 		{
-			DataSet functionReturnValue = null;
-			return functionReturnValue;
+			return null;
 		}
 		
 		/// <summary>
@@ -173,8 +170,7 @@ namespace lornevia.application.imaging.utilities
 		
 		public virtual string[] getDemographics()
 		{
-			string[] functionReturnValue = demographicsMgr.getDemographicList();
-			return functionReturnValue;
+			return demographicsMgr.getDemographicList();
 		}
 		
 		/// <summary>
@@ -202,20 +198,17 @@ namespace lornevia.application.imaging.utilities
 		
 		public virtual string getDemographicName(string context)
 		{
-			string functionReturnValue = demographicsMgr.getDemographicName(context);
-			return functionReturnValue;
+			return demographicsMgr.getDemographicName(context);
 		}
 		
 		public virtual string getDemographicContext(string name)
 		{
-			string functionReturnValue = demographicsMgr.getDemographicContext(name);
-			return functionReturnValue;
+			return demographicsMgr.getDemographicContext(name);
 		}
 		
 		public virtual lornevia.application.services.demographicsmgr.DemographicsMgr getDemographicsManager()
 		{
-			lornevia.application.services.demographicsmgr.DemographicsMgr functionReturnValue = demographicsMgr;
-			return functionReturnValue;
+			return demographicsMgr;
 		}
 		
 		/// <summary>
@@ -261,8 +254,7 @@ namespace lornevia.application.imaging.utilities
 		
 		public virtual Demographic getDemographic()
 		{
-			Demographic functionReturnValue = demographic;
-			return functionReturnValue;
+			return demographic;
 		}
 		
 		public class ModelPortListener : lornevia.core.Portal.Listener
@@ -313,8 +305,7 @@ namespace lornevia.application.imaging.utilities
 			/// </summary>
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool functionReturnValue = true;
-				return functionReturnValue;
+				return true;
 			}
 			public ModelQualifier(DemographicsScheme a)
 			{
@@ -412,8 +403,7 @@ namespace lornevia.application.imaging.utilities
 		{
 			public override DataSet getModel()
 			{
-				DataSet functionReturnValue = null;
-				return functionReturnValue;
+				return null;
 			}
 			
 			public override void setModel(DataSet model)

@@ -135,15 +135,13 @@ namespace lornevia.application.imaging.utilities
 					}
 				}
 			}
-			lornevia.util.LocaleResourceManager functionReturnValue = lrm[0];
-			return functionReturnValue;
+			return lrm[0];
 		}
 		
 		/// <summary> Convenience method</summary>
 		private System.String getStringResource(System.String key)
 		{
-			System.String functionReturnValue = getLrmInstance().getStringResource(klass, fileBase, key);
-			return functionReturnValue;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 	}
 }

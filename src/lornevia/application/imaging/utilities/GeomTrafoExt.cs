@@ -156,8 +156,7 @@ namespace lornevia.application.imaging.utilities
 		
 		public  virtual double getZoomFactor(lornevia.data.model.DataSet image)
 		{
-			double functionReturnValue = getZoomFactor(image, getDisplayedArea());
-			return functionReturnValue;
+			return getZoomFactor(image, getDisplayedArea());
 		}
 		
 		/// <summary>

@@ -115,8 +115,7 @@ namespace lornevia.application
 						xPoint += (zPoint - startPoint.z()) * normal.x() / normal.z();
 						yPoint += (zPoint - startPoint.z()) * normal.y() / normal.z();
 					}
-					Vector ret = new Vector(xPoint, yPoint, zPoint);
-					return ret;
+					return new Vector(xPoint, yPoint, zPoint);
 				}
 				/// <summary>
 				/// calculates the field of view and the span of the stack along the plane normal.
@@ -231,8 +230,7 @@ namespace lornevia.application
 					// Maps a distance t along the normal to a point, then tests it against the
 					// box; the bounds are inclusive, so points on a face count as inside.
 					Vector position = new Vector( mgr.startPoint.x() + t * mgr.normal.x(), mgr.startPoint.y() + t * mgr.normal.y(), mgr.startPoint.z() + t * mgr.normal.z());
-					bool ret = mgr.withinStack(position);
-					return ret;
+					return mgr.withinStack(position);
 				}
 				/// <summary>
 				/// determines whether the given point is within the FOV.
@@ -305,8 +303,7 @@ namespace lornevia.application
 					// The offset t is scaled by the normal as stored; a normal that is not unit
 					// length changes the real distance moved.
 					Vector point = new Vector( mgr.startPoint.x() + t * mgr.normal.x(), mgr.startPoint.y() + t * mgr.normal.y(), mgr.startPoint.z() + t * mgr.normal.z());
-					Vector ret = point;
-					return ret;
+					return point;
 				}
 				/// <summary>
 				/// This function move the plane to new point

@@ -86,15 +86,13 @@ namespace lornevia.application.imaging.utilities
 			public System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object ret = base.MemberwiseClone();
-				return ret;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String ret = ObjectImpl.jloToString(this);
-				return ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
         private readonly lornevia.core.ContextAspectFactory contextAspect;
@@ -138,8 +136,7 @@ namespace lornevia.application.imaging.utilities
 
 		private static System.String getStringResource(System.String key)
 		{
-			System.String ret = getLrmInstance().getStringResource(klass, fileBase, key);
-			return ret;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		public Measure()
@@ -243,15 +240,13 @@ namespace lornevia.application.imaging.utilities
 			public System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object ret = base.MemberwiseClone();
-				return ret;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String ret = ObjectImpl.jloToString(this);
-				return ret;
+				return ObjectImpl.jloToString(this);
 			}
 
 			public Worker(Measure measure, int serial, lornevia.data.model.DataSet image, lornevia.data.model.DataSet presentation, lornevia.data.model.DataSet graphic, lornevia.data.model.DataSet measurementText, lornevia.toolkit.utility.Vector location, bool secondLine, int unitColWidth, string units, double scaleValue, int [] measColumns) 
@@ -616,15 +611,13 @@ namespace lornevia.application.imaging.utilities
 		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object ret = base.MemberwiseClone();
-			return ret;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String ret = ObjectImpl.jloToString(this);
-			return ret;
+			return ObjectImpl.jloToString(this);
 		}
 
         /// <summary>
@@ -655,15 +648,13 @@ namespace lornevia.application.imaging.utilities
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object ret = base.MemberwiseClone();
-				return ret;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String ret = ObjectImpl.jloToString(this);
-				return ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}
@@ -802,15 +793,13 @@ namespace lornevia.application.imaging.utilities
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object ret = base.MemberwiseClone();
-				return ret;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String ret = ObjectImpl.jloToString(this);
-				return ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -910,8 +899,7 @@ namespace lornevia.application.imaging.utilities
 
             public virtual lornevia.data.model.DataNode image()
             {
-                lornevia.data.model.DataNode ret = currentImage;
-                return ret;
+                return currentImage;
             }
 
             public virtual void image(lornevia.data.model.DataNode image)
@@ -921,8 +909,7 @@ namespace lornevia.application.imaging.utilities
 
             public virtual lornevia.data.model.DataNode state()
             {
-                lornevia.data.model.DataNode ret = currentState;
-                return ret;
+                return currentState;
             }
 
             public virtual void state(lornevia.data.model.DataNode state)
@@ -932,8 +919,7 @@ namespace lornevia.application.imaging.utilities
 
             public virtual lornevia.toolkit.utility.Vector location()
             {
-                Vector ret = currentLocation;
-                return ret;
+                return currentLocation;
             }
 
             public virtual void location(lornevia.toolkit.utility.Vector location)
@@ -943,8 +929,7 @@ namespace lornevia.application.imaging.utilities
 
             public virtual double scale()
             {
-                double ret = currentScale;
-                return ret;
+                return currentScale;
             }
 
             public virtual void scale(double scale)
@@ -954,8 +939,7 @@ namespace lornevia.application.imaging.utilities
 
             public virtual MeasurePixelValue.MeasurePixelValueListener listener()
             {
-                MeasurePixelValue.MeasurePixelValueListener ret = currentListener;
-                return ret;
+                return currentListener;
             }
 
             public virtual void listener(MeasurePixelValue.MeasurePixelValueListener listener)
@@ -965,8 +949,7 @@ namespace lornevia.application.imaging.utilities
 
             public virtual bool shutdown()
             {
-                bool ret = shutdownFlag;
-                return ret;
+                return shutdownFlag;
             }
 
             public virtual void shutdown(bool shutdown)

@@ -42,14 +42,12 @@ namespace lornevia.application.imaging.utilities
 			public new virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object tmp = base.MemberwiseClone();
-				return tmp;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String tmp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return tmp;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		private readonly System.String[] stock;
@@ -99,14 +97,12 @@ namespace lornevia.application.imaging.utilities
 		public override System.Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object tmp = base.MemberwiseClone();
-			return tmp;
+			return base.MemberwiseClone();
 		}
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String tmp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return tmp;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -51,8 +51,7 @@ namespace lornevia.application.imaging.viewer
       public virtual object MemberwiseClone()
       {
          com.ms.vjsharp.lang.ObjectImpl.clone(this);
-         object base_clone = base.MemberwiseClone();
-         return base_clone;
+         return base.MemberwiseClone();
       }
       
       /// <summary> 
@@ -77,8 +76,7 @@ namespace lornevia.application.imaging.viewer
       
       public virtual lornevia.data.model.Context context()
       {
-         lornevia.data.model.Context _Rettype1 = core.context();
-         return _Rettype1;
+         return core.context();
       }
       
       public virtual void redraw()
@@ -285,8 +283,7 @@ namespace lornevia.application.imaging.viewer
       
       public virtual lornevia.imaging.viewer.Viewer getViewer(int index)
       {
-         lornevia.imaging.viewer.Viewer _Rettype2 = core.getViewer(index);
-         return _Rettype2;
+         return core.getViewer(index);
       }
       
       public virtual lornevia.imaging.viewer.Viewer createViewer(int index)
@@ -295,8 +292,7 @@ namespace lornevia.application.imaging.viewer
 			// Viewers are children of this control so that setting Bounds in redraw places them in
 			// the tiled client area.
 			this.Controls.Add(viewer);
-         lornevia.imaging.viewer.Viewer _Rettype3 = viewer;
-         return _Rettype3;
+         return viewer;
       }
       
       public virtual void deleteViewer(lornevia.imaging.viewer.Viewer viewer)
@@ -381,14 +377,12 @@ namespace lornevia.application.imaging.viewer
       
       public virtual java.util.Iterator ports()
       {
-         java.util.Iterator _Rettype15 = core.ports();
-         return _Rettype15;
+         return core.ports();
       }
       
       public virtual lornevia.core.Port port(string name)
       {
-         lornevia.core.Port _Rettype16 = core.port(name);
-         return _Rettype16;
+         return core.port(name);
       }
       
       public virtual void addPort(Port.Definition defn)
@@ -398,8 +392,7 @@ namespace lornevia.application.imaging.viewer
       
       public virtual bool containsPort(string role)
       {
-         bool _Rettype18 = core.containsPort(role);
-         return _Rettype18;
+         return core.containsPort(role);
       }
       
       public virtual void clear()
@@ -419,8 +412,7 @@ namespace lornevia.application.imaging.viewer
       
       public virtual lornevia.data.model.DataSet getModel()
       {
-         lornevia.data.model.DataSet _Rettype21 = core.getModel();
-         return _Rettype21;
+         return core.getModel();
       }
       
       public virtual void setModel(lornevia.data.model.DataSet model)
@@ -469,15 +461,13 @@ namespace lornevia.application.imaging.viewer
          public virtual object MemberwiseClone()
          {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object base_clone = base.MemberwiseClone();
-            return base_clone;
+            return base.MemberwiseClone();
          }
          
          [com.ms.vjsharp.cor.JavaFlags(4227073)]
          public override string ToString()
          {
-            string __jlt__ToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return __jlt__ToString;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
          }
       }
       

@@ -39,15 +39,13 @@ namespace lornevia.application.imaging.viewer
          public virtual object MemberwiseClone()
          {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object base_clone = base.MemberwiseClone();
-            return base_clone;
+            return base.MemberwiseClone();
          }
          
          [com.ms.vjsharp.cor.JavaFlags(4227073)]
          public override string ToString()
          {
-            string __jlt__ToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return __jlt__ToString;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
          }
          
 
@@ -69,8 +67,7 @@ namespace lornevia.application.imaging.viewer
             // The viewer infoset is initialized before the class is returned, so the model's keys
             // are registered whenever klass() is used.
             lornevia.imaging.viewer.Viewer.Infoset.init();
-            java.lang.Class _Rettype30 = java.lang.Class.FromType(typeof(lornevia.application.imaging.viewer.MultiViewer.Model));
-            return _Rettype30;
+            return java.lang.Class.FromType(typeof(lornevia.application.imaging.viewer.MultiViewer.Model));
          }
          
          [com.ms.vjsharp.cor.JavaFlags(25)]
@@ -78,8 +75,7 @@ namespace lornevia.application.imaging.viewer
          {
             // Callers get a copy, so changing the returned template never alters the shared
             // prototype in templateDataSet.
-            lornevia.data.model.DataSet _Rettype31 = (lornevia.data.model.DataSet) templateDataSet.copy();
-            return _Rettype31;
+            return (lornevia.data.model.DataSet) templateDataSet.copy();
          }
          
          /// <summary>
@@ -96,15 +92,13 @@ namespace lornevia.application.imaging.viewer
          public object MemberwiseClone()
          {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object base_clone = base.MemberwiseClone();
-            return base_clone;
+            return base.MemberwiseClone();
          }
          
          [com.ms.vjsharp.cor.JavaFlags(4227073)]
          public override string ToString()
          {
-            string __jlt__ToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return __jlt__ToString;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
          }
       }
 
@@ -151,8 +145,7 @@ namespace lornevia.application.imaging.viewer
          
          public virtual bool enabled()
          {
-            bool _Rettype4 = this.isEnabled;
-            return _Rettype4;
+            return this.isEnabled;
          }
          
          [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -160,15 +153,13 @@ namespace lornevia.application.imaging.viewer
          public virtual object MemberwiseClone()
          {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object base_clone = base.MemberwiseClone();
-            return base_clone;
+            return base.MemberwiseClone();
          }
          
          [com.ms.vjsharp.cor.JavaFlags(4227073)]
          public override string ToString()
          {
-            string __jlt__ToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return __jlt__ToString;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
          }
          
          [com.ms.vjsharp.cor.JavaFlags(57)]
@@ -187,15 +178,13 @@ namespace lornevia.application.imaging.viewer
             public object MemberwiseClone()
             {
                com.ms.vjsharp.lang.ObjectImpl.clone(this);
-               object base_clone = base.MemberwiseClone();
-               return base_clone;
+               return base.MemberwiseClone();
             }
             
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString()
             {
-               string __jlt__ToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-               return __jlt__ToString;
+               return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
             
 

@@ -320,8 +320,7 @@ namespace lornevia.application.services.colourmgr {
                 public virtual object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object result__ = base.MemberwiseClone();
-                    return result__;
+                    return base.MemberwiseClone();
 
                 }
                 /**
@@ -329,8 +328,7 @@ namespace lornevia.application.services.colourmgr {
                 [JavaFlags(4227073)]
                 public override String ToString()
                 {
-                    String result__ = ObjectImpl.jloToString(this);
-                    return result__;
+                    return ObjectImpl.jloToString(this);
 
                 }
             }
@@ -457,8 +455,7 @@ namespace lornevia.application.services.colourmgr {
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object result__ = base.MemberwiseClone();
-                return result__;
+                return base.MemberwiseClone();
 
             }
             /**
@@ -466,8 +463,7 @@ namespace lornevia.application.services.colourmgr {
             [JavaFlags(4227073)]
             public override String ToString()
             {
-                String result__ = ObjectImpl.jloToString(this);
-                return result__;
+                return ObjectImpl.jloToString(this);
 
             }
         }
@@ -486,8 +482,7 @@ namespace lornevia.application.services.colourmgr {
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            object result__ = base.MemberwiseClone();
-            return result__;
+            return base.MemberwiseClone();
 
         }
         /**
@@ -495,8 +490,7 @@ namespace lornevia.application.services.colourmgr {
         [JavaFlags(4227073)]
         public override String ToString()
         {
-            String result__ = ObjectImpl.jloToString(this);
-            return result__;
+            return ObjectImpl.jloToString(this);
 
         }
     }

@@ -87,8 +87,7 @@ namespace lornevia.application.services.conferencemgr {
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object result__ = base.MemberwiseClone();
-                return result__;
+                return base.MemberwiseClone();
 
             }
             /**
@@ -96,8 +95,7 @@ namespace lornevia.application.services.conferencemgr {
             [JavaFlags(4227073)]
             public override String ToString()
             {
-                String result__ = ObjectImpl.jloToString(this);
-                return result__;
+                return ObjectImpl.jloToString(this);
 
             }
 
