@@ -146,7 +146,7 @@ namespace lornevia.application.imaging.interactors
 				}
 				updateSecondaryPoint(cell, cellPoint);
 				modifyGraphic(pt);
-				GraphicUtils.setMarkerData(graphic, (DataSet) graphic.aspects(contextAspect).get(801));
+				GraphicUtils.setMarkerData(graphic, (DataSet) graphic.aspects(contextAspect).get(GraphicUtils.AspectTypes.markerObject));
 				GraphicUtils.setLabelPosition(graphic);
 				ptLast = pt;
 				secondaryPtLast = secondaryPointInCell;
@@ -164,7 +164,7 @@ namespace lornevia.application.imaging.interactors
 				}
 				GraphicUtils.unselectOverlayFromModel(getModel());
 				workingPresentation = getWorkingPresentation();
-				annotation = (DataSet) graphic.aspects(contextAspect).get(800);
+				annotation = (DataSet) graphic.aspects(contextAspect).get(GraphicUtils.AspectTypes.annotation);
 				removeGraphic();
 				return true;
 			}
@@ -256,7 +256,7 @@ namespace lornevia.application.imaging.interactors
 			}
 			graphic = result.hitObject;
 			markerHit = result.markerHit;
-			annotation = (DataSet) graphic.aspects(contextAspect).get(800);
+			annotation = (DataSet) graphic.aspects(contextAspect).get(GraphicUtils.AspectTypes.annotation);
 			return true;
 		}
 

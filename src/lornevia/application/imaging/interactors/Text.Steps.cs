@@ -53,7 +53,7 @@ namespace lornevia.application.imaging.interactors
 				text.setAt(7340038, 0, getDefaultText());
 				setTextColour(text);
 				text.endUpdate();
-				text.aspects(contextAspect).set(800, annotation);
+				text.aspects(contextAspect).set(GraphicUtils.AspectTypes.annotation, annotation);
 				text.aspects(contextAspect).set(807, presentation);
 				text.aspects(contextAspect).set(806, image());
 				annotation.add(7340040, text);
@@ -102,7 +102,7 @@ namespace lornevia.application.imaging.interactors
 			if (StringImpl.equalsIgnoreCase(mode, Mode.Erase))
 			{
 				GraphicUtils.unselectOverlayFromModel(getModel());
-				DataSet owner = (DataSet) text.aspects(contextAspect).get(800);
+				DataSet owner = (DataSet) text.aspects(contextAspect).get(GraphicUtils.AspectTypes.annotation);
 				DataSet presentation = (DataSet) text.aspects(contextAspect).get(807);
 				owner.remove(7340040, text);
 				// An annotation left with neither texts nor graphics goes too.

@@ -183,7 +183,7 @@ namespace lornevia.application.imaging.utilities {
                 }
             };
             disposeTimer.Start();
-            text.aspects((Context) contextAspect).remove(804);
+            text.aspects((Context) contextAspect).remove(GraphicUtils.AspectTypes.textInset);
             endEditCompleted();
         }
 
