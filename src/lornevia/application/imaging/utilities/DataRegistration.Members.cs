@@ -135,7 +135,7 @@ namespace lornevia.application.imaging.utilities {
                     // checkImage only records a differing series UID. It is written back here,
                     // after initMember, and then cleared so it is written once per change.
                     if (owner.seriesUid != null) {
-                        owner.member.getDataSet().set(1695093156, owner.seriesUid);
+                        owner.member.getDataSet().set(Model.Registration.Group.Member.seriesID, owner.seriesUid);
                         owner.seriesUid = null;
                     }
                 }
@@ -269,7 +269,7 @@ namespace lornevia.application.imaging.utilities {
             public virtual string name() {
                 string a;
                 if (member.getDataSet() != null) {
-                    a = member.getDataSet().getStringAt(1695093141, 0, null);
+                    a = member.getDataSet().getStringAt(Model.Registration.Group.Member.name, 0, null);
                 }
                 else {
                     a = null;
@@ -284,7 +284,7 @@ namespace lornevia.application.imaging.utilities {
             public virtual string pin() {
                 string a;
                 if (member.getDataSet() != null) {
-                    a = member.getDataSet().getStringAt(1695093151, 0, null);
+                    a = member.getDataSet().getStringAt(Model.Registration.Group.Member.pin, 0, null);
                 }
                 else {
                     a = null;
@@ -307,7 +307,7 @@ namespace lornevia.application.imaging.utilities {
                 if (member.getDataSet() != null) {
                     // Returns an empty string, not null, when the attribute is missing but a data
                     // set exists.
-                    a = member.getDataSet().getStringAt(1695093153, 0, "");
+                    a = member.getDataSet().getStringAt(Model.Registration.Group.Member.uses, 0, "");
                 }
                 else {
                     a = null;
@@ -316,8 +316,8 @@ namespace lornevia.application.imaging.utilities {
             }
             public virtual string[] scope() {
                 string[] a;
-                if (member.getDataSet() != null && member.getDataSet().contains(1695093154)) {
-                    a = (string[])member.getDataSet().get(1695093154).toArray();
+                if (member.getDataSet() != null && member.getDataSet().contains(Model.Registration.Group.Member.scope)) {
+                    a = (string[])member.getDataSet().get(Model.Registration.Group.Member.scope).toArray();
                 }
                 else {
                     a = null;
@@ -327,7 +327,7 @@ namespace lornevia.application.imaging.utilities {
             public virtual string seriesID() {
                 string a;
                 if (member.getDataSet() != null) {
-                    a = member.getDataSet().getStringAt(1695093156, 0, "");
+                    a = member.getDataSet().getStringAt(Model.Registration.Group.Member.seriesID, 0, "");
                 }
                 else {
                     a = null;
@@ -560,8 +560,8 @@ namespace lornevia.application.imaging.utilities {
                 DataPoint a;
                 // Null when the point attribute is absent. Member3d.point falls back to
                 // DataPoint(0) instead, and Member2d overrides this method.
-                if (member.getDataSet() != null && member.getDataSet().contains(1695093152)) {
-                    a = new DataPoint((int[])member.getDataSet().get(1695093152).toArray());
+                if (member.getDataSet() != null && member.getDataSet().contains(Model.Registration.Group.Member.point)) {
+                    a = new DataPoint((int[])member.getDataSet().get(Model.Registration.Group.Member.point).toArray());
                 }
                 else {
                     a = null;
@@ -902,8 +902,8 @@ namespace lornevia.application.imaging.utilities {
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public virtual DataPoint point() {
                 DataPoint a;
-                if (member.getDataSet() != null && member.getDataSet().contains(1695093152)) {
-                    a = new DataPoint((int[])member.getDataSet().get(1695093152).toArray());
+                if (member.getDataSet() != null && member.getDataSet().contains(Model.Registration.Group.Member.point)) {
+                    a = new DataPoint((int[])member.getDataSet().get(Model.Registration.Group.Member.point).toArray());
                 }
                 else {
                     // Falls back to the first point instead of null, unlike Member.dataPoint.

@@ -2300,7 +2300,7 @@ namespace lornevia.application.imaging.utilities
 			
 				if (this.registration != null)
 				{
-					o = this.registration.getDataSet().getStringAt(1695093141, 0, null);
+					o = this.registration.getDataSet().getStringAt(Model.Registration.name, 0, null);
 				}
 				else
 				{
@@ -2315,7 +2315,7 @@ namespace lornevia.application.imaging.utilities
 				if (this.registration != null)
 				{
 					// A missing enabled attribute counts as enabled, and comparison ignores case.
-					rtn = string.Equals(this.registration.getDataSet().getStringAt(1695093142, 0, "true"), "true", StringComparison.OrdinalIgnoreCase);
+					rtn = string.Equals(this.registration.getDataSet().getStringAt(Model.Registration.enabled, 0, "true"), "true", StringComparison.OrdinalIgnoreCase);
 				}
 				else
 				{
@@ -2352,7 +2352,7 @@ namespace lornevia.application.imaging.utilities
 				if (this.registration != null)
 				{
 					string tmp;
-					tmp = this.registration.getDataSet().getStringAt(1695093143, 0, "");
+					tmp = this.registration.getDataSet().getStringAt(Model.Registration.reference, 0, "");
 					if (activationMap.containsKey(tmp))
 					{
 						retVal = (Activation)activationMap.get(tmp);
@@ -2710,7 +2710,7 @@ namespace lornevia.application.imaging.utilities
 				string o;
 				if (this.activation != null)
 				{
-					o = this.activation.getDataSet().getStringAt(1695093141, 0, null);
+					o = this.activation.getDataSet().getStringAt(Model.Registration.Activation.name, 0, null);
 				}
 				else
 				{
@@ -2724,7 +2724,7 @@ namespace lornevia.application.imaging.utilities
 				if (this.activation.getDataSet() != null)
 				{
                     instance.logger.debug("Activation: " + name() + ", Scale=" + System.Convert.ToString(s) + ".");
-					this.activation.getDataSet().setAt(1695093147, 0, s);
+					this.activation.getDataSet().setAt(Model.Registration.Activation.scale, 0, s);
 				}
 			}
 			
@@ -2733,7 +2733,7 @@ namespace lornevia.application.imaging.utilities
 				double o;
 				if (this.activation.getDataSet() != null)
 				{
-					o = this.activation.getDataSet().getDoubleAt(1695093147, 0, 1.0);
+					o = this.activation.getDataSet().getDoubleAt(Model.Registration.Activation.scale, 0, 1.0);
 				}
 				else
 				{
@@ -2747,7 +2747,7 @@ namespace lornevia.application.imaging.utilities
 				Vector o;
 				if (this.activation.getDataSet() != null)
 				{
-					o = new Vector((double[])this.activation.getDataSet().get(1695093148).toArray());
+					o = new Vector((double[])this.activation.getDataSet().get(Model.Registration.Activation.translation).toArray());
 				}
 				else
 				{
@@ -2762,7 +2762,7 @@ namespace lornevia.application.imaging.utilities
 				if (this.activation.getDataSet() != null)
 				{
 					instance.logger.debug("Activation: " + name() + ", Translation=" + System.Convert.ToString(translation()) + ".");
-					this.activation.getDataSet().set(1695093148, Vector.toArray(t));
+					this.activation.getDataSet().set(Model.Registration.Activation.translation, Vector.toArray(t));
 				}
 			}
 			
@@ -2776,7 +2776,7 @@ namespace lornevia.application.imaging.utilities
 					{
 						doubleArray[j] = m.get(j/3, j%3);
 					}
-					this.activation.getDataSet().set(1695093149, doubleArray);
+					this.activation.getDataSet().set(Model.Registration.Activation.rotation, doubleArray);
 				}
 			}
 			
@@ -2909,7 +2909,7 @@ namespace lornevia.application.imaging.utilities
 				string o;
 				if (this.group.getDataSet() != null)
 				{
-					o = this.group.getDataSet().getStringAt(1695093141, 0, null);
+					o = this.group.getDataSet().getStringAt(Model.Registration.Group.name, 0, null);
 				}
 				else
 				{
@@ -2948,7 +2948,7 @@ namespace lornevia.application.imaging.utilities
                 else
                 {
                     // Resampling is never used for 2D groups, whatever the dataset says.
-                    rtn = string.Equals(this.dataset().getStringAt(1695093155, 0, "false"), "true", StringComparison.OrdinalIgnoreCase);
+                    rtn = string.Equals(this.dataset().getStringAt(Model.Registration.Group.resample, 0, "false"), "true", StringComparison.OrdinalIgnoreCase);
                 }
                 return rtn;
 			}
@@ -2956,7 +2956,7 @@ namespace lornevia.application.imaging.utilities
 			public virtual bool minimumOutputSize()
 			{
 				// A missing attribute selects minimum-output mode.
-				return string.Equals(this.dataset().getStringAt(1695093109, 0, "true"), "true", StringComparison.OrdinalIgnoreCase);
+				return string.Equals(this.dataset().getStringAt(Model.Registration.Group.minimumOutputSize, 0, "true"), "true", StringComparison.OrdinalIgnoreCase);
 			}
 			
 			public virtual Member reference()
