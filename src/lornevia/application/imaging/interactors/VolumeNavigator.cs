@@ -60,7 +60,7 @@ namespace lornevia.application.imaging.interactors
 			if (candidates.Length > 0)
 			{
 				DataSet dataSet = (DataSet)((DataEntity)getModel()).select(".//interactor:Mode[config:name='" + candidates[0] + "']")[0];
-				if (dataSet != null && !StringImpl.equalsIgnoreCase(dataSet.getStringAt(1074221977, 0, ""), "n"))
+				if (dataSet != null && !StringImpl.equalsIgnoreCase(dataSet.getStringAt(volumeOnly, 0, ""), "n"))
 				{
 					DataSet dataSet2 = (DataSet)((DataEntity)image()).select(".//volume:Render3D")[0];
 					if (dataSet2 != null)
