@@ -113,20 +113,20 @@ namespace lornevia.application.data.utilities
 				return nameParts;
 			}
 			string[] comps = Platform.split(personName,DicomUtil.componentDelimeters,false);
-			if (comps.Length > 3)
+			if (comps.Length > MAX_NUM_COMPONENTS)
 			{
-				DicomUtil.getLogger().warning(new StringBuffer().append("Illegal DICOM person Name (").append(personName).append(") exceeds the Maximum Number of components (Max:").append(3).append(")").ToString());
+				DicomUtil.getLogger().warning(new StringBuffer().append("Illegal DICOM person Name (").append(personName).append(") exceeds the Maximum Number of components (Max:").append(MAX_NUM_COMPONENTS).append(")").ToString());
 			}
-			for (int j = 0; j < comps.Length && j < 3; j++)
+			for (int j = 0; j < comps.Length && j < MAX_NUM_COMPONENTS; j++)
 			{
 				string[] subComps = Platform.split(comps[j],DicomUtil.nameDelimeters,false);
-				if (subComps.Length > 5)
+				if (subComps.Length > NUM_NAME_PARTS)
 				{
-					DicomUtil.getLogger().warning(new StringBuffer().append("Illegal DICOM person Name (").append(personName).append(") conatins a component that contains ").append(subComps.Length).append(" parts (Max allowed parts:").append(5).append(")").ToString());
+					DicomUtil.getLogger().warning(new StringBuffer().append("Illegal DICOM person Name (").append(personName).append(") conatins a component that contains ").append(subComps.Length).append(" parts (Max allowed parts:").append(NUM_NAME_PARTS).append(")").ToString());
 				}
-				for (int k = 0; k < subComps.Length && k < 5; k++)
+				for (int k = 0; k < subComps.Length && k < NUM_NAME_PARTS; k++)
 				{
-					int nameIndex = j * 5 + k;
+					int nameIndex = j * NUM_NAME_PARTS + k;
 					nameParts[nameIndex] = subComps[k].Trim();
 				}
 			}
