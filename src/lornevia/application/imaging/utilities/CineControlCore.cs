@@ -320,7 +320,7 @@ namespace lornevia.application.imaging.utilities
                     DataSet synchronizerModel = synchronizer.getModel();
                     // The synchronizer takes the rate as a fraction of the 30 fps maximum. For
                     // example, 15 fps is sent as 0.5. The rate is clamped first.
-                    synchronizerModel.setAt(1074221348, 0, getValidFrameRate(rate) / 30.0);
+                    synchronizerModel.setAt(1074221348, 0, getValidFrameRate(rate) / CineFrameRate.maximal);
                     synchronizerModel.setAt(1074221455, 0, play);
                 } else {
                     cineModel.setAt(1074221455, 0, play);
@@ -340,7 +340,7 @@ namespace lornevia.application.imaging.utilities
                 int count = viewers.size();
                 if (count > 0 && synchronizer != null) {
                     DataSet synchronizerModel = synchronizer.getModel();
-                    synchronizerModel.setAt(1074221348, 0, frameRate / 30.0);
+                    synchronizerModel.setAt(1074221348, 0, frameRate / CineFrameRate.maximal);
                 } else {
                     cineModel.setAt(1074221350, 0, frameRate);
                 }
