@@ -24,7 +24,7 @@ namespace lornevia.application.data
 				for (int index = 0; index < @event.size(); index++)
 				{
 					DataSource.Change change = @event.get(index);
-					if (((StateChange) change).transition() == StateTransition.Modified)
+					if (change.transition() == StateTransition.Modified)
 					{
 						owner.updatePresentationStates(source);
 						break;

@@ -17,7 +17,7 @@ namespace lornevia.application.data
 			public virtual void occurred(DataSource source, DataSource.ChangeEvent @event)
 			{
 				bool clear = false;
-				if (source.content().size() == 0 || (@event != null && @event.size() > 0 && ((StateChange) @event.get(0)).transition() == StateTransition.Reset))
+				if (source.content().size() == 0 || (@event != null && @event.size() > 0 && @event.get(0).transition() == StateTransition.Reset))
 				{
 					clear = true;
 				}

@@ -1094,7 +1094,7 @@ namespace lornevia.application.data
                         for (Iterator nodes = ((DataSource)data).content().iterator() ; nodes.hasNext() ; )
                         {
                             DataNode node = (DataNode)nodes.next() ;
-                            cluster.adoptDataNode((DataNode)node);
+                            cluster.adoptDataNode(node);
                         }
                     }
                 }

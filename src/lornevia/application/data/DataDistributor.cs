@@ -402,7 +402,7 @@ namespace lornevia.application.data
 			Port o = port(Ports.OUTPUT);
 			// Pins are copied first because disconnecting while iterating the port's own
 			// collection would modify it mid-iteration.
-			java.util.List outputs = new java.util.ArrayList((java.util.Collection) o.pins());
+			java.util.List outputs = new java.util.ArrayList(o.pins());
 			java.util.Iterator it = outputs.iterator();
 			while (it.hasNext())
 			{
@@ -755,7 +755,7 @@ namespace lornevia.application.data
 						}
 					}
 					// Removal iterates over a copy because candidates is modified inside the loop.
-					java.util.List remains = new java.util.ArrayList((java.util.Collection) candidates);
+					java.util.List remains = new java.util.ArrayList(candidates);
 					java.util.Iterator its = remains.iterator();
 					while (its.hasNext())
 					{

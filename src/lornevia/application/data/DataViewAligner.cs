@@ -478,11 +478,11 @@ namespace lornevia.application.data
                             // own node.
                             DataNode dataSet = (DataNode)dataNode.MemberwiseClone();
                             dataSet.setParent(dataNode.getParent());
-                            dataViewAligner.context().bind((DataSet)dataNode);
-                            int[] array = ((DataSet)dataNode).aspects(dataViewAligner.context()).tags();
+                            dataViewAligner.context().bind(dataNode);
+                            int[] array = dataNode.aspects(dataViewAligner.context()).tags();
                             for (int j = 0; j < array.Length; j++)
                             {
-                                dataSet.aspects(dataViewAligner.context()).set(array[j], ((DataSet)dataNode).aspects(dataViewAligner.context()).get(array[j]));
+                                dataSet.aspects(dataViewAligner.context()).set(array[j], dataNode.aspects(dataViewAligner.context()).get(array[j]));
                             }
                             dataViewlet.put(dataSet, (DataNode)dataNode2.copy());
                         }
@@ -874,7 +874,7 @@ namespace lornevia.application.data
             {
                 DataPoint point = new DataPoint(index);
                 DataNode dataNode = this.dv.image(point);
-                ImageCalculator imageCalculator = new ImageCalculator((DataSet)dataNode);
+                ImageCalculator imageCalculator = new ImageCalculator(dataNode);
                 Vector[] array = imageCalculator.patientposition();
                 double result = array[1].vectorproduct(array[2]).scalarproduct(array[0]);
                 return result;

@@ -305,7 +305,7 @@ namespace lornevia.application.data
 					
 					if (worklistItem is DataViewlet)
 					{
-						if (((DataViewlet) worklistItem).image(((DataSet) pixelData).getStringAt(Tag.SOPInstanceUID, 0, "")) != null)
+						if (((DataViewlet) worklistItem).image(pixelData.getStringAt(Tag.SOPInstanceUID, 0, "")) != null)
 						{
 							found = true;
 						}
@@ -317,14 +317,14 @@ namespace lornevia.application.data
 						
 						// A frame is looked up by its parent's SOP Instance UID and a frame number
 						// read from the parent. Nodes that are not frames use frame number 0.
-						if (((DataSet) pixelData).definition().isDerivedFrom(ContextBroker.infospace().getDataSetDefinition(Dicom.Frame)))
+						if (pixelData.definition().isDerivedFrom(ContextBroker.infospace().getDataSetDefinition(Dicom.Frame)))
 						{
-							sopInstanceUID = ((DataSet) pixelData.getParent()).getStringAt(Tag.SOPInstanceUID, 0, "");
-							frameNumber = ((DataSet) pixelData.getParent()).getIntAt(0x2001107C, 0, 0);
+							sopInstanceUID = pixelData.getParent().getStringAt(Tag.SOPInstanceUID, 0, "");
+							frameNumber = pixelData.getParent().getIntAt(0x2001107C, 0, 0);
 						}
 						else
 						{
-							sopInstanceUID = ((DataSet) pixelData).getStringAt(Tag.SOPInstanceUID, 0, "");
+							sopInstanceUID = pixelData.getStringAt(Tag.SOPInstanceUID, 0, "");
 						}
 						
 						if (((DataSourceViewlet) worklistItem).sopInstance(sopInstanceUID, frameNumber) != null)
@@ -364,22 +364,22 @@ namespace lornevia.application.data
 					// The patient key is the ID and the name joined together, e.g. "123" and
 					// "DOE^JOHN" give "123DOE^JOHN". Missing values default to "", so a patient
 					// with neither gets an empty key and is skipped.
-					id = ((DataSet) patient).getStringAt(Tag.PatientID, 0, "") + ((DataSet) patient).getStringAt(Tag.PatientName, 0, "");
+					id = patient.getStringAt(Tag.PatientID, 0, "") + patient.getStringAt(Tag.PatientName, 0, "");
 				}
 				else if (granularity.Equals("Study", System.StringComparison.OrdinalIgnoreCase))
 				{
 					DataNode study = utilities.DataModelUtil.getStudyFromImage(image);
 					// A missing UID gives null here, so the image is skipped by the caller.
-					id = ((DataSet) study).getStringAt(Tag.StudyInstanceUID, 0, null);
+					id = study.getStringAt(Tag.StudyInstanceUID, 0, null);
 				}
 				else if (granularity.Equals("Series", System.StringComparison.OrdinalIgnoreCase))
 				{
 					DataNode series = utilities.DataModelUtil.getSeriesFromImage(image);
-					id = ((DataSet) series).getStringAt(Tag.SeriesInstanceUID, 0, null);
+					id = series.getStringAt(Tag.SeriesInstanceUID, 0, null);
 				}
 				else if (granularity.Equals("Images", System.StringComparison.OrdinalIgnoreCase))
 				{
-					id = ((DataSet) image).getStringAt(Tag.SOPInstanceUID, 0, null);
+					id = image.getStringAt(Tag.SOPInstanceUID, 0, null);
 				}
 				else
 				{

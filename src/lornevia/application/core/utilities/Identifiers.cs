@@ -30,7 +30,7 @@ namespace lornevia.application.core.utilities
             {
                 // Result is base, seconds since 1970 UTC, then a random non-negative int, e.g.
                 // "base.1200000000.12345". Two calls in one second differ only by the random part.
-                return (System.String)@base + 
+                return @base + 
                     "." + (Int32)((DateTime.UtcNow.Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks) / System.TimeSpan.TicksPerSecond) + "." + System.Int32.Parse(random.Next().ToString());
             }
 

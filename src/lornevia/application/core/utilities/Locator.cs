@@ -52,7 +52,7 @@ namespace lornevia.application.core.utilities
         {
             // Default data folder is the application base folder plus "/data".
             System.String path = Preference.getString(java.lang.Class.FromType(typeof(Root)), "ApplicationDataPath",
-                (System.String)lornevia.application.core.utilities.LocatorHelper.getBasePath() + 
+                lornevia.application.core.utilities.LocatorHelper.getBasePath() + 
                 System.String.Concat("/data"));
             return formatPath((new java.io.File(path).getAbsolutePath()));
         }
@@ -81,7 +81,7 @@ namespace lornevia.application.core.utilities
                     // Relative paths are resolved against the application path, not the current
                     // directory.
                     file = new java.io.File(
-                        (System.String)getApplicationPath() + System.String.Concat("/") + (System.String)relativePath);
+                        getApplicationPath() + System.String.Concat("/") + relativePath);
                     resolvedPath = file.getAbsolutePath();
                 }
             }
@@ -96,7 +96,7 @@ namespace lornevia.application.core.utilities
             System.String s1 = StringImpl.replace(path, '\\', '/');
             // A leading "//" is kept as one extra slash so UNC paths survive, e.g. "\\srv\x"
             // becomes "//srv/x".
-            System.String s2 = (System.String)((!StringImpl.startsWith(s1, "//")) ? "" : "/") + 
+            System.String s2 = ((!StringImpl.startsWith(s1, "//")) ? "" : "/") + 
                 lornevia.application.core.utilities.StringUtil.replace(s1, "//", "/");
             System.String s3 = lornevia.application.core.utilities.StringUtil.replace(s2, "/./", "/");
             System.String s4 = s3;

@@ -102,7 +102,7 @@ namespace lornevia.application.core.utilities
                     DefaultLogger next = null;
 
                     // search for child matching current name
-                    java.util.Iterator iterator = ((java.util.Collection)temp.children).iterator();
+                    java.util.Iterator iterator = temp.children.iterator();
                     while (iterator.hasNext())
                     {
                         DefaultLogger child = (DefaultLogger)iterator.next();
@@ -123,7 +123,7 @@ namespace lornevia.application.core.utilities
                     temp = next;
                 }
 
-                return (lornevia.application.core.interfaces.Logger)temp;
+                return temp;
             }
 
             ///

@@ -68,7 +68,7 @@ namespace lornevia.application.core.utilities
         {
             // The path is built before the null check, so keyPath is never null and the check only
             // matters for other callers' conventions.
-            System.String keyPath = (System.String)baseKey + System.IO.Path.DirectorySeparatorChar + (System.String)path;
+            System.String keyPath = baseKey + System.IO.Path.DirectorySeparatorChar + path;
             if (keyPath == null || StringImpl.length(keyPath) == 0)
             {
                 return ;
@@ -264,7 +264,7 @@ namespace lornevia.application.core.utilities
                 // hive again.
                 Microsoft.Win32.RegistryKey reg = openKey(
                     baseKey,
-                    (System.String)path + System.IO.Path.DirectorySeparatorChar + (System.String)keyName);
+                    path + System.IO.Path.DirectorySeparatorChar + keyName);
                 if (reg != null)
                 {
                     System.String[] nval = reg.GetValueNames();
@@ -272,7 +272,7 @@ namespace lornevia.application.core.utilities
                     System.String[] subKeyNames = reg.GetSubKeyNames();
                     addSubKeys(
                         writer, subKeyNames, baseKey,
-                        (System.String)path + System.IO.Path.DirectorySeparatorChar + (System.String)keyName);
+                        path + System.IO.Path.DirectorySeparatorChar + keyName);
                 }
                 // Closes the element for this subkey after all its descendants are written,
                 // keeping the XML nesting equal to the registry nesting.
@@ -463,11 +463,11 @@ namespace lornevia.application.core.utilities
             // Convert baseKey to UPPERCASE
             baseKey = baseKey.ToUpper();
             // Only the five full hive names count; abbreviations such as HKCU are rejected.
-            return ((System.String)baseKey).CompareTo("HKEY_CLASSES_ROOT") == 0
-                || ((System.String)baseKey).CompareTo("HKEY_CURRENT_USER") == 0
-                || ((System.String)baseKey).CompareTo("HKEY_LOCAL_MACHINE") == 0
-                || ((System.String)baseKey).CompareTo("HKEY_USERS") == 0
-                || ((System.String)baseKey).CompareTo("HKEY_CURRENT_CONFIG") == 0;
+            return baseKey.CompareTo("HKEY_CLASSES_ROOT") == 0
+                || baseKey.CompareTo("HKEY_CURRENT_USER") == 0
+                || baseKey.CompareTo("HKEY_LOCAL_MACHINE") == 0
+                || baseKey.CompareTo("HKEY_USERS") == 0
+                || baseKey.CompareTo("HKEY_CURRENT_CONFIG") == 0;
         }
     }
 

@@ -108,7 +108,7 @@ namespace lornevia.application.data.matchers
         public virtual int getLevel(DataNode node)
         {
             int result = 0;
-            string text = ((DataEntity)node).entityDefinition().getName();
+            string text = node.entityDefinition().getName();
             if (text.Equals("Image"))
             {
                 result = 4;

@@ -142,13 +142,13 @@ namespace lornevia.application.data.matchers {
 				case 2:
 					// The casts assume nodes at levels 2 to 4 are DataSets; any other node type
 					// throws.
-					found = ((DataSet) node).getStringAt(2097165, 0, "");
+					found = node.getStringAt(2097165, 0, "");
 					break;
 				case 3:
-					found = ((DataSet) node).getStringAt(2097166, 0, "");
+					found = node.getStringAt(2097166, 0, "");
 					break;
 				case 4:
-					found = ((DataSet) node).getStringAt(524312, 0, "");
+					found = node.getStringAt(524312, 0, "");
 					break;
 				default:
 					throw new java.lang.IllegalStateException("Unknown level.");

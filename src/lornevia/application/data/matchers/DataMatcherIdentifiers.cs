@@ -71,13 +71,13 @@ namespace lornevia.application.data.matchers {
 				found = DataModelUtil.generatePatientUid(patient);
 			}
 			else if (level.Equals("study", System.StringComparison.OrdinalIgnoreCase)) {
-				found = ((DataSet) study).getStringAt(2097165, 0, "");
+				found = study.getStringAt(2097165, 0, "");
 			}
 			else if (level.Equals("series", System.StringComparison.OrdinalIgnoreCase)) {
-				found = ((DataSet) series).getStringAt(2097166, 0, "");
+				found = series.getStringAt(2097166, 0, "");
 			}
 			else if (level.Equals("sop", System.StringComparison.OrdinalIgnoreCase)) {
-				found = ((DataSet) image).getStringAt(524312, 0, "");
+				found = image.getStringAt(524312, 0, "");
 			}
 			return found;
 		}

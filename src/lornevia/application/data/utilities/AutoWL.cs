@@ -85,7 +85,7 @@ namespace lornevia.application.data.utilities
 				}
 				this.changeAutoWLPolicy(policy);
 				SequenceAttribute modalities = (SequenceAttribute) AutoWL.root.get(AutoWL.AUTOWL_MODALITIES_TAG);
-				java.util.Iterator mi = ((DataAttribute) modalities).iterator();
+				java.util.Iterator mi = modalities.iterator();
 				while (mi.hasNext())
 				{
 					DataSet modality = (DataSet) mi.next();
@@ -119,7 +119,7 @@ namespace lornevia.application.data.utilities
 			if ((parent != null) && parent.contains(AutoWL.AUTOWL_PROPERTIES_TAG))
 			{
 				SequenceAttribute properties = (SequenceAttribute) parent.get(AutoWL.AUTOWL_PROPERTIES_TAG);
-				java.util.Iterator pi = ((DataAttribute) properties).iterator();
+				java.util.Iterator pi = properties.iterator();
 				while (pi.hasNext())
 				{
 					DataSet item = (DataSet) pi.next();
@@ -192,7 +192,7 @@ namespace lornevia.application.data.utilities
 			while (si.hasNext())
 			{
 				DataNode state = (DataNode) si.next();
-				DataSet pr = ((DataSet) state).getDataSetAt(AutoWL.VOI_LUT_SEQUENCE_TAG, 0, null);
+				DataSet pr = state.getDataSetAt(AutoWL.VOI_LUT_SEQUENCE_TAG, 0, null);
 				if (pr != null)
 				{
 					pr.setAt(AutoWL.WINDOW_CENTER_TAG, 0, center);
@@ -213,7 +213,7 @@ namespace lornevia.application.data.utilities
 			while (info.hasNext())
 			{
 				DataNode state = ((AutoWL.ImageStateInfo) info.next()).getState();
-				DataSet pr = ((DataSet) state).getDataSetAt(AutoWL.VOI_LUT_SEQUENCE_TAG, 0, null);
+				DataSet pr = state.getDataSetAt(AutoWL.VOI_LUT_SEQUENCE_TAG, 0, null);
 				if (pr != null)
 				{
 					pr.setAt(AutoWL.WINDOW_CENTER_TAG, 0, center);
@@ -240,7 +240,7 @@ namespace lornevia.application.data.utilities
 					DataNode image = (DataNode) this.imagesToAutoWL.get(i);
 					DataNode state = (DataNode) this.statesToAutoWL.get(i);
 					DataNode series = DataModelUtil.getSeriesFromImage(image);
-					System.String seriesUid = ((DataSet) series).getStringAt(AutoWL.SERIES_INSTANCE_UID_TAG, 0, null);
+					System.String seriesUid = series.getStringAt(AutoWL.SERIES_INSTANCE_UID_TAG, 0, null);
 					if (seriesUid == null)
 					{
 						continue;
@@ -409,14 +409,14 @@ namespace lornevia.application.data.utilities
 			DataNode ds = DataModelUtil.getSeriesFromImage(image);
 			if (ds != null)
 			{
-				modality = (System.String)((DataSet) ds).getAt(AutoWL.MODALITY_TAG, 0,null);
+				modality = (System.String)ds.getAt(AutoWL.MODALITY_TAG, 0,null);
 			}
 			if (modality == null)
 			{
 				ds = DataModelUtil.getSourceSeriesFromImage(image);
 				if (ds != null)
 				{
-					modality = (System.String)((DataSet) ds).getAt(AutoWL.MODALITY_TAG, 0, null);
+					modality = (System.String)ds.getAt(AutoWL.MODALITY_TAG, 0, null);
 				}
 			}
 			return modality;
@@ -474,7 +474,7 @@ namespace lornevia.application.data.utilities
 		private void  setWindowPreset(double[] widthLevel, DataNode ps)
 		{
 			SequenceAttribute a = null;
-			if (!((DataSet) ps).contains(AutoWL.VOI_LUT_SEQUENCE_TAG))
+			if (!ps.contains(AutoWL.VOI_LUT_SEQUENCE_TAG))
 			{
 				lornevia.data.model.Infospace infospace = ContextBroker.infospace();
 				if (infospace != null)
@@ -483,7 +483,7 @@ namespace lornevia.application.data.utilities
 					((DataSet) ps).set(AutoWL.VOI_LUT_SEQUENCE_TAG, vglt);
 				}
 			}
-			a = (SequenceAttribute)((DataSet) ps).get(AutoWL.VOI_LUT_SEQUENCE_TAG);
+			a = (SequenceAttribute)ps.get(AutoWL.VOI_LUT_SEQUENCE_TAG);
 			if (a != null)
 			{
 				DataSet lut = null;

@@ -39,7 +39,7 @@ namespace lornevia.application.data.utilities
 		/// </summary>
 		private static DataNode getP10Image(DataNode image, DicomContext context)
 		{
-			DataSet.ContextAspects aspects = ((DataSet) image).aspects(p10LookupContext);
+			DataSet.ContextAspects aspects = image.aspects(p10LookupContext);
 			DataNode p10 = (DataNode) aspects.get(P10IMAGE);
 			if (p10 == null)
 			{
@@ -49,7 +49,7 @@ namespace lornevia.application.data.utilities
 					return null;
 				}
 				DataCluster cluster = new DataClusterRelaxed(lornevia.core.ContextBroker.infospace());
-				DcmNavigator.DicomReader reader = useChannelReader ? (DcmNavigator.DicomReader) new DcmNavigator.DicomReaderChannel() : new DcmNavigator.DicomReaderDcm();
+				DcmNavigator.DicomReader reader = useChannelReader ? new DcmNavigator.DicomReaderChannel() : new DcmNavigator.DicomReaderDcm();
 				if (context != null)
 				{
 					reader.setDicomContext(context);

@@ -77,7 +77,7 @@ namespace lornevia.application.data.utilities
 			DataSet top;
 			// The tags are read as numbers as they stand. When either lookup finds nothing the
 			// result is null, and callers then fall back to the image's own series.
-			DataSet source = ((DataSet)image).getDataSetAt(537350401,0,null);
+			DataSet source = image.getDataSetAt(537350401,0,null);
 			return source != null ? (top = source.getDataSetAt(537350400,0,null)) != null ? (DataView)top.aspects(lornevia.application.core.utilities.Singletons.getVolumeContext()).get(1) : null : null;
 		}
 
@@ -120,9 +120,9 @@ namespace lornevia.application.data.utilities
 			DataNode[] sets = new DataNode[]{image, getImageFromImage(image), getSeriesFromImage(image), getStudyFromImage(image), getPatientFromImage(image)};
 			foreach (DataNode set in sets)
 			{
-				if (set != null && ((DataSet)set).contains(tag))
+				if (set != null && set.contains(tag))
 				{
-					return (DataAttribute)((DataSet)set).get(tag).copy();
+					return (DataAttribute)set.get(tag).copy();
 				}
 			}
 			return null;
@@ -193,8 +193,8 @@ namespace lornevia.application.data.utilities
 			DataNode patient = getPatient(node);
 			if (patient != null)
 			{
-				string patientId = ((DataSet)patient).getStringAt(1048608,0,"");
-				string issuer = ((DataSet)patient).getStringAt(1048592,0,"");
+				string patientId = patient.getStringAt(1048608,0,"");
+				string issuer = patient.getStringAt(1048592,0,"");
 				// The key joins the two strings with a backslash. Patient "123" with an empty
 				// second value gives "123\".
 				return new StringBuffer().append(patientId).append("\\").append(issuer).ToString();
@@ -226,7 +226,7 @@ namespace lornevia.application.data.utilities
 
 		public static bool isDerivedFrom(DataNode node, string name)
 		{
-			return node == null ? false : ((DataSet)node).definition().isDerivedFrom(((DataEntity)node).infospace().getDataSetDefinition(name));
+			return node == null ? false : node.definition().isDerivedFrom(node.infospace().getDataSetDefinition(name));
 		}
 
 

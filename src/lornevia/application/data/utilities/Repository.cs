@@ -57,7 +57,7 @@ namespace lornevia.application.data.utilities
 				{
 					Repository.NodeInfo nodeInfo = (Repository.NodeInfo) relay;
 					lornevia.data.model.DataNode node = (lornevia.data.model.DataNode) candidate;
-					if ((System.String.Equals(node.localName(), nodeInfo.localName(), System.StringComparison.OrdinalIgnoreCase)) && (((lornevia.data.model.DataSet) node).getStringAt(nodeInfo.tag(), 0, "").Equals(nodeInfo.value())))
+					if ((System.String.Equals(node.localName(), nodeInfo.localName(), System.StringComparison.OrdinalIgnoreCase)) && (node.getStringAt(nodeInfo.tag(), 0, "").Equals(nodeInfo.value())))
 					{
 						return node ;
 					}
@@ -304,7 +304,7 @@ namespace lornevia.application.data.utilities
 			if (repository is lornevia.data.DataCluster)
 			{
                 lornevia.data.DataCluster cluster = ( lornevia.data.DataCluster ) repository;
-                lornevia.data.model.DataEntity root = ( lornevia.data.model.DataEntity ) cluster.getRoot();
+                lornevia.data.model.DataEntity root = cluster.getRoot();
                 // For a cluster, the traversal receives the search criteria through the relay
                 // object, which the NodeSeekerHandler casts back to NodeInfo.
                 lornevia.data.model.DataNode target = ( lornevia.data.model.DataNode ) root.
