@@ -173,7 +173,7 @@ namespace lornevia.application.fdm
 		/// </summary>
 		public virtual Mask2D calculateMeasurements(int index)
 		{
-			Image image = (Image) images[index];
+			Image image = images[index];
 			Mask2D mask = null;
 			
 			if (image.hasIncludedContours())
@@ -295,7 +295,7 @@ namespace lornevia.application.fdm
 		
 		private void  calculateVolume(int index)
 		{
-			Image image = (Image) images[index];
+			Image image = images[index];
 			Mask2D mask = null;
 			
 			if (image.hasIncludedContours())
@@ -451,8 +451,8 @@ namespace lornevia.application.fdm
 			if (nextImage == null)
 				return null;
 			
-			double prevDist = getDistance((Image)images[index], prevImage);
-			double nextDist = getDistance((Image)images[index], nextImage);
+			double prevDist = getDistance(images[index], prevImage);
+			double nextDist = getDistance(images[index], nextImage);
 			
 			// On a tie the earlier slice wins. This also sets contourImageNumber as a side effect.
 			if (prevDist <= nextDist)
@@ -1028,8 +1028,8 @@ namespace lornevia.application.fdm
 			}
 			else
 			{
-				Image first = (Image) images[0];
-				Image second = (Image) images[1];
+				Image first = images[0];
+				Image second = images[1];
 				height = getDistance(first, second) * (lastImageIndex - firstImageIndex + 1);
 			}
 		}

@@ -128,7 +128,7 @@ namespace lornevia.application.installer
         {
           if (stateSaver.Contains(name))
           {
-            returnString = (String)stateSaver[name].ToString();
+            returnString = stateSaver[name].ToString();
           }
         }
       }

@@ -44,7 +44,7 @@ namespace lornevia.application.services.interactionmgr
 		public virtual void  attach(Viewer i_viewer) {
 			if (i_viewer != default(Viewer)) {
 				viewer = i_viewer;
-				if (!((lornevia.core.Portal) viewer).port("#InteractorPort").contains(klass)) {
+				if (!viewer.port("#InteractorPort").contains(klass)) {
 					((lornevia.core.Portal) viewer).port("#InteractorPort").connect(klass,(System.Object) interactor);
 				}
 			}
@@ -57,7 +57,7 @@ namespace lornevia.application.services.interactionmgr
 		public virtual void  detach(Viewer i_viewer) {
 			if (i_viewer != default(Viewer)) {
 				viewer = null;
-				if (((lornevia.core.Portal) i_viewer).port("#InteractorPort").contains(klass)) {
+				if (i_viewer.port("#InteractorPort").contains(klass)) {
 					((lornevia.core.Portal) i_viewer).port("#InteractorPort").disconnect(klass);
 				}
 			}
@@ -75,7 +75,7 @@ namespace lornevia.application.services.interactionmgr
 		public virtual bool available() {
 			KernelInteractor kernelInteractor = null;
 			if (viewer != default(Viewer)) {
-				for (java.util.Iterator iterator = ((lornevia.core.Portal) viewer).port("#InteractorPort").pins().iterator(); iterator.hasNext(); ) {
+				for (java.util.Iterator iterator = viewer.port("#InteractorPort").pins().iterator(); iterator.hasNext(); ) {
 					System.Object o = ((lornevia.core.Pin)iterator.next()).wire();
 					System.Type type = o.GetType();
 					if (type.FullName.Equals(klass)) {

@@ -47,7 +47,7 @@ namespace lornevia.application.services.logger
 				result = (Logger4n) LoggerBase.loggers.get(name);
 				if (result == null) {
 					log4net.ILog ilog = log4net.LogManager.GetLogger(name);
-					result = new Logger4n(((log4net.Core.ILoggerWrapper) ilog).Logger);
+					result = new Logger4n(ilog.Logger);
 					LoggerBase.loggers.put(name,result);
 				}
 				return result;

@@ -108,7 +108,7 @@ namespace lornevia.application.services.logger {
                 }
                 else
                     if (message is java.lang.Exception) {
-                        key = ((java.lang.Throwable)(java.lang.Exception)message).getMessage();
+                        key = ((java.lang.Exception)message).getMessage();
                     }
             }
             // The first call for a key records the start time and logs an elapsed of zero; the

@@ -17,10 +17,10 @@ namespace lornevia.application.services.servicemgr {
             };
             // The portal is created before the listeners because the model port listener is
             // attached to a port that the portal owns.
-            portal = new lornevia.core.PortalImpl((lornevia.core.Portal)this, definitions);
+            portal = new lornevia.core.PortalImpl(this, definitions);
             modelPortSink = new ServiceMgrImpl.ModelPortListener(this);
             // The qualifier accepts every data set, so the sentry applies no filter on membership.
-            model = new lornevia.data.model.DataDomainSentry((lornevia.data.model.DataDomainSentry.Qualifier)new ServiceMgrImpl.AnyDataQualifier(this));
+            model = new lornevia.data.model.DataDomainSentry(new ServiceMgrImpl.AnyDataQualifier(this));
             modelSink = new ServiceMgrImpl.ModelStateListener(this);
             // After both listeners are attached, a connection on the port and a change in the
             // model each lead to Reconfigure.

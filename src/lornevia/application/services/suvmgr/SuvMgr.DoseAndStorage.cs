@@ -245,7 +245,7 @@ namespace lornevia.application.services.suvmgr
 		private void saveSuvInfo(SuvUI.SUVdata data, string seriesUid)
 		{
 			SeriesSuvData seriesRecord = (SeriesSuvData)seriesInfo.get(seriesUid);
-			DataSet savedInfo = new DataSet(((DataSet)seriesRecord.series).definition());
+			DataSet savedInfo = new DataSet(seriesRecord.series.definition());
 			savedInfo.setAt(DataDictionary.Attributes.patSexSUV, 0, data.patientSex);
 			savedInfo.setAt(DataDictionary.Attributes.patWeightSUV, 0, data.patientWeight);
 			savedInfo.setAt(DataDictionary.Attributes.patHeightSUV, 0, data.patientHeight);
@@ -286,7 +286,7 @@ namespace lornevia.application.services.suvmgr
 			public virtual bool isMatch(DataNode node)
 			{
 				DataNode series = DataModelUtil.getSeriesFromImage(node);
-				return series != null && "PT".Equals(((DataSet)series).getStringAt(TAG_MODALITY, 0, ""));
+				return series != null && "PT".Equals(series.getStringAt(TAG_MODALITY, 0, ""));
 			}
 		}
 	}

@@ -79,7 +79,7 @@ namespace lornevia.application.services.suvmgr
 			{
 				singleton = new SuvMgr();
 			}
-			return (SuvManager)singleton;
+			return singleton;
 		}//method
 
 
@@ -179,11 +179,11 @@ namespace lornevia.application.services.suvmgr
 			for (int viewIndex = 0; viewIndex < 2; viewIndex++)
 			{
 				ContextDataView view = viewIndex == 0 ? petDataView : otherDataView;
-				if (view == null || ((DataViewlet)view).content().size() <= 0)
+				if (view == null || view.content().size() <= 0)
 				{
 					continue;
 				}
-				java.util.Iterator iterator = ((DataViewlet)view).content().iterator();
+				java.util.Iterator iterator = view.content().iterator();
 				while (iterator.hasNext())
 				{
 					DataNode image = (DataNode)iterator.next();
@@ -191,7 +191,7 @@ namespace lornevia.application.services.suvmgr
 					string seriesUid = null;
 					if (series != null)
 					{
-						seriesUid = ((DataSet)series).getStringAt(TAG_SERIES_INSTANCE_UID, 0, "");
+						seriesUid = series.getStringAt(TAG_SERIES_INSTANCE_UID, 0, "");
 					}
 					// The record is put into the map before it is filled, so listeners fired
 					// during filling can already look it up, while its scales are still -1.
@@ -241,7 +241,7 @@ namespace lornevia.application.services.suvmgr
 				return;
 			}
 
-			string seriesUid = ((DataSet)seriesRecord.series).getStringAt(TAG_SERIES_INSTANCE_UID, 0, "");
+			string seriesUid = seriesRecord.series.getStringAt(TAG_SERIES_INSTANCE_UID, 0, "");
 			SUVLoadData loadedData = loadSuvInfo(seriesUid);
 
 			// Saved values override the header values one group at a time: sex, then weight and
@@ -300,7 +300,7 @@ namespace lornevia.application.services.suvmgr
 
 		private void getDoseFromSeries(SeriesSuvData seriesRecord)
 		{
-			DataSet seriesData = (DataSet)seriesRecord.series;
+			DataSet seriesData = seriesRecord.series;
 			if (!seriesData.contains(TAG_RADIOPHARMACEUTICAL_INFO_SEQUENCE) || seriesData.sizeOf(TAG_RADIOPHARMACEUTICAL_INFO_SEQUENCE) <= 0)
 			{
 				return;
@@ -588,9 +588,9 @@ namespace lornevia.application.services.suvmgr
 				return;
 			}
 			DataNode patient = study.getParent();
-			string studyUid = ((DataSet)study).getStringAt(TAG_STUDY_INSTANCE_UID, 0, "");
-			string patientName = ((DataSet)patient).getStringAt(TAG_PATIENT_NAME, 0, "");
-			string patientId = ((DataSet)patient).getStringAt(TAG_PATIENT_ID, 0, "");
+			string studyUid = study.getStringAt(TAG_STUDY_INSTANCE_UID, 0, "");
+			string patientName = patient.getStringAt(TAG_PATIENT_NAME, 0, "");
+			string patientId = patient.getStringAt(TAG_PATIENT_ID, 0, "");
 
 			java.util.Iterator iterator = seriesInfo.values().iterator();
 			while (iterator.hasNext())
@@ -602,9 +602,9 @@ namespace lornevia.application.services.suvmgr
 				}
 				DataNode otherStudy = otherRecord.series.getParent();
 				DataNode otherPatient = otherStudy.getParent();
-				string otherPatientName = ((DataSet)otherPatient).getStringAt(TAG_PATIENT_NAME, 0, "");
-				string otherPatientId = ((DataSet)otherPatient).getStringAt(TAG_PATIENT_ID, 0, "");
-				string otherStudyUid = ((DataSet)otherStudy).getStringAt(TAG_STUDY_INSTANCE_UID, 0, "");
+				string otherPatientName = otherPatient.getStringAt(TAG_PATIENT_NAME, 0, "");
+				string otherPatientId = otherPatient.getStringAt(TAG_PATIENT_ID, 0, "");
+				string otherStudyUid = otherStudy.getStringAt(TAG_STUDY_INSTANCE_UID, 0, "");
 
 				// Sex is shared across every cached series with the same patient name and ID.
 				// Weight and height are shared only within the same study UID. Both are also
@@ -618,7 +618,7 @@ namespace lornevia.application.services.suvmgr
 				{
 					otherRecord.patientWeight = seriesRecord.patientWeight;
 					otherRecord.patientHeight = seriesRecord.patientHeight;
-					DataSet otherStudyData = (DataSet)otherStudy;
+					DataSet otherStudyData = otherStudy;
 					otherStudyData.beginUpdate();
 					otherStudyData.setAt(TAG_PATIENT_WEIGHT, 0, otherRecord.patientWeight);
 					// The data model keeps height in metres, so the centimetre value is divided by
@@ -628,7 +628,7 @@ namespace lornevia.application.services.suvmgr
 				}
 			}
 
-			DataSet studyData = (DataSet)study;
+			DataSet studyData = study;
 			studyData.beginUpdate();
 			studyData.setAt(TAG_PATIENT_SIZE, 0, seriesRecord.patientHeight / 100d);
 			studyData.setAt(TAG_PATIENT_WEIGHT, 0, seriesRecord.patientWeight);
@@ -645,11 +645,11 @@ namespace lornevia.application.services.suvmgr
 				DataNode series = DataModelUtil.getSourceSeriesFromImage((DataNode)image);
 				if (series != null)
 				{
-					string modality = ((DataSet)series).getStringAt(TAG_MODALITY, 0, "");
+					string modality = series.getStringAt(TAG_MODALITY, 0, "");
 					// Only PET ("PT") series get a scale value; all other series return -1.
 					if (modality.Equals("PT"))
 					{
-						string seriesUid = ((DataSet)series).getStringAt(TAG_SERIES_INSTANCE_UID, 0, "");
+						string seriesUid = series.getStringAt(TAG_SERIES_INSTANCE_UID, 0, "");
 						scaleValue = getSuvScaleValue(currentSuvMode, seriesUid);
 					}
 				}
