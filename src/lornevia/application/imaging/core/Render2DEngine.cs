@@ -51,7 +51,7 @@ namespace lornevia.application.imaging.core
 		/// </summary>
 		private void resetAll(DataView dv)
 		{
-			if (((DataSource)dv).content().size() > 0)
+			if (dv.content().size() > 0)
 			{
 				this.resetDisplayedArea(dv, true);
 				this.resetRotation(dv);
@@ -69,7 +69,7 @@ namespace lornevia.application.imaging.core
 
 		private void resetAll(DataView dv, bool force)
 		{
-			if (((DataSource)dv).content().size() > 0)
+			if (dv.content().size() > 0)
 			{
 				this.resetDisplayedArea(dv, force);
 				this.resetRotation(dv);
@@ -127,12 +127,12 @@ namespace lornevia.application.imaging.core
 					return;
 				}
 			}
-			java.util.Iterator nodeIterator = ((DataSource)dv).content().iterator();
+			java.util.Iterator nodeIterator = dv.content().iterator();
 			while (nodeIterator.hasNext())
 			{
 				lornevia.data.model.DataNode node = (lornevia.data.model.DataNode)nodeIterator.next();
-				int rows = ((lornevia.data.model.DataSet)node).getIntAt(2621456, 0, 0);
-				int columns = ((lornevia.data.model.DataSet)node).getIntAt(2621457, 0, 0);
+				int rows = node.getIntAt(2621456, 0, 0);
+				int columns = node.getIntAt(2621457, 0, 0);
 				if (rows > 0 && columns > 0)
 				{
 					lornevia.data.model.DataSet presentation = dv.presentation(node);

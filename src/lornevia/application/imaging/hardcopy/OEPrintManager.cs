@@ -61,7 +61,7 @@ namespace lornevia.application.imaging.hardcopy
 			viewPage = newModel;
 			// Attaching the new page's model lets the sentry report protocol and composite
 			// changes, which drive updateProtocol.
-			viewPageModel.setDataSet(((ViewPage) viewPage).getModel());
+			viewPageModel.setDataSet(viewPage.getModel());
 		}
 		/// <summary>
 		/// A null or disposed dialog is ignored so the last live composer stays in use; a valid one

@@ -124,7 +124,7 @@ namespace lornevia.application.imaging.interactors
 		public override void  attached(Pin pin)
 		{
 			base.attached(pin);
-			Portal portal = ((Pin) pin).port().actor;
+			Portal portal = pin.port().actor;
 			// Only a CurrencySelection portal is remembered; other pins leave it unchanged.
 			if (portal is CurrencySelection)
 				currencySelection = (CurrencySelection) portal;
@@ -138,7 +138,7 @@ namespace lornevia.application.imaging.interactors
 		public override void  detached(Pin pin)
 		{
 			base.detached(pin);
-			Portal portal = ((Pin) pin).port().actor;
+			Portal portal = pin.port().actor;
 			// Clears state only for the selection that was attached, so detaching another port
 			// keeps the volume.
 			if ((portal is CurrencySelection) && (portal == currencySelection))

@@ -327,7 +327,7 @@ namespace lornevia.application.imaging.interactors
 						DataSet dataEntity = parents[0].host();
 						// Takes the first parent's host and returns its first imaging aspect, so a
 						// graphic attached to several images resolves to the first one only.
-						result = ((DataSet)dataEntity.aspects((Context)imagingContext).get(0));
+						result = ((DataSet)dataEntity.aspects(imagingContext).get(0));
 					}
 				}
 			}
@@ -435,7 +435,7 @@ namespace lornevia.application.imaging.interactors
 						if (flag7)
 						{
 							this.graphicAnnotation = ContextBroker.infospace().createDataSet(Dicom.InsetAnnotation);
-							string name = ((Portal)this.getViewer()).port("#DataPort").pin(0).name();
+							string name = this.getViewer().port("#DataPort").pin(0).name();
 							this.graphicAnnotation.setAt(1074221066, 0, name);
 							this.graphicAnnotation.setAt(1074221067, 0, num);
 							DataSet dataSet2 = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
@@ -706,7 +706,7 @@ namespace lornevia.application.imaging.interactors
 		private void doAction(Vector[] points, string mode)
 		{
 			BasePlanner planner = this.m_planner;
-			DataSet referenceImage = (DataSet)this.image();
+			DataSet referenceImage = this.image();
 			planner.applyChange(points, referenceImage, this.getReferenceImage(this.m_graphic), this.m_graphic, mode);
 		}
 		
@@ -753,7 +753,7 @@ namespace lornevia.application.imaging.interactors
 					bool flag5 = mode.Equals("append point", StringComparison.OrdinalIgnoreCase) || mode.Equals("init rotate", StringComparison.OrdinalIgnoreCase);
 					if (flag5)
 					{
-						this.m_planner.applyChange(array, (DataSet)this.image(), null, null, mode);
+						this.m_planner.applyChange(array, this.image(), null, null, mode);
 					}
 					else
 					{

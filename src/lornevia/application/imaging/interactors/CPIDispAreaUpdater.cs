@@ -180,9 +180,9 @@ namespace lornevia.application.imaging.interactors {
             }
             // Only presentations holding this sequence get displayed-area listeners; each item in
             // it gets its own listener, keyed by the item in the shared map.
-            if ((ps != null) && ((lornevia.data.model.DataSet) ps).contains(7340122)) {
-                for (int b = 0; b < ((lornevia.data.model.SequenceAttribute) ((lornevia.data.model.DataSet) ps).get(7340122)).size(); b++) {
-                    lornevia.data.model.DataSet c = ((lornevia.data.model.SequenceAttribute) ((lornevia.data.model.DataSet) ps).get(7340122)).get(b);
+            if ((ps != null) && ps.contains(7340122)) {
+                for (int b = 0; b < ((lornevia.data.model.SequenceAttribute)ps.get(7340122)).size(); b++) {
+                    lornevia.data.model.DataSet c = ((lornevia.data.model.SequenceAttribute)ps.get(7340122)).get(b);
                     // Each listener keeps the cell, pin and whole presentation, so a change to one
                     // item rewrites the corners of every item in that presentation.
                     CPIDispAreaUpdater.DADSListener e = new CPIDispAreaUpdater.DADSListener(this, cell, pin, ps);
@@ -259,9 +259,9 @@ namespace lornevia.application.imaging.interactors {
             iArray2[0] = com.ms.vjsharp.util.Utilities.doubleToInt(point2D2.getX());
             iArray2[1] = com.ms.vjsharp.util.Utilities.doubleToInt(point2D2.getY());
             // A null presentation or one without the sequence is left untouched.
-            if ((ps != null) && ((lornevia.data.model.DataSet) ps).contains(7340122)) {
-                for (int i = 0; i < ((lornevia.data.model.SequenceAttribute) ((lornevia.data.model.DataSet) ps).get(7340122)).size(); i++) {
-                    lornevia.data.model.DataSet dataSet = ((lornevia.data.model.SequenceAttribute) ((lornevia.data.model.DataSet) ps).get(7340122)).get(i);
+            if ((ps != null) && ps.contains(7340122)) {
+                for (int i = 0; i < ((lornevia.data.model.SequenceAttribute)ps.get(7340122)).size(); i++) {
+                    lornevia.data.model.DataSet dataSet = ((lornevia.data.model.SequenceAttribute)ps.get(7340122)).get(i);
                     // The same two arrays are set on every item, so all items in one presentation
                     // get the same corners.
                     dataSet.set(CPIDispAreaUpdater.Tags.actualTopLeftHandCorner, iArray);
@@ -282,7 +282,7 @@ namespace lornevia.application.imaging.interactors {
             
             public virtual void connected(lornevia.core.Pin p) {
                 // Only pins on the data port are set up; connections on other ports are ignored.
-                if (((string) p.port().role() == (string) "#DataPort")) {
+                if ((p.port().role() == "#DataPort")) {
                     this.updater.updateAndWatchAllPresentationStates(this.viewer, p);
                 }
             }
@@ -337,9 +337,9 @@ namespace lornevia.application.imaging.interactors {
                         // For a removed presentation only the item listeners are dropped; the
                         // items stay in the pin's list.
                         lornevia.data.model.DataNode b = this.dataView.presentation(change.node());
-                        if ((b != null) && ((lornevia.data.model.DataSet) b).contains(7340122)) {
-                            for (int i2 = 0; i2 < ((lornevia.data.model.SequenceAttribute) ((lornevia.data.model.DataSet) b).get(7340122)).size(); i2++) {
-                                lornevia.data.model.DataSet dataSet = ((lornevia.data.model.SequenceAttribute) ((lornevia.data.model.DataSet) b).get(7340122)).get(i2);
+                        if ((b != null) && b.contains(7340122)) {
+                            for (int i2 = 0; i2 < ((lornevia.data.model.SequenceAttribute)b.get(7340122)).size(); i2++) {
+                                lornevia.data.model.DataSet dataSet = ((lornevia.data.model.SequenceAttribute)b.get(7340122)).get(i2);
                                 CPIDispAreaUpdater.DADSListener c = (CPIDispAreaUpdater.DADSListener) this.updater.dadsListenerMap.remove(dataSet);
                                 dataSet.removeListener(c);
                             }

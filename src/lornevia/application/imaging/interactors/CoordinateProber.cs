@@ -75,7 +75,7 @@ namespace lornevia.application.imaging.interactors {
                 }
                 // The pin map is keyed by the viewer's model, not the viewer, and is cleared even
                 // when the viewer never got a sentry.
-                this.viewerPinMap.remove(((lornevia.core.Actor)viewer).getModel());
+                this.viewerPinMap.remove(viewer.getModel());
             }
         }
 
@@ -188,7 +188,7 @@ namespace lornevia.application.imaging.interactors {
                     text = dataSet.getStringAt(1074221570, 0);
                 }
                 if (text != null) {
-                    java.util.List list = ((lornevia.core.Portal)viewer).port("#DataPort").pins();
+                    java.util.List list = viewer.port("#DataPort").pins();
                     lornevia.core.Pin pin = null;
                     bool flag = false;
                     for (int i = 0; i < list.size() && !flag; i++) {
@@ -200,7 +200,7 @@ namespace lornevia.application.imaging.interactors {
                     if (flag && pin != null) {
                         // Stores the name, not the pin, so getDataViewPin looks the pin up again
                         // on each call.
-                        this.viewerPinMap.put(((lornevia.core.Actor)viewer).getModel(), pin.name());
+                        this.viewerPinMap.put(viewer.getModel(), pin.name());
                     }
                 }
             }
@@ -211,9 +211,9 @@ namespace lornevia.application.imaging.interactors {
         /// </summary>
         private lornevia.core.Pin getDataViewPin(lornevia.imaging.viewer.Viewer viewer) {
             lornevia.core.Pin result;
-            if (this.viewerPinMap.containsKey(((lornevia.core.Actor)viewer).getModel())) {
-                string pinName = (string)this.viewerPinMap.get(((lornevia.core.Actor)viewer).getModel());
-                result = ((lornevia.core.Portal)viewer).port("#DataPort").pin(pinName);
+            if (this.viewerPinMap.containsKey(viewer.getModel())) {
+                string pinName = (string)this.viewerPinMap.get(viewer.getModel());
+                result = viewer.port("#DataPort").pin(pinName);
             } else {
                 result = null;
             }

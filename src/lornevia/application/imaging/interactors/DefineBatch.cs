@@ -176,7 +176,7 @@ public class DefineBatch : KernelInteractor
             graphicAnnotation.add(7340033, portHolder);
             // The annotation records the data port pin name and frame so that getImage can later
             // find the image that was clicked.
-            string port = ((Portal) getViewer()).port("#DataPort").pin(0).name();
+            string port = getViewer().port("#DataPort").pin(0).name();
             graphicAnnotation.setAt(1074221066, 0, port);
             graphicAnnotation.setAt(1074221067, 0, frame);
             getViewer().bind(graphicAnnotation, true);
@@ -206,9 +206,9 @@ public class DefineBatch : KernelInteractor
         points = new Point2D[graphicLayers.Length + 1];
         for (int i = 0; i < graphicLayers.Length; i++)
         {
-            updates[i] = (DataSet) graphicLayers[i];
+            updates[i] = graphicLayers[i];
         }
-        updates[graphicLayers.Length] = (DataSet) graphicItem;
+        updates[graphicLayers.Length] = graphicItem;
         for (int i = 0; i < updates.Length; i++)
         {
             // Each marker must hold exactly an x and a y; anything else aborts the click with an
@@ -267,7 +267,7 @@ public class DefineBatch : KernelInteractor
         if (graphicAnnotation != null)
         {
             string port = graphicAnnotation.getStringAt(1074221066, 0, "");
-            DataView view = (DataView) ((Portal) getViewer()).port("#DataPort").pin(port).wire();
+            DataView view = (DataView)getViewer().port("#DataPort").pin(port).wire();
             int frame = graphicAnnotation.getIntAt(1074221067, 0, -1);
             image = view.image(new DataPoint(frame));
         }

@@ -390,7 +390,7 @@ namespace lornevia.application.imaging.interactors
                 DataSet renderer = (DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
                 if (renderer != null)
                 {
-                    sentry = new DataDomainSentry((DataDomainSentry.Qualifier)new AcceptAllQualifier(this));
+                    sentry = new DataDomainSentry(new AcceptAllQualifier(this));
                     sentry.setDataSet(renderer);
                     viewerSentryMap.put(viewer, sentry);
                     listener = new ModelChangeListener(this);
@@ -463,7 +463,7 @@ namespace lornevia.application.imaging.interactors
             for (var i = 0; i < activeGT.size(); i++)
             {
                 GeomTrafo gt = (GeomTrafo)activeGT.get(i);
-                gt.pan((Point2D)fDelta);
+                gt.pan(fDelta);
             }
         }
 

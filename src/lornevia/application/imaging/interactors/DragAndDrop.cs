@@ -92,8 +92,8 @@ namespace lornevia.application.imaging.interactors {
                 // DoDragDrop blocks until the drop finishes or is cancelled; the viewer's data
                 // source goes out under the "DataSource" format and is offered as a copy only.
                 System.Windows.Forms.DataObject data = new System.Windows.Forms.DataObject("DataSource", this.getSource(viewer));
-                ((System.Windows.Forms.Control)((lornevia.imaging.viewer.FormsViewer)(viewer))).QueryContinueDrag += this.queryContinueDragEventHandler;
-                ((System.Windows.Forms.Control)((lornevia.imaging.viewer.FormsViewer)(viewer))).DoDragDrop(data, System.Windows.Forms.DragDropEffects.Copy);
+                ((lornevia.imaging.viewer.FormsViewer)(viewer)).QueryContinueDrag += this.queryContinueDragEventHandler;
+                ((lornevia.imaging.viewer.FormsViewer)(viewer)).DoDragDrop(data, System.Windows.Forms.DragDropEffects.Copy);
             }
         }
         
@@ -101,7 +101,7 @@ namespace lornevia.application.imaging.interactors {
         /// Safe to call more than once: removing a handler that is not attached does nothing.
         /// </summary>
         private void stop() {
-            ((System.Windows.Forms.Control)((lornevia.imaging.viewer.FormsViewer)(this.getViewer()))).QueryContinueDrag -= this.queryContinueDragEventHandler;
+            ((lornevia.imaging.viewer.FormsViewer)(this.getViewer())).QueryContinueDrag -= this.queryContinueDragEventHandler;
             this.dragBoxFromMouseDown = Rectangle.Empty;
         }
         

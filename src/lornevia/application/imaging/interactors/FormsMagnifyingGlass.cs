@@ -141,7 +141,7 @@ namespace lornevia.application.imaging.interactors
 		public Inner(FormsMagnifyingGlass container, String context, lornevia.imaging.viewer.Viewer glass):base(context, glass)
 		{
 			owner = container;
-			if ((Object) container == null) {
+			if (container == null) {
 				ObjectImpl.getClass(container);
 			}
 

@@ -75,7 +75,7 @@ namespace lornevia.application.imaging.interactors
 
     private string getStringResource(String key)
     {
-    String str = getLrmInstance().getStringResource((Object) klass, fileBase, key);
+    String str = getLrmInstance().getStringResource(klass, fileBase, key);
     return str;
     }
 

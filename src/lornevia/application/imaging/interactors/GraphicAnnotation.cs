@@ -335,7 +335,7 @@ namespace lornevia.application.imaging.interactors
 				}
 			}
 			java.util.List returnValue = measureGAs;
-			return (java.util.List) returnValue;
+			return returnValue;
 		}
 		/// <summary>
 		/// Copies the presentation's display type onto every measurement graphic, and onto its
@@ -651,11 +651,11 @@ namespace lornevia.application.imaging.interactors
 				if (!this.annotation.contains(PrivateAttributes.graphicAnnotationType))
 				{
 					// for new measurements, this is enough
-					if (!((DataSet) this.presentation()).aspects(contextAspect).contains(9000))
+					if (!this.presentation().aspects(contextAspect).contains(9000))
 					{
 						((DataSet) this.presentation()).aspects(contextAspect).set(9000, "full");
 					}
-					System.String displayType = (System.String) ((DataSet) this.presentation()).aspects(contextAspect).get(9000);
+					System.String displayType = (System.String)this.presentation().aspects(contextAspect).get(9000);
 					this.graphic.aspects(contextAspect).set(9000, displayType);
 					if (this.secondaryGraphic != null)
 					{
@@ -973,11 +973,11 @@ namespace lornevia.application.imaging.interactors
 			if (this.graphic != null && !this.annotation.contains(PrivateAttributes.graphicAnnotationType))
 			{
 				// get and set the displayed area
-				if (!((DataSet) this.presentation()).aspects(contextAspect).contains(9000))
+				if (!this.presentation().aspects(contextAspect).contains(9000))
 				{
 					((DataSet) this.presentation()).aspects(contextAspect).set(9000, "full");
 				}
-				System.String displayType = (System.String) ((DataSet) this.presentation()).aspects(contextAspect).get(9000);
+				System.String displayType = (System.String)this.presentation().aspects(contextAspect).get(9000);
 				this.graphic.aspects(contextAspect).set(9000, displayType);
 				if (this.secondaryGraphic != null)
 				{
@@ -1262,7 +1262,7 @@ namespace lornevia.application.imaging.interactors
 				}
 			}
 			graphics = (DataSet[]) gfxs.toArray(graphics);
-			return (DataSet[]) graphics;
+			return graphics;
 		}
 		
 		public virtual void  setLayer(DataSet presentation, DataSet annotation)
@@ -1645,7 +1645,7 @@ namespace lornevia.application.imaging.interactors
 					merged[k2++] = (float) editPoints[k1].getY();
 				}
 			}
-			return (float[]) merged;
+			return merged;
 		}
 		
 		/// <summary>
@@ -1727,7 +1727,7 @@ namespace lornevia.application.imaging.interactors
 			{
 				pin = null;
 			}
-			return (Pin) pin;
+			return pin;
 		}
 		/// <summary>
 		/// Same rule: true only when the owning annotation in aspect 800 has graphicAnnotationType
@@ -1766,7 +1766,7 @@ namespace lornevia.application.imaging.interactors
 			{
 				presentation = this.presentation();
 			}
-			return (DataSet) presentation;
+			return presentation;
 		}
 	}
 }

@@ -137,7 +137,7 @@ public virtual void attached (lornevia.core.Pin pin) {
             this.viewer = (lornevia.imaging.viewer.Viewer)(System.Object)actor;
             if (((System.Object)this.viewer) != null) {
                     lornevia.imaging.viewer.InteractorManager manager = (lornevia.imaging.viewer.InteractorManager)(System.Object)((lornevia.core.Portal)this.viewer).port("#InteractorManagerPort").pin(0).wire();
-                    manager.setInteractorArbitrator(((lornevia.imaging.viewer.InteractorArbitrator)this));
+                    manager.setInteractorArbitrator(this);
                 }
             this.attachViewer(pin.name());
         }
@@ -162,9 +162,9 @@ public InteractionScheme () {
     modelTypes[0] = java.lang.Class.FromType(typeof(lornevia.data.model.DataSet));
     // Declares the single model port, which takes at most one DataSet.
     definitions[0] = new lornevia.core.Port.Definition("#ModelPort", true, 1, modelTypes);
-    this.portal = new lornevia.core.PortalImpl(((lornevia.core.Portal)this), definitions);
+    this.portal = new lornevia.core.PortalImpl(this, definitions);
     this.modelPortSink = new InteractionScheme.ModelPortListener(this);
-    this.model = new lornevia.data.model.DataDomainSentry((lornevia.data.model.DataDomainSentry.Qualifier)new InteractionScheme.ModelQualifier(this));
+    this.model = new lornevia.data.model.DataDomainSentry(new InteractionScheme.ModelQualifier(this));
     this.modelSink = new InteractionScheme.ModelStateListener(this);
     this.rootConfiguration = new InteractionScheme.Group(this);
     this.current = "";
@@ -411,7 +411,7 @@ private void parseConfiguration (Group group, lornevia.data.model.DataSet ds) {
 /// current=2, Zoom=5 gives Zoom 5 and every other grouped interaction 2.
 /// </summary>
 private void parsePriorityModel (lornevia.data.model.DataSet orderSchemeDs) {
-    lornevia.data.model.DataEntity[] currentEntries = ((lornevia.data.model.DataEntity)orderSchemeDs).select(".//interactionscheme:Interaction[config:name=\'current\']");
+    lornevia.data.model.DataEntity[] currentEntries = orderSchemeDs.select(".//interactionscheme:Interaction[config:name=\'current\']");
     if ((currentEntries != null) && (currentEntries.Length > 0)) {
              this.currentPriority = ((lornevia.data.model.DataSet)(System.Object)currentEntries[0]).getIntAt(InteractionScheme.Model.priority, 0, 1);
              java.util.Iterator iterator = this.listOfCurrentInteractions.iterator();
@@ -587,7 +587,7 @@ public virtual lornevia.imaging.viewer.Interactor arbitrate (lornevia.imaging.vi
     // The loser's first interactor:Model entry gets tag 1074221990 set to an empty string. This is
     // a side effect of arbitration, so every call changes the losing interactor's model, not just
     // the returned value.
-    lornevia.data.model.DataEntity[] loserModels = ((lornevia.data.model.DataEntity)((lornevia.imaging.viewer.KernelInteractor)(System.Object)loser).getModel()).select(".//interactor:Model");
+    lornevia.data.model.DataEntity[] loserModels = ((lornevia.imaging.viewer.KernelInteractor)(System.Object)loser).getModel().select(".//interactor:Model");
     if ((loserModels != null) && (loserModels.Length > 0)) {
              ((lornevia.data.model.DataSet)(System.Object)loserModels[0]).setAt(1074221990, 0, (System.Object)"");
              }
@@ -948,12 +948,12 @@ private Group fixIndex (Group group) {
     java.util.ArrayList subGroups = group.getSubGroups();
     java.util.ArrayList entries = new java.util.ArrayList();
     if ((System.Object)items != null) {
-             entries.addAll((java.util.Collection)items);
+             entries.addAll(items);
              }
     if ((System.Object)subGroups != null) {
-             entries.addAll((java.util.Collection)subGroups);
+             entries.addAll(subGroups);
              }
-    java.util.Collections.sort((java.util.List)entries, (java.util.Comparator)new InteractionScheme.ItemComparator(this));
+    java.util.Collections.sort(entries, new InteractionScheme.ItemComparator(this));
     if (entries.size() == 0) {
              return null;
              }
@@ -1160,7 +1160,7 @@ public class ModelPortListener : lornevia.core.Portal.Listener {
         ds.complete(InteractionScheme.Model.template(), keys);
         this.scheme.model.setDataSet(ds);
         if (((System.Object)this.scheme.context) != null) {
-            this.scheme.context.addMiscModel("InteractionScheme", (lornevia.data.model.DataEntity)ds);
+            this.scheme.context.addMiscModel("InteractionScheme", ds);
         }
         this.scheme.reconfigure();
     }
@@ -1203,10 +1203,10 @@ public class ModelStateListener : lornevia.data.model.StateChangeListener {
                 if (((System.Object)change) == null) {
                     continue;
                 }
-                if (((lornevia.data.model.ContentStateChange)change).tag() == 1074221060) {
+                if (change.tag() == 1074221060) {
                     continue;
                 }
-                if (((lornevia.data.model.ContentStateChange)change).tag() == InteractionScheme.Model.enableUI) {
+                if (change.tag() == InteractionScheme.Model.enableUI) {
                     this.scheme.setEnableStates();
                 }
             }

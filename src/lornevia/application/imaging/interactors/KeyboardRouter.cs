@@ -82,7 +82,7 @@ public class KeyboardRouter : KernelInteractor
         InteractionScheme scheme = null;
         Viewer viewer = this.getViewer();
         // Takes the first wire of the viewer's manager port.
-        InteractorManager manager = (InteractorManager)((Portal)viewer).port("#InteractorManagerPort").pin(0).wire();
+        InteractorManager manager = (InteractorManager)viewer.port("#InteractorManagerPort").pin(0).wire();
         if (manager.getInteractorArbitrator() is InteractionScheme) {
             scheme = (InteractionScheme)manager.getInteractorArbitrator();
         }

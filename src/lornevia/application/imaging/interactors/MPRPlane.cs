@@ -163,9 +163,9 @@ namespace lornevia.application.imaging.interactors
         private void planePriority(double priority)
         {
             DataNode node = image();
-            if (node != null && ((DataSet)node).contains(537350401))
+            if (node != null && node.contains(537350401))
             {
-                DataSet r3d = (DataSet)((DataEntity)node).select(".//volume:Render3D")[0];
+                DataSet r3d = (DataSet)node.select(".//volume:Render3D")[0];
                 if (r3d != null)
                     r3d.setAt(537350822, 0, priority);
             }
@@ -176,10 +176,10 @@ namespace lornevia.application.imaging.interactors
             bool mprMode = false;
             DataNode node = image();
             // The node must contain tag 537350401 before the Render3D lookup runs.
-            if (node != null && ((DataSet)node).contains(537350401))
+            if (node != null && node.contains(537350401))
             {
                 // Only the first Render3D match is read.
-                DataSet r3d = (DataSet)((DataEntity)node).select(".//volume:Render3D")[0];
+                DataSet r3d = (DataSet)node.select(".//volume:Render3D")[0];
                 if (r3d != null)
                     {
                     // A missing plugin string reads as "" and so never counts as REFORMAT.

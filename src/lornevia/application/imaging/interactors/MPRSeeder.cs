@@ -59,7 +59,7 @@ namespace lornevia.application.imaging.interactors
 
             // Without a Render3D node the seeder always answers; with one it answers only in
             // REFORMAT mode.
-            DataSet pr3d = (DataSet)((DataEntity)image()).select(".//volume:Render3D")[0];
+            DataSet pr3d = (DataSet)image().select(".//volume:Render3D")[0];
             if (pr3d != null)
             {
                 String plugin = pr3d.getStringAt(537350473, 0, "");
@@ -213,11 +213,11 @@ namespace lornevia.application.imaging.interactors
             {
                 // An existing seed moves by the cursor's image-space change from the last point,
                 // so its offset from the cursor is kept and it does not jump.
-                Vector lastV = lornevia.imaging.ImageTransform.patientToImage((DataSet)image(), currentSeed.getPoint(), true);
+                Vector lastV = lornevia.imaging.ImageTransform.patientToImage(image(), currentSeed.getPoint(), true);
                 java.awt.geom.Point2D lastPoint = getEvent().cell().cellToImage(new java.awt.Point(lastX, lastY));
                 imgpoint = new java.awt.geom.Point2D.Double(lastV.x() + (curPoint.getX() - lastPoint.getX()), lastV.y() + (curPoint.getY() - lastPoint.getY()));
             }
-            currentSeed.setPoint((DataSet)image(), imgpoint);
+            currentSeed.setPoint(image(), imgpoint);
 
             // Distances add up as absolute per-axis steps, so moving 4 right and 4 back gives 8,
             // not 0.
@@ -366,7 +366,7 @@ namespace lornevia.application.imaging.interactors
             int res = -1;
             try
             {
-                res = toModalityUnits(measure.pixelValue((DataSet)image(), gid), presentation);
+                res = toModalityUnits(measure.pixelValue(image(), gid), presentation);
             }
             finally
             {

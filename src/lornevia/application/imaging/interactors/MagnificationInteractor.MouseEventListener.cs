@@ -15,7 +15,7 @@ namespace lornevia.application.imaging.interactors
 			public virtual  void  occurred(MouseEvent e){
 				// Feeds the glass viewer's events into the interactor as if they came from a
 				// source viewer.
-				owner.activate(((lornevia.imaging.viewer.events.Event) e));
+				owner.activate(e);
 			}
 			
 			public MouseEventListener(MagnificationInteractor interactor) {

@@ -244,7 +244,7 @@ namespace lornevia.application.imaging.interactors
 				for (; index < sourceViewers.size(); index++)
 				{
 					Viewer source = (Viewer) sourceViewers.get(index);
-					InteractorManager manager = (InteractorManager) ((Portal) source).port("#InteractorManagerPort").pin(0).wire();
+					InteractorManager manager = (InteractorManager)source.port("#InteractorManagerPort").pin(0).wire();
 					if (manager != null)
 					{
 						// Clearing first makes the manager drop any interactor that already holds
@@ -266,7 +266,7 @@ namespace lornevia.application.imaging.interactors
 				for (; index < sourceViewers.size(); index++)
 				{
 					Viewer source = (Viewer) sourceViewers.get(index);
-					InteractorManager manager = (InteractorManager) ((Portal) source).port("#InteractorManagerPort").pin(0).wire();
+					InteractorManager manager = (InteractorManager)source.port("#InteractorManagerPort").pin(0).wire();
 					if (manager != null)
 					{
 						manager.setExclusiveInteractor(null);
@@ -542,7 +542,7 @@ namespace lornevia.application.imaging.interactors
 			if (magnifyingGlass == null)
 				constructMagnifyingGlass();
 			magnifyingGlassViewer = magnifyingGlass.getGlassViewer();
-            ((Portal)magnifyingGlassViewer).port("#InteractorPort").connect("MI2", this);
+            magnifyingGlassViewer.port("#InteractorPort").connect("MI2", this);
 			reset();
 			System.String newCursor = queryCursor(null);
 			System.Object cursor = (resourceProvider == null)?null:resourceProvider.getObject(newCursor);
@@ -655,7 +655,7 @@ namespace lornevia.application.imaging.interactors
                 magEngaged = false;
                 // synchronizes the viewer's model with the source cell index
                 Viewer viewer = magnifyingGlass.getSourceViewer();
-                Pin y = ((Portal)viewer).port("#ModelPort").pin(0);
+                Pin y = viewer.port("#ModelPort").pin(0);
                 if (y != null)
                 {
                     DataSet z = (DataSet)y.wire();

@@ -81,8 +81,8 @@ namespace lornevia.application.imaging.interactors
             glassPresentations.clear();
 
             Viewer sourceViewer = sourceCell.getViewer();
-            List sourcePins = ((Portal)sourceViewer).port("#DataPort").pins();
-            List glassPins = ((Portal)glassViewer).port("#DataPort").pins();
+            List sourcePins = sourceViewer.port("#DataPort").pins();
+            List glassPins = glassViewer.port("#DataPort").pins();
 
             // Glass pins are read by the same index as source pins, so the glass must have at
             // least as many pins as the source. One entry is always added per source pin, even an
@@ -208,7 +208,7 @@ namespace lornevia.application.imaging.interactors
             Pin target;
             DataPoint dataPoint = new DataPoint(0);
 
-            List sourcePins = ((Portal)glassViewer).port("#DataPort").pins();
+            List sourcePins = glassViewer.port("#DataPort").pins();
 
             int index = 0;
             Iterator i1 = sourcePins.iterator();
@@ -326,7 +326,7 @@ namespace lornevia.application.imaging.interactors
 
             Viewer sourceViewer = sourceCell.getViewer();
             Point cellPt = sourceCell.screenToCell(screenPt);
-            List glassPins = ((Portal)glassViewer).port("#DataPort").pins();
+            List glassPins = glassViewer.port("#DataPort").pins();
 
             for (int i = 0; i < glassPins.size(); i++)
             {
@@ -339,7 +339,7 @@ namespace lornevia.application.imaging.interactors
                 {
                     // The source pin with the same index as the glass pin supplies the mapping
                     // from cell to image for that layer.
-                    donorPin = ((Portal)sourceViewer).port("#DataPort").pin(i);
+                    donorPin = sourceViewer.port("#DataPort").pin(i);
                     presinfo.activeImageCentrePt = sourceCell.cellToImage(cellPt, donorPin);
 
                     DataSet das = ((SequenceAttribute)presentationState.get(DISPLAYED_AREA_SELECTION_SEQUENCE)).get(0);
@@ -449,7 +449,7 @@ namespace lornevia.application.imaging.interactors
             int scaledSize = Utilities.doubleToInt(Math.min(cellSize.width, cellSize.height) * sizeRatio / 100);
             returnDimension = new Dimension(scaledSize, scaledSize);
 
-            List glassPins = ((Portal)glassViewer).port("#DataPort").pins();
+            List glassPins = glassViewer.port("#DataPort").pins();
             int index = 0;
             DataPoint dataPoint = new DataPoint(0);
             for (int i = 0; i < glassPins.size(); i++)
@@ -460,7 +460,7 @@ namespace lornevia.application.imaging.interactors
                 index++;
                 if (das != null && !presinfo.empty)
                 {
-                    Pin pin = ((Portal)sourceViewer).port("#DataPort").pin(i);
+                    Pin pin = sourceViewer.port("#DataPort").pin(i);
                     presinfo.activeImageCentrePt = sourceCell.cellToImage(cellPt, pin);
 
                     // This changes the cached rectangle in place, so the base zoom of
@@ -488,16 +488,16 @@ namespace lornevia.application.imaging.interactors
                 sourceCell.unselect();
                 sourceCell = null;
             }
-            ((Portal)glassViewer).port("#DataPort").clear();
+            glassViewer.port("#DataPort").clear();
             if (sourceViewer == null)
             {
                 return false;
             }
-            List sourcePins = ((Portal)sourceViewer).port("#DataPort").pins();
+            List sourcePins = sourceViewer.port("#DataPort").pins();
             for (int i = 0; i < sourcePins.size(); i++)
             {
                 Pin pin = (Pin)sourcePins.get(i);
-                ((Portal)glassViewer).port("#DataPort").connect(pin.name(), new MagnifyingGlassDataView(this, (DataView)pin.wire()));
+                glassViewer.port("#DataPort").connect(pin.name(), new MagnifyingGlassDataView(this, (DataView)pin.wire()));
             }
             return true;
         }
@@ -824,7 +824,7 @@ namespace lornevia.application.imaging.interactors
                         filterPSAnnotations(presentation2);
 
                         image2 = this.image(target);
-                        ((DataSource)this).beginUpdate();
+                        this.beginUpdate();
                         // Each target point holds at most one image, so any earlier image there is
                         // removed before the new pair is put.
                         if (image2 != null)
@@ -832,7 +832,7 @@ namespace lornevia.application.imaging.interactors
                             remove(image2);
                         }
                         put(image, (DataNode)presentation2);
-                        ((DataSource)this).endUpdate();
+                        this.endUpdate();
                         status = true;
                     }
                 }

@@ -90,7 +90,7 @@ namespace lornevia.application.imaging.interactors
 				text.setAt(0x2001106D, 0, defaultFont);
 				text.endUpdate();
 				graphicAnnotation.add(7340040, text);
-				DataSet target = useViewerPresentation ? ImageAnnotator.getViewerPresentation(getViewer(), presentationState) : (DataSet) presentationState;
+				DataSet target = useViewerPresentation ? ImageAnnotator.getViewerPresentation(getViewer(), presentationState) : presentationState;
 				target.add(7340033, graphicAnnotation);
 			}
 			text.setAt(7340038, 0, value);

@@ -158,7 +158,7 @@ namespace lornevia.application.imaging.interactors
 			{
 				return null;
 			}
-			image = DataModelUtil.getImageFromImage(((KernelInteractor)this).image());
+			image = DataModelUtil.getImageFromImage(this.image());
 			if (image == null)
 			{
 				return null;
@@ -224,17 +224,17 @@ namespace lornevia.application.imaging.interactors
 			psSecond = null;
 			pinFirst = -1;
 			pinSecond = -1;
-			bool flag = ((KernelInteractor)this).image() == null;
+			bool flag = this.image() == null;
 			if (!flag)
 			{
 				DataSet candidate = null;
 				Viewer viewer = getViewer();
 				if (viewer != null)
 				{
-					bool flag2 = ((Actor)viewer).getModel() != null;
+					bool flag2 = viewer.getModel() != null;
 					if (flag2)
 					{
-						candidate = (DataSet)((Actor)getViewer()).getModel().select(".//viewer:Renderer")[0];
+						candidate = (DataSet)getViewer().getModel().select(".//viewer:Renderer")[0];
 					}
 				}
 				bool flag3 = candidate != null;
@@ -257,7 +257,7 @@ namespace lornevia.application.imaging.interactors
 						{
 							// At most three data pins are scanned, matching the size of the images
 							// and presentations arrays; any pins beyond the third are ignored.
-							int num3 = ((Portal)viewer).port("#DataPort").pins().size();
+							int num3 = viewer.port("#DataPort").pins().size();
 							bool flag6 = num3 > 3;
 							if (flag6)
 							{
@@ -267,10 +267,10 @@ namespace lornevia.application.imaging.interactors
 							DataNode[] presentations = new DataNode[3];
 							for (int i = 0; i < num3; i++)
 							{
-								DataView dataView = (DataView)((Portal)viewer).port("#DataPort").pin(i).wire();
-								images[i] = dataView.image(cell.getDataPoint(((Portal)viewer).port("#DataPort").pin(i)));
-								presentations[i] = dataView.presentation(cell.getDataPoint(((Portal)viewer).port("#DataPort").pin(i)));
-								pin = ((Portal)viewer).port("#DataPort").pin(i);
+								DataView dataView = (DataView)viewer.port("#DataPort").pin(i).wire();
+								images[i] = dataView.image(cell.getDataPoint(viewer.port("#DataPort").pin(i)));
+								presentations[i] = dataView.presentation(cell.getDataPoint(viewer.port("#DataPort").pin(i)));
+								pin = viewer.port("#DataPort").pin(i);
 								bool flag7 = pin.name().Equals(array[0]);
 								if (flag7)
 								{
@@ -315,7 +315,7 @@ namespace lornevia.application.imaging.interactors
 				bool flag11 = pinSecond < 0;
 				if (flag11)
 				{
-					imageFirst = ((KernelInteractor)this).image();
+					imageFirst = this.image();
 					psFirst = presentation();
 					pinFirst = 0;
 				}
@@ -348,7 +348,7 @@ namespace lornevia.application.imaging.interactors
 					// The pattern has no fraction digits, so density values are shown as whole
 					// numbers, for example -1000.4 becomes "-1000".
 					DecimalFormat decimalFormat = new DecimalFormat("####0");
-					String formatted = ((NumberFormat)decimalFormat).format(value);
+					String formatted = decimalFormat.format(value);
 					curResult = new StringBuffer().append(HULabel.get(0)).append(" ").append(formatted).ToString();
 				}
 				else
@@ -411,7 +411,7 @@ namespace lornevia.application.imaging.interactors
 						// The raw value is shown without rescaling, and two spaces separate it
 						// from its label.
 						DecimalFormat rawFormat = new DecimalFormat("#####0");
-						String formattedRaw = ((NumberFormat)rawFormat).format(pixelValue);
+						String formattedRaw = rawFormat.format(pixelValue);
 						curResult = new StringBuffer().append(pixelValueLabel.get(0)).append("  ").append(formattedRaw).ToString();
 					}
 				}
@@ -466,7 +466,7 @@ namespace lornevia.application.imaging.interactors
 
 		private bool checkImage()
 		{
-			DataSet dataSet = ((KernelInteractor)this).image();
+			DataSet dataSet = this.image();
 			bool result;
 			if (dataSet == null)
 			{

@@ -19,7 +19,7 @@ namespace lornevia.application.imaging.interactors
             xRef.setModel(lornevia.imaging.viewer.CrossReference.Model.template());
             if (port(Ports.IMAGES).count() > 0)
             {
-                ((PortalImpl)xRef).port("#InputPort").connect(REF_PIN, port(Ports.IMAGES).pin(0).wire());
+                xRef.port("#InputPort").connect(REF_PIN, port(Ports.IMAGES).pin(0).wire());
             }
             if (!viewer.containsPort(XREF_PORT))
             {
@@ -36,7 +36,7 @@ namespace lornevia.application.imaging.interactors
         /// </summary>
         private void switchXRefTemp(lornevia.imaging.viewer.CrossReference xRef, bool active)
         {
-            Port input = ((PortalImpl)xRef).port("#InputPort");
+            Port input = xRef.port("#InputPort");
             if (active && !input.contains(REF_PIN) && port(Ports.IMAGES).count() > 0)
             {
                 input.connect(REF_PIN, port(Ports.IMAGES).pin(0).wire());

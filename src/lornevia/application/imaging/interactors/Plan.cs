@@ -225,7 +225,7 @@ namespace lornevia.application.imaging.interactors
 
             // Only the first pin of the xref port is read.
             lornevia.imaging.viewer.CrossReference xRef = (lornevia.imaging.viewer.CrossReference)viewer.port(XREF_PORT).pin(0).wire();
-            ((PortalImpl)xRef).port("#InputPort").disconnect(REF_PIN);
+            xRef.port("#InputPort").disconnect(REF_PIN);
 
             viewer.port(XREF_PORT).disconnect(xRef);
 
@@ -588,7 +588,7 @@ namespace lornevia.application.imaging.interactors
 
             // m_graphic must have been set by solicit before any drag step, because both the
             // target graphic and its reference image come from it.
-            planner.applyChange(movement, (DataSet)image(), getReferenceImage(m_graphic),
+            planner.applyChange(movement, image(), getReferenceImage(m_graphic),
                                m_graphic, mode);
         }
 
@@ -835,7 +835,7 @@ namespace lornevia.application.imaging.interactors
         {
             if (planner == null) return;
 
-            DataView imageView = (DataView)((PortalImpl)planner).port(Ports.IMAGES).pin(0).wire();
+            DataView imageView = (DataView)planner.port(Ports.IMAGES).pin(0).wire();
 
             if (imageView == null) return;
 
@@ -887,7 +887,7 @@ namespace lornevia.application.imaging.interactors
                 // The series is forwarded only if a planner already exists; otherwise it is just
                 // kept in series.
                 if (plan.planner != null)
-                    ((PortalImpl)plan.planner).port(Ports.SERIES).connect("series", plan.series);
+                    plan.planner.port(Ports.SERIES).connect("series", plan.series);
 
             }
 
@@ -898,7 +898,7 @@ namespace lornevia.application.imaging.interactors
                 // The planner is detached from the same wire before the series reference is
                 // cleared.
                 if (plan.planner != null)
-                    ((PortalImpl)plan.planner).port(Ports.SERIES).disconnect(pin.wire());
+                    plan.planner.port(Ports.SERIES).disconnect(pin.wire());
                 plan.series = null;
 
             }
@@ -1015,7 +1015,7 @@ namespace lornevia.application.imaging.interactors
                     DataSet ds = change.node();
                     if (ds == null) continue;
                     // Only added nodes are handled; updates and removals are ignored.
-                    if (((StateChange)change).transition() == StateTransition.Added)
+                    if (change.transition() == StateTransition.Added)
                     {
                         // Spacing already present on an image is never overwritten. Only images
                         // that lack it receive the cached value.

@@ -301,7 +301,7 @@ namespace lornevia.application.imaging.interactors
 			{
 				// Shared mode: the new Text data set shares the template, so the two are linked
 				// rather than independent.
-				dataSet = ((DataEntity)getModel()).infospace().createDataSet(Dicom.Text);
+				dataSet = getModel().infospace().createDataSet(Dicom.Text);
 				dataSet.share(dataSetAt);
 			}
 			else
@@ -373,7 +373,7 @@ namespace lornevia.application.imaging.interactors
 					viewerSentryMap.@remove(viewer);
 					viewerListenerMap.@remove(dataDomainSentry);
 				}
-				viewerPinMap.@remove(((Actor)viewer).getModel());
+				viewerPinMap.@remove(viewer.getModel());
 			}
 		}
 
@@ -429,7 +429,7 @@ namespace lornevia.application.imaging.interactors
 				}
 				if (text != null)
 				{
-					java.util.List list = ((Portal)viewer).port("#DataPort").pins();
+					java.util.List list = viewer.port("#DataPort").pins();
 					Pin pin = null;
 					bool flag = false;
 					int num = 0;
@@ -444,7 +444,7 @@ namespace lornevia.application.imaging.interactors
 					}
 					if (flag && pin != null)
 					{
-						viewerPinMap.put(((Actor)viewer).getModel(), pin);
+						viewerPinMap.put(viewer.getModel(), pin);
 					}
 				}
 			}
@@ -473,7 +473,7 @@ namespace lornevia.application.imaging.interactors
 					array[0] = array[0] + num;
 					array[1] = array[1] + num2;
 					text.@set(7340052, array);
-					DataSet dataSet = (DataSet)text.aspects((Context)contextAspect).@get(801);
+					DataSet dataSet = (DataSet)text.aspects(contextAspect).@get(801);
 					GraphicUtils.setMarkerData(text, dataSet);
 				}
 			}
@@ -503,7 +503,7 @@ namespace lornevia.application.imaging.interactors
 		[JavaFlags(4)]
 		public virtual DataEntity[] getAnnotations(DataSet presentation)
 		{
-			DataEntity[] array = ((DataEntity)presentation).select("//dicom:GraphicAnnotation");
+			DataEntity[] array = presentation.select("//dicom:GraphicAnnotation");
 			DataEntity[] array2 = array;
 			return array2;
 		}
@@ -545,15 +545,15 @@ namespace lornevia.application.imaging.interactors
 							// The owning annotation, presentation and image are recorded only the
 							// first time a graphic is matched. Later matches do not overwrite
 							// them.
-							if (!hitGraphics[i].aspects((Context)contextAspect).contains(800))
+							if (!hitGraphics[i].aspects(contextAspect).contains(800))
 							{
-								hitGraphics[i].aspects((Context)contextAspect).@set(800, array3[j]);
-								hitGraphics[i].aspects((Context)contextAspect).@set(807, presentation);
+								hitGraphics[i].aspects(contextAspect).@set(800, array3[j]);
+								hitGraphics[i].aspects(contextAspect).@set(807, presentation);
 								hitGraphics[i].aspects((Context)contextAspect).@set(806, (object)dataNode);
 								DataSet dataSet2 = GraphicUtils.findLabel(hitGraphics[i]);
 								if (dataSet2 != null)
 								{
-									dataSet2.aspects((Context)contextAspect).@set(800, array3[j]);
+									dataSet2.aspects(contextAspect).@set(800, array3[j]);
 								}
 							}
 							dataSet.aspects((Context)dataSet).@set(809, (object)getViewer());

@@ -59,10 +59,10 @@ namespace lornevia.application.imaging.interactors
 			}
 			if (candidates.Length > 0)
 			{
-				DataSet dataSet = (DataSet)((DataEntity)getModel()).select(".//interactor:Mode[config:name='" + candidates[0] + "']")[0];
+				DataSet dataSet = (DataSet)getModel().select(".//interactor:Mode[config:name='" + candidates[0] + "']")[0];
 				if (dataSet != null && !StringImpl.equalsIgnoreCase(dataSet.getStringAt(volumeOnly, 0, ""), "n"))
 				{
-					DataSet dataSet2 = (DataSet)((DataEntity)image()).select(".//volume:Render3D")[0];
+					DataSet dataSet2 = (DataSet)image().select(".//volume:Render3D")[0];
 					if (dataSet2 != null)
 					{
 						string stringAt = dataSet2.getStringAt(537350473, 0, "");

@@ -136,7 +136,7 @@ namespace lornevia.application.imaging.interactors{
 		/// no string, the modality policy is used.
 		/// </summary>
 		private string policy() {
-			DataSet policyNode = (DataSet) ((DataEntity) getModel()).select(".//config:Property[config:name='#updatePolicy']")[0];
+			DataSet policyNode = (DataSet)getModel().select(".//config:Property[config:name='#updatePolicy']")[0];
 			System.String policy = policyNode.getStringAt(MODALITY, 0, UpdatePolicy.Modality);
 			return policy;
 		}
@@ -171,7 +171,7 @@ namespace lornevia.application.imaging.interactors{
 				rotationAngle = - rotationAngle;
 			}
 			
-			DataSet basePlane = (DataSet) Render3dModel.getBasePlane((DataSet) image());
+			DataSet basePlane = Render3dModel.getBasePlane(image());
 			
 			// The angle is measured from the drag start each time, and the rotation is about the
 			// cached source normal.
@@ -218,7 +218,7 @@ namespace lornevia.application.imaging.interactors{
 
 		private void  getSourceBaseplaneParams()
 		{
-			DataSet basePlane = (DataSet) Render3dModel.getBasePlane((DataSet) image());
+			DataSet basePlane = Render3dModel.getBasePlane(image());
 			sourceOrigin = new Vector((double[]) basePlane.get(RENDER3D_ORIGIN).toArray());
 			sourceUpVect = new Vector((double[]) basePlane.get(RENDER3D_TRANSVERSE).toArray());
 			sourceNormal = new Vector((double[]) basePlane.get(RENDER3D_CORONAL).toArray());
@@ -240,9 +240,9 @@ namespace lornevia.application.imaging.interactors{
 			lornevia.toolkit.utility.Vector displacement = new Vector(mousemovement.x, mousemovement.y, 0);
 
 			//--- Modified to pan in source image space
-			displacement = lornevia.imaging.ImageTransform.imageToPatient((DataSet) image(), displacement, false);
+			displacement = lornevia.imaging.ImageTransform.imageToPatient(image(), displacement, false);
 
-			DataSet basePlane = (DataSet) Render3dModel.getBasePlane((DataSet) image());
+			DataSet basePlane = Render3dModel.getBasePlane(image());
 
 			// Other matching planes receive the same absolute origin, not a relative offset.
 			Vector newOrigin = sourceOrigin.add(displacement);
@@ -289,7 +289,7 @@ namespace lornevia.application.imaging.interactors{
 							lornevia.data.model.DataNode viewerImage = images[index];
 							if (viewerImage != null && viewerImage != enclosingInstance.image()) {
 								if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(updatePolicy, UpdatePolicy.Series) && sourceView == enclosingInstance.getSourceDataView(viewerImage) || com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(updatePolicy, UpdatePolicy.Modality) && com.ms.vjsharp.lang.StringImpl.equals(modality, enclosingInstance.getModality(viewerImage))) {
-									lornevia.data.model.DataSet matchingBaseplane = (DataSet) lornevia.application.data.utilities.Render3dModel.getBasePlane((DataSet) viewerImage);
+									lornevia.data.model.DataSet matchingBaseplane = lornevia.application.data.utilities.Render3dModel.getBasePlane(viewerImage);
 									otherBaseplanes.add(matchingBaseplane);
 								}
 							}
@@ -329,7 +329,7 @@ namespace lornevia.application.imaging.interactors{
 		{
 			System.String modality = "";
 			if (image != null) {
-				lornevia.data.model.DataNode series = (lornevia.data.model.DataNode) lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image);
+				lornevia.data.model.DataNode series = lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(image);
 				if (series != null) {
 					modality = ((DataSet) series).getStringAt((int) IMAGESTART_MODALITY, 0, "");
 				}
@@ -348,10 +348,10 @@ namespace lornevia.application.imaging.interactors{
 			if (cell != null) {
 				lornevia.data.DataView dataView = VolumePanRotate.getDataView(viewer);
 				if (dataView != null) {
-					lornevia.data.model.DataNode image = (lornevia.data.model.DataNode) dataView.image(cell.getDataPoint());
+					lornevia.data.model.DataNode image = dataView.image(cell.getDataPoint());
 					if (image != null) {
-						if (((DataSet) image).contains(RENDER_RENDER3D)) {
-							lornevia.data.model.DataSet render3D = (lornevia.data.model.DataSet) ((lornevia.data.model.DataEntity) image).select(".//volume:Render3D")[0];
+						if (image.contains(RENDER_RENDER3D)) {
+							lornevia.data.model.DataSet render3D = (lornevia.data.model.DataSet)image.select(".//volume:Render3D")[0];
 							if (render3D != null) {
 								System.String type = render3D.getStringAt(RENDER3D_TYPE, 0, "");
 								if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(type, VOLUME)) {
@@ -382,9 +382,9 @@ namespace lornevia.application.imaging.interactors{
 			System.String[] pins = null;
 			pins = VolumePanRotate.activePins(viewer);
 			for (int i = 0; i < pins.Length; i++) {
-				if (!((Portal) viewer).port("#DataPort").contains(pins[i]))
+				if (!viewer.port("#DataPort").contains(pins[i]))
 					continue;
-				lornevia.core.Port port = ((Portal) viewer).port("#DataPort");
+				lornevia.core.Port port = viewer.port("#DataPort");
 				if (port == null)
 					return view;
 				lornevia.core.Pin pin = port.pin(pins[i]);
@@ -414,7 +414,7 @@ namespace lornevia.application.imaging.interactors{
 
 		private lornevia.data.DataView getSourceDataView(lornevia.data.model.DataNode image)
 		{
-			lornevia.data.model.DataSet series = (DataSet) lornevia.application.data.utilities.Render3dModel.getSeries((DataSet) image);
+			lornevia.data.model.DataSet series = lornevia.application.data.utilities.Render3dModel.getSeries(image);
 
 			if (series != null) {
 				return (lornevia.data.DataView) series.aspects(volumeContext).get(1);

@@ -55,8 +55,8 @@ namespace lornevia.application.imaging.interactors{
 			double zoom = this.activeImage.getDoubleAt(CELLZOOM, 0);
 			zoom += (currentPoint.y - lastPoint.y) / 100f * zoom;
 			this.activeImage.set(CELLZOOM, new System.Double[]{((System.Double) zoom), ((System.Double) zoom)});
-			if (((DataSet) presentation()).includes(PRESENTATION_LAYOUTSTATE)) {
-				tempDataSet = ((DataSet) presentation()).getDataSetAt(PRESENTATION_LAYOUTSTATE, 0);
+			if (presentation().includes(PRESENTATION_LAYOUTSTATE)) {
+				tempDataSet = presentation().getDataSetAt(PRESENTATION_LAYOUTSTATE, 0);
 				
 				tempDataSet.set(VOLHOLDERZOOM, new System.Double[]{((System.Double) zoom), ((System.Double) zoom)});
 			}

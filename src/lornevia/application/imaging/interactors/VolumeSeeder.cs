@@ -22,7 +22,7 @@ namespace lornevia.application.imaging.interactors{
 				return null;
 			} else {
 				//--- Check for volume data
-				lornevia.data.model.DataSet render3D = (lornevia.data.model.DataSet) ((lornevia.data.model.DataEntity) image()).select(".//volume:Render3D " )[0];
+				lornevia.data.model.DataSet render3D = (lornevia.data.model.DataSet)image().select(".//volume:Render3D " )[0];
 				if (render3D != null) {
 					System.String type = render3D.getStringAt(RENDER3D_TYPE, 0, "");
 					if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(type, "VOLUME")) {

@@ -114,7 +114,7 @@ namespace lornevia.application.imaging.utilities {
             this.logger = Log.getLogger((System.Object)this);
             this.logger.info((System.Object)"BatchReformat instantiation started.");
             this.configured = false;
-            this.model = new DataDomainSentry((DataDomainSentry.Qualifier) new BatchReformat.ModelQualifier(this));
+            this.model = new DataDomainSentry(new BatchReformat.ModelQualifier(this));
             this.input = null;
             this.series = null;
             this.output = null;
@@ -183,7 +183,7 @@ namespace lornevia.application.imaging.utilities {
                 // Only the first input image supplies pixel spacing. The input is assumed to have
                 // at least one image, and that image is cast to DataSet.
                 DataNode dataNode = this.input.image(new DataPoint(0));
-                DataAttribute dataAttribute = ((DataSet)dataNode).get(Dicom.PixelSpacing);
+                DataAttribute dataAttribute = dataNode.get(Dicom.PixelSpacing);
                 if (dataAttribute != null)
                 {
                     DataSet dataSetAt = this.basePlannerModel.getDataSetAt(1074222624, 0, (DataSet)null);
@@ -249,11 +249,11 @@ namespace lornevia.application.imaging.utilities {
                 this.viewers.add((System.Object)viewer);
                 // A viewer that lacks an attachable port gets one with unlimited pins before the
                 // cross reference is connected to it.
-                if (!((Portal) viewer).containsPort((System.String) "#AttachablePort"))
+                if (!viewer.containsPort("#AttachablePort"))
                 {
                     java.lang.Class[] class3 = new java.lang.Class[1];
                     class3[0] = java.lang.Class.FromType(typeof(Attachable));
-                    ((Portal) viewer).addPort(new Port.Definition("#AttachablePort", true, int.MaxValue, class3));
+                    viewer.addPort(new Port.Definition("#AttachablePort", true, int.MaxValue, class3));
                 }
                 ((Portal) viewer).port("#AttachablePort").connect("xref", (System.Object) this.crossReference);
             }
@@ -371,7 +371,7 @@ namespace lornevia.application.imaging.utilities {
             
             // A viewer with no data pin or no data view keeps an empty definition list, because
             // the list was already cleared above.
-            Pin dataPort = ((Portal)viewer).port("#DataPort").pin(0);
+            Pin dataPort = viewer.port("#DataPort").pin(0);
             if (dataPort == null)
             {
                 return;
@@ -393,7 +393,7 @@ namespace lornevia.application.imaging.utilities {
                 {
                     continue;
                 }
-                System.String imageDefinitionView = lornevia.application.imaging.utilities.XRefReformat.checkView( ((DataSet)image).getStringAt(lornevia.application.imaging.utilities.XRefReformat.Model.viewType, 0, ""));
+                System.String imageDefinitionView = lornevia.application.imaging.utilities.XRefReformat.checkView(image.getStringAt(lornevia.application.imaging.utilities.XRefReformat.Model.viewType, 0, ""));
                 if (imageDefinitionView.Equals("DYNAMIC")) {
                     continue;
                 }
@@ -433,7 +433,7 @@ namespace lornevia.application.imaging.utilities {
                 if ((object)imageWrap != null)
                 {
                     DataSet model = this.getModel();
-                    System.Double[] psd = (System.Double[])((DataSet)imageWrap).get(Dicom.PixelSpacing).getInnerArray();
+                    System.Double[] psd = (System.Double[])imageWrap.get(Dicom.PixelSpacing).getInnerArray();
                     System.Int32[] fovArray = (System.Int32[])model.get(BatchReformat.Model.fov).getInnerArray();
                     // A single FOV value means a square field and is used for both axes.
                     if (fovArray.Length == 1)
@@ -479,7 +479,7 @@ namespace lornevia.application.imaging.utilities {
                 DataNode imageWrap = inputView.image(new DataPoint(0));
                 if ((object)imageWrap != null) {
                     DataSet model = this.getModel();
-                    System.Double[] psd = (System.Double[])((DataSet)imageWrap).get(Dicom.PixelSpacing).getInnerArray();
+                    System.Double[] psd = (System.Double[])imageWrap.get(Dicom.PixelSpacing).getInnerArray();
 
                     DataSet bpModel = this.basePlannerModel.getDataSetAt(1074222624, 0, (DataSet)null);
                     if ((object)bpModel != null)
@@ -519,7 +519,7 @@ namespace lornevia.application.imaging.utilities {
             DataView choice = (DataView) ((PortalImpl) this.basePlanner).port("#ImagesPort").pin("#True").wire();
             if ((object)choice != null)
             {
-                java.util.Iterator ie = ((DataSource)choice).content().iterator();
+                java.util.Iterator ie = choice.content().iterator();
                 while (ie.hasNext())
                 {
                     DataNode image = (DataNode)ie.next();
@@ -544,7 +544,7 @@ namespace lornevia.application.imaging.utilities {
             DataView choice = ((DataView) ((PortalImpl) this.basePlanner).port("#ImagesPort").pin("#True").wire());
             if ((object)choice != null)
             {
-                java.util.Iterator ie = ((DataSource)choice).content().iterator();
+                java.util.Iterator ie = choice.content().iterator();
                 while (ie.hasNext())
                 {
                     DataNode image = (DataNode)ie.next();
@@ -708,11 +708,11 @@ namespace lornevia.application.imaging.utilities {
                 // The planner receives a copy with a newly generated series UID and the same
                 // parent, so planned images form a new series. The generator still uses the
                 // original series.
-                DataNode series = (DataNode)((DataNode) owner.series.copy());
-                ((DataSet) series).beginUpdate();
+                DataNode series = (DataNode)owner.series.copy();
+                series.beginUpdate();
                 ((DataSet) series).set(Dicom.SeriesInstanceUid, (System.Object) new DicomUIDGenerator().getNextUID());
                 series.setParent(owner.series.getParent());
-                ((DataSet) series).endUpdate();
+                series.endUpdate();
                 ((PortalImpl) owner.basePlanner).port(SERIES).connect((System.Object) series);
                 owner.imageGenerator.port("#SeriesPort").connect((System.Object) owner.series);
                 owner.reconfigure();
@@ -721,7 +721,7 @@ namespace lornevia.application.imaging.utilities {
             {
                 owner.logger.info((System.Object)"Series unset.");
                 owner.imageGenerator.port("#SeriesPort").clear();
-                ((PortalImpl) owner.basePlanner).port("#SeriesPort").clear();
+                owner.basePlanner.port("#SeriesPort").clear();
                 owner.series = null;
                 owner.reconfigure();
             }

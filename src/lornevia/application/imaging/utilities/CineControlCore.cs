@@ -105,7 +105,7 @@ namespace lornevia.application.imaging.utilities
                     if (renderImage == null) {
                         return;
                     }
-                    cineModel = Render3dModel.getBasePlane((DataSet) renderImage);
+                    cineModel = Render3dModel.getBasePlane(renderImage);
                     // Only Reformatter and Volume reach this point, so the type is either MPR or
                     // 3D.
                     cineType = viewerType == CineControlCore.ViewerType.Reformatter?CineControlCore.CineType.typeMPR:CineControlCore.CineType.type3D;
@@ -155,9 +155,9 @@ namespace lornevia.application.imaging.utilities
             bool ready;
             if (renderImage == null) {
                 ready = false;
-            } else if (((DataSet) renderImage).contains(DataDictionary.Attributes.optimizeVolume)) {
+            } else if (renderImage.contains(DataDictionary.Attributes.optimizeVolume)) {
                 ready = false;
-            } else if (((DataSet) renderImage).contains(DataDictionary.Attributes.optimizeReformat)) {
+            } else if (renderImage.contains(DataDictionary.Attributes.optimizeReformat)) {
                 ready = false;
             } else {
                 ready = true;
@@ -355,7 +355,7 @@ namespace lornevia.application.imaging.utilities
 		/// </summary>
 		private int getNumImages(Viewer viewer) {
             int maxImages = 0;
-            Port dataPort = ((Portal) viewer).port("#DataPort");
+            Port dataPort = viewer.port("#DataPort");
             if (dataPort != null) {
                 List pins = dataPort.pins();
                 {
@@ -493,8 +493,8 @@ namespace lornevia.application.imaging.utilities
                 if (dataView != null) {
                     DataNode image = dataView.image(cell.getDataPoint());
                     if (image != null) {
-                        if (((DataSet) image).contains(537350401)) {
-                            DataSet render3D = (DataSet) ((DataEntity) image).select(".//volume:Render3D")[0];
+                        if (image.contains(537350401)) {
+                            DataSet render3D = (DataSet)image.select(".//volume:Render3D")[0];
                             if (render3D != null) {
                                 String renderType = render3D.getStringAt(537350473, 0, "");
                                 if (StringImpl.equalsIgnoreCase(renderType, "VOLUME")) {
@@ -538,7 +538,7 @@ namespace lornevia.application.imaging.utilities
             } else if (cineType == CineControlCore.CineType.typeMPR && cineController != null) {
                 List dataViews = cineController.getDataViews();
                 int count = dataViews.size();
-                Port dataPort = ((Portal) viewer).port("#DataPort");
+                Port dataPort = viewer.port("#DataPort");
                 if (dataPort != null && count > 0) {
                     List pins = dataPort.pins();
                     {
@@ -574,10 +574,10 @@ namespace lornevia.application.imaging.utilities
                 pinNames = activePins(viewer);
                 {
                     for (int i = 0; i < pinNames.Length; i++) {
-                        if (!((Portal) viewer).port("#DataPort").contains(pinNames[i])) {
+                        if (!viewer.port("#DataPort").contains(pinNames[i])) {
                             continue;
                         }
-                        Port dataPort = ((Portal) viewer).port("#DataPort");
+                        Port dataPort = viewer.port("#DataPort");
                         if (dataPort == null) {
                             return dataView;
                         }
@@ -1216,7 +1216,7 @@ namespace lornevia.application.imaging.utilities
                     DataSet keyModel = interactorModel != null?interactorModel.getDataSetAt(1074221985, 0):null;
                     if (keyModel != null)
                     {
-                        owner.interactorModelSentry = (DataSentry) new DataDomainSentry((DataDomainSentry.Qualifier) new AllQualifier(this));
+                        owner.interactorModelSentry = new DataDomainSentry(new AllQualifier(this));
                         owner.interactorModelSentry.setDataSet(keyModel);
                         owner.interactorModelSentry.addListener(owner.interactorModelSink);
                     }

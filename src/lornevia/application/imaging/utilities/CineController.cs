@@ -234,7 +234,7 @@ namespace lornevia.application.imaging.utilities
                                     DataNode presentation = view.presentation(new DataPoint(numArray));
                                     if (set != null)
                                     {
-                                        DataSet series = Render3dModel.getSeries((DataSet) set);
+                                        DataSet series = Render3dModel.getSeries(set);
                                         if (series != null)
                                         {
                                             DataView view2 = (DataView) series.aspects(Singletons.getVolumeContext()).get(1);
@@ -246,7 +246,7 @@ namespace lornevia.application.imaging.utilities
                                                 // taken as its render-finish operation; images
                                                 // without one are never added to csImages, so they
                                                 // are never waited on.
-                                                Renderer3D.FinishOperation operation = (Renderer3D.FinishOperation) ((DataSet) set).aspects(Singletons.getVolumeContext()).get(20);
+                                                Renderer3D.FinishOperation operation = (Renderer3D.FinishOperation)set.aspects(Singletons.getVolumeContext()).get(20);
                                                 if (operation != null)
                                                 {
                                                     if (listen)
@@ -315,7 +315,7 @@ namespace lornevia.application.imaging.utilities
             {
                 strArray[i] = ((Pin) this.dataviewPins.get(i)).name();
             }
-            Port port = ((Portal) viewer).port("#DataPort");
+            Port port = viewer.port("#DataPort");
             if (port != null)
             {
                 List list = port.pins();

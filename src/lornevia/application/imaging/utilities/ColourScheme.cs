@@ -37,7 +37,7 @@ namespace lornevia.application.imaging.utilities
       port(MODEL).addListener(modelPortSink);
       logger = Log.getLogger(this);
       viewerColourMaps = new java.util.HashMap();
-      sentry.addListener((StateChangeListener)onModelChanged);
+      sentry.addListener(onModelChanged);
     }
 
     /// <summary>

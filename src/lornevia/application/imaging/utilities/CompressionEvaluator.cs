@@ -41,7 +41,7 @@ namespace lornevia.application.imaging.utilities
 				// Walks args until one yields a non-null data set; every arg must be a DataSentry
 				// or the cast throws. The increment runs after the assignment, so n ends one past
 				// the arg used.
-				for (n = 0; n < args.Length && image == null; image = ((lornevia.data.model.DataSentry)args[n]).getDataSet(), n++)
+				for (n = 0; n < args.Length && image == null; image = args[n].getDataSet(), n++)
 					;
 				if (image == null)
 				{
@@ -474,9 +474,9 @@ namespace lornevia.application.imaging.utilities
 			{
 				// Climbs to the nearest DICOM data set or the root, whichever comes first; the
 				// cached transfer syntax is stored there so siblings share it.
-				while (!((lornevia.data.model.DataEntity)node).name().Equals(lornevia.data.dicom.Dicom.Root))
+				while (!node.name().Equals(lornevia.data.dicom.Dicom.Root))
 				{
-					if (((lornevia.data.model.DataSet)node).definition().isDerivedFrom(klass))
+					if (node.definition().isDerivedFrom(klass))
 						break;
 					else
 						node = node.getParent();
@@ -522,17 +522,17 @@ namespace lornevia.application.imaging.utilities
 				// Starts fetching only when no value is cached on the anchor and no request is
 				// already pending for this line; the marker set just below stops repeat requests
 				// on later redraws.
-				if (anchorNode != null && !((lornevia.data.model.DataSet)anchorNode).contains(context, 131088) && !
-					image.contains((lornevia.data.model.Context)line, 2629906))
+				if (anchorNode != null && !anchorNode.contains(context, 131088) && !
+					image.contains(line, 2629906))
 				{
-					CompressionEvaluator.Deferral deferralTS = new CompressionEvaluator.Deferral((lornevia.data.model.DataSet)anchorNode, image);
-					image.setAspect((lornevia.data.model.Context)line, 2629906, deferralTS);
+					CompressionEvaluator.Deferral deferralTS = new CompressionEvaluator.Deferral(anchorNode, image);
+					image.setAspect(line, 2629906, deferralTS);
 					lornevia.util.AsyncResult ar = bulk.provide();
 					ar.notify(deferralTS);
 				}
 				// Until the asynchronous result lands, this returns whatever is cached, which may
 				// be null.
-				System.String from = (anchorNode != null)?(String)((lornevia.data.model.DataSet)anchorNode).getAspect(context, 131088):"";
+				System.String from = (anchorNode != null)?(String)anchorNode.getAspect(context, 131088):"";
 				return from;
 			}
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -191,7 +191,7 @@ namespace lornevia.application.imaging.utilities
                         default: 
                             // Any other attribute change counts only when the changed set is the
                             // base plane; its whole data set is then propagated.
-                            if (StringImpl.equals(((DataEntity) origin).name(), "volume:BasePlane"))
+                            if (StringImpl.equals(origin.name(), "volume:BasePlane"))
                             {
                                 // base plane
                                 InteractorService planeInteractor = (InteractorService) getInteractorbyDataSentry(source);
@@ -488,7 +488,7 @@ namespace lornevia.application.imaging.utilities
         {
             // This reads element [0] of the select result directly, so the auto-remove property is
             // expected to exist in the configured model.
-            DataSet remove = (DataSet) ((DataEntity) sentry.getDataSet()).select(".//config:Property[config:name='#autoRemoveWedge']")[0];
+            DataSet remove = (DataSet)sentry.getDataSet().select(".//config:Property[config:name='#autoRemoveWedge']")[0];
             if (remove != null && StringImpl.equalsIgnoreCase(remove.getStringAt(unchecked((int) (0x40075004)), 0, ""), "Y") && dataView != null)
             {
                 DataSet model = null;
@@ -499,7 +499,7 @@ namespace lornevia.application.imaging.utilities
                 {
                     model = dataView.image(new DataPoint(j));
                     // Only the first Render3D node of each image is examined.
-                    DataEntity[] ents = ((DataEntity) model).select(".//volume:Render3D");
+                    DataEntity[] ents = model.select(".//volume:Render3D");
                     if (ents != null && ents.Length > 0)
                     {
                         DataSet render3d = (DataSet) ents[0];
@@ -508,7 +508,7 @@ namespace lornevia.application.imaging.utilities
                         // and 2D images keep theirs.
                         if (StringImpl.equalsIgnoreCase(currType, RENDER_TYPE_VOLUME))
                         {
-                            DataSet volume = (DataSet) ((DataEntity) model).select(".//volume:Volume")[0];
+                            DataSet volume = (DataSet)model.select(".//volume:Volume")[0];
                             volume.remove(unchecked((int) (0x20075269)));
                         }
                     }
@@ -631,7 +631,7 @@ namespace lornevia.application.imaging.utilities
         private bool correlate2DEnabled()
         {
             bool correlate2D = false;
-            DataEntity[] confs = ((DataEntity) sentry.getDataSet()).select(".//config:Property[config:name='#correlate2D']");
+            DataEntity[] confs = sentry.getDataSet().select(".//config:Property[config:name='#correlate2D']");
             if (confs != null && confs.Length > 0)
             {
                 DataSet correlateconf = (DataSet) confs[0];
@@ -657,7 +657,7 @@ namespace lornevia.application.imaging.utilities
         {
             // Only the first three coordinates are read; coords must hold at least three values.
             Vector point = new Vector(coords[0], coords[1], coords[2]);
-            ImageCalculator ic = new ImageCalculator((DataSet) image);
+            ImageCalculator ic = new ImageCalculator(image);
             Vector[] pp = ic.patientposition();
             // The order pp[1] × pp[2] fixes the sign of n, but the absolute value below makes the
             // sign irrelevant.

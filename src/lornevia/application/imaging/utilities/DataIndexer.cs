@@ -222,7 +222,7 @@ namespace lornevia.application.imaging.utilities
                 {
                     for (index = 0; index < indexers.size(); index++)
                     {
-                        candidate = (DataSet)indexers.get(index);
+                        candidate = indexers.get(index);
 
                         // A missing pin value reads as an empty string. The first indexer whose
                         // pin matches is returned, so a later duplicate is never reached.
@@ -421,7 +421,7 @@ namespace lornevia.application.imaging.utilities
                 {
                     if (e.get(index) is AttributeStateChange)
                     {
-                        switch (((ContentStateChange)(AttributeStateChange)e.get(index)).tag())
+                        switch (((AttributeStateChange)e.get(index)).tag())
                         {
                         case MODEL_OFFSET:
                             owner.fireChangedEvent();
@@ -444,7 +444,7 @@ namespace lornevia.application.imaging.utilities
 
                     if (e.get(index) is AspectStateChange)
                     {
-                        switch (((ContentStateChange)(AspectStateChange)e.get(index)).tag())
+                        switch (((AspectStateChange)e.get(index)).tag())
                         {
                             case MODEL_ASPECT_CONTROL:
                                 owner.fireChangedEvent();

@@ -822,7 +822,7 @@ namespace lornevia.application.imaging.utilities
 			{
 				
 				// get the center point of the bounding box of the 3D image
-				DataSet series = Render3dModel.getSeries((DataSet)image);
+				DataSet series = Render3dModel.getSeries(image);
 				double[] box = (double[])series.aspects(volumeContext).get(5);
 				// The center is the midpoint of the two bounding-box corners. For example, (0, 0,
 				// 0) and (100, 200, 50) give (50, 100, 25).
@@ -1139,11 +1139,11 @@ namespace lornevia.application.imaging.utilities
 
 				DataNode image = member.image();
 				
-				DataSet series = Render3dModel.getSeries((DataSet)image);
+				DataSet series = Render3dModel.getSeries(image);
 				double[] box = (double[])series.aspects(volumeContext).get(5);
 				
 				Vector diagonal = new Vector(box[0] - box[3], box[1] - box[4], box[2] - box[5]);
-				DataSet bPlane = Render3dModel.getBasePlane((DataSet)image);
+				DataSet bPlane = Render3dModel.getBasePlane(image);
 				
 				Vector x = new Vector((double[])bPlane.get(537350423).toArray());
 				Vector y = new Vector((double[])bPlane.get(537350424).toArray());
@@ -1436,7 +1436,7 @@ namespace lornevia.application.imaging.utilities
 			{
 				if (theMember.isAvailable())
 				{
-					DataSet bpDs = Render3dModel.getBasePlane((DataSet)theMember.image());
+					DataSet bpDs = Render3dModel.getBasePlane(theMember.image());
 					DataSet vec = null;
 					// The member's own orientation wins over the base plane. Without either,
 					// orientation stays uninitialized.
@@ -1566,7 +1566,7 @@ namespace lornevia.application.imaging.utilities
             }
 
             //  For a 3D image, we take the original DataSet and see if it is volume
-            DataSet series = Render3dModel.getSeries((DataSet)image);
+            DataSet series = Render3dModel.getSeries(image);
             if (series == null)
                 return false;
 
@@ -1818,7 +1818,7 @@ namespace lornevia.application.imaging.utilities
 			else
 			{
 				logger.info("Found activations in [" + pairID.combineRef_CmpSeriesUIDs() + "], using.");
-				tmpActivation = (DataSet)retDataSet.getDataSetAt(DataRegistration.Model.Registration.activation, 0);
+				tmpActivation = retDataSet.getDataSetAt(DataRegistration.Model.Registration.activation, 0);
 			}
 			
 			return tmpActivation;

@@ -321,7 +321,7 @@ namespace lornevia.application.imaging.utilities
                     relations = new DataSet[attributesrelation.size()];
                     for (int i = 0; i < attributesrelation.size(); i++)
                     {
-                        relations[i] = (DataSet) attributesrelation.get(i);
+                        relations[i] = attributesrelation.get(i);
                     }
                 }
             }
@@ -679,7 +679,7 @@ namespace lornevia.application.imaging.utilities
             for (int i = 0; i < xpaths.Length; i++)
             {
                 String xpath = xpaths[i];
-                DataEntity[] nodes = ((DataEntity) dataset).select(xpath);
+                DataEntity[] nodes = dataset.select(xpath);
                 if (nodes != null)
                 {
                     if (nodes.Length != 1)

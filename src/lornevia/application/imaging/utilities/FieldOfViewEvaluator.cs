@@ -28,7 +28,7 @@ namespace lornevia.application.imaging.utilities
 			// zero spacing, so callers can append the result directly.
 			if (args.Length >= 1)
 			{
-				lornevia.data.model.DataSet image = ((lornevia.data.model.DataSentry) args[0]).getDataSet();
+				lornevia.data.model.DataSet image = args[0].getDataSet();
 				if (image != null && image.name().Equals("dicom:Image"))
 				{
 					int width = image.getIntAt(2621457, 0, 0);

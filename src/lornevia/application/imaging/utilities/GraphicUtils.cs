@@ -171,12 +171,12 @@ namespace lornevia.application.imaging.utilities {
         {
             // Aspect 803 holds the selected overlay; it is cleared only after that overlay has
             // been unselected.
-            var overlay = (DataSet) model.aspects((Context) contextAspect).get(AspectTypes.selectedOverlay);
+            var overlay = (DataSet) model.aspects(contextAspect).get(AspectTypes.selectedOverlay);
 
             if (overlay != null)
             {
                 unselectOverlay(overlay);
-                model.aspects((Context) contextAspect).set(AspectTypes.selectedOverlay, null);
+                model.aspects(contextAspect).set(AspectTypes.selectedOverlay, null);
             }
         }
 
@@ -313,7 +313,7 @@ namespace lornevia.application.imaging.utilities {
 
             // The inset is stored on the text's aspects, so later lookups of the text inset find
             // this editor.
-            text.aspects((Context) contextAspect).set(AspectTypes.textInset, inset);
+            text.aspects(contextAspect).set(AspectTypes.textInset, inset);
 
             if (listener != null)
             {
@@ -327,7 +327,7 @@ namespace lornevia.application.imaging.utilities {
 /// </summary>
         private static DataSet annotationOf(DataSet overlay)
         {
-            var annotation = (DataSet) overlay.aspects((Context) contextAspect).get(AspectTypes.annotation);
+            var annotation = (DataSet) overlay.aspects(contextAspect).get(AspectTypes.annotation);
             if (annotation != null && annotation.contains(0x00700001))
             {
                 annotation = annotation.getDataSetAt(0x00700001, 0);
@@ -377,9 +377,9 @@ namespace lornevia.application.imaging.utilities {
             var graphics = (DataSet[]) annotation.get(0x00700009).toArray(new DataSet[0]);
             for (int i = 0; i < graphics.Length; i++)
             {
-                if (graphics[i].getIntAt(0x2001109B, 0, -1) == id && graphics[i].aspects((Context) contextAspect).get(AspectTypes.parentGraphic) == null)
+                if (graphics[i].getIntAt(0x2001109B, 0, -1) == id && graphics[i].aspects(contextAspect).get(AspectTypes.parentGraphic) == null)
                 {
-                    graphics[i].aspects((Context) contextAspect).set(AspectTypes.annotation, label.aspects((Context) contextAspect).get(AspectTypes.annotation));
+                    graphics[i].aspects(contextAspect).set(AspectTypes.annotation, label.aspects(contextAspect).get(AspectTypes.annotation));
                     return graphics[i];
                 }
             }
@@ -400,7 +400,7 @@ namespace lornevia.application.imaging.utilities {
             }
             var constructorParams = new object[] {viewer, text, new Integer(maxLabelChars)};
             ITextInset inset = newTextInset(constructorParams);
-            text.aspects((Context) contextAspect).set(AspectTypes.textInset, inset);
+            text.aspects(contextAspect).set(AspectTypes.textInset, inset);
         }
 
 /// <summary>
@@ -473,11 +473,11 @@ namespace lornevia.application.imaging.utilities {
                 marker.setAt(0x00700024, 0, "N");
                 marker.endUpdate();
                 setMarkerData(graphic, marker);
-                marker.aspects((Context) contextAspect).set(AspectTypes.parentGraphic, graphic);
-                graphic.aspects((Context) contextAspect).set(AspectTypes.markerObject, marker);
+                marker.aspects(contextAspect).set(AspectTypes.parentGraphic, graphic);
+                graphic.aspects(contextAspect).set(AspectTypes.markerObject, marker);
                 annotation.add(0x00700009, marker);
             }
-            model.aspects((Context) contextAspect).set(AspectTypes.selectedOverlay, graphic);
+            model.aspects(contextAspect).set(AspectTypes.selectedOverlay, graphic);
         }
 
 /// <summary>
@@ -485,7 +485,7 @@ namespace lornevia.application.imaging.utilities {
 /// </summary>
         public static void unselectOverlay(DataSet graphic)
         {
-            var marker = (DataSet) graphic.aspects((Context) contextAspect).get(AspectTypes.markerObject);
+            var marker = (DataSet) graphic.aspects(contextAspect).get(AspectTypes.markerObject);
             if (marker == null)
             {
                 return;
@@ -495,7 +495,7 @@ namespace lornevia.application.imaging.utilities {
             {
                 annotation.remove(0x00700009, marker);
             }
-            graphic.aspects((Context) contextAspect).remove(AspectTypes.markerObject);
+            graphic.aspects(contextAspect).remove(AspectTypes.markerObject);
         }
 
 /// <summary>
@@ -507,7 +507,7 @@ namespace lornevia.application.imaging.utilities {
             var result = new HitResults();
             for (int i = 0; hits != null && i < hits.Length && result.hitObject == null; i++)
             {
-                result.hitObject = (DataSet) hits[i].aspects((Context) contextAspect).get(AspectTypes.parentGraphic);
+                result.hitObject = (DataSet) hits[i].aspects(contextAspect).get(AspectTypes.parentGraphic);
                 result.markerHit = result.hitObject != null;
             }
             for (int i = 0; hits != null && i < hits.Length && result.hitObject == null; i++)
@@ -651,7 +651,7 @@ namespace lornevia.application.imaging.utilities {
         {
             // Aspect 800 must hold the presentation state, because it is dereferenced below
             // without a null check.
-            var presentationState = (DataSet) graphic.aspects((Context) contextAspect).get(AspectTypes.annotation);
+            var presentationState = (DataSet) graphic.aspects(contextAspect).get(AspectTypes.annotation);
             // A graphic with no group id gets 1 written back, so the graphic and its label always
             // carry the same id.
             int graphicAnnotationID = graphic.getIntAt(0x2001109B, 0, 1);
@@ -689,7 +689,7 @@ namespace lornevia.application.imaging.utilities {
                 text.setAt(0x200110A3, 0, layerOrder);
             }
 
-            text.aspects((Context) contextAspect).set(AspectTypes.annotation, graphic.aspects((Context) contextAspect).get(AspectTypes.annotation));
+            text.aspects(contextAspect).set(AspectTypes.annotation, graphic.aspects(contextAspect).get(AspectTypes.annotation));
 
             DataSet graphicAnnotation = presentationState;
 

@@ -61,7 +61,7 @@ namespace lornevia.application.imaging.utilities
 				return ;
 			
 			SequenceAttribute activations = (SequenceAttribute) getModel().@get(Model.activation);
-			java.util.Iterator iter = ((DataAttribute) activations).iterator();
+			java.util.Iterator iter = activations.iterator();
 			while (iter.hasNext())
 			{
 				DataSet activation = (DataSet) iter.next();
@@ -113,7 +113,7 @@ namespace lornevia.application.imaging.utilities
 					{
 						// The view's stored vectors go to the plane that contains the found data,
 						// not to the data node itself.
-						DataSet plane = Render3dModel.getBasePlane((DataSet) data);
+						DataSet plane = Render3dModel.getBasePlane(data);
 						if (plane != null)
 						{
 							// The three vectors are set between beginUpdate and endUpdate, so they
@@ -147,7 +147,7 @@ namespace lornevia.application.imaging.utilities
 				return null;
 			
 			SequenceAttribute spots = (SequenceAttribute) getModel().@get(Model.spot);
-			java.util.Iterator iter = ((DataAttribute) spots).iterator();
+			java.util.Iterator iter = spots.iterator();
 			while (iter.hasNext())
 			{
 				DataSet spot = (DataSet) iter.next();
@@ -159,7 +159,7 @@ namespace lornevia.application.imaging.utilities
 					if (spot.contains(Model.Spot.view))
 					{
 						SequenceAttribute views = (SequenceAttribute) spot.@get(Model.Spot.view);
-						java.util.Iterator viter = ((DataAttribute) views).iterator();
+						java.util.Iterator viter = views.iterator();
 						while (viter.hasNext())
 						{
 							DataSet view = (DataSet) viter.next();

@@ -415,7 +415,7 @@ namespace lornevia.application.imaging.utilities
 			// create tmp variables to make calculateHotSpotValue easier to break up into multiple functions
 			for (int i = 0; i < 3 && i < membersForGroup.Count; i++)
 			{
-				GroupMember gm = (GroupMember)membersForGroup[i];
+				GroupMember gm = membersForGroup[i];
 				String pinName = gm.getPinName();
 				if (port(DATA).contains(pinName))
 				{
@@ -449,7 +449,7 @@ namespace lornevia.application.imaging.utilities
 			{
 				if (members[i] == null || !members[i].getEnabled() || dataNodes[i] == null)
 					continue;
-				DataSet image = (DataSet) dataNodes[i];
+				DataSet image = dataNodes[i];
 				MeasurePixelValue measurer = members[i].getData() as MeasurePixelValue;
 				if (measurer == null || measurer.image() != dataNodes[i])
 				{
@@ -494,7 +494,7 @@ namespace lornevia.application.imaging.utilities
 							DataSet[] overlayAnnotations = (DataSet[])presentation.get(OVERLAY_ANNOTATION).toArray();
 							for (int i = 0; i < overlayAnnotations.Length; i++)
 							{
-								DataSet annSet = (DataSet) overlayAnnotations[i];
+								DataSet annSet = overlayAnnotations[i];
 								if (annSet.aspects(contextAspect).contains(USER_ID))
 								{
 									int userId = ((java.lang.Integer)annSet.aspects(contextAspect).get(USER_ID)).intValue();
@@ -1182,7 +1182,7 @@ namespace lornevia.application.imaging.utilities
 				}
 				foreach (var item in pinsChanged)
 				{
-					string pinName = (string)item;
+					string pinName = item;
 					__enclosingInstance.calculateHotSpotValueForPin(pinName);
 				}
 			}

@@ -100,9 +100,9 @@ namespace lornevia.application.imaging.utilities
 		{
 			DataSet viewerPresentation = null;
 			
-			if (((DataSet) presentation).contains(DataDictionary.Attributes.viewerPresentationSequence) && ((DataSet) presentation).sizeOf(DataDictionary.Attributes.viewerPresentationSequence) > 0)
+			if (presentation.contains(DataDictionary.Attributes.viewerPresentationSequence) && presentation.sizeOf(DataDictionary.Attributes.viewerPresentationSequence) > 0)
 			{
-				DataSet[] sets = (DataSet[]) ((DataSet) presentation).@get(DataDictionary.Attributes.viewerPresentationSequence).toArray();
+				DataSet[] sets = (DataSet[])presentation.@get(DataDictionary.Attributes.viewerPresentationSequence).toArray();
 				
 				for (int i = 0; i < sets.Length; i++)
 				{
@@ -187,7 +187,7 @@ namespace lornevia.application.imaging.utilities
 					// The loop unbinds each annotation before the sequence is removed. Without
 					// this, the static lists would keep them and the shadow would keep drawing
 					// them.
-					for (int i = 0; i < ((DataAttribute) graphicAnnotations).size(); i++)
+					for (int i = 0; i < graphicAnnotations.size(); i++)
 					{
 						DataSet annotation = graphicAnnotations.@get(i);
 						ImageAnnotator.bindInsetAnnotation(annotation, false);

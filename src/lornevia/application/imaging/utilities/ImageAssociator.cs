@@ -196,7 +196,7 @@ namespace lornevia.application.imaging.utilities
             this.model.addListener(this.modelSink);
             lornevia.application.imaging.utilities.ImageAssociator.Infoset.init();
             this.logger = Log.getLogger(this);
-            this.pinsIn = (Map)new HashMap();
+            this.pinsIn = new HashMap();
         }
 
         /// <summary>

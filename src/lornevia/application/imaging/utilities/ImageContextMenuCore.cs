@@ -341,7 +341,7 @@ namespace lornevia.application.imaging.utilities
 					DataPoint dataPoint = startedCell.getDataPoint();
 					// true returns the cell's image and false its presentation; both give null
 					// when no cell is selected or no data view is found.
-					current = image ? (DataNode)view.image(dataPoint) : (DataNode)view.presentation(dataPoint);
+					current = image ? view.image(dataPoint) : view.presentation(dataPoint);
 				}
 			}
 

@@ -52,7 +52,7 @@ namespace lornevia.application.imaging.utilities
 			GeomTrafo trafo = getGeomTrafo (ps);
 			if ((image != null) && (trafo != null) && (factor >= 0))
 			{
-				int imSize = ((DataSet)image).getIntAt (TagNumberOfRows, 0, 0);
+				int imSize = image.getIntAt (TagNumberOfRows, 0, 0);
 				// assumes that size of displayed area is square!
 				int[] ll = (int[])area.@get (TagUpperLeftDrawingCoordinates).toArray ();
 				int[] ur = (int[])area.@get (TagLowerRightDrawingCoordinates).toArray ();
@@ -122,9 +122,9 @@ namespace lornevia.application.imaging.utilities
 		/// </summary>
 		public static DataSet getDisplayedArea (DataNode ps)
 		{
-			if ((ps != null) && (((DataSet)ps).contains (TagDisplayedAreaSelectionSequence)))
+			if ((ps != null) && (ps.contains (TagDisplayedAreaSelectionSequence)))
 			{
-				return ((DataSet)ps).getDataSetAt (TagDisplayedAreaSelectionSequence, 0);
+				return ps.getDataSetAt (TagDisplayedAreaSelectionSequence, 0);
 			}
 			else
 			{
@@ -138,9 +138,9 @@ namespace lornevia.application.imaging.utilities
 		/// </summary>
 		public static DataSet getSpatialTransformation (DataNode ps)
 		{
-			if ((ps != null) && (((DataSet)ps).contains (TagSpatialTransformationOfImage)))
+			if ((ps != null) && (ps.contains (TagSpatialTransformationOfImage)))
 			{
-				return ((DataSet)ps).getDataSetAt (TagSpatialTransformationOfImage, 0);
+				return ps.getDataSetAt (TagSpatialTransformationOfImage, 0);
 			}
 			else
 			{
@@ -157,11 +157,11 @@ namespace lornevia.application.imaging.utilities
 			if ((im != null) && (ps != null))
 			{
 				DataSet pp = null;
-				if (((DataSet)ps).contains (TagPreProcessingFunction)) 
+				if (ps.contains (TagPreProcessingFunction)) 
 				{
 					// The first existing item whose name matches the preprocessing definition is
 					// reused; any later matches are left alone.
-					foreach (DataSet ppcandidate in (DataSet[])((DataSet)ps).@get (TagPreProcessingFunction).toArray())
+					foreach (DataSet ppcandidate in (DataSet[])ps.@get (TagPreProcessingFunction).toArray())
 					{
 						if (ppcandidate.name().Equals(Dicom.Preprocessing))
 						{
@@ -173,7 +173,7 @@ namespace lornevia.application.imaging.utilities
 				// With no match, a new preprocessing item is created and set on ps.
 				if (pp == null)
 				{	
-					pp = ((Infospace)ContextBroker.infospace()).createDataSet(Dicom.Preprocessing);
+					pp = ContextBroker.infospace().createDataSet(Dicom.Preprocessing);
 					((DataSet)ps).set(TagPreProcessingFunction, pp);
 				}
 				// Strength is clamped to 0..16 using tolerant comparisons, so values just past a
@@ -183,7 +183,7 @@ namespace lornevia.application.imaging.utilities
 				{factorCap = 0;}
 				else if (NumericUtil.greatEnough (factorCap, 16))
 				{factorCap = 16;}
-				DataSet args = ((Infospace)ContextBroker.infospace()).createDataSet(Dicom.PreprocessingParameter);
+				DataSet args = ContextBroker.infospace().createDataSet(Dicom.PreprocessingParameter);
 				args.setAt(TagSamplingDensity, 0, (int)0);
 				args.setAt(TagScalingFactorFloat, 0, factorCap);
 				// All four attributes go inside one begin/end update pair, so they are applied as
@@ -219,14 +219,14 @@ namespace lornevia.application.imaging.utilities
 				((DcmWriter)t).setDicomContext(context);
 			}
 			t.beginUpdate();
- 			t.beginDataset(((DataSet)image).getStringAt(TagSopClassUid, 0));
+ 			t.beginDataset(image.getStringAt(TagSopClassUid, 0));
 			DataNode i = image;
 			while(true)
 			{
-				writeDataSet(t, (DataSet)i);
+				writeDataSet(t, i);
 				// The walk stops only at a Patient-derived set; getParent is called with no null
 				// check.
-				if (((DataSet)i).definition().isDerivedFrom(ContextBroker.infospace().getDataSetDefinition(Dicom.Patient)))
+				if (i.definition().isDerivedFrom(ContextBroker.infospace().getDataSetDefinition(Dicom.Patient)))
 				{
 					break;
 				}

@@ -114,12 +114,12 @@ namespace lornevia.application.imaging.utilities
 				ContextAspectFactory dsCsp = (ContextAspectFactory)
 					cell.getViewer().context();
 				// Binds the presentation to the viewer context before it is read or changed.
-				dsCsp.bind((DataSet)dn);
+				dsCsp.bind(dn);
 			} else {
 				return null;
 			}
 
-			DataSet dataSet = (DataSet)dn;
+			DataSet dataSet = dn;
 			// Missing sequences are created, so calling this changes the presentation.
 			if (!dataSet.contains(TagVoiLutTransformationSequence)) 
 			{
@@ -172,7 +172,7 @@ namespace lornevia.application.imaging.utilities
 		   DataSet set = null;
 		   // Every item in the VOI LUT sequence gets the same window; null items are skipped.
 		   for (int i=0; i<voiSeq.size(); i++) {
-				set = (DataSet)voiSeq.get(i);
+				set = voiSeq.get(i);
 			
 				if (set == null) continue;
 				
@@ -296,9 +296,9 @@ namespace lornevia.application.imaging.utilities
 			{
 				// port is dereferenced here before the null check below, so that check never
 				// protects this call.
-				if (((Portal)viewer).port("#DataPort").contains(pins[i])) 
+				if (viewer.port("#DataPort").contains(pins[i])) 
 				{
-					Port port = ((Portal)viewer).port("#DataPort");
+					Port port = viewer.port("#DataPort");
 					if (port == null) 
 					{
 						return null;

@@ -835,9 +835,9 @@ namespace lornevia.application.imaging.utilities
                     string resultError = "";
                     try
                     {
-                        DataSet image = (DataSet) job.image();
+                        DataSet image = job.image();
                         double pixel = measurer.pixelValue(image, com.ms.vjsharp.util.Utilities.doubleToInt(job.location().y()), com.ms.vjsharp.util.Utilities.doubleToInt(job.location().x()));
-                        result = job.scale() * MeasureUtils.modalityValue(pixel, (DataSet) job.state(), image);
+                        result = job.scale() * MeasureUtils.modalityValue(pixel, job.state(), image);
                     }
                     catch (System.Exception e)
                     {

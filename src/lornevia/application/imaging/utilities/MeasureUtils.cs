@@ -188,10 +188,10 @@ namespace lornevia.application.imaging.utilities
 			}
 			if (graphic != null)
 			{
-				DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
-				if (annotation.aspects((Context)annotation).contains(817))
+				DataSet annotation = (DataSet)graphic.aspects(contextAspect).@get(800);
+				if (annotation.aspects(annotation).contains(817))
 				{
-					DataView dataView = (DataView)annotation.aspects((Context)annotation).@get(816);
+					DataView dataView = (DataView)annotation.aspects(annotation).@get(816);
 					// The recursive call passes a null graphic, so it never follows the data view
 					// a second time.
 					return modalityValue(val, dataView.presentation((DataNode)image), image, null);
@@ -227,7 +227,7 @@ namespace lornevia.application.imaging.utilities
 		{
 			double width = 0.0;
 			int fontSize = 17;
-			Viewer viewer = (Viewer)graphicAnnotation.aspects((Context)graphicAnnotation).@get(809);
+			Viewer viewer = (Viewer)graphicAnnotation.aspects(graphicAnnotation).@get(809);
 			if (viewer != null)
 			{
 				java.awt.Rectangle rectangle = viewer.cell(0).getBounds();
@@ -364,8 +364,8 @@ namespace lornevia.application.imaging.utilities
 		/// </summary>
 		public static void addMeasurement(DataSet graphic, DataSet label, bool sharePolicy)
 		{
-			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
-			DataSet presState = (DataSet)graphic.aspects((Context)contextAspect).@get(807);
+			DataSet annotation = (DataSet)graphic.aspects(contextAspect).@get(800);
+			DataSet presState = (DataSet)graphic.aspects(contextAspect).@get(807);
 			if (annotation == null || presState == null)
 			{
 				return;
@@ -385,7 +385,7 @@ namespace lornevia.application.imaging.utilities
 		/// </summary>
 		public static void removeMeasurement(DataSet graphic, DataSet presState)
 		{
-			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
+			DataSet annotation = (DataSet)graphic.aspects(contextAspect).@get(800);
 			if (annotation == null || presState == null)
 			{
 				return;
@@ -401,7 +401,7 @@ namespace lornevia.application.imaging.utilities
 		/// </summary>
 		private static void modifyMeasurement(DataSet graphic, DataSet image, DataSet presState, DataSet imageSecond, DataSet presStateSecond, Measurer measurer, DataSet label, bool sharePolicy)
 		{
-			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
+			DataSet annotation = (DataSet)graphic.aspects(contextAspect).@get(800);
 			if (annotation == null || annotation.getIntAt(PrivateAttributes.graphicAnnotationType, 0, 0) != GraphicUtils.GraphicTypes.measurement)
 			{
 				return;
@@ -442,7 +442,7 @@ namespace lornevia.application.imaging.utilities
 
 		private static void modify(DataSet graphic, DataSet image, DataSet presState, DataSet imageSecond, DataSet presStateSecond, Measurer measurer, DataSet measurementText)
 		{
-			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
+			DataSet annotation = (DataSet)graphic.aspects(contextAspect).@get(800);
 			if (!annotation.contains(536940616))
 			{
 				bpLogger.debug((object)"Measurement object doesn't have a graphicAnnotationId.");
@@ -460,7 +460,7 @@ namespace lornevia.application.imaging.utilities
 			}
 			if (image != null && imageSecond != null)
 			{
-				DataSet secondGraphic = (DataSet)graphic.aspects((Context)contextAspect).@get(815);
+				DataSet secondGraphic = (DataSet)graphic.aspects(contextAspect).@get(815);
 				if (graphic == null || secondGraphic == null)
 				{
 					return;
@@ -503,12 +503,12 @@ namespace lornevia.application.imaging.utilities
 				// When the image has a source image in aspect 1695093296, the values are measured
 				// on that source. An inset annotation supplies its own data view's presentation
 				// instead of presState.
-				if (image.aspects((Context)image).@get(1695093296) != null)
+				if (image.aspects(image).@get(1695093296) != null)
 				{
-					DataSet sourceImage = (DataSet)image.aspects((Context)image).@get(1695093296);
-					if (annotation.aspects((Context)annotation).contains(817))
+					DataSet sourceImage = (DataSet)image.aspects(image).@get(1695093296);
+					if (annotation.aspects(annotation).contains(817))
 					{
-						DataView dataView = (DataView)annotation.aspects((Context)annotation).@get(816);
+						DataView dataView = (DataView)annotation.aspects(annotation).@get(816);
 						DataSet presentation = dataView.presentation((DataNode)image);
 						measure(sourceImage, presentation, graphic, measurementText, unitColumnWidth, unit, measColumns);
 					}
@@ -531,10 +531,10 @@ namespace lornevia.application.imaging.utilities
 
 		public static void modifyMeasurement(DataSet graphic, DataSet label, bool sharePolicy)
 		{
-			DataSet image = (DataSet)graphic.aspects((Context)contextAspect).@get(806);
-			DataSet presState = (DataSet)graphic.aspects((Context)contextAspect).@get(807);
-			DataSet imageSecond = (DataSet)graphic.aspects((Context)contextAspect).@get(810);
-			DataSet presStateSecond = (DataSet)graphic.aspects((Context)contextAspect).@get(811);
+			DataSet image = (DataSet)graphic.aspects(contextAspect).@get(806);
+			DataSet presState = (DataSet)graphic.aspects(contextAspect).@get(807);
+			DataSet imageSecond = (DataSet)graphic.aspects(contextAspect).@get(810);
+			DataSet presStateSecond = (DataSet)graphic.aspects(contextAspect).@get(811);
 			if (image != null && presState != null)
 			{
 				modifyMeasurement(graphic, image, presState, imageSecond, presStateSecond, measurer, label, sharePolicy);
@@ -659,9 +659,9 @@ namespace lornevia.application.imaging.utilities
 			// no viewer presentation exists for it.
 			foreach (DataSet annotation in (DataSet[])measurementsCache.@get(7340033).toArray())
 			{
-				if (annotation.aspects((Context)annotation).contains(817))
+				if (annotation.aspects(annotation).contains(817))
 				{
-					Viewer viewer = (Viewer)annotation.aspects((Context)annotation).@get(809);
+					Viewer viewer = (Viewer)annotation.aspects(annotation).@get(809);
 					DataSet viewerPresentation = ImageAnnotator.getExistingViewerPresentation(viewer, (DataNode)presentationState);
 					if (viewerPresentation != null)
 					{
@@ -766,7 +766,7 @@ namespace lornevia.application.imaging.utilities
 			{
 				result = true;
 			}
-			else if (displayErrorMessage && !image.aspects((Context)contextAspect).contains(1342177294))
+			else if (displayErrorMessage && !image.aspects(contextAspect).contains(1342177294))
 			{
 				image.aspects((Context)contextAspect).@set(1342177294, (object)new Integer(1));
 			}
@@ -886,7 +886,7 @@ namespace lornevia.application.imaging.utilities
 			}
 			if (StringImpl.length(text) > 0)
 			{
-				if (!selectedImage.aspects((Context)contextAspect).contains(1342177294))
+				if (!selectedImage.aspects(contextAspect).contains(1342177294))
 				{
 					selectedImage.aspects((Context)contextAspect).@set(1342177294, (object)new Integer(1));
 				}
@@ -1029,8 +1029,8 @@ namespace lornevia.application.imaging.utilities
 
 		private static DataSet getMeasurementText(DataSet graphic, bool secondLine, DataSet label, bool sharePolicy)
 		{
-			DataSet annotation = (DataSet)graphic.aspects((Context)contextAspect).@get(800);
-			Viewer viewer = (Viewer)annotation.aspects((Context)annotation).@get(809);
+			DataSet annotation = (DataSet)graphic.aspects(contextAspect).@get(800);
+			Viewer viewer = (Viewer)annotation.aspects(annotation).@get(809);
 			DataSet graphicAnnotation = annotation;
 			if (graphicAnnotation.contains(7340033))
 			{
@@ -1046,7 +1046,7 @@ namespace lornevia.application.imaging.utilities
 					// of a two-image measurement from the first.
 					if (!texts[i].contains(536940699))
 					{
-						if ((secondLine && texts[i].aspects((Context)contextAspect).contains(814)) || (!secondLine && !texts[i].aspects((Context)contextAspect).contains(814)))
+						if ((secondLine && texts[i].aspects(contextAspect).contains(814)) || (!secondLine && !texts[i].aspects(contextAspect).contains(814)))
 						{
 							textObject = texts[i];
 							break;
@@ -1086,7 +1086,7 @@ namespace lornevia.application.imaging.utilities
 				textObject.aspects((Context)contextAspect).@set(800, (object)annotation);
 				graphicAnnotation.@add(7340040, (object)textObject);
 			}
-			DataSet presState = (DataSet)graphic.aspects((Context)contextAspect).@get(807);
+			DataSet presState = (DataSet)graphic.aspects(contextAspect).@get(807);
 			int labelColumnWidth = getLabelColumnWidth(presState);
 			DataSet firstMeasurement = getFirstMeasurement(presState);
 			if (viewer != null)
@@ -1350,7 +1350,7 @@ namespace lornevia.application.imaging.utilities
 								for (int i = 0; i < graphics.Length; i++)
 								{
 									string stringAt = graphics[i].getStringAt(7340067, 0);
-									string text = (string)graphics[i].aspects((Context)contextAspect).@get(measureMode);
+									string text = (string)graphics[i].aspects(contextAspect).@get(measureMode);
 									string[] types = measurementTypes(stringAt, text);
 									// The column count is the largest number of measurement types
 									// any single graphic produces.
@@ -1390,7 +1390,7 @@ namespace lornevia.application.imaging.utilities
 								for (int i = 0; i < graphics.Length; i++)
 								{
 									string stringAt = graphics[i].getStringAt(7340067, 0);
-									string text = (string)graphics[i].aspects((Context)contextAspect).@get(measureMode);
+									string text = (string)graphics[i].aspects(contextAspect).@get(measureMode);
 									string[] types = measurementTypes(stringAt, text);
 									for (int j = 0; types != null && j < types.Length; j++)
 									{
@@ -1484,7 +1484,7 @@ namespace lornevia.application.imaging.utilities
 			else
 			{
 				DecimalFormat decimalFormat = new DecimalFormat("###########0");
-				text = ((NumberFormat)decimalFormat).format(value);
+				text = decimalFormat.format(value);
 			}
 			if (StringImpl.equalsIgnoreCase(measurementType, "AREA"))
 			{
@@ -1504,9 +1504,9 @@ namespace lornevia.application.imaging.utilities
 		private static void measure(DataSet image, DataSet presentation, DataSet graphic, DataSet outputText, int unitColWidth, string units, int[] measColumns)
 		{
 			Measure measure = null;
-			if (outputText.aspects((Context)outputText).contains(822))
+			if (outputText.aspects(outputText).contains(822))
 			{
-				measure = (Measure)outputText.aspects((Context)outputText).@get(822);
+				measure = (Measure)outputText.aspects(outputText).@get(822);
 			}
 			else
 			{

@@ -85,7 +85,7 @@ namespace lornevia.application.imaging.utilities {
                 return;
             }
             lornevia.data.model.SequenceAttribute activations = ((lornevia.data.model.SequenceAttribute)(this.getModel().get(1695093249)));
-            java.util.Iterator ai = ((lornevia.data.model.DataAttribute)activations).iterator();
+            java.util.Iterator ai = activations.iterator();
             while (ai.hasNext()) {
                 lornevia.data.model.DataSet activation = (lornevia.data.model.DataSet)(ai.next());
                 System.String value_1 = activation.getStringAt(tag, 0, "");
@@ -140,7 +140,7 @@ namespace lornevia.application.imaging.utilities {
             if (image == null) {
                 return;
             }
-            lornevia.data.model.DataSet basePlane = lornevia.application.data.utilities.Render3dModel.getBasePlane(((lornevia.data.model.DataSet)image));
+            lornevia.data.model.DataSet basePlane = lornevia.application.data.utilities.Render3dModel.getBasePlane(image);
             if (basePlane == null) {
                 return;
             }
@@ -172,7 +172,7 @@ namespace lornevia.application.imaging.utilities {
                 return null;
             }
             lornevia.data.model.SequenceAttribute regPairs = ((lornevia.data.model.SequenceAttribute)(this.getModel().get(1695093248)));
-            java.util.Iterator ri = ((lornevia.data.model.DataAttribute)regPairs).iterator();
+            java.util.Iterator ri = regPairs.iterator();
             while (ri.hasNext()) {
                 lornevia.data.model.DataSet rp = (lornevia.data.model.DataSet)(ri.next());
                 // The first pair with a matching name wins; later duplicates are ignored.

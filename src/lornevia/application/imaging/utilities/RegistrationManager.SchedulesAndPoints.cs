@@ -55,7 +55,7 @@ namespace lornevia.application.imaging.utilities {
                 this.ssRef.releaseSliceStack();
                 this.ssRef = null;
             }
-            if (dataView == null || ((DataSource)dataView).content().size() == 0) {
+            if (dataView == null || dataView.content().size() == 0) {
                 return false;
             }
             if (schedule != null) {
@@ -64,7 +64,7 @@ namespace lornevia.application.imaging.utilities {
                     this.regEngine.SetSchedule(path);
                 }
             }
-            this.ssRef = new RegistrationSliceStack(this, ((DataSource)dataView).content(), this.thinOutZ);
+            this.ssRef = new RegistrationSliceStack(this, dataView.content(), this.thinOutZ);
             return this.ssRef.getSliceStack() != null;
         }
 

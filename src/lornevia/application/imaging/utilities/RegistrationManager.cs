@@ -767,11 +767,11 @@ namespace lornevia.application.imaging.utilities {
             string pinName = renderer.getStringAt(1074221570, 0, "");
             DataView dataView = null;
             if ("".Equals(pinName)) {
-                if (((Portal)viewer).port("#DataPort").pins().size() > 0) {
-                    dataView = (DataView)((Pin)((Portal)viewer).port("#DataPort").pins().get(0)).wire();
+                if (viewer.port("#DataPort").pins().size() > 0) {
+                    dataView = (DataView)((Pin)viewer.port("#DataPort").pins().get(0)).wire();
                 }
-            } else if (((Portal)viewer).port("#DataPort").pin(pinName) != null) {
-                dataView = (DataView)((Portal)viewer).port("#DataPort").pin(pinName).wire();
+            } else if (viewer.port("#DataPort").pin(pinName) != null) {
+                dataView = (DataView)viewer.port("#DataPort").pin(pinName).wire();
             }
             return dataView;
         }
@@ -794,7 +794,7 @@ namespace lornevia.application.imaging.utilities {
             this.registrationAvailable = false;
             this.totalSteps = 3;
             this.currentSteps = 0;
-            this.ssHom = new RegistrationSliceStack(this, ((lornevia.data.DataSource)homDataView).content(), this.thinOutZ);
+            this.ssHom = new RegistrationSliceStack(this, homDataView.content(), this.thinOutZ);
             // An empty schedule is passed, so the engine keeps whatever schedule it was last
             // given.
             this.regEngine.Run(this.ssRef.getSliceStack(), this.ssHom.getSliceStack(), RegistrationGuidanceMode.FullyAutomatic, "");

@@ -322,7 +322,7 @@ namespace lornevia.application.imaging.utilities
 		{
 			lornevia.data.model.DataSet renderer = (lornevia.data.model.DataSet)((lornevia.data.model.DataEntity)((lornevia.core.Actor)viewer).getModel()).select(".//viewer:Renderer")[0];
 			string pinName = renderer.getStringAt(1074221570, 0, "");
-			lornevia.core.Port dataPort = ((lornevia.core.Portal)viewer).port("#DataPort");
+			lornevia.core.Port dataPort = viewer.port("#DataPort");
 			if (pinName.Equals(""))
 			{
 				return (lornevia.data.DataView)((lornevia.core.Pin)dataPort.pins().get(0)).wire();
@@ -367,7 +367,7 @@ namespace lornevia.application.imaging.utilities
 				if (create)
 				{
 					annotation = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
-					annotation.aspects((lornevia.data.model.Context)contextAspect).set(700, new java.lang.Integer(4));
+					annotation.aspects(contextAspect).set(700, new java.lang.Integer(4));
 					annotation.setAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, 4);
 					presentation.add(7340033, annotation);
 				}

@@ -280,7 +280,7 @@ namespace lornevia.application.imaging.utilities
         /// </summary> 
         private void forceRender(DataNode image)
         {
-            DataSet render = render3D((DataSet) image);
+            DataSet render = render3D(image);
             if (render != null)
             {
                 render.setAt(RENDER_SERIES_INTERACTIVITY, 0, render.getDoubleAt(RENDER_SERIES_INTERACTIVITY, 0, 1.0));
@@ -373,7 +373,7 @@ namespace lornevia.application.imaging.utilities
                     // window/level then waits for the next render to finish instead of using stale
                     // pixels.
                     Renderer3D.FinishOperation fo = (Renderer3D.FinishOperation)
-                                                     ((DataSet)image)
+                                                     image
                                                      .aspects(renderer3D.context()).get(
                                                          RENDER_FINISH_OPERATION);
                     if (fo == null)
@@ -488,7 +488,7 @@ namespace lornevia.application.imaging.utilities
             {
                 DataPoint dp = new DataPoint(i);
                 DataNode image = dv.image(dp);
-                DataSet series = Render3dModel.getSeries((DataSet) image);
+                DataSet series = Render3dModel.getSeries(image);
                 // Each render image gets its own sentry on its series. Sharing may later rebind
                 // the sentry to another image's series.
                 DataSentry sentry = new DataSentry(series);
@@ -529,7 +529,7 @@ namespace lornevia.application.imaging.utilities
                 // fires for an unwatched image.
                 if (waitingForAutoWL.contains(info.image()))
                 {
-                    ((DataSet)info.image()).removeListener(imageSink);
+                    info.image().removeListener(imageSink);
                     waitingForAutoWL.remove(info.image());
                 }
                 renderImagesWatched.remove(sentry);
@@ -709,7 +709,7 @@ namespace lornevia.application.imaging.utilities
                 DataNode inputImage = inputView.image(new DataPoint(0));
                 // Pixel spacing is copied only when the input image has one. Otherwise a stale
                 // spacing is removed so the render is not given physical units it lacks.
-                if (ImagingUtility.getPixelSpacing((DataSet) inputImage, null) != null)
+                if (ImagingUtility.getPixelSpacing(inputImage, null) != null)
                 {
                     image.set(PIXEL_SPACING, new double[] {pixsz, pixsz});
                 }
@@ -809,7 +809,7 @@ namespace lornevia.application.imaging.utilities
 
                 // A missing displayed area is created and attached below, so the presentation
                 // always ends up with one after this step.
-                DataSet da = ((DataSet) info.presentation()).getDataSetAt(PRESENTATION_RIGHT_HANDED_DISPLAYED_AREA, 0, null); 
+                DataSet da = info.presentation().getDataSetAt(PRESENTATION_RIGHT_HANDED_DISPLAYED_AREA, 0, null); 
                 if (da == null) 
                 { 
                     da = ContextBroker.infospace().createDataSet(Dicom.DisplayedAreaSelection);
@@ -822,7 +822,7 @@ namespace lornevia.application.imaging.utilities
                 da.set(PRESENTATION_INTERPOLATION, "INTERPOLATE"); 
                 DataView inputView = (DataView) series.aspects(context).get(ASPECT_INDEX_INPUT_VIEW);
                 DataNode inputImage = inputView.image(new DataPoint(0));
-                if (ImagingUtility.getPixelSpacing((DataSet) inputImage, null) != null)
+                if (ImagingUtility.getPixelSpacing(inputImage, null) != null)
                 {
                     da.set(PRESENTATION_PIXEL_SPACING, new double[] {pixsz, pixsz});
                 }
@@ -831,8 +831,8 @@ namespace lornevia.application.imaging.utilities
                     da.remove(PRESENTATION_PIXEL_SPACING);
                 }
                 da.endUpdate(); 
-                ((DataSet)info.presentation()).setAt(PRESENTATION_RIGHT_HANDED_DISPLAYED_AREA, 0, da);
-                DataSet cbp = ((DataSet) info.presentation()).getDataSetAt(PRESENTATION_CURRENT_BLOCK_POSITION, 0, null); 
+                info.presentation().setAt(PRESENTATION_RIGHT_HANDED_DISPLAYED_AREA, 0, da);
+                DataSet cbp = info.presentation().getDataSetAt(PRESENTATION_CURRENT_BLOCK_POSITION, 0, null); 
                 // The current block position is optional. When present, it is reset to "N" and 0
                 // before the area and block are correlated.
                 if (cbp != null) 
@@ -996,7 +996,7 @@ namespace lornevia.application.imaging.utilities
             { 
                 DataSet v = volumeArray[0];
                 DataNode seriesNode = DataModelUtil.getSourceSeriesFromImage(info.image());
-                String modality = ((DataSet) seriesNode).getStringAt(MODALITY, 0, ""); 
+                String modality = seriesNode.getStringAt(MODALITY, 0, ""); 
                 if (modality.Equals("CT")) 
                 { 
                     v.set(VOLUME_BACKGROUND_INTENSITY, new int[] {-1000});
@@ -1514,11 +1514,11 @@ namespace lornevia.application.imaging.utilities
             // Resolve the underlying image.
             image1 = DataModelUtil.getImageFromImage((DataNode) image1);
 
-            if (!isImageValid((DataSet)image1))
+            if (!isImageValid(image1))
             {
                 return false;
             }
-            ImageCalculator image1calc = new ImageCalculator((DataSet)image1);
+            ImageCalculator image1calc = new ImageCalculator(image1);
             Vector[] patientPosition1 = image1calc.patientposition();
             double[] pixelSize1 = image1calc.pixelsize();
             
@@ -1530,11 +1530,11 @@ namespace lornevia.application.imaging.utilities
                 // Resolve the underlying image. 
                 image2 = DataModelUtil.getImageFromImage((DataNode) image2);
 
-                if (!isImageValid((DataSet) image2))
+                if (!isImageValid(image2))
                 {
                     return false;
                 }
-                ImageCalculator image2calc = new ImageCalculator((DataSet)image2);
+                ImageCalculator image2calc = new ImageCalculator(image2);
                 Vector[] patientPosition2 = image2calc.patientposition();
                 double[] pixelSize2 = image2calc.pixelsize();
                 // All images are compared with the first one only, so the tolerance is applied
@@ -1582,7 +1582,7 @@ namespace lornevia.application.imaging.utilities
         public virtual bool isImageValid(DataSet image)
         {
             // Test for x-y anisotropism. 
-            ImageCalculator calc = new ImageCalculator((DataSet)image);
+            ImageCalculator calc = new ImageCalculator(image);
             double[] pixelSize = calc.pixelsize();
             // With no model the tolerance is 0.0, so pixels must be exactly square.
             if ((Math.Abs(pixelSize[0] - pixelSize[1])) > getSquarenessTolerance())
@@ -1689,8 +1689,8 @@ namespace lornevia.application.imaging.utilities
                 // Fixed window for NM images, narrowed when a rescale slope other than 1 is present. 
                 double fudgedWindowCenter = 150; 
                 double fudgedWindowWidth = 600; 
-                if (((DataSet)ps).contains(PRESENTATION_STATE_MODALITY_LUT)) { 
-                    DataSet mod = ((DataSet)ps).getDataSetAt(PRESENTATION_STATE_MODALITY_LUT,  
+                if (ps.contains(PRESENTATION_STATE_MODALITY_LUT)) { 
+                    DataSet mod = ps.getDataSetAt(PRESENTATION_STATE_MODALITY_LUT,  
                                                         0); 
                     if (mod.contains(RESCALE_SLOPE)) { 
                         double rescale = mod.getDoubleAt(RESCALE_SLOPE, 0, 0.0); 
@@ -1700,7 +1700,7 @@ namespace lornevia.application.imaging.utilities
                         } 
                     } 
                 } 
-                DataSet voi = ((DataSet)ps).getDataSetAt(VOI_LUT_SEQUENCE, 0, null); 
+                DataSet voi = ps.getDataSetAt(VOI_LUT_SEQUENCE, 0, null); 
                 if (voi != null) { 
                     voi.setAt(WINDOW_CENTER, 0, fudgedWindowCenter); 
                     voi.setAt(WINDOW_WIDTH, 0, fudgedWindowWidth); 
@@ -1937,7 +1937,7 @@ namespace lornevia.application.imaging.utilities
                     rs.add(SERIES_INSTANCE, series);
                     sentry.setDataSet(series);
 
-                    DataView cdv = (DataView) currentSeries.aspects((Context) Singletons.getVolumeContext()).get(ASPECT_INDEX_INPUT_VIEW);
+                    DataView cdv = (DataView) currentSeries.aspects(Singletons.getVolumeContext()).get(ASPECT_INDEX_INPUT_VIEW);
                     if (cdv != null)
                     {
                         _enclosing.logger.debug("Removing dataview aspect [" + cdv.GetHashCode() + "].");
@@ -1949,7 +1949,7 @@ namespace lornevia.application.imaging.utilities
                     // The replaced series loses its input-view aspect while shared. unshare
                     // restores it from the shared series, so the shared one is the single carrier
                     // of the input view.
-                    currentSeries.aspects((Context) Singletons.getVolumeContext()).remove(ASPECT_INDEX_INPUT_VIEW);
+                    currentSeries.aspects(Singletons.getVolumeContext()).remove(ASPECT_INDEX_INPUT_VIEW);
                 }
                 else
                 {
@@ -1993,7 +1993,7 @@ namespace lornevia.application.imaging.utilities
                 {
                     _enclosing.logger.debug("Putting original back.");
                     DataSet rs = ri.image().getDataSetAt(IMAGE_RENDER_SERIES, 0, null);
-                    DataView inputView = (DataView) series.aspects((Context) Singletons.getVolumeContext()).get(ASPECT_INDEX_INPUT_VIEW);
+                    DataView inputView = (DataView) series.aspects(Singletons.getVolumeContext()).get(ASPECT_INDEX_INPUT_VIEW);
                     if (inputView != null)
                     {
                         _enclosing.logger.debug("Putting dataview aspect [" + inputView.GetHashCode() + "] back on original.");
@@ -2004,7 +2004,7 @@ namespace lornevia.application.imaging.utilities
                     }
                     // The input-view aspect is copied back onto the original before the sentry is
                     // rebound, so the original again resolves its own input view.
-                    currentSeries.aspects((Context) Singletons.getVolumeContext()).set(ASPECT_INDEX_INPUT_VIEW, inputView);
+                    currentSeries.aspects(Singletons.getVolumeContext()).set(ASPECT_INDEX_INPUT_VIEW, inputView);
                     // As in share, the sentry is detached while SERIES_INSTANCE is swapped back,
                     // so no events fire for an intermediate state.
                     sentry.setDataSet(null);
@@ -2267,7 +2267,7 @@ namespace lornevia.application.imaging.utilities
                             _enclosing.logger.debug("Input for [" + ri.image().GetHashCode() +
                                          "] is now [" + descriptor + "].");
                             DataView inputView = (DataView) ds.getDataSet().aspects(
-                                    (Context) Singletons.getVolumeContext()).get(ASPECT_INDEX_INPUT_VIEW);
+                                     Singletons.getVolumeContext()).get(ASPECT_INDEX_INPUT_VIEW);
                             if (inputView != null)
                             {
                                 _enclosing.logger.debug("Input DV for [" + ri.image().GetHashCode() +
@@ -2783,7 +2783,7 @@ namespace lornevia.application.imaging.utilities
                     while (k.hasNext())
                     {
                         Viewer viewer = (Viewer) k.next();
-                        ((Portal) viewer).port(DATA_PORT).disconnect(cdv);
+                        viewer.port(DATA_PORT).disconnect(cdv);
                     }
                 }
 
@@ -2941,7 +2941,7 @@ namespace lornevia.application.imaging.utilities
                     Map.Entry entry = (Map.Entry) i.next();
                     Viewer viewer = (Viewer) entry.getKey();
                     Object tag = entry.getValue();
-                    ((Portal) viewer).port(DATA_PORT).connect((String) tag, cdv);
+                    viewer.port(DATA_PORT).connect((String) tag, cdv);
                 }
                 viewers2DHeld.clear();
 

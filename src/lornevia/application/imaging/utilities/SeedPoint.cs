@@ -50,7 +50,7 @@ namespace lornevia.application.imaging.utilities
 			// fixed arrays of size 3.
 			for (int i = 0; i < images.Length; i++)
 			{
-				lornevia.data.model.DataSet render3d = (lornevia.data.model.DataSet) ((lornevia.data.model.DataEntity) images[i]).select(".//volume:Render3D")[0];
+				lornevia.data.model.DataSet render3d = (lornevia.data.model.DataSet)images[i].select(".//volume:Render3D")[0];
 				if (render3d != null)
 				{
 					String type = render3d.getStringAt(537350473, 0, "");

@@ -67,7 +67,7 @@ namespace lornevia.application.imaging.utilities {
         /// Looks the key up under klass and fileBase, so both must be set before this is called.
         /// </summary>
         private static String getStringResource(String key) {
-            return (String)getLrmInstance().getStringResource(klass, fileBase, key);
+            return getLrmInstance().getStringResource(klass, fileBase, key);
         }
 
         /**
@@ -292,7 +292,7 @@ namespace lornevia.application.imaging.utilities {
                 DataNode series = DataModelUtil.getSourceSeriesFromImage(image);
                 if ((series != null)) {
                     /** check the Manufacturer */
-                    String checkForManuf = ((DataSet)series).getStringAt(0x00080070, 0, "");
+                    String checkForManuf = series.getStringAt(0x00080070, 0, "");
                     // Substring and case-sensitive, so "Philips Medical Systems" matches but
                     // "PHILIPS" does not.
                     if (StringImpl.indexOf(checkForManuf, "Philips") >= 0) {
@@ -315,11 +315,11 @@ namespace lornevia.application.imaging.utilities {
                 DataNode series = DataModelUtil.getSourceSeriesFromImage(image);
                 if ((series != null)) {
                     /** check the Manufacturer */
-                    String checkForManuf = ((DataSet)series).getStringAt(0x00080070, 0, "");
+                    String checkForManuf = series.getStringAt(0x00080070, 0, "");
                     if (StringImpl.indexOf(checkForManuf, "Philips") >= 0) {
                         // 0x00081090 is the DICOM Manufacturer's Model Name; the match is a
                         // case-sensitive substring, so "Gemini TF" matches.
-                        String checkForModel = ((DataSet)series).getStringAt(0x00081090, 0, "");
+                        String checkForModel = series.getStringAt(0x00081090, 0, "");
                         if (StringImpl.indexOf(checkForModel, "Allegro") >= 0 || StringImpl.indexOf(checkForModel, "Gemini") >= 0) {
                             returnValue = true;
                         }

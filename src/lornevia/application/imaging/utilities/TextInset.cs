@@ -183,7 +183,7 @@ namespace lornevia.application.imaging.utilities {
                 }
             };
             disposeTimer.Start();
-            text.aspects((Context) contextAspect).remove(GraphicUtils.AspectTypes.textInset);
+            text.aspects(contextAspect).remove(GraphicUtils.AspectTypes.textInset);
             endEditCompleted();
         }
 
@@ -293,7 +293,7 @@ namespace lornevia.application.imaging.utilities {
             String line = null;
 
             /* gets the record sitting in the viewer, with the PIN's default value */
-            DataSet viewerSet = (DataSet) ((DataEntity) viewer.getModel()).select(".//viewer:Renderer")[0];
+            DataSet viewerSet = (DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
 
             // 0x40075202 holds the name of the default line pin; an absent or empty value gives a
             // null result.

@@ -91,7 +91,7 @@ namespace lornevia.application.imaging.utilities
 					multicaster = new EventMulticaster();
 				}
 				// A null listener is ignored rather than added.
-				multicaster.add((EventListener) listener);
+				multicaster.add(listener);
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace lornevia.application.imaging.utilities
 		{
 			if (listener != null && multicaster != null)
 			{
-				multicaster.remove((EventListener) listener);
+				multicaster.remove(listener);
 				if (multicaster.isEmpty())
 				{
 					multicaster =  null;

@@ -64,7 +64,7 @@ namespace lornevia.application.imaging.utilities
 						DataNode image = dv.image(new DataPoint(j));
 						if (image != null)
 						{
-							DataSet basePlane = Render3dModel.getBasePlane((DataSet) image);
+							DataSet basePlane = Render3dModel.getBasePlane(image);
 							DataSentry sentry = new DataSentry(basePlane);
 							sentry.addListener(planeChange);
 							// Each sentry is keyed to the presentation at the same point, which

@@ -130,7 +130,7 @@ namespace lornevia.application.imaging.utilities
 		public virtual void attached(Pin pin)
 		{
 			XRefReformat dc = this;
-			Portal viewer = ((Pin)pin).port().actor;
+			Portal viewer = pin.port().actor;
 			if (viewer is Viewer)
 			{
 				dc.addViewer((Viewer)viewer);
@@ -141,7 +141,7 @@ namespace lornevia.application.imaging.utilities
 		public virtual void detached(Pin pin)
 		{
 			XRefReformat dc = this;
-			Portal viewer = ((Pin)pin).port().actor;
+			Portal viewer = pin.port().actor;
 			if (viewer is Viewer)
 			{
 				dc.removeViewer((Viewer)viewer);
@@ -617,7 +617,7 @@ namespace lornevia.application.imaging.utilities
 				if (feetFirst != null)
 				{
 					// Only the first Property whose name is FEET_FIRST is used.
-					DataEntity[] entities = ((DataEntity)feetFirst).select(("" + ".//config:Property[config:name='" + FEET_FIRST + "'][1]"));
+					DataEntity[] entities = feetFirst.select(("" + ".//config:Property[config:name='" + FEET_FIRST + "'][1]"));
 					if (entities != null && entities.Length > 0)
 					{
 						outer.feetFirstProperty = (DataSet)entities[0];
@@ -994,7 +994,7 @@ namespace lornevia.application.imaging.utilities
 				for (int i = 0; i < @event.size(); i++)
 				{
 					DataSource.Change change = @event.@get(i);
-					if (((StateChange)change).transition() == StateTransition.Added)
+					if (change.transition() == StateTransition.Added)
 					{
 						// One series is created lazily and shared by every added view, so all
 						// renderers point at the same input pin.
@@ -1004,7 +1004,7 @@ namespace lornevia.application.imaging.utilities
 							outer.series.setAt(537350471, 0, outer.inputDataPin);
 						}
 						DataNode node = change.node();
-						DataSet renderer = ((DataSet) node).getDataSetAt(537350401, 0, null);
+						DataSet renderer = node.getDataSetAt(537350401, 0, null);
 						if (renderer == null)
 						{
 							renderer = lornevia.core.ContextBroker.infospace().createDataSet("volume:Render3D");

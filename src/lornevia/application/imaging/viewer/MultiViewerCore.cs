@@ -42,7 +42,7 @@ namespace lornevia.application.imaging.viewer
         /// The ports belong to the outer multi-viewer; viewers are listed on "#ViewerList" under
         /// their index. The model sentry follows the layout element of the model.
         /// </summary>
-        public MultiViewerCore(string context, MultiViewer multiViewer) : base((Portal) multiViewer, new Port.Definition[] {
+        public MultiViewerCore(string context, MultiViewer multiViewer) : base(multiViewer, new Port.Definition[] {
             new Port.Definition(MultiViewer.Ports.VIEWERLIST, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(Viewer)) }) })
         {
             this.viewers = new ArrayList();
@@ -581,10 +581,10 @@ namespace lornevia.application.imaging.viewer
                         // The listener moves from the old engine to the new one so only the active
                         // engine can redraw.
                         if (this.layout != null)
-                            ((LayoutEngine) this.layout).removeListener(layoutSink);
+                            this.layout.removeListener(layoutSink);
                         this.layout = layout;
                         if (this.layout != null)
-                            ((LayoutEngine) this.layout).addListener(layoutSink);
+                            this.layout.addListener(layoutSink);
                     }
                     this.outline = outline;
                     layout.setOutline(outline);
@@ -696,7 +696,7 @@ namespace lornevia.application.imaging.viewer
             // Pins that connect to the container port from now on are forwarded to every viewer.
             PortalListener listener = new PortalListener(this, defn.role);
             portalListeners.add(listener);
-            ((Port)port(defn.role)).addListener((Portal.Listener)listener);
+            port(defn.role).addListener(listener);
         }
         #endregion
         #region Copied Java synthetic methods

@@ -535,7 +535,7 @@ namespace lornevia.application.imaging.viewpage
                 // composites. The removed items wait in the template for later steps.
                 if (this.workProc.delay() > 0)
                 {
-                    DataEntity[] componentEntities = ((DataEntity) model).select(
+                    DataEntity[] componentEntities = model.select(
                         ".//protocol:Component");
                     for (System.Int32 i = 0; i < componentEntities.Length; i++)
                     {
@@ -564,7 +564,7 @@ namespace lornevia.application.imaging.viewpage
                     // components in that order and not in document order.
                     java.util.Collections.sort(this.template, 
                                                indexComparator);
-                    DataEntity[] attachmentEntities = ((DataEntity) model).select(
+                    DataEntity[] attachmentEntities = model.select(
                         ".//protocol:Attachment");
                     for (System.Int32 i = 0; i < attachmentEntities.Length; i++)
                     {
@@ -645,18 +645,18 @@ namespace lornevia.application.imaging.viewpage
         {
             if (listener != null
                 && !this.multicaster.contains(
-                         (java.util.EventListener) listener))
+                          listener))
                 this.multicaster.add(
-                    (java.util.EventListener) listener);
+                     listener);
         }
 
         public virtual void removeListener(ProtocolPageListener listener)
         {
             if (listener != null
                 && this.multicaster.contains(
-                        (java.util.EventListener) listener))
+                         listener))
                 this.multicaster.remove(
-                    (java.util.EventListener) listener);
+                     listener);
         }
 
         /// <summary>
@@ -757,7 +757,7 @@ namespace lornevia.application.imaging.viewpage
             {
                 for (System.Int32 i = 0; i < description.size(); i++)
                 {
-                    DataSet item = (DataSet) description.get(i);
+                    DataSet item = description.get(i);
                     if (item != null
                         && item.name()
                            .Equals("protocol:Composite"))
@@ -788,7 +788,7 @@ namespace lornevia.application.imaging.viewpage
             {
                 for (System.Int32 i = 0; i < description.size(); i++)
                 {
-                    DataSet item = (DataSet) description.get(i);
+                    DataSet item = description.get(i);
                     if (item != null
                         && item.name()
                             .Equals(
@@ -815,7 +815,7 @@ namespace lornevia.application.imaging.viewpage
                                 else if (component is MultiViewer)
                                 {
                                     MultiViewer multiViewer = (MultiViewer) component;
-                                    java.util.List pins = ((Portal) multiViewer).port("#ViewerList").pins();
+                                    java.util.List pins = multiViewer.port("#ViewerList").pins();
                                     ViewerListPortalListener portalListener = new ViewerListPortalListener(this, componentName);
                                     java.util.Iterator iterator = pins.iterator();
                                     // Pins that already exist are fed through the same connected
@@ -824,7 +824,7 @@ namespace lornevia.application.imaging.viewpage
                                     // are reported once.
                                     while (iterator.hasNext())
                                         portalListener.connected((Pin) iterator.next());
-                                    ((Portal) multiViewer).port("#ViewerList").addListener(portalListener);
+                                    multiViewer.port("#ViewerList").addListener(portalListener);
                                 }
                                 if (component is Composer)
                                 {
@@ -890,8 +890,8 @@ namespace lornevia.application.imaging.viewpage
             while (iterator.hasNext())
             {
                 MultiViewer multiViewer = (MultiViewer) iterator.next();
-                if (((Portal) multiViewer).port("#ViewerList").pins().size() > 0)
-                    return (lornevia.imaging.viewer.Viewer) ((Portal) multiViewer).port("#ViewerList").pin(0).wire();
+                if (multiViewer.port("#ViewerList").pins().size() > 0)
+                    return (lornevia.imaging.viewer.Viewer)multiViewer.port("#ViewerList").pin(0).wire();
             }
             java.util.List composers = this.findComponentsInComposite(this.currentComposite, 
                                                                 java.lang.Class.FromType(
@@ -947,8 +947,8 @@ namespace lornevia.application.imaging.viewpage
             while (iterator.hasNext())
             {
                 lornevia.application.imaging.viewer.MultiViewer multiViewer = (lornevia.application.imaging.viewer.MultiViewer) iterator.next();
-                java.util.List pins = ((lornevia.core.Portal) 
-                           multiViewer).port("#ViewerList").
+                java.util.List pins =
+                           multiViewer.port("#ViewerList").
                            pins();
                 java.util.Iterator iterator2 = pins.iterator();
                 while (iterator2.hasNext())
@@ -1013,7 +1013,7 @@ namespace lornevia.application.imaging.viewpage
                     SequenceAttribute description = (SequenceAttribute)
                                               model.get(
                                                   PresentationEngine.Model.description);
-                    java.util.Iterator iterator = ((DataAttribute) description).iterator();
+                    java.util.Iterator iterator = description.iterator();
                     while (iterator.hasNext())
                     {
                         DataSet composite = (DataSet)

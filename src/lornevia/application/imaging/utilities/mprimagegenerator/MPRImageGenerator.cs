@@ -453,14 +453,14 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 				changed = false;
 				for(index = 0; index < e.size(); index++)
 				{
-					if(((StateChange)e.@get(index)).transition() == StateTransition.Added)
+					if(e.@get(index).transition() == StateTransition.Added)
 					{
 						changed = true;
 						// Only added nodes need updateImage. Removed nodes only trigger the
 						// activation re-check below.
 						this.owner.updateImage(e.@get(index).node());
 					}
-					else if(((StateChange)e.@get(index)).transition() == StateTransition.Removed)
+					else if(e.@get(index).transition() == StateTransition.Removed)
 					{
 						changed = true;
 					}

@@ -70,7 +70,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 				// rebuild.
 				for (int i = 0; !flag && i < e.size(); i++)
 				{
-					if (((StateChange) e.get(i)).transition() == StateTransition.Added || ((StateChange) e.get(i)).transition() == StateTransition.Removed)
+					if (e.get(i).transition() == StateTransition.Added || e.get(i).transition() == StateTransition.Removed)
 					{
 						flag = true;
 					}
@@ -145,7 +145,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 			this.activated = true;
 			this.reconfigure();
 			this.imageGenerator.getModel().addListener(this.modelSink);
-			((DataSource) (DataView) ((PortalImpl) this.imageGenerator.getRenderer3D()).port(lornevia.application.imaging.utilities.mprimagegenerator.MPRLiveActivationStrategy.RENDER_PORT).pin(lornevia.application.imaging.utilities.mprimagegenerator.MPRLiveActivationStrategy.PLAN_PIN).wire()).addListener(this.planDataViewSink);
+			((DataView)this.imageGenerator.getRenderer3D().port(lornevia.application.imaging.utilities.mprimagegenerator.MPRLiveActivationStrategy.RENDER_PORT).pin(lornevia.application.imaging.utilities.mprimagegenerator.MPRLiveActivationStrategy.PLAN_PIN).wire()).addListener(this.planDataViewSink);
 		}
 		public virtual void update()
 		{
@@ -184,7 +184,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 			// The listeners are detached last; a change arriving after the flag is cleared but
 			// before this point can still trigger a rebuild.
 			this.imageGenerator.getModel().removeListener(this.modelSink);
-			((DataSource) (DataView) ((PortalImpl) renderer3D).port(lornevia.application.imaging.utilities.mprimagegenerator.MPRLiveActivationStrategy.RENDER_PORT).pin(lornevia.application.imaging.utilities.mprimagegenerator.MPRLiveActivationStrategy.PLAN_PIN).wire()).removeListener(this.planDataViewSink);
+			((DataView)renderer3D.port(lornevia.application.imaging.utilities.mprimagegenerator.MPRLiveActivationStrategy.RENDER_PORT).pin(lornevia.application.imaging.utilities.mprimagegenerator.MPRLiveActivationStrategy.PLAN_PIN).wire()).removeListener(this.planDataViewSink);
 		}
 		/// <summary>
 		/// Rewrites every plan image's display scheme and insert names to "input", then replaces

@@ -295,7 +295,7 @@ namespace lornevia.application
 								if (e.get(i) is lornevia.data.model.AttributeStateChange)
 								{
 									AttributeStateChange change = (AttributeStateChange) e.get(i);
-									if (((ContentStateChange) change).tag() == MPRImageGenerator.Model.action)
+									if (change.tag() == MPRImageGenerator.Model.action)
 									{
 										outer.update();
 									}

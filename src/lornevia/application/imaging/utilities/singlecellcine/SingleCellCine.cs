@@ -309,7 +309,7 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 			insetSite.beginUpdate();
 			
 			// bind the viewer with the inset site
-			insetSite.aspects((lornevia.data.model.Context) contextAspect).set(1074221424, cineViewer);
+			insetSite.aspects(contextAspect).set(1074221424, cineViewer);
 			
 			// bind the inset to the viewer's site
 			attachedSite.add(1074221857, insetSite);
@@ -328,7 +328,7 @@ namespace lornevia.application.imaging.utilities.singlecellcine
 			insetSite.beginUpdate();
 			
 			// unbind the viewer from the inset site
-			insetSite.aspects((lornevia.data.model.Context) contextAspect).remove(1074221424);
+			insetSite.aspects(contextAspect).remove(1074221424);
 			
 			// unbind the inset from the viewer's site
 			attachedSite.remove(1074221857, insetSite);
