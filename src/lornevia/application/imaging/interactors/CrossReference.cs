@@ -546,10 +546,10 @@ namespace lornevia.application.imaging.interactors {
             #endregion
             #region Methods
             
-            private MODE(CrossReference A_1) {
-                this.outer = A_1;
-                if ((A_1 == null)) {
-                    ObjectImpl.getClass(A_1);
+            private MODE(CrossReference enclosing) {
+                this.outer = enclosing;
+                if ((enclosing == null)) {
+                    ObjectImpl.getClass(enclosing);
                 }
             }
             
