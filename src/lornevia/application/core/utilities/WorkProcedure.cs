@@ -20,7 +20,7 @@ namespace lornevia.application.core.utilities
 		/// Shared listener behind every one-shot. The pending WorkProcedure's data() holds the
 		/// user's OneShotListener, and oneShotData holds the user's argument.
 		/// </summary>
-		public class InnerClass : Listener
+		public class OneShotDispatcher : Listener
 		{
 			
 			public void  run(WorkProcedure sender)
@@ -143,7 +143,7 @@ namespace lornevia.application.core.utilities
 		
 		private static readonly java.util.Map oneShots = new java.util.HashMap();
 		private static readonly string nullData = "__WorkProcedure_null__";
-		private static Listener oneShotListener = new InnerClass();
+		private static Listener oneShotListener = new OneShotDispatcher();
 		
 		private readonly lornevia.toolkit.Postmaster postmaster;
 		
