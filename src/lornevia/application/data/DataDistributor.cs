@@ -466,7 +466,7 @@ namespace lornevia.application.data
 				// Build valid input node list on viewlet.
 				java.util.List valid = new java.util.ArrayList();
 				java.util.List invalid = new java.util.ArrayList();
-				((DataSource) viewlet).beginUpdate();
+				viewlet.beginUpdate();
 				java.util.Iterator its = i.pins().iterator();
 				while (its.hasNext())
 				{
@@ -511,7 +511,7 @@ namespace lornevia.application.data
 					}
 				}
 				viewlet.remove(invalid);
-				((DataSource) viewlet).endUpdate();
+				viewlet.endUpdate();
 
 				// update candidates, and determine if candidate criteria has changed.
 				OutputAspect output = (OutputAspect) outputModel.getAspect(context, 0);
@@ -570,7 +570,7 @@ namespace lornevia.application.data
 				SequenceAttribute a = (SequenceAttribute) getModel().get(Model.output);
 				if (a != null)
 				{
-					java.util.Iterator it = ((DataAttribute) a).iterator();
+					java.util.Iterator it = a.iterator();
 					while (it.hasNext())
 					{
 						DataSet d = (DataSet) it.next();

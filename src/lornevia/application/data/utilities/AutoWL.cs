@@ -480,16 +480,16 @@ namespace lornevia.application.data.utilities
 				if (infospace != null)
 				{
 					DataSet vglt = infospace.createDataSet(Dicom.VOIGLTrafo);
-					((DataSet) ps).set(AutoWL.VOI_LUT_SEQUENCE_TAG, vglt);
+					ps.set(AutoWL.VOI_LUT_SEQUENCE_TAG, vglt);
 				}
 			}
 			a = (SequenceAttribute)ps.get(AutoWL.VOI_LUT_SEQUENCE_TAG);
 			if (a != null)
 			{
 				DataSet lut = null;
-				for (int i = 0; i < ((DataAttribute) a).size(); i++)
+				for (int i = 0; i < a.size(); i++)
 				{
-					lut = (DataSet)((SequenceAttribute) a).get(i);
+					lut = a.get(i);
 					if (lut == null)
 					{
 						continue;
@@ -532,8 +532,8 @@ namespace lornevia.application.data.utilities
 		{
 			public virtual int compare(System.Object o1, System.Object o2)
 			{
-				double center1 = this.distance((lornevia.data.model.DataSet) ((AutoWL.ImageStateInfo) o1).getImage());
-				double center2 = this.distance((lornevia.data.model.DataSet) ((AutoWL.ImageStateInfo) o2).getImage());
+				double center1 = this.distance(((AutoWL.ImageStateInfo)o1).getImage());
+				double center2 = this.distance(((AutoWL.ImageStateInfo)o2).getImage());
 				if (System.Math.Abs(center1 - center2) <= AutoWL.EPSILON)
 				{
 					return 0;

@@ -149,7 +149,7 @@ namespace lornevia.application.data.utilities
 			string ret = "";
 			// A node with children is read through its first child's bulk at one tag. A node
 			// without children is read through its own bulk at another tag.
-			Bulk data = image.children().size() > 0 ? ((DataSet)((DataNode)image.children().get(0))).getBulkAt(536940669,0,null) : ((DataSet)image).getBulkAt(2145386512,0,null);
+			Bulk data = image.children().size() > 0 ? ((DataNode)image.children().get(0)).getBulkAt(536940669,0,null) : image.getBulkAt(2145386512,0,null);
 			if (data != null)
 			{
 				if (data is BulkStreaming)

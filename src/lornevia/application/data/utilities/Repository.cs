@@ -215,7 +215,7 @@ namespace lornevia.application.data.utilities
                 while ( studyIt.hasNext() )
                 {
                     lornevia.data.model.DataNode study = ( lornevia.data.model.DataNode ) studyIt.next();
-                    if ( ( ( lornevia.data.model.DataSet ) study ).getStringAt( 0x20000D, 0, "" ).Equals( studyInstanceUid ) )
+                    if (study.getStringAt( 0x20000D, 0, "" ).Equals( studyInstanceUid ) )
                     {
                         target = study;
                         // Only the first match is removed; duplicate UIDs under the same patient
@@ -332,11 +332,11 @@ namespace lornevia.application.data.utilities
                         !System.String.Equals( next.localName(), "Root", System.StringComparison.OrdinalIgnoreCase )
                     )
                     {
-                        next = ( DataNode ) next.getParent() ;
+                        next = next.getParent();
                     }
                     if (
                         System.String.Equals( next.localName(), localName, System.StringComparison.OrdinalIgnoreCase ) &&
-                        ( ( DataSet ) next ).getStringAt( tag, 0, "" ).Equals( id )
+                        next.getStringAt( tag, 0, "" ).Equals( id )
                     )
                     {
                         return next ;

@@ -242,7 +242,7 @@ namespace lornevia.application.imaging.core
 				DataView dataView = (DataView)pin.wire();
 				this.engine.logger.info("DataView connected on pin [" + pin.name() + "].");
 				this.engine.dataviews.add(dataView);
-				((DataSource)dataView).addListener(this.engine.dataChangeSink);
+				dataView.addListener(this.engine.dataChangeSink);
 				// The listener is added before the first reset so later content changes also
 				// trigger resets.
 				this.engine.resetAll(dataView);
@@ -252,7 +252,7 @@ namespace lornevia.application.imaging.core
 			{
 				DataView dataView = (DataView)pin.wire();
 				this.engine.logger.info("DataView disconnected from pin [" + pin.name() + "].");
-				((DataSource)dataView).removeListener(this.engine.dataChangeSink);
+				dataView.removeListener(this.engine.dataChangeSink);
 				this.engine.dataviews.remove(pin.wire());
 			}
 

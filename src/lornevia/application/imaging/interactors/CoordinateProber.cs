@@ -41,7 +41,7 @@ namespace lornevia.application.imaging.interactors {
                 coordinateProber.getPin(viewer);
                 // Takes the first renderer data set in the viewer's model; a null entry skips
                 // tracking, so that viewer never gets model-change updates.
-                lornevia.data.model.DataSet dataSet = (lornevia.data.model.DataSet)((lornevia.data.model.DataEntity)((lornevia.core.Actor)viewer).getModel()).select(".//viewer:Renderer")[0];
+                lornevia.data.model.DataSet dataSet = (lornevia.data.model.DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
                 if (dataSet != null) {
                     // The qualifier accepts every data set, so the sentry reports changes anywhere
                     // under the renderer, and onModelChanged does the filtering.
@@ -183,7 +183,7 @@ namespace lornevia.application.imaging.interactors {
         private void getPin(lornevia.imaging.viewer.Viewer viewer) {
             if (viewer != null) {
                 string text = null;
-                lornevia.data.model.DataSet dataSet = (lornevia.data.model.DataSet)((lornevia.data.model.DataEntity)((lornevia.core.Actor)viewer).getModel()).select(".//viewer:Renderer")[0];
+                lornevia.data.model.DataSet dataSet = (lornevia.data.model.DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
                 if (dataSet != null && dataSet.contains(1074221570) && dataSet.sizeOf(1074221570) > 0) {
                     text = dataSet.getStringAt(1074221570, 0);
                 }

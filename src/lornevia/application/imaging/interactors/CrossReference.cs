@@ -81,7 +81,7 @@ namespace lornevia.application.imaging.interactors {
             }
             // The cursor mode node is what the shape of the pointer comes from; without it there
             // is nowhere to record the hover state, so nothing is solicited.
-            lornevia.data.model.DataEntity[] list = ((lornevia.data.model.DataEntity)(this.getModel())).select(".//interactor:mode//interactor:Mode[config:name=\'cursor\']");
+            lornevia.data.model.DataEntity[] list = this.getModel().select(".//interactor:mode//interactor:Mode[config:name=\'cursor\']");
             if (
                 (list == null) || 
                 (list.Length == 0)) {
@@ -492,7 +492,7 @@ namespace lornevia.application.imaging.interactors {
         /// </summary>
         [JavaFlags(0)]
         public virtual void updateBaseImageInfo() {
-            this.transform.setImage(((DataSet)(this.image())));
+            this.transform.setImage(this.image());
         }
         
         private void preDrawLine() {

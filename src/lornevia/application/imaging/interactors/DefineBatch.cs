@@ -334,7 +334,7 @@ public class DefineBatch : KernelInteractor
             {
                 if (@event.get(i) is AttributeStateChange)
                 {
-                    int tag = ((ContentStateChange) (AttributeStateChange) @event.get(i)).tag();
+                    int tag = ((AttributeStateChange)@event.get(i)).tag();
                     if (tag == 1074221993)
                     {
                         // Any value other than "N" counts as switching the mode on, which clears

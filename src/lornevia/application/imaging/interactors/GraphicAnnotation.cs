@@ -653,7 +653,7 @@ namespace lornevia.application.imaging.interactors
 					// for new measurements, this is enough
 					if (!this.presentation().aspects(contextAspect).contains(9000))
 					{
-						((DataSet) this.presentation()).aspects(contextAspect).set(9000, "full");
+						this.presentation().aspects(contextAspect).set(9000, "full");
 					}
 					System.String displayType = (System.String)this.presentation().aspects(contextAspect).get(9000);
 					this.graphic.aspects(contextAspect).set(9000, displayType);
@@ -975,7 +975,7 @@ namespace lornevia.application.imaging.interactors
 				// get and set the displayed area
 				if (!this.presentation().aspects(contextAspect).contains(9000))
 				{
-					((DataSet) this.presentation()).aspects(contextAspect).set(9000, "full");
+					this.presentation().aspects(contextAspect).set(9000, "full");
 				}
 				System.String displayType = (System.String)this.presentation().aspects(contextAspect).get(9000);
 				this.graphic.aspects(contextAspect).set(9000, displayType);

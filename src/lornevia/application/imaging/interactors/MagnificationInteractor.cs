@@ -131,7 +131,7 @@ namespace lornevia.application.imaging.interactors
 		private void  constructMagnifyingGlass()
 		{
 			magnifyingGlass = new FormsMagnifyingGlass().magnifier();
-			((Portal) magnifyingGlass.getGlassViewer()).port("#ModelPort").connect(Viewer.Model.template());
+			magnifyingGlass.getGlassViewer().port("#ModelPort").connect(Viewer.Model.template());
 		}
 		
 		/// <summary>Filter commands according to phase and invoke specifics.

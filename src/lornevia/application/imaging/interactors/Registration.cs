@@ -148,7 +148,7 @@ namespace lornevia.application.imaging.interactors
         {
             // Tolerant probe with tolerance 10 so a click near, not exactly on, a point's graphic
             // still grabs it.
-            DataSet[] cells = ((Event)e).cell().probe(null, new java.awt.Point(x, y), Viewer.Cell.ProbePolicy.Tolerant, 10);
+            DataSet[] cells = e.cell().probe(null, new java.awt.Point(x, y), Viewer.Cell.ProbePolicy.Tolerant, 10);
             for (int i = 0; i < cells.Length; i++)
             {
                 foreach (RegistrationPoint regpt in registrationManager.getRegistrationPoints(getViewer()))

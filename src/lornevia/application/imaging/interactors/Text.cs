@@ -336,16 +336,16 @@ namespace lornevia.application.imaging.interactors
 				Viewer viewer = (Viewer)pin.port().actor;
 				text.getPin(viewer);
 				// Only the first renderer found in the viewer model is watched.
-				DataSet dataSet = (DataSet)((object[])((DataEntity)((Actor)viewer).getModel()).select(".//viewer:Renderer"))[0];
+				DataSet dataSet = (DataSet)((object[])viewer.getModel().select(".//viewer:Renderer"))[0];
 				if (dataSet != null)
 				{
 					DataDomainSentry dataDomainSentry = new DataDomainSentry(new RendererQualifier(this));
-					((DataSentry)dataDomainSentry).setDataSet(dataSet);
+					dataDomainSentry.setDataSet(dataSet);
 					// The sentry is keyed by viewer and its listener is keyed by sentry. detached
 					// needs both lookups to unregister the listener.
 					viewerSentryMap.put(viewer, dataDomainSentry);
 					StateChangeListener stateChangeListener = new RendererChangeListener(this);
-					((DataSentry)dataDomainSentry).addListener(stateChangeListener);
+					dataDomainSentry.addListener(stateChangeListener);
 					viewerListenerMap.put(dataDomainSentry, stateChangeListener);
 				}
 			}
@@ -367,8 +367,8 @@ namespace lornevia.application.imaging.interactors
 					if (viewerListenerMap.containsKey(dataDomainSentry))
 					{
 						StateChangeListener stateChangeListener = (StateChangeListener)viewerListenerMap.@get(dataDomainSentry);
-						((DataSentry)dataDomainSentry).removeListener(stateChangeListener);
-						((DataSentry)dataDomainSentry).setDataSet(null);
+						dataDomainSentry.removeListener(stateChangeListener);
+						dataDomainSentry.setDataSet(null);
 					}
 					viewerSentryMap.@remove(viewer);
 					viewerListenerMap.@remove(dataDomainSentry);
@@ -422,7 +422,7 @@ namespace lornevia.application.imaging.interactors
 			else
 			{
 				string text = null;
-				DataSet dataSet = (DataSet)((object[])((DataEntity)((Actor)viewer).getModel()).select(".//viewer:Renderer"))[0];
+				DataSet dataSet = (DataSet)((object[])viewer.getModel().select(".//viewer:Renderer"))[0];
 				if (dataSet != null && dataSet.contains(1074221570) && dataSet.sizeOf(1074221570) > 0)
 				{
 					text = dataSet.getStringAt(1074221570, 0);

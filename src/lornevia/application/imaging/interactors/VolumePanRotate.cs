@@ -311,7 +311,7 @@ namespace lornevia.application.imaging.interactors{
 			lornevia.data.DataView view;
 			lornevia.data.model.DataNode image;
 			images = new lornevia.data.model.DataNode[3];
-			tempPins = (Pin[]) ((System.Object[]) ((java.util.List) ((Portal) viewer).port("#DataPort").pins()).toArray(tempPins));
+			tempPins = (Pin[])viewer.port("#DataPort").pins().toArray(tempPins);
 			for (int i = 0; i < tempPins.Length; i++) {
 				view = (lornevia.data.DataView) tempPins[i].wire();
 				if (view != null) {
@@ -402,7 +402,7 @@ namespace lornevia.application.imaging.interactors{
 		public static bool isFused(lornevia.imaging.viewer.Viewer viewer)
 		{
 			Pin[] tempPins = new Pin[0];
-			tempPins = (Pin[]) ((System.Object[]) ((java.util.List) ((Portal) viewer).port("#DataPort").pins()).toArray(tempPins));
+			tempPins = (Pin[])viewer.port("#DataPort").pins().toArray(tempPins);
 			bool fused = false;
 
             if (tempPins != null && tempPins.Length > 1)

@@ -851,7 +851,7 @@ namespace lornevia.application.imaging.utilities {
                 {
                     if (e.get(i) is AttributeStateChange)
                     {
-                        int tag = ((ContentStateChange) ((AttributeStateChange) e.get(i))).tag();
+                        int tag = ((AttributeStateChange)e.get(i)).tag();
                         if (tag == BatchReformat.Model.active)
                         {
                             // Only an actual change of the active state acts. Turning it off

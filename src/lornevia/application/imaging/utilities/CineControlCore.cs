@@ -85,7 +85,7 @@ namespace lornevia.application.imaging.utilities
                     renderImage = null;
                     // A 2D viewer animates through the first Cine data set found under its own
                     // model. No render image is used.
-                    cineModel = (DataSet) ((DataEntity) ((Actor) this.viewer).getModel()).select(".//viewer:Cine")[0];
+                    cineModel = (DataSet)this.viewer.getModel().select(".//viewer:Cine")[0];
                     cineType = CineControlCore.CineType.type2D;
                     return;
                 }

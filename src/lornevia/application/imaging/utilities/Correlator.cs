@@ -570,7 +570,7 @@ namespace lornevia.application.imaging.utilities
                 while (iter.hasNext())
                 {
                     DataSet group = (DataSet) iter.next();
-                    result.addAll(java.util.Arrays.asList((object[])(string[]) group.@get(Model.Group.pin).toArray()));
+                    result.addAll(java.util.Arrays.asList((string[])group.@get(Model.Group.pin).toArray()));
                     // Groups are scanned in order and the first one that lists the current pin
                     // wins. Each group that does not match is cleared, so a pin found in no group
                     // yields an empty list and nothing is updated.

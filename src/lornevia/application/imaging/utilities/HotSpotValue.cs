@@ -319,11 +319,11 @@ namespace lornevia.application.imaging.utilities
 					// find the matching GroupMember in this pin's groupMembers list (in this port)
 					for(int member = 0; member < groupMembersForPin.Count; member++)
 					{
-						string memberPinName = ((GroupMember)(groupMembersForPin[member])).getPinName();
+						string memberPinName = groupMembersForPin[member].getPinName();
 						if (memberPinName.Equals( pinName ))
 						{
 							// get() that 2*fan member
-							int[] point = ((GroupMember)(groupMembersForPin[member])).getPoint();
+							int[] point = groupMembersForPin[member].getPoint();
 							if (point.Length > 0)
 							{
 								DataNode dataNode = dataview.image(new DataPoint(point));
@@ -479,11 +479,11 @@ namespace lornevia.application.imaging.utilities
 			// find the matching GroupMember in this pin's groupMembers list
 			for(int member = 0; member < groupMembersForPin.Count; member++)
 			{
-				String memberPinName = ((GroupMember)(groupMembersForPin[member])).getPinName();
+				String memberPinName = groupMembersForPin[member].getPinName();
 				if (memberPinName.Equals( pinName ))
 				{
 					// get the 2*fan member
-					int[] point = ((GroupMember)(groupMembersForPin[member])).getPoint();
+					int[] point = groupMembersForPin[member].getPoint();
 					if (point.Length > 0)
 					{
 						// tell the daemon about the update request
@@ -949,7 +949,7 @@ namespace lornevia.application.imaging.utilities
 							// change events.
 							if (!text.contains(TEXT_STRING) || !(text.getStringAt(TEXT_STRING, 0, "").Equals( textResult )))
 							{
-								((DataSet)text).setAt(TEXT_STRING, 0, textResult);
+								text.setAt(TEXT_STRING, 0, textResult);
 							}
 						}
 					}
@@ -1357,7 +1357,7 @@ namespace lornevia.application.imaging.utilities
 					
 					// get the first member of that pin's group
 					membersForPin =(List<GroupMember> )hsGroupMap.get(groupName);
-					GroupMember member = (GroupMember)(membersForPin[0]);
+					GroupMember member = membersForPin[0];
 					DataView dataview = (DataView)pin.wire();
 					if (dataview != null)
 					{

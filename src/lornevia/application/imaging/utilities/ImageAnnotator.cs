@@ -87,7 +87,7 @@ namespace lornevia.application.imaging.utilities
 				result = lornevia.core.ContextBroker.infospace().createDataSet(Dicom.PresentationState);
 				result.aspects(result).@set(AspectViewer, viewer);
 				result.aspects(result).@set(AspectDataNode, presentation);
-				((DataSet) presentation).@add(DataDictionary.Attributes.viewerPresentationSequence, result);
+				presentation.@add(DataDictionary.Attributes.viewerPresentationSequence, result);
 			}
 			
 			return result;

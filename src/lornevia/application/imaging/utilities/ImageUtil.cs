@@ -174,7 +174,7 @@ namespace lornevia.application.imaging.utilities
 				if (pp == null)
 				{	
 					pp = ContextBroker.infospace().createDataSet(Dicom.Preprocessing);
-					((DataSet)ps).set(TagPreProcessingFunction, pp);
+					ps.set(TagPreProcessingFunction, pp);
 				}
 				// Strength is clamped to 0..16 using tolerant comparisons, so values just past a
 				// bound stay unchanged.
@@ -198,7 +198,7 @@ namespace lornevia.application.imaging.utilities
 				// from ps again.
 				args.remove(TagScalingFactorFloat);
 				pp.remove(TagPreprocessingArguments);
-				((DataSet)ps).remove(TagPreProcessingFunction, pp);
+				ps.remove(TagPreProcessingFunction, pp);
 			}
 		} //edgeEnhance
 	

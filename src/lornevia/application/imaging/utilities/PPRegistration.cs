@@ -273,7 +273,7 @@ namespace lornevia.application.imaging.utilities {
                         case 1695093251:
                         case 1695093252:
                         {
-                            container.applyActivations((lornevia.data.model.DataSet)(((java.util.EventObject)e).getSource()));
+                            container.applyActivations((lornevia.data.model.DataSet)(e.getSource()));
                             break;
                         }
                         
@@ -283,7 +283,7 @@ namespace lornevia.application.imaging.utilities {
                         case 1695093256:
                         case 1695093257:
                         {
-                            container.applyActivation((lornevia.data.model.DataSet)(((java.util.EventObject)e).getSource()));
+                            container.applyActivation((lornevia.data.model.DataSet)(e.getSource()));
                             break;
                         }
                         

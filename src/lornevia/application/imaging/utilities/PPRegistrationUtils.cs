@@ -255,7 +255,7 @@ namespace lornevia.application.imaging.utilities {
             {
                 for (int i = 0; i < n; i++) {
                     if (i != excludeIndex) {
-                        d = dist3D(((lornevia.toolkit.utility.Vector)(alignPoints[i])), alignCom);
+                        d = dist3D(alignPoints[i], alignCom);
                         // Points within 0.0001 of the align centroid are left out of the scale
                         // average to avoid division by near zero. If all are left out, scale
                         // defaults to 1.

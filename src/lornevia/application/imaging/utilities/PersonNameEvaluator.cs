@@ -17,7 +17,7 @@ namespace lornevia.application.imaging.utilities {
             if (args.Length >= 1) {
                 // The cast assumes args[0] is a DataSentry; any other resolver type throws an
                 // invalid cast here.
-                lornevia.data.model.DataSet line_1 = ((lornevia.data.model.DataSentry)(args[0])).getDataSet();
+                lornevia.data.model.DataSet line_1 = args[0].getDataSet();
                 if (line_1 == null) {
                     return str;
                 }

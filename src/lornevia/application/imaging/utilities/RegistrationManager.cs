@@ -763,7 +763,7 @@ namespace lornevia.application.imaging.utilities {
         private DataView getFirstDataView(Viewer viewer) {
             // If the renderer has no pin name, the first data pin is used; otherwise the named pin
             // is used. The result is null when neither exists.
-            DataSet renderer = (DataSet)((DataEntity)((Actor)viewer).getModel()).select(".//viewer:Renderer")[0];
+            DataSet renderer = (DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
             string pinName = renderer.getStringAt(1074221570, 0, "");
             DataView dataView = null;
             if ("".Equals(pinName)) {

@@ -320,7 +320,7 @@ namespace lornevia.application.imaging.utilities
 		/// </summary>
 		private lornevia.data.DataView getFirstDataView(lornevia.imaging.viewer.Viewer viewer)
 		{
-			lornevia.data.model.DataSet renderer = (lornevia.data.model.DataSet)((lornevia.data.model.DataEntity)((lornevia.core.Actor)viewer).getModel()).select(".//viewer:Renderer")[0];
+			lornevia.data.model.DataSet renderer = (lornevia.data.model.DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
 			string pinName = renderer.getStringAt(1074221570, 0, "");
 			lornevia.core.Port dataPort = viewer.port("#DataPort");
 			if (pinName.Equals(""))

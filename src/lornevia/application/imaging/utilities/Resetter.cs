@@ -112,7 +112,7 @@ namespace lornevia.application.imaging.utilities
 	    dataViewChanged = new DataViewChangeListener( this );
 	    this.renderer3D = renderer3D;
 	    this.renderView = renderView;
-	    ((DataSource) renderView).addListener( dataViewChanged );
+	    renderView.addListener( dataViewChanged );
 	    enableListeners();
 	}
 
@@ -263,7 +263,7 @@ namespace lornevia.application.imaging.utilities
 		    }
 		    // All aspects in one event come from the same sentry, so each reset runs at most once
 		    // per event even if several matching aspects arrive together.
-		    switch( (( ContentStateChange ) a).tag() ) {
+		    switch(a.tag() ) {
 		    case SeriesCornersAspect:
 		    case SeriesPixspacingAspect:
 			if( !resettedGeometry ) {
@@ -297,7 +297,7 @@ namespace lornevia.application.imaging.utilities
 	}
 
 	public virtual DataPoint getPoint( DataSentry sentry ) {
-	    return getPoint( (DataSet) getImage( sentry ) );
+	    return getPoint(getImage(sentry));
 	}
 
 	/// <summary>
@@ -425,7 +425,7 @@ namespace lornevia.application.imaging.utilities
 	    // If the image is not in the view, getPoint returns the last index, or null when the view
 	    // is empty.
 	    DataPoint point = getPoint( image );
-	    DataSet presentationT = ((DataSet) renderView.presentation( point )).getDataSetAt( DisplayedAreaTag, 0 );
+	    DataSet presentationT = renderView.presentation(point).getDataSetAt( DisplayedAreaTag, 0 );
 	    presentationT.beginUpdate();
 	    // The displayed area is reset to the full image at 1:1, using the 256 default when width
 	    // or height is unset.
@@ -440,7 +440,7 @@ namespace lornevia.application.imaging.utilities
 
 	    DataSet presentationA = null;
 	    if( ((DataSet) renderView.presentation( point )).get( AnnotationTextTag ) != null ) {
-		presentationA = ((DataSet) renderView.presentation( point )).getDataSetAt( AnnotationTextTag, 0 );
+		presentationA = renderView.presentation(point).getDataSetAt( AnnotationTextTag, 0 );
 		if( presentationA != null ) {
 		    presentationA.setAt( DescriptorTag, 0, "N");
 		    presentationA.setAt( FillTag, 0, 0);

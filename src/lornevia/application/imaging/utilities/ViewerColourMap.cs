@@ -32,7 +32,7 @@ namespace lornevia.application.imaging.utilities
 			viewerModelSink = new ViewerModelChangeListener(this);
 			sentry.addListener(viewerModelSink);
 			viewerModelPortSink = new ViewerModelPortListener(this);
-			((Portal) viewer).port("#ModelPort").addListener(viewerModelPortSink);
+			viewer.port("#ModelPort").addListener(viewerModelPortSink);
 			watchViewerModel(viewer.getModel());
 			updateColourMap();
 		}

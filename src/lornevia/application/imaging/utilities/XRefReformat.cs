@@ -938,8 +938,8 @@ namespace lornevia.application.imaging.utilities
 				}
 				else
 				{
-					DataSet d1 = (DataSet) ((DataNode) o1);
-					DataSet d2 = (DataSet) ((DataNode) o2);
+					DataSet d1 = (DataNode)o1;
+					DataSet d2 = (DataNode)o2;
 					string s1 = d1.getStringAt(Model.viewType, 0, "");
 					string s2 = d2.getStringAt(Model.viewType, 0, "");
 					result = 0;
@@ -1008,7 +1008,7 @@ namespace lornevia.application.imaging.utilities
 						if (renderer == null)
 						{
 							renderer = lornevia.core.ContextBroker.infospace().createDataSet("volume:Render3D");
-							((DataSet) node).add(537350401, renderer);
+							node.add(537350401, renderer);
 						}
 						DataSet volume = renderer.getDataSetAt(537350403, 0, null);
 						if (volume == null)

@@ -111,7 +111,7 @@ namespace lornevia.application.imaging.viewpage
                 // The currency set is taken as the first match of the path, so the viewer's model
                 // has to contain that node, or indexing the empty result fails.
                 DataSet currency = (DataSet)
-                    ((DataEntity) ((Actor) viewer).getModel()).select(
+                    viewer.getModel().select(
                             "./viewer:currency/viewer:Currency")[0];
                 // Registering here makes a viewer wired in later take part in the page-wide
                 // currency rule, just like viewers found during setup.
@@ -126,7 +126,7 @@ namespace lornevia.application.imaging.viewpage
                     (lornevia.imaging.viewer.Viewer) pin.wire();
                 this.page.viewers.remove(viewer);
                 DataSet currency = (DataSet)
-                    ((DataEntity) ((Actor) viewer).getModel()).select(
+                    viewer.getModel().select(
                             "./viewer:currency/viewer:Currency")[0];
                 // Without this removal the page would keep reacting to currency changes from a
                 // viewer it no longer tracks.
@@ -243,7 +243,7 @@ namespace lornevia.application.imaging.viewpage
                                         (lornevia.imaging.viewer.Viewer)
                                             iterator.next();
                                     DataSet currency = (DataSet)
-                                        ((DataEntity) ((Actor) viewer).getModel()).
+                                        viewer.getModel().
                                         select("./viewer:currency/viewer:Currency")[0];
                                     // Only the viewer whose currency set raised the event becomes
                                     // current. Every other viewer has its currency index reset to
@@ -809,7 +809,7 @@ namespace lornevia.application.imaging.viewpage
                                 {
                                     lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer) component;
                                     this.viewers.put((object) viewer, (object) componentName);
-                                    DataSet currency = (DataSet) ((DataEntity) ((Actor) viewer).getModel()).select("./viewer:currency/viewer:Currency")[0];
+                                    DataSet currency = (DataSet)viewer.getModel().select("./viewer:currency/viewer:Currency")[0];
                                     currency.addListener(this.currencySink);
                                 }
                                 else if (component is MultiViewer)
@@ -847,7 +847,7 @@ namespace lornevia.application.imaging.viewpage
                                             viewer, 
                                             (String) entry.getKey());
                                         DataSet model = 
-                                            (DataSet) ((DataEntity) ((Actor) viewer).getModel()).
+                                            (DataSet)viewer.getModel().
                                                         select(
                                                             "./viewer:currency/viewer:Currency")[0];
                                         model.addListener(this.currencySink);
@@ -1065,7 +1065,7 @@ namespace lornevia.application.imaging.viewpage
                                                            String composerName,
                                                            java.lang.Class classType)
         {
-            DataEntity[] composites = ((DataEntity) ((Actor) composer).getModel()).select(
+            DataEntity[] composites = composer.getModel().select(
                         ".//protocol:Composite");
             if (composites.Length == 0)
                 return new java.util.HashMap(0);
@@ -1118,7 +1118,7 @@ namespace lornevia.application.imaging.viewpage
                                                           String composerName)
         {
             java.util.HashMap found = new java.util.HashMap();
-            DataEntity[] componentEntities = ((DataEntity) ((Actor) composer).getModel()).
+            DataEntity[] componentEntities = composer.getModel().
                 select(
                     ".//protocol:Component");
             for (System.Int32 i = 0; i < componentEntities.Length; i++)

@@ -77,7 +77,7 @@ namespace lornevia.application.services.demographicsmgr
 			{
 				DemographicsMgr.Infoset.init();
 				m = 
-					(DataSet)LocaleResourceManager.getTemplate(
+					LocaleResourceManager.getTemplate(
 					   typeof(DemographicsMgr), 
 					   "DemographicsConfigFile", 
 					   "DemographicsConfigFile.graft",

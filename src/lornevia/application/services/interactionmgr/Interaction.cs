@@ -58,7 +58,7 @@ namespace lornevia.application.services.interactionmgr
 			if (i_viewer != default(Viewer)) {
 				viewer = null;
 				if (i_viewer.port("#InteractorPort").contains(klass)) {
-					((lornevia.core.Portal) i_viewer).port("#InteractorPort").disconnect(klass);
+					i_viewer.port("#InteractorPort").disconnect(klass);
 				}
 			}
 		}

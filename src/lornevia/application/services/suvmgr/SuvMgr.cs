@@ -612,7 +612,7 @@ namespace lornevia.application.services.suvmgr
 				if (patientName.Equals(otherPatientName) && patientId.Equals(otherPatientId))
 				{
 					otherRecord.patientSex = seriesRecord.patientSex;
-					((DataSet)otherPatient).setAt(TAG_PATIENT_SEX, 0, otherRecord.patientSex);
+					otherPatient.setAt(TAG_PATIENT_SEX, 0, otherRecord.patientSex);
 				}
 				if (studyUid.Equals(otherStudyUid))
 				{
@@ -633,7 +633,7 @@ namespace lornevia.application.services.suvmgr
 			studyData.setAt(TAG_PATIENT_SIZE, 0, seriesRecord.patientHeight / 100d);
 			studyData.setAt(TAG_PATIENT_WEIGHT, 0, seriesRecord.patientWeight);
 			studyData.endUpdate();
-			((DataSet)patient).setAt(TAG_PATIENT_SEX, 0, seriesRecord.patientSex);
+			patient.setAt(TAG_PATIENT_SEX, 0, seriesRecord.patientSex);
 		}
 
 

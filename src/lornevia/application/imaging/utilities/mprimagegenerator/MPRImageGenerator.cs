@@ -226,7 +226,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 			DataNode inputImage = null;
 			if(this.input != null)
 				inputImage = this.input.image(new DataPoint(0));
-			((DataSet)image).@remove(524310);
+			image.@remove(524310);
 			((DataSet)image).complete((DataSet)inputImage);
 		}
 

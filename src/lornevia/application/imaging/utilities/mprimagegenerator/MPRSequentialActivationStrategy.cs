@@ -181,7 +181,7 @@ namespace lornevia.application
 					public virtual void  createRenderDataView()
 					{
 						renderView = new lornevia.data.DataViewlet();
-						((PortalImpl)generator.getRenderer3D()).port("#RenderPort").connect(RENDER_PIN, renderView);
+						generator.getRenderer3D().port("#RenderPort").connect(RENDER_PIN, renderView);
 						DataSet link = ContextBroker.infospace().createDataSet(Config.Activation);
 						link.setAt(DataAspect.PIN, 0, OUTPUT);
 						link.setAt(DataAspect.TO, 0, RENDER_PIN);
@@ -223,7 +223,7 @@ namespace lornevia.application
 						// Sets the action back to "none" so a later "start" counts as a fresh
 						// change.
 						generator.getModel().setAt(MPRImageGenerator.Model.action, 0, "none");
-						((PortalImpl)generator.getRenderer3D()).port("#RenderPort").disconnect(RENDER_PIN);
+						generator.getRenderer3D().port("#RenderPort").disconnect(RENDER_PIN);
 						lornevia.data.model.DataSet rendererModel = generator.getRenderer3D().getModel();
 						DataAttribute links = rendererModel.get(DataAspect.LINK);
 						// Removes the OUTPUT link that createRenderDataView added, so a later run
