@@ -2267,7 +2267,7 @@ namespace lornevia.application.imaging.utilities
                             _enclosing.logger.debug("Input for [" + ri.image().GetHashCode() +
                                          "] is now [" + descriptor + "].");
                             DataView inputView = (DataView) ds.getDataSet().aspects(
-                                     Singletons.getVolumeContext()).get(ASPECT_INDEX_INPUT_VIEW);
+                                    Singletons.getVolumeContext()).get(ASPECT_INDEX_INPUT_VIEW);
                             if (inputView != null)
                             {
                                 _enclosing.logger.debug("Input DV for [" + ri.image().GetHashCode() +

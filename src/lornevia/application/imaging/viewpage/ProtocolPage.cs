@@ -645,18 +645,18 @@ namespace lornevia.application.imaging.viewpage
         {
             if (listener != null
                 && !this.multicaster.contains(
-                          listener))
+                         listener))
                 this.multicaster.add(
-                     listener);
+                    listener);
         }
 
         public virtual void removeListener(ProtocolPageListener listener)
         {
             if (listener != null
                 && this.multicaster.contains(
-                         listener))
+                        listener))
                 this.multicaster.remove(
-                     listener);
+                    listener);
         }
 
         /// <summary>
