@@ -31,7 +31,7 @@ namespace lornevia.application.data
         /// being posted.
         /// </summary>
         private bool posted;
-        private ImagingContext bw;
+        private ImagingContext imagingContextCache;
 
         public  const String MODEL = "#ModelPort";
         public const String INPUT = "#InputPort";
@@ -85,11 +85,11 @@ namespace lornevia.application.data
         private ImagingContext context()
         {
             // The imaging context is looked up on first use and kept for later calls.
-            if (this.bw == null)
+            if (this.imagingContextCache == null)
             {
-                this.bw = (ImagingContext)ContextBroker.bindToObject("#ImagingContext");
+                this.imagingContextCache = (ImagingContext)ContextBroker.bindToObject("#ImagingContext");
             }
-            ImagingContext imagingContext = this.bw;
+            ImagingContext imagingContext = this.imagingContextCache;
             return imagingContext;
         }
 
@@ -478,11 +478,11 @@ namespace lornevia.application.data
                             // own node.
                             DataNode dataSet = (DataNode)dataNode.MemberwiseClone();
                             dataSet.setParent(dataNode.getParent());
-                            dataViewAligner.context().bind((DataSet)dataNode);
-                            int[] array = ((DataSet)dataNode).aspects(dataViewAligner.context()).tags();
+                            dataViewAligner.context().bind(dataNode);
+                            int[] array = dataNode.aspects(dataViewAligner.context()).tags();
                             for (int j = 0; j < array.Length; j++)
                             {
-                                dataSet.aspects(dataViewAligner.context()).set(array[j], ((DataSet)dataNode).aspects(dataViewAligner.context()).get(array[j]));
+                                dataSet.aspects(dataViewAligner.context()).set(array[j], dataNode.aspects(dataViewAligner.context()).get(array[j]));
                             }
                             dataViewlet.put(dataSet, (DataNode)dataNode2.copy());
                         }
@@ -874,7 +874,7 @@ namespace lornevia.application.data
             {
                 DataPoint point = new DataPoint(index);
                 DataNode dataNode = this.dv.image(point);
-                ImageCalculator imageCalculator = new ImageCalculator((DataSet)dataNode);
+                ImageCalculator imageCalculator = new ImageCalculator(dataNode);
                 Vector[] array = imageCalculator.patientposition();
                 double result = array[1].vectorproduct(array[2]).scalarproduct(array[0]);
                 return result;

@@ -52,8 +52,7 @@ namespace lornevia.application.core.utilities
         public new virtual System.Object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            System.Object tempClone = base.MemberwiseClone();
-            return tempClone;
+            return base.MemberwiseClone();
         }
 
         protected override void Dispose(bool disposing)
@@ -78,8 +77,7 @@ namespace lornevia.application.core.utilities
         /// </summary>
         public static bool showModal(SimpleForm simpleForm)
         {
-            bool ret = (!simpleForm.ShowDialog().Equals(DialogResult.OK)) ? false : true;
-            return ret;
+            return (!simpleForm.ShowDialog().Equals(DialogResult.OK)) ? false : true;
         }
 
         private void InitializeComponent()
@@ -98,8 +96,7 @@ namespace lornevia.application.core.utilities
         /// </summary>
         public static System.Object create()
         {
-            System.Object ret = new SimpleForm(false);
-            return ret;
+            return new SimpleForm(false);
         }
 
         /// <summary>
@@ -107,8 +104,7 @@ namespace lornevia.application.core.utilities
         /// </summary>
         public static System.Object createModal()
         {
-            System.Object ret = new SimpleForm(true);
-            return ret;
+            return new SimpleForm(true);
         }
 
         /// <summary>
@@ -218,14 +214,12 @@ namespace lornevia.application.core.utilities
             public new System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object tempClone = base.MemberwiseClone();
-                return tempClone;
+                return base.MemberwiseClone();
             }
 
             public override System.String ToString()
             {
-                System.String temp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return temp;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
         

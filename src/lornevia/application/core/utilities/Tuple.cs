@@ -33,27 +33,23 @@ namespace lornevia.application.core.utilities
         
         public virtual object getFirst()
         {
-            object ret = first;
-            return ret;
+            return first;
         }
         
         public virtual object getSecond()
         {
-            object ret = this.second;
-            return ret;
+            return this.second;
         }
 
         public new virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object tempClone = base.MemberwiseClone();
-            return tempClone;
+            return base.MemberwiseClone();
         }
 
         public override string ToString()
         {
-            string temp = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return temp;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

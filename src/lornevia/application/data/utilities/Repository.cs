@@ -31,20 +31,17 @@ namespace lornevia.application.data.utilities
 			
 			public virtual System.String localName()
 			{
-				System.String tmp = nodeName;
-				return tmp;
+				return nodeName;
 			}
 			
 			public virtual int tag()
 			{
-				int tmp = nodeTag;
-				return tmp;
+				return nodeTag;
 			}
 			
 			public virtual System.String value()
 			{
-				System.String tmp = nodeValue;
-				return tmp;
+				return nodeValue;
 			}
 		}
 		
@@ -60,7 +57,7 @@ namespace lornevia.application.data.utilities
 				{
 					Repository.NodeInfo nodeInfo = (Repository.NodeInfo) relay;
 					lornevia.data.model.DataNode node = (lornevia.data.model.DataNode) candidate;
-					if ((System.String.Equals(node.localName(), nodeInfo.localName(), System.StringComparison.OrdinalIgnoreCase)) && (((lornevia.data.model.DataSet) node).getStringAt(nodeInfo.tag(), 0, "").Equals(nodeInfo.value())))
+					if ((System.String.Equals(node.localName(), nodeInfo.localName(), System.StringComparison.OrdinalIgnoreCase)) && (node.getStringAt(nodeInfo.tag(), 0, "").Equals(nodeInfo.value())))
 					{
 						return node ;
 					}
@@ -218,7 +215,7 @@ namespace lornevia.application.data.utilities
                 while ( studyIt.hasNext() )
                 {
                     lornevia.data.model.DataNode study = ( lornevia.data.model.DataNode ) studyIt.next();
-                    if ( ( ( lornevia.data.model.DataSet ) study ).getStringAt( 0x20000D, 0, "" ).Equals( studyInstanceUid ) )
+                    if (study.getStringAt( 0x20000D, 0, "" ).Equals( studyInstanceUid ) )
                     {
                         target = study;
                         // Only the first match is removed; duplicate UIDs under the same patient
@@ -307,7 +304,7 @@ namespace lornevia.application.data.utilities
 			if (repository is lornevia.data.DataCluster)
 			{
                 lornevia.data.DataCluster cluster = ( lornevia.data.DataCluster ) repository;
-                lornevia.data.model.DataEntity root = ( lornevia.data.model.DataEntity ) cluster.getRoot();
+                lornevia.data.model.DataEntity root = cluster.getRoot();
                 // For a cluster, the traversal receives the search criteria through the relay
                 // object, which the NodeSeekerHandler casts back to NodeInfo.
                 lornevia.data.model.DataNode target = ( lornevia.data.model.DataNode ) root.
@@ -335,11 +332,11 @@ namespace lornevia.application.data.utilities
                         !System.String.Equals( next.localName(), "Root", System.StringComparison.OrdinalIgnoreCase )
                     )
                     {
-                        next = ( DataNode ) next.getParent() ;
+                        next = next.getParent();
                     }
                     if (
                         System.String.Equals( next.localName(), localName, System.StringComparison.OrdinalIgnoreCase ) &&
-                        ( ( DataSet ) next ).getStringAt( tag, 0, "" ).Equals( id )
+                        next.getStringAt( tag, 0, "" ).Equals( id )
                     )
                     {
                         return next ;

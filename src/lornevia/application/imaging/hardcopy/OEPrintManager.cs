@@ -26,13 +26,11 @@ namespace lornevia.application.imaging.hardcopy
 		new public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object a = base.MemberwiseClone();
-			return a;
+			return base.MemberwiseClone();
 		}
 		public override System.String ToString()
 		{
-			System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return a;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		public const System.String FCMODEL_FILE_PREFERENCE = "FilmComposerModelFile";
 		public const System.String FCMODEL_FILE_DEFAULT = "urn:lornevia.imaging.hardcopy.FilmComposer/resources/FilmComposer.xml";
@@ -63,7 +61,7 @@ namespace lornevia.application.imaging.hardcopy
 			viewPage = newModel;
 			// Attaching the new page's model lets the sentry report protocol and composite
 			// changes, which drive updateProtocol.
-			viewPageModel.setDataSet(((ViewPage) viewPage).getModel());
+			viewPageModel.setDataSet(viewPage.getModel());
 		}
 		/// <summary>
 		/// A null or disposed dialog is ignored so the last live composer stays in use; a valid one
@@ -81,9 +79,9 @@ namespace lornevia.application.imaging.hardcopy
 		private static lornevia.application.core.interfaces.Logger logger = Log.getLogger(typeof(OEPrintManager));
 		private static ViewPage viewPage = null;
 		
-		private static readonly DataSentry viewPageModel = new DataDomainSentry(new d());
+		private static readonly DataSentry viewPageModel = new DataDomainSentry(new AcceptAllQualifier());
 		
-		private static readonly StateChangeListener modelSink = new g();
+		private static readonly StateChangeListener modelSink = new ModelChangeListener();
 
 		static OEPrintManager()
 		{
@@ -129,31 +127,28 @@ namespace lornevia.application.imaging.hardcopy
 		/// <summary>
 		/// Qualifier that accepts every candidate data set regardless of parent.
 		/// </summary>
-		public class  d : DataDomainSentry.Qualifier
+		public class  AcceptAllQualifier : DataDomainSentry.Qualifier
 		{
 			public virtual bool  belongs(DataSet candidate, DataSet parent)
 			{
-				bool a = true;
-				return a;
+				return true;
 			}
-			public d()
+			public AcceptAllQualifier()
 			{
 			}
 			new public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object a = base.MemberwiseClone();
-				return a;
+				return base.MemberwiseClone();
 			}
 			public override System.String ToString()
 			{
-				System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return a;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
 		/// <summary>An inner class that responds to changes in the data model </summary>
-		public class  g : StateChangeListener
+		public class  ModelChangeListener : StateChangeListener
 		{
 			/// <summary>
 			/// Scans the changes in the event but refreshes at most once, stopping at the first
@@ -174,19 +169,17 @@ namespace lornevia.application.imaging.hardcopy
 					}
 				}
 			}
-			public g()
+			public ModelChangeListener()
 			{
 			}
 			new public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object a = base.MemberwiseClone();
-				return a;
+				return base.MemberwiseClone();
 			}
 			public override System.String ToString()
 			{
-				System.String a = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return a;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -81,7 +81,7 @@ namespace lornevia.application.imaging.interactors {
             }
             // The cursor mode node is what the shape of the pointer comes from; without it there
             // is nowhere to record the hover state, so nothing is solicited.
-            lornevia.data.model.DataEntity[] list = ((lornevia.data.model.DataEntity)(this.getModel())).select(".//interactor:mode//interactor:Mode[config:name=\'cursor\']");
+            lornevia.data.model.DataEntity[] list = this.getModel().select(".//interactor:mode//interactor:Mode[config:name=\'cursor\']");
             if (
                 (list == null) || 
                 (list.Length == 0)) {
@@ -492,7 +492,7 @@ namespace lornevia.application.imaging.interactors {
         /// </summary>
         [JavaFlags(0)]
         public virtual void updateBaseImageInfo() {
-            this.transform.setImage(((DataSet)(this.image())));
+            this.transform.setImage(this.image());
         }
         
         private void preDrawLine() {
@@ -525,14 +525,12 @@ namespace lornevia.application.imaging.interactors {
         [JavaFlags(4227077)]
         public override object MemberwiseClone() {
             ObjectImpl.clone(this);
-            object MemberwiseClone_ = base.MemberwiseClone();
-            return MemberwiseClone_;
+            return base.MemberwiseClone();
         }
         
         [JavaFlags(4227073)]
         public override string ToString() {
-            string ToString_ = ObjectImpl.jloToString(this);
-            return ToString_;
+            return ObjectImpl.jloToString(this);
         }
         
         /// <summary>
@@ -544,14 +542,14 @@ namespace lornevia.application.imaging.interactors {
             #region Shadow Variables
             
             [EditorBrowsable(EditorBrowsableState.Never), JavaFlags(32770)]
-            private CrossReference hs;
+            private CrossReference outer;
             #endregion
             #region Methods
             
-            private MODE(CrossReference A_1) {
-                this.hs = A_1;
-                if ((A_1 == null)) {
-                    ObjectImpl.getClass(A_1);
+            private MODE(CrossReference enclosing) {
+                this.outer = enclosing;
+                if ((enclosing == null)) {
+                    ObjectImpl.getClass(enclosing);
                 }
             }
             
@@ -559,14 +557,12 @@ namespace lornevia.application.imaging.interactors {
             [JavaFlags(4227077)]
             public virtual object MemberwiseClone() {
                 ObjectImpl.clone(this);
-                object MemberwiseClone_ = base.MemberwiseClone();
-                return MemberwiseClone_;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString() {
-                string ToString_ = ObjectImpl.jloToString(this);
-                return ToString_;
+                return ObjectImpl.jloToString(this);
             }
             #endregion
             #region Constants

@@ -176,7 +176,7 @@ public class DefineBatch : KernelInteractor
             graphicAnnotation.add(7340033, portHolder);
             // The annotation records the data port pin name and frame so that getImage can later
             // find the image that was clicked.
-            string port = ((Portal) getViewer()).port("#DataPort").pin(0).name();
+            string port = getViewer().port("#DataPort").pin(0).name();
             graphicAnnotation.setAt(1074221066, 0, port);
             graphicAnnotation.setAt(1074221067, 0, frame);
             getViewer().bind(graphicAnnotation, true);
@@ -206,9 +206,9 @@ public class DefineBatch : KernelInteractor
         points = new Point2D[graphicLayers.Length + 1];
         for (int i = 0; i < graphicLayers.Length; i++)
         {
-            updates[i] = (DataSet) graphicLayers[i];
+            updates[i] = graphicLayers[i];
         }
-        updates[graphicLayers.Length] = (DataSet) graphicItem;
+        updates[graphicLayers.Length] = graphicItem;
         for (int i = 0; i < updates.Length; i++)
         {
             // Each marker must hold exactly an x and a y; anything else aborts the click with an
@@ -267,7 +267,7 @@ public class DefineBatch : KernelInteractor
         if (graphicAnnotation != null)
         {
             string port = graphicAnnotation.getStringAt(1074221066, 0, "");
-            DataView view = (DataView) ((Portal) getViewer()).port("#DataPort").pin(port).wire();
+            DataView view = (DataView)getViewer().port("#DataPort").pin(port).wire();
             int frame = graphicAnnotation.getIntAt(1074221067, 0, -1);
             image = view.image(new DataPoint(frame));
         }
@@ -319,7 +319,7 @@ public class DefineBatch : KernelInteractor
     {
         public AnonymousStateChangeListener(DefineBatch enclosingInstance)
         {
-            mw = enclosingInstance;
+            outer = enclosingInstance;
             if (enclosingInstance == null)
             {
                 // The field is assigned before this check, but the throw still stops a listener
@@ -334,7 +334,7 @@ public class DefineBatch : KernelInteractor
             {
                 if (@event.get(i) is AttributeStateChange)
                 {
-                    int tag = ((ContentStateChange) (AttributeStateChange) @event.get(i)).tag();
+                    int tag = ((AttributeStateChange)@event.get(i)).tag();
                     if (tag == 1074221993)
                     {
                         // Any value other than "N" counts as switching the mode on, which clears
@@ -345,18 +345,18 @@ public class DefineBatch : KernelInteractor
                             // The annotation is left bound here; the next click on the same frame
                             // adds to its existing layer, so the point count starts from that
                             // layer's markers rather than from zero.
-                            mw.points = new Point2D[0];
-                            mw.prevPoint = null;
+                            outer.points = new Point2D[0];
+                            outer.prevPoint = null;
                         }
                         else
                         {
-                            mw.deleteGraphicAnnotation();
+                            outer.deleteGraphicAnnotation();
                         }
                     }
                 }
             }
         }
-        private DefineBatch mw;
+        private DefineBatch outer;
     }
 
     ///

@@ -92,8 +92,8 @@ namespace lornevia.application.imaging.interactors {
                 // DoDragDrop blocks until the drop finishes or is cancelled; the viewer's data
                 // source goes out under the "DataSource" format and is offered as a copy only.
                 System.Windows.Forms.DataObject data = new System.Windows.Forms.DataObject("DataSource", this.getSource(viewer));
-                ((System.Windows.Forms.Control)((lornevia.imaging.viewer.FormsViewer)(viewer))).QueryContinueDrag += this.queryContinueDragEventHandler;
-                ((System.Windows.Forms.Control)((lornevia.imaging.viewer.FormsViewer)(viewer))).DoDragDrop(data, System.Windows.Forms.DragDropEffects.Copy);
+                ((lornevia.imaging.viewer.FormsViewer)(viewer)).QueryContinueDrag += this.queryContinueDragEventHandler;
+                ((lornevia.imaging.viewer.FormsViewer)(viewer)).DoDragDrop(data, System.Windows.Forms.DragDropEffects.Copy);
             }
         }
         
@@ -101,7 +101,7 @@ namespace lornevia.application.imaging.interactors {
         /// Safe to call more than once: removing a handler that is not attached does nothing.
         /// </summary>
         private void stop() {
-            ((System.Windows.Forms.Control)((lornevia.imaging.viewer.FormsViewer)(this.getViewer()))).QueryContinueDrag -= this.queryContinueDragEventHandler;
+            ((lornevia.imaging.viewer.FormsViewer)(this.getViewer())).QueryContinueDrag -= this.queryContinueDragEventHandler;
             this.dragBoxFromMouseDown = Rectangle.Empty;
         }
         
@@ -116,14 +116,12 @@ namespace lornevia.application.imaging.interactors {
         [JavaFlags(4227077)]
         public override object MemberwiseClone() {
             ObjectImpl.clone(this);
-            object MemberwiseClone_ = base.MemberwiseClone();
-            return MemberwiseClone_;
+            return base.MemberwiseClone();
         }
         
         [JavaFlags(4227073)]
         public override string ToString() {
-            string ToString_ = ObjectImpl.jloToString(this);
-            return ToString_;
+            return ObjectImpl.jloToString(this);
         }
     }
 }

@@ -48,7 +48,7 @@ namespace lornevia.application.imaging.interactors
 		private Viewer magnifyingGlassViewer;
 		
 		/// <summary>The resource provider for cursors </summary>
-		private ResourceProvider rp;
+		private ResourceProvider resourceProvider;
 		
 		/// <summary>Text specification for dynamic magnifying glass zoom </summary>
 		private DataSet zoomText;
@@ -121,7 +121,7 @@ namespace lornevia.application.imaging.interactors
 			magnifyingGlass = null;
 			magnifyingGlassViewer = null;
 			// Can yield null; start then leaves the glass cursor null instead of looking it up.
-			rp = (ResourceProvider) ContextBroker.bindToObject("#ResourceManager");
+			resourceProvider = (ResourceProvider) ContextBroker.bindToObject("#ResourceManager");
 			mouseEventSink = new MouseEventListener(this);
 			absorber = new PropertyAbsorber(this);
 		}
@@ -131,7 +131,7 @@ namespace lornevia.application.imaging.interactors
 		private void  constructMagnifyingGlass()
 		{
 			magnifyingGlass = new FormsMagnifyingGlass().magnifier();
-			((Portal) magnifyingGlass.getGlassViewer()).port("#ModelPort").connect(Viewer.Model.template());
+			magnifyingGlass.getGlassViewer().port("#ModelPort").connect(Viewer.Model.template());
 		}
 		
 		/// <summary>Filter commands according to phase and invoke specifics.
@@ -244,7 +244,7 @@ namespace lornevia.application.imaging.interactors
 				for (; index < sourceViewers.size(); index++)
 				{
 					Viewer source = (Viewer) sourceViewers.get(index);
-					InteractorManager manager = (InteractorManager) ((Portal) source).port("#InteractorManagerPort").pin(0).wire();
+					InteractorManager manager = (InteractorManager)source.port("#InteractorManagerPort").pin(0).wire();
 					if (manager != null)
 					{
 						// Clearing first makes the manager drop any interactor that already holds
@@ -266,7 +266,7 @@ namespace lornevia.application.imaging.interactors
 				for (; index < sourceViewers.size(); index++)
 				{
 					Viewer source = (Viewer) sourceViewers.get(index);
-					InteractorManager manager = (InteractorManager) ((Portal) source).port("#InteractorManagerPort").pin(0).wire();
+					InteractorManager manager = (InteractorManager)source.port("#InteractorManagerPort").pin(0).wire();
 					if (manager != null)
 					{
 						manager.setExclusiveInteractor(null);
@@ -542,10 +542,10 @@ namespace lornevia.application.imaging.interactors
 			if (magnifyingGlass == null)
 				constructMagnifyingGlass();
 			magnifyingGlassViewer = magnifyingGlass.getGlassViewer();
-            ((Portal)magnifyingGlassViewer).port("#InteractorPort").connect("MI2", this);
+            magnifyingGlassViewer.port("#InteractorPort").connect("MI2", this);
 			reset();
 			System.String newCursor = queryCursor(null);
-			System.Object cursor = (rp == null)?null:rp.getObject(newCursor);
+			System.Object cursor = (resourceProvider == null)?null:resourceProvider.getObject(newCursor);
 			glassCursor = cursor;
 			magnifyingGlass.setCursor(glassCursor);
 			// A refused source viewer returns before magEngaged is set, so later phases are
@@ -655,7 +655,7 @@ namespace lornevia.application.imaging.interactors
                 magEngaged = false;
                 // synchronizes the viewer's model with the source cell index
                 Viewer viewer = magnifyingGlass.getSourceViewer();
-                Pin y = ((Portal)viewer).port("#ModelPort").pin(0);
+                Pin y = viewer.port("#ModelPort").pin(0);
                 if (y != null)
                 {
                     DataSet z = (DataSet)y.wire();

@@ -61,7 +61,7 @@ namespace lornevia.application.imaging.utilities
 				return ;
 			
 			SequenceAttribute activations = (SequenceAttribute) getModel().@get(Model.activation);
-			java.util.Iterator iter = ((DataAttribute) activations).iterator();
+			java.util.Iterator iter = activations.iterator();
 			while (iter.hasNext())
 			{
 				DataSet activation = (DataSet) iter.next();
@@ -113,7 +113,7 @@ namespace lornevia.application.imaging.utilities
 					{
 						// The view's stored vectors go to the plane that contains the found data,
 						// not to the data node itself.
-						DataSet plane = Render3dModel.getBasePlane((DataSet) data);
+						DataSet plane = Render3dModel.getBasePlane(data);
 						if (plane != null)
 						{
 							// The three vectors are set between beginUpdate and endUpdate, so they
@@ -147,7 +147,7 @@ namespace lornevia.application.imaging.utilities
 				return null;
 			
 			SequenceAttribute spots = (SequenceAttribute) getModel().@get(Model.spot);
-			java.util.Iterator iter = ((DataAttribute) spots).iterator();
+			java.util.Iterator iter = spots.iterator();
 			while (iter.hasNext())
 			{
 				DataSet spot = (DataSet) iter.next();
@@ -159,7 +159,7 @@ namespace lornevia.application.imaging.utilities
 					if (spot.contains(Model.Spot.view))
 					{
 						SequenceAttribute views = (SequenceAttribute) spot.@get(Model.Spot.view);
-						java.util.Iterator viter = ((DataAttribute) views).iterator();
+						java.util.Iterator viter = views.iterator();
 						while (viter.hasNext())
 						{
 							DataSet view = (DataSet) viter.next();
@@ -180,11 +180,11 @@ namespace lornevia.application.imaging.utilities
 			// The listeners are built here because they call back into this instance through the
 			// reference passed in.
 			logger = lornevia.application.core.utilities.Log.getLogger(this);
-			modelSink = new dm(this );
-			model = new lornevia.data.model.DataDomainSentry(new dl(this ));
+			modelSink = new ModelChangeListener(this );
+			model = new lornevia.data.model.DataDomainSentry(new AcceptAllQualifier(this ));
 			model.addListener(modelSink);
-			modelPortSink = new dk(this );
-			dataPortSink = new dn(this );
+			modelPortSink = new ModelPortListener(this );
+			dataPortSink = new DataPortListener(this );
 			port(MODEL).addListener(modelPortSink);
 			port(DATA).addListener(dataPortSink);
 		}
@@ -288,7 +288,7 @@ namespace lornevia.application.imaging.utilities
 			}
 		}
 		
-		public class dk : Portal.Listener
+		public class ModelPortListener : Portal.Listener
 		{
 			public virtual void  connected(Pin pin)
 			{
@@ -310,7 +310,7 @@ namespace lornevia.application.imaging.utilities
 				// gone. Planes already oriented keep their values.
 				outerInstance.model.setDataSet((DataSet) null);
 			}
-			public dk(HotSpot enclosingInstance)
+			public ModelPortListener(HotSpot enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}
@@ -323,7 +323,7 @@ namespace lornevia.application.imaging.utilities
 		}
 		
 		/// <summary>	used by model data sentry </summary>
-		public class dl : DataDomainSentry.Qualifier
+		public class AcceptAllQualifier : DataDomainSentry.Qualifier
 		{
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
@@ -331,7 +331,7 @@ namespace lornevia.application.imaging.utilities
 				// including those in nested spots, views and activations.
 				return true;
 			}
-			public dl(HotSpot enclosingInstance)
+			public AcceptAllQualifier(HotSpot enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}
@@ -344,7 +344,7 @@ namespace lornevia.application.imaging.utilities
 		}
 		
 		/// <summary>	Applies changes from contained spots in the model </summary>
-		public class dm : lornevia.data.model.StateChangeListener
+		public class ModelChangeListener : lornevia.data.model.StateChangeListener
 		{
 			public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e)
 			{
@@ -387,7 +387,7 @@ namespace lornevia.application.imaging.utilities
 					}
 				}
 			}
-			public dm(HotSpot enclosingInstance)
+			public ModelChangeListener(HotSpot enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}
@@ -399,7 +399,7 @@ namespace lornevia.application.imaging.utilities
 			private HotSpot outerInstance;
 		}
 		
-		public class dn : Portal.Listener
+		public class DataPortListener : Portal.Listener
 		{
 			public virtual void  connected(Pin pin)
 			{
@@ -411,7 +411,7 @@ namespace lornevia.application.imaging.utilities
 			public virtual void  disconnected(Pin pin)
 			{
 			}
-			public dn(HotSpot enclosingInstance)
+			public DataPortListener(HotSpot enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}

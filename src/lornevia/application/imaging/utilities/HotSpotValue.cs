@@ -110,7 +110,7 @@ namespace lornevia.application.imaging.utilities
 			pinNameToGroupName = new java.util.HashMap();
 			submitters = new java.util.HashMap();
 			imagesForRenderFinish = new java.util.HashMap();
-			ki = false;
+			resultsUpdating = false;
 			
 			logger = Log.getLogger(this);
 			postmaster = (Postmaster)((ContextAspectFactory)ContextBroker.bindToObject("#ImagingContext")).get("#Postmaster");
@@ -319,11 +319,11 @@ namespace lornevia.application.imaging.utilities
 					// find the matching GroupMember in this pin's groupMembers list (in this port)
 					for(int member = 0; member < groupMembersForPin.Count; member++)
 					{
-						string memberPinName = ((GroupMember)(groupMembersForPin[member])).getPinName();
+						string memberPinName = groupMembersForPin[member].getPinName();
 						if (memberPinName.Equals( pinName ))
 						{
 							// get() that 2*fan member
-							int[] point = ((GroupMember)(groupMembersForPin[member])).getPoint();
+							int[] point = groupMembersForPin[member].getPoint();
 							if (point.Length > 0)
 							{
 								DataNode dataNode = dataview.image(new DataPoint(point));
@@ -369,7 +369,7 @@ namespace lornevia.application.imaging.utilities
 		/////////////////////// actually calculating value and setting text ////////////////
 		private bool individualResults;
 		private int requests;
-		private bool ki;
+		private bool resultsUpdating;
 		
 		private void calculateHotSpotValueForPin(string pinName)
 		{
@@ -415,7 +415,7 @@ namespace lornevia.application.imaging.utilities
 			// create tmp variables to make calculateHotSpotValue easier to break up into multiple functions
 			for (int i = 0; i < 3 && i < membersForGroup.Count; i++)
 			{
-				GroupMember gm = (GroupMember)membersForGroup[i];
+				GroupMember gm = membersForGroup[i];
 				String pinName = gm.getPinName();
 				if (port(DATA).contains(pinName))
 				{
@@ -449,7 +449,7 @@ namespace lornevia.application.imaging.utilities
 			{
 				if (members[i] == null || !members[i].getEnabled() || dataNodes[i] == null)
 					continue;
-				DataSet image = (DataSet) dataNodes[i];
+				DataSet image = dataNodes[i];
 				MeasurePixelValue measurer = members[i].getData() as MeasurePixelValue;
 				if (measurer == null || measurer.image() != dataNodes[i])
 				{
@@ -479,11 +479,11 @@ namespace lornevia.application.imaging.utilities
 			// find the matching GroupMember in this pin's groupMembers list
 			for(int member = 0; member < groupMembersForPin.Count; member++)
 			{
-				String memberPinName = ((GroupMember)(groupMembersForPin[member])).getPinName();
+				String memberPinName = groupMembersForPin[member].getPinName();
 				if (memberPinName.Equals( pinName ))
 				{
 					// get the 2*fan member
-					int[] point = ((GroupMember)(groupMembersForPin[member])).getPoint();
+					int[] point = groupMembersForPin[member].getPoint();
 					if (point.Length > 0)
 					{
 						// tell the daemon about the update request
@@ -494,7 +494,7 @@ namespace lornevia.application.imaging.utilities
 							DataSet[] overlayAnnotations = (DataSet[])presentation.get(OVERLAY_ANNOTATION).toArray();
 							for (int i = 0; i < overlayAnnotations.Length; i++)
 							{
-								DataSet annSet = (DataSet) overlayAnnotations[i];
+								DataSet annSet = overlayAnnotations[i];
 								if (annSet.aspects(contextAspect).contains(USER_ID))
 								{
 									int userId = ((java.lang.Integer)annSet.aspects(contextAspect).get(USER_ID)).intValue();
@@ -751,7 +751,7 @@ namespace lornevia.application.imaging.utilities
 		}
 
 		/// <summary>
-		/// Brackets the writes to the group and member results. ki is raised before beginUpdate, so
+		/// Brackets the writes to the group and member results. resultsUpdating is raised before beginUpdate, so
 		/// the result-change events fired while the datasets update are accepted by modelSinkClass.
 		/// It is cleared only after endUpdate, so events flushed at that point are still accepted.
 		/// Changing this order makes modelSinkClass throw AppIllegalStateException for this
@@ -761,7 +761,7 @@ namespace lornevia.application.imaging.utilities
 		{
 			if (updating)
 			{
-				this.ki = true;//let the datasets update
+				this.resultsUpdating = true;//let the datasets update
 			}
 			for (int i = 0; i < datasets.Length; i++)
 			{
@@ -772,7 +772,7 @@ namespace lornevia.application.imaging.utilities
 			}
 			if (!updating)
 			{
-				this.ki = false;//make sure the datasets can no longer update
+				this.resultsUpdating = false;//make sure the datasets can no longer update
 			}
 		}
 
@@ -949,7 +949,7 @@ namespace lornevia.application.imaging.utilities
 							// change events.
 							if (!text.contains(TEXT_STRING) || !(text.getStringAt(TEXT_STRING, 0, "").Equals( textResult )))
 							{
-								((DataSet)text).setAt(TEXT_STRING, 0, textResult);
+								text.setAt(TEXT_STRING, 0, textResult);
 							}
 						}
 					}
@@ -1115,7 +1115,7 @@ namespace lornevia.application.imaging.utilities
 						else if (attribute == Model.Group.result || attribute == Model.Group.resultError)
 						{
 							// this software updates the result
-							if (!__enclosingInstance.ki)
+							if (!__enclosingInstance.resultsUpdating)
 							{
 								// if the result has been updated, this is not allowed
 								throw new AppIllegalStateException("Results cannot be modified externally.");
@@ -1182,7 +1182,7 @@ namespace lornevia.application.imaging.utilities
 				}
 				foreach (var item in pinsChanged)
 				{
-					string pinName = (string)item;
+					string pinName = item;
 					__enclosingInstance.calculateHotSpotValueForPin(pinName);
 				}
 			}
@@ -1357,7 +1357,7 @@ namespace lornevia.application.imaging.utilities
 					
 					// get the first member of that pin's group
 					membersForPin =(List<GroupMember> )hsGroupMap.get(groupName);
-					GroupMember member = (GroupMember)(membersForPin[0]);
+					GroupMember member = membersForPin[0];
 					DataView dataview = (DataView)pin.wire();
 					if (dataview != null)
 					{

@@ -30,7 +30,7 @@ namespace lornevia.application.imaging.viewer
     #region Copied Java members
         private List viewers;
         private MultiViewer multiViewer;
-        private Context mg;
+        private Context viewerContext;
         private LayoutEngine layout;
         private string outline;
         private ArrayList portalListeners;
@@ -42,12 +42,12 @@ namespace lornevia.application.imaging.viewer
         /// The ports belong to the outer multi-viewer; viewers are listed on "#ViewerList" under
         /// their index. The model sentry follows the layout element of the model.
         /// </summary>
-        public MultiViewerCore(string context, MultiViewer multiViewer) : base((Portal) multiViewer, new Port.Definition[] {
+        public MultiViewerCore(string context, MultiViewer multiViewer) : base(multiViewer, new Port.Definition[] {
             new Port.Definition(MultiViewer.Ports.VIEWERLIST, false, Port.Definition.Unlimited, new java.lang.Class[] { java.lang.Class.FromType(typeof(Viewer)) }) })
         {
             this.viewers = new ArrayList();
             this.multiViewer = multiViewer;
-            this.mg = (Context) ContextBroker.bindToObject(context);
+            this.viewerContext = (Context) ContextBroker.bindToObject(context);
             this.outline = "";
             this.portalListeners = new ArrayList();
             this.modelSentry = new DataDomainSentry(new LayoutQualifier(this));
@@ -389,7 +389,7 @@ namespace lornevia.application.imaging.viewer
 
         public virtual Context context()
         {
-            return this.mg;
+            return this.viewerContext;
 
         }
 
@@ -551,7 +551,7 @@ namespace lornevia.application.imaging.viewer
             {
                 // A layout engine is cached as an aspect of the layout element within this
                 // context, so it is built only once per element.
-                layout = (LayoutEngine)model.aspects(mg).get(1074221059);
+                layout = (LayoutEngine)model.aspects(viewerContext).get(1074221059);
 
                 if (layout == null)
                 {
@@ -560,7 +560,7 @@ namespace lornevia.application.imaging.viewer
                     {
                         layout = (LayoutEngine) ContextBroker.construct(layoutId, null);
 
-                        model.aspects(mg).set(1074221059, layout);
+                        model.aspects(viewerContext).set(1074221059, layout);
                     }
                 }
             }
@@ -581,10 +581,10 @@ namespace lornevia.application.imaging.viewer
                         // The listener moves from the old engine to the new one so only the active
                         // engine can redraw.
                         if (this.layout != null)
-                            ((LayoutEngine) this.layout).removeListener(layoutSink);
+                            this.layout.removeListener(layoutSink);
                         this.layout = layout;
                         if (this.layout != null)
-                            ((LayoutEngine) this.layout).addListener(layoutSink);
+                            this.layout.addListener(layoutSink);
                     }
                     this.outline = outline;
                     layout.setOutline(outline);
@@ -696,7 +696,7 @@ namespace lornevia.application.imaging.viewer
             // Pins that connect to the container port from now on are forwarded to every viewer.
             PortalListener listener = new PortalListener(this, defn.role);
             portalListeners.add(listener);
-            ((Port)port(defn.role)).addListener((Portal.Listener)listener);
+            port(defn.role).addListener(listener);
         }
         #endregion
         #region Copied Java synthetic methods

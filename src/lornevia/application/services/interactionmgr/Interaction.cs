@@ -13,7 +13,7 @@ namespace lornevia.application.services.interactionmgr
 		private System.String klass;
 		private KernelInteractor interactor;
 		private Viewer viewer;
-		private bool n;
+		private bool isEnabled;
 		private DataSet interactionModel;
 		public java.util.HashMap enableInteractionInstructions;
 		public java.util.HashMap disableInteractionInstructions;
@@ -23,7 +23,7 @@ namespace lornevia.application.services.interactionmgr
 		/// by the two calls that follow.
 		/// </summary>
 		public Interaction(KernelInteractor i_interactor,DataSet i_interactionModel) {
-			n = false;
+			isEnabled = false;
 			enableInteractionInstructions = new java.util.HashMap();
 			disableInteractionInstructions = new java.util.HashMap();
 			interactor = i_interactor;
@@ -44,7 +44,7 @@ namespace lornevia.application.services.interactionmgr
 		public virtual void  attach(Viewer i_viewer) {
 			if (i_viewer != default(Viewer)) {
 				viewer = i_viewer;
-				if (!((lornevia.core.Portal) viewer).port("#InteractorPort").contains(klass)) {
+				if (!viewer.port("#InteractorPort").contains(klass)) {
 					((lornevia.core.Portal) viewer).port("#InteractorPort").connect(klass,(System.Object) interactor);
 				}
 			}
@@ -57,15 +57,14 @@ namespace lornevia.application.services.interactionmgr
 		public virtual void  detach(Viewer i_viewer) {
 			if (i_viewer != default(Viewer)) {
 				viewer = null;
-				if (((lornevia.core.Portal) i_viewer).port("#InteractorPort").contains(klass)) {
-					((lornevia.core.Portal) i_viewer).port("#InteractorPort").disconnect(klass);
+				if (i_viewer.port("#InteractorPort").contains(klass)) {
+					i_viewer.port("#InteractorPort").disconnect(klass);
 				}
 			}
 		}
 		
 		public virtual bool enabled() {
-			bool enabled_new = n;
-			return enabled_new;
+			return isEnabled;
 		}
 		
 		/// <summary>
@@ -76,11 +75,9 @@ namespace lornevia.application.services.interactionmgr
 		public virtual bool available() {
 			KernelInteractor kernelInteractor = null;
 			if (viewer != default(Viewer)) {
-				for (java.util.Iterator iterator = ((lornevia.core.Portal) viewer).port("#InteractorPort").pins().iterator(); iterator.hasNext(); ) {
+				for (java.util.Iterator iterator = viewer.port("#InteractorPort").pins().iterator(); iterator.hasNext(); ) {
 					System.Object o = ((lornevia.core.Pin)iterator.next()).wire();
-					System.Object tempObject;
-					tempObject = o;
-					System.Type type = tempObject.GetType();
+					System.Type type = o.GetType();
 					if (type.FullName.Equals(klass)) {
 						kernelInteractor = (KernelInteractor) o;
 						break;
@@ -92,8 +89,7 @@ namespace lornevia.application.services.interactionmgr
 		}
 		
 		public virtual System.String getKlass() {
-			System.String getKlass_new = klass;
-			return getKlass_new;
+			return klass;
 		}
 		
 		/// <summary>
@@ -107,13 +103,11 @@ namespace lornevia.application.services.interactionmgr
 		}
 		
 		public virtual DataSet getModel() {
-			DataSet getModel_new = interactionModel;
-			return getModel_new;
+			return interactionModel;
 		}
 		
 		public virtual KernelInteractor getInteractor() {
-			KernelInteractor getInteractor_new = interactor;
-			return getInteractor_new;
+			return interactor;
 		}
 	}
 }

@@ -29,8 +29,7 @@ namespace lornevia.application.services.logger
 		/// necessarily a Logger4n.
 		/// </summary>
 		public static Logger getRootLoggerInstance() {
-			Logger getRootLoggerInstance_ret = LoggerBase.getRootLoggerInstance();
-			return getRootLoggerInstance_ret;
+			return LoggerBase.getRootLoggerInstance();
 		}
 		/// <summary>
 		/// Caches one wrapper per name under the shared loggers lock. The check and the insert
@@ -48,11 +47,10 @@ namespace lornevia.application.services.logger
 				result = (Logger4n) LoggerBase.loggers.get(name);
 				if (result == null) {
 					log4net.ILog ilog = log4net.LogManager.GetLogger(name);
-					result = new Logger4n(((log4net.Core.ILoggerWrapper) ilog).Logger);
+					result = new Logger4n(ilog.Logger);
 					LoggerBase.loggers.put(name,result);
 				}
-				Logger getLogger_ret = result;
-				return getLogger_ret;
+				return result;
 			}
 			finally {
 				System.Threading.Monitor.Exit(lockObject);
@@ -75,8 +73,7 @@ namespace lornevia.application.services.logger
 		public override Logger.Level getLevel() {
 			Logger4n tempLogger4n;
 			tempLogger4n = this;
-			Logger.Level getLevel_ret = tempLogger4n.getLoggerLevel((log4net.Repository.Hierarchy.Logger) inner);
-			return getLevel_ret;
+			return tempLogger4n.getLoggerLevel((log4net.Repository.Hierarchy.Logger) inner);
 		}
 		/// <summary>
 		/// The mapping must stay the inverse of levelToLoggerLevel: PERFORMANCE goes to Trace and

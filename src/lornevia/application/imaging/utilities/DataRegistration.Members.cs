@@ -135,7 +135,7 @@ namespace lornevia.application.imaging.utilities {
                     // checkImage only records a differing series UID. It is written back here,
                     // after initMember, and then cleared so it is written once per change.
                     if (owner.seriesUid != null) {
-                        owner.member.getDataSet().set(1695093156, owner.seriesUid);
+                        owner.member.getDataSet().set(Model.Registration.Group.Member.seriesID, owner.seriesUid);
                         owner.seriesUid = null;
                     }
                 }
@@ -261,17 +261,15 @@ namespace lornevia.application.imaging.utilities {
                 e.reconcile();
             }
             public virtual DataSet dataset() {
-                DataSet a = member.getDataSet();
-                return a;
+                return member.getDataSet();
             }
             public virtual DataRegistration.Group group() {
-                DataRegistration.Group a = memberGroup;
-                return a;
+                return memberGroup;
             }
             public virtual string name() {
                 string a;
                 if (member.getDataSet() != null) {
-                    a = member.getDataSet().getStringAt(1695093141, 0, null);
+                    a = member.getDataSet().getStringAt(Model.Registration.Group.Member.name, 0, null);
                 }
                 else {
                     a = null;
@@ -281,13 +279,12 @@ namespace lornevia.application.imaging.utilities {
             public virtual bool isReference() {
                 // The reference is the member whose uses() value matches the reference's name, so
                 // two members with the same value both count as reference.
-                bool a = com.ms.vjsharp.lang.StringImpl.equals(uses(), memberGroup.registration().reference().name());
-                return a;
+                return com.ms.vjsharp.lang.StringImpl.equals(uses(), memberGroup.registration().reference().name());
             }
             public virtual string pin() {
                 string a;
                 if (member.getDataSet() != null) {
-                    a = member.getDataSet().getStringAt(1695093151, 0, null);
+                    a = member.getDataSet().getStringAt(Model.Registration.Group.Member.pin, 0, null);
                 }
                 else {
                     a = null;
@@ -296,24 +293,21 @@ namespace lornevia.application.imaging.utilities {
             }
             public virtual DataView dataView() {
                 checkImage();
-                DataView a = view;
-                return a;
+                return view;
             }
             public virtual DataNode image() {
                 checkImage();
-                DataNode a = imageNode;
-                return a;
+                return imageNode;
             }
             public virtual DataNode presentation() {
-                DataNode a = presentationNode;
-                return a;
+                return presentationNode;
             }
             public virtual string uses() {
                 string a;
                 if (member.getDataSet() != null) {
                     // Returns an empty string, not null, when the attribute is missing but a data
                     // set exists.
-                    a = member.getDataSet().getStringAt(1695093153, 0, "");
+                    a = member.getDataSet().getStringAt(Model.Registration.Group.Member.uses, 0, "");
                 }
                 else {
                     a = null;
@@ -322,8 +316,8 @@ namespace lornevia.application.imaging.utilities {
             }
             public virtual string[] scope() {
                 string[] a;
-                if (member.getDataSet() != null && member.getDataSet().contains(1695093154)) {
-                    a = (string[])member.getDataSet().get(1695093154).toArray();
+                if (member.getDataSet() != null && member.getDataSet().contains(Model.Registration.Group.Member.scope)) {
+                    a = (string[])member.getDataSet().get(Model.Registration.Group.Member.scope).toArray();
                 }
                 else {
                     a = null;
@@ -333,7 +327,7 @@ namespace lornevia.application.imaging.utilities {
             public virtual string seriesID() {
                 string a;
                 if (member.getDataSet() != null) {
-                    a = member.getDataSet().getStringAt(1695093156, 0, "");
+                    a = member.getDataSet().getStringAt(Model.Registration.Group.Member.seriesID, 0, "");
                 }
                 else {
                     a = null;
@@ -351,13 +345,11 @@ namespace lornevia.application.imaging.utilities {
                 else {
                     b = 1;
                 }
-                bool a = b != 0;
-                return a;
+                return b != 0;
             }
             public virtual bool isOperationInitialized(string operation) {
                 DataRegistration.Member b = this;
-                bool a = b.checkOperation(checkpoints[0], operation);
-                return a;
+                return b.checkOperation(checkpoints[0], operation);
             }
             /// <summary>
             /// Slot 1 is always cleared. The original in slot 0 only when both is true. The current
@@ -568,8 +560,8 @@ namespace lornevia.application.imaging.utilities {
                 DataPoint a;
                 // Null when the point attribute is absent. Member3d.point falls back to
                 // DataPoint(0) instead, and Member2d overrides this method.
-                if (member.getDataSet() != null && member.getDataSet().contains(1695093152)) {
-                    a = new DataPoint((int[])member.getDataSet().get(1695093152).toArray());
+                if (member.getDataSet() != null && member.getDataSet().contains(Model.Registration.Group.Member.point)) {
+                    a = new DataPoint((int[])member.getDataSet().get(Model.Registration.Group.Member.point).toArray());
                 }
                 else {
                     a = null;
@@ -577,40 +569,31 @@ namespace lornevia.application.imaging.utilities {
                 return a;
             }
             public virtual DataRegistration.Activation activation() {
-                DataRegistration.Activation a = memberGroup.registration().activation(uses());
-                return a;
+                return memberGroup.registration().activation(uses());
             }
             public virtual Vector center() {
-                Vector a = checkpoints[2].center;
-                return a;
+                return checkpoints[2].center;
             }
             public virtual Vector size() {
-                Vector a = checkpoints[2].size;
-                return a;
+                return checkpoints[2].size;
             }
             public virtual Vector dimensions() {
-                Vector a = checkpoints[2].dimensions;
-                return a;
+                return checkpoints[2].dimensions;
             }
             public virtual Vector pixelSpacing() {
-                Vector a = checkpoints[2].pixelSpacing;
-                return a;
+                return checkpoints[2].pixelSpacing;
             }
             public virtual Vector upvect() {
-                Vector a = checkpoints[2].upvect;
-                return a;
+                return checkpoints[2].upvect;
             }
             public virtual Vector normal() {
-                Vector a = checkpoints[2].normal;
-                return a;
+                return checkpoints[2].normal;
             }
             public virtual java.lang.Double scale() {
-                java.lang.Double a = checkpoints[2].scale;
-                return a;
+                return checkpoints[2].scale;
             }
             public virtual Vector daCenter() {
-                Vector a = checkpoints[2].daCenter;
-                return a;
+                return checkpoints[2].daCenter;
             }
             /// <summary>
             /// Setters store a copy, so later changes to the caller's vector do not move this
@@ -672,8 +655,7 @@ namespace lornevia.application.imaging.utilities {
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public virtual Vector checkedDaCenter() {
-                Vector a = lastDaCenter;
-                return a;
+                return lastDaCenter;
             }
             /// <summary>
             /// The pan since the last snapshot, as current minus snapshot. Example: snapshot (5,5)
@@ -731,8 +713,7 @@ namespace lornevia.application.imaging.utilities {
                 updateDisplayedArea();
             }
             public virtual DataSet displayedArea() {
-                DataSet a = displayedAreaSentry.getDataSet();
-                return a;
+                return displayedAreaSentry.getDataSet();
             }
             /// <summary>
             /// Lets callers stop the sink while they write corners themselves, and reconnect it
@@ -916,14 +897,13 @@ namespace lornevia.application.imaging.utilities {
                 }
             }
             private DataSet baseplane() {
-                DataSet a = Render3dModel.getBasePlane(imageNode);
-                return a;
+                return Render3dModel.getBasePlane(imageNode);
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public virtual DataPoint point() {
                 DataPoint a;
-                if (member.getDataSet() != null && member.getDataSet().contains(1695093152)) {
-                    a = new DataPoint((int[])member.getDataSet().get(1695093152).toArray());
+                if (member.getDataSet() != null && member.getDataSet().contains(Model.Registration.Group.Member.point)) {
+                    a = new DataPoint((int[])member.getDataSet().get(Model.Registration.Group.Member.point).toArray());
                 }
                 else {
                     // Falls back to the first point instead of null, unlike Member.dataPoint.
@@ -1159,18 +1139,15 @@ namespace lornevia.application.imaging.utilities {
                 if (firstPoint == null) {
                     firstPoint = new DataPoint(0);
                 }
-                DataPoint a = firstPoint;
-                return a;
+                return firstPoint;
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public virtual double[] rasterSize() {
-                double[] a = rasterSizeArray;
-                return a;
+                return rasterSizeArray;
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public virtual Vector stackCenter() {
-                Vector a = stackCenterVector;
-                return a;
+                return stackCenterVector;
             }
             public override void center(Vector center) {
                 base.center(center);
@@ -1197,8 +1174,7 @@ namespace lornevia.application.imaging.utilities {
                 base.daCenter(daCenter);
             }
             public override DataNode sourceImage() {
-                DataNode a = imageNode;
-                return a;
+                return imageNode;
             }
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public override void clearCheckpoint(int checkpoint) {
