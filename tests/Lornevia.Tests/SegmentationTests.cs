@@ -223,7 +223,7 @@ namespace Lornevia.Tests
             for (int x = 0; x < 10; x++)
                 for (int y = 0; y < 10; y++)
                     slices[0][x, y] = (x >= 3 && x < 7 && y >= 2 && y < 6) ? 7 : 3;
-            MethodInfo grow = typeof(BlalnoVextor).GetMethod("GrowRegion", BindingFlags.NonPublic | BindingFlags.Static);
+            MethodInfo grow = typeof(BlobDetector).GetMethod("GrowRegion", BindingFlags.NonPublic | BindingFlags.Static);
             object[] args = { 4, 3, 0, slices, 10, 10, 1, new bool[10, 10, 1], null };
             object clump = grow.Invoke(null, args);
             Assert.Equal(16, clump.GetType().GetProperty("NumVoxels").GetValue(clump));
@@ -251,14 +251,14 @@ namespace Lornevia.Tests
             for (int x = 0; x < 64; x++)
                 for (int y = 0; y < 64; y++)
                     image[x, y] = (ushort)((x - 40) * (x - 40) + (y - 22) * (y - 22) <= 36 ? 1000 : 0);
-            List<BlalnoVextor.Blob> blobs;
-            BlalnoVextor.FindBlobs(image, 8, 24, true, 2, 1, 3, out blobs);
+            List<BlobDetector.Blob> blobs;
+            BlobDetector.FindBlobs(image, 8, 24, true, 2, 1, 3, out blobs);
             Assert.NotEmpty(blobs);
             Assert.InRange(blobs[0].center.X, 38, 42);
             Assert.InRange(blobs[0].center.Y, 20, 24);
             Assert.InRange(blobs[0].radius, 3, 12);
             // looking for dark blobs finds none there
-            BlalnoVextor.FindBlobs(image, 8, 24, false, 2, 1, 3, out blobs);
+            BlobDetector.FindBlobs(image, 8, 24, false, 2, 1, 3, out blobs);
             Assert.DoesNotContain(blobs, b => Math.Abs(b.center.X - 40) < 3 && Math.Abs(b.center.Y - 22) < 3);
 
             // a bright ball of radius 5 centred on (12, 18, 14) in a volume

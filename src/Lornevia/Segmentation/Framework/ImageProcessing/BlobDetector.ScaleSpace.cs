@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 namespace Lornevia.Segmentation.Framework.ImageProcessing
 {
-    public partial class BlalnoVextor
+    public partial class BlobDetector
     {
         /// <summary>
         /// Finds the blobs of an (already downsampled) image: the scale-normalised Laplacian (the trace of the Hessian

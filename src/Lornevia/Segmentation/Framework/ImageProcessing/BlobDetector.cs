@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 namespace Lornevia.Segmentation.Framework.ImageProcessing
 {
-    public partial class BlalnoVextor
+    public partial class BlobDetector
     {
         /// <summary>
         /// Comparison function for sorting blobs according to strength.
