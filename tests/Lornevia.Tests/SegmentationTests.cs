@@ -267,8 +267,8 @@ namespace Lornevia.Tests
                 for (int y = 0; y < 32; y++)
                     for (int x = 0; x < 28; x++)
                         volume.Data[z, y, x] = (ushort)((x - 12) * (x - 12) + (y - 18) * (y - 18) + (z - 14) * (z - 14) <= 25 ? 1000 : 0);
-            List<BlalnoVextor3D.Blob> balls;
-            BlalnoVextor3D.FindBlobs(volume, 6, 16, true, 0, out balls);
+            List<BlobDetector3D.Blob> balls;
+            BlobDetector3D.FindBlobs(volume, 6, 16, true, 0, out balls);
             Assert.NotEmpty(balls);
             Assert.InRange(balls[0].center.X, 10, 14);
             Assert.InRange(balls[0].center.Y, 16, 20);

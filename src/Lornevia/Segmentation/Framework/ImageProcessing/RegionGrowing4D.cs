@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Lornevia.Segmentation.Framework.ImageProcessing
 {
-    public partial class BlalnoVextor3D
+    public partial class BlobDetector3D
     {
         /// <summary>
         /// Encapsulates a 4-D point

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Lornevia.Segmentation.Framework.ImageProcessing
 {
-    public partial class BlalnoVextor3D
+    public partial class BlobDetector3D
     {
         public class Blob
         {

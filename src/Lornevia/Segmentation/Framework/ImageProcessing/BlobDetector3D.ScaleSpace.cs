@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Lornevia.Segmentation.Framework.ImageProcessing
 {
-    public partial class BlalnoVextor3D
+    public partial class BlobDetector3D
     {
         /// <summary>
         /// Finds the blobs of an (already downsampled) volume: the volume is smoothed with a Gaussian of std s at a
