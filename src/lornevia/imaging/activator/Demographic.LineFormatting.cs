@@ -154,7 +154,7 @@ public partial class Demographic {
 
                 public override string ToString() {
                     format();
-                    string ret = value; return ret;
+                    return value;
                 }
             }
         }
@@ -174,14 +174,14 @@ public partial class Demographic {
                 lornevia.data.model.DataAttribute da = args[i] == null ? null : args[i].da();
                 if (da == null || da.size() == 0) {
                     if (applyException(line, @params, i)) {
-                        string ret = @params[i].ToString(); return ret;
+                        return @params[i].ToString();
                     }
                 } else {
                     @params[i] = args[i].translate(da.getAt(0));
                 }
             }
 
-            string ret1 = formatter.format((object) @params); return ret1;
+            return formatter.format((object) @params);
         }
 
 

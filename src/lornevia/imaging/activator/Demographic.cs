@@ -41,7 +41,7 @@ public partial class Demographic : Activator {
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override bool onModelSet() {
         resetAnnotation();
-        bool ret1 = true; return ret1;
+        return true;
     }
 
 
@@ -60,31 +60,31 @@ public partial class Demographic : Activator {
             accepted = true;
         }
 
-        bool ret2 = accepted; return ret2;
+        return accepted;
     }
 
 
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override bool onModelChange(object source, lornevia.data.model.AspectStateChange asc) {
-        bool ret3 = false; return ret3;
+        return false;
     }
 
 
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override lornevia.data.model.DataDomainSentry.Qualifier presentationQualifier() {
-        lornevia.data.model.DataDomainSentry.Qualifier ret4 = dataDomainSentryQualifier; return ret4;
+        return dataDomainSentryQualifier;
     }
 
 
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override lornevia.data.model.DataDomainSentry.Qualifier imageQualifier() {
-        lornevia.data.model.DataDomainSentry.Qualifier ret5 = imageDomainSentryQualifier; return ret5;
+        return imageDomainSentryQualifier;
     }
 
 
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override lornevia.imaging.activator.Activator.Inset newInset(lornevia.imaging.viewer.Viewer.Activation activation) {
-        lornevia.imaging.activator.Activator.Inset ret6 = new DemographicInset(this, activation); return ret6;
+        return new DemographicInset(this, activation);
     }
 
 
@@ -141,7 +141,7 @@ public partial class Demographic : Activator {
             else
                 ret7 = false;
 
-            bool ret8 = ret7; return ret8;
+            return ret7;
         }
 
 
@@ -171,7 +171,7 @@ public partial class Demographic : Activator {
                 ret9 = true;
             }
 
-            bool ret10 = ret9; return ret10;
+            return ret9;
         }
 
 
@@ -185,13 +185,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret11 = base.MemberwiseClone(); return ret11;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret12 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret12;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -293,7 +293,7 @@ public partial class Demographic : Activator {
             for (int i = 0; i < blocks.size(); i++) model.add(1074222080, blocks.get(i));
 
             model.add(1074222088, layerFilter);
-            lornevia.data.model.DataSet ret13 = model; return ret13;
+            return model;
         }
 
 
@@ -306,7 +306,7 @@ public partial class Demographic : Activator {
 
         [com.ms.vjsharp.cor.JavaFlags(2)]
         public virtual bool attributeOfInterest(int tag) {
-            bool ret14 = attributesOfInterest.contains(new java.lang.Integer(tag)); return ret14;
+            return attributesOfInterest.contains(new java.lang.Integer(tag));
         }
 
 
@@ -315,13 +315,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret15 = base.MemberwiseClone(); return ret15;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret16 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret16;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
 
@@ -343,7 +343,7 @@ public partial class Demographic : Activator {
 
             public override string ToString() {
                 string filterText = filter != null ? filter.ToString() : "--empty--";
-                string ret17 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) + "..[" + model.getStringAt(Model.Layer.name, 0, "?") + "] @" + filterText; return ret17;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this) + "..[" + model.getStringAt(Model.Layer.name, 0, "?") + "] @" + filterText;
             }
 
 
@@ -414,7 +414,7 @@ public partial class Demographic : Activator {
                     ret18 = level.Equals(lvl);
                 }
 
-                bool ret19 = ret18; return ret19;
+                return ret18;
             }
 
 
@@ -437,7 +437,7 @@ public partial class Demographic : Activator {
                     ret20 = ifExpr0 != 0;
                 }
 
-                bool ret21 = ret20; return ret21;
+                return ret20;
             }
 
 
@@ -453,7 +453,7 @@ public partial class Demographic : Activator {
                 else
                     ifExpr1 = 1;
 
-                bool ret22 = ifExpr1 != 0; return ret22;
+                return ifExpr1 != 0;
             }
 
 
@@ -466,7 +466,7 @@ public partial class Demographic : Activator {
                     if (blockModel != null) blockModels.add(blockModel);
                 }
 
-                java.util.ArrayList ret23 = blockModels; return ret23;
+                return blockModels;
             }
 
 
@@ -475,7 +475,7 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret24 = base.MemberwiseClone(); return ret24;
+                return base.MemberwiseClone();
             }
         }
 
@@ -645,7 +645,7 @@ public partial class Demographic : Activator {
                 lornevia.data.model.DataSet full = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
                 full.setAt(1074221440, 0, 0);
                 full.add(7340040, line);
-                lornevia.data.model.DataSet ret25 = full; return ret25;
+                return full;
             }
 
 
@@ -661,13 +661,13 @@ public partial class Demographic : Activator {
                     }
                 }
 
-                bool ret26 = ret; return ret26;
+                return ret;
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(0)]
             public virtual bool missingAttributes() {
-                bool ret27 = incompleteInsets.contains(writer.inset); return ret27;
+                return incompleteInsets.contains(writer.inset);
             }
 
 
@@ -684,7 +684,7 @@ public partial class Demographic : Activator {
                     ret28 = text + "#" + java.lang.Integer.toHexString(thisobj.GetHashCode());
                 }
 
-                string ret29 = ret28; return ret29;
+                return ret28;
             }
 
 
@@ -843,13 +843,13 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret31 = base.MemberwiseClone(); return ret31;
+                return base.MemberwiseClone();
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string ret32 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret32;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -903,7 +903,7 @@ public partial class Demographic : Activator {
                     else
                         value = new string[] {};
 
-                    string[] ret33 = value; return ret33;
+                    return value;
                 }
 
 
@@ -920,14 +920,14 @@ public partial class Demographic : Activator {
                             if (arguments[i].dad == null) {
                                 ret34 = true;
 
-                                bool ret35 = ret34; return ret35;
+                                return ret34;
                             }
                         }
 
                         ret34 = false;
                     }
 
-                    bool ret36 = ret34; return ret36;
+                    return ret34;
                 }
 
 
@@ -992,7 +992,7 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret37 = base.MemberwiseClone(); return ret37;
+                    return base.MemberwiseClone();
                 }
 
 
@@ -1009,11 +1009,11 @@ public partial class Demographic : Activator {
                             lornevia.data.model.AttributeDefinition ad = (lornevia.data.model.AttributeDefinition) relay;
                             lornevia.data.model.DataAttribute da = (lornevia.data.model.DataAttribute) entity;
                             if ((object)da.definition() == (object)ad) {
-                                object ret38 = da; return ret38;
+                                return da;
                             }
                         }
 
-                        object ret39 = null; return ret39;
+                        return null;
                     }
 
 
@@ -1027,13 +1027,13 @@ public partial class Demographic : Activator {
                     public virtual object MemberwiseClone() {
                         com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                        object ret40 = base.MemberwiseClone(); return ret40;
+                        return base.MemberwiseClone();
                     }
 
 
                     [com.ms.vjsharp.cor.JavaFlags(4227073)]
                     public override string ToString() {
-                        string ret41 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret41;
+                        return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                     }
                 }
             }
@@ -1135,7 +1135,7 @@ public partial class Demographic : Activator {
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public virtual string noFormat() {
             Demographic.logger.warn("WARNING: No format specified. Default to empty string.");
-            string ret42 = ""; return ret42;
+            return "";
         }
 
 
@@ -1152,7 +1152,7 @@ public partial class Demographic : Activator {
                 ret43 = "";
             }
 
-            string ret44 = ret43; return ret44;
+            return ret43;
         }
 
 
@@ -1171,7 +1171,7 @@ public partial class Demographic : Activator {
                 ret45 = false;
             }
 
-            bool ret46 = ret45; return ret46;
+            return ret45;
         }
 
 
@@ -1188,13 +1188,13 @@ public partial class Demographic : Activator {
                 line.aspects(this).set(FORMATTER_INSTANCE, formatter);
             }
 
-            java.text.MessageFormat ret47 = formatter; return ret47;
+            return formatter;
         }
 
 
         public virtual java.text.MessageFormat getFormatter(lornevia.data.model.DataSet line) {
             // The fallback format is computed on every call, even when the line has a value.
-            java.text.MessageFormat ret48 = getFormatter(line, line.getStringAt(1074221060, 0, noFormat(line))); return ret48;
+            return getFormatter(line, line.getStringAt(1074221060, 0, noFormat(line)));
         }
 
 
@@ -1203,13 +1203,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret49 = base.MemberwiseClone(); return ret49;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret50 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret50;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -1247,7 +1247,7 @@ public partial class Demographic : Activator {
         private Demographic demographic;
 
         public override string ToString() {
-            string ret51 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) + "<" + xpath + ">"; return ret51;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this) + "<" + xpath + ">";
         }
 
 
@@ -1258,13 +1258,13 @@ public partial class Demographic : Activator {
         [com.ms.vjsharp.cor.JavaFlags(0)]
         public virtual bool parse(string @string) {
             if ("".Equals(@string)) {
-                bool ret52 = true; return ret52;
+                return true;
             }
 
             int a = com.ms.vjsharp.lang.StringImpl.indexOf(@string, 91);
             int b = com.ms.vjsharp.lang.StringImpl.indexOf(@string, 61);
             if (a < 0 || b < 0) {
-                bool ret53 = false; return ret53;
+                return false;
             }
 
             // A "!=" found past the first character turns the test into not equals and moves the
@@ -1276,20 +1276,20 @@ public partial class Demographic : Activator {
 
             attr = com.ms.vjsharp.lang.StringImpl.trim(com.ms.vjsharp.lang.StringImpl.substring(@string, a + 1, b));
             if (lornevia.core.ContextBroker.infospace().getAttributeDefinition(attr) == null) {
-                bool ret54 = false; return ret54;
+                return false;
             }
 
             a = com.ms.vjsharp.lang.StringImpl.indexOf(@string, 39, b);
             b = com.ms.vjsharp.lang.StringImpl.indexOf(@string, 39, a + 1);
             if (a < 0 || b < 0) {
-                bool ret55 = false; return ret55;
+                return false;
             }
 
             value = com.ms.vjsharp.lang.StringImpl.substring(@string, a + 1, b);
             if (com.ms.vjsharp.lang.StringImpl.charAt(@string, b + 1) == ']') {
-                bool ret56 = true; return ret56;
+                return true;
             } else {
-                bool ret57 = false; return ret57;
+                return false;
             }
         }
 
@@ -1301,16 +1301,16 @@ public partial class Demographic : Activator {
         [com.ms.vjsharp.cor.JavaFlags(0)]
         public virtual lornevia.data.model.DataNode sharedContextNode(lornevia.data.model.DataNode node) {
             if (sharedContext == null) {
-                lornevia.data.model.DataNode ret58 = node; return ret58;
+                return node;
             }
 
             lornevia.data.model.DataNode xpathNode = node;
             while (xpathNode != null && !com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(xpathNode.localName(), sharedContext))
                 xpathNode = xpathNode.getParent();
             if (xpathNode != null) {
-                lornevia.data.model.DataNode ret59 = xpathNode; return ret59;
+                return xpathNode;
             } else {
-                lornevia.data.model.DataNode ret60 = node; return ret60;
+                return node;
             }
         }
 
@@ -1320,7 +1320,7 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret61 = base.MemberwiseClone(); return ret61;
+            return base.MemberwiseClone();
         }
     }
 
@@ -1341,7 +1341,7 @@ public partial class Demographic : Activator {
         public static lornevia.data.model.DataSet template() {
             // Callers get a copy, so changes never reach the shared template; null when no
             // template is set.
-            lornevia.data.model.DataSet ret62 = (object) cachedTemplate != null ? (lornevia.data.model.DataSet) cachedTemplate.copy() : null; return ret62;
+            return (object) cachedTemplate != null ? (lornevia.data.model.DataSet) cachedTemplate.copy() : null;
         }
 
 
@@ -1350,13 +1350,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret63 = base.MemberwiseClone(); return ret63;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret64 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret64;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
 
@@ -1370,13 +1370,13 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret65 = base.MemberwiseClone(); return ret65;
+                return base.MemberwiseClone();
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string ret66 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret66;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -1398,13 +1398,13 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret67 = base.MemberwiseClone(); return ret67;
+                return base.MemberwiseClone();
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string ret68 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret68;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1418,13 +1418,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret69 = base.MemberwiseClone(); return ret69;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret70 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret70;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
 
@@ -1440,13 +1440,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret71 = base.MemberwiseClone(); return ret71;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret72 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret72;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
 
@@ -1466,13 +1466,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret73 = base.MemberwiseClone(); return ret73;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret74 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret74;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
 
 
@@ -1486,13 +1486,13 @@ public partial class Demographic : Activator {
                     public virtual object MemberwiseClone() {
                         com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                        object ret75 = base.MemberwiseClone(); return ret75;
+                        return base.MemberwiseClone();
                     }
 
 
                     [com.ms.vjsharp.cor.JavaFlags(4227073)]
                     public override string ToString() {
-                        string ret76 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret76;
+                        return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -1507,13 +1507,13 @@ public partial class Demographic : Activator {
                     public virtual object MemberwiseClone() {
                         com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                        object ret77 = base.MemberwiseClone(); return ret77;
+                        return base.MemberwiseClone();
                     }
 
 
                     [com.ms.vjsharp.cor.JavaFlags(4227073)]
                     public override string ToString() {
-                        string ret78 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret78;
+                        return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -1530,13 +1530,13 @@ public partial class Demographic : Activator {
                     public virtual object MemberwiseClone() {
                         com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                        object ret79 = base.MemberwiseClone(); return ret79;
+                        return base.MemberwiseClone();
                     }
 
 
                     [com.ms.vjsharp.cor.JavaFlags(4227073)]
                     public override string ToString() {
-                        string ret80 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret80;
+                        return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                     }
                 }
             }
@@ -1558,13 +1558,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret81 = base.MemberwiseClone(); return ret81;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret82 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret82;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
         }
@@ -1577,13 +1577,13 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret83 = base.MemberwiseClone(); return ret83;
+                return base.MemberwiseClone();
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string ret84 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret84;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1597,13 +1597,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret85 = base.MemberwiseClone(); return ret85;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret86 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret86;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
         }
@@ -1619,7 +1619,7 @@ public partial class Demographic : Activator {
         private Demographic demographic;
 
         public virtual bool belongs(lornevia.data.model.DataSet dataset, lornevia.data.model.DataSet parent) {
-            bool ret87 = true; return ret87;
+            return true;
         }
 
 
@@ -1633,13 +1633,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret88 = base.MemberwiseClone(); return ret88;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret89 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret89;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -1653,7 +1653,7 @@ public partial class Demographic : Activator {
         private Demographic demographic;
 
         public virtual bool belongs(lornevia.data.model.DataSet dataset, lornevia.data.model.DataSet parent) {
-            bool ret90 = true; return ret90;
+            return true;
         }
 
 
@@ -1667,13 +1667,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret91 = base.MemberwiseClone(); return ret91;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret92 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret92;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
