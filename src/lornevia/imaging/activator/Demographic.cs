@@ -54,7 +54,7 @@ public partial class Demographic : Activator {
         } else {
             // A change to blocks or lines completes the data first, then the whole annotation
             // state is rebuilt.
-            if (((lornevia.data.model.ContentStateChange) asc).tag() == 1074222080 || ((lornevia.data.model.ContentStateChange) asc).tag() == 1074222087) complete(((lornevia.data.model.DataSentry) source).origin());
+            if (((lornevia.data.model.ContentStateChange) asc).tag() == Model.block || ((lornevia.data.model.ContentStateChange) asc).tag() == Model.Block.line) complete(((lornevia.data.model.DataSentry) source).origin());
 
             resetAnnotation();
             accepted = true;
@@ -224,15 +224,15 @@ public partial class Demographic : Activator {
             attributesOfInterest.clear();
             // Layers from the layer sequence come first; blocks placed directly on the model form
             // one last layer.
-            if (demographic.getModel().includes(1074222112)) {
-                lornevia.data.model.SequenceAttribute layer = (lornevia.data.model.SequenceAttribute) demographic.getModel().get(1074222112);
+            if (demographic.getModel().includes(Model.layer)) {
+                lornevia.data.model.SequenceAttribute layer = (lornevia.data.model.SequenceAttribute) demographic.getModel().get(Model.layer);
                 for (int l = 0; l < layer.size(); l++) {
                     AnnotationWriter.Layer blocks = new AnnotationWriter.Layer(this, layer.get(l));
                     layers.add(blocks);
                 }
             }
 
-            if (demographic.getModel().includes(1074222080)) {
+            if (demographic.getModel().includes(Model.block)) {
                 AnnotationWriter.Layer blocks1 = new AnnotationWriter.Layer(this, demographic.getModel());
                 layers.add(blocks1);
             }
@@ -273,7 +273,7 @@ public partial class Demographic : Activator {
         public virtual lornevia.data.model.DataSet createLayerPrintModel(lornevia.imaging.activator.Activator.Inset inset, string layerFilter) {
             lornevia.data.model.DataSet model = lornevia.core.ContextBroker.infospace().createDataSet("activator:Layer");
             // A blank or whitespace filter is not stored as the layer name.
-            if (layerFilter != null && !("".Equals(com.ms.vjsharp.lang.StringImpl.trim(layerFilter)))) model.add(1074221056, layerFilter);
+            if (layerFilter != null && !("".Equals(com.ms.vjsharp.lang.StringImpl.trim(layerFilter)))) model.add(Model.Layer.name, layerFilter);
             string matchLevel = demographic.getModel().getStringAt(Model.level, 0, null);
             bool done = false;
             var blocks = new java.util.ArrayList();
@@ -290,9 +290,9 @@ public partial class Demographic : Activator {
                 }
             }
 
-            for (int i = 0; i < blocks.size(); i++) model.add(1074222080, blocks.get(i));
+            for (int i = 0; i < blocks.size(); i++) model.add(Model.block, blocks.get(i));
 
-            model.add(1074222088, layerFilter);
+            model.add(Model.filter, layerFilter);
             return model;
         }
 
@@ -352,13 +352,13 @@ public partial class Demographic : Activator {
                 blocks = new java.util.ArrayList();
                 this.model = model;
                 // A layer with no blocks keeps an empty block list and no filter.
-                if (!model.contains(1074222080)) return;
+                if (!model.contains(Model.block)) return;
 
                 reset();
                 // The filter is looked up only when the filter attribute holds a real string.
-                if (!model.contains(1074222088) || model.getStringAt(1074222088, 0, null) == null) return;
+                if (!model.contains(Model.filter) || model.getStringAt(Model.filter, 0, null) == null) return;
 
-                filter = writer.demographic.filter(model.getStringAt(1074222088, 0), model.getStringAt(1074222089, 0, null));
+                filter = writer.demographic.filter(model.getStringAt(Model.filter, 0), model.getStringAt(Model.filterSharedContextNode, 0, null));
             }
 
 
@@ -367,7 +367,7 @@ public partial class Demographic : Activator {
                 blocks.clear();
                 // Blocks are rebuilt from the model in order; a block without its own resolver
                 // falls back to the layer's, then to the class default.
-                lornevia.data.model.DataSet[] list = (lornevia.data.model.DataSet[]) model.get(1074222080).toArray();
+                lornevia.data.model.DataSet[] list = (lornevia.data.model.DataSet[]) model.get(Model.block).toArray();
                 blocks.ensureCapacity(list.Length);
                 string resolver = model.getStringAt(Model.resolver, 0, Demographic.resolverMoniker);
                 for (int l = 0; l < list.Length; l++)
@@ -506,17 +506,17 @@ public partial class Demographic : Activator {
                 // Called before any line exists, so here it only sets a fresh incomplete set.
                 dispose();
                 // A block without lines keeps a null model and an empty line array.
-                if (!block.contains(1074222087)) return;
+                if (!block.contains(Model.Block.line)) return;
 
                 model = block;
-                lornevia.data.model.DataSet[] list = (lornevia.data.model.DataSet[]) block.get(1074222087).toArray();
+                lornevia.data.model.DataSet[] list = (lornevia.data.model.DataSet[]) block.get(Model.Block.line).toArray();
                 lines = new AnnotationWriter.Block.Line[list.Length];
                 for (int l = 0; l < list.Length; l++)
                     lines[l] = new AnnotationWriter.Block.Line(this, list[l], block.getStringAt(Model.resolver, 0, _resolver));
 
-                if (!model.contains(1074222088) || model.getStringAt(1074222088, 0, null) == null) return;
+                if (!model.contains(Model.filter) || model.getStringAt(Model.filter, 0, null) == null) return;
 
-                filter = writer.demographic.filter(model.getStringAt(1074222088, 0), model.getStringAt(1074222089, 0, null));
+                filter = writer.demographic.filter(model.getStringAt(Model.filter, 0), model.getStringAt(Model.filterSharedContextNode, 0, null));
             }
 
 
@@ -531,8 +531,8 @@ public partial class Demographic : Activator {
                 lornevia.data.model.DataSet model = (lornevia.data.model.DataSet) this.model.copy();
                 // The copy drops its filter attribute, so the printed block shows without any
                 // filter being applied again.
-                model.remove(1074222088);
-                lornevia.data.model.DataSet[] linesInModel = (lornevia.data.model.DataSet[]) model.get(1074222087).toArray();
+                model.remove(Model.filter);
+                lornevia.data.model.DataSet[] linesInModel = (lornevia.data.model.DataSet[]) model.get(Model.Block.line).toArray();
                 // When the copied line count differs from the built lines, indexes would not
                 // match, so the block is skipped rather than printed with the wrong text.
                 if (linesInModel.Length != lines.Length) {
@@ -540,19 +540,19 @@ public partial class Demographic : Activator {
                 }
 
                 for (int i = 0; i < linesInModel.Length; i++) {
-                    string policy = linesInModel[i].getStringAt(1074222099, 0, "Static");
+                    string policy = linesInModel[i].getStringAt(Model.Block.Line.printCapturePolicy, 0, "Static");
                     bool policyApplied = false;
                     // Reevaluate leaves the configured value untouched, and policyApplied stays
                     // false so no captured text is written.
                     if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(policy, "Reevaluate")) {
                     } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(policy, "Hide")) {
                         // Hide prints the line as an empty string.
-                        linesInModel[i].set(1074221060, new string[] {""});
+                        linesInModel[i].set(Model.Block.Line.value, new string[] {""});
                     } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(policy, "Replace")) {
                         // Replace prints the second value of the policy attribute, or an empty
                         // string when it is missing.
-                        string newValue = linesInModel[i].getStringAt(1074222099, 1, "");
-                        linesInModel[i].set(1074221060, new string[] {newValue});
+                        string newValue = linesInModel[i].getStringAt(Model.Block.Line.printCapturePolicy, 1, "");
+                        linesInModel[i].set(Model.Block.Line.value, new string[] {newValue});
                     } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(policy, "Static")) {
                         policyApplied = true;
                     } else {
@@ -565,8 +565,8 @@ public partial class Demographic : Activator {
                     if (policyApplied) {
                         lines[i].attach(inset);
                         lines[i].format();
-                        linesInModel[i].set(1074221060, new string[] {lines[i].value});
-                        linesInModel[i].remove(1074222098);
+                        linesInModel[i].set(Model.Block.Line.value, new string[] {lines[i].value});
+                        linesInModel[i].remove(Model.Block.Line.evaluator);
                     }
                 }
 
@@ -577,7 +577,7 @@ public partial class Demographic : Activator {
 
             private lornevia.data.model.DataSet createAnnotation() {
                 float[] origin;
-                if (model != null) origin = (float[]) model.get(1074222081).toArray(); else origin = new float[] {};
+                if (model != null) origin = (float[]) model.get(Model.Block.origin).toArray(); else origin = new float[] {};
                 // Origin must have two values in the range 0 to 1; anything else falls back to the
                 // top left corner [0,0].
                 if (origin.Length < 2 || origin[0] < (float) 0 || origin[0] > (float) 1 || origin[1] < (float) 0 || origin[1] > (float) 1) {
@@ -586,7 +586,7 @@ public partial class Demographic : Activator {
                 }
 
                 float[] blockSize;
-                if (model != null) blockSize = (float[]) model.get(1074222082).toArray(); else blockSize = new float[] {};
+                if (model != null) blockSize = (float[]) model.get(Model.Block.size).toArray(); else blockSize = new float[] {};
                 // A size with fewer than two values becomes [1.0, 0.0]; a height outside 0 to 1 is
                 // set to 0, which selects the fixed size font path below.
                 if (blockSize.Length < 2) {
@@ -599,7 +599,7 @@ public partial class Demographic : Activator {
 
                 // Without a model the capacity is -1, which the next check turns into 1; a
                 // negative configured capacity is also replaced by 1.
-                int insetCapacity = model == null ? -1 : model.getIntAt(1074222084, 0, 1);
+                int insetCapacity = model == null ? -1 : model.getIntAt(Model.Block.capacity, 0, 1);
                 if (insetCapacity < 0) {
                     Demographic.logger.error("Value error - block capacity. Using: 1");
                     insetCapacity = 1;
@@ -607,9 +607,9 @@ public partial class Demographic : Activator {
 
                 // The name says reversed, but it is true when the order is "Top" or unset, so
                 // top-ordered blocks take the "Bottom" anchor and the "DOWN" direction below.
-                bool isLineOrderReversed = model != null && com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(model.getStringAt(1074222083, 0, "Top"), "Top");
-                string horizontalJustification = model == null ? "Left" : model.getStringAt(1074222086, 0, "Left");
-                string styleName = model == null ? "#Style.Template" : model.getStringAt(1074222085, 0, "#Style.Template");
+                bool isLineOrderReversed = model != null && com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(model.getStringAt(Model.Block.lineOrder, 0, "Top"), "Top");
+                string horizontalJustification = model == null ? "Left" : model.getStringAt(Model.Block.horizontalJustification, 0, "Left");
+                string styleName = model == null ? "#Style.Template" : model.getStringAt(Model.Block.style, 0, "#Style.Template");
                 lornevia.data.model.DataSet styleLine = Activator.seek(writer.demographic.getModel(), lornevia.data.dicom.Dicom.Text, 1074221056, styleName);
                 if (styleLine == null) Demographic.logger.error("Value error - block line style undefined. Using default.");
                 lornevia.data.model.DataSet line = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Text);
@@ -708,7 +708,7 @@ public partial class Demographic : Activator {
                     if (!incomplete && lines[i].missingAttribute()) incomplete = true;
                 }
 
-                int capacity = model == null ? 1 : model.getIntAt(1074222084, 0, 1);
+                int capacity = model == null ? 1 : model.getIntAt(Model.Block.capacity, 0, 1);
                 // Pads with empty lines up to the block capacity, so a block with capacity 4 and 2
                 // lines yields "a\rb\r\r" and keeps its height.
                 for (; i < capacity; i++) stringBuffer.append('\r');
@@ -896,8 +896,8 @@ public partial class Demographic : Activator {
                 /// </summary>
                 private string[] args() {
                     string[] value;
-                    if (model.contains(1074221060))
-                        value = (string[]) model.get(1074221060).toArray();
+                    if (model.contains(Model.Block.Line.value))
+                        value = (string[]) model.get(Model.Block.Line.value).toArray();
                     else if (model.contains(Model.Block.Line.wsvalue))
                         value = (string[]) model.get(Model.Block.Line.wsvalue).toArray();
                     else
@@ -1142,11 +1142,11 @@ public partial class Demographic : Activator {
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public virtual string noFormat(lornevia.data.model.DataSet line) {
             string ret43;
-            if (line.getStringAt(1074222097, 0, "ReplaceValue") != null) {
-                if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(line.getStringAt(1074222097, 0, "ReplaceValue"), "ReplaceLine"))
-                    ret43 = line.getAt(1074222097, 1, "").ToString();
+            if (line.getStringAt(Model.Block.Line.exceptionPolicy, 0, "ReplaceValue") != null) {
+                if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(line.getStringAt(Model.Block.Line.exceptionPolicy, 0, "ReplaceValue"), "ReplaceLine"))
+                    ret43 = line.getAt(Model.Block.Line.exceptionPolicy, 1, "").ToString();
                 else
-                    ret43 = line.getAt(1074222097, 1, "").ToString();
+                    ret43 = line.getAt(Model.Block.Line.exceptionPolicy, 1, "").ToString();
             } else {
                 Demographic.logger.warn("WARNING: No format and exception policy specified. Default to empty string.");
                 ret43 = "";
@@ -1163,11 +1163,11 @@ public partial class Demographic : Activator {
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public virtual bool applyException(lornevia.data.model.DataSet line, object[] @params, int index) {
             bool ret45;
-            if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(line.getStringAt(1074222097, 0, "ReplaceValue"), "ReplaceLine")) {
-                @params[index] = line.getAt(1074222097, 1, "");
+            if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(line.getStringAt(Model.Block.Line.exceptionPolicy, 0, "ReplaceValue"), "ReplaceLine")) {
+                @params[index] = line.getAt(Model.Block.Line.exceptionPolicy, 1, "");
                 ret45 = true;
             } else {
-                @params[index] = line.getAt(1074222097, 1, "");
+                @params[index] = line.getAt(Model.Block.Line.exceptionPolicy, 1, "");
                 ret45 = false;
             }
 
@@ -1194,7 +1194,7 @@ public partial class Demographic : Activator {
 
         public virtual java.text.MessageFormat getFormatter(lornevia.data.model.DataSet line) {
             // The fallback format is computed on every call, even when the line has a value.
-            return getFormatter(line, line.getStringAt(1074221060, 0, noFormat(line)));
+            return getFormatter(line, line.getStringAt(Model.Block.Line.value, 0, noFormat(line)));
         }
 
 
