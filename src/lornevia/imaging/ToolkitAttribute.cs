@@ -160,18 +160,18 @@ namespace lornevia.imaging {
 			public virtual lornevia.toolkit.Proxy @get(int tag) {
 				switch (tag) {
 					
-					case 1074598147:
+					case ToolkitAttribute.Viewport:
 						return this.view;
 					
-					case 1074598153:
+					case ToolkitAttribute.Geometry:
 						return this.getGeometry();
 					
-					case 1074598154:
+					case ToolkitAttribute.Text:
 						return this.getText();
 					
 					// With no geometric transformer set, falls through to the hub, which also
 					// returns null for this tag.
-					case 1074598150:
+					case ToolkitAttribute.GeometricTransformation:
 						if (( this.kb.gt == null )) {
 							break;
 						}
@@ -221,7 +221,7 @@ namespace lornevia.imaging {
 			public virtual void connect(int type) {
 				switch (type) {
 					
-					case 1074598148:
+					case ToolkitAttribute.Raster:
 						if (( this.kb.filt == null )) {
 							this.view.setRasterInput(this.kb.getRasterInput());
 						}
@@ -231,11 +231,11 @@ namespace lornevia.imaging {
 						
 						return ;
 					
-					case 1074598149:
+					case ToolkitAttribute.Filter2:
 						this.view.setRasterInput(this.kb.filt);
 						return ;
 					
-					case 1074598150:
+					case ToolkitAttribute.GeometricTransformation:
 						this.view.setTransformer(this.kb.gt);
 						// Re-applies the stored size so a newly set transformer gets this
 						// viewport's window size even if it was attached after the size was known.
@@ -250,11 +250,11 @@ namespace lornevia.imaging {
 						}
 						return ;
 					
-					case 1074598151:
+					case ToolkitAttribute.GreyLevelTransformation:
 						this.view.setPixelTransformer(this.kb.gl);
 						return ;
 					
-					case 1074598153:
+					case ToolkitAttribute.Geometry:
 						// Shared overlays are attached only while overlays are visible; the
 						// shutter below is attached regardless.
 						if (( this.kb.visibleOverlay && ( this.kb.geom != null ) )) {
@@ -262,13 +262,13 @@ namespace lornevia.imaging {
 						}
 						return ;
 					
-					case 1074598154:
+					case ToolkitAttribute.Text:
 						if (( this.kb.visibleOverlay && ( this.kb.text != null ) )) {
 							this.getText().addInput(this.kb.text);
 						}
 						return ;
 					
-					case 1074598166:
+					case ToolkitAttribute.DisplayShutter:
 						if (( this.kb.shutter != null )) {
 							this.getGeometry().addInput(this.kb.shutter);
 						}
@@ -284,15 +284,15 @@ namespace lornevia.imaging {
 				// Filter is wired before the raster so that, when a filter exists, the viewport's
 				// raster input is set to the filter and the raster then feeds the filter rather
 				// than the viewport.
-				this.connect(1074598149);
-				this.connect(1074598148);
-				this.connect(1074598153);
-				this.connect(1074598154);
+				this.connect(ToolkitAttribute.Filter2);
+				this.connect(ToolkitAttribute.Raster);
+				this.connect(ToolkitAttribute.Geometry);
+				this.connect(ToolkitAttribute.Text);
 				// The geometric transform is connected after the overlays; connecting it also
 				// pushes the stored window size, device spacing and raster size onto it.
-				this.connect(1074598150);
-				this.connect(1074598151);
-				this.connect(1074598166);
+				this.connect(ToolkitAttribute.GeometricTransformation);
+				this.connect(ToolkitAttribute.GreyLevelTransformation);
+				this.connect(ToolkitAttribute.DisplayShutter);
 			}
 			
 			/// <summary>
@@ -389,35 +389,35 @@ namespace lornevia.imaging {
 			lornevia.toolkit.Proxy a = null;
 			switch (tag) {
 				
-				case 1074598148:
+				case ToolkitAttribute.Raster:
 					a = (lornevia.toolkit.Proxy) this.getRasterInput();
 					break;
 				
-				case 1074598154:
+				case ToolkitAttribute.Text:
 					a = this.text;
 					break;
 				
-				case 1074598153:
+				case ToolkitAttribute.Geometry:
 					a = this.geom;
 					break;
 				
-				case 1074598149:
+				case ToolkitAttribute.Filter2:
 					a = this.filt;
 					break;
 				
-				case 1074598151:
+				case ToolkitAttribute.GreyLevelTransformation:
 					a = this.gl;
 					break;
 				
-				case 1074598166:
+				case ToolkitAttribute.DisplayShutter:
 					a = this.shutter;
 					break;
 				
-				case 1074598150:
+				case ToolkitAttribute.GeometricTransformation:
 					a = this.gt;
 					break;
 				
-				case 1074598147:
+				case ToolkitAttribute.Viewport:
 					return this.sockets.size() > 0;
 				
 			}
@@ -433,14 +433,14 @@ namespace lornevia.imaging {
 			lornevia.toolkit.Proxy a = null;
 			switch (tag) {
 				
-				case 1074598147:
+				case ToolkitAttribute.Viewport:
 					return this.getViewports();
 				
-				case 1074598148:
+				case ToolkitAttribute.Raster:
 					a = (lornevia.toolkit.Proxy) this.getRasterInput();
 					break;
 				
-				case 1074598154:
+				case ToolkitAttribute.Text:
 					if (( this.text == null )) {
 						this.text = lornevia.toolkit.imaging.Text.newInstance(this.connection);
 						d.connect(tag);
@@ -452,7 +452,7 @@ namespace lornevia.imaging {
 				default:
 					switch (tag) {
 						
-						case 1074598153:
+						case ToolkitAttribute.Geometry:
 							if (( this.geom == null )) {
 								this.geom = lornevia.toolkit.imaging.Geometry.newInstance(this.connection);
 								d.connect(tag);
@@ -461,7 +461,7 @@ namespace lornevia.imaging {
 							a = this.geom;
 							break;
 						
-						case 1074598166:
+						case ToolkitAttribute.DisplayShutter:
 							if (( this.shutter == null )) {
 								this.shutter = lornevia.toolkit.imaging.Geometry.newInstance(this.connection);
 								d.connect(tag);
@@ -473,7 +473,7 @@ namespace lornevia.imaging {
 						default:
 							switch (tag) {
 								
-								case 1074598149:
+								case ToolkitAttribute.Filter2:
 									// A new filter takes the current raster as its input before
 									// the viewports switch over to reading from the filter.
 									if (( this.filt == null )) {
@@ -487,11 +487,11 @@ namespace lornevia.imaging {
 									a = this.filt;
 									break;
 								
-								case 1074598150:
+								case ToolkitAttribute.GeometricTransformation:
 									a = this.gt;
 									break;
 								
-								case 1074598151:
+								case ToolkitAttribute.GreyLevelTransformation:
 									a = this.gl;
 									break;
 								
@@ -513,13 +513,13 @@ namespace lornevia.imaging {
 			 lornevia.imaging.ToolkitHub c = this;
 			switch (tag) {
 				
-				case 1074598150:
+				case ToolkitAttribute.GeometricTransformation:
 					this.gt = ((lornevia.toolkit.imaging.GeometricTransformer) value);
 					c.connect(tag);
 					this.changed(tag);
 					return true;
 				
-				case 1074598151:
+				case ToolkitAttribute.GreyLevelTransformation:
 					this.gl = ((lornevia.toolkit.imaging.GreyLevelTransformer) value);
 					c.connect(tag);
 					this.changed(tag);
@@ -562,7 +562,7 @@ namespace lornevia.imaging {
 				}
 				a.view.setRasterBackground(this.backgroundColor);
 				if (raise) {
-					this.changed(1074598147);
+					this.changed(ToolkitAttribute.Viewport);
 				}
 			}
 			return a;
@@ -584,7 +584,7 @@ namespace lornevia.imaging {
 		}
 		
 		public virtual lornevia.toolkit.imaging.GeometricTransformer transformer() {
-			lornevia.toolkit.imaging.GeometricTransformer a = ((lornevia.toolkit.imaging.GeometricTransformer) this.@get(1074598150));
+			lornevia.toolkit.imaging.GeometricTransformer a = ((lornevia.toolkit.imaging.GeometricTransformer) this.@get(ToolkitAttribute.GeometricTransformation));
 			return a;
 		}
 		
@@ -697,7 +697,7 @@ namespace lornevia.imaging {
 				}
 				// changed is raised only when the raster handle changed, not when only the size
 				// changed.
-				this.changed(1074598148);
+				this.changed(ToolkitAttribute.Raster);
 			}
 		}
 		
@@ -723,7 +723,7 @@ namespace lornevia.imaging {
 					this.sockets.@remove(cookie);
 				}
 			}
-			this.changed(1074598147);
+			this.changed(ToolkitAttribute.Viewport);
 		}
 		
 		public virtual void setDevicePixelSpacing(lornevia.toolkit.Proxy cookie, java.awt.geom.Point2D devicePixelSpacing) {
