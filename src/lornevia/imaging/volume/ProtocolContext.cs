@@ -284,7 +284,7 @@ namespace lornevia.imaging.volume
 								}
 							}
 						}
-						result.setAt(1074221062, i, (DataSet)images[i]);
+						result.setAt(imageNodeSequence, i, (DataSet)images[i]);
 					}
 					{
 						// The sentry limits the view's domain to the node types accepted by
@@ -313,13 +313,13 @@ namespace lornevia.imaging.volume
 				int i = 0;
 				// Appending at sizeOf keeps existing images in order. An empty sequence starts at
 				// index 0.
-				if(view.contains(1074221062)) {
-					i = view.sizeOf(1074221062);
+				if(view.contains(imageNodeSequence)) {
+					i = view.sizeOf(imageNodeSequence);
 				}
 				if(add) {
-					view.setAt(1074221062, i, (DataSet)image);
+					view.setAt(imageNodeSequence, i, (DataSet)image);
 				} else {
-					view.remove(1074221062, (DataSet)image);
+					view.remove(imageNodeSequence, (DataSet)image);
 				}
 			}
 		}
@@ -535,7 +535,7 @@ namespace lornevia.imaging.volume
 						// Only changes to render, volume, tissue, image sequence and name tags
 						// trigger a notification, and a notification is raised once per matching
 						// change in the event, not once per event.
-						if(change.tag() == 537350401 || change.tag() == 537350403 || change.tag() == 537350757 || change.tag() == 1074221062 || change.tag() == 1074221056) {
+						if(change.tag() == 537350401 || change.tag() == 537350403 || change.tag() == 537350757 || change.tag() == imageNodeSequence || change.tag() == 1074221056) {
 							this.owner.raise(((DataSentry)source).origin());
 						}
 					}

@@ -223,7 +223,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				string seriesView = null;
 				if (this.port(SOURCE).pin(pinName) != null)
 					seriesView = (string) port(SOURCE).pin(pinName).wire();
@@ -310,7 +310,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -348,7 +348,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -379,7 +379,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -423,7 +423,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -457,7 +457,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -488,7 +488,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -1886,7 +1886,7 @@ namespace lornevia.imaging.volume
 							// When a series instance changes, its pin name changes too. A full
 							// disconnect followed by a connect rebinds every series to the pins of
 							// its new name.
-							case 537350471:  // volume.Series.seriesInstance
+							case Render.Series.instance:  // volume.Series.seriesInstance
 								DataSet image = ((DataSentry) source).getDataSet();
 								renderer.disconnect(image);
 								renderer.connect(image);
