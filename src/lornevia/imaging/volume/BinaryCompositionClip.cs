@@ -118,15 +118,15 @@ namespace lornevia.imaging.volume
         /// </summary>
         public override void initializeDispatcher()
         {
-            if(this.ib == null)
+            if(this.eventDispatcher == null)
             {
-                this.ib = new Dispatcher(this.factory());
-                this.ib.addListener("volume:BinaryCompositionClip", 537350800, this.updateOperatorA);
-                this.ib.addListener("volume:BinaryCompositionClip", 537350801, this.updateOperatorB);
-                this.ib.addListener("volume:BinaryCompositionClip", 537350802, this.updateOperation);
-                this.ib.addListener("volume:BinaryCompositionClip", 537350803, this.updateExtents);
-                this.ib.addListener("volume:Series", 2, this.updateStackTransform);
-                this.ib.addListener("volume:Series", 3, this.updateStackTransform);
+                this.eventDispatcher = new Dispatcher(this.factory());
+                this.eventDispatcher.addListener("volume:BinaryCompositionClip", 537350800, this.updateOperatorA);
+                this.eventDispatcher.addListener("volume:BinaryCompositionClip", 537350801, this.updateOperatorB);
+                this.eventDispatcher.addListener("volume:BinaryCompositionClip", 537350802, this.updateOperation);
+                this.eventDispatcher.addListener("volume:BinaryCompositionClip", 537350803, this.updateExtents);
+                this.eventDispatcher.addListener("volume:Series", 2, this.updateStackTransform);
+                this.eventDispatcher.addListener("volume:Series", 3, this.updateStackTransform);
             }
         }
 

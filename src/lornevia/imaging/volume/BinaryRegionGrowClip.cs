@@ -162,26 +162,26 @@ namespace lornevia.imaging.volume
 		public override void initializeDispatcher()
 		{
 			// Listeners are registered once; a later call keeps the existing dispatcher.
-			if (this.ib == null)
+			if (this.eventDispatcher == null)
 			{
-				this.ib = new Dispatcher(this.factory());
-				this.ib.addListener("volume:BinaryRegionGrowClip", 537350880, this.updateThreshold);
-				this.ib.addListener("volume:BinaryRegionGrowClip", 537350882, this.updateInclusiveSeeds);
-				this.ib.addListener("volume:BinaryRegionGrowClip", 537350883, this.updateExclusiveSeeds);
-				this.ib.addListener("volume:BinaryRegionGrowClip", 537350881, this.updateTolerance);
-				this.ib.addListener("volume:BinaryRegionGrowClip", 537350884, this.updateBridgeThickness);
-				this.ib.addListener("volume:BinaryRegionGrowClip", 537350885, this.updateDilationMagnitude);
-				this.ib.addListener("volume:BinaryRegionGrowClip", 537350886, this.updateHoleFilling);
-				this.ib.addListener("volume:BinaryRegionGrowClip", 537350887, this.updateBinaryInput);
+				this.eventDispatcher = new Dispatcher(this.factory());
+				this.eventDispatcher.addListener("volume:BinaryRegionGrowClip", 537350880, this.updateThreshold);
+				this.eventDispatcher.addListener("volume:BinaryRegionGrowClip", 537350882, this.updateInclusiveSeeds);
+				this.eventDispatcher.addListener("volume:BinaryRegionGrowClip", 537350883, this.updateExclusiveSeeds);
+				this.eventDispatcher.addListener("volume:BinaryRegionGrowClip", 537350881, this.updateTolerance);
+				this.eventDispatcher.addListener("volume:BinaryRegionGrowClip", 537350884, this.updateBridgeThickness);
+				this.eventDispatcher.addListener("volume:BinaryRegionGrowClip", 537350885, this.updateDilationMagnitude);
+				this.eventDispatcher.addListener("volume:BinaryRegionGrowClip", 537350886, this.updateHoleFilling);
+				this.eventDispatcher.addListener("volume:BinaryRegionGrowClip", 537350887, this.updateBinaryInput);
 				// Series tags 2 and 3 rebuild the seeds, because seed points are mapped into stack
 				// space with the series transform.
-				this.ib.addListener("volume:Series", 2, this.updateStackTransform);
-				this.ib.addListener("volume:Series", 3, this.updateStackTransform);
+				this.eventDispatcher.addListener("volume:Series", 2, this.updateStackTransform);
+				this.eventDispatcher.addListener("volume:Series", 3, this.updateStackTransform);
 				// Series tags 6, 7 and 8 rebuild the threshold window, which depends on the pixel
 				// rescale.
-				this.ib.addListener("volume:Series", 6, this.updatePixelRescale);
-				this.ib.addListener("volume:Series", 7, this.updatePixelRescale);
-				this.ib.addListener("volume:Series", 8, this.updatePixelRescale);
+				this.eventDispatcher.addListener("volume:Series", 6, this.updatePixelRescale);
+				this.eventDispatcher.addListener("volume:Series", 7, this.updatePixelRescale);
+				this.eventDispatcher.addListener("volume:Series", 8, this.updatePixelRescale);
 			}
 		}
 		

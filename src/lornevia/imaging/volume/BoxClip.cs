@@ -123,14 +123,14 @@ namespace lornevia.imaging.volume
 
 		public override void initializeDispatcher()
 		{
-			if (this.ib == null)
+			if (this.eventDispatcher == null)
 			{
-				this.ib = new Dispatcher(this.factory());
+				this.eventDispatcher = new Dispatcher(this.factory());
 				// Extents are recomputed when the box's own extents attribute changes or when
 				// series attributes 2 or 3 change.
-				this.ib.addListener("volume:BoxClip", 537350725, this.updateExtents);
-				this.ib.addListener("volume:Series", 2, this.updateExtents);
-				this.ib.addListener("volume:Series", 3, this.updateExtents);
+				this.eventDispatcher.addListener("volume:BoxClip", 537350725, this.updateExtents);
+				this.eventDispatcher.addListener("volume:Series", 2, this.updateExtents);
+				this.eventDispatcher.addListener("volume:Series", 3, this.updateExtents);
 			}
 		}
 	}

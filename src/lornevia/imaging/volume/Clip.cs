@@ -8,7 +8,7 @@ namespace lornevia.imaging.volume
 	{
 		private lornevia.imaging.volume.Clipping owner;
 		private bool disposed = false;
-		public lornevia.imaging.volume.Dispatcher ib = null;
+		public lornevia.imaging.volume.Dispatcher eventDispatcher = null;
 
 		public Clip(lornevia.imaging.volume.Clipping clipping)
 		{
@@ -18,12 +18,12 @@ namespace lornevia.imaging.volume
 		public virtual void dispose()
 		{
 			// The flag makes a repeated dispose harmless. This removes the host-name and series listeners
-			// and assumes sync ran first, because ib is still null until then.
+			// and assumes sync ran first, because eventDispatcher is still null until then.
 			if (!this.disposed)
 			{
 				this.disposed = true;
-				this.owner.dispatcher().removeListener(this.owner.getHostName(), this.ib.listenerHub);
-				this.owner.dispatcher().removeListener("volume:Series", this.ib.listenerHub);
+				this.owner.dispatcher().removeListener(this.owner.getHostName(), this.eventDispatcher.listenerHub);
+				this.owner.dispatcher().removeListener("volume:Series", this.eventDispatcher.listenerHub);
 			}
 		}
 
@@ -32,16 +32,16 @@ namespace lornevia.imaging.volume
 			// The dispatcher must be built before its listener hub is registered with the owner;
 			// after that it listens for both the owner's host name and series events.
 			this.initializeDispatcher();
-			this.owner.dispatcher().addListener(this.owner.getHostName(), this.ib.listenerHub);
-			this.owner.dispatcher().addListener("volume:Series", this.ib.listenerHub);
+			this.owner.dispatcher().addListener(this.owner.getHostName(), this.eventDispatcher.listenerHub);
+			this.owner.dispatcher().addListener("volume:Series", this.eventDispatcher.listenerHub);
 			// Listeners are invoked with the owner's sensors right away, so they start from the
 			// current state.
-			this.ib.invokeListeners(this.owner.sentry(), this.owner.getAspectSensors(), this.owner.getAttributeSensors());
+			this.eventDispatcher.invokeListeners(this.owner.sentry(), this.owner.getAspectSensors(), this.owner.getAttributeSensors());
 		}
 
 		public virtual lornevia.imaging.volume.Dispatcher dispatcher()
 		{
-			return this.ib;
+			return this.eventDispatcher;
 		}
 
 		public virtual lornevia.imaging.volume.Clipping clipping()

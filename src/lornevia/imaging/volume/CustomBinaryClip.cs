@@ -70,11 +70,11 @@ public class CustomBinaryClip : Clip
     public override void  initializeDispatcher()
     {
         // The dispatcher and its single listener are created only once; later calls do nothing.
-        if (null == this.ib)
+        if (null == this.eventDispatcher)
         {
-            this.ib = new Dispatcher(this.factory());
+            this.eventDispatcher = new Dispatcher(this.factory());
 
-            this.ib.addListener(CustomBinaryClipping.hostName, 
+            this.eventDispatcher.addListener(CustomBinaryClipping.hostName, 
                                 2, 
                                 this.updateBinaryVolume);
         }

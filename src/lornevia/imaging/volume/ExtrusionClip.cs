@@ -133,18 +133,18 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 	    public override  void initializeDispatcher()
 	    {
-			if (null == ib)
+			if (null == eventDispatcher)
 			{
-				ib = new Dispatcher(factory());
+				eventDispatcher = new Dispatcher(factory());
 				
 				// Extents and operand-list changes on the clip entity are routed by tag. Series
 				// tags 2 and 3 rebuild everything, because both outline placement and extents
 				// depend on the series stack transform.
-				ib.addListener(ExtrusionClipping.hostName, 537350722, updateExtents);
-		        ib.addListener(ExtrusionClipping.hostName, 537350721, updateOperandList);
+				eventDispatcher.addListener(ExtrusionClipping.hostName, 537350722, updateExtents);
+		        eventDispatcher.addListener(ExtrusionClipping.hostName, 537350721, updateOperandList);
 
-				ib.addListener("volume:Series", 2, updateStackTransform);
-				ib.addListener("volume:Series", 3, updateStackTransform);
+				eventDispatcher.addListener("volume:Series", 2, updateStackTransform);
+				eventDispatcher.addListener("volume:Series", 3, updateStackTransform);
 			}
 	    }
 		

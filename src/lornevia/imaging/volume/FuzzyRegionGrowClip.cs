@@ -51,27 +51,27 @@ namespace lornevia.imaging.volume {
         /// </summary>
         [JavaFlags(4)]
         public override void initializeDispatcher() {
-            if (this.ib == null) {
-                this.ib = new Dispatcher(this.factory());
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350848, this.updateSeeds);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350849, this.updateMaximumSize);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350850, this.updateDistanceWeightType);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350851, this.updatePathLengthWeight);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350852, this.updateEuclideanWeight);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350853, this.updateMinimumDensity);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350854, this.updateMinimumMembership);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350855, this.updateMembershipThreshold);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350856, this.updateDilationMagnitude);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350857, this.updateInterpolation);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350858, this.updateOpacityMap);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350860, this.updateOpacityMap);
-                this.ib.addListener("volume:FuzzyRegionGrowClip", 537350859, this.updateComputable);
-                this.ib.addListener("volume:Series", 2, this.updateStackTransform);
-                this.ib.addListener("volume:Series", 3, this.updateStackTransform);
-                this.ib.addListener("volume:Series", 11, this.updateExtents);
-                this.ib.addListener("volume:Series", 6, this.updatePixelRescale);
-                this.ib.addListener("volume:Series", 7, this.updatePixelRescale);
-                this.ib.addListener("volume:Series", 8, this.updatePixelRescale);
+            if (this.eventDispatcher == null) {
+                this.eventDispatcher = new Dispatcher(this.factory());
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350848, this.updateSeeds);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350849, this.updateMaximumSize);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350850, this.updateDistanceWeightType);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350851, this.updatePathLengthWeight);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350852, this.updateEuclideanWeight);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350853, this.updateMinimumDensity);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350854, this.updateMinimumMembership);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350855, this.updateMembershipThreshold);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350856, this.updateDilationMagnitude);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350857, this.updateInterpolation);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350858, this.updateOpacityMap);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350860, this.updateOpacityMap);
+                this.eventDispatcher.addListener("volume:FuzzyRegionGrowClip", 537350859, this.updateComputable);
+                this.eventDispatcher.addListener("volume:Series", 2, this.updateStackTransform);
+                this.eventDispatcher.addListener("volume:Series", 3, this.updateStackTransform);
+                this.eventDispatcher.addListener("volume:Series", 11, this.updateExtents);
+                this.eventDispatcher.addListener("volume:Series", 6, this.updatePixelRescale);
+                this.eventDispatcher.addListener("volume:Series", 7, this.updatePixelRescale);
+                this.eventDispatcher.addListener("volume:Series", 8, this.updatePixelRescale);
             }
         }
         

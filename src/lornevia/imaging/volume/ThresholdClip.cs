@@ -134,14 +134,14 @@ namespace lornevia.imaging.volume
 
 		public override void initializeDispatcher()
 		{
-			if (ib == null)
+			if (eventDispatcher == null)
 			{
-				ib = new Dispatcher(factory());
-				ib.addListener("volume:ThresholdClip", 537350864, updateDensityRange);
-				ib.addListener("volume:ThresholdClip", 537350865, updateInterpolation);
-				ib.addListener("volume:Series", 6, updatePixelRescale);
-				ib.addListener("volume:Series", 7, updatePixelRescale);
-				ib.addListener("volume:Series", 8, updatePixelRescale);
+				eventDispatcher = new Dispatcher(factory());
+				eventDispatcher.addListener("volume:ThresholdClip", 537350864, updateDensityRange);
+				eventDispatcher.addListener("volume:ThresholdClip", 537350865, updateInterpolation);
+				eventDispatcher.addListener("volume:Series", 6, updatePixelRescale);
+				eventDispatcher.addListener("volume:Series", 7, updatePixelRescale);
+				eventDispatcher.addListener("volume:Series", 8, updatePixelRescale);
 			}
 		}
 

@@ -66,17 +66,17 @@ namespace lornevia.imaging.volume
 
 		public override void initializeDispatcher()
 		{
-			if (ib == null)
+			if (eventDispatcher == null)
 			{
-				ib = new Dispatcher(factory());
+				eventDispatcher = new Dispatcher(factory());
 				// Changes to position, axis, extent and type each recompute the clip. Changes to
 				// the series transform redo both position and orientation.
-				ib.addListener("volume:WedgeClip", 537350723, updatePosition);
-				ib.addListener("volume:WedgeClip", 537350724, updateOrientation);
-				ib.addListener("volume:WedgeClip", 537350725, updateOrientation);
-				ib.addListener("volume:WedgeClip", 537350726, updateOrientation);
-				ib.addListener("volume:Series", 2, updateStackTransform);
-				ib.addListener("volume:Series", 3, updateStackTransform);
+				eventDispatcher.addListener("volume:WedgeClip", 537350723, updatePosition);
+				eventDispatcher.addListener("volume:WedgeClip", 537350724, updateOrientation);
+				eventDispatcher.addListener("volume:WedgeClip", 537350725, updateOrientation);
+				eventDispatcher.addListener("volume:WedgeClip", 537350726, updateOrientation);
+				eventDispatcher.addListener("volume:Series", 2, updateStackTransform);
+				eventDispatcher.addListener("volume:Series", 3, updateStackTransform);
 			}
 		}
 
