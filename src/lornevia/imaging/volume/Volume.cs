@@ -18,7 +18,7 @@ namespace lornevia.imaging.volume
 		public static readonly int[] aspectSensors = new int[] { 537526272, 537526273 };
 		public AspectList classificationList = null;
 		private bool disposed = false;
-		public Dispatcher kq = null;
+		public Dispatcher eventDispatcher = null;
 		private readonly StateChangeListener updateClassificationList;
 		private readonly StateChangeListener saveVolume;
 		private readonly AspectList.Listener classificationListSink;
@@ -59,7 +59,7 @@ namespace lornevia.imaging.volume
 			classificationList.addListener(classificationListSink);
 			this.initializeDispatcher();
 			// Fires every sensor once so listeners reflect the initial attribute state.
-			this.kq.invokeListeners(sentry(), aspectSensors, attributeSensors);
+			this.eventDispatcher.invokeListeners(sentry(), aspectSensors, attributeSensors);
 		}
 		
 		public override void dispose()
@@ -68,8 +68,8 @@ namespace lornevia.imaging.volume
 			{
 				this.disposed = true;
 				base.dispose();
-				this.kq.clear();
-				this.kq.removeSentry(this.sentry());
+				this.eventDispatcher.clear();
+				this.eventDispatcher.removeSentry(this.sentry());
 				// Passing null makes setSeries look up a fallback through findSeries rather than
 				// always clearing the series.
 				this.setSeries(null);
@@ -84,18 +84,18 @@ namespace lornevia.imaging.volume
 		
 		public virtual Dispatcher dispatcher()
 		{
-			Dispatcher dispatcher = this.kq;
+			Dispatcher dispatcher = this.eventDispatcher;
 			return dispatcher;
 		}
 		
 		public virtual void initializeDispatcher()
 		{
-			if (this.kq == null)
+			if (this.eventDispatcher == null)
 			{
-				this.kq = new Dispatcher(this.factory());
-				this.kq.addSentry(this.sentry());
-				this.kq.addListener(hostName, 537350757, updateClassificationList);
-				this.kq.addListener(hostName, 537350765, saveVolume);
+				this.eventDispatcher = new Dispatcher(this.factory());
+				this.eventDispatcher.addSentry(this.sentry());
+				this.eventDispatcher.addListener(hostName, 537350757, updateClassificationList);
+				this.eventDispatcher.addListener(hostName, 537350765, saveVolume);
 			}
 		}
 		
@@ -115,10 +115,10 @@ namespace lornevia.imaging.volume
 				this.connectDataPipes(true);
 				this.setDataPipeAttributes();
 				// Replays volume and series attributes so the new pipes pick up current settings.
-				this.kq.invokeListeners(this.sentry(), aspectSensors, attributeSensors);
+				this.eventDispatcher.invokeListeners(this.sentry(), aspectSensors, attributeSensors);
 				if (this.series() != null)
 				{
-					this.kq.invokeListeners(this.series().sentry(), Series.aspectSensors, Series.attributeSensors);
+					this.eventDispatcher.invokeListeners(this.series().sentry(), Series.aspectSensors, Series.attributeSensors);
 				}
 			}
 		}
@@ -131,7 +131,7 @@ namespace lornevia.imaging.volume
 			if (this.volRenderConnections == 0)
 			{
 				this.cleanVolumeRender();
-				this.kq.invokeListeners(this.sentry(), aspectSensors, attributeSensors);
+				this.eventDispatcher.invokeListeners(this.sentry(), aspectSensors, attributeSensors);
 			}
 		}
 		
@@ -200,13 +200,13 @@ namespace lornevia.imaging.volume
 			if (this.series() != null)
 			{
 				this.connectDataPipes(false);
-				this.series().dispatcher().removeListener("volume:Series", this.kq.listenerHub);
+				this.series().dispatcher().removeListener("volume:Series", this.eventDispatcher.listenerHub);
 			}
 			this.assignSeries(series);
 			if (series != null)
 			{
 				this.connectDataPipes(true);
-				series.dispatcher().addListener("volume:Series", this.kq.listenerHub);
+				series.dispatcher().addListener("volume:Series", this.eventDispatcher.listenerHub);
 			}
 			
 			// Classifications and clippings must follow the same series as the pipes.
@@ -218,7 +218,7 @@ namespace lornevia.imaging.volume
 			this.setSeriesForClippings(series);
 			if (series != null)
 			{
-				this.kq.invokeListeners(series.sentry(), Series.aspectSensors, Series.attributeSensors);
+				this.eventDispatcher.invokeListeners(series.sentry(), Series.aspectSensors, Series.attributeSensors);
 			}
 			// Slot 7 always mirrors the series host, or null when no series remains.
 			this.set(7, (object)(series == null ? null : series.host()));
