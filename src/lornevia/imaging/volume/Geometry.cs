@@ -31,7 +31,7 @@ namespace lornevia.imaging.volume
         };
 
         private bool disposed;
-        private Dispatcher iz;
+        private Dispatcher eventDispatcher;
         private readonly StateChangeListener basePlaneChanged;
 
         [JavaFlags(0)]
@@ -39,7 +39,7 @@ namespace lornevia.imaging.volume
             : base(host, factory)
         {
             this.disposed = false;
-            this.iz = null;
+            this.eventDispatcher = null;
 
             this.basePlaneChanged = new BasePlaneListener(this);
 
@@ -57,13 +57,13 @@ namespace lornevia.imaging.volume
             // away then replaces those defaults with values from a base plane, if one is already
             // present.
             this.initializeDispatcher();
-            this.iz.invokeListeners( this.sentry(), Geometry.aspectSensors, Geometry.attributeSensors );
+            this.eventDispatcher.invokeListeners( this.sentry(), Geometry.aspectSensors, Geometry.attributeSensors );
         }
 
         [JavaFlags(4)]
         public override void  dispose()
         {
-            // Dispose runs only once. Later calls do nothing, so iz is never cleared twice.
+            // Dispose runs only once. Later calls do nothing, so eventDispatcher is never cleared twice.
             if(!disposed)
             {
                 disposed = true;
@@ -73,8 +73,8 @@ namespace lornevia.imaging.volume
                 try
                 {
                     base.dispose();
-                    this.iz.clear();
-                    this.iz.removeSentry( this.sentry() );
+                    this.eventDispatcher.clear();
+                    this.eventDispatcher.removeSentry( this.sentry() );
                     this.@remove( 0 );
                     this.@remove( 1 );
                 } finally {
@@ -94,7 +94,7 @@ namespace lornevia.imaging.volume
         [JavaFlags(0)]
         public virtual Dispatcher dispatcher()
         {
-            Dispatcher dispatcher = this.iz;
+            Dispatcher dispatcher = this.eventDispatcher;
             return dispatcher;
         }
 
@@ -102,16 +102,16 @@ namespace lornevia.imaging.volume
         {
             // The dispatcher is created only once. A repeated call would otherwise register every
             // listener a second time.
-            if(this.iz == null)
+            if(this.eventDispatcher == null)
             {
-                this.iz = new Dispatcher(this.factory());
-                this.iz.addSentry(this.sentry());
+                this.eventDispatcher = new Dispatcher(this.factory());
+                this.eventDispatcher.addSentry(this.sentry());
                 // Base plane changes and changes to its three vector attributes all route to the
                 // same listener, which recomputes translation and orientation together.
-                this.iz.addListener("volume:Geometry", 537350408, this.basePlaneChanged);
-                this.iz.addListener("volume:Geometry", 537350423, this.basePlaneChanged);
-                this.iz.addListener("volume:Geometry", 537350422, this.basePlaneChanged);
-                this.iz.addListener("volume:Geometry", 537350424, this.basePlaneChanged);
+                this.eventDispatcher.addListener("volume:Geometry", 537350408, this.basePlaneChanged);
+                this.eventDispatcher.addListener("volume:Geometry", 537350423, this.basePlaneChanged);
+                this.eventDispatcher.addListener("volume:Geometry", 537350422, this.basePlaneChanged);
+                this.eventDispatcher.addListener("volume:Geometry", 537350424, this.basePlaneChanged);
             }
         }
 
