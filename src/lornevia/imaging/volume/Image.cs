@@ -52,7 +52,7 @@ namespace lornevia.imaging.volume
             // current sensor state once so every listener starts in sync.
             initializeDispatcher();
 
-            jf.invokeListeners(sentry(), Image.aspectSensors, Image.attributeSensors);
+            eventDispatcher.invokeListeners(sentry(), Image.aspectSensors, Image.attributeSensors);
         }
 
         /// <summary>
@@ -109,8 +109,8 @@ namespace lornevia.imaging.volume
 
                     jd.setSeries(null);
 
-                    jf.clear();
-                    jf.removeSentry(sentry());
+                    eventDispatcher.clear();
+                    eventDispatcher.removeSentry(sentry());
                 }
                 finally
                 {
@@ -184,7 +184,7 @@ namespace lornevia.imaging.volume
 
         public virtual Dispatcher dispatcher()
         {
-            return jf;
+            return eventDispatcher;
         }
 
         public override DataSentry initSentry()
@@ -194,33 +194,33 @@ namespace lornevia.imaging.volume
 
         private void initializeDispatcher()
         {
-            if(jf == null)
+            if(eventDispatcher == null)
             {
-                jf = new Dispatcher(factory());
-                jf.addSentry(sentry());
+                eventDispatcher = new Dispatcher(factory());
+                eventDispatcher.addSentry(sentry());
                 // These tags drive orientation, raster size, scaling, geometry and list updates;
                 // orientation listens to both geometry and host tags so either side triggers a
                 // recompute.
-                jf.addListener(hostName, 537350473, updateEngineType);
-                jf.addListener("volume:Geometry", 1, updateImageOrientation);
-                jf.addListener("volume:Geometry", 0, updateImageOrientation);
-                jf.addListener(hostName, 2621488, updateImageOrientation);
-                jf.addListener(hostName, 2621456, updateImageOrientation);
-                jf.addListener(hostName, 2621457, updateImageOrientation);
-                jf.addListener(hostName, 30, updateImageOrientation);
-                jf.addListener(hostName, 31, updateImageOrientation);
-                jf.addListener(hostName, 32, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 537350473, updateEngineType);
+                eventDispatcher.addListener("volume:Geometry", 1, updateImageOrientation);
+                eventDispatcher.addListener("volume:Geometry", 0, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 2621488, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 2621456, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 2621457, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 30, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 31, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 32, updateImageOrientation);
 
-                jf.addListener(hostName, 2621488, updateRasterProperties);
-                jf.addListener("volume:Geometry", 537350407, updateRasterProperties);
+                eventDispatcher.addListener(hostName, 2621488, updateRasterProperties);
+                eventDispatcher.addListener("volume:Geometry", 537350407, updateRasterProperties);
 
-                jf.addListener("volume:Series", 14, updateScalarMultiplier);
+                eventDispatcher.addListener("volume:Series", 14, updateScalarMultiplier);
 
-                jf.addListener(hostName, 537350402, updateGeometry);
-                jf.addListener(hostName, 537350400, updateSeriesList);
-                jf.addListener(hostName, 537350403, updateVolumeList);
-                jf.addListener("volume:Series", 537350471, updateSeriesInstance);
-                jf.addListener("volume:Volume", 537350471, updateSeriesInstance);
+                eventDispatcher.addListener(hostName, 537350402, updateGeometry);
+                eventDispatcher.addListener(hostName, 537350400, updateSeriesList);
+                eventDispatcher.addListener(hostName, 537350403, updateVolumeList);
+                eventDispatcher.addListener("volume:Series", 537350471, updateSeriesInstance);
+                eventDispatcher.addListener("volume:Volume", 537350471, updateSeriesInstance);
             }
         }
 
@@ -336,14 +336,14 @@ namespace lornevia.imaging.volume
             {
                 if(this.inputSeries != null)
                 {
-                    jf.removeListener("volume:Series", 26, updateInput);
+                    eventDispatcher.removeListener("volume:Series", 26, updateInput);
                 }
 
                 this.inputSeries = inputSeries;
 
                 if(inputSeries != null)
                 {
-                    jf.addListener("volume:Series", 26, updateInput);
+                    eventDispatcher.addListener("volume:Series", 26, updateInput);
                     updateInput.occurred(inputSeries, null);
                 }
             }
@@ -1027,7 +1027,7 @@ namespace lornevia.imaging.volume
         private readonly AspectList jc;
         private readonly StackTransform jd;
         private Geometry je = null;
-        private Dispatcher jf = null;
+        private Dispatcher eventDispatcher = null;
         private bool disposed = false;
 
         public Interposer interposer = null;
