@@ -101,7 +101,7 @@ namespace lornevia.imaging.volume {
 		/// Distributes messages to delegates registered for those
 		/// messages.
 		/// </summary>
-		private Dispatcher hx = null;
+		private Dispatcher eventDispatcher = null;
 
 		/// <summary>
 		/// Updates the vertices of the volume and the double representation
@@ -242,7 +242,7 @@ namespace lornevia.imaging.volume {
 			m.initializeDispatcher();
 			// All listeners fire once here so luts, clipping and constrainers pick up whatever
 			// state the host already holds.
-			hx.invokeListeners(sentry(), aspectSensors, attributeSensors);
+			eventDispatcher.invokeListeners(sentry(), aspectSensors, attributeSensors);
 		}
 
 		/// <summary>
@@ -257,15 +257,15 @@ namespace lornevia.imaging.volume {
 					base.dispose();
 					// Slots 0 and 1 hold the quality and agility classifiers as set in the
 					// constructor. setSeries(null) runs before the dispatcher is cleared because
-					// it still uses hx to detach from the series and propagates null to the
+					// it still uses eventDispatcher to detach from the series and propagates null to the
 					// clippings.
 					this.remove(0);
 					this.remove(1);
 					setSeries(null);
 					// The dispatcher stays allocated after disposal, so dispatcher() keeps
 					// returning the same instance.
-					hx.clear();
-					hx.removeSentry(sentry());
+					eventDispatcher.clear();
+					eventDispatcher.removeSentry(sentry());
 				} finally {
 					host().endUpdate();
 				}
@@ -276,7 +276,7 @@ namespace lornevia.imaging.volume {
 		/// Returns the message dispatcher.
 		/// </summary>
 		public virtual Dispatcher dispatcher() {
-			Dispatcher result = hx;
+			Dispatcher result = eventDispatcher;
 			return result;
 		}
 
@@ -286,26 +286,26 @@ namespace lornevia.imaging.volume {
 		private void initializeDispatcher() {
 			// The guard makes repeated calls harmless and prevents duplicate listener
 			// registration.
-			if (hx == null) {
-				hx = new Dispatcher(factory());
-				hx.addSentry(sentry());
-				hx.addListener(hostName, TAG_VERTICES, updateVertices);
-				hx.addListener(hostName, TAG_RED, updateRedMap);
-				hx.addListener(hostName, TAG_GREEN, updateGreenMap);
-				hx.addListener(hostName, TAG_BLUE, updateBlueMap);
-				hx.addListener(hostName, TAG_OPACITY, updateOpacityMap);
-				hx.addListener(hostName, TAG_BOX_CLIPPING, updateBoxClipping);
-				hx.addListener(hostName, TAG_WEDGE_CLIPPING, updateWedgeClipping);
-				hx.addListener(hostName, TAG_BINARY_CLIPPING, updateBinaryClipping);
+			if (eventDispatcher == null) {
+				eventDispatcher = new Dispatcher(factory());
+				eventDispatcher.addSentry(sentry());
+				eventDispatcher.addListener(hostName, TAG_VERTICES, updateVertices);
+				eventDispatcher.addListener(hostName, TAG_RED, updateRedMap);
+				eventDispatcher.addListener(hostName, TAG_GREEN, updateGreenMap);
+				eventDispatcher.addListener(hostName, TAG_BLUE, updateBlueMap);
+				eventDispatcher.addListener(hostName, TAG_OPACITY, updateOpacityMap);
+				eventDispatcher.addListener(hostName, TAG_BOX_CLIPPING, updateBoxClipping);
+				eventDispatcher.addListener(hostName, TAG_WEDGE_CLIPPING, updateWedgeClipping);
+				eventDispatcher.addListener(hostName, TAG_BINARY_CLIPPING, updateBinaryClipping);
 				// Any change to series offset, slope or minimum rebuilds every lut through
 				// updatePixelRescale.
-				hx.addListener(seriesHostName, SERIES_TAG_INTENSITY_OFFSET, updatePixelRescale);
-				hx.addListener(seriesHostName, SERIES_TAG_INTENSITY_SLOPE, updatePixelRescale);
-				hx.addListener(seriesHostName, SERIES_TAG_INTENSITY_MIN, updatePixelRescale);
-				hx.addListener(boxClipHostName, BOX_TAG_FULL_SCALE, updateLim3);
-				hx.addListener(boxClipHostName, BOX_TAG_BOX_SCALE, updateLim3);
-				hx.addListener(wedgeClipHostName, WEDGE_TAG_CLIP_INSIDE, updateVf);
-				hx.addListener(wedgeClipHostName, WEDGE_TAG_CLIP_OUTSIDE, updateVf);
+				eventDispatcher.addListener(seriesHostName, SERIES_TAG_INTENSITY_OFFSET, updatePixelRescale);
+				eventDispatcher.addListener(seriesHostName, SERIES_TAG_INTENSITY_SLOPE, updatePixelRescale);
+				eventDispatcher.addListener(seriesHostName, SERIES_TAG_INTENSITY_MIN, updatePixelRescale);
+				eventDispatcher.addListener(boxClipHostName, BOX_TAG_FULL_SCALE, updateLim3);
+				eventDispatcher.addListener(boxClipHostName, BOX_TAG_BOX_SCALE, updateLim3);
+				eventDispatcher.addListener(wedgeClipHostName, WEDGE_TAG_CLIP_INSIDE, updateVf);
+				eventDispatcher.addListener(wedgeClipHostName, WEDGE_TAG_CLIP_OUTSIDE, updateVf);
 			}
 		}
 
@@ -387,12 +387,12 @@ namespace lornevia.imaging.volume {
 			// from only one series reach this classification.
 			if (_series != null) {
 				_series.dispatcher().removeListener(seriesHostName,
-						hx.listenerHub);
+						eventDispatcher.listenerHub);
 			}
 			_series = series;
 			if (_series != null) {
 				_series.dispatcher().addListener(seriesHostName,
-						hx.listenerHub);
+						eventDispatcher.listenerHub);
 			}
 			// Each attached clipping follows the same series as this classification, including
 			// null on detach.
@@ -408,7 +408,7 @@ namespace lornevia.imaging.volume {
 			// Replaying the series sensors runs updatePixelRescale, which rebuilds the luts
 			// against the new series rescale.
 			if (_series != null) {
-				hx.invokeListeners(_series.sentry(), volume.Series.aspectSensors,
+				eventDispatcher.invokeListeners(_series.sentry(), volume.Series.aspectSensors,
 						volume.Series.attributeSensors);
 			}
 			set(2, (_series == null ? null : _series.host()));
@@ -754,7 +754,7 @@ namespace lornevia.imaging.volume {
 		public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e) {
 			// A rescale change re-fires every classification listener, so all four luts are
 			// rebuilt through the new lut mapping and the clipping state is re-read.
-			owner.hx.invokeListeners(owner.sentry(), Classification.aspectSensors,
+			owner.eventDispatcher.invokeListeners(owner.sentry(), Classification.aspectSensors,
 					Classification.attributeSensors);
 		}
 			public PixelRescaleUpdater(Classification classification) {
