@@ -136,35 +136,35 @@ public class ReformatRender : RenderEngine
     public override void initializeDispatcher()
     {
         // The dispatcher is built only once. Later calls keep the existing listeners.
-        if (this.kc == null)
+        if (this.eventDispatcher == null)
         {
-            this.kc = new Dispatcher(this.factory());
-            this.kc.addListener(Image.hostName, 537350821, this.updateInteractivity);
-            this.kc.addListener(Image.hostName, 537350822, this.updatePriority);
-            this.kc.addListener(Image.hostName, 2621488, this.updateZoom);
+            this.eventDispatcher = new Dispatcher(this.factory());
+            this.eventDispatcher.addListener(Image.hostName, 537350821, this.updateInteractivity);
+            this.eventDispatcher.addListener(Image.hostName, 537350822, this.updatePriority);
+            this.eventDispatcher.addListener(Image.hostName, 2621488, this.updateZoom);
             // Several listeners are registered for series entry 3, so that one change refreshes
             // zoom, thickness, orientation, curve space and pixel size together.
-            this.kc.addListener("volume:Series", 3, this.updateZoom);
-            this.kc.addListener(Image.hostName, 2621456, this.updateSize);
-            this.kc.addListener(Image.hostName, 2621457, this.updateSize);
-            this.kc.addListener("volume:Geometry", 537350405, this.updateInterpolation);
-            this.kc.addListener("volume:Geometry", 537350407, this.updateThickness);
-            this.kc.addListener("volume:Series", 3, this.updateThickness);
-            this.kc.addListener("volume:Geometry", 0, this.updateOrientation);
-            this.kc.addListener("volume:Geometry", 1, this.updateOrientation);
-            this.kc.addListener("volume:Series", 3, this.updateOrientation);
-            this.kc.addListener("volume:Volume", 537350416, this.updateRenderMode);
-            this.kc.addListener("volume:Volume", 537350754, this.updateRenderBackground);
-            this.kc.addListener("volume:Geometry", 537350840, this.updateCurve);
-            this.kc.addListener("volume:Geometry", 537350688, this.updateCurveType);
-            this.kc.addListener("volume:Geometry", 537350690, this.updateCurveOrder);
-            this.kc.addListener("volume:Geometry", 537350689, this.updateCurvePoints);
-            this.kc.addListener(Image.hostName, 2621488, this.updateCurveSpace);
-            this.kc.addListener("volume:Series", 3, this.updateCurveSpace);
-            this.kc.addListener("volume:Series", 6, this.updatePixelRescale);
-            this.kc.addListener("volume:Series", 7, this.updatePixelRescale);
-            this.kc.addListener("volume:Series", 8, this.updatePixelRescale);
-            this.kc.addListener("volume:Series", 3, this.updateCutSurfaceProperties);
+            this.eventDispatcher.addListener("volume:Series", 3, this.updateZoom);
+            this.eventDispatcher.addListener(Image.hostName, 2621456, this.updateSize);
+            this.eventDispatcher.addListener(Image.hostName, 2621457, this.updateSize);
+            this.eventDispatcher.addListener("volume:Geometry", 537350405, this.updateInterpolation);
+            this.eventDispatcher.addListener("volume:Geometry", 537350407, this.updateThickness);
+            this.eventDispatcher.addListener("volume:Series", 3, this.updateThickness);
+            this.eventDispatcher.addListener("volume:Geometry", 0, this.updateOrientation);
+            this.eventDispatcher.addListener("volume:Geometry", 1, this.updateOrientation);
+            this.eventDispatcher.addListener("volume:Series", 3, this.updateOrientation);
+            this.eventDispatcher.addListener("volume:Volume", 537350416, this.updateRenderMode);
+            this.eventDispatcher.addListener("volume:Volume", 537350754, this.updateRenderBackground);
+            this.eventDispatcher.addListener("volume:Geometry", 537350840, this.updateCurve);
+            this.eventDispatcher.addListener("volume:Geometry", 537350688, this.updateCurveType);
+            this.eventDispatcher.addListener("volume:Geometry", 537350690, this.updateCurveOrder);
+            this.eventDispatcher.addListener("volume:Geometry", 537350689, this.updateCurvePoints);
+            this.eventDispatcher.addListener(Image.hostName, 2621488, this.updateCurveSpace);
+            this.eventDispatcher.addListener("volume:Series", 3, this.updateCurveSpace);
+            this.eventDispatcher.addListener("volume:Series", 6, this.updatePixelRescale);
+            this.eventDispatcher.addListener("volume:Series", 7, this.updatePixelRescale);
+            this.eventDispatcher.addListener("volume:Series", 8, this.updatePixelRescale);
+            this.eventDispatcher.addListener("volume:Series", 3, this.updateCutSurfaceProperties);
         }
     }
 

@@ -13,36 +13,36 @@ namespace lornevia.imaging.volume
 		public abstract void  reconnect();
 		private readonly Image owner;
 		private bool disposed;
-		public Dispatcher kc;
+		public Dispatcher eventDispatcher;
 		public RenderEngine(Image image)
 		{
 			disposed = false;
-			kc = null;
+			eventDispatcher = null;
 			owner = image;
 		}
 		public virtual void  dispose()
 		{
-			// The flag makes repeated calls harmless; kc must still be set, since the hub is read
+			// The flag makes repeated calls harmless; eventDispatcher must still be set, since the hub is read
 			// to remove the four listeners.
 			if (!disposed)
 			{
 				disposed = true;
-				owner.dispatcher().removeListener(lornevia.imaging.volume.Image.hostName, kc.listenerHub);
-				owner.dispatcher().removeListener("volume:Volume", kc.listenerHub);
-				owner.dispatcher().removeListener("volume:Series", kc.listenerHub);
-				owner.dispatcher().removeListener("volume:Geometry", kc.listenerHub);
+				owner.dispatcher().removeListener(lornevia.imaging.volume.Image.hostName, eventDispatcher.listenerHub);
+				owner.dispatcher().removeListener("volume:Volume", eventDispatcher.listenerHub);
+				owner.dispatcher().removeListener("volume:Series", eventDispatcher.listenerHub);
+				owner.dispatcher().removeListener("volume:Geometry", eventDispatcher.listenerHub);
 			}
 		}
 		public abstract void  initializeDispatcher();
 		public virtual void  sync()
 		{
-			// The subclass must assign kc here, because the listener hub is read right after and
+			// The subclass must assign eventDispatcher here, because the listener hub is read right after and
 			// dispose relies on the same instance.
 			initializeDispatcher();
-			owner.dispatcher().addListener(lornevia.imaging.volume.Image.hostName, kc.listenerHub);
-			owner.dispatcher().addListener("volume:Volume", kc.listenerHub);
-			owner.dispatcher().addListener("volume:Series", kc.listenerHub);
-			owner.dispatcher().addListener("volume:Geometry", kc.listenerHub);
+			owner.dispatcher().addListener(lornevia.imaging.volume.Image.hostName, eventDispatcher.listenerHub);
+			owner.dispatcher().addListener("volume:Volume", eventDispatcher.listenerHub);
+			owner.dispatcher().addListener("volume:Series", eventDispatcher.listenerHub);
+			owner.dispatcher().addListener("volume:Geometry", eventDispatcher.listenerHub);
 			// Listeners are registered before reconnect and before the current state is replayed,
 			// so the engine sees every notice from this point on.
 			reconnect();
@@ -58,7 +58,7 @@ namespace lornevia.imaging.volume
 			}
 			// Geometry may be absent; it is replayed only when present.
 			if (geometry() != null)
-				kc.invokeListeners(geometry().sentry(), lornevia.imaging.volume.Geometry.aspectSensors, lornevia.imaging.volume.Geometry.attributeSensors);
+				eventDispatcher.invokeListeners(geometry().sentry(), lornevia.imaging.volume.Geometry.aspectSensors, lornevia.imaging.volume.Geometry.attributeSensors);
 		}
 		public virtual void  resetPixelFormat()
 		{
@@ -104,7 +104,7 @@ namespace lornevia.imaging.volume
 		}
 		public virtual Dispatcher dispatcher()
 		{
-			return kc;
+			return eventDispatcher;
 		}
 		public virtual DataSentry sentry()
 		{

@@ -241,58 +241,58 @@ namespace lornevia.imaging.volume
 		/// </summary>
 		public override void  initializeDispatcher()
 		{
-			if (kc == null)
+			if (eventDispatcher == null)
 			{
-				kc = new Dispatcher(factory());
-				kc.addListener(Image.hostName, 537350821, updateInteractivity);
-				kc.addListener(Image.hostName, 537350822, updatePriority);
-				kc.addListener(Image.hostName, 2621488, updateZoom);
-				kc.addListener("volume:Series", 3, updateZoom);
-				kc.addListener(Image.hostName, 537350821, updateZoom);
-				kc.addListener(Image.hostName, 2621456, updateSize);
-				kc.addListener(Image.hostName, 2621457, updateSize);
+				eventDispatcher = new Dispatcher(factory());
+				eventDispatcher.addListener(Image.hostName, 537350821, updateInteractivity);
+				eventDispatcher.addListener(Image.hostName, 537350822, updatePriority);
+				eventDispatcher.addListener(Image.hostName, 2621488, updateZoom);
+				eventDispatcher.addListener("volume:Series", 3, updateZoom);
+				eventDispatcher.addListener(Image.hostName, 537350821, updateZoom);
+				eventDispatcher.addListener(Image.hostName, 2621456, updateSize);
+				eventDispatcher.addListener(Image.hostName, 2621457, updateSize);
 				// A change on this key updates quality first and projector choice later (see line
 				// 223). PprojConnectionListener also reads this key as its "greater than 1" test.
-				kc.addListener("volume:Geometry", 537350838, updateQuality);
-				kc.addListener("volume:Volume", 537350416, updateQuality);
-				kc.addListener("volume:Geometry", 0, updateOrientation); // Orientation
-				kc.addListener("volume:Geometry", 1, updateOrientation); // Orientation
-				kc.addListener("volume:Series", 3, updateOrientation); // Orientation
-				kc.addListener("volume:Series", 5, updateOrientation); // Orientation
-				kc.addListener("volume:Volume", 537350416, updateRenderMode);
-				kc.addListener("volume:Volume", 537350754, updateRenderBackground);
-				kc.addListener("volume:Volume", 537350753, updateRenderBackground);
-				kc.addListener(Image.hostName, 2621444, updateRenderBackground);
-				kc.addListener("volume:Series", 6, updatePixelRescale);
-				kc.addListener("volume:Series", 7, updatePixelRescale);
-				kc.addListener("volume:Series", 8, updatePixelRescale);
-				kc.addListener("volume:Geometry", 537350836, updateLights);
-				kc.addListener("volume:Geometry", 537350404, updatePprojConnection);
-				kc.addListener("volume:Geometry", 537350839, updatePprojConnection);
-				kc.addListener("volume:Geometry", 537350838, updatePprojConnection);
-				kc.addListener("volume:Volume", 537350416, updatePprojConnection);
-				kc.addListener(Image.hostName, 2621444, updatePprojConnection);
-				kc.addListener("volume:Geometry", 537350839, updateSamplingStep);
-				kc.addListener("volume:Geometry", 537350837, updateBoxClipping);
-				kc.addListener("volume:BoxClip", 0, updateLim3);
-				kc.addListener("volume:BoxClip", 1, updateLim3);
-				kc.addListener("volume:Geometry", 537350407, updateThickness);
-				kc.addListener("volume:Series", 3, updateThickness);
-				kc.addListener(Image.hostName, 2621488, updateThickness);
-				kc.addListener(Image.hostName, 2621456, updateThickness);
-				kc.addListener(Image.hostName, 2621457, updateThickness);
-				kc.addListener(Image.hostName, 2097207, updateThickness);
-				kc.addListener(Image.hostName, 2097202, updateThickness);
-				kc.addListener("volume:Volume", 537350761, updateThickness);
-				kc.addListener("volume:Volume", 537350763, updateThickness);
-				kc.addListener(Image.hostName, 2621444, updateColorMode);
-				kc.addListener("volume:Geometry", 537350404, updateFrustum);
-				kc.addListener("volume:Geometry", 537350832, updateFrustum);
-				kc.addListener("volume:Geometry", 537350833, updateFrustum);
-				kc.addListener("volume:Geometry", 537350834, updateFrustum);
-				kc.addListener("volume:Geometry", 537350835, updateFrustum);
-				kc.addListener("volume:Geometry", 537350841, updateFrustum);
-				kc.addListener("volume:Geometry", 537350842, updateFrustum);
+				eventDispatcher.addListener("volume:Geometry", 537350838, updateQuality);
+				eventDispatcher.addListener("volume:Volume", 537350416, updateQuality);
+				eventDispatcher.addListener("volume:Geometry", 0, updateOrientation); // Orientation
+				eventDispatcher.addListener("volume:Geometry", 1, updateOrientation); // Orientation
+				eventDispatcher.addListener("volume:Series", 3, updateOrientation); // Orientation
+				eventDispatcher.addListener("volume:Series", 5, updateOrientation); // Orientation
+				eventDispatcher.addListener("volume:Volume", 537350416, updateRenderMode);
+				eventDispatcher.addListener("volume:Volume", 537350754, updateRenderBackground);
+				eventDispatcher.addListener("volume:Volume", 537350753, updateRenderBackground);
+				eventDispatcher.addListener(Image.hostName, 2621444, updateRenderBackground);
+				eventDispatcher.addListener("volume:Series", 6, updatePixelRescale);
+				eventDispatcher.addListener("volume:Series", 7, updatePixelRescale);
+				eventDispatcher.addListener("volume:Series", 8, updatePixelRescale);
+				eventDispatcher.addListener("volume:Geometry", 537350836, updateLights);
+				eventDispatcher.addListener("volume:Geometry", 537350404, updatePprojConnection);
+				eventDispatcher.addListener("volume:Geometry", 537350839, updatePprojConnection);
+				eventDispatcher.addListener("volume:Geometry", 537350838, updatePprojConnection);
+				eventDispatcher.addListener("volume:Volume", 537350416, updatePprojConnection);
+				eventDispatcher.addListener(Image.hostName, 2621444, updatePprojConnection);
+				eventDispatcher.addListener("volume:Geometry", 537350839, updateSamplingStep);
+				eventDispatcher.addListener("volume:Geometry", 537350837, updateBoxClipping);
+				eventDispatcher.addListener("volume:BoxClip", 0, updateLim3);
+				eventDispatcher.addListener("volume:BoxClip", 1, updateLim3);
+				eventDispatcher.addListener("volume:Geometry", 537350407, updateThickness);
+				eventDispatcher.addListener("volume:Series", 3, updateThickness);
+				eventDispatcher.addListener(Image.hostName, 2621488, updateThickness);
+				eventDispatcher.addListener(Image.hostName, 2621456, updateThickness);
+				eventDispatcher.addListener(Image.hostName, 2621457, updateThickness);
+				eventDispatcher.addListener(Image.hostName, 2097207, updateThickness);
+				eventDispatcher.addListener(Image.hostName, 2097202, updateThickness);
+				eventDispatcher.addListener("volume:Volume", 537350761, updateThickness);
+				eventDispatcher.addListener("volume:Volume", 537350763, updateThickness);
+				eventDispatcher.addListener(Image.hostName, 2621444, updateColorMode);
+				eventDispatcher.addListener("volume:Geometry", 537350404, updateFrustum);
+				eventDispatcher.addListener("volume:Geometry", 537350832, updateFrustum);
+				eventDispatcher.addListener("volume:Geometry", 537350833, updateFrustum);
+				eventDispatcher.addListener("volume:Geometry", 537350834, updateFrustum);
+				eventDispatcher.addListener("volume:Geometry", 537350835, updateFrustum);
+				eventDispatcher.addListener("volume:Geometry", 537350841, updateFrustum);
+				eventDispatcher.addListener("volume:Geometry", 537350842, updateFrustum);
 			}
 		}
 		
