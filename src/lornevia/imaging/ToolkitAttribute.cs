@@ -119,14 +119,14 @@ namespace lornevia.imaging {
 			
 			[EditorBrowsable(EditorBrowsableState.Never)]
 			[JavaFlags(32770)]
-			private lornevia.imaging.ToolkitHub kb;
+			private lornevia.imaging.ToolkitHub hub;
 			
 			[JavaFlags(0)]
 			public Socket(lornevia.imaging.ToolkitHub a) {
 				// The viewport is created on the hub's connection before connect() runs, so every
 				// existing shared input is attached to it at once.
 				Socket b = this;
-				this.kb = a;
+				this.hub = a;
 				if (a == null) {
 					ObjectImpl.getClass(a);
 				}
@@ -172,18 +172,18 @@ namespace lornevia.imaging {
 					// With no geometric transformer set, falls through to the hub, which also
 					// returns null for this tag.
 					case ToolkitAttribute.GeometricTransformation:
-						if (( this.kb.gt == null )) {
+						if (( this.hub.gt == null )) {
 							break;
 						}
 						else {
-							return this.kb.gt;
+							return this.hub.gt;
 						}
 					
 					default:
 						break;
 					
 				}
-				return ((lornevia.toolkit.Proxy) this.kb.@get(tag));
+				return ((lornevia.toolkit.Proxy) this.hub.@get(tag));
 			}
 			
 			public virtual void setWindowSize(java.awt.Dimension size) {
@@ -195,8 +195,8 @@ namespace lornevia.imaging {
 				else {
 					this.windowSize.setSize(size);
 				}
-				if (( this.kb.gt != null )) {
-					this.kb.gt.setWindowSize(this.view, this.windowSize);
+				if (( this.hub.gt != null )) {
+					this.hub.gt.setWindowSize(this.view, this.windowSize);
 				}
 			}
 			
@@ -207,14 +207,14 @@ namespace lornevia.imaging {
 			
 			public virtual void setDeviceSpacing(java.awt.geom.Point2D spacing) {
 				this.spacing = spacing;
-				if (( this.kb.gt != null )) {
-					this.kb.gt.setDevicePixelSpacing(this.view, spacing);
+				if (( this.hub.gt != null )) {
+					this.hub.gt.setDevicePixelSpacing(this.view, spacing);
 				}
 			}
 			
 			public virtual void setRasterSize(java.awt.Dimension size) {
-				if (( this.kb.gt != null )) {
-					this.kb.gt.setRasterSize(size);
+				if (( this.hub.gt != null )) {
+					this.hub.gt.setRasterSize(size);
 				}
 			}
 			
@@ -222,21 +222,21 @@ namespace lornevia.imaging {
 				switch (type) {
 					
 					case ToolkitAttribute.Raster:
-						if (( this.kb.filt == null )) {
-							this.view.setRasterInput(this.kb.getRasterInput());
+						if (( this.hub.filt == null )) {
+							this.view.setRasterInput(this.hub.getRasterInput());
 						}
 						else {
-							this.kb.filt.setInput(this.kb.getRasterInput());
+							this.hub.filt.setInput(this.hub.getRasterInput());
 						}
 						
 						return ;
 					
 					case ToolkitAttribute.Filter2:
-						this.view.setRasterInput(this.kb.filt);
+						this.view.setRasterInput(this.hub.filt);
 						return ;
 					
 					case ToolkitAttribute.GeometricTransformation:
-						this.view.setTransformer(this.kb.gt);
+						this.view.setTransformer(this.hub.gt);
 						// Re-applies the stored size so a newly set transformer gets this
 						// viewport's window size even if it was attached after the size was known.
 						this.setWindowSize(this.windowSize);
@@ -245,32 +245,32 @@ namespace lornevia.imaging {
 						}
 						// A raster size of 0 by 0 is the hub's state before any raster has been
 						// set, so it is not pushed to the transformer.
-						if (( this.kb.rasterSize.width > 0 ) && ( this.kb.rasterSize.height > 0 )) {
-							this.setRasterSize(this.kb.rasterSize);
+						if (( this.hub.rasterSize.width > 0 ) && ( this.hub.rasterSize.height > 0 )) {
+							this.setRasterSize(this.hub.rasterSize);
 						}
 						return ;
 					
 					case ToolkitAttribute.GreyLevelTransformation:
-						this.view.setPixelTransformer(this.kb.gl);
+						this.view.setPixelTransformer(this.hub.gl);
 						return ;
 					
 					case ToolkitAttribute.Geometry:
 						// Shared overlays are attached only while overlays are visible; the
 						// shutter below is attached regardless.
-						if (( this.kb.visibleOverlay && ( this.kb.geom != null ) )) {
-							this.getGeometry().addInput(this.kb.geom);
+						if (( this.hub.visibleOverlay && ( this.hub.geom != null ) )) {
+							this.getGeometry().addInput(this.hub.geom);
 						}
 						return ;
 					
 					case ToolkitAttribute.Text:
-						if (( this.kb.visibleOverlay && ( this.kb.text != null ) )) {
-							this.getText().addInput(this.kb.text);
+						if (( this.hub.visibleOverlay && ( this.hub.text != null ) )) {
+							this.getText().addInput(this.hub.text);
 						}
 						return ;
 					
 					case ToolkitAttribute.DisplayShutter:
-						if (( this.kb.shutter != null )) {
-							this.getGeometry().addInput(this.kb.shutter);
+						if (( this.hub.shutter != null )) {
+							this.getGeometry().addInput(this.hub.shutter);
 						}
 						return ;
 					
@@ -303,19 +303,19 @@ namespace lornevia.imaging {
 				this.view.setRasterInput(null);
 				// The shared filter's input is cleared only when no other viewport still reads
 				// from that filter.
-				if (( this.kb.filt != null ) && ( this.kb.sockets.size() <= 1 )) {
-					this.kb.filt.setInput(null);
+				if (( this.hub.filt != null ) && ( this.hub.sockets.size() <= 1 )) {
+					this.hub.filt.setInput(null);
 				}
-				if (( this.kb.text != null )) {
-					this.getText().removeInput(this.kb.text);
+				if (( this.hub.text != null )) {
+					this.getText().removeInput(this.hub.text);
 				}
-				if (( this.kb.geom != null )) {
-					this.getGeometry().removeInput(this.kb.geom);
+				if (( this.hub.geom != null )) {
+					this.getGeometry().removeInput(this.hub.geom);
 				}
-				if (( this.kb.shutter != null )) {
-					this.getGeometry().removeInput(this.kb.shutter);
+				if (( this.hub.shutter != null )) {
+					this.getGeometry().removeInput(this.hub.shutter);
 				}
-				if (( this.kb.gl != null )) {
+				if (( this.hub.gl != null )) {
 					this.view.setPixelTransformer(null);
 				}
 				this.view.setTransformer(null);
