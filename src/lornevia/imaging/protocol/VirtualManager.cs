@@ -18,12 +18,12 @@ namespace lornevia.imaging.protocol
 		public VirtualManager(Context context, DataSet descriptor, Binder binder):base(context, descriptor, binder){
 			PresentationEngine engine = (PresentationEngine)context;
 			ImagingConnection toolkit = (ImagingConnection)((ContextAspectFactory)engine.context()).get("#Toolkit");
-			this.lb = VirtualWindow.newInstance(toolkit);
+			this.virtualWindow = VirtualWindow.newInstance(toolkit);
 		}
 
 		virtual public VirtualWindow canvas() {
-			VirtualWindow lb = this.lb;
-			return lb;
+			VirtualWindow virtualWindow = this.virtualWindow;
+			return virtualWindow;
 		}
 
 		override public void removeControl(object child) {
@@ -36,7 +36,7 @@ namespace lornevia.imaging.protocol
 			if (child is lornevia.imaging.viewer.VirtualViewer) {
 				lornevia.imaging.viewer.VirtualViewer viewer = (lornevia.imaging.viewer.VirtualViewer)child;
 				viewer.setSize(position.width, position.height);
-				viewer.window().setPosition(this.lb, position);
+				viewer.window().setPosition(this.virtualWindow, position);
 			}
 		}
 
@@ -95,7 +95,7 @@ namespace lornevia.imaging.protocol
 			// export sizes its picture from it.
 			surfaces[0].setRect(x, y, width, height);
 			site = surfaces[0];
-			this.lb.setPosition((Proxy)null, surfaces[0]);
+			this.virtualWindow.setPosition((Proxy)null, surfaces[0]);
 		}
 
 		override public Rectangle[] getSurfaces() {
@@ -103,12 +103,12 @@ namespace lornevia.imaging.protocol
 			return bounds;
 		}
 
-		private VirtualWindow lb;
+		private VirtualWindow virtualWindow;
 		readonly static object[] emptyArgs = new object[]{};
 		private Rectangle[] surfaces = new Rectangle[1]{new Rectangle()};
 
 		public virtual AsyncResult export() {
-			AsyncResult ar = Picture.capture(this.lb, this.surfaces[0].getSize());
+			AsyncResult ar = Picture.capture(this.virtualWindow, this.surfaces[0].getSize());
 			return ar;
 		}
 
