@@ -33,8 +33,8 @@ namespace lornevia.imaging.volume
                 set(20, this);
                 set(22, this);
 
-                ja = new AspectList("volume:Series", factory);
-                ja.addListener(seriesListSink);
+                seriesAspects = new AspectList("volume:Series", factory);
+                seriesAspects.addListener(seriesListSink);
 
                 jb = new AspectList("volume:Volume", factory);
                 jb.addListener(volumeListSink);
@@ -101,8 +101,8 @@ namespace lornevia.imaging.volume
 
                     // Updating the lists to empty fires removed for every entry, which detaches
                     // parents and dispatcher links before the sinks are dropped.
-                    ja.update(new java.util.ArrayList());
-                    ja.removeListener(seriesListSink);
+                    seriesAspects.update(new java.util.ArrayList());
+                    seriesAspects.removeListener(seriesListSink);
 
                     jb.update(new java.util.ArrayList());
                     jb.removeListener(volumeListSink);
@@ -293,9 +293,9 @@ namespace lornevia.imaging.volume
 
         public virtual Series getSeries(string instance)
         {
-            for(int sid = 0; sid < ja.size(); sid++)
+            for(int sid = 0; sid < seriesAspects.size(); sid++)
             {
-                Series series = (Series) ja.get(sid);
+                Series series = (Series) seriesAspects.get(sid);
                 string candidateInstance = series.seriesInstance();
                 // instance must not be null here, since Equals is called on it.
                 if(instance.Equals(candidateInstance))
@@ -393,7 +393,7 @@ namespace lornevia.imaging.volume
 
         public virtual AspectList seriesList()
         {
-            return ja;
+            return seriesAspects;
         }
 
         public virtual AspectList volumeList()
@@ -629,7 +629,7 @@ namespace lornevia.imaging.volume
                 }
                 // A missing render dataset or list updates with an empty list, which removes every
                 // series.
-                owner.ja.update(new java.util.ArrayList(java.util.Arrays.asList(seriesList)));
+                owner.seriesAspects.update(new java.util.ArrayList(java.util.Arrays.asList(seriesList)));
             }
         }
 
@@ -1022,7 +1022,7 @@ namespace lornevia.imaging.volume
         public const int aspectSensor_StackTransform = 21;
         public const int aspectSensor_PixelGroup = 22;
 
-        private readonly AspectList ja;
+        private readonly AspectList seriesAspects;
         private readonly AspectList jb;
         private readonly AspectList jc;
         private readonly StackTransform jd;
