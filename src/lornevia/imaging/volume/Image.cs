@@ -36,8 +36,8 @@ namespace lornevia.imaging.volume
                 seriesAspects = new AspectList("volume:Series", factory);
                 seriesAspects.addListener(seriesListSink);
 
-                jb = new AspectList("volume:Volume", factory);
-                jb.addListener(volumeListSink);
+                volumeAspects = new AspectList("volume:Volume", factory);
+                volumeAspects.addListener(volumeListSink);
 
                 jc = new AspectList("volume:Volume", factory);
                 jd = new StackTransform(factory);
@@ -104,8 +104,8 @@ namespace lornevia.imaging.volume
                     seriesAspects.update(new java.util.ArrayList());
                     seriesAspects.removeListener(seriesListSink);
 
-                    jb.update(new java.util.ArrayList());
-                    jb.removeListener(volumeListSink);
+                    volumeAspects.update(new java.util.ArrayList());
+                    volumeAspects.removeListener(volumeListSink);
 
                     jd.setSeries(null);
 
@@ -275,9 +275,9 @@ namespace lornevia.imaging.volume
         /// </summary>
         public virtual void associateSeries()
         {
-            for(int vid = 0; vid < jb.size(); vid++)
+            for(int vid = 0; vid < volumeAspects.size(); vid++)
             {
-                Volume volume = (Volume) jb.get(vid);
+                Volume volume = (Volume) volumeAspects.get(vid);
                 string instance = volume.seriesInstance();
                 volume.setSeries(getSeries(instance));
                 if((volume.series() == null) && renderedVolumeList().contains(volume))
@@ -398,7 +398,7 @@ namespace lornevia.imaging.volume
 
         public virtual AspectList volumeList()
         {
-            return jb;
+            return volumeAspects;
         }
 
         public virtual AspectList renderedVolumeList()
@@ -650,7 +650,7 @@ namespace lornevia.imaging.volume
                 {
                     volumeList = (object[]) image.get(537350403).toArray();
                 }
-                owner.jb.update(new java.util.ArrayList(java.util.Arrays.asList(volumeList)));
+                owner.volumeAspects.update(new java.util.ArrayList(java.util.Arrays.asList(volumeList)));
             }
         }
 
@@ -1023,7 +1023,7 @@ namespace lornevia.imaging.volume
         public const int aspectSensor_PixelGroup = 22;
 
         private readonly AspectList seriesAspects;
-        private readonly AspectList jb;
+        private readonly AspectList volumeAspects;
         private readonly AspectList jc;
         private readonly StackTransform jd;
         private Geometry je = null;
