@@ -39,7 +39,7 @@ namespace lornevia.imaging.volume
                 volumeAspects = new AspectList("volume:Volume", factory);
                 volumeAspects.addListener(volumeListSink);
 
-                jc = new AspectList("volume:Volume", factory);
+                renderedVolumeAspects = new AspectList("volume:Volume", factory);
                 jd = new StackTransform(factory);
                 set(21, jd);
             }
@@ -403,7 +403,7 @@ namespace lornevia.imaging.volume
 
         public virtual AspectList renderedVolumeList()
         {
-            return jc;
+            return renderedVolumeAspects;
         }
 
         public virtual StackTransform stackTransform()
@@ -1024,7 +1024,7 @@ namespace lornevia.imaging.volume
 
         private readonly AspectList seriesAspects;
         private readonly AspectList volumeAspects;
-        private readonly AspectList jc;
+        private readonly AspectList renderedVolumeAspects;
         private readonly StackTransform jd;
         private Geometry je = null;
         private Dispatcher eventDispatcher = null;
