@@ -40,8 +40,8 @@ namespace lornevia.imaging.volume
                 volumeAspects.addListener(volumeListSink);
 
                 renderedVolumeAspects = new AspectList("volume:Volume", factory);
-                jd = new StackTransform(factory);
-                set(21, jd);
+                transform = new StackTransform(factory);
+                set(21, transform);
             }
             finally
             {
@@ -74,7 +74,7 @@ namespace lornevia.imaging.volume
                     // replaced by someone else is left alone.
                     remove(20, this);
                     remove(22, this);
-                    remove(21, jd);
+                    remove(21, transform);
 
                     // The engine is unsubscribed only for the finish kinds that actually have
                     // listeners, matching the subscriptions made in addListener.
@@ -107,7 +107,7 @@ namespace lornevia.imaging.volume
                     volumeAspects.update(new java.util.ArrayList());
                     volumeAspects.removeListener(volumeListSink);
 
-                    jd.setSeries(null);
+                    transform.setSeries(null);
 
                     eventDispatcher.clear();
                     eventDispatcher.removeSentry(sentry());
@@ -408,7 +408,7 @@ namespace lornevia.imaging.volume
 
         public virtual StackTransform stackTransform()
         {
-            return jd;
+            return transform;
         }
 
         public virtual Geometry geometry()
@@ -1025,7 +1025,7 @@ namespace lornevia.imaging.volume
         private readonly AspectList seriesAspects;
         private readonly AspectList volumeAspects;
         private readonly AspectList renderedVolumeAspects;
-        private readonly StackTransform jd;
+        private readonly StackTransform transform;
         private Geometry je = null;
         private Dispatcher eventDispatcher = null;
         private bool disposed = false;
