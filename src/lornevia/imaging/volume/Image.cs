@@ -92,11 +92,11 @@ namespace lornevia.imaging.volume
                         engine = null;
                     }
 
-                    if(je != null)
+                    if(currentGeometry != null)
                     {
-                        je.removeParent(this);
-                        je.dispatcher().removeListener("volume:Geometry", dispatcher().listenerHub);
-                        je = null;
+                        currentGeometry.removeParent(this);
+                        currentGeometry.dispatcher().removeListener("volume:Geometry", dispatcher().listenerHub);
+                        currentGeometry = null;
                     }
 
                     // Updating the lists to empty fires removed for every entry, which detaches
@@ -413,7 +413,7 @@ namespace lornevia.imaging.volume
 
         public virtual Geometry geometry()
         {
-            return je;
+            return currentGeometry;
         }
 
         /// <summary>
@@ -588,23 +588,23 @@ namespace lornevia.imaging.volume
                 Geometry newGeometry = (Geometry) owner.factory().bind(geometry);
                 // The old geometry is unhooked before the new one is hooked so no geometry stays
                 // linked to this dispatcher twice.
-                if(newGeometry != owner.je)
+                if(newGeometry != owner.currentGeometry)
                 {
-                    if(owner.je != null)
+                    if(owner.currentGeometry != null)
                     {
-                        owner.je.removeParent((ImagingAspect) owner);
-                        owner.je.dispatcher().removeListener("volume:Geometry", owner.dispatcher().listenerHub);
+                        owner.currentGeometry.removeParent((ImagingAspect) owner);
+                        owner.currentGeometry.dispatcher().removeListener("volume:Geometry", owner.dispatcher().listenerHub);
                     }
 
-                    owner.je = newGeometry;
+                    owner.currentGeometry = newGeometry;
 
-                    if(owner.je != null)
+                    if(owner.currentGeometry != null)
                     {
-                        owner.je.addParent((ImagingAspect) owner);
-                        owner.je.dispatcher().addListener("volume:Geometry", owner.dispatcher().listenerHub);
+                        owner.currentGeometry.addParent((ImagingAspect) owner);
+                        owner.currentGeometry.dispatcher().addListener("volume:Geometry", owner.dispatcher().listenerHub);
                         // Replays the new geometry's sensors so orientation and raster listeners
                         // pick up its current values.
-                        owner.dispatcher().invokeListeners(owner.je.sentry(), Geometry.aspectSensors, Geometry.attributeSensors);
+                        owner.dispatcher().invokeListeners(owner.currentGeometry.sentry(), Geometry.aspectSensors, Geometry.attributeSensors);
                     }
                 }
             }
@@ -680,12 +680,12 @@ namespace lornevia.imaging.volume
 
             public virtual void occurred(object source, StateChangeEvent e)
             {
-                if(owner.je == null)
+                if(owner.currentGeometry == null)
                 {
                     return;
                 }
 
-                Matrix orientation = (Matrix) owner.je.get(0);
+                Matrix orientation = (Matrix) owner.currentGeometry.get(0);
                 if(orientation == null)
                 {
                     orientation = Matrix.identity();
@@ -706,7 +706,7 @@ namespace lornevia.imaging.volume
 
                 if(owner.get(30) == null)
                 {
-                    Vector origin = (Vector) owner.je.get(1);
+                    Vector origin = (Vector) owner.currentGeometry.get(1);
                     if(origin == null)
                     {
                         origin = Vector.Zero;
@@ -775,9 +775,9 @@ namespace lornevia.imaging.volume
                 stackSize[1] = owner.host().getDoubleAt(2621488, 1, owner.stackTransform().stackPixelSize()[1]);
                 CrossReference.setRasterPixelSize(owner.raster(), stackSize);
 
-                if(owner.je != null)
+                if(owner.currentGeometry != null)
                 {
-                    double thickness = owner.je.host().getDoubleAt(537350407, 0, 0.0);
+                    double thickness = owner.currentGeometry.host().getDoubleAt(537350407, 0, 0.0);
                     // Thickness is sent in pixel units, dividing by the first pixel size; e.g.
                     // thickness 2.0 with pixel size 0.5 gives 4.0.
                     owner.raster().setProperty(CrossReference.getRasterThicknessTag(owner.connection()), 0, new float[] {(float)(thickness / stackSize[0])});
@@ -1026,7 +1026,7 @@ namespace lornevia.imaging.volume
         private readonly AspectList volumeAspects;
         private readonly AspectList renderedVolumeAspects;
         private readonly StackTransform transform;
-        private Geometry je = null;
+        private Geometry currentGeometry = null;
         private Dispatcher eventDispatcher = null;
         private bool disposed = false;
 
