@@ -25,7 +25,7 @@ namespace lornevia.imaging.volume
 
         // Listeners and dispatchers
 
-        private Dispatcher jk;
+        private Dispatcher eventDispatcher;
         private MeasurableBoxClipping boxClipping;
         private readonly StateChangeListener updateBoxClipping;
         private MeasurableBinaryClipping binaryClipping;
@@ -40,7 +40,7 @@ namespace lornevia.imaging.volume
             bv = null;
             bvIntermediate = null;
             disposed = false;
-            jk = null;
+            eventDispatcher = null;
             boxClipping = null;
             updateBoxClipping = new StateChangeListenerAnonymousInnerClassHelper(this);
             binaryClipping = null;
@@ -64,7 +64,7 @@ namespace lornevia.imaging.volume
             initializeDispatcher();
             // Fires the box, binary and volume listeners once so the masks reflect the current
             // data before any change event arrives.
-            jk.invokeListeners(sentry(), aspectSensors, attributeSensors);
+            eventDispatcher.invokeListeners(sentry(), aspectSensors, attributeSensors);
 
             // Perform an initial clipping calculation
 
@@ -108,34 +108,34 @@ namespace lornevia.imaging.volume
                 // stop forwarding events from the parent volume
                 if (volume != null)
                 {
-                    volume.dispatcher().removeListener("volume:Volume", jk.listenerHub);
+                    volume.dispatcher().removeListener("volume:Volume", eventDispatcher.listenerHub);
                 }
 
                 // destroy dispatcher
-                jk.clear();
-                jk.removeSentry(sentry());
+                eventDispatcher.clear();
+                eventDispatcher.removeSentry(sentry());
             }
         }
 
         public virtual Dispatcher dispatcher()
         {
-            return jk;
+            return eventDispatcher;
         }
 
         /// <summary>
-        /// Runs only while jk is null, so listeners are never registered twice.
+        /// Runs only while eventDispatcher is null, so listeners are never registered twice.
         /// </summary>
         private void initializeDispatcher()
         {
-            if (jk == null)
+            if (eventDispatcher == null)
             {
-                jk = new Dispatcher(factory());
-                jk.addSentry(sentry());
+                eventDispatcher = new Dispatcher(factory());
+                eventDispatcher.addSentry(sentry());
                 // Box and binary clipping each have their own listener, so a change to one rebinds
                 // only that input of bvIntermediate.
-                jk.addListener("volume:Classification", 537350790, updateBoxClipping);
-                jk.addListener("volume:Classification", 537350791, updateBinaryClipping);
-                jk.addListener("volume:Volume", 537350757, updateVolume);
+                eventDispatcher.addListener("volume:Classification", 537350790, updateBoxClipping);
+                eventDispatcher.addListener("volume:Classification", 537350791, updateBinaryClipping);
+                eventDispatcher.addListener("volume:Volume", 537350757, updateVolume);
             }
         }
         #endregion Methods related to MeasurableAspect lifecycle
@@ -222,13 +222,13 @@ namespace lornevia.imaging.volume
                         {
                             // Unsubscribe from the old volume before subscribing to the new one,
                             // or events from both would reach this dispatcher.
-                            outerInstance.volume.dispatcher().removeListener("volume:Volume", outerInstance.jk.listenerHub);
+                            outerInstance.volume.dispatcher().removeListener("volume:Volume", outerInstance.eventDispatcher.listenerHub);
                         }
 
                         // set the new volume
                         if (newVol != null)
                         {
-                            newVol.dispatcher().addListener("volume:Volume", outerInstance.jk.listenerHub);
+                            newVol.dispatcher().addListener("volume:Volume", outerInstance.eventDispatcher.listenerHub);
                         }
                         outerInstance.volume = (MeasurableVolume)outerInstance.replaceChild(newVol, outerInstance.volume);
                     }
@@ -238,7 +238,7 @@ namespace lornevia.imaging.volume
                     // remove any listeners on the previous volume
                     if (outerInstance.volume != null)
                     {
-                        outerInstance.volume.dispatcher().removeListener("volume:Volume", outerInstance.jk.listenerHub);
+                        outerInstance.volume.dispatcher().removeListener("volume:Volume", outerInstance.eventDispatcher.listenerHub);
                     }
 
                     // clear the volume
