@@ -19,7 +19,7 @@ namespace lornevia.imaging.volume
 
         // Listeners and dispatchers
 
-        private Dispatcher jl;
+        private Dispatcher eventDispatcher;
         private MeasurableBoxClipping clipping;
         private readonly StateChangeListener updateBoxClip;
         #endregion Member variables
@@ -29,7 +29,7 @@ namespace lornevia.imaging.volume
         {
             bv = null;
             disposed = false;
-            jl = null;
+            eventDispatcher = null;
             clipping = null;
             updateBoxClip = new StateChangeListenerAnonymousInnerClassHelper(this);
 
@@ -40,7 +40,7 @@ namespace lornevia.imaging.volume
 
             initializeDispatcher();
             // The first invocation binds the current box clipping right away.
-            jl.invokeListeners(sentry(), aspectSensors, attributeSensors);
+            eventDispatcher.invokeListeners(sentry(), aspectSensors, attributeSensors);
         }
         #endregion Constructors and destructors
 
@@ -64,23 +64,23 @@ namespace lornevia.imaging.volume
                 bv = null;
 
                 // destroy dispatcher
-                jl.clear();
-                jl.removeSentry(sentry());
+                eventDispatcher.clear();
+                eventDispatcher.removeSentry(sentry());
             }
         }
 
         public virtual Dispatcher dispatcher()
         {
-            return jl;
+            return eventDispatcher;
         }
 
         private void initializeDispatcher()
         {
-            if (jl == null)
+            if (eventDispatcher == null)
             {
-                jl = new Dispatcher(factory());
-                jl.addSentry(sentry());
-                jl.addListener("volume:Geometry", 537350837, updateBoxClip);
+                eventDispatcher = new Dispatcher(factory());
+                eventDispatcher.addSentry(sentry());
+                eventDispatcher.addListener("volume:Geometry", 537350837, updateBoxClip);
             }
         }
         #endregion Methods related to MeasurableAspect lifecycle
