@@ -20,7 +20,7 @@ namespace lornevia.imaging.volume
 
         // Listeners and dispatchers
 
-        private Dispatcher jm;
+        private Dispatcher eventDispatcher;
         private MeasurableGeometry geometry;
         private readonly StateChangeListener updateGeometry;
         #endregion Member variables
@@ -30,7 +30,7 @@ namespace lornevia.imaging.volume
         {
             bv = null;
             disposed = false;
-            jm = null;
+            eventDispatcher = null;
             geometry = null;
             updateGeometry = new StateChangeListenerAnonymousInnerClassHelper(this);
 
@@ -40,7 +40,7 @@ namespace lornevia.imaging.volume
             bv.setIncrementalMode(BinaryVolume.Mode.Static);
 
             initializeDispatcher();
-            jm.invokeListeners(sentry(), aspectSensors, attributeSensors);
+            eventDispatcher.invokeListeners(sentry(), aspectSensors, attributeSensors);
         }
         #endregion Constructors and destructors
 
@@ -60,8 +60,8 @@ namespace lornevia.imaging.volume
                 bv = null;
 
                 // destroy dispatcher
-                jm.clear();
-                jm.removeSentry(sentry());
+                eventDispatcher.clear();
+                eventDispatcher.removeSentry(sentry());
             }
         }
 
@@ -77,17 +77,17 @@ namespace lornevia.imaging.volume
 
         public virtual Dispatcher dispatcher()
         {
-            return jm;
+            return eventDispatcher;
         }
 
         private void initializeDispatcher()
         {
-            if (jm == null)
+            if (eventDispatcher == null)
             {
-                jm = new Dispatcher(factory());
-                jm.addSentry(sentry());
+                eventDispatcher = new Dispatcher(factory());
+                eventDispatcher.addSentry(sentry());
                 // Listens under the geometry key; the handler itself walks both levels of nesting.
-                jm.addListener(Image.hostName, 537350402, updateGeometry);
+                eventDispatcher.addListener(Image.hostName, 537350402, updateGeometry);
             }
         }
         #endregion Methods related to MeasurableAspect lifecycle
