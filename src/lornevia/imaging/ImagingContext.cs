@@ -138,9 +138,9 @@ namespace lornevia.imaging
 		{
 			// The postmaster is looked up lazily from the broker on first use, unless set()
 			// already supplied one.
-			if (hw == null)
-				hw = (Postmaster) ContextBroker.bindToObject("#Postmaster");
-			return hw;
+			if (cachedPostmaster == null)
+				cachedPostmaster = (Postmaster) ContextBroker.bindToObject("#Postmaster");
+			return cachedPostmaster;
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
@@ -163,9 +163,9 @@ namespace lornevia.imaging
 			}
 			else if ("#Postmaster".Equals(service))
 			{
-				if (hw == null)
+				if (cachedPostmaster == null)
 				{
-					hw = (Postmaster) instance;
+					cachedPostmaster = (Postmaster) instance;
 				}
 			}
 			else if ("#Toolkit.Hardcopy".Equals(service))
@@ -596,7 +596,7 @@ namespace lornevia.imaging
 		private ImagingConnection softcopy;
 
 		/// <summary> high water messenger</summary>
-		private Postmaster hw;
+		private Postmaster cachedPostmaster;
 		private static System.String urlImaging;
 		private static System.String urlHardcopy;
 		private static System.String urlSoftcopy;
