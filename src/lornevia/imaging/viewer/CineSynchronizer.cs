@@ -37,7 +37,7 @@ namespace lornevia.imaging.viewer
 		private Portal.Listener portalSink;
 		private DataSet scrollSlave = null;
 		private bool finished = true;
-		private lornevia.toolkit.Postmaster lc;
+		private lornevia.toolkit.Postmaster cachedPostmaster;
 		private DataDomainSentry controlIndexer;
 		private StateChangeListener onScrollerChanged;
 		
@@ -103,12 +103,12 @@ namespace lornevia.imaging.viewer
 		
 		private lornevia.toolkit.Postmaster postmaster()
 		{
-			if (lc == null)
+			if (cachedPostmaster == null)
 			{
-				lc = (lornevia.toolkit.Postmaster) context.get("#Postmaster");
+				cachedPostmaster = (lornevia.toolkit.Postmaster) context.get("#Postmaster");
 			}
 			
-			lornevia.toolkit.Postmaster ty = lc;
+			lornevia.toolkit.Postmaster ty = cachedPostmaster;
 			return ty;
 		}
 		
