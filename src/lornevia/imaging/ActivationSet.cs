@@ -343,9 +343,9 @@ public abstract class ActivationSet : DataDomainSentry
 	private sealed class DataViewListener : DataSource.ChangeListener
 	{
 		private readonly Pin pin;
-		private ActivationSet fx;
+		private ActivationSet owner;
 		public DataViewListener(ActivationSet a, Pin pin) {
-			fx = a;
+			owner = a;
 			this.pin = pin;
 		}
 
@@ -357,11 +357,11 @@ public abstract class ActivationSet : DataDomainSentry
 				// Additions and removals are applied one by one. Any other transition may affect
 				// any site, so the whole set is rebuilt.
 				if(ch.transition() == lornevia.data.model.StateTransition.Added)
-					fx.add(pin, n, p);
+					owner.add(pin, n, p);
 				else if (ch.transition() == lornevia.data.model.StateTransition.Removed)
-					fx.remove(pin, n, p);
+					owner.remove(pin, n, p);
 				else {
-					fx.reconcile();
+					owner.reconcile();
 					// The rebuild already covers the remaining changes in this event.
 					break;
 				}
