@@ -26,7 +26,7 @@ namespace lornevia.imaging
 		/// <summary> The graphics received on the graphic port. </summary>
 		private java.util.ArrayList graphics;
 		
-		private DataSet gv = null;
+		private DataSet annotationSet = null;
 		
 		private ContextAspectFactory context = null;
 		
@@ -61,12 +61,12 @@ namespace lornevia.imaging
 		/// </summary>
 		private DataSet graphicAnnotation()
 		{
-			if (gv == null)
+			if (annotationSet == null)
 			{
-				gv = (DataSet) ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
-				context.bind(gv);
+				annotationSet = (DataSet) ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
+				context.bind(annotationSet);
 			}
-			DataSet result = gv;
+			DataSet result = annotationSet;
 			return result;
 		}
 		
@@ -190,8 +190,8 @@ namespace lornevia.imaging
 			{
 				DataSet region = (DataSet) pin.wire();
 				// Detaching the old region's bitplane needs the annotation to exist; without the
-				// gv check the lookup would create it just to detach.
-				if (this.owner.region != null && this.owner.gv != null)
+				// annotationSet check the lookup would create it just to detach.
+				if (this.owner.region != null && this.owner.annotationSet != null)
 				{
 					((Bitplane) this.owner.region.aspects((Context) this.owner.context).@get(TOPOLOGY_ASPECT)).setSource((BinaryExporter) null);
 				}
