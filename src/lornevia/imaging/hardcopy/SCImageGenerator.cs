@@ -359,7 +359,7 @@ namespace lornevia.imaging.hardcopy
 				private long _timestamp;
 				public AsyncResult idler;
 				private readonly AsyncResult.Listener completer;
-				private Job fj;
+				private Job job;
 
 
 				/// <summary>
@@ -368,7 +368,7 @@ namespace lornevia.imaging.hardcopy
 				/// </summary>
 				public Submission(Job enclosingInstance, DataSet protocol, DataSet prototype, int instance)
 				{
-					fj = enclosingInstance;
+					job = enclosingInstance;
 					completer = new AnonymousClassAsyncResultListener(this);
 					engine = new PresentationEngine(enclosingInstance.factory);
 					engine.setFastDispose(true);
@@ -427,7 +427,7 @@ namespace lornevia.imaging.hardcopy
 				{
 					public virtual void  completed(AsyncResult result)
 					{
-						enclosingInstance.fj.cluster.add((DataNode) enclosingInstance.aspect.host(), enclosingInstance.fj.parent);
+						enclosingInstance.job.cluster.add((DataNode) enclosingInstance.aspect.host(), enclosingInstance.job.parent);
 						SCImageGenerator.releaseData(enclosingInstance.engine);
 						enclosingInstance.engine.setModel((DataSet) null);
 						enclosingInstance._timestamp = java.lang.System.currentTimeMillis();
