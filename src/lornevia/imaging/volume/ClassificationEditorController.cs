@@ -73,7 +73,7 @@ namespace lornevia.imaging.volume
         private Action action = Action.None;
         private DataSet configModel = null;
         private DataDomainSentry configSentry = null;
-        private SelectionArgs ai = new SelectionArgs();
+        private SelectionArgs selectionArgs = new SelectionArgs();
         private UIManager uiManager;
         private MouseHandler mouseHandler;
 
@@ -1141,11 +1141,11 @@ namespace lornevia.imaging.volume
 
         private SelectionArgs selections()
         {
-            if (ai == null)
+            if (selectionArgs == null)
             {
-                ai = new SelectionArgs();
+                selectionArgs = new SelectionArgs();
             }
-            return ai;
+            return selectionArgs;
         }
 
         /// <summary>
@@ -2432,7 +2432,7 @@ namespace lornevia.imaging.volume
                     delegate_this.updater.done();
                 }
                 delegate_this.updater = null;
-                delegate_this.ai.clearAllButCl();
+                delegate_this.selectionArgs.clearAllButCl();
                 delegate_this.widget.updateUI();
             }
 
@@ -2525,7 +2525,7 @@ namespace lornevia.imaging.volume
                     delegate_this.setSelectedClassification(null);
                     return null;
                 }
-                delegate_this.ai = selection;
+                delegate_this.selectionArgs = selection;
                 delegate_this.setSelectedClassification(selection.cl);
                 if (selection.type == ItemType.Node)
                 {
