@@ -48,14 +48,14 @@ namespace lornevia.imaging {
             internal String cell;
             internal bool @fixed;
             internal int inset;
-            internal float hx;
+            internal float spanValue;
             internal int count;
 
             internal Bead(BeadType type, int inset) {
                 this.type = type;
                 cell = ("");
                 this.inset = inset;
-                hx = 1.0f;
+                spanValue = 1.0f;
                 @fixed = false;
                 count = 1;
             }
@@ -65,17 +65,17 @@ namespace lornevia.imaging {
             /// pixels. A negative span is replaced by 0.5, and text that is not a number throws.
             /// </summary>
             internal virtual void span(String v) {
-                hx = Convert.ToSingle(v, System.Globalization.CultureInfo.InvariantCulture);
-                if ((hx < 0.0F)) {
-                    hx = 0.5f;
+                spanValue = Convert.ToSingle(v, System.Globalization.CultureInfo.InvariantCulture);
+                if ((spanValue < 0.0F)) {
+                    spanValue = 0.5f;
                 }
-                @fixed = (hx > 1.0);
+                @fixed = (spanValue > 1.0);
             }
 
             public override String ToString() {
                 StringBuilder sb = new StringBuilder(type.ToString());
                 sb.Append(" '").Append(cell).Append("'");
-                sb.Append((!@fixed) ? " " : " fixed ").Append(hx).Append(' ').Append(
+                sb.Append((!@fixed) ? " " : " fixed ").Append(spanValue).Append(' ').Append(
                     count);
                 return sb.ToString();
             }
@@ -206,9 +206,9 @@ namespace lornevia.imaging {
                 indent(wrt, 2 * depth);
                 wrt.Write(b.type.ToString().ToLower());
                 wrt.Write("(");
-                // The tolerance avoids writing span=1.00 when float error leaves hx just off 1.
-                if(Math.Abs(b.hx - 1f) > 0.00001) {
-                    wrt.Write(" span=" + b.hx.ToString("F", format));
+                // The tolerance avoids writing span=1.00 when float error leaves spanValue just off 1.
+                if(Math.Abs(b.spanValue - 1f) > 0.00001) {
+                    wrt.Write(" span=" + b.spanValue.ToString("F", format));
                 }
                 if(inset != b.inset) {
                     wrt.Write(" inset=" + Convert.ToString(b.inset));
@@ -237,8 +237,8 @@ namespace lornevia.imaging {
                 }
                 Bead b = (Bead) beads[node];
                 wrt.writeStartElement(b.type.ToString().ToLower());
-                if(Math.Abs(b.hx - 1f) > 0.00001) {
-                    wrt.writeAttributeString(("span"), b.hx.ToString("F",format));
+                if(Math.Abs(b.spanValue - 1f) > 0.00001) {
+                    wrt.writeAttributeString(("span"), b.spanValue.ToString("F",format));
                 }
                 if(inset != b.inset) {
                     wrt.writeAttributeString(("inset"), Convert.ToString(b.inset));
@@ -508,9 +508,9 @@ namespace lornevia.imaging {
             for(int i = 1; i < b.count;) {
                 Bead b1 = (Bead) config.beads[node + i];
                 if(b1.@fixed) {
-                    nonFloat += (int) Math.Round(b1.hx, MidpointRounding.AwayFromZero);
+                    nonFloat += (int) Math.Round(b1.spanValue, MidpointRounding.AwayFromZero);
                 } else {
-                    totalFloat += b1.hx;
+                    totalFloat += b1.spanValue;
                 }
                 totalInset += b.inset;
                 i += b1.count;
@@ -534,8 +534,8 @@ namespace lornevia.imaging {
             for(int i = 1; i < b.count;) {
                 Bead b1 = (Bead) config.beads[node + i];
                 int size = (b1.@fixed)
-                           ? (int) Math.Round(b1.hx, MidpointRounding.AwayFromZero)
-                           : com.ms.vjsharp.util.Utilities.floatToInt((available * b1.hx) / totalFloat);
+                           ? (int) Math.Round(b1.spanValue, MidpointRounding.AwayFromZero)
+                           : com.ms.vjsharp.util.Utilities.floatToInt((available * b1.spanValue) / totalFloat);
                 i += b1.count;
                 Rectangle rc1 = new Rectangle(rc);
                 if(b.type == BeadType.COLUMN) {
