@@ -50,7 +50,7 @@ namespace lornevia.imaging
 		{
 			m_knownFactories = new java.util.ArrayList(2);
 			association = new java.util.HashMap(2);
-			cleaner = new ImagingContext.bf(this);
+			cleaner = new ImagingContext.AllocationListener(this);
 			alarm = new ImagingContext.bg(this);
 			// The built-in factory is added first, so factories added later through add() are
 			// consulted before it.
@@ -445,7 +445,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.InnerAttribute]
-		public class bf: Listener
+		public class AllocationListener: Listener
 		{
 			virtual public void  occurred(Proxy.Message m)
 			{
@@ -463,7 +463,7 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private ImagingContext context;
 
-			public bf(ImagingContext outer)
+			public AllocationListener(ImagingContext outer)
 			{
 				context = outer;
 				// The outer context is required; a null argument throws at construction.
