@@ -51,7 +51,7 @@ namespace lornevia.imaging
 			m_knownFactories = new java.util.ArrayList(2);
 			association = new java.util.HashMap(2);
 			cleaner = new ImagingContext.AllocationListener(this);
-			alarm = new ImagingContext.bg(this);
+			alarm = new ImagingContext.SwapListener(this);
 			// The built-in factory is added first, so factories added later through add() are
 			// consulted before it.
 			add(factory);
@@ -491,7 +491,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.InnerAttribute]
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
-		public class bg:Listener
+		public class SwapListener:Listener
 		{
             [com.ms.vjsharp.cor.JavaFlags(32770)]
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -513,7 +513,7 @@ namespace lornevia.imaging
 				}
 			}
 
-			public bg(ImagingContext outer)
+			public SwapListener(ImagingContext outer)
 			{
 				// The outer context is required; a null argument throws at construction.
 				context = outer;
