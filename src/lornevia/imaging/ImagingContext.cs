@@ -263,7 +263,7 @@ namespace lornevia.imaging
 			Client.newInstance(toolkit).setName(null).setHost(null).setUser(null).setProcessId(null);
 			// When the toolkit reports a shutdown error, the handler clears the stored toolkit, so
 			// a later "#Toolkit" set() can store a new one and run setup again.
-			toolkit.addShutdownHandler(new ImagingContext.bh(this));
+			toolkit.addShutdownHandler(new ImagingContext.ShutdownHandler(this));
 		}
 
         /// <summary>    Gets the logger. </summary>
@@ -541,7 +541,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.InnerAttribute]
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/utility/ErrorReport+Handler;")]
-		public class bh : ErrorReport.Handler
+		public class ShutdownHandler : ErrorReport.Handler
 		{
             [com.ms.vjsharp.cor.JavaFlags(32770)]
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -558,7 +558,7 @@ namespace lornevia.imaging
 
 			
 			
-			public bh(ImagingContext outer)
+			public ShutdownHandler(ImagingContext outer)
 			{
 				// The outer context is required; the handler writes to its toolkit field.
 				context = outer;
