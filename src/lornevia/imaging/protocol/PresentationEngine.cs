@@ -85,7 +85,7 @@ namespace lornevia.imaging.protocol
             this.composites = new java.util.HashMap(3);
             this.attachmentSources = new java.util.HashMap();
             this.attachmentTargets = new java.util.HashMap();
-            this.actorSink = new PresentationEngine.dr(this);
+            this.actorSink = new PresentationEngine.ActorSink(this);
             this.protocolSink = new PresentationEngine.du(this);
             this.currentSet = new java.util.HashSet();
             this._context = context;
@@ -954,7 +954,7 @@ namespace lornevia.imaging.protocol
             }
         }
 
-        public class dr : lornevia.core.Portal.Listener
+        public class ActorSink : lornevia.core.Portal.Listener
         {
             private PresentationEngine engine;
 
@@ -980,7 +980,7 @@ namespace lornevia.imaging.protocol
                 }
             }
 
-            public dr(PresentationEngine engine)
+            public ActorSink(PresentationEngine engine)
             {
                 this.engine = engine;
             }
