@@ -86,7 +86,7 @@ namespace lornevia.imaging.protocol
             this.attachmentSources = new java.util.HashMap();
             this.attachmentTargets = new java.util.HashMap();
             this.actorSink = new PresentationEngine.ActorSink(this);
-            this.protocolSink = new PresentationEngine.du(this);
+            this.protocolSink = new PresentationEngine.ProtocolSink(this);
             this.currentSet = new java.util.HashSet();
             this._context = context;
             // Registered last, so a connect callback always finds the maps and sinks already
@@ -986,7 +986,7 @@ namespace lornevia.imaging.protocol
             }
         }
 
-        public class du : lornevia.data.model.StateChangeListener
+        public class ProtocolSink : lornevia.data.model.StateChangeListener
         {
             private PresentationEngine engine;
 
@@ -1031,7 +1031,7 @@ namespace lornevia.imaging.protocol
                 }
             }
 
-            public du(PresentationEngine engine)
+            public ProtocolSink(PresentationEngine engine)
             {
                 this.engine = engine;
             }
