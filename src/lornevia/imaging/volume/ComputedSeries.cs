@@ -250,10 +250,10 @@ namespace lornevia.imaging.volume
 		public override void initializeDispatcher()
 		{
 			base.initializeDispatcher();
-			// hostName and ke come from the base class; tag 1 holds the input view and 537350772
+			// hostName and eventDispatcher come from the base class; tag 1 holds the input view and 537350772
 			// the density range.
-			this.ke.addListener(this.hostName, 1, this.updateInput);
-			this.ke.addListener(this.hostName, 537350772, this.updateDensityRange);
+			this.eventDispatcher.addListener(this.hostName, 1, this.updateInput);
+			this.eventDispatcher.addListener(this.hostName, 537350772, this.updateDensityRange);
 		}
 
 		private void updateImageList()

@@ -27,7 +27,7 @@ namespace lornevia.imaging.volume
 		public static readonly int[] attributeSensors = new int[] { 537350471, 537350770, 537350771, 537350772 };
 		public static readonly int[] aspectSensors = new int[] { 0, 1, 2, 3, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 19, 20, 21, 22, 23, 24, 25, 26 };
 		public readonly String hostName = "volume:Series";
-		public Dispatcher ke = null;
+		public Dispatcher eventDispatcher = null;
 		protected readonly PixelRescale rescale;
 		private bool disposed = false;
 
@@ -60,7 +60,7 @@ namespace lornevia.imaging.volume
 			updateSeriesDicom();
 			updateSeriesAspects();
 			updatePixelRescale();
-			ke.invokeListeners(sentry(), aspectSensors, attributeSensors);
+			eventDispatcher.invokeListeners(sentry(), aspectSensors, attributeSensors);
 		}
 
 		public override void dispose()
@@ -70,8 +70,8 @@ namespace lornevia.imaging.volume
 				disposed = true;
 				base.dispose();
 				teardown();
-				ke.clear();
-				ke.removeSentry(sentry());
+				eventDispatcher.clear();
+				eventDispatcher.removeSentry(sentry());
 			}
 		}
 
@@ -82,15 +82,15 @@ namespace lornevia.imaging.volume
 
 		public virtual Dispatcher dispatcher()
 		{
-			return ke;
+			return eventDispatcher;
 		}
 
 		public virtual void initializeDispatcher()
 		{
-			if (ke == null)
+			if (eventDispatcher == null)
 			{
-				ke = new Dispatcher(factory());
-				ke.addSentry(sentry());
+				eventDispatcher = new Dispatcher(factory());
+				eventDispatcher.addSentry(sentry());
 			}
 		}
 

@@ -96,8 +96,8 @@ namespace lornevia.imaging.volume
             base.initializeDispatcher();
             // Attribute 19 carries the data view to load; attribute 16 carries the read event
             // stored by onReadEventListener.
-            ke.addListener(hostName, 19, updateInput);
-            ke.addListener(hostName, 16, updateRead);
+            eventDispatcher.addListener(hostName, 19, updateInput);
+            eventDispatcher.addListener(hostName, 16, updateRead);
         }
 
         /// <summary>
