@@ -21,7 +21,7 @@ namespace lornevia.imaging.volume
 
         // Listeners and dispatchers
 
-        private Dispatcher jn;
+        private Dispatcher eventDispatcher;
         private readonly StateChangeListener updateOrientation;
         private readonly StateChangeListener updateExtents;
         private readonly StateChangeListener updateInput;
@@ -32,7 +32,7 @@ namespace lornevia.imaging.volume
         {
             bv = null;
             disposed = false;
-            jn = null;
+            eventDispatcher = null;
             updateOrientation = new StateChangeListenerAnonymousInnerClassHelper(this);
             updateExtents = new StateChangeListenerAnonymousInnerClassHelper2(this);
             updateInput = new StateChangeListenerAnonymousInnerClassHelper3(this);
@@ -43,11 +43,11 @@ namespace lornevia.imaging.volume
             bv.setIncrementalMode(BinaryVolume.Mode.Static);
 
             initializeDispatcher();
-            jn.invokeListeners(sentry(), aspectSensors, attributeSensors);
+            eventDispatcher.invokeListeners(sentry(), aspectSensors, attributeSensors);
 
             // Registered after the initial invocation, so updateInput is run once by hand on the
             // next line instead.
-            jn.addListener("volume:Series", 26, updateInput);
+            eventDispatcher.addListener("volume:Series", 26, updateInput);
             updateInput.occurred(series(), null);
         }
         #endregion Constructors and destructors
@@ -67,33 +67,33 @@ namespace lornevia.imaging.volume
                 bv = null;
 
                 // destroy listeners
-                jn.removeListener("volume:Series", 26, updateInput);
+                eventDispatcher.removeListener("volume:Series", 26, updateInput);
 
                 // destroy dispatcher
-                jn.clear();
-                jn.removeSentry(sentry());
+                eventDispatcher.clear();
+                eventDispatcher.removeSentry(sentry());
             }
         }
 
         public virtual Dispatcher dispatcher()
         {
-            return jn;
+            return eventDispatcher;
         }
 
         private void initializeDispatcher()
         {
-            if (jn == null)
+            if (eventDispatcher == null)
             {
-                jn = new Dispatcher(factory());
-                jn.addSentry(sentry());
+                eventDispatcher = new Dispatcher(factory());
+                eventDispatcher.addSentry(sentry());
                 // Ids 11, 2 and 3 all recompute the extents, because extents converted to stack
                 // frame depend on orientation as well as size.
-                jn.addListener("volume:Series", 11, updateExtents);
-                jn.addListener("volume:Series", 2, updateExtents);
-                jn.addListener("volume:Series", 3, updateExtents);
+                eventDispatcher.addListener("volume:Series", 11, updateExtents);
+                eventDispatcher.addListener("volume:Series", 2, updateExtents);
+                eventDispatcher.addListener("volume:Series", 3, updateExtents);
                 // Id 2 also triggers updateOrientation, so one orientation change updates both the
                 // vector and the bounds.
-                jn.addListener("volume:Series", 2, updateOrientation);
+                eventDispatcher.addListener("volume:Series", 2, updateOrientation);
             }
         }
         #endregion Methods related to MeasurableAspect lifecycle
