@@ -338,7 +338,7 @@ namespace lornevia.imaging
 
 			static Cleaner()
 			{
-				sweeper = new bd();
+				sweeper = new Sweeper();
 				sweep = true;
 				quiescent = Preference.getInt(java.lang.Class.FromType(typeof(ImagingContext)), "..oereserved.gc.quiescent", 1000);
 			}
@@ -346,7 +346,7 @@ namespace lornevia.imaging
             [com.ms.vjsharp.cor.InnerAttribute]
             [com.ms.vjsharp.cor.JavaFlags(32)]
             [com.ms.vjsharp.cor.JavaInterfaces("1;java/lang/Runnable;")]
-			public class bd:java.lang.Runnable
+			public class Sweeper:java.lang.Runnable
 			{
 				public virtual void  run()
 				{
