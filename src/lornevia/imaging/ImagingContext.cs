@@ -43,7 +43,7 @@ namespace lornevia.imaging
 		{
 			// A single shared built-in factory; every instance registers it first in its own
 			// factory list.
-			factory = new ImagingContext.be();
+			factory = new ImagingContext.AspectFactory();
 		}
 		
 		public ImagingContext():base()
@@ -375,7 +375,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/ContextAspect+Factory;")]
         [com.ms.vjsharp.cor.InnerAttribute]
-		public class be : ContextAspect.Factory
+		public class AspectFactory : ContextAspect.Factory
 		{
 			public virtual ContextAspect instantiate(System.String moniker, DataSet host, ContextAspectFactory factory)
 			{
