@@ -173,18 +173,15 @@ namespace lornevia.imaging
 		}
 		public virtual Geometry geom()
 		{
-			Geometry ret = m_geom;
-			return ret;
+			return m_geom;
 		}
 		public virtual Text text()
 		{
-			Text ret = m_text;
-			return ret;
+			return m_text;
 		}
 		public virtual Transformer3D transformer3D()
 		{
-			Transformer3D ret = m_tx3;
-			return ret;
+			return m_tx3;
 		}
 		public GraphicAnnotation(lornevia.data.model.DataSet host, lornevia.core.ContextAspectFactory factory):base(host, factory)
 		{
@@ -464,14 +461,12 @@ namespace lornevia.imaging
 		
 		public virtual lornevia.util.ResourceProvider getResourceProvider()
 		{
-			lornevia.util.ResourceProvider ret = m_rm;
-			return ret;
+			return m_rm;
 		}
 		
 		public virtual bool getVisibility()
 		{
-			bool ret = m_visible;
-			return ret;
+			return m_visible;
 		}
 		public override void  parentAdded(ImagingAspect parent)
 		{
@@ -747,14 +742,12 @@ namespace lornevia.imaging
 		
 		public virtual Geometry getGeometry()
 		{
-			Geometry ret = geom();
-			return ret;
+			return geom();
 		}
 		
 		public virtual lornevia.toolkit.imaging.Measure2.Filter getFilter()
 		{
-			lornevia.toolkit.imaging.Measure2.Filter ret = null;
-			return ret;
+			return null;
 		}
 	}
 }

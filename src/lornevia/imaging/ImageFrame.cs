@@ -701,8 +701,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
@@ -798,8 +797,7 @@ namespace lornevia.imaging
                 public virtual object MemberwiseClone()
                 {
                     ObjectImpl.clone(((object)this));
-                    object mbrClone = base.MemberwiseClone();
-                    return mbrClone;
+                    return base.MemberwiseClone();
                 }
                 [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
                 [JavaFlags(32770)]
@@ -949,8 +947,7 @@ namespace lornevia.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
         }
         
@@ -1202,8 +1199,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
@@ -1232,8 +1228,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
@@ -1262,8 +1257,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
@@ -1336,8 +1330,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
@@ -1376,8 +1369,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
@@ -1423,8 +1415,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
@@ -1463,8 +1454,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             public ChangeListener(ImageFrame frame)
@@ -1532,8 +1522,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
@@ -1572,8 +1561,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
@@ -1613,8 +1601,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]

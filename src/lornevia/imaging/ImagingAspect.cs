@@ -334,8 +334,7 @@ namespace lornevia.imaging
 			if (source != null)
 				buf.Append(source.name());
 			buf.Append(']');
-			System.String retValue = buf.ToString();
-			return retValue;
+			return buf.ToString();
 		}
 		
 		/// <summary>

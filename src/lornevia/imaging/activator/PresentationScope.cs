@@ -165,14 +165,12 @@ namespace lornevia.imaging.activator
         /// Override.</summary>
         public override bool onModelChange(System.Object source, lornevia.data.model.AspectStateChange asc)
         {
-            bool retValue = false;
-            return retValue;
+            return false;
         }
 
         public override bool onModelSet()
         {
-            bool retValue = false;
-            return retValue;
+            return false;
         }
 
         public override bool onModelChange(object source, lornevia.data.model.AttributeStateChange asc)

@@ -274,8 +274,7 @@ namespace lornevia.imaging.hardcopy
 				public virtual Object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-					Object localObject = base.MemberwiseClone();
-					return localObject;
+					return base.MemberwiseClone();
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -316,8 +315,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				Object localObject = base.MemberwiseClone();
-				return localObject;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -408,8 +406,7 @@ namespace lornevia.imaging.hardcopy
 				public Object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-					Object localObject = base.MemberwiseClone();
-					return localObject;
+					return base.MemberwiseClone();
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -462,8 +459,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				Object localObject = base.MemberwiseClone();
-				return localObject;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -2316,8 +2312,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				Object localObject = base.MemberwiseClone();
-				return localObject;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -2360,8 +2355,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				Object localObject = base.MemberwiseClone();
-				return localObject;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -2444,8 +2438,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				Object localObject = base.MemberwiseClone();
-				return localObject;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -2538,8 +2531,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				Object localObject = base.MemberwiseClone();
-				return localObject;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -2609,8 +2601,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				Object localObject = base.MemberwiseClone();
-				return localObject;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -2647,8 +2638,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				Object localObject = base.MemberwiseClone();
-				return localObject;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -2703,8 +2693,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				Object localObject = base.MemberwiseClone();
-				return localObject;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]

@@ -24,8 +24,7 @@ namespace lornevia.imaging.hardcopy
 			
 			public static java.lang.Class init()
 			{
-				java.lang.Class tempVar = java.lang.Class.FromType(typeof(Filmer.Infoset));
-				return tempVar;
+				return java.lang.Class.FromType(typeof(Filmer.Infoset));
 			}
 			
 			public Infoset()
@@ -39,8 +38,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			public static DataSet template()
 			{
-				DataSet tempVar = (DataSet) Filmer._template.copy();
-				return tempVar;
+				return (DataSet) Filmer._template.copy();
 			}
 			
 			public const string AutoRetrieve = "filmer:autoRetrieve";
@@ -249,14 +247,12 @@ namespace lornevia.imaging.hardcopy
 		
 		private string sheetCookie(DataSet protocol)
 		{
-			string tempVar = sheetOptions(protocol).getStringAt(Job.Model.sheetCookie, 0, (string) null);
-			return tempVar;
+			return sheetOptions(protocol).getStringAt(Job.Model.sheetCookie, 0, (string) null);
 		}
 		
 		private string jobCookie(DataSet protocol)
 		{
-			string tempVar = jobOptions(protocol).getStringAt(Job.Model.jobCookie, 0, (string) null);
-			return tempVar;
+			return jobOptions(protocol).getStringAt(Job.Model.jobCookie, 0, (string) null);
 		}
 		
 		/// <summary>If a retriever is not currently running, launch one.</summary>
@@ -354,20 +350,17 @@ namespace lornevia.imaging.hardcopy
 		
 		private static DataSet sheetOptions(DataSet protocol)
 		{
-			DataSet tempVar = protocol.getDataSetAt(Job.Model.sheetOptions, 0, (DataSet) null);
-			return tempVar;
+			return protocol.getDataSetAt(Job.Model.sheetOptions, 0, (DataSet) null);
 		}
 		
 		private static DataSet jobOptions(DataSet protocol)
 		{
-			DataSet tempVar = protocol.getDataSetAt(Job.Model.jobOptions, 0, (DataSet) null);
-			return tempVar;
+			return protocol.getDataSetAt(Job.Model.jobOptions, 0, (DataSet) null);
 		}
 		
 		public virtual DataSet getModel()
 		{
-			DataSet tempVar = model.getDataSet();
-			return tempVar;
+			return model.getDataSet();
 		}
 		
 		public virtual void setModel(DataSet model)
@@ -388,8 +381,7 @@ namespace lornevia.imaging.hardcopy
 		
 		public virtual Queue queue()
 		{
-			Queue tempVar = jobQueue;
-			return tempVar;
+			return jobQueue;
 		}
 
 		private static readonly Logger logger = Logger.getLogger("lornevia.imaging.hardcopy.Filmer");
@@ -441,8 +433,7 @@ namespace lornevia.imaging.hardcopy
 		
 		private static bool isDebug()
 		{
-			bool tempVar = trace == Logger.Level.DEBUG.intValue();
-			return tempVar;
+			return trace == Logger.Level.DEBUG.intValue();
 		}
 	}
 }

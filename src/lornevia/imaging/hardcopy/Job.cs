@@ -13,8 +13,7 @@ namespace lornevia.imaging.hardcopy
 
 			public static string prefix()
 			{
-				string tempVar = "job";
-				return tempVar;
+				return "job";
 			}
 			
 			/// <summary>
@@ -24,8 +23,7 @@ namespace lornevia.imaging.hardcopy
 			public static java.lang.Class klass()
 			{
 				lornevia.data.Config.init();
-				java.lang.Class tempVar = java.lang.Class.FromType(typeof(Job.Infoset));
-				return tempVar;
+				return java.lang.Class.FromType(typeof(Job.Infoset));
 			}
 			
 			/// <summary>
@@ -33,8 +31,7 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			public static int tag(string name)
 			{
-				int tempVar = instance.getAttributeDefinition(name).getTag();
-				return tempVar;
+				return instance.getAttributeDefinition(name).getTag();
 			}
 			
 			public static void init()

@@ -72,13 +72,11 @@ namespace lornevia.imaging.hardcopy {
         }
         
         public virtual string getJobCustodian() {
-            string ret = lornevia.@util.ConfigHelper.getString(jobOptions, 1074221089, "custodian", "");
-            return ret;
+            return lornevia.@util.ConfigHelper.getString(jobOptions, 1074221089, "custodian", "");
         }
         
         public virtual string getPrinter() {
-            string ret = lornevia.@util.ConfigHelper.getString(jobOptions, 1074221089, "#Printer", "");
-            return ret;
+            return lornevia.@util.ConfigHelper.getString(jobOptions, 1074221089, "#Printer", "");
         }
         
         /// <summary>
@@ -90,8 +88,7 @@ namespace lornevia.imaging.hardcopy {
         }
         
         public virtual int getPriority() {
-            int ret = jobOptions.getIntAt(Job.Model.priority, 0, -1);
-            return ret;
+            return jobOptions.getIntAt(Job.Model.priority, 0, -1);
         }
         
         public virtual void setPrinter(string printer) {
@@ -178,8 +175,7 @@ namespace lornevia.imaging.hardcopy {
         /// portrait.
         /// </summary>
         public virtual string getMediumOrientation() {
-            string ret = lornevia.@util.ConfigHelper.getString(sheetOptions, 1074221089, PrintJobModel.Property.MEDIUM_ORIENTATION, "");
-            return ret;
+            return lornevia.@util.ConfigHelper.getString(sheetOptions, 1074221089, PrintJobModel.Property.MEDIUM_ORIENTATION, "");
         }
         
         public virtual void setMediumOrientation(string orient) {

@@ -370,8 +370,7 @@ namespace lornevia.imaging.viewer
 
 			public static DataSet template()
 			{
-				DataSet retValue = (templateCache != null) ? (DataSet)templateCache.copy() : null;
-				return retValue;
+				return (templateCache != null) ? (DataSet)templateCache.copy() : null;
 			}
 
 
@@ -1587,8 +1586,7 @@ namespace lornevia.imaging.viewer
 					shadow.add(0x00700001, cookie);
 				}
 
-				DataSet retValue = shadow;
-				return retValue;
+				return shadow;
 			}
 
 
@@ -1901,8 +1899,7 @@ namespace lornevia.imaging.viewer
 
 				public virtual System.Int32 getNumSites()
 				{
-					System.Int32 retValue = int.MaxValue;
-					return retValue;
+					return int.MaxValue;
 				}
 
 
@@ -1924,8 +1921,7 @@ namespace lornevia.imaging.viewer
 
 				public virtual bool isCineActive()
 				{
-					bool retValue = false;
-					return retValue;
+					return false;
 				}
 
 				public PassiveSwitchBoard(InputPortListener listener)

@@ -367,14 +367,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -404,14 +402,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -474,14 +470,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -511,14 +505,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -548,14 +540,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -585,14 +575,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -622,14 +610,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -666,14 +652,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -723,14 +707,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -784,14 +766,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -825,14 +805,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -865,14 +843,12 @@ namespace lornevia.imaging.volume
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object rVal = base.MemberwiseClone();
-				return rVal;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String rVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return rVal;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -73,20 +73,17 @@ namespace lornevia.imaging.volume
 
 		public override Series series()
 		{
-		   Series tmp1 = _serie;
-		   return tmp1;
+		   return _serie;
 		}
 
 		public override DataPipe quality()
 		{
-		   DataPipe tmp1 = this.slicePipe;
-		   return tmp1;
+		   return this.slicePipe;
 		}
 
 		public override DataPipe agility()
 		{
-		   DataPipe tmp1 = this.imagePipe;
-		   return tmp1;
+		   return this.imagePipe;
 		}
 
 		/// <summary>
@@ -168,32 +165,28 @@ namespace lornevia.imaging.volume
 		/// </summary>
 		public virtual BoxClipping boxClipping()
 		{
-		   BoxClipping tmp1 = boxClipping_Renamed;
-		   return tmp1;
+		   return boxClipping_Renamed;
 		}
 		/// <summary>
 		/// Returns the wedge clipping currently bound to this volume.
 		/// </summary>
 		public virtual WedgeClipping wedgeClipping()
 		{
-		   WedgeClipping tmp1 = wedgeClipping_Renamed;
-		   return tmp1;
+		   return wedgeClipping_Renamed;
 		}
 		/// <summary>
 		/// Returns the binary clipping currently bound to this volume.
 		/// </summary>
 		public virtual BinaryClipping binaryClipping()
 		{
-		   BinaryClipping tmp1 = binaryClipping_Renamed;
-		   return tmp1;
+		   return binaryClipping_Renamed;
 		}
 		/// <summary>
 		/// Returns the post-process binary clipping currently bound to this volume.
 		/// </summary>
 		public virtual BinaryClipping binaryClippingPostProcess()
 		{
-		   BinaryClipping tmp1 = binaryClippingPostProcess_Renamed;
-		   return tmp1;
+		   return binaryClippingPostProcess_Renamed;
 		}
 
 		public override void updateClassifications()

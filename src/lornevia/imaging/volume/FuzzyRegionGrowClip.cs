@@ -748,15 +748,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             public virtual bool isNoValidSeeds() {
@@ -812,15 +810,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -853,15 +849,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -889,15 +883,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -925,15 +917,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -961,15 +951,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -997,15 +985,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1033,15 +1019,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1069,15 +1053,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1105,15 +1087,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1141,15 +1121,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1177,15 +1155,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1213,15 +1189,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1249,15 +1223,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1285,15 +1257,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1321,15 +1291,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1357,15 +1325,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1405,15 +1371,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1442,15 +1406,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1478,15 +1440,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1514,15 +1474,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1551,15 +1509,13 @@ namespace lornevia.imaging.volume {
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object retValue = base.MemberwiseClone();
-                return retValue;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return retValue;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 

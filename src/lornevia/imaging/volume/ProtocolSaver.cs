@@ -40,12 +40,10 @@ public class ProtocolSaver : PortalImpl, Actor, VolumeCurrencyAttachable {
                 }
             }
         }
-        LocaleResourceManager t_1 = ProtocolSaver.lrm[0];
-        return t_1;
+        return ProtocolSaver.lrm[0];
     }
     private static Logger logger() {
-        Logger t_2 = Logger.getLogger("lornevia.imaging.Protocol3D");
-        return t_2;
+        return Logger.getLogger("lornevia.imaging.Protocol3D");
     }
     public ProtocolSaver() : base(ProtocolSaver.CONFORMANCE) {
         this.model = null;
@@ -87,8 +85,7 @@ public class ProtocolSaver : PortalImpl, Actor, VolumeCurrencyAttachable {
         }
     }
     public virtual DataSet getModel() {
-        DataSet t_7 = this.model;
-        return t_7;
+        return this.model;
     }
     /// <summary>
     /// Completes the given model against the template and keeps it as the current model.
@@ -104,8 +101,7 @@ public class ProtocolSaver : PortalImpl, Actor, VolumeCurrencyAttachable {
         // This completes the passed data set in place against the template, so the caller's object
         // is changed and kept.
         model.complete(ProtocolSaver._template);
-        DataSet t_9 = model;
-        return t_9;
+        return model;
     }
     public virtual void save() {
         if (this.model == null) {

@@ -691,8 +691,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 
@@ -713,8 +712,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -740,8 +738,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			public const int activation = 1074221088;
@@ -765,8 +762,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -811,8 +807,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
 			public sealed class Render3D
@@ -838,8 +833,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -875,8 +869,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -900,8 +893,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -925,8 +917,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -949,8 +940,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -972,8 +962,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -998,8 +987,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(41)]
@@ -1019,8 +1007,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(41)]
@@ -1041,8 +1028,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1078,8 +1064,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1174,8 +1159,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1200,8 +1184,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1233,8 +1216,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -1255,8 +1237,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
 			public sealed class Image
@@ -1290,8 +1271,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 				[com.ms.vjsharp.cor.JavaFlags(57)]
 				public sealed class CurveDescription
@@ -1315,8 +1295,7 @@ namespace lornevia.imaging.volume
 					[com.ms.vjsharp.cor.JavaFlags(4227073)]
 					public override System.String ToString()
 					{
-						string _ret = ObjectImpl.jloToString(this);
-						return _ret;
+						return ObjectImpl.jloToString(this);
 					}
 				}
 			}
@@ -1365,8 +1344,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1388,8 +1366,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1417,8 +1394,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1441,8 +1417,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1463,8 +1438,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1491,8 +1465,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1513,8 +1486,7 @@ namespace lornevia.imaging.volume
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -1551,8 +1523,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.InnerAttribute]
@@ -1657,8 +1628,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -1703,8 +1673,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -1754,8 +1723,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -1819,8 +1787,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -1854,8 +1821,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
@@ -1934,8 +1900,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterface]

@@ -29,14 +29,12 @@ namespace lornevia.imaging.volume{
 			public System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object result_3 = base.MemberwiseClone();
-				return result_3;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_4 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result_4;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -55,8 +53,7 @@ namespace lornevia.imaging.volume{
 			[com.ms.vjsharp.cor.JavaFlags(25)]
 			public static lornevia.data.model.DataSet template()
 			{
-				lornevia.data.model.DataSet result_1 = (modelTemplate == null)?null:((lornevia.data.model.DataSet)modelTemplate.copy());
-				return result_1;
+				return (modelTemplate == null)?null:((lornevia.data.model.DataSet)modelTemplate.copy());
 			}
 			public Model()
 			{
@@ -66,14 +63,12 @@ namespace lornevia.imaging.volume{
 			public System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object result_2 = base.MemberwiseClone();
-				return result_2;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_3 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result_3;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		private readonly lornevia.core.Portal.Listener imagesPortSink;
@@ -115,14 +110,12 @@ namespace lornevia.imaging.volume{
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object result_7 = base.MemberwiseClone();
-				return result_7;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_8 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result_8;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -169,14 +162,12 @@ namespace lornevia.imaging.volume{
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object result_3 = base.MemberwiseClone();
-				return result_3;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_4 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result_4;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -226,14 +217,12 @@ namespace lornevia.imaging.volume{
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object result_3 = base.MemberwiseClone();
-				return result_3;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_4 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result_4;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -284,14 +273,12 @@ namespace lornevia.imaging.volume{
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object result_3 = base.MemberwiseClone();
-				return result_3;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_4 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result_4;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -344,14 +331,12 @@ namespace lornevia.imaging.volume{
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object result_4 = base.MemberwiseClone();
-				return result_4;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_5 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result_5;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -386,14 +371,12 @@ namespace lornevia.imaging.volume{
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object result_3 = base.MemberwiseClone();
-				return result_3;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_4 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result_4;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		private readonly lornevia.data.model.StateChangeListener modelChanged;
@@ -413,8 +396,7 @@ namespace lornevia.imaging.volume{
 			{
 				// Every candidate node is accepted, so changes anywhere in the model reach the
 				// model listener.
-				System.Boolean result_3 = true;
-				return result_3;
+				return true;
 			}
 
 			public ModelQualifier(Renderer4D outer)
@@ -428,14 +410,12 @@ namespace lornevia.imaging.volume{
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object result_4 = base.MemberwiseClone();
-				return result_4;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_5 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result_5;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		private readonly lornevia.core.ContextAspectFactory contextFactory;
@@ -479,14 +459,12 @@ namespace lornevia.imaging.volume{
 
 		public virtual lornevia.data.model.Context context()
 		{
-			lornevia.data.model.Context result_1 = this.contextFactory;
-			return result_1;
+			return this.contextFactory;
 		}
 
 		public virtual lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet result_1 = ((lornevia.data.model.DataSentry)this.modelSentry).getDataSet();
-			return result_1;
+			return ((lornevia.data.model.DataSentry)this.modelSentry).getDataSet();
 		}
 
 		public virtual void setModel(lornevia.data.model.DataSet model)
@@ -776,8 +754,7 @@ namespace lornevia.imaging.volume{
 		public override System.Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object result_1 = base.MemberwiseClone();
-			return result_1;
+			return base.MemberwiseClone();
 		}
 	}
 }

@@ -12,12 +12,10 @@ public class UIFactory : lornevia.util.UIFactory {
     /// concrete GUI class.
     /// </summary>
     public static ProtocolBrowser newProtocolBrowser(Object parent, int style) {
-        ProtocolBrowser t_0 = (ProtocolBrowser)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ProtocolBrowser)), parent, style);
-        return t_0;
+        return (ProtocolBrowser)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ProtocolBrowser)), parent, style);
     }
     public static ImageBrowser newImageBrowser(Object parent, int style) {
-        ImageBrowser t_1 = (ImageBrowser)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ImageBrowser)), parent, style);
-        return t_1;
+        return (ImageBrowser)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ImageBrowser)), parent, style);
     }
     /// <summary>
     /// The argument array must match a constructor of the target class. Here that is one taking
@@ -27,8 +25,7 @@ public class UIFactory : lornevia.util.UIFactory {
         Object[] t_3 = new Object[1];
         t_3[0] = parent;
         Object[] args = t_3;
-        ClassificationEditor t_4 = (ClassificationEditor)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ClassificationEditor)), args);
-        return t_4;
+        return (ClassificationEditor)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ClassificationEditor)), args);
     }
     /// <summary>
     /// This is the same as the one-argument overload with a context name added as a second
@@ -39,8 +36,7 @@ public class UIFactory : lornevia.util.UIFactory {
         t_6[0] = parent;
         t_6[1] = context;
         Object[] args = t_6;
-        ClassificationEditor t_7 = (ClassificationEditor)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ClassificationEditor)), args);
-        return t_7;
+        return (ClassificationEditor)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ClassificationEditor)), args);
     }
     /// <summary>
     /// This overload passes a context factory instead of a name, so the base factory picks the
@@ -51,8 +47,7 @@ public class UIFactory : lornevia.util.UIFactory {
         t_9[0] = parent;
         t_9[1] = context;
         Object[] args = t_9;
-        ClassificationEditor t_10 = (ClassificationEditor)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ClassificationEditor)), args);
-        return t_10;
+        return (ClassificationEditor)lornevia.util.UIFactory.construct(java.lang.Class.FromType(typeof(ClassificationEditor)), args);
     }
 }
 

@@ -246,8 +246,7 @@ namespace lornevia.imaging.viewer.events
 		/// <pre> true </pre>
 		public virtual Viewer.Cell cell()
 		{
-			Viewer.Cell returnTemp_12 = (Viewer.Cell) this.source;
-			return returnTemp_12;
+			return (Viewer.Cell) this.source;
         }
 		
 		/// <summary> Access method for the nativeEvent property.
@@ -259,8 +258,7 @@ namespace lornevia.imaging.viewer.events
 		/// <pre> true </pre>
 		public virtual System.Object getNativeEvent()
 		{
-			System.Object returnTemp_13 = this.nativeEvent;
-			return returnTemp_13;
+			return this.nativeEvent;
         }
 		
 		public virtual java.lang.StringBuffer toStringBuffer()

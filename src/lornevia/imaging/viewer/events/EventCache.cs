@@ -34,43 +34,35 @@ namespace lornevia.imaging.viewer.events
 		{
 			// These sizes count every object ever allocated for the kind. The matching Used getter
 			// gives how many are in use now.
-			System.Int32 returnTemp_0 = mouseEventList.size();
-			return returnTemp_0;
+			return mouseEventList.size();
         }
 		public static System.Int32 getMouseEventUsed()
 		{
-			System.Int32 returnTemp_1 = mouseEventUsed;
-			return returnTemp_1;
+			return mouseEventUsed;
         }
 		public static System.Int32 getKeyEventListSize()
 		{
-			System.Int32 returnTemp_2 = keyEventList.size();
-			return returnTemp_2;
+			return keyEventList.size();
         }
 		public static System.Int32 getKeyEventUsed()
 		{
-			System.Int32 returnTemp_3 = keyEventUsed;
-			return returnTemp_3;
+			return keyEventUsed;
         }
 		public static System.Int32 getActionEventListSize()
 		{
-			System.Int32 returnTemp_4 = actionEventList.size();
-			return returnTemp_4;
+			return actionEventList.size();
         }
 		public static System.Int32 getActionEventUsed()
 		{
-			System.Int32 returnTemp_5 = actionEventUsed;
-			return returnTemp_5;
+			return actionEventUsed;
         }
 		public static System.Int32 getBorderEventListSize()
 		{
-			System.Int32 returnTemp_6 = borderEventList.size();
-			return returnTemp_6;
+			return borderEventList.size();
         }
 		public static System.Int32 getBorderEventUsed()
 		{
-			System.Int32 returnTemp_7 = borderEventUsed;
-			return returnTemp_7;
+			return borderEventUsed;
         }
 		
 		/// <summary> Operations which can be performed on EventCache</summary>
