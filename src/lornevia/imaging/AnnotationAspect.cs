@@ -587,7 +587,7 @@ namespace lornevia.imaging
 				{
 					return;
 				}
-				DataSet a = (DataSet)((EventObject)e).getSource();
+				DataSet a = (DataSet)e.getSource();
 				if (a != null)
 				{
 					for (int i = 0; i < e.size(); i++)

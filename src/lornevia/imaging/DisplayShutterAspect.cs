@@ -65,7 +65,7 @@ namespace lornevia.imaging
             if (!pending)
             {
                 pending = true;
-                ((lornevia.toolkit.Connection)connection()).postmaster.post(evaluator);
+                connection().postmaster.post(evaluator);
             }
         }
 
@@ -120,13 +120,13 @@ namespace lornevia.imaging
             {
                 // The factory creates a one-element array holding 0 on first access; the array
                 // acts as a mutable box, so set writes back into the same slot.
-                int[] holder = (int[])((lornevia.toolkit.Proxy)geom).getAssociation().@get(key(ds), DisplayShutterAspect.ID_GENERATOR, null);
+                int[] holder = (int[])geom.getAssociation().@get(key(ds), DisplayShutterAspect.ID_GENERATOR, null);
                 return holder[0];
             }
 
             public virtual void @set(lornevia.data.model.DataSet ds, lornevia.toolkit.imaging.Geometry geom, int id)
             {
-                int[] holder = (int[])((lornevia.toolkit.Proxy)geom).getAssociation().@get(key(ds), DisplayShutterAspect.ID_GENERATOR, null);
+                int[] holder = (int[])geom.getAssociation().@get(key(ds), DisplayShutterAspect.ID_GENERATOR, null);
                 holder[0] = id;
             }
 
@@ -462,10 +462,10 @@ namespace lornevia.imaging
                 lornevia.toolkit.imaging.Bitplane plane = bitmap(ds, ps);
                 // The overlay bitplane feeds the shape geometry and also sets its coordinate
                 // space.
-                geom.addInput((lornevia.toolkit.imaging.Topology.BinaryExporter)plane);
-                geom.putSpaceBitplane((lornevia.toolkit.imaging.Topology.BinaryExporter)plane, lornevia.toolkit.utility.CoordinateAlias.Image);
+                geom.addInput(plane);
+                geom.putSpaceBitplane(plane, lornevia.toolkit.utility.CoordinateAlias.Image);
                 int shapeId = id(ds, geom);
-                shapeId = geom.putBitplane(shapeId, DisplayShutterAspect.Shape.opcode(shapeId), (lornevia.toolkit.imaging.Topology.BinaryExporter)plane);
+                shapeId = geom.putBitplane(shapeId, DisplayShutterAspect.Shape.opcode(shapeId), plane);
                 @set(ds, geom, shapeId);
             }
 
@@ -579,8 +579,8 @@ namespace lornevia.imaging
                 shutter = lornevia.toolkit.imaging.Geometry.newInstance(connection);
                 shape = lornevia.toolkit.imaging.Geometry.newInstance(connection);
                 shutter.addInput((lornevia.toolkit.imaging.Topology.BinaryExporter)shape);
-                shutter.putSpaceBitplane((lornevia.toolkit.imaging.Topology.BinaryExporter)shape, lornevia.toolkit.utility.CoordinateAlias.Image);
-                id = shutter.putBitplane(0, lornevia.toolkit.imaging.Operation.New, (lornevia.toolkit.imaging.Topology.BinaryExporter)shape);
+                shutter.putSpaceBitplane(shape, lornevia.toolkit.utility.CoordinateAlias.Image);
+                id = shutter.putBitplane(0, lornevia.toolkit.imaging.Operation.New, shape);
                 shutter.runLengthEncode(id);
             }
         }
@@ -730,7 +730,7 @@ namespace lornevia.imaging
                 {
                     root.shutter.setCombination(mode);
                     root.combine_mode = mode;
-                    v.setShutter(new lornevia.toolkit.imaging.Viewport.Shape((lornevia.toolkit.Proxy)root.shutter, root.id, false, background));
+                    v.setShutter(new lornevia.toolkit.imaging.Viewport.Shape(root.shutter, root.id, false, background));
                     v.setShutterBackground(background);
                 }
             }
@@ -742,7 +742,7 @@ namespace lornevia.imaging
                 {
                     input.removeInput(shutter());
                 }
-                v.setShutter((lornevia.toolkit.imaging.Viewport.Shape)null);
+                v.setShutter(null);
             }
         }
 
@@ -767,7 +767,7 @@ namespace lornevia.imaging
                 lornevia.data.model.DataNode node = sender as lornevia.data.model.DataNode;
                 // Tells a presentation-state sender apart from an ordinary data set, since each
                 // reacts to different changes.
-                bool presentation = node != null && object.Equals(((lornevia.data.model.DataEntity)node).name(), lornevia.data.dicom.Dicom.PresentationState);
+                bool presentation = node != null && object.Equals(node.name(), lornevia.data.dicom.Dicom.PresentationState);
                 // Recurrent events are ignored, as is everything while there are no parents to
                 // apply to.
                 if (@event.isRecurrent())

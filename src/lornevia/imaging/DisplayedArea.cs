@@ -66,7 +66,7 @@ namespace lornevia.imaging
                         AttributeStateChange attributeChange = ((AttributeStateChange)change);
                         // A corner is stored as an integer pixel tag plus a separate offset tag; a
                         // change to either of the pair marks that corner as changed.
-                        int changedTag = ((ContentStateChange)attributeChange).tag();
+                        int changedTag = attributeChange.tag();
                         switch (changedTag)
                         {
                             case 7340114:
@@ -78,7 +78,7 @@ namespace lornevia.imaging
                                 bottomRightChanged = true;
                                 break;
                             default:
-                                updateAspect(((DataSet)sentry().origin()), changedTag, pxs);
+                                updateAspect(sentry().origin(), changedTag, pxs);
                                 break;
                         }
                     }
@@ -92,7 +92,7 @@ namespace lornevia.imaging
                             continue;
                         }
 
-                        updateAspect(((DataSet)sentry().origin()), ((ContentStateChange)aspectChange).tag(), pxs);
+                        updateAspect(sentry().origin(), aspectChange.tag(), pxs);
                     }
                 }
 

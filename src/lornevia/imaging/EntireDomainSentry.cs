@@ -18,7 +18,7 @@ namespace lornevia.imaging
 		/// </summary>
 		/// <param name="host"> the DataSet where to estimate data </param>
 		/// 
-		public EntireDomainSentry(lornevia.data.model.DataSet host):base(host, (lornevia.data.model.DataDomainSentry.Qualifier)null)
+		public EntireDomainSentry(lornevia.data.model.DataSet host):base(host, null)
 		{
 		}
 		/// <summary>

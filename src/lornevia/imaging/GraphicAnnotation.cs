@@ -148,7 +148,7 @@ namespace lornevia.imaging
                     // relay holds the name and id passed by match; a dataset is returned only when
                     // its bound annotation aspect contains this annotation under that id and its
                     // host has that name.
-                    if (probed is AnnotationAspect && ((AnnotationAspect) probed).contains(owner, ((java.lang.Integer) ((Object[]) relay)[1]).intValue()) && ((System.String) ((Object[]) relay)[0]).Equals(((lornevia.core.ContextAspect)probed).host().name()))
+                    if (probed is AnnotationAspect && ((AnnotationAspect) probed).contains(owner, ((java.lang.Integer) ((Object[]) relay)[1]).intValue()) && ((System.String) ((Object[]) relay)[0]).Equals(probed.host().name()))
                         return probed.host();
                 }
                 return null;
@@ -214,7 +214,7 @@ namespace lornevia.imaging
 			m_text = Text.newInstance(connection());
 			register(m_text);
 			m_text.addErrorHandler(ignore);
-			lornevia.data.model.DataSet.ContextAspects curs = host().aspects((lornevia.data.model.Context) factory());
+			lornevia.data.model.DataSet.ContextAspects curs = host().aspects(factory());
             
 			curs.set(selfGeometry(), geom());
 			curs.set(selfText(), text());
@@ -569,7 +569,7 @@ namespace lornevia.imaging
 					m_tx3 = Transformer3D.newInstance(connection());
 					m_tx3.addErrorHandler(ignore);
 					register(m_tx3);
-					lornevia.data.model.DataSet.ContextAspects curs = host().aspects((lornevia.data.model.Context) factory());
+					lornevia.data.model.DataSet.ContextAspects curs = host().aspects(factory());
 					curs.set(selfTransformer3D(), transformer3D());
 					geom().setTransformer(m_tx3);
 					// The order is applied only after the transformer is attached, because
@@ -622,7 +622,7 @@ namespace lornevia.imaging
                 return;
 
             lornevia.data.model.DataSet[] inDataSetList = { };
-            inDataSetList = (lornevia.data.model.DataSet[])source.get(7340128).toArray((lornevia.data.model.DataSet[]) inDataSetList);
+            inDataSetList = (lornevia.data.model.DataSet[])source.get(7340128).toArray(inDataSetList);
             if (inDataSetList == null || inDataSetList.Length == 0)
                 return;
 
@@ -737,7 +737,7 @@ namespace lornevia.imaging
 		
 		public virtual lornevia.data.model.DataSet match(System.String name, int id)
 		{
-			return (lornevia.data.model.DataSet) host().traverse((lornevia.data.model.DataEntity.TraverseHandler)seeker, new Object[] { name, new java.lang.Integer(id) }, null);
+			return (lornevia.data.model.DataSet) host().traverse(seeker, new Object[] { name, new java.lang.Integer(id) }, null);
 		}
 		
 		public virtual Geometry getGeometry()

@@ -256,7 +256,7 @@ namespace lornevia.imaging
 			var parent = (GraphicAnnotation) _parent;
 			// Command sets live in the geometry's association map, so a parent rebinds to the same
 			// set until unbind disposes it.
-			var context = ((Proxy) parent.geom()).getAssociation();
+			var context = parent.geom().getAssociation();
 			if (context.containsKey(COMMAND_SET_KEY))
 				return (CommandSet) context.get(COMMAND_SET_KEY);
 			var cmds = new CommandSet(parent, this);
@@ -276,7 +276,7 @@ namespace lornevia.imaging
 			var geom = parent.geom();
 			if (geom == null)
 				return ;
-			var context = ((Proxy) geom).getAssociation();
+			var context = geom.getAssociation();
 			if (context.containsKey(COMMAND_SET_KEY))
 			{
 				var cmds = (CommandSet) context.get(COMMAND_SET_KEY);
@@ -422,7 +422,7 @@ namespace lornevia.imaging
 
 			public override AnnotationAspect.Command[] init()
 			{
-				var context = ((Proxy) parent.geom()).getAssociation();
+				var context = parent.geom().getAssociation();
 				AnnotationAspect.Command[] init;
 				// create new command set and insert context value
 				if (context.containsKey(child.me()))
@@ -444,7 +444,7 @@ namespace lornevia.imaging
 			{
 				if (parent.geom() == null)
 					return ;
-				var context = ((Proxy) parent.geom()).getAssociation();
+				var context = parent.geom().getAssociation();
 				if (context.containsKey(child.me()))
 				{
 					var cmd = (AnnotationAspect.Command[]) context.get(child.me());

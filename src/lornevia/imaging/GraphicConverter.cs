@@ -63,7 +63,7 @@ namespace lornevia.imaging
 		{
 			if (annotationSet == null)
 			{
-				annotationSet = (DataSet) ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
+				annotationSet = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
 				context.bind(annotationSet);
 			}
 			DataSet result = annotationSet;
@@ -170,7 +170,7 @@ namespace lornevia.imaging
 							this.owner.graphicAnnotation().set(0x700009, ngs); //graphic object sequence
 						}
 						
-						((java.util.AbstractCollection) this.owner.graphics).remove(t);
+						this.owner.graphics.remove(t);
 						break;
 					}
 				}
@@ -193,7 +193,7 @@ namespace lornevia.imaging
 				// annotationSet check the lookup would create it just to detach.
 				if (this.owner.region != null && this.owner.annotationSet != null)
 				{
-					((Bitplane) this.owner.region.aspects((Context) this.owner.context).@get(TOPOLOGY_ASPECT)).setSource((BinaryExporter) null);
+					((Bitplane) this.owner.region.aspects(this.owner.context).@get(TOPOLOGY_ASPECT)).setSource(null);
 				}
 				
 				// A null wire leaves no region linked, and the previous one has already been
@@ -203,10 +203,10 @@ namespace lornevia.imaging
 				{
 					// The geometry aspect is fetched before the region is bound to the context,
 					// and becomes the bitplane's source.
-					Geometry graph = (Geometry) this.owner.graphicAnnotation().aspects((Context) this.owner.context).@get(GEOMETRY_ASPECT);
+					Geometry graph = (Geometry) this.owner.graphicAnnotation().aspects(this.owner.context).@get(GEOMETRY_ASPECT);
 					
 					this.owner.context.bind(this.owner.region);
-					((Bitplane) this.owner.region.aspects((Context) this.owner.context).@get(TOPOLOGY_ASPECT)).setSource((BinaryExporter) graph);
+					((Bitplane) this.owner.region.aspects(this.owner.context).@get(TOPOLOGY_ASPECT)).setSource(graph);
 				}
 			}
 			public virtual void  disconnected(Pin pin)
@@ -214,7 +214,7 @@ namespace lornevia.imaging
 				DataSet rg = (DataSet) pin.wire();
 				if (rg != null)
 				{
-					((Bitplane) this.owner.region.aspects((Context) this.owner.context).@get(TOPOLOGY_ASPECT)).setSource((BinaryExporter) null);
+					((Bitplane) this.owner.region.aspects(this.owner.context).@get(TOPOLOGY_ASPECT)).setSource(null);
 				}
 				// The region is cleared even when the wire was null, so a later connect skips
 				// detaching.

@@ -65,7 +65,7 @@ namespace lornevia.imaging
 			if (parent == null)
 				return ;
 			
-			string name = ((DataEntity) parent.host()).name();
+			string name = parent.host().name();
 			// Only a presentation-state or graphic-layer parent triggers a refresh of the
 			// children; the match ignores case.
 			if (string.Equals(name, Dicom.PresentationState, StringComparison.OrdinalIgnoreCase) || string.Equals(name, Dicom.GraphicLayer, StringComparison.OrdinalIgnoreCase))

@@ -42,7 +42,7 @@ namespace lornevia.imaging
         //by using the supplied class object
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/Exception;")]
         private ImageData(Class klass, System.String resnam)
-            : this((Stream) new InputMemoryStream(klass, resnam))
+            : this(new InputMemoryStream(klass, resnam))
 		{
             return;            
 		}

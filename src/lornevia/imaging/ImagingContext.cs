@@ -70,7 +70,7 @@ namespace lornevia.imaging
 		{
 			// The moniker defaults to the host's own name, so the host must also be a DataEntity
 			// or the cast throws.
-			return (host == null)?null:bind(host, ((DataEntity) host).name());
+			return (host == null)?null:bind(host, host.name());
 		}
 		
         /// <summary> Bind a DataSet to a suitable context within this IOD aggregate  with a known moniker.
@@ -453,7 +453,7 @@ namespace lornevia.imaging
 				ImagingContext.logger().info(trigger);
 				// Only a Rising allocation trigger requests a sweep; other conditions are just
 				// logged at info level.
-				if (((TriggerReply) trigger).when == Administrator.Condition.Rising)
+				if (trigger.when == Administrator.Condition.Rising)
 				{
 					// The sweep is posted on the connection of the proxy that raised the trigger.
 					ImagingContext.Cleaner.post(((Proxy) ((java.util.EventObject) (object) trigger).getSource()).connection);
@@ -502,7 +502,7 @@ namespace lornevia.imaging
 				SwapTrigger trigger = (SwapTrigger) m;
 				// A Rising swap trigger is logged as a warning and requests a sweep; other
 				// conditions are only logged at info level.
-				if (((TriggerReply) trigger).when == Administrator.Condition.Rising)
+				if (trigger.when == Administrator.Condition.Rising)
 				{
 					ImagingContext.logger().warn(trigger);
 					ImagingContext.Cleaner.post(((Proxy) ((java.util.EventObject) (object) trigger).getSource()).connection);

@@ -55,7 +55,7 @@ namespace lornevia.imaging
 			
 			// A missing or malformed ratio falls back to 1 to 1, so the image is treated as having
 			// square pixels.
-			var pixelAspectRatioInt = getPixelAspectRatio(image, state, (System.Int32[]) null);
+			var pixelAspectRatioInt = getPixelAspectRatio(image, state, null);
 			if (pixelAspectRatioInt == null || pixelAspectRatioInt.Length != 2)
 				pixelAspectRatioInt = new int[]{1, 1};
 			

@@ -174,8 +174,8 @@ namespace lornevia.imaging
 		{
 			aspectFactory.bind(image);
 			System.Double scale = 1.0;
-			if (image.aspects((Context) aspectFactory).contains(IMAGING_SCALE))
-				scale = ((java.lang.Float) image.aspects((Context) aspectFactory).get(IMAGING_SCALE)).doubleValue();
+			if (image.aspects(aspectFactory).contains(IMAGING_SCALE))
+				scale = ((java.lang.Float) image.aspects(aspectFactory).get(IMAGING_SCALE)).doubleValue();
 			return scale;
 		}
 		
@@ -853,7 +853,7 @@ namespace lornevia.imaging
 					// it fails here rather than later in a query.
 					if (measure.getShape() == null)
 					{
-						throw new System.InvalidOperationException("[" + ((DataEntity) this.shape()).ToString() + "] unbound in toolkit context.");
+						throw new System.InvalidOperationException("[" + this.shape().ToString() + "] unbound in toolkit context.");
 					}
 				}
 			}
@@ -862,7 +862,7 @@ namespace lornevia.imaging
 			{
 				System.String but;
 				if (measure != null)
-					but = ((lornevia.toolkit.Proxy) measure).ToString();
+					but = measure.ToString();
 				else
 					but = " is null";
 				return new System.Text.StringBuilder().Append("\n" + "Meas : ").Append(but).Append("\n shape: ").Append((shape() != null?shape().toXmlString():" is null")).Append("\n image: ").Append((image() != null?image().toXmlString():" is null")).Append("\n").ToString();

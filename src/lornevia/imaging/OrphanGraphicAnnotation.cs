@@ -18,7 +18,7 @@ namespace lornevia.imaging
 		{
 			// Stores the current root geometry and text in the host's aspects for this context, so
 			// they are null until attach has run.
-			DataSet.ContextAspects aspects = ((ImagingAspect) this).host().aspects((lornevia.data.model.Context) ((ImagingAspect) this).factory());
+			DataSet.ContextAspects aspects = this.host().aspects(this.factory());
 			aspects.set(selfGeometry(), geom());
 			aspects.set(selfText(), text());
 		}
@@ -30,9 +30,9 @@ namespace lornevia.imaging
 		public override void  updateChildren()
 		{
 			// A host with either old sequence is only logged and its children are not rebuilt.
-			if (((ImagingAspect) this).host().contains(7340041) || ((ImagingAspect) this).host().contains(7340040))
+			if (this.host().contains(7340041) || this.host().contains(7340040))
 			{
-				Logger.getLogger("lornevia.imaging").error(((DataEntity) ((ImagingAspect) this).host()).localName() + " does no longer support direct children under graphicObjectSequence and textObjectSequence tags. Use graphicAnnotationSequence instead.");
+				Logger.getLogger("lornevia.imaging").error(this.host().localName() + " does no longer support direct children under graphicObjectSequence and textObjectSequence tags. Use graphicAnnotationSequence instead.");
 			}
 			else
 			{

@@ -61,9 +61,9 @@ namespace lornevia.imaging
             _this.register(this.m_geom);
             // If the host references another image, the bitplane comes from that bound image and
             // this plane is marked embedded; otherwise a new empty bitplane is created and stored.
-            if (host.contains((Context)host) && host.aspects((Context)host).contains(0x00081140))
+            if (host.contains(host) && host.aspects(host).contains(0x00081140))
             {
-                factory.bind((DataSet)host.aspects((Context)host).@get(0x00081140));
+                factory.bind((DataSet)host.aspects(host).@get(0x00081140));
                 this.m_bp = (Bitplane)this.@get(0x400D1108);
                 _this.initembedded();
             }
@@ -133,8 +133,8 @@ namespace lornevia.imaging
         private void initembedded()
         {
             this.embedded = true;
-            DataSet _ref = (DataSet)this.host().aspects((Context)this.host()).@get(0x00081140);
-            BulkMappingAsync sync = (BulkMappingAsync)_ref.aspects((Context)((ImagingAspect)this).factory()).@get(0x400D1001);
+            DataSet _ref = (DataSet)this.host().aspects(this.host()).@get(0x00081140);
+            BulkMappingAsync sync = (BulkMappingAsync)_ref.aspects(this.factory()).@get(0x400D1001);
             sync.obtain(new EmbeddedReader(this), null);
         }
         private void sync()
@@ -151,7 +151,7 @@ namespace lornevia.imaging
             // available.
             for (int elapsed = 0; elapsed < 10000 && !this.synced; elapsed += 10)
             {
-                ((Connection)_this.connection()).wait(10, true);
+                _this.connection().wait(10, true);
             }
         }
         private void export(object listener, string syntax)
@@ -814,8 +814,8 @@ namespace lornevia.imaging
                 _ref.setAt(0x00280010, 0, (export.getHeight() + 7) / 8);
                 _ref.setAt(0x00280011, 0, export.getWidth());
                 _ref.setAt(0x7FE00010, 0, new Streaming(a, new Stream(a, export.getData())));
-                ((ImagingAspect)a).factory().bind(_ref);
-                BulkMappingAsync async = (BulkMappingAsync)_ref.aspects((Context)((ImagingAspect)a).factory()).@get(0x400D1001);
+                a.factory().bind(_ref);
+                BulkMappingAsync async = (BulkMappingAsync)_ref.aspects(a.factory()).@get(0x400D1001);
                 async.obtain(new RelayWriter(this, export), syntax);
             }
 
@@ -1094,7 +1094,7 @@ namespace lornevia.imaging
                 {
                     return;
                 }
-                DataSet _ref = (DataSet)((java.util.EventObject)e).getSource();
+                DataSet _ref = (DataSet)e.getSource();
                 if (_ref != null)
                 {
                     for (int i = 0; i < e.size(); i++)

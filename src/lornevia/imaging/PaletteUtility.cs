@@ -90,8 +90,8 @@ namespace lornevia.imaging
                 this.color = color;
                 // Copies are kept so later changes to the node do not alter what this table was
                 // registered with.
-                descriptor = (ShortAttribute) ((DataSet) node).get(color.descriptor).copy();
-                this.data = (ShortAttribute) ((DataSet) node).get(color.data).copy();
+                descriptor = (ShortAttribute) node.get(color.descriptor).copy();
+                this.data = (ShortAttribute) node.get(color.data).copy();
             }
 			
             //  This method is used to determine if the channel has any
@@ -101,12 +101,12 @@ namespace lornevia.imaging
             public virtual bool  compareTo(DataNode node)
 			{
 				DataAttribute a
-                    = ((DataSet) node).get(color.descriptor);
+                    = node.get(color.descriptor);
 				DataAttribute b;
 				
 				// Both descriptor and data must be equal for the channel to match; either
 				// differing forces a new table.
-				return descriptor.Equals(a) && data.Equals(b = ((DataSet) node).get(color.data));
+				return descriptor.Equals(a) && data.Equals(b = node.get(color.data));
 			}
 			
             //  Returns the length of the LUT contained by this channel:

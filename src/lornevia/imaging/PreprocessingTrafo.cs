@@ -535,7 +535,7 @@ namespace lornevia.imaging
             // The input plane is passed read-only, so a worker can only write to the output plane.
             ByteBuffer in_Renamed = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, true), PreprocessingTrafo.nilength(peer, true)).asReadOnlyBuffer();
             ByteBuffer out_Renamed = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, false), PreprocessingTrafo.nilength(peer, false));
-            AsyncResult perform = w.perform(image, ((lornevia.data.model.DataSet)this.host()), in_Renamed, out_Renamed);
+            AsyncResult perform = w.perform(image, this.host(), in_Renamed, out_Renamed);
             perform.notify(new Completer(peer));
         }
         
@@ -579,7 +579,7 @@ namespace lornevia.imaging
                 // right away by a release.
                 PreprocessingTrafo.niacquire(data);
                 int refid = PreprocessingTrafo.niinstance(data);
-                Filter f = (Filter)((Proxy.Event)e).proxy.connection.getProxyInstance(refid);
+                Filter f = (Filter)e.proxy.connection.getProxyInstance(refid);
                 if (f == null)
                 {
                     PreprocessingTrafo.nirelease(data);

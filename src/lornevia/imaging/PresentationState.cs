@@ -70,7 +70,7 @@ namespace lornevia.imaging
 				RasterExporter input = null;
 				if (this.image != null)
 				{
-					ImagingAspect imagingAspect = (ImagingAspect)((ImagingAspect)this).factory().bind(this.image);
+					ImagingAspect imagingAspect = (ImagingAspect)this.factory().bind(this.image);
 					input = (RasterExporter)imagingAspect.get(1074598148);
 					// Frame nodes carry size and orientation on their parent, the same node that
 					// gets the listener below.
@@ -103,7 +103,7 @@ namespace lornevia.imaging
 				return result;
 			}
 			Viewport viewport = this.hub.viewport(cookie);
-			DataSet.ContextAspects aspects = ((ImagingAspect)this).host().aspects(((ImagingAspect)this).factory());
+			DataSet.ContextAspects aspects = this.host().aspects(this.factory());
 			// The first viewport supplies the initial orientation only while none is stored. Later
 			// viewports only get the event listener.
 			if (!aspects.contains(537350928))
@@ -186,7 +186,7 @@ namespace lornevia.imaging
 				null,
 				null
 			};
-			DataSet.ContextAspects aspects = ((ImagingAspect)this).host().aspects(((ImagingAspect)this).factory());
+			DataSet.ContextAspects aspects = this.host().aspects(this.factory());
 			if (aspects.contains(537350928))
 			{
 				array = (Vector[])aspects.get(537350928);
@@ -207,7 +207,7 @@ namespace lornevia.imaging
 
 		private void updateModalityGLTrafo()
 		{
-			if (!((ImagingAspect)this).host().contains(536940648) || this.image == null)
+			if (!this.host().contains(536940648) || this.image == null)
 			{
 				return;
 			}
@@ -220,7 +220,7 @@ namespace lornevia.imaging
 					Logger.getLogger(java.lang.Class.FromType(typeof(PresentationState))).warn("rescaleSlope and rescaleType are required if rescaleIntercept is present.");
 					return;
 				}
-				DataSet dataSetAt = ((ImagingAspect)this).host().getDataSetAt(536940648, 0);
+				DataSet dataSetAt = this.host().getDataSetAt(536940648, 0);
 				// The begin/end pair groups the two writes into one update for listeners.
 				dataSetAt.beginUpdate();
 				double d = this.image.getDoubleAt(2625618, 0, 0.0);
@@ -249,7 +249,7 @@ namespace lornevia.imaging
 			{
 				if (this.image.sizeOf(2633728, -1) > 0)
 				{
-					DataSet dataSetAt2 = ((ImagingAspect)this).host().getDataSetAt(536940648, 0);
+					DataSet dataSetAt2 = this.host().getDataSetAt(536940648, 0);
 					SequenceAttribute sequenceAttribute = (SequenceAttribute)this.image.get(2633728);
 					// The descriptor is normalised before the comparison, so an image whose
 					// sequence differs only in the descriptor is not copied again.
@@ -327,7 +327,7 @@ namespace lornevia.imaging
 
 			public virtual void occurred(object sender, StateChangeEvent e)
 			{
-				DataSet dataSet = (DataSet)((java.util.EventObject)e).getSource();
+				DataSet dataSet = (DataSet)e.getSource();
 				for (int i = 0; i < e.size(); i++)
 				{
 					if (e.get(i) is AttributeStateChange)

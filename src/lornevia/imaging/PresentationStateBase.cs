@@ -227,16 +227,16 @@ namespace lornevia.imaging
 				if ((System.Object) klass == (System.Object) java.lang.Class.FromType(typeof(lornevia.toolkit.imaging.GeometricTransformer)))
 				{
 					ds = new lornevia.data.model.DataSet[]{null, null};
-					ds[0] = ps.getDataSetAt(7340122, 0, (lornevia.data.model.DataSet) null);
-					ds[1] = ps.getDataSetAt(536940650, 0, (lornevia.data.model.DataSet) null);
+					ds[0] = ps.getDataSetAt(7340122, 0, null);
+					ds[1] = ps.getDataSetAt(536940650, 0, null);
 				}
 				else if ((System.Object) klass == (System.Object) java.lang.Class.FromType(typeof(lornevia.toolkit.imaging.GreyLevelTransformer)))
 				{
 					// The grey-level case records three referenced data sets.
 					ds = new lornevia.data.model.DataSet[]{null, null, null};
-					ds[0] = ps.getDataSetAt(536940648, 0, (lornevia.data.model.DataSet) null);
-					ds[1] = ps.getDataSetAt(2634000, 0, (lornevia.data.model.DataSet) null);
-					ds[2] = ps.getDataSetAt(542113808, 0, (lornevia.data.model.DataSet) null);
+					ds[0] = ps.getDataSetAt(536940648, 0, null);
+					ds[1] = ps.getDataSetAt(2634000, 0, null);
+					ds[2] = ps.getDataSetAt(542113808, 0, null);
 					// Without the item at 542113808, the invert flag read from 542113824 is kept
 					// as a specific, so it counts toward the hash and is pushed to the transformer
 					// in setProxy.
@@ -348,7 +348,7 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(0)]
 			public override void  changed(int tag)
 			{
-				((ImagingAspect) state).host().aspects((lornevia.data.model.Context) ((ImagingAspect) state).factory()).set(tag, state.hub.get(tag));
+				state.host().aspects(state.factory()).set(tag, state.hub.get(tag));
 			}
 			public PresentationHub(PresentationStateBase state, lornevia.toolkit.imaging.ImagingConnection connection):base(connection)
 			{
@@ -377,14 +377,14 @@ namespace lornevia.imaging
 				bool psInverted = false;
 				for (int i = 0; i < e.size(); i++)
 				{
-					lornevia.data.model.StateChange ce = (lornevia.data.model.StateChange) e.get(i);
+					lornevia.data.model.StateChange ce = e.get(i);
 					if (ce is lornevia.data.model.AttributeStateChange)
 					{
 						attrChanged = true;
 						if (((lornevia.data.model.ContentStateChange) (lornevia.data.model.AttributeStateChange) ce).tag() == 542113824)
 							psInverted = true;
 						else if (((lornevia.data.model.ContentStateChange) (lornevia.data.model.AttributeStateChange) ce).tag() == 537350293)
-							state.hub.setViewportBackgroundColor(((ImagingAspect) state).host().getStringAt(537350293, 0, (System.String) null));
+							state.hub.setViewportBackgroundColor(state.host().getStringAt(537350293, 0, null));
 					}
 				}
 				if (attrChanged)
@@ -395,13 +395,13 @@ namespace lornevia.imaging
 				{
 					// The item at 2634000 takes precedence; 536940648 is used only when it is
 					// absent.
-					if (((ImagingAspect) state).host().contains(2634000))
+					if (state.host().contains(2634000))
 					{
-						state.childAdded((ImagingAspect) ((ImagingAspect) state).factory().bind(((ImagingAspect) state).host().getDataSetAt(2634000, 0, (lornevia.data.model.DataSet) null)));
+						state.childAdded((ImagingAspect) state.factory().bind(state.host().getDataSetAt(2634000, 0, null)));
 					}
-					else if (((ImagingAspect) state).host().contains(536940648))
+					else if (state.host().contains(536940648))
 					{
-						state.childAdded((ImagingAspect) ((ImagingAspect) state).factory().bind(((ImagingAspect) state).host().getDataSetAt(536940648, 0, (lornevia.data.model.DataSet) null)));
+						state.childAdded((ImagingAspect) state.factory().bind(state.host().getDataSetAt(536940648, 0, null)));
 					}
 				}
 			}
@@ -437,7 +437,7 @@ namespace lornevia.imaging
 		public virtual java.util.List getTags()
 		{
 			java.util.List t;
-			if (((ImagingAspect) this).host() == null)
+			if (this.host() == null)
 			{
 				t = java.util.Arrays.asList(new System.Object[0]);
 			}
@@ -448,11 +448,11 @@ namespace lornevia.imaging
 				for (int i = 0; i < getCandidateTags().Length; ++i)
 				{
 					int tag = getCandidateTags()[i];
-					if (((ImagingAspect) this).host().contains(tag))
+					if (this.host().contains(tag))
 						al.add(new java.lang.Integer(tag));
 				}
 				
-				t = java.util.Arrays.asList((System.Object[]) al.toArray());
+				t = java.util.Arrays.asList(al.toArray());
 			}
 			
 			return t;
@@ -513,10 +513,10 @@ namespace lornevia.imaging
 		/// </summary>
 		private void  update(int tag)
 		{
-			lornevia.data.model.DataSet ds = ((ImagingAspect) this).host().getDataSetAt(tag, 0);
+			lornevia.data.model.DataSet ds = this.host().getDataSetAt(tag, 0);
 			if (ds == null)
 				return ;
-			ReflectionTrafo rt = (ReflectionTrafo) ((ImagingAspect) this).factory().bind(ds);
+			ReflectionTrafo rt = (ReflectionTrafo) this.factory().bind(ds);
 			rt.reflect();
 			return ;
 		}
@@ -566,7 +566,7 @@ namespace lornevia.imaging
 				return ;
 			
 			ReflectionTrafo rt = (ReflectionTrafo) child;
-			lornevia.toolkit.Proxy p = initTuple(rt, ((ImagingAspect) this).factory());
+			lornevia.toolkit.Proxy p = initTuple(rt, this.factory());
 			if (p != null && (System.Object) p != get(rt.self()))
 			{
 				set(rt.self(), p);
@@ -590,7 +590,7 @@ namespace lornevia.imaging
 				return null;
 			
 			PresentationStateBase.PresentationTuple curTuple = getTuple(rt);
-			PresentationStateBase.PresentationTuple tuple = new PresentationStateBase.PresentationTuple(((ImagingAspect) this).host(), context, rt.transformer());
+			PresentationStateBase.PresentationTuple tuple = new PresentationStateBase.PresentationTuple(this.host(), context, rt.transformer());
 			
 			if (curTuple == null || !curTuple.Equals(tuple))
 			{

@@ -73,7 +73,7 @@ public class PropertyTrafo : ContextAspect {
     host.addListener(this.listener);
     // The trafo registers itself as the host's aspect in the SELF slot, -2, under the factory's
     // context.
-    host.setAspect((Context)factory, -2, this);
+    host.setAspect(factory, -2, this);
     reflect();
   }
   private void reflect(){
@@ -86,7 +86,7 @@ public class PropertyTrafo : ContextAspect {
   [com.ms.vjsharp.cor.JavaFlags(4)]
   public virtual void reflect(int n, StateTransition transition){
     PropertyTrafo DicomRecord = this;
-    var attributeDefinition = ((EntityDefinition)DicomRecord.host().definition()).getInfoset().getAttributeDefinition(n);
+    var attributeDefinition = DicomRecord.host().definition().getInfoset().getAttributeDefinition(n);
     // Sequence attributes are never copied as values; they only change the list of child trafos.
     if (attributeDefinition.getValueRepresentation() == ValueRepresentation.SQ) {
       DicomRecord.updateChildren(n);

@@ -128,9 +128,9 @@ namespace lornevia.imaging
 			aspect.update(window, new java.awt.Dimension(width, height));
 			ImageFrame img = (ImageFrame) factory().bind(image);
 			// attach input and output
-			viewport.setRasterInput((lornevia.toolkit.imaging.Topology.RasterExporter) img.raster());
-			window.addInput((lornevia.toolkit.imaging.Topology.DisplayExporter) viewport);
-			AsyncResult result = setSource((lornevia.toolkit.imaging.Topology.RasterExporter) window);
+			viewport.setRasterInput(img.raster());
+			window.addInput(viewport);
+			AsyncResult result = setSource(window);
 			// make this source for this secondary capture
 			return result;
 		}
@@ -146,7 +146,7 @@ namespace lornevia.imaging
 		public virtual AsyncResult setSource(DataSet image)
 		{
 			ImageFrame img = (ImageFrame) factory().bind(image);
-			AsyncResult result = setSource((lornevia.toolkit.imaging.Topology.RasterExporter) img.raster());
+			AsyncResult result = setSource(img.raster());
 			return result;
 		}
 		
@@ -189,7 +189,7 @@ namespace lornevia.imaging
 					int width = host().getIntAt(0x280011, 0, 128);
 					int height = host().getIntAt(0x280010, 0, 128);
 					window.open(new java.awt.Dimension(width, height));
-					raster().setInput((lornevia.toolkit.imaging.Topology.RasterExporter) window);
+					raster().setInput(window);
 				}
 				// The snapshot is started after the source field is set, because init reads
 				// owner.source as the capture's proxy.

@@ -118,7 +118,7 @@ namespace lornevia.imaging
 				{
 					// Only an Added transition for this actor's image node triggers the apply, and
 					// at most once per event.
-					if (((lornevia.data.model.StateChange) @event.get(i)).transition() == lornevia.data.model.StateTransition.Added && object.Equals((lornevia.data.model.DataNode) ((lornevia.data.DataView) owner.dvpin.wire()).image(owner.point), @event.get(i).node()))
+					if (@event.get(i).transition() == lornevia.data.model.StateTransition.Added && object.Equals((lornevia.data.model.DataNode) ((lornevia.data.DataView) owner.dvpin.wire()).image(owner.point), @event.get(i).node()))
 					{
 						owner.applyShadowModel();
 						break;

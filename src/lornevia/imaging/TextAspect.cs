@@ -276,7 +276,7 @@ namespace lornevia.imaging
 		{
 			GraphicAnnotation parent = (GraphicAnnotation) _parent;
 
-			Association assoc = ((Proxy) parent.text()).getAssociation();
+			Association assoc = parent.text().getAssociation();
 
 			// Each proxy caches one command set per aspect under COMMAND_SET_KEY. Repeated calls
 			// return the same set.
@@ -301,7 +301,7 @@ namespace lornevia.imaging
 			if (txt == null)
 				return;
 
-			Association assoc = ((Proxy) txt).getAssociation();
+			Association assoc = txt.getAssociation();
 			if (assoc.containsKey( COMMAND_SET_KEY))
 			{
 				TextCommandSet cmdset = (TextCommandSet) assoc.get( COMMAND_SET_KEY);
@@ -316,7 +316,7 @@ namespace lornevia.imaging
 		{
 			GraphicAnnotation parent = (GraphicAnnotation) _parent;
 
-			Association assoc = ((Proxy) parent.geom()).getAssociation();
+			Association assoc = parent.geom().getAssociation();
 
 			if (assoc.containsKey( COMMAND_SET_KEY))
 				return (GeomCommandSet) assoc.get( COMMAND_SET_KEY);
@@ -336,7 +336,7 @@ namespace lornevia.imaging
 			if (geom == null)
 				return;
 
-			Association assoc = ((Proxy) geom).getAssociation();
+			Association assoc = geom.getAssociation();
 
 			if (assoc.containsKey( COMMAND_SET_KEY))
 			{
@@ -413,7 +413,7 @@ namespace lornevia.imaging
 
 			public override Command[] init()
 			{
-				Association assoc = ((Proxy) parent.text()).getAssociation();
+				Association assoc = parent.text().getAssociation();
 
 				// The command array is cached on the proxy under me(), so rebinding reuses the
 				// existing slots.
@@ -454,7 +454,7 @@ namespace lornevia.imaging
 
 			public override void dispose()
 			{
-				Association assoc = ((Proxy) parent.text()).getAssociation();
+				Association assoc = parent.text().getAssociation();
 
 				if( !assoc.containsKey( child.me()))
 					return;
@@ -486,7 +486,7 @@ namespace lornevia.imaging
 
 			public override Command[] init()
 			{
-				Association assoc = ((Proxy) parent.geom()).getAssociation();
+				Association assoc = parent.geom().getAssociation();
 
 				if( assoc.containsKey( child.me()))
 					return (Command[]) assoc.get( child.me());
@@ -516,7 +516,7 @@ namespace lornevia.imaging
 
 			public override void dispose()
 			{
-				Association assoc = ((Proxy) parent.geom()).getAssociation();
+				Association assoc = parent.geom().getAssociation();
 
 				if( !assoc.containsKey( child.me()))
 					return;
@@ -740,8 +740,8 @@ namespace lornevia.imaging
 
 				DataSet[] children = null;
 
-				if (((ImagingAspect)this.owner.parent).host().contains(Dicom.GraphicAnnotationChildren))
-					children = (DataSet[])((ImagingAspect)this.owner.parent).host().get(Dicom.GraphicAnnotationChildren).toArray();
+				if (this.owner.parent.host().contains(Dicom.GraphicAnnotationChildren))
+					children = (DataSet[])this.owner.parent.host().get(Dicom.GraphicAnnotationChildren).toArray();
 
 				if (children == null || children.Length == 0)
 				{
@@ -758,14 +758,14 @@ namespace lornevia.imaging
 					if (id != cid)
 						continue;
 
-					GraphicAspect child = (GraphicAspect)((ImagingAspect)owner.parent).factory().bind(children[j]);
+					GraphicAspect child = (GraphicAspect)owner.parent.factory().bind(children[j]);
 					if (child == null)
 						continue;
 
 					// The first child with the matching parent id and a non-zero graphic id wins.
 					// Matching also marks this aspect as attached and blanks out the cursor
 					// position, which the attachment now controls.
-					if ((pid = child.id((ImagingAspect)owner.parent, 7340066)) != 0)
+					if ((pid = child.id(owner.parent, 7340066)) != 0)
 					{
 						owner.noop(Dicom.TextPosition);
 						p = ((Geometry)owner.parent.get(1074598153));
@@ -1228,7 +1228,7 @@ namespace lornevia.imaging
 
 				// The line joins the anchor point to the midpoint of the nearest horizontal edge
 				// of the text string's slot.
-				geom().putAnchorLine( id, Operation.Replace, ((Proxy) owner.parent.text()).handle,
+				geom().putAnchorLine( id, Operation.Replace, owner.parent.text().handle,
 						((TextAspect) this.owner.child).tcmds( owner.parent).id( Dicom.TextPrimitive), p[ 0],
 						3, Geometry.AnchorLocation.NearestEdgeMidpointHoriz);
 			}

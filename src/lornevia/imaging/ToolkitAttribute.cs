@@ -535,7 +535,7 @@ namespace lornevia.imaging {
 			java.util.ArrayList a = new java.util.ArrayList();
 
             java.util.Iterator b;
-			lock ((java.util.WeakHashMap) this.sockets) {
+			lock (this.sockets) {
 
                 b = this.sockets.values().iterator();
 				while (b.hasNext()) {
@@ -557,7 +557,7 @@ namespace lornevia.imaging {
 			}
 			else {
 				a = new lornevia.imaging.ToolkitHub.Socket(this);
-				lock ((java.util.WeakHashMap) this.sockets) {
+				lock (this.sockets) {
 					this.sockets.put(cookie, a);
 				}
 				a.view.setRasterBackground(this.backgroundColor);
@@ -602,7 +602,7 @@ namespace lornevia.imaging {
 				value = (c == null) ? double.NegativeInfinity : (double) (c.getRGB() & 0xffffff);
 			}
 			this.backgroundColor = value;
-			lock ((java.util.WeakHashMap) this.sockets) {
+			lock (this.sockets) {
 				java.util.Iterator b = this.sockets.values().iterator();
 				while (b.hasNext()) {
 					((lornevia.imaging.ToolkitHub.Socket) b.next()).view.setRasterBackground(value);
@@ -618,7 +618,7 @@ namespace lornevia.imaging {
 		
 		private void connect(int type) {
             java.util.Iterator a;
-			lock ((java.util.WeakHashMap) this.sockets) {
+			lock (this.sockets) {
 
                 a = this.sockets.values().iterator();
 				while (a.hasNext()) {
@@ -666,7 +666,7 @@ namespace lornevia.imaging {
 			java.awt.Dimension a = new java.awt.Dimension(cols, rows);
 			if (!this.rasterSize.Equals(a)) {
 				this.rasterSize.setSize(a);
-				lock ((java.util.WeakHashMap) this.sockets) {
+				lock (this.sockets) {
 
                     java.util.Iterator b = this.sockets.values().iterator();
 					while (b.hasNext()) {
@@ -686,7 +686,7 @@ namespace lornevia.imaging {
 					this.filt.setInput(this.getRasterInput());
 				}
 				else {
-					lock ((java.util.WeakHashMap) this.sockets) {
+					lock (this.sockets) {
 
                         java.util.Iterator e = this.sockets.values().iterator();
 						while (e.hasNext()) {
@@ -716,7 +716,7 @@ namespace lornevia.imaging {
 		/// </summary>
 		public virtual void clear(lornevia.toolkit.Proxy cookie) {
 			lornevia.imaging.ToolkitHub.Socket a;
-			lock ((java.util.WeakHashMap) this.sockets) {
+			lock (this.sockets) {
 				if (this.sockets.containsKey(cookie)) {
 					a = ((lornevia.imaging.ToolkitHub.Socket) this.sockets.@get(cookie));
 					a.clean();

@@ -45,7 +45,7 @@ namespace lornevia.imaging.activator
 			activator = new ActivationHandler(this);
 			vwr2VisibleInsets = new java.util.HashMap(1);
 			model = new DataDomainSentry(new ModelQualifier(this));
-			((DataSentry) model).addListener(reflector);
+			model.addListener(reflector);
 			Infoset.init();
 		}
 
@@ -55,7 +55,7 @@ namespace lornevia.imaging.activator
 		{
 			modelPins.clear();
 			
-			DataSet dataset = ((DataSentry) model).getDataSet();
+			DataSet dataset = model.getDataSet();
 			if (dataset == null)
 				return ;
 			
@@ -82,7 +82,7 @@ namespace lornevia.imaging.activator
 		/// </seealso>
 		public virtual DataSet getModel()
 		{
-			DataSet dataset = ((DataSentry) model).getDataSet();
+			DataSet dataset = model.getDataSet();
 			return dataset;
 		}
 		
@@ -94,7 +94,7 @@ namespace lornevia.imaging.activator
 		{
 			// Setting the same data set again is a no-op, so listeners are not re-relayed and
 			// insets are not rebuilt.
-			if (model == ((DataSentry) this.model).getDataSet())
+			if (model == this.model.getDataSet())
 				return ;
 			// nothing to do
 			
@@ -126,7 +126,7 @@ namespace lornevia.imaging.activator
 					model.set(Model.pins, (object) null);
 			}
 			
-			((DataSentry) this.model).setDataSet(model);
+			this.model.setDataSet(model);
 			
 			// Pins are re-read after the sentry holds the new data set; with a null model this
 			// leaves the pin set empty.
@@ -252,7 +252,7 @@ namespace lornevia.imaging.activator
 		public virtual void  reconfigure(Viewer viewer)
 		{
 			// Without a model there is no pin list to decide by, so insets are left as they are.
-			if (((DataSentry) model).getDataSet() == null)
+			if (model.getDataSet() == null)
 				return ;
 			
 			java.util.HashMap insets = this.insets(viewer);
@@ -293,7 +293,7 @@ namespace lornevia.imaging.activator
 		/// </summary>
 		public virtual void  update()
 		{
-			if (((DataSentry) model).getDataSet() == null)
+			if (model.getDataSet() == null)
 				return ;
 			
 			for (java.util.Iterator it = vwr2pool.keySet().iterator(); it.hasNext(); )
@@ -542,7 +542,7 @@ namespace lornevia.imaging.activator
 			}
 			
 			if (!found && inset.dataView().presentation(inset.image()) != null
-				&& ((Portal) inset.viewer()).port("#DataPort").containsWire(inset.dataView()))
+				&& inset.viewer().port("#DataPort").containsWire(inset.dataView()))
 				found = false;
 			else
 				found = true;
@@ -554,7 +554,7 @@ namespace lornevia.imaging.activator
 
 		public static DataSet seek(DataSet root, System.String module, int tag, System.String name)
 		{
-			DataSet dataset = (DataSet) ((DataEntity) root).traverse(seeker, new Target(module, tag, name));
+			DataSet dataset = (DataSet) root.traverse(seeker, new Target(module, tag, name));
 			return dataset;
 		}
 
@@ -590,7 +590,7 @@ namespace lornevia.imaging.activator
 
 			public Sentry(DataNode node, DataDomainSentry.Qualifier qualifier)
 			{
-				sentry = new DataDomainSentry((DataSet) node, qualifier);
+				sentry = new DataDomainSentry(node, qualifier);
 			}
 
 			public virtual void add(Inset inset)
@@ -598,7 +598,7 @@ namespace lornevia.imaging.activator
 				// The listener is added only for the first inset, and removed when the last one
 				// leaves, so a sentry is registered at most once.
 				if (insets.size() == 0)
-					((DataSentry)sentry).addListener(this);
+					sentry.addListener(this);
 				insets.add(inset);
 			}
 
@@ -606,7 +606,7 @@ namespace lornevia.imaging.activator
 			{
 				insets.remove(inset);
 				if (insets.size() == 0)
-					((DataSentry)sentry).removeListener(this);
+					sentry.removeListener(this);
 				// True tells the owner to drop this sentry from its node map.
 				return insets.size() == 0;
 			}
@@ -1127,8 +1127,8 @@ namespace lornevia.imaging.activator
 						AttributeStateChange asc = (AttributeStateChange) sc;
 						// The pin list is re-read only when the change comes from the model data
 						// set itself, not from a nested data set that shares the pins tag.
-						if (((DataSentry) enclosingInstance.model).origin() == ((DataSentry) enclosingInstance.model).getDataSet()
-							&& ((ContentStateChange) asc).tag() == Model.pins)
+						if (enclosingInstance.model.origin() == enclosingInstance.model.getDataSet()
+							&& asc.tag() == Model.pins)
 						{
 							enclosingInstance.consultModel();
 							pinsChanged = true;

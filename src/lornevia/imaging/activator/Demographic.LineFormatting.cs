@@ -214,7 +214,7 @@ public partial class Demographic {
             if ("".Equals(xpath)) return true;
 
             if (simple) {
-                lornevia.data.model.DataAttribute da = ((lornevia.data.model.DataSet) image).get(attr);
+                lornevia.data.model.DataAttribute da = image.get(attr);
                 bool equal = da != null && value.Equals(da.toDcmString());
                 return equalsOp ? equal : !equal;
             }

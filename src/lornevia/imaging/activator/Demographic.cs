@@ -54,7 +54,7 @@ public partial class Demographic : Activator {
         } else {
             // A change to blocks or lines completes the data first, then the whole annotation
             // state is rebuilt.
-            if (((lornevia.data.model.ContentStateChange) asc).tag() == Model.block || ((lornevia.data.model.ContentStateChange) asc).tag() == Model.Block.line) complete(((lornevia.data.model.DataSentry) source).origin());
+            if (asc.tag() == Model.block || asc.tag() == Model.Block.line) complete(((lornevia.data.model.DataSentry) source).origin());
 
             resetAnnotation();
             accepted = true;
@@ -157,7 +157,7 @@ public partial class Demographic : Activator {
         /// </summary>
         private static bool report(string moniker, java.lang.Exception x) {
             if (records[0] == null) {
-                lock ((System.Type) typeof(lornevia.imaging.activator.Demographic.LogRecord)) {
+                lock (typeof(lornevia.imaging.activator.Demographic.LogRecord)) {
                     if (records[0] == null) records[0] = java.util.Collections.synchronizedList(new java.util.Vector());
                 }
             }

@@ -26,7 +26,7 @@ namespace lornevia.imaging.activator {
         
         public override DataSet template() {
             
-            DataSet data = (DataSet) Model.template();
+            DataSet data = Model.template();
             return data;
         }
         
@@ -48,13 +48,13 @@ namespace lornevia.imaging.activator {
             bool eat = false;
             // Relayed changes are left unconsumed so they keep passing on; any other change
             // rebuilds the presets, and the sides as well, depending on its tag.
-            if (((StateChange) asc).transition() == StateTransition.Relayed) {
+            if (asc.transition() == StateTransition.Relayed) {
                 eat =  false;
             }
             else {
                 // Model.value and Model.Preset.value share one tag, so a change under that tag
                 // rebuilds both the sides and the presets.
-                if (((ContentStateChange) asc).tag() == Model.value)
+                if (asc.tag() == Model.value)
                     sidesChanged(); 
                 presetsChanged();
                 eat = true;
@@ -340,7 +340,7 @@ namespace lornevia.imaging.activator {
                 this.orientation = orientation;
                 if (!data.contains(7340033)) {
                     data.set(
-                        ((DataEntity) data).infospace().createDataAttribute(7340033)); 
+                        data.infospace().createDataAttribute(7340033)); 
                 }
             }
 
@@ -362,7 +362,7 @@ namespace lornevia.imaging.activator {
 
                 Matrix basis = null;
                 DataNode state = presentation();
-                Vector[] orient = state == null ? null : (Vector[]) ((DataSet) state).aspects(context()).get(537350928);
+                Vector[] orient = state == null ? null : (Vector[]) state.aspects(context()).get(537350928);
                 if (orient != null && orient.Length == 2 && orient[0] != null && orient[1] != null) {
                     basis = new Matrix(orient[0], orient[1]);
                     basis.transpose();

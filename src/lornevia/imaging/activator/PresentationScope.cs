@@ -177,7 +177,7 @@ namespace lornevia.imaging.activator
         {
             bool retValue;
 
-            int tag = ((lornevia.data.model.ContentStateChange) asc).tag();
+            int tag = asc.tag();
             switch (tag)
             {
                 // The Include set is rebuilt from the attribute each time. If the attribute was
@@ -464,7 +464,7 @@ namespace lornevia.imaging.activator
                 if ( dim + 1 == view.rank() ) // last dimension
                 {
                     lornevia.data.DataPoint point = new lornevia.data.DataPoint(p);
-                    lornevia.data.model.DataSet dataSource = (lornevia.data.model.DataSet) view.presentation(point);
+                    lornevia.data.model.DataSet dataSource = view.presentation(point);
                     // no presentation at this point, skip it.
                     if (dataSource == null)
                     {

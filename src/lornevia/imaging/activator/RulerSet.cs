@@ -534,7 +534,7 @@ namespace lornevia.imaging.activator
                 presets[i * 2 + 1] = new Ruler(this, name, vertical ? Side.Right : Side.Bottom);
             }
             // Sorting longest first lets upperBound and lowerBound return the first match.
-            java.util.Arrays.sort((object[]) presets, new RulerLengthComparator(this));
+            java.util.Arrays.sort(presets, new RulerLengthComparator(this));
             reset();
         }
 

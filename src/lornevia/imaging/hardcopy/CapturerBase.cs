@@ -141,7 +141,7 @@ namespace lornevia.imaging.hardcopy
 			// The copied viewer is forced to a single-cell layout so each pair is drawn alone
 			// instead of in the source's grid.
 			viewer.getModel().getDataSetAt(1074221313, 0).set(1074221073, (Object)"1x1/0");
-			lornevia.data.model.DataSet renderer = viewer.getModel().getDataSetAt(1074221312, 0, (lornevia.data.model.DataSet)null);
+			lornevia.data.model.DataSet renderer = viewer.getModel().getDataSetAt(1074221312, 0, null);
 			lornevia.core.Port dataPort = viewer.port("#DataPort");
 			for (int i = 0; i < pairs.Length; i++)
 			{
@@ -266,7 +266,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual lornevia.imaging.hardcopy.PrintJoiner.Pair[][] generateTargetPairs(lornevia.imaging.hardcopy.PrintJoiner.Pair[][] source, int[] indices, java.util.Comparator comparator, lornevia.data.model.DataSet targetModel)
 		{
-			lornevia.data.model.Context context = (lornevia.data.model.Context)this;
+			lornevia.data.model.Context context = this;
 			lornevia.imaging.hardcopy.PrintJoiner.Pair[][] target = new lornevia.imaging.hardcopy.PrintJoiner.Pair[source.Length][];
 			for (int c = 0; c < source.Length; c++)
 			{
@@ -279,12 +279,12 @@ namespace lornevia.imaging.hardcopy
 					if (copy != null)
 					{
 						imageCopyResults.add(copy);
-						((lornevia.data.model.DataSet)copy.getImage()).aspects(context).set(1074221057, new int[] { indices[c], i });
+						copy.getImage().aspects(context).set(1074221057, new int[] { indices[c], i });
 					}
 					target[c][i] = new lornevia.imaging.hardcopy.PrintJoiner.Pair(pair.pin, new lornevia.data.DataPoint(indices[c]), pair.activation);
 				}
 			}
-			lornevia.data.model.DataSet renderer = targetModel.getDataSetAt(1074221312, 0, (lornevia.data.model.DataSet)null);
+			lornevia.data.model.DataSet renderer = targetModel.getDataSetAt(1074221312, 0, null);
 			for (int p = 0; renderer != null && p < sourcePins.Length; p++)
 			{
 				lornevia.data.model.DataSet indexer = lornevia.imaging.hardcopy.DataUtilities.findIndexerDataSet(renderer, sourcePins[p].name());

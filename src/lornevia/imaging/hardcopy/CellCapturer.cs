@@ -145,7 +145,7 @@ namespace lornevia.imaging.hardcopy
 					lornevia.imaging.hardcopy.ViewerState state = new lornevia.imaging.hardcopy.ViewerState(viewer);
 					lornevia.data.model.DataSet model = state.getModel();
 					model.getDataSetAt(1074221313, 0).set(1074221073, (Object)"1x1/0");
-					lornevia.data.model.DataSet renderer = model.getDataSetAt(1074221312, 0, (lornevia.data.model.DataSet)null);
+					lornevia.data.model.DataSet renderer = model.getDataSetAt(1074221312, 0, null);
 					for (int i = 0; renderer != null && i < pairs[c].Length; i++)
 					{
 						lornevia.data.model.DataSet indexer = lornevia.imaging.hardcopy.DataUtilities.findIndexerDataSet(renderer, pairs[c][i].pin.name());

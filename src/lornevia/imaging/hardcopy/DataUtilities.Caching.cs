@@ -21,16 +21,16 @@ namespace lornevia.imaging.hardcopy
         {
             FileSaveData data = new FileSaveData();
             data.filePath = path;
-            data.sopClassUID = ((DataSet)image).getStringAt(Dicom.SOPClassUID, 0, "1.2.840.10008.5.1.4.1.1.7");
-            data.sopInstanceUID = ((DataSet)image).getStringAt(Dicom.SOPInstanceUID, 0, null);
+            data.sopClassUID = image.getStringAt(Dicom.SOPClassUID, 0, "1.2.840.10008.5.1.4.1.1.7");
+            data.sopInstanceUID = image.getStringAt(Dicom.SOPInstanceUID, 0, null);
             data.data = factory;
             data.writer = new DcmWriter(path);
             data.writer.beginUpdate();
             data.writer.beginDataset(data.sopClassUID);
-            writeDataSet(data.writer, (DataSet)image);
+            writeDataSet(data.writer, image);
             for (DataNode parent = image.getParent(); parent != null; parent = parent.getParent())
             {
-                writeDataSet(data.writer, (DataSet)parent);
+                writeDataSet(data.writer, parent);
             }
             data.writer.endDataset();
             data.writer.endUpdate();
@@ -58,11 +58,11 @@ namespace lornevia.imaging.hardcopy
                 DataPoint point = new DataPoint(i);
                 // An image the viewer has not shown is bound as an image first: bound under the
                 // static reference's "SecondaryCapture" hint, its pixels would be a capture with no source.
-                context.bind((DataSet)dv.image(point));
+                context.bind(dv.image(point));
                 ImageCopyResult copy = createStaticImageReference(dv.image(point), context);
                 DataNode state = copyPresentationState(dv.presentation(point));
-                pairs[2 * i] = ((DataSet)copy.getImage()).getStringAt(Dicom.SOPInstanceUID, 0);
-                pairs[2 * i + 1] = ((DataSet)state).getStringAt(Dicom.SOPInstanceUID, 0);
+                pairs[2 * i] = copy.getImage().getStringAt(Dicom.SOPInstanceUID, 0);
+                pairs[2 * i + 1] = state.getStringAt(Dicom.SOPInstanceUID, 0);
                 results[i] = new CacheTask(this, context, bundle, copy, state);
             }
             ConfigHelper.setProperty(proxy, PropertyValueTag, PrintDataView.Model.Property.STATE_IMAGE_PAIR, pairs);
@@ -90,12 +90,12 @@ namespace lornevia.imaging.hardcopy
         public static void copyHierarchy(DataNode source, DataNode dest)
         {
             DataNode child = dest;
-            for (DataNode parent = source.getParent(); parent != null && !StringImpl.equals(((DataEntity)parent).name(), Dicom.Root); parent = parent.getParent())
+            for (DataNode parent = source.getParent(); parent != null && !StringImpl.equals(parent.name(), Dicom.Root); parent = parent.getParent())
             {
-                DataNode copy = new DataNode(((DataSet)parent).definition());
-                for (int i = 0; i < ((DataSet)parent).size(); i++)
+                DataNode copy = new DataNode(parent.definition());
+                for (int i = 0; i < parent.size(); i++)
                 {
-                    ((DataSet)copy).set((DataAttribute)((DataSet)parent).getAt(i).copy());
+                    copy.set((DataAttribute)parent.getAt(i).copy());
                 }
                 child.setParent(copy);
                 child = copy;

@@ -251,7 +251,7 @@ namespace lornevia.imaging.hardcopy
         {
             // Only image data sets, or ones derived from the image definition, can be cached.
             // Anything else is refused before a UID is made or written.
-            if (!((DataSet)image).definition().isDerivedFrom(imageDef))
+            if (!image.definition().isDerivedFrom(imageDef))
             {
                 throw new IllegalArgumentException();
             }
@@ -263,7 +263,7 @@ namespace lornevia.imaging.hardcopy
             {
                 // must have been a copied image exists as temporary and needs to be cached
                 uid = getNextUid();
-                ((DataSet)image).setAt(Dicom.SOPInstanceUID, 0, uid);
+                image.setAt(Dicom.SOPInstanceUID, 0, uid);
             }
 
             string path = getFileName(uid + ".image");
@@ -364,16 +364,16 @@ namespace lornevia.imaging.hardcopy
             DataSetDefinition frameDef = image.infospace().getDataSetDefinition(Dicom.Frame);
             // Frames are matched by the UID of the image that holds them, since presentation
             // states refer to images.
-            if (((DataSet)image).definition().isDerivedFrom(frameDef))
+            if (image.definition().isDerivedFrom(frameDef))
             {
                 image = image.getParent();
             }
 
-            string uid = ((DataSet)image).getStringAt(Dicom.SOPInstanceUID, 0, "");
+            string uid = image.getStringAt(Dicom.SOPInstanceUID, 0, "");
             for (int i = 0; i < states.size(); i++)
             {
                 DataNode state = (DataNode)states.get(i);
-                SequenceAttribute series = (SequenceAttribute)((DataSet)state).get(Dicom.ReferencedSeriesSequence);
+                SequenceAttribute series = (SequenceAttribute)state.get(Dicom.ReferencedSeriesSequence);
                 // A state with a missing sequence is logged and skipped, so one malformed state
                 // does not stop the search of the others.
                 if (series == null)
@@ -394,7 +394,7 @@ namespace lornevia.imaging.hardcopy
 
                     if (containsImageReference(images, uid))
                     {
-                        return ((DataSet)state).getStringAt(Dicom.SOPInstanceUID, 0, "");
+                        return state.getStringAt(Dicom.SOPInstanceUID, 0, "");
                     }
                 }
             }
@@ -423,7 +423,7 @@ namespace lornevia.imaging.hardcopy
                 AttributeDefinition def = attr.definition();
                 // An attribute whose name is not defined in the DICOM infoset is removed from the
                 // data set.
-                if (infoset.getAttributeDefinition(((EntityDefinitionImpl)def).getName()) == null)
+                if (infoset.getAttributeDefinition(def.getName()) == null)
                 {
                     image.remove(def.getTag());
                 }
@@ -438,7 +438,7 @@ namespace lornevia.imaging.hardcopy
         /// <returns>the saved file data</returns>
         public virtual FileSaveData cachePresentation(DataNode series, DataNode state)
         {
-            string path = getFileName(((DataSet)state).getStringAt(Dicom.SOPInstanceUID, 0) + ".ps");
+            string path = getFileName(state.getStringAt(Dicom.SOPInstanceUID, 0) + ".ps");
             return cachePresentation(path, series, state);
         }
 
@@ -454,15 +454,15 @@ namespace lornevia.imaging.hardcopy
             FileSaveData data = new FileSaveData();
             data.filePath = file;
             data.sopClassUID = "1.2.840.10008.5.1.4.1.1.11.1";
-            data.sopInstanceUID = ((DataSet)state).getStringAt(Dicom.SOPInstanceUID, 0, null);
+            data.sopInstanceUID = state.getStringAt(Dicom.SOPInstanceUID, 0, null);
             data.writer = new DcmWriter(file);
             data.writer.beginUpdate();
             data.writer.beginDataset(data.sopClassUID);
             // A state with no character set is marked as UTF-8 before writing.
-            if (!((DataSet)state).contains(Dicom.SpecificCharacterSet))
+            if (!state.contains(Dicom.SpecificCharacterSet))
             {
                 // just force it
-                ((DataSet)state).set(Dicom.SpecificCharacterSet, "ISO_IR 192");
+                state.set(Dicom.SpecificCharacterSet, "ISO_IR 192");
             }
             writeDataSet(data.writer, state);
             DataNode parent;
@@ -487,18 +487,18 @@ namespace lornevia.imaging.hardcopy
             // A frame is replaced by its parent image so that the hierarchy walk starts from the
             // image.
             DataSetDefinition frameDef = image.infospace().getDataSetDefinition(Dicom.Frame);
-            if (((DataSet)image).definition().isDerivedFrom(frameDef))
+            if (image.definition().isDerivedFrom(frameDef))
             {
                 image = image.getParent();
             }
 
             DataNode series = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Series);
-            ((DataSet)series).setAt(Dicom.SeriesInstanceUID, 0, getNextUid());
-            ((DataSet)series).setAt(Dicom.Modality, 0, "PR");
-            ((DataSet)series).setAt(Dicom.SeriesDescription, 0, "oe.hardcopy.cache");
+            series.setAt(Dicom.SeriesInstanceUID, 0, getNextUid());
+            series.setAt(Dicom.Modality, 0, "PR");
+            series.setAt(Dicom.SeriesDescription, 0, "oe.hardcopy.cache");
             DataSetDefinition studyDef = ContextBroker.infospace().getDataSetDefinition(Dicom.Study);
             // Climbs until it reaches a study. A chain with no study ends in the exception below.
-            while (image != null && !((DataSet)image).definition().isDerivedFrom(studyDef))
+            while (image != null && !image.definition().isDerivedFrom(studyDef))
             {
                 image = image.getParent();
             }
@@ -510,15 +510,15 @@ namespace lornevia.imaging.hardcopy
 
             DataNode study = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Study);
             series.setParent(study);
-            ((DataSet)study).set(((DataSet)image).get(Dicom.StudyInstanceUID));
-            if (((DataSet)image).contains(Dicom.StudyID))
+            study.set(image.get(Dicom.StudyInstanceUID));
+            if (image.contains(Dicom.StudyID))
             {
-                ((DataSet)study).set(((DataSet)image).get(Dicom.StudyID));
+                study.set(image.get(Dicom.StudyID));
             }
 
-            if (((DataSet)image).contains(Dicom.StudyDescription))
+            if (image.contains(Dicom.StudyDescription))
             {
-                ((DataSet)study).set(((DataSet)image).get(Dicom.StudyDescription));
+                study.set(image.get(Dicom.StudyDescription));
             }
 
             // The study's parent is taken to be the patient. Missing name or ID values become
@@ -526,8 +526,8 @@ namespace lornevia.imaging.hardcopy
             image = image.getParent();
             DataNode patient = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Patient);
             study.setParent(patient);
-            ((DataSet)patient).set(Dicom.PatientName, new string[] { ((DataSet)image).getStringAt(Dicom.PatientName, 0, "N/A") });
-            ((DataSet)patient).set(Dicom.PatientID, new string[] { ((DataSet)image).getStringAt(Dicom.PatientID, 0, "N/A") });
+            patient.set(Dicom.PatientName, new string[] { image.getStringAt(Dicom.PatientName, 0, "N/A") });
+            patient.set(Dicom.PatientID, new string[] { image.getStringAt(Dicom.PatientID, 0, "N/A") });
             return series;
         }
 
@@ -587,10 +587,10 @@ namespace lornevia.imaging.hardcopy
             if (is3DImage(image))
             {
                 ContextAspectFactory cf = (ContextAspectFactory)ContextBroker.bindToObject("#BulklessVolumeContext");
-                cf.bind((DataSet)image);
+                cf.bind(image);
             }
 
-            Raster raster = (Raster)((DataSet)image).aspects((Context)context).get(RasterAspectTag);
+            Raster raster = (Raster)image.aspects(context).get(RasterAspectTag);
             // Images without a raster are refused rather than copied.
             if (raster == null)
             {
@@ -599,18 +599,18 @@ namespace lornevia.imaging.hardcopy
             }
 
             DataNode copy = (DataNode)image.copy();
-            keepOnlyDicomAttributes((DataSet)copy);
+            keepOnlyDicomAttributes(copy);
             // The copy is detached, so it is given the source's hierarchy before it gets a fresh
             // UID.
             copyHierarchy(image, copy);
-            if (!((DataSet)copy).contains(Dicom.SOPClassUID))
+            if (!copy.contains(Dicom.SOPClassUID))
             {
                 // this one is almost certain, tho there are marginally valid dicoms that doesn't include the SOP
                 // it would be a bit odd, they'd be unreadable in their intended environment.
-                ((DataSet)copy).set(Dicom.SOPClassUID, "1.2.840.10008.5.1.4.1.1.7");
+                copy.set(Dicom.SOPClassUID, "1.2.840.10008.5.1.4.1.1.7");
             }
 
-            ((DataSet)copy).set(Dicom.SOPInstanceUID, getNextUid());
+            copy.set(Dicom.SOPInstanceUID, getNextUid());
             // The raster is passed on so the copy can be rendered from the source later on.
             return new ImageCopyResult(context, raster, copy);
         }
@@ -622,15 +622,15 @@ namespace lornevia.imaging.hardcopy
         public static void hangImage(DataNode image)
         {
             DataNode patient = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Patient);
-            ((DataSet)patient).set(Dicom.PatientName, "N/A");
-            ((DataSet)patient).set(Dicom.PatientID, "N/A");
+            patient.set(Dicom.PatientName, "N/A");
+            patient.set(Dicom.PatientID, "N/A");
             DataNode phony = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Study);
-            ((DataSet)phony).set(Dicom.StudyInstanceUID, getNextUid());
-            ((DataSet)phony).set(Dicom.StudyID, getNextUid());
-            ((DataSet)phony).set(Dicom.StudyDescription, "N/A");
+            phony.set(Dicom.StudyInstanceUID, getNextUid());
+            phony.set(Dicom.StudyID, getNextUid());
+            phony.set(Dicom.StudyDescription, "N/A");
             phony.setParent(patient);
             DataNode series = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Series);
-            ((DataSet)series).set(Dicom.SeriesInstanceUID, getNextUid());
+            series.set(Dicom.SeriesInstanceUID, getNextUid());
             series.setParent(phony);
             image.setParent(series);
         }
@@ -643,22 +643,22 @@ namespace lornevia.imaging.hardcopy
         {
             Infospace infospace = ContextBroker.infospace();
             DataNode image = (DataNode)infospace.createDataSet(Dicom.Image);
-            ((DataSet)image).setAt(Dicom.SOPClassUID, 0, "1.2.840.10008.5.1.4.1.1.7");
-            ((DataSet)image).setAt(Dicom.SOPInstanceUID, 0, getNextUid());
-            ((DataSet)image).setAt(Dicom.BitsAllocated, 0, 8);
-            ((DataSet)image).setAt(Dicom.BitsStored, 0, 8);
-            ((DataSet)image).setAt(Dicom.HighBit, 0, 7);
-            ((DataSet)image).setAt(Dicom.SamplesPerPixel, 0, 1);
-            ((DataSet)image).setAt(Dicom.Rows, 0, 2);
-            ((DataSet)image).setAt(Dicom.Columns, 0, 2);
-            ((DataSet)image).setAt(Dicom.PlanarConfiguration, 0, 0);
-            ((DataSet)image).setAt(Dicom.PhotometricInterpretation, 0, "MONOCHROME2");
-            ((DataSet)image).set(Dicom.ImageOrientation, new double[] { 1, 0, 0, 0, 1, 0 });
-            ((DataSet)image).set(Dicom.ImagePosition, new double[] { 0, 0, 0 });
-            ((DataSet)image).set(Dicom.pixelSpacing, new double[] { 1, 1 });
-            ((DataSet)image).set(Dicom.ImageType, new string[] { "DERIVED", "SECONDARY" });
-            ((DataSet)image).set(Dicom.PixelAspectRatio, new int[] { 1, 1 });
-            ((DataSet)image).setAt(Dicom.PixelData, 0, getBlankImageBulk());
+            image.setAt(Dicom.SOPClassUID, 0, "1.2.840.10008.5.1.4.1.1.7");
+            image.setAt(Dicom.SOPInstanceUID, 0, getNextUid());
+            image.setAt(Dicom.BitsAllocated, 0, 8);
+            image.setAt(Dicom.BitsStored, 0, 8);
+            image.setAt(Dicom.HighBit, 0, 7);
+            image.setAt(Dicom.SamplesPerPixel, 0, 1);
+            image.setAt(Dicom.Rows, 0, 2);
+            image.setAt(Dicom.Columns, 0, 2);
+            image.setAt(Dicom.PlanarConfiguration, 0, 0);
+            image.setAt(Dicom.PhotometricInterpretation, 0, "MONOCHROME2");
+            image.set(Dicom.ImageOrientation, new double[] { 1, 0, 0, 0, 1, 0 });
+            image.set(Dicom.ImagePosition, new double[] { 0, 0, 0 });
+            image.set(Dicom.pixelSpacing, new double[] { 1, 1 });
+            image.set(Dicom.ImageType, new string[] { "DERIVED", "SECONDARY" });
+            image.set(Dicom.PixelAspectRatio, new int[] { 1, 1 });
+            image.setAt(Dicom.PixelData, 0, getBlankImageBulk());
             return image;
         }
 
@@ -681,22 +681,22 @@ namespace lornevia.imaging.hardcopy
         public static DataNode generateImage(ImageData imageData)
         {
             DataNode image = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Image);
-            ((DataSet)image).setAt(Dicom.SOPClassUID, 0, "1.2.840.10008.5.1.4.1.1.7");
-            ((DataSet)image).setAt(Dicom.SOPInstanceUID, 0, getNextUid());
-            ((DataSet)image).setAt(Dicom.BitsAllocated, 0, 8);
-            ((DataSet)image).setAt(Dicom.BitsStored, 0, 8);
-            ((DataSet)image).setAt(Dicom.HighBit, 0, 7);
-            ((DataSet)image).setAt(Dicom.SamplesPerPixel, 0, 3);
-            ((DataSet)image).setAt(Dicom.Rows, 0, imageData.rows());
-            ((DataSet)image).setAt(Dicom.Columns, 0, imageData.columns());
-            ((DataSet)image).set(Dicom.ImageOrientation, new double[] { 1, 0, 0, 0, 1, 0 });
-            ((DataSet)image).set(Dicom.ImagePosition, new double[] { 0, 0, 0 });
-            ((DataSet)image).set(Dicom.pixelSpacing, new double[] { 1, 1 });
-            ((DataSet)image).set(Dicom.ImageType, new string[] { "DERIVED", "SECONDARY" });
-            ((DataSet)image).setAt(Dicom.PhotometricInterpretation, 0, "RGB");
-            ((DataSet)image).setAt(Dicom.PlanarConfiguration, 0, 0);
-            ((DataSet)image).set(Dicom.PixelAspectRatio, new int[] { 1, 1 });
-            ((DataSet)image).setAt(Dicom.PixelData, 0, new ImageDataStreaming(imageData, 0));
+            image.setAt(Dicom.SOPClassUID, 0, "1.2.840.10008.5.1.4.1.1.7");
+            image.setAt(Dicom.SOPInstanceUID, 0, getNextUid());
+            image.setAt(Dicom.BitsAllocated, 0, 8);
+            image.setAt(Dicom.BitsStored, 0, 8);
+            image.setAt(Dicom.HighBit, 0, 7);
+            image.setAt(Dicom.SamplesPerPixel, 0, 3);
+            image.setAt(Dicom.Rows, 0, imageData.rows());
+            image.setAt(Dicom.Columns, 0, imageData.columns());
+            image.set(Dicom.ImageOrientation, new double[] { 1, 0, 0, 0, 1, 0 });
+            image.set(Dicom.ImagePosition, new double[] { 0, 0, 0 });
+            image.set(Dicom.pixelSpacing, new double[] { 1, 1 });
+            image.set(Dicom.ImageType, new string[] { "DERIVED", "SECONDARY" });
+            image.setAt(Dicom.PhotometricInterpretation, 0, "RGB");
+            image.setAt(Dicom.PlanarConfiguration, 0, 0);
+            image.set(Dicom.PixelAspectRatio, new int[] { 1, 1 });
+            image.setAt(Dicom.PixelData, 0, new ImageDataStreaming(imageData, 0));
             return image;
         }
 
@@ -746,9 +746,9 @@ namespace lornevia.imaging.hardcopy
             }
 
             // A UID is only added when it is missing; an existing one is kept.
-            if (!((DataSet)copy.getImage()).contains(Dicom.SOPInstanceUID))
+            if (!copy.getImage().contains(Dicom.SOPInstanceUID))
             {
-                ((DataSet)copy.getImage()).setAt(Dicom.SOPInstanceUID, 0, getNextUid());
+                copy.getImage().setAt(Dicom.SOPInstanceUID, 0, getNextUid());
             }
 
             return copy;
@@ -764,25 +764,25 @@ namespace lornevia.imaging.hardcopy
         public static ImageCopyResult createSecondaryCapture(DataNode image, DataNode presentationState, ImagingContext context)
         {
             DataNode secondaryCapture = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Image);
-            ((DataSet)secondaryCapture).set(Dicom.SOPInstanceUID, getNextUid());
+            secondaryCapture.set(Dicom.SOPInstanceUID, getNextUid());
             // Rows and columns are copied only when the source has them, before the image model is
             // checked.
-            if (((DataSet)image).includes(Dicom.Rows))
+            if (image.includes(Dicom.Rows))
             {
-                ((DataSet)secondaryCapture).set((DataAttribute)((DataSet)image).get(Dicom.Rows).copy());
+                secondaryCapture.set((DataAttribute)image.get(Dicom.Rows).copy());
             }
 
-            if (((DataSet)image).includes(Dicom.Columns))
+            if (image.includes(Dicom.Columns))
             {
-                ((DataSet)secondaryCapture).set((DataAttribute)((DataSet)image).get(Dicom.Columns).copy());
+                secondaryCapture.set((DataAttribute)image.get(Dicom.Columns).copy());
             }
 
             SCImageGenerator.validateImageModel(secondaryCapture);
             copyHierarchy(image, secondaryCapture);
-            SecondaryCapture aspect = (SecondaryCapture)context.bind((DataSet)secondaryCapture, "SecondaryCapture");
+            SecondaryCapture aspect = (SecondaryCapture)context.bind(secondaryCapture, "SecondaryCapture");
             // The result completes when the secondary capture aspect has finished rendering from
             // the source and state.
-            return new ImageCopyResult(aspect.setSource((DataSet)image, (DataSet)presentationState), secondaryCapture);
+            return new ImageCopyResult(aspect.setSource(image, presentationState), secondaryCapture);
         }
 
         /// <summary>
@@ -803,9 +803,9 @@ namespace lornevia.imaging.hardcopy
             }
 
             // Copies keep the source's UID; only new or UID-less states get one.
-            if (!((DataSet)copy).contains(Dicom.SOPInstanceUID))
+            if (!copy.contains(Dicom.SOPInstanceUID))
             {
-                ((DataSet)copy).setAt(Dicom.SOPInstanceUID, 0, getNextUid());
+                copy.setAt(Dicom.SOPInstanceUID, 0, getNextUid());
             }
 
             return copy;
@@ -945,10 +945,10 @@ namespace lornevia.imaging.hardcopy
             /// <param name="image">the image</param>
             private static AsyncResult init(ImagingContext context, Raster source, DataNode image)
             {
-                ImagingAspect sc = (ImagingAspect)context.bind((DataSet)image, "SecondaryCapture");
+                ImagingAspect sc = (ImagingAspect)context.bind(image, "SecondaryCapture");
                 // No render is scheduled when the aspect is not a secondary capture or no raster
                 // is given. The null result makes the constructor complete at once.
-                return !(sc is SecondaryCapture) || source == null ? null : ((SecondaryCapture)sc).setSource((RasterExporter)source);
+                return !(sc is SecondaryCapture) || source == null ? null : ((SecondaryCapture)sc).setSource(source);
             }
 
             /// <summary>

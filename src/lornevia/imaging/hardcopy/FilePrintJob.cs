@@ -78,7 +78,7 @@ namespace lornevia.imaging.hardcopy
 			// True only when the class-wide trace level equals DEBUG; trace is set once from the
 			// null logger's level, so this check does not follow later level changes on the named
 			// logger.
-			bool b = trace == ((IntEnum) Logger.Level.DEBUG).intValue();
+			bool b = trace == Logger.Level.DEBUG.intValue();
 			return b;
 		}
 
@@ -234,7 +234,7 @@ namespace lornevia.imaging.hardcopy
 
 		public Queue queue()
 		{
-			Queue queue = (Queue) this.jobQueue;
+			Queue queue = this.jobQueue;
 			return queue;
 		}
 
@@ -493,7 +493,7 @@ namespace lornevia.imaging.hardcopy
 
 			private void adjustFixedFontFamily()
 			{
-				string fontName = Configurator.getInstance((lornevia.toolkit.Connection) this.connection()).getItem("VwPr.FixedFontFamily");
+				string fontName = Configurator.getInstance(this.connection()).getItem("VwPr.FixedFontFamily");
 				this.manager(null).canvas().setFixedFontFamily(fontName);
 			}
 

@@ -194,7 +194,7 @@ namespace lornevia.imaging.hardcopy
                 // Snapshot the listeners so that a listener may add or remove listeners while
                 // being notified without disturbing this iteration. Listeners added during the
                 // call are not notified this time, and removed ones still are.
-                java.util.List copy = new java.util.ArrayList((java.util.Collection) listeners);
+                java.util.List copy = new java.util.ArrayList(listeners);
                 java.util.Iterator iter = copy.iterator();
                 while (iter.hasNext())
                 {
@@ -209,7 +209,7 @@ namespace lornevia.imaging.hardcopy
             {
                 // Iterates over a copy for the same reason as fireCancelled. Listeners are called
                 // in registration order.
-                java.util.List copy = new java.util.ArrayList((java.util.Collection) listeners);
+                java.util.List copy = new java.util.ArrayList(listeners);
                 java.util.Iterator iter = copy.iterator();
                 while (iter.hasNext())
                 {
@@ -292,7 +292,7 @@ namespace lornevia.imaging.hardcopy
             {
                 // Iterates over a copy, so capture listeners may deregister themselves from inside
                 // captureBegun.
-                java.util.List copy = new java.util.ArrayList((java.util.Collection) cellCaptureListeners);
+                java.util.List copy = new java.util.ArrayList(cellCaptureListeners);
                 java.util.Iterator iter = copy.iterator();
                 while (iter.hasNext())
                 {
@@ -310,7 +310,7 @@ namespace lornevia.imaging.hardcopy
         {
             {
                 // The percent value is passed through unchanged. No range check is made here.
-                java.util.List copy = new java.util.ArrayList((java.util.Collection) cellCaptureListeners);
+                java.util.List copy = new java.util.ArrayList(cellCaptureListeners);
                 java.util.Iterator iter = copy.iterator();
                 while (iter.hasNext())
                 {
@@ -328,7 +328,7 @@ namespace lornevia.imaging.hardcopy
             {
                 // Iterates over a copy, so a listener may remove itself once the capture is
                 // complete.
-                java.util.List copy = new java.util.ArrayList((java.util.Collection) cellCaptureListeners);
+                java.util.List copy = new java.util.ArrayList(cellCaptureListeners);
                 java.util.Iterator iter = copy.iterator();
                 while (iter.hasNext())
                 {
@@ -411,7 +411,7 @@ namespace lornevia.imaging.hardcopy
         {
             filmComposerUserControlListener = new ComposerControlListener(this);
             cellCaptureStatusListener = new CaptureStatusRelay(this);
-            System.Windows.Forms.Control dummy0_0 = (System.Windows.Forms.Control) this;
+            System.Windows.Forms.Control dummy0_0 = this;
             // Adding the control as a child makes it part of this form's display.
             dummy0_0.Controls.Add(this.filmComposerUserControl);
             // Registered once per construction. Calling this method again would register further
@@ -459,7 +459,7 @@ namespace lornevia.imaging.hardcopy
         private void  InitializeComponent()
         {
             System.Windows.Forms.Control dummy0_0 = null;
-            dummy0_0 = (System.Windows.Forms.Control) this;
+            dummy0_0 = this;
             dummy0_0.SuspendLayout();
             this.AutoScaleBaseSize = new Size(5, 13);
             this.ClientSize = new Size(494, 468);

@@ -136,7 +136,7 @@ namespace lornevia.imaging.hardcopy
 				}
 				else
 				{
-					ConfigHelper.removeProperty(((lornevia.core.Actor) sourceViewers[i]).getModel(), "#pixelSpacing");
+					ConfigHelper.removeProperty(sourceViewers[i].getModel(), "#pixelSpacing");
 				}
 			}
 			return true;

@@ -289,7 +289,7 @@ namespace lornevia.imaging.hardcopy
 				// The first pass prefers a viewer whose currency entry carries "Y". The second
 				// pass takes one with a non-negative index. Failing both, the first viewer is
 				// used.
-				lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet) ((lornevia.core.Actor) sourceViewers[i]).getModel().getAt(1074221314, 0);
+				lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet) sourceViewers[i].getModel().getAt(1074221314, 0);
 				if (currency == null)
 					continue;
 				if (StringImpl.equalsIgnoreCase(currency.getStringAt(1074221316, 0, ""), "Y"))
@@ -297,7 +297,7 @@ namespace lornevia.imaging.hardcopy
 			}
 			for (int i = 0; i < sourceViewers.Length; i++)
 			{
-				lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet) ((lornevia.core.Actor) sourceViewers[i]).getModel().getAt(1074221314, 0);
+				lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet) sourceViewers[i].getModel().getAt(1074221314, 0);
 				if (currency == null)
 					continue;
 				if (currency.getIntAt(1074221068, 0, - 1) >= 0)
@@ -557,7 +557,7 @@ namespace lornevia.imaging.hardcopy
 					logger.error(t);
 					throw t;
 				}
-				DataUtilities.AsyncResults res = (DataUtilities.AsyncResults) sources[i].getAspect((lornevia.data.model.Context) prt, 0);
+				DataUtilities.AsyncResults res = (DataUtilities.AsyncResults) sources[i].getAspect(prt, 0);
 				
 				// This forces all renderers to finish their drawing.
 				res.complete();
@@ -657,7 +657,7 @@ namespace lornevia.imaging.hardcopy
 						throw t;
 					}
 
-					DataUtilities.AsyncResults res = (DataUtilities.AsyncResults) film.getAspect((lornevia.data.model.Context) prt, 0);
+					DataUtilities.AsyncResults res = (DataUtilities.AsyncResults) film.getAspect(prt, 0);
 					
 					// This forces all renderers to finish their drawing.
 					res.complete();
@@ -747,7 +747,7 @@ namespace lornevia.imaging.hardcopy
 				lornevia.imaging.viewer.Viewer v = pp.getViewer(sheet, x);
 				if (v == null)
 					continue;
-				lornevia.core.Port dataport = ((lornevia.core.Portal) v).port("#DataPort");
+				lornevia.core.Port dataport = v.port("#DataPort");
 				if (dataport == null || dataport.count() == 0 || !(dataport.pin(0).wire() is lornevia.data.DataView))
 					continue;
 				lornevia.data.DataView dv = (lornevia.data.DataView) dataport.pin(0).wire();
@@ -1295,7 +1295,7 @@ namespace lornevia.imaging.hardcopy
 				pixSpcVals = (double[]) da.@get(7340289).toArray();
 			else
 			{
-				pixSpcVals = ImagingUtility.getPixelSpacing(image, (double[]) null);
+				pixSpcVals = ImagingUtility.getPixelSpacing(image, null);
 				if (pixSpcVals != null)
 				{
 					da.setAt(7340289, 0, pixSpcVals[0]);
@@ -1313,7 +1313,7 @@ namespace lornevia.imaging.hardcopy
 		private void  setViewerPixelSpacing(lornevia.imaging.viewer.Viewer viewer, Point2D pixelSpacing, bool update)
 		{
 			double[] vals = new double[]{pixelSpacing.getX(), pixelSpacing.getY()};
-			DataSet partialModel = ((lornevia.core.Actor) viewer).getModel();
+			DataSet partialModel = viewer.getModel();
 			// Any earlier pixel-spacing entry is removed first, so the viewer model holds exactly
 			// one.
 			DataSet prev = ConfigHelper.getPropertyDataSet(partialModel, "#pixelSpacing");
@@ -1601,7 +1601,7 @@ namespace lornevia.imaging.hardcopy
 					b.GetType();
 				this.viewer = viewer;
 				this.index = index;
-				this.currency = (lornevia.data.model.DataSet) ((lornevia.core.Actor) viewer).getModel().getAt(1074221314, 0);
+				this.currency = (lornevia.data.model.DataSet) viewer.getModel().getAt(1074221314, 0);
 				if (currency != null)
 					currency.addListener(this);
 			}

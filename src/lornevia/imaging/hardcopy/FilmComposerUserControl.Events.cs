@@ -59,7 +59,7 @@ namespace lornevia.imaging.hardcopy
 			try
 			{
 				this.cmbFilmSize.Items.Clear();
-				this.cmbFilmSize.Items.AddRange((Object[]) this.controller.getMediumSizes());
+				this.cmbFilmSize.Items.AddRange(this.controller.getMediumSizes());
 				this.cmbFilmSize.Text = this.controller.getMediumSize();
 			}
 			finally

@@ -186,7 +186,7 @@ namespace lornevia.imaging.hardcopy
 			this.listeners = new ArrayList();
 			this.cellCaptureListeners = new ArrayList();
 			this.disposed = false;
-			this.guiInfoModel = (FilmComposerUserControl.GUIInfoModel) null;
+			this.guiInfoModel = null;
 
 			this.capturing = false;
 
@@ -200,7 +200,7 @@ namespace lornevia.imaging.hardcopy
 			this.sourceComposite = null;
 			this.portal = new PortalImpl
 				(
-					(Portal)this,
+					this,
 					new Port.Definition[] {
 							new Port.Definition(
 										"#CONVERTER",
@@ -289,7 +289,7 @@ namespace lornevia.imaging.hardcopy
 			public GUIInfoModel()
 				: base()
 			{
-				this.guiLabelsModel = (DataSet) null;
+				this.guiLabelsModel = null;
 				this.loadModel();
 			}
 
@@ -509,7 +509,7 @@ namespace lornevia.imaging.hardcopy
 			{
 				FilmComposerUserControl.FilmComposerUserControlListener listener =
 						(FilmComposerUserControl.FilmComposerUserControlListener) enumer.next();
-				listener.cancelled((FilmComposerUserControl) this);
+				listener.cancelled(this);
 			}
 		}
 
@@ -520,7 +520,7 @@ namespace lornevia.imaging.hardcopy
 			{
 				FilmComposerUserControl.FilmComposerUserControlListener listener =
 						(FilmComposerUserControl.FilmComposerUserControlListener) enumer.next();
-				listener.printed((FilmComposerUserControl) this);
+				listener.printed(this);
 			}
 		}
 
@@ -547,7 +547,7 @@ namespace lornevia.imaging.hardcopy
 			{
 				FilmComposerUserControl.CellCaptureStatusListener listener =
 						(FilmComposerUserControl.CellCaptureStatusListener) enumer.next();
-				listener.captureBegun((FilmComposerUserControl) this);
+				listener.captureBegun(this);
 			}
 		}
 
@@ -558,7 +558,7 @@ namespace lornevia.imaging.hardcopy
 			{
 				FilmComposerUserControl.CellCaptureStatusListener listener =
 						(FilmComposerUserControl.CellCaptureStatusListener) enumer.next();
-				listener.captureInProgress((FilmComposerUserControl) this, percent);
+				listener.captureInProgress(this, percent);
 			}
 		}
 
@@ -569,7 +569,7 @@ namespace lornevia.imaging.hardcopy
 			{
 				FilmComposerUserControl.CellCaptureStatusListener listener =
 						(FilmComposerUserControl.CellCaptureStatusListener) enumer.next();
-				listener.captureComplete((FilmComposerUserControl) this);
+				listener.captureComplete(this);
 			}
 		}
 
@@ -690,7 +690,7 @@ namespace lornevia.imaging.hardcopy
 		private void postInitGUI()
 		{
 			this.protocolPreview = new ProtocolPreview();
-			this.panel1.Controls.Add((System.Windows.Forms.Control) this.protocolPreview);
+			this.panel1.Controls.Add(this.protocolPreview);
 			this.protocolPreview.BackColor = System.Drawing.Color.Silver;
 			this.protocolPreview.Location = new System.Drawing.Point(4, 4);
 			this.protocolPreview.Name = "protocolPreview";
@@ -698,8 +698,8 @@ namespace lornevia.imaging.hardcopy
 			this.protocolPreview.TabIndex = 14;
 			// A single ProtocolPreview instance acts as both the print job editor and the print
 			// preview.
-			this.editor = (PrintJobEditor) this.protocolPreview;
-			this.preview = (PrintPreview) this.protocolPreview;
+			this.editor = this.protocolPreview;
+			this.preview = this.protocolPreview;
 			this.editor.setEditorOptions(ProtocolPreviewController.PrintJobEditorModel.template());
 			this.preview.setPreviewOptions(ProtocolPreviewController.PrintPreviewModel.template());
 			this.txtPrintingState.ReadOnly = true;
@@ -968,17 +968,17 @@ namespace lornevia.imaging.hardcopy
 					this.cmdPrint.Location = cancelLocation;
 				}
 				this.cmbPrinter.Items.Clear();
-				this.cmbPrinter.Items.AddRange((Object[]) this.controller.getPrinters());
+				this.cmbPrinter.Items.AddRange(this.controller.getPrinters());
 				// The file name is set again further down after updatePrintOptions; the final
 				// value is the prefix the controller reports at that point.
 				this.txtFileName.Text = this.controller.getPrintToFilePrefix();
 				this.cmbFileFormat.Items.Clear();
-				this.cmbFileFormat.Items.AddRange((Object[]) this.controller.getFileFormats());
+				this.cmbFileFormat.Items.AddRange(this.controller.getFileFormats());
 				this.cmbFileFormat.Text = this.controller.getFileFormat();
 				this.cmbLayout.Items.Clear();
-				this.cmbLayout.Items.AddRange((Object[]) this.controller.getLayoutNames());
+				this.cmbLayout.Items.AddRange(this.controller.getLayoutNames());
 				this.cmbQuality.Items.Clear();
-				this.cmbQuality.Items.AddRange((Object[]) this.controller.getHardcopyQualities());
+				this.cmbQuality.Items.AddRange(this.controller.getHardcopyQualities());
 				this.chkPrintHeader.Checked = this.controller.getApplyHeader();
 				this.chkPrintFooter.Checked = this.controller.getApplyFooter();
 				this.chkFontScaleToCell.Checked = this.controller.getApplyFontScaleToCell();
@@ -1019,7 +1019,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			if (this.getConfigInt("#ShowDebugTab", 1) == 0)
 			{
-				this.tabControl1.Controls.Remove((System.Windows.Forms.Control) this.tpDebug);
+				this.tabControl1.Controls.Remove(this.tpDebug);
 			}
 		}
 
@@ -1138,7 +1138,7 @@ namespace lornevia.imaging.hardcopy
 			{
 				page.Text = title;
 			}
-			this.tabControl1.Controls.Add((System.Windows.Forms.Control)page);
+			this.tabControl1.Controls.Add(page);
 			FilmComposerUserControl.userTabNumber++;
 		}
 
@@ -2198,8 +2198,8 @@ namespace lornevia.imaging.hardcopy
 				return;
 			}
 			DataSet dataSet = this.readSheet(txtDebugExistingSheet.Text);
-			DataSet options = dataSet.getDataSetAt(Job.Model.jobOptions, 0, (DataSet) null);
-			DataSet sheetOptions = dataSet.getDataSetAt(Job.Model.sheetOptions, 0, (DataSet) null);
+			DataSet options = dataSet.getDataSetAt(Job.Model.jobOptions, 0, null);
+			DataSet sheetOptions = dataSet.getDataSetAt(Job.Model.sheetOptions, 0, null);
 			dataSet.remove(Job.Model.jobOptions);
 			dataSet.remove(Job.Model.sheetOptions);
 			PrintJobCore job = null;
@@ -2474,7 +2474,7 @@ namespace lornevia.imaging.hardcopy
 					// An empty or null list leaves the source combo box cleared and disabled.
 					if (srcs != null && srcs.Length > 0)
 					{
-						this.owner.cmbSource.Items.AddRange((Object[]) srcs);
+						this.owner.cmbSource.Items.AddRange(srcs);
 						this.owner.cmbSource.Enabled = true;
 					}
 					else
@@ -2493,7 +2493,7 @@ namespace lornevia.imaging.hardcopy
 					// An empty or null list leaves the film size combo box cleared and disabled.
 					if (sizes != null && sizes.Length > 0)
 					{
-						this.owner.cmbFilmSize.Items.AddRange((Object[]) sizes);
+						this.owner.cmbFilmSize.Items.AddRange(sizes);
 						this.owner.cmbFilmSize.Enabled = true;
 					}
 					else

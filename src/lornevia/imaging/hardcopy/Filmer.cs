@@ -247,12 +247,12 @@ namespace lornevia.imaging.hardcopy
 		
 		private string sheetCookie(DataSet protocol)
 		{
-			return sheetOptions(protocol).getStringAt(Job.Model.sheetCookie, 0, (string) null);
+			return sheetOptions(protocol).getStringAt(Job.Model.sheetCookie, 0, null);
 		}
 		
 		private string jobCookie(DataSet protocol)
 		{
-			return jobOptions(protocol).getStringAt(Job.Model.jobCookie, 0, (string) null);
+			return jobOptions(protocol).getStringAt(Job.Model.jobCookie, 0, null);
 		}
 		
 		/// <summary>If a retriever is not currently running, launch one.</summary>
@@ -274,7 +274,7 @@ namespace lornevia.imaging.hardcopy
 					}
 					lornevia.toolkit.Postmaster postmaster = (Postmaster) factory.get("#Postmaster");
 					retriever = new Filmer.Retriever(this);
-					postmaster.post((java.lang.Runnable) retriever, POST_DELAY);
+					postmaster.post(retriever, POST_DELAY);
 				}
 			}
 		}
@@ -350,12 +350,12 @@ namespace lornevia.imaging.hardcopy
 		
 		private static DataSet sheetOptions(DataSet protocol)
 		{
-			return protocol.getDataSetAt(Job.Model.sheetOptions, 0, (DataSet) null);
+			return protocol.getDataSetAt(Job.Model.sheetOptions, 0, null);
 		}
 		
 		private static DataSet jobOptions(DataSet protocol)
 		{
-			return protocol.getDataSetAt(Job.Model.jobOptions, 0, (DataSet) null);
+			return protocol.getDataSetAt(Job.Model.jobOptions, 0, null);
 		}
 		
 		public virtual DataSet getModel()
@@ -424,7 +424,7 @@ namespace lornevia.imaging.hardcopy
 				{
 					// The template is built once per process; Model.template hands out copies so
 					// callers cannot change it.
-					Filmer._template = (DataSet) lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
+					Filmer._template = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
 					Filmer._template.set(Filmer.Model.autoRetrieve, new java.lang.Integer(1));
 					Filmer._template.set(2097443, new java.lang.Integer(5));
 				}

@@ -150,7 +150,7 @@ namespace lornevia.imaging.hardcopy
             new ProtocolWrapper(sheet, null).setResolution(System.Math.Min(frame[0], limit[0]), System.Math.Min(frame[1], limit[1]));
             // The queue holds the sheet as a hardcopy sheet with the protocol's content, which
             // the imaging context binds to a HardcopySheet.
-            DataSet host = (DataSet)ContextBroker.infospace().createDataSet(Infoset.Model.HardcopySheet);
+            DataSet host = ContextBroker.infospace().createDataSet(Infoset.Model.HardcopySheet);
             host.replace(sheet);
             ((AsyncQueue)this.jobQueue).submit(jobCookie, host, options);
             journal.nextSheet++;

@@ -22,7 +22,7 @@ namespace lornevia.imaging.hardcopy
 /// <summary> logger instance</summary>
 		private static readonly Logger logger = Logger.getLogger(typeof(HardcopySheet));
 /// <summary> trace level for debugging</summary>
-		private static int trace = ((IntEnum) Logger.Level.DEBUG).intValue();
+		private static int trace = Logger.Level.DEBUG.intValue();
 /// <summary> delay</summary>
 		private const int POST_DELAY = 50;
 /// <summary> the targeted printer</summary>
@@ -53,7 +53,7 @@ namespace lornevia.imaging.hardcopy
 		/// <summary> is debug tracing enabled?</summary>
 		private static bool isDebug()
 		{
-			return trace == ((IntEnum) Logger.Level.DEBUG).intValue();
+			return trace == Logger.Level.DEBUG.intValue();
 		}
 		
 		/// <summary> initiator process</summary>
@@ -143,7 +143,7 @@ namespace lornevia.imaging.hardcopy
 					// building the submitter; the loop stops once the running sum reaches the 500
 					// ms total.
 					for (int sum = 0; sum < delay; sum += tdelay)
-						((Connection) Enclosing_Instance.connection()).wait(tdelay, false);
+						Enclosing_Instance.connection().wait(tdelay, false);
 					// Cleared before the disposed check so that a later dispose or repost never
 					// sees a stale generator reference.
 					Enclosing_Instance.generator = null;
@@ -260,10 +260,10 @@ namespace lornevia.imaging.hardcopy
 				if (candidate.name().Equals(PresentationEngine.Model.Composite.Name))
 				{
 					DataSet model = (DataSet) candidate;
-					if (model.contains((Context) Enclosing_Instance.engine))
+					if (model.contains(Enclosing_Instance.engine))
 					{
 						if (relay == null || relay.Equals(model.getStringAt(PresentationEngine.Model.Composite.name, 0, "")))
-							return model.aspects((Context) Enclosing_Instance.engine).get(composite);
+							return model.aspects(Enclosing_Instance.engine).get(composite);
 					}
 				}
 				return null;
@@ -359,7 +359,7 @@ namespace lornevia.imaging.hardcopy
 		/// </param>
 /// <param name="factory">the factory that instantiated this actor
 		/// </param>
-		public HardcopySheet(DataSet host, ImagingContext factory):base(host, (ContextAspectFactory) factory)
+		public HardcopySheet(DataSet host, ImagingContext factory):base(host, factory)
 		{
 			instantator = new InstantiatorTask(this);
 			generator = new GeneratorTask(this);
@@ -474,7 +474,7 @@ namespace lornevia.imaging.hardcopy
 				if (inst is Viewer)
 				{
 					Viewer viewer = (Viewer) inst;
-				Port port = ((Portal) viewer).port("#DataPort");
+				Port port = viewer.port("#DataPort");
 					// Only viewers whose data port's first pin is wired to a DataView can carry
 					// image and presentation data, so all others are skipped.
 					if (port == null || port.count() == 0 || (!(port.pin(0).wire() is DataView)))
@@ -484,10 +484,10 @@ namespace lornevia.imaging.hardcopy
 					DataNode presDN = inputDV.presentation(new DataPoint(0));
 					if (imageDN == null || presDN == null)
 					continue;
-					if (((DataSet) presDN).contains(7340122))
+					if (presDN.contains(7340122))
 					{// Contains PR graphic layer sequence
 						// Only the first item of the graphic layer sequence is examined.
-						DataSet graphicLayerSeq = ((DataSet) presDN).getDataSetAt(7340122, 0, null); // Should only have one sequence item
+						DataSet graphicLayerSeq = presDN.getDataSetAt(7340122, 0, null); // Should only have one sequence item
 						if (graphicLayerSeq.contains(7340288))
 						{
 							System.String type = (System.String) graphicLayerSeq.getAt(7340288, 0);
@@ -535,7 +535,7 @@ namespace lornevia.imaging.hardcopy
 			}
 			else
 			{
-				imagePixelSpacing = ImagingUtility.getPixelSpacing((DataSet) image, null);
+				imagePixelSpacing = ImagingUtility.getPixelSpacing(image, null);
 				if (imagePixelSpacing != null)
 				{
 					// The spacing is written back into the layer so later checks find it there.
@@ -558,7 +558,7 @@ namespace lornevia.imaging.hardcopy
 			// Any previous pixel spacing config is replaced, never merged, so the viewer holds at
 			// most one override.
 			double[] pixelSpacingArray = new double[]{pixelSpacing.getX(), pixelSpacing.getY()};
-			DataSet viewerModel = ((Actor) viewer).getModel();
+			DataSet viewerModel = viewer.getModel();
 			DataSet cfgDSet = ConfigHelper.getPropertyDataSet(viewerModel, "#pixelSpacing");
 			
 			// Remove any old pixel spacing config first
@@ -610,7 +610,7 @@ namespace lornevia.imaging.hardcopy
 		private void  adjustFixedFontFamily()
 		{
 			HardcopySheet pthis = this;
-			Configurator configurator = Configurator.getInstance((Connection) connection());
+			Configurator configurator = Configurator.getInstance(connection());
 			System.String family = configurator.getItem("VwPr.FixedFontFamily");
 			pthis.manager(null).canvas().setFixedFontFamily(family);
 		}
@@ -664,19 +664,19 @@ namespace lornevia.imaging.hardcopy
 			DataSet smodel = lornevia.core.ContextBroker.infospace().createDataSet(Config.Element);
 			// The printer name is required here; bindPrinter has already rejected a null name
 			// before this runs.
-			ConfigHelper.setProperty(smodel, 1074221089, "printer", (System.String) hpjModel.getPrinter().Trim());
+			ConfigHelper.setProperty(smodel, 1074221089, "printer", hpjModel.getPrinter().Trim());
 			System.String str = hpjModel.getFile();
 			if (str != null && str.Trim().Length > 0)
-				ConfigHelper.setProperty(smodel, 1074221089, "file", (System.String) str.Trim());
+				ConfigHelper.setProperty(smodel, 1074221089, "file", str.Trim());
 			str = hpjModel.getMediumType();
 			if (str != null && str.Trim().Length > 0)
-				ConfigHelper.setProperty(smodel, 1074221089, "mediatype", (System.String) str.Trim());
+				ConfigHelper.setProperty(smodel, 1074221089, "mediatype", str.Trim());
 			str = hpjModel.getMediumSize();
 			if (str != null && str.Trim().Length > 0)
-				ConfigHelper.setProperty(smodel, 1074221089, "mediasize", (System.String) str.Trim());
+				ConfigHelper.setProperty(smodel, 1074221089, "mediasize", str.Trim());
 			str = hpjModel.getMediumOrientation();
 			if (str != null && str.Trim().Length > 0)
-				ConfigHelper.setProperty(smodel, 1074221089, "orientation", (System.String) str.Trim());
+				ConfigHelper.setProperty(smodel, 1074221089, "orientation", str.Trim());
 			// The copy count is clamped to at least 1, so zero or negative values print one copy.
 			int copies = (int) System.Math.Max(hpjModel.getCopies(), 1);
 			ConfigHelper.setProperty(smodel, 1074221089, "copies", System.Convert.ToString(copies));

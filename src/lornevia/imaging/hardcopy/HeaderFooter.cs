@@ -352,11 +352,11 @@ namespace lornevia.imaging.hardcopy
         /// <param name="dest"></param>
         public static void applyDataImage(DataNode source, DataNode dest)
         {
-            ((DataSet)dest).remove(IconImageSequenceTag);
+            dest.remove(IconImageSequenceTag);
             // The icon on dest is removed first, so a source with no icon leaves dest with none.
             // Only the first item of the source sequence is carried over.
-            if (((DataSet)source).sizeOf(IconImageSequenceTag, 0) > 0)
-                ((DataSet)dest).add(IconImageSequenceTag, ((DataSet)source).getAt(IconImageSequenceTag, 0));
+            if (source.sizeOf(IconImageSequenceTag, 0) > 0)
+                dest.add(IconImageSequenceTag, source.getAt(IconImageSequenceTag, 0));
 
             DataUtilities.copyHierarchy(source, dest);
         }
@@ -364,22 +364,22 @@ namespace lornevia.imaging.hardcopy
         public static DataNode createDataImage(DataNode source)
         {
             DataNode dest = DataUtilities.generateBlankImage();
-            DataSetDefinition Frame = ((DataEntity)source).infospace().getDataSetDefinition(Dicom.Frame);
+            DataSetDefinition Frame = source.infospace().getDataSetDefinition(Dicom.Frame);
             // When given a frame, the copy is made from its parent instance.
-            if (((DataSet)source).definition().isDerivedFrom(Frame))
+            if (source.definition().isDerivedFrom(Frame))
                 source = source.getParent();
 
-            DataSet icoImage = ((DataEntity)source).infospace().createDataSet(Dicom.IconImage);
-            ((DataSet)dest).add(IconImageSequenceTag, icoImage);
+            DataSet icoImage = source.infospace().createDataSet(Dicom.IconImage);
+            dest.add(IconImageSequenceTag, icoImage);
 
-            for (int i = 0; i < ((DataSet)source).size(); i++)
+            for (int i = 0; i < source.size(); i++)
             {
                 // Only attributes from the Dicom namespace are copied into the icon, and pixel
                 // data is left out.
-                DataAttribute at = ((DataSet)source).getAt(i);
+                DataAttribute at = source.getAt(i);
                 // Copy the standard attributes except the pixel data
-                if (((EntityDefinitionImpl)at.definition()).getInfoset().getNamespace().Equals("urn:lornevia.data.dicom.Dicom/Dicom.xml") &&
-                    !((DataEntity)at).name().Equals("dicom:pixelData"))
+                if (at.definition().getInfoset().getNamespace().Equals("urn:lornevia.data.dicom.Dicom/Dicom.xml") &&
+                    !at.name().Equals("dicom:pixelData"))
                     icoImage.set((DataAttribute)at.copy());
             }
             // The hierarchy is copied after the icon is added to the blank image.
@@ -398,7 +398,7 @@ namespace lornevia.imaging.hardcopy
                 result = (DataNode)ContextBroker.infospace().createDataSet(Dicom.PresentationState);
 
                 DataSet displayedArea = ContextBroker.infospace().createDataSet(Dicom.DisplayedAreaSelection);
-                ((DataSet)result).set(DisplayedAreaSelectionSequenceTag, displayedArea);
+                result.set(DisplayedAreaSelectionSequenceTag, displayedArea);
 
                 displayedArea.set(PresentationSizeModeTag, "SCALE TO FIT");
                 displayedArea.set(PresentationPixelAspectRatioTag, new[] { 1, 1 });
@@ -410,8 +410,8 @@ namespace lornevia.imaging.hardcopy
                 result = (DataNode)source.copy();
 
             // A UID is assigned only when none is present, so a copied source keeps its own UID.
-            if(((DataSet)result).getStringAt(SopInstanceUidTag, 0, null) == null)
-                ((DataSet) result).setAt(SopInstanceUidTag, 0, DataUtilities.getNextUid());
+            if(result.getStringAt(SopInstanceUidTag, 0, null) == null)
+                result.setAt(SopInstanceUidTag, 0, DataUtilities.getNextUid());
             return result;
         }
 

@@ -68,8 +68,8 @@ namespace lornevia.imaging.hardcopy
 			this.tempDir = tempDir;
 			// The infospace comes from the shared context, so every job protocol built in one
 			// runtime draws its data sets from the same infospace.
-			infospace = (Infospace) ContextBroker.infospace();
-			protocol = (DataSet) infospace.createDataSet(Config.Protocol);
+			infospace = ContextBroker.infospace();
+			protocol = infospace.createDataSet(Config.Protocol);
 			// Initialises the presentation engine infoset before serialize() builds descriptions
 			// from PresentationEngine.Model names.
 			PresentationEngine.Infoset.init();
@@ -93,16 +93,16 @@ namespace lornevia.imaging.hardcopy
 			/*
 			* Step 1: Add the infospace description to the protocol.
 			*/
-			DataSet container = (DataSet) infospace.createDataSet(Model.Composite.Name);
+			DataSet container = infospace.createDataSet(Model.Composite.Name);
 			container.add(Model.Component.name, "Sheet");
 			container.add(Model.Component.klass, compositeClass);
 			// Layout is a single column holding one row with one cell, and that cell is named
 			// after the viewer so the rebuilt container places the viewer component there.
 			container.add(Model.Composite.layout, new StringBuffer("<column inset=\"0\"> <row> <cell name=\"").append(viewerName).append("\"/> </row> </column>").ToString());
 
-			DataSet surface = (DataSet) infospace.createDataSet(Model.Composite.Surface.Name);
+			DataSet surface = infospace.createDataSet(Model.Composite.Surface.Name);
 			// Must be kludged, manager doesn't package surface publically
-			((DataSet) surface).set(Model.Composite.Surface.size, new int[] {512, 512});
+			surface.set(Model.Composite.Surface.size, new int[] {512, 512});
 			container.add(Model.Composite.surface, surface);
 			protocol.add(Model.description, container);
 
@@ -110,7 +110,7 @@ namespace lornevia.imaging.hardcopy
 			* Step 2: Add the background bundle description to the protocol.
 			*/
 			DataSet bundle =
-				(DataSet) infospace.createDataSet(Model.Component.Name);
+				infospace.createDataSet(Model.Component.Name);
 			bundle.add(Model.Component.name, bundleName);
 			// The bundle is registered under bundleName so each data view added in step 4 can name
 			// it as its owning bundle.
@@ -120,13 +120,13 @@ namespace lornevia.imaging.hardcopy
 			/*
 			* Step 3: Add a description for the viewer itself.
 			*/
-			DataSet om = ((Actor) viewer).getModel();
+			DataSet om = viewer.getModel();
 			// A viewer without a model still gets a component description; otherwise a copy is
 			// completed into it so the live model is not shared with the protocol.
 			if (om != null)
 				om = (DataSet) om.copy();
 
-			DataSet view = (DataSet) infospace.createDataSet(Model.Component.Name);
+			DataSet view = infospace.createDataSet(Model.Component.Name);
 			view.add(Model.Component.name, viewerName);
 			view.add(Model.Component.klass, viewerClass);
 			view.complete(om);
@@ -138,7 +138,7 @@ namespace lornevia.imaging.hardcopy
 			* protocol message before completing the serialization process.
 			*/
 			DataUtilities.AsyncResults asyncJob = new DataUtilities.AsyncResults((ImagingContext) viewer.context());
-			Port port = (Port) ((Portal) viewer).port("#DataPort");
+			Port port = viewer.port("#DataPort");
 			Iterator pins = port.pins().iterator();
 			while (pins.hasNext())
 			{
@@ -159,7 +159,7 @@ namespace lornevia.imaging.hardcopy
 			* Step 5: Add attachment and model information for all pins except for
 			* ports bound to the data.
 			*/
-			java.util.Iterator ports = ((Portal) viewer).ports();
+			java.util.Iterator ports = viewer.ports();
 			// The data port was handled in step 4, and the model, interactor and interactor
 			// manager ports are left out of the job description.
 			while (ports.hasNext())
@@ -188,7 +188,7 @@ namespace lornevia.imaging.hardcopy
 					if ((model != null) && (model.getModel() == null))
 						continue;
 
-					DataSet part = (DataSet) infospace.createDataSet(Model.Component.Name);
+					DataSet part = infospace.createDataSet(Model.Component.Name);
 					part.add(Model.Component.name, pin.name());
 					// Only reached for wired pins, so the wire's class is always available.
 					part.add(Model.Component.klass, Class.FromType(wire.GetType()).getName());
@@ -199,7 +199,7 @@ namespace lornevia.imaging.hardcopy
 
 					// The attachment reconnects the part to the viewer on the same port and pin
 					// name it had locally.
-					DataSet dependency = (DataSet) infospace.createDataSet(Model.Attachment.Name);
+					DataSet dependency = infospace.createDataSet(Model.Attachment.Name);
 					dependency.add(Model.Attachment.target, viewerName);
 					dependency.add(Model.Attachment.source, pin.name());
 					dependency.add(Model.Attachment.port, portName);

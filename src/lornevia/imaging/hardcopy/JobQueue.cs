@@ -49,7 +49,7 @@ namespace lornevia.imaging.hardcopy
 				{
 					throw new java.lang.IllegalStateException("job not open: " + jobId);
 				}
-				DataSet options = sheetOptions == null ? (DataSet) lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element) : (DataSet) sheetOptions.copy();
+				DataSet options = sheetOptions == null ? lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element) : (DataSet) sheetOptions.copy();
 				options.set(Job.Model.sheetCookie, jobId + ".sheet." + (++job.sheets));
 				sheet.set(Job.Model.jobOptions, job.jobRoot);
 				sheet.set(Job.Model.sheetOptions, options);

@@ -157,9 +157,9 @@ namespace lornevia.imaging.hardcopy
             // Strips this attribute from the supplied state before deriving, so it never carries
             // into the derived presentation. Because state is cast and used here, a null state is
             // not tolerated at this point, despite the null check further down.
-            if (((DataSet) state).contains(536940673))
+            if (state.contains(536940673))
             {
-                ((DataSet) state).remove(536940673);
+                state.remove(536940673);
             }
             states.add(state);
             // An image already present keeps its place and fires Modified only when a different

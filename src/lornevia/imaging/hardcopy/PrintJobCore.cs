@@ -120,20 +120,20 @@ namespace lornevia.imaging.hardcopy
 
 				// A frame is replaced by its parent, so attributes come from the whole image and
 				// not the single frame.
-				if (((DataSet)source).definition().isDerivedFrom(definition))
+				if (source.definition().isDerivedFrom(definition))
 				{
 					source = source.getParent();
 				}
 
 				DataSet dest = source.infospace().createDataSet(Dicom.IconImage);
-				((DataSet)blank).add(Dicom.IconImageSequence, dest);
+				blank.add(Dicom.IconImageSequence, dest);
 
-				for (int i = 0; i < ((DataSet)source).size(); i++)
+				for (int i = 0; i < source.size(); i++)
 				{
-					DataAttribute attr = ((DataSet)source).getAt(i);
+					DataAttribute attr = source.getAt(i);
 					// Copies only attributes from the DICOM namespace and leaves out pixel data,
 					// so the icon carries header data without the large pixel payload.
-					if (StringImpl.equals(((EntityDefinitionImpl)attr.definition()).getInfoset().getNamespace(), "urn:lornevia.data.dicom.Dicom/Dicom.xml") && !StringImpl.equals(attr.name(), "dicom:pixelData"))
+					if (StringImpl.equals(attr.definition().getInfoset().getNamespace(), "urn:lornevia.data.dicom.Dicom/Dicom.xml") && !StringImpl.equals(attr.name(), "dicom:pixelData"))
 					{
 						dest.set((DataAttribute)attr.copy());
 					}

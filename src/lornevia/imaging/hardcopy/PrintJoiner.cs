@@ -90,7 +90,7 @@ namespace lornevia.imaging.hardcopy
 						lornevia.data.model.DataNode img = view.image(tpairs[i][j].point);
 						// The selector is built from the image's tag value, for example
 						// "[dicom:sopInstanceUid='1.2.3']" when the value is "1.2.3".
-						System.String sopInstanceUid = "[dicom:sopInstanceUid='" + (((lornevia.data.model.DataSet) img).getStringAt(524312, 0)) + "']";
+						System.String sopInstanceUid = "[dicom:sopInstanceUid='" + (img.getStringAt(524312, 0)) + "']";
 						list.add(new System.Object[]{ act, sopInstanceUid });
 					}
 				}

@@ -287,9 +287,9 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public string[] getMediumSizes(string dicomTypeOrGDIFormat)
 		{
-			if (this.mediumSizes == null || this.printer.type == ((Ordinal)Printer.PrinterType.GDI).value)
+			if (this.mediumSizes == null || this.printer.type == Printer.PrinterType.GDI.value)
 			{
-				if (this.printer.type == ((Ordinal)Printer.PrinterType.DICOM).value)
+				if (this.printer.type == Printer.PrinterType.DICOM.value)
 				{
 					// dicomTypeOrGDIFormat is "BLUE FILM" quite often
 					// since DICOM printers can support multiple medium types, all
@@ -308,7 +308,7 @@ namespace lornevia.imaging.hardcopy
 				else
 				{
 
-					if (this.printer.type == ((Ordinal)Printer.PrinterType.GDI).value)
+					if (this.printer.type == Printer.PrinterType.GDI.value)
 					{
 						this.mediumSizes = this.findGDIMediumSizes(dicomTypeOrGDIFormat);
 					}
@@ -354,7 +354,7 @@ namespace lornevia.imaging.hardcopy
 			// order of searching, this printer's item taking precedence over
 			// those that apply to more general cases.
 
-			if (this.printer.type == ((Ordinal)Printer.PrinterType.Disk).value)
+			if (this.printer.type == Printer.PrinterType.Disk.value)
 			{
 				// Disk search order: "<name>.<format>.", then "<name>.", then "<type>.<format>.".
 				// Each scope fills only the gaps the earlier ones left.
@@ -381,7 +381,7 @@ namespace lornevia.imaging.hardcopy
 				}
 			
 			}
-			else if (this.printer.type == ((Ordinal)Printer.PrinterType.DICOM).value)
+			else if (this.printer.type == Printer.PrinterType.DICOM.value)
 			{
 				string scope = (new StringBuffer().append(this.printer.name).append(".").append(StringImpl.valueOf(formatID)).append(".")).ToString();
 				this.getPrinterResolutionBoundsForScope(scope, bounds);
@@ -398,7 +398,7 @@ namespace lornevia.imaging.hardcopy
 					return bounds;
 				}
 			}
-			else if (this.printer.type == ((Ordinal)Printer.PrinterType.GDI).value)
+			else if (this.printer.type == Printer.PrinterType.GDI.value)
 			{
 				// Example Properties
 				// "PrnGDI.2.A4.1.min_w"

@@ -58,7 +58,7 @@ namespace lornevia.imaging.hardcopy
 				{
 					// The source model is copied so that stripping the name and class does not
 					// touch the live viewer.
-					dtarget = ((lornevia.data.model.DataSet) ((lornevia.core.Actor) source).getModel().copy());
+					dtarget = ((lornevia.data.model.DataSet) source.getModel().copy());
 					dtarget.beginUpdate();
 					updating = true;
 					dtarget.remove(lornevia.imaging.protocol.PresentationEngine.Model.Component.name);
@@ -83,7 +83,7 @@ namespace lornevia.imaging.hardcopy
 					// so the target may receive a partly edited copy, or null if the copy failed.
 					if (updating)
 						dtarget.endUpdate();
-					((lornevia.core.Actor) mtarget).setModel(dtarget);
+					mtarget.setModel(dtarget);
 				}
 				// The joiner's pre- and post-connect hooks feed the component tracker. The tracker
 				// must hold the destination names before hangLiveViewer and the loop below read

@@ -21,13 +21,13 @@ public sealed partial class ProtocolPreviewController {
             if (cell < 0 || cell >= currencyListeners.Length) {
                 return;
             }
-            blankViewerState.copyTo((Portal)currencyListeners[cell].viewer);
+            blankViewerState.copyTo(currencyListeners[cell].viewer);
             cellOccupied[cell] = false;
         }
 
         /// <summary>Shows a viewer state in a cell.</summary>
         public void setContent(ViewerState state, int cell) {
-            state.copyTo((Portal)currencyListeners[cell].viewer);
+            state.copyTo(currencyListeners[cell].viewer);
         }
 
         /// <summary>Shows in a cell what a viewer shows.</summary>
@@ -129,7 +129,7 @@ public sealed partial class ProtocolPreviewController {
             Page external = insertPage(-1);
             external.compositeName = getCompositeName();
             external.externalProtocol = true;
-            external.wrapper = new ProtocolWrapper((PresentationEngine)@params[0], (String)null);
+            external.wrapper = new ProtocolWrapper((PresentationEngine)@params[0], null);
             external.cellOccupied = new bool[0];
             external.currencyListeners = new CurrencyListener[0];
             external.selectedCell = -1;

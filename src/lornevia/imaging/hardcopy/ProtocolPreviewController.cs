@@ -139,7 +139,7 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
             this.index = index;
             // The currency data set is read from the viewer's model when the listener is built, so
             // a model swapped in later is not observed.
-            currency = (DataSet)((Actor)viewer).getModel().getAt(1074221314, 0);
+            currency = (DataSet)viewer.getModel().getAt(1074221314, 0);
             currency.addListener(this);
         }
 
@@ -649,7 +649,7 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
             // a unique name and bound to the new page's site.
             page.compositeName = getCompositeName();
             page.externalProtocol = true;
-            page.wrapper = new ProtocolWrapper(engine, (String)null);
+            page.wrapper = new ProtocolWrapper(engine, null);
             page.cellOccupied = new bool[0];
             page.currencyListeners = new CurrencyListener[0];
             page.selectedCell = -1;
@@ -1255,7 +1255,7 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
         #region SigmaJava Function Body
         DataUtilities.AsyncResults results = new DataUtilities.AsyncResults((ImagingContext)viewer.context());
         DataUtilities util = new DataUtilities(convUtil);
-        java.util.Iterator portsIter = ((Portal)viewer).ports();
+        java.util.Iterator portsIter = viewer.ports();
             
         // get to the ports and models of objects inside the viewer and create copies for insetion into a newly built protocol here
 
@@ -1305,7 +1305,7 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
             }  
         }
         // create an exact, printable copy of a viewer specified in the window manager for inclusion in a protocol
-        DataSet modelCopy = (DataSet)((Actor)viewer).getModel().copy();
+        DataSet modelCopy = (DataSet)viewer.getModel().copy();
 
         // Clears the selection and the selected frame in the copy, so printed viewers show no
         // selection.
@@ -1328,7 +1328,7 @@ public sealed partial class ProtocolPreviewController : PrintPreview, PrintJobEd
         // Preview copies turn off interactivity, use minimum memory and always draw overlays.
         if (modelCopy.contains(1074221312)) {
             // set new stuff for preview
-            DataSet anno = modelCopy.getDataSetAt(1074221312, 0, (DataSet)null);
+            DataSet anno = modelCopy.getDataSetAt(1074221312, 0, null);
             SequenceAttribute views2 = (SequenceAttribute)anno.get(1074221063);
             for (int i = 0; i < views2.size(); i++) {
                 DataSet view = views2.get(i);

@@ -910,14 +910,14 @@ namespace lornevia.imaging.hardcopy
 			DataSetDefinition imageDef = node.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Image);
 			DataSetDefinition frameDef = node.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Frame);
 			DataNode series = node;
-			if (((DataSet)node).definition().isDerivedFrom(frameDef))
+			if (node.definition().isDerivedFrom(frameDef))
 				series = node.getParent();
 			DataSet dataRef = node.infospace().createDataSet(lornevia.data.dicom.Dicom.DataReference);
-			dataRef.add(528720, ((DataSet)series).getAt(524310, 0));
-			if (((DataSet)node).definition().isDerivedFrom(imageDef) || ((DataSet)node).definition().isDerivedFrom(frameDef))
+			dataRef.add(528720, series.getAt(524310, 0));
+			if (node.definition().isDerivedFrom(imageDef) || node.definition().isDerivedFrom(frameDef))
 				dataRef.add(528725, new SopReference(node).ToString());
 			else
-				dataRef.add(528725, ((DataSet)series).getAt(524312, 0));
+				dataRef.add(528725, series.getAt(524312, 0));
 			if (filename != null)
 				dataRef.setAt(267520, 0, filename);
 			bundle.add(537350311, dataRef);
@@ -944,7 +944,7 @@ namespace lornevia.imaging.hardcopy
 		public String[] hangLiveViewer(String viewerName, Viewer viewerToHang, HashMap componentInstanceMap)
 		{
 			ArrayList componentNames	= new ArrayList();
-			DataSet viewerClone			= (DataSet)((Actor)viewerToHang).getModel().copy();
+			DataSet viewerClone			= (DataSet)viewerToHang.getModel().copy();
 			DataSet profile				= (DataSet)viewerClone.getAt(1074221314, 0);
 			if (profile != null)
 			{

@@ -429,7 +429,7 @@ namespace lornevia.imaging.hardcopy
 					{
 						enclosingInstance.job.cluster.add((DataNode) enclosingInstance.aspect.host(), enclosingInstance.job.parent);
 						SCImageGenerator.releaseData(enclosingInstance.engine);
-						enclosingInstance.engine.setModel((DataSet) null);
+						enclosingInstance.engine.setModel(null);
 						enclosingInstance._timestamp = java.lang.System.currentTimeMillis();
 						enclosingInstance.complete();
 					}

@@ -137,26 +137,26 @@ namespace lornevia.imaging.hardcopy
 			
 			// Prepare for insert new elements or change current elements into metadata
 			DicomUIDGenerator uidGenerator = new DicomUIDGenerator();
-			((DataSet)series).set(dicom.seriesInstanceUID, uidGenerator.getNextUID());
-			((DataSet)series).set(dicom.seriesDate, getCurrentDate());
+			series.set(dicom.seriesInstanceUID, uidGenerator.getNextUID());
+			series.set(dicom.seriesDate, getCurrentDate());
 			
 			System.String seriesTime = getCurrentTime();
-			((DataSet)series).set(dicom.seriesTime, seriesTime);
+			series.set(dicom.seriesTime, seriesTime);
 			
 			// (0020,0011) series number
-			((DataSet)series).set(2097169, new java.lang.Integer(java.lang.Integer.parseInt(seriesTime)));
+			series.set(2097169, new java.lang.Integer(java.lang.Integer.parseInt(seriesTime)));
 			DataEntity[] seriesDescriptor = options.select(".//*[dicom:seriesDescription]");
 			if (seriesDescriptor.Length == 0)
-				((DataSet)series).set(dicom.seriesDescription, "");
+				series.set(dicom.seriesDescription, "");
 			else
-				((DataSet)series).set(dicom.seriesDescription, ((DataSet)seriesDescriptor[0]).getStringAt(dicom.seriesDescription, 0, ""));
+				series.set(dicom.seriesDescription, ((DataSet)seriesDescriptor[0]).getStringAt(dicom.seriesDescription, 0, ""));
 			
 			// Without a new study the copied study keeps the source study UID, date and time.
 			if (createStudy)
 			{
-				((DataSet)study).set(dicom.studyInstanceUID, uidGenerator.getNextUID());
-				((DataSet)study).set(dicom.studyDate, getCurrentDate());
-				((DataSet)study).set(dicom.studyTime, getCurrentTime());
+				study.set(dicom.studyInstanceUID, uidGenerator.getNextUID());
+				study.set(dicom.studyDate, getCurrentDate());
+				study.set(dicom.studyTime, getCurrentTime());
 			}
 			
 			// Combine pieces containing element information together
@@ -167,7 +167,7 @@ namespace lornevia.imaging.hardcopy
 			// Throws on an empty image list; the first image supplies the infoset used to sort
 			// option attributes.
 			DataNode sourceImage = (DataNode) refImageNodesList.get(0);
-			lornevia.data.model.Infoset infoset = ((DataEntity)sourceImage).infoset();
+			lornevia.data.model.Infoset infoset = sourceImage.infoset();
 			ModalityDefinition modality = target.getSchema().getModalityDefintion("1.2.840.10008.5.1.4.1.1.7");
 			DataEntity de = options;
 
@@ -177,8 +177,8 @@ namespace lornevia.imaging.hardcopy
 			
 			// Modality falls back to the sample series value, then to OT, only when the options
 			// supplied none.
-			if (!((DataSet)series).contains(dicom.modality))
-				((DataSet)series).setAt(dicom.modality, 0, ((DataSet)sampleSeries).getStringAt(dicom.modality, 0, "OT"));
+			if (!series.contains(dicom.modality))
+				series.setAt(dicom.modality, 0, sampleSeries.getStringAt(dicom.modality, 0, "OT"));
 			
 			return target;
 		}
@@ -233,9 +233,9 @@ namespace lornevia.imaging.hardcopy
 				DataNode srcStudyNode = series.getParent();
 				DataNode patient = srcStudyNode.getParent();
 				
-				System.String studyInstanceUID = ((DataSet) srcStudyNode).getStringAt(dicom.studyInstanceUID, 0, (System.String) null);
-				System.String patientID = ((DataSet) patient).getStringAt(dicom.patientID, 0, (System.String) null);
-				System.String patientName = ((DataSet) patient).getStringAt(dicom.patientName, 0, (System.String) null);
+				System.String studyInstanceUID = srcStudyNode.getStringAt(dicom.studyInstanceUID, 0, null);
+				System.String patientID = patient.getStringAt(dicom.patientID, 0, null);
+				System.String patientName = patient.getStringAt(dicom.patientName, 0, null);
 				
 				if (IsValidString(studyInstanceUID) && IsValidString(patientID) && IsValidString(patientName))
 				{
@@ -262,9 +262,9 @@ namespace lornevia.imaging.hardcopy
 					DataNode srcStudyNode = series.getParent();
 					DataNode patient = srcStudyNode.getParent();
 					
-					System.String studyInstanceUID = ((DataSet) srcStudyNode).getStringAt(dicom.studyInstanceUID, 0, (System.String) null);
-					System.String patientID = ((DataSet) patient).getStringAt(dicom.patientID, 0, (System.String) null);
-					System.String patientName = ((DataSet) patient).getStringAt(dicom.patientName, 0, (System.String) null);
+					System.String studyInstanceUID = srcStudyNode.getStringAt(dicom.studyInstanceUID, 0, null);
+					System.String patientID = patient.getStringAt(dicom.patientID, 0, null);
+					System.String patientName = patient.getStringAt(dicom.patientName, 0, null);
 					
 					if (!IsValidString(studyInstanceUID) || !IsValidString(patientID) || !IsValidString(patientName))
 					{
@@ -312,9 +312,9 @@ namespace lornevia.imaging.hardcopy
 				}
 				
 				DataNode srcSeries = getSeriesFromImage(imageFromImage3D);
-				if (srcSeries != null && !ret.contains((DataNode) srcSeries))
+				if (srcSeries != null && !ret.contains(srcSeries))
 				{
-					ret.add((DataNode) srcSeries);
+					ret.add(srcSeries);
 				}
 			}
 			
@@ -328,7 +328,7 @@ namespace lornevia.imaging.hardcopy
 			if (source3DDataView != null)
 			{
 				// Only the first model in the view is used; an empty view gives null.
-				java.util.Iterator it = ((DataSource)source3DDataView).content().iterator();
+				java.util.Iterator it = source3DDataView.content().iterator();
 				while(it.hasNext())
 				{
 					DataNode model = (DataNode) it.next();
@@ -341,8 +341,8 @@ namespace lornevia.imaging.hardcopy
 		
 		static private DataView getRender3DSourceDataView(DataNode image)
 		{
-			AttributeDefinition ad1 = ((DataEntity)image).infospace().getAttributeDefinition("volume:render3D");
-			AttributeDefinition ad2 = ((DataEntity)image).infospace().getAttributeDefinition("volume:series");
+			AttributeDefinition ad1 = image.infospace().getAttributeDefinition("volume:render3D");
+			AttributeDefinition ad2 = image.infospace().getAttributeDefinition("volume:series");
 			// Null when the infospace lacks either volume attribute, so ordinary images use
 			// themselves.
 			if (ad1 == null || ad2 == null)
@@ -352,7 +352,7 @@ namespace lornevia.imaging.hardcopy
 			else
 			{
 				Context volumeContext = (Context) ContextBroker.bindToObject("#VolumeContext");
-				DataSet render3D = ((DataSet)image).getDataSetAt(ad1.getTag(), 0, null);
+				DataSet render3D = image.getDataSetAt(ad1.getTag(), 0, null);
 				DataSet volumeSeries  = (render3D != null) ? render3D.getDataSetAt(ad2.getTag(), 0, null) : null;
 				DataView dataView = (volumeSeries != null) ? (DataView) volumeSeries.aspects(volumeContext).get(Renderer3D_RenderContext_Series_dataView) : null;
 				return dataView;
@@ -434,7 +434,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// An image carrying this attribute stands for its parent, which is treated as the real
 			// image.
-			DataNode srcImage = (((DataSet)image).includes(536940669)) ? image.getParent() : image;
+			DataNode srcImage = (image.includes(536940669)) ? image.getParent() : image;
 			return srcImage;
 		}
 		
@@ -475,30 +475,30 @@ namespace lornevia.imaging.hardcopy
 					// First match wins: series before study before patient, so an attribute
 					// fitting several lands only in the series.
 					if (this.belongs(da, this.series))
-						((DataSet)this.series).set(da);
+						this.series.set(da);
 					else if (this.replaceStudy && this.belongs(da, this.study))
-						((DataSet)this.study).set(da);
+						this.study.set(da);
 					else if (this.belongs(da, this.patient))
-						((DataSet)this.patient).set(da);
+						this.patient.set(da);
 					else if (this.foreign != null)
-						((DataSet)this.foreign).set(da);
+						this.foreign.set(da);
 				}
 				return null;
 			}
 
 			private bool belongs(DataAttribute da, DataNode n)
 			{
-				AttributeDefinition attributeDefinition = this.infoset.getAttributeDefinition(((EntityDefinitionImpl) da.definition()).getName());
+				AttributeDefinition attributeDefinition = this.infoset.getAttributeDefinition(da.definition().getName());
 				
 				bool ret;
 				if (attributeDefinition == null)
 					ret = false;
-				else if (attributeDefinition.getAffinity(this.modality, ((DataSet) n).definition()) == 1)
+				else if (attributeDefinition.getAffinity(this.modality, n.definition()) == 1)
 					ret = true;
 				else
 				{
 					// Remembered as a fallback target for attributes that fit nowhere else.
-					if (attributeDefinition.getAffinity(this.modality, ((DataSet) n).definition()) == - 1)
+					if (attributeDefinition.getAffinity(this.modality, n.definition()) == - 1)
 						this.foreign = n;
 					ret = false;
 				}

@@ -17,14 +17,14 @@ namespace lornevia.imaging.hardcopy
         /// Captured once at class load; with this value isDebug() always returns true, so every
         /// debug message below is always built and passed to the logger.
         /// </summary>
-        private static readonly int trace = ((IntEnum)Logger.Level.DEBUG).intValue();
+        private static readonly int trace = Logger.Level.DEBUG.intValue();
 
 		/// <summary>
 		/// Guards the debug calls so the message strings are only assembled when trace is at DEBUG
 		/// level.
 		/// </summary>
 		private static bool isDebug() {
-			return trace == ((IntEnum)Logger.Level.DEBUG).intValue();
+			return trace == Logger.Level.DEBUG.intValue();
 		}
 		
         /// <summary>

@@ -39,7 +39,7 @@ namespace lornevia.imaging.overlay
 			}
 			
 			
-			lornevia.data.model.DataSet mv = ((lornevia.core.Actor) viewer).getModel();
+			lornevia.data.model.DataSet mv = viewer.getModel();
 			
 			//Get mixer
 			

@@ -24,14 +24,14 @@ namespace lornevia.imaging.overlay
 			
 			overlay.context().bind(this.dataNode, "OverlayImage");			
 			
-			lornevia.data.model.DataSet.ContextAspects cont = ((lornevia.data.model.DataSet)original).aspects(overlay.context());
+			lornevia.data.model.DataSet.ContextAspects cont = original.aspects(overlay.context());
 			// Cut surface and reformat come from the original's aspects, so the overlay slices
 			// exactly like the source image.
 			aspect().setCutSurface((lornevia.toolkit.imaging.CutSurface)cont.get(11));
 			aspect().setReformat((lornevia.toolkit.imaging.Reformat)cont.get(10));
 			
 			lornevia.core.ContextAspectFactory factory = (lornevia.core.ContextAspectFactory) lornevia.core.ContextBroker.bindToObject("#ImagingContext");
-			lornevia.data.model.DataSet.ContextAspects consSource = ((lornevia.data.model.DataSet)original).aspects(factory);
+			lornevia.data.model.DataSet.ContextAspects consSource = original.aspects(factory);
 			aspect().setInputRaster((lornevia.toolkit.imaging.Raster) consSource.get(1074598148));
 		}
 		
@@ -104,8 +104,8 @@ namespace lornevia.imaging.overlay
 			target.set(524312, uid);
 			
 			lornevia.data.model.DataSet tissueOverlay = lornevia.core.ContextBroker.infospace().createDataSet("overlay:Overlay");
-			lornevia.data.model.DataSet sourceOverlay = (lornevia.data.model.DataSet)source.getDataSetAt(537350401, 0);
-			lornevia.data.model.DataSet classification = (lornevia.data.model.DataSet) sourceOverlay.getDataSetAt(537350402, 0);
+			lornevia.data.model.DataSet sourceOverlay = source.getDataSetAt(537350401, 0);
+			lornevia.data.model.DataSet classification = sourceOverlay.getDataSetAt(537350402, 0);
 			// Only the classification is carried into the new overlay data set; the copy's overlay
 			// holds nothing else.
 			tissueOverlay.setAt(537350402, 0, classification);
@@ -113,8 +113,8 @@ namespace lornevia.imaging.overlay
 			target.setAt(1074222644, 0, tissueOverlay);			
 			
 			//Resolve the source dicom file.
-			lornevia.data.SopReference sourceReference = (lornevia.data.SopReference)((lornevia.data.model.DataSet)source).aspects(this.overlay).get(TissueOverlay.OverlayContext.Image.sopReference);
-			((lornevia.data.model.DataSet)target).aspects(this.overlay).set(TissueOverlay.OverlayContext.Image.sopReference
+			lornevia.data.SopReference sourceReference = (lornevia.data.SopReference)source.aspects(this.overlay).get(TissueOverlay.OverlayContext.Image.sopReference);
+			target.aspects(this.overlay).set(TissueOverlay.OverlayContext.Image.sopReference
     	, sourceReference);
 			
 			return target;
@@ -123,7 +123,7 @@ namespace lornevia.imaging.overlay
 		public virtual void  setVolumeAndTissue(lornevia.data.model.DataSet volume, lornevia.data.model.DataSet classification)
 		{
 			
-			lornevia.data.model.DataSet previousClassification = (this.dataNode.contains(537350757) ? ((lornevia.data.model.DataSet)this.dataNode).getDataSetAt(537350757, 0, null) : null);
+			lornevia.data.model.DataSet previousClassification = (this.dataNode.contains(537350757) ? this.dataNode.getDataSetAt(537350757, 0, null) : null);
 			
 			if (classification != previousClassification)
 			{
@@ -144,7 +144,7 @@ namespace lornevia.imaging.overlay
 			}
 			
 			
-			lornevia.data.model.DataSet overlay = ((lornevia.data.model.DataSet)dataNode).getDataSetAt(1074222644, 0);
+			lornevia.data.model.DataSet overlay = dataNode.getDataSetAt(1074222644, 0);
 			
 			
 			// The origin follows the volume: removed with no volume, copied when present, left as

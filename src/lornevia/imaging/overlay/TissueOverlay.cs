@@ -251,18 +251,18 @@ namespace lornevia.imaging.overlay
             {
                 if (viewer == (Viewer)pin.port().actor)
                 {
-                    colour.setViewer((Viewer)null);
-                    viewer = (Viewer)null;
+                    colour.setViewer(null);
+                    viewer = null;
                 }
             }
             else
             {
                 // When a non-viewer detaches, all current data is cleared and null volume and
                 // tissue are pushed to the opacity settings.
-                activeVolume.setDataSet((DataSet)null);
-                activeImageGeometry.setDataSet((DataSet)null);
-                activeImage.setDataSet((DataSet)null);
-                activeTissue.setDataSet((DataSet)null);
+                activeVolume.setDataSet(null);
+                activeImageGeometry.setDataSet(null);
+                activeImage.setDataSet(null);
+                activeTissue.setDataSet(null);
                 setVolumeAndTissue();
             }
         }
@@ -281,9 +281,9 @@ namespace lornevia.imaging.overlay
                     validateImage(dataSet);
                     activeImage.setDataSet(dataSet);
                     if (dataSet != null)
-                        activeImageGeometry.setDataSet((DataSet)((DataEntity)dataSet).select(".//volume:Geometry[1]")[0]);
+                        activeImageGeometry.setDataSet((DataSet)dataSet.select(".//volume:Geometry[1]")[0]);
                     else
-                        activeImageGeometry.setDataSet((DataSet)null);
+                        activeImageGeometry.setDataSet(null);
                 }
                 else if (@object == CurrencyChange.Volume && dataSet != activeVolume.getDataSet())
                 {
@@ -325,7 +325,7 @@ namespace lornevia.imaging.overlay
         /// </summary>
         private bool overlayable(DataNode image)
         {
-            DataSet render3D = image.getDataSetAt(537350401, 0, (DataSet)null);
+            DataSet render3D = image.getDataSetAt(537350401, 0, null);
             if (render3D == (DataSet)null)
                 return false;
             if (!String.Equals(render3D.getStringAt(PhotometricInterpretation, 0, ""), "REFORMAT", StringComparison.OrdinalIgnoreCase))
@@ -377,10 +377,10 @@ namespace lornevia.imaging.overlay
                 return false;
             // Without a classification aspect in this overlay's own context, there is nothing to
             // take colour and opacity from.
-            if (!tissue.aspects((Context)context()).contains(ClassificationAspect))
+            if (!tissue.aspects(context()).contains(ClassificationAspect))
                 return false;
 
-            StackTransform imageTransform = (StackTransform)activeImage.getDataSet().aspects((Context)context()).get(StackTransformAspect);
+            StackTransform imageTransform = (StackTransform)activeImage.getDataSet().aspects(context()).get(StackTransformAspect);
             // The overlay is enabled only when the geometry's first pixel spacing value is smaller
             // than the stack's first pixel size; a missing spacing reads as 0 and so passes this
             // test. The StackTransform aspect is assumed to be present on the active image once
@@ -424,10 +424,10 @@ namespace lornevia.imaging.overlay
             if (isActivated())
                 deactivate();
 
-            modelSentry.setDataSet((DataSet)null);
+            modelSentry.setDataSet(null);
 
-            activationSet.setDataSet((DataSet)null);
-            opacity.setModel((DataSet)null);
+            activationSet.setDataSet(null);
+            opacity.setModel(null);
         }
 
         private void updateModel()
@@ -506,7 +506,7 @@ namespace lornevia.imaging.overlay
 
             // The processed node is added before its presentation is read, so the presentation
             // exists when the gray level is set.
-            processed.put(overlayImage.getDataNode(), (DataNode)null);
+            processed.put(overlayImage.getDataNode(), null);
             setGrayLevel(processed.presentation(overlayImage.getDataNode()));
         }
 
@@ -537,7 +537,7 @@ namespace lornevia.imaging.overlay
             // the output never shows a disposed overlay image.
             processed.remove(overlayImage.getDataNode());
 
-            overlayImage.setVolumeAndTissue((DataSet)null, (DataSet)null);
+            overlayImage.setVolumeAndTissue(null, null);
             overlayImage.dispose();
         }
 
@@ -558,7 +558,7 @@ namespace lornevia.imaging.overlay
 
             // The keys are copied to an array before the loop, so that updating the overlay images
             // does not iterate the live key set.
-            SopReference[] kindsOfThings = (SopReference[])(Object[])overlayImages.keySet().toArray(new SopReference[0]);
+            SopReference[] kindsOfThings = (SopReference[])overlayImages.keySet().toArray(new SopReference[0]);
 
             for (int i = 0; i < kindsOfThings.Length; i++)
                 ((OverlayImage)overlayImages.get(kindsOfThings[i])).setVolumeAndTissue(activeVolume.getDataSet(), activeTissue.getDataSet());
@@ -766,7 +766,7 @@ namespace lornevia.imaging.overlay
                 if (input.contains(OverlayList) && template.contains(OverlayList))
                 {
                     DataSet[] templateData = (DataSet[])template.get(OverlayList).toArray();
-                    ArrayList overlayCollection = new ArrayList((Collection)Arrays.asList((Object[])(DataSet[])input.get(OverlayList).toArray()));
+                    ArrayList overlayCollection = new ArrayList(Arrays.asList((Object[])(DataSet[])input.get(OverlayList).toArray()));
                     for (int i = 0; i < templateData.Length; ++i)
                     {
                         String templateName = templateData[i].getStringAt(OverlayName, 0);
@@ -784,7 +784,7 @@ namespace lornevia.imaging.overlay
                             overlayCollection.add(templateData[i]);
                     }
                     ArrayList overlayArray = overlayCollection;
-                    input.set(OverlayList, (DataSet[])(Object[])overlayArray.toArray(new DataSet[0]));
+                    input.set(OverlayList, (DataSet[])overlayArray.toArray(new DataSet[0]));
                     // The overlay list is removed from this template copy after the merge. Note
                     // that complete() below fetches a fresh template, so it still sees the
                     // template's own list.
@@ -859,7 +859,7 @@ namespace lornevia.imaging.overlay
                     // removed once the image is dropped.
                     image.aspects(this.owner).set(OverlayContext.Image.sopReference, new SopReference(image));
 
-                    this.owner.original.put(image, (DataNode)null);
+                    this.owner.original.put(image, null);
 
                     if (this.owner.isActivated())
                         this.owner.activateImage(image);
@@ -889,7 +889,7 @@ namespace lornevia.imaging.overlay
                     // The input view is released only after the last pin has gone. Any remaining
                     // pin must still be the bound view.
                     if (pins.size() == 0)
-                        this.owner.inputDataView = (DataView)null;
+                        this.owner.inputDataView = null;
                     else if (pins.size() != 1 || this.owner.inputDataView != site.pin.wire())
                         throw new java.lang.IllegalArgumentException();
                 }
@@ -918,7 +918,7 @@ namespace lornevia.imaging.overlay
             {
                 // The same key snapshot is used as in setVolumeAndTissue, and every overlay image
                 // receives the new opacity map.
-                SopReference[] kindsOfThings = (SopReference[])(Object[])this.owner.overlayImages.keySet().toArray(new SopReference[0]);
+                SopReference[] kindsOfThings = (SopReference[])this.owner.overlayImages.keySet().toArray(new SopReference[0]);
 
                 for (int i = 0; i < kindsOfThings.Length; i++)
                     ((OverlayImage)this.owner.overlayImages.get(kindsOfThings[i])).setOpacity(e.getMap());

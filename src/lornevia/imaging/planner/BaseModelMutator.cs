@@ -189,7 +189,7 @@ namespace lornevia.imaging.planner
 		
 		public virtual double[] getPixelSpacing(lornevia.data.model.DataSet image)
 		{
-			double[] result = lornevia.imaging.ImagingUtility.getPixelSpacing(image, (double[]) null);
+			double[] result = lornevia.imaging.ImagingUtility.getPixelSpacing(image, null);
 			return result;
 		}
 		

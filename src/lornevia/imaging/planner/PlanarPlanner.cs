@@ -50,7 +50,7 @@ namespace lornevia.imaging.planner
 				int tag = ((lornevia.data.model.AttributeStateChange) e.get(i)).tag();
 				// Orientation and row changes are only checked when the change came from the
 				// geometry set itself.
-				if ((System.Object) ((DataSentry) modelSentry).origin() == (System.Object) geometrySet)
+				if ((System.Object) modelSentry.origin() == (System.Object) geometrySet)
 				{
 					if (tag == 1074222637)
 					{
@@ -101,14 +101,14 @@ namespace lornevia.imaging.planner
 			if (image == null)
 				return ;
 			// All writes to the image are grouped in one update so it is notified once.
-			DataSentry dataSentry = new DataSentry((DataSet) image);
+			DataSentry dataSentry = new DataSentry(image);
 			dataSentry.beginUpdate();
 			try
 			{
 			base.updateImage(index, tags);
 			bool changed = false;
 			if (tags.contains(new java.lang.Integer(2621456)))
-				((DataSet) image).setAt(2621456, 0, rows);
+				image.setAt(2621456, 0, rows);
 			// Any of these tags can move the slice plane, so the image plane is recomputed.
 			if (tags.contains(new java.lang.Integer(537350408)) || tags.contains(new java.lang.Integer(537350422)) || tags.contains(new java.lang.Integer(537350423)) || tags.contains(new java.lang.Integer(537350424)) || tags.contains(new java.lang.Integer(1074222637)) || tags.contains(new java.lang.Integer(1074222635)) || tags.contains(new java.lang.Integer(1074222634)))
 				changed = true;
@@ -124,8 +124,8 @@ namespace lornevia.imaging.planner
 					// plane was rotated a quarter turn, so rows and columns are swapped.
 					if (System.Math.Abs(upvect.scalarproduct(aPlane.upvect)) < System.Math.Cos(System.Math.PI / 4))
 					{
-						((DataSet) image).setAt(2621457, 0, rows);
-						((DataSet) image).setAt(2621456, 0, columns);
+						image.setAt(2621457, 0, rows);
+						image.setAt(2621456, 0, columns);
 					}
 				}
 				
@@ -147,7 +147,7 @@ namespace lornevia.imaging.planner
 			base.updateProperty(property, tags);
 			System.String tag = property.getStringAt(1074221056, 0, "");
 			// A missing value counts as yes; any value starting with Y in any case is true.
-			bool value_Renamed = ((System.String) property.getStringAt(1074221060, 0, "Y")).ToUpper().StartsWith("Y");
+			bool value_Renamed = property.getStringAt(1074221060, 0, "Y").ToUpper().StartsWith("Y");
 			if (System.String.Equals(tag, AUTO_CENTRE))
 				this.autoCentre = value_Renamed;
 			else if (System.String.Equals(tag, NORMALIZE_PLANE))

@@ -18,7 +18,7 @@ namespace lornevia.imaging.protocol
 			Set cells = new HashSet();
 			if (layoutEngine != null && layoutEngine.getOutline() != null)
 			{
-				cells.addAll(Arrays.asList((object[]) layoutEngine.getOutline().getCellNames()));
+				cells.addAll(Arrays.asList(layoutEngine.getOutline().getCellNames()));
 			}
 			if (model != null && model.contains(Composite.content))
 			{

@@ -98,7 +98,7 @@ namespace lornevia.imaging.protocol
 			{
 				// setComponent is called for its return value, but it also binds the name again
 				// and adds the result to the site, so the part is collapsed before it is removed.
-				Object obj = setComponent(name, (Object[]) null);
+				Object obj = setComponent(name, null);
 				if (obj != null)
 				{
 					move(obj, new Rectangle(0, 0, 0, 0));
@@ -118,7 +118,7 @@ namespace lornevia.imaging.protocol
 				while (iterator.hasNext())
 				{
 					String name = (String)iterator.next();
-					Object child = setComponent(name, (Object[]) null);
+					Object child = setComponent(name, null);
 					Rectangle rect = findComponentRectangle(name);
 					if (child != null)
 					{
@@ -199,7 +199,7 @@ namespace lornevia.imaging.protocol
 			// when the first layout pass runs.
 			if (model.contains(Composite.surface))
 			{
-				createSurface((DataSet) ((DataAttribute)model.get(Composite.surface)).getAt(0));
+				createSurface((DataSet) model.get(Composite.surface).getAt(0));
 			}
 			
 			String layout = (String)model.getAt(Composite.layout, 0);
@@ -219,7 +219,7 @@ namespace lornevia.imaging.protocol
 			Object obj = descriptor.aspects(context).get(1074352129);
 			if (obj != null)
 			{
-				setComposite(((Object)obj), (Object[]) null);
+				setComposite(((Object)obj), null);
 			}
 			// The flag keeps repeated setModel calls from adding the descriptor listener more than
 			// once.
@@ -332,18 +332,18 @@ namespace lornevia.imaging.protocol
 		
 		public CoreManager(Context context, DataSet descriptor, Binder binder)
 		{
-			layoutEngine = (LayoutEngine)null;
+			layoutEngine = null;
 			cellmap = new TreeMap();
 			members = new TreeSet();
-			model = (DataSet)null;
+			model = null;
 			listeningToDescriptor = false;
 			contentToCellMap = new HashMap(10);
 			// The listeners are created once per manager so the same instances can be removed
 			// again in setModel.
-			compositeSink = (StateChangeListener)new CoreManager.CompositeSink(this);
+			compositeSink = new CoreManager.CompositeSink(this);
 			sorter = new CoreManager.CellResizer(this);
 			modelChangeListener = new CoreManager.ModelChangeListener(this);
-			monitors = (Rectangle[])null;
+			monitors = null;
 			this.context = context;
 			this.descriptor = descriptor;
 			this.binder = binder;

@@ -19,7 +19,7 @@ namespace lornevia.imaging.protocol
 			// A removed nested composer loses its model so it stops listening to data it no longer
 			// shows.
 			if (args.Control is Composer)
-				((lornevia.core.Actor) ((Composer) args.Control)).setModel((lornevia.data.model.DataSet) null);
+				((lornevia.core.Actor) ((Composer) args.Control)).setModel(null);
 		}
 		public virtual lornevia.data.model.DataSet getModel()
 		{

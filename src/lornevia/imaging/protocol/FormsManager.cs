@@ -16,7 +16,7 @@ namespace lornevia.imaging.protocol
         public FormsManager(Context context, DataSet descriptor,  Binder binder)
             : base(context, descriptor, binder)
         {
-            screens = (Screen[])null;
+            screens = null;
         }
 
         static FormsManager()

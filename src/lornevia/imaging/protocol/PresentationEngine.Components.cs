@@ -26,7 +26,7 @@ namespace lornevia.imaging.protocol
 
             if (this.protocolModel != null)
             {
-                ((lornevia.data.model.DataSentry)this.protocolSentry).removeListener(this.protocolSink);
+                this.protocolSentry.removeListener(this.protocolSink);
                 this.reconcileProtocolOut();
             }
 
@@ -34,7 +34,7 @@ namespace lornevia.imaging.protocol
             if (model != null)
             {
                 this.protocolSentry = new PresentationEngine.ProtocolDomainSentry(this, model);
-                ((lornevia.data.model.DataSentry)this.protocolSentry).addListener(this.protocolSink);
+                this.protocolSentry.addListener(this.protocolSink);
                 this.synchronizing = true;
                 try
                 {

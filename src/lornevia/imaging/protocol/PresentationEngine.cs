@@ -340,7 +340,7 @@ namespace lornevia.imaging.protocol
             lornevia.data.model.StringAttribute specification = (lornevia.data.model.StringAttribute)component.@get(PresentationEngine.Model.Component.wires);
             string target = PresentationEngine.validateWire(com.ms.vjsharp.lang.StringImpl.trim(component.getStringAt(PresentationEngine.Model.Component.name, 0)));
             int index = 0;
-            while (index < ((lornevia.data.model.DataAttribute)specification).size())
+            while (index < specification.size())
             {
                 string source = PresentationEngine.validateWire(specification.@get(index++));
                 string port = PresentationEngine.validateWire(specification.@get(index++));
@@ -362,7 +362,7 @@ namespace lornevia.imaging.protocol
 
             // Passing the shared empty array lets toArray allocate a typed array of the right
             // length.
-            return (lornevia.data.model.DataSet[])attachments.toArray((object[])PresentationEngine.unwired);
+            return (lornevia.data.model.DataSet[])attachments.toArray(PresentationEngine.unwired);
         }
 
         /// <summary>
@@ -972,7 +972,7 @@ namespace lornevia.imaging.protocol
             {
                 if (com.ms.vjsharp.lang.StringImpl.equals("#ProtocolPort", (object)connection.port().role()))
                 {
-                    ((lornevia.data.model.DataSentry)this.engine.protocolSentry).removeListener(this.engine.protocolSink);
+                    this.engine.protocolSentry.removeListener(this.engine.protocolSink);
                     this.engine.reconcileProtocolOut();
                     // Cleared only after reconciling out, because finalReconcile does nothing
                     // while the model is null.

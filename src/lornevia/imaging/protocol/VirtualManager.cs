@@ -95,7 +95,7 @@ namespace lornevia.imaging.protocol
 			// export sizes its picture from it.
 			surfaces[0].setRect(x, y, width, height);
 			site = surfaces[0];
-			this.virtualWindow.setPosition((Proxy)null, surfaces[0]);
+			this.virtualWindow.setPosition(null, surfaces[0]);
 		}
 
 		override public Rectangle[] getSurfaces() {

@@ -10,7 +10,7 @@ namespace lornevia.imaging.viewer
 		/// <summary> The first data set the query finds from the given one, or null. </summary>
 		private DataSet selectDataSet(DataSet from, System.String xpath)
 		{
-			DataEntity[] found = ((DataEntity) from).select(xpath);
+			DataEntity[] found = from.select(xpath);
 			return (found.Length > 0 && found[0] is DataSet) ? (DataSet) found[0] : null;
 		}
 

@@ -708,10 +708,10 @@ namespace lornevia.imaging.viewer
             public virtual void occurred(System.Object source, StateChangeEvent stateEvent)
             {
                 DataDomainSentry controller = (DataDomainSentry)source;
-                DataSet dataset = ((DataSentry)controller).origin();
+                DataSet dataset = controller.origin();
                 for (int i = 0; i < stateEvent.size(); i++)
                 {
-                    StateChange state = (StateChange)stateEvent.get(i);
+                    StateChange state = stateEvent.get(i);
                     if (!(state is AttributeStateChange))
                     {
                         continue;

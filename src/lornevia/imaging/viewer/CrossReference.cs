@@ -64,7 +64,7 @@ namespace lornevia.imaging.viewer
 		/** Constructor.
 		 */
 		public CrossReference()
-		: this((String)null)
+		: this(null)
 		{
 		}
 
@@ -87,7 +87,7 @@ namespace lornevia.imaging.viewer
 			context = "#ImagingContext";
 
 			this.aspectFactory = (ContextAspectFactory)ContextBroker.bindToObject(context);
-			port(INPUT).addListener((Portal.Listener)inputPortSink);
+			port(INPUT).addListener(inputPortSink);
 
 			viewers = new HashMap();
 			indexers = new HashMap();
@@ -931,7 +931,7 @@ namespace lornevia.imaging.viewer
 						}
 					}
 					else if ((xpathExp != null)
-					&& (((DataEntity)image).select(xpathExp).Length > 0))
+					&& (image.select(xpathExp).Length > 0))
 					{
 						retValue = true;
 					}
@@ -1139,22 +1139,22 @@ namespace lornevia.imaging.viewer
 			private void connectBase()
 			{
 				Raster raster = (Raster)
-				(((DataSet)site.image).aspects(context))
+				(site.image.aspects(context))
 				.get(1074598148);
 
 				// With no raster yet, only the image is watched; its raster aspect change later
 				// calls reconfigureBase to build the cross reference.
 				if (raster == null)
 				{
-					imageSentry.setDataSet((DataSet)site.image);
+					imageSentry.setDataSet(site.image);
 				}
 				else
 				{
 					xref = lornevia.toolkit.imaging.CrossReference.newInstance
 					((ImagingConnection)raster.connection);
-					xref.setBasis((Topology.RasterExporter)raster);
+					xref.setBasis(raster);
 					xref.setBasisPixelSize(ImagingUtility.getPixelSpacing
-					((DataSet)site.image, UNITY));
+					(site.image, UNITY));
 
 					// References are connected before the intersection type is read, so the type
 					// is applied to every newly built inset.
@@ -1277,7 +1277,7 @@ namespace lornevia.imaging.viewer
 								// disconnected, then the pin's current images are connected again,
 								// so stale images drop out and the new list takes their place.
 								if (pins.contains(pin))
-								connectReference(false, (DataSet)nodes[nodeIdx], pin);
+								connectReference(false, nodes[nodeIdx], pin);
 							}
 
 							connectReferences(refOK, pin);
@@ -1322,7 +1322,7 @@ namespace lornevia.imaging.viewer
 						Pin[] pinArray = (Pin[])pins.toArray(new Pin[0]);
 
 						for (int pidx = 0; pidx < pinArray.Length; pidx++)
-						connectReference(connect, (DataSet)images[idx], pinArray[pidx]);
+						connectReference(connect, images[idx], pinArray[pidx]);
 					}
 				}
 			}
@@ -1537,8 +1537,8 @@ namespace lornevia.imaging.viewer
 					if (intersectionType ==
 					lornevia.toolkit.imaging.CrossReference.IntersectionType.CrossHair)
 					{
-						presentationSentry.setDataSet((DataSet)site.presentation);
-						imageSentry.setDataSet((DataSet)site.image);
+						presentationSentry.setDataSet(site.presentation);
+						imageSentry.setDataSet(site.image);
 						// Removing before adding keeps the viewer listener registered once even
 						// when the crosshair mode is chosen repeatedly.
 						this.activator.viewer.removeListener(viewerListener);
@@ -1855,7 +1855,7 @@ namespace lornevia.imaging.viewer
 				DataView renderer = (DataView)pin.wire();
 				renderer.addListener(annotator.dataViewSink);
 
-				Indexer map = new Indexer((lornevia.data.model.Context)annotator.aspectFactory);
+				Indexer map = new Indexer(annotator.aspectFactory);
 				map.setSwitcher(new PassiveSwitchBoard(this));
 				map.setConnection(pin);
 				map.setModel(ContextBroker.infospace().createDataSet("viewer:Indexer"));

@@ -158,7 +158,7 @@ namespace lornevia.imaging.viewer
                 bool flag4 = flag3;
                 if (flag4)
                 {
-                    addListener((KeyListener)this._key);
+                    addListener(this._key);
                 }
                 this._key.add(value);
             }
@@ -170,7 +170,7 @@ namespace lornevia.imaging.viewer
                 bool flag2 = flag;
                 if (flag2)
                 {
-                    removeListener((KeyListener)this._key);
+                    removeListener(this._key);
                 }
             }
         }
@@ -203,7 +203,7 @@ namespace lornevia.imaging.viewer
                 bool flag4 = flag3;
                 if (flag4)
                 {
-                    addListener((MouseListener)this._mouse);
+                    addListener(this._mouse);
                 }
                 this._mouse.add(value);
             }
@@ -214,7 +214,7 @@ namespace lornevia.imaging.viewer
                 bool flag2 = flag;
                 if (flag2)
                 {
-                    removeListener((MouseListener)this._mouse);
+                    removeListener(this._mouse);
                 }
             }
         }
@@ -246,7 +246,7 @@ namespace lornevia.imaging.viewer
                 bool flag4 = flag3;
                 if (flag4)
                 {
-                    addListener((ActionListener)this._action);
+                    addListener(this._action);
                 }
                 this._action.add(value);
             }
@@ -257,7 +257,7 @@ namespace lornevia.imaging.viewer
                 bool flag2 = flag;
                 if (flag2)
                 {
-                    removeListener((ActionListener)this._action);
+                    removeListener(this._action);
                 }
             }
         }
@@ -300,7 +300,7 @@ namespace lornevia.imaging.viewer
                 bool flag4 = flag3;
                 if (flag4)
                 {
-                    addListener((ActivationListener)this._activation);
+                    addListener(this._activation);
                 }
                 this._activation.add(value);
             }
@@ -311,7 +311,7 @@ namespace lornevia.imaging.viewer
                 bool flag2 = flag;
                 if (flag2)
                 {
-                    removeListener((ActivationListener)this._activation);
+                    removeListener(this._activation);
                 }
             }
         }
@@ -497,12 +497,12 @@ namespace lornevia.imaging.viewer
         /// </summary>
         public virtual void addListener(Portal.Listener listener)
         {
-            ((PortalImpl)this.portal).addListener(listener);
+            this.portal.addListener(listener);
         }
 
         public virtual void removeListener(Portal.Listener listener)
         {
-            ((PortalImpl)this.portal).removeListener(listener);
+            this.portal.removeListener(listener);
         }
 
         public virtual DataSet getModel()

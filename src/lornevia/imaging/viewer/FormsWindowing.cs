@@ -652,7 +652,7 @@ namespace lornevia.imaging.viewer {
                 // update the inset borders width the new pane insets!
                 updateInsets();
             }
-            return (WindowPane)pan;
+            return pan;
         }        
 
 
@@ -815,31 +815,31 @@ namespace lornevia.imaging.viewer {
             }
 
             public virtual Dimension2D getVirtualSize(Pin pin) {
-                return portal() == null ? new Dimension2DImpl.Double(0, 0) : portal().getVirtualSize((WindowPane)this, pin);
+                return portal() == null ? new Dimension2DImpl.Double(0, 0) : portal().getVirtualSize(this, pin);
             }
 
             public virtual Point2D cellToImage(Point p) {
-                return portal() == null ? new Point2D.Double(0, 0) : portal().cellToImage((WindowPane)this, p);
+                return portal() == null ? new Point2D.Double(0, 0) : portal().cellToImage(this, p);
             }
 
             public virtual Point2D cellToImage(Point p, Pin pin) {
-                return portal() == null ? new Point2D.Double(0, 0) : portal().cellToImage((WindowPane)this, p, pin);
+                return portal() == null ? new Point2D.Double(0, 0) : portal().cellToImage(this, p, pin);
             }
 
             public virtual Point imageToCell(Point2D p) {
-                return portal() == null ? new Point(0, 0) : portal().imageToCell((WindowPane)this, p);
+                return portal() == null ? new Point(0, 0) : portal().imageToCell(this, p);
             }
 
             public virtual Point imageToCell(Point2D p, Pin pin) {
-                return portal() == null ? new Point(0, 0) : portal().imageToCell((WindowPane)this, p, pin);
+                return portal() == null ? new Point(0, 0) : portal().imageToCell(this, p, pin);
             }
 
             public virtual DataPoint getDataPoint() {
-                return portal() == null ? null : portal().getDataPoint((WindowPane)this);
+                return portal() == null ? null : portal().getDataPoint(this);
             }
 
             public virtual DataPoint getDataPoint(Pin pin) {
-                return portal() == null ? null : portal().getDataPoint((WindowPane)this, pin);
+                return portal() == null ? null : portal().getDataPoint(this, pin);
             }
 
             public virtual DataSet[] probe(DataSet scope, Point p, Viewer.Cell.ProbePolicy policy, int tolerance) {
@@ -2361,13 +2361,13 @@ namespace lornevia.imaging.viewer {
             /// </summary>
             public override void resize(Object o) {
                 Control ctrl = (Control)control;
-                Control cont = isControlValid(control) ? (Control)ctrl.Parent : null;
+                Control cont = isControlValid(control) ? ctrl.Parent : null;
                 if ((parent == null && cont != null) || (parent != null && cont == null) ||
                     (parent != null && cont != null && !cont.Equals(parent))) {
                     // detach the control
                     if (parent != null)
                         parent.Resize -= new System.EventHandler(this.controlResize);
-                    parent = (Control)cont;
+                    parent = cont;
                     if (parent != null)
                         parent.Resize += new System.EventHandler(this.controlResize);
                 }

@@ -325,7 +325,7 @@ namespace lornevia.imaging.viewer
 			lornevia.imaging.viewer.Viewer viewer = ((Viewer.Cell) e.getSource()).getViewer();
 			if (viewer == null)
 				return null;
-			List ports = ((Portal) viewer).port(Viewer.INTERACTOR).pins();
+			List ports = viewer.port(Viewer.INTERACTOR).pins();
 			
 			Interactor chosen = null;
 			// Each soliciting interactor is offered to the arbiter against the current pick, so
@@ -375,7 +375,7 @@ namespace lornevia.imaging.viewer
 			Viewer viewer = ((Viewer.Cell) e.getSource()).getViewer();
 			if (viewer == null)
 				return;
-			List ports = ((Portal) viewer).port(Viewer.INTERACTOR).pins();
+			List ports = viewer.port(Viewer.INTERACTOR).pins();
 			
 			Interactor chosen = null;
 			System.String chosenCursor = null;

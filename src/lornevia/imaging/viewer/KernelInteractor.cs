@@ -62,7 +62,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 	}
 	
 	/// <summary> Creates a new instance of <code>KernelInteractor</code>.</summary>
-	public KernelInteractor():this((System.String) null)
+	public KernelInteractor():this(null)
 	{
 	}
 	
@@ -211,7 +211,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         {
             // Manager lookup assumes the viewer is a Portal with at least one wire on
             // "#InteractorManagerPort".
-            InteractorManager port = (InteractorManager) ((lornevia.core.Portal) getViewer()).port("#InteractorManagerPort").pin(0).wire();
+            InteractorManager port = (InteractorManager) getViewer().port("#InteractorManagerPort").pin(0).wire();
 
             // mode event associated with viewer and not with a specific cell/image
 		    lornevia.imaging.viewer.events.ActionEvent actionEvent = lornevia.imaging.viewer.events.EventCache.getNewActionEvent(6, activeCell(), this);
@@ -939,7 +939,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 			lornevia.util.Tokenizer st = new lornevia.util.Tokenizer(eventText, " \n\t+,", false);
 			while (st.hasMoreTokens())
 			{
-				System.String token = (System.String) st.nextToken();
+				System.String token = st.nextToken();
 				cmds.add(token);
 			}
 			System.String[] cmdarray = (System.String[]) cmds.toArray(new System.String[cmds.size()]);

@@ -46,7 +46,7 @@ namespace lornevia.imaging.viewer
                 }
                 if (node == null)
                 {
-                    node = (DataSet) lornevia.core.ContextBroker.infospace().createDataSet(Renderer.Model.Indexer.Name);
+                    node = lornevia.core.ContextBroker.infospace().createDataSet(Renderer.Model.Indexer.Name);
                     node.setAt(Indexer.Model.pin, 0, pin.name());
                     model.add(Renderer.Model.indexer, node);
                 }
@@ -64,7 +64,7 @@ namespace lornevia.imaging.viewer
             {
                 if (this.model == null || Switcher.fusionTemplate == null)
                     return;
-                if (this.model.traverse(this.traverser, op, (List) null) == null)
+                if (this.model.traverse(this.traverser, op, null) == null)
                     this.model.complete(Switcher.fusionTemplate);
             }
 

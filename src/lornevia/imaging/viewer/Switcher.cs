@@ -50,7 +50,7 @@ namespace lornevia.imaging.viewer
 
     private Context context()
     {
-      return (Context) this.factory;
+      return this.factory;
     }
 
     private ImagingConnection connection()
@@ -64,11 +64,11 @@ namespace lornevia.imaging.viewer
       this.sink = sink;
       this.factory = sink.context();
       this.mx = Multiplexor.newInstance(this.connection());
-      this.mx.addPositionListener((Proxy.Listener) new Switcher.PositionListener(this));
-      ((Proxy) this.mx).addErrorHandler(Switcher.ignoreBenignWarnings);
+      this.mx.addPositionListener(new Switcher.PositionListener(this));
+      this.mx.addErrorHandler(Switcher.ignoreBenignWarnings);
       this.sentry = new DataSentry();
       this.sentry.setRecursive(false);
-      this.sentry.addListener((StateChangeListener) new Switcher.ControlModelListener(this));
+      this.sentry.addListener(new Switcher.ControlModelListener(this));
       this.cine = new Switcher.CineSwitcher(this);
       this.fus = new Switcher.FusionSwitcher(this);
       this.indx = new Switcher.IndexationSwitcher(this);
@@ -90,9 +90,9 @@ namespace lornevia.imaging.viewer
 
     public virtual void Dispose()
     {
-      this.resetter = (Switcher.ResetAbsorber) null;
+      this.resetter = null;
       // This releases this player's mark on its colour scheme.
-      ScreenDisplay.getInstance((Connection) this.connection()).unmark(this.colorScheme.scheme);
+      ScreenDisplay.getInstance(this.connection()).unmark(this.colorScheme.scheme);
     }
 
     public virtual void setControlModel(DataSet model)
@@ -101,7 +101,7 @@ namespace lornevia.imaging.viewer
       if (model == null)
       {
         this.reset(Switcher.ResetReason.ModelChanged.intValue());
-        this.sink = (RenderSink) null;
+        this.sink = null;
       }
       else
       {
@@ -117,14 +117,14 @@ namespace lornevia.imaging.viewer
 
     public virtual Pin controlPin()
     {
-      return this.pins.Length <= 0 ? (Pin) null : this.pins[0];
+      return this.pins.Length <= 0 ? null : this.pins[0];
     }
 
     private void updatePins(Switcher.ResetReason reason)
     {
       if (this.sentry.getDataSet() == null)
         return;
-      Pin[] array = (Pin[]) this.indx.indexers.keySet().toArray((Object[]) new Pin[0]);
+      Pin[] array = (Pin[]) this.indx.indexers.keySet().toArray(new Pin[0]);
       string[] other = (string[]) this.sentry.getDataSet().get(1074221570).toArray((Object) new string[0]);
       // With no pin names configured, control stays on the current control pin if it is still
       // connected. Otherwise it goes to the first connected pin in HashMap iteration order.
@@ -150,7 +150,7 @@ namespace lornevia.imaging.viewer
         }
       }
       // An unchanged pin list causes no reset.
-      if (Arrays.equals((Object[]) pinArray, (Object[]) this.pins))
+      if (Arrays.equals(pinArray, this.pins))
         return;
       this.pins = pinArray;
       // The pins and the control indexer's model are published as context aspects for other
@@ -252,7 +252,7 @@ namespace lornevia.imaging.viewer
     {
       // Sites are fetched from the sink lazily, on first use after a reset.
       this.updateSites();
-      return site >= this.sites.Length ? (Proxy) null : this.sites[site];
+      return site >= this.sites.Length ? null : this.sites[site];
     }
 
     public virtual int[] getPointIndices(Pin pin)
@@ -264,7 +264,7 @@ namespace lornevia.imaging.viewer
     public virtual DataPoint getDataPoint(Pin pin, int index)
     {
       Indexer indexer = this.indx.indexer(pin);
-      return indexer != null ? indexer.point(index) : (DataPoint) null;
+      return indexer != null ? indexer.point(index) : null;
     }
 
     private void onPositionSet(Integer current)
@@ -376,7 +376,7 @@ namespace lornevia.imaging.viewer
       if (position < 0 || this.states.containsValue((Object) new Integer(position)))
         return;
       int name = position;
-      Switcher.SynchronizedSwitcher.SynchronizedState state = (Switcher.SynchronizedSwitcher.SynchronizedState) null;
+      Switcher.SynchronizedSwitcher.SynchronizedState state = null;
       if (this.synchro.isSynchronized() && this.synchro.suggestedStateNames != null && this.synchro.suggestedStateNames.Length > 0)
       {
         state = this.synchro.suggestState(position);
@@ -442,7 +442,7 @@ namespace lornevia.imaging.viewer
         Multiplexor.Options options = new Multiplexor.Options();
         for (int index = 0; index < this.sites.Length; ++index)
         {
-          DataPoint point = index >= pointIndices.Length ? (DataPoint) null : indexer.point(pointIndices[index]);
+          DataPoint point = index >= pointIndices.Length ? null : indexer.point(pointIndices[index]);
           if (point != null && ((DataView) this.controlPin().wire()).presentation(point) != null)
           {
             if (!this.cine.isSkipAllowed() && !this.synchro.isSynchronized())
@@ -556,9 +556,9 @@ namespace lornevia.imaging.viewer
     {
       this.mx.clear();
       this.states.clear();
-      Iterator iterator = ((Collection) this.activeStates.entrySet()).iterator();
-      while (((Iterator) iterator).hasNext())
-        ((TreeSet) ((Map.Entry) ((Iterator) iterator).next()).getValue()).clear();
+      Iterator iterator = this.activeStates.entrySet().iterator();
+      while (iterator.hasNext())
+        ((TreeSet) ((Map.Entry) iterator.next()).getValue()).clear();
     }
 
     private Switcher.Source[] getSources(Pin pin, int pos)
@@ -586,7 +586,7 @@ namespace lornevia.imaging.viewer
           // fewer points, it falls back to consecutive positions.
           int controlPos = index >= pointIndices2.Length ? num2 + index : pointIndices2[index];
           Fusion fusion = this.fus.fusion(controlPos, proxy);
-          Fusion previous = viewport1 == null ? (Fusion) null : (Fusion) viewport1.getAssociation().get("..oereserved.lornevia.imaging.Switcher.Fusion");
+          Fusion previous = viewport1 == null ? null : (Fusion) viewport1.getAssociation().get("..oereserved.lornevia.imaging.Switcher.Fusion");
           // A viewport moves to a new fusion only when the key changes: it is tagged with the new
           // fusion and removed from the old one.
           if (previous != fusion)
@@ -594,13 +594,13 @@ namespace lornevia.imaging.viewer
             if (viewport1 != null)
               viewport1.getAssociation().put("..oereserved.lornevia.imaging.Switcher.Fusion", (object) fusion);
             if (previous != null)
-              previous.removeInput((Proxy) viewport1);
+              previous.removeInput(viewport1);
             this.fus.addInput(fusion, viewport1, num1);
           }
-          sourceArray1[index] = new Switcher.Source(this, (Proxy) fusion);
+          sourceArray1[index] = new Switcher.Source(this, fusion);
         }
         else
-          sourceArray1[index] = new Switcher.Source(this, (Proxy) viewport1);
+          sourceArray1[index] = new Switcher.Source(this, viewport1);
         PresentationStateView presentationStateView = this.presentationStateView(pin, point);
         if (presentationStateView != null)
         {
@@ -621,7 +621,7 @@ namespace lornevia.imaging.viewer
       DataView wire = (DataView) pin.wire();
       if (wire == null)
         return;
-      Indexer indexer = (Indexer) this.indx.indexer(pin);
+      Indexer indexer = this.indx.indexer(pin);
       if (indexer == null || this.indx.controlIndexer() == null)
         return;
       int[] pointIndices = indexer.getPointIndices(pos);
@@ -637,7 +637,7 @@ namespace lornevia.imaging.viewer
           view.setImage(wire.image(point));
           if (Switcher.enablePreload)
           {
-            DataSet image = (DataSet) wire.image(point);
+            DataSet image = wire.image(point);
             if (image != null)
               ((MemoryBulk) this.factory.bind(image)).load();
           }
@@ -650,7 +650,7 @@ namespace lornevia.imaging.viewer
       if (Switcher.preloadCine || pin != this.controlPin())
         return;
       int num = pos;
-      Switcher.SynchronizedSwitcher.SynchronizedState state = (Switcher.SynchronizedSwitcher.SynchronizedState) null;
+      Switcher.SynchronizedSwitcher.SynchronizedState state = null;
       if (this.synchro.isSynchronized() && this.synchro.suggestedStateNames != null && this.synchro.suggestedStateNames.Length > 0)
       {
         state = this.synchro.suggestState(pos);
@@ -725,7 +725,7 @@ namespace lornevia.imaging.viewer
       {
         optimizePolicy != Viewport.OptimizePolicy.MinimumMemory ? 0 : 1
       };
-      ((Proxy) fusion).setProperty(num1, num2, darray);
+      fusion.setProperty(num1, num2, darray);
     }
 
     public virtual void adjustViewports()
@@ -745,7 +745,7 @@ namespace lornevia.imaging.viewer
 
     public virtual Viewport viewport(Pin pin, DataPoint point, Proxy proxy, int site)
     {
-      Viewport viewport = (Viewport) null;
+      Viewport viewport = null;
       PresentationStateView presentationStateView = this.presentationStateView(pin, point);
       if (presentationStateView != null)
       {
@@ -757,7 +757,7 @@ namespace lornevia.imaging.viewer
 
     public virtual PresentationStateView presentationStateView(Pin pin, DataPoint point)
     {
-      PresentationStateView presentationStateView = (PresentationStateView) null;
+      PresentationStateView presentationStateView = null;
       if (point == null)
         return presentationStateView;
       DataView dataView = (DataView) pin.wire();
@@ -766,7 +766,7 @@ namespace lornevia.imaging.viewer
       DataNode dataNode = dataView.presentation(point);
       if (dataNode == null)
         return presentationStateView;
-      PresentationStateView obj = (PresentationStateView) this.factory.bind((DataSet) dataNode);
+      PresentationStateView obj = (PresentationStateView) this.factory.bind(dataNode);
       // Views are cached so that reset, update and focus can reach every attached view.
       if (this.cachedPSV.contains((Object) obj))
         return obj;
@@ -777,7 +777,7 @@ namespace lornevia.imaging.viewer
     public virtual Proxy[] cookies()
     {
       // This returns a copy, so callers cannot replace entries in the sites array.
-      return (Proxy[]) new ArrayList((Collection) Arrays.asList((Object[]) this.sites)).toArray((Object[]) new Proxy[0]);
+      return (Proxy[]) new ArrayList(Arrays.asList(this.sites)).toArray(new Proxy[0]);
     }
 
     private class ResetReason : IntEnum
@@ -917,7 +917,7 @@ namespace lornevia.imaging.viewer
           if (this.busy)
             return;
           this.busy = true;
-          ((Postable) this.owner.factory.get("#Postmaster")).post((Runnable) this);
+          ((Postable) this.owner.factory.get("#Postmaster")).post(this);
         }
       }
 
@@ -981,7 +981,7 @@ namespace lornevia.imaging.viewer
         }
         // Changes matter only on the control pin, or on any active pin while fusing. Other pins
         // just reposition.
-        if (pin == this.owner.controlPin() || this.owner.fus.isFusion() && Arrays.asList((Object[]) this.owner.pins).contains((Object) pin))
+        if (pin == this.owner.controlPin() || this.owner.fus.isFusion() && Arrays.asList(this.owner.pins).contains((Object) pin))
         {
           bool flag = false;
           if (@event != null)
@@ -990,7 +990,7 @@ namespace lornevia.imaging.viewer
             {
               // A Reset or Modified transition in the event marks the input as cleared, not just
               // changed.
-              if (((StateChange) @event.get(index)).transition() == StateTransition.Reset || ((StateChange) @event.get(index)).transition() == StateTransition.Modified)
+              if (@event.get(index).transition() == StateTransition.Reset || @event.get(index).transition() == StateTransition.Modified)
               {
                 flag = true;
                 break;
@@ -1049,10 +1049,10 @@ namespace lornevia.imaging.viewer
 
       public virtual void setControlModel()
       {
-        Iterator iterator = ((Collection) this.indexers.entrySet()).iterator();
-        while (((Iterator) iterator).hasNext())
+        Iterator iterator = this.indexers.entrySet().iterator();
+        while (iterator.hasNext())
         {
-          Map.Entry entry = (Map.Entry) ((Iterator) iterator).next();
+          Map.Entry entry = (Map.Entry) iterator.next();
           Pin pin = (Pin) entry.getKey();
           Indexer indexer = (Indexer) entry.getValue();
           this.setIndexerModel(indexer, pin, true);
@@ -1065,12 +1065,12 @@ namespace lornevia.imaging.viewer
           return;
         // The indexer class is read from the '#Indexer' property of the model. A model without it
         // fails at this lookup.
-        string className = ((StringAttribute) ((DataEntity) this.owner.sentry.getDataSet()).select("config:property/config:Property[config:name='#Indexer']/config:klass")[0]).get(0);
-        Indexer indexer = (Indexer) ContextBroker.construct(className, (object[]) new Object[1]
+        string className = ((StringAttribute) this.owner.sentry.getDataSet().select("config:property/config:Property[config:name='#Indexer']/config:klass")[0]).get(0);
+        Indexer indexer = (Indexer) ContextBroker.construct(className, new Object[1]
         {
           (object) this.owner.context()
         });
-        indexer.setSwitcher((Indexer.SwitchBoard) this);
+        indexer.setSwitcher(this);
         this.indexers.put((Object) pin, (Object) indexer);
         this.setIndexerModel(indexer, pin, true);
         indexer.setConnection(pin);
@@ -1081,16 +1081,16 @@ namespace lornevia.imaging.viewer
         if (!this.indexers.containsKey((Object) pin))
           return;
         Indexer indexer = (Indexer) this.indexers.get((Object) pin);
-        indexer.setConnection((Pin) null);
-        indexer.setModel((DataSet) null);
+        indexer.setConnection(null);
+        indexer.setModel(null);
         // The model is detached from the indexer before the pin is forgotten.
-        this.setIndexerModel((Indexer) null, pin, false);
+        this.setIndexerModel(null, pin, false);
         this.indexers.remove((Object) pin);
       }
 
       public virtual Indexer controlIndexer()
       {
-        return this.owner.controlPin() == null ? (Indexer) null : (Indexer) this.indexers.get((Object) this.owner.controlPin());
+        return this.owner.controlPin() == null ? null : (Indexer) this.indexers.get((Object) this.owner.controlPin());
       }
 
       public virtual void calculateOffsetDelta()
@@ -1115,9 +1115,9 @@ namespace lornevia.imaging.viewer
         if (this.owner.synchro.isSynchronized() && !this.owner.cine.isActive())
         {
           Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-          DataSet dataSet = (DataSet) null;
-          if (((Proxy) multiplexor).getAssociation().containsKey("lornevia.imaging.viewer.CineSynchronizer.ControlIndexer"))
-            dataSet = (DataSet) ((Proxy) multiplexor).getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.ControlIndexer");
+          DataSet dataSet = null;
+          if (multiplexor.getAssociation().containsKey("lornevia.imaging.viewer.CineSynchronizer.ControlIndexer"))
+            dataSet = (DataSet) multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.ControlIndexer");
           for (int index = 0; index < this.owner.pins.Length; ++index)
           {
             if (this.indexers.containsKey((Object) this.owner.pins[index]))
@@ -1156,7 +1156,7 @@ namespace lornevia.imaging.viewer
 
       public virtual Indexer indexer(Pin pin)
       {
-        return !this.indexers.containsKey((Object) pin) ? (Indexer) null : (Indexer) this.indexers.get((Object) pin);
+        return !this.indexers.containsKey((Object) pin) ? null : (Indexer) this.indexers.get((Object) pin);
       }
 
       public virtual void setPosition(Pin pin)
@@ -1228,7 +1228,7 @@ namespace lornevia.imaging.viewer
           if (this.busy)
             return;
           this.busy = true;
-          ((Postable) this.owner.owner.factory.get("#Postmaster")).post((Runnable) this);
+          ((Postable) this.owner.owner.factory.get("#Postmaster")).post(this);
         }
 
         public void run()
@@ -1260,16 +1260,16 @@ namespace lornevia.imaging.viewer
       {
         this.owner = a;
         this.opName = "";
-        this.operation = (DataSentry) new DataDomainSentry((DataDomainSentry.Qualifier) new Switcher.FusionSwitcher.OperationQualifier(this));
-        this.traverser = (DataEntity.TraverseHandler) new Switcher.FusionSwitcher.OperationFinder(this);
+        this.operation = new DataDomainSentry(new Switcher.FusionSwitcher.OperationQualifier(this));
+        this.traverser = new Switcher.FusionSwitcher.OperationFinder(this);
         this.emptySet = new DataSet[0];
         this.emptyInts = new int[0];
         this.emptyDoubles = new double[0];
-        this.onOperationChange = (StateChangeListener) new Switcher.FusionSwitcher.OperationListener(this);
+        this.onOperationChange = new Switcher.FusionSwitcher.OperationListener(this);
         this.fusObjects = new HashMap();
         this.enabled = false;
         this.operation.addListener(this.onOperationChange);
-        this.knownOperations = Collections.synchronizedSortedMap((SortedMap) new TreeMap());
+        this.knownOperations = Collections.synchronizedSortedMap(new TreeMap());
         this.knownOperations.put((Object) "PASS.1", (Object) Fusion.Operation.Pass._1);
         this.knownOperations.put((Object) "PASS.2", (Object) Fusion.Operation.Pass._2);
         this.knownOperations.put((Object) "PASS.3", (Object) Fusion.Operation.Pass._3);
@@ -1307,7 +1307,7 @@ namespace lornevia.imaging.viewer
         // Dropping the model stops tracking the operation's parameters.
         if (this.model != null)
           return;
-        this.operation.setDataSet((DataSet) null);
+        this.operation.setDataSet(null);
       }
 
       public virtual void setOperation(string op)
@@ -1323,7 +1323,7 @@ namespace lornevia.imaging.viewer
           this.complete(op);
           // The operation node's parameters are tracked so that changes to them reach existing
           // fusion objects.
-          this.operation.setDataSet((DataSet) this.model.traverse(this.traverser, (Object) op, (List) null));
+          this.operation.setDataSet((DataSet) this.model.traverse(this.traverser, (Object) op, null));
           if (this.operation.getDataSet() == (DataSet) null)
           {
             Switcher.logger().error((Object) new StringBuffer().append("Unable to use fusion operation ").append(op).ToString());
@@ -1333,7 +1333,7 @@ namespace lornevia.imaging.viewer
         }
         else
         {
-          this.operation.setDataSet((DataSet) null);
+          this.operation.setDataSet(null);
           flag = true;
         }
         if (!flag)
@@ -1350,8 +1350,8 @@ namespace lornevia.imaging.viewer
 
       public virtual Fusion[] getFusionObjects()
       {
-        Collection collection = (Collection)this.fusObjects.values();
-        return (Fusion[])collection.toArray((Object[])new Fusion[0]);
+        Collection collection = this.fusObjects.values();
+        return (Fusion[])collection.toArray(new Fusion[0]);
       }
 
       public virtual void clear()
@@ -1364,13 +1364,13 @@ namespace lornevia.imaging.viewer
       public virtual int tag(Pin pin)
       {
         // Fusion tags start at 1, in pin order; 0 means no fusion.
-        return !this.isFusion() ? 0 : Arrays.asList((Object[]) this.owner.pins).indexOf((Object) pin) + 1;
+        return !this.isFusion() ? 0 : Arrays.asList(this.owner.pins).indexOf((Object) pin) + 1;
       }
 
       public virtual Fusion fusion(int controlPos, Proxy proxy)
       {
         if (!this.isFusion())
-          return (Fusion) null;
+          return null;
         Switcher.FusionSwitcher.Key key = new Switcher.FusionSwitcher.Key(this, controlPos, proxy);
         if (!this.fusObjects.containsKey((Object) key))
         {
@@ -1384,7 +1384,7 @@ namespace lornevia.imaging.viewer
           {
             optimizePolicy != Viewport.OptimizePolicy.MinimumMemory ? 0 : 1
           };
-          ((Proxy) obj).setProperty(atom1, atom2, ds);
+          obj.setProperty(atom1, atom2, ds);
         }
         return (Fusion) this.fusObjects.get((Object) key);
       }
@@ -1397,12 +1397,12 @@ namespace lornevia.imaging.viewer
 
       private Fusion.Operation getOperation(string name, string path)
       {
-        Atoms atoms = new Atoms((Connection) this.owner.connection());
+        Atoms atoms = new Atoms(this.owner.connection());
         int alias = atoms.get(name);
         // Operations defined in the model get ids counted down from int.MaxValue by their atom
         // alias, so each name maps to its own id.
         int num = int.MaxValue - alias;
-        Configurator instance = Configurator.getInstance((Connection) this.owner.connection());
+        Configurator instance = Configurator.getInstance(this.owner.connection());
         // The registered name is the text after the last '.'; "HUE.CUSTOM" registers "CUSTOM".
         // When the name has no '.', lastIndexOf returns -1, the substring starts at 0, and the
         // whole name is used.
@@ -1435,7 +1435,7 @@ namespace lornevia.imaging.viewer
         if (!this.knownOperations.containsKey((Object) name))
         {
           flag = false;
-          DataSet dataSet = (DataSet) this.model.traverse(this.traverser, (Object) name, (List) null);
+          DataSet dataSet = (DataSet) this.model.traverse(this.traverser, (Object) name, null);
           if (dataSet != (DataSet) null && dataSet.contains(1074221587))
           {
             string path = (string) dataSet.getAt(1074221587, 0);
@@ -1512,8 +1512,8 @@ namespace lornevia.imaging.viewer
 
       private java.awt.Color blend(java.awt.Color a, java.awt.Color b, float f)
       {
-        float[] hsb1 = java.awt.Color.RGBtoHSB(a.getRed(), a.getGreen(), a.getBlue(), (float[]) null);
-        float[] hsb2 = java.awt.Color.RGBtoHSB(b.getRed(), b.getGreen(), b.getBlue(), (float[]) null);
+        float[] hsb1 = java.awt.Color.RGBtoHSB(a.getRed(), a.getGreen(), a.getBlue(), null);
+        float[] hsb2 = java.awt.Color.RGBtoHSB(b.getRed(), b.getGreen(), b.getBlue(), null);
         hsb1[0] = hsb1[0] + f * (hsb2[0] - hsb1[0]);
         hsb1[1] = hsb1[1] + f * (hsb2[1] - hsb1[1]);
         hsb1[2] = hsb1[2] + f * (hsb2[2] - hsb1[2]);
@@ -1568,7 +1568,7 @@ namespace lornevia.imaging.viewer
 
         public virtual bool belongs(DataSet candidate, DataSet parent)
         {
-          return StringImpl.equals(((DataEntity) candidate).name(), (Object) Renderer.Model.Mixer.Parameter.Name);
+          return StringImpl.equals(candidate.name(), (Object) Renderer.Model.Mixer.Parameter.Name);
         }
 
         public OperationQualifier(Switcher.FusionSwitcher a)
@@ -1608,11 +1608,11 @@ namespace lornevia.imaging.viewer
           DataSet dataSet = ((DataSentry) source).origin();
           // An operation change forces a fusion reset. A parameter change is applied to the live
           // fusion objects.
-          if (StringImpl.equals(((DataEntity) dataSet).name(), (Object) "viewer:Operation"))
+          if (StringImpl.equals(dataSet.name(), (Object) "viewer:Operation"))
             this.owner.owner.resetter.postpone(Switcher.ResetReason.FusionChanged);
           else
           {
-            if (!StringImpl.equals(((DataEntity) dataSet).name(), (Object) Config.Parameter))
+            if (!StringImpl.equals(dataSet.name(), (Object) Config.Parameter))
               return;
             for (int index = 0; index < fusionObjects.Length; ++index)
               this.owner.update(fusionObjects[index], dataSet);
@@ -1649,7 +1649,7 @@ namespace lornevia.imaging.viewer
         this.forward = true;
         this.model = new DataSentry();
         this.model.setRecursive(false);
-        this.model.addListener((StateChangeListener) new Switcher.CineSwitcher.CineModelListener(this));
+        this.model.addListener(new Switcher.CineSwitcher.CineModelListener(this));
         this.playback = new Switcher.CineSwitcher.Playback(this);
         this.timeStamps = this.empty;
       }
@@ -1741,7 +1741,7 @@ namespace lornevia.imaging.viewer
           case 1074221455:
             bool flag = dataSet.getBooleanAt(tag, 0, false);
             if (flag)
-              ((Proxy) this.owner.mx).connection.wait(50, true);
+              this.owner.mx.connection.wait(50, true);
             if (flag != this.active)
             {
               this.active = flag;
@@ -1801,7 +1801,7 @@ namespace lornevia.imaging.viewer
         if (flag && this.owner.synchro.isSynchronized())
         {
           Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-          Object obj1 = ((Proxy)multiplexor).getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
+          Object obj1 = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
           bool flag2 = ((java.lang.Boolean)obj1).booleanValue();
           this.owner.setBlankPolicy(!flag2 ? ScreenWindow.BlankingPolicy.Idle : ScreenWindow.BlankingPolicy.Noop);
         }
@@ -1823,7 +1823,7 @@ namespace lornevia.imaging.viewer
         if (!this.isActive() && this.owner.states.size() > 0)
         {
           AsyncResult result = this.owner.mx.queryPosition((Object) null);
-          ((Proxy) this.owner.mx).connection.wait(result, 1000, true);
+          this.owner.mx.connection.wait(result, 1000, true);
           if (result.isCompleted())
           {
             Proxy.Message message = (Proxy.Message) result.state();
@@ -1868,10 +1868,10 @@ namespace lornevia.imaging.viewer
         if (this.timeStamps == this.empty)
           return;
         this.owner.defineAllStates();
-        Iterator iterator = ((Collection) this.owner.states.entrySet()).iterator();
-        while (((Iterator) iterator).hasNext())
+        Iterator iterator = this.owner.states.entrySet().iterator();
+        while (iterator.hasNext())
         {
-          Map.Entry entry = (Map.Entry) ((Iterator) iterator).next();
+          Map.Entry entry = (Map.Entry) iterator.next();
           int name = ((Integer) entry.getKey()).intValue();
           int timeStamp = this.timeStamp(((Integer) entry.getValue()).intValue());
           this.owner.mx.setGated(name, timeStamp);
@@ -1907,12 +1907,12 @@ namespace lornevia.imaging.viewer
         public Playback(Switcher.CineSwitcher a)
         {
           this.owner = a;
-          this.poller = (Runnable) new Switcher.CineSwitcher.Playback.Poller(this);
-          this.updater = (Proxy.Listener) new Switcher.CineSwitcher.Playback.Updater(this);
+          this.poller = new Switcher.CineSwitcher.Playback.Poller(this);
+          this.updater = new Switcher.CineSwitcher.Playback.Updater(this);
           this.samplingInterval = 500;
           this.samples = 5;
           this.tolerance = 0.5;
-          this.timer = RemoteTimer.newInstance((ImagingConnection) ((Proxy) a.owner.mx).connection);
+          this.timer = RemoteTimer.newInstance((ImagingConnection) a.owner.mx.connection);
         }
 
         public virtual void monitor()
@@ -1925,8 +1925,8 @@ namespace lornevia.imaging.viewer
           this.enable = flag;
           if (flag)
           {
-            this.timer.add((Proxy) this.owner.owner.mx, 22, this.samples);
-            ((Proxy) this.owner.owner.mx).connection.postmaster.post(this.poller);
+            this.timer.add(this.owner.owner.mx, 22, this.samples);
+            this.owner.owner.mx.connection.postmaster.post(this.poller);
             if (this.owner.owner.synchro.isSynchronized())
               this.timer.setIgnoredMxStates(this.owner.owner.synchro.getExtensions());
             else
@@ -1934,11 +1934,11 @@ namespace lornevia.imaging.viewer
               this.timer.setIgnoredMxStates(new int[0]);
               // A null message resets the measured rate to 0 when unsynchronised monitoring
               // starts.
-              this.updater.occurred((Proxy.Message) null);
+              this.updater.occurred(null);
             }
           }
           else
-            this.timer.remove((Proxy) this.owner.owner.mx, 22);
+            this.timer.remove(this.owner.owner.mx, 22);
         }
 
         public class Poller : Runnable
@@ -1950,7 +1950,7 @@ namespace lornevia.imaging.viewer
             // A poll still queued after monitoring was turned off does nothing.
             if (!this.owner.enable)
               return;
-            this.owner.timer.query(this.owner.updater, (Object) null, (Proxy) this.owner.owner.owner.mx, 22);
+            this.owner.timer.query(this.owner.updater, (Object) null, this.owner.owner.owner.mx, 22);
           }
 
           public Poller(Switcher.CineSwitcher.Playback a)
@@ -1986,7 +1986,7 @@ namespace lornevia.imaging.viewer
               // monitoring is turned off.
               if (!this.owner.enable)
                 return;
-              ((Proxy.Reply) timerReply).proxy.connection.postmaster.post(this.owner.poller, this.owner.samplingInterval);
+              timerReply.proxy.connection.postmaster.post(this.owner.poller, this.owner.samplingInterval);
             }
           }
 
@@ -2057,7 +2057,7 @@ namespace lornevia.imaging.viewer
       {
         if (this.owner.mx.getMaster() == master)
           return;
-        this.owner.mx.setMaster((Topology.SyncExporter) master);
+        this.owner.mx.setMaster(master);
         // Changing the master forces an immediate full reset and repositioning instead of a posted
         // one.
         this.owner.resetter.invoke();
@@ -2116,7 +2116,7 @@ namespace lornevia.imaging.viewer
         if (synchroState.position >= this.suggestedStateNames.Length - 1)
         {
           Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-          Object obj1 = ((Proxy)multiplexor).getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
+          Object obj1 = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
           bool flag = ((java.lang.Boolean)obj1).booleanValue();
           if (!flag)
             return;
@@ -2133,9 +2133,9 @@ namespace lornevia.imaging.viewer
         int[] numArray = new int[this.stateExtensions.keySet().size()];
         int num = 0;
         Iterator iterator = this.stateExtensions.keySet().iterator();
-        while (((Iterator) iterator).hasNext())
+        while (iterator.hasNext())
         {
-          numArray[num] = ((Integer) ((Iterator) iterator).next()).intValue();
+          numArray[num] = ((Integer) iterator.next()).intValue();
           ++num;
         }
         Arrays.sort(numArray);
@@ -2147,10 +2147,10 @@ namespace lornevia.imaging.viewer
         if (this.owner.mx.getMaster() == null)
           return;
         Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-        Object obj1 = ((Proxy)multiplexor).getAssociation()
+        Object obj1 = multiplexor.getAssociation()
             .get("lornevia.imaging.viewer.CineSynchronizer.ExCompletionList");
         Map dictionary = (Map) obj1;
-        ArrayList arrayList = (ArrayList) null;
+        ArrayList arrayList = null;
         for (int name = state.name; name <= state.extension; ++name)
         {
           Integer key = new Integer(name);
@@ -2163,7 +2163,7 @@ namespace lornevia.imaging.viewer
             arrayList = (ArrayList) dictionary.get((Object) key);
           // The base name completes on the window alone. Extension names complete against the base
           // name through alias().
-          ExStateCompletion exStateCompletion = name != state.alias() ? new ExStateCompletion(((Proxy) sw).handle, state.alias()) : new ExStateCompletion(((Proxy) sw).handle);
+          ExStateCompletion exStateCompletion = name != state.alias() ? new ExStateCompletion(sw.handle, state.alias()) : new ExStateCompletion(sw.handle);
           arrayList.add((Object) exStateCompletion);
         }
       }
@@ -2202,8 +2202,8 @@ namespace lornevia.imaging.viewer
       public Property(Switcher a)
       {
         this.owner = a;
-        this.sentry = (DataSentry) new DataDomainSentry((DataDomainSentry.Qualifier) new Switcher.Property.PropertyQualifier(this));
-        this.onPropertyChange = (StateChangeListener) new Switcher.Property.PropertyListener(this);
+        this.sentry = new DataDomainSentry(new Switcher.Property.PropertyQualifier(this));
+        this.onPropertyChange = new Switcher.Property.PropertyListener(this);
         this.property = new HashMap();
         this.property.put((Object) "#Interactivity", (Object) new Float[2]{new Float(1f), new Float(0.0f)});
         this.property.put((Object) "#Interpolation", (Object) new Interpolation[2]{null, null});
@@ -2228,9 +2228,9 @@ namespace lornevia.imaging.viewer
       private string canonicalName(string name)
       {
         Iterator iterator = this.property.keySet().iterator();
-        while (((Iterator) iterator).hasNext())
+        while (iterator.hasNext())
         {
-          string key = (string) ((Iterator) iterator).next();
+          string key = (string) iterator.next();
           if (StringImpl.equalsIgnoreCase(name, key))
             return key;
         }
@@ -2243,7 +2243,7 @@ namespace lornevia.imaging.viewer
 
         public virtual bool belongs(DataSet candidate, DataSet parent)
         {
-          return StringImpl.equals(((DataEntity) candidate).name(), (Object) Config.Property);
+          return StringImpl.equals(candidate.name(), (Object) Config.Property);
         }
 
         public PropertyQualifier(Switcher.Property a)
@@ -2258,7 +2258,7 @@ namespace lornevia.imaging.viewer
 
         public virtual void occurred(Object source, StateChangeEvent e)
         {
-          if (!StringImpl.equals(((DataEntity) this.owner.sentry.origin()).name(), (Object) Config.Property))
+          if (!StringImpl.equals(this.owner.sentry.origin().name(), (Object) Config.Property))
             return;
           for (int index = 0; index < e.size(); ++index)
           {
@@ -2319,7 +2319,7 @@ namespace lornevia.imaging.viewer
                 }
                 else if (StringImpl.equalsIgnoreCase(str1, "#Interpolation"))
                 {
-                  Interpolation interpolation = (Interpolation) null;
+                  Interpolation interpolation = null;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Bilinear"))
                     interpolation = Interpolation.Bilinear;
                   else if (StringImpl.equalsIgnoreCase(strArray[index1], "Bicubic"))
@@ -2332,7 +2332,7 @@ namespace lornevia.imaging.viewer
                 }
                 else if (StringImpl.equalsIgnoreCase(str1, "#Blanking"))
                 {
-                  ScreenWindow.BlankingPolicy blankingPolicy = (ScreenWindow.BlankingPolicy) null;
+                  ScreenWindow.BlankingPolicy blankingPolicy = null;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Blank"))
                     blankingPolicy = ScreenWindow.BlankingPolicy.Blank;
                   else if (StringImpl.equalsIgnoreCase(strArray[index1], "Idle"))
@@ -2383,7 +2383,7 @@ namespace lornevia.imaging.viewer
       {
         this.model = model;
         if (model != null)
-          model.addListener((StateChangeListener) new Switcher.ColorScheme.SchemeListener(this));
+          model.addListener(new Switcher.ColorScheme.SchemeListener(this));
         this.applyScheme();
       }
 
@@ -2404,13 +2404,13 @@ namespace lornevia.imaging.viewer
               strArray[0]
             };
           }
-          scheme = ScreenDisplay.getInstance((Connection) this.owner.connection()).addScheme(strArray);
+          scheme = ScreenDisplay.getInstance(this.owner.connection()).addScheme(strArray);
         }
         // The display is touched only when the scheme actually changes; the old scheme is unmarked
         // and the new one marked.
         if (this.scheme == scheme)
           return;
-        ScreenDisplay instance = ScreenDisplay.getInstance((Connection) this.owner.connection());
+        ScreenDisplay instance = ScreenDisplay.getInstance(this.owner.connection());
         instance.unmark(this.scheme);
         this.scheme = scheme;
         instance.mark(this.scheme);
@@ -2426,7 +2426,7 @@ namespace lornevia.imaging.viewer
       public ColorScheme(Switcher a)
       {
         this.owner = a;
-        this.scheme = (ScreenDisplay.Scheme) null;
+        this.scheme = null;
       }
 
       public class SchemeListener : StateChangeListener

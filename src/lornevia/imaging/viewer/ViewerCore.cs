@@ -393,7 +393,7 @@ namespace lornevia.imaging.viewer {
     /// <param name="context">Context ambiance for this viewer.</param>
     /// <param name="viewer">Decorator viewer object as its delegate</param>
     /// <param name="winman">Windowing window manager core for this viewer</param>
-    public ViewerCore(String context,Viewer viewer,Windowing winman) : base((Portal)viewer,CONFORMANCE) {
+    public ViewerCore(String context,Viewer viewer,Windowing winman) : base(viewer,CONFORMANCE) {
       #region initialization body
       modelPortSink=new ModelPortSink(this);
       interactorManagerPortSink=new InteractorManagerPortSink(this);
@@ -756,7 +756,7 @@ namespace lornevia.imaging.viewer {
     /// <returns>default argument, otherwise a named color</returns>
     private Color parseColor(String name,Color dflt) {
       #region implementation
-      return name.Length>0?(((Color)lornevia.toolkit.utility.Color.fromName(name))):(dflt);
+      return name.Length>0?(lornevia.toolkit.utility.Color.fromName(name)):(dflt);
       #endregion implementation
     }
     /// <summary> Viewer Core Viewer Core Update Property </summary>
@@ -970,7 +970,7 @@ namespace lornevia.imaging.viewer {
           return DIM0;
         }
 
-        double [] spacing=ImagingUtility.getPixelSpacing((DataSet)image,presentation,(double [])null);
+        double [] spacing=ImagingUtility.getPixelSpacing(image,presentation,(double [])null);
 
         // Missing, malformed or non-positive spacing yields DIM0 rather than a zero or negative
         // size.
@@ -1350,7 +1350,7 @@ namespace lornevia.imaging.viewer {
     /// <param name="e">event to dispatch</param>
     public void dispatchHighlight(lornevia.imaging.viewer.events.BorderEvent e) {
       // Highlight events also go to the interactor manager as mouse events.
-      manager().handleEvent((lornevia.imaging.viewer.events.MouseEvent)e);
+      manager().handleEvent(e);
       if(mouseHighlightListeners==(EventMulticaster)(null)){return;}
 
       foreach(lornevia.imaging.viewer.events.BorderListener listener in mouseHighlightListeners.invocations()){
@@ -1438,7 +1438,7 @@ namespace lornevia.imaging.viewer {
         excluded[k]=exclude[k-fixedCount];
       }
 
-      Iterator ports=((Portal)viewer).ports();
+      Iterator ports=viewer.ports();
 
       while(ports.hasNext()) {
         Port joined=(Port)ports.next();
@@ -2524,7 +2524,7 @@ namespace lornevia.imaging.viewer {
     /// <summary> Selects the viewer model datasets the sentry watches </summary>
     public class ModelQualifier : DataDomainSentry.Qualifier {
       public virtual bool belongs(DataSet candidate,DataSet parent) {
-        String name=((DataEntity)candidate).name();
+        String name=candidate.name();
         bool result;
 
         if(name.Equals("viewer:Currency")){

@@ -28,7 +28,7 @@ namespace lornevia.imaging.viewer {
             // A pane with no virtual window yet only stores the colour; the border is drawn once
             // vp exists and decorate runs again.
             if (pane != null && pane.vp != null) {
-                windowing.canvas().setBorder((lornevia.toolkit.Proxy)pane.vp, windowing.getBorderThickness(), getHighlightColor());
+                windowing.canvas().setBorder(pane.vp, windowing.getBorderThickness(), getHighlightColor());
             }
         }
     

@@ -166,11 +166,11 @@ namespace lornevia.imaging.viewer {
         }
     
         public virtual void addListener(lornevia.core.Portal.Listener listener) {
-            ((lornevia.core.PortalImpl)this.portal).addListener(listener);
+            this.portal.addListener(listener);
         }
     
         public virtual void removeListener(lornevia.core.Portal.Listener listener) {
-            ((lornevia.core.PortalImpl)this.portal).removeListener(listener);
+            this.portal.removeListener(listener);
         }
     
         public virtual lornevia.data.model.DataSet getModel() {

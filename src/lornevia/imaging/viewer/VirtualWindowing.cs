@@ -27,7 +27,7 @@ namespace lornevia.imaging.viewer {
             // later.
             if (this.canvasWindow == null) {
                 this.canvasWindow = lornevia.toolkit.imaging.VirtualWindow.newInstance(connection());
-                this.canvasWindow.setPosition((lornevia.toolkit.Proxy)null, new java.awt.Rectangle(getSize()));
+                this.canvasWindow.setPosition(null, new java.awt.Rectangle(getSize()));
             }
             return this.canvasWindow;
         }
@@ -69,7 +69,7 @@ namespace lornevia.imaging.viewer {
         /// within the new bounds.
         /// </summary>
         public override void beginUpdate() {
-            canvas().setPosition((lornevia.toolkit.Proxy)null, new java.awt.Rectangle(getSize()));
+            canvas().setPosition(null, new java.awt.Rectangle(getSize()));
             base.beginUpdate();
         }
     
@@ -436,7 +436,7 @@ namespace lornevia.imaging.viewer {
             [com.ms.vjsharp.cor.JavaFlags(0)]
             public virtual void updateImageAreaLocation() {
                 bind();
-                owner.canvasWindow.setPosition((lornevia.toolkit.Proxy)vp, posn);
+                owner.canvasWindow.setPosition(vp, posn);
                 decorator().decorate();
                 inner.setBounds(posn);
                 // The inner size loses a border on each side but never falls below 1. With border

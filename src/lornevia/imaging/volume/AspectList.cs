@@ -225,7 +225,7 @@ namespace lornevia.imaging.volume
 
             public bool belongs(DataSet candidate)
             {
-                return ((DataEntity)candidate).name().Equals(this.name);
+                return candidate.name().Equals(this.name);
             }
         }
 

@@ -107,7 +107,7 @@ public abstract partial class BaseBrowser: UserControl, Actor, Portal, CurrencyS
 	}
 
 	public virtual DataSet getModel(){
-		DataSet inputModel = (model == null) ? null : ((DataSentry)model).getDataSet();
+		DataSet inputModel = (model == null) ? null : model.getDataSet();
 		return inputModel;
 	}
 
@@ -121,10 +121,10 @@ public abstract partial class BaseBrowser: UserControl, Actor, Portal, CurrencyS
 			return;
 		}
 		if (model != null){
-			((DataSentry)this.model).setDataSet(null);
+			this.model.setDataSet(null);
 		} 
 		if (inputModel != null){
-			((DataSentry)this.model).setDataSet(complete(inputModel));
+			this.model.setDataSet(complete(inputModel));
 		}
 	}
 
@@ -428,7 +428,7 @@ public abstract partial class BaseBrowser: UserControl, Actor, Portal, CurrencyS
 					if (node.localName().Equals("Image", StringComparison.OrdinalIgnoreCase)) {
 						if (this.strModality != null) {
 							DataNode entity = (DataNode) node;
-							String modality = ((DataSet) entity).getStringAt(ATTRIB_MODALITY,0,(String)null);
+							String modality = entity.getStringAt(ATTRIB_MODALITY,0,null);
 							if (modality == null || !modality.Equals(this.strModality)) {
 								// do not display
 								continue;

@@ -75,7 +75,7 @@ namespace lornevia.imaging.volume
                 if(this.operatorA != null)
                 {
                     this.operatorA.removeParent(this.clipping());
-                    this.operatorA.setSeries((Series)null);
+                    this.operatorA.setSeries(null);
                     this.operatorA.dispatcher().removeListener(this.operatorA.host().name(), 2, this.updateBvA);
                     this.operatorA.dispatcher().removeListener(this.operatorA.host().name(), 3, this.updateBvA);
                     this.operatorA = null;
@@ -84,7 +84,7 @@ namespace lornevia.imaging.volume
                 if(this.operatorB != null)
                 {
                     this.operatorB.removeParent(this.clipping());
-                    this.operatorB.setSeries((Series)null);
+                    this.operatorB.setSeries(null);
                     this.operatorB.dispatcher().removeListener(this.operatorB.host().name(), 2, this.updateBvB);
                     this.operatorB.dispatcher().removeListener(this.operatorB.host().name(), 3, this.updateBvB);
                     this.operatorB = null;
@@ -92,11 +92,11 @@ namespace lornevia.imaging.volume
 
                 base.dispose();
                 this.dispatcher().clear();
-                this.bvAgility.setSource((BinaryVolumeExporter)null);
-                this.bvAgility.setModifier((BinaryVolumeExporter)null);
+                this.bvAgility.setSource(null);
+                this.bvAgility.setModifier(null);
                 this.bvAgility = null;
-                this.bvQuality.setSource((BinaryVolumeExporter)null);
-                this.bvQuality.setModifier((BinaryVolumeExporter)null);
+                this.bvQuality.setSource(null);
+                this.bvQuality.setModifier(null);
                 this.bvQuality = null;
                 this.host().beginUpdate();
 
@@ -155,10 +155,10 @@ namespace lornevia.imaging.volume
                 }
                 else if(owner.clipping().series() != null && owner.clipping().series().host() != null)
                 {
-                    bounds = (double[])(object)owner.clipping().series().host().aspects((Context)owner.factory()).get(11);
+                    bounds = (double[])(object)owner.clipping().series().host().aspects(owner.factory()).get(11);
                 }
 
-                StackTransform transform = new StackTransform((Context)owner.factory(), owner.clipping().series() == null ? null : owner.clipping().series().host());
+                StackTransform transform = new StackTransform(owner.factory(), owner.clipping().series() == null ? null : owner.clipping().series().host());
                 Vector lower = transform.patientToStack(new Vector(bounds[0], bounds[1], bounds[2]));
                 Vector upper = transform.patientToStack(new Vector(bounds[3], bounds[4], bounds[5]));
                 // The agility box is the quality box scaled by 0.5, matching its half-resolution
@@ -200,7 +200,7 @@ namespace lornevia.imaging.volume
             {
                 // Rebinds operand A from its attribute. Nothing happens when it resolves to the
                 // same instance, so repeated events do not re-register listeners.
-                Clipping operand = (Clipping)this.owner.factory().bind(this.owner.host().getDataSetAt(537350800, 0, (DataSet)null));
+                Clipping operand = (Clipping)this.owner.factory().bind(this.owner.host().getDataSetAt(537350800, 0, null));
                 if(this.owner.operatorA != operand)
                 {
                     // The old operand is unparented, cleared of its series and stripped of this
@@ -208,7 +208,7 @@ namespace lornevia.imaging.volume
                     if(this.owner.operatorA != null)
                     {
                         this.owner.operatorA.removeParent(this.owner.clipping());
-                        this.owner.operatorA.setSeries((Series)null);
+                        this.owner.operatorA.setSeries(null);
                         this.owner.operatorA.dispatcher().removeListener(this.owner.operatorA.host().name(), 2, this.owner.updateBvA);
                         this.owner.operatorA.dispatcher().removeListener(this.owner.operatorA.host().name(), 3, this.owner.updateBvA);
                     }
@@ -224,7 +224,7 @@ namespace lornevia.imaging.volume
 
                     // Called once by hand so the volumes take the new operand's exporters, or
                     // null, right away instead of waiting for its next change.
-                    this.owner.updateBvA.occurred(this.owner.operatorA == null ? null : this.owner.operatorA.sentry(), (StateChangeEvent)null);
+                    this.owner.updateBvA.occurred(this.owner.operatorA == null ? null : this.owner.operatorA.sentry(), null);
                 }
             }
         }
@@ -240,13 +240,13 @@ namespace lornevia.imaging.volume
 
             public virtual void occurred(object source, StateChangeEvent e)
             {
-                Clipping operand = (Clipping)this.owner.factory().bind(this.owner.host().getDataSetAt(537350801, 0, (DataSet)null));
+                Clipping operand = (Clipping)this.owner.factory().bind(this.owner.host().getDataSetAt(537350801, 0, null));
                 if(this.owner.operatorB != operand)
                 {
                     if(this.owner.operatorB != null)
                     {
                         this.owner.operatorB.removeParent(this.owner.clipping());
-                        this.owner.operatorB.setSeries((Series)null);
+                        this.owner.operatorB.setSeries(null);
                         this.owner.operatorB.dispatcher().removeListener(this.owner.operatorB.host().name(), 2, this.owner.updateBvB);
                         this.owner.operatorB.dispatcher().removeListener(this.owner.operatorB.host().name(), 3, this.owner.updateBvB);
                     }
@@ -260,7 +260,7 @@ namespace lornevia.imaging.volume
                         this.owner.operatorB.dispatcher().addListener(this.owner.operatorB.host().name(), 3, this.owner.updateBvB);
                     }
 
-                    this.owner.updateBvB.occurred(this.owner.operatorB == null ? null : this.owner.operatorB.sentry(), (StateChangeEvent)null);
+                    this.owner.updateBvB.occurred(this.owner.operatorB == null ? null : this.owner.operatorB.sentry(), null);
                 }
             }
         }
@@ -360,8 +360,8 @@ namespace lornevia.imaging.volume
                 }
                 else
                 {
-                    this.owner.bvAgility.setSource((BinaryVolumeExporter)null);
-                    this.owner.bvQuality.setSource((BinaryVolumeExporter)null);
+                    this.owner.bvAgility.setSource(null);
+                    this.owner.bvQuality.setSource(null);
                 }
             }
         }
@@ -384,8 +384,8 @@ namespace lornevia.imaging.volume
                 }
                 else
                 {
-                    this.owner.bvAgility.setModifier((BinaryVolumeExporter)null);
-                    this.owner.bvQuality.setModifier((BinaryVolumeExporter)null);
+                    this.owner.bvAgility.setModifier(null);
+                    this.owner.bvQuality.setModifier(null);
                 }
             }
         }

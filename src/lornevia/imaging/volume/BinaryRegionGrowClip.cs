@@ -76,13 +76,13 @@ namespace lornevia.imaging.volume
 			this.thresholder = lornevia.toolkit.imaging.Threshold3.newInstance(this.connection());
 			// The thresholder reads its window from thresholdLevel, so updateThreshold only has to
 			// replace the profile in thresholdLevel.
-			this.thresholder.setPixelValueTransformer((lornevia.toolkit.imaging.Topology.PixelTableExporter) this.thresholdLevel);
+			this.thresholder.setPixelValueTransformer(this.thresholdLevel);
 			// With no series the stack stays null until newSeries supplies one.
 			this.thresholder.setSliceStack((lornevia.toolkit.imaging.Topology.StackExporter) ((this.clipping().series() == null)?null:this.clipping().series().stack()));
 			this.seeder = lornevia.toolkit.imaging.Seed3.newInstance(this.connection());
 			// The thresholder is the seeder's default input; updateInputBv swaps it for a bound
 			// Clipping's slot 2 volume and back to the thresholder when that binding is cleared.
-			this.seeder.setInputBinaryVolume((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter) this.thresholder);
+			this.seeder.setInputBinaryVolume(this.thresholder);
 			// Seeder compute passes are forwarded to progress listeners through raiseProgress.
 			this.seeder.addComputeListener(new Seed3ComputeListener(this));
 			this.dilationVolume = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
@@ -93,14 +93,14 @@ namespace lornevia.imaging.volume
 			this.bvQuality.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Static);
 			// dilationVolume is the modifier for the Dilate operation; its bounding box, set in
 			// updateDilationMagnitude, gives the dilation extent.
-			this.bvQuality.setModifier((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter) this.dilationVolume);
-			this.bvQuality.setSource((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter) this.seeder);
+			this.bvQuality.setModifier(this.dilationVolume);
+			this.bvQuality.setSource(this.seeder);
 			this.bvAgility = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
 			this.bvAgility.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
 			this.bvAgility.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Static);
 			// bvAgility is a half-size copy of bvQuality.
 			this.bvAgility.setFactor(lornevia.toolkit.imaging.BinaryVolume.Shrink.ByHalf);
-			this.bvAgility.setSource((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter) this.bvQuality);
+			this.bvAgility.setSource(this.bvQuality);
 			// Both slots are set inside one begin/end update, and finally keeps begin and end
 			// paired if a set throws.
 			this.host().beginUpdate();
@@ -134,16 +134,16 @@ namespace lornevia.imaging.volume
 				// the nulled stages below.
 				this.dispatcher().clear();
 				this.thresholdLevel = null;
-				this.thresholder.setPixelValueTransformer((lornevia.toolkit.imaging.Topology.PixelTableExporter) null);
-				this.thresholder.setSliceStack((lornevia.toolkit.imaging.Topology.StackExporter) null);
-				this.seeder.setInputBinaryVolume((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter) null);
+				this.thresholder.setPixelValueTransformer(null);
+				this.thresholder.setSliceStack(null);
+				this.seeder.setInputBinaryVolume(null);
 				this.seeder = null;
 				this.dilationVolume = null;
-				this.bvAgility.setSource((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter) null);
-				this.bvAgility.setModifier((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter) null);
+				this.bvAgility.setSource(null);
+				this.bvAgility.setModifier(null);
 				this.bvAgility = null;
-				this.bvQuality.setSource((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter) null);
-				this.bvQuality.setModifier((lornevia.toolkit.imaging.Topology.BinaryVolumeExporter) null);
+				this.bvQuality.setSource(null);
+				this.bvQuality.setModifier(null);
 				this.bvQuality = null;
 				// Slot removal is batched the same way as in the constructor.
 				this.host().beginUpdate();

@@ -39,12 +39,12 @@ namespace lornevia.imaging.volume
 				{
 					if (this.owner.clipping().series() != null && this.owner.clipping().series().host() != null)
 					{
-						ded = (double[])(object)this.owner.clipping().series().host().aspects((Context)this.owner.factory()).get(11);
+						ded = (double[])(object)this.owner.clipping().series().host().aspects(this.owner.factory()).get(11);
 					}
 				}
 				// A null series host is still passed through, so the transform is built even
 				// without a series.
-				StackTransform z = new StackTransform((Context)this.owner.factory(), (this.owner.clipping().series() == null) ? null : this.owner.clipping().series().host());
+				StackTransform z = new StackTransform(this.owner.factory(), (this.owner.clipping().series() == null) ? null : this.owner.clipping().series().host());
 				Vector v = z.patientToStack(new Vector(ded[0], ded[1], ded[2]));
 				Vector v2 = z.patientToStack(new Vector(ded[3], ded[4], ded[5]));
 				// Halving scales the corners toward the origin; a box from (-100,-100,-100) to

@@ -55,7 +55,7 @@ namespace lornevia.imaging.volume
 						{
 							// Only Dicom.Image and Dicom.Frame entities get the light aspect with
 							// no pixel data.
-							if (((DataEntity)host).name().Equals(Dicom.Image) || ((DataEntity)host).name().Equals(Dicom.Frame))
+							if (host.name().Equals(Dicom.Image) || host.name().Equals(Dicom.Frame))
 							{
 								contextAspect = new BulklessImage(host, this);
 							}
@@ -77,7 +77,7 @@ namespace lornevia.imaging.volume
 		public virtual ContextAspect bind(DataSet host)
 		{
 			// The entity name serves as the hint, so it is never null for a non-null host.
-			return (host != null) ? this.bind(host, ((DataEntity)host).name()) : null;
+			return (host != null) ? this.bind(host, host.name()) : null;
 		}
 
 		public virtual void unbind(DataSet host)

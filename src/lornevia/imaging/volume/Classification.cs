@@ -593,7 +593,7 @@ namespace lornevia.imaging.volume {
 		public class BoxClippingUpdater : lornevia.data.model.StateChangeListener {
 			private Classification owner;
 		public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e) {
-			BoxClipping bc = (BoxClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_BOX_CLIPPING, 0, (lornevia.data.model.DataSet)null));
+			BoxClipping bc = (BoxClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_BOX_CLIPPING, 0, null));
 			// Rewiring happens only when the bound instance differs by reference. Re-events for
 			// the same clipping do nothing, including refreshing the constrainers.
 			if (owner.boxClipping != bc){
@@ -612,7 +612,7 @@ namespace lornevia.imaging.volume {
 				}
 				// No event accompanies the swap, so the constrainers are refreshed directly with
 				// the new clipping's sentry, or null when there is none.
-				owner.updateLim3.occurred(owner.boxClipping == null ? null : owner.boxClipping.sentry(), (StateChangeEvent) null);
+				owner.updateLim3.occurred(owner.boxClipping == null ? null : owner.boxClipping.sentry(), null);
 			}
 		}
 			public BoxClippingUpdater(Classification classification) {
@@ -623,7 +623,7 @@ namespace lornevia.imaging.volume {
 		public class WedgeClippingUpdater : lornevia.data.model.StateChangeListener {
 			private Classification owner;
 		public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e) {
-			WedgeClipping wc = (WedgeClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_WEDGE_CLIPPING, 0, (lornevia.data.model.DataSet)null));
+			WedgeClipping wc = (WedgeClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_WEDGE_CLIPPING, 0, null));
 			// Same swap rule as box clipping: work is done only on a change of instance.
 			if (owner.wedgeClipping != wc){
 				if (owner.wedgeClipping != null) {
@@ -639,7 +639,7 @@ namespace lornevia.imaging.volume {
 				}
 				// Visibility filters are recomputed directly after the swap, since the swap itself
 				// raises no wedge event.
-				owner.updateVf.occurred(owner.wedgeClipping == null ? null : owner.wedgeClipping.sentry(), (StateChangeEvent) null);
+				owner.updateVf.occurred(owner.wedgeClipping == null ? null : owner.wedgeClipping.sentry(), null);
 			}
 		}
 			public WedgeClippingUpdater(Classification classification) {
@@ -650,7 +650,7 @@ namespace lornevia.imaging.volume {
 		public class BinaryClippingUpdater : lornevia.data.model.StateChangeListener {
 			private Classification owner;
 		public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e) {
-			BinaryClipping nb = (BinaryClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_BINARY_CLIPPING, 0, (lornevia.data.model.DataSet)null));
+			BinaryClipping nb = (BinaryClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_BINARY_CLIPPING, 0, null));
 			// Same swap rule as the other clippings.
 			if (owner.binaryClipping != nb){
 				if (owner.binaryClipping != null) {
@@ -659,17 +659,17 @@ namespace lornevia.imaging.volume {
 					// Unlike box and wedge clipping, the binary volume registers updateVf itself
 					// under the volume host's own name and aspect sensors, not the shared hub.
 					// Removal must use the same name and sensors as the addition.
-					owner.binaryClipping.dispatcher().removeListener(((DataEntity)owner.binaryClipping.host()).name(), BinaryClipping.aspectSensors, owner.updateVf);
+					owner.binaryClipping.dispatcher().removeListener(owner.binaryClipping.host().name(), BinaryClipping.aspectSensors, owner.updateVf);
 				}
 				owner.binaryClipping = nb;
 				if (owner.binaryClipping != null) {
 					owner.binaryClipping.addParent(owner);
 					owner.binaryClipping.setSeries(owner.series());
-					owner.binaryClipping.dispatcher().addListener(((DataEntity)owner.binaryClipping.host()).name(), BinaryClipping.aspectSensors, owner.updateVf);
+					owner.binaryClipping.dispatcher().addListener(owner.binaryClipping.host().name(), BinaryClipping.aspectSensors, owner.updateVf);
 				}
 				// Recomputes filters so that removing a binary volume can fall back to wedge
 				// clipping or to no filter.
-				owner.updateVf.occurred(owner.binaryClipping == null ? null : owner.binaryClipping.sentry(), (StateChangeEvent) null);
+				owner.updateVf.occurred(owner.binaryClipping == null ? null : owner.binaryClipping.sentry(), null);
 			}
 		}
 			public BinaryClippingUpdater(Classification classification) {

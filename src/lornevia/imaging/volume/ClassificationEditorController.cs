@@ -1846,7 +1846,7 @@ namespace lornevia.imaging.volume
                 return null;
             }
             else
-                return (DataSet) volumeModel.getDataSetAt(VOLUME_CLASSIFICATION, i);
+                return volumeModel.getDataSetAt(VOLUME_CLASSIFICATION, i);
         }
 
         public virtual int getNumClassifications()
@@ -2277,7 +2277,7 @@ namespace lornevia.imaging.volume
                 {
                     // Every change in the event is recorded under the same source property, so a
                     // multi-change event repeats the same path.
-                    DataSet configProperty = (DataSet) ((java.util.EventObject) @event).getSource();
+                    DataSet configProperty = (DataSet) @event.getSource();
                     propertyPaths.add(configProperty.getAt(0).getAt(0));
                 }
                 delegate_this.widget.updateConfig(propertyPaths);
@@ -2300,7 +2300,7 @@ namespace lornevia.imaging.volume
             /// </summary>
             public virtual void occurred(object source, StateChangeEvent @event)
             {
-                string name = ((EntityDefinition) (((DataSet) ((java.util.EventObject) @event).getSource()).definition())).getName();
+                string name = ((EntityDefinition) (((DataSet) @event.getSource()).definition())).getName();
                 if (StringImpl.equals(name, "Volume"))
                 {
                     for (int i = 0; i < @event.size(); i++)

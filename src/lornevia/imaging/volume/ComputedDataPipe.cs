@@ -25,15 +25,15 @@ public class ComputedDataPipe : DataPipe
         {
             disposed = true;
 
-            classifier.addInput((VolumeExporter)null);
+            classifier.addInput(null);
             classifier.removeAll();
             classifier = null;
 
-            volumeData.addSlicestack((StackExporter)null);
-            volumeData.addPixelValueTransformer((PixelTableExporter)null);
-            volumeData.addConstraint((ConstraintExporter)null);
-            volumeData.addBinaryVolume((BinaryVolumeExporter)null);
-            volumeData.addVisibilityFilter((VisibilityFilterExporter)null);
+            volumeData.addSlicestack(null);
+            volumeData.addPixelValueTransformer(null);
+            volumeData.addConstraint(null);
+            volumeData.addBinaryVolume(null);
+            volumeData.addVisibilityFilter(null);
             volumeData = null;
 
             interpolator.addInput((StackExporter)null);
@@ -54,11 +54,11 @@ public class ComputedDataPipe : DataPipe
 
         volumeData = lornevia.toolkit.imaging.Volume.newInstance(connection);
         volumeData.setEmptyClippingPolicy(lornevia.toolkit.imaging.Volume.EmptyClippingPolicy.All);
-        volumeData.addSlicestack((StackExporter)interpolator);
+        volumeData.addSlicestack(interpolator);
 
         classifier = Multiclassifier.newInstance(connection);
         classifier.setOperation(Multiclassifier.OperationPolicy.MaximumOpacityAverageColour);
-        classifier.addInput((VolumeExporter)volumeData);
+        classifier.addInput(volumeData);
 
         // The two modes differ only in delta priority (1 against -2) and resample ratio (_21
         // against _11). Interpolation and gradient settings are the same in both branches.

@@ -15,7 +15,7 @@ namespace lornevia.imaging.volume
 		{
 			public virtual bool belongs(lornevia.data.model.DataSet candidate)
 			{
-				string name = ((lornevia.data.model.DataEntity)candidate).name();
+				string name = candidate.name();
 				return lornevia.data.dicom.Dicom.Image.Equals(name) || lornevia.data.dicom.Dicom.Frame.Equals(name);
 			}
 		}
@@ -47,7 +47,7 @@ namespace lornevia.imaging.volume
 
 				if (this.owner.dataView != null)
 				{
-					((lornevia.data.DataSource)this.owner.dataView).removeListener(this.owner.dataViewSink);
+					this.owner.dataView.removeListener(this.owner.dataViewSink);
 				}
 
 				// The sink moves from the old view to the new one only after the list is rebuilt,
@@ -56,7 +56,7 @@ namespace lornevia.imaging.volume
 				this.owner.updateImageList();
 				if (this.owner.dataView != null)
 				{
-					((lornevia.data.DataSource)this.owner.dataView).addListener(this.owner.dataViewSink);
+					this.owner.dataView.addListener(this.owner.dataViewSink);
 				}
 			}
 
@@ -98,7 +98,7 @@ namespace lornevia.imaging.volume
 				for (int count = e.size(), index = 0; index < count; index++)
 				{
 					lornevia.data.DataSource.Change change = e.get(index);
-					lornevia.data.model.StateTransition transition = ((lornevia.data.model.StateChange)change).transition();
+					lornevia.data.model.StateTransition transition = change.transition();
 					lornevia.data.model.DataNode node = change.node();
 
 					// A reset with no node stands for a bulk change and rebuilds the whole list;
@@ -111,13 +111,13 @@ namespace lornevia.imaging.volume
 
 					if (transition == lornevia.data.model.StateTransition.Added)
 					{
-						changed = this.owner.images.add((lornevia.data.model.DataSet)node) || changed;
+						changed = this.owner.images.add(node) || changed;
 					}
 					else
 					{
 						if (transition == lornevia.data.model.StateTransition.Removed)
 						{
-							changed = this.owner.images.remove((lornevia.data.model.DataSet)node) || changed;
+							changed = this.owner.images.remove(node) || changed;
 						}
 					}
 				}
@@ -140,12 +140,12 @@ namespace lornevia.imaging.volume
 
 			public virtual void added(lornevia.imaging.volume.AspectList sender, lornevia.core.ContextAspect aspect)
 			{
-				this.owner.imageStack.addInput((lornevia.toolkit.imaging.Topology.RasterExporter)lornevia.imaging.volume.ComputedSeries.getUpstreamRaster(aspect));
+				this.owner.imageStack.addInput(lornevia.imaging.volume.ComputedSeries.getUpstreamRaster(aspect));
 			}
 
 			public virtual void removed(lornevia.imaging.volume.AspectList sender, lornevia.core.ContextAspect aspect)
 			{
-				this.owner.imageStack.removeInput((lornevia.toolkit.imaging.Topology.RasterExporter)lornevia.imaging.volume.ComputedSeries.getUpstreamRaster(aspect));
+				this.owner.imageStack.removeInput(lornevia.imaging.volume.ComputedSeries.getUpstreamRaster(aspect));
 			}
 
 			public virtual void updated(lornevia.imaging.volume.AspectList sender)
@@ -229,7 +229,7 @@ namespace lornevia.imaging.volume
 		{
 			if (this.dataView != null)
 			{
-				((lornevia.data.DataSource)this.dataView).removeListener(this.dataViewSink);
+				this.dataView.removeListener(this.dataViewSink);
 				this.dataView = null;
 			}
 
@@ -258,7 +258,7 @@ namespace lornevia.imaging.volume
 
 		private void updateImageList()
 		{
-			java.util.Collection content = this.dataView == null ? java.util.Collections.EMPTY_LIST : ((lornevia.data.DataSource)this.dataView).content();
+			java.util.Collection content = this.dataView == null ? java.util.Collections.EMPTY_LIST : this.dataView.content();
 			// The add and remove callbacks do not fire here, so an empty view clears the stack
 			// itself and raises updated by hand.
 			if (content.isEmpty())
@@ -275,7 +275,7 @@ namespace lornevia.imaging.volume
 
 		private static lornevia.toolkit.imaging.Raster getUpstreamRaster(lornevia.core.ContextAspect upstreamImage)
 		{
-			return (lornevia.toolkit.imaging.Raster)upstreamImage.host().aspects((lornevia.data.model.Context)upstreamImage.factory()).get(1074598148);
+			return (lornevia.toolkit.imaging.Raster)upstreamImage.host().aspects(upstreamImage.factory()).get(1074598148);
 		}
 
 		/// <summary>
@@ -383,7 +383,7 @@ namespace lornevia.imaging.volume
 			if (this.dataView != null && this.dataView.length(0) > 0)
 			{
 				lornevia.data.model.DataSet presentation = this.dataView.presentation(new lornevia.data.DataPoint(0));
-				modality = presentation.getDataSetAt(536940648, 0, (lornevia.data.model.DataSet)null);
+				modality = presentation.getDataSetAt(536940648, 0, null);
 			}
 
 			return modality;
@@ -491,10 +491,10 @@ namespace lornevia.imaging.volume
 					for (int index = 0; index < this.images.size(); index++)
 					{
 						lornevia.core.ContextAspect image = (lornevia.core.ContextAspect)this.images.get(index);
-						if (image.host().aspects((lornevia.data.model.Context)image.factory()).contains(1074597890))
+						if (image.host().aspects(image.factory()).contains(1074597890))
 						{
 							found = true;
-							maxValue = System.Math.Max(maxValue, ((java.lang.Float)image.host().aspects((lornevia.data.model.Context)image.factory()).get(1074597890)).floatValue());
+							maxValue = System.Math.Max(maxValue, ((java.lang.Float)image.host().aspects(image.factory()).get(1074597890)).floatValue());
 						}
 					}
 

@@ -342,7 +342,7 @@ namespace lornevia.imaging.volume
 		  }
 		  else if (isVolumeRender() && connect && _serie != null)
 		  {
-		    pipe.sinterp().addInput((StackExporter)_serie.stack());
+		    pipe.sinterp().addInput(_serie.stack());
 
 		    // Update with series.
 		    setupSinterp();
@@ -440,7 +440,7 @@ namespace lornevia.imaging.volume
 		    {
 		      // An unrecognized or missing value falls back to FAST_LINEAR, which uses linear
 		      // stack interpolation and fast linear volume interpolation on both pipes.
-		      String tmp = (String) owner._serie.host().getStringAt(537350770,0,"FAST_LINEAR");
+		      String tmp = owner._serie.host().getStringAt(537350770,0,"FAST_LINEAR");
 
 		      StackInterpolator.InterpolationPolicy slowSinterp;
 		      StackInterpolator.InterpolationPolicy fastSinterp;
@@ -682,7 +682,7 @@ namespace lornevia.imaging.volume
 		      if (owner.boxClipping_Renamed!=null)
 		      {
 		        owner.boxClipping_Renamed.addParent(owner);
-		        owner.boxClipping_Renamed.setSeries((Series)owner.series());
+		        owner.boxClipping_Renamed.setSeries(owner.series());
 		        owner.boxClipping_Renamed.dispatcher().addListener("volume:BoxClip",owner.dispatcher().listenerHub);
 		      }
 		    }
@@ -726,7 +726,7 @@ namespace lornevia.imaging.volume
 		      if (owner.wedgeClipping_Renamed!=null)
 		      {
 		        owner.wedgeClipping_Renamed.addParent(owner);
-		        owner.wedgeClipping_Renamed.setSeries((Series)owner.series());
+		        owner.wedgeClipping_Renamed.setSeries(owner.series());
 		        owner.wedgeClipping_Renamed.dispatcher().addListener("volume:WedgeClip",owner.dispatcher().listenerHub);
 		      }
 		    }
@@ -764,7 +764,7 @@ namespace lornevia.imaging.volume
 		        owner.binaryClipping_Renamed.setSeries(null);
 		        // This clipping's sensors drive the binary volume listener, which feeds
 		        // addBinaryVolume on both pipes.
-		        owner.binaryClipping_Renamed.dispatcher().removeListener(((DataEntity) owner.binaryClipping_Renamed.host()).name(),BinaryClipping.aspectSensors,owner.updateBv);
+		        owner.binaryClipping_Renamed.dispatcher().removeListener(owner.binaryClipping_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
 		      }
 
 		      owner.binaryClipping_Renamed = bc;
@@ -772,8 +772,8 @@ namespace lornevia.imaging.volume
 		      if (owner.binaryClipping_Renamed!=null)
 		      {
 		        owner.binaryClipping_Renamed.addParent(owner);
-		        owner.binaryClipping_Renamed.setSeries((Series)owner.series());
-		        owner.binaryClipping_Renamed.dispatcher().addListener(((DataEntity) owner.binaryClipping_Renamed.host()).name(),BinaryClipping.aspectSensors,owner.updateBv);
+		        owner.binaryClipping_Renamed.setSeries(owner.series());
+		        owner.binaryClipping_Renamed.dispatcher().addListener(owner.binaryClipping_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
 		      }
 		    }
 
@@ -808,7 +808,7 @@ namespace lornevia.imaging.volume
 		        owner.binaryClippingPostProcess_Renamed.setSeries(null);
 		        // The post-process clipping is wired to the visibility listener and not to the
 		        // binary volume listener. Its data reaches the pipes as a visibility filter.
-		        owner.binaryClippingPostProcess_Renamed.dispatcher().removeListener(((DataEntity) owner.binaryClippingPostProcess_Renamed.host()).name(),BinaryClipping.aspectSensors,owner.updateVf);
+		        owner.binaryClippingPostProcess_Renamed.dispatcher().removeListener(owner.binaryClippingPostProcess_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
 		      }
 
 		      owner.binaryClippingPostProcess_Renamed = bc;
@@ -816,8 +816,8 @@ namespace lornevia.imaging.volume
 		      if (owner.binaryClippingPostProcess_Renamed!=null)
 		      {
 		        owner.binaryClippingPostProcess_Renamed.addParent(owner);
-		        owner.binaryClippingPostProcess_Renamed.setSeries((Series)owner.series());
-		        owner.binaryClippingPostProcess_Renamed.dispatcher().addListener(((DataEntity) owner.binaryClippingPostProcess_Renamed.host()).name(),BinaryClipping.aspectSensors,owner.updateVf);
+		        owner.binaryClippingPostProcess_Renamed.setSeries(owner.series());
+		        owner.binaryClippingPostProcess_Renamed.dispatcher().addListener(owner.binaryClippingPostProcess_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
 		      }
 		    }
 
@@ -980,7 +980,7 @@ namespace lornevia.imaging.volume
 		    }
 
 		    ToolkitVolume.GradientPolicy policy;
-		    String type = (String) owner.host().getStringAt(537350759,0,"CENTRAL_DIFFERENCE");
+		    String type = owner.host().getStringAt(537350759,0,"CENTRAL_DIFFERENCE");
 		    if (StringImpl.equalsIgnoreCase(type,"PLANAR_SOBEL"))
 		    {
 		      policy = ToolkitVolume.GradientPolicy.PlanarSobel;

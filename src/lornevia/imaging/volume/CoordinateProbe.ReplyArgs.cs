@@ -380,8 +380,8 @@ namespace lornevia.imaging.volume
 					ContextAspectFactory factory =
 						(ContextAspectFactory) ContextBroker.bindToObject(
 							"#VolumeContext");
-					DataSet series = (DataSet)Renderer3D.series(graphic);
-					PixelRescale lut = (PixelRescale) series.aspects((lornevia.data.model.Context)factory).get(
+					DataSet series = Renderer3D.series(graphic);
+					PixelRescale lut = (PixelRescale) series.aspects(factory).get(
 						6);
 					// The density is truncated to an integer before the lookup is reversed.
 					probeDensity = lut.storedFromLut(com.ms.vjsharp.util.Utilities.doubleToInt(

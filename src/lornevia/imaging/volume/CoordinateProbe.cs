@@ -211,7 +211,7 @@ public partial class CoordinateProbe
             Coordinate reference = new Coordinate(o, point);
             // Defaults to UNSHADED when the camera holds no value. The match ignores case, and any
             // unrecognised string is treated as Unshaded.
-            String renderMode = (String)camera.getStringAt(537350416, 0, "UNSHADED");
+            String renderMode = camera.getStringAt(537350416, 0, "UNSHADED");
 
             if (projection is CompositeProjector)
             {

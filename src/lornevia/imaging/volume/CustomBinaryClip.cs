@@ -92,7 +92,7 @@ public class CustomBinaryClip : Clip
         {
             BinaryVolume _source = (BinaryVolume)this.owner.host().
                                                       aspects(this.owner.factory()).get(2);
-            this.owner.bvAgility.setSource((BinaryVolumeExporter)_source);
+            this.owner.bvAgility.setSource(_source);
         }
         public AgilitySourceUpdater(CustomBinaryClip owner)
         {

@@ -34,7 +34,7 @@ namespace lornevia.imaging.volume
 	 /// </summary>
 	 public virtual void commit()
 	{
-		if (((Vector)stack).size() > 0)
+		if (stack.size() > 0)
 		{
 			stack.pop();
 		}
@@ -46,7 +46,7 @@ namespace lornevia.imaging.volume
 	 /// </summary>
 	 public virtual void pop()
 	{
-		if (((Vector)stack).size() == 0)
+		if (stack.size() == 0)
 		{
 			return;
 		}
@@ -59,7 +59,7 @@ namespace lornevia.imaging.volume
 
 	 public virtual int size()
 	{
-		int i = ((Vector)stack).size();
+		int i = stack.size();
 		return i;
 	}
 

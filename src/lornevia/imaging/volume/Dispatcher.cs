@@ -174,7 +174,7 @@ namespace lornevia.imaging.volume
 			
 			for (int i = 0; i < attrTags.Length; i++)
 			{
-                changes[i + aspectTags.Length] = new lornevia.data.model.AttributeStateChange(StateTransition.Relayed, new lornevia.data.model.AttributeDefinition(((DataEntity) ds).infoset(), null, attrTags[i], 0));
+                changes[i + aspectTags.Length] = new lornevia.data.model.AttributeStateChange(StateTransition.Relayed, new lornevia.data.model.AttributeDefinition(ds.infoset(), null, attrTags[i], 0));
 			}
 			
 			this.listenerHub.occurred(sentry, new StateChangeEvent(ds, false, changes));
@@ -210,11 +210,11 @@ namespace lornevia.imaging.volume
 						continue;
 					}
 
-					key = ((DataEntity) sentry.getDataSet()).name();
+					key = sentry.getDataSet().name();
 					invokeListeners(sentry, e, key, dirty);
 
                     lornevia.data.model.ContentStateChange csc = (lornevia.data.model.ContentStateChange) (e.get(i));
-					key = ((DataEntity) sentry.getDataSet()).name() + (csc.tag());
+					key = sentry.getDataSet().name() + (csc.tag());
 					invokeListeners(sentry, e, key, dirty);
 				}
 

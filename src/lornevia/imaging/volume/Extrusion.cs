@@ -78,12 +78,12 @@ namespace lornevia.imaging.volume
 	    public virtual  BinaryExporter binaryExporter()
 	    {
 	        // Returns null when there is no upstream data set at tag 537350737.
-	        DataSet upstream = host().getDataSetAt(537350737, 0, (DataSet) null);
+	        DataSet upstream = host().getDataSetAt(537350737, 0, null);
 	        if (upstream != null)
 	        {
                 ContextAspectFactory caf = (ContextAspectFactory) factory().get("volume.upstream");
 	            caf.bind(upstream);
-                return ((BinaryExporter) (object) (upstream.aspects((lornevia.data.model.Context) caf).get(1074598153)));
+                return ((BinaryExporter) (object) (upstream.aspects(caf).get(1074598153)));
 	        }
 
 	        return null;
@@ -93,7 +93,7 @@ namespace lornevia.imaging.volume
 	    public virtual  Matrix orientation()
 	    {
 	        Matrix or = Matrix.identity();
-	        DataSet orientation = host().getDataSetAt(537350736, 0, (DataSet) null);
+	        DataSet orientation = host().getDataSetAt(537350736, 0, null);
 	        if (orientation != null)
 	        {
 	            // Missing components default to t = (0,0,1) and b = (0,1,0), which give the row c
@@ -155,12 +155,12 @@ namespace lornevia.imaging.volume
 			/// </summary>
 			public virtual  bool belongs(DataSet candidate, DataSet parent)
 			{
-				if (hostName.Equals(((lornevia.data.model.DataEntity) candidate).name()))
+				if (hostName.Equals(candidate.name()))
 				{
 					return true;
 				}
 
-				if ("volume:BasePlane".Equals(((lornevia.data.model.DataEntity) candidate).name()))
+				if ("volume:BasePlane".Equals(candidate.name()))
 				{
 					return true;
 				}

@@ -65,10 +65,10 @@ namespace lornevia.imaging.volume
 
 	        // Sources are wired downstream first, then upstream: bvAgility reads from bvQuality,
 	        // which reads from the extruder.
-	        this.bvAgility.setSource((BinaryVolumeExporter) this.bvQuality);
+	        this.bvAgility.setSource(this.bvQuality);
 
 	        this.extruder = Extruder.newInstance(connection());
-	        this.bvQuality.setSource((BinaryVolumeExporter) this.extruder);
+	        this.bvQuality.setSource(this.extruder);
 
 	        // The three objects are stored in slots 2 to 4 inside one begin/end update pair, so
 	        // the host sees a single change; endUpdate runs even if a set throws.
@@ -104,12 +104,12 @@ namespace lornevia.imaging.volume
 	            dispatcher().clear();
 				
 				// Each volume's source and modifier links are cut before its reference is dropped.
-				bvQuality.setSource((BinaryVolumeExporter) null);
-				bvQuality.setModifier((BinaryVolumeExporter) null);
+				bvQuality.setSource(null);
+				bvQuality.setModifier(null);
 				bvQuality = null;
 				
-				bvAgility.setSource((BinaryVolumeExporter) null);
-				bvAgility.setModifier((BinaryVolumeExporter) null);
+				bvAgility.setSource(null);
+				bvAgility.setModifier(null);
 				bvAgility = null;
 
 				extruder.clearInput();
@@ -206,7 +206,7 @@ namespace lornevia.imaging.volume
 					one = (double[]) (object) (owner.clipping().series().host().aspects((Context) (owner.factory())).get(11));
 				}
 
-				StackTransform sx = new StackTransform((Context) owner.factory(), (null == owner.clipping().series()) ? null : owner.clipping().series().host());
+				StackTransform sx = new StackTransform(owner.factory(), (null == owner.clipping().series()) ? null : owner.clipping().series().host());
 
 				owner.extruder.setExtents(new Extents(sx.patientToStack(new Vector(one[0], one[1], one[2])),sx.patientToStack(new Vector(one[3], one[4], one[5]))));
 			}
@@ -259,9 +259,9 @@ namespace lornevia.imaging.volume
 			public virtual  void added(AspectList sender, ContextAspect aspect)
 			{
                 Extrusion instance = (Extrusion)aspect;
-				instance.addParent((ImagingAspect) owner.clipping());
+				instance.addParent(owner.clipping());
 
-		        StackTransform vsx = new StackTransform((Context) owner.factory(), (null == owner.clipping().series()) ? null : owner.clipping().series().host());
+		        StackTransform vsx = new StackTransform(owner.factory(), (null == owner.clipping().series()) ? null : owner.clipping().series().host());
 
                 Matrix m = instance.orientation();
 
@@ -277,7 +277,7 @@ namespace lornevia.imaging.volume
 			public virtual  void removed(AspectList sender, ContextAspect aspect)
 			{
                 Extrusion instance = (Extrusion)aspect;
-				instance.removeParent((ImagingAspect) owner.clipping());
+				instance.removeParent(owner.clipping());
 
 				owner.extruder.removeInput(instance.binaryExporter());
 			}

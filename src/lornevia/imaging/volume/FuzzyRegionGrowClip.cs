@@ -86,7 +86,7 @@ namespace lornevia.imaging.volume {
                 fuzzyRegionGrowClip.initiateCompute();
             }
             else if (this.segment != null) {
-                this.segment.setSliceStack((lornevia.toolkit.imaging.Topology.StackExporter)this.clipping().series().stack());
+                this.segment.setSliceStack(this.clipping().series().stack());
                 fuzzyRegionGrowClip.setDilateControlValues();
                 fuzzyRegionGrowClip.setSegmentValues();
                 fuzzyRegionGrowClip.setOpacityValues();
@@ -100,8 +100,8 @@ namespace lornevia.imaging.volume {
         /// </summary>
         private void fullOutput() {
             if (this.clipping().series() != null && this.clipping().series().host() != null) {
-                double[] bounds = (double[])(object)this.clipping().series().host().aspects((lornevia.data.model.Context)this.factory()).get(11);
-                lornevia.imaging.volume.StackTransform _st = new lornevia.imaging.volume.StackTransform((lornevia.data.model.Context)this.factory(), this.clipping().series().host());
+                double[] bounds = (double[])(object)this.clipping().series().host().aspects(this.factory()).get(11);
+                lornevia.imaging.volume.StackTransform _st = new lornevia.imaging.volume.StackTransform(this.factory(), this.clipping().series().host());
                 this.bvQuality.setBoundingBox(new lornevia.toolkit.utility.Extents(new lornevia.toolkit.utility.Vector(_st.patientToStack(new lornevia.toolkit.utility.Vector(bounds[0], bounds[1], bounds[2]))), new lornevia.toolkit.utility.Vector(_st.patientToStack(new lornevia.toolkit.utility.Vector(bounds[3], bounds[4], bounds[5])))));
             }
         }
@@ -358,7 +358,7 @@ namespace lornevia.imaging.volume {
                 {
                     {
                         lornevia.toolkit.imaging.Segment3.InternalError internalError = (lornevia.toolkit.imaging.Segment3.InternalError)(object)error;
-                        if (((lornevia.toolkit.Proxy.Error)internalError).getMinor() == 203) {
+                        if (internalError.getMinor() == 203) {
                             fuzzyRegionGrowClip.raiseErrorEvent(ErrorDetailImpl.newNoValidSeedsError());
                             return true;
                         }
@@ -393,7 +393,7 @@ namespace lornevia.imaging.volume {
                 lornevia.imaging.volume.PixelRescale _pr = this.clipping().series().pixelRescale();
                 double[] values = null;
                 if (dataAttribute != null) {
-                    values = ((double[])((double[])((lornevia.data.model.DataAttribute)dataAttribute).toArray()));
+                    values = ((double[])((double[])dataAttribute.toArray()));
                 }
                 if (values != null && values.Length >= 4) {
                     profile = new lornevia.toolkit.utility.Profile(lornevia.toolkit.utility.Profile.ShapePolicy.Ramp, lornevia.toolkit.utility.Profile.BoundaryPolicy.Zero, values.Length / 2);
@@ -406,7 +406,7 @@ namespace lornevia.imaging.volume {
                     int[] mapRange = null;
                     dataAttribute = this.host().get(537350858);
                     if (dataAttribute != null) {
-                        mapRange = ((int[])((int[])((lornevia.data.model.DataAttribute)dataAttribute).toArray()));
+                        mapRange = ((int[])((int[])dataAttribute.toArray()));
                     }
                     // A map range is accepted only if it has exactly two values.
                     if (mapRange == null || mapRange.Length != 2) {
@@ -433,7 +433,7 @@ namespace lornevia.imaging.volume {
                 lornevia.data.model.DataAttribute dataAttribute = this.host().get(537350848);
                 double[] values = null;
                 if (dataAttribute != null) {
-                    values = ((double[])((double[])((lornevia.data.model.DataAttribute)dataAttribute).toArray()));
+                    values = ((double[])((double[])dataAttribute.toArray()));
                 }
                 if (values == null) {
                     if (this.segment.getSeeds().Length != 0) {
@@ -443,7 +443,7 @@ namespace lornevia.imaging.volume {
                 else {
                     int numberOfSeeds = values.Length / 3;
                     lornevia.toolkit.utility.Vector[] seeds = new lornevia.toolkit.utility.Vector[numberOfSeeds];
-                    lornevia.imaging.volume.StackTransform _st = new lornevia.imaging.volume.StackTransform((lornevia.data.model.Context)this.factory(), (this.clipping().series() == null) ? null : this.clipping().series().host());
+                    lornevia.imaging.volume.StackTransform _st = new lornevia.imaging.volume.StackTransform(this.factory(), (this.clipping().series() == null) ? null : this.clipping().series().host());
                     int index = 0;
                     for (; index < numberOfSeeds; ++index) {
                         seeds[index] = _st.patientToStack(new lornevia.toolkit.utility.Vector(values[index * 3], values[index * 3 + 1], values[index * 3 + 2]));
@@ -496,18 +496,18 @@ namespace lornevia.imaging.volume {
                 lornevia.data.model.DataAttribute dataAttribute = this.host().get(537350852);
                 double[] euclideanWeight = null;
                 if (dataAttribute != null) {
-                    euclideanWeight = ((double[])((double[])((lornevia.data.model.DataAttribute)dataAttribute).toArray()));
+                    euclideanWeight = ((double[])((double[])dataAttribute.toArray()));
                 }
                 // A weight that is missing or does not have exactly three components falls back to
                 // the default zero weight.
                 if (euclideanWeight == null || euclideanWeight.Length != 3) {
                     euclideanWeight = this.defaultEuclideanWeight;
                 }
-                lornevia.imaging.volume.StackTransform _st = new lornevia.imaging.volume.StackTransform((lornevia.data.model.Context)this.factory(), (this.clipping().series() == null) ? null : this.clipping().series().host());
+                lornevia.imaging.volume.StackTransform _st = new lornevia.imaging.volume.StackTransform(this.factory(), (this.clipping().series() == null) ? null : this.clipping().series().host());
                 // The weight is given per patient axis. It is rotated and scaled into stack axes
                 // with the same transform that is used for the seeds.
                 lornevia.toolkit.utility.Vector ew = lornevia.toolkit.utility.Vector.multiply(_st.patientToStackMatrix(), new lornevia.toolkit.utility.Vector(euclideanWeight[0], euclideanWeight[1], euclideanWeight[2]));
-                if (!((lornevia.toolkit.utility.Vector)this.segment.getEuclideanWeight()).equals(ew)) {
+                if (!this.segment.getEuclideanWeight().equals(ew)) {
                     this.newOutputExpected = true;
                     this.segment.setEuclideanWeight(ew);
                 }
@@ -582,7 +582,7 @@ namespace lornevia.imaging.volume {
         private void setDilateControlValues() {
             if (this.dilateControl != null) {
                 double dilateVoxels = this.host().getDoubleAt(537350856, 0, 8.0);
-                lornevia.imaging.volume.StackTransform _st = new lornevia.imaging.volume.StackTransform((lornevia.data.model.Context)this.factory(), (this.clipping().series() == null) ? null : this.clipping().series().host());
+                lornevia.imaging.volume.StackTransform _st = new lornevia.imaging.volume.StackTransform(this.factory(), (this.clipping().series() == null) ? null : this.clipping().series().host());
                 dilateVoxels /= _st.stackPixelSize()[0];
                 if (dilateVoxels < 1.0) {
                     this.dilate.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
@@ -592,7 +592,7 @@ namespace lornevia.imaging.volume {
                     lornevia.toolkit.utility.Extents box = new lornevia.toolkit.utility.Extents(new lornevia.toolkit.utility.Vector(-dilateVoxels / 2.0, -dilateVoxels / 2.0, -dilateVoxels / 2.0), new lornevia.toolkit.utility.Vector(dilateVoxels / 2.0 + 1.0, dilateVoxels / 2.0 + 1.0, dilateVoxels / 2.0 + 1.0));
                     // The box is set only when it differs, so an unchanged magnitude does not
                     // trigger a new dilation.
-                    if (!((lornevia.toolkit.utility.Extents)this.dilateControl.getBoundingBox()).equals(box)) {
+                    if (!this.dilateControl.getBoundingBox().equals(box)) {
                         this.newOutputExpected = true;
                         this.dilateControl.setBoundingBox(box);
                     }
@@ -606,10 +606,10 @@ namespace lornevia.imaging.volume {
         /// queues its compute requests through the same booth.
         /// </summary>
         private lornevia.util.TicketVendor venue() {
-            if (!((lornevia.toolkit.Connection)this.connection()).getAssociation().containsKey(COMPUTE_TICKET_BOOTH)) {
-                ((lornevia.toolkit.Connection)this.connection()).getAssociation().put(COMPUTE_TICKET_BOOTH, new lornevia.util.TicketBooth());
+            if (!this.connection().getAssociation().containsKey(COMPUTE_TICKET_BOOTH)) {
+                this.connection().getAssociation().put(COMPUTE_TICKET_BOOTH, new lornevia.util.TicketBooth());
             }
-            lornevia.util.TicketVendor ticketBooth = (lornevia.util.TicketVendor)((lornevia.toolkit.Connection)this.connection()).getAssociation().get(COMPUTE_TICKET_BOOTH);
+            lornevia.util.TicketVendor ticketBooth = (lornevia.util.TicketVendor)this.connection().getAssociation().get(COMPUTE_TICKET_BOOTH);
             return ticketBooth;
         }
         
@@ -646,7 +646,7 @@ namespace lornevia.imaging.volume {
             this.segment.addFinishListener(new FuzzyRegionGrowClip.Listener2(this));
             fuzzyRegionGrowClip.setSegmentValues();
             if (this.clipping().series() != null && this.clipping().series().stack() != null) {
-                this.segment.setSliceStack((lornevia.toolkit.imaging.Topology.StackExporter)this.clipping().series().stack());
+                this.segment.setSliceStack(this.clipping().series().stack());
             }
             this.segment.setPixelValueTransformer(((lornevia.toolkit.imaging.Topology.PixelTableExporter)(object)this.opacity));
             this.thresholdControl = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());

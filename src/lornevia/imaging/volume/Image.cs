@@ -152,7 +152,7 @@ namespace lornevia.imaging.volume
                     interposer = Interposer.newInstance(connection());
                 }
                 // The cast to the exporter type picks the setInput overload for a null argument.
-                raster().setInput((Topology.RasterExporter) null);
+                raster().setInput(null);
                 interposer.capture(onRasCaptured, null, input, raster());
                 return;
             }
@@ -592,7 +592,7 @@ namespace lornevia.imaging.volume
                 {
                     if(owner.currentGeometry != null)
                     {
-                        owner.currentGeometry.removeParent((ImagingAspect) owner);
+                        owner.currentGeometry.removeParent(owner);
                         owner.currentGeometry.dispatcher().removeListener("volume:Geometry", owner.dispatcher().listenerHub);
                     }
 
@@ -600,7 +600,7 @@ namespace lornevia.imaging.volume
 
                     if(owner.currentGeometry != null)
                     {
-                        owner.currentGeometry.addParent((ImagingAspect) owner);
+                        owner.currentGeometry.addParent(owner);
                         owner.currentGeometry.dispatcher().addListener("volume:Geometry", owner.dispatcher().listenerHub);
                         // Replays the new geometry's sensors so orientation and raster listeners
                         // pick up its current values.
@@ -797,14 +797,14 @@ namespace lornevia.imaging.volume
             public virtual void added(AspectList sender, ContextAspect aspect)
             {
                 Series series = (Series) aspect;
-                series.addParent((ImagingAspect) owner);
+                series.addParent(owner);
                 series.dispatcher().addListener("volume:Series", owner.dispatcher().listenerHub);
             }
 
             public virtual void removed(AspectList sender, ContextAspect aspect)
             {
                 Series series = (Series) aspect;
-                series.removeParent((ImagingAspect) owner);
+                series.removeParent(owner);
                 series.dispatcher().removeListener("volume:Series", owner.dispatcher().listenerHub);
             }
 
@@ -826,7 +826,7 @@ namespace lornevia.imaging.volume
             public virtual void added(AspectList sender, ContextAspect aspect)
             {
                 Volume volume = (Volume) aspect;
-                volume.addParent((ImagingAspect) owner);
+                volume.addParent(owner);
                 volume.dispatcher().addListener("volume:Volume", owner.dispatcher().listenerHub);
                 // A volume joins the rendered list only when its series is already present;
                 // associateSeries adds it later otherwise.
@@ -840,7 +840,7 @@ namespace lornevia.imaging.volume
             public virtual void removed(AspectList sender, ContextAspect aspect)
             {
                 Volume volume = (Volume) aspect;
-                volume.removeParent((ImagingAspect) owner);
+                volume.removeParent(owner);
                 volume.dispatcher().removeListener("volume:Volume", owner.dispatcher().listenerHub);
                 volume.setSeries(null);
                 if(owner.renderedVolumeList().contains(volume))

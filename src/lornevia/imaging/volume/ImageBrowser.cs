@@ -154,7 +154,7 @@ namespace lornevia.imaging.volume
 				// The sentry is pointed at the same image, so model changes are watched for the
 				// newly activated data.
 				enclosingInstance.setDataSource(site.image);
-				enclosingInstance.sentry.setDataSet((DataSet) site.image);
+				enclosingInstance.sentry.setDataSet(site.image);
                 Object cookie = null;
 				return cookie;
 			}
@@ -212,7 +212,7 @@ namespace lornevia.imaging.volume
 
                 // The image plus the three volume levels make up the domain whose changes the
                 // sentry reports.
-                if (((System.String)candidate.name()).Equals(lornevia.data.dicom.Dicom.Image) || ((System.String)candidate.name()).Equals("volume:Render3D") || ((System.String)candidate.name()).Equals("volume:Volume") || ((System.String)candidate.name()).Equals("volume:Classification"))
+                if (candidate.name().Equals(lornevia.data.dicom.Dicom.Image) || candidate.name().Equals("volume:Render3D") || candidate.name().Equals("volume:Volume") || candidate.name().Equals("volume:Classification"))
                     result = true;
                 else
                     result = false;

@@ -36,7 +36,7 @@ public abstract class ImagingAspect3D : ImagingAspect
         if (!disposed)
         {
             disposed = true;
-            ImagingAspect.remove(host(), (ContextAspect)this);
+            ImagingAspect.remove(host(), this);
         }
     }
 
@@ -78,7 +78,7 @@ public abstract class ImagingAspect3D : ImagingAspect
         {
             // Each child is detached before its own unbind, so its parent check sees this aspect
             // gone and the teardown can cascade downward.
-            children[i].removeParent((ImagingAspect)this);
+            children[i].removeParent(this);
             children[i].unbind();
         }
         dispose();

@@ -43,7 +43,7 @@ public class Light : ImagingAspect3D
 
     [JavaFlags(0)]
     public Light(DataSet host, VolumeContext factory)
-    : base(host, (ContextAspectFactory)factory)
+    : base(host, factory)
     {
         disposed = false;
         eventDispatcher = null;

@@ -22,7 +22,7 @@ public abstract class MeasurableAspect : ImagingAspect3D, Measurable3D
 
     [JavaFlags(4)]
     public MeasurableAspect(DataSet host, MeasurableVolumeContext factory)
-    : base(host, (ContextAspectFactory)factory)
+    : base(host, factory)
     {
     }
 
@@ -63,12 +63,12 @@ public abstract class MeasurableAspect : ImagingAspect3D, Measurable3D
             {
                 // The old child loses this parent before its unbind, so that unbind can dispose it
                 // once it has no other parent.
-                oldChild.removeParent((ImagingAspect)this);
-                ((ImagingAspect3D)oldChild).unbind();
+                oldChild.removeParent(this);
+                oldChild.unbind();
             }
             if (newChild != null)
             {
-                newChild.addParent((ImagingAspect)this);
+                newChild.addParent(this);
             }
         }
 
@@ -78,7 +78,7 @@ public abstract class MeasurableAspect : ImagingAspect3D, Measurable3D
     [JavaFlags(0)]
     public override Series series()
     {
-        ImagingAspect3D i5d = (ImagingAspect3D)ImagingAspect.seek(host(), (ContextAspectFactory)renderContext());
+        ImagingAspect3D i5d = (ImagingAspect3D)ImagingAspect.seek(host(), renderContext());
 
         if (i5d != null)
             return i5d.series();

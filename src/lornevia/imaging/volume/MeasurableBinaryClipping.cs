@@ -64,7 +64,7 @@ public class MeasurableBinaryClipping : MeasurableAspect
             base.dispose();
             // The source is detached before the reference is dropped, so the toolkit volume no
             // longer points at the upstream mask.
-            bv.setSource((BinaryVolumeExporter)null);
+            bv.setSource(null);
             bv = null;
             eventDispatcher.clear();
             eventDispatcher.removeSentry(sentry());
@@ -84,7 +84,7 @@ public class MeasurableBinaryClipping : MeasurableAspect
             eventDispatcher = new Dispatcher(factory());
             eventDispatcher.addSentry(sentry());
             // Changes are watched under the host's own name, not under a fixed aspect name.
-            eventDispatcher.addListener(((DataEntity)this.host()).name(), 2, updateBinaryVolume);
+            eventDispatcher.addListener(this.host().name(), 2, updateBinaryVolume);
         }
     }
 

@@ -75,7 +75,7 @@ public class MeasurableBoxClipping : MeasurableAspect
             // registered on its dispatcher.
             Clipping c = (Clipping)ImagingAspect.seek(
                                        host(),
-                                       (ContextAspectFactory)renderContext()
+                                       renderContext()
                                    );
 
             if (c != null)
@@ -105,7 +105,7 @@ public class MeasurableBoxClipping : MeasurableAspect
             // Series events reach this aspect only through the Clipping aspect on the same host.
             Clipping c = (Clipping)ImagingAspect.seek(
                                        host(),
-                                       (ContextAspectFactory)renderContext()
+                                       renderContext()
                                    );
 
             // If the host has no Clipping aspect, only changes to the box itself trigger updates.
@@ -234,7 +234,7 @@ public class MeasurableBoxClipping : MeasurableAspect
                                enclosingInstance.renderContext(),
                                Renderer3D.series(
                                    enclosingInstance.host(),
-                                   ((ContextAspectFactory)enclosingInstance.renderContext())
+                                   enclosingInstance.renderContext()
                                )
                            );
             // Both corners are converted into stack coordinates before the extents are built,

@@ -112,7 +112,7 @@ namespace lornevia.imaging.volume
 			{
 				// The image is found through the volume's first parent, and with no parent the
 				// image link is cleared.
-				Volume volume = (Volume) ImagingAspect.seek(owner.host(), (ContextAspectFactory) owner.renderContext());
+				Volume volume = (Volume) ImagingAspect.seek(owner.host(), owner.renderContext());
 				if (volume != null && volume.getParents().Length > 0)
 				{
 					MeasurableImage i = (MeasurableImage)owner.factory().bind(volume.getParents()[0].host());

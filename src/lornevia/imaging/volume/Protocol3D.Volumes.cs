@@ -46,7 +46,7 @@ namespace lornevia.imaging.volume
 		java.util.ArrayList list = new java.util.ArrayList();
 		for (int i = 0; i < volumes.Length; i++)
 		{
-			string name = ((DataSet)volumes[i]).getStringAt(NAME_TAG, 0, (string)null);
+			string name = ((DataSet)volumes[i]).getStringAt(NAME_TAG, 0, null);
 			if (paramArrayOfString == null || java.util.Arrays.asList(paramArrayOfString).contains(name))
 			{
 				list.add(volumes[i]);

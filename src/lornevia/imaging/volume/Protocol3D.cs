@@ -111,12 +111,12 @@ namespace lornevia.imaging.volume
 			{
 				return;
 			}
-			DataSet localDataSet1 = (DataSet)arrayOfDataNode[0];
+			DataSet localDataSet1 = arrayOfDataNode[0];
 			if (localDataSet1 == null)
 			{
 				return;
 			}
-			DataSet localDataSet2 = (DataSet)arrayOfDataNode[1];
+			DataSet localDataSet2 = arrayOfDataNode[1];
 			if (localDataSet2 == null)
 			{
 				return;
@@ -142,12 +142,12 @@ namespace lornevia.imaging.volume
 		{
 			return null;
 		}
-		DataSet localDataSet1 = model.getDataSetAt(1074221088, 0, (DataSet)null);
+		DataSet localDataSet1 = model.getDataSetAt(1074221088, 0, null);
 		if (localDataSet1 == null)
 		{
 			return null;
 		}
-		string str = localDataSet1.getStringAt(1074221066, 0, (string)null);
+		string str = localDataSet1.getStringAt(1074221066, 0, null);
 		if (str == null)
 		{
 			return null;
@@ -235,7 +235,7 @@ namespace lornevia.imaging.volume
 		{
 			DataAttribute localDataAttribute = paramDataSet2.get(2634000);
 			int i = paramDataSet2.sizeOf(2634000);
-			arrayOfDataSet = (DataSet[])localDataAttribute.toArray((object[])new DataSet[i]);
+			arrayOfDataSet = (DataSet[])localDataAttribute.toArray(new DataSet[i]);
 		}
 		if ((arrayOfDataSet != null) && (arrayOfDataSet.Length > 0) && (paramDataSet1.contains(2625616)) && (paramDataSet1.contains(2625617)))
 		{

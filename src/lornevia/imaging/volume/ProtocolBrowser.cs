@@ -88,7 +88,7 @@ namespace lornevia.imaging.volume
             // The model sentry accepts every data set, so changes anywhere in the model reach
             // onModelChanged.
             model = new DataDomainSentry(new ModelQualifier(this));
-            ((DataSentry) model).addListener(new ModelChangeListener(this));
+            model.addListener(new ModelChangeListener(this));
         }
 
         private void  onModelChanged(DataSet dataSet, StateChangeEvent changeEvent)
@@ -158,15 +158,15 @@ namespace lornevia.imaging.volume
             
             if (currentModel != null)
             {
-                ((DataSentry) model).setDataSet(null);
+                model.setDataSet(null);
             }
             
             if (inputModel != null)
             {
-                ((DataSentry) model).setDataSet(complete(inputModel));
+                model.setDataSet(complete(inputModel));
                 // Each property is read with the first match; the code expects select to return at
                 // least one entry, and only a null entry is skipped.
-                DataSet originProp = (DataSet)((DataEntity)getModel()).select(".//config:Property[config:name='#origin'][1]")[0];
+                DataSet originProp = (DataSet)getModel().select(".//config:Property[config:name='#origin'][1]")[0];
                 if (originProp != null)
                 {
                     int x = originProp.getIntAt(ORIGIN_TAG, 0);
@@ -174,7 +174,7 @@ namespace lornevia.imaging.volume
                     setTreeLocation(x, y);
                 }
                 
-                originProp = (DataSet)((DataEntity)getModel()).select(".//config:Property[config:name='#size'][1]")[0];
+                originProp = (DataSet)getModel().select(".//config:Property[config:name='#size'][1]")[0];
                 if (originProp != null)
                 {
                     int w = originProp.getIntAt(ORIGIN_TAG, 0);
@@ -182,7 +182,7 @@ namespace lornevia.imaging.volume
                     setTreeSize(w, h);
                 }
 
-                originProp = (DataSet)((DataEntity)getModel()).select(".//config:Property[config:name='#modality'][1]")[0];
+                originProp = (DataSet)getModel().select(".//config:Property[config:name='#modality'][1]")[0];
                 if (originProp != null)
                 {
                     // The modality is only stored here; the data source is set when the protocol
@@ -190,7 +190,7 @@ namespace lornevia.imaging.volume
                     strModality = originProp.getStringAt(VALUE_TAG, 0, null); 
                 }
 
-                originProp = (DataSet)((DataEntity)getModel()).select(".//config:Property[config:name='#authoring'][1]")[0];
+                originProp = (DataSet)getModel().select(".//config:Property[config:name='#authoring'][1]")[0];
                 if (originProp != null)
                 {
                     System.String authoringValue = originProp.getStringAt(VALUE_TAG, 0, null);
@@ -412,7 +412,7 @@ namespace lornevia.imaging.volume
         public virtual void  setAuthorMode(bool mode)
         {
             System.String value = mode ? "Y" : "N";
-            DataSet set = (DataSet) ((DataEntity) getModel()).select(".//config:Property[config:name='#authoring'][1]")[0];
+            DataSet set = (DataSet) getModel().select(".//config:Property[config:name='#authoring'][1]")[0];
             if (set != null)
             {
                 set.set(VALUE_TAG, value);

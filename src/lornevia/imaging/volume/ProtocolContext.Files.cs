@@ -127,7 +127,7 @@ namespace lornevia.imaging.volume
 		public static DataSet volumeToSave(DataSet image, string volName) {
 			DataEntity[] volumes = image.select(".//volume:Volume");
 			for(int i = 0; i < volumes.Length; i++) {
-				if(volName == null || volName.Equals(((DataSet)volumes[i]).getStringAt(1074221056, 0, (string)null))) {
+				if(volName == null || volName.Equals(((DataSet)volumes[i]).getStringAt(1074221056, 0, null))) {
 					return (DataSet)volumes[i];
 				}
 			}

@@ -11,7 +11,7 @@ using Logger = lornevia.util.Logger;
 namespace lornevia.imaging.volume
 {
 	public partial class ProtocolContext : Actor, Attachable {
-		public ProtocolContext() : this((java.io.Reader)null){}
+		public ProtocolContext() : this(null){}
 		private DataDomainSentry model;
 		private string protocolPath;
 		private static DataCluster protocolCluster;
@@ -192,12 +192,12 @@ namespace lornevia.imaging.volume
 			if(current == inputModel) {
 			} else {
 				if(current != null) {
-					this.model.setDataSet((DataSet)null);
+					this.model.setDataSet(null);
 				}
 				if(inputModel != null) {
 					// The incoming set is completed against the shared template first, so the
 					// property selects below find the expected structure.
-					this.model.setDataSet(self.complete((DataSet)inputModel));
+					this.model.setDataSet(self.complete(inputModel));
 					DataSet property = (DataSet)this.getModel().select(".//config:Property[config:name='#protocolPath'][1]")[0];
 					if(property != null) {
 						// An empty string default means a property with no value still calls
@@ -307,7 +307,7 @@ namespace lornevia.imaging.volume
 			// The cluster change is raised before the cached view is touched. An image whose
 			// modality has no cached view only changes the cluster.
 			ProtocolContext.protocolCluster.raiseChangeEvent();
-			string modality = ((DataSet)image).getStringAt(524384, 0, (string)null);
+			string modality = image.getStringAt(524384, 0, null);
 			DataSet view = (DataSet)this.viewMap.get(modality);
 			if(view != null) {
 				int i = 0;
@@ -317,9 +317,9 @@ namespace lornevia.imaging.volume
 					i = view.sizeOf(imageNodeSequence);
 				}
 				if(add) {
-					view.setAt(imageNodeSequence, i, (DataSet)image);
+					view.setAt(imageNodeSequence, i, image);
 				} else {
-					view.remove(imageNodeSequence, (DataSet)image);
+					view.remove(imageNodeSequence, image);
 				}
 			}
 		}
@@ -341,23 +341,23 @@ namespace lornevia.imaging.volume
 			// stay distinct.
 			string uuid = ((UIDGenerator)ContextBroker.bindToObject("#UIDGenerator")).getNextUID();
 			DataNode result = new DataNode(ContextBroker.infospace().getDataSetDefinition(Dicom.Image));
-			((DataSet)result).beginUpdate();
-			((DataSet)result).set(1074221056, "new protocol");
-			((DataSet)result).set(524384, strModality);
-			((DataSet)result).set(524312, uuid);
-			((DataSet)result).endUpdate();
+			result.beginUpdate();
+			result.set(1074221056, "new protocol");
+			result.set(524384, strModality);
+			result.set(524312, uuid);
+			result.endUpdate();
 			// The image is attached to the cluster root before reconfigure, so the cluster change
 			// event covers it.
 			result.setParent(ProtocolContext.protocolCluster.getRoot());
 			DataSet r3d = ContextBroker.infospace().createDataSet("volume:Render3D");
 			if(r3d != null) {
-				((DataSet)result).setAt(537350401, 0, (DataSet)r3d);
+				result.setAt(537350401, 0, r3d);
 				DataSet volume = ContextBroker.infospace().createDataSet("volume:Volume");
 				if(volume != null) {
 					// The volume takes the configured default DRC, which stays null until a
 					// #defaultDRC property has been seen.
-					volume.set(537350752, (int[])self.defaultDRC);
-					r3d.setAt(537350403, 0, (DataSet)volume);
+					volume.set(537350752, self.defaultDRC);
+					r3d.setAt(537350403, 0, volume);
 				}
 			}
 			if(createTissue) {
@@ -406,7 +406,7 @@ namespace lornevia.imaging.volume
 				// Both DRC and tissue attributes must be present; otherwise the protocol volume
 				// keeps its defaults.
 				if(drcAttribute != null && tissueAttribute != null) {
-					DataSet volume = (DataSet)((DataEntity)protocol).select(".//volume:Volume[1]")[0];
+					DataSet volume = (DataSet)protocol.select(".//volume:Volume[1]")[0];
 					if(volume != null) {
 						volume.set((DataAttribute)drcAttribute.copy());
 						// Tissues are copied and three tags are stripped from each copy, so the
@@ -420,7 +420,7 @@ namespace lornevia.imaging.volume
 								dataSet2.remove(537350790);
 							}
 						}
-						volume.set((DataAttribute)sequenceAttribute);
+						volume.set(sequenceAttribute);
 					}
 				}
 			}
@@ -430,12 +430,12 @@ namespace lornevia.imaging.volume
 			if(image != null) {
 				// Detaching first removes the image from the cluster tree before its view entry is
 				// dropped.
-				image.setParent((DataNode)null);
+				image.setParent(null);
 				self.reconfigure(image, false);
 			}
 		}
 		public virtual void removeClassification(DataSet image, DataSet tissue) {
-			DataSet volume = (DataSet)((DataEntity)image).select(".//volume:Volume[1]")[0];
+			DataSet volume = (DataSet)image.select(".//volume:Volume[1]")[0];
 			if(volume != null) {
 				volume.remove(537350757, tissue);
 			}
@@ -505,7 +505,7 @@ namespace lornevia.imaging.volume
 			private ProtocolContext owner;
 			public virtual bool belongs(DataSet candidate, DataSet parent) {
 				bool val;
-				if(((DataEntity)candidate).name().Equals(ProtocolContext.viewNodeType) || ((DataEntity)candidate).name().Equals(Dicom.Image) || ((DataEntity)candidate).name().Equals("volume:Render3D") || ((DataEntity)candidate).name().Equals("volume:Volume") || ((DataEntity)candidate).name().Equals("volume:Classification")) {
+				if(candidate.name().Equals(ProtocolContext.viewNodeType) || candidate.name().Equals(Dicom.Image) || candidate.name().Equals("volume:Render3D") || candidate.name().Equals("volume:Volume") || candidate.name().Equals("volume:Classification")) {
 					val = true;
 				} else {
 					val = false;

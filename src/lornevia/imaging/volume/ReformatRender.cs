@@ -63,11 +63,11 @@ public class ReformatRender : RenderEngine
         }
         else
         {
-            ((Proxy) this.rf).addErrorHandler(this.handler);
+            this.rf.addErrorHandler(this.handler);
             this.rf.setOrientation(Reformat.OrientationPolicy.@Patient);
-            this.rf.setCutSurface((Topology.CutSurfaceExporter) this.cs);
+            this.rf.setCutSurface(this.cs);
             // The raster takes its input from the reformat, which samples along the cut surface.
-            this.raster().setInput((Topology.RasterExporter) this.rf);
+            this.raster().setInput(this.rf);
             this.rf.addSizeChangedListener(this.onReformatSizeChanged);
             // Both registrations are grouped in one host update, so listeners see them as a single
             // change.
@@ -111,14 +111,14 @@ public class ReformatRender : RenderEngine
                 // changed it.
                 this.host().@set(524296, Image.defaultImageType);
                 this.rf.removeSizeChangedListener(this.onReformatSizeChanged);
-                this.cs.setTransformer((Topology.Transform3Exporter) null);
-                this.rf.setCutSurface((Topology.CutSurfaceExporter) null);
-                this.rf.setSlicestack((Topology.StackExporter) null);
+                this.cs.setTransformer(null);
+                this.rf.setCutSurface(null);
+                this.rf.setSlicestack(null);
                 // The raster input is detached only if it still points at this reformat, so an
                 // input set by someone else is left in place.
                 if (((this.raster() != null) && (this.raster().getInput() == this.rf)))
                 {
-                    this.raster().setInput((Topology.RasterExporter) null);
+                    this.raster().setInput(null);
                 }
                 this.rf = null;
                 this.cs = null;
@@ -307,7 +307,7 @@ public class ReformatRender : RenderEngine
         {
             activeSeries = ((Volume) this.volumeList().@get(0)).series();
         }
-        this.rf.setSlicestack((Topology.StackExporter) ((activeSeries == null) ? ((Topology.StackExporter) null) : ((Topology.StackExporter) activeSeries.stack())));
+        this.rf.setSlicestack((Topology.StackExporter) ((activeSeries == null) ? null : activeSeries.stack()));
     }
 
     [JavaFlags(4)]
@@ -491,7 +491,7 @@ public class ReformatRender : RenderEngine
                 // tx3 object in place.
                 if ((this.owner.cs.getTransformer() == null))
                 {
-                    this.owner.cs.setTransformer((Topology.Transform3Exporter) this.owner.tx3);
+                    this.owner.cs.setTransformer(this.owner.tx3);
                 }
             }
         }
@@ -996,7 +996,7 @@ public class ReformatRender : RenderEngine
                 // Series entry 11 is read as two patient points, six values in all. They are
                 // converted to stack space and checked.
                 double[] scales = (double[]) activeSeries.@get(11);
-                StackTransform st = new StackTransform((Context) this.owner.factory(), activeSeries.host());
+                StackTransform st = new StackTransform(this.owner.factory(), activeSeries.host());
                 Vector vector = st.patientToStack(new Vector(scales[0], scales[1], scales[2]));
                 Vector vector2 = st.patientToStack(new Vector(scales[3], scales[4], scales[5]));
                 // The error is logged when the two points share the same stack z, or when any

@@ -1846,7 +1846,7 @@ namespace lornevia.imaging.volume
 							// recalculated from the image's series.
 							case 2621697:
 								ActiveImageSentry aiSentry = (ActiveImageSentry) source;
-								renderer.scaleGLTrafos(((DataView) aiSentry.pin.wire()), ((DataNode) ((DataSentry) aiSentry).getDataSet()));
+								renderer.scaleGLTrafos(((DataView) aiSentry.pin.wire()), ((DataNode) aiSentry.getDataSet()));
 								break;
 							
 							// When a series instance changes, its pin name changes too. A full
@@ -1874,7 +1874,7 @@ namespace lornevia.imaging.volume
 								// presentation. A missing aspect map writes null.
 								case - 2:  // for the backgroundColor property of the Image
 									ActiveImageSentry sentry = (ActiveImageSentry) source;
-									DataNode node = (DataNode) ((DataSentry) sentry).getDataSet();
+									DataNode node = (DataNode) sentry.getDataSet();
 									string des = (node.aspects(renderer.contextFactory) == null)?null:(string) node.aspects(renderer.contextFactory).get(- 2);
 									((DataSet) ((DataView) sentry.pin.wire()).presentation(node)).setAt(537350293, 0, des);
 									break;

@@ -97,11 +97,11 @@ namespace lornevia.imaging.volume{
 				{
 					// A null expected value matches only nodes whose attribute is also absent or
 					// null, since Equals cannot be called on null.
-					result_6 = (((System.Object)((lornevia.data.model.DataSet)node).getAt(tag, 0, value))).Equals(value);
+					result_6 = (((System.Object)node.getAt(tag, 0, value))).Equals(value);
 				}
 				else
 				{
-					result_6 = ((((System.Object)((lornevia.data.model.DataSet)node).getAt(tag, 0, value)) == value)?true:false);
+					result_6 = ((((System.Object)node.getAt(tag, 0, value)) == value)?true:false);
 				}
 				return result_6;
 			}
@@ -130,7 +130,7 @@ namespace lornevia.imaging.volume{
 
 			public virtual void connected(lornevia.core.Pin pin)
 			{
-				lornevia.data.DataViewlet dv = ((lornevia.data.DataViewlet)((lornevia.core.Pin)pin).wire());
+				lornevia.data.DataViewlet dv = ((lornevia.data.DataViewlet)pin.wire());
 				if (dv == null)
 				{
 					// A connection without a wired view is handled like a disconnection.
@@ -182,7 +182,7 @@ namespace lornevia.imaging.volume{
 
 			public virtual void connected(lornevia.core.Pin pin)
 			{
-				lornevia.data.model.DataSet model = ((lornevia.data.model.DataSet)((lornevia.core.Pin)pin).wire());
+				lornevia.data.model.DataSet model = ((lornevia.data.model.DataSet)pin.wire());
 				if (model == null)
 				{
 					this.disconnected(pin);
@@ -237,14 +237,14 @@ namespace lornevia.imaging.volume{
 
 			public virtual void connected(lornevia.core.Pin pin)
 			{
-				lornevia.data.DataSource source = ((lornevia.data.DataSource)((lornevia.core.Pin)pin).wire());
+				lornevia.data.DataSource source = ((lornevia.data.DataSource)pin.wire());
 				if (source == null)
 				{
 					this.disconnected(pin);
 				}
 				else
 				{
-					((lornevia.data.DataSource)this.outer.dataView2D).beginUpdate();
+					this.outer.dataView2D.beginUpdate();
 					try
 					{
 						this.outer.dataView2D.port("#DataScopePort").clear();
@@ -452,9 +452,9 @@ namespace lornevia.imaging.volume{
 			this.port("#ImagesPort").addListener(this.imagesPortSink);
 			// The sentry is created after the ports get their listeners; listeners added last
 			// receive changes from both model and input.
-			this.modelSentry = new lornevia.data.model.DataDomainSentry((lornevia.data.model.DataDomainSentry.Qualifier)new ModelQualifier(this));
-			((lornevia.data.model.DataSentry)this.modelSentry).addListener(this.modelChanged);
-			((lornevia.data.DataSource)this.dataView2D).addListener(this.inputChanged);
+			this.modelSentry = new lornevia.data.model.DataDomainSentry(new ModelQualifier(this));
+			this.modelSentry.addListener(this.modelChanged);
+			this.dataView2D.addListener(this.inputChanged);
 		}
 
 		public virtual lornevia.data.model.Context context()
@@ -464,7 +464,7 @@ namespace lornevia.imaging.volume{
 
 		public virtual lornevia.data.model.DataSet getModel()
 		{
-			return ((lornevia.data.model.DataSentry)this.modelSentry).getDataSet();
+			return this.modelSentry.getDataSet();
 		}
 
 		public virtual void setModel(lornevia.data.model.DataSet model)
@@ -512,11 +512,11 @@ namespace lornevia.imaging.volume{
 				element.set(1074221088, (System.Object)activation);
 				for (System.Int32 i = interval[0]; i < interval[1]; i++)
 				{
-					lornevia.data.DataScope scope = new lornevia.data.DataScope((lornevia.data.DataSource)this.dataView2D);
+					lornevia.data.DataScope scope = new lornevia.data.DataScope(this.dataView2D);
 					// Each time step is identified by the value of the fourth-dimension tag on the
 					// first image of its row; the matcher then keeps only images carrying that
 					// same value.
-					System.Object dimensionValue = ((lornevia.data.model.DataSet)this.dataView2D.image(new lornevia.data.DataPoint(i, 0))).getAt(this.fourthDimensionTag, 0, (System.Object)null);
+					System.Object dimensionValue = this.dataView2D.image(new lornevia.data.DataPoint(i, 0)).getAt(this.fourthDimensionTag, 0, (System.Object)null);
 					scope.port("#MatcherPort").connect((System.Object)new Matcher(this.fourthDimensionTag, dimensionValue));
 					// Renderer slots are numbered from zero even when the interval starts later,
 					// so the activation index and the array index agree with the output image
@@ -528,8 +528,8 @@ namespace lornevia.imaging.volume{
 					// is changed on every pass of the loop; without the copy all renderers would
 					// see the last index.
 					this.renderer3Ds[index].setModel((lornevia.data.model.DataSet)element.copy());
-					((lornevia.core.PortalImpl)this.renderer3Ds[index]).port("#InputPort").connect("0", (System.Object)new lornevia.data.DataViewActor((lornevia.data.DataSource)scope));
-					((lornevia.core.PortalImpl)this.renderer3Ds[index]).port("#RenderPort").connect("0", (System.Object)this.outputDV);
+					this.renderer3Ds[index].port("#InputPort").connect("0", (System.Object)new lornevia.data.DataViewActor(scope));
+					this.renderer3Ds[index].port("#RenderPort").connect("0", (System.Object)this.outputDV);
 				}
 			}
 			else
@@ -548,12 +548,12 @@ namespace lornevia.imaging.volume{
 				System.Int32[] interval = this.getFourthDimensionInterval();
 				for (System.Int32 i = interval[0]; i < interval[1]; i++)
 				{
-					lornevia.data.DataScope scope = new lornevia.data.DataScope((lornevia.data.DataSource)this.dataView2D);
-					System.Object dimensionValue = ((lornevia.data.model.DataSet)this.dataView2D.image(new lornevia.data.DataPoint(i, 0))).getAt(this.fourthDimensionTag, 0, (System.Object)null);
+					lornevia.data.DataScope scope = new lornevia.data.DataScope(this.dataView2D);
+					System.Object dimensionValue = this.dataView2D.image(new lornevia.data.DataPoint(i, 0)).getAt(this.fourthDimensionTag, 0, (System.Object)null);
 					scope.port("#MatcherPort").connect((System.Object)new Matcher(this.fourthDimensionTag, dimensionValue));
-					((lornevia.core.PortalImpl)this.renderer3Ds[0]).port("#InputPort").connect(java.lang.Integer.toString(i), (System.Object)new lornevia.data.DataViewActor((lornevia.data.DataSource)scope));
+					this.renderer3Ds[0].port("#InputPort").connect(java.lang.Integer.toString(i), (System.Object)new lornevia.data.DataViewActor(scope));
 				}
-				((lornevia.core.PortalImpl)this.renderer3Ds[0]).port("#RenderPort").connect("0", (System.Object)this.outputDV);
+				this.renderer3Ds[0].port("#RenderPort").connect("0", (System.Object)this.outputDV);
 			}
 		}
 
@@ -598,7 +598,7 @@ namespace lornevia.imaging.volume{
 				System.Int32[] interval = this.getFourthDimensionInterval();
 				for (System.Int32 i = interval[0]; i < interval[1]; i++)
 				{
-					System.Object dimensionValue = ((lornevia.data.model.DataSet)this.dataView2D.image(new lornevia.data.DataPoint(i, 0))).getAt(this.fourthDimensionTag, 0, (System.Object)null);
+					System.Object dimensionValue = this.dataView2D.image(new lornevia.data.DataPoint(i, 0)).getAt(this.fourthDimensionTag, 0, (System.Object)null);
 					this.outputDV.put(this.createOutputImage(this.fourthDimensionTag, dimensionValue, parent), this.createOutputPresentationState());
 				}
 			}
@@ -611,15 +611,15 @@ namespace lornevia.imaging.volume{
 			// When the template lacks this entry, an empty element is used instead.
 			template = template.getDataSetAt(1074221062, 0, lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
 			lornevia.data.model.DataNode image = (lornevia.data.model.DataNode)lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Image);
-			((lornevia.data.model.DataSet)image).complete(template);
-			lornevia.data.model.DataSet imageVolume = ((lornevia.data.model.DataSet)image).getDataSetAt(537350401, 0);
+			image.complete(template);
+			lornevia.data.model.DataSet imageVolume = image.getDataSetAt(537350401, 0);
 			lornevia.data.model.DataSet templateVolume = template.getDataSetAt(537350401, 0);
-			lornevia.data.model.DataSet volumeTemplate = templateVolume.getDataSetAt(537350403, 0, (lornevia.data.model.DataSet)null);
+			lornevia.data.model.DataSet volumeTemplate = templateVolume.getDataSetAt(537350403, 0, null);
 			if (volumeTemplate == null)
 			{
 				volumeTemplate = lornevia.core.ContextBroker.infospace().createDataSet("volume:Volume");
 			}
-			lornevia.data.model.DataSet seriesTemplate = templateVolume.getDataSetAt(537350400, 0, (lornevia.data.model.DataSet)null);
+			lornevia.data.model.DataSet seriesTemplate = templateVolume.getDataSetAt(537350400, 0, null);
 			if (seriesTemplate == null)
 			{
 				seriesTemplate = lornevia.core.ContextBroker.infospace().createDataSet("volume:Series");
@@ -631,28 +631,28 @@ namespace lornevia.imaging.volume{
 				// Existing volume and series entries from the template are kept and only
 				// relabelled; missing ones are copied from the per-entry templates, labelled with
 				// the input row number, not the zero-based index.
-				lornevia.data.model.DataSet volume = imageVolume.getDataSetAt(537350403, index, (lornevia.data.model.DataSet)null);
+				lornevia.data.model.DataSet volume = imageVolume.getDataSetAt(537350403, index, null);
 				if (volume == null)
 				{
 					volume = (lornevia.data.model.DataSet)volumeTemplate.copy();
 				}
 				volume.setAt(537350471, 0, (System.Object)java.lang.Integer.toString(i));
-				if (imageVolume.getDataSetAt(537350403, index, (lornevia.data.model.DataSet)null) == null)
+				if (imageVolume.getDataSetAt(537350403, index, null) == null)
 				{
 					imageVolume.setAt(537350403, index, (System.Object)volume);
 				}
-				lornevia.data.model.DataSet series = imageVolume.getDataSetAt(537350400, index, (lornevia.data.model.DataSet)null);
+				lornevia.data.model.DataSet series = imageVolume.getDataSetAt(537350400, index, null);
 				if (series == null)
 				{
 					series = (lornevia.data.model.DataSet)seriesTemplate.copy();
 				}
 				series.setAt(537350471, 0, (System.Object)java.lang.Integer.toString(i));
-				if (imageVolume.getDataSetAt(537350400, index, (lornevia.data.model.DataSet)null) == null)
+				if (imageVolume.getDataSetAt(537350400, index, null) == null)
 				{
 					imageVolume.setAt(537350400, index, (System.Object)series);
 				}
 			}
-			((lornevia.data.model.DataSet)image).set(524312, (System.Object)((lornevia.util.UIDGenerator)lornevia.core.ContextBroker.bindToObject("#UIDGenerator")).getNextUID());
+			image.set(524312, (System.Object)((lornevia.util.UIDGenerator)lornevia.core.ContextBroker.bindToObject("#UIDGenerator")).getNextUID());
 			image.setParent(parent);
 			return image;
 		}
@@ -663,7 +663,7 @@ namespace lornevia.imaging.volume{
 			lornevia.data.model.DataSet template = lornevia.util.ConfigHelper.getPropertyDataSet(this.getModel(), "#OutputImageTemplate");
 			template = template.getDataSetAt(1074221062, 0, lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
 			lornevia.data.model.DataNode image = (lornevia.data.model.DataNode)lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Image);
-			((lornevia.data.model.DataSet)image).complete(template);
+			image.complete(template);
 			lornevia.data.model.DataSet volume = template.getDataSetAt(537350401, 0);
 			lornevia.data.model.DataAttribute geometry = volume.get(537350402);
 			// A missing geometry is created and stored back into the template, so later images
@@ -674,7 +674,7 @@ namespace lornevia.imaging.volume{
 				geometry.setAt(0, (System.Object)lornevia.core.ContextBroker.infospace().createDataSet("volume:Geometry"));
 				volume.set(geometry);
 			}
-			((lornevia.data.model.DataSet)image).getDataSetAt(537350401, 0).set(geometry);
+			image.getDataSetAt(537350401, 0).set(geometry);
 			// Unless the volume type is "REFORMAT", rows and columns default to 256 when the
 			// template lacks them, and those defaults are written back into the template.
 			if (!com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(volume.getStringAt(537350473, 0, "VOLUME"), "REFORMAT"))
@@ -686,7 +686,7 @@ namespace lornevia.imaging.volume{
 					rows.setAt(0, (System.Object)new java.lang.Integer(256));
 					template.set(rows);
 				}
-				((lornevia.data.model.DataSet)image).set(rows);
+				image.set(rows);
 				lornevia.data.model.DataAttribute columns = template.get(2621457);
 				if (columns == null)
 				{
@@ -694,7 +694,7 @@ namespace lornevia.imaging.volume{
 					columns.setAt(0, (System.Object)new java.lang.Integer(256));
 					template.set(columns);
 				}
-				((lornevia.data.model.DataSet)image).set(columns);
+				image.set(columns);
 			}
 			lornevia.data.model.DataAttribute pixelSpacing = template.get(2621488);
 			if (pixelSpacing == null)
@@ -704,9 +704,9 @@ namespace lornevia.imaging.volume{
 				pixelSpacing.set((System.Object)new System.Double[] { 1d, 1d });
 				template.set(pixelSpacing);
 			}
-			((lornevia.data.model.DataSet)image).set(pixelSpacing);
-			((lornevia.data.model.DataSet)image).set(524312, (System.Object)((lornevia.util.UIDGenerator)lornevia.core.ContextBroker.bindToObject("#UIDGenerator")).getNextUID());
-			((lornevia.data.model.DataSet)image).set(fourthDimensionTag, fourthDimensionValue);
+			image.set(pixelSpacing);
+			image.set(524312, (System.Object)((lornevia.util.UIDGenerator)lornevia.core.ContextBroker.bindToObject("#UIDGenerator")).getNextUID());
+			image.set(fourthDimensionTag, fourthDimensionValue);
 			image.setParent(parent);
 			return image;
 		}
@@ -717,7 +717,7 @@ namespace lornevia.imaging.volume{
 			lornevia.data.model.DataSet template = lornevia.util.ConfigHelper.getPropertyDataSet(this.getModel(), "#OutputPresentationTemplate");
 			template = template.getDataSetAt(1074221062, 0, lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element));
 			lornevia.data.model.DataNode presentationState = (lornevia.data.model.DataNode)lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.PresentationState);
-			((lornevia.data.model.DataSet)presentationState).replace(template);
+			presentationState.replace(template);
 			return presentationState;
 		}
 
@@ -729,9 +729,9 @@ namespace lornevia.imaging.volume{
 				{
 					// Each renderer is emptied and unwired before being dropped so that it stops
 					// writing into the output view.
-					this.renderer3Ds[i].setModel((lornevia.data.model.DataSet)null);
-					((lornevia.core.PortalImpl)this.renderer3Ds[i]).port("#RenderPort").clear();
-					((lornevia.core.PortalImpl)this.renderer3Ds[i]).port("#InputPort").clear();
+					this.renderer3Ds[i].setModel(null);
+					this.renderer3Ds[i].port("#RenderPort").clear();
+					this.renderer3Ds[i].port("#InputPort").clear();
 					this.renderer3Ds[i] = null;
 				}
 				this.renderer3Ds = null;
@@ -746,7 +746,7 @@ namespace lornevia.imaging.volume{
 		{
 			// The first coordinate of the point selects the renderer; in fused mode only index 0
 			// exists.
-			this.renderer3Ds[p.get(0)].scaleGLTrafos((lornevia.data.DataView)this.outputDV, p);
+			this.renderer3Ds[p.get(0)].scaleGLTrafos(this.outputDV, p);
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]

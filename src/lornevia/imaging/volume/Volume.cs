@@ -55,7 +55,7 @@ namespace lornevia.imaging.volume
 		
 		public virtual void baseInit(DataSet host, VolumeContext factory)
 		{
-			classificationList = new AspectList("volume:Classification", (ContextAspectFactory)factory);
+			classificationList = new AspectList("volume:Classification", factory);
 			classificationList.addListener(classificationListSink);
 			this.initializeDispatcher();
 			// Fires every sensor once so listeners reflect the initial attribute state.
@@ -283,8 +283,8 @@ namespace lornevia.imaging.volume
 				classification.setSeries(owner.series());
 				// Each classification is appended at the end of both multiclassifiers, so its
 				// index is the current classifier count.
-				owner.agility().mclvol().addInput((lornevia.toolkit.imaging.Topology.ClassificationExporter)classification.agility(), owner.agility().mclvol().getClassifierCount());
-				owner.quality().mclvol().addInput((lornevia.toolkit.imaging.Topology.ClassificationExporter)classification.quality(), owner.quality().mclvol().getClassifierCount());
+				owner.agility().mclvol().addInput(classification.agility(), owner.agility().mclvol().getClassifierCount());
+				owner.quality().mclvol().addInput(classification.quality(), owner.quality().mclvol().getClassifierCount());
 				classification.dispatcher().addListener("volume:Classification", owner.dispatcher().listenerHub);
 			}
 
@@ -293,8 +293,8 @@ namespace lornevia.imaging.volume
 				Classification classification = (Classification)(object)aspect;
 				classification.removeParent(owner);
 				classification.setSeries(null);
-				owner.agility().mclvol().removeInput((lornevia.toolkit.imaging.Topology.ClassificationExporter)classification.agility());
-				owner.quality().mclvol().removeInput((lornevia.toolkit.imaging.Topology.ClassificationExporter)classification.quality());
+				owner.agility().mclvol().removeInput(classification.agility());
+				owner.quality().mclvol().removeInput(classification.quality());
 				classification.dispatcher().removeListener("volume:Classification", owner.dispatcher().listenerHub);
 			}
 

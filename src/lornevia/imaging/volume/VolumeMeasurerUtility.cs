@@ -329,7 +329,7 @@ public partial class VolumeMeasurerUtility : Context {
                     result = Raster.newInstance (imagingConnection);
                     // Every resampled slice takes its pixel input from the chosen source raster.
                     // Only the frame differs between an exact hit and a shifted slice.
-                    result.setInput ((Topology.RasterExporter) rasters [currentPosition]);
+                    result.setInput (rasters [currentPosition]);
 
                     Vector[] frame = (Vector[]) rasters[currentPosition].getFrame ().Clone ();
                     result.setFrame(frame[0], frame[1], frame[2]);
@@ -337,7 +337,7 @@ public partial class VolumeMeasurerUtility : Context {
                 else
                 {
                     result = Raster.newInstance (imagingConnection);
-                    result.setInput ((Topology.RasterExporter) rasters [currentPosition]);
+                    result.setInput (rasters [currentPosition]);
                     
                     Vector[] frame = (Vector[]) rasters[currentPosition].getFrame ().Clone ();
 
@@ -372,7 +372,7 @@ public partial class VolumeMeasurerUtility : Context {
         if (series != null && !series.name ().Equals ("volume:Series")) {
             throw new InvalidOperationException ("DataSet is not a series");
         }
-        double[] size = StackTransform.stackPixelSize (series, (Context) volumeContext);
+        double[] size = StackTransform.stackPixelSize (series, volumeContext);
         return size;
     }
 

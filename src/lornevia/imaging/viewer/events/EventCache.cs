@@ -97,7 +97,7 @@ namespace lornevia.imaging.viewer.events
 		/// </summary>
 		public static void  releaseEvent(MouseEvent event_Renamed)
 		{
-			mouseEventUsed = releaseEvent((Event) event_Renamed, mouseEventList, mouseEventUsed);
+			mouseEventUsed = releaseEvent(event_Renamed, mouseEventList, mouseEventUsed);
 		}
 			
 		public static KeyEvent getNewKeyEvent(System.Int32 keyCode, System.Int32 character, System.Int32 modifiers, bool isDown, Viewer.Cell cell, System.Object nativeEvent)
@@ -122,7 +122,7 @@ namespace lornevia.imaging.viewer.events
 		}
 		public static void  releaseEvent(KeyEvent event_Renamed)
 		{
-			keyEventUsed = releaseEvent((Event) event_Renamed, keyEventList, keyEventUsed);
+			keyEventUsed = releaseEvent(event_Renamed, keyEventList, keyEventUsed);
 		}
 	
 		public static ActionEvent getNewActionEvent(System.Int32 keyCode, Viewer.Cell cell, System.Object nativeEvent)
@@ -147,7 +147,7 @@ namespace lornevia.imaging.viewer.events
 		}
 		public static void  releaseEvent(ActionEvent event_Renamed)
 		{
-			actionEventUsed = releaseEvent((Event) event_Renamed, actionEventList, actionEventUsed);
+			actionEventUsed = releaseEvent(event_Renamed, actionEventList, actionEventUsed);
 		}
 		
 		public static BorderEvent getNewBorderEvent(System.Int32 type, System.Int32 button, System.Int32 cell_x, System.Int32 cell_y, System.Int32 modifiers, Viewer.Cell cell, System.Object nativeEvent)
@@ -173,7 +173,7 @@ namespace lornevia.imaging.viewer.events
 		
 		public static void releaseEvent(BorderEvent event_Renamed)
 		{
-			borderEventUsed = releaseEvent((Event) event_Renamed, borderEventList, borderEventUsed);
+			borderEventUsed = releaseEvent(event_Renamed, borderEventList, borderEventUsed);
 		}
 		
 		/// <summary>
