@@ -153,7 +153,7 @@ namespace lornevia.imaging.hardcopy
         /// <param name="model">the actor model</param>
         public static void enableAnnotationAutoScaling(DataSet model)
         {
-            ConfigHelper.setProperty(model, 1074221074, PrintJobModel.Property.FONT_SCALE_TO_CELL, new int[] { 1 });
+            ConfigHelper.setProperty(model, Config._int, PrintJobModel.Property.FONT_SCALE_TO_CELL, new int[] { 1 });
         }
 
         /// <summary>

@@ -27,11 +27,11 @@ namespace lornevia.imaging.hardcopy
 			private static DataSet newModel()
 			{
 				DataSet defaults = lornevia.core.ContextBroker.infospace().createDataSet(Config.Element);
-				ConfigHelper.setProperty(defaults, 1074221074, Property.IS_PRINT_TO_FILE, new int[] { 0 });
-				ConfigHelper.setProperty(defaults, 1074221074, Property.IS_SECONDARY_CAPTURE, new int[] { 0 });
+				ConfigHelper.setProperty(defaults, Config._int, Property.IS_PRINT_TO_FILE, new int[] { 0 });
+				ConfigHelper.setProperty(defaults, Config._int, Property.IS_SECONDARY_CAPTURE, new int[] { 0 });
 				string[] captures = new string[] { Property.CAPTURE_CELL, Property.CAPTURE_PAGE, Property.CAPTURE_ALL, Property.CAPTURE_QUICK, Property.CAPTURE_PROTOCOL };
 				for (int i = 0; i < captures.Length; i++)
-					ConfigHelper.setProperty(defaults, 1074221089, captures[i], getLrmInstance().getStringResource(klass, "lornevia.imaging.hardcopy.resources.HardCopyResource", captures[i]));
+					ConfigHelper.setProperty(defaults, Config.textValue, captures[i], getLrmInstance().getStringResource(klass, "lornevia.imaging.hardcopy.resources.HardCopyResource", captures[i]));
 				DataSet layouts = ConfigHelper.create(Property.LAYOUTS);
 				string[] names = new string[] { "1x1", "1x2", "2x2", "2x3", "3x3", "3x4", "4x5" };
 				for (int i = 0; i < names.Length; i++)
@@ -144,12 +144,12 @@ namespace lornevia.imaging.hardcopy
 
 		public virtual bool getPrintToFile()
 		{
-			return ConfigHelper.getInt(dialogModel, 1074221074, Model.Property.IS_PRINT_TO_FILE, 0) != 0;
+			return ConfigHelper.getInt(dialogModel, Config._int, Model.Property.IS_PRINT_TO_FILE, 0) != 0;
 		}
 
 		public virtual bool getSecondaryCapture()
 		{
-			return ConfigHelper.getInt(dialogModel, 1074221074, Model.Property.IS_SECONDARY_CAPTURE, 0) != 0;
+			return ConfigHelper.getInt(dialogModel, Config._int, Model.Property.IS_SECONDARY_CAPTURE, 0) != 0;
 		}
 
 		/// <summary>
@@ -234,7 +234,7 @@ namespace lornevia.imaging.hardcopy
 		/// <summary>The folder secondary captures are saved in, ending in a separator.</summary>
 		public virtual System.String getCapturePath()
 		{
-			System.String path = ConfigHelper.getString(dialogModel, 1074221089, Model.Property.SECONDARY_CAPTURE_PATH, DEFAULT_CAPTURE_PATH);
+			System.String path = ConfigHelper.getString(dialogModel, Config.textValue, Model.Property.SECONDARY_CAPTURE_PATH, DEFAULT_CAPTURE_PATH);
 			if (!path.EndsWith("/") && !path.EndsWith("\\"))
 				path = path + System.IO.Path.DirectorySeparatorChar;
 			return path;

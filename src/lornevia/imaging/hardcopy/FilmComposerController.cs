@@ -1014,7 +1014,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// With no stored layout, the first layout's display name is stored and returned, and
 			// its absence gives an empty string.
-			System.String[] models = (System.String[]) ConfigHelper.getProperty(dialogModel, 1074221089, "#Layout");
+			System.String[] models = (System.String[]) ConfigHelper.getProperty(dialogModel, Config.textValue, "#Layout");
 			if (models == null || models.Length == 0)
 			{
 				lornevia.data.model.DataSet layouts = lornevia.util.ConfigHelper.getPropertyDataSet(dialogModel, "#Layouts");
@@ -1027,7 +1027,7 @@ namespace lornevia.imaging.hardcopy
 				lornevia.data.model.DataAttribute wts = firstLayout.@get(1074221056);
 				if (wts == null || wts.size() == 0)
 					return "";
-				lornevia.util.ConfigHelper.setProperty(dialogModel, 1074221089, "#Layout", (System.Object) (System.String) wts.getAt(0));
+				lornevia.util.ConfigHelper.setProperty(dialogModel, Config.textValue, "#Layout", (System.Object) (System.String) wts.getAt(0));
 				return (System.String) wts.getAt(0);
 			}
 			return models[0];
@@ -1146,7 +1146,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual void  setPrintToFile(bool printToFile)
 		{
-			ConfigHelper.setProperty(dialogModel, 1074221074, "#IsPrintToFile", (System.Object) new java.lang.Integer(printToFile?1:0));
+			ConfigHelper.setProperty(dialogModel, Config._int, "#IsPrintToFile", (System.Object) new java.lang.Integer(printToFile?1:0));
 			updateTrueSize(false);
 			updateSheetDimensionRatio();
 		}
@@ -1154,7 +1154,7 @@ namespace lornevia.imaging.hardcopy
 		public virtual void  setPrintToFilePrefix(System.String prefix)
 		{
 			fpjModel.setFilePathPrefix(prefix);
-			ConfigHelper.setProperty(dialogModel, 1074221089, "#PrintToFileName", (System.Object) prefix);
+			ConfigHelper.setProperty(dialogModel, Config.textValue, "#PrintToFileName", (System.Object) prefix);
 		}
 		
 		/// <summary>
@@ -1163,7 +1163,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual System.String getPrintToFilePrefix()
 		{
-			System.String printToFileName = lornevia.util.ConfigHelper.getString(dialogModel, 1074221089, "#PrintToFileName", "");
+			System.String printToFileName = lornevia.util.ConfigHelper.getString(dialogModel, Config.textValue, "#PrintToFileName", "");
 			if (!StringImpl.trim(printToFileName).Equals(""))
 			{
 				setPrintToFilePrefix(printToFileName);
@@ -1174,13 +1174,13 @@ namespace lornevia.imaging.hardcopy
 		
 		public virtual void  setSecondaryCapture(bool capture)
 		{
-			ConfigHelper.setProperty(dialogModel, 1074221074, "#IsSecondaryCapture", (System.Object) new java.lang.Integer(capture?1:0));
+			ConfigHelper.setProperty(dialogModel, Config._int, "#IsSecondaryCapture", (System.Object) new java.lang.Integer(capture?1:0));
 			updateTrueSize(false);
 		}
 		
 		public virtual void  setCapturePath(System.String path)
 		{
-			ConfigHelper.setProperty(dialogModel, 1074221089, "#SecondaryCapturePath", (System.Object) path);
+			ConfigHelper.setProperty(dialogModel, Config.textValue, "#SecondaryCapturePath", (System.Object) path);
 		}
 		
 		public virtual void  setSeriesDesc(System.String desc)
@@ -1322,8 +1322,8 @@ namespace lornevia.imaging.hardcopy
 			DataSet setup = ConfigHelper.create("#pixelSpacing");
 			DataAttribute spAttrib = lornevia.core.ContextBroker.infospace().createDataAttribute(1074221063);
 			setup.@set(spAttrib);
-			ConfigHelper.setProperty(setup, 1074221079, "#pixelSpacingValue", (System.Object) vals);
-			ConfigHelper.setProperty(setup, 1074221074, "#pixelSpacingUpdate", (System.Object) new java.lang.Integer(update?1:0));
+			ConfigHelper.setProperty(setup, Config._doubles, "#pixelSpacingValue", (System.Object) vals);
+			ConfigHelper.setProperty(setup, Config._int, "#pixelSpacingUpdate", (System.Object) new java.lang.Integer(update?1:0));
 			partialModel.add(1074221063, (System.Object) setup);
 		}
 		

@@ -153,7 +153,7 @@ namespace lornevia.imaging.hardcopy
 						return ;
 					VirtualManager mgr = Enclosing_Instance.manager(null);
 					DataSet smodel = Enclosing_Instance.generateSubmitterModel();
-					ConfigHelper.setProperty(smodel, 1074221075, "#colorByteOrder", mgr.canvas().getColorByteOrder());
+					ConfigHelper.setProperty(smodel, Config._ints, "#colorByteOrder", mgr.canvas().getColorByteOrder());
 					Enclosing_Instance.hcSubmitter = new Submitter(Enclosing_Instance.hardcopy);
 					Enclosing_Instance.hcSubmitter.setModel(smodel);
 					if (isDebug())
@@ -569,9 +569,9 @@ namespace lornevia.imaging.hardcopy
 			cfgDSet = ConfigHelper.create("#pixelSpacing");
 			DataAttribute da = ContextBroker.infospace().createDataAttribute(1074221063);
 			cfgDSet.set(da);
-			ConfigHelper.setProperty(cfgDSet, 1074221079, "#pixelSpacingValue", pixelSpacingArray);
+			ConfigHelper.setProperty(cfgDSet, Config._doubles, "#pixelSpacingValue", pixelSpacingArray);
 			// The flag is stored as 1 or 0 rather than as a boolean.
-			ConfigHelper.setProperty(cfgDSet, 1074221074, "#pixelSpacingUpdate", new Integer((update?1:0)));
+			ConfigHelper.setProperty(cfgDSet, Config._int, "#pixelSpacingUpdate", new Integer((update?1:0)));
 			viewerModel.add(1074221063, cfgDSet);
 		}
 		
@@ -664,26 +664,26 @@ namespace lornevia.imaging.hardcopy
 			DataSet smodel = lornevia.core.ContextBroker.infospace().createDataSet(Config.Element);
 			// The printer name is required here; bindPrinter has already rejected a null name
 			// before this runs.
-			ConfigHelper.setProperty(smodel, 1074221089, "printer", hpjModel.getPrinter().Trim());
+			ConfigHelper.setProperty(smodel, Config.textValue, "printer", hpjModel.getPrinter().Trim());
 			System.String str = hpjModel.getFile();
 			if (str != null && str.Trim().Length > 0)
-				ConfigHelper.setProperty(smodel, 1074221089, "file", str.Trim());
+				ConfigHelper.setProperty(smodel, Config.textValue, "file", str.Trim());
 			str = hpjModel.getMediumType();
 			if (str != null && str.Trim().Length > 0)
-				ConfigHelper.setProperty(smodel, 1074221089, "mediatype", str.Trim());
+				ConfigHelper.setProperty(smodel, Config.textValue, "mediatype", str.Trim());
 			str = hpjModel.getMediumSize();
 			if (str != null && str.Trim().Length > 0)
-				ConfigHelper.setProperty(smodel, 1074221089, "mediasize", str.Trim());
+				ConfigHelper.setProperty(smodel, Config.textValue, "mediasize", str.Trim());
 			str = hpjModel.getMediumOrientation();
 			if (str != null && str.Trim().Length > 0)
-				ConfigHelper.setProperty(smodel, 1074221089, "orientation", str.Trim());
+				ConfigHelper.setProperty(smodel, Config.textValue, "orientation", str.Trim());
 			// The copy count is clamped to at least 1, so zero or negative values print one copy.
 			int copies = (int) System.Math.Max(hpjModel.getCopies(), 1);
-			ConfigHelper.setProperty(smodel, 1074221089, "copies", System.Convert.ToString(copies));
+			ConfigHelper.setProperty(smodel, Config.textValue, "copies", System.Convert.ToString(copies));
 			// Gamma is sent only when enabled and both parts are non-blank, formatted as
 			// "#gamma:crossover", e.g. "#2.2:128".
 			if (hpjModel.getUseGammaCorrection() && hpjModel.getGamma().Trim().Length > 0 && hpjModel.getCrossOver().Trim().Length > 0)
-				ConfigHelper.setProperty(smodel, 1074221089, "gamma", "#" + hpjModel.getGamma().Trim() + ':' + hpjModel.getCrossOver().Trim());
+				ConfigHelper.setProperty(smodel, Config.textValue, "gamma", "#" + hpjModel.getGamma().Trim() + ':' + hpjModel.getCrossOver().Trim());
 			return smodel;
 		}
 	}

@@ -13,7 +13,7 @@ namespace lornevia.imaging.hardcopy
         private void reconcile()
         {
             DataSet model = getModel();
-            string[] pairs = model == null ? null : (string[]) ConfigHelper.getProperty(model, 1074221089, Model.Property.STATE_IMAGE_PAIR);
+            string[] pairs = model == null ? null : (string[]) ConfigHelper.getProperty(model, Config.textValue, Model.Property.STATE_IMAGE_PAIR);
             beginUpdate();
             try
             {

@@ -242,7 +242,7 @@ namespace lornevia.imaging.hardcopy
 			}
 			else
 			{
-				test = (string[]) ConfigHelper.getProperty(jobOptions, 1074221060, "sharedFiles");
+				test = (string[]) ConfigHelper.getProperty(jobOptions, Config.value, "sharedFiles");
 			}
 
 			if (test == null)

@@ -582,7 +582,7 @@ namespace lornevia.imaging.hardcopy
 			Infospace infospace = ContextBroker.infospace();
 			DataSet template = infospace.createDataSet(Config.Element);
 			DataSet jobOptions = infospace.createDataSet(Job.Model.JobOptions);
-			ConfigHelper.setProperty(jobOptions, 1074221074, "NewStudy", new int[] { 0 });
+			ConfigHelper.setProperty(jobOptions, Config._int, "NewStudy", new int[] { 0 });
 			template.set(Job.Model.jobOptions, jobOptions);
 			template.set(Job.Model.sheetOptions, infospace.createDataSet(Job.Model.SheetOptions));
 			return template;
