@@ -408,15 +408,13 @@ namespace lornevia.imaging
 			public virtual Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				Object a = base.MemberwiseClone();
-				return a;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string a = ObjectImpl.jloToString(this);
-				return a;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -558,15 +556,13 @@ namespace lornevia.imaging
 			public virtual Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				Object a = base.MemberwiseClone();
-				return a;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string a = ObjectImpl.jloToString(this);
-				return a;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -616,15 +612,13 @@ namespace lornevia.imaging
 			public virtual Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				Object a = base.MemberwiseClone();
-				return a;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string a = ObjectImpl.jloToString(this);
-				return a;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[JavaInterface]

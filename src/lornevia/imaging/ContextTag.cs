@@ -39,15 +39,13 @@ namespace lornevia.imaging
 		public object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object a = base.MemberwiseClone();
-			return a;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string a = ObjectImpl.jloToString(this);
-			return a;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 

@@ -707,8 +707,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1205,8 +1204,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1234,8 +1232,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1263,8 +1260,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1336,8 +1332,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1375,8 +1370,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1421,8 +1415,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1469,8 +1462,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1528,8 +1520,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1567,8 +1558,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1607,8 +1597,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
     }

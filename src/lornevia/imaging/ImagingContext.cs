@@ -289,8 +289,7 @@ namespace lornevia.imaging
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(58)]
@@ -332,8 +331,7 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 
 			static Cleaner()
@@ -366,8 +364,7 @@ namespace lornevia.imaging
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return result;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -437,8 +434,7 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -483,8 +479,7 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -533,8 +528,7 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -578,8 +572,7 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		

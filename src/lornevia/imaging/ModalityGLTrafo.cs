@@ -153,14 +153,12 @@ namespace lornevia.imaging
 			public virtual object MemberwiseClone()
 			{
 				object clone = RuntimeHelpers.GetObjectValue(ObjectImpl.clone(this));
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 			[EditorBrowsable(EditorBrowsableState.Never), JavaFlags(32770)]

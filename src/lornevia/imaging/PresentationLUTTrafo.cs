@@ -91,14 +91,12 @@ namespace lornevia.imaging
 			public virtual object MemberwiseClone()
 			{
 				object clone = RuntimeHelpers.GetObjectValue(ObjectImpl.clone(this));
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 			[JavaFlags(32770), EditorBrowsable(EditorBrowsableState.Never)]

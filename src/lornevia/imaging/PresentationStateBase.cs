@@ -23,14 +23,12 @@ namespace lornevia.imaging
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String t = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return t;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/imaging/ProxyMap+Factory;")]
@@ -51,14 +49,12 @@ namespace lornevia.imaging
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String t = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return t;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		/// <summary>
@@ -82,14 +78,12 @@ namespace lornevia.imaging
 			public System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String t = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return t;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(28)]
@@ -151,8 +145,7 @@ namespace lornevia.imaging
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 			public override System.String ToString()
 			{
@@ -419,14 +412,12 @@ namespace lornevia.imaging
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String t = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return t;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		/// <summary>

@@ -199,8 +199,7 @@ public class PropertyTrafo : ContextAspect {
   
   [com.ms.vjsharp.cor.JavaFlags(4227073)]
   public override String ToString(){
-    var String = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-    return String;
+    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
   }
   
   [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/imaging/PropertyTrafo+Factory;")]

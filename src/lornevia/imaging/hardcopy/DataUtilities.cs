@@ -1004,8 +1004,7 @@ namespace lornevia.imaging.hardcopy
 
             public override object MemberwiseClone()
             {
-                object tmp = base.MemberwiseClone();
-                return tmp;
+                return base.MemberwiseClone();
             }
 
             /// <summary>

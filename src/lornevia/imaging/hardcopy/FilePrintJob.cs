@@ -510,8 +510,7 @@ namespace lornevia.imaging.hardcopy
 				// The clone call is made and its result discarded; the returned object comes from
 				// the memberwise copy.
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 		}

@@ -283,15 +283,13 @@ namespace lornevia.imaging.hardcopy
 		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object o = base.MemberwiseClone();
-			return o;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string s = ObjectImpl.jloToString(this);
-			return s;
+			return ObjectImpl.jloToString(this);
 		}
 		#endregion
 
@@ -344,15 +342,13 @@ namespace lornevia.imaging.hardcopy
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -372,15 +368,13 @@ namespace lornevia.imaging.hardcopy
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		#endregion

@@ -543,15 +543,13 @@ namespace lornevia.imaging.hardcopy
 		public object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object o = base.MemberwiseClone();
-			return o;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string s = ObjectImpl.jloToString(this);
-			return s;
+			return ObjectImpl.jloToString(this);
 		}
 		#endregion
 	}

@@ -443,8 +443,7 @@ namespace lornevia.imaging.hardcopy
 		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object thisObj = base.MemberwiseClone();
-			return thisObj;
+			return base.MemberwiseClone();
 		}
 
 		/// <summary>Creates a string that represents the current object.
@@ -452,8 +451,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public override System.String ToString()
 		{
-			System.String str = ObjectImpl.jloToString(this);
-			return str;
+			return ObjectImpl.jloToString(this);
 		}
 
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/DataEntity+TraverseHandler;")]
@@ -522,8 +520,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object thisObj = base.MemberwiseClone();
-				return thisObj;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>Creates a string that represents the current object.
@@ -531,8 +528,7 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -554,8 +550,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object thisObj = base.MemberwiseClone();
-				return thisObj;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>Creates a string that represents the current object.
@@ -563,8 +558,7 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}

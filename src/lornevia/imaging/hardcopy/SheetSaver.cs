@@ -47,8 +47,7 @@ namespace lornevia.imaging.hardcopy
 		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object thisObj = base.MemberwiseClone();
-			return thisObj;
+			return base.MemberwiseClone();
 		}
 
 		/// <summary>Creates a string that represents the current object.
@@ -56,8 +55,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public override System.String ToString()
 		{
-			System.String str = ObjectImpl.jloToString(this);
-			return str;
+			return ObjectImpl.jloToString(this);
 		}
 
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/util/AsyncResult+Listener;")]
@@ -87,8 +85,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object thisObj = base.MemberwiseClone();
-				return thisObj;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>Creates a string that represents the current object.
@@ -96,8 +93,7 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -140,8 +136,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object thisObj = base.MemberwiseClone();
-				return thisObj;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>Creates a string that represents the current object.
@@ -149,8 +144,7 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}

@@ -128,8 +128,7 @@ namespace lornevia.imaging.hardcopy
 		public override System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object o = base.MemberwiseClone();
-			return o;
+			return base.MemberwiseClone();
 		}
 	}
 }

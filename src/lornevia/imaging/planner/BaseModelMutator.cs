@@ -25,14 +25,12 @@ namespace lornevia.imaging.planner
 			{
 				ObjectImpl.clone(this);
 				
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			public override System.String ToString()
 			{
-				System.String result = ObjectImpl.jloToString((System.Object) this);
-				return result;
+				return ObjectImpl.jloToString((System.Object) this);
 			}
 		}
 
@@ -197,14 +195,12 @@ namespace lornevia.imaging.planner
 		{
 			ObjectImpl.clone(this);
 			
-			System.Object obj = base.MemberwiseClone();
-			return obj;
+			return base.MemberwiseClone();
 		}
 		
 		public override System.String ToString()
 		{
-			System.String result = ObjectImpl.jloToString((System.Object) this);
-			return result;
+			return ObjectImpl.jloToString((System.Object) this);
 		}
 	}
 }

@@ -314,8 +314,7 @@ namespace lornevia.imaging.protocol
 		public virtual Object MemberwiseClone()
 		{
 			ObjectImpl.clone((Object)this);
-			Object obj = base.MemberwiseClone();
-			return obj;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
@@ -402,8 +401,7 @@ namespace lornevia.imaging.protocol
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj2 = base.MemberwiseClone();
-                return obj2;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
@@ -439,8 +437,7 @@ namespace lornevia.imaging.protocol
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj2 = base.MemberwiseClone();
-                return obj2;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
@@ -469,8 +466,7 @@ namespace lornevia.imaging.protocol
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj2 = base.MemberwiseClone();
-                return obj2;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]

@@ -158,8 +158,7 @@ namespace lornevia.imaging.viewer
         [JavaFlags(4227073)]
         public override System.String ToString()
         {
-            System.String str = ObjectImpl.jloToString(this);
-            return str;
+            return ObjectImpl.jloToString(this);
         }
     }
 }

@@ -53,8 +53,7 @@ namespace lornevia.imaging.viewer
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone((System.Object) this);
-				System.Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			public KeyId(InteractorManager enclosing, int keyCode, int character)
 			{
@@ -123,8 +122,7 @@ namespace lornevia.imaging.viewer
 			public System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone((System.Object) this);
-				System.Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			
 			public Interactor arbitrate(Event e, Interactor originalCandidate, Interactor newCandidate)
@@ -259,8 +257,7 @@ namespace lornevia.imaging.viewer
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone((System.Object) this);
-				System.Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			public InteractorArbitratorPortListener(InteractorManager enclosing)
 			{

@@ -1475,15 +1475,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 	public virtual  object  MemberwiseClone()
 	{
 	    com.ms.vjsharp.lang.ObjectImpl.clone(this);
-		object o = base.MemberwiseClone();
-		return o;
+		return base.MemberwiseClone();
 		
     }
 	[com.ms.vjsharp.cor.JavaFlags(4227073)]
 	public override System.String ToString()
 	{
-		System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-		return s;
+		return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 	}
 	
 	/// <summary> Dictionary class to maintain all possible event args.
@@ -1512,15 +1510,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return s;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -1546,15 +1542,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return s;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -1847,15 +1841,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override System.String ToString()
         {
-            System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
         /// <summary> Object to associate the event type with the event</summary>
@@ -1877,15 +1869,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return s;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -1909,15 +1899,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return s;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
     }
@@ -1941,15 +1929,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public System.Object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            System.Object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override System.String ToString()
         {
-            System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -1974,15 +1960,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public System.Object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            System.Object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override System.String ToString()
         {
-            System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
         /// <summary> The placeholder of interactor model</summary>
@@ -2002,15 +1986,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             public System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return s;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -2038,15 +2020,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             public System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return s;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -2069,15 +2049,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             public System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return s;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -2097,15 +2075,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
             public System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return s;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
     }
@@ -2152,15 +2128,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public System.Object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            System.Object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override System.String ToString()
         {
-            System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -2233,15 +2207,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override System.String ToString()
         {
-            System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
     [com.ms.vjsharp.cor.InnerAttribute]
@@ -2258,15 +2230,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -2293,15 +2263,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -2375,15 +2343,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -2442,15 +2408,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -2478,15 +2442,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return s;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

@@ -266,15 +266,13 @@ namespace lornevia.imaging.viewer
             ObjectImpl.clone(this);
             // The copy is shallow. A clone would share the same switcher, port and listener as
             // this instance, and disposing either one would affect both.
-            object from = base.MemberwiseClone();
-            return from;
+            return base.MemberwiseClone();
         }
 
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            string from = ObjectImpl.jloToString(this);
-            return from;
+            return ObjectImpl.jloToString(this);
         }
 
         [JavaFlags(57)]
@@ -313,15 +311,13 @@ namespace lornevia.imaging.viewer
             public object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object from = base.MemberwiseClone();
-                return from;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string from = ObjectImpl.jloToString(this);
-                return from;
+                return ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(57)]
@@ -343,15 +339,13 @@ namespace lornevia.imaging.viewer
                 public object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object from = base.MemberwiseClone();
-                    return from;
+                    return base.MemberwiseClone();
                 }
 
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string from = ObjectImpl.jloToString(this);
-                    return from;
+                    return ObjectImpl.jloToString(this);
                 }
             }
 
@@ -367,15 +361,13 @@ namespace lornevia.imaging.viewer
                 public object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object from = base.MemberwiseClone();
-                    return from;
+                    return base.MemberwiseClone();
                 }
 
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string from = ObjectImpl.jloToString(this);
-                    return from;
+                    return ObjectImpl.jloToString(this);
                 }
 
                 [JavaFlags(57)]
@@ -404,15 +396,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -439,15 +429,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -469,15 +457,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -496,15 +482,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -523,15 +507,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -553,15 +535,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
             }
@@ -580,15 +560,13 @@ namespace lornevia.imaging.viewer
                 public object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object from = base.MemberwiseClone();
-                    return from;
+                    return base.MemberwiseClone();
                 }
 
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string from = ObjectImpl.jloToString(this);
-                    return from;
+                    return ObjectImpl.jloToString(this);
                 }
             }
 
@@ -617,15 +595,13 @@ namespace lornevia.imaging.viewer
                 public object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object from = base.MemberwiseClone();
-                    return from;
+                    return base.MemberwiseClone();
                 }
 
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string from = ObjectImpl.jloToString(this);
-                    return from;
+                    return ObjectImpl.jloToString(this);
                 }
 
                 [JavaFlags(57)]
@@ -655,15 +631,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -689,15 +663,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
             }
@@ -734,15 +706,13 @@ namespace lornevia.imaging.viewer
                 public object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object from = base.MemberwiseClone();
-                    return from;
+                    return base.MemberwiseClone();
                 }
 
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string from = ObjectImpl.jloToString(this);
-                    return from;
+                    return ObjectImpl.jloToString(this);
                 }
 
                 [JavaFlags(57)]
@@ -765,15 +735,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -798,15 +766,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -825,15 +791,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
 
                     [JavaFlags(57)]
@@ -855,15 +819,13 @@ namespace lornevia.imaging.viewer
                         public object MemberwiseClone()
                         {
                             ObjectImpl.clone(this);
-                            object from = base.MemberwiseClone();
-                            return from;
+                            return base.MemberwiseClone();
                         }
 
                         [JavaFlags(4227073)]
                         public override string ToString()
                         {
-                            string from = ObjectImpl.jloToString(this);
-                            return from;
+                            return ObjectImpl.jloToString(this);
                         }
                     }
                 }
@@ -897,15 +859,13 @@ namespace lornevia.imaging.viewer
                 public object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object from = base.MemberwiseClone();
-                    return from;
+                    return base.MemberwiseClone();
                 }
 
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string from = ObjectImpl.jloToString(this);
-                    return from;
+                    return ObjectImpl.jloToString(this);
                 }
 
                 [JavaFlags(57)]
@@ -925,15 +885,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -959,15 +917,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -987,15 +943,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -1015,15 +969,13 @@ namespace lornevia.imaging.viewer
                     public object MemberwiseClone()
                     {
                         ObjectImpl.clone(this);
-                        object from = base.MemberwiseClone();
-                        return from;
+                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        string from = ObjectImpl.jloToString(this);
-                        return from;
+                        return ObjectImpl.jloToString(this);
                     }
                 }
             }
@@ -1049,15 +1001,13 @@ namespace lornevia.imaging.viewer
                 public object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object from = base.MemberwiseClone();
-                    return from;
+                    return base.MemberwiseClone();
                 }
 
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string from = ObjectImpl.jloToString(this);
-                    return from;
+                    return ObjectImpl.jloToString(this);
                 }
             }
         }
@@ -1118,15 +1068,13 @@ namespace lornevia.imaging.viewer
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object from = base.MemberwiseClone();
-                return from;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string from = ObjectImpl.jloToString(this);
-                return from;
+                return ObjectImpl.jloToString(this);
             }
         }
 

@@ -470,8 +470,7 @@ namespace lornevia.imaging.volume
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		//--------------------------------------------------------------------------------------------------------

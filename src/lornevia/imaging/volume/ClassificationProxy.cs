@@ -536,8 +536,7 @@ namespace lornevia.imaging.volume
 		}
 		public override System.String ToString()
 		{
-			System.String result = base.ToString();
-			return result;
+			return base.ToString();
 		}
 	} // ClassificationProxy
 }

@@ -172,8 +172,7 @@ namespace lornevia.imaging.volume
 			}
 			public override System.String ToString()
 			{
-				System.String result = base.ToString();
-				return result;
+				return base.ToString();
 			}
 		}
 		
@@ -197,8 +196,7 @@ namespace lornevia.imaging.volume
 
             public override System.String ToString()
             {
-                System.String result = base.ToString();
-                return result;
+                return base.ToString();
             }
 		}
 		
@@ -231,8 +229,7 @@ namespace lornevia.imaging.volume
 
             public override System.String ToString()
             {
-                System.String result = base.ToString();
-                return result;
+                return base.ToString();
             }
 		}
 		
@@ -270,8 +267,7 @@ namespace lornevia.imaging.volume
 
             public override System.String ToString()
             {
-                System.String result = base.ToString();
-                return result;
+                return base.ToString();
             }
 		}
 	}

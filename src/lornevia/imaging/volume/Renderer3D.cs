@@ -640,8 +640,7 @@ namespace lornevia.imaging.volume
 		public override System.Object MemberwiseClone()
 		{
 			object tmp = ObjectImpl.clone(this);
-			object clone = base.MemberwiseClone();
-			return clone;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(42)]
@@ -685,8 +684,7 @@ namespace lornevia.imaging.volume
 				public virtual System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -706,8 +704,7 @@ namespace lornevia.imaging.volume
 			public new virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -732,8 +729,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -756,8 +752,7 @@ namespace lornevia.imaging.volume
 			public System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -801,8 +796,7 @@ namespace lornevia.imaging.volume
 			public System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -827,8 +821,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -863,8 +856,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -887,8 +879,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -911,8 +902,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -934,8 +924,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -956,8 +945,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -981,8 +969,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1001,8 +988,7 @@ namespace lornevia.imaging.volume
 				public virtual System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1022,8 +1008,7 @@ namespace lornevia.imaging.volume
 				public virtual System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1058,8 +1043,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1153,8 +1137,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1178,8 +1161,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1210,8 +1192,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1231,8 +1212,7 @@ namespace lornevia.imaging.volume
 			public System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -1265,8 +1245,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1289,8 +1268,7 @@ namespace lornevia.imaging.volume
 					public System.Object MemberwiseClone()
 					{
 						object tmp = ObjectImpl.clone(this);
-						object clone = base.MemberwiseClone();
-						return clone;
+						return base.MemberwiseClone();
 					}
 					[com.ms.vjsharp.cor.JavaFlags(4227073)]
 					public override System.String ToString()
@@ -1338,8 +1316,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1360,8 +1337,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1388,8 +1364,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1411,8 +1386,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1432,8 +1406,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1459,8 +1432,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1480,8 +1452,7 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
@@ -1517,8 +1488,7 @@ namespace lornevia.imaging.volume
 			public System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -1622,8 +1592,7 @@ namespace lornevia.imaging.volume
 			public new virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -1667,8 +1636,7 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -1717,8 +1685,7 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -1781,8 +1748,7 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -1815,8 +1781,7 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
@@ -1894,8 +1859,7 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
