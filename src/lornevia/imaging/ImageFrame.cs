@@ -701,15 +701,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -798,8 +796,7 @@ namespace lornevia.imaging
                 public virtual object MemberwiseClone()
                 {
                     ObjectImpl.clone(((object)this));
-                    object mbrClone = base.MemberwiseClone();
-                    return mbrClone;
+                    return base.MemberwiseClone();
                 }
                 [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
                 [JavaFlags(32770)]
@@ -949,8 +946,7 @@ namespace lornevia.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
         }
         
@@ -1202,15 +1198,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1232,15 +1226,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1262,15 +1254,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1336,15 +1326,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1376,15 +1364,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1423,15 +1409,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1463,8 +1447,7 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             public ChangeListener(ImageFrame frame)
@@ -1479,8 +1462,7 @@ namespace lornevia.imaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1532,15 +1514,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1572,15 +1552,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
         
@@ -1613,15 +1591,13 @@ namespace lornevia.imaging
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(((object)this));
-                object mbrClone = base.MemberwiseClone();
-                return mbrClone;
+                return base.MemberwiseClone();
             }
             
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string toString = ObjectImpl.jloToString(this);
-                return toString;
+                return ObjectImpl.jloToString(this);
             }
         }
     }

@@ -43,15 +43,15 @@ namespace lornevia.imaging
 		{
 			// A single shared built-in factory; every instance registers it first in its own
 			// factory list.
-			factory = new ImagingContext.be();
+			factory = new ImagingContext.AspectFactory();
 		}
 		
 		public ImagingContext():base()
 		{
 			m_knownFactories = new java.util.ArrayList(2);
 			association = new java.util.HashMap(2);
-			cleaner = new ImagingContext.bf(this);
-			alarm = new ImagingContext.bg(this);
+			cleaner = new ImagingContext.AllocationListener(this);
+			alarm = new ImagingContext.SwapListener(this);
 			// The built-in factory is added first, so factories added later through add() are
 			// consulted before it.
 			add(factory);
@@ -70,7 +70,7 @@ namespace lornevia.imaging
 		{
 			// The moniker defaults to the host's own name, so the host must also be a DataEntity
 			// or the cast throws.
-			return (host == null)?null:bind(host, ((DataEntity) host).name());
+			return (host == null)?null:bind(host, host.name());
 		}
 		
         /// <summary> Bind a DataSet to a suitable context within this IOD aggregate  with a known moniker.
@@ -138,9 +138,9 @@ namespace lornevia.imaging
 		{
 			// The postmaster is looked up lazily from the broker on first use, unless set()
 			// already supplied one.
-			if (hw == null)
-				hw = (Postmaster) ContextBroker.bindToObject("#Postmaster");
-			return hw;
+			if (cachedPostmaster == null)
+				cachedPostmaster = (Postmaster) ContextBroker.bindToObject("#Postmaster");
+			return cachedPostmaster;
 		}
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
@@ -163,9 +163,9 @@ namespace lornevia.imaging
 			}
 			else if ("#Postmaster".Equals(service))
 			{
-				if (hw == null)
+				if (cachedPostmaster == null)
 				{
-					hw = (Postmaster) instance;
+					cachedPostmaster = (Postmaster) instance;
 				}
 			}
 			else if ("#Toolkit.Hardcopy".Equals(service))
@@ -263,7 +263,7 @@ namespace lornevia.imaging
 			Client.newInstance(toolkit).setName(null).setHost(null).setUser(null).setProcessId(null);
 			// When the toolkit reports a shutdown error, the handler clears the stored toolkit, so
 			// a later "#Toolkit" set() can store a new one and run setup again.
-			toolkit.addShutdownHandler(new ImagingContext.bh(this));
+			toolkit.addShutdownHandler(new ImagingContext.ShutdownHandler(this));
 		}
 
         /// <summary>    Gets the logger. </summary>
@@ -289,8 +289,7 @@ namespace lornevia.imaging
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(58)]
@@ -332,13 +331,12 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 
 			static Cleaner()
 			{
-				sweeper = new bd();
+				sweeper = new Sweeper();
 				sweep = true;
 				quiescent = Preference.getInt(java.lang.Class.FromType(typeof(ImagingContext)), "..oereserved.gc.quiescent", 1000);
 			}
@@ -346,7 +344,7 @@ namespace lornevia.imaging
             [com.ms.vjsharp.cor.InnerAttribute]
             [com.ms.vjsharp.cor.JavaFlags(32)]
             [com.ms.vjsharp.cor.JavaInterfaces("1;java/lang/Runnable;")]
-			public class bd:java.lang.Runnable
+			public class Sweeper:java.lang.Runnable
 			{
 				public virtual void  run()
 				{
@@ -366,8 +364,7 @@ namespace lornevia.imaging
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return result;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -375,7 +372,7 @@ namespace lornevia.imaging
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/ContextAspect+Factory;")]
         [com.ms.vjsharp.cor.InnerAttribute]
-		public class be : ContextAspect.Factory
+		public class AspectFactory : ContextAspect.Factory
 		{
 			public virtual ContextAspect instantiate(System.String moniker, DataSet host, ContextAspectFactory factory)
 			{
@@ -437,15 +434,14 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.InnerAttribute]
-		public class bf: Listener
+		public class AllocationListener: Listener
 		{
 			virtual public void  occurred(Proxy.Message m)
 			{
@@ -453,7 +449,7 @@ namespace lornevia.imaging
 				ImagingContext.logger().info(trigger);
 				// Only a Rising allocation trigger requests a sweep; other conditions are just
 				// logged at info level.
-				if (((TriggerReply) trigger).when == Administrator.Condition.Rising)
+				if (trigger.when == Administrator.Condition.Rising)
 				{
 					// The sweep is posted on the connection of the proxy that raised the trigger.
 					ImagingContext.Cleaner.post(((Proxy) ((java.util.EventObject) (object) trigger).getSource()).connection);
@@ -463,7 +459,7 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private ImagingContext context;
 
-			public bf(ImagingContext outer)
+			public AllocationListener(ImagingContext outer)
 			{
 				context = outer;
 				// The outer context is required; a null argument throws at construction.
@@ -483,15 +479,14 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
         [com.ms.vjsharp.cor.InnerAttribute]
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
-		public class bg:Listener
+		public class SwapListener:Listener
 		{
             [com.ms.vjsharp.cor.JavaFlags(32770)]
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -502,7 +497,7 @@ namespace lornevia.imaging
 				SwapTrigger trigger = (SwapTrigger) m;
 				// A Rising swap trigger is logged as a warning and requests a sweep; other
 				// conditions are only logged at info level.
-				if (((TriggerReply) trigger).when == Administrator.Condition.Rising)
+				if (trigger.when == Administrator.Condition.Rising)
 				{
 					ImagingContext.logger().warn(trigger);
 					ImagingContext.Cleaner.post(((Proxy) ((java.util.EventObject) (object) trigger).getSource()).connection);
@@ -513,7 +508,7 @@ namespace lornevia.imaging
 				}
 			}
 
-			public bg(ImagingContext outer)
+			public SwapListener(ImagingContext outer)
 			{
 				// The outer context is required; a null argument throws at construction.
 				context = outer;
@@ -533,15 +528,14 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
         [com.ms.vjsharp.cor.InnerAttribute]
         [com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/utility/ErrorReport+Handler;")]
-		public class bh : ErrorReport.Handler
+		public class ShutdownHandler : ErrorReport.Handler
 		{
             [com.ms.vjsharp.cor.JavaFlags(32770)]
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -558,7 +552,7 @@ namespace lornevia.imaging
 
 			
 			
-			public bh(ImagingContext outer)
+			public ShutdownHandler(ImagingContext outer)
 			{
 				// The outer context is required; the handler writes to its toolkit field.
 				context = outer;
@@ -578,8 +572,7 @@ namespace lornevia.imaging
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -596,7 +589,7 @@ namespace lornevia.imaging
 		private ImagingConnection softcopy;
 
 		/// <summary> high water messenger</summary>
-		private Postmaster hw;
+		private Postmaster cachedPostmaster;
 		private static System.String urlImaging;
 		private static System.String urlHardcopy;
 		private static System.String urlSoftcopy;

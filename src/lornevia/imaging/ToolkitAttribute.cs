@@ -119,14 +119,14 @@ namespace lornevia.imaging {
 			
 			[EditorBrowsable(EditorBrowsableState.Never)]
 			[JavaFlags(32770)]
-			private lornevia.imaging.ToolkitHub kb;
+			private lornevia.imaging.ToolkitHub hub;
 			
 			[JavaFlags(0)]
 			public Socket(lornevia.imaging.ToolkitHub a) {
 				// The viewport is created on the hub's connection before connect() runs, so every
 				// existing shared input is attached to it at once.
 				Socket b = this;
-				this.kb = a;
+				this.hub = a;
 				if (a == null) {
 					ObjectImpl.getClass(a);
 				}
@@ -160,30 +160,30 @@ namespace lornevia.imaging {
 			public virtual lornevia.toolkit.Proxy @get(int tag) {
 				switch (tag) {
 					
-					case 1074598147:
+					case ToolkitAttribute.Viewport:
 						return this.view;
 					
-					case 1074598153:
+					case ToolkitAttribute.Geometry:
 						return this.getGeometry();
 					
-					case 1074598154:
+					case ToolkitAttribute.Text:
 						return this.getText();
 					
 					// With no geometric transformer set, falls through to the hub, which also
 					// returns null for this tag.
-					case 1074598150:
-						if (( this.kb.gt == null )) {
+					case ToolkitAttribute.GeometricTransformation:
+						if (( this.hub.gt == null )) {
 							break;
 						}
 						else {
-							return this.kb.gt;
+							return this.hub.gt;
 						}
 					
 					default:
 						break;
 					
 				}
-				return ((lornevia.toolkit.Proxy) this.kb.@get(tag));
+				return ((lornevia.toolkit.Proxy) this.hub.@get(tag));
 			}
 			
 			public virtual void setWindowSize(java.awt.Dimension size) {
@@ -195,8 +195,8 @@ namespace lornevia.imaging {
 				else {
 					this.windowSize.setSize(size);
 				}
-				if (( this.kb.gt != null )) {
-					this.kb.gt.setWindowSize(this.view, this.windowSize);
+				if (( this.hub.gt != null )) {
+					this.hub.gt.setWindowSize(this.view, this.windowSize);
 				}
 			}
 			
@@ -207,36 +207,36 @@ namespace lornevia.imaging {
 			
 			public virtual void setDeviceSpacing(java.awt.geom.Point2D spacing) {
 				this.spacing = spacing;
-				if (( this.kb.gt != null )) {
-					this.kb.gt.setDevicePixelSpacing(this.view, spacing);
+				if (( this.hub.gt != null )) {
+					this.hub.gt.setDevicePixelSpacing(this.view, spacing);
 				}
 			}
 			
 			public virtual void setRasterSize(java.awt.Dimension size) {
-				if (( this.kb.gt != null )) {
-					this.kb.gt.setRasterSize(size);
+				if (( this.hub.gt != null )) {
+					this.hub.gt.setRasterSize(size);
 				}
 			}
 			
 			public virtual void connect(int type) {
 				switch (type) {
 					
-					case 1074598148:
-						if (( this.kb.filt == null )) {
-							this.view.setRasterInput(this.kb.getRasterInput());
+					case ToolkitAttribute.Raster:
+						if (( this.hub.filt == null )) {
+							this.view.setRasterInput(this.hub.getRasterInput());
 						}
 						else {
-							this.kb.filt.setInput(this.kb.getRasterInput());
+							this.hub.filt.setInput(this.hub.getRasterInput());
 						}
 						
 						return ;
 					
-					case 1074598149:
-						this.view.setRasterInput(this.kb.filt);
+					case ToolkitAttribute.Filter2:
+						this.view.setRasterInput(this.hub.filt);
 						return ;
 					
-					case 1074598150:
-						this.view.setTransformer(this.kb.gt);
+					case ToolkitAttribute.GeometricTransformation:
+						this.view.setTransformer(this.hub.gt);
 						// Re-applies the stored size so a newly set transformer gets this
 						// viewport's window size even if it was attached after the size was known.
 						this.setWindowSize(this.windowSize);
@@ -245,32 +245,32 @@ namespace lornevia.imaging {
 						}
 						// A raster size of 0 by 0 is the hub's state before any raster has been
 						// set, so it is not pushed to the transformer.
-						if (( this.kb.rasterSize.width > 0 ) && ( this.kb.rasterSize.height > 0 )) {
-							this.setRasterSize(this.kb.rasterSize);
+						if (( this.hub.rasterSize.width > 0 ) && ( this.hub.rasterSize.height > 0 )) {
+							this.setRasterSize(this.hub.rasterSize);
 						}
 						return ;
 					
-					case 1074598151:
-						this.view.setPixelTransformer(this.kb.gl);
+					case ToolkitAttribute.GreyLevelTransformation:
+						this.view.setPixelTransformer(this.hub.gl);
 						return ;
 					
-					case 1074598153:
+					case ToolkitAttribute.Geometry:
 						// Shared overlays are attached only while overlays are visible; the
 						// shutter below is attached regardless.
-						if (( this.kb.visibleOverlay && ( this.kb.geom != null ) )) {
-							this.getGeometry().addInput(this.kb.geom);
+						if (( this.hub.visibleOverlay && ( this.hub.geom != null ) )) {
+							this.getGeometry().addInput(this.hub.geom);
 						}
 						return ;
 					
-					case 1074598154:
-						if (( this.kb.visibleOverlay && ( this.kb.text != null ) )) {
-							this.getText().addInput(this.kb.text);
+					case ToolkitAttribute.Text:
+						if (( this.hub.visibleOverlay && ( this.hub.text != null ) )) {
+							this.getText().addInput(this.hub.text);
 						}
 						return ;
 					
-					case 1074598166:
-						if (( this.kb.shutter != null )) {
-							this.getGeometry().addInput(this.kb.shutter);
+					case ToolkitAttribute.DisplayShutter:
+						if (( this.hub.shutter != null )) {
+							this.getGeometry().addInput(this.hub.shutter);
 						}
 						return ;
 					
@@ -284,15 +284,15 @@ namespace lornevia.imaging {
 				// Filter is wired before the raster so that, when a filter exists, the viewport's
 				// raster input is set to the filter and the raster then feeds the filter rather
 				// than the viewport.
-				this.connect(1074598149);
-				this.connect(1074598148);
-				this.connect(1074598153);
-				this.connect(1074598154);
+				this.connect(ToolkitAttribute.Filter2);
+				this.connect(ToolkitAttribute.Raster);
+				this.connect(ToolkitAttribute.Geometry);
+				this.connect(ToolkitAttribute.Text);
 				// The geometric transform is connected after the overlays; connecting it also
 				// pushes the stored window size, device spacing and raster size onto it.
-				this.connect(1074598150);
-				this.connect(1074598151);
-				this.connect(1074598166);
+				this.connect(ToolkitAttribute.GeometricTransformation);
+				this.connect(ToolkitAttribute.GreyLevelTransformation);
+				this.connect(ToolkitAttribute.DisplayShutter);
 			}
 			
 			/// <summary>
@@ -303,19 +303,19 @@ namespace lornevia.imaging {
 				this.view.setRasterInput(null);
 				// The shared filter's input is cleared only when no other viewport still reads
 				// from that filter.
-				if (( this.kb.filt != null ) && ( this.kb.sockets.size() <= 1 )) {
-					this.kb.filt.setInput(null);
+				if (( this.hub.filt != null ) && ( this.hub.sockets.size() <= 1 )) {
+					this.hub.filt.setInput(null);
 				}
-				if (( this.kb.text != null )) {
-					this.getText().removeInput(this.kb.text);
+				if (( this.hub.text != null )) {
+					this.getText().removeInput(this.hub.text);
 				}
-				if (( this.kb.geom != null )) {
-					this.getGeometry().removeInput(this.kb.geom);
+				if (( this.hub.geom != null )) {
+					this.getGeometry().removeInput(this.hub.geom);
 				}
-				if (( this.kb.shutter != null )) {
-					this.getGeometry().removeInput(this.kb.shutter);
+				if (( this.hub.shutter != null )) {
+					this.getGeometry().removeInput(this.hub.shutter);
 				}
-				if (( this.kb.gl != null )) {
+				if (( this.hub.gl != null )) {
 					this.view.setPixelTransformer(null);
 				}
 				this.view.setTransformer(null);
@@ -389,35 +389,35 @@ namespace lornevia.imaging {
 			lornevia.toolkit.Proxy a = null;
 			switch (tag) {
 				
-				case 1074598148:
+				case ToolkitAttribute.Raster:
 					a = (lornevia.toolkit.Proxy) this.getRasterInput();
 					break;
 				
-				case 1074598154:
+				case ToolkitAttribute.Text:
 					a = this.text;
 					break;
 				
-				case 1074598153:
+				case ToolkitAttribute.Geometry:
 					a = this.geom;
 					break;
 				
-				case 1074598149:
+				case ToolkitAttribute.Filter2:
 					a = this.filt;
 					break;
 				
-				case 1074598151:
+				case ToolkitAttribute.GreyLevelTransformation:
 					a = this.gl;
 					break;
 				
-				case 1074598166:
+				case ToolkitAttribute.DisplayShutter:
 					a = this.shutter;
 					break;
 				
-				case 1074598150:
+				case ToolkitAttribute.GeometricTransformation:
 					a = this.gt;
 					break;
 				
-				case 1074598147:
+				case ToolkitAttribute.Viewport:
 					return this.sockets.size() > 0;
 				
 			}
@@ -433,14 +433,14 @@ namespace lornevia.imaging {
 			lornevia.toolkit.Proxy a = null;
 			switch (tag) {
 				
-				case 1074598147:
+				case ToolkitAttribute.Viewport:
 					return this.getViewports();
 				
-				case 1074598148:
+				case ToolkitAttribute.Raster:
 					a = (lornevia.toolkit.Proxy) this.getRasterInput();
 					break;
 				
-				case 1074598154:
+				case ToolkitAttribute.Text:
 					if (( this.text == null )) {
 						this.text = lornevia.toolkit.imaging.Text.newInstance(this.connection);
 						d.connect(tag);
@@ -452,7 +452,7 @@ namespace lornevia.imaging {
 				default:
 					switch (tag) {
 						
-						case 1074598153:
+						case ToolkitAttribute.Geometry:
 							if (( this.geom == null )) {
 								this.geom = lornevia.toolkit.imaging.Geometry.newInstance(this.connection);
 								d.connect(tag);
@@ -461,7 +461,7 @@ namespace lornevia.imaging {
 							a = this.geom;
 							break;
 						
-						case 1074598166:
+						case ToolkitAttribute.DisplayShutter:
 							if (( this.shutter == null )) {
 								this.shutter = lornevia.toolkit.imaging.Geometry.newInstance(this.connection);
 								d.connect(tag);
@@ -473,7 +473,7 @@ namespace lornevia.imaging {
 						default:
 							switch (tag) {
 								
-								case 1074598149:
+								case ToolkitAttribute.Filter2:
 									// A new filter takes the current raster as its input before
 									// the viewports switch over to reading from the filter.
 									if (( this.filt == null )) {
@@ -487,11 +487,11 @@ namespace lornevia.imaging {
 									a = this.filt;
 									break;
 								
-								case 1074598150:
+								case ToolkitAttribute.GeometricTransformation:
 									a = this.gt;
 									break;
 								
-								case 1074598151:
+								case ToolkitAttribute.GreyLevelTransformation:
 									a = this.gl;
 									break;
 								
@@ -513,13 +513,13 @@ namespace lornevia.imaging {
 			 lornevia.imaging.ToolkitHub c = this;
 			switch (tag) {
 				
-				case 1074598150:
+				case ToolkitAttribute.GeometricTransformation:
 					this.gt = ((lornevia.toolkit.imaging.GeometricTransformer) value);
 					c.connect(tag);
 					this.changed(tag);
 					return true;
 				
-				case 1074598151:
+				case ToolkitAttribute.GreyLevelTransformation:
 					this.gl = ((lornevia.toolkit.imaging.GreyLevelTransformer) value);
 					c.connect(tag);
 					this.changed(tag);
@@ -535,7 +535,7 @@ namespace lornevia.imaging {
 			java.util.ArrayList a = new java.util.ArrayList();
 
             java.util.Iterator b;
-			lock ((java.util.WeakHashMap) this.sockets) {
+			lock (this.sockets) {
 
                 b = this.sockets.values().iterator();
 				while (b.hasNext()) {
@@ -557,12 +557,12 @@ namespace lornevia.imaging {
 			}
 			else {
 				a = new lornevia.imaging.ToolkitHub.Socket(this);
-				lock ((java.util.WeakHashMap) this.sockets) {
+				lock (this.sockets) {
 					this.sockets.put(cookie, a);
 				}
 				a.view.setRasterBackground(this.backgroundColor);
 				if (raise) {
-					this.changed(1074598147);
+					this.changed(ToolkitAttribute.Viewport);
 				}
 			}
 			return a;
@@ -584,7 +584,7 @@ namespace lornevia.imaging {
 		}
 		
 		public virtual lornevia.toolkit.imaging.GeometricTransformer transformer() {
-			lornevia.toolkit.imaging.GeometricTransformer a = ((lornevia.toolkit.imaging.GeometricTransformer) this.@get(1074598150));
+			lornevia.toolkit.imaging.GeometricTransformer a = ((lornevia.toolkit.imaging.GeometricTransformer) this.@get(ToolkitAttribute.GeometricTransformation));
 			return a;
 		}
 		
@@ -602,7 +602,7 @@ namespace lornevia.imaging {
 				value = (c == null) ? double.NegativeInfinity : (double) (c.getRGB() & 0xffffff);
 			}
 			this.backgroundColor = value;
-			lock ((java.util.WeakHashMap) this.sockets) {
+			lock (this.sockets) {
 				java.util.Iterator b = this.sockets.values().iterator();
 				while (b.hasNext()) {
 					((lornevia.imaging.ToolkitHub.Socket) b.next()).view.setRasterBackground(value);
@@ -618,7 +618,7 @@ namespace lornevia.imaging {
 		
 		private void connect(int type) {
             java.util.Iterator a;
-			lock ((java.util.WeakHashMap) this.sockets) {
+			lock (this.sockets) {
 
                 a = this.sockets.values().iterator();
 				while (a.hasNext()) {
@@ -666,7 +666,7 @@ namespace lornevia.imaging {
 			java.awt.Dimension a = new java.awt.Dimension(cols, rows);
 			if (!this.rasterSize.Equals(a)) {
 				this.rasterSize.setSize(a);
-				lock ((java.util.WeakHashMap) this.sockets) {
+				lock (this.sockets) {
 
                     java.util.Iterator b = this.sockets.values().iterator();
 					while (b.hasNext()) {
@@ -686,7 +686,7 @@ namespace lornevia.imaging {
 					this.filt.setInput(this.getRasterInput());
 				}
 				else {
-					lock ((java.util.WeakHashMap) this.sockets) {
+					lock (this.sockets) {
 
                         java.util.Iterator e = this.sockets.values().iterator();
 						while (e.hasNext()) {
@@ -697,7 +697,7 @@ namespace lornevia.imaging {
 				}
 				// changed is raised only when the raster handle changed, not when only the size
 				// changed.
-				this.changed(1074598148);
+				this.changed(ToolkitAttribute.Raster);
 			}
 		}
 		
@@ -716,14 +716,14 @@ namespace lornevia.imaging {
 		/// </summary>
 		public virtual void clear(lornevia.toolkit.Proxy cookie) {
 			lornevia.imaging.ToolkitHub.Socket a;
-			lock ((java.util.WeakHashMap) this.sockets) {
+			lock (this.sockets) {
 				if (this.sockets.containsKey(cookie)) {
 					a = ((lornevia.imaging.ToolkitHub.Socket) this.sockets.@get(cookie));
 					a.clean();
 					this.sockets.@remove(cookie);
 				}
 			}
-			this.changed(1074598147);
+			this.changed(ToolkitAttribute.Viewport);
 		}
 		
 		public virtual void setDevicePixelSpacing(lornevia.toolkit.Proxy cookie, java.awt.geom.Point2D devicePixelSpacing) {

@@ -41,7 +41,7 @@ public partial class Demographic : Activator {
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override bool onModelSet() {
         resetAnnotation();
-        bool ret1 = true; return ret1;
+        return true;
     }
 
 
@@ -54,37 +54,37 @@ public partial class Demographic : Activator {
         } else {
             // A change to blocks or lines completes the data first, then the whole annotation
             // state is rebuilt.
-            if (((lornevia.data.model.ContentStateChange) asc).tag() == 1074222080 || ((lornevia.data.model.ContentStateChange) asc).tag() == 1074222087) complete(((lornevia.data.model.DataSentry) source).origin());
+            if (asc.tag() == Model.block || asc.tag() == Model.Block.line) complete(((lornevia.data.model.DataSentry) source).origin());
 
             resetAnnotation();
             accepted = true;
         }
 
-        bool ret2 = accepted; return ret2;
+        return accepted;
     }
 
 
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override bool onModelChange(object source, lornevia.data.model.AspectStateChange asc) {
-        bool ret3 = false; return ret3;
+        return false;
     }
 
 
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override lornevia.data.model.DataDomainSentry.Qualifier presentationQualifier() {
-        lornevia.data.model.DataDomainSentry.Qualifier ret4 = dataDomainSentryQualifier; return ret4;
+        return dataDomainSentryQualifier;
     }
 
 
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override lornevia.data.model.DataDomainSentry.Qualifier imageQualifier() {
-        lornevia.data.model.DataDomainSentry.Qualifier ret5 = imageDomainSentryQualifier; return ret5;
+        return imageDomainSentryQualifier;
     }
 
 
     [com.ms.vjsharp.cor.JavaFlags(4)]
     public override lornevia.imaging.activator.Activator.Inset newInset(lornevia.imaging.viewer.Viewer.Activation activation) {
-        lornevia.imaging.activator.Activator.Inset ret6 = new DemographicInset(this, activation); return ret6;
+        return new DemographicInset(this, activation);
     }
 
 
@@ -141,7 +141,7 @@ public partial class Demographic : Activator {
             else
                 ret7 = false;
 
-            bool ret8 = ret7; return ret8;
+            return ret7;
         }
 
 
@@ -157,7 +157,7 @@ public partial class Demographic : Activator {
         /// </summary>
         private static bool report(string moniker, java.lang.Exception x) {
             if (records[0] == null) {
-                lock ((System.Type) typeof(lornevia.imaging.activator.Demographic.LogRecord)) {
+                lock (typeof(lornevia.imaging.activator.Demographic.LogRecord)) {
                     if (records[0] == null) records[0] = java.util.Collections.synchronizedList(new java.util.Vector());
                 }
             }
@@ -171,7 +171,7 @@ public partial class Demographic : Activator {
                 ret9 = true;
             }
 
-            bool ret10 = ret9; return ret10;
+            return ret9;
         }
 
 
@@ -185,13 +185,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret11 = base.MemberwiseClone(); return ret11;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret12 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret12;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -224,15 +224,15 @@ public partial class Demographic : Activator {
             attributesOfInterest.clear();
             // Layers from the layer sequence come first; blocks placed directly on the model form
             // one last layer.
-            if (demographic.getModel().includes(1074222112)) {
-                lornevia.data.model.SequenceAttribute layer = (lornevia.data.model.SequenceAttribute) demographic.getModel().get(1074222112);
+            if (demographic.getModel().includes(Model.layer)) {
+                lornevia.data.model.SequenceAttribute layer = (lornevia.data.model.SequenceAttribute) demographic.getModel().get(Model.layer);
                 for (int l = 0; l < layer.size(); l++) {
                     AnnotationWriter.Layer blocks = new AnnotationWriter.Layer(this, layer.get(l));
                     layers.add(blocks);
                 }
             }
 
-            if (demographic.getModel().includes(1074222080)) {
+            if (demographic.getModel().includes(Model.block)) {
                 AnnotationWriter.Layer blocks1 = new AnnotationWriter.Layer(this, demographic.getModel());
                 layers.add(blocks1);
             }
@@ -273,7 +273,7 @@ public partial class Demographic : Activator {
         public virtual lornevia.data.model.DataSet createLayerPrintModel(lornevia.imaging.activator.Activator.Inset inset, string layerFilter) {
             lornevia.data.model.DataSet model = lornevia.core.ContextBroker.infospace().createDataSet("activator:Layer");
             // A blank or whitespace filter is not stored as the layer name.
-            if (layerFilter != null && !("".Equals(com.ms.vjsharp.lang.StringImpl.trim(layerFilter)))) model.add(1074221056, layerFilter);
+            if (layerFilter != null && !("".Equals(com.ms.vjsharp.lang.StringImpl.trim(layerFilter)))) model.add(Model.Layer.name, layerFilter);
             string matchLevel = demographic.getModel().getStringAt(Model.level, 0, null);
             bool done = false;
             var blocks = new java.util.ArrayList();
@@ -290,10 +290,10 @@ public partial class Demographic : Activator {
                 }
             }
 
-            for (int i = 0; i < blocks.size(); i++) model.add(1074222080, blocks.get(i));
+            for (int i = 0; i < blocks.size(); i++) model.add(Model.block, blocks.get(i));
 
-            model.add(1074222088, layerFilter);
-            lornevia.data.model.DataSet ret13 = model; return ret13;
+            model.add(Model.filter, layerFilter);
+            return model;
         }
 
 
@@ -306,7 +306,7 @@ public partial class Demographic : Activator {
 
         [com.ms.vjsharp.cor.JavaFlags(2)]
         public virtual bool attributeOfInterest(int tag) {
-            bool ret14 = attributesOfInterest.contains(new java.lang.Integer(tag)); return ret14;
+            return attributesOfInterest.contains(new java.lang.Integer(tag));
         }
 
 
@@ -315,13 +315,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret15 = base.MemberwiseClone(); return ret15;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret16 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret16;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
 
@@ -343,7 +343,7 @@ public partial class Demographic : Activator {
 
             public override string ToString() {
                 string filterText = filter != null ? filter.ToString() : "--empty--";
-                string ret17 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) + "..[" + model.getStringAt(Model.Layer.name, 0, "?") + "] @" + filterText; return ret17;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this) + "..[" + model.getStringAt(Model.Layer.name, 0, "?") + "] @" + filterText;
             }
 
 
@@ -352,13 +352,13 @@ public partial class Demographic : Activator {
                 blocks = new java.util.ArrayList();
                 this.model = model;
                 // A layer with no blocks keeps an empty block list and no filter.
-                if (!model.contains(1074222080)) return;
+                if (!model.contains(Model.block)) return;
 
                 reset();
                 // The filter is looked up only when the filter attribute holds a real string.
-                if (!model.contains(1074222088) || model.getStringAt(1074222088, 0, null) == null) return;
+                if (!model.contains(Model.filter) || model.getStringAt(Model.filter, 0, null) == null) return;
 
-                filter = writer.demographic.filter(model.getStringAt(1074222088, 0), model.getStringAt(1074222089, 0, null));
+                filter = writer.demographic.filter(model.getStringAt(Model.filter, 0), model.getStringAt(Model.filterSharedContextNode, 0, null));
             }
 
 
@@ -367,7 +367,7 @@ public partial class Demographic : Activator {
                 blocks.clear();
                 // Blocks are rebuilt from the model in order; a block without its own resolver
                 // falls back to the layer's, then to the class default.
-                lornevia.data.model.DataSet[] list = (lornevia.data.model.DataSet[]) model.get(1074222080).toArray();
+                lornevia.data.model.DataSet[] list = (lornevia.data.model.DataSet[]) model.get(Model.block).toArray();
                 blocks.ensureCapacity(list.Length);
                 string resolver = model.getStringAt(Model.resolver, 0, Demographic.resolverMoniker);
                 for (int l = 0; l < list.Length; l++)
@@ -414,7 +414,7 @@ public partial class Demographic : Activator {
                     ret18 = level.Equals(lvl);
                 }
 
-                bool ret19 = ret18; return ret19;
+                return ret18;
             }
 
 
@@ -437,7 +437,7 @@ public partial class Demographic : Activator {
                     ret20 = ifExpr0 != 0;
                 }
 
-                bool ret21 = ret20; return ret21;
+                return ret20;
             }
 
 
@@ -453,7 +453,7 @@ public partial class Demographic : Activator {
                 else
                     ifExpr1 = 1;
 
-                bool ret22 = ifExpr1 != 0; return ret22;
+                return ifExpr1 != 0;
             }
 
 
@@ -466,7 +466,7 @@ public partial class Demographic : Activator {
                     if (blockModel != null) blockModels.add(blockModel);
                 }
 
-                java.util.ArrayList ret23 = blockModels; return ret23;
+                return blockModels;
             }
 
 
@@ -475,7 +475,7 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret24 = base.MemberwiseClone(); return ret24;
+                return base.MemberwiseClone();
             }
         }
 
@@ -506,17 +506,17 @@ public partial class Demographic : Activator {
                 // Called before any line exists, so here it only sets a fresh incomplete set.
                 dispose();
                 // A block without lines keeps a null model and an empty line array.
-                if (!block.contains(1074222087)) return;
+                if (!block.contains(Model.Block.line)) return;
 
                 model = block;
-                lornevia.data.model.DataSet[] list = (lornevia.data.model.DataSet[]) block.get(1074222087).toArray();
+                lornevia.data.model.DataSet[] list = (lornevia.data.model.DataSet[]) block.get(Model.Block.line).toArray();
                 lines = new AnnotationWriter.Block.Line[list.Length];
                 for (int l = 0; l < list.Length; l++)
                     lines[l] = new AnnotationWriter.Block.Line(this, list[l], block.getStringAt(Model.resolver, 0, _resolver));
 
-                if (!model.contains(1074222088) || model.getStringAt(1074222088, 0, null) == null) return;
+                if (!model.contains(Model.filter) || model.getStringAt(Model.filter, 0, null) == null) return;
 
-                filter = writer.demographic.filter(model.getStringAt(1074222088, 0), model.getStringAt(1074222089, 0, null));
+                filter = writer.demographic.filter(model.getStringAt(Model.filter, 0), model.getStringAt(Model.filterSharedContextNode, 0, null));
             }
 
 
@@ -531,8 +531,8 @@ public partial class Demographic : Activator {
                 lornevia.data.model.DataSet model = (lornevia.data.model.DataSet) this.model.copy();
                 // The copy drops its filter attribute, so the printed block shows without any
                 // filter being applied again.
-                model.remove(1074222088);
-                lornevia.data.model.DataSet[] linesInModel = (lornevia.data.model.DataSet[]) model.get(1074222087).toArray();
+                model.remove(Model.filter);
+                lornevia.data.model.DataSet[] linesInModel = (lornevia.data.model.DataSet[]) model.get(Model.Block.line).toArray();
                 // When the copied line count differs from the built lines, indexes would not
                 // match, so the block is skipped rather than printed with the wrong text.
                 if (linesInModel.Length != lines.Length) {
@@ -540,19 +540,19 @@ public partial class Demographic : Activator {
                 }
 
                 for (int i = 0; i < linesInModel.Length; i++) {
-                    string policy = linesInModel[i].getStringAt(1074222099, 0, "Static");
+                    string policy = linesInModel[i].getStringAt(Model.Block.Line.printCapturePolicy, 0, "Static");
                     bool policyApplied = false;
                     // Reevaluate leaves the configured value untouched, and policyApplied stays
                     // false so no captured text is written.
                     if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(policy, "Reevaluate")) {
                     } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(policy, "Hide")) {
                         // Hide prints the line as an empty string.
-                        linesInModel[i].set(1074221060, new string[] {""});
+                        linesInModel[i].set(Model.Block.Line.value, new string[] {""});
                     } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(policy, "Replace")) {
                         // Replace prints the second value of the policy attribute, or an empty
                         // string when it is missing.
-                        string newValue = linesInModel[i].getStringAt(1074222099, 1, "");
-                        linesInModel[i].set(1074221060, new string[] {newValue});
+                        string newValue = linesInModel[i].getStringAt(Model.Block.Line.printCapturePolicy, 1, "");
+                        linesInModel[i].set(Model.Block.Line.value, new string[] {newValue});
                     } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(policy, "Static")) {
                         policyApplied = true;
                     } else {
@@ -565,8 +565,8 @@ public partial class Demographic : Activator {
                     if (policyApplied) {
                         lines[i].attach(inset);
                         lines[i].format();
-                        linesInModel[i].set(1074221060, new string[] {lines[i].value});
-                        linesInModel[i].remove(1074222098);
+                        linesInModel[i].set(Model.Block.Line.value, new string[] {lines[i].value});
+                        linesInModel[i].remove(Model.Block.Line.evaluator);
                     }
                 }
 
@@ -577,7 +577,7 @@ public partial class Demographic : Activator {
 
             private lornevia.data.model.DataSet createAnnotation() {
                 float[] origin;
-                if (model != null) origin = (float[]) model.get(1074222081).toArray(); else origin = new float[] {};
+                if (model != null) origin = (float[]) model.get(Model.Block.origin).toArray(); else origin = new float[] {};
                 // Origin must have two values in the range 0 to 1; anything else falls back to the
                 // top left corner [0,0].
                 if (origin.Length < 2 || origin[0] < (float) 0 || origin[0] > (float) 1 || origin[1] < (float) 0 || origin[1] > (float) 1) {
@@ -586,7 +586,7 @@ public partial class Demographic : Activator {
                 }
 
                 float[] blockSize;
-                if (model != null) blockSize = (float[]) model.get(1074222082).toArray(); else blockSize = new float[] {};
+                if (model != null) blockSize = (float[]) model.get(Model.Block.size).toArray(); else blockSize = new float[] {};
                 // A size with fewer than two values becomes [1.0, 0.0]; a height outside 0 to 1 is
                 // set to 0, which selects the fixed size font path below.
                 if (blockSize.Length < 2) {
@@ -599,7 +599,7 @@ public partial class Demographic : Activator {
 
                 // Without a model the capacity is -1, which the next check turns into 1; a
                 // negative configured capacity is also replaced by 1.
-                int insetCapacity = model == null ? -1 : model.getIntAt(1074222084, 0, 1);
+                int insetCapacity = model == null ? -1 : model.getIntAt(Model.Block.capacity, 0, 1);
                 if (insetCapacity < 0) {
                     Demographic.logger.error("Value error - block capacity. Using: 1");
                     insetCapacity = 1;
@@ -607,9 +607,9 @@ public partial class Demographic : Activator {
 
                 // The name says reversed, but it is true when the order is "Top" or unset, so
                 // top-ordered blocks take the "Bottom" anchor and the "DOWN" direction below.
-                bool isLineOrderReversed = model != null && com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(model.getStringAt(1074222083, 0, "Top"), "Top");
-                string horizontalJustification = model == null ? "Left" : model.getStringAt(1074222086, 0, "Left");
-                string styleName = model == null ? "#Style.Template" : model.getStringAt(1074222085, 0, "#Style.Template");
+                bool isLineOrderReversed = model != null && com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(model.getStringAt(Model.Block.lineOrder, 0, "Top"), "Top");
+                string horizontalJustification = model == null ? "Left" : model.getStringAt(Model.Block.horizontalJustification, 0, "Left");
+                string styleName = model == null ? "#Style.Template" : model.getStringAt(Model.Block.style, 0, "#Style.Template");
                 lornevia.data.model.DataSet styleLine = Activator.seek(writer.demographic.getModel(), lornevia.data.dicom.Dicom.Text, 1074221056, styleName);
                 if (styleLine == null) Demographic.logger.error("Value error - block line style undefined. Using default.");
                 lornevia.data.model.DataSet line = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Text);
@@ -645,7 +645,7 @@ public partial class Demographic : Activator {
                 lornevia.data.model.DataSet full = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
                 full.setAt(1074221440, 0, 0);
                 full.add(7340040, line);
-                lornevia.data.model.DataSet ret25 = full; return ret25;
+                return full;
             }
 
 
@@ -661,13 +661,13 @@ public partial class Demographic : Activator {
                     }
                 }
 
-                bool ret26 = ret; return ret26;
+                return ret;
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(0)]
             public virtual bool missingAttributes() {
-                bool ret27 = incompleteInsets.contains(writer.inset); return ret27;
+                return incompleteInsets.contains(writer.inset);
             }
 
 
@@ -684,7 +684,7 @@ public partial class Demographic : Activator {
                     ret28 = text + "#" + java.lang.Integer.toHexString(thisobj.GetHashCode());
                 }
 
-                string ret29 = ret28; return ret29;
+                return ret28;
             }
 
 
@@ -708,7 +708,7 @@ public partial class Demographic : Activator {
                     if (!incomplete && lines[i].missingAttribute()) incomplete = true;
                 }
 
-                int capacity = model == null ? 1 : model.getIntAt(1074222084, 0, 1);
+                int capacity = model == null ? 1 : model.getIntAt(Model.Block.capacity, 0, 1);
                 // Pads with empty lines up to the block capacity, so a block with capacity 4 and 2
                 // lines yields "a\rb\r\r" and keeps its height.
                 for (; i < capacity; i++) stringBuffer.append('\r');
@@ -843,13 +843,13 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret31 = base.MemberwiseClone(); return ret31;
+                return base.MemberwiseClone();
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string ret32 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret32;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -896,14 +896,14 @@ public partial class Demographic : Activator {
                 /// </summary>
                 private string[] args() {
                     string[] value;
-                    if (model.contains(1074221060))
-                        value = (string[]) model.get(1074221060).toArray();
+                    if (model.contains(Model.Block.Line.value))
+                        value = (string[]) model.get(Model.Block.Line.value).toArray();
                     else if (model.contains(Model.Block.Line.wsvalue))
                         value = (string[]) model.get(Model.Block.Line.wsvalue).toArray();
                     else
                         value = new string[] {};
 
-                    string[] ret33 = value; return ret33;
+                    return value;
                 }
 
 
@@ -920,14 +920,14 @@ public partial class Demographic : Activator {
                             if (arguments[i].dad == null) {
                                 ret34 = true;
 
-                                bool ret35 = ret34; return ret35;
+                                return ret34;
                             }
                         }
 
                         ret34 = false;
                     }
 
-                    bool ret36 = ret34; return ret36;
+                    return ret34;
                 }
 
 
@@ -992,7 +992,7 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret37 = base.MemberwiseClone(); return ret37;
+                    return base.MemberwiseClone();
                 }
 
 
@@ -1009,11 +1009,11 @@ public partial class Demographic : Activator {
                             lornevia.data.model.AttributeDefinition ad = (lornevia.data.model.AttributeDefinition) relay;
                             lornevia.data.model.DataAttribute da = (lornevia.data.model.DataAttribute) entity;
                             if ((object)da.definition() == (object)ad) {
-                                object ret38 = da; return ret38;
+                                return da;
                             }
                         }
 
-                        object ret39 = null; return ret39;
+                        return null;
                     }
 
 
@@ -1027,13 +1027,13 @@ public partial class Demographic : Activator {
                     public virtual object MemberwiseClone() {
                         com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                        object ret40 = base.MemberwiseClone(); return ret40;
+                        return base.MemberwiseClone();
                     }
 
 
                     [com.ms.vjsharp.cor.JavaFlags(4227073)]
                     public override string ToString() {
-                        string ret41 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret41;
+                        return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                     }
                 }
             }
@@ -1135,24 +1135,24 @@ public partial class Demographic : Activator {
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public virtual string noFormat() {
             Demographic.logger.warn("WARNING: No format specified. Default to empty string.");
-            string ret42 = ""; return ret42;
+            return "";
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public virtual string noFormat(lornevia.data.model.DataSet line) {
             string ret43;
-            if (line.getStringAt(1074222097, 0, "ReplaceValue") != null) {
-                if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(line.getStringAt(1074222097, 0, "ReplaceValue"), "ReplaceLine"))
-                    ret43 = line.getAt(1074222097, 1, "").ToString();
+            if (line.getStringAt(Model.Block.Line.exceptionPolicy, 0, "ReplaceValue") != null) {
+                if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(line.getStringAt(Model.Block.Line.exceptionPolicy, 0, "ReplaceValue"), "ReplaceLine"))
+                    ret43 = line.getAt(Model.Block.Line.exceptionPolicy, 1, "").ToString();
                 else
-                    ret43 = line.getAt(1074222097, 1, "").ToString();
+                    ret43 = line.getAt(Model.Block.Line.exceptionPolicy, 1, "").ToString();
             } else {
                 Demographic.logger.warn("WARNING: No format and exception policy specified. Default to empty string.");
                 ret43 = "";
             }
 
-            string ret44 = ret43; return ret44;
+            return ret43;
         }
 
 
@@ -1163,15 +1163,15 @@ public partial class Demographic : Activator {
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public virtual bool applyException(lornevia.data.model.DataSet line, object[] @params, int index) {
             bool ret45;
-            if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(line.getStringAt(1074222097, 0, "ReplaceValue"), "ReplaceLine")) {
-                @params[index] = line.getAt(1074222097, 1, "");
+            if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(line.getStringAt(Model.Block.Line.exceptionPolicy, 0, "ReplaceValue"), "ReplaceLine")) {
+                @params[index] = line.getAt(Model.Block.Line.exceptionPolicy, 1, "");
                 ret45 = true;
             } else {
-                @params[index] = line.getAt(1074222097, 1, "");
+                @params[index] = line.getAt(Model.Block.Line.exceptionPolicy, 1, "");
                 ret45 = false;
             }
 
-            bool ret46 = ret45; return ret46;
+            return ret45;
         }
 
 
@@ -1188,13 +1188,13 @@ public partial class Demographic : Activator {
                 line.aspects(this).set(FORMATTER_INSTANCE, formatter);
             }
 
-            java.text.MessageFormat ret47 = formatter; return ret47;
+            return formatter;
         }
 
 
         public virtual java.text.MessageFormat getFormatter(lornevia.data.model.DataSet line) {
             // The fallback format is computed on every call, even when the line has a value.
-            java.text.MessageFormat ret48 = getFormatter(line, line.getStringAt(1074221060, 0, noFormat(line))); return ret48;
+            return getFormatter(line, line.getStringAt(Model.Block.Line.value, 0, noFormat(line)));
         }
 
 
@@ -1203,13 +1203,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret49 = base.MemberwiseClone(); return ret49;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret50 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret50;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -1247,7 +1247,7 @@ public partial class Demographic : Activator {
         private Demographic demographic;
 
         public override string ToString() {
-            string ret51 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) + "<" + xpath + ">"; return ret51;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this) + "<" + xpath + ">";
         }
 
 
@@ -1258,13 +1258,13 @@ public partial class Demographic : Activator {
         [com.ms.vjsharp.cor.JavaFlags(0)]
         public virtual bool parse(string @string) {
             if ("".Equals(@string)) {
-                bool ret52 = true; return ret52;
+                return true;
             }
 
             int a = com.ms.vjsharp.lang.StringImpl.indexOf(@string, 91);
             int b = com.ms.vjsharp.lang.StringImpl.indexOf(@string, 61);
             if (a < 0 || b < 0) {
-                bool ret53 = false; return ret53;
+                return false;
             }
 
             // A "!=" found past the first character turns the test into not equals and moves the
@@ -1276,20 +1276,20 @@ public partial class Demographic : Activator {
 
             attr = com.ms.vjsharp.lang.StringImpl.trim(com.ms.vjsharp.lang.StringImpl.substring(@string, a + 1, b));
             if (lornevia.core.ContextBroker.infospace().getAttributeDefinition(attr) == null) {
-                bool ret54 = false; return ret54;
+                return false;
             }
 
             a = com.ms.vjsharp.lang.StringImpl.indexOf(@string, 39, b);
             b = com.ms.vjsharp.lang.StringImpl.indexOf(@string, 39, a + 1);
             if (a < 0 || b < 0) {
-                bool ret55 = false; return ret55;
+                return false;
             }
 
             value = com.ms.vjsharp.lang.StringImpl.substring(@string, a + 1, b);
             if (com.ms.vjsharp.lang.StringImpl.charAt(@string, b + 1) == ']') {
-                bool ret56 = true; return ret56;
+                return true;
             } else {
-                bool ret57 = false; return ret57;
+                return false;
             }
         }
 
@@ -1301,16 +1301,16 @@ public partial class Demographic : Activator {
         [com.ms.vjsharp.cor.JavaFlags(0)]
         public virtual lornevia.data.model.DataNode sharedContextNode(lornevia.data.model.DataNode node) {
             if (sharedContext == null) {
-                lornevia.data.model.DataNode ret58 = node; return ret58;
+                return node;
             }
 
             lornevia.data.model.DataNode xpathNode = node;
             while (xpathNode != null && !com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(xpathNode.localName(), sharedContext))
                 xpathNode = xpathNode.getParent();
             if (xpathNode != null) {
-                lornevia.data.model.DataNode ret59 = xpathNode; return ret59;
+                return xpathNode;
             } else {
-                lornevia.data.model.DataNode ret60 = node; return ret60;
+                return node;
             }
         }
 
@@ -1320,7 +1320,7 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret61 = base.MemberwiseClone(); return ret61;
+            return base.MemberwiseClone();
         }
     }
 
@@ -1341,7 +1341,7 @@ public partial class Demographic : Activator {
         public static lornevia.data.model.DataSet template() {
             // Callers get a copy, so changes never reach the shared template; null when no
             // template is set.
-            lornevia.data.model.DataSet ret62 = (object) cachedTemplate != null ? (lornevia.data.model.DataSet) cachedTemplate.copy() : null; return ret62;
+            return (object) cachedTemplate != null ? (lornevia.data.model.DataSet) cachedTemplate.copy() : null;
         }
 
 
@@ -1350,13 +1350,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret63 = base.MemberwiseClone(); return ret63;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret64 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret64;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
 
@@ -1370,13 +1370,13 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret65 = base.MemberwiseClone(); return ret65;
+                return base.MemberwiseClone();
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string ret66 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret66;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -1398,13 +1398,13 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret67 = base.MemberwiseClone(); return ret67;
+                return base.MemberwiseClone();
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string ret68 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret68;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1418,13 +1418,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret69 = base.MemberwiseClone(); return ret69;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret70 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret70;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
 
@@ -1440,13 +1440,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret71 = base.MemberwiseClone(); return ret71;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret72 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret72;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
 
@@ -1466,13 +1466,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret73 = base.MemberwiseClone(); return ret73;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret74 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret74;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
 
 
@@ -1486,13 +1486,13 @@ public partial class Demographic : Activator {
                     public virtual object MemberwiseClone() {
                         com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                        object ret75 = base.MemberwiseClone(); return ret75;
+                        return base.MemberwiseClone();
                     }
 
 
                     [com.ms.vjsharp.cor.JavaFlags(4227073)]
                     public override string ToString() {
-                        string ret76 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret76;
+                        return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -1507,13 +1507,13 @@ public partial class Demographic : Activator {
                     public virtual object MemberwiseClone() {
                         com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                        object ret77 = base.MemberwiseClone(); return ret77;
+                        return base.MemberwiseClone();
                     }
 
 
                     [com.ms.vjsharp.cor.JavaFlags(4227073)]
                     public override string ToString() {
-                        string ret78 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret78;
+                        return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                     }
                 }
 
@@ -1530,13 +1530,13 @@ public partial class Demographic : Activator {
                     public virtual object MemberwiseClone() {
                         com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                        object ret79 = base.MemberwiseClone(); return ret79;
+                        return base.MemberwiseClone();
                     }
 
 
                     [com.ms.vjsharp.cor.JavaFlags(4227073)]
                     public override string ToString() {
-                        string ret80 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret80;
+                        return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                     }
                 }
             }
@@ -1558,13 +1558,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret81 = base.MemberwiseClone(); return ret81;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret82 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret82;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
         }
@@ -1577,13 +1577,13 @@ public partial class Demographic : Activator {
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                object ret83 = base.MemberwiseClone(); return ret83;
+                return base.MemberwiseClone();
             }
 
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string ret84 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret84;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
 
@@ -1597,13 +1597,13 @@ public partial class Demographic : Activator {
                 public virtual object MemberwiseClone() {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-                    object ret85 = base.MemberwiseClone(); return ret85;
+                    return base.MemberwiseClone();
                 }
 
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string ret86 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret86;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
         }
@@ -1619,7 +1619,7 @@ public partial class Demographic : Activator {
         private Demographic demographic;
 
         public virtual bool belongs(lornevia.data.model.DataSet dataset, lornevia.data.model.DataSet parent) {
-            bool ret87 = true; return ret87;
+            return true;
         }
 
 
@@ -1633,13 +1633,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret88 = base.MemberwiseClone(); return ret88;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret89 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret89;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -1653,7 +1653,7 @@ public partial class Demographic : Activator {
         private Demographic demographic;
 
         public virtual bool belongs(lornevia.data.model.DataSet dataset, lornevia.data.model.DataSet parent) {
-            bool ret90 = true; return ret90;
+            return true;
         }
 
 
@@ -1667,13 +1667,13 @@ public partial class Demographic : Activator {
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
 
-            object ret91 = base.MemberwiseClone(); return ret91;
+            return base.MemberwiseClone();
         }
 
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string ret92 = com.ms.vjsharp.lang.ObjectImpl.jloToString(this); return ret92;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 

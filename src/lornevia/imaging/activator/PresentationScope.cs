@@ -165,21 +165,19 @@ namespace lornevia.imaging.activator
         /// Override.</summary>
         public override bool onModelChange(System.Object source, lornevia.data.model.AspectStateChange asc)
         {
-            bool retValue = false;
-            return retValue;
+            return false;
         }
 
         public override bool onModelSet()
         {
-            bool retValue = false;
-            return retValue;
+            return false;
         }
 
         public override bool onModelChange(object source, lornevia.data.model.AttributeStateChange asc)
         {
             bool retValue;
 
-            int tag = ((lornevia.data.model.ContentStateChange) asc).tag();
+            int tag = asc.tag();
             switch (tag)
             {
                 // The Include set is rebuilt from the attribute each time. If the attribute was
@@ -466,7 +464,7 @@ namespace lornevia.imaging.activator
                 if ( dim + 1 == view.rank() ) // last dimension
                 {
                     lornevia.data.DataPoint point = new lornevia.data.DataPoint(p);
-                    lornevia.data.model.DataSet dataSource = (lornevia.data.model.DataSet) view.presentation(point);
+                    lornevia.data.model.DataSet dataSource = view.presentation(point);
                     // no presentation at this point, skip it.
                     if (dataSource == null)
                     {

@@ -289,7 +289,7 @@ namespace lornevia.imaging.hardcopy
 				// The first pass prefers a viewer whose currency entry carries "Y". The second
 				// pass takes one with a non-negative index. Failing both, the first viewer is
 				// used.
-				lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet) ((lornevia.core.Actor) sourceViewers[i]).getModel().getAt(1074221314, 0);
+				lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet) sourceViewers[i].getModel().getAt(1074221314, 0);
 				if (currency == null)
 					continue;
 				if (StringImpl.equalsIgnoreCase(currency.getStringAt(1074221316, 0, ""), "Y"))
@@ -297,7 +297,7 @@ namespace lornevia.imaging.hardcopy
 			}
 			for (int i = 0; i < sourceViewers.Length; i++)
 			{
-				lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet) ((lornevia.core.Actor) sourceViewers[i]).getModel().getAt(1074221314, 0);
+				lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet) sourceViewers[i].getModel().getAt(1074221314, 0);
 				if (currency == null)
 					continue;
 				if (currency.getIntAt(1074221068, 0, - 1) >= 0)
@@ -557,7 +557,7 @@ namespace lornevia.imaging.hardcopy
 					logger.error(t);
 					throw t;
 				}
-				DataUtilities.AsyncResults res = (DataUtilities.AsyncResults) sources[i].getAspect((lornevia.data.model.Context) prt, 0);
+				DataUtilities.AsyncResults res = (DataUtilities.AsyncResults) sources[i].getAspect(prt, 0);
 				
 				// This forces all renderers to finish their drawing.
 				res.complete();
@@ -657,7 +657,7 @@ namespace lornevia.imaging.hardcopy
 						throw t;
 					}
 
-					DataUtilities.AsyncResults res = (DataUtilities.AsyncResults) film.getAspect((lornevia.data.model.Context) prt, 0);
+					DataUtilities.AsyncResults res = (DataUtilities.AsyncResults) film.getAspect(prt, 0);
 					
 					// This forces all renderers to finish their drawing.
 					res.complete();
@@ -747,7 +747,7 @@ namespace lornevia.imaging.hardcopy
 				lornevia.imaging.viewer.Viewer v = pp.getViewer(sheet, x);
 				if (v == null)
 					continue;
-				lornevia.core.Port dataport = ((lornevia.core.Portal) v).port("#DataPort");
+				lornevia.core.Port dataport = v.port("#DataPort");
 				if (dataport == null || dataport.count() == 0 || !(dataport.pin(0).wire() is lornevia.data.DataView))
 					continue;
 				lornevia.data.DataView dv = (lornevia.data.DataView) dataport.pin(0).wire();
@@ -1014,7 +1014,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// With no stored layout, the first layout's display name is stored and returned, and
 			// its absence gives an empty string.
-			System.String[] models = (System.String[]) ConfigHelper.getProperty(dialogModel, 1074221089, "#Layout");
+			System.String[] models = (System.String[]) ConfigHelper.getProperty(dialogModel, Config.textValue, "#Layout");
 			if (models == null || models.Length == 0)
 			{
 				lornevia.data.model.DataSet layouts = lornevia.util.ConfigHelper.getPropertyDataSet(dialogModel, "#Layouts");
@@ -1027,7 +1027,7 @@ namespace lornevia.imaging.hardcopy
 				lornevia.data.model.DataAttribute wts = firstLayout.@get(1074221056);
 				if (wts == null || wts.size() == 0)
 					return "";
-				lornevia.util.ConfigHelper.setProperty(dialogModel, 1074221089, "#Layout", (System.Object) (System.String) wts.getAt(0));
+				lornevia.util.ConfigHelper.setProperty(dialogModel, Config.textValue, "#Layout", (System.Object) (System.String) wts.getAt(0));
 				return (System.String) wts.getAt(0);
 			}
 			return models[0];
@@ -1146,7 +1146,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual void  setPrintToFile(bool printToFile)
 		{
-			ConfigHelper.setProperty(dialogModel, 1074221074, "#IsPrintToFile", (System.Object) new java.lang.Integer(printToFile?1:0));
+			ConfigHelper.setProperty(dialogModel, Config._int, "#IsPrintToFile", (System.Object) new java.lang.Integer(printToFile?1:0));
 			updateTrueSize(false);
 			updateSheetDimensionRatio();
 		}
@@ -1154,7 +1154,7 @@ namespace lornevia.imaging.hardcopy
 		public virtual void  setPrintToFilePrefix(System.String prefix)
 		{
 			fpjModel.setFilePathPrefix(prefix);
-			ConfigHelper.setProperty(dialogModel, 1074221089, "#PrintToFileName", (System.Object) prefix);
+			ConfigHelper.setProperty(dialogModel, Config.textValue, "#PrintToFileName", (System.Object) prefix);
 		}
 		
 		/// <summary>
@@ -1163,7 +1163,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual System.String getPrintToFilePrefix()
 		{
-			System.String printToFileName = lornevia.util.ConfigHelper.getString(dialogModel, 1074221089, "#PrintToFileName", "");
+			System.String printToFileName = lornevia.util.ConfigHelper.getString(dialogModel, Config.textValue, "#PrintToFileName", "");
 			if (!StringImpl.trim(printToFileName).Equals(""))
 			{
 				setPrintToFilePrefix(printToFileName);
@@ -1174,13 +1174,13 @@ namespace lornevia.imaging.hardcopy
 		
 		public virtual void  setSecondaryCapture(bool capture)
 		{
-			ConfigHelper.setProperty(dialogModel, 1074221074, "#IsSecondaryCapture", (System.Object) new java.lang.Integer(capture?1:0));
+			ConfigHelper.setProperty(dialogModel, Config._int, "#IsSecondaryCapture", (System.Object) new java.lang.Integer(capture?1:0));
 			updateTrueSize(false);
 		}
 		
 		public virtual void  setCapturePath(System.String path)
 		{
-			ConfigHelper.setProperty(dialogModel, 1074221089, "#SecondaryCapturePath", (System.Object) path);
+			ConfigHelper.setProperty(dialogModel, Config.textValue, "#SecondaryCapturePath", (System.Object) path);
 		}
 		
 		public virtual void  setSeriesDesc(System.String desc)
@@ -1295,7 +1295,7 @@ namespace lornevia.imaging.hardcopy
 				pixSpcVals = (double[]) da.@get(7340289).toArray();
 			else
 			{
-				pixSpcVals = ImagingUtility.getPixelSpacing(image, (double[]) null);
+				pixSpcVals = ImagingUtility.getPixelSpacing(image, null);
 				if (pixSpcVals != null)
 				{
 					da.setAt(7340289, 0, pixSpcVals[0]);
@@ -1313,7 +1313,7 @@ namespace lornevia.imaging.hardcopy
 		private void  setViewerPixelSpacing(lornevia.imaging.viewer.Viewer viewer, Point2D pixelSpacing, bool update)
 		{
 			double[] vals = new double[]{pixelSpacing.getX(), pixelSpacing.getY()};
-			DataSet partialModel = ((lornevia.core.Actor) viewer).getModel();
+			DataSet partialModel = viewer.getModel();
 			// Any earlier pixel-spacing entry is removed first, so the viewer model holds exactly
 			// one.
 			DataSet prev = ConfigHelper.getPropertyDataSet(partialModel, "#pixelSpacing");
@@ -1322,8 +1322,8 @@ namespace lornevia.imaging.hardcopy
 			DataSet setup = ConfigHelper.create("#pixelSpacing");
 			DataAttribute spAttrib = lornevia.core.ContextBroker.infospace().createDataAttribute(1074221063);
 			setup.@set(spAttrib);
-			ConfigHelper.setProperty(setup, 1074221079, "#pixelSpacingValue", (System.Object) vals);
-			ConfigHelper.setProperty(setup, 1074221074, "#pixelSpacingUpdate", (System.Object) new java.lang.Integer(update?1:0));
+			ConfigHelper.setProperty(setup, Config._doubles, "#pixelSpacingValue", (System.Object) vals);
+			ConfigHelper.setProperty(setup, Config._int, "#pixelSpacingUpdate", (System.Object) new java.lang.Integer(update?1:0));
 			partialModel.add(1074221063, (System.Object) setup);
 		}
 		
@@ -1601,7 +1601,7 @@ namespace lornevia.imaging.hardcopy
 					b.GetType();
 				this.viewer = viewer;
 				this.index = index;
-				this.currency = (lornevia.data.model.DataSet) ((lornevia.core.Actor) viewer).getModel().getAt(1074221314, 0);
+				this.currency = (lornevia.data.model.DataSet) viewer.getModel().getAt(1074221314, 0);
 				if (currency != null)
 					currency.addListener(this);
 			}

@@ -25,14 +25,12 @@ namespace lornevia.imaging.planner
 			{
 				ObjectImpl.clone(this);
 				
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			public override System.String ToString()
 			{
-				System.String result = ObjectImpl.jloToString((System.Object) this);
-				return result;
+				return ObjectImpl.jloToString((System.Object) this);
 			}
 		}
 
@@ -189,7 +187,7 @@ namespace lornevia.imaging.planner
 		
 		public virtual double[] getPixelSpacing(lornevia.data.model.DataSet image)
 		{
-			double[] result = lornevia.imaging.ImagingUtility.getPixelSpacing(image, (double[]) null);
+			double[] result = lornevia.imaging.ImagingUtility.getPixelSpacing(image, null);
 			return result;
 		}
 		
@@ -197,14 +195,12 @@ namespace lornevia.imaging.planner
 		{
 			ObjectImpl.clone(this);
 			
-			System.Object obj = base.MemberwiseClone();
-			return obj;
+			return base.MemberwiseClone();
 		}
 		
 		public override System.String ToString()
 		{
-			System.String result = ObjectImpl.jloToString((System.Object) this);
-			return result;
+			return ObjectImpl.jloToString((System.Object) this);
 		}
 	}
 }

@@ -85,8 +85,8 @@ namespace lornevia.imaging.protocol
             this.composites = new java.util.HashMap(3);
             this.attachmentSources = new java.util.HashMap();
             this.attachmentTargets = new java.util.HashMap();
-            this.actorSink = new PresentationEngine.dr(this);
-            this.protocolSink = new PresentationEngine.du(this);
+            this.actorSink = new PresentationEngine.ActorSink(this);
+            this.protocolSink = new PresentationEngine.ProtocolSink(this);
             this.currentSet = new java.util.HashSet();
             this._context = context;
             // Registered last, so a connect callback always finds the maps and sinks already
@@ -340,7 +340,7 @@ namespace lornevia.imaging.protocol
             lornevia.data.model.StringAttribute specification = (lornevia.data.model.StringAttribute)component.@get(PresentationEngine.Model.Component.wires);
             string target = PresentationEngine.validateWire(com.ms.vjsharp.lang.StringImpl.trim(component.getStringAt(PresentationEngine.Model.Component.name, 0)));
             int index = 0;
-            while (index < ((lornevia.data.model.DataAttribute)specification).size())
+            while (index < specification.size())
             {
                 string source = PresentationEngine.validateWire(specification.@get(index++));
                 string port = PresentationEngine.validateWire(specification.@get(index++));
@@ -362,7 +362,7 @@ namespace lornevia.imaging.protocol
 
             // Passing the shared empty array lets toArray allocate a typed array of the right
             // length.
-            return (lornevia.data.model.DataSet[])attachments.toArray((object[])PresentationEngine.unwired);
+            return (lornevia.data.model.DataSet[])attachments.toArray(PresentationEngine.unwired);
         }
 
         /// <summary>
@@ -954,7 +954,7 @@ namespace lornevia.imaging.protocol
             }
         }
 
-        public class dr : lornevia.core.Portal.Listener
+        public class ActorSink : lornevia.core.Portal.Listener
         {
             private PresentationEngine engine;
 
@@ -972,7 +972,7 @@ namespace lornevia.imaging.protocol
             {
                 if (com.ms.vjsharp.lang.StringImpl.equals("#ProtocolPort", (object)connection.port().role()))
                 {
-                    ((lornevia.data.model.DataSentry)this.engine.protocolSentry).removeListener(this.engine.protocolSink);
+                    this.engine.protocolSentry.removeListener(this.engine.protocolSink);
                     this.engine.reconcileProtocolOut();
                     // Cleared only after reconciling out, because finalReconcile does nothing
                     // while the model is null.
@@ -980,13 +980,13 @@ namespace lornevia.imaging.protocol
                 }
             }
 
-            public dr(PresentationEngine engine)
+            public ActorSink(PresentationEngine engine)
             {
                 this.engine = engine;
             }
         }
 
-        public class du : lornevia.data.model.StateChangeListener
+        public class ProtocolSink : lornevia.data.model.StateChangeListener
         {
             private PresentationEngine engine;
 
@@ -1031,7 +1031,7 @@ namespace lornevia.imaging.protocol
                 }
             }
 
-            public du(PresentationEngine engine)
+            public ProtocolSink(PresentationEngine engine)
             {
                 this.engine = engine;
             }

@@ -53,8 +53,7 @@ namespace lornevia.imaging.viewer
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone((System.Object) this);
-				System.Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			public KeyId(InteractorManager enclosing, int keyCode, int character)
 			{
@@ -123,8 +122,7 @@ namespace lornevia.imaging.viewer
 			public System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone((System.Object) this);
-				System.Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			
 			public Interactor arbitrate(Event e, Interactor originalCandidate, Interactor newCandidate)
@@ -259,8 +257,7 @@ namespace lornevia.imaging.viewer
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone((System.Object) this);
-				System.Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			public InteractorArbitratorPortListener(InteractorManager enclosing)
 			{
@@ -325,7 +322,7 @@ namespace lornevia.imaging.viewer
 			lornevia.imaging.viewer.Viewer viewer = ((Viewer.Cell) e.getSource()).getViewer();
 			if (viewer == null)
 				return null;
-			List ports = ((Portal) viewer).port(Viewer.INTERACTOR).pins();
+			List ports = viewer.port(Viewer.INTERACTOR).pins();
 			
 			Interactor chosen = null;
 			// Each soliciting interactor is offered to the arbiter against the current pick, so
@@ -375,7 +372,7 @@ namespace lornevia.imaging.viewer
 			Viewer viewer = ((Viewer.Cell) e.getSource()).getViewer();
 			if (viewer == null)
 				return;
-			List ports = ((Portal) viewer).port(Viewer.INTERACTOR).pins();
+			List ports = viewer.port(Viewer.INTERACTOR).pins();
 			
 			Interactor chosen = null;
 			System.String chosenCursor = null;

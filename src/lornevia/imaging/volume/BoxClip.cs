@@ -39,12 +39,12 @@ namespace lornevia.imaging.volume
 				{
 					if (this.owner.clipping().series() != null && this.owner.clipping().series().host() != null)
 					{
-						ded = (double[])(object)this.owner.clipping().series().host().aspects((Context)this.owner.factory()).get(11);
+						ded = (double[])(object)this.owner.clipping().series().host().aspects(this.owner.factory()).get(11);
 					}
 				}
 				// A null series host is still passed through, so the transform is built even
 				// without a series.
-				StackTransform z = new StackTransform((Context)this.owner.factory(), (this.owner.clipping().series() == null) ? null : this.owner.clipping().series().host());
+				StackTransform z = new StackTransform(this.owner.factory(), (this.owner.clipping().series() == null) ? null : this.owner.clipping().series().host());
 				Vector v = z.patientToStack(new Vector(ded[0], ded[1], ded[2]));
 				Vector v2 = z.patientToStack(new Vector(ded[3], ded[4], ded[5]));
 				// Halving scales the corners toward the origin; a box from (-100,-100,-100) to
@@ -123,14 +123,14 @@ namespace lornevia.imaging.volume
 
 		public override void initializeDispatcher()
 		{
-			if (this.ib == null)
+			if (this.eventDispatcher == null)
 			{
-				this.ib = new Dispatcher(this.factory());
+				this.eventDispatcher = new Dispatcher(this.factory());
 				// Extents are recomputed when the box's own extents attribute changes or when
 				// series attributes 2 or 3 change.
-				this.ib.addListener("volume:BoxClip", 537350725, this.updateExtents);
-				this.ib.addListener("volume:Series", 2, this.updateExtents);
-				this.ib.addListener("volume:Series", 3, this.updateExtents);
+				this.eventDispatcher.addListener("volume:BoxClip", 537350725, this.updateExtents);
+				this.eventDispatcher.addListener("volume:Series", 2, this.updateExtents);
+				this.eventDispatcher.addListener("volume:Series", 3, this.updateExtents);
 			}
 		}
 	}

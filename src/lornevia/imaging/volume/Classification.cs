@@ -101,7 +101,7 @@ namespace lornevia.imaging.volume {
 		/// Distributes messages to delegates registered for those
 		/// messages.
 		/// </summary>
-		private Dispatcher hx = null;
+		private Dispatcher eventDispatcher = null;
 
 		/// <summary>
 		/// Updates the vertices of the volume and the double representation
@@ -242,7 +242,7 @@ namespace lornevia.imaging.volume {
 			m.initializeDispatcher();
 			// All listeners fire once here so luts, clipping and constrainers pick up whatever
 			// state the host already holds.
-			hx.invokeListeners(sentry(), aspectSensors, attributeSensors);
+			eventDispatcher.invokeListeners(sentry(), aspectSensors, attributeSensors);
 		}
 
 		/// <summary>
@@ -257,15 +257,15 @@ namespace lornevia.imaging.volume {
 					base.dispose();
 					// Slots 0 and 1 hold the quality and agility classifiers as set in the
 					// constructor. setSeries(null) runs before the dispatcher is cleared because
-					// it still uses hx to detach from the series and propagates null to the
+					// it still uses eventDispatcher to detach from the series and propagates null to the
 					// clippings.
 					this.remove(0);
 					this.remove(1);
 					setSeries(null);
 					// The dispatcher stays allocated after disposal, so dispatcher() keeps
 					// returning the same instance.
-					hx.clear();
-					hx.removeSentry(sentry());
+					eventDispatcher.clear();
+					eventDispatcher.removeSentry(sentry());
 				} finally {
 					host().endUpdate();
 				}
@@ -276,7 +276,7 @@ namespace lornevia.imaging.volume {
 		/// Returns the message dispatcher.
 		/// </summary>
 		public virtual Dispatcher dispatcher() {
-			Dispatcher result = hx;
+			Dispatcher result = eventDispatcher;
 			return result;
 		}
 
@@ -286,26 +286,26 @@ namespace lornevia.imaging.volume {
 		private void initializeDispatcher() {
 			// The guard makes repeated calls harmless and prevents duplicate listener
 			// registration.
-			if (hx == null) {
-				hx = new Dispatcher(factory());
-				hx.addSentry(sentry());
-				hx.addListener(hostName, TAG_VERTICES, updateVertices);
-				hx.addListener(hostName, TAG_RED, updateRedMap);
-				hx.addListener(hostName, TAG_GREEN, updateGreenMap);
-				hx.addListener(hostName, TAG_BLUE, updateBlueMap);
-				hx.addListener(hostName, TAG_OPACITY, updateOpacityMap);
-				hx.addListener(hostName, TAG_BOX_CLIPPING, updateBoxClipping);
-				hx.addListener(hostName, TAG_WEDGE_CLIPPING, updateWedgeClipping);
-				hx.addListener(hostName, TAG_BINARY_CLIPPING, updateBinaryClipping);
+			if (eventDispatcher == null) {
+				eventDispatcher = new Dispatcher(factory());
+				eventDispatcher.addSentry(sentry());
+				eventDispatcher.addListener(hostName, TAG_VERTICES, updateVertices);
+				eventDispatcher.addListener(hostName, TAG_RED, updateRedMap);
+				eventDispatcher.addListener(hostName, TAG_GREEN, updateGreenMap);
+				eventDispatcher.addListener(hostName, TAG_BLUE, updateBlueMap);
+				eventDispatcher.addListener(hostName, TAG_OPACITY, updateOpacityMap);
+				eventDispatcher.addListener(hostName, TAG_BOX_CLIPPING, updateBoxClipping);
+				eventDispatcher.addListener(hostName, TAG_WEDGE_CLIPPING, updateWedgeClipping);
+				eventDispatcher.addListener(hostName, TAG_BINARY_CLIPPING, updateBinaryClipping);
 				// Any change to series offset, slope or minimum rebuilds every lut through
 				// updatePixelRescale.
-				hx.addListener(seriesHostName, SERIES_TAG_INTENSITY_OFFSET, updatePixelRescale);
-				hx.addListener(seriesHostName, SERIES_TAG_INTENSITY_SLOPE, updatePixelRescale);
-				hx.addListener(seriesHostName, SERIES_TAG_INTENSITY_MIN, updatePixelRescale);
-				hx.addListener(boxClipHostName, BOX_TAG_FULL_SCALE, updateLim3);
-				hx.addListener(boxClipHostName, BOX_TAG_BOX_SCALE, updateLim3);
-				hx.addListener(wedgeClipHostName, WEDGE_TAG_CLIP_INSIDE, updateVf);
-				hx.addListener(wedgeClipHostName, WEDGE_TAG_CLIP_OUTSIDE, updateVf);
+				eventDispatcher.addListener(seriesHostName, SERIES_TAG_INTENSITY_OFFSET, updatePixelRescale);
+				eventDispatcher.addListener(seriesHostName, SERIES_TAG_INTENSITY_SLOPE, updatePixelRescale);
+				eventDispatcher.addListener(seriesHostName, SERIES_TAG_INTENSITY_MIN, updatePixelRescale);
+				eventDispatcher.addListener(boxClipHostName, BOX_TAG_FULL_SCALE, updateLim3);
+				eventDispatcher.addListener(boxClipHostName, BOX_TAG_BOX_SCALE, updateLim3);
+				eventDispatcher.addListener(wedgeClipHostName, WEDGE_TAG_CLIP_INSIDE, updateVf);
+				eventDispatcher.addListener(wedgeClipHostName, WEDGE_TAG_CLIP_OUTSIDE, updateVf);
 			}
 		}
 
@@ -387,12 +387,12 @@ namespace lornevia.imaging.volume {
 			// from only one series reach this classification.
 			if (_series != null) {
 				_series.dispatcher().removeListener(seriesHostName,
-						hx.listenerHub);
+						eventDispatcher.listenerHub);
 			}
 			_series = series;
 			if (_series != null) {
 				_series.dispatcher().addListener(seriesHostName,
-						hx.listenerHub);
+						eventDispatcher.listenerHub);
 			}
 			// Each attached clipping follows the same series as this classification, including
 			// null on detach.
@@ -408,7 +408,7 @@ namespace lornevia.imaging.volume {
 			// Replaying the series sensors runs updatePixelRescale, which rebuilds the luts
 			// against the new series rescale.
 			if (_series != null) {
-				hx.invokeListeners(_series.sentry(), volume.Series.aspectSensors,
+				eventDispatcher.invokeListeners(_series.sentry(), volume.Series.aspectSensors,
 						volume.Series.attributeSensors);
 			}
 			set(2, (_series == null ? null : _series.host()));
@@ -593,7 +593,7 @@ namespace lornevia.imaging.volume {
 		public class BoxClippingUpdater : lornevia.data.model.StateChangeListener {
 			private Classification owner;
 		public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e) {
-			BoxClipping bc = (BoxClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_BOX_CLIPPING, 0, (lornevia.data.model.DataSet)null));
+			BoxClipping bc = (BoxClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_BOX_CLIPPING, 0, null));
 			// Rewiring happens only when the bound instance differs by reference. Re-events for
 			// the same clipping do nothing, including refreshing the constrainers.
 			if (owner.boxClipping != bc){
@@ -612,7 +612,7 @@ namespace lornevia.imaging.volume {
 				}
 				// No event accompanies the swap, so the constrainers are refreshed directly with
 				// the new clipping's sentry, or null when there is none.
-				owner.updateLim3.occurred(owner.boxClipping == null ? null : owner.boxClipping.sentry(), (StateChangeEvent) null);
+				owner.updateLim3.occurred(owner.boxClipping == null ? null : owner.boxClipping.sentry(), null);
 			}
 		}
 			public BoxClippingUpdater(Classification classification) {
@@ -623,7 +623,7 @@ namespace lornevia.imaging.volume {
 		public class WedgeClippingUpdater : lornevia.data.model.StateChangeListener {
 			private Classification owner;
 		public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e) {
-			WedgeClipping wc = (WedgeClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_WEDGE_CLIPPING, 0, (lornevia.data.model.DataSet)null));
+			WedgeClipping wc = (WedgeClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_WEDGE_CLIPPING, 0, null));
 			// Same swap rule as box clipping: work is done only on a change of instance.
 			if (owner.wedgeClipping != wc){
 				if (owner.wedgeClipping != null) {
@@ -639,7 +639,7 @@ namespace lornevia.imaging.volume {
 				}
 				// Visibility filters are recomputed directly after the swap, since the swap itself
 				// raises no wedge event.
-				owner.updateVf.occurred(owner.wedgeClipping == null ? null : owner.wedgeClipping.sentry(), (StateChangeEvent) null);
+				owner.updateVf.occurred(owner.wedgeClipping == null ? null : owner.wedgeClipping.sentry(), null);
 			}
 		}
 			public WedgeClippingUpdater(Classification classification) {
@@ -650,7 +650,7 @@ namespace lornevia.imaging.volume {
 		public class BinaryClippingUpdater : lornevia.data.model.StateChangeListener {
 			private Classification owner;
 		public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e) {
-			BinaryClipping nb = (BinaryClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_BINARY_CLIPPING, 0, (lornevia.data.model.DataSet)null));
+			BinaryClipping nb = (BinaryClipping)owner.factory().bind(owner.host().getDataSetAt(TAG_BINARY_CLIPPING, 0, null));
 			// Same swap rule as the other clippings.
 			if (owner.binaryClipping != nb){
 				if (owner.binaryClipping != null) {
@@ -659,17 +659,17 @@ namespace lornevia.imaging.volume {
 					// Unlike box and wedge clipping, the binary volume registers updateVf itself
 					// under the volume host's own name and aspect sensors, not the shared hub.
 					// Removal must use the same name and sensors as the addition.
-					owner.binaryClipping.dispatcher().removeListener(((DataEntity)owner.binaryClipping.host()).name(), BinaryClipping.aspectSensors, owner.updateVf);
+					owner.binaryClipping.dispatcher().removeListener(owner.binaryClipping.host().name(), BinaryClipping.aspectSensors, owner.updateVf);
 				}
 				owner.binaryClipping = nb;
 				if (owner.binaryClipping != null) {
 					owner.binaryClipping.addParent(owner);
 					owner.binaryClipping.setSeries(owner.series());
-					owner.binaryClipping.dispatcher().addListener(((DataEntity)owner.binaryClipping.host()).name(), BinaryClipping.aspectSensors, owner.updateVf);
+					owner.binaryClipping.dispatcher().addListener(owner.binaryClipping.host().name(), BinaryClipping.aspectSensors, owner.updateVf);
 				}
 				// Recomputes filters so that removing a binary volume can fall back to wedge
 				// clipping or to no filter.
-				owner.updateVf.occurred(owner.binaryClipping == null ? null : owner.binaryClipping.sentry(), (StateChangeEvent) null);
+				owner.updateVf.occurred(owner.binaryClipping == null ? null : owner.binaryClipping.sentry(), null);
 			}
 		}
 			public BinaryClippingUpdater(Classification classification) {
@@ -754,7 +754,7 @@ namespace lornevia.imaging.volume {
 		public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e) {
 			// A rescale change re-fires every classification listener, so all four luts are
 			// rebuilt through the new lut mapping and the clipping state is re-read.
-			owner.hx.invokeListeners(owner.sentry(), Classification.aspectSensors,
+			owner.eventDispatcher.invokeListeners(owner.sentry(), Classification.aspectSensors,
 					Classification.attributeSensors);
 		}
 			public PixelRescaleUpdater(Classification classification) {

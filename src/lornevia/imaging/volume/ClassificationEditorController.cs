@@ -73,7 +73,7 @@ namespace lornevia.imaging.volume
         private Action action = Action.None;
         private DataSet configModel = null;
         private DataDomainSentry configSentry = null;
-        private SelectionArgs ai = new SelectionArgs();
+        private SelectionArgs selectionArgs = new SelectionArgs();
         private UIManager uiManager;
         private MouseHandler mouseHandler;
 
@@ -1141,11 +1141,11 @@ namespace lornevia.imaging.volume
 
         private SelectionArgs selections()
         {
-            if (ai == null)
+            if (selectionArgs == null)
             {
-                ai = new SelectionArgs();
+                selectionArgs = new SelectionArgs();
             }
-            return ai;
+            return selectionArgs;
         }
 
         /// <summary>
@@ -1846,7 +1846,7 @@ namespace lornevia.imaging.volume
                 return null;
             }
             else
-                return (DataSet) volumeModel.getDataSetAt(VOLUME_CLASSIFICATION, i);
+                return volumeModel.getDataSetAt(VOLUME_CLASSIFICATION, i);
         }
 
         public virtual int getNumClassifications()
@@ -2277,7 +2277,7 @@ namespace lornevia.imaging.volume
                 {
                     // Every change in the event is recorded under the same source property, so a
                     // multi-change event repeats the same path.
-                    DataSet configProperty = (DataSet) ((java.util.EventObject) @event).getSource();
+                    DataSet configProperty = (DataSet) @event.getSource();
                     propertyPaths.add(configProperty.getAt(0).getAt(0));
                 }
                 delegate_this.widget.updateConfig(propertyPaths);
@@ -2300,7 +2300,7 @@ namespace lornevia.imaging.volume
             /// </summary>
             public virtual void occurred(object source, StateChangeEvent @event)
             {
-                string name = ((EntityDefinition) (((DataSet) ((java.util.EventObject) @event).getSource()).definition())).getName();
+                string name = ((EntityDefinition) (((DataSet) @event.getSource()).definition())).getName();
                 if (StringImpl.equals(name, "Volume"))
                 {
                     for (int i = 0; i < @event.size(); i++)
@@ -2432,7 +2432,7 @@ namespace lornevia.imaging.volume
                     delegate_this.updater.done();
                 }
                 delegate_this.updater = null;
-                delegate_this.ai.clearAllButCl();
+                delegate_this.selectionArgs.clearAllButCl();
                 delegate_this.widget.updateUI();
             }
 
@@ -2525,7 +2525,7 @@ namespace lornevia.imaging.volume
                     delegate_this.setSelectedClassification(null);
                     return null;
                 }
-                delegate_this.ai = selection;
+                delegate_this.selectionArgs = selection;
                 delegate_this.setSelectedClassification(selection.cl);
                 if (selection.type == ItemType.Node)
                 {

@@ -33,15 +33,15 @@ namespace lornevia.imaging.volume
                 set(20, this);
                 set(22, this);
 
-                ja = new AspectList("volume:Series", factory);
-                ja.addListener(seriesListSink);
+                seriesAspects = new AspectList("volume:Series", factory);
+                seriesAspects.addListener(seriesListSink);
 
-                jb = new AspectList("volume:Volume", factory);
-                jb.addListener(volumeListSink);
+                volumeAspects = new AspectList("volume:Volume", factory);
+                volumeAspects.addListener(volumeListSink);
 
-                jc = new AspectList("volume:Volume", factory);
-                jd = new StackTransform(factory);
-                set(21, jd);
+                renderedVolumeAspects = new AspectList("volume:Volume", factory);
+                transform = new StackTransform(factory);
+                set(21, transform);
             }
             finally
             {
@@ -52,7 +52,7 @@ namespace lornevia.imaging.volume
             // current sensor state once so every listener starts in sync.
             initializeDispatcher();
 
-            jf.invokeListeners(sentry(), Image.aspectSensors, Image.attributeSensors);
+            eventDispatcher.invokeListeners(sentry(), Image.aspectSensors, Image.attributeSensors);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace lornevia.imaging.volume
                     // replaced by someone else is left alone.
                     remove(20, this);
                     remove(22, this);
-                    remove(21, jd);
+                    remove(21, transform);
 
                     // The engine is unsubscribed only for the finish kinds that actually have
                     // listeners, matching the subscriptions made in addListener.
@@ -92,25 +92,25 @@ namespace lornevia.imaging.volume
                         engine = null;
                     }
 
-                    if(je != null)
+                    if(currentGeometry != null)
                     {
-                        je.removeParent(this);
-                        je.dispatcher().removeListener("volume:Geometry", dispatcher().listenerHub);
-                        je = null;
+                        currentGeometry.removeParent(this);
+                        currentGeometry.dispatcher().removeListener("volume:Geometry", dispatcher().listenerHub);
+                        currentGeometry = null;
                     }
 
                     // Updating the lists to empty fires removed for every entry, which detaches
                     // parents and dispatcher links before the sinks are dropped.
-                    ja.update(new java.util.ArrayList());
-                    ja.removeListener(seriesListSink);
+                    seriesAspects.update(new java.util.ArrayList());
+                    seriesAspects.removeListener(seriesListSink);
 
-                    jb.update(new java.util.ArrayList());
-                    jb.removeListener(volumeListSink);
+                    volumeAspects.update(new java.util.ArrayList());
+                    volumeAspects.removeListener(volumeListSink);
 
-                    jd.setSeries(null);
+                    transform.setSeries(null);
 
-                    jf.clear();
-                    jf.removeSentry(sentry());
+                    eventDispatcher.clear();
+                    eventDispatcher.removeSentry(sentry());
                 }
                 finally
                 {
@@ -152,7 +152,7 @@ namespace lornevia.imaging.volume
                     interposer = Interposer.newInstance(connection());
                 }
                 // The cast to the exporter type picks the setInput overload for a null argument.
-                raster().setInput((Topology.RasterExporter) null);
+                raster().setInput(null);
                 interposer.capture(onRasCaptured, null, input, raster());
                 return;
             }
@@ -184,7 +184,7 @@ namespace lornevia.imaging.volume
 
         public virtual Dispatcher dispatcher()
         {
-            return jf;
+            return eventDispatcher;
         }
 
         public override DataSentry initSentry()
@@ -194,33 +194,33 @@ namespace lornevia.imaging.volume
 
         private void initializeDispatcher()
         {
-            if(jf == null)
+            if(eventDispatcher == null)
             {
-                jf = new Dispatcher(factory());
-                jf.addSentry(sentry());
+                eventDispatcher = new Dispatcher(factory());
+                eventDispatcher.addSentry(sentry());
                 // These tags drive orientation, raster size, scaling, geometry and list updates;
                 // orientation listens to both geometry and host tags so either side triggers a
                 // recompute.
-                jf.addListener(hostName, 537350473, updateEngineType);
-                jf.addListener("volume:Geometry", 1, updateImageOrientation);
-                jf.addListener("volume:Geometry", 0, updateImageOrientation);
-                jf.addListener(hostName, 2621488, updateImageOrientation);
-                jf.addListener(hostName, 2621456, updateImageOrientation);
-                jf.addListener(hostName, 2621457, updateImageOrientation);
-                jf.addListener(hostName, 30, updateImageOrientation);
-                jf.addListener(hostName, 31, updateImageOrientation);
-                jf.addListener(hostName, 32, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 537350473, updateEngineType);
+                eventDispatcher.addListener("volume:Geometry", 1, updateImageOrientation);
+                eventDispatcher.addListener("volume:Geometry", 0, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 2621488, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 2621456, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 2621457, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 30, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 31, updateImageOrientation);
+                eventDispatcher.addListener(hostName, 32, updateImageOrientation);
 
-                jf.addListener(hostName, 2621488, updateRasterProperties);
-                jf.addListener("volume:Geometry", 537350407, updateRasterProperties);
+                eventDispatcher.addListener(hostName, 2621488, updateRasterProperties);
+                eventDispatcher.addListener("volume:Geometry", 537350407, updateRasterProperties);
 
-                jf.addListener("volume:Series", 14, updateScalarMultiplier);
+                eventDispatcher.addListener("volume:Series", 14, updateScalarMultiplier);
 
-                jf.addListener(hostName, 537350402, updateGeometry);
-                jf.addListener(hostName, 537350400, updateSeriesList);
-                jf.addListener(hostName, 537350403, updateVolumeList);
-                jf.addListener("volume:Series", 537350471, updateSeriesInstance);
-                jf.addListener("volume:Volume", 537350471, updateSeriesInstance);
+                eventDispatcher.addListener(hostName, 537350402, updateGeometry);
+                eventDispatcher.addListener(hostName, 537350400, updateSeriesList);
+                eventDispatcher.addListener(hostName, 537350403, updateVolumeList);
+                eventDispatcher.addListener("volume:Series", 537350471, updateSeriesInstance);
+                eventDispatcher.addListener("volume:Volume", 537350471, updateSeriesInstance);
             }
         }
 
@@ -275,9 +275,9 @@ namespace lornevia.imaging.volume
         /// </summary>
         public virtual void associateSeries()
         {
-            for(int vid = 0; vid < jb.size(); vid++)
+            for(int vid = 0; vid < volumeAspects.size(); vid++)
             {
-                Volume volume = (Volume) jb.get(vid);
+                Volume volume = (Volume) volumeAspects.get(vid);
                 string instance = volume.seriesInstance();
                 volume.setSeries(getSeries(instance));
                 if((volume.series() == null) && renderedVolumeList().contains(volume))
@@ -293,9 +293,9 @@ namespace lornevia.imaging.volume
 
         public virtual Series getSeries(string instance)
         {
-            for(int sid = 0; sid < ja.size(); sid++)
+            for(int sid = 0; sid < seriesAspects.size(); sid++)
             {
-                Series series = (Series) ja.get(sid);
+                Series series = (Series) seriesAspects.get(sid);
                 string candidateInstance = series.seriesInstance();
                 // instance must not be null here, since Equals is called on it.
                 if(instance.Equals(candidateInstance))
@@ -336,14 +336,14 @@ namespace lornevia.imaging.volume
             {
                 if(this.inputSeries != null)
                 {
-                    jf.removeListener("volume:Series", 26, updateInput);
+                    eventDispatcher.removeListener("volume:Series", 26, updateInput);
                 }
 
                 this.inputSeries = inputSeries;
 
                 if(inputSeries != null)
                 {
-                    jf.addListener("volume:Series", 26, updateInput);
+                    eventDispatcher.addListener("volume:Series", 26, updateInput);
                     updateInput.occurred(inputSeries, null);
                 }
             }
@@ -393,27 +393,27 @@ namespace lornevia.imaging.volume
 
         public virtual AspectList seriesList()
         {
-            return ja;
+            return seriesAspects;
         }
 
         public virtual AspectList volumeList()
         {
-            return jb;
+            return volumeAspects;
         }
 
         public virtual AspectList renderedVolumeList()
         {
-            return jc;
+            return renderedVolumeAspects;
         }
 
         public virtual StackTransform stackTransform()
         {
-            return jd;
+            return transform;
         }
 
         public virtual Geometry geometry()
         {
-            return je;
+            return currentGeometry;
         }
 
         /// <summary>
@@ -588,23 +588,23 @@ namespace lornevia.imaging.volume
                 Geometry newGeometry = (Geometry) owner.factory().bind(geometry);
                 // The old geometry is unhooked before the new one is hooked so no geometry stays
                 // linked to this dispatcher twice.
-                if(newGeometry != owner.je)
+                if(newGeometry != owner.currentGeometry)
                 {
-                    if(owner.je != null)
+                    if(owner.currentGeometry != null)
                     {
-                        owner.je.removeParent((ImagingAspect) owner);
-                        owner.je.dispatcher().removeListener("volume:Geometry", owner.dispatcher().listenerHub);
+                        owner.currentGeometry.removeParent(owner);
+                        owner.currentGeometry.dispatcher().removeListener("volume:Geometry", owner.dispatcher().listenerHub);
                     }
 
-                    owner.je = newGeometry;
+                    owner.currentGeometry = newGeometry;
 
-                    if(owner.je != null)
+                    if(owner.currentGeometry != null)
                     {
-                        owner.je.addParent((ImagingAspect) owner);
-                        owner.je.dispatcher().addListener("volume:Geometry", owner.dispatcher().listenerHub);
+                        owner.currentGeometry.addParent(owner);
+                        owner.currentGeometry.dispatcher().addListener("volume:Geometry", owner.dispatcher().listenerHub);
                         // Replays the new geometry's sensors so orientation and raster listeners
                         // pick up its current values.
-                        owner.dispatcher().invokeListeners(owner.je.sentry(), Geometry.aspectSensors, Geometry.attributeSensors);
+                        owner.dispatcher().invokeListeners(owner.currentGeometry.sentry(), Geometry.aspectSensors, Geometry.attributeSensors);
                     }
                 }
             }
@@ -629,7 +629,7 @@ namespace lornevia.imaging.volume
                 }
                 // A missing render dataset or list updates with an empty list, which removes every
                 // series.
-                owner.ja.update(new java.util.ArrayList(java.util.Arrays.asList(seriesList)));
+                owner.seriesAspects.update(new java.util.ArrayList(java.util.Arrays.asList(seriesList)));
             }
         }
 
@@ -650,7 +650,7 @@ namespace lornevia.imaging.volume
                 {
                     volumeList = (object[]) image.get(537350403).toArray();
                 }
-                owner.jb.update(new java.util.ArrayList(java.util.Arrays.asList(volumeList)));
+                owner.volumeAspects.update(new java.util.ArrayList(java.util.Arrays.asList(volumeList)));
             }
         }
 
@@ -680,12 +680,12 @@ namespace lornevia.imaging.volume
 
             public virtual void occurred(object source, StateChangeEvent e)
             {
-                if(owner.je == null)
+                if(owner.currentGeometry == null)
                 {
                     return;
                 }
 
-                Matrix orientation = (Matrix) owner.je.get(0);
+                Matrix orientation = (Matrix) owner.currentGeometry.get(0);
                 if(orientation == null)
                 {
                     orientation = Matrix.identity();
@@ -706,7 +706,7 @@ namespace lornevia.imaging.volume
 
                 if(owner.get(30) == null)
                 {
-                    Vector origin = (Vector) owner.je.get(1);
+                    Vector origin = (Vector) owner.currentGeometry.get(1);
                     if(origin == null)
                     {
                         origin = Vector.Zero;
@@ -775,9 +775,9 @@ namespace lornevia.imaging.volume
                 stackSize[1] = owner.host().getDoubleAt(2621488, 1, owner.stackTransform().stackPixelSize()[1]);
                 CrossReference.setRasterPixelSize(owner.raster(), stackSize);
 
-                if(owner.je != null)
+                if(owner.currentGeometry != null)
                 {
-                    double thickness = owner.je.host().getDoubleAt(537350407, 0, 0.0);
+                    double thickness = owner.currentGeometry.host().getDoubleAt(537350407, 0, 0.0);
                     // Thickness is sent in pixel units, dividing by the first pixel size; e.g.
                     // thickness 2.0 with pixel size 0.5 gives 4.0.
                     owner.raster().setProperty(CrossReference.getRasterThicknessTag(owner.connection()), 0, new float[] {(float)(thickness / stackSize[0])});
@@ -797,14 +797,14 @@ namespace lornevia.imaging.volume
             public virtual void added(AspectList sender, ContextAspect aspect)
             {
                 Series series = (Series) aspect;
-                series.addParent((ImagingAspect) owner);
+                series.addParent(owner);
                 series.dispatcher().addListener("volume:Series", owner.dispatcher().listenerHub);
             }
 
             public virtual void removed(AspectList sender, ContextAspect aspect)
             {
                 Series series = (Series) aspect;
-                series.removeParent((ImagingAspect) owner);
+                series.removeParent(owner);
                 series.dispatcher().removeListener("volume:Series", owner.dispatcher().listenerHub);
             }
 
@@ -826,7 +826,7 @@ namespace lornevia.imaging.volume
             public virtual void added(AspectList sender, ContextAspect aspect)
             {
                 Volume volume = (Volume) aspect;
-                volume.addParent((ImagingAspect) owner);
+                volume.addParent(owner);
                 volume.dispatcher().addListener("volume:Volume", owner.dispatcher().listenerHub);
                 // A volume joins the rendered list only when its series is already present;
                 // associateSeries adds it later otherwise.
@@ -840,7 +840,7 @@ namespace lornevia.imaging.volume
             public virtual void removed(AspectList sender, ContextAspect aspect)
             {
                 Volume volume = (Volume) aspect;
-                volume.removeParent((ImagingAspect) owner);
+                volume.removeParent(owner);
                 volume.dispatcher().removeListener("volume:Volume", owner.dispatcher().listenerHub);
                 volume.setSeries(null);
                 if(owner.renderedVolumeList().contains(volume))
@@ -1022,12 +1022,12 @@ namespace lornevia.imaging.volume
         public const int aspectSensor_StackTransform = 21;
         public const int aspectSensor_PixelGroup = 22;
 
-        private readonly AspectList ja;
-        private readonly AspectList jb;
-        private readonly AspectList jc;
-        private readonly StackTransform jd;
-        private Geometry je = null;
-        private Dispatcher jf = null;
+        private readonly AspectList seriesAspects;
+        private readonly AspectList volumeAspects;
+        private readonly AspectList renderedVolumeAspects;
+        private readonly StackTransform transform;
+        private Geometry currentGeometry = null;
+        private Dispatcher eventDispatcher = null;
         private bool disposed = false;
 
         public Interposer interposer = null;

@@ -223,7 +223,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				string seriesView = null;
 				if (this.port(SOURCE).pin(pinName) != null)
 					seriesView = (string) port(SOURCE).pin(pinName).wire();
@@ -310,7 +310,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -348,7 +348,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -379,7 +379,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -423,7 +423,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -457,7 +457,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -488,7 +488,7 @@ namespace lornevia.imaging.volume
 			DataSet[] seriesList = (DataSet[]) inputs.get(Render.Render3D.series).toArray();
 			for (int i = 0; i < seriesList.Length; ++i)
 			{
-				string pinName = seriesList[i].getStringAt(537350471, 0, "0");  // volume.Series.seriesInstance
+				string pinName = seriesList[i].getStringAt(Render.Series.instance, 0, "0");  // volume.Series.seriesInstance
 				if (pin != null && !(StringImpl.equals(pin.name(), pinName)))
 				{
 					continue;
@@ -640,8 +640,7 @@ namespace lornevia.imaging.volume
 		public override System.Object MemberwiseClone()
 		{
 			object tmp = ObjectImpl.clone(this);
-			object clone = base.MemberwiseClone();
-			return clone;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(42)]
@@ -685,14 +684,12 @@ namespace lornevia.imaging.volume
 				public virtual System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 
@@ -707,14 +704,12 @@ namespace lornevia.imaging.volume
 			public new virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -734,14 +729,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			public const int activation = 1074221088;
@@ -759,14 +752,12 @@ namespace lornevia.imaging.volume
 			public System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -805,14 +796,12 @@ namespace lornevia.imaging.volume
 			public System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
 			public sealed class Render3D
@@ -832,14 +821,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -869,14 +856,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -894,14 +879,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -919,14 +902,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -943,14 +924,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -966,14 +945,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -992,14 +969,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(41)]
@@ -1013,14 +988,12 @@ namespace lornevia.imaging.volume
 				public virtual System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(41)]
@@ -1035,14 +1008,12 @@ namespace lornevia.imaging.volume
 				public virtual System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1072,14 +1043,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1168,14 +1137,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1194,14 +1161,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1227,14 +1192,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -1249,14 +1212,12 @@ namespace lornevia.imaging.volume
 			public System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
 			public sealed class Image
@@ -1284,14 +1245,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 				[com.ms.vjsharp.cor.JavaFlags(57)]
 				public sealed class CurveDescription
@@ -1309,14 +1268,12 @@ namespace lornevia.imaging.volume
 					public System.Object MemberwiseClone()
 					{
 						object tmp = ObjectImpl.clone(this);
-						object clone = base.MemberwiseClone();
-						return clone;
+						return base.MemberwiseClone();
 					}
 					[com.ms.vjsharp.cor.JavaFlags(4227073)]
 					public override System.String ToString()
 					{
-						string _ret = ObjectImpl.jloToString(this);
-						return _ret;
+						return ObjectImpl.jloToString(this);
 					}
 				}
 			}
@@ -1359,14 +1316,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1382,14 +1337,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1411,14 +1364,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1435,14 +1386,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1457,14 +1406,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1485,14 +1432,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -1507,14 +1452,12 @@ namespace lornevia.imaging.volume
 				public System.Object MemberwiseClone()
 				{
 					object tmp = ObjectImpl.clone(this);
-					object clone = base.MemberwiseClone();
-					return clone;
+					return base.MemberwiseClone();
 				}
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					string _ret = ObjectImpl.jloToString(this);
-					return _ret;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -1545,14 +1488,12 @@ namespace lornevia.imaging.volume
 			public System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.InnerAttribute]
@@ -1651,14 +1592,12 @@ namespace lornevia.imaging.volume
 			public new virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -1697,14 +1636,12 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -1748,14 +1685,12 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -1813,14 +1748,12 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -1848,14 +1781,12 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
@@ -1880,13 +1811,13 @@ namespace lornevia.imaging.volume
 							// recalculated from the image's series.
 							case 2621697:
 								ActiveImageSentry aiSentry = (ActiveImageSentry) source;
-								renderer.scaleGLTrafos(((DataView) aiSentry.pin.wire()), ((DataNode) ((DataSentry) aiSentry).getDataSet()));
+								renderer.scaleGLTrafos(((DataView) aiSentry.pin.wire()), ((DataNode) aiSentry.getDataSet()));
 								break;
 							
 							// When a series instance changes, its pin name changes too. A full
 							// disconnect followed by a connect rebinds every series to the pins of
 							// its new name.
-							case 537350471:  // volume.Series.seriesInstance
+							case Render.Series.instance:  // volume.Series.seriesInstance
 								DataSet image = ((DataSentry) source).getDataSet();
 								renderer.disconnect(image);
 								renderer.connect(image);
@@ -1908,7 +1839,7 @@ namespace lornevia.imaging.volume
 								// presentation. A missing aspect map writes null.
 								case - 2:  // for the backgroundColor property of the Image
 									ActiveImageSentry sentry = (ActiveImageSentry) source;
-									DataNode node = (DataNode) ((DataSentry) sentry).getDataSet();
+									DataNode node = (DataNode) sentry.getDataSet();
 									string des = (node.aspects(renderer.contextFactory) == null)?null:(string) node.aspects(renderer.contextFactory).get(- 2);
 									((DataSet) ((DataView) sentry.pin.wire()).presentation(node)).setAt(537350293, 0, des);
 									break;
@@ -1928,14 +1859,12 @@ namespace lornevia.imaging.volume
 			public virtual System.Object MemberwiseClone()
 			{
 				object tmp = ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				string _ret = ObjectImpl.jloToString(this);
-				return _ret;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaInterface]

@@ -34,43 +34,35 @@ namespace lornevia.imaging.viewer.events
 		{
 			// These sizes count every object ever allocated for the kind. The matching Used getter
 			// gives how many are in use now.
-			System.Int32 returnTemp_0 = mouseEventList.size();
-			return returnTemp_0;
+			return mouseEventList.size();
         }
 		public static System.Int32 getMouseEventUsed()
 		{
-			System.Int32 returnTemp_1 = mouseEventUsed;
-			return returnTemp_1;
+			return mouseEventUsed;
         }
 		public static System.Int32 getKeyEventListSize()
 		{
-			System.Int32 returnTemp_2 = keyEventList.size();
-			return returnTemp_2;
+			return keyEventList.size();
         }
 		public static System.Int32 getKeyEventUsed()
 		{
-			System.Int32 returnTemp_3 = keyEventUsed;
-			return returnTemp_3;
+			return keyEventUsed;
         }
 		public static System.Int32 getActionEventListSize()
 		{
-			System.Int32 returnTemp_4 = actionEventList.size();
-			return returnTemp_4;
+			return actionEventList.size();
         }
 		public static System.Int32 getActionEventUsed()
 		{
-			System.Int32 returnTemp_5 = actionEventUsed;
-			return returnTemp_5;
+			return actionEventUsed;
         }
 		public static System.Int32 getBorderEventListSize()
 		{
-			System.Int32 returnTemp_6 = borderEventList.size();
-			return returnTemp_6;
+			return borderEventList.size();
         }
 		public static System.Int32 getBorderEventUsed()
 		{
-			System.Int32 returnTemp_7 = borderEventUsed;
-			return returnTemp_7;
+			return borderEventUsed;
         }
 		
 		/// <summary> Operations which can be performed on EventCache</summary>
@@ -105,7 +97,7 @@ namespace lornevia.imaging.viewer.events
 		/// </summary>
 		public static void  releaseEvent(MouseEvent event_Renamed)
 		{
-			mouseEventUsed = releaseEvent((Event) event_Renamed, mouseEventList, mouseEventUsed);
+			mouseEventUsed = releaseEvent(event_Renamed, mouseEventList, mouseEventUsed);
 		}
 			
 		public static KeyEvent getNewKeyEvent(System.Int32 keyCode, System.Int32 character, System.Int32 modifiers, bool isDown, Viewer.Cell cell, System.Object nativeEvent)
@@ -130,7 +122,7 @@ namespace lornevia.imaging.viewer.events
 		}
 		public static void  releaseEvent(KeyEvent event_Renamed)
 		{
-			keyEventUsed = releaseEvent((Event) event_Renamed, keyEventList, keyEventUsed);
+			keyEventUsed = releaseEvent(event_Renamed, keyEventList, keyEventUsed);
 		}
 	
 		public static ActionEvent getNewActionEvent(System.Int32 keyCode, Viewer.Cell cell, System.Object nativeEvent)
@@ -155,7 +147,7 @@ namespace lornevia.imaging.viewer.events
 		}
 		public static void  releaseEvent(ActionEvent event_Renamed)
 		{
-			actionEventUsed = releaseEvent((Event) event_Renamed, actionEventList, actionEventUsed);
+			actionEventUsed = releaseEvent(event_Renamed, actionEventList, actionEventUsed);
 		}
 		
 		public static BorderEvent getNewBorderEvent(System.Int32 type, System.Int32 button, System.Int32 cell_x, System.Int32 cell_y, System.Int32 modifiers, Viewer.Cell cell, System.Object nativeEvent)
@@ -181,7 +173,7 @@ namespace lornevia.imaging.viewer.events
 		
 		public static void releaseEvent(BorderEvent event_Renamed)
 		{
-			borderEventUsed = releaseEvent((Event) event_Renamed, borderEventList, borderEventUsed);
+			borderEventUsed = releaseEvent(event_Renamed, borderEventList, borderEventUsed);
 		}
 		
 		/// <summary>
