@@ -1,363 +1,939 @@
 using System;
+using System.Xml;
+using System.Collections;
+
+using lornevia;
+using lornevia.core;
+using lornevia.util;
+using lornevia.application.core;
+using lornevia.application.core.utilities;
+using lornevia.application.core.interfaces;
+
+
 namespace lornevia.application.ui.studylistbrowser.filters
 {
-	
-	using Logger = lornevia.application.core.interfaces.Logger;
-	using Log = lornevia.application.core.utilities.Log;
-	
-	using CustomFilterDataDescriptor = lornevia.supply.filters.CustomFilterDataDescriptor;
-	using DataSourceQueryWithPriorsAsSubSelect = lornevia.supply.ehr.DataSourceQueryWithPriorsAsSubSelect;
-	
-	using XmlAttribute = System.Xml.XmlAttribute;
-	using XmlDataDocument = System.Xml.XmlDataDocument;
-	using XmlElement = System.Xml.XmlElement;
-	using XmlNode = System.Xml.XmlNode;
-	using XmlNodeList = System.Xml.XmlNodeList;
-	
+
 	/// <summary>
-	/// One saved filter. Its state is kept as attributes and child elements of xFilter, a Filter
-	/// element in Filter.xml.
+	/// Holds one saved filter as two XML copies: the node as last saved and a deep clone that every
+	/// edit changes. m_bSerialized is false whenever the working copy, name or default flag differs
+	/// from what Serialize last wrote.
 	/// </summary>
 	public class Filter
 	{
-		private string filterName;
-		private string filterUIName;
-		private XmlNode xFilter;
-		private bool isDefaultFilter = false;
-		private bool isNewFilter = false;
-		private const string strDateTime = "yyyyMMdd";
-		private string[] m_PredicateTypes;
-		private bool m_ValidDateSelection = false;
-		private Logger logger = Log.getLogger(typeof(Filter));
-		private FilterDescrHelper filterConfig;
-		
-		public Filter(string strFilterName, FilterDescrHelper filterConfig)
+		private static System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+
+		// LorneVia resource management
+		private static  LocaleResourceManager[] lrm = {null};
+		private static java.lang.Class klass = java.lang.Class.FromType(typeof(Filter));
+		private static String fileBase = "lornevia.application.ui.studylistbrowser.filters.FiltersResource";
+
+		private static String getStringResource(String key)
 		{
-			this.filterConfig = filterConfig;
-			Initialize(strFilterName);
-		}
-		
-		public Filter(string strFilterName)
-		{
-			this.filterConfig = new FilterDescrHelper();
-			Initialize(strFilterName);
-		}
-		
+			String out_Renamed = getLrmInstance().getStringResource(klass, fileBase, key);
+			return out_Renamed;
+		} //-------------------------------------------------------------------------
+
+
 		/// <summary>
-		/// Leaves xFilter, the name and the predicate table unset, so most members throw until they
-		/// are initialised.
+		/// Binds the shared LocaleResourceManager on first use; the lock on the one-element array
+		/// keeps that first binding to a single thread.
 		/// </summary>
-		public Filter()
+		private static LocaleResourceManager getLrmInstance()
 		{
-		}
-		
-		private void  Initialize(string sName)
+			/* synchronized */
+			lock (lrm)
+			{
+				if (lrm[0] == null)
+				{
+					lrm[0] = (LocaleResourceManager) ContextBroker.bindToObject("#LocaleResourceManager");
+				}
+			}
+			LocaleResourceManager out_Renamed = lrm[0];
+			return out_Renamed;
+		} //-------------------------------------------------------------------------
+
+
+		private String OR_SEPARATOR;
+
+		private String AND_SEPARATOR;
+
+		private String m_strName;
+		private String m_strDescription;
+
+		private XmlNode m_SerializableNode;
+		private XmlNode m_WorkingNode;
+
+		private bool m_bSerialized;
+
+		private FilterDescrHelper m_DescrHelper;
+
+		//Work variables
+		private bool m_bInit;
+		private bool m_bNameChanged;
+		private bool m_bDefault;
+		private bool m_bIsNew;
+		private bool m_bIncomplete;
+
+		private bool m_bSelected;
+
+		private lornevia.application.core.interfaces.Logger logger;
+		public Filter(String strFilterName, FilterDescrHelper descHelper)
 		{
-			filterName = sName;
-			filterUIName = sName;
-			
-			// A predicate id is an index into this array: 0 StartWith, 1 Contain, 2 Equal.
-			m_PredicateTypes = new string[] { "StartWith", "Contain", "Equal" };
+			// The localized words are padded with spaces, so joining values gives text like "A Or
+			// B".
+			OR_SEPARATOR = new System.Text.StringBuilder().Append(" ").Append(getStringResource("Or")).Append(" ").ToString();
+			AND_SEPARATOR = new System.Text.StringBuilder().Append(" ").Append(getStringResource("And")).Append(" ").ToString();
+			m_strName = null;
+			m_strDescription = null;
+
+			m_SerializableNode = null;
+			m_WorkingNode = null;
+
+			m_bSerialized = true;
+
+			m_DescrHelper = null;
+
+			m_bInit = false;
+			m_bNameChanged = false;
+			m_bDefault = false;
+			m_bIsNew = false;
+			// Stays incomplete until UpdateDescription runs for a node.
+			m_bIncomplete = true;
+
+			m_bSelected = false;
+
+			logger = Log.getLogger(this);
+
+			m_strName = strFilterName;
+			m_DescrHelper = descHelper;
 		}
-		
-		public virtual void  setName(string sName)
+
+		public virtual String getName()
 		{
-			this.filterName = sName;
+			String name = m_strName;
+			return name;
 		}
-		
-		public virtual string getName()
+
+		public virtual void setName(String name)
 		{
-			return filterName;
+			if (m_strName != name)
+			{
+				m_bNameChanged = true;
+				m_bSerialized = false;
+				m_strName = name;
+			}
 		}
-		
-		public virtual void  setUIName(string sName)
+
+		public virtual String getUIName()
 		{
-			this.filterUIName = sName;
+			// Windows Forms treats "&" as a mnemonic marker, so it is doubled to show literally. "
+			// (*)" marks the default filter.
+			String name = m_strName.Replace("&", "&&");
+			if (isDefault())
+			{
+				name = new System.Text.StringBuilder().Append(name).Append(" (*)").ToString();
+			}
+
+			return name;
 		}
-		
-		public virtual string getUIName()
-		{
-			return filterUIName;
-		}
-		
-		public virtual void  setDefault(bool bDefault)
-		{
-			isDefaultFilter = bDefault;
-		}
-		
-		public virtual bool isDefault()
-		{
-			return isDefaultFilter;
-		}
-		
-		public virtual void  setIsNew(bool bValue)
-		{
-			isNewFilter = bValue;
-		}
-		
+
 		public virtual bool IsNew()
 		{
-			return isNewFilter;
+			bool value_Renamed = m_bIsNew;
+
+			return value_Renamed;
 		}
-		
-		/// <summary>
-		/// Selection is the presence of a SetToDefault attribute. Its value is never read, and
-		/// setting it again adds no duplicate.
-		/// </summary>
-		public virtual void  setSelected(bool bValue)
+		public virtual void setIsNew(bool value_Renamed)
 		{
-			if (xFilter != null)
+			// Assigns and tests in one step. Only marking the filter new makes it unsaved;
+			// clearing the flag does not.
+			if ((m_bIsNew = value_Renamed) == true)
 			{
-				if (bValue == true)
-				{
-					XmlNode attr = xFilter.Attributes.GetNamedItem("SetToDefault");
-					if (attr == null)
-					{
-						// The attribute comes from the owner document of xFilter, as Append
-						// requires.
-						System.Xml.XmlDocument doc = xFilter.OwnerDocument;
-						attr = doc.CreateAttribute("SetToDefault");
-						attr.Value = "true";
-						xFilter.Attributes.Append((XmlAttribute) attr);
-					}
-				}
-				else
-				{
-					XmlNode attr = xFilter.Attributes.GetNamedItem("SetToDefault");
-					if (attr != null)
-						xFilter.Attributes.RemoveNamedItem("SetToDefault");
-				}
+				m_bSerialized = false;
 			}
 		}
-		
+
+		public virtual bool isDefault()
+		{
+			bool value_Renamed = m_bDefault;
+
+			return value_Renamed;
+		}
+		public virtual void setDefault(bool value_Renamed)
+		{
+			if (value_Renamed != m_bDefault)
+			{
+				m_bDefault = value_Renamed;
+				m_bSerialized = false;
+			}
+		}
+
 		public virtual bool isSelected()
 		{
-			if (xFilter != null)
-			{
-				XmlNode attr = xFilter.Attributes.GetNamedItem("SetToDefault");
-				if (attr != null)
-				{
-					return true;
-				}
-			}
-			return false;
+			bool value_Renamed = m_bSelected;
+
+			return value_Renamed;
 		}
-		
-		/// <summary>
-		/// Toolbar membership follows the same presence rule, using ShowOnToolbar.
-		/// </summary>
-		public virtual void  setOnToolbar(bool bOnToolbar)
+		public virtual void setSelected(bool value_Renamed)
 		{
-			if (xFilter != null)
-			{
-				if (bOnToolbar == true)
-				{
-					XmlNode attr = xFilter.Attributes.GetNamedItem("ShowOnToolbar");
-					if (attr == null)
-					{
-						System.Xml.XmlDocument doc = xFilter.OwnerDocument;
-						attr = doc.CreateAttribute("ShowOnToolbar");
-						attr.Value = "true";
-						xFilter.Attributes.Append((XmlAttribute) attr);
-					}
-				}
-				else
-				{
-					XmlNode attr = xFilter.Attributes.GetNamedItem("ShowOnToolbar");
-					if (attr != null)
-						xFilter.Attributes.RemoveNamedItem("ShowOnToolbar");
-				}
-			}
+			m_bSelected = value_Renamed;
 		}
-		
+
 		public virtual bool isOnToolbar()
 		{
-			if (xFilter != null)
+			bool value_Renamed;
+
+			// Needs setXmlNode to have run first. The compare ignores case, so "y" also counts.
+			if (m_WorkingNode.Attributes.GetNamedItem("OnToolbar") != null && String.Compare(m_WorkingNode.Attributes.GetNamedItem("OnToolbar").Value, "Y", true, culture) == 0)
 			{
-				XmlNode attr = xFilter.Attributes.GetNamedItem("ShowOnToolbar");
-				if (attr != null)
+				value_Renamed = true;
+			}
+			else
+			{
+				value_Renamed = false;
+			}
+			return value_Renamed;
+		}
+
+		public virtual void setOnToolbar(bool value_Renamed)
+		{
+			// m_bSerialized changes only when the attribute really changes. Turning it off removes
+			// the attribute instead of writing "N".
+			XmlAttribute attribute = (XmlAttribute) m_WorkingNode.Attributes.GetNamedItem("OnToolbar");
+			if (value_Renamed == true)
+			{
+				if (attribute == null)
 				{
-					return true;
+					attribute = m_WorkingNode.OwnerDocument.CreateAttribute("OnToolbar");
+					m_WorkingNode.Attributes.Append(attribute);
+				}
+				if (String.Compare(attribute.Value, "Y", true, culture) != 0)
+				{
+					attribute.Value = "Y";
+					m_bSerialized = false;
 				}
 			}
-			return false;
+			else if (attribute != null)
+			{
+				m_WorkingNode.Attributes.Remove(attribute);
+				m_bSerialized = false;
+			}
 		}
-		
-		public virtual void  setXmlNode(XmlNode xFilter)
+
+		public virtual XmlNodeList getTags()
 		{
-			this.xFilter = xFilter;
+			XmlNodeList result = m_DescrHelper.getTags();
+			return result;
 		}
-		
+
+		public virtual String getDescription()
+		{
+			String result = m_strDescription;
+			return result;
+		}
+
+
 		public virtual XmlNode getXmlNode()
 		{
-			return xFilter;
+			XmlNode result = m_SerializableNode;
+
+			return result;
 		}
-		
-		public virtual void  setPredicateValue(string ident, int enumPredicateId)
+		/// <summary>
+		/// Keeps the given node as the saved copy and edits a deep clone, so changes stay out of
+		/// the caller's document until Serialize.
+		/// </summary>
+		public virtual void setXmlNode(XmlNode value_Renamed)
 		{
-			// This searches from the document root by name. If the filter is not yet in a
-			// document, or the name is not found, the call does nothing.
-			string xpath = "//Filter[@Name=\"" + filterName + "\"]";
-			XmlNode xNode = xFilter.SelectSingleNode(xpath);
-			if (xNode != null)
+
+			Filter whoHaveIthis = this;
+			if (!m_bInit)
 			{
-				XmlNodeList xPattens = xNode.SelectNodes("Tag[@Ident=\"" + ident + "\"]/Hi7Part/Pattern");
-				XmlNode xPatten = null;
-				if (xPattens.Count == 0)
+				m_SerializableNode = value_Renamed;
+				m_WorkingNode = (XmlNode) m_SerializableNode.CloneNode(true);
+
+				whoHaveIthis.UpdateDescription();
+			}
+		}
+
+		/// <summary>
+		/// Builds query XML under a root element named strGroup, in the order of the descriptor
+		/// tags. A tag whose Group names another group is skipped, and a tag with no Group goes
+		/// into every group. bAddGroup returns the root element itself; otherwise only its
+		/// children.
+		/// </summary>
+		public virtual String GetXmlString(String strGroup, bool bAddGroup)
+		{
+
+			XmlNode xmlresult;
+			XmlElement exportNode;
+
+			String DefaultNode = new System.Text.StringBuilder().Append("<").Append(strGroup).Append("></").Append(strGroup).Append(">").ToString();
+			XmlDocument doResult = new XmlDocument();
+			doResult.LoadXml(DefaultNode);
+
+			System.Text.StringBuilder strResult = new System.Text.StringBuilder();
+
+			xmlresult = doResult.SelectSingleNode(strGroup);
+			bool bResltStatExist = false;
+
+			for (int i = 0; i < m_DescrHelper.getTags().Count; i++)
+			{
+				XmlNode tag = m_DescrHelper.getTags().Item(i);
+				if (tag.Attributes.GetNamedItem("Group") != null && !StringSupport.equals(tag.Attributes.GetNamedItem("Group").Value, strGroup))
 				{
-					XmlElement elmTag = null;
-					// This search runs relative to xFilter, not xNode. It finds the Tag only when
-					// xFilter is the Filter element that was matched.
-					XmlNodeList list = xFilter.SelectNodes("Tag[@Ident=\"" + ident + "\"]");
-					if (list.Count == 0)
+					continue;
+				}
+
+				// Ident is an XPath relative to the working node. A tag with no matching criteria
+				// adds nothing.
+				XmlNodeList nodes = m_WorkingNode.SelectNodes(tag.Attributes.GetNamedItem("Ident").Value);
+				if (nodes.Count == 0)
+				{
+					continue;
+				}
+
+				if (StringSupport.equals(tag.Attributes.GetNamedItem("Ident").Value, "StudyDateTimeRange"))
+				{
+					// Only the first range node is read, and the name of its first child picks the
+					// form of range.
+					XmlNode exportedNode = nodes.Item(0).FirstChild;
+					exportNode = doResult.CreateElement("StudyDateTimeRange");
+					XmlElement timeStartNode = doResult.CreateElement("Start");
+					XmlElement timeEndNode = doResult.CreateElement("End");
+					if (StringSupport.equals(exportedNode.Name, "LastNHours"))
 					{
-						System.Xml.XmlDocument doc = xFilter.OwnerDocument;
-						elmTag = doc.CreateElement("Tag");
-						elmTag.SetAttribute("Ident", ident);
-						// This appends a node created by the owner document of xFilter, so both
-						// nodes share an owner.
-						xFilter.AppendChild(elmTag);
+						// Invariant culture, so "1.5" parses the same everywhere. "6" at 14:30
+						// gives Start 08:30 and End 14:30. In the output format "/" is the current
+						// culture's date separator.
+						TimeSpan timeSpan = TimeSpan.FromHours(double.Parse(exportedNode.InnerText, System.Globalization.CultureInfo.InvariantCulture));
+						DateTime currentTime = DateTime.Now;
+						DateTime timeStart = currentTime.Subtract(timeSpan);
+						timeStartNode.InnerXml = timeStart.ToString("yyyy/MM/dd HH:mm:ss");
+						timeEndNode.InnerXml = currentTime.ToString("yyyy/MM/dd HH:mm:ss");
 					}
-					else
+					else if (StringSupport.equals(exportedNode.Name, "LastNDays"))
 					{
-						elmTag = (XmlElement) list.Item(0);
+						// Counted from midnight today. "3" on day 10 gives Start day 7 23:59:59
+						// and End day 10 23:59:59, so day 7 itself falls outside.
+						TimeSpan timeSpan = TimeSpan.FromDays(double.Parse(exportedNode.InnerText, System.Globalization.CultureInfo.InvariantCulture));
+						DateTime currentTime = DateTime.Today;
+						DateTime timeStart = currentTime.Subtract(timeSpan);
+						String stimeStart = timeStart.ToString("yyyy/MM/dd");
+						stimeStart = new System.Text.StringBuilder().Append(stimeStart).Append(" 23:59:59").ToString();
+						timeStartNode.InnerXml = stimeStart;
+						String stimeEnd = currentTime.ToString("yyyy/MM/dd");
+						stimeEnd = new System.Text.StringBuilder().Append(stimeEnd).Append(" 23:59:59").ToString();
+						timeEndNode.InnerXml = stimeEnd;
 					}
-					XmlElement elm1 = elmTag.OwnerDocument.CreateElement("Hi7Part");
-					xPatten = elmTag.OwnerDocument.CreateElement("Pattern");
-					// An enumPredicateId outside 0..2 throws IndexOutOfRangeException.
-					xPatten.InnerText = m_PredicateTypes[enumPredicateId];
-					elm1.AppendChild(xPatten);
-					elmTag.AppendChild(elm1);
+					else if (StringSupport.equals(exportedNode.Name, "DateRange"))
+					{
+						// The text is "start,end". The start is copied as text with 00:00:00
+						// added. The end must match yyyy/MM/dd exactly, or ParseExact throws.
+						String strDate = exportedNode.InnerText;
+						int comma_index = StringSupport.indexOf(strDate, ",");
+						String startDatetime = StringSupport.substring(strDate, 0, comma_index);
+						startDatetime = new System.Text.StringBuilder().Append(startDatetime).Append(" 00:00:00").ToString();
+						timeStartNode.InnerXml = startDatetime;
+
+						String[] formats = new String[1];
+						formats[0] = "yyyy/MM/dd";
+						DateTime endDatetime = DateTime.ParseExact(StringSupport.substring(strDate, comma_index + 1, StringSupport.length(strDate)), formats, null, System.Globalization.DateTimeStyles.None);
+
+						String endDatetime_Str = endDatetime.ToString("yyyy/MM/dd");
+						endDatetime_Str = new System.Text.StringBuilder().Append(endDatetime_Str).Append(" 23:59:59").ToString();
+						timeEndNode.InnerXml = endDatetime_Str;
+					}
+
+					// A child name matching none of the three forms still emits the range, with
+					// empty Start and End.
+					exportNode.AppendChild(timeStartNode);
+					exportNode.AppendChild(timeEndNode);
+					xmlresult.AppendChild(exportNode);
+				}
+				else if (StringSupport.equals(tag.Attributes.GetNamedItem("Ident").Value, "TaggedStatus"))
+				{
+					// Reads the Value of the first child. Only "1" adds T00080060 = "KO"; any
+					// other value adds nothing.
+					XmlNode resultNode = nodes.Item(0).FirstChild;
+					if (StringSupport.equals(resultNode.Value, "1"))
+					{
+						exportNode = doResult.CreateElement("T00080060");
+						exportNode.InnerXml = "KO";
+						xmlresult.AppendChild(exportNode);
+					}
 				}
 				else
 				{
-					xPatten = xPattens.Item(0);
-					xPatten.InnerText = m_PredicateTypes[enumPredicateId];
+					for (int j = 0; j < nodes.Count; j++)
+					{
+						XmlNode currNode = nodes.Item(j);
+						// Noted once here so that a single T00652093 "STAT" element is appended
+						// after all tags.
+						if (!bResltStatExist && StringSupport.equals(tag.Attributes.GetNamedItem("Ident").Value, "T00652093"))
+						{
+							bResltStatExist = true;
+						}
+
+						// One element per matching working node, so a criterion with several
+						// values repeats the element. Predicate and Case are copied from the tag.
+						exportNode = doResult.CreateElement(tag.Attributes.GetNamedItem("Ident").Value);
+						String exportValue = null;
+						if (tag.Attributes.GetNamedItem("Predicate") != null)
+						{
+							exportNode.SetAttribute("Predicate", tag.Attributes.GetNamedItem("Predicate").Value);
+						}
+
+						if (tag.Attributes.GetNamedItem("Case") != null)
+						{
+							exportNode.SetAttribute("Case", tag.Attributes.GetNamedItem("Case").Value);
+						}
+
+						if (exportValue == null)
+						{
+							// InnerXml is copied, so markup inside a stored value passes through
+							// as markup.
+							exportValue = currNode.InnerXml;
+						}
+
+						exportNode.InnerXml = exportValue;
+						xmlresult.AppendChild(exportNode);
+					}
 				}
 			}
-		}
-		
-		/// <summary>
-		/// Returns 0, meaning StartWith, when the filter, tag or pattern is missing or holds
-		/// unknown text.
-		/// </summary>
-		public virtual int getPredicateValue(string ident)
-		{
-			string xpath = "//Filter[@Name=\"" + filterName + "\"]";
-			XmlNode xNode = xFilter.SelectSingleNode(xpath);
-			if (xNode != null)
+
+			if (bResltStatExist)
 			{
-				xpath = "Tag[@Ident=\"" + ident + "\"]/Hi7Part/Pattern";
-				XmlNode xPatten = xNode.SelectSingleNode(xpath);
-                    if ((xPatten != null))
-                    {
-				        for (int i = 0; i < m_PredicateTypes.Length; i++)
-				        {
-					        if ((m_PredicateTypes[i].CompareTo(xPatten.InnerText) == 0))
-					        {
-						        return i;
-					        }
-				        }
-                    }
+				XmlElement resltStatElement = doResult.CreateElement("T00652093");
+				resltStatElement.InnerXml = "STAT";
+				xmlresult.AppendChild(resltStatElement);
 			}
-			return 0;
-		}
-		
-		public virtual void  SetValue(string ident, string value)
-		{
-			string xpath = "//Filter[@Name=\"" + filterName + "\"]";
-			XmlNode xNode = xFilter.SelectSingleNode(xpath);
-			if (xNode != null)
+
+			if (bAddGroup)
 			{
-				xpath = "Tag[@Ident=\"" + ident + "\"]/Hi7Part/Value";
-				XmlNodeList xValues = xNode.SelectNodes(xpath);
-				XmlNode xValue;
-				// On first set a null value is written as is. Only the update path turns null into
-				// "".
-				if (xValues.Count == 0)
+				strResult.Append(xmlresult.OuterXml);
+			}
+			else
+			{
+				strResult.Append(xmlresult.InnerXml);
+			}
+
+			String result = strResult.ToString();
+			return result;
+		}
+
+		/// <summary>
+		/// T00652093 values are mapped to display aliases. Every other ident returns raw inner text
+		/// in document order.
+		/// </summary>
+		public virtual ArrayList GetMultipleValues(String strTagIdent)
+		{
+			ArrayList result;
+
+			if (StringSupport.equals(strTagIdent, "T00652093"))
+			{
+				result = GetMultipleValuesForReviewStatus();
+			}
+			else
+			{
+				XmlNodeList nodes = m_WorkingNode.SelectNodes(strTagIdent);
+				ArrayList arrValues = new ArrayList(nodes.Count);
+
+				for (int i = 0; i < nodes.Count; i++)
 				{
-					XmlNodeList tags = xFilter.SelectNodes("Tag[@Ident=\"" + ident + "\"]");
-					XmlElement elmTag;
-					if (tags.Count == 0)
-					{
-						System.Xml.XmlDocument doc = xFilter.OwnerDocument;
-						elmTag = (XmlElement) doc.CreateElement("Tag");
-						elmTag.SetAttribute("Ident", ident);
-						xFilter.AppendChild(elmTag);
-					}
-					else
-					{
-						elmTag = (XmlElement) tags.Item(0);
-					}
-					XmlElement elm1 = elmTag.OwnerDocument.CreateElement("Hi7Part");
-					xValue = elmTag.OwnerDocument.CreateElement("Value");
-					xValue.InnerText = value;
-					elm1.AppendChild(xValue);
-					elmTag.AppendChild(elm1);
+					XmlNode node = nodes.Item(i);
+					arrValues.Add(node.InnerText);
+				}
+
+				result = arrValues;
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// Both config files must exist, or the result is null rather than an empty list. With
+		/// XmlResolver null, no external DTD or entity is fetched.
+		/// </summary>
+		public virtual ArrayList GetMultipleValuesForReviewStatus()
+		{
+			XmlNodeList nodes = m_WorkingNode.SelectNodes("T00652093");
+			ArrayList values = new ArrayList(nodes.Count);
+
+			String basicFile = ConfigUtil.GetFile("MultipleValueAttributesList.xml");
+			if (!new System.IO.FileInfo(basicFile).Exists)
+			{
+				logger.error("Cannot find MultipleValueAttributesList.xml");
+				return null;
+			}
+
+			XmlDocument dormMultipleValues = new XmlDocument();
+			dormMultipleValues.XmlResolver = null;
+			dormMultipleValues.Load(basicFile);
+
+			String extendedFile = ConfigUtil.GetFile("ExtendedReviewStatus.xml");
+			if (!new System.IO.FileInfo(extendedFile).Exists)
+			{
+				logger.error("Cannot find ExtendedReviewStatus.xml");
+				return null;
+			}
+
+			XmlDocument dormExtendedStatus = new XmlDocument();
+			dormExtendedStatus.XmlResolver = null;
+			dormExtendedStatus.Load(extendedFile);
+
+			for (int i = 0; i < nodes.Count; i++)
+			{
+				XmlNode node = nodes.Item(i);
+				String xPath = new System.Text.StringBuilder().Append("Lists/T00652093/Item[text()=\"").Append(node.InnerText).Append("\"]").ToString();
+
+				// The basic list is searched first, then the extended one. An Alias attribute wins
+				// over the item text.
+				XmlNode nodeItem = dormMultipleValues.SelectSingleNode(xPath);
+				if (nodeItem == null)
+				{
+					nodeItem = dormExtendedStatus.SelectSingleNode(xPath);
+				}
+
+				String alias;
+				if (nodeItem.Attributes.GetNamedItem("Alias") != null)
+				{
+					alias = nodeItem.Attributes.GetNamedItem("Alias").Value;
 				}
 				else
 				{
-					if (value == null)
+					alias = nodeItem.InnerText;
+				}
+
+				values.Add(alias);
+			}
+
+			return values;
+		}
+
+		public virtual String GetSingleValue(String strTagIdent)
+		{
+			XmlNode node = m_WorkingNode.SelectSingleNode(strTagIdent);
+			String result = node == null?null:node.InnerXml;
+			return result;
+		}
+
+		/// <summary>
+		/// The outer node must exist. Null comes back only when the inner node is missing.
+		/// </summary>
+		public virtual String GetSingleInnerValue(String strTagIdent, String strInnerIdent)
+		{
+			XmlNode node = m_WorkingNode.SelectSingleNode(strTagIdent);
+			XmlNode inner = node.SelectSingleNode(strInnerIdent);
+			String result = inner == null?null:inner.InnerXml;
+			return result;
+		}
+
+		/// <summary>
+		/// type takes the eEditType constants. The filter is marked unsaved before the edit, even
+		/// if nothing matches. Any exception ends the call quietly and skips the description
+		/// update.
+		/// </summary>
+		public virtual void UpdateField(String strFieldIdent, int type, String strValue, bool bUpdateDescr)
+		{
+			Filter whoHaveIthis = this;
+			try
+			{
+				m_bSerialized = false;
+
+				switch (type)
+				{
+
+					case 0:                         //add value
+					{						
+						XmlElement newNode = m_WorkingNode.OwnerDocument.CreateElement(strFieldIdent);
+						newNode.InnerText = strValue;
+						m_WorkingNode.AppendChild(newNode);
+						break;
+					}                                                    
+					case 1:                         //remove value
 					{
-						value = "";
+						// Removes only the first node whose inner text equals strValue.
+						XmlNodeList nodesToDel = m_WorkingNode.SelectNodes(strFieldIdent);
+						for (int i = 0; i < nodesToDel.Count; i++)
+						{
+							XmlNode node = nodesToDel.Item(i);
+							if (StringSupport.equals(node.InnerText, strValue))
+							{
+
+								m_WorkingNode.RemoveChild(node);
+								break; // There can be only one since each node is added once
+							}
+						}
+						break;
 					}
-					xValue = xValues.Item(0);
-					xValue.InnerText = value;
+
+					case 2:                     //remove all
+					{
+						XmlNodeList nodesToDel = m_WorkingNode.SelectNodes(strFieldIdent);
+						for (int i = 0; i < nodesToDel.Count; i++)
+						{
+							XmlNode node = nodesToDel.Item(i);
+							m_WorkingNode.RemoveChild(node);
+						}
+						break;
+					}
+
+					case 3:                     //add inner value
+					{
+						// Creates the node if it is absent. Otherwise strValue is appended as
+						// markup to the first match, through an edited clone that replaces it.
+						XmlNode existed = m_WorkingNode.SelectSingleNode(strFieldIdent);
+						if (existed == null)
+						{
+							existed = m_WorkingNode.OwnerDocument.CreateElement(strFieldIdent);
+							existed.InnerXml = strValue;
+							m_WorkingNode.AppendChild(existed);
+						}
+						else
+						{
+							XmlNode newNode = existed.CloneNode(true);
+							newNode.InnerXml = new System.Text.StringBuilder().Append(existed.InnerXml).Append(strValue).ToString();
+							m_WorkingNode.ReplaceChild(newNode, existed);
+						}
+						break;
+					}
+
+					case 4:                     //remove inner value
+					{
+						// Here strValue is an XPath relative to each matching node. All its
+						// matches are removed, and the node is replaced only when something was
+						// removed.
+						XmlNodeList nodesToDel = m_WorkingNode.SelectNodes(strFieldIdent);
+						for (int i = 0; i < nodesToDel.Count; i++)
+						{
+							XmlNode nd = nodesToDel.Item(i);
+							XmlNode newNode = nd.CloneNode(true);
+							bool removed = false;
+							XmlNodeList nddots = newNode.SelectNodes(strValue);
+							for (int j = 0; j < nddots.Count; j++)
+							{
+								XmlNode ndel = nddots.Item(j);
+								newNode.RemoveChild(ndel);
+								removed = true;
+							}
+							if (removed)
+							{
+								m_WorkingNode.ReplaceChild(newNode, nd);
+							}
+						}
+						break;
+					}
+
+				}
+				if (bUpdateDescr)
+				{
+					whoHaveIthis.UpdateDescription();
 				}
 			}
-		}
-		
-		public virtual string GetValue(string ident)
-		{
-			string xpath = "//Filter[@Name=\"" + filterName + "\"]";
-			XmlNode xNode = xFilter.SelectSingleNode(xpath);
-			if (xNode != null)
+			catch (System.Exception)
 			{
-				xpath = "Tag[@Ident=\"" + ident + "\"]/Hi7Part/Value";
-				XmlNode xValue = xNode.SelectSingleNode(xpath);
-                if ((xValue != null))
-                {
-				    return xValue.InnerText;
-                }
 			}
-			// A missing value reads back as "", so "unset" and "empty" look the same.
-			return "";
 		}
-		
+
 		/// <summary>
-		/// Only new filters are appended. Edits to loaded filters already live in the shared
-		/// document, and clearing the flag prevents a second append.
+		/// Drops edits by recloning the saved node. The name, default and new flags are left as
+		/// they are.
 		/// </summary>
-		public virtual void  Serialize(XmlNode xFilters)
+		public virtual void Reset()
 		{
-			if (isNewFilter == true)
+
+
+			Filter whoHaveIthis = this;
+			m_WorkingNode = (XmlNode) m_SerializableNode.CloneNode(true);
+			m_bSerialized = true;
+			whoHaveIthis.UpdateDescription();
+		}
+
+		/// <summary>
+		/// Writes only when unsaved. When the name changed, a Name attribute must already exist on
+		/// the working node.
+		/// </summary>
+		public virtual void Serialize(XmlNode root)
+		{
+			if (!m_bSerialized)
 			{
-				xFilters.AppendChild(xFilter);
-				isNewFilter = false;
+				if (m_bNameChanged)
+				{
+					m_WorkingNode.Attributes.GetNamedItem("Name").Value = m_strName;
+				}
+				XmlAttribute defAttribute = (XmlAttribute) m_WorkingNode.Attributes.GetNamedItem("Default");
+				if (isDefault() && defAttribute == null)
+				{
+
+					XmlAttribute newAttr = m_WorkingNode.OwnerDocument.CreateAttribute("Default");
+					newAttr.Value = "Y";
+					m_WorkingNode.Attributes.Append(newAttr);
+				}
+				if (!isDefault() && defAttribute != null)
+				{
+					m_WorkingNode.Attributes.Remove(defAttribute);
+				}
+				if (m_bIsNew)
+				{
+					m_SerializableNode = (XmlNode) m_WorkingNode.CloneNode(true);
+					root.AppendChild(m_SerializableNode);
+				}
+				else
+				{
+
+					// Looks up the old entry by the name held on the saved node, which is the name
+					// before this save. root must contain that entry. The replacement is appended,
+					// so a saved filter moves to the end of root.
+					String xpath = new System.Text.StringBuilder().Append("Filter[@Name=").Append(ToXPathLiteral(m_SerializableNode.Attributes.GetNamedItem("Name").Value)).Append("]").ToString();
+					XmlNode elementToDel = root.SelectSingleNode(xpath);
+
+					root.RemoveChild(elementToDel);
+					m_SerializableNode = (XmlNode) m_WorkingNode.CloneNode(true);
+					root.AppendChild(m_SerializableNode);
+				}
+				m_bSerialized = true;
+				m_bIsNew = false;
 			}
 		}
-		
-		public virtual bool IsValidDateSelection()
+
+		internal static String ToXPathLiteral(String value)
 		{
-			return m_ValidDateSelection;
+			if (value.IndexOf('"') < 0)
+			{
+				return "\"" + value + "\"";
+			}
+			if (value.IndexOf('\'') < 0)
+			{
+				return "'" + value + "'";
+			}
+			return "concat(\"" + value.Replace("\"", "\",'\"',\"") + "\")";
 		}
-		
-		public virtual void  Reset()
+
+		public override String ToString()
 		{
+			String result = m_strName;
+			return result;
 		}
-		
-		public virtual string GetXmlString(string strGroup, bool bAddGroup)
+
+		/// <summary>
+		/// True when the description is empty or some MainCriterion tag has values. False only when
+		/// criteria exist and none of them is main.
+		/// </summary>
+		public virtual bool isComplete()
 		{
-			string empty = string.Empty;
-			// The query is built from xFilter and the tags loaded in filterConfig, with
-			// QueryMode.UNKNOWN.
-			CustomFilterDataDescriptor dataDescriptor = new CustomFilterDataDescriptor(xFilter, 
-													filterConfig.getTags(), 
-													strGroup, 
-													bAddGroup, 
-													DataSourceQueryWithPriorsAsSubSelect.QueryMode.UNKNOWN);
-			empty = dataDescriptor.getXmlQuery();
-			return empty;
+			bool wrong = !m_bIncomplete;
+
+			return wrong;
 		}
-	}
+
+		private ArrayList GetValues(String strIdent)
+		{
+			ArrayList result;
+
+			if (StringSupport.equals(strIdent, "T00652093"))
+			{
+				result = GetMultipleValuesForReviewStatus();
+			}
+			else
+			{
+				XmlNodeList nodes = m_WorkingNode.SelectNodes(strIdent);
+				ArrayList arrValues = new ArrayList(nodes.Count);
+
+				for (int i = 0; i < nodes.Count; i++)
+				{
+					XmlNode node = nodes.Item(i);
+					arrValues.Add(node.InnerText);
+				}
+
+				result = arrValues;
+			}
+
+			return result;
+		}
+
+
+		/// <summary>
+		/// Rebuilds the text with one line per descriptor tag that has values, lines split by '\r'.
+		/// Each line is String.Format(summary, values), so the summary resource carries {0}. Plain
+		/// values are joined with Or, inner values with And.
+		/// </summary>
+		private void UpdateDescription()
+		{
+
+			Filter whoHaveIthis = this;
+			bool bHaveMainCriterion = false;
+			m_strDescription = String.Empty;
+			String strSummary = null;
+			String strDescr = null;
+			bool multivalue = true;
+			bool innervalues = false;
+			for (int i = 0; i < m_DescrHelper.getTags().Count; i++)
+			{
+				XmlNode tag = m_DescrHelper.getTags().Item(i);
+				strSummary = "";
+				strDescr = "";
+
+				XmlNodeList nodes = m_WorkingNode.SelectNodes(tag.Attributes.GetNamedItem("Ident").Value);
+
+				ArrayList values = whoHaveIthis.GetValues(tag.Attributes.GetNamedItem("Ident").Value);
+				if (values.Count > 0)
+				{
+					if (tag.Attributes.GetNamedItem("MainCriterion") != null && StringSupport.equals(tag.Attributes.GetNamedItem("MainCriterion").Value, "Y"))
+					{
+						bHaveMainCriterion = true;
+					}
+
+					if (m_strDescription != null && StringSupport.length(m_strDescription) > 0)
+					{
+						m_strDescription = new System.Text.StringBuilder().Append(m_strDescription).Append('\r').ToString();
+					}
+
+					// Every tag that has values needs a MultiValues attribute.
+					multivalue = StringSupport.equals(tag.Attributes.GetNamedItem("MultiValues").Value, "Y");
+
+					if (multivalue && values.Count > 1)
+					{
+						// LongSummary is used only when the tag allows several values and more
+						// than one is present.
+						strSummary = StudyListXmlUtil.resolveItem(tag, "LongSummary");
+					}
+					else
+					{
+						strSummary = StudyListXmlUtil.resolveItem(tag, "Summary");
+					}
+
+					innervalues = !(tag.Attributes.GetNamedItem("HasInnerValues") == null || !StringSupport.equals(tag.Attributes.GetNamedItem("HasInnerValues").Value, "Y"));
+
+					if (!innervalues)
+					{
+						for (int q = 0; q < values.Count; q++)
+						{
+							if (q > 0)
+							{
+								strDescr = new System.Text.StringBuilder().Append(strDescr).Append(OR_SEPARATOR).ToString();
+							}
+
+							if (StringSupport.equals(tag.Attributes.GetNamedItem("Ident").Value, "TaggedStatus"))
+							{
+
+								// "1" shows as "tagged" and anything else as "untagged"; the list
+								// entry itself is overwritten.
+								if (StringSupport.equals(StringSupport.genCastToString(values[q]), "1"))
+								{
+									values[q] = "tagged";
+								}
+								else
+								{
+									values[q] = "untagged";
+								}
+							}
+
+							strDescr = new System.Text.StringBuilder().Append(strDescr).Append(values[q]).ToString();
+						}
+					}
+					else
+					{
+						for (int q = 0; q < values.Count; q++)
+						{
+							XmlNodeList subTags = tag.SelectNodes("SubTag");
+							int counter = 0;
+							for (int t = 0; t < subTags.Count; t++)
+							{
+								XmlNode subTag = subTags.Item(t);
+								// The q-th value is paired with the q-th working node, since both
+								// come from the same Ident.
+								XmlNodeList innerValues = nodes.Item(q).SelectNodes(subTag.Attributes.GetNamedItem("Ident").Value);
+								if (innerValues.Count > 0)
+								{
+									String summ;
+									if (multivalue && innerValues.Count > 1)
+									{
+										summ = StudyListXmlUtil.resolveItem(subTag, "LongSummary");
+										strSummary = new System.Text.StringBuilder().Append(strSummary).Append(" ").Append(summ).ToString();
+									}
+									else
+									{
+										summ = StudyListXmlUtil.resolveItem(subTag, "Summary");
+										int tmpCNT;
+										tmpCNT = counter;
+										counter++;
+										if (tmpCNT > 0)
+										{
+											strSummary = new System.Text.StringBuilder().Append(strSummary).Append(AND_SEPARATOR).ToString();
+										}
+										strSummary = new System.Text.StringBuilder().Append(strSummary).Append(" ").Append(summ).ToString();
+									}
+									for (int value_Renamed = 0; value_Renamed < innerValues.Count; value_Renamed++)
+									{
+										if (value_Renamed > 0)
+										{
+											strDescr = new System.Text.StringBuilder().Append(strDescr).Append(AND_SEPARATOR).ToString();
+										}
+
+										if (subTag.Attributes.GetNamedItem("TimeFormat") != null && StringSupport.equals(subTag.Attributes.GetNamedItem("TimeFormat").Value, "Y"))
+										{
+											// TimeFormat values are "start,end", parsed with the
+											// current UI culture. A neutral culture is made
+											// specific first because parsing needs a specific one.
+											String inVal = innerValues.Item(value_Renamed).InnerXml;
+											String startTime_Str = StringSupport.substring(inVal, 0, StringSupport.indexOf(inVal, ","));
+											String endTime_Str = StringSupport.substring(inVal, StringSupport.indexOf(inVal, ",") + 1);
+
+											System.Globalization.CultureInfo ci = System.Threading.Thread.CurrentThread.CurrentUICulture;
+											DateTime time;
+											if (ci.IsNeutralCulture)
+											{
+												ci = System.Globalization.CultureInfo.CreateSpecificCulture(ci.Name);
+											}
+
+											time = Convert.ToDateTime(startTime_Str,ci);
+											strDescr = new System.Text.StringBuilder().Append(strDescr).Append(" ").Append(getStringResource("From")).Append(" ").ToString();
+											strDescr = new System.Text.StringBuilder().Append(strDescr).Append(time.ToString("dd MMM yyyy")).ToString();
+
+											strDescr = new System.Text.StringBuilder().Append(strDescr).Append(" ").Append(getStringResource("To")).Append(" ").ToString();
+											time = Convert.ToDateTime(endTime_Str, ci);
+											strDescr = new System.Text.StringBuilder().Append(strDescr).Append(time.ToString("dd MMM yyyy")).ToString();
+										}
+										else
+										{
+											strDescr = new System.Text.StringBuilder().Append(strDescr).Append(innerValues.Item(value_Renamed).InnerXml).ToString();
+										}
+									}
+								}
+							}
+						}
+					}
+					m_strDescription = new System.Text.StringBuilder().Append(m_strDescription).Append(String.Format(strSummary, strDescr)).ToString();
+				}
+			}
+
+
+			// Incomplete means there is some description but no main criterion; an empty filter is
+			// not incomplete.
+			whoHaveIthis.m_bIncomplete = (!bHaveMainCriterion && m_strDescription != null && StringSupport.length(m_strDescription) > 0);
+		}
+		/// <summary>
+		/// Values for the type argument of UpdateField.
+		/// </summary>
+		public class eEditType
+		{
+			public const int AddValue = 0;
+			public const int RemoveValue = 1;
+			public const int RemoveAll = 2;
+			public const int AddInnerValue = 3;
+			public const int RemoveInnerValue = 4;
+		}
+		/// <summary>
+		/// The value edits of the multi-value panes: a value checked, unchecked, or "any" (all
+		/// values of the field removed).
+		/// </summary>
+		public class FilterUpdateType
+		{
+			public const int FUT_Add = eEditType.AddValue;
+			public const int FUT_Remove = eEditType.RemoveValue;
+			public const int FUT_Any = eEditType.RemoveAll;
+		}
+	} // class Filter
+
 }
