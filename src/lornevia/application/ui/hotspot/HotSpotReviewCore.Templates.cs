@@ -49,7 +49,7 @@ namespace lornevia.application.ui.hotspot
 		}
 
 		/// <summary>Orders the images of a combined output by their instance index.</summary>
-		private class cp : java.util.Comparator
+		private class InstanceIndexComparator : java.util.Comparator
 		{
 			public virtual int compare(object o1, object o2)
 			{

@@ -100,7 +100,7 @@ namespace lornevia.application.ui.hotspot
 		 /// <summary>
 		 /// Orders the entries in each Source's combined output viewlet.
 		 /// </summary>
-		 private static readonly java.util.Comparator instanceComparator = new cp();
+		 private static readonly java.util.Comparator instanceComparator = new InstanceIndexComparator();
 
 		 private static lornevia.data.model.DataSet outputTemplate = null;
 		 private static lornevia.data.model.DataSet hsvgTemplate = null;
