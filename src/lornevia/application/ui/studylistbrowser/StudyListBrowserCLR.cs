@@ -52,7 +52,7 @@ namespace lornevia.application.ui.studylistbrowser
             ancestors = new System.Collections.ArrayList();
 
             // create core
-            core = new fw(this);
+            core = new StudyListBrowserCoreImpl(this);
             // The navigator is cached here and refreshed on DataSource and NewModel change events.
             dsNavigator = core.getNavigator();
             // start DCS if data all comes via IAP 
@@ -646,7 +646,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         /** Implementor of StudyListBrowserCore. 
          */
-        public class fw : StudyListBrowserCore
+        public class StudyListBrowserCoreImpl : StudyListBrowserCore
         {
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
             private StudyListBrowserCLR vc;
@@ -665,7 +665,7 @@ namespace lornevia.application.ui.studylistbrowser
                 vc.handleStudyListEvent(content, eventInfo);
             }
 
-            public fw(StudyListBrowserCLR owner)
+            public StudyListBrowserCoreImpl(StudyListBrowserCLR owner)
             {
                 // The owner receives every refresh; it must be set before the core raises any
                 // change.
