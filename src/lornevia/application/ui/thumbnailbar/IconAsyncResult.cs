@@ -91,7 +91,7 @@ public class IconAsyncResult : AbstractAsyncResult
 				{
 					AsyncResult ar = ((DeferredBulk) ebulk).provide();
 					
-				  ar.notify(new IconAsyncResultListener1(this));
+				  ar.notify(new BulkProvidedListener(this));
 				}
 				else if (!generate())
 				{
@@ -109,7 +109,7 @@ public class IconAsyncResult : AbstractAsyncResult
 	[com.ms.vjsharp.cor.JavaFlags(32)]
 	[com.ms.vjsharp.cor.InnerAttribute]
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/util/AsyncResult+Listener;")]
-	public class IconAsyncResultListener1 : AsyncResult.Listener
+	public class BulkProvidedListener : AsyncResult.Listener
 	{
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -139,7 +139,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			}
 		}
 
-		public IconAsyncResultListener1(IconAsyncResult a) {
+		public BulkProvidedListener(IconAsyncResult a) {
 			owner=a;
 			if (a == null)
 			{
