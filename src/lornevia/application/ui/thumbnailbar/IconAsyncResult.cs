@@ -189,7 +189,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			{
 				AsyncResult ar = ((ProgressiveBulk) ebulk).thumbnail(factory, progressLayer);
 				
-			  ar.notify(new IconAsyncResultListener2(this));
+			  ar.notify(new ThumbnailComputedListener(this));
 				
 				return true;
 			}
@@ -204,7 +204,7 @@ public class IconAsyncResult : AbstractAsyncResult
 	[com.ms.vjsharp.cor.JavaFlags(32)]
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/util/AsyncResult+Listener;")]
 	[com.ms.vjsharp.cor.InnerAttribute]
-	public class IconAsyncResultListener2 : AsyncResult.Listener
+	public class ThumbnailComputedListener : AsyncResult.Listener
 	{
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -242,7 +242,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			owner.complete();
 		}
 
-		public IconAsyncResultListener2(IconAsyncResult a) {
+		public ThumbnailComputedListener(IconAsyncResult a) {
 			owner=a;
 			if (a == null)
 			{
