@@ -108,13 +108,13 @@ namespace lornevia.application.ui.spy
 					if (e.get(num) is AttributeStateChange)
 					{
 						AttributeStateChange attributeStateChange = (AttributeStateChange)e.get(num);
-						System.Int32 num2 = attributeStateChange.tag();
+						System.Int32 tag = attributeStateChange.tag();
 						DataSet dataSet = (DataSet)e.getSource();
-						if (num2 == lornevia.application.ui.spy.Spy.Model.showBrowser)
+						if (tag == lornevia.application.ui.spy.Spy.Model.showBrowser)
 						{
 							owner.dataEntityChanged();
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.current)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.current)
 						{
 							// The tag is shared. On the model it selects a data set, and on a data
 							// set it selects a bookmark. A change matters only when it is on the
@@ -124,7 +124,7 @@ namespace lornevia.application.ui.spy
 								owner.dataEntityChanged();
 							}
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.dump)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.dump)
 						{
 							try
 							{
@@ -134,34 +134,34 @@ namespace lornevia.application.ui.spy
 							{
 							}
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.dumpFile)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.dumpFile)
 						{
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.dataset)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.dataset)
 						{
 							if (!owner.consistent())
 							{
 								owner.logger.error((System.Object)"The current dataset attribute is inconsistent.");
 							}
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.DataSet.name)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.name)
 						{
 							// Names are the keys that getDataSet and getBookmark match on, and the
 							// current attributes refer to them. A renamed entry stops matching its
 							// selection.
 							owner.logger.error((System.Object)"DataSet and Bookmark names should not be changed.");
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.DataSet.primary)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.primary)
 						{
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.DataSet.bookmark)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.bookmark)
 						{
 							if (!owner.consistent())
 							{
 								owner.logger.error((System.Object)"The current bookmark attribute is inconsistent.");
 							}
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.DataSet.Bookmark.xpath && dataSet == owner.getCurrentBookmark(owner.getCurrentDataSet()))
+						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.Bookmark.xpath && dataSet == owner.getCurrentBookmark(owner.getCurrentDataSet()))
 						{
 							owner.dataEntityChanged();
 						}
