@@ -431,7 +431,7 @@ namespace lornevia.application.ui.pageselector
 				this.enclosingInstance.reconfigureSingle(page);
 			}
 
-			public SelectorCore(PageSelectorCLR enclosingInstance, Portal dummy0) : base(dummy0)
+			public SelectorCore(PageSelectorCLR enclosingInstance, Portal portal) : base(portal)
 			{
 				this.enclosingInstance = enclosingInstance;
 			}

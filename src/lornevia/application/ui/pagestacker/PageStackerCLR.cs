@@ -212,7 +212,7 @@ namespace lornevia.application.ui.pagestacker
 				this.enclosingInstance.removePage(page);
 			}
 			
-			public StackerCore(PageStackerCLR enclosingInstance, Portal dummy0):base(dummy0)
+			public StackerCore(PageStackerCLR enclosingInstance, Portal portal):base(portal)
 			{
 				this.enclosingInstance = enclosingInstance;
 			}

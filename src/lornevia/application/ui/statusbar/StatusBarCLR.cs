@@ -166,8 +166,8 @@ namespace lornevia.application.ui.statusbar
             /// The portal given to the base class is this control itself, so port calls on the
             /// control and on the core reach the same ports.
             /// </summary>
-            public StatusBarImpl(StatusBarCLR statusBarCLR, core.Portal dummy0)
-                : base(dummy0)
+            public StatusBarImpl(StatusBarCLR statusBarCLR, core.Portal portal)
+                : base(portal)
             {
                 this.statusBarCLR = statusBarCLR;
             }

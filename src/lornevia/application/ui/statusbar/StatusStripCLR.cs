@@ -201,8 +201,8 @@ namespace lornevia.application.ui.statusbar
         {
             private readonly StatusStripCLR statusStripCLR;
 
-            public StatusBarImpl(StatusStripCLR statusStripCLR, core.Portal dummy0)
-                : base(dummy0)
+            public StatusBarImpl(StatusStripCLR statusStripCLR, core.Portal portal)
+                : base(portal)
             {
                 this.statusStripCLR = statusStripCLR;
             }
