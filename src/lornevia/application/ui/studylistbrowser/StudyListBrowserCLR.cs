@@ -203,7 +203,7 @@ namespace lornevia.application.ui.studylistbrowser
             if (useCdm == true)
             {
                 // For pet987 hack
-                core.LoadImages(pet987Hack(xmlstring), appendOnLoad);
+                core.LoadImages(addPetCorrectedImage(xmlstring), appendOnLoad);
             }
             else
             {
@@ -479,7 +479,7 @@ namespace lornevia.application.ui.studylistbrowser
         }
 
         // For pet987 hack for fixing "zoom doesn't work" issue.
-        private String pet987Hack(String xmlstring)
+        private String addPetCorrectedImage(String xmlstring)
         {
             // XLM parse and replace occurrences.
             XmlDocument doc = new XmlDocument();
