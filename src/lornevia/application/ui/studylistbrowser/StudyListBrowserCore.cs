@@ -168,8 +168,6 @@ namespace lornevia.application.ui.studylistbrowser
 		// sets up DBS DB update notifications, if dbs used
 		private void  observeDbs()
 		{
-			StudyListBrowserCore resolve0 = this;
-			
 			//  observe connection
 			if (connection != null)
 			{
@@ -179,21 +177,21 @@ namespace lornevia.application.ui.studylistbrowser
 				imageResult = selImg.select("");
 				imageResult.observe(new ImageResultObserver(this), true);
                 // Blocks for up to 20000 ms while the initial result set fills.
-                resolve0.sync(imageResult);
+                sync(imageResult);
 
 				// get the Gspss result
 				lornevia.toolkit.database.Schema.Table schemaGsps = connection.schema.table("Gspss");
 				selImg = new lornevia.toolkit.database.SelectCommand(schemaGsps);
 				gspsResult = selImg.select("");
 				gspsResult.observe(new GspsResultObserver(this), true);
-                resolve0.sync(gspsResult);
+                sync(gspsResult);
 
                 // get the structured report result
                 lornevia.toolkit.database.Schema.Table schemaSR = connection.schema.table("StructReport");
                 selImg = new lornevia.toolkit.database.SelectCommand(schemaSR);
                 srResult = selImg.select("");
                 srResult.observe(new StructReportResultObserver(this), true);
-                resolve0.sync(srResult);
+                sync(srResult);
             }
 		}
 
@@ -218,11 +216,9 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private RecordInfo retrieveRecordInfo(lornevia.toolkit.database.Record imageRecord)
 		{
-			StudyListBrowserCore resolve0 = this;
-			
 			RecordInfo res;
-			string seriesUid = resolve0.getSeriesUidFromImage(imageRecord);
-			res = resolve0.retrieveRecordInfo(seriesUid);
+			string seriesUid = getSeriesUidFromImage(imageRecord);
+			res = retrieveRecordInfo(seriesUid);
 			return res;
 		}
 
@@ -338,12 +334,10 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void  deletePatientIfNoStudies(lornevia.data.model.IntAttribute pidAttr, lornevia.toolkit.database.Schema.Table studyTable)
 		{
-			StudyListBrowserCore resolve0 = this;
-
 			// clean up parent patient if needed
 			lornevia.toolkit.database.SelectCommand selStudies = new lornevia.toolkit.database.SelectCommand(studyTable);
 			lornevia.toolkit.database.SelectCommand.Result studyresult = selStudies.select(pidAttr);
-			resolve0.sync(studyresult);
+			sync(studyresult);
 			
 			if (studyresult.size() == 0)
 			{
@@ -354,7 +348,7 @@ namespace lornevia.application.ui.studylistbrowser
 				patIdAttr.set(0,pidAttr.get(0));
 				lornevia.toolkit.database.SelectCommand selPatient = new lornevia.toolkit.database.SelectCommand(patientTable);
 				lornevia.toolkit.database.SelectCommand.Result patientResult = selPatient.select(patIdAttr);
-				resolve0.sync(patientResult);
+				sync(patientResult);
 				
 				if (patientResult.size() == 1)
 				{
@@ -374,13 +368,11 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void  CleanUpParentTable(string parentTableName, lornevia.data.model.IntAttribute idAttr)
 		{
-			StudyListBrowserCore resolve0 = this;
-
 			// clean up parent (series or patient table) entry
 			lornevia.toolkit.database.Schema.Table seriesTable = this.connection.schema.table(parentTableName);
 			lornevia.toolkit.database.SelectCommand selSeries = new lornevia.toolkit.database.SelectCommand(seriesTable);
 			lornevia.toolkit.database.SelectCommand.Result seriesresult = selSeries.select(idAttr);
-			resolve0.sync(seriesresult);
+			sync(seriesresult);
 			
 			if (seriesresult.size() == 1)
 			{
@@ -408,14 +400,13 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		public virtual void  LoadImages(java.util.List dsNavList, bool append)
 		{
-			StudyListBrowserCore resolve0 = this;
 			getModel().setAt(StudyListBrowser.Model.loadComplete, 0, 0);
 			
 			// Output mode "none" loads straight into the application data context. Every other
 			// mode publishes to #OutputPort.
-			if (resolve0.getOutputMode().Equals("none", System.StringComparison.OrdinalIgnoreCase))
+			if (getOutputMode().Equals("none", System.StringComparison.OrdinalIgnoreCase))
 			{
-				lornevia.application.data.DataContext dataContext = resolve0.getDataContext();
+				lornevia.application.data.DataContext dataContext = getDataContext();
 				if (!append)
 				{
 					dataContext.clearData();
@@ -475,18 +466,17 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		public virtual void  LoadImages(string[] p10s, bool append)
 		{
-			StudyListBrowserCore resolve0 = this;
 			getModel().setAt(StudyListBrowser.Model.loadComplete, 0, 0);
 			
-			if (resolve0.getOutputMode().Equals("none", System.StringComparison.OrdinalIgnoreCase))
+			if (getOutputMode().Equals("none", System.StringComparison.OrdinalIgnoreCase))
 			{
 				try
 				{
 					if (!append)
 					{
-						resolve0.getDataContext().clearData();
+						getDataContext().clearData();
 					}
-					resolve0.getDataContext().loadData(p10s);
+					getDataContext().loadData(p10s);
 				}
 				catch (lornevia.application.core.exceptions.AppIOException exp)
 				{
@@ -515,9 +505,7 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void  clearImages(string seriesUid)
 		{
-			StudyListBrowserCore resolve0 = this;
-			
-			lornevia.data.DataCluster cluster = resolve0.getDataContext().getCluster();
+			lornevia.data.DataCluster cluster = getDataContext().getCluster();
 			bool found = false;
 			
 			for (java.util.Iterator it = cluster.content().iterator(); !found && it.hasNext(); )
@@ -539,7 +527,7 @@ namespace lornevia.application.ui.studylistbrowser
 			
 			if (found)
 			{
-				resolve0.getDataContext().clearData();
+				getDataContext().clearData();
 			}
 			return ;
 		}
@@ -610,11 +598,10 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void  updateOutputMode()
 		{
-			StudyListBrowserCore resolve0 = this;
-			resolve0.getDataContext().clearData();
+			getDataContext().clearData();
 			outputPortKey.clear();
 			
-			string mode = resolve0.getOutputMode();
+			string mode = getOutputMode();
 			
 			if (mode.Equals("files", System.StringComparison.OrdinalIgnoreCase))
 			{
