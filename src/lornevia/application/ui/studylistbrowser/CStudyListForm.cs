@@ -229,7 +229,6 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void processResults() 
 		{
-			CStudyListForm This = this;
 			RetrieveCommand.Result result = null;
 			if (queuedResults.size() > 0)
 			{
@@ -315,7 +314,7 @@ namespace lornevia.application.ui.studylistbrowser
 				if (volId != null && fileId != null && !refImageVolumePathSet)
 				{
 					// we now have the file and volume id
-					string p10VolumePath = This.getP10VolumePath(volId);
+					string p10VolumePath = getP10VolumePath(volId);
 					string filename = p10VolumePath + java.io.File.separator + fileId;
 
 					imgNode.SetAttribute("T00041500", filename);// file to load from
@@ -353,12 +352,12 @@ namespace lornevia.application.ui.studylistbrowser
 			}
 	
 			firstResultProcessed = false;
-			Schema.Table tbl = This.getDataTable(modality);
+			Schema.Table tbl = getDataTable(modality);
 			// advanceSeries runs only when advanceResults reports that no more result tables
 			// remain for this series.
-			if (This.advanceResults(tbl.name) == true)
+			if (advanceResults(tbl.name) == true)
 			{
-				This.advanceSeries();
+				advanceSeries();
 			}
 		}
 
@@ -395,7 +394,6 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 		public virtual void PopulateStudyList(DataSourceNavigator dsNav) 
 		{
-			CStudyListForm This = this;
 			if (dsNav != null)
 			{
 				// Navigators other than DbsNavigator cannot serve DICOM media or node operations,
@@ -417,7 +415,7 @@ namespace lornevia.application.ui.studylistbrowser
 				logger.error("dataSource navigator is null");
 			}
 			
-			This.updateDicomEnabled();
+			updateDicomEnabled();
 		}
 		public virtual Boolean Enable_ListViewItem_GetPriors() 
 		{
@@ -625,31 +623,26 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 		public virtual void OnClick_ListViewItem_MarkAs(ListViewItem item, System.String strMenu) 
 		{
-			CStudyListForm This = this;
-			This.MarkStudies(m_DataListView.get_SelectedItems(), strMenu);
+			MarkStudies(m_DataListView.get_SelectedItems(), strMenu);
 		}
 		public virtual void OnClick_ListViewItem_DeleteStudy(ListViewItem item, String strMenu) 
 		{
-			CStudyListForm This = this;
-			This.DeleteStudies(m_DataListView.get_SelectedItems());
+			DeleteStudies(m_DataListView.get_SelectedItems());
 		}
 		public virtual void OnClick_ListViewItem_EditPatient(ListViewItem item, String strMenu) 
 		{
-			CStudyListForm This = this;
-			This.EditPatient(item);
+			EditPatient(item);
 		}
 		public virtual void OnClick_ListViewItem_MergePatient(ListViewItem item, String strMenu) 
 		{
-			CStudyListForm This = this;
-			This.MergePatients(m_DataListView.get_SelectedItems());
+			MergePatients(m_DataListView.get_SelectedItems());
 		}
 		public virtual void OnClick_ListViewItem_Series(ListViewItem clickedItem, String strMenu) 
 		{
-			CStudyListForm This = this;
 			// The flag is toggled rather than set, so the menu command and the close callback must
 			// stay paired for the panel state to match what the user sees.
 			this.m_bSeriesListDisplayed = !this.m_bSeriesListDisplayed;
-			This.EnableSeriesPanel();
+			EnableSeriesPanel();
 		}
 		public virtual void OnClick_ListViewItem_SelectSamePatient(ListViewItem clickedItem, System.String strMenu) 
 		{
@@ -662,13 +655,11 @@ namespace lornevia.application.ui.studylistbrowser
 
 		public virtual void OnSeriesListClose() 
 		{
-			CStudyListForm This = this;
 			this.m_bSeriesListDisplayed = !this.m_bSeriesListDisplayed;
-			This.EnableSeriesPanel();
+			EnableSeriesPanel();
 		}
 		private void EnableSeriesPanel() 
 		{
-			CStudyListForm This = this;
 			if (this.m_bSeriesListDisplayed)
 			{
 				// Docking is released and the panel anchored while the splitter and series list
@@ -694,7 +685,7 @@ namespace lornevia.application.ui.studylistbrowser
 				this.m_SeriesListCtrlVisible = false;
 				m_Splitter.Hide();
 			}
-			This.DisplaySeriesList();
+			DisplaySeriesList();
 		}
 		private void DisplaySeriesList() 
 		{

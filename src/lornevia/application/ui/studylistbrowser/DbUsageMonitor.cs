@@ -128,8 +128,6 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual void Shutdown()
         {
-            var _this = this;
-
             // The timer is stopped first so that no callback runs against the fields being reset
             // below.
             if (m_Timer != null)
@@ -142,7 +140,7 @@ namespace lornevia.application.ui.studylistbrowser
             m_iMaxVolSizeInMB = -1;
             m_strDirectoryPath = "";
             s_undeletedManager.Shutdown();
-            _this.UninitFileSystemWatcher();
+            UninitFileSystemWatcher();
         }
 
         public virtual void ClearUndeletedFiles()

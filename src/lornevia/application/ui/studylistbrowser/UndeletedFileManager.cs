@@ -24,14 +24,12 @@ namespace lornevia.application.ui.studylistbrowser
 
         public UndeletedFileManager()
         {
-            var _this = this;
-
             logger = Log.getLogger(this);
             Hashtable htemp = new Hashtable();
             m_listUndeletedFiles = Hashtable.Synchronized(htemp);
             m_listUndeletedFiles.Clear();
             // The earlier error log is read into the table before the timer fields are set up.
-            _this.ReadUndeletedErrorLog();
+            ReadUndeletedErrorLog();
             // 30000 ms is a 30-second delay before the timer callback runs.
             m_nTimerWaitInMS = 30000;
             m_Timer = null;
@@ -57,8 +55,6 @@ namespace lornevia.application.ui.studylistbrowser
 
         private void TimerCB(Object oObject)
         {
-            var _this = this;
-
             // The timer is disposed inside its own callback, so it fires only once per start.
             if (m_Timer != null)
             {
@@ -66,7 +62,7 @@ namespace lornevia.application.ui.studylistbrowser
                 m_Timer = null;
             }
             logger.info("UndeletedFileManager.TimerCB( ): Timer finished");
-            _this.ClearUndeletedFiles(false);
+            ClearUndeletedFiles(false);
         }
 
         public new virtual System.Object MemberwiseClone()

@@ -246,13 +246,12 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		public virtual void setXmlNode(XmlNode value_Renamed)
 		{
 
-			Filter whoHaveIthis = this;
 			if (!m_bInit)
 			{
 				m_SerializableNode = value_Renamed;
 				m_WorkingNode = (XmlNode) m_SerializableNode.CloneNode(true);
 
-				whoHaveIthis.UpdateDescription();
+				UpdateDescription();
 			}
 		}
 
@@ -536,7 +535,6 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		/// </summary>
 		public virtual void UpdateField(String strFieldIdent, int type, String strValue, bool bUpdateDescr)
 		{
-			Filter whoHaveIthis = this;
 			try
 			{
 				m_bSerialized = false;
@@ -628,7 +626,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				}
 				if (bUpdateDescr)
 				{
-					whoHaveIthis.UpdateDescription();
+					UpdateDescription();
 				}
 			}
 			catch (System.Exception)
@@ -644,10 +642,9 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 
 
-			Filter whoHaveIthis = this;
 			m_WorkingNode = (XmlNode) m_SerializableNode.CloneNode(true);
 			m_bSerialized = true;
-			whoHaveIthis.UpdateDescription();
+			UpdateDescription();
 		}
 
 		/// <summary>
@@ -761,7 +758,6 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		private void UpdateDescription()
 		{
 
-			Filter whoHaveIthis = this;
 			bool bHaveMainCriterion = false;
 			m_strDescription = String.Empty;
 			String strSummary = null;
@@ -776,7 +772,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 				XmlNodeList nodes = m_WorkingNode.SelectNodes(tag.Attributes.GetNamedItem("Ident").Value);
 
-				ArrayList values = whoHaveIthis.GetValues(tag.Attributes.GetNamedItem("Ident").Value);
+				ArrayList values = GetValues(tag.Attributes.GetNamedItem("Ident").Value);
 				if (values.Count > 0)
 				{
 					if (tag.Attributes.GetNamedItem("MainCriterion") != null && StringSupport.equals(tag.Attributes.GetNamedItem("MainCriterion").Value, "Y"))
@@ -911,7 +907,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 			// Incomplete means there is some description but no main criterion; an empty filter is
 			// not incomplete.
-			whoHaveIthis.m_bIncomplete = (!bHaveMainCriterion && m_strDescription != null && StringSupport.length(m_strDescription) > 0);
+			m_bIncomplete = (!bHaveMainCriterion && m_strDescription != null && StringSupport.length(m_strDescription) > 0);
 		}
 		/// <summary>
 		/// Values for the type argument of UpdateField.
