@@ -202,7 +202,6 @@ namespace lornevia.application.ui.studylistbrowser
 
             if (useCdm == true)
             {
-                // For pet987 hack
                 core.LoadImages(addPetCorrectedImage(xmlstring), appendOnLoad);
             }
             else
@@ -478,7 +477,7 @@ namespace lornevia.application.ui.studylistbrowser
             base.Dispose(disposing);
         }
 
-        // For pet987 hack for fixing "zoom doesn't work" issue.
+        // PT series without a Corrected Image value take it from their first image file; zoom needs it.
         private String addPetCorrectedImage(String xmlstring)
         {
             // XLM parse and replace occurrences.
