@@ -526,7 +526,7 @@ namespace lornevia.application.ui.studylistbrowser
                                     DataSet seriesDs = (DataSet)DataModelUtil.getSeriesFromImage(node);
                                     if (seriesDs.contains(0x00280051))
                                     {
-                                        String orignalHack = "";
+                                        String correctedImage = "";
                                         DataAttribute attr = seriesDs.get(0x00280051);
                                         // Multi-valued attributes are joined with a backslash and
                                         // no trailing separator: the values "1", "2" and "3"
@@ -534,13 +534,13 @@ namespace lornevia.application.ui.studylistbrowser
                                         String[] vals = (String[])attr.toArray(new String[0]);
                                         for (int i = 0; i < vals.Length; i++)
                                         {
-                                            orignalHack += vals[i];
+                                            correctedImage += vals[i];
                                             if (i + 1 < vals.Length)
-                                                orignalHack += "\\";
+                                                correctedImage += "\\";
                                         }
 
                                         // so now replace the attribute.
-                                        ((XmlElement)se).SetAttribute("T00280051", orignalHack);
+                                        ((XmlElement)se).SetAttribute("T00280051", correctedImage);
                                     }
                                 }
                             }
