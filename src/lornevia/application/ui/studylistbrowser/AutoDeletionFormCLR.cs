@@ -329,8 +329,7 @@ namespace lornevia.application.ui.studylistbrowser
     private bool validParameters()
     {
       // The checks run in order and stop at the first failure, so at most one message is shown.
-      bool valid = validDbSize() && validWatermarks() && validLastDays();
-      return valid;
+      return validDbSize() && validWatermarks() && validLastDays();
     }
 
     /// <summary>The maximum size must be a positive number of GB.</summary>
@@ -467,20 +466,17 @@ namespace lornevia.application.ui.studylistbrowser
 
     private long gbToMb(double valueInGB)
     {
-      long valueInMB = java.lang.Math.round(valueInGB * 1024);
-      return valueInMB;
+      return java.lang.Math.round(valueInGB * 1024);
     }
 
     private long gbToBytes(double valueInGB)
     {
-      long valueInBytes = mbToBytes(gbToMb(valueInGB));
-      return valueInBytes;
+      return mbToBytes(gbToMb(valueInGB));
     }
 
     private long mbToBytes(double valueInMB)
     {
-      long valueInBytes = java.lang.Math.round(1048576 * valueInMB);
-      return valueInBytes;
+      return java.lang.Math.round(1048576 * valueInMB);
     }
 
     private void setConfigParameter(XmlDocument doc, string key, string value)

@@ -59,9 +59,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual ListViewItem AddPriorNodeToListViewAt(XmlNode node, int parentIndex)
         {
-            ListViewItem itemRet = m_ListView.AddPriorNodeToListViewAt(node, parentIndex);
-
-            return itemRet;
+            return m_ListView.AddPriorNodeToListViewAt(node, parentIndex);
             
         }
 
@@ -153,9 +151,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual Hashtable GetSelectedXmlNodes()
         {
-            Hashtable returnTable = m_ListView.GetSelectedXmlNodes();
-
-            return returnTable;
+            return m_ListView.GetSelectedXmlNodes();
         }
 
         public virtual void AddSelectionToNode(XmlNode node)
@@ -283,14 +279,12 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual ArrayList GetListViewItemsForKey(String strKey)
         {
-            ArrayList retList = m_ListView.GetListViewItemsForKey(strKey);
-            return retList;
+            return m_ListView.GetListViewItemsForKey(strKey);
         }
 
         public virtual bool StudyAlreadyInStudyList(String strKey)
         {
-            bool bRet = m_ListView.StudyAlreadyInStudyList(strKey);
-            return bRet;
+            return m_ListView.StudyAlreadyInStudyList(strKey);
         }
 
         public virtual void SetFocusOn()
@@ -310,23 +304,19 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual ListView.ListViewItemCollection get_Items()
         {
-            ListView.ListViewItemCollection items = m_ListView.Items;
-
-            return items;
+            return m_ListView.Items;
         }
 
         public virtual ListView.SelectedListViewItemCollection get_SelectedItems()
         {
            
-            ListView.SelectedListViewItemCollection selected = m_ListView.SelectedItems;
-            return selected;
+            return m_ListView.SelectedItems;
         }
 
         public virtual ListViewItem get_LastClickedItem()
         {
         
-            ListViewItem item = m_ListView.m_LastClickedItem;
-            return item;
+            return m_ListView.m_LastClickedItem;
         }
 
         public virtual int getHighPriorityItemsCount()

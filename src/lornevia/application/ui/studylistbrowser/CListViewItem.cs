@@ -377,15 +377,13 @@ namespace lornevia.application.ui.studylistbrowser {
           xmlAttribute = (XmlAttribute)innerAttrs.GetNamedItem(strIdent);
       }
 
-      String value =(xmlAttribute == null) ? "" : xmlAttribute.Value;
-      return value;
+      return (xmlAttribute == null) ? "" : xmlAttribute.Value;
     }
     [vjco.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
     [vjco.cor.JavaFlags(4227077)]
     public virtual Object MemberwiseClone() {
       vjco.lang.ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     }
   }
 }

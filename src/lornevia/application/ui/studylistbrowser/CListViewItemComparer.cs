@@ -180,26 +180,22 @@ namespace lornevia.application.ui.studylistbrowser {
         [vjco.cor.JavaFlags(4227077)]
         public virtual Object MemberwiseClone() {
           vjco.lang.ObjectImpl.clone(this);
-          Object result = base.MemberwiseClone();
-          return result;
+          return base.MemberwiseClone();
         }
         [vjco.cor.JavaFlags(4227073)]
         public override System.String ToString() {
-          System.String result = vjco.lang.ObjectImpl.jloToString(this);
-          return result;
+          return vjco.lang.ObjectImpl.jloToString(this);
         }
     }
     [vjco.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
     [vjco.cor.JavaFlags(4227077)]
     public virtual Object MemberwiseClone() {
       vjco.lang.ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     }
     [vjco.cor.JavaFlags(4227073)]
     public override System.String ToString() {
-      System.String result = vjco.lang.ObjectImpl.jloToString(this);
-      return result;
+      return vjco.lang.ObjectImpl.jloToString(this);
     }
   }
 }

@@ -1028,8 +1028,7 @@ namespace lornevia.application.ui.studylistbrowser
     
     	public virtual Rectangle GetSubItemRect(int row, int col)
     	{
-    		Rectangle rect = new Rectangle(0, 0, col, row);
-    		return rect;
+    		return new Rectangle(0, 0, col, row);
     	}
     
     	private void AddColumnItems(Int32 nIndex)

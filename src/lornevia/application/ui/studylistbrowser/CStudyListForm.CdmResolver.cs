@@ -69,16 +69,14 @@ namespace lornevia.application.ui.studylistbrowser
 			public new virtual System.Object MemberwiseClone()
 			{
 				global::com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object o = (System.Object)base.MemberwiseClone();
-				return o;
+				return (System.Object)base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
 				// Produces the Java-style Object string rather than the CLR type name.
-				String o = global::com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return o;
+				return global::com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 

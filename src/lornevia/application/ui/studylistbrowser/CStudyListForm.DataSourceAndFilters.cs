@@ -289,13 +289,11 @@ namespace lornevia.application.ui.studylistbrowser {
         }
 
         public virtual Filter DefaultFilter() {
-            Filter filter = m_FilterCollection.GetDefault();
-            return filter;
+            return m_FilterCollection.GetDefault();
         }
 
         public virtual Filter SelectedFilter() {
-            Filter filter = m_FilterCollection.SelectedFilter();
-            return filter;
+            return m_FilterCollection.SelectedFilter();
         }
 
         public virtual java.lang.Boolean IsFilterCurrentlyApplied(Filter filter) {

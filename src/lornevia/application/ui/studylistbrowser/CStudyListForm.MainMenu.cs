@@ -247,9 +247,7 @@ namespace lornevia.application.ui.studylistbrowser
 			float nb = (fb * alpha / 255f) + (bb * ((255 - alpha) / 255f));
 			int ib = com.ms.vjsharp.util.Utilities.floatToInt(nb);
 		
-			Color newColor = Color.FromArgb(255, ir, ig, ib);
-
-			return newColor;
+			return Color.FromArgb(255, ir, ig, ib);
 		}
 
 		public virtual void setMenuService(lornevia.c4.services.MainMenuService mainMenuService)
@@ -276,14 +274,12 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		public virtual lornevia.c4.services.MainMenuService getMenuService()
 		{
-			lornevia.c4.services.MainMenuService retval_ = mainMenuService;
-			return retval_;
+			return mainMenuService;
 		}
 		
 		public virtual bool isMainMenuShown()
 		{
-			bool retval_ = nv;
-			return retval_;
+			return nv;
 		}
 		
 		public virtual void showMainMenu(bool show)
@@ -454,8 +450,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 			private static lornevia.application.core.interfaces.Logger getLogger()
 			{
-				lornevia.application.core.interfaces.Logger retval_ = lornevia.application.core.utilities.Log.getLogger(java.lang.Class.FromType(typeof(AeExportHandler)));
-				return retval_;
+				return lornevia.application.core.utilities.Log.getLogger(java.lang.Class.FromType(typeof(AeExportHandler)));
 			}
 
 			public virtual void waitResult(lornevia.util.AsyncResult res)
@@ -466,16 +461,14 @@ namespace lornevia.application.ui.studylistbrowser
 
 			public virtual bool getAllSucceeded()
 			{
-				bool retval_ = allsucceeded;
-				return retval_;
+				return allsucceeded;
 			}
 
 			public virtual bool validateOperation(lornevia.util.AsyncResult op)
 			{
 				bool valid = validate(op);
 				allsucceeded = allsucceeded && valid;
-				bool retval_ = valid;
-				return retval_;
+				return valid;
 			}
 
 			private bool validate(lornevia.util.AsyncResult op)
@@ -484,8 +477,7 @@ namespace lornevia.application.ui.studylistbrowser
 				if (!op.isCompleted())
 				{
 					getLogger().error("Operation has timed out");
-					bool retval_ = false;
-					return retval_;
+					return false;
 				}
 				// Work out which operation failed (if one did)
 				lornevia.data.dicom.DcmAsyncResult failedOp = null;
@@ -509,17 +501,14 @@ namespace lornevia.application.ui.studylistbrowser
 					{
 						getLogger().error("" + failedOp + " - " + failedOp.getErrorComment());
 					}
-					bool retval_ = false;
-					return retval_;
+					return false;
 				}
-				bool retval_2 = true;
-				return retval_2;
+				return true;
 			}
 
 			public virtual String getTransferError()
 			{
-				String retval_ = "";
-				return retval_;
+				return "";
 			}
 
 			public AeExportHandler()
@@ -544,8 +533,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 			private static lornevia.application.core.interfaces.Logger getLogger()
 			{
-				lornevia.application.core.interfaces.Logger retval_ = lornevia.application.core.utilities.Log.getLogger(java.lang.Class.FromType(typeof(AeExportProgressLogger)));
-				return retval_;
+				return lornevia.application.core.utilities.Log.getLogger(java.lang.Class.FromType(typeof(AeExportProgressLogger)));
 			}
 
 			public AeExportProgressLogger(lornevia.data.DataSourceNavigator dcmNav, String dest, bool logError)
@@ -663,8 +651,7 @@ namespace lornevia.application.ui.studylistbrowser
 			public virtual lornevia.c4.AsyncResult itemSelected(lornevia.c4.services.MainMenuService service, String item)
 			{
 				form.mainMenuServiceItemSelected(item);
-				lornevia.c4.AsyncResult retval_ = form.voidResult;
-				return retval_;
+				return form.voidResult;
 			}
 
 			public MenuServiceListener(CStudyListForm form)

@@ -282,9 +282,7 @@ namespace lornevia.application.ui.studylistbrowser
 			}
 
 			// Only the PATIENTS element is returned; no XML declaration is emitted.
-			string xmlString = patientsNode.OuterXml;
-
-			return xmlString;
+			return patientsNode.OuterXml;
 		}//end GetXmlString()
 
 		/// <summary>
@@ -513,8 +511,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 		public virtual bool IsQueryInProcess()
 		{
-			bool bQueryIsInProcess = m_bQueryInProcess;
-			return bQueryIsInProcess;
+			return m_bQueryInProcess;
 		}
 
 		private void ProgressIndicatorUpdate()

@@ -310,8 +310,7 @@ namespace lornevia.application.ui.studylistbrowser
 		// Get archive AE nick name option
 		private string getArchiveAE()
 		{
-			string strArchiveAE = (string) Preference.getString(klass, "archive", "");
-			return strArchiveAE;
+			return (string) Preference.getString(klass, "archive", "");
 		}
 		
 		private string getLocalAETitle()

@@ -419,8 +419,7 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 		public virtual Boolean Enable_ListViewItem_GetPriors() 
 		{
-			Boolean res = new Boolean(false);
-			return res;
+			return new Boolean(false);
 		}
 		public virtual Boolean Enable_ListViewItem_ListSeries() 
 		{
@@ -428,8 +427,7 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 		public virtual Boolean Enable_ListViewItem_AddToWorkList() 
 		{
-			Boolean res = new Boolean(false);
-			return res;
+			return new Boolean(false);
 		}
 		/// <summary>
 		/// Enabled only for exactly one selected study on a database source, and only when that

@@ -36,9 +36,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public static String GetFile(String strFileName)
 		{
 			String strValue = Preference.getString(java.lang.Class.FromType(typeof(ConfigUtil)), STUDYLISTBROWSER_PREFERENCE, SPECIFIC_LOCATION_DEFAULT);
-			String sLocation = lornevia.application.core.utilities.Locator.getAbsolutePath(strValue) + "/" + strFileName;
-
-			return sLocation;
+			return lornevia.application.core.utilities.Locator.getAbsolutePath(strValue) + "/" + strFileName;
 		}
 
 	}

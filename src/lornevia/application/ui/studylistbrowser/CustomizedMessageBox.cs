@@ -84,9 +84,7 @@ namespace lornevia.application.ui.studylistbrowser
 			// The buttons map to Yes, No, OK (yes to all) and Cancel (no to all); callers must
 			// read OK and Cancel as the "to all" answers, and Esc or closing the window gives
 			// Cancel.
-			DialogResult Result = MessageBox.ShowDialog();
-
-			return Result;
+			return MessageBox.ShowDialog();
 		}
 
 

@@ -79,9 +79,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual int getDbUsage()
         {
-            int iRet = m_iLastUsagePercent;
-
-            return iRet;
+            return m_iLastUsagePercent;
         }
 
         public virtual void setFolderSizeInBytes(double value)
@@ -96,9 +94,7 @@ namespace lornevia.application.ui.studylistbrowser
         {
             // setFolderSizeInBytes must have been called first. Until then the field is null and
             // doubleValue throws.
-            double value = ((java.lang.Double) m_oFolderSizeInBytes).doubleValue();
-
-            return value;
+            return ((java.lang.Double) m_oFolderSizeInBytes).doubleValue();
         }
 
         public virtual void setUnprocessedFilePath(String value)
@@ -109,8 +105,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual String getUnprocessedFilePath()
         {
-            String strRet = (String) m_oUnprocessedFilePath;
-            return strRet;
+            return (String) m_oUnprocessedFilePath;
         }
 
         private void raiseEvent(DbUsageEvent e)
@@ -168,8 +163,7 @@ namespace lornevia.application.ui.studylistbrowser
 
             public virtual String getPercentUsage()
             {
-                String ret = percentUsage;
-                return ret;
+                return percentUsage;
             }
 
             public override System.Object MemberwiseClone()

@@ -30,8 +30,7 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		public virtual string getStringResource(string key)
 		{
-			string retValue =getLrmInstance().getStringResource(klass, fileBase, key);
-			return retValue;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		private static LocaleResourceManager getLrmInstance()

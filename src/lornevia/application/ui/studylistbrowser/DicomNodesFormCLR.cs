@@ -62,8 +62,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         private string getStringResource(string key)
         {
-            string retValue = getLrmInstance().getStringResource(java.lang.Class.FromType(klass), fileBase, key);
-            return retValue;
+            return getLrmInstance().getStringResource(java.lang.Class.FromType(klass), fileBase, key);
         }
 
         private static LocaleResourceManager getLrmInstance()

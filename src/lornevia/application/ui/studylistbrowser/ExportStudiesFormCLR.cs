@@ -42,8 +42,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         private string getStringResource(string key)
         {
-            string val = getLrmInstance().getStringResource(klass, fileBase, key);
-            return val;
+            return getLrmInstance().getStringResource(klass, fileBase, key);
         }
 
         private static LocaleResourceManager getLrmInstance()

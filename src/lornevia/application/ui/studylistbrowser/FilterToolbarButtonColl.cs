@@ -93,8 +93,7 @@ namespace lornevia.application.ui.studylistbrowser
         {
             // Returns the live list, not a copy, so callers that add or remove through it bypass
             // the null check in Add.
-            ArrayList filterToolbars = this.m_FilterToolbarButtons;
-            return filterToolbars;
+            return this.m_FilterToolbarButtons;
         }
 
         /// <summary>
@@ -151,8 +150,7 @@ namespace lornevia.application.ui.studylistbrowser
         public new virtual System.Object MemberwiseClone()
         {
             // The copy shares the same ArrayList, so changes through either object show in both.
-            Object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
             
         }
         

@@ -157,8 +157,7 @@ namespace lornevia.application.ui.studylistbrowser
         public new virtual System.Object MemberwiseClone()
         {
             // The copy shares every child control and the font dialog with the original.
-            System.Object o = base.MemberwiseClone();
-            return o;
+            return base.MemberwiseClone();
             
         }
     }

@@ -470,8 +470,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 		public static String DateFormatStandard(String strValue)
 		{
-			String result = strValue.Replace(".", "").Trim();
-			return result;
+			return strValue.Replace(".", "").Trim();
 		}
 
 		public static String GetReviewStatusAlias(String strDICOMValue)
@@ -751,8 +750,7 @@ namespace lornevia.application.ui.studylistbrowser
 				hexStr = new java.lang.StringBuffer().append("0").append(hexStr).ToString();
 			}
 			hexStr = new java.lang.StringBuffer().append("T").append(hexStr).ToString();
-			String str = StringImpl.toUpperCase(hexStr);
-			return str;
+			return StringImpl.toUpperCase(hexStr);
 		}
 
 		/// <summary>
@@ -762,8 +760,7 @@ namespace lornevia.application.ui.studylistbrowser
 		private static int HexStringToInt(String strIdent)
 		{
 			String str = strIdent.Substring(1);
-			int ret = System.Convert.ToInt32(str, 16);
-			return ret;
+			return System.Convert.ToInt32(str, 16);
 		}
 
 		#region Utilities
@@ -773,8 +770,7 @@ namespace lornevia.application.ui.studylistbrowser
 			// Re-reads the UTF-8 bytes of the string as code page 1252, so every non-ASCII
 			// character becomes two or more characters.
 			byte[] bytes=System.Text.UTF8Encoding.UTF8.GetBytes(@string);
-			string ret=System.Text.UTF8Encoding.GetEncoding(1252).GetString(bytes);
-			return ret;
+			return System.Text.UTF8Encoding.GetEncoding(1252).GetString(bytes);
 		}
 		#endregion Utilities
 	}

@@ -202,8 +202,7 @@ namespace lornevia.application.ui.studylistbrowser {
     [vjco.cor.JavaFlags(4227077)]
     public virtual Object MemberwiseClone() {
       vjco.lang.ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     }
   }
 }

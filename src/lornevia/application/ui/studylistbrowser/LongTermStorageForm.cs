@@ -102,8 +102,7 @@ namespace lornevia.application.ui.studylistbrowser {
     [vjco.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
     public virtual Object MemberwiseClone() {
       vjco.lang.ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     }
   }
 }

@@ -17,8 +17,7 @@ namespace lornevia.application.ui.studylistbrowser
 		private static System.String fileBase = "lornevia.application.ui.studylistbrowser.StudyListResource";
 		public static System.String getStringResource(System.String key)
 		{
-			System.String s = getLrmInstance().getStringResource(klass, fileBase, key);
-			return s;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		/// <summary>

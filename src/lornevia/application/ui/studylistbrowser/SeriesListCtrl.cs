@@ -70,8 +70,7 @@ namespace lornevia.application.ui.studylistbrowser
         public static String getModality(System.Xml.XmlNode series) {
             System.Xml.XmlNode modality 
                 = series.Attributes.GetNamedItem("T00080060");
-            String modalityValue = (modality != null) ? modality.Value : "";
-            return modalityValue;
+            return (modality != null) ? modality.Value : "";
         }
         public virtual void DisplaySeries(System.Xml.XmlNode studyXmlNode, bool bImageLevel, bool select) {
             m_ListView.BeginUpdate();

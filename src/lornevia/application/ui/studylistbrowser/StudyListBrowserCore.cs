@@ -152,8 +152,7 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 		private static string getStringResource(string key)
 		{
-			string theString = StudyListBrowserCore.getLrmInstance().getStringResource(klass, fileBase, key);
-			return theString;
+			return StudyListBrowserCore.getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		virtual public lornevia.data.DataSourceNavigator getNavigator()
 		{
@@ -1477,8 +1476,7 @@ namespace lornevia.application.ui.studylistbrowser
 			/// </summary>
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
-				bool res = true;
-				return res;
+				return true;
 			}
 			
 			public ModelQualifier(StudyListBrowserCore outer)
@@ -1687,8 +1685,7 @@ namespace lornevia.application.ui.studylistbrowser
 			{
 				stylelistbrowsercore.logger.error("Exception = " + e.getMessage());
 				e.printStackTrace();
-				bool tmp = false;
-				return tmp;
+				return false;
 			}
 			
 			public NavigatorErrorHandler(StudyListBrowserCore outer)

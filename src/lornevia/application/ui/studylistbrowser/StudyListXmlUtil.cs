@@ -141,14 +141,12 @@ namespace lornevia.application.ui.studylistbrowser
 		public new virtual System.Object MemberwiseClone()
 		{
 			global::com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object o = (System.Object)base.MemberwiseClone();
-			return o;
+			return (System.Object)base.MemberwiseClone();
 		}
 
 		public override String ToString()
 		{
-			String o = global::com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return o;
+			return global::com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 
 		public StudyListXmlUtil()

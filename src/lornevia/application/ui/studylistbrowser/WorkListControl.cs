@@ -124,8 +124,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public new virtual System.Object MemberwiseClone()
 		{
 			global::com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object o = (System.Object)base.MemberwiseClone();
-			return o;
+			return (System.Object)base.MemberwiseClone();
 		}
 	}
 }

@@ -29,8 +29,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		private static String getStringResource(String key)
 		{
-			String out_Renamed = getLrmInstance().getStringResource(klass, fileBase, key);
-			return out_Renamed;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		} //-------------------------------------------------------------------------
 
 
@@ -48,8 +47,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					lrm[0] = (LocaleResourceManager) ContextBroker.bindToObject("#LocaleResourceManager");
 				}
 			}
-			LocaleResourceManager out_Renamed = lrm[0];
-			return out_Renamed;
+			return lrm[0];
 		} //-------------------------------------------------------------------------
 
 
@@ -110,8 +108,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		public virtual String getName()
 		{
-			String name = m_strName;
-			return name;
+			return m_strName;
 		}
 
 		public virtual void setName(String name)
@@ -139,9 +136,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		public virtual bool IsNew()
 		{
-			bool value_Renamed = m_bIsNew;
-
-			return value_Renamed;
+			return m_bIsNew;
 		}
 		public virtual void setIsNew(bool value_Renamed)
 		{
@@ -155,9 +150,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		public virtual bool isDefault()
 		{
-			bool value_Renamed = m_bDefault;
-
-			return value_Renamed;
+			return m_bDefault;
 		}
 		public virtual void setDefault(bool value_Renamed)
 		{
@@ -170,9 +163,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		public virtual bool isSelected()
 		{
-			bool value_Renamed = m_bSelected;
-
-			return value_Renamed;
+			return m_bSelected;
 		}
 		public virtual void setSelected(bool value_Renamed)
 		{
@@ -222,22 +213,18 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		public virtual XmlNodeList getTags()
 		{
-			XmlNodeList result = m_DescrHelper.getTags();
-			return result;
+			return m_DescrHelper.getTags();
 		}
 
 		public virtual String getDescription()
 		{
-			String result = m_strDescription;
-			return result;
+			return m_strDescription;
 		}
 
 
 		public virtual XmlNode getXmlNode()
 		{
-			XmlNode result = m_SerializableNode;
-
-			return result;
+			return m_SerializableNode;
 		}
 		/// <summary>
 		/// Keeps the given node as the saved copy and edits a deep clone, so changes stay out of
@@ -417,8 +404,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				strResult.Append(xmlresult.InnerXml);
 			}
 
-			String result = strResult.ToString();
-			return result;
+			return strResult.ToString();
 		}
 
 		/// <summary>
@@ -513,8 +499,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		public virtual String GetSingleValue(String strTagIdent)
 		{
 			XmlNode node = m_WorkingNode.SelectSingleNode(strTagIdent);
-			String result = node == null?null:node.InnerXml;
-			return result;
+			return node == null?null:node.InnerXml;
 		}
 
 		/// <summary>
@@ -524,8 +509,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 			XmlNode node = m_WorkingNode.SelectSingleNode(strTagIdent);
 			XmlNode inner = node.SelectSingleNode(strInnerIdent);
-			String result = inner == null?null:inner.InnerXml;
-			return result;
+			return inner == null?null:inner.InnerXml;
 		}
 
 		/// <summary>
@@ -709,8 +693,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		public override String ToString()
 		{
-			String result = m_strName;
-			return result;
+			return m_strName;
 		}
 
 		/// <summary>
@@ -719,9 +702,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		/// </summary>
 		public virtual bool isComplete()
 		{
-			bool wrong = !m_bIncomplete;
-
-			return wrong;
+			return !m_bIncomplete;
 		}
 
 		private ArrayList GetValues(String strIdent)

@@ -328,20 +328,17 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		public virtual string getFieldName()
 		{
-			string strReturn = System.String.Empty;
-			return strReturn;
+			return System.String.Empty;
 		}
 
 		public virtual string getFieldIdent()
 		{
-			string strReturn = System.String.Empty;
-			return strReturn;
+			return System.String.Empty;
 		}
 
 		public virtual bool UpdateList()
 		{
-			bool b=true;
-			return b;
+			return true;
 		}
 		public virtual void SelectData(System.Collections.ArrayList valueList)
 		{
@@ -632,16 +629,14 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		}		
 		public override string getFieldName()
 		{
-			string strReturn = m_strFieldName;
-			return strReturn;
+			return m_strFieldName;
 		}
 
 		public override string getFieldIdent()
 		{
 			// The identifier is used both as an element name in the settings file and as a field
 			// name in the saved filters.
-			string strReturn ="T00080080";
-			return strReturn;
+			return "T00080080";
 		}
 	}
 }

@@ -105,8 +105,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 		private String getStringResource(String key) 
 		{
-			String result = getLrmInstance().getStringResource(klass, fileBase, key);
-			return result;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		static private lornevia.util.LocaleResourceManager getLrmInstance() 

@@ -40,8 +40,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 			public virtual int Compare(System.Object obj1, System.Object obj2)
 			{
-				int result = String.Compare(obj1.ToString(), obj2.ToString());
-				return result;
+				return String.Compare(obj1.ToString(), obj2.ToString());
 			}
 
 		}

@@ -135,8 +135,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		
 		public virtual string getFieldName()
 		{
-			string value = m_strFieldName;
-			return value;
+			return m_strFieldName;
 		}
 
 		public virtual string getFieldIdent()

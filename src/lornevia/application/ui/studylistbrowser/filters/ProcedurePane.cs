@@ -18,8 +18,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		
 		public override string getFieldName()
 		{
-			string value = m_strFieldName;
-			return value;
+			return m_strFieldName;
 		}
 		
 		/// <summary>
@@ -28,8 +27,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		/// </summary>
 		public override string getFieldIdent()
 		{
-			string value = "T00081030";
-			return value;
+			return "T00081030";
 		}
 	}
 }

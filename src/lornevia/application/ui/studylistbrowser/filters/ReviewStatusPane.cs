@@ -83,21 +83,18 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		
 		public override string getFieldName()
 		{
-			string value = m_strFieldName;
-			return value;
+			return m_strFieldName;
 		}
 		
 		public override string getFieldIdent()
 		{
-			string value = "T00652093";
-			return value;
+			return "T00652093";
 		}
 
 		public override string GetDICOMValue(string strValue)
 		{
             			
-			string value = FormatUtil.GetReviewStatusDICOMValue(strValue);
-			return value;
+			return FormatUtil.GetReviewStatusDICOMValue(strValue);
 		}
 
 		/// <summary>
@@ -105,8 +102,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		/// </summary>
 		public override bool UpdateList()
 		{
-			bool value = false;
-			return value;
+			return false;
 		}
 	}
 }
