@@ -102,8 +102,7 @@ namespace lornevia.application.ui.dicomcontrols {
             if (DbsAeExporter.logger == null) {
                 logger = Log.getLogger(java.lang.Class.FromType(typeof(lornevia.application.ui.dicomcontrols.DbsAeExporter)).ToString());
             }
-            lornevia.application.core.interfaces.Logger result = lornevia.application.ui.dicomcontrols.DbsAeExporter.logger;
-            return result;
+            return lornevia.application.ui.dicomcontrols.DbsAeExporter.logger;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -113,14 +112,12 @@ namespace lornevia.application.ui.dicomcontrols {
         [EditorBrowsable(EditorBrowsableState.Never)]
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object copy = base.MemberwiseClone();
-            return copy;
+            return base.MemberwiseClone();
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override string ToString() {
-            string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return text;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

@@ -32,8 +32,7 @@ namespace lornevia.application.ui.dicomcontrols
 		private static bool isMediaEmpty(System.String destFolder)
 		{
 			System.String[] list = new java.io.File(destFolder).list();
-			bool empty = list == null || list.Length == 0;
-			return empty;
+			return list == null || list.Length == 0;
 		}
 
 		private partial class ExportRunnable

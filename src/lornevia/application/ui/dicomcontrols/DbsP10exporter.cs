@@ -37,8 +37,7 @@ namespace lornevia.application.ui.dicomcontrols
 		private lornevia.toolkit.database.DatabaseConnection connection;
 		public virtual System.String getStatusText()
 		{
-			System.String tempStr = statusText;
-			return tempStr;
+			return statusText;
 		}
 		
 		
@@ -109,8 +108,7 @@ namespace lornevia.application.ui.dicomcontrols
 		{
 			loadNativeLibrary();
 			int type = lornevia.util.cdr.CDBurnerProxy.getDriveType(rootPath);
-			lornevia.util.cdr.Win32DriveType ret = lornevia.util.cdr.Win32DriveType.fromInt(type);
-			return ret;
+			return lornevia.util.cdr.Win32DriveType.fromInt(type);
 		}
 		
 		public virtual void  setMediaLabel(System.String medialabel)
@@ -158,16 +156,14 @@ namespace lornevia.application.ui.dicomcontrols
 				}
 			}
 			
-			lornevia.util.LocaleResourceManager tempStr = lrm[0];
-			return tempStr;
+			return lrm[0];
 		}
 		
 		//------------------------------------------------------------------------
 		
 		private static System.String getStringResource(System.String key)
 		{
-			System.String rc = getLrmInstance().getStringResource(klass, fileBase, key);
-			return rc;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		
 		/// <summary> Create a DBS P10 Exporter, it can be shared by serveral applications.</summary>
@@ -468,8 +464,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
 		}
 		
 		public override System.String ToString()
@@ -587,8 +582,7 @@ namespace lornevia.application.ui.dicomcontrols
 		public new virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object newObj = base.MemberwiseClone();
-			return newObj;
+			return base.MemberwiseClone();
 		}
 		
 		public override System.String ToString()
@@ -628,8 +622,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
         }
 
         public override System.String ToString()
@@ -658,8 +651,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
         }
     }
 
@@ -696,8 +688,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
         }
 
         public override System.String ToString()
@@ -721,8 +712,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
         }
 
         public override System.String ToString()

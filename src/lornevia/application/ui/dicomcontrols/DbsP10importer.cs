@@ -77,8 +77,7 @@ public class DbsP10importer : DicomImportControlsCore.P10Importer
 	/// </summary>
 	public virtual int getErrorCount()
 	{
-		int c = errorcount;
-		return c;
+		return errorcount;
 	}
 
 	public virtual void abort()

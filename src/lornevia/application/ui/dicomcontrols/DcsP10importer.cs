@@ -113,14 +113,12 @@ namespace lornevia.application.ui.dicomcontrols
 		public virtual int getNumQueueItems()
 		{
 			// A null collection makes each job report all of its remaining files.
-			int n = countFilesInQueue((Collection) null);
-			return n;
+			return countFilesInQueue((Collection) null);
 		}
 
 		public virtual int getErrorCount()
 		{
-			int c = errorCount;
-			return c;
+			return errorCount;
 		}
 
 /// <summary>

@@ -98,8 +98,7 @@ namespace lornevia.application.ui.dicomcontrols
 					String path = getP10VolumePath(volId.toDcmString());
 					nbytes += new java.io.File(path + java.io.File.separator + fileId.toDcmString()).length();
 				}
-				long returnValue = isAborted() ? 0 : nbytes;
-				return returnValue;
+				return isAborted() ? 0 : nbytes;
 			}
 		}
 	}

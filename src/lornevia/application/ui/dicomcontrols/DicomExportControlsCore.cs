@@ -181,8 +181,7 @@ namespace lornevia.application.ui.dicomcontrols
 
 		public virtual String getStatusText()
 		{
-			String statusText = dbsExporter.getStatusText();
-			return statusText;
+			return dbsExporter.getStatusText();
 		}
 
 		/*
@@ -266,9 +265,7 @@ namespace lornevia.application.ui.dicomcontrols
 		 */
 		public virtual bool eraseCD()
 		{
-			bool returnValue = dbsExporter.eraseCD();
-
-			return returnValue;
+			return dbsExporter.eraseCD();
 		}
 
 		// Retrieves the LRM instance.
@@ -294,8 +291,7 @@ namespace lornevia.application.ui.dicomcontrols
 
 		private static String getStringResource(String key)
 		{
-			String ret = getLrmInstance().getStringResource(klass, fileBase, key);
-			return ret;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		/// <summary> Reset internal Controls State
@@ -409,8 +405,7 @@ namespace lornevia.application.ui.dicomcontrols
 
 		public virtual bool isOpticalDrive(String path)
 		{
-			bool returnValue = DbsP10exporter.getDriveType(path) == Win32DriveType.DRIVE_CDROM;
-			return returnValue;
+			return DbsP10exporter.getDriveType(path) == Win32DriveType.DRIVE_CDROM;
 		}
 
 		/**
@@ -569,8 +564,7 @@ namespace lornevia.application.ui.dicomcontrols
 				}
 				 
 				// An aborted walk reports 0 rather than a partial byte count.
-				long returnValue = parentThis.isAborted() ? 0 : nbytes;
-				return returnValue;
+				return parentThis.isAborted() ? 0 : nbytes;
 			}
 
 			private const int FILE_ID_TAG = 6624064;
@@ -669,15 +663,11 @@ namespace lornevia.application.ui.dicomcontrols
 				}
 				public override object state()
 				{
-					Object returnValue = null;
-
-					return returnValue;
+					return null;
 				}
 				public override object identity()
 				{
-					Object returnValue = calc;
-
-                    return returnValue;
+					return calc;
 
 				}
 				public virtual void setCompleted(long size)
@@ -688,8 +678,7 @@ namespace lornevia.application.ui.dicomcontrols
 
 				public virtual long getSize()
 				{
-					long returnValue = size;
-                    return returnValue;
+					return size;
 
 				}
 
@@ -706,14 +695,12 @@ namespace lornevia.application.ui.dicomcontrols
 			}
 			public virtual bool validateOperation(AsyncResult res)
 			{
-				bool returnValue = outer.validateOperation(res);
-                return returnValue;
+				return outer.validateOperation(res);
 			}
             public virtual string getTransferError()
             {
 
-                string returnValue = outer.getTransferError();
-                return returnValue;
+                return outer.getTransferError();
 
             }
 			public AeExportHandler(DicomExportControlsCore enclosingInstance)
@@ -891,8 +878,7 @@ namespace lornevia.application.ui.dicomcontrols
 			/// </summary>
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool returnValue = true;
-                return returnValue;
+				return true;
 
 			}
 			public ModelQualifier(DicomExportControlsCore enclosingInstance)

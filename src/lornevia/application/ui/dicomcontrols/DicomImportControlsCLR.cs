@@ -568,9 +568,7 @@ namespace lornevia.application.ui.dicomcontrols {
 		private String getStudyUid(DataNavigator studyNav)
 			{
 			DataSet study = (DataSet) studyNav.dataEntity();
-			String studyUID = study.getStringAt(Dicom.StudyInstanceUID, 0, "");
-
-			return studyUID;
+			return study.getStringAt(Dicom.StudyInstanceUID, 0, "");
 			}
 
 		private ListViewItem findStudyItem(String studyUID)
@@ -1158,8 +1156,7 @@ namespace lornevia.application.ui.dicomcontrols {
 			// The worker runs on the postmaster. The return value is always true and does not
 			// reflect the scan result.
 			fileListWorker.start(path);
-			bool retVal = true;
-			return retVal;
+			return true;
 			}
 
 		private void updateControls(bool importing /*render the contorlswhile import */)
@@ -1661,14 +1658,12 @@ namespace lornevia.application.ui.dicomcontrols {
 		public virtual bool IsImporting()
 			{
 		    // Counts as importing while local files are queued or a PACS import is flagged.
-		    bool retVal = (core.getNumQueueItems() > 0 || importingPACS)? true : false;
-		    return retVal;
+		    return (core.getNumQueueItems() > 0 || importingPACS)? true : false;
 		    }
 
 		public virtual bool IsDeleting()
 			{
-		    bool retVal = false;
-		    return retVal;
+		    return false;
 			}
 
 		#region Inner classes
@@ -1694,14 +1689,12 @@ namespace lornevia.application.ui.dicomcontrols {
 
 			public virtual DicomImportControlsCLR.SourceType getSourceType()
 			{
-				DicomImportControlsCLR.SourceType output = sourcetype;
-				return output;
+				return sourcetype;
 			}
 
 			public override string ToString()
 			{
-				string output = text;
-				return output;
+				return text;
 			}
 
 			public SourceItem(DicomImportControlsCLR owner, DicomImportControlsCLR.SourceType sourcetype, string text)
@@ -1732,8 +1725,7 @@ namespace lornevia.application.ui.dicomcontrols {
 
 			public override string ToString()
 			{
-				string output = myName;
-				return output;
+				return myName;
 			}
 		}
 
@@ -1746,8 +1738,7 @@ namespace lornevia.application.ui.dicomcontrols {
 			{
 				owner.logger.error("DcmMsgNavigator error: " + e.getMessage());
 				// Errors are logged and reported as handled.
-				bool output = true;
-				return output;
+				return true;
 			}
 
 			internal NavigatorErrorHandler(DicomImportControlsCLR owner)
@@ -1801,8 +1792,7 @@ namespace lornevia.application.ui.dicomcontrols {
 
 			public virtual DataNavigator getStudyNav()
 			{
-				DataNavigator output = studyNav;
-				return output;
+				return studyNav;
 			}
 
 			public virtual String getStudyUid()
@@ -1992,24 +1982,21 @@ namespace lornevia.application.ui.dicomcontrols {
 				if (sopInstUid.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: sopInstanceUID is missing or empty. Ignoring data.");
-					bool retVal = false;
-					return retVal;
+					return false;
 				}
 				DataNode series = data.getParent();
 				string serInstUid = ((DataSet)series).getStringAt(2097166, 0, "");
 				if (serInstUid.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: seriesInstanceUID is missing or empty. Ignoring data.");
-					bool retVal = false;
-					return retVal;
+					return false;
 				}
 				DataNode study = series.getParent();
 				string studyInstUid = ((DataSet)study).getStringAt(2097165, 0, "");
 				if (studyInstUid.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: studyInstanceUID is missing or empty. Ignoring data.");
-					bool retVal = false;
-					return retVal;
+					return false;
 				}
 				DataNode patient = study.getParent();
 				string patientNm = ((DataSet)patient).getStringAt(1048592, 0, "").Trim();
@@ -2019,20 +2006,17 @@ namespace lornevia.application.ui.dicomcontrols {
 				if (patientNm.Length == 0 && patId.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: patientName and patientId are missing or empty. Ignoring data.");
-					bool retVal = false;
-					return retVal;
+					return false;
 				}
 				if (skipEmptyPatient)
 				{
 					if (patientNm.Length == 0 || patId.Length == 0)
 					{
 						owner.logger.warning("DicomImportControlsCLR: patientName or patientId are missing or empty. Ignoring data.");
-						bool retVal = false;
-						return retVal;
+						return false;
 					}
 				}
-				bool result = true;
-				return result;
+				return true;
 			}
 		}
 

@@ -222,8 +222,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 	{
 		public virtual string getTitle()
 		{
-			string result = this.title;
-			return result;
+			return this.title;
 		}
 
 		public virtual void setTitle(string title)
@@ -233,8 +232,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		public virtual string getAlias()
 		{
-			string result = this.alias;
-			return result;
+			return this.alias;
 		}
 
 		public virtual void setAlias(string alias)
@@ -244,8 +242,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		public virtual string getDescription()
 		{
-			string result = this.description;
-			return result;
+			return this.description;
 		}
 
 		public virtual void setDescription(string description)
@@ -255,8 +252,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		public virtual int getPort()
 		{
-			int result = this.port;
-			return result;
+			return this.port;
 		}
 
 		public virtual void setPort(int port)
@@ -266,8 +262,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		public virtual string getHost()
 		{
-			string result = this.host;
-			return result;
+			return this.host;
 		}
 
 		public virtual void setHost(string host)
@@ -277,8 +272,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		public virtual int getLevel()
 		{
-			int result = this.level;
-			return result;
+			return this.level;
 		}
 
 		public virtual void setLevel(int level)
@@ -303,8 +297,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		{
             // A node is usable only with a title, a host, a port of zero or more and a level above
             // zero; the constructor's port of -1 keeps a node invalid until a port is read.
-            bool result = !string.IsNullOrEmpty(getTitle()) && !string.IsNullOrEmpty(getHost()) && getPort() >= 0 && getLevel() > 0;
-			return result;
+            return !string.IsNullOrEmpty(getTitle()) && !string.IsNullOrEmpty(getHost()) && getPort() >= 0 && getLevel() > 0;
 		}
 		
 		/// <summary>
@@ -455,8 +448,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		private string getStringResource(string key)
 		{
-			string resource = getLrmInstance().getStringResource(klass, fileBase, key);
-			return resource;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 	
 		public DicomNodeEditorCLR()
@@ -819,8 +811,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		public virtual bool get_Modified()
 		{
-			bool updated = core.get_Modified();
-			return updated;
+			return core.get_Modified();
 		}
 		
 		/* (non-Javadoc)
@@ -835,8 +826,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator ports = core.ports();
-			return ports;
+			return core.ports();
 		}
 
 		public virtual lornevia.core.Port port(System.String name)
@@ -852,8 +842,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		public virtual bool containsPort(System.String role)
 		{
-			bool containsPort = core.containsPort(role);
-			return containsPort;
+			return core.containsPort(role);
 		}
 
 		public virtual void clear()
@@ -873,8 +862,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		public virtual DataSet getModel()
 		{
-			DataSet model = core.getModel();
-			return model;
+			return core.getModel();
 		}
 
 		public virtual void setModel(lornevia.data.model.DataSet model)

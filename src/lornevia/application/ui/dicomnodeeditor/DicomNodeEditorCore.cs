@@ -191,8 +191,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		private static System.String getStringResource(System.String key)
 			{
-			System.String result = getLrmInstance().getStringResource(klass, fileBase, key);
-			return result;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 			}
 		
 		/// <summary> Returns node titles found in the dicom.ini. </summary>
@@ -200,43 +199,37 @@ namespace lornevia.application.ui.dicomnodeeditor
 			{
 			// The live collection is returned, not a copy, so edits made by the caller change the
 			// in-memory node set directly.
-			java.util.List result = titles;
-			return result;
+			return titles;
 			}
 		
 		/// <summary> Returns node aliases found in the dicom.ini. </summary>
 		public virtual java.util.Map getAliases()
 			{
-			java.util.Map result = aliases;
-			return result;
+			return aliases;
 			}
 		
 		/// <summary> Returns node ports found in the dicom.ini. </summary>
 		public virtual java.util.Map getPorts()
 			{
-			java.util.Map result = ports;
-			return result;
+			return ports;
 			}
 		
 		/// <summary> Returns node hosts found in the dicom.ini. </summary>
 		public virtual java.util.Map getHosts()
 			{
-			java.util.Map result = hosts;
-			return result;
+			return hosts;
 			}
 		
 		/// <summary> Returns node levels found in the dicom.ini. </summary>
 		public virtual java.util.Map getLevels()
 			{
-			java.util.Map result = levels;
-			return result;
+			return levels;
 			}
 		
 		/// <summary> Returns node descriptions found in the dicom.ini. </summary>
 		public virtual java.util.Map getDescriptions()
 			{
-			java.util.Map result = descriptions;
-			return result;
+			return descriptions;
 			}
 		
 		/// <summary> Removes a node from memory next time the dicom.ini file is saved.  This
@@ -403,8 +396,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 				comb = comb + tokens[count];
 				}
 			
-			System.String result = comb;
-			return result;
+			return comb;
 			}
 		
 		/// <summary> Sets the title of the node to which the archive shall connect.  A null
@@ -421,8 +413,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// </summary>
 		public virtual System.String getArchive()
 			{
-			System.String result = archive;
-			return result;
+			return archive;
 			}
 		
 		/// <summary> Sets the title of the local AE title.</summary>
@@ -435,15 +426,13 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// <summary> Gets the title of local AE title.</summary>
 		public virtual System.String getLocalAETitle()
 			{
-			System.String result = localAETitle;
-			return result;
+			return localAETitle;
 			}
 		
 		/// <summary> Has the node setup been modified in anyway?</summary>
 		public virtual bool get_Modified()
 			{
-			bool result = modified;
-			return result;
+			return modified;
 			}
 		
 		/// <summary> Set the modified flag.</summary>
@@ -540,8 +529,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			{
 			Port modelPort = port(MODEL);
 			// Only the first pin is read; with no connection the model is null.
-			DataSet result = (modelPort.count() <= 0)?null:(DataSet) modelPort.pin(0).wire();
-			return result;
+			return (modelPort.count() <= 0)?null:(DataSet) modelPort.pin(0).wire();
 			}
 		
 		/// <summary> Sets the model <code>DataSet</code> on which this Actor operates.
@@ -581,14 +569,12 @@ namespace lornevia.application.ui.dicomnodeeditor
 			
 			public virtual System.String getName()
 				{
-				System.String result = "DicomNodeEditor";
-				return result;
+				return "DicomNodeEditor";
 				}
 			
 			public virtual System.String[] getReasons()
 				{
-				System.String[] result = reasons;
-				return result;
+				return reasons;
 				}
 			}
 		
@@ -628,8 +614,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 				{
 				// Every candidate belongs, whatever its parent.
-				bool result = true;
-				return result;
+				return true;
 				}
 			}
 		}

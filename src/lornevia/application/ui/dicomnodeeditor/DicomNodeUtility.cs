@@ -101,22 +101,19 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// </returns>
 		public static System.String getConfigFilePath()
 			{
-			System.String configPath = getConfigPath() + "/" + CONFIGFILE;
-			return configPath;
+			return getConfigPath() + "/" + CONFIGFILE;
 			}
 
 		/// <summary> Gets the local AE configuration</summary>
 		public static DicomNode getLocalAE()
 			{
-			DicomNode localNode = getDicomNode(getConfigFilePath(), getLocalAETitle());
-			return localNode;
+			return getDicomNode(getConfigFilePath(), getLocalAETitle());
 			}
 
 		private static System.String[] getMatchingLinesInFile(System.String filePath, LineChecker lineCheck)
 			{
 			// A limit of -1 is passed for the callers that want every matching line.
-			System.String[] result = getMatchingLinesInFile(filePath, lineCheck, - 1);
-			return result;
+			return getMatchingLinesInFile(filePath, lineCheck, - 1);
 			}
 
 		/// <summary>Return the local AE Title from the config files</summary>

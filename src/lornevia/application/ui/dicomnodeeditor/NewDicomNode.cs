@@ -65,8 +65,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		}
 		private string getStringResource(string key)
 		{
-			string rc = getLrmInstance().getStringResource(klass,fileBase,key);
-			return rc;
+			return getLrmInstance().getStringResource(klass,fileBase,key);
 		}
 
 		/// <summary>
