@@ -29,8 +29,7 @@ namespace lornevia.application.ui.colourbar
 			{
 				if (Model.prototype == null)
 					Model.prototype = new DataSet(ContextBroker.infospace().nullDataSet);
-				DataSet model = new DataSet(Model.prototype);
-				return model;
+				return new DataSet(Model.prototype);
 			}
 			
 			private static DataSet prototype;
@@ -44,8 +43,7 @@ namespace lornevia.application.ui.colourbar
 			
 			public static java.lang.Class klass()
 			{
-				java.lang.Class result = java.lang.Class.FromType(typeof(ColourBar.Infoset));
-				return result;
+				return java.lang.Class.FromType(typeof(ColourBar.Infoset));
 			}
 			
 			public static void  init()
@@ -106,8 +104,7 @@ namespace lornevia.application.ui.colourbar
 		
 		public  virtual Object getControl() 
 		{
-			Object control = viewer;
-			return control;
+			return viewer;
 		}
 		
 		//-------------------------------------------------
@@ -265,32 +262,27 @@ namespace lornevia.application.ui.colourbar
 			
 			public  virtual String getTransferSyntax()
 			{
-				String syntax = hub.getTransferSyntax();
-				return syntax;
+				return hub.getTransferSyntax();
 			}
 			
 			public  virtual bool canRead()
 			{
-				bool capable = true;
-				return capable;
+				return true;
 			}
 			
 			public  virtual bool canWrite()
 			{
-				bool capable = false;
-				return capable;
+				return false;
 			}
 			
 			public  virtual bool canSeek()
 			{
-				bool capable = true;
-				return capable;
+				return true;
 			}
 			
 			public  virtual int getLength()
 			{
-				int length = hub.length();
-				return length;
+				return hub.length();
 			}
 			
 			public  virtual void  setLength(int length)
@@ -327,22 +319,19 @@ namespace lornevia.application.ui.colourbar
 
 		public  virtual Viewer getViewer()
 		{
-			Viewer viewer = this.viewer;
-			return viewer;
+			return this.viewer;
 		}
 		
 	    public  virtual int getWidth()
 		{
 			Control control = (Control) viewer;
-			int width = control.Width;
-			return width;
+			return control.Width;
 		}
 
 	    public  virtual int getHeight()
 	    {
 	        Control control = (Control) viewer;
-	        int height = control.Height;
-	        return height;
+	        return control.Height;
 	    }
 
 	    private void viewer_Resize(Object sender, EventArgs e)
@@ -413,14 +402,12 @@ namespace lornevia.application.ui.colourbar
 		
 		public  virtual Iterator ports()
 		{
-			Iterator result = core.ports();
-			return result;
+			return core.ports();
 		}
 		
 		public  virtual Port port(String name)
 		{
-			Port result = core.port(name);
-			return result;
+			return core.port(name);
 		}
 		
 		public  virtual void  addPort(Port.Definition defn)
@@ -430,8 +417,7 @@ namespace lornevia.application.ui.colourbar
 		
 		public  virtual bool containsPort(String role)
 		{
-			bool result = core.containsPort(role);
-			return result;
+			return core.containsPort(role);
 		}
 		
 		public  virtual void  clear()
@@ -454,8 +440,7 @@ namespace lornevia.application.ui.colourbar
 		
 		public  virtual DataSet getModel()
 		{
-			DataSet model = core.getModel();
-			return model;
+			return core.getModel();
 		}
 		
 		public  virtual void  setModel(DataSet model)

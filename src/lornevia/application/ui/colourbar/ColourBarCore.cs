@@ -96,8 +96,7 @@ namespace lornevia.application.ui.colourbar
 			public override object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -199,8 +198,7 @@ namespace lornevia.application.ui.colourbar
 			/// Every candidate data set is accepted.
 			/// </summary>
 			public virtual bool belongs(DataSet candidate, DataSet parent) {
-				bool value = true;
-				return value;
+				return true;
 			}
 			
 			public ModelQualifier(ColourBarCore outer)
@@ -297,8 +295,7 @@ namespace lornevia.application.ui.colourbar
 		}
 		
 		public virtual int getNumMaps() {
-			int value = colourMaps.size();
-			return value;
+			return colourMaps.size();
 		}
 		
 		[InnerAttribute]
@@ -348,8 +345,7 @@ namespace lornevia.application.ui.colourbar
 			}
 			
 			public virtual int index() {
-				int value = mapIndex;
-				return value;
+				return mapIndex;
 			}
 			
 		}
@@ -418,8 +414,7 @@ namespace lornevia.application.ui.colourbar
 		public virtual DataSet getModel() {
 			Port modelPort = port("#ModelPort");
 			// Only the first pin of the model port is read; an empty port gives no model.
-			DataSet model = modelPort.count() <= 0 ? null : ((DataSet)(modelPort.pin(0).wire()));
-			return model;
+			return modelPort.count() <= 0 ? null : ((DataSet)(modelPort.pin(0).wire()));
 		}
 		
 		/// <summary>

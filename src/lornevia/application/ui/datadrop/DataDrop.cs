@@ -30,14 +30,12 @@ namespace lornevia.application.ui.datadrop
 			[JavaFlags(4227077)]
 			public object MemberwiseClone() {
 				ObjectImpl.clone(this);
-				object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString() {
-				string text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -54,8 +52,7 @@ namespace lornevia.application.ui.datadrop
 			public static DataSet template() {
 				if (kd == null)
 					kd = new DataSet(ContextBroker.infospace().nullDataSet);
-				DataSet template = new DataSet(kd);
-				return template;
+				return new DataSet(kd);
 			}
 			
 			public Model() {
@@ -64,14 +61,12 @@ namespace lornevia.application.ui.datadrop
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public object MemberwiseClone() {
 				ObjectImpl.clone(this);
-				object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString() {
-				string text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 			
 			[JavaFlags(57)]
@@ -86,14 +81,12 @@ namespace lornevia.application.ui.datadrop
 				[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 				public object MemberwiseClone() {
 					ObjectImpl.clone(this);
-					object copy = base.MemberwiseClone();
-					return copy;
+					return base.MemberwiseClone();
 				}
 				
 				[JavaFlags(4227073)]
 				public override string ToString() {
-					string text = ObjectImpl.jloToString(this);
-					return text;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 			
@@ -103,8 +96,7 @@ namespace lornevia.application.ui.datadrop
 				public static readonly lornevia.data.model.Infoset instance = ContextBroker.infospace().getInfosetByPrefix(prefix);
 				[JavaFlags(8)]
 				public static Class klass() {
-					Class type = Class.FromType(typeof(lornevia.application.ui.datadrop.DataDrop.Model.Infoset));
-					return type;
+					return Class.FromType(typeof(lornevia.application.ui.datadrop.DataDrop.Model.Infoset));
 				}
 				
 				[JavaFlags(8)]
@@ -113,8 +105,7 @@ namespace lornevia.application.ui.datadrop
 				
 				[JavaFlags(10)]
 				public static int tag(string name) {
-					int value = instance.getAttributeDefinition(name).getTag();
-					return value;
+					return instance.getAttributeDefinition(name).getTag();
 				}
 				
 				public Infoset() {
@@ -123,14 +114,12 @@ namespace lornevia.application.ui.datadrop
 				[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 				public object MemberwiseClone() {
 					ObjectImpl.clone(this);
-					object copy = base.MemberwiseClone();
-					return copy;
+					return base.MemberwiseClone();
 				}
 				
 				[JavaFlags(4227073)]
 				public override string ToString() {
-					string text = ObjectImpl.jloToString(this);
-					return text;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -160,8 +149,7 @@ namespace lornevia.application.ui.datadrop
 					    lrm[0] = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
 				}
 			}
-			LocaleResourceManager result = lrm[0];
-			return result;
+			return lrm[0];
 		}
 
 		[JavaFlags(4)]

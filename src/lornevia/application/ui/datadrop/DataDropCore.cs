@@ -589,8 +589,7 @@ namespace lornevia.application.ui.datadrop
 			//what thumbnail is this output connected to?
 			DataSet outputM = thumbnailBar.getOutputModelForPin(opin);
 			
-			String tbpin = outputM.getStringAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
-			return tbpin;
+			return outputM.getStringAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
 		}
 
 
@@ -948,8 +947,7 @@ namespace lornevia.application.ui.datadrop
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
 				// Accepts every candidate.
-				bool result = true;
-				return result;
+				return true;
 			}
 			#endregion DataDrop.Model.Sentry.Qualifier Interface
 

@@ -47,8 +47,7 @@ namespace lornevia.application.ui.datadrop {
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object copy = base.MemberwiseClone();
-            return copy;
+            return base.MemberwiseClone();
         }
 
         public class Ports {
@@ -60,14 +59,12 @@ namespace lornevia.application.ui.datadrop {
             [EditorBrowsable(EditorBrowsableState.Never)]
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object copy = base.MemberwiseClone();
-                return copy;
+                return base.MemberwiseClone();
             }
 
             [EditorBrowsable(EditorBrowsableState.Never)]
             public override string ToString() {
-                string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
         
@@ -122,14 +119,12 @@ namespace lornevia.application.ui.datadrop {
             [EditorBrowsable(EditorBrowsableState.Never)]
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object copy = base.MemberwiseClone();
-                return copy;
+                return base.MemberwiseClone();
             }
 
             [EditorBrowsable(EditorBrowsableState.Never)]
             public override string ToString() {
-                string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
         
@@ -180,14 +175,12 @@ namespace lornevia.application.ui.datadrop {
             [EditorBrowsable(EditorBrowsableState.Never)]
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object copy = base.MemberwiseClone();
-                return copy;
+                return base.MemberwiseClone();
             }
 
             [EditorBrowsable(EditorBrowsableState.Never)]
             public override string ToString() {
-                string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
         
@@ -326,14 +319,12 @@ namespace lornevia.application.ui.datadrop {
             [EditorBrowsable(EditorBrowsableState.Never)]
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object copy = base.MemberwiseClone();
-                return copy;
+                return base.MemberwiseClone();
             }
 
             [EditorBrowsable(EditorBrowsableState.Never)]
             public override string ToString() {
-                string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
     }

@@ -308,14 +308,12 @@ namespace lornevia.application.ui.hotspot
 
 		public virtual Iterator ports()
 		{
-			Iterator iter = this.core.ports();
-			return iter;
+			return this.core.ports();
 		}
 
 		public virtual Port port(String name)
 		{
-			Port aPort = this.core.port(name);
-			return aPort;
+			return this.core.port(name);
 		}
 
 		public virtual void addPort(Port.Definition defn)
@@ -325,8 +323,7 @@ namespace lornevia.application.ui.hotspot
 
 		public virtual bool containsPort(String role)
 		{
-			bool containsPort = this.core.containsPort(role);
-			return containsPort;
+			return this.core.containsPort(role);
 		}
 
 		public virtual void clear()
@@ -346,8 +343,7 @@ namespace lornevia.application.ui.hotspot
 
 		public virtual DataSet getModel()
 		{
-			DataSet model = this.core.getModel();
-			return model;
+			return this.core.getModel();
 		}
 
 		public virtual void setModel(DataSet model)

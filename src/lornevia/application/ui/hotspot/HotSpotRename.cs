@@ -71,8 +71,7 @@ namespace lornevia.application.ui.hotspot
 
 		public static String getStringResource(String key)
 		{
-			String val= getLrmInstance().getStringResource(klass,fileBase,key);
-			return val;
+			return getLrmInstance().getStringResource(klass,fileBase,key);
 		}
 		#endregion
 		

@@ -235,8 +235,7 @@ namespace lornevia.application.ui.hotspot
 
 		 public static string getStringResource(string key)
 		 {
-			 string returnString = LrmInstance.getStringResource(klass, fileBase, key);
-			 return returnString;
+			 return LrmInstance.getStringResource(klass, fileBase, key);
 		 }
 
 		 /// <summary>
@@ -1874,8 +1873,7 @@ namespace lornevia.application.ui.hotspot
 			 /// </summary>
 			 public virtual bool belongs(DataSet candidate, DataSet parent)
 			 {
-				 bool belongs = true;
-				 return belongs;
+				 return true;
 			 }
 		 }
 

@@ -17,8 +17,7 @@ namespace lornevia.application.ui.mainmenu
 
             public static java.lang.Class klass()
             {
-                java.lang.Class clazz = java.lang.Class.FromType(typeof(MainMenu.Infoset));
-                return clazz;
+                return java.lang.Class.FromType(typeof(MainMenu.Infoset));
             }
 
             public static void init()
@@ -27,8 +26,7 @@ namespace lornevia.application.ui.mainmenu
 
             public static int tag(string name)
             {
-                int num = Infoset.instance.getAttributeDefinition(name).getTag();
-                return num;
+                return Infoset.instance.getAttributeDefinition(name).getTag();
             }
         }
 

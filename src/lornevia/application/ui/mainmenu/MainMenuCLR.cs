@@ -59,13 +59,11 @@ public virtual void removeListener( MainMenuListener listener ) {
 // Implementation
 //--------------------
    public virtual java.util.Iterator ports() {
-      java.util.Iterator __retVal = core.ports();
-      return __retVal;
+      return core.ports();
    }
    
    public virtual lornevia.core.Port port( String name ) {
-      lornevia.core.Port __retVal = core.port( name );
-      return __retVal;
+      return core.port( name );
    }
    
    public virtual void  addPort( lornevia.core.Port.Definition defn ) {
@@ -73,8 +71,7 @@ public virtual void removeListener( MainMenuListener listener ) {
    }
    
    public virtual bool  containsPort( String role ) {
-      bool __retVal = core.containsPort( role );
-      return __retVal;
+      return core.containsPort( role );
    }
    
    public virtual void  clear() {
@@ -90,8 +87,7 @@ public virtual void removeListener( MainMenuListener listener ) {
    }
    
    public virtual lornevia.data.model.DataSet  getModel() {
-      lornevia.data.model.DataSet __retVal = core.getModel();
-      return __retVal;
+      return core.getModel();
    }
    
    public virtual void  setModel( lornevia.data.model.DataSet model ) {
@@ -424,8 +420,7 @@ private class MenuItemComparer
             );
       // Orders by index ascending, with a missing index counted as 0. ArrayList.Sort is not
       // stable, so items with equal indexes may come out in any order.
-      int retval = ( tag1 < tag2 ) ? -1 : ( ( tag1 <= tag2 ) ? 0 : 1 );
-      return retval;
+      return ( tag1 < tag2 ) ? -1 : ( ( tag1 <= tag2 ) ? 0 : 1 );
    }
    public MenuItemComparer( MainMenuCLR a ) {
       a.GetType();

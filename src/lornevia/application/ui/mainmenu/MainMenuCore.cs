@@ -20,8 +20,7 @@ namespace lornevia.application.ui.mainmenu
 		private static java.util.Comparator itemComparator = new ItemIndexComparator();
 		public static string getStringResource(string key)
 		{
-			string str = getLrmInstance().getStringResource(klass, fileBase, key);
-			return str;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		/// <summary>
 		/// Double-checked lock on the array; the second null test stops two threads from both
@@ -59,13 +58,11 @@ namespace lornevia.application.ui.mainmenu
 					}
 				}
 			}
-			lornevia.util.LocaleResourceManager manager = lrm[0];
-			return manager;
+			return lrm[0];
 		}
 		public virtual lornevia.data.model.DataSet getNormalizedModel()
 		{
-			lornevia.data.model.DataSet dataSet = normalizedModel;
-			return dataSet;
+			return normalizedModel;
 		}
 		/// <summary>
 		/// Check items flip between 0 and 1 and are copied to their configured items at once. Radio
@@ -129,8 +126,7 @@ namespace lornevia.application.ui.mainmenu
 						list.Add(child);
 					}
 				}
-				IList list2 = list;
-				return list2;
+				return list;
 			}
 		}
 		/// <summary>
@@ -248,8 +244,7 @@ namespace lornevia.application.ui.mainmenu
 				normalItem = (lornevia.data.model.DataSet)template.copy();
 				currentParent.add(MainMenu.Model.item, normalItem);
 			}
-			lornevia.data.model.DataSet item2 = normalItem;
-			return item2;
+			return normalItem;
 		}
 		/// <summary>
 		/// Pushes a configured item's visible, disabled, checked and text onto its merged item,
@@ -363,8 +358,7 @@ namespace lornevia.application.ui.mainmenu
 		public virtual lornevia.data.model.DataSet getModel()
 		{
 			lornevia.core.Port modelPort = port("#ModelPort");
-			lornevia.data.model.DataSet model = modelPort.count() <= 0 ? null : (lornevia.data.model.DataSet)modelPort.pin(0).wire();
-			return model;
+			return modelPort.count() <= 0 ? null : (lornevia.data.model.DataSet)modelPort.pin(0).wire();
 		}
 		/// <summary>
 		/// Setting the model that is already connected does nothing. The old model is disconnected
@@ -392,8 +386,7 @@ namespace lornevia.application.ui.mainmenu
 		public override object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object obj = base.MemberwiseClone();
-			return obj;
+			return base.MemberwiseClone();
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;java/util/Comparator;")]
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -416,22 +409,19 @@ namespace lornevia.application.ui.mainmenu
 				{
 					num = (sbyte)(index1 <= index2 ? 0 : 1);
 				}
-				int result = num;
-				return result;
+				return num;
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -478,14 +468,12 @@ namespace lornevia.application.ui.mainmenu
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -501,8 +489,7 @@ namespace lornevia.application.ui.mainmenu
 			/// </summary>
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
-				bool result = "mainmenu:Item".Equals(((lornevia.data.model.DataEntity)candidate).name());
-				return result;
+				return "mainmenu:Item".Equals(((lornevia.data.model.DataEntity)candidate).name());
 			}
 			public ItemQualifier(MainMenuCore core)
 			{
@@ -517,14 +504,12 @@ namespace lornevia.application.ui.mainmenu
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -629,14 +614,12 @@ namespace lornevia.application.ui.mainmenu
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

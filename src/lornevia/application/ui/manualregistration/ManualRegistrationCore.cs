@@ -692,8 +692,7 @@ namespace lornevia.application.ui.manualregistration {
 
          [JavaFlags(0x408001)]
          public override System.String ToString() {
-            System.String text = ObjectImpl.jloToString(this);
-            return text;
+            return ObjectImpl.jloToString(this);
          }
       }
 
@@ -724,8 +723,7 @@ namespace lornevia.application.ui.manualregistration {
 
          [JavaFlags(0x408001)]
          public override System.String ToString() {
-            System.String text = ObjectImpl.jloToString(this);
-            return text;
+            return ObjectImpl.jloToString(this);
          }
       }
 
@@ -767,8 +765,7 @@ namespace lornevia.application.ui.manualregistration {
 
          [JavaFlags(0x408001)]
          public override System.String ToString() {
-            System.String text = ObjectImpl.jloToString(this);
-            return text;
+            return ObjectImpl.jloToString(this);
          }
       }
 
@@ -802,8 +799,7 @@ namespace lornevia.application.ui.manualregistration {
 
          [JavaFlags(0x408001)]
          public override System.String ToString() {
-            System.String text = ObjectImpl.jloToString(this);
-            return text;
+            return ObjectImpl.jloToString(this);
          }
       }
    }

@@ -92,8 +92,7 @@ namespace lornevia.application.ui.p10browser
 
 	private static string getStringResource(string key)
 	{
-            string resource = getLrmInstance().getStringResource(klass, fileBase, key);
-            return resource;
+            return getLrmInstance().getStringResource(klass, fileBase, key);
         }
 
         private static LocaleResourceManager getLrmInstance()
@@ -117,8 +116,7 @@ namespace lornevia.application.ui.p10browser
                     Monitor.Exit(locked);
                 }
             }
-            LocaleResourceManager manager = lrm[0];
-            return manager;
+            return lrm[0];
         }
 
 	public virtual bool IsReady()
@@ -135,8 +133,7 @@ namespace lornevia.application.ui.p10browser
             // Flips num back into a flag: num 0 gives true and num 1 gives false. The browser is
             // ready only when a model is connected and either the output mode isn't "none" or a
             // data context exists.
-            bool ready = (num ^ 1) != 0;
-            return ready;
+            return (num ^ 1) != 0;
         }
 
         private string getOutputMode()
@@ -147,8 +144,7 @@ namespace lornevia.application.ui.p10browser
                 // Falls back to "none" when there is no model or the attribute is unset.
                 mode = this.getModel().getStringAt(Model.outputMode, 0, mode);
             }
-            string result = mode;
-            return result;
+            return mode;
         }
 
         private void updateOutputMode()
@@ -166,8 +162,7 @@ namespace lornevia.application.ui.p10browser
 	{
             Port modelPort = base.port("#ModelPort");
             // The model is the wire of the first pin, or null when nothing is connected.
-            DataSet current = modelPort.count() == 0 ? null : (DataSet) modelPort.pin(0).wire();
-            return current;
+            return modelPort.count() == 0 ? null : (DataSet) modelPort.pin(0).wire();
         }
 
         public override void setModel(DataSet model)
@@ -226,8 +221,7 @@ namespace lornevia.application.ui.p10browser
                     md = new DataSet(ContextBroker.infospace().nullDataSet);
                 // Hands out a copy, so callers that complete or change it never alter the shared
                 // template.
-                DataSet copy = (DataSet) md.copy();
-                return copy;
+                return (DataSet) md.copy();
             }
         }
 
@@ -238,22 +232,19 @@ namespace lornevia.application.ui.p10browser
 
             public static string prefix()
 	    {
-                string name = "p10browser";
-                return name;
+                return "p10browser";
             }
 
             [JavaFlags(8)]
             public static Class klass()
 	    {
-                Class type = Class.FromType(typeof(P10Browser.Infoset));
-                return type;
+                return Class.FromType(typeof(P10Browser.Infoset));
             }
 
             public static int tag(string name)
 	    {
                 // Throws if the name has no attribute definition in the infoset.
-                int result = instance.getAttributeDefinition(name).getTag();
-                return result;
+                return instance.getAttributeDefinition(name).getTag();
             }
         }
 
@@ -284,8 +275,7 @@ namespace lornevia.application.ui.p10browser
             [JavaFlags(2)]
             public virtual DataCluster.Validator getReplacedValidator()
 	    {
-                DataCluster.Validator validator = this.replaced;
-                return validator;
+                return this.replaced;
             }
 
             public virtual bool validate(DataNode node)
@@ -299,8 +289,7 @@ namespace lornevia.application.ui.p10browser
                 {
                     valid = this.replaced.validate(node);
                 }
-                bool result = valid;
-                return result;
+                return valid;
             }
         }
 
@@ -434,8 +423,7 @@ namespace lornevia.application.ui.p10browser
             public virtual bool belongs(DataSet item, DataSet set)
 	    {
                 // Every data set is accepted into the sentry's domain.
-                bool result = true;
-                return result;
+                return true;
             }
 
             public ModelQualifier(P10Browser browser)
@@ -516,8 +504,7 @@ namespace lornevia.application.ui.p10browser
                 bool keepGoing = true;
                 // With the flag false, 0 ^ 1 gives true and loading goes on past the error; with
                 // the flag true, 1 ^ 1 gives false. The warning is logged either way.
-                bool result = this.browser.stopLoadingOnDataError ^ keepGoing;
-                return result;
+                return this.browser.stopLoadingOnDataError ^ keepGoing;
             }
 
             public LoadErrorHandler(P10Browser browser)

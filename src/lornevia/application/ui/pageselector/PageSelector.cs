@@ -181,8 +181,7 @@ namespace lornevia.application.ui.pageselector
 		{
 			Port modelPort = port(MODEL);
 			// Null when nothing is wired to the model port; only the first pin is used.
-			DataSet model = modelPort.count() <= 0?null:(DataSet) modelPort.pin(0).wire();
-			return model;
+			return modelPort.count() <= 0?null:(DataSet) modelPort.pin(0).wire();
 		}
 		
 		/// <summary>

@@ -54,14 +54,12 @@ namespace lornevia.application.ui.pageselector
 
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator _return_temp = this.core.ports();
-			return _return_temp;
+			return this.core.ports();
 		}
 
 		public virtual Port port(String name)
 		{
-			Port _return_temp = this.core.port(name);
-			return _return_temp;
+			return this.core.port(name);
 		}
 
 		public virtual void addPort(Port.Definition defn)
@@ -71,8 +69,7 @@ namespace lornevia.application.ui.pageselector
 
 		public virtual bool containsPort(String role)
 		{
-			bool _return_temp = this.core.containsPort(role);
-			return _return_temp;
+			return this.core.containsPort(role);
 		}
 
 		public virtual void clear()
@@ -92,8 +89,7 @@ namespace lornevia.application.ui.pageselector
 
 		public virtual DataSet getModel()
 		{
-			DataSet _return_temp = this.core.getModel();
-			return _return_temp;
+			return this.core.getModel();
 		}
 
 		public virtual void setModel(DataSet model)
@@ -263,8 +259,7 @@ namespace lornevia.application.ui.pageselector
 				int p1 = ((DataSet)o1).getIntAt(1074221057, 0, 0);
 				int p2 = ((DataSet)o2).getIntAt(1074221057, 0, 0);
 
-				int _return_temp = (p1 < p2) ? - 1: ((p1 > p2) ? + 1: 0);
-				return _return_temp;
+				return (p1 < p2) ? - 1: ((p1 > p2) ? + 1: 0);
 			}
 
 			public PageComparer(PageSelectorCLR enclosing)
@@ -408,8 +403,7 @@ namespace lornevia.application.ui.pageselector
 
 		public new virtual Object MemberwiseClone()
 		{
-			object _return_temp = base.MemberwiseClone();
-			return _return_temp;
+			return base.MemberwiseClone();
 		}
 
 

@@ -40,8 +40,7 @@ namespace lornevia.application.ui.pagestacker
 		{
 			Port model = this.port(MODEL);
 			// Returns null when nothing is wired to the model port.
-			DataSet _return_temp = (model.count() > 0)?(DataSet) model.pin(0).wire():null;
-			return _return_temp;
+			return (model.count() > 0)?(DataSet) model.pin(0).wire():null;
 		}
 
 		public override void  setModel(DataSet model)
@@ -83,8 +82,7 @@ namespace lornevia.application.ui.pagestacker
 			{
 				if (mi == null)
 					mi = new DataSet(ContextBroker.infospace().nullDataSet);
-				DataSet _return_temp = new DataSet(mi);
-				return _return_temp;
+				return new DataSet(mi);
 			}
 			
 			/// <summary>The name of the page shown on top.</summary>
@@ -118,8 +116,7 @@ namespace lornevia.application.ui.pagestacker
 			
 			public static int tag(System.String name)
 			{
-				int _return_temp = Infoset.instance.getAttributeDefinition(name).getTag();
-				return _return_temp;
+				return Infoset.instance.getAttributeDefinition(name).getTag();
 			}
 		}
 		
@@ -188,8 +185,7 @@ namespace lornevia.application.ui.pagestacker
 			{
 				// Accepts every candidate, so every data set under the model belongs to its
 				// domain.
-				System.Boolean _return_temp = true;
-				return _return_temp;
+				return true;
 			}
 			private PageStacker enclosingInstance;
 		}

@@ -41,14 +41,12 @@ namespace lornevia.application.ui.pagestacker
 		
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator _return_temp = this.core.ports();
-			return _return_temp;
+			return this.core.ports();
 		}
 		
 		public virtual Port port(String name)
 		{
-			Port _return_temp = this.core.port(name);
-			return _return_temp;
+			return this.core.port(name);
 		}
 		
 		public virtual void  addPort(Port.Definition defn)
@@ -58,8 +56,7 @@ namespace lornevia.application.ui.pagestacker
 		
 		public virtual bool containsPort(String role)
 		{
-			bool _return_temp = this.core.containsPort(role);
-			return _return_temp;
+			return this.core.containsPort(role);
 		}
 		
 		public virtual void  clear()
@@ -79,8 +76,7 @@ namespace lornevia.application.ui.pagestacker
 		
 		public virtual DataSet getModel()
 		{
-			DataSet _return_temp = this.core.getModel();
-			return _return_temp;
+			return this.core.getModel();
 		}
 		
 		public virtual void  setModel(DataSet model)
@@ -186,8 +182,7 @@ namespace lornevia.application.ui.pagestacker
 
 		public new virtual Object MemberwiseClone()
 		{
-			object _return_temp = base.MemberwiseClone();
-			return _return_temp;
+			return base.MemberwiseClone();
 		}
 		
 		
@@ -203,8 +198,7 @@ namespace lornevia.application.ui.pagestacker
 			
 			protected internal override bool addPage(System.Object page)
 			{
-				bool _return_temp = this.enclosingInstance.addPage(page);
-				return _return_temp;
+				return this.enclosingInstance.addPage(page);
 			}
 			
 			protected internal override void  removePage(System.Object page)

@@ -18,8 +18,7 @@ namespace lornevia.application.ui.parametercontrols
 		{
 			// The list attribute is stored as a collection, so it is converted to an array and
 			// cast back to a string array on every call; callers get a fresh array each time.
-			System.String[] list = (System.String[]) (System.Object) modelSentry.getDataSet().get(Model.listItems).toArray();
-			return list;
+			return (System.String[]) (System.Object) modelSentry.getDataSet().get(Model.listItems).toArray();
 		}
 		
 		public virtual System.String getListItem(int index)
@@ -33,9 +32,7 @@ namespace lornevia.application.ui.parametercontrols
 				throw new java.lang.IllegalArgumentException();
 			}
 			
-			System.String item = list[index];
-			
-			return item;
+			return list[index];
 		}
 		
 		public virtual void  setSelectedIndex(int index)
@@ -97,8 +94,7 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public virtual int getSelectedIndex()
 		{
-			int index = selectedIndex;
-			return index;
+			return selectedIndex;
 		}
 		
 		public override void  updateTag(int tag_Renamed)

@@ -112,8 +112,7 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public virtual int getSelectedIndex()
 		{
-			int index = control.getSelectedIndex();
-			return index;
+			return control.getSelectedIndex();
 		}
 		
 		public override void  updateValue()

@@ -22,26 +22,22 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public virtual double[] getRange()
 		{
-			double[] range = new double[]{getMinimum(), getMaximum()};
-			return range;
+			return new double[]{getMinimum(), getMaximum()};
 		}
 		
 		public virtual double getMinimum() 
 		{
-			double value_Renamed = modelSentry.getDataSet().getDoubleAt(Model.minimumValue, 0);
-			return value_Renamed;
+			return modelSentry.getDataSet().getDoubleAt(Model.minimumValue, 0);
 		}
 
 		public virtual double getMaximum()
 		{
-			double value_Renamed = modelSentry.getDataSet().getDoubleAt(Model.maximumValue, 0);
-			return value_Renamed;
+			return modelSentry.getDataSet().getDoubleAt(Model.maximumValue, 0);
 		}
 
 		public virtual double getValue() 
 		{
-			double _value = value;
-			return _value;
+			return value;
 		}
 
 		public virtual void  setValue(double newValue)
@@ -76,20 +72,17 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public virtual int getDecimalPositions()
 		{
-			int value = modelSentry.getDataSet().getIntAt(Model.decimalPositions, 0, 0);
-			return value;
+			return modelSentry.getDataSet().getIntAt(Model.decimalPositions, 0, 0);
 		}
 
 		public virtual double getIncrementStep()
 		{
-			double value = modelSentry.getDataSet().getDoubleAt(Model.incrementStep, 0, 1.0);
-			return value;
+			return modelSentry.getDataSet().getDoubleAt(Model.incrementStep, 0, 1.0);
 		}
 
 		public virtual double getScaleFactor()
 		{
-			double value = modelSentry.getDataSet().getDoubleAt(Model.scaleFactor, 0, 1.0);
-			return value;
+			return modelSentry.getDataSet().getDoubleAt(Model.scaleFactor, 0, 1.0);
 		}
 		
 		public override void  updateTag(int tag)
@@ -212,8 +205,7 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public static bool equals(double a, double b)
 		{
-			bool equals = System.Math.Abs(a - b) < EPSILON;
-			return equals;
+			return System.Math.Abs(a - b) < EPSILON;
 		}
 		
 		

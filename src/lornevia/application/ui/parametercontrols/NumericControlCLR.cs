@@ -93,20 +93,17 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public virtual int getDecimalPositions()
 		{
-			int value = control.getDecimalPositions();
-			return value;
+			return control.getDecimalPositions();
 		}
 		
 		public virtual double getIncrementStep()
 		{
-			double value = control.getIncrementStep();
-			return value;
+			return control.getIncrementStep();
 		}
 		
 		public virtual double getScaleFactor()
 		{
-			double value = control.getScaleFactor();
-			return value;
+			return control.getScaleFactor();
 		}
 		
 		public override void  InitializeComponent()

@@ -85,8 +85,7 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public virtual System.String getName()
 		{
-			System.String value_Renamed = modelSentry.getDataSet().getStringAt(NameTag, 0, "");
-			return value_Renamed;
+			return modelSentry.getDataSet().getStringAt(NameTag, 0, "");
 		}
 		
 		public virtual lornevia.data.model.DataSet getModel()

@@ -106,8 +106,7 @@ namespace lornevia.application.ui.parametercontrols
 
 		public virtual System.String getName()
 		{
-			System.String name = core().getName();
-			return name;
+			return core().getName();
 		}
 		
 		public virtual void  setModel(lornevia.data.model.DataSet model)
@@ -117,8 +116,7 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public virtual lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet model = core().getModel();
-			return model;
+			return core().getModel();
 		}
 		
 		public virtual void  updateTag(lornevia.data.model.DataSet model, int tag)

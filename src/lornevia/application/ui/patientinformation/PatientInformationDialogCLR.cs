@@ -452,8 +452,7 @@ namespace lornevia.application.ui.patientinformation
             // The J# runtime clone call runs before the shallow copy. The copy returned is from
             // base.MemberwiseClone and shares this instance's controls and core.
             com.ms.vjsharp.lang.ObjectImpl.clone((System.Object)this);
-            System.Object temp = base.MemberwiseClone();
-            return temp;
+            return base.MemberwiseClone();
         }
         #region Variables
         private System.Windows.Forms.ListView studyListView;

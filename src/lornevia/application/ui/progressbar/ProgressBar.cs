@@ -51,8 +51,7 @@ namespace lornevia.application.ui.progressbar
         {
             ProgressBar progressBar = this;
             DataSet dataSet = progressBar.currentProgress();
-            int result = dataSet != null ? dataSet.getIntAt( ProgressBar.Model.Progress.total, 0, 0) : 0;
-            return result;
+            return dataSet != null ? dataSet.getIntAt( ProgressBar.Model.Progress.total, 0, 0) : 0;
         }
 
         /// <summary>
@@ -62,8 +61,7 @@ namespace lornevia.application.ui.progressbar
         {
             ProgressBar progressBar = this;
             DataSet dataSet = progressBar.currentProgress();
-            int result = dataSet != null ? dataSet.getIntAt(ProgressBar.Model.Progress.count, 0, 0) : 0;
-            return result;
+            return dataSet != null ? dataSet.getIntAt(ProgressBar.Model.Progress.count, 0, 0) : 0;
         }
 
         /// <summary>
@@ -84,8 +82,7 @@ namespace lornevia.application.ui.progressbar
                 // 3 gives 233, and count 1 of total 3 gives 33.
                 text = progressBar.replaceAll(text, "{p}", StringImpl.valueOf(progressBar.getCount() * 100 / progressBar.getTotal()));
             }
-            String result = text;
-            return result;
+            return text;
         }
 
         /// <summary>
@@ -230,14 +227,12 @@ namespace lornevia.application.ui.progressbar
                         String b2 = dataSet.getStringAt(ProgressBar.Model.Progress.name, 0, "");
                         if (StringImpl.equals(b, b2))
                         {
-                            DataSet result = dataSet;
-                            return result;
+                            return dataSet;
                         }
                     }
                 }
             }
-            DataSet result2 = null;
-            return result2;
+            return null;
         }
 
         /// <summary>
@@ -246,8 +241,7 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         private bool progressActive(DataSet progress)
         {
-            bool result = progress.getIntAt(ProgressBar.Model.Progress.total, 0, 0) > 0;
-            return result;
+            return progress.getIntAt(ProgressBar.Model.Progress.total, 0, 0) > 0;
         }
 
         /// <summary>
@@ -263,8 +257,7 @@ namespace lornevia.application.ui.progressbar
                 text = new java.lang.StringBuffer().append(StringImpl.substring(text, 0, i)).append(r).append(StringImpl.substring(text, i + StringImpl.length(f), StringImpl.length(text))).ToString();
                 i = StringImpl.indexOf(text, f);
             }
-            String result = text;
-            return result;
+            return text;
         }
 
         /// <summary>
@@ -303,8 +296,7 @@ namespace lornevia.application.ui.progressbar
         public override Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            Object result = base.MemberwiseClone();
-            return result;
+            return base.MemberwiseClone();
         }
 
         public const String MODEL = "#ModelPort";
@@ -350,15 +342,13 @@ namespace lornevia.application.ui.progressbar
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object result= base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public sealed override String ToString()
 			{
-				String result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 			public static readonly int interval = Infoset.tag("interval");
@@ -380,15 +370,13 @@ namespace lornevia.application.ui.progressbar
 				public object MemberwiseClone()
 				{
 					ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 				[JavaFlags(4227073)]
 				public sealed override String ToString()
 				{
-					String result = ObjectImpl.jloToString(this);
-					return result;
+					return ObjectImpl.jloToString(this);
 				}
 
 				public const String Name = "progressbar:Progress";
@@ -452,15 +440,13 @@ namespace lornevia.application.ui.progressbar
             public virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -476,8 +462,7 @@ namespace lornevia.application.ui.progressbar
             /// </summary>
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool result = true;
-                return result;
+                return true;
             }
 
             public DomainQualifier(ProgressBar progressBar)
@@ -493,15 +478,13 @@ namespace lornevia.application.ui.progressbar
             public virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -566,15 +549,13 @@ namespace lornevia.application.ui.progressbar
             public virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -614,15 +595,13 @@ namespace lornevia.application.ui.progressbar
             public virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -632,15 +611,13 @@ namespace lornevia.application.ui.progressbar
             [JavaFlags(25)]
             public static String prefix()
             {
-                String result = "progressbar";
-                return result;
+                return "progressbar";
             }
 
             [JavaFlags(8)]
             public static java.lang.Class klass()
             {
-                java.lang.Class result = java.lang.Class.FromType(typeof(ProgressBar.Infoset));
-                return result;
+                return java.lang.Class.FromType(typeof(ProgressBar.Infoset));
             }
 
             [JavaFlags(8)]
@@ -650,23 +627,20 @@ namespace lornevia.application.ui.progressbar
 
             public static int tag(String name)
             {
-                int tag = ProgressBar.Infoset.instance.getAttributeDefinition(name).getTag();
-                return tag;
+                return ProgressBar.Infoset.instance.getAttributeDefinition(name).getTag();
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
 
             public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "ProgressBarInfoset.xml");
@@ -700,14 +674,12 @@ namespace lornevia.application.ui.progressbar
 
         public virtual java.util.Iterator ports()
         {
-            java.util.Iterator result = this.core.ports();
-            return result;
+            return this.core.ports();
         }
 
         public virtual Port port(String name)
         {
-            Port result = this.core.port(name);
-            return result;
+            return this.core.port(name);
         }
 
         public virtual void addPort(Port.Definition defn)
@@ -717,8 +689,7 @@ namespace lornevia.application.ui.progressbar
 
         public virtual bool containsPort(String role)
         {
-            bool result = this.core.containsPort(role);
-            return result;
+            return this.core.containsPort(role);
         }
 
         public virtual void clear()
@@ -738,8 +709,7 @@ namespace lornevia.application.ui.progressbar
 
         public virtual DataSet getModel()
         {
-            DataSet model = this.core.getModel();
-            return model;
+            return this.core.getModel();
         }
 
         public virtual void setModel(DataSet model)
@@ -827,8 +797,7 @@ namespace lornevia.application.ui.progressbar
         public virtual Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            Object result = base.MemberwiseClone();
-            return result;
+            return base.MemberwiseClone();
         }
 
 		[InnerAttribute(), JavaFlags(32)]

@@ -23,15 +23,13 @@ namespace lornevia.application.ui.registration
             public object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
 
             public const String MANUAL = "manual";
@@ -58,15 +56,13 @@ namespace lornevia.application.ui.registration
             public object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
 
             public const String Name = "registration:Model";
@@ -96,15 +92,13 @@ namespace lornevia.application.ui.registration
 				public object MemberwiseClone()
 				{
 					ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 				[JavaFlags(4227073)]
 				public sealed override String ToString()
 				{
-					String result = ObjectImpl.jloToString(this);
-					return result;
+					return ObjectImpl.jloToString(this);
 				}
 
 				public const String Name = "registration:Rule";
@@ -120,8 +114,7 @@ namespace lornevia.application.ui.registration
 				[JavaFlags(8)]
 				public static java.lang.Class klass()
 				{
-					java.lang.Class result = java.lang.Class.FromType(typeof(Registration.Model.Infoset));
-					return result;
+					return java.lang.Class.FromType(typeof(Registration.Model.Infoset));
 				}
 
 				[JavaFlags(8)]
@@ -135,23 +128,20 @@ namespace lornevia.application.ui.registration
 				/// </summary>
 				public static int tag(String name)
 				{
-					int tag = Registration.Model.Infoset.instance.getAttributeDefinition(name).getTag();
-					return tag;
+					return Registration.Model.Infoset.instance.getAttributeDefinition(name).getTag();
 				}
 
 				[JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 				public object MemberwiseClone()
 				{
 					ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 				[JavaFlags(4227073)]
 				public sealed override String ToString()
 				{
-					String result = ObjectImpl.jloToString(this);
-					return result;
+					return ObjectImpl.jloToString(this);
 				}
 
 				public const String prefix = "registration";

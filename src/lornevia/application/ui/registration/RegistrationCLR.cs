@@ -242,13 +242,11 @@ namespace lornevia.application.ui.registration{
 		}
 		//@ override
 		public virtual  java.util.Iterator ports(){
-			java.util.Iterator ret = this.core.ports();
-			return ret;
+			return this.core.ports();
 		}
 		//@ override
 		public virtual lornevia.core.Port port(string name){
-			lornevia.core.Port ret = this.core.port(name);
-			return ret;
+			return this.core.port(name);
 		}
 		//@ override
 		public virtual  void addPort(lornevia.core.Port.Definition defn){
@@ -256,8 +254,7 @@ namespace lornevia.application.ui.registration{
 		}
 		//@ override
 		public virtual  bool containsPort(string role){
-			bool ret = this.core.containsPort(role);
-			return ret;
+			return this.core.containsPort(role);
 		}
 		//@ override
 		public virtual  void clear(){
@@ -273,8 +270,7 @@ namespace lornevia.application.ui.registration{
 		}
 		//@ override
 		public virtual lornevia.data.model.DataSet getModel(){
-			lornevia.data.model.DataSet ret = this.core.getModel();
-			return ret;
+			return this.core.getModel();
 		}
 		//@ override
 		public virtual  void setModel(lornevia.data.model.DataSet model){

@@ -78,9 +78,7 @@ namespace lornevia.application.ui.splashscreen
             [com.ms.vjsharp.cor.JavaFlags(25)]
             public static lornevia.data.model.DataSet template()
             {
-                lornevia.data.model.DataSet dataSet = (lornevia.data.model.DataSet)prototype.copy();
-                
-                return dataSet;
+                return (lornevia.data.model.DataSet)prototype.copy();
             }
 
             /// <summary>
@@ -104,9 +102,7 @@ namespace lornevia.application.ui.splashscreen
                 public object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                	object obj = (object)base.MemberwiseClone();
-                    
-                    return obj;
+                	return (object)base.MemberwiseClone();
                 }
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -139,9 +135,7 @@ namespace lornevia.application.ui.splashscreen
                 public object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                	object obj = (object)base.MemberwiseClone();
-                    
-                    return obj;
+                	return (object)base.MemberwiseClone();
                 }
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -170,9 +164,7 @@ namespace lornevia.application.ui.splashscreen
                 public object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                	object obj = (object)base.MemberwiseClone();
-                    
-                    return obj;
+                	return (object)base.MemberwiseClone();
                 }
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -193,9 +185,7 @@ namespace lornevia.application.ui.splashscreen
             public object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	object obj = (object)base.MemberwiseClone();
-                
-                return obj;
+            	return (object)base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -241,9 +231,7 @@ namespace lornevia.application.ui.splashscreen
             /// </summary>
             public static int tag(string name)
             {
-                int num = instance.getAttributeDefinition(name).getTag();
-                
-                return num;
+                return instance.getAttributeDefinition(name).getTag();
             }
 
             public Infoset()
@@ -255,9 +243,7 @@ namespace lornevia.application.ui.splashscreen
             public object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	object obj = (object)base.MemberwiseClone();
-                
-                return obj;
+            	return (object)base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]

@@ -59,9 +59,7 @@ namespace lornevia.application.ui.splashscreen
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	object obj = (object)base.MemberwiseClone();
-                
-                return obj;
+            	return (object)base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -88,8 +86,7 @@ namespace lornevia.application.ui.splashscreen
             /// </summary>
             public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
             {
-            	bool flag = true;
-                return flag;
+            	return true;
             }
 
             public ModelQualifier(SplashScreenCore owner)
@@ -106,9 +103,7 @@ namespace lornevia.application.ui.splashscreen
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	object obj = (object)base.MemberwiseClone();
-                
-                return obj;
+            	return (object)base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -152,9 +147,7 @@ namespace lornevia.application.ui.splashscreen
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	object obj = (object)base.MemberwiseClone();
-                
-                return obj;
+            	return (object)base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -205,9 +198,7 @@ namespace lornevia.application.ui.splashscreen
             public override object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	object obj = base.MemberwiseClone();
-                
-                return obj;
+            	return base.MemberwiseClone();
             }
         }
 
@@ -379,16 +370,12 @@ namespace lornevia.application.ui.splashscreen
 
         public virtual java.util.Iterator ports()
         {
-        	java.util.Iterator iterator = this.portal.ports();
-            
-            return iterator;
+        	return this.portal.ports();
         }
 
         public virtual lornevia.core.Port port(string name)
         {
-        	lornevia.core.Port port = this.portal.port(name);
-            
-            return port;
+        	return this.portal.port(name);
         }
 
         public virtual void addPort(lornevia.core.Port.Definition defn)
@@ -398,9 +385,7 @@ namespace lornevia.application.ui.splashscreen
 
         public virtual bool containsPort(string role)
         {
-        	bool flag = this.portal.containsPort(role);
-            
-            return flag;
+        	return this.portal.containsPort(role);
         }
 
         public virtual void clear()
@@ -464,9 +449,7 @@ namespace lornevia.application.ui.splashscreen
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-        	object obj = (object)base.MemberwiseClone();
-            
-            return obj;
+        	return (object)base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]

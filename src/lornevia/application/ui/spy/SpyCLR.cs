@@ -191,15 +191,13 @@ namespace lornevia.application.ui.spy
 		/// <inheritdoc />
 		public virtual  java.util.Iterator ports()
 		{
-			java.util.Iterator result = core.ports();
-			return result;
+			return core.ports();
 		}
 
 		/// <inheritdoc />
 		public virtual  Port port(System.String name)
 		{
-			Port result = core.port(name);
-			return result;
+			return core.port(name);
 		}
 
 		/// <inheritdoc />
@@ -211,8 +209,7 @@ namespace lornevia.application.ui.spy
 		/// <inheritdoc />
 		public virtual  bool containsPort(System.String role)
 		{
-			bool result = core.containsPort(role);
-			return result;
+			return core.containsPort(role);
 		}
 
 		/// <inheritdoc />
@@ -236,8 +233,7 @@ namespace lornevia.application.ui.spy
 		/// <inheritdoc />
 		public virtual  DataSet getModel()
 		{
-			DataSet result = core.getModel();
-			return result;
+			return core.getModel();
 		}
 
 		/// <inheritdoc />

@@ -145,8 +145,7 @@ namespace lornevia.application.ui.spy
 				}
 			}
 			
-			LocaleResourceManager result = lrm[0];
-			return result;
+			return lrm[0];
 		}
 		#endregion
 
@@ -154,9 +153,7 @@ namespace lornevia.application.ui.spy
 
 		private System.String getStringResource(System.String key)
 		{
-			System.String result = getLrmInstance().getStringResource(this.klass, fileBase, key);
-
-			return result;
+			return getLrmInstance().getStringResource(this.klass, fileBase, key);
 		}
 
 		/// <summary>Clean up any resources being used.</summary>
@@ -293,15 +290,13 @@ namespace lornevia.application.ui.spy
 		/// <inheritdoc />
 		public virtual  java.util.Iterator ports()
 		{
-			java.util.Iterator result = core.ports();
-			return result;
+			return core.ports();
 		}
 
 		/// <inheritdoc />
 		public virtual  Port port(System.String name)
 		{
-			Port result = core.port(name);
-			return result;
+			return core.port(name);
 		}
 
 		/// <inheritdoc />
@@ -313,8 +308,7 @@ namespace lornevia.application.ui.spy
 		/// <inheritdoc />
 		public virtual  bool containsPort(System.String role)
 		{
-			bool result = core.containsPort(role);
-			return result;
+			return core.containsPort(role);
 		}
 
 		/// <inheritdoc />
@@ -338,8 +332,7 @@ namespace lornevia.application.ui.spy
 		/// <inheritdoc />
 		public virtual  DataSet getModel()
 		{
-			DataSet result = core.getModel();
-			return result;
+			return core.getModel();
 		}
 
 		/// <inheritdoc />

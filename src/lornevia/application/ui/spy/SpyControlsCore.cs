@@ -78,8 +78,7 @@ namespace lornevia.application.ui.spy
 					}
 				}
 			}
-			java.util.Map rv = collected;
-			return rv;
+			return collected;
 		}
 
 		public virtual string getSelectedName()
@@ -141,8 +140,7 @@ namespace lornevia.application.ui.spy
 				lornevia.core.Actor actor = (lornevia.core.Actor)port("#SpyPort").pin(0).wire();
 				spy = actor.getModel();
 			}
-			lornevia.data.model.DataSet rv = spy;
-			return rv;
+			return spy;
 		}
 
 		private void reconfigure()
@@ -194,8 +192,7 @@ namespace lornevia.application.ui.spy
 		{
 			Port modelPort = port("#ModelPort");
 			// Only the first pin is used, and the wired object must be a DataSet.
-			DataSet model = modelPort.count() <= 0 ? null : (DataSet)modelPort.pin(0).wire();
-			return model;
+			return modelPort.count() <= 0 ? null : (DataSet)modelPort.pin(0).wire();
 		}
 
 		public virtual void setModel(DataSet model) 
@@ -264,8 +261,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool rv = true;
-				return rv;
+				return true;
 			}
 
 			public ModelQualifier(SpyControlsCore outer)
@@ -365,8 +361,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool rv = true;
-				return rv;
+				return true;
 			}
 
 			public SpyModelQualifier(SpyControlsCore outer)

@@ -67,14 +67,12 @@ namespace lornevia.application.ui.statusbar
 
         public virtual java.util.Iterator ports()
         {
-            java.util.Iterator iter = core.ports();
-            return iter;
+            return core.ports();
         }
 
         public virtual core.Port port(string name)
         {
-            core.Port port = core.port(name);
-            return port;
+            return core.port(name);
         }
 
         public virtual void addPort(core.Port.Definition defn)
@@ -84,8 +82,7 @@ namespace lornevia.application.ui.statusbar
 
         public virtual bool containsPort(string role)
         {
-            bool contains = core.containsPort(role);
-            return contains;
+            return core.containsPort(role);
         }
 
         public virtual void clear()
@@ -105,8 +102,7 @@ namespace lornevia.application.ui.statusbar
 
         public virtual data.DataSet getModel()
         {
-            data.DataSet model = core.getModel();
-            return model;
+            return core.getModel();
         }
 
         public virtual void setModel(data.DataSet model)

@@ -150,14 +150,12 @@ namespace lornevia.application.ui.statusbar
 
         public virtual java.util.Iterator ports()
         {
-            java.util.Iterator iter = core.ports();
-            return iter;
+            return core.ports();
         }
 
         public virtual core.Port port(string name)
         {
-            core.Port port = core.port(name);
-            return port;
+            return core.port(name);
         }
 
         public virtual void addPort(core.Port.Definition defn)
@@ -167,8 +165,7 @@ namespace lornevia.application.ui.statusbar
 
         public virtual bool containsPort(string role)
         {
-            bool contains = core.containsPort(role);
-            return contains;
+            return core.containsPort(role);
         }
 
         public virtual void clear()
@@ -188,8 +185,7 @@ namespace lornevia.application.ui.statusbar
 
         public virtual data.DataSet getModel()
         {
-            data.DataSet model = core.getModel();
-            return model;
+            return core.getModel();
         }
 
         public virtual void setModel(data.DataSet model)

@@ -50,8 +50,7 @@ namespace lornevia.application.ui.tagbrowser
 					}
 				}
 				// Each caller gets its own copy so edits never reach the cached template.
-				DataSet template = (DataSet)_template[0].copy();
-				return template;
+				return (DataSet)_template[0].copy();
 			}
 		}
 
@@ -66,8 +65,7 @@ namespace lornevia.application.ui.tagbrowser
 
 			public static Class klass()
 			{
-				Class ret = Class.FromType(typeof(Infoset));
-				return ret;
+				return Class.FromType(typeof(Infoset));
 			}
 
 			public static int getTag(String name)

@@ -292,8 +292,7 @@ namespace lornevia.application.ui.tagbrowser
 
 		public bool isCollapsed(DataSet ds)
 		{
-			bool collapsed = (ds.getAspect(core.getContext(),GROUP_COLLAPSED_ASPECT) == null) ? false : true;
-			return collapsed;
+			return (ds.getAspect(core.getContext(),GROUP_COLLAPSED_ASPECT) == null) ? false : true;
 		}
 	}
 }

@@ -168,8 +168,7 @@ namespace lornevia.application.ui.tagbrowser
 				}
 			}
 		}
-		String result = sb.ToString();
-		return result;
+		return sb.ToString();
 	}
 	
 	///<summary>
@@ -659,8 +658,7 @@ namespace lornevia.application.ui.tagbrowser
 		{
 			// Every data set is accepted, so the sentry reports changes anywhere in the model
 			// tree.
-			bool result = true;
-			return result;
+			return true;
 		}
 
 		public AcceptAllQualifier(TagBrowserCore enclosingInstance)

@@ -121,8 +121,7 @@ namespace lornevia.application.ui.tagbrowser
 
 		private string getStringResource(string key)
 		{	
-			string result = getLrmInstance().getStringResource(klass, fileBase, key);
-			return result;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		
 		/// <summary>
@@ -240,8 +239,7 @@ namespace lornevia.application.ui.tagbrowser
 	/// </summary>
 	public virtual java.util.Iterator ports()
 	{
-		java.util.Iterator result = this.tagBrowser.ports();
-		return result;
+		return this.tagBrowser.ports();
 	}
 	
 	/// <summary>
@@ -249,8 +247,7 @@ namespace lornevia.application.ui.tagbrowser
 	/// </summary>
 	public virtual Port port(string name)
 	{
-		Port result = this.tagBrowser.port((string) name);
-		return result;
+		return this.tagBrowser.port((string) name);
 	}
 	
 	/// <summary>
@@ -263,8 +260,7 @@ namespace lornevia.application.ui.tagbrowser
 	
 	public virtual bool containsPort(string role)
 	{
-		bool result = this.tagBrowser.containsPort(role);
-		return result;
+		return this.tagBrowser.containsPort(role);
 	}
 	
 	public virtual void clear()
@@ -502,15 +498,13 @@ namespace lornevia.application.ui.tagbrowser
 			// Runs the clone check first, so that cloning behaves as it does for a Java object
 			// before the field copy is made.
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 
@@ -560,15 +554,13 @@ namespace lornevia.application.ui.tagbrowser
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 
@@ -586,8 +578,7 @@ namespace lornevia.application.ui.tagbrowser
 		{
 			// Reference equality with the browser's current model; any other data set, including a
 			// copy of it, is rejected.
-			bool result = candidate == dialog.tagBrowser.getModel();
-			return result;
+			return candidate == dialog.tagBrowser.getModel();
 		}
 
 		public TagBrowserDialogCLRModelSentryQualifier(TagBrowserDialogCLR a) {
@@ -603,15 +594,13 @@ namespace lornevia.application.ui.tagbrowser
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 

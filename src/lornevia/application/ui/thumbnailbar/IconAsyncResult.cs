@@ -152,15 +152,13 @@ public class IconAsyncResult : AbstractAsyncResult
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 
@@ -173,9 +171,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		{
 			// Prefers the pixel data attribute and falls back to the other bulk attribute; null
 			// when the node has neither.
-			EncodedBulk result = (EncodedBulk) ((DataSet) bulkNode).getBulkAt(((DataSet) bulkNode).contains(2145386512) ? 2145386512 : 536940669, 0, (Bulk) null);
-			
-			return result;
+			return (EncodedBulk) ((DataSet) bulkNode).getBulkAt(((DataSet) bulkNode).contains(2145386512) ? 2145386512 : 536940669, 0, (Bulk) null);
 		}
 		
 		/// <summary> Generate the icon. </summary>
@@ -255,15 +251,13 @@ public class IconAsyncResult : AbstractAsyncResult
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 	
@@ -273,8 +267,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		/// <returns>the node whose bulk data the icon is generated from</returns>
 		public virtual DataNode getNode()
 		{
-			DataNode result = bulkNode;
-			return result;
+			return bulkNode;
 		}
 		
 		/// <summary>
@@ -284,8 +277,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		/// <seealso cref="lornevia.util.AbstractAsyncResult"/>	
 		public override System.Object state()
 		{
-			System.Object result = icon;
-			return result;
+			return icon;
 		}
 		
 		/// <summary> 
@@ -297,8 +289,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		{
 			// The result itself serves as its identity, so each request is distinguished by its
 			// object reference.
-			System.Object result = this;
-			return result;
+			return this;
 		}
 	}
 }

@@ -28,15 +28,13 @@
 			/// <summary> Returns the Images in this Thumbnail </summary>
 			public virtual DataSource getImages()
 			{
-				DataSource result = images;
-				return result;
+				return images;
 			}
 			
 			/// <summary> Returns the input pins in this Thumbnail </summary>
 			public virtual ArrayList getInputPins()
 			{
-				ArrayList result = inputPins;
-				return result;
+				return inputPins;
 			}
 			
 			public virtual void setSelected(bool selected)
@@ -46,8 +44,7 @@
 			
 			public virtual bool getSelected()
 			{
-				bool result = selected;
-				return result;
+				return selected;
 		}
 	}
 }

@@ -544,8 +544,7 @@ namespace lornevia.application.ui.thumbnailbar
         // Size of barControls.
         public virtual int getControlsSize()
         {
-            int control = barControls.size();
-            return control;
+            return barControls.size();
         }
 
         // Stop showing control and move to unused list.
@@ -629,8 +628,7 @@ namespace lornevia.application.ui.thumbnailbar
 
         public virtual bool getBlocked()
         {
-            bool blocked = this.blocked;
-            return blocked;
+            return this.blocked;
         }
 
         private void setDisplayState(bool state)
@@ -673,22 +671,19 @@ namespace lornevia.application.ui.thumbnailbar
 
         public virtual List getThumbnailGroups()
         {
-            List list = core.getThumbnailGroups();
-            return list;
+            return core.getThumbnailGroups();
         }
 
 
         public virtual List getThumbnailsFromOutput(DataSet outputModel)
         {
-            List list = core.getThumbnailsFromOutput(outputModel);
-            return list;
+            return core.getThumbnailsFromOutput(outputModel);
         }
 
 
         public virtual Comparator getComparator()
         {
-            Comparator comparator = core.getComparator();
-            return comparator;
+            return core.getComparator();
         }
 
 
@@ -706,8 +701,7 @@ namespace lornevia.application.ui.thumbnailbar
 
         public virtual DataSet getOutputModelForPin(string pin)
         {
-            DataSet dataSet = core.getOutputModelForPin(pin);
-            return dataSet;
+            return core.getOutputModelForPin(pin);
         }
 
         #endregion
@@ -723,8 +717,7 @@ namespace lornevia.application.ui.thumbnailbar
 
         public virtual lornevia.core.Port port(string name)
         {
-            lornevia.core.Port port = core.port(name);
-            return port;
+            return core.port(name);
         }
 
 
@@ -761,8 +754,7 @@ namespace lornevia.application.ui.thumbnailbar
 
         public virtual DataSet getModel()
         {
-            DataSet dataSet = core.getModel();
-            return dataSet;
+            return core.getModel();
         }
 
 

@@ -93,8 +93,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 			public virtual DataSet getCriteria()
             {
-				DataSet a = this.criteria;
-				return a;
+				return this.criteria;
 			}
 
 			/// <summary>
@@ -1397,8 +1396,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 	public virtual int groupCount()
     {
-		int i = thumbnailGroups.size();
-		return i;
+		return thumbnailGroups.size();
 	}
 
 	public virtual int thumbnailCount(int index)
@@ -1924,8 +1922,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 	public virtual List getThumbnailsFromOutput(DataSet outputModel)
     {
-		List all = getThumbnailsFromOutput(outputModel, null);
-		return all;
+		return getThumbnailsFromOutput(outputModel, null);
 	}
 
 	/// <summary>
@@ -2601,8 +2598,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 	public virtual Comparator getComparator()
     {
-		Comparator rc = comparator;
-		return rc;
+		return comparator;
 	}
 
 	private void setComparator()
@@ -2645,8 +2641,7 @@ namespace lornevia.application.ui.thumbnailbar
 	private static int getDicomTag(string name)
     {
 		AttributeDefinition definition = infospace.getAttributeDefinition(name);
-        int tag = ((definition == null) ? -1 : definition.getTag());
-		return tag;
+        return ((definition == null) ? -1 : definition.getTag());
 	}
 
 	private List getOutputModels()
@@ -2758,8 +2753,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 	private bool valid(string thumbnailPin)
     {
-        bool rc = getThumbnailModel(thumbnailPin) != null;
-        return rc;
+        return getThumbnailModel(thumbnailPin) != null;
 	}
 
     #region Local class ThumbnailBarCoreRunnable

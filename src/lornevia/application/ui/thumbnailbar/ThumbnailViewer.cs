@@ -240,8 +240,7 @@ namespace lornevia.application.ui.thumbnailbar
 			// The location is treated as a percentage of the sorted list. For example, with 11
 			// images and a location of 50, index (10 * 50) / 100 = 5 is picked. A location above
 			// 100 would index past the end.
-			DataNode image = (DataNode) images.get((images.size() - 1) * locationInSource / 100);
-			return image;
+			return (DataNode) images.get((images.size() - 1) * locationInSource / 100);
 		}
 		
 		private void setThumbnailBitmap(DataSet icon)
@@ -548,9 +547,7 @@ namespace lornevia.application.ui.thumbnailbar
 		
 		private AsyncResult getIconFromImage(DataNode image)
 		{
-			AsyncResult result = new IconAsyncResult(factory(), image);
-			
-			return result;
+			return new IconAsyncResult(factory(), image);
 		}
 		
 		/// <summary>

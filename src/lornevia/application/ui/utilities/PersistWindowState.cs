@@ -221,14 +221,12 @@ namespace lornevia.application.ui.utilities {
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual System.Object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            System.Object clone = base.MemberwiseClone();
-            return clone;
+            return base.MemberwiseClone();
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override System.String ToString() {
-            System.String jloToStringRetVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return jloToStringRetVal;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
         
         [com.ms.vjsharp.cor.JavaInterface]

@@ -801,8 +801,7 @@ namespace lornevia.application.ui.viewingcontrols
 			// other value disables it.
 			DataSet resetModel = getModel();
 			String includeAnnotAnimation = resetModel == null ? "true" : resetModel.getStringAt( Model.resetDemographicsLevel, 0, "true");
-			bool includeAnnotAnimationBool = includeAnnotAnimation.ToLower().Equals("true");
-			return includeAnnotAnimationBool;
+			return includeAnnotAnimation.ToLower().Equals("true");
 		}
 
 		public virtual String[] getDisabledControls()

@@ -19,8 +19,7 @@ namespace lornevia.application.ui.viewingcontrols
 			// The runtime's clone check is applied before the shallow copy, which may throw the
 			// declared CloneNotSupportedException.
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			Object myobject = base.MemberwiseClone();
-			return myobject;
+			return base.MemberwiseClone();
 		}
 		
 		/// <summary>
@@ -77,15 +76,13 @@ namespace lornevia.application.ui.viewingcontrols
 			new public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				Object myobject = base.MemberwiseClone();
-				return myobject;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			override public String ToString()
 			{
-				String retValue = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return retValue;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -394,25 +391,21 @@ namespace lornevia.application.ui.viewingcontrols
 				    }
 			    }
 		    }
-		    lornevia.util.LocaleResourceManager retValue = lrm[0];
-		    return retValue;
+		    return lrm[0];
 	    }
 		
 		virtual public  String getStringResource(String key)
 		{
-			String retValue = getLrmInstance().getStringResource(klass, fileBase, key);
-			return retValue;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		
 		virtual public  java.util.Iterator ports()
 		{
-			java.util.Iterator retValue = core.ports();
-			return retValue;
+			return core.ports();
 		}
 		virtual public  lornevia.core.Port port(String name)
 		{
-			lornevia.core.Port retValue = core.port(name);
-			return retValue;
+			return core.port(name);
 		}
 		virtual public  void  addPort(lornevia.core.Port.Definition defn)
 		{
@@ -420,8 +413,7 @@ namespace lornevia.application.ui.viewingcontrols
 		}
 		virtual public  bool containsPort(String role)
 		{
-			bool retValue = core.containsPort(role);
-			return retValue;
+			return core.containsPort(role);
 		}
 		virtual public  void  clear()
 		{
@@ -437,8 +429,7 @@ namespace lornevia.application.ui.viewingcontrols
 		}
 		virtual public  lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet retValue = core.getModel();
-			return retValue;
+			return core.getModel();
 		}
 		virtual public  void  setModel(lornevia.data.model.DataSet model)
 		{
@@ -1078,8 +1069,7 @@ namespace lornevia.application.ui.viewingcontrols
         private String getSelectedContext()
         {
             String levelName = com.ms.vjsharp.lang.ObjectImpl.toStr(demographicsLevelComboBox.SelectedItem);
-            String context = core.getDemographicContext(levelName);
-            return context;
+            return core.getDemographicContext(levelName);
         }
 
         private void updateDemographicsLevel(String context)

@@ -19,8 +19,7 @@ namespace lornevia.application.ui.volumeprotocol
 		{
 			// Strings come from the shared locale manager, keyed by this runtime class and the
 			// VolumeProtocolResource base name.
-			string stringResource = getLrmInstance().getStringResource(this.klass, this.fileBase, key);
-			return stringResource;
+			return getLrmInstance().getStringResource(this.klass, this.fileBase, key);
 		}
 		/// <summary> 
 		/// Required designer variable.
@@ -71,14 +70,12 @@ namespace lornevia.application.ui.volumeprotocol
 		/// </summary>
 		override public ComponentResourceManager getResources()
 		{
-			ComponentResourceManager resources = new ComponentResourceManager(typeof(AdvancedSegmentationControl));
-			return resources;
+			return new ComponentResourceManager(typeof(AdvancedSegmentationControl));
 		}
 		
 		private SegmentationController initController()
 		{
-			SegmentationController control = new AdvancedSegmentationController(this);
-			return control;
+			return new AdvancedSegmentationController(this);
 		}
 		
 		/// <summary>

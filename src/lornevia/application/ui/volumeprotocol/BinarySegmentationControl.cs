@@ -41,8 +41,7 @@ namespace lornevia.application.ui.volumeprotocol{
 		/// </summary>
 		/// <returns>The system.component model.component resource manager.</returns>
 		public override System.ComponentModel.ComponentResourceManager getResources(){
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(BinarySegmentationControl));
-			return resources;
+			return new System.ComponentModel.ComponentResourceManager(typeof(BinarySegmentationControl));
 		}
 
 		/// <summary>
@@ -50,8 +49,7 @@ namespace lornevia.application.ui.volumeprotocol{
 		/// </summary>
 		/// <returns>The segmentation controller.</returns>
 		private SegmentationController initController(){
-			SegmentationController controller = new BinarySegmentationController(this);
-			return controller;
+			return new BinarySegmentationController(this);
 		}
 
 		/// <summary>

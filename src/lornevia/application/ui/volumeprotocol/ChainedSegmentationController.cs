@@ -27,8 +27,7 @@ namespace lornevia.application.ui.volumeprotocol
 
 		public static Logger logger()
 		{
-			Logger var_logger = Logger.getLogger("lornevia.samples.imaging.volume");
-			return var_logger;
+			return Logger.getLogger("lornevia.samples.imaging.volume");
 		} //logger
 
 		public ChainedSegmentationController(ChainedSegmentationControl widget)
@@ -50,8 +49,7 @@ namespace lornevia.application.ui.volumeprotocol
 		{
 			DataSet var_cl = this.getClassification();
 			// True only when the classification has an aspect with tag 2 in the volume context.
-			bool var_var = ((var_cl != null) && (var_cl.aspects(this.volumeContext) != null) && (var_cl.aspects(this.volumeContext).get(2) != null)?true:false);
-			return var_var;
+			return ((var_cl != null) && (var_cl.aspects(this.volumeContext) != null) && (var_cl.aspects(this.volumeContext).get(2) != null)?true:false);
 		}//isRendered
 
 		/// <summary>
@@ -136,8 +134,7 @@ namespace lornevia.application.ui.volumeprotocol
 		/// </summary>
 		public virtual DataSet getClassification()
 		{
-			DataSet var_cl = this.classificationSentry.getDataSet();
-			return var_cl;
+			return this.classificationSentry.getDataSet();
 		}//getClassification
 
 		/// <summary>
@@ -290,8 +287,7 @@ namespace lornevia.application.ui.volumeprotocol
 			ChainedSegmentationController var_ct = this;
 			// A root with no operation string counts as "COPY", i.e. included; this call creates
 			// the root if it does not yet exist.
-			bool var_var = StringImpl.equalsIgnoreCase(var_ct.getBinaryOpRoot(true).getStringAt(537350802, 0, "COPY"), "COPY");
-			return var_var;
+			return StringImpl.equalsIgnoreCase(var_ct.getBinaryOpRoot(true).getStringAt(537350802, 0, "COPY"), "COPY");
 		}//isSegmentationIncluded
 
 		public virtual void setSegmentationInclusion(bool include)
@@ -338,8 +334,7 @@ namespace lornevia.application.ui.volumeprotocol
 					}
 				}
 			}
-			DataSet var_var = this.currentBinaryRoot;
-			return var_var;
+			return this.currentBinaryRoot;
 		}//getBinaryOpRoot
 
 		#region handling volume changes

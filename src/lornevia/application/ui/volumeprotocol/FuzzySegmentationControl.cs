@@ -95,14 +95,12 @@ public class FuzzySegmentationControl : SegmentationControl
 	
 	public override System.ComponentModel.ComponentResourceManager getResources()
 	{
-		System.ComponentModel.ComponentResourceManager resources=new System.ComponentModel.ComponentResourceManager(typeof(FuzzySegmentationControl));
-		return resources;
+		return new System.ComponentModel.ComponentResourceManager(typeof(FuzzySegmentationControl));
 	}
 
 	private SegmentationController initController()
 	{
-		SegmentationController retval = new FuzzySegmentationController( this );
-		return retval ;
+		return new FuzzySegmentationController( this );
 	}
 
 

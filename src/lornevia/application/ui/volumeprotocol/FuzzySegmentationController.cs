@@ -118,9 +118,7 @@ public partial class FuzzySegmentationController : SegmentationController
         // Indexing [0] assumes the model holds a '#FuzzyDefault' config element. If the selection
         // is empty, this line throws.
         DataSet defaultsDataSet = (DataSet)getModel().select(".//config:Element[config:name='#FuzzyDefault'][1]")[0];
-        DataSet defaultDataSet = defaultsDataSet.getDataSetAt(dataTag, 0, null);
-
-        return defaultDataSet;
+        return defaultsDataSet.getDataSetAt(dataTag, 0, null);
     }
 
     public virtual int getVolumePercent()
@@ -144,8 +142,7 @@ public partial class FuzzySegmentationController : SegmentationController
         // Stored to displayed, with rounding half up. For stored 240: 240 * -100 / 255 = -94.12,
         // then + 100 + 0.5 = 6.38, which floors to 6. The product is taken in int before the float
         // division.
-        int maxValue = Convert.ToInt32(Math.Floor(maxSegmentSize * segmentSizeMult / (float)segmentSizeDiv + segmentSizeAdd + 0.5));
-        return maxValue;
+        return Convert.ToInt32(Math.Floor(maxSegmentSize * segmentSizeMult / (float)segmentSizeDiv + segmentSizeAdd + 0.5));
     }
 
     public virtual int getSegmentSize()
@@ -157,8 +154,7 @@ public partial class FuzzySegmentationController : SegmentationController
         }
         // Same mapping as getMaxSegmentSize. For the default of 100: -39.22 + 100.5 = 61.28, which
         // shows as 61.
-        int size = Convert.ToInt32(Math.Floor(segmentSize * segmentSizeMult / (float)segmentSizeDiv + segmentSizeAdd + 0.5));
-        return size;
+        return Convert.ToInt32(Math.Floor(segmentSize * segmentSizeMult / (float)segmentSizeDiv + segmentSizeAdd + 0.5));
     }
 
     public virtual String getDistanceWeightType()
@@ -339,8 +335,7 @@ public partial class FuzzySegmentationController : SegmentationController
 
     public override DataSet modelTemplate()
     {
-        DataSet model = Model.template();
-        return model;
+        return Model.template();
     }
 
     public override void standby()

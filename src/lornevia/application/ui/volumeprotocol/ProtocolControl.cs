@@ -65,8 +65,7 @@ namespace lornevia.application.ui.volumeprotocol
 		*/
 		private static string getStringResource(string key) 
 		{
-			string resString =  getLrmInstance().getStringResource(klass, fileBase, key);
-			return resString;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		/**
@@ -1294,8 +1293,7 @@ namespace lornevia.application.ui.volumeprotocol
 			*/
 			public override SegmentationControl initNestedSegmentation() 
 			{
-				SegmentationControl aSegmentation = new FuzzySegmentationControl();
-				return aSegmentation;
+				return new FuzzySegmentationControl();
 			}
 		}	
 
@@ -1318,8 +1316,7 @@ namespace lornevia.application.ui.volumeprotocol
 			*/
 			public override SegmentationControl initNestedSegmentation() 
 			{
-				SegmentationControl aSegmentation = new AdvancedSegmentationControl();
-				return aSegmentation;
+				return new AdvancedSegmentationControl();
 			}
 		}	
 		#endregion

@@ -60,8 +60,7 @@ namespace lornevia.application.ui.volumeprotocol
         /// </summary>
         public virtual ComponentResourceManager getResources()
         {
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(SegmentationControl));
-            return resources;
+            return new ComponentResourceManager(typeof(SegmentationControl));
         }
 
         #region Component Designer generated code

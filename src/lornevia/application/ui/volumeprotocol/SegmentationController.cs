@@ -225,8 +225,7 @@ namespace lornevia.application.ui.volumeprotocol
                 }
             }
             
-            int[] finalResult = new int[] { min, max };
-            return finalResult;
+            return new int[] { min, max };
         }
 
 
@@ -247,8 +246,7 @@ namespace lornevia.application.ui.volumeprotocol
         /// </summary>
         public virtual DataSet getVolume()
         {
-            DataSet volume = volumeSentry.getDataSet();
-            return volume;
+            return volumeSentry.getDataSet();
         }
 
         /// <summary>
@@ -444,8 +442,7 @@ namespace lornevia.application.ui.volumeprotocol
      */
         public virtual DataSet getCurrentSegmentationRoot()
         {
-            DataSet canAc = this.currentSegmentation;
-            return canAc;
+            return this.currentSegmentation;
         }
         /**
      * Enable the segmentation seed interactors of this

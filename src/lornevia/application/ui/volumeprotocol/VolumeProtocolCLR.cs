@@ -371,8 +371,7 @@ namespace lornevia.application.ui.volumeprotocol
 
   private static String getStringResource(String key)
   {
-    String result = getLrmInstance().getStringResource(klass, fileBase, key);
-    return result;
+    return getLrmInstance().getStringResource(klass, fileBase, key);
   } // getStringResource
 
   /// <summary>
@@ -391,14 +390,12 @@ namespace lornevia.application.ui.volumeprotocol
   /// </summary>
   public virtual java.util.Iterator ports()
   {
-   java.util.Iterator result = portal.ports();
-    return result;
+   return portal.ports();
   } // ports
 
   public virtual Port port(String name)
   {
-   Port result = portal.port(name);
-    return result;
+   return portal.port(name);
   } // port
 
   public virtual void addPort(Port.Definition defn)
@@ -408,8 +405,7 @@ namespace lornevia.application.ui.volumeprotocol
 
   public virtual bool containsPort(String role)
   {
-   bool result = portal.containsPort(role);
-    return result;
+   return portal.containsPort(role);
   } // containsPort
 
   public virtual void clear()
@@ -438,8 +434,7 @@ namespace lornevia.application.ui.volumeprotocol
    Port myPort = port(VolumeProtocolCLR.MODEL);
    DataSet pinWire;
    pinWire = myPort.count() > 0?(DataSet)myPort.pin(0).wire():null;
-   DataSet result = pinWire;
-    return result;
+   return pinWire;
   } // getModel
 
   /// <summary>
@@ -487,8 +482,7 @@ namespace lornevia.application.ui.volumeprotocol
     // Called for its Java clone check, which may throw CloneNotSupportedException; its return
     // value is not used.
     ObjectImpl.clone(this);
-    Object result = base.MemberwiseClone();
-    return result;
+    return base.MemberwiseClone();
   } // MemberwiseClone
 
   /**
@@ -552,8 +546,7 @@ namespace lornevia.application.ui.volumeprotocol
     public Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     /// <summary>
@@ -562,8 +555,7 @@ namespace lornevia.application.ui.volumeprotocol
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
 
     /**
@@ -592,8 +584,7 @@ namespace lornevia.application.ui.volumeprotocol
       public new Object MemberwiseClone()
       {
         ObjectImpl.clone(this);
-        Object result = base.MemberwiseClone();
-        return result;
+        return base.MemberwiseClone();
       } // MemberwiseClone
 
       /// <summary>
@@ -602,8 +593,7 @@ namespace lornevia.application.ui.volumeprotocol
       [JavaFlags(4227073)]
       public override String ToString()
       {
-       String result = ObjectImpl.jloToString(this);
-        return result;
+       return ObjectImpl.jloToString(this);
       } // ToString
     }
   } // Model
@@ -657,15 +647,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -683,9 +671,7 @@ namespace lornevia.application.ui.volumeprotocol
     /// </summary>
     public virtual bool belongs(DataSet candidate, DataSet parent)
     {
-     bool result = true;
-
-      return result;
+     return true;
     } // belongs
     /// <summary>
     /// A null outer throws at once, so the owner field is never null.
@@ -696,15 +682,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -740,15 +724,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -806,15 +788,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -853,15 +833,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -899,15 +877,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -941,15 +917,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
 
   }
@@ -988,15 +962,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 }//VolumeProtocolCLR

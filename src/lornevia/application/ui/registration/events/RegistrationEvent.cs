@@ -18,8 +18,7 @@ namespace lornevia.application.ui.registration.events
         public override Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            Object result = base.MemberwiseClone();
-            return result;
+            return base.MemberwiseClone();
         }
     }
 }
