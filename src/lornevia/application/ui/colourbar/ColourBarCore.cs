@@ -172,17 +172,13 @@ namespace lornevia.application.ui.colourbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy;
-				copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text;
-				text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -214,17 +210,13 @@ namespace lornevia.application.ui.colourbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy;
-				copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text;
-				text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -265,17 +257,13 @@ namespace lornevia.application.ui.colourbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy;
-				copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text;
-				text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -488,17 +476,13 @@ namespace lornevia.application.ui.colourbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy;
-				copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text;
-				text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 

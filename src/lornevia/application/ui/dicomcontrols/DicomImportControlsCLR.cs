@@ -198,16 +198,12 @@ namespace lornevia.application.ui.dicomcontrols {
 
         public virtual Iterator ports()
         {
-            Iterator r_0;
-            r_0 = core.ports();
-            return r_0;
+            return core.ports();
         }
 
         public virtual lornevia.core.Port port(String name)
         {
-            lornevia.core.Port r_0;
-            r_0 = core.port(name);
-            return r_0;
+            return core.port(name);
         }
 
         public virtual void addPort(lornevia.core.Port.Definition defn)
@@ -217,9 +213,7 @@ namespace lornevia.application.ui.dicomcontrols {
 
         public virtual bool containsPort(String role)
         {
-            bool r_0;
-            r_0 = core.containsPort(role);
-            return r_0;
+            return core.containsPort(role);
         }
 
         public virtual void clear()
@@ -239,9 +233,7 @@ namespace lornevia.application.ui.dicomcontrols {
 
         public virtual lornevia.data.model.DataSet getModel()
         {
-            lornevia.data.model.DataSet r_0;
-            r_0 = core.getModel();
-            return r_0;
+            return core.getModel();
         }
 
         public virtual void setModel(lornevia.data.model.DataSet model)

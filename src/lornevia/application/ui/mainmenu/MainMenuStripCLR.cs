@@ -73,18 +73,14 @@ namespace lornevia.application.ui.mainmenu
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object obj;
-                obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
         }
 
@@ -109,18 +105,14 @@ namespace lornevia.application.ui.mainmenu
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object obj;
-                obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
         }
 
@@ -151,18 +143,14 @@ namespace lornevia.application.ui.mainmenu
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object obj;
-                obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
         }
 
@@ -192,18 +180,14 @@ namespace lornevia.application.ui.mainmenu
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object obj;
-                obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
         }
 
@@ -335,9 +319,7 @@ namespace lornevia.application.ui.mainmenu
 
         public virtual java.util.Iterator ports()
         {
-            java.util.Iterator iterator;
-            iterator = this.core.ports();
-            return iterator;
+            return this.core.ports();
         }
 
         public virtual Port port(string name)
@@ -354,9 +336,7 @@ namespace lornevia.application.ui.mainmenu
 
         public virtual bool containsPort(string role)
         {
-            bool flag;
-            flag = this.core.containsPort(role);
-            return flag;
+            return this.core.containsPort(role);
         }
 
         public virtual void clear()
@@ -379,9 +359,7 @@ namespace lornevia.application.ui.mainmenu
 
         public virtual lornevia.data.model.DataSet getModel()
         {
-            lornevia.data.model.DataSet dataSet;
-            dataSet = this.core.getModel();
-            return dataSet;
+            return this.core.getModel();
         }
 
         public virtual void setModel(lornevia.data.model.DataSet model)

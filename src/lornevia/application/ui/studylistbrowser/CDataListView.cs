@@ -465,9 +465,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public new virtual System.Object MemberwiseClone()
         {
-            object tempCloney;
-            tempCloney = base.MemberwiseClone();
-            return tempCloney;
+            return base.MemberwiseClone();
         }
 	}
 }

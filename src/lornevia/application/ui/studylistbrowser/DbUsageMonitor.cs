@@ -145,9 +145,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public new virtual System.Object MemberwiseClone()
         {
-            object tempCloney;
-            tempCloney = base.MemberwiseClone();
-            return tempCloney;
+            return base.MemberwiseClone();
         }
 
         public class DbUsageEvent : java.util.EventObject
@@ -168,9 +166,7 @@ namespace lornevia.application.ui.studylistbrowser
 
             public override System.Object MemberwiseClone()
             {
-                object tempCloney;
-                tempCloney = base.MemberwiseClone();
-                return tempCloney;
+                return base.MemberwiseClone();
             }
         }
 

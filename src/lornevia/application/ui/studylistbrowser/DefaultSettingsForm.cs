@@ -211,9 +211,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public new virtual System.Object MemberwiseClone()
         {
-            object tempCloney;
-            tempCloney = base.MemberwiseClone();
-            return tempCloney;
+            return base.MemberwiseClone();
         }
     }
 }

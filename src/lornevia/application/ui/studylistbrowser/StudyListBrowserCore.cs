@@ -215,10 +215,8 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private RecordInfo retrieveRecordInfo(lornevia.toolkit.database.Record imageRecord)
 		{
-			RecordInfo res;
 			string seriesUid = getSeriesUidFromImage(imageRecord);
-			res = retrieveRecordInfo(seriesUid);
-			return res;
+			return retrieveRecordInfo(seriesUid);
 		}
 
 	    /// <summary>

@@ -80,20 +80,16 @@ namespace lornevia.application.ui.thumbnailbar {
             public new System.Object MemberwiseClone() {
 				// The J# clone check runs before the shallow copy, so the declared
 				// CloneNotSupportedException surfaces here and not after a copy is made.
-				System.Object tempObject; 
 				com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-				tempObject = base.MemberwiseClone(); 
-				return tempObject;
+				return base.MemberwiseClone(); 
             } //MemberwiseClone
 
 
             [JavaFlags(4227073)]
             public override System.String ToString() {
-				System.String thisString;
 				// Uses the Java-style Object.toString of the J# runtime so the text matches what
 				// Java callers expect.
-				thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return thisString;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             } //ToString
         } //Ports
 
@@ -108,18 +104,14 @@ namespace lornevia.application.ui.thumbnailbar {
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             [JavaFlags(4227077)]
             public new System.Object MemberwiseClone() {
-				System.Object tempObject; 
 				com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-				tempObject = base.MemberwiseClone(); 
-				return tempObject;
+				return base.MemberwiseClone(); 
             } //MemberwiseClone
 
 
             [JavaFlags(4227073)]
             public override System.String ToString() {
-				System.String thisString;
-				thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return thisString;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             } //ToString
         } //Pins
 
@@ -209,18 +201,14 @@ namespace lornevia.application.ui.thumbnailbar {
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
                 public new System.Object MemberwiseClone() {
-					System.Object tempObject; 
 					com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-					tempObject = base.MemberwiseClone(); 
-					return tempObject;
+					return base.MemberwiseClone(); 
                 } //MemberwiseClone
 
 
                 [JavaFlags(4227073)]
                 public override System.String ToString() {
-					System.String thisString;
-					thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return thisString;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 } //ToString
             } //Output
 
@@ -234,18 +222,14 @@ namespace lornevia.application.ui.thumbnailbar {
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
                 public new System.Object MemberwiseClone() {
-					System.Object tempObject; 
 					com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-					tempObject = base.MemberwiseClone(); 
-					return tempObject;
+					return base.MemberwiseClone(); 
                 } //MemberwiseClone
 
 
                 [JavaFlags(4227073)]
                 public override System.String ToString() {
-					System.String thisString;
-					thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return thisString;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 } //ToString
             } //Output2Sop
 
@@ -264,18 +248,14 @@ namespace lornevia.application.ui.thumbnailbar {
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
                 public new System.Object MemberwiseClone() {
-					System.Object tempObject; 
 					com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-					tempObject = base.MemberwiseClone(); 
-					return tempObject;
+					return base.MemberwiseClone(); 
                 } //MemberwiseClone
 
 
                 [JavaFlags(4227073)]
                 public override System.String ToString() {
-					System.String thisString;
-					thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return thisString;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 } //ToString
             } //Display
 
@@ -304,18 +284,14 @@ namespace lornevia.application.ui.thumbnailbar {
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
                 public new System.Object MemberwiseClone() {
-					System.Object tempObject; 
 					com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-					tempObject = base.MemberwiseClone(); 
-					return tempObject;
+					return base.MemberwiseClone(); 
                 } //MemberwiseClone
 
 
                 [JavaFlags(4227073)]
                 public override System.String ToString() {
-					System.String thisString;
-					thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return thisString;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 } //ToString
             } //Thumbnail
 
@@ -337,18 +313,14 @@ namespace lornevia.application.ui.thumbnailbar {
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
                 public new System.Object MemberwiseClone() {
-					System.Object tempObject; 
 					com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-					tempObject = base.MemberwiseClone(); 
-					return tempObject;
+					return base.MemberwiseClone(); 
                 } //MemberwiseClone
 
 
                 [JavaFlags(4227073)]
                 public override System.String ToString() {
-					System.String thisString;
-					thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return thisString;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 } //ToString
             } //InitialPolicy
 
@@ -366,18 +338,14 @@ namespace lornevia.application.ui.thumbnailbar {
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
                 public new System.Object MemberwiseClone() {
-					System.Object tempObject; 
 					com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-					tempObject = base.MemberwiseClone(); 
-					return tempObject;
+					return base.MemberwiseClone(); 
                 } //MemberwiseClone
 
 
                 [JavaFlags(4227073)]
                 public override System.String ToString() {
-					System.String thisString;
-					thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return thisString;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 } //ToString
             } //GroupPolicy
 
@@ -396,18 +364,14 @@ namespace lornevia.application.ui.thumbnailbar {
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
                 public new System.Object MemberwiseClone() {
-					System.Object tempObject; 
 					com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-					tempObject = base.MemberwiseClone(); 
-					return tempObject;
+					return base.MemberwiseClone(); 
                 } //MemberwiseClone
 
 
                 [JavaFlags(4227073)]
                 public override System.String ToString() {
-					System.String thisString;
-					thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return thisString;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 } //ToString
             } //TitlePolicy
 
@@ -426,18 +390,14 @@ namespace lornevia.application.ui.thumbnailbar {
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
                 public new System.Object MemberwiseClone() {
-					System.Object tempObject; 
 					com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-					tempObject = base.MemberwiseClone(); 
-					return tempObject;
+					return base.MemberwiseClone(); 
                 } //MemberwiseClone
 
 
                 [JavaFlags(4227073)]
                 public override System.String ToString() {
-					System.String thisString;
-					thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return thisString;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 } //ToString
             } //TitleAlignment
 
@@ -457,36 +417,28 @@ namespace lornevia.application.ui.thumbnailbar {
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 [JavaFlags(4227077)]
                 public new System.Object MemberwiseClone() {
-					System.Object tempObject; 
 					com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-					tempObject = base.MemberwiseClone(); 
-					return tempObject;
+					return base.MemberwiseClone(); 
                 } //MemberwiseClone
 
 
                 [JavaFlags(4227073)]
                 public override System.String ToString() {
-					System.String thisString;
-					thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return thisString;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 } //ToString
             } //ClickPolicy
 
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             [JavaFlags(4227077)]
             public new System.Object MemberwiseClone() {
-				System.Object tempObject; 
 				com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-				tempObject = base.MemberwiseClone(); 
-				return tempObject;
+				return base.MemberwiseClone(); 
             } //MemberwiseClone
 
 
             [JavaFlags(4227073)]
             public override System.String ToString() {
-				System.String thisString;
-				thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return thisString;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             } //ToString
         } //Model
 
@@ -520,18 +472,14 @@ namespace lornevia.application.ui.thumbnailbar {
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             [JavaFlags(4227077)]
             public new System.Object MemberwiseClone() {
-				System.Object tempObject; 
 				com.ms.vjsharp.lang.ObjectImpl.clone(this); 
-				tempObject = base.MemberwiseClone(); 
-				return tempObject;
+				return base.MemberwiseClone(); 
             } //MemberwiseClone
 
 
             [JavaFlags(4227073)]
             public override System.String ToString() {
-				System.String thisString;
-				thisString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return thisString;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             } //ToString
         } //Infoset
 

@@ -2731,10 +2731,8 @@ namespace lornevia.application.ui.thumbnailbar
         {
 			return null;
 		}
-        string[] divisions;
 			gAtt = (StringAttribute)display.@get(ThumbnailBar.Model.Display.group);
-        divisions = (string[])((DataAttribute)gAtt).toArray(new string[0]);
-		return divisions;
+        return (string[])((DataAttribute)gAtt).toArray(new string[0]);
 	}
 
 	private string[] getDivisionAttributes()
@@ -2745,10 +2743,8 @@ namespace lornevia.application.ui.thumbnailbar
         {
 			return null;
 		}
-        string[] alignments;
         gAtt = (StringAttribute)display.@get(ThumbnailBar.Model.Display.division);
-        alignments = (string[])((DataAttribute)gAtt).toArray(new string[0]);
-		return alignments;
+        return (string[])((DataAttribute)gAtt).toArray(new string[0]);
 	}
 
 	private bool valid(string thumbnailPin)

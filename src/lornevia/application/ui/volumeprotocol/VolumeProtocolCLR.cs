@@ -432,9 +432,7 @@ namespace lornevia.application.ui.volumeprotocol
   {
    // The model port holds at most one pin, and with no pin connected the model is null.
    Port myPort = port(VolumeProtocolCLR.MODEL);
-   DataSet pinWire;
-   pinWire = myPort.count() > 0?(DataSet)myPort.pin(0).wire():null;
-   return pinWire;
+   return myPort.count() > 0?(DataSet)myPort.pin(0).wire():null;
   } // getModel
 
   /// <summary>

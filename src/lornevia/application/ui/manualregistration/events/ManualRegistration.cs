@@ -19,9 +19,7 @@ namespace lornevia.application.ui.manualregistration.events
         public override object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object obj;
-            obj = base.MemberwiseClone();
-            return obj;
+            return base.MemberwiseClone();
         }
     }
 }
@@ -72,9 +70,7 @@ namespace lornevia.application.ui.manualregistration
             [JavaFlags(25)]
             public static DataSet template()
             {
-                DataSet dataSet;
-                dataSet = (DataSet) mc.copy();
-                return dataSet;
+                return (DataSet) mc.copy();
             }
 
             public Model()
@@ -84,18 +80,14 @@ namespace lornevia.application.ui.manualregistration
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object obj;
-                obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             public static readonly int active;
@@ -108,9 +100,7 @@ namespace lornevia.application.ui.manualregistration
                 [JavaFlags(8)]
                 public static java.lang.Class klass()
                 {
-                    java.lang.Class klass;
-                    klass = java.lang.Class.FromType(typeof(Infoset));
-                    return klass;
+                    return java.lang.Class.FromType(typeof(Infoset));
                 }
 
                 [JavaFlags(8)]
@@ -124,9 +114,7 @@ namespace lornevia.application.ui.manualregistration
                 /// </summary>
                 public static int tag(string name)
                 {
-                    int tag;
-                    tag = instance.getAttributeDefinition(name).getTag();
-                    return tag;
+                    return instance.getAttributeDefinition(name).getTag();
                 }
 
                 public Infoset()
@@ -136,18 +124,14 @@ namespace lornevia.application.ui.manualregistration
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string str;
-                    str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                    return str;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
 
                 [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 public object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                    object obj;
-                    obj = base.MemberwiseClone();
-                    return obj;
+                    return base.MemberwiseClone();
                 }
 
                 public static readonly lornevia.data.model.Infoset instance;
