@@ -73,13 +73,13 @@ namespace lornevia.application.ui.mainmenu
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
         }
@@ -105,13 +105,13 @@ namespace lornevia.application.ui.mainmenu
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
         }
@@ -143,13 +143,13 @@ namespace lornevia.application.ui.mainmenu
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
         }
@@ -180,13 +180,13 @@ namespace lornevia.application.ui.mainmenu
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
         }

@@ -33,7 +33,7 @@ namespace lornevia.application.ui.patientinformation
             // The class name and resource base name are set before InitializeComponent and
             // initializeListViewItems. getStringResource passes both to the locale manager, so
             // every row label looked up during construction depends on them already being set.
-            klass = com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object)this);
+            klass = com.ms.vjsharp.lang.ObjectImpl.getClass(this);
             // The resource bundle name is the runtime class name with "Resource" appended, for
             // example "...PatientInformationDialogCLR" becomes
             // "...PatientInformationDialogCLRResource".
@@ -451,7 +451,7 @@ namespace lornevia.application.ui.patientinformation
         {
             // The J# runtime clone call runs before the shallow copy. The copy returned is from
             // base.MemberwiseClone and shares this instance's controls and core.
-            com.ms.vjsharp.lang.ObjectImpl.clone((System.Object)this);
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
         #region Variables

@@ -102,7 +102,7 @@ namespace lornevia.application.ui.splashscreen
                 public object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                	return (object)base.MemberwiseClone();
+                	return base.MemberwiseClone();
                 }
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -135,7 +135,7 @@ namespace lornevia.application.ui.splashscreen
                 public object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                	return (object)base.MemberwiseClone();
+                	return base.MemberwiseClone();
                 }
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -164,7 +164,7 @@ namespace lornevia.application.ui.splashscreen
                 public object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                	return (object)base.MemberwiseClone();
+                	return base.MemberwiseClone();
                 }
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -185,7 +185,7 @@ namespace lornevia.application.ui.splashscreen
             public object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	return (object)base.MemberwiseClone();
+            	return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -243,7 +243,7 @@ namespace lornevia.application.ui.splashscreen
             public object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	return (object)base.MemberwiseClone();
+            	return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]

@@ -59,7 +59,7 @@ namespace lornevia.application.ui.splashscreen
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	return (object)base.MemberwiseClone();
+            	return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -103,7 +103,7 @@ namespace lornevia.application.ui.splashscreen
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	return (object)base.MemberwiseClone();
+            	return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -147,7 +147,7 @@ namespace lornevia.application.ui.splashscreen
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            	return (object)base.MemberwiseClone();
+            	return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -449,7 +449,7 @@ namespace lornevia.application.ui.splashscreen
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-        	return (object)base.MemberwiseClone();
+        	return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]

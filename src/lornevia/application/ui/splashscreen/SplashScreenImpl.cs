@@ -44,7 +44,7 @@ namespace lornevia.application.ui.splashscreen
         {
             SplashScreenImpl splashScreenImpl = this;
             this.image = (string)null;
-            this.klass = ObjectImpl.getClass((object)this);
+            this.klass = ObjectImpl.getClass(this);
             this.fileBase = "lornevia.application.ui.splashscreen.SplashScreenResource";
             this.InitializeComponent();
             string str = this.getString("model", (string)null);
@@ -491,7 +491,7 @@ namespace lornevia.application.ui.splashscreen
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone()
         {
-            ObjectImpl.clone((object)this);
+            ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
 
@@ -539,14 +539,14 @@ namespace lornevia.application.ui.splashscreen
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual object MemberwiseClone()
             {
-                ObjectImpl.clone((object)this);
+                ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                return ObjectImpl.jloToString((object)this);
+                return ObjectImpl.jloToString(this);
             }
         }
     }

@@ -58,14 +58,14 @@ namespace lornevia.application.ui.splashscreen
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone()
         {
-            ObjectImpl.clone((object)this);
+            ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
 
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            return ObjectImpl.jloToString((object)this);
+            return ObjectImpl.jloToString(this);
         }
 
         [JavaFlags(32)]
@@ -98,7 +98,7 @@ namespace lornevia.application.ui.splashscreen
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public override object MemberwiseClone()
             {
-                ObjectImpl.clone((object)this);
+                ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
         }

@@ -33,14 +33,14 @@ namespace lornevia.application.ui.spy
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public object MemberwiseClone()
             {
-               ObjectImpl.clone((object)this);
+               ObjectImpl.clone(this);
                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                return ObjectImpl.jloToString((object)this);
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -87,14 +87,14 @@ namespace lornevia.application.ui.spy
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public object MemberwiseClone()
             {
-                ObjectImpl.clone((object)this);
+                ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                return ObjectImpl.jloToString((object)this);
+                return ObjectImpl.jloToString(this);
             }
 
             /// <summary>
@@ -117,14 +117,14 @@ namespace lornevia.application.ui.spy
                 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                 public object MemberwiseClone()
                 {
-                   ObjectImpl.clone((object)this);
+                   ObjectImpl.clone(this);
                    return base.MemberwiseClone();
                 }
 
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    return ObjectImpl.jloToString((object)this);
+                    return ObjectImpl.jloToString(this);
                 }
 
                 /// <summary>
@@ -145,14 +145,14 @@ namespace lornevia.application.ui.spy
                     [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
                     public object MemberwiseClone()
                     {
-                       ObjectImpl.clone((object)this);
+                       ObjectImpl.clone(this);
                        return base.MemberwiseClone();
                     }
 
                     [JavaFlags(4227073)]
                     public override string ToString()
                     {
-                        return ObjectImpl.jloToString((object)this);
+                        return ObjectImpl.jloToString(this);
                     }
                 }
             }
@@ -186,14 +186,14 @@ namespace lornevia.application.ui.spy
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public object MemberwiseClone()
             {
-               ObjectImpl.clone((object)this);
+               ObjectImpl.clone(this);
                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                return ObjectImpl.jloToString((object)this);
+                return ObjectImpl.jloToString(this);
             }
         }
     }

@@ -124,7 +124,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public new virtual System.Object MemberwiseClone()
 		{
 			global::com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			return (System.Object)base.MemberwiseClone();
+			return base.MemberwiseClone();
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace lornevia.application.ui.mainmenu.events
 		public override object MemberwiseClone()
 		{
 			// The J# clone check runs before the shallow copy.
-			com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
+			com.ms.vjsharp.lang.ObjectImpl.clone(this);
 			object newone = base.MemberwiseClone();
 			return (newone);
 		} /*MemberwiseClone*/

@@ -19,7 +19,7 @@ namespace lornevia.application.ui.spy.events
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public override object MemberwiseClone()
         {
-            ObjectImpl.clone((object)this);
+            ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
     }
