@@ -341,7 +341,7 @@ namespace lornevia.application.ui.studylistbrowser
 				lornevia.toolkit.database.Schema.Table patientTable = this.connection.schema.table("Patient");
 				// Copies the first value of pidAttr into a patient-table attribute so the patient
 				// select can match on it.
-				lornevia.data.model.IntAttribute patIdAttr = new lornevia.data.model.IntAttribute(lornevia.core.ContextBroker.infospace().getAttributeDefinition(1114128));
+				lornevia.data.model.IntAttribute patIdAttr = new lornevia.data.model.IntAttribute(lornevia.core.ContextBroker.infospace().getAttributeDefinition(PATIENT_PID));
 				patIdAttr.set(0,pidAttr.get(0));
 				lornevia.toolkit.database.SelectCommand selPatient = new lornevia.toolkit.database.SelectCommand(patientTable);
 				lornevia.toolkit.database.SelectCommand.Result patientResult = selPatient.select(patIdAttr);
