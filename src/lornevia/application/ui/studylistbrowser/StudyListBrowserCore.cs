@@ -870,11 +870,11 @@ namespace lornevia.application.ui.studylistbrowser
 			private lornevia.toolkit.database.Record dbRecord;
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public DbsEvent(StudyListBrowserCore outer, lornevia.toolkit.database.Record record, string studyUid, string seriesUid)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -907,11 +907,11 @@ namespace lornevia.application.ui.studylistbrowser
 			public string seriesUid;
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public RecordInfo(StudyListBrowserCore outer, string studyUid, string seriesUid)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -932,11 +932,11 @@ namespace lornevia.application.ui.studylistbrowser
 			private bool skipEmptyPatient;
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public FileDataSourceLoader(StudyListBrowserCore outer, java.util.List files)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -961,7 +961,7 @@ namespace lornevia.application.ui.studylistbrowser
 					java.util.List f = files;
 					string[] fileNames = (string[]) f.toArray(new string[files.size()]);
 					// Replaces the browser's current navigator with one over the selected files.
-					stylelistbrowsercore.dsNavigator = new lornevia.data.dicom.DcmNavigator(cluster, this, fileNames);
+					owner.dsNavigator = new lornevia.data.dicom.DcmNavigator(cluster, this, fileNames);
 				}
 				catch (java.io.IOException e)
 				{
@@ -992,7 +992,7 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 				else
 				{
-					return stylelistbrowsercore.errorHandler.handle(e);
+					return owner.errorHandler.handle(e);
 				}
 			}
 			
@@ -1024,7 +1024,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 				if (sopInstanceUID.Length == 0)
 				{
-					stylelistbrowsercore.logger.warning("StudyListBrowserCore: sopInstanceUID is missing or empty. Ignoring data.");
+					owner.logger.warning("StudyListBrowserCore: sopInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				
@@ -1035,7 +1035,7 @@ namespace lornevia.application.ui.studylistbrowser
 				
 				if (seriesInstanceUID.Length == 0)
 				{
-					stylelistbrowsercore.logger.warning("StudyListBrowserCore: seriesInstanceUID is missing or empty. Ignoring data.");
+					owner.logger.warning("StudyListBrowserCore: seriesInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 
@@ -1044,7 +1044,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 				if (studyInstanceUID.Length == 0)
 				{
-					stylelistbrowsercore.logger.warning("StudyListBrowserCore: studyInstanceUID is missing or empty. Ignoring data.");
+					owner.logger.warning("StudyListBrowserCore: studyInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				
@@ -1054,14 +1054,14 @@ namespace lornevia.application.ui.studylistbrowser
 
 				if (patientName.Length == 0 && patientMrn.Length == 0)
 				{
-					stylelistbrowsercore.logger.warning("StudyListBrowserCore: patientName and patientId are missing or empty. Ignoring data.");
+					owner.logger.warning("StudyListBrowserCore: patientName and patientId are missing or empty. Ignoring data.");
 					return false;
 				}
 				if (this.skipEmptyPatient == true)
 				{
 					if (patientName.Length == 0 || patientMrn.Length == 0)
 					{
-						stylelistbrowsercore.logger.warning("StudyListBrowserCore: patientName or patientId are missing or empty. Ignoring data.");
+						owner.logger.warning("StudyListBrowserCore: patientName or patientId are missing or empty. Ignoring data.");
 						return false;
 					}
 				}
@@ -1378,11 +1378,11 @@ namespace lornevia.application.ui.studylistbrowser
 			private lornevia.toolkit.database.Record imageRecord;
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public ImageRetrieveListener(StudyListBrowserCore outer, lornevia.toolkit.database.Record imageRecord)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1405,7 +1405,7 @@ namespace lornevia.application.ui.studylistbrowser
 					
 					if (seriesUID != null)
 					{
-						stylelistbrowsercore.dbUpdateCache.onNewImageAdded(imageRecord, seriesUID);
+						owner.dbUpdateCache.onNewImageAdded(imageRecord, seriesUID);
 					}
 				}
 			}
@@ -1414,7 +1414,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public class ModelPortSink:lornevia.core.Portal.Listener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// The model is completed against the template before the sentry sees it. The loader
@@ -1431,13 +1431,13 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 				studyListModel.complete(StudyListBrowser.Model.template()); // assure authoritative
 				
-				stylelistbrowsercore.model.setDataSet(studyListModel);
+				owner.model.setDataSet(studyListModel);
 				// "LOCAL" is the data source passed when the model has none set.
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.NewModel, studyListModel.getStringAt(StudyListBrowser.Model.currentDataSource, 0, "LOCAL"));
+				owner.refresh(StudyListBrowserCore.Change.NewModel, studyListModel.getStringAt(StudyListBrowser.Model.currentDataSource, 0, "LOCAL"));
 				
-				stylelistbrowsercore.useCdmLoader = lornevia.util.Preference.getBoolean(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseCDMLoader", false);
-				stylelistbrowsercore.useNavLoader = lornevia.util.Preference.getBoolean(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseNavLoader", false);
-				stylelistbrowsercore.updateOutputMode();
+				owner.useCdmLoader = lornevia.util.Preference.getBoolean(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseCDMLoader", false);
+				owner.useNavLoader = lornevia.util.Preference.getBoolean(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseNavLoader", false);
+				owner.updateOutputMode();
 			}
 			
 			/// <summary>
@@ -1446,15 +1446,15 @@ namespace lornevia.application.ui.studylistbrowser
 			/// </summary>
 			virtual public void  disconnected(lornevia.core.Pin pin)
 			{
-				lornevia.util.Platform.setSystemProperty(lornevia.util.Preference.path(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseCDMLoader"), (stylelistbrowsercore.useCdmLoader == true?"true":"false"));
-				lornevia.util.Platform.setSystemProperty(lornevia.util.Preference.path(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseNavLoader"), (stylelistbrowsercore.useNavLoader == true?"true":"false"));
-				stylelistbrowsercore.model.setDataSet(null);
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.NewModel);
+				lornevia.util.Platform.setSystemProperty(lornevia.util.Preference.path(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseCDMLoader"), (owner.useCdmLoader == true?"true":"false"));
+				lornevia.util.Platform.setSystemProperty(lornevia.util.Preference.path(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseNavLoader"), (owner.useNavLoader == true?"true":"false"));
+				owner.model.setDataSet(null);
+				owner.refresh(StudyListBrowserCore.Change.NewModel);
 			}
 			
 			public ModelPortSink(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1467,7 +1467,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public class ModelQualifier:lornevia.data.model.DataDomainSentry.Qualifier
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// Always true: every candidate data set belongs to the domain.
@@ -1479,7 +1479,7 @@ namespace lornevia.application.ui.studylistbrowser
 			
 			public ModelQualifier(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1490,7 +1490,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public class ModelSink:lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// An output mode change does not end the loop, so a later tag in the same event is
@@ -1506,31 +1506,31 @@ namespace lornevia.application.ui.studylistbrowser
 						lornevia.data.model.DataSet source2 = ((lornevia.data.model.DataSentry) source).getDataSet();
 						if (asc.tag() == StudyListBrowser.Model.outputMode)
 						{
-							stylelistbrowsercore.updateOutputMode();
+							owner.updateOutputMode();
 						}
 						else if (asc.tag() == StudyListBrowser.Model.LoadButton.loadButtonName || asc.tag() == StudyListBrowser.Model.loadButtonSet)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.LoadButtons);
+							owner.refresh(StudyListBrowserCore.Change.LoadButtons);
 							break;
 						}
 						else if (asc.tag() == StudyListBrowser.Model.enableArchive)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.ArchiveButton);
+							owner.refresh(StudyListBrowserCore.Change.ArchiveButton);
 							break;
 						}
 						else if (asc.tag() == StudyListBrowser.Model.archiveCompleted)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.ArchiveCompleted, source2.getStringAt(StudyListBrowser.Model.archiveCompleted, 0, ""));
+							owner.refresh(StudyListBrowserCore.Change.ArchiveCompleted, source2.getStringAt(StudyListBrowser.Model.archiveCompleted, 0, ""));
 							break;
 						}
 						else if (asc.tag() == StudyListBrowser.Model.currentDataSource)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.DataSource, source2.getStringAt(StudyListBrowser.Model.currentDataSource, 0, "LOCAL"));
+							owner.refresh(StudyListBrowserCore.Change.DataSource, source2.getStringAt(StudyListBrowser.Model.currentDataSource, 0, "LOCAL"));
 							break;
 						}
 						else if (asc.tag() == StudyListBrowser.Model.reviewStatus)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.DataSource, source2.getStringAt(StudyListBrowser.Model.reviewStatus, 0, "LOCAL"));
+							owner.refresh(StudyListBrowserCore.Change.DataSource, source2.getStringAt(StudyListBrowser.Model.reviewStatus, 0, "LOCAL"));
 							break;
 						}
 					}
@@ -1540,7 +1540,7 @@ namespace lornevia.application.ui.studylistbrowser
 			public ModelSink(StudyListBrowserCore outer)
 			{
 				
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1553,22 +1553,22 @@ namespace lornevia.application.ui.studylistbrowser
 		public class MenuPortListener:lornevia.core.Portal.Listener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			virtual public void  connected(lornevia.core.Pin pin)
 			{
 				
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.NewMenu, pin.wire());
+				owner.refresh(StudyListBrowserCore.Change.NewMenu, pin.wire());
 			}
 			
 			virtual public void  disconnected(lornevia.core.Pin pin)
 			{
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.NewMenu);
+				owner.refresh(StudyListBrowserCore.Change.NewMenu);
 			}
 			
 			public MenuPortListener(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1579,21 +1579,21 @@ namespace lornevia.application.ui.studylistbrowser
 		public class PersistencePortSink:lornevia.core.Portal.Listener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			virtual public void  connected(lornevia.core.Pin pin)
 			{
-				stylelistbrowsercore.logger.debug("Persistence connected on pin [" + pin.name() + "].");
+				owner.logger.debug("Persistence connected on pin [" + pin.name() + "].");
 			}
 			
 			virtual public void  disconnected(lornevia.core.Pin pin)
 			{
-				stylelistbrowsercore.logger.debug("Persistence disconnected from pin [" + pin.name() + "].");
+				owner.logger.debug("Persistence disconnected from pin [" + pin.name() + "].");
 			}
 			
 			public PersistencePortSink(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1606,7 +1606,7 @@ namespace lornevia.application.ui.studylistbrowser
 		{
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// Blocks in sync while the values are retrieved. Returning false leaves the job
@@ -1622,7 +1622,7 @@ namespace lornevia.application.ui.studylistbrowser
 				retrieveCmd.add(266544);
 				
 				lornevia.toolkit.database.RetrieveCommand.Result seriesResult = retrieveCmd.retrieve(imageRecord);
-				stylelistbrowsercore.sync(seriesResult);
+				owner.sync(seriesResult);
 				
 				if (seriesResult.values().size() != 0)
 				{
@@ -1640,29 +1640,29 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 				
 				// A DbsEvent is raised only when both the study and the series UID are known.
-				RecordInfo ri = stylelistbrowsercore.retrieveRecordInfo(imageRecord);
+				RecordInfo ri = owner.retrieveRecordInfo(imageRecord);
 				if (ri != null && ri.seriesUid != null && ri.studyUid != null)
 				{
-					DbsEvent e = new DbsEvent(stylelistbrowsercore, imageRecord, ri.studyUid, ri.seriesUid);
-					stylelistbrowsercore.refresh(StudyListBrowserCore.Change.DbsImageAdded, e);
+					DbsEvent e = new DbsEvent(owner, imageRecord, ri.studyUid, ri.seriesUid);
+					owner.refresh(StudyListBrowserCore.Change.DbsImageAdded, e);
 					return true;
 				}
 				else
 				{
-					stylelistbrowsercore.logger.error("processNewImage( ): failed to retrieve info");
+					owner.logger.error("processNewImage( ): failed to retrieve info");
 					return false;
 				}
 			}
 			
 			public virtual bool processDeletedImage(string recordHandle)
 			{
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.DbsImageRemoved, recordHandle);
+				owner.refresh(StudyListBrowserCore.Change.DbsImageRemoved, recordHandle);
 				return true;
 			}
 
 			public DbsUpdateWorker(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1674,21 +1674,21 @@ namespace lornevia.application.ui.studylistbrowser
 		{
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// Logs the error and always returns false, so the error is not absorbed.
 			/// </summary>
 			public virtual bool handle(java.lang.Exception e)
 			{
-				stylelistbrowsercore.logger.error("Exception = " + e.getMessage());
+				owner.logger.error("Exception = " + e.getMessage());
 				e.printStackTrace();
 				return false;
 			}
 			
 			public NavigatorErrorHandler(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1701,7 +1701,7 @@ namespace lornevia.application.ui.studylistbrowser
 		{
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			virtual public void  resolve(lornevia.data.DataCluster cluster, lornevia.data.model.DataNode node)
 			{
@@ -1710,7 +1710,7 @@ namespace lornevia.application.ui.studylistbrowser
 			
 			public CdmNodeResolver(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1722,7 +1722,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public class ImageResultObserver:lornevia.toolkit.database.SelectCommand.Observer
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// Added and changed rows both go through the async series lookup; removals reach the
@@ -1730,22 +1730,22 @@ namespace lornevia.application.ui.studylistbrowser
 			/// </summary>
 			public virtual void  added(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  changed(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  removed(int recordHandle)
 			{
-				stylelistbrowsercore.dbUpdateCache.onImageDeleted(recordHandle);
+				owner.dbUpdateCache.onImageDeleted(recordHandle);
 			}
 			
 			public ImageResultObserver(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1756,25 +1756,25 @@ namespace lornevia.application.ui.studylistbrowser
 		public class GspsResultObserver:lornevia.toolkit.database.SelectCommand.Observer
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			public virtual void  added(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  changed(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  removed(int recordHandle)
 			{
-				stylelistbrowsercore.dbUpdateCache.onImageDeleted(recordHandle);
+				owner.dbUpdateCache.onImageDeleted(recordHandle);
 			}
 			
 			public GspsResultObserver(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
@@ -1785,26 +1785,26 @@ namespace lornevia.application.ui.studylistbrowser
 		public class StructReportResultObserver:lornevia.toolkit.database.SelectCommand.Observer
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public virtual void  added(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  changed(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  removed(int recordHandle)
 			{
-				stylelistbrowsercore.dbUpdateCache.onImageDeleted(recordHandle);
+				owner.dbUpdateCache.onImageDeleted(recordHandle);
 			}
 			
 			public StructReportResultObserver(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
 					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
