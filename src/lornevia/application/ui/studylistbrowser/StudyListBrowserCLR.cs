@@ -648,7 +648,7 @@ namespace lornevia.application.ui.studylistbrowser
         public class StudyListBrowserCoreImpl : StudyListBrowserCore
         {
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-            private StudyListBrowserCLR vc;
+            private StudyListBrowserCLR owner;
 
             /// <summary>
             /// Changes without extra information are forwarded with null event info, which the
@@ -656,19 +656,19 @@ namespace lornevia.application.ui.studylistbrowser
             /// </summary>
             public override void refresh(StudyListBrowserCore.Change content)
             {
-                vc.handleStudyListEvent(content, null);
+                owner.handleStudyListEvent(content, null);
             }
 
             public override void refresh(StudyListBrowserCore.Change content, Object eventInfo)
             {
-                vc.handleStudyListEvent(content, eventInfo);
+                owner.handleStudyListEvent(content, eventInfo);
             }
 
             public StudyListBrowserCoreImpl(StudyListBrowserCLR owner)
             {
                 // The owner receives every refresh; it must be set before the core raises any
                 // change.
-                vc = owner;
+                this.owner = owner;
             }
         }
 
