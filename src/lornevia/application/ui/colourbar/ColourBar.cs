@@ -159,7 +159,7 @@ namespace lornevia.application.ui.colourbar
 			}
 			// Written after any turn so the displayed area holds the current longest side, e.g. a
 			// 40 by 300 cell gives 300.
-			area.setAt(7340291, 0, max);
+			area.setAt(lornevia.data.dicom.Dicom.presentationPixelMagnificationRatio, 0, max);
 		}
 		
 		//-------------------------------------------------

@@ -236,7 +236,7 @@ namespace lornevia.application.ui.dicomcontrols
 			int returnValue = -1;
 
 			// create a seriesUID attribute to query with
-			StringAttribute seriesUidAttr = new StringAttribute(ContextBroker.infospace().getAttributeDefinition(2097166));
+			StringAttribute seriesUidAttr = new StringAttribute(ContextBroker.infospace().getAttributeDefinition(Dicom.seriesInstanceUid));
 			seriesUidAttr.set(0, seriesUid);
 
 			// perform a blocking call to determine the numbers of images in this SeriesUID

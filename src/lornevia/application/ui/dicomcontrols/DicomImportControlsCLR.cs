@@ -1970,29 +1970,29 @@ namespace lornevia.application.ui.dicomcontrols {
 				}
 				// Each level up to the patient must carry a non-empty UID, otherwise the node is
 				// rejected with a warning.
-				string sopInstUid = ((DataSet)data).getStringAt(524312, 0, "");
+				string sopInstUid = ((DataSet)data).getStringAt(Dicom.sopInstanceUid, 0, "");
 				if (sopInstUid.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: sopInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				DataNode series = data.getParent();
-				string serInstUid = ((DataSet)series).getStringAt(2097166, 0, "");
+				string serInstUid = ((DataSet)series).getStringAt(Dicom.seriesInstanceUid, 0, "");
 				if (serInstUid.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: seriesInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				DataNode study = series.getParent();
-				string studyInstUid = ((DataSet)study).getStringAt(2097165, 0, "");
+				string studyInstUid = ((DataSet)study).getStringAt(Dicom.studyInstanceUid, 0, "");
 				if (studyInstUid.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: studyInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				DataNode patient = study.getParent();
-				string patientNm = ((DataSet)patient).getStringAt(1048592, 0, "").Trim();
-				string patId = ((DataSet)patient).getStringAt(1048608, 0, "").Trim();
+				string patientNm = ((DataSet)patient).getStringAt(Dicom.patientName, 0, "").Trim();
+				string patId = ((DataSet)patient).getStringAt(Dicom.patientId, 0, "").Trim();
 				// Name and ID both empty are always rejected. With skipEmptyPatient, the
 				// preference default, either one empty is enough to reject.
 				if (patientNm.Length == 0 && patId.Length == 0)

@@ -279,7 +279,7 @@ namespace lornevia.application.ui.dicomcontrols {
         for (int i = 0; i < navArray.Length && !cancelled; i++) {
             // A dataset without the count attribute contributes -1, which lowers the expected
             // total used for progress.
-            int instanceCount = ((lornevia.data.model.DataSet) (object) navArray[i].dataEntity()).getIntAt(2101769, 0, -1);
+            int instanceCount = ((lornevia.data.model.DataSet) (object) navArray[i].dataEntity()).getIntAt(lornevia.data.dicom.Dicom.numberOfSeriesRelatedInstances, 0, -1);
             totalNetItems += instanceCount;
         }
         for (int i = 0; i < navArray.Length && !cancelled; i++) {
@@ -562,8 +562,8 @@ namespace lornevia.application.ui.dicomcontrols {
             while (iterator.hasNext()) {
                 lornevia.data.model.DataNavigator instanceNav = (lornevia.data.model.DataNavigator) (object) iterator.next();
                 lornevia.data.model.DataNode node = (lornevia.data.model.DataNode) (object) instanceNav.dataEntity();
-                if (((lornevia.data.model.DataSet) node).contains(267520)) {
-                    lornevia.data.model.DataAttribute fileId = ((lornevia.data.model.DataSet) node).get(267520);
+                if (((lornevia.data.model.DataSet) node).contains(lornevia.data.dicom.Dicom.referencedFileId)) {
+                    lornevia.data.model.DataAttribute fileId = ((lornevia.data.model.DataSet) node).get(lornevia.data.dicom.Dicom.referencedFileId);
                     string path = basePath;
                     for (int i = 0; i < fileId.size(); i++) {
                         path = new java.lang.StringBuffer().append(path).append(java.io.File.separator).append((object) fileId.getAt(i)).ToString();

@@ -453,7 +453,7 @@ namespace lornevia.application.ui.hotspot
             {
                 // The series UID comes only from the first participant's source view, at image
                 // index 0, so that participant defines which series the hot spots belong to.
-                this.seriesInstanceUID = ((DataSet) DataModelUtil.getSeriesFromImage(((Participant) participants.get(0)).getSourceDataView().image((new DataPoint(0))))).getStringAt(2097166,0,(string) null);
+                this.seriesInstanceUID = ((DataSet) DataModelUtil.getSeriesFromImage(((Participant) participants.get(0)).getSourceDataView().image((new DataPoint(0))))).getStringAt(Dicom.seriesInstanceUid,0,(string) null);
             } 
 
             if (this.seriesInstanceUID != null && !Object.Equals(this.seriesInstanceUID,oldSeriesUID)) 

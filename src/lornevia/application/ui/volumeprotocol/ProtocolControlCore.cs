@@ -431,13 +431,13 @@ namespace lornevia.application.ui.volumeprotocol {
                     // sopRef is known to be non-null here, so Equals is called on it and a missing
                     // overlay reference just fails to match.
                     if(sopRef.Equals(overSop)) {
-                        lornevia.data.model.DataSet presentStateSrc=((lornevia.data.model.DataSet)source.presentation(point1)).getDataSetAt(7340122, 0, null);
-                        lornevia.data.model.DataSet presentStateOverlay=((lornevia.data.model.DataSet)overlay.presentation(point2)).getDataSetAt(7340122, 0, null);
+                        lornevia.data.model.DataSet presentStateSrc=((lornevia.data.model.DataSet)source.presentation(point1)).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, null);
+                        lornevia.data.model.DataSet presentStateOverlay=((lornevia.data.model.DataSet)overlay.presentation(point2)).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, null);
                         // The comparison is by reference. The overlay is rewritten only when it
                         // does not already point at the very same data set, which avoids a set
                         // that would raise a further change event.
                         if(presentStateSrc!=presentStateOverlay) {
-                            ((lornevia.data.model.DataSet)overlay.presentation(point2)).setAt(7340122, 0, presentStateSrc);
+                            ((lornevia.data.model.DataSet)overlay.presentation(point2)).setAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, presentStateSrc);
                         }
                         lornevia.data.model.DataSet spatialTransformSrc=((lornevia.data.model.DataSet)source.presentation(point1)).getDataSetAt(536940650, 0, null);
                         // When the source has no spatial transform, a default one is created and
@@ -445,8 +445,8 @@ namespace lornevia.application.ui.volumeprotocol {
                         // and the reference test below holds on later passes.
                         if(spatialTransformSrc==null) {
                             spatialTransformSrc=lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.SpatialTransformation);
-                            spatialTransformSrc.setAt(7340097, 0, "N");
-                            spatialTransformSrc.setAt(7340098, 0, 0);
+                            spatialTransformSrc.setAt(lornevia.data.dicom.Dicom.imageHorizontalFlip, 0, "N");
+                            spatialTransformSrc.setAt(lornevia.data.dicom.Dicom.imageRotation, 0, 0);
                             ((lornevia.data.model.DataSet)source.presentation(point1)).setAt(536940650, 0, spatialTransformSrc);
                         }
                         lornevia.data.model.DataSet spatialTransformOverlay=((lornevia.data.model.DataSet)overlay.presentation(point2)).getDataSetAt(536940650, 0, null);
