@@ -410,7 +410,7 @@ namespace lornevia.application.ui.studylistbrowser
             m_ListView.Activation = System.Windows.Forms.ItemActivation.OneClick;
             m_ListView.Alignment = System.Windows.Forms.ListViewAlignment.Top;
             m_ListView.AllowColumnReorder = true;
-            m_ListView.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left));
+            m_ListView.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
             m_ListView.AutoArrange = false;
             m_ListView.BackColor = System.Drawing.Color.White;
             m_ListView.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
@@ -423,7 +423,7 @@ namespace lornevia.application.ui.studylistbrowser
             // 
             // m_ListView
             // 
-            m_ListView.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, ((System.Byte)(0)));
+            m_ListView.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 0);
             m_ListView.FullRowSelect = true;
             m_ListView.GridLines = true;
             m_ListView.HideSelection = false;

@@ -67,13 +67,13 @@ namespace lornevia.application.ui.studylistbrowser {
             System.DateTime dtX = System.DateTime.Today;
             try 
             {
-              dtX = System.DateTime.ParseExact(sX, formats, (IFormatProvider)null, System.Globalization.DateTimeStyles.AllowWhiteSpaces);
+              dtX = System.DateTime.ParseExact(sX, formats, null, System.Globalization.DateTimeStyles.AllowWhiteSpaces);
             }
             catch (Exception x)
             {
                 try
                 {
-                    System.DateTime.ParseExact(sY, formats, (IFormatProvider)null, System.Globalization.DateTimeStyles.AllowWhiteSpaces);
+                    System.DateTime.ParseExact(sY, formats, null, System.Globalization.DateTimeStyles.AllowWhiteSpaces);
                 }
                 catch (Exception y)
                 {
@@ -85,7 +85,7 @@ namespace lornevia.application.ui.studylistbrowser {
             System.DateTime dtY = System.DateTime.Today;
             try 
             {
-                dtY = System.DateTime.ParseExact(sY, formats, (IFormatProvider)null, System.Globalization.DateTimeStyles.AllowWhiteSpaces);
+                dtY = System.DateTime.ParseExact(sY, formats, null, System.Globalization.DateTimeStyles.AllowWhiteSpaces);
             } 
             catch (Exception x)
             {

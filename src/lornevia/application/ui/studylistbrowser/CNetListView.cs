@@ -96,7 +96,7 @@ namespace lornevia.application.ui.studylistbrowser
 
     		m_WebdingsFont = new Font(getStringResource("WebdingsFontFamily"), 12f);
     		m_WingdingsFont = new Font(getStringResource("WebdingsFontFamily"), 12f);
-    		m_RegularFont = new Font(getStringResource("MicrosoftSansSerifFontFamily"), 9.75f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+    		m_RegularFont = new Font(getStringResource("MicrosoftSansSerifFontFamily"), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 0);
     		m_FontForHighPriorityItems = new Font(m_RegularFont, FontStyle.Bold);
     		m_FontForInnerItems = new Font(m_RegularFont, FontStyle.Italic);
     		multiselect = lornevia.util.Preference.getBoolean(klass, "multiselect", true);
@@ -667,13 +667,13 @@ namespace lornevia.application.ui.studylistbrowser
     	public virtual void FontChangedOnDemand()
     	{
     
-    		this.Font = new Font(getStringResource("MicrosoftSansSerifFontFamily"), 9.75f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+    		this.Font = new Font(getStringResource("MicrosoftSansSerifFontFamily"), 9.75f, FontStyle.Regular, GraphicsUnit.Point, 0);
     		// Each old font is disposed before it is replaced; m_RegularFont gets a clone so it
     		// does not share the control's Font.
     		m_FontForHighPriorityItems.Dispose();
-    		m_FontForHighPriorityItems = new Font(getStringResource("MicrosoftSansSerifFontFamily"), 8.25f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+    		m_FontForHighPriorityItems = new Font(getStringResource("MicrosoftSansSerifFontFamily"), 8.25f, FontStyle.Bold, GraphicsUnit.Point, 0);
     		m_FontForInnerItems.Dispose();
-    		m_FontForInnerItems = new Font(getStringResource("MicrosoftSansSerifFontFamily"), 8.25f, FontStyle.Italic, GraphicsUnit.Point, ((byte)(0)));
+    		m_FontForInnerItems = new Font(getStringResource("MicrosoftSansSerifFontFamily"), 8.25f, FontStyle.Italic, GraphicsUnit.Point, 0);
     		m_RegularFont.Dispose();
     		m_RegularFont = (Font)this.Font.Clone();
     
@@ -792,7 +792,7 @@ namespace lornevia.application.ui.studylistbrowser
    				{
    					for (int j = 0; j < childMenu.MenuItems.Count; j++)
    					{
-   						MenuItem subItem = (MenuItem)childMenu.MenuItems[j];
+   						MenuItem subItem = childMenu.MenuItems[j];
    						subItem.Click += new System.EventHandler(this.ContextMenuItem_Click);
    					}
    				}

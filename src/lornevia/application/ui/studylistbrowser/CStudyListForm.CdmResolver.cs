@@ -60,7 +60,7 @@ namespace lornevia.application.ui.studylistbrowser
 				// fails rather than leaving a resolver without an owner.
 				if (null == owner)
 				{
-					global::com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object)owner);
+					global::com.ms.vjsharp.lang.ObjectImpl.getClass(owner);
 				}
 			}
 

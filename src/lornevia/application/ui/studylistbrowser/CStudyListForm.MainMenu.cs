@@ -204,7 +204,7 @@ namespace lornevia.application.ui.studylistbrowser
 			{
 				String s = getStringResource("HelpErrorMessage");
 				String s1 = getStringResource("HelpErrorCaption");
-				System.Windows.Forms.MessageBox.Show((System.Windows.Forms.IWin32Window) null, s, s1, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+				System.Windows.Forms.MessageBox.Show(null, s, s1, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
 			}
 		}
 
@@ -301,18 +301,18 @@ namespace lornevia.application.ui.studylistbrowser
 						{
 							m_MainMenuOld = frame.Menu;
 							lornevia.application.interop.Win32.SetMenu(frame, m_MainMenu);
-							if (mainMenu != null && (((lornevia.core.Actor) mainMenu).getModel()) != null)
+							if (mainMenu != null && (mainMenu.getModel()) != null)
 							{
-								((lornevia.core.Actor) mainMenu).getModel().setAt(lornevia.application.ui.mainmenu.MainMenu.Model.visible, 0, 0);
+                                mainMenu.getModel().setAt(lornevia.application.ui.mainmenu.MainMenu.Model.visible, 0, 0);
 							}
 						}
 						else if (!show && frame.Menu == m_MainMenu)
 						{
 							lornevia.application.interop.Win32.SetMenu(frame, m_MainMenuOld);
 							m_MainMenuOld = null;
-							if (mainMenu != null && (((lornevia.core.Actor) mainMenu).getModel()) != null)
+							if (mainMenu != null && (mainMenu.getModel()) != null)
 							{
-								((lornevia.core.Actor) mainMenu).getModel().setAt(lornevia.application.ui.mainmenu.MainMenu.Model.visible, 0, 1);
+                                mainMenu.getModel().setAt(lornevia.application.ui.mainmenu.MainMenu.Model.visible, 0, 1);
 							}
 						}
 					}
@@ -495,7 +495,7 @@ namespace lornevia.application.ui.studylistbrowser
 					if (failedOp.state() is java.lang.Exception)
 					{
 						java.lang.Exception ex = (java.lang.Exception) failedOp.state();
-						getLogger().error("Exception in " + failedOp + " - " + ((java.lang.Throwable) ex).getMessage());
+						getLogger().error("Exception in " + failedOp + " - " + ex.getMessage());
 					}
 					else
 					{

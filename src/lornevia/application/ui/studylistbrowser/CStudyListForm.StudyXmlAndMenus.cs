@@ -182,7 +182,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 						// copy all series attributes
 						for(int m = 0; m < originalImageNode.ParentNode.Attributes.Count; m++){
-							XmlAttribute newAttribute = (XmlAttribute)(XmlNode)originalImageNode.ParentNode.Attributes.Item(m);
+							XmlAttribute newAttribute = (XmlAttribute)originalImageNode.ParentNode.Attributes.Item(m);
 							// InnerXml is used rather than Value, so characters are copied in
 							// their escaped XML form, and no EncodedBase64 marker is set on these
 							// SERIES nodes.
@@ -190,7 +190,7 @@ namespace lornevia.application.ui.studylistbrowser
 						}
 
 						// copy att DICOM data
-						XmlNode attrNode = xmldocument.ImportNode((XmlNode)originalImageNode, true);
+						XmlNode attrNode = xmldocument.ImportNode(originalImageNode, true);
 
 						seriesNode.AppendChild(attrNode);
 
@@ -220,12 +220,12 @@ namespace lornevia.application.ui.studylistbrowser
 						// copy all series attributes
 						for(int m = 0; m < originalImageNode.ParentNode.Attributes.Count; m++)
 						{
-							XmlAttribute newAttribute = (XmlAttribute)(XmlNode)originalImageNode.ParentNode.Attributes.Item(m);
+							XmlAttribute newAttribute = (XmlAttribute)originalImageNode.ParentNode.Attributes.Item(m);
 							seriesNode.SetAttribute(newAttribute.Name, newAttribute.InnerXml);
 						}
 
 						// copy att DICOM data
-						XmlNode attrNode = xmldocument.ImportNode((XmlNode)originalImageNode, true);
+						XmlNode attrNode = xmldocument.ImportNode(originalImageNode, true);
 
 						seriesNode.AppendChild(attrNode);
 
@@ -251,12 +251,12 @@ namespace lornevia.application.ui.studylistbrowser
 					// copy all series attributes
 					for(int m = 0; m < originalImageNode.ParentNode.Attributes.Count; m++)
 					{
-						XmlAttribute newAttribute = (XmlAttribute)(XmlNode)originalImageNode.ParentNode.Attributes.Item(m);
+						XmlAttribute newAttribute = (XmlAttribute)originalImageNode.ParentNode.Attributes.Item(m);
 						seriesNode.SetAttribute(newAttribute.Name, newAttribute.InnerXml);
 					}
 
 					// copy att DICOM data
-					XmlNode attrNode = xmldocument.ImportNode((XmlNode)originalImageNode, true);
+					XmlNode attrNode = xmldocument.ImportNode(originalImageNode, true);
 
 					seriesNode.AppendChild(attrNode);
 

@@ -259,7 +259,7 @@ namespace lornevia.application.ui.studylistbrowser
 			{
 				for (int i = 0; i < m_DataListView.get_Items().Count; i ++)
 				{
-					CListViewItem it = (CListViewItem) ((CListViewItem) m_DataListView.get_Items()[i]);
+					CListViewItem it = (CListViewItem)m_DataListView.get_Items()[i];
 					if (it.HasPriors())
 					{
 						if (!it.getHasExpandedPriors())
@@ -277,7 +277,7 @@ namespace lornevia.application.ui.studylistbrowser
                 
 				for (int i = 0; i < m_DataListView.get_Items().Count; i ++)
 				{
-					CListViewItem it = (CListViewItem) ((CListViewItem) m_DataListView.get_Items()[i]);
+					CListViewItem it = (CListViewItem)m_DataListView.get_Items()[i];
 					if (it.getHasExpandedPriors())
 					{
 					}
@@ -310,7 +310,7 @@ namespace lornevia.application.ui.studylistbrowser
 		// Get archive AE nick name option
 		private string getArchiveAE()
 		{
-			return (string) Preference.getString(klass, "archive", "");
+			return Preference.getString(klass, "archive", "");
 		}
 		
 		private string getLocalAETitle()
@@ -622,13 +622,13 @@ namespace lornevia.application.ui.studylistbrowser
                             if (seriesUid != null && seriesUid.Length > 0)
                             {
                                 //SeriesInstanceUID
-                                lornevia.data.model.StringAttribute stringAtttrDef_SeriesInstanceUID = new lornevia.data.model.StringAttribute((lornevia.data.model.EntityDefinition)lornevia.core.ContextBroker.infospace().getAttributeDefinition(0x20000E));
+                                lornevia.data.model.StringAttribute stringAtttrDef_SeriesInstanceUID = new lornevia.data.model.StringAttribute(lornevia.core.ContextBroker.infospace().getAttributeDefinition(0x20000E));
                                 stringAtttrDef_SeriesInstanceUID.set(0, seriesUid);
 
                                 Schema.Table imageTable = ((lornevia.data.dbs.DbsNavigator)my.dsNavigator).getConnection().schema.table("Image");
                                 //Query Image table with Series_Instance_UID
                                 SelectCommand.Result comm = new SelectCommand(imageTable).select(stringAtttrDef_SeriesInstanceUID);
-                                ((lornevia.toolkit.Connection)((lornevia.data.dbs.DbsNavigator)my.dsNavigator).getConnection()).wait(comm, 20000, false); // arg3 true=interuptable, timeout in millisecs
+                            ((lornevia.data.dbs.DbsNavigator)my.dsNavigator).getConnection().wait(comm, 20000, false); // arg3 true=interuptable, timeout in millisecs
                                 // An empty result is only logged; the loop below then runs zero
                                 // times and the series adds no files, so the load continues with
                                 // the other series.
@@ -647,8 +647,8 @@ namespace lornevia.application.ui.studylistbrowser
                                     RetrieveCommand comm1 = new RetrieveCommand(imageTable);					
                                     comm1.add(FILE_ID_TAG);
                                     RetrieveCommand.Result futRes = comm1.retrieve(imageTableResult);
-											
-                                    ((lornevia.toolkit.Proxy)imageTableResult).connection.wait(futRes, 20000, false); // arg3 true=interuptable, timeout in millisecs
+
+                                imageTableResult.connection.wait(futRes, 20000, false); // arg3 true=interuptable, timeout in millisecs
                                     // An image without a file id is skipped with a warning instead
                                     // of failing the series, so the returned array can be shorter
                                     // than the image count.

@@ -252,9 +252,9 @@ namespace lornevia.application.ui.studylistbrowser
 			// The series modality picks the child element name: "PR" gives PRESENTATION, "SR" or
 			// "KO" give DOCUMENT, anything else (including a missing attribute) gives Image.
 			// Comparison ignores case.
-			string modality = node.GetAttribute(FormatUtil.IntToHexString((int)0x0008_0060));
+			string modality = node.GetAttribute(FormatUtil.IntToHexString(0x0008_0060));
 			
-			int handle = ((Proxy)result.record).handle;
+			int handle = result.record.handle;
 			// The handle is the lookup key, so a second result for the same handle reuses and
 			// overwrites the existing element rather than adding a duplicate.
 			string ssExpression = "Image[@handle=\"" + handle + "\"]";
@@ -406,7 +406,7 @@ namespace lornevia.application.ui.studylistbrowser
 				// The navigator is stored as a shallow MemberwiseClone made through reflection,
 				// not as the caller's instance. The cast requires dsNav to be an ActiveNavigator,
 				// otherwise an InvalidCastException is thrown.
-				this.dsNavigator = (DataSourceNavigator)typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke((ActiveNavigator)dsNav, null);
+				this.dsNavigator = (DataSourceNavigator)typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(dsNav, null);
 				// The query starts from the timer tick rather than synchronously inside this call.
 				m_StartQueryTimer.Start();
 			}
@@ -699,7 +699,7 @@ namespace lornevia.application.ui.studylistbrowser
 				ListViewItem last_Item = m_DataListView.get_LastClickedItem();
 				if (last_Item == null || (m_DataListView.get_SelectedItems().Contains(last_Item) == false))
 				{
-					last_Item = (ListViewItem)m_DataListView.get_SelectedItems()[m_DataListView.get_SelectedItems().Count - 1];
+					last_Item = m_DataListView.get_SelectedItems()[m_DataListView.get_SelectedItems().Count - 1];
 				}
 
 				node = (XmlNode)last_Item.Tag;
@@ -751,7 +751,7 @@ namespace lornevia.application.ui.studylistbrowser
 				if (b && str == null)
 				{
 					String p1 = retrieveStringValue(node, "T00100010");
-					String p2 = !((XmlElement)node).HasAttribute(FormatUtil.IntToHexString((int)0x0008_0005)) ? "" : node.Attributes.GetNamedItem(FormatUtil.IntToHexString((int)0x0008_0005)).Value;
+					String p2 = !((XmlElement)node).HasAttribute(FormatUtil.IntToHexString(0x0008_0005)) ? "" : node.Attributes.GetNamedItem(FormatUtil.IntToHexString(0x0008_0005)).Value;
 					p1 = "\"" + FormatUtil.TagSpecificFormat("T00100010", p1, p2, true, true) + "\"";
 					String p3 = "";
 					if (((XmlElement)node).HasAttribute("T00200010"))
@@ -839,7 +839,7 @@ namespace lornevia.application.ui.studylistbrowser
 						continue;
 				}
 				
-				int num4 = (int)c;
+				int num4 = c;
 				// Control characters 0–31 and every character from 128 up become hexadecimal
 				// character references. For example, 'é' (233) becomes "&#xe9;" and a tab (9)
 				// becomes "&#x9;".

@@ -23,7 +23,7 @@ namespace lornevia.application.ui.studylistbrowser
 			: 
 			base()
 		{
-			this.components = (System.ComponentModel.Container)null;
+			this.components = null;
 			// Only direct MenuItem children are taken; deeper items are left for each CMenuItem to
 			// build.
 			XmlNodeList XmlSubMenus = XmlNodeMenu.SelectNodes("MenuItem");
@@ -32,7 +32,7 @@ namespace lornevia.application.ui.studylistbrowser
 				XmlNode XmlActMenu = XmlSubMenus.Item(i);
 				CMenuItem menuItem = new CMenuItem(XmlActMenu);
 				// Inserting at index i keeps menu order equal to document order.
-				this.MenuItems.Add(i, (System.Windows.Forms.MenuItem)menuItem);
+				this.MenuItems.Add(i, menuItem);
 			}
 		}
 

@@ -153,7 +153,7 @@ namespace lornevia.application.ui.studylistbrowser
             private DbUsageMonitor m_monitor = null;
 			public String percentUsage; //it is a string so we can do GUI like 99.9%...
 
-            public DbUsageEvent(DbUsageMonitor monitor, String percentUsage) : base((Object) monitor)
+            public DbUsageEvent(DbUsageMonitor monitor, String percentUsage) : base(monitor)
             {
                 m_monitor = monitor;
                 this.percentUsage = percentUsage;

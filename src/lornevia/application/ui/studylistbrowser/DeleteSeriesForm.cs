@@ -165,8 +165,8 @@ namespace lornevia.application.ui.studylistbrowser
 
 			// Delete stays disabled until a row is selected, see ListView_SelectedIndexChanged.
 			m_Delete.Enabled=false;
-			Font=new Font(getStringResource("MicrosoftSansSerifFontFamily"),8.25f,FontStyle.Regular,GraphicsUnit.Point,((System.Byte) (0)));
-			m_ListView.Font=new Font(getStringResource("MicrosoftSansSerifFontFamily"),8.25f,FontStyle.Regular,GraphicsUnit.Point,((System.Byte) (0)));
+			Font=new Font(getStringResource("MicrosoftSansSerifFontFamily"),8.25f,FontStyle.Regular,GraphicsUnit.Point, 0);
+			m_ListView.Font=new Font(getStringResource("MicrosoftSansSerifFontFamily"),8.25f,FontStyle.Regular,GraphicsUnit.Point, 0);
 		}
 
 		public virtual bool getDeleteAll()

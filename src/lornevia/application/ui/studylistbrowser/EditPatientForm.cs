@@ -290,8 +290,8 @@ namespace lornevia.application.ui.studylistbrowser
 				if(FindPatient != null)
 				{
 					object[] aobjParams = new Object[2];
-					aobjParams[0] = (Object)strPatientID;
-					aobjParams[1] = (Object)strPatientName;
+					aobjParams[0] = strPatientID;
+					aobjParams[1] = strPatientName;
 					retObj = FindPatient.Invoke(m_oController, aobjParams);
 				}
 				if(retObj is java.lang.Boolean && ((java.lang.Boolean)retObj).booleanValue() == bFound)

@@ -74,8 +74,8 @@ namespace lornevia.application.ui.studylistbrowser
 		public static sbyte[] GetEncodedByteArray(int attrTag, String decodedString, String
 			 charsets)
 		{
-			StringAttribute tStrAttr = new StringAttribute((EntityDefinition) ContextBroker.infospace().getAttributeDefinition
-				(attrTag));
+			StringAttribute tStrAttr = new StringAttribute(ContextBroker.infospace().getAttributeDefinition
+                (attrTag));
 			tStrAttr.set(decodedString);
 			return encodeToBytes(tStrAttr, charsets);
 		}
@@ -98,8 +98,8 @@ namespace lornevia.application.ui.studylistbrowser
 					else
 					{
 						int tTag = HexStringToInt(strIdent);
-						StringAttribute tStrAttr = new StringAttribute((EntityDefinition) ContextBroker.infospace().getAttributeDefinition
-							(tTag));
+						StringAttribute tStrAttr = new StringAttribute(ContextBroker.infospace().getAttributeDefinition
+                            (tTag));
 						tStrAttr.set(strValue);
 						result = encode(tStrAttr, charsets);
 					}
@@ -130,8 +130,8 @@ namespace lornevia.application.ui.studylistbrowser
 					else
 					{
 						int tTag1 = HexStringToInt(strIdent);
-						StringAttribute tStrAttr1 = new StringAttribute((EntityDefinition) ContextBroker.infospace().getAttributeDefinition
-							(tTag1));
+						StringAttribute tStrAttr1 = new StringAttribute(ContextBroker.infospace().getAttributeDefinition
+                            (tTag1));
 						tStrAttr1.set(strValue);
 						result = encode(tStrAttr1, charsets);
 					}

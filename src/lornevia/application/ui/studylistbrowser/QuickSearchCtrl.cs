@@ -65,7 +65,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 			this.Font = new System.Drawing.Font(getStringResource("MicrosoftSansSerifFontFamily"),
 				8.25F,System.Drawing.FontStyle.Regular,
-				System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+				System.Drawing.GraphicsUnit.Point, 0);
 
 			// Remembers the designed height; OnResize uses it to tell whether the control has
 			// already been grown for scrolling.
@@ -382,7 +382,7 @@ namespace lornevia.application.ui.studylistbrowser
 						strFirstName = "";
 						strMiddleName = "";
 
-						int nIndx = keyValue.IndexOf((System.Char) ',');
+						int nIndx = keyValue.IndexOf(',');
 						// A comma at index 0 is not treated as a separator, so the whole text
 						// becomes the last name.
 						if (nIndx > 0)
@@ -395,7 +395,7 @@ namespace lornevia.application.ui.studylistbrowser
 							
 							keyValue = keyValue.Trim();
 
-							nIndx = keyValue.IndexOf((System.Char) ',');
+							nIndx = keyValue.IndexOf(',');
 							if (nIndx > 0)
 							{
 								strFirstName = keyValue.Substring(0, nIndx);
@@ -406,7 +406,7 @@ namespace lornevia.application.ui.studylistbrowser
 								
 								keyValue = keyValue.Trim();
 
-								nIndx = keyValue.IndexOf((System.Char) ',');
+								nIndx = keyValue.IndexOf(',');
 								if (nIndx > 0)
 								{
 									strMiddleName = keyValue.Substring(0, nIndx);
@@ -436,7 +436,7 @@ namespace lornevia.application.ui.studylistbrowser
 						}
 					}
 
-					curFilter.UpdateField((System.String) "T00100010", //patient name
+					curFilter.UpdateField("T00100010", //patient name
 						0, 
 						keyValue,
 						false);
@@ -448,7 +448,7 @@ namespace lornevia.application.ui.studylistbrowser
 			{
 				if (System.String.Compare(m_PatientIDEdit.Text, "*") != 0)
 				{
-					curFilter.UpdateField((System.String) "T00100020", //patient id
+					curFilter.UpdateField("T00100020", //patient id
 						0, 
 						FormatUtil.convert(m_PatientIDEdit.Text.TrimEnd()),
 						false);
@@ -459,7 +459,7 @@ namespace lornevia.application.ui.studylistbrowser
 			{
 				if (System.String.Compare(m_AccessionNoEdit.Text, "*") != 0)
 				{
-					curFilter.UpdateField((System.String) "T00080050", //AccessionNumber
+					curFilter.UpdateField("T00080050", //AccessionNumber
 						0, 
 						FormatUtil.convert(m_AccessionNoEdit.Text.TrimEnd()),
 						false);
@@ -504,7 +504,7 @@ namespace lornevia.application.ui.studylistbrowser
 					System.String strfrom = from.ToString("yyyy/MM/dd");
 					System.String strto = to.ToString("yyyy/MM/dd");
 
-					curFilter.UpdateField((System.String) "StudyDateTimeRange",  //studydate
+					curFilter.UpdateField("StudyDateTimeRange",  //studydate
 						3, 
 						"<DateRange>" + strfrom + "," + strto + "</DateRange>",
 						false);					
@@ -513,7 +513,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 			if (m_PriorsCB.Checked)
 			{
-				curFilter.UpdateField((System.String) "Priors", 0, "", false);
+				curFilter.UpdateField("Priors", 0, "", false);
 			}
 
 			// Looks up the Ident by the combo text; ExtraFieldCB_TextChanged resets any text that
@@ -521,7 +521,7 @@ namespace lornevia.application.ui.studylistbrowser
 			if (m_ExtraFieldsEdit.Enabled && !System.String.Equals(m_ExtraFieldsEdit.Text, ""))
 			{
 				System.String strKey = (System.String) m_ExtraFieldTable.get(m_ExtraFieldsCB.Text);
-				curFilter.UpdateField((System.String) strKey,
+				curFilter.UpdateField(strKey,
 					0, 
 					FormatUtil.convert(m_ExtraFieldsEdit.Text),
 					false);
@@ -650,7 +650,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 			System.DateTime time1 = ((System.Windows.Forms.DateTimePicker) sender).Value;
 
-			if (System.String.Compare((System.String) strTmp, (System.String) null) != 0)
+			if (System.String.Compare(strTmp, null) != 0)
 			{
 				if (System.String.Copy(strTmp).Length > 0)
 				{
@@ -676,7 +676,7 @@ namespace lornevia.application.ui.studylistbrowser
 			//
 			// m_ExtraFieldsCB
 			//
-			this.m_ExtraFieldsCB.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)));
+			this.m_ExtraFieldsCB.Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left);
 			this.m_ExtraFieldsCB.Dock = System.Windows.Forms.DockStyle.None;
 			this.m_ExtraFieldsCB.Enabled = true;
 			this.m_ExtraFieldsCB.ImeMode = System.Windows.Forms.ImeMode.Inherit;

@@ -49,7 +49,7 @@ namespace lornevia.application.ui.studylistbrowser
             // Overrides the list font set by the designer resources; it must come after
             // InitializeComponent, which would otherwise overwrite it.
             m_ListView.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, 
-                GraphicsUnit.Point, ((System.Byte) (0)));
+                GraphicsUnit.Point, 0);
             // Hooked after InitializeComponent so the handler is only attached once the list
             // exists.
             m_ListView.ColumnWidthChanged += 
@@ -512,7 +512,7 @@ namespace lornevia.application.ui.studylistbrowser
                                 = (lornevia.data.model.DataNavigator) seriesList.@get(0);
                         modalityValue = ((lornevia.data.model.DataSet)
                             series.dataEntity()).getStringAt
-                                    (524384/*T00080060*/, 0, (String)null);
+                                    (524384/*T00080060*/, 0, null);
                         if (modalityValue != null 
                                 && modalityColumnDefinition.containsKey
                                     (modalityValue.ToUpper())) {
@@ -579,7 +579,7 @@ namespace lornevia.application.ui.studylistbrowser
                         lornevia.data.model.DataSet seriesDS 
                                 = (lornevia.data.model.DataSet) series.dataEntity();
                         String modality = seriesDS.getStringAt
-                                (524384/*T00080060*/, 0, (String)null);
+                                (524384/*T00080060*/, 0, null);
                         if (!StudyListBrowserCore.isModalityVisible(modality)) {
                             continue;
                         }
@@ -855,10 +855,10 @@ namespace lornevia.application.ui.studylistbrowser
                     = (lornevia.data.model.DataNavigator) m_ListView.Items[e.Index].Tag;
                 if (e.NewValue.Equals(System.Windows.Forms.CheckState.Checked)) {
                     ((lornevia.data.model.DataSet) series.dataEntity()).
-                        aspects(contextAspect).@set(selectedAspect, (Object) "Y");
+                        aspects(contextAspect).@set(selectedAspect, "Y");
                 } else {
                     ((lornevia.data.model.DataSet) series.dataEntity()).
-                        aspects(contextAspect).@set(selectedAspect, (Object) "N");
+                        aspects(contextAspect).@set(selectedAspect, "N");
                 }
             }
         }

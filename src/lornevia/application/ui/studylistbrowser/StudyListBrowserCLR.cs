@@ -518,12 +518,12 @@ namespace lornevia.application.ui.studylistbrowser
                                 // A null state from the read result is taken as success; on any
                                 // other state the series is left unchanged and the method moves on
                                 // to the next SERIES element.
-                                if (((AsyncResult)part10Reader.read(tmpCluster, imageURI)).state() == null)
+                                if (part10Reader.read(tmpCluster, imageURI).state() == null)
                                 {
                                     // Only the first node of the temporary cluster is used, so the
                                     // value always comes from the first IMAGE of the series.
                                     DataNode node = (DataNode)tmpCluster.content().iterator().next();
-                                    DataSet seriesDs = (DataSet)DataModelUtil.getSeriesFromImage(node);
+                                    DataSet seriesDs = DataModelUtil.getSeriesFromImage(node);
                                     if (seriesDs.contains(0x00280051))
                                     {
                                         String correctedImage = "";

@@ -123,7 +123,7 @@ namespace lornevia.application.ui.studylistbrowser
 		private Record findRecord(string tableName, int tag, string value)
 		{
 			Schema.Table table = connection.schema.table(tableName);
-			StringAttribute key = new StringAttribute((EntityDefinition)ContextBroker.infospace().getAttributeDefinition(tag));
+			StringAttribute key = new StringAttribute(ContextBroker.infospace().getAttributeDefinition(tag));
 			key.set(0, value);
 			SelectCommand.Result result = new SelectCommand(table).select(key);
 			sync(result);
@@ -306,7 +306,7 @@ namespace lornevia.application.ui.studylistbrowser
 
 		private StringAttribute stringAttribute(int tag, string value)
 		{
-			StringAttribute attr = new StringAttribute((EntityDefinition)ContextBroker.infospace().getAttributeDefinition(tag));
+			StringAttribute attr = new StringAttribute(ContextBroker.infospace().getAttributeDefinition(tag));
 			attr.set(0, value);
 			return attr;
 		}

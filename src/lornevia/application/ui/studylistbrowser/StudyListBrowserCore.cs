@@ -84,7 +84,7 @@ namespace lornevia.application.ui.studylistbrowser
 			portDefs[1] = new lornevia.core.Port.Definition("#OutputPort", false, System.Int32.MaxValue, new java.lang.Class[]{java.lang.Class.FromType(typeof(System.Object))}, true);
 			portDefs[2] = new lornevia.core.Port.Definition("#MenuPort", true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(System.Object))});
 			portDefs[3] = new lornevia.core.Port.Definition("#PersistencePort", false, System.Int32.MaxValue, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.application.core.interfaces.Persistence))});
-			portal = new lornevia.core.PortalImpl((lornevia.core.Portal) this, portDefs);
+			portal = new lornevia.core.PortalImpl(this, portDefs);
 			
 			modelPortSink = new ModelPortSink(this);
 			model = new lornevia.data.model.DataDomainSentry(new ModelQualifier(this));
@@ -94,7 +94,7 @@ namespace lornevia.application.ui.studylistbrowser
 			updateWorker = new DbsUpdateWorker(this);
 			errorHandler = new NavigatorErrorHandler(this);
 			
-			logger = lornevia.application.core.utilities.Log.getLogger((System.Object) this);
+			logger = lornevia.application.core.utilities.Log.getLogger(this);
 			logger.debug("StudyListBrowserCore instantiation started");
 			loggerHIPAA = lornevia.application.core.utilities.Log.getLogger("lornevia.application.HIPAA");
 			
@@ -320,7 +320,7 @@ namespace lornevia.application.ui.studylistbrowser
 	    /// </summary>
 	    public virtual void  MenuHit(string id)
 		{
-			getModel().setAt(StudyListBrowser.Model.menuHit, 0, (System.Object) id);
+			getModel().setAt(StudyListBrowser.Model.menuHit, 0, id);
 			return ;
 		}
 		
@@ -435,7 +435,7 @@ namespace lornevia.application.ui.studylistbrowser
 					// Each navigator is cloned before connecting, so consumers of the output port
 					// hold their own copy and not the caller's list entries. Every entry must be
 					// an ActiveNavigator.
-					dsClone[i] = (lornevia.data.DataSourceNavigator) ((lornevia.data.model.ActiveNavigator) nav).MemberwiseClone();
+					dsClone[i] = (lornevia.data.DataSourceNavigator)nav.MemberwiseClone();
 				}
 				outputPortKey.connect(name, dsClone);
 			}
@@ -447,7 +447,7 @@ namespace lornevia.application.ui.studylistbrowser
 			while (iter.hasNext())
 			{
 				lornevia.data.DataSourceNavigator dsNav = (lornevia.data.DataSourceNavigator) iter.next();
-				lornevia.data.model.DataSet img = (lornevia.data.model.DataSet) ((lornevia.data.model.DataNavigator) dsNav).dataEntity();
+				lornevia.data.model.DataSet img = (lornevia.data.model.DataSet)dsNav.dataEntity();
 				lornevia.data.model.DataSet ser = ((lornevia.data.model.DataNode) img).getParent();
 				lornevia.data.model.DataSet pat = ((lornevia.data.model.DataNode) ser).getParent();
 				lornevia.application.core.utilities.LogMessage logMsg = new lornevia.application.core.utilities.LogMessage("", lornevia.application.core.utilities.LogMessage.ID.SomeAudit, new string[]{"#Action", lornevia.application.core.utilities.LogMessage.AuditActions.Load, "#PatientName", pat.getStringAt(lornevia.data.dicom.Dicom.PatName, 0, ""), "#StudyUid", ser.getStringAt(lornevia.data.dicom.Dicom.StudyUid, 0, ""), "#SeriesId", img.getStringAt(lornevia.data.dicom.Dicom.SeriesUid, 0, "")});
@@ -514,7 +514,7 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 				lornevia.data.model.DataNode node = (lornevia.data.model.DataNode) obj;
 				
-				lornevia.data.model.DataSet image = (lornevia.data.model.DataSet) lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(node);
+				lornevia.data.model.DataSet image = lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(node);
 				
 				if (image.getStringAt(lornevia.data.dicom.Dicom.SeriesUid, 0, "").Equals(seriesUid))
 				{
@@ -572,7 +572,7 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		public virtual void  ArchiveRequested(string[] archiveInfo)
 		{
-			getModel().set(StudyListBrowser.Model.archiveRequested, (object) archiveInfo);
+			getModel().set(StudyListBrowser.Model.archiveRequested, archiveInfo);
 			return ;
 		}
 
@@ -804,7 +804,7 @@ namespace lornevia.application.ui.studylistbrowser
 		{
 			if (listeners.contains(listener))
 			{
-				listeners.remove((System.Object) listener);
+				listeners.remove(listener);
 			}
 		}
 		
@@ -877,7 +877,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 				this.dbRecord = record;
 				this.studyInstanceUid = studyUid;
@@ -914,7 +914,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 				this.studyUid = studyUid;
 				this.seriesUid = seriesUid;
@@ -939,7 +939,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 				// Defaults to true. Then import needs both patient name and patient id; with it
 				// false, either one is enough.
@@ -1010,17 +1010,17 @@ namespace lornevia.application.ui.studylistbrowser
 				// loaders.
 				if (StudyListBrowserCore.frameDef == null)
 				{
-					StudyListBrowserCore.frameDef = ((lornevia.data.model.DataEntity) data).infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Frame);
+					StudyListBrowserCore.frameDef = data.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Frame);
 				}
 				
 				// Frame nodes are checked through their parent, so the UID chain starts from the
 				// instance that holds ImageUid.
-				if (((lornevia.data.model.DataSet) data).definition().isDerivedFrom(StudyListBrowserCore.frameDef))
+				if (data.definition().isDerivedFrom(StudyListBrowserCore.frameDef))
 				{
 					data = data.getParent();
 				}
 				
-				string sopInstanceUID = ((lornevia.data.model.DataSet) data).getStringAt(lornevia.data.dicom.Dicom.ImageUid, 0, "");
+				string sopInstanceUID = data.getStringAt(lornevia.data.dicom.Dicom.ImageUid, 0, "");
 
 				if (sopInstanceUID.Length == 0)
 				{
@@ -1031,7 +1031,7 @@ namespace lornevia.application.ui.studylistbrowser
 				// Each step moves one level up the parent chain, and any empty UID on the way
 				// rejects the node.
 				lornevia.data.model.DataNode image = data.getParent();
-				string seriesInstanceUID = ((lornevia.data.model.DataSet) image).getStringAt(lornevia.data.dicom.Dicom.SeriesUid, 0, "");
+				string seriesInstanceUID = image.getStringAt(lornevia.data.dicom.Dicom.SeriesUid, 0, "");
 				
 				if (seriesInstanceUID.Length == 0)
 				{
@@ -1040,7 +1040,7 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 
 				lornevia.data.model.DataNode series = image.getParent();
-				string studyInstanceUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.data.dicom.Dicom.StudyUid, 0, "");
+				string studyInstanceUID = series.getStringAt(lornevia.data.dicom.Dicom.StudyUid, 0, "");
 
 				if (studyInstanceUID.Length == 0)
 				{
@@ -1049,8 +1049,8 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 				
 				lornevia.data.model.DataNode study = series.getParent();
-				string patientName = ((lornevia.data.model.DataSet) study).getStringAt(lornevia.data.dicom.Dicom.PatName, 0, "").Trim();
-				string patientMrn = ((lornevia.data.model.DataSet) study).getStringAt(lornevia.data.dicom.Dicom.PatMrn, 0, "").Trim();
+				string patientName = study.getStringAt(lornevia.data.dicom.Dicom.PatName, 0, "").Trim();
+				string patientMrn = study.getStringAt(lornevia.data.dicom.Dicom.PatMrn, 0, "").Trim();
 
 				if (patientName.Length == 0 && patientMrn.Length == 0)
 				{
@@ -1077,10 +1077,10 @@ namespace lornevia.application.ui.studylistbrowser
 					
 					System.Object[] args = new System.Object[2];
 					
-					args[0] = ((System.Int32) loadedCount).ToString();
-					args[1] = ((System.Int32) files.size()).ToString();
+					args[0] = loadedCount.ToString();
+					args[1] = files.size().ToString();
 					
-					string statusMsg = java.text.MessageFormat.format(format, (System.Object[]) args);
+					string statusMsg = java.text.MessageFormat.format(format, args);
 					
 					statusDlg.setStatusText(statusMsg);
 				}
@@ -1320,7 +1320,7 @@ namespace lornevia.application.ui.studylistbrowser
 					updateCache = outer;
 					if (outer == null)
 					{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 					}
 				}
 			}
@@ -1359,7 +1359,7 @@ namespace lornevia.application.ui.studylistbrowser
 					updateCache = outer;
 					if (outer == null)
 					{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 					}
 				}
 			}
@@ -1385,7 +1385,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 				this.imageRecord = imageRecord;
 			}
@@ -1457,7 +1457,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1482,7 +1482,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1543,7 +1543,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1571,7 +1571,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1596,7 +1596,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1665,7 +1665,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1691,7 +1691,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1713,7 +1713,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1748,7 +1748,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1777,7 +1777,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1807,7 +1807,7 @@ namespace lornevia.application.ui.studylistbrowser
 				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}

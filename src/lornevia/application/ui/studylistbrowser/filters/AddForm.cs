@@ -47,7 +47,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
                 if (AddEntryToList != null)
                 {
                     object[] aobjParams = new Object[1];
-                    aobjParams[0] = (Object)m_NewValue.Text;
+                    aobjParams[0] = m_NewValue.Text;
                     AddEntryToList.Invoke(m_oController, aobjParams);
                 }
             }

@@ -146,7 +146,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
                 if (AddEntryToList != null)
                 {
                     object[] aobjParams = new Object[1];
-                    aobjParams[0] = (Object)strValue;
+                    aobjParams[0] = strValue;
                     AddEntryToList.Invoke(m_oController, aobjParams);
                 }
             }

@@ -236,7 +236,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			if (!m_bInit)
 			{
 				m_SerializableNode = value_Renamed;
-				m_WorkingNode = (XmlNode) m_SerializableNode.CloneNode(true);
+				m_WorkingNode = m_SerializableNode.CloneNode(true);
 
 				UpdateDescription();
 			}
@@ -626,7 +626,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 
 
-			m_WorkingNode = (XmlNode) m_SerializableNode.CloneNode(true);
+			m_WorkingNode = m_SerializableNode.CloneNode(true);
 			m_bSerialized = true;
 			UpdateDescription();
 		}
@@ -657,7 +657,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				}
 				if (m_bIsNew)
 				{
-					m_SerializableNode = (XmlNode) m_WorkingNode.CloneNode(true);
+					m_SerializableNode = m_WorkingNode.CloneNode(true);
 					root.AppendChild(m_SerializableNode);
 				}
 				else
@@ -670,7 +670,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					XmlNode elementToDel = root.SelectSingleNode(xpath);
 
 					root.RemoveChild(elementToDel);
-					m_SerializableNode = (XmlNode) m_WorkingNode.CloneNode(true);
+					m_SerializableNode = m_WorkingNode.CloneNode(true);
 					root.AppendChild(m_SerializableNode);
 				}
 				m_bSerialized = true;

@@ -216,7 +216,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				elem.SetAttribute("Name", strFilterName);
 				
 				XmlElement priors = filterXmlDoc.CreateElement("Priors");
-				elem.AppendChild((XmlNode) priors);
+				elem.AppendChild(priors);
 				
 				xFilter = elem;
 			}

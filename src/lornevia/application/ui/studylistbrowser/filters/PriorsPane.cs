@@ -368,7 +368,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				System.Type tempType = m_oController.GetType();
 				System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 				if (method != null)
-					method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+					method.Invoke(m_oController, new System.Object[] { });
 			}
 		}
 		
@@ -392,7 +392,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				System.Type tempType = m_oController.GetType();
 				System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 				if (method != null)
-					method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+					method.Invoke(m_oController, new System.Object[] { });
 			}
 		}
 		
@@ -425,7 +425,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Type tempType = m_oController.GetType();
 			System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 			if (method != null)
-				method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+				method.Invoke(m_oController, new System.Object[] { });
 		}
 		
 		private void  Physician_Checked(object sender, System.EventArgs e)
@@ -439,7 +439,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Type tempType = m_oController.GetType();
 			System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 			if (method != null)
-				method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+				method.Invoke(m_oController, new System.Object[] { });
 		}
 		
 		private void  Institution_Checked(object sender, System.EventArgs e)
@@ -453,7 +453,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Type tempType = m_oController.GetType();
 			System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 			if (method != null)
-				method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+				method.Invoke(m_oController, new System.Object[] { });
 		}
 		
 		private void  Modality_Checked(object sender, System.EventArgs e)
@@ -467,7 +467,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Type tempType = m_oController.GetType();
 			System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 			if (method != null)
-				method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+				method.Invoke(m_oController, new System.Object[] { });
 		}
 		
 		/// <summary>
@@ -510,7 +510,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				System.Type tempType = m_oController.GetType();
 				System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 				if (method != null)
-					method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+					method.Invoke(m_oController, new System.Object[] { });
 			}
 		}
 	}

@@ -36,7 +36,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			
 			for (int x = 0; x < itemList.Count; x++)
 			{
-				System.Xml.XmlNode node = (System.Xml.XmlNode) itemList.Item(x);
+				System.Xml.XmlNode node = itemList.Item(x);
 				string strEntry;
 				if (node.Attributes.GetNamedItem("Alias") != null)
 				{
@@ -46,7 +46,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				{
 					strEntry = node.InnerText;
 				}
-				m_ListBox.Items.Add((System.Object) strEntry);
+				m_ListBox.Items.Add(strEntry);
 			}
 		}
 		

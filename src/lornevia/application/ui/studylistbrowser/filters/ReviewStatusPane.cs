@@ -60,7 +60,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Collections.ArrayList valuesToReturn = new System.Collections.ArrayList(itemList.Count + itemList2.Count);
 			for(int i = 0; i < itemList.Count; i++)
 			{
-				System.Xml.XmlNode node = (System.Xml.XmlNode) itemList.Item(i);
+				System.Xml.XmlNode node = itemList.Item(i);
 				string valueStr;
 				if(null != node.Attributes.GetNamedItem("Alias"))
 				{
@@ -74,7 +74,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			}
 			for(int i = 0; i < itemList2.Count; i++)
 			{
-				System.Xml.XmlNode node = (System.Xml.XmlNode) itemList2.Item(i);				
+				System.Xml.XmlNode node = itemList2.Item(i);				
 				valuesToReturn.Add(node.InnerText);
 			}
 			valuesToReturn.Sort(this.getComparer());
