@@ -481,7 +481,7 @@ namespace lornevia.application.ui.dicomcontrols
 			
 		public virtual void  close()
 		{
-			((lornevia.data.dicom.DcmDirReader) dir).close();
+                dir.close();
 		}
 
         public ExportHandler(DbsP10exporter enclosingInstance, System.String path)
@@ -520,7 +520,7 @@ namespace lornevia.application.ui.dicomcontrols
 				baseNumber = 0; //SOP index is 0, new series
 			}
 			//building filename based on series modality
-			System.String prefix = ((lornevia.data.model.DataSet) node.getParent()).getStringAt(0x00080060, 0, "OT"); //modality
+			System.String prefix = node.getParent().getStringAt(0x00080060, 0, "OT"); //modality
 			//require min 8 chars in a filename
 			System.String filename = prefix + "00000000".Substring(prefix.Length);
 			java.io.File new_file;
@@ -535,7 +535,7 @@ namespace lornevia.application.ui.dicomcontrols
 			{
 				// The instance number tag is read, with sopNumber + 1 used when the tag is
 				// missing, so numbering starts at 1. The running baseNumber offset is then added.
-				number = ((lornevia.data.model.DataSet) node).getIntAt(0x00200013, 0, sopNumber + 1) + baseNumber;
+				number = node.getIntAt(0x00200013, 0, sopNumber + 1) + baseNumber;
 				file_number = System.Convert.ToString(number);
 
                 // Keeps only the last six digits, so a number always leaves room for at least two
@@ -607,9 +607,9 @@ namespace lornevia.application.ui.dicomcontrols
             logger.info("CD Burner info:" + logStr);
             // Only the first line of a multi-line progress message is shown as status. A message
             // that begins with a newline is kept whole.
-            int ln = logStr.IndexOf((System.Char) '\n');
+            int ln = logStr.IndexOf('\n');
             if (ln > 0)
-                logStr = logStr.Substring(0, (System.Int32) ln);
+                logStr = logStr.Substring(0, ln);
             enclosingInstance.statusText = logStr;
         }
 

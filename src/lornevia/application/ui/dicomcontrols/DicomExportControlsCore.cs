@@ -559,7 +559,7 @@ namespace lornevia.application.ui.dicomcontrols
 					ExportStudyInfo info = (ExportStudyInfo) it.next();
 					for (Iterator idit = info.seriesList.iterator(); idit.hasNext() && !parentThis.isAborted(); )
 					{ 
-						nbytes += parentThis.calcSeriesSize(((Object) idit.next()).ToString());
+						nbytes += parentThis.calcSeriesSize(idit.next().ToString());
 					}
 				}
 				 
@@ -859,7 +859,7 @@ namespace lornevia.application.ui.dicomcontrols
 			public virtual void  disconnected(Pin pin)
 			{ 
 				logger.info("Model unset.");
-				outer.model.setDataSet((DataSet) null);
+				outer.model.setDataSet(null);
 				outer.reconfigure();
 			}
 			public ModelPortListener(DicomExportControlsCore enclosingInstance)

@@ -78,7 +78,7 @@ namespace lornevia.application.ui.dicomcontrols {
 			dirNavigator.read();
 			try
 				{
-				((XPathNavigator) dirNavigator).select("descendant::dicom:Series");
+                dirNavigator.select("descendant::dicom:Series");
 				}
 			catch(XPathException ex)
 				{

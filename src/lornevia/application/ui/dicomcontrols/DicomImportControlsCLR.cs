@@ -452,26 +452,26 @@ namespace lornevia.application.ui.dicomcontrols {
 			DataNode pat = item;
 			// Keeps the navigator of the node just taken; releaseSource and cancelOperation act on
 			// it.
-			navigator = ((DataEntity) pat).navigator();
+			navigator = pat.navigator();
 
 			dataNodesAdded.Remove(item);
 
 			// Assumes a patient node exists above the added node. There is no root check here.
-			while(!((DataEntity) pat).name().Equals("dicom:Patient"))
+			while(!pat.name().Equals("dicom:Patient"))
 				{
 				pat = pat.getParent();
 				}
-			String patNm = ((DataSet) pat).getStringAt(Dicom.PatientName, 0, "");
-			String patId = ((DataSet) pat).getStringAt(Dicom.PatientID, 0, "");
+			String patNm = pat.getStringAt(Dicom.PatientName, 0, "");
+			String patId = pat.getStringAt(Dicom.PatientID, 0, "");
 
 			Iterator iter = pat.children().iterator();
 			while(iter.hasNext())
 				{
 				DataNode study = (DataNode) iter.next();
-				String studyDate = ((DataSet) study).getStringAt(Dicom.StudyDate, 0, "");
-				String studyTime = ((DataSet) study).getStringAt(Dicom.StudyTime, 0, "");
-				String studyId = ((DataSet) study).getStringAt(Dicom.StudyID, 0, "");
-				String accMsg = ((DataSet) study).getStringAt(Dicom.AccessionNumber, 0, "");
+				String studyDate = study.getStringAt(Dicom.StudyDate, 0, "");
+				String studyTime = study.getStringAt(Dicom.StudyTime, 0, "");
+				String studyId = study.getStringAt(Dicom.StudyID, 0, "");
+				String accMsg = study.getStringAt(Dicom.AccessionNumber, 0, "");
 
 				Iterator srsIter = study.children().iterator();
 				DataNode series = null;
@@ -484,11 +484,11 @@ namespace lornevia.application.ui.dicomcontrols {
 					{
 					series = (DataNode) srsIter.next();
 					if(modality.Equals(""))
-					    modality = ((DataSet) series).getStringAt(Dicom.Modality, 0, "");
+					    modality = series.getStringAt(Dicom.Modality, 0, "");
 
-					if(((DataSet) series).contains(Dicom.NumberOfSeriesRelatedInstances))
+					if(series.contains(Dicom.NumberOfSeriesRelatedInstances))
 						{
-						int tempNumInst = ((DataSet) series).getIntAt(Dicom.NumberOfSeriesRelatedInstances, 0, -1);
+						int tempNumInst = series.getIntAt(Dicom.NumberOfSeriesRelatedInstances, 0, -1);
 						// A negative count after a valid one adds nothing. Before any valid count
 						// it keeps the total negative, so the column still shows "-".
 						if(tempNumInst < 0)
@@ -509,11 +509,11 @@ namespace lornevia.application.ui.dicomcontrols {
 						numInstances += tempNumInst;
 						}
 					else
-						((DataSet) series).addListener(seriesChangeListener);
+                        series.addListener(seriesChangeListener);
 					}
 
-				DataNavigator newNavigator = ((DataEntity) study).navigator();
-				String studyNm = ((DataSet) study).getStringAt(Dicom.StudyInstanceUID, 0, "");
+				DataNavigator newNavigator = study.navigator();
+				String studyNm = study.getStringAt(Dicom.StudyInstanceUID, 0, "");
 				ListViewItem studyItem = findStudyItem(studyNm);
 				String strInstances = (numInstances >= 0)? Integer.toString(numInstances) : "-";
 
@@ -586,7 +586,7 @@ namespace lornevia.application.ui.dicomcontrols {
 		private void updateListItem(DataSet series)
 			{
 			int numInstances = series.getIntAt(Dicom.NumberOfSeriesRelatedInstances, 0, -1);
-			DataNavigator navigator = ((DataEntity) series).navigator();
+			DataNavigator navigator = series.navigator();
 			// Moves from the series to its parent to read the study UID.
 			navigator.moveToParent();
 			String studyNm = ((DataSet) navigator.dataEntity()).getStringAt(Dicom.StudyInstanceUID, 0, null);
@@ -1077,7 +1077,7 @@ namespace lornevia.application.ui.dicomcontrols {
 			HashMap histogram = new HashMap();
 			bool found = false;
 
-			Iterator iter = ((XPathNavigator) nav).select(patExpr).iterator();
+			Iterator iter = nav.select(patExpr).iterator();
 			while(iter.hasNext())
 				{
 				DataNavigator navCopy = (DataNavigator) iter.next();
@@ -1085,13 +1085,13 @@ namespace lornevia.application.ui.dicomcontrols {
 				String patNm = pat.getStringAt(Dicom.PatientName, 0, "");
 				String patId = pat.getStringAt(Dicom.PatientID, 0, "");
 
-				Iterator iter2 = ((XPathNavigator) navCopy).select(studyExpr).iterator();
+				Iterator iter2 = navCopy.select(studyExpr).iterator();
 				while(iter2.hasNext())
 					{
 					DataNavigator studyNav = (DataNavigator) iter2.next();
 					// Takes the modality from the study's first series only. A study without
 					// series would fail here.
-					DataNavigator serNav = (DataNavigator) ((XPathNavigator) studyNav).select(
+					DataNavigator serNav = (DataNavigator)studyNav.select(
 					        "dicom:Series").iterator().next();
 
 					DataSet study = (DataSet) studyNav.dataEntity();
@@ -1964,35 +1964,35 @@ namespace lornevia.application.ui.dicomcontrols {
 			{
 				// A frame node is checked through its parent instance, so frames are validated
 				// with the same UID chain.
-				if (((DataSet)data).definition().isDerivedFrom(((DataEntity)data).infospace().getDataSetDefinition(Dicom.Frame)))
+				if (data.definition().isDerivedFrom(data.infospace().getDataSetDefinition(Dicom.Frame)))
 				{
 					data = data.getParent();
 				}
 				// Each level up to the patient must carry a non-empty UID, otherwise the node is
 				// rejected with a warning.
-				string sopInstUid = ((DataSet)data).getStringAt(Dicom.sopInstanceUid, 0, "");
+				string sopInstUid = data.getStringAt(Dicom.sopInstanceUid, 0, "");
 				if (sopInstUid.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: sopInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				DataNode series = data.getParent();
-				string serInstUid = ((DataSet)series).getStringAt(Dicom.seriesInstanceUid, 0, "");
+				string serInstUid = series.getStringAt(Dicom.seriesInstanceUid, 0, "");
 				if (serInstUid.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: seriesInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				DataNode study = series.getParent();
-				string studyInstUid = ((DataSet)study).getStringAt(Dicom.studyInstanceUid, 0, "");
+				string studyInstUid = study.getStringAt(Dicom.studyInstanceUid, 0, "");
 				if (studyInstUid.Length == 0)
 				{
 					owner.logger.warning("DicomImportControlsCLR: studyInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				DataNode patient = study.getParent();
-				string patientNm = ((DataSet)patient).getStringAt(Dicom.patientName, 0, "").Trim();
-				string patId = ((DataSet)patient).getStringAt(Dicom.patientId, 0, "").Trim();
+				string patientNm = patient.getStringAt(Dicom.patientName, 0, "").Trim();
+				string patId = patient.getStringAt(Dicom.patientId, 0, "").Trim();
 				// Name and ID both empty are always rejected. With skipEmptyPatient, the
 				// preference default, either one empty is enough to reject.
 				if (patientNm.Length == 0 && patId.Length == 0)
@@ -2040,7 +2040,7 @@ namespace lornevia.application.ui.dicomcontrols {
 						AttributeStateChange asc = (AttributeStateChange)e.get(i);
 						// Only a change to the series instance count on a DataSet triggers a row
 						// update.
-						if (((ContentStateChange)asc).tag() == Dicom.NumberOfSeriesRelatedInstances && source is DataSet)
+						if (asc.tag() == Dicom.NumberOfSeriesRelatedInstances && source is DataSet)
 						{
 							owner.updateListItem((DataSet)source);
 						}

@@ -9,20 +9,20 @@ public partial class DicomImportControlsCore {
         string studyUID = "";
         for (lornevia.data.model.DataNode node = (lornevia.data.model.DataNode) nav.dataEntity(); node != null; node = node.getParent()) {
             if (patientName.Length == 0)
-                patientName = ((lornevia.data.model.DataSet) node).getStringAt(lornevia.data.dicom.Dicom.PatientName, 0, "");
+                patientName = node.getStringAt(lornevia.data.dicom.Dicom.PatientName, 0, "");
             if (studyUID.Length == 0)
-                studyUID = ((lornevia.data.model.DataSet) node).getStringAt(lornevia.data.dicom.Dicom.StudyInstanceUID, 0, "");
+                studyUID = node.getStringAt(lornevia.data.dicom.Dicom.StudyInstanceUID, 0, "");
         }
         java.util.List seriesList = new java.util.ArrayList();
         try {
-            java.util.Iterator series = ((lornevia.xml.xpath.XPathNavigator) nav).select("descendant-or-self::dicom:Series").iterator();
+            java.util.Iterator series = nav.select("descendant-or-self::dicom:Series").iterator();
             while (series.hasNext()) {
                 lornevia.data.model.DataSet set = (lornevia.data.model.DataSet) ((lornevia.data.model.DataNavigator) series.next()).dataEntity();
                 seriesList.add(set.getStringAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0, ""));
             }
         }
         catch (lornevia.xml.xpath.XPathException ex) {
-            logger.error((object) ("Series of " + studyUID + " not found: " + ex.getMessage()));
+            logger.error("Series of " + studyUID + " not found: " + ex.getMessage());
         }
         return new DicomImportControlsCore.ImportHipaaInfo(this, patientName, studyUID, source, seriesList);
     }

@@ -26,9 +26,9 @@ namespace lornevia.application.ui.dicomcontrols {
     private int totalQueryItems;
     private int currentQueryItems;
     
-    public DicomImportControlsCore(DicomControlsUI ui) : base((lornevia.core.Portal) ui, portDefinitions) {
+    public DicomImportControlsCore(DicomControlsUI ui) : base(ui, portDefinitions) {
         modelPortSink = new DicomImportControlsCore.ModelPortListener(this);
-        model = new lornevia.data.model.DataDomainSentry((lornevia.data.model.DataDomainSentry.Qualifier) new DicomImportControlsCore.AcceptAllQualifier(this));
+        model = new lornevia.data.model.DataDomainSentry(new DicomImportControlsCore.AcceptAllQualifier(this));
         modelSink = new DicomImportControlsCore.ModelStateListener(this);
         dicomContextPortSink = new DicomImportControlsCore.DicomContextPortListener(this);
         dcmQueryProgressListener = new DicomImportControlsCore.QueryProgressTracker(this);
@@ -40,8 +40,8 @@ namespace lornevia.application.ui.dicomcontrols {
         currentNetItems = 0;
         totalQueryItems = 0;
         currentQueryItems = 0;
-        logger = lornevia.application.core.utilities.Log.getLogger((object) this);
-        logger.info((object) "DicomImportControlsCore instantiation started.");
+        logger = lornevia.application.core.utilities.Log.getLogger(this);
+        logger.info("DicomImportControlsCore instantiation started.");
         this.ui = ui;
         cluster = new lornevia.data.DataCluster();
         currentOperation = null;
@@ -52,7 +52,7 @@ namespace lornevia.application.ui.dicomcontrols {
         model.addListener(modelSink);
         port("#DicomContextPort").addListener(dicomContextPortSink);
         DicomControls.Infoset.init();
-        logger.info((object) "DicomImportControlsCore instantiation completed.");
+        logger.info("DicomImportControlsCore instantiation completed.");
     }
     
     public virtual lornevia.data.dicom.DicomContext getDicomContext() {
@@ -72,12 +72,12 @@ namespace lornevia.application.ui.dicomcontrols {
         if ((object) dicomContext != null) {
             java.util.Iterator aes = dicomContext.getAEs().iterator();
             while (aes.hasNext()) {
-                lornevia.data.dicom.DicomContext.AEInfo info = (lornevia.data.dicom.DicomContext.AEInfo) (object) aes.next();
+                lornevia.data.dicom.DicomContext.AEInfo info = (lornevia.data.dicom.DicomContext.AEInfo)aes.next();
                 if (com.ms.vjsharp.lang.StringImpl.indexOf(info.presAddress, "localhost") >= 0) {
                     if (title != null && !com.ms.vjsharp.lang.StringImpl.equals(title, "localhost") && !com.ms.vjsharp.lang.StringImpl.equals(info.aeTitle, title)) {
                         // Writing localAETitle fires ModelStateListener, which reconfigures the
                         // UI.
-                        getModel().set(DicomControls.Model.localAETitle, (object) info.aeTitle);
+                        getModel().set(DicomControls.Model.localAETitle, info.aeTitle);
                     }
                     return info.aeTitle;
                 }
@@ -114,7 +114,7 @@ namespace lornevia.application.ui.dicomcontrols {
     /// </summary>
     public virtual java.util.HashMap getResultsMap() {
         lock (resultsMap) {
-            return new java.util.HashMap((java.util.Map) resultsMap);
+            return new java.util.HashMap(resultsMap);
         }
     }
     
@@ -126,7 +126,7 @@ namespace lornevia.application.ui.dicomcontrols {
         if (lrm[0] == null) {
             lock (lrm) {
                 if (lrm[0] == null) {
-                    lrm[0] = (lornevia.util.LocaleResourceManager) (object) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
+                    lrm[0] = (lornevia.util.LocaleResourceManager)lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
                 }
             }
         }
@@ -134,7 +134,7 @@ namespace lornevia.application.ui.dicomcontrols {
     }
     
     private static string getStringResource(string key) {
-        return getLrmInstance().getStringResource((object) klass, fileBase, key);
+        return getLrmInstance().getStringResource(klass, fileBase, key);
     }
     
     /// <summary>
@@ -153,13 +153,13 @@ namespace lornevia.application.ui.dicomcontrols {
             details[4] = "#StudyUid";
             details[5] = info.studyUID;
             details[6] = "#SeriesId";
-            details[7] = ((object) info.seriesList.get(i)).ToString();
+            details[7] = info.seriesList.get(i).ToString();
             details[8] = "#DicomSource";
             details[9] = info.source;
             details[10] = "#DicomDestination";
             details[11] = getStringResource("Localhost");
             lornevia.application.core.utilities.LogMessage message = new lornevia.application.core.utilities.LogMessage("", lornevia.application.core.utilities.LogMessage.ID.SomeAudit, details);
-            lornevia.application.core.utilities.Log.getLogger("lornevia.application.HIPAA").audit((object) message);
+            lornevia.application.core.utilities.Log.getLogger("lornevia.application.HIPAA").audit(message);
         }
     }
     
@@ -171,7 +171,7 @@ namespace lornevia.application.ui.dicomcontrols {
         if ((object) dcmQuery != null && !((lornevia.util.AbstractAsyncResult) dcmQuery).isCompleted()) {
             totalQueryItems = 0;
             currentQueryItems = 0;
-            dcmQuery.setProgressListener((lornevia.data.dicom.DcmQuery.QueryProgressListener) null);
+            dcmQuery.setProgressListener(null);
             dcmQuery.cancel();
             return true;
         }
@@ -215,15 +215,15 @@ namespace lornevia.application.ui.dicomcontrols {
         if (dcmQuery.state() is java.util.ArrayList) {
             currentQueryItems = 0;
             totalQueryItems = 0;
-            java.util.ArrayList failures = (java.util.ArrayList) (object) dcmQuery.state();
-            logger.error((object) new java.lang.StringBuffer().append("Number of failures for DcmQuery: ").append(failures.size()).ToString());
+            java.util.ArrayList failures = (java.util.ArrayList)dcmQuery.state();
+            logger.error(new java.lang.StringBuffer().append("Number of failures for DcmQuery: ").append(failures.size()).ToString());
             for (int i = 0; i < failures.size(); i++) {
-                lornevia.data.dicom.DcmAsyncResult failure = (lornevia.data.dicom.DcmAsyncResult) (object) failures.get(i);
-                logger.error((object) new java.lang.StringBuffer().append("Dcm Query failure code: ").append(failure.getStatusCode()).ToString());
+                lornevia.data.dicom.DcmAsyncResult failure = (lornevia.data.dicom.DcmAsyncResult)failures.get(i);
+                logger.error(new java.lang.StringBuffer().append("Dcm Query failure code: ").append(failure.getStatusCode()).ToString());
             }
         }
         else {
-            logger.debug((object) "Failed to detect connection failure.");
+            logger.debug("Failed to detect connection failure.");
         }
         return succeeded;
     }
@@ -231,7 +231,7 @@ namespace lornevia.application.ui.dicomcontrols {
     [com.ms.vjsharp.cor.JavaFlags(4)] public virtual bool waitAndValidate(lornevia.util.AsyncResult res, int timeoutMillis) {
         string error = waitOperation(res, timeoutMillis);
         if (error != null) {
-            logger.error((object) error);
+            logger.error(error);
             return false;
         }
         return true;
@@ -242,7 +242,7 @@ namespace lornevia.application.ui.dicomcontrols {
     /// first failed sub-result; a plain DcmAsyncResult is checked directly.
     /// </summary>
     [com.ms.vjsharp.cor.JavaFlags(4)] public virtual string waitOperation(lornevia.util.AsyncResult res, int timeoutMillis) {
-        lornevia.util.Postable postmaster = (lornevia.util.Postable) (object) lornevia.core.ContextBroker.bindToObject("#Postmaster");
+        lornevia.util.Postable postmaster = (lornevia.util.Postable)lornevia.core.ContextBroker.bindToObject("#Postmaster");
         // The wait may return before completion when a timeout is given. That case is reported by
         // throwing, not by returning an error string.
         postmaster.wait(res, timeoutMillis, false);
@@ -261,14 +261,14 @@ namespace lornevia.application.ui.dicomcontrols {
         }
         object state = failed.state();
         if (state is java.lang.Exception) {
-            java.lang.Exception ex = (java.lang.Exception) (object) failed.state();
-            return new java.lang.StringBuffer().append("The operation failed with exception, ").append((object) failed).append(", ").append(((java.lang.Throwable) ex).getMessage()).ToString();
+            java.lang.Exception ex = (java.lang.Exception)failed.state();
+            return new java.lang.StringBuffer().append("The operation failed with exception, ").append(failed).append(", ").append(ex.getMessage()).ToString();
         }
-        logger.error((object) new java.lang.StringBuffer().append("Operation Failed, ").append((object) failed).append(" - ").append(failed.getErrorComment()).ToString());
+        logger.error(new java.lang.StringBuffer().append("Operation Failed, ").append(failed).append(" - ").append(failed.getErrorComment()).ToString());
         if (state is lornevia.data.model.DataSet) {
-            logger.error((object) ((lornevia.data.model.DataSet) state).navigator());
+            logger.error(((lornevia.data.model.DataSet)state).navigator());
         }
-        return new java.lang.StringBuffer().append("Operation Failed, ").append((object) failed).append(" - ").append(failed.getErrorComment()).ToString();
+        return new java.lang.StringBuffer().append("Operation Failed, ").append(failed).append(" - ").append(failed.getErrorComment()).ToString();
     }
     
     [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/Exception;")] public virtual void transfer(lornevia.data.model.DataNavigator[] navArray, string sourceAE) {
@@ -289,7 +289,7 @@ namespace lornevia.application.ui.dicomcontrols {
     
     [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/Exception;")] private void transfer(lornevia.data.model.DataNavigator nav, string sourceAE) {
         lornevia.data.dicom.DcmQueryRetrieveSCU scu = new lornevia.data.dicom.DcmQueryRetrieveSCU(dicomContext);
-        ((lornevia.data.dicom.DcmSCU) scu).setRemoteAE(sourceAE);
+            scu.setRemoteAE(sourceAE);
         lornevia.data.dicom.DcmSchema schema = lornevia.data.dicom.DicomContext.getDicomSchema();
         lornevia.data.model.DataNode node = (lornevia.data.model.DataNode) (object) nav.dataEntity();
         DicomImportControlsCore.ImportHipaaInfo hipaaInfo = retrieveHIPAAInfo(nav, sourceAE);
@@ -310,36 +310,36 @@ namespace lornevia.application.ui.dicomcontrols {
                 }
                 else {
                     keyFound = true;
-                    scu.setKey(keyTag, (object) keyValue);
+                    scu.setKey(keyTag, keyValue);
                 }
             }
         }
         // With no usable key at any level, the request falls back to a wildcard on tag 1048608.
         if (!keyFound) {
-            scu.setKey(1048608, (object) "*");
+            scu.setKey(1048608, "*");
         }
         try {
-            logger.debug((object) "Sending Move request");
+            logger.debug("Sending Move request");
             bool useStudyRoot = lornevia.util.Preference.getBoolean(java.lang.Class.FromType(typeof(DicomImportControlsCore)), "useStudyRoot", true);
-            lornevia.data.dicom.DcmOperationResult moveResult = scu.move(getLocalAETitle(), useStudyRoot, (lornevia.util.AsyncResult.Listener) new DicomImportControlsCore.ProgressLogger(this, nav));
+            lornevia.data.dicom.DcmOperationResult moveResult = scu.move(getLocalAETitle(), useStudyRoot, new DicomImportControlsCore.ProgressLogger(this, nav));
             waitResult(moveResult);
-            ((lornevia.data.dicom.DcmSCU) scu).release();
+                scu.release();
             // validateOperation sets errorString, which getTransferError reads in the throw below.
             // The audit entry is written only after a confirmed move.
             if (validateOperation(moveResult)) {
-                logger.debug((object) "Move confirmed");
+                logger.debug("Move confirmed");
                 hipaaLogTransfer(hipaaInfo);
             }
             else {
                 // Setting cancelled stops the outer transfer loop from moving the remaining
                 // navigators after the first failure.
                 cancelled = true;
-                logger.debug((object) "Move failed");
+                logger.debug("Move failed");
                 throw new java.lang.Exception(getTransferError());
             }
         }
         finally {
-            ((lornevia.data.dicom.DcmSCU) scu).abort();
+                scu.abort();
         }
     }
     
@@ -349,10 +349,10 @@ namespace lornevia.application.ui.dicomcontrols {
     /// </summary>
     public virtual void cancelOperation(lornevia.data.model.DataNavigator navigator) {
         cancelled = true;
-        if ((object) currentOperation is lornevia.data.dicom.DcmOperationResult) {
+        if (currentOperation is lornevia.data.dicom.DcmOperationResult) {
             ((lornevia.data.dicom.DcmOperationResult) currentOperation).cancel();
-            lornevia.util.Postable postmaster = (lornevia.toolkit.Postmaster) (object) lornevia.core.ContextBroker.bindToObject("#Postmaster");
-            postmaster.post((java.lang.Runnable) new DicomImportControlsCore.DelayedAbort(this), 1000);
+            lornevia.util.Postable postmaster = (lornevia.toolkit.Postmaster)lornevia.core.ContextBroker.bindToObject("#Postmaster");
+            postmaster.post(new DicomImportControlsCore.DelayedAbort(this), 1000);
         }
         totalNetItems = 0;
         currentNetItems = 0;
@@ -374,7 +374,7 @@ namespace lornevia.application.ui.dicomcontrols {
     /// </summary>
     private void waitResult(lornevia.util.AsyncResult res) {
         currentOperation = res;
-        lornevia.util.Postable postmaster = (lornevia.util.Postable) (object) lornevia.core.ContextBroker.bindToObject("#Postmaster");
+        lornevia.util.Postable postmaster = (lornevia.util.Postable)lornevia.core.ContextBroker.bindToObject("#Postmaster");
         postmaster.wait(res, -1, false);
         currentOperation = null;
     }
@@ -391,7 +391,7 @@ namespace lornevia.application.ui.dicomcontrols {
         errorString = null;
         if (!op.isCompleted()) {
             errorString = getStringResource("OperationTimedOut");
-            logger.error((object) "Operation has timed out");
+            logger.error("Operation has timed out");
             return false;
         }
         lornevia.data.dicom.DcmAsyncResult failed = null;
@@ -403,12 +403,12 @@ namespace lornevia.application.ui.dicomcontrols {
         }
         if (failed != null) {
             if (failed.state() is java.lang.Exception) {
-                java.lang.Exception ex = (java.lang.Exception) (object) failed.state();
-                logger.error((object) new java.lang.StringBuffer().append("Exception in ").append((object) failed).append(" - ").append(((java.lang.Throwable) ex).getMessage()).ToString());
-                errorString = ((java.lang.Throwable) ex).getMessage();
+                java.lang.Exception ex = (java.lang.Exception)failed.state();
+                logger.error(new java.lang.StringBuffer().append("Exception in ").append(failed).append(" - ").append(ex.getMessage()).ToString());
+                errorString = ex.getMessage();
             }
             else {
-                logger.error((object) new java.lang.StringBuffer().append("").append((object) failed).append(" - ").append(failed.getErrorComment()).ToString());
+                logger.error(new java.lang.StringBuffer().append("").append(failed).append(" - ").append(failed.getErrorComment()).ToString());
                 errorString = failed.getErrorComment();
             }
             return false;
@@ -419,7 +419,7 @@ namespace lornevia.application.ui.dicomcontrols {
     
     public virtual lornevia.data.model.DataSet getModel() {
         lornevia.core.Port modelPort = port("#ModelPort");
-        return modelPort.count() <= 0 ? null : (lornevia.data.model.DataSet) (object) modelPort.pin(0).wire();
+        return modelPort.count() <= 0 ? null : (lornevia.data.model.DataSet)modelPort.pin(0).wire();
     }
     
     /// <summary>
@@ -446,7 +446,7 @@ namespace lornevia.application.ui.dicomcontrols {
     
     public static java.util.List deepFindFiles(string path, bool deep) {
         DicomImportControlsCore.FileFindListener listener = new DicomImportControlsCore.FileFindListener();
-        lornevia.data.dicom.DcmFileInfo.findDicomFiles(path, deep, (lornevia.data.dicom.DcmFileInfo.DicomFindFileListener) listener);
+        lornevia.data.dicom.DcmFileInfo.findDicomFiles(path, deep, listener);
         return listener.results;
     }
     
@@ -460,7 +460,7 @@ namespace lornevia.application.ui.dicomcontrols {
         p10Importer.asyncImportFiles(fileList, studyUID);
         java.util.Iterator navigators = naviList.iterator();
         while (navigators.hasNext()) {
-            lornevia.data.model.DataNavigator nav = (lornevia.data.model.DataNavigator) (object) navigators.next();
+            lornevia.data.model.DataNavigator nav = (lornevia.data.model.DataNavigator)navigators.next();
             DicomImportControlsCore.ImportHipaaInfo info = retrieveHIPAAInfo(nav, getStringResource("LocalDisk"));
             hipaaLogTransfer(info);
         }
@@ -544,9 +544,9 @@ namespace lornevia.application.ui.dicomcontrols {
     }
     
     private void reconfigure() {
-        logger.debug((object) "Reconfiguring...");
+        logger.debug("Reconfiguring...");
         this.ui.reconfigure();
-        logger.debug((object) "Reconfigure complete.");
+        logger.debug("Reconfigure complete.");
     }
     
     /// <summary>
@@ -557,21 +557,21 @@ namespace lornevia.application.ui.dicomcontrols {
     public static java.util.ArrayList getFileList(lornevia.data.model.DataNavigator nav, string basePath) {
         java.util.ArrayList files = new java.util.ArrayList();
         try {
-            java.util.List instances = ((lornevia.xml.xpath.XPathNavigator) nav).select("descendant-or-self::*[dicom:sopInstanceUid]");
+            java.util.List instances = nav.select("descendant-or-self::*[dicom:sopInstanceUid]");
             java.util.Iterator iterator = instances.iterator();
             while (iterator.hasNext()) {
-                lornevia.data.model.DataNavigator instanceNav = (lornevia.data.model.DataNavigator) (object) iterator.next();
+                lornevia.data.model.DataNavigator instanceNav = (lornevia.data.model.DataNavigator)iterator.next();
                 lornevia.data.model.DataNode node = (lornevia.data.model.DataNode) (object) instanceNav.dataEntity();
-                if (((lornevia.data.model.DataSet) node).contains(lornevia.data.dicom.Dicom.referencedFileId)) {
-                    lornevia.data.model.DataAttribute fileId = ((lornevia.data.model.DataSet) node).get(lornevia.data.dicom.Dicom.referencedFileId);
+                if (node.contains(lornevia.data.dicom.Dicom.referencedFileId)) {
+                    lornevia.data.model.DataAttribute fileId = node.get(lornevia.data.dicom.Dicom.referencedFileId);
                     string path = basePath;
                     for (int i = 0; i < fileId.size(); i++) {
-                        path = new java.lang.StringBuffer().append(path).append(java.io.File.separator).append((object) fileId.getAt(i)).ToString();
+                        path = new java.lang.StringBuffer().append(path).append(java.io.File.separator).append(fileId.getAt(i)).ToString();
                     }
                     files.add(path);
                 }
-                else if (((lornevia.data.model.DataSet) node).contains(1695096834)) {
-                    files.add(((lornevia.data.model.DataSet) node).getStringAt(1695096834, 0));
+                else if (node.contains(1695096834)) {
+                    files.add(node.getStringAt(1695096834, 0));
                 }
             }
             return files;
@@ -579,7 +579,7 @@ namespace lornevia.application.ui.dicomcontrols {
         catch (lornevia.xml.xpath.XPathException ex) {
             // XPath errors are rethrown unchecked, so callers get a runtime exception instead of a
             // checked one.
-            throw new java.lang.IllegalStateException(((java.lang.Throwable) ex).getMessage());
+            throw new java.lang.IllegalStateException(ex.getMessage());
         }
     }
     
@@ -609,14 +609,14 @@ namespace lornevia.application.ui.dicomcontrols {
             lornevia.data.dicom.DcmAsyncResult dcmResult = (lornevia.data.dicom.DcmAsyncResult) result;
             if (dcmResult.succeded()) {
                 if (dcmResult.isWarning()) {
-                    DicomImportControlsCore.logger.debug((object) new java.lang.StringBuffer().append("Completed ").append((object) dcmResult).append(" - with warnings ").ToString());
+                    DicomImportControlsCore.logger.debug(new java.lang.StringBuffer().append("Completed ").append(dcmResult).append(" - with warnings ").ToString());
                     object state = dcmResult.state();
                     if (state is lornevia.data.model.DataSet) {
-                        DicomImportControlsCore.logger.debug((object) ((lornevia.data.model.DataSet) state).navigator());
+                        DicomImportControlsCore.logger.debug(((lornevia.data.model.DataSet)state).navigator());
                     }
                 }
                 else {
-                    resultDs = (lornevia.data.model.DataSet) (object) ((lornevia.data.model.DataSet) (object) dcmResult.state()).copy();
+                    resultDs = (lornevia.data.model.DataSet) (object) ((lornevia.data.model.DataSet)dcmResult.state()).copy();
                     // Both sub-operation count attributes must be present; only the completed
                     // count is used.
                     if ((object) resultDs != null && resultDs.contains(4129) && resultDs.contains(4128)) {
@@ -626,17 +626,17 @@ namespace lornevia.application.ui.dicomcontrols {
                         this.core.currentNetItems = this.core.currentNetItems + completedCount;
                         if (completedCount > 0) {
                             this.core.updateResultsMap(nav, resultDs);
-                            lornevia.util.Postable postmaster = (lornevia.toolkit.Postmaster) (object) lornevia.core.ContextBroker.bindToObject("#Postmaster");
+                            lornevia.util.Postable postmaster = (lornevia.toolkit.Postmaster)lornevia.core.ContextBroker.bindToObject("#Postmaster");
                             // The refresh is posted, not run inline, so reconfigure happens
                             // through the Postmaster instead of on the callback's thread.
-                            postmaster.post((java.lang.Runnable) new DicomImportControlsCore.ProgressLogger.ResultsRefresher(this));
+                            postmaster.post(new DicomImportControlsCore.ProgressLogger.ResultsRefresher(this));
                         }
                     }
-                    DicomImportControlsCore.logger.debug((object) new java.lang.StringBuffer().append("Completed ").append((object) dcmResult).append(" - success ").ToString());
+                    DicomImportControlsCore.logger.debug(new java.lang.StringBuffer().append("Completed ").append(dcmResult).append(" - success ").ToString());
                 }
             }
             else {
-                DicomImportControlsCore.logger.debug((object) new java.lang.StringBuffer().append("Completed ").append((object) dcmResult).append(" - ").append(dcmResult.getErrorComment()).ToString());
+                DicomImportControlsCore.logger.debug(new java.lang.StringBuffer().append("Completed ").append(dcmResult).append(" - ").append(dcmResult.getErrorComment()).ToString());
                 // Any failed sub-result zeroes network progress, so the percentage falls through
                 // to the other sources.
                 this.core.currentNetItems = 0;
@@ -814,8 +814,8 @@ namespace lornevia.application.ui.dicomcontrols {
         }
         
         public virtual void disconnected(lornevia.core.Pin pin) {
-            DicomImportControlsCore.logger.info((object) "Model unset.");
-            owner.model.setDataSet((lornevia.data.model.DataSet) null);
+            DicomImportControlsCore.logger.info("Model unset.");
+            owner.model.setDataSet(null);
             owner.reconfigure();
         }
         
@@ -894,13 +894,13 @@ namespace lornevia.application.ui.dicomcontrols {
     [com.ms.vjsharp.cor.InnerAttribute][com.ms.vjsharp.cor.JavaFlags(32)][com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")] public class DicomContextPortListener : lornevia.core.Portal.Listener {
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)][com.ms.vjsharp.cor.JavaFlags(32770)] private DicomImportControlsCore owner;
         public virtual void connected(lornevia.core.Pin pin) {
-            DicomImportControlsCore.logger.info((object) "DicomContext set.");
+            DicomImportControlsCore.logger.info("DicomContext set.");
             owner.dicomContext = (lornevia.data.dicom.DicomContext) pin.wire();
             owner.reconfigure();
         }
         
         public virtual void disconnected(lornevia.core.Pin pin) {
-            DicomImportControlsCore.logger.info((object) "DicomContext unset.");
+            DicomImportControlsCore.logger.info("DicomContext unset.");
             owner.dicomContext = null;
             owner.reconfigure();
         }

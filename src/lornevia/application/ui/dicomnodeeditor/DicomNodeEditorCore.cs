@@ -153,7 +153,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			completedHandler = null;
 			logger = Log.getLogger(this);
 			
-			this.ui = (DicomNodeEditorUI) ui;
+			this.ui = ui;
 			// Archive starts as the empty string, not null.
 			archive = "";
 			// The blocker is built once here so that addShutdownBlocker and removeShutdownBlocker

@@ -134,7 +134,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 					return localAETitle;
 					}
 				// The text after the colon is trimmed, so "AETitle: LOCAL" gives "LOCAL".
-				localAETitle = ((System.String) tokens[1]).Trim();
+				localAETitle = tokens[1].Trim();
 				}
 			else
 				{
@@ -297,7 +297,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 				bool result = false;
 				// The loop stops at the first matching prefix; with an empty prefix array no line
 				// matches.
-				for (int count = 0; (!result) && count < prefixes.Length; result = ((System.String) line).StartsWith(prefixes[count]), count++)
+				for (int count = 0; (!result) && count < prefixes.Length; result = line.StartsWith(prefixes[count]), count++)
 					;
 				return result;
 				}
