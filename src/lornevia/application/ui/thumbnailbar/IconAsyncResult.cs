@@ -63,7 +63,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			
 			// For a frame, the icon belongs to the parent node, while the bulk data is still read
 			// from the frame itself.
-			if (((DataSet) inIconNode).definition().isDerivedFrom(ContextBroker.infospace().getDataSetDefinition(Dicom.Frame)))
+			if (inIconNode.definition().isDerivedFrom(ContextBroker.infospace().getDataSetDefinition(Dicom.Frame)))
 			{
 				iconNode = inIconNode.getParent();
 			}
@@ -74,7 +74,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			
 			// When the node already holds an icon sequence, its first item is used and the result
 			// completes without generating anything.
-			SequenceAttribute seq = (SequenceAttribute) ((DataSet) iconNode).get(Dicom.iconImageSequence);
+			SequenceAttribute seq = (SequenceAttribute)iconNode.get(Dicom.iconImageSequence);
 			
 			if (seq != null)
 			{
@@ -126,7 +126,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		{
 			// The icon sequence is checked again here, since the provided data may already have
 			// brought in an icon.
-			SequenceAttribute seq = (SequenceAttribute) ((DataSet) owner.iconNode).get(Dicom.iconImageSequence);
+			SequenceAttribute seq = (SequenceAttribute)owner.iconNode.get(Dicom.iconImageSequence);
 			
 			if (seq != null)
 			{
@@ -171,7 +171,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		{
 			// Prefers the pixel data attribute and falls back to the other bulk attribute; null
 			// when the node has neither.
-			return (EncodedBulk) ((DataSet) bulkNode).getBulkAt(((DataSet) bulkNode).contains(Dicom.pixelData) ? Dicom.pixelData : 536940669, 0, (Bulk) null);
+			return (EncodedBulk)bulkNode.getBulkAt(bulkNode.contains(Dicom.pixelData) ? Dicom.pixelData : 536940669, 0, null);
 		}
 		
 		/// <summary> Generate the icon. </summary>
@@ -216,17 +216,17 @@ public class IconAsyncResult : AbstractAsyncResult
 			// completes with no icon set.
 			if (ar.state() is BulkStreaming)
 			{
-				owner.icon = (DataSet) ContextBroker.infospace().createDataSet(Dicom.IconImage);
+				owner.icon = ContextBroker.infospace().createDataSet(Dicom.IconImage);
 				RasterOptions options = (RasterOptions) ar.identity();
 				// Rows and columns come from the thumbnail's raster options, while the remaining
 				// pixel attributes are copied from the icon node; the last one defaults to
 				// MONOCHROME1.
 				owner.icon.setAt(Dicom.rows, 0, options.getRows());
 				owner.icon.setAt(Dicom.columns, 0, options.getColumns());
-				owner.icon.setAt(Dicom.bitsStored, 0, ((DataSet) owner.iconNode).getIntAt(Dicom.bitsStored, 0));
-				owner.icon.setAt(Dicom.bitsAllocated, 0, ((DataSet) owner.iconNode).getIntAt(Dicom.bitsAllocated, 0));
-				owner.icon.setAt(Dicom.samplesPerPixel, 0, ((DataSet) owner.iconNode).getIntAt(Dicom.samplesPerPixel, 0));
-				owner.icon.setAt(Dicom.photometricInterpretation, 0, ((DataSet) owner.iconNode).getStringAt(Dicom.photometricInterpretation, 0, "MONOCHROME1"));
+				owner.icon.setAt(Dicom.bitsStored, 0, owner.iconNode.getIntAt(Dicom.bitsStored, 0));
+				owner.icon.setAt(Dicom.bitsAllocated, 0, owner.iconNode.getIntAt(Dicom.bitsAllocated, 0));
+				owner.icon.setAt(Dicom.samplesPerPixel, 0, owner.iconNode.getIntAt(Dicom.samplesPerPixel, 0));
+				owner.icon.setAt(Dicom.photometricInterpretation, 0, owner.iconNode.getStringAt(Dicom.photometricInterpretation, 0, "MONOCHROME1"));
 				owner.icon.setAt(Dicom.pixelData, 0, ar.state());
 			}
 			else

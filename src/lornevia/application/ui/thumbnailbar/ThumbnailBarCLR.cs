@@ -742,13 +742,13 @@ namespace lornevia.application.ui.thumbnailbar
 
         public virtual void addListener(Portal.Listener listener)
         {
-            ((PortalImpl) core).addListener(listener);
+            core.addListener(listener);
         }
 
 
         public virtual void removeListener(Portal.Listener listener)
         {
-            ((PortalImpl) core).removeListener(listener);
+            core.removeListener(listener);
         }
 
 

@@ -302,12 +302,12 @@ namespace lornevia.application.ui.thumbnailbar
 					DataSource.Change ch = e.get(i);
 					// Only additions are handled step by step. A removal shows up as a known image
 					// missing from the rebuilt list below.
-					if (((StateChange)ch).transition() != StateTransition.Added)
+					if (ch.transition() != StateTransition.Added)
                     {
 						continue;
 					}
 					DataNode node = ch.node();
-					string name = ((DataEntity)node).name();
+					string name = node.name();
 					if (StringImpl.equals(name, Dicom.Image) && !currentImages.contains(node))
                     {
 						images.add(node);
@@ -435,7 +435,7 @@ namespace lornevia.application.ui.thumbnailbar
             {
 				return;
 			}
-			string modelName = ((DataEntity)model).localName();
+			string modelName = model.localName();
 			bool outputChanged = false;
 			bool dataChanged = false;
 			for (int i = 0; i < e.size(); i++)
@@ -610,7 +610,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 	/// <summary>Create a new instance . </summary>
 	/// <param name="ui"> the front-end </param>
-	public ThumbnailBarCore(ThumbnailBar ui) : base((Portal)ui, portDefinitions)
+	public ThumbnailBarCore(ThumbnailBar ui) : base(ui, portDefinitions)
     {
         modelPortSink = new ModelListener(this);
         inputPortSink = new InputPortListener(this);
@@ -1441,11 +1441,11 @@ namespace lornevia.application.ui.thumbnailbar
         DataSource retval;
         if (thumbnail != null)
         {
-			retval = ((DataSource)thumbnail.getImages());
+			retval = thumbnail.getImages();
         }
         else
         {
-			retval = ((DataSource)null);
+			retval = null;
         }
 		return retval;
 	}
@@ -1481,7 +1481,7 @@ namespace lornevia.application.ui.thumbnailbar
 			return null;
 		}
 		DataAttribute attribute = getModel().@get(ThumbnailBar.Model.groupTitle);
-		string[] tags = (string[])((DataAttribute)attribute).toArray(new string[0]);
+		string[] tags = (string[])attribute.toArray(new string[0]);
 		if (tags == null)
         {
 			return null;
@@ -1964,7 +1964,7 @@ namespace lornevia.application.ui.thumbnailbar
 			while (iImgs.hasNext())
             {
 				var node = (DataNode)iImgs.next();
-				if (StringImpl.equalsIgnoreCase(((DataSet)node).getStringAt(0x00080018, 0, ""), sop))
+				if (StringImpl.equalsIgnoreCase(node.getStringAt(0x00080018, 0, ""), sop))
                 {
 					matched.add(thumb);
 					return matched;
@@ -2168,7 +2168,7 @@ namespace lornevia.application.ui.thumbnailbar
 			while (iImgs.hasNext())
             {
 				DataNode node = (DataNode)iImgs.next();
-				if (StringImpl.equalsIgnoreCase(((DataSet)node).getStringAt(0x00080018, 0, ""), sopInstanceUid))
+				if (StringImpl.equalsIgnoreCase(node.getStringAt(0x00080018, 0, ""), sopInstanceUid))
                 {
 					return i;
 				}
@@ -2732,7 +2732,7 @@ namespace lornevia.application.ui.thumbnailbar
 			return null;
 		}
 			gAtt = (StringAttribute)display.@get(ThumbnailBar.Model.Display.group);
-        return (string[])((DataAttribute)gAtt).toArray(new string[0]);
+        return (string[])gAtt.toArray(new string[0]);
 	}
 
 	private string[] getDivisionAttributes()
@@ -2744,7 +2744,7 @@ namespace lornevia.application.ui.thumbnailbar
 			return null;
 		}
         gAtt = (StringAttribute)display.@get(ThumbnailBar.Model.Display.division);
-        return (string[])((DataAttribute)gAtt).toArray(new string[0]);
+        return (string[])gAtt.toArray(new string[0]);
 	}
 
 	private bool valid(string thumbnailPin)

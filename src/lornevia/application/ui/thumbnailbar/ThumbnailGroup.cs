@@ -148,7 +148,7 @@ namespace lornevia.application.ui.thumbnailbar
 				return;
 			}
 		
-			thumbnails.remove( (object)thumbnail );
+			thumbnails.remove(thumbnail);
 			if( comparator != null ){
 
 				// Removing does not break sort order, so this sort leaves the order unchanged.

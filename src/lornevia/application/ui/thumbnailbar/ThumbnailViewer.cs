@@ -309,7 +309,7 @@ namespace lornevia.application.ui.thumbnailbar
 			
 			// If no tooltip values were found, falls back to the series description of the image's
 			// series, or an empty string.
-			return (toolTip == null || toolTip.Length <= 0) ? ((DataSet) DataModelUtil.getSeriesFromImage(image)).getStringAt(TAG_SERIES_DESCRIPTION, 0, "") : toolTip;
+			return (toolTip == null || toolTip.Length <= 0) ? DataModelUtil.getSeriesFromImage(image).getStringAt(TAG_SERIES_DESCRIPTION, 0, "") : toolTip;
 		}
 		
 		
@@ -653,9 +653,9 @@ namespace lornevia.application.ui.thumbnailbar
 					x = 0; count = 0;
 					while (x < paddedThumbnailWidth)
 					{
-						result[i1 +  count     ] = (byte) 0;
-						result[i1 +  count  + 1] = (byte) 0;
-						result[i1 +  count  + 2] = (byte) 0;
+						result[i1 +  count     ] = 0;
+						result[i1 +  count  + 1] = 0;
+						result[i1 +  count  + 2] = 0;
 						x++; count += 3;
 					}
 				}
@@ -676,15 +676,15 @@ namespace lornevia.application.ui.thumbnailbar
 						
 						if (offset + 2 < iconPixels.Length)
 						{
-							result[i1 +  count     ] = (byte) iconPixels[offset + 2];
-							result[i1 +  count  + 1] = (byte) iconPixels[offset + 1];
-							result[i1 +  count  + 2] = (byte) iconPixels[offset +  0];
+							result[i1 +  count     ] = iconPixels[offset + 2];
+							result[i1 +  count  + 1] = iconPixels[offset + 1];
+							result[i1 +  count  + 2] = iconPixels[offset + 0];
 						}
 						else
 						{
-							result[i1 +  count     ] = (byte) 0;
-							result[i1 +  count  + 1] = (byte) 0;
-							result[i1 +  count  + 2] = (byte) 0;
+							result[i1 +  count     ] = 0;
+							result[i1 +  count  + 1] = 0;
+							result[i1 +  count  + 2] = 0;
 						}
 						
 						x++; count += 3;
@@ -698,9 +698,9 @@ namespace lornevia.application.ui.thumbnailbar
 					x = 0; count = 0;
 					while (x < paddedThumbnailWidth)
 					{
-						result[i1 +  count     ] = (byte) 0;
-						result[i1 +  count  + 1] = (byte) 0;
-						result[i1 +  count  + 2] = (byte) 0;
+						result[i1 +  count     ] = 0;
+						result[i1 +  count  + 1] = 0;
+						result[i1 +  count  + 2] = 0;
 						x++; count += 3;
 					}
 				}
@@ -717,9 +717,9 @@ namespace lornevia.application.ui.thumbnailbar
 					x = 0; count = 0;
 					while (x < borderPixelLeft)
 					{
-						result[i1 +  count     ] = (byte) 0;
-						result[i1 +  count  + 1] = (byte) 0;
-						result[i1 +  count  + 2] = (byte) 0;
+						result[i1 +  count     ] = 0;
+						result[i1 +  count  + 1] = 0;
+						result[i1 +  count  + 2] = 0;
 						x++; count += 3;
 					}
 					
@@ -731,15 +731,15 @@ namespace lornevia.application.ui.thumbnailbar
 						
 						if (offset + 2 < iconPixels.Length)
 						{
-							result[i1 +  count     ] = (byte) iconPixels[offset + 2];
-							result[i1 +  count  + 1] = (byte) iconPixels[offset + 1];
-							result[i1 +  count  + 2] = (byte) iconPixels[offset +  0];
+							result[i1 +  count     ] = iconPixels[offset + 2];
+							result[i1 +  count  + 1] = iconPixels[offset + 1];
+							result[i1 +  count  + 2] = iconPixels[offset + 0];
 						}
 						else
 						{
-							result[i1 +  count     ] = (byte) 0;
-							result[i1 +  count  + 1] = (byte) 0;
-							result[i1 +  count  + 2] = (byte) 0;
+							result[i1 +  count     ] = 0;
+							result[i1 +  count  + 1] = 0;
+							result[i1 +  count  + 2] = 0;
 						}
 						
 						x++; count += 3;
@@ -749,9 +749,9 @@ namespace lornevia.application.ui.thumbnailbar
 					x = borderPixelLeft + thumbnailWidth; count = x * 3;
 					while (x < paddedThumbnailWidth)
 					{
-						result[i1 +  count     ] = (byte) 0;
-						result[i1 +  count  + 1] = (byte) 0;
-						result[i1 +  count  + 2] = (byte) 0;
+						result[i1 +  count     ] = 0;
+						result[i1 +  count  + 1] = 0;
+						result[i1 +  count  + 2] = 0;
 						x++; count += 3;
 					}
 				}
@@ -772,7 +772,7 @@ namespace lornevia.application.ui.thumbnailbar
 			
 			// Buffer size equals the whole pixel data length, so the full pixel data element is
 			// read into memory at once.
-			lornevia.data.dicom.DcmIO dcmIO = new lornevia.data.dicom.DcmIO((java.io.InputStream) null, bulkDataLength);
+			lornevia.data.dicom.DcmIO dcmIO = new lornevia.data.dicom.DcmIO(null, bulkDataLength);
 			
 			stream.read(dcmIO.getMapAddress(), bulkDataLength);
 			
@@ -809,8 +809,8 @@ namespace lornevia.application.ui.thumbnailbar
 				if (o1 == null) return 1;
 				if (o2 == null) return -1;
 				
-				DataSet image1 = (DataSet) (DataNode) o1;
-				DataSet image2 = (DataSet) (DataNode) o2;
+				DataSet image1 = (DataNode)o1;
+				DataSet image2 = (DataNode)o2;
 				
 				double val1 = image1.getDoubleAt(TAG_IMAGE_POSITION, 2, java.lang.Double.MIN_VALUE);
 				double val2 = image2.getDoubleAt(TAG_IMAGE_POSITION, 2, java.lang.Double.MIN_VALUE);

@@ -202,7 +202,7 @@ namespace lornevia.application.ui.volumeprotocol{
 		public override DataSet getDefaultSegmentation(){
 			// With no model this returns null. Otherwise it takes the first '#BinaryDefault'
 			// element and reads the parameters stored under the tag.
-			return getModel() == null?null:((DataSet) ((DataEntity) getModel()).select(".//config:Element[config:name='#BinaryDefault']")[0]).getDataSetAt(BinarySegmentationParamsTag, 0, null);
+			return getModel() == null?null:((DataSet)getModel().select(".//config:Element[config:name='#BinaryDefault']")[0]).getDataSetAt(BinarySegmentationParamsTag, 0, null);
 		}
 
 		/// <summary>

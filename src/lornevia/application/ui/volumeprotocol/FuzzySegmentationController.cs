@@ -221,7 +221,7 @@ public partial class FuzzySegmentationController : SegmentationController
     {
         if (currentSegmentation != null)
         {
-            currentSegmentation.setAt(distanceWeightTypeTag, 0, (object)type);
+            currentSegmentation.setAt(distanceWeightTypeTag, 0, type);
         }
     }
 
@@ -230,7 +230,7 @@ public partial class FuzzySegmentationController : SegmentationController
         if (currentSegmentation != null)
         {
             // Uses set rather than setAt, so the whole array replaces the entry.
-            currentSegmentation.set(euclideanWeightTag, (object)weight);
+            currentSegmentation.set(euclideanWeightTag, weight);
         }
     }
 
@@ -266,7 +266,7 @@ public partial class FuzzySegmentationController : SegmentationController
                 {
                     ClassificationProxy classificationProxy = new ClassificationProxy(classification);
                     double[] opacityMap = classificationProxy.getOpacityMap();
-                    currentSegmentation.set(opacityMapTag, (object)opacityMap);
+                    currentSegmentation.set(opacityMapTag, opacityMap);
                 }
             }
             else

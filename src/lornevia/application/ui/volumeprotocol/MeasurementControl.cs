@@ -160,7 +160,7 @@ public class MeasurementControl : System.Windows.Forms.UserControl,
 
         Font Arial_8_25_Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F,
                         System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point,
-                           ((System.Byte)(0)));
+                           0);
         // stats holds name and value pairs in sequence. An odd length throws on the last
         // stats[i+1], and an empty array just clears the table.
         for (int i = 0; i < stats.Length; i += 2)

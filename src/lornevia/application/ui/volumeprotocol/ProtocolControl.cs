@@ -47,11 +47,11 @@ namespace lornevia.application.ui.volumeprotocol
 			// Double-checked lock: the outer test avoids taking the lock on every call, the inner
 			// test stops two threads that both saw null from binding twice. The one-element array
 			// serves both as the holder and as the lock object.
-			if( (LocaleResourceManager)(lrm[0]) == null )
+			if(lrm[0] == null )
 			{
 				lock( lrm )
 				{
-					if( (LocaleResourceManager)(lrm[0]) == null )
+					if(lrm[0] == null )
 						lrm[0] = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
 				}
 			}

@@ -17,10 +17,10 @@ namespace lornevia.application.ui.volumeprotocol {
                 updateSegmentationConnection();
                 updateEditorConnection(false);
                 updateTissueEditorConnection(false);
-                ((BaseBrowser)browser).port(BaseBrowser.CURRENCY).clear();
-                ((BaseBrowser)imgBrowser).port(BaseBrowser.CURRENCY).clear();
-                ((BaseBrowser)browser).port(BaseBrowser.DATA).clear();
-                ((BaseBrowser)imgBrowser).port(BaseBrowser.DATA).clear();
+                browser.port(BaseBrowser.CURRENCY).clear();
+                imgBrowser.port(BaseBrowser.CURRENCY).clear();
+                browser.port(BaseBrowser.DATA).clear();
+                imgBrowser.port(BaseBrowser.DATA).clear();
                 applier.port(ProtocolApplier.DATAVIEW).clear();
                 saver.port(ProtocolSaver.DATAVIEW).clear();
             }
@@ -30,18 +30,18 @@ namespace lornevia.application.ui.volumeprotocol {
             }
             if(applier==null) {
                 ProtocolContext protocol=new ProtocolContext();
-                ((BaseBrowser)browser).port(BaseBrowser.PROTOCOL).connect("protocol",protocol);
-                ((BaseBrowser)imgBrowser).port(BaseBrowser.PROTOCOL).connect("protocol",protocol);
+                browser.port(BaseBrowser.PROTOCOL).connect("protocol",protocol);
+                imgBrowser.port(BaseBrowser.PROTOCOL).connect("protocol",protocol);
                 applier=new ProtocolApplier();
                 saver=new ProtocolSaver();
                 addTissueInteractor=new lornevia.application.imaging.interactors.AddTissue();
             }
-            ((BaseBrowser)browser).port(BaseBrowser.DATA).connect("0",renderView);
-            ((BaseBrowser)imgBrowser).port(BaseBrowser.DATA).connect("0",renderView);
+            browser.port(BaseBrowser.DATA).connect("0",renderView);
+            imgBrowser.port(BaseBrowser.DATA).connect("0",renderView);
             applier.port(ProtocolApplier.DATAVIEW).connect("0",renderView);
             saver.port(ProtocolSaver.DATAVIEW).connect("0",renderView);
-            ((BaseBrowser)browser).port(BaseBrowser.CURRENCY).connect("applier",applier);
-            ((BaseBrowser)imgBrowser).port(BaseBrowser.CURRENCY).connect("saver",saver);
+            browser.port(BaseBrowser.CURRENCY).connect("applier",applier);
+            imgBrowser.port(BaseBrowser.CURRENCY).connect("saver",saver);
             setUp=true;
             setUpClassificationEditor(editor,true);
             setUpClassificationEditor(tissueEditor,false);

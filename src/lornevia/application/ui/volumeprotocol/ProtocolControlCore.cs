@@ -135,7 +135,7 @@ namespace lornevia.application.ui.volumeprotocol {
             if(setUp) {
                 // The first match of the config property query is taken. The null test below skips
                 // the write when the model returns no such property.
-                lornevia.data.model.DataSet set=(lornevia.data.model.DataSet)((lornevia.imaging.volume.BaseBrowser)browser).getModel().select(".//config"+":Property[config:name='#modality']")[0];
+                lornevia.data.model.DataSet set=(lornevia.data.model.DataSet)browser.getModel().select(".//config"+":Property[config:name='#modality']")[0];
                 if(null!=set) {
                     set.setAt(1074221060, 0, modality);
                 }
@@ -157,14 +157,14 @@ namespace lornevia.application.ui.volumeprotocol {
             if(setUp && !inProtocolContext && layout.showMeasurements) {
                 // The containsWire test keeps repeated calls from adding a second wire for the
                 // same control.
-                if(!((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(measurementControl)) {
-                    ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").connect("measurement",measurementControl);
+                if(!imgBrowser.port("#CurrencyPort").containsWire(measurementControl)) {
+                    imgBrowser.port("#CurrencyPort").connect("measurement",measurementControl);
                 }
             } else {
                 // Disconnecting only when wired lets this run safely from every layout or context
                 // change.
-                if(((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(measurementControl)) {
-                    ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").disconnect(measurementControl);
+                if(imgBrowser.port("#CurrencyPort").containsWire(measurementControl)) {
+                    imgBrowser.port("#CurrencyPort").disconnect(measurementControl);
                 }
             }
         }
@@ -356,12 +356,12 @@ namespace lornevia.application.ui.volumeprotocol {
             // connect true attaches the editor to the protocol browser's currency port, adding no
             // duplicate wire. false detaches it, and only if it is attached.
             if(connect) {
-                if(!((lornevia.imaging.volume.BaseBrowser)browser).port("#CurrencyPort").containsWire(editor)) {
-                    ((lornevia.imaging.volume.BaseBrowser)browser).port("#CurrencyPort").connect("prototocol editor",editor);
+                if(!browser.port("#CurrencyPort").containsWire(editor)) {
+                    browser.port("#CurrencyPort").connect("prototocol editor",editor);
                 }
             } else {
-                if(((lornevia.imaging.volume.BaseBrowser)browser).port("#CurrencyPort").containsWire(editor)) {
-                    ((lornevia.imaging.volume.BaseBrowser)browser).port("#CurrencyPort").disconnect(editor);
+                if(browser.port("#CurrencyPort").containsWire(editor)) {
+                    browser.port("#CurrencyPort").disconnect(editor);
                 }
             }
         }
@@ -382,7 +382,7 @@ namespace lornevia.application.ui.volumeprotocol {
                 for(int i=0; i<NumReformats; ++i) {
                     lornevia.data.model.DataSet act=state.createDataSet(def);
                     act.set(1074221066,"0");
-                    act.set(1074221067,(Object)new int[]
+                    act.set(1074221067, new int[]
                     {
                         i
                     });
@@ -421,25 +421,25 @@ namespace lornevia.application.ui.volumeprotocol {
                 lornevia.data.model.DataNode image=source.image(point1);
                 // The aspects are read through getOverlay(), so a call here creates the overlay if
                 // none exists.
-                lornevia.data.SopReference sopRef=(lornevia.data.SopReference)((lornevia.data.model.DataSet)image).aspects(getOverlay()).get(lornevia.imaging.overlay.TissueOverlay.OverlayContext.Image.sopReference);
+                lornevia.data.SopReference sopRef=(lornevia.data.SopReference)image.aspects(getOverlay()).get(lornevia.imaging.overlay.TissueOverlay.OverlayContext.Image.sopReference);
                 if(sopRef==null)
                     continue;
                 for(int j=0; j<overlay.length(0); j++) {
                     lornevia.data.DataPoint point2=new lornevia.data.DataPoint(j);
                     lornevia.data.model.DataNode overlayImage=overlay.image(point2);
-                    lornevia.data.SopReference overSop=(lornevia.data.SopReference)((lornevia.data.model.DataSet)overlayImage).aspects(getOverlay()).get(lornevia.imaging.overlay.TissueOverlay.OverlayContext.Image.sopReference);
+                    lornevia.data.SopReference overSop=(lornevia.data.SopReference)overlayImage.aspects(getOverlay()).get(lornevia.imaging.overlay.TissueOverlay.OverlayContext.Image.sopReference);
                     // sopRef is known to be non-null here, so Equals is called on it and a missing
                     // overlay reference just fails to match.
                     if(sopRef.Equals(overSop)) {
-                        lornevia.data.model.DataSet presentStateSrc=((lornevia.data.model.DataSet)source.presentation(point1)).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, null);
-                        lornevia.data.model.DataSet presentStateOverlay=((lornevia.data.model.DataSet)overlay.presentation(point2)).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, null);
+                        lornevia.data.model.DataSet presentStateSrc= source.presentation(point1).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, null);
+                        lornevia.data.model.DataSet presentStateOverlay= overlay.presentation(point2).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, null);
                         // The comparison is by reference. The overlay is rewritten only when it
                         // does not already point at the very same data set, which avoids a set
                         // that would raise a further change event.
                         if(presentStateSrc!=presentStateOverlay) {
-                            ((lornevia.data.model.DataSet)overlay.presentation(point2)).setAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, presentStateSrc);
+                            overlay.presentation(point2).setAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0, presentStateSrc);
                         }
-                        lornevia.data.model.DataSet spatialTransformSrc=((lornevia.data.model.DataSet)source.presentation(point1)).getDataSetAt(536940650, 0, null);
+                        lornevia.data.model.DataSet spatialTransformSrc= source.presentation(point1).getDataSetAt(536940650, 0, null);
                         // When the source has no spatial transform, a default one is created and
                         // stored on the source first. Both images then share that same instance,
                         // and the reference test below holds on later passes.
@@ -447,11 +447,11 @@ namespace lornevia.application.ui.volumeprotocol {
                             spatialTransformSrc=lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.SpatialTransformation);
                             spatialTransformSrc.setAt(lornevia.data.dicom.Dicom.imageHorizontalFlip, 0, "N");
                             spatialTransformSrc.setAt(lornevia.data.dicom.Dicom.imageRotation, 0, 0);
-                            ((lornevia.data.model.DataSet)source.presentation(point1)).setAt(536940650, 0, spatialTransformSrc);
+                            source.presentation(point1).setAt(536940650, 0, spatialTransformSrc);
                         }
-                        lornevia.data.model.DataSet spatialTransformOverlay=((lornevia.data.model.DataSet)overlay.presentation(point2)).getDataSetAt(536940650, 0, null);
+                        lornevia.data.model.DataSet spatialTransformOverlay= overlay.presentation(point2).getDataSetAt(536940650, 0, null);
                         if(spatialTransformSrc!=spatialTransformOverlay) {
-                            ((lornevia.data.model.DataSet)overlay.presentation(point2)).setAt(536940650, 0, spatialTransformSrc);
+                            overlay.presentation(point2).setAt(536940650, 0, spatialTransformSrc);
                         }
                         // Only the first matching overlay image is synced for each source image.
                         break;
@@ -471,25 +471,25 @@ namespace lornevia.application.ui.volumeprotocol {
                 // Presence of the overlay on the image browser's currency port marks it as fully
                 // wired. That wire is added last, after the input, viewer port and data port, so a
                 // half-built state is not mistaken for done.
-                if(!((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(getOverlay())) {
-                    System.Object input=((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#DataPort").pin("0").wire();
+                if(!imgBrowser.port("#CurrencyPort").containsWire(getOverlay())) {
+                    System.Object input= imgBrowser.port("#DataPort").pin("0").wire();
                     ((lornevia.data.DataSource)input).addListener(inputDataViewSink);
                     // The overlay field is read directly because getOverlay() above has already
                     // created it.
-                    if(input!=null&&!((lornevia.core.PortalImpl)overlay).port("#Input").containsWire(input)) {
-                        ((lornevia.core.PortalImpl)overlay).port("#Input").connect("0",input);
+                    if(input!=null&&!overlay.port("#Input").containsWire(input)) {
+                        overlay.port("#Input").connect("0",input);
                     }
                     if(viewer!=null) {
                         // The viewer's tissue overlay port is added on first use and kept
                         // afterwards.
-                        if(!((lornevia.core.Portal)viewer).containsPort(TissueOverlayPort)) {
-                            ((lornevia.core.Portal)viewer).addPort(new lornevia.core.Port.Definition(TissueOverlayPort));
+                        if(!viewer.containsPort(TissueOverlayPort)) {
+                            viewer.addPort(new lornevia.core.Port.Definition(TissueOverlayPort));
                         }
-                        ((lornevia.core.Portal)viewer).port(TissueOverlayPort).connect("TissueOverlay",getOverlay());
-                        System.Object output=((lornevia.core.PortalImpl)overlay).port("#Output").pin("1").wire();
+                        viewer.port(TissueOverlayPort).connect("TissueOverlay",getOverlay());
+                        System.Object output= overlay.port("#Output").pin("1").wire();
                         if(output!=null) {
-                            ((lornevia.core.Portal)viewer).port("#DataPort").connect("1",output);
-                            lornevia.data.model.DataSet imageConfig=(lornevia.data.model.DataSet)((lornevia.core.Actor)viewer).getModel().getAt(1074221312, 0);
+                            viewer.port("#DataPort").connect("1",output);
+                            lornevia.data.model.DataSet imageConfig=(lornevia.data.model.DataSet)viewer.getModel().getAt(1074221312, 0);
                             // The viewer's image config is given both data wires, "0" and "1",
                             // with the overlay output on wire "1", so the overlay draws over the
                             // input.
@@ -500,17 +500,17 @@ namespace lornevia.application.ui.volumeprotocol {
                             imageConfig.setAt(1074221569, 0, "TissueOverlay");
                         }
                     }
-                    ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").connect("overlay",getOverlay());
+                    imgBrowser.port("#CurrencyPort").connect("overlay",getOverlay());
                 }
             } else {
                 // Teardown mirrors setup in reverse. The viewer config goes back to the single
                 // wire "0" and the overlay name is cleared before the overlay output leaves the
                 // viewer's data port.
                 if(overlay!=null) {
-                    if(((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(overlay)) {
-                        ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").disconnect(overlay);
+                    if(imgBrowser.port("#CurrencyPort").containsWire(overlay)) {
+                        imgBrowser.port("#CurrencyPort").disconnect(overlay);
                         if(viewer!=null) {
-                            lornevia.data.model.DataSet imageConfig=(lornevia.data.model.DataSet)((lornevia.core.Actor)viewer).getModel().getAt(1074221312, 0);
+                            lornevia.data.model.DataSet imageConfig=(lornevia.data.model.DataSet)viewer.getModel().getAt(1074221312, 0);
                             imageConfig.setAt(1074221569, 0, "");
                             imageConfig.set(1074221570,new String[]
                             {
@@ -520,14 +520,14 @@ namespace lornevia.application.ui.volumeprotocol {
                             // known to be non-null.
                             lornevia.data.DataView output=(lornevia.data.DataView)getOverlay().port("#Output").pin("1").wire();
                             if(output!=null) {
-                                ((lornevia.core.Portal)viewer).port("#DataPort").disconnect(output);
+                                viewer.port("#DataPort").disconnect(output);
                             }
-                            ((lornevia.core.Portal)viewer).port(TissueOverlayPort).disconnect(overlay);
+                            viewer.port(TissueOverlayPort).disconnect(overlay);
                         }
                         // The input is read again from the image browser. It must be the same wire
                         // as at connect time for the disconnect and removeListener calls to match.
-                        System.Object input=((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#DataPort").pin("0").wire();
-                        ((lornevia.core.PortalImpl)overlay).port("#Input").disconnect(input);
+                        System.Object input= imgBrowser.port("#DataPort").pin("0").wire();
+                        overlay.port("#Input").disconnect(input);
                         // After this call the overlay is discarded, and the next connect builds a
                         // new one through getOverlay.
                         this.resetOverlay();
@@ -549,8 +549,8 @@ namespace lornevia.application.ui.volumeprotocol {
                 if(fuzzySelected) {
                     // Seeds are carried over only when the other strategy was actually wired. A
                     // plain reconnect of the same strategy keeps its seeds untouched.
-                    if(((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(chainedBinarySegmentationControl)) {
-                        ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").disconnect(chainedBinarySegmentationControl);
+                    if(imgBrowser.port("#CurrencyPort").containsWire(chainedBinarySegmentationControl)) {
+                        imgBrowser.port("#CurrencyPort").disconnect(chainedBinarySegmentationControl);
 
                         // now we need to copy any included seeds in the binary control to the new fuzzy seed manager
                         java.util.Iterator iterator=((BinarySegmentationController)this.binarySegmentationControl.getController()).
@@ -582,16 +582,16 @@ namespace lornevia.application.ui.volumeprotocol {
                         // none are left behind.
                         binarySegmentationControl.resetSeeds();
                     }
-                    if(!((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(
+                    if(!imgBrowser.port("#CurrencyPort").containsWire(
                                 chainedFuzzySegmentationControl)) {
-                        ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").connect("segmentation",
+                        imgBrowser.port("#CurrencyPort").connect("segmentation",
                                 chainedFuzzySegmentationControl);
                     }
                 } else {
                     // Mirror of the fuzzy case. All seeds of the first fuzzy manager move into the
                     // binary inclusive manager.
-                    if(((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(chainedFuzzySegmentationControl)) {
-                        ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").disconnect(chainedFuzzySegmentationControl);
+                    if(imgBrowser.port("#CurrencyPort").containsWire(chainedFuzzySegmentationControl)) {
+                        imgBrowser.port("#CurrencyPort").disconnect(chainedFuzzySegmentationControl);
 
                         // now we need to copy any included seeds in the fuzzy control to the new binary seed manager
                         java.util.Iterator iterator=this.fuzzySegmentationControl.getController().seedManagers()[
@@ -614,21 +614,21 @@ namespace lornevia.application.ui.volumeprotocol {
                         }
                         fuzzySegmentationControl.resetSeeds();
                     }
-                    if(!((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(
+                    if(!imgBrowser.port("#CurrencyPort").containsWire(
                                 chainedBinarySegmentationControl)) {
-                        ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").connect("segmentation",
+                        imgBrowser.port("#CurrencyPort").connect("segmentation",
                                 chainedBinarySegmentationControl);
                     }
                 }
             } else {
                 // Leaving image mode or hiding segmentation discards the seeds of whichever
                 // control was wired.
-                if(((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(chainedFuzzySegmentationControl)) {
-                    ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").disconnect(chainedFuzzySegmentationControl);
+                if(imgBrowser.port("#CurrencyPort").containsWire(chainedFuzzySegmentationControl)) {
+                    imgBrowser.port("#CurrencyPort").disconnect(chainedFuzzySegmentationControl);
                     fuzzySegmentationControl.resetSeeds();
                 }
-                if(((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(chainedBinarySegmentationControl)) {
-                    ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").disconnect(chainedBinarySegmentationControl);
+                if(imgBrowser.port("#CurrencyPort").containsWire(chainedBinarySegmentationControl)) {
+                    imgBrowser.port("#CurrencyPort").disconnect(chainedBinarySegmentationControl);
                     binarySegmentationControl.resetSeeds();
                 }
             }
@@ -643,8 +643,8 @@ namespace lornevia.application.ui.volumeprotocol {
             // protocol mode, the image browser otherwise. It is removed from the other one first,
             // so it is never on both.
             if(setUp) {
-                lornevia.imaging.volume.BaseBrowser srcBrowser=inProtocolContext?(lornevia.imaging.volume.BaseBrowser)imgBrowser:browser;
-                lornevia.imaging.volume.BaseBrowser dstBrowser=inProtocolContext?(lornevia.imaging.volume.BaseBrowser)browser:imgBrowser;
+                lornevia.imaging.volume.BaseBrowser srcBrowser=inProtocolContext? imgBrowser : browser;
+                lornevia.imaging.volume.BaseBrowser dstBrowser=inProtocolContext? browser : imgBrowser;
                 if(srcBrowser.port("#CurrencyPort").containsWire(this.addTissueInteractor)) {
                     srcBrowser.port("#CurrencyPort").disconnect(this.addTissueInteractor);
                 }
@@ -663,12 +663,12 @@ namespace lornevia.application.ui.volumeprotocol {
         private void updateTissueEditorConnection(bool connect) {
             // Same pattern as the protocol editor, but for the image browser and tissue editor.
             if(connect) {
-                if(!((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(tissueEditor)) {
-                    ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").connect("tissue editor",tissueEditor);
+                if(!imgBrowser.port("#CurrencyPort").containsWire(tissueEditor)) {
+                    imgBrowser.port("#CurrencyPort").connect("tissue editor",tissueEditor);
                 }
             } else {
-                if(((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").containsWire(tissueEditor)) {
-                    ((lornevia.imaging.volume.BaseBrowser)imgBrowser).port("#CurrencyPort").disconnect(tissueEditor);
+                if(imgBrowser.port("#CurrencyPort").containsWire(tissueEditor)) {
+                    imgBrowser.port("#CurrencyPort").disconnect(tissueEditor);
                 }
             }
         }
@@ -712,7 +712,7 @@ namespace lornevia.application.ui.volumeprotocol {
         public virtual void enableAddTissueInteractor(bool enable) {
             // Writes "Y" or "N" into the interactor's UI model. The first interactor:Model node
             // must exist.
-            lornevia.data.model.DataSet uiState=(lornevia.data.model.DataSet)((lornevia.imaging.viewer.KernelInteractor)addTissueInteractor).getModel().select(".//interactor"+":Model")[0];
+            lornevia.data.model.DataSet uiState=(lornevia.data.model.DataSet)addTissueInteractor.getModel().select(".//interactor"+":Model")[0];
             uiState.setAt(1074221993, 0, (enable)?"Y":"N");
         }
 
@@ -815,8 +815,8 @@ namespace lornevia.application.ui.volumeprotocol {
             /// input.
             /// </summary>
             public virtual void occurred(lornevia.data.DataSource sender,lornevia.data.DataSource.ChangeEvent e) {
-                lornevia.data.DataView overlay=(lornevia.data.DataView)(lornevia.data.DataSource) sender;
-                lornevia.data.DataView source=(lornevia.data.DataView)((lornevia.imaging.volume.BaseBrowser)owner.imgBrowser).port("#DataPort").pin("0").wire();
+                lornevia.data.DataView overlay=(lornevia.data.DataView)sender;
+                lornevia.data.DataView source=(lornevia.data.DataView)owner.imgBrowser.port("#DataPort").pin("0").wire();
                 owner.syncOverlayPS(source,overlay);
             }
 
@@ -841,7 +841,7 @@ namespace lornevia.application.ui.volumeprotocol {
             /// Fired when the input changes. getOverlay() may create the overlay if it was reset.
             /// </summary>
             public virtual void occurred(lornevia.data.DataSource sender,lornevia.data.DataSource.ChangeEvent e) {
-                lornevia.data.DataView source=(lornevia.data.DataView)(lornevia.data.DataSource) sender;
+                lornevia.data.DataView source=(lornevia.data.DataView)sender;
                 lornevia.data.DataView overlay=(lornevia.data.DataView)owner.getOverlay().port("#Output").pin("1").wire();
                 owner.syncOverlayPS(source,overlay);
             }

@@ -116,7 +116,7 @@ namespace lornevia.application.ui.volumeprotocol
         public virtual void updateDensityRange()
         {
             int[] range = getDensityRange();
-            if (range == (int[])null)
+            if (range == null)
             {
                 return;
             }
@@ -133,7 +133,7 @@ namespace lornevia.application.ui.volumeprotocol
                     // The cast assumes every seed point came from getNewSeedPoint, which always
                     // creates a DensityBasedSeedPoint.
                     DensityBasedSeedPoint seedPoint = (DensityBasedSeedPoint)iter2.next();
-                    seedPoint.setDensityRange((double)range[0], (double)range[1]);
+                    seedPoint.setDensityRange(range[0], range[1]);
                 }
             }
         }
@@ -145,12 +145,12 @@ namespace lornevia.application.ui.volumeprotocol
         public virtual int[] getDensityRange()
         {
             DataSet cl = getClassification();
-            if (cl == (DataSet)null)
+            if (cl == null)
             {
                 return null;
             }
-            DataSet volume = (DataSet)Renderer3D.series(cl, this.volumeContext);
-            if (volume == (DataSet)null)
+            DataSet volume = Renderer3D.series(cl, this.volumeContext);
+            if (volume == null)
             {
                 return null;
             }
@@ -162,7 +162,7 @@ namespace lornevia.application.ui.volumeprotocol
             int min = low;
             int max = high;
             DataSet currentVolume = getVolume();
-            if (currentVolume != (DataSet)null)
+            if (currentVolume != null)
             {
                 // When the window attribute is missing, the unclipped min and max serve as
                 // defaults, so the range is left unchanged.
@@ -590,9 +590,9 @@ namespace lornevia.application.ui.volumeprotocol
             {
                 DensityBasedSeedPoint result = new DensityBasedSeedPoint(viewer);
                 int[] densityRange = this.controller.getDensityRange();
-                if (densityRange != (int[])null)
+                if (densityRange != null)
                 {
-                    result.setDensityRange((double)densityRange[0], (double)densityRange[1]);
+                    result.setDensityRange(densityRange[0], densityRange[1]);
                 }
                 return result;
             }
@@ -749,7 +749,7 @@ namespace lornevia.application.ui.volumeprotocol
             public virtual void connected(Pin pin)
             {
                 KernelInteractor seedInteractor = (KernelInteractor)pin.wire();
-                if (seedInteractor == (KernelInteractor)null)
+                if (seedInteractor == null)
                 {
                     return;
                 }

@@ -301,7 +301,7 @@ namespace lornevia.application.ui.volumeprotocol
     r3dImageSourceSink = new ImageSourceListener(this);
 
     // Each port is required, holds one pin and accepts only its listed type.
-    this.portal = new PortalImpl((Portal)self, new Port.Definition[]{
+    this.portal = new PortalImpl(self, new Port.Definition[]{
     	new Port.Definition(VolumeProtocolCLR.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet))}),
     	new Port.Definition(VolumeProtocolCLR.VIEWER, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(Viewer))}),
     	new Port.Definition(VolumeProtocolCLR.DATA, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView))}),
@@ -461,7 +461,7 @@ namespace lornevia.application.ui.volumeprotocol
     {
     // The modality is read from the parent DataSet of the source image under tag (0008,0060); when
     // it is absent "OT" is used.
-    String newModality = ((DataSet)r3dImageSource.getSourceImage().getParent()).getStringAt(MODALITY_TAG,0,"OT");
+    String newModality = r3dImageSource.getSourceImage().getParent().getStringAt(MODALITY_TAG,0,"OT");
       // The child control is told only when the modality changes, so repeated update events for
       // the same series do no work.
       if (modality == null || !String.Equals(modality, newModality))
