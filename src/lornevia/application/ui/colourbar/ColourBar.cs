@@ -116,7 +116,7 @@ namespace lornevia.application.ui.colourbar
 			// twice never adds a second scheme.
 			DataSet model = viewer.getModel();
 			DataSet root = model.getDataSetAt(1074221312, 0);
-			DataSet scheme = root.getDataSetAt(1074221573, 0, (DataSet) null);
+			DataSet scheme = root.getDataSetAt(1074221573, 0, null);
 			if (scheme == null)
 			{
 				scheme = root.infospace().createDataSet("viewer:Scheme");
@@ -427,12 +427,12 @@ namespace lornevia.application.ui.colourbar
 		
 		public  virtual void  addListener(Portal.Listener listener)
 		{
-			((PortalImpl) core).addListener(listener);
+            core.addListener(listener);
 		}
 		
 		public  virtual void  removeListener(Portal.Listener listener)
 		{
-			((PortalImpl) core).removeListener(listener);
+            core.removeListener(listener);
 		}
 		
 		//-------------------------------------------------

@@ -22,7 +22,7 @@ namespace lornevia.application.ui.colourbar
 			DataNode study = (DataNode) infospace.createDataSet(lornevia.data.dicom.Dicom.Study);
 			DataNode series = (DataNode) infospace.createDataSet(lornevia.data.dicom.Dicom.Series);
 			DataNode image = (DataNode) infospace.createDataSet(lornevia.data.dicom.Dicom.Image);
-			DataSet pixels = (DataSet) image;
+			DataSet pixels = image;
 			pixels.setAt(0x00280002, 0, 1);				// samples per pixel
 			pixels.setAt(0x00280004, 0, "MONOCHROME2");	// photometric interpretation
 			pixels.setAt(0x00280010, 0, 2);				// rows

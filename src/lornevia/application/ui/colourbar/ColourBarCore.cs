@@ -83,7 +83,7 @@ namespace lornevia.application.ui.colourbar
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[JavaFlags(32770)]
 			private ColourBarCore owner;
-			public ColourBarEvent(ColourBarCore outer)  : base((object)outer)
+			public ColourBarEvent(ColourBarCore outer)  : base(outer)
 			{
 				this.owner = outer;
 				if (outer == null) {
@@ -155,7 +155,7 @@ namespace lornevia.application.ui.colourbar
 			/// Listeners are told on disconnect too, since getVisible then reports false.
 			/// </summary>
 			public virtual void disconnected(Pin pin) {
-				owner.model.setDataSet(((DataSet)(null)));
+				owner.model.setDataSet(null);
 				owner.raiseEvent(new ColourBarAppearanceChanged(owner));
 			}
 			
@@ -368,7 +368,7 @@ namespace lornevia.application.ui.colourbar
 					// A fresh ColourMap copy is stored rather than the viewer's object, so later
 					// changes on the viewer do not alter the list until viewerColourMapChanged
 					// updates it.
-					colourMaps.add(new ColourMap(((ColourMap)(cm)).getColourMap()));
+					colourMaps.add(new ColourMap(cm.getColourMap()));
 					// The new entry is always appended, so its index is the list size minus one.
 					cbc.raiseEvent(new ColourBarCore.ColourBarColourMapAdded(this, colourMaps.size() - 1));
 				}

@@ -161,12 +161,12 @@ namespace lornevia.application.ui.datadrop
 			if (viewer is FormsViewer) {
 				FormsViewer fv = ((FormsViewer)(viewer));
 				try {
-					((Control)(fv)).AllowDrop = true;
-					((Control)(fv)).DragEnter += new DragEventHandler(viewerDragEnter);
-					((Control)(fv)).DragDrop += new DragEventHandler(viewerDragDrop);
+                    fv.AllowDrop = true;
+                    fv.DragEnter += new DragEventHandler(viewerDragEnter);
+                    fv.DragDrop += new DragEventHandler(viewerDragDrop);
 				}
 				catch (System.Exception t) {
-					System.Exception ex = ((System.Exception)(t));
+					System.Exception ex = t;
 					Log.getLogger(this).warning(
 							new StringBuffer().append("Could not register for drag/drop (").append(ex).append(").").ToString());
 				}
@@ -179,8 +179,8 @@ namespace lornevia.application.ui.datadrop
 			base.removeViewer(viewer);
 			if (viewer is FormsViewer) {
 				FormsViewer fv = ((FormsViewer)(viewer));
-				((Control)(fv)).DragEnter -= new DragEventHandler(viewerDragEnter);
-				((Control)(fv)).DragDrop -= new DragEventHandler(viewerDragDrop);
+                fv.DragEnter -= new DragEventHandler(viewerDragEnter);
+                fv.DragDrop -= new DragEventHandler(viewerDragDrop);
 			}
 		}
 
@@ -190,7 +190,7 @@ namespace lornevia.application.ui.datadrop
 			// otherwise it stays none and the drop is refused.
 			if (e.Data.GetDataPresent("DataSource")) {
 				IDataObject odd = e.Data;
-				object obj = ((object)(odd.GetData("DataSource")));
+				object obj = odd.GetData("DataSource");
 				if (obj is DataSource) {
 					DataSource ds = ((DataSource)(obj));
 					if ((sender is FormsViewer)) {
@@ -213,7 +213,7 @@ namespace lornevia.application.ui.datadrop
 			// GetData is used without the presence check made in viewerDragEnter, so data of
 			// another kind reaches the else branch and shows the localized InvalidData message.
 			IDataObject odd = e.Data;
-			object obj = ((object)(odd.GetData("DataSource")));
+			object obj = odd.GetData("DataSource");
 			if (obj is DataSource) {
 				DataSource ds = ((DataSource)(obj));
 				// Drops from senders that are not FormsViewer controls are ignored without a

@@ -461,7 +461,7 @@ namespace lornevia.application.ui.datadrop
 			{
 				return null;
 			}
-       		DataSet thumbnailBarModel = ((Actor)thumbnailBar).getModel();
+       		DataSet thumbnailBarModel = thumbnailBar.getModel();
 
 			if (!thumbnailBarModel.contains(ThumbnailBar.Model.thumbnail))
  		    {
@@ -542,7 +542,7 @@ namespace lornevia.application.ui.datadrop
 			{
 				return "";
 			}
-			Port thumbnail = ((Portal)thumbnailBar).port("#ThumbnailPort");
+			Port thumbnail = thumbnailBar.port("#ThumbnailPort");
 			if (thumbnail == null)
 			{
 				return null;
@@ -564,7 +564,7 @@ namespace lornevia.application.ui.datadrop
 			// which is part of a ND volume, but in that volume's coordinate. 
 			//So reslice it does not work on the target
 			//so, the src volume is connected to the pin on the output port not the thumbnail
-			Port output = ((Portal)thumbnailBar).port("#OutputPort");
+			Port output = thumbnailBar.port("#OutputPort");
 			if (output == null)
 			{
 				return "";
@@ -636,10 +636,10 @@ namespace lornevia.application.ui.datadrop
 				return;	
 			}
 			
-			if (thumbnailBar != null &&  ((Actor)thumbnailBar).getModel() != null) 
+			if (thumbnailBar != null && thumbnailBar.getModel() != null) 
 			{
 				//user may actually want multipleoutputs per thumbnail i.e. a new output when dropped.
-				String mOutputAllowed =((Actor)thumbnailBar).getModel().getStringAt(ThumbnailBar.Model.multipleOutputsPerThumbnail, 0, "Y");
+				String mOutputAllowed = thumbnailBar.getModel().getStringAt(ThumbnailBar.Model.multipleOutputsPerThumbnail, 0, "Y");
 				if (String.Compare(mOutputAllowed, "N", true) == 0)
 				{
 					// Must run before the write below, otherwise the output just set would be
@@ -666,7 +666,7 @@ namespace lornevia.application.ui.datadrop
 			{
 				return;	
 			}
-			DataSet thumbnailBarModel = ((Actor)thumbnailBar).getModel();
+			DataSet thumbnailBarModel = thumbnailBar.getModel();
 			if (!thumbnailBarModel.contains(ThumbnailBar.Model.output))
 			{
 				return;
@@ -694,7 +694,7 @@ namespace lornevia.application.ui.datadrop
 			{
 				return null;	
 			}
-			DataSet thumbnailBarModel = ((Actor)thumbnailBar).getModel();
+			DataSet thumbnailBarModel = thumbnailBar.getModel();
 			if (!thumbnailBarModel.contains(ThumbnailBar.Model.output))
 			{
 				return null;
@@ -722,12 +722,12 @@ namespace lornevia.application.ui.datadrop
 			{
 				return null;	
 			}
-			if (((Portal)thumbnailBar).port("#OutputPort") == null ||
-				((Portal)thumbnailBar).port("#OutputPort").pin(outputPin) == null)
+			if (thumbnailBar.port("#OutputPort") == null ||
+                thumbnailBar.port("#OutputPort").pin(outputPin) == null)
 			{
 				return null;
 			}
-			return (DataSource)(((Portal)thumbnailBar).port("#OutputPort").pin(outputPin).wire());
+			return (DataSource)(thumbnailBar.port("#OutputPort").pin(outputPin).wire());
 		}
 
 		/** 
@@ -1012,9 +1012,9 @@ namespace lornevia.application.ui.datadrop
 				// The output-port listener must be added before connectOutputData so later output
 				// changes also reach the viewers.
 				outer.thumbnailBar = (ThumbnailBar)thumbnailBarObj;
-				if (((Portal)outer.thumbnailBar).port("#OutputPort") != null) 
+				if (outer.thumbnailBar.port("#OutputPort") != null) 
 				{
-					((Portal)outer.thumbnailBar).port("#OutputPort").
+                    outer.thumbnailBar.port("#OutputPort").
 						addListener(new OutputPortListener(outer));
 				}
 				outer.connectOutputData();

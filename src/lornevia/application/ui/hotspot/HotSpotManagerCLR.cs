@@ -333,12 +333,12 @@ namespace lornevia.application.ui.hotspot
 
 		public virtual void addListener(Portal.Listener listener)
 		{
-			((PortalImpl)this.core).addListener(listener);
+            core.addListener(listener);
 		}
 
 		public virtual void removeListener(Portal.Listener listener)
 		{
-			((PortalImpl)this.core).removeListener(listener);
+            core.removeListener(listener);
 		}
 
 		public virtual DataSet getModel()

@@ -453,7 +453,7 @@ namespace lornevia.application.ui.hotspot
             {
                 // The series UID comes only from the first participant's source view, at image
                 // index 0, so that participant defines which series the hot spots belong to.
-                this.seriesInstanceUID = ((DataSet) DataModelUtil.getSeriesFromImage(((Participant) participants.get(0)).getSourceDataView().image((new DataPoint(0))))).getStringAt(Dicom.seriesInstanceUid,0,(string) null);
+                this.seriesInstanceUID = DataModelUtil.getSeriesFromImage(((Participant)participants.get(0)).getSourceDataView().image((new DataPoint(0)))).getStringAt(Dicom.seriesInstanceUid,0, null);
             } 
 
             if (this.seriesInstanceUID != null && !Object.Equals(this.seriesInstanceUID,oldSeriesUID)) 
@@ -614,7 +614,7 @@ namespace lornevia.application.ui.hotspot
             DataView source = null;
             if (series != null) 
             {
-                source = (DataView) series.aspects((lornevia.data.model.Context) volumeContext).get(1);
+                source = (DataView) series.aspects(volumeContext).get(1);
             }
             return source;
         }
@@ -991,15 +991,15 @@ namespace lornevia.application.ui.hotspot
                 active = false;
                 baseplaneSentry = new DataSentry();
                 seriesSentry = new DataSentry();
-                sourceDataView = manager.findSourceDataView(Render3dModel.getSeries((DataSet) image));
+                sourceDataView = manager.findSourceDataView(Render3dModel.getSeries(image));
                 this.watchSource = watchSource;
-                baseplaneSentry.setDataSet(Render3dModel.getBasePlane((DataSet) image));
+                baseplaneSentry.setDataSet(Render3dModel.getBasePlane(image));
                 // Without a source view yet, the participant watches the series until one appears;
                 // otherwise it watches the view directly, only when it is the watching
                 // participant.
                 if (sourceDataView == null)
                 {
-                    seriesSentry.setDataSet(Render3dModel.getSeries((DataSet) image));
+                    seriesSentry.setDataSet(Render3dModel.getSeries(image));
                     seriesSentry.addListener(seriesSink);
                 }
                 else 

@@ -254,12 +254,12 @@ namespace lornevia.application.ui.hotspot
 		/// </summary>
 		public virtual void addListener(Portal.Listener listener)
 		{
-			(((lornevia.core.PortalImpl)(core))).addListener(listener);
+            core.addListener(listener);
 		}
 
 		public virtual void removeListener(Portal.Listener listener)
 		{
-			(((lornevia.core.PortalImpl)(core))).removeListener(listener);
+            core.removeListener(listener);
 		}
 
 		public virtual DataSet getModel()

@@ -222,7 +222,7 @@ namespace lornevia.application.ui.hotspot
 					  {
 						 if (lrm[0] == null)
 						 {
-							 lrm[0] = (LocaleResourceManager)(object)lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
+							 lrm[0] = (LocaleResourceManager)lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
 						 }
 					 }
 				 }
@@ -349,7 +349,7 @@ namespace lornevia.application.ui.hotspot
 			 while (iter.hasNext())
 			 {
 				 Source source = (Source)iter.next();
-				 if (MeasureUtils.getModality((DataSet)((DataSource)source.getOutput()).content().iterator().next()).Equals("PT", StringComparison.OrdinalIgnoreCase))
+				 if (MeasureUtils.getModality((DataSet)source.getOutput().content().iterator().next()).Equals("PT", StringComparison.OrdinalIgnoreCase))
 				 {
 					 pet = source;
 					 break;
@@ -369,7 +369,7 @@ namespace lornevia.application.ui.hotspot
 						DataSet item = (DataSet)valueIterator.next();
 						 if (item != null && item.getStringAt(VALUE_KEY_TAG, 0, "").Equals(key) && item.getStringAt(VALUE_STYLE_TAG, 0, "").Equals(""))
 						 {
-							 value = item.getDoubleAt(VALUE_VALUE_TAG, 0, (double)(-1));
+							 value = item.getDoubleAt(VALUE_VALUE_TAG, 0, -1);
 						 } 
 					 }
 				 }
@@ -436,7 +436,7 @@ namespace lornevia.application.ui.hotspot
 			 Source source = reviewCore.getSource(pinName);
 			 if (source != null)
 			 {
-				 ((DataSource)source.getInput()).addListener(sourceChangeSink);
+                source.getInput().addListener(sourceChangeSink);
 				 if (reviewCore.updateAvailableSources())
 				 {
 					 reviewCore.destroy();
@@ -464,7 +464,7 @@ namespace lornevia.application.ui.hotspot
 			 if (source != null)
 			 {
 				 sources.remove(source);
-				 ((DataSource)source.getInput()).removeListener(sourceChangeSink);
+                source.getInput().removeListener(sourceChangeSink);
 				 if (reviewCore.updateAvailableSources())
 				 {
 					 reviewCore.destroy();
@@ -488,12 +488,12 @@ namespace lornevia.application.ui.hotspot
 			 if (this.hotspot != null)
 			 {
 				 hotspotModel.setDataSet(null);
-				 ((PortalImpl)this.hotspot).port("#ModelPort").removeListener(hotspotModelPortSink);
+                this.hotspot.port("#ModelPort").removeListener(hotspotModelPortSink);
 			 }
 			 this.hotspot = hotspot;
 			 if (this.hotspot != null)
 			 {
-				 ((PortalImpl)this.hotspot).port("#ModelPort").addListener(hotspotModelPortSink);
+                this.hotspot.port("#ModelPort").addListener(hotspotModelPortSink);
 				 hotspotModel.setDataSet(this.hotspot.getModel());
 			 }
 			 reviewCore.build();
@@ -584,7 +584,7 @@ namespace lornevia.application.ui.hotspot
 			 {
 				 string pinName = (string)iter.next();
 				 Source source = reviewCore.getSource(pinName);
-				 if (source != null && ((DataSource)source.getInput()).content().size() > 0)
+				 if (source != null && source.getInput().content().size() > 0)
 				 {
 					 available.add(source);
 				 }
@@ -596,7 +596,7 @@ namespace lornevia.application.ui.hotspot
 
 
 				 Source source = (Source)iter.next();
-				 if (!priority.contains(source.getPinName()) && ((DataSource)source.getInput()).content().size() > 0)
+				 if (!priority.contains(source.getPinName()) && source.getInput().content().size() > 0)
 				 {
 					 available.add(source);
 				 }
@@ -807,9 +807,9 @@ namespace lornevia.application.ui.hotspot
 					 {
 						 rendererModel.remove(ACTIVATIONS_TAG, activations[0]);
 					 }
-					 if (((PortalImpl)renderer3d).port("#RenderPort").contains(pinName))
+					 if (renderer3d.port("#RenderPort").contains(pinName))
 					 {
-						 ((PortalImpl)renderer3d).port("#RenderPort").disconnect(pinName);
+                        renderer3d.port("#RenderPort").disconnect(pinName);
 					 }
 				 }
 			 }
@@ -854,24 +854,24 @@ namespace lornevia.application.ui.hotspot
 						 DataView view = source.getOutput(index);
 						 if (!activeImages.contains(view))
 						 {
-							 ((PortalImpl)renderer3d).port("#RenderPort").connect(pinName, source.getOutput(index));
+                            renderer3d.port("#RenderPort").connect(pinName, source.getOutput(index));
 							 if (registration != null)
 							 {
-								 ((PortalImpl)registration).port("#DataPort").connect(pinName, source.getOutput(index));
+                                registration.port("#DataPort").connect(pinName, source.getOutput(index));
 							 }
 							 // Writes the same origin array back into the volume context aspect.
-							 DataSet volume = Render3dModel.getSeries((DataSet)view.image(FIRST));
-							 double[] origin = (double[])volume.aspects((lornevia.data.model.Context)volumeContext).get(VOLUME_ORIGIN_ASPECT);
-							 volume.aspects((lornevia.data.model.Context)volumeContext).set(VOLUME_ORIGIN_ASPECT, origin);
+							 DataSet volume = Render3dModel.getSeries(view.image(FIRST));
+							 double[] origin = (double[])volume.aspects(volumeContext).get(VOLUME_ORIGIN_ASPECT);
+							 volume.aspects(volumeContext).set(VOLUME_ORIGIN_ASPECT, origin);
 							 // Base-plane changes are tracked only on the first source when a
 							 // registration aligns the others; with no registration, every source
 							 // is tracked.
 							 if (source == (Source)activeSources.get(0) || registration == null)
 							 {
 								 // listen for changes to base plane
-								 DataSet plane = Render3dModel.getBasePlane((DataSet)view.image(FIRST));
+								 DataSet plane = Render3dModel.getBasePlane(view.image(FIRST));
 								 BaseplaneSentry sentry = new BaseplaneSentry(this, source, index);
-								 ((PortalImpl)hotspot).port("#DataPort").connect(pinName, view);
+                                hotspot.port("#DataPort").connect(pinName, view);
 								 sentry.setDataSet(plane);
 								 sentry.addListener(baseplaneSink);
 								 baseplaneSentries.add(sentry);
@@ -879,7 +879,7 @@ namespace lornevia.application.ui.hotspot
 							 // install xref input
 							 if (source == (Source)activeSources.get(0))
 							 {
-								 ((PortalImpl)xref).port("#InputPort").connect(pinName, view);
+                                xref.port("#InputPort").connect(pinName, view);
 							 }
 							 activeImages.add(view);
 						 }
@@ -951,9 +951,9 @@ namespace lornevia.application.ui.hotspot
 						 {
 							 hotspotModel.getDataSet().remove(HOTSPOT_ACTIVATIONS_TAG, activations[0]);
 						 }
-						 if (((PortalImpl)hotspot).port("#DataPort").contains(pinName))
+						 if (hotspot.port("#DataPort").contains(pinName))
 						 {
-							 ((PortalImpl)hotspot).port("#DataPort").disconnect(pinName);
+                            hotspot.port("#DataPort").disconnect(pinName);
 						 }
 					 }
 				 }
@@ -1101,7 +1101,7 @@ namespace lornevia.application.ui.hotspot
 						 // single view. The pin name is "HotSpotReview.<pin>" + index, with no dot
 						 // before the index.
 						 string pinName = reviewCore.buildPinName(source) + Convert.ToString(index);
-						 ((PortalImpl)hotspotValue).port("#DataPort").connect(pinName, source.getOutput());
+                        hotspotValue.port("#DataPort").connect(pinName, source.getOutput());
 					 }
 				 }
 			 }
@@ -1109,7 +1109,7 @@ namespace lornevia.application.ui.hotspot
 
 		 private void destroyHotSpotValue()
 		 {
-			 ((PortalImpl)hotspotValue).port("#DataPort").clear();
+            hotspotValue.port("#DataPort").clear();
 			 java.util.Iterator iter = hotspotValueGroups.iterator();
 			 while (iter.hasNext())
 			 {
@@ -1169,7 +1169,7 @@ namespace lornevia.application.ui.hotspot
 		 private void destroyCrossReference()
 		 {
 			 viewer.port(XREFPORT).disconnect(xref);
-			 ((PortalImpl)xref).port("#InputPort").clear();
+            xref.port("#InputPort").clear();
 			 xref.setModel(null);
 		 }
 
@@ -1324,7 +1324,7 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private string getSeriesInstance(DataView dv)
 		 {
-			 java.util.Iterator iter = ((PortalImpl)renderer3d).port("#InputPort").pins().iterator();
+			 java.util.Iterator iter = renderer3d.port("#InputPort").pins().iterator();
 			 while (iter.hasNext())
 			 {
 				Pin pin = (Pin)iter.next();
@@ -1640,7 +1640,7 @@ namespace lornevia.application.ui.hotspot
 				 while (iter.hasNext())
 				 {
 					 DataView dataView = (DataView)iter.next();
-					 ((PortalImpl)outer.registration).port("#DataPort").disconnect(dataView);
+                    outer.registration.port("#DataPort").disconnect(dataView);
 				 }
 				 dataViews.clear();
 				 iter = groups.iterator();

@@ -16,7 +16,7 @@ namespace lornevia.application.ui.hotspot
         {
             // The J# clone check runs first so a type that does not allow cloning fails before any
             // shallow copy is made.
-            clone((object)this);
+            clone(this);
             object newone = base.MemberwiseClone();
             return (newone);
         }
@@ -24,7 +24,7 @@ namespace lornevia.application.ui.hotspot
         {
             // Uses the J# object string form, so the text follows the Java class-name and hash
             // style rather than the CLR type name.
-            string r = jloToString((object)this);
+            string r = jloToString(this);
             return (r);
         } /*ToString*/
         /// <summary>
@@ -66,13 +66,13 @@ namespace lornevia.application.ui.hotspot
             /// </summary>
             public new object MemberwiseClone()
             {
-                clone((object)this);
+                clone(this);
                 object newone = base.MemberwiseClone();
                 return (newone);
             }
             public override string ToString()
             {
-                string r = jloToString((object)this);
+                string r = jloToString(this);
                 return (r);
             } /*ToString*/
             /// <summary>
@@ -109,13 +109,13 @@ namespace lornevia.application.ui.hotspot
                 /// </summary>
                 public new object MemberwiseClone()
                 {
-                    clone((object)this);
+                    clone(this);
                     object newone = base.MemberwiseClone();
                     return (newone);
                 }
                 public override string ToString()
                 {
-                    string r = jloToString((object)this);
+                    string r = jloToString(this);
                     return (r);
                 } /*ToString*/ 
                 /// <summary>
@@ -148,13 +148,13 @@ namespace lornevia.application.ui.hotspot
                     /// </summary>
                     public new object MemberwiseClone()
                     {
-                        clone((object)this);
+                        clone(this);
                         object newone = base.MemberwiseClone();
                         return (newone);
                     }
                     public override string ToString()
                     {
-                        string r = jloToString((object)this);
+                        string r = jloToString(this);
                         return (r);
                     } /*ToString*/ 
                 }
@@ -217,13 +217,13 @@ namespace lornevia.application.ui.hotspot
                 /// </summary>
                 public new object MemberwiseClone()
                 {
-                    clone((object)this);
+                    clone(this);
                     object newone = base.MemberwiseClone();
                     return (newone);
                 }
                 public override string ToString()
                 {
-                    string r = jloToString((object)this);
+                    string r = jloToString(this);
                     return (r);
                 } /*ToString*/ 
             }
@@ -253,13 +253,13 @@ namespace lornevia.application.ui.hotspot
             /// </summary>
             public new object MemberwiseClone()
             {
-                clone((object)this);
+                clone(this);
                 object newone = base.MemberwiseClone();
                 return (newone);
             }
             public override string ToString()
             {
-                string r = jloToString((object)this);
+                string r = jloToString(this);
                 return (r);
             } /*ToString*/
         }

@@ -85,13 +85,13 @@ namespace lornevia.application.ui.login {
             /// </summary>
             public new object MemberwiseClone()
             {
-                clone((object)this);
+                clone(this);
                 object newone = base.MemberwiseClone();
                 return (newone);
             }
             public override string ToString()
             {
-                string r = jloToString((object)this);
+                string r = jloToString(this);
                 return (r);
             } /*ToString*/
         }
@@ -141,13 +141,13 @@ namespace lornevia.application.ui.login {
             /// </summary>
             public new object MemberwiseClone()
             {
-                clone((object)this);
+                clone(this);
                 object newone = base.MemberwiseClone();
                 return (newone);
             }
             public override string ToString()
             {
-                string r = jloToString((object)this);
+                string r = jloToString(this);
                 return (r);
             } /*ToString*/
         }

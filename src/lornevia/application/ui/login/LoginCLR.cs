@@ -12,12 +12,12 @@ namespace lornevia.application.ui.login
 		/// </summary>
 		public LoginCLR()
 		{
-			klass=getClass((object)this);
+			klass=getClass(this);
 			// Resource file base is the runtime class name plus "Resource", so a subclass looks in
 			// its own resource file.
-			fileBase=getClass((object)this).getName()+"Resource";
+			fileBase=getClass(this).getName()+"Resource";
 			components=null;
-			logger=lornevia.application.core.utilities.Log.getLogger((object)this);
+			logger=lornevia.application.core.utilities.Log.getLogger(this);
 			InitializeComponent();
 			core=new LoginCore(this);
 			updateButtons();
@@ -283,7 +283,7 @@ namespace lornevia.application.ui.login
         /// </summary>
         public virtual new object MemberwiseClone()
         {
-            clone((object)this);
+            clone(this);
             object newone = base.MemberwiseClone();
             return (newone);
         } /*MemberwiseClone*/

@@ -143,14 +143,14 @@ namespace lornevia.application.ui.login
         /// </summary>
         public virtual new object MemberwiseClone()
         {
-            clone((object)this);
+            clone(this);
             object newone = base.MemberwiseClone();
             return (newone);
         } /*MemberwiseClone*/
 
         public override string ToString()
         {
-            string r = jloToString((object)this);
+            string r = jloToString(this);
             return (r);
         } /*ToString*/ 
 
@@ -194,14 +194,14 @@ namespace lornevia.application.ui.login
             /// </summary>
             public virtual new object MemberwiseClone()
             {
-                clone((object)this);
+                clone(this);
                 object newone = base.MemberwiseClone();
                 return (newone);
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString((object)this);
+                string r = jloToString(this);
                 return (r);
             } /*ToString*/ 
             /// <summary>
@@ -226,7 +226,7 @@ namespace lornevia.application.ui.login
                     this.disconnected(null);
                     return;
                 }
-                lornevia.c4.Service s=(lornevia.c4.Service)lornevia.c4.utilities.Result.resolve(host.getService("AuthenticationService",(lornevia.c4.Context)null));
+                lornevia.c4.Service s=(lornevia.c4.Service)lornevia.c4.utilities.Result.resolve(host.getService("AuthenticationService", null));
                 // If the host has no such service, the earlier reference is kept.
                 if(s!=null)
                     this.outer.authenticationService=(lornevia.c4.services.AuthenticationService)s;
@@ -248,14 +248,14 @@ namespace lornevia.application.ui.login
             /// </summary>
             public virtual new object MemberwiseClone()
             {
-                clone((object)this);
+                clone(this);
                 object newone = base.MemberwiseClone();
                 return (newone);
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString((object)this);
+                string r = jloToString(this);
                 return (r);
             } /*ToString*/ 
             /// <summary>
@@ -288,14 +288,14 @@ namespace lornevia.application.ui.login
             /// </summary>
             public virtual new object MemberwiseClone()
             {
-                clone((object)this);
+                clone(this);
                 object newone = base.MemberwiseClone();
                 return (newone);
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString((object)this);
+                string r = jloToString(this);
                 return (r);
             } /*ToString*/ 
             /// <summary>
@@ -338,14 +338,14 @@ namespace lornevia.application.ui.login
             /// </summary>
             public virtual new object MemberwiseClone()
             {
-                clone((object)this);
+                clone(this);
                 object newone = base.MemberwiseClone();
                 return (newone);
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString((object)this);
+                string r = jloToString(this);
                 return (r);
             } /*ToString*/ 
             /// <summary>

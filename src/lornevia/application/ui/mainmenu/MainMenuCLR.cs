@@ -79,11 +79,11 @@ public virtual void removeListener( MainMenuListener listener ) {
    }
    
    public virtual void  addListener( lornevia.core.Portal.Listener listener ) {
-      ((lornevia.core.PortalImpl)core).addListener( listener );
+            core.addListener( listener );
    }
    
    public virtual void  removeListener( lornevia.core.Portal.Listener listener ) {
-      ((lornevia.core.PortalImpl)core).removeListener( listener );
+            core.removeListener( listener );
    }
    
    public virtual lornevia.data.model.DataSet  getModel() {
@@ -124,7 +124,7 @@ private void updateMainMenu() {
                MainMenu.Model.item
             );
       if ( items != null ) {
-         newLen = ((DataAttribute)items).size();
+         newLen = items.size();
          ArrayList newItems = new ArrayList( newLen );
          for ( int i = 0; i < newLen; i++ ) {
             newItems.Add( items.get( i ) );

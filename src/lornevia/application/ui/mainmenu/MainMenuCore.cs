@@ -106,7 +106,7 @@ namespace lornevia.application.ui.mainmenu
 		{
 			IList list = new ArrayList();
 			string itemName = item.getStringAt(MainMenu.Model.Item.name, 0, "");
-			lornevia.data.model.DataEntity[] results = ((lornevia.data.model.DataEntity)getModel()).select("//mainmenu:item[mainmenu:Item[config:name='" + itemName + "']]");
+			lornevia.data.model.DataEntity[] results = getModel().select("//mainmenu:item[mainmenu:Item[config:name='" + itemName + "']]");
 			if (results.Length != 1)
 			{
 				throw new lornevia.application.core.exceptions.AppIllegalStateException("Could not query for siblings of menu item " + itemName + ".");
@@ -118,7 +118,7 @@ namespace lornevia.application.ui.mainmenu
 			}
 			else
 			{
-				for (int i = 0; i < ((lornevia.data.model.DataAttribute)parentItems).size(); i++)
+				for (int i = 0; i < parentItems.size(); i++)
 				{
 					lornevia.data.model.DataSet child = parentItems.get(i);
 					if (child != item)
@@ -152,13 +152,13 @@ namespace lornevia.application.ui.mainmenu
 			{
 				lornevia.data.model.SequenceAttribute items = (lornevia.data.model.SequenceAttribute)item.get(MainMenu.Model.item);
 				java.util.ArrayList orderedItems = new java.util.ArrayList();
-				for (int i = 0; i < ((lornevia.data.model.DataAttribute)items).size(); i++)
+				for (int i = 0; i < items.size(); i++)
 				{
-					lornevia.data.model.DataSet child = (lornevia.data.model.DataSet)items.get(i);
+					lornevia.data.model.DataSet child = items.get(i);
 					core.updateIndices(child);
 					orderedItems.add(child);
 				}
-				java.util.Collections.sort((java.util.List)orderedItems, itemComparator);
+				java.util.Collections.sort(orderedItems, itemComparator);
 				int newIndex = 0;
 				java.util.Iterator items_enum = orderedItems.iterator();
 				while (items_enum.hasNext())
@@ -180,7 +180,7 @@ namespace lornevia.application.ui.mainmenu
 			if (item.contains(MainMenu.Model.item))
 			{
 				lornevia.data.model.SequenceAttribute children = (lornevia.data.model.SequenceAttribute)item.get(MainMenu.Model.item);
-				java.util.Iterator children_enum = ((lornevia.data.model.DataAttribute)children).iterator();
+				java.util.Iterator children_enum = children.iterator();
 				while (children_enum.hasNext())
 				{
 					lornevia.data.model.DataSet child = (lornevia.data.model.DataSet)children_enum.next();
@@ -217,7 +217,7 @@ namespace lornevia.application.ui.mainmenu
 				}
 				bool foundChild = false;
 				lornevia.data.model.SequenceAttribute children = (lornevia.data.model.SequenceAttribute)currentParent.get(MainMenu.Model.item);
-				java.util.Iterator children_enum = ((lornevia.data.model.DataAttribute)children).iterator();
+				java.util.Iterator children_enum = children.iterator();
 				while (children_enum.hasNext() && !foundChild)
 				{
 					lornevia.data.model.DataSet child = (lornevia.data.model.DataSet)children_enum.next();
@@ -338,7 +338,7 @@ namespace lornevia.application.ui.mainmenu
 				{
 					multicaster = new lornevia.util.EventMulticaster();
 				}
-				multicaster.add((java.util.EventListener)listener);
+				multicaster.add(listener);
 			}
 		}
 		/// <summary>
@@ -348,7 +348,7 @@ namespace lornevia.application.ui.mainmenu
 		{
 			if (listener != null && multicaster != null)
 			{
-				multicaster.remove((java.util.EventListener)listener);
+				multicaster.remove(listener);
 				if (multicaster.isEmpty())
 				{
 					multicaster = null;
@@ -452,7 +452,7 @@ namespace lornevia.application.ui.mainmenu
 			/// </summary>
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{
-				outer.model.setDataSet((lornevia.data.model.DataSet)null);
+				outer.model.setDataSet(null);
 				outer.raiseEvent(new lornevia.application.ui.mainmenu.events.MainMenuReconfigureEvent(outer));
 			}
 			public ModelPortListener(MainMenuCore core)
@@ -489,7 +489,7 @@ namespace lornevia.application.ui.mainmenu
 			/// </summary>
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
-				return "mainmenu:Item".Equals(((lornevia.data.model.DataEntity)candidate).name());
+				return "mainmenu:Item".Equals(candidate.name());
 			}
 			public ItemQualifier(MainMenuCore core)
 			{
@@ -540,7 +540,7 @@ namespace lornevia.application.ui.mainmenu
 						{
 							continue;
 						}
-						else if (change.tag() == MainMenu.Model.visible && ((java.util.EventObject)e).getSource() == outer.getModel())
+						else if (change.tag() == MainMenu.Model.visible && e.getSource() == outer.getModel())
 						{
 							visibilityChanged = true;
 						}
@@ -555,7 +555,7 @@ namespace lornevia.application.ui.mainmenu
 						}
 						else
 						{
-							lornevia.data.model.DataSet item = (lornevia.data.model.DataSet)((java.util.EventObject)e).getSource();
+							lornevia.data.model.DataSet item = (lornevia.data.model.DataSet)e.getSource();
 							string style = item.getStringAt(MainMenu.Model.Item.style, 0, "");
 							int @checked = item.getIntAt(MainMenu.Model.Item.@checked, 0, 0);
 							// Checking a radio item clears every sibling under the same parent.

@@ -67,7 +67,7 @@ namespace lornevia.application.ui.mainmenu
             {
                 this.owner = a;
                 if (a == null)
-                    com.ms.vjsharp.lang.ObjectImpl.getClass((object) a);
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(a);
             }
 
             [JavaFlags(4227073)]
@@ -99,7 +99,7 @@ namespace lornevia.application.ui.mainmenu
             {
                 this.owner = a;
                 if (a == null)
-                    com.ms.vjsharp.lang.ObjectImpl.getClass((object) a);
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(a);
             }
 
             [JavaFlags(4227073)]
@@ -137,7 +137,7 @@ namespace lornevia.application.ui.mainmenu
             {
                 this.owner = a;
                 if (a == null)
-                    com.ms.vjsharp.lang.ObjectImpl.getClass((object) a);
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(a);
             }
 
             [JavaFlags(4227073)]
@@ -174,7 +174,7 @@ namespace lornevia.application.ui.mainmenu
             {
                 this.owner = a;
                 if (a == null)
-                    com.ms.vjsharp.lang.ObjectImpl.getClass((object) a);
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(a);
             }
 
             [JavaFlags(4227073)]
@@ -349,12 +349,12 @@ namespace lornevia.application.ui.mainmenu
         /// </summary>
         public virtual void addListener(Portal.Listener listener)
         {
-            ((PortalImpl) this.core).addListener(listener);
+            core.addListener(listener);
         }
 
         public virtual void removeListener(Portal.Listener listener)
         {
-            ((PortalImpl) this.core).removeListener(listener);
+            core.removeListener(listener);
         }
 
         public virtual lornevia.data.model.DataSet getModel()
@@ -479,7 +479,7 @@ namespace lornevia.application.ui.mainmenu
 							toolStripMenuItem.MouseLeave -= menuItemMouseLeaveHandler;
 							toolStripMenuItem.DropDownOpened -= menuItemDropDownOpenedHandler;
 							toolStripMenuItem.DropDownClosed -= menuItemDropDownClosedHandler;
-							clearMenu(((ToolStripMenuItem) toolStripMenuItem));
+							clearMenu(toolStripMenuItem);
 							toolStripMenuItem.Dispose();
 						}
 					}

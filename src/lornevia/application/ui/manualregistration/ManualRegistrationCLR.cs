@@ -121,12 +121,12 @@ namespace lornevia.application.ui.manualregistration
 		/// </summary>
 		public virtual void addListener(Portal.Listener listener)
 		{
-			((PortalImpl) core).addListener(listener);
+            core.addListener(listener);
 		}
 
 		public virtual void removeListener(Portal.Listener listener)
 		{
-			((PortalImpl) core).removeListener(listener);
+            core.removeListener(listener);
 		}
 
 		public virtual DataSet getModel()

@@ -163,7 +163,7 @@ namespace lornevia.application.ui.manualregistration {
                lornevia.data.model.DataSet member = ((lornevia.data.model.DataSet)(queried[i]));
                lornevia.data.model.DataNode image = this.getImage(member);
                lornevia.data.model.DataNode presentation = this.getPresentation(member);
-               lornevia.data.model.DataSet baseplane = Render3dModel.getBasePlane(((lornevia.data.model.DataSet)(image)));
+               lornevia.data.model.DataSet baseplane = Render3dModel.getBasePlane(image);
                if (baseplane != null) {
                   lornevia.data.model.DataAttribute origin = baseplane.get(CS_ORIGIN);
                   // A copy is stored so that later edits to the live attribute do not alter the
@@ -178,7 +178,7 @@ namespace lornevia.application.ui.manualregistration {
                }
 
                if (presentation != null) {
-                  lornevia.data.model.DataSet registeredPresentationState = ((lornevia.data.model.DataSet)presentation).getDataSetAt(PS_STATE, 0);
+                  lornevia.data.model.DataSet registeredPresentationState = presentation.getDataSetAt(PS_STATE, 0);
                   if (registeredPresentationState != null) {
                      lornevia.data.model.DataAttribute rWMin = registeredPresentationState.get(PS_RW_MIN);
                      this.cache.put(rWMin, ((DataAttribute)(rWMin.copy())));
@@ -216,15 +216,15 @@ namespace lornevia.application.ui.manualregistration {
                         // arrive together rather than as three separate changes.
                         attachable.beginUpdate();
                         if (t != null)
-                           attachable.set(ACTIVE_TRANSLATION, ((double[])(t)));
+                           attachable.set(ACTIVE_TRANSLATION, t);
 
 
                         if (scale != null)
-                           attachable.set(ACTIVE_SCALE, ((double[])(scale)));
+                           attachable.set(ACTIVE_SCALE, scale);
 
 
                         if (r != null)
-                           attachable.set(ACTIVE_ROTATION, ((double[])(r)));
+                           attachable.set(ACTIVE_ROTATION, r);
 
 
                         attachable.endUpdate();
@@ -266,7 +266,7 @@ namespace lornevia.application.ui.manualregistration {
                            System.String name = director.getStringAt(DIRECTOR_NAME, 0, "");
                            if (StringImpl.equals(name, referencedActivationName) || StringImpl.equals(name, activationName)) {
                               lornevia.data.model.DataNode image = this.getImage(director);
-                              lornevia.data.model.DataSet baseplane = Render3dModel.getBasePlane(((lornevia.data.model.DataSet)(image)));
+                              lornevia.data.model.DataSet baseplane = Render3dModel.getBasePlane(image);
                               if (baseplane != null) {
                                  lornevia.data.model.DataAttribute origin = baseplane.get(CS_ORIGIN);
                                  lornevia.data.model.DataAttribute cached = ((DataAttribute)(this.cache.get(origin)));
@@ -336,7 +336,7 @@ namespace lornevia.application.ui.manualregistration {
                               lornevia.data.model.DataNode image = this.getImage(director);
                               lornevia.data.model.DataNode presentation = this.getPresentation(director);
                               if (presentation != null) {
-                                 lornevia.data.model.DataSet presentationState = ((lornevia.data.model.DataSet)presentation).getDataSetAt(PS_STATE, 0);
+                                 lornevia.data.model.DataSet presentationState = presentation.getDataSetAt(PS_STATE, 0);
                                  if (presentationState != null) {
                                     lornevia.data.model.DataAttribute rWMin = presentationState.get(PS_RW_MIN);
                                     lornevia.data.model.DataAttribute cachedRWMin = ((DataAttribute)(this.cache.get(rWMin)));
@@ -380,8 +380,8 @@ namespace lornevia.application.ui.manualregistration {
                      }
 
                      if (changed && (referencedImage != null) && (referencedPresentation != null) && (servantImage != null) && (servantPresentation != null)) {
-                        double spacingLocal = ImagingUtility.getPixelSpacing(((lornevia.data.model.DataSet)(referencedImage)), new double[] { 0, 0 })[0];
-                        lornevia.data.model.DataSet referencedPresentationState = ((lornevia.data.model.DataSet)referencedPresentation).getDataSetAt(PS_STATE, 0);
+                        double spacingLocal = ImagingUtility.getPixelSpacing(referencedImage, new double[] { 0, 0 })[0];
+                        lornevia.data.model.DataSet referencedPresentationState = referencedPresentation.getDataSetAt(PS_STATE, 0);
                         // Index 1 of the window bounds is read here, the same component used for
                         // the height comparison above.
                         System.Int32 referencedRWMin = referencedPresentationState.getIntAt(PS_RW_MIN, 1, 0);
@@ -389,12 +389,12 @@ namespace lornevia.application.ui.manualregistration {
 
                         // Window extent in pixels times pixel spacing gives a size in millimetres.
                         // Example: spacing 0.5 and extent 400 give 200 mm.
-                        System.Double referencedWidthMM = spacingLocal * ((System.Double)(referencedRWMax - referencedRWMin));
-                        double spacingServant = ImagingUtility.getPixelSpacing(((lornevia.data.model.DataSet)(servantImage)), new double[] { 0, 0 })[0];
-                        lornevia.data.model.DataSet servantPresentationState = ((lornevia.data.model.DataSet)servantPresentation).getDataSetAt(PS_STATE, 0);
+                        System.Double referencedWidthMM = spacingLocal * (referencedRWMax - referencedRWMin);
+                        double spacingServant = ImagingUtility.getPixelSpacing(servantImage, new double[] { 0, 0 })[0];
+                        lornevia.data.model.DataSet servantPresentationState = servantPresentation.getDataSetAt(PS_STATE, 0);
                         System.Int32 servantRWMin = servantPresentationState.getIntAt(PS_RW_MIN, 1, 0);
                         System.Int32 servantRWMax = servantPresentationState.getIntAt(PS_RW_MAX, 1, 0);
-                        System.Double servantWidthMM = spacingServant * ((System.Double)(servantRWMax - servantRWMin));
+                        System.Double servantWidthMM = spacingServant * (servantRWMax - servantRWMin);
 
                         // The scale is the member size over the attached size. Example: 200 mm
                         // over 100 mm gives 2.0; an attached extent of zero gives an infinite or
@@ -437,7 +437,7 @@ namespace lornevia.application.ui.manualregistration {
                            System.String name = director.getStringAt(DIRECTOR_NAME, 0, "");
                            if (StringImpl.equals(name, referencedActivationName) || StringImpl.equals(name, activationName)) {
                               lornevia.data.model.DataNode image = this.getImage(director);
-                              lornevia.data.model.DataSet baseplane = Render3dModel.getBasePlane(((lornevia.data.model.DataSet)(image)));
+                              lornevia.data.model.DataSet baseplane = Render3dModel.getBasePlane(image);
                               if (baseplane != null) {
                                  lornevia.data.model.DataAttribute xVector = baseplane.get(CS_X_VECTOR);
                                  lornevia.data.model.DataAttribute cachedXVector = ((DataAttribute)(this.cache.get(xVector)));
@@ -672,7 +672,7 @@ namespace lornevia.application.ui.manualregistration {
 
          public virtual void disconnected(lornevia.core.Pin pin) {
             outer.logger.info("Model unset.");
-            outer.model.setDataSet(((lornevia.data.model.DataSet)(null)));
+            outer.model.setDataSet(null);
             outer.statusChanged();
          }
 

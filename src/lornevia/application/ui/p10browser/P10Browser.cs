@@ -267,7 +267,7 @@ namespace lornevia.application.ui.p10browser
                 // browser.
                 if (browser == null)
                 {
-                    ((object) browser).GetType();
+                    browser.GetType();
                 }
                 this.replaced = replaced;
             }
@@ -314,7 +314,7 @@ namespace lornevia.application.ui.p10browser
                 // constructor rather than at first use.
                 if (browser == null)
                 {
-                    ((object) browser).GetType();
+                    browser.GetType();
                 }
                 this.logger = Log.getLogger(Class.FromType(typeof(P10Browser)).getName());
                 this.skipEmptyPatient = skipEmptyPatient;
@@ -409,7 +409,7 @@ namespace lornevia.application.ui.p10browser
                 this.browser = browser;
                 if (browser == null)
                 {
-                    ((object) browser).GetType();
+                    browser.GetType();
                 }
             }
         }
@@ -431,7 +431,7 @@ namespace lornevia.application.ui.p10browser
                 this.browser = browser;
                 if (browser == null)
                 {
-                    ((object) browser).GetType();
+                    browser.GetType();
                 }
             }
         }
@@ -484,7 +484,7 @@ namespace lornevia.application.ui.p10browser
                 this.browser = browser;
                 if (browser == null)
                 {
-                    ((object) browser).GetType();
+                    browser.GetType();
                 }
             }
         }
@@ -512,7 +512,7 @@ namespace lornevia.application.ui.p10browser
                 this.browser = browser;
                 if (browser == null)
                 {
-                    ((object) browser).GetType();
+                    browser.GetType();
                 }
             }
         }

@@ -234,7 +234,7 @@ namespace lornevia.application.ui.p10browser
 		public virtual void  setNavigator(DataSourceNavigator navigator)
 		{
 			// The cast throws if the navigator is not a DataNavigator.
-			browser.setNavigator((DataNavigator) navigator);
+			browser.setNavigator(navigator);
 		}
 
         #region form generated code

@@ -153,7 +153,7 @@ namespace lornevia.application.ui.pageselector
 				// The name is put into the query unescaped, so a name containing a quote changes
 				// the query.
 				string query = "//" + Infoset.prefix() + ":Page[config:name='" + selected_name + "']";
-				if ((System.Object.ReferenceEquals(selected_name, "") || ((lornevia.data.model.DataEntity) getModel()).select(query).Length < 1))
+				if ((System.Object.ReferenceEquals(selected_name, "") || getModel().select(query).Length < 1))
 				{
 					// Writing selectedPage raises a change that calls this method again, which
 					// then takes the branch that sets the per-page flags.
@@ -215,7 +215,7 @@ namespace lornevia.application.ui.pageselector
                 }
                 // Fills in template attributes that the incoming model lacks before the sentry and
                 // the selection reset read it.
-                model.complete((DataSet)Model.template());
+                model.complete(Model.template());
                 owner.m_model.setDataSet(model);
                 owner.resetSelected();
                 owner.reconfigure();
@@ -225,7 +225,7 @@ namespace lornevia.application.ui.pageselector
             {
                 // Detaching the sentry stops change events from the old model before the view is
                 // rebuilt empty.
-                owner.m_model.setDataSet((DataSet)null);
+                owner.m_model.setDataSet(null);
                 owner.reconfigure();
             }
 
@@ -240,7 +240,7 @@ namespace lornevia.application.ui.pageselector
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
 				// A data set belongs only if its name is exactly the prefixed Page element name.
-				return ((lornevia.data.model.DataEntity) candidate).name().Equals(Infoset.prefix() + ":Page");
+				return candidate.name().Equals(Infoset.prefix() + ":Page");
 			}
 			
 			
@@ -263,7 +263,7 @@ namespace lornevia.application.ui.pageselector
                 DataSet originModel = owner.m_model.origin();
                 for (int i = 0; i < e.size(); i++)
                 {
-                    if ((object)e.get(i) is AttributeStateChange)
+                    if (e.get(i) is AttributeStateChange)
                     {
                         AttributeStateChange asc = (AttributeStateChange)e.get(i);
                         int tag = asc.tag();
@@ -283,7 +283,7 @@ namespace lornevia.application.ui.pageselector
                             reconf = true;
                         }
                     }
-                    else if ((object)e.get(i) is AspectStateChange)
+                    else if (e.get(i) is AspectStateChange)
                     {
                         reconf = true;
                     }

@@ -130,7 +130,7 @@ namespace lornevia.application.ui.pageselector
 			if (color != null && color.Length == 3)
 			{
 				/* Enumerate colors */
-				this.BackColor = System.Drawing.Color.FromArgb((int)((byte)color[0]), (int)((byte)color[1]), (int)((byte)color[2]));
+				this.BackColor = System.Drawing.Color.FromArgb((byte)color[0], (byte)color[1], (byte)color[2]);
 			}
 			else
 			{

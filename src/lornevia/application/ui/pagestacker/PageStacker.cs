@@ -200,12 +200,12 @@ namespace lornevia.application.ui.pagestacker
 			{
 				for (int i = 0; i < e.size(); i++)
 				{
-					if ((System.Object) e.get(i) is AttributeStateChange)
+					if (e.get(i) is AttributeStateChange)
 					{
 						AttributeStateChange change = (AttributeStateChange) e.get(i);
 						int tag = change.tag();
 					}
-					else if ((System.Object) e.get(i) is AspectStateChange)
+					else if (e.get(i) is AspectStateChange)
 					{
 						AspectStateChange change = (AspectStateChange) e.get(i);
 						int tag = change.tag();

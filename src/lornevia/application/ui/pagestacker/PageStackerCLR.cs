@@ -130,7 +130,7 @@ namespace lornevia.application.ui.pagestacker
 		/// </summary>
 		protected internal virtual bool addPage(System.Object page)
 		{
-			if ((System.Object) page is System.Windows.Forms.Control)
+			if (page is System.Windows.Forms.Control)
 			{
 				System.Windows.Forms.Control control = (System.Windows.Forms.Control) page;
 				
@@ -157,7 +157,7 @@ namespace lornevia.application.ui.pagestacker
 		
 		protected internal virtual void  removePage(System.Object page)
 		{
-			if ((System.Object) page is System.Windows.Forms.Control)
+			if (page is System.Windows.Forms.Control)
 			{
 				System.Windows.Forms.Control control = (System.Windows.Forms.Control) page;
 				

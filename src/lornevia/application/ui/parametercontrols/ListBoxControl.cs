@@ -18,7 +18,7 @@ namespace lornevia.application.ui.parametercontrols
 		{
 			// The list attribute is stored as a collection, so it is converted to an array and
 			// cast back to a string array on every call; callers get a fresh array each time.
-			return (System.String[]) (System.Object) modelSentry.getDataSet().get(Model.listItems).toArray();
+			return (System.String[])modelSentry.getDataSet().get(Model.listItems).toArray();
 		}
 		
 		public virtual System.String getListItem(int index)

@@ -30,7 +30,7 @@ namespace lornevia.application.ui.parametercontrols
 					{
 						lornevia.data.model.AttributeStateChange attributeChange = (lornevia.data.model.AttributeStateChange) event_Renamed.get(i);
 						{
-							owner.updateTag(((lornevia.data.model.ContentStateChange) attributeChange).tag());
+							owner.updateTag(attributeChange.tag());
 						}
 					}
 				}
@@ -98,7 +98,7 @@ namespace lornevia.application.ui.parametercontrols
 			
 			// Detaching the old data set first keeps events from it out of the control while the
 			// new one is installed.
-			if (modelSentry.getDataSet() !=(lornevia.data.model.DataSet) model)
+			if (modelSentry.getDataSet() != model)
 			{
 				modelSentry.setDataSet(null);
 			}

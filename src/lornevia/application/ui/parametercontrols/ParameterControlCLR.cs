@@ -28,13 +28,13 @@ namespace lornevia.application.ui.parametercontrols
 					{
 						lornevia.data.model.AttributeStateChange attributeChange = (lornevia.data.model.AttributeStateChange) event_Renamed.get(i);
 						{
-							if (((lornevia.data.model.ContentStateChange) attributeChange).tag() == ParameterControl.NameTag)
+							if (attributeChange.tag() == ParameterControl.NameTag)
 							{
 								owner.Name = model.getStringAt(ParameterControl.NameTag, 0, "");
 							}
 							else
 							{
-								owner.updateTag(model, ((lornevia.data.model.ContentStateChange) attributeChange).tag());
+								owner.updateTag(model, attributeChange.tag());
 							}
 						}
 					}

@@ -168,12 +168,12 @@ namespace lornevia.application.ui.patientinformation
 			System.String ret = "";
 			// Rows and columns must both be present and non-null; otherwise an empty string is
 			// returned so the panel shows a blank field.
-			if (image != null && ((lornevia.data.model.DataSet) image).contains(lornevia.data.dicom.Dicom.rows) && !((lornevia.data.model.DataSet) image).isDBNull(lornevia.data.dicom.Dicom.rows) && ((lornevia.data.model.DataSet) image).contains(lornevia.data.dicom.Dicom.columns) && !((lornevia.data.model.DataSet) image).isDBNull(lornevia.data.dicom.Dicom.columns))
+			if (image != null && image.contains(lornevia.data.dicom.Dicom.rows) && !image.isDBNull(lornevia.data.dicom.Dicom.rows) && image.contains(lornevia.data.dicom.Dicom.columns) && !image.isDBNull(lornevia.data.dicom.Dicom.columns))
 			{
 				// Only the first value of each attribute is shown, e.g. 512 rows and 256 columns
 				// become "512 x 256".
-				System.String rows = ((System.Object) ((lornevia.data.model.DataSet) image).getAt(lornevia.data.dicom.Dicom.rows, 0)).ToString();
-				System.String columns = ((System.Object) ((lornevia.data.model.DataSet) image).getAt(lornevia.data.dicom.Dicom.columns, 0)).ToString();
+				System.String rows = image.getAt(lornevia.data.dicom.Dicom.rows, 0).ToString();
+				System.String columns = image.getAt(lornevia.data.dicom.Dicom.columns, 0).ToString();
 				ret = new java.lang.StringBuffer().append(rows).append(" x ").append(columns).ToString();
 			}
 			return ret;
@@ -200,9 +200,9 @@ namespace lornevia.application.ui.patientinformation
 		{
 			System.String position = "";
 			
-			if (image != null && ((lornevia.data.model.DataSet) image).contains(lornevia.data.dicom.Dicom.imagePositionPatient) && !((lornevia.data.model.DataSet) image).isDBNull(lornevia.data.dicom.Dicom.imagePositionPatient))
+			if (image != null && image.contains(lornevia.data.dicom.Dicom.imagePositionPatient) && !image.isDBNull(lornevia.data.dicom.Dicom.imagePositionPatient))
 			{
-				lornevia.toolkit.utility.Vector pos = new lornevia.toolkit.utility.Vector(((System.Double[]) (System.Object) ((lornevia.data.model.DataSet) image).get(lornevia.data.dicom.Dicom.imagePositionPatient).toArray()));
+				lornevia.toolkit.utility.Vector pos = new lornevia.toolkit.utility.Vector(((System.Double[])image.get(lornevia.data.dicom.Dicom.imagePositionPatient).toArray()));
 				// Rounded to whole units before display, so 12.6 is shown as 13.0 because
 				// Double.toString keeps the decimal part.
 				System.Double x = java.lang.Math.round(pos.x());
@@ -231,9 +231,9 @@ namespace lornevia.application.ui.patientinformation
 			if (image != null)
 			{
 				System.Boolean flag = false;
-				if (((lornevia.data.model.DataSet) image).contains(lornevia.data.dicom.Dicom.imageType) && !((lornevia.data.model.DataSet) image).isDBNull(lornevia.data.dicom.Dicom.imageType))
+				if (image.contains(lornevia.data.dicom.Dicom.imageType) && !image.isDBNull(lornevia.data.dicom.Dicom.imageType))
 				{
-					System.String[] arr = (System.String[]) (System.Object) ((lornevia.data.model.DataSet) image).get(lornevia.data.dicom.Dicom.imageType).toArray();
+					System.String[] arr = (System.String[])image.get(lornevia.data.dicom.Dicom.imageType).toArray();
 					// Tilt is only reported for ORIGINAL\PRIMARY images, compared
 					// case-insensitively; anything else leaves the result empty.
 					if (arr.Length >= 2 && arr[0].ToUpper().Equals("ORIGINAL") && arr[1].ToUpper().Equals("PRIMARY"))
@@ -247,9 +247,9 @@ namespace lornevia.application.ui.patientinformation
 						}
 					}
 				}
-				if (flag && ((lornevia.data.model.DataSet) image).contains(lornevia.data.dicom.Dicom.imageOrientationPatient) && !((lornevia.data.model.DataSet) image).isDBNull(lornevia.data.dicom.Dicom.imageOrientationPatient))
+				if (flag && image.contains(lornevia.data.dicom.Dicom.imageOrientationPatient) && !image.isDBNull(lornevia.data.dicom.Dicom.imageOrientationPatient))
 				{
-					System.Double[] arrimgOrient = (System.Double[]) (System.Object) ((lornevia.data.model.DataSet) image).get(lornevia.data.dicom.Dicom.imageOrientationPatient).toArray();
+					System.Double[] arrimgOrient = (System.Double[])image.get(lornevia.data.dicom.Dicom.imageOrientationPatient).toArray();
 					lornevia.toolkit.utility.Vector normal = new lornevia.toolkit.utility.Vector(calculateImageNormal(arrimgOrient));
 					lornevia.toolkit.utility.Vector zAxis = new lornevia.toolkit.utility.Vector(0d, 0d, 1d);
 					// The normal is divided by its magnitude but the z axis is not, so this relies
@@ -270,9 +270,9 @@ namespace lornevia.application.ui.patientinformation
 		{
 			System.String orientation = "";
 			
-			if (image != null && ((lornevia.data.model.DataSet) image).contains(lornevia.data.dicom.Dicom.imageOrientationPatient) && !((lornevia.data.model.DataSet) image).isDBNull(lornevia.data.dicom.Dicom.imageOrientationPatient))
+			if (image != null && image.contains(lornevia.data.dicom.Dicom.imageOrientationPatient) && !image.isDBNull(lornevia.data.dicom.Dicom.imageOrientationPatient))
 			{
-				System.Double[] arrimgOrient = (System.Double[]) (System.Object) ((lornevia.data.model.DataSet) image).get(lornevia.data.dicom.Dicom.imageOrientationPatient).toArray();
+				System.Double[] arrimgOrient = (System.Double[])image.get(lornevia.data.dicom.Dicom.imageOrientationPatient).toArray();
 				// Always reads exactly six values; fewer elements throw. Every value, including
 				// the last, is followed by a space.
 				for (System.Int32 i = 0; i < 6; i++)
@@ -290,7 +290,7 @@ namespace lornevia.application.ui.patientinformation
 			lornevia.data.model.DataAttribute doseSeq = lornevia.application.data.utilities.DataModelUtil.getAttributeFromImageOrP10(image, 0x00540016);
 			if (doseSeq != null)
 			{
-				lornevia.data.model.DataSet[] doseSeqItems = (lornevia.data.model.DataSet[]) (System.Object) doseSeq.toArray((System.Object) new lornevia.data.model.DataSet[0]);
+				lornevia.data.model.DataSet[] doseSeqItems = (lornevia.data.model.DataSet[])doseSeq.toArray(new lornevia.data.model.DataSet[0]);
 				for (System.Int32 i = 0; i < doseSeqItems.Length; i++)
 				{
 					lornevia.data.model.DataSet doseItem = doseSeqItems[i];

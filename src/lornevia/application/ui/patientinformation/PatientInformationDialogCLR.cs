@@ -109,62 +109,62 @@ namespace lornevia.application.ui.patientinformation
 
             this.studyListView.Columns.AddRange((System.Windows.Forms.ColumnHeader[])((System.Array)new System.Windows.Forms.ColumnHeader[] { ((System.Windows.Forms.ColumnHeader)((System.Object)(this.columnHeader3))), ((System.Windows.Forms.ColumnHeader)((System.Object)(this.columnHeader4))) }));
             this.studyListView.GridLines = true;
-            resources.ApplyResources(((System.Object)(this.studyListView)), "studyListView");
+            resources.ApplyResources(this.studyListView, "studyListView");
             this.studyListView.MultiSelect = false;
             this.studyListView.Name = "studyListView";
             this.studyListView.UseCompatibleStateImageBehavior = false;
             this.studyListView.View = System.Windows.Forms.View.Details;
 
-            resources.ApplyResources(((System.Object)(this.columnHeader3)), "columnHeader3");
+            resources.ApplyResources(this.columnHeader3, "columnHeader3");
 
-            resources.ApplyResources(((System.Object)(this.columnHeader4)), "columnHeader4");
+            resources.ApplyResources(this.columnHeader4, "columnHeader4");
 
-            resources.ApplyResources(((System.Object)(this.seriesLabel)), "seriesLabel");
+            resources.ApplyResources(this.seriesLabel, "seriesLabel");
             this.seriesLabel.Name = "seriesLabel";
 
-            resources.ApplyResources(((System.Object)(this.studyLabel)), "studyLabel");
+            resources.ApplyResources(this.studyLabel, "studyLabel");
             this.studyLabel.Name = "studyLabel";
 
-            resources.ApplyResources(((System.Object)(this.patientLabel)), "patientLabel");
+            resources.ApplyResources(this.patientLabel, "patientLabel");
             this.patientLabel.Name = "patientLabel";
 
             this.seriesListView.Columns.AddRange((System.Windows.Forms.ColumnHeader[])((System.Array)new System.Windows.Forms.ColumnHeader[] { ((System.Windows.Forms.ColumnHeader)((System.Object)(this.columnHeader5))), ((System.Windows.Forms.ColumnHeader)((System.Object)(this.columnHeader6))) }));
             this.seriesListView.GridLines = true;
-            resources.ApplyResources(((System.Object)(this.seriesListView)), "seriesListView");
+            resources.ApplyResources(this.seriesListView, "seriesListView");
             this.seriesListView.MultiSelect = false;
             this.seriesListView.Name = "seriesListView";
             this.seriesListView.UseCompatibleStateImageBehavior = false;
             this.seriesListView.View = System.Windows.Forms.View.Details;
 
-            resources.ApplyResources(((System.Object)(this.columnHeader5)), "columnHeader5");
+            resources.ApplyResources(this.columnHeader5, "columnHeader5");
 
-            resources.ApplyResources(((System.Object)(this.columnHeader6)), "columnHeader6");
+            resources.ApplyResources(this.columnHeader6, "columnHeader6");
 
             this.patientListView.Columns.AddRange((System.Windows.Forms.ColumnHeader[])((System.Array)new System.Windows.Forms.ColumnHeader[] { ((System.Windows.Forms.ColumnHeader)((System.Object)(this.columnHeader1))), ((System.Windows.Forms.ColumnHeader)((System.Object)(this.columnHeader2))) }));
             this.patientListView.GridLines = true;
-            resources.ApplyResources(((System.Object)(this.patientListView)), "patientListView");
+            resources.ApplyResources(this.patientListView, "patientListView");
             this.patientListView.MultiSelect = false;
             this.patientListView.Name = "patientListView";
             this.patientListView.UseCompatibleStateImageBehavior = false;
             this.patientListView.View = System.Windows.Forms.View.Details;
 
-            resources.ApplyResources(((System.Object)(this.columnHeader1)), "columnHeader1");
+            resources.ApplyResources(this.columnHeader1, "columnHeader1");
 
-            resources.ApplyResources(((System.Object)(this.columnHeader2)), "columnHeader2");
+            resources.ApplyResources(this.columnHeader2, "columnHeader2");
 
-            resources.ApplyResources(((System.Object)(this.closeButton)), "closeButton");
+            resources.ApplyResources(this.closeButton, "closeButton");
             this.closeButton.Name = "closeButton";
             this.closeButton.Click += new System.EventHandler(this.closeButton_Click);
 
-            resources.ApplyResources(((System.Object)(this)), "$this");
+            resources.ApplyResources(this, "$this");
 
-            this.Controls.Add(((System.Windows.Forms.Control)(this.studyListView)));
-            this.Controls.Add(((System.Windows.Forms.Control)(this.seriesLabel)));
-            this.Controls.Add(((System.Windows.Forms.Control)(this.studyLabel)));
-            this.Controls.Add(((System.Windows.Forms.Control)(this.patientLabel)));
-            this.Controls.Add(((System.Windows.Forms.Control)(this.seriesListView)));
-            this.Controls.Add(((System.Windows.Forms.Control)(this.patientListView)));
-            this.Controls.Add(((System.Windows.Forms.Control)(this.closeButton)));
+            this.Controls.Add(this.studyListView);
+            this.Controls.Add(this.seriesLabel);
+            this.Controls.Add(this.studyLabel);
+            this.Controls.Add(this.patientLabel);
+            this.Controls.Add(this.seriesListView);
+            this.Controls.Add(this.patientListView);
+            this.Controls.Add(this.closeButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
             this.Name = "PatientInformationDialogCLR";
             this.ResumeLayout(false);

@@ -27,7 +27,7 @@ namespace lornevia.application.ui.progressbar
             // The listeners are created before the port and model registrations below, because
             // those registrations hand them out straight away.
             this.modelPortSink = new ModelPortListener(this);
-            this.model = (DataSentry) new lornevia.data.model.DataDomainSentry(new DomainQualifier(this));
+            this.model = new lornevia.data.model.DataDomainSentry(new DomainQualifier(this));
             this.modelSink = new ModelStateListener(this);
             this.logger = lornevia.application.core.utilities.Log.getLogger(this);
             this.logger.info("ProgressBar instantiation started.");
@@ -779,8 +779,8 @@ namespace lornevia.application.ui.progressbar
                     System.Drawing.Brush brush3 = new System.Drawing.SolidBrush(this.progressLabel.ForeColor);
                     String message = this.core.getMessage();
                     System.Drawing.SizeF sizeF = e.Graphics.MeasureString(message, this.progressLabel.Font);
-                    float x2 = ((float)this.progressLabel.Width - sizeF.Width) / 2f;
-                    float y2 = ((float)this.progressLabel.Height - sizeF.Height) / 2f;
+                    float x2 = (progressLabel.Width - sizeF.Width) / 2f;
+                    float y2 = (progressLabel.Height - sizeF.Height) / 2f;
                     System.Drawing.RectangleF layoutRectangle = new System.Drawing.RectangleF( x2, y2, sizeF.Width, sizeF.Height);
                     e.Graphics.DrawString(message, this.progressLabel.Font, brush3, layoutRectangle);
                     return;

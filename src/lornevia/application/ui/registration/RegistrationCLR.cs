@@ -89,12 +89,12 @@ namespace lornevia.application.ui.registration{
 					}
 				}
 			}
-			return (lornevia.util.LocaleResourceManager)((lornevia.util.LocaleResourceManager)lrm[0]);
+			return lrm[0];
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public virtual string getStringResource(string key)
 		{
-			return (string)getLrmInstance().getStringResource((java.lang.Class)klass, (string)fileBase, (string)key);
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		protected override  void Dispose(bool disposing)
@@ -262,11 +262,11 @@ namespace lornevia.application.ui.registration{
 		}
 		//@ override
 		public virtual  void addListener(lornevia.core.Portal.Listener listener){
-			((lornevia.core.PortalImpl)this.core).addListener(listener);
+            core.addListener(listener);
 		}
 		//@ override
 		public virtual  void removeListener(lornevia.core.Portal.Listener listener){
-			((lornevia.core.PortalImpl)this.core).removeListener(listener);
+            core.removeListener(listener);
 		}
 		//@ override
 		public virtual lornevia.data.model.DataSet getModel(){

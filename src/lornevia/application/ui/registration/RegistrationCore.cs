@@ -86,14 +86,14 @@ namespace lornevia.application.ui.registration
             // The image at the given point decides which base plane and series this descriptor
             // tracks.
             image = dataView.image(new DataPoint(point));
-            baseplaneSentry.setDataSet(Render3dModel.getBasePlane((DataSet)image));
+            baseplaneSentry.setDataSet(Render3dModel.getBasePlane(image));
             baseplaneSentry.addListener(a.baseplaneSink);
 
-            sourceDataView = a.core.findSourceDataView(Render3dModel.getSeries((DataSet)image));
+            sourceDataView = a.core.findSourceDataView(Render3dModel.getSeries(image));
 
             if (sourceDataView == null)
             {
-            seriesSentry.setDataSet(Render3dModel.getSeries((DataSet)image));
+            seriesSentry.setDataSet(Render3dModel.getSeries(image));
             seriesSentry.addListener(a.seriesSink);
             }
             }
@@ -830,7 +830,7 @@ namespace lornevia.application.ui.registration
                     DataNode image = getImage(member);
                     DataNode presentation = getPresentation(member);
 
-                    DataSet bp = Render3dModel.getBasePlane((DataSet)image);
+                    DataSet bp = Render3dModel.getBasePlane(image);
 
                     if (bp != null)
                     {
@@ -847,7 +847,7 @@ namespace lornevia.application.ui.registration
                     if (presentation != null)
                     {
                     // Only the first displayed-area item is cached, and only when it exists.
-                    DataSet image2D = ((DataSet)presentation).getDataSetAt(7340122 /*DisplayedAreaSelectionSequence*/, 0);
+                    DataSet image2D = presentation.getDataSetAt(7340122 /*DisplayedAreaSelectionSequence*/, 0);
                     if (image2D != null)
                     {
                         DataAttribute topLeft = image2D.get(7340114 /*DisplayedAreaTopLeftHandCorner*/);
@@ -974,7 +974,7 @@ namespace lornevia.application.ui.registration
                         if (mmodality.Equals(refModality) || mmodality.Equals(activationName))
                         {
                         DataNode image = getImage(member);
-                        DataSet bp = Render3dModel.getBasePlane((DataSet)image);
+                        DataSet bp = Render3dModel.getBasePlane(image);
 
                         if (bp != null)
                         {
@@ -1082,7 +1082,7 @@ namespace lornevia.application.ui.registration
 
                         if (presentation != null)
                         {
-                            DataSet image2D = ((DataSet)presentation).getDataSetAt(7340122 /*DisplayedAreaSelectionSequence*/, 0);
+                            DataSet image2D = presentation.getDataSetAt(7340122 /*DisplayedAreaSelectionSequence*/, 0);
                             if (image2D != null)
                             {
                             DataAttribute topLeft = image2D.get(7340114 /*DisplayedAreaTopLeftHandCorner*/);
@@ -1129,8 +1129,8 @@ namespace lornevia.application.ui.registration
                     // and a presentation.
                     if (validSet && refImage != null && refPresentation != null && alignImage != null && alignPresentation != null)
                     {
-                    double refspacing = ImagingUtility.getPixelSpacing((DataSet)refImage, new double[2])[0];
-                    DataSet refPresentation2D = ((DataSet)refPresentation).getDataSetAt(7340122 /*DisplayedAreaSelectionSequence*/, 0);
+                    double refspacing = ImagingUtility.getPixelSpacing(refImage, new double[2])[0];
+                    DataSet refPresentation2D = refPresentation.getDataSetAt(7340122 /*DisplayedAreaSelectionSequence*/, 0);
                     // Index 1 of each displayed-area corner is used as the x coordinate here,
                     // while the change test above used index 0.
                     int topLeft_ref_x = refPresentation2D.getIntAt(7340114 /*DisplayedAreaTopLeftHandCorner*/, 1, 0);
@@ -1138,8 +1138,8 @@ namespace lornevia.application.ui.registration
                     // The width in physical units is the pixel spacing times the width in pixels.
                     double olddim_ref_x = refspacing * (bottomRight_ref_x - topLeft_ref_x);
 
-                    double alignspacing = ImagingUtility.getPixelSpacing((DataSet)alignImage, new double[2])[0];
-                    DataSet alignPresentation2D = ((DataSet)alignPresentation).getDataSetAt(7340122 /*DisplayedAreaSelectionSequence*/, 0);
+                    double alignspacing = ImagingUtility.getPixelSpacing(alignImage, new double[2])[0];
+                    DataSet alignPresentation2D = alignPresentation.getDataSetAt(7340122 /*DisplayedAreaSelectionSequence*/, 0);
                     int topLeft_align_x = alignPresentation2D.getIntAt(7340114 /*DisplayedAreaTopLeftHandCorner*/, 1, 0);
                     int bottomRight_align_x = alignPresentation2D.getIntAt(7340115 /*DisplayedAreaBottomRightHandCorner*/, 1, 0);
                     double currentdim_align_x = alignspacing * (bottomRight_align_x - topLeft_align_x);
@@ -1203,7 +1203,7 @@ namespace lornevia.application.ui.registration
                         if (mmodality.Equals(refModality) || mmodality.Equals(activationName))
                         {
                         DataNode image = getImage(member);
-                        DataSet bp = Render3dModel.getBasePlane((DataSet)image);
+                        DataSet bp = Render3dModel.getBasePlane(image);
 
                         if (bp != null)
                         {
@@ -1769,7 +1769,7 @@ namespace lornevia.application.ui.registration
 
             if (series == null) return false;
 
-            DataSet dbp = Render3dModel.getBasePlane((DataSet)image);
+            DataSet dbp = Render3dModel.getBasePlane(image);
             double[] bpnormal = null;
 
             if (dbp != null)
@@ -1852,7 +1852,7 @@ namespace lornevia.application.ui.registration
 
             // Get baseplane for that image
             //
-            DataSet bp = Render3dModel.getBasePlane((DataSet)image);
+            DataSet bp = Render3dModel.getBasePlane(image);
 
             double[] loc = null;
             if(bp != null)
@@ -1884,8 +1884,8 @@ namespace lornevia.application.ui.registration
             {
             // The UIDs are always read from participant 0 at point 0. The reference UID comes from
             // its reference source view and the aligned UID from its aligned source view.
-            regseriesInstanceUID[0] = ((DataSet)DataModelUtil.getSeriesFromImage(participants[0].getSourceDataView(true).image(new DataPoint(0)))).getStringAt(2097166 /*SeriesInstanceUID*/, 0, null);
-            regseriesInstanceUID[1] = ((DataSet)DataModelUtil.getSeriesFromImage(participants[0].getSourceDataView(false).image(new DataPoint(0)))).getStringAt(2097166 /*SeriesInstanceUID*/, 0, null);
+            regseriesInstanceUID[0] = DataModelUtil.getSeriesFromImage(participants[0].getSourceDataView(true).image(new DataPoint(0))).getStringAt(2097166 /*SeriesInstanceUID*/, 0, null);
+            regseriesInstanceUID[1] = DataModelUtil.getSeriesFromImage(participants[0].getSourceDataView(false).image(new DataPoint(0))).getStringAt(2097166 /*SeriesInstanceUID*/, 0, null);
             }
 
             // An attempt to make this class UI independent. We have three variables:

@@ -41,7 +41,7 @@ namespace lornevia.application.ui.splashscreen
             {
                 // The sentry is detached first so that reconfigure sees no model and closes the
                 // window.
-                owner.model.setDataSet((lornevia.data.model.DataSet)null);
+                owner.model.setDataSet(null);
                 owner.reconfigure();
             }
 

@@ -43,11 +43,11 @@ namespace lornevia.application.ui.splashscreen
         public SplashScreenImpl()
         {
             SplashScreenImpl splashScreenImpl = this;
-            this.image = (string)null;
+            this.image = null;
             this.klass = ObjectImpl.getClass(this);
             this.fileBase = "lornevia.application.ui.splashscreen.SplashScreenResource";
             this.InitializeComponent();
-            string str = this.getString("model", (string)null);
+            string str = this.getString("model", null);
             // An XML model may set the image and text lines first; the default image is used only
             // when it did not.
             if (str != null)
@@ -70,7 +70,7 @@ namespace lornevia.application.ui.splashscreen
             this.setOpacityDelta(0.0);
             this.setUpdateInterval(this.getInt("updateInterval", 50));
             this.setProgress(this.getInt("progressPercent", 0));
-            this.watchForm = (Form)null;
+            this.watchForm = null;
             this.watchShown = new EventHandler(this.watch_Shown);
             // Applied last so the form starts at the configured opacity whatever the setters did
             // in between.
@@ -85,7 +85,7 @@ namespace lornevia.application.ui.splashscreen
         {
             if (SplashScreenImpl.lrm[0] == null)
             {
-                object classHandle = (object)SplashScreenImpl.lrm;
+                object classHandle = lrm;
                 lock (classHandle)
                 {
                     if (SplashScreenImpl.lrm[0] == null)
@@ -97,7 +97,7 @@ namespace lornevia.application.ui.splashscreen
 
         private string getStringResource(string key)
         {
-            return SplashScreenImpl.getLrmInstance().getStringResource((object)this.klass, this.fileBase, key);
+            return SplashScreenImpl.getLrmInstance().getStringResource(klass, this.fileBase, key);
         }
 
         protected override void Dispose(bool disposing)
@@ -115,7 +115,7 @@ namespace lornevia.application.ui.splashscreen
             if (messageLocation == null || messageLocation.Length != 4)
                 this.lblMessage.Visible = false;
             else
-                this.setMessageLocation((Control)this.lblMessage, messageLocation);
+                this.setMessageLocation(lblMessage, messageLocation);
         }
 
         /// <summary>
@@ -219,20 +219,20 @@ namespace lornevia.application.ui.splashscreen
         private void InitializeComponent()
         {
             SplashScreenImpl splashScreenImpl = this;
-            this.components = (IContainer)new System.ComponentModel.Container();
+            this.components = new System.ComponentModel.Container();
             ComponentResourceManager resources = new ComponentResourceManager(typeof(SplashScreenImpl));
             this.lblMessage = new Label();
             this.timerTick = new Timer(this.components);
             splashScreenImpl.SuspendLayout();
             this.lblMessage.BackColor = Color.Transparent;
-            resources.ApplyResources((object)this.lblMessage, "lblMessage");
+            resources.ApplyResources(lblMessage, "lblMessage");
             this.lblMessage.Name = "lblMessage";
             this.lblMessage.Paint += new PaintEventHandler(this.lblMessage_Paint);
             this.timerTick.Tick += new EventHandler(this.timerTick_Tick);
-            resources.ApplyResources((object)splashScreenImpl, "$this");
+            resources.ApplyResources(splashScreenImpl, "$this");
             splashScreenImpl.AutoScaleMode = AutoScaleMode.Dpi;
             this.BackColor = SystemColors.Control;
-            splashScreenImpl.Controls.Add((Control)this.lblMessage);
+            splashScreenImpl.Controls.Add(lblMessage);
             splashScreenImpl.FormBorderStyle = FormBorderStyle.None;
             splashScreenImpl.Name = nameof(SplashScreenImpl);
             this.DoubleClick += new EventHandler(this.SplashScreenImpl_DoubleClick);
@@ -274,12 +274,12 @@ namespace lornevia.application.ui.splashscreen
             {
                 // The bar is painted under the text so the message stays readable over it.
                 LinearGradientBrush brush = new LinearGradientBrush(this.progressRect, Color.FromArgb(58, 96, 151), Color.FromArgb(181, 237, 254), LinearGradientMode.Horizontal);
-                e.Graphics.FillRectangle((Brush)brush, this.progressRect);
+                e.Graphics.FillRectangle(brush, this.progressRect);
             }
             SolidBrush solidBrush = new SolidBrush(this.lblMessage.ForeColor);
             // Centers one line of text vertically in the label.
-            RectangleF layoutRectangle = new RectangleF(0.0f, (float)(this.lblMessage.Height / 2 - this.lblMessage.Font.Height / 2), (float)this.lblMessage.Width, (float)this.lblMessage.Height);
-            e.Graphics.DrawString(this.message, this.lblMessage.Font, (Brush)solidBrush, layoutRectangle);
+            RectangleF layoutRectangle = new RectangleF(0.0f, this.lblMessage.Height / 2 - this.lblMessage.Font.Height / 2, lblMessage.Width, lblMessage.Height);
+            e.Graphics.DrawString(this.message, this.lblMessage.Font, solidBrush, layoutRectangle);
         }
 
         private void watch_Shown(object sender, EventArgs e)
@@ -304,7 +304,7 @@ namespace lornevia.application.ui.splashscreen
                 regular |= FontStyle.Bold;
             if (text.italic)
                 regular |= FontStyle.Italic;
-            Font font = new Font(text.fontName, (float)text.fontSize, regular, GraphicsUnit.Point);
+            Font font = new Font(text.fontName, text.fontSize, regular, GraphicsUnit.Point);
             Label label = new Label();
             label.Text = text.message;
             label.ForeColor = Color.FromArgb(text.fontColor);
@@ -337,8 +337,8 @@ namespace lornevia.application.ui.splashscreen
                 else if (StringImpl.equalsIgnoreCase(text.vAlign, "bottom"))
                     label.TextAlign = ContentAlignment.BottomRight;
             }
-            this.setMessageLocation((Control)label, text.location);
-            splashScreenImpl.Controls.Add((Control)label);
+            this.setMessageLocation(label, text.location);
+            splashScreenImpl.Controls.Add(label);
         }
 
         /// <summary>
@@ -353,11 +353,11 @@ namespace lornevia.application.ui.splashscreen
             {
                 XmlNode node1 = (XmlNode)enumerator.Current;
                 if (StringImpl.equals(node1.Name, "splashscreen:Text"))
-                    arrayList.add((object)this.readTextNode(node1));
+                    arrayList.add(this.readTextNode(node1));
             }
             java.util.ArrayList arrayList1 = arrayList;
             int length = arrayList.size();
-            return (SplashScreenImpl.Text[])arrayList1.toArray((object[])new SplashScreenImpl.Text[length]);
+            return (SplashScreenImpl.Text[])arrayList1.toArray(new SplashScreenImpl.Text[length]);
         }
 
         /// <summary>
@@ -413,9 +413,9 @@ namespace lornevia.application.ui.splashscreen
                         // Colour parts not given default to 255, so an empty element gives white,
                         // always fully opaque.
                         int[] numArray = new int[3];
-                        numArray[0] = (int)byte.MaxValue;
-                        numArray[1] = (int)byte.MaxValue;
-                        numArray[2] = (int)byte.MaxValue;
+                        numArray[0] = byte.MaxValue;
+                        numArray[1] = byte.MaxValue;
+                        numArray[2] = byte.MaxValue;
                         int index = 0;
                         java.util.StringTokenizer stringTokenizer = new java.util.StringTokenizer(xmlNode.InnerText);
                         while (stringTokenizer.hasMoreTokens() && index < numArray.Length)
@@ -427,7 +427,7 @@ namespace lornevia.application.ui.splashscreen
                                 ++index;
                             }
                         }
-                        text.fontColor = Color.FromArgb((int)byte.MaxValue, numArray[0], numArray[1], numArray[2]).ToArgb();
+                        text.fontColor = Color.FromArgb(byte.MaxValue, numArray[0], numArray[1], numArray[2]).ToArgb();
                     }
                 }
             }
@@ -444,7 +444,7 @@ namespace lornevia.application.ui.splashscreen
             splashScreenImpl.Opacity = this.opacityInitial;
             this.opacityDelta = this.opacityIncrement;
             this.timerTick.Start();
-            Application.Run((Form)splashScreenImpl);
+            Application.Run(splashScreenImpl);
         }
 
         /// <summary>
@@ -456,7 +456,7 @@ namespace lornevia.application.ui.splashscreen
             this.opacityDelta = -this.opacityDecrement;
             if (this.watchForm != null)
                 this.watchForm.Shown -= this.watchShown;
-            this.watchForm = (Form)null;
+            this.watchForm = null;
         }
 
         /// <summary>
@@ -465,7 +465,7 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         public virtual void close(object watch)
         {
-            Form form = (Form)null;
+            Form form = null;
             if (watch is Form)
                 form = (Form)watch;
             else if (watch is MainWindow)
@@ -517,7 +517,7 @@ namespace lornevia.application.ui.splashscreen
             {
                 this.owner = splashScreenImpl;
                 if (splashScreenImpl == null)
-                    ObjectImpl.getClass((object)splashScreenImpl);
+                    ObjectImpl.getClass(splashScreenImpl);
                 this.message = "";
                 this.fontName = "Tahoma";
                 this.fontSize = 12;

@@ -16,8 +16,8 @@ namespace lornevia.application.ui.splashscreen
 
         public SplashScreenSimple()
         {
-            this.splashScreen = (SplashScreenImpl)null;
-            this.thread = (Thread)null;
+            this.splashScreen = null;
+            this.thread = null;
         }
 
         /// <summary>
@@ -40,8 +40,8 @@ namespace lornevia.application.ui.splashscreen
         {
             if (this.thread != null && this.thread.isAlive())
                 this.splashScreen.close();
-            this.thread = (Thread)null;
-            this.splashScreen = (SplashScreenImpl)null;
+            this.thread = null;
+            this.splashScreen = null;
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace lornevia.application.ui.splashscreen
             {
                 this.owner = splashScreenSimple;
                 if (splashScreenSimple == null)
-                    ObjectImpl.getClass((object)splashScreenSimple);
+                    ObjectImpl.getClass(splashScreenSimple);
                 this.splashScreen = splashScreenSimple.splashScreen;
             }
 

@@ -320,13 +320,13 @@ namespace lornevia.application.ui.spy
 		/// <inheritdoc />
 		public virtual  void  addListener(Portal.Listener listener)
 		{
-			((PortalImpl)core).addListener(listener);
+            core.addListener(listener);
 		}
 
 		/// <inheritdoc />
 		public virtual  void  removeListener(Portal.Listener listener)
 		{
-			((PortalImpl)core).removeListener(listener);
+            core.removeListener(listener);
 		}
 		
 		/// <inheritdoc />

@@ -62,7 +62,7 @@ namespace lornevia.application.ui.spy
 				{
 					for (int i = 0; i < seq.size(); i++)
 					{
-						lornevia.data.model.DataSet item = (lornevia.data.model.DataSet)seq.get(i);
+						lornevia.data.model.DataSet item = seq.get(i);
 						string name = item.getStringAt(Spy.Model.DataSet.name, 0, "");
 						// Only the exact string "true" marks a data set as primary; a missing
 						// value defaults to "false", and any other text also counts as not
@@ -73,7 +73,7 @@ namespace lornevia.application.ui.spy
 							// Keys are data set names, so a later entry with a duplicate name
 							// overwrites the earlier one's primary flag; entries with an empty
 							// name are skipped.
-							collected.put((object)name, (object)new java.lang.Boolean(prim.Equals("true")));
+							collected.put(name, new java.lang.Boolean(prim.Equals("true")));
 						}
 					}
 				}
@@ -99,11 +99,11 @@ namespace lornevia.application.ui.spy
 			SpyControlsCore _this = this;
 			if (_this.getSpyModel() != null)
 			{
-                logger.info((object)new StringBuilder()
+                logger.info(new StringBuilder()
                     .Append("Setting current dataset to [")
                     .Append(name)
                     .Append("].").ToString());
-				_this.getSpyModel().setAt(Spy.Model.current, 0, (object)name);
+				_this.getSpyModel().setAt(Spy.Model.current, 0, name);
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace lornevia.application.ui.spy
 			{
 				return ;
 			}
-			logger.info((object)new StringBuilder()
+			logger.info(new StringBuilder()
                 .Append("Attempting to dump [")
                 .Append(getSelectedName())
                 .Append("] to [")
@@ -123,11 +123,11 @@ namespace lornevia.application.ui.spy
                 .ToString());
 			// The dump is requested only by writing into the spy model; nothing is written to the
 			// file here, and with no spy connected the call returns without logging.
-			_this.getSpyModel().setAt(Spy.Model.dumpFile, 0, (object)filename);
+			_this.getSpyModel().setAt(Spy.Model.dumpFile, 0, filename);
 			// Setting the dump flag last means the spy model already holds the target file name
 			// when the flag change is seen; reversing these two writes would expose a dump request
 			// with a stale or empty file name.
-			_this.getSpyModel().setAt(Spy.Model.dump, 0, (object)"true");
+			_this.getSpyModel().setAt(Spy.Model.dump, 0, "true");
 		}
 
 		private lornevia.data.model.DataSet getSpyModel()
@@ -146,9 +146,9 @@ namespace lornevia.application.ui.spy
 		private void reconfigure()
 		{
 			SpyControlsCore _this = this;
-            logger.debug((object)"Reconfiguring...");
+            logger.debug("Reconfiguring...");
 			_this.raiseEvent(new lornevia.application.ui.spy.events.SpyControlsChangedEvent(this));
-            logger.debug((object)"Reconfigure complete.");
+            logger.debug("Reconfigure complete.");
 		}
 
 		private void raiseEvent(lornevia.application.ui.spy.events.SpyControlsEvent e)
@@ -170,7 +170,7 @@ namespace lornevia.application.ui.spy
 				{
 					multicaster = new lornevia.util.EventMulticaster();
 				}
-				multicaster.add((java.util.EventListener)listener);
+				multicaster.add(listener);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace lornevia.application.ui.spy
 		{
 			if (listener != null && multicaster != null)
 			{
-				multicaster.remove((java.util.EventListener)listener);
+				multicaster.remove(listener);
 				// The multicaster is dropped once empty, so raiseEvent treats no listeners and
 				// never having had listeners alike.
 				if (multicaster.isEmpty())
@@ -229,7 +229,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void connected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Model set.");
+                owner.logger.info("Model set.");
 				DataSet model = (DataSet)pin.wire();
 				if (model == null)
 				{
@@ -244,7 +244,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Model unset.");
+                owner.logger.info("Model unset.");
 				owner.model.setDataSet(null);
 				owner.reconfigure();
 			}
@@ -299,7 +299,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void connected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Spy set.");
+                owner.logger.info("Spy set.");
 				lornevia.core.Actor actor = (lornevia.core.Actor)pin.wire();
 				owner.spyModel.setDataSet(actor.getModel());
 				// A listener is added to the spy's own model port only when the spy is a Portal;
@@ -314,7 +314,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Spy unset.");
+                owner.logger.info("Spy unset.");
 				lornevia.core.Actor actor = (lornevia.core.Actor)pin.wire();
 				if (actor is lornevia.core.Portal)
 				{
@@ -336,7 +336,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void connected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Spy Model set.");
+                owner.logger.info("Spy Model set.");
 				owner.spyModel.setDataSet((lornevia.data.model.DataSet)
                     pin.wire());
 				owner.reconfigure();
@@ -344,7 +344,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Spy Model unset.");
+                owner.logger.info("Spy Model unset.");
 				owner.spyModel.setDataSet(null);
 				owner.reconfigure();
 			}

@@ -31,7 +31,7 @@ namespace lornevia.application.ui.spy
 			/// <java name="connected" return="void" />
 			public virtual void connected(Pin pin)
 			{
-				owner.logger.info((System.Object)"Model set.");
+				owner.logger.info("Model set.");
 				// The wire may be null; then the model is left as it was and no change event is
 				// raised.
 				DataSet dataSet = (DataSet)pin.wire();
@@ -49,7 +49,7 @@ namespace lornevia.application.ui.spy
 				owner.completeModel();
 				if (!owner.consistent())
 				{
-					owner.logger.error((System.Object)"Model has inconsistencies.");
+					owner.logger.error("Model has inconsistencies.");
 				}
 				// Listeners are told even when the model is inconsistent; the problem is only
 				// logged.
@@ -58,7 +58,7 @@ namespace lornevia.application.ui.spy
 			/// <java name="disconnected" return="void" />
 			public virtual void disconnected(Pin pin)
 			{
-				owner.logger.info((System.Object)"Model unset.");
+				owner.logger.info("Model unset.");
 				owner.model.setDataSet(null);
 				owner.dataEntityChanged();
 			}
@@ -141,7 +141,7 @@ namespace lornevia.application.ui.spy
 						{
 							if (!owner.consistent())
 							{
-								owner.logger.error((System.Object)"The current dataset attribute is inconsistent.");
+								owner.logger.error("The current dataset attribute is inconsistent.");
 							}
 						}
 						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.name)
@@ -149,7 +149,7 @@ namespace lornevia.application.ui.spy
 							// Names are the keys that getDataSet and getBookmark match on, and the
 							// current attributes refer to them. A renamed entry stops matching its
 							// selection.
-							owner.logger.error((System.Object)"DataSet and Bookmark names should not be changed.");
+							owner.logger.error("DataSet and Bookmark names should not be changed.");
 						}
 						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.primary)
 						{
@@ -158,7 +158,7 @@ namespace lornevia.application.ui.spy
 						{
 							if (!owner.consistent())
 							{
-								owner.logger.error((System.Object)"The current bookmark attribute is inconsistent.");
+								owner.logger.error("The current bookmark attribute is inconsistent.");
 							}
 						}
 						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.Bookmark.xpath && dataSet == owner.getCurrentBookmark(owner.getCurrentDataSet()))
@@ -284,9 +284,9 @@ namespace lornevia.application.ui.spy
 		/// <java name="dataEntityChanged" return="void" />
 		private void dataEntityChanged()
 		{
-			logger.debug((System.Object)"Reconfiguring...");
+			logger.debug("Reconfiguring...");
 			raiseEvent(new SpyEntityChangedEvent(this));
-			logger.debug((System.Object)"Reconfigure complete.");
+			logger.debug("Reconfigure complete.");
 		}
 		/// <java name="getCurrentDataSet" return="lornevia.data.model.DataSet" />
 		private DataSet getCurrentDataSet()
@@ -399,7 +399,7 @@ namespace lornevia.application.ui.spy
 			{
 				return dataContext.getCluster().getRoot();
 			}
-			if (dataContext.getModelNames().contains((System.Object)stringAt))
+			if (dataContext.getModelNames().contains(stringAt))
 			{
 				return dataContext.getModel(stringAt);
 			}
@@ -458,7 +458,7 @@ namespace lornevia.application.ui.spy
 				DataSet dataSet = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
 				dataSet.setAt(lornevia.application.ui.spy.Spy.Model.DataSet.name, 0, name);
 				// The flag is stored as the text "true" or "false", not as a boolean.
-				dataSet.setAt(lornevia.application.ui.spy.Spy.Model.DataSet.primary, 0, primary ? (object)"true" : (object)"false");
+				dataSet.setAt(lornevia.application.ui.spy.Spy.Model.DataSet.primary, 0, primary ? "true" : "false");
 				getModel().add(lornevia.application.ui.spy.Spy.Model.dataset, dataSet);
 			}
 		}

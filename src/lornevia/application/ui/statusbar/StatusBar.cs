@@ -229,7 +229,7 @@ namespace lornevia.application.ui.statusbar
         private data.DataSet getPanel(int index)
         {
             return index < getNumPanels()
-                ? (data.DataSet) ((data.SequenceAttribute)
+                ? ((data.SequenceAttribute)
                 getModel().get(Model.panel)).get(index)
                 : null;
         }

@@ -82,7 +82,7 @@ namespace lornevia.application.ui.tagbrowser
 					}
 				}
 			}
-			return (LocaleResourceManager)lrm[0];
+			return lrm[0];
 		}
 
 		private String getStringResource(String key)

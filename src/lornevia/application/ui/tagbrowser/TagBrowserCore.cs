@@ -96,7 +96,7 @@ namespace lornevia.application.ui.tagbrowser
 		Port modelPort = port("#ModelPort");
 		// The model port holds at most one pin (its definition sets a limit of 1), so pin 0 is the
 		// only model.
-		return modelPort.count() <= 0 ? (DataSet) null : (DataSet) modelPort.pin(0).wire();
+		return modelPort.count() <= 0 ? null : (DataSet) modelPort.pin(0).wire();
 	}
 	
 	public virtual void setModel(DataSet model)

@@ -247,7 +247,7 @@ namespace lornevia.application.ui.tagbrowser
 	/// </summary>
 	public virtual Port port(string name)
 	{
-		return this.tagBrowser.port((string) name);
+		return this.tagBrowser.port(name);
 	}
 	
 	/// <summary>
@@ -357,16 +357,16 @@ namespace lornevia.application.ui.tagbrowser
 		config.setAt(1074221074, 0, 3);
 		
 		DataNode image = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Image);
-		((DataSet) image).setAt(Dicom.rows, 0, 128);
-		((DataSet) image).setAt(Dicom.columns, 0, 64);
-		((DataSet) image).set(1074221062, new DataSet [] {config});
+            image.setAt(Dicom.rows, 0, 128);
+            image.setAt(Dicom.columns, 0, 64);
+            image.set(1074221062, new DataSet [] {config});
 
 		DataNode series = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Series);
-		((DataSet) series).setAt(Dicom.seriesNumber, 0, 123);
+            series.setAt(Dicom.seriesNumber, 0, 123);
 		DataNode study = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Study);
-		((DataSet) study).setAt(Dicom.studyDate, 0, "XXXXXX");
+            study.setAt(Dicom.studyDate, 0, "XXXXXX");
 		DataNode patient = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Patient);
-		((DataSet) patient).setAt(Dicom.patientName, 0,	"blah");
+            patient.setAt(Dicom.patientName, 0,	"blah");
 		
 		// Parents are linked from image upward before extractPSSITree is handed the image node.
 		image.setParent(series);

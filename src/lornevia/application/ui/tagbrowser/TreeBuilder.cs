@@ -19,7 +19,7 @@ namespace lornevia.application.ui.tagbrowser
 		public static lornevia.data.model.DataNode extractPSSITree(lornevia.data.model.DataNode node, bool withBulk) {
 			lornevia.data.model.DataNode child = null;
 			for (lornevia.data.model.DataNode n = node; n != null; n = n.getParent()) {
-				lornevia.data.model.DataSet source = (lornevia.data.model.DataSet) n;
+				lornevia.data.model.DataSet source = n;
 				lornevia.data.model.DataNode copy = (lornevia.data.model.DataNode) lornevia.core.ContextBroker.infospace().createDataSet(source.name());
 				int[] tags = source.tags();
 				for (int i = 0; i < tags.Length; i++) {
@@ -27,7 +27,7 @@ namespace lornevia.application.ui.tagbrowser
 					if (attribute.toArray() is lornevia.data.model.DataNode[]
 						|| (!withBulk && attribute is lornevia.data.model.BulkAttribute))
 						continue;
-					((lornevia.data.model.DataSet) copy).set((lornevia.data.model.DataAttribute) attribute.copy());
+                    copy.set((lornevia.data.model.DataAttribute) attribute.copy());
 				}
 				if (child != null)
 					child.setParent(copy);

@@ -66,9 +66,9 @@ namespace lornevia.application.ui.utilities {
         /// and listener are assigned.
         /// </summary>
         public PersistWindowState(System.Object window, System.String id, lornevia.application.ui.utilities.PersistWindowState.PersistWindowStateListener listener) {
-            this.setWindow((System.Object) window);
-            this.setID((System.String) id);
-            this.setListener((lornevia.application.ui.utilities.PersistWindowState.PersistWindowStateListener) listener);
+            this.setWindow(window);
+            this.setID(id);
+            this.setListener(listener);
         }
         
         public virtual void  setWindow(System.Object window) {

@@ -23,10 +23,10 @@ namespace lornevia.application.ui.viewingcontrols
 			DataEntity[] schemes = getViewerModel() != null ? getViewerModel().select( ".//viewer:Scheme") : new DataEntity[ 0];
 			colourSchemeModelSentry.setDataSet( schemes.Length > 0 ? ( DataSet) schemes[ 0] : null);
 			if (currentDataView != null)
-				( ( DataSource) currentDataView).removeListener( dataSourceChange);
+                currentDataView.removeListener( dataSourceChange);
 			currentDataView = getViewer().port( DATA_PORT).count() > 0 ? ( DataView) getViewer().port( DATA_PORT).pin( 0).wire() : null;
 			if (currentDataView != null)
-				( ( DataSource) currentDataView).addListener( dataSourceChange);
+                currentDataView.addListener( dataSourceChange);
 			if (getCineCore() != null)
 				cineCore.setCineModel( getViewer());
 			refresh( Change.All);

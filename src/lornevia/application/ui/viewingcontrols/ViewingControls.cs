@@ -102,7 +102,7 @@ namespace lornevia.application.ui.viewingcontrols
 			worklistControlModelSink = new WorklistModelChangeListener( this);
 			dataSourceChange = new DataSourceChangeListener( this);
 			// Initialize viewerInfo
-			viewerInfo = new ViewerInfo( ( lornevia.imaging.viewer.Viewer) null);
+			viewerInfo = new ViewerInfo(null);
 			// Port listeners are attached only after every sink and sentry above exists, so a
 			// connect during this call finds them ready.
 			port( MODEL).addListener( modelPortSink);
@@ -222,7 +222,7 @@ namespace lornevia.application.ui.viewingcontrols
 			// getViewer returns null afterwards.
 			getViewer().port( ANY_PORT).removeListener( anyPortSink);
 			getViewer().port( ARBITRATOR_PORT).removeListener( arbitratorPortSink);
-			viewerInfo.setViewer( ( lornevia.imaging.viewer.Viewer) null);
+			viewerInfo.setViewer(null);
 			colourSchemeModelSentry.setDataSet( null);
 			demographicsSchemeSentry.setDataSet( null);
 			interactionSchemeSentry.setDataSet( null);
@@ -366,7 +366,7 @@ namespace lornevia.application.ui.viewingcontrols
 					// Refresh only when a different scheme object arrives, or when the pin name
 					// changes to one whose group differs. Reconnecting the same scheme under the
 					// same or an equivalent pin gives no refresh.
-					if (( Object) owner.interactionScheme != ( Object) oldScheme || owner.updateUiNeeded( owner.viewerPinName, oldViewerPinName))
+					if (owner.interactionScheme != oldScheme || owner.updateUiNeeded( owner.viewerPinName, oldViewerPinName))
 					{
 						DataSet schemeModel = null;
 						if (owner.interactionScheme != null)
@@ -381,7 +381,7 @@ namespace lornevia.application.ui.viewingcontrols
 			{
 				// Clear the scheme only if the disconnecting wire is the one currently held. A
 				// late disconnect of an older scheme then leaves a newer one in place.
-				if (pin.wire() != null && pin.wire() == ( Object) owner.interactionScheme)
+				if (pin.wire() != null && pin.wire() == owner.interactionScheme)
 				{
 					owner.interactionScheme = null;
 					owner.interactionSchemeSentry.setDataSet( null);
@@ -419,7 +419,7 @@ namespace lornevia.application.ui.viewingcontrols
 			{
 				// Clear the scheme only if the disconnecting wire is the one currently held, so a
 				// newer demographics scheme survives the disconnect of an older one.
-				if (pin.wire() != null && pin.wire() == ( Object) owner.demographicsScheme)
+				if (pin.wire() != null && pin.wire() == owner.demographicsScheme)
 				{
 					owner.demographicsScheme = null;
 					owner.demographicsSchemeSentry.setDataSet( null);
@@ -558,12 +558,12 @@ namespace lornevia.application.ui.viewingcontrols
 			{
 				// When the data view has just become empty, stop a running cine before subscribers
 				// refresh against the empty data.
-				if (owner.currentDataView != null && ( ( DataSource) owner.currentDataView).content().size() == 0 && owner.cineCore != null)
+				if (owner.currentDataView != null && owner.currentDataView.content().size() == 0 && owner.cineCore != null)
 					owner.cineCore.stopCine();
 				owner.refresh( Change.Data);
 				// The saved annotation level is reapplied only after the refresh, and only when
 				// the view has content.
-				if (owner.currentDataView != null && ( ( DataSource) owner.currentDataView).content().size() > 0)
+				if (owner.currentDataView != null && owner.currentDataView.content().size() > 0)
 					owner.loadDemographicsLevelFromUserPref();
 			}
 
@@ -591,7 +591,7 @@ namespace lornevia.application.ui.viewingcontrols
 		private DataSet getViewerModel()
 		{
 			if (getViewer() != null)
-				return ( ( ( Actor) getViewer()).getModel());
+				return (getViewer().getModel());
 			else
 				return ( null);
 		}
@@ -624,7 +624,7 @@ namespace lornevia.application.ui.viewingcontrols
 			Port modelPort = port( MODEL);
 			// The model is the wire of the first pin on the model port, or null when nothing is
 			// connected.
-			return ( modelPort.count() == 0 ? ( DataSet) null : ( DataSet) modelPort.pin( 0).wire());
+			return ( modelPort.count() == 0 ? null : ( DataSet) modelPort.pin( 0).wire());
 		}
 
 		/**
@@ -712,12 +712,12 @@ namespace lornevia.application.ui.viewingcontrols
 		public virtual String[] getDemographics()
 		{
 			// Returns null while no demographics scheme is connected.
-			return ( demographicsScheme == null ? ( String[]) null : demographicsScheme.getDemographics());
+			return ( demographicsScheme == null ? null : demographicsScheme.getDemographics());
 		}
 
 		public virtual String[] getDemographicNames()
 		{
-			return ( demographicsScheme == null ? ( String[]) null : demographicsScheme.getDemographicNames());
+			return ( demographicsScheme == null ? null : demographicsScheme.getDemographicNames());
 		}
 
 		public virtual System.String getDemographicName( System.String context)
@@ -737,7 +737,7 @@ namespace lornevia.application.ui.viewingcontrols
 
 		public virtual System.String getDemographicsContext()
 		{
-			return ( demographicsScheme == null ? ( System.String) null : demographicsScheme.getCurrentContext());
+			return ( demographicsScheme == null ? null : demographicsScheme.getCurrentContext());
 		}
 
 		/**

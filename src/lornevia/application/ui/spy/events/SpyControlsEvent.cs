@@ -11,7 +11,7 @@ namespace lornevia.application.ui.spy.events
     public abstract class SpyControlsEvent : EventObject
     {
         public SpyControlsEvent(SpyControls spyControls)
-            : base((object)spyControls)
+            : base(spyControls)
         {
         }
 

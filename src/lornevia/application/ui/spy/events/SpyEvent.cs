@@ -10,7 +10,7 @@ namespace lornevia.application.ui.spy.events
     public abstract class SpyEvent : EventObject
     {
         public SpyEvent(Spy spy)
-            : base((object)spy)
+            : base(spy)
         {
         }
 
