@@ -135,14 +135,11 @@ namespace lornevia.application.ui.dicomcontrols
 		
 		private static lornevia.util.LocaleResourceManager getLrmInstance()
 		{
-			System.Object tempObject;
-			
 			// Double-checked lazy lookup of the locale resource manager. The array object itself
 			// is the lock, so it has to be created before the first string resource is requested.
 			if (lrm[0] == null)
 			{
-				tempObject = lrm;
-				System.Threading.Monitor.Enter(tempObject);
+				System.Threading.Monitor.Enter(lrm);
 				try
 				{
 					if (lrm[0] == null)
@@ -152,7 +149,7 @@ namespace lornevia.application.ui.dicomcontrols
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(tempObject);
+					System.Threading.Monitor.Exit(lrm);
 				}
 			}
 			
@@ -231,16 +228,14 @@ namespace lornevia.application.ui.dicomcontrols
 			// The flag is set before the queue is cleared, so a running export that polls
 			// isAborted() stops, and no queued job starts afterwards.
 			abortExport = true;
-			System.Object tempObject;
-			tempObject = exportQueue;
-			System.Threading.Monitor.Enter(tempObject);
+			System.Threading.Monitor.Enter(exportQueue);
 			try
 			{
 				exportQueue.clear();
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(tempObject);
+				System.Threading.Monitor.Exit(exportQueue);
 			}
 			
 			if (burner != null)
@@ -265,16 +260,14 @@ namespace lornevia.application.ui.dicomcontrols
 		
 		public virtual int getNumQueueItems()
 		{
-			System.Object tempObject;
-			tempObject = exportQueue;
-			System.Threading.Monitor.Enter(tempObject);
+			System.Threading.Monitor.Enter(exportQueue);
 			try
 			{
 				return exportQueue.size();
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(tempObject);
+				System.Threading.Monitor.Exit(exportQueue);
 			}
 		}
 		
@@ -444,16 +437,14 @@ namespace lornevia.application.ui.dicomcontrols
 			}
 			
 			master.start();
-			System.Object tempObject;
-			tempObject = exportQueue;
-			System.Threading.Monitor.Enter(tempObject);
+			System.Threading.Monitor.Enter(exportQueue);
 			try
 			{
 				exportQueue.add(job);
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(tempObject);
+				System.Threading.Monitor.Exit(exportQueue);
 			}
 			
 			// One runnable is queued for each job added, and the jobs themselves are taken from

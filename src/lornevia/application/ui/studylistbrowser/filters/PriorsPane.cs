@@ -64,9 +64,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 			if (lrm[0] == null)
 			{
-				System.Object tempObject;
-				tempObject = lrm;
-				System.Threading.Monitor.Enter(tempObject);
+				System.Threading.Monitor.Enter(lrm);
 				try
 				{
 					if (lrm[0] == null)
@@ -76,7 +74,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(tempObject);
+					System.Threading.Monitor.Exit(lrm);
 				}
 			}
 			return lrm[0];

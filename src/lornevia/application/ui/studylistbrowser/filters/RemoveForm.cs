@@ -125,9 +125,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					System.Collections.IEnumerator tempEnumerator = m_ListBox.SelectedItems.GetEnumerator();
 					while (tempEnumerator.MoveNext())
 					{
-						System.Object tempObject;
-						tempObject = tempEnumerator.Current;
-						selArray.Add(tempObject.ToString());
+						selArray.Add(tempEnumerator.Current.ToString());
 					}
 					
 					m_oController.RemoveEntriesFromList(selArray);
