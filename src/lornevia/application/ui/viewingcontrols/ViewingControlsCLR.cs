@@ -103,7 +103,7 @@ namespace lornevia.application.ui.viewingcontrols
 			{
 				outer.handleViewingControlsEvent(content, name);
 			}
-			public ViewingControlsImpl(ViewingControlsCLR owner, lornevia.core.Portal dummy0) : base(dummy0)
+			public ViewingControlsImpl(ViewingControlsCLR owner, lornevia.core.Portal portal) : base(portal)
 			{
 				outer = owner;
                 if (owner == null)
