@@ -80,44 +80,44 @@ namespace lornevia.application.ui.utilities
                 Text = name;
                 // Maximum size comes from stored preferences keyed by the page name. If either
                 // value is missing (-1), it is worked out from the screens.
-                int num = Preference.getInt(com.ms.vjsharp.lang.ObjectImpl.getClass(this), name + "_MaxWidth", -1);
-                int num2 = Preference.getInt(com.ms.vjsharp.lang.ObjectImpl.getClass(this), name + "_MaxHeight", -1);
-                if (num < 0 || num2 < 0)
+                int maxWidth = Preference.getInt(com.ms.vjsharp.lang.ObjectImpl.getClass(this), name + "_MaxWidth", -1);
+                int maxHeight = Preference.getInt(com.ms.vjsharp.lang.ObjectImpl.getClass(this), name + "_MaxHeight", -1);
+                if (maxWidth < 0 || maxHeight < 0)
                 {
-                    num = 0;
-                    num2 = 0;
+                    maxWidth = 0;
+                    maxHeight = 0;
                     Screen[] allScreens = Screen.AllScreens;
                     // Width is the sum of all working-area widths and height is the tallest one,
                     // so a window can span screens side by side. Two screens of 1920x1040 and
                     // 1280x984 give 3200x1040.
-                    for (int num3 = 0; num3 < allScreens.Length; num3++)
+                    for (int i = 0; i < allScreens.Length; i++)
                     {
-                        int num4 = allScreens[num3].WorkingArea.Width;
-                        int num5 = allScreens[num3].WorkingArea.Height;
-                        num += num4;
-                        if (num5 > num2)
+                        int width = allScreens[i].WorkingArea.Width;
+                        int height = allScreens[i].WorkingArea.Height;
+                        maxWidth += width;
+                        if (height > maxHeight)
                         {
-                            num2 = num5;
+                            maxHeight = height;
                         }
                     }
                 }
-                Size size = new Size(num, num2);
+                Size size = new Size(maxWidth, maxHeight);
                 MaximumSize = size;
                 // Both width and height must be positive to use the given placement. Negative
                 // coordinates are clamped to 0.
                 if (w > 0 && h > 0)
                 {
-                    int num6 = x;
-                    if (num6 < 0)
+                    int left = x;
+                    if (left < 0)
                     {
-                        num6 = 0;
+                        left = 0;
                     }
-                    int num7 = y;
-                    if (num7 < 0)
+                    int top = y;
+                    if (top < 0)
                     {
-                        num7 = 0;
+                        top = 0;
                     }
-                    Point point = new Point(num6, num7);
+                    Point point = new Point(left, top);
                     Location = point;
                     Size size2 = new Size(w, h);
                     Size = size2;
