@@ -289,13 +289,13 @@ namespace lornevia.application.ui.registration{
 		/// "point-to-point".
 		/// </summary>
 		private  void checkBoxManual_CheckedChanged(object sender, System.EventArgs e){
-			bool flag = ((System.Windows.Forms.CheckBox)sender).Checked;
-			core.setMode(flag ? "manual" : "point-to-point");
+			bool manual = ((System.Windows.Forms.CheckBox)sender).Checked;
+			core.setMode(manual ? "manual" : "point-to-point");
 		}
 
 		private  void toggleRegButton_Click(object sender, System.EventArgs e){
-			bool flag = !this.core.isActive();
-			this.core.setActive(flag);
+			bool active = !this.core.isActive();
+			this.core.setActive(active);
 		}
 
 		private  void resetButton_Click(object sender, System.EventArgs e){
@@ -382,8 +382,8 @@ namespace lornevia.application.ui.registration{
 		}
 
 		private  void updateRegistrationLabel(){
-			bool flag = this.core.isReady();
-			ppregLabel.Enabled = flag;
+			bool enabled = this.core.isReady();
+			ppregLabel.Enabled = enabled;
 		}
 
 		private  void updateManualCheckBox(){
@@ -401,35 +401,35 @@ namespace lornevia.application.ui.registration{
 
 		private  void updateRegistrationCombo(){
 			// Count <= 1 means the list holds only the NONE entry, so there is nothing to choose.
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.Count <= 1);
-			ppregCombo.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.Count <= 1);
+			ppregCombo.Enabled = enabled;
 		}
 
 		private  void updatePreviousButton(){
 			// Index 1 is the first pair and nothing real lies before it. An unmatched text gives
 			// -1, which also disables the button.
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.IndexOf(ppregCombo.Text) <= 1);
-			previousButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.IndexOf(ppregCombo.Text) <= 1);
+			previousButton.Enabled = enabled;
 		}
 
 		private  void updateNextButton(){
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.IndexOf(ppregCombo.Text) >= ppregCombo.Items.Count - 1);
-			nextButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.IndexOf(ppregCombo.Text) >= ppregCombo.Items.Count - 1);
+			nextButton.Enabled = enabled;
 		}
 
 		private  void updateAddButton(){
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive() || !this.core.isReady());
-			addButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive() || !this.core.isReady());
+			addButton.Enabled = enabled;
 		}
 
 		private  void updateRemoveButton(){
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive() || !ppregCombo.Enabled || StringImpl.equals(ppregCombo.Text, NONE));
-			removeButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive() || !ppregCombo.Enabled || StringImpl.equals(ppregCombo.Text, NONE));
+			removeButton.Enabled = enabled;
 		}
 
 		private  void updateResetButton(){
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive());
-			resetButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive());
+			resetButton.Enabled = enabled;
 		}
 
 		/// <summary>
@@ -486,8 +486,8 @@ namespace lornevia.application.ui.registration{
 		private  void updateRegistrationText(){
 			string str = this.core.getManualRegistrationText();
 			labelManualRegistration.Text = str;
-			bool flag = this.core.isActive() && StringImpl.equalsIgnoreCase(this.core.mode(), "manual");
-            labelManualRegistration.Enabled = flag;
+			bool enabled = this.core.isActive() && StringImpl.equalsIgnoreCase(this.core.mode(), "manual");
+            labelManualRegistration.Enabled = enabled;
 		}
 
 		private  void updateVisibleState(){
