@@ -778,8 +778,8 @@ namespace lornevia.application.ui.studylistbrowser
 				// This key identifies the study. All list view rows carrying it are removed, the
 				// node is dropped from studyNodeList, the controller's DeleteStudy is invoked, and
 				// the matching Study element is removed from the XML tree.
-				String str2 = node.Attributes.GetNamedItem("T0020000D").Value;
-				if (str2 != null)
+				String studyUid = node.Attributes.GetNamedItem("T0020000D").Value;
+				if (studyUid != null)
 				{
 					System.Type type = this.m_oController.GetType();
 					// The controller is late-bound; if it has no public DeleteStudy method,
@@ -789,7 +789,7 @@ namespace lornevia.application.ui.studylistbrowser
 					object obj = null;
 					if (methodInfo != null)
 					{
-						System.Collections.ArrayList foundItemList = m_DataListView.GetListViewItemsForKey(str2);
+						System.Collections.ArrayList foundItemList = m_DataListView.GetListViewItemsForKey(studyUid);
 						for (int k=0; k<foundItemList.Count; k++)
 						{
 							ListViewItem foundItem = (ListViewItem)foundItemList[k];
@@ -799,9 +799,9 @@ namespace lornevia.application.ui.studylistbrowser
 						UpdateDisplayedStudiesNumber();
 
 						studyNodeList.remove(node);
-						obj = methodInfo.Invoke(this.m_oController, new object[]{str2});
+						obj = methodInfo.Invoke(this.m_oController, new object[]{studyUid});
 
-						XmlElement studyNode = (XmlElement)m_XmlRootNode.SelectSingleNode("Patient/Study[@T0020000D=\"" + str2 + "\"]");
+						XmlElement studyNode = (XmlElement)m_XmlRootNode.SelectSingleNode("Patient/Study[@T0020000D=\"" + studyUid + "\"]");
 						if (studyNode != null)
 						{
 							studyNode.ParentNode.RemoveChild(studyNode);
@@ -822,39 +822,39 @@ namespace lornevia.application.ui.studylistbrowser
 				aString = "";
 			}
 			
-			String str2 = String.Empty;
+			String escaped = String.Empty;
 			for (int i = 0; i < aString.Length; i++) 
 			{
 				char c = aString[i];
 				switch (c) 
 				{
 					case '&':
-						str2 += "&amp;";
+						escaped += "&amp;";
 						continue;
 					case '<':
-							str2 += "&lt;";
+							escaped += "&lt;";
 						continue;
 					case '>':
-						str2 += "&gt;";
+						escaped += "&gt;";
 						continue;
 				}
 				
-				int num4 = c;
+				int code = c;
 				// Control characters 0–31 and every character from 128 up become hexadecimal
 				// character references. For example, 'é' (233) becomes "&#xe9;" and a tab (9)
 				// becomes "&#x9;".
-				if ((0 <= num4) && (31 >= num4) || (128 <= num4))
+				if ((0 <= code) && (31 >= code) || (128 <= code))
 				{
-					str2 += "&#x";
-					str2 += System.Convert.ToString(num4, 16);
-					str2 += ';';
+					escaped += "&#x";
+					escaped += System.Convert.ToString(code, 16);
+					escaped += ';';
 					continue;
 				}
 
-				str2 += c;
+				escaped += c;
 			}
 			
-			result = str2;
+			result = escaped;
 			return result;
 		}
 		#endregion
