@@ -1419,20 +1419,20 @@ namespace lornevia.application.ui.thumbnailbar
     {
 		// Default 50 when unset; a stored value is clamped to 0 to 100, so 150 reads as 100 and -5
 		// as 0.
-		int num = 50;
+		int location = 50;
 		if (getModel() != null)
         {
-			num = (getModel().getIntAt(ThumbnailBar.Model.locationInSource, 0, 50));
-			if (num < 0)
+			location = (getModel().getIntAt(ThumbnailBar.Model.locationInSource, 0, 50));
+			if (location < 0)
             {
-				num = 0;
+				location = 0;
 			}
-            else if (num > 100)
+            else if (location > 100)
             {
-				num = 100;
+				location = 100;
 			}
 		}
-		return num;
+		return location;
 	}
 
 	public virtual DataSource getThumbnailSource(int groupIndex, int nailIndex)
@@ -2052,7 +2052,7 @@ namespace lornevia.application.ui.thumbnailbar
            return false;
         }
 		ArrayList result = new ArrayList();
-		int num = 0;
+		int mostMatched = 0;
 		Iterator iter1 = thumbnailGroups.iterator();
 		while (iter1.hasNext())
         {
@@ -2074,14 +2074,14 @@ namespace lornevia.application.ui.thumbnailbar
 			}
 			// For example, with 3 needy outputs and 1 still unmatched, c is 2.
 			int c = oms.size() - notmatched.size();
-			if (c > num)
+			if (c > mostMatched)
             {
 				result.clear();
 				result.add(group);
-				num = c;
+				mostMatched = c;
 				continue;
 			}
-			if (c != num)
+			if (c != mostMatched)
             {
 				continue;
 			}
