@@ -816,7 +816,6 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private String formatXmlString( String aString ) 
 		{
-			String result;
 			if (aString == null) 
 			{
 				aString = "";
@@ -854,8 +853,7 @@ namespace lornevia.application.ui.studylistbrowser
 				escaped += c;
 			}
 			
-			result = escaped;
-			return result;
+			return escaped;
 		}
 		#endregion
 	}
