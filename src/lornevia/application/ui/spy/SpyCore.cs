@@ -103,11 +103,11 @@ namespace lornevia.application.ui.spy
 			{
 				// One event can carry several changes, and each attribute change is handled on its
 				// own.
-				for (System.Int32 num = 0; num < e.size(); num++)
+				for (System.Int32 i = 0; i < e.size(); i++)
 				{
-					if (e.get(num) is AttributeStateChange)
+					if (e.get(i) is AttributeStateChange)
 					{
-						AttributeStateChange attributeStateChange = (AttributeStateChange)e.get(num);
+						AttributeStateChange attributeStateChange = (AttributeStateChange)e.get(i);
 						System.Int32 tag = attributeStateChange.tag();
 						DataSet dataSet = (DataSet)e.getSource();
 						if (tag == lornevia.application.ui.spy.Spy.Model.showBrowser)
@@ -321,9 +321,9 @@ namespace lornevia.application.ui.spy
 				{
 					return null;
 				}
-				for (System.Int32 num = 0; num < sequenceAttribute.size(); num++)
+				for (System.Int32 i = 0; i < sequenceAttribute.size(); i++)
 				{
-					DataSet dataSet = sequenceAttribute.get(num);
+					DataSet dataSet = sequenceAttribute.get(i);
 					// The first entry with a matching name is returned. addDataSet never adds a
 					// name that is already present.
 					if (name.Equals(dataSet.getStringAt(lornevia.application.ui.spy.Spy.Model.DataSet.name, 0, "")))
@@ -366,9 +366,9 @@ namespace lornevia.application.ui.spy
 				{
 					return null;
 				}
-				for (System.Int32 num = 0; num < sequenceAttribute.size(); num++)
+				for (System.Int32 i = 0; i < sequenceAttribute.size(); i++)
 				{
-					DataSet dataSet = sequenceAttribute.get(num);
+					DataSet dataSet = sequenceAttribute.get(i);
 					if (name.Equals(dataSet.getStringAt(lornevia.application.ui.spy.Spy.Model.DataSet.name, 0, "")))
 					{
 						return dataSet;
@@ -496,9 +496,9 @@ namespace lornevia.application.ui.spy
 					SequenceAttribute sequenceAttribute = (SequenceAttribute)getModel().get(lornevia.application.ui.spy.Spy.Model.dataset);
 					if (sequenceAttribute != null)
 					{
-						for (System.Int32 num = 0; num < sequenceAttribute.size(); num++)
+						for (System.Int32 i = 0; i < sequenceAttribute.size(); i++)
 						{
-							DataSet dataSet = sequenceAttribute.get(num);
+							DataSet dataSet = sequenceAttribute.get(i);
 							stringAt = dataSet.getStringAt(lornevia.application.ui.spy.Spy.Model.current, 0, "");
 							if (!stringAt.Equals("") && getBookmark(dataSet, stringAt) == null)
 							{
