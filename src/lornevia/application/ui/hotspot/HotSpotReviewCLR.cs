@@ -93,9 +93,9 @@ namespace lornevia.application.ui.hotspot
 			{
 				// The range is shown 1-based with its end clamped to count. With offset 10, page
 				// size 10 and count 15, it reads "11 - 15 of 15".
-				int num = core.getOffset() + 1;
-				int num2 = core.getOffset() + core.getPageSize();
-				rangeLabel.Text = new StringBuffer().append(StringImpl.valueOf(num)).append(" - ").append(StringImpl.valueOf((num2 <= core.getCount()) ? num2 : core.getCount())).append(" of ").append(StringImpl.valueOf(core.getCount())).ToString();
+				int first = core.getOffset() + 1;
+				int last = core.getOffset() + core.getPageSize();
+				rangeLabel.Text = new StringBuffer().append(StringImpl.valueOf(first)).append(" - ").append(StringImpl.valueOf((last <= core.getCount()) ? last : core.getCount())).append(" of ").append(StringImpl.valueOf(core.getCount())).ToString();
 				int current;
 				// An index outside [0, count) counts as no selection.
 				if ((current = core.getCurrent()) >= 0 && current < core.getCount())
