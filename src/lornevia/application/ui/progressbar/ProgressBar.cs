@@ -165,7 +165,7 @@ namespace lornevia.application.ui.progressbar
                 DataSet dataSet = progressBar.currentProgress();
                 SequenceAttribute sequenceAttribute = (SequenceAttribute)progressBar.getModel().get(ProgressBar.Model.progress);
 				// -1 makes the search start at index 0 when there is no current entry.
-				int num = -1;
+				int currentIndex = -1;
                 if (dataSet != null)
                 {
                     // This runs before the null check on the sequence at the next branch, so a
@@ -174,7 +174,7 @@ namespace lornevia.application.ui.progressbar
                     {
                         if (dataSet == sequenceAttribute.get(i))
                         {
-                            num = i;
+                            currentIndex = i;
                             break;
                         }
                     }
@@ -183,22 +183,22 @@ namespace lornevia.application.ui.progressbar
                 {
                     // Limits the search to one full lap. Example: size 3 and current index 1
                     // checks indices 2, 0 and 1, then stops.
-                    int num2 = sequenceAttribute.size();
-                    int num3 = (num + 1) % sequenceAttribute.size();
+                    int remaining = sequenceAttribute.size();
+                    int next = (currentIndex + 1) % sequenceAttribute.size();
                     while (true)
                     {
-                        DataSet dataSet2 = sequenceAttribute.get(num3);
+                        DataSet dataSet2 = sequenceAttribute.get(next);
                         if (progressBar.progressActive(dataSet2))
                         {
                             progressBar.getModel().setAt( ProgressBar.Model.current, 0, dataSet2.getStringAt(ProgressBar.Model.Progress.name, 0, ""));
                             break;
                         }
-                        num2--;
-                        if (num2 == 0)
+                        remaining--;
+                        if (remaining == 0)
                         {
                             break;
                         }
-                        num3 = (num3 + 1) % sequenceAttribute.size();
+                        next = (next + 1) % sequenceAttribute.size();
                     }
                 }
                 else
@@ -757,24 +757,24 @@ namespace lornevia.application.ui.progressbar
             if (total > 0)
             {
                 // Percentage clamped to 0..100, so the bar never overflows the label.
-                int num = java.lang.Math.min(java.lang.Math.max(count * 100 / total, 0), 100);
+                int percent = java.lang.Math.min(java.lang.Math.max(count * 100 / total, 0), 100);
                 // Example: width 200 at 37% gives 74 filled pixels.
-                int num2 = com.ms.vjsharp.util.Utilities.doubleToInt(System.Math.Floor((double)(this.progressLabel.ClientRectangle.Width * num / 100)));
+                int filledWidth = com.ms.vjsharp.util.Utilities.doubleToInt(System.Math.Floor((double)(this.progressLabel.ClientRectangle.Width * percent / 100)));
                 int height = this.progressLabel.ClientRectangle.Height;
                 int x = this.progressLabel.ClientRectangle.X;
                 int y = this.progressLabel.ClientRectangle.Y;
-                if (num2 > 0 && height > 0)
+                if (filledWidth > 0 && height > 0)
                 {
-                    System.Drawing.Rectangle rect = new System.Drawing.Rectangle(x, y, num2, height);
+                    System.Drawing.Rectangle rect = new System.Drawing.Rectangle(x, y, filledWidth, height);
                     System.Drawing.Brush brush2 = new System.Drawing.Drawing2D.LinearGradientBrush( rect, System.Drawing.Color.FromArgb(58, 96, 151), System.Drawing.Color.FromArgb(181, 237, 254), System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
                     // With a zero-width fill this branch is skipped and the background is not
                     // painted at all.
-                    e.Graphics.FillRectangle(brush, x + num2, y, this.progressLabel.ClientRectangle.Width - num2, height);
-                    e.Graphics.FillRectangle(brush2, x, y, num2, height);
+                    e.Graphics.FillRectangle(brush, x + filledWidth, y, this.progressLabel.ClientRectangle.Width - filledWidth, height);
+                    e.Graphics.FillRectangle(brush2, x, y, filledWidth, height);
                 }
                 // The message appears only once some progress exists, since a value of 0% leaves
                 // it hidden.
-                if (num > 0 && !StringImpl.equals(this.core.getMessage(), ""))
+                if (percent > 0 && !StringImpl.equals(this.core.getMessage(), ""))
                 {
                     System.Drawing.Brush brush3 = new System.Drawing.SolidBrush(this.progressLabel.ForeColor);
                     String message = this.core.getMessage();
