@@ -44,22 +44,22 @@ namespace lornevia.application.ui.mainmenu
                 // Both entries are read with the same attribute tag that modifyMenuItem copies
                 // into MergeIndex. A missing value reads as 0, so entries without it sort together
                 // with entries whose value is 0.
-                int num1 = ((DataSet) o1).getIntAt(1074221057, 0, 0);
-                int num2 = ((DataSet) o2).getIntAt(1074221057, 0, 0);
-                int num3;
+                int index1 = ((DataSet) o1).getIntAt(1074221057, 0, 0);
+                int index2 = ((DataSet) o2).getIntAt(1074221057, 0, 0);
+                int order;
 
-                if (num1 < num2)
-                    num3 = -1;
+                if (index1 < index2)
+                    order = -1;
                 else
                 {
                     // Gives -1, 0 or 1 from a comparison and never subtracts the two values, so
                     // large or opposite-signed keys cannot overflow.
                     checked
                     {
-                        num3 = (sbyte) (num1 <= num2 ? 0 : 1);
+                        order = (sbyte) (index1 <= index2 ? 0 : 1);
                     }
                 }
-                return num3;
+                return order;
             }
 
             [JavaFlags(2)]
