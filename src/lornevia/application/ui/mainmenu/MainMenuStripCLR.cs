@@ -44,8 +44,8 @@ namespace lornevia.application.ui.mainmenu
                 // Both entries are read with the same attribute tag that modifyMenuItem copies
                 // into MergeIndex. A missing value reads as 0, so entries without it sort together
                 // with entries whose value is 0.
-                int index1 = ((DataSet) o1).getIntAt(1074221057, 0, 0);
-                int index2 = ((DataSet) o2).getIntAt(1074221057, 0, 0);
+                int index1 = ((DataSet) o1).getIntAt(MainMenu.Model.Item.index, 0, 0);
+                int index2 = ((DataSet) o2).getIntAt(MainMenu.Model.Item.index, 0, 0);
                 int order;
 
                 if (index1 < index2)
@@ -658,7 +658,7 @@ namespace lornevia.application.ui.mainmenu
 				setImage(menuItem, image);
 			}
 
-			menuItem.MergeIndex = item.getIntAt(1074221057, 0, 0);
+			menuItem.MergeIndex = item.getIntAt(MainMenu.Model.Item.index, 0, 0);
 
 			// The Tag holds the model DataSet. menuItem_Click reads it back, and getMenuItemByTag
 			// matches it by reference.
