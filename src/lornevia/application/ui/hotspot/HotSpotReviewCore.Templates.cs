@@ -12,12 +12,11 @@ namespace lornevia.application.ui.hotspot
 		/// </summary>
 		private void buildViewer()
 		{
-			HotSpotReviewCore reviewCore = this;
 			java.util.Iterator iter = activeSources.iterator();
 			while (iter.hasNext())
 			{
 				Source source = (Source)iter.next();
-				viewer.port("#DataPort").connect(reviewCore.buildPinName(source), source.getOutput());
+				viewer.port("#DataPort").connect(this.buildPinName(source), source.getOutput());
 			}
 			((DataSet)viewer.getModel().select(".//viewer:Currency")[0]).addListener(currencySink);
 			indexer = new DataIndexer(viewer);

@@ -288,14 +288,13 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 public virtual void setOffset(int offset)
 		 {
-			HotSpotReviewCore reviewCore = this;
 			if (isReady() && indexer != null && offset >= 0 && offset < count)
 			{
 				 logger.debug("UI has asked to change first hotspot to [" + offset + "].");
 				 this.offset = offset;
 				 indexer.setOffset(offset * Views.COUNT);
-				 reviewCore.calcCurrent();
-				 reviewCore.updateActiveImages();
+				 this.calcCurrent();
+				 this.updateActiveImages();
 			}
 			else
 			{
@@ -323,14 +322,12 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 public virtual int getPageSize()
 		 {
-			  HotSpotReviewCore reviewCore = this;
-			  return reviewCore.Rows * reviewCore.Cols;
+			  return this.Rows * this.Cols;
 		 }
 
 		 public virtual string getName(int index)
 		 {
-			 HotSpotReviewCore reviewCore = this;
-			 string name = reviewCore.getHotSpotName(index);
+			 string name = this.getHotSpotName(index);
 			 return name != null ? name : "";
 		 }
 
@@ -342,7 +339,6 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 public virtual string getSUV(int hotspotIndex)
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 double value = -1;
 			 Source pet = null;
 			 java.util.Iterator iter = activeSources.iterator();
@@ -359,7 +355,7 @@ namespace lornevia.application.ui.hotspot
 			 {
 				 // Group keys are built as hotspot name + "HotSpotReview." + pin, the same way
 				 // buildHotSpotValue builds them.
-				 string key = reviewCore.getHotSpotName(hotspotIndex) + reviewCore.buildPinName(pet);
+				 string key = this.getHotSpotName(hotspotIndex) + this.buildPinName(pet);
 				 SequenceAttribute values = (SequenceAttribute)hotspotValue.getModel().get(VALUE_GROUPS_TAG);
 				 if (values != null)
 				 {
@@ -381,10 +377,9 @@ namespace lornevia.application.ui.hotspot
 
 		 private void setControlModel(DataSet controlModel)
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 if (controlModel != model.getDataSet())
 			 {
-				 reviewCore.destroy();
+				 this.destroy();
 				 if (controlModel != null)
 				 {
 					 controlModel.complete(HotSpotUI.Model.template("hotspotreview.xml"));
@@ -401,7 +396,7 @@ namespace lornevia.application.ui.hotspot
 				 }
 
 
-				 reviewCore.build();
+				 this.build();
 			 }
 		 }
 
@@ -410,12 +405,11 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void setViewer(Viewer viewer)
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 if (this.viewer != viewer)
 			 {
-				 reviewCore.destroy();
+				 this.destroy();
 				 this.viewer = viewer;
-				 reviewCore.build();
+				 this.build();
 			 }
 		 }
 
@@ -425,7 +419,6 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void addSource(string pinName)
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 if (pinName == null)
 			 {
 				 throw new AppIllegalArgumentException("Cannot specify null pin name to addSource( ).");
@@ -433,14 +426,14 @@ namespace lornevia.application.ui.hotspot
 			 // Duplicate pin names are not rejected. Source.Equals compares pin names, so
 			 // getSource returns the first match.
 			 sources.add(new Source(this, pinName));
-			 Source source = reviewCore.getSource(pinName);
+			 Source source = this.getSource(pinName);
 			 if (source != null)
 			 {
                 source.getInput().addListener(sourceChangeSink);
-				 if (reviewCore.updateAvailableSources())
+				 if (this.updateAvailableSources())
 				 {
-					 reviewCore.destroy();
-					 reviewCore.build();
+					 this.destroy();
+					 this.build();
 				 }
 			 }
 			 else
@@ -455,20 +448,19 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void removeSource(string pinName)
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 if (pinName == null)
 			 {
 				 throw new AppIllegalArgumentException("Cannot specify null pin name to addSource( ).");
 			 }
-			 Source source = reviewCore.getSource(pinName);
+			 Source source = this.getSource(pinName);
 			 if (source != null)
 			 {
 				 sources.remove(source);
                 source.getInput().removeListener(sourceChangeSink);
-				 if (reviewCore.updateAvailableSources())
+				 if (this.updateAvailableSources())
 				 {
-					 reviewCore.destroy();
-					 reviewCore.build();
+					 this.destroy();
+					 this.build();
 				 }
 			 }
 			 else
@@ -483,8 +475,7 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void setHotSpot(HotSpot hotspot)
 		 {
-			 HotSpotReviewCore reviewCore = this;
-			 reviewCore.destroy();
+			 this.destroy();
 			 if (this.hotspot != null)
 			 {
 				 hotspotModel.setDataSet(null);
@@ -496,23 +487,21 @@ namespace lornevia.application.ui.hotspot
                 this.hotspot.port("#ModelPort").addListener(hotspotModelPortSink);
 				 hotspotModel.setDataSet(this.hotspot.getModel());
 			 }
-			 reviewCore.build();
+			 this.build();
 		 }
 
 		 private void setDataRegistration(DataRegistration registration)
 		 {
-			 HotSpotReviewCore reviewCore = this;
-			 reviewCore.destroy();
+			 this.destroy();
 			 this.registration = registration;
-			 reviewCore.build();
+			 this.build();
 		 }
 
 		 private void setRenderer3D(Renderer3D renderer3d)
 		 {
-			 HotSpotReviewCore reviewCore = this;
-			 reviewCore.destroy();
+			 this.destroy();
 			 this.renderer3d = renderer3d;
-			 reviewCore.build();
+			 this.build();
 		 }
 
 		 /// <summary>
@@ -523,12 +512,11 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private bool isReadyToBuild()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 if (model.getDataSet() == null)
 			 {
 				 return false;
 			 }
-			 if (!reviewCore.alwaysActive() && !pageSelected)
+			 if (!this.alwaysActive() && !pageSelected)
 			 {
 				 return false;
 			 }
@@ -546,7 +534,7 @@ namespace lornevia.application.ui.hotspot
 			 {
 				 return false;
 			 }
-			 if (hotspot == null || hotspot.getModel() == null || reviewCore.getTotalHotSpots() < DEFAULT_MIN_SOURCES)
+			 if (hotspot == null || hotspot.getModel() == null || this.getTotalHotSpots() < DEFAULT_MIN_SOURCES)
 			 {
 				 return false;
 			 }
@@ -566,7 +554,6 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private bool updateAvailableSources()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 if (getModel() == null)
 			 {
 				 return false;
@@ -578,12 +565,12 @@ namespace lornevia.application.ui.hotspot
 
 			 // PinsRequired builds a fresh list on each call, so removing entries here does not
 			 // touch the model.
-			 java.util.List required = reviewCore.PinsRequired;
-			 java.util.List priority = reviewCore.PinPriority;
+			 java.util.List required = this.PinsRequired;
+			 java.util.List priority = this.PinPriority;
 			 for (java.util.Iterator iter = priority.iterator(); iter.hasNext() && available.size() < maxSources;)
 			 {
 				 string pinName = (string)iter.next();
-				 Source source = reviewCore.getSource(pinName);
+				 Source source = this.getSource(pinName);
 				 if (source != null && source.getInput().content().size() > 0)
 				 {
 					 available.add(source);
@@ -654,24 +641,23 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void build()
 		 {
-			 HotSpotReviewCore reviewCore = this;
-			 if (!built && reviewCore.isReadyToBuild())
+			 if (!built && this.isReadyToBuild())
 			 {
 				 logger.debug("Building HotSpotReview page.");
 				 offset = 0;
 				 current = NO_SELECTION;
-				 count = reviewCore.getTotalHotSpots();
-				 reviewCore.buildOutputs();
-				 reviewCore.buildViewer();
-				 reviewCore.buildRenderer3D();
-				 reviewCore.buildRegistration();
-				 reviewCore.buildHotSpot();
-				 reviewCore.buildHotSpotValue();
-				 reviewCore.buildCrossReference();
-				 reviewCore.buildActiveImages();
-				 reviewCore.calcCurrent();
+				 count = this.getTotalHotSpots();
+				 this.buildOutputs();
+				 this.buildViewer();
+				 this.buildRenderer3D();
+				 this.buildRegistration();
+				 this.buildHotSpot();
+				 this.buildHotSpotValue();
+				 this.buildCrossReference();
+				 this.buildActiveImages();
+				 this.calcCurrent();
 				 built = true;
-				 reviewCore.raiseEvent(new HotSpotReviewReadyEvent(this));
+				 this.raiseEvent(new HotSpotReviewReadyEvent(this));
 			 }
 		 }
 
@@ -682,23 +668,22 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void destroy()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 if (built)
 			 {
 				 logger.debug("Destroying HotSpotReview page.");
 				 built = false;
-				 reviewCore.destroyActiveImages();
-				 reviewCore.destroyCrossReference();
-				 reviewCore.destroyHotSpotValue();
-				 reviewCore.destroyHotSpot();
-				 reviewCore.destroyRegistration();
-				 reviewCore.destroyRenderer3D();
-				 reviewCore.destroyViewer();
-				 reviewCore.destroyOutputs();
+				 this.destroyActiveImages();
+				 this.destroyCrossReference();
+				 this.destroyHotSpotValue();
+				 this.destroyHotSpot();
+				 this.destroyRegistration();
+				 this.destroyRenderer3D();
+				 this.destroyViewer();
+				 this.destroyOutputs();
 				 count = 0;
 				 current = NO_SELECTION;
 				 offset = 0;
-				 reviewCore.raiseEvent(new HotSpotReviewReadyEvent(this));
+				 this.raiseEvent(new HotSpotReviewReadyEvent(this));
 			 }
 		 }
 
@@ -764,7 +749,6 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void buildRenderer3D()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 DataSet rendererModel = renderer3d.getModel();
 			 rendererModel.beginUpdate();
 
@@ -774,7 +758,7 @@ namespace lornevia.application.ui.hotspot
 				 Source source = (Source)iter.next();
 				 for (int j = 0; j < source.getOutputs().size(); j++)
 				 {
-					 string pinName = reviewCore.buildPinName(source, j);
+					 string pinName = this.buildPinName(source, j);
 					 DataSet activation = ContextBroker.infospace()
 							.createDataSet(Config.Activation);
 					 activation.setAt(CONFIG_PIN_TAG, 0, pinName);
@@ -789,7 +773,6 @@ namespace lornevia.application.ui.hotspot
 
 		 private void destroyRenderer3D()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 DataSet rendererModel = renderer3d.getModel();
 			 rendererModel.beginUpdate();
 
@@ -799,7 +782,7 @@ namespace lornevia.application.ui.hotspot
 				 Source source = (Source)iter.next();
 				 for (int j = 0; j < source.getOutputs().size(); j++)
 				 {
-					 string pinName = reviewCore.buildPinName(source, j);
+					 string pinName = this.buildPinName(source, j);
 					 // Removes only the activation this page added, which it finds by pin name and
 					 // point 0. Pins are disconnected only if they were connected.
 					 DataEntity[] activations = rendererModel.select("./config:Activation[config:pin='" + pinName + "' and config:point=0]");
@@ -820,8 +803,7 @@ namespace lornevia.application.ui.hotspot
 
 		 private void buildActiveImages()
 		 {
-			 HotSpotReviewCore reviewCore = this;
-			 reviewCore.updateActiveImages();
+			 this.updateActiveImages();
 		 }
 
 		 private void destroyActiveImages()
@@ -836,7 +818,6 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void updateActiveImages()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 int start = getOffset();
 			 int end = java.lang.Math.min(start + getPageSize(), getCount());
 			 for (int i = start; i < end; i++)
@@ -848,7 +829,7 @@ namespace lornevia.application.ui.hotspot
 					 {
 						 int index = i * Views.COUNT + k;
 						 // pin name
-						 string pinName = reviewCore.buildPinName(source, index);
+						 string pinName = this.buildPinName(source, index);
 
 						 // install activations in 3D renderer and data registration
 						 DataView view = source.getOutput(index);
@@ -894,18 +875,17 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void buildHotSpot()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 java.util.Iterator iter = activeSources.iterator();
 			 while (iter.hasNext())
 			 {
 				 Source source = (Source)iter.next();
 				 for (int i = 0; i < getCount(); i++)
 				 {
-					 string name = reviewCore.getHotSpotName(i);
+					 string name = this.getHotSpotName(i);
 					 for (int j = 0; j < Views.COUNT; j++)
 					 {
 						 // pin name
-						 string pinName = reviewCore.buildPinName(source, i * Views.COUNT + j);
+						 string pinName = this.buildPinName(source, i * Views.COUNT + j);
 
 						 // install activation in hotspot object
 						 DataSet activation = ContextBroker.infospace()
@@ -914,7 +894,7 @@ namespace lornevia.application.ui.hotspot
 						 // single update.
 						 hotspotModel.getDataSet().add(HOTSPOT_ACTIVATIONS_TAG, activation);
 						 activation.beginUpdate();
-						 activation.setAt(HOTSPOT_VIEW_TAG, 0, reviewCore.getView(j));
+						 activation.setAt(HOTSPOT_VIEW_TAG, 0, this.getView(j));
 						 activation.setAt(HOTSPOT_REGISTERED_TAG, 0, "true");
 						 activation.setAt(HOTSPOT_PIN_TAG, 0, pinName);
 						 activation.setAt(HOTSPOT_POINT_TAG, 0, 0);
@@ -935,7 +915,6 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void destroyHotSpot()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 java.util.Iterator iter = activeSources.iterator();
 			 while (iter.hasNext())
 			 {
@@ -944,7 +923,7 @@ namespace lornevia.application.ui.hotspot
 				 {
 					 for (int j = 0; j < Views.COUNT; j++)
 					 {
-						 string pinName = reviewCore.buildPinName(source, i * Views.COUNT + j);
+						 string pinName = this.buildPinName(source, i * Views.COUNT + j);
 
 						 DataEntity[] activations = hotspotModel.getDataSet().select("//hotspot:Activation[hotspot:pin='" + pinName + "' and hotspot:point=0]");
 						 if (activations.Length > 0)
@@ -980,7 +959,6 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void buildHotSpotValue()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 string inputPinName = getModel().getStringAt(REQUIRED_PINS_TAG, 0, "");
 			 hotspotValue = new HotSpotValue();
 			 DataEntity[] elements;
@@ -1028,11 +1006,11 @@ namespace lornevia.application.ui.hotspot
 					 continue;
 				 }
 
-				 for (int i = 0; i < reviewCore.getCount(); i++)
+				 for (int i = 0; i < this.getCount(); i++)
 				 {
-					 string hotspotName = reviewCore.getHotSpotName(i);
-					 string groupName = hotspotName + reviewCore.buildPinName(source);
-					 DataSet valueGroup = reviewCore.getHotSpotValueGroupTemplate();
+					 string hotspotName = this.getHotSpotName(i);
+					 string groupName = hotspotName + this.buildPinName(source);
+					 DataSet valueGroup = this.getHotSpotValueGroupTemplate();
 					 valueGroup.setAt(VALUE_KEY_TAG, 0, groupName);
 					 SequenceAttribute texts = !valueTemplate.contains(VALUE_TEXTS_TAG) ? null : (SequenceAttribute)valueTemplate.get(VALUE_TEXTS_TAG);
 					 SequenceAttribute texts2 = (SequenceAttribute)valueGroup.get(VALUE_TEXTS_TAG);
@@ -1041,8 +1019,8 @@ namespace lornevia.application.ui.hotspot
 						 int index = i * Views.COUNT + j;
 						 // Expects the group template to hold at least Views.COUNT text entries.
 						 DataSet text = texts2.get(j);
-						 text.setAt(VALUE_KEY_TAG, 0, reviewCore.buildPinName(source) + Convert.ToString(index));
-						 text.setAt(VALUE_SOURCE_TAG, 0, reviewCore.buildPinName(source) + Convert.ToString(index));
+						 text.setAt(VALUE_KEY_TAG, 0, this.buildPinName(source) + Convert.ToString(index));
+						 text.setAt(VALUE_SOURCE_TAG, 0, this.buildPinName(source) + Convert.ToString(index));
 						 text.setAt(VALUE_INDEX_TAG, 0, index);
 						 // The reporting flag comes from the template text at the same position
 						 // when there is one. Otherwise only the axial view, j == 0, reports.
@@ -1092,7 +1070,7 @@ namespace lornevia.application.ui.hotspot
 					 continue;
 				 }
 
-				 for (int i = 0; i < reviewCore.getCount(); i++)
+				 for (int i = 0; i < this.getCount(); i++)
 				 {
 					 for (int j = 0; j < Views.COUNT; j++)
 					 {
@@ -1100,7 +1078,7 @@ namespace lornevia.application.ui.hotspot
 						 // Every view pin carries the source's combined output rather than a
 						 // single view. The pin name is "HotSpotReview.<pin>" + index, with no dot
 						 // before the index.
-						 string pinName = reviewCore.buildPinName(source) + Convert.ToString(index);
+						 string pinName = this.buildPinName(source) + Convert.ToString(index);
                         hotspotValue.port("#DataPort").connect(pinName, source.getOutput());
 					 }
 				 }
@@ -1129,12 +1107,11 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void buildCrossReference()
 		 {
-			 HotSpotReviewCore reviewCore = this;
-			 DataSet xrefTemplate = reviewCore.getCrossReferenceTemplate();
+			 DataSet xrefTemplate = this.getCrossReferenceTemplate();
 			 xref = new CrossReference();
 			 Source source = (Source)activeSources.get(0);
 			 java.util.List output = source.getOutputs();
-			 string ofstName = reviewCore.buildPinName(source);
+			 string ofstName = this.buildPinName(source);
 			 for (int i = 0; i < output.size(); i++)
 			 {
 				 DataSet activation = ContextBroker.infospace().createDataSet(Config.Activation);
@@ -1144,15 +1121,15 @@ namespace lornevia.application.ui.hotspot
 				 string[] pins;
 				 if (i % Views.COUNT == 0)
 				 {
-					 pins = new string[] {reviewCore.buildPinName(source, i + 1), reviewCore.buildPinName(source, i + 2)};
+					 pins = new string[] {this.buildPinName(source, i + 1), this.buildPinName(source, i + 2)};
 				 }
 				 else if (i % Views.COUNT == 1)
 				 {
-					 pins = new string[] {reviewCore.buildPinName(source, i - 1), reviewCore.buildPinName(source, i + 1)};
+					 pins = new string[] {this.buildPinName(source, i - 1), this.buildPinName(source, i + 1)};
 				 }
 				 else
 				 {
-					 pins = new string[] {reviewCore.buildPinName(source, i - 1), reviewCore.buildPinName(source, i - 2)};
+					 pins = new string[] {this.buildPinName(source, i - 1), this.buildPinName(source, i - 2)};
 				 }
 				 activation.set(XREF_INTERSECTIONS_TAG, pins);
 				 xrefTemplate.add(ACTIVATIONS_TAG, activation);
@@ -1195,13 +1172,12 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 private void calcCurrent()
 		 {
-			 HotSpotReviewCore reviewCore = this;
 			 int cv = ((DataSet)viewer.getModel().select(".//viewer:Currency")[0]).getIntAt(CURRENCY_VALUE_TAG, 0, 0);
 			 int ch = getOffset() + (cv / Views.COUNT);
 			 if (ch != current)
 			 {
 				 current = ch;
-				 reviewCore.raiseEvent(new HotSpotReviewPageEvent(this));
+				 this.raiseEvent(new HotSpotReviewPageEvent(this));
 			 }
 		 }
 
@@ -1384,12 +1360,11 @@ namespace lornevia.application.ui.hotspot
 		 /// </summary>
 		 public virtual void selected(bool selected)
 		 {
-			 HotSpotReviewCore reviewCore = this;
-			 if (!reviewCore.alwaysActive() && selected != pageSelected)
+			 if (!this.alwaysActive() && selected != pageSelected)
 			 {
-				 reviewCore.destroy();
+				 this.destroy();
 				 pageSelected = selected;
-				 reviewCore.build();
+				 this.build();
 			 }
 		 }
 
@@ -1547,7 +1522,6 @@ namespace lornevia.application.ui.hotspot
 
 			 public virtual void build()
 			 {
-				 DataRegistrationBundle drb = this;
 				 if (built)
 				 {
 					 outer.logger.warning("Unexpected DataRegistrationBundle.set() call.");
@@ -1583,7 +1557,7 @@ namespace lornevia.application.ui.hotspot
 					 // + j).
 					 for (int j = 0; j < 3; j++)
 					 {
-						 string name = drb.groupName(i, j);
+						 string name = this.groupName(i, j);
 						 DataSet group = ContextBroker.infospace().createDataSet("dataregistration:Group");
 						 group.setAt(IDENTIFIER_TAG, 0, name);
 						 if (outer.getModel().contains(EDITABLE_TAG))
@@ -1597,7 +1571,7 @@ namespace lornevia.application.ui.hotspot
 							 Source source = (Source)iter2.next();
 							 DataSet dsrc = ContextBroker.infospace().createDataSet("dataregistration:Member");
 							 string memberName = name + "." + source.getPinName();
-							 string activation = drb.getActivationForPin(source.getPinName());
+							 string activation = this.getActivationForPin(source.getPinName());
 							 // A missing activation is logged and the member is still added, with
 							 // "".
 							 if (activation.Equals(""))
@@ -1631,7 +1605,6 @@ namespace lornevia.application.ui.hotspot
 
 			 public virtual void destroy()
 			 {
-				 DataRegistrationBundle drb = this;
 				 if (!built)
 				 {
 					 return;
@@ -1647,7 +1620,7 @@ namespace lornevia.application.ui.hotspot
 				 while (iter.hasNext())
 				 {
 					 DataSet group = (DataSet)iter.next();
-					 drb.registration.remove(REGISTRATION_GROUPS_TAG, group);
+					 this.registration.remove(REGISTRATION_GROUPS_TAG, group);
 				 }
 				 groups.clear();
 				 built = false;

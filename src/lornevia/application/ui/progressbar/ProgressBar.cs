@@ -49,8 +49,7 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         public virtual int getTotal()
         {
-            ProgressBar progressBar = this;
-            DataSet dataSet = progressBar.currentProgress();
+            DataSet dataSet = this.currentProgress();
             return dataSet != null ? dataSet.getIntAt( ProgressBar.Model.Progress.total, 0, 0) : 0;
         }
 
@@ -59,8 +58,7 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         public virtual int getCount()
         {
-            ProgressBar progressBar = this;
-            DataSet dataSet = progressBar.currentProgress();
+            DataSet dataSet = this.currentProgress();
             return dataSet != null ? dataSet.getIntAt(ProgressBar.Model.Progress.count, 0, 0) : 0;
         }
 
@@ -70,17 +68,16 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         public virtual String getMessage()
         {
-            ProgressBar progressBar = this;
             String text = "";
-            DataSet dataSet = progressBar.currentProgress();
-            if (dataSet != null && progressBar.getTotal() > 0)
+            DataSet dataSet = this.currentProgress();
+            if (dataSet != null && this.getTotal() > 0)
             {
                 text = dataSet.getStringAt( ProgressBar.Model.Progress.message, 0, "");
-                text = progressBar.replaceAll(text, "{c}", StringImpl.valueOf(progressBar.getCount()));
-                text = progressBar.replaceAll(text, "{t}", StringImpl.valueOf(progressBar.getTotal()));
+                text = this.replaceAll(text, "{c}", StringImpl.valueOf(this.getCount()));
+                text = this.replaceAll(text, "{t}", StringImpl.valueOf(this.getTotal()));
                 // Integer percentage that is truncated and not clamped. Example: count 7 of total
                 // 3 gives 233, and count 1 of total 3 gives 33.
-                text = progressBar.replaceAll(text, "{p}", StringImpl.valueOf(progressBar.getCount() * 100 / progressBar.getTotal()));
+                text = this.replaceAll(text, "{p}", StringImpl.valueOf(this.getCount() * 100 / this.getTotal()));
             }
             return text;
         }
@@ -92,22 +89,21 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         private void reset()
         {
-            ProgressBar progressBar = this;
             bool flag = false;
-            if (progressBar.getModel() != null)
+            if (this.getModel() != null)
             {
                 // The current entry is advanced before the active entries are counted, so every
                 // reset, including each timer tick, rotates the display.
-                progressBar.nextProgress();
-                if (progressBar.getModel().getIntAt(ProgressBar.Model.interval, 0, 0) > 0)
+                this.nextProgress();
+                if (this.getModel().getIntAt(ProgressBar.Model.interval, 0, 0) > 0)
                 {
-                    SequenceAttribute sequenceAttribute = (SequenceAttribute)progressBar.getModel().get(ProgressBar.Model.progress);
+                    SequenceAttribute sequenceAttribute = (SequenceAttribute)this.getModel().get(ProgressBar.Model.progress);
                     int num = 0;
                     if (sequenceAttribute != null)
                     {
                         for (int i = 0; i < sequenceAttribute.size(); i++)
                         {
-                            if (progressBar.progressActive(sequenceAttribute.get(i)))
+                            if (this.progressActive(sequenceAttribute.get(i)))
                             {
                                 num++;
                             }
@@ -118,11 +114,11 @@ namespace lornevia.application.ui.progressbar
             }
             if (flag)
             {
-                progressBar.startTimer();
+                this.startTimer();
             }
             else
             {
-                progressBar.stopTimer();
+                this.stopTimer();
             }
             // Repaints even when the timer state is unchanged, because the current entry may have
             // changed.
@@ -159,11 +155,10 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         private void nextProgress()
         {
-            ProgressBar progressBar = this;
-            if (progressBar.getModel() != null)
+            if (this.getModel() != null)
             {
-                DataSet dataSet = progressBar.currentProgress();
-                SequenceAttribute sequenceAttribute = (SequenceAttribute)progressBar.getModel().get(ProgressBar.Model.progress);
+                DataSet dataSet = this.currentProgress();
+                SequenceAttribute sequenceAttribute = (SequenceAttribute)this.getModel().get(ProgressBar.Model.progress);
 				// -1 makes the search start at index 0 when there is no current entry.
 				int currentIndex = -1;
                 if (dataSet != null)
@@ -188,9 +183,9 @@ namespace lornevia.application.ui.progressbar
                     while (true)
                     {
                         DataSet dataSet2 = sequenceAttribute.get(next);
-                        if (progressBar.progressActive(dataSet2))
+                        if (this.progressActive(dataSet2))
                         {
-                            progressBar.getModel().setAt( ProgressBar.Model.current, 0, dataSet2.getStringAt(ProgressBar.Model.Progress.name, 0, ""));
+                            this.getModel().setAt( ProgressBar.Model.current, 0, dataSet2.getStringAt(ProgressBar.Model.Progress.name, 0, ""));
                             break;
                         }
                         remaining--;
@@ -203,7 +198,7 @@ namespace lornevia.application.ui.progressbar
                 }
                 else
                 {
-                    progressBar.getModel().setAt( ProgressBar.Model.current, 0, "");
+                    this.getModel().setAt( ProgressBar.Model.current, 0, "");
                 }
             }
         }
@@ -214,13 +209,12 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         private DataSet currentProgress()
         {
-            ProgressBar progressBar = this;
-            if (progressBar.getModel() != null)
+            if (this.getModel() != null)
             {
-                SequenceAttribute sequenceAttribute = (SequenceAttribute)progressBar.getModel().get(ProgressBar.Model.progress);
+                SequenceAttribute sequenceAttribute = (SequenceAttribute)this.getModel().get(ProgressBar.Model.progress);
                 if (sequenceAttribute != null && sequenceAttribute.size() > 0)
                 {
-                    String b = progressBar.getModel().getStringAt(ProgressBar.Model.current, 0, ".no current.");
+                    String b = this.getModel().getStringAt(ProgressBar.Model.current, 0, ".no current.");
                     for (int i = 0; i < sequenceAttribute.size(); i++)
                     {
                         DataSet dataSet = sequenceAttribute.get(i);
@@ -653,9 +647,8 @@ namespace lornevia.application.ui.progressbar
     {
         public ProgressBarCLR()
         {
-            ProgressBarCLR progressBarCLR = this;
             this.components = null;
-            progressBarCLR.InitializeComponent();
+            this.InitializeComponent();
             this.core = new ProgressBarCore(this, this);
             // A name of a known colour for the unfilled part. An empty value falls back to the
             // system control brush.
@@ -720,8 +713,7 @@ namespace lornevia.application.ui.progressbar
         [JavaFlags(4)]
         public virtual void refresh()
         {
-            ProgressBarCLR progressBarCLR = this;
-            progressBarCLR.reconfigureProgressBar();
+            this.reconfigureProgressBar();
         }
 
         private void reconfigureProgressBar()
@@ -731,18 +723,17 @@ namespace lornevia.application.ui.progressbar
 
         private void InitializeComponent()
         {
-            ProgressBarCLR progressBarCLR = this;
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ProgressBarCLR));
             this.progressLabel = new System.Windows.Forms.Label();
-            progressBarCLR.SuspendLayout();
+            this.SuspendLayout();
             this.progressLabel.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.progressLabel, "progressLabel");
             this.progressLabel.Name = "progressLabel";
             this.progressLabel.Paint += new System.Windows.Forms.PaintEventHandler(this.progressLabel_Paint);
-            progressBarCLR.Controls.Add(this.progressLabel);
-            progressBarCLR.Name = "ProgressBarCLR";
+            this.Controls.Add(this.progressLabel);
+            this.Name = "ProgressBarCLR";
             resources.ApplyResources(this, "$this");
-            progressBarCLR.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         /// <summary>
