@@ -355,7 +355,6 @@ namespace lornevia.application.ui.colourbar
 		}
 		
 		public virtual void attached(Pin pin) {
-			ColourBarCore cbc = this;
 			Portal a = pin.port().actor;
 			if (a is Viewer) {
 				Viewer viewer = ((Viewer)(a));
@@ -370,7 +369,7 @@ namespace lornevia.application.ui.colourbar
 					// updates it.
 					colourMaps.add(new ColourMap(cm.getColourMap()));
 					// The new entry is always appended, so its index is the list size minus one.
-					cbc.raiseEvent(new ColourBarCore.ColourBarColourMapAdded(this, colourMaps.size() - 1));
+					this.raiseEvent(new ColourBarCore.ColourBarColourMapAdded(this, colourMaps.size() - 1));
 				}
 				// The listener is attached even when no map was added, so every attached viewer
 				// reports later changes.
@@ -380,7 +379,6 @@ namespace lornevia.application.ui.colourbar
 		}
 		
 		public virtual void detached(Pin pin) {
-			ColourBarCore cbc = this;
 			Portal a = pin.port().actor;
 			if (a is Viewer) {
 				Viewer viewer = ((Viewer)(a));
@@ -394,7 +392,7 @@ namespace lornevia.application.ui.colourbar
 					// after it shift down by one.
 					int index = colourMaps.indexOf(cm);
 					colourMaps.remove(index);
-					cbc.raiseEvent(new ColourBarCore.ColourBarColourMapRemoved(this, index));
+					this.raiseEvent(new ColourBarCore.ColourBarColourMapRemoved(this, index));
 				}
 			}
 		}
@@ -427,7 +425,6 @@ namespace lornevia.application.ui.colourbar
 		/// already switched to newMap.
 		/// </summary>
 		private void viewerColourMapChanged(ColourMap oldMap, ColourMap newMap) {
-			ColourBarCore cbc = this;
 			// No viewer still shows the old map, so its entry is either rewritten in place or
 			// dropped if newMap is already listed.
 			if (!viewerColourMaps.containsValue(oldMap)) {
@@ -437,17 +434,17 @@ namespace lornevia.application.ui.colourbar
 					// The stored copy is updated in place so the index stays stable and listeners
 					// get a changed event instead of a remove and add.
 					cm.setColourMap(newMap.getColourMap());
-					cbc.raiseEvent(new ColourBarCore.ColourBarColourMapChanged(this, index));
+					this.raiseEvent(new ColourBarCore.ColourBarColourMapChanged(this, index));
 				}
 				else {
 					int index = colourMaps.indexOf(oldMap);
 					colourMaps.remove(index);
-					cbc.raiseEvent(new ColourBarCore.ColourBarColourMapRemoved(this, index));
+					this.raiseEvent(new ColourBarCore.ColourBarColourMapRemoved(this, index));
 				}
 			}
 			else if (!colourMaps.contains(newMap)) {
 				colourMaps.add(new ColourMap(newMap.getColourMap()));
-				cbc.raiseEvent(new ColourBarCore.ColourBarColourMapAdded(this, colourMaps.size() - 1));
+				this.raiseEvent(new ColourBarCore.ColourBarColourMapAdded(this, colourMaps.size() - 1));
 			}
 		}
 

@@ -52,28 +52,27 @@ namespace lornevia.application.ui.datadrop
 		/// </summary>
 		public virtual bool validData(Viewer viewer, DataSource ds)
 		{
-			DataDropCore c = this;
 			//Is the data valid for the output pin specified by the viewer's output pin?
 			//For e.g. is a PD Macula thumbnail data allowed to be output on the Cfp output pin
 			String outpin = getPin(viewer, DataDrop.Model.Viewer.outputPin);
-			DataSet vOutputSet = c.getOutput(outpin);
+			DataSet vOutputSet = this.getOutput(outpin);
 			if (vOutputSet == null)
 			{ return false;
 			}
 
 			DataAttribute att = vOutputSet.get(ThumbnailBar.Model.Output.inputPin);
-			ArrayList allowedPinArray = c.getArray((StringAttribute)att);
+			ArrayList allowedPinArray = this.getArray((StringAttribute)att);
 			// An output with no allowed-pin list accepts any data, even data that cannot be traced
 			// to a thumbnail.
 			if (allowedPinArray == null || allowedPinArray.Count == 0)
 			{ return true;	       //if null or empty, it means all is allowed
 			}
-			DataSet tnModel = c.getThumbnailModel(ds);
+			DataSet tnModel = this.getThumbnailModel(ds);
 			if (tnModel == null)
 			{ return false;
 			}
 			att = tnModel.get(ThumbnailBar.Model.Thumbnail.inputPin);
-			ArrayList tnInpinArray = c.getArray((StringAttribute)att);
+			ArrayList tnInpinArray = this.getArray((StringAttribute)att);
 	  
 			if (tnInpinArray == null || tnInpinArray.Count == 0)
 			{ 
@@ -183,7 +182,6 @@ namespace lornevia.application.ui.datadrop
 
 		public virtual void connectOutputData(DataSet viewerModel, Viewer viewer) 
 		{
-			DataDropCore c = this;
 			if (viewer == null || viewerModel == null)
 			{
 				return;
@@ -201,7 +199,7 @@ namespace lornevia.application.ui.datadrop
 				return;
 			}
 			// May be null when the bar or its output pin is absent; connectData then does nothing.
-			DataSource outputData = c.getOutputData(outputPin);
+			DataSource outputData = this.getOutputData(outputPin);
 			connectData(viewer, outputData, viewerDataPin);
 
 		}
@@ -319,9 +317,8 @@ namespace lornevia.application.ui.datadrop
 		/// </summary>
 		public virtual void addViewer(Viewer viewer) 
 		{
-			DataDropCore c = this;
 			//is there any data on it
-			c.updateAndWatchAllPins(viewer);
+			this.updateAndWatchAllPins(viewer);
 
 			//any data set/unset from now on track
 			DataPortListener dataPortListener = new DataPortListener(this, viewer);
@@ -488,13 +485,12 @@ namespace lornevia.application.ui.datadrop
 		 */
 		private DataSet getThumbnailModel(DataSource ds) 
 		{
-			DataDropCore c =this;
 			if (ds == null)
 			{
 				return null;
 			}
-			String pin = c.getThumbnailPin(ds);
-			return c.getThumbnailModel(pin);
+			String pin = this.getThumbnailPin(ds);
+			return this.getThumbnailModel(pin);
 		}
 
 		/** retrieve the DataNodes of the dataset in an array list */
@@ -596,10 +592,9 @@ namespace lornevia.application.ui.datadrop
 
 		public virtual void setActive(Viewer viewer, String active) 
 		{		   
-			DataDropCore c = this;
 			//set the output model active attribute
 			String viewerOutputPin = getPin(viewer, DataDrop.Model.Viewer.outputPin);
-			DataSet outputModel = c.getOutput(viewerOutputPin);
+			DataSet outputModel = this.getOutput(viewerOutputPin);
 			if (outputModel == null)
 			{
 				return;
@@ -623,14 +618,13 @@ namespace lornevia.application.ui.datadrop
 		 */
 		public virtual void updateOutputThumbnailPin(Viewer viewer, DataSource ds) 
 		{	
-			DataDropCore c = this;
 			if (thumbnailBar == null)
 			{
 				return;
 			}
 			// A null pin means the dragged data came from no thumbnail or output, so the model is
 			// left as is.
-			String thumbnailPin = c.getThumbnailPin(ds);
+			String thumbnailPin = this.getThumbnailPin(ds);
 			if (thumbnailPin == null)
 			{
 				return;	
@@ -644,11 +638,11 @@ namespace lornevia.application.ui.datadrop
 				{
 					// Must run before the write below, otherwise the output just set would be
 					// cleared as well.
-					c.clearOutput(thumbnailPin); //set all outputs that have this outputpin to null
+					this.clearOutput(thumbnailPin); //set all outputs that have this outputpin to null
 				}
 			}
 			String viewerOutputPin = getPin(viewer, DataDrop.Model.Viewer.outputPin);
-			DataSet outputModel = c.getOutput(viewerOutputPin);
+			DataSet outputModel = this.getOutput(viewerOutputPin);
 			if (outputModel == null)
 			{
 				return;

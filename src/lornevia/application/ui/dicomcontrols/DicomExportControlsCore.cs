@@ -504,13 +504,12 @@ namespace lornevia.application.ui.dicomcontrols
 			}
 			public virtual void run()
 			{
-				DbSizeCalculator parentThis = this;
 				System.Threading.Interlocked.Increment(ref calcRunning);
 				// Each calculator bumps the shared static counter and waits in 100 ms steps while
 				// another calculation is still running, so only one sizing query runs at a time.
 				// An aborted waiter skips the query and never completes its result. The counter is
 				// updated atomically, but returning on interrupt skips the decrement at the end.
-				while (calcRunning > 1 && !parentThis.isAborted())
+				while (calcRunning > 1 && !this.isAborted())
 				{ 
 					try
 					{ 
@@ -523,12 +522,12 @@ namespace lornevia.application.ui.dicomcontrols
 					}
 				}
 
-				if (!parentThis.isAborted())
+				if (!this.isAborted())
 				{ 
-					long totalSize = parentThis.calcDataSize(studyInfolist);
+					long totalSize = this.calcDataSize(studyInfolist);
 					// An abort that arrives during the query leaves the result uncompleted, so
 					// callers waiting on an aborted calculation get no size.
-					if (!parentThis.isAborted())
+					if (!this.isAborted())
 					{ 
 						result.setCompleted(totalSize);
 					}
@@ -552,19 +551,18 @@ namespace lornevia.application.ui.dicomcontrols
 
 			private long calcDataSize(Collection studyInfolist)
 			{
-				DbSizeCalculator parentThis = this;
 				long nbytes = 0;
-				for (Iterator it = studyInfolist.iterator(); it.hasNext() && !parentThis.isAborted(); )
+				for (Iterator it = studyInfolist.iterator(); it.hasNext() && !this.isAborted(); )
 				{ 
 					ExportStudyInfo info = (ExportStudyInfo) it.next();
-					for (Iterator idit = info.seriesList.iterator(); idit.hasNext() && !parentThis.isAborted(); )
+					for (Iterator idit = info.seriesList.iterator(); idit.hasNext() && !this.isAborted(); )
 					{ 
-						nbytes += parentThis.calcSeriesSize(idit.next().ToString());
+						nbytes += this.calcSeriesSize(idit.next().ToString());
 					}
 				}
 				 
 				// An aborted walk reports 0 rather than a partial byte count.
-				return parentThis.isAborted() ? 0 : nbytes;
+				return this.isAborted() ? 0 : nbytes;
 			}
 
 			private const int FILE_ID_TAG = 6624064;

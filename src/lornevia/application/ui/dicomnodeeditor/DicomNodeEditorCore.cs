@@ -267,18 +267,16 @@ namespace lornevia.application.ui.dicomnodeeditor
 		
 		private void  addShutdownBlocker()
 			{
-			DicomNodeEditorCore cf = this;
 			// The shutdown manager may not be bound in every context; when it is missing, saving
 			// goes ahead without blocking shutdown.
-			if (cf.getShutdownManager() != null)
-				cf.getShutdownManager().addBlocker(shutdownBlocker);
+			if (this.getShutdownManager() != null)
+				this.getShutdownManager().addBlocker(shutdownBlocker);
 			}
 		
 		private void  removeShutdownBlocker()
 			{
-			DicomNodeEditorCore cf = this;
-			if (cf.getShutdownManager() != null)
-				cf.getShutdownManager().removeBlocker(shutdownBlocker);
+			if (this.getShutdownManager() != null)
+				this.getShutdownManager().removeBlocker(shutdownBlocker);
 			}
 		
 		/// <summary> Saves the node information in memory to the dicom.ini file as well as
@@ -287,26 +285,24 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// </summary>
 		public virtual void  saveNodes(System.String AETitle, System.Object completedHandler)
 			{
-			DicomNodeEditorCore cf = this;
 			// Shutdown is blocked before the server is stopped and stays blocked until dcStopped
 			// has rewritten the files, or until starting the stop script fails.
-			cf.addShutdownBlocker();
+			this.addShutdownBlocker();
 			
 			localAETitle = AETitle;
 			this.completedHandler = completedHandler;
 			
 			// The archive info is saved before the stop, while the handler and AE title just
 			// stored are already in place for the asynchronous completion.
-			cf.saveArchiveInfo();
+			this.saveArchiveInfo();
 			// This returns as soon as the stop script starts; the configuration files are written
 			// later in dcStopped, on the process Exited event.
-			cf.stopDcServer();
+			this.stopDcServer();
 			}
 		
 		/// <summary>Stop the dcserver </summary>
 		private void  stopDcServer()
 			{
-			DicomNodeEditorCore ha = this;
 			Process dcStopProcess = new Process();
 			
 			System.String toolkitPath = System.IO.Path.GetFullPath(Platform.getToolkitPath(Class.FromType(GetType())));
@@ -347,7 +343,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 				{
 				// If the stop script cannot start, dcStopped will never run, so the blocker is
 				// released here to keep shutdown from staying blocked.
-				ha.removeShutdownBlocker();
+				this.removeShutdownBlocker();
 				logger.error(e.Message);
 				}
 			}
@@ -355,7 +351,6 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// <summary>Called when the dcs process exits, saves file </summary>
 		private void  dcStopped(System.Object sender, System.EventArgs arg)
 			{
-			DicomNodeEditorCore ha = this;
 			Process dcStopProcess = (Process) sender;
 			// The Process object is released before the files are rewritten; only its exit
 			// mattered.
@@ -363,11 +358,11 @@ namespace lornevia.application.ui.dicomnodeeditor
 			
 			// The files are modified only after the server has exited, so that it does not hold or
 			// re-read them mid-write.
-			ha.modifyDcConfigBase();
-			ha.modifyDcConfig();
-			ha.modifySendAllScript();
-			ha.modifyDcmServices();
-			ha.modifyC4DicomOutModel();
+			this.modifyDcConfigBase();
+			this.modifyDcConfig();
+			this.modifySendAllScript();
+			this.modifyDcmServices();
+			this.modifyC4DicomOutModel();
 			
 			// An installed service is reconfigured through the setup batch, which receives the
 			// completion handler; otherwise the server is restarted directly, without that
@@ -379,7 +374,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			
 			// The blocker is released only after the restart has been requested, so shutdown
 			// cannot interrupt between the file writes and the restart.
-			ha.removeShutdownBlocker();
+			this.removeShutdownBlocker();
 			}
 		
 		private System.String combine(System.String[] tokens)

@@ -71,7 +71,6 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		public virtual void itemSelected(lornevia.data.model.DataSet item)
 		{
-			MainMenuCore core = this;
 			if (item == null)
 			{
 				throw new lornevia.application.core.exceptions.AppIllegalArgumentException("itemSelected() called with null item.");
@@ -87,12 +86,12 @@ namespace lornevia.application.ui.mainmenu
 				{
 					item.setAt(MainMenu.Model.Item.@checked, 0, 0);
 				}
-				core.updateOriginal(item);
+				this.updateOriginal(item);
 			}
 			else if (str.Equals("radio"))
 			{
 				item.setAt(MainMenu.Model.Item.@checked, 0, 1);
-				core.updateOriginal(item);
+				this.updateOriginal(item);
 			}
 			string chosen = item.getStringAt(MainMenu.Model.Item.name, 0, "");
 			getModel().setAt(MainMenu.Model.chosen, 0, chosen);
@@ -135,10 +134,9 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		private void normalize()
 		{
-			MainMenuCore core = this;
 			normalizedModel.clear();
-			core.traverse(getModel(), "");
-			core.updateIndices(normalizedModel);
+			this.traverse(getModel(), "");
+			this.updateIndices(normalizedModel);
 		}
 		/// <summary>
 		/// Renumbers each child list to 0..n-1 in the order of the indices it already has, bottom
@@ -147,7 +145,6 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		private void updateIndices(lornevia.data.model.DataSet item)
 		{
-			MainMenuCore core = this;
 			if (item.contains(MainMenu.Model.item))
 			{
 				lornevia.data.model.SequenceAttribute items = (lornevia.data.model.SequenceAttribute)item.get(MainMenu.Model.item);
@@ -155,7 +152,7 @@ namespace lornevia.application.ui.mainmenu
 				for (int i = 0; i < items.size(); i++)
 				{
 					lornevia.data.model.DataSet child = items.get(i);
-					core.updateIndices(child);
+					this.updateIndices(child);
 					orderedItems.add(child);
 				}
 				java.util.Collections.sort(orderedItems, itemComparator);
@@ -176,7 +173,6 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		private void traverse(lornevia.data.model.DataSet item, string path)
 		{
-			MainMenuCore core = this;
 			if (item.contains(MainMenu.Model.item))
 			{
 				lornevia.data.model.SequenceAttribute children = (lornevia.data.model.SequenceAttribute)item.get(MainMenu.Model.item);
@@ -187,9 +183,9 @@ namespace lornevia.application.ui.mainmenu
 					string childPath = path + "\\" + child.getStringAt(MainMenu.Model.Item.name, 0, "");
 					if (!child.getStringAt(MainMenu.Model.Item.name, 0, "").Trim().Equals(""))
 					{
-						lornevia.data.model.DataSet normalItem = core.getOrCreateNormalItem(childPath, child);
+						lornevia.data.model.DataSet normalItem = this.getOrCreateNormalItem(childPath, child);
 						itemMap.put(child, normalItem);
-						core.traverse(child, childPath);
+						this.traverse(child, childPath);
 					}
 				}
 			}
@@ -253,7 +249,6 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		private void updateNormal(lornevia.data.model.DataSet item)
 		{
-			MainMenuCore core = this;
 			if (itemMap.containsKey(item))
 			{
 				lornevia.data.model.DataSet normalItem = (lornevia.data.model.DataSet)itemMap.get(item);
@@ -277,7 +272,7 @@ namespace lornevia.application.ui.mainmenu
 				{
 					normalItem.setAt(MainMenu.Model.Item.text, 0, text);
 				}
-				core.updateOriginal(normalItem);
+				this.updateOriginal(normalItem);
 			}
 		}
 		/// <summary>

@@ -42,7 +42,6 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         public SplashScreenImpl()
         {
-            SplashScreenImpl splashScreenImpl = this;
             this.image = null;
             this.klass = ObjectImpl.getClass(this);
             this.fileBase = "lornevia.application.ui.splashscreen.SplashScreenResource";
@@ -74,7 +73,7 @@ namespace lornevia.application.ui.splashscreen
             this.watchShown = new EventHandler(this.watch_Shown);
             // Applied last so the form starts at the configured opacity whatever the setters did
             // in between.
-            splashScreenImpl.Opacity = this.opacityInitial;
+            this.Opacity = this.opacityInitial;
         }
 
         /// <summary>
@@ -218,25 +217,24 @@ namespace lornevia.application.ui.splashscreen
 
         private void InitializeComponent()
         {
-            SplashScreenImpl splashScreenImpl = this;
             this.components = new System.ComponentModel.Container();
             ComponentResourceManager resources = new ComponentResourceManager(typeof(SplashScreenImpl));
             this.lblMessage = new Label();
             this.timerTick = new Timer(this.components);
-            splashScreenImpl.SuspendLayout();
+            this.SuspendLayout();
             this.lblMessage.BackColor = Color.Transparent;
             resources.ApplyResources(lblMessage, "lblMessage");
             this.lblMessage.Name = "lblMessage";
             this.lblMessage.Paint += new PaintEventHandler(this.lblMessage_Paint);
             this.timerTick.Tick += new EventHandler(this.timerTick_Tick);
-            resources.ApplyResources(splashScreenImpl, "$this");
-            splashScreenImpl.AutoScaleMode = AutoScaleMode.Dpi;
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = AutoScaleMode.Dpi;
             this.BackColor = SystemColors.Control;
-            splashScreenImpl.Controls.Add(lblMessage);
-            splashScreenImpl.FormBorderStyle = FormBorderStyle.None;
-            splashScreenImpl.Name = nameof(SplashScreenImpl);
+            this.Controls.Add(lblMessage);
+            this.FormBorderStyle = FormBorderStyle.None;
+            this.Name = nameof(SplashScreenImpl);
             this.DoubleClick += new EventHandler(this.SplashScreenImpl_DoubleClick);
-            splashScreenImpl.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         /// <summary>
@@ -245,22 +243,21 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         private void timerTick_Tick(object sender, EventArgs e)
         {
-            SplashScreenImpl splashScreenImpl = this;
-            double num = splashScreenImpl.Opacity + this.opacityDelta;
+            double num = this.Opacity + this.opacityDelta;
             if (num > 1.0)
             {
-                splashScreenImpl.Opacity = 1.0;
+                this.Opacity = 1.0;
                 this.opacityDelta = 0.0;
             }
             else if (num < 0.0)
             {
-                splashScreenImpl.Close();
-                splashScreenImpl.Opacity = 0.0;
+                this.Close();
+                this.Opacity = 0.0;
                 this.opacityDelta = 0.0;
                 this.timerTick.Stop();
             }
             else
-                splashScreenImpl.Opacity = num;
+                this.Opacity = num;
         }
 
         private void SplashScreenImpl_DoubleClick(object sender, EventArgs e)
@@ -298,7 +295,6 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         public virtual void addText(SplashScreenImpl.Text text)
         {
-            SplashScreenImpl splashScreenImpl = this;
             FontStyle regular = FontStyle.Regular;
             if (text.bold)
                 regular |= FontStyle.Bold;
@@ -338,7 +334,7 @@ namespace lornevia.application.ui.splashscreen
                     label.TextAlign = ContentAlignment.BottomRight;
             }
             this.setMessageLocation(label, text.location);
-            splashScreenImpl.Controls.Add(label);
+            this.Controls.Add(label);
         }
 
         /// <summary>
@@ -440,11 +436,10 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         public virtual void open()
         {
-            SplashScreenImpl splashScreenImpl = this;
-            splashScreenImpl.Opacity = this.opacityInitial;
+            this.Opacity = this.opacityInitial;
             this.opacityDelta = this.opacityIncrement;
             this.timerTick.Start();
-            Application.Run(splashScreenImpl);
+            Application.Run(this);
         }
 
         /// <summary>
@@ -522,13 +517,12 @@ namespace lornevia.application.ui.splashscreen
                 this.fontName = "Tahoma";
                 this.fontSize = 12;
                 this.fontColor = 0;
-                SplashScreenImpl.Text text = this;
                 int[] numArray = new int[4];
                 numArray[0] = 0;
                 numArray[1] = 0;
                 numArray[2] = 200;
                 numArray[3] = 20;
-                text.location = numArray;
+                this.location = numArray;
                 this.bold = false;
                 this.italic = false;
                 this.hAlign = "left";

@@ -53,11 +53,10 @@ namespace lornevia.application.ui.spy
 		/// </summary>
 		public virtual java.util.Map getDataSets()
 		{
-			SpyControlsCore _this = this;
 			java.util.Map collected = new java.util.HashMap();
-			if (_this.getSpyModel() != null && _this.getSpyModel().contains(Spy.Model.dataset))
+			if (this.getSpyModel() != null && this.getSpyModel().contains(Spy.Model.dataset))
 			{
-				lornevia.data.model.SequenceAttribute seq = (lornevia.data.model.SequenceAttribute)_this.getSpyModel().get(Spy.Model.dataset);
+				lornevia.data.model.SequenceAttribute seq = (lornevia.data.model.SequenceAttribute)this.getSpyModel().get(Spy.Model.dataset);
 				if (seq != null)
 				{
 					for (int i = 0; i < seq.size(); i++)
@@ -83,34 +82,31 @@ namespace lornevia.application.ui.spy
 
 		public virtual string getSelectedName()
 		{
-			SpyControlsCore _this = this;
 			// "none" is returned both when no spy is connected and when the spy model has no
 			// current name, so callers cannot tell those two cases apart.
 			string rv = "none";
-			if (_this.getSpyModel() != null)
+			if (this.getSpyModel() != null)
 			{
-				rv = _this.getSpyModel().getStringAt(Spy.Model.current, 0, "none");
+				rv = this.getSpyModel().getStringAt(Spy.Model.current, 0, "none");
 			}
 			return rv;
 		}
 
 		public virtual void setSelectedName(string name)
 		{
-			SpyControlsCore _this = this;
-			if (_this.getSpyModel() != null)
+			if (this.getSpyModel() != null)
 			{
                 logger.info(new StringBuilder()
                     .Append("Setting current dataset to [")
                     .Append(name)
                     .Append("].").ToString());
-				_this.getSpyModel().setAt(Spy.Model.current, 0, name);
+				this.getSpyModel().setAt(Spy.Model.current, 0, name);
 			}
 		}
 
 		public virtual void dump(string filename)
 		{
-			SpyControlsCore _this = this;
-			if (_this.getSpyModel() == null)
+			if (this.getSpyModel() == null)
 			{
 				return ;
 			}
@@ -123,11 +119,11 @@ namespace lornevia.application.ui.spy
                 .ToString());
 			// The dump is requested only by writing into the spy model; nothing is written to the
 			// file here, and with no spy connected the call returns without logging.
-			_this.getSpyModel().setAt(Spy.Model.dumpFile, 0, filename);
+			this.getSpyModel().setAt(Spy.Model.dumpFile, 0, filename);
 			// Setting the dump flag last means the spy model already holds the target file name
 			// when the flag change is seen; reversing these two writes would expose a dump request
 			// with a stale or empty file name.
-			_this.getSpyModel().setAt(Spy.Model.dump, 0, "true");
+			this.getSpyModel().setAt(Spy.Model.dump, 0, "true");
 		}
 
 		private lornevia.data.model.DataSet getSpyModel()
@@ -145,9 +141,8 @@ namespace lornevia.application.ui.spy
 
 		private void reconfigure()
 		{
-			SpyControlsCore _this = this;
             logger.debug("Reconfiguring...");
-			_this.raiseEvent(new lornevia.application.ui.spy.events.SpyControlsChangedEvent(this));
+			this.raiseEvent(new lornevia.application.ui.spy.events.SpyControlsChangedEvent(this));
             logger.debug("Reconfigure complete.");
 		}
 

@@ -395,7 +395,6 @@ namespace lornevia.application.ui.studylistbrowser
         private void createUserControls()
         {
 
-            var _this = this;
 
             m_ListView = new CNetListView();
             // The resize handler is attached before the properties below are set. Any width
@@ -403,7 +402,7 @@ namespace lornevia.application.ui.studylistbrowser
             ColumnWidthChangedEventHandler _onResize = new ColumnWidthChangedEventHandler(On_Resize);
             m_ListView.ColumnWidthChanged += _onResize;
 
-            _this.SuspendLayout();
+            this.SuspendLayout();
             // 
             // m_ListView
             // 
@@ -437,27 +436,25 @@ namespace lornevia.application.ui.studylistbrowser
             m_ListView.Visible = true;
             // Applied after View is set to Details, just before the list is added to the controls.
             m_ListView.SetExStyles();
-            _this.Controls.Add(m_ListView);
-            _this.ResumeLayout(false);
+            this.Controls.Add(m_ListView);
+            this.ResumeLayout(false);
         }
 
 		private void  InitializeComponent()
 		{
-            var _this = this;
-		    
 
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CDataListView));
-			_this.SuspendLayout();
+			this.SuspendLayout();
 			// 
 			// _this
 			// 
-			_this.BackColor = System.Drawing.SystemColors.Window;
-			_this.CausesValidation = false;
-            _this.Cursor = System.Windows.Forms.Cursors.Arrow;
-			_this.Name = "CDataListView";
-            resources.ApplyResources(_this, "$this");
+			this.BackColor = System.Drawing.SystemColors.Window;
+			this.CausesValidation = false;
+            this.Cursor = System.Windows.Forms.Cursors.Arrow;
+			this.Name = "CDataListView";
+            resources.ApplyResources(this, "$this");
 
-            _this.ResumeLayout(false);
+            this.ResumeLayout(false);
 		}
 
         private CNetListView m_ListView;

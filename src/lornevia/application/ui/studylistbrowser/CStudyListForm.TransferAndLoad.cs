@@ -22,12 +22,10 @@ namespace lornevia.application.ui.studylistbrowser
 	{
 		public virtual void  autoDeletionConfig()
 		{
-			CStudyListForm my = this;
-
 			// The admin check is reused from the DICOM node editor preference, so that single
 			// setting gates both editors.
 			bool adminOnlyEditDicomNodes = Preference.getBoolean(Class.FromType(typeof(StudyListBrowser)), "AdminOnlyEditDicomNodes", false);
-			if (adminOnlyEditDicomNodes && !my.isAdministrator())
+			if (adminOnlyEditDicomNodes && !this.isAdministrator())
 			{
 				MessageBox.Show(getStringResource("AdminPermissionsMessage"), getStringResource("AutoDeletionTitle"), MessageBoxButtons.OK, MessageBoxIcon.Stop);
 			}
@@ -94,14 +92,13 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		private void  ExportStudiesMenu_Click(System.Object sender, System.EventArgs e)
 		{
-			CStudyListForm my = this;
 			// Import and export are never open together: opening export closes the import form
 			// first, and the reverse holds in ImportStudiesMenu_Click.
 			if (m_frmImportForm != null && !m_frmImportForm.Disposing)
 			{
 				m_frmImportForm.Close();
 			}
-			if (my.isDicomNodeEditorBlocking())
+			if (this.isDicomNodeEditorBlocking())
 			{
 				MessageBox.Show(getStringResource("DicomNodeEditorBlocking"), getStringResource("DicomNodeEditorBlockingCaption"), MessageBoxButtons.OK);
 			}
@@ -130,12 +127,11 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		private void  ImportStudiesMenu_Click(System.Object sender, System.EventArgs e)
 		{
-			CStudyListForm my = this;
 			if (m_frmExportForm != null && !m_frmExportForm.Disposing)
 			{
 				m_frmExportForm.Close();
 			}
-			if (my.isDicomNodeEditorBlocking())
+			if (this.isDicomNodeEditorBlocking())
 			{
 				MessageBox.Show(getStringResource("DicomNodeEditorBlocking"), getStringResource("DicomNodeEditorBlockingCaption"), MessageBoxButtons.OK);
 			}
@@ -187,9 +183,8 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		private void  DeleteStudiesMenu_Click(System.Object sender, System.EventArgs e)
 		{
-			CStudyListForm my = this;
 			// the old form closes itself when this closes
-			my.ImportStudiesMenu_Click(sender, e);
+			this.ImportStudiesMenu_Click(sender, e);
 		}
 		
 		/*************************************************************************************/
@@ -205,8 +200,6 @@ namespace lornevia.application.ui.studylistbrowser
 
 		private void  MainTb_ButtonClick(System.Object sender, ToolBarButtonClickEventArgs e)
 		{
-			CStudyListForm my = this;
-			
 			// The button is disabled here and again inside LoadAllSelectedPatients, which
 			// re-enables it only when it completes or fails.
 			if (e.Button == m_LoadBtn)
@@ -232,7 +225,7 @@ namespace lornevia.application.ui.studylistbrowser
 				//Archive selected studies
 				if (m_DataListView.GetSelectedXmlNodes().Count == 0)
 					return ;
-				my.ArchiveAllSelectedStudies();
+				this.ArchiveAllSelectedStudies();
 			}
 			else if (e.Button == m_Interrupt)
 			{
@@ -241,7 +234,7 @@ namespace lornevia.application.ui.studylistbrowser
 			{
 				// The filter list text is cleared so that it no longer shows a menu-chosen filter
 				// once a toolbar filter is pushed.
-				my.UpdateFilterListText("");
+				this.UpdateFilterListText("");
 				m_FilterToolbarBtnCollection.Pushed((FilterToolbarButton) e.Button);
 				m_FilterCollection.MarkAsSelected(e.Button.Text);
 				ApplySelectedFilter();
@@ -336,19 +329,18 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		private void FilterContextMenuItem_Click(System.Object sender, System.EventArgs e)
 		{
-			CStudyListForm my = this;
-			my.SuspendLayout();
+			this.SuspendLayout();
 			m_MainTb.SuspendLayout();
 			
 			MenuItem it = (MenuItem) sender;
 			
 			// Un-pushes all toolbar filter buttons, because the menu filter replaces them.
 			m_FilterToolbarBtnCollection.Pushed(null);
-			my.UpdateFilterListText(it.Text);
+			this.UpdateFilterListText(it.Text);
 			m_FilterCollection.MarkAsSelected(it.Text);
 			
 			m_MainTb.ResumeLayout(true);
-			my.ResumeLayout(true);
+			this.ResumeLayout(true);
 			// The filter is applied after layout resumes, so the list refresh runs with the
 			// toolbar laid out again.
 			ApplySelectedFilter();
@@ -356,7 +348,6 @@ namespace lornevia.application.ui.studylistbrowser
 
 		public virtual void  LoadAllSelectedPatients()
 		{
-			CStudyListForm my = this;
 			// Prevent multiple clicks on Load from launching testview multiple times.
 			if (loadingInProgress)
 			{
@@ -447,7 +438,6 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		private java.util.List PrepareForLoadingAllPatientsWithDbsNavigator()
 		{
-			CStudyListForm my = this;
 			logger.debug("Prepare for loading with dbs navigators started.");
 			
 			m_DataListView.disableListView();
@@ -463,7 +453,7 @@ namespace lornevia.application.ui.studylistbrowser
 
             // Studies are locked after the selection has been copied and before the list view is
             // re-enabled, so the copied nodes match what is locked.
-            my.lockStudies();
+            this.lockStudies();
 			
 			m_DataListView.enableListView();
 			
@@ -471,7 +461,7 @@ namespace lornevia.application.ui.studylistbrowser
 			if (navigatorList == null || navigatorList.size() == 0)
 				return null;
 
-            java.util.List finalNavigatorList = my.GetDbsNavigatorList(navigatorList);
+            java.util.List finalNavigatorList = this.GetDbsNavigatorList(navigatorList);
 
 			logger.debug("Prepare for loading with dbs navigators completed.");
 			
@@ -480,7 +470,6 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		private System.String[] PrepareForLoadingAllPatientsWithP10s()
 		{
-			CStudyListForm my = this;
 			logger.debug("Prepare for loading with p10 files started.");
 			
 			m_DataListView.disableListView();
@@ -494,14 +483,14 @@ namespace lornevia.application.ui.studylistbrowser
                 studyNodes.add(enumS.Current);
 			}
 
-            my.lockStudies();
+            this.lockStudies();
 			
 			m_DataListView.enableListView();
 			
 			if (studyNodes == null || studyNodes.size() == 0)
 				return null;
             
-            System.String[] P10s = my.GetP10s(studyNodes);
+            System.String[] P10s = this.GetP10s(studyNodes);
 
 			logger.debug("Prepare for loading with p10 files completed.");
 			return P10s;
@@ -569,7 +558,6 @@ namespace lornevia.application.ui.studylistbrowser
 		//DICOM - note that the objects returned are DICOM specific files
 		private System.String[] GetP10s(java.util.ArrayList studyNodes)
 		{
-			CStudyListForm my = this;
 			//P10s is an arraylist of P10 files retrieved from database
 			java.util.ArrayList P10s;
 			
@@ -617,7 +605,7 @@ namespace lornevia.application.ui.studylistbrowser
                             System.Xml.XmlNode imageAttribute = images.Item(0);
                             String volID = imageAttribute.Attributes.GetNamedItem("T00041130").Value;
 
-                            String volumePath = my.getP10VolumePath(volID);
+                            String volumePath = this.getP10VolumePath(volID);
 
                             if (seriesUid != null && seriesUid.Length > 0)
                             {
@@ -625,16 +613,16 @@ namespace lornevia.application.ui.studylistbrowser
                                 lornevia.data.model.StringAttribute stringAtttrDef_SeriesInstanceUID = new lornevia.data.model.StringAttribute(lornevia.core.ContextBroker.infospace().getAttributeDefinition(0x20000E));
                                 stringAtttrDef_SeriesInstanceUID.set(0, seriesUid);
 
-                                Schema.Table imageTable = ((lornevia.data.dbs.DbsNavigator)my.dsNavigator).getConnection().schema.table("Image");
+                                Schema.Table imageTable = ((lornevia.data.dbs.DbsNavigator)this.dsNavigator).getConnection().schema.table("Image");
                                 //Query Image table with Series_Instance_UID
                                 SelectCommand.Result comm = new SelectCommand(imageTable).select(stringAtttrDef_SeriesInstanceUID);
-                            ((lornevia.data.dbs.DbsNavigator)my.dsNavigator).getConnection().wait(comm, 20000, false); // arg3 true=interuptable, timeout in millisecs
+                            ((lornevia.data.dbs.DbsNavigator)this.dsNavigator).getConnection().wait(comm, 20000, false); // arg3 true=interuptable, timeout in millisecs
                                 // An empty result is only logged; the loop below then runs zero
                                 // times and the series adds no files, so the load continues with
                                 // the other series.
                                 if (comm.size() == 0)
                                 {
-                                    my.logger.error("No images found with this seriesUid = " + seriesUid);
+                                    this.logger.error("No images found with this seriesUid = " + seriesUid);
                                 }
 
                                 //Iterate through and grab file_id
@@ -654,7 +642,7 @@ namespace lornevia.application.ui.studylistbrowser
                                     // than the image count.
                                     if (futRes.values().size() == 0)
                                     {
-                                        my.logger.warning("File id not found for an image with series uid = " + seriesUid);
+                                        this.logger.warning("File id not found for an image with series uid = " + seriesUid);
                                     }
                                     else
                                     {

@@ -220,7 +220,6 @@ namespace lornevia.application.ui.studylistbrowser
         {
             bool bFound = true;
 
-            EditPatientForm formEditPatient = this;
 
             string strLocTextWarning = getStringResource("Warning");
             string strPatientID = m_PatientIDEdit.Text.Trim();
@@ -321,7 +320,7 @@ namespace lornevia.application.ui.studylistbrowser
 			
 			// Setting DialogResult closes the modal dialog with OK. The caller then reads the
 			// values through the getters.
-			formEditPatient.DialogResult = DialogResult.OK;
+			this.DialogResult = DialogResult.OK;
         }      
 
         /// <summary>

@@ -232,8 +232,6 @@ namespace lornevia.application.ui.thumbnailbar
         // Arrange and size controls.
         private void redraw()
         {
-            ThumbnailBarCLR self = this;
-
             // Guards against resize events that arrive before the constructor has created the
             // list.
             if (barControls == null)
@@ -241,13 +239,13 @@ namespace lornevia.application.ui.thumbnailbar
                 return;
             }
             // Size and position based on orientation.
-            bool isHorizontal = self.Width > self.Height;
+            bool isHorizontal = this.Width > this.Height;
             int titleSize = core.areThumbnailGroupTitlesVisible() ? GROUP_TITLE_SIZE : 0;
             // The viewer fills the cross dimension minus the title strip. For example, a
             // horizontal bar 100 high with titles shown gives 100 - 20 = 80.
-            int viewerSize = isHorizontal ? self.Height - titleSize : self.Width - titleSize;
-            int separatorWidth = isHorizontal ? SEPARATOR_SIZE : self.Width;
-            int separatorHeight = isHorizontal ? self.Height : SEPARATOR_SIZE;
+            int viewerSize = isHorizontal ? this.Height - titleSize : this.Width - titleSize;
+            int separatorWidth = isHorizontal ? SEPARATOR_SIZE : this.Width;
+            int separatorHeight = isHorizontal ? this.Height : SEPARATOR_SIZE;
             bool displayingFirst = false;
             bool displayingLast = false;
 
@@ -263,7 +261,7 @@ namespace lornevia.application.ui.thumbnailbar
             }
 
             // Determine if scroller arrows will be required.
-            int toolSize = isHorizontal ? self.Width : self.Height;
+            int toolSize = isHorizontal ? this.Width : this.Height;
             // Scrollers appear only when the total viewer and separator length exceeds the
             // control's length. Otherwise barIndex is ignored and drawing starts at 0, so a
             // scrolled position is dropped once everything fits.
@@ -274,7 +272,7 @@ namespace lornevia.application.ui.thumbnailbar
             int barStart = addScrollers ? barIndex : 0; // Position in barControls.
 
             // Prevent updates while working.
-            self.SuspendLayout();
+            this.SuspendLayout();
 
             // Room for scrollers.
             if (addScrollers)
@@ -312,8 +310,8 @@ namespace lornevia.application.ui.thumbnailbar
                     // adds its size to them.
                     currentTitle.Width = isHorizontal ? 0 : titleSize;
                     currentTitle.Height = isHorizontal ? titleSize : 0;
-                    currentTitle.Top = isHorizontal ? (self.Height - titleSize) : barPosition;
-                    currentTitle.Left = isHorizontal ? barPosition : (self.Width - titleSize);
+                    currentTitle.Top = isHorizontal ? (this.Height - titleSize) : barPosition;
+                    currentTitle.Left = isHorizontal ? barPosition : (this.Width - titleSize);
                 }
             }
             for (; i2 < barControls.size(); i2++)
@@ -325,8 +323,8 @@ namespace lornevia.application.ui.thumbnailbar
                     currentTitle = (ThumbnailTitle)control;
                     currentTitle.Width = isHorizontal ? 0 : titleSize;
                     currentTitle.Height = isHorizontal ? titleSize : 0;
-                    currentTitle.Top = isHorizontal ? self.Height - titleSize : barPosition;
-                    currentTitle.Left = isHorizontal ? barPosition : self.Width - titleSize;
+                    currentTitle.Top = isHorizontal ? this.Height - titleSize : barPosition;
+                    currentTitle.Left = isHorizontal ? barPosition : this.Width - titleSize;
                     // titleVisible tracks whether any control of the current group has been shown
                     // yet. It decides whether the title is hidden when the bar fills up.
                     titleVisible = false;
@@ -338,8 +336,8 @@ namespace lornevia.application.ui.thumbnailbar
                     viewer.setViewerSize(viewerSize);
                     // Centres the viewer across the bar within the space left beside the title
                     // strip.
-                    viewer.Left = isHorizontal ? barPosition : (self.Width - titleSize - viewerSize) / 2;
-                    viewer.Top = isHorizontal ? (self.Height - titleSize - viewerSize) / 2 : barPosition;
+                    viewer.Left = isHorizontal ? barPosition : (this.Width - titleSize - viewerSize) / 2;
+                    viewer.Top = isHorizontal ? (this.Height - titleSize - viewerSize) / 2 : barPosition;
                     newSize = viewerSize;
                     // Update title size (adjusted for max allowed size in case viewer does not fit).
                     if (isHorizontal)
@@ -410,7 +408,7 @@ namespace lornevia.application.ui.thumbnailbar
             scrollDownButton.Enabled = displayingLast;
 
             // Update display.
-            self.ResumeLayout();
+            this.ResumeLayout();
         }
 
         // Create and add title to bar.
@@ -442,8 +440,7 @@ namespace lornevia.application.ui.thumbnailbar
 
             // Add to tool bar.
             title.Visible = false;
-            ThumbnailBarCLR self = this;
-            self.Controls.Add(title);
+            this.Controls.Add(title);
             barControls.add(position, title);
         }
 
@@ -451,8 +448,6 @@ namespace lornevia.application.ui.thumbnailbar
         // Create and add viewer to bar.
         private void addViewer(int position)
         {
-            ThumbnailBarCLR self = this;
-
             // Check for matching control in unused.
             ThumbnailViewer viewer = null;
 
@@ -475,9 +470,9 @@ namespace lornevia.application.ui.thumbnailbar
             {
 
                 // Size.
-                bool isHorizontal = self.Width > self.Height;
+                bool isHorizontal = this.Width > this.Height;
                 int titleSize = core.areThumbnailGroupTitlesVisible() ? GROUP_TITLE_SIZE : 0;
-                int viewerSize = isHorizontal ? self.Height - titleSize : self.Width - titleSize;
+                int viewerSize = isHorizontal ? this.Height - titleSize : this.Width - titleSize;
 
                 // Create object.
                 viewer = new ThumbnailViewer(core, viewerSize);
@@ -485,7 +480,7 @@ namespace lornevia.application.ui.thumbnailbar
 
             // Add to bar.
             viewer.Visible = false;
-            self.Controls.Add(viewer);
+            this.Controls.Add(viewer);
             barControls.add(position, viewer);
         }
 
@@ -493,8 +488,6 @@ namespace lornevia.application.ui.thumbnailbar
         // Create and add separator to bar.
         private void addSeparator(int position)
         {
-            ThumbnailBarCLR self = this;
-
             // Check for matching control in unused.
             ThumbnailSeparator separator = null;
             for (Iterator i = unusedControls.iterator(); i.hasNext();)
@@ -519,7 +512,7 @@ namespace lornevia.application.ui.thumbnailbar
 
             // Add to tool bar.
             separator.Visible = false;
-            self.Controls.Add(separator);
+            this.Controls.Add(separator);
             barControls.add(position, separator);
         }
 
@@ -550,8 +543,6 @@ namespace lornevia.application.ui.thumbnailbar
         // Stop showing control and move to unused list.
         private void removeControl(int position)
         {
-            ThumbnailBarCLR self = this;
-
             // Check range.
             if (position < 0 || position >= barControls.size())
             {
@@ -562,9 +553,9 @@ namespace lornevia.application.ui.thumbnailbar
             // Remove from  children.
             Control control = (Control)barControls.get(position);
             barControls.remove(position);
-            if (self.Controls.Contains(control))
+            if (this.Controls.Contains(control))
             {
-                self.Controls.Remove(control);
+                this.Controls.Remove(control);
             }
             else
             {
@@ -793,8 +784,6 @@ namespace lornevia.application.ui.thumbnailbar
 
         private void InitializeComponent()
         {
-            ThumbnailBarCLR self = this;
-
             // Initialization.
             ComponentResourceManager manager = 
                 new ComponentResourceManager(typeof(ThumbnailBarCLR));
@@ -802,7 +791,7 @@ namespace lornevia.application.ui.thumbnailbar
             scrollDownButton = new Button();
             scrollLeftButton = new Button();
             scrollRightButton = new Button();
-            self.SuspendLayout();
+            this.SuspendLayout();
 
             // Specify properties for up scroller.
             manager.ApplyResources(scrollUpButton, "scrollUpButton");
@@ -825,14 +814,14 @@ namespace lornevia.application.ui.thumbnailbar
             scrollRightButton.Click += scrollRightButton_Click;
 
             // Setup tool bar.
-            self.Controls.Add(scrollRightButton);
-            self.Controls.Add(scrollLeftButton);
-            self.Controls.Add(scrollDownButton);
-            self.Controls.Add(scrollUpButton);
-            self.Name = "ThumbnailBarCLR";
-            manager.ApplyResources(self, "$this");
+            this.Controls.Add(scrollRightButton);
+            this.Controls.Add(scrollLeftButton);
+            this.Controls.Add(scrollDownButton);
+            this.Controls.Add(scrollUpButton);
+            this.Name = "ThumbnailBarCLR";
+            manager.ApplyResources(this, "$this");
 
-            self.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         #endregion

@@ -74,7 +74,6 @@ namespace lornevia.application.ui.volumeprotocol
 
 		public virtual void clearSegmentation()
 		{
-			ChainedSegmentationController var_ct = this;
 			DataSet var_cl = this.getClassification();
 			if ((var_cl != null))
 			{
@@ -82,7 +81,7 @@ namespace lornevia.application.ui.volumeprotocol
 				// removed below.
 				var_cl.remove(537350791);
 			}
-			DataSet var_bo = var_ct.getBinaryOpRoot(false);
+			DataSet var_bo = this.getBinaryOpRoot(false);
 			if ((var_bo != null))
 			{
 				var_bo.remove(537350800);
@@ -180,14 +179,13 @@ namespace lornevia.application.ui.volumeprotocol
 
 		public virtual void removeLast()
 		{
-			ChainedSegmentationController var_ct = this;
-			DataSet var_cl = var_ct.getClassification();
+			DataSet var_cl = this.getClassification();
 			if ((var_cl != null))
 			{
 				var_cl.beginUpdate();
 				try
 				{
-					DataSet var_bo = var_ct.getBinaryOpRoot(false);
+					DataSet var_bo = this.getBinaryOpRoot(false);
 					if ((var_bo != null) && (var_bo.sizeOf(537350800, 0) > 0))
 					{
 						DataSet var_operation = var_bo.getDataSetAt(537350800, 0);
@@ -205,9 +203,9 @@ namespace lornevia.application.ui.volumeprotocol
 						{
 							// The last step is the only step, so the whole composition is detached
 							// from the classification and the root's operand is removed as well.
-							if ((var_ct.getClassification() != null))
+							if ((this.getClassification() != null))
 							{
-								var_ct.getClassification().remove(537350791);
+								this.getClassification().remove(537350791);
 							}
 							var_bo.remove(537350800);
 						}
@@ -230,14 +228,13 @@ namespace lornevia.application.ui.volumeprotocol
 
 		public virtual void ready(SegmentationController sender, DataSet segmentation)
 		{
-			ChainedSegmentationController var_ct = this;
 			// ready may fire more than once for one started segmentation; only the first call
 			// inserts it into the chain, later calls reuse what is already linked.
 			if (!segmentationAdded)
 			{
 				//if the root call - add binary composition root and assign to classification
 				segmentationAdded = true;
-				DataSet var_bop = var_ct.getBinaryOpRoot(true);
+				DataSet var_bop = this.getBinaryOpRoot(true);
 				// When the root already holds a result, the new segmentation is chained as an
 				// "ADD" clip whose right-hand side is the previous result, so removeLast can
 				// unwrap it again.
@@ -253,7 +250,7 @@ namespace lornevia.application.ui.volumeprotocol
 				{
 					var_bop.set(537350800, segmentation);
 				}
-				DataSet var_c = var_ct.getClassification();
+				DataSet var_c = this.getClassification();
 				//just in case
 				if ((var_c != null)
 				        && (var_c.sizeOf(537350791, 0) == 0))
@@ -284,24 +281,22 @@ namespace lornevia.application.ui.volumeprotocol
 
 		public virtual bool isSegmentationIncluded()
 		{
-			ChainedSegmentationController var_ct = this;
 			// A root with no operation string counts as "COPY", i.e. included; this call creates
 			// the root if it does not yet exist.
-			return StringImpl.equalsIgnoreCase(var_ct.getBinaryOpRoot(true).getStringAt(537350802, 0, "COPY"), "COPY");
+			return StringImpl.equalsIgnoreCase(this.getBinaryOpRoot(true).getStringAt(537350802, 0, "COPY"), "COPY");
 		}//isSegmentationIncluded
 
 		public virtual void setSegmentationInclusion(bool include)
 		{
-			ChainedSegmentationController var_ct = this;
 			if ((!include))
 			{
 				// Creates the root when needed; a newly created root is not linked to the
 				// classification until ready runs.
-				var_ct.getBinaryOpRoot(true).setAt(537350802, 0, "COMPLEMENT");
+				this.getBinaryOpRoot(true).setAt(537350802, 0, "COMPLEMENT");
 			}
 			else
 			{
-				var_ct.getBinaryOpRoot(true).setAt(537350802, 0, "COPY");
+				this.getBinaryOpRoot(true).setAt(537350802, 0, "COPY");
 			}
 		}//setSegmentationInclusion
 

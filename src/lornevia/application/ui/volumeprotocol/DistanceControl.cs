@@ -258,8 +258,7 @@ namespace lornevia.application.ui.volumeprotocol
 		/// </summary>
 		private void weightTypeSelected(object sender, System.EventArgs e)
 		{
-			DistanceControl var_dc = this;
-			var_dc.enableScales();
+			this.enableScales();
 		}
 
 		/// <summary>
@@ -277,7 +276,6 @@ namespace lornevia.application.ui.volumeprotocol
 		/// </summary>
 		public virtual void  readFrom(FuzzySegmentationController controller)
 		{
-			DistanceControl var_dc = this;
 			// Any type other than PATH_LENGTH or EUCLIDEAN, including null, selects "none".
 			string var_type = controller.getDistanceWeightType();
 			if (StringImpl.equalsIgnoreCase(var_type, "PATH_LENGTH"))
@@ -313,7 +311,7 @@ namespace lornevia.application.ui.volumeprotocol
 
 			// Needed when the radio button that gets checked was already checked, since
 			// CheckedChanged does not fire then.
-			var_dc.enableScales();
+			this.enableScales();
 		}
 
 		/// <summary>

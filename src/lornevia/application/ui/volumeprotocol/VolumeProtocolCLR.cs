@@ -284,7 +284,6 @@ namespace lornevia.application.ui.volumeprotocol
   {
    // All listeners are built before the ports exist, and they are added only after the ports are
    // defined, since port(name) looks the ports up in the portal.
-   VolumeProtocolCLR self = this;
     logger = lornevia.application.core.utilities.Log.getLogger(this);
 
     logger.info("VolumeProtocolCLR instantiation started.");
@@ -301,7 +300,7 @@ namespace lornevia.application.ui.volumeprotocol
     r3dImageSourceSink = new ImageSourceListener(this);
 
     // Each port is required, holds one pin and accepts only its listed type.
-    this.portal = new PortalImpl(self, new Port.Definition[]{
+    this.portal = new PortalImpl(this, new Port.Definition[]{
     	new Port.Definition(VolumeProtocolCLR.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet))}),
     	new Port.Definition(VolumeProtocolCLR.VIEWER, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(Viewer))}),
     	new Port.Definition(VolumeProtocolCLR.DATA, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView))}),
@@ -380,8 +379,7 @@ namespace lornevia.application.ui.volumeprotocol
   [JavaFlags(4)]
   protected override void OnResize(EventArgs e)
   {
-   VolumeProtocolCLR self = this;
-    protocolControl.Size=self.Size;
+    protocolControl.Size=this.Size;
   }//OnResize
 
 
