@@ -395,16 +395,16 @@ namespace lornevia.application.ui.mainmenu
 			{
 				int index1 = ((lornevia.data.model.DataSet)o1).getIntAt(MainMenu.Model.Item.index, 0, 0);
 				int index2 = ((lornevia.data.model.DataSet)o2).getIntAt(MainMenu.Model.Item.index, 0, 0);
-				sbyte num;
+				sbyte order;
 				if (index1 < index2)
 				{
-					num = -1;
+					order = -1;
 				}
 				else
 				{
-					num = (sbyte)(index1 <= index2 ? 0 : 1);
+					order = (sbyte)(index1 <= index2 ? 0 : 1);
 				}
-				return num;
+				return order;
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

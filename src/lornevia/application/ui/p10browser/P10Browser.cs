@@ -446,11 +446,11 @@ namespace lornevia.application.ui.p10browser
 	    {
                 // One event can carry several changes. Each attribute change is handled in order,
                 // and changes of other kinds are skipped.
-                for (int num = 0; num < e.size(); num++)
+                for (int i = 0; i < e.size(); i++)
                 {
-                    if (e.get(num) is AttributeStateChange)
+                    if (e.get(i) is AttributeStateChange)
                     {
-                        AttributeStateChange change = (AttributeStateChange) e.get(num);
+                        AttributeStateChange change = (AttributeStateChange) e.get(i);
                         int index = change.tag();
                         if (index == P10Browser.Model.sources)
                         {

@@ -89,7 +89,7 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         private void reset()
         {
-            bool flag = false;
+            bool rotate = false;
             if (this.getModel() != null)
             {
                 // The current entry is advanced before the active entries are counted, so every
@@ -98,21 +98,21 @@ namespace lornevia.application.ui.progressbar
                 if (this.getModel().getIntAt(ProgressBar.Model.interval, 0, 0) > 0)
                 {
                     SequenceAttribute sequenceAttribute = (SequenceAttribute)this.getModel().get(ProgressBar.Model.progress);
-                    int num = 0;
+                    int activeCount = 0;
                     if (sequenceAttribute != null)
                     {
                         for (int i = 0; i < sequenceAttribute.size(); i++)
                         {
                             if (this.progressActive(sequenceAttribute.get(i)))
                             {
-                                num++;
+                                activeCount++;
                             }
                         }
-                        flag = (num > 1);
+                        rotate = (activeCount > 1);
                     }
                 }
             }
-            if (flag)
+            if (rotate)
             {
                 this.startTimer();
             }
@@ -500,16 +500,16 @@ namespace lornevia.application.ui.progressbar
                     if (e.get(i) is AttributeStateChange)
                     {
                         AttributeStateChange attributeStateChange = (AttributeStateChange)e.get(i);
-                        int num = attributeStateChange.tag();
-                        if (num == ProgressBar.Model.interval || num == ProgressBar.Model.progress)
+                        int tag = attributeStateChange.tag();
+                        if (tag == ProgressBar.Model.interval || tag == ProgressBar.Model.progress)
                         {
                             this.progressBar.reset();
                         }
-                        else if (num == ProgressBar.Model.current || num == ProgressBar.Model.Progress.name)
+                        else if (tag == ProgressBar.Model.current || tag == ProgressBar.Model.Progress.name)
                         {
                             this.progressBar.refresh();
                         }
-                        else if (num == ProgressBar.Model.Progress.count || num == ProgressBar.Model.Progress.total || num == ProgressBar.Model.Progress.message)
+                        else if (tag == ProgressBar.Model.Progress.count || tag == ProgressBar.Model.Progress.total || tag == ProgressBar.Model.Progress.message)
                         {
                             // Casts the event source to an entry, because these tags belong only
                             // to progress entries.

@@ -243,13 +243,13 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         private void timerTick_Tick(object sender, EventArgs e)
         {
-            double num = this.Opacity + this.opacityDelta;
-            if (num > 1.0)
+            double opacity = this.Opacity + this.opacityDelta;
+            if (opacity > 1.0)
             {
                 this.Opacity = 1.0;
                 this.opacityDelta = 0.0;
             }
-            else if (num < 0.0)
+            else if (opacity < 0.0)
             {
                 this.Close();
                 this.Opacity = 0.0;
@@ -257,7 +257,7 @@ namespace lornevia.application.ui.splashscreen
                 this.timerTick.Stop();
             }
             else
-                this.Opacity = num;
+                this.Opacity = opacity;
         }
 
         private void SplashScreenImpl_DoubleClick(object sender, EventArgs e)
@@ -375,16 +375,16 @@ namespace lornevia.application.ui.splashscreen
                 {
                     if (StringImpl.equals(xmlNode.Name, "splashscreen:location"))
                     {
-                        int num = 0;
+                        int index = 0;
                         java.util.StringTokenizer stringTokenizer = new java.util.StringTokenizer(xmlNode.InnerText);
                         // Reads at most four tokens; positions not given keep their defaults.
-                        while (stringTokenizer.hasMoreTokens() && num < 4)
+                        while (stringTokenizer.hasMoreTokens() && index < 4)
                         {
                             string str = stringTokenizer.nextToken();
                             if (StringImpl.length(StringImpl.trim(str)) > 0)
                             {
-                                text.location[num] = Integer.valueOf(str).intValue();
-                                ++num;
+                                text.location[index] = Integer.valueOf(str).intValue();
+                                ++index;
                             }
                         }
                     }
