@@ -230,7 +230,7 @@ namespace lornevia.application.ui.patientinformation
 			
 			if (image != null)
 			{
-				System.Boolean flag = false;
+				System.Boolean originalPrimary = false;
 				if (image.contains(lornevia.data.dicom.Dicom.imageType) && !image.isDBNull(lornevia.data.dicom.Dicom.imageType))
 				{
 					System.String[] arr = (System.String[])image.get(lornevia.data.dicom.Dicom.imageType).toArray();
@@ -238,16 +238,16 @@ namespace lornevia.application.ui.patientinformation
 					// case-insensitively; anything else leaves the result empty.
 					if (arr.Length >= 2 && arr[0].ToUpper().Equals("ORIGINAL") && arr[1].ToUpper().Equals("PRIMARY"))
 					{
-						flag = true;
+						originalPrimary = true;
 						// Localizer images are excluded even when ORIGINAL\PRIMARY, so their
 						// orientation never produces a tilt value.
 						if (arr.Length >= 3 && arr[2].ToUpper() == "LOCALIZER")
 						{
-							flag = false;
+							originalPrimary = false;
 						}
 					}
 				}
-				if (flag && image.contains(lornevia.data.dicom.Dicom.imageOrientationPatient) && !image.isDBNull(lornevia.data.dicom.Dicom.imageOrientationPatient))
+				if (originalPrimary && image.contains(lornevia.data.dicom.Dicom.imageOrientationPatient) && !image.isDBNull(lornevia.data.dicom.Dicom.imageOrientationPatient))
 				{
 					System.Double[] arrimgOrient = (System.Double[])image.get(lornevia.data.dicom.Dicom.imageOrientationPatient).toArray();
 					lornevia.toolkit.utility.Vector normal = new lornevia.toolkit.utility.Vector(calculateImageNormal(arrimgOrient));

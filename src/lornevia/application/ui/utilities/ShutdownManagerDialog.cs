@@ -86,8 +86,8 @@ namespace lornevia.application.ui.utilities
         /// </summary>
         public virtual bool canShutdown(bool notify)
         {
-            bool flag = blockers.size() == 0;
-            if (!flag && notify)
+            bool unblocked = blockers.size() == 0;
+            if (!unblocked && notify)
             {
                 listBox1.Items.Clear();
                 Iterator iterator = blockers.iterator();
@@ -110,7 +110,7 @@ namespace lornevia.application.ui.utilities
                 }
                 this.ShowDialog();
             }
-            return flag;
+            return unblocked;
         }
 
         private void fireStatusChanged()

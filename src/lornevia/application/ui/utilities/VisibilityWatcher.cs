@@ -109,19 +109,19 @@ namespace lornevia.application.ui.utilities
 
         private void updateVisibility()
         {
-            bool flag = true;
+            bool shown = true;
             // Stops at the first hidden control in the chain, so one hidden ancestor is enough.
-            for (Control control = this.control; flag && control != null; control = control.Parent)
+            for (Control control = this.control; shown && control != null; control = control.Parent)
             {
                 if (!control.Visible)
                 {
-                    flag = false;
+                    shown = false;
                 }
             }
             // Listeners hear only real changes, never a repeat of the same value.
-            if (flag != visible)
+            if (shown != visible)
             {
-                visible = flag;
+                visible = shown;
                 Iterator iterator = listeners.iterator();
                 while (iterator.hasNext())
                 {
