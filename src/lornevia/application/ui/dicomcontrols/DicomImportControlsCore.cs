@@ -298,9 +298,9 @@ namespace lornevia.application.ui.dicomcontrols {
         // key onto the move request, so a series selection also carries its study and patient
         // keys.
         for (; (object) node != null; node = node.getParent()) {
-            int keyTag = schema.getPrimaryKey(((lornevia.data.model.DataSet) node).definition());
-            if (keyTag != -1 && ((lornevia.data.model.DataSet) node).contains(keyTag)) {
-                lornevia.data.model.DataAttribute keyValue = ((lornevia.data.model.DataSet) node).get(keyTag);
+            int keyTag = schema.getPrimaryKey(node.definition());
+            if (keyTag != -1 && node.contains(keyTag)) {
+                lornevia.data.model.DataAttribute keyValue = node.get(keyTag);
                 // An empty key is only fatal when no key below it has been found yet. Once a lower
                 // level supplied a key, missing keys higher up are skipped.
                 if (keyValue.isDBNull() || keyValue.size() < 1) {
@@ -430,10 +430,10 @@ namespace lornevia.application.ui.dicomcontrols {
         lornevia.data.model.DataSet current = getModel();
         if ((object) current == (object) model) return;
         if ((object) current != null) {
-            port("#ModelPort").disconnect((object) current);
+            port("#ModelPort").disconnect(current);
         }
         if ((object) model != null) {
-            port("#ModelPort").connect((object) model);
+            port("#ModelPort").connect(model);
         }
     }
     
@@ -801,8 +801,8 @@ namespace lornevia.application.ui.dicomcontrols {
     [com.ms.vjsharp.cor.InnerAttribute][com.ms.vjsharp.cor.JavaFlags(32)][com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")] public class ModelPortListener : lornevia.core.Portal.Listener {
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)][com.ms.vjsharp.cor.JavaFlags(32770)] private DicomImportControlsCore owner;
         public virtual void connected(lornevia.core.Pin pin) {
-            DicomImportControlsCore.logger.info((object) "Model set.");
-            lornevia.data.model.DataSet dataSet = (lornevia.data.model.DataSet) (object) pin.wire();
+            DicomImportControlsCore.logger.info("Model set.");
+            lornevia.data.model.DataSet dataSet = (lornevia.data.model.DataSet) pin.wire();
             if ((object) dataSet == null) {
                 return;
             }
