@@ -17,15 +17,13 @@ namespace lornevia.application.ui.hotspot
             // The J# clone check runs first so a type that does not allow cloning fails before any
             // shallow copy is made.
             clone(this);
-            object newone = base.MemberwiseClone();
-            return (newone);
+            return base.MemberwiseClone();
         }
         public override string ToString()
         {
             // Uses the J# object string form, so the text follows the Java class-name and hash
             // style rather than the CLR type name.
-            string r = jloToString(this);
-            return (r);
+            return jloToString(this);
         } /*ToString*/
         /// <summary>
         /// Nested holder for attribute tags; the constants are integer tags, and their values must
@@ -67,13 +65,11 @@ namespace lornevia.application.ui.hotspot
             public new object MemberwiseClone()
             {
                 clone(this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                return base.MemberwiseClone();
             }
             public override string ToString()
             {
-                string r = jloToString(this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/
             /// <summary>
             /// Tags for hotspot-manager attributes; a changed value no longer matches data already
@@ -110,13 +106,11 @@ namespace lornevia.application.ui.hotspot
                 public new object MemberwiseClone()
                 {
                     clone(this);
-                    object newone = base.MemberwiseClone();
-                    return (newone);
+                    return base.MemberwiseClone();
                 }
                 public override string ToString()
                 {
-                    string r = jloToString(this);
-                    return (r);
+                    return jloToString(this);
                 } /*ToString*/ 
                 /// <summary>
                 /// Tags for a single participant entry; name, pin and point sit in a run of
@@ -149,13 +143,11 @@ namespace lornevia.application.ui.hotspot
                     public new object MemberwiseClone()
                     {
                         clone(this);
-                        object newone = base.MemberwiseClone();
-                        return (newone);
+                        return base.MemberwiseClone();
                     }
                     public override string ToString()
                     {
-                        string r = jloToString(this);
-                        return (r);
+                        return jloToString(this);
                     } /*ToString*/ 
                 }
             }
@@ -218,13 +210,11 @@ namespace lornevia.application.ui.hotspot
                 public new object MemberwiseClone()
                 {
                     clone(this);
-                    object newone = base.MemberwiseClone();
-                    return (newone);
+                    return base.MemberwiseClone();
                 }
                 public override string ToString()
                 {
-                    string r = jloToString(this);
-                    return (r);
+                    return jloToString(this);
                 } /*ToString*/ 
             }
         }
@@ -254,13 +244,11 @@ namespace lornevia.application.ui.hotspot
             public new object MemberwiseClone()
             {
                 clone(this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                return base.MemberwiseClone();
             }
             public override string ToString()
             {
-                string r = jloToString(this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/
         }
     }

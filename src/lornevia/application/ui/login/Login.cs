@@ -70,8 +70,7 @@ namespace lornevia.application.ui.login {
             {
                 // Copying keeps each connected model separate; changes to one copy do not reach
                 // the prototype or other logins.
-                lornevia.data.model.DataSet set = (lornevia.data.model.DataSet)lx.copy();
-                return (set);
+                return (lornevia.data.model.DataSet)lx.copy();
             } /*template*/
 
             /// <summary>
@@ -86,13 +85,11 @@ namespace lornevia.application.ui.login {
             public new object MemberwiseClone()
             {
                 clone(this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                return base.MemberwiseClone();
             }
             public override string ToString()
             {
-                string r = jloToString(this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/
         }
         [JavaFlags(57)]
@@ -112,8 +109,7 @@ namespace lornevia.application.ui.login {
             [JavaFlags(8)]
             public static java.lang.Class klass()
             {
-                java.lang.Class objClass = java.lang.Class.FromType(typeof(Infoset));
-                return (objClass);
+                return java.lang.Class.FromType(typeof(Infoset));
             } /*klass*/
 
             [JavaFlags(8)]
@@ -126,8 +122,7 @@ namespace lornevia.application.ui.login {
             /// </summary>
             public static int tag(string name)
             {
-                int tag = instance.getAttributeDefinition(name).getTag();
-                return (tag);
+                return instance.getAttributeDefinition(name).getTag();
             } /*tag*/
 
             /// <summary>
@@ -142,13 +137,11 @@ namespace lornevia.application.ui.login {
             public new object MemberwiseClone()
             {
                 clone(this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                return base.MemberwiseClone();
             }
             public override string ToString()
             {
-                string r = jloToString(this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/
         }
     }

@@ -43,8 +43,7 @@ namespace lornevia.application.ui.login
 
 		private string getStringResource(string key)
 		{
-			string s=getLrmInstance().getStringResource(klass,fileBase,key);
-			return(s);
+			return getLrmInstance().getStringResource(klass,fileBase,key);
 		} /*getStringResource*/
 
 		/// <summary>
@@ -86,20 +85,17 @@ namespace lornevia.application.ui.login
 		private bool setAction(string action)
 		{
 			// Sends the raw text without trimming, so spaces around the user ID reach the core.
-			bool result=core.setAction(txtUserID.Text,txtPassword.Text,action);
-			return(result);
+			return core.setAction(txtUserID.Text,txtPassword.Text,action);
 		} /*setAction*/
 
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator it=core.ports();
-			return(it);
+			return core.ports();
 		} /*ports*/
 
 		public virtual lornevia.core.Port port(string name)
 		{
-			lornevia.core.Port port=core.port(name);
-			return(port);
+			return core.port(name);
 		} /*port*/
 
 		public virtual void addPort(lornevia.core.Port.Definition defn)
@@ -109,8 +105,7 @@ namespace lornevia.application.ui.login
 
 		public virtual bool containsPort(string role)
 		{
-			bool result=core.containsPort(role);
-			return(result);
+			return core.containsPort(role);
 		} /*containsPort*/
 
 		public virtual void clear()
@@ -130,8 +125,7 @@ namespace lornevia.application.ui.login
 
 		public virtual lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet model=core.getModel();
-			return(model);
+			return core.getModel();
 		} /*getModel*/
 
 		public virtual void setModel(lornevia.data.model.DataSet model)
@@ -284,8 +278,7 @@ namespace lornevia.application.ui.login
         public virtual new object MemberwiseClone()
         {
             clone(this);
-            object newone = base.MemberwiseClone();
-            return (newone);
+            return base.MemberwiseClone();
         } /*MemberwiseClone*/
 
         [JavaFlags(4)]

@@ -78,14 +78,12 @@ namespace lornevia.application.ui.login
 
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator it=portal.ports();
-			return(it);
+			return portal.ports();
 		} /*ports*/
 
 		public virtual lornevia.core.Port port(string name)
 		{
-			lornevia.core.Port result=portal.port(name);
-			return(result);
+			return portal.port(name);
 		} /*port*/
 
 		public virtual void addPort(lornevia.core.Port.Definition defn)
@@ -95,8 +93,7 @@ namespace lornevia.application.ui.login
 
 		public virtual bool containsPort(string role)
 		{
-			bool result=portal.containsPort(role);
-			return(result);
+			return portal.containsPort(role);
 		} /*containsPort*/
 
 		public virtual void clear()
@@ -118,8 +115,7 @@ namespace lornevia.application.ui.login
 		{
 			lornevia.core.Port port=this.port(Login.MODEL);
 			// The model is the wire of the first pin; returns null when nothing is connected.
-			lornevia.data.model.DataSet model=(port.count()>0 ? (lornevia.data.model.DataSet) port.pin(0).wire() : null);
-			return(model);
+			return (port.count()>0 ? (lornevia.data.model.DataSet) port.pin(0).wire() : null);
 		} /*getModel*/
 
 		/// <summary>
@@ -144,14 +140,12 @@ namespace lornevia.application.ui.login
         public virtual new object MemberwiseClone()
         {
             clone(this);
-            object newone = base.MemberwiseClone();
-            return (newone);
+            return base.MemberwiseClone();
         } /*MemberwiseClone*/
 
         public override string ToString()
         {
-            string r = jloToString(this);
-            return (r);
+            return jloToString(this);
         } /*ToString*/ 
 
         [JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -195,14 +189,12 @@ namespace lornevia.application.ui.login
             public virtual new object MemberwiseClone()
             {
                 clone(this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                return base.MemberwiseClone();
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString(this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/ 
             /// <summary>
             /// The unadorned version of the owning scope instance reference.
@@ -249,14 +241,12 @@ namespace lornevia.application.ui.login
             public virtual new object MemberwiseClone()
             {
                 clone(this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                return base.MemberwiseClone();
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString(this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/ 
             /// <summary>
             /// The unadorned version of the owning scope instance reference.
@@ -273,8 +263,7 @@ namespace lornevia.application.ui.login
         public class ModelQualifier : lornevia.data.model.DataDomainSentry.Qualifier {
             public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
             {
-                bool result=true;
-                return(result);
+                return true;
             } /*belongs*/
 
             public ModelQualifier(LoginCore outer) 
@@ -289,14 +278,12 @@ namespace lornevia.application.ui.login
             public virtual new object MemberwiseClone()
             {
                 clone(this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                return base.MemberwiseClone();
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString(this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/ 
             /// <summary>
             /// The unadorned version of the owning scope instance reference.
@@ -339,14 +326,12 @@ namespace lornevia.application.ui.login
             public virtual new object MemberwiseClone()
             {
                 clone(this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                return base.MemberwiseClone();
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString(this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/ 
             /// <summary>
             /// The unadorned version of the owning scope instance reference.

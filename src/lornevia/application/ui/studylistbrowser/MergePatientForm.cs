@@ -34,8 +34,7 @@ namespace lornevia.application.ui.studylistbrowser
         /// </summary>
         public virtual System.String getStringResource(System.String key)
         {
-            System.String tValue = getLrmInstance().getStringResource(this.klass, this.fileBase, key);
-            return (tValue);
+            return getLrmInstance().getStringResource(this.klass, this.fileBase, key);
         }
 
         /// <summary>

@@ -150,8 +150,7 @@ namespace lornevia.application.ui.viewingcontrols
 		 */
 		public virtual Map getViewpageObjects()
 		{
-			Map map = viewpageObjectMap;
-			return (map);
+			return viewpageObjectMap;
 		}
 
 		public virtual void worklistChanged()
@@ -192,8 +191,7 @@ namespace lornevia.application.ui.viewingcontrols
 
 		public virtual String getWorklistGranularity()
 		{
-			String granularity = worklistGranularity;
-			return ( granularity);
+			return worklistGranularity;
 		}
 
 		public virtual void nextWorkItem()
@@ -615,8 +613,7 @@ namespace lornevia.application.ui.viewingcontrols
 
 		private DataSet getColourSchemeModel()
 		{
-			DataSet returnModel = colourSchemeModelSentry.getDataSet();
-			return ( returnModel);
+			return colourSchemeModelSentry.getDataSet();
 		}
 
 		public override DataSet getModel()
@@ -646,8 +643,7 @@ namespace lornevia.application.ui.viewingcontrols
 
 		public virtual InteractionScheme getInteractionScheme()
 		{
-			InteractionScheme returnScheme = interactionScheme;
-			return ( returnScheme);
+			return interactionScheme;
 		}
 
 		public virtual lornevia.application.imaging.interactors.InteractionScheme.Group getGroupScheme()
@@ -705,8 +701,7 @@ namespace lornevia.application.ui.viewingcontrols
 
 		public virtual CineControlCore getCineCore()
 		{
-			CineControlCore registeredCineCore = cineCore;
-			return ( registeredCineCore);
+			return cineCore;
 		}
 
 		public virtual String[] getDemographics()
@@ -791,8 +786,7 @@ namespace lornevia.application.ui.viewingcontrols
 
 		public virtual String getSavedDemographicsLevelFromUserPref()
 		{
-			String savedAnnotLevel = Preference.getString( java.lang.Class.FromType( typeof(Root)), "AnnotLevel", "");
-			return ( savedAnnotLevel);
+			return Preference.getString( java.lang.Class.FromType( typeof(Root)), "AnnotLevel", "");
 		}
 
 		public virtual bool getResetDemographicsLevel()
@@ -900,8 +894,7 @@ namespace lornevia.application.ui.viewingcontrols
 				}
 			}
 			// With no viewer, renderer model or selection, the input reads as Primary (0).
-			int n2 = 0;
-			return ( n2);
+			return 0;
 		}
 
 		/**
@@ -962,8 +955,7 @@ namespace lornevia.application.ui.viewingcontrols
 		{
 			if (getViewer() != null)
 				return ( getViewer().port( DATA_PORT).count());
-			int n = 0;
-			return ( n);
+			return 0;
 		}
 
 		public virtual String[] getLayouts()

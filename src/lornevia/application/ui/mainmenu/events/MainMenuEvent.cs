@@ -18,8 +18,7 @@ namespace lornevia.application.ui.mainmenu.events
 		{
 			// The J# clone check runs before the shallow copy.
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object newone = base.MemberwiseClone();
-			return (newone);
+			return base.MemberwiseClone();
 		} /*MemberwiseClone*/
 	} /*MainMenuEvent*/
 }

@@ -15,8 +15,7 @@ namespace lornevia.application.ui.mainmenu.events
 
 		public virtual DataSet getMenuItem()
 		{
-			DataSet menuItem=this.menuItem;
-			return(menuItem);
+			return this.menuItem;
 		} /*getMenuItem*/
 
 		[JavaFlags(0)]
