@@ -70,9 +70,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		/// </exception>
 		public virtual System.String getStringResource(System.String key)
 		{
-			System.String string_;
-			string_ = getLrmInstance().getStringResource(klass, fileBase, key);
-			return (string_);
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		/// <summary>
