@@ -83,7 +83,7 @@ namespace lornevia.application.ui.colourbar
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[JavaFlags(32770)]
 			private ColourBarCore owner;
-			public ColourBarEvent(ColourBarCore outer)  : base((object)outer)
+			public ColourBarEvent(ColourBarCore outer)  : base(outer)
 			{
 				this.owner = outer;
 				if (outer == null) {
@@ -96,8 +96,7 @@ namespace lornevia.application.ui.colourbar
 			public override object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -156,7 +155,7 @@ namespace lornevia.application.ui.colourbar
 			/// Listeners are told on disconnect too, since getVisible then reports false.
 			/// </summary>
 			public virtual void disconnected(Pin pin) {
-				owner.model.setDataSet(((DataSet)(null)));
+				owner.model.setDataSet(null);
 				owner.raiseEvent(new ColourBarAppearanceChanged(owner));
 			}
 			
@@ -173,17 +172,13 @@ namespace lornevia.application.ui.colourbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy;
-				copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text;
-				text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -199,8 +194,7 @@ namespace lornevia.application.ui.colourbar
 			/// Every candidate data set is accepted.
 			/// </summary>
 			public virtual bool belongs(DataSet candidate, DataSet parent) {
-				bool value = true;
-				return value;
+				return true;
 			}
 			
 			public ModelQualifier(ColourBarCore outer)
@@ -216,17 +210,13 @@ namespace lornevia.application.ui.colourbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy;
-				copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text;
-				text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -267,17 +257,13 @@ namespace lornevia.application.ui.colourbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy;
-				copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text;
-				text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -297,8 +283,7 @@ namespace lornevia.application.ui.colourbar
 		}
 		
 		public virtual int getNumMaps() {
-			int value = colourMaps.size();
-			return value;
+			return colourMaps.size();
 		}
 		
 		[InnerAttribute]
@@ -348,8 +333,7 @@ namespace lornevia.application.ui.colourbar
 			}
 			
 			public virtual int index() {
-				int value = mapIndex;
-				return value;
+				return mapIndex;
 			}
 			
 		}
@@ -371,7 +355,6 @@ namespace lornevia.application.ui.colourbar
 		}
 		
 		public virtual void attached(Pin pin) {
-			ColourBarCore cbc = this;
 			Portal a = pin.port().actor;
 			if (a is Viewer) {
 				Viewer viewer = ((Viewer)(a));
@@ -384,9 +367,9 @@ namespace lornevia.application.ui.colourbar
 					// A fresh ColourMap copy is stored rather than the viewer's object, so later
 					// changes on the viewer do not alter the list until viewerColourMapChanged
 					// updates it.
-					colourMaps.add(new ColourMap(((ColourMap)(cm)).getColourMap()));
+					colourMaps.add(new ColourMap(cm.getColourMap()));
 					// The new entry is always appended, so its index is the list size minus one.
-					cbc.raiseEvent(new ColourBarCore.ColourBarColourMapAdded(this, colourMaps.size() - 1));
+					this.raiseEvent(new ColourBarCore.ColourBarColourMapAdded(this, colourMaps.size() - 1));
 				}
 				// The listener is attached even when no map was added, so every attached viewer
 				// reports later changes.
@@ -396,7 +379,6 @@ namespace lornevia.application.ui.colourbar
 		}
 		
 		public virtual void detached(Pin pin) {
-			ColourBarCore cbc = this;
 			Portal a = pin.port().actor;
 			if (a is Viewer) {
 				Viewer viewer = ((Viewer)(a));
@@ -410,7 +392,7 @@ namespace lornevia.application.ui.colourbar
 					// after it shift down by one.
 					int index = colourMaps.indexOf(cm);
 					colourMaps.remove(index);
-					cbc.raiseEvent(new ColourBarCore.ColourBarColourMapRemoved(this, index));
+					this.raiseEvent(new ColourBarCore.ColourBarColourMapRemoved(this, index));
 				}
 			}
 		}
@@ -418,8 +400,7 @@ namespace lornevia.application.ui.colourbar
 		public virtual DataSet getModel() {
 			Port modelPort = port("#ModelPort");
 			// Only the first pin of the model port is read; an empty port gives no model.
-			DataSet model = modelPort.count() <= 0 ? null : ((DataSet)(modelPort.pin(0).wire()));
-			return model;
+			return modelPort.count() <= 0 ? null : ((DataSet)(modelPort.pin(0).wire()));
 		}
 		
 		/// <summary>
@@ -444,7 +425,6 @@ namespace lornevia.application.ui.colourbar
 		/// already switched to newMap.
 		/// </summary>
 		private void viewerColourMapChanged(ColourMap oldMap, ColourMap newMap) {
-			ColourBarCore cbc = this;
 			// No viewer still shows the old map, so its entry is either rewritten in place or
 			// dropped if newMap is already listed.
 			if (!viewerColourMaps.containsValue(oldMap)) {
@@ -454,17 +434,17 @@ namespace lornevia.application.ui.colourbar
 					// The stored copy is updated in place so the index stays stable and listeners
 					// get a changed event instead of a remove and add.
 					cm.setColourMap(newMap.getColourMap());
-					cbc.raiseEvent(new ColourBarCore.ColourBarColourMapChanged(this, index));
+					this.raiseEvent(new ColourBarCore.ColourBarColourMapChanged(this, index));
 				}
 				else {
 					int index = colourMaps.indexOf(oldMap);
 					colourMaps.remove(index);
-					cbc.raiseEvent(new ColourBarCore.ColourBarColourMapRemoved(this, index));
+					this.raiseEvent(new ColourBarCore.ColourBarColourMapRemoved(this, index));
 				}
 			}
 			else if (!colourMaps.contains(newMap)) {
 				colourMaps.add(new ColourMap(newMap.getColourMap()));
-				cbc.raiseEvent(new ColourBarCore.ColourBarColourMapAdded(this, colourMaps.size() - 1));
+				this.raiseEvent(new ColourBarCore.ColourBarColourMapAdded(this, colourMaps.size() - 1));
 			}
 		}
 
@@ -493,17 +473,13 @@ namespace lornevia.application.ui.colourbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object copy;
-				copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text;
-				text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 

@@ -37,8 +37,7 @@ namespace lornevia.application.ui.dicomcontrols
 		private lornevia.toolkit.database.DatabaseConnection connection;
 		public virtual System.String getStatusText()
 		{
-			System.String tempStr = statusText;
-			return tempStr;
+			return statusText;
 		}
 		
 		
@@ -109,8 +108,7 @@ namespace lornevia.application.ui.dicomcontrols
 		{
 			loadNativeLibrary();
 			int type = lornevia.util.cdr.CDBurnerProxy.getDriveType(rootPath);
-			lornevia.util.cdr.Win32DriveType ret = lornevia.util.cdr.Win32DriveType.fromInt(type);
-			return ret;
+			return lornevia.util.cdr.Win32DriveType.fromInt(type);
 		}
 		
 		public virtual void  setMediaLabel(System.String medialabel)
@@ -137,14 +135,11 @@ namespace lornevia.application.ui.dicomcontrols
 		
 		private static lornevia.util.LocaleResourceManager getLrmInstance()
 		{
-			System.Object tempObject;
-			
 			// Double-checked lazy lookup of the locale resource manager. The array object itself
 			// is the lock, so it has to be created before the first string resource is requested.
 			if (lrm[0] == null)
 			{
-				tempObject = lrm;
-				System.Threading.Monitor.Enter(tempObject);
+				System.Threading.Monitor.Enter(lrm);
 				try
 				{
 					if (lrm[0] == null)
@@ -154,20 +149,18 @@ namespace lornevia.application.ui.dicomcontrols
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(tempObject);
+					System.Threading.Monitor.Exit(lrm);
 				}
 			}
 			
-			lornevia.util.LocaleResourceManager tempStr = lrm[0];
-			return tempStr;
+			return lrm[0];
 		}
 		
 		//------------------------------------------------------------------------
 		
 		private static System.String getStringResource(System.String key)
 		{
-			System.String rc = getLrmInstance().getStringResource(klass, fileBase, key);
-			return rc;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		
 		/// <summary> Create a DBS P10 Exporter, it can be shared by serveral applications.</summary>
@@ -235,16 +228,14 @@ namespace lornevia.application.ui.dicomcontrols
 			// The flag is set before the queue is cleared, so a running export that polls
 			// isAborted() stops, and no queued job starts afterwards.
 			abortExport = true;
-			System.Object tempObject;
-			tempObject = exportQueue;
-			System.Threading.Monitor.Enter(tempObject);
+			System.Threading.Monitor.Enter(exportQueue);
 			try
 			{
 				exportQueue.clear();
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(tempObject);
+				System.Threading.Monitor.Exit(exportQueue);
 			}
 			
 			if (burner != null)
@@ -269,16 +260,14 @@ namespace lornevia.application.ui.dicomcontrols
 		
 		public virtual int getNumQueueItems()
 		{
-			System.Object tempObject;
-			tempObject = exportQueue;
-			System.Threading.Monitor.Enter(tempObject);
+			System.Threading.Monitor.Enter(exportQueue);
 			try
 			{
 				return exportQueue.size();
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(tempObject);
+				System.Threading.Monitor.Exit(exportQueue);
 			}
 		}
 		
@@ -448,16 +437,14 @@ namespace lornevia.application.ui.dicomcontrols
 			}
 			
 			master.start();
-			System.Object tempObject;
-			tempObject = exportQueue;
-			System.Threading.Monitor.Enter(tempObject);
+			System.Threading.Monitor.Enter(exportQueue);
 			try
 			{
 				exportQueue.add(job);
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(tempObject);
+				System.Threading.Monitor.Exit(exportQueue);
 			}
 			
 			// One runnable is queued for each job added, and the jobs themselves are taken from
@@ -468,8 +455,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
 		}
 		
 		public override System.String ToString()
@@ -486,7 +472,7 @@ namespace lornevia.application.ui.dicomcontrols
 			
 		public virtual void  close()
 		{
-			((lornevia.data.dicom.DcmDirReader) dir).close();
+                dir.close();
 		}
 
         public ExportHandler(DbsP10exporter enclosingInstance, System.String path)
@@ -525,7 +511,7 @@ namespace lornevia.application.ui.dicomcontrols
 				baseNumber = 0; //SOP index is 0, new series
 			}
 			//building filename based on series modality
-			System.String prefix = ((lornevia.data.model.DataSet) node.getParent()).getStringAt(0x00080060, 0, "OT"); //modality
+			System.String prefix = node.getParent().getStringAt(0x00080060, 0, "OT"); //modality
 			//require min 8 chars in a filename
 			System.String filename = prefix + "00000000".Substring(prefix.Length);
 			java.io.File new_file;
@@ -540,7 +526,7 @@ namespace lornevia.application.ui.dicomcontrols
 			{
 				// The instance number tag is read, with sopNumber + 1 used when the tag is
 				// missing, so numbering starts at 1. The running baseNumber offset is then added.
-				number = ((lornevia.data.model.DataSet) node).getIntAt(0x00200013, 0, sopNumber + 1) + baseNumber;
+				number = node.getIntAt(0x00200013, 0, sopNumber + 1) + baseNumber;
 				file_number = System.Convert.ToString(number);
 
                 // Keeps only the last six digits, so a number always leaves room for at least two
@@ -587,8 +573,7 @@ namespace lornevia.application.ui.dicomcontrols
 		public new virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object newObj = base.MemberwiseClone();
-			return newObj;
+			return base.MemberwiseClone();
 		}
 		
 		public override System.String ToString()
@@ -613,9 +598,9 @@ namespace lornevia.application.ui.dicomcontrols
             logger.info("CD Burner info:" + logStr);
             // Only the first line of a multi-line progress message is shown as status. A message
             // that begins with a newline is kept whole.
-            int ln = logStr.IndexOf((System.Char) '\n');
+            int ln = logStr.IndexOf('\n');
             if (ln > 0)
-                logStr = logStr.Substring(0, (System.Int32) ln);
+                logStr = logStr.Substring(0, ln);
             enclosingInstance.statusText = logStr;
         }
 
@@ -628,8 +613,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
         }
 
         public override System.String ToString()
@@ -658,8 +642,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
         }
     }
 
@@ -696,8 +679,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
         }
 
         public override System.String ToString()
@@ -721,8 +703,7 @@ namespace lornevia.application.ui.dicomcontrols
         public virtual System.Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            System.Object newObj = base.MemberwiseClone();
-            return newObj;
+            return base.MemberwiseClone();
         }
 
         public override System.String ToString()

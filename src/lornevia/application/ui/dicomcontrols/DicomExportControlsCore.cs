@@ -181,8 +181,7 @@ namespace lornevia.application.ui.dicomcontrols
 
 		public virtual String getStatusText()
 		{
-			String statusText = dbsExporter.getStatusText();
-			return statusText;
+			return dbsExporter.getStatusText();
 		}
 
 		/*
@@ -237,7 +236,7 @@ namespace lornevia.application.ui.dicomcontrols
 			int returnValue = -1;
 
 			// create a seriesUID attribute to query with
-			StringAttribute seriesUidAttr = new StringAttribute(ContextBroker.infospace().getAttributeDefinition(2097166));
+			StringAttribute seriesUidAttr = new StringAttribute(ContextBroker.infospace().getAttributeDefinition(Dicom.seriesInstanceUid));
 			seriesUidAttr.set(0, seriesUid);
 
 			// perform a blocking call to determine the numbers of images in this SeriesUID
@@ -266,9 +265,7 @@ namespace lornevia.application.ui.dicomcontrols
 		 */
 		public virtual bool eraseCD()
 		{
-			bool returnValue = dbsExporter.eraseCD();
-
-			return returnValue;
+			return dbsExporter.eraseCD();
 		}
 
 		// Retrieves the LRM instance.
@@ -294,8 +291,7 @@ namespace lornevia.application.ui.dicomcontrols
 
 		private static String getStringResource(String key)
 		{
-			String ret = getLrmInstance().getStringResource(klass, fileBase, key);
-			return ret;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		/// <summary> Reset internal Controls State
@@ -409,8 +405,7 @@ namespace lornevia.application.ui.dicomcontrols
 
 		public virtual bool isOpticalDrive(String path)
 		{
-			bool returnValue = DbsP10exporter.getDriveType(path) == Win32DriveType.DRIVE_CDROM;
-			return returnValue;
+			return DbsP10exporter.getDriveType(path) == Win32DriveType.DRIVE_CDROM;
 		}
 
 		/**
@@ -509,13 +504,12 @@ namespace lornevia.application.ui.dicomcontrols
 			}
 			public virtual void run()
 			{
-				DbSizeCalculator parentThis = this;
 				System.Threading.Interlocked.Increment(ref calcRunning);
 				// Each calculator bumps the shared static counter and waits in 100 ms steps while
 				// another calculation is still running, so only one sizing query runs at a time.
 				// An aborted waiter skips the query and never completes its result. The counter is
 				// updated atomically, but returning on interrupt skips the decrement at the end.
-				while (calcRunning > 1 && !parentThis.isAborted())
+				while (calcRunning > 1 && !this.isAborted())
 				{ 
 					try
 					{ 
@@ -528,12 +522,12 @@ namespace lornevia.application.ui.dicomcontrols
 					}
 				}
 
-				if (!parentThis.isAborted())
+				if (!this.isAborted())
 				{ 
-					long totalSize = parentThis.calcDataSize(studyInfolist);
+					long totalSize = this.calcDataSize(studyInfolist);
 					// An abort that arrives during the query leaves the result uncompleted, so
 					// callers waiting on an aborted calculation get no size.
-					if (!parentThis.isAborted())
+					if (!this.isAborted())
 					{ 
 						result.setCompleted(totalSize);
 					}
@@ -557,20 +551,18 @@ namespace lornevia.application.ui.dicomcontrols
 
 			private long calcDataSize(Collection studyInfolist)
 			{
-				DbSizeCalculator parentThis = this;
 				long nbytes = 0;
-				for (Iterator it = studyInfolist.iterator(); it.hasNext() && !parentThis.isAborted(); )
+				for (Iterator it = studyInfolist.iterator(); it.hasNext() && !this.isAborted(); )
 				{ 
 					ExportStudyInfo info = (ExportStudyInfo) it.next();
-					for (Iterator idit = info.seriesList.iterator(); idit.hasNext() && !parentThis.isAborted(); )
+					for (Iterator idit = info.seriesList.iterator(); idit.hasNext() && !this.isAborted(); )
 					{ 
-						nbytes += parentThis.calcSeriesSize(((Object) idit.next()).ToString());
+						nbytes += this.calcSeriesSize(idit.next().ToString());
 					}
 				}
 				 
 				// An aborted walk reports 0 rather than a partial byte count.
-				long returnValue = parentThis.isAborted() ? 0 : nbytes;
-				return returnValue;
+				return this.isAborted() ? 0 : nbytes;
 			}
 
 			private const int FILE_ID_TAG = 6624064;
@@ -669,15 +661,11 @@ namespace lornevia.application.ui.dicomcontrols
 				}
 				public override object state()
 				{
-					Object returnValue = null;
-
-					return returnValue;
+					return null;
 				}
 				public override object identity()
 				{
-					Object returnValue = calc;
-
-                    return returnValue;
+					return calc;
 
 				}
 				public virtual void setCompleted(long size)
@@ -688,8 +676,7 @@ namespace lornevia.application.ui.dicomcontrols
 
 				public virtual long getSize()
 				{
-					long returnValue = size;
-                    return returnValue;
+					return size;
 
 				}
 
@@ -706,14 +693,12 @@ namespace lornevia.application.ui.dicomcontrols
 			}
 			public virtual bool validateOperation(AsyncResult res)
 			{
-				bool returnValue = outer.validateOperation(res);
-                return returnValue;
+				return outer.validateOperation(res);
 			}
             public virtual string getTransferError()
             {
 
-                string returnValue = outer.getTransferError();
-                return returnValue;
+                return outer.getTransferError();
 
             }
 			public AeExportHandler(DicomExportControlsCore enclosingInstance)
@@ -872,7 +857,7 @@ namespace lornevia.application.ui.dicomcontrols
 			public virtual void  disconnected(Pin pin)
 			{ 
 				logger.info("Model unset.");
-				outer.model.setDataSet((DataSet) null);
+				outer.model.setDataSet(null);
 				outer.reconfigure();
 			}
 			public ModelPortListener(DicomExportControlsCore enclosingInstance)
@@ -891,8 +876,7 @@ namespace lornevia.application.ui.dicomcontrols
 			/// </summary>
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool returnValue = true;
-                return returnValue;
+				return true;
 
 			}
 			public ModelQualifier(DicomExportControlsCore enclosingInstance)

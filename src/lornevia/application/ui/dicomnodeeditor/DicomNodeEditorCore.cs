@@ -153,7 +153,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			completedHandler = null;
 			logger = Log.getLogger(this);
 			
-			this.ui = (DicomNodeEditorUI) ui;
+			this.ui = ui;
 			// Archive starts as the empty string, not null.
 			archive = "";
 			// The blocker is built once here so that addShutdownBlocker and removeShutdownBlocker
@@ -191,8 +191,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 
 		private static System.String getStringResource(System.String key)
 			{
-			System.String result = getLrmInstance().getStringResource(klass, fileBase, key);
-			return result;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 			}
 		
 		/// <summary> Returns node titles found in the dicom.ini. </summary>
@@ -200,43 +199,37 @@ namespace lornevia.application.ui.dicomnodeeditor
 			{
 			// The live collection is returned, not a copy, so edits made by the caller change the
 			// in-memory node set directly.
-			java.util.List result = titles;
-			return result;
+			return titles;
 			}
 		
 		/// <summary> Returns node aliases found in the dicom.ini. </summary>
 		public virtual java.util.Map getAliases()
 			{
-			java.util.Map result = aliases;
-			return result;
+			return aliases;
 			}
 		
 		/// <summary> Returns node ports found in the dicom.ini. </summary>
 		public virtual java.util.Map getPorts()
 			{
-			java.util.Map result = ports;
-			return result;
+			return ports;
 			}
 		
 		/// <summary> Returns node hosts found in the dicom.ini. </summary>
 		public virtual java.util.Map getHosts()
 			{
-			java.util.Map result = hosts;
-			return result;
+			return hosts;
 			}
 		
 		/// <summary> Returns node levels found in the dicom.ini. </summary>
 		public virtual java.util.Map getLevels()
 			{
-			java.util.Map result = levels;
-			return result;
+			return levels;
 			}
 		
 		/// <summary> Returns node descriptions found in the dicom.ini. </summary>
 		public virtual java.util.Map getDescriptions()
 			{
-			java.util.Map result = descriptions;
-			return result;
+			return descriptions;
 			}
 		
 		/// <summary> Removes a node from memory next time the dicom.ini file is saved.  This
@@ -274,18 +267,16 @@ namespace lornevia.application.ui.dicomnodeeditor
 		
 		private void  addShutdownBlocker()
 			{
-			DicomNodeEditorCore cf = this;
 			// The shutdown manager may not be bound in every context; when it is missing, saving
 			// goes ahead without blocking shutdown.
-			if (cf.getShutdownManager() != null)
-				cf.getShutdownManager().addBlocker(shutdownBlocker);
+			if (this.getShutdownManager() != null)
+				this.getShutdownManager().addBlocker(shutdownBlocker);
 			}
 		
 		private void  removeShutdownBlocker()
 			{
-			DicomNodeEditorCore cf = this;
-			if (cf.getShutdownManager() != null)
-				cf.getShutdownManager().removeBlocker(shutdownBlocker);
+			if (this.getShutdownManager() != null)
+				this.getShutdownManager().removeBlocker(shutdownBlocker);
 			}
 		
 		/// <summary> Saves the node information in memory to the dicom.ini file as well as
@@ -294,26 +285,24 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// </summary>
 		public virtual void  saveNodes(System.String AETitle, System.Object completedHandler)
 			{
-			DicomNodeEditorCore cf = this;
 			// Shutdown is blocked before the server is stopped and stays blocked until dcStopped
 			// has rewritten the files, or until starting the stop script fails.
-			cf.addShutdownBlocker();
+			this.addShutdownBlocker();
 			
 			localAETitle = AETitle;
 			this.completedHandler = completedHandler;
 			
 			// The archive info is saved before the stop, while the handler and AE title just
 			// stored are already in place for the asynchronous completion.
-			cf.saveArchiveInfo();
+			this.saveArchiveInfo();
 			// This returns as soon as the stop script starts; the configuration files are written
 			// later in dcStopped, on the process Exited event.
-			cf.stopDcServer();
+			this.stopDcServer();
 			}
 		
 		/// <summary>Stop the dcserver </summary>
 		private void  stopDcServer()
 			{
-			DicomNodeEditorCore ha = this;
 			Process dcStopProcess = new Process();
 			
 			System.String toolkitPath = System.IO.Path.GetFullPath(Platform.getToolkitPath(Class.FromType(GetType())));
@@ -354,7 +343,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 				{
 				// If the stop script cannot start, dcStopped will never run, so the blocker is
 				// released here to keep shutdown from staying blocked.
-				ha.removeShutdownBlocker();
+				this.removeShutdownBlocker();
 				logger.error(e.Message);
 				}
 			}
@@ -362,7 +351,6 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// <summary>Called when the dcs process exits, saves file </summary>
 		private void  dcStopped(System.Object sender, System.EventArgs arg)
 			{
-			DicomNodeEditorCore ha = this;
 			Process dcStopProcess = (Process) sender;
 			// The Process object is released before the files are rewritten; only its exit
 			// mattered.
@@ -370,11 +358,11 @@ namespace lornevia.application.ui.dicomnodeeditor
 			
 			// The files are modified only after the server has exited, so that it does not hold or
 			// re-read them mid-write.
-			ha.modifyDcConfigBase();
-			ha.modifyDcConfig();
-			ha.modifySendAllScript();
-			ha.modifyDcmServices();
-			ha.modifyC4DicomOutModel();
+			this.modifyDcConfigBase();
+			this.modifyDcConfig();
+			this.modifySendAllScript();
+			this.modifyDcmServices();
+			this.modifyC4DicomOutModel();
 			
 			// An installed service is reconfigured through the setup batch, which receives the
 			// completion handler; otherwise the server is restarted directly, without that
@@ -386,7 +374,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			
 			// The blocker is released only after the restart has been requested, so shutdown
 			// cannot interrupt between the file writes and the restart.
-			ha.removeShutdownBlocker();
+			this.removeShutdownBlocker();
 			}
 		
 		private System.String combine(System.String[] tokens)
@@ -403,8 +391,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 				comb = comb + tokens[count];
 				}
 			
-			System.String result = comb;
-			return result;
+			return comb;
 			}
 		
 		/// <summary> Sets the title of the node to which the archive shall connect.  A null
@@ -421,8 +408,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// </summary>
 		public virtual System.String getArchive()
 			{
-			System.String result = archive;
-			return result;
+			return archive;
 			}
 		
 		/// <summary> Sets the title of the local AE title.</summary>
@@ -435,15 +421,13 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// <summary> Gets the title of local AE title.</summary>
 		public virtual System.String getLocalAETitle()
 			{
-			System.String result = localAETitle;
-			return result;
+			return localAETitle;
 			}
 		
 		/// <summary> Has the node setup been modified in anyway?</summary>
 		public virtual bool get_Modified()
 			{
-			bool result = modified;
-			return result;
+			return modified;
 			}
 		
 		/// <summary> Set the modified flag.</summary>
@@ -540,8 +524,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			{
 			Port modelPort = port(MODEL);
 			// Only the first pin is read; with no connection the model is null.
-			DataSet result = (modelPort.count() <= 0)?null:(DataSet) modelPort.pin(0).wire();
-			return result;
+			return (modelPort.count() <= 0)?null:(DataSet) modelPort.pin(0).wire();
 			}
 		
 		/// <summary> Sets the model <code>DataSet</code> on which this Actor operates.
@@ -581,14 +564,12 @@ namespace lornevia.application.ui.dicomnodeeditor
 			
 			public virtual System.String getName()
 				{
-				System.String result = "DicomNodeEditor";
-				return result;
+				return "DicomNodeEditor";
 				}
 			
 			public virtual System.String[] getReasons()
 				{
-				System.String[] result = reasons;
-				return result;
+				return reasons;
 				}
 			}
 		
@@ -628,8 +609,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 				{
 				// Every candidate belongs, whatever its parent.
-				bool result = true;
-				return result;
+				return true;
 				}
 			}
 		}

@@ -101,22 +101,19 @@ namespace lornevia.application.ui.dicomnodeeditor
 		/// </returns>
 		public static System.String getConfigFilePath()
 			{
-			System.String configPath = getConfigPath() + "/" + CONFIGFILE;
-			return configPath;
+			return getConfigPath() + "/" + CONFIGFILE;
 			}
 
 		/// <summary> Gets the local AE configuration</summary>
 		public static DicomNode getLocalAE()
 			{
-			DicomNode localNode = getDicomNode(getConfigFilePath(), getLocalAETitle());
-			return localNode;
+			return getDicomNode(getConfigFilePath(), getLocalAETitle());
 			}
 
 		private static System.String[] getMatchingLinesInFile(System.String filePath, LineChecker lineCheck)
 			{
 			// A limit of -1 is passed for the callers that want every matching line.
-			System.String[] result = getMatchingLinesInFile(filePath, lineCheck, - 1);
-			return result;
+			return getMatchingLinesInFile(filePath, lineCheck, - 1);
 			}
 
 		/// <summary>Return the local AE Title from the config files</summary>
@@ -137,7 +134,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 					return localAETitle;
 					}
 				// The text after the colon is trimmed, so "AETitle: LOCAL" gives "LOCAL".
-				localAETitle = ((System.String) tokens[1]).Trim();
+				localAETitle = tokens[1].Trim();
 				}
 			else
 				{
@@ -300,7 +297,7 @@ namespace lornevia.application.ui.dicomnodeeditor
 				bool result = false;
 				// The loop stops at the first matching prefix; with an empty prefix array no line
 				// matches.
-				for (int count = 0; (!result) && count < prefixes.Length; result = ((System.String) line).StartsWith(prefixes[count]), count++)
+				for (int count = 0; (!result) && count < prefixes.Length; result = line.StartsWith(prefixes[count]), count++)
 					;
 				return result;
 				}

@@ -16,16 +16,14 @@ namespace lornevia.application.ui.hotspot
         {
             // The J# clone check runs first so a type that does not allow cloning fails before any
             // shallow copy is made.
-            clone((object)this);
-            object newone = base.MemberwiseClone();
-            return (newone);
+            clone(this);
+            return base.MemberwiseClone();
         }
         public override string ToString()
         {
             // Uses the J# object string form, so the text follows the Java class-name and hash
             // style rather than the CLR type name.
-            string r = jloToString((object)this);
-            return (r);
+            return jloToString(this);
         } /*ToString*/
         /// <summary>
         /// Nested holder for attribute tags; the constants are integer tags, and their values must
@@ -66,14 +64,12 @@ namespace lornevia.application.ui.hotspot
             /// </summary>
             public new object MemberwiseClone()
             {
-                clone((object)this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                clone(this);
+                return base.MemberwiseClone();
             }
             public override string ToString()
             {
-                string r = jloToString((object)this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/
             /// <summary>
             /// Tags for hotspot-manager attributes; a changed value no longer matches data already
@@ -109,14 +105,12 @@ namespace lornevia.application.ui.hotspot
                 /// </summary>
                 public new object MemberwiseClone()
                 {
-                    clone((object)this);
-                    object newone = base.MemberwiseClone();
-                    return (newone);
+                    clone(this);
+                    return base.MemberwiseClone();
                 }
                 public override string ToString()
                 {
-                    string r = jloToString((object)this);
-                    return (r);
+                    return jloToString(this);
                 } /*ToString*/ 
                 /// <summary>
                 /// Tags for a single participant entry; name, pin and point sit in a run of
@@ -148,14 +142,12 @@ namespace lornevia.application.ui.hotspot
                     /// </summary>
                     public new object MemberwiseClone()
                     {
-                        clone((object)this);
-                        object newone = base.MemberwiseClone();
-                        return (newone);
+                        clone(this);
+                        return base.MemberwiseClone();
                     }
                     public override string ToString()
                     {
-                        string r = jloToString((object)this);
-                        return (r);
+                        return jloToString(this);
                     } /*ToString*/ 
                 }
             }
@@ -217,14 +209,12 @@ namespace lornevia.application.ui.hotspot
                 /// </summary>
                 public new object MemberwiseClone()
                 {
-                    clone((object)this);
-                    object newone = base.MemberwiseClone();
-                    return (newone);
+                    clone(this);
+                    return base.MemberwiseClone();
                 }
                 public override string ToString()
                 {
-                    string r = jloToString((object)this);
-                    return (r);
+                    return jloToString(this);
                 } /*ToString*/ 
             }
         }
@@ -253,14 +243,12 @@ namespace lornevia.application.ui.hotspot
             /// </summary>
             public new object MemberwiseClone()
             {
-                clone((object)this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                clone(this);
+                return base.MemberwiseClone();
             }
             public override string ToString()
             {
-                string r = jloToString((object)this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/
         }
     }

@@ -78,14 +78,12 @@ namespace lornevia.application.ui.login
 
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator it=portal.ports();
-			return(it);
+			return portal.ports();
 		} /*ports*/
 
 		public virtual lornevia.core.Port port(string name)
 		{
-			lornevia.core.Port result=portal.port(name);
-			return(result);
+			return portal.port(name);
 		} /*port*/
 
 		public virtual void addPort(lornevia.core.Port.Definition defn)
@@ -95,8 +93,7 @@ namespace lornevia.application.ui.login
 
 		public virtual bool containsPort(string role)
 		{
-			bool result=portal.containsPort(role);
-			return(result);
+			return portal.containsPort(role);
 		} /*containsPort*/
 
 		public virtual void clear()
@@ -118,8 +115,7 @@ namespace lornevia.application.ui.login
 		{
 			lornevia.core.Port port=this.port(Login.MODEL);
 			// The model is the wire of the first pin; returns null when nothing is connected.
-			lornevia.data.model.DataSet model=(port.count()>0 ? (lornevia.data.model.DataSet) port.pin(0).wire() : null);
-			return(model);
+			return (port.count()>0 ? (lornevia.data.model.DataSet) port.pin(0).wire() : null);
 		} /*getModel*/
 
 		/// <summary>
@@ -143,15 +139,13 @@ namespace lornevia.application.ui.login
         /// </summary>
         public virtual new object MemberwiseClone()
         {
-            clone((object)this);
-            object newone = base.MemberwiseClone();
-            return (newone);
+            clone(this);
+            return base.MemberwiseClone();
         } /*MemberwiseClone*/
 
         public override string ToString()
         {
-            string r = jloToString((object)this);
-            return (r);
+            return jloToString(this);
         } /*ToString*/ 
 
         [JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -194,15 +188,13 @@ namespace lornevia.application.ui.login
             /// </summary>
             public virtual new object MemberwiseClone()
             {
-                clone((object)this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                clone(this);
+                return base.MemberwiseClone();
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString((object)this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/ 
             /// <summary>
             /// The unadorned version of the owning scope instance reference.
@@ -226,7 +218,7 @@ namespace lornevia.application.ui.login
                     this.disconnected(null);
                     return;
                 }
-                lornevia.c4.Service s=(lornevia.c4.Service)lornevia.c4.utilities.Result.resolve(host.getService("AuthenticationService",(lornevia.c4.Context)null));
+                lornevia.c4.Service s=(lornevia.c4.Service)lornevia.c4.utilities.Result.resolve(host.getService("AuthenticationService", null));
                 // If the host has no such service, the earlier reference is kept.
                 if(s!=null)
                     this.outer.authenticationService=(lornevia.c4.services.AuthenticationService)s;
@@ -248,15 +240,13 @@ namespace lornevia.application.ui.login
             /// </summary>
             public virtual new object MemberwiseClone()
             {
-                clone((object)this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                clone(this);
+                return base.MemberwiseClone();
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString((object)this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/ 
             /// <summary>
             /// The unadorned version of the owning scope instance reference.
@@ -273,8 +263,7 @@ namespace lornevia.application.ui.login
         public class ModelQualifier : lornevia.data.model.DataDomainSentry.Qualifier {
             public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
             {
-                bool result=true;
-                return(result);
+                return true;
             } /*belongs*/
 
             public ModelQualifier(LoginCore outer) 
@@ -288,15 +277,13 @@ namespace lornevia.application.ui.login
             /// </summary>
             public virtual new object MemberwiseClone()
             {
-                clone((object)this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                clone(this);
+                return base.MemberwiseClone();
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString((object)this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/ 
             /// <summary>
             /// The unadorned version of the owning scope instance reference.
@@ -338,15 +325,13 @@ namespace lornevia.application.ui.login
             /// </summary>
             public virtual new object MemberwiseClone()
             {
-                clone((object)this);
-                object newone = base.MemberwiseClone();
-                return (newone);
+                clone(this);
+                return base.MemberwiseClone();
             } /*MemberwiseClone*/
 
             public override string ToString()
             {
-                string r = jloToString((object)this);
-                return (r);
+                return jloToString(this);
             } /*ToString*/ 
             /// <summary>
             /// The unadorned version of the owning scope instance reference.

@@ -20,8 +20,7 @@ namespace lornevia.application.ui.mainmenu
 		private static java.util.Comparator itemComparator = new ItemIndexComparator();
 		public static string getStringResource(string key)
 		{
-			string str = getLrmInstance().getStringResource(klass, fileBase, key);
-			return str;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		/// <summary>
 		/// Double-checked lock on the array; the second null test stops two threads from both
@@ -59,13 +58,11 @@ namespace lornevia.application.ui.mainmenu
 					}
 				}
 			}
-			lornevia.util.LocaleResourceManager manager = lrm[0];
-			return manager;
+			return lrm[0];
 		}
 		public virtual lornevia.data.model.DataSet getNormalizedModel()
 		{
-			lornevia.data.model.DataSet dataSet = normalizedModel;
-			return dataSet;
+			return normalizedModel;
 		}
 		/// <summary>
 		/// Check items flip between 0 and 1 and are copied to their configured items at once. Radio
@@ -74,7 +71,6 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		public virtual void itemSelected(lornevia.data.model.DataSet item)
 		{
-			MainMenuCore core = this;
 			if (item == null)
 			{
 				throw new lornevia.application.core.exceptions.AppIllegalArgumentException("itemSelected() called with null item.");
@@ -90,12 +86,12 @@ namespace lornevia.application.ui.mainmenu
 				{
 					item.setAt(MainMenu.Model.Item.@checked, 0, 0);
 				}
-				core.updateOriginal(item);
+				this.updateOriginal(item);
 			}
 			else if (str.Equals("radio"))
 			{
 				item.setAt(MainMenu.Model.Item.@checked, 0, 1);
-				core.updateOriginal(item);
+				this.updateOriginal(item);
 			}
 			string chosen = item.getStringAt(MainMenu.Model.Item.name, 0, "");
 			getModel().setAt(MainMenu.Model.chosen, 0, chosen);
@@ -109,7 +105,7 @@ namespace lornevia.application.ui.mainmenu
 		{
 			IList list = new ArrayList();
 			string itemName = item.getStringAt(MainMenu.Model.Item.name, 0, "");
-			lornevia.data.model.DataEntity[] results = ((lornevia.data.model.DataEntity)getModel()).select("//mainmenu:item[mainmenu:Item[config:name='" + itemName + "']]");
+			lornevia.data.model.DataEntity[] results = getModel().select("//mainmenu:item[mainmenu:Item[config:name='" + itemName + "']]");
 			if (results.Length != 1)
 			{
 				throw new lornevia.application.core.exceptions.AppIllegalStateException("Could not query for siblings of menu item " + itemName + ".");
@@ -121,7 +117,7 @@ namespace lornevia.application.ui.mainmenu
 			}
 			else
 			{
-				for (int i = 0; i < ((lornevia.data.model.DataAttribute)parentItems).size(); i++)
+				for (int i = 0; i < parentItems.size(); i++)
 				{
 					lornevia.data.model.DataSet child = parentItems.get(i);
 					if (child != item)
@@ -129,8 +125,7 @@ namespace lornevia.application.ui.mainmenu
 						list.Add(child);
 					}
 				}
-				IList list2 = list;
-				return list2;
+				return list;
 			}
 		}
 		/// <summary>
@@ -139,10 +134,9 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		private void normalize()
 		{
-			MainMenuCore core = this;
 			normalizedModel.clear();
-			core.traverse(getModel(), "");
-			core.updateIndices(normalizedModel);
+			this.traverse(getModel(), "");
+			this.updateIndices(normalizedModel);
 		}
 		/// <summary>
 		/// Renumbers each child list to 0..n-1 in the order of the indices it already has, bottom
@@ -151,18 +145,17 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		private void updateIndices(lornevia.data.model.DataSet item)
 		{
-			MainMenuCore core = this;
 			if (item.contains(MainMenu.Model.item))
 			{
 				lornevia.data.model.SequenceAttribute items = (lornevia.data.model.SequenceAttribute)item.get(MainMenu.Model.item);
 				java.util.ArrayList orderedItems = new java.util.ArrayList();
-				for (int i = 0; i < ((lornevia.data.model.DataAttribute)items).size(); i++)
+				for (int i = 0; i < items.size(); i++)
 				{
-					lornevia.data.model.DataSet child = (lornevia.data.model.DataSet)items.get(i);
-					core.updateIndices(child);
+					lornevia.data.model.DataSet child = items.get(i);
+					this.updateIndices(child);
 					orderedItems.add(child);
 				}
-				java.util.Collections.sort((java.util.List)orderedItems, itemComparator);
+				java.util.Collections.sort(orderedItems, itemComparator);
 				int newIndex = 0;
 				java.util.Iterator items_enum = orderedItems.iterator();
 				while (items_enum.hasNext())
@@ -180,20 +173,19 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		private void traverse(lornevia.data.model.DataSet item, string path)
 		{
-			MainMenuCore core = this;
 			if (item.contains(MainMenu.Model.item))
 			{
 				lornevia.data.model.SequenceAttribute children = (lornevia.data.model.SequenceAttribute)item.get(MainMenu.Model.item);
-				java.util.Iterator children_enum = ((lornevia.data.model.DataAttribute)children).iterator();
+				java.util.Iterator children_enum = children.iterator();
 				while (children_enum.hasNext())
 				{
 					lornevia.data.model.DataSet child = (lornevia.data.model.DataSet)children_enum.next();
 					string childPath = path + "\\" + child.getStringAt(MainMenu.Model.Item.name, 0, "");
 					if (!child.getStringAt(MainMenu.Model.Item.name, 0, "").Trim().Equals(""))
 					{
-						lornevia.data.model.DataSet normalItem = core.getOrCreateNormalItem(childPath, child);
+						lornevia.data.model.DataSet normalItem = this.getOrCreateNormalItem(childPath, child);
 						itemMap.put(child, normalItem);
-						core.traverse(child, childPath);
+						this.traverse(child, childPath);
 					}
 				}
 			}
@@ -221,7 +213,7 @@ namespace lornevia.application.ui.mainmenu
 				}
 				bool foundChild = false;
 				lornevia.data.model.SequenceAttribute children = (lornevia.data.model.SequenceAttribute)currentParent.get(MainMenu.Model.item);
-				java.util.Iterator children_enum = ((lornevia.data.model.DataAttribute)children).iterator();
+				java.util.Iterator children_enum = children.iterator();
 				while (children_enum.hasNext() && !foundChild)
 				{
 					lornevia.data.model.DataSet child = (lornevia.data.model.DataSet)children_enum.next();
@@ -248,8 +240,7 @@ namespace lornevia.application.ui.mainmenu
 				normalItem = (lornevia.data.model.DataSet)template.copy();
 				currentParent.add(MainMenu.Model.item, normalItem);
 			}
-			lornevia.data.model.DataSet item2 = normalItem;
-			return item2;
+			return normalItem;
 		}
 		/// <summary>
 		/// Pushes a configured item's visible, disabled, checked and text onto its merged item,
@@ -258,7 +249,6 @@ namespace lornevia.application.ui.mainmenu
 		/// </summary>
 		private void updateNormal(lornevia.data.model.DataSet item)
 		{
-			MainMenuCore core = this;
 			if (itemMap.containsKey(item))
 			{
 				lornevia.data.model.DataSet normalItem = (lornevia.data.model.DataSet)itemMap.get(item);
@@ -282,7 +272,7 @@ namespace lornevia.application.ui.mainmenu
 				{
 					normalItem.setAt(MainMenu.Model.Item.text, 0, text);
 				}
-				core.updateOriginal(normalItem);
+				this.updateOriginal(normalItem);
 			}
 		}
 		/// <summary>
@@ -343,7 +333,7 @@ namespace lornevia.application.ui.mainmenu
 				{
 					multicaster = new lornevia.util.EventMulticaster();
 				}
-				multicaster.add((java.util.EventListener)listener);
+				multicaster.add(listener);
 			}
 		}
 		/// <summary>
@@ -353,7 +343,7 @@ namespace lornevia.application.ui.mainmenu
 		{
 			if (listener != null && multicaster != null)
 			{
-				multicaster.remove((java.util.EventListener)listener);
+				multicaster.remove(listener);
 				if (multicaster.isEmpty())
 				{
 					multicaster = null;
@@ -363,8 +353,7 @@ namespace lornevia.application.ui.mainmenu
 		public virtual lornevia.data.model.DataSet getModel()
 		{
 			lornevia.core.Port modelPort = port("#ModelPort");
-			lornevia.data.model.DataSet model = modelPort.count() <= 0 ? null : (lornevia.data.model.DataSet)modelPort.pin(0).wire();
-			return model;
+			return modelPort.count() <= 0 ? null : (lornevia.data.model.DataSet)modelPort.pin(0).wire();
 		}
 		/// <summary>
 		/// Setting the model that is already connected does nothing. The old model is disconnected
@@ -392,8 +381,7 @@ namespace lornevia.application.ui.mainmenu
 		public override object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object obj = base.MemberwiseClone();
-			return obj;
+			return base.MemberwiseClone();
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;java/util/Comparator;")]
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -407,31 +395,28 @@ namespace lornevia.application.ui.mainmenu
 			{
 				int index1 = ((lornevia.data.model.DataSet)o1).getIntAt(MainMenu.Model.Item.index, 0, 0);
 				int index2 = ((lornevia.data.model.DataSet)o2).getIntAt(MainMenu.Model.Item.index, 0, 0);
-				sbyte num;
+				sbyte order;
 				if (index1 < index2)
 				{
-					num = -1;
+					order = -1;
 				}
 				else
 				{
-					num = (sbyte)(index1 <= index2 ? 0 : 1);
+					order = (sbyte)(index1 <= index2 ? 0 : 1);
 				}
-				int result = num;
-				return result;
+				return order;
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -462,7 +447,7 @@ namespace lornevia.application.ui.mainmenu
 			/// </summary>
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{
-				outer.model.setDataSet((lornevia.data.model.DataSet)null);
+				outer.model.setDataSet(null);
 				outer.raiseEvent(new lornevia.application.ui.mainmenu.events.MainMenuReconfigureEvent(outer));
 			}
 			public ModelPortListener(MainMenuCore core)
@@ -478,14 +463,12 @@ namespace lornevia.application.ui.mainmenu
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -501,8 +484,7 @@ namespace lornevia.application.ui.mainmenu
 			/// </summary>
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
-				bool result = "mainmenu:Item".Equals(((lornevia.data.model.DataEntity)candidate).name());
-				return result;
+				return "mainmenu:Item".Equals(candidate.name());
 			}
 			public ItemQualifier(MainMenuCore core)
 			{
@@ -517,14 +499,12 @@ namespace lornevia.application.ui.mainmenu
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(32)]
@@ -555,7 +535,7 @@ namespace lornevia.application.ui.mainmenu
 						{
 							continue;
 						}
-						else if (change.tag() == MainMenu.Model.visible && ((java.util.EventObject)e).getSource() == outer.getModel())
+						else if (change.tag() == MainMenu.Model.visible && e.getSource() == outer.getModel())
 						{
 							visibilityChanged = true;
 						}
@@ -570,7 +550,7 @@ namespace lornevia.application.ui.mainmenu
 						}
 						else
 						{
-							lornevia.data.model.DataSet item = (lornevia.data.model.DataSet)((java.util.EventObject)e).getSource();
+							lornevia.data.model.DataSet item = (lornevia.data.model.DataSet)e.getSource();
 							string style = item.getStringAt(MainMenu.Model.Item.style, 0, "");
 							int @checked = item.getIntAt(MainMenu.Model.Item.@checked, 0, 0);
 							// Checking a radio item clears every sibling under the same parent.
@@ -629,14 +609,12 @@ namespace lornevia.application.ui.mainmenu
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -44,22 +44,22 @@ namespace lornevia.application.ui.mainmenu
                 // Both entries are read with the same attribute tag that modifyMenuItem copies
                 // into MergeIndex. A missing value reads as 0, so entries without it sort together
                 // with entries whose value is 0.
-                int num1 = ((DataSet) o1).getIntAt(1074221057, 0, 0);
-                int num2 = ((DataSet) o2).getIntAt(1074221057, 0, 0);
-                int num3;
+                int index1 = ((DataSet) o1).getIntAt(MainMenu.Model.Item.index, 0, 0);
+                int index2 = ((DataSet) o2).getIntAt(MainMenu.Model.Item.index, 0, 0);
+                int order;
 
-                if (num1 < num2)
-                    num3 = -1;
+                if (index1 < index2)
+                    order = -1;
                 else
                 {
                     // Gives -1, 0 or 1 from a comparison and never subtracts the two values, so
                     // large or opposite-signed keys cannot overflow.
                     checked
                     {
-                        num3 = (sbyte) (num1 <= num2 ? 0 : 1);
+                        order = (sbyte) (index1 <= index2 ? 0 : 1);
                     }
                 }
-                return num3;
+                return order;
             }
 
             [JavaFlags(2)]
@@ -67,24 +67,20 @@ namespace lornevia.application.ui.mainmenu
             {
                 this.owner = a;
                 if (a == null)
-                    com.ms.vjsharp.lang.ObjectImpl.getClass((object) a);
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(a);
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object obj;
-                obj = base.MemberwiseClone();
-                return obj;
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
+                return base.MemberwiseClone();
             }
         }
 
@@ -103,24 +99,20 @@ namespace lornevia.application.ui.mainmenu
             {
                 this.owner = a;
                 if (a == null)
-                    com.ms.vjsharp.lang.ObjectImpl.getClass((object) a);
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(a);
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object obj;
-                obj = base.MemberwiseClone();
-                return obj;
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
+                return base.MemberwiseClone();
             }
         }
 
@@ -145,24 +137,20 @@ namespace lornevia.application.ui.mainmenu
             {
                 this.owner = a;
                 if (a == null)
-                    com.ms.vjsharp.lang.ObjectImpl.getClass((object) a);
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(a);
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object obj;
-                obj = base.MemberwiseClone();
-                return obj;
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
+                return base.MemberwiseClone();
             }
         }
 
@@ -186,24 +174,20 @@ namespace lornevia.application.ui.mainmenu
             {
                 this.owner = a;
                 if (a == null)
-                    com.ms.vjsharp.lang.ObjectImpl.getClass((object) a);
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(a);
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual Object MemberwiseClone()
             {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object obj;
-                obj = base.MemberwiseClone();
-                return obj;
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
+                return base.MemberwiseClone();
             }
         }
 
@@ -335,9 +319,7 @@ namespace lornevia.application.ui.mainmenu
 
         public virtual java.util.Iterator ports()
         {
-            java.util.Iterator iterator;
-            iterator = this.core.ports();
-            return iterator;
+            return this.core.ports();
         }
 
         public virtual Port port(string name)
@@ -354,9 +336,7 @@ namespace lornevia.application.ui.mainmenu
 
         public virtual bool containsPort(string role)
         {
-            bool flag;
-            flag = this.core.containsPort(role);
-            return flag;
+            return this.core.containsPort(role);
         }
 
         public virtual void clear()
@@ -369,19 +349,17 @@ namespace lornevia.application.ui.mainmenu
         /// </summary>
         public virtual void addListener(Portal.Listener listener)
         {
-            ((PortalImpl) this.core).addListener(listener);
+            core.addListener(listener);
         }
 
         public virtual void removeListener(Portal.Listener listener)
         {
-            ((PortalImpl) this.core).removeListener(listener);
+            core.removeListener(listener);
         }
 
         public virtual lornevia.data.model.DataSet getModel()
         {
-            lornevia.data.model.DataSet dataSet;
-            dataSet = this.core.getModel();
-            return dataSet;
+            return this.core.getModel();
         }
 
         public virtual void setModel(lornevia.data.model.DataSet model)
@@ -501,7 +479,7 @@ namespace lornevia.application.ui.mainmenu
 							toolStripMenuItem.MouseLeave -= menuItemMouseLeaveHandler;
 							toolStripMenuItem.DropDownOpened -= menuItemDropDownOpenedHandler;
 							toolStripMenuItem.DropDownClosed -= menuItemDropDownClosedHandler;
-							clearMenu(((ToolStripMenuItem) toolStripMenuItem));
+							clearMenu(toolStripMenuItem);
 							toolStripMenuItem.Dispose();
 						}
 					}
@@ -680,7 +658,7 @@ namespace lornevia.application.ui.mainmenu
 				setImage(menuItem, image);
 			}
 
-			menuItem.MergeIndex = item.getIntAt(1074221057, 0, 0);
+			menuItem.MergeIndex = item.getIntAt(MainMenu.Model.Item.index, 0, 0);
 
 			// The Tag holds the model DataSet. menuItem_Click reads it back, and getMenuItemByTag
 			// matches it by reference.

@@ -28,13 +28,13 @@ namespace lornevia.application.ui.parametercontrols
 					{
 						lornevia.data.model.AttributeStateChange attributeChange = (lornevia.data.model.AttributeStateChange) event_Renamed.get(i);
 						{
-							if (((lornevia.data.model.ContentStateChange) attributeChange).tag() == ParameterControl.NameTag)
+							if (attributeChange.tag() == ParameterControl.NameTag)
 							{
 								owner.Name = model.getStringAt(ParameterControl.NameTag, 0, "");
 							}
 							else
 							{
-								owner.updateTag(model, ((lornevia.data.model.ContentStateChange) attributeChange).tag());
+								owner.updateTag(model, attributeChange.tag());
 							}
 						}
 					}
@@ -106,8 +106,7 @@ namespace lornevia.application.ui.parametercontrols
 
 		public virtual System.String getName()
 		{
-			System.String name = core().getName();
-			return name;
+			return core().getName();
 		}
 		
 		public virtual void  setModel(lornevia.data.model.DataSet model)
@@ -117,8 +116,7 @@ namespace lornevia.application.ui.parametercontrols
 		
 		public virtual lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet model = core().getModel();
-			return model;
+			return core().getModel();
 		}
 		
 		public virtual void  updateTag(lornevia.data.model.DataSet model, int tag)

@@ -27,7 +27,7 @@ namespace lornevia.application.ui.progressbar
             // The listeners are created before the port and model registrations below, because
             // those registrations hand them out straight away.
             this.modelPortSink = new ModelPortListener(this);
-            this.model = (DataSentry) new lornevia.data.model.DataDomainSentry(new DomainQualifier(this));
+            this.model = new lornevia.data.model.DataDomainSentry(new DomainQualifier(this));
             this.modelSink = new ModelStateListener(this);
             this.logger = lornevia.application.core.utilities.Log.getLogger(this);
             this.logger.info("ProgressBar instantiation started.");
@@ -49,10 +49,8 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         public virtual int getTotal()
         {
-            ProgressBar progressBar = this;
-            DataSet dataSet = progressBar.currentProgress();
-            int result = dataSet != null ? dataSet.getIntAt( ProgressBar.Model.Progress.total, 0, 0) : 0;
-            return result;
+            DataSet dataSet = this.currentProgress();
+            return dataSet != null ? dataSet.getIntAt( ProgressBar.Model.Progress.total, 0, 0) : 0;
         }
 
         /// <summary>
@@ -60,10 +58,8 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         public virtual int getCount()
         {
-            ProgressBar progressBar = this;
-            DataSet dataSet = progressBar.currentProgress();
-            int result = dataSet != null ? dataSet.getIntAt(ProgressBar.Model.Progress.count, 0, 0) : 0;
-            return result;
+            DataSet dataSet = this.currentProgress();
+            return dataSet != null ? dataSet.getIntAt(ProgressBar.Model.Progress.count, 0, 0) : 0;
         }
 
         /// <summary>
@@ -72,20 +68,18 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         public virtual String getMessage()
         {
-            ProgressBar progressBar = this;
             String text = "";
-            DataSet dataSet = progressBar.currentProgress();
-            if (dataSet != null && progressBar.getTotal() > 0)
+            DataSet dataSet = this.currentProgress();
+            if (dataSet != null && this.getTotal() > 0)
             {
                 text = dataSet.getStringAt( ProgressBar.Model.Progress.message, 0, "");
-                text = progressBar.replaceAll(text, "{c}", StringImpl.valueOf(progressBar.getCount()));
-                text = progressBar.replaceAll(text, "{t}", StringImpl.valueOf(progressBar.getTotal()));
+                text = this.replaceAll(text, "{c}", StringImpl.valueOf(this.getCount()));
+                text = this.replaceAll(text, "{t}", StringImpl.valueOf(this.getTotal()));
                 // Integer percentage that is truncated and not clamped. Example: count 7 of total
                 // 3 gives 233, and count 1 of total 3 gives 33.
-                text = progressBar.replaceAll(text, "{p}", StringImpl.valueOf(progressBar.getCount() * 100 / progressBar.getTotal()));
+                text = this.replaceAll(text, "{p}", StringImpl.valueOf(this.getCount() * 100 / this.getTotal()));
             }
-            String result = text;
-            return result;
+            return text;
         }
 
         /// <summary>
@@ -95,37 +89,36 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         private void reset()
         {
-            ProgressBar progressBar = this;
-            bool flag = false;
-            if (progressBar.getModel() != null)
+            bool rotate = false;
+            if (this.getModel() != null)
             {
                 // The current entry is advanced before the active entries are counted, so every
                 // reset, including each timer tick, rotates the display.
-                progressBar.nextProgress();
-                if (progressBar.getModel().getIntAt(ProgressBar.Model.interval, 0, 0) > 0)
+                this.nextProgress();
+                if (this.getModel().getIntAt(ProgressBar.Model.interval, 0, 0) > 0)
                 {
-                    SequenceAttribute sequenceAttribute = (SequenceAttribute)progressBar.getModel().get(ProgressBar.Model.progress);
-                    int num = 0;
+                    SequenceAttribute sequenceAttribute = (SequenceAttribute)this.getModel().get(ProgressBar.Model.progress);
+                    int activeCount = 0;
                     if (sequenceAttribute != null)
                     {
                         for (int i = 0; i < sequenceAttribute.size(); i++)
                         {
-                            if (progressBar.progressActive(sequenceAttribute.get(i)))
+                            if (this.progressActive(sequenceAttribute.get(i)))
                             {
-                                num++;
+                                activeCount++;
                             }
                         }
-                        flag = (num > 1);
+                        rotate = (activeCount > 1);
                     }
                 }
             }
-            if (flag)
+            if (rotate)
             {
-                progressBar.startTimer();
+                this.startTimer();
             }
             else
             {
-                progressBar.stopTimer();
+                this.stopTimer();
             }
             // Repaints even when the timer state is unchanged, because the current entry may have
             // changed.
@@ -162,13 +155,12 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         private void nextProgress()
         {
-            ProgressBar progressBar = this;
-            if (progressBar.getModel() != null)
+            if (this.getModel() != null)
             {
-                DataSet dataSet = progressBar.currentProgress();
-                SequenceAttribute sequenceAttribute = (SequenceAttribute)progressBar.getModel().get(ProgressBar.Model.progress);
+                DataSet dataSet = this.currentProgress();
+                SequenceAttribute sequenceAttribute = (SequenceAttribute)this.getModel().get(ProgressBar.Model.progress);
 				// -1 makes the search start at index 0 when there is no current entry.
-				int num = -1;
+				int currentIndex = -1;
                 if (dataSet != null)
                 {
                     // This runs before the null check on the sequence at the next branch, so a
@@ -177,7 +169,7 @@ namespace lornevia.application.ui.progressbar
                     {
                         if (dataSet == sequenceAttribute.get(i))
                         {
-                            num = i;
+                            currentIndex = i;
                             break;
                         }
                     }
@@ -186,27 +178,27 @@ namespace lornevia.application.ui.progressbar
                 {
                     // Limits the search to one full lap. Example: size 3 and current index 1
                     // checks indices 2, 0 and 1, then stops.
-                    int num2 = sequenceAttribute.size();
-                    int num3 = (num + 1) % sequenceAttribute.size();
+                    int remaining = sequenceAttribute.size();
+                    int next = (currentIndex + 1) % sequenceAttribute.size();
                     while (true)
                     {
-                        DataSet dataSet2 = sequenceAttribute.get(num3);
-                        if (progressBar.progressActive(dataSet2))
+                        DataSet dataSet2 = sequenceAttribute.get(next);
+                        if (this.progressActive(dataSet2))
                         {
-                            progressBar.getModel().setAt( ProgressBar.Model.current, 0, dataSet2.getStringAt(ProgressBar.Model.Progress.name, 0, ""));
+                            this.getModel().setAt( ProgressBar.Model.current, 0, dataSet2.getStringAt(ProgressBar.Model.Progress.name, 0, ""));
                             break;
                         }
-                        num2--;
-                        if (num2 == 0)
+                        remaining--;
+                        if (remaining == 0)
                         {
                             break;
                         }
-                        num3 = (num3 + 1) % sequenceAttribute.size();
+                        next = (next + 1) % sequenceAttribute.size();
                     }
                 }
                 else
                 {
-                    progressBar.getModel().setAt( ProgressBar.Model.current, 0, "");
+                    this.getModel().setAt( ProgressBar.Model.current, 0, "");
                 }
             }
         }
@@ -217,27 +209,24 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         private DataSet currentProgress()
         {
-            ProgressBar progressBar = this;
-            if (progressBar.getModel() != null)
+            if (this.getModel() != null)
             {
-                SequenceAttribute sequenceAttribute = (SequenceAttribute)progressBar.getModel().get(ProgressBar.Model.progress);
+                SequenceAttribute sequenceAttribute = (SequenceAttribute)this.getModel().get(ProgressBar.Model.progress);
                 if (sequenceAttribute != null && sequenceAttribute.size() > 0)
                 {
-                    String b = progressBar.getModel().getStringAt(ProgressBar.Model.current, 0, ".no current.");
+                    String b = this.getModel().getStringAt(ProgressBar.Model.current, 0, ".no current.");
                     for (int i = 0; i < sequenceAttribute.size(); i++)
                     {
                         DataSet dataSet = sequenceAttribute.get(i);
                         String b2 = dataSet.getStringAt(ProgressBar.Model.Progress.name, 0, "");
                         if (StringImpl.equals(b, b2))
                         {
-                            DataSet result = dataSet;
-                            return result;
+                            return dataSet;
                         }
                     }
                 }
             }
-            DataSet result2 = null;
-            return result2;
+            return null;
         }
 
         /// <summary>
@@ -246,8 +235,7 @@ namespace lornevia.application.ui.progressbar
         /// </summary>
         private bool progressActive(DataSet progress)
         {
-            bool result = progress.getIntAt(ProgressBar.Model.Progress.total, 0, 0) > 0;
-            return result;
+            return progress.getIntAt(ProgressBar.Model.Progress.total, 0, 0) > 0;
         }
 
         /// <summary>
@@ -263,8 +251,7 @@ namespace lornevia.application.ui.progressbar
                 text = new java.lang.StringBuffer().append(StringImpl.substring(text, 0, i)).append(r).append(StringImpl.substring(text, i + StringImpl.length(f), StringImpl.length(text))).ToString();
                 i = StringImpl.indexOf(text, f);
             }
-            String result = text;
-            return result;
+            return text;
         }
 
         /// <summary>
@@ -303,8 +290,7 @@ namespace lornevia.application.ui.progressbar
         public override Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            Object result = base.MemberwiseClone();
-            return result;
+            return base.MemberwiseClone();
         }
 
         public const String MODEL = "#ModelPort";
@@ -350,15 +336,13 @@ namespace lornevia.application.ui.progressbar
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object result= base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public sealed override String ToString()
 			{
-				String result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 			public static readonly int interval = Infoset.tag("interval");
@@ -380,15 +364,13 @@ namespace lornevia.application.ui.progressbar
 				public object MemberwiseClone()
 				{
 					ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 				[JavaFlags(4227073)]
 				public sealed override String ToString()
 				{
-					String result = ObjectImpl.jloToString(this);
-					return result;
+					return ObjectImpl.jloToString(this);
 				}
 
 				public const String Name = "progressbar:Progress";
@@ -452,15 +434,13 @@ namespace lornevia.application.ui.progressbar
             public virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -476,8 +456,7 @@ namespace lornevia.application.ui.progressbar
             /// </summary>
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool result = true;
-                return result;
+                return true;
             }
 
             public DomainQualifier(ProgressBar progressBar)
@@ -493,15 +472,13 @@ namespace lornevia.application.ui.progressbar
             public virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -523,16 +500,16 @@ namespace lornevia.application.ui.progressbar
                     if (e.get(i) is AttributeStateChange)
                     {
                         AttributeStateChange attributeStateChange = (AttributeStateChange)e.get(i);
-                        int num = attributeStateChange.tag();
-                        if (num == ProgressBar.Model.interval || num == ProgressBar.Model.progress)
+                        int tag = attributeStateChange.tag();
+                        if (tag == ProgressBar.Model.interval || tag == ProgressBar.Model.progress)
                         {
                             this.progressBar.reset();
                         }
-                        else if (num == ProgressBar.Model.current || num == ProgressBar.Model.Progress.name)
+                        else if (tag == ProgressBar.Model.current || tag == ProgressBar.Model.Progress.name)
                         {
                             this.progressBar.refresh();
                         }
-                        else if (num == ProgressBar.Model.Progress.count || num == ProgressBar.Model.Progress.total || num == ProgressBar.Model.Progress.message)
+                        else if (tag == ProgressBar.Model.Progress.count || tag == ProgressBar.Model.Progress.total || tag == ProgressBar.Model.Progress.message)
                         {
                             // Casts the event source to an entry, because these tags belong only
                             // to progress entries.
@@ -566,15 +543,13 @@ namespace lornevia.application.ui.progressbar
             public virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -614,15 +589,13 @@ namespace lornevia.application.ui.progressbar
             public virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -632,15 +605,13 @@ namespace lornevia.application.ui.progressbar
             [JavaFlags(25)]
             public static String prefix()
             {
-                String result = "progressbar";
-                return result;
+                return "progressbar";
             }
 
             [JavaFlags(8)]
             public static java.lang.Class klass()
             {
-                java.lang.Class result = java.lang.Class.FromType(typeof(ProgressBar.Infoset));
-                return result;
+                return java.lang.Class.FromType(typeof(ProgressBar.Infoset));
             }
 
             [JavaFlags(8)]
@@ -650,23 +621,20 @@ namespace lornevia.application.ui.progressbar
 
             public static int tag(String name)
             {
-                int tag = ProgressBar.Infoset.instance.getAttributeDefinition(name).getTag();
-                return tag;
+                return ProgressBar.Infoset.instance.getAttributeDefinition(name).getTag();
             }
 
             [JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public sealed override String ToString()
             {
-                String result = ObjectImpl.jloToString(this);
-                return result;
+                return ObjectImpl.jloToString(this);
             }
 
             public static readonly lornevia.data.model.Infoset instance = lornevia.data.xml.XmlInfoset.load(klass(), prefix(), "ProgressBarInfoset.xml");
@@ -679,9 +647,8 @@ namespace lornevia.application.ui.progressbar
     {
         public ProgressBarCLR()
         {
-            ProgressBarCLR progressBarCLR = this;
             this.components = null;
-            progressBarCLR.InitializeComponent();
+            this.InitializeComponent();
             this.core = new ProgressBarCore(this, this);
             // A name of a known colour for the unfilled part. An empty value falls back to the
             // system control brush.
@@ -700,14 +667,12 @@ namespace lornevia.application.ui.progressbar
 
         public virtual java.util.Iterator ports()
         {
-            java.util.Iterator result = this.core.ports();
-            return result;
+            return this.core.ports();
         }
 
         public virtual Port port(String name)
         {
-            Port result = this.core.port(name);
-            return result;
+            return this.core.port(name);
         }
 
         public virtual void addPort(Port.Definition defn)
@@ -717,8 +682,7 @@ namespace lornevia.application.ui.progressbar
 
         public virtual bool containsPort(String role)
         {
-            bool result = this.core.containsPort(role);
-            return result;
+            return this.core.containsPort(role);
         }
 
         public virtual void clear()
@@ -738,8 +702,7 @@ namespace lornevia.application.ui.progressbar
 
         public virtual DataSet getModel()
         {
-            DataSet model = this.core.getModel();
-            return model;
+            return this.core.getModel();
         }
 
         public virtual void setModel(DataSet model)
@@ -750,8 +713,7 @@ namespace lornevia.application.ui.progressbar
         [JavaFlags(4)]
         public virtual void refresh()
         {
-            ProgressBarCLR progressBarCLR = this;
-            progressBarCLR.reconfigureProgressBar();
+            this.reconfigureProgressBar();
         }
 
         private void reconfigureProgressBar()
@@ -761,18 +723,17 @@ namespace lornevia.application.ui.progressbar
 
         private void InitializeComponent()
         {
-            ProgressBarCLR progressBarCLR = this;
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ProgressBarCLR));
             this.progressLabel = new System.Windows.Forms.Label();
-            progressBarCLR.SuspendLayout();
+            this.SuspendLayout();
             this.progressLabel.BackColor = System.Drawing.Color.Transparent;
             resources.ApplyResources(this.progressLabel, "progressLabel");
             this.progressLabel.Name = "progressLabel";
             this.progressLabel.Paint += new System.Windows.Forms.PaintEventHandler(this.progressLabel_Paint);
-            progressBarCLR.Controls.Add(this.progressLabel);
-            progressBarCLR.Name = "ProgressBarCLR";
+            this.Controls.Add(this.progressLabel);
+            this.Name = "ProgressBarCLR";
             resources.ApplyResources(this, "$this");
-            progressBarCLR.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         /// <summary>
@@ -787,30 +748,30 @@ namespace lornevia.application.ui.progressbar
             if (total > 0)
             {
                 // Percentage clamped to 0..100, so the bar never overflows the label.
-                int num = java.lang.Math.min(java.lang.Math.max(count * 100 / total, 0), 100);
+                int percent = java.lang.Math.min(java.lang.Math.max(count * 100 / total, 0), 100);
                 // Example: width 200 at 37% gives 74 filled pixels.
-                int num2 = com.ms.vjsharp.util.Utilities.doubleToInt(System.Math.Floor((double)(this.progressLabel.ClientRectangle.Width * num / 100)));
+                int filledWidth = com.ms.vjsharp.util.Utilities.doubleToInt(System.Math.Floor((double)(this.progressLabel.ClientRectangle.Width * percent / 100)));
                 int height = this.progressLabel.ClientRectangle.Height;
                 int x = this.progressLabel.ClientRectangle.X;
                 int y = this.progressLabel.ClientRectangle.Y;
-                if (num2 > 0 && height > 0)
+                if (filledWidth > 0 && height > 0)
                 {
-                    System.Drawing.Rectangle rect = new System.Drawing.Rectangle(x, y, num2, height);
+                    System.Drawing.Rectangle rect = new System.Drawing.Rectangle(x, y, filledWidth, height);
                     System.Drawing.Brush brush2 = new System.Drawing.Drawing2D.LinearGradientBrush( rect, System.Drawing.Color.FromArgb(58, 96, 151), System.Drawing.Color.FromArgb(181, 237, 254), System.Drawing.Drawing2D.LinearGradientMode.Horizontal);
                     // With a zero-width fill this branch is skipped and the background is not
                     // painted at all.
-                    e.Graphics.FillRectangle(brush, x + num2, y, this.progressLabel.ClientRectangle.Width - num2, height);
-                    e.Graphics.FillRectangle(brush2, x, y, num2, height);
+                    e.Graphics.FillRectangle(brush, x + filledWidth, y, this.progressLabel.ClientRectangle.Width - filledWidth, height);
+                    e.Graphics.FillRectangle(brush2, x, y, filledWidth, height);
                 }
                 // The message appears only once some progress exists, since a value of 0% leaves
                 // it hidden.
-                if (num > 0 && !StringImpl.equals(this.core.getMessage(), ""))
+                if (percent > 0 && !StringImpl.equals(this.core.getMessage(), ""))
                 {
                     System.Drawing.Brush brush3 = new System.Drawing.SolidBrush(this.progressLabel.ForeColor);
                     String message = this.core.getMessage();
                     System.Drawing.SizeF sizeF = e.Graphics.MeasureString(message, this.progressLabel.Font);
-                    float x2 = ((float)this.progressLabel.Width - sizeF.Width) / 2f;
-                    float y2 = ((float)this.progressLabel.Height - sizeF.Height) / 2f;
+                    float x2 = (progressLabel.Width - sizeF.Width) / 2f;
+                    float y2 = (progressLabel.Height - sizeF.Height) / 2f;
                     System.Drawing.RectangleF layoutRectangle = new System.Drawing.RectangleF( x2, y2, sizeF.Width, sizeF.Height);
                     e.Graphics.DrawString(message, this.progressLabel.Font, brush3, layoutRectangle);
                     return;
@@ -827,8 +788,7 @@ namespace lornevia.application.ui.progressbar
         public virtual Object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            Object result = base.MemberwiseClone();
-            return result;
+            return base.MemberwiseClone();
         }
 
 		[InnerAttribute(), JavaFlags(32)]

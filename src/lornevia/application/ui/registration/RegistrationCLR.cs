@@ -89,12 +89,12 @@ namespace lornevia.application.ui.registration{
 					}
 				}
 			}
-			return (lornevia.util.LocaleResourceManager)((lornevia.util.LocaleResourceManager)lrm[0]);
+			return lrm[0];
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public virtual string getStringResource(string key)
 		{
-			return (string)getLrmInstance().getStringResource((java.lang.Class)klass, (string)fileBase, (string)key);
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		protected override  void Dispose(bool disposing)
@@ -242,13 +242,11 @@ namespace lornevia.application.ui.registration{
 		}
 		//@ override
 		public virtual  java.util.Iterator ports(){
-			java.util.Iterator ret = this.core.ports();
-			return ret;
+			return this.core.ports();
 		}
 		//@ override
 		public virtual lornevia.core.Port port(string name){
-			lornevia.core.Port ret = this.core.port(name);
-			return ret;
+			return this.core.port(name);
 		}
 		//@ override
 		public virtual  void addPort(lornevia.core.Port.Definition defn){
@@ -256,8 +254,7 @@ namespace lornevia.application.ui.registration{
 		}
 		//@ override
 		public virtual  bool containsPort(string role){
-			bool ret = this.core.containsPort(role);
-			return ret;
+			return this.core.containsPort(role);
 		}
 		//@ override
 		public virtual  void clear(){
@@ -265,16 +262,15 @@ namespace lornevia.application.ui.registration{
 		}
 		//@ override
 		public virtual  void addListener(lornevia.core.Portal.Listener listener){
-			((lornevia.core.PortalImpl)this.core).addListener(listener);
+            core.addListener(listener);
 		}
 		//@ override
 		public virtual  void removeListener(lornevia.core.Portal.Listener listener){
-			((lornevia.core.PortalImpl)this.core).removeListener(listener);
+            core.removeListener(listener);
 		}
 		//@ override
 		public virtual lornevia.data.model.DataSet getModel(){
-			lornevia.data.model.DataSet ret = this.core.getModel();
-			return ret;
+			return this.core.getModel();
 		}
 		//@ override
 		public virtual  void setModel(lornevia.data.model.DataSet model){
@@ -293,13 +289,13 @@ namespace lornevia.application.ui.registration{
 		/// "point-to-point".
 		/// </summary>
 		private  void checkBoxManual_CheckedChanged(object sender, System.EventArgs e){
-			bool flag = ((System.Windows.Forms.CheckBox)sender).Checked;
-			core.setMode(flag ? "manual" : "point-to-point");
+			bool manual = ((System.Windows.Forms.CheckBox)sender).Checked;
+			core.setMode(manual ? "manual" : "point-to-point");
 		}
 
 		private  void toggleRegButton_Click(object sender, System.EventArgs e){
-			bool flag = !this.core.isActive();
-			this.core.setActive(flag);
+			bool active = !this.core.isActive();
+			this.core.setActive(active);
 		}
 
 		private  void resetButton_Click(object sender, System.EventArgs e){
@@ -386,8 +382,8 @@ namespace lornevia.application.ui.registration{
 		}
 
 		private  void updateRegistrationLabel(){
-			bool flag = this.core.isReady();
-			ppregLabel.Enabled = flag;
+			bool enabled = this.core.isReady();
+			ppregLabel.Enabled = enabled;
 		}
 
 		private  void updateManualCheckBox(){
@@ -405,35 +401,35 @@ namespace lornevia.application.ui.registration{
 
 		private  void updateRegistrationCombo(){
 			// Count <= 1 means the list holds only the NONE entry, so there is nothing to choose.
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.Count <= 1);
-			ppregCombo.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.Count <= 1);
+			ppregCombo.Enabled = enabled;
 		}
 
 		private  void updatePreviousButton(){
 			// Index 1 is the first pair and nothing real lies before it. An unmatched text gives
 			// -1, which also disables the button.
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.IndexOf(ppregCombo.Text) <= 1);
-			previousButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.IndexOf(ppregCombo.Text) <= 1);
+			previousButton.Enabled = enabled;
 		}
 
 		private  void updateNextButton(){
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.IndexOf(ppregCombo.Text) >= ppregCombo.Items.Count - 1);
-			nextButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || ppregCombo.Items.IndexOf(ppregCombo.Text) >= ppregCombo.Items.Count - 1);
+			nextButton.Enabled = enabled;
 		}
 
 		private  void updateAddButton(){
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive() || !this.core.isReady());
-			addButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive() || !this.core.isReady());
+			addButton.Enabled = enabled;
 		}
 
 		private  void updateRemoveButton(){
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive() || !ppregCombo.Enabled || StringImpl.equals(ppregCombo.Text, NONE));
-			removeButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive() || !ppregCombo.Enabled || StringImpl.equals(ppregCombo.Text, NONE));
+			removeButton.Enabled = enabled;
 		}
 
 		private  void updateResetButton(){
-			bool flag = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive());
-			resetButton.Enabled = flag;
+			bool enabled = !(StringImpl.equalsIgnoreCase(this.core.mode(), "manual") || !this.core.isActive());
+			resetButton.Enabled = enabled;
 		}
 
 		/// <summary>
@@ -490,8 +486,8 @@ namespace lornevia.application.ui.registration{
 		private  void updateRegistrationText(){
 			string str = this.core.getManualRegistrationText();
 			labelManualRegistration.Text = str;
-			bool flag = this.core.isActive() && StringImpl.equalsIgnoreCase(this.core.mode(), "manual");
-            labelManualRegistration.Enabled = flag;
+			bool enabled = this.core.isActive() && StringImpl.equalsIgnoreCase(this.core.mode(), "manual");
+            labelManualRegistration.Enabled = enabled;
 		}
 
 		private  void updateVisibleState(){

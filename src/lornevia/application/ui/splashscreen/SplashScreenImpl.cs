@@ -42,12 +42,11 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         public SplashScreenImpl()
         {
-            SplashScreenImpl splashScreenImpl = this;
-            this.image = (string)null;
-            this.klass = ObjectImpl.getClass((object)this);
+            this.image = null;
+            this.klass = ObjectImpl.getClass(this);
             this.fileBase = "lornevia.application.ui.splashscreen.SplashScreenResource";
             this.InitializeComponent();
-            string str = this.getString("model", (string)null);
+            string str = this.getString("model", null);
             // An XML model may set the image and text lines first; the default image is used only
             // when it did not.
             if (str != null)
@@ -70,11 +69,11 @@ namespace lornevia.application.ui.splashscreen
             this.setOpacityDelta(0.0);
             this.setUpdateInterval(this.getInt("updateInterval", 50));
             this.setProgress(this.getInt("progressPercent", 0));
-            this.watchForm = (Form)null;
+            this.watchForm = null;
             this.watchShown = new EventHandler(this.watch_Shown);
             // Applied last so the form starts at the configured opacity whatever the setters did
             // in between.
-            splashScreenImpl.Opacity = this.opacityInitial;
+            this.Opacity = this.opacityInitial;
         }
 
         /// <summary>
@@ -85,7 +84,7 @@ namespace lornevia.application.ui.splashscreen
         {
             if (SplashScreenImpl.lrm[0] == null)
             {
-                object classHandle = (object)SplashScreenImpl.lrm;
+                object classHandle = lrm;
                 lock (classHandle)
                 {
                     if (SplashScreenImpl.lrm[0] == null)
@@ -97,7 +96,7 @@ namespace lornevia.application.ui.splashscreen
 
         private string getStringResource(string key)
         {
-            return SplashScreenImpl.getLrmInstance().getStringResource((object)this.klass, this.fileBase, key);
+            return SplashScreenImpl.getLrmInstance().getStringResource(klass, this.fileBase, key);
         }
 
         protected override void Dispose(bool disposing)
@@ -115,7 +114,7 @@ namespace lornevia.application.ui.splashscreen
             if (messageLocation == null || messageLocation.Length != 4)
                 this.lblMessage.Visible = false;
             else
-                this.setMessageLocation((Control)this.lblMessage, messageLocation);
+                this.setMessageLocation(lblMessage, messageLocation);
         }
 
         /// <summary>
@@ -218,25 +217,24 @@ namespace lornevia.application.ui.splashscreen
 
         private void InitializeComponent()
         {
-            SplashScreenImpl splashScreenImpl = this;
-            this.components = (IContainer)new System.ComponentModel.Container();
+            this.components = new System.ComponentModel.Container();
             ComponentResourceManager resources = new ComponentResourceManager(typeof(SplashScreenImpl));
             this.lblMessage = new Label();
             this.timerTick = new Timer(this.components);
-            splashScreenImpl.SuspendLayout();
+            this.SuspendLayout();
             this.lblMessage.BackColor = Color.Transparent;
-            resources.ApplyResources((object)this.lblMessage, "lblMessage");
+            resources.ApplyResources(lblMessage, "lblMessage");
             this.lblMessage.Name = "lblMessage";
             this.lblMessage.Paint += new PaintEventHandler(this.lblMessage_Paint);
             this.timerTick.Tick += new EventHandler(this.timerTick_Tick);
-            resources.ApplyResources((object)splashScreenImpl, "$this");
-            splashScreenImpl.AutoScaleMode = AutoScaleMode.Dpi;
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = AutoScaleMode.Dpi;
             this.BackColor = SystemColors.Control;
-            splashScreenImpl.Controls.Add((Control)this.lblMessage);
-            splashScreenImpl.FormBorderStyle = FormBorderStyle.None;
-            splashScreenImpl.Name = nameof(SplashScreenImpl);
+            this.Controls.Add(lblMessage);
+            this.FormBorderStyle = FormBorderStyle.None;
+            this.Name = nameof(SplashScreenImpl);
             this.DoubleClick += new EventHandler(this.SplashScreenImpl_DoubleClick);
-            splashScreenImpl.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         /// <summary>
@@ -245,22 +243,21 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         private void timerTick_Tick(object sender, EventArgs e)
         {
-            SplashScreenImpl splashScreenImpl = this;
-            double num = splashScreenImpl.Opacity + this.opacityDelta;
-            if (num > 1.0)
+            double opacity = this.Opacity + this.opacityDelta;
+            if (opacity > 1.0)
             {
-                splashScreenImpl.Opacity = 1.0;
+                this.Opacity = 1.0;
                 this.opacityDelta = 0.0;
             }
-            else if (num < 0.0)
+            else if (opacity < 0.0)
             {
-                splashScreenImpl.Close();
-                splashScreenImpl.Opacity = 0.0;
+                this.Close();
+                this.Opacity = 0.0;
                 this.opacityDelta = 0.0;
                 this.timerTick.Stop();
             }
             else
-                splashScreenImpl.Opacity = num;
+                this.Opacity = opacity;
         }
 
         private void SplashScreenImpl_DoubleClick(object sender, EventArgs e)
@@ -274,12 +271,12 @@ namespace lornevia.application.ui.splashscreen
             {
                 // The bar is painted under the text so the message stays readable over it.
                 LinearGradientBrush brush = new LinearGradientBrush(this.progressRect, Color.FromArgb(58, 96, 151), Color.FromArgb(181, 237, 254), LinearGradientMode.Horizontal);
-                e.Graphics.FillRectangle((Brush)brush, this.progressRect);
+                e.Graphics.FillRectangle(brush, this.progressRect);
             }
             SolidBrush solidBrush = new SolidBrush(this.lblMessage.ForeColor);
             // Centers one line of text vertically in the label.
-            RectangleF layoutRectangle = new RectangleF(0.0f, (float)(this.lblMessage.Height / 2 - this.lblMessage.Font.Height / 2), (float)this.lblMessage.Width, (float)this.lblMessage.Height);
-            e.Graphics.DrawString(this.message, this.lblMessage.Font, (Brush)solidBrush, layoutRectangle);
+            RectangleF layoutRectangle = new RectangleF(0.0f, this.lblMessage.Height / 2 - this.lblMessage.Font.Height / 2, lblMessage.Width, lblMessage.Height);
+            e.Graphics.DrawString(this.message, this.lblMessage.Font, solidBrush, layoutRectangle);
         }
 
         private void watch_Shown(object sender, EventArgs e)
@@ -298,13 +295,12 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         public virtual void addText(SplashScreenImpl.Text text)
         {
-            SplashScreenImpl splashScreenImpl = this;
             FontStyle regular = FontStyle.Regular;
             if (text.bold)
                 regular |= FontStyle.Bold;
             if (text.italic)
                 regular |= FontStyle.Italic;
-            Font font = new Font(text.fontName, (float)text.fontSize, regular, GraphicsUnit.Point);
+            Font font = new Font(text.fontName, text.fontSize, regular, GraphicsUnit.Point);
             Label label = new Label();
             label.Text = text.message;
             label.ForeColor = Color.FromArgb(text.fontColor);
@@ -337,8 +333,8 @@ namespace lornevia.application.ui.splashscreen
                 else if (StringImpl.equalsIgnoreCase(text.vAlign, "bottom"))
                     label.TextAlign = ContentAlignment.BottomRight;
             }
-            this.setMessageLocation((Control)label, text.location);
-            splashScreenImpl.Controls.Add((Control)label);
+            this.setMessageLocation(label, text.location);
+            this.Controls.Add(label);
         }
 
         /// <summary>
@@ -353,11 +349,11 @@ namespace lornevia.application.ui.splashscreen
             {
                 XmlNode node1 = (XmlNode)enumerator.Current;
                 if (StringImpl.equals(node1.Name, "splashscreen:Text"))
-                    arrayList.add((object)this.readTextNode(node1));
+                    arrayList.add(this.readTextNode(node1));
             }
             java.util.ArrayList arrayList1 = arrayList;
             int length = arrayList.size();
-            return (SplashScreenImpl.Text[])arrayList1.toArray((object[])new SplashScreenImpl.Text[length]);
+            return (SplashScreenImpl.Text[])arrayList1.toArray(new SplashScreenImpl.Text[length]);
         }
 
         /// <summary>
@@ -379,16 +375,16 @@ namespace lornevia.application.ui.splashscreen
                 {
                     if (StringImpl.equals(xmlNode.Name, "splashscreen:location"))
                     {
-                        int num = 0;
+                        int index = 0;
                         java.util.StringTokenizer stringTokenizer = new java.util.StringTokenizer(xmlNode.InnerText);
                         // Reads at most four tokens; positions not given keep their defaults.
-                        while (stringTokenizer.hasMoreTokens() && num < 4)
+                        while (stringTokenizer.hasMoreTokens() && index < 4)
                         {
                             string str = stringTokenizer.nextToken();
                             if (StringImpl.length(StringImpl.trim(str)) > 0)
                             {
-                                text.location[num] = Integer.valueOf(str).intValue();
-                                ++num;
+                                text.location[index] = Integer.valueOf(str).intValue();
+                                ++index;
                             }
                         }
                     }
@@ -413,9 +409,9 @@ namespace lornevia.application.ui.splashscreen
                         // Colour parts not given default to 255, so an empty element gives white,
                         // always fully opaque.
                         int[] numArray = new int[3];
-                        numArray[0] = (int)byte.MaxValue;
-                        numArray[1] = (int)byte.MaxValue;
-                        numArray[2] = (int)byte.MaxValue;
+                        numArray[0] = byte.MaxValue;
+                        numArray[1] = byte.MaxValue;
+                        numArray[2] = byte.MaxValue;
                         int index = 0;
                         java.util.StringTokenizer stringTokenizer = new java.util.StringTokenizer(xmlNode.InnerText);
                         while (stringTokenizer.hasMoreTokens() && index < numArray.Length)
@@ -427,7 +423,7 @@ namespace lornevia.application.ui.splashscreen
                                 ++index;
                             }
                         }
-                        text.fontColor = Color.FromArgb((int)byte.MaxValue, numArray[0], numArray[1], numArray[2]).ToArgb();
+                        text.fontColor = Color.FromArgb(byte.MaxValue, numArray[0], numArray[1], numArray[2]).ToArgb();
                     }
                 }
             }
@@ -440,11 +436,10 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         public virtual void open()
         {
-            SplashScreenImpl splashScreenImpl = this;
-            splashScreenImpl.Opacity = this.opacityInitial;
+            this.Opacity = this.opacityInitial;
             this.opacityDelta = this.opacityIncrement;
             this.timerTick.Start();
-            Application.Run((Form)splashScreenImpl);
+            Application.Run(this);
         }
 
         /// <summary>
@@ -456,7 +451,7 @@ namespace lornevia.application.ui.splashscreen
             this.opacityDelta = -this.opacityDecrement;
             if (this.watchForm != null)
                 this.watchForm.Shown -= this.watchShown;
-            this.watchForm = (Form)null;
+            this.watchForm = null;
         }
 
         /// <summary>
@@ -465,7 +460,7 @@ namespace lornevia.application.ui.splashscreen
         /// </summary>
         public virtual void close(object watch)
         {
-            Form form = (Form)null;
+            Form form = null;
             if (watch is Form)
                 form = (Form)watch;
             else if (watch is MainWindow)
@@ -491,7 +486,7 @@ namespace lornevia.application.ui.splashscreen
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone()
         {
-            ObjectImpl.clone((object)this);
+            ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
 
@@ -517,18 +512,17 @@ namespace lornevia.application.ui.splashscreen
             {
                 this.owner = splashScreenImpl;
                 if (splashScreenImpl == null)
-                    ObjectImpl.getClass((object)splashScreenImpl);
+                    ObjectImpl.getClass(splashScreenImpl);
                 this.message = "";
                 this.fontName = "Tahoma";
                 this.fontSize = 12;
                 this.fontColor = 0;
-                SplashScreenImpl.Text text = this;
                 int[] numArray = new int[4];
                 numArray[0] = 0;
                 numArray[1] = 0;
                 numArray[2] = 200;
                 numArray[3] = 20;
-                text.location = numArray;
+                this.location = numArray;
                 this.bold = false;
                 this.italic = false;
                 this.hAlign = "left";
@@ -539,14 +533,14 @@ namespace lornevia.application.ui.splashscreen
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual object MemberwiseClone()
             {
-                ObjectImpl.clone((object)this);
+                ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                return ObjectImpl.jloToString((object)this);
+                return ObjectImpl.jloToString(this);
             }
         }
     }

@@ -16,8 +16,8 @@ namespace lornevia.application.ui.splashscreen
 
         public SplashScreenSimple()
         {
-            this.splashScreen = (SplashScreenImpl)null;
-            this.thread = (Thread)null;
+            this.splashScreen = null;
+            this.thread = null;
         }
 
         /// <summary>
@@ -40,8 +40,8 @@ namespace lornevia.application.ui.splashscreen
         {
             if (this.thread != null && this.thread.isAlive())
                 this.splashScreen.close();
-            this.thread = (Thread)null;
-            this.splashScreen = (SplashScreenImpl)null;
+            this.thread = null;
+            this.splashScreen = null;
         }
 
         /// <summary>
@@ -58,14 +58,14 @@ namespace lornevia.application.ui.splashscreen
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone()
         {
-            ObjectImpl.clone((object)this);
+            ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
 
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            return ObjectImpl.jloToString((object)this);
+            return ObjectImpl.jloToString(this);
         }
 
         [JavaFlags(32)]
@@ -90,7 +90,7 @@ namespace lornevia.application.ui.splashscreen
             {
                 this.owner = splashScreenSimple;
                 if (splashScreenSimple == null)
-                    ObjectImpl.getClass((object)splashScreenSimple);
+                    ObjectImpl.getClass(splashScreenSimple);
                 this.splashScreen = splashScreenSimple.splashScreen;
             }
 
@@ -98,7 +98,7 @@ namespace lornevia.application.ui.splashscreen
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public override object MemberwiseClone()
             {
-                ObjectImpl.clone((object)this);
+                ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
         }

@@ -53,16 +53,15 @@ namespace lornevia.application.ui.spy
 		/// </summary>
 		public virtual java.util.Map getDataSets()
 		{
-			SpyControlsCore _this = this;
 			java.util.Map collected = new java.util.HashMap();
-			if (_this.getSpyModel() != null && _this.getSpyModel().contains(Spy.Model.dataset))
+			if (this.getSpyModel() != null && this.getSpyModel().contains(Spy.Model.dataset))
 			{
-				lornevia.data.model.SequenceAttribute seq = (lornevia.data.model.SequenceAttribute)_this.getSpyModel().get(Spy.Model.dataset);
+				lornevia.data.model.SequenceAttribute seq = (lornevia.data.model.SequenceAttribute)this.getSpyModel().get(Spy.Model.dataset);
 				if (seq != null)
 				{
 					for (int i = 0; i < seq.size(); i++)
 					{
-						lornevia.data.model.DataSet item = (lornevia.data.model.DataSet)seq.get(i);
+						lornevia.data.model.DataSet item = seq.get(i);
 						string name = item.getStringAt(Spy.Model.DataSet.name, 0, "");
 						// Only the exact string "true" marks a data set as primary; a missing
 						// value defaults to "false", and any other text also counts as not
@@ -73,49 +72,45 @@ namespace lornevia.application.ui.spy
 							// Keys are data set names, so a later entry with a duplicate name
 							// overwrites the earlier one's primary flag; entries with an empty
 							// name are skipped.
-							collected.put((object)name, (object)new java.lang.Boolean(prim.Equals("true")));
+							collected.put(name, new java.lang.Boolean(prim.Equals("true")));
 						}
 					}
 				}
 			}
-			java.util.Map rv = collected;
-			return rv;
+			return collected;
 		}
 
 		public virtual string getSelectedName()
 		{
-			SpyControlsCore _this = this;
 			// "none" is returned both when no spy is connected and when the spy model has no
 			// current name, so callers cannot tell those two cases apart.
 			string rv = "none";
-			if (_this.getSpyModel() != null)
+			if (this.getSpyModel() != null)
 			{
-				rv = _this.getSpyModel().getStringAt(Spy.Model.current, 0, "none");
+				rv = this.getSpyModel().getStringAt(Spy.Model.current, 0, "none");
 			}
 			return rv;
 		}
 
 		public virtual void setSelectedName(string name)
 		{
-			SpyControlsCore _this = this;
-			if (_this.getSpyModel() != null)
+			if (this.getSpyModel() != null)
 			{
-                logger.info((object)new StringBuilder()
+                logger.info(new StringBuilder()
                     .Append("Setting current dataset to [")
                     .Append(name)
                     .Append("].").ToString());
-				_this.getSpyModel().setAt(Spy.Model.current, 0, (object)name);
+				this.getSpyModel().setAt(Spy.Model.current, 0, name);
 			}
 		}
 
 		public virtual void dump(string filename)
 		{
-			SpyControlsCore _this = this;
-			if (_this.getSpyModel() == null)
+			if (this.getSpyModel() == null)
 			{
 				return ;
 			}
-			logger.info((object)new StringBuilder()
+			logger.info(new StringBuilder()
                 .Append("Attempting to dump [")
                 .Append(getSelectedName())
                 .Append("] to [")
@@ -124,11 +119,11 @@ namespace lornevia.application.ui.spy
                 .ToString());
 			// The dump is requested only by writing into the spy model; nothing is written to the
 			// file here, and with no spy connected the call returns without logging.
-			_this.getSpyModel().setAt(Spy.Model.dumpFile, 0, (object)filename);
+			this.getSpyModel().setAt(Spy.Model.dumpFile, 0, filename);
 			// Setting the dump flag last means the spy model already holds the target file name
 			// when the flag change is seen; reversing these two writes would expose a dump request
 			// with a stale or empty file name.
-			_this.getSpyModel().setAt(Spy.Model.dump, 0, (object)"true");
+			this.getSpyModel().setAt(Spy.Model.dump, 0, "true");
 		}
 
 		private lornevia.data.model.DataSet getSpyModel()
@@ -141,16 +136,14 @@ namespace lornevia.application.ui.spy
 				lornevia.core.Actor actor = (lornevia.core.Actor)port("#SpyPort").pin(0).wire();
 				spy = actor.getModel();
 			}
-			lornevia.data.model.DataSet rv = spy;
-			return rv;
+			return spy;
 		}
 
 		private void reconfigure()
 		{
-			SpyControlsCore _this = this;
-            logger.debug((object)"Reconfiguring...");
-			_this.raiseEvent(new lornevia.application.ui.spy.events.SpyControlsChangedEvent(this));
-            logger.debug((object)"Reconfigure complete.");
+            logger.debug("Reconfiguring...");
+			this.raiseEvent(new lornevia.application.ui.spy.events.SpyControlsChangedEvent(this));
+            logger.debug("Reconfigure complete.");
 		}
 
 		private void raiseEvent(lornevia.application.ui.spy.events.SpyControlsEvent e)
@@ -172,7 +165,7 @@ namespace lornevia.application.ui.spy
 				{
 					multicaster = new lornevia.util.EventMulticaster();
 				}
-				multicaster.add((java.util.EventListener)listener);
+				multicaster.add(listener);
 			}
 		}
 
@@ -180,7 +173,7 @@ namespace lornevia.application.ui.spy
 		{
 			if (listener != null && multicaster != null)
 			{
-				multicaster.remove((java.util.EventListener)listener);
+				multicaster.remove(listener);
 				// The multicaster is dropped once empty, so raiseEvent treats no listeners and
 				// never having had listeners alike.
 				if (multicaster.isEmpty())
@@ -194,8 +187,7 @@ namespace lornevia.application.ui.spy
 		{
 			Port modelPort = port("#ModelPort");
 			// Only the first pin is used, and the wired object must be a DataSet.
-			DataSet model = modelPort.count() <= 0 ? null : (DataSet)modelPort.pin(0).wire();
-			return model;
+			return modelPort.count() <= 0 ? null : (DataSet)modelPort.pin(0).wire();
 		}
 
 		public virtual void setModel(DataSet model) 
@@ -232,7 +224,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void connected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Model set.");
+                owner.logger.info("Model set.");
 				DataSet model = (DataSet)pin.wire();
 				if (model == null)
 				{
@@ -247,7 +239,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Model unset.");
+                owner.logger.info("Model unset.");
 				owner.model.setDataSet(null);
 				owner.reconfigure();
 			}
@@ -264,8 +256,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool rv = true;
-				return rv;
+				return true;
 			}
 
 			public ModelQualifier(SpyControlsCore outer)
@@ -303,7 +294,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void connected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Spy set.");
+                owner.logger.info("Spy set.");
 				lornevia.core.Actor actor = (lornevia.core.Actor)pin.wire();
 				owner.spyModel.setDataSet(actor.getModel());
 				// A listener is added to the spy's own model port only when the spy is a Portal;
@@ -318,7 +309,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Spy unset.");
+                owner.logger.info("Spy unset.");
 				lornevia.core.Actor actor = (lornevia.core.Actor)pin.wire();
 				if (actor is lornevia.core.Portal)
 				{
@@ -340,7 +331,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void connected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Spy Model set.");
+                owner.logger.info("Spy Model set.");
 				owner.spyModel.setDataSet((lornevia.data.model.DataSet)
                     pin.wire());
 				owner.reconfigure();
@@ -348,7 +339,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{
-                owner.logger.info((object)"Spy Model unset.");
+                owner.logger.info("Spy Model unset.");
 				owner.spyModel.setDataSet(null);
 				owner.reconfigure();
 			}
@@ -365,8 +356,7 @@ namespace lornevia.application.ui.spy
 
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool rv = true;
-				return rv;
+				return true;
 			}
 
 			public SpyModelQualifier(SpyControlsCore outer)

@@ -31,7 +31,7 @@ namespace lornevia.application.ui.spy
 			/// <java name="connected" return="void" />
 			public virtual void connected(Pin pin)
 			{
-				owner.logger.info((System.Object)"Model set.");
+				owner.logger.info("Model set.");
 				// The wire may be null; then the model is left as it was and no change event is
 				// raised.
 				DataSet dataSet = (DataSet)pin.wire();
@@ -49,7 +49,7 @@ namespace lornevia.application.ui.spy
 				owner.completeModel();
 				if (!owner.consistent())
 				{
-					owner.logger.error((System.Object)"Model has inconsistencies.");
+					owner.logger.error("Model has inconsistencies.");
 				}
 				// Listeners are told even when the model is inconsistent; the problem is only
 				// logged.
@@ -58,7 +58,7 @@ namespace lornevia.application.ui.spy
 			/// <java name="disconnected" return="void" />
 			public virtual void disconnected(Pin pin)
 			{
-				owner.logger.info((System.Object)"Model unset.");
+				owner.logger.info("Model unset.");
 				owner.model.setDataSet(null);
 				owner.dataEntityChanged();
 			}
@@ -103,18 +103,18 @@ namespace lornevia.application.ui.spy
 			{
 				// One event can carry several changes, and each attribute change is handled on its
 				// own.
-				for (System.Int32 num = 0; num < e.size(); num++)
+				for (System.Int32 i = 0; i < e.size(); i++)
 				{
-					if (e.get(num) is AttributeStateChange)
+					if (e.get(i) is AttributeStateChange)
 					{
-						AttributeStateChange attributeStateChange = (AttributeStateChange)e.get(num);
-						System.Int32 num2 = attributeStateChange.tag();
+						AttributeStateChange attributeStateChange = (AttributeStateChange)e.get(i);
+						System.Int32 tag = attributeStateChange.tag();
 						DataSet dataSet = (DataSet)e.getSource();
-						if (num2 == lornevia.application.ui.spy.Spy.Model.showBrowser)
+						if (tag == lornevia.application.ui.spy.Spy.Model.showBrowser)
 						{
 							owner.dataEntityChanged();
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.current)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.current)
 						{
 							// The tag is shared. On the model it selects a data set, and on a data
 							// set it selects a bookmark. A change matters only when it is on the
@@ -124,7 +124,7 @@ namespace lornevia.application.ui.spy
 								owner.dataEntityChanged();
 							}
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.dump)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.dump)
 						{
 							try
 							{
@@ -134,34 +134,34 @@ namespace lornevia.application.ui.spy
 							{
 							}
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.dumpFile)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.dumpFile)
 						{
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.dataset)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.dataset)
 						{
 							if (!owner.consistent())
 							{
-								owner.logger.error((System.Object)"The current dataset attribute is inconsistent.");
+								owner.logger.error("The current dataset attribute is inconsistent.");
 							}
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.DataSet.name)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.name)
 						{
 							// Names are the keys that getDataSet and getBookmark match on, and the
 							// current attributes refer to them. A renamed entry stops matching its
 							// selection.
-							owner.logger.error((System.Object)"DataSet and Bookmark names should not be changed.");
+							owner.logger.error("DataSet and Bookmark names should not be changed.");
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.DataSet.primary)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.primary)
 						{
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.DataSet.bookmark)
+						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.bookmark)
 						{
 							if (!owner.consistent())
 							{
-								owner.logger.error((System.Object)"The current bookmark attribute is inconsistent.");
+								owner.logger.error("The current bookmark attribute is inconsistent.");
 							}
 						}
-						else if (num2 == lornevia.application.ui.spy.Spy.Model.DataSet.Bookmark.xpath && dataSet == owner.getCurrentBookmark(owner.getCurrentDataSet()))
+						else if (tag == lornevia.application.ui.spy.Spy.Model.DataSet.Bookmark.xpath && dataSet == owner.getCurrentBookmark(owner.getCurrentDataSet()))
 						{
 							owner.dataEntityChanged();
 						}
@@ -284,9 +284,9 @@ namespace lornevia.application.ui.spy
 		/// <java name="dataEntityChanged" return="void" />
 		private void dataEntityChanged()
 		{
-			logger.debug((System.Object)"Reconfiguring...");
+			logger.debug("Reconfiguring...");
 			raiseEvent(new SpyEntityChangedEvent(this));
-			logger.debug((System.Object)"Reconfigure complete.");
+			logger.debug("Reconfigure complete.");
 		}
 		/// <java name="getCurrentDataSet" return="lornevia.data.model.DataSet" />
 		private DataSet getCurrentDataSet()
@@ -321,9 +321,9 @@ namespace lornevia.application.ui.spy
 				{
 					return null;
 				}
-				for (System.Int32 num = 0; num < sequenceAttribute.size(); num++)
+				for (System.Int32 i = 0; i < sequenceAttribute.size(); i++)
 				{
-					DataSet dataSet = sequenceAttribute.get(num);
+					DataSet dataSet = sequenceAttribute.get(i);
 					// The first entry with a matching name is returned. addDataSet never adds a
 					// name that is already present.
 					if (name.Equals(dataSet.getStringAt(lornevia.application.ui.spy.Spy.Model.DataSet.name, 0, "")))
@@ -366,9 +366,9 @@ namespace lornevia.application.ui.spy
 				{
 					return null;
 				}
-				for (System.Int32 num = 0; num < sequenceAttribute.size(); num++)
+				for (System.Int32 i = 0; i < sequenceAttribute.size(); i++)
 				{
-					DataSet dataSet = sequenceAttribute.get(num);
+					DataSet dataSet = sequenceAttribute.get(i);
 					if (name.Equals(dataSet.getStringAt(lornevia.application.ui.spy.Spy.Model.DataSet.name, 0, "")))
 					{
 						return dataSet;
@@ -399,7 +399,7 @@ namespace lornevia.application.ui.spy
 			{
 				return dataContext.getCluster().getRoot();
 			}
-			if (dataContext.getModelNames().contains((System.Object)stringAt))
+			if (dataContext.getModelNames().contains(stringAt))
 			{
 				return dataContext.getModel(stringAt);
 			}
@@ -458,7 +458,7 @@ namespace lornevia.application.ui.spy
 				DataSet dataSet = ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
 				dataSet.setAt(lornevia.application.ui.spy.Spy.Model.DataSet.name, 0, name);
 				// The flag is stored as the text "true" or "false", not as a boolean.
-				dataSet.setAt(lornevia.application.ui.spy.Spy.Model.DataSet.primary, 0, primary ? (object)"true" : (object)"false");
+				dataSet.setAt(lornevia.application.ui.spy.Spy.Model.DataSet.primary, 0, primary ? "true" : "false");
 				getModel().add(lornevia.application.ui.spy.Spy.Model.dataset, dataSet);
 			}
 		}
@@ -496,9 +496,9 @@ namespace lornevia.application.ui.spy
 					SequenceAttribute sequenceAttribute = (SequenceAttribute)getModel().get(lornevia.application.ui.spy.Spy.Model.dataset);
 					if (sequenceAttribute != null)
 					{
-						for (System.Int32 num = 0; num < sequenceAttribute.size(); num++)
+						for (System.Int32 i = 0; i < sequenceAttribute.size(); i++)
 						{
-							DataSet dataSet = sequenceAttribute.get(num);
+							DataSet dataSet = sequenceAttribute.get(i);
 							stringAt = dataSet.getStringAt(lornevia.application.ui.spy.Spy.Model.current, 0, "");
 							if (!stringAt.Equals("") && getBookmark(dataSet, stringAt) == null)
 							{

@@ -59,9 +59,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual ListViewItem AddPriorNodeToListViewAt(XmlNode node, int parentIndex)
         {
-            ListViewItem itemRet = m_ListView.AddPriorNodeToListViewAt(node, parentIndex);
-
-            return itemRet;
+            return m_ListView.AddPriorNodeToListViewAt(node, parentIndex);
             
         }
 
@@ -153,9 +151,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual Hashtable GetSelectedXmlNodes()
         {
-            Hashtable returnTable = m_ListView.GetSelectedXmlNodes();
-
-            return returnTable;
+            return m_ListView.GetSelectedXmlNodes();
         }
 
         public virtual void AddSelectionToNode(XmlNode node)
@@ -283,14 +279,12 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual ArrayList GetListViewItemsForKey(String strKey)
         {
-            ArrayList retList = m_ListView.GetListViewItemsForKey(strKey);
-            return retList;
+            return m_ListView.GetListViewItemsForKey(strKey);
         }
 
         public virtual bool StudyAlreadyInStudyList(String strKey)
         {
-            bool bRet = m_ListView.StudyAlreadyInStudyList(strKey);
-            return bRet;
+            return m_ListView.StudyAlreadyInStudyList(strKey);
         }
 
         public virtual void SetFocusOn()
@@ -310,23 +304,19 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual ListView.ListViewItemCollection get_Items()
         {
-            ListView.ListViewItemCollection items = m_ListView.Items;
-
-            return items;
+            return m_ListView.Items;
         }
 
         public virtual ListView.SelectedListViewItemCollection get_SelectedItems()
         {
            
-            ListView.SelectedListViewItemCollection selected = m_ListView.SelectedItems;
-            return selected;
+            return m_ListView.SelectedItems;
         }
 
         public virtual ListViewItem get_LastClickedItem()
         {
         
-            ListViewItem item = m_ListView.m_LastClickedItem;
-            return item;
+            return m_ListView.m_LastClickedItem;
         }
 
         public virtual int getHighPriorityItemsCount()
@@ -405,7 +395,6 @@ namespace lornevia.application.ui.studylistbrowser
         private void createUserControls()
         {
 
-            var _this = this;
 
             m_ListView = new CNetListView();
             // The resize handler is attached before the properties below are set. Any width
@@ -413,14 +402,14 @@ namespace lornevia.application.ui.studylistbrowser
             ColumnWidthChangedEventHandler _onResize = new ColumnWidthChangedEventHandler(On_Resize);
             m_ListView.ColumnWidthChanged += _onResize;
 
-            _this.SuspendLayout();
+            this.SuspendLayout();
             // 
             // m_ListView
             // 
             m_ListView.Activation = System.Windows.Forms.ItemActivation.OneClick;
             m_ListView.Alignment = System.Windows.Forms.ListViewAlignment.Top;
             m_ListView.AllowColumnReorder = true;
-            m_ListView.Anchor = ((System.Windows.Forms.AnchorStyles)(System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left));
+            m_ListView.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
             m_ListView.AutoArrange = false;
             m_ListView.BackColor = System.Drawing.Color.White;
             m_ListView.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
@@ -433,7 +422,7 @@ namespace lornevia.application.ui.studylistbrowser
             // 
             // m_ListView
             // 
-            m_ListView.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, ((System.Byte)(0)));
+            m_ListView.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, 0);
             m_ListView.FullRowSelect = true;
             m_ListView.GridLines = true;
             m_ListView.HideSelection = false;
@@ -447,27 +436,25 @@ namespace lornevia.application.ui.studylistbrowser
             m_ListView.Visible = true;
             // Applied after View is set to Details, just before the list is added to the controls.
             m_ListView.SetExStyles();
-            _this.Controls.Add(m_ListView);
-            _this.ResumeLayout(false);
+            this.Controls.Add(m_ListView);
+            this.ResumeLayout(false);
         }
 
 		private void  InitializeComponent()
 		{
-            var _this = this;
-		    
 
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CDataListView));
-			_this.SuspendLayout();
+			this.SuspendLayout();
 			// 
 			// _this
 			// 
-			_this.BackColor = System.Drawing.SystemColors.Window;
-			_this.CausesValidation = false;
-            _this.Cursor = System.Windows.Forms.Cursors.Arrow;
-			_this.Name = "CDataListView";
-            resources.ApplyResources(_this, "$this");
+			this.BackColor = System.Drawing.SystemColors.Window;
+			this.CausesValidation = false;
+            this.Cursor = System.Windows.Forms.Cursors.Arrow;
+			this.Name = "CDataListView";
+            resources.ApplyResources(this, "$this");
 
-            _this.ResumeLayout(false);
+            this.ResumeLayout(false);
 		}
 
         private CNetListView m_ListView;
@@ -475,9 +462,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public new virtual System.Object MemberwiseClone()
         {
-            object tempCloney;
-            tempCloney = base.MemberwiseClone();
-            return tempCloney;
+            return base.MemberwiseClone();
         }
 	}
 }

@@ -229,7 +229,6 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void processResults() 
 		{
-			CStudyListForm This = this;
 			RetrieveCommand.Result result = null;
 			if (queuedResults.size() > 0)
 			{
@@ -253,9 +252,9 @@ namespace lornevia.application.ui.studylistbrowser
 			// The series modality picks the child element name: "PR" gives PRESENTATION, "SR" or
 			// "KO" give DOCUMENT, anything else (including a missing attribute) gives Image.
 			// Comparison ignores case.
-			string modality = node.GetAttribute(FormatUtil.IntToHexString((int)0x0008_0060));
+			string modality = node.GetAttribute(FormatUtil.IntToHexString(0x0008_0060));
 			
-			int handle = ((Proxy)result.record).handle;
+			int handle = result.record.handle;
 			// The handle is the lookup key, so a second result for the same handle reuses and
 			// overwrites the existing element rather than adding a duplicate.
 			string ssExpression = "Image[@handle=\"" + handle + "\"]";
@@ -315,7 +314,7 @@ namespace lornevia.application.ui.studylistbrowser
 				if (volId != null && fileId != null && !refImageVolumePathSet)
 				{
 					// we now have the file and volume id
-					string p10VolumePath = This.getP10VolumePath(volId);
+					string p10VolumePath = getP10VolumePath(volId);
 					string filename = p10VolumePath + java.io.File.separator + fileId;
 
 					imgNode.SetAttribute("T00041500", filename);// file to load from
@@ -353,12 +352,12 @@ namespace lornevia.application.ui.studylistbrowser
 			}
 	
 			firstResultProcessed = false;
-			Schema.Table tbl = This.getDataTable(modality);
+			Schema.Table tbl = getDataTable(modality);
 			// advanceSeries runs only when advanceResults reports that no more result tables
 			// remain for this series.
-			if (This.advanceResults(tbl.name) == true)
+			if (advanceResults(tbl.name) == true)
 			{
-				This.advanceSeries();
+				advanceSeries();
 			}
 		}
 
@@ -395,7 +394,6 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 		public virtual void PopulateStudyList(DataSourceNavigator dsNav) 
 		{
-			CStudyListForm This = this;
 			if (dsNav != null)
 			{
 				// Navigators other than DbsNavigator cannot serve DICOM media or node operations,
@@ -408,7 +406,7 @@ namespace lornevia.application.ui.studylistbrowser
 				// The navigator is stored as a shallow MemberwiseClone made through reflection,
 				// not as the caller's instance. The cast requires dsNav to be an ActiveNavigator,
 				// otherwise an InvalidCastException is thrown.
-				this.dsNavigator = (DataSourceNavigator)typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke((ActiveNavigator)dsNav, null);
+				this.dsNavigator = (DataSourceNavigator)typeof(object).GetMethod("MemberwiseClone", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(dsNav, null);
 				// The query starts from the timer tick rather than synchronously inside this call.
 				m_StartQueryTimer.Start();
 			}
@@ -417,12 +415,11 @@ namespace lornevia.application.ui.studylistbrowser
 				logger.error("dataSource navigator is null");
 			}
 			
-			This.updateDicomEnabled();
+			updateDicomEnabled();
 		}
 		public virtual Boolean Enable_ListViewItem_GetPriors() 
 		{
-			Boolean res = new Boolean(false);
-			return res;
+			return new Boolean(false);
 		}
 		public virtual Boolean Enable_ListViewItem_ListSeries() 
 		{
@@ -430,8 +427,7 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 		public virtual Boolean Enable_ListViewItem_AddToWorkList() 
 		{
-			Boolean res = new Boolean(false);
-			return res;
+			return new Boolean(false);
 		}
 		/// <summary>
 		/// Enabled only for exactly one selected study on a database source, and only when that
@@ -625,31 +621,26 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 		public virtual void OnClick_ListViewItem_MarkAs(ListViewItem item, System.String strMenu) 
 		{
-			CStudyListForm This = this;
-			This.MarkStudies(m_DataListView.get_SelectedItems(), strMenu);
+			MarkStudies(m_DataListView.get_SelectedItems(), strMenu);
 		}
 		public virtual void OnClick_ListViewItem_DeleteStudy(ListViewItem item, String strMenu) 
 		{
-			CStudyListForm This = this;
-			This.DeleteStudies(m_DataListView.get_SelectedItems());
+			DeleteStudies(m_DataListView.get_SelectedItems());
 		}
 		public virtual void OnClick_ListViewItem_EditPatient(ListViewItem item, String strMenu) 
 		{
-			CStudyListForm This = this;
-			This.EditPatient(item);
+			EditPatient(item);
 		}
 		public virtual void OnClick_ListViewItem_MergePatient(ListViewItem item, String strMenu) 
 		{
-			CStudyListForm This = this;
-			This.MergePatients(m_DataListView.get_SelectedItems());
+			MergePatients(m_DataListView.get_SelectedItems());
 		}
 		public virtual void OnClick_ListViewItem_Series(ListViewItem clickedItem, String strMenu) 
 		{
-			CStudyListForm This = this;
 			// The flag is toggled rather than set, so the menu command and the close callback must
 			// stay paired for the panel state to match what the user sees.
 			this.m_bSeriesListDisplayed = !this.m_bSeriesListDisplayed;
-			This.EnableSeriesPanel();
+			EnableSeriesPanel();
 		}
 		public virtual void OnClick_ListViewItem_SelectSamePatient(ListViewItem clickedItem, System.String strMenu) 
 		{
@@ -662,13 +653,11 @@ namespace lornevia.application.ui.studylistbrowser
 
 		public virtual void OnSeriesListClose() 
 		{
-			CStudyListForm This = this;
 			this.m_bSeriesListDisplayed = !this.m_bSeriesListDisplayed;
-			This.EnableSeriesPanel();
+			EnableSeriesPanel();
 		}
 		private void EnableSeriesPanel() 
 		{
-			CStudyListForm This = this;
 			if (this.m_bSeriesListDisplayed)
 			{
 				// Docking is released and the panel anchored while the splitter and series list
@@ -694,7 +683,7 @@ namespace lornevia.application.ui.studylistbrowser
 				this.m_SeriesListCtrlVisible = false;
 				m_Splitter.Hide();
 			}
-			This.DisplaySeriesList();
+			DisplaySeriesList();
 		}
 		private void DisplaySeriesList() 
 		{
@@ -710,7 +699,7 @@ namespace lornevia.application.ui.studylistbrowser
 				ListViewItem last_Item = m_DataListView.get_LastClickedItem();
 				if (last_Item == null || (m_DataListView.get_SelectedItems().Contains(last_Item) == false))
 				{
-					last_Item = (ListViewItem)m_DataListView.get_SelectedItems()[m_DataListView.get_SelectedItems().Count - 1];
+					last_Item = m_DataListView.get_SelectedItems()[m_DataListView.get_SelectedItems().Count - 1];
 				}
 
 				node = (XmlNode)last_Item.Tag;
@@ -762,7 +751,7 @@ namespace lornevia.application.ui.studylistbrowser
 				if (b && str == null)
 				{
 					String p1 = retrieveStringValue(node, "T00100010");
-					String p2 = !((XmlElement)node).HasAttribute(FormatUtil.IntToHexString((int)0x0008_0005)) ? "" : node.Attributes.GetNamedItem(FormatUtil.IntToHexString((int)0x0008_0005)).Value;
+					String p2 = !((XmlElement)node).HasAttribute(FormatUtil.IntToHexString(0x0008_0005)) ? "" : node.Attributes.GetNamedItem(FormatUtil.IntToHexString(0x0008_0005)).Value;
 					p1 = "\"" + FormatUtil.TagSpecificFormat("T00100010", p1, p2, true, true) + "\"";
 					String p3 = "";
 					if (((XmlElement)node).HasAttribute("T00200010"))
@@ -789,8 +778,8 @@ namespace lornevia.application.ui.studylistbrowser
 				// This key identifies the study. All list view rows carrying it are removed, the
 				// node is dropped from studyNodeList, the controller's DeleteStudy is invoked, and
 				// the matching Study element is removed from the XML tree.
-				String str2 = node.Attributes.GetNamedItem("T0020000D").Value;
-				if (str2 != null)
+				String studyUid = node.Attributes.GetNamedItem("T0020000D").Value;
+				if (studyUid != null)
 				{
 					System.Type type = this.m_oController.GetType();
 					// The controller is late-bound; if it has no public DeleteStudy method,
@@ -800,7 +789,7 @@ namespace lornevia.application.ui.studylistbrowser
 					object obj = null;
 					if (methodInfo != null)
 					{
-						System.Collections.ArrayList foundItemList = m_DataListView.GetListViewItemsForKey(str2);
+						System.Collections.ArrayList foundItemList = m_DataListView.GetListViewItemsForKey(studyUid);
 						for (int k=0; k<foundItemList.Count; k++)
 						{
 							ListViewItem foundItem = (ListViewItem)foundItemList[k];
@@ -810,9 +799,9 @@ namespace lornevia.application.ui.studylistbrowser
 						UpdateDisplayedStudiesNumber();
 
 						studyNodeList.remove(node);
-						obj = methodInfo.Invoke(this.m_oController, new object[]{str2});
+						obj = methodInfo.Invoke(this.m_oController, new object[]{studyUid});
 
-						XmlElement studyNode = (XmlElement)m_XmlRootNode.SelectSingleNode("Patient/Study[@T0020000D=\"" + str2 + "\"]");
+						XmlElement studyNode = (XmlElement)m_XmlRootNode.SelectSingleNode("Patient/Study[@T0020000D=\"" + studyUid + "\"]");
 						if (studyNode != null)
 						{
 							studyNode.ParentNode.RemoveChild(studyNode);
@@ -827,46 +816,44 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private String formatXmlString( String aString ) 
 		{
-			String result;
 			if (aString == null) 
 			{
 				aString = "";
 			}
 			
-			String str2 = String.Empty;
+			String escaped = String.Empty;
 			for (int i = 0; i < aString.Length; i++) 
 			{
 				char c = aString[i];
 				switch (c) 
 				{
 					case '&':
-						str2 += "&amp;";
+						escaped += "&amp;";
 						continue;
 					case '<':
-							str2 += "&lt;";
+							escaped += "&lt;";
 						continue;
 					case '>':
-						str2 += "&gt;";
+						escaped += "&gt;";
 						continue;
 				}
 				
-				int num4 = (int)c;
+				int code = c;
 				// Control characters 0–31 and every character from 128 up become hexadecimal
 				// character references. For example, 'é' (233) becomes "&#xe9;" and a tab (9)
 				// becomes "&#x9;".
-				if ((0 <= num4) && (31 >= num4) || (128 <= num4))
+				if ((0 <= code) && (31 >= code) || (128 <= code))
 				{
-					str2 += "&#x";
-					str2 += System.Convert.ToString(num4, 16);
-					str2 += ';';
+					escaped += "&#x";
+					escaped += System.Convert.ToString(code, 16);
+					escaped += ';';
 					continue;
 				}
 
-				str2 += c;
+				escaped += c;
 			}
 			
-			result = str2;
-			return result;
+			return escaped;
 		}
 		#endregion
 	}

@@ -79,9 +79,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual int getDbUsage()
         {
-            int iRet = m_iLastUsagePercent;
-
-            return iRet;
+            return m_iLastUsagePercent;
         }
 
         public virtual void setFolderSizeInBytes(double value)
@@ -96,9 +94,7 @@ namespace lornevia.application.ui.studylistbrowser
         {
             // setFolderSizeInBytes must have been called first. Until then the field is null and
             // doubleValue throws.
-            double value = ((java.lang.Double) m_oFolderSizeInBytes).doubleValue();
-
-            return value;
+            return ((java.lang.Double) m_oFolderSizeInBytes).doubleValue();
         }
 
         public virtual void setUnprocessedFilePath(String value)
@@ -109,8 +105,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual String getUnprocessedFilePath()
         {
-            String strRet = (String) m_oUnprocessedFilePath;
-            return strRet;
+            return (String) m_oUnprocessedFilePath;
         }
 
         private void raiseEvent(DbUsageEvent e)
@@ -128,8 +123,6 @@ namespace lornevia.application.ui.studylistbrowser
 
         public virtual void Shutdown()
         {
-            var _this = this;
-
             // The timer is stopped first so that no callback runs against the fields being reset
             // below.
             if (m_Timer != null)
@@ -142,7 +135,7 @@ namespace lornevia.application.ui.studylistbrowser
             m_iMaxVolSizeInMB = -1;
             m_strDirectoryPath = "";
             s_undeletedManager.Shutdown();
-            _this.UninitFileSystemWatcher();
+            UninitFileSystemWatcher();
         }
 
         public virtual void ClearUndeletedFiles()
@@ -152,9 +145,7 @@ namespace lornevia.application.ui.studylistbrowser
 
         public new virtual System.Object MemberwiseClone()
         {
-            object tempCloney;
-            tempCloney = base.MemberwiseClone();
-            return tempCloney;
+            return base.MemberwiseClone();
         }
 
         public class DbUsageEvent : java.util.EventObject
@@ -162,7 +153,7 @@ namespace lornevia.application.ui.studylistbrowser
             private DbUsageMonitor m_monitor = null;
 			public String percentUsage; //it is a string so we can do GUI like 99.9%...
 
-            public DbUsageEvent(DbUsageMonitor monitor, String percentUsage) : base((Object) monitor)
+            public DbUsageEvent(DbUsageMonitor monitor, String percentUsage) : base(monitor)
             {
                 m_monitor = monitor;
                 this.percentUsage = percentUsage;
@@ -170,15 +161,12 @@ namespace lornevia.application.ui.studylistbrowser
 
             public virtual String getPercentUsage()
             {
-                String ret = percentUsage;
-                return ret;
+                return percentUsage;
             }
 
             public override System.Object MemberwiseClone()
             {
-                object tempCloney;
-                tempCloney = base.MemberwiseClone();
-                return tempCloney;
+                return base.MemberwiseClone();
             }
         }
 

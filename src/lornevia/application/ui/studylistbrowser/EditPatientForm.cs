@@ -220,7 +220,6 @@ namespace lornevia.application.ui.studylistbrowser
         {
             bool bFound = true;
 
-            EditPatientForm formEditPatient = this;
 
             string strLocTextWarning = getStringResource("Warning");
             string strPatientID = m_PatientIDEdit.Text.Trim();
@@ -290,8 +289,8 @@ namespace lornevia.application.ui.studylistbrowser
 				if(FindPatient != null)
 				{
 					object[] aobjParams = new Object[2];
-					aobjParams[0] = (Object)strPatientID;
-					aobjParams[1] = (Object)strPatientName;
+					aobjParams[0] = strPatientID;
+					aobjParams[1] = strPatientName;
 					retObj = FindPatient.Invoke(m_oController, aobjParams);
 				}
 				if(retObj is java.lang.Boolean && ((java.lang.Boolean)retObj).booleanValue() == bFound)
@@ -321,7 +320,7 @@ namespace lornevia.application.ui.studylistbrowser
 			
 			// Setting DialogResult closes the modal dialog with OK. The caller then reads the
 			// values through the getters.
-			formEditPatient.DialogResult = DialogResult.OK;
+			this.DialogResult = DialogResult.OK;
         }      
 
         /// <summary>

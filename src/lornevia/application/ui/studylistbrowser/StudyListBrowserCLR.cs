@@ -52,7 +52,7 @@ namespace lornevia.application.ui.studylistbrowser
             ancestors = new System.Collections.ArrayList();
 
             // create core
-            core = new fw(this);
+            core = new StudyListBrowserCoreImpl(this);
             // The navigator is cached here and refreshed on DataSource and NewModel change events.
             dsNavigator = core.getNavigator();
             // start DCS if data all comes via IAP 
@@ -202,8 +202,7 @@ namespace lornevia.application.ui.studylistbrowser
 
             if (useCdm == true)
             {
-                // For pet987 hack
-                core.LoadImages(pet987Hack(xmlstring), appendOnLoad);
+                core.LoadImages(addPetCorrectedImage(xmlstring), appendOnLoad);
             }
             else
             {
@@ -478,8 +477,8 @@ namespace lornevia.application.ui.studylistbrowser
             base.Dispose(disposing);
         }
 
-        // For pet987 hack for fixing "zoom doesn't work" issue.
-        private String pet987Hack(String xmlstring)
+        // PT series without a Corrected Image value take it from their first image file; zoom needs it.
+        private String addPetCorrectedImage(String xmlstring)
         {
             // XLM parse and replace occurrences.
             XmlDocument doc = new XmlDocument();
@@ -519,15 +518,15 @@ namespace lornevia.application.ui.studylistbrowser
                                 // A null state from the read result is taken as success; on any
                                 // other state the series is left unchanged and the method moves on
                                 // to the next SERIES element.
-                                if (((AsyncResult)part10Reader.read(tmpCluster, imageURI)).state() == null)
+                                if (part10Reader.read(tmpCluster, imageURI).state() == null)
                                 {
                                     // Only the first node of the temporary cluster is used, so the
                                     // value always comes from the first IMAGE of the series.
                                     DataNode node = (DataNode)tmpCluster.content().iterator().next();
-                                    DataSet seriesDs = (DataSet)DataModelUtil.getSeriesFromImage(node);
+                                    DataSet seriesDs = DataModelUtil.getSeriesFromImage(node);
                                     if (seriesDs.contains(0x00280051))
                                     {
-                                        String orignalHack = "";
+                                        String correctedImage = "";
                                         DataAttribute attr = seriesDs.get(0x00280051);
                                         // Multi-valued attributes are joined with a backslash and
                                         // no trailing separator: the values "1", "2" and "3"
@@ -535,13 +534,13 @@ namespace lornevia.application.ui.studylistbrowser
                                         String[] vals = (String[])attr.toArray(new String[0]);
                                         for (int i = 0; i < vals.Length; i++)
                                         {
-                                            orignalHack += vals[i];
+                                            correctedImage += vals[i];
                                             if (i + 1 < vals.Length)
-                                                orignalHack += "\\";
+                                                correctedImage += "\\";
                                         }
 
                                         // so now replace the attribute.
-                                        ((XmlElement)se).SetAttribute("T00280051", orignalHack);
+                                        ((XmlElement)se).SetAttribute("T00280051", correctedImage);
                                     }
                                 }
                             }
@@ -646,10 +645,10 @@ namespace lornevia.application.ui.studylistbrowser
 
         /** Implementor of StudyListBrowserCore. 
          */
-        public class fw : StudyListBrowserCore
+        public class StudyListBrowserCoreImpl : StudyListBrowserCore
         {
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-            private StudyListBrowserCLR vc;
+            private StudyListBrowserCLR owner;
 
             /// <summary>
             /// Changes without extra information are forwarded with null event info, which the
@@ -657,19 +656,19 @@ namespace lornevia.application.ui.studylistbrowser
             /// </summary>
             public override void refresh(StudyListBrowserCore.Change content)
             {
-                vc.handleStudyListEvent(content, null);
+                owner.handleStudyListEvent(content, null);
             }
 
             public override void refresh(StudyListBrowserCore.Change content, Object eventInfo)
             {
-                vc.handleStudyListEvent(content, eventInfo);
+                owner.handleStudyListEvent(content, eventInfo);
             }
 
-            public fw(StudyListBrowserCLR owner)
+            public StudyListBrowserCoreImpl(StudyListBrowserCLR owner)
             {
                 // The owner receives every refresh; it must be set before the core raises any
                 // change.
-                vc = owner;
+                this.owner = owner;
             }
         }
 

@@ -84,7 +84,7 @@ namespace lornevia.application.ui.studylistbrowser
 			portDefs[1] = new lornevia.core.Port.Definition("#OutputPort", false, System.Int32.MaxValue, new java.lang.Class[]{java.lang.Class.FromType(typeof(System.Object))}, true);
 			portDefs[2] = new lornevia.core.Port.Definition("#MenuPort", true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(System.Object))});
 			portDefs[3] = new lornevia.core.Port.Definition("#PersistencePort", false, System.Int32.MaxValue, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.application.core.interfaces.Persistence))});
-			portal = new lornevia.core.PortalImpl((lornevia.core.Portal) this, portDefs);
+			portal = new lornevia.core.PortalImpl(this, portDefs);
 			
 			modelPortSink = new ModelPortSink(this);
 			model = new lornevia.data.model.DataDomainSentry(new ModelQualifier(this));
@@ -94,7 +94,7 @@ namespace lornevia.application.ui.studylistbrowser
 			updateWorker = new DbsUpdateWorker(this);
 			errorHandler = new NavigatorErrorHandler(this);
 			
-			logger = lornevia.application.core.utilities.Log.getLogger((System.Object) this);
+			logger = lornevia.application.core.utilities.Log.getLogger(this);
 			logger.debug("StudyListBrowserCore instantiation started");
 			loggerHIPAA = lornevia.application.core.utilities.Log.getLogger("lornevia.application.HIPAA");
 			
@@ -152,8 +152,7 @@ namespace lornevia.application.ui.studylistbrowser
 		}
 		private static string getStringResource(string key)
 		{
-			string theString = StudyListBrowserCore.getLrmInstance().getStringResource(klass, fileBase, key);
-			return theString;
+			return StudyListBrowserCore.getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 		virtual public lornevia.data.DataSourceNavigator getNavigator()
 		{
@@ -168,8 +167,6 @@ namespace lornevia.application.ui.studylistbrowser
 		// sets up DBS DB update notifications, if dbs used
 		private void  observeDbs()
 		{
-			StudyListBrowserCore resolve0 = this;
-			
 			//  observe connection
 			if (connection != null)
 			{
@@ -179,21 +176,21 @@ namespace lornevia.application.ui.studylistbrowser
 				imageResult = selImg.select("");
 				imageResult.observe(new ImageResultObserver(this), true);
                 // Blocks for up to 20000 ms while the initial result set fills.
-                resolve0.sync(imageResult);
+                sync(imageResult);
 
 				// get the Gspss result
 				lornevia.toolkit.database.Schema.Table schemaGsps = connection.schema.table("Gspss");
 				selImg = new lornevia.toolkit.database.SelectCommand(schemaGsps);
 				gspsResult = selImg.select("");
 				gspsResult.observe(new GspsResultObserver(this), true);
-                resolve0.sync(gspsResult);
+                sync(gspsResult);
 
                 // get the structured report result
                 lornevia.toolkit.database.Schema.Table schemaSR = connection.schema.table("StructReport");
                 selImg = new lornevia.toolkit.database.SelectCommand(schemaSR);
                 srResult = selImg.select("");
                 srResult.observe(new StructReportResultObserver(this), true);
-                resolve0.sync(srResult);
+                sync(srResult);
             }
 		}
 
@@ -218,12 +215,8 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private RecordInfo retrieveRecordInfo(lornevia.toolkit.database.Record imageRecord)
 		{
-			StudyListBrowserCore resolve0 = this;
-			
-			RecordInfo res;
-			string seriesUid = resolve0.getSeriesUidFromImage(imageRecord);
-			res = resolve0.retrieveRecordInfo(seriesUid);
-			return res;
+			string seriesUid = getSeriesUidFromImage(imageRecord);
+			return retrieveRecordInfo(seriesUid);
 		}
 
 	    /// <summary>
@@ -327,7 +320,7 @@ namespace lornevia.application.ui.studylistbrowser
 	    /// </summary>
 	    public virtual void  MenuHit(string id)
 		{
-			getModel().setAt(StudyListBrowser.Model.menuHit, 0, (System.Object) id);
+			getModel().setAt(StudyListBrowser.Model.menuHit, 0, id);
 			return ;
 		}
 		
@@ -338,23 +331,21 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void  deletePatientIfNoStudies(lornevia.data.model.IntAttribute pidAttr, lornevia.toolkit.database.Schema.Table studyTable)
 		{
-			StudyListBrowserCore resolve0 = this;
-
 			// clean up parent patient if needed
 			lornevia.toolkit.database.SelectCommand selStudies = new lornevia.toolkit.database.SelectCommand(studyTable);
 			lornevia.toolkit.database.SelectCommand.Result studyresult = selStudies.select(pidAttr);
-			resolve0.sync(studyresult);
+			sync(studyresult);
 			
 			if (studyresult.size() == 0)
 			{
 				lornevia.toolkit.database.Schema.Table patientTable = this.connection.schema.table("Patient");
 				// Copies the first value of pidAttr into a patient-table attribute so the patient
 				// select can match on it.
-				lornevia.data.model.IntAttribute patIdAttr = new lornevia.data.model.IntAttribute(lornevia.core.ContextBroker.infospace().getAttributeDefinition(1114128));
+				lornevia.data.model.IntAttribute patIdAttr = new lornevia.data.model.IntAttribute(lornevia.core.ContextBroker.infospace().getAttributeDefinition(PATIENT_PID));
 				patIdAttr.set(0,pidAttr.get(0));
 				lornevia.toolkit.database.SelectCommand selPatient = new lornevia.toolkit.database.SelectCommand(patientTable);
 				lornevia.toolkit.database.SelectCommand.Result patientResult = selPatient.select(patIdAttr);
-				resolve0.sync(patientResult);
+				sync(patientResult);
 				
 				if (patientResult.size() == 1)
 				{
@@ -374,13 +365,11 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void  CleanUpParentTable(string parentTableName, lornevia.data.model.IntAttribute idAttr)
 		{
-			StudyListBrowserCore resolve0 = this;
-
 			// clean up parent (series or patient table) entry
 			lornevia.toolkit.database.Schema.Table seriesTable = this.connection.schema.table(parentTableName);
 			lornevia.toolkit.database.SelectCommand selSeries = new lornevia.toolkit.database.SelectCommand(seriesTable);
 			lornevia.toolkit.database.SelectCommand.Result seriesresult = selSeries.select(idAttr);
-			resolve0.sync(seriesresult);
+			sync(seriesresult);
 			
 			if (seriesresult.size() == 1)
 			{
@@ -408,14 +397,13 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		public virtual void  LoadImages(java.util.List dsNavList, bool append)
 		{
-			StudyListBrowserCore resolve0 = this;
 			getModel().setAt(StudyListBrowser.Model.loadComplete, 0, 0);
 			
 			// Output mode "none" loads straight into the application data context. Every other
 			// mode publishes to #OutputPort.
-			if (resolve0.getOutputMode().Equals("none", System.StringComparison.OrdinalIgnoreCase))
+			if (getOutputMode().Equals("none", System.StringComparison.OrdinalIgnoreCase))
 			{
-				lornevia.application.data.DataContext dataContext = resolve0.getDataContext();
+				lornevia.application.data.DataContext dataContext = getDataContext();
 				if (!append)
 				{
 					dataContext.clearData();
@@ -447,7 +435,7 @@ namespace lornevia.application.ui.studylistbrowser
 					// Each navigator is cloned before connecting, so consumers of the output port
 					// hold their own copy and not the caller's list entries. Every entry must be
 					// an ActiveNavigator.
-					dsClone[i] = (lornevia.data.DataSourceNavigator) ((lornevia.data.model.ActiveNavigator) nav).MemberwiseClone();
+					dsClone[i] = (lornevia.data.DataSourceNavigator)nav.MemberwiseClone();
 				}
 				outputPortKey.connect(name, dsClone);
 			}
@@ -459,7 +447,7 @@ namespace lornevia.application.ui.studylistbrowser
 			while (iter.hasNext())
 			{
 				lornevia.data.DataSourceNavigator dsNav = (lornevia.data.DataSourceNavigator) iter.next();
-				lornevia.data.model.DataSet img = (lornevia.data.model.DataSet) ((lornevia.data.model.DataNavigator) dsNav).dataEntity();
+				lornevia.data.model.DataSet img = (lornevia.data.model.DataSet)dsNav.dataEntity();
 				lornevia.data.model.DataSet ser = ((lornevia.data.model.DataNode) img).getParent();
 				lornevia.data.model.DataSet pat = ((lornevia.data.model.DataNode) ser).getParent();
 				lornevia.application.core.utilities.LogMessage logMsg = new lornevia.application.core.utilities.LogMessage("", lornevia.application.core.utilities.LogMessage.ID.SomeAudit, new string[]{"#Action", lornevia.application.core.utilities.LogMessage.AuditActions.Load, "#PatientName", pat.getStringAt(lornevia.data.dicom.Dicom.PatName, 0, ""), "#StudyUid", ser.getStringAt(lornevia.data.dicom.Dicom.StudyUid, 0, ""), "#SeriesId", img.getStringAt(lornevia.data.dicom.Dicom.SeriesUid, 0, "")});
@@ -475,18 +463,17 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		public virtual void  LoadImages(string[] p10s, bool append)
 		{
-			StudyListBrowserCore resolve0 = this;
 			getModel().setAt(StudyListBrowser.Model.loadComplete, 0, 0);
 			
-			if (resolve0.getOutputMode().Equals("none", System.StringComparison.OrdinalIgnoreCase))
+			if (getOutputMode().Equals("none", System.StringComparison.OrdinalIgnoreCase))
 			{
 				try
 				{
 					if (!append)
 					{
-						resolve0.getDataContext().clearData();
+						getDataContext().clearData();
 					}
-					resolve0.getDataContext().loadData(p10s);
+					getDataContext().loadData(p10s);
 				}
 				catch (lornevia.application.core.exceptions.AppIOException exp)
 				{
@@ -515,9 +502,7 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void  clearImages(string seriesUid)
 		{
-			StudyListBrowserCore resolve0 = this;
-			
-			lornevia.data.DataCluster cluster = resolve0.getDataContext().getCluster();
+			lornevia.data.DataCluster cluster = getDataContext().getCluster();
 			bool found = false;
 			
 			for (java.util.Iterator it = cluster.content().iterator(); !found && it.hasNext(); )
@@ -529,7 +514,7 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 				lornevia.data.model.DataNode node = (lornevia.data.model.DataNode) obj;
 				
-				lornevia.data.model.DataSet image = (lornevia.data.model.DataSet) lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(node);
+				lornevia.data.model.DataSet image = lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage(node);
 				
 				if (image.getStringAt(lornevia.data.dicom.Dicom.SeriesUid, 0, "").Equals(seriesUid))
 				{
@@ -539,7 +524,7 @@ namespace lornevia.application.ui.studylistbrowser
 			
 			if (found)
 			{
-				resolve0.getDataContext().clearData();
+				getDataContext().clearData();
 			}
 			return ;
 		}
@@ -587,7 +572,7 @@ namespace lornevia.application.ui.studylistbrowser
 		
 		public virtual void  ArchiveRequested(string[] archiveInfo)
 		{
-			getModel().set(StudyListBrowser.Model.archiveRequested, (object) archiveInfo);
+			getModel().set(StudyListBrowser.Model.archiveRequested, archiveInfo);
 			return ;
 		}
 
@@ -610,11 +595,10 @@ namespace lornevia.application.ui.studylistbrowser
 		/// </summary>
 		private void  updateOutputMode()
 		{
-			StudyListBrowserCore resolve0 = this;
-			resolve0.getDataContext().clearData();
+			getDataContext().clearData();
 			outputPortKey.clear();
 			
-			string mode = resolve0.getOutputMode();
+			string mode = getOutputMode();
 			
 			if (mode.Equals("files", System.StringComparison.OrdinalIgnoreCase))
 			{
@@ -820,7 +804,7 @@ namespace lornevia.application.ui.studylistbrowser
 		{
 			if (listeners.contains(listener))
 			{
-				listeners.remove((System.Object) listener);
+				listeners.remove(listener);
 			}
 		}
 		
@@ -886,14 +870,14 @@ namespace lornevia.application.ui.studylistbrowser
 			private lornevia.toolkit.database.Record dbRecord;
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public DbsEvent(StudyListBrowserCore outer, lornevia.toolkit.database.Record record, string studyUid, string seriesUid)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 				this.dbRecord = record;
 				this.studyInstanceUid = studyUid;
@@ -923,14 +907,14 @@ namespace lornevia.application.ui.studylistbrowser
 			public string seriesUid;
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public RecordInfo(StudyListBrowserCore outer, string studyUid, string seriesUid)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 				this.studyUid = studyUid;
 				this.seriesUid = seriesUid;
@@ -948,14 +932,14 @@ namespace lornevia.application.ui.studylistbrowser
 			private bool skipEmptyPatient;
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public FileDataSourceLoader(StudyListBrowserCore outer, java.util.List files)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 				// Defaults to true. Then import needs both patient name and patient id; with it
 				// false, either one is enough.
@@ -977,7 +961,7 @@ namespace lornevia.application.ui.studylistbrowser
 					java.util.List f = files;
 					string[] fileNames = (string[]) f.toArray(new string[files.size()]);
 					// Replaces the browser's current navigator with one over the selected files.
-					stylelistbrowsercore.dsNavigator = new lornevia.data.dicom.DcmNavigator(cluster, this, fileNames);
+					owner.dsNavigator = new lornevia.data.dicom.DcmNavigator(cluster, this, fileNames);
 				}
 				catch (java.io.IOException e)
 				{
@@ -1008,7 +992,7 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 				else
 				{
-					return stylelistbrowsercore.errorHandler.handle(e);
+					return owner.errorHandler.handle(e);
 				}
 			}
 			
@@ -1026,58 +1010,58 @@ namespace lornevia.application.ui.studylistbrowser
 				// loaders.
 				if (StudyListBrowserCore.frameDef == null)
 				{
-					StudyListBrowserCore.frameDef = ((lornevia.data.model.DataEntity) data).infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Frame);
+					StudyListBrowserCore.frameDef = data.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Frame);
 				}
 				
 				// Frame nodes are checked through their parent, so the UID chain starts from the
 				// instance that holds ImageUid.
-				if (((lornevia.data.model.DataSet) data).definition().isDerivedFrom(StudyListBrowserCore.frameDef))
+				if (data.definition().isDerivedFrom(StudyListBrowserCore.frameDef))
 				{
 					data = data.getParent();
 				}
 				
-				string sopInstanceUID = ((lornevia.data.model.DataSet) data).getStringAt(lornevia.data.dicom.Dicom.ImageUid, 0, "");
+				string sopInstanceUID = data.getStringAt(lornevia.data.dicom.Dicom.ImageUid, 0, "");
 
 				if (sopInstanceUID.Length == 0)
 				{
-					stylelistbrowsercore.logger.warning("StudyListBrowserCore: sopInstanceUID is missing or empty. Ignoring data.");
+					owner.logger.warning("StudyListBrowserCore: sopInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				
 				// Each step moves one level up the parent chain, and any empty UID on the way
 				// rejects the node.
 				lornevia.data.model.DataNode image = data.getParent();
-				string seriesInstanceUID = ((lornevia.data.model.DataSet) image).getStringAt(lornevia.data.dicom.Dicom.SeriesUid, 0, "");
+				string seriesInstanceUID = image.getStringAt(lornevia.data.dicom.Dicom.SeriesUid, 0, "");
 				
 				if (seriesInstanceUID.Length == 0)
 				{
-					stylelistbrowsercore.logger.warning("StudyListBrowserCore: seriesInstanceUID is missing or empty. Ignoring data.");
+					owner.logger.warning("StudyListBrowserCore: seriesInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 
 				lornevia.data.model.DataNode series = image.getParent();
-				string studyInstanceUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.data.dicom.Dicom.StudyUid, 0, "");
+				string studyInstanceUID = series.getStringAt(lornevia.data.dicom.Dicom.StudyUid, 0, "");
 
 				if (studyInstanceUID.Length == 0)
 				{
-					stylelistbrowsercore.logger.warning("StudyListBrowserCore: studyInstanceUID is missing or empty. Ignoring data.");
+					owner.logger.warning("StudyListBrowserCore: studyInstanceUID is missing or empty. Ignoring data.");
 					return false;
 				}
 				
 				lornevia.data.model.DataNode study = series.getParent();
-				string patientName = ((lornevia.data.model.DataSet) study).getStringAt(lornevia.data.dicom.Dicom.PatName, 0, "").Trim();
-				string patientMrn = ((lornevia.data.model.DataSet) study).getStringAt(lornevia.data.dicom.Dicom.PatMrn, 0, "").Trim();
+				string patientName = study.getStringAt(lornevia.data.dicom.Dicom.PatName, 0, "").Trim();
+				string patientMrn = study.getStringAt(lornevia.data.dicom.Dicom.PatMrn, 0, "").Trim();
 
 				if (patientName.Length == 0 && patientMrn.Length == 0)
 				{
-					stylelistbrowsercore.logger.warning("StudyListBrowserCore: patientName and patientId are missing or empty. Ignoring data.");
+					owner.logger.warning("StudyListBrowserCore: patientName and patientId are missing or empty. Ignoring data.");
 					return false;
 				}
 				if (this.skipEmptyPatient == true)
 				{
 					if (patientName.Length == 0 || patientMrn.Length == 0)
 					{
-						stylelistbrowsercore.logger.warning("StudyListBrowserCore: patientName or patientId are missing or empty. Ignoring data.");
+						owner.logger.warning("StudyListBrowserCore: patientName or patientId are missing or empty. Ignoring data.");
 						return false;
 					}
 				}
@@ -1093,10 +1077,10 @@ namespace lornevia.application.ui.studylistbrowser
 					
 					System.Object[] args = new System.Object[2];
 					
-					args[0] = ((System.Int32) loadedCount).ToString();
-					args[1] = ((System.Int32) files.size()).ToString();
+					args[0] = loadedCount.ToString();
+					args[1] = files.size().ToString();
 					
-					string statusMsg = java.text.MessageFormat.format(format, (System.Object[]) args);
+					string statusMsg = java.text.MessageFormat.format(format, args);
 					
 					statusDlg.setStatusText(statusMsg);
 				}
@@ -1336,7 +1320,7 @@ namespace lornevia.application.ui.studylistbrowser
 					updateCache = outer;
 					if (outer == null)
 					{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 					}
 				}
 			}
@@ -1375,7 +1359,7 @@ namespace lornevia.application.ui.studylistbrowser
 					updateCache = outer;
 					if (outer == null)
 					{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 					}
 				}
 			}
@@ -1394,14 +1378,14 @@ namespace lornevia.application.ui.studylistbrowser
 			private lornevia.toolkit.database.Record imageRecord;
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public ImageRetrieveListener(StudyListBrowserCore outer, lornevia.toolkit.database.Record imageRecord)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 				this.imageRecord = imageRecord;
 			}
@@ -1421,7 +1405,7 @@ namespace lornevia.application.ui.studylistbrowser
 					
 					if (seriesUID != null)
 					{
-						stylelistbrowsercore.dbUpdateCache.onNewImageAdded(imageRecord, seriesUID);
+						owner.dbUpdateCache.onNewImageAdded(imageRecord, seriesUID);
 					}
 				}
 			}
@@ -1430,7 +1414,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public class ModelPortSink:lornevia.core.Portal.Listener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// The model is completed against the template before the sentry sees it. The loader
@@ -1447,13 +1431,13 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 				studyListModel.complete(StudyListBrowser.Model.template()); // assure authoritative
 				
-				stylelistbrowsercore.model.setDataSet(studyListModel);
+				owner.model.setDataSet(studyListModel);
 				// "LOCAL" is the data source passed when the model has none set.
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.NewModel, studyListModel.getStringAt(StudyListBrowser.Model.currentDataSource, 0, "LOCAL"));
+				owner.refresh(StudyListBrowserCore.Change.NewModel, studyListModel.getStringAt(StudyListBrowser.Model.currentDataSource, 0, "LOCAL"));
 				
-				stylelistbrowsercore.useCdmLoader = lornevia.util.Preference.getBoolean(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseCDMLoader", false);
-				stylelistbrowsercore.useNavLoader = lornevia.util.Preference.getBoolean(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseNavLoader", false);
-				stylelistbrowsercore.updateOutputMode();
+				owner.useCdmLoader = lornevia.util.Preference.getBoolean(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseCDMLoader", false);
+				owner.useNavLoader = lornevia.util.Preference.getBoolean(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseNavLoader", false);
+				owner.updateOutputMode();
 			}
 			
 			/// <summary>
@@ -1462,18 +1446,18 @@ namespace lornevia.application.ui.studylistbrowser
 			/// </summary>
 			virtual public void  disconnected(lornevia.core.Pin pin)
 			{
-				lornevia.util.Platform.setSystemProperty(lornevia.util.Preference.path(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseCDMLoader"), (stylelistbrowsercore.useCdmLoader == true?"true":"false"));
-				lornevia.util.Platform.setSystemProperty(lornevia.util.Preference.path(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseNavLoader"), (stylelistbrowsercore.useNavLoader == true?"true":"false"));
-				stylelistbrowsercore.model.setDataSet(null);
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.NewModel);
+				lornevia.util.Platform.setSystemProperty(lornevia.util.Preference.path(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseCDMLoader"), (owner.useCdmLoader == true?"true":"false"));
+				lornevia.util.Platform.setSystemProperty(lornevia.util.Preference.path(com.ms.vjsharp.lang.ObjectImpl.getClass(this), "UseNavLoader"), (owner.useNavLoader == true?"true":"false"));
+				owner.model.setDataSet(null);
+				owner.refresh(StudyListBrowserCore.Change.NewModel);
 			}
 			
 			public ModelPortSink(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1483,23 +1467,22 @@ namespace lornevia.application.ui.studylistbrowser
 		public class ModelQualifier:lornevia.data.model.DataDomainSentry.Qualifier
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// Always true: every candidate data set belongs to the domain.
 			/// </summary>
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
-				bool res = true;
-				return res;
+				return true;
 			}
 			
 			public ModelQualifier(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1507,7 +1490,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public class ModelSink:lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// An output mode change does not end the loop, so a later tag in the same event is
@@ -1523,31 +1506,31 @@ namespace lornevia.application.ui.studylistbrowser
 						lornevia.data.model.DataSet source2 = ((lornevia.data.model.DataSentry) source).getDataSet();
 						if (asc.tag() == StudyListBrowser.Model.outputMode)
 						{
-							stylelistbrowsercore.updateOutputMode();
+							owner.updateOutputMode();
 						}
 						else if (asc.tag() == StudyListBrowser.Model.LoadButton.loadButtonName || asc.tag() == StudyListBrowser.Model.loadButtonSet)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.LoadButtons);
+							owner.refresh(StudyListBrowserCore.Change.LoadButtons);
 							break;
 						}
 						else if (asc.tag() == StudyListBrowser.Model.enableArchive)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.ArchiveButton);
+							owner.refresh(StudyListBrowserCore.Change.ArchiveButton);
 							break;
 						}
 						else if (asc.tag() == StudyListBrowser.Model.archiveCompleted)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.ArchiveCompleted, source2.getStringAt(StudyListBrowser.Model.archiveCompleted, 0, ""));
+							owner.refresh(StudyListBrowserCore.Change.ArchiveCompleted, source2.getStringAt(StudyListBrowser.Model.archiveCompleted, 0, ""));
 							break;
 						}
 						else if (asc.tag() == StudyListBrowser.Model.currentDataSource)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.DataSource, source2.getStringAt(StudyListBrowser.Model.currentDataSource, 0, "LOCAL"));
+							owner.refresh(StudyListBrowserCore.Change.DataSource, source2.getStringAt(StudyListBrowser.Model.currentDataSource, 0, "LOCAL"));
 							break;
 						}
 						else if (asc.tag() == StudyListBrowser.Model.reviewStatus)
 						{
-							stylelistbrowsercore.refresh(StudyListBrowserCore.Change.DataSource, source2.getStringAt(StudyListBrowser.Model.reviewStatus, 0, "LOCAL"));
+							owner.refresh(StudyListBrowserCore.Change.DataSource, source2.getStringAt(StudyListBrowser.Model.reviewStatus, 0, "LOCAL"));
 							break;
 						}
 					}
@@ -1557,10 +1540,10 @@ namespace lornevia.application.ui.studylistbrowser
 			public ModelSink(StudyListBrowserCore outer)
 			{
 				
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1570,25 +1553,25 @@ namespace lornevia.application.ui.studylistbrowser
 		public class MenuPortListener:lornevia.core.Portal.Listener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			virtual public void  connected(lornevia.core.Pin pin)
 			{
 				
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.NewMenu, pin.wire());
+				owner.refresh(StudyListBrowserCore.Change.NewMenu, pin.wire());
 			}
 			
 			virtual public void  disconnected(lornevia.core.Pin pin)
 			{
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.NewMenu);
+				owner.refresh(StudyListBrowserCore.Change.NewMenu);
 			}
 			
 			public MenuPortListener(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1596,24 +1579,24 @@ namespace lornevia.application.ui.studylistbrowser
 		public class PersistencePortSink:lornevia.core.Portal.Listener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			virtual public void  connected(lornevia.core.Pin pin)
 			{
-				stylelistbrowsercore.logger.debug("Persistence connected on pin [" + pin.name() + "].");
+				owner.logger.debug("Persistence connected on pin [" + pin.name() + "].");
 			}
 			
 			virtual public void  disconnected(lornevia.core.Pin pin)
 			{
-				stylelistbrowsercore.logger.debug("Persistence disconnected from pin [" + pin.name() + "].");
+				owner.logger.debug("Persistence disconnected from pin [" + pin.name() + "].");
 			}
 			
 			public PersistencePortSink(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1623,7 +1606,7 @@ namespace lornevia.application.ui.studylistbrowser
 		{
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// Blocks in sync while the values are retrieved. Returning false leaves the job
@@ -1639,7 +1622,7 @@ namespace lornevia.application.ui.studylistbrowser
 				retrieveCmd.add(266544);
 				
 				lornevia.toolkit.database.RetrieveCommand.Result seriesResult = retrieveCmd.retrieve(imageRecord);
-				stylelistbrowsercore.sync(seriesResult);
+				owner.sync(seriesResult);
 				
 				if (seriesResult.values().size() != 0)
 				{
@@ -1657,32 +1640,32 @@ namespace lornevia.application.ui.studylistbrowser
 				}
 				
 				// A DbsEvent is raised only when both the study and the series UID are known.
-				RecordInfo ri = stylelistbrowsercore.retrieveRecordInfo(imageRecord);
+				RecordInfo ri = owner.retrieveRecordInfo(imageRecord);
 				if (ri != null && ri.seriesUid != null && ri.studyUid != null)
 				{
-					DbsEvent e = new DbsEvent(stylelistbrowsercore, imageRecord, ri.studyUid, ri.seriesUid);
-					stylelistbrowsercore.refresh(StudyListBrowserCore.Change.DbsImageAdded, e);
+					DbsEvent e = new DbsEvent(owner, imageRecord, ri.studyUid, ri.seriesUid);
+					owner.refresh(StudyListBrowserCore.Change.DbsImageAdded, e);
 					return true;
 				}
 				else
 				{
-					stylelistbrowsercore.logger.error("processNewImage( ): failed to retrieve info");
+					owner.logger.error("processNewImage( ): failed to retrieve info");
 					return false;
 				}
 			}
 			
 			public virtual bool processDeletedImage(string recordHandle)
 			{
-				stylelistbrowsercore.refresh(StudyListBrowserCore.Change.DbsImageRemoved, recordHandle);
+				owner.refresh(StudyListBrowserCore.Change.DbsImageRemoved, recordHandle);
 				return true;
 			}
 
 			public DbsUpdateWorker(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-						com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+						com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1691,25 +1674,24 @@ namespace lornevia.application.ui.studylistbrowser
 		{
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// Logs the error and always returns false, so the error is not absorbed.
 			/// </summary>
 			public virtual bool handle(java.lang.Exception e)
 			{
-				stylelistbrowsercore.logger.error("Exception = " + e.getMessage());
+				owner.logger.error("Exception = " + e.getMessage());
 				e.printStackTrace();
-				bool tmp = false;
-				return tmp;
+				return false;
 			}
 			
 			public NavigatorErrorHandler(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1719,7 +1701,7 @@ namespace lornevia.application.ui.studylistbrowser
 		{
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			virtual public void  resolve(lornevia.data.DataCluster cluster, lornevia.data.model.DataNode node)
 			{
@@ -1728,10 +1710,10 @@ namespace lornevia.application.ui.studylistbrowser
 			
 			public CdmNodeResolver(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1740,7 +1722,7 @@ namespace lornevia.application.ui.studylistbrowser
 		public class ImageResultObserver:lornevia.toolkit.database.SelectCommand.Observer
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			/// <summary>
 			/// Added and changed rows both go through the async series lookup; removals reach the
@@ -1748,25 +1730,25 @@ namespace lornevia.application.ui.studylistbrowser
 			/// </summary>
 			public virtual void  added(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  changed(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  removed(int recordHandle)
 			{
-				stylelistbrowsercore.dbUpdateCache.onImageDeleted(recordHandle);
+				owner.dbUpdateCache.onImageDeleted(recordHandle);
 			}
 			
 			public ImageResultObserver(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1774,28 +1756,28 @@ namespace lornevia.application.ui.studylistbrowser
 		public class GspsResultObserver:lornevia.toolkit.database.SelectCommand.Observer
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			public virtual void  added(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  changed(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  removed(int recordHandle)
 			{
-				stylelistbrowsercore.dbUpdateCache.onImageDeleted(recordHandle);
+				owner.dbUpdateCache.onImageDeleted(recordHandle);
 			}
 			
 			public GspsResultObserver(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}
@@ -1803,29 +1785,29 @@ namespace lornevia.application.ui.studylistbrowser
 		public class StructReportResultObserver:lornevia.toolkit.database.SelectCommand.Observer
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-			private StudyListBrowserCore stylelistbrowsercore;
+			private StudyListBrowserCore owner;
 			
 			public virtual void  added(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  changed(lornevia.toolkit.database.Record record)
 			{
-				stylelistbrowsercore.asyncRetrieveSeriesUid(record);
+				owner.asyncRetrieveSeriesUid(record);
 			}
 			
 			public virtual void  removed(int recordHandle)
 			{
-				stylelistbrowsercore.dbUpdateCache.onImageDeleted(recordHandle);
+				owner.dbUpdateCache.onImageDeleted(recordHandle);
 			}
 			
 			public StructReportResultObserver(StudyListBrowserCore outer)
 			{
-				stylelistbrowsercore = outer;
+				owner = outer;
 				if (outer == null)
 				{
-					com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object) outer);
+					com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
 				}
 			}
 		}

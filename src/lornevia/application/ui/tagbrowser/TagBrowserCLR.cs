@@ -82,7 +82,7 @@ namespace lornevia.application.ui.tagbrowser
 					}
 				}
 			}
-			return (LocaleResourceManager)lrm[0];
+			return lrm[0];
 		}
 
 		private String getStringResource(String key)
@@ -292,8 +292,7 @@ namespace lornevia.application.ui.tagbrowser
 
 		public bool isCollapsed(DataSet ds)
 		{
-			bool collapsed = (ds.getAspect(core.getContext(),GROUP_COLLAPSED_ASPECT) == null) ? false : true;
-			return collapsed;
+			return (ds.getAspect(core.getContext(),GROUP_COLLAPSED_ASPECT) == null) ? false : true;
 		}
 	}
 }

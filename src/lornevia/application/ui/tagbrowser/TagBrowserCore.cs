@@ -96,7 +96,7 @@ namespace lornevia.application.ui.tagbrowser
 		Port modelPort = port("#ModelPort");
 		// The model port holds at most one pin (its definition sets a limit of 1), so pin 0 is the
 		// only model.
-		return modelPort.count() <= 0 ? (DataSet) null : (DataSet) modelPort.pin(0).wire();
+		return modelPort.count() <= 0 ? null : (DataSet) modelPort.pin(0).wire();
 	}
 	
 	public virtual void setModel(DataSet model)
@@ -168,8 +168,7 @@ namespace lornevia.application.ui.tagbrowser
 				}
 			}
 		}
-		String result = sb.ToString();
-		return result;
+		return sb.ToString();
 	}
 	
 	///<summary>
@@ -659,8 +658,7 @@ namespace lornevia.application.ui.tagbrowser
 		{
 			// Every data set is accepted, so the sentry reports changes anywhere in the model
 			// tree.
-			bool result = true;
-			return result;
+			return true;
 		}
 
 		public AcceptAllQualifier(TagBrowserCore enclosingInstance)

@@ -63,7 +63,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			
 			// For a frame, the icon belongs to the parent node, while the bulk data is still read
 			// from the frame itself.
-			if (((DataSet) inIconNode).definition().isDerivedFrom(ContextBroker.infospace().getDataSetDefinition(Dicom.Frame)))
+			if (inIconNode.definition().isDerivedFrom(ContextBroker.infospace().getDataSetDefinition(Dicom.Frame)))
 			{
 				iconNode = inIconNode.getParent();
 			}
@@ -74,7 +74,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			
 			// When the node already holds an icon sequence, its first item is used and the result
 			// completes without generating anything.
-			SequenceAttribute seq = (SequenceAttribute) ((DataSet) iconNode).get(8913408);
+			SequenceAttribute seq = (SequenceAttribute)iconNode.get(Dicom.iconImageSequence);
 			
 			if (seq != null)
 			{
@@ -91,7 +91,7 @@ public class IconAsyncResult : AbstractAsyncResult
 				{
 					AsyncResult ar = ((DeferredBulk) ebulk).provide();
 					
-				  ar.notify(new IconAsyncResultListener1(this));
+				  ar.notify(new BulkProvidedListener(this));
 				}
 				else if (!generate())
 				{
@@ -109,7 +109,7 @@ public class IconAsyncResult : AbstractAsyncResult
 	[com.ms.vjsharp.cor.JavaFlags(32)]
 	[com.ms.vjsharp.cor.InnerAttribute]
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/util/AsyncResult+Listener;")]
-	public class IconAsyncResultListener1 : AsyncResult.Listener
+	public class BulkProvidedListener : AsyncResult.Listener
 	{
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -126,7 +126,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		{
 			// The icon sequence is checked again here, since the provided data may already have
 			// brought in an icon.
-			SequenceAttribute seq = (SequenceAttribute) ((DataSet) owner.iconNode).get(8913408);
+			SequenceAttribute seq = (SequenceAttribute)owner.iconNode.get(Dicom.iconImageSequence);
 			
 			if (seq != null)
 			{
@@ -139,7 +139,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			}
 		}
 
-		public IconAsyncResultListener1(IconAsyncResult a) {
+		public BulkProvidedListener(IconAsyncResult a) {
 			owner=a;
 			if (a == null)
 			{
@@ -152,15 +152,13 @@ public class IconAsyncResult : AbstractAsyncResult
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 
@@ -173,9 +171,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		{
 			// Prefers the pixel data attribute and falls back to the other bulk attribute; null
 			// when the node has neither.
-			EncodedBulk result = (EncodedBulk) ((DataSet) bulkNode).getBulkAt(((DataSet) bulkNode).contains(2145386512) ? 2145386512 : 536940669, 0, (Bulk) null);
-			
-			return result;
+			return (EncodedBulk)bulkNode.getBulkAt(bulkNode.contains(Dicom.pixelData) ? Dicom.pixelData : 536940669, 0, null);
 		}
 		
 		/// <summary> Generate the icon. </summary>
@@ -189,7 +185,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			{
 				AsyncResult ar = ((ProgressiveBulk) ebulk).thumbnail(factory, progressLayer);
 				
-			  ar.notify(new IconAsyncResultListener2(this));
+			  ar.notify(new ThumbnailComputedListener(this));
 				
 				return true;
 			}
@@ -204,7 +200,7 @@ public class IconAsyncResult : AbstractAsyncResult
 	[com.ms.vjsharp.cor.JavaFlags(32)]
 	[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/util/AsyncResult+Listener;")]
 	[com.ms.vjsharp.cor.InnerAttribute]
-	public class IconAsyncResultListener2 : AsyncResult.Listener
+	public class ThumbnailComputedListener : AsyncResult.Listener
 	{
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -220,18 +216,18 @@ public class IconAsyncResult : AbstractAsyncResult
 			// completes with no icon set.
 			if (ar.state() is BulkStreaming)
 			{
-				owner.icon = (DataSet) ContextBroker.infospace().createDataSet(Dicom.IconImage);
+				owner.icon = ContextBroker.infospace().createDataSet(Dicom.IconImage);
 				RasterOptions options = (RasterOptions) ar.identity();
 				// Rows and columns come from the thumbnail's raster options, while the remaining
 				// pixel attributes are copied from the icon node; the last one defaults to
 				// MONOCHROME1.
-				owner.icon.setAt(2621456, 0, options.getRows());
-				owner.icon.setAt(2621457, 0, options.getColumns());
-				owner.icon.setAt(2621697, 0, ((DataSet) owner.iconNode).getIntAt(2621697, 0));
-				owner.icon.setAt(2621696, 0, ((DataSet) owner.iconNode).getIntAt(2621696, 0));
-				owner.icon.setAt(2621442, 0, ((DataSet) owner.iconNode).getIntAt(2621442, 0));
-				owner.icon.setAt(2621444, 0, ((DataSet) owner.iconNode).getStringAt(2621444, 0, "MONOCHROME1"));
-				owner.icon.setAt(2145386512, 0, ar.state());
+				owner.icon.setAt(Dicom.rows, 0, options.getRows());
+				owner.icon.setAt(Dicom.columns, 0, options.getColumns());
+				owner.icon.setAt(Dicom.bitsStored, 0, owner.iconNode.getIntAt(Dicom.bitsStored, 0));
+				owner.icon.setAt(Dicom.bitsAllocated, 0, owner.iconNode.getIntAt(Dicom.bitsAllocated, 0));
+				owner.icon.setAt(Dicom.samplesPerPixel, 0, owner.iconNode.getIntAt(Dicom.samplesPerPixel, 0));
+				owner.icon.setAt(Dicom.photometricInterpretation, 0, owner.iconNode.getStringAt(Dicom.photometricInterpretation, 0, "MONOCHROME1"));
+				owner.icon.setAt(Dicom.pixelData, 0, ar.state());
 			}
 			else
 			{
@@ -242,7 +238,7 @@ public class IconAsyncResult : AbstractAsyncResult
 			owner.complete();
 		}
 
-		public IconAsyncResultListener2(IconAsyncResult a) {
+		public ThumbnailComputedListener(IconAsyncResult a) {
 			owner=a;
 			if (a == null)
 			{
@@ -255,15 +251,13 @@ public class IconAsyncResult : AbstractAsyncResult
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 	
@@ -273,8 +267,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		/// <returns>the node whose bulk data the icon is generated from</returns>
 		public virtual DataNode getNode()
 		{
-			DataNode result = bulkNode;
-			return result;
+			return bulkNode;
 		}
 		
 		/// <summary>
@@ -284,8 +277,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		/// <seealso cref="lornevia.util.AbstractAsyncResult"/>	
 		public override System.Object state()
 		{
-			System.Object result = icon;
-			return result;
+			return icon;
 		}
 		
 		/// <summary> 
@@ -297,8 +289,7 @@ public class IconAsyncResult : AbstractAsyncResult
 		{
 			// The result itself serves as its identity, so each request is distinguished by its
 			// object reference.
-			System.Object result = this;
-			return result;
+			return this;
 		}
 	}
 }

@@ -93,8 +93,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 			public virtual DataSet getCriteria()
             {
-				DataSet a = this.criteria;
-				return a;
+				return this.criteria;
 			}
 
 			/// <summary>
@@ -303,12 +302,12 @@ namespace lornevia.application.ui.thumbnailbar
 					DataSource.Change ch = e.get(i);
 					// Only additions are handled step by step. A removal shows up as a known image
 					// missing from the rebuilt list below.
-					if (((StateChange)ch).transition() != StateTransition.Added)
+					if (ch.transition() != StateTransition.Added)
                     {
 						continue;
 					}
 					DataNode node = ch.node();
-					string name = ((DataEntity)node).name();
+					string name = node.name();
 					if (StringImpl.equals(name, Dicom.Image) && !currentImages.contains(node))
                     {
 						images.add(node);
@@ -436,7 +435,7 @@ namespace lornevia.application.ui.thumbnailbar
             {
 				return;
 			}
-			string modelName = ((DataEntity)model).localName();
+			string modelName = model.localName();
 			bool outputChanged = false;
 			bool dataChanged = false;
 			for (int i = 0; i < e.size(); i++)
@@ -611,7 +610,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 	/// <summary>Create a new instance . </summary>
 	/// <param name="ui"> the front-end </param>
-	public ThumbnailBarCore(ThumbnailBar ui) : base((Portal)ui, portDefinitions)
+	public ThumbnailBarCore(ThumbnailBar ui) : base(ui, portDefinitions)
     {
         modelPortSink = new ModelListener(this);
         inputPortSink = new InputPortListener(this);
@@ -1397,8 +1396,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 	public virtual int groupCount()
     {
-		int i = thumbnailGroups.size();
-		return i;
+		return thumbnailGroups.size();
 	}
 
 	public virtual int thumbnailCount(int index)
@@ -1421,20 +1419,20 @@ namespace lornevia.application.ui.thumbnailbar
     {
 		// Default 50 when unset; a stored value is clamped to 0 to 100, so 150 reads as 100 and -5
 		// as 0.
-		int num = 50;
+		int location = 50;
 		if (getModel() != null)
         {
-			num = (getModel().getIntAt(ThumbnailBar.Model.locationInSource, 0, 50));
-			if (num < 0)
+			location = (getModel().getIntAt(ThumbnailBar.Model.locationInSource, 0, 50));
+			if (location < 0)
             {
-				num = 0;
+				location = 0;
 			}
-            else if (num > 100)
+            else if (location > 100)
             {
-				num = 100;
+				location = 100;
 			}
 		}
-		return num;
+		return location;
 	}
 
 	public virtual DataSource getThumbnailSource(int groupIndex, int nailIndex)
@@ -1443,11 +1441,11 @@ namespace lornevia.application.ui.thumbnailbar
         DataSource retval;
         if (thumbnail != null)
         {
-			retval = ((DataSource)thumbnail.getImages());
+			retval = thumbnail.getImages();
         }
         else
         {
-			retval = ((DataSource)null);
+			retval = null;
         }
 		return retval;
 	}
@@ -1483,7 +1481,7 @@ namespace lornevia.application.ui.thumbnailbar
 			return null;
 		}
 		DataAttribute attribute = getModel().@get(ThumbnailBar.Model.groupTitle);
-		string[] tags = (string[])((DataAttribute)attribute).toArray(new string[0]);
+		string[] tags = (string[])attribute.toArray(new string[0]);
 		if (tags == null)
         {
 			return null;
@@ -1924,8 +1922,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 	public virtual List getThumbnailsFromOutput(DataSet outputModel)
     {
-		List all = getThumbnailsFromOutput(outputModel, null);
-		return all;
+		return getThumbnailsFromOutput(outputModel, null);
 	}
 
 	/// <summary>
@@ -1967,7 +1964,7 @@ namespace lornevia.application.ui.thumbnailbar
 			while (iImgs.hasNext())
             {
 				var node = (DataNode)iImgs.next();
-				if (StringImpl.equalsIgnoreCase(((DataSet)node).getStringAt(0x00080018, 0, ""), sop))
+				if (StringImpl.equalsIgnoreCase(node.getStringAt(0x00080018, 0, ""), sop))
                 {
 					matched.add(thumb);
 					return matched;
@@ -2055,7 +2052,7 @@ namespace lornevia.application.ui.thumbnailbar
            return false;
         }
 		ArrayList result = new ArrayList();
-		int num = 0;
+		int mostMatched = 0;
 		Iterator iter1 = thumbnailGroups.iterator();
 		while (iter1.hasNext())
         {
@@ -2077,14 +2074,14 @@ namespace lornevia.application.ui.thumbnailbar
 			}
 			// For example, with 3 needy outputs and 1 still unmatched, c is 2.
 			int c = oms.size() - notmatched.size();
-			if (c > num)
+			if (c > mostMatched)
             {
 				result.clear();
 				result.add(group);
-				num = c;
+				mostMatched = c;
 				continue;
 			}
-			if (c != num)
+			if (c != mostMatched)
             {
 				continue;
 			}
@@ -2171,7 +2168,7 @@ namespace lornevia.application.ui.thumbnailbar
 			while (iImgs.hasNext())
             {
 				DataNode node = (DataNode)iImgs.next();
-				if (StringImpl.equalsIgnoreCase(((DataSet)node).getStringAt(0x00080018, 0, ""), sopInstanceUid))
+				if (StringImpl.equalsIgnoreCase(node.getStringAt(0x00080018, 0, ""), sopInstanceUid))
                 {
 					return i;
 				}
@@ -2601,8 +2598,7 @@ namespace lornevia.application.ui.thumbnailbar
 
 	public virtual Comparator getComparator()
     {
-		Comparator rc = comparator;
-		return rc;
+		return comparator;
 	}
 
 	private void setComparator()
@@ -2645,8 +2641,7 @@ namespace lornevia.application.ui.thumbnailbar
 	private static int getDicomTag(string name)
     {
 		AttributeDefinition definition = infospace.getAttributeDefinition(name);
-        int tag = ((definition == null) ? -1 : definition.getTag());
-		return tag;
+        return ((definition == null) ? -1 : definition.getTag());
 	}
 
 	private List getOutputModels()
@@ -2736,10 +2731,8 @@ namespace lornevia.application.ui.thumbnailbar
         {
 			return null;
 		}
-        string[] divisions;
 			gAtt = (StringAttribute)display.@get(ThumbnailBar.Model.Display.group);
-        divisions = (string[])((DataAttribute)gAtt).toArray(new string[0]);
-		return divisions;
+        return (string[])gAtt.toArray(new string[0]);
 	}
 
 	private string[] getDivisionAttributes()
@@ -2750,16 +2743,13 @@ namespace lornevia.application.ui.thumbnailbar
         {
 			return null;
 		}
-        string[] alignments;
         gAtt = (StringAttribute)display.@get(ThumbnailBar.Model.Display.division);
-        alignments = (string[])((DataAttribute)gAtt).toArray(new string[0]);
-		return alignments;
+        return (string[])gAtt.toArray(new string[0]);
 	}
 
 	private bool valid(string thumbnailPin)
     {
-        bool rc = getThumbnailModel(thumbnailPin) != null;
-        return rc;
+        return getThumbnailModel(thumbnailPin) != null;
 	}
 
     #region Local class ThumbnailBarCoreRunnable

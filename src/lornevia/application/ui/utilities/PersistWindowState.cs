@@ -66,9 +66,9 @@ namespace lornevia.application.ui.utilities {
         /// and listener are assigned.
         /// </summary>
         public PersistWindowState(System.Object window, System.String id, lornevia.application.ui.utilities.PersistWindowState.PersistWindowStateListener listener) {
-            this.setWindow((System.Object) window);
-            this.setID((System.String) id);
-            this.setListener((lornevia.application.ui.utilities.PersistWindowState.PersistWindowStateListener) listener);
+            this.setWindow(window);
+            this.setID(id);
+            this.setListener(listener);
         }
         
         public virtual void  setWindow(System.Object window) {
@@ -221,14 +221,12 @@ namespace lornevia.application.ui.utilities {
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual System.Object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            System.Object clone = base.MemberwiseClone();
-            return clone;
+            return base.MemberwiseClone();
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override System.String ToString() {
-            System.String jloToStringRetVal = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return jloToStringRetVal;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
         
         [com.ms.vjsharp.cor.JavaInterface]

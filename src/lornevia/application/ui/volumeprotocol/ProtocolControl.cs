@@ -47,11 +47,11 @@ namespace lornevia.application.ui.volumeprotocol
 			// Double-checked lock: the outer test avoids taking the lock on every call, the inner
 			// test stops two threads that both saw null from binding twice. The one-element array
 			// serves both as the holder and as the lock object.
-			if( (LocaleResourceManager)(lrm[0]) == null )
+			if(lrm[0] == null )
 			{
 				lock( lrm )
 				{
-					if( (LocaleResourceManager)(lrm[0]) == null )
+					if(lrm[0] == null )
 						lrm[0] = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
 				}
 			}
@@ -65,8 +65,7 @@ namespace lornevia.application.ui.volumeprotocol
 		*/
 		private static string getStringResource(string key) 
 		{
-			string resString =  getLrmInstance().getStringResource(klass, fileBase, key);
-			return resString;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		/**
@@ -1294,8 +1293,7 @@ namespace lornevia.application.ui.volumeprotocol
 			*/
 			public override SegmentationControl initNestedSegmentation() 
 			{
-				SegmentationControl aSegmentation = new FuzzySegmentationControl();
-				return aSegmentation;
+				return new FuzzySegmentationControl();
 			}
 		}	
 
@@ -1318,8 +1316,7 @@ namespace lornevia.application.ui.volumeprotocol
 			*/
 			public override SegmentationControl initNestedSegmentation() 
 			{
-				SegmentationControl aSegmentation = new AdvancedSegmentationControl();
-				return aSegmentation;
+				return new AdvancedSegmentationControl();
 			}
 		}	
 		#endregion

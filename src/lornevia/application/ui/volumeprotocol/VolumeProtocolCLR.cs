@@ -284,7 +284,6 @@ namespace lornevia.application.ui.volumeprotocol
   {
    // All listeners are built before the ports exist, and they are added only after the ports are
    // defined, since port(name) looks the ports up in the portal.
-   VolumeProtocolCLR self = this;
     logger = lornevia.application.core.utilities.Log.getLogger(this);
 
     logger.info("VolumeProtocolCLR instantiation started.");
@@ -301,7 +300,7 @@ namespace lornevia.application.ui.volumeprotocol
     r3dImageSourceSink = new ImageSourceListener(this);
 
     // Each port is required, holds one pin and accepts only its listed type.
-    this.portal = new PortalImpl((Portal)self, new Port.Definition[]{
+    this.portal = new PortalImpl(this, new Port.Definition[]{
     	new Port.Definition(VolumeProtocolCLR.MODEL, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataSet))}),
     	new Port.Definition(VolumeProtocolCLR.VIEWER, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(Viewer))}),
     	new Port.Definition(VolumeProtocolCLR.DATA, true, 1, new java.lang.Class[] { java.lang.Class.FromType(typeof(DataView))}),
@@ -371,8 +370,7 @@ namespace lornevia.application.ui.volumeprotocol
 
   private static String getStringResource(String key)
   {
-    String result = getLrmInstance().getStringResource(klass, fileBase, key);
-    return result;
+    return getLrmInstance().getStringResource(klass, fileBase, key);
   } // getStringResource
 
   /// <summary>
@@ -381,8 +379,7 @@ namespace lornevia.application.ui.volumeprotocol
   [JavaFlags(4)]
   protected override void OnResize(EventArgs e)
   {
-   VolumeProtocolCLR self = this;
-    protocolControl.Size=self.Size;
+    protocolControl.Size=this.Size;
   }//OnResize
 
 
@@ -391,14 +388,12 @@ namespace lornevia.application.ui.volumeprotocol
   /// </summary>
   public virtual java.util.Iterator ports()
   {
-   java.util.Iterator result = portal.ports();
-    return result;
+   return portal.ports();
   } // ports
 
   public virtual Port port(String name)
   {
-   Port result = portal.port(name);
-    return result;
+   return portal.port(name);
   } // port
 
   public virtual void addPort(Port.Definition defn)
@@ -408,8 +403,7 @@ namespace lornevia.application.ui.volumeprotocol
 
   public virtual bool containsPort(String role)
   {
-   bool result = portal.containsPort(role);
-    return result;
+   return portal.containsPort(role);
   } // containsPort
 
   public virtual void clear()
@@ -436,10 +430,7 @@ namespace lornevia.application.ui.volumeprotocol
   {
    // The model port holds at most one pin, and with no pin connected the model is null.
    Port myPort = port(VolumeProtocolCLR.MODEL);
-   DataSet pinWire;
-   pinWire = myPort.count() > 0?(DataSet)myPort.pin(0).wire():null;
-   DataSet result = pinWire;
-    return result;
+   return myPort.count() > 0?(DataSet)myPort.pin(0).wire():null;
   } // getModel
 
   /// <summary>
@@ -468,7 +459,7 @@ namespace lornevia.application.ui.volumeprotocol
     {
     // The modality is read from the parent DataSet of the source image under tag (0008,0060); when
     // it is absent "OT" is used.
-    String newModality = ((DataSet)r3dImageSource.getSourceImage().getParent()).getStringAt(MODALITY_TAG,0,"OT");
+    String newModality = r3dImageSource.getSourceImage().getParent().getStringAt(MODALITY_TAG,0,"OT");
       // The child control is told only when the modality changes, so repeated update events for
       // the same series do no work.
       if (modality == null || !String.Equals(modality, newModality))
@@ -487,8 +478,7 @@ namespace lornevia.application.ui.volumeprotocol
     // Called for its Java clone check, which may throw CloneNotSupportedException; its return
     // value is not used.
     ObjectImpl.clone(this);
-    Object result = base.MemberwiseClone();
-    return result;
+    return base.MemberwiseClone();
   } // MemberwiseClone
 
   /**
@@ -552,8 +542,7 @@ namespace lornevia.application.ui.volumeprotocol
     public Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     /// <summary>
@@ -562,8 +551,7 @@ namespace lornevia.application.ui.volumeprotocol
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
 
     /**
@@ -592,8 +580,7 @@ namespace lornevia.application.ui.volumeprotocol
       public new Object MemberwiseClone()
       {
         ObjectImpl.clone(this);
-        Object result = base.MemberwiseClone();
-        return result;
+        return base.MemberwiseClone();
       } // MemberwiseClone
 
       /// <summary>
@@ -602,8 +589,7 @@ namespace lornevia.application.ui.volumeprotocol
       [JavaFlags(4227073)]
       public override String ToString()
       {
-       String result = ObjectImpl.jloToString(this);
-        return result;
+       return ObjectImpl.jloToString(this);
       } // ToString
     }
   } // Model
@@ -657,15 +643,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -683,9 +667,7 @@ namespace lornevia.application.ui.volumeprotocol
     /// </summary>
     public virtual bool belongs(DataSet candidate, DataSet parent)
     {
-     bool result = true;
-
-      return result;
+     return true;
     } // belongs
     /// <summary>
     /// A null outer throws at once, so the owner field is never null.
@@ -696,15 +678,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -740,15 +720,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -806,15 +784,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -853,15 +829,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -899,15 +873,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 
@@ -941,15 +913,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
 
   }
@@ -988,15 +958,13 @@ namespace lornevia.application.ui.volumeprotocol
     public new virtual Object MemberwiseClone()
     {
       ObjectImpl.clone(this);
-      Object result = base.MemberwiseClone();
-      return result;
+      return base.MemberwiseClone();
     } // MemberwiseClone
 
     [JavaFlags(4227073)]
     public override String ToString()
     {
-     String result = ObjectImpl.jloToString(this);
-      return result;
+     return ObjectImpl.jloToString(this);
     } // ToString
   }
 }//VolumeProtocolCLR

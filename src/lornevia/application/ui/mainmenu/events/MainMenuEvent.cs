@@ -17,9 +17,8 @@ namespace lornevia.application.ui.mainmenu.events
 		public override object MemberwiseClone()
 		{
 			// The J# clone check runs before the shallow copy.
-			com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
-			object newone = base.MemberwiseClone();
-			return (newone);
+			com.ms.vjsharp.lang.ObjectImpl.clone(this);
+			return base.MemberwiseClone();
 		} /*MemberwiseClone*/
 	} /*MainMenuEvent*/
 }

@@ -11,7 +11,7 @@ namespace lornevia.application.ui.spy.events
     public abstract class SpyControlsEvent : EventObject
     {
         public SpyControlsEvent(SpyControls spyControls)
-            : base((object)spyControls)
+            : base(spyControls)
         {
         }
 
@@ -19,7 +19,7 @@ namespace lornevia.application.ui.spy.events
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public override object MemberwiseClone()
         {
-            ObjectImpl.clone((object)this);
+            ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
     }

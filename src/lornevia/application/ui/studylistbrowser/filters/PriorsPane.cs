@@ -64,9 +64,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 			if (lrm[0] == null)
 			{
-				System.Object tempObject;
-				tempObject = lrm;
-				System.Threading.Monitor.Enter(tempObject);
+				System.Threading.Monitor.Enter(lrm);
 				try
 				{
 					if (lrm[0] == null)
@@ -76,7 +74,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(tempObject);
+					System.Threading.Monitor.Exit(lrm);
 				}
 			}
 			return lrm[0];
@@ -135,8 +133,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		
 		public virtual string getFieldName()
 		{
-			string value = m_strFieldName;
-			return value;
+			return m_strFieldName;
 		}
 
 		public virtual string getFieldIdent()
@@ -369,7 +366,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				System.Type tempType = m_oController.GetType();
 				System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 				if (method != null)
-					method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+					method.Invoke(m_oController, new System.Object[] { });
 			}
 		}
 		
@@ -393,7 +390,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				System.Type tempType = m_oController.GetType();
 				System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 				if (method != null)
-					method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+					method.Invoke(m_oController, new System.Object[] { });
 			}
 		}
 		
@@ -426,7 +423,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Type tempType = m_oController.GetType();
 			System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 			if (method != null)
-				method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+				method.Invoke(m_oController, new System.Object[] { });
 		}
 		
 		private void  Physician_Checked(object sender, System.EventArgs e)
@@ -440,7 +437,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Type tempType = m_oController.GetType();
 			System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 			if (method != null)
-				method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+				method.Invoke(m_oController, new System.Object[] { });
 		}
 		
 		private void  Institution_Checked(object sender, System.EventArgs e)
@@ -454,7 +451,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Type tempType = m_oController.GetType();
 			System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 			if (method != null)
-				method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+				method.Invoke(m_oController, new System.Object[] { });
 		}
 		
 		private void  Modality_Checked(object sender, System.EventArgs e)
@@ -468,7 +465,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Type tempType = m_oController.GetType();
 			System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 			if (method != null)
-				method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+				method.Invoke(m_oController, new System.Object[] { });
 		}
 		
 		/// <summary>
@@ -511,7 +508,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				System.Type tempType = m_oController.GetType();
 				System.Reflection.MethodInfo method = tempType.GetMethod("OnFilterModified");
 				if (method != null)
-					method.Invoke(m_oController, (System.Object[]) new System.Object[]{});
+					method.Invoke(m_oController, new System.Object[] { });
 			}
 		}
 	}

@@ -36,7 +36,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			
 			for (int x = 0; x < itemList.Count; x++)
 			{
-				System.Xml.XmlNode node = (System.Xml.XmlNode) itemList.Item(x);
+				System.Xml.XmlNode node = itemList.Item(x);
 				string strEntry;
 				if (node.Attributes.GetNamedItem("Alias") != null)
 				{
@@ -46,7 +46,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 				{
 					strEntry = node.InnerText;
 				}
-				m_ListBox.Items.Add((System.Object) strEntry);
+				m_ListBox.Items.Add(strEntry);
 			}
 		}
 		
@@ -125,9 +125,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 					System.Collections.IEnumerator tempEnumerator = m_ListBox.SelectedItems.GetEnumerator();
 					while (tempEnumerator.MoveNext())
 					{
-						System.Object tempObject;
-						tempObject = tempEnumerator.Current;
-						selArray.Add(tempObject.ToString());
+						selArray.Add(tempEnumerator.Current.ToString());
 					}
 					
 					m_oController.RemoveEntriesFromList(selArray);

@@ -60,7 +60,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			System.Collections.ArrayList valuesToReturn = new System.Collections.ArrayList(itemList.Count + itemList2.Count);
 			for(int i = 0; i < itemList.Count; i++)
 			{
-				System.Xml.XmlNode node = (System.Xml.XmlNode) itemList.Item(i);
+				System.Xml.XmlNode node = itemList.Item(i);
 				string valueStr;
 				if(null != node.Attributes.GetNamedItem("Alias"))
 				{
@@ -74,7 +74,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 			}
 			for(int i = 0; i < itemList2.Count; i++)
 			{
-				System.Xml.XmlNode node = (System.Xml.XmlNode) itemList2.Item(i);				
+				System.Xml.XmlNode node = itemList2.Item(i);				
 				valuesToReturn.Add(node.InnerText);
 			}
 			valuesToReturn.Sort(this.getComparer());
@@ -83,21 +83,18 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		
 		public override string getFieldName()
 		{
-			string value = m_strFieldName;
-			return value;
+			return m_strFieldName;
 		}
 		
 		public override string getFieldIdent()
 		{
-			string value = "T00652093";
-			return value;
+			return "T00652093";
 		}
 
 		public override string GetDICOMValue(string strValue)
 		{
             			
-			string value = FormatUtil.GetReviewStatusDICOMValue(strValue);
-			return value;
+			return FormatUtil.GetReviewStatusDICOMValue(strValue);
 		}
 
 		/// <summary>
@@ -105,8 +102,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		/// </summary>
 		public override bool UpdateList()
 		{
-			bool value = false;
-			return value;
+			return false;
 		}
 	}
 }

@@ -60,7 +60,7 @@ namespace lornevia.application.ui.studylistbrowser
 				// fails rather than leaving a resolver without an owner.
 				if (null == owner)
 				{
-					global::com.ms.vjsharp.lang.ObjectImpl.getClass((System.Object)owner);
+					global::com.ms.vjsharp.lang.ObjectImpl.getClass(owner);
 				}
 			}
 
@@ -69,16 +69,14 @@ namespace lornevia.application.ui.studylistbrowser
 			public new virtual System.Object MemberwiseClone()
 			{
 				global::com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object o = (System.Object)base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
 				// Produces the Java-style Object string rather than the CLR type name.
-				String o = global::com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return o;
+				return global::com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 

@@ -52,28 +52,27 @@ namespace lornevia.application.ui.datadrop
 		/// </summary>
 		public virtual bool validData(Viewer viewer, DataSource ds)
 		{
-			DataDropCore c = this;
 			//Is the data valid for the output pin specified by the viewer's output pin?
 			//For e.g. is a PD Macula thumbnail data allowed to be output on the Cfp output pin
 			String outpin = getPin(viewer, DataDrop.Model.Viewer.outputPin);
-			DataSet vOutputSet = c.getOutput(outpin);
+			DataSet vOutputSet = this.getOutput(outpin);
 			if (vOutputSet == null)
 			{ return false;
 			}
 
 			DataAttribute att = vOutputSet.get(ThumbnailBar.Model.Output.inputPin);
-			ArrayList allowedPinArray = c.getArray((StringAttribute)att);
+			ArrayList allowedPinArray = this.getArray((StringAttribute)att);
 			// An output with no allowed-pin list accepts any data, even data that cannot be traced
 			// to a thumbnail.
 			if (allowedPinArray == null || allowedPinArray.Count == 0)
 			{ return true;	       //if null or empty, it means all is allowed
 			}
-			DataSet tnModel = c.getThumbnailModel(ds);
+			DataSet tnModel = this.getThumbnailModel(ds);
 			if (tnModel == null)
 			{ return false;
 			}
 			att = tnModel.get(ThumbnailBar.Model.Thumbnail.inputPin);
-			ArrayList tnInpinArray = c.getArray((StringAttribute)att);
+			ArrayList tnInpinArray = this.getArray((StringAttribute)att);
 	  
 			if (tnInpinArray == null || tnInpinArray.Count == 0)
 			{ 
@@ -183,7 +182,6 @@ namespace lornevia.application.ui.datadrop
 
 		public virtual void connectOutputData(DataSet viewerModel, Viewer viewer) 
 		{
-			DataDropCore c = this;
 			if (viewer == null || viewerModel == null)
 			{
 				return;
@@ -201,7 +199,7 @@ namespace lornevia.application.ui.datadrop
 				return;
 			}
 			// May be null when the bar or its output pin is absent; connectData then does nothing.
-			DataSource outputData = c.getOutputData(outputPin);
+			DataSource outputData = this.getOutputData(outputPin);
 			connectData(viewer, outputData, viewerDataPin);
 
 		}
@@ -319,9 +317,8 @@ namespace lornevia.application.ui.datadrop
 		/// </summary>
 		public virtual void addViewer(Viewer viewer) 
 		{
-			DataDropCore c = this;
 			//is there any data on it
-			c.updateAndWatchAllPins(viewer);
+			this.updateAndWatchAllPins(viewer);
 
 			//any data set/unset from now on track
 			DataPortListener dataPortListener = new DataPortListener(this, viewer);
@@ -461,7 +458,7 @@ namespace lornevia.application.ui.datadrop
 			{
 				return null;
 			}
-       		DataSet thumbnailBarModel = ((Actor)thumbnailBar).getModel();
+       		DataSet thumbnailBarModel = thumbnailBar.getModel();
 
 			if (!thumbnailBarModel.contains(ThumbnailBar.Model.thumbnail))
  		    {
@@ -488,13 +485,12 @@ namespace lornevia.application.ui.datadrop
 		 */
 		private DataSet getThumbnailModel(DataSource ds) 
 		{
-			DataDropCore c =this;
 			if (ds == null)
 			{
 				return null;
 			}
-			String pin = c.getThumbnailPin(ds);
-			return c.getThumbnailModel(pin);
+			String pin = this.getThumbnailPin(ds);
+			return this.getThumbnailModel(pin);
 		}
 
 		/** retrieve the DataNodes of the dataset in an array list */
@@ -542,7 +538,7 @@ namespace lornevia.application.ui.datadrop
 			{
 				return "";
 			}
-			Port thumbnail = ((Portal)thumbnailBar).port("#ThumbnailPort");
+			Port thumbnail = thumbnailBar.port("#ThumbnailPort");
 			if (thumbnail == null)
 			{
 				return null;
@@ -564,7 +560,7 @@ namespace lornevia.application.ui.datadrop
 			// which is part of a ND volume, but in that volume's coordinate. 
 			//So reslice it does not work on the target
 			//so, the src volume is connected to the pin on the output port not the thumbnail
-			Port output = ((Portal)thumbnailBar).port("#OutputPort");
+			Port output = thumbnailBar.port("#OutputPort");
 			if (output == null)
 			{
 				return "";
@@ -589,18 +585,16 @@ namespace lornevia.application.ui.datadrop
 			//what thumbnail is this output connected to?
 			DataSet outputM = thumbnailBar.getOutputModelForPin(opin);
 			
-			String tbpin = outputM.getStringAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
-			return tbpin;
+			return outputM.getStringAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
 		}
 
 
 
 		public virtual void setActive(Viewer viewer, String active) 
 		{		   
-			DataDropCore c = this;
 			//set the output model active attribute
 			String viewerOutputPin = getPin(viewer, DataDrop.Model.Viewer.outputPin);
-			DataSet outputModel = c.getOutput(viewerOutputPin);
+			DataSet outputModel = this.getOutput(viewerOutputPin);
 			if (outputModel == null)
 			{
 				return;
@@ -624,32 +618,31 @@ namespace lornevia.application.ui.datadrop
 		 */
 		public virtual void updateOutputThumbnailPin(Viewer viewer, DataSource ds) 
 		{	
-			DataDropCore c = this;
 			if (thumbnailBar == null)
 			{
 				return;
 			}
 			// A null pin means the dragged data came from no thumbnail or output, so the model is
 			// left as is.
-			String thumbnailPin = c.getThumbnailPin(ds);
+			String thumbnailPin = this.getThumbnailPin(ds);
 			if (thumbnailPin == null)
 			{
 				return;	
 			}
 			
-			if (thumbnailBar != null &&  ((Actor)thumbnailBar).getModel() != null) 
+			if (thumbnailBar != null && thumbnailBar.getModel() != null) 
 			{
 				//user may actually want multipleoutputs per thumbnail i.e. a new output when dropped.
-				String mOutputAllowed =((Actor)thumbnailBar).getModel().getStringAt(ThumbnailBar.Model.multipleOutputsPerThumbnail, 0, "Y");
+				String mOutputAllowed = thumbnailBar.getModel().getStringAt(ThumbnailBar.Model.multipleOutputsPerThumbnail, 0, "Y");
 				if (String.Compare(mOutputAllowed, "N", true) == 0)
 				{
 					// Must run before the write below, otherwise the output just set would be
 					// cleared as well.
-					c.clearOutput(thumbnailPin); //set all outputs that have this outputpin to null
+					this.clearOutput(thumbnailPin); //set all outputs that have this outputpin to null
 				}
 			}
 			String viewerOutputPin = getPin(viewer, DataDrop.Model.Viewer.outputPin);
-			DataSet outputModel = c.getOutput(viewerOutputPin);
+			DataSet outputModel = this.getOutput(viewerOutputPin);
 			if (outputModel == null)
 			{
 				return;
@@ -667,7 +660,7 @@ namespace lornevia.application.ui.datadrop
 			{
 				return;	
 			}
-			DataSet thumbnailBarModel = ((Actor)thumbnailBar).getModel();
+			DataSet thumbnailBarModel = thumbnailBar.getModel();
 			if (!thumbnailBarModel.contains(ThumbnailBar.Model.output))
 			{
 				return;
@@ -695,7 +688,7 @@ namespace lornevia.application.ui.datadrop
 			{
 				return null;	
 			}
-			DataSet thumbnailBarModel = ((Actor)thumbnailBar).getModel();
+			DataSet thumbnailBarModel = thumbnailBar.getModel();
 			if (!thumbnailBarModel.contains(ThumbnailBar.Model.output))
 			{
 				return null;
@@ -723,12 +716,12 @@ namespace lornevia.application.ui.datadrop
 			{
 				return null;	
 			}
-			if (((Portal)thumbnailBar).port("#OutputPort") == null ||
-				((Portal)thumbnailBar).port("#OutputPort").pin(outputPin) == null)
+			if (thumbnailBar.port("#OutputPort") == null ||
+                thumbnailBar.port("#OutputPort").pin(outputPin) == null)
 			{
 				return null;
 			}
-			return (DataSource)(((Portal)thumbnailBar).port("#OutputPort").pin(outputPin).wire());
+			return (DataSource)(thumbnailBar.port("#OutputPort").pin(outputPin).wire());
 		}
 
 		/** 
@@ -948,8 +941,7 @@ namespace lornevia.application.ui.datadrop
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
 				// Accepts every candidate.
-				bool result = true;
-				return result;
+				return true;
 			}
 			#endregion DataDrop.Model.Sentry.Qualifier Interface
 
@@ -1014,9 +1006,9 @@ namespace lornevia.application.ui.datadrop
 				// The output-port listener must be added before connectOutputData so later output
 				// changes also reach the viewers.
 				outer.thumbnailBar = (ThumbnailBar)thumbnailBarObj;
-				if (((Portal)outer.thumbnailBar).port("#OutputPort") != null) 
+				if (outer.thumbnailBar.port("#OutputPort") != null) 
 				{
-					((Portal)outer.thumbnailBar).port("#OutputPort").
+                    outer.thumbnailBar.port("#OutputPort").
 						addListener(new OutputPortListener(outer));
 				}
 				outer.connectOutputData();
