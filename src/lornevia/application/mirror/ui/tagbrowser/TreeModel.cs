@@ -137,7 +137,6 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		
 		private System.Collections.IEnumerable GetChildren_flat(TreePath treePath)
 		{
-			TreeModel gcf = this;
 			System.Collections.ArrayList children = new System.Collections.ArrayList();
 			
 			bool grouping = getGrouping();
@@ -149,9 +148,9 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				if (source != null)
 				{
 					if (grouping)
-						gcf.findDataSets_flat(children, source);
+						this.findDataSets_flat(children, source);
 					else
-						gcf.findAttributes_flat(children, source);
+						this.findAttributes_flat(children, source);
 				}
 			}
 			else
@@ -167,7 +166,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					{
 						lornevia.data.model.DataAttribute da = (lornevia.data.model.DataAttribute) leaves.next();
 						
-						if (gcf.selfOrDescendentPassesFilter(da, false))
+						if (this.selfOrDescendentPassesFilter(da, false))
 						{
 							AttributeNode o = getUiNode(da);
 							// The cached node is shared, so its Parent is set to the node
@@ -190,7 +189,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 						{
 							lornevia.data.model.DataSet ds = (lornevia.data.model.DataSet) values.GetValue(i);
 							
-							if (gcf.selfOrDescendentPassesFilter(ds, false))
+							if (this.selfOrDescendentPassesFilter(ds, false))
 							{
 								DataSetNode o = getUiNode(ds);
 								o.Parent = node;
@@ -206,14 +205,13 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 		private System.Collections.IEnumerable GetChildren_tree(TreePath treePath)
 		{
-			TreeModel gct = this;
 			System.Collections.ArrayList children = new System.Collections.ArrayList();
 			
 			if (treePath.IsEmpty())
 			{
 				// The tree view's only root entry is the source dataset itself, shown only if
 				// something in it passes the filter.
-				if (source != null && gct.selfOrDescendentPassesFilter(source, true))
+				if (source != null && this.selfOrDescendentPassesFilter(source, true))
 					children.Add(getUiNode(source));
 			}
 			else
@@ -229,7 +227,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					{
 						lornevia.data.model.DataAttribute da = (lornevia.data.model.DataAttribute) leaves.next();
 						
-						if (gct.selfOrDescendentPassesFilter(da, true))
+						if (this.selfOrDescendentPassesFilter(da, true))
 						{
 							AttributeNode o = getUiNode(da);
 							o.Parent = node;
@@ -247,7 +245,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 						{
 							lornevia.data.model.DataNode dn1 = (lornevia.data.model.DataNode) sub.next();
 							
-							if (gct.selfOrDescendentPassesFilter(dn1, true))
+							if (this.selfOrDescendentPassesFilter(dn1, true))
 							{
 								DataSetNode o = getUiNode(dn1);
 								o.Parent = node;
@@ -268,7 +266,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 						{
 							lornevia.data.model.DataSet ds = (lornevia.data.model.DataSet) values.GetValue(i);
 							
-							if (gct.selfOrDescendentPassesFilter(ds, true))
+							if (this.selfOrDescendentPassesFilter(ds, true))
 							{
 								DataSetNode o = getUiNode(ds);
 								o.Parent = node;
@@ -284,18 +282,17 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		
 		public virtual System.Collections.IEnumerable GetChildren(TreePath treePath)
 		{
-			TreeModel gc = this;
 			
 			System.Collections.IEnumerable result;
 			// Any view value other than "flat", compared without case, falls back to the tree
 			// layout.
 			if ("flat".Equals(getView(), System.StringComparison.OrdinalIgnoreCase))
 			{
-				result = gc.GetChildren_flat(treePath);
+				result = this.GetChildren_flat(treePath);
 			}
 			else
 			{
-				result = gc.GetChildren_tree(treePath);
+				result = this.GetChildren_tree(treePath);
 			}
 			return result;
 		}
@@ -419,11 +416,10 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 		public virtual void fireNodesChanged(Node item)
 		{
-			TreeModel fnc = this;
 			
 			// The change is reported relative to the item's parent path, as TreeModelEventArgs
 			// expects.
-			Aga.Controls.Tree.TreePath path = fnc.GetPath(item.Parent);
+			Aga.Controls.Tree.TreePath path = this.GetPath(item.Parent);
 			
 			System.Collections.IEnumerator e = changeHandlers.GetEnumerator();
 			while (e.MoveNext())
@@ -445,8 +441,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 		private void  findDataSets_flat(System.Collections.ArrayList list, lornevia.data.model.DataSet root)
 		{
-			TreeModel fds = this;
-			if (fds.selfOrDescendentPassesFilter(root, false))
+			if (this.selfOrDescendentPassesFilter(root, false))
 			{
 				list.Add(getUiNode(root));
 			}
@@ -458,7 +453,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				while (i.hasNext())
 				{
 					lornevia.data.model.DataNode dn1 = (lornevia.data.model.DataNode) i.next();
-					fds.findDataSets_flat(list, dn1);
+					this.findDataSets_flat(list, dn1);
 				}
 			}
 		}
