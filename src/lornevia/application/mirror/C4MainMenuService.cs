@@ -68,9 +68,7 @@ namespace lornevia.application.mirror
 		
 		public override AsyncResult getItems(string parent)
 		{
-			AsyncResult result = new GetItemsResult(this, parent);
-			
-			return result;
+			return new GetItemsResult(this, parent);
 		}
 		
 		public override AsyncResult setItemProperty(string item, string property, string value)
@@ -96,58 +94,42 @@ namespace lornevia.application.mirror
 		
 		public override AsyncResult getItemProperty(string item, string property)
 		{
-			AsyncResult result = mainMenuService.getItemProperty(item, property);
-			
-			return result;
+			return mainMenuService.getItemProperty(item, property);
 		}
 		
 		public override AsyncResult addListener(MainMenuService.Listener listener)
 		{
-			AsyncResult result = mainMenuService.addListener(listener);
-			
-			return result;
+			return mainMenuService.addListener(listener);
 		}
 		
 		public override AsyncResult removeListener(MainMenuService.Listener listener)
 		{
-			AsyncResult result = mainMenuService.removeListener(listener);
-			
-			return result;
+			return mainMenuService.removeListener(listener);
 		}
 		
 		public override AsyncResult getName()
 		{
-			AsyncResult result = mainMenuService.getName();
-			
-			return result;
+			return mainMenuService.getName();
 		}
 		
 		public override AsyncResult setHost(lornevia.c4.Host host)
 		{
-			AsyncResult result = mainMenuService.setHost(host);
-			
-			return result;
+			return mainMenuService.setHost(host);
 		}
 		
 		public override AsyncResult getHost()
 		{
-			AsyncResult result = mainMenuService.getHost();
-			
-			return result;
+			return mainMenuService.getHost();
 		}
 		
 		public override AsyncResult setContext(Context context)
 		{
-			AsyncResult result = mainMenuService.setContext(context);
-			
-			return result;
+			return mainMenuService.setContext(context);
 		}
 		
 		public override AsyncResult getContext()
 		{
-			AsyncResult result = mainMenuService.getContext();
-			
-			return result;
+			return mainMenuService.getContext();
 		}
 		
 		public override void  beginUpdate()
@@ -321,16 +303,12 @@ namespace lornevia.application.mirror
 
 			public override System.Object getState() 
 			{
-				System.Object result = null;
-				
-				return result;
+				return null;
 			}
 			
 			public override System.Object getIdentity() 
 			{
-				System.Object result = enclosingInstance;
-				
-				return result;
+				return enclosingInstance;
 			}
 			
 			/// <summary>
@@ -407,16 +385,12 @@ namespace lornevia.application.mirror
 
 				public override System.Object getState() 
 				{
-					System.Object result = null;
-					
-					return result;
+					return null;
 				}
 				
 				public override System.Object getIdentity() 
 				{
-					System.Object result = Enclosing_Instance.Enclosing_Instance;
-					
-					return result;
+					return Enclosing_Instance.Enclosing_Instance;
 				}
 				
 				public class SetCompleteListener : AsyncResult.Listener
@@ -513,16 +487,12 @@ namespace lornevia.application.mirror
 
 			public override System.Object getIdentity() 
 			{
-				System.Object result = enclosingInstance;
-				
-				return result;
+				return enclosingInstance;
 			}
 			
 			public override System.Object getState() 
 			{
-				System.Object result = childNames;
-				
-				return result;
+				return childNames;
 			}
 			
 			public class GetItemsListener : AsyncResult.Listener

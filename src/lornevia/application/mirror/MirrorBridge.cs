@@ -142,8 +142,7 @@ public abstract partial class MirrorBridge : Product, Information
 
     public virtual AsyncResult addListener(Product.Listener listener)
     {
-        AsyncResult result = this.m_product.addListener(listener);
-        return result;
+        return this.m_product.addListener(listener);
     }
 
     public virtual AsyncResult getController()
@@ -166,8 +165,7 @@ public abstract partial class MirrorBridge : Product, Information
 
     public virtual AsyncResult getHost()
     {
-        AsyncResult result = this.m_product.getHost();
-        return result;
+        return this.m_product.getHost();
     }
 
     public virtual AsyncResult getInformation()
@@ -185,50 +183,42 @@ public abstract partial class MirrorBridge : Product, Information
 
     public virtual AsyncResult getProduct(String productIdentifier)
     {
-        AsyncResult result = this.m_product.getProduct(productIdentifier);
-        return result;
+        return this.m_product.getProduct(productIdentifier);
     }
 
     public virtual AsyncResult getProducts()
     {
-        AsyncResult result = this.m_product.getProducts();
-        return result;
+        return this.m_product.getProducts();
     }
 
     public virtual AsyncResult getRatedData(String id)
     {
-        AsyncResult result = this.m_product.getRatedData(id);
-        return result;
+        return this.m_product.getRatedData(id);
     }
 
     public virtual AsyncResult getRatedDataIdentifiers()
     {
-        AsyncResult result = this.m_product.getRatedDataIdentifiers();
-        return result;
+        return this.m_product.getRatedDataIdentifiers();
     }
 
     public virtual AsyncResult getRating(String type)
     {
-        AsyncResult result = this.m_product.getRating(type);
-        return result;
+        return this.m_product.getRating(type);
     }
 
     public virtual AsyncResult getUsedData(String id)
     {
-        AsyncResult result = this.m_product.getUsedData(id);
-        return result;
+        return this.m_product.getUsedData(id);
     }
 
     public virtual AsyncResult useData(String id, String data)
     {
-        AsyncResult result = this.m_product.useData(id, data);
-        return result;
+        return this.m_product.useData(id, data);
     }
 
     public virtual AsyncResult getUsedDataIdentifiers()
     {
-        AsyncResult result = this.m_product.getUsedDataIdentifiers();
-        return result;
+        return this.m_product.getUsedDataIdentifiers();
     }
 
     public virtual AsyncResult initialize()
@@ -265,8 +255,7 @@ public abstract partial class MirrorBridge : Product, Information
 
     public virtual AsyncResult rateData(String id, String data)
     {
-        AsyncResult result = this.m_product.rateData(id, data);
-        return result;
+        return this.m_product.rateData(id, data);
     }
 
     public virtual AsyncResult removeListener(Product.Listener listener)
@@ -320,26 +309,22 @@ public abstract partial class MirrorBridge : Product, Information
 
     public virtual AsyncResult getCompanyName()
     {
-        AsyncResult result = this.getInformation("companyName");
-        return result;
+        return this.getInformation("companyName");
     }
 
     public virtual AsyncResult getCompanyPhone()
     {
-        AsyncResult result = this.getInformation("companyPhone");
-        return result;
+        return this.getInformation("companyPhone");
     }
 
     public virtual AsyncResult getCompanyURL()
     {
-        AsyncResult result = this.getInformation("companyURL");
-        return result;
+        return this.getInformation("companyURL");
     }
 
     public virtual AsyncResult getPlatformVersions()
     {
-        AsyncResult result = this.getInformation("platformVersions");
-        return result;
+        return this.getInformation("platformVersions");
     }
 
     public virtual AsyncResult getProductArguments()
@@ -351,8 +336,7 @@ public abstract partial class MirrorBridge : Product, Information
 
     public virtual AsyncResult getProductClass()
     {
-        AsyncResult result = this.getInformation("productClass");
-        return result;
+        return this.getInformation("productClass");
     }
 
     public virtual AsyncResult getProductContainer()
@@ -371,14 +355,12 @@ public abstract partial class MirrorBridge : Product, Information
 
     public virtual AsyncResult getProductFamily()
     {
-        AsyncResult result = this.getInformation("productFamily");
-        return result;
+        return this.getInformation("productFamily");
     }
 
     public virtual AsyncResult getProductIcon()
     {
-        AsyncResult result = this.getInformation("productIcon");
-        return result;
+        return this.getInformation("productIcon");
     }
 
     public virtual AsyncResult getProductIdentifier()
@@ -397,20 +379,17 @@ public abstract partial class MirrorBridge : Product, Information
 
     public virtual AsyncResult getProductName()
     {
-        AsyncResult result = this.getInformation("productName");
-        return result;
+        return this.getInformation("productName");
     }
 
     public virtual AsyncResult getProductRemote()
     {
-        AsyncResult result = this.getInformation("productRemote");
-        return result;
+        return this.getInformation("productRemote");
     }
 
     public virtual AsyncResult getProductVersion()
     {
-        AsyncResult result = this.getInformation("productVersion");
-        return result;
+        return this.getInformation("productVersion");
     }
 
     public virtual AsyncResult getInformation(String key)

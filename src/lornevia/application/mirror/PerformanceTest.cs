@@ -202,8 +202,7 @@ public partial class PerformanceTest
 
     public virtual bool active()
     {
-        bool result = this.state != States.Inactive;
-        return result;
+        return this.state != States.Inactive;
     }
 
     private void advance()

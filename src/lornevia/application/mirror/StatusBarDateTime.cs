@@ -94,15 +94,13 @@ namespace lornevia.application.mirror
 		public virtual object MemberwiseClone()
 		{
 		    com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object clone = base.MemberwiseClone();
-			return clone;
+			return base.MemberwiseClone();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return text;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		
 		[com.ms.vjsharp.cor.JavaInterfaces("1;java/lang/Runnable;")]
@@ -135,15 +133,13 @@ namespace lornevia.application.mirror
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

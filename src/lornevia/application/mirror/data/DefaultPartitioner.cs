@@ -160,8 +160,7 @@ namespace lornevia.application.mirror.data
         /// <returns>Boolean </returns>
         public virtual bool containsStudy(lornevia.data.model.DataNode node)
         {
-            bool result = studyMap.containsKey((object)node);
-            return result;
+            return studyMap.containsKey((object)node);
         }
 
         /// <summary>Contains series</summary>
@@ -169,8 +168,7 @@ namespace lornevia.application.mirror.data
         /// <returns>Boolean </returns>
         public virtual bool containsSeries(lornevia.data.model.DataNode node)
         {
-            bool result = seriesMap.containsKey((object)node);
-            return result;
+            return seriesMap.containsKey((object)node);
         }
 
         /// <summary>
@@ -291,8 +289,7 @@ namespace lornevia.application.mirror.data
             }
             java.util.ArrayList list = rtStructures;
             int val = rtStructures.size();
-            lornevia.data.model.DataEntity[] result = (DataEntity[])(object)(DataEntity[])((object[])list.toArray((object[])new DataEntity[val]));
-            return result;
+            return (DataEntity[])(object)(DataEntity[])((object[])list.toArray((object[])new DataEntity[val]));
         }
 
         /// <summary>
@@ -337,8 +334,7 @@ namespace lornevia.application.mirror.data
                     imageSeries = true;
                 }
             }
-            bool result = imageSeries;
-            return result;
+            return imageSeries;
         }
 
         private lornevia.application.mirror.data.Study getStudy(string studyInstanceUid)
@@ -352,8 +348,7 @@ namespace lornevia.application.mirror.data
                 lornevia.data.model.DataNode node = (lornevia.data.model.DataNode)entry.getKey();
                 if (com.ms.vjsharp.lang.StringImpl.equals(((lornevia.data.model.DataSet)node).getStringAt(0x0020000d, 0, ""), (object)studyInstanceUid))
                 {
-                    lornevia.application.mirror.data.Study result = (lornevia.application.mirror.data.Study)entry.getValue();
-                    return result;
+                    return (lornevia.application.mirror.data.Study)entry.getValue();
                 }
             }
             return null;
@@ -364,15 +359,13 @@ namespace lornevia.application.mirror.data
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
-            object clone = base.MemberwiseClone();
-            return clone;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string text = com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
-            return text;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
         }
     }
 }

@@ -49,8 +49,7 @@ namespace lornevia.application.mirror.data
 			public static System.String prefix()
 			{
 				// Kept equal to the prefix passed to the infoset constructor above.
-				System.String result = "main";
-				return result;
+				return "main";
 			}
 			/// <java-name>
 			/// tag
@@ -59,8 +58,7 @@ namespace lornevia.application.mirror.data
 			{
 				// Chains straight onto the definition lookup, so an unknown name is not turned
 				// into a default tag.
-				int result = lornevia.application.mirror.data.MirrorDictionary.Infoset.instance.getAttributeDefinition(name).getTag();
-				return result;
+				return lornevia.application.mirror.data.MirrorDictionary.Infoset.instance.getAttributeDefinition(name).getTag();
 			}
 			/// <java-name>
 			/// init

@@ -110,8 +110,7 @@ namespace lornevia.application.mirror.data
         virtual public java.util.Collection members()
 		{
 			// Read-only view over the live list, so callers cannot reorder or drop images.
-			java.util.Collection result = java.util.Collections.unmodifiableList(images);
-			return result;
+			return java.util.Collections.unmodifiableList(images);
 		}
 
         /// <summary>

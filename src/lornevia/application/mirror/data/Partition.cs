@@ -228,14 +228,12 @@ namespace lornevia.application.mirror.data
 		virtual public DataNode node()
 		{
 		    Series series = (Series) seriesList.get(0);
-			DataNode result = series.node();
-			return result;
+			return series.node();
 		}
 
 		virtual public DataView review()
 		{
-			DataView result = review(getCurrentView());
-			return result;
+			return review(getCurrentView());
 		}
 
         /// <summary>
@@ -263,8 +261,7 @@ namespace lornevia.application.mirror.data
 		virtual public int getCurrentView()
 		{
 			// Throws if no view was ever set, because the aspect would be missing.
-			int result = ((java.lang.Integer) ((DataSet)node()).getAspect(mirrorContext, 5)).intValue();
-			return result;
+			return ((java.lang.Integer) ((DataSet)node()).getAspect(mirrorContext, 5)).intValue();
 		}
 		
 		virtual public int getViewCount()
@@ -302,8 +299,7 @@ namespace lornevia.application.mirror.data
 		override public System.String ToString()
 		{
 			System.Text.StringBuilder buff = new System.Text.StringBuilder(this.GetType().FullName + ':');
-			System.String result = buff.Append(node().getStringAt(0x00080060, 0, "")).Append('[').Append(node().children().size()).Append(']').ToString();
-			return result;
+			return buff.Append(node().getStringAt(0x00080060, 0, "")).Append('[').Append(node().children().size()).Append(']').ToString();
 		}
 		
 		/// <summary>

@@ -318,8 +318,7 @@ namespace lornevia.application.mirror.data
         {
             // Callers get a read-only view over the live list, so later adds and removes show
             // through.
-            java.util.List returnValue = java.util.Collections.unmodifiableList(mprPresentationStates);
-            return returnValue;
+            return java.util.Collections.unmodifiableList(mprPresentationStates);
         }
 
         /// <summary> Fetches some attributes using brute force technique.

@@ -41,8 +41,7 @@ namespace lornevia.application.mirror.data
     /// </returns>
     public virtual java.util.Collection series()
     {
-      java.util.Collection returnValue = java.util.Collections.unmodifiableCollection(seriesMap.values());
-      return returnValue;
+      return java.util.Collections.unmodifiableCollection(seriesMap.values());
     }
 
 	  /// <summary> Utility method that returns the partition corresponding to the series node.  The
@@ -85,8 +84,7 @@ namespace lornevia.application.mirror.data
     /// </returns>
     public virtual java.util.Collection partitions()
     {
-      java.util.Collection returnValue = java.util.Collections.unmodifiableCollection(partitionList);
-      return returnValue;
+      return java.util.Collections.unmodifiableCollection(partitionList);
     }
 
     /// <returns> the study data node corresponding to this study.
@@ -95,8 +93,7 @@ namespace lornevia.application.mirror.data
     /// </invariant>
     public virtual lornevia.data.model.DataNode node()
     {
-      lornevia.data.model.DataNode returnValue = study;
-      return returnValue;
+      return study;
     }
 
     /* (non-Javadoc)
@@ -105,8 +102,7 @@ namespace lornevia.application.mirror.data
     public override System.String ToString()
     {
       System.Text.StringBuilder str = new System.Text.StringBuilder(GetType().FullName);
-      System.String returnValue = str.Append(':').Append(study.getStringAt(528432, 0, "")).Append('[').Append(series().size()).Append(']').ToString();
-      return returnValue;
+      return str.Append(':').Append(study.getStringAt(528432, 0, "")).Append('[').Append(series().size()).Append(']').ToString();
     }
 
     /// <summary> Returns the number of images in the study
@@ -117,8 +113,7 @@ namespace lornevia.application.mirror.data
     /// </returns>
     public virtual int getImageCount()
     {
-      int returnValue = imageCount;
-      return returnValue;
+      return imageCount;
     }
 
 

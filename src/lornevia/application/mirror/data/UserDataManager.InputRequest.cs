@@ -64,8 +64,7 @@ namespace lornevia.application.mirror.data
                     enclosingInstance.status = ImportStatus.Status.cancelled;
                     enclosingInstance.done();
                 }
-                lornevia.c4.AsyncResult returnValue = enclosingInstance.enclosingInstance.voidResult;
-                return returnValue;
+                return enclosingInstance.enclosingInstance.voidResult;
             }
         }
     }

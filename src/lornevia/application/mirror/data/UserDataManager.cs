@@ -186,21 +186,18 @@ namespace lornevia.application.mirror.data
         override public bool isComplete()
         {
             // Throws if result is still unset when this is called.
-            bool returnValue = result.isComplete();
-            return returnValue;
+            return result.isComplete();
         }
 
         override public System.Object getIdentity()
         {
             // Identity is the owning manager, so all requests from one manager share it.
-            System.Object returnValue = enclosingInstance;
-            return returnValue;
+            return enclosingInstance;
         }
 
         override public System.Object getState()
         {
-            System.Object returnValue = status;
-            return returnValue;
+            return status;
         }
 
         public class Listener : OutputService.OutputStatus.Listener
@@ -212,8 +209,7 @@ namespace lornevia.application.mirror.data
 
             public virtual lornevia.c4.AsyncResult progress(OutputService.OutputStatus outputStatus, int[] progress)
             {
-                lornevia.c4.AsyncResult returnValue = enclosingInstance.enclosingInstance.voidResult;
-                return returnValue;
+                return enclosingInstance.enclosingInstance.voidResult;
             }
 
             public virtual lornevia.c4.AsyncResult status(OutputService.OutputStatus outputStatus, System.String status)
@@ -248,8 +244,7 @@ namespace lornevia.application.mirror.data
 
                 // Every callback returns the shared, already completed result, so the service
                 // never waits on this listener.
-                lornevia.c4.AsyncResult returnValue = enclosingInstance.enclosingInstance.voidResult;
-                return returnValue;
+                return enclosingInstance.enclosingInstance.voidResult;
             }
             private void InitBlock(OutputRequest enclosingInstance)
             {
@@ -314,8 +309,7 @@ namespace lornevia.application.mirror.data
 
             public virtual lornevia.c4.AsyncResult progress(InputService.InputStatus inputStatus, int[] progress)
             {
-                lornevia.c4.AsyncResult returnValue = enclosingInstance.enclosingInstance.voidResult;
-                return returnValue;
+                return enclosingInstance.enclosingInstance.voidResult;
             }
             private void InitBlock(InputRequest enclosingInstance)
             {
@@ -378,14 +372,12 @@ namespace lornevia.application.mirror.data
 
         override public System.Object getIdentity()
         {
-            System.Object returnValue = enclosingInstance;
-            return returnValue;
+            return enclosingInstance;
         }
 
         override public System.Object getState()
         {
-            System.Object returnValue = status;
-            return returnValue;
+            return status;
         }
 
         private void done()

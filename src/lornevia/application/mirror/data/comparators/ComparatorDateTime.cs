@@ -96,16 +96,14 @@ namespace lornevia.application.mirror.data.comparators
             // This call is made only for its Java clone checks; its return value is discarded and
             // the memberwise copy is returned instead.
             com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
-            object clone = base.MemberwiseClone();
-            return clone;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
             // Uses the Java-style Object.toString text rather than the .NET default.
-            string text = com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
-            return text;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
         }
     }
 }

@@ -57,15 +57,13 @@ namespace lornevia.application.mirror.data.comparators
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
-            object clone = base.MemberwiseClone();
-            return clone;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string text = com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
-            return text;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
         }
     }
 }

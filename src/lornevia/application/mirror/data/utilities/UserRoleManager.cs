@@ -188,13 +188,11 @@ namespace lornevia.application.mirror.data.utilities
 		}
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator result = this.portal.ports();
-			return result;
+			return this.portal.ports();
 		}
 		public virtual Port port(System.String name)
 		{
-			Port result = this.portal.port(name);
-			return result;
+			return this.portal.port(name);
 		}
 		public virtual void addPort(Port.Definition defn)
 		{
@@ -202,8 +200,7 @@ namespace lornevia.application.mirror.data.utilities
 		}
 		public virtual bool containsPort(System.String role)
 		{
-			bool result = this.portal.containsPort(role);
-			return result;
+			return this.portal.containsPort(role);
 		}
 		public virtual void clear()
 		{
@@ -282,8 +279,7 @@ namespace lornevia.application.mirror.data.utilities
 		
 		public virtual bool authenticate(System.String user,System.String password)
 		{
-			bool result = this.authenticate(user, password, (System.String) null);
-			return result;
+			return this.authenticate(user, password, (System.String) null);
 		}
 		///<summary>
 		/// Return true only if the given user ID and password are valid, and the 

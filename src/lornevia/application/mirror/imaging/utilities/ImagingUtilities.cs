@@ -96,8 +96,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 return series.getStringAt(528446, 0);
 
             LocaleResourceManager localizer = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
-            String text = localizer.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.utilities.resources.ImagingUtilsRes", "NoSeriesDescText");
-            return text;
+            return localizer.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.utilities.resources.ImagingUtilsRes", "NoSeriesDescText");
         }
 
         /// <summary>

@@ -25,32 +25,27 @@ namespace lornevia.application.mirror.services.authentication
 
 		public virtual AsyncResult getContext()
 		{
-			AsyncResult result = this.serviceBase.getContext();
-			return result;
+			return this.serviceBase.getContext();
 		}
 
 		public virtual AsyncResult setContext(lornevia.c4.Context context)
 		{
-			AsyncResult result = this.serviceBase.setContext(context);
-			return result;
+			return this.serviceBase.setContext(context);
 		}
 
 		public virtual AsyncResult getHost()
 		{
-			AsyncResult result = this.serviceBase.getHost();
-			return result;
+			return this.serviceBase.getHost();
 		}
 
 		public virtual AsyncResult setHost(Host newHost)
 		{
-			AsyncResult result = this.serviceBase.setHost(newHost);
-			return result;
+			return this.serviceBase.setHost(newHost);
 		}
 
 		public virtual AsyncResult getName()
 		{
-			AsyncResult result = this.serviceBase.getName();
-			return result;
+			return this.serviceBase.getName();
 		}
 
 		/// <summary>
@@ -61,8 +56,7 @@ namespace lornevia.application.mirror.services.authentication
 		{
 			lornevia.application.mirror.data.utilities.UserRoleManager manager = (lornevia.application.mirror.data.utilities.UserRoleManager) lornevia.core.ContextBroker.bindToObject("#UserRoleManager");
 			string token = manager.authenticate(userID, password) ? userID : null;
-			AsyncResult result = new CompletedResult(this, token);
-			return result;
+			return new CompletedResult(this, token);
 		}
 
 		[InnerAttribute, JavaFlags(32)]

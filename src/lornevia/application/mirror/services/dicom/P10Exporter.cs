@@ -45,8 +45,7 @@ namespace lornevia.application.mirror.services.dicom
 
 			public virtual object getIdentity()
 			{
-				object result = this.owner;
-				return result;
+				return this.owner;
 			}
 
 			public override AsyncResult cancel()
@@ -275,14 +274,12 @@ namespace lornevia.application.mirror.services.dicom
 
 		public virtual Iterator ports()
 		{
-			Iterator result = this.core.ports();
-			return result;
+			return this.core.ports();
 		}
 
 		public virtual Port port(string name)
 		{
-			Port result = this.core.port(name);
-			return result;
+			return this.core.port(name);
 		}
 
 		public virtual void addPort(Port.Definition defn)
@@ -292,8 +289,7 @@ namespace lornevia.application.mirror.services.dicom
 
 		public virtual bool containsPort(string role)
 		{
-			bool result = this.core.containsPort(role);
-			return result;
+			return this.core.containsPort(role);
 		}
 
 		public virtual void clear()
@@ -313,8 +309,7 @@ namespace lornevia.application.mirror.services.dicom
 
 		public virtual DataSet getModel()
 		{
-			DataSet result = this.core.getModel();
-			return result;
+			return this.core.getModel();
 		}
 
 		public virtual void setModel(DataSet model)
@@ -324,38 +319,32 @@ namespace lornevia.application.mirror.services.dicom
 
 		public virtual AsyncResult getName()
 		{
-			AsyncResult result = this.core.getName();
-			return result;
+			return this.core.getName();
 		}
 
 		public virtual AsyncResult setHost(lornevia.c4.Host host)
 		{
-			AsyncResult result = this.core.setHost(host);
-			return result;
+			return this.core.setHost(host);
 		}
 
 		public virtual AsyncResult getHost()
 		{
-			AsyncResult result = this.core.getHost();
-			return result;
+			return this.core.getHost();
 		}
 
 		public virtual AsyncResult setContext(lornevia.c4.Context context)
 		{
-			AsyncResult result = this.core.setContext(context);
-			return result;
+			return this.core.setContext(context);
 		}
 
 		public virtual AsyncResult getContext()
 		{
-			AsyncResult result = this.core.getContext();
-			return result;
+			return this.core.getContext();
 		}
 
 		public virtual AsyncResult output(string output)
 		{
-			AsyncResult result = this.output(output, null);
-			return result;
+			return this.output(output, null);
 		}
 
 		public virtual AsyncResult output(string output, OutputService.OutputStatus.Listener progressListener)
@@ -416,15 +405,13 @@ namespace lornevia.application.mirror.services.dicom
 		public virtual AsyncResult addListener(OutputService.Listener listener)
 		{
 			this.queueListeners.add(listener);
-			AsyncResult result = this.voidResult;
-			return result;
+			return this.voidResult;
 		}
 
 		public virtual AsyncResult removeListener(OutputService.Listener listener)
 		{
 			this.queueListeners.remove(listener);
-			AsyncResult result = this.voidResult;
-			return result;
+			return this.voidResult;
 		}
 
 		public virtual void setPostmaster(ServiceMaster postmaster)
@@ -434,8 +421,7 @@ namespace lornevia.application.mirror.services.dicom
 
 		private lornevia.application.core.interfaces.Logger getLogger()
 		{
-			lornevia.application.core.interfaces.Logger result = this.core.logger;
-			return result;
+			return this.core.logger;
 		}
 
 		private string getExportDestination()
@@ -447,15 +433,13 @@ namespace lornevia.application.mirror.services.dicom
 				// destination becomes a lone backslash.
 				text = text + "\\";
 			}
-			string result = text;
-			return result;
+			return text;
 		}
 
 		private int getProgressInterval()
 		{
 			// The default is 10 when the model holds no value.
-			int result = this.getModel().getIntAt(lornevia.application.c4.services.dicom.DicomService.Model.progressInterval, 0, 10);
-			return result;
+			return this.getModel().getIntAt(lornevia.application.c4.services.dicom.DicomService.Model.progressInterval, 0, 10);
 		}
 	}
 }

@@ -437,8 +437,7 @@ namespace lornevia.application.mirror.ui.datadrop
 		public virtual lornevia.data.model.DataSet getModel()
 		{
 			lornevia.core.Port modelPort = port("#ModelPort");
-			lornevia.data.model.DataSet o = modelPort.count() <= 0?null:(lornevia.data.model.DataSet) modelPort.pin(0).wire();
-			return o;
+			return modelPort.count() <= 0?null:(lornevia.data.model.DataSet) modelPort.pin(0).wire();
 		}
 		
 		public virtual void setModel(lornevia.data.model.DataSet model)

@@ -477,8 +477,7 @@ namespace lornevia.application.mirror.ui.fusionview
         /// </summary>
         private bool closeEnough(double a, double b)
         {
-            bool ret = (java.lang.Math.abs(a - b) < EPSILON) ? true : false;
-            return ret;
+            return (java.lang.Math.abs(a - b) < EPSILON) ? true : false;
         }
 
         /// <summary>

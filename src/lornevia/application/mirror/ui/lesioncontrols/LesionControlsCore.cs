@@ -140,18 +140,14 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		public virtual Iterator ports()
 		{
 
-			Iterator temp_iterator;
-			temp_iterator = this.portal.ports();
-			return temp_iterator;
+			return this.portal.ports();
 		}//ports
 
 
 		public virtual Port port(String name)
 		{
 
-			Port temp_port;
-			temp_port = this.portal.port(name);
-			return temp_port;
+			return this.portal.port(name);
 		}//port
 
 
@@ -165,9 +161,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 		public virtual bool containsPort(String role)
 		{
 
-			bool temp_boolean;
-			temp_boolean = this.portal.containsPort(role);
-			return temp_boolean;
+			return this.portal.containsPort(role);
 		}//containsPort
 
 
@@ -1851,8 +1845,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 			/// </summary>
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 		}//ModelQualifier
 

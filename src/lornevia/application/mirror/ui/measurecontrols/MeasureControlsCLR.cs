@@ -73,8 +73,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		/// </produce>
 		public virtual java.util.Iterator ports()
 		{
-			global::java.util.Iterator ret_val = this.core.ports();
-			return ret_val;
+			return this.core.ports();
 		}
 
 		/// <summary>
@@ -82,8 +81,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		/// </summary>
 		public virtual global::lornevia.core.Port port(String name)
 		{
-			global::lornevia.core.Port ret_val = this.core.port(name);
-			return ret_val;
+			return this.core.port(name);
 		}
 
 		/// <summary>
@@ -98,8 +96,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		/// </summary>
 		public virtual bool containsPort(String role)
 		{
-			bool ret_val = this.core.containsPort(role);
-			return ret_val;
+			return this.core.containsPort(role);
 		}
 
 		/// <summary>
@@ -130,8 +127,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 
 		public virtual global::lornevia.data.model.DataSet getModel()
 		{
-			global::lornevia.data.model.DataSet ret_val = this.core.getModel();
-			return ret_val;
+			return this.core.getModel();
 		}
 		
 		public virtual void setModel(global::lornevia.data.model.DataSet model)

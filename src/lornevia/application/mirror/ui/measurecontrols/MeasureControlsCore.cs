@@ -207,8 +207,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		
 		public virtual lornevia.core.Port port(string name)
 		{
-			lornevia.core.Port res = this.portal.port(name);
-			return res;
+			return this.portal.port(name);
 		}
 		
 		public virtual void  addPort(lornevia.core.Port.Definition defn)
@@ -218,8 +217,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		
 		public virtual bool containsPort(string role)
 		{
-			bool res = this.portal.containsPort(role);
-			return res;
+			return this.portal.containsPort(role);
 		}
 		
 		public virtual void  clear()
@@ -632,8 +630,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		{
 			// If the model has no lesions2d value, the default of 1 means 2D mode. The call needs
 			// a model connected to the ModelPort, because getModel returns null otherwise.
-			bool result = getModel().getIntAt(MeasureControls.Model.lesions2d, 0, 1) == 1?true:false;
-			return result;
+			return getModel().getIntAt(MeasureControls.Model.lesions2d, 0, 1) == 1?true:false;
 		}
 		
 		/// <summary> Are we in compare all or compare a user mode?
@@ -644,8 +641,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		public virtual bool compareAll()
 		{
 			// If the model has no compareAll value, the default of 0 means single-user mode.
-			bool result = getModel().getIntAt(MeasureControls.Model.compareAll, 0, 0) == 1?true:false;
-			return result;
+			return getModel().getIntAt(MeasureControls.Model.compareAll, 0, 0) == 1?true:false;
 		}
 
 		/// <summary> Display file chooser for saving file
@@ -982,15 +978,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -1034,15 +1028,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1081,15 +1073,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1147,15 +1137,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1203,15 +1191,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1249,15 +1235,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1294,15 +1278,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1349,15 +1331,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1373,8 +1353,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
 				// Every candidate is accepted, so the sentry tracks the whole model.
-				bool result = true;
-				return result;
+				return true;
 			}
 			public JMeasureControlsModelQualifier(MeasureControlsCore parent)
 			{
@@ -1390,15 +1369,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1441,15 +1418,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1494,15 +1469,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1537,15 +1510,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1583,15 +1554,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -287,17 +287,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		public virtual System.Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object tempObject;
-			tempObject = base.MemberwiseClone();
-			return tempObject;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String tempToString;
-			tempToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return tempToString;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -1141,8 +1141,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		{
 			ImageCalculator imageCalculator = new ImageCalculator(image);
 			Vector vector = imageCalculator.patientposition()[0];
-			double[] result = vector.toArray();
-			return result;
+			return vector.toArray();
 		}
 
 		/// <summary>

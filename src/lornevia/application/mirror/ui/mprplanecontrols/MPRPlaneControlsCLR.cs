@@ -132,9 +132,7 @@ namespace lornevia.application.mirror.ui.mprplanecontrols
 		public virtual System.Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object tempObject;
-			tempObject = base.MemberwiseClone();
-			return tempObject;
+			return base.MemberwiseClone();
 		}
 	}
 }

@@ -123,17 +123,13 @@ namespace lornevia.application.mirror.ui.mprplanecontrols
 		public virtual System.Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object tempObject;
-			tempObject = base.MemberwiseClone();
-			return tempObject;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String tempToString;
-			tempToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return tempToString;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		
 		[JavaFlags(32)]
@@ -169,17 +165,13 @@ namespace lornevia.application.mirror.ui.mprplanecontrols
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object tempObject;
-				tempObject = base.MemberwiseClone();
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String tempToString;
-				tempToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return tempToString;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -213,17 +205,13 @@ namespace lornevia.application.mirror.ui.mprplanecontrols
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object tempObject;
-				tempObject = base.MemberwiseClone();
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String tempToString;
-				tempToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return tempToString;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -253,17 +241,13 @@ namespace lornevia.application.mirror.ui.mprplanecontrols
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object tempObject;
-				tempObject = base.MemberwiseClone();
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String tempToString;
-				tempToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return tempToString;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -309,17 +293,13 @@ namespace lornevia.application.mirror.ui.mprplanecontrols
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object tempObject;
-				tempObject = base.MemberwiseClone();
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String tempToString;
-				tempToString = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return tempToString;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -89,8 +89,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 
 		public virtual bool containsPort(string role)
 		{
-			bool result = portal.containsPort(role);
-			return result;
+			return portal.containsPort(role);
 		}
 
 		public virtual void clear()

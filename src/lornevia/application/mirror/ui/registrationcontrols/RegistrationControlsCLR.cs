@@ -297,8 +297,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 		/// <returns></returns>
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator result = this.core.ports();
-			return result;
+			return this.core.ports();
 		}
 
 		/// <summary>
@@ -308,8 +307,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 		/// <returns></returns>
 		public virtual lornevia.core.Port port(string name)
 		{
-			lornevia.core.Port result = this.core.port(name);
-			return result;
+			return this.core.port(name);
 		}
 
 		/// <summary>
@@ -332,8 +330,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 		/// </returns>
 		public virtual bool containsPort(string role)
 		{
-			bool result = this.core.containsPort(role);
-			return result;
+			return this.core.containsPort(role);
 		}
 
 		/// <summary>
@@ -374,8 +371,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 
 		public virtual lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet result = this.core.getModel();
-			return result;
+			return this.core.getModel();
 		}
 
 		public virtual void setModel(lornevia.data.model.DataSet model)
@@ -425,50 +421,42 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 
         public virtual bool resetSize(lornevia.data.DataView dv, lornevia.data.DataPoint pt)
         {
-            bool result = this.core.resetSize(dv, pt);
-			return result;
+            return this.core.resetSize(dv, pt);
         }
 
         public virtual bool resetCenter(lornevia.data.DataView dv, lornevia.data.DataPoint pt)
         {
-            bool result = this.core.resetCenter(dv, pt);
-			return result;
+            return this.core.resetCenter(dv, pt);
         }
 
         public virtual bool resetDisplayedArea(lornevia.data.DataView dv, lornevia.data.DataPoint pt)
         {
-            bool result = this.core.resetDisplayedArea(dv, pt);
-			return result;
+            return this.core.resetDisplayedArea(dv, pt);
         }
 
         public virtual bool resetOrientation(lornevia.data.DataView dv, lornevia.data.DataPoint pt)
         {
-            bool result = this.core.resetOrientation(dv, pt);
-			return result;
+            return this.core.resetOrientation(dv, pt);
         }
 
         public virtual bool resetThickness(lornevia.data.DataView dv, lornevia.data.DataPoint pt)
         {
-            bool result = this.core.resetThickness(dv, pt);
-			return result;
+            return this.core.resetThickness(dv, pt);
         }
 
         public virtual bool resetPixelRange(lornevia.data.DataView dv, lornevia.data.DataPoint pt)
         {
-            bool result = this.core.resetPixelRange(dv, pt);
-			return result;
+            return this.core.resetPixelRange(dv, pt);
         }
 
         public virtual bool resetGLTrafos(lornevia.data.DataView dv, lornevia.data.DataPoint pt)
         {
-            bool result = this.core.resetGLTrafos(dv, pt);
-			return result;
+            return this.core.resetGLTrafos(dv, pt);
         }
 
         public virtual bool resetBackground(lornevia.data.DataView dv, lornevia.data.DataPoint pt)
         {
-            bool result = this.core.resetBackground(dv, pt);
-			return result;
+            return this.core.resetBackground(dv, pt);
         }
 		#endregion
 

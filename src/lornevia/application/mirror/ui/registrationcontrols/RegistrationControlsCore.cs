@@ -181,8 +181,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				/// <value>An iterator, iterating over the port collection.</value>
 				public virtual Iterator ports()
 				{
-					Iterator result = portal.ports();
-					return result;
+					return portal.ports();
 				}
 				
 				/// <summary>Finds a specific port by its name.</summary>
@@ -190,8 +189,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				/// <returns>The port with the specified name, <em>null</em> if there is no such port.</returns>
 				public virtual lornevia.core.Port port(string name)
 				{
-					lornevia.core.Port result = portal.port(name);
-					return result;
+					return portal.port(name);
 				}
 				
 				/// <summary>Adds a port to this component.</summary>
@@ -207,8 +205,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				/// <em>false</em> otherwise.</returns>
 				public virtual bool containsPort(string role)
 				{
-					bool result = portal.containsPort(role);
-					return result;
+					return portal.containsPort(role);
 				}
 				
 				/// <summary>Clears the port collection of this component.</summary>
@@ -240,8 +237,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 				public virtual lornevia.data.model.DataSet getModel()
 				{
 					lornevia.core.Port p = port("#ModelPort");
-					lornevia.data.model.DataSet result = p.count() <= 0 ? null : (lornevia.data.model.DataSet)p.pin(0).wire();
-					return result;
+					return p.count() <= 0 ? null : (lornevia.data.model.DataSet)p.pin(0).wire();
 				}
 				
 				/// <summary>Sets the model data set by connecting it to the model port.</summary>
@@ -801,8 +797,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 
 				public virtual string[] getSchedules()
 				{
-					string[] result = schedules;
-					return result;
+					return schedules;
 				}
 
 				public virtual void setCurrentScheduleIndex( int index )
@@ -819,8 +814,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 
 				public virtual int getCurrentScheduleIndex()
 				{
-					int result = currentScheduleIndex;
-					return result;
+					return currentScheduleIndex;
 				}
 
 				/// <summary>
@@ -1590,8 +1584,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 						if ( contextDataView.port( "#DataSourcePort" ).count() > 0 )
 							dataSource = (DataSource) contextDataView.port( "#DataSourcePort" ).pin( 0 ).wire();
 					}
-					DataNode result = ImageUtils.getSeries( dataSource );
-					return result;
+					return ImageUtils.getSeries( dataSource );
 				}
 				
 				/// <summary>
@@ -1698,20 +1691,17 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 
 						public virtual string getErrorMessage()
 						{
-							string result = errorMessage;
-							return result;
+							return errorMessage;
 						}
 
 						public virtual DataNode getRegisteredSeries()
 						{
-							DataNode result = registeredSeries;
-							return result;
+							return registeredSeries;
 						}
 
 						public virtual bool inProgress()
 						{
-							bool result = this.generating;
-							return result;
+							return this.generating;
 						}
 
 						/// <summary>

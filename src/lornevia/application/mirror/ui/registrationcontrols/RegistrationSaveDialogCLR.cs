@@ -90,8 +90,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 		/// </summary>
 		public virtual string getPrefix()
 		{
-			string text = prefixTextBox.Text;
-			return text;
+			return prefixTextBox.Text;
 		}
 	}
 }

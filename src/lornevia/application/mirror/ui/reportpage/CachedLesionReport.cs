@@ -22,8 +22,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 			set
 			{
@@ -35,8 +34,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				bool result = false;
-				return result;
+				return false;
 			}
 			set
 			{
@@ -48,8 +46,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				TimeSpan result = CachedReportConstants.DEFAULT_TIMEOUT;
-				return result;
+				return CachedReportConstants.DEFAULT_TIMEOUT;
 			}
 			set
 			{
@@ -63,8 +60,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			LesionReport lesionReport = new LesionReport();
 			lesionReport.Site = Site;
-			ReportDocument result = lesionReport;
-			return result;
+			return lesionReport;
 		}
 
 		/// <summary>
@@ -72,8 +68,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		/// </summary>
 		public virtual string GetCustomizedCacheKey(RequestContext request)
 		{
-			string result = null;
-			return result;
+			return null;
 		}
 	}
 }

@@ -97,8 +97,7 @@ namespace lornevia.application.mirror.ui.reportpage
 
 		public virtual string getDrNotes()
 		{
-			string text = richTextBoxDrNotes.Text;
-			return text;
+			return richTextBoxDrNotes.Text;
 		}
 
 		/// <summary>

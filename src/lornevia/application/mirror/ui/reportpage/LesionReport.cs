@@ -18,8 +18,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				string result = "LesionReport.rpt";
-				return result;
+				return "LesionReport.rpt";
 			}
 			set
 			{
@@ -37,8 +36,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				Section result = ReportDefinition.Sections[0];
-				return result;
+				return ReportDefinition.Sections[0];
 			}
 		}
 
@@ -47,8 +45,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				Section result = ReportDefinition.Sections[1];
-				return result;
+				return ReportDefinition.Sections[1];
 			}
 		}
 
@@ -57,8 +54,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				Section result = ReportDefinition.Sections[2];
-				return result;
+				return ReportDefinition.Sections[2];
 			}
 		}
 
@@ -67,8 +63,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				Section result = ReportDefinition.Sections[3];
-				return result;
+				return ReportDefinition.Sections[3];
 			}
 		}
 
@@ -77,8 +72,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				Section result = ReportDefinition.Sections[4];
-				return result;
+				return ReportDefinition.Sections[4];
 			}
 		}
 
@@ -87,8 +81,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				Section result = ReportDefinition.Sections[5];
-				return result;
+				return ReportDefinition.Sections[5];
 			}
 		}
 
@@ -97,8 +90,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				Section result = ReportDefinition.Sections[6];
-				return result;
+				return ReportDefinition.Sections[6];
 			}
 		}
 
@@ -107,8 +99,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				Section result = ReportDefinition.Sections[7];
-				return result;
+				return ReportDefinition.Sections[7];
 			}
 		}
 
@@ -117,8 +108,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				Section result = ReportDefinition.Sections[8];
-				return result;
+				return ReportDefinition.Sections[8];
 			}
 		}
 	}

@@ -106,8 +106,7 @@ public partial class ReportPageCore : ReportPage
 	
 	public virtual Port port(String  name)
 	{    
-		Port result = portal.port(name);
-		return result;	
+		return portal.port(name);	
 	}     
 	  
 	public virtual void addPort(Port.Definition defn)
@@ -117,8 +116,7 @@ public partial class ReportPageCore : ReportPage
 	
 	public virtual bool containsPort(String  role)
 	{    
-		bool result = portal.containsPort(role);
-		return result;	
+		return portal.containsPort(role);	
 	}     
 	
 	public virtual void clear()
@@ -141,8 +139,7 @@ public partial class ReportPageCore : ReportPage
 		Port port = this.port("#ModelPort");
 		// The model port holds at most one wire; the model is whatever pin 0 carries, and an empty
 		// port yields null rather than throwing.
-		DataSet result = port.count() <= 0 ? null : (DataSet)port.pin(0).wire();
-		return result;	
+		return port.count() <= 0 ? null : (DataSet)port.pin(0).wire();	
 	}       
 
 	public virtual void setModel(DataSet  model)

@@ -193,8 +193,7 @@ namespace lornevia.application.mirror.ui.reportpage {
             protected override global::System.Data.DataTable CreateInstance() {
                 // Used by the base class when it needs a fresh table of this type, as in Clone.
                 // The new table gets its columns from the parameterless constructor.
-                global::System.Data.DataTable ret = new VolumeHistogramDataTable();
-                return ret;
+                return new VolumeHistogramDataTable();
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -228,15 +227,13 @@ namespace lornevia.application.mirror.ui.reportpage {
                 // Every row this table creates, including through NewRow, is built here. That is
                 // why the casts to VolumeHistogramRow in the indexer, NewVolumeHistogramRow and
                 // the event handlers succeed.
-                global::System.Data.DataRow ret = new VolumeHistogramRow(builder);
-                return ret;
+                return new VolumeHistogramRow(builder);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             protected override global::System.Type GetRowType() {
                 // The reported row type must match the type built in NewRowFromBuilder.
-                global::System.Type ret = typeof(VolumeHistogramRow);
-                return ret;
+                return typeof(VolumeHistogramRow);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -509,8 +506,7 @@ namespace lornevia.application.mirror.ui.reportpage {
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             protected override global::System.Data.DataTable CreateInstance() {
-                global::System.Data.DataTable ret = new VolumeMeasurementsDataTable();
-                return ret;
+                return new VolumeMeasurementsDataTable();
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -557,14 +553,12 @@ namespace lornevia.application.mirror.ui.reportpage {
             protected override global::System.Data.DataRow NewRowFromBuilder(global::System.Data.DataRowBuilder builder) {
                 // All rows are built here as VolumeMeasurementsRow, which the casts elsewhere in
                 // the class rely on.
-                global::System.Data.DataRow ret = new VolumeMeasurementsRow(builder);
-                return ret;
+                return new VolumeMeasurementsRow(builder);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             protected override global::System.Type GetRowType() {
-                global::System.Type ret = typeof(VolumeMeasurementsRow);
-                return ret;
+                return typeof(VolumeMeasurementsRow);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]

@@ -1020,26 +1020,22 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		public virtual DataSet getRender3D(DataSet image)
 		{
-			DataSet result = image.getDataSetAt(RENDER3D_TAG, 0);
-			return result;
+			return image.getDataSetAt(RENDER3D_TAG, 0);
 		}
 		
 		public virtual DataSet getVolume(DataSet image)
 		{
-			DataSet result = image.getDataSetAt(VOLUME_TAG, 0);
-			return result;
+			return image.getDataSetAt(VOLUME_TAG, 0);
 		}
 		
 		public virtual DataSet getGeometry(DataSet image)
 		{
-			DataSet result = getRender3D(image).getDataSetAt(GEOMETRY3D_TAG, 0);
-			return result;
+			return getRender3D(image).getDataSetAt(GEOMETRY3D_TAG, 0);
 		}
 		
 		public virtual DataSet getBasePlane(DataSet image)
 		{
-			DataSet result = getGeometry(image).getDataSetAt(BASE_PLANE_TAG, 0);
-			return result;
+			return getGeometry(image).getDataSetAt(BASE_PLANE_TAG, 0);
 		}
 		
 		//Called when the segmentation software has finished measurements on the series.
@@ -1428,14 +1424,12 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private bool duffusionReport()
 		{
-			bool result = (m_reportType == DIFFUSION_REPORT)?true:false;
-			return result;
+			return (m_reportType == DIFFUSION_REPORT)?true:false;
 		}
 		
 		private bool singleReport()
 		{
-			bool result = (m_reportType == SINGLE_REPORT)?true:false;
-			return result;
+			return (m_reportType == SINGLE_REPORT)?true:false;
 		}
 		
 		private void  clearCompareLists()
@@ -1726,8 +1720,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		public virtual bool inProgress()
 		{
-			bool result = m_inProgress;
-			return result;
+			return m_inProgress;
 		}
 		
 		private DataSet getReportDataSet()

@@ -405,8 +405,7 @@ namespace lornevia.application.mirror.ui.suvpatientinfo
 		public virtual System.Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			System.Object o = base.MemberwiseClone();
-			return o;
+			return base.MemberwiseClone();
 		}
 	}
 }

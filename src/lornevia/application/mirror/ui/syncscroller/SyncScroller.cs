@@ -170,8 +170,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -219,8 +218,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -262,8 +260,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				{
 					System.Threading.Monitor.Exit(obj2_SynchronizeLockObject);
 				}
-				DataSet result = (DataSet)Model._template[0].copy();
-				return result;
+				return (DataSet)Model._template[0].copy();
 			}
 
 			public Model()
@@ -275,8 +272,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -296,8 +292,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 
 		public virtual Port port(System.String name)
 		{
-			Port result = portal.port(name);
-			return result;
+			return portal.port(name);
 		}
 
 		public virtual void addPort(Port.Definition defn)
@@ -307,8 +302,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 
 		public virtual bool containsPort(System.String role)
 		{
-			bool result = portal.containsPort(role);
-			return result;
+			return portal.containsPort(role);
 		}
 
 		public virtual void clear()
@@ -330,8 +324,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		{
 			Port port = this.port(MODEL);
 			// Null when nothing is wired to the model port.
-			DataSet result = (port.count() <= 0) ? null : ((DataSet)port.pin(0).wire());
-			return result;
+			return (port.count() <= 0) ? null : ((DataSet)port.pin(0).wire());
 		}
 
 		public virtual void setModel(DataSet model)
@@ -1075,8 +1068,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object o = base.MemberwiseClone();
-			return o;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
@@ -1096,8 +1088,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			private SyncScroller scroller;
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 
 			public ModelQualifier(SyncScroller scroller)
@@ -1114,8 +1105,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1169,8 +1159,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1214,8 +1203,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1275,8 +1263,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1324,8 +1311,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1372,8 +1358,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1444,8 +1429,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1576,8 +1560,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1616,8 +1599,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1687,8 +1669,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1822,8 +1803,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1906,8 +1886,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			private bool closeEnough(double d1, double d2, double accuracy)
 			{
 				// The comparison is strict: a difference equal to the accuracy does not count.
-				bool result = (java.lang.Math.abs(d1 - d2) < accuracy) ? true : false;
-				return result;
+				return (java.lang.Math.abs(d1 - d2) < accuracy) ? true : false;
 			}
 
 			private Xform calculateDataRegistrationXform(double[] stackTranslation, double[] stackRotation, double[] stackScale)
@@ -1952,8 +1931,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -2028,8 +2006,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -2078,8 +2055,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				System.String viewerPin2 = this.scroller.getViewerPin(viewer2);
 				// Ordinal comparison of pin names: "A2" sorts before "A10"? No: "A10" sorts before
 				// "A2", as comparison is character by character.
-				int result = System.String.CompareOrdinal(viewerPin, viewerPin2);
-				return result;
+				return System.String.CompareOrdinal(viewerPin, viewerPin2);
 			}
 
 			public ViewerComparator(SyncScroller scroller)
@@ -2096,8 +2072,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]

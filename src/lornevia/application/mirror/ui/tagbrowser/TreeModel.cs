@@ -55,13 +55,11 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		
 		virtual public java.util.Iterator ports()
 		{
-			java.util.Iterator result = portal.ports();
-			return result;
+			return portal.ports();
 		}
 		virtual public lornevia.core.Port port(System.String name)
 		{
-			lornevia.core.Port result = portal.port(name);
-			return result;
+			return portal.port(name);
 		}
 		virtual public void  addPort(lornevia.core.Port.Definition defn)
 		{
@@ -69,8 +67,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		}
 		virtual public bool containsPort(System.String role)
 		{
-			bool result = portal.containsPort(role);
-			return result;
+			return portal.containsPort(role);
 		}
 		virtual public void  clear()
 		{
@@ -87,8 +84,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		
 		virtual public lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet result = model;
-			return result;
+			return model;
 		}
 		virtual public void  setModel(lornevia.data.model.DataSet model)
 		{
@@ -627,8 +623,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				ct++;
 			}
 			
-			System.String result = b.ToString();
-			return result;
+			return b.ToString();
 		}
 		
 		public virtual bool getGrouping()
@@ -738,8 +733,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 			public override System.String ToString()
 			{
-				System.String result = ds.ToString();
-				return result;
+				return ds.ToString();
 			}
 			
 			public override int compareTo(System.String field, lornevia.application.mirror.ui.tagbrowser.TreeModel.NodeBase obj)
@@ -821,8 +815,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 			public override System.String ToString()
 			{
-				System.String result = da.ToString();
-				return result;
+				return da.ToString();
 			}
 			
 			public override int compareTo(System.String field, lornevia.application.mirror.ui.tagbrowser.TreeModel.NodeBase obj)
@@ -971,8 +964,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 			{
 				// Accepts every candidate, so changes anywhere in the model dataset reach the
 				// listener.
-				bool result = true;
-				return result;
+				return true;
 			}
 			
 			public DomainQualifier(TreeModel enclosingInstance):base()

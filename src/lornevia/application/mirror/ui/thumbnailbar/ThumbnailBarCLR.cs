@@ -710,8 +710,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object obj = base.MemberwiseClone();
-			return obj;
+			return base.MemberwiseClone();
 		}
 		[InnerAttribute]
 		[JavaFlags(32)]
@@ -746,14 +745,12 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[InnerAttribute]
@@ -781,14 +778,12 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[InnerAttribute]
@@ -831,14 +826,12 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -467,8 +467,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		}
 
 		public virtual int groupCount() {
-		  int result = thumbnailGroups.size();
-		  return result;
+		  return thumbnailGroups.size();
 		}
 
 		public virtual int thumbnailCount(int index) {
@@ -842,8 +841,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		}
 
 		private DataSet getOutputForGrouping(DataSet groupingModel) {
-		  DataSet result = null;
-		  return result;
+		  return null;
 		}
 
 		private void setThumbnailsGroupInfo() {

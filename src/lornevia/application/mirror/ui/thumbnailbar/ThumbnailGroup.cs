@@ -88,15 +88,12 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
-            object obj = base.MemberwiseClone();
-            return obj;
+            return base.MemberwiseClone();
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string str;
-            str = com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
-            return str;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
         }
     }
 }

@@ -268,15 +268,12 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
-            object obj = base.MemberwiseClone();
-            return obj;
+            return base.MemberwiseClone();
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string str;
-            str = com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
-            return str;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
         }
         
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -311,15 +308,12 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
             }
         }
         
@@ -349,15 +343,12 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string str;
-                str = com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
-                return str;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
             }
         }
     }

@@ -48,9 +48,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         }
         
         public virtual int getGroup() {
-            int retVal;
-            retVal = this.group;
-            return retVal;
+            return this.group;
         }
         
         private void InitializeComponent() {
@@ -66,8 +64,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
-            object obj = base.MemberwiseClone();
-            return obj;
+            return base.MemberwiseClone();
         }
     }
 }

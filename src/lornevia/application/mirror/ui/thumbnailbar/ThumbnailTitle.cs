@@ -59,9 +59,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         }
         
         private ThumbnailTitle.ThumbnailTitleListener getListener() {
-            ThumbnailTitle.ThumbnailTitleListener retVal;
-            retVal = this.listener;
-            return retVal;
+            return this.listener;
         }
         
         /// <summary>
@@ -75,9 +73,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         }
         
         public virtual int getGroup() {
-            int retVal;
-            retVal = this.group;
-            return retVal;
+            return this.group;
         }
         
         private void updateText() {
@@ -145,8 +141,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
-            object obj = base.MemberwiseClone();
-            return obj;
+            return base.MemberwiseClone();
         }
         
         [com.ms.vjsharp.cor.InnerAttribute]
@@ -180,9 +175,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             }
             
             public virtual string getAlignment() {
-                string retVal;
-                retVal = this.alignment;
-                return retVal;
+                return this.alignment;
             }
             
             public virtual void setClickable(bool clickable) {
@@ -196,9 +189,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             }
             
             public virtual bool getClickable() {
-                bool retVal;
-                retVal = this.clickable;
-                return retVal;
+                return this.clickable;
             }
             
             [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -272,8 +263,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
         }
         

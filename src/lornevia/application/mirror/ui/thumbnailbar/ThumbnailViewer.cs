@@ -145,17 +145,13 @@ namespace lornevia.application.mirror.ui.thumbnailbar
             {
                 ObjectImpl.clone(this);
 
-                object retValue_92 = base.MemberwiseClone();
-
-                return retValue_92;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = ObjectImpl.jloToString(this);
-
-                return retValue;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -346,16 +342,12 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
         private ThumbnailViewerListener getListener()
         {
-            ThumbnailViewerListener retValue_771 = this.listener;
-
-            return retValue_771;
+            return this.listener;
         }
 
         public virtual int getGroup()
         {
-            int retValue_923 = this.group;
-
-            return retValue_923;
+            return this.group;
         }
 
         public virtual void setThumbnail(int group, int thumbnail)
@@ -382,9 +374,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
         public virtual int getThumbnail()
         {
-            int retValue_739 = this.thumbnail;
-
-            return retValue_739;
+            return this.thumbnail;
         }
 
         private DataSource getSource()
@@ -510,9 +500,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
             // Falls back to the series description when no configured tooltip attribute produced
             // text. It also falls back when the tooltip model entry is absent.
-            string retValue_2117 = tooltip == null || StringImpl.length(tooltip) <= 0 ? ((DataSet) DataModelUtil.getSeriesFromImage(image)).getStringAt(SERIES_DESCRIPTION, 0, "") : tooltip;
-
-            return retValue_2117;
+            return tooltip == null || StringImpl.length(tooltip) <= 0 ? ((DataSet) DataModelUtil.getSeriesFromImage(image)).getStringAt(SERIES_DESCRIPTION, 0, "") : tooltip;
         }
 
         [JavaFlags(4)]
@@ -596,9 +584,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
                 }
             }
 
-            DataSet retValue_3375 = (DataSet) _template[0].copy();
-
-            return retValue_3375;
+            return (DataSet) _template[0].copy();
         }
 
         /// <summary>
@@ -930,17 +916,13 @@ namespace lornevia.application.mirror.ui.thumbnailbar
             {
                 ObjectImpl.clone(this);
 
-                object retValue_772 = base.MemberwiseClone();
-
-                return retValue_772;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = ObjectImpl.jloToString(this);
-
-                return retValue;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -950,9 +932,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
         {
             ObjectImpl.clone(this);
 
-            object retValue_3478 = base.MemberwiseClone();
-
-            return retValue_3478;
+            return base.MemberwiseClone();
         }
 
         [JavaFlags(1545)]

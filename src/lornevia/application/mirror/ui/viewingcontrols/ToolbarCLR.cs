@@ -792,14 +792,12 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 		
 		public virtual  java.util.Iterator ports()
 		{
-			java.util.Iterator result = ((lornevia.core.PortalImpl)this.core).ports();
-			return result;
+			return ((lornevia.core.PortalImpl)this.core).ports();
 		}
 		
 		public virtual  lornevia.core.Port port(string name)
 		{
-			lornevia.core.Port result = ((lornevia.core.PortalImpl)this.core).port(name);
-			return result;
+			return ((lornevia.core.PortalImpl)this.core).port(name);
 		}
 		
 		public virtual  void  addPort(lornevia.core.Port.Definition defn)
@@ -809,8 +807,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 		
 		public virtual  bool containsPort(string role)
 		{
-			bool result = ((lornevia.core.PortalImpl)this.core).containsPort(role);
-			return result;
+			return ((lornevia.core.PortalImpl)this.core).containsPort(role);
 		}
 		
 		public virtual  void  clear()
@@ -830,8 +827,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 		
 		public virtual  lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet result = this.core.getModel();
-			return result;
+			return this.core.getModel();
 		}
 		
 		/// <summary>
@@ -856,8 +852,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 				interactor = this.m_viewer.port("#InteractorPort").pin(interactorName).wire();
 				model = ((lornevia.core.Actor)interactor).getModel();
 			}
-			lornevia.data.model.DataSet result = model;
-			return result;
+			return model;
 		}
 		
 		public virtual  void  Reset()
@@ -2650,8 +2645,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 		}
 		
@@ -2675,8 +2669,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			
 			public virtual bool get_Checked()
 			{
-				bool result = this.isChecked;
-				return result;
+				return this.isChecked;
 			}
 			
 			public virtual void  set_Checked(bool @checked)
@@ -2727,8 +2720,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 		}
 		
@@ -2748,15 +2740,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -2790,15 +2780,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -2842,15 +2830,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -2872,15 +2858,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -2902,15 +2886,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -3017,15 +2999,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -3058,15 +3038,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -3098,15 +3076,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -3138,15 +3114,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}
