@@ -48,7 +48,6 @@ namespace lornevia.application.mirror
 		/// <param name="product">The product to be controlled</param>
 		public virtual void  setProduct(lornevia.c4.Product product)
 		{
-			MainWorkflow thisWorkflow = this;
 			
 			if (product is IResponse)
 			{
@@ -64,7 +63,7 @@ namespace lornevia.application.mirror
 			    {
 			        dir.mkdirs();
 			    }
-				thisWorkflow.initialize();
+				this.initialize();
 			}
 			else
 			{
@@ -134,7 +133,6 @@ namespace lornevia.application.mirror
 		/// </summary>
 		public virtual void  reconfigure()
 		{
-			MainWorkflow thisWorkflow = this;
 			MainUI.Page current = mainUI.getCurrentPage();
 			// Each page is set up only on its first visit.
 			if (!pagesInitialized.Contains(current))
@@ -156,7 +154,7 @@ namespace lornevia.application.mirror
 							sbDateTime = new StatusBarDateTime((lornevia.core.Actor) mainUI.getStatusBar());
 						}
 						
-						lornevia.data.model.DataSet model = thisWorkflow.getMainMenuModel();
+						lornevia.data.model.DataSet model = this.getMainMenuModel();
 						if (model != null)
 						{
 							model.addListener(controlModelSink);
@@ -295,8 +293,7 @@ namespace lornevia.application.mirror
 		/// </summary>
 		private void  doMainMenuAction()
 		{
-			MainWorkflow thisWorkflow = this;
-			lornevia.data.model.DataSet model = thisWorkflow.getMainMenuModel();
+			lornevia.data.model.DataSet model = this.getMainMenuModel();
 			if (model != null)
 			{
 				System.String chosen = model.getStringAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, "");
@@ -310,7 +307,6 @@ namespace lornevia.application.mirror
 		/// <param name="chosen">the menu item selected</param>
 		public virtual void  menuItemChosen(System.String chosen)
 		{
-			MainWorkflow thisWorkflow = this;
 			if ((System.String.Compare(chosen, "#File.Exit", StringComparison.OrdinalIgnoreCase) == 0))
 			{
 				mainUI.exit();
@@ -346,7 +342,7 @@ namespace lornevia.application.mirror
 			}
 			else if ((System.String.Compare(chosen, "#File.ExportToDicomNode", StringComparison.OrdinalIgnoreCase) == 0))
 			{
-				thisWorkflow.exportDataToDicomServer();
+				this.exportDataToDicomServer();
 			}
 			else if (chosen.IndexOf("#View.Report") >= 0)
 			{
@@ -354,7 +350,7 @@ namespace lornevia.application.mirror
 			}
 			else if (chosen.IndexOf("#View") >= 0)
 			{
-				System.String reviewPageName = thisWorkflow.getReviewPageName(chosen);
+				System.String reviewPageName = this.getReviewPageName(chosen);
 				if (reviewPageName != null)
 				{
 					System.String layout = null;
@@ -396,7 +392,7 @@ namespace lornevia.application.mirror
 			}
 			else if ((System.String.Compare(chosen, "#Tools.SuvPatientInfo",StringComparison.OrdinalIgnoreCase) == 0))
 			{
-				thisWorkflow.requestSUVRelatedPatientInformation();
+				this.requestSUVRelatedPatientInformation();
 			}
 		}
 		
@@ -405,7 +401,6 @@ namespace lornevia.application.mirror
 		/// </summary>
 		private void exportDataToDicomServer()
 		{
-			MainWorkflow thisWorkFlow = this;
 			
 			System.String destination = lornevia.util.Platform.getSystemProperty("lornevia/application/iresponse/fromP10ToDicomServer");
 			// When the system property is not set, the export does nothing.
@@ -479,7 +474,7 @@ namespace lornevia.application.mirror
 							System.String modality = ((lornevia.data.model.DataSet) seriesNode).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
 							if (System.String.Compare(modality, "PR", StringComparison.OrdinalIgnoreCase) != 0)
 							{
-								System.String seriesXml = thisWorkFlow.getXmlString(seriesNode);
+								System.String seriesXml = this.getXmlString(seriesNode);
 								int imageCount = seriesNode.children().size();
 								// Progress is reported every fifth of the images. For example, 12
 								// images give an interval of 2, and fewer than 5 images give 0.
@@ -612,9 +607,8 @@ namespace lornevia.application.mirror
 		/// <returns>null in case not a menu item belonging to another user interface.</returns>
 		private System.String getReviewPageName(System.String chosen)
 		{
-			MainWorkflow thisWorkflow = this;
 			
-			lornevia.data.model.DataSet model = thisWorkflow.getMainMenuModel();
+			lornevia.data.model.DataSet model = this.getMainMenuModel();
 			if (model != null) 
 			{
 				// The chosen string is placed inside the XPath literal, and only the first

@@ -29,15 +29,14 @@ namespace lornevia.application.mirror
 		
 		public StatusBarDateTime(Actor statusBar)
 		{
-		    StatusBarDateTime _this = this;
 			// The postmaster must come from the imaging context before the first update, because
 			// initialize posts the next tick right away.
 			postmaster = (Postmaster)((ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext")).@get("#Postmaster");
 			this.statusBar = statusBar;
 			// The panel must be found before initialize runs; updateTime reads it and does nothing
 			// while it is null.
-			panel = _this.findPanel();
-			_this.initialize();
+			panel = this.findPanel();
+			this.initialize();
 		}
 		
 		/// <summary>
@@ -46,8 +45,7 @@ namespace lornevia.application.mirror
 		/// </summary>
 		private void  initialize()
 		{
-		    StatusBarDateTime _this = this;
-			_this.updateTime();
+			this.updateTime();
 		}
 		
 		/// <summary>

@@ -179,13 +179,12 @@ namespace lornevia.application.mirror.data
         /// <returns>Study </returns>
         public virtual lornevia.application.mirror.data.Study addStudy(lornevia.data.model.DataNode node)
         {
-            DefaultPartitioner _this = this;
             // Presentation-state series are looked up once per study and matched to each image
             // series by its UID.
             lornevia.data.model.DataEntity[] presentationEntities = ((lornevia.data.model.DataEntity)node).select("dicom:Series[dicom:modality='PR']");
             // Structure sets are collected from the whole data source, not just this study, and
             // every series receives all of them.
-            lornevia.data.model.DataEntity[] rtStructureEntities = _this.findRtStructures();
+            lornevia.data.model.DataEntity[] rtStructureEntities = this.findRtStructures();
             java.util.List seriesList = context.seriesList();
             java.util.ArrayList seriesForStudy = new java.util.ArrayList();
             java.util.Iterator iter = node.children().iterator();
@@ -194,7 +193,7 @@ namespace lornevia.application.mirror.data
                 lornevia.data.model.DataNode series = (lornevia.data.model.DataNode)iter.next();
                 // Only image series that the context already lists are admitted; all other
                 // children are skipped.
-                if (_this.isImageSeries(series) && seriesList.contains((object)series))
+                if (this.isImageSeries(series) && seriesList.contains((object)series))
                 {
                     string sInstanceUID = ((DataSet)series).getStringAt(0x0020000e, 0, "");
                     DataNode presentation = lornevia.application.mirror.data.utilities.PresentationUtils.getMostRecentPRSeries(presentationEntities, sInstanceUID);
@@ -230,13 +229,12 @@ namespace lornevia.application.mirror.data
         /// <param name="seriesNode">The data node of the series</param>
         public virtual void addSeries(lornevia.data.model.DataNode seriesNode)
         {
-            DefaultPartitioner _this = this;
             // Series without image children are ignored entirely.
-            if (_this.isImageSeries(seriesNode))
+            if (this.isImageSeries(seriesNode))
             {
                 DataNode studyNode = seriesNode.getParent();
                 string studyInstanceUid = ((DataSet)studyNode).getStringAt(0x0020000d, 0, "");
-                lornevia.application.mirror.data.MirrorContext context_1 = _this.context;
+                lornevia.application.mirror.data.MirrorContext context_1 = this.context;
                 lornevia.application.mirror.data.ReviewOrder reviewOrder_1 = reviewOrder;
                 lornevia.data.model.DataNode seriesNode_1 = seriesNode;
                 // This path attaches no presentation state and no structure sets, and it queues
@@ -249,7 +247,7 @@ namespace lornevia.application.mirror.data
                     partitions.add((object)series);
                     // The study is matched by Study Instance UID rather than by node, so a series
                     // whose parent node differs but shares a UID joins the existing study.
-                    lornevia.application.mirror.data.Study study = _this.getStudy(studyInstanceUid);
+                    lornevia.application.mirror.data.Study study = this.getStudy(studyInstanceUid);
                     if (study == null)
                     {
                         // With no matching study, a new one is created containing only this

@@ -38,11 +38,10 @@ namespace lornevia.application.mirror.data.comparators
         /// <returns>an integer indicating the results of the comparison</returns>
         public virtual int compare(object o1, object o2)
         {
-            ComparatorLocation _this = this;
             // Both arguments must be DataSets; the cast throws for anything else, and null is not
             // handled.
-            double d_1 = _this.distance((lornevia.data.model.DataSet)o1);
-            double d_2 = _this.distance((lornevia.data.model.DataSet)o2);
+            double d_1 = this.distance((lornevia.data.model.DataSet)o1);
+            double d_2 = this.distance((lornevia.data.model.DataSet)o2);
 
             int result;
             // Positions closer than 0.0001 count as equal. For example, 12.00003 and 12.00007

@@ -40,10 +40,9 @@ namespace lornevia.application.mirror.data.comparators
         {
             // Unlike ComparatorLocation, this class has no tolerance, so positions that differ
             // only by rounding error sort as distinct.
-            ComparatorPosition _this = this;
             int result = 0;
-            double d_1 = _this.distance((lornevia.data.model.DataSet)o1);
-            double d_2 = _this.distance((lornevia.data.model.DataSet)o2);
+            double d_1 = this.distance((lornevia.data.model.DataSet)o1);
+            double d_2 = this.distance((lornevia.data.model.DataSet)o2);
             // Only exactly equal doubles fall through to the instance and frame order, which
             // already honours the same reverse flag.
             if (d_1 == d_2)

@@ -152,8 +152,7 @@ namespace lornevia.application.mirror.imaging.interactors
         {
             // Layer id is resolved once per call; a null id means the active layer is missing or
             // not editable for the active user.
-            GraphicAnnotationExt ga = this;
-            String layerId = ga.getLayerId();
+            String layerId = this.getLayerId();
 
             // At "#stop" the user is warned that the layer is invalid; every other phase without a
             // layer is dropped silently so the warning appears once per gesture.
@@ -218,7 +217,6 @@ namespace lornevia.application.mirror.imaging.interactors
         [vjcor.JavaFlags(0x4)]
         public override void endDraw(String mode)
         {
-            GraphicAnnotationExt ga = this;
             // After the base call either field may be null when drawing was abandoned, and nothing
             // below runs in that case.
             base.endDraw(mode);
@@ -267,7 +265,7 @@ namespace lornevia.application.mirror.imaging.interactors
                     lesionManager.allowMeasurementsOnImage(image))
             {
                 OverlayData.update(contextAspect, image, presentation(),
-                        ga.getLayerId(), ContourUtils.getContourNumber(graphic));
+                        this.getLayerId(), ContourUtils.getContourNumber(graphic));
 
                 DataView view = ImageUtils.getFirstDataView(getViewer());
                 // The LesionData object is created only for its side effects on the graphic; the
@@ -292,7 +290,6 @@ namespace lornevia.application.mirror.imaging.interactors
         [vjcor.JavaFlags(0x4)]
         public override void endMove()
         {
-            GraphicAnnotationExt ga = this;
             base.endMove();
             if (graphic == null) return;
 
@@ -305,7 +302,7 @@ namespace lornevia.application.mirror.imaging.interactors
                     lesionManager.allowMeasurementsOnImage(image()))
             {
                 OverlayData.update(contextAspect, image(), presentation(),
-                        ga.getLayerId(), ContourUtils.getContourNumber(graphic));
+                        this.getLayerId(), ContourUtils.getContourNumber(graphic));
 
                 DataView view = ImageUtils.getFirstDataView(getViewer());
                 lesionManager.modifyLesion(view, annotation, graphic);
@@ -315,7 +312,6 @@ namespace lornevia.application.mirror.imaging.interactors
         [vjcor.JavaFlags(0x4)]
         public override void endEditPolygon(DataSet graphic, java.awt.geom.Point2D point)
         {
-            GraphicAnnotationExt ga = this;
             // Measurements get the "full" aspect before the base edit, unless one is already set,
             // so the base treats them as fully editable.
             if (ContourUtils.isMeasurement(graphic) &&
@@ -338,7 +334,7 @@ namespace lornevia.application.mirror.imaging.interactors
             if (ContourUtils.isContour((DataSet)graphic.getAspect((Context)contextAspect, 800), graphic) && lesionManager != null &&
                 lesionManager.allowMeasurementsOnImage(image))
             {
-                OverlayData.update(contextAspect, image, presentation(), ga.getLayerId(), ContourUtils.getContourNumber(graphic));
+                OverlayData.update(contextAspect, image, presentation(), this.getLayerId(), ContourUtils.getContourNumber(graphic));
 
                 DataView view = ImageUtils.getFirstDataView(getViewer());
                 DataSet graphicAnnotation = (DataSet)graphic.getAspect((Context)contextAspect, 800);
@@ -353,18 +349,16 @@ namespace lornevia.application.mirror.imaging.interactors
         [vjcor.JavaFlags(0x4)]
         public override void setGraphicColour()
         {
-            GraphicAnnotationExt ga = this;
             // The colour comes from the first "#colour" config property and falls back to orange
             // (255, 153, 0).
-            int currColour = ga.getColor();
+            int currColour = this.getColor();
             graphic.setAt(536940629, 0, currColour);
         }
 
         [vjcor.JavaFlags(0x4)]
         public override DataEntity[] getAnnotations(DataSet presentation)
         {
-            GraphicAnnotationExt ga = this;
-            String layerId = ga.getLayerId();
+            String layerId = this.getLayerId();
             java.util.ArrayList list = new java.util.ArrayList();
             // With no editable layer the result is empty, never null.
             if (layerId != null)
@@ -379,7 +373,7 @@ namespace lornevia.application.mirror.imaging.interactors
                             0, "");
                     // Only annotations whose layer belongs to the active user are kept; a missing
                     // layer attribute is looked up as an empty id.
-                    if (vjlang.StringImpl.equalsIgnoreCase(layerManager.getUserInfo(layerIdTemp), ga.getUserName()))
+                    if (vjlang.StringImpl.equalsIgnoreCase(layerManager.getUserInfo(layerIdTemp), this.getUserName()))
                     {
                         tmpList.add(graphicAnn);
                     }
@@ -507,8 +501,7 @@ namespace lornevia.application.mirror.imaging.interactors
         [vjcor.JavaFlags(0x4)]
         public override void setLabel(DataSet annotation, DataSet graphic)
         {
-            GraphicAnnotationExt ga = this;
-            String layerId = ga.getLayerId();
+            String layerId = this.getLayerId();
 
             // Contour labels are generated only when the layer id is not an empty string; a null
             // layer id also takes this branch.
@@ -566,8 +559,7 @@ namespace lornevia.application.mirror.imaging.interactors
         [vjcor.JavaFlags(0x4)]
         public override void setLayer(DataSet presentation, DataSet annotation)
         {
-            GraphicAnnotationExt ga = this;
-            String layerId = ga.getLayerId();
+            String layerId = this.getLayerId();
 
             if (layerId != null)
             {

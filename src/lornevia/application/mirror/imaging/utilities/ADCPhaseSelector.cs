@@ -23,7 +23,6 @@ namespace lornevia.application.mirror.imaging.utilities
 		/// </summary>
 		public override void  reconfigurePhases()
 		{
-			ADCPhaseSelector enclosingInstance = this;
 			port(PHASE).clear();
 			DataSet model = getModel();
 			DataNode series_srcN = getInputSeries();
@@ -41,7 +40,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			{
 				int index1 = ds1.getIntAt(Model.Phase.phaseIndex, 0, 0);
 				int index2 = ds2.getIntAt(Model.Phase.phaseIndex, 0, 1);
-				if (enclosingInstance.checkADCOrder(mirrorSource.review(index1), mirrorSource.review(index2)))
+				if (this.checkADCOrder(mirrorSource.review(index1), mirrorSource.review(index2)))
 				{
 					System.String pname1 = ds1.getStringAt(Model.Phase.phasePin, 0, "");
 					port(PHASE).connect(pname1, mirrorSource.review(index1));

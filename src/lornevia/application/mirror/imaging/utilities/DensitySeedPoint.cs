@@ -20,21 +20,19 @@ namespace lornevia.application.mirror.imaging.utilities
 		
 		public DensitySeedPoint(Viewer viewer, System.String markerImage) : base(viewer, markerImage)
 		{
-			DensitySeedPoint enclosingInstance = this;
 			this.minDensity = 0;
 			this.maxDensity = 0;
 			this.needDensity = true;
 			// Every new seed point starts grey (unknown) until a density range is supplied.
-			enclosingInstance.setUnknown();
+			this.setUnknown();
 		}
 		
 		public DensitySeedPoint(Viewer viewer):base(viewer)
 		{
-			DensitySeedPoint enclosingInstance = this;
 			this.minDensity = 0;
 			this.maxDensity = 0;
 			this.needDensity = true;
-			enclosingInstance.setUnknown();
+			this.setUnknown();
 		}
 		
 		public virtual void  setActive()
@@ -52,13 +50,12 @@ namespace lornevia.application.mirror.imaging.utilities
 		
 		public virtual void  setDensity(double minDensity, double maxDensity)
 		{
-			DensitySeedPoint enclosingInstance = this;
 			// Supplying a range clears needDensity and turns the marker red; the range itself is
 			// not checked, so min may exceed max.
 			this.needDensity = false;
 			this.minDensity = minDensity;
 			this.maxDensity = maxDensity;
-			enclosingInstance.setValid();
+			this.setValid();
 		}
 		public virtual double getMinDensity()
 		{
@@ -71,10 +68,9 @@ namespace lornevia.application.mirror.imaging.utilities
 		
 		public virtual void  setDensityUnknown()
 		{
-			DensitySeedPoint enclosingInstance = this;
 			// The previous min and max are kept; only the flag and the grey colour change.
 			this.needDensity = true;
-			enclosingInstance.setUnknown();
+			this.setUnknown();
 		}
 		
 		public virtual bool getNeedDensity()

@@ -242,7 +242,6 @@ namespace lornevia.application.mirror.ui.autocontour
         /// </summary>
         private void copyImageContours(data.DataView inputDataView, data.DataView outputDataView, int position)
         {
-            AutoContourCore currentObject = this;
 
             // Preparation
             data.DataPoint p = new data.DataPoint(position);
@@ -252,7 +251,7 @@ namespace lornevia.application.mirror.ui.autocontour
             data.model.DataNode outputImageRoot = outputDataView.image(p);
             // Can be null when no layer manager is connected; in that case the string compare
             // below matches only layers whose user info is also null.
-            String layerId = currentObject.getActiveUserName();
+            String layerId = this.getActiveUserName();
 
             // Copy
             outputPresentationRoot.beginUpdate();

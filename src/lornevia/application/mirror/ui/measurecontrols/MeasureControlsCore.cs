@@ -435,7 +435,6 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		/// </param>
 		public virtual void  scrollToFirstTargetLesion(string layerName, string userName)
 		{
-			MeasureControlsCore parent = this;
 			string layerId = m_layerManager.getLayerId(layerName, userName);
 			
 			// Break any scrolling link
@@ -487,8 +486,8 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				else
 				{
 					// Attempt to find the first of either a lesion and boundary first
-					int lesioni = parent.getFirstLesionOffset(dataView, layerId, 5);
-					int bnddryi = parent.getFirstLesionOffset(dataView, layerId, 7);
+					int lesioni = this.getFirstLesionOffset(dataView, layerId, 5);
+					int bnddryi = this.getFirstLesionOffset(dataView, layerId, 7);
 					lornevia.data.model.DataSet lesionGraphic = null;
 					
 					// If we didn't find either, default the lesion to the first slice.
@@ -771,13 +770,12 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		/// </returns>
 		public virtual lornevia.data.DataView getCurrentDataView()
 		{
-			MeasureControlsCore parent = this;
 			for (int count = 0; count < m_viewerList.size(); count++)
 			{
 				lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer) m_viewerList.get(count);
 				// Returns the DataView of the first current viewer that has at least one image. A
 				// current viewer with an empty view is skipped.
-				if (parent.isCurrentViewer(viewer))
+				if (this.isCurrentViewer(viewer))
 				{
 					lornevia.data.DataView dataView = lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer);
 					if (dataView.length(0) > 0)

@@ -171,7 +171,6 @@ namespace lornevia.application.mirror.ui.measurecontrols {
         /// given the display index that was read before removal.
         /// </summary>
         public virtual void removeRow(lornevia.data.DataView dataView, string layerId, int measurementType, int lesionNumber, string setID) {
-            OneUserRowMeasurementsTable _this = this;
             lornevia.data.DataView reviewDataView;
             Partition partition = null;
             // In 2D lesion mode, events for ordinary images refer to the displayed view. Rows are
@@ -184,10 +183,10 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             } else {
                 reviewDataView = dataView;
             }
-            TableRow tableRow = _this.getTableRow(measurementType, lesionNumber, layerId, reviewDataView, setID);
+            TableRow tableRow = this.getTableRow(measurementType, lesionNumber, layerId, reviewDataView, setID);
             if (tableRow != null) {
                 VolumeRECISTMeasure.clearRecistLine(dataView);
-                int rowIndex = _this.getTableRowIndex(tableRow);
+                int rowIndex = this.getTableRowIndex(tableRow);
                 tableRow.getMeasurement().stop();
                 rowList.remove(tableRow);
                 this.core.RemoveTableRow(rowIndex);
@@ -200,7 +199,6 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             }
         }
         public virtual void updateRow(lornevia.data.DataView dataView, lornevia.data.model.DataSet graphicAnnotation, lornevia.data.model.DataSet graphic) {
-            OneUserRowMeasurementsTable _this = this;
             lornevia.data.DataView reviewDataView;
             Partition partition = null;
             if (this.core.lesions2D() == true && ImageUtils.isMPRImage(dataView.image(new lornevia.data.DataPoint(0))) == false) {
@@ -214,7 +212,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
                 reviewDataView = dataView;
             }
             lornevia.data.model.DataNode image = (lornevia.data.model.DataNode)graphic.getAspect((lornevia.data.model.Context)contextAspect, REFERENCED_IMAGE_ASPECT);
-            if (ImageUtils.isMPRImage(image) == true && _this.validateMPRImage(image) == false) {
+            if (ImageUtils.isMPRImage(image) == true && this.validateMPRImage(image) == false) {
                 return;
             }
             lornevia.data.model.DataNode presentation = (lornevia.data.model.DataNode)graphic.getAspect((lornevia.data.model.Context)contextAspect, REFERENCED_PRESENTATION_ASPECT);
@@ -246,8 +244,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             }
         }
         public virtual void updateAllMeasurements(lornevia.data.DataView dataView, lornevia.data.model.DataNode image, lornevia.data.model.DataNode presentation) {
-            OneUserRowMeasurementsTable _this = this;
-            if (ImageUtils.isMPRImage(image) == true && _this.validateMPRImage(image) == false) {
+            if (ImageUtils.isMPRImage(image) == true && this.validateMPRImage(image) == false) {
                 return;
             }
             String setID = this.core.getSetID(image);
@@ -278,8 +275,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
         /// when the series has a partition, otherwise the series' child count.
         /// </summary>
         private bool validateMPRImage(lornevia.data.model.DataNode image) {
-            OneUserRowMeasurementsTable _this = this;
-            if (_this.isValidMPRImage(image) == false) {
+            if (this.isValidMPRImage(image) == false) {
                 // The listener stays on the image until ImageChangedListener sees a valid image or
                 // the MPR source is cleared or invalidated.
                 image.addListener(this.imageChanged);
@@ -396,7 +392,6 @@ namespace lornevia.application.mirror.ui.measurecontrols {
         /// case for lesion add and modify events; a full rebuild leaves existing rows as they are.
         /// </summary>
         public virtual void addTableRow(lornevia.data.model.DataNode image, lornevia.data.model.DataNode presentation, lornevia.data.model.DataSet graphicAnnotation, lornevia.data.model.DataSet graphic, Partition partition, lornevia.data.DataView dataView, String setID, bool updateExisting) {
-            OneUserRowMeasurementsTable _this = this;
             LayerManager layerManager = this.core.getLayerManager();
             int measurementType = -1;
             int lesionNumber = 0;
@@ -418,7 +413,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             } else {
                 return;
             }
-            TableRow tableRow = _this.getTableRow(measurementType, lesionNumber, layerId, dataView, setID);
+            TableRow tableRow = this.getTableRow(measurementType, lesionNumber, layerId, dataView, setID);
             if (tableRow == null) {
                 // The listener is attached before the first calculation, so a result reported by
                 // the measurement refreshes its row.
@@ -429,13 +424,13 @@ namespace lornevia.application.mirror.ui.measurecontrols {
                 // The row goes in at its sorted position rather than at the end, so no full
                 // re-sort is needed. The core is told the display index, which is offset by the
                 // header row.
-                int rowIndex = _this.calculateRowIndex(tableRow);
+                int rowIndex = this.calculateRowIndex(tableRow);
                 rowList.add(rowIndex, tableRow);
-                this.core.InsertTableRow(_this.getTableRowIndex(tableRow));
+                this.core.InsertTableRow(this.getTableRowIndex(tableRow));
             } else if (updateExisting == true) {
                 Measurement measurement = tableRow.getMeasurement();
                 measurement.calculateMeasurements(image, presentation, graphicAnnotation, graphic);
-                this.core.UpdateTableRow(_this.getTableRowIndex(tableRow));
+                this.core.UpdateTableRow(this.getTableRowIndex(tableRow));
             }
         }
         private TableRow getTableRow(int measurementType, int lesionNumber, String layerId, lornevia.data.DataView dataView, String setID) {
@@ -579,7 +574,6 @@ namespace lornevia.application.mirror.ui.measurecontrols {
                 }
             }
             public MPRImageSource(OneUserRowMeasurementsTable table, lornevia.data.DataView dataView) {
-                MPRImageSource _this = this;
                 this.table = table;
                 sourceDataViewChanged = new SourceDataViewChangedListener(this);
                 this.dataView = dataView;
@@ -589,7 +583,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
                 // A source that is already empty at construction invalidates the reformatted
                 // images at once, since no change event may follow.
                 if (sourceDataView.length(0) == 0) {
-                    _this.invalidateMPRImages();
+                    this.invalidateMPRImages();
                 }
             }
             public virtual void clear() {
@@ -617,9 +611,8 @@ namespace lornevia.application.mirror.ui.measurecontrols {
                 }
             }
             private void clearMPRMeasurements() {
-                MPRImageSource _this = this;
                 table.removeAllMeasurements(dataView);
-                _this.invalidateMPRImages();
+                this.invalidateMPRImages();
             }
             /// <summary>
             /// This forces the reformatted images into the state that isValidMPRImage rejects: the

@@ -201,7 +201,6 @@ namespace lornevia.application.mirror.ui.mprsegment
 
 		public virtual void startSegmentation()
 		{
-			MPRSegmentCore _this = this;
 			if (pool == null)
 			{
 				pool = new SyncThreadPool();
@@ -241,7 +240,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 			int contourNumber = ContourUtils.getContourNumber(selectedContour);
 			DataNode otherOverlayPresentation = dataView.presentation(otherImage);
 			// locate the other contour
-			DataSet otherContour = _this.getOtherGraphic(otherOverlayPresentation, layerId, contourNumber, selectedInclude);
+			DataSet otherContour = this.getOtherGraphic(otherOverlayPresentation, layerId, contourNumber, selectedInclude);
 			if (otherContour == null)
 			{
 				string warnMsg = lrm.getStringResource(Assembly.GetExecutingAssembly(), "lornevia.application.mirror.ui.mprsegment.resources.UImprsegmentRes", "NoOtherContourMsg");
@@ -249,7 +248,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 				return;
 			}
 			// check if contours already exist
-			Viewer otherViewer = _this.get2DViewer(selectedViewer);
+			Viewer otherViewer = this.get2DViewer(selectedViewer);
 			DataView otherDataView = ImageUtils.getFirstDataView(otherViewer);
 			DataNode series = ImageUtils.getSeries(otherDataView);
 			// A missing or invalid series stops the run. validSeries shows its own warning, but a
@@ -258,24 +257,24 @@ namespace lornevia.application.mirror.ui.mprsegment
 			{
 				return;
 			}
-			if (!_this.validSeries(series))
+			if (!this.validSeries(series))
 			{
 				return;
 			}
 			// Existing contours with the same layer, number and include flag are deleted only
 			// after the user confirms. Declining aborts the whole run.
-			if (_this.hasContours(otherDataView, layerId, contourNumber, selectedInclude))
+			if (this.hasContours(otherDataView, layerId, contourNumber, selectedInclude))
 			{
 				string confirmMsg = lrm.getStringResource(Assembly.GetExecutingAssembly(), "lornevia.application.mirror.ui.mprsegment.resources.UImprsegmentRes", "DeleteContoursMsg");
 				if (!UiUtils.displayConfirmation(confirmMsg))
 				{
 					return;
 				}
-				_this.deleteContours(otherViewer, layerId, contourNumber, selectedInclude);
+				this.deleteContours(otherViewer, layerId, contourNumber, selectedInclude);
 			}
 			// clear previous errors and warnings.
 			segmentationInProgress = true;
-			_this.reset();
+			this.reset();
 			// create a contour generator object
 			LocaleResourceManager localeManager = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
 			string progressMessage = localeManager.getStringResource(Assembly.GetExecutingAssembly(), "lornevia.application.mirror.ui.mprsegment.resources.UImprsegmentRes", "GenerateContourMsg");
@@ -562,11 +561,10 @@ namespace lornevia.application.mirror.ui.mprsegment
 
 		public virtual void updateProgress(string message, int total, int count)
 		{
-			MPRSegmentCore _this = this;
 			if (m_progressDataSet == null)
 			{
 
-				_this.createProgressDataSet();
+				this.createProgressDataSet();
 			}
 			if (m_progressDataSet != null)
 			{
@@ -678,7 +676,6 @@ namespace lornevia.application.mirror.ui.mprsegment
 
 			public virtual void set2DViewer(Viewer viewer)
 			{
-				MPRSegmentCore.ViewerGroup _this = this;
 				twoDViewer = viewer;
 				DataView dataView = ImageUtils.getFirstDataView(viewer);
 				// When the viewer has no data yet, the setup is postponed until its data port
@@ -694,7 +691,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 					dataIndexer = new DataIndexer(viewer);
 					dataIndexer.addListener(dataIndexerChanged);
 					// this will update the mpr planes when the 2d view has been set
-					_this.updateMPRPlanes();
+					this.updateMPRPlanes();
 				}
 			}
 
@@ -706,7 +703,6 @@ namespace lornevia.application.mirror.ui.mprsegment
 
 			public virtual void setMPRViewer(Viewer viewer)
 			{
-				MPRSegmentCore.ViewerGroup _this = this;
 				mprViewer = viewer;
 				DataView dataView = ImageUtils.getFirstDataView(mprViewer);
 				if (dataView == null)
@@ -715,7 +711,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 				}
 				else
 				{
-					_this.updateMPRPlanes();
+					this.updateMPRPlanes();
 				}
 			}
 
@@ -727,7 +723,6 @@ namespace lornevia.application.mirror.ui.mprsegment
 
 			private void updateMPRPlanes()
 			{
-				MPRSegmentCore.ViewerGroup _this = this;
 				if (twoDDataView == null || twoDDataView.length(0) == 0)
 				{
 					return;
@@ -835,7 +830,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 				// empties, so it is recomputed when new images arrive.
 				if (stackCenter == null)
 				{
-					stackCenter = _this.getStackCenter(mprImageTertiary, rowVector, colVector);
+					stackCenter = this.getStackCenter(mprImageTertiary, rowVector, colVector);
 				}
 				// The tertiary plane becomes the tracked 2D plane, and its listener is attached
 				// only once, however often the planes are refreshed.
@@ -851,7 +846,6 @@ namespace lornevia.application.mirror.ui.mprsegment
 
 			private void update2DScrollLocation()
 			{
-				MPRSegmentCore.ViewerGroup _this = this;
 				double[] center = (double[])basePlane2D.get(537350422).toArray();
 				Vector p1 = new Vector(center[0], center[1], center[2]);
 				double minDistance = double.MaxValue;
@@ -859,7 +853,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 				for (int i = 0; i < twoDDataView.length(0); i++)
 				{
 					DataNode image = twoDDataView.image(new DataPoint(i));
-					double distance = _this.getDistance(p1, image);
+					double distance = this.getDistance(p1, image);
 					if (distance < minDistance)
 					{
 						minDistance = distance;

@@ -25,8 +25,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 
 		public RegistrationSaveDialogCLR()
 		{
-			RegistrationSaveDialogCLR registrationSaveDialogCLR = this;
-			registrationSaveDialogCLR.InitializeComponent();
+			this.InitializeComponent();
 			LocaleResourceManager localeResourceManager = null;
 			// InitializeComponent must run first, because prefixTextBox is created there and this
 			// lookup fills it with the localized default prefix.
@@ -46,43 +45,42 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 
 		private void InitializeComponent()
 		{
-			RegistrationSaveDialogCLR registrationSaveDialogCLR = this;
 			System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(RegistrationSaveDialogCLR));
-			registrationSaveDialogCLR.prefixLabel = new Label();
-			registrationSaveDialogCLR.prefixTextBox = new TextBox();
-			registrationSaveDialogCLR.button1 = new Button();
-			registrationSaveDialogCLR.button2 = new Button();
-			registrationSaveDialogCLR.SuspendLayout();
-			componentResourceManager.ApplyResources(registrationSaveDialogCLR.prefixLabel, "prefixLabel");
-			registrationSaveDialogCLR.prefixLabel.ForeColor = Color.White;
-			registrationSaveDialogCLR.prefixLabel.Name = "prefixLabel";
-			componentResourceManager.ApplyResources(registrationSaveDialogCLR.prefixTextBox, "prefixTextBox");
-			registrationSaveDialogCLR.prefixTextBox.Name = "prefixTextBox";
-			registrationSaveDialogCLR.button1.BackColor = Color.Transparent;
-			registrationSaveDialogCLR.button1.BackgroundImage = Properties.Resources.blackButton;
-			componentResourceManager.ApplyResources(registrationSaveDialogCLR.button1, "button1");
-			registrationSaveDialogCLR.button1.DialogResult = DialogResult.OK;
-			registrationSaveDialogCLR.button1.ForeColor = Color.White;
-			registrationSaveDialogCLR.button1.Name = "button1";
-			registrationSaveDialogCLR.button1.UseVisualStyleBackColor = false;
-			registrationSaveDialogCLR.button2.BackColor = Color.Transparent;
-			registrationSaveDialogCLR.button2.BackgroundImage = Properties.Resources.blackButton;
-			componentResourceManager.ApplyResources(registrationSaveDialogCLR.button2, "button2");
-			registrationSaveDialogCLR.button2.DialogResult = DialogResult.Cancel;
-			registrationSaveDialogCLR.button2.ForeColor = Color.White;
-			registrationSaveDialogCLR.button2.Name = "button2";
-			registrationSaveDialogCLR.button2.UseVisualStyleBackColor = false;
-			componentResourceManager.ApplyResources(registrationSaveDialogCLR, "$this");
-			registrationSaveDialogCLR.AutoScaleMode = AutoScaleMode.Font;
-			registrationSaveDialogCLR.BackColor = Color.Black;
-			registrationSaveDialogCLR.Controls.Add(registrationSaveDialogCLR.button2);
-			registrationSaveDialogCLR.Controls.Add(registrationSaveDialogCLR.button1);
-			registrationSaveDialogCLR.Controls.Add(registrationSaveDialogCLR.prefixTextBox);
-			registrationSaveDialogCLR.Controls.Add(registrationSaveDialogCLR.prefixLabel);
-			registrationSaveDialogCLR.FormBorderStyle = FormBorderStyle.FixedDialog;
-			registrationSaveDialogCLR.Name = "RegistrationSaveDialogCLR";
-			registrationSaveDialogCLR.ResumeLayout(false);
-			registrationSaveDialogCLR.PerformLayout();
+			this.prefixLabel = new Label();
+			this.prefixTextBox = new TextBox();
+			this.button1 = new Button();
+			this.button2 = new Button();
+			this.SuspendLayout();
+			componentResourceManager.ApplyResources(this.prefixLabel, "prefixLabel");
+			this.prefixLabel.ForeColor = Color.White;
+			this.prefixLabel.Name = "prefixLabel";
+			componentResourceManager.ApplyResources(this.prefixTextBox, "prefixTextBox");
+			this.prefixTextBox.Name = "prefixTextBox";
+			this.button1.BackColor = Color.Transparent;
+			this.button1.BackgroundImage = Properties.Resources.blackButton;
+			componentResourceManager.ApplyResources(this.button1, "button1");
+			this.button1.DialogResult = DialogResult.OK;
+			this.button1.ForeColor = Color.White;
+			this.button1.Name = "button1";
+			this.button1.UseVisualStyleBackColor = false;
+			this.button2.BackColor = Color.Transparent;
+			this.button2.BackgroundImage = Properties.Resources.blackButton;
+			componentResourceManager.ApplyResources(this.button2, "button2");
+			this.button2.DialogResult = DialogResult.Cancel;
+			this.button2.ForeColor = Color.White;
+			this.button2.Name = "button2";
+			this.button2.UseVisualStyleBackColor = false;
+			componentResourceManager.ApplyResources(this, "$this");
+			this.AutoScaleMode = AutoScaleMode.Font;
+			this.BackColor = Color.Black;
+			this.Controls.Add(this.button2);
+			this.Controls.Add(this.button1);
+			this.Controls.Add(this.prefixTextBox);
+			this.Controls.Add(this.prefixLabel);
+			this.FormBorderStyle = FormBorderStyle.FixedDialog;
+			this.Name = "RegistrationSaveDialogCLR";
+			this.ResumeLayout(false);
+			this.PerformLayout();
 		}
 
 		/// <summary>

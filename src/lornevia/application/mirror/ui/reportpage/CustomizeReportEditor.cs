@@ -20,8 +20,7 @@ namespace lornevia.application.mirror.ui.reportpage
 
 		public CustomizeReportEditor()
 		{
-			CustomizeReportEditor customizeReportEditor = this;
-			customizeReportEditor.InitializeComponent();
+			this.InitializeComponent();
 		}
 
 		protected override void Dispose(bool disposing)
@@ -35,39 +34,38 @@ namespace lornevia.application.mirror.ui.reportpage
 
 		private void InitializeComponent()
 		{
-			CustomizeReportEditor customizeReportEditor = this;
 			System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(lornevia.application.mirror.ui.reportpage.CustomizeReportEditor));
-			customizeReportEditor.drNotesLabel = new Label();
-			customizeReportEditor.richTextBoxDrNotes = new RichTextBox();
-			customizeReportEditor.btnOK = new Button();
-			customizeReportEditor.btnCancel = new Button();
-			customizeReportEditor.SuspendLayout();
+			this.drNotesLabel = new Label();
+			this.richTextBoxDrNotes = new RichTextBox();
+			this.btnOK = new Button();
+			this.btnCancel = new Button();
+			this.SuspendLayout();
 			// drNotesLabel
-			componentResourceManager.ApplyResources(customizeReportEditor.drNotesLabel, "drNotesLabel");
-			customizeReportEditor.drNotesLabel.Name = "drNotesLabel";
+			componentResourceManager.ApplyResources(this.drNotesLabel, "drNotesLabel");
+			this.drNotesLabel.Name = "drNotesLabel";
 			// richTextBoxDrNotes
-			componentResourceManager.ApplyResources(customizeReportEditor.richTextBoxDrNotes, "richTextBoxDrNotes");
-			customizeReportEditor.richTextBoxDrNotes.BackColor = SystemColors.Window;
-			customizeReportEditor.richTextBoxDrNotes.Name = "richTextBoxDrNotes";
+			componentResourceManager.ApplyResources(this.richTextBoxDrNotes, "richTextBoxDrNotes");
+			this.richTextBoxDrNotes.BackColor = SystemColors.Window;
+			this.richTextBoxDrNotes.Name = "richTextBoxDrNotes";
 			// btnOK
-			componentResourceManager.ApplyResources(customizeReportEditor.btnOK, "btnOK");
-			customizeReportEditor.btnOK.Name = "btnOK";
-			customizeReportEditor.btnOK.Click += new EventHandler(customizeReportEditor.btnOK_Click);
+			componentResourceManager.ApplyResources(this.btnOK, "btnOK");
+			this.btnOK.Name = "btnOK";
+			this.btnOK.Click += new EventHandler(this.btnOK_Click);
 			// btnCancel
-			componentResourceManager.ApplyResources(customizeReportEditor.btnCancel, "btnCancel");
-			customizeReportEditor.btnCancel.DialogResult = DialogResult.Cancel;
-			customizeReportEditor.btnCancel.Name = "btnCancel";
+			componentResourceManager.ApplyResources(this.btnCancel, "btnCancel");
+			this.btnCancel.DialogResult = DialogResult.Cancel;
+			this.btnCancel.Name = "btnCancel";
 			// this
-			componentResourceManager.ApplyResources(customizeReportEditor, "$this");
-			customizeReportEditor.AutoScaleMode = AutoScaleMode.Font;
-			customizeReportEditor.Controls.Add(customizeReportEditor.btnCancel);
-			customizeReportEditor.Controls.Add(customizeReportEditor.richTextBoxDrNotes);
-			customizeReportEditor.Controls.Add(customizeReportEditor.btnOK);
-			customizeReportEditor.Controls.Add(customizeReportEditor.drNotesLabel);
-			customizeReportEditor.FormBorderStyle = FormBorderStyle.FixedToolWindow;
-			customizeReportEditor.Name = "CustomizeReportEditor";
-			customizeReportEditor.Load += new EventHandler(customizeReportEditor.CustomizeReportEditor_Load);
-			customizeReportEditor.ResumeLayout(false);
+			componentResourceManager.ApplyResources(this, "$this");
+			this.AutoScaleMode = AutoScaleMode.Font;
+			this.Controls.Add(this.btnCancel);
+			this.Controls.Add(this.richTextBoxDrNotes);
+			this.Controls.Add(this.btnOK);
+			this.Controls.Add(this.drNotesLabel);
+			this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+			this.Name = "CustomizeReportEditor";
+			this.Load += new EventHandler(this.CustomizeReportEditor_Load);
+			this.ResumeLayout(false);
 		}
 
 		/// <summary>
@@ -105,9 +103,8 @@ namespace lornevia.application.mirror.ui.reportpage
 		/// </summary>
 		private void btnOK_Click(object sender, EventArgs e)
 		{
-			CustomizeReportEditor customizeReportEditor = this;
-			customizeReportEditor.DialogResult = DialogResult.OK;
-			customizeReportEditor.Hide();
+			this.DialogResult = DialogResult.OK;
+			this.Hide();
 		}
 
 		private void CustomizeReportEditor_Load(object sender, EventArgs e)

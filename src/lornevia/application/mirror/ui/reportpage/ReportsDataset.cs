@@ -62,37 +62,35 @@ namespace lornevia.application.mirror.ui.reportpage {
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public VolumeHistogramDataTable() {
-                ReportsDataset.VolumeHistogramDataTable volumeHistogramDataTable = this;
-                volumeHistogramDataTable.TableName = "VolumeHistogram";
+                this.TableName = "VolumeHistogram";
                 // BeginInit and EndInit bracket the column setup so the table is initialized as
                 // one unit.
                 BeginInit();
-                volumeHistogramDataTable.InitClass();
+                this.InitClass();
                 EndInit();
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public VolumeHistogramDataTable(global::System.Data.DataTable table) {
-                ReportsDataset.VolumeHistogramDataTable delegateInstance = this;
-                delegateInstance.TableName = table.TableName;
+                this.TableName = table.TableName;
                 // The source table must belong to a DataSet, because table.DataSet is read without
                 // a null check. CaseSensitive, Locale and Namespace are copied only where they
                 // differ from the owning DataSet's value. Settings that simply follow the DataSet
                 // stay inherited.
                 if ((table.CaseSensitive != table.DataSet.CaseSensitive)) {
-                    delegateInstance.CaseSensitive = table.CaseSensitive;
+                    this.CaseSensitive = table.CaseSensitive;
                 }
                 // Locales are compared by their culture names, not by reference.
                 if ((table.Locale.ToString() != table.DataSet.Locale.ToString())) {
-                    delegateInstance.Locale = table.Locale;
+                    this.Locale = table.Locale;
                 }
                 if ((table.Namespace != table.DataSet.Namespace)) {
-                    delegateInstance.Namespace = table.Namespace;
+                    this.Namespace = table.Namespace;
                 }
                 // Prefix and MinimumCapacity are copied unconditionally. This constructor copies
                 // no columns or rows from table.
-                delegateInstance.Prefix = table.Prefix;
-                delegateInstance.MinimumCapacity = table.MinimumCapacity;
+                this.Prefix = table.Prefix;
+                this.MinimumCapacity = table.MinimumCapacity;
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -122,17 +120,15 @@ namespace lornevia.application.mirror.ui.reportpage {
             [global::System.ComponentModel.Browsable(false)]
             public virtual int Count {
                 get {
-                    ReportsDataset.VolumeHistogramDataTable volumeHistogramDataTable = this;
-                    return volumeHistogramDataTable.Rows.Count;
+                    return this.Rows.Count;
                 }
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual VolumeHistogramRow this[int index] {
                 get {
-                    ReportsDataset.VolumeHistogramDataTable volumeHistogramDataTable = this;
                     // Rows[index] throws for any index outside 0 to Count minus 1.
-                    return ((VolumeHistogramRow)(volumeHistogramDataTable.Rows[index]));
+                    return ((VolumeHistogramRow)(this.Rows[index]));
                 }
             }
             
@@ -150,16 +146,14 @@ namespace lornevia.application.mirror.ui.reportpage {
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual void AddVolumeHistogramRow(VolumeHistogramRow row) {
-                ReportsDataset.VolumeHistogramDataTable volumeHistogramDataTable = this;
                 // Rows.Add rejects a row that already belongs to a table, so pass a row from
                 // NewVolumeHistogramRow that has not yet been added.
-                volumeHistogramDataTable.Rows.Add(row);
+                this.Rows.Add(row);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual VolumeHistogramRow AddVolumeHistogramRow(int Value, int Frequency) {
-                ReportsDataset.VolumeHistogramDataTable volumeHistogramDataTable = this;
-                VolumeHistogramRow rowVolumeHistogramRow = ((VolumeHistogramRow)(volumeHistogramDataTable.NewRow()));
+                VolumeHistogramRow rowVolumeHistogramRow = ((VolumeHistogramRow)(this.NewRow()));
                 // ItemArray assigns by position, so these values must follow the column order set
                 // in InitClass: Value, then Frequency. Both columns are int, so swapped arguments
                 // are stored without any error. A row meant as Value 120 and Frequency 37 would be
@@ -170,14 +164,13 @@ namespace lornevia.application.mirror.ui.reportpage {
                 rowVolumeHistogramRow.ItemArray = columnValuesArray;
                 // Rows.Add raises the changing and changed events with action Add, so
                 // VolumeHistogramRowChanging and VolumeHistogramRowChanged fire from here.
-                volumeHistogramDataTable.Rows.Add(rowVolumeHistogramRow);
+                this.Rows.Add(rowVolumeHistogramRow);
                 return rowVolumeHistogramRow;
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual global::System.Collections.IEnumerator GetEnumerator() {
-                ReportsDataset.VolumeHistogramDataTable volumeHistogramDataTable = this;
-                return volumeHistogramDataTable.Rows.GetEnumerator();
+                return this.Rows.GetEnumerator();
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -218,8 +211,7 @@ namespace lornevia.application.mirror.ui.reportpage {
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual VolumeHistogramRow NewVolumeHistogramRow() {
-                ReportsDataset.VolumeHistogramDataTable volumeHistogramDataTable = this;
-                return ((VolumeHistogramRow)(volumeHistogramDataTable.NewRow()));
+                return ((VolumeHistogramRow)(this.NewRow()));
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -276,10 +268,9 @@ namespace lornevia.application.mirror.ui.reportpage {
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual void RemoveVolumeHistogramRow(VolumeHistogramRow row) {
-                ReportsDataset.VolumeHistogramDataTable volumeHistogramDataTable = this;
                 // The row leaves the table at once. Unlike DataRow.Delete, it is not kept in the
                 // Deleted state until AcceptChanges.
-                volumeHistogramDataTable.Rows.Remove(row);
+                this.Rows.Remove(row);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -347,31 +338,29 @@ namespace lornevia.application.mirror.ui.reportpage {
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public VolumeMeasurementsDataTable() {
-                ReportsDataset.VolumeMeasurementsDataTable volumeMeasurementsDataTable = this;
-                volumeMeasurementsDataTable.TableName = "VolumeMeasurements";
+                this.TableName = "VolumeMeasurements";
                 // Column setup runs between BeginInit and EndInit, as in the histogram table.
                 BeginInit();
-                volumeMeasurementsDataTable.InitClass();
+                this.InitClass();
                 EndInit();
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public VolumeMeasurementsDataTable(global::System.Data.DataTable table) {
-                ReportsDataset.VolumeMeasurementsDataTable delegateInstance = this;
-                delegateInstance.TableName = table.TableName;
+                this.TableName = table.TableName;
                 // Same rule as the histogram table: table must have a DataSet, and only settings
                 // that differ from it are copied.
                 if ((table.CaseSensitive != table.DataSet.CaseSensitive)) {
-                    delegateInstance.CaseSensitive = table.CaseSensitive;
+                    this.CaseSensitive = table.CaseSensitive;
                 }
                 if ((table.Locale.ToString() != table.DataSet.Locale.ToString())) {
-                    delegateInstance.Locale = table.Locale;
+                    this.Locale = table.Locale;
                 }
                 if ((table.Namespace != table.DataSet.Namespace)) {
-                    delegateInstance.Namespace = table.Namespace;
+                    this.Namespace = table.Namespace;
                 }
-                delegateInstance.Prefix = table.Prefix;
-                delegateInstance.MinimumCapacity = table.MinimumCapacity;
+                this.Prefix = table.Prefix;
+                this.MinimumCapacity = table.MinimumCapacity;
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -435,17 +424,15 @@ namespace lornevia.application.mirror.ui.reportpage {
             [global::System.ComponentModel.Browsable(false)]
             public virtual int Count {
                 get {
-                    ReportsDataset.VolumeMeasurementsDataTable volumeMeasurementsDataTable = this;
-                    return volumeMeasurementsDataTable.Rows.Count;
+                    return this.Rows.Count;
                 }
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual VolumeMeasurementsRow this[int index] {
                 get {
-                    ReportsDataset.VolumeMeasurementsDataTable volumeMeasurementsDataTable = this;
                     // Valid indexes run from 0 to Count minus 1; anything else throws.
-                    return ((VolumeMeasurementsRow)(volumeMeasurementsDataTable.Rows[index]));
+                    return ((VolumeMeasurementsRow)(this.Rows[index]));
                 }
             }
             
@@ -463,14 +450,12 @@ namespace lornevia.application.mirror.ui.reportpage {
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual void AddVolumeMeasurementsRow(VolumeMeasurementsRow row) {
-                ReportsDataset.VolumeMeasurementsDataTable volumeMeasurementsDataTable = this;
-                volumeMeasurementsDataTable.Rows.Add(row);
+                this.Rows.Add(row);
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual VolumeMeasurementsRow AddVolumeMeasurementsRow(double Volume, double MaxDiameter, double WHOMeasurement, double Min, double Max, double Mean, double StandardDeviation) {
-                ReportsDataset.VolumeMeasurementsDataTable volumeMeasurementsDataTable = this;
-                VolumeMeasurementsRow rowVolumeMeasurementsRow = ((VolumeMeasurementsRow)(volumeMeasurementsDataTable.NewRow()));
+                VolumeMeasurementsRow rowVolumeMeasurementsRow = ((VolumeMeasurementsRow)(this.NewRow()));
                 // ItemArray assigns by position, so this order must match the order in which
                 // InitClass adds the columns. All seven columns are double, so a mismatch is never
                 // caught. Passing Mean where Min belongs stores it as Min with no exception.
@@ -485,14 +470,13 @@ namespace lornevia.application.mirror.ui.reportpage {
                 rowVolumeMeasurementsRow.ItemArray = columnValuesArray;
                 // Adding the row raises VolumeMeasurementsRowChanging and
                 // VolumeMeasurementsRowChanged with action Add.
-                volumeMeasurementsDataTable.Rows.Add(rowVolumeMeasurementsRow);
+                this.Rows.Add(rowVolumeMeasurementsRow);
                 return rowVolumeMeasurementsRow;
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual global::System.Collections.IEnumerator GetEnumerator() {
-                ReportsDataset.VolumeMeasurementsDataTable volumeMeasurementsDataTable = this;
-                return volumeMeasurementsDataTable.Rows.GetEnumerator();
+                return this.Rows.GetEnumerator();
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -545,8 +529,7 @@ namespace lornevia.application.mirror.ui.reportpage {
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual VolumeMeasurementsRow NewVolumeMeasurementsRow() {
-                ReportsDataset.VolumeMeasurementsDataTable volumeMeasurementsDataTable = this;
-                return ((VolumeMeasurementsRow)(volumeMeasurementsDataTable.NewRow()));
+                return ((VolumeMeasurementsRow)(this.NewRow()));
             }
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
@@ -596,9 +579,8 @@ namespace lornevia.application.mirror.ui.reportpage {
             
             [global::System.Diagnostics.DebuggerNonUserCode()]
             public virtual void RemoveVolumeMeasurementsRow(VolumeMeasurementsRow row) {
-                ReportsDataset.VolumeMeasurementsDataTable volumeMeasurementsDataTable = this;
                 // The row leaves the table at once rather than being marked Deleted.
-                volumeMeasurementsDataTable.Rows.Remove(row);
+                this.Rows.Remove(row);
             }
             
             /// <summary>

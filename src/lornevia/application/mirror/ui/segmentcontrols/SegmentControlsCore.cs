@@ -428,14 +428,13 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  Reconfigure()
 		{
-			SegmentControlsCore _this = this;
 			DataNode series = ImageUtils.getSeries(m_inputDataView1);
 			// When the reference series is unchanged, only the overlay sort order is refreshed and
 			// segmentation state is kept. A new series discards any segmentation that is under
 			// way.
 			if (series != null && m_referenceSeries == series)
 			{
-				_this.updateOverlayComparator();
+				this.updateOverlayComparator();
 			}
 			else
 			{
@@ -586,9 +585,8 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  createReferenceBinaryVolume()
 		{
-			SegmentControlsCore _this = this;
 			
-			DataSet image = _this.getVolumeImage();
+			DataSet image = this.getVolumeImage();
 			if (image == null)
 			{
 				return ;
@@ -611,20 +609,19 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				clipping.setAt(CLIP_BINARY_TAG, 0, binaryClip);
 			}
 			m_logger.debug("Creating volume for the Reference input series");
-			String user = _this.getUserName();
+			String user = this.getUserName();
 			m_binaryVolume = new BinaryVolumeExt(m_inputDataView1, user, stackTransform);
 			binaryClip.aspects(vctx).set(BINARY_VOXEL_ASPECT, m_binaryVolume);
 		}
 		
 		private void  initSegmentation()
 		{
-			SegmentControlsCore _this = this;
 			
 			m_currentCompareDataViewIndex = 0;
 			
 			// This runs while the index is 0, so the reference metadata goes into slot 0 of each
 			// metadata array.
-			_this.getSeriesInfo(m_inputDataView1);
+			this.getSeriesInfo(m_inputDataView1);
 			m_units = "";
 			m_unitDecimals = 0;
 			// 55.0 is the default change threshold; PET replaces it with the SUV change threshold
@@ -649,18 +646,18 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			}
 			m_calculator.setThreshold(m_scatterThreshold);
 			
-			Image[] images = _this.getImages(m_inputDataView1);
+			Image[] images = this.getImages(m_inputDataView1);
 			m_calculator.addListener(progressListener);
 			
 			m_currentCompareDataViewIndex = 0;
-			_this.updateSegmentationProgress();
+			this.updateSegmentationProgress();
 			
 			// In diffusion mode the reference images are handed over without a measurement, and
 			// the first compare starts at once.
 			if (m_reportType == DIFFUSION_REPORT)
 			{
 				m_calculator.setReferenceImages(images);
-				_this.startCompare();
+				this.startCompare();
 			}
 			else
 			{
@@ -670,7 +667,6 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  startCompare()
 		{
-			SegmentControlsCore _this = this;
 			
 			// The index is advanced before measuring, so the per-series arrays and getSeriesInfo
 			// write to the slot of the series about to be measured.
@@ -680,14 +676,14 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			// the index passes size, every series has been measured and the report is built.
 			if (m_currentCompareDataViewIndex == m_compareDataViewList.size() + 1)
 			{
-				_this.measurementsComplete();
+				this.measurementsComplete();
 			}
 			else
 			{
 				// The list is zero-based while the index counts the reference as 0, hence the -1.
 				DataView dataView = (DataView) m_compareDataViewList.get(m_currentCompareDataViewIndex - 1);
-				_this.getSeriesInfo(dataView);
-				Image[] images = _this.getImages(dataView);
+				this.getSeriesInfo(dataView);
+				Image[] images = this.getImages(dataView);
 				if (m_reportType == DIFFUSION_REPORT)
 				{
 					m_calculator.startCompare(images);
@@ -716,11 +712,10 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  cleanup()
 		{
-			SegmentControlsCore _this = this;
 			
 			// The compare lists are recreated empty rather than set to null, because later code
 			// calls size() on them.
-			_this.clearCompareLists();
+			this.clearCompareLists();
 			m_calculator = null;
 			m_physicianArray = null;
 			m_institutionArray = null;
@@ -737,7 +732,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			m_whoMeasurementArray = null;
 			// The per-mode arrays are released according to the report type. cleanup must run
 			// before m_reportType changes or the wrong set is released.
-			if (_this.duffusionReport())
+			if (this.duffusionReport())
 			{
 				m_decreasingTumorValuesArray = null;
 				m_increasingTumorValuesArray = null;
@@ -747,7 +742,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				m_pixelValueReferenceArray = null;
 				m_pixelValueCompareArray = null;
 			}
-			else if (_this.singleReport())
+			else if (this.singleReport())
 			{
 				m_pixelValueReferenceArray = null;
 			}
@@ -760,9 +755,8 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private Image[] getImages(DataView dataView)
 		{
-			SegmentControlsCore _this = this;
 			
-			String userName = _this.getUserName();
+			String userName = this.getUserName();
 			
 			Image[] images = new Image[dataView.length(0)];
 			for (int i = 0; i < dataView.length(0); i++)
@@ -827,7 +821,6 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		//Initialises the multiple data views.
 		public virtual void  initMultiDataViews()
 		{
-			SegmentControlsCore _this = this;
 			m_compareSeriesFound = false;
 			
 			TreeMap tmpCompareDataViewMap = new TreeMap();
@@ -852,21 +845,21 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				DataNode image = m_inputDataView1.image(new DataPoint(j));
 				refFrames[j] = (new ImageCalculator(image)).patientposition();
 			}
-			ArrayList partitions = _this.getPartitions();
-			String user = _this.getUserName();
+			ArrayList partitions = this.getPartitions();
+			String user = this.getUserName();
 			for (int j = 0; j < partitions.size(); j++)
 			{
 				Partition partition = (Partition) partitions.get(j);
 				series1 = partition.node();
 				String seriesUid = series1.getStringAt(Dicom.SeriesInstanceUID, 0, "");
 				// The reference series itself and any unselected series are never compared.
-				if ((!seriesUid.Equals(parentSeriesUid)) && _this.isSelected(series1))
+				if ((!seriesUid.Equals(parentSeriesUid)) && this.isSelected(series1))
 				{
 					m_compareSeriesFound = true;
 					String modality = series1.getStringAt(Dicom.Modality, 0, "");
 					if (!modality.Equals(refModality, StringComparison.OrdinalIgnoreCase))
 					{
-						String seriesInfo = _this.getSeriesInfo(series1);
+						String seriesInfo = this.getSeriesInfo(series1);
 						m_otherModalitySeriesList.add(seriesInfo);
 					}
 					else
@@ -879,7 +872,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 							double valueScale = SuvUtils.getCurrentPixelScaleValue(image0);
 							if (valueScale <= 0.0)
 							{
-								String seriesInfo = _this.getSeriesInfo(series1);
+								String seriesInfo = this.getSeriesInfo(series1);
 								m_insufficientInfoForSUVList.add(seriesInfo);
 								// Series that fail a check are reported in a reason list and
 								// skipped, so each series appears in at most one list.
@@ -887,14 +880,14 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 							}
 							if (!SuvUtils.pixelValuesInBQML(image0))
 							{
-								String seriesInfo = _this.getSeriesInfo(series1);
+								String seriesInfo = this.getSeriesInfo(series1);
 								m_uncorrectedPETList.add(seriesInfo);
 								continue;
 							}
 						}
-						if (!_this.hasPixelSpacing(series1))
+						if (!this.hasPixelSpacing(series1))
 						{
-							String seriesInfo = _this.getSeriesInfo(series1);
+							String seriesInfo = this.getSeriesInfo(series1);
 							m_noPixelSpacingList.add(seriesInfo);
 							continue;
 						}
@@ -903,7 +896,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 						// The image size is compared against the first reference frame only.
 						if (width != tWidth || height != tHeight)
 						{
-							String seriesInfo = _this.getSeriesInfo(series1);
+							String seriesInfo = this.getSeriesInfo(series1);
 							m_diffImageSizeList.add(seriesInfo);
 						}
 						else
@@ -916,17 +909,17 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 								image0 = review.image(new DataPoint(i));
 								frames[i] = (new ImageCalculator(image0)).patientposition();
 								DataNode presentation = review.presentation(image0);
-								ArrayList contours = _this.getContours(presentation, user);
+								ArrayList contours = this.getContours(presentation, user);
 								if (contours.size() > 0)
 								{
-									if (_this.contoursInsideImage(contours, image0))
+									if (this.contoursInsideImage(contours, image0))
 									{
 										countContours++;
 									}
 									else
 									{
 										contourOutside = true;
-										String seriesInfo = _this.getSeriesInfo(series1);
+										String seriesInfo = this.getSeriesInfo(series1);
 										m_contoursOutsideSeriesList.add(seriesInfo);
 										// One contour outside the image rejects the whole series,
 										// and scanning stops at that point.
@@ -940,9 +933,9 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 								// This matches MIN_CONTOURS, which is not used here.
 								if (countContours >= 2)
 								{
-									if (!_this.compareFrames(refFrames, frames))
+									if (!this.compareFrames(refFrames, frames))
 									{
-										String seriesInfo = _this.getSeriesInfo(series1);
+										String seriesInfo = this.getSeriesInfo(series1);
 										m_nonRegisteredSeriesList.add(seriesInfo);
 									}
 									else
@@ -957,7 +950,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 								}
 								else
 								{
-									String seriesInfo = _this.getSeriesInfo(series1);
+									String seriesInfo = this.getSeriesInfo(series1);
 									m_noContoursSeriesList.add(seriesInfo);
 								}
 							}
@@ -974,7 +967,6 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		//Reset the segmentation software for a new segmentation to proceed
 		public virtual void  resetSegmentation()
 		{
-			SegmentControlsCore _this = this;
 			if (m_calculator != null)
 			{
 				m_calculator.stopCalculation();
@@ -988,7 +980,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			
 			m_overlaysEnabled = false;
 			
-			DataSet image = _this.getVolumeImage();
+			DataSet image = this.getVolumeImage();
 			if (image == null)
 			{
 				return ;
@@ -1007,15 +999,15 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			{
 				m_binaryVolume.clear();
 				m_binaryVolume = null;
-				_this.clearCompareLists();
+				this.clearCompareLists();
 				m_currentCompareDataViewIndex = 0;
 				setProgressMessage("SegmentationMsg");
-				_this.updateSegmentationProgress();
+				this.updateSegmentationProgress();
 			}
 			m_overlayDataViewMap = null;
 			// cleanup also resets the UI and the in-progress flag, so every reset path ends here
 			// unless no volume image or clip exists.
-			_this.cleanup();
+			this.cleanup();
 		}
 		
 		public virtual DataSet getRender3D(DataSet image)
@@ -1041,11 +1033,10 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		//Called when the segmentation software has finished measurements on the series.
 		private void  measurementsComplete()
 		{
-			SegmentControlsCore _this = this;
 			
 			if (product != null)
 			{
-				DataSet model = _this.getReportDataSet();
+				DataSet model = this.getReportDataSet();
 				if (model == null)
 				{
 					return ;
@@ -1053,7 +1044,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				model.beginUpdate();
 				model.clear();
 				model.setAt(ELEMENT_NAME_TAG, 0, "ReportData");
-				String layerID = _this.getLayerId();
+				String layerID = this.getLayerId();
 				model.setAt(MirrorDictionary.Attributes.activeLayer, 0, layerID);
 				if (m_layerManager != null)
 				{
@@ -1098,7 +1089,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				model.set(SegmentControls.Model.compareSeriesDescription, m_seriesDescriptionArray);
 				model.set(SegmentControls.Model.compareStudyDescription, m_studyDescriptionArray);
 				model.setAt(MirrorDictionary.Attributes.reportType, 0, m_reportType);
-				if (_this.duffusionReport())
+				if (this.duffusionReport())
 				{
 					model.set(SegmentControls.Model.increasingTumorValues, m_increasingTumorValuesArray);
 					model.set(SegmentControls.Model.decreasingTumorValues, m_decreasingTumorValuesArray);
@@ -1129,9 +1120,9 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			}
 			if (m_outputPixelDataToFile)
 			{
-				_this.writePixelDataToFile();
+				this.writePixelDataToFile();
 			}
-			_this.cleanup();
+			this.cleanup();
 		}
 		
 		public virtual void  setProgressMessage(String resourceKey)
@@ -1145,14 +1136,13 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  updateSegmentationProgress()
 		{
-			SegmentControlsCore p_this = this;
 			if (m_progressDataSet != null)
 			{
 				// The total is compare series plus the reference; count is one ahead of the
 				// zero-based index.
 				int total = m_compareDataViewList.size() + 1;
 				int count = m_currentCompareDataViewIndex + 1;
-				p_this.updateProgress(total, count);
+				this.updateProgress(total, count);
 			}
 		}
 		
@@ -1193,7 +1183,6 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  connectOverlayDataView()
 		{
-			SegmentControlsCore p_this = this;
 			if (m_inputDataView2.length(0) > 0)
 			{
 				DataNode image = m_inputDataView2.image(new DataPoint(0));
@@ -1203,7 +1192,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				// from an earlier series.
 				if (dataViewlet == null)
 				{
-					p_this.disconnectOverlayDataView();
+					this.disconnectOverlayDataView();
 					return ;
 				}
 				if (m_compareViewer.port("#DataPort").pin("Overlay") != null)
@@ -1214,7 +1203,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				// share are copied.
 				int minLen = System.Math.Min(dataViewlet.length(0), m_inputDataView2.length(0));
 				DataSet overlayRender = null;
-				PresentationScope activator = p_this.getOverlayPresentationScope();
+				PresentationScope activator = this.getOverlayPresentationScope();
 				if (activator != null)
 				{
 					overlayRender = ((Activator) activator).getModel().getDataSetAt(OVERLAY_RENDER_TAG, 0, (DataSet) null);
@@ -1281,17 +1270,16 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private bool hasContours(DataView dataView)
 		{
-			SegmentControlsCore _this = this;
-			String userName = _this.getUserName();
+			String userName = this.getUserName();
 			int numContours = 0;
 			for (int i = 0; i < dataView.length(0); i++)
 			{
 				DataNode image = dataView.image(new DataPoint(i));
 				DataNode presentation = dataView.presentation(image);
-				ArrayList contours = _this.getContours(presentation, userName);
+				ArrayList contours = this.getContours(presentation, userName);
 				if (contours.size() > 0)
 				{
-					if (_this.contoursInsideImage(contours, image))
+					if (this.contoursInsideImage(contours, image))
 					{
 						numContours++;
 					}
@@ -1396,10 +1384,9 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		//Displays the first contour found for user passed.
 		private void  scrollToContour()
 		{
-			SegmentControlsCore _this = this;
 			if (m_compareViewer != null)
 			{
-				String userName = _this.getUserName();
+				String userName = this.getUserName();
 				int referenceOffset = ImageUtils.getFirstContourOffsetForUser(m_inputDataView1, userName);
 				int cmp = ImageUtils.getFirstContourOffsetForUser(m_inputDataView2, userName);
 				

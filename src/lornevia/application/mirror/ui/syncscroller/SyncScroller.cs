@@ -458,18 +458,17 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <param name="link"></param>
 		private void linkAllSeries(bool link)
 		{
-			SyncScroller syncScroller = this;
 			for (int i = 0; i < this.seriesList.size(); i++)
 			{
 				DataNode series = (DataNode)this.seriesList.get(i);
-				syncScroller.updateSeriesLinkIcon(series, link);
+				this.updateSeriesLinkIcon(series, link);
 			}
 			if (link)
 			{
 				for (int j = 0; j < this.linkGroupList.size(); j++)
 				{
 					LinkGroup linkGroup = (LinkGroup)this.linkGroupList.get(j);
-					syncScroller.linkAllViewers(linkGroup);
+					this.linkAllViewers(linkGroup);
 				}
 			}
 			else
@@ -489,13 +488,12 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <param name="link"></param>
 		private void linkSeries(DataNode series, bool link)
 		{
-			SyncScroller syncScroller = this;
-			LinkGroup linkGroup = syncScroller.getLinkGroup(series);
+			LinkGroup linkGroup = this.getLinkGroup(series);
 			if (linkGroup == null)
 			{
 				return ;
 			}
-			int linkPolicy = syncScroller.getLinkPolicy();
+			int linkPolicy = this.getLinkPolicy();
 			if (link)
 			{
 				Xform xform = null;
@@ -510,10 +508,10 @@ namespace lornevia.application.mirror.ui.syncscroller
 						Viewer referenceViewer = linkGroup.getReferenceViewer();
 						if (xform == null)
 						{
-							xform = syncScroller.getXform(referenceViewer, viewer);
+							xform = this.getXform(referenceViewer, viewer);
 						}
 						linkGroup.linkViewer(viewer, series, xform);
-						syncScroller.scrollViewer(viewer);
+						this.scrollViewer(viewer);
 					}
 				}
 			}
@@ -525,7 +523,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				DataNode series3 = this.getSeries(referenceViewer2);
 				if (series3 == series)
 				{
-					syncScroller.linkAllViewers(linkGroup);
+					this.linkAllViewers(linkGroup);
 				}
 				else
 				{
@@ -600,25 +598,24 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <returns></returns>
 		private Xform getXform(Viewer referenceViewer, Viewer viewer)
 		{
-			SyncScroller syncScroller = this;
 			Xform result;
 			if ((viewer == referenceViewer) || (referenceViewer == null))
 			{
 				result = new Xform();
 				return result;
 			}
-			int linkPolicy = syncScroller.getLinkPolicy();
+			int linkPolicy = this.getLinkPolicy();
 			Xform xform = null;
 			if (linkPolicy == 0)
 			{
 				DataNode referenceSeries = this.getSeries(viewer);
 				DataNode series = this.getSeries(referenceViewer);
-				xform = syncScroller.getRegistrationTransformation(series, referenceSeries);
+				xform = this.getRegistrationTransformation(series, referenceSeries);
 				// Without a saved or immediate registration result, the geometry xform is used
 				// with its scale forced back to 1, so only translation is carried.
 				if (xform == null)
 				{
-					xform = syncScroller.getCurrentXform(referenceViewer, viewer, false);
+					xform = this.getCurrentXform(referenceViewer, viewer, false);
 					double[] array = new double[3];
 					array[0] = 1.0;
 					array[1] = 1.0;
@@ -630,7 +627,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			{
 				// Only the viewer policy (2) links the slice-location difference. The
 				// image-position policy keeps the delta in-plane.
-				xform = syncScroller.getCurrentXform(referenceViewer, viewer, linkPolicy == 2);
+				xform = this.getCurrentXform(referenceViewer, viewer, linkPolicy == 2);
 			}
 			result = xform;
 			return result;
@@ -644,7 +641,6 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <returns></returns>
 		private Xform getRegistrationTransformation(DataNode referenceSeries, DataNode series)
 		{
-			SyncScroller syncScroller = this;
 			Xform result = null;
 			// The same series, or any series that is not registerable, gets the identity xform,
 			// and no registration is queued.
@@ -653,7 +649,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				result = new Xform();
 				return result;
 			}
-			LinkGroup linkGroup = syncScroller.getLinkGroup(series);
+			LinkGroup linkGroup = this.getLinkGroup(series);
 			result = linkGroup.getLastSavedXform(referenceSeries, series);
 			if (result == null)
 			{
@@ -689,7 +685,6 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <returns></returns>
 		private Xform getCurrentXform(Viewer referenceViewer, Viewer viewer, bool calculateZDelta)
 		{
-			SyncScroller syncScroller = this;
 			DataView referenceView = this.getDataView(referenceViewer);
 			DataIndexer dataIndexer = this.createIndexer(referenceViewer);
 			int referenceOffset = dataIndexer.getOffset();
@@ -714,7 +709,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			// Centre of the visible area in zero-based pixels. With a top-left of 1 and a
 			// bottom-right of 101, the width is 100 and the centre is 1 - 1 + 50 = 50.
 			Vector referenceCenter = new Vector(referenceTopLeft.getX() - 1.0 + referenceWidth / 2.0, referenceTopLeft.getY() - 1.0 + referenceHeight / 2.0, 0.0);
-			Vector referenceStackCenter = syncScroller.getStackCenter(referenceView);
+			Vector referenceStackCenter = this.getStackCenter(referenceView);
 			int referenceColumns = referenceSource.getIntAt(2621457, 0, 0) - 1;
 			int referenceRows = referenceSource.getIntAt(2621456, 0, 0) - 1;
 			// Image centre from the last pixel index. With 101 columns the index is 100 and the
@@ -745,7 +740,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			// Both shifts go through this image's orientation, so the two patient-space shifts
 			// share one frame before they are subtracted.
 			Vector referencePatientShift = ImageTransform.imageToPatient(image, referenceShift, false);
-			Vector stackCenter = syncScroller.getStackCenter(dataView);
+			Vector stackCenter = this.getStackCenter(dataView);
 			stackCenter = stackCenter.add(patientShift);
 			stackCenter = stackCenter.subtract(referencePatientShift);
 			Vector delta = referenceStackCenter.subtract(stackCenter);
@@ -774,12 +769,11 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <param name="check"></param>
 		private void updateSeriesLinkIcon(DataNode series, bool check)
 		{
-			SyncScroller syncScroller = this;
 			// The flag is static, so while it is set every SyncScroller instance ignores series
 			// aspect changes. The aspect write below does not re-enter linkSeries.
 			SyncScroller.updatingLink = true;
 			// The aspect is written only when it differs, which avoids a needless change event.
-			if (syncScroller.isLinked(series) != check)
+			if (this.isLinked(series) != check)
 			{
 				series.setAspect(this.mirrorContext, 0, new java.lang.Integer(check ? 1 : 0));
 			}
@@ -792,8 +786,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <param name="viewer"></param>
 		private void scrollViewer(Viewer viewer)
 		{
-			SyncScroller syncScroller = this;
-			LinkGroup linkGroup = syncScroller.getLinkGroup(viewer);
+			LinkGroup linkGroup = this.getLinkGroup(viewer);
 			if (linkGroup == null)
 			{
 				return ;
@@ -806,8 +799,8 @@ namespace lornevia.application.mirror.ui.syncscroller
 			Viewer referenceViewer = linkGroup.getReferenceViewer();
 			if (viewer != referenceViewer)
 			{
-				double location = syncScroller.getLocation(referenceViewer);
-				syncScroller.scrollToLocation(viewer, location);
+				double location = this.getLocation(referenceViewer);
+				this.scrollToLocation(viewer, location);
 			}
 			dataIndexer.addListener(this.dataIndexerChanged);
 		}
@@ -876,8 +869,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 
 		private void updateProgress(int total, int count)
 		{
-			SyncScroller syncScroller = this;
-			syncScroller.createProgressDataSet();
+			this.createProgressDataSet();
 			if (this.progressDataSet == null)
 			{
 				return ;
@@ -904,7 +896,6 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// </summary>
 		private void inputChanged()
 		{
-			SyncScroller syncScroller = this;
 			// With no input, or empty input, all series listeners and groups are dropped, link is
 			// turned off and the policy returns to the default (2 when unset).
 			if (this.inputDataSource == null || this.inputDataSource.content().size() == 0)
@@ -913,7 +904,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				{
 					DataNode dataNode = (DataNode)this.seriesList.get(i);
 					dataNode.removeListener(this.seriesSink);
-					syncScroller.updateSeriesLinkIcon(dataNode, false);
+					this.updateSeriesLinkIcon(dataNode, false);
 				}
 				this.seriesList.clear();
 				for (int j = 0; j < this.linkGroupList.size(); j++)
@@ -952,7 +943,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 					dataNode2.addListener(this.seriesSink);
 					bool flag = false;
 					// Series that cannot be linked are still listened to, but they join no group.
-					if (syncScroller.canBeLinked(partition.review()))
+					if (this.canBeLinked(partition.review()))
 					{
 						for (int k = 0; k < this.linkGroupList.size(); k++)
 						{
@@ -984,7 +975,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			{
 				for (int n = 0; n < this.linkGroupList.size(); n++)
 				{
-					syncScroller.linkAllViewers((LinkGroup)this.linkGroupList.get(n));
+					this.linkAllViewers((LinkGroup)this.linkGroupList.get(n));
 				}
 			}
 			// autoLink only sets link. The model listener then performs the actual linking.
@@ -1022,7 +1013,6 @@ namespace lornevia.application.mirror.ui.syncscroller
 
 		private void linkAllViewers(LinkGroup linkGroup)
 		{
-			SyncScroller syncScroller = this;
 			// Every viewer is unlinked first, then only viewers whose series is in the group and
 			// flagged as linked are relinked. The group's reference viewer is re-read for each
 			// one.
@@ -1031,12 +1021,12 @@ namespace lornevia.application.mirror.ui.syncscroller
 			{
 				Viewer viewer = (Viewer)this.viewerList.get(i);
 				DataNode series = this.getSeries(viewer);
-				if (linkGroup.containsSeries(series) && syncScroller.isLinked(series))
+				if (linkGroup.containsSeries(series) && this.isLinked(series))
 				{
 					Viewer referenceViewer = linkGroup.getReferenceViewer();
-					Xform xform = syncScroller.getXform(referenceViewer, viewer);
+					Xform xform = this.getXform(referenceViewer, viewer);
 					linkGroup.linkViewer(viewer, series, xform);
-					syncScroller.scrollViewer(viewer);
+					this.scrollViewer(viewer);
 				}
 			}
 		}

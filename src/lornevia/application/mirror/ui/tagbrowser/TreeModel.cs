@@ -295,16 +295,15 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		
 		public virtual bool IsLeaf(TreePath treePath)
 		{
-			TreeModel il = this;
 			
 			System.Boolean result;
 			if (("flat".Equals(getView(), System.StringComparison.OrdinalIgnoreCase)))
 			{
-				result = il.IsLeaf_flat(treePath);
+				result = this.IsLeaf_flat(treePath);
 			}
 			else
 			{
-				result = il.IsLeaf_tree(treePath);
+				result = this.IsLeaf_tree(treePath);
 			}
 			return result;
 		}
@@ -456,13 +455,12 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 		private void  findAttributes_flat(System.Collections.ArrayList list, lornevia.data.model.DataSet root)
 		{
-			TreeModel fa = this;
 			
 			java.util.Iterator iterator = root.iterator();
 			while (iterator.hasNext())
 			{
 				lornevia.data.model.DataAttribute item = (lornevia.data.model.DataAttribute) iterator.next();
-				if (fa.selfOrDescendentPassesFilter(item, false))
+				if (this.selfOrDescendentPassesFilter(item, false))
 					list.Add(getUiNode(item));
 			}
 			
@@ -473,25 +471,23 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				while (i.hasNext())
 				{
 					lornevia.data.model.DataNode dn1 = (lornevia.data.model.DataNode) i.next();
-					fa.findAttributes_flat(list, dn1);
+					this.findAttributes_flat(list, dn1);
 				}
 			}
 		}
 		
 		private bool selfOrDescendentPassesFilter(lornevia.data.model.DataSet root, bool checkDataNodes)
 		{
-			TreeModel sopf = this;
 			
 			System.String filterText = getFilter();
 			// A null filter shows everything. Otherwise a dataset stays visible when its own name
 			// matches or any attribute or nested dataset below it does, so the ancestors of a
 			// match are never pruned.
-			return filterText == null || sopf.applyFilter(filterText, root) || sopf.descendentPassesFilter(root, checkDataNodes);
+			return filterText == null || this.applyFilter(filterText, root) || this.descendentPassesFilter(root, checkDataNodes);
 		}
 
 		private bool descendentPassesFilter(lornevia.data.model.DataSet root, bool checkDataNodes)
 		{
-			TreeModel sopf = this;
 			
 			System.String filterText = getFilter();
 			if (filterText == null)
@@ -501,7 +497,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 			while (iterator.hasNext())
 			{
 				lornevia.data.model.DataAttribute item = (lornevia.data.model.DataAttribute) iterator.next();
-				if (sopf.selfOrDescendentPassesFilter(item, checkDataNodes))
+				if (this.selfOrDescendentPassesFilter(item, checkDataNodes))
 					return true;
 			}
 			
@@ -515,7 +511,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				while (it.hasNext())
 				{
 					lornevia.data.model.DataNode dn1 = (lornevia.data.model.DataNode) it.next();
-					if (sopf.selfOrDescendentPassesFilter(dn1, checkDataNodes))
+					if (this.selfOrDescendentPassesFilter(dn1, checkDataNodes))
 						return true;
 				}
 			}
@@ -525,7 +521,6 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 		private bool selfOrDescendentPassesFilter(lornevia.data.model.DataAttribute da, bool checkDataNodes)
 		{
-			TreeModel sopf = this;
 			
 			System.String filterText = getFilter();
 			if (filterText == null)
@@ -533,7 +528,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				return true;
 			}
 			
-			if (sopf.applyFilter(filterText, da))
+			if (this.applyFilter(filterText, da))
 			{
 				return true;
 			}
@@ -546,7 +541,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				for (int i = 0; i < a.Length; i++)
 				{
 					lornevia.data.model.DataSet ds = (lornevia.data.model.DataSet) a.GetValue(i);
-					if (sopf.selfOrDescendentPassesFilter(ds, checkDataNodes))
+					if (this.selfOrDescendentPassesFilter(ds, checkDataNodes))
 					{
 						return true;
 					}

@@ -527,7 +527,6 @@ public partial class ToolbarCore : ViewingControls
   /// </summary>
   public virtual void set2DLayout(string layout)
   {
-    ToolbarCore toolbarCore = this;
     if (this.layoutAll)
     {
       java.util.Map viewpageObjects = this.getViewpageObjects();
@@ -543,12 +542,12 @@ public partial class ToolbarCore : ViewingControls
           Viewer viewer = (Viewer) obj;
           int viewerType = ViewerInfo.getViewerType(viewer);
           if (viewerType != 2 && viewerType != 3)
-            toolbarCore.set2DLayout(viewer, layout);
+            this.set2DLayout(viewer, layout);
         }
       }
     }
     else
-      toolbarCore.set2DLayout(this.getViewer(), layout);
+      this.set2DLayout(this.getViewer(), layout);
   }
 
   public virtual lornevia.application.imaging.viewpage.ViewPage getViewPage()
@@ -603,7 +602,6 @@ public partial class ToolbarCore : ViewingControls
   /// </summary>
   public virtual void updateThumbnailBarDataSource()
   {
-    ToolbarCore toolbarCore = this;
     java.util.Map viewpageObjects = this.getViewpageObjects();
     if (viewpageObjects != null)
     {
@@ -615,11 +613,11 @@ public partial class ToolbarCore : ViewingControls
         if (obj is ThumbnailBar)
           this.thumbnailBars.add(obj);
       }
-      toolbarCore.setThumbnailBarDataSource(true);
+      this.setThumbnailBarDataSource(true);
     }
     else
     {
-      toolbarCore.setThumbnailBarDataSource(false);
+      this.setThumbnailBarDataSource(false);
       this.thumbnailBars.clear();
     }
   }
@@ -705,16 +703,15 @@ public partial class ToolbarCore : ViewingControls
   /// </summary>
   private void resetImage(Pin pin, DataPoint point, int viewerType)
   {
-    ToolbarCore toolbarCore = this;
     DataView dataView = (DataView) pin.wire();
     switch (viewerType)
     {
       case 1:
-        toolbarCore.reset2DImage(dataView, point, pin.name() != "Overlay");
+        this.reset2DImage(dataView, point, pin.name() != "Overlay");
         break;
       case 2:
       case 3:
-        Render3DEngine render3Dengine = toolbarCore.getRender3DEngine();
+        Render3DEngine render3Dengine = this.getRender3DEngine();
         if (render3Dengine != null)
         {
           RegistrationControls registrationControls = (RegistrationControls) null;
@@ -742,7 +739,7 @@ public partial class ToolbarCore : ViewingControls
           // Only a DataRegistration in a type 2 viewer takes the local 3D reset; everything else
           // goes to the engine.
           if (dataRegistration != null && viewerType != 3)
-            toolbarCore.reset3DImage(dataView, point);
+            this.reset3DImage(dataView, point);
           else
             render3Dengine.reset(dataView, point);
           if (registrationControls != null)
@@ -1267,14 +1264,13 @@ public partial class ToolbarCore : ViewingControls
     DataSet model = interactionScheme.getModel();
     if (model == null)
       return;
-    ToolbarCore toolbarCore = this;
     java.util.ListIterator enumerator1 = ((java.util.AbstractList) this.getGroupScheme().getSubGroups()).listIterator();
     while (enumerator1.hasNext())
     {
       InteractionScheme.Group group = (InteractionScheme.Group) enumerator1.next();
       string groupDescription = group.getGroupDescription();
       if (groupDescription != null && groupDescription.IndexOf("markup") >= 0)
-        toolbarCore.setInteractionGroupEnabledStatus(model, group, enabled);
+        this.setInteractionGroupEnabledStatus(model, group, enabled);
     }
     java.util.ListIterator enumerator2 = ((java.util.AbstractList) this.getGroupScheme().getItems()).listIterator();
     while (enumerator2.hasNext())
@@ -1282,7 +1278,7 @@ public partial class ToolbarCore : ViewingControls
       InteractionScheme.GroupItem item = (InteractionScheme.GroupItem) enumerator2.next();
       string interactionDescription = item.getInteractionDescription();
       if (interactionDescription != null && interactionDescription.IndexOf("markup") >= 0)
-        toolbarCore.setInteractionItemEnabledStatus(model, item, enabled);
+        this.setInteractionItemEnabledStatus(model, item, enabled);
     }
   }
 
@@ -1292,17 +1288,16 @@ public partial class ToolbarCore : ViewingControls
   /// </summary>
   private void setInteractionGroupEnabledStatus(DataSet schemeModel, InteractionScheme.Group group, bool enabled)
   {
-    ToolbarCore toolbarCore = this;
-    toolbarCore.updateInteractionCache();
-    DataSet dataSet = (DataSet) toolbarCore.groupCache.@get((object) group.getGroupName());
+    this.updateInteractionCache();
+    DataSet dataSet = (DataSet) this.groupCache.@get((object) group.getGroupName());
     if (dataSet != null)
       dataSet.setAt(InteractionScheme.Model.enableUI, 0, !enabled ? 0 : 1);
     java.util.ListIterator iterator1 = ((java.util.AbstractList) group.getItems()).listIterator();
     while (iterator1.hasNext())
-      toolbarCore.setInteractionItemEnabledStatus(schemeModel, (InteractionScheme.GroupItem) iterator1.next(), enabled);
+      this.setInteractionItemEnabledStatus(schemeModel, (InteractionScheme.GroupItem) iterator1.next(), enabled);
     java.util.ListIterator iterator2 = ((java.util.AbstractList) group.getSubGroups()).listIterator();
     while (iterator2.hasNext())
-      toolbarCore.setInteractionGroupEnabledStatus(schemeModel, (InteractionScheme.Group) iterator2.next(), enabled);
+      this.setInteractionGroupEnabledStatus(schemeModel, (InteractionScheme.Group) iterator2.next(), enabled);
   }
 
   /// <summary>
@@ -1311,10 +1306,9 @@ public partial class ToolbarCore : ViewingControls
   /// </summary>
   private void setInteractionItemEnabledStatus(DataSet schemeModel, InteractionScheme.GroupItem item, bool enabled)
   {
-    ToolbarCore toolbarCore = this;
     item.setEnable(!enabled ? 0 : 1);
-    toolbarCore.updateInteractionCache();
-    DataSet dataSet = (DataSet) toolbarCore.interactionCache.@get((object) item.getInteractionName());
+    this.updateInteractionCache();
+    DataSet dataSet = (DataSet) this.interactionCache.@get((object) item.getInteractionName());
     if (dataSet == null)
       return;
     dataSet.setAt(InteractionScheme.Model.enableUI, 0, !enabled ? 0 : 1);
@@ -1421,7 +1415,6 @@ public partial class ToolbarCore : ViewingControls
   /// </summary>
   private void reset3DImage(DataView dataView, DataPoint point)
   {
-    ToolbarCore toolbarCore = this;
     DataNode dataNode = dataView.image(point);
     if (dataNode == null)
       return;
@@ -1451,7 +1444,7 @@ public partial class ToolbarCore : ViewingControls
     lornevia.imaging.volume.Renderer3D.FinishOperation finishOperation = (lornevia.imaging.volume.Renderer3D.FinishOperation) ((DataSet) dataNode).aspects(volumeContext).@get(20);
     if (finishOperation == null)
     {
-      toolbarCore.applyAutoWL(dataNode, dataNode1);
+      this.applyAutoWL(dataNode, dataNode1);
     }
     else
     {
