@@ -901,8 +901,7 @@ namespace lornevia.application.mirror
 				this.data = data;
 				this.dataSize = dataSize;
 				this.outputDir = outputDir;
-				System.String tmp = enclosingInstance.lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.resources.MirrorRes", "SaveProgressMsg");
-				this.progressMsg = tmp;
+				this.progressMsg = enclosingInstance.lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.resources.MirrorRes", "SaveProgressMsg");
 				// A single-item save shows a half-filled bar straight away.
 				if (dataSize == 1)
 				{

@@ -54,21 +54,15 @@ namespace lornevia.application.mirror.ui.measurecontrols
 					
 					for (int i = 0; i < layerNum; i++)
 					{
-						System.Object tempObject2;
-						tempObject2 = reportDataSet.getAt(annotationSetId, i);
-						DataSet layer = (DataSet) tempObject2;
+						DataSet layer = (DataSet) reportDataSet.getAt(annotationSetId, i);
 						
 						if (layer.contains(type))
 						{
-							System.Object[] tempObjectArray;
-							tempObjectArray = (System.Object[]) layer.get(type).toArray();
-							DataSet[] structures = (DataSet[]) tempObjectArray;
+							DataSet[] structures = (DataSet[]) layer.get(type).toArray();
 							
 							for (int j = 0; j < structures.Length; j++)
 							{
-								System.Object tempObject3;
-								tempObject3 = structures[j].getStringAt(LesionControls.Model.MeasurementSet.setId, 0, null);
-								System.String structureId = (System.String) tempObject3;
+								System.String structureId = structures[j].getStringAt(LesionControls.Model.MeasurementSet.setId, 0, null);
 								
 								if (!sortedStructureIds.contains(structureId))
 									sortedStructureIds.add(structureId);
@@ -87,9 +81,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 						for (int layer = 0; layer < layerNum; layer++)
 						{
 							
-							System.Object tempObject4;
-							tempObject4 = reportDataSet.getAt(annotationSetId, layer);
-							DataSet dataLayer = (DataSet) tempObject4;
+							DataSet dataLayer = (DataSet) reportDataSet.getAt(annotationSetId, layer);
 							
 							if (dataLayer.contains(type))
 							{
@@ -99,9 +91,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 								if (dataLayer.contains(MirrorDictionary.Attributes.calibrationUnits))
 									units = dataLayer.getStringAt(MirrorDictionary.Attributes.calibrationUnits, 0);
 								
-								System.Object[] tempObjectArray2;
-								tempObjectArray2 = (System.Object[]) dataLayer.get(type).toArray();
-								DataSet[] measurements = (DataSet[]) tempObjectArray2;
+								DataSet[] measurements = (DataSet[]) dataLayer.get(type).toArray();
 								
 								for (int measureind = 0; measureind < measurements.Length; measureind++)
 								{
@@ -119,12 +109,8 @@ namespace lornevia.application.mirror.ui.measurecontrols
 									}
 									if (measurements[measureind].contains(LesionControls.Model.MeasurementSet.ids))
 									{
-										System.Object[] tempObjectArray3;
-										tempObjectArray3 = (System.Object[]) measurements[measureind].get(LesionControls.Model.MeasurementSet.ids).toArray();
-										System.String[] ids = (System.String[]) tempObjectArray3;
-										System.Object[] tempObjectArray4;
-										tempObjectArray4 = (System.Object[]) measurements[measureind].get(LesionControls.Model.MeasurementSet.values).toArray();
-										System.String[] values = (System.String[]) tempObjectArray4;
+										System.String[] ids = (System.String[]) measurements[measureind].get(LesionControls.Model.MeasurementSet.ids).toArray();
+										System.String[] values = (System.String[]) measurements[measureind].get(LesionControls.Model.MeasurementSet.values).toArray();
 										
 										for (int i = 0; i < ids.Length; i++)
 										{
@@ -220,9 +206,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			
 			if (lesionDataSet.contains(type))
 			{
-				System.Object[] tempObjectArray;
-				tempObjectArray = (System.Object[]) lesionDataSet.get(type).toArray();
-				DataSet[] structures = (DataSet[]) tempObjectArray;
+				DataSet[] structures = (DataSet[]) lesionDataSet.get(type).toArray();
 				
 				for (int structureind = 0; structureind < structures.Length; structureind++)
 				{
@@ -242,9 +226,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		*/
 		public static System.String getLayerId(DataSet reportDataSet)
 		{
-			System.Object tempObject;
-			tempObject = reportDataSet.getStringAt(MirrorDictionary.Attributes.activeLayer, 0, "");
-			System.String id = (System.String) tempObject;
+			System.String id = reportDataSet.getStringAt(MirrorDictionary.Attributes.activeLayer, 0, "");
 			
 			// Drops the trailing "@n" suffix and adds a space when the result is not empty, so it
 			// can be used directly as a label prefix.
