@@ -379,18 +379,18 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
         private DataSource getSource()
         {
-            DataSource retValue_1679;
+            DataSource source;
 
             if (this.viewer.port(DATASOURCE_PORT).count() > 0)
             {
-                retValue_1679 = (DataSource) this.viewer.port(DATASOURCE_PORT).pin(0).wire();
+                source = (DataSource) this.viewer.port(DATASOURCE_PORT).pin(0).wire();
             }
             else
             {
-                retValue_1679 = null;
+                source = null;
             }
 
-            return retValue_1679;
+            return source;
         }
 
         private void updateSource()
