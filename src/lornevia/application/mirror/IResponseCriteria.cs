@@ -164,7 +164,7 @@ namespace lornevia.application.mirror
 				fetchAttributesFromP10File(series, new int[]{SERIES_INSTANCE_UID, MODALITY});
 				// An empty string is added when no UID can be found, so several series may report
 				// the same empty name.
-				System.String dataFile = ((DataSet) series).getStringAt(SERIES_INSTANCE_UID, 0, "");
+				System.String dataFile = series.getStringAt(SERIES_INSTANCE_UID, 0, "");
 				DataNode study = series.getParent().getParent();
 				int seriesScore = getScoreForSeries(series);
 				
@@ -286,7 +286,7 @@ namespace lornevia.application.mirror
 			{
 				//try to get it from the P10
 				DataNode sop = (DataNode) series.children().get(0);
-				if (((DataSet) sop).contains(SOP_CLASS_UID))
+				if (sop.contains(SOP_CLASS_UID))
 				{
 					score = getScoreForSeries(count, sop);
 				}
@@ -297,7 +297,7 @@ namespace lornevia.application.mirror
 			{
 				//still unknown.
 				//fall back to the modality of the series.
-				System.String modality = ((DataSet) series).getStringAt(MODALITY, 0, "");
+				System.String modality = series.getStringAt(MODALITY, 0, "");
                 score = getScoreForSeries(count, modality);
 			}
 			return score;
@@ -358,12 +358,12 @@ namespace lornevia.application.mirror
 			{
 				int tag = tags[i];
 				// Only missing attributes are copied; values already on the series are kept.
-				if (!((DataSet) series).contains(tag))
+				if (!series.contains(tag))
 				{
 					DataNodeAttribute attr = DataModelUtil.getAttributeFromImageOrP10(image, tag);
 					if (attr != null)
 					{
-						((DataSet) series).set(attr);
+						series.set(attr);
 					}
 				}
 			}

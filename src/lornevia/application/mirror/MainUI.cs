@@ -550,7 +550,7 @@ namespace lornevia.application.mirror
 				for (int i = 0; i < seriesList.size(); i++)
 				{
 					DataNode series = (DataNode) seriesList.get(i);
-					if(seriesInstanceUid.Equals(((DataSet)series).getStringAt(0x0020000E, 0, "")))
+					if(seriesInstanceUid.Equals(series.getStringAt(0x0020000E, 0, "")))
 						return(true);
 				}
 			}

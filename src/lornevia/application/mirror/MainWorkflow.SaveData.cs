@@ -38,7 +38,7 @@ namespace lornevia.application.mirror
 				{
 					System.String path = files[i].getAbsolutePath();
 					lornevia.data.DataCluster cluster = new lornevia.application.data.DataClusterRelaxed(lornevia.core.ContextBroker.infospace());
-					if (((lornevia.util.AsyncResult) new lornevia.data.dicom.DcmReader().read(cluster, path)).state() == null)
+					if (new lornevia.data.dicom.DcmReader().read(cluster, path).state() == null)
 					{
 						lornevia.data.model.DataSet instance = (lornevia.data.model.DataSet) cluster.content().iterator().next();
 						instance.setAt(0x65092002, 0, path);

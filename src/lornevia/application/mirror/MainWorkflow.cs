@@ -333,12 +333,12 @@ namespace lornevia.application.mirror
 			{
 				System.Object thePortal = mainUI.getViewPage();
 				// Print and Save share one routine, called with 0 for Print and 1 for Save.
-				lornevia.application.mirror.imaging.utilities.PrintUtils.oeprint(0, thePortal, (lornevia.application.mirror.imaging.utilities.IResponseProduct) product);
+				lornevia.application.mirror.imaging.utilities.PrintUtils.oeprint(0, thePortal, product);
 			}
 			else if ((System.String.Compare(chosen, "#File.Save", StringComparison.OrdinalIgnoreCase) == 0))
 			{
 				System.Object thePortal = mainUI.getViewPage();
-				lornevia.application.mirror.imaging.utilities.PrintUtils.oeprint(1, thePortal, (lornevia.application.mirror.imaging.utilities.IResponseProduct) product);
+				lornevia.application.mirror.imaging.utilities.PrintUtils.oeprint(1, thePortal, product);
 			}
 			else if ((System.String.Compare(chosen, "#File.ExportToDicomNode", StringComparison.OrdinalIgnoreCase) == 0))
 			{
@@ -433,7 +433,7 @@ namespace lornevia.application.mirror
 					return ;
 				}
 				lornevia.application.c4.services.dicom.StoreSCU theService = new lornevia.application.c4.services.dicom.StoreSCU();
-				lornevia.data.model.DataSet model = (lornevia.data.model.DataSet)theService.getModel();
+				lornevia.data.model.DataSet model = theService.getModel();
 				model.setAt(lornevia.application.c4.services.dicom.DicomService.Model.destinationAE, 0, destinationSpec[0]);
 				model.setAt(lornevia.application.c4.services.dicom.DicomService.Model.destinationAddress, 0, destinationSpec[1]);
 				model.setAt(lornevia.application.c4.services.dicom.DicomService.Model.sourceAE, 0, destinationSpec[2]);
@@ -459,7 +459,7 @@ namespace lornevia.application.mirror
 						for (int k = 0; k < seriesListSize; k++)
 						{
 							lornevia.data.model.DataNode countedNode = (lornevia.data.model.DataNode) studyNode.children().get(k);
-							System.String countedModality = ((lornevia.data.model.DataSet) countedNode).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
+							System.String countedModality = countedNode.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
 							if (System.String.Compare(countedModality, "PR", StringComparison.OrdinalIgnoreCase) != 0)
 							{
 								seriesToSend++;
@@ -471,7 +471,7 @@ namespace lornevia.application.mirror
 						for (int k = 0; k < seriesListSize; k++)
 						{
 							lornevia.data.model.DataNode seriesNode = (lornevia.data.model.DataNode) studyNode.children().get(k);
-							System.String modality = ((lornevia.data.model.DataSet) seriesNode).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
+							System.String modality = seriesNode.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
 							if (System.String.Compare(modality, "PR", StringComparison.OrdinalIgnoreCase) != 0)
 							{
 								System.String seriesXml = this.getXmlString(seriesNode);
@@ -517,7 +517,7 @@ namespace lornevia.application.mirror
 				if (o is lornevia.imaging.viewer.Viewer)
 				{
 					lornevia.imaging.viewer.Viewer aViewer = (lornevia.imaging.viewer.Viewer) o;
-					lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet) ((lornevia.data.model.DataEntity)((lornevia.core.Actor) aViewer).getModel()).select("./viewer:currency/viewer:Currency")[0];
+					lornevia.data.model.DataSet currency = (lornevia.data.model.DataSet)aViewer.getModel().select("./viewer:currency/viewer:Currency")[0];
 					// The first viewer that reports a non-negative current image is used. The
 					// default of -1 means a viewer has no current image.
 					activeImage = currency.getIntAt(0x4007500C, 0, - 1);
@@ -541,7 +541,7 @@ namespace lornevia.application.mirror
 			if (series == null)
 				return ;
 			
-			System.String seriesUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID, 0, "");
+			System.String seriesUID = series.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID, 0, "");
 			// An empty series UID stops the request after a log entry.
 			if (seriesUID.Equals(""))
 			{
@@ -598,7 +598,7 @@ namespace lornevia.application.mirror
 						if (presentation == null)
 							continue;
 						
-						lornevia.application.imaging.utilities.MeasureUtils.recalculateMeasurements((lornevia.data.model.DataSet) presentation);
+						lornevia.application.imaging.utilities.MeasureUtils.recalculateMeasurements(presentation);
 					}
 				}
 			}
@@ -691,16 +691,16 @@ namespace lornevia.application.mirror
 			lornevia.data.model.DataNode study = series.getParent();
 			lornevia.data.model.DataNode patient = study.getParent();
 			
-			System.String studyDate = lornevia.application.mirror.imaging.utilities.ImageUtils.dicomDate(((lornevia.data.model.DataSet) study).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.studyDate, 0, ""), 3);
-			System.String seriesInfo = studyDate + " " + ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesDescription, 0, "");
+			System.String studyDate = lornevia.application.mirror.imaging.utilities.ImageUtils.dicomDate(study.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.studyDate, 0, ""), 3);
+			System.String seriesInfo = studyDate + " " + series.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesDescription, 0, "");
 			lornevia.application.core.utilities.Log.getLogger(this).info("Saved series " + seriesInfo);
 			
-			System.String patientName = ((lornevia.data.model.DataSet) patient).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.patientName, 0, "");
-			System.String studyUID = ((lornevia.data.model.DataSet) study).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.studyUID, 0, "");
-			System.String seriesUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID, 0, "");
+			System.String patientName = patient.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.patientName, 0, "");
+			System.String studyUID = study.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.studyUID, 0, "");
+			System.String seriesUID = series.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID, 0, "");
 			lornevia.application.core.utilities.LogMessage hipaaLogMsg;
 			
-			System.String modality = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
+			System.String modality = series.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
 			System.String actions;
 			// PR series are audited as presentation states; every other modality uses the
 			// localised "new series created" text.
@@ -742,7 +742,7 @@ namespace lornevia.application.mirror
 					lornevia.data.DataCluster dataCluster = new lornevia.application.data.DataClusterRelaxed(lornevia.core.ContextBroker.infospace());
 					// A null state from the read is treated as success. Any other result leaves
 					// the audit message null.
-					if (((lornevia.util.AsyncResult) dcmReader.read(dataCluster, firstImage)).state() == null)
+					if (dcmReader.read(dataCluster, firstImage).state() == null)
 					{
 						lornevia.data.model.DataNode series = lornevia.application.data.utilities.DataModelUtil.getSeriesFromImage((lornevia.data.model.DataNode) dataCluster.content().iterator().next());
 						lornevia.data.model.DataNode study = series.getParent(); 
@@ -751,9 +751,9 @@ namespace lornevia.application.mirror
 						hipaaLogMsg = 
 							new lornevia.application.core.utilities.LogMessage("", lornevia.application.core.utilities.LogMessage.ID.SomeAudit, 
 							new System.String[]{"#Action", lornevia.application.core.utilities.LogMessage.AuditActions.SecondaryCapture, 
-												"#PatientName", ((lornevia.data.model.DataSet) patient).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.patientName,0, ""),
-												"#StudyUid", ((lornevia.data.model.DataSet) study).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.studyUID,0, ""),
-												"#SeriesId", ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID,0, "")});
+												"#PatientName", patient.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.patientName,0, ""),
+												"#StudyUid", study.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.studyUID,0, ""),
+												"#SeriesId", series.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID,0, "")});
 					}
 				}
 			}
@@ -771,7 +771,7 @@ namespace lornevia.application.mirror
 			{
 				// When the main menu UI does not exist, the model is taken from the product's
 				// "#MainMenu" child entry. If neither source exists, the result is null.
-				lornevia.data.model.DataEntity[] nrSet = ((lornevia.data.model.DataEntity) product.getModel()).select("product:child/product:Child[product:childName='#MainMenu']");
+				lornevia.data.model.DataEntity[] nrSet = product.getModel().select("product:child/product:Child[product:childName='#MainMenu']");
 				if (nrSet.Length > 0)
 				{
 					model = (lornevia.data.model.DataSet) nrSet[0];
@@ -798,19 +798,19 @@ namespace lornevia.application.mirror
                     if (e.get(i) is lornevia.data.model.AttributeStateChange)
                     {
                         lornevia.data.model.AttributeStateChange theAttributeStateChange = (lornevia.data.model.AttributeStateChange) e.get(i);
-                        if (((lornevia.data.model.ContentStateChange) theAttributeStateChange).tag() == lornevia.application.mirror.ui.login.Login.Model.action)
+                        if (theAttributeStateChange.tag() == lornevia.application.mirror.ui.login.Login.Model.action)
                         {
                             Enclosing_Instance.doLoginAction();
                         }
-                        else if (((lornevia.data.model.ContentStateChange) theAttributeStateChange).tag() == lornevia.application.ui.mainmenu.MainMenu.Model.chosen)
+                        else if (theAttributeStateChange.tag() == lornevia.application.ui.mainmenu.MainMenu.Model.chosen)
                         {
                             Enclosing_Instance.doMainMenuAction();
                         }
-                        else if (((lornevia.data.model.ContentStateChange) theAttributeStateChange).tag() == lornevia.application.ui.studylistbrowser.StudyListBrowser.Model.returnToReviewPage)
+                        else if (theAttributeStateChange.tag() == lornevia.application.ui.studylistbrowser.StudyListBrowser.Model.returnToReviewPage)
                         {
                             Enclosing_Instance.doReturnToReviewPage();
                         }
-                        else if (((lornevia.data.model.ContentStateChange) theAttributeStateChange).tag() == lornevia.application.ui.studylistbrowser.StudyListBrowser.Model.newDataArrived)
+                        else if (theAttributeStateChange.tag() == lornevia.application.ui.studylistbrowser.StudyListBrowser.Model.newDataArrived)
                         {
                             // The new series UID is read from the source model, so nothing is done
                             // when the source is null.
@@ -933,9 +933,9 @@ namespace lornevia.application.mirror
 					{
 						lornevia.data.model.DataNode series = (lornevia.data.model.DataNode) data;
 						Enclosing_Instance.logSeriesInfo(series);
-						((lornevia.data.model.DataSet) series).setAspect(Enclosing_Instance.mirrorContext, 4, new java.lang.Integer(1));
+						series.setAspect(Enclosing_Instance.mirrorContext, 4, new java.lang.Integer(1));
 						
-						System.String modality = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
+						System.String modality = series.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.modality, 0, "");
 						// Presentation-state series written to a directory get each child's file
 						// path stored, built as outputDir, a backslash, the child's attribute
 						// value and ".dcm".
@@ -947,8 +947,8 @@ namespace lornevia.application.mirror
 							for (int i = 0; i < list.size(); i++)
 							{
 								lornevia.data.model.DataNode presentationStateImage = (lornevia.data.model.DataNode) list.get(i);
-								System.String fullFilePath = outputDir + "\\" + ((lornevia.data.model.DataSet) presentationStateImage).getStringAt(0x00080018, 0, "") + ".dcm";
-								((lornevia.data.model.DataSet) presentationStateImage).setAt(0x65092002, 0, fullFilePath);
+								System.String fullFilePath = outputDir + "\\" + presentationStateImage.getStringAt(0x00080018, 0, "") + ".dcm";
+								presentationStateImage.setAt(0x65092002, 0, fullFilePath);
 							}
 						}
 					}
@@ -959,7 +959,7 @@ namespace lornevia.application.mirror
 						{
 							lornevia.data.model.DataNode series = (lornevia.data.model.DataNode) dataArray.get(i);
 							Enclosing_Instance.logSeriesInfo(series);
-							((lornevia.data.model.DataSet) series).setAspect(Enclosing_Instance.mirrorContext, 4, new java.lang.Integer(1));
+							series.setAspect(Enclosing_Instance.mirrorContext, 4, new java.lang.Integer(1));
 						}
 					}
 					else if (this.data is System.String && hipaaLogMsg != null)
@@ -972,7 +972,7 @@ namespace lornevia.application.mirror
 					if (this.data is lornevia.data.model.DataNode)
 					{
 						lornevia.data.model.DataNode series = (lornevia.data.model.DataNode) data;
-						((lornevia.data.model.DataSet) series).setAspect(Enclosing_Instance.mirrorContext, 4, new java.lang.Integer(0));
+						series.setAspect(Enclosing_Instance.mirrorContext, 4, new java.lang.Integer(0));
 					}
 					else if (this.data is java.util.ArrayList)
 					{
@@ -980,7 +980,7 @@ namespace lornevia.application.mirror
 						for (int i = 0; i < dataArray.size(); i++)
 						{
 							lornevia.data.model.DataNode series = (lornevia.data.model.DataNode) dataArray.get(i);
-							((lornevia.data.model.DataSet) series).setAspect(Enclosing_Instance.mirrorContext, 4, new java.lang.Integer(0));
+							series.setAspect(Enclosing_Instance.mirrorContext, 4, new java.lang.Integer(0));
 						}
 					}
 					
@@ -1038,8 +1038,8 @@ namespace lornevia.application.mirror
 				Enclosing_Instance.mainUI.showProgress(progressMsg, 0, 0, false);
 				
 				// "unknown" is used for log and error text when the series has no UID.
-				System.String seriesUID = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID, 0, "unknown");
-				System.String seriesDescription = ((lornevia.data.model.DataSet) series).getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesDescription, 0, "");
+				System.String seriesUID = series.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesUID, 0, "unknown");
+				System.String seriesDescription = series.getStringAt(lornevia.application.mirror.data.MirrorDictionary.Attributes.seriesDescription, 0, "");
 				// A successful send is only logged; a failure is logged and also shown to the
 				// user. Other statuses only reset the progress display.
 				if (System.String.Equals(status, (lornevia.application.c4.services.dicom.DicomStatus.Status.succeeded).ToString()))

@@ -77,7 +77,7 @@ namespace lornevia.application.mirror
 			{
 				// Only the first panel whose config name is "#DateTime" is used; others matching
 				// the same name are ignored.
-				DataEntity[] panels = ((DataEntity) statusBar.getModel()).select("//statusbar:Panel[config:name='#DateTime']");
+				DataEntity[] panels = statusBar.getModel().select("//statusbar:Panel[config:name='#DateTime']");
 				if (panels.Length > 0)
 				{
 					return (DataSet) panels[0];

@@ -40,13 +40,13 @@ namespace lornevia.application.mirror.data
         public DefaultPartitioner(lornevia.application.mirror.data.MirrorContext context)
         {
             // Series built before setImageComparator is called receive a null comparator.
-            imageComparator = (java.util.Comparator)null;
+            imageComparator = null;
             partitions = new java.util.ArrayList();
             studyMap = new java.util.HashMap();
             seriesMap = new java.util.HashMap();
             // Without a LoadMaster, series are still partitioned but nothing is queued for
             // background loading.
-            loader = (lornevia.data.LoadMaster)null;
+            loader = null;
             this.context = context;
         }
 
@@ -71,7 +71,7 @@ namespace lornevia.application.mirror.data
             int size = partitions.size();
             // The array follows insertion order from addStudy and addSeries, which sets the viewer
             // order.
-            Partition[] partitionArray = (Partition[])(object)(Partition[])((object[])tmpList.toArray((object[])new Partition[size]));
+            Partition[] partitionArray = (Partition[])(object)(Partition[])tmpList.toArray(new Partition[size]);
 
             return partitionArray;
         }
@@ -88,7 +88,7 @@ namespace lornevia.application.mirror.data
             int size = studyMap.size();
             // The order comes from a HashMap, so it is not guaranteed to match insertion or any
             // sort.
-            Study[] studyArray = (Study[])(object)(Study[])((object[])tmpCol.toArray((object[])new Study[size]));
+            Study[] studyArray = (Study[])(object)(Study[])tmpCol.toArray(new Study[size]);
 
             return studyArray;
         }
@@ -103,7 +103,7 @@ namespace lornevia.application.mirror.data
             java.util.Collection tmpCol = seriesMap.values();
             int size = seriesMap.size();
             // Taken from a HashMap, so the order can differ from that of getPartitions.
-            Series[] seriesArray = (Series[])(object)(Series[])((object[])tmpCol.toArray((object[])new Series[size]));
+            Series[] seriesArray = (Series[])(object)(Series[])tmpCol.toArray(new Series[size]);
 
             return seriesArray;
         }
@@ -119,7 +119,7 @@ namespace lornevia.application.mirror.data
             java.util.Set tmpCol = studyMap.keySet();
             int val = studyMap.size();
             // The order follows HashMap iteration, not the order in which studies were added.
-            lornevia.data.model.DataNode[] nodes = (DataNode[])((object[])tmpCol.toArray((object[])new DataNode[val]));
+            lornevia.data.model.DataNode[] nodes = (DataNode[])tmpCol.toArray(new DataNode[val]);
             return nodes;
         }
 
@@ -133,7 +133,7 @@ namespace lornevia.application.mirror.data
         {
             java.util.Set tmpCol = seriesMap.keySet();
             int val = seriesMap.size();
-            lornevia.data.model.DataNode[] nodes = (DataNode[])((object[])tmpCol.toArray((object[])new DataNode[val]));
+            lornevia.data.model.DataNode[] nodes = (DataNode[])tmpCol.toArray(new DataNode[val]);
             return nodes;
         }
 
@@ -142,7 +142,7 @@ namespace lornevia.application.mirror.data
         /// <returns>the series corresponding to the node specified</returns>
         public virtual lornevia.application.mirror.data.Series getSeries(lornevia.data.model.DataNode node)
         {
-            lornevia.application.mirror.data.Series series = (lornevia.application.mirror.data.Series)seriesMap.get((object)node);
+            lornevia.application.mirror.data.Series series = (lornevia.application.mirror.data.Series)seriesMap.get(node);
             return series;
         }
 
@@ -151,7 +151,7 @@ namespace lornevia.application.mirror.data
         /// <returns>The Study with a study data node corresponding to the data node specified</returns>
         public virtual lornevia.application.mirror.data.Study getStudy(lornevia.data.model.DataNode node)
         {
-            lornevia.application.mirror.data.Study study = (lornevia.application.mirror.data.Study)studyMap.get((object)node);
+            lornevia.application.mirror.data.Study study = (lornevia.application.mirror.data.Study)studyMap.get(node);
             return study;
         }
 
@@ -160,7 +160,7 @@ namespace lornevia.application.mirror.data
         /// <returns>Boolean </returns>
         public virtual bool containsStudy(lornevia.data.model.DataNode node)
         {
-            return studyMap.containsKey((object)node);
+            return studyMap.containsKey(node);
         }
 
         /// <summary>Contains series</summary>
@@ -168,7 +168,7 @@ namespace lornevia.application.mirror.data
         /// <returns>Boolean </returns>
         public virtual bool containsSeries(lornevia.data.model.DataNode node)
         {
-            return seriesMap.containsKey((object)node);
+            return seriesMap.containsKey(node);
         }
 
         /// <summary>
@@ -181,7 +181,7 @@ namespace lornevia.application.mirror.data
         {
             // Presentation-state series are looked up once per study and matched to each image
             // series by its UID.
-            lornevia.data.model.DataEntity[] presentationEntities = ((lornevia.data.model.DataEntity)node).select("dicom:Series[dicom:modality='PR']");
+            lornevia.data.model.DataEntity[] presentationEntities = node.select("dicom:Series[dicom:modality='PR']");
             // Structure sets are collected from the whole data source, not just this study, and
             // every series receives all of them.
             lornevia.data.model.DataEntity[] rtStructureEntities = this.findRtStructures();
@@ -193,32 +193,32 @@ namespace lornevia.application.mirror.data
                 lornevia.data.model.DataNode series = (lornevia.data.model.DataNode)iter.next();
                 // Only image series that the context already lists are admitted; all other
                 // children are skipped.
-                if (this.isImageSeries(series) && seriesList.contains((object)series))
+                if (this.isImageSeries(series) && seriesList.contains(series))
                 {
-                    string sInstanceUID = ((DataSet)series).getStringAt(0x0020000e, 0, "");
+                    string sInstanceUID = series.getStringAt(0x0020000e, 0, "");
                     DataNode presentation = lornevia.application.mirror.data.utilities.PresentationUtils.getMostRecentPRSeries(presentationEntities, sInstanceUID);
                     lornevia.application.mirror.data.Series herSeries = new lornevia.application.mirror.data.Series(context, reviewOrder, series, presentation, rtStructureEntities, imageComparator);
-                    ((DataSet)series).setAspect((lornevia.data.model.Context)context, 7, (object)new java.lang.Integer(1));
+                    series.setAspect(context, 7, new java.lang.Integer(1));
                     // Series that yield no views are left out of the maps, partitions and load
                     // queue, and are not queued for loading.
                     if (herSeries.getViewCount() > 0)
                     {
-                        seriesMap.put((object)series, (object)herSeries);
-                        seriesForStudy.add((object)herSeries);
-                        partitions.add((object)herSeries);
+                        seriesMap.put(series, herSeries);
+                        seriesForStudy.add(herSeries);
+                        partitions.add(herSeries);
                         if ((object)loader != null)
                         {
-                            ((lornevia.data.AbstractLoadMaster)loader).queue(herSeries.imageSequence());
+                            loader.queue(herSeries.imageSequence());
                         }
                     }
                 }
             }
             // The same series list is passed twice, once as is and once as a separate copy, so the
             // two Study arguments do not share one list.
-            lornevia.application.mirror.data.Study result = new lornevia.application.mirror.data.Study(context, node, seriesForStudy, new java.util.ArrayList((java.util.Collection)seriesForStudy));
+            lornevia.application.mirror.data.Study result = new lornevia.application.mirror.data.Study(context, node, seriesForStudy, new java.util.ArrayList(seriesForStudy));
             // Adding the same study node again replaces its Study, but its series stay in
             // partitions a second time.
-            studyMap.put((object)node, (object)result);
+            studyMap.put(node, result);
             return result;
         }
         /// <summary>
@@ -233,18 +233,18 @@ namespace lornevia.application.mirror.data
             if (this.isImageSeries(seriesNode))
             {
                 DataNode studyNode = seriesNode.getParent();
-                string studyInstanceUid = ((DataSet)studyNode).getStringAt(0x0020000d, 0, "");
+                string studyInstanceUid = studyNode.getStringAt(0x0020000d, 0, "");
                 lornevia.application.mirror.data.MirrorContext context_1 = this.context;
                 lornevia.application.mirror.data.ReviewOrder reviewOrder_1 = reviewOrder;
                 lornevia.data.model.DataNode seriesNode_1 = seriesNode;
                 // This path attaches no presentation state and no structure sets, and it queues
                 // nothing with the loader.
-                lornevia.application.mirror.data.Series series = new lornevia.application.mirror.data.Series(context_1, reviewOrder_1, seriesNode_1, (lornevia.data.model.DataNode)null, new lornevia.data.model.DataEntity[0], imageComparator);
-                ((DataSet)seriesNode).setAspect((lornevia.data.model.Context)context, 7, (object)new java.lang.Integer(1));
+                lornevia.application.mirror.data.Series series = new lornevia.application.mirror.data.Series(context_1, reviewOrder_1, seriesNode_1, null, new lornevia.data.model.DataEntity[0], imageComparator);
+                seriesNode.setAspect(context, 7, new java.lang.Integer(1));
                 if (series.getViewCount() > 0)
                 {
-                    seriesMap.put((object)seriesNode, (object)series);
-                    partitions.add((object)series);
+                    seriesMap.put(seriesNode, series);
+                    partitions.add(series);
                     // The study is matched by Study Instance UID rather than by node, so a series
                     // whose parent node differs but shares a UID joins the existing study.
                     lornevia.application.mirror.data.Study study = this.getStudy(studyInstanceUid);
@@ -253,7 +253,7 @@ namespace lornevia.application.mirror.data
                         // With no matching study, a new one is created containing only this
                         // series.
                         study = new Study(context_1, studyNode, new java.util.ArrayList(), new java.util.ArrayList());
-                        studyMap.put((object)studyNode, (object)study);
+                        studyMap.put(studyNode, study);
                     }
                     study.addPartition(series, series);
                 }
@@ -275,19 +275,19 @@ namespace lornevia.application.mirror.data
             {
                 DataNode entity = (DataNode)itr.next();
                 //Look for structures
-                if (com.ms.vjsharp.lang.StringImpl.equals(lornevia.data.dicom.Dicom.RTStructureSet, (object)((lornevia.data.model.DataEntity)entity).name()))
+                if (com.ms.vjsharp.lang.StringImpl.equals(lornevia.data.dicom.Dicom.RTStructureSet, entity.name()))
                 {
                     lornevia.data.model.DataNode parent = entity.getParent();
                     // Several structure-set entries under one parent add that parent only once.
-                    if (!rtStructures.contains((object)parent))
+                    if (!rtStructures.contains(parent))
                     {
-                        rtStructures.add((object)parent);
+                        rtStructures.add(parent);
                     }
                 }
             }
             java.util.ArrayList list = rtStructures;
             int val = rtStructures.size();
-            return (DataEntity[])(object)(DataEntity[])((object[])list.toArray((object[])new DataEntity[val]));
+            return (DataEntity[])(object)(DataEntity[])list.toArray(new DataEntity[val]);
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace lornevia.application.mirror.data
             if (seriesNode.children().size() > 0)
             {
                 DataNode obj = (DataNode)seriesNode.children().get(0);
-                if (com.ms.vjsharp.lang.StringImpl.equals(((lornevia.data.model.DataEntity)obj).name(), (object)lornevia.data.dicom.Dicom.Image))
+                if (com.ms.vjsharp.lang.StringImpl.equals(obj.name(), lornevia.data.dicom.Dicom.Image))
                 {
                     imageSeries = true;
                 }
@@ -344,7 +344,7 @@ namespace lornevia.application.mirror.data
             {
                 java.util.Map.Entry entry = (java.util.Map.Entry)iterator.next();
                 lornevia.data.model.DataNode node = (lornevia.data.model.DataNode)entry.getKey();
-                if (com.ms.vjsharp.lang.StringImpl.equals(((lornevia.data.model.DataSet)node).getStringAt(0x0020000d, 0, ""), (object)studyInstanceUid))
+                if (com.ms.vjsharp.lang.StringImpl.equals(node.getStringAt(0x0020000d, 0, ""), studyInstanceUid))
                 {
                     return (lornevia.application.mirror.data.Study)entry.getValue();
                 }
@@ -356,14 +356,14 @@ namespace lornevia.application.mirror.data
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone()
         {
-            com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace lornevia.application.mirror.data
 		private java.util.List rtStructList;
 
         public MirrorImageBundle(lornevia.data.ImageSequence sequence, java.util.List presentationStateList, java.util.Comparator sorter)
-            : this(sequence, presentationStateList, (java.util.List) null, sorter)
+            : this(sequence, presentationStateList, null, sorter)
         {
         }
 		

@@ -244,7 +244,7 @@ namespace lornevia.application.mirror.data
         {
             if (index >= 0 && index < dataViews.Length)
             {
-                ((DataSet)node()).setAspect(mirrorContext, 5, new java.lang.Integer(index));
+                node().setAspect(mirrorContext, 5, new java.lang.Integer(index));
                 
                 // With one series, the series' own current view is kept in step.
                 if (seriesList.size() == 1)
@@ -261,7 +261,7 @@ namespace lornevia.application.mirror.data
 		virtual public int getCurrentView()
 		{
 			// Throws if no view was ever set, because the aspect would be missing.
-			return ((java.lang.Integer) ((DataSet)node()).getAspect(mirrorContext, 5)).intValue();
+			return ((java.lang.Integer)node().getAspect(mirrorContext, 5)).intValue();
 		}
 		
 		virtual public int getViewCount()

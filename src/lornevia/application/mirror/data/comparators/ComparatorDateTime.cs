@@ -46,10 +46,10 @@ namespace lornevia.application.mirror.data.comparators
 
                 // A missing attribute reads as an empty string, which sorts before any non-empty
                 // value.
-                string studyDate1 = ((lornevia.data.model.DataSet)parent1).getStringAt(0x00080020, 0, "");
-                string studyDate2 = ((lornevia.data.model.DataSet)parent2).getStringAt(0x00080020, 0, "");
-                string studyTime1 = ((lornevia.data.model.DataSet)parent1).getStringAt(0x00080030, 0, "");
-                string studyTime2 = ((lornevia.data.model.DataSet)parent2).getStringAt(0x00080030, 0, "");
+                string studyDate1 = parent1.getStringAt(0x00080020, 0, "");
+                string studyDate2 = parent2.getStringAt(0x00080020, 0, "");
+                string studyTime1 = parent1.getStringAt(0x00080030, 0, "");
+                string studyTime2 = parent2.getStringAt(0x00080030, 0, "");
 
                 // Dates and times are compared as text, which gives chronological order only while
                 // both values share the same fixed-width digit format.
@@ -63,10 +63,10 @@ namespace lornevia.application.mirror.data.comparators
                 // at the same moment.
                 if (result == 0)
                 {
-                    string acquisitionDate1 = ((lornevia.data.model.DataSet)node1).getStringAt(0x00080021, 0, "");
-                    string acquisitionDate2 = ((lornevia.data.model.DataSet)node2).getStringAt(0x00080021, 0, "");
-                    string acquisitionTime1 = ((lornevia.data.model.DataSet)node1).getStringAt(0x00080031, 0, "");
-                    string acquisitionTime2 = ((lornevia.data.model.DataSet)node2).getStringAt(0x00080031, 0, "");
+                    string acquisitionDate1 = node1.getStringAt(0x00080021, 0, "");
+                    string acquisitionDate2 = node2.getStringAt(0x00080021, 0, "");
+                    string acquisitionTime1 = node1.getStringAt(0x00080031, 0, "");
+                    string acquisitionTime2 = node2.getStringAt(0x00080031, 0, "");
 
                     result = com.ms.vjsharp.lang.StringImpl.compareTo(acquisitionDate1, acquisitionDate2);
                     if (result == 0)
@@ -78,8 +78,8 @@ namespace lornevia.application.mirror.data.comparators
                     // from mixing when all dates and times match.
                     if (result == 0)
                     {
-                        string seriesInstanceUid1 = ((lornevia.data.model.DataSet)node1).getStringAt(0x0020000E, 0, "");
-                        string seriesInstanceUid2 = ((lornevia.data.model.DataSet)node2).getStringAt(0x0020000E, 0, "");
+                        string seriesInstanceUid1 = node1.getStringAt(0x0020000E, 0, "");
+                        string seriesInstanceUid2 = node2.getStringAt(0x0020000E, 0, "");
 
                         result = com.ms.vjsharp.lang.StringImpl.compareTo(seriesInstanceUid1, seriesInstanceUid2);
                     }
@@ -95,7 +95,7 @@ namespace lornevia.application.mirror.data.comparators
         {
             // This call is made only for its Java clone checks; its return value is discarded and
             // the memberwise copy is returned instead.
-            com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
 
@@ -103,7 +103,7 @@ namespace lornevia.application.mirror.data.comparators
         public override string ToString()
         {
             // Uses the Java-style Object.toString text rather than the .NET default.
-            return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

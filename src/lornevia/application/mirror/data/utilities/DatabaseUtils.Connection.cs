@@ -36,7 +36,7 @@ namespace lornevia.application.mirror.data.utilities
         public static void deletePRSeries(DataNode series)
         {
             if (!useDatabase || !deletePresentationStates) return;
-            DataAttribute uid = ((DataSet) series).get(Dicom.SeriesInstanceUid);
+            DataAttribute uid = series.get(Dicom.SeriesInstanceUid);
             if (uid != null && getConnection() != null)
             {
                 SelectCommand.Result result = new SelectCommand(getConnection().schema.table("Series")).select(uid);

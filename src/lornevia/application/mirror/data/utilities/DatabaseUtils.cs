@@ -84,7 +84,7 @@ namespace lornevia.application.mirror.data.utilities
         {
             if (getConnection() != null)
             {
-                ((lornevia.toolkit.Connection) getConnection()).wait(res, 20000, false);
+                getConnection().wait(res, 20000, false);
             }
         }
     }

@@ -53,7 +53,7 @@ namespace lornevia.application.mirror.data.utilities
 		{
 			// A missing SOP Class UID yields "", which never matches, so such nodes are not
 			// treated as structure sets.
-			string sopClassUID = ((DataSet) node).getStringAt(Dicom.SOPClassUID, 0, "");
+			string sopClassUID = node.getStringAt(Dicom.SOPClassUID, 0, "");
 			bool is_RTStructureSet = StringImpl.equalsIgnoreCase(sopClassUID, "1.2.840.10008.5.1.4.1.1.481.3");
 			return is_RTStructureSet;
 		}
@@ -65,10 +65,10 @@ namespace lornevia.application.mirror.data.utilities
 			image = DataModelUtil.getImageFromImage(image);
 			DataNode series = DataModelUtil.getSeriesFromImage(image);
 			DataNode study = series.getParent();
-			string frameOfReferenceUid = ((DataSet) series).getStringAt(Dicom.FrameOfReferenceUID, 0, "");
-			string seriesUid = ((DataSet) series).getStringAt(Dicom.SeriesInstanceUID, 0, "");
-			string studyInstanceUid = ((DataSet) study).getStringAt(Dicom.StudyInstanceUID, 0, "");
-			string sopInstanceUid = ((DataSet) image).getStringAt(Dicom.SOPInstanceUID, 0, "");
+			string frameOfReferenceUid = series.getStringAt(Dicom.FrameOfReferenceUID, 0, "");
+			string seriesUid = series.getStringAt(Dicom.SeriesInstanceUID, 0, "");
+			string studyInstanceUid = study.getStringAt(Dicom.StudyInstanceUID, 0, "");
+			string sopInstanceUid = image.getStringAt(Dicom.SOPInstanceUID, 0, "");
 			// The structure set must reference this image through the whole frame of reference,
 			// study, series and image chain. A mismatch at any level returns false.
 			if (rtStructureSet.contains(Dicom.referencedFrameOfReferenceSequence))
@@ -123,7 +123,7 @@ namespace lornevia.application.mirror.data.utilities
 		{
 			if (contour.contains(Dicom.ContourImageSequence))
 			{
-				string sopInstanceUid = ((DataSet) image).getStringAt(Dicom.SOPInstanceUID, 0, "");
+				string sopInstanceUid = image.getStringAt(Dicom.SOPInstanceUID, 0, "");
 				for (int i = 0; i < contour.sizeOf(Dicom.ContourImageSequence); i++)
 				{
 					DataSet contourImage = contour.getDataSetAt(Dicom.ContourImageSequence, i);
@@ -149,7 +149,7 @@ namespace lornevia.application.mirror.data.utilities
 			for (int i = 0; i < rtStructureSets.size(); i++)
 			{
 				DataNode rtStructureSet = (DataNode) rtStructureSets.get(i);
-				if (isRTStructureSet(rtStructureSet) && hasReference((DataSet) rtStructureSet, image))
+				if (isRTStructureSet(rtStructureSet) && hasReference(rtStructureSet, image))
 				{
 					importContours(image, presentation, rtStructureSet);
 				}
@@ -165,13 +165,13 @@ namespace lornevia.application.mirror.data.utilities
 		{
 			image = DataModelUtil.getImageFromImage(image);
 			DataNode series = DataModelUtil.getSeriesFromImage(image);
-			string frameOfReferenceUid = ((DataSet) series).getStringAt(Dicom.FrameOfReferenceUID, 0, "");
+			string frameOfReferenceUid = series.getStringAt(Dicom.FrameOfReferenceUID, 0, "");
 			
-			if (((DataSet) rtStructureSet).contains(Dicom.structureSetROISequence) && ((DataSet) rtStructureSet).contains(Dicom.ROIContour))
+			if (rtStructureSet.contains(Dicom.structureSetROISequence) && rtStructureSet.contains(Dicom.ROIContour))
 			{
-				for (int rIdx = 0; rIdx < ((DataSet) rtStructureSet).sizeOf(Dicom.structureSetROISequence); rIdx++)
+				for (int rIdx = 0; rIdx < rtStructureSet.sizeOf(Dicom.structureSetROISequence); rIdx++)
 				{
-					DataSet roi = ((DataSet) rtStructureSet).getDataSetAt(Dicom.structureSetROISequence, rIdx);
+					DataSet roi = rtStructureSet.getDataSetAt(Dicom.structureSetROISequence, rIdx);
 					string roiFrameOfReferenceUid = roi.getStringAt(Dicom.ReferencedFrameOfReferenceUID, 0, "");
 					if (StringImpl.equalsIgnoreCase(roiFrameOfReferenceUid, frameOfReferenceUid))
 					{
@@ -200,12 +200,12 @@ namespace lornevia.application.mirror.data.utilities
 								graphicLayer.setAt(Dicom.GraphicLayerRecommendedDisplayRGBValue, 0, 65535);
 								graphicLayer.setAt(Dicom.GraphicLayerRecommendedDisplayRGBValue, 1, 65535);
 								graphicLayer.setAt(Dicom.GraphicLayerRecommendedDisplayRGBValue, 2, 65535);
-								((DataSet) presentation).add(Dicom.GraphicLayerSequence, graphicLayer);
+								presentation.add(Dicom.GraphicLayerSequence, graphicLayer);
 							}
 							
-							for (int coIdx = 0; coIdx < ((DataSet) rtStructureSet).sizeOf(Dicom.ROIContour); coIdx++)
+							for (int coIdx = 0; coIdx < rtStructureSet.sizeOf(Dicom.ROIContour); coIdx++)
 							{
-								DataSet contour = ((DataSet) rtStructureSet).getDataSetAt(Dicom.ROIContour, coIdx);
+								DataSet contour = rtStructureSet.getDataSetAt(Dicom.ROIContour, coIdx);
 								int referenceNumber = contour.getIntAt(Dicom.ReferencedROINumber, 0, 0);
 								if (referenceNumber == roiNumber)
 								{
@@ -249,7 +249,7 @@ namespace lornevia.application.mirror.data.utilities
 			
 			DataSet graphicAnnotation = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
 			graphicAnnotation.setAt(ANNOTATION_KIND, 0, "contour");
-			graphicAnnotation.setAt(ANNOTATION_ID, 0, GraphicUtils.generateGraphicAnnotationID((DataSet) presentation));
+			graphicAnnotation.setAt(ANNOTATION_ID, 0, GraphicUtils.generateGraphicAnnotationID(presentation));
 			graphicAnnotation.setAt(PrivateAttributes.graphicAnnotationType, 0, GRAPHIC_ANNOTATION_TYPE_ROI);
 			graphicAnnotation.setAt(Dicom.graphicLayer, 0, layerId);
 			
@@ -276,7 +276,7 @@ namespace lornevia.application.mirror.data.utilities
 					imagePos = new float[vecArr.Length * 2 + 2];
 					// The closing point goes into the last two slots. The loop below fills the
 					// first 2*n slots, so the order of these steps does not matter.
-					Vector imageVec = ImageTransform.patientToImage((DataSet) image, vecArr[0], true);
+					Vector imageVec = ImageTransform.patientToImage(image, vecArr[0], true);
 					imagePos[2 * vecArr.Length] = (float)imageVec.x();
 					imagePos[2 * vecArr.Length + 1] = (float)imageVec.y();
 				}
@@ -286,7 +286,7 @@ namespace lornevia.application.mirror.data.utilities
 				}
 				for (int i = 0; i < vecArr.Length; i++)
 				{
-					Vector imageVec = ImageTransform.patientToImage((DataSet) image, vecArr[i], true);
+					Vector imageVec = ImageTransform.patientToImage(image, vecArr[i], true);
 					imagePos[2 * i] = (float)imageVec.x();
 					imagePos[2 * i + 1] = (float)imageVec.y();
 				}
@@ -311,7 +311,7 @@ namespace lornevia.application.mirror.data.utilities
 			}
 			// The annotation is attached to the graphic through context aspect 800 before the
 			// label is generated from the graphic.
-			graphic.setAspect((Context) contextAspect, 800, graphicAnnotation);
+			graphic.setAspect(contextAspect, 800, graphicAnnotation);
 			
 			DataSet label = GraphicUtils.generateLabelForGraphic(graphic);
 			// The label reads as the layer name plus the ROI number, for example "GTV 3". The name
@@ -319,7 +319,7 @@ namespace lornevia.application.mirror.data.utilities
 			label.setAt(Dicom.UnformattedTextValue, 0, layerName + " " + java.lang.Integer.toString(roiNumber));
 			GraphicUtils.setLabelPosition(graphic, label);
 			graphicAnnotation.add(Dicom.GraphicObject, graphic);
-			((DataSet) presentation).add(Dicom.GraphicAnnotationSequence, graphicAnnotation);
+			presentation.add(Dicom.GraphicAnnotationSequence, graphicAnnotation);
 		}
 		private static bool isTargetROI(string roiName)
 		{
@@ -358,15 +358,15 @@ namespace lornevia.application.mirror.data.utilities
 				int frameNumber = -1;
 				// A frame node is replaced by its parent image. Its frame number is kept for the
 				// ReferencedFrameNumber entry.
-				if (StringImpl.equals(Dicom.Frame, ((DataEntity)image).name()))
+				if (StringImpl.equals(Dicom.Frame, image.name()))
 				{
-					frameNumber = ((DataSet) image).getIntAt(PrivateAttributes.integralNumber, 0);
+					frameNumber = image.getIntAt(PrivateAttributes.integralNumber, 0);
 					image = image.getParent();
 				}
 				// The structure set takes the character set of each presentation in turn, so the
 				// last presentation that has one decides the value.
-				if (((DataSet)presentation).contains(Dicom.SpecificCharacterSet)) {
-					((DataSet)structureSet).set(Dicom.SpecificCharacterSet, ((DataSet)presentation).getStringAt(Dicom.SpecificCharacterSet, 0));
+				if (presentation.contains(Dicom.SpecificCharacterSet)) {
+					structureSet.set(Dicom.SpecificCharacterSet, presentation.getStringAt(Dicom.SpecificCharacterSet, 0));
 				}
 				
 				// Select only graphic annotations of target layer
@@ -448,14 +448,14 @@ namespace lornevia.application.mirror.data.utilities
 			// Unlike hasReference, this uses the image's direct parent as the series. That is why
 			// merge swaps frame nodes for their parent image first.
 			DataNode series = image.getParent();
-			string frameOfReferenceUid = ((DataSet) series).getStringAt(Dicom.FrameOfReferenceUID, 0, "");
+			string frameOfReferenceUid = series.getStringAt(Dicom.FrameOfReferenceUID, 0, "");
 			updateStructureSetROI(rtStructureSet, roiNumber, roiName, frameOfReferenceUid);
 			int[] roiDisplayColor = {0, 0, 0}; // black
 			DataSet rtContour = updateROIContour(rtStructureSet, roiNumber, roiDisplayColor);
 			DataSet contour = ContextBroker.infospace().createDataSet(Dicom.Contour);
 			DataSet sopInstance = ContextBroker.infospace().createDataSet(Dicom.ContourImage);
-			string sopInstanceUid = ((DataSet) image).getStringAt(Dicom.SOPInstanceUID, 0, "");
-			string sopClassUid = ((DataSet) image).getStringAt(Dicom.SOPClassUID, 0, "");
+			string sopInstanceUid = image.getStringAt(Dicom.SOPInstanceUID, 0, "");
+			string sopClassUid = image.getStringAt(Dicom.SOPClassUID, 0, "");
 			sopInstance.setAt(Dicom.ReferencedSOPInstanceUID, 0, sopInstanceUid);
 			sopInstance.setAt(Dicom.ReferencedSOPClassUID, 0, sopClassUid);
 			contour.add(Dicom.ContourImageSequence, sopInstance);
@@ -469,7 +469,7 @@ namespace lornevia.application.mirror.data.utilities
 			for (int i = 0; i < numPoints; i++)
 			{
 				Vector imageVec = new Vector(points[i*2], points[i*2 + 1], 0);
-				Vector patientVec = ImageTransform.imageToPatient((DataSet) image, imageVec, true);
+				Vector patientVec = ImageTransform.imageToPatient(image, imageVec, true);
 				doubleArr[i*3] = patientVec.x();
 				doubleArr[i*3 + 1] = patientVec.y();
 				doubleArr[i*3 + 2] = patientVec.z();
@@ -484,15 +484,15 @@ namespace lornevia.application.mirror.data.utilities
 		/// </summary>
 		private static void addReference(DataNode rtStructureSet, DataNode image, int frameNumber)
 		{
-			string sopInstanceUid = ((DataSet) image).getStringAt(Dicom.SOPInstanceUID, 0, "");
-			string sopClassUid = ((DataSet) image).getStringAt(Dicom.SOPClassUID, 0, "");
+			string sopInstanceUid = image.getStringAt(Dicom.SOPInstanceUID, 0, "");
+			string sopClassUid = image.getStringAt(Dicom.SOPClassUID, 0, "");
 			// add frame UID
 			DataNode series = image.getParent();
-			string seriesUid = ((DataSet) series).getStringAt(Dicom.SeriesInstanceUID, 0, "");
-			string frameOfReferenceUid = ((DataSet) series).getStringAt(Dicom.FrameOfReferenceUID, 0, "");
+			string seriesUid = series.getStringAt(Dicom.SeriesInstanceUID, 0, "");
+			string frameOfReferenceUid = series.getStringAt(Dicom.FrameOfReferenceUID, 0, "");
 			// add study UID
 			DataNode study = series.getParent();
-			string studyInstanceUid = ((DataSet) study).getStringAt(Dicom.StudyInstanceUID, 0, "");
+			string studyInstanceUid = study.getStringAt(Dicom.StudyInstanceUID, 0, "");
 			DataSet rtFrameOfRef = updateReferencedFrameOfReference(rtStructureSet, frameOfReferenceUid);
 			DataSet rtStudy = updateRTReferencedStudy(rtFrameOfRef, studyInstanceUid);
 			DataSet rtSeries = updateRTReferencedSeries(rtStudy, seriesUid);
@@ -502,11 +502,11 @@ namespace lornevia.application.mirror.data.utilities
 		private static DataSet updateReferencedFrameOfReference(DataNode rtStructureSet, string frameOfReferenceUid)
 		{
 			DataSet rtFrameOfRef = null;
-			if (((DataSet) rtStructureSet).contains(Dicom.referencedFrameOfReferenceSequence))
+			if (rtStructureSet.contains(Dicom.referencedFrameOfReferenceSequence))
 			{
-				for (int i = 0; i < ((DataSet) rtStructureSet).sizeOf(Dicom.referencedFrameOfReferenceSequence); i++)
+				for (int i = 0; i < rtStructureSet.sizeOf(Dicom.referencedFrameOfReferenceSequence); i++)
 				{
-					DataSet f = ((DataSet) rtStructureSet).getDataSetAt(Dicom.referencedFrameOfReferenceSequence, i);
+					DataSet f = rtStructureSet.getDataSetAt(Dicom.referencedFrameOfReferenceSequence, i);
 					string uid = f.getStringAt(Dicom.FrameOfReferenceUID, 0, "");
 					if (StringImpl.equals(frameOfReferenceUid, uid))
 					{
@@ -519,7 +519,7 @@ namespace lornevia.application.mirror.data.utilities
 			{
 				rtFrameOfRef = ContextBroker.infospace().createDataSet(Dicom.ReferencedFrameOfReference);
 				rtFrameOfRef.setAt(Dicom.FrameOfReferenceUID, 0, frameOfReferenceUid);
-				((DataSet) rtStructureSet).add(Dicom.referencedFrameOfReferenceSequence, rtFrameOfRef);
+				rtStructureSet.add(Dicom.referencedFrameOfReferenceSequence, rtFrameOfRef);
 			}
 			return rtFrameOfRef;
 		}
@@ -613,11 +613,11 @@ namespace lornevia.application.mirror.data.utilities
 			string roiName, string frameOfReferenceUid)
 		{
 			DataSet sROI = null;
-			if (((DataSet) rtStructureSet).contains(Dicom.structureSetROISequence))
+			if (rtStructureSet.contains(Dicom.structureSetROISequence))
 			{
-				for (int i = 0; i < ((DataSet) rtStructureSet).sizeOf(Dicom.structureSetROISequence); i++)
+				for (int i = 0; i < rtStructureSet.sizeOf(Dicom.structureSetROISequence); i++)
 				{
-					DataSet roi = ((DataSet) rtStructureSet).getDataSetAt(Dicom.structureSetROISequence, i);
+					DataSet roi = rtStructureSet.getDataSetAt(Dicom.structureSetROISequence, i);
 					int number = roi.getIntAt(Dicom.ROINumber, 0, 0);
 					string uid = roi.getStringAt(Dicom.ReferencedFrameOfReferenceUID, 0, "");
 					// An ROI matches only when both its number and its frame of reference agree.
@@ -635,18 +635,18 @@ namespace lornevia.application.mirror.data.utilities
 				sROI.setAt(Dicom.ROINumber, 0, roiNumber);
 				sROI.setAt(Dicom.ReferencedFrameOfReferenceUID, 0, frameOfReferenceUid);
 				sROI.setAt(Dicom.ROIName, 0, roiName);
-				((DataSet) rtStructureSet).add(Dicom.structureSetROISequence, sROI);
+				rtStructureSet.add(Dicom.structureSetROISequence, sROI);
 			}
 		}
 
 		private static DataSet updateROIContour(DataNode rtStructureSet, int roiNumber, int[] roiDisplayColor)
 		{
 			DataSet rtContour = null;
-			if (((DataSet) rtStructureSet).contains(Dicom.ROIContour))
+			if (rtStructureSet.contains(Dicom.ROIContour))
 			{
-				for (int i = 0; i < ((DataSet) rtStructureSet).sizeOf(Dicom.ROIContour); i++)
+				for (int i = 0; i < rtStructureSet.sizeOf(Dicom.ROIContour); i++)
 				{
-					DataSet c = ((DataSet) rtStructureSet).getDataSetAt(Dicom.ROIContour, i);
+					DataSet c = rtStructureSet.getDataSetAt(Dicom.ROIContour, i);
 					int number = c.getIntAt(Dicom.ReferencedROINumber, 0, 0);
 					if (number == roiNumber)
 					{
@@ -662,7 +662,7 @@ namespace lornevia.application.mirror.data.utilities
 				// contour keeps its own colour.
 				rtContour.set(Dicom.ROIDisplayColor, roiDisplayColor);
 				rtContour.setAt(Dicom.ReferencedROINumber, 0, roiNumber);
-				((DataSet) rtStructureSet).add(Dicom.ROIContour, rtContour);
+				rtStructureSet.add(Dicom.ROIContour, rtContour);
 			}
 			return rtContour;
 		}
@@ -715,7 +715,7 @@ namespace lornevia.application.mirror.data.utilities
 			for (int i = 0; i < rtStructureSetList.size(); i++)
 			{
 				DataNode n = (DataNode) rtStructureSetList.get(i);
-				string uid = ((DataSet) n).getStringAt(Dicom.StructureSetName, 0, "");
+				string uid = n.getStringAt(Dicom.StructureSetName, 0, "");
 				if (StringImpl.equals(uid, layerId))
 				{
 					matchedRTStructureSet = n;
@@ -725,7 +725,7 @@ namespace lornevia.application.mirror.data.utilities
 			if (matchedRTStructureSet == null)
 			{
 				matchedRTStructureSet = (DataNode) ContextBroker.infospace().createDataSet(Dicom.RTStructureSet);
-				((DataSet) matchedRTStructureSet).setAt(Dicom.StructureSetName, 0, layerId);
+				matchedRTStructureSet.setAt(Dicom.StructureSetName, 0, layerId);
 				rtStructureSetList.add(matchedRTStructureSet);
 			}
 			return matchedRTStructureSet;
@@ -734,11 +734,11 @@ namespace lornevia.application.mirror.data.utilities
 		private static bool layerExists(DataNode presentation, string layerId)
 		{
 			// Check Graphic Layer Sequence
-			if (((DataSet) presentation).contains(Dicom.GraphicLayerSequence))
+			if (presentation.contains(Dicom.GraphicLayerSequence))
 			{
-				for (int i = 0; i < ((DataSet) presentation).sizeOf(Dicom.GraphicLayerSequence); i++)
+				for (int i = 0; i < presentation.sizeOf(Dicom.GraphicLayerSequence); i++)
 				{
-					DataSet graphicLayer = ((DataSet) presentation).getDataSetAt(Dicom.GraphicLayerSequence, i);
+					DataSet graphicLayer = presentation.getDataSetAt(Dicom.GraphicLayerSequence, i);
 					string uid = graphicLayer.getStringAt(Dicom.graphicLayer, 0, "");
 					if (StringImpl.equals(uid, layerId))
 					{

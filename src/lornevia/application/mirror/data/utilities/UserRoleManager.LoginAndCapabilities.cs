@@ -54,7 +54,7 @@ namespace lornevia.application.mirror.data.utilities
 			int tag = Infoset.getTag(name);
 			bool value = entry == null ? defaultValue : entry.getBooleanAt(tag, 0, defaultValue);
 			// Stored as the strings "true" and "false", as logout writes them.
-			this.model.setAt(tag, 0, (System.Object) (value ? "true" : "false"));
+			this.model.setAt(tag, 0, value ? "true" : "false");
 		}
 	}
 }

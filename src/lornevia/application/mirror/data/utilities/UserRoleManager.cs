@@ -179,11 +179,11 @@ namespace lornevia.application.mirror.data.utilities
 			model = null;
 			portal = null;
 			modelPortSink = new UserRoleManager.ModelPortListener(this);
-			logger = (Log.getLogger((System.Object) this));
+			logger = (Log.getLogger(this));
 			java.lang.Class[] types = new java.lang.Class[] { java.lang.Class.FromType(typeof(lornevia.data.model.DataSet)) };
 			// One model port of type DataSet; getModel reads only pin 0 of it.
 			Port.Definition[] definitions = new Port.Definition[] { new Port.Definition("#ModelPort", true, 1, types) };
-			this.portal = new PortalImpl((Portal) this, definitions);
+			this.portal = new PortalImpl(this, definitions);
 			this.portal.port("#ModelPort").addListener(this.modelPortSink);
 		}
 		public virtual java.util.Iterator ports()
@@ -279,7 +279,7 @@ namespace lornevia.application.mirror.data.utilities
 		
 		public virtual bool authenticate(System.String user,System.String password)
 		{
-			return this.authenticate(user, password, (System.String) null);
+			return this.authenticate(user, password, null);
 		}
 		///<summary>
 		/// Return true only if the given user ID and password are valid, and the 
@@ -418,8 +418,8 @@ namespace lornevia.application.mirror.data.utilities
 			this.model.beginUpdate();
 			try
 			{
-				this.model.setAt(Model.currentUser, 0, (System.Object) user);
-				this.model.setAt(Model.currentRole, 0, (System.Object) role);
+				this.model.setAt(Model.currentUser, 0, user);
+				this.model.setAt(Model.currentRole, 0, role);
 				this.setUserCapabilities(user, role);
 			}
 			finally
@@ -438,13 +438,13 @@ namespace lornevia.application.mirror.data.utilities
 			this.model.beginUpdate();
 			try
 			{
-				this.model.setAt(Model.currentUser, 0, (System.Object) null);
-				this.model.setAt(Model.currentRole, 0, (System.Object) null);
+				this.model.setAt(Model.currentUser, 0, null);
+				this.model.setAt(Model.currentRole, 0, null);
 				// Permissions are stored as the strings "true" and "false", not as booleans.
-				this.model.setAt(Model.drawMeasurements, 0, (System.Object) "false");
-				this.model.setAt(Model.editOtherMeasurements, 0, (System.Object) "false");
-				this.model.setAt(Model.editOwnMeasurements, 0, (System.Object) "false");
-				this.model.setAt(Model.viewOtherMeasurements, 0, (System.Object) "false");
+				this.model.setAt(Model.drawMeasurements, 0, "false");
+				this.model.setAt(Model.editOtherMeasurements, 0, "false");
+				this.model.setAt(Model.editOwnMeasurements, 0, "false");
+				this.model.setAt(Model.viewOtherMeasurements, 0, "false");
 			}
 			finally
 			{
