@@ -86,8 +86,8 @@ namespace lornevia.application.mirror.imaging.interactors
                 // alpha1 is the signed distance from p1 to the intersection point along the unit
                 // direction, and alpha2 is the distance from there to p2. For p1=(0,0), p2=(10,0)
                 // and intersectPoint=(4,0), alpha1 is 4 and alpha2 is 6.
-                alpha1 = (double) intersectPoint.subtract(p1).scalarproduct(dir);
-                alpha2 = (double) p2.subtract(intersectPoint).scalarproduct(dir);
+                alpha1 = intersectPoint.subtract(p1).scalarproduct(dir);
+                alpha2 = p2.subtract(intersectPoint).scalarproduct(dir);
             } //Axis()
 
             public virtual Vector getP1()
@@ -108,14 +108,14 @@ namespace lornevia.application.mirror.imaging.interactors
                 // The intersection point is rebuilt from p2 using the saved alpha2, so moving p1
                 // keeps the crossing at the same distance from the far end.
                 intersectPoint = p2.subtract(dir.scale(alpha2));
-                alpha1 = (double) intersectPoint.subtract(p1).scalarproduct(dir);
+                alpha1 = intersectPoint.subtract(p1).scalarproduct(dir);
                 // A negative alpha1 means the intersection would lie beyond p1. It is clamped onto
                 // p1 and alpha2 is recomputed, so the crossing never leaves the segment.
                 if (alpha1 < 0)
                 {
-                    alpha1 = (double) 0;
+                    alpha1 = 0;
                     intersectPoint = new Vector(p1);
-                    alpha2 = (double) p2.subtract(intersectPoint).scalarproduct(dir);
+                    alpha2 = p2.subtract(intersectPoint).scalarproduct(dir);
                 }
             } //setP1()
 
@@ -130,9 +130,9 @@ namespace lornevia.application.mirror.imaging.interactors
                 alpha2 = p2.subtract(intersectPoint).scalarproduct(dir);
                 if (alpha2 < 0)
                 {
-                    alpha2 = (double) 0;
+                    alpha2 = 0;
                     intersectPoint = new Vector(p2);
-                    alpha1 = (double) intersectPoint.subtract(p1).scalarproduct(dir);
+                    alpha1 = intersectPoint.subtract(p1).scalarproduct(dir);
                 }
             } //setP2()
 
@@ -143,8 +143,8 @@ namespace lornevia.application.mirror.imaging.interactors
                 Vector dir = getDir();
                 // The point is projected onto the current direction. The alphas assume it lies on
                 // the axis, and any perpendicular offset is dropped from them.
-                alpha1 = (double) intersectPoint.subtract(p1).scalarproduct(dir);
-                alpha2 = (double) p2.subtract(intersectPoint).scalarproduct(dir);
+                alpha1 = intersectPoint.subtract(p1).scalarproduct(dir);
+                alpha2 = p2.subtract(intersectPoint).scalarproduct(dir);
             } //setIntersectPoint()
 
             public virtual void setDir(
@@ -909,7 +909,7 @@ namespace lornevia.application.mirror.imaging.interactors
 
                 // The number stored on the graphic wins, and the lesion manager's current lesion
                 // is only the fallback.
-                int Length = graphic.getIntAt(CURRENT_LESION, 0, (int)lesionManager.getCurrentLesion());
+                int Length = graphic.getIntAt(CURRENT_LESION, 0, lesionManager.getCurrentLesion());
 
                 DataSet label = GraphicUtils.generateLabelForGraphic(graphic);
                 label.beginUpdate();
@@ -1115,7 +1115,7 @@ namespace lornevia.application.mirror.imaging.interactors
                     // flag the graphic annotation such that
                     // only the relevant parent lesion for this piece of annotation
                     // will be shown highlighted
-                    graphicAnnotation.setAspect((lornevia.data.model.Context)graphicAnnotation, TAG_VIEWER, getViewer());
+                    graphicAnnotation.setAspect(graphicAnnotation, TAG_VIEWER, getViewer());
 
                     // associate model with image, later used for updating image information
                     if ((lesionManager != null) && ImageUtils.isMPRImage(image))
@@ -1522,7 +1522,7 @@ namespace lornevia.application.mirror.imaging.interactors
         /// <summary>
         /// Default rendering line width
         /// </summary>
-        public const double CROSSHAIRLINEWIDTH_DEFAULT = (double)1;
+        public const double CROSSHAIRLINEWIDTH_DEFAULT = 1;
 
         private readonly ContextAspectFactory contextAspect;
         private bool invalidLayer;

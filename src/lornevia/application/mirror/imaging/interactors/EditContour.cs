@@ -123,7 +123,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             if (actor is LesionManager) {
                 lesionManager = ((LesionManager)(actor));
                 if (this.contextMenu != null) {
-                    ((ObjectContextMenu)(this.contextMenu)).setLesionManager(lesionManager);
+                    this.contextMenu.setLesionManager(lesionManager);
                 }
             }
             else // instanceof LayerManager
@@ -147,7 +147,7 @@ namespace lornevia.application.mirror.imaging.interactors {
                 lesionManager = null;
                 if (this.contextMenu != null) 
                 {
-                    ((ObjectContextMenu)(this.contextMenu)).setLesionManager(null);
+                    this.contextMenu.setLesionManager(null);
                 }
             }
             else if ((actor is LayerManager) && (actor == layerManager))
@@ -328,11 +328,11 @@ namespace lornevia.application.mirror.imaging.interactors {
         {
 	        // These values feed every EditContour call, so they must be set before the first drag
 	        // step.
-	        DataSet origRefVolume = ((DataSet)this.presentation()).getDataSetAt(0x20011068, 0, (DataSet)null);
+	        DataSet origRefVolume = this.presentation().getDataSetAt(0x20011068, 0, null);
 	        ContourUtils.Image2Modality modality = new ContourUtils.Image2Modality(origRefVolume, this.image());
 	        double minValue = modality.getModalityMin();
 
-            DataSet voi = (DataSet)((DataSet)this.presentation()).getDataSetAt(0x283110, 0, (DataSet)null);
+            DataSet voi = this.presentation().getDataSetAt(0x283110, 0, null);
             // voi is used without a null check, so the presentation must carry this sequence when
             // an edit begins.
             m_windowWidth = Convert.ToInt32(java.lang.Math.round(voi.getDoubleAt(0x281051, 0)));
@@ -428,7 +428,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             if (contextMenu == null) {
                 // Define custom behaviour for empty contours. Wire label to contextmenu.
                 contextMenu = new ObjectContextMenu( this.getViewer());
-                ((ObjectContextMenu)(contextMenu)).setLesionManager(lesionManager);
+                contextMenu.setLesionManager(lesionManager);
             }
             return contextMenu;
         }

@@ -161,7 +161,7 @@ namespace lornevia.application.mirror.imaging.interactors
                 if (layerId == null)
                 {
                     LocaleResourceManager trm = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
-                    String warningMsg = trm.getStringResource((Assembly)Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes",
+                    String warningMsg = trm.getStringResource(Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes",
                             "InvalidLayerMsg");
                     UiUtils.displayWarning(warningMsg);
                     return false;
@@ -184,7 +184,7 @@ namespace lornevia.application.mirror.imaging.interactors
 
             if (graphic != null)
             {
-                graphic.aspects((Context)contextAspect).set(806, (Object)this.image());
+                graphic.aspects(contextAspect).set(806, this.image());
             }
 
             // In MEASURE mode every shape except a point is drawn dashed; this assumes the base
@@ -193,7 +193,7 @@ namespace lornevia.application.mirror.imaging.interactors
             {
                 String shapeType = graphic.getStringAt(7340067, 0);
                 if (!shapeType.Equals("POINT"))
-                    graphic.set(536940614, (Object)"DASHED");
+                    graphic.set(536940614, "DASHED");
             }
         }
 
@@ -202,7 +202,7 @@ namespace lornevia.application.mirror.imaging.interactors
         {
             // Overlay selection is cleared before a marker graphic is modified so the selection
             // does not follow the edit.
-            if (graphic != null && graphic.aspects((Context)contextAspect).contains(801))
+            if (graphic != null && graphic.aspects(contextAspect).contains(801))
                 GraphicUtils.unselectOverlayFromModel(this.getModel());
 
             base.modifyGraphic(pt);
@@ -228,16 +228,16 @@ namespace lornevia.application.mirror.imaging.interactors
                 label = GraphicUtils.findLabel(graphic);
                 GraphicUtils.setLabelPosition(graphic, label);
                 GraphicUtils.editLabel(this.getViewer(), graphic, label);
-                annotation.set(1695094784, (Object)"annotation");
+                annotation.set(1695094784, "annotation");
             }
             else if ("DRAW".Equals(mode))
             {
                 // Shape 9 stays a plain annotation in DRAW mode, and every other drawn shape is
                 // classed as a contour, which drives the lesion handling below.
                 if (shape == 9)
-                    annotation.set(1695094784, (Object)"annotation");
+                    annotation.set(1695094784, "annotation");
                 else
-                    annotation.set(1695094784, (Object)"contour");
+                    annotation.set(1695094784, "contour");
             }
 
             // The label is looked up again because in MEASURE mode editLabel may have created or
@@ -253,7 +253,7 @@ namespace lornevia.application.mirror.imaging.interactors
                 else
                     ContourUtils.setAttachmentIndex(graphic, label);
                 label.setAt(537350196, 0, 7);
-                label.setAt(537350193, 0, (Object)"IGNORE");
+                label.setAt(537350193, 0, "IGNORE");
                 label.endUpdate();
             }
 
@@ -281,7 +281,7 @@ namespace lornevia.application.mirror.imaging.interactors
             }
             // The graphic is selected only if it is not already the selection and the shape is not
             // 7, which avoids a redundant selection change event.
-            DataSet at = (DataSet) getModel().getAspect((Context)contextAspect, 803);
+            DataSet at = (DataSet) getModel().getAspect(contextAspect, 803);
             if (at != graphic && shape != 7)
                 GraphicUtils.selectOverlay(this.getModel(), graphic);
 
@@ -296,7 +296,7 @@ namespace lornevia.application.mirror.imaging.interactors
             // A moved graphic is reselected first so the listener refreshes its marker and lesion
             // aspects before the lesion is modified.
             GraphicUtils.selectOverlay(this.getModel(), graphic);
-            DataSet annotation = (DataSet) graphic.aspects((Context)contextAspect).get(800);
+            DataSet annotation = (DataSet) graphic.aspects(contextAspect).get(800);
 
             if (ContourUtils.isContour(annotation, graphic) && lesionManager != null &&
                     lesionManager.allowMeasurementsOnImage(image()))
@@ -315,9 +315,9 @@ namespace lornevia.application.mirror.imaging.interactors
             // Measurements get the "full" aspect before the base edit, unless one is already set,
             // so the base treats them as fully editable.
             if (ContourUtils.isMeasurement(graphic) &&
-                    !graphic.aspects((Context)contextAspect).contains(9000))
+                    !graphic.aspects(contextAspect).contains(9000))
             {
-                graphic.setAspect((Context)contextAspect, 9000, (Object)"full");
+                graphic.setAspect(contextAspect, 9000, "full");
             }
             base.endEditPolygon(graphic, point);
 
@@ -327,17 +327,17 @@ namespace lornevia.application.mirror.imaging.interactors
                 ContourUtils.setAttachmentIndex(graphic, label);
 
             // The ContourUtils aspect 0 is cleared once the edit is finished.
-            if (graphic.aspects((Context)ContourUtils.getInstance()).contains(0))
-                graphic.aspects((Context)ContourUtils.getInstance()).remove(0);
+            if (graphic.aspects(ContourUtils.getInstance()).contains(0))
+                graphic.aspects(ContourUtils.getInstance()).remove(0);
 
             DataNode image = this.image();
-            if (ContourUtils.isContour((DataSet)graphic.getAspect((Context)contextAspect, 800), graphic) && lesionManager != null &&
+            if (ContourUtils.isContour((DataSet)graphic.getAspect(contextAspect, 800), graphic) && lesionManager != null &&
                 lesionManager.allowMeasurementsOnImage(image))
             {
                 OverlayData.update(contextAspect, image, presentation(), this.getLayerId(), ContourUtils.getContourNumber(graphic));
 
                 DataView view = ImageUtils.getFirstDataView(getViewer());
-                DataSet graphicAnnotation = (DataSet)graphic.getAspect((Context)contextAspect, 800);
+                DataSet graphicAnnotation = (DataSet)graphic.getAspect(contextAspect, 800);
 
                 lesionManager.modifyLesion(view, graphicAnnotation, graphic);
             }
@@ -386,7 +386,7 @@ namespace lornevia.application.mirror.imaging.interactors
                     // Annotations flagged with ContourUtils aspect 1 are skipped, and only
                     // annotation types 0 and 1 are returned; a missing type reads as -1 and is
                     // excluded.
-                    if (graphicAnn.aspects((Context)ContourUtils.getInstance()).contains(1))
+                    if (graphicAnn.aspects(ContourUtils.getInstance()).contains(1))
                     {
                         continue;
                     }
@@ -422,16 +422,16 @@ namespace lornevia.application.mirror.imaging.interactors
         public override DataSet[] getHitGraphics(Viewer.Cell cell, java.awt.Point point,
                 int tolerance)
         {
-            DataSet[] hits = cell.probe((DataSet)null, point,
+            DataSet[] hits = cell.probe(null, point,
                     Viewer.Cell.ProbePolicy.Tolerant, tolerance);
 
             // A tolerant probe is tried first; if it matches none of the user's annotations, the
             // innermost probe result is returned unfiltered.
-            DataSet[] graphics = getGraphics((DataSet)presentation(), hits);
+            DataSet[] graphics = getGraphics(presentation(), hits);
 
             if (graphics == null || graphics.Length == 0)
             {
-                graphics = cell.probe((DataSet)null, point, 
+                graphics = cell.probe(null, point, 
                         Viewer.Cell.ProbePolicy.Innermost, tolerance);
             }
             return graphics;
@@ -465,29 +465,29 @@ namespace lornevia.application.mirror.imaging.interactors
                     // A graphic that belongs to the user's annotation gets its annotation,
                     // presentation and image aspects, which the model listener and endMove later
                     // read back.
-                    if (graphicAnn.contains(7340041, (Object)hitGraphics[i]))
+                    if (graphicAnn.contains(7340041, hitGraphics[i]))
                     {
-                        hitGraphics[i].aspects((Context)contextAspect).set(800,
-                                (Object)annotations[j]);
-                        hitGraphics[i].aspects((Context)contextAspect).set(807, (Object)presentation);
-                        hitGraphics[i].aspects((Context)contextAspect).set(806, (Object)series);
+                        hitGraphics[i].aspects(contextAspect).set(800,
+                                annotations[j]);
+                        hitGraphics[i].aspects(contextAspect).set(807, presentation);
+                        hitGraphics[i].aspects(contextAspect).set(806, series);
 
                         DataSet label = GraphicUtils.findLabel(hitGraphics[i]);
                         if (label != null)
                         {
-                            label.aspects((Context)contextAspect).set(800, (Object)annotations[j]);
+                            label.aspects(contextAspect).set(800, annotations[j]);
                         }
 
                         // set the viewer as the probe context aspect on the annotation
-                        graphicAnn.aspects((Context)graphicAnn).set(809, (Object)this.getViewer());
+                        graphicAnn.aspects(graphicAnn).set(809, this.getViewer());
 
                         // Graphics of annotation type 1 are marked "full", the same way
                         // endEditPolygon marks measurements.
                         if (graphicAnn.getIntAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0, -1) == 1)
                         {
-                            hitGraphics[i].setAspect((Context)contextAspect,
+                            hitGraphics[i].setAspect(contextAspect,
                                     9000,
-                                    (Object)"full");
+                                    "full");
                         }
                         list.add(hitGraphics[i]);
                     }
@@ -505,7 +505,7 @@ namespace lornevia.application.mirror.imaging.interactors
 
             // Contour labels are generated only when the layer id is not an empty string; a null
             // layer id also takes this branch.
-            if (!vjlang.StringImpl.equals(layerId, (Object)""))
+            if (!vjlang.StringImpl.equals(layerId, ""))
             {
                 if (ContourUtils.isContour(annotation, graphic))
                 {
@@ -526,7 +526,7 @@ namespace lornevia.application.mirror.imaging.interactors
 
                     // With the PromptMeasurementID preference on, the user may override the index;
                     // answers below 1 keep the computed index.
-                    if (Preference.getBoolean(vjlang.ObjectImpl.getClass((Object)this), "PromptMeasurementID", false))
+                    if (Preference.getBoolean(vjlang.ObjectImpl.getClass(this), "PromptMeasurementID", false))
                     {
                         int newContourIndex = getContextMenu().getIndexDialog().getNewIndex(contourIndex);
                         if (newContourIndex >= 1)
@@ -541,7 +541,7 @@ namespace lornevia.application.mirror.imaging.interactors
                     // listeners see a single change.
                     textProps.beginUpdate();
                     textProps.setAt(537350196, 0, 7);
-                    textProps.setAt(537350193, 0, (Object)"IGNORE");
+                    textProps.setAt(537350193, 0, "IGNORE");
 
                     ContourUtils.setContourNumberAndLabel(
                             annotation, graphic, textProps, layerName, contourIndex);
@@ -571,15 +571,15 @@ namespace lornevia.application.mirror.imaging.interactors
                 if (layers == null || layers.Length == 0)
                 {
                     DataSet dsLayer = lornevia.core.ContextBroker.infospace().createDataSet(Dicom.GraphicLayer);
-                    dsLayer.setAt(7340034, 0, (Object)layerId);
+                    dsLayer.setAt(7340034, 0, layerId);
                     dsLayer.setAt(7340130, 0, 1);
                     dsLayer.setAt(7340135, 0, 65535);
                     dsLayer.setAt(7340135, 1, 65535);
                     dsLayer.setAt(7340135, 2, 65535);
-                    presentation.add(7340128, (Object)dsLayer);
+                    presentation.add(7340128, dsLayer);
                 }
 
-                annotation.setAt(7340034, 0, (Object)layerId);
+                annotation.setAt(7340034, 0, layerId);
             }
         }
 
@@ -618,7 +618,7 @@ namespace lornevia.application.mirror.imaging.interactors
         {
             if (layerManager != null)
             {
-                return (String)layerManager.getActiveUserName();
+                return layerManager.getActiveUserName();
             }
             return null;
         }
@@ -644,13 +644,13 @@ namespace lornevia.application.mirror.imaging.interactors
         [vjcor.JavaFlags(0x408005)]
         public override Object MemberwiseClone()
         {
-            vjlang.ObjectImpl.clone((Object)this);
+            vjlang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
         [vjcor.JavaFlags(0x408001)]
         public override String ToString()
         {
-            return vjlang.ObjectImpl.jloToString((Object)this);
+            return vjlang.ObjectImpl.jloToString(this);
         }
 
         [vjcor.InnerAttribute]
@@ -680,24 +680,24 @@ namespace lornevia.application.mirror.imaging.interactors
                         continue;
 
                     //the new selected dataSet
-                    DataSet selectGraphic = (DataSet) ( ( (KernelInteractor) owner).getModel().aspects(st.context()).get
+                    DataSet selectGraphic = (DataSet) (owner.getModel().aspects(st.context()).get
                                                         (803));
                     if (selectGraphic == null)
                         continue;
 
                     // set the attributes in case the loaded graphic is a marker
-                    DataSet marker = (DataSet)selectGraphic.aspects((Context) owner.contextAspect).get(801);
+                    DataSet marker = (DataSet)selectGraphic.aspects(owner.contextAspect).get(801);
 
                     if(marker != null) ImageUtils.setMarkerAttributes(marker);
 
-                    DataNode image = (DataNode) selectGraphic.aspects((Context) owner.contextAspect).get(806);
+                    DataNode image = (DataNode) selectGraphic.aspects(owner.contextAspect).get(806);
 
-                    DataSet annotation = (DataSet) selectGraphic.getAspect((Context) owner.contextAspect, 800);
+                    DataSet annotation = (DataSet) selectGraphic.getAspect(owner.contextAspect, 800);
 
                     if (ImageUtils.isMPRImage(image) && ContourUtils.isContour(annotation, selectGraphic) &&
                             owner.lesionManager != null && owner.lesionManager.isAssociateMPRLesionToPlane())
                     {
-                        LesionData ld = (LesionData) selectGraphic.getAspect((Context) owner.lesionManager, 0);
+                        LesionData ld = (LesionData) selectGraphic.getAspect(owner.lesionManager, 0);
 
                         if (ld == null)
                         {
@@ -714,20 +714,20 @@ namespace lornevia.application.mirror.imaging.interactors
             {
                 this.owner = owner;
                 if ((owner) == null)
-                    vjlang.ObjectImpl.getClass((Object)(owner));
+                    vjlang.ObjectImpl.getClass(owner);
             }
 
 			[vjcor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[vjcor.JavaFlags(0x408005)]
 			public virtual Object MemberwiseClone()
 			{
-				vjlang.ObjectImpl.clone((Object)this);
+				vjlang.ObjectImpl.clone(this);
 				return base.MemberwiseClone();
 			}
 			[vjcor.JavaFlags(0x408001)]
 			public override String ToString()
 			{
-				return vjlang.ObjectImpl.jloToString((Object)this);
+				return vjlang.ObjectImpl.jloToString(this);
 			}
         }
     }

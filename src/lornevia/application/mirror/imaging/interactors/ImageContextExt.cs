@@ -124,13 +124,13 @@ namespace lornevia.application.mirror.imaging.interactors
 		[vjcor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		public override Object MemberwiseClone()
 		{
-			vjlang.ObjectImpl.clone((Object)this);
+			vjlang.ObjectImpl.clone(this);
 			return base.MemberwiseClone();
 		}
 		[vjcor.JavaFlags(0x408001)]
 		public override String ToString()
 		{
-			return vjlang.ObjectImpl.jloToString((Object)this);
+			return vjlang.ObjectImpl.jloToString(this);
 		}
 	}
 }

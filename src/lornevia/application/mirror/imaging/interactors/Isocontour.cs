@@ -31,9 +31,9 @@ namespace lornevia.application.mirror.imaging.interactors {
         public Isocontour()
             : base() {
             this.defaultColor = ImagingUtility.dicomRGB(255, 153, 0);
-            logger = (lornevia.application.core.interfaces.Logger)Log.getLogger((object)this);
-            this.layerManager = (LayerManager)null;
-            this.lesionManager = (LesionManager)null;
+            logger = Log.getLogger(this);
+            this.layerManager = null;
+            this.lesionManager = null;
             this.defaultDensityFactor = Preference.getDouble(java.lang.Class.FromType(typeof(IsocontourHotSpot)), "IsocontourDensityFactor", 0.8);
             this.default3DMode = Preference.getBoolean(java.lang.Class.FromType(typeof(IsocontourHotSpot)), "Isocontour3D", false);
         }
@@ -77,10 +77,10 @@ namespace lornevia.application.mirror.imaging.interactors {
             // Clears a reference only when the detaching actor is the one held, so detaching some
             // other manager of the same type leaves the current link intact.
             if (actor is LesionManager && (object)actor == (object)this.lesionManager) {
-                this.lesionManager = (LesionManager)null;
+                this.lesionManager = null;
             }
             else if (actor is LayerManager && (object)actor == (object)this.layerManager) {
-                this.layerManager = (LayerManager)null;
+                this.layerManager = null;
             }
         }
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -88,10 +88,10 @@ namespace lornevia.application.mirror.imaging.interactors {
             // Declines the gesture without a layer manager, because drawing needs an active
             // editable layer to target.
             if (this.layerManager == null) {
-                return (string)null;
+                return null;
             }
             if (this.image() == null || this.presentation() == null) {
-                return (string)null;
+                return null;
             }
             UserRoleManager roleManager = (UserRoleManager)ContextBroker.bindToObject("#UserRoleManager");
             // Drawing rights alone decide; the edit flags are read but do not change the result
@@ -99,7 +99,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             bool canDraw = roleManager.getModel().getBooleanAt(UserRoleManager.Model.drawMeasurements, 0, false);
             bool canEdit = roleManager.getModel().getBooleanAt(UserRoleManager.Model.editOwnMeasurements, 0, false) || roleManager.getModel().getBooleanAt(UserRoleManager.Model.editOtherMeasurements, 0, false);
             if (canDraw == false) {
-                return (string)null;
+                return null;
             }
             var image = this.image();
             // When the image carries this info sequence, only images marked "REFORMAT"
@@ -111,7 +111,7 @@ namespace lornevia.application.mirror.imaging.interactors {
                     return candidates[0];
                 }
                 else {
-                    return (string)null;
+                    return null;
                 }
             }
             return candidates[0];
@@ -146,7 +146,7 @@ namespace lornevia.application.mirror.imaging.interactors {
                 else if (StringImpl.equalsIgnoreCase(phase, "#stop")) {
                     if (this.invalidLayer) {
                         var resourceManager = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
-                        var message = resourceManager.getStringResource((object)Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes", "InvalidLayerMsg");
+                        var message = resourceManager.getStringResource(Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes", "InvalidLayerMsg");
                         UiUtils.displayWarning(message);
                     }
                     if (this.currentHotSpot != null) {
@@ -207,13 +207,13 @@ namespace lornevia.application.mirror.imaging.interactors {
                 return this.layerManager.getActiveLayerId();
             }
             else {
-                return (string)null;
+                return null;
             }
         }
         private int getColor() {
             // Per-tool model settings override the preference defaults read in the constructor; an
             // absent or empty property falls back to them.
-            DataEntity[] properties = ((DataEntity)this.getModel()).select(".//config:Property[config:name='#colour']");
+            DataEntity[] properties = this.getModel().select(".//config:Property[config:name='#colour']");
             if (properties != null && properties.Length > 0) {
                 var property = (DataSet)properties[0];
                 if (property.contains(1074221074) && property.sizeOf(1074221074) > 0) {
@@ -223,7 +223,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             return this.defaultColor;
         }
         private double getDensityFactor() {
-            DataEntity[] properties = ((DataEntity)this.getModel()).select(".//config:Property[config:name='#IsoContourDensityFactor']");
+            DataEntity[] properties = this.getModel().select(".//config:Property[config:name='#IsoContourDensityFactor']");
             if (properties != null && properties.Length > 0) {
                 var property = (DataSet)properties[0];
                 if (property.sizeOf(1074221078, 0) > 0) {
@@ -233,7 +233,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             return this.defaultDensityFactor;
         }
         private bool get3DMode() {
-            DataEntity[] properties = ((DataEntity)this.getModel()).select(".//config:Property[config:name='#IsoContour3D']");
+            DataEntity[] properties = this.getModel().select(".//config:Property[config:name='#IsoContour3D']");
             if (properties != null && properties.Length > 0) {
                 var property = (DataSet)properties[0];
                 if (property.sizeOf(1074221074, 0) > 0) {

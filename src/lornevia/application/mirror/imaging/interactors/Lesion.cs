@@ -157,12 +157,12 @@ namespace lornevia.application.mirror.imaging.interactors {
                         lornevia.data.model.AspectStateChange change = (lornevia.data.model.AspectStateChange)e.get(i);
                         // The listener reacts only to changes of aspect 803, which is the
                         // selection. It then restyles the selected graphic's marker.
-                        if (((lornevia.data.model.ContentStateChange)change).tag() == 803) {
+                        if (change.tag() == 803) {
                             lornevia.data.model.DataSet selected = (lornevia.data.model.DataSet)owner.getModel().aspects(change.context()).get(803);
                             if (selected != null) {
                                 // The marker is looked up through the interactor's shared imaging
                                 // context, not through the context of the change.
-                                lornevia.data.model.DataSet marker = (lornevia.data.model.DataSet)selected.aspects((lornevia.data.model.Context)owner.contextAspect).get(801);
+                                lornevia.data.model.DataSet marker = (lornevia.data.model.DataSet)selected.aspects(owner.contextAspect).get(801);
                                 if (marker != null) {
                                     lornevia.application.mirror.imaging.utilities.ImageUtils.setMarkerAttributes(marker);
                                 }
@@ -390,9 +390,9 @@ namespace lornevia.application.mirror.imaging.interactors {
             // change, including the one on the exception path.
             graphic.beginUpdate();
             try {
-                graphic.aspects((lornevia.data.model.Context)contextAspect).set(807, presentationState);
-                graphic.aspects((lornevia.data.model.Context)contextAspect).set(800, graphicAnnotation);
-                graphic.aspects((lornevia.data.model.Context)contextAspect).set(806, this.image());
+                graphic.aspects(contextAspect).set(807, presentationState);
+                graphic.aspects(contextAspect).set(800, graphicAnnotation);
+                graphic.aspects(contextAspect).set(806, this.image());
                 int color = getColor();
                 string lineStyle = "SOLID";
                 graphic.setAt(536940615, 0, lineWidth);
@@ -510,7 +510,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             float dy = (float)(imagePoint.getY() - ptLast.getY());
             // When the graphic carries a selection marker, the overlay selection is cleared before
             // the points change, so the marker is not left at the old position.
-            if (graphic.aspects((lornevia.data.model.Context)contextAspect).contains(801)) {
+            if (graphic.aspects(contextAspect).contains(801)) {
                 lornevia.application.imaging.utilities.GraphicUtils.unselectOverlayFromModel(this.getModel());
             }
             float[] points = (float[])graphic.get(7340066).toArray();
@@ -666,18 +666,18 @@ namespace lornevia.application.mirror.imaging.interactors {
                     continue;
                 }
                 graphicAnnotation = annotation;
-                lornevia.data.model.DataSet marker = (lornevia.data.model.DataSet)hits[i].aspects((lornevia.data.model.Context)contextAspect).get(802);
+                lornevia.data.model.DataSet marker = (lornevia.data.model.DataSet)hits[i].aspects(contextAspect).get(802);
                 // The graphic is chosen in this order: a hit marker first, then the graphic that
                 // owns a hit text, then a plain graphic. For a plain graphic, a marker later in
                 // the hit list takes precedence.
                 if (marker != null) {
                     graphic = marker;
                     markerHit = true;
-                } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(((lornevia.data.model.DataEntity)hits[i]).name(), lornevia.data.dicom.Dicom.Text)) {
+                } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(hits[i].name(), lornevia.data.dicom.Dicom.Text)) {
                     graphic = lornevia.application.imaging.utilities.GraphicUtils.findGraphic(hits[i]);
-                } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(((lornevia.data.model.DataEntity)hits[i]).name(), lornevia.data.dicom.Dicom.Graphic)) {
+                } else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(hits[i].name(), lornevia.data.dicom.Dicom.Graphic)) {
                     for (int j = i + 1; j < hits.Length; j++) {
-                        marker = (lornevia.data.model.DataSet)hits[j].aspects((lornevia.data.model.Context)contextAspect).get(802);
+                        marker = (lornevia.data.model.DataSet)hits[j].aspects(contextAspect).get(802);
                         if (marker != null) {
                             graphic = marker;
                             markerHit = true;
@@ -690,12 +690,12 @@ namespace lornevia.application.mirror.imaging.interactors {
                 lornevia.data.model.DataNode imageNode = this.image();
                 // The context links are refreshed so that later edits can reach the annotation,
                 // the presentation and the image from the graphic.
-                graphic.setAspect((lornevia.data.model.Context)contextAspect, 800, graphicAnnotation);
-                graphic.setAspect((lornevia.data.model.Context)contextAspect, 807, presentationState);
-                graphic.setAspect((lornevia.data.model.Context)contextAspect, 806, imageNode);
-                graphicAnnotation.setAspect((lornevia.data.model.Context)graphicAnnotation, 809, this.getViewer());
+                graphic.setAspect(contextAspect, 800, graphicAnnotation);
+                graphic.setAspect(contextAspect, 807, presentationState);
+                graphic.setAspect(contextAspect, 806, imageNode);
+                graphicAnnotation.setAspect(graphicAnnotation, 809, this.getViewer());
                 if (lesionManager != null && lornevia.application.mirror.imaging.utilities.ImageUtils.isMPRImage(imageNode) && lesionManager.isAssociateMPRLesionToPlane()) {
-                    lornevia.application.mirror.imaging.utilities.LesionData lesionData = (lornevia.application.mirror.imaging.utilities.LesionData)graphic.getAspect((lornevia.data.model.Context)lesionManager, 0);
+                    lornevia.application.mirror.imaging.utilities.LesionData lesionData = (lornevia.application.mirror.imaging.utilities.LesionData)graphic.getAspect(lesionManager, 0);
                     // LesionData is created only when the graphic does not already carry one for
                     // this manager.
                     if (lesionData == null) {
@@ -723,7 +723,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             if (!markerHit) {
                 return -1;
             }
-            lornevia.data.model.DataSet marker = (lornevia.data.model.DataSet)graphic.aspects((lornevia.data.model.Context)contextAspect).get(801);
+            lornevia.data.model.DataSet marker = (lornevia.data.model.DataSet)graphic.aspects(contextAspect).get(801);
             float[] points = (float[])marker.get(7340066).toArray();
             float minDistance = java.lang.Float.MAX_VALUE;
             int handle = -1;
@@ -794,7 +794,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         private int getColor() {
             // The color comes from the first '#colour' property that has a value; otherwise the
             // default is used.
-            lornevia.data.model.DataEntity[] properties = ((lornevia.data.model.DataEntity)this.getModel()).select(".//config:Property[config:name='#colour']");
+            lornevia.data.model.DataEntity[] properties = this.getModel().select(".//config:Property[config:name='#colour']");
             if (properties != null && properties.Length > 0) {
                 lornevia.data.model.DataSet property = (lornevia.data.model.DataSet)properties[0];
                 if (property.contains(1074221074) && property.sizeOf(1074221074) > 0) {
@@ -815,8 +815,8 @@ namespace lornevia.application.mirror.imaging.interactors {
         private lornevia.data.model.DataSet getGraphicAnnotation(lornevia.data.model.DataSet presentation, lornevia.data.model.DataSet graphic) {
             // The linked annotation is used first. Failing that, the presentation's annotations
             // are searched for one that contains the graphic, and null is returned if none does.
-            if (graphic.aspects((lornevia.data.model.Context)contextAspect).contains(800)) {
-                return (lornevia.data.model.DataSet)graphic.aspects((lornevia.data.model.Context)contextAspect).get(800);
+            if (graphic.aspects(contextAspect).contains(800)) {
+                return (lornevia.data.model.DataSet)graphic.aspects(contextAspect).get(800);
             }
             if (presentation.contains(7340033)) {
                 for (int i = 0; i < presentation.sizeOf(7340033); i++) {
@@ -835,7 +835,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         /// <param name="graphic"> Current graphic
         /// </param>
         public virtual void createMeasurementText(lornevia.data.model.DataSet graphic) {
-            lornevia.data.model.DataSet annotation = (lornevia.data.model.DataSet)graphic.aspects((lornevia.data.model.Context)contextAspect).get(800);
+            lornevia.data.model.DataSet annotation = (lornevia.data.model.DataSet)graphic.aspects(contextAspect).get(800);
             // When the graphic has no lesion number, the text defaults to 1.
             int lesionNumber = graphic.getIntAt(536940699, 0, 1);
             lornevia.data.model.DataSet text = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.Text);
@@ -854,7 +854,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             text.setAt(537350197, 0, 1);
             text.setAt(537350196, 0, 7);
             text.setAt(537350193, 0, "IGNORE");
-            text.aspects((lornevia.data.model.Context)contextAspect).set(800, graphic.aspects((lornevia.data.model.Context)contextAspect).get(800));
+            text.aspects(contextAspect).set(800, graphic.aspects(contextAspect).get(800));
             text.endUpdate();
             // The text is added to the annotation that owns the graphic, so the graphic must
             // already be linked to that annotation.
@@ -879,7 +879,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             // The text shows the line length in the configured decimal format, with a leading
             // space.
             double length = lornevia.application.mirror.imaging.utilities.LesionManager.getLength(this.image(), this.presentation(), graphic, 0);
-            measurementText.setAt(7340038, 0, ((java.text.NumberFormat)decimalFormat).format(length));
+            measurementText.setAt(7340038, 0, decimalFormat.format(length));
         }
         
         /// <summary>
@@ -888,7 +888,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         /// <param name="graphic"> Current graphic
         /// </param>
         private void setTextObject(lornevia.data.model.DataSet graphic) {
-            lornevia.data.model.DataSet annotation = (lornevia.data.model.DataSet)graphic.aspects((lornevia.data.model.Context)contextAspect).get(800);
+            lornevia.data.model.DataSet annotation = (lornevia.data.model.DataSet)graphic.aspects(contextAspect).get(800);
             int lesionNumber = graphic.getIntAt(536940699, 0, 0);
             if (annotation.contains(7340040)) {
                 for (int i = 0; i < annotation.sizeOf(7340040); i++) {
@@ -913,7 +913,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             // Nothing is removed when no measurement text is held. After removal, the reference is
             // cleared.
             if (measurementText != null) {
-                lornevia.data.model.DataSet annotation = (lornevia.data.model.DataSet)graphic.aspects((lornevia.data.model.Context)contextAspect).get(800);
+                lornevia.data.model.DataSet annotation = (lornevia.data.model.DataSet)graphic.aspects(contextAspect).get(800);
                 annotation.remove(7340040, measurementText);
                 measurementText = null;
             }

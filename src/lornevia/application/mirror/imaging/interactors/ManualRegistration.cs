@@ -186,7 +186,7 @@ namespace lornevia.application.mirror.imaging.interactors
 
         private void getSourceBaseplaneParams()
         {
-            DataSet baseplaneInfo = Render3dModel.getBasePlane((DataSet) image());
+            DataSet baseplaneInfo = Render3dModel.getBasePlane(image());
             sourceOrigin = new Vector((double[]) baseplaneInfo.get(BasePlane.center).toArray());
             sourceUpVect = new Vector((double[]) baseplaneInfo.get(BasePlane.upvect).toArray());
             sourceNormal = new Vector((double[]) baseplaneInfo.get(BasePlane.normal).toArray());
@@ -227,7 +227,7 @@ namespace lornevia.application.mirror.imaging.interactors
             if (crossProd.z() > 0)
                 theta = -theta;
 
-            DataSet basePlane = Render3dModel.getBasePlane((DataSet) image());
+            DataSet basePlane = Render3dModel.getBasePlane(image());
 
             // Angle is always measured from the start vector, and the rotation is applied to the
             // start-of-drag vectors, so each update replaces the last one.
@@ -246,7 +246,7 @@ namespace lornevia.application.mirror.imaging.interactors
                         currentImage = i1;
                     else
                     {
-                        DataSet bP = Render3dModel.getBasePlane((DataSet) sliceImage);
+                        DataSet bP = Render3dModel.getBasePlane(sliceImage);
                         Vector upVect = new Vector((double[]) bP.get(BasePlane.upvect).toArray());
                         Vector norm = new Vector((double[]) bP.get(BasePlane.normal).toArray());
                         norm.normalize();
@@ -285,8 +285,8 @@ namespace lornevia.application.mirror.imaging.interactors
 
             // Turns the image-space offset into a patient-space offset so it can be added to the
             // patient-space origin.
-            lornevia.toolkit.utility.Vector newDelta = ImageTransform.imageToPatient((DataSet) image(), delta, false);
-            DataSet basePlane = Render3dModel.getBasePlane((DataSet) image());
+            lornevia.toolkit.utility.Vector newDelta = ImageTransform.imageToPatient(image(), delta, false);
+            DataSet basePlane = Render3dModel.getBasePlane(image());
             // Added to the origin taken at drag start, so each update replaces the last one.
             lornevia.toolkit.utility.Vector newPoint = sourceOrigin.add(newDelta);
             basePlane.set(BasePlane.center, Vector.toArray(newPoint));
@@ -302,7 +302,7 @@ namespace lornevia.application.mirror.imaging.interactors
                         currentImage = i1;
                     else
                     {
-                        DataSet bP = Render3dModel.getBasePlane((DataSet) sliceImage);
+                        DataSet bP = Render3dModel.getBasePlane(sliceImage);
                         Vector translateVect = new Vector((double[]) bP.get(BasePlane.center).toArray());
                         // Other slices get the same patient-space offset added to their live
                         // origin; this runs once, at drag stop.

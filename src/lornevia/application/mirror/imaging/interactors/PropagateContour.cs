@@ -130,7 +130,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             if (actor is LesionManager) {
                 m_lesionManager = ((LesionManager)(actor));
                 if (this.contextMenu != null) {
-                    ((ObjectContextMenu)(this.contextMenu)).setLesionManager(m_lesionManager);
+                    this.contextMenu.setLesionManager(m_lesionManager);
                 }
             }
             else if (actor is LayerManager) {
@@ -162,7 +162,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             {
                 m_lesionManager = null;
                 if (this.contextMenu != null) {
-                    ((ObjectContextMenu)(this.contextMenu)).setLesionManager(null);
+                    this.contextMenu.setLesionManager(null);
                 }
             }
             else if ((actor is LayerManager) && (actor == m_layerManager))
@@ -272,7 +272,7 @@ namespace lornevia.application.mirror.imaging.interactors {
         /// </summary>
         private DataSet getSelectedContour() {
             if (m_srcViewer == null) return null;
-            DataSet model = (DataSet) this.getGraphicInteractorModel(m_srcViewer);
+            DataSet model = this.getGraphicInteractorModel(m_srcViewer);
             model = (DataSet)model.getAspect(contextAspect, 803);          
             if (model != null) {
                 DataSet graphic = (DataSet) model.getAspect(contextAspect, 800);

@@ -98,13 +98,13 @@ namespace lornevia.application.mirror.imaging.interactors {
             base.detached(pin);
             Portal actor = pin.port().actor;
             if (actor is LesionManager && (object)actor == (object)this.lesionManager) {
-                this.lesionManager = (LesionManager)null;
+                this.lesionManager = null;
                 if (this.contextMenu != null) {
-                    this.contextMenu.setLesionManager((LesionManager)null);
+                    this.contextMenu.setLesionManager(null);
                 }
             }
             else if (actor is LayerManager && (object)actor == (object)this.layerManager) {
-                this.layerManager = (LayerManager)null;
+                this.layerManager = null;
             }
         }
 
@@ -113,11 +113,11 @@ namespace lornevia.application.mirror.imaging.interactors {
             // Pushing changes existing contours, so it needs rights to edit own or others'
             // measurements, not rights to draw.
             if (this.image() == null || this.presentation() == null) {
-                return (string)null;
+                return null;
             }
             UserRoleManager roleManager = (UserRoleManager)ContextBroker.bindToObject("#UserRoleManager");
             if (roleManager.getModel().getBooleanAt(UserRoleManager.Model.editOwnMeasurements, 0, false) == false && roleManager.getModel().getBooleanAt(UserRoleManager.Model.editOtherMeasurements, 0, false) == false) {
-                return (string)null;
+                return null;
             }
             else {
                 return base.solicit(candidates);
@@ -129,8 +129,8 @@ namespace lornevia.application.mirror.imaging.interactors {
         /// links. notifyChange later reads the annotation back through key 800.
         /// </summary>
         private void setupAspects(DataSet ga, DataSet go, DataSet image, DataSet ps) {
-            if (ga.getAspect((Context)ga, 809) == null) {
-                ga.aspects((Context)ga).set(809, this.getViewer());
+            if (ga.getAspect(ga, 809) == null) {
+                ga.aspects(ga).set(809, this.getViewer());
             }
             if (go.getAspect((Context)this.contextAspect, 800) == null) {
                 go.aspects((Context)this.contextAspect).set(800, ga);
@@ -176,7 +176,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             string userName = this.getUserName();
             ArrayList result = new ArrayList();
             if (userName != null) {
-                var annotations = ((DataEntity)this.presentation()).select(".//dicom:GraphicAnnotation");
+                var annotations = this.presentation().select(".//dicom:GraphicAnnotation");
                 ArrayList ownAnnotations = new ArrayList();
                 for (int i = 0; i < annotations.Length; i++) {
                     var annotation = (DataSet)annotations[i];
@@ -189,12 +189,12 @@ namespace lornevia.application.mirror.imaging.interactors {
                 }
                 for (int i = 0; i < ownAnnotations.size(); i++) {
                     var annotation = (DataSet)ownAnnotations.get(i);
-                    var graphicObject = annotation.getDataSetAt(7340041, 0, (DataSet)null);
+                    var graphicObject = annotation.getDataSetAt(7340041, 0, null);
                     if (graphicObject == null) {
                         continue;
                     }
-                    string linkValue = graphicObject.getStringAt(536940657, 0, (string)null);
-                    if (annotation.contains(PrivateAttributes.graphicAnnotationType) && StringImpl.equals("POLYGON", (object)graphicObject.getStringAt(7340067, 0, (string)null)) && StringImpl.equalsIgnoreCase(graphicObject.getStringAt(537350160, 0, "Y"), "Y")) {
+                    string linkValue = graphicObject.getStringAt(536940657, 0, null);
+                    if (annotation.contains(PrivateAttributes.graphicAnnotationType) && StringImpl.equals("POLYGON", graphicObject.getStringAt(7340067, 0, null)) && StringImpl.equalsIgnoreCase(graphicObject.getStringAt(537350160, 0, "Y"), "Y")) {
                         if (linkValue == null || StringImpl.equals("", (object)linkValue)) {
                             if (annotation.getIntAt(PrivateAttributes.graphicAnnotationType, 0, 0) == 1 || annotation.getIntAt(PrivateAttributes.graphicAnnotationType, 0, 0) == 0) {
                                 this.setupAspects(annotation, graphicObject, this.image(), this.presentation());
@@ -204,7 +204,7 @@ namespace lornevia.application.mirror.imaging.interactors {
                     }
                 }
             }
-            return (DataSet[])result.toArray((object[])new DataSet[result.size()]);
+            return (DataSet[])result.toArray(new DataSet[result.size()]);
         }
 
         /// <summary>
@@ -217,8 +217,8 @@ namespace lornevia.application.mirror.imaging.interactors {
                 for (int i = 0; i < points.Length; i++) {
                     imagePoint.setLocation((double)points[i].X, (double)points[i].Y);
                     var cellPoint = this.getEvent().cell().imageToCell(imagePoint);
-                    points[i].X = (float)cellPoint.x;
-                    points[i].Y = (float)cellPoint.y;
+                    points[i].X = cellPoint.x;
+                    points[i].Y = cellPoint.y;
                 }
             }
         }
@@ -317,10 +317,10 @@ namespace lornevia.application.mirror.imaging.interactors {
                 Point2D origin = this.getEvent().cell().cellToImage(new Point(0, 0));
                 Point2D offset = this.getEvent().cell().cellToImage(new Point(100, 0));
                 double scaleX = (double)(offset.getX() - origin.getX());
-                scaleX /= (double)100;
+                scaleX /= 100;
                 offset = this.getEvent().cell().cellToImage(new Point(0, 100));
                 double scaleY = (double)(offset.getY() - origin.getY());
-                scaleY /= (double)100;
+                scaleY /= 100;
                 return Utilities.doubleToInt(this.cursorSizes[this.cursorIndex] * scaleX);
             }
         }
@@ -345,7 +345,7 @@ namespace lornevia.application.mirror.imaging.interactors {
                 return this.layerManager.getActiveLayerId();
             }
             else {
-                return (string)null;
+                return null;
             }
         }
 
@@ -358,13 +358,13 @@ namespace lornevia.application.mirror.imaging.interactors {
                 return this.layerManager.getActiveUserName();
             }
             else {
-                return (string)null;
+                return null;
             }
         }
 
         public virtual string getResourceString(string key) {
             var resourceManager = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
-            return resourceManager.getStringResource((object)Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes", key);
+            return resourceManager.getStringResource(Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.interactors.resources.ImagingInteractRes", key);
         }
 
         /// <summary>
@@ -372,13 +372,13 @@ namespace lornevia.application.mirror.imaging.interactors {
         /// null when there is none.
         /// </summary>
         private DataSet getGraphicInteractorModel(Viewer viewer) {
-            for (int i = 0; i < ((Portal)viewer).port("#InteractorPort").count(); i++) {
-                var interactor = ((Portal)viewer).port("#InteractorPort").pin(i).wire();
+            for (int i = 0; i < viewer.port("#InteractorPort").count(); i++) {
+                var interactor = viewer.port("#InteractorPort").pin(i).wire();
                 if (ImageUtils.isGraphicAnnotationInteractor(interactor)) {
                     return ((GraphicAnnotationExt)interactor).getModel();
                 }
             }
-            return (DataSet)null;
+            return null;
         }
     }
 }

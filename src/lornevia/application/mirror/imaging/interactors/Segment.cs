@@ -117,11 +117,11 @@ namespace lornevia.application.mirror.imaging.interactors
 
             public virtual void run()
             {
-                Viewer viewer = (Viewer)graphicAnnotation.getAspect((Context)graphicAnnotation, ViewerAspect);
+                Viewer viewer = (Viewer)graphicAnnotation.getAspect(graphicAnnotation, ViewerAspect);
                 DataView view = ImageUtils.getFirstDataView(viewer);
                 ContextAspectFactory context = (ContextAspectFactory)viewer.context();
-                DataNode image = (DataNode)graphic.aspects((Context)context).get(ImageAspect);
-                DataNode presentation = (DataNode)graphic.aspects((Context)context).get(PresentationAspect);
+                DataNode image = (DataNode)graphic.aspects(context).get(ImageAspect);
+                DataNode presentation = (DataNode)graphic.aspects(context).get(PresentationAspect);
                 string layerId = graphicAnnotation.getStringAt(GraphicLayerTag, 0, "");
                 // The overlay number comes from the graphic's contour number, so the overlay and
                 // the lesion refer to the same contour.
@@ -154,12 +154,12 @@ namespace lornevia.application.mirror.imaging.interactors
                     // Marks the annotation as a finished contour and drops the pending flag set in
                     // beginDraw, whether or not tmpGraphic is null.
                     owner.graphicAnnotation.setAt(AnnotationKindTag, 0, "contour");
-                    owner.graphicAnnotation.aspects((Context)ContourUtils.getInstance()).remove(ContourPendingAspect);
+                    owner.graphicAnnotation.aspects(ContourUtils.getInstance()).remove(ContourPendingAspect);
                     // Lesions are registered only after the interaction completes and only for
                     // images that allow measurements; the update is posted rather than run inline.
                     if (owner.interactionComplete && owner.lesionManager != null)
                     {
-                        DataNode image = (DataNode)owner.graphic.aspects((Context)owner.contextAspect).get(ImageAspect);
+                        DataNode image = (DataNode)owner.graphic.aspects(owner.contextAspect).get(ImageAspect);
                         if (owner.lesionManager.allowMeasurementsOnImage(image))
                             owner.postmaster.post(new LesionManagerUpdater(owner, owner.graphicAnnotation, owner.graphic));
                     }
@@ -339,10 +339,10 @@ namespace lornevia.application.mirror.imaging.interactors
             newGraphic.beginUpdate();
             try
             {
-                newGraphic.aspects((Context)contextAspect).set(PresentationAspect, presentation);
-                newGraphic.aspects((Context)contextAspect).set(ImageAspect, image);
-                newGraphic.aspects((Context)contextAspect).set(GraphicAnnotationAspect, graphicAnnotation);
-                graphicAnnotation.aspects((Context)graphicAnnotation).set(ViewerAspect, this.getViewer());
+                newGraphic.aspects(contextAspect).set(PresentationAspect, presentation);
+                newGraphic.aspects(contextAspect).set(ImageAspect, image);
+                newGraphic.aspects(contextAspect).set(GraphicAnnotationAspect, graphicAnnotation);
+                graphicAnnotation.aspects(graphicAnnotation).set(ViewerAspect, this.getViewer());
                 int color = getColor();
                 newGraphic.setAt(LineStyleTag, 0, "SOLID");
                 newGraphic.setAt(LineColorTag, 0, color);
@@ -358,13 +358,13 @@ namespace lornevia.application.mirror.imaging.interactors
                 newGraphic.set(GraphicDataTag, points);
                 // Kept so continueDraw and continueLive can rebuild the line from the same anchor.
                 startImagePoint = startPoint;
-                newGraphic.aspects((Context)contextAspect).set(GraphicAnnotationAspect, graphicAnnotation);
+                newGraphic.aspects(contextAspect).set(GraphicAnnotationAspect, graphicAnnotation);
                 newGraphic.setAt(GraphicAnnotationUnitsTag, 0, "PIXEL");
                 newGraphic.setAt(GraphicDimensionsTag, 0, 2);
                 newGraphic.setAt(NumberOfGraphicPointsTag, 0, 2);
                 // Flags the annotation as having a contour in progress; ContourListener removes
                 // the flag.
-                graphicAnnotation.setAspect((Context)ContourUtils.getInstance(), ContourPendingAspect, new java.lang.Boolean(true));
+                graphicAnnotation.setAspect(ContourUtils.getInstance(), ContourPendingAspect, new java.lang.Boolean(true));
             }
             finally
             {
@@ -519,10 +519,10 @@ namespace lornevia.application.mirror.imaging.interactors
         /// </summary>
         private KernelInteractor getGraphicInteractor(DataSet graphic)
         {
-            DataSet annotation = (DataSet)graphic.getAspect((Context)contextAspect, GraphicAnnotationAspect);
+            DataSet annotation = (DataSet)graphic.getAspect(contextAspect, GraphicAnnotationAspect);
             if (annotation != null)
             {
-                Viewer viewer = (Viewer)annotation.getAspect((Context)annotation, ViewerAspect);
+                Viewer viewer = (Viewer)annotation.getAspect(annotation, ViewerAspect);
                 if (viewer != null)
                 {
                     for (int i = 0; i < viewer.port("#InteractorPort").count(); i++)
@@ -587,7 +587,7 @@ namespace lornevia.application.mirror.imaging.interactors
                             DataSet selected = (DataSet)owner.getModel().aspects(change.context()).get(SelectionAspect);
                             if (selected != null)
                             {
-                                DataSet marker = (DataSet)selected.aspects((Context)owner.contextAspect).get(MarkerAspect);
+                                DataSet marker = (DataSet)selected.aspects(owner.contextAspect).get(MarkerAspect);
                                 if (marker != null)
                                     ImageUtils.setMarkerAttributes(marker);
                             }
@@ -687,9 +687,9 @@ namespace lornevia.application.mirror.imaging.interactors
                     DataSet annotation = (DataSet)annotations[j];
                     if (annotation.contains(TextObjectSequenceTag, hitObjects[i]))
                     {
-                        hitObjects[i].aspects((Context)contextAspect).set(GraphicAnnotationAspect, annotation);
-                        hitObjects[i].aspects((Context)contextAspect).set(PresentationAspect, presentation);
-                        hitObjects[i].aspects((Context)contextAspect).set(ImageAspect, image);
+                        hitObjects[i].aspects(contextAspect).set(GraphicAnnotationAspect, annotation);
+                        hitObjects[i].aspects(contextAspect).set(PresentationAspect, presentation);
+                        hitObjects[i].aspects(contextAspect).set(ImageAspect, image);
                         texts.Add(hitObjects[i]);
                     }
                 }
@@ -780,7 +780,7 @@ namespace lornevia.application.mirror.imaging.interactors
         /// </summary>
         public override void move(Point2D pt)
         {
-            if (text != null && text.aspects((Context)contextAspect).contains(MarkerAspect))
+            if (text != null && text.aspects(contextAspect).contains(MarkerAspect))
                 GraphicUtils.unselectOverlayFromModel(this.getModel());
             base.move(pt);
         }

@@ -74,7 +74,7 @@ namespace lornevia.application.mirror.imaging.interactors
 			Portal actor = pin.port().actor;
 			// The reference is cleared only when the detached actor is the one being held, so
 			// detaching some other manager keeps the current one.
-			if ((actor is LesionManager) && (actor == (Portal)lesionManager))
+			if ((actor is LesionManager) && (actor == lesionManager))
 				lesionManager = null;
 			else if ((actor is LayerManager) && (actor == (Portal)layerManager))
 				layerManager = null;
@@ -277,9 +277,9 @@ namespace lornevia.application.mirror.imaging.interactors
 		{
 			// Finds the graphic layer whose name matches layerId, or appends a new one to the
 			// presentation, so repeated calls reuse the same layer.
-			for (int i = 0; i < ((DataSet)presentation).sizeOf(GRAPHIC_LAYER_SEQUENCE_TAG, 0); ++i)
+			for (int i = 0; i < presentation.sizeOf(GRAPHIC_LAYER_SEQUENCE_TAG, 0); ++i)
 			{
-				DataSet layer = ((DataSet)presentation).getDataSetAt(GRAPHIC_LAYER_SEQUENCE_TAG, i);
+				DataSet layer = presentation.getDataSetAt(GRAPHIC_LAYER_SEQUENCE_TAG, i);
 				if (layer.getStringAt(DicomTag.GraphicLayer, 0, "").Equals(layerId))
 					return layer;
 			}
@@ -291,7 +291,7 @@ namespace lornevia.application.mirror.imaging.interactors
 			newLayer.setAt(GRAPHIC_LAYER_DISPLAY_VALUE_TAG, 1, 65535);
 			newLayer.setAt(GRAPHIC_LAYER_DISPLAY_VALUE_TAG, 2, 65535);
 
-			((DataSet)presentation).add(GRAPHIC_LAYER_SEQUENCE_TAG, newLayer);
+			presentation.add(GRAPHIC_LAYER_SEQUENCE_TAG, newLayer);
 
 			return newLayer;
 		}

@@ -52,7 +52,7 @@ namespace lornevia.application.mirror.imaging.interactors
 				}
 				// The cached template is shared by all callers, so each caller receives its own
 				// copy and can edit it freely.
-				return (DataSet) ((DataSet) _template[0].copy());
+				return (DataSet)_template[0].copy();
 			}
 		}
 

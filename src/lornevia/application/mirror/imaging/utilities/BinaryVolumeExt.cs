@@ -119,9 +119,9 @@ namespace lornevia.application.mirror.imaging.utilities
 					continue;
 				bpInfoList.add(new BinaryVolumeExt.BitplaneInfo(this, image, bitplane, bpIncludeList, bpExcludeList));
 				double[] position = (double[]) image.get(Dicom.imagePositionPatient).toArray();
-				recon.addInput((BinaryExporter) bitplane, stackTransform.patientToStack(new lornevia.toolkit.utility.Vector(position[0], position[1], position[2])));
+				recon.addInput(bitplane, stackTransform.patientToStack(new lornevia.toolkit.utility.Vector(position[0], position[1], position[2])));
 			}
-			setSource((BinaryVolumeExporter) recon);
+			setSource(recon);
 		}
 
 		public virtual DataView getDataView()
@@ -135,7 +135,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		/// </summary>
 		public virtual void  clear()
 		{
-			setSource((BinaryVolumeExporter) null);
+			setSource(null);
 			//Bug fix for #49375:memory leak.the "dataInfos" object of reconstructor 
 			//can't be cleard unless call the clearInput() explicit. 
 			recon.clearInput();
@@ -145,8 +145,8 @@ namespace lornevia.application.mirror.imaging.utilities
 				Bitplane bp = bpInfo.getBitplane();
 				// Source and modifier are reset before the include and exclude lists are
 				// disconnected.
-				bp.setSource((BinaryExporter) null);
-				bp.setModifier((BinaryExporter) null);
+				bp.setSource(null);
+				bp.setModifier(null);
 				bpInfo.clear();
 			}
 

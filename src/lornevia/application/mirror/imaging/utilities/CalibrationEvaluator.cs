@@ -24,10 +24,10 @@ namespace lornevia.application.mirror.imaging.utilities
 			System.String res = "";
 			if (args.Length > 0)
 			{
-				DataSet img = ((DataSentry) args[0]).getDataSet();
+				DataSet img = args[0].getDataSet();
 				// args[1] is read whenever args is non-empty, so callers must pass at least two
 				// arguments.
-				DataSet peerImg = ((DataSentry) args[1]).getDataSet();
+				DataSet peerImg = args[1].getDataSet();
 				if (img == null)
 					return res;
 				LocaleResourceManager resourceManager = (LocaleResourceManager) ContextBroker.bindToObject("#LocaleResourceManager");
@@ -41,7 +41,7 @@ namespace lornevia.application.mirror.imaging.utilities
 					{
 						DataPoint dataPoint = new DataPoint(0);
 						DataNode curr = dataView.image(dataPoint);
-						if (ImagingUtility.getPixelSpacing(curr, (double[]) null) == null)
+						if (ImagingUtility.getPixelSpacing(curr, null) == null)
 						{
 							//if current image cant be calibrated just return "UnCalibrated"
 							res = resString;
@@ -53,13 +53,13 @@ namespace lornevia.application.mirror.imaging.utilities
 					// When a peer image is given, spacing is resolved together with that peer.
 					if (peerImg != null)
 					{
-						if (ImagingUtility.getPixelSpacing(img, peerImg, (double[]) null) == null)
+						if (ImagingUtility.getPixelSpacing(img, peerImg, null) == null)
 						{
 							res = resString;
 						}
 					}
 						//if calibration was failed just return "UnCalibrated" 
-					else if (ImagingUtility.getPixelSpacing(img, (double[]) null) == null)
+					else if (ImagingUtility.getPixelSpacing(img, null) == null)
 					{
 						res = resString;
 					}

@@ -100,19 +100,19 @@ namespace lornevia.application.mirror.imaging.utilities
                     parameters.lesionSegmenter.Propagate(new SegmentedItem(graphicPoints(nextGraphic)), parameters.getImage2D(), parameters.getWindowCenter(), parameters.getWindowWidth(), smoothFactor, ref item);
 
                     string layerId = currentGraphicAnnotation.getStringAt(7340034, 0, "");
-                    DataEntity[] layers = ((DataSet)nextPresentation).select(".//dicom:GraphicLayer[dicom:graphicLayer='" + layerId + "']");
+                    DataEntity[] layers = nextPresentation.select(".//dicom:GraphicLayer[dicom:graphicLayer='" + layerId + "']");
                     if (layers == null || layers.Length == 0)
                     {
                         DataSet layer = ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicLayer);
                         layer.setAt(7340034, 0, layerId);
                         layer.setAt(7340130, 0, 1);
-                        ((DataSet)nextPresentation).add(7340128, layer);
+                        nextPresentation.add(7340128, layer);
                     }
                     DataSet annotation = GraphicUtils.getGraphicAnnotation(nextPresentation);
                     annotation.setAt(7340034, 0, layerId);
                     annotation.setAt(PrivateAttributes.graphicAnnotationType, 0, currentGraphicAnnotation.getIntAt(PrivateAttributes.graphicAnnotationType, 0, 0));
                     annotation.setAt(PrivateAttributes.graphicElementType, 0, "contour");
-                    annotation.setAspect((Context)annotation, MAIN_VIEWER, viewer);
+                    annotation.setAspect(annotation, MAIN_VIEWER, viewer);
 
                     graphic = (DataSet)nextGraphic.copy();
                     setContour(graphic, item.GetContour());

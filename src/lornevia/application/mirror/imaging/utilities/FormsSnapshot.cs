@@ -22,17 +22,17 @@ namespace lornevia.application.mirror.imaging.utilities
 		private PixelFormat translate(Picture.Format format)
 		{
 			// A format with no mapping throws ArgumentException and names that format.
-			if (Picture.Format.TrueColor32.Equals((System.Object) format))
+			if (Picture.Format.TrueColor32.Equals(format))
 				return PixelFormat.Format32bppRgb;
-			else if (Picture.Format.TrueColor24.Equals((System.Object) format))
+			else if (Picture.Format.TrueColor24.Equals(format))
 				return PixelFormat.Format24bppRgb;
-			else if (Picture.Format.TrueColor15.Equals((System.Object) format))
+			else if (Picture.Format.TrueColor15.Equals(format))
 				return PixelFormat.Format16bppRgb555;
-			else if (Picture.Format.TrueColor16.Equals((System.Object) format))
+			else if (Picture.Format.TrueColor16.Equals(format))
 				return PixelFormat.Format16bppRgb565;
-			else if (Picture.Format.PseudoColor8.Equals((System.Object) format))
+			else if (Picture.Format.PseudoColor8.Equals(format))
 				return PixelFormat.Format8bppIndexed;
-			else if (Picture.Format.Grayscale16.Equals((System.Object) format))
+			else if (Picture.Format.Grayscale16.Equals(format))
 				return PixelFormat.Format16bppGrayScale;
 			throw new System.ArgumentException(format.ToString());
 		}

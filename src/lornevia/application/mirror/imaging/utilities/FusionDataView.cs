@@ -34,7 +34,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		{
 		    // Both ports accept one connection: MODEL takes a DataSet and INPUT takes a DataView.
 		    portal = new PortalImpl(this, new Port.Definition[]{new Port.Definition(MODEL, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.data.model.DataSet))}), new Port.Definition(INPUT, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.data.DataView))})});
-		    model = new DataDomainSentry((DataDomainSentry.Qualifier) new FusionDataView.DomainQualifier(this));
+		    model = new DataDomainSentry(new FusionDataView.DomainQualifier(this));
 			modelPortSink = new FusionDataView.ModelPortListener(this);
 			dataViewChanged = new FusionDataView.InputChangeListener(this);
 			inputPortSink = new FusionDataView.InputPortListener(this);

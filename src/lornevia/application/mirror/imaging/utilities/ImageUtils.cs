@@ -123,7 +123,7 @@ namespace lornevia.application.mirror.imaging.utilities
             Boolean isHU = true;
             if (presentation.contains(0x20011068))
             {
-                mvAttr = presentation.getDataSetAt(0x20011068, 0, (DataSet)null);
+                mvAttr = presentation.getDataSetAt(0x20011068, 0, null);
 
                 if (mvAttr.contains(Dicom.ModalityLUTSequence))
                 {
@@ -580,7 +580,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 if (viewerDS != null)
                 {
                     // Returns null when the viewer, its model or the renderer item is absent.
-                    renderer = viewerDS.getDataSetAt(0x40075100, 0, (DataSet)null);
+                    renderer = viewerDS.getDataSetAt(0x40075100, 0, null);
                 }
             }
             return renderer;
@@ -696,7 +696,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				// deep.
 				if (node.children().size() > 0)
 				{
-					images.addAll((java.util.Collection) node.children());
+					images.addAll(node.children());
 				}
 				else
 				{
@@ -708,7 +708,7 @@ namespace lornevia.application.mirror.imaging.utilities
 
         public static void applyCurrentColourMap(DataSet rendererModel, Boolean fusionOn)
         {
-            DataSet vds = rendererModel.getDataSetAt(0x40075205, 0, (DataSet)null);
+            DataSet vds = rendererModel.getDataSetAt(0x40075205, 0, null);
             DataSet colourMap = null;
             DataEntity[] nodes = rendererModel.select(".//viewer:Operation[config:name='ColorBlend2']");
             if (nodes.Length > 0)
@@ -716,7 +716,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 DataSet ds = (DataSet) nodes[0];
                 // The colour map is the item at index 1 of 0x40075019 in the first ColorBlend2
                 // operation.
-                colourMap = ds.getDataSetAt(0x40075019, 1, (DataSet)null);
+                colourMap = ds.getDataSetAt(0x40075019, 1, null);
             }
 
             if (vds != null && colourMap != null)
@@ -773,18 +773,18 @@ namespace lornevia.application.mirror.imaging.utilities
                 for (iter = 0; iter< remove.size(); iter++)
                 {
                     ((DataSet)remove.get(iter)).remove(Dicom.graphicLayer);
-                    ((DataSet) presentation).remove(Dicom.GraphicAnnotationSequence, remove.get(iter));
+                    presentation.remove(Dicom.GraphicAnnotationSequence, remove.get(iter));
                 }
 
                 // An emptied annotation sequence is removed as a whole rather than left as an
                 // empty attribute.
-                if (((DataSet)presentation).sizeOf(Dicom.GraphicAnnotationSequence, 0) == 0)
+                if (presentation.sizeOf(Dicom.GraphicAnnotationSequence, 0) == 0)
                 {
-                    ((DataSet) presentation).remove(Dicom.GraphicAnnotationSequence);
+                    presentation.remove(Dicom.GraphicAnnotationSequence);
                 }
             }
 
-            DataEntity[] graphicLayers = ((DataSet) presentation).select(".//dicom:GraphicLayer");
+            DataEntity[] graphicLayers = presentation.select(".//dicom:GraphicLayer");
             java.util.ArrayList graphicLayerRemove = new java.util.ArrayList();
 
             for (Int32 j = 0; j < graphicLayers.Length; j++)
@@ -808,10 +808,10 @@ namespace lornevia.application.mirror.imaging.utilities
                     {
                         // The last remaining layer item is removed by dropping the whole sequence,
                         // so no empty sequence is left behind.
-                        if (((DataSet)presentation).sizeOf(Dicom.GraphicLayerSequence) > 1)
-                            ((DataSet) presentation).remove(Dicom.GraphicLayerSequence, graphicLayerRemove.get(k));
+                        if (presentation.sizeOf(Dicom.GraphicLayerSequence) > 1)
+                            presentation.remove(Dicom.GraphicLayerSequence, graphicLayerRemove.get(k));
                         else
-                            ((DataSet) presentation).remove(Dicom.GraphicLayerSequence);
+                            presentation.remove(Dicom.GraphicLayerSequence);
                     }
                 }
             }

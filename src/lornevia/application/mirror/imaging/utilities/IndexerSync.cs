@@ -334,10 +334,10 @@ namespace lornevia.application.mirror.imaging.utilities
                 DataSet indexer = (DataSet)indexers.next();
                 if (indexer != this.referenceIndexer)
                 {
-                    DataSet ipv = indexer.getDataSetAt(1074221346, 0, (DataSet)null);
+                    DataSet ipv = indexer.getDataSetAt(1074221346, 0, null);
                     if (ipv != null)
                     {
-                        DataSet scrollable = ipv.getDataSetAt(1074221332, 0, (DataSet)null);
+                        DataSet scrollable = ipv.getDataSetAt(1074221332, 0, null);
                         if (scrollable != null)
                         {
                             // The position is written as a one-element array, e.g. offset 12
@@ -463,7 +463,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 // edits never touch the shared one.
                 lock (_template)
                 {
-                    if (_template[0] == (DataSet)null)
+                    if (_template[0] == null)
                         _template[0] = Preference.getTemplate(Infoset.klass(), "IndexerSync.template", "IndexerSync.graft", "IndexerSyncModel.xml");
                 }
                 return (DataSet)_template[0].copy();

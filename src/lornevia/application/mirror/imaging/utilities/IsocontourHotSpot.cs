@@ -118,7 +118,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 // Threshold is pulled down from the brightest pixel by the density factor times
                 // the max-to-min spread inside the ellipse. Example: max 1000, min 200, factor 0.8
                 // gives 1000 - 0.8*800 = 360.
-                double num = maxDensity - (double)hotSpot.isoContourDensityFactor * Math.abs(maxDensity - minEllipseDensity);
+                double num = maxDensity - hotSpot.isoContourDensityFactor * Math.abs(maxDensity - minEllipseDensity);
                 // First value passed to pvx is the midpoint between the threshold and the maximum.
                 // With 360 and 1000 it is 680.
                 int num2 = (int)Math.round((num + maxDensity) / 2.0);
@@ -184,7 +184,7 @@ namespace lornevia.application.mirror.imaging.utilities
                     dataSet2.setAspect(IsocontourHotSpot.imagingContext, 806, origImage);
                 }
                 dataSet2.setAspect(IsocontourHotSpot.imagingContext, 800, graphicAnnotation);
-                graphicAnnotation.setAspect((Context)graphicAnnotation, 809, hotSpot.viewer);
+                graphicAnnotation.setAspect(graphicAnnotation, 809, hotSpot.viewer);
                 ContourUtils.setContourNumber(graphicAnnotation, dataSet2, null, contourNumber);
                 ContourUtils.generateLabel(graphicAnnotation, dataSet2, hotSpot.layerName);
                 graphicAnnotation.add(7340041, new DataSet[]
@@ -671,12 +671,12 @@ namespace lornevia.application.mirror.imaging.utilities
                     double sliceLocation = ImageUtils.getSliceLocation(image);
                     if (ImageUtils.isMPRImage(image))
                     {
-                        DataSet dataSetAt = ((DataSet)image).getDataSetAt(537350401, 0);
+                        DataSet dataSetAt = image.getDataSetAt(537350401, 0);
                         DataSet dataSetAt2 = dataSetAt.getDataSetAt(537350402, 0);
                         DataSet dataSetAt3 = dataSetAt2.getDataSetAt(537350408, 0);
                         Vector vector = new Vector((double[])dataSetAt3.get(537350423).toArray());
                         vector.normalize();
-                        Vector vector2 = new Vector((double[])((DataSet)image).get(2097202).toArray());
+                        Vector vector2 = new Vector((double[])image.get(2097202).toArray());
                         generators.add(new IsocontourHotSpot.IsoContourGenerator(this, image, presentation));
                         // Planes are spaced 5.0 apart along the plane normal. Example: a reach of
                         // 12.6 rounds 2.52 to 3, so planes at ±5 and ±10 are added beside the
@@ -689,8 +689,8 @@ namespace lornevia.application.mirror.imaging.utilities
                         for (int i = 1; i < num2; i++)
                         {
                             DataNode dataNode = copyImage(image);
-                            Vector vector3 = vector2.add(vector.scale((double)i * num));
-                            ((DataSet)dataNode).set(2097202, vector3.toArray());
+                            Vector vector3 = vector2.add(vector.scale(i * num));
+                            dataNode.set(2097202, vector3.toArray());
                             dataViewlet.put(dataNode, null);
                         }
                         // The same offsets are applied in the opposite direction so the planes are
@@ -698,8 +698,8 @@ namespace lornevia.application.mirror.imaging.utilities
                         for (int j = 1; j < num2; j++)
                         {
                             DataNode dataNode2 = copyImage(image);
-                            Vector vector4 = vector2.subtract(vector.scale((double)j * num));
-                            ((DataSet)dataNode2).set(2097202, vector4.toArray());
+                            Vector vector4 = vector2.subtract(vector.scale(j * num));
+                            dataNode2.set(2097202, vector4.toArray());
                             dataViewlet.put(dataNode2, null);
                         }
                         imageGenerator = new RegistrationImageGenerator();
@@ -807,22 +807,22 @@ namespace lornevia.application.mirror.imaging.utilities
         private DataNode copyImage(DataNode img)
         {
             DataNode dataNode = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Image);
-            ((DataSet)dataNode).complete((DataSet)img);
-            if (((DataSet)dataNode).contains(1695096834))
+            dataNode.complete(img);
+            if (dataNode.contains(1695096834))
             {
-                ((DataSet)dataNode).remove(1695096834);
+                dataNode.remove(1695096834);
             }
-            if (((DataSet)dataNode).contains(537350274))
+            if (dataNode.contains(537350274))
             {
-                ((DataSet)dataNode).remove(537350274);
+                dataNode.remove(537350274);
             }
-            if (((DataSet)dataNode).contains(267520))
+            if (dataNode.contains(267520))
             {
-                ((DataSet)dataNode).remove(267520);
+                dataNode.remove(267520);
             }
-            if (((DataSet)dataNode).contains(2145386512))
+            if (dataNode.contains(2145386512))
             {
-                ((DataSet)dataNode).remove(2145386512);
+                dataNode.remove(2145386512);
             }
             return dataNode;
         }
@@ -863,7 +863,7 @@ namespace lornevia.application.mirror.imaging.utilities
             }
             int num;
             // Location needs exactly 6 orientation values and 3 position values.
-            if (((DataSet)image).sizeOf(2097207, 0) != 6 || ((DataSet)image).sizeOf(2097202, 0) != 3)
+            if (image.sizeOf(2097207, 0) != 6 || image.sizeOf(2097202, 0) != 3)
             {
                 num = 0;
             }

@@ -27,11 +27,11 @@ namespace lornevia.application.mirror.imaging.utilities
 		{
 			
 			//it helps to decompsoe the layer info in the form layername@userinfo
-			int index = layerId.IndexOf((System.String) "@");
+			int index = layerId.IndexOf("@");
 			// An index of 0 (a leading "@") gives an empty layer name, so "@bob" yields an
 			// empty layer name; an id with no "@" is the layer name itself.
 			if (index >= 0)
-				return layerId.Substring(0, (System.Int32) (index) - (0));
+				return layerId.Substring(0, index - (0));
 			else
 				return layerId;
 		}
@@ -40,13 +40,13 @@ namespace lornevia.application.mirror.imaging.utilities
 		{
 			
 			//it helps to decompsoe the layer info in the form layername@userinfo
-			int index = layerId.IndexOf((System.String) "@");
+			int index = layerId.IndexOf("@");
 			// Returns empty when there is no "@" or when it is the last character, so "scan@"
 			// gives "".
 			if ((index < 0) || (index == layerId.Length - 1))
 				return "";
 			else
-				return layerId.Substring((System.Int32) (index + 1));
+				return layerId.Substring(index + 1);
 		}
 		
 		/// <summary> override these functions to provide extra processing if the layer label

@@ -399,7 +399,7 @@ namespace lornevia.application.mirror.imaging.utilities {
             System.Collections.IEnumerator itor = attachments.Keys.GetEnumerator();
             while (itor.MoveNext())
             {
-                System.Object dataPortOwner = (System.Object) itor.Current;
+                System.Object dataPortOwner = itor.Current;
                 System.String[] names = (System.String[]) attachments[dataPortOwner];
                 // Two names mean role plus pin name; one means an indexed set port with no named
                 // pin.
@@ -415,7 +415,7 @@ namespace lornevia.application.mirror.imaging.utilities {
         {
             // Disconnect any attachments for garbage collection, place in Hash table for reconnect
             System.Collections.Hashtable attachments = (System.Collections.Hashtable) viewerAttachmentsMap[viewer];
-            java.util.Iterator outer = ((lornevia.core.Portal) viewer).ports();
+            java.util.Iterator outer = viewer.ports();
             while (outer.hasNext())
             {
                 lornevia.core.Port port = (lornevia.core.Port) outer.next();
@@ -423,7 +423,7 @@ namespace lornevia.application.mirror.imaging.utilities {
                 while (inner.hasNext())
                 {
                     lornevia.core.Pin pin = (lornevia.core.Pin) inner.next();
-                    System.Object owner = (System.Object) pin.wire();
+                    System.Object owner = pin.wire();
                     // Presentation scopes stay connected even when they are also activators or
                     // cross references.
                     if (!(owner is lornevia.imaging.activator.PresentationScope) && (owner is lornevia.imaging.activator.Activator || owner is lornevia.imaging.viewer.CrossReference))
@@ -442,7 +442,7 @@ namespace lornevia.application.mirror.imaging.utilities {
             System.Collections.IEnumerator itor = attachments.Keys.GetEnumerator();
             while (itor.MoveNext())
             {
-                System.Object dataPortOwner = (System.Object) itor.Current;
+                System.Object dataPortOwner = itor.Current;
                 System.String[] names = (System.String[]) attachments[dataPortOwner];
                 viewer.port(names[0]).disconnect(dataPortOwner);
             }

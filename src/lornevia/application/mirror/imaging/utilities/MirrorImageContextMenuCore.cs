@@ -110,8 +110,8 @@ namespace lornevia.application.mirror.imaging.utilities {
 		/// </summary>
 		private bool hasLesions(lornevia.data.model.DataNode presentation, System.String layerId) {
 			// check number of data sets in the presentation
-			for (int n = 0; n < ((lornevia.data.model.DataSet) presentation).sizeOf(PRESENTATION_LAYER, 0); n++) {
-				lornevia.data.model.DataSet layerSet = ((lornevia.data.model.DataSet) presentation).getDataSetAt(PRESENTATION_LAYER, n);
+			for (int n = 0; n < presentation.sizeOf(PRESENTATION_LAYER, 0); n++) {
+				lornevia.data.model.DataSet layerSet = presentation.getDataSetAt(PRESENTATION_LAYER, n);
 				// A layer without an id reads as empty and matches only an empty layerId.
 				System.String active = layerSet.getStringAt(LAYER_LAYERID, 0, "");
 				if (active.Equals(layerId) && layerSet.sizeOf(LAYER_PRIMITIVE, 0) > 0) {

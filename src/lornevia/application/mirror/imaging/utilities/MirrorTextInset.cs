@@ -159,7 +159,7 @@ namespace lornevia.application.mirror.imaging.utilities {
 			System.String pinId = null;
 			// Assumes the viewer model has at least one Renderer node; an empty selection fails on
 			// indexing rather than returning null.
-			lornevia.data.model.DataSet renderer = (lornevia.data.model.DataSet) ((lornevia.data.model.DataEntity) viewer.getModel()).select(".//viewer:Renderer")[0];
+			lornevia.data.model.DataSet renderer = (lornevia.data.model.DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
 			if (renderer != null && renderer.contains(VIEWER_EMITTER_NAME) && renderer.sizeOf(VIEWER_EMITTER_NAME) > 0)
 				pinId = renderer.getStringAt(VIEWER_EMITTER_NAME, 0);
 

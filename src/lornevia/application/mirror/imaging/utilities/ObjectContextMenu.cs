@@ -358,7 +358,7 @@ namespace lornevia.application.mirror.imaging.utilities
             }
             if (ContourUtils.isMeasurement(selectedOverlay))
             {
-                MeasureUtils.removeMeasurement(selectedOverlay, (DataSet)measurement);
+                MeasureUtils.removeMeasurement(selectedOverlay, measurement);
             }
             DataSet measurementSeq = measurement;
             DataSet dataSetIterator = graphic;

@@ -44,10 +44,10 @@ namespace lornevia.application.mirror.imaging.utilities {
             this.overlayPlane = overlayPlane;
             this.overlayPlaneUpdaterList = new java.util.ArrayList();
             this.bpList = new java.util.ArrayList();
-            factory.bind(((lornevia.data.model.DataSet)(presentation)));
+            factory.bind(presentation);
             // The plane's graphics bitplane heads the chain built by addOverlay and is always
             // bpList[0].
-            lornevia.toolkit.imaging.Bitplane graphicsBitplane = ((lornevia.toolkit.imaging.Bitplane)(overlayPlane.aspects(((lornevia.data.model.Context)(factory))).get(1074598152)));
+            lornevia.toolkit.imaging.Bitplane graphicsBitplane = ((lornevia.toolkit.imaging.Bitplane)(overlayPlane.aspects(factory).get(1074598152)));
             this.bpList.add(graphicsBitplane);
         }
         
@@ -147,7 +147,7 @@ namespace lornevia.application.mirror.imaging.utilities {
                             top2Bp.setModifier(null);
                             top2Bp.setOperation(lornevia.toolkit.imaging.Bitplane.OperationType.Copy);
                             // so remove it from the bplist
-                            this.bpList.remove(((object)(currBp)));
+                            this.bpList.remove(currBp);
                         }
                         // disconnect the overlay
                         currBp.setSource(null);
@@ -161,7 +161,7 @@ namespace lornevia.application.mirror.imaging.utilities {
                         nextBp.setSource(null);
                         nextBp.setModifier(null);
                         // remove from bpList
-                        this.bpList.remove(((object)(nextBp)));
+                        this.bpList.remove(nextBp);
                     }
                     // Each mask sits in the chain at most once, so the search stops at the first
                     // match.
@@ -193,8 +193,8 @@ namespace lornevia.application.mirror.imaging.utilities {
         }
 
         public virtual void createOverlayPlaneUpdaters(string layerId, bool isVisible, int level) {
-            for (int i = 0; (i < ((lornevia.data.model.DataSet)(this.presentation)).sizeOf(7340033, 0)); i++) {
-                lornevia.data.model.DataSet layer = ((lornevia.data.model.DataSet)(this.presentation)).getDataSetAt(7340033, i);
+            for (int i = 0; (i < this.presentation.sizeOf(7340033, 0)); i++) {
+                lornevia.data.model.DataSet layer = this.presentation.getDataSetAt(7340033, i);
                 // Only layers with this id that hold at least one volume entry are used, and only
                 // the first volume is read.
                 if ((layer.getStringAt(7340034, 0, "").Equals(layerId) && (layer.sizeOf(7340041, 0) > 0))) {
@@ -268,8 +268,8 @@ namespace lornevia.application.mirror.imaging.utilities {
         }
 
         private static lornevia.data.model.DataSet getGraphicLayer(lornevia.data.model.DataNode presentation, string layerId) {
-            for (int i = 0; (i < ((lornevia.data.model.DataSet)(presentation)).sizeOf(7340128, 0)); i++) {
-                lornevia.data.model.DataSet layer = ((lornevia.data.model.DataSet)(presentation)).getDataSetAt(7340128, i);
+            for (int i = 0; (i < presentation.sizeOf(7340128, 0)); i++) {
+                lornevia.data.model.DataSet layer = presentation.getDataSetAt(7340128, i);
                 // graphic layer
                 if (layer.getStringAt(7340034, 0, "").Equals(layerId)) {
                     return layer;
@@ -283,8 +283,8 @@ namespace lornevia.application.mirror.imaging.utilities {
             lornevia.data.model.DataSet overlayPlane = null;
             // The loop stops at the first plane that carries this aspect. If none carries it,
             // overlayPlane stays null.
-            for (int i = 0; (i < ((lornevia.data.model.DataSet)(presentation)).sizeOf(536940645, 0)); i++) {
-                lornevia.data.model.DataSet candidate = ((lornevia.data.model.DataSet)(presentation)).getDataSetAt(536940645, i);
+            for (int i = 0; (i < presentation.sizeOf(536940645, 0)); i++) {
+                lornevia.data.model.DataSet candidate = presentation.getDataSetAt(536940645, i);
                 if (candidate.aspects(context()).contains(1)) {
                     overlayPlane = candidate;
                     break;
@@ -297,7 +297,7 @@ namespace lornevia.application.mirror.imaging.utilities {
                 overlayPlane = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.dicom.Dicom.OverlayPlane);
                 overlayPlane.setAt(537350209, 0, OverlayData.overlayColor);
                 overlayPlane.setAt(537350208, 0, "Y");
-                ((lornevia.data.model.DataSet)(presentation)).add(536940645, overlayPlane);
+                presentation.add(536940645, overlayPlane);
                 OverlayData overlayData = new OverlayData(factory, image, presentation, overlayPlane);
                 overlayPlane.setAspect(context(), 1, overlayData);
             }

@@ -74,8 +74,8 @@ namespace lornevia.application.mirror.imaging.utilities {
         }
         
         public virtual void createPipeline() {
-            this.factory.bind(((lornevia.data.model.DataSet)(this.presentation)));
-            this.factory.bind(((lornevia.data.model.DataSet)(this.image)));
+            this.factory.bind(this.presentation);
+            this.factory.bind(this.image);
             // The intersect bitplane is created once and reused across rebuilds, because
             // OverlayData's chain holds a reference to it.
             if ((this.intersectBitplane == null)) {
@@ -86,7 +86,7 @@ namespace lornevia.application.mirror.imaging.utilities {
             this.bpIncludeROIList = new java.util.ArrayList();
             this.bpExcludeROIList = new java.util.ArrayList();
             this.graphicsBitplane = VolumeRECISTMeasure.getBitplane(this.factory, this.presentation, this.layerId, this.contourNumber, this.bpIncludeROIList, this.bpExcludeROIList);
-            lornevia.toolkit.imaging.Raster raster = ((lornevia.toolkit.imaging.Raster)(((lornevia.data.model.DataSet)(this.image)).aspects(((lornevia.data.model.Context)(this.factory))).get(1074598148)));
+            lornevia.toolkit.imaging.Raster raster = ((lornevia.toolkit.imaging.Raster)(this.image.aspects(this.factory).get(1074598148)));
             this.thr.setInput(raster);
             this.thr.setProfile(this.pvx);
             this.intersectBitplane.setIncrementalMode(lornevia.toolkit.imaging.Bitplane.Mode.Static);

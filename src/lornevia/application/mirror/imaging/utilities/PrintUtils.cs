@@ -109,12 +109,12 @@ namespace lornevia.application.mirror.imaging.utilities
 						// The set is rebuilt for each output, so a series printed on two films is
 						// logged once per film.
 						java.util.List loggedSeries = new java.util.ArrayList();
-						java.util.List imgList = (java.util.List)e.getImageListAt(outputIndex);
+						java.util.List imgList = e.getImageListAt(outputIndex);
 						for (int imageIndex = 0; imageIndex < imgList.size(); imageIndex++)
 						{
 							DataNode image = (DataNode)imgList.@get(imageIndex);
 							DataNode series = DataModelUtil.getSourceSeriesFromImage(image);
-							String seriesId = ((DataSet)series).getStringAt(SERIES_UID_TAG, 0);
+							String seriesId = series.getStringAt(SERIES_UID_TAG, 0);
 							// Repeated images from one series within a film produce a single audit
 							// entry.
 							if (!loggedSeries.contains(seriesId))
@@ -123,12 +123,12 @@ namespace lornevia.application.mirror.imaging.utilities
 								// is its patient.
 								DataNode study = series.getParent();
 								DataNode patient = study.getParent();
-								String patientName = ((DataSet)patient).getStringAt(PATIENT_NAME_TAG, 0);
-								String studyId = ((DataSet)study).getStringAt(STUDY_ID_TAG, 0);
-								String seriesId2 = ((DataSet)series).getStringAt(SERIES_UID_TAG, 0);
+								String patientName = patient.getStringAt(PATIENT_NAME_TAG, 0);
+								String studyId = study.getStringAt(STUDY_ID_TAG, 0);
+								String seriesId2 = series.getStringAt(SERIES_UID_TAG, 0);
 								LogMessage message=new LogMessage("",LogMessage.ID.SomeAudit, new String[]{"#Action", action, "#PatientName", patientName, 
 										"#StudyUid", studyId, "#SeriesId", seriesId2});
-								log.audit((object)message);
+								log.audit(message);
 								loggedSeries.@add(seriesId2);
 							}
 						}

@@ -22,7 +22,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			}
 			lornevia.data.DataView dataView = (lornevia.data.DataView) outputDataViewList[dataViewIndex];
 			lornevia.data.model.DataNode outputImage = dataView.image(new lornevia.data.DataPoint(currentImage));
-			lornevia.data.model.DataSet matrix = lornevia.application.mirror.imaging.utilities.ImageUtils.isFrame(outputImage) ? (lornevia.data.model.DataSet) outputImage.getParent() : outputImage;
+			lornevia.data.model.DataSet matrix = lornevia.application.mirror.imaging.utilities.ImageUtils.isFrame(outputImage) ? outputImage.getParent() : outputImage;
 			int rows = matrix.getIntAt(lornevia.data.dicom.Dicom.rows, 0, 0);
 			int columns = matrix.getIntAt(lornevia.data.dicom.Dicom.columns, 0, 0);
 			double[] pixelSize = lornevia.imaging.ImageCalculator.pixelsize(outputImage);
@@ -38,25 +38,25 @@ namespace lornevia.application.mirror.imaging.utilities
 			basePlane.set(Renderer3D.Render.BasePlane.normal, new double[] { normal.x(), normal.y(), normal.z() });
 			basePlane.set(Renderer3D.Render.BasePlane.upvect, new double[] { up.x(), up.y(), up.z() });
 			lornevia.data.model.DataSet render3D = (lornevia.data.model.DataSet) render3DTemplate.copy();
-			lornevia.data.model.DataSet geometry = render3D.getDataSetAt(Renderer3D.Render.Render3D.geometry, 0, (lornevia.data.model.DataSet) null);
+			lornevia.data.model.DataSet geometry = render3D.getDataSetAt(Renderer3D.Render.Render3D.geometry, 0, null);
 			if (geometry == null)
 			{
 				geometry = lornevia.core.ContextBroker.infospace().createDataSet(Renderer3D.Render.Geometry.Name);
 				render3D.setAt(Renderer3D.Render.Render3D.geometry, 0, geometry);
 			}
 			geometry.setAt(Renderer3D.Render.Geometry.baseplane, 0, basePlane);
-			lornevia.data.model.DataSet series = render3D.getDataSetAt(Renderer3D.Render.Render3D.series, 0, (lornevia.data.model.DataSet) null);
+			lornevia.data.model.DataSet series = render3D.getDataSetAt(Renderer3D.Render.Render3D.series, 0, null);
 			if (series != null)
 				series.set(Renderer3D.Render.Series.densityRange, densityRange);
 
 			lornevia.data.model.DataNode mprImage = new lornevia.data.model.DataNode(lornevia.core.ContextBroker.infospace().getDataSetDefinition(lornevia.data.dicom.Dicom.Image));
-			((lornevia.data.model.DataSet) mprImage).beginUpdate();
-			((lornevia.data.model.DataSet) mprImage).setAt(lornevia.data.dicom.Dicom.rows, 0, rows);
-			((lornevia.data.model.DataSet) mprImage).setAt(lornevia.data.dicom.Dicom.columns, 0, columns);
-			((lornevia.data.model.DataSet) mprImage).set(lornevia.data.dicom.Dicom.pixelSpacing, new double[] { pixelSize[1], pixelSize[0] });
-			((lornevia.data.model.DataSet) mprImage).setAt(Renderer3D.Render.render3D, 0, render3D);
-			((lornevia.data.model.DataSet) mprImage).endUpdate();
-			renderDataView.put(mprImage, (lornevia.data.model.DataNode) null);
+			mprImage.beginUpdate();
+			mprImage.setAt(lornevia.data.dicom.Dicom.rows, 0, rows);
+			mprImage.setAt(lornevia.data.dicom.Dicom.columns, 0, columns);
+			mprImage.set(lornevia.data.dicom.Dicom.pixelSpacing, new double[] { pixelSize[1], pixelSize[0] });
+			mprImage.setAt(Renderer3D.Render.render3D, 0, render3D);
+			mprImage.endUpdate();
+			renderDataView.put(mprImage, null);
 			Renderer3D.FinishOperation operation = (Renderer3D.FinishOperation) mprImage.aspects(renderer3D.context()).get(Renderer3D.RenderContext.Image.finishOperation);
 			operation.addListener(renderer3DListener);
 		}
@@ -72,8 +72,8 @@ namespace lornevia.application.mirror.imaging.utilities
 			{
 				lornevia.data.model.DataNode image = dataView.image(new lornevia.data.DataPoint(i));
 				imagingContext.bind(image);
-				range[0] = Math.Min(range[0], (int) Math.Floor(measurer.pixelMinimum(image, (lornevia.data.model.DataSet) null)));
-				range[1] = Math.Max(range[1], (int) Math.Ceiling(measurer.pixelMaximum(image, (lornevia.data.model.DataSet) null)));
+				range[0] = Math.Min(range[0], (int) Math.Floor(measurer.pixelMinimum(image, null)));
+				range[1] = Math.Max(range[1], (int) Math.Ceiling(measurer.pixelMaximum(image, null)));
 			}
 			return range;
 		}

@@ -208,9 +208,9 @@ namespace lornevia.application.mirror.imaging.utilities
 			// before the source is attached.
 			secondaryCapture = (lornevia.imaging.SecondaryCapture) imagingContext.bind(outputImage, "SecondaryCapture");
 			
-			lornevia.toolkit.imaging.Raster raster = (lornevia.toolkit.imaging.Raster) outputImage.aspects((lornevia.data.model.Context) imagingContext).get(1074598148);
+			lornevia.toolkit.imaging.Raster raster = (lornevia.toolkit.imaging.Raster) outputImage.aspects(imagingContext).get(1074598148);
 			raster.setInputMode(false);
-			lornevia.toolkit.imaging.Raster mprRaster = (lornevia.toolkit.imaging.Raster) mprImage.aspects((lornevia.data.model.Context) imagingContext).get(1074598148);
+			lornevia.toolkit.imaging.Raster mprRaster = (lornevia.toolkit.imaging.Raster) mprImage.aspects(imagingContext).get(1074598148);
 			lornevia.toolkit.imaging.Topology.RasterExporter mprRasterExporter = mprRaster.getInput();
 			// The exporter is detached from the MPR raster first, so the secondary capture owns
 			// the only connection to it.
@@ -412,7 +412,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				lornevia.data.DataView dataView = (lornevia.data.DataView) Enclosing_Instance.outputDataViewList[Enclosing_Instance.dataViewIndex];
 				// retrieve the current image from output dataview
 				lornevia.data.model.DataNode outputImage = dataView.image(new lornevia.data.DataPoint(Enclosing_Instance.currentImage));
-				lornevia.toolkit.imaging.Raster raster = (lornevia.toolkit.imaging.Raster) outputImage.aspects((lornevia.data.model.Context) Enclosing_Instance.imagingContext).get(1074598148);
+				lornevia.toolkit.imaging.Raster raster = (lornevia.toolkit.imaging.Raster) outputImage.aspects(Enclosing_Instance.imagingContext).get(1074598148);
 				
 				//frame
 				lornevia.imaging.ImageCalculator calc = new lornevia.imaging.ImageCalculator(outputImage);
@@ -557,8 +557,8 @@ namespace lornevia.application.mirror.imaging.utilities
 			/// <summary>
 			/// These tags are looked up once, when the class is first used.
 			/// </summary>
-			public static readonly int rotation = lornevia.application.mirror.imaging.utilities.RegistrationImageGenerator.Infoset.tag(((System.String) ("rotation")));
-			public static readonly int translation = lornevia.application.mirror.imaging.utilities.RegistrationImageGenerator.Infoset.tag(((System.String) ("translation")));
+			public static readonly int rotation = lornevia.application.mirror.imaging.utilities.RegistrationImageGenerator.Infoset.tag("rotation");
+			public static readonly int translation = lornevia.application.mirror.imaging.utilities.RegistrationImageGenerator.Infoset.tag("translation");
 			private static readonly lornevia.data.model.DataSet[] _template = new lornevia.data.model.DataSet[1];
 			/// <summary> Get new template of the model.
 			/// </summary>

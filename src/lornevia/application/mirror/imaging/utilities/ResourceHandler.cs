@@ -15,7 +15,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		[JavaFlags(4227077)]
 		public virtual object MemberwiseClone()
 		{
-			ObjectImpl.clone((object) this);
+			ObjectImpl.clone(this);
 			// The result of ObjectImpl.clone is discarded; the copy returned comes from the base
 			// memberwise clone.
 			return base.MemberwiseClone();
@@ -25,7 +25,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		public override string ToString()
 		{
 			// Text comes from the J# runtime's Java-style toString.
-			return ObjectImpl.jloToString((object) this);
+			return ObjectImpl.jloToString(this);
 		}
 		static ResourceHandler()
 		{

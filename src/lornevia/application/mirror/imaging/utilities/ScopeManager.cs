@@ -243,7 +243,7 @@ namespace lornevia.application.mirror.imaging.utilities
         {
             DataSet modelSet = null;
             if (viewer != null && viewer.getModel() != null)
-                modelSet = viewer.getModel().getDataSetAt(CURRENCY_MODEL_TAG, 0, (DataSet)null);
+                modelSet = viewer.getModel().getDataSetAt(CURRENCY_MODEL_TAG, 0, null);
             return modelSet;
         }
 
@@ -296,7 +296,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 if (aspect.intValue() == aspectTag)
                 {
                     found = true;
-                    aspects.remove((object)aspect);
+                    aspects.remove(aspect);
                     break;
                 }
             }
@@ -989,7 +989,7 @@ namespace lornevia.application.mirror.imaging.utilities
                     DataSet modelViewer = null;
                     // Finds the model viewer entry by the pin name of this data view. The first
                     // match is used.
-                    DataEntity[] viewers = ((DataEntity)outerInstance.getModel()).select(
+                    DataEntity[] viewers = outerInstance.getModel().select(
                         ".//scopemanager:Viewer[scopemanager:dataViewPin ='" + pin.name() + "']");
                     if (viewers != null && viewers.Length > 0)
                         modelViewer = (DataSet)viewers[0];

@@ -161,12 +161,12 @@ namespace lornevia.application.mirror.imaging.utilities
             Vector point = seedPoint.getPoint();
             // Only an image type of exactly "3D", in any letter case, takes the volume path; a
             // missing type reads as "" and falls through to the 2D measurement.
-            bool is3D = ((DataSet)image).getStringAt(DataDictionary.Attributes.imageType, 0, "").ToUpper().Equals("3D");
+            bool is3D = image.getStringAt(DataDictionary.Attributes.imageType, 0, "").ToUpper().Equals("3D");
             if (is3D)
             {
                 // Aspect numbers 21, 1 and 11 are handed to the volume context exactly as written
                 // here.
-                StackTransform transform= (StackTransform)((DataSet)image).aspects(this.volumeContext).get(21);
+                StackTransform transform= (StackTransform)image.aspects(this.volumeContext).get(21);
                 DataView stack= (DataView)transform.series().aspects(this.volumeContext).get(1);
                 // is point inside topview?
                 double[] tw = (double[])transform.series().aspects(this.volumeContext).get(11);
@@ -183,11 +183,11 @@ namespace lornevia.application.mirror.imaging.utilities
                     for (int i = 0; i < stack.length(0) - 1; i++)
                     {
                         DataNode n = stack.image(new DataPoint(i));// iterating through slices
-                        double[] p = (double[])((DataSet)n).get(0x00200032).toArray(); // Image Position (Patient)
+                        double[] p = (double[])n.get(0x00200032).toArray(); // Image Position (Patient)
                         Vector v = transform.patientToStack(new Vector(p));
                         double d1 = sp.z() - v.z();
                         n = stack.image(new DataPoint(i + 1));
-                        p = (double[])((DataSet)n).get(0x00200032).toArray();
+                        p = (double[])n.get(0x00200032).toArray();
                         v = transform.patientToStack(new Vector(p));
                         double d2 = sp.z() - v.z();
                         // A product of zero or less means the point lies on one slice or between
@@ -236,8 +236,8 @@ namespace lornevia.application.mirror.imaging.utilities
             // The annotation is bound to the imaging context before the measurer reads pixels
             // inside graphic g.
             imagingContext.bind(graphicAnnotation);
-            double min1= toModalityUnits(meas.pixelMinimum((DataSet)image, g), (DataSet)ps);
-            double max1= toModalityUnits(meas.pixelMaximum((DataSet)image, g), (DataSet)ps);
+            double min1= toModalityUnits(meas.pixelMinimum(image, g), ps);
+            double max1= toModalityUnits(meas.pixelMaximum(image, g), ps);
             point.setDensity( min1, max1 );
         }
 
@@ -256,8 +256,8 @@ namespace lornevia.application.mirror.imaging.utilities
             Vector half = new Vector(delta / 2, delta / 2, delta / 2);
             BinaryVolume cube = BinaryVolume.newInstance(connection);
             cube.setBoundingBox(new Extents(Vector.subtract(centre, half), Vector.add(centre, half)));
-            this.meas3.setSliceStack((StackExporter)series.stack());
-            this.meas3.setShape((BinaryVolumeExporter)cube);
+            this.meas3.setSliceStack(series.stack());
+            this.meas3.setShape(cube);
             this.meas3.queryPixelStatistics(this.meas3Listener, new DensityQuery(this, point, ps), new Measure3.PixelStatistics[] { Measure3.PixelStatistics.Minimum, Measure3.PixelStatistics.Maximum }, short.MinValue, ushort.MaxValue + 1, 1);
         }
 
@@ -294,7 +294,7 @@ namespace lornevia.application.mirror.imaging.utilities
                     ObjectImpl.getClass(dm);
                 }
                 this.point= point;
-                this.presentation= (DataSet)ps;
+                this.presentation= ps;
             }
 
             public virtual DensitySeedPoint getSeedPoint()
@@ -335,7 +335,7 @@ namespace lornevia.application.mirror.imaging.utilities
 
             public virtual void disconnected(Pin pin)
             {
-                this.owner.model.setDataSet((DataSet)null);
+                this.owner.model.setDataSet(null);
                 this.owner.clearSeedPoints();
             }
 

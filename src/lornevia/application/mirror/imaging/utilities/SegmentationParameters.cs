@@ -233,7 +233,7 @@ namespace lornevia.application.mirror.imaging.utilities
 
             public virtual void disconnected(Pin pin)
             {
-                this.owner.model.setDataSet((DataSet)null);
+                this.owner.model.setDataSet(null);
             }
 
             [EditorBrowsable(EditorBrowsableState.Never)]

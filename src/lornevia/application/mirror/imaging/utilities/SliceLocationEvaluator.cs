@@ -21,7 +21,7 @@ namespace lornevia.application.mirror.imaging.utilities
             DataPoint index= activation.point();
             DataNode presentationImage= presentation.image(index);
 
-            DataSet infoset = (DataSet)presentationImage;
+            DataSet infoset = presentationImage;
             LocaleResourceManager rb= (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
             string pattern= rb.getStringResource(Assembly.GetExecutingAssembly(), 
                 "lornevia.application.mirror.imaging.utilities.resources.ImagingUtilsRes", "SliceLocationResultMsg");

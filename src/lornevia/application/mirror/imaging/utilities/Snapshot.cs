@@ -41,7 +41,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		 private  void  join(Viewer src, Viewer dest)
 		{
 			Joiner  joiner = new Joiner();
-			joiner.join((Portal)src, (Portal)dest);
+			joiner.join(src, dest);
 		}
 
 		private  AsyncResult result;
@@ -51,10 +51,10 @@ namespace lornevia.application.mirror.imaging.utilities
 		 /// </summary>
 		 private  DataSet conform(Viewer.Cell cell)
 		{
-			DataSet  copy = (DataSet)((Actor)cell.getViewer()).getModel().copy();
+			DataSet  copy = (DataSet)cell.getViewer().getModel().copy();
 			DataSet  layout = (DataSet)copy.select(".//viewer:Layout")[0];
 			layout.setAt(1074221073, 0,  "1x1");
-			DataEntity[] sourceIndexers = ((DataEntity)((Actor)cell.getViewer()).getModel()).select(".//viewer:Indexer");
+			DataEntity[] sourceIndexers = cell.getViewer().getModel().select(".//viewer:Indexer");
 			DataEntity[] copyIndexers = copy.select(".//viewer:Indexer");
 			
 			// Copy indexers are matched to source indexers by position, so both selects must
@@ -64,7 +64,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				//get the index of the 3D data set
 				//and set the value into our new mpr DataSet
 				int  index = ((DataSet)sourceIndexers[x]).getIntAt(1074221330, 0);
-				((DataSet)copyIndexers[x]).setAt(1074221330, 0, ((System.Int32)(index + cell.getIndex())));
+				((DataSet)copyIndexers[x]).setAt(1074221330, 0, index + cell.getIndex());
 			}
 
 			DataAttribute aspects = copy.@get(1074221063);

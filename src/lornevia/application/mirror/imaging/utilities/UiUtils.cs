@@ -28,7 +28,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		 /// </summary>
 		 public static bool displayWarningYesNo(String message)
 		{
-			return ((System.Windows.Forms.DialogResult)System.Windows.Forms.MessageBox.Show(message, caption, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button2)).Equals(System.Windows.Forms.DialogResult.Yes);
+			return System.Windows.Forms.MessageBox.Show(message, caption, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.MessageBoxDefaultButton.Button2).Equals(System.Windows.Forms.DialogResult.Yes);
 		}
 		
 		 public static void  displayError(String message)
@@ -57,7 +57,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		 /// </summary>
 		 public static bool displayConfirmation(String message)
 		{
-			if (((System.Windows.Forms.DialogResult)System.Windows.Forms.MessageBox.Show(message, caption, System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Question)).Equals(System.Windows.Forms.DialogResult.OK))
+			if (System.Windows.Forms.MessageBox.Show(message, caption, System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Question).Equals(System.Windows.Forms.DialogResult.OK))
 				return true;
 			else
 				return false;

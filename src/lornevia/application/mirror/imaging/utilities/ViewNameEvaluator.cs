@@ -19,7 +19,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			String value_Renamed = "";
 			if (args.Length > 0)
 			{
-				DataSet sentryData = ((DataSentry)args[0]).getDataSet();
+				DataSet sentryData = args[0].getDataSet();
 				if (sentryData != null)
 				{
 					if (String.Equals(sentryData.getStringAt(MirrorDictionary.Attributes.showMPRViewName,0,""), "true", StringComparison.OrdinalIgnoreCase))

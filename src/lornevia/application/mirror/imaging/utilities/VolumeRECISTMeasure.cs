@@ -39,8 +39,8 @@ namespace lornevia.application.mirror.imaging.utilities
 				for  (int x = 0; x < bpList.size(); x++) 
 				{
 					Bitplane bp = (Bitplane)bpList.get(x);
-					bp.setSource((Topology.BinaryExporter)null);
-					bp.setModifier((Topology.BinaryExporter)null);
+					bp.setSource(null);
+					bp.setModifier(null);
 				}
 			}
 		}
@@ -53,10 +53,10 @@ namespace lornevia.application.mirror.imaging.utilities
 			// An empty point list just clears the line and draws nothing.
 			if (diameterPoints.size() > 0)
 			{
-				DataNode  presentation = (DataNode) dataView.presentation(new DataPoint(recistImageNumber));
+				DataNode  presentation = dataView.presentation(new DataPoint(recistImageNumber));
 
-				DataSet  annotation = (DataSet)ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
-				DataSet  graphic = (DataSet)ContextBroker.infospace().createDataSet(Dicom.Graphic);
+				DataSet  annotation = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
+				DataSet  graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
 				graphic.beginUpdate();
 				{
 					graphic.setAt(536940614, 0, "SOLID");
@@ -82,7 +82,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				annotation.setAt(1695094784, 0, "diameter");
 				annotation.add(7340041, graphic);
 
-				((DataSet)presentation).add(7340033, annotation);
+				presentation.add(7340033, annotation);
 
 				// The aspect marks the annotation so clearRecistLine can find it again.
 				annotation.setAspect(context(), RECISTLineAspect, new java.lang.Integer(1));
@@ -96,8 +96,8 @@ namespace lornevia.application.mirror.imaging.utilities
 			
 			if (diameterPoints.size() > 0)
 			{
-				DataSet  annotation = (DataSet)ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
-				DataSet  graphic = (DataSet)ContextBroker.infospace().createDataSet(Dicom.Graphic);
+				DataSet  annotation = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
+				DataSet  graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
 
 				graphic.beginUpdate();
 				{
@@ -123,7 +123,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				graphic.endUpdate();
 				annotation.add(7340041, graphic);
 				annotation.setAt(1695094784, 0, "diameter");
-				((DataSet)presentation).add(7340033, annotation);
+				presentation.add(7340033, annotation);
 				
 				annotation.setAspect(context(), RECISTLineAspect, new java.lang.Integer(1));
 				
@@ -147,19 +147,19 @@ namespace lornevia.application.mirror.imaging.utilities
 			{
 				DataNode p = dataView.presentation(new DataPoint(i));
 				
-				if  (((DataSet)p).sizeOf(7340033, 0) > 0)
+				if  (p.sizeOf(7340033, 0) > 0)
 				{
 
 					// Takes a snapshot of the annotations with toArray so removing one does not
 					// disturb the loop.
-					object[] subEntities = (object[])((DataSet)p).get(7340033).toArray();
+					object[] subEntities = (object[])p.get(7340033).toArray();
 					
 					for  (int j = 0; j < subEntities.Length; j++) 
 					{
 						DataSet childDset = (DataSet) subEntities[j];
 						if (childDset.aspects(recistContext).contains(RECISTLineAspect))
 						{
-							((DataSet)p).remove(7340033, childDset);
+							p.remove(7340033, childDset);
 							deleted = true;
 							break; // break out of subEntities loop
 						}
@@ -175,17 +175,17 @@ namespace lornevia.application.mirror.imaging.utilities
 				return ;
 			Context recistContext = context();
 			Boolean deleted = false;
-			if  (((DataSet)presentation).sizeOf(7340033, 0) > 0)
+			if  (presentation.sizeOf(7340033, 0) > 0)
 			{
 
-				object[] subEntities = (object[])((DataSet)presentation).get(7340033).toArray();
+				object[] subEntities = (object[])presentation.get(7340033).toArray();
 				
 				for  (int j = 0; j < subEntities.Length; j++) 
 				{
 					DataSet childDset = (DataSet) subEntities[j];
 					if (childDset.aspects(recistContext).contains(RECISTLineAspect))
 					{
-						((DataSet)presentation).remove(7340033, childDset);
+						presentation.remove(7340033, childDset);
 						deleted = true;
 						break; // break out of subEntities loop
 					}
@@ -203,10 +203,10 @@ namespace lornevia.application.mirror.imaging.utilities
 			ImagingConnection connection = (ImagingConnection) factory.get("#Toolkit");
 			Bitplane mask = null;
 			
-			for  (int j = 0; j < ((DataSet)presentation).sizeOf(7340033, 0); j++) 
+			for  (int j = 0; j < presentation.sizeOf(7340033, 0); j++) 
 			{
 				
-				DataSet annot = ((DataSet)presentation).getDataSetAt(7340033, j);
+				DataSet annot = presentation.getDataSetAt(7340033, j);
 				
 				String result = annot.getStringAt(7340034, 0, "");
 
@@ -223,9 +223,9 @@ namespace lornevia.application.mirror.imaging.utilities
 						if (ContourUtils.isContour(annot,graphic)
 						    && ContourUtils.getContourNumber(graphic) == contourNumber)
 						{
-							Geometry geom = (Geometry) annot.aspects((Context) factory).get(1074598153);
+							Geometry geom = (Geometry) annot.aspects(factory).get(1074598153);
 							Bitplane bitplane = Bitplane.newInstance(connection);
-							bitplane.setSource((Topology.BinaryExporter) geom);
+							bitplane.setSource(geom);
 							// A value of 1, also the default, puts the contour into the include
 							// list; any other value puts it into the exclude list.
 							java.util.ArrayList bpROIList = (annot.getIntAt(1695094788, 0, 1) == 1)?bpIncludeROIList:bpExcludeROIList;
@@ -234,7 +234,7 @@ namespace lornevia.application.mirror.imaging.utilities
 							if (bpROIList.size() > 0)
 							{
 								Bitplane bp = (Bitplane) bpROIList.get(bpROIList.size() - 1);
-								bitplane.setModifier((Topology.BinaryExporter) bp);
+								bitplane.setModifier(bp);
 								bitplane.setOperation(Bitplane.OperationType.Add);
 							}
 							bpROIList.add(bitplane);
@@ -261,8 +261,8 @@ namespace lornevia.application.mirror.imaging.utilities
 				mask = Bitplane.newInstance(connection);
 				//build include + exclude masks
 				mask.setIncrementalMode(Bitplane.Mode.Modify);
-				mask.setSource((Topology.BinaryExporter) lastIncludePlane);
-				mask.setModifier((Topology.BinaryExporter) lastExcludePlane);
+				mask.setSource(lastIncludePlane);
+				mask.setModifier(lastExcludePlane);
 				// The result is the include union minus the exclude union.
 				mask.setOperation(Bitplane.OperationType.Minus);
 			}
@@ -281,10 +281,10 @@ namespace lornevia.application.mirror.imaging.utilities
 			ImagingConnection connection = (ImagingConnection) factory.get("#Toolkit");
 			Bitplane mask = null;
 			
-			for  (int j = 0; j < ((DataSet)presentation).sizeOf(7340033, 0); j++) 
+			for  (int j = 0; j < presentation.sizeOf(7340033, 0); j++) 
 			{
 					
-				DataSet annot = ((DataSet)presentation).getDataSetAt(7340033, j);
+				DataSet annot = presentation.getDataSetAt(7340033, j);
 					
 				String result = annot.getStringAt(7340034, 0, "");
 
@@ -298,14 +298,14 @@ namespace lornevia.application.mirror.imaging.utilities
 						DataSet graphic = annot.getDataSetAt(7340041, 0);
 						if (ContourUtils.isContour(annot,graphic))
 						{
-							Geometry geom = (Geometry) annot.aspects((Context) factory).get(1074598153);
+							Geometry geom = (Geometry) annot.aspects(factory).get(1074598153);
 							Bitplane bitplane = Bitplane.newInstance(connection);
-							bitplane.setSource((Topology.BinaryExporter) geom);
+							bitplane.setSource(geom);
 							java.util.ArrayList bpROIList = (annot.getIntAt(1695094788, 0, 1) == 1)?bpIncludeROIList:bpExcludeROIList;
 							if (bpROIList.size() > 0)
 							{
 								Bitplane bp = (Bitplane) bpROIList.get(bpROIList.size() - 1);
-								bitplane.setModifier((Topology.BinaryExporter) bp);
+								bitplane.setModifier(bp);
 								bitplane.setOperation(Bitplane.OperationType.Add);
 							}
 							bpROIList.add(bitplane);
@@ -330,8 +330,8 @@ namespace lornevia.application.mirror.imaging.utilities
 				mask = Bitplane.newInstance(connection);
 				//build include + exclude masks
 				mask.setIncrementalMode(Bitplane.Mode.Modify);
-				mask.setSource((Topology.BinaryExporter) lastIncludePlane);
-				mask.setModifier((Topology.BinaryExporter) lastExcludePlane);
+				mask.setSource(lastIncludePlane);
+				mask.setModifier(lastExcludePlane);
 				mask.setOperation(Bitplane.OperationType.Minus);
 			}
 			else

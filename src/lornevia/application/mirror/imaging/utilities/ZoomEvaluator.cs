@@ -24,9 +24,9 @@ namespace lornevia.application.mirror.imaging.utilities
 			String value_Renamed = "";
 			if (args.Length > 0)
 			{
-				DataSet sentryData = ((DataSentry)args[0]).getDataSet();
+				DataSet sentryData = args[0].getDataSet();
 				// Needs a second argument whenever any argument is given.
-				DataSet volumeData = ((DataSentry)args[1]).getDataSet();
+				DataSet volumeData = args[1].getDataSet();
 				// When no sizing is stored, it is treated as scale to fit.
 				String sizing = sentryData.getStringAt(7340288, 0, "SCALE TO FIT");
 				bool isRotated = false;
@@ -51,10 +51,10 @@ namespace lornevia.application.mirror.imaging.utilities
 					DataPoint dataPoint = activation.point();
 					DataNode imageNode = dataView.image(dataPoint);
 					// The viewport size defaults to 256 when it is missing.
-					int vieportHeight = ((DataSet)imageNode).getIntAt(2621457, 0, 256);
-					int vieportWidth = ((DataSet)imageNode).getIntAt(2621456, 0, 256);
-					int[] imagePosition = (int[])(object) sentryData.@get(7340114).toArray();
-					int[] imagePosition2 = (int[])(object) sentryData.@get(7340115).toArray();
+					int vieportHeight = imageNode.getIntAt(2621457, 0, 256);
+					int vieportWidth = imageNode.getIntAt(2621456, 0, 256);
+					int[] imagePosition = (int[])sentryData.@get(7340114).toArray();
+					int[] imagePosition2 = (int[])sentryData.@get(7340115).toArray();
 					int imageHeight = !isRotated?Math.Abs(imagePosition[0] - imagePosition2[0]) : Math.Abs(imagePosition[1] - imagePosition2[1]);
 					int imageWidth = !isRotated?Math.Abs(imagePosition[1] - imagePosition2[1]) : Math.Abs(imagePosition[0] - imagePosition2[0]);
 					// Fit zoom is the smaller of the two ratios; for example, a 512 by 512
