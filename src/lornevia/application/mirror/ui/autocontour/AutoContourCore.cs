@@ -259,7 +259,7 @@ namespace lornevia.application.mirror.ui.autocontour
             // Copy graphic layers without regard for ordering (match on layer id)
             for (int i = 0; i < inputPresentationRoot.sizeOf(GraphicAnnotationSequenceTag, 0); ++i)
             {
-                data.model.DataSet graphicLayer = (data.model.DataSet)inputPresentationRoot.getDataSetAt(GraphicAnnotationSequenceTag, i);
+                data.model.DataSet graphicLayer = inputPresentationRoot.getDataSetAt(GraphicAnnotationSequenceTag, i);
                 // A layer with no overlay-active value defaults to "Y", so it counts as active.
                 bool active = System.String.Compare(graphicLayer.getStringAt(GraphicLayerOverlayActiveTag, 0, "Y"),"Y", StringComparison.CurrentCultureIgnoreCase)==0;
                 // Copy data in those layers whose ids belong to currently logged-in user
@@ -295,9 +295,9 @@ namespace lornevia.application.mirror.ui.autocontour
                                     graphicLayerPresentationSet.setAt(GraphicLayerOrderTag, 0, 1);	//	layer order by z-order
                                     // 65535 in each of the three slots sets all colour components
                                     // to their top value.
-                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 0, (int)65535);	//	red
-                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 1, (int)65535);	//	green
-                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 2, (int)65535);	//	blue
+                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 0, 65535);	//	red
+                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 1, 65535);	//	green
+                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 2, 65535);	//	blue
                                     outputPresentationRoot.add(GraphicLayerSequenceTag, graphicLayerPresentationSet);
                                 }
 

@@ -196,7 +196,7 @@ namespace lornevia.application.mirror.ui.datadrop
 				}
 				
 				outer.thumbnailBar = (lornevia.application.mirror.ui.thumbnailbar.ThumbnailBar) wiredTo;
-				((lornevia.core.Portal) outer.thumbnailBar).port("#OutputPort").addListener(outer.outputPortSink);
+				outer.thumbnailBar.port("#OutputPort").addListener(outer.outputPortSink);
 				
 				// A viewer can become current before the bar is wired; its active flag is replayed
 				// here because setActive has no output to write to while thumbnailBar is null.
@@ -466,7 +466,7 @@ namespace lornevia.application.mirror.ui.datadrop
 				return null;
 			}
 			
-			lornevia.data.model.DataSet m = ((lornevia.core.Actor) thumbnailBar).getModel();
+			lornevia.data.model.DataSet m = thumbnailBar.getModel();
 			if (!m.contains(lornevia.application.mirror.ui.thumbnailbar.ThumbnailBar.Model.thumbnail))
 			{
 				return null;
@@ -504,7 +504,7 @@ namespace lornevia.application.mirror.ui.datadrop
 				// same.
 				return "";
 			}
-			lornevia.core.Port port = ((lornevia.core.Portal) thumbnailBar).port("#ThumbnailPort");
+			lornevia.core.Port port = thumbnailBar.port("#ThumbnailPort");
 			if (port == null)
 			{
 				return "";
@@ -548,11 +548,11 @@ namespace lornevia.application.mirror.ui.datadrop
 				return ;
 			}
 			string newThumbnail = getThumbnailPin(ds);
-			if (thumbnailBar != null && ((lornevia.core.Actor) thumbnailBar).getModel() != null)
+			if (thumbnailBar != null && thumbnailBar.getModel() != null)
 			{
 				// A missing setting defaults to "Y". Only "N", in any case, unlinks other outputs
 				// from the thumbnail first, so one thumbnail ends up with a single output.
-				string multipleOut = ((lornevia.core.Actor) thumbnailBar).getModel().getStringAt(lornevia.application.mirror.ui.thumbnailbar.ThumbnailBar.Model.multipleOutputsPerThumbnail, 0, "Y");
+				string multipleOut = thumbnailBar.getModel().getStringAt(lornevia.application.mirror.ui.thumbnailbar.ThumbnailBar.Model.multipleOutputsPerThumbnail, 0, "Y");
 				if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(multipleOut, "N"))
 				{
 					clearOutput(newThumbnail);
@@ -573,7 +573,7 @@ namespace lornevia.application.mirror.ui.datadrop
 			{
 				return ;
 			}
-			lornevia.data.model.DataSet m = ((lornevia.core.Actor) thumbnailBar).getModel();
+			lornevia.data.model.DataSet m = thumbnailBar.getModel();
 			if (!m.contains(lornevia.application.mirror.ui.thumbnailbar.ThumbnailBar.Model.output))
 			{
 				return ;
@@ -601,7 +601,7 @@ namespace lornevia.application.mirror.ui.datadrop
 			{
 				return null;
 			}
-			lornevia.data.model.DataSet m = ((lornevia.core.Actor) thumbnailBar).getModel();
+			lornevia.data.model.DataSet m = thumbnailBar.getModel();
 			if (!m.contains(lornevia.application.mirror.ui.thumbnailbar.ThumbnailBar.Model.output))
 			{
 				return null;
@@ -630,7 +630,7 @@ namespace lornevia.application.mirror.ui.datadrop
 			{
 				return null;
 			}
-			lornevia.data.DataSource output = (lornevia.data.DataSource) ((lornevia.core.Portal) thumbnailBar).port("#OutputPort").pin(outputPin).wire();
+			lornevia.data.DataSource output = (lornevia.data.DataSource)thumbnailBar.port("#OutputPort").pin(outputPin).wire();
 			return output;
 		}
 		

@@ -25,8 +25,8 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 					values[j] = (short) java.lang.Math.round(pixels[j]);
 				DataNode image = (DataNode) images.get(i);
 				imagingContext.bind(image);
-				BulkMappingAsync bulk = (BulkMappingAsync) ((DataSet) image).aspects((Context) imagingContext).get(0x400D1001);
-				bulk.obtain(new ImageWriter((DataSet) image, values, lornevia.toolkit.utility.LocalMarshal.shortSize, values.Length * lornevia.toolkit.utility.LocalMarshal.shortSize), null);
+				BulkMappingAsync bulk = (BulkMappingAsync)image.aspects(imagingContext).get(0x400D1001);
+				bulk.obtain(new ImageWriter(image, values, lornevia.toolkit.utility.LocalMarshal.shortSize, values.Length * lornevia.toolkit.utility.LocalMarshal.shortSize), null);
 			}
 			ui.Reset();
 		}

@@ -401,7 +401,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
         }
 		
 
-        private readonly DataSentry model = new DataDomainSentry((DataDomainSentry.Qualifier)new ModelQualifier());
+        private readonly DataSentry model = new DataDomainSentry(new ModelQualifier());
         private readonly StateChangeListener modelSink;
 
         /// <summary>
@@ -481,7 +481,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
             {
                 DataPoint i = new DataPoint(0);
                 DataNode image = m_inputDataView1.image(i);
-                DataNode series = (DataNode)DataModelUtil.getSeriesFromImage(image);
+                DataNode series = DataModelUtil.getSeriesFromImage(image);
                 if (m_inputSeries == series)
                 {
                     updateOutputComparator();
@@ -575,7 +575,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
         {
             DataPoint i = new DataPoint(0);
             DataNode image = m_inputDataView1.image(i);
-            DataNode series = (DataNode)DataModelUtil.getSeriesFromImage(image);
+            DataNode series = DataModelUtil.getSeriesFromImage(image);
 			Series mirrorSeries = this.mirrorContext.getSeries(series);
             
 			if (mirrorSeries.getViewCount() < 2)
@@ -622,7 +622,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
             m_adcDataCluster.beginDataset ("\\SC");
             DataPoint p = new DataPoint(0);
             DataNode image = m_inputDataView1.image(p);
-            DataNode series = (DataNode)DataModelUtil.getSeriesFromImage(image);
+            DataNode series = DataModelUtil.getSeriesFromImage(image);
             DataNode study = series.getParent();
             DataNode entity = study.getParent();
 
@@ -636,38 +636,38 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                 image = m_inputDataView1.image(p);
 
                 DataNode adc_image = (DataNode)image.copy();
-                ((DataSet)adc_image).remove(lornevia.data.dicom.Dicom.PixelData);
+                adc_image.remove(lornevia.data.dicom.Dicom.PixelData);
 
                 // Each attribute is removed only if present. The contains check keeps remove from
                 // being called on a missing attribute.
-                if (((DataSet)adc_image).contains(0x65092002))
-                    ((DataSet)adc_image).remove(0x65092002);
-                if (((DataSet)adc_image).contains(0x20075082))
-                    ((DataSet)adc_image).remove(0x20075082);
+                if (adc_image.contains(0x65092002))
+                    adc_image.remove(0x65092002);
+                if (adc_image.contains(0x20075082))
+                    adc_image.remove(0x20075082);
 
-                if (((DataSet)adc_image).contains(ReferencedFileID))
-                    ((DataSet)adc_image).remove(ReferencedFileID);
-                if (((DataSet)adc_image).contains(DerivationDescription))
-                    ((DataSet)adc_image).remove(DerivationDescription);
+                if (adc_image.contains(ReferencedFileID))
+                    adc_image.remove(ReferencedFileID);
+                if (adc_image.contains(DerivationDescription))
+                    adc_image.remove(DerivationDescription);
 
-                if (((DataSet)adc_image).contains(LossyImageCompression))
-                    ((DataSet)adc_image).remove(LossyImageCompression);
-                if (((DataSet)adc_image).contains(LossyImageCompressionMethod))
-                    ((DataSet)adc_image).remove(LossyImageCompressionMethod);
-                if (((DataSet)adc_image).contains(LossyImageCompressionRatio))
-                    ((DataSet)adc_image).remove(LossyImageCompressionRatio);
+                if (adc_image.contains(LossyImageCompression))
+                    adc_image.remove(LossyImageCompression);
+                if (adc_image.contains(LossyImageCompressionMethod))
+                    adc_image.remove(LossyImageCompressionMethod);
+                if (adc_image.contains(LossyImageCompressionRatio))
+                    adc_image.remove(LossyImageCompressionRatio);
 
                 // Images are attached to the copied series before that series is linked to the
                 // study, entity and cluster root further down.
                 adc_image.setParent(m_adcSeries);
                 
                 String SOPInstanceUID = Identifiers.DICOM.generateUID();
-                ((DataSet)adc_image).setAt(lornevia.data.dicom.Dicom.SOPInstanceUID, 0, SOPInstanceUID);
+                adc_image.setAt(lornevia.data.dicom.Dicom.SOPInstanceUID, 0, SOPInstanceUID);
             }
 
-            ((DataSet)m_adcSeries).setAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0, Identifiers.DICOM.generateUID());
+            m_adcSeries.setAt(lornevia.data.dicom.Dicom.SeriesInstanceUID, 0, Identifiers.DICOM.generateUID());
             String seriesDescription = "ADCSeries";
-            ((DataSet)m_adcSeries).setAt(lornevia.data.dicom.Dicom.SeriesDescription, 0, seriesDescription);
+            m_adcSeries.setAt(lornevia.data.dicom.Dicom.SeriesDescription, 0, seriesDescription);
             m_adcSeries.setParent(adc_study);
             adc_study.setParent(adc_entity);
             adc_entity.setParent(m_adcDataCluster.getRoot());
@@ -698,7 +698,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                 m_generator = new lornevia.application.fdm.ADCGenerator();
                 m_generator.addListener(progressListener);
 
-                String policyStr = (String)Preference.getString(ObjectImpl.getClass(this), "ADCThresholdPolicy",
+                String policyStr = Preference.getString(ObjectImpl.getClass(this), "ADCThresholdPolicy",
                         "AbsLowMinusHigh");
 
                 // If the model has no thresholdPolicy value, the preference string is converted
@@ -733,7 +733,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                     inputImage.getIntAt(Columns, 0),
                     inputImage.getIntAt(InstanceNumber, 0, -1), 
                     inputImage.getDoubleAt(SliceThickness, 0, 0.0),
-                    ImagingUtility.getPixelSpacing((DataSet)inputImage, new double[]{1.0, 1.0}), 
+                    ImagingUtility.getPixelSpacing(inputImage, new double[]{1.0, 1.0}), 
                     (double[])inputImage.@get(ImagePositionPatient).toArray(),
                     (double[])inputImage.@get(ImageOrientationPatient).toArray(), 
                     pdp);
@@ -748,7 +748,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
                     inputImage.getIntAt(Columns, 0),
                     inputImage.getIntAt(InstanceNumber, 0, -1), 
                     inputImage.getDoubleAt(SliceThickness, 0, 0.0),
-                    ImagingUtility.getPixelSpacing((DataSet)inputImage, new double[]{1.0, 1.0}), 
+                    ImagingUtility.getPixelSpacing(inputImage, new double[]{1.0, 1.0}), 
                     (double[])inputImage.@get(ImagePositionPatient).toArray(),
                     (double[])inputImage.@get(ImageOrientationPatient).toArray(), 
                     pdp2);
@@ -839,7 +839,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
             {
                 DataPoint p = new DataPoint(0);
                 DataNode image = m_outputDataView.image(p);
-                DataNode series = (DataNode)DataModelUtil.getSeriesFromImage(image);
+                DataNode series = DataModelUtil.getSeriesFromImage(image);
                 DataNode study = series.getParent();
                 DataNode entity = study.getParent();
                 patientName = entity.getStringAt(lornevia.data.dicom.Dicom.PatientName, 0, "");
@@ -856,7 +856,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
             {
                 DataPoint p = new DataPoint(0);
                 DataNode image = m_outputDataView.image(p);
-                DataNode series = (DataNode)DataModelUtil.getSeriesFromImage(image);
+                DataNode series = DataModelUtil.getSeriesFromImage(image);
                 DataNode study = series.getParent();
                 studyID = study.getStringAt(lornevia.data.dicom.Dicom.StudyInstanceUID, 0, "");
             }

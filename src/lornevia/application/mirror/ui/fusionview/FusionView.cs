@@ -176,7 +176,7 @@ namespace lornevia.application.mirror.ui.fusionview
         /// </summary>
         public virtual DataSet getModel()
         {
-            DataSet model = (port(MODEL).count() <= 0) ? (DataSet)null : (DataSet)port(MODEL).pin(0).wire();
+            DataSet model = (port(MODEL).count() <= 0) ? null : (DataSet)port(MODEL).pin(0).wire();
             return model;
         }
 
@@ -486,10 +486,10 @@ namespace lornevia.application.mirror.ui.fusionview
         /// </summary>
         private void setTrailStart(InfosetDS indexer, int offset)
         {
-            InfosetDS trail = indexer.getDataSetAt(TAG_INDEXER_TRAIL, 0, (InfosetDS)null);
+            InfosetDS trail = indexer.getDataSetAt(TAG_INDEXER_TRAIL, 0, null);
             if (trail != null)
             {
-                InfosetDS direction = trail.getDataSetAt(TAG_TRAIL_DIRECTION, 0, (InfosetDS)null);
+                InfosetDS direction = trail.getDataSetAt(TAG_TRAIL_DIRECTION, 0, null);
                 if (direction != null)
                 {
                     if (direction.getIntAt(TAG_DIRECTION_START, 0, 0) != offset)

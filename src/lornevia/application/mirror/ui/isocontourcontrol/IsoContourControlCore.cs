@@ -315,11 +315,11 @@ namespace lornevia.application.mirror.ui.isocontourcontrol
 
         // Each step can yield null; a missing interactor, model, annotation or contour all end in
         // null rather than an exception.
-        DataSet annot = (DataSet) graphicInteractor.getModel().getAspect((Context) contextAspect, 803);
+        DataSet annot = (DataSet) graphicInteractor.getModel().getAspect(contextAspect, 803);
 
         if (annot != null) {
 
-          DataSet contour = (DataSet) annot.getAspect((Context) contextAspect , 800);
+          DataSet contour = (DataSet) annot.getAspect(contextAspect, 800);
 
           // The hot spot is returned only when the annotation's contour is a contour and the
           // annotation holds an isocontour aspect at index 0.

@@ -27,7 +27,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			// The listeners are created before the portal and the sentry so that both
 			// registrations below receive fully built objects.
 			modelPortSink = new LabelControlCore.ModelPortListener(this);
-			model = new DataDomainSentry((DataDomainSentry.Qualifier)new LabelControlCore.ModelQualifier(this));
+			model = new DataDomainSentry(new LabelControlCore.ModelQualifier(this));
 			modelSink = new LabelControlCore.ModelStateListener(this);
 			this.portal = new PortalImpl((lornevia.core.Portal)(object)ui, PORT_DEFINITIONS);
 			// Registering before ui is assigned is harmless because reset() checks ui for null, so
@@ -157,7 +157,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 				{
 					// template() returns a fresh copy each call, so completing one data set never
 					// changes the shared template.
-					dataSet.complete((data_model_DataSet)LabelControl.Model.template());
+					dataSet.complete(LabelControl.Model.template());
 					this.outer.model.setDataSet(dataSet);
 					this.outer.reset();
 				}

@@ -58,7 +58,7 @@ namespace lornevia.application.mirror.ui.layercontrols
                 presentationSeries.children().add(state);
             }
             presentationSeries.setParent(series.getParent());
-            ((DataSet) series).setAspect(mirrorContext, lornevia.application.mirror.data.Series.Aspects.saved,
+            series.setAspect(mirrorContext, lornevia.application.mirror.data.Series.Aspects.saved,
                 new Integer(lornevia.application.mirror.data.Series.SaveStatus.saveInProgress));
             ((Product) product).port("#OutputPort").connect(presentationSeries);
         }

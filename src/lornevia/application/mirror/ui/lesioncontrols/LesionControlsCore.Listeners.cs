@@ -46,7 +46,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 						for (int j = 0; j < enclosingInstance.viewerList.size(); j++)
 						{
 							Viewer viewer = (Viewer)enclosingInstance.viewerList.get(j);
-							if (((Actor)viewer).getModel().select("./viewer:currency/viewer:Currency")[0] == source)
+							if (viewer.getModel().select("./viewer:currency/viewer:Currency")[0] == source)
 								enclosingInstance.updateCurrentViewer(viewer, ((DataSet)source).getIntAt(TAG_CELL_INDEX, 0, -1));
 						}
 					}

@@ -471,10 +471,10 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 					// assume each node is a DataSet.
 					DataNode study					= sourceSeries.getParent();
 					DataNode source					= study.getParent();
-					dataSet.setAt(0x00100010, 0, ((DataSet)source).getStringAt(0x00100010, 0, ""));
-					dataSet.setAt(0x00100020, 0, ((DataSet)source).getStringAt(0x00100020, 0, ""));
-					dataSet.setAt(0x00100040, 0, ((DataSet)source).getStringAt(0x00100040, 0, ""));
-					dataSet.setAt(0x00100030, 0, ((DataSet)source).getStringAt(0x00100030, 0, ""));
+					dataSet.setAt(0x00100010, 0, source.getStringAt(0x00100010, 0, ""));
+					dataSet.setAt(0x00100020, 0, source.getStringAt(0x00100020, 0, ""));
+					dataSet.setAt(0x00100040, 0, source.getStringAt(0x00100040, 0, ""));
+					dataSet.setAt(0x00100030, 0, source.getStringAt(0x00100030, 0, ""));
 					// The active layer id is written even when layerManager is null, in which case
 					// getLayerId returns "".
 					dataSet.setAt(MirrorDictionary.Attributes.activeLayer, 0, layerId);
@@ -500,12 +500,12 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 						// A fresh result set is made per view, so each study and series header
 						// belongs to exactly one view's measurements.
 						resultDataSet									= ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
-						resultDataSet.setAt(0x00080020, 0, ((DataSet)study).getStringAt(0x00080020, 0, ""));
-						resultDataSet.setAt(0x00081030, 0, ((DataSet)study).getStringAt(0x00081030, 0, ""));
-						resultDataSet.setAt(0x00080080, 0, ((DataSet)study).getStringAt(0x00080080, 0, ""));
-						resultDataSet.setAt(0x00080090, 0, ((DataSet)study).getStringAt(0x00080090, 0, ""));
-						resultDataSet.setAt(0x0008103E, 0, ((DataSet)sourceSeries).getStringAt(0x0008103E, 0, ""));
-						resultDataSet.setAt(0x0020000E, 0, ((DataSet)sourceSeries).getStringAt(0x0020000E, 0, ""));
+						resultDataSet.setAt(0x00080020, 0, study.getStringAt(0x00080020, 0, ""));
+						resultDataSet.setAt(0x00081030, 0, study.getStringAt(0x00081030, 0, ""));
+						resultDataSet.setAt(0x00080080, 0, study.getStringAt(0x00080080, 0, ""));
+						resultDataSet.setAt(0x00080090, 0, study.getStringAt(0x00080090, 0, ""));
+						resultDataSet.setAt(0x0008103E, 0, sourceSeries.getStringAt(0x0008103E, 0, ""));
+						resultDataSet.setAt(0x0020000E, 0, sourceSeries.getStringAt(0x0020000E, 0, ""));
 						resultDataSet.setAt(MirrorDictionary.Attributes.calibrationUnits, 0, getCalibrationUnits(dataView));
 
 						// Study and series headers are copied before the measurements so each
@@ -894,7 +894,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 					String lesionErrorMessage				= stringResourcesManager.getStringResource(Assembly.GetExecutingAssembly(), "lornevia.application.mirror.ui.lesioncontrols.resources.UIlesioncontrolsRes", "LesionMsg");
 					// Format argument {0} is the lesion type text and {1} is the lesion number.
 					// Any other type leaves {0} empty.
-					lesionErrorMessage											= String.Format(lesionErrorMessage, new object[]{ellipseErrorMessage, ((System.Int32) currentLesion).ToString()});
+					lesionErrorMessage											= String.Format(lesionErrorMessage, new object[]{ellipseErrorMessage, currentLesion.ToString()});
 					UiUtils.displayWarning(lesionErrorMessage);
 
 					updateCurrentLesion();
@@ -1738,7 +1738,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 
 				// The first currency element of the viewer model holds the selected cell index. -1
 				// means none is selected.
-				DataSet viewerState = (DataSet)((Actor)viewer).getModel().select("./viewer:currency/viewer:Currency")[0];
+				DataSet viewerState = (DataSet)viewer.getModel().select("./viewer:currency/viewer:Currency")[0];
 
 				viewerState.addListener(enclosingInstance.viewerChangeListener);
 
@@ -1751,7 +1751,7 @@ namespace lornevia.application.mirror.ui.lesioncontrols
 
 				enclosingInstance.viewerList.remove(viewer);
 
-				DataSet viewerState = (DataSet)((Actor)viewer).getModel().select("./viewer:currency/viewer:Currency")[0];
+				DataSet viewerState = (DataSet)viewer.getModel().select("./viewer:currency/viewer:Currency")[0];
 
 				viewerState.removeListener(enclosingInstance.viewerChangeListener);
 

@@ -38,8 +38,8 @@ namespace lornevia.application.mirror.ui.measurecontrols
                 for (int index = 0; index < partitions.size(); ++index)
                 {
                     DataNode dataNode = ((Partition)partitions.get(index)).node();
-                    this.seriesList.add((object)dataNode);
-                    ((DataSet)dataNode).addListener(this.seriesChanged);
+                    this.seriesList.add(dataNode);
+                    dataNode.addListener(this.seriesChanged);
                 }
             }
             else
@@ -49,7 +49,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
                 {
                     DataView dataView = (DataView)this.dataViewList.get(index);
                     OneUserRowMeasurementsTable.MPRImageSource mprImageSource = new OneUserRowMeasurementsTable.MPRImageSource(this, dataView);
-                    this.mprImageSources.add((object)mprImageSource);
+                    this.mprImageSources.add(mprImageSource);
                 }
             }
             // Runs after the series or image sources are filled, since the refresh reads those
@@ -70,7 +70,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
             for (int index = 0; index < this.seriesList.size(); ++index)
             {
                 DataNode dataNode = (DataNode)this.seriesList.get(index);
-                ((DataSet)dataNode).removeListener(this.seriesChanged);
+                dataNode.removeListener(this.seriesChanged);
             }
             this.core.getLesionManager().removeListener(this.lesionChanged);
             if (!this.core.lesions2D())
@@ -134,13 +134,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
                 Measurement measurement = tableRow.getMeasurement();
                 if (measurement.getUserName().Equals(userName))
                 {
-                    arrayList1.add((object)tableRow);
+                    arrayList1.add(tableRow);
                     DataView dataView = measurement.getDataView();
                     // Each data view's RECIST line is cleared once, however many of this reader's
                     // rows lie on it.
-                    if (!arrayList2.contains((object)dataView))
+                    if (!arrayList2.contains(dataView))
                     {
-                        arrayList2.add((object)dataView);
+                        arrayList2.add(dataView);
                         VolumeRECISTMeasure.clearRecistLine(dataView);
                     }
                 }

@@ -326,7 +326,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 				m_measureResultsDataGridView.Rows.Add(rowStrings);
 			}
 			DataGridViewCellStyle headerStyle = new DataGridViewCellStyle();
-			headerStyle.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((Byte)(0)));
+			headerStyle.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, 0);
 			headerStyle.BackColor = m_measureResultsDataGridView.ColumnHeadersDefaultCellStyle.BackColor;
 			m_measureResultsDataGridView.ColumnHeadersBorderStyle = DataGridViewHeaderBorderStyle.Raised;
 			m_measureResultsDataGridView.Rows[0].DefaultCellStyle = headerStyle;
@@ -357,7 +357,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 
 		private void updateCell(int row, int col)
 		{
-			System.Windows.Forms.DataGridViewRow r = (System.Windows.Forms.DataGridViewRow)(m_measureResultsDataGridView.Rows[row]);
+			System.Windows.Forms.DataGridViewRow r = m_measureResultsDataGridView.Rows[row];
 			System.Windows.Forms.DataGridViewCell c = r.Cells[col];
 			System.String s = this.core.getCellValue(row, col);
 			c.Value = s;
@@ -365,7 +365,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 		
 		public virtual String getDisplayedCellValue(int row, int col)
 		{
-			System.Windows.Forms.DataGridViewRow r = (System.Windows.Forms.DataGridViewRow)(m_measureResultsDataGridView.Rows[row]);
+			System.Windows.Forms.DataGridViewRow r = m_measureResultsDataGridView.Rows[row];
 			System.Windows.Forms.DataGridViewCell c = r.Cells[col];
 			System.Object o = c.Value;
 			System.String s = ((System.String)(o));
@@ -468,7 +468,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 			}
 
 			DataGridViewCellStyle headerStyle = new DataGridViewCellStyle();
-			headerStyle.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((Byte)(0)));
+			headerStyle.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, 0);
 			m_measureResultsDataGridView.ColumnHeadersBorderStyle = DataGridViewHeaderBorderStyle.Raised;
 			m_measureResultsDataGridView.Rows[0].DefaultCellStyle = headerStyle;
 			m_measureResultsDataGridView.Rows[0].Frozen = true;
@@ -652,7 +652,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 				lornevia.imaging.viewer.Viewer v = (lornevia.imaging.viewer.Viewer)m_viewerList.get(0);
 				lornevia.data.DataView dv = (lornevia.data.DataView)(((lornevia.core.Portal)v).port("#DataPort").pin(0).wire());
 				lornevia.data.model.DataNode n = dv.image(new lornevia.data.DataPoint(0));
-				lornevia.data.model.DataNode patientNode = ((lornevia.data.model.DataNode)n.getParent()).getParent().getParent();
+				lornevia.data.model.DataNode patientNode = n.getParent().getParent().getParent();
 				global::lornevia.util.LocaleResourceManager lresms = (lornevia.util.LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
 				System.String nameLabel = lresms.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(),
 					"lornevia.application.mirror.ui.measurecontrols.resources.UImeasurecontrolsRes",
@@ -689,7 +689,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 				ev.Graphics.DrawString(nameLabel, printFont, System.Drawing.Brushes.Black, 
 					System.Convert.ToSingle(leftMargin), yPos, new System.Drawing.StringFormat()); 
 
-				ev.Graphics.DrawString(((lornevia.data.model.DataSet)patientNode).getStringAt(0x00100010,0,""), printFont, System.Drawing.Brushes.Black, 
+				ev.Graphics.DrawString(patientNode.getStringAt(0x00100010,0,""), printFont, System.Drawing.Brushes.Black, 
 					leftMargin + labelWidth, yPos, new System.Drawing.StringFormat());
 
 				count++;
@@ -698,7 +698,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 				ev.Graphics.DrawString(idLabel, printFont, System.Drawing.Brushes.Black, 
 					System.Convert.ToSingle(leftMargin), yPos, new System.Drawing.StringFormat()); 
 
-				ev.Graphics.DrawString(((lornevia.data.model.DataSet)patientNode).getStringAt(0x00100020,0,""), printFont, System.Drawing.Brushes.Black, 
+				ev.Graphics.DrawString(patientNode.getStringAt(0x00100020,0,""), printFont, System.Drawing.Brushes.Black, 
 					leftMargin + labelWidth, yPos, new System.Drawing.StringFormat());
 
 				// Leaves one blank line between the title block and the table.

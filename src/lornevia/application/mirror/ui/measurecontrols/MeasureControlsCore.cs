@@ -366,15 +366,15 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			for (int x = 0; x < dataView.length(0); x++)
 			{
 				lornevia.data.model.DataNode image = dataView.image(new lornevia.data.DataPoint(x));
-				if (com.ms.vjsharp.lang.StringImpl.equals(lornevia.application.mirror.imaging.utilities.ImageUtils.viewName((lornevia.data.model.DataSet) image), identifier))
+				if (com.ms.vjsharp.lang.StringImpl.equals(lornevia.application.mirror.imaging.utilities.ImageUtils.viewName(image), identifier))
 				{
 					lornevia.data.model.DataNode presentation = dataView.presentation(image);
 					
 					// Search graphic annotations until we find the one containing the lesion
-					for (int y = 0; y < ((lornevia.data.model.DataSet) presentation).sizeOf(7340033, 0) && lesionGraphic == null; y++)
+					for (int y = 0; y < presentation.sizeOf(7340033, 0) && lesionGraphic == null; y++)
 					{
-						lornevia.data.model.DataSet graphic = ((lornevia.data.model.DataSet) presentation).getDataSetAt(7340033, y);
-						string id = (System.String) graphic.getStringAt(7340034, 0, "");
+						lornevia.data.model.DataSet graphic = presentation.getDataSetAt(7340033, y);
+						string id = graphic.getStringAt(7340034, 0, "");
 						// Only annotations whose layer id equals layerId and that have at least
 						// one contour are searched. Empty annotations are skipped, so
 						// getDataSetAt(..., 0) below always has an item.
@@ -384,7 +384,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 							// and non-target graphics. Each contour's number is then compared with
 							// lesionNum. Type 2 looks only at the first contour and uses
 							// ContourUtils to read its number.
-							if ((lornevia.application.mirror.imaging.utilities.ContourUtils.isLesion(graphic, (lornevia.data.model.DataSet) null) && measurementType == 0) || (lornevia.application.mirror.imaging.utilities.ContourUtils.isCrosshair(graphic, (lornevia.data.model.DataSet) null) && measurementType == 1) || (lornevia.application.mirror.imaging.utilities.ContourUtils.isNonTarget(graphic, (lornevia.data.model.DataSet) null) && measurementType == 3))
+							if ((lornevia.application.mirror.imaging.utilities.ContourUtils.isLesion(graphic, null) && measurementType == 0) || (lornevia.application.mirror.imaging.utilities.ContourUtils.isCrosshair(graphic, null) && measurementType == 1) || (lornevia.application.mirror.imaging.utilities.ContourUtils.isNonTarget(graphic, null) && measurementType == 3))
 							{
 								// Look for lesions, crosshairs and nontarget contours
 								for (int ci = 0; ci < graphic.sizeOf(7340041); ci++)
@@ -545,7 +545,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			int firstLesionSlice = - 1;
 			for (int i = 0; i < dataView.length(0); i++)
 			{
-				lornevia.data.model.DataSet presentation = (lornevia.data.model.DataSet) dataView.presentation(new lornevia.data.DataPoint(i));
+				lornevia.data.model.DataSet presentation = dataView.presentation(new lornevia.data.DataPoint(i));
 				if (lornevia.application.mirror.imaging.utilities.LesionManager.findGraphicAnnotation(presentation, layerId, lesionGraphicType, false) != null)
 				{
 					firstLesionSlice = i;
@@ -826,7 +826,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		/// </summary>
 		private bool isCurrentViewer(lornevia.imaging.viewer.Viewer viewer)
 		{
-			lornevia.data.model.DataSet current = (lornevia.data.model.DataSet) viewer.getModel().getDataSetAt(1074221314, 0, (lornevia.data.model.DataSet) null);
+			lornevia.data.model.DataSet current = viewer.getModel().getDataSetAt(1074221314, 0, null);
 			if (current != null)
 			{
 				int index = current.getIntAt(1074221068, 0, 0);
@@ -937,7 +937,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 					if (exam == null)
 						continue;
 					
-					System.String uid = (System.String) ((lornevia.data.model.DataSet) exam).getStringAt(2097166, 0, "");
+					System.String uid = exam.getStringAt(2097166, 0, "");
 					if (com.ms.vjsharp.lang.StringImpl.equals(uid, seriesInstanceUid))
 					{
 						return dataView;
@@ -1010,7 +1010,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			{
 				// Detaching the sentry stops change events from a model that is no longer
 				// connected.
-				this.outer.model.setDataSet((lornevia.data.model.DataSet) null);
+				this.outer.model.setDataSet(null);
 			}
 			public JMeasureControlsModelPortSink(MeasureControlsCore parent)
 			{

@@ -122,7 +122,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 												// value, layer 1 value, ...]. For example, 3 layers
 												// give 5 cells. Layers with no value keep "-".
 												System.String[] tempValues = new System.String[layerNum + 2];
-												java.util.Arrays.fill((System.Object[]) tempValues, "-");
+												java.util.Arrays.fill(tempValues, "-");
 												measurevalues[index].put(measureId, tempValues);
 											}
 											

@@ -164,8 +164,8 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				double[] defaultSpacing = new double[2];
 				defaultSpacing[0] = 1.0;
 				defaultSpacing[1] = 1.0;
-				double[] imagePosition = (double[])(object)this.image.get(2097202).toArray();
-				double[] imageOrientation = (double[])(object)this.image.get(2097207).toArray();
+				double[] imagePosition = (double[])this.image.get(2097202).toArray();
+				double[] imageOrientation = (double[])this.image.get(2097207).toArray();
 				Image result = new Image(sopInstanceUid, rows, columns, instanceNumber, sliceThickness, ImagingUtility.getPixelSpacing(this.image, defaultSpacing), imagePosition, imageOrientation, dataProvider, contours);
 				result.setKeepPixelData(false);
 				return result;
@@ -730,7 +730,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				if (sourceDataViewFromImage != null && sourceDataViewFromImage.length(0) > 0)
 				{
 					DataNode sourceImage = sourceDataViewFromImage.image(new DataPoint(0));
-					if (ImagingUtility.getPixelSpacing(sourceImage, (double[])null) == null)
+					if (ImagingUtility.getPixelSpacing(sourceImage, null) == null)
 					{
 						this.unit = "pixels";
 					}
@@ -742,7 +742,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				}
 				else
 				{
-					if (ImagingUtility.getPixelSpacing(dataNode, (double[])null) != null)
+					if (ImagingUtility.getPixelSpacing(dataNode, null) != null)
 					{
 						this.unit = "mm";
 						this.calibrated = true;
@@ -757,14 +757,14 @@ namespace lornevia.application.mirror.ui.measurecontrols
 					DataNode presentation = this.dataView.presentation(dataNode);
 					if (presentation != null)
 					{
-						if (ImagingUtility.getPixelSpacing(dataNode, presentation, (double[])null) != null)
+						if (ImagingUtility.getPixelSpacing(dataNode, presentation, null) != null)
 						{
 							this.calibrated = true;
 						}
 					}
 					else
 					{
-						if (ImagingUtility.getPixelSpacing(dataNode, (double[])null) != null)
+						if (ImagingUtility.getPixelSpacing(dataNode, null) != null)
 						{
 							this.calibrated = true;
 						}

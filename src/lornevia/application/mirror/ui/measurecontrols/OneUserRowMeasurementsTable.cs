@@ -211,11 +211,11 @@ namespace lornevia.application.mirror.ui.measurecontrols {
             } else {
                 reviewDataView = dataView;
             }
-            lornevia.data.model.DataNode image = (lornevia.data.model.DataNode)graphic.getAspect((lornevia.data.model.Context)contextAspect, REFERENCED_IMAGE_ASPECT);
+            lornevia.data.model.DataNode image = (lornevia.data.model.DataNode)graphic.getAspect(contextAspect, REFERENCED_IMAGE_ASPECT);
             if (ImageUtils.isMPRImage(image) == true && this.validateMPRImage(image) == false) {
                 return;
             }
-            lornevia.data.model.DataNode presentation = (lornevia.data.model.DataNode)graphic.getAspect((lornevia.data.model.Context)contextAspect, REFERENCED_PRESENTATION_ASPECT);
+            lornevia.data.model.DataNode presentation = (lornevia.data.model.DataNode)graphic.getAspect(contextAspect, REFERENCED_PRESENTATION_ASPECT);
             String setID = this.core.getSetID(image);
             this.addTableRow(image, presentation, graphicAnnotation, graphic, partition, reviewDataView, setID, true);
         }

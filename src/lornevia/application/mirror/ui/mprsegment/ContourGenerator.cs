@@ -165,7 +165,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                 Matrix newMatrix3D = new Matrix(newTransform0, newTransform2);
 
                 DataNode planeSection = (DataNode)graphic.aspects((lornevia.data.model.Context)this._enclosing.contextAspect).get(806);
-                DataSet basePlane = (DataSet)((DataEntity)planeSection).select(".//volume:BasePlane")[0];
+                DataSet basePlane = (DataSet)planeSection.select(".//volume:BasePlane")[0];
 
                 double[] dirAxisArray = (double[])basePlane.get(537350423).toArray();
                 Vector dirAxis = new Vector(dirAxisArray);
@@ -211,7 +211,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                 {
                     for (int v = 0; v < originalRows; v++)
                     {
-                        Vector imageCoords = new Vector((double)u, (double)v, (double)0);
+                        Vector imageCoords = new Vector(u, v, 0);
                         Vector globalCoords = Vector.multiply(projectMatrix3DTransposed, imageCoords.scale(pixelSpacing[0])).add(newOrigin);
                         Vector projection = Vector.multiply(newMatrix3D, globalCoords.subtract(projectionOriginForImage)).scale(1 / pixelSpacing[0]);
                         int posx = (int)java.lang.Math.round(projection.x()) - cropX;

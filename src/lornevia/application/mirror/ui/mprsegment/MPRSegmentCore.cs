@@ -687,7 +687,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 				else
 				{
 					twoDDataView = dataView;
-					((DataSource)twoDDataView).addListener(dataViewSink);
+					twoDDataView.addListener(dataViewSink);
 					dataIndexer = new DataIndexer(viewer);
 					dataIndexer.addListener(dataIndexerChanged);
 					// this will update the mpr planes when the 2d view has been set
@@ -915,7 +915,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 				{
 					ViewerGroup _this = this.group;
 					_this.twoDDataView = (DataView)pin.wire();
-					((DataSource)_this.twoDDataView).addListener(_this.dataViewSink);
+					_this.twoDDataView.addListener(_this.dataViewSink);
 					_this.dataIndexer = new DataIndexer(_this.twoDViewer);
 					_this.dataIndexer.addListener(_this.dataIndexerChanged);
 					// this will update the mpr planes when the 2d view has been set
@@ -929,7 +929,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 					// are ignored.
 					if (_this.twoDDataView == pin.wire())
 					{
-						((DataSource)_this.twoDDataView).removeListener(_this.dataViewSink);
+						_this.twoDDataView.removeListener(_this.dataViewSink);
 						_this.twoDDataView = null;
 					}
 				}
@@ -1133,12 +1133,12 @@ namespace lornevia.application.mirror.ui.mprsegment
 							{
 								if (core.selectedDataView != null)
 								{
-									((DataSource)core.selectedDataView).removeListener(core.dataViewChanged);
+									core.selectedDataView.removeListener(core.dataViewChanged);
 								}
 								core.selectedDataView = dataView;
 								if (core.selectedDataView != null)
 								{
-									((DataSource)core.selectedDataView).addListener(core.dataViewChanged);
+									core.selectedDataView.addListener(core.dataViewChanged);
 								}
 							}
 						}

@@ -758,7 +758,7 @@ public class PortSink : lornevia.core.Portal.Listener
 	{
 		// The wire object is cast to RegistrationManager; the double cast goes through object
 		// first.
-		owner.registrationManager = (lornevia.application.imaging.utilities.RegistrationManager)(object)pin.wire();
+		owner.registrationManager = (lornevia.application.imaging.utilities.RegistrationManager)pin.wire();
 		owner.registrationManager.addListener(owner.pointsChanged);
         owner.logger.debug("RegistrationManager connected to RegistrationControlsCLR");
 	}

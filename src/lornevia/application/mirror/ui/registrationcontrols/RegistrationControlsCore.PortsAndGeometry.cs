@@ -176,7 +176,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 						{
 							java.io.File file = getFile( identifier, dicom );
 							file.getParentFile().mkdirs();
-							System.IO.File.WriteAllText( file.getPath(), ( (DataEntity) dataSet ).navigator().ToString() );
+							System.IO.File.WriteAllText( file.getPath(), dataSet.navigator().ToString() );
 							return true;
 						}
 

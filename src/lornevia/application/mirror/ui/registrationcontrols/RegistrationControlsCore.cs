@@ -1980,7 +1980,7 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 							DataViewlet view = new DataViewlet();
 							for (int i = 0; i < outputImages.size(); i++)
 								view.put((DataNode)outputImages.@get(i),
-										 (DataNode)null);
+										 null);
 
 							return view;
 						}

@@ -781,7 +781,7 @@ namespace lornevia.application.mirror.ui.reportpage
 				// Count, and then the index i - 1 is the last entry.
 				if (m_seriesImages != null && m_seriesImages.Count >= i && i > 0)
 				{
-					List<Image> l = (List<Image>) m_seriesImages[i - 1];
+					List<Image> l = m_seriesImages[i - 1];
 					foreach (Image bm in l)
 					{
 						using (MemoryStream mem = new MemoryStream())
@@ -901,7 +901,7 @@ namespace lornevia.application.mirror.ui.reportpage
 					}
 					
 					dr = m_multiScatterGraphDt.NewRow();
-					dr["Index"] = (int) - 1;
+					dr["Index"] = -1;
 					dr["ReferenceValue"] = hlow;
 					dr["CompareValue"] = hlow;
 					dr["SeriesID"] = key2;
@@ -909,7 +909,7 @@ namespace lornevia.application.mirror.ui.reportpage
 					m_multiScatterGraphDt.Rows.Add(dr);
 					
 					dr = m_multiScatterGraphDt.NewRow();
-					dr["Index"] = (int) - 2;
+					dr["Index"] = -2;
 					dr["ReferenceValue"] = high;
 					dr["CompareValue"] = hlow;
 					dr["SeriesID"] = key2;
@@ -918,7 +918,7 @@ namespace lornevia.application.mirror.ui.reportpage
 					
 					
 					dr = m_multiScatterGraphDt.NewRow();
-					dr["Index"] = (int) - 3;
+					dr["Index"] = -3;
 					dr["ReferenceValue"] = hlow;
 					dr["CompareValue"] = high;
 					dr["SeriesID"] = key2;

@@ -70,7 +70,7 @@ public partial class ReportPageCore
 		{
 			return null;
 		}
-		DataEntity[] elements = ((DataEntity)model).select("//config:element/config:Element[config:name='" + name + "']");
+		DataEntity[] elements = model.select("//config:element/config:Element[config:name='" + name + "']");
 		return elements.Length > 0 ? (DataSet)elements[0] : null;
 	}
 }

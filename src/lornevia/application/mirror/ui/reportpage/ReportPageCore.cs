@@ -352,7 +352,7 @@ public partial class ReportPageCore : ReportPage
 		
 		model 		= getModel();
 		sElement  	= "//config:element/config:Element[config:name='ReportData']";
-		deData 		= ((DataEntity)model).select(sElement);
+		deData 		= model.select(sElement);
 		// If the model has no ReportData element, no listener is attached and reportDataUpdated
 		// never fires for this model.
 		if(deData.Length > 0)
@@ -564,7 +564,7 @@ public partial class ReportPageCore : ReportPage
 		public virtual void disconnected(Pin pin)
 		{
 			// Clearing the sentry's data set leaves m_set still pointing to the old set.
-			owner.model.setDataSet((DataSet)null);
+			owner.model.setDataSet(null);
 			owner.Reconfigure();
 		}
 	}

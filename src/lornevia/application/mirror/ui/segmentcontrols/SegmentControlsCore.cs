@@ -562,7 +562,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		private DataSet getVolumeImage()
 		{
 			// A panel given no renderer has no render port either.
-			Port renderPort = (m_renderer3D == null) ? null : ((PortalImpl) m_renderer3D).port("#RenderPort");
+			Port renderPort = (m_renderer3D == null) ? null : m_renderer3D.port("#RenderPort");
 			if (renderPort == null)
 			{
 				return null;
@@ -600,7 +600,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			{
 				return ;
 			}
-			DataSet binaryClip = clipping.getDataSetAt(CLIP_BINARY_TAG, 0, (DataSet) null);
+			DataSet binaryClip = clipping.getDataSetAt(CLIP_BINARY_TAG, 0, null);
 			// A binary clip is created when none exists, so the segmentation volume always has a
 			// clip to attach to.
 			if (binaryClip == null)
@@ -994,7 +994,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			}
 			// The clip is detached before the volume is cleared, so the renderer no longer refers
 			// to it.
-			clipping.setAt(CLIP_BINARY_TAG, 0, (Object) null);
+			clipping.setAt(CLIP_BINARY_TAG, 0, null);
 			if (m_binaryVolume != null)
 			{
 				m_binaryVolume.clear();
@@ -1206,7 +1206,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				PresentationScope activator = this.getOverlayPresentationScope();
 				if (activator != null)
 				{
-					overlayRender = ((Activator) activator).getModel().getDataSetAt(OVERLAY_RENDER_TAG, 0, (DataSet) null);
+					overlayRender = activator.getModel().getDataSetAt(OVERLAY_RENDER_TAG, 0, null);
 				}
 				// When no overlay activator holds a render setting, each overlay frame gets its
 				// own copy from the matching input presentation. Otherwise one copy from frame 0
@@ -1232,7 +1232,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 					overlayRender = inputPresentation.getDataSetAt(OVERLAY_RENDER_TAG, 0);
 					DataSet copy = (DataSet) overlayRender.copy();
 					copy.setAt(RECONSTRUCT_MODE_TAG, 0, "REPLICATE");
-					((Activator) activator).getModel().setAt(OVERLAY_RENDER_TAG, 0, copy);
+					activator.getModel().setAt(OVERLAY_RENDER_TAG, 0, copy);
 				}
 				m_compareViewer.port("#DataPort").connect("Overlay", dataViewlet);
 				DataSet viewerModel = m_compareViewer.getModel();
@@ -1490,7 +1490,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				if (pin.wire() is PresentationScope)
 				{
 					PresentationScope activator = (PresentationScope) pin.wire();
-					DataSet model = ((Activator) activator).getModel();
+					DataSet model = activator.getModel();
 					if (model.contains(ACTIVATOR_RENDER_TYPE_TAG))
 					{
 						for (int j = 0; j < model.sizeOf(ACTIVATOR_RENDER_TYPE_TAG); j++)
@@ -1798,7 +1798,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			
 			public virtual void  disconnected(Pin pin)
 			{
-				enclosingInstance.model.setDataSet((DataSet) null);
+				enclosingInstance.model.setDataSet(null);
 				enclosingInstance.Reconfigure();
 			}
 		}

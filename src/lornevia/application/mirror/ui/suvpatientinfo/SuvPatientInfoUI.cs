@@ -351,11 +351,11 @@ namespace lornevia.application.mirror.ui.suvpatientinfo
 			
 			System.Windows.Forms.DialogResult result = this.ShowDialog();
 			int selection = 0;
-			if (((System.Object) result).Equals(System.Windows.Forms.DialogResult.OK))
+			if (result.Equals(System.Windows.Forms.DialogResult.OK))
 			{
 				selection = 1;
 			}
-			else if (((System.Object) result).Equals(System.Windows.Forms.DialogResult.Yes))
+			else if (result.Equals(System.Windows.Forms.DialogResult.Yes))
 			{
 				selection = 2;
 			}

@@ -128,7 +128,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			// connected series still counts as linked. Only the registration entries are skipped
 			// for it.
 			viewerSeriesMap.put(viewer, series);
-			System.String seriesUID = ((DataSet) series).getStringAt(2097166, 0, "");
+			System.String seriesUID = series.getStringAt(2097166, 0, "");
 			if (dataRegistration.port("#DataPort").contains(seriesUID))
 			{
 				return ;
@@ -144,11 +144,11 @@ namespace lornevia.application.mirror.ui.syncscroller
 			
 			// LinkInfo is stored on the series itself, keyed by the sync scroller and slot 6. It
 			// is reused if present and overwritten with this viewer's transform.
-			LinkInfo syncdata = (LinkInfo) ((DataSet) series).getAspect(syncScroller, 6);
+			LinkInfo syncdata = (LinkInfo)series.getAspect(syncScroller, 6);
 			if (syncdata == null)
 			{
 				syncdata = new LinkInfo(syncScroller, groupIndex, partition);
-				((DataSet) series).setAspect(syncScroller, 6, syncdata);
+				series.setAspect(syncScroller, 6, syncdata);
 			}
 			syncdata.setTranslation(xform.getTranslation());
 			syncdata.setRotation(xform.getRotation());
@@ -185,7 +185,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			if ((System.Object) viewer != (System.Object) referenceViewer)
 			{
 				DataNode refSeries = (DataNode) viewerSeriesMap.get(referenceViewer);
-				System.String refSeriesUID = ((DataSet) refSeries).getStringAt(2097166, 0, "");
+				System.String refSeriesUID = refSeries.getStringAt(2097166, 0, "");
 				
 				dataRegistration.saveCurrentXform(refSeriesUID, seriesUID);
 			}
@@ -215,12 +215,12 @@ namespace lornevia.application.mirror.ui.syncscroller
 				return ;
 			}
 			
-			LinkInfo syncdata = (LinkInfo) ((DataSet) series).getAspect(syncScroller, 6);
+			LinkInfo syncdata = (LinkInfo)series.getAspect(syncScroller, 6);
 			if (syncdata != null)
 			{
 				syncdata.removeNotLinkedText(viewer);
 			}
-			System.String sUID = ((DataSet) series).getStringAt(2097166, 0, "");
+			System.String sUID = series.getStringAt(2097166, 0, "");
 			dataRegistration.port("#DataPort").disconnect(sUID);
 			DataSet dataset = dataRegistration.getModel().getDataSetAt(1695093140, 0);
 			// Remove subject
@@ -268,7 +268,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			{
 				Viewer viewer = (Viewer) iterator.next();
 				DataNode series = (DataNode) viewerSeriesMap.get(viewer);
-				LinkInfo syncdata = (LinkInfo) ((DataSet) series).getAspect(syncScroller, 6);
+				LinkInfo syncdata = (LinkInfo)series.getAspect(syncScroller, 6);
 				if (syncdata != null)
 				{
 					syncdata.removeNotLinkedText(viewer);
@@ -337,8 +337,8 @@ namespace lornevia.application.mirror.ui.syncscroller
 		
 		public virtual Xform getLastSavedXform(DataNode referenceSeries, DataNode series)
 		{
-			System.String refSeriesUID = ((DataSet) referenceSeries).getStringAt(2097166, 0, "");
-			System.String sUID = ((DataSet) series).getStringAt(2097166, 0, "");
+			System.String refSeriesUID = referenceSeries.getStringAt(2097166, 0, "");
+			System.String sUID = series.getStringAt(2097166, 0, "");
 			
 			Xform xform = dataRegistration.getLastSavedXform(refSeriesUID, sUID);
 			return xform;
@@ -352,7 +352,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		{
 			Partition partition = mirrorContext.getPartition(series);
 			DataNode image = partition.review().image(new lornevia.data.DataPoint(0));
-			lornevia.imaging.ImageCalculator gc = new lornevia.imaging.ImageCalculator((DataSet) image);
+			lornevia.imaging.ImageCalculator gc = new lornevia.imaging.ImageCalculator(image);
 			Vector[] frame = gc.patientposition();
 			
 			return frame;

@@ -189,16 +189,16 @@ namespace lornevia.application.mirror.ui.syncscroller
             if (outOfSync)
             {
                 if (offset == 0)
-                    ((lornevia.data.model.DataSet)image1).setAt(SyncScroller.Model.outOfSync, 0, notLinkedText);
+                    image1.setAt(SyncScroller.Model.outOfSync, 0, notLinkedText);
                 else
-                    ((lornevia.data.model.DataSet)image2).setAt(SyncScroller.Model.outOfSync, 0, notLinkedText);
+                    image2.setAt(SyncScroller.Model.outOfSync, 0, notLinkedText);
             }
             else
             {
-                if (((lornevia.data.model.DataSet)image1).contains(SyncScroller.Model.outOfSync))
-                    ((lornevia.data.model.DataSet)image1).remove(SyncScroller.Model.outOfSync);
-                if (((lornevia.data.model.DataSet)image2).contains(SyncScroller.Model.outOfSync))
-                    ((lornevia.data.model.DataSet)image2).remove(SyncScroller.Model.outOfSync);
+                if (image1.contains(SyncScroller.Model.outOfSync))
+                    image1.remove(SyncScroller.Model.outOfSync);
+                if (image2.contains(SyncScroller.Model.outOfSync))
+                    image2.remove(SyncScroller.Model.outOfSync);
             }
 
             // If no bracketing pair was found, offset is still -1 here (for example when the
@@ -224,10 +224,10 @@ namespace lornevia.application.mirror.ui.syncscroller
                 {
                     lornevia.data.model.DataNode image = dataView.image(new lornevia.data.DataPoint(i));
 
-                    if (((lornevia.data.model.DataSet)image).contains(SyncScroller.Model.outOfSync))
+                    if (image.contains(SyncScroller.Model.outOfSync))
                     {
-                        ((lornevia.data.model.DataSet)image).setAt(SyncScroller.Model.outOfSync, 0, "");  // Xerces complains if we remove the "" attribute and try to read it again.
-                        ((lornevia.data.model.DataSet)image).remove(SyncScroller.Model.outOfSync);
+                        image.setAt(SyncScroller.Model.outOfSync, 0, "");  // Xerces complains if we remove the "" attribute and try to read it again.
+                        image.remove(SyncScroller.Model.outOfSync);
                         break;
                     }
                 }
@@ -247,7 +247,7 @@ namespace lornevia.application.mirror.ui.syncscroller
             for (int i = 0; i < dataView.length(0); i++)
             {
                 lornevia.data.model.DataNode image = dataView.image(new lornevia.data.DataPoint(i));
-                double location = lornevia.application.mirror.imaging.utilities.ImageUtils.getSliceLocation((lornevia.data.model.DataSet)image);
+                double location = lornevia.application.mirror.imaging.utilities.ImageUtils.getSliceLocation(image);
 
                 locations.add(new java.lang.Double(location));
             }
@@ -267,7 +267,7 @@ namespace lornevia.application.mirror.ui.syncscroller
         {
             // Every location used for syncing is shifted by scrollDelta. This lets a translated
             // series line up with the others.
-            double location = lornevia.application.mirror.imaging.utilities.ImageUtils.getSliceLocation((lornevia.data.model.DataSet)image) + scrollDelta;
+            double location = lornevia.application.mirror.imaging.utilities.ImageUtils.getSliceLocation(image) + scrollDelta;
             return location;
         }
 
@@ -395,7 +395,7 @@ namespace lornevia.application.mirror.ui.syncscroller
             // This uses partition.review() without the stored view index, so it may read a
             // different view than the constructor did.
             lornevia.data.model.DataNode image = partition.review().image(new lornevia.data.DataPoint(0));
-            lornevia.toolkit.utility.Matrix patientToImage = lornevia.imaging.ImageTransform.patientToImageMatrix((lornevia.data.model.DataSet)image);
+            lornevia.toolkit.utility.Matrix patientToImage = lornevia.imaging.ImageTransform.patientToImageMatrix(image);
 
             lornevia.toolkit.utility.Vector transformedOriginV = lornevia.toolkit.utility.Vector.multiply(patientToImage, originT);
 

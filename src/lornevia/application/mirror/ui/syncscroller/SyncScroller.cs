@@ -714,7 +714,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			int referenceRows = referenceSource.getIntAt(2621456, 0, 0) - 1;
 			// Image centre from the last pixel index. With 101 columns the index is 100 and the
 			// centre is 50, which matches a fully visible image, so the shift is 0.
-			Vector referenceImageCenter = new Vector((double)referenceColumns / 2.0, (double)referenceRows / 2.0, 0.0);
+			Vector referenceImageCenter = new Vector(referenceColumns / 2.0, referenceRows / 2.0, 0.0);
 			Vector referenceShift = referenceCenter.subtract(referenceImageCenter);
 			double referenceSliceLocation = lornevia.application.mirror.imaging.utilities.ImageUtils.getSliceLocation(referenceImage);
 
@@ -730,7 +730,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			Vector center = new Vector(centerX, centerY, 0.0);
 			int columns = source.getIntAt(2621457, 0, 0) - 1;
 			int rows = source.getIntAt(2621456, 0, 0) - 1;
-			Vector imageCenter = new Vector((double)columns / 2.0, (double)rows / 2.0, 0.0);
+			Vector imageCenter = new Vector(columns / 2.0, rows / 2.0, 0.0);
 			Vector shift = center.subtract(imageCenter);
 			Vector patientShift = ImageTransform.imageToPatient(image, shift, false);
 			// The reference shift is counted in reference pixels. It is rescaled to this image's

@@ -250,16 +250,16 @@ namespace lornevia.application.mirror.ui.tagbrowser
             header.setAt(1074221074, 0, 3);
 
             DataNode image = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Image);
-            ((DataSet)image).setAt(0x00280010, 0, 128);
-            ((DataSet)image).setAt(0x00280011, 0, 64);
-            ((DataSet)image).set(1074221062, new DataSet[] {header});
+            image.setAt(0x00280010, 0, 128);
+            image.setAt(0x00280011, 0, 64);
+            image.set(1074221062, new DataSet[] {header});
 
             DataNode series = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Series);
-            ((DataSet)series).setAt(0x00200011, 0, 123);
+            series.setAt(0x00200011, 0, 123);
             DataNode study = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Study);
-            ((DataSet)study).setAt(0x00080020, 0, "XXXXXX");
+            study.setAt(0x00080020, 0, "XXXXXX");
             DataNode patient = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Patient);
-            ((DataSet)patient).setAt(0x00100010, 0, "blah");
+            patient.setAt(0x00100010, 0, "blah");
 
             // Parents are linked from image up to patient so the tree can be built from the image
             // upward.

@@ -20,7 +20,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
         public static lornevia.data.model.DataNode extractPSSITree(lornevia.data.model.DataNode node, bool withBulk, bool toRoot) {
             lornevia.data.model.DataNode child = null, first = null;
             for (lornevia.data.model.DataNode n = node; n != null; n = n.getParent()) {
-                lornevia.data.model.DataSet source = (lornevia.data.model.DataSet) n;
+                lornevia.data.model.DataSet source = n;
                 lornevia.data.model.DataNode copy = (lornevia.data.model.DataNode) lornevia.core.ContextBroker.infospace().createDataSet(source.name());
                 int[] tags = source.tags();
                 for (int i = 0; i < tags.Length; i++) {
@@ -28,7 +28,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
                     if (attribute.toArray() is lornevia.data.model.DataNode[]
                         || (!withBulk && attribute is lornevia.data.model.BulkAttribute))
                         continue;
-                    ((lornevia.data.model.DataSet) copy).set((lornevia.data.model.DataAttribute) attribute.copy());
+                    copy.set((lornevia.data.model.DataAttribute) attribute.copy());
                 }
                 if (child != null)
                     child.setParent(copy);

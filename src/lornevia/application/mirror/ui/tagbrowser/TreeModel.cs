@@ -326,7 +326,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 			{
 				lornevia.data.model.DataAttribute da = ((AttributeNode) treePath.LastNode).da;
 				
-				System.Object values = (System.Object) da.toArray();
+				System.Object values = da.toArray();
 				// An attribute can expand only when its values are datasets and it has at least
 				// one. An empty sequence is a leaf.
 				result = !((values is lornevia.data.model.DataSet[] || values is lornevia.data.model.DataNode[]) && da.size() != 0);
@@ -351,7 +351,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 			{
 				lornevia.data.model.DataAttribute da = ((AttributeNode) treePath.LastNode).da;
 				
-				System.Object values = (System.Object) da.toArray();
+				System.Object values = da.toArray();
 				result = !((values is lornevia.data.model.DataSet[] || values is lornevia.data.model.DataNode[]) && da.size() != 0);
 			}
 			else
@@ -581,18 +581,18 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		public virtual bool applyFilter(System.String filter, lornevia.data.model.DataAttribute da)
 		{
 			System.String ft = formatTag(da.tag());
-			System.String dcmValue = (System.String) da.toDcmString();
+			System.String dcmValue = da.toDcmString();
 			// Matches when the lowered filter occurs in the lowered name, the formatted tag or the
 			// value string. A null filter always matches. The filter must already be lower case,
 			// as getFilter returns it.
-			return !(filter != null && ((System.String) da.name()).ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0 && ft.ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0 && dcmValue.ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0);
+			return !(filter != null && da.name().ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0 && ft.ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0 && dcmValue.ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0);
 		}
 
 
 		public virtual bool applyFilter(System.String filter, lornevia.data.model.DataSet ds)
 		{
 			// Datasets match on their name only, never on tag or value.
-			return !(filter != null && ((System.String) ds.name()).ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0);
+			return !(filter != null && ds.name().ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0);
 		}
 		
 		// tag as hex half-words (e.g. '0018,1000')
@@ -653,7 +653,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				result = null;
 			else
 			{
-				System.String f = (System.String) ds.getStringAt(TagBrowser.Model.filter, 0, null);
+				System.String f = ds.getStringAt(TagBrowser.Model.filter, 0, null);
 				if (f == null)
 					result = null;
 				else
@@ -721,7 +721,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				tag = null;
 				value = null;
 				this.ds = ds;
-				name = ((System.String) ds.name());
+				name = ds.name();
 				tag = null;
 				value = null;
 			}
@@ -747,7 +747,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					other = (DataSetNode) obj;
 					if ("name".Equals(field))
 					{
-						result = System.String.CompareOrdinal((String) ds.name(), other.name);
+						result = System.String.CompareOrdinal(ds.name(), other.name);
 					}
 					else if ("tag".Equals(field))
 					{
@@ -781,7 +781,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				tag = null;
 				value = null;
 				this.da = da;
-				name = ((System.String) da.name());
+				name = da.name();
 				tag = enclosingInstance.formatTag(da.tag());
 				
 				System.Object a = da.toArray();
@@ -827,7 +827,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					other = (AttributeNode) obj;
 					if ("name".Equals(field))
 					{
-						result = System.String.CompareOrdinal((String) da.name(), other.name);
+						result = System.String.CompareOrdinal(da.name(), other.name);
 					}
 					else if ("tag".Equals(field))
 					{
@@ -837,7 +837,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					}
 					else if ("value".Equals(field))
 					{
-						result = System.String.CompareOrdinal((String) da.toDcmString(), other.da.toDcmString());
+						result = System.String.CompareOrdinal(da.toDcmString(), other.da.toDcmString());
 					}
 					else
 					{

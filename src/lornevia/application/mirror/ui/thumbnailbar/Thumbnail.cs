@@ -63,7 +63,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                                 continue;
                             LocaleResourceManager lrm=(LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
                             String s=lrm.getStringResource(Assembly.GetExecutingAssembly(),"lornevia.application.mirror.ui.thumbnailbar.resources.UIthumbnailbarRes","PartitionText");
-                            ((DataSet)this.partition.review(j).image(p)).setAt(MirrorDictionary.Attributes.dataPartition,0,s);
+                            this.partition.review(j).image(p).setAt(MirrorDictionary.Attributes.dataPartition,0,s);
                         }
                     }
                 }
@@ -84,7 +84,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                     for(int j=0;j<viewCount;j++){
                         DataNode image=this.partition.review(j).image(p);
                         if(image!=null&&((DataSet)image).contains(MirrorDictionary.Attributes.dataPartition))
-                            ((DataSet)image).remove(MirrorDictionary.Attributes.dataPartition);
+                            image.remove(MirrorDictionary.Attributes.dataPartition);
                     }
                 }
             }

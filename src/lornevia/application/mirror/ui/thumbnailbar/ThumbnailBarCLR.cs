@@ -44,10 +44,10 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 			this.thumbnailBarSink = new ThumbnailBarCLR.ThumbnailBarSink(this);
 			this.titleSink = new ThumbnailBarCLR.TitleSink(this);
 			this.viewerSink = new ThumbnailBarCLR.ViewerSink(this);
-			this.logger = lornevia.application.core.utilities.Log.getLogger((object)this);
-			this.logger.debug((object)"ThumbnailBarCLR instantiation started.");
+			this.logger = lornevia.application.core.utilities.Log.getLogger(this);
+			this.logger.debug("ThumbnailBarCLR instantiation started.");
 			this.InitializeComponent();
-			if (lornevia.util.Preference.getBoolean(ObjectImpl.getClass((object)this), "ThumbnailBlackBackground", false))
+			if (lornevia.util.Preference.getBoolean(ObjectImpl.getClass(this), "ThumbnailBlackBackground", false))
 			{
 				base.BackColor = System.Drawing.Color.Black;
 			}
@@ -61,7 +61,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 			this.core.addListener(this.thumbnailBarSink);
 			this.initializeScrollers();
 			this.reconfigure();
-			this.logger.debug((object)"ThumbnailBarCLR instantiation completed.");
+			this.logger.debug("ThumbnailBarCLR instantiation completed.");
 		}
 		[JavaFlags(4)]
 		protected override void Dispose(bool disposing)
@@ -75,14 +75,14 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 		[JavaFlags(4)]
 		protected override void OnResize(System.EventArgs e)
 		{
-			this.logger.debug((object)"OnResize Entered.");
+			this.logger.debug("OnResize Entered.");
 			base.OnResize(e);
 			this.redraw();
-			this.logger.debug((object)"OnResize Complete.");
+			this.logger.debug("OnResize Complete.");
 		}
 		private void initializeScrollers()
 		{
-			this.logger.debug((object)"initializeScrollers Entered.");
+			this.logger.debug("initializeScrollers Entered.");
 			this.scrollLeftButton.Width = 16;
 			this.scrollRightButton.Width = 16;
 			this.scrollUpButton.Height = 16;
@@ -107,7 +107,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 				this.scrollUpButton.Image = this.createImage("arrow_up");
 				this.scrollDownButton.Image = this.createImage("arrow_down");
 			}
-			this.logger.debug((object)"initializeScrollers Complete.");
+			this.logger.debug("initializeScrollers Complete.");
 		}
 		/// <summary>
 		/// Rebuilds barControls as title, its viewers, then a separator between groups (never after
@@ -117,90 +117,90 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 		/// </summary>
 		private void reconfigure()
 		{
-			this.logger.debug((object)"reconfigure Entered.");
+			this.logger.debug("reconfigure Entered.");
 			if (this.core == null)
 			{
-				this.logger.error((object)"reconfigure should never be called with null core.");
+				this.logger.error("reconfigure should never be called with null core.");
 			}
-			this.logger.debug((object)"reconfigure has core, starting listPos at [0].");
+			this.logger.debug("reconfigure has core, starting listPos at [0].");
 			this.SuspendLayout();
 			int listPos = 0;
 			for (int groupIndex = 0; groupIndex < this.core.groupCount(); groupIndex++)
 			{
-				this.logger.debug((object)new StringBuffer().append("reconfigure adding group [").append(StringImpl.valueOf(groupIndex)).append("].").ToString());
+				this.logger.debug(new StringBuffer().append("reconfigure adding group [").append(StringImpl.valueOf(groupIndex)).append("].").ToString());
 				// A non-title at this position is not removed; a title is inserted before it, and
 				// the stale control is removed later by the viewer loop or the trailing cleanup.
 				if (listPos >= this.barControls.size() || !(this.barControls.@get(listPos) is ThumbnailTitle))
 				{
-					this.logger.debug((object)"reconfigure did not find an existing title to use, creating one.");
+					this.logger.debug("reconfigure did not find an existing title to use, creating one.");
 					this.addTitle(listPos);
 				}
 				ThumbnailTitle thumbnailTitle = (ThumbnailTitle)this.barControls.@get(listPos);
 				thumbnailTitle.set(this.titleSink, groupIndex);
 				listPos++;
-				this.logger.debug((object)new StringBuffer().append("reconfigure has configured title at position [").append(StringImpl.valueOf(listPos - 1)).append("].").ToString());
+				this.logger.debug(new StringBuffer().append("reconfigure has configured title at position [").append(StringImpl.valueOf(listPos - 1)).append("].").ToString());
 				for (int thumbnailIndex = 0; thumbnailIndex < this.core.thumbnailCount(groupIndex); thumbnailIndex++)
 				{
-					this.logger.debug((object)new StringBuffer().append("reconfigure adding thumbnail [").append(StringImpl.valueOf(thumbnailIndex)).append("].").ToString());
+					this.logger.debug(new StringBuffer().append("reconfigure adding thumbnail [").append(StringImpl.valueOf(thumbnailIndex)).append("].").ToString());
 					// Non-viewers at this position, such as an old title or separator, are moved
 					// to the unused pool until a viewer or the end of the list is reached, so
 					// existing viewers keep their order.
 					while (listPos < this.barControls.size() && !(this.barControls.@get(listPos) is ThumbnailViewer))
 					{
-						this.logger.debug((object)new StringBuffer().append("reconfigure found a non-viewer at listPos [").append(StringImpl.valueOf(listPos)).append("], removing.").ToString());
+						this.logger.debug(new StringBuffer().append("reconfigure found a non-viewer at listPos [").append(StringImpl.valueOf(listPos)).append("], removing.").ToString());
 						this.removeControl(listPos);
 					}
 					if (listPos >= this.barControls.size())
 					{
-						this.logger.debug((object)"reconfigure did not find an existing viewer to use, creating one.");
+						this.logger.debug("reconfigure did not find an existing viewer to use, creating one.");
 						this.addViewer(listPos);
 					}
 					ThumbnailViewer thumbnailViewer = (ThumbnailViewer)this.barControls.@get(listPos);
 					thumbnailViewer.set(this.viewerSink, groupIndex, thumbnailIndex);
 					listPos++;
-					this.logger.debug((object)new StringBuffer().append("reconfigure has configured viewer at position [").append(StringImpl.valueOf(listPos - 1)).append("].").ToString());
-					this.logger.debug((object)new StringBuffer().append("reconfigure finished processing thumbnail [").append(StringImpl.valueOf(thumbnailIndex)).append("].").ToString());
+					this.logger.debug(new StringBuffer().append("reconfigure has configured viewer at position [").append(StringImpl.valueOf(listPos - 1)).append("].").ToString());
+					this.logger.debug(new StringBuffer().append("reconfigure finished processing thumbnail [").append(StringImpl.valueOf(thumbnailIndex)).append("].").ToString());
 				}
 				// The condition groupIndex + 1 < groupCount puts separators only between groups;
 				// with one group, or none, no separator exists.
 				if (groupIndex + 1 < this.core.groupCount())
 				{
-					this.logger.debug((object)"reconfigure needs to add a separator.");
+					this.logger.debug("reconfigure needs to add a separator.");
 					if (listPos >= this.barControls.size() || !(this.barControls.@get(listPos) is ThumbnailSeparator))
 					{
-						this.logger.debug((object)new StringBuffer().append("reconfigure did not find a separator at listPos [").append(StringImpl.valueOf(listPos)).append("], creating.").ToString());
+						this.logger.debug(new StringBuffer().append("reconfigure did not find a separator at listPos [").append(StringImpl.valueOf(listPos)).append("], creating.").ToString());
 						this.addSeparator(listPos);
 					}
 					ThumbnailSeparator thumbnailSeparator = (ThumbnailSeparator)this.barControls.@get(listPos);
 					thumbnailSeparator.set(groupIndex);
 					listPos++;
-					this.logger.debug((object)new StringBuffer().append("reconfigure has configured separator at position [").append(StringImpl.valueOf(listPos - 1)).append("].").ToString());
+					this.logger.debug(new StringBuffer().append("reconfigure has configured separator at position [").append(StringImpl.valueOf(listPos - 1)).append("].").ToString());
 				}
-				this.logger.debug((object)new StringBuffer().append("reconfigure finished processing group [").append(StringImpl.valueOf(groupIndex)).append("].").ToString());
+				this.logger.debug(new StringBuffer().append("reconfigure finished processing group [").append(StringImpl.valueOf(groupIndex)).append("].").ToString());
 			}
 			// Whatever is left past listPos belongs to content that no longer exists; with zero
 			// groups every control is released here.
 			while (listPos < this.barControls.size())
 			{
-				this.logger.debug((object)new StringBuffer().append("reconfigure found an extra control at listPos [").append(StringImpl.valueOf(listPos)).append("], removing.").ToString());
+				this.logger.debug(new StringBuffer().append("reconfigure found an extra control at listPos [").append(StringImpl.valueOf(listPos)).append("], removing.").ToString());
 				this.removeControl(listPos);
 			}
 			this.ResumeLayout();
-			this.logger.debug((object)new StringBuffer().append("reconfigure finished reconfigure with listPos [").append(StringImpl.valueOf(listPos)).append("].").ToString());
+			this.logger.debug(new StringBuffer().append("reconfigure finished reconfigure with listPos [").append(StringImpl.valueOf(listPos)).append("].").ToString());
 			// barIndex has to be clamped after the list may have shrunk, and before redraw reads
 			// it as the first visible position.
 			this.adjustBarIndex();
 			this.redraw();
-			this.logger.debug((object)"reconfigure complete.");
+			this.logger.debug("reconfigure complete.");
 		}
 		private void redraw()
 		{
-			this.logger.debug((object)"redraw called.");
+			this.logger.debug("redraw called.");
 			// OnResize can run from InitializeComponent in the constructor before barControls is
 			// created, so redraw must tolerate a null list.
 			if (this.barControls == null)
 			{
-				this.logger.debug((object)"redraw called before initialization complete, returning.");
+				this.logger.debug("redraw called before initialization complete, returning.");
 			}
 			else
 			{
@@ -405,7 +405,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 				this.scrollUpButton.Enabled = hiddenBefore;
 				this.scrollDownButton.Enabled = hiddenAfter;
 				this.ResumeLayout();
-				this.logger.debug((object)"redraw complete.");
+				this.logger.debug("redraw complete.");
 			}
 		}
 		/// <summary>
@@ -414,7 +414,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 		/// </summary>
 		private void addTitle(int position)
 		{
-			this.logger.debug((object)"Creating title.");
+			this.logger.debug("Creating title.");
 			ThumbnailTitle thumbnailTitle = null;
 			javautil.Iterator iterator = this.unusedControls.iterator();
 			while (iterator.hasNext())
@@ -428,22 +428,22 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 			}
 			if (thumbnailTitle != null)
 			{
-				this.logger.debug((object)"Reusing unused title.");
+				this.logger.debug("Reusing unused title.");
 				this.unusedControls.remove(thumbnailTitle);
 			}
 			else
 			{
-				this.logger.debug((object)"Creating a new title.");
+				this.logger.debug("Creating a new title.");
 				thumbnailTitle = new ThumbnailTitle(this.core);
 			}
 			thumbnailTitle.Visible = false;
 			this.Controls.Add(thumbnailTitle);
 			this.barControls.add(position, thumbnailTitle);
-			this.logger.debug((object)"Title created.");
+			this.logger.debug("Title created.");
 		}
 		private void addViewer(int position)
 		{
-			this.logger.debug((object)"Creating viewer.");
+			this.logger.debug("Creating viewer.");
 			ThumbnailViewer thumbnailViewer = null;
 			javautil.Iterator iterator = this.unusedControls.iterator();
 			while (iterator.hasNext())
@@ -457,22 +457,22 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 			}
 			if (thumbnailViewer != null)
 			{
-				this.logger.debug((object)"Reusing unused viewer.");
+				this.logger.debug("Reusing unused viewer.");
 				this.unusedControls.remove(thumbnailViewer);
 			}
 			else
 			{
-				this.logger.debug((object)"Creating a new viewer.");
+				this.logger.debug("Creating a new viewer.");
 				thumbnailViewer = new ThumbnailViewer(this.core);
 			}
 			thumbnailViewer.Visible = false;
 			this.Controls.Add(thumbnailViewer);
 			this.barControls.add(position, thumbnailViewer);
-			this.logger.debug((object)"Viewer created.");
+			this.logger.debug("Viewer created.");
 		}
 		private void addSeparator(int position)
 		{
-			this.logger.debug((object)"Creating separator.");
+			this.logger.debug("Creating separator.");
 			ThumbnailSeparator thumbnailSeparator = null;
 			javautil.Iterator iterator = this.unusedControls.iterator();
 			while (iterator.hasNext())
@@ -486,18 +486,18 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 			}
 			if (thumbnailSeparator != null)
 			{
-				this.logger.debug((object)"Reusing unused separator.");
+				this.logger.debug("Reusing unused separator.");
 				this.unusedControls.remove(thumbnailSeparator);
 			}
 			else
 			{
-				this.logger.debug((object)"Creating a new separator.");
+				this.logger.debug("Creating a new separator.");
 				thumbnailSeparator = new ThumbnailSeparator(this.core);
 			}
 			thumbnailSeparator.Visible = false;
 			this.Controls.Add(thumbnailSeparator);
 			this.barControls.add(position, thumbnailSeparator);
-			this.logger.debug((object)"Separator created.");
+			this.logger.debug("Separator created.");
 		}
 		[JavaFlags(4)]
 		public virtual Control getControl(int position)
@@ -536,7 +536,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 				}
 				else
 				{
-					this.logger.error((object)"Control to remove not found in children.");
+					this.logger.error("Control to remove not found in children.");
 				}
 				if (control is ThumbnailTitle)
 				{
@@ -554,7 +554,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 			}
 			else
 			{
-				this.logger.error((object)new StringBuffer().append("Invalid position [").append(StringImpl.valueOf(position)).append("] specified.").ToString());
+				this.logger.error(new StringBuffer().append("Invalid position [").append(StringImpl.valueOf(position)).append("] specified.").ToString());
 			}
 		}
 		/// <summary>

@@ -90,14 +90,14 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		private Comparator comparator;
 		private ReconcileAbsorber reconcileAbsorber;
 
-		public ThumbnailBarCore(ThumbnailBar ui) : base((Portal)ui, portDefinitions) {
+		public ThumbnailBarCore(ThumbnailBar ui) : base(ui, portDefinitions) {
 		  modelPortSink = new ModelPortSink(this);
 		  dataBrokerSink = new DataBrokerSink(this);
 		  productPortSink = new ProductPortSink(this);
 		  inputPortSink = new InputPortSink(this);
 		  inputSink = new InputSink(this);
 		  thumbnailPortSink = new ThumbnailPortSink(this);
-		  model = new DataDomainSentry((DataDomainSentry.Qualifier)new ModelQualifier(this));
+		  model = new DataDomainSentry(new ModelQualifier(this));
 		  modelSink = new ModelSink(this);
 		  selectorPortSink = new SelectorPortSink(this);
 		  partitioningEnabled = false;
@@ -201,7 +201,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 			  // every visible study has at least one partition with content; an empty one throws
 			  // here.
 			  DataNode partitionData = (DataNode)
-				((DataSource)((Partition)partitions.iterator().next()).review()).content().iterator().next();
+				((Partition)partitions.iterator().next()).review().content().iterator().next();
 			  DataSet pageCriteria = createCriteria(partitionData, DivisionAttributes);
 			  ThumbnailGroup group = new ThumbnailGroup(pageCriteria, getComparator());
 			  thumbnailGroups.add(group);
@@ -1001,7 +1001,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		  bool anyChange = false;
 
 		  // Gathering needy outputs.
-		  ArrayList needyOutputs = (ArrayList)getNeedyOutputs();
+		  ArrayList needyOutputs = getNeedyOutputs();
 		  if (needyOutputs.size() == 0) {
 			return false;
 		  }
@@ -1047,7 +1047,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		  }
 
 		  // Gathering outputs without connection thumbnails.
-		  needyOutputs = (ArrayList)getNeedyOutputs();
+		  needyOutputs = getNeedyOutputs();
 		  for (Iterator iterator = needyOutputs.iterator(); iterator.hasNext();) {
 			DataSet outputModel = (DataSet) iterator.next();
 			List result = getThumbnailsFromOutput(outputModel);
@@ -1063,7 +1063,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		private bool updateSelectedThumbnails(string sopInstanceUid) {
 		  bool anyChange = false;
 
-		  ArrayList needyOutputs = (ArrayList)getNeedyOutputs();
+		  ArrayList needyOutputs = getNeedyOutputs();
 		  for (Iterator iterator = needyOutputs.iterator(); iterator.hasNext();) {
 			DataSet outputModel = (DataSet) iterator.next();
 			List result = getThumbnailsFromOutput(outputModel);
@@ -1092,7 +1092,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 			Collection images = source.content();
 			for (Iterator iterator = images.iterator(); iterator.hasNext();) {
 			  DataNode image = (DataNode)iterator.next();
-			  if (sopInstanceUid.Equals(((DataSet)image).getStringAt(0x00080018, 0, ""), System.StringComparison.OrdinalIgnoreCase)) {
+			  if (sopInstanceUid.Equals(image.getStringAt(0x00080018, 0, ""), System.StringComparison.OrdinalIgnoreCase)) {
 				return i;
 			  }
 			}
@@ -1103,7 +1103,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		private bool updateSelectedThumbnailsFirst() {
 		  bool anyChange = false;
 
-		  ArrayList needyOutputs = (ArrayList)getNeedyOutputs();
+		  ArrayList needyOutputs = getNeedyOutputs();
 		  for (Iterator iterator = needyOutputs.iterator(); iterator.hasNext();) {
 			DataSet outputModel = (DataSet) iterator.next();
 			List result = getThumbnailsFromOutput(outputModel);
@@ -1430,7 +1430,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		  if (getModel() == null || !getModel().contains(ThumbnailBar.Model.output)) {
 			return result;
 		  }
-		  DataAttribute attribute = (DataAttribute)getModel().get(ThumbnailBar.Model.output);
+		  DataAttribute attribute = getModel().get(ThumbnailBar.Model.output);
 		  if (attribute != null) {
 			for (Iterator iterator = attribute.iterator(); iterator.hasNext();) {
 			  DataSet model = (DataSet)iterator.next();
@@ -1481,7 +1481,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		 */
 		public virtual bool isIconChecked(DataNode series, int tag) {
 		  // A missing aspect counts as unchecked. Only the stored value 1 counts as checked.
-		  java.lang.Integer isChecked = (java.lang.Integer)((DataSet)series).getAspect(getIconContext(), tag);
+		  java.lang.Integer isChecked = (java.lang.Integer)series.getAspect(getIconContext(), tag);
 		  if (isChecked == null) {
 			return false;
 		  } else {
@@ -1498,7 +1498,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		public virtual void checkIcon(DataNode series, int tag, bool check) {
 		  // The aspect is written only when the state changes.
 		  if (isIconChecked(series, tag) != check) {
-			((DataSet)series).setAspect(getIconContext(), tag, new java.lang.Integer(check ? 1 : 0));
+			series.setAspect(getIconContext(), tag, new java.lang.Integer(check ? 1 : 0));
 		  }
 		}
 
@@ -1563,7 +1563,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		private string[] getGroupingAttributes() {
 		  DataSet display = getModel().getDataSetAt(ThumbnailBar.Model.display, 0, null);
 		  if (display == null || !display.contains(ThumbnailBar.Model.Display.group)) {
-			return (string[]) null;
+			return null;
 		  }
 		  StringAttribute groups = (StringAttribute)display.get(ThumbnailBar.Model.Display.group);
 		  return (string[])groups.toArray(new string[0]);
@@ -1573,7 +1573,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 			get {
 			  DataSet display = getModel().getDataSetAt(ThumbnailBar.Model.display, 0, null);
 			  if (display == null || !display.contains(ThumbnailBar.Model.Display.division)) {
-				return (string[]) null;
+				return null;
 			  }
 			  StringAttribute divs = (StringAttribute)display.get(ThumbnailBar.Model.Display.division);
 			  return (string[])divs.toArray(new string[0]);
@@ -1623,7 +1623,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 		private ThumbnailGroup getThumbnailGroupForPartition(Partition partition) {
 		  // Study Instance UID (0020,000D) of the series' parent study. A new series joins a group
 		  // only when the last thumbnail of that group belongs to the same study.
-		  string studyId = ((DataSet)partition.node().getParent()).getStringAt(0x0020000D, 0, "");
+		  string studyId = partition.node().getParent().getStringAt(0x0020000D, 0, "");
 		  for (int i = 0; i < thumbnailGroups.size(); i++) {
 			ThumbnailGroup group = (ThumbnailGroup)thumbnailGroups.get(i);
 			List thumbnails = group.getThumbnails();
@@ -1633,7 +1633,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 			  //	Split layout report shows over one partition thumbnails in the same group
 			  if (listed == partition) {
 				return null;
-			  } else if ((j == thumbnails.size()-1) && ((DataSet)listed.node().getParent()).getStringAt(0x0020000D, 0, "").Equals(studyId)) {
+			  } else if ((j == thumbnails.size()-1) && listed.node().getParent().getStringAt(0x0020000D, 0, "").Equals(studyId)) {
 				return group;
 			  }
 			}
@@ -1641,7 +1641,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 
 		  // A new group's criteria are built from the partition's first image using the division
 		  // attributes, in the same way createThumbnails does it.
-		  DataNode partitionData = (DataNode)((DataSource)partition.review()).content().iterator().next();
+		  DataNode partitionData = (DataNode)partition.review().content().iterator().next();
 		  DataSet pageCriteria = createCriteria(partitionData, DivisionAttributes);
 		  ThumbnailGroup newGroup = new ThumbnailGroup(pageCriteria, getComparator());
 		  thumbnailGroups.add(newGroup);
@@ -1761,7 +1761,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 
 			public virtual void disconnected(Pin pin) {
 				outerInstance.logger.debug("Model unset.");
-				outerInstance.model.setDataSet((DataSet)null);
+				outerInstance.model.setDataSet(null);
 			}
 		}
 
@@ -1799,15 +1799,15 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 				// The data broker listener is added to the new context, which makes new data call
 				// createNewThumbnails.
 				if (outerInstance.mirrorContext != null) {
-					((lornevia.application.data.DataContext)outerInstance.mirrorContext).removeListener(outerInstance.dataBrokerSink);
+					outerInstance.mirrorContext.removeListener(outerInstance.dataBrokerSink);
 				}
 				outerInstance.mirrorContext = product.getMirrorContext();
-				((lornevia.application.data.DataContext)outerInstance.mirrorContext).addListener(outerInstance.dataBrokerSink);
+				outerInstance.mirrorContext.addListener(outerInstance.dataBrokerSink);
 			}
 
 			public virtual void disconnected(Pin pin) {
 				if (outerInstance.mirrorContext != null) {
-					((lornevia.application.data.DataContext)outerInstance.mirrorContext).removeListener(outerInstance.dataBrokerSink);
+					outerInstance.mirrorContext.removeListener(outerInstance.dataBrokerSink);
 				}
 				outerInstance.mirrorContext = null;
 			}
@@ -1897,7 +1897,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 			public virtual void occurred(object source, StateChangeEvent e) {
 				DataSet model = (DataSet)((java.util.EventObject)e).getSource();
 				if (model == null) return;
-				string modelType = ((DataEntity)model).localName();
+				string modelType = model.localName();
 				bool outputChanged = false;
 				bool display = false;
 				for (int i = 0; i < e.size(); i++) {

@@ -20,7 +20,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         public ThumbnailSelector() {
             // MODEL takes at most one DataSet. DATADROP takes at most one DataDrop, whose connect
             // and disconnect set and clear the dataDrop field.
-            this.portal = new lornevia.core.PortalImpl(((lornevia.core.Portal)(this)), new lornevia.core.Port.Definition[] {
+            this.portal = new lornevia.core.PortalImpl(this, new lornevia.core.Port.Definition[] {
                         new lornevia.core.Port.Definition(MODEL, true, 1, new java.lang.Class[] {
                                     java.lang.Class.FromType(typeof(lornevia.data.model.DataSet))}), 
                         new lornevia.core.Port.Definition(DATADROP, false, 1, new java.lang.Class[] {
@@ -29,7 +29,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             this.modelPortSink = new ModelPortListener(this);
             this.portal.port(MODEL).addListener(this.modelPortSink);
             this.portal.port(DATADROP).addListener(this.dataDropPortSink);
-            this.logger = lornevia.application.core.utilities.Log.getLogger(((object)(this)));
+            this.logger = lornevia.application.core.utilities.Log.getLogger(this);
         }
         
         public virtual java.util.Iterator ports() {
@@ -164,7 +164,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                         // Only the first viewer that uses a given output pin gets a thumbnail.
                         // Later viewers with the same pin are skipped and do not move the position
                         // forward.
-                        if (com.ms.vjsharp.lang.StringImpl.equals(output, ((object)(dataDropModel[j].getStringAt(lornevia.application.mirror.ui.datadrop.DataDrop.Model.Viewer.outputPin, 0, ""))))) {
+                        if (com.ms.vjsharp.lang.StringImpl.equals(output, dataDropModel[j].getStringAt(lornevia.application.mirror.ui.datadrop.DataDrop.Model.Viewer.outputPin, 0, ""))) {
                             skip = false;
                             break;
                         }
@@ -224,7 +224,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                     viewerInstance = ((lornevia.imaging.viewer.Viewer)(this.dataDrop.port("#ViewerPort").pin(viewerPin).wire()));
                     // Takes the first currency entry of the viewer's model. If there is none, this
                     // throws.
-                    currencies = ((lornevia.data.model.DataSet)(((lornevia.data.model.DataEntity)(((lornevia.core.Actor)(viewerInstance)).getModel())).select("./viewer:currency/viewer:Currency")[0]));
+                    currencies = ((lornevia.data.model.DataSet)(viewerInstance.getModel().select("./viewer:currency/viewer:Currency")[0]));
                     outputCur = currencies.getIntAt(1074221068, 0, -1);
                     if ((outputCur >= 0)) {
                         // Both fields change inside one beginUpdate and endUpdate pair, so
@@ -249,7 +249,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             lornevia.data.model.DataSet torg;
             string pinName;
             lornevia.data.model.DataSet output;
-            model = ((lornevia.core.Actor)(thumbnailBar)).getModel();
+            model = thumbnailBar.getModel();
             if (model.contains(ThumbnailBar.Model.output)) {
                 for (i = 0; (i < model.get(ThumbnailBar.Model.output).size()); i = (i + 1)) {
                     torg = model.getDataSetAt(ThumbnailBar.Model.output, i);
@@ -267,13 +267,13 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone() {
-            com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            return com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
         
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -300,20 +300,20 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                 // Calling getClass on null throws, so constructing this listener with no outer
                 // instance fails at once.
                 if ((outer == null)) {
-                    com.ms.vjsharp.lang.ObjectImpl.getClass(((object)(outer)));
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
                 }
             }
             
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             public virtual object MemberwiseClone() {
-                com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
             
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                return com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
         
@@ -335,20 +335,20 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             public ModelPortListener(ThumbnailSelector outer) {
                 this.outer = outer;
                 if ((outer == null)) {
-                    com.ms.vjsharp.lang.ObjectImpl.getClass(((object)(outer)));
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
                 }
             }
             
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual object MemberwiseClone() {
-                com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
             
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                return com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
     }

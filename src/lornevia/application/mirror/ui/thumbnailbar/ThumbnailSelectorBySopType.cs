@@ -102,8 +102,8 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             java.util.Collection images=thumbnail.getImages().content();
             if(images.size()>0){
                 DataNode node=(DataNode)images.iterator().next();
-                if(((DataSet)node).sizeOf(IMAGE_TYPE_TAG,0)>=3)
-                    return com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(((DataSet)node).getStringAt(IMAGE_TYPE_TAG,2),"LOCALIZER");
+                if(node.sizeOf(IMAGE_TYPE_TAG,0)>=3)
+                    return com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(node.getStringAt(IMAGE_TYPE_TAG,2),"LOCALIZER");
             }
             return false;
         }

@@ -140,7 +140,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone() {
-            com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
         
@@ -162,7 +162,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                     base() {
                 this.outer = outer;
                 if ((outer == null)) {
-                    com.ms.vjsharp.lang.ObjectImpl.getClass(((object)(outer)));
+                    com.ms.vjsharp.lang.ObjectImpl.getClass(outer);
                 }
                 this.clickable = false;
                 // Repaints on every resize, because the choice of rotation and the text position
@@ -236,18 +236,18 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                 textSize = g.MeasureString(this.Text, this.Font);
                 System.Drawing.Drawing2D.Matrix graphicsMatrix = new System.Drawing.Drawing2D.Matrix();
                 if ((this.Width > this.Height)) {
-                    graphicsMatrix.Rotate(((float)(0)), System.Drawing.Drawing2D.MatrixOrder.Append);
+                    graphicsMatrix.Rotate(0, System.Drawing.Drawing2D.MatrixOrder.Append);
                     if (this.alignment.Equals("left")) {
-                        graphicsMatrix.Translate(((float)(0)), ((float)(((this.Height - textSize.Height) / 2))), System.Drawing.Drawing2D.MatrixOrder.Append);
+                        graphicsMatrix.Translate(0, ((float)(((this.Height - textSize.Height) / 2))), System.Drawing.Drawing2D.MatrixOrder.Append);
                     }
                     else {
                         graphicsMatrix.Translate(((float)(((this.Width - textSize.Width) / 2))), ((float)(((this.Height - textSize.Height) / 2))), System.Drawing.Drawing2D.MatrixOrder.Append);
                     }
                 }
                 else {
-                    graphicsMatrix.Rotate(((float)(90)), System.Drawing.Drawing2D.MatrixOrder.Append);
+                    graphicsMatrix.Rotate(90, System.Drawing.Drawing2D.MatrixOrder.Append);
                     if (this.alignment.Equals("left")) {
-                        graphicsMatrix.Translate(((float)((this.Width - ((this.Width - textSize.Height) / 2)))), ((float)(0)), System.Drawing.Drawing2D.MatrixOrder.Append);
+                        graphicsMatrix.Translate(((float)((this.Width - ((this.Width - textSize.Height) / 2)))), 0, System.Drawing.Drawing2D.MatrixOrder.Append);
                     }
                     else {
                         graphicsMatrix.Translate(((float)((this.Width - ((this.Width - textSize.Height) / 2)))), ((float)(((this.Height - textSize.Width) / 2))), System.Drawing.Drawing2D.MatrixOrder.Append);
@@ -262,7 +262,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public virtual object MemberwiseClone() {
-                com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 return base.MemberwiseClone();
             }
         }

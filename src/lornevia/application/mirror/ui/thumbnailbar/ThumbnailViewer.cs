@@ -135,7 +135,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
                     // Sorts newest first: a larger clinical date-time value comes before a smaller
                     // one. Items missing the value use Double.MIN_VALUE.
-                    return d1 > d2 ? -1 : (int) (d1 < d2 ? 1 : 0);
+                    return d1 > d2 ? -1 : d1 < d2 ? 1 : 0;
                 }
             }
 
@@ -500,7 +500,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
             // Falls back to the series description when no configured tooltip attribute produced
             // text. It also falls back when the tooltip model entry is absent.
-            return tooltip == null || StringImpl.length(tooltip) <= 0 ? ((DataSet) DataModelUtil.getSeriesFromImage(image)).getStringAt(SERIES_DESCRIPTION, 0, "") : tooltip;
+            return tooltip == null || StringImpl.length(tooltip) <= 0 ? DataModelUtil.getSeriesFromImage(image).getStringAt(SERIES_DESCRIPTION, 0, "") : tooltip;
         }
 
         [JavaFlags(4)]

@@ -1245,7 +1245,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			}
 			lornevia.data.model.DataNode image = null;
 			// An empty typed array is passed so toArray returns Pin[].
-			lornevia.core.Pin[] pins = ((lornevia.core.Pin[]) (new lornevia.core.Pin[0]));
+			lornevia.core.Pin[] pins = new lornevia.core.Pin[0];
 			int imageCount = 0;
 			pins = (lornevia.core.Pin[]) this.core.getViewer().port("#DataPort").pins().toArray(pins);
 			if (pins != null)
@@ -1999,7 +1999,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			string tagString = "greyscale@" + currentPreset;
 			for (int i = 0; i < this.tsbGreyScale.DropDownItems.Count; i++)
 			{
-				item = (System.Windows.Forms.ToolStripItem) this.tsbGreyScale.DropDownItems[i];
+				item = this.tsbGreyScale.DropDownItems[i];
 				if (item is System.Windows.Forms.ToolStripSeparator)
 				{
 					continue;
@@ -2155,7 +2155,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			string tagString = "demographics@" + this.core.getTextLevel();
 			for (int i = 0; i < this.tsbDemographics.DropDownItems.Count; i++)
 			{
-				System.Windows.Forms.ToolStripItem item = (System.Windows.Forms.ToolStripItem) this.tsbDemographics.DropDownItems[i];
+				System.Windows.Forms.ToolStripItem item = this.tsbDemographics.DropDownItems[i];
 				if (item is System.Windows.Forms.ToolStripSeparator)
 				{
 					continue;
@@ -2278,7 +2278,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 				}
 				for (int i = 0; i < this.tsbLinkViewers.DropDownItems.Count; i++)
 				{
-					System.Windows.Forms.ToolStripItem ddItem = (System.Windows.Forms.ToolStripItem) this.tsbLinkViewers.DropDownItems[i];
+					System.Windows.Forms.ToolStripItem ddItem = this.tsbLinkViewers.DropDownItems[i];
 					if (ddItem is System.Windows.Forms.ToolStripSeparator)
 					{
 						continue;

@@ -30,7 +30,7 @@ public partial class ToolbarCore
     if (cell == null)
       cell = viewer.cell(0);
     DataPoint point = (cell == null || cell.getDataPoint() == null) ? new DataPoint(0) : cell.getDataPoint();
-    java.util.List pins = ((Portal) viewer).port("#DataPort").pins();
+    java.util.List pins = viewer.port("#DataPort").pins();
     for (int index = 0; index < pins.size(); ++index)
     {
       Pin pin = (Pin) pins.@get(index);
@@ -59,7 +59,7 @@ public partial class ToolbarCore
       engine.reset(dataView, true);
     else
     {
-      DataSet displayedArea = ((DataSet) presentation).getDataSetAt(7340122, 0);
+      DataSet displayedArea = presentation.getDataSetAt(7340122, 0);
       if (displayedArea != null)
       {
         displayedArea.beginUpdate();

@@ -96,20 +96,20 @@ public partial class ToolbarCore : ViewingControls
     this.interactionsDisabledDuringCine = strArray;
     // Sinks are made once and kept in fields so the same instances can later be passed to
     // removeListener.
-    this.workflowSelectorPortSink = (Portal.Listener) new ToolbarCore.WorkflowSelectorPortListener(this);
-    this.viewpageModelSink = (StateChangeListener) new ToolbarCore.ViewPageModelListener(this);
-    this.productPortSink = (Portal.Listener) new ToolbarCore.ProductPortListener(this);
-    this.viewPagePortSink = (Portal.Listener) new ToolbarCore.ViewPagePortListener(this);
-    this.dataSourcePortSink = (Portal.Listener) new ToolbarCore.DataSourcePortListener(this);
-    this.userChangeListener = (StateChangeListener) new ToolbarCore.UserChangeListener(this);
-    this.renderFinishSink = (lornevia.imaging.volume.Renderer3D.FinishOperation.Listener) new ToolbarCore.RenderFinishListener(this);
-    this.mirrorContext = (MirrorContext) null;
-    this.product = (IResponseProduct) null;
-    this.logger = Log.getLogger((object) this);
+    this.workflowSelectorPortSink = new ToolbarCore.WorkflowSelectorPortListener(this);
+    this.viewpageModelSink = new ToolbarCore.ViewPageModelListener(this);
+    this.productPortSink = new ToolbarCore.ProductPortListener(this);
+    this.viewPagePortSink = new ToolbarCore.ViewPagePortListener(this);
+    this.dataSourcePortSink = new ToolbarCore.DataSourcePortListener(this);
+    this.userChangeListener = new ToolbarCore.UserChangeListener(this);
+    this.renderFinishSink = new ToolbarCore.RenderFinishListener(this);
+    this.mirrorContext = null;
+    this.product = null;
+    this.logger = Log.getLogger(this);
     this.thumbnailBars = new java.util.ArrayList();
     // Registers this instance under the application key, superseding any earlier toolbar core held
     // there.
-    ContextBroker.supersede("@Application.ToolbarCore", (object) this);
+    ContextBroker.supersede("@Application.ToolbarCore", this);
     // Each port takes at most one wire of the listed type. The port listeners below fill the
     // workflowSelector, viewPage and product fields from those wires.
     this.addPort(new Port.Definition(WORKFLOWSELECTOR, false, 1, new java.lang.Class[1]
@@ -131,9 +131,9 @@ public partial class ToolbarCore : ViewingControls
     // getPreCineInteractionStates has run, all the listed tools end up disabled.
     this.preCineInteractionState = new bool[this.interactionsDisabledDuringCine.Length];
     this.textLevel = Preference.getString(java.lang.Class.FromType(typeof (Root)), TEXTLEVEL_PREFERENCE, TEXTLEVEL_DEFAULT);
-    this.cachedScheme = (InteractionScheme) null;
-    this.interactionCache = (java.util.Map) new java.util.HashMap();
-    this.groupCache = (java.util.Map) new java.util.HashMap();
+    this.cachedScheme = null;
+    this.interactionCache = new java.util.HashMap();
+    this.groupCache = new java.util.HashMap();
     this.imagesToAutoWL = new java.util.HashMap();
   }
 
@@ -144,8 +144,8 @@ public partial class ToolbarCore : ViewingControls
   /// </summary>
   public static bool isSameData(DataView dv1, DataView dv2)
   {
-    DataView dataView1 = (DataView) null;
-    DataView dataView2 = (DataView) null;
+    DataView dataView1 = null;
+    DataView dataView2 = null;
     if (dv1 == null || dv2 == null)
       return false;
     string xpath = "./volume:render3D/volume:Render3D/volume:series/volume:Series";
@@ -154,18 +154,18 @@ public partial class ToolbarCore : ViewingControls
       DataNode node = dv1.image(new DataPoint(0));
       // Takes the first match of the series path; the aspect at index 1 of that series under the
       // volume context is used as the underlying view.
-      DataSet dataSet1 = (DataSet) ((DataEntity) node).select(xpath)[0];
+      DataSet dataSet1 = (DataSet)node.select(xpath)[0];
       if (dataSet1 != null)
-        dataView1 = (DataView) dataSet1.aspects((lornevia.data.model.Context) Singletons.getVolumeContext()).@get(1);
+        dataView1 = (DataView) dataSet1.aspects(Singletons.getVolumeContext()).@get(1);
     }
     else
       dataView1 = dv1;
     if (dv2 is TransientDataView)
     {
       DataNode node = dv2.image(new DataPoint(0));
-      DataSet dataSet = (DataSet) ((DataEntity) node).select(xpath)[0];
+      DataSet dataSet = (DataSet)node.select(xpath)[0];
       if (dataSet != null)
-        dataView2 = (DataView) dataSet.aspects((lornevia.data.model.Context) Singletons.getVolumeContext()).@get(1);
+        dataView2 = (DataView) dataSet.aspects(Singletons.getVolumeContext()).@get(1);
     }
     else
       dataView2 = dv2;
@@ -223,7 +223,7 @@ public partial class ToolbarCore : ViewingControls
       if (obj is ScopeManager)
       {
         ScopeManager scopeManager = (ScopeManager) obj;
-        scopeManager.getModel().setAt(ScopeManager.Model.scope, 0, (object) scope);
+        scopeManager.getModel().setAt(ScopeManager.Model.scope, 0, scope);
       }
     }
   }
@@ -237,7 +237,7 @@ public partial class ToolbarCore : ViewingControls
     java.util.ArrayList arrayList = new java.util.ArrayList();
     java.util.Map viewpageObjects = this.getViewpageObjects();
     if (viewpageObjects == null)
-      return (java.util.List) arrayList;
+      return arrayList;
     java.util.Iterator iterator = viewpageObjects.values().iterator();
     while (iterator.hasNext())
     {
@@ -249,11 +249,11 @@ public partial class ToolbarCore : ViewingControls
         for (int index = 0; index < model.sizeOf(ScopeManager.Model.allowedScopes, 0); ++index)
         {
           string stringAt = model.getStringAt(ScopeManager.Model.allowedScopes, index);
-          arrayList.add((object) stringAt);
+          arrayList.add(stringAt);
         }
       }
     }
-    return (java.util.List) arrayList;
+    return arrayList;
   }
 
   /// <summary>
@@ -315,36 +315,36 @@ public partial class ToolbarCore : ViewingControls
     if (model == null)
       return;
     SequenceAttribute sequenceAttribute1 = (SequenceAttribute) model.@get(InteractionScheme.Model.configuration);
-    if (sequenceAttribute1 == null || ((DataAttribute) sequenceAttribute1).size() != 1)
+    if (sequenceAttribute1 == null || sequenceAttribute1.size() != 1)
       return;
     DataSet dataSet1 = sequenceAttribute1.@get(0);
     SequenceAttribute sequenceAttribute2 = (SequenceAttribute) dataSet1.@get(InteractionScheme.Model.group);
-    if (sequenceAttribute2 == null || ((DataAttribute) sequenceAttribute2).size() != 1)
+    if (sequenceAttribute2 == null || sequenceAttribute2.size() != 1)
       return;
     DataSet dataSet2 = sequenceAttribute2.@get(0);
     SequenceAttribute sequenceAttribute3 = (SequenceAttribute) dataSet2.@get(InteractionScheme.Model.interaction);
-    for (int index = 0; sequenceAttribute3 != null && index < ((DataAttribute) sequenceAttribute3).size(); ++index)
+    for (int index = 0; sequenceAttribute3 != null && index < sequenceAttribute3.size(); ++index)
     {
       DataSet dataSet3 = sequenceAttribute3.@get(index);
       string stringAt = dataSet3.getStringAt(1074221056, 0);
       // IndexOf(name) == 0 is a prefix test. An empty name with exact=false matches every
       // interaction.
       if (!exact && stringAt.IndexOf(name) == 0 || exact && stringAt.Equals(name))
-        dataSet3.@set(InteractionScheme.Model.enableUI, (object) new java.lang.Integer(available));
+        dataSet3.@set(InteractionScheme.Model.enableUI, new java.lang.Integer(available));
     }
     SequenceAttribute sequenceAttribute4 = (SequenceAttribute) dataSet2.@get(InteractionScheme.Model.group);
     if (sequenceAttribute4 == null)
       return;
-    for (int index1 = 0; index1 < ((DataAttribute) sequenceAttribute4).size(); ++index1)
+    for (int index1 = 0; index1 < sequenceAttribute4.size(); ++index1)
     {
       DataSet dataSet3 = sequenceAttribute4.@get(index1);
       SequenceAttribute sequenceAttribute5 = (SequenceAttribute) dataSet3.@get(InteractionScheme.Model.interaction);
-      for (int index2 = 0; sequenceAttribute5 != null && index2 < ((DataAttribute) sequenceAttribute5).size(); ++index2)
+      for (int index2 = 0; sequenceAttribute5 != null && index2 < sequenceAttribute5.size(); ++index2)
       {
         DataSet dataSet4 = sequenceAttribute5.@get(index2);
         string stringAt = dataSet4.getStringAt(1074221056, 0);
         if (!exact && stringAt.IndexOf(name) == 0 || exact && stringAt.Equals(name))
-          dataSet4.@set(InteractionScheme.Model.enableUI, (object) new java.lang.Integer(available));
+          dataSet4.@set(InteractionScheme.Model.enableUI, new java.lang.Integer(available));
       }
     }
   }
@@ -357,11 +357,11 @@ public partial class ToolbarCore : ViewingControls
     DataSet model = correlator.getModel();
     if (model == null)
       return;
-    DataEntity[] dataEntityArray = ((DataEntity) model).select(".//config:Property[config:name='#correlate2D']");
+    DataEntity[] dataEntityArray = model.select(".//config:Property[config:name='#correlate2D']");
     if (dataEntityArray == null || dataEntityArray.Length <= 0)
       return;
     DataSet dataSet = (DataSet) dataEntityArray[0];
-    dataSet.setAt(1074221060, 0, (object) (!on ? "N" : "Y"));
+    dataSet.setAt(1074221060, 0, !on ? "N" : "Y");
   }
 
   public virtual bool get2DCorrelation()
@@ -374,7 +374,7 @@ public partial class ToolbarCore : ViewingControls
       if (model != null && model.contains(1074221063))
       {
         SequenceAttribute sequenceAttribute = (SequenceAttribute) model.@get(1074221063);
-        java.util.Iterator iterator = ((DataAttribute) sequenceAttribute).iterator();
+        java.util.Iterator iterator = sequenceAttribute.iterator();
         while (iterator.hasNext())
         {
           DataSet dataSet = (DataSet) iterator.next();
@@ -402,7 +402,7 @@ public partial class ToolbarCore : ViewingControls
       return;
     // Cleared before the model is checked, so a scheme with no model leaves the caches empty and
     // is retried on the next call.
-    this.cachedScheme = (InteractionScheme) null;
+    this.cachedScheme = null;
     this.interactionCache.clear();
     this.groupCache.clear();
     if (interactionScheme == null)
@@ -411,19 +411,19 @@ public partial class ToolbarCore : ViewingControls
     if (model == null)
       return;
     this.cachedScheme = interactionScheme;
-    foreach (DataSet dataSet in ((DataEntity) model).select(".//interactionscheme:Interaction"))
+    foreach (DataSet dataSet in model.select(".//interactionscheme:Interaction"))
     {
       string stringAt = dataSet.getStringAt(1074221056, 0, "");
       // Entries with an empty name are skipped. A repeated name keeps the last node found, because
       // put replaces.
       if (!string.IsNullOrEmpty(stringAt))
-        this.interactionCache.put((object) stringAt, (object) dataSet);
+        this.interactionCache.put(stringAt, dataSet);
     }
-    foreach (DataSet dataSet in ((DataEntity) model).select(".//interactionscheme:Group"))
+    foreach (DataSet dataSet in model.select(".//interactionscheme:Group"))
     {
       string stringAt = dataSet.getStringAt(1074221056, 0, "");
       if (!string.IsNullOrEmpty(stringAt))
-        this.groupCache.put((object) stringAt, (object) dataSet);
+        this.groupCache.put(stringAt, dataSet);
     }
   }
 
@@ -434,7 +434,7 @@ public partial class ToolbarCore : ViewingControls
   public virtual bool isInteractionEnabled(string interactionName)
   {
     this.updateInteractionCache();
-    DataSet dataSet = (DataSet) this.interactionCache.@get((object) interactionName);
+    DataSet dataSet = (DataSet) this.interactionCache.@get(interactionName);
     bool flag = false;
     if (dataSet != null)
       flag = dataSet.getIntAt(InteractionScheme.Model.enableUI, 0, 1) != 0;
@@ -447,7 +447,7 @@ public partial class ToolbarCore : ViewingControls
   public virtual bool isInteractionGroupEnabled(string interactionGroupName)
   {
     this.updateInteractionCache();
-    DataSet dataSet = (DataSet) this.groupCache.@get((object) interactionGroupName);
+    DataSet dataSet = (DataSet) this.groupCache.@get(interactionGroupName);
     bool flag = false;
     if (dataSet != null)
       flag = dataSet.getIntAt(InteractionScheme.Model.enableUI, 0, 1) != 0;
@@ -470,20 +470,20 @@ public partial class ToolbarCore : ViewingControls
     if (dataPoint == null)
       dataPoint = new DataPoint(0);
     int viewerType = ViewerInfo.getViewerType(viewer);
-    DataSet dataSet = (DataSet) ((DataEntity) ((Actor) viewer).getModel()).select(".//viewer:Renderer")[0];
+    DataSet dataSet = (DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
     if (dataSet.contains(1074221570) && dataSet.sizeOf(1074221570) > 0)
     {
       foreach (string pinname in (string[]) dataSet.@get(1074221570).toArray())
       {
         // Listed names with no matching pin are skipped.
-        Pin pin = ((Portal) viewer).port("#DataPort").pin(pinname);
+        Pin pin = viewer.port("#DataPort").pin(pinname);
         if (pin != null)
           this.resetImage(pin, dataPoint, viewerType);
       }
     }
     else
     {
-      java.util.List list = ((Portal) viewer).port("#DataPort").pins();
+      java.util.List list = viewer.port("#DataPort").pins();
       for (int index = 0; index < list.size(); ++index)
       {
         Pin pin = (Pin) list.@get(index);
@@ -635,13 +635,13 @@ public partial class ToolbarCore : ViewingControls
     {
       object obj = iterator.next();
       if (obj is LesionControls)
-        ((Actor) (LesionControls) obj).getModel().setAt(LesionControls.Model.reconfigure, 0, 1);
+        ((LesionControls)obj).getModel().setAt(LesionControls.Model.reconfigure, 0, 1);
     }
   }
 
   public virtual void closeAllDialogs()
   {
-    this.refresh(ToolbarCore.ToolbarChange.CloseAllDialogs, (string) null);
+    this.refresh(ToolbarCore.ToolbarChange.CloseAllDialogs, null);
   }
 
   /// <summary>
@@ -653,11 +653,11 @@ public partial class ToolbarCore : ViewingControls
   /// </summary>
   private void set2DLayout(Viewer viewer, string layout)
   {
-    DataEntity[] dataEntityArray = ((DataEntity) ((Actor) viewer).getModel()).select(".//viewer:Layout");
+    DataEntity[] dataEntityArray = viewer.getModel().select(".//viewer:Layout");
     if (dataEntityArray != null && dataEntityArray.Length > 0)
     {
-      Viewer.Cell cell = (Viewer.Cell) null;
-      DataPoint dataPoint = (DataPoint) null;
+      Viewer.Cell cell = null;
+      DataPoint dataPoint = null;
       if (viewer.focusedCell() != null)
       {
         cell = viewer.focusedCell();
@@ -666,7 +666,7 @@ public partial class ToolbarCore : ViewingControls
       {
         // Used only when no cell has focus; a missing or negative index leaves no cell, and then
         // no data point is carried over.
-        DataSet dataSetAt = ((Actor) viewer).getModel().getDataSetAt(1074221314, 0, (DataSet) null);
+        DataSet dataSetAt = viewer.getModel().getDataSetAt(1074221314, 0, null);
         if (dataSetAt != null)
         {
           int intAt = dataSetAt.getIntAt(1074221068, 0, -1);
@@ -684,12 +684,12 @@ public partial class ToolbarCore : ViewingControls
         if (str.Equals(layout, StringComparison.OrdinalIgnoreCase))
           return;
       }
-      dataSet.setAt(1074221073, 0, (object) new java.lang.StringBuffer().append(layout).append("/0").ToString());
+      dataSet.setAt(1074221073, 0, new java.lang.StringBuffer().append(layout).append("/0").ToString());
       if (dataPoint != null)
       {
-        foreach (DataSet node in ((DataEntity) ((Actor) viewer).getModel()).select("//viewer:Renderer/viewer:indexer/viewer:Indexer"))
+        foreach (DataSet node in viewer.getModel().select("//viewer:Renderer/viewer:indexer/viewer:Indexer"))
           node.setAt(1074221330, 0, dataPoint.@get(0));
-        DataSet indexDataSet = ((Actor) viewer).getModel().getDataSetAt(1074221314, 0, (DataSet) null);
+        DataSet indexDataSet = viewer.getModel().getDataSetAt(1074221314, 0, null);
         if (indexDataSet != null)
           indexDataSet.setAt(1074221068, 0, 0);
       }
@@ -714,13 +714,13 @@ public partial class ToolbarCore : ViewingControls
         Render3DEngine render3Dengine = this.getRender3DEngine();
         if (render3Dengine != null)
         {
-          RegistrationControls registrationControls = (RegistrationControls) null;
-          DataRegistration dataRegistration = (DataRegistration) null;
+          RegistrationControls registrationControls = null;
+          DataRegistration dataRegistration = null;
           // Stops at the first RegistrationControls or DataRegistration found, so at most one of
           // the two is set.
-          for (int index = 0; index < ((PortalImpl) render3Dengine).port("#ResetterPort").count(); ++index)
+          for (int index = 0; index < render3Dengine.port("#ResetterPort").count(); ++index)
           {
-            object obj = ((PortalImpl) render3Dengine).port("#ResetterPort").pin(index).wire();
+            object obj = render3Dengine.port("#ResetterPort").pin(index).wire();
             if (obj is RegistrationControls)
             {
               registrationControls = (RegistrationControls) obj;
@@ -735,7 +735,7 @@ public partial class ToolbarCore : ViewingControls
           // The imageReset flag is raised only around the reset call and lowered afterwards. Both
           // writes are needed so the registration controls see the reset as a bracketed event.
           if (registrationControls != null)
-            ((Actor) registrationControls).getModel().setAt(RegistrationControls.Model.imageReset, 0, 1);
+            registrationControls.getModel().setAt(RegistrationControls.Model.imageReset, 0, 1);
           // Only a DataRegistration in a type 2 viewer takes the local 3D reset; everything else
           // goes to the engine.
           if (dataRegistration != null && viewerType != 3)
@@ -743,7 +743,7 @@ public partial class ToolbarCore : ViewingControls
           else
             render3Dengine.reset(dataView, point);
           if (registrationControls != null)
-            ((Actor) registrationControls).getModel().setAt(RegistrationControls.Model.imageReset, 0, 0);
+            registrationControls.getModel().setAt(RegistrationControls.Model.imageReset, 0, 0);
         }
         else if (dataView is Portal)
         {
@@ -772,7 +772,7 @@ public partial class ToolbarCore : ViewingControls
   {
     java.util.Map viewpageObjects = this.getViewpageObjects();
     if (viewpageObjects == null)
-      return (Correlator) null;
+      return null;
     java.util.Iterator iterator = viewpageObjects.values().iterator();
     while (iterator.hasNext())
     {
@@ -780,14 +780,14 @@ public partial class ToolbarCore : ViewingControls
       if (obj is Correlator)
         return (Correlator) obj;
     }
-    return (Correlator) null;
+    return null;
   }
 
   private Render3DEngine getRender3DEngine()
   {
     java.util.Map viewpageObjects = this.getViewpageObjects();
     if (viewpageObjects == null)
-      return (Render3DEngine) null;
+      return null;
     java.util.Iterator iterator = viewpageObjects.values().iterator();
     while (iterator.hasNext())
     {
@@ -795,7 +795,7 @@ public partial class ToolbarCore : ViewingControls
       if (obj is Render3DEngine)
         return (Render3DEngine) obj;
     }
-    return (Render3DEngine) null;
+    return null;
   }
 
   /// <summary>
@@ -810,11 +810,11 @@ public partial class ToolbarCore : ViewingControls
     for (int index = 0; index < dataView.length(0); ++index)
     {
       DataNode dataNode = dataView.image(new DataPoint(index));
-      DataSet dataSet = ((DataSet) dataNode).getDataSetAt(537350401, 0);
+      DataSet dataSet = dataNode.getDataSetAt(537350401, 0);
       if (dataSet != null && dataSet.getStringAt(537350473, 0, "REFORMAT").Equals("VOLUME"))
       {
-        string stringAt = ((DataSet) dataNode).getStringAt(524312, 0, "");
-        DataSet model = ((lornevia.imaging.activator.Activator) presentationScope).getModel();
+        string stringAt = dataNode.getStringAt(524312, 0, "");
+        DataSet model = presentationScope.getModel();
         bool flag = true;
         if (model.contains(1695096851) && model.sizeOf(1695096851) > 0)
         {
@@ -828,7 +828,7 @@ public partial class ToolbarCore : ViewingControls
           }
         }
         if (flag)
-          model.@add(1695096851, (object) stringAt);
+          model.@add(1695096851, stringAt);
       }
     }
   }
@@ -889,7 +889,7 @@ public partial class ToolbarCore : ViewingControls
       if (obj is SyncScroller)
       {
         DataSet model = ((SyncScroller) obj).getModel();
-        arrayList.add((object) model);
+        arrayList.add(model);
       }
     }
     return arrayList;
@@ -947,7 +947,7 @@ public partial class ToolbarCore : ViewingControls
   {
     java.util.Map viewpageObjects = this.getViewpageObjects();
     if (viewpageObjects == null)
-      return (DataSet) null;
+      return null;
     java.util.Iterator iterator = viewpageObjects.values().iterator();
     while (iterator.hasNext())
     {
@@ -955,7 +955,7 @@ public partial class ToolbarCore : ViewingControls
       if (obj is SyncScroller)
         return ((SyncScroller) obj).getModel();
     }
-    return (DataSet) null;
+    return null;
   }
 
   /// <summary>
@@ -989,12 +989,12 @@ public partial class ToolbarCore : ViewingControls
   public virtual void userChanged()
   {
     this.updatePermissions();
-    this.refresh(ToolbarCore.ToolbarChange.UserChange, (string) null);
+    this.refresh(ToolbarCore.ToolbarChange.UserChange, null);
   }
 
   public override void refresh(ViewingControls.Change change)
   {
-    this.refresh(change, (string) null);
+    this.refresh(change, null);
   }
 
   /// <summary>
@@ -1075,12 +1075,12 @@ public partial class ToolbarCore : ViewingControls
     if (ViewerInfo.getViewerType(viewer) != 2)
       return;
     Viewer.Cell selectedCell = ViewerInfo.getSelectedCell(viewer);
-    if (selectedCell == null || ((PortalImpl) this.getCineCore()).port("#ControllerPort").count() <= 0)
+    if (selectedCell == null || this.getCineCore().port("#ControllerPort").count() <= 0)
       return;
     DataPoint dataPoint = selectedCell.getDataPoint();
     if (dataPoint == null)
       return;
-    CineController cineController = (CineController) ((PortalImpl) this.getCineCore()).port("#ControllerPort").pin(0).wire();
+    CineController cineController = (CineController)this.getCineCore().port("#ControllerPort").pin(0).wire();
     DataView firstDataView = ImageUtils.getFirstDataView(viewer);
     for (int index = 0; index < cineController.port("#DataPort").count(); ++index)
     {
@@ -1090,11 +1090,11 @@ public partial class ToolbarCore : ViewingControls
         DataSet model = cineController.getModel();
         // The pin name is put into the query as it is, so a name containing a quote changes the
         // query.
-        DataEntity[] dataEntityArray = ((DataEntity) model).select(".//cinecontroller:Member[cinecontroller:pin='" + pin.name() + "']");
+        DataEntity[] dataEntityArray = model.select(".//cinecontroller:Member[cinecontroller:pin='" + pin.name() + "']");
         if (dataEntityArray.Length > 0)
         {
           DataSet dataSet = (DataSet) dataEntityArray[0];
-          dataSet.@set(CineController.Model.Group.Member.point, (object) dataPoint.toArray());
+          dataSet.@set(CineController.Model.Group.Member.point, dataPoint.toArray());
         }
         break;
       }
@@ -1141,11 +1141,11 @@ public partial class ToolbarCore : ViewingControls
     if (this.product == null)
       return;
     DataSet model = ((Actor) (object) this.product).getModel();
-    DataEntity[] dataEntityArray = ((DataEntity) model).select("//product:child/product:Child[product:childName='#MainMenu']");
+    DataEntity[] dataEntityArray = model.select("//product:child/product:Child[product:childName='#MainMenu']");
     if (dataEntityArray.Length <= 0)
       return;
     DataSet dataSet = (DataSet) dataEntityArray[0];
-    dataSet.setAt(MainMenu.Model.chosen, 0, (object) "#File.StudyList");
+    dataSet.setAt(MainMenu.Model.chosen, 0, "#File.StudyList");
   }
 
   /// <summary>
@@ -1165,13 +1165,13 @@ public partial class ToolbarCore : ViewingControls
     UserRoleManager userRoleManager = (UserRoleManager) ContextBroker.bindToObject("#UserRoleManager");
     bool flag1 = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.drawMeasurements, 0, false);
     bool flag2 = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOwnMeasurements, 0, false) || userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOtherMeasurements, 0, false);
-    java.util.ListIterator enumerator = ((java.util.AbstractList) this.getGroupScheme().getSubGroups()).listIterator();
+    java.util.ListIterator enumerator = this.getGroupScheme().getSubGroups().listIterator();
     while (enumerator.hasNext())
     {
       InteractionScheme.Group group = (InteractionScheme.Group) enumerator.next();
       this.updatePermissions(group);
     }
-    java.util.ListIterator iterator = ((java.util.AbstractList) this.getGroupScheme().getItems()).listIterator();
+    java.util.ListIterator iterator = this.getGroupScheme().getItems().listIterator();
     while (iterator.hasNext())
     {
       InteractionScheme.GroupItem current = (InteractionScheme.GroupItem) iterator.next();
@@ -1224,13 +1224,13 @@ public partial class ToolbarCore : ViewingControls
       }
     }
     this.setInteractionGroupEnabledStatus(model, group, !flag4 || flag3);
-    java.util.ListIterator enumerator = ((java.util.AbstractList) group.getSubGroups()).listIterator();
+    java.util.ListIterator enumerator = group.getSubGroups().listIterator();
     while (enumerator.hasNext())
     {
       InteractionScheme.Group group1 = (InteractionScheme.Group) enumerator.next();
       this.updatePermissions(group1);
     }
-    java.util.ListIterator iterator = ((java.util.AbstractList) group.getItems()).listIterator();
+    java.util.ListIterator iterator = group.getItems().listIterator();
     while (iterator.hasNext())
     {
       InteractionScheme.GroupItem current = (InteractionScheme.GroupItem) iterator.next();
@@ -1264,7 +1264,7 @@ public partial class ToolbarCore : ViewingControls
     DataSet model = interactionScheme.getModel();
     if (model == null)
       return;
-    java.util.ListIterator enumerator1 = ((java.util.AbstractList) this.getGroupScheme().getSubGroups()).listIterator();
+    java.util.ListIterator enumerator1 = this.getGroupScheme().getSubGroups().listIterator();
     while (enumerator1.hasNext())
     {
       InteractionScheme.Group group = (InteractionScheme.Group) enumerator1.next();
@@ -1272,7 +1272,7 @@ public partial class ToolbarCore : ViewingControls
       if (groupDescription != null && groupDescription.IndexOf("markup") >= 0)
         this.setInteractionGroupEnabledStatus(model, group, enabled);
     }
-    java.util.ListIterator enumerator2 = ((java.util.AbstractList) this.getGroupScheme().getItems()).listIterator();
+    java.util.ListIterator enumerator2 = this.getGroupScheme().getItems().listIterator();
     while (enumerator2.hasNext())
     {
       InteractionScheme.GroupItem item = (InteractionScheme.GroupItem) enumerator2.next();
@@ -1289,13 +1289,13 @@ public partial class ToolbarCore : ViewingControls
   private void setInteractionGroupEnabledStatus(DataSet schemeModel, InteractionScheme.Group group, bool enabled)
   {
     this.updateInteractionCache();
-    DataSet dataSet = (DataSet) this.groupCache.@get((object) group.getGroupName());
+    DataSet dataSet = (DataSet) this.groupCache.@get(group.getGroupName());
     if (dataSet != null)
       dataSet.setAt(InteractionScheme.Model.enableUI, 0, !enabled ? 0 : 1);
-    java.util.ListIterator iterator1 = ((java.util.AbstractList) group.getItems()).listIterator();
+    java.util.ListIterator iterator1 = group.getItems().listIterator();
     while (iterator1.hasNext())
       this.setInteractionItemEnabledStatus(schemeModel, (InteractionScheme.GroupItem) iterator1.next(), enabled);
-    java.util.ListIterator iterator2 = ((java.util.AbstractList) group.getSubGroups()).listIterator();
+    java.util.ListIterator iterator2 = group.getSubGroups().listIterator();
     while (iterator2.hasNext())
       this.setInteractionGroupEnabledStatus(schemeModel, (InteractionScheme.Group) iterator2.next(), enabled);
   }
@@ -1308,7 +1308,7 @@ public partial class ToolbarCore : ViewingControls
   {
     item.setEnable(!enabled ? 0 : 1);
     this.updateInteractionCache();
-    DataSet dataSet = (DataSet) this.interactionCache.@get((object) item.getInteractionName());
+    DataSet dataSet = (DataSet) this.interactionCache.@get(item.getInteractionName());
     if (dataSet == null)
       return;
     dataSet.setAt(InteractionScheme.Model.enableUI, 0, !enabled ? 0 : 1);
@@ -1320,7 +1320,7 @@ public partial class ToolbarCore : ViewingControls
   /// </summary>
   public virtual void hookUpProduct()
   {
-    java.util.Map hashtable = (java.util.Map) null;
+    java.util.Map hashtable = null;
     if (this.viewPage == null)
       return;
     if (((Portal) this.viewPage).port("#ObjectsPort").count() > 0)
@@ -1378,7 +1378,7 @@ public partial class ToolbarCore : ViewingControls
   {
     if (this.workflowSelector == null || this.viewPage == null)
       return;
-    java.util.Map hashtable = (java.util.Map) null;
+    java.util.Map hashtable = null;
     if (((Portal) this.viewPage).port("#ObjectsPort").count() > 0)
       hashtable = (java.util.Map) ((Portal) this.viewPage).port("#ObjectsPort").pin(0).wire();
     if (hashtable == null)
@@ -1391,7 +1391,7 @@ public partial class ToolbarCore : ViewingControls
       {
         Interactor interactor = ((InteractionScheme) obj).getInteractor("imagecontext.menu");
         if (interactor != null && !this.workflowSelector.port("#InteractorPort").containsWire((object) interactor))
-          this.workflowSelector.port("#InteractorPort").connect((object) interactor);
+          this.workflowSelector.port("#InteractorPort").connect(interactor);
         break;
       }
     }
@@ -1404,7 +1404,7 @@ public partial class ToolbarCore : ViewingControls
   {
     if (((System.Windows.Forms.Control) (object) this.viewPage).Size.Height != 0)
       return;
-    this.refresh(ToolbarCore.ToolbarChange.WindowMinimize, (string) null);
+    this.refresh(ToolbarCore.ToolbarChange.WindowMinimize, null);
   }
 
   /// <summary>
@@ -1418,21 +1418,21 @@ public partial class ToolbarCore : ViewingControls
     DataNode dataNode = dataView.image(point);
     if (dataNode == null)
       return;
-    DataSet series = Render3dModel.getSeries((DataSet) dataNode);
-    lornevia.data.model.Context volumeContext = (lornevia.data.model.Context) Singletons.getVolumeContext();
+    DataSet series = Render3dModel.getSeries(dataNode);
+    lornevia.data.model.Context volumeContext = Singletons.getVolumeContext();
     if (series.aspects(volumeContext) != null && series.aspects(volumeContext).@get(5) != null)
     {
       double[] aspect = (double[]) series.aspects(volumeContext).@get(5);
       lornevia.toolkit.utility.Vector vector = new lornevia.toolkit.utility.Vector(0.5 * (aspect[0] + aspect[3]), 0.5 * (aspect[1] + aspect[4]), 0.5 * (aspect[2] + aspect[5]));
-      DataSet dataSetAt1 = ((DataSet) dataNode).getDataSetAt(537350401, 0);
+      DataSet dataSetAt1 = dataNode.getDataSetAt(537350401, 0);
       DataSet dataSetAt2 = dataSetAt1.getDataSetAt(537350402, 0);
       DataSet dataSetAt3 = dataSetAt2.getDataSetAt(537350408, 0);
-      dataSetAt3.@set(537350422, (object) lornevia.toolkit.utility.Vector.toArray(vector));
+      dataSetAt3.@set(537350422, lornevia.toolkit.utility.Vector.toArray(vector));
     }
-    int intAt1 = ((DataSet) dataNode).getIntAt(2621456, 0, 256);
-    int intAt2 = ((DataSet) dataNode).getIntAt(2621457, 0, 256);
+    int intAt1 = dataNode.getIntAt(2621456, 0, 256);
+    int intAt2 = dataNode.getIntAt(2621457, 0, 256);
     DataNode dataNode1 = dataView.presentation(point);
-    DataSet dataSetAt4 = ((DataSet) dataNode1).getDataSetAt(7340122, 0);
+    DataSet dataSetAt4 = dataNode1.getDataSetAt(7340122, 0);
     if (dataSetAt4 != null)
     {
       dataSetAt4.beginUpdate();
@@ -1441,7 +1441,7 @@ public partial class ToolbarCore : ViewingControls
       dataSetAt4.@set(7340115, (object) new int[2]{ intAt2, intAt1 });
       dataSetAt4.endUpdate();
     }
-    lornevia.imaging.volume.Renderer3D.FinishOperation finishOperation = (lornevia.imaging.volume.Renderer3D.FinishOperation) ((DataSet) dataNode).aspects(volumeContext).@get(20);
+    lornevia.imaging.volume.Renderer3D.FinishOperation finishOperation = (lornevia.imaging.volume.Renderer3D.FinishOperation)dataNode.aspects(volumeContext).@get(20);
     if (finishOperation == null)
     {
       this.applyAutoWL(dataNode, dataNode1);
@@ -1449,9 +1449,9 @@ public partial class ToolbarCore : ViewingControls
     else
     {
       // If the image is already queued, the first presentation node is kept.
-      if (!this.imagesToAutoWL.containsKey((object) dataNode))
-        this.imagesToAutoWL.put((object) dataNode, (object) dataNode1);
-      lornevia.toolkit.imaging.Reformat reformat = (lornevia.toolkit.imaging.Reformat) ((DataSet) dataNode).aspects(volumeContext).@get(10);
+      if (!this.imagesToAutoWL.containsKey(dataNode))
+        this.imagesToAutoWL.put(dataNode, dataNode1);
+      lornevia.toolkit.imaging.Reformat reformat = (lornevia.toolkit.imaging.Reformat)dataNode.aspects(volumeContext).@get(10);
       if (reformat != null)
       {
         lornevia.toolkit.imaging.Topology.StackExporter slicestack = reformat.getSlicestack();
@@ -1459,7 +1459,7 @@ public partial class ToolbarCore : ViewingControls
         {
           // The same slice stack is cleared and assigned again, which runs the reformat's set
           // logic even though the stack does not change.
-          reformat.setSlicestack((lornevia.toolkit.imaging.Topology.StackExporter) null);
+          reformat.setSlicestack(null);
           reformat.setSlicestack(slicestack);
         }
       }
@@ -1541,7 +1541,7 @@ public partial class ToolbarCore : ViewingControls
     {
       if (pin.wire() == null)
         return;
-      this.outer.workflowSelector = (lornevia.application.mirror.imaging.workflowselector.WorkflowSelector) null;
+      this.outer.workflowSelector = null;
     }
   }
 
@@ -1563,8 +1563,8 @@ public partial class ToolbarCore : ViewingControls
       for (int index = 0; index < e.size(); ++index)
       {
         AttributeStateChange stateChange = e.@get(index) as AttributeStateChange;
-        if (stateChange != null && ((ContentStateChange) stateChange).tag() == lornevia.application.imaging.viewpage.ViewPage.Model.composite)
-          this.outer.refresh(ToolbarCore.ToolbarChange.CompositeChange, (string) null);
+        if (stateChange != null && stateChange.tag() == lornevia.application.imaging.viewpage.ViewPage.Model.composite)
+          this.outer.refresh(ToolbarCore.ToolbarChange.CompositeChange, null);
       }
     }
   }
@@ -1589,17 +1589,17 @@ public partial class ToolbarCore : ViewingControls
       DataSet model = ((Actor) (object) this.outer.product).getModel();
       if (model != null)
       {
-        DataEntity[] dataEntityArray = ((DataEntity) model).select("product:child/config:Element[product:childName='#UserRoleManager']");
+        DataEntity[] dataEntityArray = model.select("product:child/config:Element[product:childName='#UserRoleManager']");
         if (dataEntityArray.Length > 0)
           ((DataSet) dataEntityArray[0]).addListener(this.outer.userChangeListener);
       }
-      this.outer.refresh(ToolbarCore.ToolbarChange.MirrorContextSet, (string) null);
+      this.outer.refresh(ToolbarCore.ToolbarChange.MirrorContextSet, null);
     }
 
     public virtual void disconnected(Pin pin)
     {
-      this.outer.product = (IResponseProduct) null;
-      this.outer.mirrorContext = (MirrorContext) null;
+      this.outer.product = null;
+      this.outer.mirrorContext = null;
     }
   }
 
@@ -1624,7 +1624,7 @@ public partial class ToolbarCore : ViewingControls
       ((Portal) this.outer.viewPage).port("#DataPort").removeListener(this.outer.dataSourcePortSink);
       if (this.outer.viewPage is System.Windows.Forms.Control)
         ((System.Windows.Forms.Control) (object) this.outer.viewPage).Resize -= new System.EventHandler(this.outer.viewPageResize);
-      this.outer.viewPage = (lornevia.application.imaging.viewpage.ViewPage) null;
+      this.outer.viewPage = null;
     }
   }
 
@@ -1680,10 +1680,10 @@ public partial class ToolbarCore : ViewingControls
       lornevia.imaging.volume.Renderer3D.FinishOperation finishOperation = (lornevia.imaging.volume.Renderer3D.FinishOperation) image.aspects(context).@get(20);
       if (finishOperation != null)
         finishOperation.removeListener(this.outer.renderFinishSink);
-      if (!this.outer.imagesToAutoWL.containsKey((object) image))
+      if (!this.outer.imagesToAutoWL.containsKey(image))
         return;
-      DataNode dataNode = (DataNode) this.outer.imagesToAutoWL.@get((object) image);
-      this.outer.imagesToAutoWL.remove((object) image);
+      DataNode dataNode = (DataNode) this.outer.imagesToAutoWL.@get(image);
+      this.outer.imagesToAutoWL.remove(image);
       this.outer.applyAutoWL((DataNode) image, dataNode);
     }
   }
