@@ -1371,7 +1371,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 										int contourNumber = graphicObject.getIntAt(536940699, 0, -1);
 										if (contourNumber == this.lesionNumber)
 										{
-											graphicAnnotation.setAspect(contextAspectFactory, 6509, this.value);
+											graphicAnnotation.setAspect(contextAspectFactory, Aspects.measurementTag, this.value);
 										}
 									}
 								}

@@ -1047,15 +1047,15 @@ public partial class ToolbarCore : ViewingControls
     if (this.listener == null)
       return;
     if (change == ToolbarCore.ToolbarChange.UserChange)
-      this.listener.occurred(1001, reason);
+      this.listener.occurred(ViewingControlEvent.UserChanged, reason);
     else if (change == ToolbarCore.ToolbarChange.CloseAllDialogs)
-      this.listener.occurred(1002, reason);
+      this.listener.occurred(ViewingControlEvent.CloseAllDialogs, reason);
     else if (change == ToolbarCore.ToolbarChange.CompositeChange)
-      this.listener.occurred(1003, reason);
+      this.listener.occurred(ViewingControlEvent.compositeChanged, reason);
     else if (change == ToolbarCore.ToolbarChange.MirrorContextSet)
-      this.listener.occurred(1004, reason);
+      this.listener.occurred(ViewingControlEvent.MirrorContextSet, reason);
     else if (change == ToolbarCore.ToolbarChange.WindowMinimize)
-      this.listener.occurred(1006, reason);
+      this.listener.occurred(ViewingControlEvent.WindowMinimized, reason);
   }
 
   public virtual void setListener(ToolbarCore.Listener listener)
