@@ -61,7 +61,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			m_maxArray = new double[count];
 			m_meanArray = new double[count];
 			m_stdArray = new double[count];
-			if (duffusionReport())
+			if (diffusionReport())
 			{
 				m_increasingTumorValuesArray = new double[count];
 				m_decreasingTumorValuesArray = new double[count];

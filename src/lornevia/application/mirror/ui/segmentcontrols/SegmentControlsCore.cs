@@ -732,7 +732,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			m_whoMeasurementArray = null;
 			// The per-mode arrays are released according to the report type. cleanup must run
 			// before m_reportType changes or the wrong set is released.
-			if (this.duffusionReport())
+			if (this.diffusionReport())
 			{
 				m_decreasingTumorValuesArray = null;
 				m_increasingTumorValuesArray = null;
@@ -1089,7 +1089,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				model.set(SegmentControls.Model.compareSeriesDescription, m_seriesDescriptionArray);
 				model.set(SegmentControls.Model.compareStudyDescription, m_studyDescriptionArray);
 				model.setAt(MirrorDictionary.Attributes.reportType, 0, m_reportType);
-				if (this.duffusionReport())
+				if (this.diffusionReport())
 				{
 					model.set(SegmentControls.Model.increasingTumorValues, m_increasingTumorValuesArray);
 					model.set(SegmentControls.Model.decreasingTumorValues, m_decreasingTumorValuesArray);
@@ -1409,7 +1409,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			}
 		}
 		
-		private bool duffusionReport()
+		private bool diffusionReport()
 		{
 			return (m_reportType == DIFFUSION_REPORT)?true:false;
 		}
@@ -2081,7 +2081,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				// In diffusion mode the reference is measured while m_currentCompareDataViewIndex
 				// may already point at a compare series, so the reference results are pinned to
 				// slot 0.
-				if (enclosingInstance.duffusionReport())
+				if (enclosingInstance.diffusionReport())
 				{
 					arrayIndex = 0;
 				}
@@ -2142,7 +2142,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 					// calculator callback.
 					postmaster.post(new MeasurementsCompleteRunnable(this));
 				}
-				else if (enclosingInstance.duffusionReport())
+				else if (enclosingInstance.diffusionReport())
 				{
 					// In a diffusion report the reference has no change statistics, so slot 0 is
 					// zero and a dummy triple keeps the scatter list aligned with the offsets.
@@ -2189,7 +2189,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				enclosingInstance.m_maxArray[enclosingInstance.m_currentCompareDataViewIndex] = measurementData.getMax();
 				enclosingInstance.m_meanArray[enclosingInstance.m_currentCompareDataViewIndex] = measurementData.getMean();
 				enclosingInstance.m_stdArray[enclosingInstance.m_currentCompareDataViewIndex] = measurementData.getStdDev();
-				if (enclosingInstance.duffusionReport())
+				if (enclosingInstance.diffusionReport())
 				{
 					enclosingInstance.m_increasingTumorValuesArray[enclosingInstance.m_currentCompareDataViewIndex] = increasing;
 					enclosingInstance.m_decreasingTumorValuesArray[enclosingInstance.m_currentCompareDataViewIndex] = decreasing;
