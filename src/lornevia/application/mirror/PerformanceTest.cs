@@ -267,7 +267,6 @@ public partial class PerformanceTest
 
     private DataSet getProgressModel()
     {
-        DataSet result;
         if ((this.progressBar != null) && (this.progressBar.getModel() != 
                                                null) && this.progressBar.
                                                getModel().contains(
@@ -284,14 +283,12 @@ public partial class PerformanceTest
                 if (String.Equals(m.getStringAt(ProgressBar.Model.Progress.name, 0, ""),
                         "LoadProgress", StringComparison.OrdinalIgnoreCase))
                 {
-                    result = m;
-                    return result;
+                    return m;
                 }
             }
         }
 
-        result = null;
-        return result;
+        return null;
     }
 
     private void logResults()

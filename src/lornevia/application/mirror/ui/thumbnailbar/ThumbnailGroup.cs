@@ -38,19 +38,16 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         public virtual Thumbnail getThumbnail(lornevia.data.DataSource images) {
             java.util.Iterator iter;
             Thumbnail thx;
-            Thumbnail returnValue;
             iter = this.thumbnails.iterator();
             while (iter.hasNext()) {
                 thx = ((Thumbnail)(iter.next()));
                 // Matches by reference to the image source, not by equality, so an equal but
                 // separate source is not found.
                 if ((((object)(thx.getImages())) == ((object)(images)))) {
-                    returnValue = thx;
-                    return returnValue;
+                    return thx;
                 }
             }
-            returnValue = null;
-            return returnValue;
+            return null;
         }
         
         public virtual void addThumbnail(Thumbnail thumbnail) {

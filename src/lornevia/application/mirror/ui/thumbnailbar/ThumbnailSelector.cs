@@ -215,7 +215,6 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
             lornevia.imaging.viewer.Viewer viewerInstance;
             lornevia.data.model.DataSet currencies;
             int outputCur;
-            string result;
             dataDropModel = this.dataDrop.getModel();
             for (dataDropViewerIndex = 0; (dataDropViewerIndex < dataDropModel.sizeOf(lornevia.application.mirror.ui.datadrop.DataDrop.Model.viewer)); dataDropViewerIndex = (dataDropViewerIndex + 1)) {
                 viewer = dataDropModel.getDataSetAt(lornevia.application.mirror.ui.datadrop.DataDrop.Model.viewer, dataDropViewerIndex);
@@ -233,13 +232,11 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                         currencies.setAt(1074221068, 0, outputCur);
                         currencies.setAt(1074221316, 0, "Y");
                         currencies.endUpdate();
-                        result = viewer.getStringAt(lornevia.application.mirror.ui.datadrop.DataDrop.Model.Viewer.outputPin, 0, "");
-                        return result;
+                        return viewer.getStringAt(lornevia.application.mirror.ui.datadrop.DataDrop.Model.Viewer.outputPin, 0, "");
                     }
                 }
             }
-            result = "";
-            return result;
+            return "";
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
