@@ -125,7 +125,6 @@ public partial class ImageContextMenu : UserControl, lornevia.application.imagin
 	/// viewer and modality are reset on every call.
 	/// </summary>
 	public virtual String[] getWLPresets() {
-		String[] rtrn = null;
 		if (wlPresetManager == null)
 			wlPresetManager = new ManagePresetsDialogCLR();
 		if (viewer == null)
@@ -134,8 +133,7 @@ public partial class ImageContextMenu : UserControl, lornevia.application.imagin
 		wlPresetManager.setViewer(viewer);
 		wlPresetManager.setModality(ViewerInfo.getModality(viewer));
 		wlPresetManager.updatePresets();
-		rtrn = wlPresetManager.getWLPresets();
-		return rtrn;
+		return wlPresetManager.getWLPresets();
 	}
 
 	private void menuItem_Click(System.Object sender, System.EventArgs e) { interactionMenuItem_Click(sender, e); }
