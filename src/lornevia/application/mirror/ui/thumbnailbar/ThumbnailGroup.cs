@@ -37,14 +37,14 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         
         public virtual Thumbnail getThumbnail(lornevia.data.DataSource images) {
             java.util.Iterator iter;
-            Thumbnail thx;
+            Thumbnail thumbnail;
             iter = this.thumbnails.iterator();
             while (iter.hasNext()) {
-                thx = ((Thumbnail)(iter.next()));
+                thumbnail = ((Thumbnail)(iter.next()));
                 // Matches by reference to the image source, not by equality, so an equal but
                 // separate source is not found.
-                if ((((object)(thx.getImages())) == ((object)(images)))) {
-                    return thx;
+                if ((((object)(thumbnail.getImages())) == ((object)(images)))) {
+                    return thumbnail;
                 }
             }
             return null;
