@@ -613,7 +613,7 @@ namespace lornevia.application.mirror
 			{
 				// The chosen string is placed inside the XPath literal, and only the first
 				// matching menu item is used.
-				lornevia.data.model.DataEntity[] items = ((lornevia.data.model.DataEntity) model).select(".//mainmenu:Item[config:name='" + chosen + "']");
+				lornevia.data.model.DataEntity[] items = model.select(".//mainmenu:Item[config:name='" + chosen + "']");
 				if (items.Length > 0)
 				{
 					lornevia.data.model.DataSet item = (lornevia.data.model.DataSet) items[0];

@@ -90,7 +90,7 @@ namespace lornevia.application.mirror.data.utilities
 			{
 				// The array itself is the lock, so the reference never changes while its single
 				// slot is filled lazily on first call.
-				System.Object lock1 = (System.Object) Model._template;
+				System.Object lock1 = Model._template;
 				
 				lock (lock1)
 				{

@@ -44,7 +44,7 @@ namespace lornevia.application.mirror.imaging.interactors
             }
             // Clears the verb on the loser's interactor model so it drops its pending action, and
             // only the winner goes on.
-            DataEntity[] interlockingNode = ((DataEntity) ((KernelInteractor) otherCandidate).getModel()).select(".//interactor:Model");
+            DataEntity[] interlockingNode = (((KernelInteractor) otherCandidate).getModel()).select(".//interactor:Model");
             if (interlockingNode != null && interlockingNode.Length>0)
                 ((DataSet) interlockingNode[0]).setAt(KernelInteractor.Model.InteractorModel.currentMode, 0, "");
             return candidateInteractor;

@@ -132,10 +132,10 @@ namespace lornevia.application.mirror.imaging.interactors {
             if (ga.getAspect(ga, 809) == null) {
                 ga.aspects(ga).set(809, this.getViewer());
             }
-            if (go.getAspect((Context)this.contextAspect, 800) == null) {
-                go.aspects((Context)this.contextAspect).set(800, ga);
-                go.aspects((Context)this.contextAspect).set(806, image);
-                go.aspects((Context)this.contextAspect).set(807, ps);
+            if (go.getAspect(this.contextAspect, 800) == null) {
+                go.aspects(this.contextAspect).set(800, ga);
+                go.aspects(this.contextAspect).set(806, image);
+                go.aspects(this.contextAspect).set(807, ps);
             }
         }
         private void enlargeCursor() {
@@ -279,7 +279,7 @@ namespace lornevia.application.mirror.imaging.interactors {
             if (view == null) {
                 return;
             }
-            DataSet annotation = (DataSet)go.aspects((Context)this.contextAspect).get(800);
+            DataSet annotation = (DataSet)go.aspects(this.contextAspect).get(800);
             if (annotation == null) {
                 return;
             }

@@ -70,10 +70,10 @@ namespace lornevia.application.mirror.imaging.utilities
 
 			// numericUpDown1
 			resources.ApplyResources(this.numericUpDown1, "numericUpDown1");
-			this.numericUpDown1.Maximum = new System.Decimal((System.Int32[])(new int[]{65535,0,0,0}));
-			this.numericUpDown1.Minimum = new System.Decimal((System.Int32[])(new int[]{1,0,0,0}));
+			this.numericUpDown1.Maximum = new System.Decimal(new int[]{65535,0,0,0});
+			this.numericUpDown1.Minimum = new System.Decimal(new int[]{1,0,0,0});
 			this.numericUpDown1.Name = "numericUpDown1";
-			this.numericUpDown1.Value = new System.Decimal((System.Int32[])(new int[]{1,0,0,0}));
+			this.numericUpDown1.Value = new System.Decimal(new int[]{1,0,0,0});
 
 			// label1
 			resources.ApplyResources(this.label1, "label1");

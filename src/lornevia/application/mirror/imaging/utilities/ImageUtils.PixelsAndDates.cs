@@ -15,7 +15,7 @@ namespace lornevia.application.mirror.imaging.utilities
         /// </summary>
         public static int[] getPixelValues(DataSet image)
         {
-            DataSet matrix = image is DataNode && isFrame((DataNode)image) ? (DataSet)((DataNode)image).getParent() : image;
+            DataSet matrix = image is DataNode && isFrame((DataNode)image) ? ((DataNode)image).getParent() : image;
             int rows = matrix.getIntAt(Dicom.rows, 0, 0);
             int columns = matrix.getIntAt(Dicom.columns, 0, 0);
             int bytes = matrix.getIntAt(Dicom.bitsAllocated, 0, 16) / 8;

@@ -201,7 +201,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 {
                     if (e.get(i) is AttributeStateChange)
                     {
-                        int attrTag = ((ContentStateChange)(AttributeStateChange)e.get(i)).tag();
+                        int attrTag = ((AttributeStateChange)e.get(i)).tag();
                         if (attrTag == 1074221330)
                         {
                             // The position is read back from the source data set rather than from

@@ -153,7 +153,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
             // Rows are stopped before they leave rowList so no stopped measurement keeps feeding a
             // row that is no longer listed.
             this.stopMeasurements(arrayList1);
-            ((java.util.AbstractCollection) this.rowList).removeAll((java.util.Collection) arrayList1);
+            this.rowList.removeAll(arrayList1);
             this.core.UpdateTable();
         }
 

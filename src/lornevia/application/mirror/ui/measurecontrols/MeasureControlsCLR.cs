@@ -650,7 +650,7 @@ namespace lornevia.application.mirror.ui.measurecontrols {
 				// Patient data is read from the first viewer's first image, three parent levels
 				// up. This assumes the core returns at least one viewer with a wired "#DataPort".
 				lornevia.imaging.viewer.Viewer v = (lornevia.imaging.viewer.Viewer)m_viewerList.get(0);
-				lornevia.data.DataView dv = (lornevia.data.DataView)(((lornevia.core.Portal)v).port("#DataPort").pin(0).wire());
+				lornevia.data.DataView dv = (lornevia.data.DataView)(v.port("#DataPort").pin(0).wire());
 				lornevia.data.model.DataNode n = dv.image(new lornevia.data.DataPoint(0));
 				lornevia.data.model.DataNode patientNode = n.getParent().getParent().getParent();
 				global::lornevia.util.LocaleResourceManager lresms = (lornevia.util.LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");

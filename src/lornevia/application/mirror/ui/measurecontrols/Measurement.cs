@@ -150,7 +150,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 					// Only the first graphic object of each annotation is used as its contour.
 					DataSet graphicObject = graphicAnnotation.getDataSetAt(7340041, 0);
 					bool closed = graphicAnnotation.getIntAt(1695094788, 0, 1) == 1;
-					float[] points = (float[])(object)graphicObject.get(7340066).toArray();
+					float[] points = (float[])graphicObject.get(7340066).toArray();
 					Contour contour = new Contour(closed, points);
 					contourList.add(contour);
 				}
@@ -857,7 +857,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 							if (ContourUtils.isContour(dataSet, graphicObject) && ContourUtils.getContourNumber(graphicObject) == this.lesionNumber)
 							{
 								bool extend = dataSet.getIntAt(1695094788, 0, 1) == 1;
-								float[] points = (float[])(object)graphicObject.get(7340066).toArray();
+								float[] points = (float[])graphicObject.get(7340066).toArray();
 								Contour contour = new Contour(extend, points);
 								contourList.add(contour);
 							}

@@ -17,7 +17,7 @@ namespace lornevia.application.mirror.ui.mprsegment
         /// </summary>
         public virtual void run()
         {
-            DataSet annotation = getAnnotation((DataNode) this.graphic.aspects((Context) this.contextAspect).get(807), this.graphic);
+            DataSet annotation = getAnnotation((DataNode) this.graphic.aspects(this.contextAspect).get(807), this.graphic);
             string layerId = (annotation == null) ? "" : annotation.getStringAt(7340034, 0, "");
             int contourNumber = ContourUtils.getContourNumber(this.graphic);
             try

@@ -164,7 +164,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 
                 Matrix newMatrix3D = new Matrix(newTransform0, newTransform2);
 
-                DataNode planeSection = (DataNode)graphic.aspects((lornevia.data.model.Context)this._enclosing.contextAspect).get(806);
+                DataNode planeSection = (DataNode)graphic.aspects(this._enclosing.contextAspect).get(806);
                 DataSet basePlane = (DataSet)planeSection.select(".//volume:BasePlane")[0];
 
                 double[] dirAxisArray = (double[])basePlane.get(537350423).toArray();
@@ -191,7 +191,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                 int cropX = System.Math.Max(0, (originalColumns - newStackZ) / 2);
                 int cropY = System.Math.Max(0, (originalRows - newStackX) / 2);
 
-                DataNode image = (DataNode)graphic.aspects((lornevia.data.model.Context)this._enclosing.contextAspect).get(807);
+                DataNode image = (DataNode)graphic.aspects(this._enclosing.contextAspect).get(807);
                 DataSet presentationLUT = image.getDataSetAt(536940648, 0, null);
                 ContourUtils.Image2Modality image2ModalityPresentationLUT = new ContourUtils.Image2Modality(presentationLUT, planeSection);
                 Image2D baseImage = image2ModalityPresentationLUT.clone2modality();

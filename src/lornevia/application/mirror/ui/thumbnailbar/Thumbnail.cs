@@ -83,7 +83,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                     DataPoint p=new DataPoint(i);
                     for(int j=0;j<viewCount;j++){
                         DataNode image=this.partition.review(j).image(p);
-                        if(image!=null&&((DataSet)image).contains(MirrorDictionary.Attributes.dataPartition))
+                        if(image!=null&&image.contains(MirrorDictionary.Attributes.dataPartition))
                             image.remove(MirrorDictionary.Attributes.dataPartition);
                     }
                 }

@@ -646,11 +646,11 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 		}
 		public virtual void addListener(lornevia.core.Portal.Listener listener)
 		{
-			((PortalImpl)this.core).addListener(listener);
+			this.core.addListener(listener);
 		}
 		public virtual void removeListener(lornevia.core.Portal.Listener listener)
 		{
-			((PortalImpl)this.core).removeListener(listener);
+			this.core.removeListener(listener);
 		}
 		public virtual DataSet getModel()
 		{

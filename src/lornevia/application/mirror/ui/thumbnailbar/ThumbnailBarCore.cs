@@ -1895,7 +1895,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
 			}
 
 			public virtual void occurred(object source, StateChangeEvent e) {
-				DataSet model = (DataSet)((java.util.EventObject)e).getSource();
+				DataSet model = (DataSet)e.getSource();
 				if (model == null) return;
 				string modelType = model.localName();
 				bool outputChanged = false;

@@ -225,7 +225,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
                     // would stay in the viewer model.
                     if (this.series != null)
                     {
-                        ((DataSet) this.series).removeListener(this.seriesSink);
+                        this.series.removeListener(this.seriesSink);
 
                         this.removeInsets();
 
@@ -312,14 +312,14 @@ namespace lornevia.application.mirror.ui.thumbnailbar
                         }
                     }
 
-                    ((DataSet) this.series).addListener(this.seriesSink);
+                    this.series.addListener(this.seriesSink);
                 }
             }
             else
             {
                 if (this.series != null)
                 {
-                    ((DataSet) this.series).removeListener(this.seriesSink);
+                    this.series.removeListener(this.seriesSink);
 
                     this.removeInsets();
 

@@ -792,37 +792,37 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 		
 		public virtual  java.util.Iterator ports()
 		{
-			return ((lornevia.core.PortalImpl)this.core).ports();
+			return this.core.ports();
 		}
 		
 		public virtual  lornevia.core.Port port(string name)
 		{
-			return ((lornevia.core.PortalImpl)this.core).port(name);
+			return this.core.port(name);
 		}
 		
 		public virtual  void  addPort(lornevia.core.Port.Definition defn)
 		{
-			((lornevia.core.PortalImpl)this.core).addPort(defn);
+			this.core.addPort(defn);
 		}
 		
 		public virtual  bool containsPort(string role)
 		{
-			return ((lornevia.core.PortalImpl)this.core).containsPort(role);
+			return this.core.containsPort(role);
 		}
 		
 		public virtual  void  clear()
 		{
-			((lornevia.core.PortalImpl)this.core).clear();
+			this.core.clear();
 		}
 		
 		public virtual  void  addListener(lornevia.core.Portal.Listener listener)
 		{
-			((lornevia.core.PortalImpl)this.core).addListener(listener);
+			this.core.addListener(listener);
 		}
 		
 		public virtual  void  removeListener(lornevia.core.Portal.Listener listener)
 		{
-			((lornevia.core.PortalImpl)this.core).removeListener(listener);
+			this.core.removeListener(listener);
 		}
 		
 		public virtual  lornevia.data.model.DataSet getModel()
@@ -1935,7 +1935,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 				{
 					// Plain buttons have no Checked property, so the pressed back colour itself
 					// records the checked state. setChecked must keep the two in step.
-					isChecked = item.BackColor.Equals((System.Object) this.buttonPressedBackColour);
+					isChecked = item.BackColor.Equals(this.buttonPressedBackColour);
 				}
 			}
 			return isChecked;

@@ -63,8 +63,8 @@ public partial class ToolbarCore
       if (displayedArea != null)
       {
         displayedArea.beginUpdate();
-        displayedArea.@set(7340114, (object) new int[2]{ 1, 1 });
-        displayedArea.@set(7340115, (object) new int[2]{ ((DataSet) image).getIntAt(2621457, 0, 256), ((DataSet) image).getIntAt(2621456, 0, 256) });
+        displayedArea.@set(7340114, new int[2]{ 1, 1 });
+        displayedArea.@set(7340115, new int[2]{ image.getIntAt(2621457, 0, 256), image.getIntAt(2621456, 0, 256) });
         displayedArea.endUpdate();
       }
     }
@@ -83,8 +83,8 @@ public partial class ToolbarCore
       if (pin.wire() == null)
         return;
       this.outer.viewPage = (lornevia.application.imaging.viewpage.ViewPage) pin.wire();
-      ((Actor) this.outer.viewPage).getModel().addListener(this.outer.viewpageModelSink);
-      ((Portal) this.outer.viewPage).port("#DataPort").addListener(this.outer.dataSourcePortSink);
+      this.outer.viewPage.getModel().addListener(this.outer.viewpageModelSink);
+      this.outer.viewPage.port("#DataPort").addListener(this.outer.dataSourcePortSink);
       if (this.outer.viewPage is System.Windows.Forms.Control)
         ((System.Windows.Forms.Control) (object) this.outer.viewPage).Resize += new System.EventHandler(this.outer.viewPageResize);
       this.outer.setThumbnailBarDataSource(true);

@@ -971,9 +971,9 @@ public partial class ToolbarCore : ViewingControls
       if (connect)
       {
         // Assumes viewPage is set; it is cast without a null check.
-        if (((Portal) this.viewPage).port("#DataPort").count() > 0 && portal.port("#InputPort").count() == 0)
+        if (this.viewPage.port("#DataPort").count() > 0 && portal.port("#InputPort").count() == 0)
         {
-          object wire = ((Portal) this.viewPage).port("#DataPort").pin(0).wire();
+          object wire = this.viewPage.port("#DataPort").pin(0).wire();
           portal.port("#InputPort").connect("Any", wire);
         }
       }
@@ -1323,8 +1323,8 @@ public partial class ToolbarCore : ViewingControls
     java.util.Map hashtable = null;
     if (this.viewPage == null)
       return;
-    if (((Portal) this.viewPage).port("#ObjectsPort").count() > 0)
-      hashtable = (java.util.Map) ((Portal) this.viewPage).port("#ObjectsPort").pin(0).wire();
+    if (this.viewPage.port("#ObjectsPort").count() > 0)
+      hashtable = (java.util.Map) this.viewPage.port("#ObjectsPort").pin(0).wire();
     if (hashtable == null)
       return;
     java.util.Iterator iterator = hashtable.values().iterator();
@@ -1335,7 +1335,7 @@ public partial class ToolbarCore : ViewingControls
       {
         Portal portal = (Portal) obj;
         if (portal.containsPort("#ProductPort") && !portal.port("#ProductPort").contains("Product"))
-          portal.port("#ProductPort").connect("Product", (object) this.product);
+          portal.port("#ProductPort").connect("Product", this.product);
       }
     }
   }
@@ -1379,8 +1379,8 @@ public partial class ToolbarCore : ViewingControls
     if (this.workflowSelector == null || this.viewPage == null)
       return;
     java.util.Map hashtable = null;
-    if (((Portal) this.viewPage).port("#ObjectsPort").count() > 0)
-      hashtable = (java.util.Map) ((Portal) this.viewPage).port("#ObjectsPort").pin(0).wire();
+    if (this.viewPage.port("#ObjectsPort").count() > 0)
+      hashtable = (java.util.Map) this.viewPage.port("#ObjectsPort").pin(0).wire();
     if (hashtable == null)
       return;
     java.util.Iterator iterator = hashtable.values().iterator();
@@ -1436,9 +1436,9 @@ public partial class ToolbarCore : ViewingControls
     if (dataSetAt4 != null)
     {
       dataSetAt4.beginUpdate();
-      dataSetAt4.@set(7340114, (object) new int[2]{ 1, 1 });
+      dataSetAt4.@set(7340114, new int[2]{ 1, 1 });
       // The order is the second read value and then the first, matching intAt2 and intAt1.
-      dataSetAt4.@set(7340115, (object) new int[2]{ intAt2, intAt1 });
+      dataSetAt4.@set(7340115, new int[2]{ intAt2, intAt1 });
       dataSetAt4.endUpdate();
     }
     lornevia.imaging.volume.Renderer3D.FinishOperation finishOperation = (lornevia.imaging.volume.Renderer3D.FinishOperation)dataNode.aspects(volumeContext).@get(20);
@@ -1620,8 +1620,8 @@ public partial class ToolbarCore : ViewingControls
     {
       if (pin.wire() == null)
         return;
-      ((Actor) this.outer.viewPage).getModel().removeListener(this.outer.viewpageModelSink);
-      ((Portal) this.outer.viewPage).port("#DataPort").removeListener(this.outer.dataSourcePortSink);
+      this.outer.viewPage.getModel().removeListener(this.outer.viewpageModelSink);
+      this.outer.viewPage.port("#DataPort").removeListener(this.outer.dataSourcePortSink);
       if (this.outer.viewPage is System.Windows.Forms.Control)
         ((System.Windows.Forms.Control) (object) this.outer.viewPage).Resize -= new System.EventHandler(this.outer.viewPageResize);
       this.outer.viewPage = null;
