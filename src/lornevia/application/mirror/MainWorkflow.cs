@@ -26,7 +26,7 @@ namespace lornevia.application.mirror
 		
 		public MainWorkflow()
 		{
-			this.controlModelSink = new AnonymousStateChangeListener(this);
+			this.controlModelSink = new ControlModelListener(this);
 			this.outputPortSink = new AnonymousPortSink(this);
 			
 			this.logger = lornevia.application.core.utilities.Log.getLogger(this);
@@ -789,7 +789,7 @@ namespace lornevia.application.mirror
         /// Routes model attribute changes to the login, menu, return-to-review and new-data
         /// handlers by tag. Every attribute change in the event is handled in turn.
         /// </summary>
-        public class AnonymousStateChangeListener: lornevia.data.model.StateChangeListener
+        public class ControlModelListener: lornevia.data.model.StateChangeListener
         {
             public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e)
             {
@@ -823,7 +823,7 @@ namespace lornevia.application.mirror
                     }
                 }
             }
-            public AnonymousStateChangeListener(MainWorkflow enclosingInstance)
+            public ControlModelListener(MainWorkflow enclosingInstance)
             {
                 this.Enclosing_Instance = enclosingInstance;
             }
