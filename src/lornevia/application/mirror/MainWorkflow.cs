@@ -27,7 +27,7 @@ namespace lornevia.application.mirror
 		public MainWorkflow()
 		{
 			this.controlModelSink = new ControlModelListener(this);
-			this.outputPortSink = new AnonymousPortSink(this);
+			this.outputPortSink = new OutputPortListener(this);
 			
 			this.logger = lornevia.application.core.utilities.Log.getLogger(this);
 			this.logger.info("MainWorkflow instantiation started.");
@@ -834,7 +834,7 @@ namespace lornevia.application.mirror
 		/// <summary>
 		/// Handles output port connections. Each connected wire is saved, then the port is emptied.
 		/// </summary>
-		public class AnonymousPortSink : lornevia.core.Portal.Listener
+		public class OutputPortListener : lornevia.core.Portal.Listener
 		{
 			public virtual void connected(lornevia.core.Pin pin)
 			{
@@ -847,7 +847,7 @@ namespace lornevia.application.mirror
 			}
 			public virtual void disconnected(lornevia.core.Pin pin)
 			{}
-			public AnonymousPortSink(MainWorkflow enclosingInstance)
+			public OutputPortListener(MainWorkflow enclosingInstance)
 			{
 				this.Enclosing_Instance = enclosingInstance;
 			}
