@@ -171,7 +171,7 @@ namespace lornevia.application.mirror
 					if (((current == MainUI.Page.Review) || (current == MainUI.Page.Load)) && !pagesInitialized.Contains(MainUI.Page.Review))
 					{
 						product.port("#OutputPort").addListener(outputPortSink);
-						lornevia.application.imaging.utilities.SuvUtils.addListenerForSuvUpdates(new AnonymousSuvManagerListener(this));
+						lornevia.application.imaging.utilities.SuvUtils.addListenerForSuvUpdates(new SuvChangeListener(this));
 						
 						lornevia.application.c4.services.util.ServicePersistence persistence = new lornevia.application.c4.services.util.ServicePersistence();
 						
@@ -858,7 +858,7 @@ namespace lornevia.application.mirror
         /// <summary>
         /// Recalculates all measurements whenever the SUV settings change.
         /// </summary>
-        public class AnonymousSuvManagerListener: lornevia.application.core.interfaces.SuvManager.Listener
+        public class SuvChangeListener: lornevia.application.core.interfaces.SuvManager.Listener
         {
             /// <summary>
             /// Event that is invoked when Suv change occurs.
@@ -868,7 +868,7 @@ namespace lornevia.application.mirror
                 Enclosing_Instance.recalculateMeasurements();
             }
 			
-			public AnonymousSuvManagerListener(MainWorkflow enclosingInstance)
+			public SuvChangeListener(MainWorkflow enclosingInstance)
             {
                 this.Enclosing_Instance = enclosingInstance;
             }
