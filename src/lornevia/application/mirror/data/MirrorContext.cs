@@ -138,7 +138,7 @@ namespace lornevia.application.mirror.data
 			MirrorContext enclosingInstance = this;
 			partitioner = null;
 			multicaster = new EventMulticaster();
-			dataBrokerSink = new AnonymousClassDataBrokerListener(this);
+			dataBrokerSink = new DataBrokerListener(this);
 
 			// CdmReader resolver
 			cdmReaderResolver = new AnonymousClassCdmReaderResolver(this);
@@ -708,7 +708,7 @@ namespace lornevia.application.mirror.data
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/application/data/DataBroker+Listener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaFlags(32)]
-		public class AnonymousClassDataBrokerListener:DataBroker.Listener
+		public class DataBrokerListener:DataBroker.Listener
 		{
 			public virtual void  modelAdded(string name, DataEntity entity)
 			{
@@ -730,7 +730,7 @@ namespace lornevia.application.mirror.data
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MirrorContext outer;
-			public AnonymousClassDataBrokerListener(MirrorContext a)
+			public DataBrokerListener(MirrorContext a)
 			{
 				this.outer = a;
 			}
