@@ -141,7 +141,7 @@ namespace lornevia.application.mirror.data
 			dataBrokerSink = new DataBrokerListener(this);
 
 			// CdmReader resolver
-			cdmReaderResolver = new AnonymousClassCdmReaderResolver(this);
+			cdmReaderResolver = new CdmReaderResolver(this);
 
 			// C4XmlReader resolver
 			c4XmlReaderResolver =
@@ -746,13 +746,13 @@ namespace lornevia.application.mirror.data
 
 		[com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.InnerAttribute]
-        public class AnonymousClassCdmReaderResolver : CdmReader.Resolver
+        public class CdmReaderResolver : CdmReader.Resolver
         {
 
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MirrorContext outer;
-			public AnonymousClassCdmReaderResolver(MirrorContext a)
+			public CdmReaderResolver(MirrorContext a)
 			{
 				this.outer = a;
 			}
