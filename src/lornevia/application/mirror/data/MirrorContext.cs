@@ -145,7 +145,7 @@ namespace lornevia.application.mirror.data
 
 			// C4XmlReader resolver
 			c4XmlReaderResolver =
-				new AnonymousClassC4XmlReaderResolver(this);
+				new C4XmlReaderResolver(this);
 
 			// AbstractLoadMaster listener
 			loadSink = new AnonymousClassLoadMasterListener(this);
@@ -774,7 +774,7 @@ namespace lornevia.application.mirror.data
 
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
-		public class AnonymousClassC4XmlReaderResolver:C4XmlReader.Resolver
+		public class C4XmlReaderResolver:C4XmlReader.Resolver
 		{
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -804,7 +804,7 @@ namespace lornevia.application.mirror.data
 				// while that cluster exists.
 				outer.sourceCluster.resolver().resolve(cluster, node);
 			}
-			public AnonymousClassC4XmlReaderResolver(MirrorContext a)
+			public C4XmlReaderResolver(MirrorContext a)
 			{
 				this.outer = a;
 			}
