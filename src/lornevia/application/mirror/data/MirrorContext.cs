@@ -148,7 +148,7 @@ namespace lornevia.application.mirror.data
 				new C4XmlReaderResolver(this);
 
 			// AbstractLoadMaster listener
-			loadSink = new AnonymousClassLoadMasterListener(this);
+			loadSink = new LoadMasterListener(this);
 
 			// DataSource listener
 			activeDataSink =
@@ -821,7 +821,7 @@ namespace lornevia.application.mirror.data
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/AbstractLoadMaster+Listener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaFlags(32)]
-		public class AnonymousClassLoadMasterListener:AbstractLoadMaster.Listener
+		public class LoadMasterListener:AbstractLoadMaster.Listener
 		{
 			/// <summary>
 			/// A null node marks the end of loading: the count jumps to the total so listeners see
@@ -853,7 +853,7 @@ namespace lornevia.application.mirror.data
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MirrorContext outer;
-			public AnonymousClassLoadMasterListener(MirrorContext a)
+			public LoadMasterListener(MirrorContext a)
 			{
 				this.outer = a;
 			}
