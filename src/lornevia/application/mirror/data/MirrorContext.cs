@@ -152,7 +152,7 @@ namespace lornevia.application.mirror.data
 
 			// DataSource listener
 			activeDataSink =
-				new AnonymousClassDataChangeListener(this);
+				new ActiveDataListener(this);
 
 			logger = Log.getLogger(this);
 
@@ -870,7 +870,7 @@ namespace lornevia.application.mirror.data
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/DataSource+ChangeListener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaFlags(32)]
-		public class AnonymousClassDataChangeListener:DataSource.ChangeListener
+		public class ActiveDataListener:DataSource.ChangeListener
 		{
 			public virtual void occurred(DataSource source, DataSource.ChangeEvent event_Renamed)
 			{
@@ -914,7 +914,7 @@ namespace lornevia.application.mirror.data
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MirrorContext outer;
-			public AnonymousClassDataChangeListener(MirrorContext a)
+			public ActiveDataListener(MirrorContext a)
 			{
 				this.outer = a;
 			}
