@@ -394,18 +394,18 @@ namespace lornevia.application.mirror.data
             listener = new Listener(this);
             // The resolver wraps resolve() as a Runnable so it can run on another thread, not
             // block the caller.
-            resolver = new AnonymousClassRunnable(this);
+            resolver = new ResolveRunnable(this);
         }
         private UserDataManager enclosingInstance;
 
-		public class AnonymousClassRunnable : java.lang.Runnable
+		public class ResolveRunnable : java.lang.Runnable
         {
             public virtual void  run()
             {
                 TempThis.resolve();
             }
 
-            public AnonymousClassRunnable(InputRequest tempThis)
+            public ResolveRunnable(InputRequest tempThis)
             {
                 InitBlock(tempThis);
             }
