@@ -402,23 +402,23 @@ namespace lornevia.application.mirror.data
         {
             public virtual void  run()
             {
-                TempThis.resolve();
+                request.resolve();
             }
 
-            public ResolveRunnable(InputRequest tempThis)
+            public ResolveRunnable(InputRequest request)
             {
-                InitBlock(tempThis);
+                InitBlock(request);
             }
             private void InitBlock(InputRequest enclosingInstance)
             {
-                this.TempThis = enclosingInstance;
+                this.request = enclosingInstance;
             }
-            private InputRequest TempThis;
+            private InputRequest request;
             public InputRequest Enclosing_Instance
             {
                 get
                 {
-                    return TempThis;
+                    return request;
                 }
 
             }
