@@ -191,9 +191,9 @@ namespace lornevia.application.mirror.imaging.interactors
             // has set a graphic with a shape type.
             if (mode.Equals("MEASURE"))
             {
-                String shapeType = graphic.getStringAt(7340067, 0);
+                String shapeType = graphic.getStringAt(Dicom.graphicType, 0);
                 if (!shapeType.Equals("POINT"))
-                    graphic.set(536940614, "DASHED");
+                    graphic.set(Dicom.graphicLineStyle, "DASHED");
             }
         }
 
@@ -249,11 +249,11 @@ namespace lornevia.application.mirror.imaging.interactors
                 // Shapes 9 and 5 get a fixed attachment index of 1; other shapes compute theirs
                 // from the graphic geometry.
                 if (shape == 9 || shape == 5)
-                    label.setAt(537350197, 0, 1);
+                    label.setAt(Dicom.textAttachmentIndex, 0, 1);
                 else
                     ContourUtils.setAttachmentIndex(graphic, label);
-                label.setAt(537350196, 0, 7);
-                label.setAt(537350193, 0, "IGNORE");
+                label.setAt(Dicom.textAttachmentSpacing, 0, 7);
+                label.setAt(Dicom.textAttachmentClip, 0, "IGNORE");
                 label.endUpdate();
             }
 
@@ -352,7 +352,7 @@ namespace lornevia.application.mirror.imaging.interactors
             // The colour comes from the first "#colour" config property and falls back to orange
             // (255, 153, 0).
             int currColour = this.getColor();
-            graphic.setAt(536940629, 0, currColour);
+            graphic.setAt(Dicom.graphicLineColor, 0, currColour);
         }
 
         [vjcor.JavaFlags(0x4)]
@@ -369,7 +369,7 @@ namespace lornevia.application.mirror.imaging.interactors
                 {
                     DataSet graphicAnn = (DataSet)annotations[i];
 
-                    String layerIdTemp = graphicAnn.getStringAt(7340034,
+                    String layerIdTemp = graphicAnn.getStringAt(Dicom.graphicLayer,
                             0, "");
                     // Only annotations whose layer belongs to the active user are kept; a missing
                     // layer attribute is looked up as an empty id.
@@ -465,7 +465,7 @@ namespace lornevia.application.mirror.imaging.interactors
                     // A graphic that belongs to the user's annotation gets its annotation,
                     // presentation and image aspects, which the model listener and endMove later
                     // read back.
-                    if (graphicAnn.contains(7340041, hitGraphics[i]))
+                    if (graphicAnn.contains(Dicom.graphicObjectSequence, hitGraphics[i]))
                     {
                         hitGraphics[i].aspects(contextAspect).set(800,
                                 annotations[j]);
@@ -540,8 +540,8 @@ namespace lornevia.application.mirror.imaging.interactors
                     // The label attributes are batched between beginUpdate and endUpdate so
                     // listeners see a single change.
                     textProps.beginUpdate();
-                    textProps.setAt(537350196, 0, 7);
-                    textProps.setAt(537350193, 0, "IGNORE");
+                    textProps.setAt(Dicom.textAttachmentSpacing, 0, 7);
+                    textProps.setAt(Dicom.textAttachmentClip, 0, "IGNORE");
 
                     ContourUtils.setContourNumberAndLabel(
                             annotation, graphic, textProps, layerName, contourIndex);
@@ -571,15 +571,15 @@ namespace lornevia.application.mirror.imaging.interactors
                 if (layers == null || layers.Length == 0)
                 {
                     DataSet dsLayer = lornevia.core.ContextBroker.infospace().createDataSet(Dicom.GraphicLayer);
-                    dsLayer.setAt(7340034, 0, layerId);
-                    dsLayer.setAt(7340130, 0, 1);
-                    dsLayer.setAt(7340135, 0, 65535);
-                    dsLayer.setAt(7340135, 1, 65535);
-                    dsLayer.setAt(7340135, 2, 65535);
+                    dsLayer.setAt(Dicom.graphicLayer, 0, layerId);
+                    dsLayer.setAt(Dicom.graphicLayerOrder, 0, 1);
+                    dsLayer.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 0, 65535);
+                    dsLayer.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 1, 65535);
+                    dsLayer.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 2, 65535);
                     presentation.add(7340128, dsLayer);
                 }
 
-                annotation.setAt(7340034, 0, layerId);
+                annotation.setAt(Dicom.graphicLayer, 0, layerId);
             }
         }
 

@@ -141,7 +141,7 @@ namespace lornevia.application.mirror.imaging.interactors
 						// value from an earlier delete.
 						if (allDataSet.getIntAt(lornevia.application.data.PrivateAttributes.graphicAnnotationType, 0) == 0)
 						{
-							index = allDataSet.getIntAt(536940616, 0);
+							index = allDataSet.getIntAt(Dicom.graphicAnnotationId, 0);
 						}
 						lornevia.data.model.DataSet dataObjectSequence = (lornevia.data.model.DataSet) data.aspects(contextAspect).get(801);
 						if (dataObjectSequence != null)

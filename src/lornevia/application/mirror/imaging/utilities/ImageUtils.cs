@@ -121,9 +121,9 @@ namespace lornevia.application.mirror.imaging.utilities
 
             DataSet mvAttr = null;
             Boolean isHU = true;
-            if (presentation.contains(0x20011068))
+            if (presentation.contains(Dicom.modalityGlTrafoSequence))
             {
-                mvAttr = presentation.getDataSetAt(0x20011068, 0, null);
+                mvAttr = presentation.getDataSetAt(Dicom.modalityGlTrafoSequence, 0, null);
 
                 if (mvAttr.contains(Dicom.ModalityLUTSequence))
                 {
@@ -364,7 +364,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 DataSet graphicLayerSeq = presentation.getDataSetAt(Dicom.GraphicAnnotationSequence, layerIndex);
                 // A layer without the 0x20075001 flag counts as visible because the default is
                 // "Y".
-                Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(0x20075001, 0, "Y"), "Y");
+                Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(Dicom.graphicAnnotationVisibility, 0, "Y"), "Y");
                 String layerInfo = graphicLayerSeq.getStringAt(Dicom.graphicLayer, 0, "");
 
                 // If drawn by user
@@ -432,7 +432,7 @@ namespace lornevia.application.mirror.imaging.utilities
             for (int layerIndex = 0; layerIndex < presentation.sizeOf(Dicom.GraphicAnnotationSequence, 0); layerIndex++)
             {
                 DataSet graphicLayerSeq = presentation.getDataSetAt(Dicom.GraphicAnnotationSequence, layerIndex);
-                Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(0x20075001, 0, "Y"), "Y");
+                Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(Dicom.graphicAnnotationVisibility, 0, "Y"), "Y");
                 String layerInfo = graphicLayerSeq.getStringAt(Dicom.graphicLayer, 0, "");
 
                 // If drawn by user
@@ -661,13 +661,13 @@ namespace lornevia.application.mirror.imaging.utilities
             // The update runs between beginUpdate and endUpdate so that the attribute changes are
             // applied as one batch. Any 0x20011047 entry is removed.
             marker.beginUpdate();
-            marker.setAt(0x20011050, 0, "marker.png");
+            marker.setAt(Dicom.graphicMarkerType, 0, "marker.png");
             marker.setAt(Dicom.GraphicFilled, 0, "N");
-            marker.setAt(0x20011054, 0, 0.0);
-            marker.setAt(0x20011055, 0, markerColor);
-            if (marker.contains(0x20011047))
+            marker.setAt(Dicom.contourFillTransparency, 0, 0.0);
+            marker.setAt(Dicom.graphicLineColor, 0, markerColor);
+            if (marker.contains(Dicom.graphicLineWidth))
             {
-                marker.remove(0x20011047);
+                marker.remove(Dicom.graphicLineWidth);
             }
             marker.endUpdate();
         }

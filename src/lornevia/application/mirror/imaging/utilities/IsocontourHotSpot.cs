@@ -84,7 +84,7 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 // Once a contour exists, a generator whose annotation has been taken out of its
                 // presentation no longer regenerates.
-                if (contourAnnotation != null && !presentation.contains(7340033, contourAnnotation))
+                if (contourAnnotation != null && !presentation.contains(Dicom.graphicAnnotationSequence, contourAnnotation))
                 {
                     return;
                 }
@@ -150,27 +150,27 @@ namespace lornevia.application.mirror.imaging.utilities
                 if (dataEntities == null || dataEntities.Length == 0)
                 {
                     DataSet dataSet = ContextBroker.infospace().createDataSet(Dicom.GraphicLayer);
-                    dataSet.setAt(7340034, 0, hotSpot.layerId);
-                    dataSet.setAt(7340130, 0, 1);
-                    dataSet.setAt(7340135, 0, 65535);
-                    dataSet.setAt(7340135, 1, 65535);
-                    dataSet.setAt(7340135, 2, 65535);
+                    dataSet.setAt(Dicom.graphicLayer, 0, hotSpot.layerId);
+                    dataSet.setAt(Dicom.graphicLayerOrder, 0, 1);
+                    dataSet.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 0, 65535);
+                    dataSet.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 1, 65535);
+                    dataSet.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 2, 65535);
                     presentation.add(7340128, dataSet);
                 }
                 DataSet graphicAnnotation = GraphicUtils.getGraphicAnnotation(presentation);
-                graphicAnnotation.setAt(7340034, 0, hotSpot.layerId);
+                graphicAnnotation.setAt(Dicom.graphicLayer, 0, hotSpot.layerId);
                 graphicAnnotation.setAt(PrivateAttributes.graphicAnnotationType, 0, 0);
                 graphicAnnotation.setAt(1695094784, 0, "contour");
                 DataSet dataSet2 = ContextBroker.infospace().createDataSet(Dicom.Graphic);
                 dataSet2.beginUpdate();
-                dataSet2.set(7340066, graphicData);
-                dataSet2.setAt(7340067, 0, "POLYGON");
-                dataSet2.setAt(536940629, 0, hotSpot.contourColor);
-                dataSet2.setAt(536940614, 0, "SOLID");
+                dataSet2.set(Dicom.graphicData, graphicData);
+                dataSet2.setAt(Dicom.graphicType, 0, "POLYGON");
+                dataSet2.setAt(Dicom.graphicLineColor, 0, hotSpot.contourColor);
+                dataSet2.setAt(Dicom.graphicLineStyle, 0, "SOLID");
                 // Number of points is half the float count, since the data holds x,y pairs.
-                dataSet2.setAt(7340065, 0, graphicData.Length / 2);
-                dataSet2.setAt(7340037, 0, "PIXEL");
-                dataSet2.setAt(7340064, 0, 2);
+                dataSet2.setAt(Dicom.numberOfGraphicPoints, 0, graphicData.Length / 2);
+                dataSet2.setAt(Dicom.graphicAnnotationUnits, 0, "PIXEL");
+                dataSet2.setAt(Dicom.graphicDimensions, 0, 2);
                 dataSet2.endUpdate();
                 dataSet2.setAspect(IsocontourHotSpot.imagingContext, 807, this.presentation);
                 // For generated planes, origImage is the image the user drew on. Linking the
@@ -195,7 +195,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 ContourUtils.setAttachmentIndex(dataSet2, dataSet3);
                 if (hotSpot.lesionManager != null && origImage != null && ImageUtils.isMPRImage(origImage) && hotSpot.lesionManager.isAssociateMPRLesionToPlane())
                 {
-                    double[] vector = (double[])image.get(2097202).toArray();
+                    double[] vector = (double[])image.get(Dicom.imagePositionPatient).toArray();
                     new LesionData(hotSpot.lesionManager, this.origImage, dataSet2, dataSet3, vector);
                 }
                 // The new contour is auto-selected only for the image that was actually drawn on,
@@ -292,8 +292,8 @@ namespace lornevia.application.mirror.imaging.utilities
                         {
                             generator.contourGraphic.removeListener(generator.hotSpot.contourGraphicChanged);
                             generator.contourGraphic.beginUpdate();
-                            generator.contourGraphic.set(7340066, graphicData);
-                            generator.contourGraphic.setAt(7340065, 0, outline.npoints);
+                            generator.contourGraphic.set(Dicom.graphicData, graphicData);
+                            generator.contourGraphic.setAt(Dicom.numberOfGraphicPoints, 0, outline.npoints);
                             generator.contourGraphic.endUpdate();
                             generator.contourGraphic.addListener(generator.hotSpot.contourGraphicChanged);
                         }
@@ -574,12 +574,12 @@ namespace lornevia.application.mirror.imaging.utilities
             }
             graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
             graphic.beginUpdate();
-            graphic.setAt(536940615, 0, 1.0);
-            graphic.setAt(536940614, 0, "SOLID");
-            graphic.setAt(536940629, 0, color);
-            graphic.setAt(7340037, 0, "PIXEL");
-            graphic.setAt(7340064, 0, 2);
-            graphic.setAt(7340067, 0, "ELLIPSE");
+            graphic.setAt(Dicom.graphicLineWidth, 0, 1.0);
+            graphic.setAt(Dicom.graphicLineStyle, 0, "SOLID");
+            graphic.setAt(Dicom.graphicLineColor, 0, color);
+            graphic.setAt(Dicom.graphicAnnotationUnits, 0, "PIXEL");
+            graphic.setAt(Dicom.graphicDimensions, 0, 2);
+            graphic.setAt(Dicom.graphicType, 0, "ELLIPSE");
             DataSet dataSet = graphic;
             int gRAPHIC_POINTS = 7340066;
             // All four ellipse end points start at the click point. The axes grow later as the
@@ -596,7 +596,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				(float)point.getY()
 			};
             dataSet.set(gRAPHIC_POINTS, value);
-            graphic.setAt(7340065, 0, graphic.sizeOf(7340066) / 2);
+            graphic.setAt(Dicom.numberOfGraphicPoints, 0, graphic.sizeOf(Dicom.graphicData) / 2);
             graphic.endUpdate();
             graphicAnnotation = getHotSpotsGraphicAnnotation(presentation);
             graphicAnnotation.add(7340041, graphic);
@@ -614,9 +614,9 @@ namespace lornevia.application.mirror.imaging.utilities
         private DataSet getHotSpotsGraphicAnnotation(DataSet presentation)
         {
             DataSet dataSet = null;
-            for (int i = 0; i < presentation.sizeOf(7340033, 0); i++)
+            for (int i = 0; i < presentation.sizeOf(Dicom.graphicAnnotationSequence, 0); i++)
             {
-                DataSet dataSetAt = presentation.getDataSetAt(7340033, i);
+                DataSet dataSetAt = presentation.getDataSetAt(Dicom.graphicAnnotationSequence, i);
                 string stringAt = dataSetAt.getStringAt(1695094784, 0, "");
                 if (stringAt.Equals("hotspot"))
                 {
@@ -655,7 +655,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 else
                 {
                     double num = 5.0;
-                    float[] array = (float[])graphic.get(7340066).toArray();
+                    float[] array = (float[])graphic.get(Dicom.graphicData).toArray();
                     double[] pixelSpacing = ImagingUtility.getPixelSpacing(image, new double[]
 					{
 						1.0,
@@ -676,7 +676,7 @@ namespace lornevia.application.mirror.imaging.utilities
                         DataSet dataSetAt3 = dataSetAt2.getDataSetAt(537350408, 0);
                         Vector vector = new Vector((double[])dataSetAt3.get(537350423).toArray());
                         vector.normalize();
-                        Vector vector2 = new Vector((double[])image.get(2097202).toArray());
+                        Vector vector2 = new Vector((double[])image.get(Dicom.imagePositionPatient).toArray());
                         generators.add(new IsocontourHotSpot.IsoContourGenerator(this, image, presentation));
                         // Planes are spaced 5.0 apart along the plane normal. Example: a reach of
                         // 12.6 rounds 2.52 to 3, so planes at ±5 and ±10 are added beside the
@@ -690,7 +690,7 @@ namespace lornevia.application.mirror.imaging.utilities
                         {
                             DataNode dataNode = copyImage(image);
                             Vector vector3 = vector2.add(vector.scale(i * num));
-                            dataNode.set(2097202, vector3.toArray());
+                            dataNode.set(Dicom.imagePositionPatient, vector3.toArray());
                             dataViewlet.put(dataNode, null);
                         }
                         // The same offsets are applied in the opposite direction so the planes are
@@ -699,7 +699,7 @@ namespace lornevia.application.mirror.imaging.utilities
                         {
                             DataNode dataNode2 = copyImage(image);
                             Vector vector4 = vector2.subtract(vector.scale(j * num));
-                            dataNode2.set(2097202, vector4.toArray());
+                            dataNode2.set(Dicom.imagePositionPatient, vector4.toArray());
                             dataViewlet.put(dataNode2, null);
                         }
                         imageGenerator = new RegistrationImageGenerator();
@@ -808,21 +808,21 @@ namespace lornevia.application.mirror.imaging.utilities
         {
             DataNode dataNode = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Image);
             dataNode.complete(img);
-            if (dataNode.contains(1695096834))
+            if (dataNode.contains(Dicom.referencedFilePath))
             {
-                dataNode.remove(1695096834);
+                dataNode.remove(Dicom.referencedFilePath);
             }
-            if (dataNode.contains(537350274))
+            if (dataNode.contains(Dicom.referencedDataUri))
             {
-                dataNode.remove(537350274);
+                dataNode.remove(Dicom.referencedDataUri);
             }
-            if (dataNode.contains(267520))
+            if (dataNode.contains(Dicom.referencedFileId))
             {
-                dataNode.remove(267520);
+                dataNode.remove(Dicom.referencedFileId);
             }
-            if (dataNode.contains(2145386512))
+            if (dataNode.contains(Dicom.pixelData))
             {
-                dataNode.remove(2145386512);
+                dataNode.remove(Dicom.pixelData);
             }
             return dataNode;
         }
@@ -842,13 +842,13 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 // The shared "hotspot" annotation is removed from the presentation only when this
                 // ellipse was its last graphic.
-                if (graphicAnnotation.sizeOf(7340041, 0) > 1)
+                if (graphicAnnotation.sizeOf(Dicom.graphicObjectSequence, 0) > 1)
                 {
-                    graphicAnnotation.remove(7340041, graphic);
+                    graphicAnnotation.remove(Dicom.graphicObjectSequence, graphic);
                 }
                 else
                 {
-                    presentation.remove(7340033, graphicAnnotation);
+                    presentation.remove(Dicom.graphicAnnotationSequence, graphicAnnotation);
                 }
                 graphic = null;
                 graphicAnnotation = null;
@@ -863,7 +863,7 @@ namespace lornevia.application.mirror.imaging.utilities
             }
             int num;
             // Location needs exactly 6 orientation values and 3 position values.
-            if (image.sizeOf(2097207, 0) != 6 || image.sizeOf(2097202, 0) != 3)
+            if (image.sizeOf(Dicom.imageOrientationPatient, 0) != 6 || image.sizeOf(Dicom.imagePositionPatient, 0) != 3)
             {
                 num = 0;
             }

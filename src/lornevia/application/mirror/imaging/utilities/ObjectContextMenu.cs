@@ -89,7 +89,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 {
                     excludeROIMenuItem.Text = this.lrm.getStringResource(System.Reflection.Assembly.GetExecutingAssembly(), "lornevia.application.mirror.imaging.utilities.resources.ImagingUtilsRes", "IncludeROIText");
                 }
-                string graphicType = selectedOverlay.getStringAt(7340067, 0);
+                string graphicType = selectedOverlay.getStringAt(Dicom.graphicType, 0);
                 labelForGraphic = GraphicUtils.findLabel(selectedOverlay);
                 // Without a label there is nothing to show or hide, so only Add Label is offered.
                 if (labelForGraphic == null)
@@ -253,15 +253,15 @@ namespace lornevia.application.mirror.imaging.utilities
                 int intColour = colourDialog.Color.ToArgb();
                 if (!this.text)
                 {                                        
-                    this.selectedOverlay.setAt(536940629, 0, intColour);
+                    this.selectedOverlay.setAt(Dicom.graphicLineColor, 0, intColour);
                     if (this.labelForGraphic != null)
                     {                        
-                        this.labelForGraphic.setAt(536940707, 0, intColour);
+                        this.labelForGraphic.setAt(Dicom.textColorForeground, 0, intColour);
                     }
                 }
                 else
                 {                    
-                    this.selectedOverlay.setAt(536940707, 0, intColour);
+                    this.selectedOverlay.setAt(Dicom.textColorForeground, 0, intColour);
                 }
             }
         }
@@ -364,37 +364,37 @@ namespace lornevia.application.mirror.imaging.utilities
             DataSet dataSetIterator = graphic;
             // When the graphic holds a 7340033 sequence, the first item of it is the container
             // worked on and the graphic becomes the parent it is removed from.
-            if (dataSetIterator.contains(7340033))
+            if (dataSetIterator.contains(Dicom.graphicAnnotationSequence))
             {
                 measurementSeq = graphic;
-                dataSetIterator = dataSetIterator.getDataSetAt(7340033, 0);
+                dataSetIterator = dataSetIterator.getDataSetAt(Dicom.graphicAnnotationSequence, 0);
             }
             // The type is read before a possible removal of 7340034 so the lesion update below can
             // still use it.
-            string type = dataSetIterator.getStringAt(7340034, 0, "");
+            string type = dataSetIterator.getStringAt(Dicom.graphicLayer, 0, "");
             DataSet exclude = (DataSet)selectedOverlay.aspects(contextAspect).get(801);
             if (exclude != null)
             {
-                dataSetIterator.remove(7340041, exclude);
+                dataSetIterator.remove(Dicom.graphicObjectSequence, exclude);
             }
-            if (dataSetIterator.contains(7340040))
+            if (dataSetIterator.contains(Dicom.textObjectSequence))
             {
-                dataSetIterator.remove(7340040);
+                dataSetIterator.remove(Dicom.textObjectSequence);
             }
             if (this.text == flag)
             {
-                dataSetIterator.remove(7340034);
-                measurementSeq.remove(7340033, dataSetIterator);
+                dataSetIterator.remove(Dicom.graphicLayer);
+                measurementSeq.remove(Dicom.graphicAnnotationSequence, dataSetIterator);
             }
             else
             {
-                dataSetIterator.remove(7340041, selectedOverlay);
+                dataSetIterator.remove(Dicom.graphicObjectSequence, selectedOverlay);
                 // For graphics the container is removed only when its last 7340041 item has gone;
                 // text objects remove it outright.
-                if (dataSetIterator.sizeOf(7340041) == 0)
+                if (dataSetIterator.sizeOf(Dicom.graphicObjectSequence) == 0)
                 {
-                    dataSetIterator.remove(7340034);
-                    measurementSeq.remove(7340033, dataSetIterator);
+                    dataSetIterator.remove(Dicom.graphicLayer);
+                    measurementSeq.remove(Dicom.graphicAnnotationSequence, dataSetIterator);
                 }
             }
             DataSet graphicData = (DataSet)selectedOverlay.aspects(contextAspect).get(800);
@@ -434,8 +434,8 @@ namespace lornevia.application.mirror.imaging.utilities
             selectedOverlay.beginUpdate();
             try
             {
-                selectedOverlay.set(7340066, vertices);
-                selectedOverlay.setAt(7340065, 0, selectedOverlay.sizeOf(7340066) / 2);
+                selectedOverlay.set(Dicom.graphicData, vertices);
+                selectedOverlay.setAt(Dicom.numberOfGraphicPoints, 0, selectedOverlay.sizeOf(Dicom.graphicData) / 2);
             }
             finally
             {
@@ -455,7 +455,7 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 DataNode measurement = (DataNode)selectedOverlay.aspects(contextAspect).get(807);
                 DataSet graphic = (DataSet)selectedOverlay.getAspect(contextAspect, 800);
-                string text = graphic.getStringAt(7340034, 0, "");
+                string text = graphic.getStringAt(Dicom.graphicLayer, 0, "");
                 OverlayData.update(contextAspect, image, measurement, text, ContourUtils.getContourNumber(selectedOverlay));
                 DataView dataView = ImageUtils.getFirstDataView(this.viewer);
                 this.lesionManager.modifyLesion(dataView, graphic, selectedOverlay);
@@ -486,7 +486,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 if (this.lesionManager != null && this.lesionManager.allowMeasurementsOnImage(image))
                 {
                     DataView dataView = ImageUtils.getFirstDataView(this.viewer);
-                    string text = graphic.getStringAt(7340034, 0, "");
+                    string text = graphic.getStringAt(Dicom.graphicLayer, 0, "");
                     DataNode measurement = (DataNode)this.selectedOverlay.aspects(contextAspect).get(807);                    
                     // Both the old and the new number are refreshed, so lesions under each stay in
                     // step with the overlay data.
@@ -528,7 +528,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 label = GraphicUtils.generateLabelForGraphic(graphic);                
                 GraphicUtils.setLabelPosition(graphic);                
             }
-            float[] labelPosition = (float[])label.get(7340052).toArray();
+            float[] labelPosition = (float[])label.get(Dicom.anchorPoint).toArray();
             DataSet contour = (DataSet)graphic.aspects(contextAspect).get(800);
             string labelText = ContourUtils.getGraphicLabel(contour, graphic, label);            
             lornevia.application.mirror.imaging.utilities.MirrorTextInset.Listener listener = new ObjectContextMenuCore.LabelEditor(graphic, label);
@@ -564,7 +564,7 @@ namespace lornevia.application.mirror.imaging.utilities
             DataSet label = GraphicUtils.findLabel(selectedOverlay);
             if (label != null)
             {
-                string labelText = label.getStringAt(7340038, 0, "");
+                string labelText = label.getStringAt(Dicom.unformattedTextValue, 0, "");
                 if (bCurrentFlagExclude)
                 {
                     labelText = ContourUtils.addExcludeText(labelText);
@@ -573,13 +573,13 @@ namespace lornevia.application.mirror.imaging.utilities
                 {
                     labelText = ContourUtils.removeExcludeText(labelText);
                 }
-                label.setAt(7340038, 0, labelText);
+                label.setAt(Dicom.unformattedTextValue, 0, labelText);
             }
             DataNode image = (DataNode)selectedOverlay.aspects(contextAspect).get(806);
             if (this.lesionManager != null && this.lesionManager.allowMeasurementsOnImage(image))
             {
                 DataView dataView = ImageUtils.getFirstDataView(this.viewer);
-                string text = contour.getStringAt(7340034, 0, "");
+                string text = contour.getStringAt(Dicom.graphicLayer, 0, "");
                 DataNode measurement = (DataNode)selectedOverlay.aspects(contextAspect).get(807);
                 OverlayData.update(contextAspect, image, measurement, text, ContourUtils.getContourNumber(selectedOverlay));
                 this.lesionManager.modifyLesion(dataView, contour, selectedOverlay);

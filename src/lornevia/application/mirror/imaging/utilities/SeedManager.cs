@@ -183,11 +183,11 @@ namespace lornevia.application.mirror.imaging.utilities
                     for (int i = 0; i < stack.length(0) - 1; i++)
                     {
                         DataNode n = stack.image(new DataPoint(i));// iterating through slices
-                        double[] p = (double[])n.get(0x00200032).toArray(); // Image Position (Patient)
+                        double[] p = (double[])n.get(Dicom.imagePositionPatient).toArray(); // Image Position (Patient)
                         Vector v = transform.patientToStack(new Vector(p));
                         double d1 = sp.z() - v.z();
                         n = stack.image(new DataPoint(i + 1));
-                        p = (double[])n.get(0x00200032).toArray();
+                        p = (double[])n.get(Dicom.imagePositionPatient).toArray();
                         v = transform.patientToStack(new Vector(p));
                         double d2 = sp.z() - v.z();
                         // A product of zero or less means the point lies on one slice or between
@@ -215,7 +215,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 this.meas = new Measurer();
             DataSet graphicAnnotation= ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
             DataSet g= ContextBroker.infospace().createDataSet(Dicom.Graphic);
-            g.setAt(0x00700023, 0, "POLYGON"); // Graphic Type
+            g.setAt(Dicom.graphicType, 0, "POLYGON"); // Graphic Type
             float vx= (float)imagePoint.getX();
             float vy= (float)imagePoint.getY();
             // This builds a square of side delta centred on the image point, closed by repeating
@@ -230,7 +230,7 @@ namespace lornevia.application.mirror.imaging.utilities
             float x4= x1;
             float y4= y3;
             float[] coords= {x1,y1,x2,y2,x3,y3,x4,y4,x1,y1};
-            g.set(0x00700022, coords); // Graphic Data
+            g.set(Dicom.graphicData, coords); // Graphic Data
             graphicAnnotation.add(0x00700009, g); // Graphic Object Sequence
             
             // The annotation is bound to the imaging context before the measurer reads pixels
@@ -265,7 +265,7 @@ namespace lornevia.application.mirror.imaging.utilities
         {
             // The conversion truncates to an int, so fractional modality values lose their
             // fraction.
-            return com.ms.vjsharp.util.Utilities.doubleToInt(ModalityTransform.toModalityValue(ps.getDataSetAt(0x20011068, 0), pixelValue));
+            return com.ms.vjsharp.util.Utilities.doubleToInt(ModalityTransform.toModalityValue(ps.getDataSetAt(Dicom.modalityGlTrafoSequence, 0), pixelValue));
         }
 
         public sealed class Model

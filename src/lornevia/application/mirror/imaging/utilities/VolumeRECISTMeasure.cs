@@ -59,9 +59,9 @@ namespace lornevia.application.mirror.imaging.utilities
 				DataSet  graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
 				graphic.beginUpdate();
 				{
-					graphic.setAt(536940614, 0, "SOLID");
-					graphic.setAt(536940629, 0, m_recistColor );
-					graphic.setAt(7340067, 0, "POLYSEGMENT" );
+					graphic.setAt(Dicom.graphicLineStyle, 0, "SOLID");
+					graphic.setAt(Dicom.graphicLineColor, 0, m_recistColor );
+					graphic.setAt(Dicom.graphicType, 0, "POLYSEGMENT" );
 
 					//store actual image data into graphic dataset attribute
 					int x = diameterPoints.size() * 4;
@@ -74,7 +74,7 @@ namespace lornevia.application.mirror.imaging.utilities
 						graphicData[4 * i + 2] = imgPoints[1].x;
 						graphicData[4 * i + 3] = imgPoints[1].y;
 					}
-					graphic.set(7340066, graphicData);
+					graphic.set(Dicom.graphicData, graphicData);
 					graphic.setAspect(context(), RECISTLineAspect, new java.lang.Integer(1));
 				}
 				graphic.endUpdate();
@@ -101,9 +101,9 @@ namespace lornevia.application.mirror.imaging.utilities
 
 				graphic.beginUpdate();
 				{
-					graphic.setAt(536940614, 0, "SOLID");
-					graphic.setAt(536940629, 0, m_recistColor );
-					graphic.setAt(7340067, 0, "POLYSEGMENT" );
+					graphic.setAt(Dicom.graphicLineStyle, 0, "SOLID");
+					graphic.setAt(Dicom.graphicLineColor, 0, m_recistColor );
+					graphic.setAt(Dicom.graphicType, 0, "POLYSEGMENT" );
 
 					//store actual image data into graphic dataset attribute
 					int x = diameterPoints.size() * 4;
@@ -116,7 +116,7 @@ namespace lornevia.application.mirror.imaging.utilities
 						graphicData[4 * i + 2] = imgPoints[1].x;
 						graphicData[4 * i + 3] = imgPoints[1].y;
 					}
-					graphic.set(7340066, graphicData);
+					graphic.set(Dicom.graphicData, graphicData);
 					graphic.setAspect(context(), RECISTLineAspect, new java.lang.Integer(1));
 
 				}
@@ -147,19 +147,19 @@ namespace lornevia.application.mirror.imaging.utilities
 			{
 				DataNode p = dataView.presentation(new DataPoint(i));
 				
-				if  (p.sizeOf(7340033, 0) > 0)
+				if  (p.sizeOf(Dicom.graphicAnnotationSequence, 0) > 0)
 				{
 
 					// Takes a snapshot of the annotations with toArray so removing one does not
 					// disturb the loop.
-					object[] subEntities = (object[])p.get(7340033).toArray();
+					object[] subEntities = (object[])p.get(Dicom.graphicAnnotationSequence).toArray();
 					
 					for  (int j = 0; j < subEntities.Length; j++) 
 					{
 						DataSet childDset = (DataSet) subEntities[j];
 						if (childDset.aspects(recistContext).contains(RECISTLineAspect))
 						{
-							p.remove(7340033, childDset);
+							p.remove(Dicom.graphicAnnotationSequence, childDset);
 							deleted = true;
 							break; // break out of subEntities loop
 						}
@@ -175,17 +175,17 @@ namespace lornevia.application.mirror.imaging.utilities
 				return ;
 			Context recistContext = context();
 			Boolean deleted = false;
-			if  (presentation.sizeOf(7340033, 0) > 0)
+			if  (presentation.sizeOf(Dicom.graphicAnnotationSequence, 0) > 0)
 			{
 
-				object[] subEntities = (object[])presentation.get(7340033).toArray();
+				object[] subEntities = (object[])presentation.get(Dicom.graphicAnnotationSequence).toArray();
 				
 				for  (int j = 0; j < subEntities.Length; j++) 
 				{
 					DataSet childDset = (DataSet) subEntities[j];
 					if (childDset.aspects(recistContext).contains(RECISTLineAspect))
 					{
-						presentation.remove(7340033, childDset);
+						presentation.remove(Dicom.graphicAnnotationSequence, childDset);
 						deleted = true;
 						break; // break out of subEntities loop
 					}
@@ -203,23 +203,23 @@ namespace lornevia.application.mirror.imaging.utilities
 			ImagingConnection connection = (ImagingConnection) factory.get("#Toolkit");
 			Bitplane mask = null;
 			
-			for  (int j = 0; j < presentation.sizeOf(7340033, 0); j++) 
+			for  (int j = 0; j < presentation.sizeOf(Dicom.graphicAnnotationSequence, 0); j++) 
 			{
 				
-				DataSet annot = presentation.getDataSetAt(7340033, j);
+				DataSet annot = presentation.getDataSetAt(Dicom.graphicAnnotationSequence, j);
 				
-				String result = annot.getStringAt(7340034, 0, "");
+				String result = annot.getStringAt(Dicom.graphicLayer, 0, "");
 
-				if (annot.sizeOf(7340041, 0) > 0)
+				if (annot.sizeOf(Dicom.graphicObjectSequence, 0) > 0)
 				{
 					if (result.Equals(layerId))
 					{
 						// A missing flag counts as "Y", so only an explicit "N" stops the whole
 						// build.
-						if (String.Equals(annot.getStringAt(537350145, 0, "Y"), "N", StringComparison.OrdinalIgnoreCase))
+						if (String.Equals(annot.getStringAt(Dicom.graphicAnnotationVisibility, 0, "Y"), "N", StringComparison.OrdinalIgnoreCase))
 							return null;
 						
-						DataSet graphic = annot.getDataSetAt(7340041, 0);
+						DataSet graphic = annot.getDataSetAt(Dicom.graphicObjectSequence, 0);
 						if (ContourUtils.isContour(annot,graphic)
 						    && ContourUtils.getContourNumber(graphic) == contourNumber)
 						{
@@ -281,21 +281,21 @@ namespace lornevia.application.mirror.imaging.utilities
 			ImagingConnection connection = (ImagingConnection) factory.get("#Toolkit");
 			Bitplane mask = null;
 			
-			for  (int j = 0; j < presentation.sizeOf(7340033, 0); j++) 
+			for  (int j = 0; j < presentation.sizeOf(Dicom.graphicAnnotationSequence, 0); j++) 
 			{
 					
-				DataSet annot = presentation.getDataSetAt(7340033, j);
+				DataSet annot = presentation.getDataSetAt(Dicom.graphicAnnotationSequence, j);
 					
-				String result = annot.getStringAt(7340034, 0, "");
+				String result = annot.getStringAt(Dicom.graphicLayer, 0, "");
 
-				if (annot.sizeOf(7340041, 0) > 0)
+				if (annot.sizeOf(Dicom.graphicObjectSequence, 0) > 0)
 				{
 					if (LayerUtils.getUserInfo(result).Equals(userName))
 					{
-						if (String.Equals(annot.getStringAt(537350145, 0, "Y"), "N", StringComparison.OrdinalIgnoreCase))
+						if (String.Equals(annot.getStringAt(Dicom.graphicAnnotationVisibility, 0, "Y"), "N", StringComparison.OrdinalIgnoreCase))
 							return null;
 						
-						DataSet graphic = annot.getDataSetAt(7340041, 0);
+						DataSet graphic = annot.getDataSetAt(Dicom.graphicObjectSequence, 0);
 						if (ContourUtils.isContour(annot,graphic))
 						{
 							Geometry geom = (Geometry) annot.aspects(factory).get(1074598153);

@@ -54,7 +54,7 @@ namespace lornevia.application.mirror.services.dicom
 						}
 						DataSet instance = (DataSet) instances.get(i);
 						// The DICOM file the instance was read from, when it has one.
-						String source = instance.getStringAt(0x20075082, 0, null);
+						String source = instance.getStringAt(Dicom.referencedDataUri, 0, null);
 						source = (source != null) ? DataReference.parse(source).getFilePath() : null;
 						String sopInstanceUid = instance.getStringAt(Dicom.sopInstanceUid, 0, null);
 						if (sopInstanceUid == null && source != null)
