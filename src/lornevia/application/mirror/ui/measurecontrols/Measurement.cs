@@ -148,24 +148,24 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				{
 					DataSet graphicAnnotation = (DataSet)this.graphicList.get(i);
 					// Only the first graphic object of each annotation is used as its contour.
-					DataSet graphicObject = graphicAnnotation.getDataSetAt(7340041, 0);
+					DataSet graphicObject = graphicAnnotation.getDataSetAt(Dicom.graphicObjectSequence, 0);
 					bool closed = graphicAnnotation.getIntAt(1695094788, 0, 1) == 1;
-					float[] points = (float[])graphicObject.get(7340066).toArray();
+					float[] points = (float[])graphicObject.get(Dicom.graphicData).toArray();
 					Contour contour = new Contour(closed, points);
 					contourList.add(contour);
 				}
 				Contour[] contours = (Contour[])contourList.toArray(new Contour[0]);
 				Measurement.PixelDataProvider dataProvider = new Measurement.PixelDataProvider(this.measurement, this.image, this.measurement.sortedDataView.presentation(this.image));
-				string sopInstanceUid = this.image.getStringAt(524312, 0, "");
-				int rows = this.image.getIntAt(2621456, 0);
-				int columns = this.image.getIntAt(2621457, 0);
-				int instanceNumber = this.image.getIntAt(2097171, 0, -1);
+				string sopInstanceUid = this.image.getStringAt(Dicom.sopInstanceUid, 0, "");
+				int rows = this.image.getIntAt(Dicom.rows, 0);
+				int columns = this.image.getIntAt(Dicom.columns, 0);
+				int instanceNumber = this.image.getIntAt(Dicom.instanceNumber, 0, -1);
 				double sliceThickness = ImageUtils.getSliceThickness(this.image);
 				double[] defaultSpacing = new double[2];
 				defaultSpacing[0] = 1.0;
 				defaultSpacing[1] = 1.0;
-				double[] imagePosition = (double[])this.image.get(2097202).toArray();
-				double[] imageOrientation = (double[])this.image.get(2097207).toArray();
+				double[] imagePosition = (double[])this.image.get(Dicom.imagePositionPatient).toArray();
+				double[] imageOrientation = (double[])this.image.get(Dicom.imageOrientationPatient).toArray();
 				Image result = new Image(sopInstanceUid, rows, columns, instanceNumber, sliceThickness, ImagingUtility.getPixelSpacing(this.image, defaultSpacing), imagePosition, imageOrientation, dataProvider, contours);
 				result.setKeepPixelData(false);
 				return result;
@@ -475,8 +475,8 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			DataNode dataNode = dataView.image(new DataPoint(0));
 			DataNode sourceSeriesFromImage = DataModelUtil.getSourceSeriesFromImage(dataNode);
 			DataNode parent = sourceSeriesFromImage.getParent();
-			this.seriesDescription = sourceSeriesFromImage.getStringAt(528446, 0, "");
-			this.studyDate = parent.getStringAt(524320, 0, "");
+			this.seriesDescription = sourceSeriesFromImage.getStringAt(Dicom.seriesDescription, 0, "");
+			this.studyDate = parent.getStringAt(Dicom.studyDate, 0, "");
 			this.value = null;
 			this.diameter = null;
 			this.perpendicular = null;
@@ -786,7 +786,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		/// </summary>
 		private void getMinMaxUnit(DataNode series)
 		{
-			string modality = series.getStringAt(524384, 0, "");
+			string modality = series.getStringAt(Dicom.modality, 0, "");
 			if (StringImpl.equalsIgnoreCase(modality, "PT"))
 			{
 				this.minMaxUnit = "SUV";
@@ -836,8 +836,8 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			{
 				dataNode = dataNode.getParent();
 			}
-			int rows = dataNode.getIntAt(2621456, 0);
-			int columns = dataNode.getIntAt(2621457, 0);
+			int rows = dataNode.getIntAt(Dicom.rows, 0);
+			int columns = dataNode.getIntAt(Dicom.columns, 0);
 			for (int i = 0; i < dataView.length(0); i++)
 			{
 				dataNode = dataView.image(new DataPoint(i));
@@ -851,13 +851,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 					for (int j = 0; j < annotations.Length; j++)
 					{
 						DataSet dataSet = (DataSet)annotations[j];
-						if (dataSet.contains(7340041) && dataSet.sizeOf(7340041) > 0)
+						if (dataSet.contains(Dicom.graphicObjectSequence) && dataSet.sizeOf(Dicom.graphicObjectSequence) > 0)
 						{
-							DataSet graphicObject = dataSet.getDataSetAt(7340041, 0);
+							DataSet graphicObject = dataSet.getDataSetAt(Dicom.graphicObjectSequence, 0);
 							if (ContourUtils.isContour(dataSet, graphicObject) && ContourUtils.getContourNumber(graphicObject) == this.lesionNumber)
 							{
 								bool extend = dataSet.getIntAt(1695094788, 0, 1) == 1;
-								float[] points = (float[])graphicObject.get(7340066).toArray();
+								float[] points = (float[])graphicObject.get(Dicom.graphicData).toArray();
 								Contour contour = new Contour(extend, points);
 								contourList.add(contour);
 							}
@@ -881,7 +881,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				orientation[4] = vector[2].y();
 				orientation[5] = vector[2].z();
 				// Missing pixel spacing defaults to 1.0 x 1.0, so lengths are then in pixels.
-				images[i] = new Image(dataNode.getStringAt(524312, 0, ""), rows, columns, dataNode.getIntAt(2097171, 0, -1), ImageUtils.getSliceThickness(dataNode), ImagingUtility.getPixelSpacing(dataNode, new double[]
+				images[i] = new Image(dataNode.getStringAt(Dicom.sopInstanceUid, 0, ""), rows, columns, dataNode.getIntAt(Dicom.instanceNumber, 0, -1), ImageUtils.getSliceThickness(dataNode), ImagingUtility.getPixelSpacing(dataNode, new double[]
 				{
 					1.0,
 					1.0
@@ -953,12 +953,12 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				// Contours of this lesion on the MPR presentation are grouped by slice location.
 				// Two contours whose locations differ by less than EPSILON (0.0001) count as one
 				// slice, for example 12.34561 and 12.34565. Each group gets one MPRLesionData.
-				for (int i = 0; i < this.mprPresentation.sizeOf(7340033, 0); i++)
+				for (int i = 0; i < this.mprPresentation.sizeOf(Dicom.graphicAnnotationSequence, 0); i++)
 				{
-					DataSet graphicAnnotation = this.mprPresentation.getDataSetAt(7340033, i);
-					if (StringImpl.equals(graphicAnnotation.getStringAt(7340034, 0, ""), this.layerId) && graphicAnnotation.sizeOf(7340041, 0) > 0)
+					DataSet graphicAnnotation = this.mprPresentation.getDataSetAt(Dicom.graphicAnnotationSequence, i);
+					if (StringImpl.equals(graphicAnnotation.getStringAt(Dicom.graphicLayer, 0, ""), this.layerId) && graphicAnnotation.sizeOf(Dicom.graphicObjectSequence, 0) > 0)
 					{
-						DataSet graphicObject = graphicAnnotation.getDataSetAt(7340041, 0);
+						DataSet graphicObject = graphicAnnotation.getDataSetAt(Dicom.graphicObjectSequence, 0);
 						if (ContourUtils.isContour(graphicAnnotation, graphicObject) && ContourUtils.getContourNumber(graphicObject) == this.lesionNumber)
 						{
 							LesionData lesionData = (LesionData)graphicObject.getAspect(this.lesionManager, 0);
@@ -998,33 +998,33 @@ namespace lornevia.application.mirror.ui.measurecontrols
 									{
 										sliceImage = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Image);
 										sliceImage.complete(this.mprImage);
-										if (!sliceImage.contains(1572944))
+										if (!sliceImage.contains(Dicom.sliceThickness))
 										{
-											sliceImage.setAt(1572944, 0, ImageUtils.getSliceThickness(firstImage));
+											sliceImage.setAt(Dicom.sliceThickness, 0, ImageUtils.getSliceThickness(firstImage));
 										}
-										if (sliceImage.contains(1695096834))
+										if (sliceImage.contains(Dicom.referencedFilePath))
 										{
-											sliceImage.remove(1695096834);
+											sliceImage.remove(Dicom.referencedFilePath);
 										}
-										if (sliceImage.contains(537350274))
+										if (sliceImage.contains(Dicom.referencedDataUri))
 										{
-											sliceImage.remove(537350274);
+											sliceImage.remove(Dicom.referencedDataUri);
 										}
-										if (sliceImage.contains(267520))
+										if (sliceImage.contains(Dicom.referencedFileId))
 										{
-											sliceImage.remove(267520);
+											sliceImage.remove(Dicom.referencedFileId);
 										}
-										if (sliceImage.contains(2145386512))
+										if (sliceImage.contains(Dicom.pixelData))
 										{
-											sliceImage.remove(2145386512);
+											sliceImage.remove(Dicom.pixelData);
 										}
-										sliceImage.setAt(524312, 0, uidGenerator.getNextUID());
-										sliceImage.set(2097202, lesionData.getPosition());
+										sliceImage.setAt(Dicom.sopInstanceUid, 0, uidGenerator.getNextUID());
+										sliceImage.set(Dicom.imagePositionPatient, lesionData.getPosition());
 										sliceImage.setParent(seriesCopy);
 										// The presentation copy drops its graphic annotations so
 										// the generated slice carries none of the MPR contours.
 										DataNode slicePresentation = (DataNode)this.mprPresentation.copy();
-										slicePresentation.remove(7340033);
+										slicePresentation.remove(Dicom.graphicAnnotationSequence);
 										this.sortedDataView.put(sliceImage, slicePresentation);
 										// New slices go into both views. sortedDataView is used
 										// for the measurement, and generatedView is the output the
@@ -1058,13 +1058,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 						{
 							// Entries present but holding a null value are removed from the source
 							// images before they are handed to the generator.
-							if (sourceDataViewFromImage.image(new DataPoint(l)).getAt(2625618, 0, null) == null)
+							if (sourceDataViewFromImage.image(new DataPoint(l)).getAt(Dicom.rescaleIntercept, 0, null) == null)
 							{
-								sourceDataViewFromImage.image(new DataPoint(l)).remove(2625618);
+								sourceDataViewFromImage.image(new DataPoint(l)).remove(Dicom.rescaleIntercept);
 							}
-							if (sourceDataViewFromImage.image(new DataPoint(l)).getAt(2625619, 0, null) == null)
+							if (sourceDataViewFromImage.image(new DataPoint(l)).getAt(Dicom.rescaleSlope, 0, null) == null)
 							{
-								sourceDataViewFromImage.image(new DataPoint(l)).remove(2625619);
+								sourceDataViewFromImage.image(new DataPoint(l)).remove(Dicom.rescaleSlope);
 							}
 						}
 						Measurement.imageGenerator.port("#InputPort").connect("0", sourceDataViewFromImage);
@@ -1104,7 +1104,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				for (int i = 0; i < dataView.length(0); i++)
 				{
 					DataNode dataNode = dataView.image(new DataPoint(i));
-					if (StringImpl.equals(dataNode.getStringAt(524312, 0, ""), sopInstanceUid))
+					if (StringImpl.equals(dataNode.getStringAt(Dicom.sopInstanceUid, 0, ""), sopInstanceUid))
 					{
 						return i;
 					}
@@ -1122,14 +1122,14 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			if (ImageUtils.isFrame(image))
 			{
 				image = image.getParent();
-				if (!ImageUtils.hasSpatialSlices(image) || image.sizeOf(2097207, 0) < 6 || image.sizeOf(1573000, 0) == 0)
+				if (!ImageUtils.hasSpatialSlices(image) || image.sizeOf(Dicom.imageOrientationPatient, 0) < 6 || image.sizeOf(Dicom.spacingBetweenSlices, 0) == 0)
 				{
 					return false;
 				}
 			}
 			else
 			{
-				if (image.sizeOf(2097202, 0) < 3 && image.sizeOf(2097207, 0) < 6)
+				if (image.sizeOf(Dicom.imagePositionPatient, 0) < 3 && image.sizeOf(Dicom.imageOrientationPatient, 0) < 6)
 				{
 					return false;
 				}
@@ -1177,7 +1177,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		{
 			DataNode dataNode = this.dataView.image(new DataPoint(0));
 			DataNode sourceSeriesFromImage = DataModelUtil.getSourceSeriesFromImage(dataNode);
-			string modality = sourceSeriesFromImage.getStringAt(524384, 0, "");
+			string modality = sourceSeriesFromImage.getStringAt(Dicom.modality, 0, "");
 			return modality;
 		}
 
@@ -1218,7 +1218,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			}
 			if (graphicAnnotation != null)
 			{
-				DataSet graphicObject = graphicAnnotation.getDataSetAt(7340041, 0);
+				DataSet graphicObject = graphicAnnotation.getDataSetAt(Dicom.graphicObjectSequence, 0);
 				this.calculateMeasurements(image, presentation, graphicAnnotation, graphicObject);
 			}
 			else
@@ -1233,13 +1233,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		/// </summary>
 		private DataSet getContour(DataNode image, DataNode presentation)
 		{
-			for (int i = 0; i < presentation.sizeOf(7340033, 0); i++)
+			for (int i = 0; i < presentation.sizeOf(Dicom.graphicAnnotationSequence, 0); i++)
 			{
-				DataSet graphicAnnotation = presentation.getDataSetAt(7340033, i);
-				string layer = graphicAnnotation.getStringAt(7340034, 0, "");
-				if (StringImpl.equals(this.layerId, layer) && graphicAnnotation.sizeOf(7340041, 0) != 0)
+				DataSet graphicAnnotation = presentation.getDataSetAt(Dicom.graphicAnnotationSequence, i);
+				string layer = graphicAnnotation.getStringAt(Dicom.graphicLayer, 0, "");
+				if (StringImpl.equals(this.layerId, layer) && graphicAnnotation.sizeOf(Dicom.graphicObjectSequence, 0) != 0)
 				{
-					DataSet graphicObject = graphicAnnotation.getDataSetAt(7340041, 0);
+					DataSet graphicObject = graphicAnnotation.getDataSetAt(Dicom.graphicObjectSequence, 0);
 					if (ContourUtils.isContour(graphicAnnotation, graphicObject) && ContourUtils.getContourNumber(graphicObject) == this.lesionNumber)
 					{
 						return graphicAnnotation;
@@ -1262,12 +1262,12 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			DataNode series = DataModelUtil.getSourceSeriesFromImage(this.mprImage);
 			DataNode firstImage = (DataNode)series.children().get(0);
 			DicomUIDGenerator uidGenerator = (DicomUIDGenerator)ContextBroker.bindToObject("#UIDGenerator");
-			for (int i = 0; i < this.mprPresentation.sizeOf(7340033, 0); i++)
+			for (int i = 0; i < this.mprPresentation.sizeOf(Dicom.graphicAnnotationSequence, 0); i++)
 			{
-				DataSet graphicAnnotation = this.mprPresentation.getDataSetAt(7340033, i);
-				if (StringImpl.equals(graphicAnnotation.getStringAt(7340034, 0, ""), this.layerId) && graphicAnnotation.sizeOf(7340041, 0) > 0)
+				DataSet graphicAnnotation = this.mprPresentation.getDataSetAt(Dicom.graphicAnnotationSequence, i);
+				if (StringImpl.equals(graphicAnnotation.getStringAt(Dicom.graphicLayer, 0, ""), this.layerId) && graphicAnnotation.sizeOf(Dicom.graphicObjectSequence, 0) > 0)
 				{
-					DataSet graphicObject = graphicAnnotation.getDataSetAt(7340041, 0);
+					DataSet graphicObject = graphicAnnotation.getDataSetAt(Dicom.graphicObjectSequence, 0);
 					if (ContourUtils.isContour(graphicAnnotation, graphicObject) && ContourUtils.getContourNumber(graphicObject) == this.lesionNumber)
 					{
 						LesionData lesionData = (LesionData)graphicObject.getAspect(this.lesionManager, 0);
@@ -1300,12 +1300,12 @@ namespace lornevia.application.mirror.ui.measurecontrols
 								{
 									dataNode = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Image);
 									dataNode.complete(this.mprImage);
-									if (!dataNode.contains(1572944))
+									if (!dataNode.contains(Dicom.sliceThickness))
 									{
-										dataNode.setAt(1572944, 0, ImageUtils.getSliceThickness(firstImage));
+										dataNode.setAt(Dicom.sliceThickness, 0, ImageUtils.getSliceThickness(firstImage));
 									}
-									dataNode.setAt(524312, 0, uidGenerator.getNextUID());
-									dataNode.set(2097202, lesionData.getPosition());
+									dataNode.setAt(Dicom.sopInstanceUid, 0, uidGenerator.getNextUID());
+									dataNode.set(Dicom.imagePositionPatient, lesionData.getPosition());
 									this.sortedDataView.put(dataNode, null);
 								}
 								Measurement.MPRLesionData obj = new Measurement.MPRLesionData(this, location, dataNode, graphicAnnotation);
@@ -1325,7 +1325,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		private bool canCalculatePixelMeasurements(DataNode image)
 		{
 			DataNode sourceSeriesFromImage = DataModelUtil.getSourceSeriesFromImage(image);
-			string modality = sourceSeriesFromImage.getStringAt(524384, 0, "");
+			string modality = sourceSeriesFromImage.getStringAt(Dicom.modality, 0, "");
 			if (StringImpl.equalsIgnoreCase(modality, "PT"))
 			{
 				if (!SuvUtils.pixelValuesInBQML(image))
@@ -1355,20 +1355,20 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				DataNode presentation = this.dataView.presentation(dataNode);
 				if (presentation != null && presentation.includes(7340033))
 				{
-					for (int j = 0; j < presentation.sizeOf(7340033); j++)
+					for (int j = 0; j < presentation.sizeOf(Dicom.graphicAnnotationSequence); j++)
 					{
-						DataSet graphicAnnotation = presentation.getDataSetAt(7340033, j);
-						string layer = graphicAnnotation.getStringAt(7340034, 0, "");
+						DataSet graphicAnnotation = presentation.getDataSetAt(Dicom.graphicAnnotationSequence, j);
+						string layer = graphicAnnotation.getStringAt(Dicom.graphicLayer, 0, "");
 						if (StringImpl.equalsIgnoreCase(LayerUtils.getUserInfo(this.layerId), this.userName))
 						{
 							if (StringImpl.equalsIgnoreCase(layer, this.layerId))
 							{
-								for (int k = 0; k < graphicAnnotation.sizeOf(7340041, 0); k++)
+								for (int k = 0; k < graphicAnnotation.sizeOf(Dicom.graphicObjectSequence, 0); k++)
 								{
-									DataSet graphicObject = graphicAnnotation.getDataSetAt(7340041, k);
-									if (graphicObject.contains(536940699))
+									DataSet graphicObject = graphicAnnotation.getDataSetAt(Dicom.graphicObjectSequence, k);
+									if (graphicObject.contains(Dicom.graphicNumber))
 									{
-										int contourNumber = graphicObject.getIntAt(536940699, 0, -1);
+										int contourNumber = graphicObject.getIntAt(Dicom.graphicNumber, 0, -1);
 										if (contourNumber == this.lesionNumber)
 										{
 											graphicAnnotation.setAspect(contextAspectFactory, Aspects.measurementTag, this.value);

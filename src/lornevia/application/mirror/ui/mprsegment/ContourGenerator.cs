@@ -105,7 +105,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                 {
                     DataNode dataNode = sortedDataView.image(new DataPoint(t));
                     DataNode presentationState = sortedDataView.presentation(dataNode);
-                    DataSet presentationLUT = presentationState.getDataSetAt(536940648, 0, null);
+                    DataSet presentationLUT = presentationState.getDataSetAt(Dicom.modalityGlTrafoSequence, 0, null);
                     ContourUtils.Image2Modality image2ModalityPresentationLUT = new ContourUtils.Image2Modality(presentationLUT, dataNode);
 
                     // apply presentation LUT
@@ -192,7 +192,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                 int cropY = System.Math.Max(0, (originalRows - newStackX) / 2);
 
                 DataNode image = (DataNode)graphic.aspects(this._enclosing.contextAspect).get(807);
-                DataSet presentationLUT = image.getDataSetAt(536940648, 0, null);
+                DataSet presentationLUT = image.getDataSetAt(Dicom.modalityGlTrafoSequence, 0, null);
                 ContourUtils.Image2Modality image2ModalityPresentationLUT = new ContourUtils.Image2Modality(presentationLUT, planeSection);
                 Image2D baseImage = image2ModalityPresentationLUT.clone2modality();
 
@@ -223,7 +223,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                     }
                 }
 
-                float[] xy = (float[])graphic.get(7340066).toArray();
+                float[] xy = (float[])graphic.get(Dicom.graphicData).toArray();
                 // Point data is stored as interleaved x,y pairs, so an odd trailing value is
                 // dropped.
                 PointF[] contourData = new PointF[xy.Length / 2];
@@ -297,11 +297,11 @@ namespace lornevia.application.mirror.ui.mprsegment
                             contourDataFloat[2 * c] = contourData[c].X;
                             contourDataFloat[2 * c + 1] = contourData[c].Y;
                         }
-                        copyGraphic.set(7340066, contourDataFloat);
-                        copyGraphic.setAt(7340065, 0, contourData.Length);
+                        copyGraphic.set(Dicom.graphicData, contourDataFloat);
+                        copyGraphic.setAt(Dicom.numberOfGraphicPoints, 0, contourData.Length);
                         copyGraphicAnnotation.set(DICOMTags.GraphicObjectSequence, copyGraphic);
                         DataNode pLabels = this.sortedDataView.presentation(new DataPoint(layerNumber));
-                        copyGraphicAnnotation.setAt(536940616, 0, GraphicUtils.generateGraphicAnnotationID(pLabels));
+                        copyGraphicAnnotation.setAt(Dicom.graphicAnnotationId, 0, GraphicUtils.generateGraphicAnnotationID(pLabels));
                         // The layer check and both additions happen inside a single begin/end
                         // update, so listeners see one change for each slice.
                         pLabels.beginUpdate();
@@ -322,7 +322,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                         pLabels.endUpdate();
                         // The attachment index is set after the annotation has been added to the
                         // presentation state.
-                        DataSet annotationUnits = copyGraphicAnnotation.getDataSetAt(7340040, 0, null);
+                        DataSet annotationUnits = copyGraphicAnnotation.getDataSetAt(Dicom.textObjectSequence, 0, null);
                         if (annotationUnits != null)
                         {
                             ContourUtils.setAttachmentIndex(copyGraphic, annotationUnits);

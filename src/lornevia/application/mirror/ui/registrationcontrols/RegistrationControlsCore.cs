@@ -1801,10 +1801,10 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 								DataNode referenceImage = (DataNode)list.@get(i);
 								DataNode outputImage = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Image);
 								outputImage.complete(compareImage);
-								if (outputImage.contains(1695096834))
-									outputImage.remove(1695096834);
-								if (outputImage.contains(537350274))
-									outputImage.remove(537350274);
+								if (outputImage.contains(Dicom.referencedFilePath))
+									outputImage.remove(Dicom.referencedFilePath);
+								if (outputImage.contains(Dicom.referencedDataUri))
+									outputImage.remove(Dicom.referencedDataUri);
 								if (outputImage.contains(REFERENCED_FILE_ID))
 									outputImage.remove(REFERENCED_FILE_ID);
 
@@ -1939,8 +1939,8 @@ namespace lornevia.application.mirror.ui.registrationcontrols
 								else if (outputImage.contains(TRIGGER_TIME))
 									outputImage.remove(TRIGGER_TIME);
 
-								if (outputImage.contains(537350318))
-									outputImage.remove(537350318);
+								if (outputImage.contains(Dicom.referencedFileStamp))
+									outputImage.remove(Dicom.referencedFileStamp);
 
 								if (outputImage.contains(DERIVATION_DESCRIPTION))
 									outputImage.remove(DERIVATION_DESCRIPTION);

@@ -250,16 +250,16 @@ namespace lornevia.application.mirror.ui.tagbrowser
             header.setAt(1074221074, 0, 3);
 
             DataNode image = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Image);
-            image.setAt(0x00280010, 0, 128);
-            image.setAt(0x00280011, 0, 64);
+            image.setAt(Dicom.rows, 0, 128);
+            image.setAt(Dicom.columns, 0, 64);
             image.set(1074221062, new DataSet[] {header});
 
             DataNode series = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Series);
-            series.setAt(0x00200011, 0, 123);
+            series.setAt(Dicom.seriesNumber, 0, 123);
             DataNode study = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Study);
-            study.setAt(0x00080020, 0, "XXXXXX");
+            study.setAt(Dicom.studyDate, 0, "XXXXXX");
             DataNode patient = (DataNode) ContextBroker.infospace().createDataSet(Dicom.Patient);
-            patient.setAt(0x00100010, 0, "blah");
+            patient.setAt(Dicom.patientName, 0, "blah");
 
             // Parents are linked from image up to patient so the tree can be built from the image
             // upward.
