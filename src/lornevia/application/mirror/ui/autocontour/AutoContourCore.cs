@@ -8,7 +8,7 @@ namespace lornevia.application.mirror.ui.autocontour
     using core = lornevia.core;
     using viewer = lornevia.imaging.viewer;
     using application = lornevia.application;
-    using mirrorimgingutility = lornevia.application.mirror.imaging.utilities;
+    using imagingUtilities = lornevia.application.mirror.imaging.utilities;
     using data_utilities = lornevia.application.data.utilities;
     using dataAttri = lornevia.application.data;
 
@@ -66,14 +66,14 @@ namespace lornevia.application.mirror.ui.autocontour
         private readonly core.PortalImpl portal;
         private readonly AutoContourUI ui;
         private readonly core.ContextAspectFactory contextAspect;
-        private mirrorimgingutility.LayerManager m_layerManager;
+        private imagingUtilities.LayerManager m_layerManager;
         private static readonly core.Port.Definition[] PORT_DEFINITIONS = new core.Port.Definition[] {
             new core.Port.Definition(AutoContour.MODEL, typeof(data.model.DataSet), core.Port.SINGULAR, 0),
             new core.Port.Definition(AutoContour.VIEWER1, typeof(viewer.Viewer), core.Port.SINGULAR, 0),
             new core.Port.Definition(AutoContour.VIEWER2, typeof(viewer.Viewer), core.Port.SINGULAR, 0),
             new core.Port.Definition(AutoContour.DATAVIEW, typeof(data.DataView), core.Port.SINGULAR, 0),
             new core.Port.Definition(AutoContour.DATAVIEW2, typeof(data.DataView), core.Port.SINGULAR, 0),
-            new core.Port.Definition(AutoContour.LAYERMANAGER, typeof(mirrorimgingutility.LayerManager), core.Port.SINGULAR, 0) };
+            new core.Port.Definition(AutoContour.LAYERMANAGER, typeof(imagingUtilities.LayerManager), core.Port.SINGULAR, 0) };
 
         private core.Portal.Listener modelPortSink;
         private core.Portal.Listener dataviewPortSink;
@@ -337,12 +337,12 @@ namespace lornevia.application.mirror.ui.autocontour
                                 }
 
                                 // Label
-                                data.model.DataSet inputTextObject = mirrorimgingutility.ContourUtils.getLabelDataSet(graphicLayer, inputGraphicAnnotation);
+                                data.model.DataSet inputTextObject = imagingUtilities.ContourUtils.getLabelDataSet(graphicLayer, inputGraphicAnnotation);
                                 if (inputTextObject != null)
                                 {
                                     data.model.DataSet outputTextObject = (data.model.DataSet)inputTextObject.copy();
-                                    String label = mirrorimgingutility.ContourUtils.getGraphicLabel(graphicLayer, inputGraphicAnnotation, inputTextObject);
-                                    mirrorimgingutility.ContourUtils.setGraphicLabel(outputGraphicLayer, outputGraphicAnnotation, outputTextObject, label);
+                                    String label = imagingUtilities.ContourUtils.getGraphicLabel(graphicLayer, inputGraphicAnnotation, inputTextObject);
+                                    imagingUtilities.ContourUtils.setGraphicLabel(outputGraphicLayer, outputGraphicAnnotation, outputTextObject, label);
                                     outputTextObject.aspects(contextAspect).set(GraphicAnnotationContainerAspect, outputGraphicLayer);
                                     outputTextObject.aspects(contextAspect).set(ImageRootAspect, outputImageRoot);
                                     outputTextObject.aspects(contextAspect).set(PresentationRootAspect, outputPresentationRoot);
@@ -671,7 +671,7 @@ namespace lornevia.application.mirror.ui.autocontour
             {
                 // Listens to the layer manager's own model so that a change of the active layer
                 // resets the UI.
-                owner.m_layerManager = (mirrorimgingutility.LayerManager)pin.wire();
+                owner.m_layerManager = (imagingUtilities.LayerManager)pin.wire();
                 ((core.Actor)owner.m_layerManager).getModel().addListener(owner.layerManagerModelSink);
             }
 
