@@ -10,7 +10,7 @@ namespace lornevia.application.mirror.ui.autocontour
     using application = lornevia.application;
     using imagingUtilities = lornevia.application.mirror.imaging.utilities;
     using data_utilities = lornevia.application.data.utilities;
-    using dataAttri = lornevia.application.data;
+    using applicationData = lornevia.application.data;
 
     /// <summary>
     /// Links two viewers, two data views, a data model and a layer manager through named ports, and
@@ -318,7 +318,7 @@ namespace lornevia.application.mirror.ui.autocontour
 
                                 // Marks the origin as contour or annotation using the type worked
                                 // out above, so the two can be told apart later.
-                                outputGraphicLayer.setAt(dataAttri.PrivateAttributes.graphicAnnotationType, 0, 0);
+                                outputGraphicLayer.setAt(applicationData.PrivateAttributes.graphicAnnotationType, 0, 0);
                                 outputGraphicLayer.setAt(GraphicAnnotationOriginTag, 0, type);
                                 outputGraphicLayer.aspects(outputGraphicLayer).set(DrawStyleAspect, m_viewer);
                                 
