@@ -20,7 +20,7 @@ using Xunit;
 namespace Lornevia.Tests
 {
     /// <summary>
-    /// Issue 6, job 4: the film composer as the products' Print command opens it (019's PrintUtils.oeprint): a cell of
+    /// Issue 6, job 4: the film composer as the products' Print command opens it (019's PrintUtils.openFilmComposer): a cell of
     /// the source viewer captured onto the film layout and printed as a HardcopyPrintJob through the hardcopy queue,
     /// whose filmer (the application backbone's "@Application.Filming") renders the sheet and hands it to the
     /// hardcopy server (hcserver.exe's stand-in, whose Disk printer writes the film it receives to a file).
@@ -111,7 +111,7 @@ namespace Lornevia.Tests
 
                 // The products' Print command (mode 0), here without a view page: the composer is
                 // given the viewer as its source, as the print manager gives it the page's viewers.
-                PrintUtils.oeprint(0, null, null);
+                PrintUtils.openFilmComposer(0, null, null);
                 FilmComposer composer = Field<FilmComposer>(typeof(PrintUtils), "filmComposer");
                 composer.setSourceViewers(new Viewer[] { viewer });
                 FilmComposerUserControl control = (FilmComposerUserControl)composer.Controls[0];
@@ -148,7 +148,7 @@ namespace Lornevia.Tests
                 Form form;
                 FormsViewer viewer = Showing(image, out form);
 
-                PrintUtils.oeprint(0, null, null);
+                PrintUtils.openFilmComposer(0, null, null);
                 FilmComposer composer = Field<FilmComposer>(typeof(PrintUtils), "filmComposer");
                 composer.setSourceViewers(new Viewer[] { viewer });
                 FilmComposerUserControl control = (FilmComposerUserControl)composer.Controls[0];

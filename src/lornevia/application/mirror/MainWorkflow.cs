@@ -333,12 +333,12 @@ namespace lornevia.application.mirror
 			{
 				System.Object thePortal = mainUI.getViewPage();
 				// Print and Save share one routine, called with 0 for Print and 1 for Save.
-				lornevia.application.mirror.imaging.utilities.PrintUtils.oeprint(0, thePortal, product);
+				lornevia.application.mirror.imaging.utilities.PrintUtils.openFilmComposer(0, thePortal, product);
 			}
 			else if ((System.String.Compare(chosen, "#File.Save", StringComparison.OrdinalIgnoreCase) == 0))
 			{
 				System.Object thePortal = mainUI.getViewPage();
-				lornevia.application.mirror.imaging.utilities.PrintUtils.oeprint(1, thePortal, product);
+				lornevia.application.mirror.imaging.utilities.PrintUtils.openFilmComposer(1, thePortal, product);
 			}
 			else if ((System.String.Compare(chosen, "#File.ExportToDicomNode", StringComparison.OrdinalIgnoreCase) == 0))
 			{

@@ -266,12 +266,12 @@ namespace lornevia.application.telleren
 				Object page = mainUI.getViewPage();
 				// The first argument is 0 for Print and 1 for Save; keep them paired with their
 				// menu items.
-				PrintUtils.oeprint(0, page, (IResponseProduct)product);
+				PrintUtils.openFilmComposer(0, page, (IResponseProduct)product);
 			}
 			else if (chosen.Equals("#File.Save", StringComparison.OrdinalIgnoreCase))
 			{
 				Object page = mainUI.getViewPage();
-				PrintUtils.oeprint(1, page, (IResponseProduct)product);
+				PrintUtils.openFilmComposer(1, page, (IResponseProduct)product);
 			}
 			else if (chosen.Equals("#File.ExportToDicomNode", StringComparison.OrdinalIgnoreCase))
 			{

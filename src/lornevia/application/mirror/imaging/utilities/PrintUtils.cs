@@ -43,7 +43,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		/// open (or being built) further requests are ignored; closePrintDialog ends it. The
 		/// composer is owned by the form holding the view page (or the product), through WinForms.
 		/// </summary>
-		public static void oeprint(int mode, Object viewPage, IResponseProduct product)
+		public static void openFilmComposer(int mode, Object viewPage, IResponseProduct product)
 		{
 			if (constructingComposer)
 				return;

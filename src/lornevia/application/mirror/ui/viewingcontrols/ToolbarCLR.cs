@@ -1322,7 +1322,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			object viewPage = this.core.getViewPage();
 			if (viewPage != null)
 			{
-				lornevia.application.mirror.imaging.utilities.PrintUtils.oeprint(mode, viewPage, this.core.getProduct());
+				lornevia.application.mirror.imaging.utilities.PrintUtils.openFilmComposer(mode, viewPage, this.core.getProduct());
 			}
 			else
 			{

@@ -1036,7 +1036,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			object vp = core.getViewPage();
 			if (vp != null)
 			{
-				PrintUtils.oeprint(mode, vp, core.getProduct());
+				PrintUtils.openFilmComposer(mode, vp, core.getProduct());
 			}
 			else
 			{
