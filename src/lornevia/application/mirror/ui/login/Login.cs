@@ -74,12 +74,12 @@ public interface Login : lornevia.core.Actor, lornevia.core.Portal, lornevia.cor
         public const string shutdownMoniker = "shutdown";
 
         // Component model and its accessors.
-        private static readonly DataSet je = Preference.getTemplate(Login.Infoset.klass(), "Login.template", "Login.graft", "login.xml");
+        private static readonly DataSet _template = Preference.getTemplate(Login.Infoset.klass(), "Login.template", "Login.graft", "login.xml");
         /// <summary>
         /// Hands out a copy so that callers completing or editing the result never alter the shared
-        /// template held in je.
+        /// template held in _template.
         /// </summary>
-        public static DataSet template() { return (DataSet)je.copy(); }
+        public static DataSet template() { return (DataSet)_template.copy(); }
     }
 
     /// <jdoc name="Login.Infoset" version="1.5.0">
