@@ -1163,8 +1163,8 @@ public partial class ToolbarCore : ViewingControls
     if (model == null)
       return;
     UserRoleManager userRoleManager = (UserRoleManager) ContextBroker.bindToObject("#UserRoleManager");
-    bool flag1 = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.drawMeasurements, 0, false);
-    bool flag2 = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOwnMeasurements, 0, false) || userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOtherMeasurements, 0, false);
+    bool canDraw = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.drawMeasurements, 0, false);
+    bool canEdit = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOwnMeasurements, 0, false) || userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOtherMeasurements, 0, false);
     java.util.ListIterator enumerator = this.getGroupScheme().getSubGroups().listIterator();
     while (enumerator.hasNext())
     {
@@ -1176,22 +1176,22 @@ public partial class ToolbarCore : ViewingControls
     {
       InteractionScheme.GroupItem current = (InteractionScheme.GroupItem) iterator.next();
       string interactionDescription = current.getInteractionDescription();
-      bool flag3 = false;
-      bool flag4 = false;
+      bool permitted = false;
+      bool gated = false;
       if (interactionDescription != null)
       {
         if (interactionDescription.IndexOf("draw") >= 0)
         {
-          flag3 = flag3 || flag1;
-          flag4 = true;
+          permitted = permitted || canDraw;
+          gated = true;
         }
         if (interactionDescription.IndexOf("edit") >= 0)
         {
-          flag3 = flag3 || flag2;
-          flag4 = true;
+          permitted = permitted || canEdit;
+          gated = true;
         }
       }
-      this.setInteractionItemEnabledStatus(model, current, !flag4 || flag3);
+      this.setInteractionItemEnabledStatus(model, current, !gated || permitted);
     }
   }
 
@@ -1205,25 +1205,25 @@ public partial class ToolbarCore : ViewingControls
     InteractionScheme interactionScheme = this.getInteractionScheme();
     DataSet model = interactionScheme.getModel();
     UserRoleManager userRoleManager = (UserRoleManager) ContextBroker.bindToObject("#UserRoleManager");
-    bool flag1 = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.drawMeasurements, 0, false);
-    bool flag2 = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOwnMeasurements, 0, false) || userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOtherMeasurements, 0, false);
+    bool canDraw = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.drawMeasurements, 0, false);
+    bool canEdit = userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOwnMeasurements, 0, false) || userRoleManager.getModel().getBooleanAt(UserRoleManager.Model.editOtherMeasurements, 0, false);
     string groupDescription = group.getGroupDescription();
-    bool flag3 = false;
-    bool flag4 = false;
+    bool permitted = false;
+    bool gated = false;
     if (groupDescription != null)
     {
       if (groupDescription.IndexOf("draw") >= 0)
       {
-        flag3 = flag3 || flag1;
-        flag4 = true;
+        permitted = permitted || canDraw;
+        gated = true;
       }
       if (groupDescription.IndexOf("edit") >= 0)
       {
-        flag3 = flag3 || flag2;
-        flag4 = true;
+        permitted = permitted || canEdit;
+        gated = true;
       }
     }
-    this.setInteractionGroupEnabledStatus(model, group, !flag4 || flag3);
+    this.setInteractionGroupEnabledStatus(model, group, !gated || permitted);
     java.util.ListIterator enumerator = group.getSubGroups().listIterator();
     while (enumerator.hasNext())
     {
@@ -1239,16 +1239,16 @@ public partial class ToolbarCore : ViewingControls
       {
         if (groupDescription.IndexOf("draw") >= 0)
         {
-          flag3 = flag3 || flag1;
-          flag4 = true;
+          permitted = permitted || canDraw;
+          gated = true;
         }
         if (groupDescription.IndexOf("edit") >= 0)
         {
-          flag3 = flag3 || flag2;
-          flag4 = true;
+          permitted = permitted || canEdit;
+          gated = true;
         }
       }
-      this.setInteractionItemEnabledStatus(model, current, !flag4 || flag3);
+      this.setInteractionItemEnabledStatus(model, current, !gated || permitted);
     }
   }
 
