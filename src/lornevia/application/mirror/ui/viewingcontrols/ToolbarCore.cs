@@ -1429,17 +1429,17 @@ public partial class ToolbarCore : ViewingControls
       DataSet dataSetAt3 = dataSetAt2.getDataSetAt(537350408, 0);
       dataSetAt3.@set(537350422, lornevia.toolkit.utility.Vector.toArray(vector));
     }
-    int intAt1 = dataNode.getIntAt(2621456, 0, 256);
-    int intAt2 = dataNode.getIntAt(2621457, 0, 256);
+    int rows = dataNode.getIntAt(2621456, 0, 256);
+    int columns = dataNode.getIntAt(2621457, 0, 256);
     DataNode dataNode1 = dataView.presentation(point);
-    DataSet dataSetAt4 = dataNode1.getDataSetAt(7340122, 0);
-    if (dataSetAt4 != null)
+    DataSet displayedArea = dataNode1.getDataSetAt(7340122, 0);
+    if (displayedArea != null)
     {
-      dataSetAt4.beginUpdate();
-      dataSetAt4.@set(7340114, new int[2]{ 1, 1 });
-      // The order is the second read value and then the first, matching intAt2 and intAt1.
-      dataSetAt4.@set(7340115, new int[2]{ intAt2, intAt1 });
-      dataSetAt4.endUpdate();
+      displayedArea.beginUpdate();
+      displayedArea.@set(7340114, new int[2]{ 1, 1 });
+      // The order is the second read value and then the first, matching columns and rows.
+      displayedArea.@set(7340115, new int[2]{ columns, rows });
+      displayedArea.endUpdate();
     }
     lornevia.imaging.volume.Renderer3D.FinishOperation finishOperation = (lornevia.imaging.volume.Renderer3D.FinishOperation)dataNode.aspects(volumeContext).@get(20);
     if (finishOperation == null)
