@@ -56,8 +56,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 
 		public virtual bool containsPort(String role)
 		{
-			bool bool1 = this.portal.containsPort(role);
-			return bool1;
+			return this.portal.containsPort(role);
 		}
 
 		public virtual void clear()
@@ -123,8 +122,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 		public virtual Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			Object object1 = base.MemberwiseClone();
-			return object1;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -192,8 +190,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			public virtual Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				Object object1 = base.MemberwiseClone();
-				return object1;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -234,8 +231,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			public virtual Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				Object object1 = base.MemberwiseClone();
-				return object1;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -279,8 +275,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			public virtual Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				Object object1 = base.MemberwiseClone();
-				return object1;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
