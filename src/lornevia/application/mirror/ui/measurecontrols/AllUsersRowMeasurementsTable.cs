@@ -126,34 +126,34 @@ namespace lornevia.application.mirror.ui.measurecontrols
 
         private void removeAllMeasurements(string userName)
         {
-            ArrayList arrayList1 = new ArrayList();
-            ArrayList arrayList2 = new ArrayList();
+            ArrayList userRows = new ArrayList();
+            ArrayList clearedDataViews = new ArrayList();
             for (int index = 0; index < this.rowList.size(); ++index)
             {
                 TableRow tableRow = (TableRow)this.rowList.get(index);
                 Measurement measurement = tableRow.getMeasurement();
                 if (measurement.getUserName().Equals(userName))
                 {
-                    arrayList1.add(tableRow);
+                    userRows.add(tableRow);
                     DataView dataView = measurement.getDataView();
                     // Each data view's RECIST line is cleared once, however many of this reader's
                     // rows lie on it.
-                    if (!arrayList2.contains(dataView))
+                    if (!clearedDataViews.contains(dataView))
                     {
-                        arrayList2.add(dataView);
+                        clearedDataViews.add(dataView);
                         VolumeRECISTMeasure.clearRecistLine(dataView);
                     }
                 }
             }
             // Nothing matched, so the table is left unrefreshed and no measurement is stopped.
-            if (arrayList1.size() <= 0)
+            if (userRows.size() <= 0)
             {
                 return;
             }
             // Rows are stopped before they leave rowList so no stopped measurement keeps feeding a
             // row that is no longer listed.
-            this.stopMeasurements(arrayList1);
-            this.rowList.removeAll(arrayList1);
+            this.stopMeasurements(userRows);
+            this.rowList.removeAll(userRows);
             this.core.UpdateTable();
         }
 
