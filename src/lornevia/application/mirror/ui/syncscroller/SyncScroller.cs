@@ -979,8 +979,8 @@ namespace lornevia.application.mirror.ui.syncscroller
 				}
 			}
 			// autoLink only sets link. The model listener then performs the actual linking.
-			int intAt2 = model.getIntAt(SyncScroller.Model.autoLink, 0, 0);
-			if (intAt2 == 1)
+			int autoLinkValue = model.getIntAt(SyncScroller.Model.autoLink, 0, 0);
+			if (autoLinkValue == 1)
 			{
 				model.setAt(SyncScroller.Model.link, 0, 1);
 			}
@@ -1371,8 +1371,8 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual void occurred(System.Object source, StateChangeEvent e)
 			{
 				DataSet model = scroller.getModel();
-				bool flag = false;
-				bool flag2 = false;
+				bool relink = false;
+				bool linked = false;
 				for (int i = 0; i < e.size(); i++)
 				{
 					if (e.get(i) is AttributeStateChange)
@@ -1380,28 +1380,28 @@ namespace lornevia.application.mirror.ui.syncscroller
 						AttributeStateChange attributeStateChange = (AttributeStateChange)e.get(i);
 						if (attributeStateChange.tag() == SyncScroller.Model.link)
 						{
-							int intAt = model.getIntAt(SyncScroller.Model.link, 0, 0);
-							flag = true;
-							flag2 = (intAt == 1);
+							int linkValue = model.getIntAt(SyncScroller.Model.link, 0, 0);
+							relink = true;
+							linked = (linkValue == 1);
 						}
 						else if (attributeStateChange.tag() == SyncScroller.Model.policy)
 						{
 							// A policy change relinks only while link is on. With link off it has
 							// no effect until link is turned on.
-							int intAt2 = model.getIntAt(SyncScroller.Model.link, 0, 0);
-							if (intAt2 == 1)
+							int linkValue = model.getIntAt(SyncScroller.Model.link, 0, 0);
+							if (linkValue == 1)
 							{
-								flag = true;
-								flag2 = true;
+								relink = true;
+								linked = true;
 							}
 						}
 					}
 				}
-				if (flag)
+				if (relink)
 				{
 					// linkAllSeries runs at most once per event, even when both link and policy
 					// changed.
-					scroller.linkAllSeries(flag2);
+					scroller.linkAllSeries(linked);
 				}
 			}
 
@@ -1734,19 +1734,19 @@ namespace lornevia.application.mirror.ui.syncscroller
 								}
 								if (flag)
 								{
-									bool flag2 = false;
+									bool found = false;
 									LinkGroup linkGroup2 = null;
 									for (int l = 0; l < this.scroller.linkGroupList.size(); l++)
 									{
 										linkGroup2 = (LinkGroup)this.scroller.linkGroupList.get(l);
 										if (linkGroup2.belongs(dataNode))
 										{
-											flag2 = true;
+											found = true;
 											linkGroup2.addSeries(dataNode);
 											break;
 										}
 									}
-									if (!flag2)
+									if (!found)
 									{
 										this.scroller.newGroupIndex = this.scroller.newGroupIndex + 1;
 										linkGroup2 = new LinkGroup(this.scroller, this.scroller.mirrorContext, this.scroller.newGroupIndex);
