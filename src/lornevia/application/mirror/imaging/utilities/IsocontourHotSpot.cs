@@ -161,42 +161,42 @@ namespace lornevia.application.mirror.imaging.utilities
                 graphicAnnotation.setAt(Dicom.graphicLayer, 0, hotSpot.layerId);
                 graphicAnnotation.setAt(PrivateAttributes.graphicAnnotationType, 0, 0);
                 graphicAnnotation.setAt(1695094784, 0, "contour");
-                DataSet dataSet2 = ContextBroker.infospace().createDataSet(Dicom.Graphic);
-                dataSet2.beginUpdate();
-                dataSet2.set(Dicom.graphicData, graphicData);
-                dataSet2.setAt(Dicom.graphicType, 0, "POLYGON");
-                dataSet2.setAt(Dicom.graphicLineColor, 0, hotSpot.contourColor);
-                dataSet2.setAt(Dicom.graphicLineStyle, 0, "SOLID");
+                DataSet graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
+                graphic.beginUpdate();
+                graphic.set(Dicom.graphicData, graphicData);
+                graphic.setAt(Dicom.graphicType, 0, "POLYGON");
+                graphic.setAt(Dicom.graphicLineColor, 0, hotSpot.contourColor);
+                graphic.setAt(Dicom.graphicLineStyle, 0, "SOLID");
                 // Number of points is half the float count, since the data holds x,y pairs.
-                dataSet2.setAt(Dicom.numberOfGraphicPoints, 0, graphicData.Length / 2);
-                dataSet2.setAt(Dicom.graphicAnnotationUnits, 0, "PIXEL");
-                dataSet2.setAt(Dicom.graphicDimensions, 0, 2);
-                dataSet2.endUpdate();
-                dataSet2.setAspect(IsocontourHotSpot.imagingContext, 807, this.presentation);
+                graphic.setAt(Dicom.numberOfGraphicPoints, 0, graphicData.Length / 2);
+                graphic.setAt(Dicom.graphicAnnotationUnits, 0, "PIXEL");
+                graphic.setAt(Dicom.graphicDimensions, 0, 2);
+                graphic.endUpdate();
+                graphic.setAspect(IsocontourHotSpot.imagingContext, 807, this.presentation);
                 // For generated planes, origImage is the image the user drew on. Linking the
                 // contour to it keeps the result tied to the viewed image.
                 if (origImage == null)
                 {
-                    dataSet2.setAspect(IsocontourHotSpot.imagingContext, 806, image);
+                    graphic.setAspect(IsocontourHotSpot.imagingContext, 806, image);
                 }
                 else
                 {
-                    dataSet2.setAspect(IsocontourHotSpot.imagingContext, 806, origImage);
+                    graphic.setAspect(IsocontourHotSpot.imagingContext, 806, origImage);
                 }
-                dataSet2.setAspect(IsocontourHotSpot.imagingContext, 800, graphicAnnotation);
+                graphic.setAspect(IsocontourHotSpot.imagingContext, 800, graphicAnnotation);
                 graphicAnnotation.setAspect(graphicAnnotation, 809, hotSpot.viewer);
-                ContourUtils.setContourNumber(graphicAnnotation, dataSet2, null, contourNumber);
-                ContourUtils.generateLabel(graphicAnnotation, dataSet2, hotSpot.layerName);
+                ContourUtils.setContourNumber(graphicAnnotation, graphic, null, contourNumber);
+                ContourUtils.generateLabel(graphicAnnotation, graphic, hotSpot.layerName);
                 graphicAnnotation.add(7340041, new DataSet[]
 				{
-					dataSet2
+					graphic
 				});
-                DataSet dataSet3 = GraphicUtils.findLabel(dataSet2);
-                ContourUtils.setAttachmentIndex(dataSet2, dataSet3);
+                DataSet label = GraphicUtils.findLabel(graphic);
+                ContourUtils.setAttachmentIndex(graphic, label);
                 if (hotSpot.lesionManager != null && origImage != null && ImageUtils.isMPRImage(origImage) && hotSpot.lesionManager.isAssociateMPRLesionToPlane())
                 {
                     double[] vector = (double[])image.get(Dicom.imagePositionPatient).toArray();
-                    new LesionData(hotSpot.lesionManager, this.origImage, dataSet2, dataSet3, vector);
+                    new LesionData(hotSpot.lesionManager, this.origImage, graphic, label, vector);
                 }
                 // The new contour is auto-selected only for the image that was actually drawn on,
                 // using the first graphic annotation interactor found on the viewer.
@@ -208,12 +208,12 @@ namespace lornevia.application.mirror.imaging.utilities
                         if (ImageUtils.isGraphicAnnotationInteractor(obj))
                         {
                             DataSet model = ((GraphicAnnotationExt)obj).getModel();
-                            GraphicUtils.selectOverlay(model, dataSet2);
+                            GraphicUtils.selectOverlay(model, graphic);
                             break;
                         }
                     }
                 }
-                contourGraphic = dataSet2;
+                contourGraphic = graphic;
                 contourGraphic.setAspect(IsocontourHotSpot.context(), 0, hotSpot);
                 // After this, any edit to the contour's points detaches every generator's hot-spot
                 // link; see ContourGraphicChangeListener.
