@@ -118,14 +118,14 @@ namespace lornevia.application.mirror.imaging.utilities
                 // Threshold is pulled down from the brightest pixel by the density factor times
                 // the max-to-min spread inside the ellipse. Example: max 1000, min 200, factor 0.8
                 // gives 1000 - 0.8*800 = 360.
-                double num = maxDensity - hotSpot.isoContourDensityFactor * Math.abs(maxDensity - minEllipseDensity);
+                double threshold = maxDensity - hotSpot.isoContourDensityFactor * Math.abs(maxDensity - minEllipseDensity);
                 // First value passed to pvx is the midpoint between the threshold and the maximum.
                 // With 360 and 1000 it is 680.
-                int num2 = (int)Math.round((num + maxDensity) / 2.0);
+                int center = (int)Math.round((threshold + maxDensity) / 2.0);
                 // Second value is the full distance from the threshold up to the maximum. With 360
                 // and 1000 it is 640, so the band covers 680 ± 320, which is 360 to 1000.
-                int num3 = (int)Math.round(maxDensity - num);
-                pvx.set(num2, num3);
+                int width = (int)Math.round(maxDensity - threshold);
+                pvx.set(center, width);
                 Raster raster = (Raster)image.aspects(IsocontourHotSpot.imagingContext).get(1074598148);
                 thresh2.setInput(raster);
                 thresh2.setProfile(pvx);
@@ -880,28 +880,28 @@ namespace lornevia.application.mirror.imaging.utilities
         /// </summary>
         private void generationDone()
         {
-            DataSet dataSet = null;
-            DataSet dataSet2 = null;
-            bool flag = false;
+            DataSet annotation = null;
+            DataSet graphic = null;
+            bool anyInProgress = false;
             for (int i = 0; i < generators.size(); i++)
             {
                 IsocontourHotSpot.IsoContourGenerator isoContourGenerator = (IsocontourHotSpot.IsoContourGenerator)generators.get(i);
                 if (!isoContourGenerator.inProgress())
                 {
-                    if (dataSet == null)
+                    if (annotation == null)
                     {
-                        dataSet = isoContourGenerator.getContourAnnotation();
-                        dataSet2 = isoContourGenerator.getContourGraphic();
+                        annotation = isoContourGenerator.getContourAnnotation();
+                        graphic = isoContourGenerator.getContourGraphic();
                     }
                 }
                 else
                 {
-                    flag = true;
+                    anyInProgress = true;
                 }
             }
-            if (!flag && dataSet != null && lesionManager != null)
+            if (!anyInProgress && annotation != null && lesionManager != null)
             {
-                lesionManager.addLesion(dataView, dataSet, dataSet2);
+                lesionManager.addLesion(dataView, annotation, graphic);
             }
         }
     }
