@@ -202,8 +202,7 @@ public partial class PerformanceTest
 
     public virtual bool active()
     {
-        bool result = this.state != States.Inactive;
-        return result;
+        return this.state != States.Inactive;
     }
 
     private void advance()
@@ -268,7 +267,6 @@ public partial class PerformanceTest
 
     private DataSet getProgressModel()
     {
-        DataSet result;
         if ((this.progressBar != null) && (this.progressBar.getModel() != 
                                                null) && this.progressBar.
                                                getModel().contains(
@@ -285,14 +283,12 @@ public partial class PerformanceTest
                 if (String.Equals(m.getStringAt(ProgressBar.Model.Progress.name, 0, ""),
                         "LoadProgress", StringComparison.OrdinalIgnoreCase))
                 {
-                    result = m;
-                    return result;
+                    return m;
                 }
             }
         }
 
-        result = null;
-        return result;
+        return null;
     }
 
     private void logResults()

@@ -29,15 +29,14 @@ namespace lornevia.application.mirror
 		
 		public StatusBarDateTime(Actor statusBar)
 		{
-		    StatusBarDateTime _this = this;
 			// The postmaster must come from the imaging context before the first update, because
 			// initialize posts the next tick right away.
 			postmaster = (Postmaster)((ContextAspectFactory) ContextBroker.bindToObject("#ImagingContext")).@get("#Postmaster");
 			this.statusBar = statusBar;
 			// The panel must be found before initialize runs; updateTime reads it and does nothing
 			// while it is null.
-			panel = _this.findPanel();
-			_this.initialize();
+			panel = this.findPanel();
+			this.initialize();
 		}
 		
 		/// <summary>
@@ -46,8 +45,7 @@ namespace lornevia.application.mirror
 		/// </summary>
 		private void  initialize()
 		{
-		    StatusBarDateTime _this = this;
-			_this.updateTime();
+			this.updateTime();
 		}
 		
 		/// <summary>
@@ -79,7 +77,7 @@ namespace lornevia.application.mirror
 			{
 				// Only the first panel whose config name is "#DateTime" is used; others matching
 				// the same name are ignored.
-				DataEntity[] panels = ((DataEntity) statusBar.getModel()).select("//statusbar:Panel[config:name='#DateTime']");
+				DataEntity[] panels = statusBar.getModel().select("//statusbar:Panel[config:name='#DateTime']");
 				if (panels.Length > 0)
 				{
 					return (DataSet) panels[0];
@@ -94,15 +92,13 @@ namespace lornevia.application.mirror
 		public virtual object MemberwiseClone()
 		{
 		    com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object clone = base.MemberwiseClone();
-			return clone;
+			return base.MemberwiseClone();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return text;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		
 		[com.ms.vjsharp.cor.JavaInterfaces("1;java/lang/Runnable;")]
@@ -135,15 +131,13 @@ namespace lornevia.application.mirror
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -138,21 +138,21 @@ namespace lornevia.application.mirror.data
 			MirrorContext enclosingInstance = this;
 			partitioner = null;
 			multicaster = new EventMulticaster();
-			dataBrokerSink = new AnonymousClassDataBrokerListener(this);
+			dataBrokerSink = new DataBrokerListener(this);
 
 			// CdmReader resolver
-			cdmReaderResolver = new AnonymousClassCdmReaderResolver(this);
+			cdmReaderResolver = new CdmReaderResolver(this);
 
 			// C4XmlReader resolver
 			c4XmlReaderResolver =
-				new AnonymousClassC4XmlReaderResolver(this);
+				new C4XmlReaderResolver(this);
 
 			// AbstractLoadMaster listener
-			loadSink = new AnonymousClassLoadMasterListener(this);
+			loadSink = new LoadMasterListener(this);
 
 			// DataSource listener
 			activeDataSink =
-				new AnonymousClassDataChangeListener(this);
+				new ActiveDataListener(this);
 
 			logger = Log.getLogger(this);
 
@@ -708,7 +708,7 @@ namespace lornevia.application.mirror.data
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/application/data/DataBroker+Listener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaFlags(32)]
-		public class AnonymousClassDataBrokerListener:DataBroker.Listener
+		public class DataBrokerListener:DataBroker.Listener
 		{
 			public virtual void  modelAdded(string name, DataEntity entity)
 			{
@@ -730,7 +730,7 @@ namespace lornevia.application.mirror.data
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MirrorContext outer;
-			public AnonymousClassDataBrokerListener(MirrorContext a)
+			public DataBrokerListener(MirrorContext a)
 			{
 				this.outer = a;
 			}
@@ -746,13 +746,13 @@ namespace lornevia.application.mirror.data
 
 		[com.ms.vjsharp.cor.JavaFlags(32)]
         [com.ms.vjsharp.cor.InnerAttribute]
-        public class AnonymousClassCdmReaderResolver : CdmReader.Resolver
+        public class CdmReaderResolver : CdmReader.Resolver
         {
 
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MirrorContext outer;
-			public AnonymousClassCdmReaderResolver(MirrorContext a)
+			public CdmReaderResolver(MirrorContext a)
 			{
 				this.outer = a;
 			}
@@ -774,7 +774,7 @@ namespace lornevia.application.mirror.data
 
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
-		public class AnonymousClassC4XmlReaderResolver:C4XmlReader.Resolver
+		public class C4XmlReaderResolver:C4XmlReader.Resolver
 		{
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -804,7 +804,7 @@ namespace lornevia.application.mirror.data
 				// while that cluster exists.
 				outer.sourceCluster.resolver().resolve(cluster, node);
 			}
-			public AnonymousClassC4XmlReaderResolver(MirrorContext a)
+			public C4XmlReaderResolver(MirrorContext a)
 			{
 				this.outer = a;
 			}
@@ -821,7 +821,7 @@ namespace lornevia.application.mirror.data
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/AbstractLoadMaster+Listener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaFlags(32)]
-		public class AnonymousClassLoadMasterListener:AbstractLoadMaster.Listener
+		public class LoadMasterListener:AbstractLoadMaster.Listener
 		{
 			/// <summary>
 			/// A null node marks the end of loading: the count jumps to the total so listeners see
@@ -853,7 +853,7 @@ namespace lornevia.application.mirror.data
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MirrorContext outer;
-			public AnonymousClassLoadMasterListener(MirrorContext a)
+			public LoadMasterListener(MirrorContext a)
 			{
 				this.outer = a;
 			}
@@ -870,7 +870,7 @@ namespace lornevia.application.mirror.data
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/DataSource+ChangeListener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaFlags(32)]
-		public class AnonymousClassDataChangeListener:DataSource.ChangeListener
+		public class ActiveDataListener:DataSource.ChangeListener
 		{
 			public virtual void occurred(DataSource source, DataSource.ChangeEvent event_Renamed)
 			{
@@ -914,7 +914,7 @@ namespace lornevia.application.mirror.data
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MirrorContext outer;
-			public AnonymousClassDataChangeListener(MirrorContext a)
+			public ActiveDataListener(MirrorContext a)
 			{
 				this.outer = a;
 			}

@@ -40,10 +40,9 @@ namespace lornevia.application.mirror.data.comparators
         {
             // Unlike ComparatorLocation, this class has no tolerance, so positions that differ
             // only by rounding error sort as distinct.
-            ComparatorPosition _this = this;
             int result = 0;
-            double d_1 = _this.distance((lornevia.data.model.DataSet)o1);
-            double d_2 = _this.distance((lornevia.data.model.DataSet)o2);
+            double d_1 = this.distance((lornevia.data.model.DataSet)o1);
+            double d_2 = this.distance((lornevia.data.model.DataSet)o2);
             // Only exactly equal doubles fall through to the instance and frame order, which
             // already honours the same reverse flag.
             if (d_1 == d_2)
@@ -94,16 +93,14 @@ namespace lornevia.application.mirror.data.comparators
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone()
         {
-            com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
-            object clone = base.MemberwiseClone();
-            return clone;
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string text = com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
-            return text;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

@@ -121,9 +121,9 @@ namespace lornevia.application.mirror.imaging.utilities
 
             DataSet mvAttr = null;
             Boolean isHU = true;
-            if (presentation.contains(0x20011068))
+            if (presentation.contains(Dicom.modalityGlTrafoSequence))
             {
-                mvAttr = presentation.getDataSetAt(0x20011068, 0, (DataSet)null);
+                mvAttr = presentation.getDataSetAt(Dicom.modalityGlTrafoSequence, 0, null);
 
                 if (mvAttr.contains(Dicom.ModalityLUTSequence))
                 {
@@ -364,7 +364,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 DataSet graphicLayerSeq = presentation.getDataSetAt(Dicom.GraphicAnnotationSequence, layerIndex);
                 // A layer without the 0x20075001 flag counts as visible because the default is
                 // "Y".
-                Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(0x20075001, 0, "Y"), "Y");
+                Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(Dicom.graphicAnnotationVisibility, 0, "Y"), "Y");
                 String layerInfo = graphicLayerSeq.getStringAt(Dicom.graphicLayer, 0, "");
 
                 // If drawn by user
@@ -432,7 +432,7 @@ namespace lornevia.application.mirror.imaging.utilities
             for (int layerIndex = 0; layerIndex < presentation.sizeOf(Dicom.GraphicAnnotationSequence, 0); layerIndex++)
             {
                 DataSet graphicLayerSeq = presentation.getDataSetAt(Dicom.GraphicAnnotationSequence, layerIndex);
-                Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(0x20075001, 0, "Y"), "Y");
+                Boolean visible = StringImpl.equalsIgnoreCase(graphicLayerSeq.getStringAt(Dicom.graphicAnnotationVisibility, 0, "Y"), "Y");
                 String layerInfo = graphicLayerSeq.getStringAt(Dicom.graphicLayer, 0, "");
 
                 // If drawn by user
@@ -580,7 +580,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 if (viewerDS != null)
                 {
                     // Returns null when the viewer, its model or the renderer item is absent.
-                    renderer = viewerDS.getDataSetAt(0x40075100, 0, (DataSet)null);
+                    renderer = viewerDS.getDataSetAt(0x40075100, 0, null);
                 }
             }
             return renderer;
@@ -661,13 +661,13 @@ namespace lornevia.application.mirror.imaging.utilities
             // The update runs between beginUpdate and endUpdate so that the attribute changes are
             // applied as one batch. Any 0x20011047 entry is removed.
             marker.beginUpdate();
-            marker.setAt(0x20011050, 0, "marker.png");
+            marker.setAt(Dicom.graphicMarkerType, 0, "marker.png");
             marker.setAt(Dicom.GraphicFilled, 0, "N");
-            marker.setAt(0x20011054, 0, 0.0);
-            marker.setAt(0x20011055, 0, markerColor);
-            if (marker.contains(0x20011047))
+            marker.setAt(Dicom.contourFillTransparency, 0, 0.0);
+            marker.setAt(Dicom.graphicLineColor, 0, markerColor);
+            if (marker.contains(Dicom.graphicLineWidth))
             {
-                marker.remove(0x20011047);
+                marker.remove(Dicom.graphicLineWidth);
             }
             marker.endUpdate();
         }
@@ -696,7 +696,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				// deep.
 				if (node.children().size() > 0)
 				{
-					images.addAll((java.util.Collection) node.children());
+					images.addAll(node.children());
 				}
 				else
 				{
@@ -708,7 +708,7 @@ namespace lornevia.application.mirror.imaging.utilities
 
         public static void applyCurrentColourMap(DataSet rendererModel, Boolean fusionOn)
         {
-            DataSet vds = rendererModel.getDataSetAt(0x40075205, 0, (DataSet)null);
+            DataSet vds = rendererModel.getDataSetAt(0x40075205, 0, null);
             DataSet colourMap = null;
             DataEntity[] nodes = rendererModel.select(".//viewer:Operation[config:name='ColorBlend2']");
             if (nodes.Length > 0)
@@ -716,7 +716,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 DataSet ds = (DataSet) nodes[0];
                 // The colour map is the item at index 1 of 0x40075019 in the first ColorBlend2
                 // operation.
-                colourMap = ds.getDataSetAt(0x40075019, 1, (DataSet)null);
+                colourMap = ds.getDataSetAt(0x40075019, 1, null);
             }
 
             if (vds != null && colourMap != null)
@@ -773,18 +773,18 @@ namespace lornevia.application.mirror.imaging.utilities
                 for (iter = 0; iter< remove.size(); iter++)
                 {
                     ((DataSet)remove.get(iter)).remove(Dicom.graphicLayer);
-                    ((DataSet) presentation).remove(Dicom.GraphicAnnotationSequence, remove.get(iter));
+                    presentation.remove(Dicom.GraphicAnnotationSequence, remove.get(iter));
                 }
 
                 // An emptied annotation sequence is removed as a whole rather than left as an
                 // empty attribute.
-                if (((DataSet)presentation).sizeOf(Dicom.GraphicAnnotationSequence, 0) == 0)
+                if (presentation.sizeOf(Dicom.GraphicAnnotationSequence, 0) == 0)
                 {
-                    ((DataSet) presentation).remove(Dicom.GraphicAnnotationSequence);
+                    presentation.remove(Dicom.GraphicAnnotationSequence);
                 }
             }
 
-            DataEntity[] graphicLayers = ((DataSet) presentation).select(".//dicom:GraphicLayer");
+            DataEntity[] graphicLayers = presentation.select(".//dicom:GraphicLayer");
             java.util.ArrayList graphicLayerRemove = new java.util.ArrayList();
 
             for (Int32 j = 0; j < graphicLayers.Length; j++)
@@ -808,10 +808,10 @@ namespace lornevia.application.mirror.imaging.utilities
                     {
                         // The last remaining layer item is removed by dropping the whole sequence,
                         // so no empty sequence is left behind.
-                        if (((DataSet)presentation).sizeOf(Dicom.GraphicLayerSequence) > 1)
-                            ((DataSet) presentation).remove(Dicom.GraphicLayerSequence, graphicLayerRemove.get(k));
+                        if (presentation.sizeOf(Dicom.GraphicLayerSequence) > 1)
+                            presentation.remove(Dicom.GraphicLayerSequence, graphicLayerRemove.get(k));
                         else
-                            ((DataSet) presentation).remove(Dicom.GraphicLayerSequence);
+                            presentation.remove(Dicom.GraphicLayerSequence);
                     }
                 }
             }

@@ -84,7 +84,7 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 // Once a contour exists, a generator whose annotation has been taken out of its
                 // presentation no longer regenerates.
-                if (contourAnnotation != null && !presentation.contains(7340033, contourAnnotation))
+                if (contourAnnotation != null && !presentation.contains(Dicom.graphicAnnotationSequence, contourAnnotation))
                 {
                     return;
                 }
@@ -118,14 +118,14 @@ namespace lornevia.application.mirror.imaging.utilities
                 // Threshold is pulled down from the brightest pixel by the density factor times
                 // the max-to-min spread inside the ellipse. Example: max 1000, min 200, factor 0.8
                 // gives 1000 - 0.8*800 = 360.
-                double num = maxDensity - (double)hotSpot.isoContourDensityFactor * Math.abs(maxDensity - minEllipseDensity);
+                double threshold = maxDensity - hotSpot.isoContourDensityFactor * Math.abs(maxDensity - minEllipseDensity);
                 // First value passed to pvx is the midpoint between the threshold and the maximum.
                 // With 360 and 1000 it is 680.
-                int num2 = (int)Math.round((num + maxDensity) / 2.0);
+                int center = (int)Math.round((threshold + maxDensity) / 2.0);
                 // Second value is the full distance from the threshold up to the maximum. With 360
                 // and 1000 it is 640, so the band covers 680 ± 320, which is 360 to 1000.
-                int num3 = (int)Math.round(maxDensity - num);
-                pvx.set(num2, num3);
+                int width = (int)Math.round(maxDensity - threshold);
+                pvx.set(center, width);
                 Raster raster = (Raster)image.aspects(IsocontourHotSpot.imagingContext).get(1074598148);
                 thresh2.setInput(raster);
                 thresh2.setProfile(pvx);
@@ -150,53 +150,53 @@ namespace lornevia.application.mirror.imaging.utilities
                 if (dataEntities == null || dataEntities.Length == 0)
                 {
                     DataSet dataSet = ContextBroker.infospace().createDataSet(Dicom.GraphicLayer);
-                    dataSet.setAt(7340034, 0, hotSpot.layerId);
-                    dataSet.setAt(7340130, 0, 1);
-                    dataSet.setAt(7340135, 0, 65535);
-                    dataSet.setAt(7340135, 1, 65535);
-                    dataSet.setAt(7340135, 2, 65535);
+                    dataSet.setAt(Dicom.graphicLayer, 0, hotSpot.layerId);
+                    dataSet.setAt(Dicom.graphicLayerOrder, 0, 1);
+                    dataSet.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 0, 65535);
+                    dataSet.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 1, 65535);
+                    dataSet.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 2, 65535);
                     presentation.add(7340128, dataSet);
                 }
                 DataSet graphicAnnotation = GraphicUtils.getGraphicAnnotation(presentation);
-                graphicAnnotation.setAt(7340034, 0, hotSpot.layerId);
+                graphicAnnotation.setAt(Dicom.graphicLayer, 0, hotSpot.layerId);
                 graphicAnnotation.setAt(PrivateAttributes.graphicAnnotationType, 0, 0);
                 graphicAnnotation.setAt(1695094784, 0, "contour");
-                DataSet dataSet2 = ContextBroker.infospace().createDataSet(Dicom.Graphic);
-                dataSet2.beginUpdate();
-                dataSet2.set(7340066, graphicData);
-                dataSet2.setAt(7340067, 0, "POLYGON");
-                dataSet2.setAt(536940629, 0, hotSpot.contourColor);
-                dataSet2.setAt(536940614, 0, "SOLID");
+                DataSet graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
+                graphic.beginUpdate();
+                graphic.set(Dicom.graphicData, graphicData);
+                graphic.setAt(Dicom.graphicType, 0, "POLYGON");
+                graphic.setAt(Dicom.graphicLineColor, 0, hotSpot.contourColor);
+                graphic.setAt(Dicom.graphicLineStyle, 0, "SOLID");
                 // Number of points is half the float count, since the data holds x,y pairs.
-                dataSet2.setAt(7340065, 0, graphicData.Length / 2);
-                dataSet2.setAt(7340037, 0, "PIXEL");
-                dataSet2.setAt(7340064, 0, 2);
-                dataSet2.endUpdate();
-                dataSet2.setAspect(IsocontourHotSpot.imagingContext, 807, this.presentation);
+                graphic.setAt(Dicom.numberOfGraphicPoints, 0, graphicData.Length / 2);
+                graphic.setAt(Dicom.graphicAnnotationUnits, 0, "PIXEL");
+                graphic.setAt(Dicom.graphicDimensions, 0, 2);
+                graphic.endUpdate();
+                graphic.setAspect(IsocontourHotSpot.imagingContext, 807, this.presentation);
                 // For generated planes, origImage is the image the user drew on. Linking the
                 // contour to it keeps the result tied to the viewed image.
                 if (origImage == null)
                 {
-                    dataSet2.setAspect(IsocontourHotSpot.imagingContext, 806, image);
+                    graphic.setAspect(IsocontourHotSpot.imagingContext, 806, image);
                 }
                 else
                 {
-                    dataSet2.setAspect(IsocontourHotSpot.imagingContext, 806, origImage);
+                    graphic.setAspect(IsocontourHotSpot.imagingContext, 806, origImage);
                 }
-                dataSet2.setAspect(IsocontourHotSpot.imagingContext, 800, graphicAnnotation);
-                graphicAnnotation.setAspect((Context)graphicAnnotation, 809, hotSpot.viewer);
-                ContourUtils.setContourNumber(graphicAnnotation, dataSet2, null, contourNumber);
-                ContourUtils.generateLabel(graphicAnnotation, dataSet2, hotSpot.layerName);
+                graphic.setAspect(IsocontourHotSpot.imagingContext, 800, graphicAnnotation);
+                graphicAnnotation.setAspect(graphicAnnotation, 809, hotSpot.viewer);
+                ContourUtils.setContourNumber(graphicAnnotation, graphic, null, contourNumber);
+                ContourUtils.generateLabel(graphicAnnotation, graphic, hotSpot.layerName);
                 graphicAnnotation.add(7340041, new DataSet[]
 				{
-					dataSet2
+					graphic
 				});
-                DataSet dataSet3 = GraphicUtils.findLabel(dataSet2);
-                ContourUtils.setAttachmentIndex(dataSet2, dataSet3);
+                DataSet label = GraphicUtils.findLabel(graphic);
+                ContourUtils.setAttachmentIndex(graphic, label);
                 if (hotSpot.lesionManager != null && origImage != null && ImageUtils.isMPRImage(origImage) && hotSpot.lesionManager.isAssociateMPRLesionToPlane())
                 {
-                    double[] vector = (double[])image.get(2097202).toArray();
-                    new LesionData(hotSpot.lesionManager, this.origImage, dataSet2, dataSet3, vector);
+                    double[] vector = (double[])image.get(Dicom.imagePositionPatient).toArray();
+                    new LesionData(hotSpot.lesionManager, this.origImage, graphic, label, vector);
                 }
                 // The new contour is auto-selected only for the image that was actually drawn on,
                 // using the first graphic annotation interactor found on the viewer.
@@ -208,12 +208,12 @@ namespace lornevia.application.mirror.imaging.utilities
                         if (ImageUtils.isGraphicAnnotationInteractor(obj))
                         {
                             DataSet model = ((GraphicAnnotationExt)obj).getModel();
-                            GraphicUtils.selectOverlay(model, dataSet2);
+                            GraphicUtils.selectOverlay(model, graphic);
                             break;
                         }
                     }
                 }
-                contourGraphic = dataSet2;
+                contourGraphic = graphic;
                 contourGraphic.setAspect(IsocontourHotSpot.context(), 0, hotSpot);
                 // After this, any edit to the contour's points detaches every generator's hot-spot
                 // link; see ContourGraphicChangeListener.
@@ -292,8 +292,8 @@ namespace lornevia.application.mirror.imaging.utilities
                         {
                             generator.contourGraphic.removeListener(generator.hotSpot.contourGraphicChanged);
                             generator.contourGraphic.beginUpdate();
-                            generator.contourGraphic.set(7340066, graphicData);
-                            generator.contourGraphic.setAt(7340065, 0, outline.npoints);
+                            generator.contourGraphic.set(Dicom.graphicData, graphicData);
+                            generator.contourGraphic.setAt(Dicom.numberOfGraphicPoints, 0, outline.npoints);
                             generator.contourGraphic.endUpdate();
                             generator.contourGraphic.addListener(generator.hotSpot.contourGraphicChanged);
                         }
@@ -574,12 +574,12 @@ namespace lornevia.application.mirror.imaging.utilities
             }
             graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
             graphic.beginUpdate();
-            graphic.setAt(536940615, 0, 1.0);
-            graphic.setAt(536940614, 0, "SOLID");
-            graphic.setAt(536940629, 0, color);
-            graphic.setAt(7340037, 0, "PIXEL");
-            graphic.setAt(7340064, 0, 2);
-            graphic.setAt(7340067, 0, "ELLIPSE");
+            graphic.setAt(Dicom.graphicLineWidth, 0, 1.0);
+            graphic.setAt(Dicom.graphicLineStyle, 0, "SOLID");
+            graphic.setAt(Dicom.graphicLineColor, 0, color);
+            graphic.setAt(Dicom.graphicAnnotationUnits, 0, "PIXEL");
+            graphic.setAt(Dicom.graphicDimensions, 0, 2);
+            graphic.setAt(Dicom.graphicType, 0, "ELLIPSE");
             DataSet dataSet = graphic;
             int gRAPHIC_POINTS = 7340066;
             // All four ellipse end points start at the click point. The axes grow later as the
@@ -596,7 +596,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				(float)point.getY()
 			};
             dataSet.set(gRAPHIC_POINTS, value);
-            graphic.setAt(7340065, 0, graphic.sizeOf(7340066) / 2);
+            graphic.setAt(Dicom.numberOfGraphicPoints, 0, graphic.sizeOf(Dicom.graphicData) / 2);
             graphic.endUpdate();
             graphicAnnotation = getHotSpotsGraphicAnnotation(presentation);
             graphicAnnotation.add(7340041, graphic);
@@ -614,9 +614,9 @@ namespace lornevia.application.mirror.imaging.utilities
         private DataSet getHotSpotsGraphicAnnotation(DataSet presentation)
         {
             DataSet dataSet = null;
-            for (int i = 0; i < presentation.sizeOf(7340033, 0); i++)
+            for (int i = 0; i < presentation.sizeOf(Dicom.graphicAnnotationSequence, 0); i++)
             {
-                DataSet dataSetAt = presentation.getDataSetAt(7340033, i);
+                DataSet dataSetAt = presentation.getDataSetAt(Dicom.graphicAnnotationSequence, i);
                 string stringAt = dataSetAt.getStringAt(1695094784, 0, "");
                 if (stringAt.Equals("hotspot"))
                 {
@@ -655,7 +655,7 @@ namespace lornevia.application.mirror.imaging.utilities
                 else
                 {
                     double num = 5.0;
-                    float[] array = (float[])graphic.get(7340066).toArray();
+                    float[] array = (float[])graphic.get(Dicom.graphicData).toArray();
                     double[] pixelSpacing = ImagingUtility.getPixelSpacing(image, new double[]
 					{
 						1.0,
@@ -671,12 +671,12 @@ namespace lornevia.application.mirror.imaging.utilities
                     double sliceLocation = ImageUtils.getSliceLocation(image);
                     if (ImageUtils.isMPRImage(image))
                     {
-                        DataSet dataSetAt = ((DataSet)image).getDataSetAt(537350401, 0);
+                        DataSet dataSetAt = image.getDataSetAt(537350401, 0);
                         DataSet dataSetAt2 = dataSetAt.getDataSetAt(537350402, 0);
                         DataSet dataSetAt3 = dataSetAt2.getDataSetAt(537350408, 0);
                         Vector vector = new Vector((double[])dataSetAt3.get(537350423).toArray());
                         vector.normalize();
-                        Vector vector2 = new Vector((double[])((DataSet)image).get(2097202).toArray());
+                        Vector vector2 = new Vector((double[])image.get(Dicom.imagePositionPatient).toArray());
                         generators.add(new IsocontourHotSpot.IsoContourGenerator(this, image, presentation));
                         // Planes are spaced 5.0 apart along the plane normal. Example: a reach of
                         // 12.6 rounds 2.52 to 3, so planes at ±5 and ±10 are added beside the
@@ -689,8 +689,8 @@ namespace lornevia.application.mirror.imaging.utilities
                         for (int i = 1; i < num2; i++)
                         {
                             DataNode dataNode = copyImage(image);
-                            Vector vector3 = vector2.add(vector.scale((double)i * num));
-                            ((DataSet)dataNode).set(2097202, vector3.toArray());
+                            Vector vector3 = vector2.add(vector.scale(i * num));
+                            dataNode.set(Dicom.imagePositionPatient, vector3.toArray());
                             dataViewlet.put(dataNode, null);
                         }
                         // The same offsets are applied in the opposite direction so the planes are
@@ -698,8 +698,8 @@ namespace lornevia.application.mirror.imaging.utilities
                         for (int j = 1; j < num2; j++)
                         {
                             DataNode dataNode2 = copyImage(image);
-                            Vector vector4 = vector2.subtract(vector.scale((double)j * num));
-                            ((DataSet)dataNode2).set(2097202, vector4.toArray());
+                            Vector vector4 = vector2.subtract(vector.scale(j * num));
+                            dataNode2.set(Dicom.imagePositionPatient, vector4.toArray());
                             dataViewlet.put(dataNode2, null);
                         }
                         imageGenerator = new RegistrationImageGenerator();
@@ -807,22 +807,22 @@ namespace lornevia.application.mirror.imaging.utilities
         private DataNode copyImage(DataNode img)
         {
             DataNode dataNode = (DataNode)ContextBroker.infospace().createDataSet(Dicom.Image);
-            ((DataSet)dataNode).complete((DataSet)img);
-            if (((DataSet)dataNode).contains(1695096834))
+            dataNode.complete(img);
+            if (dataNode.contains(Dicom.referencedFilePath))
             {
-                ((DataSet)dataNode).remove(1695096834);
+                dataNode.remove(Dicom.referencedFilePath);
             }
-            if (((DataSet)dataNode).contains(537350274))
+            if (dataNode.contains(Dicom.referencedDataUri))
             {
-                ((DataSet)dataNode).remove(537350274);
+                dataNode.remove(Dicom.referencedDataUri);
             }
-            if (((DataSet)dataNode).contains(267520))
+            if (dataNode.contains(Dicom.referencedFileId))
             {
-                ((DataSet)dataNode).remove(267520);
+                dataNode.remove(Dicom.referencedFileId);
             }
-            if (((DataSet)dataNode).contains(2145386512))
+            if (dataNode.contains(Dicom.pixelData))
             {
-                ((DataSet)dataNode).remove(2145386512);
+                dataNode.remove(Dicom.pixelData);
             }
             return dataNode;
         }
@@ -842,13 +842,13 @@ namespace lornevia.application.mirror.imaging.utilities
             {
                 // The shared "hotspot" annotation is removed from the presentation only when this
                 // ellipse was its last graphic.
-                if (graphicAnnotation.sizeOf(7340041, 0) > 1)
+                if (graphicAnnotation.sizeOf(Dicom.graphicObjectSequence, 0) > 1)
                 {
-                    graphicAnnotation.remove(7340041, graphic);
+                    graphicAnnotation.remove(Dicom.graphicObjectSequence, graphic);
                 }
                 else
                 {
-                    presentation.remove(7340033, graphicAnnotation);
+                    presentation.remove(Dicom.graphicAnnotationSequence, graphicAnnotation);
                 }
                 graphic = null;
                 graphicAnnotation = null;
@@ -863,7 +863,7 @@ namespace lornevia.application.mirror.imaging.utilities
             }
             int num;
             // Location needs exactly 6 orientation values and 3 position values.
-            if (((DataSet)image).sizeOf(2097207, 0) != 6 || ((DataSet)image).sizeOf(2097202, 0) != 3)
+            if (image.sizeOf(Dicom.imageOrientationPatient, 0) != 6 || image.sizeOf(Dicom.imagePositionPatient, 0) != 3)
             {
                 num = 0;
             }
@@ -880,28 +880,28 @@ namespace lornevia.application.mirror.imaging.utilities
         /// </summary>
         private void generationDone()
         {
-            DataSet dataSet = null;
-            DataSet dataSet2 = null;
-            bool flag = false;
+            DataSet annotation = null;
+            DataSet graphic = null;
+            bool anyInProgress = false;
             for (int i = 0; i < generators.size(); i++)
             {
                 IsocontourHotSpot.IsoContourGenerator isoContourGenerator = (IsocontourHotSpot.IsoContourGenerator)generators.get(i);
                 if (!isoContourGenerator.inProgress())
                 {
-                    if (dataSet == null)
+                    if (annotation == null)
                     {
-                        dataSet = isoContourGenerator.getContourAnnotation();
-                        dataSet2 = isoContourGenerator.getContourGraphic();
+                        annotation = isoContourGenerator.getContourAnnotation();
+                        graphic = isoContourGenerator.getContourGraphic();
                     }
                 }
                 else
                 {
-                    flag = true;
+                    anyInProgress = true;
                 }
             }
-            if (!flag && dataSet != null && lesionManager != null)
+            if (!anyInProgress && annotation != null && lesionManager != null)
             {
-                lesionManager.addLesion(dataView, dataSet, dataSet2);
+                lesionManager.addLesion(dataView, annotation, graphic);
             }
         }
     }

@@ -8,9 +8,9 @@ namespace lornevia.application.mirror.ui.autocontour
     using core = lornevia.core;
     using viewer = lornevia.imaging.viewer;
     using application = lornevia.application;
-    using mirrorimgingutility = lornevia.application.mirror.imaging.utilities;
+    using imagingUtilities = lornevia.application.mirror.imaging.utilities;
     using data_utilities = lornevia.application.data.utilities;
-    using dataAttri = lornevia.application.data;
+    using applicationData = lornevia.application.data;
 
     /// <summary>
     /// Links two viewers, two data views, a data model and a layer manager through named ports, and
@@ -66,14 +66,14 @@ namespace lornevia.application.mirror.ui.autocontour
         private readonly core.PortalImpl portal;
         private readonly AutoContourUI ui;
         private readonly core.ContextAspectFactory contextAspect;
-        private mirrorimgingutility.LayerManager m_layerManager;
+        private imagingUtilities.LayerManager m_layerManager;
         private static readonly core.Port.Definition[] PORT_DEFINITIONS = new core.Port.Definition[] {
             new core.Port.Definition(AutoContour.MODEL, typeof(data.model.DataSet), core.Port.SINGULAR, 0),
             new core.Port.Definition(AutoContour.VIEWER1, typeof(viewer.Viewer), core.Port.SINGULAR, 0),
             new core.Port.Definition(AutoContour.VIEWER2, typeof(viewer.Viewer), core.Port.SINGULAR, 0),
             new core.Port.Definition(AutoContour.DATAVIEW, typeof(data.DataView), core.Port.SINGULAR, 0),
             new core.Port.Definition(AutoContour.DATAVIEW2, typeof(data.DataView), core.Port.SINGULAR, 0),
-            new core.Port.Definition(AutoContour.LAYERMANAGER, typeof(mirrorimgingutility.LayerManager), core.Port.SINGULAR, 0) };
+            new core.Port.Definition(AutoContour.LAYERMANAGER, typeof(imagingUtilities.LayerManager), core.Port.SINGULAR, 0) };
 
         private core.Portal.Listener modelPortSink;
         private core.Portal.Listener dataviewPortSink;
@@ -242,7 +242,6 @@ namespace lornevia.application.mirror.ui.autocontour
         /// </summary>
         private void copyImageContours(data.DataView inputDataView, data.DataView outputDataView, int position)
         {
-            AutoContourCore currentObject = this;
 
             // Preparation
             data.DataPoint p = new data.DataPoint(position);
@@ -252,7 +251,7 @@ namespace lornevia.application.mirror.ui.autocontour
             data.model.DataNode outputImageRoot = outputDataView.image(p);
             // Can be null when no layer manager is connected; in that case the string compare
             // below matches only layers whose user info is also null.
-            String layerId = currentObject.getActiveUserName();
+            String layerId = this.getActiveUserName();
 
             // Copy
             outputPresentationRoot.beginUpdate();
@@ -260,7 +259,7 @@ namespace lornevia.application.mirror.ui.autocontour
             // Copy graphic layers without regard for ordering (match on layer id)
             for (int i = 0; i < inputPresentationRoot.sizeOf(GraphicAnnotationSequenceTag, 0); ++i)
             {
-                data.model.DataSet graphicLayer = (data.model.DataSet)inputPresentationRoot.getDataSetAt(GraphicAnnotationSequenceTag, i);
+                data.model.DataSet graphicLayer = inputPresentationRoot.getDataSetAt(GraphicAnnotationSequenceTag, i);
                 // A layer with no overlay-active value defaults to "Y", so it counts as active.
                 bool active = System.String.Compare(graphicLayer.getStringAt(GraphicLayerOverlayActiveTag, 0, "Y"),"Y", StringComparison.CurrentCultureIgnoreCase)==0;
                 // Copy data in those layers whose ids belong to currently logged-in user
@@ -296,9 +295,9 @@ namespace lornevia.application.mirror.ui.autocontour
                                     graphicLayerPresentationSet.setAt(GraphicLayerOrderTag, 0, 1);	//	layer order by z-order
                                     // 65535 in each of the three slots sets all colour components
                                     // to their top value.
-                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 0, (int)65535);	//	red
-                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 1, (int)65535);	//	green
-                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 2, (int)65535);	//	blue
+                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 0, 65535);	//	red
+                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 1, 65535);	//	green
+                                    graphicLayerPresentationSet.setAt(GraphicLayerRGBValueTag, 2, 65535);	//	blue
                                     outputPresentationRoot.add(GraphicLayerSequenceTag, graphicLayerPresentationSet);
                                 }
 
@@ -319,7 +318,7 @@ namespace lornevia.application.mirror.ui.autocontour
 
                                 // Marks the origin as contour or annotation using the type worked
                                 // out above, so the two can be told apart later.
-                                outputGraphicLayer.setAt(dataAttri.PrivateAttributes.graphicAnnotationType, 0, 0);
+                                outputGraphicLayer.setAt(applicationData.PrivateAttributes.graphicAnnotationType, 0, 0);
                                 outputGraphicLayer.setAt(GraphicAnnotationOriginTag, 0, type);
                                 outputGraphicLayer.aspects(outputGraphicLayer).set(DrawStyleAspect, m_viewer);
                                 
@@ -338,12 +337,12 @@ namespace lornevia.application.mirror.ui.autocontour
                                 }
 
                                 // Label
-                                data.model.DataSet inputTextObject = mirrorimgingutility.ContourUtils.getLabelDataSet(graphicLayer, inputGraphicAnnotation);
+                                data.model.DataSet inputTextObject = imagingUtilities.ContourUtils.getLabelDataSet(graphicLayer, inputGraphicAnnotation);
                                 if (inputTextObject != null)
                                 {
                                     data.model.DataSet outputTextObject = (data.model.DataSet)inputTextObject.copy();
-                                    String label = mirrorimgingutility.ContourUtils.getGraphicLabel(graphicLayer, inputGraphicAnnotation, inputTextObject);
-                                    mirrorimgingutility.ContourUtils.setGraphicLabel(outputGraphicLayer, outputGraphicAnnotation, outputTextObject, label);
+                                    String label = imagingUtilities.ContourUtils.getGraphicLabel(graphicLayer, inputGraphicAnnotation, inputTextObject);
+                                    imagingUtilities.ContourUtils.setGraphicLabel(outputGraphicLayer, outputGraphicAnnotation, outputTextObject, label);
                                     outputTextObject.aspects(contextAspect).set(GraphicAnnotationContainerAspect, outputGraphicLayer);
                                     outputTextObject.aspects(contextAspect).set(ImageRootAspect, outputImageRoot);
                                     outputTextObject.aspects(contextAspect).set(PresentationRootAspect, outputPresentationRoot);
@@ -672,7 +671,7 @@ namespace lornevia.application.mirror.ui.autocontour
             {
                 // Listens to the layer manager's own model so that a change of the active layer
                 // resets the UI.
-                owner.m_layerManager = (mirrorimgingutility.LayerManager)pin.wire();
+                owner.m_layerManager = (imagingUtilities.LayerManager)pin.wire();
                 ((core.Actor)owner.m_layerManager).getModel().addListener(owner.layerManagerModelSink);
             }
 

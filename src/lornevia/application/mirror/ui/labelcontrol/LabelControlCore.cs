@@ -27,7 +27,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			// The listeners are created before the portal and the sentry so that both
 			// registrations below receive fully built objects.
 			modelPortSink = new LabelControlCore.ModelPortListener(this);
-			model = new DataDomainSentry((DataDomainSentry.Qualifier)new LabelControlCore.ModelQualifier(this));
+			model = new DataDomainSentry(new LabelControlCore.ModelQualifier(this));
 			modelSink = new LabelControlCore.ModelStateListener(this);
 			this.portal = new PortalImpl((lornevia.core.Portal)(object)ui, PORT_DEFINITIONS);
 			// Registering before ui is assigned is harmless because reset() checks ui for null, so
@@ -56,8 +56,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 
 		public virtual bool containsPort(String role)
 		{
-			bool bool1 = this.portal.containsPort(role);
-			return bool1;
+			return this.portal.containsPort(role);
 		}
 
 		public virtual void clear()
@@ -123,8 +122,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 		public virtual Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			Object object1 = base.MemberwiseClone();
-			return object1;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -157,7 +155,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 				{
 					// template() returns a fresh copy each call, so completing one data set never
 					// changes the shared template.
-					dataSet.complete((data_model_DataSet)LabelControl.Model.template());
+					dataSet.complete(LabelControl.Model.template());
 					this.outer.model.setDataSet(dataSet);
 					this.outer.reset();
 				}
@@ -192,8 +190,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			public virtual Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				Object object1 = base.MemberwiseClone();
-				return object1;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -234,8 +231,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			public virtual Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				Object object1 = base.MemberwiseClone();
-				return object1;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -279,8 +275,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			public virtual Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				Object object1 = base.MemberwiseClone();
-				return object1;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]

@@ -38,8 +38,8 @@ namespace lornevia.application.mirror.ui.measurecontrols
                 for (int index = 0; index < partitions.size(); ++index)
                 {
                     DataNode dataNode = ((Partition)partitions.get(index)).node();
-                    this.seriesList.add((object)dataNode);
-                    ((DataSet)dataNode).addListener(this.seriesChanged);
+                    this.seriesList.add(dataNode);
+                    dataNode.addListener(this.seriesChanged);
                 }
             }
             else
@@ -49,7 +49,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
                 {
                     DataView dataView = (DataView)this.dataViewList.get(index);
                     OneUserRowMeasurementsTable.MPRImageSource mprImageSource = new OneUserRowMeasurementsTable.MPRImageSource(this, dataView);
-                    this.mprImageSources.add((object)mprImageSource);
+                    this.mprImageSources.add(mprImageSource);
                 }
             }
             // Runs after the series or image sources are filled, since the refresh reads those
@@ -70,7 +70,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
             for (int index = 0; index < this.seriesList.size(); ++index)
             {
                 DataNode dataNode = (DataNode)this.seriesList.get(index);
-                ((DataSet)dataNode).removeListener(this.seriesChanged);
+                dataNode.removeListener(this.seriesChanged);
             }
             this.core.getLesionManager().removeListener(this.lesionChanged);
             if (!this.core.lesions2D())
@@ -126,34 +126,34 @@ namespace lornevia.application.mirror.ui.measurecontrols
 
         private void removeAllMeasurements(string userName)
         {
-            ArrayList arrayList1 = new ArrayList();
-            ArrayList arrayList2 = new ArrayList();
+            ArrayList userRows = new ArrayList();
+            ArrayList clearedDataViews = new ArrayList();
             for (int index = 0; index < this.rowList.size(); ++index)
             {
                 TableRow tableRow = (TableRow)this.rowList.get(index);
                 Measurement measurement = tableRow.getMeasurement();
                 if (measurement.getUserName().Equals(userName))
                 {
-                    arrayList1.add((object)tableRow);
+                    userRows.add(tableRow);
                     DataView dataView = measurement.getDataView();
                     // Each data view's RECIST line is cleared once, however many of this reader's
                     // rows lie on it.
-                    if (!arrayList2.contains((object)dataView))
+                    if (!clearedDataViews.contains(dataView))
                     {
-                        arrayList2.add((object)dataView);
+                        clearedDataViews.add(dataView);
                         VolumeRECISTMeasure.clearRecistLine(dataView);
                     }
                 }
             }
             // Nothing matched, so the table is left unrefreshed and no measurement is stopped.
-            if (arrayList1.size() <= 0)
+            if (userRows.size() <= 0)
             {
                 return;
             }
             // Rows are stopped before they leave rowList so no stopped measurement keeps feeding a
             // row that is no longer listed.
-            this.stopMeasurements(arrayList1);
-            ((java.util.AbstractCollection) this.rowList).removeAll((java.util.Collection) arrayList1);
+            this.stopMeasurements(userRows);
+            this.rowList.removeAll(userRows);
             this.core.UpdateTable();
         }
 

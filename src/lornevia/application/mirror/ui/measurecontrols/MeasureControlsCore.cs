@@ -207,8 +207,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		
 		public virtual lornevia.core.Port port(string name)
 		{
-			lornevia.core.Port res = this.portal.port(name);
-			return res;
+			return this.portal.port(name);
 		}
 		
 		public virtual void  addPort(lornevia.core.Port.Definition defn)
@@ -218,8 +217,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		
 		public virtual bool containsPort(string role)
 		{
-			bool res = this.portal.containsPort(role);
-			return res;
+			return this.portal.containsPort(role);
 		}
 		
 		public virtual void  clear()
@@ -368,15 +366,15 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			for (int x = 0; x < dataView.length(0); x++)
 			{
 				lornevia.data.model.DataNode image = dataView.image(new lornevia.data.DataPoint(x));
-				if (com.ms.vjsharp.lang.StringImpl.equals(lornevia.application.mirror.imaging.utilities.ImageUtils.viewName((lornevia.data.model.DataSet) image), identifier))
+				if (com.ms.vjsharp.lang.StringImpl.equals(lornevia.application.mirror.imaging.utilities.ImageUtils.viewName(image), identifier))
 				{
 					lornevia.data.model.DataNode presentation = dataView.presentation(image);
 					
 					// Search graphic annotations until we find the one containing the lesion
-					for (int y = 0; y < ((lornevia.data.model.DataSet) presentation).sizeOf(7340033, 0) && lesionGraphic == null; y++)
+					for (int y = 0; y < presentation.sizeOf(7340033, 0) && lesionGraphic == null; y++)
 					{
-						lornevia.data.model.DataSet graphic = ((lornevia.data.model.DataSet) presentation).getDataSetAt(7340033, y);
-						string id = (System.String) graphic.getStringAt(7340034, 0, "");
+						lornevia.data.model.DataSet graphic = presentation.getDataSetAt(7340033, y);
+						string id = graphic.getStringAt(7340034, 0, "");
 						// Only annotations whose layer id equals layerId and that have at least
 						// one contour are searched. Empty annotations are skipped, so
 						// getDataSetAt(..., 0) below always has an item.
@@ -386,7 +384,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 							// and non-target graphics. Each contour's number is then compared with
 							// lesionNum. Type 2 looks only at the first contour and uses
 							// ContourUtils to read its number.
-							if ((lornevia.application.mirror.imaging.utilities.ContourUtils.isLesion(graphic, (lornevia.data.model.DataSet) null) && measurementType == 0) || (lornevia.application.mirror.imaging.utilities.ContourUtils.isCrosshair(graphic, (lornevia.data.model.DataSet) null) && measurementType == 1) || (lornevia.application.mirror.imaging.utilities.ContourUtils.isNonTarget(graphic, (lornevia.data.model.DataSet) null) && measurementType == 3))
+							if ((lornevia.application.mirror.imaging.utilities.ContourUtils.isLesion(graphic, null) && measurementType == 0) || (lornevia.application.mirror.imaging.utilities.ContourUtils.isCrosshair(graphic, null) && measurementType == 1) || (lornevia.application.mirror.imaging.utilities.ContourUtils.isNonTarget(graphic, null) && measurementType == 3))
 							{
 								// Look for lesions, crosshairs and nontarget contours
 								for (int ci = 0; ci < graphic.sizeOf(7340041); ci++)
@@ -437,7 +435,6 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		/// </param>
 		public virtual void  scrollToFirstTargetLesion(string layerName, string userName)
 		{
-			MeasureControlsCore parent = this;
 			string layerId = m_layerManager.getLayerId(layerName, userName);
 			
 			// Break any scrolling link
@@ -489,8 +486,8 @@ namespace lornevia.application.mirror.ui.measurecontrols
 				else
 				{
 					// Attempt to find the first of either a lesion and boundary first
-					int lesioni = parent.getFirstLesionOffset(dataView, layerId, 5);
-					int bnddryi = parent.getFirstLesionOffset(dataView, layerId, 7);
+					int lesioni = this.getFirstLesionOffset(dataView, layerId, 5);
+					int bnddryi = this.getFirstLesionOffset(dataView, layerId, 7);
 					lornevia.data.model.DataSet lesionGraphic = null;
 					
 					// If we didn't find either, default the lesion to the first slice.
@@ -548,7 +545,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			int firstLesionSlice = - 1;
 			for (int i = 0; i < dataView.length(0); i++)
 			{
-				lornevia.data.model.DataSet presentation = (lornevia.data.model.DataSet) dataView.presentation(new lornevia.data.DataPoint(i));
+				lornevia.data.model.DataSet presentation = dataView.presentation(new lornevia.data.DataPoint(i));
 				if (lornevia.application.mirror.imaging.utilities.LesionManager.findGraphicAnnotation(presentation, layerId, lesionGraphicType, false) != null)
 				{
 					firstLesionSlice = i;
@@ -632,8 +629,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		{
 			// If the model has no lesions2d value, the default of 1 means 2D mode. The call needs
 			// a model connected to the ModelPort, because getModel returns null otherwise.
-			bool result = getModel().getIntAt(MeasureControls.Model.lesions2d, 0, 1) == 1?true:false;
-			return result;
+			return getModel().getIntAt(MeasureControls.Model.lesions2d, 0, 1) == 1?true:false;
 		}
 		
 		/// <summary> Are we in compare all or compare a user mode?
@@ -644,8 +640,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		public virtual bool compareAll()
 		{
 			// If the model has no compareAll value, the default of 0 means single-user mode.
-			bool result = getModel().getIntAt(MeasureControls.Model.compareAll, 0, 0) == 1?true:false;
-			return result;
+			return getModel().getIntAt(MeasureControls.Model.compareAll, 0, 0) == 1?true:false;
 		}
 
 		/// <summary> Display file chooser for saving file
@@ -775,13 +770,12 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		/// </returns>
 		public virtual lornevia.data.DataView getCurrentDataView()
 		{
-			MeasureControlsCore parent = this;
 			for (int count = 0; count < m_viewerList.size(); count++)
 			{
 				lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer) m_viewerList.get(count);
 				// Returns the DataView of the first current viewer that has at least one image. A
 				// current viewer with an empty view is skipped.
-				if (parent.isCurrentViewer(viewer))
+				if (this.isCurrentViewer(viewer))
 				{
 					lornevia.data.DataView dataView = lornevia.application.mirror.imaging.utilities.ImageUtils.getFirstDataView(viewer);
 					if (dataView.length(0) > 0)
@@ -832,7 +826,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		/// </summary>
 		private bool isCurrentViewer(lornevia.imaging.viewer.Viewer viewer)
 		{
-			lornevia.data.model.DataSet current = (lornevia.data.model.DataSet) viewer.getModel().getDataSetAt(1074221314, 0, (lornevia.data.model.DataSet) null);
+			lornevia.data.model.DataSet current = viewer.getModel().getDataSetAt(1074221314, 0, null);
 			if (current != null)
 			{
 				int index = current.getIntAt(1074221068, 0, 0);
@@ -943,7 +937,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 					if (exam == null)
 						continue;
 					
-					System.String uid = (System.String) ((lornevia.data.model.DataSet) exam).getStringAt(2097166, 0, "");
+					System.String uid = exam.getStringAt(2097166, 0, "");
 					if (com.ms.vjsharp.lang.StringImpl.equals(uid, seriesInstanceUid))
 					{
 						return dataView;
@@ -982,15 +976,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -1018,7 +1010,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			{
 				// Detaching the sentry stops change events from a model that is no longer
 				// connected.
-				this.outer.model.setDataSet((lornevia.data.model.DataSet) null);
+				this.outer.model.setDataSet(null);
 			}
 			public JMeasureControlsModelPortSink(MeasureControlsCore parent)
 			{
@@ -1034,15 +1026,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1081,15 +1071,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1147,15 +1135,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1203,15 +1189,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1249,15 +1233,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1294,15 +1276,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1349,15 +1329,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1373,8 +1351,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
 				// Every candidate is accepted, so the sentry tracks the whole model.
-				bool result = true;
-				return result;
+				return true;
 			}
 			public JMeasureControlsModelQualifier(MeasureControlsCore parent)
 			{
@@ -1390,15 +1367,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1441,15 +1416,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1494,15 +1467,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1537,15 +1508,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -1583,15 +1552,13 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -105,7 +105,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                 {
                     DataNode dataNode = sortedDataView.image(new DataPoint(t));
                     DataNode presentationState = sortedDataView.presentation(dataNode);
-                    DataSet presentationLUT = presentationState.getDataSetAt(536940648, 0, null);
+                    DataSet presentationLUT = presentationState.getDataSetAt(Dicom.modalityGlTrafoSequence, 0, null);
                     ContourUtils.Image2Modality image2ModalityPresentationLUT = new ContourUtils.Image2Modality(presentationLUT, dataNode);
 
                     // apply presentation LUT
@@ -164,8 +164,8 @@ namespace lornevia.application.mirror.ui.mprsegment
 
                 Matrix newMatrix3D = new Matrix(newTransform0, newTransform2);
 
-                DataNode planeSection = (DataNode)graphic.aspects((lornevia.data.model.Context)this._enclosing.contextAspect).get(806);
-                DataSet basePlane = (DataSet)((DataEntity)planeSection).select(".//volume:BasePlane")[0];
+                DataNode planeSection = (DataNode)graphic.aspects(this._enclosing.contextAspect).get(806);
+                DataSet basePlane = (DataSet)planeSection.select(".//volume:BasePlane")[0];
 
                 double[] dirAxisArray = (double[])basePlane.get(537350423).toArray();
                 Vector dirAxis = new Vector(dirAxisArray);
@@ -191,8 +191,8 @@ namespace lornevia.application.mirror.ui.mprsegment
                 int cropX = System.Math.Max(0, (originalColumns - newStackZ) / 2);
                 int cropY = System.Math.Max(0, (originalRows - newStackX) / 2);
 
-                DataNode image = (DataNode)graphic.aspects((lornevia.data.model.Context)this._enclosing.contextAspect).get(807);
-                DataSet presentationLUT = image.getDataSetAt(536940648, 0, null);
+                DataNode image = (DataNode)graphic.aspects(this._enclosing.contextAspect).get(807);
+                DataSet presentationLUT = image.getDataSetAt(Dicom.modalityGlTrafoSequence, 0, null);
                 ContourUtils.Image2Modality image2ModalityPresentationLUT = new ContourUtils.Image2Modality(presentationLUT, planeSection);
                 Image2D baseImage = image2ModalityPresentationLUT.clone2modality();
 
@@ -211,7 +211,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                 {
                     for (int v = 0; v < originalRows; v++)
                     {
-                        Vector imageCoords = new Vector((double)u, (double)v, (double)0);
+                        Vector imageCoords = new Vector(u, v, 0);
                         Vector globalCoords = Vector.multiply(projectMatrix3DTransposed, imageCoords.scale(pixelSpacing[0])).add(newOrigin);
                         Vector projection = Vector.multiply(newMatrix3D, globalCoords.subtract(projectionOriginForImage)).scale(1 / pixelSpacing[0]);
                         int posx = (int)java.lang.Math.round(projection.x()) - cropX;
@@ -223,7 +223,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                     }
                 }
 
-                float[] xy = (float[])graphic.get(7340066).toArray();
+                float[] xy = (float[])graphic.get(Dicom.graphicData).toArray();
                 // Point data is stored as interleaved x,y pairs, so an odd trailing value is
                 // dropped.
                 PointF[] contourData = new PointF[xy.Length / 2];
@@ -297,11 +297,11 @@ namespace lornevia.application.mirror.ui.mprsegment
                             contourDataFloat[2 * c] = contourData[c].X;
                             contourDataFloat[2 * c + 1] = contourData[c].Y;
                         }
-                        copyGraphic.set(7340066, contourDataFloat);
-                        copyGraphic.setAt(7340065, 0, contourData.Length);
+                        copyGraphic.set(Dicom.graphicData, contourDataFloat);
+                        copyGraphic.setAt(Dicom.numberOfGraphicPoints, 0, contourData.Length);
                         copyGraphicAnnotation.set(DICOMTags.GraphicObjectSequence, copyGraphic);
                         DataNode pLabels = this.sortedDataView.presentation(new DataPoint(layerNumber));
-                        copyGraphicAnnotation.setAt(536940616, 0, GraphicUtils.generateGraphicAnnotationID(pLabels));
+                        copyGraphicAnnotation.setAt(Dicom.graphicAnnotationId, 0, GraphicUtils.generateGraphicAnnotationID(pLabels));
                         // The layer check and both additions happen inside a single begin/end
                         // update, so listeners see one change for each slice.
                         pLabels.beginUpdate();
@@ -322,7 +322,7 @@ namespace lornevia.application.mirror.ui.mprsegment
                         pLabels.endUpdate();
                         // The attachment index is set after the annotation has been added to the
                         // presentation state.
-                        DataSet annotationUnits = copyGraphicAnnotation.getDataSetAt(7340040, 0, null);
+                        DataSet annotationUnits = copyGraphicAnnotation.getDataSetAt(Dicom.textObjectSequence, 0, null);
                         if (annotationUnits != null)
                         {
                             ContourUtils.setAttachmentIndex(copyGraphic, annotationUnits);

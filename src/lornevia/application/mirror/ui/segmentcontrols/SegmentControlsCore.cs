@@ -428,14 +428,13 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  Reconfigure()
 		{
-			SegmentControlsCore _this = this;
 			DataNode series = ImageUtils.getSeries(m_inputDataView1);
 			// When the reference series is unchanged, only the overlay sort order is refreshed and
 			// segmentation state is kept. A new series discards any segmentation that is under
 			// way.
 			if (series != null && m_referenceSeries == series)
 			{
-				_this.updateOverlayComparator();
+				this.updateOverlayComparator();
 			}
 			else
 			{
@@ -563,7 +562,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		private DataSet getVolumeImage()
 		{
 			// A panel given no renderer has no render port either.
-			Port renderPort = (m_renderer3D == null) ? null : ((PortalImpl) m_renderer3D).port("#RenderPort");
+			Port renderPort = (m_renderer3D == null) ? null : m_renderer3D.port("#RenderPort");
 			if (renderPort == null)
 			{
 				return null;
@@ -586,9 +585,8 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  createReferenceBinaryVolume()
 		{
-			SegmentControlsCore _this = this;
 			
-			DataSet image = _this.getVolumeImage();
+			DataSet image = this.getVolumeImage();
 			if (image == null)
 			{
 				return ;
@@ -602,7 +600,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			{
 				return ;
 			}
-			DataSet binaryClip = clipping.getDataSetAt(CLIP_BINARY_TAG, 0, (DataSet) null);
+			DataSet binaryClip = clipping.getDataSetAt(CLIP_BINARY_TAG, 0, null);
 			// A binary clip is created when none exists, so the segmentation volume always has a
 			// clip to attach to.
 			if (binaryClip == null)
@@ -611,20 +609,19 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				clipping.setAt(CLIP_BINARY_TAG, 0, binaryClip);
 			}
 			m_logger.debug("Creating volume for the Reference input series");
-			String user = _this.getUserName();
+			String user = this.getUserName();
 			m_binaryVolume = new BinaryVolumeExt(m_inputDataView1, user, stackTransform);
 			binaryClip.aspects(vctx).set(BINARY_VOXEL_ASPECT, m_binaryVolume);
 		}
 		
 		private void  initSegmentation()
 		{
-			SegmentControlsCore _this = this;
 			
 			m_currentCompareDataViewIndex = 0;
 			
 			// This runs while the index is 0, so the reference metadata goes into slot 0 of each
 			// metadata array.
-			_this.getSeriesInfo(m_inputDataView1);
+			this.getSeriesInfo(m_inputDataView1);
 			m_units = "";
 			m_unitDecimals = 0;
 			// 55.0 is the default change threshold; PET replaces it with the SUV change threshold
@@ -649,18 +646,18 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			}
 			m_calculator.setThreshold(m_scatterThreshold);
 			
-			Image[] images = _this.getImages(m_inputDataView1);
+			Image[] images = this.getImages(m_inputDataView1);
 			m_calculator.addListener(progressListener);
 			
 			m_currentCompareDataViewIndex = 0;
-			_this.updateSegmentationProgress();
+			this.updateSegmentationProgress();
 			
 			// In diffusion mode the reference images are handed over without a measurement, and
 			// the first compare starts at once.
 			if (m_reportType == DIFFUSION_REPORT)
 			{
 				m_calculator.setReferenceImages(images);
-				_this.startCompare();
+				this.startCompare();
 			}
 			else
 			{
@@ -670,7 +667,6 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  startCompare()
 		{
-			SegmentControlsCore _this = this;
 			
 			// The index is advanced before measuring, so the per-series arrays and getSeriesInfo
 			// write to the slot of the series about to be measured.
@@ -680,14 +676,14 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			// the index passes size, every series has been measured and the report is built.
 			if (m_currentCompareDataViewIndex == m_compareDataViewList.size() + 1)
 			{
-				_this.measurementsComplete();
+				this.measurementsComplete();
 			}
 			else
 			{
 				// The list is zero-based while the index counts the reference as 0, hence the -1.
 				DataView dataView = (DataView) m_compareDataViewList.get(m_currentCompareDataViewIndex - 1);
-				_this.getSeriesInfo(dataView);
-				Image[] images = _this.getImages(dataView);
+				this.getSeriesInfo(dataView);
+				Image[] images = this.getImages(dataView);
 				if (m_reportType == DIFFUSION_REPORT)
 				{
 					m_calculator.startCompare(images);
@@ -716,11 +712,10 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  cleanup()
 		{
-			SegmentControlsCore _this = this;
 			
 			// The compare lists are recreated empty rather than set to null, because later code
 			// calls size() on them.
-			_this.clearCompareLists();
+			this.clearCompareLists();
 			m_calculator = null;
 			m_physicianArray = null;
 			m_institutionArray = null;
@@ -737,7 +732,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			m_whoMeasurementArray = null;
 			// The per-mode arrays are released according to the report type. cleanup must run
 			// before m_reportType changes or the wrong set is released.
-			if (_this.duffusionReport())
+			if (this.diffusionReport())
 			{
 				m_decreasingTumorValuesArray = null;
 				m_increasingTumorValuesArray = null;
@@ -747,7 +742,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				m_pixelValueReferenceArray = null;
 				m_pixelValueCompareArray = null;
 			}
-			else if (_this.singleReport())
+			else if (this.singleReport())
 			{
 				m_pixelValueReferenceArray = null;
 			}
@@ -760,9 +755,8 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private Image[] getImages(DataView dataView)
 		{
-			SegmentControlsCore _this = this;
 			
-			String userName = _this.getUserName();
+			String userName = this.getUserName();
 			
 			Image[] images = new Image[dataView.length(0)];
 			for (int i = 0; i < dataView.length(0); i++)
@@ -827,7 +821,6 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		//Initialises the multiple data views.
 		public virtual void  initMultiDataViews()
 		{
-			SegmentControlsCore _this = this;
 			m_compareSeriesFound = false;
 			
 			TreeMap tmpCompareDataViewMap = new TreeMap();
@@ -852,21 +845,21 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				DataNode image = m_inputDataView1.image(new DataPoint(j));
 				refFrames[j] = (new ImageCalculator(image)).patientposition();
 			}
-			ArrayList partitions = _this.getPartitions();
-			String user = _this.getUserName();
+			ArrayList partitions = this.getPartitions();
+			String user = this.getUserName();
 			for (int j = 0; j < partitions.size(); j++)
 			{
 				Partition partition = (Partition) partitions.get(j);
 				series1 = partition.node();
 				String seriesUid = series1.getStringAt(Dicom.SeriesInstanceUID, 0, "");
 				// The reference series itself and any unselected series are never compared.
-				if ((!seriesUid.Equals(parentSeriesUid)) && _this.isSelected(series1))
+				if ((!seriesUid.Equals(parentSeriesUid)) && this.isSelected(series1))
 				{
 					m_compareSeriesFound = true;
 					String modality = series1.getStringAt(Dicom.Modality, 0, "");
 					if (!modality.Equals(refModality, StringComparison.OrdinalIgnoreCase))
 					{
-						String seriesInfo = _this.getSeriesInfo(series1);
+						String seriesInfo = this.getSeriesInfo(series1);
 						m_otherModalitySeriesList.add(seriesInfo);
 					}
 					else
@@ -879,7 +872,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 							double valueScale = SuvUtils.getCurrentPixelScaleValue(image0);
 							if (valueScale <= 0.0)
 							{
-								String seriesInfo = _this.getSeriesInfo(series1);
+								String seriesInfo = this.getSeriesInfo(series1);
 								m_insufficientInfoForSUVList.add(seriesInfo);
 								// Series that fail a check are reported in a reason list and
 								// skipped, so each series appears in at most one list.
@@ -887,14 +880,14 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 							}
 							if (!SuvUtils.pixelValuesInBQML(image0))
 							{
-								String seriesInfo = _this.getSeriesInfo(series1);
+								String seriesInfo = this.getSeriesInfo(series1);
 								m_uncorrectedPETList.add(seriesInfo);
 								continue;
 							}
 						}
-						if (!_this.hasPixelSpacing(series1))
+						if (!this.hasPixelSpacing(series1))
 						{
-							String seriesInfo = _this.getSeriesInfo(series1);
+							String seriesInfo = this.getSeriesInfo(series1);
 							m_noPixelSpacingList.add(seriesInfo);
 							continue;
 						}
@@ -903,7 +896,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 						// The image size is compared against the first reference frame only.
 						if (width != tWidth || height != tHeight)
 						{
-							String seriesInfo = _this.getSeriesInfo(series1);
+							String seriesInfo = this.getSeriesInfo(series1);
 							m_diffImageSizeList.add(seriesInfo);
 						}
 						else
@@ -916,17 +909,17 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 								image0 = review.image(new DataPoint(i));
 								frames[i] = (new ImageCalculator(image0)).patientposition();
 								DataNode presentation = review.presentation(image0);
-								ArrayList contours = _this.getContours(presentation, user);
+								ArrayList contours = this.getContours(presentation, user);
 								if (contours.size() > 0)
 								{
-									if (_this.contoursInsideImage(contours, image0))
+									if (this.contoursInsideImage(contours, image0))
 									{
 										countContours++;
 									}
 									else
 									{
 										contourOutside = true;
-										String seriesInfo = _this.getSeriesInfo(series1);
+										String seriesInfo = this.getSeriesInfo(series1);
 										m_contoursOutsideSeriesList.add(seriesInfo);
 										// One contour outside the image rejects the whole series,
 										// and scanning stops at that point.
@@ -940,9 +933,9 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 								// This matches MIN_CONTOURS, which is not used here.
 								if (countContours >= 2)
 								{
-									if (!_this.compareFrames(refFrames, frames))
+									if (!this.compareFrames(refFrames, frames))
 									{
-										String seriesInfo = _this.getSeriesInfo(series1);
+										String seriesInfo = this.getSeriesInfo(series1);
 										m_nonRegisteredSeriesList.add(seriesInfo);
 									}
 									else
@@ -957,7 +950,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 								}
 								else
 								{
-									String seriesInfo = _this.getSeriesInfo(series1);
+									String seriesInfo = this.getSeriesInfo(series1);
 									m_noContoursSeriesList.add(seriesInfo);
 								}
 							}
@@ -974,7 +967,6 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		//Reset the segmentation software for a new segmentation to proceed
 		public virtual void  resetSegmentation()
 		{
-			SegmentControlsCore _this = this;
 			if (m_calculator != null)
 			{
 				m_calculator.stopCalculation();
@@ -988,7 +980,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			
 			m_overlaysEnabled = false;
 			
-			DataSet image = _this.getVolumeImage();
+			DataSet image = this.getVolumeImage();
 			if (image == null)
 			{
 				return ;
@@ -1002,54 +994,49 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			}
 			// The clip is detached before the volume is cleared, so the renderer no longer refers
 			// to it.
-			clipping.setAt(CLIP_BINARY_TAG, 0, (Object) null);
+			clipping.setAt(CLIP_BINARY_TAG, 0, null);
 			if (m_binaryVolume != null)
 			{
 				m_binaryVolume.clear();
 				m_binaryVolume = null;
-				_this.clearCompareLists();
+				this.clearCompareLists();
 				m_currentCompareDataViewIndex = 0;
 				setProgressMessage("SegmentationMsg");
-				_this.updateSegmentationProgress();
+				this.updateSegmentationProgress();
 			}
 			m_overlayDataViewMap = null;
 			// cleanup also resets the UI and the in-progress flag, so every reset path ends here
 			// unless no volume image or clip exists.
-			_this.cleanup();
+			this.cleanup();
 		}
 		
 		public virtual DataSet getRender3D(DataSet image)
 		{
-			DataSet result = image.getDataSetAt(RENDER3D_TAG, 0);
-			return result;
+			return image.getDataSetAt(RENDER3D_TAG, 0);
 		}
 		
 		public virtual DataSet getVolume(DataSet image)
 		{
-			DataSet result = image.getDataSetAt(VOLUME_TAG, 0);
-			return result;
+			return image.getDataSetAt(VOLUME_TAG, 0);
 		}
 		
 		public virtual DataSet getGeometry(DataSet image)
 		{
-			DataSet result = getRender3D(image).getDataSetAt(GEOMETRY3D_TAG, 0);
-			return result;
+			return getRender3D(image).getDataSetAt(GEOMETRY3D_TAG, 0);
 		}
 		
 		public virtual DataSet getBasePlane(DataSet image)
 		{
-			DataSet result = getGeometry(image).getDataSetAt(BASE_PLANE_TAG, 0);
-			return result;
+			return getGeometry(image).getDataSetAt(BASE_PLANE_TAG, 0);
 		}
 		
 		//Called when the segmentation software has finished measurements on the series.
 		private void  measurementsComplete()
 		{
-			SegmentControlsCore _this = this;
 			
 			if (product != null)
 			{
-				DataSet model = _this.getReportDataSet();
+				DataSet model = this.getReportDataSet();
 				if (model == null)
 				{
 					return ;
@@ -1057,7 +1044,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				model.beginUpdate();
 				model.clear();
 				model.setAt(ELEMENT_NAME_TAG, 0, "ReportData");
-				String layerID = _this.getLayerId();
+				String layerID = this.getLayerId();
 				model.setAt(MirrorDictionary.Attributes.activeLayer, 0, layerID);
 				if (m_layerManager != null)
 				{
@@ -1102,7 +1089,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				model.set(SegmentControls.Model.compareSeriesDescription, m_seriesDescriptionArray);
 				model.set(SegmentControls.Model.compareStudyDescription, m_studyDescriptionArray);
 				model.setAt(MirrorDictionary.Attributes.reportType, 0, m_reportType);
-				if (_this.duffusionReport())
+				if (this.diffusionReport())
 				{
 					model.set(SegmentControls.Model.increasingTumorValues, m_increasingTumorValuesArray);
 					model.set(SegmentControls.Model.decreasingTumorValues, m_decreasingTumorValuesArray);
@@ -1133,9 +1120,9 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			}
 			if (m_outputPixelDataToFile)
 			{
-				_this.writePixelDataToFile();
+				this.writePixelDataToFile();
 			}
-			_this.cleanup();
+			this.cleanup();
 		}
 		
 		public virtual void  setProgressMessage(String resourceKey)
@@ -1149,14 +1136,13 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  updateSegmentationProgress()
 		{
-			SegmentControlsCore p_this = this;
 			if (m_progressDataSet != null)
 			{
 				// The total is compare series plus the reference; count is one ahead of the
 				// zero-based index.
 				int total = m_compareDataViewList.size() + 1;
 				int count = m_currentCompareDataViewIndex + 1;
-				p_this.updateProgress(total, count);
+				this.updateProgress(total, count);
 			}
 		}
 		
@@ -1197,7 +1183,6 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private void  connectOverlayDataView()
 		{
-			SegmentControlsCore p_this = this;
 			if (m_inputDataView2.length(0) > 0)
 			{
 				DataNode image = m_inputDataView2.image(new DataPoint(0));
@@ -1207,7 +1192,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				// from an earlier series.
 				if (dataViewlet == null)
 				{
-					p_this.disconnectOverlayDataView();
+					this.disconnectOverlayDataView();
 					return ;
 				}
 				if (m_compareViewer.port("#DataPort").pin("Overlay") != null)
@@ -1218,10 +1203,10 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				// share are copied.
 				int minLen = System.Math.Min(dataViewlet.length(0), m_inputDataView2.length(0));
 				DataSet overlayRender = null;
-				PresentationScope activator = p_this.getOverlayPresentationScope();
+				PresentationScope activator = this.getOverlayPresentationScope();
 				if (activator != null)
 				{
-					overlayRender = ((Activator) activator).getModel().getDataSetAt(OVERLAY_RENDER_TAG, 0, (DataSet) null);
+					overlayRender = activator.getModel().getDataSetAt(OVERLAY_RENDER_TAG, 0, null);
 				}
 				// When no overlay activator holds a render setting, each overlay frame gets its
 				// own copy from the matching input presentation. Otherwise one copy from frame 0
@@ -1247,7 +1232,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 					overlayRender = inputPresentation.getDataSetAt(OVERLAY_RENDER_TAG, 0);
 					DataSet copy = (DataSet) overlayRender.copy();
 					copy.setAt(RECONSTRUCT_MODE_TAG, 0, "REPLICATE");
-					((Activator) activator).getModel().setAt(OVERLAY_RENDER_TAG, 0, copy);
+					activator.getModel().setAt(OVERLAY_RENDER_TAG, 0, copy);
 				}
 				m_compareViewer.port("#DataPort").connect("Overlay", dataViewlet);
 				DataSet viewerModel = m_compareViewer.getModel();
@@ -1285,17 +1270,16 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		private bool hasContours(DataView dataView)
 		{
-			SegmentControlsCore _this = this;
-			String userName = _this.getUserName();
+			String userName = this.getUserName();
 			int numContours = 0;
 			for (int i = 0; i < dataView.length(0); i++)
 			{
 				DataNode image = dataView.image(new DataPoint(i));
 				DataNode presentation = dataView.presentation(image);
-				ArrayList contours = _this.getContours(presentation, userName);
+				ArrayList contours = this.getContours(presentation, userName);
 				if (contours.size() > 0)
 				{
-					if (_this.contoursInsideImage(contours, image))
+					if (this.contoursInsideImage(contours, image))
 					{
 						numContours++;
 					}
@@ -1400,10 +1384,9 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		//Displays the first contour found for user passed.
 		private void  scrollToContour()
 		{
-			SegmentControlsCore _this = this;
 			if (m_compareViewer != null)
 			{
-				String userName = _this.getUserName();
+				String userName = this.getUserName();
 				int referenceOffset = ImageUtils.getFirstContourOffsetForUser(m_inputDataView1, userName);
 				int cmp = ImageUtils.getFirstContourOffsetForUser(m_inputDataView2, userName);
 				
@@ -1426,16 +1409,14 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			}
 		}
 		
-		private bool duffusionReport()
+		private bool diffusionReport()
 		{
-			bool result = (m_reportType == DIFFUSION_REPORT)?true:false;
-			return result;
+			return (m_reportType == DIFFUSION_REPORT)?true:false;
 		}
 		
 		private bool singleReport()
 		{
-			bool result = (m_reportType == SINGLE_REPORT)?true:false;
-			return result;
+			return (m_reportType == SINGLE_REPORT)?true:false;
 		}
 		
 		private void  clearCompareLists()
@@ -1509,7 +1490,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				if (pin.wire() is PresentationScope)
 				{
 					PresentationScope activator = (PresentationScope) pin.wire();
-					DataSet model = ((Activator) activator).getModel();
+					DataSet model = activator.getModel();
 					if (model.contains(ACTIVATOR_RENDER_TYPE_TAG))
 					{
 						for (int j = 0; j < model.sizeOf(ACTIVATOR_RENDER_TYPE_TAG); j++)
@@ -1726,8 +1707,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		public virtual bool inProgress()
 		{
-			bool result = m_inProgress;
-			return result;
+			return m_inProgress;
 		}
 		
 		private DataSet getReportDataSet()
@@ -1818,7 +1798,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			
 			public virtual void  disconnected(Pin pin)
 			{
-				enclosingInstance.model.setDataSet((DataSet) null);
+				enclosingInstance.model.setDataSet(null);
 				enclosingInstance.Reconfigure();
 			}
 		}
@@ -2101,7 +2081,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				// In diffusion mode the reference is measured while m_currentCompareDataViewIndex
 				// may already point at a compare series, so the reference results are pinned to
 				// slot 0.
-				if (enclosingInstance.duffusionReport())
+				if (enclosingInstance.diffusionReport())
 				{
 					arrayIndex = 0;
 				}
@@ -2162,7 +2142,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 					// calculator callback.
 					postmaster.post(new MeasurementsCompleteRunnable(this));
 				}
-				else if (enclosingInstance.duffusionReport())
+				else if (enclosingInstance.diffusionReport())
 				{
 					// In a diffusion report the reference has no change statistics, so slot 0 is
 					// zero and a dummy triple keeps the scatter list aligned with the offsets.
@@ -2209,7 +2189,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 				enclosingInstance.m_maxArray[enclosingInstance.m_currentCompareDataViewIndex] = measurementData.getMax();
 				enclosingInstance.m_meanArray[enclosingInstance.m_currentCompareDataViewIndex] = measurementData.getMean();
 				enclosingInstance.m_stdArray[enclosingInstance.m_currentCompareDataViewIndex] = measurementData.getStdDev();
-				if (enclosingInstance.duffusionReport())
+				if (enclosingInstance.diffusionReport())
 				{
 					enclosingInstance.m_increasingTumorValuesArray[enclosingInstance.m_currentCompareDataViewIndex] = increasing;
 					enclosingInstance.m_decreasingTumorValuesArray[enclosingInstance.m_currentCompareDataViewIndex] = decreasing;

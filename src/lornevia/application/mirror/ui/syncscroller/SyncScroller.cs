@@ -170,8 +170,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -219,8 +218,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -262,8 +260,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				{
 					System.Threading.Monitor.Exit(obj2_SynchronizeLockObject);
 				}
-				DataSet result = (DataSet)Model._template[0].copy();
-				return result;
+				return (DataSet)Model._template[0].copy();
 			}
 
 			public Model()
@@ -275,8 +272,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -296,8 +292,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 
 		public virtual Port port(System.String name)
 		{
-			Port result = portal.port(name);
-			return result;
+			return portal.port(name);
 		}
 
 		public virtual void addPort(Port.Definition defn)
@@ -307,8 +302,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 
 		public virtual bool containsPort(System.String role)
 		{
-			bool result = portal.containsPort(role);
-			return result;
+			return portal.containsPort(role);
 		}
 
 		public virtual void clear()
@@ -330,8 +324,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		{
 			Port port = this.port(MODEL);
 			// Null when nothing is wired to the model port.
-			DataSet result = (port.count() <= 0) ? null : ((DataSet)port.pin(0).wire());
-			return result;
+			return (port.count() <= 0) ? null : ((DataSet)port.pin(0).wire());
 		}
 
 		public virtual void setModel(DataSet model)
@@ -465,18 +458,17 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <param name="link"></param>
 		private void linkAllSeries(bool link)
 		{
-			SyncScroller syncScroller = this;
 			for (int i = 0; i < this.seriesList.size(); i++)
 			{
 				DataNode series = (DataNode)this.seriesList.get(i);
-				syncScroller.updateSeriesLinkIcon(series, link);
+				this.updateSeriesLinkIcon(series, link);
 			}
 			if (link)
 			{
 				for (int j = 0; j < this.linkGroupList.size(); j++)
 				{
 					LinkGroup linkGroup = (LinkGroup)this.linkGroupList.get(j);
-					syncScroller.linkAllViewers(linkGroup);
+					this.linkAllViewers(linkGroup);
 				}
 			}
 			else
@@ -496,13 +488,12 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <param name="link"></param>
 		private void linkSeries(DataNode series, bool link)
 		{
-			SyncScroller syncScroller = this;
-			LinkGroup linkGroup = syncScroller.getLinkGroup(series);
+			LinkGroup linkGroup = this.getLinkGroup(series);
 			if (linkGroup == null)
 			{
 				return ;
 			}
-			int linkPolicy = syncScroller.getLinkPolicy();
+			int linkPolicy = this.getLinkPolicy();
 			if (link)
 			{
 				Xform xform = null;
@@ -517,10 +508,10 @@ namespace lornevia.application.mirror.ui.syncscroller
 						Viewer referenceViewer = linkGroup.getReferenceViewer();
 						if (xform == null)
 						{
-							xform = syncScroller.getXform(referenceViewer, viewer);
+							xform = this.getXform(referenceViewer, viewer);
 						}
 						linkGroup.linkViewer(viewer, series, xform);
-						syncScroller.scrollViewer(viewer);
+						this.scrollViewer(viewer);
 					}
 				}
 			}
@@ -532,7 +523,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				DataNode series3 = this.getSeries(referenceViewer2);
 				if (series3 == series)
 				{
-					syncScroller.linkAllViewers(linkGroup);
+					this.linkAllViewers(linkGroup);
 				}
 				else
 				{
@@ -607,25 +598,24 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <returns></returns>
 		private Xform getXform(Viewer referenceViewer, Viewer viewer)
 		{
-			SyncScroller syncScroller = this;
 			Xform result;
 			if ((viewer == referenceViewer) || (referenceViewer == null))
 			{
 				result = new Xform();
 				return result;
 			}
-			int linkPolicy = syncScroller.getLinkPolicy();
+			int linkPolicy = this.getLinkPolicy();
 			Xform xform = null;
 			if (linkPolicy == 0)
 			{
 				DataNode referenceSeries = this.getSeries(viewer);
 				DataNode series = this.getSeries(referenceViewer);
-				xform = syncScroller.getRegistrationTransformation(series, referenceSeries);
+				xform = this.getRegistrationTransformation(series, referenceSeries);
 				// Without a saved or immediate registration result, the geometry xform is used
 				// with its scale forced back to 1, so only translation is carried.
 				if (xform == null)
 				{
-					xform = syncScroller.getCurrentXform(referenceViewer, viewer, false);
+					xform = this.getCurrentXform(referenceViewer, viewer, false);
 					double[] array = new double[3];
 					array[0] = 1.0;
 					array[1] = 1.0;
@@ -637,7 +627,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			{
 				// Only the viewer policy (2) links the slice-location difference. The
 				// image-position policy keeps the delta in-plane.
-				xform = syncScroller.getCurrentXform(referenceViewer, viewer, linkPolicy == 2);
+				xform = this.getCurrentXform(referenceViewer, viewer, linkPolicy == 2);
 			}
 			result = xform;
 			return result;
@@ -651,7 +641,6 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <returns></returns>
 		private Xform getRegistrationTransformation(DataNode referenceSeries, DataNode series)
 		{
-			SyncScroller syncScroller = this;
 			Xform result = null;
 			// The same series, or any series that is not registerable, gets the identity xform,
 			// and no registration is queued.
@@ -660,7 +649,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				result = new Xform();
 				return result;
 			}
-			LinkGroup linkGroup = syncScroller.getLinkGroup(series);
+			LinkGroup linkGroup = this.getLinkGroup(series);
 			result = linkGroup.getLastSavedXform(referenceSeries, series);
 			if (result == null)
 			{
@@ -696,7 +685,6 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <returns></returns>
 		private Xform getCurrentXform(Viewer referenceViewer, Viewer viewer, bool calculateZDelta)
 		{
-			SyncScroller syncScroller = this;
 			DataView referenceView = this.getDataView(referenceViewer);
 			DataIndexer dataIndexer = this.createIndexer(referenceViewer);
 			int referenceOffset = dataIndexer.getOffset();
@@ -721,12 +709,12 @@ namespace lornevia.application.mirror.ui.syncscroller
 			// Centre of the visible area in zero-based pixels. With a top-left of 1 and a
 			// bottom-right of 101, the width is 100 and the centre is 1 - 1 + 50 = 50.
 			Vector referenceCenter = new Vector(referenceTopLeft.getX() - 1.0 + referenceWidth / 2.0, referenceTopLeft.getY() - 1.0 + referenceHeight / 2.0, 0.0);
-			Vector referenceStackCenter = syncScroller.getStackCenter(referenceView);
+			Vector referenceStackCenter = this.getStackCenter(referenceView);
 			int referenceColumns = referenceSource.getIntAt(2621457, 0, 0) - 1;
 			int referenceRows = referenceSource.getIntAt(2621456, 0, 0) - 1;
 			// Image centre from the last pixel index. With 101 columns the index is 100 and the
 			// centre is 50, which matches a fully visible image, so the shift is 0.
-			Vector referenceImageCenter = new Vector((double)referenceColumns / 2.0, (double)referenceRows / 2.0, 0.0);
+			Vector referenceImageCenter = new Vector(referenceColumns / 2.0, referenceRows / 2.0, 0.0);
 			Vector referenceShift = referenceCenter.subtract(referenceImageCenter);
 			double referenceSliceLocation = lornevia.application.mirror.imaging.utilities.ImageUtils.getSliceLocation(referenceImage);
 
@@ -742,7 +730,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			Vector center = new Vector(centerX, centerY, 0.0);
 			int columns = source.getIntAt(2621457, 0, 0) - 1;
 			int rows = source.getIntAt(2621456, 0, 0) - 1;
-			Vector imageCenter = new Vector((double)columns / 2.0, (double)rows / 2.0, 0.0);
+			Vector imageCenter = new Vector(columns / 2.0, rows / 2.0, 0.0);
 			Vector shift = center.subtract(imageCenter);
 			Vector patientShift = ImageTransform.imageToPatient(image, shift, false);
 			// The reference shift is counted in reference pixels. It is rescaled to this image's
@@ -752,7 +740,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			// Both shifts go through this image's orientation, so the two patient-space shifts
 			// share one frame before they are subtracted.
 			Vector referencePatientShift = ImageTransform.imageToPatient(image, referenceShift, false);
-			Vector stackCenter = syncScroller.getStackCenter(dataView);
+			Vector stackCenter = this.getStackCenter(dataView);
 			stackCenter = stackCenter.add(patientShift);
 			stackCenter = stackCenter.subtract(referencePatientShift);
 			Vector delta = referenceStackCenter.subtract(stackCenter);
@@ -781,12 +769,11 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <param name="check"></param>
 		private void updateSeriesLinkIcon(DataNode series, bool check)
 		{
-			SyncScroller syncScroller = this;
 			// The flag is static, so while it is set every SyncScroller instance ignores series
 			// aspect changes. The aspect write below does not re-enter linkSeries.
 			SyncScroller.updatingLink = true;
 			// The aspect is written only when it differs, which avoids a needless change event.
-			if (syncScroller.isLinked(series) != check)
+			if (this.isLinked(series) != check)
 			{
 				series.setAspect(this.mirrorContext, 0, new java.lang.Integer(check ? 1 : 0));
 			}
@@ -799,8 +786,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// <param name="viewer"></param>
 		private void scrollViewer(Viewer viewer)
 		{
-			SyncScroller syncScroller = this;
-			LinkGroup linkGroup = syncScroller.getLinkGroup(viewer);
+			LinkGroup linkGroup = this.getLinkGroup(viewer);
 			if (linkGroup == null)
 			{
 				return ;
@@ -813,8 +799,8 @@ namespace lornevia.application.mirror.ui.syncscroller
 			Viewer referenceViewer = linkGroup.getReferenceViewer();
 			if (viewer != referenceViewer)
 			{
-				double location = syncScroller.getLocation(referenceViewer);
-				syncScroller.scrollToLocation(viewer, location);
+				double location = this.getLocation(referenceViewer);
+				this.scrollToLocation(viewer, location);
 			}
 			dataIndexer.addListener(this.dataIndexerChanged);
 		}
@@ -883,8 +869,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 
 		private void updateProgress(int total, int count)
 		{
-			SyncScroller syncScroller = this;
-			syncScroller.createProgressDataSet();
+			this.createProgressDataSet();
 			if (this.progressDataSet == null)
 			{
 				return ;
@@ -911,7 +896,6 @@ namespace lornevia.application.mirror.ui.syncscroller
 		/// </summary>
 		private void inputChanged()
 		{
-			SyncScroller syncScroller = this;
 			// With no input, or empty input, all series listeners and groups are dropped, link is
 			// turned off and the policy returns to the default (2 when unset).
 			if (this.inputDataSource == null || this.inputDataSource.content().size() == 0)
@@ -920,7 +904,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				{
 					DataNode dataNode = (DataNode)this.seriesList.get(i);
 					dataNode.removeListener(this.seriesSink);
-					syncScroller.updateSeriesLinkIcon(dataNode, false);
+					this.updateSeriesLinkIcon(dataNode, false);
 				}
 				this.seriesList.clear();
 				for (int j = 0; j < this.linkGroupList.size(); j++)
@@ -959,7 +943,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 					dataNode2.addListener(this.seriesSink);
 					bool flag = false;
 					// Series that cannot be linked are still listened to, but they join no group.
-					if (syncScroller.canBeLinked(partition.review()))
+					if (this.canBeLinked(partition.review()))
 					{
 						for (int k = 0; k < this.linkGroupList.size(); k++)
 						{
@@ -991,12 +975,12 @@ namespace lornevia.application.mirror.ui.syncscroller
 			{
 				for (int n = 0; n < this.linkGroupList.size(); n++)
 				{
-					syncScroller.linkAllViewers((LinkGroup)this.linkGroupList.get(n));
+					this.linkAllViewers((LinkGroup)this.linkGroupList.get(n));
 				}
 			}
 			// autoLink only sets link. The model listener then performs the actual linking.
-			int intAt2 = model.getIntAt(SyncScroller.Model.autoLink, 0, 0);
-			if (intAt2 == 1)
+			int autoLinkValue = model.getIntAt(SyncScroller.Model.autoLink, 0, 0);
+			if (autoLinkValue == 1)
 			{
 				model.setAt(SyncScroller.Model.link, 0, 1);
 			}
@@ -1029,7 +1013,6 @@ namespace lornevia.application.mirror.ui.syncscroller
 
 		private void linkAllViewers(LinkGroup linkGroup)
 		{
-			SyncScroller syncScroller = this;
 			// Every viewer is unlinked first, then only viewers whose series is in the group and
 			// flagged as linked are relinked. The group's reference viewer is re-read for each
 			// one.
@@ -1038,12 +1021,12 @@ namespace lornevia.application.mirror.ui.syncscroller
 			{
 				Viewer viewer = (Viewer)this.viewerList.get(i);
 				DataNode series = this.getSeries(viewer);
-				if (linkGroup.containsSeries(series) && syncScroller.isLinked(series))
+				if (linkGroup.containsSeries(series) && this.isLinked(series))
 				{
 					Viewer referenceViewer = linkGroup.getReferenceViewer();
-					Xform xform = syncScroller.getXform(referenceViewer, viewer);
+					Xform xform = this.getXform(referenceViewer, viewer);
 					linkGroup.linkViewer(viewer, series, xform);
-					syncScroller.scrollViewer(viewer);
+					this.scrollViewer(viewer);
 				}
 			}
 		}
@@ -1075,8 +1058,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object o = base.MemberwiseClone();
-			return o;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
@@ -1096,8 +1078,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			private SyncScroller scroller;
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 
 			public ModelQualifier(SyncScroller scroller)
@@ -1114,8 +1095,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1169,8 +1149,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1214,8 +1193,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1275,8 +1253,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1324,8 +1301,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1372,8 +1348,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1396,8 +1371,8 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual void occurred(System.Object source, StateChangeEvent e)
 			{
 				DataSet model = scroller.getModel();
-				bool flag = false;
-				bool flag2 = false;
+				bool relink = false;
+				bool linked = false;
 				for (int i = 0; i < e.size(); i++)
 				{
 					if (e.get(i) is AttributeStateChange)
@@ -1405,28 +1380,28 @@ namespace lornevia.application.mirror.ui.syncscroller
 						AttributeStateChange attributeStateChange = (AttributeStateChange)e.get(i);
 						if (attributeStateChange.tag() == SyncScroller.Model.link)
 						{
-							int intAt = model.getIntAt(SyncScroller.Model.link, 0, 0);
-							flag = true;
-							flag2 = (intAt == 1);
+							int linkValue = model.getIntAt(SyncScroller.Model.link, 0, 0);
+							relink = true;
+							linked = (linkValue == 1);
 						}
 						else if (attributeStateChange.tag() == SyncScroller.Model.policy)
 						{
 							// A policy change relinks only while link is on. With link off it has
 							// no effect until link is turned on.
-							int intAt2 = model.getIntAt(SyncScroller.Model.link, 0, 0);
-							if (intAt2 == 1)
+							int linkValue = model.getIntAt(SyncScroller.Model.link, 0, 0);
+							if (linkValue == 1)
 							{
-								flag = true;
-								flag2 = true;
+								relink = true;
+								linked = true;
 							}
 						}
 					}
 				}
-				if (flag)
+				if (relink)
 				{
 					// linkAllSeries runs at most once per event, even when both link and policy
 					// changed.
-					scroller.linkAllSeries(flag2);
+					scroller.linkAllSeries(linked);
 				}
 			}
 
@@ -1444,8 +1419,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1576,8 +1550,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1616,8 +1589,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1687,8 +1659,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1763,19 +1734,19 @@ namespace lornevia.application.mirror.ui.syncscroller
 								}
 								if (flag)
 								{
-									bool flag2 = false;
+									bool found = false;
 									LinkGroup linkGroup2 = null;
 									for (int l = 0; l < this.scroller.linkGroupList.size(); l++)
 									{
 										linkGroup2 = (LinkGroup)this.scroller.linkGroupList.get(l);
 										if (linkGroup2.belongs(dataNode))
 										{
-											flag2 = true;
+											found = true;
 											linkGroup2.addSeries(dataNode);
 											break;
 										}
 									}
-									if (!flag2)
+									if (!found)
 									{
 										this.scroller.newGroupIndex = this.scroller.newGroupIndex + 1;
 										linkGroup2 = new LinkGroup(this.scroller, this.scroller.mirrorContext, this.scroller.newGroupIndex);
@@ -1822,8 +1793,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -1906,8 +1876,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			private bool closeEnough(double d1, double d2, double accuracy)
 			{
 				// The comparison is strict: a difference equal to the accuracy does not count.
-				bool result = (java.lang.Math.abs(d1 - d2) < accuracy) ? true : false;
-				return result;
+				return (java.lang.Math.abs(d1 - d2) < accuracy) ? true : false;
 			}
 
 			private Xform calculateDataRegistrationXform(double[] stackTranslation, double[] stackRotation, double[] stackScale)
@@ -1952,8 +1921,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -2028,8 +1996,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -2078,8 +2045,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 				System.String viewerPin2 = this.scroller.getViewerPin(viewer2);
 				// Ordinal comparison of pin names: "A2" sorts before "A10"? No: "A10" sorts before
 				// "A2", as comparison is character by character.
-				int result = System.String.CompareOrdinal(viewerPin, viewerPin2);
-				return result;
+				return System.String.CompareOrdinal(viewerPin, viewerPin2);
 			}
 
 			public ViewerComparator(SyncScroller scroller)
@@ -2096,8 +2062,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]

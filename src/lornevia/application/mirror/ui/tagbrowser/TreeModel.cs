@@ -55,13 +55,11 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		
 		virtual public java.util.Iterator ports()
 		{
-			java.util.Iterator result = portal.ports();
-			return result;
+			return portal.ports();
 		}
 		virtual public lornevia.core.Port port(System.String name)
 		{
-			lornevia.core.Port result = portal.port(name);
-			return result;
+			return portal.port(name);
 		}
 		virtual public void  addPort(lornevia.core.Port.Definition defn)
 		{
@@ -69,8 +67,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		}
 		virtual public bool containsPort(System.String role)
 		{
-			bool result = portal.containsPort(role);
-			return result;
+			return portal.containsPort(role);
 		}
 		virtual public void  clear()
 		{
@@ -87,8 +84,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		
 		virtual public lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet result = model;
-			return result;
+			return model;
 		}
 		virtual public void  setModel(lornevia.data.model.DataSet model)
 		{
@@ -137,7 +133,6 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		
 		private System.Collections.IEnumerable GetChildren_flat(TreePath treePath)
 		{
-			TreeModel gcf = this;
 			System.Collections.ArrayList children = new System.Collections.ArrayList();
 			
 			bool grouping = getGrouping();
@@ -149,9 +144,9 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				if (source != null)
 				{
 					if (grouping)
-						gcf.findDataSets_flat(children, source);
+						this.findDataSets_flat(children, source);
 					else
-						gcf.findAttributes_flat(children, source);
+						this.findAttributes_flat(children, source);
 				}
 			}
 			else
@@ -167,7 +162,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					{
 						lornevia.data.model.DataAttribute da = (lornevia.data.model.DataAttribute) leaves.next();
 						
-						if (gcf.selfOrDescendentPassesFilter(da, false))
+						if (this.selfOrDescendentPassesFilter(da, false))
 						{
 							AttributeNode o = getUiNode(da);
 							// The cached node is shared, so its Parent is set to the node
@@ -190,7 +185,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 						{
 							lornevia.data.model.DataSet ds = (lornevia.data.model.DataSet) values.GetValue(i);
 							
-							if (gcf.selfOrDescendentPassesFilter(ds, false))
+							if (this.selfOrDescendentPassesFilter(ds, false))
 							{
 								DataSetNode o = getUiNode(ds);
 								o.Parent = node;
@@ -206,14 +201,13 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 		private System.Collections.IEnumerable GetChildren_tree(TreePath treePath)
 		{
-			TreeModel gct = this;
 			System.Collections.ArrayList children = new System.Collections.ArrayList();
 			
 			if (treePath.IsEmpty())
 			{
 				// The tree view's only root entry is the source dataset itself, shown only if
 				// something in it passes the filter.
-				if (source != null && gct.selfOrDescendentPassesFilter(source, true))
+				if (source != null && this.selfOrDescendentPassesFilter(source, true))
 					children.Add(getUiNode(source));
 			}
 			else
@@ -229,7 +223,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					{
 						lornevia.data.model.DataAttribute da = (lornevia.data.model.DataAttribute) leaves.next();
 						
-						if (gct.selfOrDescendentPassesFilter(da, true))
+						if (this.selfOrDescendentPassesFilter(da, true))
 						{
 							AttributeNode o = getUiNode(da);
 							o.Parent = node;
@@ -247,7 +241,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 						{
 							lornevia.data.model.DataNode dn1 = (lornevia.data.model.DataNode) sub.next();
 							
-							if (gct.selfOrDescendentPassesFilter(dn1, true))
+							if (this.selfOrDescendentPassesFilter(dn1, true))
 							{
 								DataSetNode o = getUiNode(dn1);
 								o.Parent = node;
@@ -268,7 +262,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 						{
 							lornevia.data.model.DataSet ds = (lornevia.data.model.DataSet) values.GetValue(i);
 							
-							if (gct.selfOrDescendentPassesFilter(ds, true))
+							if (this.selfOrDescendentPassesFilter(ds, true))
 							{
 								DataSetNode o = getUiNode(ds);
 								o.Parent = node;
@@ -284,34 +278,32 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		
 		public virtual System.Collections.IEnumerable GetChildren(TreePath treePath)
 		{
-			TreeModel gc = this;
 			
 			System.Collections.IEnumerable result;
 			// Any view value other than "flat", compared without case, falls back to the tree
 			// layout.
 			if ("flat".Equals(getView(), System.StringComparison.OrdinalIgnoreCase))
 			{
-				result = gc.GetChildren_flat(treePath);
+				result = this.GetChildren_flat(treePath);
 			}
 			else
 			{
-				result = gc.GetChildren_tree(treePath);
+				result = this.GetChildren_tree(treePath);
 			}
 			return result;
 		}
 		
 		public virtual bool IsLeaf(TreePath treePath)
 		{
-			TreeModel il = this;
 			
 			System.Boolean result;
 			if (("flat".Equals(getView(), System.StringComparison.OrdinalIgnoreCase)))
 			{
-				result = il.IsLeaf_flat(treePath);
+				result = this.IsLeaf_flat(treePath);
 			}
 			else
 			{
-				result = il.IsLeaf_tree(treePath);
+				result = this.IsLeaf_tree(treePath);
 			}
 			return result;
 		}
@@ -334,7 +326,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 			{
 				lornevia.data.model.DataAttribute da = ((AttributeNode) treePath.LastNode).da;
 				
-				System.Object values = (System.Object) da.toArray();
+				System.Object values = da.toArray();
 				// An attribute can expand only when its values are datasets and it has at least
 				// one. An empty sequence is a leaf.
 				result = !((values is lornevia.data.model.DataSet[] || values is lornevia.data.model.DataNode[]) && da.size() != 0);
@@ -359,7 +351,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 			{
 				lornevia.data.model.DataAttribute da = ((AttributeNode) treePath.LastNode).da;
 				
-				System.Object values = (System.Object) da.toArray();
+				System.Object values = da.toArray();
 				result = !((values is lornevia.data.model.DataSet[] || values is lornevia.data.model.DataNode[]) && da.size() != 0);
 			}
 			else
@@ -419,11 +411,10 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 		public virtual void fireNodesChanged(Node item)
 		{
-			TreeModel fnc = this;
 			
 			// The change is reported relative to the item's parent path, as TreeModelEventArgs
 			// expects.
-			Aga.Controls.Tree.TreePath path = fnc.GetPath(item.Parent);
+			Aga.Controls.Tree.TreePath path = this.GetPath(item.Parent);
 			
 			System.Collections.IEnumerator e = changeHandlers.GetEnumerator();
 			while (e.MoveNext())
@@ -445,8 +436,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 		private void  findDataSets_flat(System.Collections.ArrayList list, lornevia.data.model.DataSet root)
 		{
-			TreeModel fds = this;
-			if (fds.selfOrDescendentPassesFilter(root, false))
+			if (this.selfOrDescendentPassesFilter(root, false))
 			{
 				list.Add(getUiNode(root));
 			}
@@ -458,20 +448,19 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				while (i.hasNext())
 				{
 					lornevia.data.model.DataNode dn1 = (lornevia.data.model.DataNode) i.next();
-					fds.findDataSets_flat(list, dn1);
+					this.findDataSets_flat(list, dn1);
 				}
 			}
 		}
 
 		private void  findAttributes_flat(System.Collections.ArrayList list, lornevia.data.model.DataSet root)
 		{
-			TreeModel fa = this;
 			
 			java.util.Iterator iterator = root.iterator();
 			while (iterator.hasNext())
 			{
 				lornevia.data.model.DataAttribute item = (lornevia.data.model.DataAttribute) iterator.next();
-				if (fa.selfOrDescendentPassesFilter(item, false))
+				if (this.selfOrDescendentPassesFilter(item, false))
 					list.Add(getUiNode(item));
 			}
 			
@@ -482,25 +471,23 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				while (i.hasNext())
 				{
 					lornevia.data.model.DataNode dn1 = (lornevia.data.model.DataNode) i.next();
-					fa.findAttributes_flat(list, dn1);
+					this.findAttributes_flat(list, dn1);
 				}
 			}
 		}
 		
 		private bool selfOrDescendentPassesFilter(lornevia.data.model.DataSet root, bool checkDataNodes)
 		{
-			TreeModel sopf = this;
 			
 			System.String filterText = getFilter();
 			// A null filter shows everything. Otherwise a dataset stays visible when its own name
 			// matches or any attribute or nested dataset below it does, so the ancestors of a
 			// match are never pruned.
-			return filterText == null || sopf.applyFilter(filterText, root) || sopf.descendentPassesFilter(root, checkDataNodes);
+			return filterText == null || this.applyFilter(filterText, root) || this.descendentPassesFilter(root, checkDataNodes);
 		}
 
 		private bool descendentPassesFilter(lornevia.data.model.DataSet root, bool checkDataNodes)
 		{
-			TreeModel sopf = this;
 			
 			System.String filterText = getFilter();
 			if (filterText == null)
@@ -510,7 +497,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 			while (iterator.hasNext())
 			{
 				lornevia.data.model.DataAttribute item = (lornevia.data.model.DataAttribute) iterator.next();
-				if (sopf.selfOrDescendentPassesFilter(item, checkDataNodes))
+				if (this.selfOrDescendentPassesFilter(item, checkDataNodes))
 					return true;
 			}
 			
@@ -524,7 +511,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				while (it.hasNext())
 				{
 					lornevia.data.model.DataNode dn1 = (lornevia.data.model.DataNode) it.next();
-					if (sopf.selfOrDescendentPassesFilter(dn1, checkDataNodes))
+					if (this.selfOrDescendentPassesFilter(dn1, checkDataNodes))
 						return true;
 				}
 			}
@@ -534,7 +521,6 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 		private bool selfOrDescendentPassesFilter(lornevia.data.model.DataAttribute da, bool checkDataNodes)
 		{
-			TreeModel sopf = this;
 			
 			System.String filterText = getFilter();
 			if (filterText == null)
@@ -542,7 +528,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				return true;
 			}
 			
-			if (sopf.applyFilter(filterText, da))
+			if (this.applyFilter(filterText, da))
 			{
 				return true;
 			}
@@ -555,7 +541,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				for (int i = 0; i < a.Length; i++)
 				{
 					lornevia.data.model.DataSet ds = (lornevia.data.model.DataSet) a.GetValue(i);
-					if (sopf.selfOrDescendentPassesFilter(ds, checkDataNodes))
+					if (this.selfOrDescendentPassesFilter(ds, checkDataNodes))
 					{
 						return true;
 					}
@@ -595,18 +581,18 @@ namespace lornevia.application.mirror.ui.tagbrowser
 		public virtual bool applyFilter(System.String filter, lornevia.data.model.DataAttribute da)
 		{
 			System.String ft = formatTag(da.tag());
-			System.String dcmValue = (System.String) da.toDcmString();
+			System.String dcmValue = da.toDcmString();
 			// Matches when the lowered filter occurs in the lowered name, the formatted tag or the
 			// value string. A null filter always matches. The filter must already be lower case,
 			// as getFilter returns it.
-			return !(filter != null && ((System.String) da.name()).ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0 && ft.ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0 && dcmValue.ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0);
+			return !(filter != null && da.name().ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0 && ft.ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0 && dcmValue.ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0);
 		}
 
 
 		public virtual bool applyFilter(System.String filter, lornevia.data.model.DataSet ds)
 		{
 			// Datasets match on their name only, never on tag or value.
-			return !(filter != null && ((System.String) ds.name()).ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0);
+			return !(filter != null && ds.name().ToLower().IndexOf(filter, System.StringComparison.Ordinal) < 0);
 		}
 		
 		// tag as hex half-words (e.g. '0018,1000')
@@ -632,8 +618,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				ct++;
 			}
 			
-			System.String result = b.ToString();
-			return result;
+			return b.ToString();
 		}
 		
 		public virtual bool getGrouping()
@@ -668,7 +653,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				result = null;
 			else
 			{
-				System.String f = (System.String) ds.getStringAt(TagBrowser.Model.filter, 0, null);
+				System.String f = ds.getStringAt(TagBrowser.Model.filter, 0, null);
 				if (f == null)
 					result = null;
 				else
@@ -736,15 +721,14 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				tag = null;
 				value = null;
 				this.ds = ds;
-				name = ((System.String) ds.name());
+				name = ds.name();
 				tag = null;
 				value = null;
 			}
 
 			public override System.String ToString()
 			{
-				System.String result = ds.ToString();
-				return result;
+				return ds.ToString();
 			}
 			
 			public override int compareTo(System.String field, lornevia.application.mirror.ui.tagbrowser.TreeModel.NodeBase obj)
@@ -763,7 +747,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					other = (DataSetNode) obj;
 					if ("name".Equals(field))
 					{
-						result = System.String.CompareOrdinal((String) ds.name(), other.name);
+						result = System.String.CompareOrdinal(ds.name(), other.name);
 					}
 					else if ("tag".Equals(field))
 					{
@@ -797,7 +781,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 				tag = null;
 				value = null;
 				this.da = da;
-				name = ((System.String) da.name());
+				name = da.name();
 				tag = enclosingInstance.formatTag(da.tag());
 				
 				System.Object a = da.toArray();
@@ -826,8 +810,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 
 			public override System.String ToString()
 			{
-				System.String result = da.ToString();
-				return result;
+				return da.ToString();
 			}
 			
 			public override int compareTo(System.String field, lornevia.application.mirror.ui.tagbrowser.TreeModel.NodeBase obj)
@@ -844,7 +827,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					other = (AttributeNode) obj;
 					if ("name".Equals(field))
 					{
-						result = System.String.CompareOrdinal((String) da.name(), other.name);
+						result = System.String.CompareOrdinal(da.name(), other.name);
 					}
 					else if ("tag".Equals(field))
 					{
@@ -854,7 +837,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 					}
 					else if ("value".Equals(field))
 					{
-						result = System.String.CompareOrdinal((String) da.toDcmString(), other.da.toDcmString());
+						result = System.String.CompareOrdinal(da.toDcmString(), other.da.toDcmString());
 					}
 					else
 					{
@@ -976,8 +959,7 @@ namespace lornevia.application.mirror.ui.tagbrowser
 			{
 				// Accepts every candidate, so changes anywhere in the model dataset reach the
 				// listener.
-				bool result = true;
-				return result;
+				return true;
 			}
 			
 			public DomainQualifier(TreeModel enclosingInstance):base()

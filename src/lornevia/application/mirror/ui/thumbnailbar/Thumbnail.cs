@@ -63,7 +63,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                                 continue;
                             LocaleResourceManager lrm=(LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
                             String s=lrm.getStringResource(Assembly.GetExecutingAssembly(),"lornevia.application.mirror.ui.thumbnailbar.resources.UIthumbnailbarRes","PartitionText");
-                            ((DataSet)this.partition.review(j).image(p)).setAt(MirrorDictionary.Attributes.dataPartition,0,s);
+                            this.partition.review(j).image(p).setAt(MirrorDictionary.Attributes.dataPartition,0,s);
                         }
                     }
                 }
@@ -83,8 +83,8 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
                     DataPoint p=new DataPoint(i);
                     for(int j=0;j<viewCount;j++){
                         DataNode image=this.partition.review(j).image(p);
-                        if(image!=null&&((DataSet)image).contains(MirrorDictionary.Attributes.dataPartition))
-                            ((DataSet)image).remove(MirrorDictionary.Attributes.dataPartition);
+                        if(image!=null&&image.contains(MirrorDictionary.Attributes.dataPartition))
+                            image.remove(MirrorDictionary.Attributes.dataPartition);
                     }
                 }
             }

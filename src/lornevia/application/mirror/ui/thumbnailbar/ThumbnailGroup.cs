@@ -37,20 +37,17 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         
         public virtual Thumbnail getThumbnail(lornevia.data.DataSource images) {
             java.util.Iterator iter;
-            Thumbnail thx;
-            Thumbnail returnValue;
+            Thumbnail thumbnail;
             iter = this.thumbnails.iterator();
             while (iter.hasNext()) {
-                thx = ((Thumbnail)(iter.next()));
+                thumbnail = ((Thumbnail)(iter.next()));
                 // Matches by reference to the image source, not by equality, so an equal but
                 // separate source is not found.
-                if ((((object)(thx.getImages())) == ((object)(images)))) {
-                    returnValue = thx;
-                    return returnValue;
+                if ((((object)(thumbnail.getImages())) == ((object)(images)))) {
+                    return thumbnail;
                 }
             }
-            returnValue = null;
-            return returnValue;
+            return null;
         }
         
         public virtual void addThumbnail(Thumbnail thumbnail) {
@@ -87,16 +84,13 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone() {
-            com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
-            object obj = base.MemberwiseClone();
-            return obj;
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
+            return base.MemberwiseClone();
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string str;
-            str = com.ms.vjsharp.lang.ObjectImpl.jloToString(((object)(this)));
-            return str;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

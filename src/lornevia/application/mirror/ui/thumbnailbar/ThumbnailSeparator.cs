@@ -48,9 +48,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         }
         
         public virtual int getGroup() {
-            int retVal;
-            retVal = this.group;
-            return retVal;
+            return this.group;
         }
         
         private void InitializeComponent() {
@@ -65,9 +63,8 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         public virtual object MemberwiseClone() {
-            com.ms.vjsharp.lang.ObjectImpl.clone(((object)(this)));
-            object obj = base.MemberwiseClone();
-            return obj;
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
+            return base.MemberwiseClone();
         }
     }
 }

@@ -135,7 +135,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
                     // Sorts newest first: a larger clinical date-time value comes before a smaller
                     // one. Items missing the value use Double.MIN_VALUE.
-                    return d1 > d2 ? -1 : (int) (d1 < d2 ? 1 : 0);
+                    return d1 > d2 ? -1 : d1 < d2 ? 1 : 0;
                 }
             }
 
@@ -145,17 +145,13 @@ namespace lornevia.application.mirror.ui.thumbnailbar
             {
                 ObjectImpl.clone(this);
 
-                object retValue_92 = base.MemberwiseClone();
-
-                return retValue_92;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = ObjectImpl.jloToString(this);
-
-                return retValue;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -229,7 +225,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
                     // would stay in the viewer model.
                     if (this.series != null)
                     {
-                        ((DataSet) this.series).removeListener(this.seriesSink);
+                        this.series.removeListener(this.seriesSink);
 
                         this.removeInsets();
 
@@ -316,14 +312,14 @@ namespace lornevia.application.mirror.ui.thumbnailbar
                         }
                     }
 
-                    ((DataSet) this.series).addListener(this.seriesSink);
+                    this.series.addListener(this.seriesSink);
                 }
             }
             else
             {
                 if (this.series != null)
                 {
-                    ((DataSet) this.series).removeListener(this.seriesSink);
+                    this.series.removeListener(this.seriesSink);
 
                     this.removeInsets();
 
@@ -346,16 +342,12 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
         private ThumbnailViewerListener getListener()
         {
-            ThumbnailViewerListener retValue_771 = this.listener;
-
-            return retValue_771;
+            return this.listener;
         }
 
         public virtual int getGroup()
         {
-            int retValue_923 = this.group;
-
-            return retValue_923;
+            return this.group;
         }
 
         public virtual void setThumbnail(int group, int thumbnail)
@@ -382,25 +374,23 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
         public virtual int getThumbnail()
         {
-            int retValue_739 = this.thumbnail;
-
-            return retValue_739;
+            return this.thumbnail;
         }
 
         private DataSource getSource()
         {
-            DataSource retValue_1679;
+            DataSource source;
 
             if (this.viewer.port(DATASOURCE_PORT).count() > 0)
             {
-                retValue_1679 = (DataSource) this.viewer.port(DATASOURCE_PORT).pin(0).wire();
+                source = (DataSource) this.viewer.port(DATASOURCE_PORT).pin(0).wire();
             }
             else
             {
-                retValue_1679 = null;
+                source = null;
             }
 
-            return retValue_1679;
+            return source;
         }
 
         private void updateSource()
@@ -510,9 +500,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
 
             // Falls back to the series description when no configured tooltip attribute produced
             // text. It also falls back when the tooltip model entry is absent.
-            string retValue_2117 = tooltip == null || StringImpl.length(tooltip) <= 0 ? ((DataSet) DataModelUtil.getSeriesFromImage(image)).getStringAt(SERIES_DESCRIPTION, 0, "") : tooltip;
-
-            return retValue_2117;
+            return tooltip == null || StringImpl.length(tooltip) <= 0 ? DataModelUtil.getSeriesFromImage(image).getStringAt(SERIES_DESCRIPTION, 0, "") : tooltip;
         }
 
         [JavaFlags(4)]
@@ -596,9 +584,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
                 }
             }
 
-            DataSet retValue_3375 = (DataSet) _template[0].copy();
-
-            return retValue_3375;
+            return (DataSet) _template[0].copy();
         }
 
         /// <summary>
@@ -930,17 +916,13 @@ namespace lornevia.application.mirror.ui.thumbnailbar
             {
                 ObjectImpl.clone(this);
 
-                object retValue_772 = base.MemberwiseClone();
-
-                return retValue_772;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string retValue = ObjectImpl.jloToString(this);
-
-                return retValue;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -950,9 +932,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar
         {
             ObjectImpl.clone(this);
 
-            object retValue_3478 = base.MemberwiseClone();
-
-            return retValue_3478;
+            return base.MemberwiseClone();
         }
 
         [JavaFlags(1545)]

@@ -792,46 +792,42 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 		
 		public virtual  java.util.Iterator ports()
 		{
-			java.util.Iterator result = ((lornevia.core.PortalImpl)this.core).ports();
-			return result;
+			return this.core.ports();
 		}
 		
 		public virtual  lornevia.core.Port port(string name)
 		{
-			lornevia.core.Port result = ((lornevia.core.PortalImpl)this.core).port(name);
-			return result;
+			return this.core.port(name);
 		}
 		
 		public virtual  void  addPort(lornevia.core.Port.Definition defn)
 		{
-			((lornevia.core.PortalImpl)this.core).addPort(defn);
+			this.core.addPort(defn);
 		}
 		
 		public virtual  bool containsPort(string role)
 		{
-			bool result = ((lornevia.core.PortalImpl)this.core).containsPort(role);
-			return result;
+			return this.core.containsPort(role);
 		}
 		
 		public virtual  void  clear()
 		{
-			((lornevia.core.PortalImpl)this.core).clear();
+			this.core.clear();
 		}
 		
 		public virtual  void  addListener(lornevia.core.Portal.Listener listener)
 		{
-			((lornevia.core.PortalImpl)this.core).addListener(listener);
+			this.core.addListener(listener);
 		}
 		
 		public virtual  void  removeListener(lornevia.core.Portal.Listener listener)
 		{
-			((lornevia.core.PortalImpl)this.core).removeListener(listener);
+			this.core.removeListener(listener);
 		}
 		
 		public virtual  lornevia.data.model.DataSet getModel()
 		{
-			lornevia.data.model.DataSet result = this.core.getModel();
-			return result;
+			return this.core.getModel();
 		}
 		
 		/// <summary>
@@ -856,8 +852,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 				interactor = this.m_viewer.port("#InteractorPort").pin(interactorName).wire();
 				model = ((lornevia.core.Actor)interactor).getModel();
 			}
-			lornevia.data.model.DataSet result = model;
-			return result;
+			return model;
 		}
 		
 		public virtual  void  Reset()
@@ -1250,7 +1245,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			}
 			lornevia.data.model.DataNode image = null;
 			// An empty typed array is passed so toArray returns Pin[].
-			lornevia.core.Pin[] pins = ((lornevia.core.Pin[]) (new lornevia.core.Pin[0]));
+			lornevia.core.Pin[] pins = new lornevia.core.Pin[0];
 			int imageCount = 0;
 			pins = (lornevia.core.Pin[]) this.core.getViewer().port("#DataPort").pins().toArray(pins);
 			if (pins != null)
@@ -1327,7 +1322,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			object viewPage = this.core.getViewPage();
 			if (viewPage != null)
 			{
-				lornevia.application.mirror.imaging.utilities.PrintUtils.oeprint(mode, viewPage, this.core.getProduct());
+				lornevia.application.mirror.imaging.utilities.PrintUtils.openFilmComposer(mode, viewPage, this.core.getProduct());
 			}
 			else
 			{
@@ -1940,7 +1935,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 				{
 					// Plain buttons have no Checked property, so the pressed back colour itself
 					// records the checked state. setChecked must keep the two in step.
-					isChecked = item.BackColor.Equals((System.Object) this.buttonPressedBackColour);
+					isChecked = item.BackColor.Equals(this.buttonPressedBackColour);
 				}
 			}
 			return isChecked;
@@ -2004,7 +1999,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			string tagString = "greyscale@" + currentPreset;
 			for (int i = 0; i < this.tsbGreyScale.DropDownItems.Count; i++)
 			{
-				item = (System.Windows.Forms.ToolStripItem) this.tsbGreyScale.DropDownItems[i];
+				item = this.tsbGreyScale.DropDownItems[i];
 				if (item is System.Windows.Forms.ToolStripSeparator)
 				{
 					continue;
@@ -2160,7 +2155,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			string tagString = "demographics@" + this.core.getTextLevel();
 			for (int i = 0; i < this.tsbDemographics.DropDownItems.Count; i++)
 			{
-				System.Windows.Forms.ToolStripItem item = (System.Windows.Forms.ToolStripItem) this.tsbDemographics.DropDownItems[i];
+				System.Windows.Forms.ToolStripItem item = this.tsbDemographics.DropDownItems[i];
 				if (item is System.Windows.Forms.ToolStripSeparator)
 				{
 					continue;
@@ -2283,7 +2278,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 				}
 				for (int i = 0; i < this.tsbLinkViewers.DropDownItems.Count; i++)
 				{
-					System.Windows.Forms.ToolStripItem ddItem = (System.Windows.Forms.ToolStripItem) this.tsbLinkViewers.DropDownItems[i];
+					System.Windows.Forms.ToolStripItem ddItem = this.tsbLinkViewers.DropDownItems[i];
 					if (ddItem is System.Windows.Forms.ToolStripSeparator)
 					{
 						continue;
@@ -2650,8 +2645,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 		}
 		
@@ -2675,8 +2669,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			
 			public virtual bool get_Checked()
 			{
-				bool result = this.isChecked;
-				return result;
+				return this.isChecked;
 			}
 			
 			public virtual void  set_Checked(bool @checked)
@@ -2727,8 +2720,7 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 		}
 		
@@ -2748,15 +2740,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -2790,15 +2780,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -2842,15 +2830,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -2872,15 +2858,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -2902,15 +2886,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -3017,15 +2999,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -3058,15 +3038,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -3098,15 +3076,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -3138,15 +3114,13 @@ namespace lornevia.application.mirror.ui.viewingcontrols
 			public virtual  object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[global::com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public  override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}
