@@ -1,67 +1,168 @@
 using System;
-using com.ms.vjsharp.cor;
+using System.Diagnostics;
+using System.IO;
+
 using com.ms.vjsharp.lang;
-using System.Windows.Forms;
-using java.io;
-using java.lang;
-using lornevia.application.data.utilities;
-using lornevia.application.installer;
 using lornevia.c4;
-using lornevia.c4.utilities;
-using lornevia.toolkit;
+using lornevia.core;
 using lornevia.toolkit.imaging;
-using SvcConstants = lornevia.application.installer.SvcConstants;
-using DbBeans = lornevia.application.data.db.DbBeans;
+using lornevia.util;
+
+using lornevia.application.core.utilities;
+
+using Class = java.lang.Class;
 
 namespace lornevia.application.plugin.installer
 {
-    /// <summary>
-    /// Summary description for IAPInstaller.
-    /// </summary>
-    public class IapInstaller : BaseInstaller
+    [Serializable]
+    public abstract class IapInstaller : BaseInstaller
     {
+        public static String LICENSE_PATH_PREFERENCE = "licensePath";
+        public static String USE_PROD_LICENSE_FOR_IAP = "useProdLicenseforIAP";
 
-        /// <summary> constructor </summary>
-        [JavaThrownExceptions("1;java/lang/Exception;")]
-        public IapInstaller(java.lang.Class logClient)
-            : base(logClient)
+        Class connectionClass;
+
+        public IapInstaller(Class connectionClass)
         {
-            // logClient is handed to the base installer.
-            return;
+            this.connectionClass = connectionClass;
         }
 
-        /// <summary>
-        /// Begin installation.
-        /// </summary>
-        /// <param name="product"> open.c4 product for installation </param>
-        public override void  install(Product product)
+        public override void install(Product product)
         {
-			// Does nothing. Subclasses that need install work override this method.
-			return;
-		}
+            String id = productIdentifier(product);
+            logger.debug("IapInstaller.install() called with [" + id + "].");
 
-        /// <summary>
-        /// Repair product.
-        /// </summary>
-        /// <param name="product"> open.c4 product for repair </param>
-		public override void  repair(Product product)
-        {
-			// Repair and uninstall both delegate to the ImagingConnection singleton.
-			ImagingConnection pconn = ImagingConnection.getInstance();
-			pconn.repair();
-			return;
-		}
+            // An explicit licensePath preference wins; the product license is used only when that
+            // preference is empty.
+            String licensePath = StringImpl.trim(Preference.getString(connectionClass, IapInstaller.LICENSE_PATH_PREFERENCE, ""));
+            if (StringImpl.equals(licensePath, ""))
+            {
+                logger.debug("No license path specified.");
+                // Using the product license is the default when the preference is absent.
+                if (Preference.getBoolean(ObjectImpl.getClass(product), IapInstaller.USE_PROD_LICENSE_FOR_IAP, true))
+                {
+                    logger.debug("Product license to be used for IAP servers.");
+                    if (product is ProductBase)
+                    {
+                        ProductBase prod = (ProductBase)product;
+                        // A product with an empty license identifier has no license file, so no
+                        // path is set.
+                        if (!StringImpl.equals(prod.getLicenseIdentifier(), ""))
+                        {
+                            licensePath = prod.getLicenseLocation();
+                            logger.debug("Product license location to be used is [" + licensePath + "].");
+                        }
+                        else
+                        {
+                            logger.debug("Product has no license component, no action taken.");
+                        }
+                    }
+                    else
+                    {
+                        logger.debug("Product not derived from ProductBase, no action taken.");
+                    }
+                }
+                else
+                {
+                    logger.debug("Product license is not to be used for IAP servers.");
+                }
+            }
+            else
+            {
+                logger.debug("License preference is [" + licensePath + "].");
+            }
 
-        /// <summary>
-        /// Uninstall product.
-        /// </summary>
-        /// <param name="product"> open.c4 product for uninstall </param>
-		public override void  uninstall(Product product)
+            if (!StringImpl.equals(licensePath, ""))
+            {
+                // Stored as an absolute path so later readers do not depend on the working
+                // directory.
+                licensePath = Locator.getAbsolutePath(licensePath);
+                if (connectionClass != null)
+                {
+                    setInstallProperty(connectionClass, IapInstaller.LICENSE_PATH_PREFERENCE, licensePath);
+                }
+                else
+                {
+                    logger.warning("No connection class so can't set license.");
+                }
+            }
+
+            logger.debug("IapInstaller.install() for [" + id + "] complete.");
+        }
+
+        public override void repair(Product product)
         {
-			ImagingConnection pconn = ImagingConnection.getInstance();
-			pconn.uninstall();
-			return;
-		}
+            // Repair repeats the install steps.
+            install(product);
+        }
+
+        public override void uninstall(Product product)
+        {
+            //Do nothing
+        }
+
+        public virtual void stopServer(int port)
+        {
+            string portStr = StringImpl.valueOf(port);
+            string path = Platform.getToolkitPath(ObjectImpl.getClass(this));
+            string iapctlPath = System.IO.Path.Combine(path, "iapctl.exe");
+            string iapshutdownPath = System.IO.Path.Combine(path, "iapshutdown.exe");
+
+            logger.debug("Stopping server on port [" + StringImpl.valueOf(port) + "].");
+
+            // The -1 start value means a failed probe skips the shutdown step.
+            int status = -1;
+            try
+            {
+                String args = "-server localhost:" + portStr + " -alive";
+
+                ProcessStartInfo psi = new ProcessStartInfo();
+                logger.debug("Running [" + iapctlPath + "] with args [" + args + "].");
+                psi.FileName = iapctlPath;
+                psi.Arguments = args;
+                psi.CreateNoWindow = true;
+                psi.ErrorDialog = true;
+                psi.UseShellExecute = false;
+
+                Process proc = Process.Start(psi);
+                proc.WaitForExit();
+                status = proc.ExitCode;
+            }
+            catch (Exception e)
+            {
+                // If iapctl cannot be run, status is forced to 0 so a shutdown is still tried
+                // rather than leaving a server running.
+                status = 0;
+                logger.warning("Could not use iapctl to close server on port [" + portStr + "] (" + e + ").");
+            }
+
+            // Exit code 0 from the -alive probe means a server answered on the port; any other
+            // code skips the shutdown.
+            if (status == 0)
+            {
+                try
+                {
+                    // Do shut down, then no waiting for actions complete if attached (grace = 0)
+                    String args = "-grace 0 -server localhost:" + portStr;
+
+                    ProcessStartInfo psi = new ProcessStartInfo();
+                    logger.debug("Running [" + iapshutdownPath + "] with args [" + args + "].");
+                    psi.FileName = iapshutdownPath;
+                    psi.Arguments = args;
+                    psi.CreateNoWindow = true;
+                    psi.ErrorDialog = true;
+                    psi.UseShellExecute = false;
+
+                    Process proc = Process.Start(psi);
+                    // Waits so the port is free before the caller goes on to write settings; its
+                    // exit code is not checked.
+                    proc.WaitForExit();
+                }
+                catch (Exception e)
+                {
+                    logger.warning("Could not use iapshutdown to close server on port [" + portStr + "] (" + e + ").");
+                }
+            }
+        }
     }
-
 }
