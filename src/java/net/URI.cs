@@ -125,9 +125,7 @@ namespace java.net
 		public virtual System.Object MemberwiseClone()
 		{
             ObjectImpl.clone(this);
-			System.Object tempObject;
-			tempObject = base.MemberwiseClone();
-			return tempObject;
+			return base.MemberwiseClone();
 		}
 	}
 }

@@ -257,9 +257,7 @@ namespace java.nio
 		public virtual System.Object MemberwiseClone()
 		{
             ObjectImpl.clone(this);
-			System.Object tempObject;
-			tempObject = base.MemberwiseClone();
-			return tempObject;
+			return base.MemberwiseClone();
 		}
 	}
 }

@@ -39,8 +39,7 @@ namespace java.awt.geom
 
         public override string ToString()
         {
-            string __dummyPhiVar0 = ObjectImpl.jloToString((object)this);
-            return __dummyPhiVar0;
+            return ObjectImpl.jloToString((object)this);
         }
     }
 }

@@ -68,8 +68,7 @@ namespace lornevia.c4.utilities
 			
 			// The same completed result, with state null, is returned by every successful
 			// configure call.
-			AsyncResult retvalue = voidResult;
-			return retvalue;
+			return voidResult;
 		}
 		
 		/// <summary> 
@@ -79,8 +78,7 @@ namespace lornevia.c4.utilities
 		public virtual AsyncResult getName()
 		{
 			// Before configure has been called, this is null, as are the other two getters.
-			AsyncResult retvalue = name;
-			return retvalue;
+			return name;
 		}
 		
 		/// <summary> 
@@ -89,8 +87,7 @@ namespace lornevia.c4.utilities
 		/// </summary>
 		public virtual AsyncResult getRule()
 		{
-			AsyncResult retvalue = rule;
-			return retvalue;
+			return rule;
 		}
 		
 		/// <summary> 
@@ -99,8 +96,7 @@ namespace lornevia.c4.utilities
 		/// </summary>
 		public virtual AsyncResult getProductIdentifier()
 		{
-			AsyncResult retvalue = productIdentifier;
-			return retvalue;
+			return productIdentifier;
 		}
 		
 		/// <seealso cref="java.lang.Object.equals(java.lang.Object)">
@@ -109,16 +105,14 @@ namespace lornevia.c4.utilities
 		{
 			// Two rules are equal when their rule string, product identifier and name states are
 			// all equal.
-			bool retvalue = o is CustomRule && (this.rule.getState().Equals(((CustomRule) o).rule.getState())) && (this.productIdentifier.getState().Equals(((CustomRule) o).productIdentifier.getState())) && (this.name.getState().Equals(((CustomRule) o).name.getState()));
-			return retvalue;
+			return o is CustomRule && (this.rule.getState().Equals(((CustomRule) o).rule.getState())) && (this.productIdentifier.getState().Equals(((CustomRule) o).productIdentifier.getState())) && (this.name.getState().Equals(((CustomRule) o).name.getState()));
 		}
 		
 		/// <seealso cref="java.lang.Object.hashCode()">
 		/// </seealso>
 		public override int GetHashCode()
 		{
-			int retvalue = this.hash;
-			return retvalue;
+			return this.hash;
 		}
 	}
 }

@@ -483,48 +483,42 @@ namespace lornevia.c4.utilities
 		/// </summary>
 		public virtual AsyncResult createProduct(System.String identifier)
 		{
-			AsyncResult retvalue = createProduct(identifier, null, "protected", null, true, null);
-			return retvalue;
+			return createProduct(identifier, null, "protected", null, true, null);
 		}
 		
 		/// <summary> 
 		/// </summary>
 		public virtual AsyncResult createProduct(System.String identifier, System.Object parent)
 		{
-			AsyncResult retvalue = createProduct(identifier, parent, "protected", null, true, null);
-			return retvalue;
+			return createProduct(identifier, parent, "protected", null, true, null);
 		}
 		
 		/// <summary> 
 		/// </summary>
 		public virtual AsyncResult createProduct(System.String identifier, System.Object parent, System.String policy)
 		{
-			AsyncResult retvalue = createProduct(identifier, parent, policy, null, true, null);
-			return retvalue;
+			return createProduct(identifier, parent, policy, null, true, null);
 		}
 		
 		/// <summary> 
 		/// </summary>
 		public virtual AsyncResult createProduct(System.String identifier, System.Object parent, System.String policy, System.String guid)
 		{
-			AsyncResult retvalue = createProduct(identifier, parent, policy, guid, true, null);
-			return retvalue;
+			return createProduct(identifier, parent, policy, guid, true, null);
 		}
 		
 		/// <summary> 
 		/// </summary>
 		public virtual AsyncResult createProduct(System.String identifier, System.Object parent, System.String policy, System.String guid, bool initialize)
 		{
-			AsyncResult retvalue = createProduct(identifier, parent, policy, guid, initialize, null);
-			return retvalue;
+			return createProduct(identifier, parent, policy, guid, initialize, null);
 		}
 		
 		/// <summary> 
 		/// </summary>
 		public virtual AsyncResult destroyProduct(Product product)
 		{
-			AsyncResult retvalue = destroyProduct(product, 0);
-			return retvalue;
+			return destroyProduct(product, 0);
 		}
 		
 		/// <summary> 

@@ -19,20 +19,17 @@ namespace lornevia.c4.utilities
 	{
 		public static System.String[] split(System.String source, System.String separator)
 		{
-			System.String[] retvalue = split(source, separator, true, - 1);
-			return retvalue;
+			return split(source, separator, true, - 1);
 		}
 		
 		public static System.String[] split(System.String source, System.String separator, int maxPieces)
 		{
-			System.String[] retvalue = split(source, separator, true, maxPieces);
-			return retvalue;
+			return split(source, separator, true, maxPieces);
 		}
 		
 		public static System.String[] split(System.String source, System.String separator, bool collapse)
 		{
-			System.String[] retvalue = split(source, separator, collapse, - 1);
-			return retvalue;
+			return split(source, separator, collapse, - 1);
 		}
 		
 		/// <summary>
@@ -89,14 +86,12 @@ namespace lornevia.c4.utilities
 				}
 			}
 			
-			System.String[] retvalue = (System.String[]) resultList.toArray(new System.String[0]);
-			return retvalue;
+			return (System.String[]) resultList.toArray(new System.String[0]);
 		}
 		
 		public static System.String dataToString(System.Object data)
 		{
-			System.String retvalue = dataToString(data, '\\');
-			return retvalue;
+			return dataToString(data, '\\');
 		}
 		
 		public static System.String dataToString(System.Object data, char sep)
@@ -126,8 +121,7 @@ namespace lornevia.c4.utilities
 		
 		public static System.Object stringToData(System.String data)
 		{
-			System.Object retvalue = stringToData(data, '\\');
-			return retvalue;
+			return stringToData(data, '\\');
 		}
 		
 		public static System.Object stringToData(System.String data, char sep)
@@ -158,20 +152,17 @@ namespace lornevia.c4.utilities
 		
 		public static System.String[] stringToStringArray(System.String text)
 		{
-			System.String[] retvalue = stringToStringArray(text, '\\');
-			return retvalue;
+			return stringToStringArray(text, '\\');
 		}
 		
 		public static System.String[] stringToStringArray(System.String text, char sep)
 		{
-			System.String[] retvalue = split(text, ((System.Char) sep).ToString());
-			return retvalue;
+			return split(text, ((System.Char) sep).ToString());
 		}
 		
 		public static System.String stringArrayToString(System.String[] strings)
 		{
-			System.String retvalue = stringArrayToString(strings, '\\');
-			return retvalue;
+			return stringArrayToString(strings, '\\');
 		}
 		
 		public static System.String stringArrayToString(System.String[] strings, char sep)
@@ -191,8 +182,7 @@ namespace lornevia.c4.utilities
 		
 		public static int[] stringToIntArray(System.String text)
 		{
-			int[] retvalue = stringToIntArray(text, '\\');
-			return retvalue;
+			return stringToIntArray(text, '\\');
 		}
 		
 		public static int[] stringToIntArray(System.String text, char sep)
@@ -214,8 +204,7 @@ namespace lornevia.c4.utilities
 		
 		public static System.String intArrayToString(int[] ints)
 		{
-			System.String retvalue = intArrayToString(ints, '\\');
-			return retvalue;
+			return intArrayToString(ints, '\\');
 		}
 		
 		public static System.String intArrayToString(int[] ints, char sep)

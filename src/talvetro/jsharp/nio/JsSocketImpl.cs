@@ -36,8 +36,7 @@ namespace talvetro.jsharp.nio
 
         public virtual Channel getChannel()
         {
-            Channel __dummyPhiVar0 = this.channel;
-            return __dummyPhiVar0;
+            return this.channel;
         }
 
         /// <summary>
@@ -118,8 +117,7 @@ namespace talvetro.jsharp.nio
         public virtual int getRemotePort()
         {
             IPEndPoint remoteEP = (IPEndPoint)this.socket.RemoteEndPoint;
-            int __dummyPhiVar0 = remoteEP.Port;
-            return __dummyPhiVar0;
+            return remoteEP.Port;
         }
 
         /* throws IOException */
@@ -176,14 +174,12 @@ namespace talvetro.jsharp.nio
 
         public override FileDescriptor getFileDescriptor()
         {
-            FileDescriptor __dummyPhiVar0 = this.fd;
-            return __dummyPhiVar0;
+            return this.fd;
         }
 
         public override InetAddress getInetAddress()
         {
-            InetAddress __dummyPhiVar0 = this.address;
-            return __dummyPhiVar0;
+            return this.address;
         }
 
         /* throws IOException */
@@ -197,14 +193,12 @@ namespace talvetro.jsharp.nio
                     this.inputStream = new SocketInputStream(this);
                 }
             }
-            InputStream __dummyPhiVar0 = this.inputStream;
-            return __dummyPhiVar0;
+            return this.inputStream;
         }
 
         public override int getLocalPort()
         {
-            int __dummyPhiVar0 = this.localport;
-            return __dummyPhiVar0;
+            return this.localport;
         }
 
         /* throws SocketException */
@@ -267,14 +261,12 @@ namespace talvetro.jsharp.nio
                     this.outputStream = new SocketOutputStream(this);
                 }
             }
-            OutputStream __dummyPhiVar0 = this.outputStream;
-            return __dummyPhiVar0;
+            return this.outputStream;
         }
 
         public override int getPort()
         {
-            int __dummyPhiVar0 = this.port;
-            return __dummyPhiVar0;
+            return this.port;
         }
 
         /* throws IOException */
@@ -394,8 +386,7 @@ namespace talvetro.jsharp.nio
         {
             // Converts through the textual form of the address, so InetAddress.getByName gets a
             // literal and does not do a name lookup.
-            InetAddress __dummyPhiVar0 = InetAddress.getByName(((Object)address).ToString());
-            return __dummyPhiVar0;
+            return InetAddress.getByName(((Object)address).ToString());
         }
 
         /// <summary>
@@ -409,16 +400,14 @@ namespace talvetro.jsharp.nio
             {
                 ex = new java.net.SocketException(((Throwable)ex).getMessage());
             }
-            java.net.SocketException __dummyPhiVar0 = (java.net.SocketException)ex;
-            return __dummyPhiVar0;
+            return (java.net.SocketException)ex;
         }
 
         /* throws CloneNotSupportedException */
         public override Object MemberwiseClone()
         {
             ObjectImpl.clone((Object)this);
-            Object __dummyPhiVar0 = base.MemberwiseClone();
-            return __dummyPhiVar0;
+            return base.MemberwiseClone();
         }
 
         private FileDescriptor fd;
@@ -437,8 +426,7 @@ namespace talvetro.jsharp.nio
 
             public JsSocketChannel channel()
             {
-                JsSocketChannel __dummyPhiVar0 = (JsSocketChannel)this._this.channel;
-                return __dummyPhiVar0;
+                return (JsSocketChannel)this._this.channel;
             }
 
             /* throws IOException */
@@ -451,8 +439,7 @@ namespace talvetro.jsharp.nio
             /* throws IOException */
             public override int available()
             {
-                int __dummyPhiVar0 = this._this.available();
-                return __dummyPhiVar0;
+                return this._this.available();
             }
 
             /* throws IOException */
@@ -496,14 +483,12 @@ namespace talvetro.jsharp.nio
             public override Object MemberwiseClone()
             {
                 ObjectImpl.clone((Object)this);
-                Object __dummyPhiVar0 = base.MemberwiseClone();
-                return __dummyPhiVar0;
+                return base.MemberwiseClone();
             }
 
             public override String ToString()
             {
-                String __dummyPhiVar0 = ObjectImpl.jloToString((Object)this);
-                return __dummyPhiVar0;
+                return ObjectImpl.jloToString((Object)this);
             }
         }
 
@@ -513,8 +498,7 @@ namespace talvetro.jsharp.nio
 
             public JsSocketChannel channel()
             {
-                JsSocketChannel __dummyPhiVar0 = (JsSocketChannel)this._this.channel;
-                return __dummyPhiVar0;
+                return (JsSocketChannel)this._this.channel;
             }
 
             /* throws IOException */
@@ -552,14 +536,12 @@ namespace talvetro.jsharp.nio
             public override Object MemberwiseClone()
             {
                 ObjectImpl.clone((Object)this);
-                Object __dummyPhiVar0 = base.MemberwiseClone();
-                return __dummyPhiVar0;
+                return base.MemberwiseClone();
             }
 
             public override String ToString()
             {
-                String __dummyPhiVar0 = ObjectImpl.jloToString((Object)this);
-                return __dummyPhiVar0;
+                return ObjectImpl.jloToString((Object)this);
             }
         }
     } // JsSocketImpl

@@ -150,8 +150,7 @@ namespace talvetro.jsharp.nio
         public object MemberwiseClone()
         {
             ObjectImpl.clone((object)this);
-            object __dummyPhiVar0 = base.MemberwiseClone();
-            return __dummyPhiVar0;
+            return base.MemberwiseClone();
         }
 
     } // WSAError

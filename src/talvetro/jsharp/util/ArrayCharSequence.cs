@@ -53,14 +53,12 @@ namespace talvetro.jsharp.util
         /// </summary>
         public virtual char charAt(int i)
         {
-            char __dummyPhiVar0 = this.inner[this.offset + i];
-            return __dummyPhiVar0;
+            return this.inner[this.offset + i];
         }
 
         public virtual int length()
         {
-            int __dummyPhiVar0 = this.al;
-            return __dummyPhiVar0;
+            return this.al;
         }
 
         /// <summary>
@@ -69,24 +67,21 @@ namespace talvetro.jsharp.util
         /// </summary>
         public virtual CharSequence subSequence(int begin, int end)
         {
-            CharSequence __dummyPhiVar0 = new ArrayCharSequence(
+            return new ArrayCharSequence(
                         this.inner, this.offset + begin, end - begin);
-            return __dummyPhiVar0;
         }
 
         public override string ToString()
         {
-            string __dummyPhiVar0 = new string(this.inner, 
+            return new string(this.inner, 
                         this.offset, this.al);
-            return __dummyPhiVar0;
         }
 
         /* throws CloneNotSupportedException */
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone((object)this);
-            object __dummyPhiVar0 = base.MemberwiseClone();
-            return __dummyPhiVar0;
+            return base.MemberwiseClone();
         }
 
     } // ArrayCharSequence

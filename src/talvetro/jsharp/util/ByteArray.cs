@@ -135,14 +135,12 @@ namespace talvetro.jsharp.util
         public Object MemberwiseClone()
         {
             ObjectImpl.clone((Object)this);
-            Object __dummyPhiVar0 = base.MemberwiseClone();
-            return __dummyPhiVar0;
+            return base.MemberwiseClone();
         }
 
         public override String ToString()
         {
-            String __dummyPhiVar0 = ObjectImpl.jloToString((Object)this);
-            return __dummyPhiVar0;
+            return ObjectImpl.jloToString((Object)this);
         }
     } // ByteArray
 

@@ -32,14 +32,12 @@ namespace talvetro.jsharp.util
 
         public virtual char charAt(int i)
         {
-            char __dummyPhiVar0 = StringImpl.charAt(this.inner, i);
-            return __dummyPhiVar0;
+            return StringImpl.charAt(this.inner, i);
         }
 
         public virtual int length()
         {
-            int __dummyPhiVar0 = StringImpl.length(this.inner);
-            return __dummyPhiVar0;
+            return StringImpl.length(this.inner);
         }
 
         /// <summary>
@@ -47,9 +45,8 @@ namespace talvetro.jsharp.util
         /// </summary>
         public virtual CharSequence subSequence(int begin, int end)
         {
-            CharSequence __dummyPhiVar0 = new StringCharSequence(
+            return new StringCharSequence(
                         StringImpl.substring(this.inner, begin, end));
-            return __dummyPhiVar0;
         }
 
         public override string ToString()
@@ -61,8 +58,7 @@ namespace talvetro.jsharp.util
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone((object)this);
-            object __dummyPhiVar0 = base.MemberwiseClone();
-            return __dummyPhiVar0;
+            return base.MemberwiseClone();
         }
 
     } // StringCharSequence

@@ -15,9 +15,7 @@ namespace lornevia.application.c4.services.security.authenticator
 			ObjectImpl.clone(this);
 			{
 				
-				System.Object tempObject = null;
-				tempObject = base.MemberwiseClone();
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]

@@ -21,10 +21,7 @@ namespace lornevia.application.c4.services.security.authenticator
 		}
 		public virtual System.Object get_SamlToken()
 		{
-			System.Object tempObject2 = null;
-			tempObject2 = m_AccessTokenImpl.get_SamlToken();
-			System.Object tempObject = tempObject2;
-			return tempObject;
+			return m_AccessTokenImpl.get_SamlToken();
 		}
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/Exception;")]
 		[com.ms.vjsharp.cor.JavaFlags(4)]

@@ -20,10 +20,7 @@ namespace lornevia.application.c4.services.security.authenticator
 			ObjectImpl.clone(this);
 			{
 				
-				System.Object tempObject3 = null;
-				tempObject3 = base.MemberwiseClone();
-				System.Object tempObject = tempObject3;
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
