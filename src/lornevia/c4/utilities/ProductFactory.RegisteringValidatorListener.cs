@@ -16,7 +16,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         private class RegisteringValidatorListener : ProductFactory.ValidatorListener
         {
-            private ProductFactory di;
+            private ProductFactory factory;
             public override void complete(AsyncResult result)
             {
                 // The validation outcome is read as a boolean state.
@@ -27,14 +27,14 @@ namespace lornevia.c4.utilities
                 }
                 else
                 {
-                    this.di.productEnded(guid, validator.getError());
+                    this.factory.productEnded(guid, validator.getError());
                 }
             }
             public RegisteringValidatorListener(ProductFactory factory, ProductValidator validator, Product product, string identifier, string guid)
                 : base(factory, validator, product, identifier, guid)
             {
                 // The factory is kept as the target of productEnded.
-                di = factory;
+                this.factory = factory;
             }
         }
     }
