@@ -16,7 +16,7 @@ namespace lornevia.application.telleren.net
 			lornevia.net.client.HttpGateway.Markup markup = gateway.getMarkup(uid);
 			if (markup == null)
 			{
-				ai++;
+				readCount++;
 				netContext.markupRead();
 				return;
 			}
@@ -97,7 +97,7 @@ namespace lornevia.application.telleren.net
 				{
 					logger().error("Markups of series " + series.getStringAt(lornevia.data.dicom.Dicom.SERIES_INSTANCE_UID, 0, "") + " not read: " + e.Message);
 				}
-				manager.ai++;
+				manager.readCount++;
 				netContext.markupRead();
 			}
 		}

@@ -60,7 +60,7 @@ namespace lornevia.application.telleren.net
     		port(INPUT).addListener(new PortListener(this));
     		permissions = new java.util.HashMap(5);
     		ref2OriginalSOP = new java.util.HashMap(2);
-    		ai = 0;
+    		readCount = 0;
     		// The per-class preference overrides the default of not writing AIM output.
     		outputAIM = lornevia.util.Preference.getBoolean(java.lang.Class.FromType(this.GetType()), OUTPUT_AIM_PREFERENCE, OUTPUT_AIM_DEFAULT);
     	}
@@ -117,7 +117,7 @@ namespace lornevia.application.telleren.net
     	
     	public virtual int markupsRead()
     	{
-    		return ai;
+    		return readCount;
     	}
     	
     	public virtual lornevia.data.model.DataNode createPresentationState(lornevia.data.model.DataNode series)
@@ -378,7 +378,7 @@ namespace lornevia.application.telleren.net
             {
                 // The user is handed to the context only after the number of markups read equals
                 // the number of series, and then this listener removes itself.
-                if (manager.ai == NetMarkupManager.netContext.seriesList().size())
+                if (manager.readCount == NetMarkupManager.netContext.seriesList().size())
                 {
                     NetMarkupManager.netContext.setUser(manager.getCurrentUser());
                     manager.scope.removeStatusListener(manager.scopeListener);
@@ -443,7 +443,7 @@ namespace lornevia.application.telleren.net
     	private java.util.HashMap permissions;
     	private java.util.HashMap ref2OriginalSOP;
     	
-    	private int ai;
+    	private int readCount;
     	
     	// used to store temporary information about what has to be read.
     	private int counter;
