@@ -15,10 +15,10 @@ namespace java.nio
         public class JsCharArrayBuffer : CharBuffer 
         {
             /// <summary>
-            /// The buffer's index 0 sits at ap[offset], so every access adds offset to the
+            /// The buffer's index 0 sits at chars[offset], so every access adds offset to the
             /// buffer-relative index. Several buffers can share one array.
             /// </summary>
-            private char[] ap;
+            private char[] chars;
             private int offset;
 
         
@@ -27,7 +27,7 @@ namespace java.nio
                 // The offset and length are checked against the array before anything is stored.
                 // The base is given length as this buffer's capacity.
                 Buffer.assertArraySize(array.Length, offset, length);
-                ap = array;
+                chars = array;
                 this.offset = offset;
             }
         
@@ -37,7 +37,7 @@ namespace java.nio
                 assertUnderflow(length);
                 // The underflow check runs before the copy, so a short read copies nothing and
                 // leaves the position where it was.
-                java.lang.System.arraycopy(ap, position() + offset, dst, off, length);
+                java.lang.System.arraycopy(chars, position() + offset, dst, off, length);
                 position(position() + length);
                 return this;
             }
@@ -48,20 +48,20 @@ namespace java.nio
                 // The overflow check comes first, so a put that is too large changes neither the
                 // array nor the position.
                 assertOverflow(length);
-                java.lang.System.arraycopy(src, off, ap, position() + offset, length);
+                java.lang.System.arraycopy(src, off, chars, position() + offset, length);
                 position(position() + length);
                 return this;
             }
 
         public override CharBuffer put(String str, int start, int end) { 
-            // end is exclusive. For example, start 2 and end 5 copy 3 chars into ap, beginning at
+            // end is exclusive. For example, start 2 and end 5 copy 3 chars into the array, beginning at
             // offset + position.
             int length = end - start;
             Buffer.assertArraySize(com.ms.vjsharp.lang.StringImpl.length(str), start, length);
 
             assertOverflow(length);
             int pos = position();
-            com.ms.vjsharp.lang.StringImpl.getChars(str, start, end, ap, offset + pos);
+            com.ms.vjsharp.lang.StringImpl.getChars(str, start, end, chars, offset + pos);
             position(pos + length);
             return this;
         }
@@ -71,11 +71,11 @@ namespace java.nio
                 int srcRemaining = src.remaining();
                 assertOverflow(srcRemaining);
                 if (src is JsCharArrayBuffer)  {
-                    JsCharArrayBuffer sarcb = (JsCharArrayBuffer) src;
+                    JsCharArrayBuffer arraySource = (JsCharArrayBuffer) src;
                     // This copies straight out of the source's backing array. That copy does not
                     // move the source, so its position is then set to its limit by hand.
-                    put(sarcb.ap, sarcb.offset + sarcb.position(), srcRemaining);
-                    sarcb.position(sarcb.limit());
+                    put(arraySource.chars, arraySource.offset + arraySource.position(), srcRemaining);
+                    arraySource.position(arraySource.limit());
                 } else {
                     if (srcRemaining < 0)
                     {
@@ -94,7 +94,7 @@ namespace java.nio
             public override CharBuffer put(char b) { 
                 assertOverflow();
                 int pos = position();
-                ap[offset + pos] = b;
+                chars[offset + pos] = b;
                 position(pos + 1);
                 return this;
             }
@@ -102,7 +102,7 @@ namespace java.nio
             public override CharBuffer put(int index, char b) { 
                 // Absolute put: the index is relative to offset, and the position is not changed.
                 assertOverflow(index);
-                ap[offset + index] = b;
+                chars[offset + index] = b;
                 return this;
             }
         
@@ -110,12 +110,12 @@ namespace java.nio
                 assertUnderflow();
                 int pos = position();
                 position(pos + 1);
-                return ap[offset + pos];
+                return chars[offset + pos];
             }    
         
             public override char get(int index) { 
                 assertUnderflow(index);
-                return ap[offset + index];
+                return chars[offset + index];
             }
 
         public override CharBuffer compact() { 
@@ -123,16 +123,16 @@ namespace java.nio
             // The remaining chars move to the start. For example, position 3 and limit 8 move 5
             // chars to indexes 0 to 4, and the position ends at 5. clear() resets the position to
             // 0, so position(length) must come after it.
-            java.lang.System.arraycopy(ap, offset + position(), ap, offset, length);
+            java.lang.System.arraycopy(chars, offset + position(), chars, offset, length);
             clear();
             position(length);
             return this;
         }
 
         public override CharBuffer slice() { 
-            // The slice shares ap. Its index 0 is this buffer's position and its capacity is
+            // The slice shares chars. Its index 0 is this buffer's position and its capacity is
             // remaining(), so writes show through both.
-            CharBuffer result =new JsCharArrayBuffer(ap, offset + position(), remaining());
+            CharBuffer result =new JsCharArrayBuffer(chars, offset + position(), remaining());
         
             return result;
         }
@@ -140,14 +140,14 @@ namespace java.nio
         public override CharBuffer duplicate() { 
             // The duplicate spans the same capacity, then alignWith copies this buffer's state
             // onto it.
-            CharBuffer result =new JsCharArrayBuffer(ap, offset, capacity());
+            CharBuffer result =new JsCharArrayBuffer(chars, offset, capacity());
             result.alignWith(this);
             return result;
         }
 
         public override String ToString() { 
             // Only position to limit is returned, and the position is not moved.
-            return new String(ap, offset + position(), remaining());
+            return new String(chars, offset + position(), remaining());
         }
         
         public override bool isDirect() { 
@@ -163,7 +163,7 @@ namespace java.nio
         }
         
         public override char[] array() { 
-            return ap;
+            return chars;
         }
         
         public override int arrayOffset() { 
@@ -176,7 +176,7 @@ namespace java.nio
             start = start + position();
             end = end + position();
             assertArraySize(capacity(), start, end - start);
-            CharBuffer result = new JsCharArrayBuffer(ap, offset, capacity());
+            CharBuffer result = new JsCharArrayBuffer(chars, offset, capacity());
             result.limit(end);
             result.position(start);
             return result;
@@ -185,7 +185,7 @@ namespace java.nio
         public override CharBuffer asReadOnlyBuffer() { 
             // The view wraps the same array, so later writes through this buffer are visible in
             // it.
-            CharBuffer result = new JsCharSequenceBuffer( new talvetro.jsharp.util.ArrayCharSequence(ap), offset, offset + capacity());
+            CharBuffer result = new JsCharSequenceBuffer( new talvetro.jsharp.util.ArrayCharSequence(chars), offset, offset + capacity());
             result.alignWith(this);
             return result;
         }
