@@ -11,7 +11,7 @@ namespace talvetro.jsharp.util
     {
         private char[] inner;
         private int offset;
-        private int al;
+        private int viewLength;
 
         /* throws NullPointerException */
         public ArrayCharSequence(char[] inner)
@@ -22,7 +22,7 @@ namespace talvetro.jsharp.util
             }
             this.inner = inner;
             this.offset = 0;
-            this.al = inner.Length;
+            this.viewLength = inner.Length;
         }
 
         /* throws NullPointerException, IllegalArgumentException, IndexOutOfBoundsException */
@@ -44,7 +44,7 @@ namespace talvetro.jsharp.util
             }
             this.inner = inner;
             this.offset = offset;
-            al = length;
+            viewLength = length;
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace talvetro.jsharp.util
 
         public virtual int length()
         {
-            return this.al;
+            return this.viewLength;
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace talvetro.jsharp.util
         public override string ToString()
         {
             return new string(this.inner, 
-                        this.offset, this.al);
+                        this.offset, this.viewLength);
         }
 
         /* throws CloneNotSupportedException */
