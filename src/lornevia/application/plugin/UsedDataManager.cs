@@ -74,7 +74,7 @@ namespace lornevia.application.plugin
 				// running request.
 				currentResult = (UsedDataManager.UsedDataManagerResult) dataQueue.remove(0);
 				currentResult.start();
-				currentResult.notify(new AnonymousClassAsyncResultListener1(this));
+				currentResult.notify(new CurrentResultListener(this));
 			}
 		}
 
@@ -123,7 +123,7 @@ namespace lornevia.application.plugin
 			public virtual void  start()
 			{
 				AsyncResult result = manager.product.useData(manager, id, data);
-				result.notify(new AnonymousClassAsyncResultListener0(this));
+				result.notify(new UseDataListener(this));
 			}
 
 			/// <summary>abort the sending process</summary>
@@ -157,18 +157,18 @@ namespace lornevia.application.plugin
 			/// <summary>
 			/// Forwards completion of an inner result to the owning request.
 			/// </summary>
-			public class AnonymousClassAsyncResultListener0 : AsyncResult.Listener
+			public class UseDataListener : AsyncResult.Listener
 			{
-                private UsedDataManager.UsedDataManagerResult p;
+                private UsedDataManager.UsedDataManagerResult request;
 
 				public virtual void  complete(AsyncResult result)
 				{
-					p.resultComplete(result);
+					request.resultComplete(result);
 				}
 
-				public AnonymousClassAsyncResultListener0(UsedDataManager.UsedDataManagerResult p)
+				public UseDataListener(UsedDataManager.UsedDataManagerResult request)
 				{
-					this.p = p;
+					this.request = request;
 				}
 			}
 		}
@@ -176,18 +176,18 @@ namespace lornevia.application.plugin
 		/// <summary>
 		/// Forwards completion of the running request to the manager so the queue advances.
 		/// </summary>
-		public class AnonymousClassAsyncResultListener1 : AsyncResult.Listener
+		public class CurrentResultListener : AsyncResult.Listener
 		{
-            private UsedDataManager p;
+            private UsedDataManager manager;
 			
             public virtual void  complete(AsyncResult result)
 			{
-                p.currentResultComplete(result);
+                manager.currentResultComplete(result);
 			}
 
-			public AnonymousClassAsyncResultListener1(UsedDataManager p)
+			public CurrentResultListener(UsedDataManager manager)
 			{
-				this.p = p;
+				this.manager = manager;
 			}
 		}
 
