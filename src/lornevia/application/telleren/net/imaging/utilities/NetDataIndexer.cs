@@ -39,8 +39,8 @@ namespace lornevia.application.telleren.net.imaging.utilities
 		
 		public NetDataIndexer(Viewer viewer):base(viewer)
 		{
-			imageListener = new AnonymousClassStateChangeListener(this);
-			dataListener = new AnonymousClassChangeListener(this);
+			imageListener = new ImageStateListener(this);
+			dataListener = new DataSourceListener(this);
 			DataView dv = ImageUtils.getFirstDataView(viewer);
 			
 			if (dv is LockStepDataViewReflector)
@@ -219,13 +219,13 @@ namespace lornevia.application.telleren.net.imaging.utilities
 
         #region Nested Types
 
-        #region Nested Type: AnonymousClassChangeListener
+        #region Nested Type: DataSourceListener
 
-        public class AnonymousClassChangeListener : DataSource.ChangeListener
+        public class DataSourceListener : DataSource.ChangeListener
         {
             private NetDataIndexer enclosingInstance;
 
-            public AnonymousClassChangeListener(NetDataIndexer enclosingInstance)
+            public DataSourceListener(NetDataIndexer enclosingInstance)
             {
                 if (enclosingInstance == null)
                 {
@@ -242,13 +242,13 @@ namespace lornevia.application.telleren.net.imaging.utilities
 
         #endregion
 
-        #region Nested Type: AnonymousClassStateChangeListener
+        #region Nested Type: ImageStateListener
 
-        public class AnonymousClassStateChangeListener : StateChangeListener
+        public class ImageStateListener : StateChangeListener
         {
             private NetDataIndexer enclosingInstance;
 
-            public AnonymousClassStateChangeListener(NetDataIndexer enclosingInstance)
+            public ImageStateListener(NetDataIndexer enclosingInstance)
             {
                 if (enclosingInstance == null)
                 {
