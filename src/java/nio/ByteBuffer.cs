@@ -74,14 +74,12 @@ namespace java.nio
             {
                 throw new java.lang.NegativeArraySizeException();
             }
-            ByteBuffer jTemp = new JsArrayByteBuffer(new sbyte[capacity_unboxed], 0, capacity);
-            return jTemp;
+            return new JsArrayByteBuffer(new sbyte[capacity_unboxed], 0, capacity);
         }
         
         public static ByteBuffer wrap(sbyte[] array)
         {
-            ByteBuffer jTemp = ByteBuffer.wrap(array, 0, array.Length);
-            return jTemp;
+            return ByteBuffer.wrap(array, 0, array.Length);
         }
         
         /// <summary>
@@ -93,14 +91,12 @@ namespace java.nio
         {
             JsArrayByteBuffer jTemp = new JsArrayByteBuffer(array, 0, offset + length);
             jTemp.position(offset);
-            ByteBuffer jTemp0 = jTemp;
-            return jTemp0;
+            return jTemp;
         }
 
         public static ByteBuffer allocateDirect(int capacity)
         {
-            ByteBuffer jTemp = new JsNativeByteBuffer(capacity);
-            return jTemp;
+            return new JsNativeByteBuffer(capacity);
         }
         
         /// <summary>
@@ -122,8 +118,7 @@ namespace java.nio
             {
                 num2 = (31 * num2) + this.get(pos + num3);
             }
-            int jTemp = num2;
-            return jTemp;
+            return num2;
         }
         
         /// <summary>
@@ -148,8 +143,7 @@ namespace java.nio
             {
                 jTemp = 0;
             }
-            bool jTemp0 = jTemp != 0;
-            return jTemp0;
+            return jTemp != 0;
         }
         
         /// <summary>
@@ -201,15 +195,13 @@ namespace java.nio
         
         public virtual ByteBuffer get(sbyte[] dst)
         {
-            ByteBuffer jTemp = this.get(dst, 0, dst.Length);
-            return jTemp;
+            return this.get(dst, 0, dst.Length);
         }
         
         [JavaFlags(0)]
         public virtual ByteBuffer get(byte[] dst)
         {
-            ByteBuffer jTemp = this.get(dst, 0, dst.Length);
-            return jTemp;
+            return this.get(dst, 0, dst.Length);
         }
         
         /// <summary>
@@ -217,14 +209,12 @@ namespace java.nio
         /// </summary>
         public virtual char getChar()
         {
-            char jTemp = (char)(this.getShort());
-            return jTemp;
+            return (char)(this.getShort());
         }
         
         public virtual char getChar(int index)
         {
-            char jTemp = (char)(this.getShort(index));
-            return jTemp;
+            return (char)(this.getShort(index));
         }
         
         /// <summary>
@@ -236,8 +226,7 @@ namespace java.nio
             byte[] temp;
             temp = new byte[4];
             this.get(temp);
-            float jTemp = System.BitConverter.ToSingle(temp, 0);
-            return jTemp;
+            return System.BitConverter.ToSingle(temp, 0);
         }
         
         /// <summary>
@@ -250,8 +239,7 @@ namespace java.nio
             this.position(index);
             float num2 = this.getFloat();
             this.position(num);
-            float jTemp = num2;
-            return jTemp;
+            return num2;
         }
         
         public virtual double getDouble()
@@ -259,8 +247,7 @@ namespace java.nio
             byte[] temp;
             temp = new byte[8];
             this.get(temp);
-            double jTemp = System.BitConverter.ToDouble(temp, 0);
-            return jTemp;
+            return System.BitConverter.ToDouble(temp, 0);
         }
         
         /// <summary>
@@ -272,32 +259,27 @@ namespace java.nio
             this.position(index);
             double num2 = this.getDouble();
             this.position(num);
-            double jTemp = num2;
-            return jTemp;
+            return num2;
         }
         
         public virtual ByteBuffer putChar(char value)
         {
-            ByteBuffer jTemp = this.putShort((short)(value));
-            return jTemp;
+            return this.putShort((short)(value));
         }
         
         public virtual ByteBuffer put(sbyte[] src)
         {
-            ByteBuffer jTemp = this.put(src, 0, src.Length);
-            return jTemp;
+            return this.put(src, 0, src.Length);
         }
         
         public virtual ByteBuffer put(byte[] src)
         {
-            ByteBuffer jTemp = this.put(src, 0, src.Length);
-            return jTemp;
+            return this.put(src, 0, src.Length);
         }
         
         public virtual ByteBuffer putChar(int index, char value)
         {
-            ByteBuffer jTemp = this.putShort(index, (short)(value));
-            return jTemp;
+            return this.putShort(index, (short)(value));
         }
         
         /// <summary>
@@ -307,8 +289,7 @@ namespace java.nio
         public virtual ByteBuffer putFloat(float value)
         {
             this.assertOverflow(4);
-            ByteBuffer jTemp = this.put(System.BitConverter.GetBytes(value));
-            return jTemp;
+            return this.put(System.BitConverter.GetBytes(value));
         }
         
         /// <summary>
@@ -321,8 +302,7 @@ namespace java.nio
             this.position(index);
             this.putFloat(value);
             this.position(num);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         /// <summary>
@@ -332,8 +312,7 @@ namespace java.nio
         public virtual ByteBuffer putDouble(double value)
         {
             this.assertOverflow(8);
-            ByteBuffer jTemp = this.put(System.BitConverter.GetBytes(value));
-            return jTemp;
+            return this.put(System.BitConverter.GetBytes(value));
         }
         
         public virtual ByteBuffer putDouble(int index, double value)
@@ -342,8 +321,7 @@ namespace java.nio
             this.position(index);
             this.putDouble(value);
             this.position(num);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         /// <summary>
@@ -351,23 +329,20 @@ namespace java.nio
         /// </summary>
         public override bool isReadOnly()
         {
-            bool jTemp = false;
-            return jTemp;
+            return false;
         }
         
         [JavaFlags(17)]
         public ByteOrder order()
         {
-            ByteOrder jTemp = this.byteOrder;
-            return jTemp;
+            return this.byteOrder;
         }
         
         [JavaFlags(17)]
         public ByteBuffer order(ByteOrder order)
         {
             this.byteOrder = order;
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         /// <summary>
@@ -375,8 +350,7 @@ namespace java.nio
         /// </summary>
         public virtual CharBuffer asCharBuffer()
         {
-            CharBuffer jTemp = new JsCharByteBuffer((ByteBuffer)(this));
-            return jTemp;
+            return new JsCharByteBuffer((ByteBuffer)(this));
         }
     }
 }

@@ -17,16 +17,14 @@ namespace java.nio
         /// </summary>
         public static ByteOrder nativeOrder()
         {
-            ByteOrder jTemp = System.BitConverter.IsLittleEndian ? ByteOrder.LITTLE_ENDIAN : ByteOrder.BIG_ENDIAN;
-            return jTemp;
+            return System.BitConverter.IsLittleEndian ? ByteOrder.LITTLE_ENDIAN : ByteOrder.BIG_ENDIAN;
         }
         
         public override string ToString()
         {
             // The check is by reference. Only the two static instances exist, because the
             // constructor is private.
-            string jTemp = (object)(this) == (object)(ByteOrder.BIG_ENDIAN) ? "BIG_ENDIAN" : "LITTLE_ENDIAN";
-            return jTemp;
+            return (object)(this) == (object)(ByteOrder.BIG_ENDIAN) ? "BIG_ENDIAN" : "LITTLE_ENDIAN";
         }
         
         private ByteOrder()

@@ -60,30 +60,26 @@ namespace java.nio
                 throw new java.lang.NegativeArraySizeException();
             }
             // An allocated char buffer always wraps a fresh zero-filled array.
-            CharBuffer jTemp = CharBuffer.wrap(new char[capacity_unboxed]);
-            return jTemp;
+            return CharBuffer.wrap(new char[capacity_unboxed]);
         }
         
         [JavaFlags(25)]
         public static CharBuffer wrap(char[] array)
         {
-            CharBuffer jTemp = CharBuffer.wrap(array, 0, array.Length);
-            return jTemp;
+            return CharBuffer.wrap(array, 0, array.Length);
         }
 
         [JavaFlags(25)]
         public static CharBuffer wrap(char[] array, int offset, int length)
         {
             Buffer.assertArraySize(array.Length, offset, length);
-            CharBuffer jTemp = new JsCharArrayBuffer(array, offset, length);
-            return jTemp;
+            return new JsCharArrayBuffer(array, offset, length);
         }
 
         [JavaFlags(25)]
         public static CharBuffer wrap(java.lang.CharSequence seq)
         {
-            CharBuffer jTemp = CharBuffer.wrap(seq, 0, seq.length());
-            return jTemp;
+            return CharBuffer.wrap(seq, 0, seq.length());
         }
 
         /// <summary>
@@ -94,35 +90,30 @@ namespace java.nio
         public static CharBuffer wrap(java.lang.CharSequence seq, int start, int end)
         {
             Buffer.assertArraySize(seq.length(), start, end - start);
-            CharBuffer jTemp = new JsCharSequenceBuffer(seq, start, end);
-            return jTemp;
+            return new JsCharSequenceBuffer(seq, start, end);
         }
 
         [JavaFlags(25)]
         public static CharBuffer wrap(string str)
         {
-            CharBuffer jTemp = CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str));
-            return jTemp;
+            return CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str));
         }
 
         [JavaFlags(25)]
         public static CharBuffer wrap(string str, int start, int end)
         {
-            CharBuffer jTemp = CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str, start, end));
-            return jTemp;
+            return CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str, start, end));
         }
         
         public virtual CharBuffer get(char[] dst)
         {
-            CharBuffer jTemp = this.get(dst, 0, dst.Length);
-            return jTemp;
+            return this.get(dst, 0, dst.Length);
         }
         
         [JavaFlags(17)]
         public CharBuffer put(char[] src)
         {
-            CharBuffer jTemp = this.put(src, 0, src.Length);
-            return jTemp;
+            return this.put(src, 0, src.Length);
         }
         
         /// <summary>
@@ -143,8 +134,7 @@ namespace java.nio
             {
                 num2 = (31 * num2) + this.get(pos + num3);
             }
-            int jTemp = num2;
-            return jTemp;
+            return num2;
         }
         
         public override bool Equals(object obj)
@@ -165,8 +155,7 @@ namespace java.nio
             {
                 jTemp = 0;
             }
-            bool jTemp0 = jTemp != 0;
-            return jTemp0;
+            return jTemp != 0;
         }
         
         /// <summary>
@@ -223,8 +212,7 @@ namespace java.nio
         /// </summary>
         public virtual ByteOrder order()
         {
-            ByteOrder jTemp = ByteOrder.nativeOrder();
-            return jTemp;
+            return ByteOrder.nativeOrder();
         }
         
         /// <summary>
@@ -233,15 +221,13 @@ namespace java.nio
         [JavaFlags(17)]
         public int length()
         {
-            int jTemp = this.remaining();
-            return jTemp;
+            return this.remaining();
         }
         
         [JavaFlags(17)]
         public CharBuffer put(string str)
         {
-            CharBuffer jTemp = this.put(str, 0, com.ms.vjsharp.lang.StringImpl.length(str));
-            return jTemp;
+            return this.put(str, 0, com.ms.vjsharp.lang.StringImpl.length(str));
         }
         
         /// <summary>
@@ -251,8 +237,7 @@ namespace java.nio
         public char charAt(int index)
         {
             this.assertIndex(index);
-            char jTemp = this.get(this.position() + index);
-            return jTemp;
+            return this.get(this.position() + index);
         }
     }
 }

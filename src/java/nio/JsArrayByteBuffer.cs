@@ -34,26 +34,22 @@ namespace java.nio
         
         public override bool isDirect()
         {
-            bool jTemp = false;
-            return jTemp;
+            return false;
         }
         
         public override bool hasArray()
         {
-            bool jTemp = true;
-            return jTemp;
+            return true;
         }
         
         public override sbyte[] array()
         {
-            sbyte[] jTemp = this.values;
-            return jTemp;
+            return this.values;
         }
         
         public override int arrayOffset()
         {
-            int jTemp = this.offset;
-            return jTemp;
+            return this.offset;
         }
         
         public override sbyte get()
@@ -63,15 +59,13 @@ namespace java.nio
             this.assertUnderflow();
             int pos = this.position();
             this.position(pos + 1);
-            sbyte jTemp = this.values[this.offset + pos];
-            return jTemp;
+            return this.values[this.offset + pos];
         }
         
         public override sbyte get(int index)
         {
             this.assertIndex(index);
-            sbyte jTemp = this.values[this.offset + index];
-            return jTemp;
+            return this.values[this.offset + index];
         }
         
         public override ByteBuffer put(sbyte b)
@@ -80,16 +74,14 @@ namespace java.nio
             int pos = this.position();
             this.position(pos + 1);
             this.values[this.offset + pos] = b;
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         public override ByteBuffer put(int index, sbyte b)
         {
             this.assertIndex(index);
             this.values[this.offset + index] = b;
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         public override ByteBuffer get(sbyte[] dst, int offset, int length)
@@ -100,8 +92,7 @@ namespace java.nio
             this.assertUnderflow(length);
             System.Buffer.BlockCopy(this.values, this.offset + this.position(), dst, offset, length);
             this.position(this.position() + length);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         public override ByteBuffer get(byte[] dst, int offset, int length)
@@ -110,8 +101,7 @@ namespace java.nio
             this.assertUnderflow(length);
             System.Buffer.BlockCopy(this.values, this.offset + this.position(), dst, offset, length);
             this.position(this.position() + length);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         public override ByteBuffer put(sbyte[] src, int offset, int length)
@@ -120,8 +110,7 @@ namespace java.nio
             this.assertOverflow(length);
             System.Buffer.BlockCopy(src, offset, this.values, this.offset + this.position(), length);
             this.position(this.position() + length);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         [JavaFlags(0)]
@@ -131,8 +120,7 @@ namespace java.nio
             this.assertOverflow(length);
             System.Buffer.BlockCopy(src, offset, this.values, this.offset + this.position(), length);
             this.position(this.position() + length);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
 
         /// <summary>
@@ -175,8 +163,7 @@ namespace java.nio
                 // guaranteed.
                 this.put(tmpbuf, 0, remaining);
             }
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
 
         /// <summary>
@@ -195,8 +182,7 @@ namespace java.nio
                 throw new java.lang.IndexOutOfBoundsException();
             }
             java.lang.System.arraycopy(this.values, src + this.offset, this.values, dst + this.offset, count);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         /// <summary>
@@ -209,8 +195,7 @@ namespace java.nio
             java.lang.System.arraycopy(this.values, this.position() + this.offset, this.values, this.offset, remaining);
             this.clear();
             this.position(remaining);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         public override ByteBuffer duplicate()
@@ -219,16 +204,14 @@ namespace java.nio
             // position, limit and mark.
             JsArrayByteBuffer jTemp = new JsArrayByteBuffer(this.values, this.offset, this.capacity());
             jTemp.alignWith(this);
-            ByteBuffer jTemp0 = jTemp;
-            return jTemp0;
+            return jTemp;
         }
         
         public override ByteBuffer slice()
         {
             // The slice starts at the current position and has capacity equal to remaining, with
             // its own zeroed position. It shares the array with this buffer.
-            ByteBuffer jTemp = new JsArrayByteBuffer(this.values, this.arrayOffset() + this.position(), this.remaining());
-            return jTemp;
+            return new JsArrayByteBuffer(this.values, this.arrayOffset() + this.position(), this.remaining());
         }
 
         public override ByteBuffer asReadOnlyBuffer()
@@ -237,8 +220,7 @@ namespace java.nio
             // visible through the view.
             JsArrayByteBuffer jTemp = new JsReadOnlyArrayByteBuffer(this.values, this.offset, this.capacity());
             jTemp.alignWith(this);
-            ByteBuffer jTemp0 = jTemp;
-            return jTemp0;
+            return jTemp;
         }
     }
 }

@@ -71,8 +71,7 @@ namespace java.nio
 
         public virtual IntPtr address()
         {
-            IntPtr jTemp = this.ptr;
-            return jTemp;
+            return this.ptr;
         }
         
         /// <summary>
@@ -95,8 +94,7 @@ namespace java.nio
         [JavaFlags(4)]
         public override bool isLoadedImpl()
         {
-            bool jTemp = false;
-            return jTemp;
+            return false;
         }
         
         [JavaFlags(4)]
@@ -119,8 +117,7 @@ namespace java.nio
         
         public override bool hasArray()
         {
-            bool jTemp = false;
-            return jTemp;
+            return false;
         }
         
         public override sbyte[] array()
@@ -139,15 +136,13 @@ namespace java.nio
             int pos = this.position();
             this.position(pos + 1);
             // Native memory has no bounds of its own; the assertUnderflow above is the only guard.
-            sbyte jTemp = (sbyte)(Marshal.ReadByte(this.ptr, pos));
-            return jTemp;
+            return (sbyte)(Marshal.ReadByte(this.ptr, pos));
         }
         
         public override sbyte get(int index)
         {
             this.assertIndex(index);
-            sbyte jTemp = (sbyte)(Marshal.ReadByte(this.ptr, index));
-            return jTemp;
+            return (sbyte)(Marshal.ReadByte(this.ptr, index));
         }
         
         public override ByteBuffer put(sbyte b)
@@ -156,16 +151,14 @@ namespace java.nio
             int pos = this.position();
             System.Runtime.InteropServices.Marshal.WriteByte(this.ptr, pos, (byte)(b));
             this.position(pos + 1);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         public override ByteBuffer put(int index, sbyte b)
         {
             this.assertIndex(index);
             System.Runtime.InteropServices.Marshal.WriteByte(this.ptr, index, (byte)(b));
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         /// <summary>
@@ -177,8 +170,7 @@ namespace java.nio
             this.assertUnderflow(length);
             ByteArray.copy(this.ptr, this.position(), dst, offset, length);
             this.position(this.position() + length);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         [JavaFlags(0)]
@@ -187,8 +179,7 @@ namespace java.nio
             this.assertUnderflow(length);
             ByteArray.copy(this.ptr, this.position(), dst, offset, length);
             this.position(this.position() + length);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         public override ByteBuffer put(sbyte[] src, int offset, int length)
@@ -196,8 +187,7 @@ namespace java.nio
             this.assertOverflow(length);
             ByteArray.copy(src, offset, this.ptr, this.position(), length);
             this.position(this.position() + length);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         [JavaFlags(0)]
@@ -206,8 +196,7 @@ namespace java.nio
             this.assertOverflow(length);
             ByteArray.copy(src, offset, this.ptr, this.position(), length);
             this.position(this.position() + length);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
 
         /// <summary>
@@ -249,8 +238,7 @@ namespace java.nio
                 srcbuf.get(tmpbuf, 0, remaining);
                 this.put(tmpbuf, 0, remaining);
             }
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
 
         /// <summary>
@@ -270,14 +258,12 @@ namespace java.nio
             }
             long baseAddress = this.address().ToInt64();
             JsNativeByteBuffer.RtlMoveMemory(new System.IntPtr(baseAddress + dst), new System.IntPtr(baseAddress + src), count);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         public override bool isDirect()
         {
-            bool jTemp = true;
-            return jTemp;
+            return true;
         }
 
         /// <summary>
@@ -290,8 +276,7 @@ namespace java.nio
             JsNativeByteBuffer.RtlMoveMemory(this.ptr, new System.IntPtr(this.address().ToInt64() + this.position()), remaining);
             this.clear();
             this.position(remaining);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return ((ByteBuffer)(this));
         }
         
         public override ByteBuffer duplicate()
@@ -299,15 +284,13 @@ namespace java.nio
             // The duplicate shares the same memory but does not own it.
             JsNativeByteBuffer jTemp = new JsNativeByteBuffer(this.ptr, 0, this.capacity());
             jTemp.alignWith(this);
-            ByteBuffer jTemp0 = jTemp;
-            return jTemp0;
+            return jTemp;
         }
         
         public override ByteBuffer slice()
         {
             // The slice is built from the base pointer plus the position as an offset.
-            ByteBuffer jTemp = new JsNativeByteBuffer(this.ptr, this.position(), this.remaining());
-            return jTemp;
+            return new JsNativeByteBuffer(this.ptr, this.position(), this.remaining());
         }
 
         public override ByteBuffer asReadOnlyBuffer()
@@ -316,8 +299,7 @@ namespace java.nio
             // original invalidates it.
             JsNativeByteBuffer jTemp = new JsReadOnlyNativeByteBuffer(this, 0, this.capacity());
             jTemp.alignWith(this);
-            ByteBuffer jTemp0 = jTemp;
-            return jTemp0;
+            return jTemp;
         }
     }
 }

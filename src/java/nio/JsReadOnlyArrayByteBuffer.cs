@@ -17,8 +17,7 @@ namespace java.nio
         
         public override bool isReadOnly()
         {
-            bool jTemp = true;
-            return jTemp;
+            return true;
         }
         
         public override ByteBuffer put(sbyte b)
@@ -65,14 +64,12 @@ namespace java.nio
         {
             JsArrayByteBuffer jTemp = new JsReadOnlyArrayByteBuffer(this.array(), this.arrayOffset(), this.capacity());
             jTemp.alignWith(this);
-            ByteBuffer jTemp0 = jTemp;
-            return jTemp0;
+            return jTemp;
         }
         
         public override ByteBuffer slice()
         {
-            ByteBuffer jTemp = new JsReadOnlyArrayByteBuffer(this.array(), this.arrayOffset() + this.position(), this.remaining());
-            return jTemp;
+            return new JsReadOnlyArrayByteBuffer(this.array(), this.arrayOffset() + this.position(), this.remaining());
         }
         
         /// <summary>
@@ -80,8 +77,7 @@ namespace java.nio
         /// </summary>
         public override ByteBuffer asReadOnlyBuffer()
         {
-            ByteBuffer jTemp = this.duplicate();
-            return jTemp;
+            return this.duplicate();
         }
     }
 }

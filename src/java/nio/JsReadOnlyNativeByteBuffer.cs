@@ -20,8 +20,7 @@ namespace java.nio
         
         public override bool isReadOnly()
         {
-            bool jTemp = true;
-            return jTemp;
+            return true;
         }
         
         public override ByteBuffer put(sbyte b)
@@ -68,20 +67,17 @@ namespace java.nio
         {
             JsNativeByteBuffer jTemp = new JsReadOnlyNativeByteBuffer(this, 0, this.capacity());
             jTemp.alignWith(this);
-            ByteBuffer jTemp0 = jTemp;
-            return jTemp0;
+            return jTemp;
         }
         
         public override ByteBuffer slice()
         {
-            ByteBuffer jTemp = new JsReadOnlyNativeByteBuffer(this, this.position(), this.remaining());
-            return jTemp;
+            return new JsReadOnlyNativeByteBuffer(this, this.position(), this.remaining());
         }
         
         public override ByteBuffer asReadOnlyBuffer()
         {
-            ByteBuffer jTemp = this.duplicate();
-            return jTemp;
+            return this.duplicate();
         }
     }
 }

@@ -413,8 +413,7 @@ namespace lornevia.application.plugin
 		private System.String getSystemProperty(System.String name)
 		{
 			System.String value_Renamed = Platform.getSystemProperty(name);
-			System.String rvalue = (value_Renamed == null)?"":value_Renamed;
-			return rvalue;
+			return (value_Renamed == null)?"":value_Renamed;
 		}
 		
 		/// <summary>
@@ -1149,8 +1148,7 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public bool isUnlicensed()
 		{
-			bool rvalue = this.getLicenseIdentifier() == "";
-			return rvalue;
+			return this.getLicenseIdentifier() == "";
 		}
 		
 		/// <summary>
@@ -1715,8 +1713,7 @@ namespace lornevia.application.plugin
 		
 		public virtual bool isPrimarySession()
 		{
-			bool rvalue = (this == this.primarySession);
-			return rvalue;
+			return (this == this.primarySession);
 		}
 		
 		/// <summary>
@@ -1966,38 +1963,32 @@ namespace lornevia.application.plugin
 		
 		public virtual System.String getLicenseIdentifier()
 		{
-			System.String rvalue = "";
-			return rvalue;
+			return "";
 		}
 
 		public virtual System.String getLicenseCode()
 		{
-			System.String rvalue = "None";
-			return rvalue;
+			return "None";
 		}
 		
 		public virtual System.String[] getIAPLicenseIdentifiers()
 		{
-			System.String[] rvalue = lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
-			return rvalue;
+			return lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
 		}
 		
 		public virtual System.String[] getRequiredLicenseIdentifiers()
 		{
-			System.String[] rvalue = lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
-			return rvalue;
+			return lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
 		}
 
 		public virtual System.String[] getOptionalLicenseIdentifiers()
 		{
-			System.String[] rvalue = lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
-			return rvalue;
+			return lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
 		}
 
 		public virtual System.String getLicenseType()
 		{
-			System.String rvalue = Preference.getString(java.lang.Class.FromType(this.GetType()), "LicenseType", "ELM");
-			return rvalue;
+			return Preference.getString(java.lang.Class.FromType(this.GetType()), "LicenseType", "ELM");
 		}
 
 		/// <summary>
@@ -3092,13 +3083,11 @@ namespace lornevia.application.plugin
 			
 			public override System.Object getIdentity()
 			{
-				Product rvalue = outer;
-				return rvalue;
+				return outer;
 			}
 			public override System.Object getState()
 			{
-				System.Object rvalue = null;
-				return rvalue;
+				return null;
 			}
 			public virtual void  run()
 			{
@@ -3117,8 +3106,7 @@ namespace lornevia.application.plugin
 			}
 			public virtual bool inProgress()
 			{
-				bool rvalue = running;
-				return rvalue;
+				return running;
 			}
 			public InitializeResult(ProductBase enclosing_InnerClassAccess)
 			{
@@ -3139,13 +3127,11 @@ namespace lornevia.application.plugin
 			
 			public override System.Object getIdentity()
 			{
-				Product rvalue = outer;
-				return rvalue;
+				return outer;
 			}
 			public override System.Object getState()
 			{
-				System.Object rvalue = null;
-				return rvalue;
+				return null;
 			}
 			public virtual void  run()
 			{
@@ -3181,8 +3167,7 @@ namespace lornevia.application.plugin
 			}
 			public virtual bool inProgress()
 			{
-				bool rvalue = running;
-				return rvalue;
+				return running;
 			}
 			
 			public UninitializeResult(ProductBase enclosing_InnerClassAccess)
@@ -3217,13 +3202,11 @@ namespace lornevia.application.plugin
 			}
 			public override System.Object getIdentity()
 			{
-				Product rvalue = outer;
-				return rvalue;
+				return outer;
 			}
 			public override System.Object getState()
 			{
-				System.Object rvalue = this.state;
-				return rvalue;
+				return this.state;
 			}
 			private void  complete(System.Object state)
 			{
@@ -3250,13 +3233,11 @@ namespace lornevia.application.plugin
 			}
 			public override System.Object getIdentity()
 			{
-				Product rvalue = outer;
-				return rvalue;
+				return outer;
 			}
 			public override System.Object getState()
 			{
-				System.Object rvalue = this.state;
-				return rvalue;
+				return this.state;
 			}
 			private void  complete(System.Object state)
 			{
@@ -3642,8 +3623,7 @@ namespace lornevia.application.plugin
 			/// </summary>
 			public virtual bool occurred(System.String singleton)
 			{
-				bool rvalue = outer.singletonChanged(singleton);
-				return rvalue;
+				return outer.singletonChanged(singleton);
 			}
 		}
 		
@@ -3662,8 +3642,7 @@ namespace lornevia.application.plugin
 			public virtual AsyncResult contextChanged(Host host)
 			{
 				outer.hostContextChanged();
-				AsyncResult rvalue = outer.voidResult;
-				return rvalue;
+				return outer.voidResult;
 			}
 		}
 		
@@ -3682,8 +3661,7 @@ namespace lornevia.application.plugin
 			public virtual AsyncResult attributeChanged(lornevia.c4.Context context, System.String attribute, System.String value)
 			{
 				outer.hostContextAttributeChanged(attribute, value);
-				AsyncResult rvalue = outer.voidResult;
-				return rvalue;
+				return outer.voidResult;
 			}
 		}
 		
@@ -3701,8 +3679,7 @@ namespace lornevia.application.plugin
 			}
 			public virtual System.String serverStarting(IAPMgr.Server server, System.String options)
 			{
-				System.String rvalue = outer.iapServerStarting(server, options);
-				return rvalue;
+				return outer.iapServerStarting(server, options);
 			}
 		}
 		
@@ -3721,8 +3698,7 @@ namespace lornevia.application.plugin
 			public virtual AsyncResult sessionChanged(Session session, System.String id, bool added)
 			{
 				outer.fireSessionChanged(id, added);
-				AsyncResult rvalue = outer.voidResult;
-				return rvalue;
+				return outer.voidResult;
 			}
 		}
 		
@@ -3768,8 +3744,7 @@ namespace lornevia.application.plugin
 					propsInitializationCompelete = true;
 				}
 				
-				System.String rvalue = lornevia.application.core.utilities.Locator.expand(value, props);
-				return rvalue;
+				return lornevia.application.core.utilities.Locator.expand(value, props);
 			}
 			public PreferenceExpander(ProductBase enclosing_InnerClassAccess, java.util.Properties h)
 			{

@@ -141,8 +141,7 @@ namespace lornevia.application.plugin
 			public override Object getIdentity()
 			{
 				// Every result reports the manager's product as its identity.
-				Object tmpDefaultIdentity = manager.product;
-				return tmpDefaultIdentity;
+				return manager.product;
 			}
 
 
@@ -150,8 +149,7 @@ namespace lornevia.application.plugin
 			/// </seealso>
 			public override Object getState()
 			{
-				Object tmpDefaultState = state;
-				return tmpDefaultState;
+				return state;
 			}
 
 			/// <summary>

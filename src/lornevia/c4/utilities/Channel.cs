@@ -97,13 +97,11 @@ namespace lornevia.c4.utilities
 			{
 				System.Threading.Monitor.Exit(lockObject);
 			}
-			string[] retval = retvalConversations;
-			return retval;
+			return retvalConversations;
 		}
 		public virtual string getProtocolVersion()
 		{
-			string retval = PROTOCOL_VERSION;
-			return retval;
+			return PROTOCOL_VERSION;
 		}
 		/// <summary>
 		/// Falls back to our own protocol version when the conversation is unknown. This lookup
@@ -260,13 +258,11 @@ namespace lornevia.c4.utilities
 			}
 			public virtual string ourProtocolVersion()
 			{
-				string retval = PROTOCOL_VERSION;
-				return retval;
+				return PROTOCOL_VERSION;
 			}
 			public virtual string theirProtocolVersion()
 			{
-				string retval = version;
-				return retval;
+				return version;
 			}
 			public virtual void refreshName()
 			{
@@ -300,8 +296,7 @@ namespace lornevia.c4.utilities
 			private sbyte[] getHandshake()
 			{
 				string handshake = name + " " + PROTOCOL_VERSION;
-				sbyte[] retval = (sbyte[])(object)EncodingHelper.Default.GetBytes(handshake);
-				return retval;
+				return (sbyte[])(object)EncodingHelper.Default.GetBytes(handshake);
 			}
 			private abstract class MessageQueue : java.lang.Runnable
 			{

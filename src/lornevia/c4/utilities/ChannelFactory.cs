@@ -14,8 +14,7 @@ namespace lornevia.c4.utilities
 			{
 				instance = new ChannelFactory();
 			}
-			ChannelFactory retval = instance;
-			return retval;
+			return instance;
 		}
 		public virtual Channel create()
 		{

@@ -31,8 +31,7 @@ namespace lornevia.c4.utilities
 			{
 				value = (string)properties.get(property);
 			}
-			string retval = value;
-			return retval;
+			return value;
 		}
 		public static string get(string property, string def)
 		{
@@ -41,8 +40,7 @@ namespace lornevia.c4.utilities
 			{
 				value = def;
 			}
-			string retval = value;
-			return retval;
+			return value;
 		}
 		/// <summary>
 		/// Writes to the process-wide system properties, so the value is visible to every later
@@ -122,8 +120,7 @@ namespace lornevia.c4.utilities
 				name = name.Substring(0, index + 1);
 			}
 			name = name.Replace('.', '/');
-			string retval = name + key;
-			return retval;
+			return name + key;
 		}
 		public static java.io.InputStream getInputStream(string path)
 		{

@@ -26,8 +26,7 @@ namespace lornevia.c4.utilities
 				listeners.add(listener);
 			}
 			// Always returns the same already-completed result.
-			AsyncResult retval = voidResult;
-			return retval;
+			return voidResult;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		public virtual AsyncResult removeListener(CatalogUpdate.Listener listener)
@@ -36,8 +35,7 @@ namespace lornevia.c4.utilities
 			{
 				listeners.remove(listener);
 			}
-			AsyncResult retval = voidResult;
-			return retval;
+			return voidResult;
 		}
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		public virtual void dispatchEvent(int type, string path)

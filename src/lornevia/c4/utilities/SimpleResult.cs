@@ -142,8 +142,7 @@ namespace lornevia.c4.utilities
         /// </summary>
         public override Object getIdentity()
         {
-            Object retval = identity;
-            return retval;
+            return identity;
         }
 
         /// <summary>
@@ -156,8 +155,7 @@ namespace lornevia.c4.utilities
         public override Object getState()
         {
             // This returns whatever was last stored, or null before any complete(...) call.
-            Object retval = this.state;
-            return retval;
+            return this.state;
         }
     } //class SimpleResult
 } //namespace lornevia.c4.utilities

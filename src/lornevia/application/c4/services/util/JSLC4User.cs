@@ -16,20 +16,17 @@ namespace lornevia.application.c4.services.util
 		public static readonly string[] ATTRIBUTES = new string[]{"userId", "password", "firstName", "lastName", "emailAddresses", "mobileNumbers", "telephoneNumbers", "clinicalGroupPriv", "profileGroupPriv", "serverGroupPriv", "enabled"};
 		override public System.String getUserIDAttrName()
 		{
-			System.String tempString = ATTRIBUTES[0];
-			return tempString;
+			return ATTRIBUTES[0];
 		}
 		
 		override public System.String getPasswdAttrName()
 		{
-			System.String tempString = ATTRIBUTES[1];
-			return tempString;
+			return ATTRIBUTES[1];
 		}
 		
 		override public System.String getEnabledAttrName()
 		{
-			System.String tempString = ATTRIBUTES[10];
-			return tempString;
+			return ATTRIBUTES[10];
 		}
 		
         [com.ms.vjsharp.cor.JavaFlags(4)]

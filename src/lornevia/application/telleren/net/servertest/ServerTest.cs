@@ -547,8 +547,7 @@ namespace lornevia.application.telleren.net.servertest
 		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object r_object = base.MemberwiseClone();
-			return r_object;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
@@ -591,8 +590,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object r_object = base.MemberwiseClone();
-				return r_object;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -940,8 +938,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object r_object = base.MemberwiseClone();
-				return r_object;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]

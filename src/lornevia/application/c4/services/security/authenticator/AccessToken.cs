@@ -17,9 +17,7 @@ namespace lornevia.application.c4.services.security.authenticator
 
 		public virtual System.String get_UserID()
 		{
-			System.String tempString = null;
-			tempString = m_userID;
-			return tempString;
+			return m_userID;
 		}
 		public virtual void set_UserID(System.String userName)
 		{
@@ -47,9 +45,7 @@ namespace lornevia.application.c4.services.security.authenticator
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public virtual System.String getChildrenXmlString()
 		{
-			System.String tempString = null;
-			tempString = "";
-			return tempString;
+			return "";
 		}
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -64,10 +60,7 @@ namespace lornevia.application.c4.services.security.authenticator
 		public override System.String ToString()
 		{
 			{
-				System.String tempString2 = null;
-				tempString2 = lang.ObjectImpl.jloToString(this);
-				System.String tempString = tempString2;
-				return tempString;
+				return lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}//ACCESSTOKEN

@@ -23,9 +23,7 @@ namespace lornevia.application.c4.services.security.authenticator
 		{
 			{
 				
-				System.String tempString = null;
-				tempString = ObjectImpl.jloToString(this);
-				return tempString;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -34,10 +34,7 @@ namespace lornevia.application.c4.services.security.authenticator
 		public override System.String ToString()
 		{
 			{
-				System.String tempString2 = null;
-				tempString2 = lang.ObjectImpl.jloToString(this);
-				System.String tempString = tempString2;
-				return tempString;
+				return lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -28,10 +28,7 @@ namespace lornevia.application.c4.services.security.authenticator
 		{
 			{
 				
-				System.String tempString2 = null;
-				tempString2 = ObjectImpl.jloToString(this);
-				System.String tempString = tempString2;
-				return tempString;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	} 
