@@ -302,7 +302,7 @@ namespace java.nio
             this.position(index);
             this.putFloat(value);
             this.position(num);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         /// <summary>
@@ -321,7 +321,7 @@ namespace java.nio
             this.position(index);
             this.putDouble(value);
             this.position(num);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         /// <summary>
@@ -342,7 +342,7 @@ namespace java.nio
         public ByteBuffer order(ByteOrder order)
         {
             this.byteOrder = order;
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         /// <summary>
@@ -350,7 +350,7 @@ namespace java.nio
         /// </summary>
         public virtual CharBuffer asCharBuffer()
         {
-            return new JsCharByteBuffer((ByteBuffer)(this));
+            return new JsCharByteBuffer(this);
         }
     }
 }

@@ -74,14 +74,14 @@ namespace java.nio
             int pos = this.position();
             this.position(pos + 1);
             this.values[this.offset + pos] = b;
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         public override ByteBuffer put(int index, sbyte b)
         {
             this.assertIndex(index);
             this.values[this.offset + index] = b;
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         public override ByteBuffer get(sbyte[] dst, int offset, int length)
@@ -92,7 +92,7 @@ namespace java.nio
             this.assertUnderflow(length);
             System.Buffer.BlockCopy(this.values, this.offset + this.position(), dst, offset, length);
             this.position(this.position() + length);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         public override ByteBuffer get(byte[] dst, int offset, int length)
@@ -101,7 +101,7 @@ namespace java.nio
             this.assertUnderflow(length);
             System.Buffer.BlockCopy(this.values, this.offset + this.position(), dst, offset, length);
             this.position(this.position() + length);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         public override ByteBuffer put(sbyte[] src, int offset, int length)
@@ -110,7 +110,7 @@ namespace java.nio
             this.assertOverflow(length);
             System.Buffer.BlockCopy(src, offset, this.values, this.offset + this.position(), length);
             this.position(this.position() + length);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         [JavaFlags(0)]
@@ -120,7 +120,7 @@ namespace java.nio
             this.assertOverflow(length);
             System.Buffer.BlockCopy(src, offset, this.values, this.offset + this.position(), length);
             this.position(this.position() + length);
-            return ((ByteBuffer)(this));
+            return this;
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace java.nio
                 // guaranteed.
                 this.put(tmpbuf, 0, remaining);
             }
-            return ((ByteBuffer)(this));
+            return this;
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace java.nio
                 throw new java.lang.IndexOutOfBoundsException();
             }
             java.lang.System.arraycopy(this.values, src + this.offset, this.values, dst + this.offset, count);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         /// <summary>
@@ -195,7 +195,7 @@ namespace java.nio
             java.lang.System.arraycopy(this.values, this.position() + this.offset, this.values, this.offset, remaining);
             this.clear();
             this.position(remaining);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         public override ByteBuffer duplicate()

@@ -151,14 +151,14 @@ namespace java.nio
             int pos = this.position();
             System.Runtime.InteropServices.Marshal.WriteByte(this.ptr, pos, (byte)(b));
             this.position(pos + 1);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         public override ByteBuffer put(int index, sbyte b)
         {
             this.assertIndex(index);
             System.Runtime.InteropServices.Marshal.WriteByte(this.ptr, index, (byte)(b));
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         /// <summary>
@@ -170,7 +170,7 @@ namespace java.nio
             this.assertUnderflow(length);
             ByteArray.copy(this.ptr, this.position(), dst, offset, length);
             this.position(this.position() + length);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         [JavaFlags(0)]
@@ -179,7 +179,7 @@ namespace java.nio
             this.assertUnderflow(length);
             ByteArray.copy(this.ptr, this.position(), dst, offset, length);
             this.position(this.position() + length);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         public override ByteBuffer put(sbyte[] src, int offset, int length)
@@ -187,7 +187,7 @@ namespace java.nio
             this.assertOverflow(length);
             ByteArray.copy(src, offset, this.ptr, this.position(), length);
             this.position(this.position() + length);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         [JavaFlags(0)]
@@ -196,7 +196,7 @@ namespace java.nio
             this.assertOverflow(length);
             ByteArray.copy(src, offset, this.ptr, this.position(), length);
             this.position(this.position() + length);
-            return ((ByteBuffer)(this));
+            return this;
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace java.nio
                 srcbuf.get(tmpbuf, 0, remaining);
                 this.put(tmpbuf, 0, remaining);
             }
-            return ((ByteBuffer)(this));
+            return this;
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace java.nio
             }
             long baseAddress = this.address().ToInt64();
             JsNativeByteBuffer.RtlMoveMemory(new System.IntPtr(baseAddress + dst), new System.IntPtr(baseAddress + src), count);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         public override bool isDirect()
@@ -276,7 +276,7 @@ namespace java.nio
             JsNativeByteBuffer.RtlMoveMemory(this.ptr, new System.IntPtr(this.address().ToInt64() + this.position()), remaining);
             this.clear();
             this.position(remaining);
-            return ((ByteBuffer)(this));
+            return this;
         }
         
         public override ByteBuffer duplicate()

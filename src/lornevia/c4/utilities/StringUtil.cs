@@ -134,13 +134,13 @@ namespace lornevia.c4.utilities
 				// is '[' and not a space, so the order of the checks is safe.
 				if (data.StartsWith("STRING ", System.StringComparison.Ordinal))
 				{
-					ret = (System.Object) data.Substring("STRING ".Length);
+					ret = data.Substring("STRING ".Length);
 				}
 				else if (data.StartsWith("STRING[] ", System.StringComparison.Ordinal))
 				{
 					// The split collapses repeats, so empty elements are lost. For example,
 					// ["a","","b"] written with the default separator reads back as ["a","b"].
-					ret = (System.Object) split(data.Substring("STRING[] ".Length), ((System.Char) sep).ToString());
+					ret = split(data.Substring("STRING[] ".Length), sep.ToString());
 				}
 				else
 				{
@@ -157,7 +157,7 @@ namespace lornevia.c4.utilities
 		
 		public static System.String[] stringToStringArray(System.String text, char sep)
 		{
-			return split(text, ((System.Char) sep).ToString());
+			return split(text, sep.ToString());
 		}
 		
 		public static System.String stringArrayToString(System.String[] strings)
