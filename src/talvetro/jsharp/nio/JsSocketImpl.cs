@@ -215,19 +215,19 @@ namespace talvetro.jsharp.nio
                 // IllegalArgumentException.
                 switch (key)
                 {
-                    case 8:
+                    case JsSocketImpl.SO_KEEPALIVE:
                         return new java.lang.Boolean((bool)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive));
-                    case 4:
+                    case JsSocketImpl.SO_REUSEADDR:
                         return new java.lang.Boolean((bool)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress));
                     // Key 1 is TCP_NODELAY, but it is read through SocketOptionName.Debug at the
                     // Tcp level.
-                    case 1:
+                    case JsSocketImpl.TCP_NODELAY:
                         return new Integer((int)this.socket.GetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.Debug));
-                    case 4097:
+                    case JsSocketImpl.SO_SNDBUF:
                         return new Integer((int)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer));
-                    case 4098:
+                    case JsSocketImpl.SO_RCVBUF:
                         return new Integer((int)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer));
-                    case 4102:
+                    case JsSocketImpl.SO_TIMEOUT:
                         return new Integer((int)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout));
                     // A disabled linger reports -1; otherwise it reports the linger time, e.g.
                     // enabled with 5 gives 5.
@@ -288,23 +288,23 @@ namespace talvetro.jsharp.nio
                 // other type fails the cast and throws.
                 switch (key)
                 {
-                    case 8:
+                    case JsSocketImpl.SO_KEEPALIVE:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, (object)((java.lang.Boolean)value).booleanValue());
                         break;
-                    case 4:
+                    case JsSocketImpl.SO_REUSEADDR:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, (object)((java.lang.Boolean)value).booleanValue());
                         break;
                     // Any nonzero Integer turns the flag on and zero turns it off.
-                    case 1:
+                    case JsSocketImpl.TCP_NODELAY:
                         this.socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.Debug, (((Integer)value).intValue() == 0 ? 0 : 1) != 0);
                         break;
-                    case 4097:
+                    case JsSocketImpl.SO_SNDBUF:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer, ((Integer)value).intValue());
                         break;
-                    case 4098:
+                    case JsSocketImpl.SO_RCVBUF:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, ((Integer)value).intValue());
                         break;
-                    case 4102:
+                    case JsSocketImpl.SO_TIMEOUT:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, ((Integer)value).intValue());
                         break;
                     case JsSocketImpl.SO_LINGER:
