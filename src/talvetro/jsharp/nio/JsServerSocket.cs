@@ -77,13 +77,13 @@ namespace talvetro.jsharp.nio {
 		public virtual int getReceiveBufferSize() {
 			// 4098 is the option ID the receive buffer size is read and written under, here and in
 			// JsSocket.
-			int size = ((Integer)impl.getOption(4098)).intValue();
+			int size = ((Integer)impl.getOption(JsSocketImpl.SO_RCVBUF)).intValue();
 			return size;
 		}
 
 		[JavaThrownExceptions("1;java/net/SocketException;")]
 		public virtual void setReceiveBufferSize(int size) {
-			impl.setOption(4098, new Integer(size));
+			impl.setOption(JsSocketImpl.SO_RCVBUF, new Integer(size));
 		}
 
 		[JavaFlags(4227077)]

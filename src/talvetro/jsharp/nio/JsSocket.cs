@@ -60,24 +60,24 @@ namespace talvetro.jsharp.nio {
 		public virtual int getSendBufferSize() {
 			// 4097 is the option ID for the send buffer size; 4098 is used for the receive buffer
 			// size.
-			int size = ((Integer)impl.getOption(4097)).intValue();
+			int size = ((Integer)impl.getOption(JsSocketImpl.SO_SNDBUF)).intValue();
 			return size;
 		}
 
 		[JavaThrownExceptions("1;java/net/SocketException;")]
 		public virtual void setSendBufferSize(int size) {
-			impl.setOption(4097, new Integer(size));
+			impl.setOption(JsSocketImpl.SO_SNDBUF, new Integer(size));
 		}
 
 		[JavaThrownExceptions("1;java/net/SocketException;")]
 		public virtual int getReceiveBufferSize() {
-			int size = ((Integer)impl.getOption(4098)).intValue();
+			int size = ((Integer)impl.getOption(JsSocketImpl.SO_RCVBUF)).intValue();
 			return size;
 		}
 
 		[JavaThrownExceptions("1;java/net/SocketException;")]
 		public virtual void setReceiveBufferSize(int size) {
-			impl.setOption(4098, new Integer(size));
+			impl.setOption(JsSocketImpl.SO_RCVBUF, new Integer(size));
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
