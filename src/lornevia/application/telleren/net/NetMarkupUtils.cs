@@ -192,7 +192,7 @@ namespace lornevia.application.telleren.net
 		/// </summary>
 		public static NetMarkupUtils.Measure getMeasurement(lornevia.data.DataView dataView, DataNode image, DataNode presentation, DataSet graphicAnnotation, DataSet graphic)
 		{
-			string stringAt = graphicAnnotation.getStringAt(7340034, 0, "");
+			string stringAt = graphicAnnotation.getStringAt(Dicom.graphicLayer, 0, "");
 			int num = 0;
 			int num2 = 0;
 			double[] array = null;
@@ -200,7 +200,7 @@ namespace lornevia.application.telleren.net
 			if (ContourUtils.isLesion(graphicAnnotation, graphic))
 			{
 				num = 0;
-				num2 = graphic.getIntAt(536940699, 0);
+				num2 = graphic.getIntAt(Dicom.graphicNumber, 0);
 				double num3 = NetMarkupUtils.getLength(image, presentation, graphic, 0);
 				array = new double[]
 				{
@@ -212,7 +212,7 @@ namespace lornevia.application.telleren.net
 				if (ContourUtils.isCrosshair(graphicAnnotation, graphic))
 				{
 					num = 1;
-					num2 = graphic.getIntAt(536940699, 0);
+					num2 = graphic.getIntAt(Dicom.graphicNumber, 0);
 					double length = NetMarkupUtils.getLength(image, presentation, graphic, 0);
 					double length2 = NetMarkupUtils.getLength(image, presentation, graphic, 4);
 					// The first value is the product of the two axis lengths; 10 mm by 4 mm gives
@@ -230,7 +230,7 @@ namespace lornevia.application.telleren.net
 					if (ContourUtils.isNonTarget(graphicAnnotation, graphic))
 					{
 						num = 3;
-						num2 = graphic.getIntAt(536940699, 0);
+						num2 = graphic.getIntAt(Dicom.graphicNumber, 0);
 					}
 					else
 					{
@@ -264,8 +264,8 @@ namespace lornevia.application.telleren.net
 			// a layer prefix gives " 3".
 			string label = new StringBuffer().append(layerName).append(" ").append(Integer.toString(num2)).ToString();
 			NetMarkupUtils.Measure measure = NetMarkupUtils.measureInstance();
-			measure.setSeriesUid(((DataSet) image.getParent()).getStringAt(2097166, 0, ""));
-			measure.setInstanceNumber(((DataSet) image).getIntAt(2097171, 0, -1));
+			measure.setSeriesUid(((DataSet) image.getParent()).getStringAt(Dicom.seriesInstanceUid, 0, ""));
+			measure.setInstanceNumber(((DataSet) image).getIntAt(Dicom.instanceNumber, 0, -1));
 			measure.setLabel(label);
 			measure.setLayerId(stringAt);
 			measure.setLesionNumber(num2);
@@ -314,8 +314,8 @@ namespace lornevia.application.telleren.net
 				1.0
 			};
 			double[] pixelSpacing = ImagingUtility.getPixelSpacing((DataSet) dataNode, (DataSet) dataNode2, defaultSpacing);
-			double num = (graphic.getDoubleAt(7340066, index) - graphic.getDoubleAt(7340066, index + 2)) * pixelSpacing[0];
-			double num2 = (graphic.getDoubleAt(7340066, index + 1) - graphic.getDoubleAt(7340066, index + 3)) * pixelSpacing[1];
+			double num = (graphic.getDoubleAt(Dicom.graphicData, index) - graphic.getDoubleAt(Dicom.graphicData, index + 2)) * pixelSpacing[0];
+			double num2 = (graphic.getDoubleAt(Dicom.graphicData, index + 1) - graphic.getDoubleAt(Dicom.graphicData, index + 3)) * pixelSpacing[1];
 			double num3 = java.lang.Math.sqrt(num * num + num2 * num2);
 			double result = num3;
 			return result;
