@@ -41,7 +41,7 @@ namespace lornevia.application.telleren.net.servertest
 			// The same expected values as test 2, which draws the same graphics.
 			DataNode image = dv.image(new DataPoint(0));
 			double[] pixelSpacing = ImagingUtility.getPixelSpacing((DataSet)image, new double[]{1.0, 1.0});
-			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(1572944, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
+			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(lornevia.data.dicom.Dicom.sliceThickness, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
 			double enhPixels = 20 * 20 * pixelSpacing[0] * pixelSpacing[1];
 
 			if (!st.checkTable(new double[]{numPixels, enhPixels}))

@@ -298,7 +298,7 @@ namespace lornevia.application.telleren.net.servertest
 			// pixels. This is scaled by the image attribute read here (1.0 when absent) and by
 			// both pixel spacings. With spacing 0.5 × 0.5 and attribute 1, that is 5000 × 0.25 =
 			// 1250.
-			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(1572944, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
+			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(Dicom.sliceThickness, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
 			// Expected lesion value: the two lesion lines span 201–221 in x and 191–211 in y, so
 			// 20 × 20 pixels. With spacing 0.5 × 0.5 that is 400 × 0.25 = 100. Change this if the
 			// points passed to addLesion change.
@@ -340,7 +340,7 @@ namespace lornevia.application.telleren.net.servertest
 			double[] pixelSpacing = ImagingUtility.getPixelSpacing((DataSet)image, new double[]{1.0, 1.0});
 			// Must stay identical to the expected-value formulas in test2_SaveMeasurements,
 			// because test 3 checks the reloaded table against the same numbers.
-			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(1572944, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
+			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(Dicom.sliceThickness, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
 			double enhPixels = 20 * 20 * pixelSpacing[0] * pixelSpacing[1];
 
 			double[] expectedResults = new double[]{numPixels, enhPixels};
@@ -377,19 +377,19 @@ namespace lornevia.application.telleren.net.servertest
 			if(extLayer == null || extLayer.Length == 0)
 			{
 				DataSet layer = ContextBroker.infospace().createDataSet(Dicom.GraphicLayer);
-				layer.setAt(7340034, 0, layerName);
-				layer.setAt(7340130, 0, 1);   
-				layer.setAt(7340135, 0, 65535);   
-				layer.setAt(7340135, 1, 65535);   
-				layer.setAt(7340135, 2, 65535);  
-				presentation.add(7340128, layer);
+				layer.setAt(Dicom.graphicLayer, 0, layerName);
+				layer.setAt(Dicom.graphicLayerOrder, 0, 1);   
+				layer.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 0, 65535);   
+				layer.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 1, 65535);   
+				layer.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 2, 65535);  
+				presentation.add(Dicom.graphicLayerSequence, layer);
 			}
 
 			// Create a graphic annotation, referencing the SOPInstanceUID that we are writing this graphic annotation to
 			// The GraphicAnnotation also has the Graphic sequence with the points (0070,0009)
 			DataSet ga = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
-			ga.setAt(7340034, 0, layerName);
-			ga.setAt(536940616, 0, 0);
+			ga.setAt(Dicom.graphicLayer, 0, layerName);
+			ga.setAt(Dicom.graphicAnnotationId, 0, 0);
 			ga.setAt(PrivateAttributes.graphicAnnotationType, 0, 0);
 			ga.setAt(1695094788, 0, graphicAnnotationType);       // graphic annotation type = 1 for ROI
 
@@ -397,9 +397,9 @@ namespace lornevia.application.telleren.net.servertest
 			DataSet graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
 			graphic.beginUpdate();
 
-			graphic.setAt(7340067, 0, "POLYGON");
+			graphic.setAt(Dicom.graphicType, 0, "POLYGON");
 			graphic.setAt(536940699, 0, 1);    // imageReference.  assign an ID so we can reference it in the annotation header later
-			graphic.set(7340066, graphicData);  // graphicData
+			graphic.set(Dicom.graphicData, graphicData);  // graphicData
 
 			// Aspects allows the point to have the SOPInstanceUID embedded so it can move between slices within
 			// the DataView, which is where the Lesion is deduced from later
@@ -407,8 +407,8 @@ namespace lornevia.application.telleren.net.servertest
 
 			graphic.endUpdate();
 
-			ga.set(7340041, new DataSet[] {graphic});   // (0070,0009) graphic sequence
-			presentation.add(7340033, new DataSet[] {ga});  // (0070,0001) graphic annotation sequence
+			ga.set(Dicom.graphicObjectSequence, new DataSet[] {graphic});   // (0070,0009) graphic sequence
+			presentation.add(Dicom.graphicAnnotationSequence, new DataSet[] {ga});  // (0070,0001) graphic annotation sequence
 
 			m_context.bind(presentation);
 			
@@ -437,16 +437,16 @@ namespace lornevia.application.telleren.net.servertest
 			// marker.
 			if (graphicAnnotationType == 7) {
 		    
-				graphic.setAt(7340067, 0, "POLYSEGMENT");
+				graphic.setAt(Dicom.graphicType, 0, "POLYSEGMENT");
 
 			} else {
 
-				graphic.setAt(7340067, 0, "POLYLINE");
+				graphic.setAt(Dicom.graphicType, 0, "POLYLINE");
 				graphic.setAt(536940657, 0, "LINE");
 
 			}
 
-			graphic.set(7340066, graphicData);  // graphicData
+			graphic.set(Dicom.graphicData, graphicData);  // graphicData
 			graphic.setAt(536940699, 0, lesionID);    // imageReference.  assign an ID so we can reference it in the annotation header later
 		
 			// Aspects allows the point to have the SOPInstanceUID embedded so it can move between slices within
@@ -457,7 +457,7 @@ namespace lornevia.application.telleren.net.servertest
 
 			// The graphic is appended to the annotation found above, whereas addROIs always adds a
 			// new annotation.
-			ga.add(7340041, graphic);   // (0070,0009) graphic sequence
+			ga.add(Dicom.graphicObjectSequence, graphic);   // (0070,0009) graphic sequence
 		
 			m_lesionManager.addLesion(dataView, ga, graphic);
 		}
