@@ -49,10 +49,10 @@ namespace lornevia.application.telleren.net.imaging.activators
 					this.timeout = 2000;
 				}
 			}
-			lornevia.data.model.DataSet dataSet = model.getDataSetAt(7340040, 0, (lornevia.data.model.DataSet) null);
+			lornevia.data.model.DataSet dataSet = model.getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
 			// A missing annotation data set or a blank configured text both leave the message
 			// empty, which the resource fallback below then replaces.
-			this.message = dataSet == null ? "" : StringImpl.trim(dataSet.getStringAt(7340038, 0, ""));
+			this.message = dataSet == null ? "" : StringImpl.trim(dataSet.getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, ""));
 			lornevia.util.LocaleResourceManager locale = (lornevia.util.LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
 			string resourceString = compressionAnnotator.getResourceString("ModelChangeMsg");
 			// Only an empty message takes the localized default; a configured non-blank text
@@ -103,12 +103,12 @@ namespace lornevia.application.telleren.net.imaging.activators
 				}
 				// The annotation template is copied into this inset's own graphic annotation, so
 				// each inset writes its text without touching the shared model.
-				lornevia.data.model.DataSet dataSet = annotator.getModel().getDataSetAt(7340040, 0, (lornevia.data.model.DataSet) null);
+				lornevia.data.model.DataSet dataSet = annotator.getModel().getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
 				if (dataSet != null)
 				{
 					lornevia.data.model.DataSet dataSet2 = ((lornevia.data.model.DataEntity) dataSet).infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
-					dataSet2.add(7340040, dataSet.copy());
-					this.data.add(7340033, dataSet2);
+					dataSet2.add(lornevia.data.dicom.Dicom.textObjectSequence, dataSet.copy());
+					this.data.add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, dataSet2);
 				}
 			}
 
@@ -122,12 +122,12 @@ namespace lornevia.application.telleren.net.imaging.activators
 			public override void update(bool reset)
 			{
 				CompressionAnnotator.Indicator indicator = this;
-				lornevia.data.model.DataSet dataSetAt = this.data.getDataSetAt(7340033, 0, (lornevia.data.model.DataSet) null);
+				lornevia.data.model.DataSet dataSetAt = this.data.getDataSetAt(lornevia.data.dicom.Dicom.graphicAnnotationSequence, 0, (lornevia.data.model.DataSet) null);
 				if (dataSetAt == null)
 				{
 					return ;
 				}
-				lornevia.data.model.DataSet dataSetAt2 = dataSetAt.getDataSetAt(7340040, 0, (lornevia.data.model.DataSet) null);
+				lornevia.data.model.DataSet dataSetAt2 = dataSetAt.getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
 				if (dataSetAt2 != null)
 				{
 					lornevia.data.model.DataNode dataNode = indicator.host();
@@ -151,7 +151,7 @@ namespace lornevia.application.telleren.net.imaging.activators
 							// While data is incomplete the notice stays set and another check is
 							// scheduled, so polling continues until every visible image is
 							// complete.
-							dataSetAt2.setAt(7340038, 0, this.owner.message);
+							dataSetAt2.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, this.owner.message);
 							base.dirty = true;
 							this.owner.recharge();
 						}
@@ -159,7 +159,7 @@ namespace lornevia.application.telleren.net.imaging.activators
 						{
 							// The text is blanked rather than removed, so the graphic stays in
 							// place for the next check.
-							dataSetAt2.setAt(7340038, 0, "");
+							dataSetAt2.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "");
 							base.dirty = false;
 						}
 					}
@@ -350,8 +350,8 @@ namespace lornevia.application.telleren.net.imaging.activators
 			lornevia.data.model.Infospace infospace = lornevia.core.ContextBroker.infospace();
 			lornevia.data.model.DataSet model = infospace.createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
 			lornevia.data.model.DataSet text = infospace.createDataSet(lornevia.data.dicom.Dicom.Text);
-			text.setAt(7340038, 0, "");
-			model.add(7340040, text);
+			text.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "");
+			model.add(lornevia.data.dicom.Dicom.textObjectSequence, text);
 			return model;
 		}
 
