@@ -117,27 +117,27 @@ namespace lornevia.application.telleren.net.imaging.utilities
 					
 					// When this is the annotation's only graphic, the whole annotation is removed
 					// instead of leaving an empty one.
-					if (graphicAnnotation.sizeOf(7340041) == 1)
+					if (graphicAnnotation.sizeOf(lornevia.data.dicom.Dicom.graphicObjectSequence) == 1)
 					{
-						presentation.remove(7340033, graphicAnnotation);
+						presentation.remove(lornevia.data.dicom.Dicom.graphicAnnotationSequence, graphicAnnotation);
 					}
 					else
 					{
 						graphicAnnotation.beginUpdate();
-						graphicAnnotation.remove(7340041, graphic);
+						graphicAnnotation.remove(lornevia.data.dicom.Dicom.graphicObjectSequence, graphic);
 						
-						if (graphicAnnotation.sizeOf(7340040, 0) > 0)
+						if (graphicAnnotation.sizeOf(lornevia.data.dicom.Dicom.textObjectSequence, 0) > 0)
 						{
 							// Drawing entries tied to the deleted graphic by the same model
 							// reference are removed with it; -1 is used when the graphic has no
 							// reference.
-							int modelRef = graphic.getIntAt(536940699, 0, - 1);
-							DataSet[] drawingRoiArray = (DataSet[]) graphicAnnotation.get(7340040).toArray();
+							int modelRef = graphic.getIntAt(lornevia.data.dicom.Dicom.graphicNumber, 0, - 1);
+							DataSet[] drawingRoiArray = (DataSet[]) graphicAnnotation.get(lornevia.data.dicom.Dicom.textObjectSequence).toArray();
 							for (int i = 0; i < drawingRoiArray.Length; i++)
 							{
-								if (drawingRoiArray[i].getIntAt(536940699, 0, - 1) == modelRef)
+								if (drawingRoiArray[i].getIntAt(lornevia.data.dicom.Dicom.graphicNumber, 0, - 1) == modelRef)
 								{
-									graphicAnnotation.remove(7340040, drawingRoiArray[i]);
+									graphicAnnotation.remove(lornevia.data.dicom.Dicom.textObjectSequence, drawingRoiArray[i]);
 								}
 							}
 						}
@@ -169,8 +169,8 @@ namespace lornevia.application.telleren.net.imaging.utilities
 							{
 								// The tag is removed before the annotation is taken off the
 								// presentation.
-								graphicAnnotation.remove(7340034);
-								presentation.remove(7340033, graphicAnnotation);
+								graphicAnnotation.remove(lornevia.data.dicom.Dicom.graphicLayer);
+								presentation.remove(lornevia.data.dicom.Dicom.graphicAnnotationSequence, graphicAnnotation);
 							}
 						}
 					}
