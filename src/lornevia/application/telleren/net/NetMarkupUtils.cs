@@ -153,8 +153,8 @@ namespace lornevia.application.telleren.net
 			private double roundMeasurementValue(double measurementValue)
 			{
 				int measurementsDecimals = ImageUtils.getMeasurementsDecimals();
-				double num = java.lang.Math.pow(10.0, (double) measurementsDecimals);
-				double result = (double) java.lang.Math.round(measurementValue * num) / num;
+				double scale = java.lang.Math.pow(10.0, (double) measurementsDecimals);
+				double result = (double) java.lang.Math.round(measurementValue * scale) / scale;
 				return result;
 			}
 
@@ -192,36 +192,36 @@ namespace lornevia.application.telleren.net
 		/// </summary>
 		public static NetMarkupUtils.Measure getMeasurement(lornevia.data.DataView dataView, DataNode image, DataNode presentation, DataSet graphicAnnotation, DataSet graphic)
 		{
-			string stringAt = graphicAnnotation.getStringAt(Dicom.graphicLayer, 0, "");
-			int num = 0;
-			int num2 = 0;
-			double[] array = null;
-			string layerName = NetMarkupUtils.getLayerName(stringAt);
+			string layerId = graphicAnnotation.getStringAt(Dicom.graphicLayer, 0, "");
+			int type = 0;
+			int number = 0;
+			double[] values = null;
+			string layerName = NetMarkupUtils.getLayerName(layerId);
 			if (ContourUtils.isLesion(graphicAnnotation, graphic))
 			{
-				num = 0;
-				num2 = graphic.getIntAt(Dicom.graphicNumber, 0);
-				double num3 = NetMarkupUtils.getLength(image, presentation, graphic, 0);
-				array = new double[]
+				type = 0;
+				number = graphic.getIntAt(Dicom.graphicNumber, 0);
+				double lesionLength = NetMarkupUtils.getLength(image, presentation, graphic, 0);
+				values = new double[]
 				{
-					num3
+					lesionLength
 				};
 			}
 			else
 			{
 				if (ContourUtils.isCrosshair(graphicAnnotation, graphic))
 				{
-					num = 1;
-					num2 = graphic.getIntAt(Dicom.graphicNumber, 0);
+					type = 1;
+					number = graphic.getIntAt(Dicom.graphicNumber, 0);
 					double length = NetMarkupUtils.getLength(image, presentation, graphic, 0);
 					double length2 = NetMarkupUtils.getLength(image, presentation, graphic, 4);
 					// The first value is the product of the two axis lengths; 10 mm by 4 mm gives
 					// 40.
-					double num4 = length * length2;
-					array = new double[3];
-					array[0] = num4;
-					array[1] = length;
-					array[2] = length2;
+					double product = length * length2;
+					values = new double[3];
+					values[0] = product;
+					values[1] = length;
+					values[2] = length2;
 				}
 				else
 				{
@@ -229,8 +229,8 @@ namespace lornevia.application.telleren.net
 					// null.
 					if (ContourUtils.isNonTarget(graphicAnnotation, graphic))
 					{
-						num = 3;
-						num2 = graphic.getIntAt(Dicom.graphicNumber, 0);
+						type = 3;
+						number = graphic.getIntAt(Dicom.graphicNumber, 0);
 					}
 					else
 					{
@@ -238,23 +238,23 @@ namespace lornevia.application.telleren.net
 						// values, unlike getMeasurementType, which returns 3 for it.
 						if (ContourUtils.isContour(graphicAnnotation, graphic))
 						{
-							num = 2;
-							num2 = ContourUtils.getContourNumber(graphic);
+							type = 2;
+							number = ContourUtils.getContourNumber(graphic);
 							lornevia.core.ContextAspectFactory imagingContext = (lornevia.core.ContextAspectFactory) lornevia.core.ContextBroker.bindToObject("#ImagingContext");
 							java.lang.Double area = (java.lang.Double) graphicAnnotation.getAspect((Context) imagingContext, 6509);
 							// A contour without a computed area is reported as 0.0 instead of
 							// null.
 							if (area == null)
 							{
-								array = new double[]
+								values = new double[]
 								{
 									0.0
 								};
 							}
 							else
 							{
-								array = new double[1];
-								array[0] = area.doubleValue();
+								values = new double[1];
+								values[0] = area.doubleValue();
 							}
 						}
 					}
@@ -262,15 +262,15 @@ namespace lornevia.application.telleren.net
 			}
 			// The label is the layer name, a space and the number, e.g. "Target 3"; an id without
 			// a layer prefix gives " 3".
-			string label = new StringBuffer().append(layerName).append(" ").append(Integer.toString(num2)).ToString();
+			string label = new StringBuffer().append(layerName).append(" ").append(Integer.toString(number)).ToString();
 			NetMarkupUtils.Measure measure = NetMarkupUtils.measureInstance();
 			measure.setSeriesUid(((DataSet) image.getParent()).getStringAt(Dicom.seriesInstanceUid, 0, ""));
 			measure.setInstanceNumber(((DataSet) image).getIntAt(Dicom.instanceNumber, 0, -1));
 			measure.setLabel(label);
-			measure.setLayerId(stringAt);
-			measure.setLesionNumber(num2);
-			measure.setType(num);
-			measure.setValue(array);
+			measure.setLayerId(layerId);
+			measure.setLesionNumber(number);
+			measure.setType(type);
+			measure.setValue(values);
 			return measure;
 		}
 
@@ -304,8 +304,6 @@ namespace lornevia.application.telleren.net
 		public static double getLength(DataNode image, DataNode presentation, DataSet graphic, int index)
 		{
 			image = DataModelUtil.getImageFromImage(image);
-			DataNode dataNode = image;
-			DataNode dataNode2 = presentation;
 			// Spacing of 1.0 is passed as the default for when none is found, leaving the result
 			// in pixels.
 			double[] defaultSpacing = new double[]
@@ -313,20 +311,19 @@ namespace lornevia.application.telleren.net
 				1.0,
 				1.0
 			};
-			double[] pixelSpacing = ImagingUtility.getPixelSpacing((DataSet) dataNode, (DataSet) dataNode2, defaultSpacing);
-			double num = (graphic.getDoubleAt(Dicom.graphicData, index) - graphic.getDoubleAt(Dicom.graphicData, index + 2)) * pixelSpacing[0];
-			double num2 = (graphic.getDoubleAt(Dicom.graphicData, index + 1) - graphic.getDoubleAt(Dicom.graphicData, index + 3)) * pixelSpacing[1];
-			double num3 = java.lang.Math.sqrt(num * num + num2 * num2);
-			double result = num3;
-			return result;
+			double[] pixelSpacing = ImagingUtility.getPixelSpacing((DataSet) image, (DataSet) presentation, defaultSpacing);
+			double dx = (graphic.getDoubleAt(Dicom.graphicData, index) - graphic.getDoubleAt(Dicom.graphicData, index + 2)) * pixelSpacing[0];
+			double dy = (graphic.getDoubleAt(Dicom.graphicData, index + 1) - graphic.getDoubleAt(Dicom.graphicData, index + 3)) * pixelSpacing[1];
+			double length = java.lang.Math.sqrt(dx * dx + dy * dy);
+			return length;
 		}
 
 		public static string getLayerName(string layerId)
 		{
 			// Only text before the first "@" counts as the layer name; "Target@12" gives "Target",
 			// and an id that lacks "@" or starts with it gives "".
-			int num = StringImpl.indexOf(layerId, "@");
-			string result = (num > 0) ? StringImpl.substring(layerId, 0, num) : "";
+			int at = StringImpl.indexOf(layerId, "@");
+			string result = (at > 0) ? StringImpl.substring(layerId, 0, at) : "";
 			return result;
 		}
 
@@ -336,27 +333,26 @@ namespace lornevia.application.telleren.net
 		/// </summary>
 		public static int getMeasurementType(DataSet graphicAnnotation, DataSet graphic)
 		{
-			int num = 3;
+			int type = 3;
 			if (ContourUtils.isLesion(graphicAnnotation, graphic))
 			{
-				num = 0;
+				type = 0;
 			}
 			else
 			{
 				if (ContourUtils.isCrosshair(graphicAnnotation, graphic))
 				{
-					num = 1;
+					type = 1;
 				}
 				else
 				{
 					if (ContourUtils.isContour(graphicAnnotation, graphic))
 					{
-						num = 2;
+						type = 2;
 					}
 				}
 			}
-			int result = num;
-			return result;
+			return type;
 		}
 
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
