@@ -9,11 +9,9 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17), com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
         public long read(ByteBuffer[] dsts)
         {
-            long num;
             // Passes the whole array. A null array throws NullReferenceException here before the
             // implementation is reached, and an empty array passes a length of 0.
-            num = this.read(dsts, 0, dsts.Length);
-            return num;
+            return this.read(dsts, 0, dsts.Length);
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -28,10 +26,8 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17), com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
         public long write(ByteBuffer[] srcs)
         {
-            long num;
             // Passes the whole array; the same null and empty rules apply as for the array read.
-            num = this.write(srcs, 0, srcs.Length);
-            return num;
+            return this.write(srcs, 0, srcs.Length);
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -70,11 +66,9 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;"), com.ms.vjsharp.cor.JavaFlags(17)]
         public java.nio.channels.FileLock @lock()
         {
-            java.nio.channels.FileLock num;
             // Locks the whole file from offset 0 with the largest long as the size, exclusively.
             // FileLock's checks accept this because 0 plus the maximum does not overflow.
-            num = this.@lock(0L, 9223372036854775807L, false);
-            return num;
+            return this.@lock(0L, 9223372036854775807L, false);
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -83,10 +77,8 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17), com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
         public java.nio.channels.FileLock tryLock()
         {
-            java.nio.channels.FileLock num;
             // Uses the same whole-file exclusive range as lock(), but goes through tryLock.
-            num = this.tryLock(0L, 9223372036854775807L, false);
-            return num;
+            return this.tryLock(0L, 9223372036854775807L, false);
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -128,9 +120,7 @@ namespace java.nio.channels
 
             public override string ToString()
             {
-                string str;
-                str = this.name;
-                return str;
+                return this.name;
             }
         }
     }
@@ -181,33 +171,25 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public java.nio.channels.FileChannel channel()
         {
-            java.nio.channels.FileChannel channel;
-            channel = this.lockChannel;
-            return channel;
+            return this.lockChannel;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public long position()
         {
-            long num;
-            num = this.lockPosition;
-            return num;
+            return this.lockPosition;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public long size()
         {
-            long num;
-            num = this.lockSize;
-            return num;
+            return this.lockSize;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public bool isShared()
         {
-            bool flag;
-            flag = this.shared;
-            return flag;
+            return this.shared;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(17)]
@@ -241,11 +223,9 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public sealed override string ToString()
         {
-            string str;
             // Prints the class name, then [position:size mode validity], for example [10:20 shared
             // valid]. Calling it invokes the abstract isValid.
-            str = new java.lang.StringBuffer().append(com.ms.vjsharp.lang.ObjectImpl.getClass(this).getName()).append("[").append(this.lockPosition).append(":").append(this.lockSize).append(" ").append(!this.shared ? "exclusive" : "shared").append(" ").append(!this.isValid() ? "invalid" : "valid").append("]").ToString();
-            return str;
+            return new java.lang.StringBuffer().append(com.ms.vjsharp.lang.ObjectImpl.getClass(this).getName()).append("[").append(this.lockPosition).append(":").append(this.lockSize).append(" ").append(!this.shared ? "exclusive" : "shared").append(" ").append(!this.isValid() ? "invalid" : "valid").append("]").ToString();
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;"), com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -398,10 +378,8 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17), com.ms.vjsharp.cor.JavaThrownExceptions("1;java/nio/channels/ClosedChannelException;")]
         public java.nio.channels.SelectionKey register(Selector sel, int ops)
         {
-            java.nio.channels.SelectionKey num;
             // Registers with no attachment, which matches the null a new key starts with.
-            num = this.register(sel, ops, null);
-            return num;
+            return this.register(sel, ops, null);
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -527,9 +505,7 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public object attachment()
         {
-            object obj;
-            obj = this.attached;
-            return obj;
+            return this.attached;
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;"), com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -551,9 +527,7 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string str;
-            str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return str;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -584,11 +558,9 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
         public static java.nio.channels.Selector open()
         {
-            java.nio.channels.Selector selector;
             // Goes through the default SelectorProvider, so the concrete selector class depends on
             // that provider.
-            selector = java.nio.channels.spi.SelectorProvider.provider().openSelector();
-            return selector;
+            return java.nio.channels.spi.SelectorProvider.provider().openSelector();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -609,9 +581,7 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string str;
-            str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return str;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -625,19 +595,15 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
         public static java.nio.channels.ServerSocketChannel open()
         {
-            java.nio.channels.ServerSocketChannel serverSocketChannel;
             // Created by the default SelectorProvider, like Selector.open.
-            serverSocketChannel = java.nio.channels.spi.SelectorProvider.provider().openServerSocketChannel();
-            return serverSocketChannel;
+            return java.nio.channels.spi.SelectorProvider.provider().openServerSocketChannel();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public sealed override int validOps()
         {
-            int num;
             // 16 is OP_ACCEPT alone; this channel offers no other operation.
-            num = 16;
-            return num;
+            return 16;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -668,11 +634,9 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17), com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
         public long read(ByteBuffer[] dsts)
         {
-            long num;
             // Passes the whole array; a null array fails on Length before the abstract read is
             // called.
-            num = this.read(dsts, 0, dsts.Length);
-            return num;
+            return this.read(dsts, 0, dsts.Length);
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -684,11 +648,9 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17), com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
         public long write(ByteBuffer[] srcs)
         {
-            long num;
             // Passes the whole array; a null array fails on Length before the abstract write is
             // called.
-            num = this.write(srcs, 0, srcs.Length);
-            return num;
+            return this.write(srcs, 0, srcs.Length);
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -697,9 +659,7 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
         public static java.nio.channels.SocketChannel open()
         {
-            java.nio.channels.SocketChannel socket;
-            socket = java.nio.channels.spi.SelectorProvider.provider().openSocketChannel();
-            return socket;
+            return java.nio.channels.spi.SelectorProvider.provider().openSocketChannel();
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -730,11 +690,9 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public sealed override int validOps()
         {
-            int num;
             // 13 = OP_READ (1) | OP_WRITE (4) | OP_CONNECT (8). OP_ACCEPT is not part of this
             // channel's set.
-            num = 13;
-            return num;
+            return 13;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -809,9 +767,7 @@ namespace java.nio.channels.spi
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public bool isOpen()
         {
-            bool flag;
-            flag = this.open;
-            return flag;
+            return this.open;
         }
 
         private void closeIfInterrupted()
@@ -898,9 +854,7 @@ namespace java.nio.channels.spi
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            string str;
-            str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return str;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 
@@ -912,9 +866,7 @@ namespace java.nio.channels.spi
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public sealed override bool isValid()
         {
-            bool flag;
-            flag = this.valid;
-            return flag;
+            return this.valid;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(17)]
