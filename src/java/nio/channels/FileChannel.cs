@@ -68,7 +68,7 @@ namespace java.nio.channels
         {
             // Locks the whole file from offset 0 with the largest long as the size, exclusively.
             // FileLock's checks accept this because 0 plus the maximum does not overflow.
-            return this.@lock(0L, 9223372036854775807L, false);
+            return this.@lock(0L, long.MaxValue, false);
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -78,7 +78,7 @@ namespace java.nio.channels
         public java.nio.channels.FileLock tryLock()
         {
             // Uses the same whole-file exclusive range as lock(), but goes through tryLock.
-            return this.tryLock(0L, 9223372036854775807L, false);
+            return this.tryLock(0L, long.MaxValue, false);
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]

@@ -168,13 +168,13 @@ namespace talvetro.jsharp.nio
      lock (this.selectedKeys())
      {
       long abortAt = (timeout==INFINITE)
-                     ? 9223372036854775807L
+                     ? long.MaxValue
                      : java.lang.System.currentTimeMillis()+timeout;
       // currentTimeMillis plus a large timeout can overflow to a negative value; that is treated
       // as infinite.
       if (abortAt<(long)0)
       {
-       abortAt = 9223372036854775807L;
+       abortAt = long.MaxValue;
       }
       System.Collections.IList r;
       System.Collections.IList w;
@@ -303,7 +303,7 @@ namespace talvetro.jsharp.nio
 
   public override int select()
   {
-   return this.select(9223372036854775807L);
+   return this.select(INFINITE);
   }
 
   public override int selectNow()

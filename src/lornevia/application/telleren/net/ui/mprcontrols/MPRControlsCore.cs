@@ -354,7 +354,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 
 			definition[0] = new Port.Definition("#ModelPort", true, 1, new Class[] { Class.FromType(typeof(DataSet)) });
 
-			definition[1] = new Port.Definition("#InputPort", false, 2147483647, new Class[] { Class.FromType(typeof(DataView)) });
+			definition[1] = new Port.Definition("#InputPort", false, int.MaxValue, new Class[] { Class.FromType(typeof(DataView)) });
 
 			mPRControlsCore.portal = new PortalImpl(portal, definition);
 
