@@ -194,9 +194,7 @@ namespace java.net
 		[JavaFlags(17)]
 		public InetAddress getAddress()
 		{
-			InetAddress tempInetAddress;
-			tempInetAddress = addr;
-			return tempInetAddress;
+			return addr;
 		}
 		
 		/// <summary> Gets the <code>hostname</code>.
@@ -208,9 +206,7 @@ namespace java.net
 		[JavaFlags(17)]
 		public System.String getHostName()
 		{
-			System.String tempString;
-			tempString = hostname;
-			return tempString;
+			return hostname;
 		}
 		
 		/// <summary> Gets the <code>port number</code>.
@@ -221,9 +217,7 @@ namespace java.net
 		[JavaFlags(17)]
 		public int getPort()
 		{
-			int tempInt;
-			tempInt = port;
-			return tempInt;
+			return port;
 		}
 		
 		/// <summary> Returns a hashcode for this address.
@@ -234,11 +228,9 @@ namespace java.net
 		[JavaFlags(17)]
 		public sealed override int GetHashCode()
 		{
-			int tempInt;
 			// Equal addresses with equal ports give equal hashes, which keeps this consistent with
 			// Equals. Port 80 with an address hash of 1000 gives 1080.
-			tempInt = port + addr.GetHashCode();
-			return tempInt;
+			return port + addr.GetHashCode();
 		}
 		
 		/// <summary> Checks whether the address has been resolved or not.
@@ -252,9 +244,7 @@ namespace java.net
 		{
 			int tempInt;
 			if (addr != null) tempInt = 0; else tempInt = 1;
-			bool tempBoolean;
-			tempBoolean = (tempInt != 0);
-			return tempBoolean;
+			return (tempInt != 0);
 		}
 		
 		/// <summary> Constructs a string representation of this instance. The string
@@ -267,10 +257,8 @@ namespace java.net
 		/// </returns>
 		public override System.String ToString()
 		{
-			System.String tempString;
 			// Without an address the host name is used instead, for example "example:80".
-			tempString = (addr != null ?addr.ToString():hostname) + ":" + port;
-			return tempString;
+			return (addr != null ?addr.ToString():hostname) + ":" + port;
 		}
 	}
 }

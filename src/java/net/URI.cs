@@ -23,9 +23,7 @@ namespace java.net
 		/// </summary>
 		public virtual int hashCode(System.Object ob)
 		{
-			int tempInt;
-			tempInt = this.GetHashCode();
-			return tempInt;
+			return this.GetHashCode();
 		}
 		
 		public override bool Equals(System.Object ob)
@@ -48,76 +46,58 @@ namespace java.net
 		public virtual System.String getAuthority()
 		{
 			System.Uri thisObj = this;
-			System.String tempString;
-			tempString = thisObj.Authority;
-			return tempString;
+			return thisObj.Authority;
 		}
 		
 		public virtual System.String getFragment()
 		{
 			System.Uri thisObj = this;
-			System.String tempString;
-			tempString = thisObj.Fragment;
-			return tempString;
+			return thisObj.Fragment;
 		}
 		
 		public virtual System.String getHost()
 		{
 			System.Uri thisUri = this;
-			System.String tempString;
-			tempString = thisUri.Host;
-			return tempString;
+			return thisUri.Host;
 		}
 		
 		public virtual System.String getPath()
 		{
 			System.Uri thisUri = this;
-			System.String tempString;
-			tempString = thisUri.AbsolutePath;
-			return tempString;
+			return thisUri.AbsolutePath;
 		}
 		
 		public virtual int getPort()
 		{
 			System.Uri thisUri = this;
-			int tempInt;
 			// When the string has no port, System.Uri reports the scheme's default, such as 80 for
 			// http, or -1 if the scheme has none.
-			tempInt = thisUri.Port;
-			return tempInt;
+			return thisUri.Port;
 		}
 		
 		public virtual System.String getQuery()
 		{
 			System.Uri thisUri = this;
-			System.String tempString;
 			// System.Uri keeps the leading '?' in Query and the leading '#' in Fragment.
-			tempString = thisUri.Query;
-			return tempString;
+			return thisUri.Query;
 		}
 		
 		public virtual System.String getScheme()
 		{
 			System.Uri thisUri = this;
-			System.String tempString;
-			tempString = thisUri.Scheme;
-			return tempString;
+			return thisUri.Scheme;
 		}
 		
 		public virtual System.String getSchemeSpecificPart()
 		{
 			System.Uri thisUri = this;
-			System.String tempString;
-			tempString = thisUri.Authority + thisUri.PathAndQuery;
-			return tempString;
+			return thisUri.Authority + thisUri.PathAndQuery;
 		}
 		
 		public virtual System.String getUserInfo()
 		{
 			System.Uri thisUri = this;
-			System.String tempString;
-			tempString = thisUri.UserInfo;
-			return tempString;
+			return thisUri.UserInfo;
 		}
 		
 		[JavaFlags(4227077)]

@@ -35,9 +35,7 @@ namespace java.nio
 		[JavaFlags(17)]
 		public int capacity()
 		{
-			int tempInt;
-			tempInt = _capacity;
-			return tempInt;
+			return _capacity;
 		}
 		
 		[JavaFlags(17)]
@@ -46,9 +44,7 @@ namespace java.nio
 			_limit = _capacity;
 			_position = 0;
 			_mark = - 1;
-			Buffer tempBuffer;
-			tempBuffer = this;
-			return tempBuffer;
+			return this;
 		}
 		
 		[JavaFlags(17)]
@@ -59,9 +55,7 @@ namespace java.nio
 			_limit = _position;
 			_position = 0;
 			_mark = - 1;
-			Buffer tempBuffer;
-			tempBuffer = this;
-			return tempBuffer;
+			return this;
 		}
 		
 		[JavaFlags(17)]
@@ -69,17 +63,13 @@ namespace java.nio
 		{
 			int tempInt;
 			if (remaining() > 0) tempInt = 1; else tempInt = 0;
-			bool tempBoolean;
-			tempBoolean = (tempInt != 0);
-			return tempBoolean;
+			return (tempInt != 0);
 		}
 		
 		[JavaFlags(17)]
 		public int limit()
 		{
-			int tempInt;
-			tempInt = _limit;
-			return tempInt;
+			return _limit;
 		}
 		
 		[JavaFlags(17)]
@@ -100,26 +90,20 @@ namespace java.nio
 				_position = newLimit;
 			}
 			_limit = newLimit;
-			Buffer tempBuffer;
-			tempBuffer = this;
-			return tempBuffer;
+			return this;
 		}
 		
 		[JavaFlags(17)]
 		public Buffer mark()
 		{
 			_mark = _position;
-			Buffer tempBuffer;
-			tempBuffer = this;
-			return tempBuffer;
+			return this;
 		}
 		
 		[JavaFlags(17)]
 		public int position()
 		{
-			int tempInt;
-			tempInt = _position;
-			return tempInt;
+			return _position;
 		}
 		
 		[JavaFlags(17)]
@@ -136,17 +120,13 @@ namespace java.nio
 				_mark = - 1;
 			}
 			_position = newPosition;
-			Buffer tempBuffer;
-			tempBuffer = this;
-			return tempBuffer;
+			return this;
 		}
 		
 		[JavaFlags(17)]
 		public int remaining()
 		{
-			int tempInt;
-			tempInt = _limit - _position;
-			return tempInt;
+			return _limit - _position;
 		}
 		
 		[JavaFlags(17)]
@@ -157,9 +137,7 @@ namespace java.nio
 				throw new InvalidMarkException();
 			}
 			_position = _mark;
-			Buffer tempBuffer;
-			tempBuffer = this;
-			return tempBuffer;
+			return this;
 		}
 		
 		[JavaFlags(17)]
@@ -167,9 +145,7 @@ namespace java.nio
 		{
 			_position = 0;
 			_mark = - 1;
-			Buffer tempBuffer;
-			tempBuffer = this;
-			return tempBuffer;
+			return this;
 		}
 		
 		[JavaFlags(20)]
@@ -247,9 +223,7 @@ namespace java.nio
 		
 		public override System.String ToString()
 		{
-			System.String tempString;
-			tempString = (new System.Text.StringBuilder(ObjectImpl.jloToString(this)).Append("[pos=").Append(_position).Append(", lim=").Append(_limit).Append(", cap=").Append(_capacity).Append("]")).ToString();
-			return tempString;
+			return (new System.Text.StringBuilder(ObjectImpl.jloToString(this)).Append("[pos=").Append(_position).Append(", lim=").Append(_limit).Append(", cap=").Append(_capacity).Append("]")).ToString();
 		}
 		
 		[JavaFlags(4227077)]

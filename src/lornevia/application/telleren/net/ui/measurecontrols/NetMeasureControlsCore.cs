@@ -163,10 +163,8 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 		}// public virtual void updateMeasurement(TableRow row, int measurementType, String layerId, String label, int lesionNumber, Object value)
 		public override String getSetID(DataSet image)
 		{
-			String setID;
 			// A null image gives an empty set ID instead of a call on null.
-			setID = (image == null) ? "" : NetUtils.viewName(image);
-			return setID;
+			return (image == null) ? "" : NetUtils.viewName(image);
 		}
 	}// NetMeasureControlsCore : MeasureControlsCore
 }// namespace lornevia.application.telleren.net.ui.measurecontrols
