@@ -375,10 +375,10 @@ namespace lornevia.application.telleren.ui.datadrop
 				return false;
 			}
 			DataAttribute dataAttribute = output.get(ThumbnailBar.Model.Output.inputPin);
-			ArrayList array = this.getArray((StringAttribute)((System.Object)dataAttribute));
+			ArrayList outputPins = this.getArray((StringAttribute)((System.Object)dataAttribute));
 			// An output with no declared input pins accepts any drop, even one that does not come
 			// from a thumbnail.
-			if (array == null || array.size() == 0)
+			if (outputPins == null || outputPins.size() == 0)
 			{
 				return true;
 			}
@@ -388,28 +388,28 @@ namespace lornevia.application.telleren.ui.datadrop
 				return false;
 			}
 			dataAttribute = thumbnailModel.get(ThumbnailBar.Model.Thumbnail.inputPin);
-			ArrayList array2 = this.getArray((StringAttribute)((System.Object)dataAttribute));
+			ArrayList thumbnailPins = this.getArray((StringAttribute)((System.Object)dataAttribute));
 			// A thumbnail that declares no input pins is rejected even though the output would
 			// accept anything. That case is caught above, so this check is only reached when the
 			// output declares pins.
-			if (array2 == null || array2.size() == 0)
+			if (thumbnailPins == null || thumbnailPins.size() == 0)
 			{
 				this.logger.warning("No input pins specified for the Thumbnail");
 				return false;
 			}
 			// If the thumbnail needs more pins than the output offers, it cannot be a subset, so
 			// this returns before the element checks.
-			if (array2.size() > array.size())
+			if (thumbnailPins.size() > outputPins.size())
 			{
 				return false;
 			}
 			// Each thumbnail pin must appear among the output pins. For example, output pins {A,
 			// B, C} accept thumbnail pins {A, C} but reject {A, D}. Matching is exact and
 			// case-sensitive here.
-			for (int i = 0; i < array2.size(); i++)
+			for (int i = 0; i < thumbnailPins.size(); i++)
 			{
-				string text = (string)array2.get(i);
-				if (!array.contains(text))
+				string thumbnailPin = (string)thumbnailPins.get(i);
+				if (!outputPins.contains(thumbnailPin))
 				{
 					return false;
 				}
@@ -434,30 +434,30 @@ namespace lornevia.application.telleren.ui.datadrop
 				{
 					DataSet output = this.getOutput(pins[index]);
 					DataAttribute dataAttribute = output.get(ThumbnailBar.Model.Output.inputPin);
-					ArrayList array = this.getArray((StringAttribute)((System.Object)dataAttribute));
-					if (array == null || array.size() == 0)
+					ArrayList outputPins = this.getArray((StringAttribute)((System.Object)dataAttribute));
+					if (outputPins == null || outputPins.size() == 0)
 					{
 						result = false;
 						break;
 					}
 					DataSet thumbnailModel = this.getThumbnailModel(ds);
 					dataAttribute = thumbnailModel.get(ThumbnailBar.Model.Thumbnail.inputPin);
-					ArrayList array2 = this.getArray((StringAttribute)((System.Object)dataAttribute));
-					if (array2 == null || array2.size() == 0)
+					ArrayList thumbnailPins = this.getArray((StringAttribute)((System.Object)dataAttribute));
+					if (thumbnailPins == null || thumbnailPins.size() == 0)
 					{
 						this.logger.warning("No input pins specified for the Thumbnail");
 						result = false;
 						break;
 					}
-					if (array2.size() > array.size())
+					if (thumbnailPins.size() > outputPins.size())
 					{
 						result = false;
 						break;
 					}
-					for (int i = 0; i < array2.size(); i++)
+					for (int i = 0; i < thumbnailPins.size(); i++)
 					{
-						string text = (string)array2.get(i);
-						if (!array.contains(text))
+						string thumbnailPin = (string)thumbnailPins.get(i);
+						if (!outputPins.contains(thumbnailPin))
 						{
 							result = false;
 							return result;
@@ -483,18 +483,18 @@ namespace lornevia.application.telleren.ui.datadrop
 			int i = 0;
 			while (i < count)
 			{
-				DataSet dataSetAt = model.getDataSetAt(DataDrop.Model.viewer, i);
-				string stringAt = dataSetAt.getStringAt(DataDrop.Model.Viewer.viewerPin, 0, "");
+				DataSet entry = model.getDataSetAt(DataDrop.Model.viewer, i);
+				string viewerPin = entry.getStringAt(DataDrop.Model.Viewer.viewerPin, 0, "");
 				// Only entries whose viewer pin exists on the viewer port are compared, and
 				// viewers are matched by reference.
-				if (!StringImpl.equals(stringAt, "") && this.port("#ViewerPort").contains(stringAt))
+				if (!StringImpl.equals(viewerPin, "") && this.port("#ViewerPort").contains(viewerPin))
 				{
-					Viewer viewer2 = (Viewer)this.port("#ViewerPort").pin(stringAt).wire();
-					if (viewer2 == viewer)
+					Viewer wiredViewer = (Viewer)this.port("#ViewerPort").pin(viewerPin).wire();
+					if (wiredViewer == viewer)
 					{
 						// Only the first value of the tag is returned; getPins returns every
 						// value.
-						return dataSetAt.getStringAt(tag, 0, "");
+						return entry.getStringAt(tag, 0, "");
 					}
 				}
 				i++;
@@ -515,16 +515,16 @@ namespace lornevia.application.telleren.ui.datadrop
 				int i = 0;
 				while (i < count)
 				{
-					DataSet dataSetAt = model.getDataSetAt(DataDrop.Model.viewer, i);
-					string stringAt = dataSetAt.getStringAt(DataDrop.Model.Viewer.viewerPin, 0, "");
-					if (!StringImpl.equals(stringAt, "") && this.port("#ViewerPort").contains(stringAt))
+					DataSet entry = model.getDataSetAt(DataDrop.Model.viewer, i);
+					string viewerPin = entry.getStringAt(DataDrop.Model.Viewer.viewerPin, 0, "");
+					if (!StringImpl.equals(viewerPin, "") && this.port("#ViewerPort").contains(viewerPin))
 					{
-						Viewer viewer2 = (Viewer)this.port("#ViewerPort").pin(stringAt).wire();
-						if (viewer2 == viewer)
+						Viewer wiredViewer = (Viewer)this.port("#ViewerPort").pin(viewerPin).wire();
+						if (wiredViewer == viewer)
 						{
 							// The loop stops at the first matching entry, so if several entries
 							// refer to the same viewer, only the first one counts.
-							result = (string[])dataSetAt.get(tag).toArray();
+							result = (string[])entry.get(tag).toArray();
 							break;
 						}
 					}
@@ -648,13 +648,13 @@ namespace lornevia.application.telleren.ui.datadrop
 			}
 			for (int i = 0; i < model.get(ThumbnailBar.Model.thumbnail).size(); i++)
 			{
-				DataSet dataSetAt = model.getDataSetAt(ThumbnailBar.Model.thumbnail, i);
-				string stringAt = dataSetAt.getStringAt(ThumbnailBar.Model.Thumbnail.thumbnailPin, 0, "");
+				DataSet thumbnail = model.getDataSetAt(ThumbnailBar.Model.thumbnail, i);
+				string pin = thumbnail.getStringAt(ThumbnailBar.Model.Thumbnail.thumbnailPin, 0, "");
 				// Thumbnail pin names are compared ignoring case here, while the output
 				// thumbnail-pin checks in clearOutput and isOutputConnected compare them exactly.
-				if (StringImpl.equalsIgnoreCase(stringAt, thumbnailPin))
+				if (StringImpl.equalsIgnoreCase(pin, thumbnailPin))
 				{
-					return dataSetAt;
+					return thumbnail;
 				}
 			}
 			return null;
@@ -701,14 +701,14 @@ namespace lornevia.application.telleren.ui.datadrop
 		{
 			string[] pins = this.getPins(viewer, DataDrop.Model.Viewer.outputPin);
 			int i = 0;
-			int num = pins.Length;
-			while (i < num)
+			int count = pins.Length;
+			while (i < count)
 			{
 				DataSet output = this.getOutput(pins[i]);
-				string stringAt = (output == null) ? active : output.getStringAt(ThumbnailBar.Model.Output.active, 0, Boolean.FALSE.ToString());
+				string current = (output == null) ? active : output.getStringAt(ThumbnailBar.Model.Output.active, 0, Boolean.FALSE.ToString());
 				// The value is written only when it differs ignoring case, so an unchanged flag
 				// does not raise another model change event. A missing value counts as false.
-				if (!StringImpl.equalsIgnoreCase(stringAt, active))
+				if (!StringImpl.equalsIgnoreCase(current, active))
 				{
 					output.setAt(ThumbnailBar.Model.Output.active, 0, active);
 				}
@@ -732,8 +732,8 @@ namespace lornevia.application.telleren.ui.datadrop
 			}
 			string[] pins = this.getPins(viewer, DataDrop.Model.Viewer.outputPin);
 			int i = 0;
-			int num = pins.Length;
-			while (i < num)
+			int count = pins.Length;
+			while (i < count)
 			{
 				DataSet output = this.getOutput(pins[i]);
 				output.setAt(ThumbnailBar.Model.Output.thumbnailPin, 0, thumbnailPin);
@@ -754,11 +754,11 @@ namespace lornevia.application.telleren.ui.datadrop
 			}
 			for (int i = 0; i < model.get(ThumbnailBar.Model.output).size(); i++)
 			{
-				DataSet dataSetAt = model.getDataSetAt(ThumbnailBar.Model.output, i);
-				string stringAt = dataSetAt.getStringAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
-				if (StringImpl.equals(stringAt, thumbnailPin))
+				DataSet output = model.getDataSetAt(ThumbnailBar.Model.output, i);
+				string pin = output.getStringAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
+				if (StringImpl.equals(pin, thumbnailPin))
 				{
-					dataSetAt.setAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
+					output.setAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
 				}
 			}
 		}
@@ -778,9 +778,9 @@ namespace lornevia.application.telleren.ui.datadrop
 			}
 			for (int i = 0; i < model.get(ThumbnailBar.Model.output).size(); i++)
 			{
-				DataSet dataSetAt = model.getDataSetAt(ThumbnailBar.Model.output, i);
-				string stringAt = dataSetAt.getStringAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
-				if (StringImpl.equals(stringAt, thumbnailPin))
+				DataSet output = model.getDataSetAt(ThumbnailBar.Model.output, i);
+				string pin = output.getStringAt(ThumbnailBar.Model.Output.thumbnailPin, 0, "");
+				if (StringImpl.equals(pin, thumbnailPin))
 				{
 					return true;
 				}
@@ -801,13 +801,13 @@ namespace lornevia.application.telleren.ui.datadrop
 			}
 			for (int i = 0; i < model.get(ThumbnailBar.Model.output).size(); i++)
 			{
-				DataSet dataSetAt = model.getDataSetAt(ThumbnailBar.Model.output, i);
-				string stringAt = dataSetAt.getStringAt(ThumbnailBar.Model.Output.outputPin, 0, "");
+				DataSet output = model.getDataSetAt(ThumbnailBar.Model.output, i);
+				string pin = output.getStringAt(ThumbnailBar.Model.Output.outputPin, 0, "");
 				// Output pins are compared ignoring case; the result is null when there is no
 				// thumbnail bar, no output list, or no match.
-				if (StringImpl.equalsIgnoreCase(stringAt, outputPin))
+				if (StringImpl.equalsIgnoreCase(pin, outputPin))
 				{
-					return dataSetAt;
+					return output;
 				}
 			}
 			return null;
@@ -884,21 +884,21 @@ namespace lornevia.application.telleren.ui.datadrop
 			{
 				return;
 			}
-			string stringAt = viewerModel.getStringAt(DataDrop.Model.Viewer.outputPin, 0, "");
+			string outputPin = viewerModel.getStringAt(DataDrop.Model.Viewer.outputPin, 0, "");
 			// Both the output pin and the data pin must be set for the entry to count; otherwise
 			// nothing is flagged.
-			if (StringImpl.equals(stringAt, ""))
+			if (StringImpl.equals(outputPin, ""))
 			{
 				return;
 			}
-			string stringAt2 = viewerModel.getStringAt(DataDrop.Model.Viewer.dataPin, 0, "");
-			if (StringImpl.equals(stringAt2, ""))
+			string dataPin = viewerModel.getStringAt(DataDrop.Model.Viewer.dataPin, 0, "");
+			if (StringImpl.equals(dataPin, ""))
 			{
 				return;
 			}
 			// The composer and data view are stored as the current pair. Setting the updated flag
 			// in the model is the signal to whatever watches the model that it should read them.
-			DataSource outputData = this.getOutputData(stringAt);
+			DataSource outputData = this.getOutputData(outputPin);
 			this.currentComposer = (Composer)this.viewerComposerMap.get(viewer);
 			// This becomes null when the thumbnail bar or the named output pin is missing.
 			this.currentDataView = (DataView)outputData;
@@ -923,12 +923,12 @@ namespace lornevia.application.telleren.ui.datadrop
 			for (int i = 0; i < dataAttribute.size(); i++)
 			{
 				DataSet dataSet = (DataSet)dataAttribute.getAt(i);
-				string stringAt = dataSet.getStringAt(DataDrop.Model.Viewer.viewerPin, 0, "");
-				if (!StringImpl.equals(stringAt, ""))
+				string viewerPin = dataSet.getStringAt(DataDrop.Model.Viewer.viewerPin, 0, "");
+				if (!StringImpl.equals(viewerPin, ""))
 				{
-					if (this.port("#ViewerPort") != null && this.port("#ViewerPort").pin(stringAt) != null)
+					if (this.port("#ViewerPort") != null && this.port("#ViewerPort").pin(viewerPin) != null)
 					{
-						Viewer viewer = (Viewer)this.port("#ViewerPort").pin(stringAt).wire();
+						Viewer viewer = (Viewer)this.port("#ViewerPort").pin(viewerPin).wire();
 						this.connectOutputData(dataSet, viewer);
 					}
 				}
