@@ -106,7 +106,7 @@ namespace lornevia.application.telleren
 		/// </summary>
 		public MainWorkflow()
 		{
-			controlModelSink = new StateChangeListenerInnerClass(this);
+			controlModelSink = new ControlModelListener(this);
 			outputPortSink = new OutputPortListenerInnerClass(this);
 			logger = Log.getLogger(this);
 			logger.info("MainWorkflow instantiation started.");
@@ -1131,11 +1131,11 @@ namespace lornevia.application.telleren
 		/// <summary>
 		/// Dispatches <i>login action</i>, <i>main menu action</i> and data browser events to the workflow.
 		/// </summary>
-		public class StateChangeListenerInnerClass : StateChangeListener
+		public class ControlModelListener : StateChangeListener
 		{
 			private MainWorkflow parent;
 
-			public StateChangeListenerInnerClass(MainWorkflow parent)
+			public ControlModelListener(MainWorkflow parent)
 			{
 				this.parent = parent;
 			}
@@ -1169,7 +1169,7 @@ namespace lornevia.application.telleren
 					}
 				}
 			} //end occurred()
-		} //end StateChangeListenerInnerClass
+		} //end ControlModelListener
 
 		/// <summary>
 		/// Listens to the OutputPort and saves the data connected to it.
