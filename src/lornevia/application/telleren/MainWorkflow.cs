@@ -107,7 +107,7 @@ namespace lornevia.application.telleren
 		public MainWorkflow()
 		{
 			controlModelSink = new ControlModelListener(this);
-			outputPortSink = new OutputPortListenerInnerClass(this);
+			outputPortSink = new OutputPortListener(this);
 			logger = Log.getLogger(this);
 			logger.info("MainWorkflow instantiation started.");
 			product = null;
@@ -1174,11 +1174,11 @@ namespace lornevia.application.telleren
 		/// <summary>
 		/// Listens to the OutputPort and saves the data connected to it.
 		/// </summary>
-		public class OutputPortListenerInnerClass : Portal.Listener
+		public class OutputPortListener : Portal.Listener
 		{
 			private MainWorkflow parent;
 
-			public OutputPortListenerInnerClass(MainWorkflow parent)
+			public OutputPortListener(MainWorkflow parent)
 			{
 				this.parent = parent;
 			}
@@ -1194,7 +1194,7 @@ namespace lornevia.application.telleren
 			public virtual void disconnected(Pin pin)
 			{
 			}
-		} //end OutputPortListenerInnerClass
+		} //end OutputPortListener
 
 		/// <summary>
 		/// Recalculates the measurements whenever the SUV settings change.
