@@ -199,7 +199,7 @@ namespace lornevia.application.telleren
 					if ((page == MainUI.Page.Review || page == MainUI.Page.Load) && !pagesInitialized.contains(MainUI.Page.Review))
 					{
 						this.product.port("#OutputPort").addListener(outputPortSink);
-						SuvUtils.addListenerForSuvUpdates(new SuvManagerListenerInnerClass(this));
+						SuvUtils.addListenerForSuvUpdates(new SuvChangeListener(this));
 
 						pagesInitialized.add(MainUI.Page.Review);
 					}
@@ -1199,11 +1199,11 @@ namespace lornevia.application.telleren
 		/// <summary>
 		/// Recalculates the measurements whenever the SUV settings change.
 		/// </summary>
-		public class SuvManagerListenerInnerClass : SuvManager.Listener
+		public class SuvChangeListener : SuvManager.Listener
 		{
 			private MainWorkflow parent;
 
-			public SuvManagerListenerInnerClass(MainWorkflow parent)
+			public SuvChangeListener(MainWorkflow parent)
 			{
 				this.parent = parent;
 			}
@@ -1214,6 +1214,6 @@ namespace lornevia.application.telleren
 				// keep a cached result.
 				parent.recalculateMeasurements();
 			}
-		} //end SuvManagerListenerInnerClass
+		} //end SuvChangeListener
 	}
 }
