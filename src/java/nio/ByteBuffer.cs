@@ -89,9 +89,9 @@ namespace java.nio
         /// </summary>
         public static ByteBuffer wrap(sbyte[] array, int offset, int length)
         {
-            JsArrayByteBuffer jTemp = new JsArrayByteBuffer(array, 0, offset + length);
-            jTemp.position(offset);
-            return jTemp;
+            JsArrayByteBuffer buffer = new JsArrayByteBuffer(array, 0, offset + length);
+            buffer.position(offset);
+            return buffer;
         }
 
         public static ByteBuffer allocateDirect(int capacity)
@@ -106,19 +106,19 @@ namespace java.nio
         /// </summary>
         public override int GetHashCode()
         {
-            int num = this.remaining();
-            if (num > 4)
+            int count = this.remaining();
+            if (count > 4)
             {
-                num = 4;
+                count = 4;
             }
             int pos = this.position();
-            int num2 = 17;
-            int num3 = 0;
-            for (; num3 < num; num3 = num3 + 1)
+            int hash = 17;
+            int i = 0;
+            for (; i < count; i = i + 1)
             {
-                num2 = (31 * num2) + this.get(pos + num3);
+                hash = (31 * hash) + this.get(pos + i);
             }
-            return num2;
+            return hash;
         }
         
         /// <summary>
@@ -127,23 +127,23 @@ namespace java.nio
         /// </summary>
         public override bool Equals(object obj)
         {
-            int jTemp;
+            int equal;
             if (obj is ByteBuffer)
             {
                 if (this.compareTo(obj) != 0)
                 {
-                    jTemp = 0;
+                    equal = 0;
                 }
                 else
                 {
-                    jTemp = 1;
+                    equal = 1;
                 }
             }
             else
             {
-                jTemp = 0;
+                equal = 0;
             }
-            return jTemp != 0;
+            return equal != 0;
         }
         
         /// <summary>
@@ -153,21 +153,20 @@ namespace java.nio
         public virtual int compareTo(object ob)
         {
             ByteBuffer o = ((ByteBuffer)(ob));
-            int num;
+            int count;
             if (this.remaining() < o.remaining())
             {
-                num = this.remaining();
+                count = this.remaining();
             }
             else
             {
-                num = o.remaining();
+                count = o.remaining();
             }
-            int num2 = num;
-            int num3 = 0;
-            for (; num3 < num2; num3 = num3 + 1)
+            int i = 0;
+            for (; i < count; i = i + 1)
             {
-                sbyte v1 = this.get(this.position() + num3);
-                sbyte v2 = o.get(o.position() + num3);
+                sbyte v1 = this.get(this.position() + i);
+                sbyte v2 = o.get(o.position() + i);
                 if (v1 < v2)
                 {
                     return -1;
@@ -177,20 +176,20 @@ namespace java.nio
                     return 1;
                 }
             }
-            int jTemp0;
+            int result;
             if (this.remaining() < o.remaining())
             {
-                jTemp0 = -1;
+                result = -1;
             }
             else if (this.remaining() > o.remaining())
             {
-                jTemp0 = 1;
+                result = 1;
             }
             else
             {
-                jTemp0 = 0;
+                result = 0;
             }
-            return jTemp0;
+            return result;
         }
         
         public virtual ByteBuffer get(sbyte[] dst)
@@ -235,11 +234,11 @@ namespace java.nio
         /// </summary>
         public virtual float getFloat(int index)
         {
-            int num = this.position();
+            int saved = this.position();
             this.position(index);
-            float num2 = this.getFloat();
-            this.position(num);
-            return num2;
+            float value = this.getFloat();
+            this.position(saved);
+            return value;
         }
         
         public virtual double getDouble()
@@ -255,11 +254,11 @@ namespace java.nio
         /// </summary>
         public virtual double getDouble(int index)
         {
-            int num = this.position();
+            int saved = this.position();
             this.position(index);
-            double num2 = this.getDouble();
-            this.position(num);
-            return num2;
+            double value = this.getDouble();
+            this.position(saved);
+            return value;
         }
         
         public virtual ByteBuffer putChar(char value)
@@ -298,10 +297,10 @@ namespace java.nio
         /// </summary>
         public virtual ByteBuffer putFloat(int index, float value)
         {
-            int num = this.position();
+            int saved = this.position();
             this.position(index);
             this.putFloat(value);
-            this.position(num);
+            this.position(saved);
             return this;
         }
         
@@ -317,10 +316,10 @@ namespace java.nio
         
         public virtual ByteBuffer putDouble(int index, double value)
         {
-            int num = this.position();
+            int saved = this.position();
             this.position(index);
             this.putDouble(value);
-            this.position(num);
+            this.position(saved);
             return this;
         }
         

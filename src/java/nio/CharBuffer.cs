@@ -122,40 +122,40 @@ namespace java.nio
         /// </summary>
         public override int GetHashCode()
         {
-            int num = this.remaining();
-            if (num > 4)
+            int count = this.remaining();
+            if (count > 4)
             {
-                num = 4;
+                count = 4;
             }
             int pos = this.position();
-            int num2 = 17;
-            int num3 = 0;
-            for (; num3 < num; num3 = num3 + 1)
+            int hash = 17;
+            int i = 0;
+            for (; i < count; i = i + 1)
             {
-                num2 = (31 * num2) + this.get(pos + num3);
+                hash = (31 * hash) + this.get(pos + i);
             }
-            return num2;
+            return hash;
         }
         
         public override bool Equals(object obj)
         {
-            int jTemp;
+            int equal;
             if (obj is CharBuffer)
             {
                 if (this.compareTo(obj) != 0)
                 {
-                    jTemp = 0;
+                    equal = 0;
                 }
                 else
                 {
-                    jTemp = 1;
+                    equal = 1;
                 }
             }
             else
             {
-                jTemp = 0;
+                equal = 0;
             }
-            return jTemp != 0;
+            return equal != 0;
         }
         
         /// <summary>
@@ -165,23 +165,22 @@ namespace java.nio
         public virtual int compareTo(object obj)
         {
             CharBuffer o = ((CharBuffer)(obj));
-            int num;
+            int count;
             if (this.remaining() < o.remaining())
             {
-                num = this.remaining();
+                count = this.remaining();
             }
             else
             {
-                num = o.remaining();
+                count = o.remaining();
             }
-            int num2 = num;
             int o1Position = this.position();
             int o2Position = o.position();
-            int num3 = 0;
-            for (; num3 < num2; num3 = num3 + 1)
+            int i = 0;
+            for (; i < count; i = i + 1)
             {
-                char v1 = this.get(o1Position + num3);
-                char v2 = o.get(o2Position + num3);
+                char v1 = this.get(o1Position + i);
+                char v2 = o.get(o2Position + i);
                 if (v1 < v2)
                 {
                     return -1;
@@ -191,20 +190,20 @@ namespace java.nio
                     return 1;
                 }
             }
-            int jTemp0;
+            int result;
             if (this.remaining() < o.remaining())
             {
-                jTemp0 = -1;
+                result = -1;
             }
             else if (this.remaining() > o.remaining())
             {
-                jTemp0 = 1;
+                result = 1;
             }
             else
             {
-                jTemp0 = 0;
+                result = 0;
             }
-            return jTemp0;
+            return result;
         }
 
         /// <summary>

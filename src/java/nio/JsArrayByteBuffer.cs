@@ -202,9 +202,9 @@ namespace java.nio
         {
             // The duplicate shares the same array and offset; alignWith presumably carries over
             // position, limit and mark.
-            JsArrayByteBuffer jTemp = new JsArrayByteBuffer(this.values, this.offset, this.capacity());
-            jTemp.alignWith(this);
-            return jTemp;
+            JsArrayByteBuffer result = new JsArrayByteBuffer(this.values, this.offset, this.capacity());
+            result.alignWith(this);
+            return result;
         }
         
         public override ByteBuffer slice()
@@ -218,9 +218,9 @@ namespace java.nio
         {
             // The read-only view shares this array, so later writes through this buffer are
             // visible through the view.
-            JsArrayByteBuffer jTemp = new JsReadOnlyArrayByteBuffer(this.values, this.offset, this.capacity());
-            jTemp.alignWith(this);
-            return jTemp;
+            JsArrayByteBuffer result = new JsReadOnlyArrayByteBuffer(this.values, this.offset, this.capacity());
+            result.alignWith(this);
+            return result;
         }
     }
 }

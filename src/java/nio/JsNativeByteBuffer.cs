@@ -282,9 +282,9 @@ namespace java.nio
         public override ByteBuffer duplicate()
         {
             // The duplicate shares the same memory but does not own it.
-            JsNativeByteBuffer jTemp = new JsNativeByteBuffer(this.ptr, 0, this.capacity());
-            jTemp.alignWith(this);
-            return jTemp;
+            JsNativeByteBuffer result = new JsNativeByteBuffer(this.ptr, 0, this.capacity());
+            result.alignWith(this);
+            return result;
         }
         
         public override ByteBuffer slice()
@@ -297,9 +297,9 @@ namespace java.nio
         {
             // The view points into the same native memory and does not own it, so disposing the
             // original invalidates it.
-            JsNativeByteBuffer jTemp = new JsReadOnlyNativeByteBuffer(this, 0, this.capacity());
-            jTemp.alignWith(this);
-            return jTemp;
+            JsNativeByteBuffer result = new JsReadOnlyNativeByteBuffer(this, 0, this.capacity());
+            result.alignWith(this);
+            return result;
         }
     }
 }

@@ -62,9 +62,9 @@ namespace java.nio
         /// </summary>
         public override ByteBuffer duplicate()
         {
-            JsArrayByteBuffer jTemp = new JsReadOnlyArrayByteBuffer(this.array(), this.arrayOffset(), this.capacity());
-            jTemp.alignWith(this);
-            return jTemp;
+            JsArrayByteBuffer result = new JsReadOnlyArrayByteBuffer(this.array(), this.arrayOffset(), this.capacity());
+            result.alignWith(this);
+            return result;
         }
         
         public override ByteBuffer slice()

@@ -65,9 +65,9 @@ namespace java.nio
         /// </summary>
         public override ByteBuffer duplicate()
         {
-            JsNativeByteBuffer jTemp = new JsReadOnlyNativeByteBuffer(this, 0, this.capacity());
-            jTemp.alignWith(this);
-            return jTemp;
+            JsNativeByteBuffer result = new JsReadOnlyNativeByteBuffer(this, 0, this.capacity());
+            result.alignWith(this);
+            return result;
         }
         
         public override ByteBuffer slice()
