@@ -433,7 +433,7 @@ namespace java.nio.channels
             int num;
             // Tests only the OP_READ bit of readyOps; any other bits set at the same time do not
             // affect the result.
-            if ((this.readyOps() & 1) == 0)
+            if ((this.readyOps() & OP_READ) == 0)
             {
                 num = 0;
             }
@@ -448,7 +448,7 @@ namespace java.nio.channels
         public bool isWritable()
         {
             int num;
-            if ((this.readyOps() & 4) == 0)
+            if ((this.readyOps() & OP_WRITE) == 0)
             {
                 num = 0;
             }
@@ -463,7 +463,7 @@ namespace java.nio.channels
         public bool isConnectable()
         {
             int num;
-            if ((this.readyOps() & 8) == 0)
+            if ((this.readyOps() & OP_CONNECT) == 0)
             {
                 num = 0;
             }
@@ -478,7 +478,7 @@ namespace java.nio.channels
         public bool isAcceptable()
         {
             int num;
-            if ((this.readyOps() & 16) == 0)
+            if ((this.readyOps() & OP_ACCEPT) == 0)
             {
                 num = 0;
             }
@@ -602,8 +602,8 @@ namespace java.nio.channels
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public sealed override int validOps()
         {
-            // 16 is OP_ACCEPT alone; this channel offers no other operation.
-            return 16;
+            // OP_ACCEPT alone; this channel offers no other operation.
+            return SelectionKey.OP_ACCEPT;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
