@@ -151,7 +151,7 @@ namespace lornevia.c4.utilities {
 			if (!this.activated) {
 				// The operation code matches the Pending constants; process() dispatches on the
 				// literal values, so the numbers must stay in step.
-				this.pending.Add(new Context.Pending(this, 0, attribute, value, null));
+				this.pending.Add(new Context.Pending(this, Context.Pending.PutFixed, attribute, value, null));
 			}
 			else context.putFixedWorker(attribute, value);
 		}
@@ -195,7 +195,7 @@ namespace lornevia.c4.utilities {
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
-				this.pending.Add(new Context.Pending(this, 1, null, null, result));
+				this.pending.Add(new Context.Pending(this, Context.Pending.AttributesFixed, null, null, result));
 			}
 			else result.complete(context.attributesFixedWorker());
 
@@ -227,7 +227,7 @@ namespace lornevia.c4.utilities {
 			Context context = this;
 
 			if (!this.activated) {
-				this.pending.Add(new Context.Pending(this, 2, null, null, null));
+				this.pending.Add(new Context.Pending(this, Context.Pending.ClearFixed, null, null, null));
 			}
 			else context.clearFixedWorker();
 		}
@@ -297,7 +297,7 @@ namespace lornevia.c4.utilities {
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
-				this.pending.Add(new Context.Pending(this, 3, attribute, value, result));
+				this.pending.Add(new Context.Pending(this, Context.Pending.Put, attribute, value, result));
 			}
 			else {
 				context.putWorker(attribute, value);
@@ -344,7 +344,7 @@ namespace lornevia.c4.utilities {
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
-				this.pending.Add(new Context.Pending(this, 4, attribute, null, result));
+				this.pending.Add(new Context.Pending(this, Context.Pending.Get, attribute, null, result));
 			}
 			else result.complete(context.getWorker(attribute));
 
@@ -384,7 +384,7 @@ namespace lornevia.c4.utilities {
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
-				this.pending.Add(new Context.Pending(this, 5, null, null, result));
+				this.pending.Add(new Context.Pending(this, Context.Pending.Attributes, null, null, result));
 			}
 			else result.complete(context.attributesWorker());
 
@@ -426,7 +426,7 @@ namespace lornevia.c4.utilities {
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
-				this.pending.Add(new Context.Pending(this, 6, null, null, result));
+				this.pending.Add(new Context.Pending(this, Context.Pending.Clear, null, null, result));
 			}
 			else {
 				context.clearWorker();
@@ -680,26 +680,26 @@ namespace lornevia.c4.utilities {
 				// Each case repeats the immediate branch of the matching public method so a queued
 				// call ends in the same state and completes the same result.
 				switch (this.operation) {
-					case 0: 
+					case PutFixed: 
 						owner.putFixedWorker(this.attribute, this.value);
 						break;
-					case 1: 
+					case AttributesFixed: 
 						this.result.complete(owner.attributesFixedWorker());
 						break;
-					case 2: 
+					case ClearFixed: 
 						owner.clearFixedWorker();
 						break;
-					case 3: 
+					case Put: 
 						owner.putWorker(this.attribute, this.value);
 						this.result.complete();
 						break;
-					case 4: 
+					case Get: 
 						this.result.complete(owner.getWorker(this.attribute));
 						break;
-					case 5: 
+					case Attributes: 
 						this.result.complete(owner.attributesWorker());
 						break;
-					case 6: 
+					case Clear: 
 						owner.clearWorker();
 						this.result.complete();
 						break;
