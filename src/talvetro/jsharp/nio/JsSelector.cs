@@ -198,11 +198,11 @@ namespace talvetro.jsharp.nio
         {
          key.clearReadyOps();
          int ops = key.interestOps();
-         if ((ops & 17)!=0)
+         if ((ops & READ_MASK)!=0)
          {
           r.Add(channel.handle());
          }
-         if ((ops & 12)!=0)
+         if ((ops & WRITE_MASK)!=0)
          {
           w.Add(channel.handle());
          }
