@@ -56,9 +56,9 @@ namespace lornevia.application.c4.services.util
 			return (targetString != null && sqlCommand.LastIndexOf(sourceStr) != - 1)?(sqlCommand.Replace(sourceStr, targetString)):(sqlCommand);
 		}
 		
-		public static System.String createWhereClause(System.String operator_Renamed, System.String[] items)
+		public static System.String createWhereClause(System.String sqlOperator, System.String[] items)
 		{
-			if (items != null && operator_Renamed != null)
+			if (items != null && sqlOperator != null)
 			{
 				System.String statemenSql = "";
 				for (int i = 0; i < items.Length; i++)
@@ -68,7 +68,7 @@ namespace lornevia.application.c4.services.util
 					statemenSql = statemenSql + " " + items[i] + "=?";
 					if (i < items.Length - 1)
 					{
-						statemenSql = statemenSql + " " + operator_Renamed;
+						statemenSql = statemenSql + " " + sqlOperator;
 					}
 				}
 				return statemenSql;
