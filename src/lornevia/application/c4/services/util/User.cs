@@ -72,11 +72,11 @@ namespace lornevia.application.c4.services.util
                     continue;
                 // A null attribute value throws here; the defaults from getAttributes are empty
                 // strings, not null.
-                System.String value_Renamed = entry.getValue().ToString();
+                System.String value = entry.getValue().ToString();
 
                 lornevia.c4.services.AuthenticationManagerService.UserProperty curProp = new lornevia.c4.services.AuthenticationManagerService.UserProperty();
                 curProp.name= name;
-                curProp.value = value_Renamed;
+                curProp.value = value;
 
                 propertyList.add(curProp);
             }
@@ -122,12 +122,12 @@ namespace lornevia.application.c4.services.util
         /// </summary>
         /// <seealso cref="getAttrValue">
         /// </seealso>
-        public virtual void  setAttrValue(System.String attr, System.Object value_Renamed)
+        public virtual void  setAttrValue(System.String attr, System.Object value)
         {
             // Only keys created by getAttributes may be set, which keeps the attribute set fixed
             // after construction.
             if (m_attributes.containsKey(attr))
-                m_attributes.put(attr, value_Renamed);
+                m_attributes.put(attr, value);
             else
 			throw new java.lang.Exception("Attempt to set unexistent attribute in User : " + attr);
         }
