@@ -412,8 +412,8 @@ namespace lornevia.application.plugin
 		
 		private System.String getSystemProperty(System.String name)
 		{
-			System.String value_Renamed = Platform.getSystemProperty(name);
-			return (value_Renamed == null)?"":value_Renamed;
+			System.String value = Platform.getSystemProperty(name);
+			return (value == null)?"":value;
 		}
 		
 		/// <summary>
@@ -2533,16 +2533,16 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public override AsyncResult getProgress()
 		{
-			int[] value_Renamed;
+			int[] progress;
 			int[] count = new int[2];
 			count[0] = 0; count[1] = 0;
-			value_Renamed = count;
+			progress = count;
 			
-			int[] rvalue = value_Renamed;
+			int[] rvalue = progress;
 			DataSet controller = this.getControllerDataSet();
 			if (controller.sizeOf(lornevia.application.core.interfaces.Product.Model.Controller.progress, 0)==2)
 			{
-				rvalue = (int[]) controller.get(lornevia.application.core.interfaces.Product.Model.Controller.progress).toArray((object) value_Renamed);
+				rvalue = (int[]) controller.get(lornevia.application.core.interfaces.Product.Model.Controller.progress).toArray((object) progress);
 			}
 			return new lornevia.c4.utilities.CompletedResult(this, rvalue);
 		}
@@ -2956,8 +2956,8 @@ namespace lornevia.application.plugin
 			{
 				java.util.Map.Entry entry = (java.util.Map.Entry) i.next();
 				System.String key = (System.String) entry.getKey();
-				System.String value_Renamed = (System.String) entry.getValue();
-				if (value_Renamed.Length > 0)
+				System.String value = (System.String) entry.getValue();
+				if (value.Length > 0)
 				{
 					services.add(key);
 				}
@@ -3290,8 +3290,8 @@ namespace lornevia.application.plugin
 
 			public override int GetHashCode()
 			{
-				int hash_Renamed = this.initialContext.GetHashCode();
-				return hash(this.serviceName.GetHashCode(), hash_Renamed);
+				int contextHash = this.initialContext.GetHashCode();
+				return hash(this.serviceName.GetHashCode(), contextHash);
 			}
 		}
 		
