@@ -437,7 +437,7 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 			/// <summary>
 			/// Any change to a watched view rebuilds all rows of that view.
 			/// </summary>
-			public virtual void  occurred(DataSource source, DataSource.ChangeEvent event_Renamed)
+			public virtual void  occurred(DataSource source, DataSource.ChangeEvent changeEvent)
 			{
 				DataView givenDataView = (DataView) source;
 				instance.updateAllMeasurements(givenDataView);
@@ -457,27 +457,27 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 			/// Only an added lesion updates a single row. Modified, removed and all-changed events
 			/// rebuild the whole table, while all-removed removes only the matching rows.
 			/// </summary>
-			public virtual void  occurred(LesionManager.LesionEvent event_Renamed)
+			public virtual void  occurred(LesionManager.LesionEvent lesionEvent)
 			{
-				if (event_Renamed is LesionManager.LesionAddedEvent)
+				if (lesionEvent is LesionManager.LesionAddedEvent)
 				{
-					LesionManager.LesionAddedEvent addedEvent = (LesionManager.LesionAddedEvent) event_Renamed;
+					LesionManager.LesionAddedEvent addedEvent = (LesionManager.LesionAddedEvent) lesionEvent;
 					instance.updateRow(addedEvent.getDataView(), addedEvent.getGraphicAnnotation(), addedEvent.getGraphic());
 				}
-				else if (event_Renamed is LesionManager.LesionModifiedEvent)
+				else if (lesionEvent is LesionManager.LesionModifiedEvent)
 				{
 					instance.updateAllMeasurements();
 				}
-				else if (event_Renamed is LesionManager.LesionRemovedEvent)
+				else if (lesionEvent is LesionManager.LesionRemovedEvent)
 				{
 					instance.updateAllMeasurements();
 				}
-				else if (event_Renamed is LesionManager.LesionAllRemovedEvent)
+				else if (lesionEvent is LesionManager.LesionAllRemovedEvent)
 				{
-					LesionManager.LesionAllRemovedEvent allRemoved = (LesionManager.LesionAllRemovedEvent) event_Renamed;
+					LesionManager.LesionAllRemovedEvent allRemoved = (LesionManager.LesionAllRemovedEvent) lesionEvent;
 					instance.removeAllMeasurements(allRemoved.getDataView(), allRemoved.getUserName(), allRemoved.getMeasurementType());
 				}
-				else if (event_Renamed is LesionManager.LesionAllChangedEvent)
+				else if (lesionEvent is LesionManager.LesionAllChangedEvent)
 				{
 					instance.updateAllMeasurements();
 				}
