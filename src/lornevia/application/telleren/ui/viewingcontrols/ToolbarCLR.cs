@@ -1143,10 +1143,10 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 		public virtual void setupImages()
 		{
 			ToolStripItemCollection items = tsToolbar.Items;
-			IEnumerator enum_Renamed = items.GetEnumerator();
-			while (enum_Renamed.MoveNext())
+			IEnumerator enumerator = items.GetEnumerator();
+			while (enumerator.MoveNext())
 			{
-				ToolStripItem item = (ToolStripItem)enum_Renamed.Current;
+				ToolStripItem item = (ToolStripItem)enumerator.Current;
 				updateImage(item, getChecked(item));
 			}
 		}
@@ -1820,7 +1820,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			if (!id.hidden)
 			{
 				bool groupEnabled = core.isInteractionGroupEnabled("Contours");
-				bool checked_Renamed = false;
+				bool isChecked = false;
 				bool enabled = false;
 				IEnumerator items = tool.DropDownItems.GetEnumerator();
 				items.Reset();
@@ -1838,12 +1838,12 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					setChecked(item, interact.Equals(currentInteraction));
 					if (interact.Equals(currentInteraction))
 					{
-						checked_Renamed = true;
+						isChecked = true;
 					}
 					setEnabled(item, core.isInteractionEnabled(interact) && groupEnabled);
 					enabled = enabled || item.Enabled;
 				}
-				setChecked(tool, checked_Renamed);
+				setChecked(tool, isChecked);
 				setEnabled(tool, enabled);
 			}
 
@@ -1852,7 +1852,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			if (!id.hidden)
 			{
 				bool groupEnabled = core.isInteractionGroupEnabled("GraphicAnnot");
-				bool checked_Renamed = false;
+				bool isChecked = false;
 				bool enabled = false;
 				IEnumerator items = tool.DropDownItems.GetEnumerator();
 				items.Reset();
@@ -1867,14 +1867,14 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					setChecked(item, id.action.Equals(currentInteraction));
 					if (id.action.Equals(currentInteraction))
 					{
-						checked_Renamed = true;
+						isChecked = true;
 					}
 					setEnabled(item, core.isInteractionEnabled(id.action) && groupEnabled);
 					// Hidden sub-items do not count towards enabling the parent, unlike the
 					// Telleren menu above.
 					enabled = enabled || (item.Enabled && !id.hidden);
 				}
-				setChecked(tool, checked_Renamed);
+				setChecked(tool, isChecked);
 				setEnabled(tool, enabled);
 			}
 		}
@@ -1883,7 +1883,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 		{
 			bool groupEnabled = core.isInteractionGroupEnabled("Measure");
 			ToolStripSplitButton tool = (ToolStripSplitButton)toolMap.get("graphicannotation.measure");
-			bool checked_Renamed = false;
+			bool isChecked = false;
 			bool enabled = false;
 			IEnumerator items = tool.DropDownItems.GetEnumerator();
 			items.Reset();
@@ -1895,12 +1895,12 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				setChecked(item, id.action.Equals(currentInteraction));
 				if (id.action.Equals(currentInteraction))
 				{
-					checked_Renamed = true;
+					isChecked = true;
 				}
 				setEnabled(item, core.isInteractionEnabled(id.action) && groupEnabled);
 				enabled = enabled || item.Enabled;
 			}
-			setChecked(tool, checked_Renamed);
+			setChecked(tool, isChecked);
 			setEnabled(tool, enabled);
 		}
 
