@@ -311,7 +311,7 @@ namespace lornevia.c4.utilities
 		public class Entity
 		{
 			private Hub enclosingInstance;
-			private System.Object object_Renamed;
+			private System.Object target;
 			private System.String guid;
 			private System.String type;
 			private System.String name;
@@ -323,7 +323,7 @@ namespace lornevia.c4.utilities
 			public Entity(Hub enclosingInstance, System.String guid, System.String type, System.String name, System.String connect, System.String conversation)
 			{
 				this.enclosingInstance = enclosingInstance;
-				object_Renamed = null;
+				target = null;
 				this.guid = guid;
 				this.type = type;
 				this.name = name;
@@ -335,7 +335,7 @@ namespace lornevia.c4.utilities
 			
 			public virtual System.Object getObject()
 			{
-				return object_Renamed;
+				return target;
 			}
 			
 			public virtual System.String getGuid()
@@ -373,9 +373,9 @@ namespace lornevia.c4.utilities
 				return house;
 			}
 			
-			public virtual void  setObject(System.Object object_Renamed)
+			public virtual void  setObject(System.Object target)
 			{
-				this.object_Renamed = object_Renamed;
+				this.target = target;
 			}
 			
 			public virtual void  setConnect(System.String connect)
