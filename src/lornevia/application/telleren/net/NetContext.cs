@@ -965,7 +965,7 @@ namespace lornevia.application.telleren.net {
             DataSet responseRoot = ((lornevia.core.Actor)(lornevia.core.ContextBroker.bindToObject("#I-Response"))).getModel();
             // Index [0] requires the response model to contain a #MainMenu child, and throws
             // otherwise.
-            DataSet mainMenuModel = (DataSet)((DataSet)responseRoot.select("//product:Child[product:childName='#MainMenu'][1]")[0]);
+            DataSet mainMenuModel = (DataSet)responseRoot.select("//product:Child[product:childName='#MainMenu'][1]")[0];
             if (mpr) {
                 This.setMPRMenu(mainMenuModel, true);
                 mainMenuModel.setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, view2DMPR);
@@ -981,7 +981,7 @@ namespace lornevia.application.telleren.net {
         /// so no change notification fires when nothing changes. A missing flag is read as 0.
         /// </summary>
         private void  setMPRMenu(lornevia.data.model.DataSet menuModel, bool visible) {
-            DataSet mprItem = (DataSet)((DataSet)menuModel.select(new java.lang.StringBuffer().append("//mainmenu:Item[config:name='").append(view2DMPR).append("'][1]").ToString())[0]);
+            DataSet mprItem = (DataSet)menuModel.select(new java.lang.StringBuffer().append("//mainmenu:Item[config:name='").append(view2DMPR).append("'][1]").ToString())[0];
             int visibleVal = mprItem.getIntAt(lornevia.application.ui.mainmenu.MainMenu.Model.visible, 0, 0);
             // visible true visibleVal == 0, change
             // visible false visibleVal == 1, change
