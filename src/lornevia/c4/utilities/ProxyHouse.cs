@@ -278,16 +278,15 @@ public partial class ProxyHouse {
 					Class[] parameterTypes;
 					// The argument count comes from the peer. A negative count throws here, before
 					// any array is sized with it.
-					int num = count;
-					if (num < 0)
+					if (count < 0)
 					{
 						throw new NegativeArraySizeException();
 					}
 
-					parameterTypes = new Class[num];
+					parameterTypes = new Class[count];
 
 					object[] parameters;
-					parameters = new object[num];
+					parameters = new object[count];
 
                     // Platform.invoke leaves the method's return value in procedures[0]. On a
                     // failed call it leaves an InvokeFailure there instead.
