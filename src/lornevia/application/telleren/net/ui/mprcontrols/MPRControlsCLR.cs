@@ -122,16 +122,16 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </summary>
 		private int getIndex(string[] arr, string str)
 		{
-			int num;
+			int index;
 			if (StringImpl.equals(str, ""))
 			{
-				num = 0;
+				index = 0;
 			}
 			else
 			{
-				num = Array.IndexOf(arr, str);
+				index = Array.IndexOf(arr, str);
 			}
-			return num;
+			return index;
 		}
 
 		[JavaFlags(4)]

@@ -155,7 +155,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 					else if (e.get(count) is AspectStateChange)
 					{
 						AspectStateChange aspectStateChange = (AspectStateChange)e.get(count);
-						int num = aspectStateChange.tag();
+						int tag = aspectStateChange.tag();
 					}
 					count++;
 				}
