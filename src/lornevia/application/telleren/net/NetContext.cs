@@ -676,8 +676,8 @@ namespace lornevia.application.telleren.net {
                     StackDataView StackDataViewer = new StackDataView();
                     DataSet modelRoot = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Element);
                     DataSet dsCfgFtrs = lornevia.core.ContextBroker.infospace().createDataSet(lornevia.data.Config.Property);
-                    dsCfgFtrs.setAt(1074221056 /* Property.name */, 0, "#ReuseInputContent");
-                    dsCfgFtrs.setAt(1074221060 /* Property.value */, 0, "true");
+                    dsCfgFtrs.setAt(lornevia.data.Config.name, 0, "#ReuseInputContent");
+                    dsCfgFtrs.setAt(lornevia.data.Config.value, 0, "true");
                     
                     StackDataViewer.setModel(modelRoot);
                     StackDataViewer.port("#InputPort").connect(reviewDVs.get(i));
@@ -1024,7 +1024,7 @@ namespace lornevia.application.telleren.net {
                 }
                 lornevia.data.model.DataEntity[] blankings = model.select(".//config:Property[config:name='#Blanking'][1]");
                 if (blankings.Length > 0) {
-                    ((DataSet)blankings[0]).setAt(1074221060 /* Property.value */, 0, !blanknig ? "Noop" : "Blank");
+                    ((DataSet)blankings[0]).setAt(lornevia.data.Config.value, 0, !blanknig ? "Noop" : "Blank");
                 }
             }
         }
@@ -1180,21 +1180,21 @@ namespace lornevia.application.telleren.net {
             logger().debug("validateDataSelection");
             // This local shadows the valid field. The field is set by ready().
             bool valid = true;
-            System.String patientId = "";
-            System.String accession = "";
+            System.String firstPatientName = "";
+            System.String firstPatientId = "";
             for (java.util.Iterator it = studies().iterator(); it.hasNext(); ) {
                 Study study = (Study)it.next();
-                System.String patientID = ((DataSet)study.study.getParent()).getStringAt(1048592, 0, "");
-                System.String patientAccessionNumber = ((DataSet)study.study.getParent()).getStringAt(1048608, 0, "");
-                if (patientId.Equals("")) {
-                    patientId = patientID;
-                }else if (!patientId.Equals(patientID, StringComparison.OrdinalIgnoreCase)) {
+                System.String patientName = ((DataSet)study.study.getParent()).getStringAt(lornevia.data.dicom.Dicom.patientName, 0, "");
+                System.String patientId = ((DataSet)study.study.getParent()).getStringAt(lornevia.data.dicom.Dicom.patientId, 0, "");
+                if (firstPatientName.Equals("")) {
+                    firstPatientName = patientName;
+                }else if (!firstPatientName.Equals(patientName, StringComparison.OrdinalIgnoreCase)) {
                     valid = false;
                     break;
                 }
-                if (accession.Equals("")) {
-                    accession = patientAccessionNumber;
-                }else if (!accession.Equals(patientAccessionNumber, StringComparison.OrdinalIgnoreCase)) {
+                if (firstPatientId.Equals("")) {
+                    firstPatientId = patientId;
+                }else if (!firstPatientId.Equals(patientId, StringComparison.OrdinalIgnoreCase)) {
                     valid = false;
                     break;
                 }
@@ -1202,8 +1202,7 @@ namespace lornevia.application.telleren.net {
             if (!valid) {
                 this.error(new java.lang.Exception("Selected Studies belong to different patients."));
             }
-            bool valid1 = valid;
-            return valid1;
+            return valid;
         }
 
         /// <summary>
@@ -1316,11 +1315,11 @@ namespace lornevia.application.telleren.net {
             if (lockStepDataView is LockStepDataViewReflector) {
                 DataNode selectedImage = dataView.image(new lornevia.data.DataPoint(0));
                 DataNode node = DataModelUtil.getSeriesFromImage(selectedImage);
-                System.String reviewID = node.getStringAt(2097166, 0, "");
+                System.String seriesUid = node.getStringAt(lornevia.data.dicom.Dicom.seriesInstanceUid, 0, "");
 
-                java.util.List mergedSeries = dataScope.merge(reviewID);
+                java.util.List mergedSeries = dataScope.merge(seriesUid);
                 if (mergedSeries != null && mergedSeries.size() > 0) {
-                    DataNode presentationState = (DataNode)dataScope.merge(reviewID).get(0);
+                    DataNode presentationState = (DataNode)dataScope.merge(seriesUid).get(0);
                     dataScope.save(java.util.Arrays.asList(new DataNode[] { presentationState }));
                 }
             }
