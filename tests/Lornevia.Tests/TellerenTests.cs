@@ -507,7 +507,7 @@ namespace Lornevia.Tests
                 line.set(lornevia.data.dicom.Dicom.graphicData, new float[] { 0.5f, 1, 2.5f, 2 });
                 line.setAt(lornevia.data.dicom.Dicom.graphicType, 0, "POLYLINE");
                 annotation.add(lornevia.data.dicom.Dicom.graphicObjectSequence, line);
-                presentation.add(NetContext.GRIPH_ANOTATION, annotation);
+                presentation.add(NetContext.GRAPHIC_ANNOTATION, annotation);
                 // Saved as the layer controls save (unconfirmed): the series of each review composer of the page.
                 ((NetContext)started.product.getDataContext()).saveMarkups(false);
                 return 0;
@@ -526,7 +526,7 @@ namespace Lornevia.Tests
             OnUi(() =>
             {
                 DataSet presentation = (DataSet)Review(started).presentation(Review(started).image(new DataPoint(0)));
-                DataSet annotation = presentation.getDataSetAt(NetContext.GRIPH_ANOTATION, 0, null);
+                DataSet annotation = presentation.getDataSetAt(NetContext.GRAPHIC_ANNOTATION, 0, null);
                 Assert.Equal("MEASURE@alice", annotation.getStringAt(NetContext.GRAPHIC_CREATED_BY, 0, ""));
                 DataSet line = annotation.getDataSetAt(lornevia.data.dicom.Dicom.graphicObjectSequence, 0, null);
                 Assert.Equal(new float[] { 0.5f, 1, 2.5f, 2 }, (float[])line.get(lornevia.data.dicom.Dicom.graphicData).toArray());

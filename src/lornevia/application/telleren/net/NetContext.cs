@@ -140,7 +140,7 @@ namespace lornevia.application.telleren.net {
         /// graphic annotations, the graphic layers, the layer id ("layer@user") that names who drew
         /// a layer, and the graphics of an annotation with their lesion number.
         /// </summary>
-        public const int GRIPH_ANOTATION = lornevia.data.dicom.Dicom.GraphicAnnotationSequence;
+        public const int GRAPHIC_ANNOTATION = lornevia.data.dicom.Dicom.GraphicAnnotationSequence;
         public const int GRAPHIC_LAYER = lornevia.data.dicom.Dicom.GraphicLayerSequence;
         public const int GRAPHIC_CREATED_BY = lornevia.data.dicom.Dicom.graphicLayer;
         public const int MEASUREMENT_GROUP = lornevia.data.dicom.Dicom.GraphicObjectSequence;

@@ -298,11 +298,11 @@ namespace lornevia.application.telleren.net
     				// series UID.
     				if (!((DataSet) image.getParent()).getStringAt(lornevia.data.dicom.Dicom.SERIES_INSTANCE_UID, 0, "").Equals(seriesInstanceUid))
     					continue;
-    				if (!imgPresentation.includes(NetContext.GRIPH_ANOTATION) || imgPresentation.get(NetContext.GRIPH_ANOTATION).size() <= 0)
+    				if (!imgPresentation.includes(NetContext.GRAPHIC_ANNOTATION) || imgPresentation.get(NetContext.GRAPHIC_ANNOTATION).size() <= 0)
     					continue;
-    				for (int i = 0; i < imgPresentation.sizeOf(NetContext.GRIPH_ANOTATION); i++)
+    				for (int i = 0; i < imgPresentation.sizeOf(NetContext.GRAPHIC_ANNOTATION); i++)
     				{
-    					DataSet graphicAnnotation = imgPresentation.getDataSetAt(NetContext.GRIPH_ANOTATION, i);
+    					DataSet graphicAnnotation = imgPresentation.getDataSetAt(NetContext.GRAPHIC_ANNOTATION, i);
     					System.String layerId = graphicAnnotation.getStringAt(NetContext.GRAPHIC_CREATED_BY, 0, "");
     					for (int j = 0; j < graphicAnnotation.sizeOf(NetContext.MEASUREMENT_GROUP, 0); j++)
     					{

@@ -54,7 +54,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 			// below are still set on the graphic.
 			if (presentation != null)
 			{
-				presentation.add(NetContext.GRIPH_ANOTATION, arspect);
+				presentation.add(NetContext.GRAPHIC_ANNOTATION, arspect);
 			}
 			// hidden attr
 			graphic.aspects((Context) raspectFactory).set(Imaging.MPR_IMAGE, mprImage);
@@ -205,7 +205,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 			{
 				DataPoint at = new DataPoint(i);
 				DataSet presentation = view.presentation(at);
-				if (presentation != null && presentation.includes(NetContext.GRIPH_ANOTATION))
+				if (presentation != null && presentation.includes(NetContext.GRAPHIC_ANNOTATION))
 				{
 					presentations.add(presentation);
 				}
@@ -217,7 +217,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 		/// </summary>
 		public static void  clearGraphics(DataNode presentation, String userName)
 		{
-			// Annotations are removed from the GRIPH_ANOTATION list in a second pass so the
+			// Annotations are removed from the GRAPHIC_ANNOTATION list in a second pass so the
 			// selected array is not changed while it is walked.
 			DataEntity[] layers = presentation.select(".//dicom:GraphicAnnotation");
             IList layerForRemove = new ArrayList();
@@ -234,7 +234,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 			}
 			for (int i = 0; i < layerForRemove.Count; i++)
 			{
-				presentation.remove(NetContext.GRIPH_ANOTATION, layerForRemove[i]);
+				presentation.remove(NetContext.GRAPHIC_ANNOTATION, layerForRemove[i]);
 			}
 			
 			DataEntity[] graphics = presentation.select(".//dicom:GraphicLayer");
