@@ -1011,7 +1011,7 @@ namespace lornevia.application.telleren.net {
         /// <summary>
         /// Call with true arg to mask image presentations during exploration, and subsequent false arg to unmask.
         /// </summary>
-        private void  setBlanking(bool blanknig) {
+        private void  setBlanking(bool blanking) {
             for (int i = 0; i < composers.size(); i++) {
                 Composer composer = (Composer)composers.get(i);
                 Actor viewer = (Actor)composer.component("Viewer.3D");
@@ -1024,7 +1024,7 @@ namespace lornevia.application.telleren.net {
                 }
                 lornevia.data.model.DataEntity[] blankings = model.select(".//config:Property[config:name='#Blanking'][1]");
                 if (blankings.Length > 0) {
-                    ((DataSet)blankings[0]).setAt(lornevia.data.Config.value, 0, !blanknig ? "Noop" : "Blank");
+                    ((DataSet)blankings[0]).setAt(lornevia.data.Config.value, 0, !blanking ? "Noop" : "Blank");
                 }
             }
         }
