@@ -60,18 +60,18 @@ namespace lornevia.application.c4.services.util
 		{
 			if (items != null && sqlOperator != null)
 			{
-				System.String statemenSql = "";
+				System.String clause = "";
 				for (int i = 0; i < items.Length; i++)
 				{
 					// Builds placeholders for positional parameters, e.g. operator "AND" with
 					// {"a","b"} gives " a=? AND b=?".
-					statemenSql = statemenSql + " " + items[i] + "=?";
+					clause = clause + " " + items[i] + "=?";
 					if (i < items.Length - 1)
 					{
-						statemenSql = statemenSql + " " + sqlOperator;
+						clause = clause + " " + sqlOperator;
 					}
 				}
-				return statemenSql;
+				return clause;
 			}
 			else
 			{
@@ -91,7 +91,7 @@ namespace lornevia.application.c4.services.util
 			{
 				for (int i = 0; i < inputStr.Length; i++)
 				{
-					if (INVALIDCHAR.IndexOf((System.Char) inputStr[i]) == - 1)
+					if (INVALIDCHAR.IndexOf(inputStr[i]) == - 1)
 					{
 						returnStr = returnStr + inputStr[i];
 					}
