@@ -25,11 +25,8 @@ namespace lornevia.application.c4.services.security.authenticator
 		}
 		public virtual System.String getXmlString()
 		{
-			System.String tempString2 = null;
-			tempString2 = "<AccessToken>" + "<UserName>" + m_userID + "</UserName>" +
+			return "<AccessToken>" + "<UserName>" + m_userID + "</UserName>" +
 				getChildrenXmlString() + "</AccessToken>";
-			System.String str = tempString2;
-			return str;
 		}
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/Exception;")]
 		public virtual void loadXmlString(System.String xmlString)

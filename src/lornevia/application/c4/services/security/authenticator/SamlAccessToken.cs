@@ -32,10 +32,7 @@ namespace lornevia.application.c4.services.security.authenticator
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public override System.String getChildrenXmlString()
 		{
-			System.String tempString2 = null;
-			tempString2 = m_AccessTokenImpl.get_SamlTokenXmlString();
-			System.String returnString = tempString2;
-			return returnString;
+			return m_AccessTokenImpl.get_SamlTokenXmlString();
 		}
 
 	} //SamlAccessToken
