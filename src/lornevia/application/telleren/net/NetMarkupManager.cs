@@ -356,9 +356,9 @@ namespace lornevia.application.telleren.net
     	{
             private NetMarkupManager manager;
 
-            public AsyncListener(NetMarkupManager e)
+            public AsyncListener(NetMarkupManager manager)
             {
-                manager = e;
+                this.manager = manager;
             }
     	}
     	
@@ -369,9 +369,9 @@ namespace lornevia.application.telleren.net
         {
             private NetMarkupManager manager;
 
-            public ScopeStatusListener(NetMarkupManager e)
+            public ScopeStatusListener(NetMarkupManager manager)
             {
-                manager = e;
+                this.manager = manager;
             }
 
             public virtual void finished()
@@ -393,9 +393,9 @@ namespace lornevia.application.telleren.net
         {
             private NetMarkupManager manager;
 
-            public PortListener(NetMarkupManager e)
+            public PortListener(NetMarkupManager manager)
             {
-                manager = e;
+                this.manager = manager;
             }
 
             public virtual void connected(lornevia.core.Pin pin)
@@ -418,9 +418,9 @@ namespace lornevia.application.telleren.net
         {
             private NetMarkupManager manager;
 
-            public MipRunnable(NetMarkupManager e)
+            public MipRunnable(NetMarkupManager manager)
             {
-                manager = e;
+                this.manager = manager;
             }
 
             public virtual void run()
