@@ -85,14 +85,13 @@ namespace lornevia.c4 {
             }
             
             public virtual void  conversationEnded(lornevia.c4.utilities.Hub hub, String name) {
-                Main.HubContext me = this;
                 // Only the end of the last conversation stops the app; an earlier end leaves it
                 // running.
                 if ((this.hub.getConversations().Length == 0)) {
                     // remove us, since it is easier to not have us requested
                     this.hub.removeListener(this);
                     // terminate the app, and us, by exiting the CURRENT thread
-                    me.ExitThread();
+                    this.ExitThread();
                 }
             }
         }

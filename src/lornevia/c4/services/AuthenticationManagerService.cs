@@ -114,7 +114,6 @@ namespace lornevia.c4.services {
                 this.userId = deserializer.getString();
                 this.password = deserializer.getString();
                 this.enabled = deserializer.getBoolean();
-                AuthenticationManagerService.UserInfo me = this;
                 /* checkArraySize */
                 int count = deserializer.getInt();
                 // A negative count from corrupt or foreign bytes is rejected before the array is
@@ -122,7 +121,7 @@ namespace lornevia.c4.services {
                 if ((count < 0)) {
                     throw new java.lang.NegativeArraySizeException();
                 }
-                me.properties = new AuthenticationManagerService.UserProperty[count];
+                this.properties = new AuthenticationManagerService.UserProperty[count];
                 for (int i = 0; i < this.properties.Length; i++) {
                     // The cast throws if the nested object is not a UserProperty.
                     this.properties[i] = (AuthenticationManagerService.UserProperty)deserializer.getSerializable();

@@ -76,9 +76,8 @@ namespace lornevia.c4.services {
             public UserInfo() : 
                     base() {
                 this.userID = "";
-                AuthorizationManagerService.UserInfo me = this;
                 int count = 0;
-                me.profileIDs = new String[count];
+                this.profileIDs = new String[count];
             }
             
             /// <summary>
@@ -104,7 +103,6 @@ namespace lornevia.c4.services {
             public virtual void  deserialize(sbyte[] bytes) {
                 Deserializer deserializer = new Deserializer(bytes);
                 this.userID = deserializer.getString();
-                AuthorizationManagerService.UserInfo me = this;
                 /* checkArraySize */
                 int count = deserializer.getInt();
                 // A negative count is rejected before allocating; a zero count gives an empty
@@ -112,7 +110,7 @@ namespace lornevia.c4.services {
                 if ((count < 0)) {
                     throw new java.lang.NegativeArraySizeException();
                 }
-                me.profileIDs = new String[count];
+                this.profileIDs = new String[count];
                 for (int i = 0; i < this.profileIDs.Length; i++) {
                     this.profileIDs[i] = deserializer.getString();
                 }
@@ -139,9 +137,8 @@ namespace lornevia.c4.services {
                 this.profileID = "";
                 this.description = "";
                 this.defaultPermission = false;
-                AuthorizationManagerService.ProfileInfo me = this;
                 int count = 0;
-                me.operationIDs = new String[count];
+                this.operationIDs = new String[count];
             }
             
             public override String ToString() {
@@ -177,14 +174,13 @@ namespace lornevia.c4.services {
                 this.profileID = deserializer.getString();
                 this.description = deserializer.getString();
                 this.defaultPermission = deserializer.getBoolean();
-                AuthorizationManagerService.ProfileInfo me = this;
                 /* checkArraySize */
                 int count = deserializer.getInt();
                 // Guards the allocation against a negative count read from the bytes.
                 if ((count < 0)) {
                     throw new java.lang.NegativeArraySizeException();
                 }
-                me.operationIDs = new String[count];
+                this.operationIDs = new String[count];
                 for (int i = 0; i < this.operationIDs.Length; i++) {
                     this.operationIDs[i] = deserializer.getString();
                 }

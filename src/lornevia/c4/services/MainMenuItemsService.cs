@@ -29,9 +29,8 @@ namespace lornevia.c4.services {
             public Item() : 
                     base() {
                 this.name = "";
-                MainMenuItemsService.Item me = this;
                 int count = 0;
-                me.properties = new MainMenuItemsService.Property[count];
+                this.properties = new MainMenuItemsService.Property[count];
             }
             
             public virtual sbyte[] serialize() {
@@ -49,14 +48,13 @@ namespace lornevia.c4.services {
             public virtual void  deserialize(sbyte[] bytes) {
                 Deserializer deserializer = new Deserializer(bytes);
                 this.name = deserializer.getString();
-                MainMenuItemsService.Item me = this;
                 /* checkArraySize */
                 int count = deserializer.getInt();
                 // A negative count read from the bytes is rejected before the array is made.
                 if ((count < 0)) {
                     throw new java.lang.NegativeArraySizeException();
                 }
-                me.properties = new MainMenuItemsService.Property[count];
+                this.properties = new MainMenuItemsService.Property[count];
                 for (int i = 0; i < this.properties.Length; i++) {
                     // The cast throws if a nested object is not a Property.
                     this.properties[i] = ((MainMenuItemsService.Property)deserializer.getSerializable());

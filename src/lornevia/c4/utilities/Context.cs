@@ -146,14 +146,13 @@ namespace lornevia.c4.utilities {
 		* @since C4-1.0
 		*/
 		public virtual void putFixed(System.String attribute, System.String value) {
-			Context context = this;
 
 			if (!this.activated) {
 				// The operation code matches the Pending constants; process() dispatches on the
 				// literal values, so the numbers must stay in step.
 				this.pending.Add(new Context.Pending(this, Context.Pending.PutFixed, attribute, value, null));
 			}
-			else context.putFixedWorker(attribute, value);
+			else this.putFixedWorker(attribute, value);
 		}
 		/*
 		* Internal method for the putFixed() method, which processes this operation. It is expected
@@ -191,13 +190,12 @@ namespace lornevia.c4.utilities {
 		* @since C4-1.0
 		*/
 		public virtual AsyncResult attributesFixed() {
-	        Context context = this;
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
 				this.pending.Add(new Context.Pending(this, Context.Pending.AttributesFixed, null, null, result));
 			}
-			else result.complete(context.attributesFixedWorker());
+			else result.complete(this.attributesFixedWorker());
 
 			return result;
 		}
@@ -224,12 +222,11 @@ namespace lornevia.c4.utilities {
 		* @since C4-1.0
 		*/
 		public virtual void clearFixed() {
-			Context context = this;
 
 			if (!this.activated) {
 				this.pending.Add(new Context.Pending(this, Context.Pending.ClearFixed, null, null, null));
 			}
-			else context.clearFixedWorker();
+			else this.clearFixedWorker();
 		}
 		/*
 		* Internal method for the clearFixed() method, which processes this operation. It is expected
@@ -293,14 +290,13 @@ namespace lornevia.c4.utilities {
 		* @since C4-1.0
 		*/
 		public virtual AsyncResult put(System.String attribute, System.String value) {
-			Context context = this;
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
 				this.pending.Add(new Context.Pending(this, Context.Pending.Put, attribute, value, result));
 			}
 			else {
-				context.putWorker(attribute, value);
+				this.putWorker(attribute, value);
 				result.complete();
 			}
 
@@ -340,13 +336,12 @@ namespace lornevia.c4.utilities {
 		* @since C4-1.0
 		*/
 		public virtual AsyncResult get(System.String attribute) {
-	        Context context = this;
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
 				this.pending.Add(new Context.Pending(this, Context.Pending.Get, attribute, null, result));
 			}
-			else result.complete(context.getWorker(attribute));
+			else result.complete(this.getWorker(attribute));
 
 			return result;
 		}
@@ -380,13 +375,12 @@ namespace lornevia.c4.utilities {
 		* @since C4-1.0
 		*/
 		public virtual AsyncResult attributes() {
-	        Context context = this;
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
 				this.pending.Add(new Context.Pending(this, Context.Pending.Attributes, null, null, result));
 			}
-			else result.complete(context.attributesWorker());
+			else result.complete(this.attributesWorker());
 
 			return result;
 		}
@@ -422,14 +416,13 @@ namespace lornevia.c4.utilities {
 		* @since C4-1.0
 		*/
 		public virtual AsyncResult clear() {
-	        Context context = this;
 			SimpleResult result = new SimpleResult(this);
 
 			if (!this.activated) {
 				this.pending.Add(new Context.Pending(this, Context.Pending.Clear, null, null, result));
 			}
 			else {
-				context.clearWorker();
+				this.clearWorker();
 				result.complete();
 			}
 
@@ -755,7 +748,6 @@ namespace lornevia.c4.utilities {
 			* @since C4-1.1
 			*/
 			public CompareResult(lornevia.c4.Context context1, lornevia.c4.Context context2) {
-				Context.CompareResult compareResult = this;
 
 				this.context1 = context1;
 				this.context2 = context2;
@@ -768,14 +760,13 @@ namespace lornevia.c4.utilities {
 				this.result = null;
 				this.state = null;
 
-				compareResult.retrieveAttributes1();
+				this.retrieveAttributes1();
 			}
 			/*
 			* Retrieve the first set of context attributes.
 			* @since C4-1.1
 			*/
 			private void retrieveAttributes1() {
-				Context.CompareResult compareResult = this;
 
 				if (this.context1 != null) {
 					this.result = this.context1.attributes();
@@ -785,7 +776,7 @@ namespace lornevia.c4.utilities {
 					// With a null first context the cursor is over an empty list, so the chain
 					// moves straight on to the second context.
 					this.cursor = this.attributes1.GetEnumerator();
-					compareResult.retrieveAttribute1();
+					this.retrieveAttribute1();
 				}
 			}
 			/*
@@ -793,21 +784,19 @@ namespace lornevia.c4.utilities {
 			* @since C4-1.1
 			*/
 			private void retrieveAttribute1() {
-				Context.CompareResult compareResult = this;
 
 				if (this.cursor.MoveNext()) {
 					this.current = ((System.String)this.cursor.Current);
 					this.result = this.context1.get(this.current);
 					this.result.notify(new Value1Listener(this));
 				}
-				else compareResult.retrieveAttributes2();
+				else this.retrieveAttributes2();
 			}
 			/*
 			* Retrieve the second set of context attributes.
 			* @since C4-1.1
 			*/
 			private void retrieveAttributes2() {
-				Context.CompareResult compareResult = this;
 
 				if (this.context2 != null) {
 					this.result = this.context2.attributes();
@@ -815,7 +804,7 @@ namespace lornevia.c4.utilities {
 				}
 				else {
 					this.cursor = this.attributes2.GetEnumerator();
-					compareResult.retrieveAttribute2();
+					this.retrieveAttribute2();
 				}
 			}
 			/*
@@ -823,14 +812,13 @@ namespace lornevia.c4.utilities {
 			* @since C4-1.1
 			*/
 			private void retrieveAttribute2() {
-				Context.CompareResult compareResult = this;
 
 				if (this.cursor.MoveNext()) {
 					this.current = ((System.String)this.cursor.Current);
 					this.result = this.context2.get(this.current);
 					this.result.notify(new Value2Listener(this));
 				}
-				else compareResult.compare();
+				else this.compare();
 			}
 			/*
 			* Compare the two contexts.
