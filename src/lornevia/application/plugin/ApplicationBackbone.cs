@@ -90,7 +90,6 @@ namespace lornevia.application.plugin
         /// </summary>
         private bool initializeSplashScreen(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             // Starts as true so that the "already bound" and "factory returned null" paths let
             // startup continue.
             bool succeed = true;
@@ -105,7 +104,7 @@ namespace lornevia.application.plugin
 
                 if (splashScreen != null)
                 {
-                    succeed = _this.register("@Application.SplashScreen", splashScreen);
+                    succeed = this.register("@Application.SplashScreen", splashScreen);
                     logger.info("SplashScreen constructed and registered.");
                 }
                 else
@@ -123,7 +122,6 @@ namespace lornevia.application.plugin
         
         private bool initializePreferences(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing Preferences...");
@@ -134,7 +132,7 @@ namespace lornevia.application.plugin
 
                 if (preferences != null)
                 {
-                    succeed = _this.register("@Application.Preferences", preferences);
+                    succeed = this.register("@Application.Preferences", preferences);
                     logger.info("Preferences constructed and registered.");
                 }
                 else
@@ -152,7 +150,6 @@ namespace lornevia.application.plugin
         
         private bool initializeLogger(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
             
             logger.info("Initializing Logger...");
@@ -163,7 +160,7 @@ namespace lornevia.application.plugin
 
                 if (localLogger != null)
                 {
-                    succeed = _this.register("@Application.Logger", localLogger);
+                    succeed = this.register("@Application.Logger", localLogger);
                     logger.info("Logger constructed and registered.");
                 }
                 else
@@ -181,7 +178,6 @@ namespace lornevia.application.plugin
 
         private bool initializePageMaker(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing PageMaker...");
@@ -192,7 +188,7 @@ namespace lornevia.application.plugin
 
                 if (pageMaker != null)
                 {
-                    succeed = _this.register("@Application.PageMaker", pageMaker);
+                    succeed = this.register("@Application.PageMaker", pageMaker);
                     logger.info("PageMaker constructed and registered.");
                 }
                 else
@@ -210,7 +206,6 @@ namespace lornevia.application.plugin
         
         private bool initializeApplication(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing Application...");
@@ -221,7 +216,7 @@ namespace lornevia.application.plugin
 
                 if (application != null)
                 {
-                    succeed = _this.register("@Application.Application", application);
+                    succeed = this.register("@Application.Application", application);
                     logger.info("Application constructed and registered.");
                 }
                 else
@@ -239,7 +234,6 @@ namespace lornevia.application.plugin
         
         private bool initializeDatabase(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing Database...");
@@ -250,7 +244,7 @@ namespace lornevia.application.plugin
 
                 if (database != null)
                 {
-                    succeed = _this.register("@Application.Database", database);
+                    succeed = this.register("@Application.Database", database);
                     logger.info("Database constructed and registered.");
                 }
                 else
@@ -268,7 +262,6 @@ namespace lornevia.application.plugin
         
         private bool initializeDICOM(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing DICOM...");
@@ -279,7 +272,7 @@ namespace lornevia.application.plugin
 
                 if (dicom != null)
                 {
-                    succeed = _this.register("@Application.DICOM", dicom);
+                    succeed = this.register("@Application.DICOM", dicom);
                     logger.info("DICOM constructed and registered.");
                 }
                 else
@@ -297,7 +290,6 @@ namespace lornevia.application.plugin
         
         private bool initializeFilming(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing Filming...");
@@ -308,7 +300,7 @@ namespace lornevia.application.plugin
 
                 if (filming != null)
                 {
-                    succeed = _this.register("@Application.Filming", filming);
+                    succeed = this.register("@Application.Filming", filming);
                     logger.info("Filming constructed and registered.");
                 }
                 else
@@ -326,7 +318,6 @@ namespace lornevia.application.plugin
         
         private bool initializeDataBackbone(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing DataBackbone...");
@@ -337,7 +328,7 @@ namespace lornevia.application.plugin
 
                 if (dataBackbone != null)
                 {
-                    succeed = _this.register("@Application.DataBackbone", dataBackbone);
+                    succeed = this.register("@Application.DataBackbone", dataBackbone);
                     logger.info("DataBackbone constructed and registered.");
                 }
                 else
@@ -355,7 +346,6 @@ namespace lornevia.application.plugin
         
         private bool initializeWorkflow(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing Workflow...");
@@ -366,7 +356,7 @@ namespace lornevia.application.plugin
 
                 if (workflow != null)
                 {
-                    succeed = _this.register("@Application.Workflow", workflow);
+                    succeed = this.register("@Application.Workflow", workflow);
                     logger.info("Workflow constructed and registered.");
                 }
                 else
@@ -413,7 +403,6 @@ namespace lornevia.application.plugin
 
         private bool initializeShutdownManager(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing ShutdownManager...");
@@ -424,7 +413,7 @@ namespace lornevia.application.plugin
 
                 if (shutdownManager != null)
                 {
-                    succeed = _this.register("@Application.ShutdownManager", shutdownManager);
+                    succeed = this.register("@Application.ShutdownManager", shutdownManager);
                     logger.info("ShutdownManager constructed and registered.");
                 }
                 else
@@ -442,7 +431,6 @@ namespace lornevia.application.plugin
         
         private bool initializeInteractionManager(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing InteractionManager...");
@@ -453,7 +441,7 @@ namespace lornevia.application.plugin
 
                 if (interactionManager != null)
                 {
-                    succeed = _this.register("@Application.InteractionManager", interactionManager);
+                    succeed = this.register("@Application.InteractionManager", interactionManager);
                     logger.info("InteractionManager constructed and registered.");
                 }
                 else
@@ -471,7 +459,6 @@ namespace lornevia.application.plugin
         
         private bool initializeColourManager(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing ColourManager...");
@@ -482,7 +469,7 @@ namespace lornevia.application.plugin
 
                 if (colourManager != null)
                 {
-                    succeed = _this.register("@Application.ColourManager", colourManager);
+                    succeed = this.register("@Application.ColourManager", colourManager);
                     logger.info("ColourManager constructed and registered.");
                 }
                 else
@@ -500,7 +487,6 @@ namespace lornevia.application.plugin
         
         private bool initializeMainWindow(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing MainWindow...");
@@ -511,7 +497,7 @@ namespace lornevia.application.plugin
 
                 if (mainWindow != null)
                 {
-                    succeed = _this.register("@Application.MainWindow", mainWindow);
+                    succeed = this.register("@Application.MainWindow", mainWindow);
                     logger.info("MainWindow constructed and registered.");
                 }
                 else
@@ -529,7 +515,6 @@ namespace lornevia.application.plugin
         
         private bool initializeConferenceManager(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
             bool succeed = true;
 
             logger.info("Initializing ConferenceManager...");
@@ -540,7 +525,7 @@ namespace lornevia.application.plugin
 
                 if (conferenceManager != null)
                 {
-                    succeed = _this.register("@Application.ConferenceManager", conferenceManager);
+                    succeed = this.register("@Application.ConferenceManager", conferenceManager);
                     logger.info("ConferenceManager constructed and registered.");
                 }
                 else
@@ -649,7 +634,6 @@ namespace lornevia.application.plugin
         /// </summary>
         public virtual void initialize(Backbone.Factory factory)
         {
-            ApplicationBackbone _this = this;
 
             if (factory == null)
             {
@@ -660,52 +644,52 @@ namespace lornevia.application.plugin
 
             // Nothing is rolled back on an early return: services registered in earlier steps stay
             // bound and started.
-            if (!_this.initializeApplication(factory))
+            if (!this.initializeApplication(factory))
                 return;
 
-            if (!_this.initializeSplashScreen(factory))
+            if (!this.initializeSplashScreen(factory))
                 return;
 
-            if (!_this.initializePreferences(factory))
+            if (!this.initializePreferences(factory))
                 return;
 
-            if (!_this.initializeLogger(factory))
+            if (!this.initializeLogger(factory))
                 return;
 
-            if (!_this.initializeDatabase(factory))
+            if (!this.initializeDatabase(factory))
                 return;
 
-            if (!_this.initializeDICOM(factory))
+            if (!this.initializeDICOM(factory))
                 return;
 
-            if (!_this.initializeFilming(factory))
+            if (!this.initializeFilming(factory))
                 return;
 
-            if (!_this.initializeDataBackbone(factory))
+            if (!this.initializeDataBackbone(factory))
                 return;
 
-            if (!_this.initializeInteractionManager(factory))
+            if (!this.initializeInteractionManager(factory))
                 return;
 
-            if (!_this.initializeColourManager(factory))
+            if (!this.initializeColourManager(factory))
                 return;
 
-            if (!_this.initializeConferenceManager(factory))
+            if (!this.initializeConferenceManager(factory))
                 return;
 
-            if (!_this.initializeLicenseManager(factory))
+            if (!this.initializeLicenseManager(factory))
                 return;
 
-            if (!_this.initializeShutdownManager(factory))
+            if (!this.initializeShutdownManager(factory))
                 return;
 
-            if (!_this.initializePageMaker(factory))
+            if (!this.initializePageMaker(factory))
                 return;
 
-            if (!_this.initializeMainWindow(factory))
+            if (!this.initializeMainWindow(factory))
                 return;
 
-            if (!_this.initializeWorkflow(factory))
+            if (!this.initializeWorkflow(factory))
                 return;
         }
 

@@ -423,7 +423,6 @@ namespace lornevia.application.plugin
 		/// </summary>
 		private bool servicePropertyChanged()
 		{
-			ProductBase thiz = this;
 			bool changed = false;
 			
 			if (this.serviceProperties == null)
@@ -444,7 +443,7 @@ namespace lornevia.application.plugin
 			{
 				System.String key = (System.String) i.next();
 				System.String prop1 = (System.String) this.serviceProperties.remove(key);
-				System.String prop2 = thiz.getSystemProperty(key);
+				System.String prop2 = this.getSystemProperty(key);
 				// A missing property is treated as "". This way a property that goes from unset to
 				// empty does not count as a change.
 				if (prop2 == null)
@@ -1280,7 +1279,6 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public virtual void  dataConnected(Pin pin)
 		{
-			ProductBase thiz = this;
 			if (pin.wire() != null)
 			{
 				try
@@ -1294,7 +1292,7 @@ namespace lornevia.application.plugin
 					
 					// The rating is updated and the data loaded on every connect, including a
 					// reconnect of data already registered.
-					thiz.updateRating("data");
+					this.updateRating("data");
 					this.getDataContext().loadData((System.String) this.dataMap.get(pin.wire()));
 				}
 				finally
@@ -1576,7 +1574,6 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public virtual void  addChildModel(DataSet model, Pin pin)
 		{
-			ProductBase thiz = this;
 			if (model != null)
 			{
 				DataSet data = null;
@@ -1594,7 +1591,7 @@ namespace lornevia.application.plugin
 				
 				if (data != null)
 				{
-					data.setAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, thiz.childName(pin));
+					data.setAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, this.childName(pin));
 					model.add(lornevia.application.core.interfaces.Product.Model.child, data);
 				}
 			}
@@ -1606,7 +1603,6 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public virtual void  removeChildModel(DataSet model, Pin pin)
 		{
-			ProductBase thiz = this;
 			if ((model != null) && model.contains(lornevia.application.core.interfaces.Product.Model.child))
 			{
 				DataSet data = null;
@@ -1615,7 +1611,7 @@ namespace lornevia.application.plugin
 				while (i.hasNext())
 				{
 					DataSet set = (DataSet) i.next();
-					if (thiz.childName(pin) == set.getStringAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, ""))
+					if (this.childName(pin) == set.getStringAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, ""))
 					{
 						data = set;
 						break;
@@ -1627,7 +1623,7 @@ namespace lornevia.application.plugin
 					model.remove(lornevia.application.core.interfaces.Product.Model.child, data);
 				}
 				
-				Actor actor = thiz.getFullActor(pin.wire());
+				Actor actor = this.getFullActor(pin.wire());
 				if (actor != null)
 				{
 					((Portal) actor).port("#ModelPort").removeListener(this.childModelPortSink);
@@ -2356,8 +2352,7 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public override AsyncResult getRating(System.String type)
 		{
-			ProductBase thiz = this;
-			return new lornevia.c4.utilities.CompletedResult(thiz, this.rating[(type == "rate")?0:1]);
+			return new lornevia.c4.utilities.CompletedResult(this, this.rating[(type == "rate")?0:1]);
 		}
 		
 		/// <summary>

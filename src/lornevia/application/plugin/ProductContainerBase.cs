@@ -142,7 +142,6 @@ namespace lornevia.application.plugin
         public virtual bool okToRun()
         {
             const bool YES = true;
-            ProductContainerBase thisObject = this;
             bool ok = YES;
             // QuickExit values of true, yes or y, in any case, refuse the run without a message;
             // any other value, or none, lets the preference check decide.
@@ -162,7 +161,7 @@ namespace lornevia.application.plugin
                 ok = !lornevia.util.Preference.getBoolean(Class.FromType(typeof(Root)), "Install_EXCLUDE_CONTAINER", false);
                 if (!ok)
                 {
-                    lornevia.application.core.utilities.SimpleForm.message(thisObject.getStringResource("CannotBeExecutedInPluginMode"));
+                    lornevia.application.core.utilities.SimpleForm.message(this.getStringResource("CannotBeExecutedInPluginMode"));
                 }
             }
 

@@ -51,15 +51,14 @@ namespace lornevia.application.plugin.installer
 
         public DatabaseLocation()
         {
-            DatabaseLocation thisRef = this;
 
             // This call is required by the Win Form Designer.
             this.InitializeComponent();
 
             // The dialog is built after InitializeComponent because it reads okButton, which is
             // null before that.
-            thisRef.dialog = new DatabaseLocation.Dialog(thisRef);
-            thisRef.initialDirectory = null;
+            this.dialog = new DatabaseLocation.Dialog(this);
+            this.initialDirectory = null;
         }
 
         /// <summary>
@@ -149,14 +148,12 @@ namespace lornevia.application.plugin.installer
             // the user changes it.
             set
             {
-                DatabaseLocation thisRef = this;
-                thisRef.initialDirectory = value;
-                thisRef.textBox.Text = thisRef.initialDirectory;
+                this.initialDirectory = value;
+                this.textBox.Text = this.initialDirectory;
             }
             get
             {
-                DatabaseLocation thisRef = this;
-                return thisRef.initialDirectory;
+                return this.initialDirectory;
             }
         }
 
@@ -168,36 +165,32 @@ namespace lornevia.application.plugin.installer
         {
             set
             {
-                DatabaseLocation thisRef = this;
-                thisRef.textBox.Text = value;
+                this.textBox.Text = value;
             }
             get
             {
-                DatabaseLocation thisRef = this;
-                String result = thisRef.textBox.Text;
+                String result = this.textBox.Text;
                 return result;
             }
         }
 
         private void browseButton_Click(object sender, System.EventArgs e)
         {
-            DatabaseLocation thisRef = this;
 
             // The panel is disabled while the folder browser is open so its buttons cannot be
             // clicked again.
-            thisRef.Enabled = false;
-            String result = thisRef.showFolderBrowser(thisRef.Directory);
+            this.Enabled = false;
+            String result = this.showFolderBrowser(this.Directory);
             // An empty result means the browser was cancelled, and the current text is kept.
             if (!result.Equals(""))
             {
-                thisRef.Directory = result;
+                this.Directory = result;
             }
-            thisRef.Enabled = true;
+            this.Enabled = true;
         }
 
         private String showFolderBrowser(String initialPath)
         {
-            DatabaseLocation thisRef = this;
             String directory = "";
 
             FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
@@ -208,7 +201,7 @@ namespace lornevia.application.plugin.installer
 
             try
             {
-                if (folderBrowserDialog.ShowDialog((thisRef)).Equals(System.Windows.Forms.DialogResult.OK))
+                if (folderBrowserDialog.ShowDialog((this)).Equals(System.Windows.Forms.DialogResult.OK))
                 {
                     directory = folderBrowserDialog.SelectedPath;
                 }
@@ -234,9 +227,8 @@ namespace lornevia.application.plugin.installer
                 : base(DatabaseLocation.getStringResource("DatabaseLocationTitle"),
                         DatabaseLocation.getStringResource("DatabaseLocationBanner"), outer)
             {
-                Dialog thisRef = this;
                 this._outer = outer;
-                thisRef.AcceptButton = outer.okButton;
+                this.AcceptButton = outer.okButton;
             }
         }
     }

@@ -56,28 +56,25 @@ namespace lornevia.application.plugin.installer
 
         public override void install(Product product)
         {
-            DcsInstaller instance = this;
-            if (instance.databaseIncluded())
+            if (this.databaseIncluded())
             {
-                instance.doInstall(product);
+                this.doInstall(product);
             }
         }
 
         public override void repair(Product product)
         {
-            DcsInstaller instance = this;
-            if (instance.databaseIncluded())
+            if (this.databaseIncluded())
             {
-                instance.doRepair(product);
+                this.doRepair(product);
             }
         }
 
         public override void uninstall(Product product)
         {
-            DcsInstaller instance = this;
-            if (instance.databaseIncluded())
+            if (this.databaseIncluded())
             {
-                instance.doUninstall(product);
+                this.doUninstall(product);
             }
         }
 
@@ -94,7 +91,6 @@ namespace lornevia.application.plugin.installer
 
         private void doInstall(Product product)
         {
-            DcsInstaller instanceRef = this;
             String id = productIdentifier(product);
             logger.debug("DcsInstaller.install() called with [" + id + "].");
 
@@ -129,7 +125,7 @@ namespace lornevia.application.plugin.installer
             }
 
             // create DC registry keys
-            instanceRef.createRequiredDcRegistryKeys();
+            this.createRequiredDcRegistryKeys();
 
             logger.debug("DcsInstaller.install() for [" + id + "] complete.");
         }

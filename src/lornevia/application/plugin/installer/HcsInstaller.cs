@@ -29,28 +29,25 @@ namespace lornevia.application.plugin.installer
 
         public override void install(Product product)
         {
-            HcsInstaller instance = this;
-            if (instance.hcsIncluded())
+            if (this.hcsIncluded())
             {
-                instance.doInstall(product);
+                this.doInstall(product);
             }
         }
 
         public override void repair(Product product)
         {
-            HcsInstaller instance = this;
-            if (instance.hcsIncluded())
+            if (this.hcsIncluded())
             {
-                instance.doRepair(product);
+                this.doRepair(product);
             }
         }
 
         public override void uninstall(Product product)
         {
-            HcsInstaller instance = this;
-            if (instance.hcsIncluded())
+            if (this.hcsIncluded())
             {
-                instance.doUninstall(product);
+                this.doUninstall(product);
             }
         }
 

@@ -40,31 +40,28 @@ namespace lornevia.application.plugin.installer
             // Each entry point runs the work only when the exclusion preference is not set to
             // "true", so an excluded imaging service is left untouched on install, repair and
             // uninstall.
-            PrsInstaller instance = this;
 
-            if (instance.prsIncluded())
+            if (this.prsIncluded())
             {
-                instance.doInstall(product);
+                this.doInstall(product);
             }
         }
 
         public override void repair(Product product)
         {
-            PrsInstaller instance = this;
 
-            if (instance.prsIncluded())
+            if (this.prsIncluded())
             {
-                instance.doRepair(product);
+                this.doRepair(product);
             }
         }
 
         public override void uninstall(Product product)
         {
-            PrsInstaller instance = this;
 
-            if (instance.prsIncluded())
+            if (this.prsIncluded())
             {
-                instance.doUninstall(product);
+                this.doUninstall(product);
             }
         }
 
