@@ -222,7 +222,6 @@ namespace lornevia.application.telleren.net {
         /// </summary>
         public override void  clear() {
             bool doMask = true;
-            NetContext This = this;
             logger().debug("clear");
             if (!clearing) {
                 clearing = true;
@@ -237,16 +236,16 @@ namespace lornevia.application.telleren.net {
                 // Disconnects the same target that setupMarkups connected: the thumbnail bar in
                 // thumbnail mode, otherwise the protocol composers.
                 if (thumbnailMode == doMask)  {
-                    This.connectInputToThumbnailBar(false);
+                    this.connectInputToThumbnailBar(false);
                 }
                 else  {
-                    This.connectInputToProtocol(false);
+                    this.connectInputToProtocol(false);
                 }
                 this.setUser(" ");
                 this.toolStripStatusLabel.Text = "";
                 this.toolStripProgressBar.Value = 0;
                 // Masks the 3D viewers until loaded() unmasks them after the next complete load.
-                This.setBlanking(true);
+                this.setBlanking(true);
                 clearData();
             }
             clearing = false;
@@ -262,17 +261,16 @@ namespace lornevia.application.telleren.net {
         /// @see DataCluster
         /// </param>
         public virtual void  ready(lornevia.data.DataCluster cluster) {
-            NetContext This = this;
             logger().debug("ready");
             this.setUser("");
             valid = true;
             addData(((lornevia.data.DataSource)cluster).ToString(), cluster, true);
-            if (This.validateDataSelection()) {
+            if (this.validateDataSelection()) {
                 logger().debug("ready -dataValidated");
                 // Markups are set up before the protocol is chosen. setupMarkups creates the
                 // dataScope that the composer connections wire in.
-                This.setupMarkups();
-                This.selectProtocol();
+                this.setupMarkups();
+                this.selectProtocol();
             }
             else  {
                 valid = false;
@@ -292,7 +290,6 @@ namespace lornevia.application.telleren.net {
         /// @see lornevia.data.DataStatus
         /// </param>
         public virtual void  status(lornevia.net.util.DataStatus status, int count, int total) {
-            NetContext This = this;
             // The status bar goes into the main window at the first use; the context is created
             // before the main window.
             if (statusStrip1 == null)
@@ -322,7 +319,7 @@ namespace lornevia.application.telleren.net {
             // Also true for 0 of 0, which is always the case once valid is false. loaded() only
             // acts while a load is in progress, so repeated calls unmask only once.
             if (count == total) {
-                This.loaded();
+                this.loaded();
             }
             this.toolStripStatusLabel.ForeColor = Color.Blue;
             this.toolStripProgressBar.Value = count;
@@ -369,11 +366,10 @@ namespace lornevia.application.telleren.net {
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override void  start() {
-            NetContext This = this;
             base.start();
             // Marks the load as in progress. Only loaded() and stop() clear this flag.
             loading = true;
-            This.setBlanking(true);
+            this.setBlanking(true);
         }
         
         public override bool  inProgress() {
@@ -391,10 +387,9 @@ namespace lornevia.application.telleren.net {
         /// Called when all series have loaded.
         /// </summary>
         private void  loaded() {
-            NetContext This = this;
             if (this.inProgress()) {
                 stop();
-                This.setBlanking(false);
+                this.setBlanking(false);
             }
         }
         
@@ -441,7 +436,6 @@ namespace lornevia.application.telleren.net {
         /// connects it to every composer that shares the selected composer's name.
         /// </summary>
         private void  updateThumbnails() {
-            NetContext This = this;
             logger().debug("updateThumbnails ");
             if (dataDropCLR != null) {
                 lornevia.imaging.protocol.Composer selectedComposer = dataDropCLR.getCurrentComposer();
@@ -463,17 +457,17 @@ namespace lornevia.application.telleren.net {
                                 if (composerName.Equals(selectedComposerName)) {
                                     // Saves the MPR state of the composer that is about to be
                                     // replaced, before its input changes.
-                                    This.cacheMPRPresentationStates(composer);
+                                    this.cacheMPRPresentationStates(composer);
                                 }
                             }
                             // clear cached state for selected series
                             cachedPresentationStates.remove(series.node());
                             // cache previously displayed series
-                            lornevia.data.model.DataNode displayedSeries = This.getDisplayedSeries(selectedComposer);
+                            lornevia.data.model.DataNode displayedSeries = this.getDisplayedSeries(selectedComposer);
                             // The series being replaced is cached only if it differs from the
                             // newly chosen one.
                             if (displayedSeries != null && displayedSeries != series.node()) {
-                                This.cachePresentationStateSeries(displayedSeries);
+                                this.cachePresentationStateSeries(displayedSeries);
                             }
                             if (gateway.is3D(series.node())) {
                                 for (int i = 0; i < allComposers.size(); i++) {
@@ -552,7 +546,6 @@ namespace lornevia.application.telleren.net {
         /// rebuilds so that they can all be disconnected later.
         /// </summary>
         private java.util.List getComposers() {
-            NetContext This = this;
             composers = new java.util.ArrayList(2);
             if (viewPage == null) {
                 return composers;
@@ -566,13 +559,13 @@ namespace lornevia.application.telleren.net {
                     System.Object obj = values.next();
                     if (obj is Composer) {
                         // sort the composers according to their position
-                        int id = This.getComposerId((Composer)obj);
+                        int id = this.getComposerId((Composer)obj);
                         // Insertion point is before the first composer with a strictly larger id,
                         // so equal ids keep their arrival order. Arrival ids 2, 1, 3 give the
                         // order 1, 2, 3.
                         int n = 0;
                         for (; n < composers.size(); n++) {
-                            if (id < This.getComposerId((Composer)composers.get(n)))
+                            if (id < this.getComposerId((Composer)composers.get(n)))
                                 break;
                         }
                         composers.add(n, obj);
@@ -618,7 +611,6 @@ namespace lornevia.application.telleren.net {
         /// True if we connect selected series data to thumbnailBarCLR
         /// </param>
         private void  connectInputToThumbnailBar(bool connect) {
-            NetContext This = this;
             logger().debug("connectInputToThumbnailBar -connect " + (new java.lang.Boolean(connect)).ToString());
             java.util.ArrayList stackDataViews = new java.util.ArrayList();
             ToolbarCore toolbarCore = (ToolbarCore)ContextBroker.bindToObject("@Application.ToolbarCore");
@@ -627,11 +619,11 @@ namespace lornevia.application.telleren.net {
             if (viewPage == null) {
                 viewPage = (ViewPage)toolbarCore.port("#ViewPagePort").pin(0).wire();
                 viewPage.port("#ObjectsPort").addListener(viewpageObjectsPortSink);
-                composers = This.getComposers();
-                This.getAllLayerControls();
+                composers = this.getComposers();
+                this.getAllLayerControls();
                 viewPage.getModel().addListener(viewpageModelSink);
-                This.loadCompositeLayouts();
-                This.updateLayerControls();
+                this.loadCompositeLayouts();
+                this.updateLayerControls();
             }
             toolbarCore.closeAllDialogs();
             
@@ -644,14 +636,14 @@ namespace lornevia.application.telleren.net {
                 dataDropCLR.getModel().removeListener(dataDropModelSink);
             }
             
-            thumbnailBarCLR = (ThumbnailBarCLR)This.getThumbnailBar();
+            thumbnailBarCLR = (ThumbnailBarCLR)this.getThumbnailBar();
             // Returns without connecting anything when the view page does not yet hold a thumbnail
             // bar or a data drop. ObjectsPortListener.connected calls this again when objects
             // arrive.
             if (thumbnailBarCLR == null)
                 return ;
             
-            dataDropCLR = (DataDropCLR)This.getDataDrop();
+            dataDropCLR = (DataDropCLR)this.getDataDrop();
             if (dataDropCLR == null)
                 return ;
             
@@ -720,7 +712,7 @@ namespace lornevia.application.telleren.net {
             else {
                 thumbnailBarCLR.port("#InputPort").clear();
                 for (int i = 0; i < composers.size(); i++) {
-                    This.connectInputToProtocol(false, null, (Composer)composers.get(i));
+                    this.connectInputToProtocol(false, null, (Composer)composers.get(i));
                 }
             }
         }
@@ -733,16 +725,15 @@ namespace lornevia.application.telleren.net {
         /// connect -- declaration to make connections otherwise disconnect them
         /// </param>
         private void  connectInputToProtocol(bool connect) {
-            NetContext This = this;
             ToolbarCore toolbarCore = (ToolbarCore)ContextBroker.bindToObject("@Application.ToolbarCore");
             if (viewPage == null) {
                 viewPage = (ViewPage)toolbarCore.port("#ViewPagePort").pin(0).wire();
                 viewPage.port("#ObjectsPort").addListener(viewpageObjectsPortSink);
-                composers = This.getComposers();
-                This.getAllLayerControls();
+                composers = this.getComposers();
+                this.getAllLayerControls();
                 viewPage.getModel().addListener(viewpageModelSink);
-                This.loadCompositeLayouts();
-                This.updateLayerControls();
+                this.loadCompositeLayouts();
+                this.updateLayerControls();
             }
             toolbarCore.closeAllDialogs();
 
@@ -941,16 +932,15 @@ namespace lornevia.application.telleren.net {
         /// loops stop at the first series that is not 3D. With no series, the MPR view is chosen.
         /// </summary>
         private void  selectProtocol() {
-            NetContext This = this;
             // test whether these are 3d
             bool mpr = true;
             for (java.util.Iterator it = studies().iterator(); mpr && it.hasNext(); ) {
                 Study study = (Study)it.next();
                 for (java.util.Iterator it2 = study.series().iterator(); mpr && it2.hasNext(); ) {
                     Series series = (Series)it2.next();
-                    mpr = This.gateway.is3D(series.node());
+                    mpr = this.gateway.is3D(series.node());
                     if (!mpr) {
-                        System.String explanation = This.gateway.issue(series.node());
+                        System.String explanation = this.gateway.issue(series.node());
                         // Only a non-empty explanation is shown. errorStatus keeps it from being
                         // overwritten by progress text.
                         if (!explanation.Equals("")) {
@@ -967,11 +957,11 @@ namespace lornevia.application.telleren.net {
             // otherwise.
             DataSet mainMenuModel = (DataSet)responseRoot.select("//product:Child[product:childName='#MainMenu'][1]")[0];
             if (mpr) {
-                This.setMPRMenu(mainMenuModel, true);
+                this.setMPRMenu(mainMenuModel, true);
                 mainMenuModel.setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, view2DMPR);
             }
             else {
-                This.setMPRMenu(mainMenuModel, false);
+                this.setMPRMenu(mainMenuModel, false);
                 mainMenuModel.setAt(lornevia.application.ui.mainmenu.MainMenu.Model.chosen, 0, view2D);
             }
         }
@@ -1036,7 +1026,6 @@ namespace lornevia.application.telleren.net {
         /// </summary>
         private void  setupMarkups() {
             bool doConnect = true;
-            NetContext This = this;
             logger().debug("setupMarkups");
             if (dataScope != null) {
                 // The previous scope is cleared before being replaced, because composers still
@@ -1054,9 +1043,9 @@ namespace lornevia.application.telleren.net {
                 }
             }
             if (thumbnailMode == doConnect)  {
-                This.connectInputToThumbnailBar(true);
+                this.connectInputToThumbnailBar(true);
             }else  {
-                This.connectInputToProtocol(true);
+                this.connectInputToProtocol(true);
             }
             // seriesCount is the total number of series. seriesList is the queue still to be read,
             // and its first entry is read right away.

@@ -47,11 +47,10 @@ namespace lornevia.application.telleren.net
     		currentUser = "";
     		counter = 0;
     		outputAIM = false;
-    		NetMarkupManager m = this;
     		// The single input port is required, takes one connection, and only accepts a
     		// TransientBulkDataScope.
     		lornevia.core.Port.Definition[] defn = new lornevia.core.Port.Definition[]{new lornevia.core.Port.Definition(INPUT, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.embryos.client.imaging.TransientBulkDataScope))})};
-    		portal = new lornevia.core.PortalImpl(m, defn);
+    		portal = new lornevia.core.PortalImpl(this, defn);
     		readListener = new AsyncListener(this);
     		scopeListener = new NetMarkupManager.ScopeStatusListener(this);
     		// netContext is a static field bound once through the context broker, so every manager
@@ -123,7 +122,6 @@ namespace lornevia.application.telleren.net
     	public virtual lornevia.data.model.DataNode createPresentationState(lornevia.data.model.DataNode series)
     	{
     		logger().debug("createPresentationState");
-    		NetMarkupManager nm = this;
     		
     		if (scope == null)
     			return null;
@@ -133,11 +131,11 @@ namespace lornevia.application.telleren.net
     		
     		// Measurements are collected before the presentation state is merged, so they reflect
     		// the views as they are now.
-    		System.Collections.ArrayList measures = nm.updateMeasurements(instUID);
+    		System.Collections.ArrayList measures = this.updateMeasurements(instUID);
     		
     		// Takes the first node returned by merging the scope for this series UID.
     		lornevia.data.model.DataNode presentationState = (lornevia.data.model.DataNode) scope.merge(instUID).get(0);
-    		presentationState = nm.composePresentationState(series, presentationState);
+    		presentationState = this.composePresentationState(series, presentationState);
     		if (presentationState == null)
     			return null;
     		
@@ -269,7 +267,6 @@ namespace lornevia.application.telleren.net
     	
     	private System.Collections.ArrayList updateMeasurements(System.String seriesInstanceUid)
     	{
-    		NetMarkupManager netMarkupManager = this;
     		System.Collections.ArrayList measurements = new System.Collections.ArrayList();
     		lornevia.core.Port markupIn = scope.port(INPUT);
     		
@@ -318,7 +315,7 @@ namespace lornevia.application.telleren.net
     						
     						// Duplicates are detected by type, lesion, creating layer and pin
     						// index; the first one found is kept.
-    						NetMarkupUtils.Measure result = netMarkupManager.getMeasurement(measurements, layerId, measurementType, lesionNumber, index);
+    						NetMarkupUtils.Measure result = this.getMeasurement(measurements, layerId, measurementType, lesionNumber, index);
     						if (result == null)
     						{
     							result = NetMarkupUtils.getMeasurement(view, image, imgPresentation, graphicAnnotation, measurementGroup);

@@ -121,7 +121,6 @@ namespace lornevia.application.telleren.net
 
 			public virtual void setValue(double[] value)
 			{
-				NetMarkupUtils.Measure measure = this;
 				if (value == null)
 				{
 					// A null input clears the stored values rather than keeping the previous ones.
@@ -129,13 +128,12 @@ namespace lornevia.application.telleren.net
 				}
 				else
 				{
-					NetMarkupUtils.Measure measure2 = this;
-					measure2.value = new float[value.Length];
+					this.value = new float[value.Length];
 					for (int i = 0; i < value.Length; i++)
 					{
 						// Each value is rounded before being narrowed to float, so the stored
 						// float is the nearest float to the rounded decimal.
-						this.value[i] = new java.lang.Double(measure.roundMeasurementValue(value[i])).floatValue();
+						this.value[i] = new java.lang.Double(this.roundMeasurementValue(value[i])).floatValue();
 					}
 				}
 			}

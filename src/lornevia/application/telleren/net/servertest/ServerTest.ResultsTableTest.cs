@@ -32,11 +32,10 @@ namespace lornevia.application.telleren.net.servertest
 		/// </summary>
 		private void test1_ResultsTable()
 		{
-			ServerTest st = this;
 			DataView dv = ImageUtils.getFirstDataView(m_viewer);
 
-			st.addROIs(dv, new float[]{51,51, 151,51, 151,101, 51,101, 51,51});
-			st.addLesion(dv, 1, new float[]{201,201, 221,201, 211,191, 211,211}, 7);
+			this.addROIs(dv, new float[]{51,51, 151,51, 151,101, 51,101, 51,51});
+			this.addLesion(dv, 1, new float[]{201,201, 221,201, 211,191, 211,211}, 7);
 
 			// The same expected values as test 2, which draws the same graphics.
 			DataNode image = dv.image(new DataPoint(0));
@@ -44,13 +43,13 @@ namespace lornevia.application.telleren.net.servertest
 			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(lornevia.data.dicom.Dicom.sliceThickness, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
 			double enhPixels = 20 * 20 * pixelSpacing[0] * pixelSpacing[1];
 
-			if (!st.checkTable(new double[]{numPixels, enhPixels}))
+			if (!this.checkTable(new double[]{numPixels, enhPixels}))
 			{
-				st.writeToLog("Test #1 FAILED, measurements are not displayed in the table", true);
+				this.writeToLog("Test #1 FAILED, measurements are not displayed in the table", true);
 			}
 			else
 			{
-				st.writeToLog("Test #1 Results Table SUCCEEDED", true);
+				this.writeToLog("Test #1 Results Table SUCCEEDED", true);
 			}
 		}
 

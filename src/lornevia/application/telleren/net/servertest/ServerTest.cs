@@ -75,14 +75,13 @@ namespace lornevia.application.telleren.net.servertest
 		public virtual void initialize()
 		{
 			bool enabled = true;
-			ServerTest st = this;
 
 			// This runs only when the "Enabled" preference is true, and only once both a viewer
 			// and measure controls are present. It is called from both addComposer and
 			// addMeasureControls, so whichever arrives second starts the run.
 			if (m_viewer != null && m_measureControlsCLR != null && enabled == m_enabled)
 			{
-				st.writeToLog("Starting GALVOTIX tests on " + new java.util.Date(), false);
+				this.writeToLog("Starting GALVOTIX tests on " + new java.util.Date(), false);
 				m_dataview = ImageUtils.getFirstDataView(m_viewer);
 				// The listener is attached before loadData, so any DataView change raised while
 				// loading is seen and leads to beginTests.
@@ -246,7 +245,6 @@ namespace lornevia.application.telleren.net.servertest
 
 		public virtual void runTests()
 		{
-			ServerTest st = this;
 
 			// m_currentTest selects the phase. At 0, tests 1 and 2 run. Any other value runs test
 			// 3, then removes the DataView listener and writes the completion line.
@@ -254,16 +252,16 @@ namespace lornevia.application.telleren.net.servertest
 			{
 				// The layer and lesion components must be fetched before the tests, which call
 				// m_layerControlsCLR and m_lesionManager directly.
-				st.getLayerControls(m_composer);
-				st.getLesionControls(m_composer);
-				st.test1_ResultsTable();
-				st.test2_SaveMeasurements();
+				this.getLayerControls(m_composer);
+				this.getLesionControls(m_composer);
+				this.test1_ResultsTable();
+				this.test2_SaveMeasurements();
 			}
 			else
 			{
-				st.test3_LoadMeasurements();
-				st.cleanUp();
-				st.writeToLog("Tests are completed at " + new java.util.Date(), true);
+				this.test3_LoadMeasurements();
+				this.cleanUp();
+				this.writeToLog("Tests are completed at " + new java.util.Date(), true);
 			}
 		}
 
@@ -273,7 +271,6 @@ namespace lornevia.application.telleren.net.servertest
 		private void test2_SaveMeasurements()
 		{
 			bool fails = true;
-			ServerTest st = this;
 
 			// Clear the table because we left it dirty in test1 just to make sure we don't have
 			// old data from test1 left over
@@ -283,11 +280,11 @@ namespace lornevia.application.telleren.net.servertest
 
 			// Tumor
 			// Generate ROI's in slice 0
-			st.addROIs(dv, new float[]{51,51, 151,51, 151,101, 51,101, 51,51});
+			this.addROIs(dv, new float[]{51,51, 151,51, 151,101, 51,101, 51,51});
 
 			// Lesion
 			// Generate lines for lesion 1
-			st.addLesion(dv, 1, new float[]{201,201, 221,201, 211,191, 211,211}, 7);
+			this.addLesion(dv, 1, new float[]{201,201, 221,201, 211,191, 211,211}, 7);
 
 			m_layerControlsCLR.saveGraphics(false);
 
@@ -306,9 +303,9 @@ namespace lornevia.application.telleren.net.servertest
 
 			double[] expectedResults = new double[]{numPixels, enhPixels};
 
-			if (!st.checkTable(expectedResults))
+			if (!this.checkTable(expectedResults))
 			{
-				st.writeToLog("Test #2 FAILED, measurements are not displayed in the table", true);
+				this.writeToLog("Test #2 FAILED, measurements are not displayed in the table", true);
 				return;
 			}
 
@@ -316,13 +313,13 @@ namespace lornevia.application.telleren.net.servertest
 			m_layerControlsCLR.clearGraphics(true);
 
 			// Check clearing the table
-			if (st.checkTable(expectedResults) == fails)
+			if (this.checkTable(expectedResults) == fails)
 			{
-				st.writeToLog("Test #2 FAILED, measurements are not cleared from the table correctly", true);
+				this.writeToLog("Test #2 FAILED, measurements are not cleared from the table correctly", true);
 				return;
 			}
 
-			st.writeToLog("Test #2 Saving Measurements SUCCEEDED ", true);
+			this.writeToLog("Test #2 Saving Measurements SUCCEEDED ", true);
 			// Reloading changes the DataView again, which reaches beginTests through
 			// dataViewChanged and schedules the next runTests pass.
 			loadData();
@@ -333,7 +330,6 @@ namespace lornevia.application.telleren.net.servertest
 		/// </summary>
 		private void test3_LoadMeasurements()
 		{
-			ServerTest st = this;
 			DataView dv = ImageUtils.getFirstDataView(m_viewer);
 			
 			DataNode image = dv.image(new DataPoint(0));
@@ -345,13 +341,13 @@ namespace lornevia.application.telleren.net.servertest
 
 			double[] expectedResults = new double[]{numPixels, enhPixels};
 
-			if (!st.checkTable(expectedResults))
+			if (!this.checkTable(expectedResults))
 			{
-				st.writeToLog("Test #3 FAILED, measurements are not displayed in the table", true);
+				this.writeToLog("Test #3 FAILED, measurements are not displayed in the table", true);
 			}
 			else
 			{
-				st.writeToLog("Test #3 SUCCEEDED, measurements loaded correctly", true);
+				this.writeToLog("Test #3 SUCCEEDED, measurements loaded correctly", true);
 			}
 
 			// Clear the table 
@@ -504,7 +500,6 @@ namespace lornevia.application.telleren.net.servertest
 
 		private bool checkTable(double[] expectedResults)
 		{
-			ServerTest st = this;
 			// Every expected value must be found somewhere in the table. Extra rows in the table
 			// do not cause failure.
 			bool testSucceeded = true;
@@ -515,7 +510,7 @@ namespace lornevia.application.telleren.net.servertest
 			for (int i=1; i<m_measureControlsCLR.getNumberDisplayedRows(); i++)
 			{
 				string measurement = m_measureControlsCLR.getDisplayedCellValue(i, 4);
-				double displayedValue = st.extractMeasurement(measurement);
+				double displayedValue = this.extractMeasurement(measurement);
 
 				actualResults[i] = displayedValue;
 			}
@@ -528,7 +523,7 @@ namespace lornevia.application.telleren.net.servertest
 				{
 					// Any displayed row within EPSILON matches. Rows are not consumed, so one row
 					// can satisfy several expected values.
-					if (st.closeEnough(expectedResults[i], actualResults[j]))
+					if (this.closeEnough(expectedResults[i], actualResults[j]))
 					{
 						foundIt = true;
 					}

@@ -553,11 +553,10 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 		/// </summary>
 		public virtual void setModel(lornevia.data.model.DataSet model)
 		{
-			ToolbarCLR toolbarCLR = this;
 			((lornevia.application.ui.viewingcontrols.ViewingControls)core).setModel(model);
-			toolbarCLR.configureToolbar();
+			this.configureToolbar();
 			setupImages();
-			toolbarCLR.updateAll();
+			this.updateAll();
 		}
 
 		public virtual lornevia.data.model.DataSet GetInteractorModel(string interactorName)
@@ -590,36 +589,35 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 		/// </summary>
 		private void handleViewingControlsEvent(int eventID, string reason)
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (eventID == ToolbarCore.ViewingControlEvent.DisableChanged)
 			{
-				toolbarCLR.disableControls();
+				this.disableControls();
 				return;
 			}
 			if (eventID == ToolbarCore.ViewingControlEvent.HideChanged)
 			{
-				toolbarCLR.hideControls();
+				this.hideControls();
 				return;
 			}
 			if (eventID == ToolbarCore.ViewingControlEvent.MirrorContextSet)
 			{
-				toolbarCLR.configureSortOrderMenu();
+				this.configureSortOrderMenu();
 			}
 			// The view page hands on a page's objects before its viewer, so the objects map is
 			// taken (the product hooked up) with no viewer yet; every other change needs one.
 			if (((lornevia.application.ui.viewingcontrols.ViewingControls)core).getViewer() == null && eventID != ToolbarCore.ViewingControlEvent.ObjectMapChanged)
 			{
-				toolbarCLR.stopCine();
+				this.stopCine();
 				return;
 			}
 			if (eventID == ToolbarCore.ViewingControlEvent.AllChanged)
 			{
 				core.setViewerMaximized(false);
-				toolbarCLR.configureGreyScaleMenu();
-				toolbarCLR.updateGreyScaleMenu(false, false, false);
-				toolbarCLR.configureDemographicsMenu();
-				toolbarCLR.configureColorMapMenu();
-				toolbarCLR.updateToolbar();
+				this.configureGreyScaleMenu();
+				this.updateGreyScaleMenu(false, false, false);
+				this.configureDemographicsMenu();
+				this.configureColorMapMenu();
+				this.updateToolbar();
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.InteractionSchemeChanged)
 			{
@@ -634,41 +632,41 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 						interactionScheme = ((lornevia.application.ui.viewingcontrols.ViewingControls)core).getInteractionScheme();
 						core.getPreCineInteractionStates();
 					}
-					toolbarCLR.updateInteractions();
+					this.updateInteractions();
 				}
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.InteractorAvailabilityChanged)
 			{
-				toolbarCLR.updateInteractionEnabled(reason);
+				this.updateInteractionEnabled(reason);
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.LayoutChanged)
 			{
-				toolbarCLR.update2DLayoutMenu();
+				this.update2DLayoutMenu();
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.ColourMapChanged)
 			{
-				toolbarCLR.updateColorMapMenu();
+				this.updateColorMapMenu();
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.CurrentInteractorChanged)
 			{
-				toolbarCLR.updateInteractions();
+				this.updateInteractions();
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.DataChanged)
 			{
-				toolbarCLR.stopCine();
-				toolbarCLR.updateGreyScaleMenu(false, false, false);
+				this.stopCine();
+				this.updateGreyScaleMenu(false, false, false);
 				core.setViewerMaximized(false);
-				toolbarCLR.update2DLayoutMenu();
-				toolbarCLR.updateSortOrderMenu();
+				this.update2DLayoutMenu();
+				this.updateSortOrderMenu();
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.DemographicsSchemeChanged)
 			{
-				toolbarCLR.configureDemographicsMenu();
-				toolbarCLR.updateDemographicsMenu();
+				this.configureDemographicsMenu();
+				this.updateDemographicsMenu();
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.DemographicsLevelChanged)
 			{
-				toolbarCLR.updateDemographicsMenu();
+				this.updateDemographicsMenu();
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.ObjectMapChanged)
 			{
@@ -676,7 +674,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				core.connectImageContext();
 				// The thumbnail preference chooses which of the two data-source updates runs; the
 				// other is never run.
-				if (toolbarCLR.useThumbnail())
+				if (this.useThumbnail())
 				{
 					core.updateThumbnailBarDataSource();
 				}
@@ -689,22 +687,22 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				if (((lornevia.application.ui.viewingcontrols.ViewingControls)core).getCineCore() != null)
 				{
 					((lornevia.application.ui.viewingcontrols.ViewingControls)core).getCineCore().setUi(this);
-					toolbarCLR.stopCine();
+					this.stopCine();
 				}
-				toolbarCLR.setupLinkListener();
-				toolbarCLR.updateLinkMenu();
+				this.setupLinkListener();
+				this.updateLinkMenu();
 				// The correlation and scope menus depend on the viewpage objects, so they are
 				// refreshed only once those exist.
 				if (((lornevia.application.ui.viewingcontrols.ViewingControls)core).getViewpageObjects() != null)
 				{
-					toolbarCLR.updateCorrelationMenu();
-					toolbarCLR.updateScopeMenu();
+					this.updateCorrelationMenu();
+					this.updateScopeMenu();
 				}
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.UserChanged)
 			{
 				core.updateInteractions();
-				toolbarCLR.updateInteractions();
+				this.updateInteractions();
 			}
 			else if (eventID == ToolbarCore.ViewingControlEvent.CloseAllDialogs)
 			{
@@ -723,15 +721,13 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		public virtual void handleUserChanged()
 		{
-			ToolbarCLR toolbarCLR = this;
 			core.updateInteractions();
-			toolbarCLR.updateInteractions();
+			this.updateInteractions();
 			core.updateDataRegistrationUserId();
 		}
 
 		private void stopCine()
 		{
-			ToolbarCLR toolbarCLR = this;
 			lornevia.application.imaging.utilities.CineControlCore cineCore = ((lornevia.application.ui.viewingcontrols.ViewingControls)core).getCineCore();
 			// Stops only while playing, but the cine image is refreshed in every case so the
 			// button matches the real state.
@@ -739,7 +735,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			{
 				cineCore.stopCine();
 			}
-			toolbarCLR.updateCineImage();
+			this.updateCineImage();
 		}
 
 		private void disableControls()
@@ -821,24 +817,22 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void changeSortComparator(string sortComparator)
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (updatingButtons)
 			{
 				return;
 			}
 			core.setSortComparator(sortComparator);
-			toolbarCLR.updateSortOrderMenu();
+			this.updateSortOrderMenu();
 		}
 
 		private void changeSortOrder(string sortOrder)
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (updatingButtons)
 			{
 				return;
 			}
 			core.setSortOrder(string.Equals(AscendingSortOrder, sortOrder, StringComparison.OrdinalIgnoreCase));
-			toolbarCLR.updateSortOrderMenu();
+			this.updateSortOrderMenu();
 		}
 
 		/// <summary>
@@ -903,7 +897,6 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void cine()
 		{
-			ToolbarCLR toolbarCLR = this;
 			CineControlCore cineCore = ((lornevia.application.ui.viewingcontrols.ViewingControls)core).getCineCore();
 			// Assumes a cine core exists; unlike stopCine there is no null check here.
 			int cinePlayStatus = cineCore.getCinePlayStatus();
@@ -917,7 +910,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			{
 				cineCore.stopCine();
 			}
-			toolbarCLR.updateCineImage();
+			this.updateCineImage();
 			// Tools are enabled again only once cine is off, read after the toggle so that it
 			// reflects the new state.
 			core.setCineToolsState(cineCore.getCinePlayStatus() == lornevia.data.media.Constants.CINE_PLAY_OFF);
@@ -1061,7 +1054,6 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void updateAppearance()
 		{
-			ToolbarCLR toolbarCLR = this;
 			int buttonSize = lornevia.util.Preference.getInt(java.lang.Class.FromType(typeof(ToolbarCLR)), BUTTON_SIZE_PREFERENCE, BUTTON_SIZE_DEFAULT);
 
 			// Colour names come from preferences and go through Color.FromName; an unknown name
@@ -1087,23 +1079,23 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			this.ForeColor = buttonBackColour;
 			tsToolbar.ImageScalingSize = new Size(buttonSize, buttonSize);
 
-			toolbarCLR.updateAppearance(cmsAddGraphic);
-			toolbarCLR.updateAppearance(cmsColorMap);
-			toolbarCLR.updateAppearance(cmsCorrelate);
-			toolbarCLR.updateAppearance(cmsDemographics);
-			toolbarCLR.updateAppearance(cmsGreyScale);
-			toolbarCLR.updateAppearance(cmsLayout);
-			toolbarCLR.updateAppearance(cmsLinkViewers);
-			toolbarCLR.updateAppearance(cmsMeasure);
-			toolbarCLR.updateAppearance(cmsTellerenContours);
-			toolbarCLR.updateAppearance(cmsScope);
-			toolbarCLR.updateAppearance(cmsSortOrder);
+			this.updateAppearance(cmsAddGraphic);
+			this.updateAppearance(cmsColorMap);
+			this.updateAppearance(cmsCorrelate);
+			this.updateAppearance(cmsDemographics);
+			this.updateAppearance(cmsGreyScale);
+			this.updateAppearance(cmsLayout);
+			this.updateAppearance(cmsLinkViewers);
+			this.updateAppearance(cmsMeasure);
+			this.updateAppearance(cmsTellerenContours);
+			this.updateAppearance(cmsScope);
+			this.updateAppearance(cmsSortOrder);
 			IEnumerator items = tsToolbar.Items.GetEnumerator();
 			items.Reset();
 			while (items.MoveNext())
 			{
 				ToolStripItem item = (ToolStripItem)items.Current;
-				toolbarCLR.updateAppearance(item);
+				this.updateAppearance(item);
 			}
 		}
 
@@ -1115,7 +1107,6 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void updateAppearance(ToolStripItem item)
 		{
-			ToolbarCLR toolbarCLR = this;
 			item.BackColor = buttonBackColour;
 			item.ForeColor = buttonTextColour;
 			item.ImageScaling = ToolStripItemImageScaling.SizeToFit;
@@ -1135,7 +1126,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				while (items.MoveNext())
 				{
 					ToolStripItem subItem = (ToolStripItem)items.Current;
-					toolbarCLR.updateAppearance(subItem);
+					this.updateAppearance(subItem);
 				}
 			}
 		}
@@ -1284,7 +1275,6 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void setupToolMaps()
 		{
-			ToolbarCLR toolbarCLR = this;
 			// Both maps are rebuilt from scratch, so calling this twice does not duplicate
 			// entries.
 			toolMap.clear();
@@ -1294,13 +1284,12 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			while (items.MoveNext())
 			{
 				ToolStripItem item = (ToolStripItem)items.Current;
-				toolbarCLR.setupToolMaps(item);
+				this.setupToolMaps(item);
 			}
 		}
 
 		private void setupToolMaps(ToolStripItem item)
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (item is ToolStripSeparator)
 			{
 				return;
@@ -1340,7 +1329,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				while (dropDup.MoveNext())
 				{
 					ToolStripItem subItem = (ToolStripItem)dropDup.Current;
-					toolbarCLR.setupToolMaps(subItem);
+					this.setupToolMaps(subItem);
 					id = (ButtonData)subItem.Tag;
 					if (id != null)
 					{
@@ -1354,18 +1343,17 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void configureToolbar()
 		{
-			ToolbarCLR toolbarCLR = this;
 			imagesDir = lornevia.application.core.utilities.Locator.getAbsolutePath(lornevia.util.Preference.getString(java.lang.Class.FromType(GetType()), IMAGES_DIR_PREFERENCE, IMAGES_DIR_DEFAULT));
 			if (!imagesDir.EndsWith("/"))
 			{
 				imagesDir = imagesDir + "/";
 			}
-			toolbarCLR.updateAppearance();
-			toolbarCLR.configure2DLayoutMenu();
-			toolbarCLR.configureColorMapMenu();
-			toolbarCLR.configureDemographicsMenu();
-			toolbarCLR.configureGreyScaleMenu();
-			toolbarCLR.configureSortOrderMenu();
+			this.updateAppearance();
+			this.configure2DLayoutMenu();
+			this.configureColorMapMenu();
+			this.configureDemographicsMenu();
+			this.configureGreyScaleMenu();
+			this.configureSortOrderMenu();
 		}
 
 		/// <summary>
@@ -1406,7 +1394,6 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void configureGreyScaleMenu()
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (core == null || wlPresetManager == null)
 			{
 				return;
@@ -1426,7 +1413,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					if (id.action.IndexOf("@") >= 0)
 					{
 						tsbGreyScale.DropDownItems.RemoveAt(n);
-						toolbarCLR.deleteButton(item);
+						this.deleteButton(item);
 					}
 				}
 			}
@@ -1438,7 +1425,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			string[] wlPresets = wlPresetManager.getWLPresets();
 			for (int i = 0; i < wlPresets.Length; i++)
 			{
-				ToolStripItem item = toolbarCLR.createMenuItem(wlPresets[i], "cmd/greyscale@" + wlPresets[i]);
+				ToolStripItem item = this.createMenuItem(wlPresets[i], "cmd/greyscale@" + wlPresets[i]);
 				// Presets are inserted at the top, ahead of the fixed separator and edit and auto
 				// entries, keeping the order of the returned array.
 				tsbGreyScale.DropDownItems.Insert(i, item);
@@ -1447,7 +1434,6 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void configureDemographicsMenu()
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (core == null)
 			{
 				return;
@@ -1464,7 +1450,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					if (id.action.IndexOf("@") >= 0)
 					{
 						tsbDemographics.DropDownItems.RemoveAt(n);
-						toolbarCLR.deleteButton(item);
+						this.deleteButton(item);
 					}
 				}
 			}
@@ -1472,20 +1458,19 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			// An empty or missing list disables the button and leaves its menu empty.
 			if (demographics == null || demographics.Length == 0)
 			{
-				toolbarCLR.setEnabled(tsbDemographics, false);
+				this.setEnabled(tsbDemographics, false);
 				return;
 			}
 			for (int i = 0; i < demographics.Length; i++)
 			{
-				ToolStripItem item = toolbarCLR.createMenuItem(demographics[i], "cmd/demographics@" + demographics[i]);
+				ToolStripItem item = this.createMenuItem(demographics[i], "cmd/demographics@" + demographics[i]);
 				tsbDemographics.DropDownItems.Add(item);
 			}
-			toolbarCLR.setEnabled(tsbDemographics, true);
+			this.setEnabled(tsbDemographics, true);
 		}
 
 		private void configureColorMapMenu()
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (core == null)
 			{
 				return;
@@ -1494,7 +1479,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			items.Reset();
 			while (items.MoveNext())
 			{
-				toolbarCLR.deleteButton((ToolStripItem)items.Current);
+				this.deleteButton((ToolStripItem)items.Current);
 			}
 			tsbColorMap.DropDownItems.Clear();
 			string[] colourMaps = ((lornevia.application.ui.viewingcontrols.ViewingControls)core).getColourMaps();
@@ -1502,11 +1487,11 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			// the menu is left empty.
 			if (colourMaps.Length > 0)
 			{
-				ToolStripItem item = toolbarCLR.createMenuItem("Greyscale", "cmd/colormap@Greyscale");
+				ToolStripItem item = this.createMenuItem("Greyscale", "cmd/colormap@Greyscale");
 				tsbColorMap.DropDownItems.Add(item);
 				for (int i = 0; i < colourMaps.Length; i++)
 				{
-					item = toolbarCLR.createMenuItem(colourMaps[i], "cmd/colormap@" + colourMaps[i]);
+					item = this.createMenuItem(colourMaps[i], "cmd/colormap@" + colourMaps[i]);
 					tsbColorMap.DropDownItems.Add(item);
 				}
 			}
@@ -1514,7 +1499,6 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void configure2DLayoutMenu()
 		{
-			ToolbarCLR toolbarCLR = this;
 			{
 				for (int n = tsbLayout.DropDownItems.Count - 1; n >= 0; --n)
 				{
@@ -1527,7 +1511,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					if (id.action.IndexOf("@") >= 0)
 					{
 						tsbLayout.DropDownItems.RemoveAt(n);
-						toolbarCLR.deleteButton(item);
+						this.deleteButton(item);
 					}
 				}
 			}
@@ -1536,14 +1520,13 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			string[] layouts = ((lornevia.application.ui.viewingcontrols.ViewingControls)core).getLayouts();
 			for (int i = 0; i < layouts.Length; i++)
 			{
-				ToolStripItem item = toolbarCLR.createMenuItem(layouts[i], "cmd/layout@" + layouts[i]);
+				ToolStripItem item = this.createMenuItem(layouts[i], "cmd/layout@" + layouts[i]);
 				tsbLayout.DropDownItems.Add(item);
 			}
 		}
 
 		private void configureSortOrderMenu()
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (core == null)
 			{
 				return;
@@ -1560,21 +1543,20 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 					if (id.action.IndexOf("@") >= 0)
 					{
 						tsbSortOrder.DropDownItems.RemoveAt(n);
-						toolbarCLR.deleteButton(item);
+						this.deleteButton(item);
 					}
 				}
 			}
 			string[] sortComparators = core.getSortComparators();
 			for (int i = 0; i < sortComparators.Length; i++)
 			{
-				ToolStripItem item = toolbarCLR.createMenuItem(core.getComparatorDescription(sortComparators[i]), "cmd/sortorder@" + sortComparators[i]);
+				ToolStripItem item = this.createMenuItem(core.getComparatorDescription(sortComparators[i]), "cmd/sortorder@" + sortComparators[i]);
 				tsbSortOrder.DropDownItems.Add(item);
 			}
 		}
 
 		public virtual void updateImage(ToolStripItem item, bool @checked)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			if (id == null || id.imagePrefix == null)
 			{
@@ -1585,7 +1567,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			// it has its own path.
 			if (id.action.Equals("cine"))
 			{
-				toolbarCLR.updateCineImage();
+				this.updateCineImage();
 			}
 			else
 			{
@@ -1613,9 +1595,8 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private bool getChecked(string name)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ToolStripItem item = (ToolStripItem)toolMap.get(name);
-			return toolbarCLR.getChecked(item);
+			return this.getChecked(item);
 		}
 
 		public virtual void setChecked(ToolStripItem item, bool @checked)
@@ -1677,29 +1658,26 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void updateAll()
 		{
-			ToolbarCLR toolbarCLR = this;
-			toolbarCLR.configureDemographicsMenu();
-			toolbarCLR.updateGreyScaleMenu(false, true, true);
-			toolbarCLR.updateToolbar();
-			toolbarCLR.setupLinkListener();
+			this.configureDemographicsMenu();
+			this.updateGreyScaleMenu(false, true, true);
+			this.updateToolbar();
+			this.setupLinkListener();
 			core.getPreCineInteractionStates();
 		}
 
 		private void updateToolbar()
 		{
-			ToolbarCLR toolbarCLR = this;
-			toolbarCLR.update2DLayoutMenu();
-			toolbarCLR.updateColorMapMenu();
-			toolbarCLR.updateDemographicsMenu();
-			toolbarCLR.updateScopeMenu();
-			toolbarCLR.updateLinkMenu();
-			toolbarCLR.updateSortOrderMenu();
-			toolbarCLR.updateInteractions();
+			this.update2DLayoutMenu();
+			this.updateColorMapMenu();
+			this.updateDemographicsMenu();
+			this.updateScopeMenu();
+			this.updateLinkMenu();
+			this.updateSortOrderMenu();
+			this.updateInteractions();
 		}
 
 		private void updateGreyScaleMenu(bool auto, bool checks, bool reset)
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (core == null || wlPresetManager == null)
 			{
 				return;
@@ -1712,7 +1690,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				wlPresetManager.setViewer(((lornevia.application.ui.viewingcontrols.ViewingControls)core).getViewer());
 				wlPresetManager.setModality(newModality);
 				wlPresetManager.updatePresets();
-				toolbarCLR.configureGreyScaleMenu();
+				this.configureGreyScaleMenu();
 			}
 			string currentPreset = wlPresetManager.getCurrentPreset();
 			ToolStripItem item;
@@ -1734,12 +1712,11 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			// The auto entry stays checked only right after an auto window/level was applied; any
 			// other update clears it.
 			item = (ToolStripItem)toolMap.get("greyscale.auto");
-			toolbarCLR.setChecked(item, checks && auto);
+			this.setChecked(item, checks && auto);
 		}
 
 		private void updateInteractionEnabled(string name)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ToolStripItem item = (ToolStripItem)toolMap.get(name);
 			if (item == null)
 			{
@@ -1757,7 +1734,7 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			setEnabled(item, enabled);
 			if (!enabled && id.parent != null)
 			{
-				toolbarCLR.updateParentEnabled(id.parent);
+				this.updateParentEnabled(id.parent);
 			}
 		}
 
@@ -1791,15 +1768,14 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void updateInteractions()
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (core == null || ((lornevia.application.ui.viewingcontrols.ViewingControls)core).getInteractionScheme() == null)
 			{
 				return;
 			}
 			currentInteraction = ((lornevia.application.ui.viewingcontrols.ViewingControls)core).getInteractionScheme().getCurrentInteraction();
-			toolbarCLR.updateGraphicMenu();
-			toolbarCLR.updateMeasureMenu();
-			toolbarCLR.updateCorrelationMenu();
+			this.updateGraphicMenu();
+			this.updateMeasureMenu();
+			this.updateCorrelationMenu();
 			// Every name in this list must be in the tool map; a missing one raises on the Tag
 			// access.
 			string[] tools = new string[]{"magnification.glass", "recist.drawtarget", "crosshair.drawtarget", "lesion.drawnontarget", "displayedarea.pan", "displayedarea.zoom", "pixelvalue.report", "registration.rotate", "registration.pan", "registration.point", "volume.tilt", "greyscale.wl", "pushtool"};
@@ -1982,7 +1958,6 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void updateSortOrderMenu()
 		{
-			ToolbarCLR toolbarCLR = this;
 			if (core == null)
 			{
 				return;
@@ -1994,9 +1969,9 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			{
 				bool sortOrder = core.getSortOrder();
 				ToolStripItem tool = (ToolStripItem)toolMap.get("sortorder.ascending");
-				toolbarCLR.setChecked(tool, sortOrder);
+				this.setChecked(tool, sortOrder);
 				tool = (ToolStripItem)toolMap.get("sortorder.descending");
-				toolbarCLR.setChecked(tool, sortOrder != true);
+				this.setChecked(tool, sortOrder != true);
 				string compare = "sortorder@" + core.getCurrentSortComparator();
 				ToolStripItem item;
 				for (int i = 0; i < tsbSortOrder.DropDownItems.Count; i++)
@@ -2022,7 +1997,6 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		private void updateLinkMenu()
 		{
-			ToolbarCLR toolbarCLR = this;
 			bool linkable = core.canLink();
 			bool link = false;
 			// When viewers cannot be linked, the manual link entry is shown as current and linking
@@ -2113,49 +2087,46 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 
 		public virtual void updateBtnStates()
 		{
-			ToolbarCLR toolbarCLR = this;
 			// Reads the status that updateCineImage recorded on this control, rather than asking
 			// the cine core.
 			bool newUIStatus = cineUiStatus == lornevia.data.media.Constants.CINE_PLAY_OFF;
 			core.setCineToolsState(newUIStatus);
-			toolbarCLR.updateInteractions();
+			this.updateInteractions();
 		}
 
 		private void onToolbarClick(object sender, System.EventArgs e)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ToolStripItem item = (ToolStripItem)sender;
 			ButtonData id = (ButtonData)item.Tag;
 			if (id.actionType == ActionType.COMMAND)
 			{
-				toolbarCLR.onCommandClick(item);
+				this.onCommandClick(item);
 			}
 			else if (id.actionType == ActionType.INTERACTION)
 			{
-				toolbarCLR.onInteractionClick(item);
+				this.onInteractionClick(item);
 			}
 		}
 
 		private void onCommandClick(ToolStripItem item)
 		{
 			bool toggle = true;
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			if ("graphicannotation.draw".Equals(id.action) || "telleren.graphicannotation.draw".Equals(id.action))
 			{
-				toolbarCLR.setInteraction(previousGraphicAnnotation);
+				this.setInteraction(previousGraphicAnnotation);
 			}
 			else if ("graphicannotation.measure".Equals(id.action))
 			{
-				toolbarCLR.setInteraction(previousMeasure);
+				this.setInteraction(previousMeasure);
 			}
 			else if ("print".Equals(id.action))
 			{
-				toolbarCLR.captureImages(lornevia.data.media.Constants.PRINT_MODE);
+				this.captureImages(lornevia.data.media.Constants.PRINT_MODE);
 			}
 			else if ("save".Equals(id.action))
 			{
-				toolbarCLR.captureImages(lornevia.data.media.Constants.SAVE_MODE);
+				this.captureImages(lornevia.data.media.Constants.SAVE_MODE);
 			}
 			else if ("reset".Equals(id.action))
 			{
@@ -2167,73 +2138,71 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			}
 			else if (id.action.StartsWith("layout"))
 			{
-				toolbarCLR.onLayoutClick(item);
+				this.onLayoutClick(item);
 			}
 			else if (id.action.StartsWith("scope"))
 			{
-				toolbarCLR.onScopeClick(item);
+				this.onScopeClick(item);
 			}
 			else if (id.action.StartsWith("greyscale"))
 			{
-				toolbarCLR.onGreyScaleClick(item);
+				this.onGreyScaleClick(item);
 			}
 			else if (id.action.StartsWith("colormap"))
 			{
-				toolbarCLR.onColorMapClick(item);
+				this.onColorMapClick(item);
 			}
 			else if (id.action.StartsWith("sortorder"))
 			{
-				toolbarCLR.onSortOrderClick(item);
+				this.onSortOrderClick(item);
 			}
 			else if (id.action.StartsWith("demographics"))
 			{
-				toolbarCLR.onDemographicsClick(item);
+				this.onDemographicsClick(item);
 			}
 			else if (id.action.StartsWith("patientinfo"))
 			{
-				toolbarCLR.showPatientInfo();
+				this.showPatientInfo();
 			}
 			else if (id.action.StartsWith("correlate2d"))
 			{
 				// XOR with true flips the flag.
 				core.set2DCorrelation(core.get2DCorrelation() ^ toggle);
-				toolbarCLR.updateCorrelationMenu();
+				this.updateCorrelationMenu();
 			}
 			else if (id.action.StartsWith("linkviewers") || id.action.StartsWith("telleren.linkviewers"))
 			{
-				toolbarCLR.onLinkViewersClick(item);
+				this.onLinkViewersClick(item);
 			}
 			else if (id.action.StartsWith("cine"))
 			{
-				toolbarCLR.cine();
+				this.cine();
 			}
 		}
 
 		private void onInteractionClick(ToolStripItem item)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			// Telleren interaction tools forward to the base interaction without their prefix.
 			if (id.action.StartsWith("telleren."))
 			{
-				toolbarCLR.setInteraction(id.action.Substring("telleren.".Length));
+				this.setInteraction(id.action.Substring("telleren.".Length));
 			}
 			else
 			{
-				toolbarCLR.setInteraction(id.action);
+				this.setInteraction(id.action);
 			}
 		}
 
 		private void onLayoutClick(ToolStripItem item)
 		{
 			bool toggle = true;
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			if ("layout".Equals(id.action))
 			{
 				// The main layout button reapplies the last chosen layout; before any choice,
 				// previousLayout is null.
-				toolbarCLR.change2DLayout(previousLayout);
+				this.change2DLayout(previousLayout);
 			}
 			else if ("layout.maximize".Equals(id.action))
 			{
@@ -2249,14 +2218,13 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			}
 			else if (id.action.StartsWith("layout@"))
 			{
-				toolbarCLR.change2DLayout(id.action.Substring("layout@".Length));
+				this.change2DLayout(id.action.Substring("layout@".Length));
 			}
-			toolbarCLR.update2DLayoutMenu();
+			this.update2DLayoutMenu();
 		}
 
 		private void onScopeClick(ToolStripItem item)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			if ("scope".Equals(id.action))
 			{
@@ -2274,12 +2242,11 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			{
 				core.setScope("all");
 			}
-			toolbarCLR.updateScopeMenu();
+			this.updateScopeMenu();
 		}
 
 		private void onGreyScaleClick(ToolStripItem item)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			if ("greyscale".Equals(id.action))
 			{
@@ -2287,23 +2254,22 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			}
 			else if ("greyscale.edit".Equals(id.action))
 			{
-				toolbarCLR.manageWLPresets();
+				this.manageWLPresets();
 			}
 			else if ("greyscale.auto".Equals(id.action))
 			{
 				core.applyAutoWL();
-				toolbarCLR.updateGreyScaleMenu(true, true, false);
+				this.updateGreyScaleMenu(true, true, false);
 			}
 			else if (id.action.StartsWith("greyscale@"))
 			{
-				toolbarCLR.changeWLPreset(id.action.Substring("greyscale@".Length));
-				toolbarCLR.updateGreyScaleMenu(false, true, false);
+				this.changeWLPreset(id.action.Substring("greyscale@".Length));
+				this.updateGreyScaleMenu(false, true, false);
 			}
 		}
 
 		private void onColorMapClick(ToolStripItem item)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			if ("colormap".Equals(id.action))
 			{
@@ -2311,13 +2277,12 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			}
 			else if (id.action.StartsWith("colormap@"))
 			{
-				toolbarCLR.changeColourMap(id.action.Substring("colormap@".Length));
+				this.changeColourMap(id.action.Substring("colormap@".Length));
 			}
 		}
 
 		private void onDemographicsClick(ToolStripItem item)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			if ("demographics".Equals(id.action))
 			{
@@ -2325,13 +2290,12 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			}
 			else if (id.action.StartsWith("demographics@"))
 			{
-				toolbarCLR.changeDemographicsLevel(id.action.Substring("demographics@".Length));
+				this.changeDemographicsLevel(id.action.Substring("demographics@".Length));
 			}
 		}
 
 		private void onSortOrderClick(ToolStripItem item)
 		{
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			if ("sortorder".Equals(id.action))
 			{
@@ -2339,22 +2303,21 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 			}
 			else if ("sortorder.ascending".Equals(id.action))
 			{
-				toolbarCLR.changeSortOrder(AscendingSortOrder);
+				this.changeSortOrder(AscendingSortOrder);
 			}
 			else if ("sortorder.descending".Equals(id.action))
 			{
-				toolbarCLR.changeSortOrder("descending");
+				this.changeSortOrder("descending");
 			}
 			else if (id.action.StartsWith("sortorder@"))
 			{
-				toolbarCLR.changeSortComparator(id.action.Substring("sortorder@".Length));
+				this.changeSortComparator(id.action.Substring("sortorder@".Length));
 			}
 		}
 
 		private void onLinkViewersClick(ToolStripItem item)
 		{
 			bool toggle = true;
-			ToolbarCLR toolbarCLR = this;
 			ButtonData id = (ButtonData)item.Tag;
 			if ("linkviewers".Equals(id.action) || "telleren.linkviewers".Equals(id.action))
 			{
@@ -2363,26 +2326,26 @@ namespace lornevia.application.telleren.ui.viewingcontrols
 				core.linkViewers(core.getLinkViewers() ^ toggle);
 				if ("telleren.linkviewers".Equals(id.action) && core.getLinkViewers())
 				{
-					toolbarCLR.changeLinkPolicy(lornevia.application.ui.viewingcontrols.ViewingControls.LINK_IMAGE_POSITION);
+					this.changeLinkPolicy(lornevia.application.ui.viewingcontrols.ViewingControls.LINK_IMAGE_POSITION);
 				}
-				toolbarCLR.updateLinkMenu();
+				this.updateLinkMenu();
 			}
 			else if (id.action.StartsWith("linkviewers."))
 			{
 				if ("linkviewers.registration".Equals(id.action))
 				{
 					core.linkViewers(true);
-					toolbarCLR.changeLinkPolicy(lornevia.application.ui.viewingcontrols.ViewingControls.LINK_REGISTRATION);
+					this.changeLinkPolicy(lornevia.application.ui.viewingcontrols.ViewingControls.LINK_REGISTRATION);
 				}
 				else if ("linkviewers.imageposition".Equals(id.action))
 				{
 					core.linkViewers(true);
-					toolbarCLR.changeLinkPolicy(lornevia.application.ui.viewingcontrols.ViewingControls.LINK_IMAGE_POSITION);
+					this.changeLinkPolicy(lornevia.application.ui.viewingcontrols.ViewingControls.LINK_IMAGE_POSITION);
 				}
 				else if ("linkviewers.manual".Equals(id.action))
 				{
 					core.linkViewers(false);
-					toolbarCLR.changeLinkPolicy(lornevia.application.ui.viewingcontrols.ViewingControls.LINK_VIEWER);
+					this.changeLinkPolicy(lornevia.application.ui.viewingcontrols.ViewingControls.LINK_VIEWER);
 				}
 			}
 		}

@@ -31,7 +31,6 @@ namespace lornevia.application.telleren.net.imaging.activators
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public override bool onModelChange(object source, lornevia.data.model.AttributeStateChange asc)
 		{
-			CompressionAnnotator compressionAnnotator = this;
 			lornevia.data.model.DataSet model = this.getModel();
 			// The model value is in seconds and is turned into milliseconds, defaulting to 0.30 s
 			// (300 ms) when the attribute is absent.
@@ -54,7 +53,7 @@ namespace lornevia.application.telleren.net.imaging.activators
 			// empty, which the resource fallback below then replaces.
 			this.message = dataSet == null ? "" : StringImpl.trim(dataSet.getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, ""));
 			lornevia.util.LocaleResourceManager locale = (lornevia.util.LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
-			string resourceString = compressionAnnotator.getResourceString("ModelChangeMsg");
+			string resourceString = this.getResourceString("ModelChangeMsg");
 			// Only an empty message takes the localized default; a configured non-blank text
 			// always wins.
 			if (StringImpl.length(this.message) == 0)
@@ -121,7 +120,6 @@ namespace lornevia.application.telleren.net.imaging.activators
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			public override void update(bool reset)
 			{
-				CompressionAnnotator.Indicator indicator = this;
 				lornevia.data.model.DataSet dataSetAt = this.data.getDataSetAt(lornevia.data.dicom.Dicom.graphicAnnotationSequence, 0, (lornevia.data.model.DataSet) null);
 				if (dataSetAt == null)
 				{
@@ -130,7 +128,7 @@ namespace lornevia.application.telleren.net.imaging.activators
 				lornevia.data.model.DataSet dataSetAt2 = dataSetAt.getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
 				if (dataSetAt2 != null)
 				{
-					lornevia.data.model.DataNode dataNode = indicator.host();
+					lornevia.data.model.DataNode dataNode = this.host();
 					if (dataNode != null)
 					{
 						bool flag = false;

@@ -106,7 +106,6 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 		/// </summary>
 		public override void  updateAllMeasurements()
 		{
-			NetOneUserRowMeasurementTable instance = this;
 			this.core.ClearTable();
 			stopMeasurements(rowList);
 			rowList.clear();
@@ -149,7 +148,7 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 							// built for the same view.
 							if (reviewView is LockStepMpr)
 							{
-								instance.addLesionData(reviewView);
+								this.addLesionData(reviewView);
 							}
 							updateAllMeasurements(reviewView);
 						}

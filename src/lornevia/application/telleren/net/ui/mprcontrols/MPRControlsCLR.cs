@@ -33,7 +33,6 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 
 		public MPRControlsCLR()
 		{
-			MPRControlsCLR mprControlsCLR = this;
 			this.InitializeComponent();
 			// The core must exist before Reset, because Reset changes the combo box selections and
 			// their SelectedIndexChanged handlers write through the core.
@@ -96,10 +95,9 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </summary>
 		public virtual void Reconfigure()
 		{
-			MPRControlsCLR mPRControlsCLR = this;
-			mPRControlsCLR.setThicknessUI();
-			this.modeComboBox.SelectedIndex = mPRControlsCLR.getIndex(MPRControls.MPR_RENDER_MODE, this.core.getProperty(537350416));
-			this.interpolationComboBox.SelectedIndex = mPRControlsCLR.getIndex(MPRControls.MPR_RENDER_INTERP, this.core.getProperty(537350405));
+			this.setThicknessUI();
+			this.modeComboBox.SelectedIndex = this.getIndex(MPRControls.MPR_RENDER_MODE, this.core.getProperty(537350416));
+			this.interpolationComboBox.SelectedIndex = this.getIndex(MPRControls.MPR_RENDER_INTERP, this.core.getProperty(537350405));
 		}
 
 		/// <summary>
@@ -146,7 +144,6 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 
 		private void InitializeComponent()
 		{
-			MPRControlsCLR mPRControlsCLR = this;
 			this.MPRpropertiesGroupBox = new GroupBox();
 			this.resetButton = new Button();
 			this.label4 = new Label();
@@ -157,7 +154,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			this.modeComboBox = new ComboBox();
 			this.label1 = new Label();
 			this.MPRpropertiesGroupBox.SuspendLayout();
-			mPRControlsCLR.SuspendLayout();
+			this.SuspendLayout();
 			Control.ControlCollection controls = this.MPRpropertiesGroupBox.Controls;
 			controls.Add(this.resetButton);
 			controls.Add(this.label4);
@@ -231,23 +228,22 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			this.label1.Size = new System.Drawing.Size(97, 13);
 			this.label1.TabIndex = 1;
 			this.label1.Text = "Slice Thickness";
-			mPRControlsCLR.AutoScaleMode = AutoScaleMode.Inherit;
+			this.AutoScaleMode = AutoScaleMode.Inherit;
 			this.BackColor = Color.Black;
-			mPRControlsCLR.Controls.Add(this.MPRpropertiesGroupBox);
-			mPRControlsCLR.Name = "MPRControlsCLR";
-			mPRControlsCLR.Size = new System.Drawing.Size(158, 240);
+			this.Controls.Add(this.MPRpropertiesGroupBox);
+			this.Name = "MPRControlsCLR";
+			this.Size = new System.Drawing.Size(158, 240);
 			this.MPRpropertiesGroupBox.ResumeLayout(false);
 			this.MPRpropertiesGroupBox.PerformLayout();
-			mPRControlsCLR.ResumeLayout(false);
+			this.ResumeLayout(false);
 		}
 
 		private void resetButton_Click(object sender, System.EventArgs e)
 		{
-			MPRControlsCLR mPRControlsCLR = this;
 			// Reset only changes the thickness text, so it is pushed to the inputs separately
 			// here.
 			this.Reset();
-			mPRControlsCLR.setThickness();
+			this.setThickness();
 		}
 
 		private void modeComboBox_SelectedIndexChanged(object sender, System.EventArgs e)
@@ -272,17 +268,15 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </summary>
 		private void thicknessBox_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			MPRControlsCLR mPRControlsCLR = this;
 			if (e.KeyCode.Equals(Keys.Return))
 			{
-				mPRControlsCLR.setThickness();
+				this.setThickness();
 			}
 		}
 
 		private void thicknessBox_Leave(object sender, System.EventArgs e)
 		{
-			MPRControlsCLR mPRControlsCLR = this;
-			mPRControlsCLR.setThickness();
+			this.setThickness();
 		}
 
 		/// <summary>

@@ -347,7 +347,6 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			this.inputDataSourceChanged = new InputChangeListener(this);
 
 			this.ui = ui;
-			MPRControlsCore mPRControlsCore = this;
 			// ui must also implement Portal; otherwise this cast throws InvalidCastException.
 			Portal portal = (Portal)this.ui;
 			Port.Definition[] definition = new Port.Definition[2];
@@ -356,7 +355,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 
 			definition[1] = new Port.Definition("#InputPort", false, int.MaxValue, new Class[] { Class.FromType(typeof(DataView)) });
 
-			mPRControlsCore.portal = new PortalImpl(portal, definition);
+			this.portal = new PortalImpl(portal, definition);
 
 			this.portal.port("#ModelPort").addListener(this.modelPortSink);
 			this.portal.port("#InputPort").addListener(this.inputPortSink);
@@ -464,7 +463,6 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </summary>
 		public virtual void setProperty(DataView dv, int tag, string value)
 		{
-			MPRControlsCore mPRControlsCore = this;
 			for (int index = 0; index < dv.length(0); index++)
 			{
 				DataSet dataSet = dv.image(new DataPoint(index));
@@ -472,7 +470,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 				{
 					continue;
 				}
-				DataAttribute dataAttribute = mPRControlsCore.get(dataSet, tag);
+				DataAttribute dataAttribute = this.get(dataSet, tag);
 				if (dataAttribute is DoubleAttribute)
 				{
 					// java.lang.Double parses the text, so a non-numeric value throws
@@ -493,7 +491,6 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </summary>
 		public virtual string getProperty(int tag)
 		{
-			MPRControlsCore mPRControlsCore = this;
 			string str = "";
 			string str1;
 			if (this.inputs.size() == 0)
@@ -516,7 +513,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 					}
 					else
 					{
-						DataAttribute dataAttribute = mPRControlsCore.get(dataSet, tag);
+						DataAttribute dataAttribute = this.get(dataSet, tag);
 						str1 = (dataAttribute == null ? str : dataAttribute.getAt(0).ToString());
 					}
 				}
