@@ -29,8 +29,7 @@ namespace java.nio
             // The runtime clone check runs first so a type that does not permit cloning fails
             // before any copy is made.
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object jThis = base.MemberwiseClone();
-            return jThis;
+            return base.MemberwiseClone();
         }
     }
 }

@@ -29,8 +29,7 @@ namespace java.nio
             // The runtime clone check runs before the memberwise copy, so a refused clone never
             // produces a half-made object.
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object jThis = base.MemberwiseClone();
-            return jThis;
+            return base.MemberwiseClone();
         }
     }
 }

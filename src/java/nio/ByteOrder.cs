@@ -36,8 +36,7 @@ namespace java.nio
         public virtual object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object jThis = base.MemberwiseClone();
-            return jThis;
+            return base.MemberwiseClone();
         }
     }
 }

@@ -43,8 +43,7 @@ namespace lornevia.application.plugin
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
-				object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
@@ -120,8 +119,7 @@ namespace lornevia.application.plugin
 		public override object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
-			object copy = base.MemberwiseClone();
-			return copy;
+			return base.MemberwiseClone();
 		}
 	}
 }

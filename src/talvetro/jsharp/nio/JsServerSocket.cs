@@ -92,8 +92,7 @@ namespace talvetro.jsharp.nio {
 			// Called first so the clone check on this object can throw CloneNotSupportedException
 			// before anything is copied.
 			ObjectImpl.clone(this);
-			object cloned = base.MemberwiseClone();
-			return cloned;
+			return base.MemberwiseClone();
 		}
 
 		

@@ -161,15 +161,13 @@ namespace lornevia.application.telleren.net
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -358,15 +356,13 @@ namespace lornevia.application.telleren.net
 		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = ObjectImpl.jloToString(this);
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 
 	}

@@ -45,15 +45,13 @@ namespace lornevia.application.c4.services.remoteInterfaces
 		{
 			// Runs the Java clone check before the shallow copy; string fields stay shared.
 			ObjectImpl.clone(this);
-			object copy = base.MemberwiseClone();
-			return copy;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string text = ObjectImpl.jloToString(this);
-			return text;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }

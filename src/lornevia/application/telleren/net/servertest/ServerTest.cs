@@ -635,8 +635,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -682,8 +681,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -731,8 +729,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -771,8 +768,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -801,14 +797,12 @@ namespace lornevia.application.telleren.net.servertest
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -853,14 +847,12 @@ namespace lornevia.application.telleren.net.servertest
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		#endregion
@@ -899,14 +891,12 @@ namespace lornevia.application.telleren.net.servertest
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		#endregion

@@ -190,15 +190,13 @@ namespace lornevia.application.telleren.net.imaging.activators
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -234,15 +232,13 @@ namespace lornevia.application.telleren.net.imaging.activators
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -289,15 +285,13 @@ namespace lornevia.application.telleren.net.imaging.activators
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -314,15 +308,13 @@ namespace lornevia.application.telleren.net.imaging.activators
 		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = ObjectImpl.jloToString(this);
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 
 		/// <summary>

@@ -306,8 +306,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object member = base.MemberwiseClone();
-			return member;
+			return base.MemberwiseClone();
 		}
 	}
 }

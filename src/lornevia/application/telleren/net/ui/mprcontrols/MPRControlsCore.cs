@@ -65,8 +65,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -79,8 +78,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -115,8 +113,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -129,8 +126,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -176,8 +172,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -190,8 +185,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -250,8 +244,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -264,8 +257,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -299,8 +291,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -313,8 +304,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -581,8 +571,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object member = base.MemberwiseClone();
-			return member;
+			return base.MemberwiseClone();
 		}
 
 		/// <summary>
@@ -595,8 +584,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		[JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string str = ObjectImpl.jloToString(this);
-			return str;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }
