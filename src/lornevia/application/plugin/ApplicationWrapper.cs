@@ -276,8 +276,8 @@ namespace lornevia.application.plugin
             while(iter.hasNext())
             {
                 DataSet file_image = (DataSet)iter.next(); 
-                Bulk pixel_file = (Bulk)file_image.getBulkAt(2145386512, 0, null);
-                if(pixel_file == null) pixel_file = (Bulk)file_image.getBulkAt(536940669, 0, null);
+                Bulk pixel_file = (Bulk)file_image.getBulkAt(lornevia.data.dicom.Dicom.pixelData, 0, null);
+                if(pixel_file == null) pixel_file = (Bulk)file_image.getBulkAt(lornevia.data.dicom.Dicom.framePixelData, 0, null);
                 if(pixel_file != null)
                 {
                     String fileName = null;
