@@ -106,7 +106,7 @@ namespace lornevia.application.telleren.net.imaging.utilities
 			for (int i = 0; i < glTags.Length; i++)
 			{
 				// This one tag is never copied, so the target keeps its own value for it.
-				if (glTags[i] != 536940648)
+				if (glTags[i] != lornevia.data.dicom.Dicom.modalityGlTrafoSequence)
 					deepCopyAttribute(ps, ds1, glTags[i]);
 			}
 		}
@@ -194,13 +194,13 @@ namespace lornevia.application.telleren.net.imaging.utilities
 		public override void  resetDisplayedArea(DataSet image)
 		{
 			DataPoint p = getPoint(image);
-			DataSet presentation = ((DataSet) this.renderView.presentation(p)).getDataSetAt(7340122, 0);
+			DataSet presentation = ((DataSet) this.renderView.presentation(p)).getDataSetAt(lornevia.data.dicom.Dicom.displayedAreaSelectionSequence, 0);
 			// Updates are batched so the base reset and the interpolation setting reach listeners
 			// as one change.
 			presentation.beginUpdate();
             base.resetDisplayedArea(image);
 			// The interpolation mode is set after the base reset so the reset cannot overwrite it.
-			presentation.setAt(536940607, 0, "INTERPOLATE");
+			presentation.setAt(lornevia.data.dicom.Dicom.displayedAreaZoomInterpolationMeth, 0, "INTERPOLATE");
 			presentation.endUpdate();
 		}
 	}
