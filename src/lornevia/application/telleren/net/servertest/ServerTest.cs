@@ -394,7 +394,7 @@ namespace lornevia.application.telleren.net.servertest
 			graphic.beginUpdate();
 
 			graphic.setAt(Dicom.graphicType, 0, "POLYGON");
-			graphic.setAt(536940699, 0, 1);    // imageReference.  assign an ID so we can reference it in the annotation header later
+			graphic.setAt(Dicom.graphicNumber, 0, 1);    // imageReference.  assign an ID so we can reference it in the annotation header later
 			graphic.set(Dicom.graphicData, graphicData);  // graphicData
 
 			// Aspects allows the point to have the SOPInstanceUID embedded so it can move between slices within
@@ -438,12 +438,12 @@ namespace lornevia.application.telleren.net.servertest
 			} else {
 
 				graphic.setAt(Dicom.graphicType, 0, "POLYLINE");
-				graphic.setAt(536940657, 0, "LINE");
+				graphic.setAt(Dicom.graphicConstraint, 0, "LINE");
 
 			}
 
 			graphic.set(Dicom.graphicData, graphicData);  // graphicData
-			graphic.setAt(536940699, 0, lesionID);    // imageReference.  assign an ID so we can reference it in the annotation header later
+			graphic.setAt(Dicom.graphicNumber, 0, lesionID);    // imageReference.  assign an ID so we can reference it in the annotation header later
 		
 			// Aspects allows the point to have the SOPInstanceUID embedded so it can move between slices within
 			// the DataView, which is where the Lesion is deduced from later

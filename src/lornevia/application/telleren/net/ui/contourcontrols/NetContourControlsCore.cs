@@ -101,17 +101,17 @@ namespace lornevia.application.telleren.net.ui.contourcontrols
         {
             targetImage = null;
             DataNode currentImage = (DataNode)graphic.getAspect((Context)contextAspect(), 806);
-            if (currentImage != null && ((DataSet)currentImage).contains(5506048))
+            if (currentImage != null && ((DataSet)currentImage).contains(Dicom.imageId))
             {
                 // parseInt throws NumberFormatException if the stored string is not a decimal
                 // integer.
-                DataNode currentDataImage = lockStepDataView.image(new DataPoint(java.lang.Integer.parseInt(((DataSet)currentImage).getStringAt(5506048, 0))));
+                DataNode currentDataImage = lockStepDataView.image(new DataPoint(java.lang.Integer.parseInt(((DataSet)currentImage).getStringAt(Dicom.imageId, 0))));
                 targetImage = (DataNode)lockStepDataView.next((DataSet)currentDataImage, forward);
                 // The copy gets a new GraphicAnnotation data set in place of that element, so it
                 // does not share it with the source presentation.
                 targetPresentation = (DataNode)lockStepDataView.presentation(currentDataImage).copy();
-                ((DataSet)targetPresentation).set(7340033, ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation));
-                targetViewId = java.lang.Integer.parseInt(((DataSet)currentImage).getStringAt(5506048, 0));
+                ((DataSet)targetPresentation).set(Dicom.graphicAnnotationSequence, ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation));
+                targetViewId = java.lang.Integer.parseInt(((DataSet)currentImage).getStringAt(Dicom.imageId, 0));
             }
             return targetImage;
         }

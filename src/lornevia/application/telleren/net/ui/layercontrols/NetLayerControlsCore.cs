@@ -127,23 +127,23 @@ namespace lornevia.application.telleren.net.ui.layercontrols
                         DataSet graphicAnnotation = (DataSet)anArray[i];
                         // A missing label reads as empty, so it only matches a user whose name
                         // LayerUtils maps from an empty label.
-                        string label = graphicAnnotation.getStringAt(7340034, 0, "");
+                        string label = graphicAnnotation.getStringAt(Dicom.graphicLayer, 0, "");
                         if (userName.Equals(LayerUtils.getUserInfo(label), StringComparison.OrdinalIgnoreCase))
                         {
                             // Visibility is stored as "Y" or "N"; the measurement table reads the
                             // same element, defaulting to "Y".
-                            graphicAnnotation.setAt(537350145, 0, (visible ? "Y" : "N"));
+                            graphicAnnotation.setAt(Dicom.graphicAnnotationVisibility, 0, (visible ? "Y" : "N"));
                             // int.MaxValue is the sentinel for "keep current colour", so it can
                             // never be applied as a real colour.
                             if (color != int.MaxValue)
                             {
                                 foreach (DataSet ds in ((DataEntity)graphicAnnotation).select(@".//dicom:Graphic"))
                                 {
-                                    ds.setAt(536940629, 0, color);
+                                    ds.setAt(Dicom.graphicLineColor, 0, color);
                                 }
                                 foreach (DataSet ds in ((DataEntity)graphicAnnotation).select(@".//dicom:Text"))
                                 {
-                                    ds.setAt(536940707, 0, color);
+                                    ds.setAt(Dicom.textColorForeground, 0, color);
                                 }
                             }
                         }
@@ -195,18 +195,18 @@ namespace lornevia.application.telleren.net.ui.layercontrols
                     // The outer loop repeats the inner scan once per entry of this element, so a
                     // layer can be reported more than once; getUserLayerFromGraphicLayer must
                     // tolerate repeats.
-                    if (imageNode.contains(7340128))
+                    if (imageNode.contains(Dicom.graphicLayerSequence))
                     {
-                        for (int x = 0; x < imageNode.sizeOf(7340128); x++)
+                        for (int x = 0; x < imageNode.sizeOf(Dicom.graphicLayerSequence); x++)
                         {
-                            for (int y = 0; y < imageNode.sizeOf(7340033); y++)
+                            for (int y = 0; y < imageNode.sizeOf(Dicom.graphicAnnotationSequence); y++)
                             {
-                                DataSet graphic = imageNode.getDataSetAt(7340033, y);
+                                DataSet graphic = imageNode.getDataSetAt(Dicom.graphicAnnotationSequence, y);
                                 // Graphics without a label, or with an empty label list, belong to
                                 // no layer and are ignored.
-                                if (graphic.contains(7340034) && (graphic.sizeOf(7340034) > 0))
+                                if (graphic.contains(Dicom.graphicLayer) && (graphic.sizeOf(Dicom.graphicLayer) > 0))
                                 {
-                                    string lbl = graphic.getStringAt(7340034, 0);
+                                    string lbl = graphic.getStringAt(Dicom.graphicLayer, 0);
                                     getUserLayerFromGraphicLayer(graphic, lbl);
                                 }
                             }
@@ -270,10 +270,10 @@ namespace lornevia.application.telleren.net.ui.layercontrols
             for (int j = 0; j < dataView.length(0); j++)
             {
                 DataSet imageNode = (DataSet)dataView.presentation(new DataPoint(j));
-                for (int k = 0; k < imageNode.sizeOf(7340033, 0); k++)
+                for (int k = 0; k < imageNode.sizeOf(Dicom.graphicAnnotationSequence, 0); k++)
                 {
-                    DataSet graphic = imageNode.getDataSetAt(7340033, k);
-                    string graphicLayerId = graphic.getStringAt(7340034, 0, "");
+                    DataSet graphic = imageNode.getDataSetAt(Dicom.graphicAnnotationSequence, k);
+                    string graphicLayerId = graphic.getStringAt(Dicom.graphicLayer, 0, "");
                     // Unlabelled graphics have no owner and keep their current style.
                     if (graphicLayerId.Equals(""))
                     {

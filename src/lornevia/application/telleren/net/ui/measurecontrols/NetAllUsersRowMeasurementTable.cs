@@ -108,7 +108,7 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
         public override bool displayMeasurements(DataSet graphicAnnotation)
         {
             // Annotations lacking the visibility element count as visible.
-            string layerMeasurementVisibility = graphicAnnotation.getStringAt(537350145, 0, "Y");
+            string layerMeasurementVisibility = graphicAnnotation.getStringAt(lornevia.data.dicom.Dicom.graphicAnnotationVisibility, 0, "Y");
             return layerMeasurementVisibility.Equals("Y", StringComparison.OrdinalIgnoreCase);
         }
         /// <summary>

@@ -58,7 +58,7 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 					bool LeftRight = "2d_telleren.xml".Equals(viewPage.getModel().getStringAt(ViewPage.Model.protocol, 0));
 					// The series whose tag 2097166 matches the first viewer's source series takes
 					// the left or top suffix; any other series takes the right or bottom one.
-					if (((DataSet)annotationSeries).getStringAt(2097166, 0, "").Equals(seriesInstanceUid))
+					if (((DataSet)annotationSeries).getStringAt(lornevia.data.dicom.Dicom.seriesInstanceUid, 0, "").Equals(seriesInstanceUid))
 					{
 						if (LeftRight)
 						{
