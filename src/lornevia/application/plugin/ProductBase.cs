@@ -1586,7 +1586,7 @@ namespace lornevia.application.plugin
 				else
 				{
 					data = ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Child.Name);
-					data.setAt(1074221060, 0, "Product is not a full Actor.");
+					data.setAt(lornevia.data.Config.value, 0, "Product is not a full Actor.");
 				}
 				
 				if (data != null)

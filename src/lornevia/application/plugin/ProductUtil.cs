@@ -334,11 +334,11 @@ namespace lornevia.application.plugin
 				actor_parent.getModel().add(Product.Model.child, model);
 			}
 
-			if (!model.contains(1074221056))
+			if (!model.contains(lornevia.data.Config.name))
 			{
 				// This tag is filled from the child name only when absent, so an existing value is
 				// kept.
-				model.setAt(1074221056, 0, (string)model.getStringAt(Product.Model.Child.childName, 0, ""));
+				model.setAt(lornevia.data.Config.name, 0, (string)model.getStringAt(Product.Model.Child.childName, 0, ""));
 			}
 
 			actor_child.setModel(model);
