@@ -60,15 +60,13 @@ namespace lornevia.application.telleren.net.imaging.activators
 			{
 				this.message = resourceString;
 			}
-			bool flag = true;
-			return flag;
+			return true;
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public override bool onModelChange(object source, lornevia.data.model.AspectStateChange asc)
 		{
-			bool flag = false;
-			return flag;
+			return false;
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
@@ -102,12 +100,12 @@ namespace lornevia.application.telleren.net.imaging.activators
 				}
 				// The annotation template is copied into this inset's own graphic annotation, so
 				// each inset writes its text without touching the shared model.
-				lornevia.data.model.DataSet dataSet = annotator.getModel().getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
-				if (dataSet != null)
+				lornevia.data.model.DataSet textObject = annotator.getModel().getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
+				if (textObject != null)
 				{
-					lornevia.data.model.DataSet dataSet2 = ((lornevia.data.model.DataEntity) dataSet).infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
-					dataSet2.add(lornevia.data.dicom.Dicom.textObjectSequence, dataSet.copy());
-					this.data.add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, dataSet2);
+					lornevia.data.model.DataSet annotation = ((lornevia.data.model.DataEntity) textObject).infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+					annotation.add(lornevia.data.dicom.Dicom.textObjectSequence, textObject.copy());
+					this.data.add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
 				}
 			}
 
@@ -120,36 +118,36 @@ namespace lornevia.application.telleren.net.imaging.activators
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			public override void update(bool reset)
 			{
-				lornevia.data.model.DataSet dataSetAt = this.data.getDataSetAt(lornevia.data.dicom.Dicom.graphicAnnotationSequence, 0, (lornevia.data.model.DataSet) null);
-				if (dataSetAt == null)
+				lornevia.data.model.DataSet annotation = this.data.getDataSetAt(lornevia.data.dicom.Dicom.graphicAnnotationSequence, 0, (lornevia.data.model.DataSet) null);
+				if (annotation == null)
 				{
 					return ;
 				}
-				lornevia.data.model.DataSet dataSetAt2 = dataSetAt.getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
-				if (dataSetAt2 != null)
+				lornevia.data.model.DataSet textObject = annotation.getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
+				if (textObject != null)
 				{
-					lornevia.data.model.DataNode dataNode = this.host();
-					if (dataNode != null)
+					lornevia.data.model.DataNode hostNode = this.host();
+					if (hostNode != null)
 					{
-						bool flag = false;
+						bool incomplete = false;
 						// Images not held in the cache are treated as complete and show no notice.
-						if (CompressionAnnotator.cache.contains((lornevia.data.model.DataSet) dataNode))
+						if (CompressionAnnotator.cache.contains((lornevia.data.model.DataSet) hostNode))
 						{
-							lornevia.net.client.TransientBulk.State value = CompressionAnnotator.cache.get((lornevia.data.model.DataSet) dataNode);
+							lornevia.net.client.TransientBulk.State value = CompressionAnnotator.cache.get((lornevia.data.model.DataSet) hostNode);
 							lornevia.net.util.codecs.EncodedImage encoded = (lornevia.net.util.codecs.EncodedImage) value;
 							// Data counts as still arriving when nothing has been received yet or
 							// the available byte count differs from the total length.
 							if (encoded.length() == 0 || encoded.available() != encoded.length())
 							{
-								flag = true;
+								incomplete = true;
 							}
 						}
-						if (flag)
+						if (incomplete)
 						{
 							// While data is incomplete the notice stays set and another check is
 							// scheduled, so polling continues until every visible image is
 							// complete.
-							dataSetAt2.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, this.owner.message);
+							textObject.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, this.owner.message);
 							base.dirty = true;
 							this.owner.recharge();
 						}
@@ -157,7 +155,7 @@ namespace lornevia.application.telleren.net.imaging.activators
 						{
 							// The text is blanked rather than removed, so the graphic stays in
 							// place for the next check.
-							dataSetAt2.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "");
+							textObject.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "");
 							base.dirty = false;
 						}
 					}
