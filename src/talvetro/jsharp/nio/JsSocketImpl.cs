@@ -367,18 +367,17 @@ namespace talvetro.jsharp.nio
         /// </summary>
         public static IPEndPoint convert(java.net.SocketAddress address)
         {
-            IPEndPoint __dummyPhiVar1;
+            IPEndPoint endPoint;
             if (address is InetSocketAddress)
             {
                 InetSocketAddress isa = (InetSocketAddress)address;
-                IPEndPoint __dummyPhiVar0 = new IPEndPoint(convert(isa.getAddress()), isa.getPort());
-                __dummyPhiVar1 = __dummyPhiVar0;
+                endPoint = new IPEndPoint(convert(isa.getAddress()), isa.getPort());
             }
             else
             {
                 throw new IllegalArgumentException();
             }
-            return __dummyPhiVar1;
+            return endPoint;
         }
 
         /* throws UnknownHostException */

@@ -92,17 +92,17 @@ namespace talvetro.jsharp.util
 
         public static byte[] convert(sbyte[] src)
         {
-            byte[] __dummyPhiVar0;
+            byte[] result;
             // A null input gives null rather than an exception, unlike the ranged overload.
             if (src == null)
             {
-                __dummyPhiVar0 = null;
+                result = null;
             }
             else
             {
-                __dummyPhiVar0 = ByteArray.convert(src, 0, src.Length);
+                result = ByteArray.convert(src, 0, src.Length);
             }
-            return __dummyPhiVar0;
+            return result;
         }
 
         public static sbyte[] convert(byte[] src, int offset, int length)
@@ -119,16 +119,16 @@ namespace talvetro.jsharp.util
 
         public static sbyte[] convert(byte[] src)
         {
-            sbyte[] __dummyPhiVar0;
+            sbyte[] result;
             if (src == null)
             {
-                __dummyPhiVar0 = null;
+                result = null;
             }
             else
             {
-                __dummyPhiVar0 = ByteArray.convert(src, 0, src.Length);
+                result = ByteArray.convert(src, 0, src.Length);
             }
-            return __dummyPhiVar0;
+            return result;
         }
 
         /* throws CloneNotSupportedException */
