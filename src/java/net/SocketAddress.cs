@@ -55,8 +55,7 @@ namespace java.net
 		public override System.String ToString()
 		{
             // Uses the Java-style object string rather than the .NET type name.
-            System.String tempString = ObjectImpl.jloToString(this);
-			return tempString;
+            return ObjectImpl.jloToString(this);
 		}
 	}
 }
