@@ -142,7 +142,7 @@ namespace java.net
 		public sealed override bool Equals(System.Object obj)
 		{
 			InetSocketAddress inetobj;
-			bool tempBoolean;
+			bool equal;
 			if (obj is InetSocketAddress)
 			{
 				inetobj = (InetSocketAddress) obj;
@@ -150,40 +150,40 @@ namespace java.net
 				// address, addr.Equals decides together with the port.
 				if (addr == null && inetobj.addr != null)
 				{
-					tempBoolean = false;
+					equal = false;
 				}
 				else if (addr == null && inetobj.addr == null)
 				{
-					int tempInt1;
+					int same;
 					if (!StringImpl.equals(hostname, inetobj.hostname) || inetobj.port != port)
 					{
-						tempInt1 = 0;
+						same = 0;
 					}
 					else
 					{
-						tempInt1 = 1;
+						same = 1;
 					}
-					tempBoolean = (tempInt1 != 0);
+					equal = (same != 0);
 				}
 				else
 				{
-					int tempInt2;
+					int same;
 					if (!addr.Equals(inetobj.addr) || inetobj.port != port)
 					{
-						tempInt2 = 0;
+						same = 0;
 					}
 					else
 					{
-						tempInt2 = 1;
+						same = 1;
 					}
-					tempBoolean = (tempInt2 != 0);
+					equal = (same != 0);
 				}
 			}
 			else
 			{
-				tempBoolean = false;
+				equal = false;
 			}
-			return tempBoolean;
+			return equal;
 		}
 		
 		/// <summary> Gets the <code>InetAddress</code>.
@@ -242,9 +242,9 @@ namespace java.net
 		[JavaFlags(17)]
 		public bool isUnresolved()
 		{
-			int tempInt;
-			if (addr != null) tempInt = 0; else tempInt = 1;
-			return (tempInt != 0);
+			int unresolved;
+			if (addr != null) unresolved = 0; else unresolved = 1;
+			return (unresolved != 0);
 		}
 		
 		/// <summary> Constructs a string representation of this instance. The string

@@ -28,19 +28,18 @@ namespace java.net
 		
 		public override bool Equals(System.Object ob)
 		{
-			bool tempBoolean;
+			bool equal;
 			if (ob is URI)
 			{
-				int tempInt1 = this.GetHashCode();
-				System.Object tempObject = ob;
-				int tempInt2 = (tempObject is System.String)?StringImpl.hashCode((System.String) tempObject):ObjectImpl.hashCode(tempObject);
-				tempBoolean = (tempInt1 == tempInt2?true:false) != false;
+				int hash = this.GetHashCode();
+				int otherHash = (ob is System.String)?StringImpl.hashCode((System.String) ob):ObjectImpl.hashCode(ob);
+				equal = (hash == otherHash?true:false) != false;
 			}
 			else
 			{
-				tempBoolean = false;
+				equal = false;
 			}
-			return tempBoolean;
+			return equal;
 		}
 		
 		public virtual System.String getAuthority()

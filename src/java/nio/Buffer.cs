@@ -61,9 +61,9 @@ namespace java.nio
 		[JavaFlags(17)]
 		public bool hasRemaining()
 		{
-			int tempInt;
-			if (remaining() > 0) tempInt = 1; else tempInt = 0;
-			return (tempInt != 0);
+			int has;
+			if (remaining() > 0) has = 1; else has = 0;
+			return (has != 0);
 		}
 		
 		[JavaFlags(17)]
