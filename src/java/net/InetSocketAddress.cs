@@ -142,7 +142,7 @@ namespace java.net
 		public sealed override bool Equals(System.Object obj)
 		{
 			InetSocketAddress inetobj;
-			bool tempBoolean;
+			bool equal;
 			if (obj is InetSocketAddress)
 			{
 				inetobj = (InetSocketAddress) obj;
@@ -150,40 +150,40 @@ namespace java.net
 				// address, addr.Equals decides together with the port.
 				if (addr == null && inetobj.addr != null)
 				{
-					tempBoolean = false;
+					equal = false;
 				}
 				else if (addr == null && inetobj.addr == null)
 				{
-					int tempInt1;
+					int same;
 					if (!StringImpl.equals(hostname, inetobj.hostname) || inetobj.port != port)
 					{
-						tempInt1 = 0;
+						same = 0;
 					}
 					else
 					{
-						tempInt1 = 1;
+						same = 1;
 					}
-					tempBoolean = (tempInt1 != 0);
+					equal = (same != 0);
 				}
 				else
 				{
-					int tempInt2;
+					int same;
 					if (!addr.Equals(inetobj.addr) || inetobj.port != port)
 					{
-						tempInt2 = 0;
+						same = 0;
 					}
 					else
 					{
-						tempInt2 = 1;
+						same = 1;
 					}
-					tempBoolean = (tempInt2 != 0);
+					equal = (same != 0);
 				}
 			}
 			else
 			{
-				tempBoolean = false;
+				equal = false;
 			}
-			return tempBoolean;
+			return equal;
 		}
 		
 		/// <summary> Gets the <code>InetAddress</code>.
@@ -194,9 +194,7 @@ namespace java.net
 		[JavaFlags(17)]
 		public InetAddress getAddress()
 		{
-			InetAddress tempInetAddress;
-			tempInetAddress = addr;
-			return tempInetAddress;
+			return addr;
 		}
 		
 		/// <summary> Gets the <code>hostname</code>.
@@ -208,9 +206,7 @@ namespace java.net
 		[JavaFlags(17)]
 		public System.String getHostName()
 		{
-			System.String tempString;
-			tempString = hostname;
-			return tempString;
+			return hostname;
 		}
 		
 		/// <summary> Gets the <code>port number</code>.
@@ -221,9 +217,7 @@ namespace java.net
 		[JavaFlags(17)]
 		public int getPort()
 		{
-			int tempInt;
-			tempInt = port;
-			return tempInt;
+			return port;
 		}
 		
 		/// <summary> Returns a hashcode for this address.
@@ -234,11 +228,9 @@ namespace java.net
 		[JavaFlags(17)]
 		public sealed override int GetHashCode()
 		{
-			int tempInt;
 			// Equal addresses with equal ports give equal hashes, which keeps this consistent with
 			// Equals. Port 80 with an address hash of 1000 gives 1080.
-			tempInt = port + addr.GetHashCode();
-			return tempInt;
+			return port + addr.GetHashCode();
 		}
 		
 		/// <summary> Checks whether the address has been resolved or not.
@@ -250,11 +242,9 @@ namespace java.net
 		[JavaFlags(17)]
 		public bool isUnresolved()
 		{
-			int tempInt;
-			if (addr != null) tempInt = 0; else tempInt = 1;
-			bool tempBoolean;
-			tempBoolean = (tempInt != 0);
-			return tempBoolean;
+			int unresolved;
+			if (addr != null) unresolved = 0; else unresolved = 1;
+			return (unresolved != 0);
 		}
 		
 		/// <summary> Constructs a string representation of this instance. The string
@@ -267,10 +257,8 @@ namespace java.net
 		/// </returns>
 		public override System.String ToString()
 		{
-			System.String tempString;
 			// Without an address the host name is used instead, for example "example:80".
-			tempString = (addr != null ?addr.ToString():hostname) + ":" + port;
-			return tempString;
+			return (addr != null ?addr.ToString():hostname) + ":" + port;
 		}
 	}
 }

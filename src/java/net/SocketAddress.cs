@@ -48,17 +48,14 @@ namespace java.net
 		public virtual System.Object MemberwiseClone()
 		{
             ObjectImpl.clone(this);
-			System.Object tempObject;
-			tempObject = base.MemberwiseClone();
-			return tempObject;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
             // Uses the Java-style object string rather than the .NET type name.
-            System.String tempString = ObjectImpl.jloToString(this);
-			return tempString;
+            return ObjectImpl.jloToString(this);
 		}
 	}
 }

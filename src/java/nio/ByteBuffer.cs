@@ -74,14 +74,12 @@ namespace java.nio
             {
                 throw new java.lang.NegativeArraySizeException();
             }
-            ByteBuffer jTemp = new JsArrayByteBuffer(new sbyte[capacity_unboxed], 0, capacity);
-            return jTemp;
+            return new JsArrayByteBuffer(new sbyte[capacity_unboxed], 0, capacity);
         }
         
         public static ByteBuffer wrap(sbyte[] array)
         {
-            ByteBuffer jTemp = ByteBuffer.wrap(array, 0, array.Length);
-            return jTemp;
+            return ByteBuffer.wrap(array, 0, array.Length);
         }
         
         /// <summary>
@@ -91,16 +89,14 @@ namespace java.nio
         /// </summary>
         public static ByteBuffer wrap(sbyte[] array, int offset, int length)
         {
-            JsArrayByteBuffer jTemp = new JsArrayByteBuffer(array, 0, offset + length);
-            jTemp.position(offset);
-            ByteBuffer jTemp0 = jTemp;
-            return jTemp0;
+            JsArrayByteBuffer buffer = new JsArrayByteBuffer(array, 0, offset + length);
+            buffer.position(offset);
+            return buffer;
         }
 
         public static ByteBuffer allocateDirect(int capacity)
         {
-            ByteBuffer jTemp = new JsNativeByteBuffer(capacity);
-            return jTemp;
+            return new JsNativeByteBuffer(capacity);
         }
         
         /// <summary>
@@ -110,20 +106,19 @@ namespace java.nio
         /// </summary>
         public override int GetHashCode()
         {
-            int num = this.remaining();
-            if (num > 4)
+            int count = this.remaining();
+            if (count > 4)
             {
-                num = 4;
+                count = 4;
             }
             int pos = this.position();
-            int num2 = 17;
-            int num3 = 0;
-            for (; num3 < num; num3 = num3 + 1)
+            int hash = 17;
+            int i = 0;
+            for (; i < count; i = i + 1)
             {
-                num2 = (31 * num2) + this.get(pos + num3);
+                hash = (31 * hash) + this.get(pos + i);
             }
-            int jTemp = num2;
-            return jTemp;
+            return hash;
         }
         
         /// <summary>
@@ -132,24 +127,23 @@ namespace java.nio
         /// </summary>
         public override bool Equals(object obj)
         {
-            int jTemp;
+            int equal;
             if (obj is ByteBuffer)
             {
                 if (this.compareTo(obj) != 0)
                 {
-                    jTemp = 0;
+                    equal = 0;
                 }
                 else
                 {
-                    jTemp = 1;
+                    equal = 1;
                 }
             }
             else
             {
-                jTemp = 0;
+                equal = 0;
             }
-            bool jTemp0 = jTemp != 0;
-            return jTemp0;
+            return equal != 0;
         }
         
         /// <summary>
@@ -159,21 +153,20 @@ namespace java.nio
         public virtual int compareTo(object ob)
         {
             ByteBuffer o = ((ByteBuffer)(ob));
-            int num;
+            int count;
             if (this.remaining() < o.remaining())
             {
-                num = this.remaining();
+                count = this.remaining();
             }
             else
             {
-                num = o.remaining();
+                count = o.remaining();
             }
-            int num2 = num;
-            int num3 = 0;
-            for (; num3 < num2; num3 = num3 + 1)
+            int i = 0;
+            for (; i < count; i = i + 1)
             {
-                sbyte v1 = this.get(this.position() + num3);
-                sbyte v2 = o.get(o.position() + num3);
+                sbyte v1 = this.get(this.position() + i);
+                sbyte v2 = o.get(o.position() + i);
                 if (v1 < v2)
                 {
                     return -1;
@@ -183,33 +176,31 @@ namespace java.nio
                     return 1;
                 }
             }
-            int jTemp0;
+            int result;
             if (this.remaining() < o.remaining())
             {
-                jTemp0 = -1;
+                result = -1;
             }
             else if (this.remaining() > o.remaining())
             {
-                jTemp0 = 1;
+                result = 1;
             }
             else
             {
-                jTemp0 = 0;
+                result = 0;
             }
-            return jTemp0;
+            return result;
         }
         
         public virtual ByteBuffer get(sbyte[] dst)
         {
-            ByteBuffer jTemp = this.get(dst, 0, dst.Length);
-            return jTemp;
+            return this.get(dst, 0, dst.Length);
         }
         
         [JavaFlags(0)]
         public virtual ByteBuffer get(byte[] dst)
         {
-            ByteBuffer jTemp = this.get(dst, 0, dst.Length);
-            return jTemp;
+            return this.get(dst, 0, dst.Length);
         }
         
         /// <summary>
@@ -217,14 +208,12 @@ namespace java.nio
         /// </summary>
         public virtual char getChar()
         {
-            char jTemp = (char)(this.getShort());
-            return jTemp;
+            return (char)(this.getShort());
         }
         
         public virtual char getChar(int index)
         {
-            char jTemp = (char)(this.getShort(index));
-            return jTemp;
+            return (char)(this.getShort(index));
         }
         
         /// <summary>
@@ -236,8 +225,7 @@ namespace java.nio
             byte[] temp;
             temp = new byte[4];
             this.get(temp);
-            float jTemp = System.BitConverter.ToSingle(temp, 0);
-            return jTemp;
+            return System.BitConverter.ToSingle(temp, 0);
         }
         
         /// <summary>
@@ -246,12 +234,11 @@ namespace java.nio
         /// </summary>
         public virtual float getFloat(int index)
         {
-            int num = this.position();
+            int saved = this.position();
             this.position(index);
-            float num2 = this.getFloat();
-            this.position(num);
-            float jTemp = num2;
-            return jTemp;
+            float value = this.getFloat();
+            this.position(saved);
+            return value;
         }
         
         public virtual double getDouble()
@@ -259,8 +246,7 @@ namespace java.nio
             byte[] temp;
             temp = new byte[8];
             this.get(temp);
-            double jTemp = System.BitConverter.ToDouble(temp, 0);
-            return jTemp;
+            return System.BitConverter.ToDouble(temp, 0);
         }
         
         /// <summary>
@@ -268,36 +254,31 @@ namespace java.nio
         /// </summary>
         public virtual double getDouble(int index)
         {
-            int num = this.position();
+            int saved = this.position();
             this.position(index);
-            double num2 = this.getDouble();
-            this.position(num);
-            double jTemp = num2;
-            return jTemp;
+            double value = this.getDouble();
+            this.position(saved);
+            return value;
         }
         
         public virtual ByteBuffer putChar(char value)
         {
-            ByteBuffer jTemp = this.putShort((short)(value));
-            return jTemp;
+            return this.putShort((short)(value));
         }
         
         public virtual ByteBuffer put(sbyte[] src)
         {
-            ByteBuffer jTemp = this.put(src, 0, src.Length);
-            return jTemp;
+            return this.put(src, 0, src.Length);
         }
         
         public virtual ByteBuffer put(byte[] src)
         {
-            ByteBuffer jTemp = this.put(src, 0, src.Length);
-            return jTemp;
+            return this.put(src, 0, src.Length);
         }
         
         public virtual ByteBuffer putChar(int index, char value)
         {
-            ByteBuffer jTemp = this.putShort(index, (short)(value));
-            return jTemp;
+            return this.putShort(index, (short)(value));
         }
         
         /// <summary>
@@ -307,8 +288,7 @@ namespace java.nio
         public virtual ByteBuffer putFloat(float value)
         {
             this.assertOverflow(4);
-            ByteBuffer jTemp = this.put(System.BitConverter.GetBytes(value));
-            return jTemp;
+            return this.put(System.BitConverter.GetBytes(value));
         }
         
         /// <summary>
@@ -317,12 +297,11 @@ namespace java.nio
         /// </summary>
         public virtual ByteBuffer putFloat(int index, float value)
         {
-            int num = this.position();
+            int saved = this.position();
             this.position(index);
             this.putFloat(value);
-            this.position(num);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            this.position(saved);
+            return this;
         }
         
         /// <summary>
@@ -332,18 +311,16 @@ namespace java.nio
         public virtual ByteBuffer putDouble(double value)
         {
             this.assertOverflow(8);
-            ByteBuffer jTemp = this.put(System.BitConverter.GetBytes(value));
-            return jTemp;
+            return this.put(System.BitConverter.GetBytes(value));
         }
         
         public virtual ByteBuffer putDouble(int index, double value)
         {
-            int num = this.position();
+            int saved = this.position();
             this.position(index);
             this.putDouble(value);
-            this.position(num);
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            this.position(saved);
+            return this;
         }
         
         /// <summary>
@@ -351,23 +328,20 @@ namespace java.nio
         /// </summary>
         public override bool isReadOnly()
         {
-            bool jTemp = false;
-            return jTemp;
+            return false;
         }
         
         [JavaFlags(17)]
         public ByteOrder order()
         {
-            ByteOrder jTemp = this.byteOrder;
-            return jTemp;
+            return this.byteOrder;
         }
         
         [JavaFlags(17)]
         public ByteBuffer order(ByteOrder order)
         {
             this.byteOrder = order;
-            ByteBuffer jTemp = ((ByteBuffer)(this));
-            return jTemp;
+            return this;
         }
         
         /// <summary>
@@ -375,8 +349,7 @@ namespace java.nio
         /// </summary>
         public virtual CharBuffer asCharBuffer()
         {
-            CharBuffer jTemp = new JsCharByteBuffer((ByteBuffer)(this));
-            return jTemp;
+            return new JsCharByteBuffer(this);
         }
     }
 }

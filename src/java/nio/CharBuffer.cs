@@ -60,30 +60,26 @@ namespace java.nio
                 throw new java.lang.NegativeArraySizeException();
             }
             // An allocated char buffer always wraps a fresh zero-filled array.
-            CharBuffer jTemp = CharBuffer.wrap(new char[capacity_unboxed]);
-            return jTemp;
+            return CharBuffer.wrap(new char[capacity_unboxed]);
         }
         
         [JavaFlags(25)]
         public static CharBuffer wrap(char[] array)
         {
-            CharBuffer jTemp = CharBuffer.wrap(array, 0, array.Length);
-            return jTemp;
+            return CharBuffer.wrap(array, 0, array.Length);
         }
 
         [JavaFlags(25)]
         public static CharBuffer wrap(char[] array, int offset, int length)
         {
             Buffer.assertArraySize(array.Length, offset, length);
-            CharBuffer jTemp = new JsCharArrayBuffer(array, offset, length);
-            return jTemp;
+            return new JsCharArrayBuffer(array, offset, length);
         }
 
         [JavaFlags(25)]
         public static CharBuffer wrap(java.lang.CharSequence seq)
         {
-            CharBuffer jTemp = CharBuffer.wrap(seq, 0, seq.length());
-            return jTemp;
+            return CharBuffer.wrap(seq, 0, seq.length());
         }
 
         /// <summary>
@@ -94,35 +90,30 @@ namespace java.nio
         public static CharBuffer wrap(java.lang.CharSequence seq, int start, int end)
         {
             Buffer.assertArraySize(seq.length(), start, end - start);
-            CharBuffer jTemp = new JsCharSequenceBuffer(seq, start, end);
-            return jTemp;
+            return new JsCharSequenceBuffer(seq, start, end);
         }
 
         [JavaFlags(25)]
         public static CharBuffer wrap(string str)
         {
-            CharBuffer jTemp = CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str));
-            return jTemp;
+            return CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str));
         }
 
         [JavaFlags(25)]
         public static CharBuffer wrap(string str, int start, int end)
         {
-            CharBuffer jTemp = CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str, start, end));
-            return jTemp;
+            return CharBuffer.wrap(new talvetro.jsharp.util.StringCharSequence(str, start, end));
         }
         
         public virtual CharBuffer get(char[] dst)
         {
-            CharBuffer jTemp = this.get(dst, 0, dst.Length);
-            return jTemp;
+            return this.get(dst, 0, dst.Length);
         }
         
         [JavaFlags(17)]
         public CharBuffer put(char[] src)
         {
-            CharBuffer jTemp = this.put(src, 0, src.Length);
-            return jTemp;
+            return this.put(src, 0, src.Length);
         }
         
         /// <summary>
@@ -131,42 +122,40 @@ namespace java.nio
         /// </summary>
         public override int GetHashCode()
         {
-            int num = this.remaining();
-            if (num > 4)
+            int count = this.remaining();
+            if (count > 4)
             {
-                num = 4;
+                count = 4;
             }
             int pos = this.position();
-            int num2 = 17;
-            int num3 = 0;
-            for (; num3 < num; num3 = num3 + 1)
+            int hash = 17;
+            int i = 0;
+            for (; i < count; i = i + 1)
             {
-                num2 = (31 * num2) + this.get(pos + num3);
+                hash = (31 * hash) + this.get(pos + i);
             }
-            int jTemp = num2;
-            return jTemp;
+            return hash;
         }
         
         public override bool Equals(object obj)
         {
-            int jTemp;
+            int equal;
             if (obj is CharBuffer)
             {
                 if (this.compareTo(obj) != 0)
                 {
-                    jTemp = 0;
+                    equal = 0;
                 }
                 else
                 {
-                    jTemp = 1;
+                    equal = 1;
                 }
             }
             else
             {
-                jTemp = 0;
+                equal = 0;
             }
-            bool jTemp0 = jTemp != 0;
-            return jTemp0;
+            return equal != 0;
         }
         
         /// <summary>
@@ -176,23 +165,22 @@ namespace java.nio
         public virtual int compareTo(object obj)
         {
             CharBuffer o = ((CharBuffer)(obj));
-            int num;
+            int count;
             if (this.remaining() < o.remaining())
             {
-                num = this.remaining();
+                count = this.remaining();
             }
             else
             {
-                num = o.remaining();
+                count = o.remaining();
             }
-            int num2 = num;
             int o1Position = this.position();
             int o2Position = o.position();
-            int num3 = 0;
-            for (; num3 < num2; num3 = num3 + 1)
+            int i = 0;
+            for (; i < count; i = i + 1)
             {
-                char v1 = this.get(o1Position + num3);
-                char v2 = o.get(o2Position + num3);
+                char v1 = this.get(o1Position + i);
+                char v2 = o.get(o2Position + i);
                 if (v1 < v2)
                 {
                     return -1;
@@ -202,20 +190,20 @@ namespace java.nio
                     return 1;
                 }
             }
-            int jTemp0;
+            int result;
             if (this.remaining() < o.remaining())
             {
-                jTemp0 = -1;
+                result = -1;
             }
             else if (this.remaining() > o.remaining())
             {
-                jTemp0 = 1;
+                result = 1;
             }
             else
             {
-                jTemp0 = 0;
+                result = 0;
             }
-            return jTemp0;
+            return result;
         }
 
         /// <summary>
@@ -223,8 +211,7 @@ namespace java.nio
         /// </summary>
         public virtual ByteOrder order()
         {
-            ByteOrder jTemp = ByteOrder.nativeOrder();
-            return jTemp;
+            return ByteOrder.nativeOrder();
         }
         
         /// <summary>
@@ -233,15 +220,13 @@ namespace java.nio
         [JavaFlags(17)]
         public int length()
         {
-            int jTemp = this.remaining();
-            return jTemp;
+            return this.remaining();
         }
         
         [JavaFlags(17)]
         public CharBuffer put(string str)
         {
-            CharBuffer jTemp = this.put(str, 0, com.ms.vjsharp.lang.StringImpl.length(str));
-            return jTemp;
+            return this.put(str, 0, com.ms.vjsharp.lang.StringImpl.length(str));
         }
         
         /// <summary>
@@ -251,8 +236,7 @@ namespace java.nio
         public char charAt(int index)
         {
             this.assertIndex(index);
-            char jTemp = this.get(this.position() + index);
-            return jTemp;
+            return this.get(this.position() + index);
         }
     }
 }

@@ -20,8 +20,7 @@ namespace java.nio
         
         public override bool isReadOnly()
         {
-            bool jTemp = true;
-            return jTemp;
+            return true;
         }
         
         public override ByteBuffer put(sbyte b)
@@ -66,22 +65,19 @@ namespace java.nio
         /// </summary>
         public override ByteBuffer duplicate()
         {
-            JsNativeByteBuffer jTemp = new JsReadOnlyNativeByteBuffer(this, 0, this.capacity());
-            jTemp.alignWith(this);
-            ByteBuffer jTemp0 = jTemp;
-            return jTemp0;
+            JsNativeByteBuffer result = new JsReadOnlyNativeByteBuffer(this, 0, this.capacity());
+            result.alignWith(this);
+            return result;
         }
         
         public override ByteBuffer slice()
         {
-            ByteBuffer jTemp = new JsReadOnlyNativeByteBuffer(this, this.position(), this.remaining());
-            return jTemp;
+            return new JsReadOnlyNativeByteBuffer(this, this.position(), this.remaining());
         }
         
         public override ByteBuffer asReadOnlyBuffer()
         {
-            ByteBuffer jTemp = this.duplicate();
-            return jTemp;
+            return this.duplicate();
         }
     }
 }

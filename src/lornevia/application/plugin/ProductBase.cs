@@ -412,9 +412,8 @@ namespace lornevia.application.plugin
 		
 		private System.String getSystemProperty(System.String name)
 		{
-			System.String value_Renamed = Platform.getSystemProperty(name);
-			System.String rvalue = (value_Renamed == null)?"":value_Renamed;
-			return rvalue;
+			System.String value = Platform.getSystemProperty(name);
+			return (value == null)?"":value;
 		}
 		
 		/// <summary>
@@ -424,7 +423,6 @@ namespace lornevia.application.plugin
 		/// </summary>
 		private bool servicePropertyChanged()
 		{
-			ProductBase thiz = this;
 			bool changed = false;
 			
 			if (this.serviceProperties == null)
@@ -445,7 +443,7 @@ namespace lornevia.application.plugin
 			{
 				System.String key = (System.String) i.next();
 				System.String prop1 = (System.String) this.serviceProperties.remove(key);
-				System.String prop2 = thiz.getSystemProperty(key);
+				System.String prop2 = this.getSystemProperty(key);
 				// A missing property is treated as "". This way a property that goes from unset to
 				// empty does not count as a change.
 				if (prop2 == null)
@@ -1149,8 +1147,7 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public bool isUnlicensed()
 		{
-			bool rvalue = this.getLicenseIdentifier() == "";
-			return rvalue;
+			return this.getLicenseIdentifier() == "";
 		}
 		
 		/// <summary>
@@ -1282,7 +1279,6 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public virtual void  dataConnected(Pin pin)
 		{
-			ProductBase thiz = this;
 			if (pin.wire() != null)
 			{
 				try
@@ -1296,7 +1292,7 @@ namespace lornevia.application.plugin
 					
 					// The rating is updated and the data loaded on every connect, including a
 					// reconnect of data already registered.
-					thiz.updateRating("data");
+					this.updateRating("data");
 					this.getDataContext().loadData((System.String) this.dataMap.get(pin.wire()));
 				}
 				finally
@@ -1578,7 +1574,6 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public virtual void  addChildModel(DataSet model, Pin pin)
 		{
-			ProductBase thiz = this;
 			if (model != null)
 			{
 				DataSet data = null;
@@ -1591,12 +1586,12 @@ namespace lornevia.application.plugin
 				else
 				{
 					data = ContextBroker.infospace().createDataSet(lornevia.application.core.interfaces.Product.Model.Child.Name);
-					data.setAt(1074221060, 0, "Product is not a full Actor.");
+					data.setAt(lornevia.data.Config.value, 0, "Product is not a full Actor.");
 				}
 				
 				if (data != null)
 				{
-					data.setAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, thiz.childName(pin));
+					data.setAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, this.childName(pin));
 					model.add(lornevia.application.core.interfaces.Product.Model.child, data);
 				}
 			}
@@ -1608,7 +1603,6 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public virtual void  removeChildModel(DataSet model, Pin pin)
 		{
-			ProductBase thiz = this;
 			if ((model != null) && model.contains(lornevia.application.core.interfaces.Product.Model.child))
 			{
 				DataSet data = null;
@@ -1617,7 +1611,7 @@ namespace lornevia.application.plugin
 				while (i.hasNext())
 				{
 					DataSet set = (DataSet) i.next();
-					if (thiz.childName(pin) == set.getStringAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, ""))
+					if (this.childName(pin) == set.getStringAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, ""))
 					{
 						data = set;
 						break;
@@ -1629,7 +1623,7 @@ namespace lornevia.application.plugin
 					model.remove(lornevia.application.core.interfaces.Product.Model.child, data);
 				}
 				
-				Actor actor = thiz.getFullActor(pin.wire());
+				Actor actor = this.getFullActor(pin.wire());
 				if (actor != null)
 				{
 					((Portal) actor).port("#ModelPort").removeListener(this.childModelPortSink);
@@ -1715,8 +1709,7 @@ namespace lornevia.application.plugin
 		
 		public virtual bool isPrimarySession()
 		{
-			bool rvalue = (this == this.primarySession);
-			return rvalue;
+			return (this == this.primarySession);
 		}
 		
 		/// <summary>
@@ -1966,38 +1959,32 @@ namespace lornevia.application.plugin
 		
 		public virtual System.String getLicenseIdentifier()
 		{
-			System.String rvalue = "";
-			return rvalue;
+			return "";
 		}
 
 		public virtual System.String getLicenseCode()
 		{
-			System.String rvalue = "None";
-			return rvalue;
+			return "None";
 		}
 		
 		public virtual System.String[] getIAPLicenseIdentifiers()
 		{
-			System.String[] rvalue = lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
-			return rvalue;
+			return lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
 		}
 		
 		public virtual System.String[] getRequiredLicenseIdentifiers()
 		{
-			System.String[] rvalue = lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
-			return rvalue;
+			return lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
 		}
 
 		public virtual System.String[] getOptionalLicenseIdentifiers()
 		{
-			System.String[] rvalue = lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
-			return rvalue;
+			return lornevia.application.plugin.ProductBasePlatform.EMPTY_STRING_LIST;
 		}
 
 		public virtual System.String getLicenseType()
 		{
-			System.String rvalue = Preference.getString(java.lang.Class.FromType(this.GetType()), "LicenseType", "ELM");
-			return rvalue;
+			return Preference.getString(java.lang.Class.FromType(this.GetType()), "LicenseType", "ELM");
 		}
 
 		/// <summary>
@@ -2365,8 +2352,7 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public override AsyncResult getRating(System.String type)
 		{
-			ProductBase thiz = this;
-			return new lornevia.c4.utilities.CompletedResult(thiz, this.rating[(type == "rate")?0:1]);
+			return new lornevia.c4.utilities.CompletedResult(this, this.rating[(type == "rate")?0:1]);
 		}
 		
 		/// <summary>
@@ -2542,16 +2528,16 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public override AsyncResult getProgress()
 		{
-			int[] value_Renamed;
+			int[] progress;
 			int[] count = new int[2];
 			count[0] = 0; count[1] = 0;
-			value_Renamed = count;
+			progress = count;
 			
-			int[] rvalue = value_Renamed;
+			int[] rvalue = progress;
 			DataSet controller = this.getControllerDataSet();
 			if (controller.sizeOf(lornevia.application.core.interfaces.Product.Model.Controller.progress, 0)==2)
 			{
-				rvalue = (int[]) controller.get(lornevia.application.core.interfaces.Product.Model.Controller.progress).toArray((object) value_Renamed);
+				rvalue = (int[]) controller.get(lornevia.application.core.interfaces.Product.Model.Controller.progress).toArray((object) progress);
 			}
 			return new lornevia.c4.utilities.CompletedResult(this, rvalue);
 		}
@@ -2965,8 +2951,8 @@ namespace lornevia.application.plugin
 			{
 				java.util.Map.Entry entry = (java.util.Map.Entry) i.next();
 				System.String key = (System.String) entry.getKey();
-				System.String value_Renamed = (System.String) entry.getValue();
-				if (value_Renamed.Length > 0)
+				System.String value = (System.String) entry.getValue();
+				if (value.Length > 0)
 				{
 					services.add(key);
 				}
@@ -3092,13 +3078,11 @@ namespace lornevia.application.plugin
 			
 			public override System.Object getIdentity()
 			{
-				Product rvalue = outer;
-				return rvalue;
+				return outer;
 			}
 			public override System.Object getState()
 			{
-				System.Object rvalue = null;
-				return rvalue;
+				return null;
 			}
 			public virtual void  run()
 			{
@@ -3117,8 +3101,7 @@ namespace lornevia.application.plugin
 			}
 			public virtual bool inProgress()
 			{
-				bool rvalue = running;
-				return rvalue;
+				return running;
 			}
 			public InitializeResult(ProductBase enclosing_InnerClassAccess)
 			{
@@ -3139,13 +3122,11 @@ namespace lornevia.application.plugin
 			
 			public override System.Object getIdentity()
 			{
-				Product rvalue = outer;
-				return rvalue;
+				return outer;
 			}
 			public override System.Object getState()
 			{
-				System.Object rvalue = null;
-				return rvalue;
+				return null;
 			}
 			public virtual void  run()
 			{
@@ -3181,8 +3162,7 @@ namespace lornevia.application.plugin
 			}
 			public virtual bool inProgress()
 			{
-				bool rvalue = running;
-				return rvalue;
+				return running;
 			}
 			
 			public UninitializeResult(ProductBase enclosing_InnerClassAccess)
@@ -3217,13 +3197,11 @@ namespace lornevia.application.plugin
 			}
 			public override System.Object getIdentity()
 			{
-				Product rvalue = outer;
-				return rvalue;
+				return outer;
 			}
 			public override System.Object getState()
 			{
-				System.Object rvalue = this.state;
-				return rvalue;
+				return this.state;
 			}
 			private void  complete(System.Object state)
 			{
@@ -3250,13 +3228,11 @@ namespace lornevia.application.plugin
 			}
 			public override System.Object getIdentity()
 			{
-				Product rvalue = outer;
-				return rvalue;
+				return outer;
 			}
 			public override System.Object getState()
 			{
-				System.Object rvalue = this.state;
-				return rvalue;
+				return this.state;
 			}
 			private void  complete(System.Object state)
 			{
@@ -3309,8 +3285,8 @@ namespace lornevia.application.plugin
 
 			public override int GetHashCode()
 			{
-				int hash_Renamed = this.initialContext.GetHashCode();
-				return hash(this.serviceName.GetHashCode(), hash_Renamed);
+				int contextHash = this.initialContext.GetHashCode();
+				return hash(this.serviceName.GetHashCode(), contextHash);
 			}
 		}
 		
@@ -3642,8 +3618,7 @@ namespace lornevia.application.plugin
 			/// </summary>
 			public virtual bool occurred(System.String singleton)
 			{
-				bool rvalue = outer.singletonChanged(singleton);
-				return rvalue;
+				return outer.singletonChanged(singleton);
 			}
 		}
 		
@@ -3662,8 +3637,7 @@ namespace lornevia.application.plugin
 			public virtual AsyncResult contextChanged(Host host)
 			{
 				outer.hostContextChanged();
-				AsyncResult rvalue = outer.voidResult;
-				return rvalue;
+				return outer.voidResult;
 			}
 		}
 		
@@ -3682,8 +3656,7 @@ namespace lornevia.application.plugin
 			public virtual AsyncResult attributeChanged(lornevia.c4.Context context, System.String attribute, System.String value)
 			{
 				outer.hostContextAttributeChanged(attribute, value);
-				AsyncResult rvalue = outer.voidResult;
-				return rvalue;
+				return outer.voidResult;
 			}
 		}
 		
@@ -3701,8 +3674,7 @@ namespace lornevia.application.plugin
 			}
 			public virtual System.String serverStarting(IAPMgr.Server server, System.String options)
 			{
-				System.String rvalue = outer.iapServerStarting(server, options);
-				return rvalue;
+				return outer.iapServerStarting(server, options);
 			}
 		}
 		
@@ -3721,8 +3693,7 @@ namespace lornevia.application.plugin
 			public virtual AsyncResult sessionChanged(Session session, System.String id, bool added)
 			{
 				outer.fireSessionChanged(id, added);
-				AsyncResult rvalue = outer.voidResult;
-				return rvalue;
+				return outer.voidResult;
 			}
 		}
 		
@@ -3768,8 +3739,7 @@ namespace lornevia.application.plugin
 					propsInitializationCompelete = true;
 				}
 				
-				System.String rvalue = lornevia.application.core.utilities.Locator.expand(value, props);
-				return rvalue;
+				return lornevia.application.core.utilities.Locator.expand(value, props);
 			}
 			public PreferenceExpander(ProductBase enclosing_InnerClassAccess, java.util.Properties h)
 			{

@@ -106,8 +106,8 @@ namespace lornevia.application.telleren
 		/// </summary>
 		public MainWorkflow()
 		{
-			controlModelSink = new StateChangeListenerInnerClass(this);
-			outputPortSink = new OutputPortListenerInnerClass(this);
+			controlModelSink = new ControlModelListener(this);
+			outputPortSink = new OutputPortListener(this);
 			logger = Log.getLogger(this);
 			logger.info("MainWorkflow instantiation started.");
 			product = null;
@@ -199,7 +199,7 @@ namespace lornevia.application.telleren
 					if ((page == MainUI.Page.Review || page == MainUI.Page.Load) && !pagesInitialized.contains(MainUI.Page.Review))
 					{
 						this.product.port("#OutputPort").addListener(outputPortSink);
-						SuvUtils.addListenerForSuvUpdates(new SuvManagerListenerInnerClass(this));
+						SuvUtils.addListenerForSuvUpdates(new SuvChangeListener(this));
 
 						pagesInitialized.add(MainUI.Page.Review);
 					}
@@ -1131,11 +1131,11 @@ namespace lornevia.application.telleren
 		/// <summary>
 		/// Dispatches <i>login action</i>, <i>main menu action</i> and data browser events to the workflow.
 		/// </summary>
-		public class StateChangeListenerInnerClass : StateChangeListener
+		public class ControlModelListener : StateChangeListener
 		{
 			private MainWorkflow parent;
 
-			public StateChangeListenerInnerClass(MainWorkflow parent)
+			public ControlModelListener(MainWorkflow parent)
 			{
 				this.parent = parent;
 			}
@@ -1169,16 +1169,16 @@ namespace lornevia.application.telleren
 					}
 				}
 			} //end occurred()
-		} //end StateChangeListenerInnerClass
+		} //end ControlModelListener
 
 		/// <summary>
 		/// Listens to the OutputPort and saves the data connected to it.
 		/// </summary>
-		public class OutputPortListenerInnerClass : Portal.Listener
+		public class OutputPortListener : Portal.Listener
 		{
 			private MainWorkflow parent;
 
-			public OutputPortListenerInnerClass(MainWorkflow parent)
+			public OutputPortListener(MainWorkflow parent)
 			{
 				this.parent = parent;
 			}
@@ -1194,16 +1194,16 @@ namespace lornevia.application.telleren
 			public virtual void disconnected(Pin pin)
 			{
 			}
-		} //end OutputPortListenerInnerClass
+		} //end OutputPortListener
 
 		/// <summary>
 		/// Recalculates the measurements whenever the SUV settings change.
 		/// </summary>
-		public class SuvManagerListenerInnerClass : SuvManager.Listener
+		public class SuvChangeListener : SuvManager.Listener
 		{
 			private MainWorkflow parent;
 
-			public SuvManagerListenerInnerClass(MainWorkflow parent)
+			public SuvChangeListener(MainWorkflow parent)
 			{
 				this.parent = parent;
 			}
@@ -1214,6 +1214,6 @@ namespace lornevia.application.telleren
 				// keep a cached result.
 				parent.recalculateMeasurements();
 			}
-		} //end SuvManagerListenerInnerClass
+		} //end SuvChangeListener
 	}
 }

@@ -36,8 +36,7 @@ namespace talvetro.jsharp.nio
 
         public virtual Channel getChannel()
         {
-            Channel __dummyPhiVar0 = this.channel;
-            return __dummyPhiVar0;
+            return this.channel;
         }
 
         /// <summary>
@@ -118,8 +117,7 @@ namespace talvetro.jsharp.nio
         public virtual int getRemotePort()
         {
             IPEndPoint remoteEP = (IPEndPoint)this.socket.RemoteEndPoint;
-            int __dummyPhiVar0 = remoteEP.Port;
-            return __dummyPhiVar0;
+            return remoteEP.Port;
         }
 
         /* throws IOException */
@@ -176,14 +174,12 @@ namespace talvetro.jsharp.nio
 
         public override FileDescriptor getFileDescriptor()
         {
-            FileDescriptor __dummyPhiVar0 = this.fd;
-            return __dummyPhiVar0;
+            return this.fd;
         }
 
         public override InetAddress getInetAddress()
         {
-            InetAddress __dummyPhiVar0 = this.address;
-            return __dummyPhiVar0;
+            return this.address;
         }
 
         /* throws IOException */
@@ -197,14 +193,12 @@ namespace talvetro.jsharp.nio
                     this.inputStream = new SocketInputStream(this);
                 }
             }
-            InputStream __dummyPhiVar0 = this.inputStream;
-            return __dummyPhiVar0;
+            return this.inputStream;
         }
 
         public override int getLocalPort()
         {
-            int __dummyPhiVar0 = this.localport;
-            return __dummyPhiVar0;
+            return this.localport;
         }
 
         /* throws SocketException */
@@ -221,19 +215,19 @@ namespace talvetro.jsharp.nio
                 // IllegalArgumentException.
                 switch (key)
                 {
-                    case 8:
+                    case JsSocketImpl.SO_KEEPALIVE:
                         return new java.lang.Boolean((bool)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive));
-                    case 4:
+                    case JsSocketImpl.SO_REUSEADDR:
                         return new java.lang.Boolean((bool)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress));
                     // Key 1 is TCP_NODELAY, but it is read through SocketOptionName.Debug at the
                     // Tcp level.
-                    case 1:
+                    case JsSocketImpl.TCP_NODELAY:
                         return new Integer((int)this.socket.GetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.Debug));
-                    case 4097:
+                    case JsSocketImpl.SO_SNDBUF:
                         return new Integer((int)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer));
-                    case 4098:
+                    case JsSocketImpl.SO_RCVBUF:
                         return new Integer((int)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer));
-                    case 4102:
+                    case JsSocketImpl.SO_TIMEOUT:
                         return new Integer((int)this.socket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout));
                     // A disabled linger reports -1; otherwise it reports the linger time, e.g.
                     // enabled with 5 gives 5.
@@ -267,14 +261,12 @@ namespace talvetro.jsharp.nio
                     this.outputStream = new SocketOutputStream(this);
                 }
             }
-            OutputStream __dummyPhiVar0 = this.outputStream;
-            return __dummyPhiVar0;
+            return this.outputStream;
         }
 
         public override int getPort()
         {
-            int __dummyPhiVar0 = this.port;
-            return __dummyPhiVar0;
+            return this.port;
         }
 
         /* throws IOException */
@@ -296,23 +288,23 @@ namespace talvetro.jsharp.nio
                 // other type fails the cast and throws.
                 switch (key)
                 {
-                    case 8:
+                    case JsSocketImpl.SO_KEEPALIVE:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, (object)((java.lang.Boolean)value).booleanValue());
                         break;
-                    case 4:
+                    case JsSocketImpl.SO_REUSEADDR:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, (object)((java.lang.Boolean)value).booleanValue());
                         break;
                     // Any nonzero Integer turns the flag on and zero turns it off.
-                    case 1:
+                    case JsSocketImpl.TCP_NODELAY:
                         this.socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.Debug, (((Integer)value).intValue() == 0 ? 0 : 1) != 0);
                         break;
-                    case 4097:
+                    case JsSocketImpl.SO_SNDBUF:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendBuffer, ((Integer)value).intValue());
                         break;
-                    case 4098:
+                    case JsSocketImpl.SO_RCVBUF:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, ((Integer)value).intValue());
                         break;
-                    case 4102:
+                    case JsSocketImpl.SO_TIMEOUT:
                         this.socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, ((Integer)value).intValue());
                         break;
                     case JsSocketImpl.SO_LINGER:
@@ -375,18 +367,17 @@ namespace talvetro.jsharp.nio
         /// </summary>
         public static IPEndPoint convert(java.net.SocketAddress address)
         {
-            IPEndPoint __dummyPhiVar1;
+            IPEndPoint endPoint;
             if (address is InetSocketAddress)
             {
                 InetSocketAddress isa = (InetSocketAddress)address;
-                IPEndPoint __dummyPhiVar0 = new IPEndPoint(convert(isa.getAddress()), isa.getPort());
-                __dummyPhiVar1 = __dummyPhiVar0;
+                endPoint = new IPEndPoint(convert(isa.getAddress()), isa.getPort());
             }
             else
             {
                 throw new IllegalArgumentException();
             }
-            return __dummyPhiVar1;
+            return endPoint;
         }
 
         /* throws UnknownHostException */
@@ -394,8 +385,7 @@ namespace talvetro.jsharp.nio
         {
             // Converts through the textual form of the address, so InetAddress.getByName gets a
             // literal and does not do a name lookup.
-            InetAddress __dummyPhiVar0 = InetAddress.getByName(((Object)address).ToString());
-            return __dummyPhiVar0;
+            return InetAddress.getByName(((Object)address).ToString());
         }
 
         /// <summary>
@@ -409,16 +399,14 @@ namespace talvetro.jsharp.nio
             {
                 ex = new java.net.SocketException(((Throwable)ex).getMessage());
             }
-            java.net.SocketException __dummyPhiVar0 = (java.net.SocketException)ex;
-            return __dummyPhiVar0;
+            return (java.net.SocketException)ex;
         }
 
         /* throws CloneNotSupportedException */
         public override Object MemberwiseClone()
         {
             ObjectImpl.clone((Object)this);
-            Object __dummyPhiVar0 = base.MemberwiseClone();
-            return __dummyPhiVar0;
+            return base.MemberwiseClone();
         }
 
         private FileDescriptor fd;
@@ -437,8 +425,7 @@ namespace talvetro.jsharp.nio
 
             public JsSocketChannel channel()
             {
-                JsSocketChannel __dummyPhiVar0 = (JsSocketChannel)this._this.channel;
-                return __dummyPhiVar0;
+                return (JsSocketChannel)this._this.channel;
             }
 
             /* throws IOException */
@@ -451,8 +438,7 @@ namespace talvetro.jsharp.nio
             /* throws IOException */
             public override int available()
             {
-                int __dummyPhiVar0 = this._this.available();
-                return __dummyPhiVar0;
+                return this._this.available();
             }
 
             /* throws IOException */
@@ -496,14 +482,12 @@ namespace talvetro.jsharp.nio
             public override Object MemberwiseClone()
             {
                 ObjectImpl.clone((Object)this);
-                Object __dummyPhiVar0 = base.MemberwiseClone();
-                return __dummyPhiVar0;
+                return base.MemberwiseClone();
             }
 
             public override String ToString()
             {
-                String __dummyPhiVar0 = ObjectImpl.jloToString((Object)this);
-                return __dummyPhiVar0;
+                return ObjectImpl.jloToString((Object)this);
             }
         }
 
@@ -513,8 +497,7 @@ namespace talvetro.jsharp.nio
 
             public JsSocketChannel channel()
             {
-                JsSocketChannel __dummyPhiVar0 = (JsSocketChannel)this._this.channel;
-                return __dummyPhiVar0;
+                return (JsSocketChannel)this._this.channel;
             }
 
             /* throws IOException */
@@ -552,14 +535,12 @@ namespace talvetro.jsharp.nio
             public override Object MemberwiseClone()
             {
                 ObjectImpl.clone((Object)this);
-                Object __dummyPhiVar0 = base.MemberwiseClone();
-                return __dummyPhiVar0;
+                return base.MemberwiseClone();
             }
 
             public override String ToString()
             {
-                String __dummyPhiVar0 = ObjectImpl.jloToString((Object)this);
-                return __dummyPhiVar0;
+                return ObjectImpl.jloToString((Object)this);
             }
         }
     } // JsSocketImpl

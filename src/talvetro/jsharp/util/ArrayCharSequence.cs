@@ -11,7 +11,7 @@ namespace talvetro.jsharp.util
     {
         private char[] inner;
         private int offset;
-        private int al;
+        private int viewLength;
 
         /* throws NullPointerException */
         public ArrayCharSequence(char[] inner)
@@ -22,7 +22,7 @@ namespace talvetro.jsharp.util
             }
             this.inner = inner;
             this.offset = 0;
-            this.al = inner.Length;
+            this.viewLength = inner.Length;
         }
 
         /* throws NullPointerException, IllegalArgumentException, IndexOutOfBoundsException */
@@ -44,7 +44,7 @@ namespace talvetro.jsharp.util
             }
             this.inner = inner;
             this.offset = offset;
-            al = length;
+            viewLength = length;
         }
 
         /// <summary>
@@ -53,14 +53,12 @@ namespace talvetro.jsharp.util
         /// </summary>
         public virtual char charAt(int i)
         {
-            char __dummyPhiVar0 = this.inner[this.offset + i];
-            return __dummyPhiVar0;
+            return this.inner[this.offset + i];
         }
 
         public virtual int length()
         {
-            int __dummyPhiVar0 = this.al;
-            return __dummyPhiVar0;
+            return this.viewLength;
         }
 
         /// <summary>
@@ -69,24 +67,21 @@ namespace talvetro.jsharp.util
         /// </summary>
         public virtual CharSequence subSequence(int begin, int end)
         {
-            CharSequence __dummyPhiVar0 = new ArrayCharSequence(
+            return new ArrayCharSequence(
                         this.inner, this.offset + begin, end - begin);
-            return __dummyPhiVar0;
         }
 
         public override string ToString()
         {
-            string __dummyPhiVar0 = new string(this.inner, 
-                        this.offset, this.al);
-            return __dummyPhiVar0;
+            return new string(this.inner, 
+                        this.offset, this.viewLength);
         }
 
         /* throws CloneNotSupportedException */
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone((object)this);
-            object __dummyPhiVar0 = base.MemberwiseClone();
-            return __dummyPhiVar0;
+            return base.MemberwiseClone();
         }
 
     } // ArrayCharSequence

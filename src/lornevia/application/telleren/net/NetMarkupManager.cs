@@ -47,11 +47,10 @@ namespace lornevia.application.telleren.net
     		currentUser = "";
     		counter = 0;
     		outputAIM = false;
-    		NetMarkupManager m = this;
     		// The single input port is required, takes one connection, and only accepts a
     		// TransientBulkDataScope.
     		lornevia.core.Port.Definition[] defn = new lornevia.core.Port.Definition[]{new lornevia.core.Port.Definition(INPUT, true, 1, new java.lang.Class[]{java.lang.Class.FromType(typeof(lornevia.embryos.client.imaging.TransientBulkDataScope))})};
-    		portal = new lornevia.core.PortalImpl(m, defn);
+    		portal = new lornevia.core.PortalImpl(this, defn);
     		readListener = new AsyncListener(this);
     		scopeListener = new NetMarkupManager.ScopeStatusListener(this);
     		// netContext is a static field bound once through the context broker, so every manager
@@ -60,7 +59,7 @@ namespace lornevia.application.telleren.net
     		port(INPUT).addListener(new PortListener(this));
     		permissions = new java.util.HashMap(5);
     		ref2OriginalSOP = new java.util.HashMap(2);
-    		ai = 0;
+    		readCount = 0;
     		// The per-class preference overrides the default of not writing AIM output.
     		outputAIM = lornevia.util.Preference.getBoolean(java.lang.Class.FromType(this.GetType()), OUTPUT_AIM_PREFERENCE, OUTPUT_AIM_DEFAULT);
     	}
@@ -117,13 +116,12 @@ namespace lornevia.application.telleren.net
     	
     	public virtual int markupsRead()
     	{
-    		return ai;
+    		return readCount;
     	}
     	
     	public virtual lornevia.data.model.DataNode createPresentationState(lornevia.data.model.DataNode series)
     	{
     		logger().debug("createPresentationState");
-    		NetMarkupManager nm = this;
     		
     		if (scope == null)
     			return null;
@@ -133,11 +131,11 @@ namespace lornevia.application.telleren.net
     		
     		// Measurements are collected before the presentation state is merged, so they reflect
     		// the views as they are now.
-    		System.Collections.ArrayList measures = nm.updateMeasurements(instUID);
+    		System.Collections.ArrayList measures = this.updateMeasurements(instUID);
     		
     		// Takes the first node returned by merging the scope for this series UID.
     		lornevia.data.model.DataNode presentationState = (lornevia.data.model.DataNode) scope.merge(instUID).get(0);
-    		presentationState = nm.composePresentationState(series, presentationState);
+    		presentationState = this.composePresentationState(series, presentationState);
     		if (presentationState == null)
     			return null;
     		
@@ -269,7 +267,6 @@ namespace lornevia.application.telleren.net
     	
     	private System.Collections.ArrayList updateMeasurements(System.String seriesInstanceUid)
     	{
-    		NetMarkupManager netMarkupManager = this;
     		System.Collections.ArrayList measurements = new System.Collections.ArrayList();
     		lornevia.core.Port markupIn = scope.port(INPUT);
     		
@@ -298,11 +295,11 @@ namespace lornevia.application.telleren.net
     				// series UID.
     				if (!((DataSet) image.getParent()).getStringAt(lornevia.data.dicom.Dicom.SERIES_INSTANCE_UID, 0, "").Equals(seriesInstanceUid))
     					continue;
-    				if (!imgPresentation.includes(NetContext.GRIPH_ANOTATION) || imgPresentation.get(NetContext.GRIPH_ANOTATION).size() <= 0)
+    				if (!imgPresentation.includes(NetContext.GRAPHIC_ANNOTATION) || imgPresentation.get(NetContext.GRAPHIC_ANNOTATION).size() <= 0)
     					continue;
-    				for (int i = 0; i < imgPresentation.sizeOf(NetContext.GRIPH_ANOTATION); i++)
+    				for (int i = 0; i < imgPresentation.sizeOf(NetContext.GRAPHIC_ANNOTATION); i++)
     				{
-    					DataSet graphicAnnotation = imgPresentation.getDataSetAt(NetContext.GRIPH_ANOTATION, i);
+    					DataSet graphicAnnotation = imgPresentation.getDataSetAt(NetContext.GRAPHIC_ANNOTATION, i);
     					System.String layerId = graphicAnnotation.getStringAt(NetContext.GRAPHIC_CREATED_BY, 0, "");
     					for (int j = 0; j < graphicAnnotation.sizeOf(NetContext.MEASUREMENT_GROUP, 0); j++)
     					{
@@ -318,7 +315,7 @@ namespace lornevia.application.telleren.net
     						
     						// Duplicates are detected by type, lesion, creating layer and pin
     						// index; the first one found is kept.
-    						NetMarkupUtils.Measure result = netMarkupManager.getMeasurement(measurements, layerId, measurementType, lesionNumber, index);
+    						NetMarkupUtils.Measure result = this.getMeasurement(measurements, layerId, measurementType, lesionNumber, index);
     						if (result == null)
     						{
     							result = NetMarkupUtils.getMeasurement(view, image, imgPresentation, graphicAnnotation, measurementGroup);
@@ -356,9 +353,9 @@ namespace lornevia.application.telleren.net
     	{
             private NetMarkupManager manager;
 
-            public AsyncListener(NetMarkupManager e)
+            public AsyncListener(NetMarkupManager manager)
             {
-                manager = e;
+                this.manager = manager;
             }
     	}
     	
@@ -369,16 +366,16 @@ namespace lornevia.application.telleren.net
         {
             private NetMarkupManager manager;
 
-            public ScopeStatusListener(NetMarkupManager e)
+            public ScopeStatusListener(NetMarkupManager manager)
             {
-                manager = e;
+                this.manager = manager;
             }
 
             public virtual void finished()
             {
                 // The user is handed to the context only after the number of markups read equals
                 // the number of series, and then this listener removes itself.
-                if (manager.ai == NetMarkupManager.netContext.seriesList().size())
+                if (manager.readCount == NetMarkupManager.netContext.seriesList().size())
                 {
                     NetMarkupManager.netContext.setUser(manager.getCurrentUser());
                     manager.scope.removeStatusListener(manager.scopeListener);
@@ -393,9 +390,9 @@ namespace lornevia.application.telleren.net
         {
             private NetMarkupManager manager;
 
-            public PortListener(NetMarkupManager e)
+            public PortListener(NetMarkupManager manager)
             {
-                manager = e;
+                this.manager = manager;
             }
 
             public virtual void connected(lornevia.core.Pin pin)
@@ -418,9 +415,9 @@ namespace lornevia.application.telleren.net
         {
             private NetMarkupManager manager;
 
-            public MipRunnable(NetMarkupManager e)
+            public MipRunnable(NetMarkupManager manager)
             {
-                manager = e;
+                this.manager = manager;
             }
 
             public virtual void run()
@@ -443,7 +440,7 @@ namespace lornevia.application.telleren.net
     	private java.util.HashMap permissions;
     	private java.util.HashMap ref2OriginalSOP;
     	
-    	private int ai;
+    	private int readCount;
     	
     	// used to store temporary information about what has to be read.
     	private int counter;

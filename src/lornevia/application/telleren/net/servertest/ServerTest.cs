@@ -75,14 +75,13 @@ namespace lornevia.application.telleren.net.servertest
 		public virtual void initialize()
 		{
 			bool enabled = true;
-			ServerTest st = this;
 
 			// This runs only when the "Enabled" preference is true, and only once both a viewer
 			// and measure controls are present. It is called from both addComposer and
 			// addMeasureControls, so whichever arrives second starts the run.
 			if (m_viewer != null && m_measureControlsCLR != null && enabled == m_enabled)
 			{
-				st.writeToLog("Starting GALVOTIX tests on " + new java.util.Date(), false);
+				this.writeToLog("Starting GALVOTIX tests on " + new java.util.Date(), false);
 				m_dataview = ImageUtils.getFirstDataView(m_viewer);
 				// The listener is attached before loadData, so any DataView change raised while
 				// loading is seen and leads to beginTests.
@@ -246,7 +245,6 @@ namespace lornevia.application.telleren.net.servertest
 
 		public virtual void runTests()
 		{
-			ServerTest st = this;
 
 			// m_currentTest selects the phase. At 0, tests 1 and 2 run. Any other value runs test
 			// 3, then removes the DataView listener and writes the completion line.
@@ -254,16 +252,16 @@ namespace lornevia.application.telleren.net.servertest
 			{
 				// The layer and lesion components must be fetched before the tests, which call
 				// m_layerControlsCLR and m_lesionManager directly.
-				st.getLayerControls(m_composer);
-				st.getLesionControls(m_composer);
-				st.test1_ResultsTable();
-				st.test2_SaveMeasurements();
+				this.getLayerControls(m_composer);
+				this.getLesionControls(m_composer);
+				this.test1_ResultsTable();
+				this.test2_SaveMeasurements();
 			}
 			else
 			{
-				st.test3_LoadMeasurements();
-				st.cleanUp();
-				st.writeToLog("Tests are completed at " + new java.util.Date(), true);
+				this.test3_LoadMeasurements();
+				this.cleanUp();
+				this.writeToLog("Tests are completed at " + new java.util.Date(), true);
 			}
 		}
 
@@ -273,7 +271,6 @@ namespace lornevia.application.telleren.net.servertest
 		private void test2_SaveMeasurements()
 		{
 			bool fails = true;
-			ServerTest st = this;
 
 			// Clear the table because we left it dirty in test1 just to make sure we don't have
 			// old data from test1 left over
@@ -283,11 +280,11 @@ namespace lornevia.application.telleren.net.servertest
 
 			// Tumor
 			// Generate ROI's in slice 0
-			st.addROIs(dv, new float[]{51,51, 151,51, 151,101, 51,101, 51,51});
+			this.addROIs(dv, new float[]{51,51, 151,51, 151,101, 51,101, 51,51});
 
 			// Lesion
 			// Generate lines for lesion 1
-			st.addLesion(dv, 1, new float[]{201,201, 221,201, 211,191, 211,211}, 7);
+			this.addLesion(dv, 1, new float[]{201,201, 221,201, 211,191, 211,211}, 7);
 
 			m_layerControlsCLR.saveGraphics(false);
 
@@ -298,7 +295,7 @@ namespace lornevia.application.telleren.net.servertest
 			// pixels. This is scaled by the image attribute read here (1.0 when absent) and by
 			// both pixel spacings. With spacing 0.5 × 0.5 and attribute 1, that is 5000 × 0.25 =
 			// 1250.
-			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(1572944, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
+			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(Dicom.sliceThickness, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
 			// Expected lesion value: the two lesion lines span 201–221 in x and 191–211 in y, so
 			// 20 × 20 pixels. With spacing 0.5 × 0.5 that is 400 × 0.25 = 100. Change this if the
 			// points passed to addLesion change.
@@ -306,9 +303,9 @@ namespace lornevia.application.telleren.net.servertest
 
 			double[] expectedResults = new double[]{numPixels, enhPixels};
 
-			if (!st.checkTable(expectedResults))
+			if (!this.checkTable(expectedResults))
 			{
-				st.writeToLog("Test #2 FAILED, measurements are not displayed in the table", true);
+				this.writeToLog("Test #2 FAILED, measurements are not displayed in the table", true);
 				return;
 			}
 
@@ -316,13 +313,13 @@ namespace lornevia.application.telleren.net.servertest
 			m_layerControlsCLR.clearGraphics(true);
 
 			// Check clearing the table
-			if (st.checkTable(expectedResults) == fails)
+			if (this.checkTable(expectedResults) == fails)
 			{
-				st.writeToLog("Test #2 FAILED, measurements are not cleared from the table correctly", true);
+				this.writeToLog("Test #2 FAILED, measurements are not cleared from the table correctly", true);
 				return;
 			}
 
-			st.writeToLog("Test #2 Saving Measurements SUCCEEDED ", true);
+			this.writeToLog("Test #2 Saving Measurements SUCCEEDED ", true);
 			// Reloading changes the DataView again, which reaches beginTests through
 			// dataViewChanged and schedules the next runTests pass.
 			loadData();
@@ -333,25 +330,24 @@ namespace lornevia.application.telleren.net.servertest
 		/// </summary>
 		private void test3_LoadMeasurements()
 		{
-			ServerTest st = this;
 			DataView dv = ImageUtils.getFirstDataView(m_viewer);
 			
 			DataNode image = dv.image(new DataPoint(0));
 			double[] pixelSpacing = ImagingUtility.getPixelSpacing((DataSet)image, new double[]{1.0, 1.0});
 			// Must stay identical to the expected-value formulas in test2_SaveMeasurements,
 			// because test 3 checks the reloaded table against the same numbers.
-			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(1572944, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
+			double numPixels = 100 * 50 * ((DataSet)image).getDoubleAt(Dicom.sliceThickness, 0, 1.0) * pixelSpacing[0] * pixelSpacing[1];
 			double enhPixels = 20 * 20 * pixelSpacing[0] * pixelSpacing[1];
 
 			double[] expectedResults = new double[]{numPixels, enhPixels};
 
-			if (!st.checkTable(expectedResults))
+			if (!this.checkTable(expectedResults))
 			{
-				st.writeToLog("Test #3 FAILED, measurements are not displayed in the table", true);
+				this.writeToLog("Test #3 FAILED, measurements are not displayed in the table", true);
 			}
 			else
 			{
-				st.writeToLog("Test #3 SUCCEEDED, measurements loaded correctly", true);
+				this.writeToLog("Test #3 SUCCEEDED, measurements loaded correctly", true);
 			}
 
 			// Clear the table 
@@ -377,19 +373,19 @@ namespace lornevia.application.telleren.net.servertest
 			if(extLayer == null || extLayer.Length == 0)
 			{
 				DataSet layer = ContextBroker.infospace().createDataSet(Dicom.GraphicLayer);
-				layer.setAt(7340034, 0, layerName);
-				layer.setAt(7340130, 0, 1);   
-				layer.setAt(7340135, 0, 65535);   
-				layer.setAt(7340135, 1, 65535);   
-				layer.setAt(7340135, 2, 65535);  
-				presentation.add(7340128, layer);
+				layer.setAt(Dicom.graphicLayer, 0, layerName);
+				layer.setAt(Dicom.graphicLayerOrder, 0, 1);   
+				layer.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 0, 65535);   
+				layer.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 1, 65535);   
+				layer.setAt(Dicom.graphicLayerRecommendedDisplayRgbValue, 2, 65535);  
+				presentation.add(Dicom.graphicLayerSequence, layer);
 			}
 
 			// Create a graphic annotation, referencing the SOPInstanceUID that we are writing this graphic annotation to
 			// The GraphicAnnotation also has the Graphic sequence with the points (0070,0009)
 			DataSet ga = ContextBroker.infospace().createDataSet(Dicom.GraphicAnnotation);
-			ga.setAt(7340034, 0, layerName);
-			ga.setAt(536940616, 0, 0);
+			ga.setAt(Dicom.graphicLayer, 0, layerName);
+			ga.setAt(Dicom.graphicAnnotationId, 0, 0);
 			ga.setAt(PrivateAttributes.graphicAnnotationType, 0, 0);
 			ga.setAt(1695094788, 0, graphicAnnotationType);       // graphic annotation type = 1 for ROI
 
@@ -397,9 +393,9 @@ namespace lornevia.application.telleren.net.servertest
 			DataSet graphic = ContextBroker.infospace().createDataSet(Dicom.Graphic);
 			graphic.beginUpdate();
 
-			graphic.setAt(7340067, 0, "POLYGON");
-			graphic.setAt(536940699, 0, 1);    // imageReference.  assign an ID so we can reference it in the annotation header later
-			graphic.set(7340066, graphicData);  // graphicData
+			graphic.setAt(Dicom.graphicType, 0, "POLYGON");
+			graphic.setAt(Dicom.graphicNumber, 0, 1);    // imageReference.  assign an ID so we can reference it in the annotation header later
+			graphic.set(Dicom.graphicData, graphicData);  // graphicData
 
 			// Aspects allows the point to have the SOPInstanceUID embedded so it can move between slices within
 			// the DataView, which is where the Lesion is deduced from later
@@ -407,8 +403,8 @@ namespace lornevia.application.telleren.net.servertest
 
 			graphic.endUpdate();
 
-			ga.set(7340041, new DataSet[] {graphic});   // (0070,0009) graphic sequence
-			presentation.add(7340033, new DataSet[] {ga});  // (0070,0001) graphic annotation sequence
+			ga.set(Dicom.graphicObjectSequence, new DataSet[] {graphic});   // (0070,0009) graphic sequence
+			presentation.add(Dicom.graphicAnnotationSequence, new DataSet[] {ga});  // (0070,0001) graphic annotation sequence
 
 			m_context.bind(presentation);
 			
@@ -437,17 +433,17 @@ namespace lornevia.application.telleren.net.servertest
 			// marker.
 			if (graphicAnnotationType == 7) {
 		    
-				graphic.setAt(7340067, 0, "POLYSEGMENT");
+				graphic.setAt(Dicom.graphicType, 0, "POLYSEGMENT");
 
 			} else {
 
-				graphic.setAt(7340067, 0, "POLYLINE");
-				graphic.setAt(536940657, 0, "LINE");
+				graphic.setAt(Dicom.graphicType, 0, "POLYLINE");
+				graphic.setAt(Dicom.graphicConstraint, 0, "LINE");
 
 			}
 
-			graphic.set(7340066, graphicData);  // graphicData
-			graphic.setAt(536940699, 0, lesionID);    // imageReference.  assign an ID so we can reference it in the annotation header later
+			graphic.set(Dicom.graphicData, graphicData);  // graphicData
+			graphic.setAt(Dicom.graphicNumber, 0, lesionID);    // imageReference.  assign an ID so we can reference it in the annotation header later
 		
 			// Aspects allows the point to have the SOPInstanceUID embedded so it can move between slices within
 			// the DataView, which is where the Lesion is deduced from later
@@ -457,7 +453,7 @@ namespace lornevia.application.telleren.net.servertest
 
 			// The graphic is appended to the annotation found above, whereas addROIs always adds a
 			// new annotation.
-			ga.add(7340041, graphic);   // (0070,0009) graphic sequence
+			ga.add(Dicom.graphicObjectSequence, graphic);   // (0070,0009) graphic sequence
 		
 			m_lesionManager.addLesion(dataView, ga, graphic);
 		}
@@ -504,7 +500,6 @@ namespace lornevia.application.telleren.net.servertest
 
 		private bool checkTable(double[] expectedResults)
 		{
-			ServerTest st = this;
 			// Every expected value must be found somewhere in the table. Extra rows in the table
 			// do not cause failure.
 			bool testSucceeded = true;
@@ -515,7 +510,7 @@ namespace lornevia.application.telleren.net.servertest
 			for (int i=1; i<m_measureControlsCLR.getNumberDisplayedRows(); i++)
 			{
 				string measurement = m_measureControlsCLR.getDisplayedCellValue(i, 4);
-				double displayedValue = st.extractMeasurement(measurement);
+				double displayedValue = this.extractMeasurement(measurement);
 
 				actualResults[i] = displayedValue;
 			}
@@ -528,7 +523,7 @@ namespace lornevia.application.telleren.net.servertest
 				{
 					// Any displayed row within EPSILON matches. Rows are not consumed, so one row
 					// can satisfy several expected values.
-					if (st.closeEnough(expectedResults[i], actualResults[j]))
+					if (this.closeEnough(expectedResults[i], actualResults[j]))
 					{
 						foundIt = true;
 					}
@@ -547,8 +542,7 @@ namespace lornevia.application.telleren.net.servertest
 		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object r_object = base.MemberwiseClone();
-			return r_object;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
@@ -591,8 +585,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object r_object = base.MemberwiseClone();
-				return r_object;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -642,8 +635,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -689,8 +681,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -738,8 +729,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -778,8 +768,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
@@ -808,14 +797,12 @@ namespace lornevia.application.telleren.net.servertest
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -860,14 +847,12 @@ namespace lornevia.application.telleren.net.servertest
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		#endregion
@@ -906,14 +891,12 @@ namespace lornevia.application.telleren.net.servertest
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		#endregion
@@ -940,8 +923,7 @@ namespace lornevia.application.telleren.net.servertest
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object r_object = base.MemberwiseClone();
-				return r_object;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]

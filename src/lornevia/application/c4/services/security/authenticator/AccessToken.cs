@@ -17,9 +17,7 @@ namespace lornevia.application.c4.services.security.authenticator
 
 		public virtual System.String get_UserID()
 		{
-			System.String tempString = null;
-			tempString = m_userID;
-			return tempString;
+			return m_userID;
 		}
 		public virtual void set_UserID(System.String userName)
 		{
@@ -27,11 +25,8 @@ namespace lornevia.application.c4.services.security.authenticator
 		}
 		public virtual System.String getXmlString()
 		{
-			System.String tempString2 = null;
-			tempString2 = "<AccessToken>" + "<UserName>" + m_userID + "</UserName>" +
+			return "<AccessToken>" + "<UserName>" + m_userID + "</UserName>" +
 				getChildrenXmlString() + "</AccessToken>";
-			System.String str = tempString2;
-			return str;
 		}
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/Exception;")]
 		public virtual void loadXmlString(System.String xmlString)
@@ -47,9 +42,7 @@ namespace lornevia.application.c4.services.security.authenticator
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public virtual System.String getChildrenXmlString()
 		{
-			System.String tempString = null;
-			tempString = "";
-			return tempString;
+			return "";
 		}
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -57,20 +50,14 @@ namespace lornevia.application.c4.services.security.authenticator
 		{
 			lang.ObjectImpl.clone(this);
 			{
-				System.Object tempObject3 = null;
-				tempObject3 = base.MemberwiseClone();
-				System.Object tempObject = tempObject3;
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
 			{
-				System.String tempString2 = null;
-				tempString2 = lang.ObjectImpl.jloToString(this);
-				System.String tempString = tempString2;
-				return tempString;
+				return lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}//ACCESSTOKEN

@@ -16,20 +16,14 @@ namespace lornevia.application.c4.services.security.authenticator
 		{
 			lang.ObjectImpl.clone(this);
 			{
-				System.Object tempObject3 = null;
-				tempObject3 = base.MemberwiseClone();
-				System.Object tempObject = tempObject3;
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
 			{
-				System.String tempString2 = null;
-				tempString2 = lang.ObjectImpl.jloToString(this);
-				System.String tempString = tempString2;
-				return tempString;
+				return lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

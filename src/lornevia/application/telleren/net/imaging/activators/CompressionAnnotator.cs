@@ -31,7 +31,6 @@ namespace lornevia.application.telleren.net.imaging.activators
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public override bool onModelChange(object source, lornevia.data.model.AttributeStateChange asc)
 		{
-			CompressionAnnotator compressionAnnotator = this;
 			lornevia.data.model.DataSet model = this.getModel();
 			// The model value is in seconds and is turned into milliseconds, defaulting to 0.30 s
 			// (300 ms) when the attribute is absent.
@@ -49,27 +48,25 @@ namespace lornevia.application.telleren.net.imaging.activators
 					this.timeout = 2000;
 				}
 			}
-			lornevia.data.model.DataSet dataSet = model.getDataSetAt(7340040, 0, (lornevia.data.model.DataSet) null);
+			lornevia.data.model.DataSet dataSet = model.getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
 			// A missing annotation data set or a blank configured text both leave the message
 			// empty, which the resource fallback below then replaces.
-			this.message = dataSet == null ? "" : StringImpl.trim(dataSet.getStringAt(7340038, 0, ""));
+			this.message = dataSet == null ? "" : StringImpl.trim(dataSet.getStringAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, ""));
 			lornevia.util.LocaleResourceManager locale = (lornevia.util.LocaleResourceManager) lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
-			string resourceString = compressionAnnotator.getResourceString("ModelChangeMsg");
+			string resourceString = this.getResourceString("ModelChangeMsg");
 			// Only an empty message takes the localized default; a configured non-blank text
 			// always wins.
 			if (StringImpl.length(this.message) == 0)
 			{
 				this.message = resourceString;
 			}
-			bool flag = true;
-			return flag;
+			return true;
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public override bool onModelChange(object source, lornevia.data.model.AspectStateChange asc)
 		{
-			bool flag = false;
-			return flag;
+			return false;
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4)]
@@ -103,12 +100,12 @@ namespace lornevia.application.telleren.net.imaging.activators
 				}
 				// The annotation template is copied into this inset's own graphic annotation, so
 				// each inset writes its text without touching the shared model.
-				lornevia.data.model.DataSet dataSet = annotator.getModel().getDataSetAt(7340040, 0, (lornevia.data.model.DataSet) null);
-				if (dataSet != null)
+				lornevia.data.model.DataSet textObject = annotator.getModel().getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
+				if (textObject != null)
 				{
-					lornevia.data.model.DataSet dataSet2 = ((lornevia.data.model.DataEntity) dataSet).infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
-					dataSet2.add(7340040, dataSet.copy());
-					this.data.add(7340033, dataSet2);
+					lornevia.data.model.DataSet annotation = ((lornevia.data.model.DataEntity) textObject).infospace().createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
+					annotation.add(lornevia.data.dicom.Dicom.textObjectSequence, textObject.copy());
+					this.data.add(lornevia.data.dicom.Dicom.graphicAnnotationSequence, annotation);
 				}
 			}
 
@@ -121,37 +118,36 @@ namespace lornevia.application.telleren.net.imaging.activators
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			public override void update(bool reset)
 			{
-				CompressionAnnotator.Indicator indicator = this;
-				lornevia.data.model.DataSet dataSetAt = this.data.getDataSetAt(7340033, 0, (lornevia.data.model.DataSet) null);
-				if (dataSetAt == null)
+				lornevia.data.model.DataSet annotation = this.data.getDataSetAt(lornevia.data.dicom.Dicom.graphicAnnotationSequence, 0, (lornevia.data.model.DataSet) null);
+				if (annotation == null)
 				{
 					return ;
 				}
-				lornevia.data.model.DataSet dataSetAt2 = dataSetAt.getDataSetAt(7340040, 0, (lornevia.data.model.DataSet) null);
-				if (dataSetAt2 != null)
+				lornevia.data.model.DataSet textObject = annotation.getDataSetAt(lornevia.data.dicom.Dicom.textObjectSequence, 0, (lornevia.data.model.DataSet) null);
+				if (textObject != null)
 				{
-					lornevia.data.model.DataNode dataNode = indicator.host();
-					if (dataNode != null)
+					lornevia.data.model.DataNode hostNode = this.host();
+					if (hostNode != null)
 					{
-						bool flag = false;
+						bool incomplete = false;
 						// Images not held in the cache are treated as complete and show no notice.
-						if (CompressionAnnotator.cache.contains((lornevia.data.model.DataSet) dataNode))
+						if (CompressionAnnotator.cache.contains((lornevia.data.model.DataSet) hostNode))
 						{
-							lornevia.net.client.TransientBulk.State value = CompressionAnnotator.cache.get((lornevia.data.model.DataSet) dataNode);
+							lornevia.net.client.TransientBulk.State value = CompressionAnnotator.cache.get((lornevia.data.model.DataSet) hostNode);
 							lornevia.net.util.codecs.EncodedImage encoded = (lornevia.net.util.codecs.EncodedImage) value;
 							// Data counts as still arriving when nothing has been received yet or
 							// the available byte count differs from the total length.
 							if (encoded.length() == 0 || encoded.available() != encoded.length())
 							{
-								flag = true;
+								incomplete = true;
 							}
 						}
-						if (flag)
+						if (incomplete)
 						{
 							// While data is incomplete the notice stays set and another check is
 							// scheduled, so polling continues until every visible image is
 							// complete.
-							dataSetAt2.setAt(7340038, 0, this.owner.message);
+							textObject.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, this.owner.message);
 							base.dirty = true;
 							this.owner.recharge();
 						}
@@ -159,7 +155,7 @@ namespace lornevia.application.telleren.net.imaging.activators
 						{
 							// The text is blanked rather than removed, so the graphic stays in
 							// place for the next check.
-							dataSetAt2.setAt(7340038, 0, "");
+							textObject.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "");
 							base.dirty = false;
 						}
 					}
@@ -192,15 +188,13 @@ namespace lornevia.application.telleren.net.imaging.activators
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -236,15 +230,13 @@ namespace lornevia.application.telleren.net.imaging.activators
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -291,15 +283,13 @@ namespace lornevia.application.telleren.net.imaging.activators
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -316,15 +306,13 @@ namespace lornevia.application.telleren.net.imaging.activators
 		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result = ObjectImpl.jloToString(this);
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 
 		/// <summary>
@@ -350,8 +338,8 @@ namespace lornevia.application.telleren.net.imaging.activators
 			lornevia.data.model.Infospace infospace = lornevia.core.ContextBroker.infospace();
 			lornevia.data.model.DataSet model = infospace.createDataSet(lornevia.data.dicom.Dicom.GraphicAnnotation);
 			lornevia.data.model.DataSet text = infospace.createDataSet(lornevia.data.dicom.Dicom.Text);
-			text.setAt(7340038, 0, "");
-			model.add(7340040, text);
+			text.setAt(lornevia.data.dicom.Dicom.unformattedTextValue, 0, "");
+			model.add(lornevia.data.dicom.Dicom.textObjectSequence, text);
 			return model;
 		}
 

@@ -58,7 +58,7 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 					bool LeftRight = "2d_telleren.xml".Equals(viewPage.getModel().getStringAt(ViewPage.Model.protocol, 0));
 					// The series whose tag 2097166 matches the first viewer's source series takes
 					// the left or top suffix; any other series takes the right or bottom one.
-					if (((DataSet)annotationSeries).getStringAt(2097166, 0, "").Equals(seriesInstanceUid))
+					if (((DataSet)annotationSeries).getStringAt(lornevia.data.dicom.Dicom.seriesInstanceUid, 0, "").Equals(seriesInstanceUid))
 					{
 						if (LeftRight)
 						{
@@ -163,10 +163,8 @@ namespace lornevia.application.telleren.net.ui.measurecontrols
 		}// public virtual void updateMeasurement(TableRow row, int measurementType, String layerId, String label, int lesionNumber, Object value)
 		public override String getSetID(DataSet image)
 		{
-			String setID;
 			// A null image gives an empty set ID instead of a call on null.
-			setID = (image == null) ? "" : NetUtils.viewName(image);
-			return setID;
+			return (image == null) ? "" : NetUtils.viewName(image);
 		}
 	}// NetMeasureControlsCore : MeasureControlsCore
 }// namespace lornevia.application.telleren.net.ui.measurecontrols

@@ -65,8 +65,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -79,8 +78,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -115,8 +113,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -129,8 +126,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -155,7 +151,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 					else if (e.get(count) is AspectStateChange)
 					{
 						AspectStateChange aspectStateChange = (AspectStateChange)e.get(count);
-						int num = aspectStateChange.tag();
+						int tag = aspectStateChange.tag();
 					}
 					count++;
 				}
@@ -176,8 +172,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -190,8 +185,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -250,8 +244,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -264,8 +257,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -299,8 +291,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object member = base.MemberwiseClone();
-				return member;
+				return base.MemberwiseClone();
 			}
 
 			/// <summary>
@@ -313,8 +304,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
             [JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -347,16 +337,15 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 			this.inputDataSourceChanged = new InputChangeListener(this);
 
 			this.ui = ui;
-			MPRControlsCore mPRControlsCore = this;
 			// ui must also implement Portal; otherwise this cast throws InvalidCastException.
 			Portal portal = (Portal)this.ui;
 			Port.Definition[] definition = new Port.Definition[2];
 
 			definition[0] = new Port.Definition("#ModelPort", true, 1, new Class[] { Class.FromType(typeof(DataSet)) });
 
-			definition[1] = new Port.Definition("#InputPort", false, 2147483647, new Class[] { Class.FromType(typeof(DataView)) });
+			definition[1] = new Port.Definition("#InputPort", false, int.MaxValue, new Class[] { Class.FromType(typeof(DataView)) });
 
-			mPRControlsCore.portal = new PortalImpl(portal, definition);
+			this.portal = new PortalImpl(portal, definition);
 
 			this.portal.port("#ModelPort").addListener(this.modelPortSink);
 			this.portal.port("#InputPort").addListener(this.inputPortSink);
@@ -464,7 +453,6 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </summary>
 		public virtual void setProperty(DataView dv, int tag, string value)
 		{
-			MPRControlsCore mPRControlsCore = this;
 			for (int index = 0; index < dv.length(0); index++)
 			{
 				DataSet dataSet = dv.image(new DataPoint(index));
@@ -472,7 +460,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 				{
 					continue;
 				}
-				DataAttribute dataAttribute = mPRControlsCore.get(dataSet, tag);
+				DataAttribute dataAttribute = this.get(dataSet, tag);
 				if (dataAttribute is DoubleAttribute)
 				{
 					// java.lang.Double parses the text, so a non-numeric value throws
@@ -493,7 +481,6 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		/// </summary>
 		public virtual string getProperty(int tag)
 		{
-			MPRControlsCore mPRControlsCore = this;
 			string str = "";
 			string str1;
 			if (this.inputs.size() == 0)
@@ -516,7 +503,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 					}
 					else
 					{
-						DataAttribute dataAttribute = mPRControlsCore.get(dataSet, tag);
+						DataAttribute dataAttribute = this.get(dataSet, tag);
 						str1 = (dataAttribute == null ? str : dataAttribute.getAt(0).ToString());
 					}
 				}
@@ -584,8 +571,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		public virtual object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object member = base.MemberwiseClone();
-			return member;
+			return base.MemberwiseClone();
 		}
 
 		/// <summary>
@@ -598,8 +584,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 		[JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string str = ObjectImpl.jloToString(this);
-			return str;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }
