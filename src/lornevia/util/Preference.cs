@@ -58,12 +58,12 @@ namespace lornevia.util
 		}
 	}
 
-    public static readonly Preference.Extractor ExtractorImpl = new Preference.ap();
+    public static readonly Preference.Extractor ExtractorImpl = new Preference.ReferenceExtractor();
 	
     /// <summary>
     /// Parses ${key} and ${key=default} references, including braces nested inside the reference.
     /// </summary>
-    public class ap : Preference.Extractor 
+    public class ReferenceExtractor : Preference.Extractor 
         {
 	
 		private const string PREFIX = "${";
@@ -94,7 +94,7 @@ namespace lornevia.util
 		/// that is, nested ${/} markup. </returns>
 		public string[] extract(string value, int from, int[] index) 
 		{
-			Preference.ap akp = this;
+			Preference.ReferenceExtractor akp = this;
 
 			int[] bl4 = akp.getStartEnd(value, from);
 
@@ -147,7 +147,7 @@ namespace lornevia.util
 		
 		private string unquote(string v) 
 		{
-			Preference.ap akp = this;
+			Preference.ReferenceExtractor akp = this;
 			
 			// Strings shorter than 2 characters are returned as they are. Quotes are removed only
 			// when the first and last characters are both quotes, and they need not be the same
