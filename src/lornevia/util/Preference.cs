@@ -226,9 +226,9 @@ namespace lornevia.util
     /// <summary>
     /// Expander that returns each value as it is.
     /// </summary>
-    private static readonly Preference.Expander DefaultExpander = new Preference.au();
+    private static readonly Preference.Expander DefaultExpander = new Preference.LiteralExpander();
 	
-    			    	public class au : Preference.Expander 
+    			    	public class LiteralExpander : Preference.Expander 
 	{
 			public string expand(string key, string value, java.util.Properties props) 
 			{
