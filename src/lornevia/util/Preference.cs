@@ -240,7 +240,7 @@ namespace lornevia.util
     /// Empty map. The size, contains and clear members answer as empty, but get, put, remove and
     /// the views throw, so callers must test containsKey before calling get.
     /// </summary>
-    public class aq : Map 
+    public class EmptyMapImpl : Map 
 		{
 			public int size() 
 			{
@@ -302,7 +302,7 @@ namespace lornevia.util
 			}
 		}
 
-    private static readonly Map EmptyMap = new Preference.aq();
+    private static readonly Map EmptyMap = new Preference.EmptyMapImpl();
 	
     private static readonly Preference.Identity IMPLICIT = new Preference.Identity();
 	
