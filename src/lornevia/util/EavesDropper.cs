@@ -69,7 +69,7 @@ public class EavesDropper {
 	// Local class that wraps a monitor function
 	[System.ComponentModel.Browsable(false)]
 	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-	public class cw : StateChangeListener {
+	public class LoggingListener : StateChangeListener {
 
 		public virtual void occurred(object source,
 		                            StateChangeEvent @event) {
