@@ -29,10 +29,10 @@ namespace lornevia.toolkit.hardcopy
 		
 		private sealed class Specific : Proxy.Specific
 		{
-			private Job ct;
+			private Job owner;
 			public Specific(Job a, int type) : base(a.me(), type)
 			{
-				this.ct = a;
+				this.owner = a;
 			}
 		}
 		public Job(Connection connection) : base(connection, HCJ_INSERT)
