@@ -153,13 +153,13 @@ namespace lornevia.toolkit.imaging
 		private class Specific:Proxy.Specific
 		{
 			
-			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)] [JavaFlags(32770)] private BinaryVolumeTransformer da;
+			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)] [JavaFlags(32770)] private BinaryVolumeTransformer owner;
 			
 			[JavaFlags(0)]
 			public Specific(BinaryVolumeTransformer a, int type):base(a.me(), type)
 			{
 				// The getClass(null) call runs only when the owner is null.
-				this.da = a;if (a == null) ObjectImpl.getClass(null);
+				this.owner = a;if (a == null) ObjectImpl.getClass(null);
 			}
 		}
 		/// <summary>
@@ -207,14 +207,14 @@ namespace lornevia.toolkit.imaging
 			private const int BVF_SET = 636;
 			
 			
-			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)] [JavaFlags(32770)] private BinaryVolumeTransformer db;
+			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)] [JavaFlags(32770)] private BinaryVolumeTransformer owner;
 			
 			[JavaFlags(0)]
 			public SpecificSet(BinaryVolumeTransformer a, BinaryVolumeTransformer.SetCommand type):base(a, BinaryVolumeTransformer.SpecificSet.BVF_SET)
 			{
 				
 				
-				this.db = a;if (a == null) ObjectImpl.getClass(null);
+				this.owner = a;if (a == null) ObjectImpl.getClass(null);
 				pack(type.value);pack(0);
 			}
 			
