@@ -405,12 +405,12 @@ namespace lornevia.toolkit.imaging
 		internal class Specific:Proxy.Specific
 		{
 			
-			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)] [JavaFlags(32770)] private Bitplane dc;
+			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)] [JavaFlags(32770)] private Bitplane owner;
 			
 			[JavaFlags(0)]
 			public Specific(Bitplane a, int type):base(a.me(), type)
 			{
-				this.dc = a;if (a == null) ObjectImpl.getClass(null);
+				this.owner = a;if (a == null) ObjectImpl.getClass(null);
 			}
 		}
 		[JavaFlags(57)]
