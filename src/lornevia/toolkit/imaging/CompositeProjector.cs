@@ -292,12 +292,12 @@ namespace lornevia.toolkit.imaging
 		{
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
-			private CompositeProjector dg;
+			private CompositeProjector owner;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
 			public Specific(CompositeProjector a, int type) : base(a.me(), type)
 			{
-				this.dg = a;
+				this.owner = a;
 				if (a == null)
 					com.ms.vjsharp.lang.ObjectImpl.getClass(a);
 			}
