@@ -271,7 +271,7 @@ private class BrowserNode : System.Object {
 	public readonly System.String id;
 
 	/// <summary>The browser owning this node.</summary>
-	private DataBrowser fq;
+	private DataBrowser browser;
 
 	////////////////////////////////////////////////////////////////////////////////
 	//***                             Constructors                               ***//
@@ -279,28 +279,28 @@ private class BrowserNode : System.Object {
 	/// <summary>Constructs a root item.</summary>
 	/// <param name="parent">the parent in the component hierarchy</param>
 	/// <javaFlags>0</javaFlags>
-	public BrowserNode(DataBrowser fq, TreeView parent) {
+	public BrowserNode(DataBrowser browser, TreeView parent) {
 		// The root item takes the data entity's name, or the source string when browsing a
 		// DataSourceNavigator. Image index 0 is used for it.
-		this.fq = fq;
+		this.browser = browser;
 
 		// Create the actual item
-		System.String title = fq.navi.dataEntity().name();
-		if (fq.navi is DataSourceNavigator) {
-			title = ((DataSourceNavigator)fq.navi).source();
+		System.String title = browser.navi.dataEntity().name();
+		if (browser.navi is DataSourceNavigator) {
+			title = ((DataSourceNavigator)browser.navi).source();
 		}
 		item = new System.Windows.Forms.TreeNode(title, 0, 0);
 		item.Tag = this;
-		id = fq.navi.getAttribute("ID", "");
+		id = browser.navi.getAttribute("ID", "");
 
 		// Create the fake item and attach the item to the tree view
 		addFakeItem();
 		// The placeholder child is added before the item goes into the tree so that the item shows
 		// as expandable and the first expand triggers a load.
-		fq.treeView1.Nodes.Add(item);
+		browser.treeView1.Nodes.Add(item);
 
 		// Expand root automatically
-		fq.treeView1.SelectedNode = item;
+		browser.treeView1.SelectedNode = item;
 		// Selecting first raises onAfterSelect, which moves the navigator and fills the grid.
 		// Expanding then loads the children lazily.
 		item.Expand();
@@ -310,20 +310,20 @@ private class BrowserNode : System.Object {
 	/// <param name="node">the underlying metadata node</param>
 	/// <param name="parent">the parent in the component hierarchy</param>
 	/// <param name="style">the style to be attached</param>
-	private BrowserNode(DataBrowser fq, TreeNode parent, NodeStyle style) {
-		this.fq = fq;
+	private BrowserNode(DataBrowser browser, TreeNode parent, NodeStyle style) {
+		this.browser = browser;
 
 		// Create the item
 		item = new System.Windows.Forms.TreeNode("", style.image, style.image);
 		// This requires the navigator to be positioned on the child already. loadChildren calls
 		// this constructor while it iterates with the shared navigator.
-		id = fq.navi.getAttribute("ID", "");
+		id = browser.navi.getAttribute("ID", "");
 
 		// Determine the node and its caption text
 		System.String text = "";
-		System.String nodeText = fq.navi.localName();
+		System.String nodeText = browser.navi.localName();
 		
-		DataNode node = (DataNode)fq.navi.dataEntity();
+		DataNode node = (DataNode)browser.navi.dataEntity();
 		java.util.Iterator i = node.iterator();
 		while (i.hasNext()) {
 			DataAttribute a = (DataAttribute)i.next();
@@ -360,7 +360,7 @@ private class BrowserNode : System.Object {
 	/// <returns>true if the node could be repositioned</returns>
 	/// <javaFlags>0</javaFlags>
 	public System.Boolean positionNavigator() {
-		return (System.Boolean)(fq.navi.moveToId(id) ? true : false);
+		return (System.Boolean)(browser.navi.moveToId(id) ? true : false);
 	}
 
 	////////////////////////////////////////////////////////////////////////////////
@@ -400,17 +400,17 @@ private class BrowserNode : System.Object {
 		System.Boolean anyChild = false;
 		// Other handlers may have moved the shared navigator since this node was built, so it is
 		// put back here first.
-		fq.navi.moveToId(id);
-		if (fq.navi.moveToFirstChild()) {
+		browser.navi.moveToId(id);
+		if (browser.navi.moveToFirstChild()) {
 			do {
-				System.String childName = fq.navi.localName();
+				System.String childName = browser.navi.localName();
 				NodeStyle childStyle = NodeStyle.getStyle(childName);
 				// A child with no registered style is skipped. With the grid disabled no styles
 				// exist at all, so no children ever load.
 				if (childStyle == null) continue;
-				new DataBrowser.BrowserNode(fq, item, childStyle);
+				new DataBrowser.BrowserNode(browser, item, childStyle);
 				anyChild = true;
-			} while (fq.navi.moveToNext());
+			} while (browser.navi.moveToNext());
 		}
 		return anyChild;
 	}
