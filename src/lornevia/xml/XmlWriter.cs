@@ -25,7 +25,7 @@ namespace lornevia.xml
 		/// Holds one of the STATE_* values. Each write method checks it to reject calls made in the
 		/// wrong order, for example attributes after content.
 		/// </summary>
-		int ej = STATE_START; // state is one of the number above
+		int currentState = STATE_START; // state is one of the number above
 		char quoteChar = (char) ((sbyte) '\"'); // one of '\'' or '\"'
 		int intendStep = 2;
 		int cbDepth = 0; // depth of XMLElement stack
@@ -75,7 +75,7 @@ namespace lornevia.xml
             out_Renamed.write("utf-8");
             out_Renamed.write((int)quoteChar);
             out_Renamed.write("?>");
-			ej = XmlWriter.STATE_PROLOG;
+			currentState = XmlWriter.STATE_PROLOG;
 		}
 		
 		public virtual void  writeEndDocument()
@@ -84,7 +84,7 @@ namespace lornevia.xml
 			{
 				writeEndElement();
 			}
-			ej = XmlWriter.STATE_EPILOG;
+			currentState = XmlWriter.STATE_EPILOG;
 		}
 		
 		public virtual void  writeStartElement(System.String localName)
@@ -151,7 +151,7 @@ namespace lornevia.xml
 				out_Renamed.write((char) ((sbyte) ':'));
 			}
 			out_Renamed.write(localName);
-			ej = XmlWriter.STATE_ELEMENT;
+			currentState = XmlWriter.STATE_ELEMENT;
 			cbDepth++;
 			// Stores the qualified name, so the end tag can be written without resolving the
 			// prefix again.
@@ -187,7 +187,7 @@ namespace lornevia.xml
 		
 		void  closeStartElement()
 		{
-            if (ej != XmlWriter.STATE_ELEMENT)
+            if (currentState != XmlWriter.STATE_ELEMENT)
 			{
 				return ;
 			}
@@ -195,7 +195,7 @@ namespace lornevia.xml
             // scope, which the matching writeEndElement pops.
             writeNamespaces();
             out_Renamed.write((char)((sbyte)'>'));
-            ej = XmlWriter.STATE_CONTENT;
+            currentState = XmlWriter.STATE_CONTENT;
 		}
 
         void writeNamespaces()
@@ -234,7 +234,7 @@ namespace lornevia.xml
 			cbDepth--;
 			// With no content written yet, the tag is closed as empty (" />") instead of with a
 			// separate end tag.
-			if (ej == XmlWriter.STATE_ELEMENT)
+			if (currentState == XmlWriter.STATE_ELEMENT)
 			{
                 writeNamespaces();
                 out_Renamed.write(" />");
@@ -249,7 +249,7 @@ namespace lornevia.xml
 			nsmgr.popScope();
             // Closing the root moves to the epilog, so a second root element is not treated as
             // content.
-            ej = elements.Count == 0 ? XmlWriter.STATE_EPILOG : XmlWriter.STATE_CONTENT;
+            currentState = elements.Count == 0 ? XmlWriter.STATE_EPILOG : XmlWriter.STATE_CONTENT;
 		}
 
 		/// <summary>
@@ -274,7 +274,7 @@ namespace lornevia.xml
 		
 		public virtual void  writeAttributeString(System.String prefix, System.String localName, System.String ns, System.String value)
 		{
-			if (ej != XmlWriter.STATE_ELEMENT)
+			if (currentState != XmlWriter.STATE_ELEMENT)
 			{
 				throw new System.InvalidOperationException();
 			}
@@ -391,10 +391,10 @@ namespace lornevia.xml
 			out_Renamed.write((int) quoteChar);
 			// The attribute state makes writeStringInternal escape the quote character in use. The
 			// previous state comes back afterwards.
-			int saveState = ej;
-			ej = XmlWriter.STATE_ATTRIBUTE;
+			int saveState = currentState;
+			currentState = XmlWriter.STATE_ATTRIBUTE;
 			writeStringInternal(value);
-			ej = saveState;
+			currentState = saveState;
 			out_Renamed.write((int) quoteChar);
 		}
 
@@ -408,14 +408,14 @@ namespace lornevia.xml
 			// keeps that tag open.
 			if (text.Equals(EMPTY))
 			{
-				if (ej != XmlWriter.STATE_ELEMENT)
+				if (currentState != XmlWriter.STATE_ELEMENT)
 				{
 					throw new System.InvalidOperationException();
 				}
 			}
             else {
 				closeStartElement();
-				if (ej != XmlWriter.STATE_CONTENT)
+				if (currentState != XmlWriter.STATE_CONTENT)
 				{
 					throw new System.InvalidOperationException();
 				}
@@ -456,7 +456,7 @@ namespace lornevia.xml
 				switch ((int) c)
 				{
 					case (int) '\"': 
-						if (ej == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\"')
+						if (currentState == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\"')
 						{
 							out_Renamed.write("&quot;");
 						}
@@ -466,7 +466,7 @@ namespace lornevia.xml
 						continue;
 					
 					case (int) '\'': 
-						if (ej == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\'')
+						if (currentState == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\'')
 						{
 							out_Renamed.write("&apos;");
 						}
@@ -510,7 +510,7 @@ namespace lornevia.xml
 				throw new System.ArgumentException();
 			}
 			closeStartElement();
-			if (ej != XmlWriter.STATE_CONTENT)
+			if (currentState != XmlWriter.STATE_CONTENT)
 			{
 				throw new System.InvalidOperationException();
 			}
@@ -539,7 +539,7 @@ namespace lornevia.xml
 		
 		public virtual int state()
 		{
-			return ej;
+			return currentState;
 		}
 		
 		public virtual System.String lookupPrefix(System.String uri)
@@ -547,7 +547,7 @@ namespace lornevia.xml
 			uri = nameTable.get(uri);
 			// While a start tag is open, its pending declarations take precedence over those
 			// already in scope.
-			if (ej == XmlWriter.STATE_ELEMENT)
+			if (currentState == XmlWriter.STATE_ELEMENT)
 			{
 				System.String result = xmlns.lookupPrefix(uri);
 				if (result != null)
@@ -563,7 +563,7 @@ namespace lornevia.xml
 			writeEndDocument();
 			out_Renamed.flush();
 			out_Renamed.close();
-			ej = XmlWriter.STATE_CLOSED;
+			currentState = XmlWriter.STATE_CLOSED;
 		}
 		
 		public virtual void  setIndentation(int step)
@@ -583,7 +583,7 @@ namespace lornevia.xml
 			// A step of 0 turns off newlines as well as indentation.
 			if (intendStep == 0)
 				return ;
-			if (ej != XmlWriter.STATE_START)
+			if (currentState != XmlWriter.STATE_START)
 			{
 				if (forceNewLine)
 				{
