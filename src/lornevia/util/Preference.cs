@@ -94,9 +94,7 @@ namespace lornevia.util
 		/// that is, nested ${/} markup. </returns>
 		public string[] extract(string value, int from, int[] index) 
 		{
-			Preference.ReferenceExtractor akp = this;
-
-			int[] bl4 = akp.getStartEnd(value, from);
+			int[] bl4 = getStartEnd(value, from);
 
 			int i = bl4[0];
 			
@@ -128,7 +126,7 @@ namespace lornevia.util
 			{
 				// The default is trimmed and then loses one pair of surrounding quotes. "${k= 'a
 				// b' }" gives the default a b.
-				s1 = akp.unquote(StringImpl.trim(StringImpl.substring(s, k + 1)));
+				s1 = unquote(StringImpl.trim(StringImpl.substring(s, k + 1)));
 				
 				s = StringImpl.trim(StringImpl.substring(s, 0, k));
 			}
@@ -147,19 +145,17 @@ namespace lornevia.util
 		
 		private string unquote(string v) 
 		{
-			Preference.ReferenceExtractor akp = this;
-			
 			// Strings shorter than 2 characters are returned as they are. Quotes are removed only
 			// when the first and last characters are both quotes, and they need not be the same
 			// kind.
-			if (StringImpl.length(v) < 2 || !akp.isQuote(StringImpl.charAt(v, 0))) 
+			if (StringImpl.length(v) < 2 || !isQuote(StringImpl.charAt(v, 0))) 
 			{
 				return v;
 			}
 			
 			int i = StringImpl.length(v) - 1;
 			
-			if (!akp.isQuote(StringImpl.charAt(v, i))) 
+			if (!isQuote(StringImpl.charAt(v, i))) 
 			{
 				return v;
 			}
