@@ -94,11 +94,11 @@ namespace lornevia.util
 		/// that is, nested ${/} markup. </returns>
 		public string[] extract(string value, int from, int[] index) 
 		{
-			int[] bl4 = getStartEnd(value, from);
+			int[] startEnd = getStartEnd(value, from);
 
-			int i = bl4[0];
+			int i = startEnd[0];
 			
-			int j = bl4[1];
+			int j = startEnd[1];
 			
 			if (i < 0 || j < 0) 
 			{
@@ -702,12 +702,12 @@ namespace lornevia.util
 		
 		java.lang.StringBuffer sBuffer = null;
 		
-		int[] bl4 = new int[2];
+		int[] startEnd = new int[2];
 		int index = 0;
 		
-		// bl4 receives [start, end) of each reference found. index moves to the end of that
+		// startEnd receives [start, end) of each reference found. index moves to the end of that
 		// reference, so the text between references is copied exactly once.
-		string[] values = macro.extract(value, index, bl4);
+		string[] values = macro.extract(value, index, startEnd);
 
 		while (values != null)
 		{
@@ -718,7 +718,7 @@ namespace lornevia.util
 				sBuffer = new java.lang.StringBuffer();
 			}
 
-			sBuffer.append(StringImpl.substring(value, index, bl4[0]));
+			sBuffer.append(StringImpl.substring(value, index, startEnd[0]));
 
 			string def = values[1];
 
@@ -769,8 +769,8 @@ namespace lornevia.util
 			// copied back unchanged.
 			sBuffer.append(def);
 
-			index = bl4[1];
-			values = macro.extract(value, index, bl4);
+			index = startEnd[1];
+			values = macro.extract(value, index, startEnd);
 		}
 
 		return (sBuffer!=null? sBuffer.append(StringImpl.substring(value,index)).ToString(): value);
