@@ -19,16 +19,16 @@ namespace lornevia.util
 	{
 		
 		
-		private int[] eh;
+		private int[] items;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public void add(int tag) 
 		{
 			// A tag that is already present is ignored, so repeated adds leave the set unchanged.
 			bool flag = false;
-			for(int i = 0; i<this.eh.Length; i++)
+			for(int i = 0; i<this.items.Length; i++)
 			{
-				if(eh[i]==tag)
+				if(items[i]==tag)
 				{
 					flag=true;
 					break;
@@ -37,10 +37,10 @@ namespace lornevia.util
 			if(!flag)
 			{
 				// Grow by exactly one slot. With {3, 7}, adding 9 gives a new array {3, 7, 9}.
-				int[] eh2 = new int[this.eh.Length+1];
-				Array.Copy(this.eh,0,eh2,0,this.eh.Length);
-				eh2[this.eh.Length]=tag;
-				this.eh=eh2;
+				int[] grown = new int[this.items.Length+1];
+				Array.Copy(this.items,0,grown,0,this.items.Length);
+				grown[this.items.Length]=tag;
+				this.items=grown;
 			}
 		}
 
@@ -48,13 +48,13 @@ namespace lornevia.util
         public int[] tags() 
 		{
 			// Returns a copy, so callers can change the result without touching the shared set.
-			return (int[]) this.eh.Clone();
+			return (int[]) this.items.Clone();
 		}
 		
 		public Identity() 
 		{
 			// Starts empty, so tags() returns a zero-length array and never null.
-			this.eh = new int[0];
+			this.items = new int[0];
 		}
 	}
 
