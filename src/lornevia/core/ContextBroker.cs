@@ -332,8 +332,7 @@ namespace lornevia.core
 
         private static Logger logger()
         {
-            Logger _b = _log;
-            return _b;
+            return _log;
         }
 
         public ContextBroker()

@@ -49,8 +49,7 @@ namespace lornevia.core
             {
                 // The value is the actor passed to the constructor, which PortalImpl replaces with
                 // the portal itself when it is given null.
-                Portal temp_Portal = actor;
-                return temp_Portal;
+                return actor;
             }
             
         }
@@ -68,8 +67,7 @@ namespace lornevia.core
         {
             get
             {
-                Port.Definition temp_Definition = defn;
-                return temp_Definition;
+                return defn;
             }
             
         }
@@ -106,14 +104,12 @@ namespace lornevia.core
         ///</returns>
         public virtual Iterator iterator()
         {
-            Iterator temp_Iterator = pins().iterator();
-            return temp_Iterator;
+            return pins().iterator();
         }
         
         public virtual System.Collections.IEnumerator GetEnumerator()
         {
-            System.Collections.IEnumerator temp_IEnumerator = new Enumerator(iterator());
-            return temp_IEnumerator;
+            return new Enumerator(iterator());
         }
         
         /// <summary> Creates a port with the given actor hosting and definition.
@@ -144,8 +140,7 @@ namespace lornevia.core
         /// </returns>
         public string role()
         {
-            string temp_String = defn.role;
-            return temp_String;
+            return defn.role;
         }
         
         /// <seealso cref="#role">
@@ -154,8 +149,7 @@ namespace lornevia.core
         {
             get
             {
-                string temp_String = role();
-                return temp_String;
+                return role();
             }
             
         }
@@ -164,8 +158,7 @@ namespace lornevia.core
         /// </returns>
         public int count()
         {
-            int temp_int = connections.size();
-            return temp_int;
+            return connections.size();
         }
         
         /// <seealso cref="#count">
@@ -174,8 +167,7 @@ namespace lornevia.core
         {
             get
             {
-                int temp_int = count();
-                return temp_int;
+                return count();
             }
             
         }
@@ -191,8 +183,7 @@ namespace lornevia.core
         /// </returns>
         public int capacity()
         {
-            int temp_int = defn.capacity;
-            return temp_int;
+            return defn.capacity;
         }
         
         /// <seealso cref="#capacity">
@@ -201,8 +192,7 @@ namespace lornevia.core
         {
             get
             {
-                int temp_int = capacity();
-                return temp_int;
+                return capacity();
             }
             
         }
@@ -214,8 +204,7 @@ namespace lornevia.core
         /// </returns>
         public bool anonymous()
         {
-            bool temp_bool = defn.anonymous;
-            return temp_bool;
+            return defn.anonymous;
         }
         
         /// <seealso cref="#anonymous">
@@ -224,8 +213,7 @@ namespace lornevia.core
         {
             get
             {
-                bool temp_bool = anonymous();
-                return temp_bool;
+                return anonymous();
             }
             
         }
@@ -249,8 +237,7 @@ namespace lornevia.core
         /// </returns>
         public bool privileged()
         {
-            bool temp_bool = defn.privileged;
-            return temp_bool;
+            return defn.privileged;
         }
         
         /// <seealso cref="#privileged">
@@ -259,8 +246,7 @@ namespace lornevia.core
         {
             get
             {
-                bool temp_bool = privileged();
-                return temp_bool;
+                return privileged();
             }
             
         }
@@ -288,8 +274,7 @@ namespace lornevia.core
         {
             get
             {
-                Class[] temp = obligations();
-                return temp;
+                return obligations();
             }
             
         }
@@ -302,8 +287,7 @@ namespace lornevia.core
         /// </param>
         public bool contains(string name)
         {
-            bool temp_bool = pin(name) != null;
-            return temp_bool;
+            return pin(name) != null;
         }
         
         /// <param name="wire">the device (wire object) to find
@@ -343,8 +327,7 @@ namespace lornevia.core
         /// </seealso>
         public bool isConnectable(Class klass)
         {
-            bool temp_bool = defn.compliant(klass);
-            return temp_bool;
+            return defn.compliant(klass);
         }
         
         /// <returns> a read-only list view of the current state (not a copy) of the
@@ -402,8 +385,7 @@ namespace lornevia.core
         {
             get
             {
-                Pin temp_Pin = pin(index);
-                return temp_Pin;
+                return pin(index);
             }
             
         }
@@ -448,8 +430,7 @@ namespace lornevia.core
         {
             get
             {
-                Pin temp_Pin = pin(name);
-                return temp_Pin;
+                return pin(name);
             }
             
         }

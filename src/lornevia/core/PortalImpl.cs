@@ -92,14 +92,12 @@ namespace lornevia.core
 		/// <summary> Same as {@link #ports}.</summary>
 		public virtual java.util.Iterator iterator()
 		{
-			java.util.Iterator temp_Iterator = ports();
-			return temp_Iterator;
+			return ports();
 		}
 		
 		public virtual System.Collections.IEnumerator GetEnumerator()
 		{
-			System.Collections.IEnumerator temp_IEnumerator = new Enumerator(iterator());
-			return temp_IEnumerator;
+			return new Enumerator(iterator());
 		}
 		
 		/// <memory> A connection (physical or virtual) is always made between
@@ -192,8 +190,7 @@ namespace lornevia.core
 		/// </seealso>
 		public virtual bool  containsPort(System.String role)
 		{
-			bool temp_bool = port(role) != null;
-			return temp_bool;
+			return port(role) != null;
 		}
 		
 		/// <returns> an iterator over the ports in the portal
@@ -242,8 +239,7 @@ namespace lornevia.core
 		{
 			get
 			{
-				Port temp_Port = port(name);
-				return temp_Port;
+				return port(name);
 			}
 			
 		}
@@ -361,8 +357,7 @@ namespace lornevia.core
 		[MethodImpl(MethodImplOptions.Synchronized)]
 		public virtual int count()
 		{
-            int temp_int = portList.size();
-			return temp_int;
+            return portList.size();
 		}
 
         /// <returns> an ASCII string representing the overall port container's contents

@@ -44,14 +44,12 @@ namespace lornevia.interop {
 				// Runs the runtime clone check first, so a type that must not be cloned throws
 				// before the shallow copy is made.
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString() {
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 
 
@@ -77,14 +75,12 @@ namespace lornevia.interop {
 				[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 				public virtual object MemberwiseClone() {
 					ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 				[JavaFlags(4227073)]
 				public override string ToString() {
-					string result = ObjectImpl.jloToString(this);
-					return result;
+					return ObjectImpl.jloToString(this);
 				}
 				
 

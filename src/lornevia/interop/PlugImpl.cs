@@ -51,8 +51,7 @@ namespace lornevia.interop {
 		}
 
 		public virtual DataSet getModel() {
-			DataSet result = this.modelSentry.getDataSet();
-			return result;
+			return this.modelSentry.getDataSet();
 		}
 
 		/// <summary>
@@ -65,14 +64,12 @@ namespace lornevia.interop {
 
 		[JavaFlags(4)]
 		public virtual DataDomainSentry model() {
-			DataDomainSentry result = this.modelSentry;
-			return result;
+			return this.modelSentry;
 		}
 
 		[JavaFlags(4)]
 		public virtual bool qualify(DataSet set, DataSet parent) {
-			bool result = true;
-			return result;
+			return true;
 		}
 
 		[JavaFlags(4)]
@@ -81,8 +78,7 @@ namespace lornevia.interop {
 
 		[JavaFlags(4)]
 		public virtual DataViewActor data() {
-			DataViewActor result = this.dataView;
-			return result;
+			return this.dataView;
 		}
 
 		[JavaFlags(4)]
@@ -93,8 +89,7 @@ namespace lornevia.interop {
 		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		public override object MemberwiseClone() {
 			ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 
@@ -107,8 +102,7 @@ namespace lornevia.interop {
 			private PlugImpl owner;
 
 			public virtual bool belongs(DataSet set, DataSet parent) {
-				bool result = this.owner.qualify(set, parent);
-				return result;
+				return this.owner.qualify(set, parent);
 			}
 
 			public ModelQualifier(PlugImpl owner) {
@@ -124,14 +118,12 @@ namespace lornevia.interop {
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual object MemberwiseClone() {
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString() {
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -159,14 +151,12 @@ namespace lornevia.interop {
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual object MemberwiseClone() {
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString() {
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -200,14 +190,12 @@ namespace lornevia.interop {
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual object MemberwiseClone() {
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString() {
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -235,14 +223,12 @@ namespace lornevia.interop {
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual object MemberwiseClone() {
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString() {
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -57,22 +57,19 @@ namespace lornevia.interop {
 		/// Fixed value; it does not depend on the raster.
 		/// </summary>
 		public virtual string getTransferSyntax() {
-			string transferSyntax = "0.0.0.0.0.0.0";
-			return transferSyntax;
+			return "0.0.0.0.0.0.0";
 		}
 
 		[JavaFlags(4227077)]
 		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		public virtual object MemberwiseClone() {
 			ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
 		public override string ToString() {
-			string result = ObjectImpl.jloToString(this);
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -170,8 +170,7 @@ namespace lornevia.interop.accuimage
 		/// <summary>Return native rendering context </summary>
 		public virtual long peer()
 		{
-			long result = peerHandle;
-			return result;
+			return peerHandle;
 		}
 
 		/// <summary> Notification of model changes</summary>
@@ -412,8 +411,7 @@ namespace lornevia.interop.accuimage
 		private long nireset(long peer)
 		{
 			// Same library choice as the if/else blocks elsewhere, written as a conditional.
-			long result = unicode ? niresetw(peer) : nireseta(peer);
-			return result;
+			return unicode ? niresetw(peer) : nireseta(peer);
 		}
 
 		/// <summary>start plugin </summary>

@@ -876,8 +876,7 @@ namespace lornevia.interop.accuimage
 	
 	public virtual DataNode[] getSeries(string patientId, string modality, string studyDate)
 	{
-	    DataNode[] seriesList = null;
-	    return seriesList;
+	    return null;
 	}
 
 	// Set the series attributes of interest for plugins
