@@ -11,13 +11,11 @@ namespace lornevia.xml{
 
 		static public System.String xmlUri()
 		{
-			System.String xmlUri_Renamed = "http://www.w3.org/XML/1998/namespace";
-			return xmlUri_Renamed;
+			return "http://www.w3.org/XML/1998/namespace";
 		}
 		static public System.String xmlnsUri()
 		{
-			System.String xmlnsUri_Renamed = "http://www.w3.org/2000/xmlns/";
-			return xmlnsUri_Renamed;
+			return "http://www.w3.org/2000/xmlns/";
 		}
 
 		public XmlNamespaceManager():this(new XmlNameTable())
@@ -45,8 +43,7 @@ namespace lornevia.xml{
 			// Any scope change can alter which prefix a URI maps to, so the whole cache is
 			// cleared.
 			hashByUri.Clear();
-			bool retval = PopScope();
-			return retval;
+			return PopScope();
 		}
 		public virtual void  pushScope()
 		{
@@ -62,13 +59,11 @@ namespace lornevia.xml{
 				System.Object o = valuesEnum.Current;
 				list.add(o);
 			}
-			java.util.Iterator retval = list.iterator();
-			return retval;
+			return list.iterator();
 		}
 		public virtual bool  hasNamespace(System.String prefix)
 		{
-			bool retval = HasNamespace(prefix);
-			return retval;
+			return HasNamespace(prefix);
 		}
 		public virtual System.String lookupPrefix(System.String uri)
 		{
@@ -91,19 +86,16 @@ namespace lornevia.xml{
 		public virtual System.String lookupNamespace(System.String prefix)
 		{
 			// A null prefix yields null without consulting the base manager.
-			System.String retval = prefix == null ? null : LookupNamespace(prefix);
-			return retval;
+			return prefix == null ? null : LookupNamespace(prefix);
 		}
 		public virtual System.String getDefaultNamespace()
 		{
-			System.String retval = DefaultNamespace;
-			return retval;
+			return DefaultNamespace;
 		}
 		public virtual XmlNameTable getNameTable()
 		{
 			// The cast holds because both constructors hand the base an XmlNameTable.
-			XmlNameTable retval = (XmlNameTable) NameTable;
-			return retval;
+			return (XmlNameTable) NameTable;
 		}
 	}
 }

@@ -16,8 +16,7 @@ namespace lornevia.xml{
 			public static System.String getEncoding(System.String fileName)
 			{
 				// Defaults to the translated "Cp" form of the name.
-				System.String retval = getEncoding(fileName, true);
-				return retval;
+				return getEncoding(fileName, true);
 			}
 			public static System.String getEncoding(System.String fileName, bool translate)
 			{
@@ -62,8 +61,7 @@ namespace lornevia.xml{
 
 			public static System.String getEncoding(sbyte[] bytes)
 			{
-				System.String retval = getEncoding(bytes, true);
-				return retval;
+				return getEncoding(bytes, true);
 			}
 			public static System.String getEncoding(sbyte[] bytes, bool translate)
 			{
@@ -248,8 +246,7 @@ namespace lornevia.xml{
 		public virtual int line()
 		{
 			// Line and position both count from 1 and are 0 when no position is available.
-			int retval = inner.LineNumber;
-			return retval;
+			return inner.LineNumber;
 		}
 
 		/// <summary> Gets the current position on the current line for parsing.
@@ -258,8 +255,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual int position()
 		{
-			int retval = inner.LinePosition;
-			return retval;
+			return inner.LinePosition;
 		}
 
 		/// <summary> Gets the type of the current <code>XmlNode</code>.
@@ -268,8 +264,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual XmlNodeType nodeType()
 		{
-			XmlNodeType retval = convert(inner.NodeType);
-			return retval;
+			return convert(inner.NodeType);
 		}
 
 
@@ -279,8 +274,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual System.String name()
 		{
-			System.String retval = inner.Name;
-			return retval;
+			return inner.Name;
 		}
 
 
@@ -290,8 +284,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual System.String localName()
 		{
-			System.String retval = inner.LocalName;
-			return retval;
+			return inner.LocalName;
 		}
 
 
@@ -301,8 +294,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual System.String prefix()
 		{
-			System.String retval = inner.Prefix;
-			return retval;
+			return inner.Prefix;
 		}
 
 
@@ -323,8 +315,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual System.String value()
 		{
-			System.String retval = inner.Value;
-			return retval;
+			return inner.Value;
 		}
 
 
@@ -334,8 +325,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual System.String readString()
 		{
-			System.String retval = inner.ReadString();
-			return retval;
+			return inner.ReadString();
 		}
 
 
@@ -344,8 +334,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual bool isEof()
 		{
-			bool retval = inner.EOF;
-			return retval;
+			return inner.EOF;
 		}
 
 
@@ -355,8 +344,7 @@ namespace lornevia.xml{
 		public virtual bool isEmptyElement()
 		{
 			// True only for a self-closing tag such as <a/>; <a></a> gives false.
-			bool retval = inner.IsEmptyElement;
-			return retval;
+			return inner.IsEmptyElement;
 		}
 
 
@@ -366,8 +354,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual int depth()
 		{
-			int retval = inner.Depth;
-			return retval;
+			return inner.Depth;
 		}
 
 
@@ -390,8 +377,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual bool hasAttributes()
 		{
-			bool retval = inner.HasAttributes;
-			return retval;
+			return inner.HasAttributes;
 		}
 
 
@@ -402,31 +388,26 @@ namespace lornevia.xml{
 		public virtual bool moveToAttribute(System.String name)
 		{
 			// On false, the reader stays on the node it was on.
-			bool retval = inner.MoveToAttribute(name);
-			return retval;
+			return inner.MoveToAttribute(name);
 		}
 		public virtual bool moveToFirstAttribute()
 		{
-			bool retval = inner.MoveToFirstAttribute();
-			return retval;
+			return inner.MoveToFirstAttribute();
 		}
 		public virtual bool moveToNextAttribute()
 		{
-			bool retval = inner.MoveToNextAttribute();
-			return retval;
+			return inner.MoveToNextAttribute();
 		}
 		public virtual bool moveToElement()
 		{
 			// Returns from an attribute to the element that owns it.
-			bool retval = inner.MoveToElement();
-			return retval;
+			return inner.MoveToElement();
 		}
 		public virtual XmlNodeType moveToContent()
 		{
 			// Skips whitespace, comments, processing instructions and the document type, then
 			// reports the type of the content node reached.
-			XmlNodeType retval = convert(inner.MoveToContent());
-			return retval;
+			return convert(inner.MoveToContent());
 		}
 
 		/// <summary> Get the namespace URI used for a specified prefix.
@@ -438,8 +419,7 @@ namespace lornevia.xml{
 		/// </returns>
 		public virtual System.String lookupNamespace(System.String prefix)
 		{
-			System.String retval = inner.LookupNamespace(prefix);
-			return retval;
+			return inner.LookupNamespace(prefix);
 		}
 
 
@@ -452,8 +432,7 @@ namespace lornevia.xml{
 		/// </exception>
 		public virtual System.String readInnerXml()
 		{
-			System.String retval = inner.ReadInnerXml();
-			return retval;
+			return inner.ReadInnerXml();
 		}
 
 

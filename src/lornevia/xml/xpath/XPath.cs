@@ -52,23 +52,19 @@ namespace lornevia.xml.xpath
   }
 
   public virtual ParentNode parent() {
-    ParentNode parentnode = (ParentNode) owner;
-    return parentnode;
+    return (ParentNode) owner;
   }
 
   public virtual XPathNavigator createNavigator() {
-    XPathNavigator xpathnavigator = createNavigator((XmlNamespaceManager) null);
-    return xpathnavigator;
+    return createNavigator((XmlNamespaceManager) null);
   }
 
   public virtual Navigator createNavigator(XmlNamespaceManager nsman) {
-    Navigator navigator = new Navigator(this, nsman);
-    return navigator;
+    return new Navigator(this, nsman);
   }
 
   public virtual String name() {
-    String s = BLANK;
-    return s;
+    return BLANK;
   }
 
   public virtual String @namespace() {
@@ -101,13 +97,11 @@ namespace lornevia.xml.xpath
   }
 
   public virtual Node child(int index) {
-    Node node = (Node) childList.@get(index);
-    return node;
+    return (Node) childList.@get(index);
   }
 
   public virtual Node child(String name) {
-    Node node = child(name, BLANK);
-    return node;
+    return child(name, BLANK);
   }
 
   public virtual Node child(String name, String @namespace) {
@@ -124,13 +118,11 @@ namespace lornevia.xml.xpath
   }
 
   public virtual int childCount() {
-    int i = childList.size();
-    return i;
+    return childList.size();
   }
 
   public virtual bool isEmpty() {
-    bool flag = childList.isEmpty();
-    return flag;
+    return childList.isEmpty();
   }
 
   public virtual java.util.Iterator attributes() {
@@ -139,13 +131,11 @@ namespace lornevia.xml.xpath
   }
 
   public virtual Attribute attribute(int index) {
-    Attribute attribute = (Attribute) attributeList.@get(index);
-    return attribute;
+    return (Attribute) attributeList.@get(index);
   }
 
   public virtual Attribute attribute(String name) {
-    Attribute result = attribute(name, BLANK);
-    return result;
+    return attribute(name, BLANK);
   }
 
   public virtual Attribute attribute(String name, String @namespace) {
@@ -160,15 +150,13 @@ namespace lornevia.xml.xpath
   }
 
   public virtual int attrributeCount() {
-    int i = attributeList.size();
-    return i;
+    return attributeList.size();
   }
 
   public virtual bool hasAttributes() {
     bool flag = true;
     // XOR with true negates isEmpty.
-    bool flag_1 = attributeList.isEmpty() ^ flag;
-    return flag_1;
+    return attributeList.isEmpty() ^ flag;
   }
 
   public virtual int indexOf(Node node) {
@@ -270,8 +258,7 @@ namespace lornevia.xml.xpath
         parent.@add(attribute(index1).copy());
       }
     }
-    Node node = parent;
-    return node;
+    return parent;
   }
 };
 
@@ -290,13 +277,11 @@ namespace lornevia.xml.xpath
   private static readonly  int validChildMask = 1 << XPathNodeType.Text.intValue() | 1 << XPathNodeType.Element.intValue() | 1 << XPathNodeType.ProcessingInstruction.intValue() | 1 << XPathNodeType.Comment.intValue();
 
   public override XPathNodeType type() {
-    XPathNodeType xpathnodetype = XPathNodeType.Root;
-    return xpathnodetype;
+    return XPathNodeType.Root;
   }
 
   public Element element() {
-    Element element = rootElement;
-    return element;
+    return rootElement;
   }
 
   /// <summary>
@@ -316,13 +301,11 @@ namespace lornevia.xml.xpath
   }
 
   public override String value() {
-    String s = rootElement == null ? BLANK : rootElement.value();
-    return s;
+    return rootElement == null ? BLANK : rootElement.value();
   }
 
   public override ParentNode dup() {
-    ParentNode parentnode = new Root();
-    return parentnode;
+    return new Root();
   }
 
   public override bool isValidChild(Node node) {
@@ -377,14 +360,12 @@ namespace lornevia.xml.xpath
   }
 
   public static Root read(java.io.Reader reader, XmlNamespaceManager nsman) {
-    Root root = read(new XmlReader(reader), nsman);
-    return root;
+    return read(new XmlReader(reader), nsman);
   }
 
 
   public static Root read(XmlReader reader, XmlNamespaceManager nsman) {
-    Root root = new Reader(reader, nsman).readDocument();
-    return root;
+    return new Reader(reader, nsman).readDocument();
   }
 };
 
@@ -404,13 +385,11 @@ namespace lornevia.xml.xpath
 
 
   public override XPathNodeType type() {
-    XPathNodeType xpathnodetype = XPathNodeType.Element;
-    return xpathnodetype;
+    return XPathNodeType.Element;
   }
 
   public override String name() {
-    String s = elementName;
-    return s;
+    return elementName;
   }
 
   public void name(String value) {
@@ -457,13 +436,11 @@ namespace lornevia.xml.xpath
         buffer.append(node.value());
       }
     }
-    java.lang.StringBuffer stringbuffer = buffer;
-    return stringbuffer;
+    return buffer;
   }
 
   public override ParentNode dup() {
-    ParentNode parentnode = new Element(elementName, elementNamespace);
-    return parentnode;
+    return new Element(elementName, elementNamespace);
   }
 
   public override bool isValidChild(Node node) {
@@ -484,14 +461,12 @@ namespace lornevia.xml.xpath
   }
 
   public static Element read(java.io.Reader reader, XmlNamespaceManager nsman) {
-    Element element = read(new XmlReader(reader), nsman);
-    return element;
+    return read(new XmlReader(reader), nsman);
   }
 
 
   public static Element read(XmlReader reader, XmlNamespaceManager nsman) {
-    Element element = new Reader(reader, nsman).readFragment();
-    return element;
+    return new Reader(reader, nsman).readFragment();
   }
 };
 
@@ -514,8 +489,7 @@ namespace lornevia.xml.xpath
 
 
   public override String name() {
-    String s = attrName;
-    return s;
+    return attrName;
   }
 
   public void name(String value) {
@@ -535,8 +509,7 @@ namespace lornevia.xml.xpath
   }
 
   public override String value() {
-    String s = attrValue;
-    return s;
+    return attrValue;
   }
 
   public void value(String value) {
@@ -544,13 +517,11 @@ namespace lornevia.xml.xpath
   }
 
   public override XPathNodeType type() {
-    XPathNodeType xpathnodetype = XPathNodeType.Attribute;
-    return xpathnodetype;
+    return XPathNodeType.Attribute;
   }
 
   public override Node copy() {
-    Node node = new Attribute(attrName, attrNamespace, attrValue);
-    return node;
+    return new Attribute(attrName, attrNamespace, attrValue);
   }
 };
 
@@ -571,8 +542,7 @@ namespace lornevia.xml.xpath
 
 
   public override String value() {
-    String s = textValue;
-    return s;
+    return textValue;
   }
 
   public void value(String value) {
@@ -580,18 +550,15 @@ namespace lornevia.xml.xpath
   }
 
   public override XPathNodeType type() {
-    XPathNodeType xpathnodetype = XPathNodeType.Text;
-    return xpathnodetype;
+    return XPathNodeType.Text;
   }
 
   public override Node copy() {
-    Node node = new Text(textValue, isCData);
-    return node;
+    return new Text(textValue, isCData);
   }
 
   public bool cdata() {
-    bool flag = isCData;
-    return flag;
+    return isCData;
   }
 
   public void cdata(bool value) {
@@ -622,8 +589,7 @@ namespace lornevia.xml.xpath
 
 
     public virtual XmlNamespaceManager namespaceManager() {
-      XmlNamespaceManager xmlnamespacemanager = nsman;
-      return xmlnamespacemanager;
+      return nsman;
     }
 
     public virtual Root readDocument() {
@@ -636,8 +602,7 @@ namespace lornevia.xml.xpath
           root.@add((Node) reader_.readElement());
         }
       }
-      Root root_1 = root;
-      return root_1;
+      return root;
     }
 
     public virtual Element readFragment() {
@@ -737,8 +702,7 @@ namespace lornevia.xml.xpath
 
 
     public virtual XmlNamespaceManager namespaceManager() {
-      XmlNamespaceManager xmlnamespacemanager = nsman;
-      return xmlnamespacemanager;
+      return nsman;
     }
 
     public virtual void write(Node node) {
@@ -812,13 +776,11 @@ namespace lornevia.xml.xpath
 
 
     public virtual Node node() {
-      Node node = current;
-      return node;
+      return current;
     }
 
     public override String baseURI() {
-      String s = current.root().@namespace();
-      return s;
+      return current.root().@namespace();
     }
 
     public override bool hasAttributes() {
@@ -828,8 +790,7 @@ namespace lornevia.xml.xpath
       } else {
         i = 1;
       }
-      bool flag = i != 0;
-      return flag;
+      return i != 0;
     }
 
     public override bool hasChildren() {
@@ -839,8 +800,7 @@ namespace lornevia.xml.xpath
       } else {
         i = 1;
       }
-      bool flag = i != 0;
-      return flag;
+      return i != 0;
     }
 
     public override bool isEmptyElement() {
@@ -850,35 +810,29 @@ namespace lornevia.xml.xpath
       } else {
         i = 1;
       }
-      bool flag = i != 0;
-      return flag;
+      return i != 0;
     }
 
     public override String localName() {
-      String s = current.name();
-      return s;
+      return current.name();
     }
 
     public override String name() {
       // This does not check for a missing prefix. A null result is appended as the text "null",
       // giving for example "null:item".
-      String s = new java.lang.StringBuffer().append(prefix()).append(":").append(current.name()).ToString();
-      return s;
+      return new java.lang.StringBuffer().append(prefix()).append(":").append(current.name()).ToString();
     }
 
     public override String namespaceURI() {
-      String s = current.@namespace();
-      return s;
+      return current.@namespace();
     }
 
     public override XmlNameTable nameTable() {
-      XmlNameTable xmlnametable = null;
-      return xmlnametable;
+      return null;
     }
 
     public override XmlNamespaceManager namespaceManager() {
-      XmlNamespaceManager xmlnamespacemanager = nsman;
-      return xmlnamespacemanager;
+      return nsman;
     }
 
     public virtual void namespaceManager(XmlNamespaceManager nsman) {
@@ -886,23 +840,19 @@ namespace lornevia.xml.xpath
     }
 
     public override XPathNodeType nodeType() {
-      XPathNodeType xpathnodetype = current.type();
-      return xpathnodetype;
+      return current.type();
     }
 
     public override String prefix() {
-      String s = nsman == null ? null : nsman.lookupPrefix(current.@namespace());
-      return s;
+      return nsman == null ? null : nsman.lookupPrefix(current.@namespace());
     }
 
     public override String value() {
-      String s = current.value();
-      return s;
+      return current.value();
     }
 
     public override String xmlLang() {
-      String s = BLANK;
-      return s;
+      return BLANK;
     }
 
     public override String getAttribute(String localName, String namespaceURI) {
@@ -917,8 +867,7 @@ namespace lornevia.xml.xpath
     }
 
     public override String getNamespace(String name) {
-      String s = nsman.lookupNamespace(name);
-      return s;
+      return nsman.lookupNamespace(name);
     }
 
     public override bool moveTo(XPathNavigator other) {
@@ -962,8 +911,7 @@ namespace lornevia.xml.xpath
     }
 
     public override bool moveToId(String id) {
-      bool flag = false;
-      return flag;
+      return false;
     }
 
     public override bool moveToNext() {
@@ -1058,17 +1006,14 @@ namespace lornevia.xml.xpath
     }
 
     public override bool moveToNamespace(String name) {
-      bool flag = false;
-      return flag;
+      return false;
     }
 
     public override bool moveToFirstNamespace(XPathNamespaceScope namespaceScope) {
-      bool flag = false;
-      return flag;
+      return false;
     }
     public override bool moveToNextNamespace(XPathNamespaceScope namespaceScope) {
-      bool flag = false;
-      return flag;
+      return false;
     }
 
     public override bool moveToParent() {
@@ -1090,8 +1035,7 @@ namespace lornevia.xml.xpath
     /// Returns an independent Navigator at the same node, sharing the namespace manager.
     /// </summary>
     public override Object MemberwiseClone() {
-      Object obj = new Navigator(current, nsman);
-      return obj;
+      return new Navigator(current, nsman);
     }
 
     public override bool isSamePosition(XPathNavigator other) {
