@@ -41,8 +41,7 @@ namespace lornevia.util
 		{
 			// Subclasses may return another object. notify and complete both lock on it and hand
 			// it to listeners, so it must stay the same object for the life of this result.
-			AsyncResult result = this;
-			return result;
+			return this;
 		}
 
 		/// <summary>
@@ -51,8 +50,7 @@ namespace lornevia.util
 		///
 		public virtual bool isCompleted()
 		{
-			bool cp = completed;
-			return cp;
+			return completed;
 		}
 
 
@@ -126,8 +124,7 @@ namespace lornevia.util
 		/// </summary>
 		public static AsyncResult wrap(object identity, AsyncResult[] set)
 		{
-			AsyncResult result = new AbstractAsyncResult.Aggregate(identity, set);
-			return result;
+			return new AbstractAsyncResult.Aggregate(identity, set);
 		}
 
 		/// <summary>
@@ -150,8 +147,7 @@ namespace lornevia.util
 
 		public override System.String ToString()
 		{
-            System.String  result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
-			return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 
 		/// <summary>
@@ -208,8 +204,7 @@ namespace lornevia.util
 
 			public override System.String ToString()
 			{
-                System.String  result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
-				return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -319,8 +314,7 @@ namespace lornevia.util
 
 				public override System.String ToString()
 				{
-                    System.String   result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
-					return result;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 				}
 			} // AbstractAsyncResult.Aggregate.TallyListener
 

@@ -22,15 +22,13 @@ namespace lornevia.util
             // Deputies are equal when their handlers are equal, whatever the deputy subclass. This
             // lets EventMulticaster.remove match a new deputy built around the same delegate. A
             // null handler makes this method throw.
-            bool result = other is AbstractEventDeputy && handler.Equals(((AbstractEventDeputy)other).handler);
-			return result;
+            return other is AbstractEventDeputy && handler.Equals(((AbstractEventDeputy)other).handler);
 		}
 
 		public override int GetHashCode()
 		{
             // Consistent with Equals, since both use only the handler.
-            int result = handler.GetHashCode();
-			return result;
+            return handler.GetHashCode();
 		}
 
 		public virtual System.Object MemberwiseClone()
@@ -43,8 +41,7 @@ namespace lornevia.util
 
 		public override System.String ToString()
 		{
-            System.String   result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
-			return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -221,8 +221,7 @@ namespace lornevia.util
                 // surviving bins and 0.01 the minimum is bins[2]. Throws if setHistogram never
                 // stored any bins or none reached cutOff.
                 int min = (int)java.lang.Math.round((double)bins.Count * percentageClip);
-                int result = (int)((int)bins[min]);
-                return result;
+                return (int)((int)bins[min]);
             }
 
             public virtual int maximum()
@@ -230,8 +229,7 @@ namespace lornevia.util
                 // Mirrors the minimum clip at the top end; with 200 bins and 0.01, max is 198 and
                 // the result is bins[197], the highest bin kept.
                 int max = bins.Count - (int)java.lang.Math.round((double)bins.Count * percentageClip);
-                int result = (int)((int)bins[max - 1]);
-                return result;
+                return (int)((int)bins[max - 1]);
             }
 
             public Histogram(AutoWindowLevel parent)
@@ -377,8 +375,7 @@ namespace lornevia.util
         {
             public override object state()
             {
-                object result0 = _inner.state();
-                return result0;
+                return _inner.state();
             }
 
             public override object identity()

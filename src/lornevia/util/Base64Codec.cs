@@ -56,8 +56,7 @@ namespace lornevia.util
 				bytes[i] = (byte) data[i];
 			// Uses the standard alphabet with '=' padding and no line breaks. Every 3 bytes give 4
 			// characters, so 1 byte gives 4 characters ending in "==".
-			System.String s = System.Convert.ToBase64String(bytes);
-			return s;
+			return System.Convert.ToBase64String(bytes);
 		}
 
 		/// <summary>
@@ -72,8 +71,7 @@ namespace lornevia.util
 			sbyte[] data = new sbyte[bytes.Length];
 			for (int i = 0; i < bytes.Length; i++)
 				data[i] = (sbyte) bytes[i];
-			sbyte[] s = data;
-			return s;
+			return data;
 		}
 
 		public virtual System.Object MemberwiseClone()
@@ -87,8 +85,7 @@ namespace lornevia.util
 
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

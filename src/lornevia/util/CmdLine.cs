@@ -58,26 +58,22 @@ namespace lornevia.util
 		
 		public virtual string option(string key)
 		{
-			string result = com.ms.vjsharp.lang.__n214b0f1c28eed475ce67c68b.genCastToString(this.options.get(key));
-			return result;
+			return com.ms.vjsharp.lang.__n214b0f1c28eed475ce67c68b.genCastToString(this.options.get(key));
 		}
 		
 		public virtual string param(int i)
 		{
-			string result = com.ms.vjsharp.lang.__n214b0f1c28eed475ce67c68b.genCastToString(this.@params.get(i));
-			return result;
+			return com.ms.vjsharp.lang.__n214b0f1c28eed475ce67c68b.genCastToString(this.@params.get(i));
 		}
 		
 		public virtual int size()
 		{
-			int result = this.@params.size();
-			return result;
+			return this.@params.size();
 		}
 		
 		public virtual bool contains(string key)
 		{
-			bool result = this.options.containsKey(key);
-			return result;
+			return this.options.containsKey(key);
 		}
 		
 		private bool isOption(string arg)
@@ -91,8 +87,7 @@ namespace lornevia.util
 			{
 				num = 0;
 			}
-			bool result = num != 0;
-			return result;
+			return num != 0;
 		}
 		
 		private string value()
@@ -152,8 +147,7 @@ namespace lornevia.util
 			{
 				stringBuffer.append(' ');
 			}
-			string result = stringBuffer.ToString();
-			return result;
+			return stringBuffer.ToString();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -162,8 +156,7 @@ namespace lornevia.util
 		public virtual new object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 	}
 }

@@ -20,8 +20,7 @@ namespace lornevia.util
 
 		public override Iterator iterator()
 		{
-			Iterator result = _collection.iterator();
-			return result;
+			return _collection.iterator();
 		}
 	}
 }

@@ -13,8 +13,7 @@ namespace lornevia.util
 		{
 			// Each call starts a fresh Java iterator, so a foreach can run more than once. The
 			// returned enumerator cannot be Reset.
-			IEnumerator result = new Enumerator(iterator());
-			return result;
+			return new Enumerator(iterator());
 		}
 
 		public abstract java.util.Iterator iterator();
@@ -30,8 +29,7 @@ namespace lornevia.util
 
 		public override System.String ToString()
 		{
-            System.String  result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
-			return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -65,8 +65,7 @@ namespace lornevia.util
 				{
 					throw new java.lang.IllegalStateException();
 				}
-				object result = cursor;
-				return result;
+				return cursor;
 			}
 		}
 
@@ -92,8 +91,7 @@ namespace lornevia.util
 
 		public override System.String ToString()
 		{
-            System.String  result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
-			return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 
 
@@ -108,8 +106,7 @@ namespace lornevia.util
 			///
             public virtual bool MoveNext()
 			{
-				bool result = false;
-				return result;
+				return false;
 			}
 
 			/// <summary>
@@ -121,8 +118,7 @@ namespace lornevia.util
 				get
 				{
 					// Returns null instead of throwing, unlike Enumerator.Current.
-					object result = null;
-					return result;
+					return null;
 				}
 			}
 
@@ -145,8 +141,7 @@ namespace lornevia.util
 
 			public override System.String ToString()
 			{
-                System.String  result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
-				return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -97,8 +97,7 @@ namespace lornevia.util
 		{
             // Relies on list being null exactly when no listeners remain.
             int i = ((list != null)?0:1);
-            bool result = i != 0;
-			return result;
+            return i != 0;
 		}
 
 		/// <summary>
@@ -110,23 +109,20 @@ namespace lornevia.util
 		///
 		public bool contains(EventListener listener)
 		{
-			bool result = (list != null && list.contains(listener));
-			return result;
+			return (list != null && list.contains(listener));
 		}
         
 		public object MemberwiseClone()
 		{
 			object o = this;
 			com.ms.vjsharp.lang.ObjectImpl.clone( o );
-			object o1 = base.MemberwiseClone();
-			return o1;
+			return base.MemberwiseClone();
 		}
 
 
 		public override System.String ToString()
 		{
-            System.String  result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this) ;
-			return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -22,28 +22,24 @@ namespace lornevia.util
 
 		public sealed override string ToString()
 		{
-			string result = name;
-			return result;
+			return name;
 		}
 
 		public sealed override bool Equals(object obj)
 		{
 			// Uses reference equality, so each constant must be a single shared instance. Two
 			// objects with the same name and value are not equal.
-			bool result = base.Equals(obj);
-			return result;
+			return base.Equals(obj);
 		}
 
 		public sealed override int GetHashCode()
 		{
-			int result = base.GetHashCode();
-			return result;
+			return base.GetHashCode();
 		}
 
 		public int intValue()
 		{
-			int result = value;
-			return result;
+			return value;
 		}
 
 		public static IntEnum parse(IntEnum[] match, string format)
@@ -54,8 +50,7 @@ namespace lornevia.util
 				// A null entry in match throws.
 				if (StringImpl.equalsIgnoreCase(match[i].ToString(), format))
 				{
-					IntEnum result = match[i];
-					return result;
+					return match[i];
 				}
 			}
 
@@ -69,8 +64,7 @@ namespace lornevia.util
 				// When several entries share a value, the earliest one in the array is returned.
 				if (match[i].intValue() == value)
 				{
-					IntEnum result = match[i];
-					return result;
+					return match[i];
 				}
 			}
 

@@ -112,8 +112,7 @@ namespace lornevia.util
         /// </seealso>
         public virtual int size()
         {
-            int result = count;
-            return result;
+            return count;
         }
 
         /// <seealso cref="mask()">
@@ -129,8 +128,7 @@ namespace lornevia.util
         /// </seealso>
         public virtual int mask()
         {
-            int result = keyMask;
-            return result;
+            return keyMask;
         }
 
         /// <seealso cref="size()">
@@ -139,16 +137,14 @@ namespace lornevia.util
         public virtual bool isEmpty()
         {
             int i = ((count == 0)?1:0);
-            bool result = (i != 0);
-            return result;
+            return (i != 0);
         }
 
         /// <returns> An Iterator over the values of this hashtable
         /// </returns>
         public virtual java.util.Iterator iterator()
         {
-            java.util.Iterator result = new IntHashtable.Iter(this);
-            return result;
+            return new IntHashtable.Iter(this);
         }
 
 		/// <summary> Associate the given key with the given value Maintains a high-high
@@ -181,8 +177,7 @@ namespace lornevia.util
             object old = values[idx];
             // A null value is stored and counted, but it reads back the same as a missing key.
             values[idx] = value;
-            object result = old;
-            return result;
+            return old;
         }
 
 		/// <summary> Fetch the value by the given key
@@ -464,8 +459,7 @@ namespace lornevia.util
                 int test = keyList[initialIndex];
                 if (test == key)
                 {
-                    int result = initialIndex;
-                    return result;
+                    return initialIndex;
                 }
                 // A tombstone is remembered but does not end the search, because the key may lie
                 // further along.
@@ -479,8 +473,7 @@ namespace lornevia.util
                         {
                             initialIndex = firstDeleted;
                         }
-                        int result = initialIndex;
-                        return result;
+                        return initialIndex;
                     }
                     if (firstDeleted < 0)
                         firstDeleted = initialIndex;
@@ -500,8 +493,7 @@ namespace lornevia.util
                 // tombstone is the slot to use.
                 if (initialIndex == firstDeleted)
                 {
-                    int result = initialIndex;
-                    return result;
+                    return initialIndex;
                 }
             }
         }
@@ -521,15 +513,13 @@ namespace lornevia.util
                     break;
                 i++;
             }
-            int result = i != 0 ? i - 1 : 0;
-            return result;
+            return i != 0 ? i - 1 : 0;
         }
 
 
 		public override System.String ToString()
 		{
-			System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 
         private sealed class Iter : java.util.Iterator
@@ -543,8 +533,7 @@ namespace lornevia.util
             private IntHashtable table;
             public bool hasNext()
             {
-                bool result = ((remain > 0)?1:0) != 0;
-                return result;
+                return ((remain > 0)?1:0) != 0;
             }
 
             public object next()
@@ -557,8 +546,7 @@ namespace lornevia.util
                 while (table.keyList[index] <= IntHashtable.DELETED)
                     index++;
                 remain--;
-                object result = table.values[index++];
-                return result;
+                return table.values[index++];
             }
 
             public void  remove()
@@ -581,14 +569,12 @@ namespace lornevia.util
             {
                 System.Object o = this;
                 com.ms.vjsharp.lang.ObjectImpl.clone(o);
-                System.Object o1 = base.MemberwiseClone();
-                return o1;
+                return base.MemberwiseClone();
             }
 
             public override System.String ToString()
             {
-                System.String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
     }

@@ -250,8 +250,7 @@ namespace lornevia.util
             values = (int[])ObjectImpl.clone(values);
             keyList = (int[])ObjectImpl.clone(keyList);
 
-            object rval = (object)clone;
-            return rval;
+            return (object)clone;
 		}
 
 		/// <summary> * Sizes and initializes the hashtable arrays.  
@@ -438,8 +437,7 @@ namespace lornevia.util
 			}
             
 			// Index of the largest prime not above source; a source below 5 gives 0.
-			int r = i != 0 ? i - 1 : 0;
-			return r;
+			return i != 0 ? i - 1 : 0;
 		}
 
 		private static int gcd(int a, int b)
@@ -456,8 +454,7 @@ namespace lornevia.util
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String rval = ObjectImpl.jloToString(this);
-			return rval;
+			return ObjectImpl.jloToString(this);
 		}
 
 	    // Iterator 
@@ -473,8 +470,7 @@ namespace lornevia.util
 			
 			public bool hasNext()
 			{
-			    bool rval = remain > 0;
-				return rval;
+			    return remain > 0;
 			}
 
 		    public int next()
@@ -504,16 +500,14 @@ namespace lornevia.util
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object rval = (object)base.MemberwiseClone();
-				return rval;
+				return (object)base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			
 			public override System.String ToString()
 			{
-				System.String rval = ObjectImpl.jloToString(this);
-				return rval;
+				return ObjectImpl.jloToString(this);
 			}
 
 			// CTOR 

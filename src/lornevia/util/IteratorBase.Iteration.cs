@@ -13,8 +13,7 @@ namespace lornevia.util
                 throw new java.util.NoSuchElementException();
             }
             this.last = this.cursor;
-            object rval = outerGet(this.cursor++);
-            return rval;
+            return outerGet(this.cursor++);
         }
 
         /// <summary>

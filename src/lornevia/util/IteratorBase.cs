@@ -72,8 +72,7 @@ namespace lornevia.util
         public virtual object peek()
         {
             // Raises whatever outer.get raises when the cursor is at or past the end.
-            object rval = outerGet(this.cursor);
-            return rval;
+            return outerGet(this.cursor);
         }
 
         /// <summary>
@@ -84,8 +83,7 @@ namespace lornevia.util
         [JavaFlags(4)]
         public virtual object outerGet(int index)
         {
-            object rval = this.outer.get(index);
-            return rval;
+            return this.outer.get(index);
         }
 
         /// <summary>
@@ -95,8 +93,7 @@ namespace lornevia.util
         [JavaFlags(4)]
         public virtual int outerSize()
         {
-            int rval = this.outer.size();
-            return rval;
+            return this.outer.size();
         }
 
         /// <summary>
@@ -114,15 +111,13 @@ namespace lornevia.util
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            object rval = base.MemberwiseClone();
-            return rval;
+            return base.MemberwiseClone();
         }
 
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            string rval = ObjectImpl.jloToString(this);
-            return rval;
+            return ObjectImpl.jloToString(this);
         }
     }
 }

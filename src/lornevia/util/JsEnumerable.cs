@@ -28,8 +28,7 @@ namespace lornevia.util
         {
             // A new iterator is taken on each call, so each enumeration starts over from the first
             // element.
-            IEnumerator rval = new Enumerator(inner.iterator());
-            return rval;
+            return new Enumerator(inner.iterator());
         }
 
         [JavaFlags(4227077)]
@@ -37,15 +36,13 @@ namespace lornevia.util
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            object rval = base.MemberwiseClone();
-            return rval;
+            return base.MemberwiseClone();
         }
 
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            string rval = ObjectImpl.jloToString(this);
-            return rval;
+            return ObjectImpl.jloToString(this);
         }
     }
 }

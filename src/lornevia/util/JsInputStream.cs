@@ -143,8 +143,7 @@ namespace lornevia.util
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            object rval = base.MemberwiseClone();
-            return rval;
+            return base.MemberwiseClone();
         }
 
         [JavaFlags(4227073)]

@@ -101,16 +101,14 @@ namespace lornevia.util
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            object obj = base.MemberwiseClone();
-            return obj;
+            return base.MemberwiseClone();
         }
 
         [JavaFlags(4227073)]
 
         public override string ToString()
         {
-            string result = ObjectImpl.jloToString(this);
-            return result;
+            return ObjectImpl.jloToString(this);
         }
     }
 }

@@ -71,8 +71,7 @@ namespace lornevia.util
         /// or the size of the list if the iterator is at the end of list.</returns>
         public virtual int nextIndex()
         {
-            int rval = this.cursor;
-            return rval;
+            return this.cursor;
         }
 
         /// <summary>
@@ -84,8 +83,7 @@ namespace lornevia.util
         public virtual int previousIndex()
         {
             // At the start of the list the cursor is 0, giving -1.
-            int rval = this.cursor - 1;
-            return rval;
+            return this.cursor - 1;
         }
 
         /// <summary>
@@ -98,8 +96,7 @@ namespace lornevia.util
         public virtual object outerSet(int index, object element)
         {
             // Writes through to the backing list; cursor and count are left unchanged.
-            object rval = this.outer.set(index, element);
-            return rval;
+            return this.outer.set(index, element);
         }
 
         /// <summary>

@@ -626,8 +626,7 @@ namespace lornevia.util
 	{
 		if (isValidLocale(locale))
 		{
-			java.util.Locale loc = new java.util.Locale(getLanguage(locale), getCountry(locale));
-			return loc;
+			return new java.util.Locale(getLanguage(locale), getCountry(locale));
 		}
 		else
 		{
@@ -658,8 +657,7 @@ namespace lornevia.util
 	{
 		if (isValidLocale(locale))
 		{
-			System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo(getCultureInfoName(getLanguage(locale), getCountry(locale)));
-			return ci;
+			return new System.Globalization.CultureInfo(getCultureInfoName(getLanguage(locale), getCountry(locale)));
 		}
 		else
 		{

@@ -68,8 +68,7 @@ namespace lornevia.util
 		{
 			get
 			{
-				int result = splitter.SplitPosition;
-				return result;
+				return splitter.SplitPosition;
 			}
 			set
 			{
@@ -112,8 +111,7 @@ namespace lornevia.util
 		}
         public virtual DataEntity getSource()
 		{
-			DataEntity result = topNode.getSource();
-			return result;
+			return topNode.getSource();
 		}
 
 		public virtual void  setDecorator(Decorator decorator)
@@ -122,8 +120,7 @@ namespace lornevia.util
 		}
 		public virtual Decorator getDecorator()
 		{
-			Decorator result = decorator;
-			return result;
+			return decorator;
 		}
 
 		// called when treeview selection changes, triggers the data grid to be updated accordingly
@@ -412,8 +409,7 @@ namespace lornevia.util
 			public override ObjectNode getParent()
 			{
 				// The top TreeNode has no Parent, so this works only for child nodes.
-				ObjectNode result = (ObjectNode) treeNode.Parent.Tag;
-				return result;
+				return (ObjectNode) treeNode.Parent.Tag;
 			}
 			public override ObjectNode[] getNodes()
 			{
@@ -431,8 +427,7 @@ namespace lornevia.util
 			}
 			public override int getImageIndex()
 			{
-				int result = treeNode.ImageIndex;
-				return result;
+				return treeNode.ImageIndex;
 			}
 			public override void  setSelectedImageIndex(int index)
 			{
@@ -440,8 +435,7 @@ namespace lornevia.util
 			}
 			public override int getSelectedImageIndex()
 			{
-				int result = treeNode.SelectedImageIndex;
-				return result;
+				return treeNode.SelectedImageIndex;
 			}
 			public override void  setText(System.String text)
 			{
@@ -449,44 +443,38 @@ namespace lornevia.util
 			}
 			public override System.String getText()
 			{
-				System.String result = treeNode.Text;
-				return result;
+				return treeNode.Text;
 			}
 			public override bool isExpanded()
 			{
-				bool result = treeNode.IsExpanded;
-				return result;
+				return treeNode.IsExpanded;
 			}
 			public virtual TreeNode TreeNode
 			{
 				get
 				{
-					TreeNode result = treeNode;
-					return result;
+					return treeNode;
 				}
 			}
 			public virtual System.String DataGridName
 			{
 				get
 				{
-					System.String result = getName();
-					return result;
+					return getName();
 				}
 			}
 			public virtual System.String DataGridDICOMTag
 			{
 				get
 				{
-					System.String result = getDICOMTag();
-					return result;
+					return getDICOMTag();
 				}
 			}
 			public virtual System.String DataGridRepresentation
 			{
 				get
 				{
-					System.String result = getRepresentation();
-					return result;
+					return getRepresentation();
 				}
 			}
 			public virtual System.String DataGridSize
@@ -506,16 +494,14 @@ namespace lornevia.util
 			{
 				get
 				{
-					System.String result = getRange();
-					return result;
+					return getRange();
 				}
 			}
 			public virtual System.String DataGridType
 			{
 				get
 				{
-					System.String result = getType();
-					return result;
+					return getType();
 				}
 			}
 			public virtual System.String DataGridValueString

@@ -134,20 +134,17 @@ namespace lornevia.util
 
 		public virtual bool isBuilt()
 		{
-			bool result = this.childrenCreated;
-			return result;
+			return this.childrenCreated;
 		}
 
 		public virtual bool isAttribute()
 		{
-			bool result = this.attributeReference;
-			return result;
+			return this.attributeReference;
 		}
 
 		public virtual bool isElement()
 		{
-			bool result = this.elementReference;
-			return result;
+			return this.elementReference;
 		}
 
 		/// <summary>
@@ -167,8 +164,7 @@ namespace lornevia.util
 			{
 				result = 1;
 			}
-			bool result_1 = result != 0;
-			return result_1;
+			return result != 0;
 		}
 
 		/// <summary>
@@ -209,8 +205,7 @@ namespace lornevia.util
 
 		public virtual DataEntity getSource()
 		{
-			DataEntity result = this.reference;
-			return result;
+			return this.reference;
 		}
 
 		[JavaFlags(4)]
@@ -232,8 +227,7 @@ namespace lornevia.util
 			{
 				array[i] = attribute.getAt(i).ToString();
 			}
-			String[] result = array;
-			return result;
+			return array;
 		}
 
         /// <summary>
@@ -271,22 +265,19 @@ namespace lornevia.util
 		[JavaFlags(4)]
 		public virtual int getMaxSize()
 		{
-			int result = this.maxSize;
-			return result;
+			return this.maxSize;
 		}
 
 		[JavaFlags(4)]
 		public virtual int getMinSize()
 		{
-			int result = this.minSize;
-			return result;
+			return this.minSize;
 		}
 
 		[JavaFlags(4)]
 		public virtual String decorate(DataEntity obj)
 		{
-			String str = this.decorator != (ObjectBrowser.Decorator) null?this.decorator.decorate(obj):obj.name();
-			return str;
+			return this.decorator != (ObjectBrowser.Decorator) null?this.decorator.decorate(obj):obj.name();
 		}
 
 		/// <summary>
@@ -383,8 +374,7 @@ namespace lornevia.util
 				array = new String[1];
 				array[0] = this.getName();
 			}
-			String[] result = array;
-			return result;
+			return array;
 		}
 
 		private void  beginUpdate()
@@ -521,8 +511,7 @@ namespace lornevia.util
 		{
 			DataNavigator dataNavigator = this.reference.navigator();
 			dataNavigator.moveToParent();
-			DataEntity result = dataNavigator.dataEntity();
-			return result;
+			return dataNavigator.dataEntity();
 		}
 
 		/// <summary>
@@ -537,8 +526,7 @@ namespace lornevia.util
 			{
 				dataEntity = dataNavigator.dataEntity();
 			}
-			DataEntity result = dataEntity;
-			return result;
+			return dataEntity;
 		}
 
 		/// <summary>
@@ -577,15 +565,13 @@ namespace lornevia.util
 		virtual public Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone( this );
-			Object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
 		public override String ToString()
 		{
-			String result = com.ms.vjsharp.lang.ObjectImpl.jloToString( this );
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString( this );
 		}
 
 		static ObjectNode()
@@ -619,8 +605,7 @@ namespace lornevia.util
 						}
 					}
 				}
-				String result = stringBuffer.ToString();
-				return result;
+				return stringBuffer.ToString();
 			}
 
 			public DefaultDecorator() : base()
@@ -632,15 +617,13 @@ namespace lornevia.util
 			virtual public Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone( this );
-				Object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String result = com.ms.vjsharp.lang.ObjectImpl.jloToString( this );
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString( this );
 			}
 		} 
 
@@ -681,15 +664,13 @@ namespace lornevia.util
 			virtual public Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone( this );
-				Object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String result = com.ms.vjsharp.lang.ObjectImpl.jloToString( this );
-				return result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString( this );
 			}
 		}
 

@@ -563,15 +563,13 @@ namespace lornevia.util
                 string file = url.getFile();
                 int query = file.IndexOf('?');
                 // The query is cut at the first '?', so "/a/b?x=1" gives "/a/b".
-                string path = query >= 0? file.Substring(0, query): file;
-                return path;
+                return query >= 0? file.Substring(0, query): file;
             }
 
             public static string getUserInfo(URL url) {
                 // Gives null-free empty text when the URL has no user part.
                 Uri uri = new Uri(url.ToString());
-                string userInfo = uri.UserInfo;
-                return userInfo;
+                return uri.UserInfo;
             }
         }
 
@@ -732,8 +730,7 @@ namespace lornevia.util
         }    
 
         public static java.io.InputStream getResourceStream(System.Type klass, String name) {
-            java.io.InputStream stream = getResourceStream(java.lang.Class.FromType(klass), name);
-            return stream;
+            return getResourceStream(java.lang.Class.FromType(klass), name);
         }
 
         public static java.io.InputStream getResourceStream(Class klass, String name) {

@@ -79,8 +79,7 @@ namespace lornevia.util
 		* Converts specified color to an int color (0xRRGGBB, alpha dropped).
 		*/
 		private int color2int(System.Drawing.Color color) {
-			int result = color.ToArgb() & 0xffffff;
-			return result;
+			return color.ToArgb() & 0xffffff;
 		}
 		
 		/**

@@ -211,24 +211,21 @@ namespace lornevia.util
 		* Gets stream on the specified resource name.
 		*/
 		public virtual java.io.InputStream getStream(String name) {
-			java.io.InputStream result = this.getStream(name, this.getCulture());
-			return result;
+			return this.getStream(name, this.getCulture());
 		}
 		
 		/**
 		* Gets object of the specified resource name
 		*/
 		public virtual Object getObject(String name) {
-			Object result = this.getObject(name, this.getCulture());
-			return result;
+			return this.getObject(name, this.getCulture());
 		}
 		
 		/**
 		* Gets string of the specified resource name
 		*/
 		public virtual String getString(String name) {
-			String result = this.getString(name, this.getCulture());
-			return result;
+			return this.getString(name, this.getCulture());
 		}
 		
 		/**
@@ -635,8 +632,7 @@ namespace lornevia.util
 				value.add(name);
 			}
 			// The returned list is a copy, so later registrations do not change it.
-			java.util.List list = java.util.Arrays.asList(((Object[]) value.toArray()));
-			return list;
+			return java.util.Arrays.asList(((Object[]) value.toArray()));
 		}
 		private static CultureInfo extractCulture(Object @object) {
 			// The type's full name is compared with cultureClassName without regard to case before
@@ -644,8 +640,7 @@ namespace lornevia.util
 			if (!String.Equals(@object.GetType().ToString(), cultureClassName, StringComparison.OrdinalIgnoreCase)) {
 				throw new java.lang.IllegalArgumentException();
 			}
-			CultureInfo culture = ((CultureInfo)@object);
-			return culture;
+			return ((CultureInfo)@object);
 		}
 
 		/**
@@ -665,8 +660,7 @@ namespace lornevia.util
 			public virtual int getHashCode() {
 				// Ties the hash to both parts so that keys equal under Equals always hash the
 				// same.
-				int hash = @base.GetHashCode() + 37 * this.getAssembly().GetHashCode();
-				return hash;
+				return @base.GetHashCode() + 37 * this.getAssembly().GetHashCode();
 			}
 			
 			public override int GetHashCode() {
@@ -686,13 +680,11 @@ namespace lornevia.util
 			}
 			
 			public virtual String getBaseName() {
-				String result = @base;
-				return result;
+				return @base;
 			}
 			
 			public virtual Assembly getAssembly() {
-				Assembly result = assembly;
-				return result;
+				return assembly;
 			}
 		}
 		
@@ -774,8 +766,7 @@ namespace lornevia.util
 			if ((rm == null)) {
 				rm = new ResourceManager();
 			}
-			Object result = rm;
-			return result;
+			return rm;
 		}
 		
 		/**
@@ -813,8 +804,7 @@ namespace lornevia.util
 			}
 			sbyte[] bytes = Pixmap.pixmap2bytes(pixmap);
 			// An empty byte array gives null rather than an empty stream.
-			java.io.ByteArrayInputStream result = ((bytes.Length == 0)?null:new java.io.ByteArrayInputStream(bytes, 0, bytes.Length));
-			return result;
+			return ((bytes.Length == 0)?null:new java.io.ByteArrayInputStream(bytes, 0, bytes.Length));
 		}
 	}
 }

@@ -90,8 +90,7 @@ namespace lornevia.util
 		}
 		public virtual int getCount()
 		{
-			int count = workItemCount;
-			return count;
+			return workItemCount;
 		}
 		public virtual void addListener(SyncThreadPool.Listener listener)
 		{
@@ -250,8 +249,7 @@ namespace lornevia.util
 		
 		public virtual SyncThreadPool.Worker newWorker()
 		{
-			SyncThreadPool.Worker worker = new Worker(this);
-			return worker;
+			return new Worker(this);
 		}
 		private void  shutdown(SyncThreadPool.Worker worker)
 		{
@@ -267,8 +265,7 @@ namespace lornevia.util
 		public virtual Logger logger()
 		{
 			// A logger is looked up on every call, keyed by the runtime type.
-			Logger logger = Logger.getLogger(java.lang.Class.FromType(this.GetType()));
-			return logger;
+			return Logger.getLogger(java.lang.Class.FromType(this.GetType()));
 		}
 		public partial class Worker : Platform.ThreadPoolWorker
 		{

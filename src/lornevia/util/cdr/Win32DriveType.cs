@@ -31,14 +31,12 @@ namespace lornevia.util.cdr
 		
 		public override String ToString() // JavaToDotNetAdapter
 		{
-			String jdcp_ret_1 = myName;  
-			return jdcp_ret_1;
+			return myName;
 		}
 		
 		public virtual int toInt()
 		{
-			int jdcp_ret_2 = value;  
-			return jdcp_ret_2;
+			return value;
 		}
 		
 		/// <summary>
@@ -79,8 +77,7 @@ namespace lornevia.util.cdr
 	    public virtual Object MemberwiseClone()
 	    {
 	    	com.ms.vjsharp.lang.ObjectImpl.clone(this);
-		    Object jdcp_ret_3 = base.MemberwiseClone(); 
-		    return jdcp_ret_3;
+		    return base.MemberwiseClone();
 	    }
 	
 	}
