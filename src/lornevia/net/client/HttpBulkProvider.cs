@@ -58,8 +58,7 @@ namespace lornevia.net.client
 		
 		public virtual java.net.URL context()
 		{
-			java.net.URL url = location;
-			return url;
+			return location;
 		}
 		
 		public virtual void  context(java.net.URL url)
@@ -97,8 +96,7 @@ namespace lornevia.net.client
 		
 		public virtual TransientBulk.State newState(System.String cipher)
 		{
-			TransientBulk.State state = new net.client.HttpBulkProvider.State(this, cipher);
-			return state;
+			return new net.client.HttpBulkProvider.State(this, cipher);
 		}
 		
 		public virtual void  provide(TransientBulk.Requestor requestor)
@@ -173,8 +171,7 @@ namespace lornevia.net.client
 				{
 					response.request = null;
 				}
-				ByteBuffer outpbuf = response.request;
-				return outpbuf;
+				return response.request;
 			}
 			
 			public virtual ByteBuffer reading(ChannelMaster.Channel channel, ByteBuffer inpbuf)

@@ -33,8 +33,7 @@ namespace lornevia.net.client
 
 		public sealed override object newContainer(Map map)
 		{
-			object result = ContextBroker.infospace().createDataSet(Dicom.Image);
-			return result;
+			return ContextBroker.infospace().createDataSet(Dicom.Image);
 		}
 
 		/// <summary>
@@ -77,8 +76,7 @@ namespace lornevia.net.client
 
 		private Infospace infospace()
 		{
-			Infospace result = ContextBroker.infospace();
-			return result;
+			return ContextBroker.infospace();
 		}
 	}
 }

@@ -58,8 +58,7 @@ using lornevia.toolkit.imaging;
 
         public virtual Cache cache()
         {
-            Cache result = this.consumer.cache;
-            return result;
+            return this.consumer.cache;
         }
 
         public virtual void update()

@@ -176,8 +176,7 @@ using lornevia.toolkit.imaging;
 		
 		public virtual System.Int32 capacity()
 		{
-			System.Int32 result = this.limit;
-			return result;
+			return this.limit;
 		}
 		
 		/// <summary>
@@ -223,8 +222,7 @@ using lornevia.toolkit.imaging;
                 if (bulk==null)
                     bulk = host.getBulkAt(536940669, 0, null);
 
-                TransientBulk result = (TransientBulk) bulk;
-                return result;
+                return (TransientBulk) bulk;
             }
 
             /// <summary>

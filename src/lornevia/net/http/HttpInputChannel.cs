@@ -36,18 +36,15 @@ namespace lornevia.net.http
 		}
 		public override System.String uri()
 		{
-			System.String url2 = url.ToString();
-			return url2;
+			return url.ToString();
 		}
 		public override bool canSeek()
 		{
-			bool canSeek2 = true;
-			return canSeek2;
+			return true;
 		}
 		public override bool canSkip()
 		{
-			bool canSkip2 = true;
-			return canSkip2;
+			return true;
 		}
 		/// <exception cref="java.io.IOException">Thrown
 		/// </exception>
@@ -108,8 +105,7 @@ namespace lornevia.net.http
 		{
 			// Holds -1 until a range response reports the total, so callers must handle -1 as
 			// "unknown".
-			long size2 = this.totalSize[0];
-			return size2;
+			return this.totalSize[0];
 		}
 		private System.String format(java.lang.Exception e)
 		{

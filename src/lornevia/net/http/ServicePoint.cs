@@ -15,13 +15,11 @@ namespace lornevia.net.http
 		{
 			public virtual System.Object state()
 			{
-				System.Object state2 = userState;
-				return state2;
+				return userState;
 			}
 			public virtual ServicePoint servicePoint()
 			{
-				ServicePoint servicePoint2 = enclosingInstance;
-				return servicePoint2;
+				return enclosingInstance;
 			}
 			/// <exception cref="java.io.IOException">Thrown
 			/// </exception>
@@ -118,8 +116,7 @@ namespace lornevia.net.http
 			}
 			public virtual java.io.IOException error()
 			{
-				java.io.IOException error2 = failure;
-				return error2;
+				return failure;
 			}
 			public Worker(ServicePoint enclosingInstance, ServicePoint.Requestor requestor, System.Object state)
 			{

@@ -89,8 +89,7 @@ namespace lornevia.net.http
 		}
 		public virtual Executor executor()
 		{
-			Executor executor2 = taskExecutor;
-			return executor2;
+			return taskExecutor;
 		}
 		public virtual void  close()
 		{
@@ -109,8 +108,7 @@ namespace lornevia.net.http
 		}
 		public virtual int limit()
 		{
-			int limit2 = limit_Renamed_Field;
-			return limit2;
+			return limit_Renamed_Field;
 		}
 		public virtual void  limit(int value_Renamed)
 		{
@@ -118,8 +116,7 @@ namespace lornevia.net.http
 		}
 		public virtual int idleTimeout()
 		{
-			int timeout2 = timeout;
-			return timeout2;
+			return timeout;
 		}
 		public virtual void  idleTimeout(int msec)
 		{

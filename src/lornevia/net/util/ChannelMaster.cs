@@ -232,14 +232,12 @@ namespace lornevia.net.util
         {
             // Every buffer made here uses the shared byteOrder, so readers and writers agree on
             // the byte layout.
-            ByteBuffer bytebuf = ByteBuffer.allocate(capacity).order(byteOrder);
-            return bytebuf;
+            return ByteBuffer.allocate(capacity).order(byteOrder);
         }
         
         public static ByteBuffer allocateDirect(int capacity)
         {
-            ByteBuffer bytebuf = ByteBuffer.allocateDirect(capacity).order(byteOrder);
-            return bytebuf;
+            return ByteBuffer.allocateDirect(capacity).order(byteOrder);
         }
         
         public static ByteBuffer realloc(ByteBuffer content, int capacity)
@@ -267,8 +265,7 @@ namespace lornevia.net.util
         
         private Logger logger()
         {
-            Logger logger = Logger.getLogger(ObjectImpl.getClass(this));
-            return logger;
+            return Logger.getLogger(ObjectImpl.getClass(this));
         }
         
         /// <summary>
@@ -608,8 +605,7 @@ namespace lornevia.net.util
             [com.ms.vjsharp.cor.JavaFlags(20)]
             public Logger logger()
             {
-                Logger logger = Logger.getLogger(ObjectImpl.getClass(this));
-                return logger;
+                return Logger.getLogger(ObjectImpl.getClass(this));
             }
             
             [com.ms.vjsharp.cor.JavaInterfaces("1;java/lang/Runnable;")]

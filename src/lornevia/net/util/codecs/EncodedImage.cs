@@ -383,8 +383,7 @@ namespace lornevia.net.util.codecs
 		[com.ms.vjsharp.cor.JavaFlags(20)]
 		public java.nio.ByteBuffer inner()
 		{
-			java.nio.ByteBuffer current = cd;
-			return current;
+			return cd;
 		}
 
 		public override System.String ToString()

@@ -17,13 +17,11 @@ namespace lornevia.net.util.codecs
 		private ChannelMaster master;
 		private Postmaster postmaster()
 		{
-			Postmaster result = (Postmaster)ContextBroker.bindToObject("#Postmaster");
-			return result;
+			return (Postmaster)ContextBroker.bindToObject("#Postmaster");
 		}
 		private Logger logger()
 		{
-			Logger result = Logger.getLogger(com.ms.vjsharp.lang.ObjectImpl.getClass(this));
-			return result;
+			return Logger.getLogger(com.ms.vjsharp.lang.ObjectImpl.getClass(this));
 		}
 		private void noop()
 		{
@@ -50,8 +48,7 @@ namespace lornevia.net.util.codecs
 		}
 		public virtual ChannelMaster channelmaster()
 		{
-			ChannelMaster result = master;
-			return result;
+			return master;
 		}
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public virtual void open(InetSocketAddress tcpadr)
@@ -63,8 +60,7 @@ namespace lornevia.net.util.codecs
 		}
 		public virtual InetSocketAddress address()
 		{
-			InetSocketAddress result = (InetSocketAddress)Platform.Nio.Channels.getLocalSocketAddress(serverChannel);
-			return result;
+			return (InetSocketAddress)Platform.Nio.Channels.getLocalSocketAddress(serverChannel);
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/net/util/ChannelMaster+Relay;")]
 		[com.ms.vjsharp.cor.JavaFlags(34)]
@@ -147,8 +143,7 @@ namespace lornevia.net.util.codecs
 					channel.master().cancel(closer);
 					servlet.postmaster().post((java.lang.Runnable)new HttpServlet.Peer.RequestImpl(this, uri(), version(), content));
 				}
-				ByteBuffer result = inbound;
-				return result;
+				return inbound;
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			public override bool expand(int capacity)
@@ -156,8 +151,7 @@ namespace lornevia.net.util.codecs
 				inbound = ByteBuffer.allocate(capacity).order(stream.order());
 				((Buffer)stream).flip();
 				inbound.put(stream);
-				bool result = true;
-				return result;
+				return true;
 			}
 			public virtual void closed(ChannelMaster.Channel channel, java.lang.Exception e)
 			{
@@ -289,13 +283,11 @@ namespace lornevia.net.util.codecs
 				}
 				public virtual string uri()
 				{
-					string result = requestUri;
-					return result;
+					return requestUri;
 				}
 				public virtual string content()
 				{
-					string result = requestContent;
-					return result;
+					return requestContent;
 				}
 			}
 		}
@@ -367,14 +359,12 @@ namespace lornevia.net.util.codecs
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		[com.ms.vjsharp.cor.JavaFlags(1028)]
 		public abstract void process(HttpServlet.Request request);

@@ -89,8 +89,7 @@ public abstract class SerializableQueryCodec : lornevia.net.util.codecs.TaggedQu
    }
 
    public virtual int size() {
-      int z = key2item.size();
-      return z;
+      return key2item.size();
    }
 }
 
