@@ -85,8 +85,7 @@ namespace lornevia.services
 
 		public override java.net.URI domain()
 		{
-			java.net.URI Domain2 = Domain;
-			return Domain2;
+			return Domain;
 		}
 	}
 }

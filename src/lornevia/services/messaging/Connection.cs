@@ -52,20 +52,17 @@ namespace lornevia.services.messaging
 		
 		public virtual System.String name()
 		{
-			System.String name_Renamed = connectionName;
-			return name_Renamed;
+			return connectionName;
 		}
 		
 		public virtual Bus.Address address()
 		{
-			Bus.Address address_Renamed = busAddress;
-			return address_Renamed;
+			return busAddress;
 		}
 		
 		public virtual Connector connector()
 		{
-			Connector connector_Renamed = owner;
-			return connector_Renamed;
+			return owner;
 		}
 		
 		[JavaThrownExceptions("1;java/rmi/RemoteException;")]
@@ -408,8 +405,7 @@ namespace lornevia.services.messaging
 		
 		public virtual int pollPace()
 		{
-			int pace_Renamed = this.pace;
-			return pace_Renamed;
+			return this.pace;
 		}
 
 		[JavaInterfaces("1;lornevia/services/messaging/Bus+Listener;")]

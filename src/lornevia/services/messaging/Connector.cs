@@ -39,20 +39,17 @@ namespace lornevia.services.messaging
 		public static Connection connect(System.String uri)
 		{
 			Bus.Address bd = new Bus.Address(uri);
-			Connection c = Connector.register(uri).newConnection(bd);
-			return c;
+			return Connector.register(uri).newConnection(bd);
 		}
 		
 		public static Connection connect(Bus.Address address)
 		{
-			Connection c = Connector.register(address.uri()).newConnection(address);
-			return c;
+			return Connector.register(address.uri()).newConnection(address);
 		}
 		
 		public static Connector register(System.String address)
 		{
-			Connector c = Connector.register(new Bus.Address(address).uri());
-			return c;
+			return Connector.register(new Bus.Address(address).uri());
 		}
 		
 		public static Connector register(java.net.URI uri)
@@ -123,8 +120,7 @@ namespace lornevia.services.messaging
 		
 		public virtual java.net.URI uri()
 		{
-			java.net.URI uri_Renamed = location;
-			return uri_Renamed;
+			return location;
 		}
 		
 		[JavaFlags(4)]

@@ -76,8 +76,7 @@ namespace lornevia.services.messaging
             // otherwise reflection throws.
             Class klass = Class.forName(host.getStringAt(client.Model.klass, 0, Class.FromType(typeof(client)).getName()));
             Constructor constructor = klass.getConstructor(new Class[] { Class.FromType(typeof(Provider)), Class.FromType(typeof(DataSet)) });
-            Endpoint result = (Endpoint)constructor.newInstance(new object[] { broker, host });
-            return result;
+            return (Endpoint)constructor.newInstance(new object[] { broker, host });
         }
         
         public Endpoint(Provider bus, DataSet host)
@@ -102,8 +101,7 @@ namespace lornevia.services.messaging
         
         public virtual string name()
         {
-            string result = endpointName;
-            return result;
+            return endpointName;
         }
         
         [JavaFlags(20)]
@@ -112,8 +110,7 @@ namespace lornevia.services.messaging
             // The pending sequence is the one lock for all queue state, listener changes, the
             // update depth and the reposters. Every method that touches suspended, pending or the
             // reposter aspect synchronises on it.
-            object result = pending;
-            return result;
+            return pending;
         }
         
         [JavaFlags(4)]
@@ -214,14 +211,12 @@ namespace lornevia.services.messaging
         }
         private Envelope envelope(DataSet message)
         {
-            Envelope result = (Envelope)message.getAspect(this, 1074221059);
-            return result;
+            return (Envelope)message.getAspect(this, 1074221059);
         }
         private Envelope envelope(SequenceAttribute sequence, string refid)
         {
             int index = envelopeIndex(sequence, refid);
-            Envelope result = index >= 0 ? envelope(sequence.get(index)) : null;
-            return result;
+            return index >= 0 ? envelope(sequence.get(index)) : null;
         }
         private int envelopeIndex(SequenceAttribute sequence, string refid)
         {
@@ -308,8 +303,7 @@ namespace lornevia.services.messaging
                 }
                 cancel(envelope);
             }
-            Envelope result = envelope;
-            return result;
+            return envelope;
         }
         
         [JavaFlags(4)]
@@ -328,8 +322,7 @@ namespace lornevia.services.messaging
             }
             // The ack is sent even when the refid matched no suspended message. That makes resume
             // idempotent.
-            DataSet result = ack(input.getStringAt(Packet.Resume.refid, 0));
-            return result;
+            return ack(input.getStringAt(Packet.Resume.refid, 0));
         }
         
         [JavaFlags(4)]
@@ -381,8 +374,7 @@ namespace lornevia.services.messaging
                     throw new ProtocolException("message not found.");
                 }
             }
-            DataSet result = ack(refid);
-            return result;
+            return ack(refid);
         }
         
         [JavaFlags(4)]
@@ -390,8 +382,7 @@ namespace lornevia.services.messaging
         {
             DataSet packet = Packet.create(def);
             packet.set(Packet.source, bus.name());
-            DataSet result = packet;
-            return result;
+            return packet;
         }
         
         [JavaFlags(4)]
@@ -399,8 +390,7 @@ namespace lornevia.services.messaging
         {
             DataSet ack = packet(Packet.Ack.def);
             ack.set(Packet.Ack.refid, refid);
-            DataSet result = ack;
-            return result;
+            return ack;
         }
         
         [JavaFlags(4)]
@@ -482,8 +472,7 @@ namespace lornevia.services.messaging
             {
                 throw new ProtocolException(new StringBuffer().append("unknown target '").append(envelope.target()).append("'.").ToString());
             }
-            DataSet result = ep.receive(envelope);
-            return result;
+            return ep.receive(envelope);
         }
         
         [JavaFlags(4)]
@@ -496,8 +485,7 @@ namespace lornevia.services.messaging
                 bus.store(envelope);
                 post(envelope);
             }
-            DataSet result = ack(envelope.msgid());
-            return result;
+            return ack(envelope.msgid());
         }
         
         [JavaFlags(4)]
@@ -605,8 +593,7 @@ namespace lornevia.services.messaging
         [JavaThrownExceptions("1;java/lang/Exception;")]
         public static XmlSecureReader reader(string input)
         {
-            XmlSecureReader result = new XmlSecureReader(new StringReader(input), MessageDigest.getInstance(secureHash));
-            return result;
+            return new XmlSecureReader(new StringReader(input), MessageDigest.getInstance(secureHash));
         }
         
         [JavaFlags(4)]
@@ -638,8 +625,7 @@ namespace lornevia.services.messaging
             }
             StringWriter text = new StringWriter();
             message.navigator().writeInnerXml(new XmlSecureWriter(text, signature));
-            string result = text.ToString();
-            return result;
+            return text.ToString();
         }
         #region nested classes
         [Inner, JavaFlags(32), JavaInterfaces("1;java/lang/Runnable;")]
@@ -697,8 +683,7 @@ namespace lornevia.services.messaging
 
             public virtual object invoke(XPathContext context, List args, object node)
             {
-                object result = owner.pending;
-                return result;
+                return owner.pending;
             }
 
             public PendingFunction(client enclosing_instance)
@@ -715,8 +700,7 @@ namespace lornevia.services.messaging
 
             public virtual object invoke(XPathContext context, List args, object node)
             {
-                object result = owner.suspended;
-                return result;
+                return owner.suspended;
             }
 
             public SuspendedFunction(client enclosing_instance)
@@ -733,8 +717,7 @@ namespace lornevia.services.messaging
 
             public virtual object invoke(XPathContext context, List args, object node)
             {
-                object result = Integer.toHexString(owner.serial);
-                return result;
+                return Integer.toHexString(owner.serial);
             }
 
             public SerialFunction(client enclosing_instance)
@@ -751,8 +734,7 @@ namespace lornevia.services.messaging
 
             public virtual object invoke(XPathContext context, List args, object node)
             {
-                object result = Integer.toHexString(owner.serial);
-                return result;
+                return Integer.toHexString(owner.serial);
             }
 
             public LatestSerialFunction(client enclosing_instance)

@@ -90,8 +90,7 @@ namespace lornevia.services.messaging
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

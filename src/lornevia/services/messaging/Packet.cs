@@ -18,8 +18,7 @@ namespace lornevia.services.messaging
         [JavaFlags(12)]
         public static DataSet create(DataSetDefinition def)
         {
-            DataSet result = Bus.infoset.createDataSet(def);
-            return result;
+            return Bus.infoset.createDataSet(def);
         }
         [JavaThrownExceptions("1;java/text/ParseException;")]
         public static void validate(DataSet data)
@@ -90,14 +89,12 @@ namespace lornevia.services.messaging
         {
             // Each mandatoriness value selects one bit: a value of 2 tests bit 1 << 2 = 4 of the
             // mask.
-            bool result = (maskIsMandatory & 1 << mad.getMandatoriness().intValue()) == 0 ? false : true;
-            return result;
+            return (maskIsMandatory & 1 << mad.getMandatoriness().intValue()) == 0 ? false : true;
         }
 
         static bool canBeNull(ModuleAttributeDefinition mad)
         {
-            bool result = (maskCanBeNull & 1 << mad.getMandatoriness().intValue()) == 0 ? false : true;
-            return result;
+            return (maskCanBeNull & 1 << mad.getMandatoriness().intValue()) == 0 ? false : true;
         }
 
         public static string qname(EntityDefinition edf)
@@ -105,8 +102,7 @@ namespace lornevia.services.messaging
             Infoset infoset;
             // The qualified name takes the form prefix:name, where the prefix is the one the
             // infospace registers for the definition's infoset; a null definition gives null.
-            string result = edf == null ? null : (infoset = edf.getInfoset()).getInfospace().getPrefix(infoset) + ":" + edf.getName();
-            return result;
+            return edf == null ? null : (infoset = edf.getInfoset()).getInfospace().getPrefix(infoset) + ":" + edf.getName();
         }
         public Packet()
         {
@@ -162,8 +158,7 @@ namespace lornevia.services.messaging
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                    return result;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
             #endregion
@@ -241,8 +236,7 @@ namespace lornevia.services.messaging
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

@@ -71,13 +71,11 @@ namespace lornevia.services.messaging
         [JavaFlags(20)]
         public object syncRoot()
         {
-            object result = this.root;
-            return result;
+            return this.root;
         }
         public virtual string name()
         {
-            string result = this.providerName;
-            return result;
+            return this.providerName;
         }
         [JavaFlags(4)]
         public virtual void post(java.lang.Runnable runnable)
@@ -92,8 +90,7 @@ namespace lornevia.services.messaging
         [JavaFlags(4)]
         public virtual DataSet data()
         {
-            DataSet result = this.root;
-            return result;
+            return this.root;
         }
         public virtual Endpoint endpoint(string name)
         {
@@ -142,16 +139,14 @@ namespace lornevia.services.messaging
         [JavaThrownExceptions("1;java/text/ParseException;")]
         public virtual DataSet read(XmlReader reader)
         {
-            DataSet result = (DataSet)lornevia.data.model.DataReader.read(reader, ContextBroker.infospace());
-            return result;
+            return (DataSet)lornevia.data.model.DataReader.read(reader, ContextBroker.infospace());
         }
         [JavaFlags(12)]
         public static java.rmi.RemoteException remote(java.lang.Exception e)
         {
             // Any exception that is not already a RemoteException is wrapped with an empty
             // message, and its cause is kept.
-            java.rmi.RemoteException rx = !(e is java.rmi.RemoteException) ? new java.rmi.RemoteException("", e) : (java.rmi.RemoteException)e;
-            return rx;
+            return !(e is java.rmi.RemoteException) ? new java.rmi.RemoteException("", e) : (java.rmi.RemoteException)e;
         }
         [JavaFlags(41)]
         public class Model
@@ -178,8 +173,7 @@ namespace lornevia.services.messaging
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
     }

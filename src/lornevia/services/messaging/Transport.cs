@@ -36,8 +36,7 @@ namespace lornevia.services.messaging
         }
         public virtual string name()
         {
-            string result = this.config.property(Model.name, com.ms.vjsharp.lang.ObjectImpl.getClass(this).getName());
-            return result;
+            return this.config.property(Model.name, com.ms.vjsharp.lang.ObjectImpl.getClass(this).getName());
         }
         [JavaFlags(4)]
         public virtual void reconfigure()
@@ -58,28 +57,24 @@ namespace lornevia.services.messaging
         [JavaFlags(4)]
         public virtual int priority()
         {
-            int result = this.priorityLevel;
-            return result;
+            return this.priorityLevel;
         }
         [JavaFlags(4)]
         public virtual int capacity()
         {
-            int result = this.capacityValue;
-            return result;
+            return this.capacityValue;
         }
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [JavaFlags(4227077)]
         public virtual Object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            Object result = base.MemberwiseClone();
-            return result;
+            return base.MemberwiseClone();
         }
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
         #region Model
@@ -95,13 +90,11 @@ namespace lornevia.services.messaging
             public static readonly int priority = Bus.tag("priority");
             public new static int tag(string name)
             {
-                int result = Bus.tag(name);
-                return result;
+                return Bus.tag(name);
             }
             public new static DataSetDefinition def(string name)
             {
-                DataSetDefinition result = Bus.def(name);
-                return result;
+                return Bus.def(name);
             }
             public Model()
             {
