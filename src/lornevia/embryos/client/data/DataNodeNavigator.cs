@@ -91,8 +91,7 @@ namespace lornevia.embryos.client.data {
         }
 
         private lornevia.data.model.DataNode element(object o) {
-            lornevia.data.model.DataNode result = (lornevia.data.model.DataNode) o;
-            return result;
+            return (lornevia.data.model.DataNode) o;
         }
 
         /// <summary>
@@ -107,8 +106,7 @@ namespace lornevia.embryos.client.data {
             else {
                 flag = 1;
             }
-            bool result = flag != 0;
-            return result;
+            return flag != 0;
         }
 
         public override bool isElement(object o) {
@@ -122,150 +120,124 @@ namespace lornevia.embryos.client.data {
             else {
                 flag = 1;
             }
-            bool result = flag != 0;
-            return result;
+            return flag != 0;
         }
 
         public override string getElementName(object o) {
             DataNodeNavigator self = this;
-            string result = ((lornevia.data.model.DataEntity) self.element(o)).localName();
-            return result;
+            return ((lornevia.data.model.DataEntity) self.element(o)).localName();
         }
 
         public override string getElementNamespaceUri(object o) {
-            string result = null;
-            return result;
+            return null;
         }
 
         public override string getElementQName(object o) {
             DataNodeNavigator self = this;
-            string result = ((lornevia.data.model.DataEntity) self.element(o)).localName();
-            return result;
+            return ((lornevia.data.model.DataEntity) self.element(o)).localName();
         }
 
         public override string getElementStringValue(object o) {
             // Elements always have an empty string value, so comparisons on element text see "".
-            string result = Empty;
-            return result;
+            return Empty;
         }
 
         public override java.util.Iterator getChildAxisIterator(object contextNode) {
             // A null context returns a null iterator. A context that is not a DataNode fails the
             // cast.
-            java.util.Iterator result = contextNode == null ? null : ((lornevia.data.model.DataNode) contextNode).children().iterator();
-            return result;
+            return contextNode == null ? null : ((lornevia.data.model.DataNode) contextNode).children().iterator();
         }
 
         public override java.util.Iterator getParentAxisIterator(object contextNode) {
             DataNodeNavigator self = this;
             // Yields at most one parent; a parentless node yields none.
-            java.util.Iterator result = !(contextNode is lornevia.data.model.DataNode) ? null : new DataNodeNavigator.SingleNodeIterator(self.element(contextNode).getParent());
-            return result;
+            return !(contextNode is lornevia.data.model.DataNode) ? null : new DataNodeNavigator.SingleNodeIterator(self.element(contextNode).getParent());
         }
 
         public override object getDocumentNode(object contextNode) {
             lornevia.data.model.DataNode node = (lornevia.data.model.DataNode) contextNode;
             // Climbs to the top node and returns it only if it is the document, otherwise null.
             for (; (object) node.getParent() != null; node = node.getParent());
-            object result = !isDocument((object) node) ? null : (object) node;
-            return result;
+            return !isDocument((object) node) ? null : (object) node;
         }
 
         private lornevia.data.model.DataAttribute attribute(object o) {
-            lornevia.data.model.DataAttribute result = (lornevia.data.model.DataAttribute) o;
-            return result;
+            return (lornevia.data.model.DataAttribute) o;
         }
 
         public override bool isAttribute(object o) {
-            bool result = o is lornevia.data.model.DataAttribute;
-            return result;
+            return o is lornevia.data.model.DataAttribute;
         }
 
         public override string getAttributeName(object o) {
             DataNodeNavigator self = this;
-            string result = ((lornevia.data.model.DataEntity) self.attribute(o)).localName();
-            return result;
+            return ((lornevia.data.model.DataEntity) self.attribute(o)).localName();
         }
 
         public override string getAttributeNamespaceUri(object o) {
-            string result = null;
-            return result;
+            return null;
         }
 
         public override string getAttributeQName(object o) {
             DataNodeNavigator self = this;
-            string result = ((lornevia.data.model.DataEntity) self.attribute(o)).localName();
-            return result;
+            return ((lornevia.data.model.DataEntity) self.attribute(o)).localName();
         }
 
         public override string getAttributeStringValue(object o) {
             DataNodeNavigator self = this;
             // An attribute's value is its toDcmString text.
-            string result = self.attribute(o).toDcmString();
-            return result;
+            return self.attribute(o).toDcmString();
         }
 
         public override java.util.Iterator getAttributeAxisIterator(object contextNode) {
             DataNodeNavigator self = this;
             // The attribute axis walks the node as a DataSet, so the context must be one.
-            java.util.Iterator result = ((lornevia.data.model.DataSet) self.element(contextNode)).iterator();
-            return result;
+            return ((lornevia.data.model.DataSet) self.element(contextNode)).iterator();
         }
 
         public override string translateNamespacePrefixToUri(string prefix, object o) {
             // The node is ignored; prefixes resolve through the expression's context.
-            string result = this.translateNamespacePrefixToUri(prefix);
-            return result;
+            return this.translateNamespacePrefixToUri(prefix);
         }
 
         public virtual string translateNamespacePrefixToUri(string prefix) {
-            string result = expr.translateNamespacePrefixToUri(prefix);
-            return result;
+            return expr.translateNamespacePrefixToUri(prefix);
         }
 
         public override bool isText(object o) {
-            bool result = false;
-            return result;
+            return false;
         }
 
         public override string getTextStringValue(object o) {
-            string result = Empty;
-            return result;
+            return Empty;
         }
 
         public override string getCommentStringValue(object o) {
-            string result = Empty;
-            return result;
+            return Empty;
         }
 
         public override java.util.Iterator getNamespaceAxisIterator(object contextNode) {
-            java.util.Iterator result = null;
-            return result;
+            return null;
         }
 
         public override string getNamespacePrefix(object o) {
-            string result = Empty;
-            return result;
+            return Empty;
         }
 
         public override string getNamespaceStringValue(object o) {
-            string result = Empty;
-            return result;
+            return Empty;
         }
 
         public override bool isComment(object o) {
-            bool result = false;
-            return result;
+            return false;
         }
 
         public override bool isNamespace(object o) {
-            bool result = false;
-            return result;
+            return false;
         }
 
         public override bool isProcessingInstruction(object o) {
-            bool result = false;
-            return result;
+            return false;
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;org/jaxen/saxpath/SAXPathException;")]
@@ -278,14 +250,12 @@ namespace lornevia.embryos.client.data {
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public override object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-            object result = base.MemberwiseClone();
-            return result;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string result = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-            return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
         }
 
         [com.ms.vjsharp.cor.JavaInterfaces("1;java/util/Iterator;")]
@@ -306,8 +276,7 @@ namespace lornevia.embryos.client.data {
                 else {
                     flag = 1;
                 }
-                bool result = flag != 0;
-                return result;
+                return flag != 0;
             }
 
             public object next() {
@@ -316,8 +285,7 @@ namespace lornevia.embryos.client.data {
                 }
                 object current = node;
                 node = null;
-                object result = current;
-                return result;
+                return current;
             }
 
             public void remove() {
@@ -328,14 +296,12 @@ namespace lornevia.embryos.client.data {
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             public new object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
             }
         }
 
@@ -349,28 +315,24 @@ namespace lornevia.embryos.client.data {
 
             [com.ms.vjsharp.cor.JavaFlags(4)]
             protected override org.jaxen.Navigator navigator(lornevia.xml.xpath.XPathContext.Expression expr) {
-                org.jaxen.Navigator result = new DataNodeNavigator(expr);
-                return result;
+                return new DataNodeNavigator(expr);
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4)]
             protected internal override object convert(object o) {
-                object result = o;
-                return result;
+                return o;
             }
 
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             public new object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
             }
         }
     }

@@ -924,8 +924,7 @@ namespace lornevia.embryos.client.imaging
             public virtual bool belongs(lornevia.data.model.DataSet dataset, lornevia.data.model.DataSet parent)
             {
                 // Every dataset qualifies, so the sentry watches the whole domain of the image.
-                bool result = true;
-                return result;
+                return true;
             }
 
             public AcceptAllQualifier(LockStepDataViewReflector owner)

@@ -460,14 +460,12 @@ namespace lornevia.embryos.client.imaging
 		
 		public override string cipher(DataSet image)
 		{
-			string cipher = null;
-			return cipher;
+			return null;
 		}
 		
 		public override bool current(DataSet image)
 		{
-			bool current = contains((DataNode) image);
-			return current;
+			return contains((DataNode) image);
 		}
 		
 		private void  dispose()
@@ -515,8 +513,7 @@ namespace lornevia.embryos.client.imaging
 		
 		private static Logger logger()
 		{
-			Logger logger = Logger.getLogger(java.lang.Class.FromType(typeof(LockStepMpr)));
-			return logger;
+			return Logger.getLogger(java.lang.Class.FromType(typeof(LockStepMpr)));
 		}
 
 		#region Nested types
@@ -599,8 +596,7 @@ namespace lornevia.embryos.client.imaging
 			
 			public virtual int compare(object o1, object o2)
 			{
-				int res = LockStepMpr.matchKey((Double) o1, (Double) o2, this.enclosingInstance.lockStep);
-				return res;
+				return LockStepMpr.matchKey((Double) o1, (Double) o2, this.enclosingInstance.lockStep);
 			}
 			
 			public OffsetComparator(LockStepMpr enclosingInstance)

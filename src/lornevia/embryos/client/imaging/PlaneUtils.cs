@@ -41,8 +41,7 @@ namespace lornevia.embryos.client.imaging
 			Vector normal = new Vector((double[])(plane.@get(537350423).toArray()));
 			// Signed distance along the plane normal from the point to the plane origin. It is
 			// positive when the point lies on the side opposite the normal.
-			java.lang.Double result = new java.lang.Double(origin.subtract(point).scalarproduct(normal));
-			return result;
+			return new java.lang.Double(origin.subtract(point).scalarproduct(normal));
 		}
 		public static Vector[] getInputBounds(DataView inputDv)
 		{
@@ -119,8 +118,7 @@ namespace lornevia.embryos.client.imaging
 			column.normalize();
 			// Moves half of (n-1) steps along each axis. For 256 columns at spacing 1.0 that is
 			// 127.5 mm along the row.
-			Vector center = position.@add(row.scale((columns - 1) * spacing[1] / 2)).@add(column.scale((rows - 1) * spacing[0] / 2));
-			return center;
+			return position.@add(row.scale((columns - 1) * spacing[1] / 2)).@add(column.scale((rows - 1) * spacing[0] / 2));
 		}
 		public static void fixPlannerOrientation(DataSet plannerBaseplane, DataSet image)
 		{

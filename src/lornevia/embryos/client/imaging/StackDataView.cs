@@ -178,8 +178,7 @@ namespace lornevia.embryos.client.imaging
 			DataSet input = inputDv.image(new DataPoint(index));
 			// The input slice is mapped to the inner image by the string at tag 524312. This gives
 			// null when the slice is missing.
-			DataSet result = (input == null) ? null : image(input.getStringAt(524312, 0));
-			return result;
+			return (input == null) ? null : image(input.getStringAt(524312, 0));
 		}
 		public override DataSet next(DataSet image, bool forward)
 		{
@@ -206,8 +205,7 @@ namespace lornevia.embryos.client.imaging
 					}
 				}
 			}
-			DataSet result = match;
-			return result;
+			return match;
 		}
 		public override string cipher(DataSet image)
 		{
@@ -225,13 +223,11 @@ namespace lornevia.embryos.client.imaging
 		}
 		private static DataAttribute attribute(DataSet set, int tag)
 		{
-			DataAttribute result = (set == null) ? null : set.@get(tag);
-			return result;
+			return (set == null) ? null : set.@get(tag);
 		}
 		private static DataSet parent(DataSet image)
 		{
-			DataSet result = ((DataNode) image).getParent();
-			return result;
+			return ((DataNode) image).getParent();
 		}
 		public class ParentSeriesEncipher : lornevia.net.client.ImageEncipher {
 			private StackDataView view;
@@ -262,8 +258,7 @@ namespace lornevia.embryos.client.imaging
 		private bool accending;
 		private static Logger logger()
 		{
-			Logger result = Logger.getLogger(java.lang.Class.FromType(typeof(StackDataView)));
-			return result;
+			return Logger.getLogger(java.lang.Class.FromType(typeof(StackDataView)));
 		}
 		private class UpdateAbsorber : TransientBulkDataView.Absorber
 		{

@@ -34,13 +34,11 @@ namespace lornevia.embryos.client.imaging{
 		private HashSet appliedStates;
 		private HashSet appliedAspects;
 		public virtual Iterator ports(){
-			Iterator result = portal.ports();
-			return result;
+			return portal.ports();
 		}
 		
 		public virtual Port port(String name){
-			Port result = portal.port(name);
-			return result;
+			return portal.port(name);
 		}
 		
 		public virtual void  addPort(Port.Definition defn){
@@ -48,8 +46,7 @@ namespace lornevia.embryos.client.imaging{
 		}
 		
 		public virtual bool  containsPort(String role){
-			bool result = portal.containsPort(role);
-			return result;
+			return portal.containsPort(role);
 		}
 		
 		public virtual void  clear(){
@@ -201,21 +198,18 @@ namespace lornevia.embryos.client.imaging{
 			if (viewports.isEmpty())
 				viewports.put(viewportKey, value);
 			
-			List states = SoftcopyPresentation.merge(viewports);
-			return states;
+			return SoftcopyPresentation.merge(viewports);
 		}
 		
 		[JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		public virtual System.Object MemberwiseClone(){
 			ObjectImpl.clone(this);
-			System.Object copy = base.MemberwiseClone();
-			return copy;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
 		public override String ToString(){
-			String text = ObjectImpl.jloToString(this);
-			return text;
+			return ObjectImpl.jloToString(this);
 		}
 		
 		[JavaFlags(34), JavaInterfaces("1;java/lang/Runnable;"), InnerAttribute()]
@@ -257,14 +251,12 @@ namespace lornevia.embryos.client.imaging{
 			[JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual System.Object MemberwiseClone(){
 				ObjectImpl.clone(this);
-				System.Object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override String ToString(){
-				String text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -298,14 +290,12 @@ namespace lornevia.embryos.client.imaging{
 			[JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual System.Object MemberwiseClone(){
 				ObjectImpl.clone(this);
-				System.Object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override String ToString(){
-				String text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 			
 			
@@ -336,14 +326,12 @@ namespace lornevia.embryos.client.imaging{
 				[JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 				public virtual System.Object MemberwiseClone(){
 					ObjectImpl.clone(this);
-					System.Object copy = base.MemberwiseClone();
-					return copy;
+					return base.MemberwiseClone();
 				}
 				
 				[JavaFlags(4227073)]
 				public override String ToString(){
-					String text = ObjectImpl.jloToString(this);
-					return text;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -355,8 +343,7 @@ namespace lornevia.embryos.client.imaging{
 		
 		[JavaFlags(12)]
 		public static ImagingContext imaging(){
-			ImagingContext context = (ImagingContext) ContextBroker.bindToObject("#ImagingContext");
-			return context;
+			return (ImagingContext) ContextBroker.bindToObject("#ImagingContext");
 		}
 		
 		
@@ -387,8 +374,7 @@ namespace lornevia.embryos.client.imaging{
 			
 			[JavaFlags(0x19)]
 			public static bool is2d(DataNode node){
-				bool result = ((DataSet) node).includes(0x81140);
-				return result;
+				return ((DataSet) node).includes(0x81140);
 			}
 			
 			[JavaFlags(4)]
@@ -433,14 +419,12 @@ namespace lornevia.embryos.client.imaging{
 			[JavaFlags(4227077), JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual System.Object MemberwiseClone(){
 				ObjectImpl.clone(this);
-				System.Object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override String ToString(){
-				String text = ObjectImpl.jloToString(this);
-				return text;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
