@@ -38,8 +38,7 @@ public class BinaryVolume
 		/// imaging operations on behalf of the application.
 		/// </param>
         static public BinaryVolume newInstance(ImagingConnection connection) {
-            BinaryVolume bv = new BinaryVolume(connection);
-            return bv;
+            return new BinaryVolume(connection);
         }
         // PROTECTED REGION END
 
@@ -309,8 +308,7 @@ public class BinaryVolume
 		/// <returns>a pair of vectors ordered in the row and column direction.</returns>
 		/// <seealso cref="setVector">setVector</seealso>
 		public virtual Vector[] getVector() {
-			Vector[] points = new Vector[]{ rowDirection, colDirection };
-			return points;
+			return new Vector[]{ rowDirection, colDirection };
 		}
 
 		/// <summary>
@@ -318,8 +316,7 @@ public class BinaryVolume
 		/// </summary>
 		/// <returns>a copy of the row vector</returns>
 		public virtual Vector getRowVector() {
-			Vector vector = (Vector)this.rowDirection.MemberwiseClone();
-			return vector;
+			return (Vector)this.rowDirection.MemberwiseClone();
 		}
 
 		/// <summary>
@@ -327,8 +324,7 @@ public class BinaryVolume
 		/// </summary>
 		/// <returns>a copy of the column vector</returns>
 		public virtual Vector getColVector() {
-			Vector vector = (Vector)this.colDirection.MemberwiseClone();
-			return vector;
+			return (Vector)this.colDirection.MemberwiseClone();
 		}
 
 		private const int BV_POSITION = 603;

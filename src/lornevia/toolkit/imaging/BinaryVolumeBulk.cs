@@ -130,8 +130,7 @@ namespace lornevia.toolkit.imaging {
 		private int zoffset(int index) {
 			int lo = volume.getShort(SZ_BITVOL_HEADER + (index * SZ_SHORT * 2));
 			int hi = volume.getShort(SZ_BITVOL_HEADER + (index * SZ_SHORT * 2) + SZ_SHORT);
-			int size = promote(lo, hi) * SZ_SHORT;
-			return size;
+			return promote(lo, hi) * SZ_SHORT;
 		}
 
 		public int Count {
@@ -334,8 +333,7 @@ namespace lornevia.toolkit.imaging {
 				get {
 					// Each run is 4 bytes, a start short then a length short, so index i is read
 					// at byte 4*i.
-					Run run = new Run(line.getShort(SZ_RUN * index), line.getShort(SZ_RUN * index + SZ_SHORT));
-					return run;
+					return new Run(line.getShort(SZ_RUN * index), line.getShort(SZ_RUN * index + SZ_SHORT));
 				}
 			}	
 	
@@ -364,8 +362,7 @@ namespace lornevia.toolkit.imaging {
 				}
 
 				public virtual object next() {
-					object obj = new Run(runs.getShort(), runs.getShort());
-					return obj;
+					return new Run(runs.getShort(), runs.getShort());
 				}
 
 				public RunIterator(BinaryVolumeBulk.Line owner) {

@@ -23,8 +23,7 @@ namespace lornevia.toolkit.imaging
 		/// visualization operations suitable for rendering and 3-dimension interaction..
 		/// </param>
         static public BinaryVolumeReformat newInstance(Connection connection) {
-            BinaryVolumeReformat bv = new BinaryVolumeReformat(connection);
-            return bv;
+            return new BinaryVolumeReformat(connection);
         }
         // PROTECTED REGION END
         #endregion

@@ -33,8 +33,7 @@ namespace lornevia.toolkit.imaging
 		/// </summary>
 		public static BinaryVolumeTransformer newInstance(ImagingConnection connection)
 		{
-			BinaryVolumeTransformer bvt = new BinaryVolumeTransformer(connection);
-			return bvt;
+			return new BinaryVolumeTransformer(connection);
 		}
 		
 		[JavaFlags(4)]
@@ -78,8 +77,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual Topology.BinaryVolumeExporter getInput()
 		{
-			Topology.BinaryVolumeExporter current = input;
-			return current;
+			return input;
 		}
 		
 		public virtual void setGradient(bool gradient)
@@ -91,8 +89,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual bool getGradient()
 		{
-			bool gr = gradient;
-			return gr;
+			return gradient;
 		}
 		
 		public virtual void  setDeltaPriority(int value)
@@ -103,8 +100,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual int getDeltaPriority()
 		{
-			int value = delta;
-			return value;
+			return delta;
 		}
 		
 		/// <summary>
@@ -122,8 +118,7 @@ namespace lornevia.toolkit.imaging
 		/// </summary>
 		public virtual Vector getPosition()
 		{
-			Vector pos = new Vector(position);
-			return pos;
+			return new Vector(position);
 		}
 		
 		public virtual void  addFinishListener(Proxy.Listener listener)
@@ -176,8 +171,7 @@ namespace lornevia.toolkit.imaging
 			[JavaFlags(24)]
 			public static BinaryVolumeTransformer.SetCommand lookup(int value)
 			{
-				BinaryVolumeTransformer.SetCommand result = (BinaryVolumeTransformer.SetCommand) Ordinal.lookup(value, ordinals);
-				return result;
+				return (BinaryVolumeTransformer.SetCommand) Ordinal.lookup(value, ordinals);
 			}
 			public static readonly BinaryVolumeTransformer.SetCommand DeltaPriority = new BinaryVolumeTransformer.SetCommand("DeltaPriority");
 			public static readonly BinaryVolumeTransformer.SetCommand Comp = new BinaryVolumeTransformer.SetCommand("Comp");
@@ -193,8 +187,7 @@ namespace lornevia.toolkit.imaging
 			public override System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 		}
 		/// <summary>
@@ -244,14 +237,12 @@ namespace lornevia.toolkit.imaging
 			
 			public bool computedVisibilityFilter()
 			{
-				bool cvf = comp_vf;
-				return cvf;
+				return comp_vf;
 			}
 			
 			public bool computedGradient()
 			{
-				bool cg = comp_grad;
-				return cg;
+				return comp_grad;
 			}
 		}
 		[JavaFlags(57)]

@@ -34,8 +34,7 @@ namespace lornevia.toolkit.imaging
 		
 		public static Bitplane newInstance(ImagingConnection connection)
 		{
-			Bitplane bp = new Bitplane(connection);
-			return bp;
+			return new Bitplane(connection);
 		}
 		
 		[JavaFlags(4)]
@@ -144,8 +143,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual Bitplane.OperationType getOperation()
 		{
-			Bitplane.OperationType op = bpop;
-			return op;
+			return bpop;
 		}
 		
 		public virtual void  setIncrementalMode(Bitplane.Mode mode)
@@ -156,8 +154,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual Bitplane.Mode getIncrementalMode()
 		{
-			Bitplane.Mode m = mode;
-			return m;
+			return mode;
 		}
 		
 		/// <summary>
@@ -194,8 +191,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual Topology.BinaryExporter getSource()
 		{
-			Topology.BinaryExporter tmp = source;
-			return tmp;
+			return source;
 		}
 		
 		public virtual void  setModifier(Topology.BinaryExporter value)
@@ -205,8 +201,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual Topology.BinaryExporter getModifier()
 		{
-			Topology.BinaryExporter tmp = modifier;
-			return tmp;
+			return modifier;
 		}
 		
 		public virtual void  setDeltaPriority(int value)
@@ -217,8 +212,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual int getDeltaPriority()
 		{
-			int value = delta;
-			return value;
+			return delta;
 		}
 		
 		private const int BP_LOAD = 770;
@@ -371,8 +365,7 @@ namespace lornevia.toolkit.imaging
 		{
 			AsyncReply result = new AsyncReply(this);
 			export(result, token, format);
-			AsyncResult res = result;
-			return res;
+			return result;
 		}
 		
 		[JavaFlags(4)]
@@ -476,8 +469,7 @@ namespace lornevia.toolkit.imaging
 			[JavaFlags(24)]
 			public static Bitplane.OperationType lookup(int value)
 			{
-				Bitplane.OperationType result = (Bitplane.OperationType) Ordinal.lookup(value, ordinals);
-				return result;
+				return (Bitplane.OperationType) Ordinal.lookup(value, ordinals);
 			}
 			public static readonly Bitplane.OperationType Noop = new Bitplane.OperationType("Noop");
 			public static readonly Bitplane.OperationType Copy = new Bitplane.OperationType("Copy");
@@ -496,8 +488,7 @@ namespace lornevia.toolkit.imaging
 			public override System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 		}
 		[JavaFlags(57)]
@@ -510,8 +501,7 @@ namespace lornevia.toolkit.imaging
 			[JavaFlags(24)]
 			public static Bitplane.Mode lookup(int value)
 			{
-				Bitplane.Mode result = (Bitplane.Mode) Ordinal.lookup(value, ordinals);
-				return result;
+				return (Bitplane.Mode) Ordinal.lookup(value, ordinals);
 			}
 			public static readonly Bitplane.Mode Static = new Bitplane.Mode("Static");
 			public static readonly Bitplane.Mode Modify = new Bitplane.Mode("Modify");
@@ -524,8 +514,7 @@ namespace lornevia.toolkit.imaging
 			public override System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 		}
 		[JavaFlags(57)]
@@ -538,8 +527,7 @@ namespace lornevia.toolkit.imaging
 			[JavaFlags(24)]
 			public static Bitplane.Format lookup(int value)
 			{
-				Bitplane.Format result = (Bitplane.Format) Ordinal.lookup(value, ordinals);
-				return result;
+				return (Bitplane.Format) Ordinal.lookup(value, ordinals);
 			}
 			/// <summary>
 			/// Explicit values 1 to 5 are the wire format ids. Changing them breaks what the server
@@ -559,8 +547,7 @@ namespace lornevia.toolkit.imaging
 			public override System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 		}
 		[JavaFlags(41)]
@@ -629,15 +616,13 @@ namespace lornevia.toolkit.imaging
 			public override System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object t = base.MemberwiseClone();
-				return t;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String t = ObjectImpl.jloToString(this);
-				return t;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[JavaFlags(57)]
@@ -746,56 +731,47 @@ namespace lornevia.toolkit.imaging
 			
 			public int getX()
 			{
-				int xValue = x;
-				return xValue;
+				return x;
 			}
 			
 			public int getY()
 			{
-				int yValue = y;
-				return yValue;
+				return y;
 			}
 			
 			public int getWidth()
 			{
-				int widthValue = width;
-				return widthValue;
+				return width;
 			}
 			
 			public int getHeight()
 			{
-				int heightValue = height;
-				return heightValue;
+				return height;
 			}
 			
 			public Bitplane.Format getFormat()
 			{
-				Bitplane.Format f = format;
-				return f;
+				return format;
 			}
 			
 			public Rectangle getRectangle()
 			{
-				Rectangle rect = new Rectangle(x, y, width, height);
-				return rect;
+				return new Rectangle(x, y, width, height);
 			}
 			
 			public sbyte[] getData()
 			{
-				sbyte[] bytes = data;
-				return bytes;
+				return data;
 			}
 			
 			public Bitplane.SegmentMap getSegments()
 			{
-				Bitplane.SegmentMap m = rle;
-				return m;
+				return rle;
 			}
 			
 			public Bitplane.Contour[] getContours()
 			{
-				Bitplane.Contour[] c = contours;
-				return c;
+				return contours;
 			}
 		}
 		[JavaFlags(41)]

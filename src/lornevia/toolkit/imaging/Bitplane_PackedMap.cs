@@ -9,8 +9,7 @@ namespace lornevia.toolkit.imaging {
 			private readonly java.awt.Rectangle de;
 			private readonly sbyte[] bits;
 			public virtual java.awt.Rectangle location() {
-				java.awt.Rectangle rectangle = new java.awt.Rectangle(this.de);
-				return rectangle;
+				return new java.awt.Rectangle(this.de);
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
@@ -59,14 +58,12 @@ namespace lornevia.toolkit.imaging {
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual System.Object MemberwiseClone() {
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString() {
-				System.String text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 

@@ -46,13 +46,11 @@ namespace lornevia.toolkit.imaging {
 			}
 
 			public virtual java.awt.Rectangle location() {
-				java.awt.Rectangle rectangle = new java.awt.Rectangle(this.dd);
-				return rectangle;
+				return new java.awt.Rectangle(this.dd);
 			}
 
 			public virtual int length(int row) {
-				int rowLength = this.len[row];
-				return rowLength;
+				return this.len[row];
 			}
 
 			public virtual int[] toArray(int row) {
@@ -71,8 +69,7 @@ namespace lornevia.toolkit.imaging {
 					segments[index] = this.pairs[offset + index];
 				}
 
-				int[] result = segments;
-				return result;
+				return segments;
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
@@ -168,14 +165,12 @@ namespace lornevia.toolkit.imaging {
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public virtual System.Object MemberwiseClone() {
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object copy = base.MemberwiseClone();
-				return copy;
+				return base.MemberwiseClone();
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override System.String ToString() {
-				System.String text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return text;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}

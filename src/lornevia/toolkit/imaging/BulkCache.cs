@@ -74,8 +74,7 @@ namespace lornevia.toolkit.imaging
          // A nonzero status means the export failed, and no file is mapped.
          if (status != 0)
             throw new java.lang.IllegalStateException("failed export: " + status);
-         Mapping data = new ExportFile(this);
-         return data;
+         return new ExportFile(this);
       }
       /**
        * Closeable file class for an exported file.  The close method tells the
@@ -144,8 +143,7 @@ namespace lornevia.toolkit.imaging
              Registrar registrar= Registrar.getInstance(connection);
              // Registers or finds the single server-side BulkCache with this name.
              int ext = registrar.singleton(java.lang.Class.FromType(typeof(BulkCache)), name, true);
-             Object value = new BulkCache(connection, ext);
-             return value;
+             return new BulkCache(connection, ext);
          }
       }
       private BulkCache(Connection connection, int ext)
@@ -158,8 +156,7 @@ namespace lornevia.toolkit.imaging
        {
            // The association caches one instance per name per connection, so the factory runs only
            // on first use.
-           BulkCache obj = (BulkCache)connection.getAssociation().get(INSTANCE + name, FACTORY, connection);
-           return obj;
+           return (BulkCache)connection.getAssociation().get(INSTANCE + name, FACTORY, connection);
        }
       public static readonly String SUBSCRIBE = "subscribe";
       public static readonly String NOTIFY = "notify";

@@ -10,8 +10,7 @@ namespace lornevia.toolkit.imaging
 	{
 		public static Classifier newInstance(ImagingConnection connection)
 		{
-			Classifier c = new Classifier(connection);
-			return c;
+			return new Classifier(connection);
 		}
 
 		/// <summary>

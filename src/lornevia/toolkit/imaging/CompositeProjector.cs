@@ -20,8 +20,7 @@ namespace lornevia.toolkit.imaging
 	{
 		public static CompositeProjector newInstance(ImagingConnection connection)
 		{
-			CompositeProjector cp = new CompositeProjector(connection);
-			return cp;
+			return new CompositeProjector(connection);
 		}
 
 		public static double getMinimumZoom()
@@ -120,8 +119,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual int getDeltaPriority()
 		{
-			int result = this.delta;
-			return result;
+			return this.delta;
 		}
 
 		public virtual void  addVolume(lornevia.toolkit.imaging.Topology.VolumeExporter vol)
@@ -145,14 +143,12 @@ namespace lornevia.toolkit.imaging
 
 		public virtual bool containsVolume(lornevia.toolkit.imaging.Topology.VolumeExporter source)
 		{
-			bool result = source != null?this.volInputs.containsKey(source):false;
-			return result;
+			return source != null?this.volInputs.containsKey(source):false;
 		}
 
 		public virtual int getVolumeCount()
 		{
-			int result = this.volInputs.size();
-			return result;
+			return this.volInputs.size();
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.VolumeExporter getVolume(int index)
@@ -172,8 +168,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.Topology.RasterExporter getScene()
 		{
-			lornevia.toolkit.imaging.Topology.RasterExporter result = this.scene;
-			return result;
+			return this.scene;
 		}
 
 		public virtual void  setSceneMode(lornevia.toolkit.imaging.CompositeProjector.SceneMode policy)
@@ -184,8 +179,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.CompositeProjector.SceneMode getSceneMode()
 		{
-			lornevia.toolkit.imaging.CompositeProjector.SceneMode result = this.policy;
-			return result;
+			return this.policy;
 		}
 
 		public virtual void  setConstrainer(lornevia.toolkit.imaging.Topology.ConstraintExporter lim3)
@@ -195,8 +189,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.Topology.ConstraintExporter getConstrainer()
 		{
-			lornevia.toolkit.imaging.Topology.ConstraintExporter result = this.lim3;
-			return result;
+			return this.lim3;
 		}
 
 		public virtual void  setTransformer3D(lornevia.toolkit.imaging.Topology.Transform3Exporter value_Renamed)
@@ -206,8 +199,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.Topology.Transform3Exporter getTransformer3D()
 		{
-			lornevia.toolkit.imaging.Topology.Transform3Exporter result = this.xform;
-			return result;
+			return this.xform;
 		}
 
 		public virtual void  addLight(lornevia.toolkit.imaging.Topology.LightExporter directionalLight)
@@ -231,14 +223,12 @@ namespace lornevia.toolkit.imaging
 
 		public virtual bool containsLight(lornevia.toolkit.imaging.Topology.LightExporter source)
 		{
-			bool result = source != null?this.lightInputs.containsKey(source):false;
-			return result;
+			return source != null?this.lightInputs.containsKey(source):false;
 		}
 
 		public virtual int getLightCount()
 		{
-			int result = this.lightInputs.size();
-			return result;
+			return this.lightInputs.size();
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.LightExporter getLight(int index)
@@ -253,8 +243,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.Topology.LightExporter getAmbient()
 		{
-			lornevia.toolkit.imaging.Topology.LightExporter result = this.ambient;
-			return result;
+			return this.ambient;
 		}
 
 		public virtual void  setAmbient(lornevia.toolkit.imaging.Topology.LightExporter value_Renamed)
@@ -282,8 +271,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual java.awt.Dimension getSize()
 		{
-			java.awt.Dimension result = new java.awt.Dimension(this.size);
-			return result;
+			return new java.awt.Dimension(this.size);
 		}
 
 		[com.ms.vjsharp.cor.InnerAttribute]
@@ -323,8 +311,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual bool getAtomic()
 		{
-			bool result = this.atomic;
-			return result;
+			return this.atomic;
 		}
 
 		public virtual void  setCompositing(lornevia.toolkit.imaging.Topology.VolumeExporter vol, lornevia.toolkit.imaging.CompositeProjector.CompositingType comp, int order)
@@ -382,8 +369,7 @@ namespace lornevia.toolkit.imaging
 			[com.ms.vjsharp.cor.JavaFlags(24)]
 			public static CompositeProjector.Property lookup(int value_Renamed)
 			{
-				CompositeProjector.Property result = (CompositeProjector.Property) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.Property.ordinals);
-				return result;
+				return (CompositeProjector.Property) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.Property.ordinals);
 			}
 			
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -391,8 +377,7 @@ namespace lornevia.toolkit.imaging
 			public override object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 		}
@@ -406,8 +391,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.CompositeProjector.ColorMode getColorMode()
 		{
-			lornevia.toolkit.imaging.CompositeProjector.ColorMode result = this.color;
-			return result;
+			return this.color;
 		}
 
 		public virtual void  setQuality(double value_Renamed)
@@ -442,8 +426,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual int getBackground()
 		{
-			int result = this.background;
-			return result;
+			return this.background;
 		}
 
 		public virtual int getClassification(int volume, int point)
@@ -500,33 +483,28 @@ namespace lornevia.toolkit.imaging
 			public virtual lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos getVdos(int volume, int point)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos[] cqvp = (lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos[])this.vdos.elementAt(volume);
-				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos result = cqvp[point];
-				return result;
+				return cqvp[point];
 			}
 
 			public virtual int getVolumeCount()
 			{
-				int result = this.vol_n;
-				return result;
+				return this.vol_n;
 			}
 
 			public virtual int getPointCount()
 			{
-				int result = this.num_points;
-				return result;
+				return this.num_points;
 			}
 
 			public virtual lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.ReplyStatus getStatus()
 			{
-				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.ReplyStatus result = this.status;
-				return result;
+				return this.status;
 			}
 
 			public virtual int getDensity(int volume, int point)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos temp = getVdos(volume, point);
-				int result = temp.dens;
-				return result;
+				return temp.dens;
 			}
 
 			/// <summary>
@@ -546,8 +524,7 @@ namespace lornevia.toolkit.imaging
 			public virtual lornevia.toolkit.utility.Vector getCoordinate(int sampleNumber)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[sampleNumber];
-				lornevia.toolkit.utility.Vector result = new lornevia.toolkit.utility.Vector((double) temp.x, (double) temp.y, (double) temp.z);
-				return result;
+				return new lornevia.toolkit.utility.Vector((double) temp.x, (double) temp.y, (double) temp.z);
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -573,8 +550,7 @@ namespace lornevia.toolkit.imaging
 				[com.ms.vjsharp.cor.JavaFlags(24)]
 				public static CompositeProjector.CoordinateReply.ReplyStatus lookup(int value_Renamed)
 				{
-					CompositeProjector.CoordinateReply.ReplyStatus result = (CompositeProjector.CoordinateReply.ReplyStatus) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CoordinateReply.ReplyStatus.ordinals);
-					return result;
+					return (CompositeProjector.CoordinateReply.ReplyStatus) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CoordinateReply.ReplyStatus.ordinals);
 				}
 
 				[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -582,8 +558,7 @@ namespace lornevia.toolkit.imaging
 				public override object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 			}
 
@@ -613,8 +588,7 @@ namespace lornevia.toolkit.imaging
 				[com.ms.vjsharp.cor.JavaFlags(24)]
 				public static CompositeProjector.CoordinateReply.PixelFormat lookup(int value_Renamed)
 				{
-					CompositeProjector.CoordinateReply.PixelFormat result = (CompositeProjector.CoordinateReply.PixelFormat) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CoordinateReply.PixelFormat.ordinals);
-					return result;
+					return (CompositeProjector.CoordinateReply.PixelFormat) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CoordinateReply.PixelFormat.ordinals);
 				}
 
 				[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -622,8 +596,7 @@ namespace lornevia.toolkit.imaging
 				public override object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 			}
 
@@ -649,15 +622,13 @@ namespace lornevia.toolkit.imaging
 				public object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override string ToString()
 				{
-					string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return result;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 				}
 			}
 
@@ -680,15 +651,13 @@ namespace lornevia.toolkit.imaging
 				public object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override string ToString()
 				{
-					string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return result;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 				}
 			}
 
@@ -720,8 +689,7 @@ namespace lornevia.toolkit.imaging
 			[com.ms.vjsharp.cor.JavaFlags(24)]
 			public static CompositeProjector.CompositingType lookup(int value_Renamed)
 			{
-                CompositeProjector.CompositingType result = (CompositeProjector.CompositingType) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CompositingType.ordinals);
-				return result;
+                return (CompositeProjector.CompositingType) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CompositingType.ordinals);
 			}
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -729,8 +697,7 @@ namespace lornevia.toolkit.imaging
 			public override object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-                return result;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -755,8 +722,7 @@ namespace lornevia.toolkit.imaging
 			[com.ms.vjsharp.cor.JavaFlags(24)]
 			public static CompositeProjector.ColorMode lookup(int value_Renamed)
 			{
-                CompositeProjector.ColorMode result = (CompositeProjector.ColorMode)lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, ColorMode.ordinals);
-				return result;
+                return (CompositeProjector.ColorMode)lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, ColorMode.ordinals);
 			}
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -764,8 +730,7 @@ namespace lornevia.toolkit.imaging
 			public override object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -789,16 +754,14 @@ namespace lornevia.toolkit.imaging
 
 			public override string ToString()
 			{
-				string result = new java.lang.StringBuffer().append("Color [A=").append(java.lang.Integer.toString(this.alpha)).append(", R=").append(java.lang.Integer.toString(this.red)).append(", G=").append(java.lang.Integer.toString(this.green)).append(", B=").append(java.lang.Integer.toString(this.blue)).append("]").ToString();
-				return result;
+				return new java.lang.StringBuffer().append("Color [A=").append(java.lang.Integer.toString(this.alpha)).append(", R=").append(java.lang.Integer.toString(this.red)).append(", G=").append(java.lang.Integer.toString(this.green)).append(", B=").append(java.lang.Integer.toString(this.blue)).append("]").ToString();
 			}
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -837,8 +800,7 @@ namespace lornevia.toolkit.imaging
 					result = 0;
 				else
 					result = 1;
-				bool resultY = result != 0;
-				return resultY;
+				return result != 0;
 			}
 		}
 
@@ -892,20 +854,17 @@ namespace lornevia.toolkit.imaging
 
 			public lornevia.toolkit.imaging.CompositeProjector.PixelFormatEvent.Format getFormat()
 			{
-				lornevia.toolkit.imaging.CompositeProjector.PixelFormatEvent.Format result = this.format;
-				return result;
+				return this.format;
 			}
 
 			public int getBitsPerPixel()
 			{
-				int result = this.bits_per_pixel;
-				return result;
+				return this.bits_per_pixel;
 			}
 
 			public int getBitsSkipped()
 			{
-				int result = this.bits_skip;
-				return result;
+				return this.bits_skip;
 			}
 
 			public float getScalar()
@@ -941,8 +900,7 @@ namespace lornevia.toolkit.imaging
 				public override object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 			}
 		}
@@ -961,8 +919,7 @@ namespace lornevia.toolkit.imaging
 			public lornevia.toolkit.imaging.PerspectiveProjector.Color getAccumulatedColor(int point)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[point];
-				lornevia.toolkit.imaging.PerspectiveProjector.Color result = new lornevia.toolkit.imaging.PerspectiveProjector.Color((temp.argb >> 24) & 0xFF, (temp.argb >> 16) & 0xFF, (temp.argb >> 8) & 0xFF, temp.argb & 0xFF);
-				return result;
+				return new lornevia.toolkit.imaging.PerspectiveProjector.Color((temp.argb >> 24) & 0xFF, (temp.argb >> 16) & 0xFF, (temp.argb >> 8) & 0xFF, temp.argb & 0xFF);
 			}
 		}
 
@@ -978,8 +935,7 @@ namespace lornevia.toolkit.imaging
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[point];
                 System.Int32 intRet = (Int32)temp.argb & (Int32)0xFFFF;
-                int result = (int)intRet;
-				return result;
+                return (int)intRet;
 			}
 
 			/// <summary>
@@ -988,8 +944,7 @@ namespace lornevia.toolkit.imaging
 			public int getAccumulatedOpacity(int point)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[point];
-				int result = (temp.argb >> 16) & 0xFFFF;
-				return result;
+				return (temp.argb >> 16) & 0xFFFF;
 			}
 		}
 
@@ -1065,8 +1020,7 @@ namespace lornevia.toolkit.imaging
 			public override object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 		}
 

@@ -11,8 +11,7 @@ namespace lornevia.toolkit.imaging
 		private const int LIM3_SET = 704;
 		public static Constraint newInstance(ImagingConnection connection)
 		{
-			Constraint constraint = new Constraint(connection);
-			return constraint;
+			return new Constraint(connection);
 		}
 		public Constraint(Connection connection):base(connection, 127)
 		{
@@ -46,16 +45,14 @@ namespace lornevia.toolkit.imaging
 			virtual public Constraint.Specific pack(int value)
 			{
 				inner.pack(value);
-				Constraint.Specific result = this;
-				return result;
+				return this;
 			}
 			virtual public Constraint.Specific pack(Vector v1, Vector v2)
 			{
 				// Coordinates are interleaved per axis as x1, x2, y1, y2, z1, z2 and truncated to
 				// int, so fractional corners lose their fraction.
 				inner.pack((int) v1.x()).pack((int) v2.x()).pack((int) v1.y()).pack((int) v2.y()).pack((int) v1.z()).pack((int) v2.z());
-				Constraint.Specific result = this;
-				return result;
+				return this;
 			}
 		}
 	}

@@ -9,8 +9,7 @@ namespace lornevia.toolkit.imaging
 		private const int REPLY = 100701;
 		public static CoordinateTransformer getInstance(ImagingConnection connection)
 		{
-			CoordinateTransformer transformer = new CoordinateTransformer(connection);
-			return transformer;
+			return new CoordinateTransformer(connection);
 		}
 		public CoordinateTransformer(Connection connection):base(connection, 1007)
 		{

@@ -8,8 +8,7 @@ namespace lornevia.toolkit.imaging
 	{
 		public static CrossReference newInstance(ImagingConnection connection)
 		{
-			CrossReference obj = new CrossReference(connection);
-			return obj;
+			return new CrossReference(connection);
 		}
 		/// <summary>
 		/// 1006 is the proxy type passed to the base class. The name table is fetched and filled at

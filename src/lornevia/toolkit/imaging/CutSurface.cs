@@ -29,8 +29,7 @@ namespace lornevia.toolkit.imaging
 		
 		public static CutSurface newInstance(ImagingConnection connection)
 		{
-			CutSurface cutSurface = new CutSurface(connection);
-			return cutSurface;
+			return new CutSurface(connection);
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4)]
@@ -44,8 +43,7 @@ namespace lornevia.toolkit.imaging
 		
 		public virtual Topology.Transform3Exporter getTransformer()
 		{
-			Topology.Transform3Exporter transform = this.tx3;
-			return transform;
+			return this.tx3;
 		}
 		
 		public virtual void  setTransformer(Topology.Transform3Exporter tx3)
@@ -199,16 +197,14 @@ namespace lornevia.toolkit.imaging
 			[com.ms.vjsharp.cor.JavaFlags(24)]
 			public static Shape lookup(int value)
 			{
-				Shape shape = (Shape) Ordinal.lookup(value, ordinals);
-				return shape;
+				return (Shape) Ordinal.lookup(value, ordinals);
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public override System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-				System.Object object_Renamed = base.MemberwiseClone();
-				return object_Renamed;
+				return base.MemberwiseClone();
 			}
 		}
 	}

@@ -39,8 +39,7 @@ namespace lornevia.toolkit.imaging
 
 		public static DisplaySink newInstance(ImagingConnection connection)
 		{ connection.getAssociation().get(NAMES, FACTORY, connection);
-		  DisplaySink makeit = new DisplaySink(connection);
-		  return makeit;
+		  return new DisplaySink(connection);
 		}
 
 		/// <summary>

@@ -29,8 +29,7 @@ namespace lornevia.toolkit.imaging
 		
 		public static Extruder newInstance(ImagingConnection connection)
 		{
-			Extruder extruder = new Extruder(connection);
-			return extruder;
+			return new Extruder(connection);
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(0)]

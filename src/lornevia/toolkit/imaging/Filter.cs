@@ -457,8 +457,7 @@ namespace lornevia.toolkit.imaging
 			
 			public HalfSize getKernel()
 			{
-				HalfSize result = new HalfSize(xhalf,yhalf);
-				return result;
+				return new HalfSize(xhalf,yhalf);
 			}
 
 			public Operation getOperation()
@@ -479,8 +478,7 @@ namespace lornevia.toolkit.imaging
 
 		public static Filter newInstance(ImagingConnection connection)
 		{
-			Filter p = new Filter(connection);
-			return p;
+			return new Filter(connection);
 		}
 
 		/// <summary>

@@ -51,8 +51,7 @@ namespace lornevia.toolkit.imaging
 
         public static GeometricTransformer newInstance(ImagingConnection toolkit)
         {
-            GeometricTransformer gt = new GeometricTransformer(toolkit);
-            return gt;
+            return new GeometricTransformer(toolkit);
         }
         
          /**

@@ -97,8 +97,7 @@ namespace lornevia.toolkit.imaging
 
 		public static Geometry newInstance(Connection connection)
 		{
-			Geometry geometry = new Geometry(connection);
-			return geometry;
+			return new Geometry(connection);
 		}
 
 		public Geometry(Connection connection) : base(connection, Catalog.PR_GEOM2D)
@@ -127,8 +126,7 @@ namespace lornevia.toolkit.imaging
 
 		private Specific item(Command command, Operation op, int id)
 		{
-			Specific message = new Specific(this, command, op, id);
-			return message;
+			return new Specific(this, command, op, id);
 		}
 
 		private void control(Command command, int value)
@@ -146,14 +144,12 @@ namespace lornevia.toolkit.imaging
 
 		public bool hasInput(Topology.GeometryExporter exporter)
 		{
-			bool has = inputs.contains(exporter);
-			return has;
+			return inputs.contains(exporter);
 		}
 
 		public bool hasInput(Topology.BinaryExporter exporter)
 		{
-			bool has = inputs.contains(exporter);
-			return has;
+			return inputs.contains(exporter);
 		}
 
 		public bool hasInput(Geometry exporter)
@@ -564,8 +560,7 @@ namespace lornevia.toolkit.imaging
 				y += corners[i].y;
 				z += corners[i].z;
 			}
-			Coordinate c = new Coordinate(corners[0].handle, x / corners.Length, y / corners.Length, z / corners.Length);
-			return c;
+			return new Coordinate(corners[0].handle, x / corners.Length, y / corners.Length, z / corners.Length);
 		}
 
 		private static double distance(Coordinate a, Coordinate b)

@@ -29,8 +29,7 @@ namespace lornevia.toolkit.imaging
         /// <returns>new {@code GreyLevelTransformer} instance</returns>
         public static GreyLevelTransformer newInstance(ImagingConnection connection)
         {
-            GreyLevelTransformer proxy = new GreyLevelTransformer(connection);
-            return proxy;
+            return new GreyLevelTransformer(connection);
         }
 
         /// <summary>

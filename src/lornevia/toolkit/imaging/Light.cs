@@ -21,8 +21,7 @@ namespace lornevia.toolkit.imaging
         /// <returns>new {@code Light} instance</returns>
         public static Light newInstance(ImagingConnection connection)
         {
-            Light proxy = new Light(connection);
-            return proxy;
+            return new Light(connection);
         }
 
         public Light(Connection connection) : base(connection, 111)

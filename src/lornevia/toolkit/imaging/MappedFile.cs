@@ -52,14 +52,12 @@ namespace lornevia.toolkit.imaging
 
 		public virtual string filename()
 		{
-			string result = pool.file;
-			return result;
+			return pool.file;
 		}
 
 		public virtual int length()
 		{
-			int result = fileLength;
-			return result;
+			return fileLength;
 		}
 
 		public virtual int offset()
@@ -70,14 +68,12 @@ namespace lornevia.toolkit.imaging
 			{
 				throw new java.lang.UnsupportedOperationException("offset out of range");
 			}
-			int result = (int)fileOffset;
-			return result;
+			return (int)fileOffset;
 		}
 
 		public virtual long address()
 		{
-			long result = mappedAddress;
-			return result;
+			return mappedAddress;
 		}
 
 		private static MappedPool seek(string file, long offset, int length)
@@ -131,15 +127,13 @@ namespace lornevia.toolkit.imaging
 		public new virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -79,8 +79,7 @@ namespace lornevia.toolkit.imaging {
 
 
 		public virtual int users() {
-			int _ = userCount;
-			return _;
+			return userCount;
 		}
 
 
@@ -95,8 +94,7 @@ namespace lornevia.toolkit.imaging {
 			else {
 				t = 1;
 			}
-			bool _ = t != 0;
-			return _;
+			return t != 0;
 		}
 
 
@@ -104,15 +102,13 @@ namespace lornevia.toolkit.imaging {
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
 		public virtual object MemberwiseClone() {
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object __ = base.MemberwiseClone();
-			return __;
+			return base.MemberwiseClone();
 		}
 
 
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override string ToString() {
-			string __ = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return __;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

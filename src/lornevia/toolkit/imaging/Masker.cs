@@ -44,8 +44,7 @@ namespace lornevia.toolkit.imaging {
 			[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/Association+Factory;")]
 			public class NamesFactory : Association.Factory {
 				public virtual object newInstance(string key, object args) {
-					object _ = new Masker.Names((Connection)args);
-					return _;
+					return new Masker.Names((Connection)args);
 				}
 
 
@@ -57,15 +56,13 @@ namespace lornevia.toolkit.imaging {
 				[com.ms.vjsharp.cor.JavaFlags(4227077)]
 				public virtual object MemberwiseClone() {
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object __ = base.MemberwiseClone();
-					return __;
+					return base.MemberwiseClone();
 				}
 
 
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override string ToString() {
-					string __ = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return __;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 				}
 			}
 
@@ -92,8 +89,7 @@ namespace lornevia.toolkit.imaging {
 			public static Masker.Names getInstance(Connection connection) {
 				// One Names per connection, created on demand through the connection's association
 				// table under KEY.
-				Masker.Names _ = (Masker.Names)connection.getAssociation().@get(KEY, FACTORY, connection);
-				return _;
+				return (Masker.Names)connection.getAssociation().@get(KEY, FACTORY, connection);
 			}
 		}
 
@@ -111,16 +107,14 @@ namespace lornevia.toolkit.imaging {
 
 			[com.ms.vjsharp.cor.JavaFlags(24)]
 			public static Masker.OperationType lookup(int value) {
-				Masker.OperationType _ = (Masker.OperationType)Ordinal.lookup(value, ordinals);
-				return _;
+				return (Masker.OperationType)Ordinal.lookup(value, ordinals);
 			}
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			public override object MemberwiseClone() {
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object __ = base.MemberwiseClone();
-				return __;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -137,8 +131,7 @@ namespace lornevia.toolkit.imaging {
 			[com.ms.vjsharp.cor.JavaFlags(8)]
 			public static Masker.Policy lookup(int value) {
 				// Any nonzero value maps to Include; only zero gives Exclude.
-				Masker.Policy _ = value != 0 ? Include : Exclude;
-				return _;
+				return value != 0 ? Include : Exclude;
 			}
 
 
@@ -146,8 +139,7 @@ namespace lornevia.toolkit.imaging {
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			public override object MemberwiseClone() {
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object __ = base.MemberwiseClone();
-				return __;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -164,8 +156,7 @@ namespace lornevia.toolkit.imaging {
 		}
 
 		public static Masker newInstance(ImagingConnection connection) {
-			Masker _ = new Masker(connection);
-			return _;
+			return new Masker(connection);
 		}
 
 
@@ -177,8 +168,7 @@ namespace lornevia.toolkit.imaging {
 
 
 		public override int getType() {
-			int _ = 138;
-			return _;
+			return 138;
 		}
 
 
@@ -203,8 +193,7 @@ namespace lornevia.toolkit.imaging {
 
 
 		public Topology.RasterExporter getInput() {
-			Topology.RasterExporter _ = input;
-			return _;
+			return input;
 		}
 
 
@@ -214,8 +203,7 @@ namespace lornevia.toolkit.imaging {
 
 
 		public Topology.BinaryExporter getShutter() {
-			Topology.BinaryExporter _ = mask;
-			return _;
+			return mask;
 		}
 
 
@@ -228,8 +216,7 @@ namespace lornevia.toolkit.imaging {
 
 
 		public int getDeltaPriority() {
-			int _ = delta;
-			return _;
+			return delta;
 		}
 
 
@@ -256,8 +243,7 @@ namespace lornevia.toolkit.imaging {
 				cachedNames = Masker.Names.getInstance(connection);
 				cachedNames.init();
 			}
-			Masker.Names _ = cachedNames;
-			return _;
+			return cachedNames;
 		}
 
 

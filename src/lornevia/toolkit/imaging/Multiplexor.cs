@@ -18,8 +18,7 @@ namespace lornevia.toolkit.imaging
 	{
         public static Multiplexor newInstance(ImagingConnection connection) 
 		{
-            Multiplexor multiplexor = new Multiplexor(connection);
-            return multiplexor;
+            return new Multiplexor(connection);
         }
 
 		#region Multiplexor.Types interface
@@ -80,8 +79,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public Topology.SyncExporter getMaster()
 		{
-			Topology.SyncExporter dlgt = this.master;
-			return dlgt;
+			return this.master;
 		}
 		#endregion // Methods (Topology.SyncExporter)
 		
@@ -92,8 +90,7 @@ namespace lornevia.toolkit.imaging
 		{
 			message.skipInt(); /* no-op */
 	
-			int name = message.getInt();
-			return name;
+			return message.getInt();
 		}
 		#endregion // ... no-op, name only
 		
@@ -125,8 +122,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public EndPolicy getEndPolicy()
 		{
-			EndPolicy endPolicy = this.end;
-			return endPolicy;
+			return this.end;
 		}
 		/// <summary>
 		/// The period is checked before anything changes, so a value of zero or less leaves both
@@ -586,16 +582,14 @@ namespace lornevia.toolkit.imaging
 			/// </summary>
 			public virtual Specific packName(int name)
 			{
-				Specific specific = pack(1).pack(name);
-				return specific;
+				return pack(1).pack(name);
 			}
 			/// <summary>
 			/// Writes three ints per link: up handle, down handle, and connection type.
 			/// </summary>
 			public virtual Specific pack(Proxy up, Proxy down, int connection)
 			{
-				Specific specific = pack(up.handle).pack(down.handle).pack(connection);
-				return specific;
+				return pack(up.handle).pack(down.handle).pack(connection);
 			}
 			public virtual Specific pack(Links links)
 			{
@@ -656,8 +650,7 @@ namespace lornevia.toolkit.imaging
 			}
 			public virtual Links append(Proxy up, Proxy down)
 			{
-				Links links = append(up, down, dflt);
-				return links;
+				return append(up, down, dflt);
 			}
 			public virtual void dispose()
 			{
@@ -813,8 +806,7 @@ namespace lornevia.toolkit.imaging
 			/// </summary>
 			public override string specific()
 			{
-				string desc = "... unknown state <" + getMinor() + ">";
-				return desc;
+				return "... unknown state <" + getMinor() + ">";
 			}
 			#endregion // Methods (specific)
 		}
@@ -832,8 +824,7 @@ namespace lornevia.toolkit.imaging
 			#region Methods (specific)
 			public override string specific()
 			{
-				string desc = "... duplicate state <" + getMinor() + ">";
-				return desc;
+				return "... duplicate state <" + getMinor() + ">";
 			}
 			#endregion // Methods (specific)
 		}
@@ -851,8 +842,7 @@ namespace lornevia.toolkit.imaging
 			#region Methods (specific)
 			public override string specific()
 			{
-				string desc = "... unknown object <" + getMinor() + ">";
-				return desc;
+				return "... unknown object <" + getMinor() + ">";
 			}
 			#endregion // Methods (specific)
 		}

@@ -146,16 +146,14 @@ namespace lornevia.toolkit.imaging
 				com.ms.vjsharp.lang.ObjectImpl.clone((System.Object) this);
 				// All fields are doubles, so the memberwise copy shares no state with this
 				// frustum.
-				System.Object theClone = base.MemberwiseClone();
-				return theClone;
+				return base.MemberwiseClone();
 			}
 			
 			
 			/// <summary> create a representation of the Frustum.</summary>
 			public override System.String ToString()
 			{
-				System.String theString = com.ms.vjsharp.lang.ObjectImpl.jloToString((System.Object) this);
-				return theString;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString((System.Object) this);
 			}
 		}
 	}

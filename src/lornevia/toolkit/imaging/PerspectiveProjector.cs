@@ -36,8 +36,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
    
         public static PerspectiveProjector newInstance(ImagingConnection connection)
         {
-            PerspectiveProjector combinedProjector = new PerspectiveProjector(connection);
-            return combinedProjector;
+            return new PerspectiveProjector(connection);
         }
 
         /*package*/public PerspectiveProjector(Connection connection)
@@ -241,8 +240,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
         }
         public Topology.ConstraintExporter getConstrainer()
         {
-            Topology.ConstraintExporter ret = this.bounds;
-            return ret;
+            return this.bounds;
         }
         public void setTransformer3D(Topology.Transform3Exporter tx3)
         {
@@ -250,8 +248,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
         }
         public Topology.Transform3Exporter getTransformer3D()
         {
-            Topology.Transform3Exporter ret = this.xform;
-            return ret;
+            return this.xform;
         }
 
         public void addLight(Topology.LightExporter directionalLight)
@@ -355,8 +352,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             it.pack(this.sz.height);
             it.send();
 
-            java.awt.Dimension ret = this.sz;
-            return ret;
+            return this.sz;
         }
 
         public java.awt.Dimension getSize()
@@ -398,8 +394,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             it.pack(this.atomic);
             it.send();
 
-            bool ret = this.atomic;
-            return ret;
+            return this.atomic;
         }
 
         public bool getAtomic()
@@ -417,8 +412,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             it.pack(this.background);
             it.send();
 
-            int ret = this.background;
-            return ret;
+            return this.background;
         }
 
         public int getBackground()
@@ -621,8 +615,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             public new object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
         }
 
@@ -641,8 +634,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             public new object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
         }
 
@@ -661,8 +653,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             public new object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
         }
 
@@ -678,8 +669,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             public new object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
         }
         private sealed class RenderOptionConstants : lornevia.toolkit.utility.Ordinal
@@ -699,8 +689,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             public new object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
         }
         public class RenderOptions : lornevia.toolkit.utility.Options
@@ -763,8 +752,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             {
                 // The options are unpacked from total bytes of the message and then wrapped in a
                 // fresh Options object.
-                lornevia.toolkit.utility.Options properties = new lornevia.toolkit.utility.Options(lornevia.toolkit.utility.Options.unpack(message, total));
-                return properties;
+                return new lornevia.toolkit.utility.Options(lornevia.toolkit.utility.Options.unpack(message, total));
             }
         }
       
@@ -888,16 +876,14 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 VoxelInfo voxel = getVoxelInfo(volume, point);
                 // The value -1 means the volume or point index was out of range. It is not a
                 // density that came from the server.
-                int ret = voxel == null ? -1 : voxel.dens;
-                return ret;
+                return voxel == null ? -1 : voxel.dens;
             }
 
             public virtual int getClassification(int volume, int point)
             {
 
                 VoxelInfo voxel = getVoxelInfo(volume, point);
-                int ret = voxel == null ? -1 : voxel.csfc;
-                return ret;
+                return voxel == null ? -1 : voxel.csfc;
             }
 
             public virtual lornevia.toolkit.utility.Vector getCoordinate(int point)
@@ -948,8 +934,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 public new object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                    object o = base.MemberwiseClone();
-                    return o;
+                    return base.MemberwiseClone();
                 }
             }
             #endregion
@@ -978,8 +963,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 public new object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                    object o = base.MemberwiseClone();
-                    return o;
+                    return base.MemberwiseClone();
                 }
             }
             #endregion
@@ -1019,8 +1003,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 public new object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                    object o = base.MemberwiseClone();
-                    return o;
+                    return base.MemberwiseClone();
                 }
 
                 public override string ToString()
@@ -1059,8 +1042,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 public new object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                    object o = base.MemberwiseClone();
-                    return o;
+                    return base.MemberwiseClone();
                 }
                 public override string ToString()
                 {
@@ -1085,8 +1067,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 lornevia.toolkit.imaging.PerspectiveProjector.CoordinateReply.SampleVoxel voxel = getSampleVoxel(point);
                 // The intensity is the low 16 bits of argb, so it is in the range 0..65535. The
                 // value -1 means the point index was out of range.
-                int ret = voxel == null ? -1 : voxel.argb & 0xFFFF;
-                return ret;
+                return voxel == null ? -1 : voxel.argb & 0xFFFF;
             }
 
             /// <summary>
@@ -1095,8 +1076,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             public int getAccumulatedOpacity(int point)
             {
                 lornevia.toolkit.imaging.PerspectiveProjector.CoordinateReply.SampleVoxel voxel = getSampleVoxel(point);
-                int ret = voxel == null ? -1 : (voxel.argb >> 16) & 0xFFFF;
-                return ret;
+                return voxel == null ? -1 : (voxel.argb >> 16) & 0xFFFF;
             }
         }
         public class Color
@@ -1126,8 +1106,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             public new virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
         }
 
@@ -1146,8 +1125,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             public Color getAccumulatedColor(int point)
             {
                 lornevia.toolkit.imaging.PerspectiveProjector.CoordinateReply.SampleVoxel voxel = getSampleVoxel(point);
-                Color ret = voxel == null ? null : new Color((voxel.argb >> 24) & 0xFF, (voxel.argb >> 16) & 0xFF, (voxel.argb >> 8) & 0xFF, voxel.argb & 0xFF);
-                return ret;
+                return voxel == null ? null : new Color((voxel.argb >> 24) & 0xFF, (voxel.argb >> 16) & 0xFF, (voxel.argb >> 8) & 0xFF, voxel.argb & 0xFF);
             }
            
             
@@ -1181,8 +1159,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 {
                     done = 1;
                 }
-                bool ret = done != 0;
-                return ret;
+                return done != 0;
             }
         }
         public sealed class PixelFormatEvent : Event
@@ -1231,18 +1208,15 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             }
             public PerspectiveProjector.PixelFormatEvent.Format getFormat()
             {
-                PerspectiveProjector.PixelFormatEvent.Format ret = this.format;
-                return ret;
+                return this.format;
             }
             public int getBitsPerPixel()
             {
-                int ret = this.bits_per_pixel;
-                return ret;
+                return this.bits_per_pixel;
             }
             public int getBitsSkipped()
             {
-                int ret = this.bits_skip;
-                return ret;
+                return this.bits_skip;
             }
             public float getScalar()
             {
@@ -1267,8 +1241,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
                 public new object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                    object o = base.MemberwiseClone();
-                    return o;
+                    return base.MemberwiseClone();
                 }
             }
             #endregion
@@ -1315,8 +1288,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
 
             public override string specific()
             {
-                string ret = new java.lang.StringBuffer().append("... internal error  [").append(getMinor()).append("]").ToString();
-                return ret;
+                return new java.lang.StringBuffer().append("... internal error  [").append(getMinor()).append("]").ToString();
             }
         }
     }

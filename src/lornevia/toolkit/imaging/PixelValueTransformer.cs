@@ -24,8 +24,7 @@ namespace lornevia.toolkit.imaging
 		/// <returns>An instance of the PixelValueTransform class</returns>
 		public static PixelValueTransformer newInstance(ImagingConnection connection)
 		{
-			PixelValueTransformer newPVX = new PixelValueTransformer(connection);
-			return newPVX;
+			return new PixelValueTransformer(connection);
 		}
 
 		/// <summary>

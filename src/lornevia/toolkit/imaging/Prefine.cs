@@ -27,8 +27,7 @@ namespace lornevia.toolkit.imaging
 		/// <returns>An instance of the Prefine class</returns>
 		public static Prefine newInstance(ImagingConnection connection)
 		{
-			Prefine newPref = new Prefine(connection);
-			return newPref;
+			return new Prefine(connection);
 		}
 
 		/// <summary>

@@ -31,8 +31,7 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public static RasterMath newInstance(ImagingConnection connection)
         {
-            RasterMath raster_math = new RasterMath(connection);
-            return raster_math;
+            return new RasterMath(connection);
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace lornevia.toolkit.imaging
 
         public override int getType()
         {
-            int num = 119;
-            return num;
+            return 119;
         }
 
         /// <summary>
@@ -72,8 +70,7 @@ namespace lornevia.toolkit.imaging
 
         public int getDeltaPriority()
         {
-            int num = this.delta;
-            return num;
+            return this.delta;
         }
 
         /// <summary>
@@ -98,8 +95,7 @@ namespace lornevia.toolkit.imaging
 
         public bool hasInput(Topology.RasterExporter ras)
         {
-            bool flag = this.inputs.containsKey(ras);
-            return flag;
+            return this.inputs.containsKey(ras);
         }
 
         /// <summary>
@@ -165,8 +161,7 @@ namespace lornevia.toolkit.imaging
 
             public static int lookup(string name)
             {
-                int num = HashOrdinal.seek(name, ordinals);
-                return num;
+                return HashOrdinal.seek(name, ordinals);
             }
 
             /// <summary>
@@ -255,15 +250,13 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(16)]
             public int lookup(string name)
             {
-                int num = Ordinal.lookup(name, ordinals).value;
-                return num;
+                return Ordinal.lookup(name, ordinals).value;
             }
         }
         [JavaFlags(41)]
@@ -279,8 +272,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(16)]
             public int lookup(string name)
             {
-                int num = Ordinal.lookup(name, ordinals).value;
-                return num;
+                return Ordinal.lookup(name, ordinals).value;
             }
 
             /// <summary>
@@ -385,8 +377,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             private Parameter(string name, int value)

@@ -25,8 +25,7 @@ namespace lornevia.toolkit.imaging
         private const int PRE_RECONCOMPUTE = 77;
         public static Reconstructor newInstance(ImagingConnection connection)
         {
-            Reconstructor reconstructor = new Reconstructor(connection);
-            return reconstructor;
+            return new Reconstructor(connection);
         }
 
         [JavaFlags(0)]
@@ -69,8 +68,7 @@ namespace lornevia.toolkit.imaging
 
         public int getDeltaPriority()
         {
-            int num = this.delta;
-            return num;
+            return this.delta;
         }
 
         /// <summary>
@@ -117,14 +115,12 @@ namespace lornevia.toolkit.imaging
 
         public bool containsInput(Topology.BinaryExporter ras)
         {
-            bool flag = this.inputs.containsKey(ras);
-            return flag;
+            return this.inputs.containsKey(ras);
         }
 
         public int getInputCount()
         {
-            int num = this.inputs.size();
-            return num;
+            return this.inputs.size();
         }
 
         /// <summary>
@@ -133,14 +129,12 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public Vector getPosition(int index)
         {
-            Vector vector = (Vector)this.inputs.getValueAt(index);
-            return vector;
+            return (Vector)this.inputs.getValueAt(index);
         }
 
         public Topology.BinaryExporter getInput(int index)
         {
-            Topology.BinaryExporter binaryExporter = (Topology.BinaryExporter)this.inputs.getKeyAt(index);
-            return binaryExporter;
+            return (Topology.BinaryExporter)this.inputs.getKeyAt(index);
         }
 
         /// <summary>
@@ -217,15 +211,13 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(24)]
             public static Reconstructor.Interpolation lookup(int value)
             {
-                Reconstructor.Interpolation interpolation = (Reconstructor.Interpolation)Ordinal.lookup(value, ordinals);
-                return interpolation;
+                return (Reconstructor.Interpolation)Ordinal.lookup(value, ordinals);
             }
 
             private Interpolation(string name, int value)
@@ -288,8 +280,7 @@ namespace lornevia.toolkit.imaging
                     flag = 1;
                 }
 
-                bool flag2 = flag != 0;
-                return flag2;
+                return flag != 0;
             }
         }
         [JavaFlags(41)]
@@ -328,8 +319,7 @@ namespace lornevia.toolkit.imaging
             public override string specific()
             {
                 // The minor code is shown as the source that held the concurrent slice.
-                string str = new java.lang.StringBuffer().append("... concurrent slice detected for source <").append(this.getMinor()).append(">").ToString();
-                return str;
+                return new java.lang.StringBuffer().append("... concurrent slice detected for source <").append(this.getMinor()).append(">").ToString();
             }
         }
         [JavaFlags(41)]
@@ -345,8 +335,7 @@ namespace lornevia.toolkit.imaging
             public override string specific()
             {
                 // The minor code is added to the message without change.
-                string str = new java.lang.StringBuffer().append("... too few slices? <").append(this.getMinor()).append(">").ToString();
-                return str;
+                return new java.lang.StringBuffer().append("... too few slices? <").append(this.getMinor()).append(">").ToString();
             }
         }
     }

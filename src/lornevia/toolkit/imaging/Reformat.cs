@@ -538,15 +538,13 @@ namespace lornevia.toolkit.imaging
 			// returns the new value.
 			new Reformat.Specific(this, RF_DELTA_PRIORITY).pack((int) this.deltaPriority).send();
 
-			int r_deltaPriority = deltaPriority;
-			return r_deltaPriority;
+			return deltaPriority;
 		}
 
 
 		public int getDeltaPriority()
 		{
-			int r_deltaPriority = deltaPriority;
-			return r_deltaPriority;
+			return deltaPriority;
 		}
 
 
@@ -580,15 +578,13 @@ namespace lornevia.toolkit.imaging
 			// The wire value is the policy's hash code, so the server depends on that matching the
 			// ordinal number.
 			new Reformat.Specific(this, RF_INTERP).pack((int) this.interp.GetHashCode()).send();
-			InterpolationPolicy r_interp = interp;
-			return r_interp;
+			return interp;
 		}
 
 
 		public InterpolationPolicy getInterpolation()
 		{
-			InterpolationPolicy r_interp = interp;
-			return r_interp;
+			return interp;
 		}
 
 
@@ -612,15 +608,13 @@ namespace lornevia.toolkit.imaging
 			this.sz = sz;
 			// Sends width then height.
 			new Reformat.Specific(this, RF_SIZE).pack((int) this.sz.width).pack((int) this.sz.height).send();
-			Dimension r_sz = this.sz;
-			return r_sz;
+			return this.sz;
 		}
 
 
 		public Dimension getSize()
 		{
-			Dimension r_sz = sz;
-			return r_sz;
+			return sz;
 		}
 
 
@@ -631,14 +625,12 @@ namespace lornevia.toolkit.imaging
 		{
 			this.xform = xform;
 			new Reformat.Specific(this, RF_SET_XFORM).pack((int) this.xform.GetHashCode()).send();
-			TransformPolicy r_xform = this.xform;
-			return r_xform;
+			return this.xform;
 		}
 
 		public TransformPolicy getXform()
 		{
-			TransformPolicy r_xform = xform;
-			return r_xform;
+			return xform;
 		}
 
 
@@ -651,14 +643,12 @@ namespace lornevia.toolkit.imaging
 			// Sends the orientation's hash code, which for these policies stands for bit 1 or bit
 			// 4.
 			new Reformat.Specific(this, RF_SET_ORIENT).pack((int) this.orient.GetHashCode()).send();
-			OrientationPolicy r_orient = orient;
-			return r_orient;
+			return orient;
 		}
 
 		public OrientationPolicy getOrientation()
 		{
-			OrientationPolicy r_orient = orient;
-			return r_orient;
+			return orient;
 		}
 
 
@@ -669,15 +659,13 @@ namespace lornevia.toolkit.imaging
 		{
 			this.background = background;
 			new Reformat.Specific(this, RF_SET_BG).pack((int) this.background).send();
-			int r_background = background;
-			return r_background;
+			return background;
 		}
 
 
 		public int getBackground()
 		{
-			int r_background = background;
-			return r_background;
+			return background;
 		}
 
 
@@ -689,15 +677,13 @@ namespace lornevia.toolkit.imaging
 			this.render = render;
 			// Sends the render mode's hash code, expected to be 0, 1 or 2.
 			new Reformat.Specific(this, RF_SET_RENDER).pack((int) this.render.GetHashCode()).send();
-			RenderPolicy r_render = this.render;
-			return r_render;
+			return this.render;
 		}
 
 
 		public RenderPolicy getRender()
 		{
-			RenderPolicy r_render = render;
-			return r_render;
+			return render;
 		}
 
 		#endregion Basic Paramter Accessors
@@ -756,8 +742,7 @@ namespace lornevia.toolkit.imaging
 		/** Returns a reference to the current stackfile slicestack if any. */
 		public Topology.StackExporter getSlicestack() 
 		{
-			Topology.StackExporter r_slicestack = slicestack;
-			return r_slicestack;
+			return slicestack;
 		}
 
 
@@ -777,8 +762,7 @@ namespace lornevia.toolkit.imaging
 		/** Returns a reference to the current cutsurface input if any. */
 		public Topology.CutSurfaceExporter getCutSurface() 
 		{
-			Topology.CutSurfaceExporter r_cutSurface = cutSurface;
-			return r_cutSurface;
+			return cutSurface;
 		}
 
 		#endregion Connection I/0 Nodes
@@ -788,8 +772,7 @@ namespace lornevia.toolkit.imaging
 
 		public static Reformat newInstance(ImagingConnection connection)
 		{
-			Reformat i =  new Reformat(connection);
-			return i;
+			return new Reformat(connection);
 		}
 
 		#endregion

@@ -48,8 +48,7 @@ namespace lornevia.toolkit.imaging
 			{
 				public virtual Object newInstance(String key, Object args)
 				{
-					Object i =  new Names((Connection) args);
-					return i;
+					return new Names((Connection) args);
 				}
 
 				public NamesFactory() : base()
@@ -131,8 +130,7 @@ namespace lornevia.toolkit.imaging
 		{
 			public virtual Object newInstance(String key, Object arg)
 			{
-				Object i =  RemoteTimer.newInstance((ImagingConnection) arg);
-				return i;
+				return RemoteTimer.newInstance((ImagingConnection) arg);
 			}
 
 			public InstanceFactory() : base()
@@ -201,8 +199,7 @@ namespace lornevia.toolkit.imaging
 		{
 			// Always creates a separate proxy. Use getInstance to share the one kept on the
 			// connection.
-			RemoteTimer i =  new RemoteTimer(connection);
-			return i;
+			return new RemoteTimer(connection);
 		}
 
 

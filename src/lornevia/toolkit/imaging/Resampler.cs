@@ -86,8 +86,7 @@ namespace lornevia.toolkit.imaging
 
 		public static Resampler newInstance(ImagingConnection connection)
 		{
-			Resampler a=new Resampler(connection);
-			return a;
+			return new Resampler(connection);
 		}
 
 		[JavaFlags(0)]
@@ -123,8 +122,7 @@ namespace lornevia.toolkit.imaging
 
 		public Topology.RasterExporter getInput()
 		{
-			Topology.RasterExporter r=this.input;
-			return r;
+			return this.input;
 		}
 
 		public void setTransformer(Topology.Transform2Exporter transformer)
@@ -135,8 +133,7 @@ namespace lornevia.toolkit.imaging
 
 		public Topology.Transform2Exporter getTransformer()
 		{
-			Topology.Transform2Exporter r=this.transformer;
-			return r;
+			return this.transformer;
 		}
 
 		public void setDeltaPriority(int delta)
@@ -149,8 +146,7 @@ namespace lornevia.toolkit.imaging
 
 		public int getDeltaPriority()
 		{
-			int r=this.delta;
-			return r;
+			return this.delta;
 		}
 
 		public void setSize(Dimension size)

@@ -50,8 +50,7 @@ namespace lornevia.toolkit.imaging
 						});
 				}
 				ScreenDisplay display=new ScreenDisplay(connection);
-				object r=display.init();
-				return r;
+				return display.init();
 			}
 		}
 
@@ -146,15 +145,13 @@ namespace lornevia.toolkit.imaging
 				public virtual object MemberwiseClone()
 				{
 					ObjectImpl.clone(this);
-					object r=base.MemberwiseClone();
-					return r;
+					return base.MemberwiseClone();
 				}
 
 				[JavaFlags(4227073)]
 				public override string ToString()
 				{
-					string r=ObjectImpl.jloToString(this);
-					return r;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 
@@ -236,8 +233,7 @@ namespace lornevia.toolkit.imaging
 					}
 				}
 				
-				bool r=this.owner == 0 || this.owner == this.display.me;
-				return r;
+				return this.owner == 0 || this.owner == this.display.me;
 			}
 
 			public virtual void initialise(string[] colors, float[] fracs)
@@ -256,26 +252,22 @@ namespace lornevia.toolkit.imaging
 
 			public virtual bool isAvailable()
 			{
-				bool r=this.users == 0 && this.available();
-				return r;
+				return this.users == 0 && this.available();
 			}
 
 			public virtual bool isMatch(string[] colors, float[] fracs)
 			{
 				if (!this.available())
 				{
-					bool result=false;
-					return result;
+					return false;
 				}
 				if (this.colors == null || colors == null)
 				{
-					bool result=false;
-					return result;
+					return false;
 				}
 				if (colors.Length != this.colors.Length)
 				{
-					bool result=false;
-					return result;
+					return false;
 				}
 				for (int i=0; i < colors.Length; i++)
 				{
@@ -283,17 +275,14 @@ namespace lornevia.toolkit.imaging
 					// both arrays are the same length.
 					if (this.fracs[i] != fracs[i])
 					{
-						bool result=false;
-						return result;
+						return false;
 					}
 					if (StringImpl.compareTo(this.colors[i], StringImpl.trim(colors[i])) != 0)
 					{
-						bool result=false;
-						return result;
+						return false;
 					}
 				}
-				bool r=true;
-				return r;
+				return true;
 			}
 
 			public virtual void mark()
@@ -325,15 +314,13 @@ namespace lornevia.toolkit.imaging
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object r=base.MemberwiseClone();
-				return r;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string r=ObjectImpl.jloToString(this);
-				return r;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -385,8 +372,7 @@ namespace lornevia.toolkit.imaging
 			[JavaFlags(8)]
 			public static Scheme lookup(int value)
 			{
-				Scheme r=(Scheme) Ordinal.lookup(value, ScreenDisplay.Scheme.ordinals);
-				return r;
+				return (Scheme) Ordinal.lookup(value, ScreenDisplay.Scheme.ordinals);
 			}
 
 			[JavaFlags(0)]
@@ -401,8 +387,7 @@ namespace lornevia.toolkit.imaging
 			public override object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object r=base.MemberwiseClone();
-				return r;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -432,8 +417,7 @@ namespace lornevia.toolkit.imaging
 		{
 			// The association gives one shared display per connection; the factory builds it on
 			// first use.
-			ScreenDisplay display=(ScreenDisplay) connection.getAssociation().get("..oereserved.lornevia.toolkit.imaging.ScreenDisplay@instance", ScreenDisplay.FACTORY, connection);
-			return display;
+			return (ScreenDisplay) connection.getAssociation().get("..oereserved.lornevia.toolkit.imaging.ScreenDisplay@instance", ScreenDisplay.FACTORY, connection);
 		}
 
 		[JavaFlags(0)]
@@ -462,8 +446,7 @@ namespace lornevia.toolkit.imaging
 			this.schemes[13]=new ScreenDisplay.ColorScheme(this, ScreenDisplay.Scheme.Pseudo14);
 			this.schemes[14]=new ScreenDisplay.ColorScheme(this, ScreenDisplay.Scheme.Pseudo15);
 			this.schemes[15]=new ScreenDisplay.ColorScheme(this, ScreenDisplay.Scheme.Pseudo16);
-			ScreenDisplay result=this;
-			return result;
+			return this;
 		}
 
 		public ScreenDisplay.Scheme addScheme(string[] colors)
@@ -485,8 +468,7 @@ namespace lornevia.toolkit.imaging
 			{
 				fracs[i]=i / step;
 			}
-			ScreenDisplay.Scheme r=this.addScheme(colors, fracs);
-			return r;
+			return this.addScheme(colors, fracs);
 		}
 
 		public ScreenDisplay.Scheme addScheme(string[] colors, float[] fracs)

@@ -83,8 +83,7 @@ namespace lornevia.toolkit.imaging
 		private readonly Names names;
 		public static ScreenWindow newInstance(ImagingConnection connection)
 		{
-			ScreenWindow instance = new ScreenWindow(connection);
-			return instance;
+			return new ScreenWindow(connection);
 		}
 		[JavaFlags(0)]
 		public ScreenWindow(Connection connection):base(connection, 145)

@@ -95,8 +95,7 @@ namespace lornevia.toolkit.imaging
 
         public static Seed2 newInstance(ImagingConnection connection)
         {
-            Seed2 seed = new Seed2(connection);
-            return seed;
+            return new Seed2(connection);
         }
 
         /// <summary>

@@ -39,8 +39,7 @@ namespace lornevia.toolkit.imaging
 
         public static Seed3 newInstance(ImagingConnection connection)
         {
-            Seed3 seed3 = new Seed3(connection);
-            return seed3;
+            return new Seed3(connection);
         }// newInstance
 
         public Seed3(Connection connection)

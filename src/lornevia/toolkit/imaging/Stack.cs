@@ -41,8 +41,7 @@ namespace lornevia.toolkit.imaging
 	
 		public static Stack newInstance(ImagingConnection connection)
 		{
-			Stack sink = new Stack (connection);
-			return sink;
+			return new Stack (connection);
 		} // ()
 		
 		public Stack( Connection connection) : base (connection, 123)
@@ -105,26 +104,22 @@ namespace lornevia.toolkit.imaging
 		
 		public bool containsInput( Topology.RasterExporter ras)
 		{
-			bool state = this.inputs.containsKey(ras);
-			return state;
+			return this.inputs.containsKey(ras);
 		} // ( Topology.RasterExporter )
 		
 		public int getInputCount()
 		{
-			int count = this.inputs.size();
-			return count;
+			return this.inputs.size();
 		} // ()
 		
 		public Vector getOffset( int index)
 		{
-			Vector v = (Vector) this.inputs.getValueAt(index);
-			return v;
+			return (Vector) this.inputs.getValueAt(index);
 		} // ( int )
 		
 		public Topology.RasterExporter getInput( int index)
 		{
-			Topology.RasterExporter input = (Topology.RasterExporter) this.inputs.getKeyAt(index);
-			return input;
+			return (Topology.RasterExporter) this.inputs.getKeyAt(index);
 		} // ( int )
 		
 		public Raster[] getInputs()
@@ -133,8 +128,7 @@ namespace lornevia.toolkit.imaging
 			Raster[] r0 = new Raster[num];
 			// The presized array lets toArray fill it in key order instead of allocating a new
 			// one.
-			Raster[] array = (Raster[]) this.inputs.keySet().toArray(r0);
-			return array;
+			return (Raster[]) this.inputs.keySet().toArray(r0);
 		} // ()
 		
 		// * **************** *
@@ -206,8 +200,7 @@ namespace lornevia.toolkit.imaging
 				length -= sz_ssInput;
 				// Slice count from the message size. Three slices make 16 + 8 + 3 * 16 = 72 bytes,
 				// and (72 - 16 - 8) / 16 = 3.
-				int result = length / sz_ssEach;
-				return result;
+				return length / sz_ssEach;
 			} // ()
 			
 			public virtual void run()

@@ -43,8 +43,7 @@ namespace lornevia.toolkit.imaging
 		
 		public static StackInterpolator newInstance(ImagingConnection connection)
 		{
-			StackInterpolator stk = new StackInterpolator (connection);
-			return stk;
+			return new StackInterpolator (connection);
 		} // ()
 
 		/// <summary>
@@ -103,8 +102,7 @@ namespace lornevia.toolkit.imaging
 		
 		public Topology.BinaryVolumeExporter getBinaryVolume()
 		{
-			Topology.BinaryVolumeExporter result = this.bv;
-			return result;
+			return this.bv;
 		} // ()
 		
 		public void addInput( Topology.ConstraintExporter exporter)
@@ -114,8 +112,7 @@ namespace lornevia.toolkit.imaging
 		
 		public Topology.ConstraintExporter getConstraint()
 		{
-			Topology.ConstraintExporter result = this.lim3;
-			return result;
+			return this.lim3;
 		} // ()
 		
 		public void addInput( Topology.PixelTableExporter exporter)
@@ -125,8 +122,7 @@ namespace lornevia.toolkit.imaging
 		
 		public Topology.PixelTableExporter getPixelValueTransformer()
 		{
-			Topology.PixelTableExporter result = this.pvx;
-			return result;
+			return this.pvx;
 		} // ()
 		
 		public void addInput( Topology.StackExporter exporter)
@@ -136,8 +132,7 @@ namespace lornevia.toolkit.imaging
 		
 		public Topology.StackExporter getSliceStack()
 		{
-			Topology.StackExporter result = this.ss;
-			return result;
+			return this.ss;
 		} // ()
 
 	// * ******************************** *
@@ -154,8 +149,7 @@ namespace lornevia.toolkit.imaging
 
 		public StackInterpolator.ResampleRatio getResampleRatio()
 		{
-			StackInterpolator.ResampleRatio result = this.ratio;
-			return result;
+			return this.ratio;
 		} // ()
 
 		public void setInterpolationPolicy( StackInterpolator.InterpolationPolicy interpolation)
@@ -166,8 +160,7 @@ namespace lornevia.toolkit.imaging
 
 		public StackInterpolator.InterpolationPolicy getInterpolationPolicy()
 		{
-			StackInterpolator.InterpolationPolicy result = this.interpolation;
-			return result;
+			return this.interpolation;
 		} // ()
 
 		public void setInteractivity( double interactivity)
@@ -190,8 +183,7 @@ namespace lornevia.toolkit.imaging
 
 		public StackInterpolator.ResampleFormat getResampleFormat()
 		{
-			StackInterpolator.ResampleFormat result = this.format;
-			return result;
+			return this.format;
 		} // ()
 
 		public void setDeltaPriority( int delta)
@@ -202,8 +194,7 @@ namespace lornevia.toolkit.imaging
 
 		public int getDeltaPriority()
 		{
-			int result = this.delta;
-			return result;
+			return this.delta;
 		} // ()
 
 		public void setCubicFilter( double A, double B)
@@ -241,8 +232,7 @@ namespace lornevia.toolkit.imaging
 
 		public StackInterpolator.CubicFilter getCubicFilter()
 		{
-			StackInterpolator.CubicFilter result = this.filter;
-			return result;
+			return this.filter;
 		} // ()
 
 		public void addComputeEventListener( Proxy.Listener listener)
@@ -281,15 +271,13 @@ namespace lornevia.toolkit.imaging
 			public virtual StackInterpolator.Specific pack( int value)
 			{
                 this.Inner.pack(value);
-                StackInterpolator.Specific outerValSinterpSetSpo_2 = this;
-                return outerValSinterpSetSpo_2;
+                return this;
 			} // ( int )
 			
 			public virtual StackInterpolator.Specific pack( double value)
 			{
 				this.Inner.pack(value);
-                StackInterpolator.Specific outerDoubleSinterpSetSpo_2 = this;
-                return outerDoubleSinterpSetSpo_2;
+                return this;
 			} // ( double )
 			
 		} // class Specific
@@ -519,8 +507,7 @@ namespace lornevia.toolkit.imaging
 				array[1] = this.a[1];
 				array[2] = this.a[2];
 				array[3] = this.a[3];
-				double[] result = array;
-				return result;
+				return array;
 			} // ()
 			
 			public virtual double[] getBCoefficients()
@@ -530,8 +517,7 @@ namespace lornevia.toolkit.imaging
 				array[1] = this.b[1];
 				array[2] = this.b[2];
 				array[3] = this.b[3];
-				double[] result = array;
-				return result;
+				return array;
 			} // ()
 			
 			public virtual double getBCoefficient()
@@ -632,8 +618,7 @@ namespace lornevia.toolkit.imaging
 			
 			public int getPercentageComplete()
 			{
-				int percentageComplete = this.percentage_complete;
-				return percentageComplete;
+				return this.percentage_complete;
 			} // ()
 		
 		} // class ComputeEvent

@@ -1040,24 +1040,21 @@ namespace lornevia.toolkit.imaging
         {
             Text b;
             b = this;
-            int i = b.putStringCommand(Command.UnicodeFont, id, op, font);
-            return i;
+            return b.putStringCommand(Command.UnicodeFont, id, op, font);
         }
 
         public int putFixedFont(int id, Operation op, string font)
         {
             Text b;
             b = this;
-            int i = b.putStringCommand(Command.UnicodeFixedFont, id, op, font);
-            return i;
+            return b.putStringCommand(Command.UnicodeFixedFont, id, op, font);
         }
 
         public int putBoxedFont(int id, Operation op, string font)
         {
             Text b;
             b = this;
-            int i = b.putStringCommand(Command.UnicodeBoxedFont, id, op, font);
-            return i;
+            return b.putStringCommand(Command.UnicodeBoxedFont, id, op, font);
         }
 
         public static string setStyle(string font, string style)
@@ -1102,8 +1099,7 @@ namespace lornevia.toolkit.imaging
         {
             Text b;
             b = this;
-            int i = b.putStringCommand(Command.UnicodeString, id, op, str);
-            return i;
+            return b.putStringCommand(Command.UnicodeString, id, op, str);
         }
 
         [JavaFlags(0x4)]
@@ -1163,8 +1159,7 @@ namespace lornevia.toolkit.imaging
             #region methods
             public static string getHeight(string font)
             {
-                string s = getSettings(font)[0];
-                return s;
+                return getSettings(font)[0];
             }
 
             public static string setHeight(string font, int height)
@@ -1204,8 +1199,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getWidth(string font)
             {
-                string s = getSettings(font)[1];
-                return s;
+                return getSettings(font)[1];
             }
 
             public static string setWidth(string font, int width)
@@ -1242,8 +1236,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getEscapement(string font)
             {
-                string s = getSettings(font)[2];
-                return s;
+                return getSettings(font)[2];
             }
 
             public static string setEscapement(string font, float escapement)
@@ -1284,8 +1277,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getOrientation(string font)
             {
-                string s = getSettings(font)[3];
-                return s;
+                return getSettings(font)[3];
             }
 
             public static string setOrientation(string font, float orientaion)
@@ -1324,8 +1316,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getWeight(string font)
             {
-                string s = getSettings(font)[4];
-                return s;
+                return getSettings(font)[4];
             }
 
             public static string setWeight(string font, string weight)
@@ -1362,8 +1353,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getItalic(string font)
             {
-                string s = getSettings(font)[5];
-                return s;
+                return getSettings(font)[5];
             }
 
             public static string setItalic(string font, bool italic)
@@ -1400,8 +1390,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getUnderline(string font)
             {
-                string s = getSettings(font)[6];
-                return s;
+                return getSettings(font)[6];
             }
 
             public static string setUnderline(string font, bool underline)
@@ -1438,8 +1427,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getStrikeout(string font)
             {
-                string s = getSettings(font)[7];
-                return s;
+                return getSettings(font)[7];
             }
 
             public static string setStrikeout(string font, bool strikeout)
@@ -1476,38 +1464,32 @@ namespace lornevia.toolkit.imaging
 
             public static string getCharacterSet(string font)
             {
-                string s = getSettings(font)[8];
-                return s;
+                return getSettings(font)[8];
             }
 
             public static string getOutPrecision(string font)
             {
-                string s = getSettings(font)[9];
-                return s;
+                return getSettings(font)[9];
             }
 
             public static string getClipPrecision(string font)
             {
-                string s = getSettings(font)[10];
-                return s;
+                return getSettings(font)[10];
             }
 
             public static string getQuality(string font)
             {
-                string s = getSettings(font)[11];
-                return s;
+                return getSettings(font)[11];
             }
 
             public static string getPitch(string font)
             {
-                string s = getSettings(font)[12];
-                return s;
+                return getSettings(font)[12];
             }
 
             public static string getFamily(string font)
             {
-                string s = getSettings(font)[13];
-                return s;
+                return getSettings(font)[13];
             }
 
             /// <summary>
@@ -1627,8 +1609,7 @@ namespace lornevia.toolkit.imaging
                 {
                     s = new StringBuffer().append(s).append("UNDERLINE").ToString();
                 }
-                string t = StringImpl.length(s) == 0 ? "REGULAR" : s;
-                return t;
+                return StringImpl.length(s) == 0 ? "REGULAR" : s;
             }
             #endregion
             #region private members
@@ -1678,8 +1659,7 @@ namespace lornevia.toolkit.imaging
                     if (c != ' ')
                         a.append(c);
                 }
-                string r = a.ToString();
-                return r;
+                return a.ToString();
             }
 
             /// <summary>

@@ -9,8 +9,7 @@ namespace lornevia.toolkit.imaging
 	{
 		public static Threshold2 newInstance(ImagingConnection connection)
 		{
-			Threshold2 instance = new Threshold2(connection);
-			return instance;
+			return new Threshold2(connection);
 		}
 
 		public int input;
@@ -30,8 +29,7 @@ namespace lornevia.toolkit.imaging
 
 		public override int getType()
 		{
-			int type = 129;
-			return type;
+			return 129;
 		}
 
 		public override Proxy.Event constructEvent(int type, ReadBuffer message)
@@ -73,8 +71,7 @@ namespace lornevia.toolkit.imaging
 
 		public Topology.PixelTableExporter getProfile()
 		{
-			Topology.PixelTableExporter input = (Topology.PixelTableExporter) fromHandle(this.profile);
-			return input;
+			return (Topology.PixelTableExporter) fromHandle(this.profile);
 		}
 
 		/// <summary>

@@ -10,8 +10,7 @@ namespace lornevia.toolkit.imaging
 	{
 		public static Threshold3 newInstance(ImagingConnection connection)
 		{
-			Threshold3 instance = new Threshold3(connection);
-			return instance;
+			return new Threshold3(connection);
 		}
 
 		private Topology.StackExporter ss = null;
@@ -42,8 +41,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual Topology.StackExporter getSliceStack()
 		{
-			Topology.StackExporter val = this.ss;
-			return val;
+			return this.ss;
 		}
 
 		public virtual void setPixelValueTransformer(Topology.PixelTableExporter val)
@@ -55,8 +53,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual Topology.PixelTableExporter getPixelValueTransformer()
 		{
-			Topology.PixelTableExporter val = this.pvx;
-			return val;
+			return this.pvx;
 		}
 
 		public virtual void setConstrainer(Topology.ConstraintExporter val)
@@ -68,8 +65,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual Topology.ConstraintExporter getConstrainer()
 		{
-			Topology.ConstraintExporter val = this.lim3;
-			return val;
+			return this.lim3;
 		}
 		
 		public virtual void setDeltaPriority(int deltaPriority)
@@ -82,8 +78,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual int getDeltaPriority()
 		{
-			int val = this.deltaPriority;
-			return val;
+			return this.deltaPriority;
 		}
 
 		public virtual void setInterpolationPolicy(Threshold3.InterpolationPolicy ip)
@@ -95,8 +90,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual Threshold3.InterpolationPolicy getInterpolationPolicy()
 		{
-			Threshold3.InterpolationPolicy val = this.interpPolicy;
-			return val;
+			return this.interpPolicy;
 		}
 
 		public virtual void setEdge(int e)
@@ -107,8 +101,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual int getEdge()
 		{
-			int val = this.edge;
-			return val;
+			return this.edge;
 		}
 
 		public override Proxy.Reply constructReply(int type, ReadBuffer message)
@@ -231,14 +224,12 @@ namespace lornevia.toolkit.imaging
 			public new Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		/// <summary>
@@ -267,8 +258,7 @@ namespace lornevia.toolkit.imaging
 			public override Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 		}
 		private sealed class FromServerReply
@@ -284,14 +274,12 @@ namespace lornevia.toolkit.imaging
 			public new Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		public sealed class InfoReply:Proxy.Reply
@@ -336,14 +324,12 @@ namespace lornevia.toolkit.imaging
 			public new Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		public sealed class ChangeInterpolationEvent:Proxy.Event
@@ -409,14 +395,12 @@ namespace lornevia.toolkit.imaging
 			public new Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 			
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		public sealed class BadSlicesError:Proxy.Error

@@ -17,14 +17,12 @@ namespace lornevia.toolkit.imaging
 		public new virtual Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			Object clone = base.MemberwiseClone();
-			return clone;
+			return base.MemberwiseClone();
 		}
 		
 		public override String ToString()
 		{
-			String str = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return str;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 
 		/// <summary> Any proxy whose output may be the input of another proxy. </summary>

@@ -9,8 +9,7 @@ namespace lornevia.toolkit.imaging
 	{
 		public static Transformer2D newInstance(ImagingConnection connection)
 		{
-			Transformer2D instance = new Transformer2D(connection);
-			return instance;
+			return new Transformer2D(connection);
 		}
 
 		public lornevia.toolkit.utility.Orientation orientation;

@@ -7,8 +7,7 @@ namespace lornevia.toolkit.imaging
 	{
 		public static Transformer3D newInstance(ImagingConnection connection)
 		{
-			Transformer3D instance = new Transformer3D(connection);
-			return instance;
+			return new Transformer3D(connection);
 		}
 
 		public Topology.Transform3Exporter input;
@@ -68,8 +67,7 @@ namespace lornevia.toolkit.imaging
 			{
 				throw new java.lang.IllegalArgumentException("invalid rotation");
 			}
-			lornevia.toolkit.utility.Matrix clone = (lornevia.toolkit.utility.Matrix) mtx.MemberwiseClone();
-			return clone;
+			return (lornevia.toolkit.utility.Matrix) mtx.MemberwiseClone();
 		}
 
 		public void  set(lornevia.toolkit.utility.Matrix rotation, lornevia.toolkit.utility.Vector translation, double scale)
@@ -169,15 +167,13 @@ namespace lornevia.toolkit.imaging
 			{
 				// The cast does not guard against unknown values; whatever Ordinal.lookup returns
 				// for them passes straight through.
-				TransformPolicy policy = (TransformPolicy)lornevia.toolkit.utility.Ordinal.lookup(value, ordinals);
-				return policy;
+				return (TransformPolicy)lornevia.toolkit.utility.Ordinal.lookup(value, ordinals);
 			}
 			
 			public override Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				Object clone = base.MemberwiseClone();
-				return clone;
+				return base.MemberwiseClone();
 			}
 		}
 	}

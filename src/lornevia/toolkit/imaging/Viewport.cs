@@ -11,8 +11,7 @@ namespace lornevia.toolkit.imaging
 
 		public static Viewport newInstance ( ImagingConnection connection )
 		{
-			Viewport v = new Viewport ( connection );
-			return v;
+			return new Viewport ( connection );
 		}
 		//-------------------------------------------------------------------
 		//--private 
@@ -74,8 +73,7 @@ namespace lornevia.toolkit.imaging
 			{
 				// One Names table is shared per connection through the association key, so every
 				// Viewport on that connection sees the same ids.
-				Names gs = (Names) connection.getAssociation ().@get (KEY, FACTORY, connection);
-				return gs;
+				return (Names) connection.getAssociation ().@get (KEY, FACTORY, connection);
 			}
 
 			public class NamesFactory : Association.Factory
@@ -463,8 +461,7 @@ namespace lornevia.toolkit.imaging
             /// </summary>
             public virtual Viewport.Shape copy()
             {
-                Viewport.Shape copy = new Viewport.Shape(geom, id, complement, background);
-                return copy;
+                return new Viewport.Shape(geom, id, complement, background);
             }
 
         }

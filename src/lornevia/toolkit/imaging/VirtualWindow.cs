@@ -18,8 +18,7 @@ public class VirtualWindow: Proxy, Topology.DisplayExporter, Topology.RasterExpo
     internal Proxy.LinkMap inputs;
 
     public static VirtualWindow newInstance(ImagingConnection connection){
-	VirtualWindow vw = new VirtualWindow((Connection)connection);
-	return vw;
+	return new VirtualWindow((Connection)connection);
     }
  
     /** Construct a proxy Virtual Window on the specified Server. */

@@ -107,8 +107,7 @@ namespace lornevia.toolkit.imaging
 
 		public static VisibilityFilter newInstance(ImagingConnection connection)
 		{
-			VisibilityFilter result = new VisibilityFilter(connection);
-			return result;
+			return new VisibilityFilter(connection);
 		}
 
 		public VisibilityFilter(Connection connection) : base(connection, 
@@ -120,8 +119,7 @@ namespace lornevia.toolkit.imaging
 
 		public int getDeltaPriority()
 		{
-			int result = delta;
-			return result;
+			return delta;
 		}
 
 		public void setDeltaPriority(int delta)
@@ -133,8 +131,7 @@ namespace lornevia.toolkit.imaging
 
 		public Vector getPosition()
 		{
-			Vector result = position;
-			return result;
+			return position;
 		}
 
 		public void setPosition(Vector position)
@@ -208,22 +205,19 @@ namespace lornevia.toolkit.imaging
 				inner.pack(placeholder);
 				inner.pack(force8Align);
 				length = inner.length();
-				VFS res = this;
-				return res;
+				return this;
 			}
 
 			public virtual VFS pack(int value)
 			{
 				inner.pack(value);
-				VFS res = this;
-				return res;
+				return this;
 			}
 
 			public virtual VFS pack(Vector value)
 			{
 				inner.pack(value);
-				VFS res = this;
-				return res;
+				return this;
 			}
 
 			public virtual void send()

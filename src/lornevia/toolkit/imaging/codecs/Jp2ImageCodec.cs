@@ -18,13 +18,11 @@ namespace lornevia.toolkit.imaging.codecs {
             }
 
             public static Wavelet fromName(string format) {
-                Wavelet obj = (Wavelet)lornevia.util.IntEnum.parse(enums, format);
-                return obj;
+                return (Wavelet)lornevia.util.IntEnum.parse(enums, format);
             }
 
             public static Wavelet fromValue(int value) {
-                Wavelet obj = (Wavelet)lornevia.util.IntEnum.fromValue(enums, value);
-                return obj;
+                return (Wavelet)lornevia.util.IntEnum.fromValue(enums, value);
             }
         }
 
