@@ -8,8 +8,7 @@ namespace lornevia.toolkit.database
 		
 		public static Folder newInstance(Connection connection, System.String table)
 		{
-			Folder folder = new Folder((DatabaseConnection) connection, table);
-			return folder;
+			return new Folder((DatabaseConnection) connection, table);
 		}
 		
 		

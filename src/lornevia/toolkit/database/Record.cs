@@ -15,8 +15,7 @@ namespace lornevia.toolkit.database
 		{
 			// The hash uses only the handle, the same as Key, so a Record and a Key with an equal
 			// handle hash and compare alike in the cache.
-			int hash = 629 + this.handle;
-			return hash;
+			return 629 + this.handle;
 		}
 		public override bool Equals(Object obj)
 		{
@@ -61,8 +60,7 @@ namespace lornevia.toolkit.database
 
             public override int GetHashCode()
             {
-                int hash = 629 + this.handle;
-                return hash;
+                return 629 + this.handle;
             }
 
             public override bool Equals(Object obj)
@@ -167,50 +165,42 @@ namespace lornevia.toolkit.database
 
             public virtual Record record()
             {
-                Record r0 = (Record) target;
-                return r0;
+                return (Record) target;
             }
 
             public sealed override Proxy.Specific pack(int value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(sbyte value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(short value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(float value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(double value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(System.String value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public sealed override Proxy.Specific poke(int ofs, int value)
             {
-                Proxy.Specific r0 = base.poke(ofs, value);
-                return r0;
+                return base.poke(ofs, value);
             }
 
             public sealed override void send()
@@ -320,8 +310,7 @@ namespace lornevia.toolkit.database
             Record.Cache cache = connection.recordCache();
             // The cache may hand back an existing record in place of the new one, so callers must
             // use the returned instance.
-            Record record = cache.put(new Record(connection));
-            return record;
+            return cache.put(new Record(connection));
         }
 
         static public Record newInstance(Schema.Table table)
@@ -961,8 +950,7 @@ namespace lornevia.toolkit.database
 
 			virtual public Retrieve append(int tag)
 			{
-                Retrieve i0 = append(tag, 0, 1);
-				return i0;
+                return append(tag, 0, 1);
 			}
 
 			void seal()
@@ -1024,8 +1012,7 @@ namespace lornevia.toolkit.database
             {
                 this.seal();
                 this.inner = null;
-                lornevia.toolkit.utility.AsyncReply localAsync = this.async;
-                return localAsync;
+                return this.async;
             }
         }
         #endregion
@@ -1075,8 +1062,7 @@ namespace lornevia.toolkit.database
 
             public bool isComplete()
             {
-                bool r0 = complete;
-                return r0;
+                return complete;
             }
         }
         #endregion
@@ -1177,8 +1163,7 @@ namespace lornevia.toolkit.database
 
             virtual public Object value()
             {
-                Object r0 = content;
-                return r0;
+                return content;
             }
 
             public override String ToString()
@@ -1213,8 +1198,7 @@ namespace lornevia.toolkit.database
                     // character of " = ".
                     l1.setLength(l1.length() - 1);
                 }
-                String r5 = l1.ToString();
-                return r5;
+                return l1.ToString();
             }
         }
         #endregion
@@ -1304,8 +1288,7 @@ namespace lornevia.toolkit.database
 
             public bool success()
             {
-                bool r0 = this.status == 0;
-                return r0;
+                return this.status == 0;
             }
         }
         #endregion
@@ -1325,8 +1308,7 @@ namespace lornevia.toolkit.database
 
             public bool success()
             {
-                bool r0 = this.status == 0;
-                return r0;
+                return this.status == 0;
             }
         }
         #endregion
@@ -1357,8 +1339,7 @@ namespace lornevia.toolkit.database
             }
             public bool success()
             {
-                bool r0 = this.status == 0;
-                return r0;
+                return this.status == 0;
             }
         }
         #endregion
@@ -1395,8 +1376,7 @@ namespace lornevia.toolkit.database
 
             public bool success()
             {
-                bool r0 = this.status == 0;
-                return r0;
+                return this.status == 0;
             }
         }
         #endregion

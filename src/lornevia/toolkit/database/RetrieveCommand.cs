@@ -93,16 +93,14 @@ namespace lornevia.toolkit.database
 
 		public virtual Result retrieve(Record record)
 		{
-			Result result = retrieve(record, null);
-			return result;
+			return retrieve(record, null);
 		}
 
 		public virtual Result retrieve(Record record, object token)
 		{
 			// Every call builds a new Result and sends new requests. Columns added to this command
 			// afterwards do not affect a Result that already exists.
-			Result result = new Result(table, record, @params, token);
-			return result;
+			return new Result(table, record, @params, token);
 		}
 
 		/// <summary>
@@ -123,8 +121,7 @@ namespace lornevia.toolkit.database
 
             private Logger logger()
             {
-                Logger logger = Logger.getLogger(Class.FromType(typeof(RetrieveCommand)));
-                return logger;
+                return Logger.getLogger(Class.FromType(typeof(RetrieveCommand)));
             }
 
             private class Sink : Proxy.Listener, DatabaseProxy.ReplyConstructor
@@ -275,8 +272,7 @@ namespace lornevia.toolkit.database
             public override object state()
             {
                 // Until the command completes, this returns null rather than a partial map.
-                object obj = !isCompleted() ? null : outcome;
-                return obj;
+                return !isCompleted() ? null : outcome;
             }
 
             public Map values()
@@ -306,8 +302,7 @@ namespace lornevia.toolkit.database
 
             public int size()
             {
-                int i = !isCompleted() ? 0 : !(outcome is java.lang.Exception) ? entries.size() : 0;
-                return i;
+                return !isCompleted() ? 0 : !(outcome is java.lang.Exception) ? entries.size() : 0;
             }
 
             public DataAttribute get(AttributeDefinition dad)
@@ -345,8 +340,7 @@ namespace lornevia.toolkit.database
                 // Only number types ask for the column's full occurrence count. Every other type
                 // asks for a single occurrence.
                 inner.pack(!Command.isNumberDT(column.type) ? 1 : column.occurs);
-                Record.Specific specific = inner;
-                return specific;
+                return inner;
             }
 
             private void send(Record.Specific inner)
@@ -680,26 +674,22 @@ namespace lornevia.toolkit.database
 
             public virtual bool canRead()
             {
-                bool flag = true;
-                return flag;
+                return true;
             }
 
             public virtual bool canWrite()
             {
-                bool flag = true;
-                return flag;
+                return true;
             }
 
             public virtual string getFileName()
             {
-                string str = (string) null;
-                return str;
+                return (string) null;
             }
 
             public virtual int getOffset()
             {
-                int num = 0;
-                return num;
+                return 0;
             }
 
             public virtual int getLength()
@@ -725,8 +715,7 @@ namespace lornevia.toolkit.database
             /// </summary>
             public virtual string getTransferSyntax()
             {
-                string str = "1.2.840.10008.1.2";
-                return str;
+                return "1.2.840.10008.1.2";
             }
 
             public virtual void dispose()
@@ -742,36 +731,31 @@ namespace lornevia.toolkit.database
                 public virtual BulkBuffer.Writer putByte(sbyte value)
                 {
                     owner.store.putByte(value);
-                    BulkBuffer.Writer writer = this;
-                    return writer;
+                    return this;
                 }
 
                 public virtual BulkBuffer.Writer putShort(short value)
                 {
                     owner.store.putShort(value);
-                    BulkBuffer.Writer writer = this;
-                    return writer;
+                    return this;
                 }
 
                 public virtual BulkBuffer.Writer putInt(int value)
                 {
                     owner.store.putInt(value);
-                    BulkBuffer.Writer writer = this;
-                    return writer;
+                    return this;
                 }
 
                 public virtual BulkBuffer.Writer putFloat(float value)
                 {
                     owner.store.putFloat(value);
-                    BulkBuffer.Writer writer = this;
-                    return writer;
+                    return this;
                 }
 
                 public virtual BulkBuffer.Writer putDouble(double value)
                 {
                     owner.store.putDoubleNotAligned(value);
-                    BulkBuffer.Writer writer = this;
-                    return writer;
+                    return this;
                 }
 
                 public virtual BulkBuffer.Writer align(int boundary)
@@ -783,15 +767,13 @@ namespace lornevia.toolkit.database
                         // leaves the position as it is.
                         owner.store.position((owner.store.length() + boundary - 1) / boundary * boundary);
                     }
-                    BulkBuffer.Writer writer = this;
-                    return writer;
+                    return this;
                 }
 
                 public virtual BulkBuffer.Writer clear()
                 {
                     owner.store.reset();
-                    BulkBuffer.Writer writer = this;
-                    return writer;
+                    return this;
                 }
 
                 public virtual int length()
@@ -831,20 +813,17 @@ namespace lornevia.toolkit.database
 
                 public virtual sbyte getByte()
                 {
-                    sbyte b = inner.getByte();
-                    return b;
+                    return inner.getByte();
                 }
 
                 public virtual short getShort()
                 {
-                    short num = inner.getShort();
-                    return num;
+                    return inner.getShort();
                 }
 
                 public virtual int getInt()
                 {
-                    int num = inner.getInt();
-                    return num;
+                    return inner.getInt();
                 }
 
                 public virtual float getFloat()
@@ -861,14 +840,12 @@ namespace lornevia.toolkit.database
 
                 public virtual int position()
                 {
-                    int num = inner.offset();
-                    return num;
+                    return inner.offset();
                 }
 
                 public virtual int remaining()
                 {
-                    int num = inner.remaining();
-                    return num;
+                    return inner.remaining();
                 }
 
                 public virtual int length()

@@ -459,22 +459,19 @@ namespace lornevia.toolkit.database
 
         public Table table(string name)
         {
-            Table table = (Table)tableMap.get(name);
-            return table;
+            return (Table)tableMap.get(name);
         }
 
         public DataSetDefinition definition(Table table)
         {
-            DataSetDefinition ds = (DataSetDefinition)table2iod.get(table);
-            return ds;
+            return (DataSetDefinition)table2iod.get(table);
         }
 
         public Table table(DataSetDefinition dsd)
         {
             // Looks up the origin definition rather than the definition passed in, so derived
             // definitions resolve to the table of their origin.
-            Table table = (Table)iod2table.get(dsd.getOrigin());
-            return table;
+            return (Table)iod2table.get(dsd.getOrigin());
         }
 
         public Table tableByModality(string name)
@@ -482,8 +479,7 @@ namespace lornevia.toolkit.database
             Table table = (Table)mod2table.get(name);
             // Any modality not listed in mod2table falls back to the image table. The image table
             // is null when no image table was found.
-            Table result = table == null ? imageTable : table;
-            return result;
+            return table == null ? imageTable : table;
         }
 
         //=====================================================================
@@ -957,8 +953,7 @@ namespace lornevia.toolkit.database
         public bool hasVolumeStorage()
         {
             // Volumes exist only if a table named by VOLUME was found during setup.
-            bool b = volumes != null;
-            return b;
+            return volumes != null;
         }
 
         public String getVolumePath(String id)
@@ -995,8 +990,7 @@ namespace lornevia.toolkit.database
 
         public java.util.Collection getVolumes()
         {
-            java.util.Collection collection = !hasVolumeStorage() ? java.util.Collections.EMPTY_SET : java.util.Collections.unmodifiableCollection(volumes.values());
-            return collection;
+            return !hasVolumeStorage() ? java.util.Collections.EMPTY_SET : java.util.Collections.unmodifiableCollection(volumes.values());
         }
 
         //---------------------------------------------------------------------
@@ -1124,8 +1118,7 @@ namespace lornevia.toolkit.database
         private static String qualifiedName(Column column)
         {
             Infoset infoset = ((EntityDefinitionImpl)column.definition).getInfoset();
-            String fullyQualifiedName = new StringBuilder(infoset.getInfospace().getPrefix(infoset)).Append(":").Append(((EntityDefinitionImpl)column.definition).getName()).ToString();
-            return fullyQualifiedName;
+            return new StringBuilder(infoset.getInfospace().getPrefix(infoset)).Append(":").Append(((EntityDefinitionImpl)column.definition).getName()).ToString();
         }
 
         private void sync(AsyncResult reply)

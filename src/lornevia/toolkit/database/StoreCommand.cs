@@ -133,14 +133,12 @@ namespace lornevia.toolkit.database
 
 		public StoreCommand.Result store(Record @record)
 		{
-			StoreCommand.Result result = this.store(@record, null);
-			return result;
+			return this.store(@record, null);
 		}
 
 		public StoreCommand.Result store(Record @record, object token)
 		{
-			StoreCommand.Result result = new StoreCommand.Result(this.table, @record, this, token).execute();
-			return result;
+			return new StoreCommand.Result(this.table, @record, this, token).execute();
 		}
 
 		public interface FrameVector : EncodedBulk
@@ -188,8 +186,7 @@ namespace lornevia.toolkit.database
 
 			private Logger logger()
 			{
-				Logger result = Logger.getLogger(Class.FromType(typeof(StoreCommand)));
-				return result;
+				return Logger.getLogger(Class.FromType(typeof(StoreCommand)));
 			}
 
 			public Result(Schema.Table table, Record source, StoreCommand command, object token) : base(table, token)
@@ -235,15 +232,13 @@ namespace lornevia.toolkit.database
 			public override object state()
 			{
 				// The outcome is hidden until completion, because replies set it on another path.
-				object result = (!base.isCompleted()) ? null : this.outcome;
-				return result;
+				return (!base.isCompleted()) ? null : this.outcome;
 			}
 
 			public IntAttribute uid()
 			{
 				// Null while pending or when the outcome is an error rather than an id.
-				IntAttribute result = (!base.isCompleted() || !(this.outcome is IntAttribute)) ? null : ((IntAttribute) this.outcome);
-				return result;
+				return (!base.isCompleted() || !(this.outcome is IntAttribute)) ? null : ((IntAttribute) this.outcome);
 			}
 
 			public StoreCommand.Result execute()
@@ -285,8 +280,7 @@ namespace lornevia.toolkit.database
 					// completes from Sink once replies arrive.
 					base.complete();
 				}
-				StoreCommand.Result result = this;
-				return result;
+				return this;
 			}
 
 			private Record.Specific packHeader(Record.Specific inner, Schema.Column column, int sub, int ofs)
@@ -341,16 +335,14 @@ namespace lornevia.toolkit.database
 				// there once it is known.
 				inner.offset = ((WriteBuffer) inner).length();
 				inner.pack(0);
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private Record.Specific packFooter(Record.Specific inner, int length)
 			{
 				inner.poke(inner.offset, length);
 				((WriteBuffer) inner).align(8);
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private Record.Specific send(Record.Specific inner)
@@ -372,16 +364,14 @@ namespace lornevia.toolkit.database
 				// at zero.
 				this.count = this.count + 1;
 				// Returning null makes the next packHeader start a fresh message.
-				Record.Specific result = null;
-				return result;
+				return null;
 			}
 
 			private int available(Record.Specific inner, Schema.Column column)
 			{
 				// Number of elements of the column type that fit in the space left. Example: 4000
 				// bytes free and an element size of 8 give 500.
-				int result = (this.capacity - ((WriteBuffer) inner).length()) / Command.DT_size[(int) column.type];
-				return result;
+				return (this.capacity - ((WriteBuffer) inner).length()) / Command.DT_size[(int) column.type];
 			}
 
 			private Record.Specific packEntry(Record.Specific inner, Schema.Column column, DataAttribute value)
@@ -465,8 +455,7 @@ namespace lornevia.toolkit.database
 					rslt.packFooter(inner, n + padding);
 				}
 				while (pos < max);
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private Record.Specific packNumber(Record.Specific inner, Schema.Column column, DataAttribute att)
@@ -565,8 +554,7 @@ namespace lornevia.toolkit.database
 					rslt.packFooter(inner, n * Command.DT_size[(int) column.type]);
 				}
 				while (pos < column.occurs);
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private Record.Specific packBulk(Record.Specific inner, Schema.Column column, DataAttribute att)
@@ -767,8 +755,7 @@ namespace lornevia.toolkit.database
 				{
 					rslt.logger().warn(new StringBuffer().append("unsupported bulk marshalling '").append(ObjectImpl.getClass(bulk)).append("'").ToString());
 				}
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private Record.Specific packBulk(Record.Specific inner, Schema.Column column, ByteBuffer rbf)
@@ -810,8 +797,7 @@ namespace lornevia.toolkit.database
 					// this one.
 					this.offset += sbp;
 				}
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private int getInt(DataAttribute att, int i)
@@ -993,8 +979,7 @@ namespace lornevia.toolkit.database
 						this.owner.outcome = new DatabaseConnection.Exception("database access error", DatabaseConnection.Status.fromCode(stat));
 						this.owner.status = -1;
 					}
-					Proxy.Reply result = reply;
-					return result;
+					return reply;
 				}
 
 				public Sink(StoreCommand.Result a)
