@@ -138,8 +138,7 @@ namespace lornevia.toolkit.hardcopy {
       /// </summary>
       private static Printer getPrinter(Proxy fmt, int id) {
         string key = fmt.getAssociation().createKey(printerListener, id);
-        Printer printer = (Printer)fmt.getAssociation().get(key);
-        return printer;
+        return (Printer)fmt.getAssociation().get(key);
       }
     }
 
@@ -230,8 +229,7 @@ namespace lornevia.toolkit.hardcopy {
       /// before the event is parsed.
       /// </summary>
       public static int peekAtom(ReadBuffer message) {
-        int value = message.peekInt(20);
-        return value;
+        return message.peekInt(20);
       }
 
       /// <summary>
@@ -239,8 +237,7 @@ namespace lornevia.toolkit.hardcopy {
       /// buffer.
       /// </summary>
       public static Printer.Monitor peekType(ReadBuffer message) {
-        Printer.Monitor type = Printer.Monitor.lookup(message.peekInt(16));
-        return type;
+        return Printer.Monitor.lookup(message.peekInt(16));
       }
     }
 
@@ -385,8 +382,7 @@ namespace lornevia.toolkit.hardcopy {
         }
         // The empty array only fixes the element type of the result; a longer list gets a new
         // array.
-        string[] result = (string[])types.toArray(empty);
-        return result;
+        return (string[])types.toArray(empty);
       }
 
       /// <summary>
@@ -405,8 +401,7 @@ namespace lornevia.toolkit.hardcopy {
             sizes.addElement(reply.size);
           }
         }
-        string[] result = (string[])sizes.toArray(empty);
-        return result;
+        return (string[])sizes.toArray(empty);
       }
 
       /// <summary>
@@ -426,8 +421,7 @@ namespace lornevia.toolkit.hardcopy {
             }
           }
         }
-        string[] result = (string[])all.toArray(empty);
-        return result;
+        return (string[])all.toArray(empty);
       }
     }
 
@@ -541,8 +535,7 @@ namespace lornevia.toolkit.hardcopy {
     /// previously registered printer object
     private static Printer lookup(Connection connection, int atom) {
       // Returns null if no printer has registered under this atom yet.
-      Printer prn = (Printer)connection.getAssociation().get(new java.lang.StringBuffer().append(PRINTER).append(atom).ToString());
-      return prn;
+      return (Printer)connection.getAssociation().get(new java.lang.StringBuffer().append(PRINTER).append(atom).ToString());
     }
 
     /// 
@@ -600,8 +593,7 @@ namespace lornevia.toolkit.hardcopy {
     /// @return the hardcopy connection associated with this printer.
     /// 
     public virtual HardcopyConnection connection() {
-      HardcopyConnection hardcopy = (HardcopyConnection)fmt.connection;
-      return hardcopy;
+      return (HardcopyConnection)fmt.connection;
     }
 
     ///
@@ -630,8 +622,7 @@ namespace lornevia.toolkit.hardcopy {
           fmt.connection.wait(PACE, BLOCKUI);
         }
       }
-      int value = this.atomId;
-      return value;
+      return this.atomId;
     }
 
     /// 

@@ -9,8 +9,7 @@ namespace lornevia.toolkit.hardcopy {
     /// use and returns that same one afterwards.
     /// </summary>
     public static Queue getInstance(HardcopyConnection connection) {
-      Queue queue = (Queue)connection.getAssociation().get(INSTANCE, FACTORY, connection);
-      return queue;
+      return (Queue)connection.getAssociation().get(INSTANCE, FACTORY, connection);
     }
 
     private const string INSTANCE = "..oereserved.lornevia.toolkit.hardcopy.Queue@instance";
