@@ -72,13 +72,11 @@ public sealed class Coordinate
     }
     public Vector toVector()
     {
-        Vector v = Coordinate.toVector(this);
-        return v;
+        return Coordinate.toVector(this);
     }
     public static Vector toVector(Coordinate c)
     {
-        Vector v = new Vector(c.x, c.y, c.z);
-        return v;
+        return new Vector(c.x, c.y, c.z);
     }
     public static Vector[] toVector(Coordinate[] coordinates)
     {
@@ -148,8 +146,7 @@ public sealed class Coordinate
         int h = message.getInt();
         // Consumes the padding int written by pack so the next point starts at the right offset.
         message.skipInt();
-        Coordinate c = new Coordinate(h, x, y, z);
-        return c;
+        return new Coordinate(h, x, y, z);
     }
 
     public static void pack(LocalMarshal.Writer message, Coordinate[] array)
@@ -212,8 +209,7 @@ public sealed class Coordinate
         double y = message.getDouble();
         double z = message.getDouble();
         int h = message.getInt();
-        Coordinate c = new Coordinate(h, x, y, z);
-        return c;
+        return new Coordinate(h, x, y, z);
     }
     /// <summary>
     /// Tolerance is per axis and inclusive, e.g. 1.0 and 1.0000005 are close at eps 1.0E-6; the

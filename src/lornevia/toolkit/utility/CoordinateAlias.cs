@@ -37,8 +37,7 @@ public sealed class CoordinateAlias
     }
     public override String ToString()
     {
-        String s = this.name;
-        return s;
+        return this.name;
     }
     /// <summary>
     /// Orders aliases by value.

@@ -25,8 +25,7 @@ public sealed class Extents
     }
     public Vector getCorner()
     {
-        Vector copy = (Vector)(corner.MemberwiseClone());
-        return copy;
+        return (Vector)(corner.MemberwiseClone());
     }
     public void setCorner(Vector corner)
     {
@@ -34,8 +33,7 @@ public sealed class Extents
     }
     public Vector getOtherCorner()
     {
-        Vector copy = (Vector)(other.MemberwiseClone());
-        return copy;
+        return (Vector)(other.MemberwiseClone());
     }
     public void setOtherCorner(Vector other)
     {

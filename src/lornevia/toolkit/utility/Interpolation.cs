@@ -21,8 +21,7 @@ public class Interpolation : Ordinal
     /// </summary>
     public static new Interpolation lookup(int value)
     {
-        Interpolation p = (Interpolation)(Ordinal.lookup(value, ordinals));
-        return p;
+        return (Interpolation)(Ordinal.lookup(value, ordinals));
     }
 
     public override Object MemberwiseClone()

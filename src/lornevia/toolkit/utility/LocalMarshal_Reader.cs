@@ -137,8 +137,7 @@ namespace lornevia
                         {
                             allocateBuffer();
                         }
-                        long address = getReadBufferAddress(buffer);
-                        return address;
+                        return getReadBufferAddress(buffer);
                     }
 
                     /**
@@ -175,8 +174,7 @@ namespace lornevia
                     {
                         // Each call yields the next jbyte from the handle. The handle value itself
                         // is not advanced here.
-                        sbyte value = get_jbyte(buffer);
-                        return value;
+                        return get_jbyte(buffer);
                     }
 
                     /**
@@ -231,8 +229,7 @@ namespace lornevia
                      */
                     public virtual short getShort()
                     {
-                        short value = get_jshort(buffer);
-                        return value;
+                        return get_jshort(buffer);
                     }
 
                     /**
@@ -284,8 +281,7 @@ namespace lornevia
                      */
                     public virtual int getInt()
                     {
-                        int value = get_jint(buffer);
-                        return value;
+                        return get_jint(buffer);
                     }
 
                     /**
@@ -337,8 +333,7 @@ namespace lornevia
                      */
                     public virtual long getLong()
                     {
-                        long value = get_jlong(buffer);
-                        return value;
+                        return get_jlong(buffer);
                     }
 
                     /**
@@ -395,8 +390,7 @@ namespace lornevia
                      */
                     public virtual long getLongLong()
                     {
-                        long value = get_long_long(buffer);
-                        return value;
+                        return get_long_long(buffer);
                     }
 
                     /**
@@ -538,8 +532,7 @@ namespace lornevia
                      */
                     public virtual char getChar()
                     {
-                        char value = get_jchar(buffer);
-                        return value;
+                        return get_jchar(buffer);
                     }
 
                     /**
@@ -587,8 +580,7 @@ namespace lornevia
                      */
                     public virtual long getPointer()
                     {
-                        long value = get_pointer(buffer);
-                        return value;
+                        return get_pointer(buffer);
                     }
 
                     /**

@@ -41,8 +41,7 @@ namespace lornevia
                     {
                         // Unlike the Reader, this never allocates. After dispose it
                         // passes a handle of 0.
-                        long address = getWriteBufferAddress(buffer);
-                        return address;
+                        return getWriteBufferAddress(buffer);
                     }
 
                     /**

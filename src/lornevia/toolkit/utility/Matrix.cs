@@ -56,8 +56,7 @@ namespace lornevia.toolkit.utility
 		// @ see Cloneable
 		public System.Object MemberwiseClone()
 		{
-			System.Object m = new Matrix(this.matrix);
-			return m;
+			return new Matrix(this.matrix);
 		}
 		/// @see Object#equals(Object)
 		public override bool Equals(System.Object b)
@@ -108,15 +107,13 @@ namespace lornevia.toolkit.utility
 		{
 			if (i < 0 || i >= matrix.Length)
 				throw new IndexOutOfBoundsException();
-			Vector row = new Vector(matrix[i][0], matrix[i][1], matrix[i][2]);
-			return row;
+			return new Vector(matrix[i][0], matrix[i][1], matrix[i][2]);
 		}
 		public Vector column(int j)
 		{
 			// A fresh vector is used so the caller receives a copy of the column, not a view of
 			// it.
-			Vector col = column(j, new Vector(Vector.Zero));
-			return col;
+			return column(j, new Vector(Vector.Zero));
 		}
 		public Vector column(int j, Vector v)
 		{
@@ -148,32 +145,27 @@ namespace lornevia.toolkit.utility
 		/// Returns corresponding identity matrix.
 		public static Matrix identity()
 		{
-			Matrix m = new Matrix(Matrix.setIdentityMatrix());
-			return m;
+			return new Matrix(Matrix.setIdentityMatrix());
 		}
 		/// Transpose Matrix.      
 		public Matrix transpose()
 		{
-			Matrix m = new Matrix(transpose(this.matrix, 1));
-			return m;
+			return new Matrix(transpose(this.matrix, 1));
 		}
 		/// Inverse of the rotation matrix.
 		public Matrix invert()
 		{
-			Matrix m = new Matrix(invertM3(this.matrix));
-			return m;
+			return new Matrix(invertM3(this.matrix));
 		}
 		/// Instance form of the static inverse.
 		public Matrix inverse()
 		{
-			Matrix m = Matrix.inverse(this);
-			return m;
+			return Matrix.inverse(this);
 		}
 		/// Matrix Multiplication operation.
 		public static Matrix multiply(Matrix a, Matrix b)
 		{
-			Matrix m = new Matrix(multiplyMatrix(a.matrix, b.matrix));
-			return m;
+			return new Matrix(multiplyMatrix(a.matrix, b.matrix));
 		}
 		// internal services
 		/// Basis Composition - implements composition from x, y, z orthonormal basis.
@@ -189,8 +181,7 @@ namespace lornevia.toolkit.utility
 			// z is the cross product of the unit vectors, which gives a right-handed basis.
 			Vector z2 = Vector.vectorproduct(x2, y2);
 			
-			double[][] matrix_ = composeBasis(Matrix.TX3_INVERSE, x2, y2, z2);
-			return matrix_;
+			return composeBasis(Matrix.TX3_INVERSE, x2, y2, z2);
 		}
 		private double toRadians(double degrees)
 		{
@@ -208,8 +199,7 @@ namespace lornevia.toolkit.utility
 			// For a rotation scaled by s, the transpose divided by s is not the inverse; the
 			// column length is passed as the transpose factor.
 			double c0len = System.Math.Sqrt(Matrix.getColumnSqrLength(matrixTmp, 0));
-			double[][] result = transpose(matrixTmp, c0len);
-			return result;
+			return transpose(matrixTmp, c0len);
 		}
 		/// Returns squared length of the given column's vector.
 		private static double getColumnSqrLength(double[][] matrix, int col)
@@ -372,13 +362,11 @@ namespace lornevia.toolkit.utility
 		{
 			// The comparison is absolute, not relative, so large factors are held to the same 1e-6
 			// tolerance.
-			bool eq = (System.Math.Abs(a - b) < TX3_EPSILON)?true:false;
-			return eq;
+			return (System.Math.Abs(a - b) < TX3_EPSILON)?true:false;
 		}
 		private static bool equalsZero(double a)
 		{
-			bool z = (System.Math.Abs(a) < TX3_EPSILON)?true:false;
-			return z;
+			return (System.Math.Abs(a) < TX3_EPSILON)?true:false;
 		}
 		/// Decomposes 4x3 matrix.
 		///<PRE>

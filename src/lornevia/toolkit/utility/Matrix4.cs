@@ -80,8 +80,7 @@ namespace lornevia.toolkit.utility {
         public virtual Vector getTranslation() {
             // The translation is kept in column 3 of rows 0 to 2, which matches the row-major
             // layout described on the field.
-            Vector a = new Vector(matrix[0][3], matrix[1][3], matrix[2][3]);
-            return a;
+            return new Vector(matrix[0][3], matrix[1][3], matrix[2][3]);
         }
         /// <summary>
         /// Sets the translation component.
@@ -107,8 +106,7 @@ namespace lornevia.toolkit.utility {
         /// @see #multiplyVector(double[])
         /// </summary>
         public virtual Vector multiplyVector(Vector v) {
-            Vector a = multiplyVector(this, v);
-            return a;
+            return multiplyVector(this, v);
         }
         /// <summary>
         /// Multiplies this transformation by a vector of (x, y, z, 1).
@@ -127,8 +125,7 @@ namespace lornevia.toolkit.utility {
         /// @see #multiplyPoint(double[])
         /// </summary>
         public virtual Vector multiplyPoint(Vector v) {
-            Vector a = multiplyPoint(this, v);
-            return a;
+            return multiplyPoint(this, v);
         }
         /// <summary>
         /// Multiply this transformation with another one: result = this * t 
@@ -227,8 +224,7 @@ namespace lornevia.toolkit.utility {
         /// EPSILON of the values of the Identity matrix.
         /// </summary>
         public virtual bool equalsIdentity() {
-            bool a = Matrix4.equalsIdentity(matrix);
-            return a;
+            return Matrix4.equalsIdentity(matrix);
         }
         /// <summary>
         /// Returns true if all the double of this matrix are within

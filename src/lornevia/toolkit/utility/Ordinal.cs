@@ -87,8 +87,7 @@ namespace lornevia.toolkit.utility {
         /// Returns the name of the ordinal.
         /// </summary>
         public override string ToString() {
-            string a = name;
-            return a;
+            return name;
         }
         /// <summary>
         /// Compares two ordinals by their value.
@@ -96,8 +95,7 @@ namespace lornevia.toolkit.utility {
         public virtual int compareTo(object o) {
             // Plain subtraction of the two values. Values far apart, for example int.MaxValue and
             // a negative number, overflow and flip the sign of the result.
-            int a = value - ((Ordinal)o).value;
-            return a;
+            return value - ((Ordinal)o).value;
         }
         /// <summary>
         /// two nominals are equals if they are of same value
@@ -117,8 +115,7 @@ namespace lornevia.toolkit.utility {
         public override int GetHashCode() {
             // Uses the value as the hash, which stays consistent with Equals because equal
             // ordinals share a value.
-            int a = value;
-            return a;
+            return value;
         }
         /// <summary>
         /// Clones this ordinal.
@@ -131,8 +128,7 @@ namespace lornevia.toolkit.utility {
             // with CloneNotSupportedException. The result of that call is discarded, and a shallow
             // copy is made separately.
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object a = base.MemberwiseClone();
-            return a;
+            return base.MemberwiseClone();
         }
     }
 }

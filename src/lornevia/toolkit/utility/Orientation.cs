@@ -24,8 +24,7 @@ public class Orientation : Ordinal
     /// </summary>
     public static new Orientation lookup(int value)
     {
-        Orientation p = (Orientation)(Ordinal.lookup(value, ordinals));
-        return p;
+        return (Orientation)(Ordinal.lookup(value, ordinals));
     }
     public override Object MemberwiseClone()
     {

@@ -401,8 +401,7 @@ namespace lornevia.toolkit.utility
         public static string color2string(int color)
         {
             // "#rrggbb" of the RGB bits, the form that Color.fromName reads back; alpha is dropped.
-            string name = "#" + java.lang.Integer.toHexString(0x1000000 | (color & 0xffffff)).Substring(1);
-            return name;
+            return "#" + java.lang.Integer.toHexString(0x1000000 | (color & 0xffffff)).Substring(1);
         }
 
         /// <summary>

@@ -140,8 +140,7 @@ namespace lornevia.toolkit.utility
         public virtual Value getElement(int index)
         {
             // Hands out a copy, though Value is immutable anyway.
-            Value result = new Value((Value)points.elementAt(index));
-            return result;
+            return new Value((Value)points.elementAt(index));
         }
 
         public virtual WriteBuffer pack(WriteBuffer message)

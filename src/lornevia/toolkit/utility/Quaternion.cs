@@ -62,14 +62,12 @@ namespace lornevia.toolkit.utility
 		    public virtual Object MemberwiseClone()
 		    {
 		    	  com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			    Object jdcp_ret_5 = base.MemberwiseClone(); 
-			    return jdcp_ret_5;
+			    return base.MemberwiseClone();
 		    }
 			
 			public override String ToString() // JavaToDotNetAdapter
 			{
-			     String jdcp_ret_7 = com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this); 
-			    return jdcp_ret_7;
+			     return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
 			}
 
 		}
@@ -108,14 +106,12 @@ namespace lornevia.toolkit.utility
 		    public virtual Object MemberwiseClone()
 		    {
 		    	  com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			    Object jdcp_ret_8 = base.MemberwiseClone(); 
-			    return jdcp_ret_8;
+			    return base.MemberwiseClone();
 		    }
 			
 			public override String ToString() // JavaToDotNetAdapter
 			{
-			     String jdcp_ret_10 = com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this); 
-			    return jdcp_ret_10;
+			     return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
 			}
 		}
 		#endregion //Pair
@@ -942,8 +938,7 @@ namespace lornevia.toolkit.utility
 	    public virtual Object MemberwiseClone()
 	    {
 	    	com.ms.vjsharp.lang.ObjectImpl.clone(this);
-		    Object jdcp_ret_11 = base.MemberwiseClone(); 
-		    return jdcp_ret_11;
+		    return base.MemberwiseClone();
 	    }
 		#endregion //Misc
 

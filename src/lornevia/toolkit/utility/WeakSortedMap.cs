@@ -894,8 +894,7 @@ namespace lornevia.toolkit.utility
     public virtual java.util.Set entrySet()
     {
       // Each call returns a new live view over this map. No copy of the entries is made.
-      java.util.Set entrySet = new ListSet(this);
-      return entrySet;
+      return new ListSet(this);
     }
 
 
@@ -953,8 +952,7 @@ namespace lornevia.toolkit.utility
 
     public override int GetHashCode()
     {
-      int retVal = keyValueList.GetHashCode();
-      return retVal;
+      return keyValueList.GetHashCode();
     }
 
     /// <summary>
@@ -973,8 +971,7 @@ namespace lornevia.toolkit.utility
     /// <returns></returns>
     public virtual java.util.Set keySet()
     {
-      java.util.Set keys = new KeySet(this);
-      return keys;
+      return new KeySet(this);
     }
 
     /// <summary>
@@ -1018,8 +1015,7 @@ namespace lornevia.toolkit.utility
     /// <returns></returns>
     public virtual int size()
     {
-      int length = keyValueList.size();
-      return length;
+      return keyValueList.size();
     }
 
     /// <summary>
@@ -1028,8 +1024,7 @@ namespace lornevia.toolkit.utility
     /// <returns></returns>
     public virtual java.util.Collection values()
     {
-      java.util.Collection list = new ValueCollection(this);
-      return list;
+      return new ValueCollection(this);
     }
 
     /// <summary>
@@ -1128,8 +1123,7 @@ namespace lornevia.toolkit.utility
     /// <returns></returns>
     private java.util.Iterator iterator()
     {
-      java.util.Iterator retIter = keyValueList.iterator();
-      return retIter;
+      return keyValueList.iterator();
     }
 
     /// <summary>
