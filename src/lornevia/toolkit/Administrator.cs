@@ -915,8 +915,7 @@ namespace lornevia.toolkit
 				// The structure type sits ofsType bytes into the reply from its type field (byte 12
 				// of the message), just after the key. The value is peeked so the Reply constructor
 				// can still read the header from the start.
-				int infoType = message.peekShort(12 + ofsType);
-				return infoType;
+				return message.peekShort(12 + ofsType);
 			}
 			
 			/// <summary>
@@ -944,8 +943,7 @@ namespace lornevia.toolkit
 				/// </summary>
 				public static Status lookup(int value)
 				{
-					Status result = (Status) lookup(value, ordinals);
-					return result;
+					return (Status) lookup(value, ordinals);
 				}
 				
 				public override System.Object MemberwiseClone()
@@ -1215,8 +1213,7 @@ namespace lornevia.toolkit
 			{
 				// The swap figures arrive already in kilobytes, so unlike HeapReply no conversion
 				// is applied here.
-				System.String buf = new System.Text.StringBuilder(((Proxy) this.source).connection.name).Append(" - Swap: ").Append("blocks = ").Append(this.blocks).Append("swap = ").Append(this.swapKB).Append(" KB ").Append("available = ").Append(this.availableKB).Append(" KB ").ToString();
-				return buf;
+				return new System.Text.StringBuilder(((Proxy) this.source).connection.name).Append(" - Swap: ").Append("blocks = ").Append(this.blocks).Append("swap = ").Append(this.swapKB).Append(" KB ").Append("available = ").Append(this.availableKB).Append(" KB ").ToString();
 			}
 		}
 		
@@ -1258,15 +1255,13 @@ namespace lornevia.toolkit
 				// Rounds up to whole kilobytes, so any nonzero byte count shows as at least 1 KB.
 				// For example, 1 byte gives 1 KB, 1024 gives 1, and 1025 gives 2. The intermediate
 				// sum can overflow for byte counts near Int32.MaxValue.
-				int kb = (bytes + KB - 1) / KB;
-				return kb;
+				return (bytes + KB - 1) / KB;
 			}
 			
 			public override System.String ToString()
 			{
 				// Each figure is rounded up to whole kilobytes.
-				System.String buf = new System.Text.StringBuilder(((Proxy) this.source).connection.name).Append(" - Heap: ").Append("used = ").Append(toKB(this.used)).Append(" KB ").Append("free = ").Append(toKB(this.free)).Append(" KB ").Append("buffered = ").Append(toKB(this.buffered)).Append(" KB ").ToString();
-				return buf;
+				return new System.Text.StringBuilder(((Proxy) this.source).connection.name).Append(" - Heap: ").Append("used = ").Append(toKB(this.used)).Append(" KB ").Append("free = ").Append(toKB(this.free)).Append(" KB ").Append("buffered = ").Append(toKB(this.buffered)).Append(" KB ").ToString();
 			}
 		}
 		
@@ -1640,8 +1635,7 @@ namespace lornevia.toolkit
 			{
 				// Integer division drops an unpaired trailing int. For example, 7 ints give 3
 				// pairs.
-				int number = handle_and_type.Length / 2;
-				return number;
+				return handle_and_type.Length / 2;
 			}
 			
 			/// <summary>
@@ -1656,8 +1650,7 @@ namespace lornevia.toolkit
 			{
 				// Valid i runs from 0 to total() - 1. Any other value throws
 				// IndexOutOfRangeException.
-				int it = handle_and_type[2 * i];
-				return it;
+				return handle_and_type[2 * i];
 			}
 			
 			/// <summary>
@@ -1671,8 +1664,7 @@ namespace lornevia.toolkit
 			public int getType(int i)
 			{
 				// The type sits immediately after its handle, at index 2i + 1.
-				int it = handle_and_type[2 * i + 1];
-				return it;
+				return handle_and_type[2 * i + 1];
 			}
 		}
 		
@@ -1699,8 +1691,7 @@ namespace lornevia.toolkit
 			public static Flow lookup(int value)
 			{
 				// Flow values are looked up in their own ordinals list.
-				Flow result = (Flow) lookup(value, ordinals);
-				return result;
+				return (Flow) lookup(value, ordinals);
 			}
 			
 			public override System.Object MemberwiseClone()
@@ -1768,8 +1759,7 @@ namespace lornevia.toolkit
 				public override System.String ToString()
 				{
 					// Prints the connection handle and the object's handle and type.
-					System.String str = new System.Text.StringBuilder(base.ToString()).Append(".. cn[").Append(connection).Append("] obj[").Append(handle).Append(", ").Append(type).Append("]").ToString();
-					return str;
+					return new System.Text.StringBuilder(base.ToString()).Append(".. cn[").Append(connection).Append("] obj[").Append(handle).Append(", ").Append(type).Append("]").ToString();
 				}
 				
 				public System.Object MemberwiseClone()
@@ -1810,8 +1800,7 @@ namespace lornevia.toolkit
 				public override System.String ToString()
 				{
 					// Prints the object's handle and type only; links are not listed.
-					System.String str = new System.Text.StringBuilder(base.ToString()).Append(".. obj[").Append(handle).Append(", ").Append(type).Append("]").ToString();
-					return str;
+					return new System.Text.StringBuilder(base.ToString()).Append(".. obj[").Append(handle).Append(", ").Append(type).Append("]").ToString();
 				}
 				
 				public System.Object MemberwiseClone()
@@ -1863,8 +1852,7 @@ namespace lornevia.toolkit
 				public override System.String ToString()
 				{
 					// Prints the level and node count.
-					System.String str = new System.Text.StringBuilder(base.ToString()).Append("..level=").Append(level).Append(", ").Append(nodes.Length).Append(" nodes").ToString();
-					return str;
+					return new System.Text.StringBuilder(base.ToString()).Append("..level=").Append(level).Append(", ").Append(nodes.Length).Append(" nodes").ToString();
 				}
 				
 				public System.Object MemberwiseClone()
@@ -1906,8 +1894,7 @@ namespace lornevia.toolkit
 			public override System.String ToString()
 			{
 				// Prints the four run counters in the order they were read.
-				System.String str = new System.Text.StringBuilder("completed: ").Append(completed).Append(", canceled: ").Append(canceled).Append(", waiting: ").Append(waiting).Append(", executing: ").Append(executing).ToString();
-				return str;
+				return new System.Text.StringBuilder("completed: ").Append(completed).Append(", canceled: ").Append(canceled).Append(", waiting: ").Append(waiting).Append(", executing: ").Append(executing).ToString();
 			}
 		}
 		
@@ -2028,8 +2015,7 @@ namespace lornevia.toolkit
 				public static Disposition lookup(int value)
 				{
 					// Maps a raw disposition int to its declared instance.
-					Disposition result = (Disposition) lookup(value, ordinals);
-					return result;
+					return (Disposition) lookup(value, ordinals);
 				}
 				
 				public override System.Object MemberwiseClone()
@@ -2097,8 +2083,7 @@ namespace lornevia.toolkit
 			/// </summary>
 			public static Condition lookup(int value)
 			{
-				Condition result = (Condition) lookup(value, ordinals);
-				return result;
+				return (Condition) lookup(value, ordinals);
 			}
 			
 			public override System.Object MemberwiseClone()
@@ -2194,8 +2179,7 @@ namespace lornevia.toolkit
 				// The trigger type is peeked, not read, so the read position stays put and
 				// TriggerReply's constructor still starts at the echoed cookie. The offset used is
 				// the value of CTL_ORPHAN_LIST, which is 24 bytes.
-				int readType = message.peekShort(CTL_ORPHAN_LIST);
-				return readType;
+				return message.peekShort(CTL_ORPHAN_LIST);
 			}
 			
 			public override void  dispatch()
@@ -2234,8 +2218,7 @@ namespace lornevia.toolkit
 			public override System.String ToString()
 			{
 				// level is the percentage the trigger was set at.
-				System.String res = ((Proxy) this.source).connection.name + " - Allocation trigger @" + this.level + "% " + "blocks = " + this.blocks + ' ' + "allocated = " + this.allocatedKB + " KB " + "free = " + this.freeKB + " KB ";
-				return res;
+				return ((Proxy) this.source).connection.name + " - Allocation trigger @" + this.level + "% " + "blocks = " + this.blocks + ' ' + "allocated = " + this.allocatedKB + " KB " + "free = " + this.freeKB + " KB ";
 			}
 		}
 		
@@ -2268,8 +2251,7 @@ namespace lornevia.toolkit
 			public override System.String ToString()
 			{
 				// level is the percentage the trigger was set at.
-				System.String res = ((Proxy) this.source).connection.name + " - Swap trigger @" + this.level + "% " + "blocks = " + this.blocks + ' ' + "swap = " + this.swapKB + " KB " + "available = " + this.availableKB + " KB ";
-				return res;
+				return ((Proxy) this.source).connection.name + " - Swap trigger @" + this.level + "% " + "blocks = " + this.blocks + ' ' + "swap = " + this.swapKB + " KB " + "available = " + this.availableKB + " KB ";
 			}
 		}
 		
@@ -2312,8 +2294,7 @@ namespace lornevia.toolkit
 			public override System.String specific()
 			{
 				// The minor code is reported as the trigger it refers to.
-				System.String str = new System.Text.StringBuilder().Append("... unknown trigger <").Append(getMinor()).Append(">").ToString();
-				return str;
+				return new System.Text.StringBuilder().Append("... unknown trigger <").Append(getMinor()).Append(">").ToString();
 			}
 		}
 
@@ -2332,8 +2313,7 @@ namespace lornevia.toolkit
 			public override System.String specific()
 			{
 				// The minor code is reported as the cookie it refers to.
-				System.String str = new System.Text.StringBuilder().Append("... unknown cookie <").Append(getMinor()).Append(">").ToString();
-				return str;
+				return new System.Text.StringBuilder().Append("... unknown cookie <").Append(getMinor()).Append(">").ToString();
 			}
 		}
 	}

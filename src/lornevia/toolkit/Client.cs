@@ -27,8 +27,7 @@ private extern static System.String getProcessId();
 /// </summary>
 public static Client newInstance(Connection connection)
 {
-Client client = ((Client)(connection.getAssociation().@get(INSTANCE, FACTORY, connection)));
-return client;
+return ((Client)(connection.getAssociation().@get(INSTANCE, FACTORY, connection)));
 }
 
 
@@ -38,8 +37,7 @@ return client;
 /// </summary>
 public static Client newInstance(Connection connection, Int32 handle)
 {
-Client client=new Client(connection, handle);
-return client;
+return new Client(connection, handle);
 }
 
 

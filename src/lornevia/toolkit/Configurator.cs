@@ -35,8 +35,7 @@ private SortedMap options;
 private Int32 dirty = 0;
 public static Configurator getInstance(Connection connection)
 {
-Configurator configurator = ((Configurator)(connection.getAssociation().@get(INSTANCE, FACTORY, connection)));
-return configurator;
+return ((Configurator)(connection.getAssociation().@get(INSTANCE, FACTORY, connection)));
 }
 
 

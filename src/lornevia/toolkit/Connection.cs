@@ -111,8 +111,7 @@ public abstract partial class Connection : lornevia.util.Platform.Disposable
 	[JavaFlags(8)]
 	public static Connection getInstance(int id)
 	{
-		Connection match = seekId(id);
-		return match;
+		return seekId(id);
 	}
 
 	/**
@@ -336,8 +335,7 @@ int handle = getNextHandle(peer); return handle;
 	[JavaFlags(4)]  
 	public virtual int getClientHandle()
 	{
-		int handle=getClientHandle(peer);
-		return handle;
+		return getClientHandle(peer);
 	}
 	[JavaFlags(4)]    
 	public virtual long getPeer()
@@ -465,14 +463,12 @@ int handle = getNextHandle(peer); return handle;
 	public virtual bool hasAtom(String name)
 	{
 		Atom atom = lookupAtom(name);
-		bool exists= (atom != null);
-		return exists;
+		return (atom != null);
 	}
 	public virtual int getAtom(String name)
 	{
 		Atom atom = lookupAtom(name);
-		int value= ((atom != null) ? atom.atom : 0);
-		return value;
+		return ((atom != null) ? atom.atom : 0);
 	}
 
 	[JavaFlags(0)]
@@ -1041,22 +1037,19 @@ int handle = getNextHandle(peer); return handle;
 	public virtual int getPort()
 	{
 		int colon = name.LastIndexOf(':');
-		int port = (colon < 0) ? 0 : Integer.parseInt(name.Substring(colon + 1));
-		return port;
+		return (colon < 0) ? 0 : Integer.parseInt(name.Substring(colon + 1));
 	}
 
 	[JavaFlags(4)]
 	public virtual String getPreference(String key, String def)
 	{
 		// Preferences for the concrete subclass override those for Connection, which override def.
-		String cm =       getPreference(ObjectImpl.getClass(this), key, getPreference(Class.FromType(typeof(Connection)), key, def));
-		return cm;
+		return getPreference(ObjectImpl.getClass(this), key, getPreference(Class.FromType(typeof(Connection)), key, def));
 	}
 
 	public static Logger getLogger()
 	{
-		Logger log= Logger.getLogger(Class.FromType(typeof(Connection)));
-		return log;
+		return Logger.getLogger(Class.FromType(typeof(Connection)));
 	}
 
 	public static String getPreference(Class klass, String key, String def)
@@ -1137,8 +1130,7 @@ int handle = getNextHandle(peer); return handle;
 	// seek equivalent via peer .. or null
 	private static Connection seek(long peer)
 	{
-		Connection match = (Connection) weak(peer).get();
-		return match;
+		return (Connection) weak(peer).get();
 	}
 
 	// remove connection if found
@@ -1191,8 +1183,7 @@ int handle = getNextHandle(peer); return handle;
 	// lookup connection by id
 	private static Connection seekId(int handle)
 	{
-		Connection match = (Connection) weakId(handle).get();
-		return match;
+		return (Connection) weakId(handle).get();
 	}
 
 

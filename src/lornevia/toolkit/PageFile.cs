@@ -105,8 +105,7 @@ namespace lornevia.toolkit
             // Rounds size up to a multiple of page, which must be a power of two because the mask
             // only works then. With page 4096, a size of 5000 becomes 8192 and a size of 4096
             // stays 4096.
-            long rounded = (size + page - 1) & ~(page - 1);
-            return rounded;
+            return (size + page - 1) & ~(page - 1);
         }
 
         private static long align(long offset, int page)
@@ -114,8 +113,7 @@ namespace lornevia.toolkit
             // Rounds offset down to a multiple of page, which must be a power of two. With page
             // 65536, an offset of 70000 becomes 65536, and the 4464 bytes left over are what
             // address() adds back through delta.
-            long aligned = offset & ~(page - 1);
-            return aligned;
+            return offset & ~(page - 1);
         }
 
         /// <summary>
@@ -123,8 +121,7 @@ namespace lornevia.toolkit
         /// </summary>
         public static int addressing()
         {
-            int addr = PageFile.niaddressing();
-            return addr;
+            return PageFile.niaddressing();
         }
 
         /// <summary>
@@ -133,8 +130,7 @@ namespace lornevia.toolkit
         public static int granularity()
         {
             // Offsets passed to nimapview must be multiples of this value.
-            int page = PageFile.nigranularity();
-            return page;
+            return PageFile.nigranularity();
         }
 
         /// <summary>
@@ -142,8 +138,7 @@ namespace lornevia.toolkit
         /// </summary>
         public static int pagesize()
         {
-            int size = PageFile.nipagesize();
-            return size;
+            return PageFile.nipagesize();
         }
 
         /// <summary>
@@ -151,8 +146,7 @@ namespace lornevia.toolkit
         /// </summary>
         public static long virtualsize()
         {
-            long size = PageFile.nivirtmax();
-            return size;
+            return PageFile.nivirtmax();
         }
 
         /// <summary>
@@ -160,8 +154,7 @@ namespace lornevia.toolkit
         /// </summary>
         public static long physicalsize()
         {
-            long size = PageFile.niphysmax();
-            return size;
+            return PageFile.niphysmax();
         }
 
         public class Access : IntEnum
@@ -188,14 +181,12 @@ namespace lornevia.toolkit
 
             public virtual String name()
             {
-                String __name = m_name;
-                return __name;
+                return m_name;
             }
 
             public virtual long length()
             {
-                long __length = m_length;
-                return __length;
+                return m_length;
             }
 
             /// <summary>
@@ -242,8 +233,7 @@ namespace lornevia.toolkit
 
             public virtual String name()
             {
-                String __name = m_name;
-                return __name;
+                return m_name;
             }
 
             public virtual long address()
@@ -251,20 +241,17 @@ namespace lornevia.toolkit
                 // The view address plus delta gives the address the caller asked for when the
                 // offset was rounded down to the granularity. Once the view is unmapped this is
                 // just delta.
-                long __address = m_address + delta;
-                return __address;
+                return m_address + delta;
             }
 
             public virtual long offset()
             {
-                long __offset = m_offset;
-                return __offset;
+                return m_offset;
             }
 
             public virtual long length()
             {
-                long __length = m_length;
-                return __length;
+                return m_length;
             }
 
             /// <summary>

@@ -48,8 +48,7 @@ namespace lornevia.toolkit
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public sealed override System.String ToString()
 			{
-				System.String stringObj = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return stringObj;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -171,14 +170,12 @@ namespace lornevia.toolkit
 		{
 			// Uses the thread captured at construction. Changing the public field thread changes
 			// which thread may dispatch.
-			bool __isDispatch = java.lang.Thread.currentThread().Equals(thread);
-			return __isDispatch;
+			return java.lang.Thread.currentThread().Equals(thread);
 		}
 
 		public virtual java.lang.Thread getDispatchThread()
 		{
-			java.lang.Thread __thread = thread;
-			return __thread;
+			return thread;
 		}
 
 		/// <summary>
@@ -290,8 +287,7 @@ namespace lornevia.toolkit
 		public virtual bool empty()
 		{
 			// Not synchronized. It reads the volatile indices and so gives only a snapshot.
-			bool __empty = (tail == head)?true:false;
-			return __empty;
+			return (tail == head)?true:false;
 		}
 		//----------------------------------- dequeue
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
@@ -313,8 +309,7 @@ namespace lornevia.toolkit
 		//----------------------------------- advance
 		private int advance(int i)
 		{
-			int __advance = ((i + 1 >= queue.Length))?0:i + 1;
-			return __advance;
+			return ((i + 1 >= queue.Length))?0:i + 1;
 		}
 		//----------------------------------- expand
 		private System.Object[] expand()
@@ -333,8 +328,7 @@ namespace lornevia.toolkit
 			{
 				throw new java.lang.NegativeArraySizeException();
 			}
-			System.Object[] biggie = new System.Object [len];
-			return biggie;
+			return new System.Object [len];
 		}
 		//----------------------------------- wait
 		/// <summary>
@@ -355,8 +349,7 @@ namespace lornevia.toolkit
 		{
 			get
 			{
-				int __wait = _nesting;
-				return __wait;
+				return _nesting;
 			}
 
 		}
@@ -469,8 +462,7 @@ namespace lornevia.toolkit
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String stringObj = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return stringObj;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		#endregion Private Final Methods
 	
@@ -506,15 +498,13 @@ namespace lornevia.toolkit
 			public sealed override System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public sealed override System.String ToString()
 			{
-				System.String stringObj = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return stringObj;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 

@@ -97,15 +97,13 @@ namespace lornevia.toolkit
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object __object = base.MemberwiseClone();
-				return __object;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public sealed override System.String ToString()
 			{
-				System.String stringObj = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return stringObj;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 
 			#endregion
@@ -133,8 +131,7 @@ namespace lornevia.toolkit
 			public virtual System.Object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				System.Object __object = base.MemberwiseClone();
-				return __object;
+				return base.MemberwiseClone();
 			}
 			
 			#region Protected Constructor(s)
@@ -246,8 +243,7 @@ namespace lornevia.toolkit
 		public static Postmaster newInstance(System.String hint)
 		{
 			// The hint is ignored, and the dispatch thread is the thread that calls this method.
-			Postmaster postmaster = new PostmasterImpl();
-			return postmaster;
+			return new PostmasterImpl();
 		}
 
 		private readonly PostNotifier peer;

@@ -164,8 +164,7 @@ namespace lornevia.toolkit
 			[JavaFlags(0x4)]
 			public override System.String specific()
 			{
-				System.String meta = new System.Text.StringBuilder().Append("... allocation failure of ").Append(cast(minor)).Append(" bytes.").ToString();
-				return meta;
+				return new System.Text.StringBuilder().Append("... allocation failure of ").Append(cast(minor)).Append(" bytes.").ToString();
 			}
 		}
 		
@@ -182,8 +181,7 @@ namespace lornevia.toolkit
 			[JavaFlags(0x4)]
 			public override System.String specific()
 			{
-				System.String meta = new System.Text.StringBuilder().Append("... server <").Append(proxy).ToString() != null ? new System.Text.StringBuilder().Append(proxy.connection.ToString()).Append("> shutting down in ").Append(minor).Append(" seconds").ToString() : "???";
-				return meta;
+				return new System.Text.StringBuilder().Append("... server <").Append(proxy).ToString() != null ? new System.Text.StringBuilder().Append(proxy.connection.ToString()).Append("> shutting down in ").Append(minor).Append(" seconds").ToString() : "???";
 			}
 		}
 		
@@ -243,8 +241,7 @@ namespace lornevia.toolkit
 				}
 				// found is either the connection's known atom or the queried one. It is expected
 				// to be non-null here.
-				System.String result = found.name;
-				return result;
+				return found.name;
 			}
 			
 			private AtomLookup(Connection connection, int atom)
@@ -259,8 +256,7 @@ namespace lornevia.toolkit
 				{
 					connection.wait(ar, 5000, false);
 				}
-				Connection.Atom result = (Connection.Atom) ar.state();
-				return result;
+				return (Connection.Atom) ar.state();
 			}
 		}
 		
@@ -447,8 +443,7 @@ namespace lornevia.toolkit
 			public virtual Proxy.Specific packShort(int value)
 			{
 				// Only the low 16 bits are kept. For example, 70000 packs as 4464.
-				Proxy.Specific specific = pack((short) (value));
-				return specific;
+				return pack((short) (value));
 			}
 			
 			/// <summary>
@@ -648,8 +643,7 @@ namespace lornevia.toolkit
 			/// </summary>
 			public static int capacity(Connection connection)
 			{
-				int capacity = connection.getCapacity() - Core.Specific.length;
-				return capacity;
+				return connection.getCapacity() - Core.Specific.length;
 			}
 			
 			public static int capacity(Proxy proxy)
@@ -660,8 +654,7 @@ namespace lornevia.toolkit
 			
 			public virtual int capacity()
 			{
-				int result = Proxy.Specific.capacity(target);
-				return result;
+				return Proxy.Specific.capacity(target);
 			}
 			
 			/// <summary>
@@ -669,8 +662,7 @@ namespace lornevia.toolkit
 			/// </summary>
 			public virtual int available()
 			{
-				int available = target.connection.getCapacity() - length();
-				return available;
+				return target.connection.getCapacity() - length();
 			}
 			
 			public virtual Proxy.Specific pack(Profile pwl)
@@ -718,8 +710,7 @@ namespace lornevia.toolkit
 			[JavaFlags(0x4)]
 			public virtual int getKeyOffset()
 			{
-				int zero = 0;
-				return zero;
+				return 0;
 			}
 			
 			[JavaFlags(0x4)]
@@ -727,16 +718,14 @@ namespace lornevia.toolkit
 			{
 				// The reply key sits 16 bytes into the message, plus the subclass offset. For
 				// example, the offset 0 used here reads at byte 16.
-				int key = message.peekInt(16 + getKeyOffset());
-				return key;
+				return message.peekInt(16 + getKeyOffset());
 			}
 			
 			//	remove and return an appropriate token for a given key
 			[JavaFlags(0x4)]
 			public virtual System.Object removeToken(int key)
 			{
-				System.Object token = proxy.removeListenerToken(key);
-				return token;
+				return proxy.removeListenerToken(key);
 			}
 			
 			//	look up and return an appropriate token
@@ -744,8 +733,7 @@ namespace lornevia.toolkit
 			[JavaFlags(0x4)]
 			public virtual System.Object getToken(int key)
 			{
-				System.Object token = proxy.getListenerToken(key);
-				return token;
+				return proxy.getListenerToken(key);
 			}
 			
 			public override void  dispatch()
@@ -771,8 +759,7 @@ namespace lornevia.toolkit
 			[JavaFlags(0xC)]
 			public static int peekInt(ReadBuffer message, int ofs)
 			{
-				int value = message.peekInt(16 + ofs);
-				return value;
+				return message.peekInt(16 + ofs);
 			}
 		}
 		
@@ -1067,20 +1054,17 @@ namespace lornevia.toolkit
 			
 			public virtual int getMajor()
 			{
-				int result = major;
-				return result;
+				return major;
 			}
 			
 			public virtual int getMinor()
 			{
-				int result = minor;
-				return result;
+				return minor;
 			}
 			
 			public override System.String ToString()
 			{
-				System.String meta = base.ToString();
-				return meta;
+				return base.ToString();
 			}
 		}
 
@@ -1315,13 +1299,11 @@ namespace lornevia.toolkit
                 {
                     linkmap.link((Proxy)key, true);
                 }
-                System.Object previous = base.put(key, value);
-                return previous;
+                return base.put(key, value);
             }
             public override System.Object put(System.Object key)
             {
-                System.Object previous = this.put(key, null);
-                return previous;
+                return this.put(key, null);
             }
             private void link(Proxy key, bool add)
             {
@@ -1628,15 +1610,13 @@ namespace lornevia.toolkit
 		
 		public virtual int getType()
 		{
-			int result = type;
-			return result;
+			return type;
 		}
 
 		[JavaFlags(0x4)]
 		public virtual long getConnectionPeer()
 		{
-			long peer = connection.getPeer();
-			return peer;
+			return connection.getPeer();
 		}
 		
 		/// <summary> Get the ordinal part of this proxy's handle</summary>
@@ -1646,14 +1626,12 @@ namespace lornevia.toolkit
 		{
 			// Only the low 18 bits of the handle form the ordinal. For example, handle 0x40005
 			// gives ordinal 5.
-			int result = handle & ORDINAL_MASK;
-			return result;
+			return handle & ORDINAL_MASK;
 		}
 		
 		public override System.String ToString()
 		{
-			System.String result = new System.Text.StringBuilder(ObjectImpl.jloToString(this)).Append("::[").Append(type).Append("] (#").Append(getOrdinal()).Append(", ").Append(handle).Append(") ").ToString();
-			return result;
+			return new System.Text.StringBuilder(ObjectImpl.jloToString(this)).Append("::[").Append(type).Append("] (#").Append(getOrdinal()).Append(", ").Append(handle).Append(") ").ToString();
 		}
 		
 		
@@ -1664,8 +1642,7 @@ namespace lornevia.toolkit
 		{
 			// Proxies order by handle. This matches Equals and GetHashCode, which also use the
 			// handle alone.
-			int result = handle - ((Proxy) o).handle;
-			return result;
+			return handle - ((Proxy) o).handle;
 		}
 		
 		/// <summary>
@@ -1673,29 +1650,25 @@ namespace lornevia.toolkit
 		/// </summary>
 		public override bool Equals(System.Object obj)
 		{
-			bool result = (obj != null && (obj is Proxy) && handle == ((Proxy) obj).handle);
-			return result;
+			return (obj != null && (obj is Proxy) && handle == ((Proxy) obj).handle);
 		}
 		
 		public override int GetHashCode()
 		{
-			int result = handle;
-			return result;
+			return handle;
 		}
 		
 		[JavaFlags(0x4)]
 		public virtual Proxy.Reply constructReply(int type, ReadBuffer message)
 		{
 			// The base form returns null. Subclasses build the reply types they know.
-			Proxy.Reply constructed = null;
-			return constructed;
+			return null;
 		}
 		
 		[JavaFlags(0x0)]
 		public virtual AbstractEvent translateReply(ReadBuffer message)
 		{
-			AbstractEvent constructed = constructReply(Core.Reply.readType(message), message);
-			return constructed;
+			return constructReply(Core.Reply.readType(message), message);
 		}
 		
 		[JavaFlags(0xC)]
@@ -1728,8 +1701,7 @@ namespace lornevia.toolkit
 		{
 			public virtual java.lang.StringBuffer decode(ReadBuffer message, java.lang.StringBuffer sb)
 			{
-				java.lang.StringBuffer sb2 = Core.Reply.decode(message, sb);
-				return sb2;
+				return Core.Reply.decode(message, sb);
 			}
 
             [JavaFlags(0x4)]
@@ -1745,8 +1717,7 @@ namespace lornevia.toolkit
 		{
             public virtual java.lang.StringBuffer decode(ReadBuffer message, java.lang.StringBuffer sb)
             {
-                java.lang.StringBuffer sb2 = Core.Event.decode(message, sb);
-                return sb2;
+                return Core.Event.decode(message, sb);
             }
             [JavaFlags(0x4)]
             public EventDecoder()
@@ -1761,8 +1732,7 @@ namespace lornevia.toolkit
 		{
             public virtual java.lang.StringBuffer decode(ReadBuffer message, java.lang.StringBuffer sb)
             {
-                java.lang.StringBuffer sb2 = Core.Error.decode(message, sb);
-                return sb2;
+                return Core.Error.decode(message, sb);
             }
             [JavaFlags(0x4)]
             public ErrorDecoder()
@@ -1779,8 +1749,7 @@ namespace lornevia.toolkit
 		{
 			public virtual java.lang.StringBuffer decode(ReadBuffer message, java.lang.StringBuffer sb)
 			{
-				java.lang.StringBuffer sb2 = Core.PropertyReply.decode(message, sb);
-				return sb2;
+				return Core.PropertyReply.decode(message, sb);
 			}
 
             [JavaFlags(0x4)]
@@ -1812,21 +1781,18 @@ namespace lornevia.toolkit
 
             private bool equals(DecoderKey key)
             {
-                bool equals = key.type == type && key.subclass == subclass && key.server == server;
-                return equals;
+                return key.type == type && key.subclass == subclass && key.server == server;
             }
 
             public override bool Equals(System.Object o)
             {
                 DecoderKey key = this;
-                bool result = (o != null && (o is DecoderKey) && key.equals((DecoderKey)o));
-                return result;
+                return (o != null && (o is DecoderKey) && key.equals((DecoderKey)o));
             }
 
             public override int GetHashCode()
             {
-                int result = (server * 31 + subclass) * 31 + type;
-                return result;
+                return (server * 31 + subclass) * 31 + type;
             }
         }
 
@@ -1896,8 +1862,7 @@ namespace lornevia.toolkit
 		[JavaFlags(0x4)]
 		public virtual Proxy.Event constructEvent(int type, ReadBuffer message)
 		{
-			Proxy.Event constructed = new Proxy.EventMessage(this, type, message);
-			return constructed;
+			return new Proxy.EventMessage(this, type, message);
 		}
 		
 		[JavaFlags(0x0)]
@@ -1906,8 +1871,7 @@ namespace lornevia.toolkit
 			int type = Core.Event.readType(message);
 			// Property events are always built here. Other types go through constructEvent, which
 			// subclasses may override.
-			AbstractEvent constructed = (type == IAP_PROPERTY) ? new PropertyEvent(this, message) : constructEvent(type, message);
-			return constructed;
+			return (type == IAP_PROPERTY) ? new PropertyEvent(this, message) : constructEvent(type, message);
 		}
 		
 		//	@description	Register an event decoder, with 4 for event and 12 for reply
@@ -1928,15 +1892,13 @@ namespace lornevia.toolkit
 		[JavaFlags(0x4)]
 		public virtual Proxy.Error constructError(int major, int minor, ReadBuffer message)
 		{
-			Proxy.Error constructed = Proxy.BaseError.construct(this, major, message);
-			return constructed;
+			return Proxy.BaseError.construct(this, major, message);
 		}
 		
 		[JavaFlags(0x0)]
 		public virtual AbstractEvent translateError(ReadBuffer message)
 		{
-			AbstractEvent constructed = constructError(Core.Error.readMajor(message), Core.Error.readMinor(message), message);
-			return constructed;
+			return constructError(Core.Error.readMajor(message), Core.Error.readMinor(message), message);
 		}
 		
 		[JavaFlags(0xC)]
@@ -1956,8 +1918,7 @@ namespace lornevia.toolkit
 		[JavaFlags(0x4)]
 		public virtual Proxy me()
 		{
-			Proxy self = this;
-			return self;
+			return this;
 		}
 
 		//	return association for storing properties about a proxy
@@ -1969,8 +1930,7 @@ namespace lornevia.toolkit
 				association = new Association();
 			}
 
-			Association current = association;
-			return current;
+			return association;
 		}
 		
 		[JavaFlags(0x4)]
@@ -1978,8 +1938,7 @@ namespace lornevia.toolkit
 		{
 			// Keys come from the association's id counter. Mixing this with caller-chosen ids in
 			// the overload below can collide.
-			int key = addListener(listener, token, getAssociation().getNextId());
-			return key;
+			return addListener(listener, token, getAssociation().getNextId());
 		}
 		
 		//	low level key control (don't mix and match)
@@ -1999,35 +1958,30 @@ namespace lornevia.toolkit
 		[JavaFlags(0x4)]
 		public virtual Proxy.Listener removeListener(int key)
 		{
-			Proxy.Listener l = (Proxy.Listener) getAssociation().remove(association.createKey(prefixListener, key));
-			return l;
+			return (Proxy.Listener) getAssociation().remove(association.createKey(prefixListener, key));
 		}
 		
 		[JavaFlags(0x4)]
 		public virtual Proxy.Listener getListener(int key)
 		{
-			Proxy.Listener l = (Proxy.Listener) getAssociation().get(association.createKey(prefixListener, key));
-			return l;
+			return (Proxy.Listener) getAssociation().get(association.createKey(prefixListener, key));
 		}
 		
 		private Proxy.Listener removePropertyListener(int key)
 		{
-			Proxy.Listener l = (Proxy.Listener) getAssociation().remove(association.createKey(prefixListener, key));
-			return l;
+			return (Proxy.Listener) getAssociation().remove(association.createKey(prefixListener, key));
 		}
 		
 		//	@method	{int}	key
 		//	@method	{object}
 		private System.Object removeListenerToken(int key)
 		{
-			System.Object token = getAssociation().remove(association.createKey(prefixListenerToken, key));
-			return token;
+			return getAssociation().remove(association.createKey(prefixListenerToken, key));
 		}
 		
 		private System.Object getListenerToken(int key)
 		{
-			System.Object token = getAssociation().get(association.createKey(prefixListenerToken, key));
-			return token;
+			return getAssociation().get(association.createKey(prefixListenerToken, key));
 		}
 		
 		//	@method	{int}			type
@@ -2262,8 +2216,7 @@ namespace lornevia.toolkit
         public static System.String decodeProperty(Connection connection, ReadBuffer message)
         {
             Decoder decoder = getDecoder(connection.getType(), 11, Core.PropertyReply.readName(message));
-            System.String decoded = decoder.decode(message, null).ToString();
-            return decoded;
+            return decoder.decode(message, null).ToString();
         }
 		
         public virtual void queryProperty(int name, int type, Listener listener, System.Object token)
@@ -2285,8 +2238,7 @@ namespace lornevia.toolkit
             // The same AsyncReply acts as the listener and as the result the caller waits on.
             AsyncReply reply = new AsyncReply(this);
             queryProperty(name, type, (Proxy.Listener) reply, token);
-            AsyncResult result = reply;
-            return result;
+            return reply;
         }
 
 		[JavaFlags(0x24)]
@@ -2332,8 +2284,7 @@ namespace lornevia.toolkit
         [JavaFlags(0x0)]
         public virtual AbstractEvent translateProperty(ReadBuffer message)
         {
-            AbstractEvent constructed = new PropertyReply(this, message);
-            return constructed;
+            return new PropertyReply(this, message);
         }
 
 		
@@ -2344,8 +2295,7 @@ namespace lornevia.toolkit
             // dispatch.
             AsyncReply reply = new AsyncReplyOOB(this);
             queryProperty(name, type, (Proxy.Listener) reply, token);
-            AsyncResult result = reply;
-            return result;
+            return reply;
         }
         
         public virtual void addPropertyListener(Listener listener)
@@ -2426,8 +2376,7 @@ namespace lornevia.toolkit
 		[JavaFlags(0x4)]
 		public virtual Proxy fromHandle(int handle)
 		{
-			Proxy result = connection.getProxyInstance(handle);
-			return result;
+			return connection.getProxyInstance(handle);
 		}
 		
 		//	handle-based version
@@ -2457,8 +2406,7 @@ namespace lornevia.toolkit
             {
                 Monitor.Exit(this);
             }
-            PostOffice result = cl;
-            return result;
+            return cl;
         }
 		
 		//	use this to undo "posting" -- should be harmless

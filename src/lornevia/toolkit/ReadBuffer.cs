@@ -35,8 +35,7 @@ namespace lornevia.toolkit
 		/// @see #copy(long,int)}
 		public static ReadBuffer wrap(long address, int length)
 		{
-			ReadBuffer buffer = new ReadBuffer(Nio.wrap(address, length));
-			return buffer;
+			return new ReadBuffer(Nio.wrap(address, length));
 		}
 		/// Wraps the given data.<p>
 		/// When freed, cleaner (see code) will be called.  If cleaner is null, will
@@ -45,8 +44,7 @@ namespace lornevia.toolkit
 		/// {@see #wrap(long,int)}
 		public static ReadBuffer wrap(long address, int length, Runnable cleaner)
 		{
-			ReadBuffer buffer = new ReadBuffer(Nio.wrap(address, length, cleaner));
-			return buffer;
+			return new ReadBuffer(Nio.wrap(address, length, cleaner));
 		}
 		/// Makes a 'deep copy' of the given array.
 		public static ReadBuffer copy(sbyte[] src)
@@ -56,8 +54,7 @@ namespace lornevia.toolkit
 			// Flip sets the limit to the bytes written and the position back to zero, so the new
 			// buffer reads from the start.
 			peer.flip();
-			ReadBuffer buffer = new ReadBuffer(peer);
-			return buffer;
+			return new ReadBuffer(peer);
 		}
 		/// Makes a 'deep copy' of the given array.
 		public static ReadBuffer copy(sbyte[] src, long offset, int length)
@@ -69,8 +66,7 @@ namespace lornevia.toolkit
 			ByteBuffer peer = ByteBuffer.allocate(length);
 			peer.put(src, (int) offset, length);
 			peer.flip();
-			ReadBuffer buffer = new ReadBuffer(peer);
-			return buffer;
+			return new ReadBuffer(peer);
 		}
 		/// Makes a copy of the given memory block.<p>
 		/// API on returned buffer is same as the other read buffers.
@@ -82,8 +78,7 @@ namespace lornevia.toolkit
 			ByteBuffer peer = ByteBuffer.allocateDirect(length);
 			peer.put(Nio.wrap(address, length));
 			peer.flip();
-			ReadBuffer buffer = new ReadBuffer(peer);
-			return buffer;
+			return new ReadBuffer(peer);
 		}
 		/// <summary>
 		/// After detach this object no longer owns the buffer, so dispose will not release it and
@@ -106,8 +101,7 @@ namespace lornevia.toolkit
 		}
 		public int offset()
 		{
-			int offset = peer.position();
-			return offset;
+			return peer.position();
 		}
 		public void  reset()
 		{
@@ -119,33 +113,27 @@ namespace lornevia.toolkit
 		/// </summary>
 		public int peekInt(int ofs)
 		{
-			int v = peer.getInt(ofs);
-			return v;
+			return peer.getInt(ofs);
 		}
 		public int getInt()
 		{
-			int v = peer.getInt();
-			return v;
+			return peer.getInt();
 		}
 		public long peekLong(int ofs)
 		{
-			long v = peer.getLong(ofs);
-			return v;
+			return peer.getLong(ofs);
 		}
 		public long getLong()
 		{
-			long v = peer.getLong();
-			return v;
+			return peer.getLong();
 		}
 		public short peekShort(int ofs)
 		{
-			short v = peer.getShort(ofs);
-			return v;
+			return peer.getShort(ofs);
 		}
 		public short getShort()
 		{
-			short v = peer.getShort();
-			return v;
+			return peer.getShort();
 		}
 		public float peekFloat(int ofs)
 		{
@@ -169,8 +157,7 @@ namespace lornevia.toolkit
 		}
 		public sbyte getByte()
 		{
-			sbyte v = peer.get();
-			return v;
+			return peer.get();
 		}
 		public sbyte[] getBytes(int maxlength)
 		{
@@ -252,8 +239,7 @@ namespace lornevia.toolkit
 		}
 		public System.String getString()
 		{
-			System.String result = getString(peer.remaining());
-			return result;
+			return getString(peer.remaining());
 		}
 		/// <summary>
 		/// Reads a NUL terminated string, as WriteBuffer.putString appends it (the platform's default
@@ -283,13 +269,11 @@ namespace lornevia.toolkit
 		}
 		public int remaining()
 		{
-			int r = peer.remaining();
-			return r;
+			return peer.remaining();
 		}
 		public bool hasArray()
 		{
-			bool a = peer.hasArray();
-			return a;
+			return peer.hasArray();
 		}
 		/// Returns the backing array, or a copy of the whole buffer when it has none.
 		public sbyte[] array()
@@ -315,8 +299,7 @@ namespace lornevia.toolkit
 		public long address()
 		{
 			direct(true);
-			long r = Nio.address(peer);
-			return r;
+			return Nio.address(peer);
 		}
 		/// Switches the buffer between direct and heap storage, keeping its contents and position.
 		public ReadBuffer direct(bool direct)

@@ -381,8 +381,7 @@ namespace lornevia.toolkit {
 		 * Append an ISO-8859-1 terminated string.
 		 */
 		public WriteBuffer putLatin1String(String value) {
-			WriteBuffer buffer = putString(value, "ISO-8859-1");
-			return buffer;
+			return putString(value, "ISO-8859-1");
 		}
 
 
