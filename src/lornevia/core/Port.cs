@@ -263,7 +263,7 @@ namespace lornevia.core
             // port's requirements.
             Class[] arr = new java.lang.Class[defn.obligations.Length];
             {
-                System.Array.Copy((System.Array) defn.obligations, 0, (System.Array) arr, 0, defn.obligations.Length);
+                System.Array.Copy(defn.obligations, 0, arr, 0, defn.obligations.Length);
                 return arr;
             }
         }
@@ -914,7 +914,7 @@ namespace lornevia.core
                 int len = obligations == null?0:obligations.Length;
                 this.obligations = new Class[len];
                 if (this.obligations.Length > 0)
-                    System.Array.Copy((System.Array) obligations, 0, (System.Array) this.obligations, 0, obligations.Length);
+                    System.Array.Copy(obligations, 0, this.obligations, 0, obligations.Length);
             }
             
             /// <summary> Constructs an anonymous port definition for wires of the given class,

@@ -157,7 +157,7 @@ namespace lornevia.core
 		/// <param name="ports">list of one or more port definitions to create
 		///
 		/// </param>
-		public PortalImpl(Port.Definition[] ports):this((Portal) null, ports)
+		public PortalImpl(Port.Definition[] ports):this(null, ports)
 		{
 		}
 		
