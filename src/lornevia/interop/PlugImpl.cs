@@ -45,7 +45,7 @@ namespace lornevia.interop {
 			port("#Data").addListener(new DataPortListener(this));
 			// The view starts from a null set with one added dimension: three keys, one bound of
 			// -1 and one of 1.
-			this.dataView.setModel(DataViewActor.addDimension((DataSet) null,
+			this.dataView.setModel(DataViewActor.addDimension(null,
 				new int[3] {2097166, 2097171, 536940668}, new int[1] {-1}, new int[1] {1}));
 			this.dataView.addListener(new DataChangeListener(this));
 		}

@@ -496,7 +496,7 @@ namespace lornevia.interop.accuimage
 	    // window values. These override the image's own window values.
 	    if (d != null && d.contains(0x00283110)) {		// SoftcopyVOILUTSequence
 		SequenceAttribute attr = (SequenceAttribute) d.get(0x00283110);
-		presentation = (DataSet) attr.get(0);
+		presentation = attr.get(0);
 	    }
 	    
 	    for (int i = 0; i < tags.Length; i++) {
@@ -647,7 +647,7 @@ namespace lornevia.interop.accuimage
 		}
 		else if (bulk is ProgressiveBulk) {
 		    ProgressiveBulk blk_p = (ProgressiveBulk) bulk;
-		    fileName = ((BulkReferable) blk_p).getFileName();
+		    fileName = blk_p.getFileName();
 		}
 	    }
 	    catch(System.Exception e) {
@@ -663,7 +663,7 @@ namespace lornevia.interop.accuimage
 	// The sop reference is used to keep track of the bulk maps associated with the file being loaded
 	private void addPixelData(SopReference sopRef)
 	{
-	    BulkMapping bulkMapping = (BulkMapping) getMapping(sopRef);
+	    BulkMapping bulkMapping = getMapping(sopRef);
 	    if (bulkMapping == null)
 		return;
 	    
@@ -730,7 +730,7 @@ namespace lornevia.interop.accuimage
 	
 	    // If no plugin uses this image release the memory mapping
 	    if (bulkMapping.nRef <= 0) {
-		BulkMapping blk = (BulkMapping) getMapping(sopRef);
+		BulkMapping blk = getMapping(sopRef);
 		if (blk != null) {
 		    blk.releaseAddress();
 		    this.bulkMappings.remove(sopRef);
