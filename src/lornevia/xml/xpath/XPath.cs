@@ -56,7 +56,7 @@ namespace lornevia.xml.xpath
   }
 
   public virtual XPathNavigator createNavigator() {
-    return createNavigator((XmlNamespaceManager) null);
+    return createNavigator(null);
   }
 
   public virtual Navigator createNavigator(XmlNamespaceManager nsman) {
@@ -292,10 +292,10 @@ namespace lornevia.xml.xpath
     if (rootElement == element) {
     } else {
       if (rootElement != null) {
-        @remove((Node) rootElement);
+        @remove(rootElement);
       }
       if (element != null) {
-        @add((Node) element);
+        @add(element);
       }
     }
   }
@@ -599,7 +599,7 @@ namespace lornevia.xml.xpath
       // root element are skipped.
       while (reader.read()) {
         if (reader.nodeType() == XmlNodeType.Element) {
-          root.@add((Node) reader_.readElement());
+          root.@add(reader_.readElement());
         }
       }
       return root;
