@@ -261,7 +261,7 @@ namespace lornevia.util
 			public override System.Object state()
 			{
 				// A read-only view over the private copy.
-				object result = java.util.Collections.unmodifiableList(java.util.Arrays.asList((object[]) inner));
+				object result = java.util.Collections.unmodifiableList(java.util.Arrays.asList(inner));
 				return result;
 			}
 

@@ -270,7 +270,7 @@ namespace lornevia.util
                 // Each request gets a fresh key from the shared static counter so concurrent
                 // requests on one connection do not overwrite each other's association entry.
                 string token = "..oereserved.auto-window-level." + ++AutoWindowLevel.generator;
-                ((lornevia.toolkit.Connection)parent.measurer.connection()).getAssociation().put(token, parent.measurer);
+                parent.measurer.connection().getAssociation().put(token, parent.measurer);
                 ListenerData data = new ListenerData(parent, point, token);
 
                 // The histogram is requested for the frame itself, while bin count and offset come
@@ -305,7 +305,7 @@ namespace lornevia.util
                     {
                         ListenerData data = (ListenerData)token;
 
-                        ((lornevia.toolkit.Connection)parent.measurer.connection()).getAssociation().remove
+                        parent.measurer.connection().getAssociation().remove
                             (data.associationKey);
 
                         if (reply.isValid())
@@ -323,7 +323,7 @@ namespace lornevia.util
                             // starved
                             if (count++ < AutoWindowLevel.request)
                             {
-                                ((lornevia.toolkit.Connection)parent.measurer.connection()).postmaster.post(this, 200);
+                                parent.measurer.connection().postmaster.post(this, 200);
                             }
                             else
                             {

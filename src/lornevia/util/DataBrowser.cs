@@ -327,7 +327,7 @@ private class BrowserNode : System.Object {
 		java.util.Iterator i = node.iterator();
 		while (i.hasNext()) {
 			DataAttribute a = (DataAttribute)i.next();
-			System.String mapping = ((EntityDefinitionImpl)a.definition()).getName();
+			System.String mapping = a.definition().getName();
 			// The attribute named by the style's title replaces the local name as the item text.
 			// Every other attribute with a registered caption is appended, for example "12345
 			// Patient ID=12345".
@@ -716,7 +716,7 @@ private void updateGrid() {
 
 		while (i.hasNext()) {
 			DataAttribute a = (DataAttribute)i.next();
-			System.String mapping = ((EntityDefinitionImpl)a.definition()).getName();
+			System.String mapping = a.definition().getName();
 			System.String caption = NodeStyle.getCaption(mapping);
 			// Only attributes that have a registered caption become columns.
 			if (caption == null) continue;

@@ -212,7 +212,7 @@ namespace lornevia.util
             public static EventListener removeInternal(EventListener l, EventListener oldl)
             {
                 if (l == oldl || l == null)
-                    return (EventListener) null;
+                    return null;
                 return l is FolderWatcher.Multicaster ? ((FolderWatcher.Multicaster) l).remove(oldl) : l;
             }
 

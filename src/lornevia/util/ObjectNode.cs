@@ -108,7 +108,7 @@ namespace lornevia.util
 		{
 			if (listener != null)
 			{
-				this.multicaster.add((java.util.EventListener) listener);
+				this.multicaster.add(listener);
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace lornevia.util
 		{
 			if (listener != null)
 			{
-				this.multicaster.remove((java.util.EventListener) listener);
+				this.multicaster.remove(listener);
 			}
 		}
 

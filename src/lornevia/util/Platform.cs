@@ -677,8 +677,8 @@ namespace lornevia.util
             sb.append(e).append('\n');
             // Relies on every Throwable here also being a System.Exception; the cast throws
             // otherwise.
-            sb.append(((System.Exception)e).StackTrace);
-            System.Exception eCause = ((System.Exception)e).InnerException;
+            sb.append(e.StackTrace);
+            System.Exception eCause = e.InnerException;
             int max_depth = 5;
             // At most five causes are appended; the loop advances eCause before testing it, so the
             // null check inside the body stops the walk.

@@ -588,7 +588,7 @@ namespace lornevia.util
 	
 	public static java.io.Reader getReader(string path) 
 	{
-		java.io.Reader reader = getReader((java.lang.Class) null, path);
+		java.io.Reader reader = getReader(null, path);
 		
 		return reader;
 	}
@@ -873,7 +873,7 @@ namespace lornevia.util
 	/// <returns> DataSet reporesentation of template.</returns>
 	public static DataSet getTemplate(java.lang.Class klass, string root, string graft, string resource, Map resourceMap) 
 	{
-		return getTemplate(klass, root, graft, ((int[])null), resource, resourceMap);
+		return getTemplate(klass, root, graft, null, resource, resourceMap);
 	}
 	
 	public static void addCompletionTag(int tag) 
@@ -926,12 +926,12 @@ namespace lornevia.util
 		// value is the same text.
 		string s2 = "..oereserved.lornevia.util.preference.absent..";
 		
-		Enumeration enumeration = ((java.util.Hashtable)properties).keys();
+		Enumeration enumeration = properties.keys();
 		
 		while (enumeration.hasMoreElements()) 
 		{
 			string text1 = (string)(enumeration.nextElement());
-			string value2 = (string)(((java.util.Hashtable)properties).get(text1));
+			string value2 = (string)(properties.get(text1));
 			int lastIndexOf = text1.LastIndexOf("/");
 			// Keys without a '/' are skipped. "ui/main/title" stores the name "title" under the
 			// node "ui/main".
@@ -990,13 +990,13 @@ namespace lornevia.util
             properties.load(getInputStream(klass, systemString));
 		}
 		
-		Enumeration enumeration = ((java.util.Hashtable) properties).keys();
+		Enumeration enumeration = properties.keys();
 
 		while (enumeration.hasMoreElements()) 
 		{
 			string key = (string) (enumeration.nextElement());
 			
-			string value = (string) (((java.util.Hashtable) properties).get(key));
+			string value = (string) (properties.get(key));
 			
 			// A leading "/" is removed, so "/x" and "x" set the same property.
 			if (StringImpl.startsWith(key, "/")) 

@@ -64,7 +64,7 @@ namespace lornevia.util
 			{
 				p = new Property();
 				p.name = property;
-				p.sentry = new DataDomainSentry(findProperty(property), (DataDomainSentry.Qualifier) null);
+				p.sentry = new DataDomainSentry(findProperty(property), null);
 				sentries.put(property, p);
 			}
 			// Duplicate registrations are ignored so each listener is attached to the sentry only

@@ -106,7 +106,7 @@ namespace lornevia.util
 			if ((localeEvent == null)) {
 				localeEvent = new EventMulticaster();
 			}
-			localeEvent.add(((java.util.EventListener)(listener)));
+			localeEvent.add(listener);
 		}
 		
 		/**
@@ -116,7 +116,7 @@ namespace lornevia.util
 			if ((localeEvent == null)) {
 				throw new java.lang.IllegalArgumentException();
 			}
-			localeEvent.remove(((java.util.EventListener)(listener)));
+			localeEvent.remove(listener);
 			if (localeEvent.isEmpty()) {
 				localeEvent = null;
 			}
@@ -441,7 +441,7 @@ namespace lornevia.util
 			if ((registeredEvent == null)) {
 				registeredEvent = new EventMulticaster();
 			}
-			registeredEvent.add(((java.util.EventListener)(listener)));
+			registeredEvent.add(listener);
 		}
 		
 		
@@ -452,7 +452,7 @@ namespace lornevia.util
 			if ((registeredEvent == null)) {
 				throw new java.lang.IllegalArgumentException();
 			}
-			registeredEvent.remove(((java.util.EventListener)(listener)));
+			registeredEvent.remove(listener);
 			if (registeredEvent.isEmpty()) {
 				registeredEvent = null;
 			}
@@ -564,7 +564,7 @@ namespace lornevia.util
 			if ((revokedEvent == null)) {
 				revokedEvent = new EventMulticaster();
 			}
-			revokedEvent.add(((java.util.EventListener)(listener)));
+			revokedEvent.add(listener);
 		}
 		
 		
@@ -575,7 +575,7 @@ namespace lornevia.util
 			if ((revokedEvent == null)) {
 				throw new java.lang.IllegalArgumentException();
 			}
-			revokedEvent.remove(((java.util.EventListener)(listener)));
+			revokedEvent.remove(listener);
 			if (revokedEvent.isEmpty()) {
 				revokedEvent = null;
 			}
@@ -632,7 +632,7 @@ namespace lornevia.util
 				value.add(name);
 			}
 			// The returned list is a copy, so later registrations do not change it.
-			return java.util.Arrays.asList(((Object[]) value.toArray()));
+			return java.util.Arrays.asList(value.toArray());
 		}
 		private static CultureInfo extractCulture(Object @object) {
 			// The type's full name is compared with cultureClassName without regard to case before
@@ -781,7 +781,7 @@ namespace lornevia.util
 				java.io.ByteArrayOutputStream bytes = new java.io.ByteArrayOutputStream();
 				// The writer uses the platform default encoding, so the bytes depend on the
 				// machine.
-				java.io.OutputStreamWriter writer = new java.io.OutputStreamWriter(((java.io.OutputStream)(bytes)));
+				java.io.OutputStreamWriter writer = new java.io.OutputStreamWriter(bytes);
 				writer.write(@string, 0, (@string).Length);
 				writer.flush();
 				// Closing the writer flushes any buffered characters into the byte array before it

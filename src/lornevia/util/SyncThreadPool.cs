@@ -8,10 +8,10 @@ namespace lornevia.util
 	
 	public partial class SyncThreadPool
 	{
-		public SyncThreadPool() : this(1, 5, (Postable) null)
+		public SyncThreadPool() : this(1, 5, null)
 		{
 		}
-		public SyncThreadPool(int capacity, int priority) : this(capacity, priority, (Postable) null)
+		public SyncThreadPool(int capacity, int priority) : this(capacity, priority, null)
 		{
 		}
 		/// <summary>

@@ -157,7 +157,7 @@ namespace lornevia.util
 					// Multi-valued strings are split on backslash, but ST, LT and UT text is
 					// always stored as one value. The split uses the original val, not the
 					// unquoted text.
-					if (!doNotSplit && !((IntEnum) vr).Equals(ValueRepresentation.ST) && !((IntEnum) vr).Equals(ValueRepresentation.LT) && !((IntEnum) vr).Equals(ValueRepresentation.UT))
+					if (!doNotSplit && !vr.Equals(ValueRepresentation.ST) && !vr.Equals(ValueRepresentation.LT) && !vr.Equals(ValueRepresentation.UT))
 					{
 						value = split(val, "\\");
 					}

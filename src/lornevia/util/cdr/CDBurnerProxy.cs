@@ -251,7 +251,7 @@ namespace lornevia.util.cdr
       [EditorBrowsable(EditorBrowsableState.Never)]
       public override Delegate createCallbackHelper()
       {
-        return (Delegate) new CDBurnerProxy.LogCB.LogHandler(this.callback);
+        return new CDBurnerProxy.LogCB.LogHandler(this.callback);
       }
 
       [InnerAttribute]
