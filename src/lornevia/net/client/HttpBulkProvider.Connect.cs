@@ -30,7 +30,7 @@ namespace lornevia.net.client
 				while (channel == null && !idle.isEmpty())
 				{
 					ChannelMaster.Channel peek = (ChannelMaster.Channel) idle.removeFirst();
-					if (((java.nio.channels.spi.AbstractInterruptibleChannel) peek.socket()).isOpen())
+					if (peek.socket().isOpen())
 					{
 						channel = peek;
 					}

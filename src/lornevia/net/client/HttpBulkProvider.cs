@@ -263,7 +263,7 @@ namespace lornevia.net.client
 				}
 				
 				channel.relay(null);
-				if (((java.nio.channels.spi.AbstractInterruptibleChannel) channel.socket()).isOpen())
+				if (channel.socket().isOpen())
 				{
 					recipient.idle.addLast(channel);
 				}

@@ -479,7 +479,7 @@ namespace lornevia.net.client
             {
                 // Asking about a node that does not belong to this requestor's context is an
                 // error, not a null answer.
-                if (series.contains((Context)this))
+                if (series.contains(this))
                     return ((string)series.getAspect(this, _issue));
                 else
                     throw new IllegalStateException();

@@ -251,8 +251,8 @@ namespace lornevia.net.util
             // so the kind of buffer stays the same. The old buffer is disposed and must not be
             // used after this call.
             ByteBuffer newbuf = (!content.hasArray()
-                        ? allocateDirect(capacity).put(((ByteBuffer)(content)))
-                        : allocate(capacity).put(((ByteBuffer)(content))));
+                        ? allocateDirect(capacity).put(content)
+                        : allocate(capacity).put(content));
             Platform.Nio.dispose(content);
             newbuf.position(pos);
             return newbuf;

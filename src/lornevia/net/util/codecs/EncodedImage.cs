@@ -86,11 +86,11 @@ namespace lornevia.net.util.codecs
 			private const int INTERLACE = 5207;
 			private const int OPT_END_KEY = - 1;
 
-			public Options():base((lornevia.toolkit.utility.Options) null, false)
+			public Options():base(null, false)
 			{
 			}
 
-			public Options(lornevia.toolkit.imaging.RasterOptions src):base((lornevia.toolkit.utility.Options) src, false)
+			public Options(lornevia.toolkit.imaging.RasterOptions src):base(src, false)
 			{
 				// The end marker copied from the source options is removed so that new keys can be
 				// added after it.
@@ -342,8 +342,8 @@ namespace lornevia.net.util.codecs
 			// and keeps the source byte order. The source buffer's position and limit stay
 			// untouched.
 			java.nio.ByteBuffer data_Renamed = cd.duplicate().order(cd.order());
-			((java.nio.Buffer) data_Renamed).position(0);
-			((java.nio.Buffer) data_Renamed).limit(cd.position());
+			data_Renamed.position(0);
+			data_Renamed.limit(cd.position());
 			return data_Renamed;
 		}
 
@@ -423,7 +423,7 @@ namespace lornevia.net.util.codecs
 		{
 			// Unlike the other factories, this one passes null raster options rather than a fresh
 			// set.
-			return jpegOptions((lornevia.toolkit.imaging.RasterOptions) null, quality);
+			return jpegOptions(null, quality);
 		}
 
 		public static Options jpegOptions(lornevia.toolkit.imaging.RasterOptions rasopt, double quality) 
@@ -588,10 +588,10 @@ namespace lornevia.net.util.codecs
 			// The native block is owned by the wrapping buffer; the Disposer frees it through the
 			// codec matching the options' mime, so the options must carry a mime before encoding.
 			java.nio.ByteBuffer dst = lornevia.util.Platform.Nio.wrap(heap, dstlen[0], new Disposer(options.getMime(), heap)).order(java.nio.ByteOrder.nativeOrder());
-			((java.nio.Buffer) dst).position(((java.nio.Buffer) dst).limit());
+			dst.position(dst.limit());
 			// Progression offsets are read from the same native block, using the encoded length as
 			// the buffer capacity.
-			return new NativeImage(dst, nioffsets(heap, ((java.nio.Buffer) dst).capacity()));
+			return new NativeImage(dst, nioffsets(heap, dst.capacity()));
 		}
 	}
 }

@@ -48,7 +48,7 @@ namespace lornevia.net.util.codecs
 					while (cached == null && !owner.cache.isEmpty())
 					{
 						ChannelMaster.Channel peek = (ChannelMaster.Channel)owner.cache.removeFirst();
-						if (((java.nio.channels.spi.AbstractInterruptibleChannel)peek.socket()).isOpen() &&
+						if (peek.socket().isOpen() &&
 							address.Equals(Platform.Nio.Channels.getRemoteSocketAddress(peek.socket())))
 						{
 							cached = peek;

@@ -295,7 +295,7 @@ namespace lornevia.net.util.codecs
 		{
 			lock (cache)
 			{
-				if (!((java.nio.channels.spi.AbstractInterruptibleChannel)channel.socket()).isOpen())
+				if (!channel.socket().isOpen())
 					return;
 
 				if (cache.size() < cacheCapacity)

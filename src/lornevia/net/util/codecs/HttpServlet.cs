@@ -55,8 +55,8 @@ namespace lornevia.net.util.codecs
 		{
 			serverChannel = ServerSocketChannel.open();
 			serverChannel.configureBlocking(false);
-			Platform.Nio.Channels.bind(serverChannel, (SocketAddress)tcpadr);
-			master.execute((java.lang.Runnable)new HttpServlet.AcceptorRegistration(this));
+			Platform.Nio.Channels.bind(serverChannel, tcpadr);
+			master.execute(new HttpServlet.AcceptorRegistration(this));
 		}
 		public virtual InetSocketAddress address()
 		{
@@ -87,7 +87,7 @@ namespace lornevia.net.util.codecs
 				outbound = new LinkedList();
 				closer = new HttpServlet.Peer.CloseTask(this);
 				endpoint = Platform.Nio.Channels.getRemoteSocketAddress(socketChannel);
-				channel = new ChannelMaster.Channel(servlet.master, (ChannelMaster.Relay)this, inbound, socketChannel);
+				channel = new ChannelMaster.Channel(servlet.master, this, inbound, socketChannel);
 				channel.incite();
 			}
 			public virtual void dispose()
@@ -108,7 +108,7 @@ namespace lornevia.net.util.codecs
 			{
 				lock (outbound)
 				{
-					if (((AbstractCollection)outbound).isEmpty())
+					if (outbound.isEmpty())
 					{
 						return null;
 					}
@@ -126,7 +126,7 @@ namespace lornevia.net.util.codecs
 				int size;
 				if (parseRequest(inbound))
 				{
-					limit = ((Buffer)inbound).position();
+					limit = inbound.position();
 					size = length();
 					if (size >= 0)
 					{
@@ -136,12 +136,12 @@ namespace lornevia.net.util.codecs
 						throw new java.lang.NegativeArraySizeException();
 					}
 					content = new sbyte[size];
-					((Buffer)inbound).position(offset());
+					inbound.position(offset());
 					inbound.get(content);
-					((Buffer)inbound).limit(limit);
+					inbound.limit(limit);
 					inbound.compact();
 					channel.master().cancel(closer);
-					servlet.postmaster().post((java.lang.Runnable)new HttpServlet.Peer.RequestImpl(this, uri(), version(), content));
+					servlet.postmaster().post(new HttpServlet.Peer.RequestImpl(this, uri(), version(), content));
 				}
 				return inbound;
 			}
@@ -149,7 +149,7 @@ namespace lornevia.net.util.codecs
 			public override bool expand(int capacity)
 			{
 				inbound = ByteBuffer.allocate(capacity).order(stream.order());
-				((Buffer)stream).flip();
+				stream.flip();
 				inbound.put(stream);
 				return true;
 			}
