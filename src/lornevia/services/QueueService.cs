@@ -98,7 +98,7 @@ namespace lornevia.services
                {
                    // Schedule the next worker item to run
 		           worker = (QueueService.Worker)queue.get(this.running);
-                   ((Postable)context).post(worker);
+                   context.post(worker);
                    this.running++;
                }
            }
@@ -278,7 +278,7 @@ namespace lornevia.services
                      this.owner.discharge(this);
 
                      // Disposer will be run after sender
-                     ((Postable)this.context()).post(this.sender);
+                     this.context().post(this.sender);
                  }
              }
 
@@ -298,7 +298,7 @@ namespace lornevia.services
                  this.owner.discharge(this);
 
                  // The charger will schedule the worker to resume later
-                 ((Postable)this.context()).post(this.charger, this.delay());
+                 this.context().post(this.charger, this.delay());
              }
 
              // Disposer after sending a response

@@ -208,14 +208,14 @@ namespace lornevia.services
                 catch (java.lang.Exception e)
                 {
                     owner.logger.warn(e);
-                    ((Postable)owner.context).post(this, owner.reconnectPace);
+                    owner.context.post(this, owner.reconnectPace);
                     return;
                 }
                 next = this.relay;
             }
             if (next != null)
             {
-                ((Postable)owner.context).post(next);
+                owner.context.post(next);
             }
         }
 

@@ -12,7 +12,7 @@ namespace lornevia.services.messaging
         public sealed partial class Address
         {
 
-            public Address(string str) : this((java.net.URI)null, str) { }
+            public Address(string str) : this(null, str) { }
 
             public java.net.URI uri()
             {
@@ -50,10 +50,10 @@ namespace lornevia.services.messaging
             {
                 string addr;
                 if (properties.isEmpty())
-                    addr = ((Uri)_uri).ToString();
+                    addr = _uri.ToString();
                 else
                 {
-                    java.lang.StringBuffer sb = new java.lang.StringBuffer(((Uri)_uri).ToString());
+                    java.lang.StringBuffer sb = new java.lang.StringBuffer(_uri.ToString());
                     char sep = '?';
                     var _I0 = properties.entrySet().iterator();
                     while (_I0.hasNext())

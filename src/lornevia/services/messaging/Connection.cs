@@ -124,7 +124,7 @@ namespace lornevia.services.messaging
 			if (resultSet.size() > 0)
 			{
                 SequenceAttribute value_Renamed = (SequenceAttribute) resultSet.get(0);
-                pending = ((DataAttribute) value_Renamed).iterator();
+                pending = value_Renamed.iterator();
 			}
 			else
 			{
@@ -148,7 +148,7 @@ namespace lornevia.services.messaging
 			if (resultSet.size() > 0)
 			{
                 SequenceAttribute value_Renamed = (SequenceAttribute) resultSet.get(0);
-                suspended = ((DataAttribute) value_Renamed).iterator();
+                suspended = value_Renamed.iterator();
 			}
 			else
 			{

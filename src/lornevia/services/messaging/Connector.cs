@@ -266,7 +266,7 @@ namespace lornevia.services.messaging
 				// caller needs no null check.
 				if (l == oldl || l == null)
 				{
-					v = (Connector.Listener) null;
+					v = null;
 				}
 				else if (l is Multicaster)
 				{

@@ -42,7 +42,7 @@ namespace lornevia.services.messaging
             java.lang.Class[] paramTypes = new java.lang.Class[1];
             paramTypes[0] = java.lang.Class.FromType(typeof(lornevia.data.model.DataSet));
             c = p.getConstructor(paramTypes);
-            Constructor ctr = (Constructor)c;
+            Constructor ctr = c;
             object[] parms = new object[1];
             parms[0] = config;
             result = (Provider)ctr.newInstance(parms);

@@ -32,7 +32,7 @@ namespace lornevia.services.messaging
             this.config = new Configurator(config);
             // Registering for changes makes every configuration change recompute priority and
             // capacity through occurred.
-            this.config.addListener((StateChangeListener)this);
+            this.config.addListener(this);
         }
         public virtual string name()
         {

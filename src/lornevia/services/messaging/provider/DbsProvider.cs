@@ -45,7 +45,7 @@ namespace lornevia.services.messaging.provider
             // endpoint is created.
             Schema.Table table = this.connection.schema.table("Endpoint");
             StoreCommand store = new StoreCommand(table);
-            DataAttribute da = (DataAttribute)host.get(Endpoint.Model.name);
+            DataAttribute da = host.get(Endpoint.Model.name);
             // A name is required; klass, rights and description are stored only when they are
             // present.
             if (da != null) store.set(da); else throw new java.lang.IllegalArgumentException("endpoint \'name\' is not specified");
@@ -54,7 +54,7 @@ namespace lornevia.services.messaging.provider
             if ((da = (DataAttribute)host.get(Endpoint.Model.description)) != null) store.set(da);
             // The database row is written and waited on first, so an endpoint is registered in
             // memory only after its row has been stored.
-            this.wait(store.store((Record)null));
+            this.wait(store.store(null));
             return addEndpoint(host);
             }
         }
@@ -122,7 +122,7 @@ namespace lornevia.services.messaging.provider
                 store.set(attribute(priorityDef, envelope.priority().ToString()));
                 store.set(attribute(postedDef, Message.dateFormat.format(new java.util.Date(envelope.posted()))));
                 store.set(attribute(bodyDef, envelope.message()));
-                this.wait(store.store((Record)null));
+                this.wait(store.store(null));
             }
             catch (java.lang.Exception e)
             {

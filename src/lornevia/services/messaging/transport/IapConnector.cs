@@ -96,7 +96,7 @@ namespace lornevia.services.messaging.transport
 
         private class Channel : lornevia.toolkit.Connection
         {
-            public Channel(string service, lornevia.toolkit.Postmaster postmaster) : base(service, 3, 8, postmaster, (object[])null) {
+            public Channel(string service, lornevia.toolkit.Postmaster postmaster) : base(service, 3, 8, postmaster, null) {
             }
 
             public override int getType() {

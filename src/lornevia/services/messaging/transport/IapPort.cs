@@ -314,7 +314,7 @@ namespace lornevia.services.messaging.transport
         }
 
         public IapPort(Provider provider, int port) : base(provider, null) {
-            ((DataSentry)config).getDataSet().set(Transport.Model.address, java.lang.Integer.toString(port));
+            config.getDataSet().set(Transport.Model.address, java.lang.Integer.toString(port));
         }
 
         public override SocketPort.Session newSession(SocketChannel channel) {
