@@ -22,7 +22,7 @@ namespace lornevia.embryos.client.data {
             }
             catch (org.jaxen.JaxenException ex) {
                 error = ex;
-                throw new lornevia.xml.xpath.XPathException(((java.lang.Throwable) error).ToString());
+                throw new lornevia.xml.xpath.XPathException(error.ToString());
             }
         }
 
@@ -38,7 +38,7 @@ namespace lornevia.embryos.client.data {
                 if ((object) xpath is DataNodeNavigator.ExpressionImpl) {
                     return ((DataNodeNavigator.ExpressionImpl) (object) xpath).selectNodes((object) node);
                 }
-                nodes = ((lornevia.xml.xpath.XPathNavigator) ((lornevia.data.model.DataEntity) node).navigator()).select(xpath);
+                nodes = node.navigator().select(xpath);
                 if ((object) nodes == null) {
                     // A missing result becomes the shared immutable empty list.
                     return java.util.Collections.EMPTY_LIST;
@@ -50,7 +50,7 @@ namespace lornevia.embryos.client.data {
             }
             catch (org.jaxen.JaxenException ex) {
                 error = ex;
-                throw new lornevia.xml.xpath.XPathException(((java.lang.Throwable) error).ToString());
+                throw new lornevia.xml.xpath.XPathException(error.ToString());
             }
         }
 
@@ -64,11 +64,11 @@ namespace lornevia.embryos.client.data {
                 if ((object) xpath is DataNodeNavigator.ExpressionImpl) {
                     return ((DataNodeNavigator.ExpressionImpl) (object) xpath).evaluate((object) entity);
                 }
-                return ((lornevia.xml.xpath.XPathNavigator) entity.navigator()).evaluate(xpath);
+                return entity.navigator().evaluate(xpath);
             }
             catch (org.jaxen.JaxenException ex) {
                 error = ex;
-                throw new lornevia.xml.xpath.XPathException(((java.lang.Throwable) error).ToString());
+                throw new lornevia.xml.xpath.XPathException(error.ToString());
             }
         }
 
@@ -82,11 +82,11 @@ namespace lornevia.embryos.client.data {
                 if ((object) xpath is DataNodeNavigator.ExpressionImpl) {
                     return ((DataNodeNavigator.ExpressionImpl) (object) xpath).matches((object) entity);
                 }
-                return ((lornevia.xml.xpath.XPathNavigator) entity.navigator()).matches(xpath);
+                return entity.navigator().matches(xpath);
             }
             catch (org.jaxen.JaxenException ex) {
                 error = ex;
-                throw new lornevia.xml.xpath.XPathException(((java.lang.Throwable) error).ToString());
+                throw new lornevia.xml.xpath.XPathException(error.ToString());
             }
         }
 
@@ -100,7 +100,7 @@ namespace lornevia.embryos.client.data {
         public override bool isDocument(object o) {
             DataNodeNavigator self = this;
             int flag;
-            if (!(o is lornevia.data.model.DataNode) || !com.ms.vjsharp.lang.StringImpl.equals(((lornevia.data.model.DataEntity) self.element(o)).localName(), (object) "Root")) {
+            if (!(o is lornevia.data.model.DataNode) || !com.ms.vjsharp.lang.StringImpl.equals(self.element(o).localName(), (object) "Root")) {
                 flag = 0;
             }
             else {
@@ -125,7 +125,7 @@ namespace lornevia.embryos.client.data {
 
         public override string getElementName(object o) {
             DataNodeNavigator self = this;
-            return ((lornevia.data.model.DataEntity) self.element(o)).localName();
+            return self.element(o).localName();
         }
 
         public override string getElementNamespaceUri(object o) {
@@ -134,7 +134,7 @@ namespace lornevia.embryos.client.data {
 
         public override string getElementQName(object o) {
             DataNodeNavigator self = this;
-            return ((lornevia.data.model.DataEntity) self.element(o)).localName();
+            return self.element(o).localName();
         }
 
         public override string getElementStringValue(object o) {
@@ -171,7 +171,7 @@ namespace lornevia.embryos.client.data {
 
         public override string getAttributeName(object o) {
             DataNodeNavigator self = this;
-            return ((lornevia.data.model.DataEntity) self.attribute(o)).localName();
+            return self.attribute(o).localName();
         }
 
         public override string getAttributeNamespaceUri(object o) {
@@ -180,7 +180,7 @@ namespace lornevia.embryos.client.data {
 
         public override string getAttributeQName(object o) {
             DataNodeNavigator self = this;
-            return ((lornevia.data.model.DataEntity) self.attribute(o)).localName();
+            return self.attribute(o).localName();
         }
 
         public override string getAttributeStringValue(object o) {
@@ -192,7 +192,7 @@ namespace lornevia.embryos.client.data {
         public override java.util.Iterator getAttributeAxisIterator(object contextNode) {
             DataNodeNavigator self = this;
             // The attribute axis walks the node as a DataSet, so the context must be one.
-            return ((lornevia.data.model.DataSet) self.element(contextNode)).iterator();
+            return self.element(contextNode).iterator();
         }
 
         public override string translateNamespacePrefixToUri(string prefix, object o) {

@@ -57,7 +57,7 @@ namespace lornevia.embryos.client.data {
       public virtual String format(DataNode parent) {
          // The value at the given tag, with "*" as the fallback, is filled into the first
          // placeholder of the format.
-         return syntax.format(new Object[]{((DataSet)parent).getStringAt(tag, 0, "*")});
+         return syntax.format(new Object[]{parent.getStringAt(tag, 0, "*")});
       }
    }  
 

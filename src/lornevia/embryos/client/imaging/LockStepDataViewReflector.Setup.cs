@@ -60,7 +60,7 @@ namespace lornevia.embryos.client.imaging
                 new Port.Definition(INPUT, true, Integer.MAX_VALUE,
                     new java.lang.Class[] {java.lang.Class.FromType(typeof(DataView))} ) } );
             this.inputSink = new InputPortListener(this);
-            ((DataSource) this.inner).addListener(new InnerChangeListener(this));
+            this.inner.addListener(new InnerChangeListener(this));
             port(INPUT).addListener(this.inputSink);
         }
 
@@ -107,7 +107,7 @@ namespace lornevia.embryos.client.imaging
             {
                 DataView dv = (DataView) pin.wire();
                 owner.inputDvMap.put(pin.name(), dv);
-                ((DataSource) dv).addListener(new InputChangeListener(this));
+                dv.addListener(new InputChangeListener(this));
                 owner.inputChanged(dv);
             }
         }

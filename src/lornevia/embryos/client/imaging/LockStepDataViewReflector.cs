@@ -174,24 +174,24 @@ namespace lornevia.embryos.client.imaging
                 // directly; the parent is then swapped to the shadow series.
                 DataNode newImage = (DataNode) qq.copy();
                 newImage.setParent(this.series);
-                ((DataSet) newImage).setAt(524312, 0, uidgen().getNextUID());
+                newImage.setAt(524312, 0, uidgen().getNextUID());
 
-                ((DataSet) newImage).setAt(5506048, 0, imageId);
+                newImage.setAt(5506048, 0, imageId);
 
-                ((DataSet) newImage).complete(imageTemplate);
+                newImage.complete(imageTemplate);
                 
                 // Stack inputs are forced to a "2D" plane kind, and their base plane orientation
                 // is corrected inside one update so listeners see a single change.
                 if (dv is StackDataView)
                 {
-                    DataSet pl = ((DataSet) newImage).getDataSetAt(537350401, 0, null);
+                    DataSet pl = newImage.getDataSetAt(537350401, 0, null);
                     if (pl != null)
                     {
                         pl.setAt(537350473, 0, "2D");
 
                         DataSet basePlane = PlaneUtils.baseplane(newImage);
                         basePlane.beginUpdate();
-                        PlaneUtils.fixBasePlaneOrientation(basePlane, (DataSet) newImage);
+                        PlaneUtils.fixBasePlaneOrientation(basePlane, newImage);
                         basePlane.endUpdate();
                     }
                 }
@@ -200,18 +200,18 @@ namespace lornevia.embryos.client.imaging
                 DataSet drvInner =
                     ((TransientBulkDataView) dv).createRenderSeries();
                 
-                ((DataSet) newImage).getDataSetAt(537350401, 0, null).setAt(537350400, 0, drvInner);
+                newImage.getDataSetAt(537350401, 0, null).setAt(537350400, 0, drvInner);
 
                 {
                     // The sentry's qualifier accepts everything, so every dataset in the image's
                     // domain reaches imageListener; it is stored by id so dispose can drop it.
                     lornevia.data.model.DataDomainSentry temp_sentry = new DataDomainSentry
-                                                                           ((DataSet) newImage,
+                                                                           (newImage,
                                                                             new AcceptAllQualifier(this));
                     temp_sentry.addListener(this.imageListener);
-                    ((HashMap) this.sentries).put(imageId, temp_sentry);
+                    this.sentries.put(imageId, temp_sentry);
                 }
-                result = (DataNode) newImage;
+                result = newImage;
                 return result;
             }
         }
@@ -254,7 +254,7 @@ namespace lornevia.embryos.client.imaging
 
                 while (currentParentInOld != null)
                 {
-                    LockStepDataViewReflector.shallowCopyAttributes((DataSet) currentParent, (DataSet) currentParentInOld);
+                    LockStepDataViewReflector.shallowCopyAttributes(currentParent, currentParentInOld);
                     currentParentInOld = currentParentInOld.getParent();
                     currentParent = currentParent.getParent();
                 }
@@ -316,7 +316,7 @@ namespace lornevia.embryos.client.imaging
                         
                         // The reflected raster takes the input raster as its source, so pixels are
                         // drawn from the input image.
-                        individ.setInput((RasterExporter) inprocess);
+                        individ.setInput(inprocess);
                     }
 
                     // Promoting the input image in the transient cache keeps its bulk data
@@ -412,12 +412,12 @@ namespace lornevia.embryos.client.imaging
                 // distance of 3.0 with 0.5 pixel size gives 6.0.
                 double pldist = (double) (PlaneUtils.geometry(image).getDoubleAt(537350407, 0, 0.0));
                 Raster tempRast = individ;
-                int tempTag = CrossReference.getRasterThicknessTag(((Proxy) individ).connection);
+                int tempTag = CrossReference.getRasterThicknessTag(individ.connection);
                 int tempIndex = 0;
 
                 float[] thickness = new float[1];
                 thickness[0] = (float) (pldist / (double) (calculator.pixelsize()[0]));
-                ((Proxy) tempRast).setProperty(tempTag, tempIndex, thickness);
+                tempRast.setProperty(tempTag, tempIndex, thickness);
                 calculator.dispose();
                 return;
             }
@@ -518,7 +518,7 @@ namespace lornevia.embryos.client.imaging
         private void dispose()
         {
             {
-                ((DataSource) this.inner).beginUpdate();
+                this.inner.beginUpdate();
 
                 // Images are removed from the end so the remaining indexes stay valid while
                 // removing.
@@ -527,7 +527,7 @@ namespace lornevia.embryos.client.imaging
                     this.dispose(this.inner.image(new DataPoint(this.inner.length(0) - 1)));
                 }
 
-                ((DataSource) this.inner).endUpdate();
+                this.inner.endUpdate();
                 return;
             }
         }
@@ -535,7 +535,7 @@ namespace lornevia.embryos.client.imaging
         private void dispose(DataNode image)
         {
             {
-                DataSet ps = (DataSet) presentation(image);
+                DataSet ps = presentation(image);
                 if (ps != null)
                 {
                     ps.removeListener(this.outerStateListener);
@@ -544,17 +544,17 @@ namespace lornevia.embryos.client.imaging
                 // The paired input presentation loses the inner listener so input changes stop
                 // reaching this reflection.
                 DataNode i =
-                    (DataNode) (presentation((DataNode) ((DataSet) image).getAspect(volumeCtxt(), 1074221059)));
+                    (presentation((DataNode) image.getAspect(volumeCtxt(), 1074221059)));
                 if (i != null)
                 {
-                    ((DataSet) i).removeListener(this.innerStateListener);
+                    i.removeListener(this.innerStateListener);
                 }
-                ((DataSet) image).removeListener(this.imageListener);
+                image.removeListener(this.imageListener);
                 this.inner.remove(image);
                 // Detaching from the shared series shadow keeps disposed images out of its
                 // children.
                 image.setParent(null);
-                ((HashMap) this.sentries).remove((string) ((DataSet) image).getStringAt(5506048, 0));
+                this.sentries.remove((string) image.getStringAt(5506048, 0));
                 return;
             }
         }
@@ -608,7 +608,7 @@ namespace lornevia.embryos.client.imaging
                             (Postable) (LockStepDataViewReflector.imaging()).get("#Postmaster");
                     }
 
-                    this.postmaster.post((Runnable) this);
+                    this.postmaster.post(this);
                 }
             }
 
@@ -618,7 +618,7 @@ namespace lornevia.embryos.client.imaging
                 // new post.
                 this.busy = false;
 
-                ((DataSource) this.owner).raise();
+                this.owner.raise();
             }
 
             public Absorber(LockStepDataViewReflector owner)
@@ -815,7 +815,7 @@ namespace lornevia.embryos.client.imaging
 
             public virtual void occurred(lornevia.data.DataSource sender, lornevia.data.DataSource.ChangeEvent e)
             {
-                ((DataSource) this.owner).recordChange(e);
+                this.owner.recordChange(e);
                 // Changes are recorded right away, but raising is deferred through the absorber to
                 // merge bursts.
                 this.owner.absorber.invoke();
@@ -1033,9 +1033,9 @@ namespace lornevia.embryos.client.imaging
                             }
 
                             // update the rescale slope of the rendering:
-                            TransientBulkDataView view = this.inputDataView((DataSet) reflected);
+                            TransientBulkDataView view = this.inputDataView(reflected);
                             if (view is StackDataView && ((StackDataView) view).variableRescaleSlope)
-                                renderPS.setAt(2625619, 0, ((double) ((DataSet) reflected).getDoubleAt(2625619, 0, 1.0)));
+                                renderPS.setAt(2625619, 0, ((double) reflected.getDoubleAt(2625619, 0, 1.0)));
                         }
                         else
                             outerPS.set(at);
@@ -1078,7 +1078,7 @@ namespace lornevia.embryos.client.imaging
         private static lornevia.data.model.DataSet parent(lornevia.data.model.DataSet image)
         {
             {
-                DataSet result = (DataSet) ((DataNode) image).getParent();
+                DataSet result = ((DataNode) image).getParent();
                 return result;
             }
         }
@@ -1303,7 +1303,7 @@ namespace lornevia.embryos.client.imaging
                     {
                         TransientBulkDataView view = (TransientBulkDataView) itr.next();
                         if (view == null) continue;
-                        if (view.current((DataSet)image))
+                        if (view.current(image))
                             return view.presentation(image);
                     }
                     result = null;
@@ -1373,7 +1373,7 @@ namespace lornevia.embryos.client.imaging
                     // entry throws.
                     if (view.current(image))
                     {
-                        DataSet outer = (DataSet) this.outerImage(image);
+                        DataSet outer = this.outerImage(image);
                         if (outer == null)
                         {
                             cipher = null;

@@ -90,12 +90,12 @@ namespace lornevia.embryos.client.imaging
 			}
 			if (subscribe)
 			{
-				((DataSource) dv).addListener(dataViewListener);
+				dv.addListener(dataViewListener);
 				getInputStats();
 			}
 			else
 			{
-				((DataSource) dv).removeListener(dataViewListener);
+				dv.removeListener(dataViewListener);
 			}
 		}
 		
@@ -124,11 +124,11 @@ namespace lornevia.embryos.client.imaging
 			
 			// The stack geometry is created if it is missing, and the planner is then re-centred
 			// on the centre of the input bounds.
-			DataSet pGeometry = (DataSet) ((BasePlanner) this.planner).getModel().getAt(STACK_GEOMETRY, 0, null);
+			DataSet pGeometry = (DataSet) this.planner.getModel().getAt(STACK_GEOMETRY, 0, null);
 			if (pGeometry == null)
 			{
 				pGeometry = ContextBroker.infospace().createDataSet("planner:StackGeometry");
-				((BasePlanner) this.planner).getModel().set(STACK_GEOMETRY, pGeometry);
+				this.planner.getModel().set(STACK_GEOMETRY, pGeometry);
 			}
 			DataSet geometry = (DataSet) pGeometry.getAt(STACK_GEOMETRY_UID, 0, null);
 			geometry.beginUpdate();
@@ -157,10 +157,10 @@ namespace lornevia.embryos.client.imaging
 			pGeometry.setAt(COLUMNS, 0, rowMax);
 			pGeometry.endUpdate();
 			
-			DataView imageDv = (DataView) ((PortalImpl) this.planner).port("#ImagesPort").pin("#True").wire();
+			DataView imageDv = (DataView) (this.planner).port("#ImagesPort").pin("#True").wire();
 			beginUpdate();
 			
-			Iterator content = ((DataSource) imageDv).content().iterator();
+			Iterator content = imageDv.content().iterator();
 			while (content.hasNext())
 			{
 				DataNode node = (DataNode) content.next();
@@ -173,7 +173,7 @@ namespace lornevia.embryos.client.imaging
 		private void  createPlanner()
 		{
 			this.planner = new ParallelPlanner();
-			((BasePlanner) this.planner).setModel((DataSet)this.sentry.getDataSet().copy());
+			this.planner.setModel((DataSet)this.sentry.getDataSet().copy());
 			// Builds an empty Root, Patient, Study, Series chain, with each new node parented to
 			// the one before it, so the last node created is the series.
 			DataNode series = null;
@@ -204,7 +204,7 @@ namespace lornevia.embryos.client.imaging
 				to = to.getParent();
 			}
 			
-			((PortalImpl) planner).port("#SeriesPort").connect("series", outer);
+			planner.port("#SeriesPort").connect("series", outer);
 		}
 		
 		public static void  shallowCopyAttributes(DataSet to, DataSet from)
@@ -217,12 +217,12 @@ namespace lornevia.embryos.client.imaging
 		
 		public override void  updateImage(DataNode image)
 		{
-			((DataSet)image).beginUpdate();
-			if (!((DataSet)image).contains(PIXEL_DATA))
+			image.beginUpdate();
+			if (!image.contains(PIXEL_DATA))
 			{
-				((DataSet)image).set(PIXEL_DATA, new TransientBulk(TransientBulkDataView.cache()));
+				image.set(PIXEL_DATA, new TransientBulk(TransientBulkDataView.cache()));
 			}
-			((DataSet)image).remove(DATA_SET_UID);
+			image.remove(DATA_SET_UID);
 			
 			DataNode src = this.inputDv.image(new DataPoint(0));
 			
@@ -233,7 +233,7 @@ namespace lornevia.embryos.client.imaging
 			int[] replace = new int[]{RESCALE_SLOPE // Rescale slope.
 							};
 			
-			Iterator attrIter = ((DataSet)src).iterator();
+			Iterator attrIter = src.iterator();
 			while (attrIter.hasNext())
 			{
 				DataAttribute srcAttr = (DataAttribute) attrIter.next();
@@ -267,11 +267,11 @@ namespace lornevia.embryos.client.imaging
 				// slice leave the source untouched.
 				if (replaced)
 				{
-					((DataSet)image).set((DataAttribute) srcAttr.copy());
+					image.set((DataAttribute) srcAttr.copy());
 				}
 				else
 				{
-					((DataSet)image).set(srcAttr);
+					image.set(srcAttr);
 				}
 			}
 			
@@ -291,22 +291,22 @@ namespace lornevia.embryos.client.imaging
 			normal.normalize();
 			dirY.normalize();
 			
-			int col = ((DataSet) image).getIntAt(ROWS, 0, 256);
-			int row = ((DataSet) image).getIntAt(COLUMNS, 0, 256);
-			double spacing = ((DataSet) image).getDoubleAt(PIXEL_SPACING, 0, 1);
+			int col = image.getIntAt(ROWS, 0, 256);
+			int row = image.getIntAt(COLUMNS, 0, 256);
+			double spacing = image.getDoubleAt(PIXEL_SPACING, 0, 1);
 			// Moves the plane point from the centre of the image to its first pixel, by half the
 			// extent along each axis. With 256 pixels at a spacing of 1, each shift is 127.5.
 			bp = bp.subtract(normal.scale(spacing * (row - 1) * 0.5));
 			bp = bp.subtract(dirY.scale(spacing * (col - 1) * 0.5));
-			((DataSet) image).set(IMAGE_ORIENTATION, new double[]{normal.x(), normal.y(), normal.z(), dirY.x(), dirY.y(), dirY.z()});
-			((DataSet) image).set(IMAGE_POSITION, new double[]{bp.x(), bp.y(), bp.z()});
+			image.set(IMAGE_ORIENTATION, new double[]{normal.x(), normal.y(), normal.z(), dirY.x(), dirY.y(), dirY.z()});
+			image.set(IMAGE_POSITION, new double[]{bp.x(), bp.y(), bp.z()});
 			
 			if (this.variableRescaleSlope)
 			{
-				((DataSet) image).setAt(RESCALE_SLOPE, 0, this.maxRescaleSlope);
+				image.setAt(RESCALE_SLOPE, 0, this.maxRescaleSlope);
 			}
 			
-			((DataSet)image).endUpdate();
+			image.endUpdate();
 			
 			// The first image processed sets the origin, so all offsets are measured from its
 			// plane point. generate() resets the origin to null before the images are processed.

@@ -31,7 +31,7 @@ namespace lornevia.embryos.client.imaging
 		public static lornevia.data.model.DataSet subset(DataSet image, int tag)
 		{
 			// Only the first item (index 0) of the container and of the tagged set is read.
-			DataSet container = image.getDataSetAt(537350401, 0, (lornevia.data.model.DataSet)null);
+			DataSet container = image.getDataSetAt(537350401, 0, null);
 			DataSet result = (container == null) ? null : container.getDataSetAt(tag, 0, (lornevia.data.model.DataSet)null);
 			return result;
 		}

@@ -69,9 +69,9 @@ namespace lornevia.embryos.client.imaging
 		}
 		public override void updateImage(DataNode image) {
 			base.updateImage(image);
-			((DataSet) image).aspects((Context) this).@set(
+			image.aspects(this).@set(
 				1074597890,
-				new java.lang.Float(((DataSet) image).getDoubleAt(2625619, 0, 1)));
+				new java.lang.Float(image.getDoubleAt(2625619, 0, 1)));
 		}
 		public override lornevia.data.model.DataSet bestMatch(DataSet image)
 		{

@@ -163,7 +163,7 @@ namespace lornevia.embryos.client.imaging{
 					value = dv.presentation(viewportKey);
 					// Only viewports whose parent carries the requested series UID under 0x20000E
 					// take part.
-					if (!StringImpl.equals(((DataSet) viewportKey.getParent()).getStringAt(0x20000E, 0, ""), seriesInstanceUid))
+					if (!StringImpl.equals(viewportKey.getParent().getStringAt(0x20000E, 0, ""), seriesInstanceUid))
 						continue;
 					bool include = true;
 					// Viewports are de-duplicated by the 0x80018 string, compared only against
@@ -171,7 +171,7 @@ namespace lornevia.embryos.client.imaging{
 					Iterator existingKeys = viewports.keySet().iterator();
 					while (existingKeys.hasNext()) {
 						DataSet p = (DataSet) existingKeys.next();
-						if (StringImpl.equals(p.getStringAt(0x80018, 0, ""), ((DataSet) viewportKey).getStringAt(0x80018, 0, ""))) {
+						if (StringImpl.equals(p.getStringAt(0x80018, 0, ""), viewportKey.getStringAt(0x80018, 0, ""))) {
 							include = false;
 							break;
 						}
@@ -181,12 +181,12 @@ namespace lornevia.embryos.client.imaging{
 					// Only presentations with a non-empty 0x700001 attribute are kept. The copy
 					// means stripping the listed tags never alters the presentation the view
 					// holds.
-					if (((DataSet) value).includes(0x700001) && ((DataSet) value).get(0x700001).size() > 0) {
+					if (value.includes(0x700001) && value.get(0x700001).size() > 0) {
 						value = (DataNode) value.copy();
-						((DataSet) value).beginUpdate();
+						value.beginUpdate();
 						for (int j = 0; j < unreferencedAttributes.Length; ++j)
-							((DataSet) value).remove(unreferencedAttributes[j]);
-						((DataSet) value).endUpdate();
+							value.remove(unreferencedAttributes[j]);
+						value.endUpdate();
 						viewports.put(viewportKey, value);
 					}
 				}
@@ -309,7 +309,7 @@ namespace lornevia.embryos.client.imaging{
 						if (((StateChange) c).transition() == StateTransition.Added) {
 							TransientBulkDataScope scope = listener.scope;
 							DataView[] views = new DataView[]{(DataView) sender};
-							scope.reconcile(Arrays.asList(((System.Object[]) views)));
+							scope.reconcile(Arrays.asList(views));
 							break;
 						}
 					}
@@ -374,7 +374,7 @@ namespace lornevia.embryos.client.imaging{
 			
 			[JavaFlags(0x19)]
 			public static bool is2d(DataNode node){
-				return ((DataSet) node).includes(0x81140);
+				return node.includes(0x81140);
 			}
 			
 			[JavaFlags(4)]
@@ -383,17 +383,17 @@ namespace lornevia.embryos.client.imaging{
 				// image is skipped here, even if it carries different graphics.
 				if (scope.appliedStates.contains(targetState))
 					return ;
-				((DataSet) targetState).beginUpdate();
-				for (int i = 0; i < ((DataSet) ps).size(); ++i) {
-					DataAttribute attrib = ((DataSet) ps).getAt(i);
+				targetState.beginUpdate();
+				for (int i = 0; i < ps.size(); ++i) {
+					DataAttribute attrib = ps.getAt(i);
 					// Only attributes with type code 512 and tag 0x700001 or 0x700060 are copied;
 					// everything else in the split state is ignored.
 					if (attrib.typeCode() != 512)
 						continue;
 					if (attrib.tag() != 0x700001 && attrib.tag() != 0x700060)
 						continue;
-					if (((DataSet) targetState).contains(attrib.tag())) {
-						DataAttribute existing = ((DataSet) targetState).get(attrib.tag());
+					if (targetState.contains(attrib.tag())) {
+						DataAttribute existing = targetState.get(attrib.tag());
 						// An existing attribute that already took values from an earlier split
 						// state is not merged again, so repeated reconciles add nothing.
 						if (scope.appliedAspects.contains(existing))
@@ -404,14 +404,14 @@ namespace lornevia.embryos.client.imaging{
 							// twice adds no duplicates.
 							if (existing.indexOf(val) >= 0)
 								continue;
-							((DataSet) targetState).add(attrib.tag(), val);
+							targetState.add(attrib.tag(), val);
 						}
 						scope.appliedAspects.add(existing);
 					}
 					else
-						((DataSet) targetState).set(attrib);
+						targetState.set(attrib);
 				}
-				((DataSet) targetState).endUpdate();
+				targetState.endUpdate();
 				scope.appliedStates.add(targetState);
 				scope.appliedSplitStates.add(ps);
 			}
@@ -433,7 +433,7 @@ namespace lornevia.embryos.client.imaging{
 			[JavaFlags(0)]
 			public String sopInstanceUid;
 			public ImageReference2d(DataNode node, TransientBulkDataScope scope):base(node, scope){
-				DataSet image = ((DataSet) node).getDataSetAt(0x81140, 0, (DataSet) null);
+				DataSet image = node.getDataSetAt(0x81140, 0, null);
 				sopInstanceUid = image.getStringAt(0x81155, 0, "");
 			}
 			
@@ -456,8 +456,8 @@ namespace lornevia.embryos.client.imaging{
 			}
 			
 			public override void  reconcile(List dvs){
-				DataSet ds = ((DataSet) ps).getDataSetAt(0x2007510A, 0, (DataSet) null);
-				DataSet positioningAxes = ds.getDataSetAt(0x2007510B, 0, (DataSet) null);
+				DataSet ds = ps.getDataSetAt(0x2007510A, 0, null);
+				DataSet positioningAxes = ds.getDataSetAt(0x2007510B, 0, null);
 				DataSet plane = PlaneUtils.baseplane(positioningAxes);
 				String studyInstanceUid = ds.getStringAt(0x20000E, 0, "");
 				Iterator iter = dvs.iterator();

@@ -39,7 +39,7 @@ namespace lornevia.embryos.client.imaging {
          TransientBulkDataView i = this;
 
          // Each port accepts one wire: MODEL takes a DataSet and INPUT takes a DataView.
-         portal = new PortalImpl((Portal)i, new Port.Definition[] {
+         portal = new PortalImpl(i, new Port.Definition[] {
             new Port.Definition(MODEL, true,
                1,
                new java.lang.Class[] {java.lang.Class.FromType(typeof(DataSet))} ),
@@ -57,13 +57,13 @@ namespace lornevia.embryos.client.imaging {
       virtual public void subscribe(DataView dv, bool subscribe)
       {
          if(subscribe) {
-            ((DataSource)dv).addListener(dataViewListener);
+            dv.addListener(dataViewListener);
             // Statistics are refreshed as soon as a view is subscribed so they match the new
             // input.
             getInputStats();
          }
          else {
-            ((DataSource)dv).removeListener(dataViewListener);
+            dv.removeListener(dataViewListener);
          }
       }
 
@@ -71,8 +71,8 @@ namespace lornevia.embryos.client.imaging {
       {
          // The transient bulk entry is attached once; an image that already holds it keeps its
          // existing value.
-         if(!((DataSet)image).contains(2145386512))
-            ((DataSet)image).set(2145386512, (object)new TransientBulk(cache()));
+         if(!image.contains(2145386512))
+            image.set(2145386512, (object)new TransientBulk(cache()));
       }
 
       public virtual DataSet createRenderSeries()
@@ -94,7 +94,7 @@ namespace lornevia.embryos.client.imaging {
 
          DataNode firstSlice = inputDv.image(new DataPoint(0));
          // Spacing comes from the first slice, defaulting to 1.0 by 1.0.
-         double[] spacing = ImagingUtility.getPixelSpacing((DataSet)firstSlice, new double[] {1.0, 1.0});
+         double[] spacing = ImagingUtility.getPixelSpacing(firstSlice, new double[] {1.0, 1.0});
 
          series.aspects(volumeContext()).set(3, (object)spacing);
 
@@ -125,7 +125,7 @@ namespace lornevia.embryos.client.imaging {
 
          // The first slice stands for the whole series: statistics are gathered only when its SOP
          // class UID matches this value, and any other class leaves variableRescaleSlope false.
-         if(((DataSet)firstSlice).getStringAt(0x00080016, 0, "").Equals("1.2.840.10008.5.1.4.1.1.128")) {
+         if(firstSlice.getStringAt(0x00080016, 0, "").Equals("1.2.840.10008.5.1.4.1.1.128")) {
 
             // Each condition is read from the first slice only: signed pixels (0028,0103
             // non-zero), 16 bits allocated (0028,0100), and a rescale intercept (0028,1052) within
@@ -133,15 +133,15 @@ namespace lornevia.embryos.client.imaging {
             // qualifies.
             if(((DataSet)firstSlice).getIntAt(0x00280103, 0, 0) != 0 &&
                   ((DataSet)firstSlice).getIntAt(0x00280100, 0, 0) == 16 &&
-                  java.lang.Math.abs(((DataSet)firstSlice).getDoubleAt(0x00281052, 0, 1.0)) < EPSILON) {
+                  java.lang.Math.abs(firstSlice.getDoubleAt(0x00281052, 0, 1.0)) < EPSILON) {
 
                variableRescaleSlope = true;
-               maxRescaleSlope = ((DataSet)firstSlice).getDoubleAt(0x00281053, 0, 0.0);
+               maxRescaleSlope = firstSlice.getDoubleAt(0x00281053, 0, 0.0);
 
                // Starts at 1 because slice 0 seeded the maximum. A slice with no slope reads as
                // 0.0 and so never raises it; with slopes 0.5, 2.0, 1.5 the result is 2.0.
                for(int i = 1; i < inputDv.length(0); i++) {
-                  double slopeValue = ((DataSet)inputDv.image(new DataPoint(i))).getDoubleAt(0x00281053, 0, 0.0);
+                  double slopeValue = inputDv.image(new DataPoint(i)).getDoubleAt(0x00281053, 0, 0.0);
                   if(slopeValue > maxRescaleSlope) {
                      maxRescaleSlope = slopeValue;
                   }
