@@ -51,10 +51,10 @@ options = new TreeMap();
 public virtual void putItem(System.String key, System.String value)
 {
 // Storing a value equal to the current one leaves dirty unchanged, so flush skips the write.
-if (((Map)options).containsKey(key) && value.Equals(((Map)options).get(key))){
+if (options.containsKey(key) && value.Equals(options.get(key))){
 return;
 }
-((Map)options).put(key, value);
+options.put(key, value);
 ++dirty;
 }
 
@@ -62,10 +62,10 @@ return;
 [MethodImpl(MethodImplOptions.Synchronized)]
 public virtual void removeItem(System.String key)
 {
-if (!((Map)options).containsKey(key)){
+if (!options.containsKey(key)){
 return;
 }
-((Map)options).remove(key);
+options.remove(key);
 ++dirty;
 }
 
@@ -93,7 +93,7 @@ putItem(key, value);
 
 public virtual Iterator iterator()
 {
-return ((Map)options).entrySet().iterator();
+return options.entrySet().iterator();
 }
 
 
@@ -146,8 +146,8 @@ lock(this)
 {
 // Reset before serializing so that changes made during the write are seen by the check at the end.
 dirty = 0;
-Iterator entryKeys = ((Map)options).keySet().iterator();
-Iterator entryValues = ((Map)options).values().iterator();
+Iterator entryKeys = options.keySet().iterator();
+Iterator entryValues = options.values().iterator();
 while (entryKeys.hasNext())
 {
 resourceBuffer.Append((System.String)entryKeys.next());
@@ -213,7 +213,7 @@ continue ;
 }
 System.String key=line.Substring(0, split).Trim();
 System.String value=line.Substring(split + 1).Trim();
-((Map)options).put(key, value);
+options.put(key, value);
 ++dirty;
 }
 }

@@ -2237,7 +2237,7 @@ namespace lornevia.toolkit
         {
             // The same AsyncReply acts as the listener and as the result the caller waits on.
             AsyncReply reply = new AsyncReply(this);
-            queryProperty(name, type, (Proxy.Listener) reply, token);
+            queryProperty(name, type, reply, token);
             return reply;
         }
 
@@ -2294,7 +2294,7 @@ namespace lornevia.toolkit
             // The out-of-band reply is completed while the reply message is being built, not at
             // dispatch.
             AsyncReply reply = new AsyncReplyOOB(this);
-            queryProperty(name, type, (Proxy.Listener) reply, token);
+            queryProperty(name, type, reply, token);
             return reply;
         }
         

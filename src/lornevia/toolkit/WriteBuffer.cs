@@ -361,7 +361,7 @@ namespace lornevia.toolkit {
 			ensure(length);
 			// A duplicate keeps the caller's position and limit untouched; the copy starts at
 			// offset in the source.
-			ByteBuffer duplicate = (ByteBuffer) blob.duplicate();
+			ByteBuffer duplicate = blob.duplicate();
 			duplicate.limit(offset + length);
 			duplicate.position(offset);
 			peer.put(duplicate);
@@ -482,7 +482,7 @@ namespace lornevia.toolkit {
 				ByteBuffer bb = java.nio.ByteBuffer.allocate(peer.position());
 				// Flipping a duplicate leaves this buffer's position unchanged so writes can
 				// continue.
-				ByteBuffer bb2 = (ByteBuffer) peer.duplicate();
+				ByteBuffer bb2 = peer.duplicate();
 				(bb2).flip();
 				return bb.put(bb2).array();
 			}

@@ -104,7 +104,7 @@ namespace lornevia.toolkit.database
 				try
 				{
                     r0 = (ref_WeakReference) this.inner.get
-                        ((Record.Key)new Record.Key(handle));
+                        (new Record.Key(handle));
                     i0 = (r0 == null) ? null : (Record) r0.get();
 				}
 				finally
@@ -386,7 +386,7 @@ namespace lornevia.toolkit.database
             }
        
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             // Message body: the listener id, the lock type, then a reserved zero.
             new Specific(this, DBD_LOCK).
@@ -413,7 +413,7 @@ namespace lornevia.toolkit.database
         public lornevia.toolkit.utility.AsyncReply queryLockInfo(System.Object token)
         {
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             new Specific(this, DBD_LOCKINFO).
                 pack(this.addListener(reply, token)).
@@ -426,7 +426,7 @@ namespace lornevia.toolkit.database
             System.String file, int offset, int length)
         {
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             // The zero after the tag is a reserved field; the frame, offset, length and file name
             // follow it in that order.
@@ -446,7 +446,7 @@ namespace lornevia.toolkit.database
         public lornevia.toolkit.utility.AsyncReply getUserBulkFile(Object token, int tag, int frame)
         {
             lornevia.toolkit.utility.AsyncReply reply =
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             new Specific(this, DBD_GET_USER_BULK_FILE).
                 pack(this.addListener(reply, token)).
@@ -469,7 +469,7 @@ namespace lornevia.toolkit.database
             System.String file, int @base, int ofs, int len)
         {
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             // Note the field order: base, then length, then offset, then file name.
             new Specific(this, DBD_GET_MEMBULK).
@@ -489,7 +489,7 @@ namespace lornevia.toolkit.database
             System.String file, int ofs, int len)
         {
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             new Specific(this, DBD_PUT_MEMBULK).
                 pack(this.addListener(reply, token)).
@@ -985,7 +985,7 @@ namespace lornevia.toolkit.database
             {
                 this.outer = outer;
                 this.async = 
-                    new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) outer);
+                    new lornevia.toolkit.utility.AsyncReply(outer);
                 this.token = token;
             }
 

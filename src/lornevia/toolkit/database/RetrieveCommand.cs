@@ -295,7 +295,7 @@ namespace lornevia.toolkit.database
                 {
                     // Null here means "not completed yet", which callers must tell apart from an
                     // empty completed result.
-                    map = (Map)null;
+                    map = null;
                 }
                 return map;
             }
@@ -513,8 +513,8 @@ namespace lornevia.toolkit.database
             private void unpackBulks()
             {
                 Result result = this;
-                DcmReader dcmReader = (DcmReader) null;
-                DataSet dataSet = (DataSet) null;
+                DcmReader dcmReader = null;
+                DataSet dataSet = null;
                 Iterator itEntry = result.entries.entrySet().iterator();
                 while (itEntry.hasNext())
                 {
@@ -531,7 +531,7 @@ namespace lornevia.toolkit.database
                         else
                         {
                             AttributeDefinition definitionAD = (AttributeDefinition)entrySD.getKey();
-                            DataAttribute dataAttributeDA = (DataAttribute) null;
+                            DataAttribute dataAttributeDA = null;
                             DcmIO dcmIO;
                             BulkBuffer.Reader reader;
                             int count;
@@ -557,7 +557,7 @@ namespace lornevia.toolkit.database
                                         dcmReader.readSequence(dataSet, dcmIO, definitionAD.getTag());
                                         // The parsed sequence is taken out of the scratch set, so
                                         // the attribute is not dropped by the clear below.
-                                        dataAttributeDA = (DataAttribute)dataSet.remove(definitionAD.getTag());
+                                        dataAttributeDA = dataSet.remove(definitionAD.getTag());
                                     }
                                     finally
                                     {

@@ -488,7 +488,7 @@ namespace lornevia.toolkit.database
 
         private void retrieveColumns()
         {
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
 
             //-----------------------------------------------------------------
             //	describe the attributes
@@ -565,9 +565,9 @@ namespace lornevia.toolkit.database
 
                 // The shared infospace takes priority, then this infoset. A new definition is
                 // built only when neither knows the tag.
-                AttributeDefinition dad = (AttributeDefinition)infospace.getAttributeDefinition(attrTag);
+                AttributeDefinition dad = infospace.getAttributeDefinition(attrTag);
                 if (dad == null) {
-                    dad = (AttributeDefinition)this.infoset.getAttributeDefinition(attrTag);
+                    dad = this.infoset.getAttributeDefinition(attrTag);
                     if (dad == null) {
                         ValueRepresentation vr = ValueRepresentation.None;
                         int itemsMin = 1;
@@ -617,7 +617,7 @@ namespace lornevia.toolkit.database
                         // Appends underscores until the name is unused in the infoset. If
                         // "patientName" exists, the new one becomes "patientName_".
                         for (; ; ) {
-                            dad = (AttributeDefinition)infoset.getAttributeDefinition(camelName);
+                            dad = infoset.getAttributeDefinition(camelName);
                             if (dad == null) {
                                 break;
                             } else {
@@ -866,7 +866,7 @@ namespace lornevia.toolkit.database
         {
             imageTable = table;
 
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
             iod2table.put(infospace.getDataSetDefinition(Dicom.Image), table);
             // Series, study and patient tables are found by walking up from the image table, each
             // one from the level below.
@@ -877,20 +877,20 @@ namespace lornevia.toolkit.database
 
         private void setPresentationIod(Table table)
         {
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
             iod2table.put(infospace.getDataSetDefinition(Dicom.PresentationState), table);
         }
 
         private void setDocumentIod(Table table)
         {
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
             iod2table.put(infospace.getDataSetDefinition(Dicom.Document), table);
             iod2table.put(infospace.getDataSetDefinition(Dicom.RTStructureSet), table);
         }
 
         private void setWaveformIod(Table table)
         {
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
             iod2table.put(infospace.getDataSetDefinition(Dicom.Waveform), table);
         }
 
@@ -1001,7 +1001,7 @@ namespace lornevia.toolkit.database
         {
             // Runs once, because iod2table is set here.
             if (iod2table == null) {
-                Infospace infospace = (Infospace)ContextBroker.infospace();
+                Infospace infospace = ContextBroker.infospace();
                 AttributeDefinition sopInstanceUID = infospace.getAttributeDefinition(524312);
                 AttributeDefinition seriesInstanceUID = infospace.getAttributeDefinition(2097166);
                 AttributeDefinition seriesNumber = infospace.getAttributeDefinition(2097169);
@@ -1117,8 +1117,8 @@ namespace lornevia.toolkit.database
 
         private static String qualifiedName(Column column)
         {
-            Infoset infoset = ((EntityDefinitionImpl)column.definition).getInfoset();
-            return new StringBuilder(infoset.getInfospace().getPrefix(infoset)).Append(":").Append(((EntityDefinitionImpl)column.definition).getName()).ToString();
+            Infoset infoset = column.definition.getInfoset();
+            return new StringBuilder(infoset.getInfospace().getPrefix(infoset)).Append(":").Append(column.definition.getName()).ToString();
         }
 
         private void sync(AsyncResult reply)

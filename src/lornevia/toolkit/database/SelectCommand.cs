@@ -97,7 +97,7 @@ public class SelectCommand : Command
 
         var src = table.column(fkey.definition());
         if (src == null)
-            throw new IllegalArgumentException(((DataEntity)fkey).name() + " is not the column of " + table.name);
+            throw new IllegalArgumentException(fkey.name() + " is not the column of " + table.name);
 
         Schema.Column column;
 
@@ -111,7 +111,7 @@ public class SelectCommand : Command
         {
             column = parent.column(src.definition);
             if (!parent.keys().contains(column))
-                throw new IllegalArgumentException(((DataEntity)fkey).name() + " is not the primary key of " + parent.name);
+                throw new IllegalArgumentException(fkey.name() + " is not the primary key of " + parent.name);
         }
 
         var res = new Result(parent, append(parent, column, fkey, null).ToString());
@@ -133,7 +133,7 @@ public class SelectCommand : Command
 
         var src = table.column(pkey.definition());
         if (src == null)
-            throw new IllegalArgumentException(((DataEntity)pkey).name() + " is not the column of " + table.name);
+            throw new IllegalArgumentException(pkey.name() + " is not the column of " + table.name);
 
         Schema.Column column;
 
@@ -147,7 +147,7 @@ public class SelectCommand : Command
         {
             column = child.column(src.definition);
             if (!child.keys().contains(column))
-                throw new IllegalArgumentException(((DataEntity)pkey).name() + " is not the foreign key of " + child.name);
+                throw new IllegalArgumentException(pkey.name() + " is not the foreign key of " + child.name);
         }
 
         var res = new Result(child, append(child, column, pkey, null).ToString());
@@ -170,7 +170,7 @@ public class SelectCommand : Command
 
             var src = table.column(keys[i].definition());
             if (src == null)
-                throw new IllegalArgumentException(((DataEntity)keys[i]).name() + " is not the column of " + table.name);
+                throw new IllegalArgumentException(keys[i].name() + " is not the column of " + table.name);
 
             Schema.Column column;
             // if the actual primary key is specified, uses the child foreign key with the values.
@@ -183,7 +183,7 @@ public class SelectCommand : Command
             {
                 column = child.column(src.definition);
                 if (!child.keys().contains(column))
-                    throw new IllegalArgumentException(((DataEntity)keys[i]).name() + " is not the foreign key of " + child.name);
+                    throw new IllegalArgumentException(keys[i].name() + " is not the foreign key of " + child.name);
             }
 
             entire = append(child, column, keys[i], entire);
@@ -216,7 +216,7 @@ public class SelectCommand : Command
                 sb.append(att.toDcmString());
             return sb;
         }
-        throw new IllegalArgumentException("illegal column '" + ((DataEntity)att).name() + "'");
+        throw new IllegalArgumentException("illegal column '" + att.name() + "'");
     }
 
     private static string escapeQuotes(string value)

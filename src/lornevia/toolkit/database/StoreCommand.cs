@@ -65,7 +65,7 @@ namespace lornevia.toolkit.database
 			{
 				if (column.type == 12)
 				{
-					throw new IllegalArgumentException(new StringBuffer().append("illegal column ").append(((DataEntity)att).name()).ToString());
+					throw new IllegalArgumentException(new StringBuffer().append("illegal column ").append(att.name()).ToString());
 				}
 				if (this.table.keys().contains(column))
 				{
@@ -291,7 +291,7 @@ namespace lornevia.toolkit.database
 				{
 					// Flushes when fewer than 512 bytes are left, so a new item header and some
 					// payload always fit in the current message.
-					bool cond2 = this.capacity - ((WriteBuffer) inner).length() < sz_Ensure;
+					bool cond2 = this.capacity - inner.length() < sz_Ensure;
 					if (cond2)
 					{
 						inner = rslt.send(inner);
@@ -317,7 +317,7 @@ namespace lornevia.toolkit.database
 						inner.pack(0);
 						inner.pack(1);
 						inner.pack((sbyte) 0);
-						((WriteBuffer) inner).align(8);
+						inner.align(8);
 					}
 					else
 					{
@@ -333,7 +333,7 @@ namespace lornevia.toolkit.database
 				inner.pack(ofs);
 				// Remembers where the item length goes; packFooter writes the real payload length
 				// there once it is known.
-				inner.offset = ((WriteBuffer) inner).length();
+				inner.offset = inner.length();
 				inner.pack(0);
 				return inner;
 			}
@@ -341,7 +341,7 @@ namespace lornevia.toolkit.database
 			private Record.Specific packFooter(Record.Specific inner, int length)
 			{
 				inner.poke(inner.offset, length);
-				((WriteBuffer) inner).align(8);
+				inner.align(8);
 				return inner;
 			}
 
@@ -352,7 +352,7 @@ namespace lornevia.toolkit.database
 				{
 					// Registering the sink ties the server reply to this result; the key goes into
 					// the message.
-					inner.poke(16, ((DatabaseProxy) this.@record).addListener(this.sink, null));
+					inner.poke(16, this.@record.addListener(this.sink, null));
 					inner.poke(24, inner.nitems);
 				}
 				else
@@ -371,7 +371,7 @@ namespace lornevia.toolkit.database
 			{
 				// Number of elements of the column type that fit in the space left. Example: 4000
 				// bytes free and an element size of 8 give 500.
-				return (this.capacity - ((WriteBuffer) inner).length()) / Command.DT_size[(int) column.type];
+				return (this.capacity - inner.length()) / Command.DT_size[(int) column.type];
 			}
 
 			private Record.Specific packEntry(Record.Specific inner, Schema.Column column, DataAttribute value)
@@ -612,7 +612,7 @@ namespace lornevia.toolkit.database
 								bool cond6 = offsvector != null;
 								if (cond6)
 								{
-									Schema.Column target_column = this.table.column(((DataAttribute) offsvector).definition());
+									Schema.Column target_column = this.table.column(offsvector.definition());
 									bool cond7 = target_column != null;
 									if (cond7)
 									{
@@ -627,7 +627,7 @@ namespace lornevia.toolkit.database
 								{
 									pixlen.set((object) null);
 									pixlen.set(0, end);
-									Schema.Column target_column2 = this.table.column(((DataAttribute) pixlen).definition());
+									Schema.Column target_column2 = this.table.column(pixlen.definition());
 									bool cond9 = target_column2 != null;
 									if (cond9)
 									{
@@ -642,7 +642,7 @@ namespace lornevia.toolkit.database
 						}
 						break;
 					case 512:
-						DcmIO stream = new DcmIO((InputStream) null, BUFSIZE);
+						DcmIO stream = new DcmIO(null, BUFSIZE);
 						try
 						{
 							DcmWriter.encodeSequence((SequenceAttribute) att, "1.2.840.10008.1.2.1", stream);
@@ -663,7 +663,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf1.put((sbyte) ((ByteAttribute) att).get(i1));
 						}
-						((Buffer) bbf1).flip();
+						bbf1.flip();
 						inner = rslt.packBulk(inner, column, bbf1);
 						break;
 					case 2:
@@ -674,7 +674,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf2.putShort((short) ((ShortAttribute) att).get(i2));
 						}
-						((Buffer) bbf2).flip();
+						bbf2.flip();
 						inner = rslt.packBulk(inner, column, bbf2);
 						break;
 					case 8:
@@ -685,7 +685,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf3.putInt(((IntAttribute) att).get(i3));
 						}
-						((Buffer) bbf3).flip();
+						bbf3.flip();
 						inner = rslt.packBulk(inner, column, bbf3);
 						break;
 					case 64:
@@ -695,7 +695,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf4.putFloat((float) ((FloatAttribute) att).get(i4));
 						}
-						((Buffer) bbf4).flip();
+						bbf4.flip();
 						inner = rslt.packBulk(inner, column, bbf4);
 						break;
 					case 128:
@@ -705,7 +705,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf5.putDouble(((DoubleAttribute) att).get(i5));
 						}
-						((Buffer) bbf5).flip();
+						bbf5.flip();
 						inner = rslt.packBulk(inner, column, bbf5);
 						break;
 					default:
@@ -749,7 +749,7 @@ namespace lornevia.toolkit.database
 				}
 				else if (bulk is BulkStreaming)
 				{
-					inner = rslt.packBulk(inner, column, (EncodedBulk) ((BulkStreaming) bulk).getStream());
+					inner = rslt.packBulk(inner, column, ((BulkStreaming) bulk).getStream());
 				}
 				else
 				{
@@ -781,7 +781,7 @@ namespace lornevia.toolkit.database
 						bool cond2 = rbf.isDirect();
 						if (cond2)
 						{
-							((WriteBuffer) inner).direct(true);
+							inner.direct(true);
 						}
 						int len = rslt.available(inner, column);
 						bool cond3 = len > rbf.remaining();
@@ -789,7 +789,7 @@ namespace lornevia.toolkit.database
 						{
 							len = rbf.remaining();
 						}
-						((WriteBuffer) inner).put(rbf, len);
+						inner.put(rbf, len);
 						rslt.packFooter(inner, len);
 						off += len;
 					}
@@ -831,7 +831,7 @@ namespace lornevia.toolkit.database
 						result = Utilities.doubleToInt(((DoubleAttribute) att).get(i));
 						break;
 					default:
-						throw new IllegalStateException(new StringBuffer().append("unsupported 'int' marshalling for '").append(((DataEntity) att).name()).append("'").ToString());
+						throw new IllegalStateException(new StringBuffer().append("unsupported 'int' marshalling for '").append(att.name()).append("'").ToString());
 					}
 				}
 				return result;
@@ -869,7 +869,7 @@ namespace lornevia.toolkit.database
 						result = ((DoubleAttribute) att).get(i);
 						break;
 					default:
-						throw new IllegalStateException(new StringBuffer().append("unsupported 'double' marshalling for '").append(((DataEntity) att).name()).append("'").ToString());
+						throw new IllegalStateException(new StringBuffer().append("unsupported 'double' marshalling for '").append(att.name()).append("'").ToString());
 					}
 					break;
 				}

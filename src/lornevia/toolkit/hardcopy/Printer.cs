@@ -330,7 +330,7 @@ namespace lornevia.toolkit.hardcopy {
       /// </summary>
       public virtual void query() {
         outstanding++;
-        prn.queryMediaTypes((Proxy.Listener)this, null);
+        prn.queryMediaTypes(this, null);
       }
 
       /// <summary>
@@ -345,13 +345,13 @@ namespace lornevia.toolkit.hardcopy {
           Printer.MediaTypesReply types = (Printer.MediaTypesReply)m;
           for (i = 0; i < types.media.Length; i++) {
             outstanding++;
-            prn.queryMediaSizes((Proxy.Listener)this, null, types.media[i]);
+            prn.queryMediaSizes(this, null, types.media[i]);
           }
         } else if (m is Printer.MediaSizesReply) {
           Printer.MediaSizesReply sizes = (Printer.MediaSizesReply)m;
           for (i = 0; i < sizes.sizes.Length; i++) {
             outstanding++;
-            prn.queryMediaFormats((Proxy.Listener)this, null, sizes.type, sizes.sizes[i]);
+            prn.queryMediaFormats(this, null, sizes.type, sizes.sizes[i]);
           }
         } else if (m is Printer.MediaFormatsReply) {
           // Only format replies are kept; the getters below rebuild the type and size lists from
@@ -678,7 +678,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public static AsyncResult queryPrinters(HardcopyConnection service, object token) {
       AsyncReply reply = new AsyncReply(service);
-      queryPrinters(service, (Proxy.Listener)reply, token);
+      queryPrinters(service, reply, token);
       return reply;
     }
 
@@ -711,7 +711,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public virtual AsyncResult queryFormatList(object token) {
       AsyncReply reply = new AsyncReply(this);
-      queryFormatList((Proxy.Listener)reply, token);
+      queryFormatList(reply, token);
       return reply;
     }
 
@@ -782,7 +782,7 @@ namespace lornevia.toolkit.hardcopy {
     /// the asynchronous result of any reply.
     public virtual AsyncResult queryInfo(object token) {
       AsyncReply reply = new AsyncReply(this);
-      queryInfo((Proxy.Listener)reply, token);
+      queryInfo(reply, token);
       return reply;
     }
 
@@ -805,7 +805,7 @@ namespace lornevia.toolkit.hardcopy {
     /// @see StatusReply
     public virtual AsyncResult queryStatus(object token) {
       AsyncReply reply = new AsyncReply(this);
-      queryStatus((Proxy.Listener)reply, token);
+      queryStatus(reply, token);
       return reply;
     }
 
@@ -828,7 +828,7 @@ namespace lornevia.toolkit.hardcopy {
     /// @see MediaTypesReply
     public virtual AsyncResult queryMediaTypes(object token) {
       AsyncReply reply = new AsyncReply(this);
-      queryMediaTypes((Proxy.Listener)reply, token);
+      queryMediaTypes(reply, token);
       return reply;
     }
 
@@ -856,7 +856,7 @@ namespace lornevia.toolkit.hardcopy {
     /// @see MediaSizesReply
     public virtual AsyncResult queryMediaSizes(object token, string type) {
       AsyncReply reply = new AsyncReply(this);
-      queryMediaSizes((Proxy.Listener)reply, token, type);
+      queryMediaSizes(reply, token, type);
       return reply;
     }
 
@@ -887,7 +887,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public virtual AsyncResult queryMediaFormats(object token, string type, string size) {
       AsyncReply reply = new AsyncReply(this);
-      queryMediaFormats((Proxy.Listener)reply, token, type, size);
+      queryMediaFormats(reply, token, type, size);
       return reply;
     }
 
@@ -925,7 +925,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public virtual AsyncResult queryFrame(object token, Job job, Frame frame) {
       AsyncReply reply = new AsyncReply(this);
-      queryFrame((Proxy.Listener)reply, token, job, frame);
+      queryFrame(reply, token, job, frame);
       return reply;
     }
 
@@ -956,7 +956,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public virtual AsyncResult queryMediumInfo(object token, string mediumType, string mediumSize, int format) {
       AsyncReply reply = new AsyncReply(this);
-      queryMediumInfo((Proxy.Listener)reply, token, mediumType, mediumSize, format);
+      queryMediumInfo(reply, token, mediumType, mediumSize, format);
       return reply;
     }
   }

@@ -80,7 +80,7 @@ namespace lornevia.toolkit.hardcopy {
     /// @see JobReply
     public virtual AsyncResult queryJobs(object token, string printer) {
       AsyncReply reply = new AsyncReply(this);
-      queryJobs((Proxy.Listener)reply, token, printer);
+      queryJobs(reply, token, printer);
       return reply;
     }
 

@@ -46,7 +46,7 @@ public class BinaryVolume
         // PROTECTED REGION ID(code-gen-constructor-BinaryVolume) ENABLED START
 		[JavaFlags(4)]
         public BinaryVolume(Connection connection):
-			base((Connection)connection, 113) {
+			base(connection, 113) {
 		
 		}
 		// PROTECTED REGION END
@@ -697,7 +697,7 @@ public class BinaryVolume
 				if (index < 0 || index >= this.status.Length) {
 					throw new java.lang.ArrayIndexOutOfBoundsException("index out of range");
 				}		                                        
-				return (Coordinate)this.points[index];
+				return this.points[index];
 			}
 			
 			
@@ -724,7 +724,7 @@ public class BinaryVolume
             public readonly bool[] inside;
 			
 			[JavaFlags(0)]
-			public QueryInsideReply(Proxy source, ReadBuffer message): base(BinaryVolume.QueryPolicy.Inside, (Proxy)source, message)
+			public QueryInsideReply(Proxy source, ReadBuffer message): base(BinaryVolume.QueryPolicy.Inside, source, message)
 			{
 				int arraySize = this.points.Length;
 				this.inside = new bool[arraySize];
@@ -758,7 +758,7 @@ public class BinaryVolume
 		/// </summary>
 		public sealed class QueryClosestReply : BinaryVolume.QueryReply {
 			[JavaFlags(0)]
-			public QueryClosestReply(Proxy source, ReadBuffer message): base(BinaryVolume.QueryPolicy.Closest, (Proxy)source, message)
+			public QueryClosestReply(Proxy source, ReadBuffer message): base(BinaryVolume.QueryPolicy.Closest, source, message)
 			{
 			}
 		}

@@ -37,7 +37,7 @@ namespace lornevia.toolkit.imaging
         // PROTECTED REGION ID(code-gen-constructor-BinaryVolumeReformat) ENABLED START
 		[JavaFlags(0)]
         public BinaryVolumeReformat(Connection connection):
-			base((Connection)connection, 148) {
+			base(connection, 148) {
 		
 		}
 		// PROTECTED REGION END

@@ -155,7 +155,7 @@ namespace lornevia.toolkit.imaging
 		{
 			lornevia.toolkit.imaging.Topology.VolumeExporter result;
 			if (this.volInputs.size() == 0 || index < 0 || index >= this.volInputs.size())
-				result = (lornevia.toolkit.imaging.Topology.VolumeExporter) null;
+				result = null;
 			else
 				result = (lornevia.toolkit.imaging.Topology.VolumeExporter) this.volInputs.getKeyAt(index);
 			return result;
@@ -235,7 +235,7 @@ namespace lornevia.toolkit.imaging
 		{
 			lornevia.toolkit.imaging.Topology.LightExporter result;
 			if (this.lightInputs.size() == 0 || index < 0 || index >= this.lightInputs.size())
-				result = (lornevia.toolkit.imaging.Topology.LightExporter) null;
+				result = null;
 			else
 				result = (lornevia.toolkit.imaging.Topology.LightExporter) this.lightInputs.getKeyAt(index);
 			return result;

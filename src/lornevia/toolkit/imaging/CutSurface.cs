@@ -155,7 +155,7 @@ namespace lornevia.toolkit.imaging
 			private CutSurface enclosing;
 			
 			[com.ms.vjsharp.cor.JavaFlags(0)]
-			public Specific(CutSurface enclosing_instance, int type):base((Proxy) enclosing_instance.me(), type)
+			public Specific(CutSurface enclosing_instance, int type):base(enclosing_instance.me(), type)
 			{
 				this.enclosing = enclosing_instance;
 				if ((System.Object) enclosing_instance == null)

@@ -203,7 +203,7 @@ namespace lornevia.toolkit.imaging
             // The sink is cast to Proxy to reach its handle, so the device spacing is stored per
             // display. The local copy is shared by all displays.
             setProperty((names).DEVICE_PXL_SPACING, ((Proxy)(object)(
-                sink)).handle, (float[]) devicespacing);
+                sink)).handle, devicespacing);
         }
 
          /**
@@ -474,7 +474,7 @@ namespace lornevia.toolkit.imaging
             public int IAP_TWIST;
 
             private static readonly Association.Factory FACTORY 
-              = ((Association.Factory)(new NamesFactory()));
+              = (new NamesFactory());
 
              /**
              * Construct a Names for the specified Connection.
@@ -602,7 +602,7 @@ namespace lornevia.toolkit.imaging
             {
                 // The association creates the instance through FACTORY on first request, with the
                 // connection as argument, and returns the same one afterwards.
-                return (GeometricTransformer.Names)((Names)connection.getAssociation().get(
+                return ((Names)connection.getAssociation().get(
                     KEY, FACTORY, connection));
             }
 

@@ -54,7 +54,7 @@ namespace lornevia.toolkit.imaging
         {
             // Waits at most 500 ms for the ping, then flushes both sides and waits for the server
             // to report idle twice within the failsafe time.
-            connection.wait((lornevia.util.AsyncResult)Ping.newInstance(connection, true), 500, false);
+            connection.wait(Ping.newInstance(connection, true), 500, false);
             connection.remoteflush();
             connection.flush();
             connection.postmaster.wait(new Idler(connection).evaluate(2), failsafe(), false);

@@ -109,7 +109,7 @@ namespace lornevia.toolkit.imaging
 			{
 				// Pools are emptied and re-added only if still in use, so unused pools are
 				// destroyed and dropped in one pass.
-				pools = (MappedPool[])MappedFile.pools.toArray((object[])emptyPools);
+				pools = (MappedPool[])MappedFile.pools.toArray(emptyPools);
 				MappedFile.pools.clear();
 				for (index = 0; index < pools.Length; index++)
 				{

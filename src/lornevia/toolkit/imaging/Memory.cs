@@ -62,7 +62,7 @@ public class Memory
 		[JavaFlags(0x00000008)]
 		public static Memory.Access lookup(int value)
 		{
-			Memory.Access @return = (Memory.Access) ((lornevia.toolkit.utility.Ordinal) lornevia.toolkit.utility.Ordinal.lookup(value, ordinals));
+			Memory.Access @return = (Memory.Access) (lornevia.toolkit.utility.Ordinal.lookup(value, ordinals));
 			return @return;
 		}
 
@@ -96,7 +96,7 @@ public class Memory
 		[JavaFlags(0x00000008)]
 		public static Memory.Domain lookup(int value)
 		{
-			Memory.Domain @return = (Memory.Domain) ((lornevia.toolkit.utility.Ordinal) lornevia.toolkit.utility.Ordinal.lookup(value, ordinals));
+			Memory.Domain @return = (Memory.Domain) (lornevia.toolkit.utility.Ordinal.lookup(value, ordinals));
 			return @return;
 		}
 

@@ -235,7 +235,7 @@ public sealed class Multiclassifier : lornevia.toolkit.Proxy, Topology.Classific
 	public void removeAll()
 	{
 		// Clears the volume through the same path as addInput with null.
-		addInput((Topology.VolumeExporter) null);
+		addInput(null);
 
 		Proxy current = null;
 

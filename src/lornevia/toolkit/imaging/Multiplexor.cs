@@ -227,7 +227,7 @@ namespace lornevia.toolkit.imaging
 		public lornevia.util.AsyncResult queryPosition(object token)
 		{
 			AsyncReply response = new AsyncReply(this);
-			queryPosition((Proxy.Listener)response, token);
+			queryPosition(response, token);
 			return response;
 		}
 		public void addPositionListener(Proxy.Listener listener)
@@ -568,7 +568,7 @@ namespace lornevia.toolkit.imaging
 				// An empty option set writes nothing, not even a terminator.
 				if (options.size() > 0)
 				{
-					inner.pack((lornevia.toolkit.utility.Options)options);
+					inner.pack(options);
 				}
 				return this;
 			}

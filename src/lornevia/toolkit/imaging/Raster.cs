@@ -15,7 +15,7 @@ namespace lornevia.toolkit.imaging
 			lornevia.toolkit.imaging.Raster
 				i = null;
 			i = new lornevia.toolkit.imaging.Raster(
-				(lornevia.toolkit.Connection)connection);
+				connection);
 			return i;
 		}
 

@@ -294,7 +294,7 @@ namespace lornevia.toolkit.imaging
 			// IdleReply.
 			AsyncReply response = new AsyncReply(this);
 
-			queryIdle((Proxy.Listener) response, token);
+			queryIdle(response, token);
 			return response;
 		}
 

@@ -120,7 +120,7 @@ public sealed class Run : Proxy
     AsyncReply result = new AsyncReply(this);
     // The listener handle from addListener is packed into the request, so the InfoReply finds its
     // way to this AsyncReply.
-    new Proxy.Specific(this, RUN_QUERY_INFO).pack(addListener((Proxy.Listener)result, token)).send();
+    new Proxy.Specific(this, RUN_QUERY_INFO).pack(addListener(result, token)).send();
     return result;
   }
 

@@ -252,7 +252,7 @@ namespace lornevia.toolkit.imaging
 				Object o = lornevia.toolkit.utility.Ordinal.lookup(value, ordinals);
 				// Any unknown wire value falls back to NearestNeighbour instead of failing, e.g. a
 				// reply carrying 7 reads as NearestNeighbour.
-				return (o is InterpolationPolicy)?(InterpolationPolicy) o:(InterpolationPolicy) NearestNeighbour;
+				return (o is InterpolationPolicy)?(InterpolationPolicy) o:NearestNeighbour;
 			}
 			
 			public override Object MemberwiseClone()

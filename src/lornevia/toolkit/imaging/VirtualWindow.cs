@@ -18,7 +18,7 @@ public class VirtualWindow: Proxy, Topology.DisplayExporter, Topology.RasterExpo
     internal Proxy.LinkMap inputs;
 
     public static VirtualWindow newInstance(ImagingConnection connection){
-	return new VirtualWindow((Connection)connection);
+	return new VirtualWindow(connection);
     }
  
     /** Construct a proxy Virtual Window on the specified Server. */
@@ -126,7 +126,7 @@ public class VirtualWindow: Proxy, Topology.DisplayExporter, Topology.RasterExpo
     private AsyncResult export(System.Object token, int cookie)
     {
 	AsyncReply ar = new AsyncReply(this);
-	export((Proxy.Listener)ar, token, cookie);
+	export(ar, token, cookie);
 	return ar;
     }
     /// <summary>

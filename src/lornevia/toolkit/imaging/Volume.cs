@@ -184,7 +184,7 @@ public sealed class Volume
         this.clippingPolicy = clippingPolicy;
         // The policy goes through the generic property channel as a one-element int array at index
         // 0, not as a volume-specific message.
-        setProperty(VOLUME_CLIP_POLICY_BV_EMPTY, 0, ((int[]) new int[] {clippingPolicy.value}));
+        setProperty(VOLUME_CLIP_POLICY_BV_EMPTY, 0, (new int[] {clippingPolicy.value}));
     }
 
     public EmptyClippingPolicy getEmptyClippingPolicy()
@@ -302,7 +302,7 @@ public sealed class Volume
     {
         gradientMagnitudeScale = scale;
         // This value also goes through the generic property channel, as a one-element int array.
-        setProperty(VOLUME_GRAD_MAG_SCALE, 0, ((int[]) new int[] {gradientMagnitudeScale}));
+        setProperty(VOLUME_GRAD_MAG_SCALE, 0, (new int[] {gradientMagnitudeScale}));
     }
 
     public int getGradientMagnitudeScale()

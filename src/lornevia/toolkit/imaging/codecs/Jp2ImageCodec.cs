@@ -108,7 +108,7 @@ namespace lornevia.toolkit.imaging.codecs {
 
         public override string transferSyntax(RasterOptions opts) {
             string ts;
-            Wavelet val = (Wavelet)wavelet(opts);
+            Wavelet val = wavelet(opts);
             if (val == Wavelet.I97) {
                 ts = "1.2.840.10008.1.2.4.91";
             }
