@@ -721,7 +721,7 @@ namespace lornevia.toolkit.imaging
 
             private double rotation;
 
-            private GeometricTransformer dt;
+            private GeometricTransformer owner;
 
              private void evaluate(java.awt.Dimension window, bool isDisplay) 
              {
@@ -729,11 +729,11 @@ namespace lornevia.toolkit.imaging
                 // evaluation, or the window size or display mode changed; otherwise the cached forward and reverse
                 // arrays are reused. Because sequence starts at -1 and serial at 0, the first call
                 // always computes.
-                if(sequence == (this.dt.serial) && this.window.Equals(window) && this.display == isDisplay) 
+                if(sequence == (this.owner.serial) && this.window.Equals(window) && this.display == isDisplay) 
                 {
                     return;
                 }
-                sequence = this.dt.serial;
+                sequence = this.owner.serial;
                 this.display = isDisplay;
                 this.window.setSize(window);
                 calculate();
@@ -747,29 +747,29 @@ namespace lornevia.toolkit.imaging
                 // -90 when flipped, and 270 as -90, or as 90 when flipped, because a horizontal
                 // flip reverses the sense of the quarter turn. 0 and 180 are the same either way.
                 int orientation;
-                if(this.dt.turn == Turn.ZeroDegrees) 
+                if(this.owner.turn == Turn.ZeroDegrees) 
                 {
                     orientation = 0;
                 }
-                else if(this.dt.turn == Turn.NinetyDegrees) 
+                else if(this.owner.turn == Turn.NinetyDegrees) 
                 {
-                    orientation = !(this.dt.flip) ? 90 : -90;
+                    orientation = !(this.owner.flip) ? 90 : -90;
                 }
-                else if(this.dt.turn == Turn.OneHundredEightyDegrees) 
+                else if(this.owner.turn == Turn.OneHundredEightyDegrees) 
                 {
                     orientation = 180;
                 }
                 else 
                 {
-                    orientation = !(this.dt.flip) ? -90 : 90;
+                    orientation = !(this.owner.flip) ? -90 : 90;
                 }
                 // The flip is passed as 1 for normal and -1 for mirrored. The routine fills
                 // forward (image to screen) and reverse (screen to image) as 3x3 matrices in
                 // column order, so indices 0,1 hold the x column, 3,4 the y column and 6,7 the
                 // translation.
                 GeometricTransformer.GetTransforms(xzoom, yzoom, xshift, yshift, 
-                    this.dt.raster.width, this.dt.raster.height, uzoom, vzoom, ushift, 
-                    vshift, W, H, xcentre, ycentre, rotation, !(this.dt.flip) ? 1 : 
+                    this.owner.raster.width, this.owner.raster.height, uzoom, vzoom, ushift, 
+                    vshift, W, H, xcentre, ycentre, rotation, !(this.owner.flip) ? 1 : 
                     (-1), orientation, forward, reverse);
             }
 
@@ -807,34 +807,34 @@ namespace lornevia.toolkit.imaging
 
             private void calculate()
             {
-                java.awt.geom.Point2D tl = new java.awt.geom.Point2D.Double(this.dt.tlhc.getX(), this.dt.tlhc.getY());
-                java.awt.geom.Point2D br = new java.awt.geom.Point2D.Double(this.dt.brhc.getX(), this.dt.brhc.getY());
+                java.awt.geom.Point2D tl = new java.awt.geom.Point2D.Double(this.owner.tlhc.getX(), this.owner.tlhc.getY());
+                java.awt.geom.Point2D br = new java.awt.geom.Point2D.Double(this.owner.brhc.getX(), this.owner.brhc.getY());
                 // At 90 and 270 degrees the image is laid on its side, so the window width and
                 // height are swapped when fitting.
-                bool turn90 = this.dt.turn == Turn.NinetyDegrees || this.dt.turn == 
+                bool turn90 = this.owner.turn == Turn.NinetyDegrees || this.owner.turn == 
                     Turn.TwoHundredSeventyDegrees;
-                if(this.dt.policy == Policy.ScaleToFit) 
+                if(this.owner.policy == Policy.ScaleToFit) 
                 {
                     // Corners are inclusive, so the span is |br - tl| + 1. For example, corners 1
                     // and 512 give 512 pixels, scaled by the normalized aspect.
                     double dw = System.Math.Abs(br.getX() - tl.getX()) + 1;
-                    dw *= this.dt.aspectNormalized.x;
+                    dw *= this.owner.aspectNormalized.x;
                     double dh = System.Math.Abs(br.getY() - tl.getY()) + 1;
-                    dh *= this.dt.aspectNormalized.y;
+                    dh *= this.owner.aspectNormalized.y;
                     double wW = !(turn90) ? window.width : window.height;
                     double wH = !(turn90) ? window.height : window.width;
                     // The smaller ratio makes the whole area fit. For example, a 512x512 area with
                     // aspect 1 in a 1024x768 window gives min(2, 1.5) = 1.5 for both axes.
                     double ratio = System.Math.Min(wW / dw, wH / dh);
-                    xzoom = ratio * (this.dt.aspectNormalized.x);
-                    yzoom = ratio * (this.dt.aspectNormalized.y);
+                    xzoom = ratio * (this.owner.aspectNormalized.x);
+                    yzoom = ratio * (this.owner.aspectNormalized.y);
                     uzoom = 1.0;
                     vzoom = 1.0;
                 }
-                else if(this.dt.policy == Policy.Magnify) 
+                else if(this.owner.policy == Policy.Magnify) 
                 {
-                    xzoom = this.dt.magnification * (this.dt.aspectNormalized.x);
-                    yzoom = this.dt.magnification * (this.dt.aspectNormalized.y);
+                    xzoom = this.owner.magnification * (this.owner.aspectNormalized.x);
+                    yzoom = this.owner.magnification * (this.owner.aspectNormalized.y);
                     uzoom = 1.0;
                     vzoom = 1.0;
                 }
@@ -843,18 +843,18 @@ namespace lornevia.toolkit.imaging
                     // In the remaining case (TrueSize), the image is scaled by its pixel spacing,
                     // and uzoom and vzoom by the inverse device spacing. A device spacing of zero
                     // would make these infinite.
-                    xzoom = this.dt.pixelspacing[(0)];
-                    yzoom = this.dt.pixelspacing[(1)];
-                    uzoom = 1.0 / this.dt.devicespacing[(0)];
-                    vzoom = 1.0 / this.dt.devicespacing[(1)];
+                    xzoom = this.owner.pixelspacing[(0)];
+                    yzoom = this.owner.pixelspacing[(1)];
+                    uzoom = 1.0 / this.owner.devicespacing[(0)];
+                    vzoom = 1.0 / this.owner.devicespacing[(1)];
                 }
                 // Shifts are measured from the raster centre, so an area centred on the raster
                 // gives zero shift.
-                this.xshift = this.shift(tl.getX(), br.getX(), this.dt.raster.width / 2.0);
-                this.yshift = this.shift(tl.getY(), br.getY(), this.dt.raster.height / 2.0);
+                this.xshift = this.shift(tl.getX(), br.getX(), this.owner.raster.width / 2.0);
+                this.yshift = this.shift(tl.getY(), br.getY(), this.owner.raster.height / 2.0);
                 // An arbitrary twist applies only when there is no quarter turn and its angle is
                 // nonzero. Otherwise rotation and centre are cleared.
-                if(this.dt.twist[1] == 0 || this.dt.turn != Turn.ZeroDegrees) 
+                if(this.owner.twist[1] == 0 || this.owner.turn != Turn.ZeroDegrees) 
                 {
                     this.rotation = 0.0;
                     this.xcentre = 0.0;
@@ -865,9 +865,9 @@ namespace lornevia.toolkit.imaging
                     // The twist centre is given in raster coordinates and is converted here to an
                     // offset from the raster centre. For example, cx = 300 on a 512-wide raster
                     // gives 44.
-                    this.xcentre = this.dt.twist[2] - this.dt.raster.width * 0.5;
-                    this.ycentre = this.dt.twist[3] - this.dt.raster.height * 0.5;
-                    this.rotation = this.dt.twist[1];
+                    this.xcentre = this.owner.twist[2] - this.owner.raster.width * 0.5;
+                    this.ycentre = this.owner.twist[3] - this.owner.raster.height * 0.5;
+                    this.rotation = this.owner.twist[1];
                 }
             }
 
@@ -884,7 +884,7 @@ namespace lornevia.toolkit.imaging
 
             public Transformation(GeometricTransformer outer) 
             {
-                dt = outer;
+                owner = outer;
                 // The value -1 never equals serial, which starts at 0 and only grows, so the first
                 // evaluate always calculates.
                 sequence = -1;
