@@ -183,12 +183,12 @@ namespace lornevia.toolkit.imaging
 			private int length;
 			
 			[EditorBrowsable(EditorBrowsableState.Never)]
-			private VisibilityFilter ic;
+			private VisibilityFilter owner;
 
 			public VFS(VisibilityFilter a, int type)
 			{
 				
-				ic = a;
+				owner = a;
 				
 				offset = -1;
 				inner = new Specific(a.me(), type);
