@@ -465,7 +465,7 @@ namespace lornevia.util
 
 			[JavaFlags(32770)]
 			
-            private IntIntHashtable ec;
+            private IntIntHashtable owner;
 			private int index;
 			
 			public bool hasNext()
@@ -481,13 +481,13 @@ namespace lornevia.util
 		        }
 		        // Walks past EMPTY and DELETED slots; remain is the count at construction, so
 		        // changing the table after that can walk past the end.
-		        while (ec.keyList[index] <= MAX_UNUSED)
+		        while (owner.keyList[index] <= MAX_UNUSED)
 		        {
 		            index++;
 		        }
 		        remain--;
 		        // Post-increment makes the next call start after the slot just returned.
-		        return ec.values[index++];
+		        return owner.values[index++];
 		    }
 
 			public void  remove()
@@ -513,14 +513,14 @@ namespace lornevia.util
 			// CTOR 
 			private Iter(IntIntHashtable a)
 			{
-				ec = a;
+				owner = a;
 				if (a == null)
 				{
 					ObjectImpl.getClass(a);
 				}
 				// Snapshots count, so the number of values returned is fixed when the iterator is
 				// made.
-				remain = this.ec.count;
+				remain = this.owner.count;
 				index = 0;
 			}
 		}
