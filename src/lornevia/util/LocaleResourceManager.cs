@@ -1102,7 +1102,7 @@ namespace lornevia.util
 	{
 		public ResourceMap(LocaleResourceManager enclosingInstance, string locale, string fileBaseName, System.Reflection.Assembly baseAssembly)
 		{
-			this.ed = enclosingInstance;
+			this.owner = enclosingInstance;
 			this.locale = null;
 			this.fileBaseName = null;
 			this.baseAssembly = null;
@@ -1196,7 +1196,7 @@ namespace lornevia.util
 			String resourceName = (String)anchorPointAndResource[RESOURCEINDEX];
 						
 			if( anchorXI != null && !fileBaseName.Equals(""))
-				return ed.getResource(anchorXI, fileBaseName, resourceName, locale);
+				return owner.getResource(anchorXI, fileBaseName, resourceName, locale);
 									
 			return null;
 		}
@@ -1258,7 +1258,7 @@ namespace lornevia.util
 		private const int BASENAMEINDEX = 1;
 		private const int RESOURCEINDEX = 2;
 		
-		private LocaleResourceManager ed;
+		private LocaleResourceManager owner;
 	}
 	}
 }
