@@ -374,7 +374,7 @@ namespace lornevia.util
 			{
 				if (enclosingInstance == null)
 					throw new System.NullReferenceException();
-				this.fr = enclosingInstance;
+				this.owner = enclosingInstance;
 				{
 					// The TreeNode must exist before setSource, because the overrides below read
 					// and write it.
@@ -390,7 +390,7 @@ namespace lornevia.util
 
 			public override void  addChildNode(DataEntity obj)
 			{
-				treeNode.Nodes.Add(new ObjectNodeCLR(fr, obj).treeNode);
+				treeNode.Nodes.Add(new ObjectNodeCLR(owner, obj).treeNode);
 			}
 			public override void  removeChildNode(ObjectNode node)
 			{
@@ -519,7 +519,7 @@ namespace lornevia.util
 				}
 			}
 			private TreeNode treeNode;
-			private ObjectBrowser fr;
+			private ObjectBrowser owner;
 		}
 		// end class ObjectNodeCLR
 
