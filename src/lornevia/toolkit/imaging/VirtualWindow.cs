@@ -493,10 +493,10 @@ public class VirtualWindow: Proxy, Topology.DisplayExporter, Topology.RasterExpo
 	    private Mapping mapping;
 	    private readonly int ext;
 
-	    private long hz;
+	    private long mapAddress;
 	    private System.String file;
 	    private int size;
-	    private long ia;
+	    private long mapOffset;
 
 	    private ExportReply reply;
 
@@ -504,10 +504,10 @@ public class VirtualWindow: Proxy, Topology.DisplayExporter, Topology.RasterExpo
 	    {
 		this.reply = reply;
 		ext = message.getInt();
-		hz = message.getLong();
+		mapAddress = message.getLong();
 		file = message.pullString();
 		size = message.getInt();
-		ia = message.getLong();
+		mapOffset = message.getLong();
 		
 		this.mapping = new BufferMapping(this);
 	    }
@@ -526,8 +526,8 @@ public class VirtualWindow: Proxy, Topology.DisplayExporter, Topology.RasterExpo
 		release(ext);
 		file = null;
 		size = 0;
-		hz = 0;
-		ia = 0;
+		mapAddress = 0;
+		mapOffset = 0;
 
 		// MappedFile.clean runs 50 later through the postmaster, not inline, after the unlock has
 		// been queued.
@@ -590,11 +590,11 @@ public class VirtualWindow: Proxy, Topology.DisplayExporter, Topology.RasterExpo
 		}
 		public virtual int length() {return buffer.size;}
 		/// <summary>
-		/// The offset is narrowed to int, so only the low 32 bits of ia are returned.
+		/// The offset is narrowed to int, so only the low 32 bits of mapOffset are returned.
 		/// </summary>
-		public virtual int offset() {return (int)buffer.ia;}
+		public virtual int offset() {return (int)buffer.mapOffset;}
 		public virtual long address() {
-		    return buffer.hz;
+		    return buffer.mapAddress;
 		}
 		public virtual void dispose() {buffer.dispose();}
 	    }
