@@ -47,7 +47,7 @@ namespace lornevia.xml
         readonly string EMPTY;
         readonly string XMLNS;
 		System.Collections.ArrayList elements = new System.Collections.ArrayList();
-		java.io.Writer out_Renamed;
+		java.io.Writer writer;
 
 		/// <summary>
 		/// The line separator is read once here, so later changes to the system property do not
@@ -59,22 +59,22 @@ namespace lornevia.xml
 			xmlns = new XmlNamespaceManager(nameTable);
 			EMPTY = nameTable.add("");
 			XMLNS = nameTable.add("xmlns");
-			this.out_Renamed = @out;
+			this.writer = @out;
             newLine = java.lang.System.getProperty("line.separator");
 		}
 
 
 		public virtual void  writeStartDocument()
 		{
-            out_Renamed.write("<?xml version=");
-            out_Renamed.write((int)quoteChar);
-            out_Renamed.write("1.0");
-            out_Renamed.write((int)quoteChar);
-            out_Renamed.write(" encoding=");
-            out_Renamed.write((int)quoteChar);
-            out_Renamed.write("utf-8");
-            out_Renamed.write((int)quoteChar);
-            out_Renamed.write("?>");
+            writer.write("<?xml version=");
+            writer.write((int)quoteChar);
+            writer.write("1.0");
+            writer.write((int)quoteChar);
+            writer.write(" encoding=");
+            writer.write((int)quoteChar);
+            writer.write("utf-8");
+            writer.write((int)quoteChar);
+            writer.write("?>");
 			currentState = XmlWriter.STATE_PROLOG;
 		}
 		
@@ -144,13 +144,13 @@ namespace lornevia.xml
 				}
 			}
 			writeIndentation();
-			out_Renamed.write((char) ((sbyte) '<'));
+			writer.write((char) ((sbyte) '<'));
 			if ((System.Object) prefix != (System.Object) EMPTY)
 			{
-				out_Renamed.write(prefix);
-				out_Renamed.write((char) ((sbyte) ':'));
+				writer.write(prefix);
+				writer.write((char) ((sbyte) ':'));
 			}
-			out_Renamed.write(localName);
+			writer.write(localName);
 			currentState = XmlWriter.STATE_ELEMENT;
 			cbDepth++;
 			// Stores the qualified name, so the end tag can be written without resolving the
@@ -194,7 +194,7 @@ namespace lornevia.xml
             // Declarations go out as attributes before '>'. They are moved into nsmgr under a new
             // scope, which the matching writeEndElement pops.
             writeNamespaces();
-            out_Renamed.write((char)((sbyte)'>'));
+            writer.write((char)((sbyte)'>'));
             currentState = XmlWriter.STATE_CONTENT;
 		}
 
@@ -237,14 +237,14 @@ namespace lornevia.xml
 			if (currentState == XmlWriter.STATE_ELEMENT)
 			{
                 writeNamespaces();
-                out_Renamed.write(" />");
+                writer.write(" />");
                 forceNewLine = true;
 			}
             else {
 				writeIndentation();
-				out_Renamed.write("</");
-				out_Renamed.write(name);
-				out_Renamed.write((char) ((sbyte) '>'));
+				writer.write("</");
+				writer.write(name);
+				writer.write((char) ((sbyte) '>'));
 			}
 			nsmgr.popScope();
             // Closing the root moves to the epilog, so a second root element is not treated as
@@ -380,22 +380,22 @@ namespace lornevia.xml
 
 		public virtual void  writeAttributeStringInternal(System.String prefix, System.String localName, System.String value)
 		{
-			out_Renamed.write((char) ((sbyte) ' '));
+			writer.write((char) ((sbyte) ' '));
 			if (!prefix.Equals(EMPTY))
 			{
-				out_Renamed.write(prefix);
-				out_Renamed.write((char) ((sbyte) ':'));
+				writer.write(prefix);
+				writer.write((char) ((sbyte) ':'));
 			}
-			out_Renamed.write(localName);
-			out_Renamed.write((char) ((sbyte) '='));
-			out_Renamed.write((int) quoteChar);
+			writer.write(localName);
+			writer.write((char) ((sbyte) '='));
+			writer.write((int) quoteChar);
 			// The attribute state makes writeStringInternal escape the quote character in use. The
 			// previous state comes back afterwards.
 			int saveState = currentState;
 			currentState = XmlWriter.STATE_ATTRIBUTE;
 			writeStringInternal(value);
 			currentState = saveState;
-			out_Renamed.write((int) quoteChar);
+			writer.write((int) quoteChar);
 		}
 
 		public virtual void  writeString(System.String text)
@@ -438,15 +438,15 @@ namespace lornevia.xml
 				switch ((int) c)
 				{
 					case (int) '&': 
-						out_Renamed.write("&amp;");
+						writer.write("&amp;");
 						continue;
 					
 					case (int) '<': 
-						out_Renamed.write("&lt;");
+						writer.write("&lt;");
 						continue;
 					
 					case (int) '>': 
-						out_Renamed.write("&gt;");
+						writer.write("&gt;");
 						continue;
 					
 					default: 
@@ -458,20 +458,20 @@ namespace lornevia.xml
 					case (int) '\"': 
 						if (currentState == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\"')
 						{
-							out_Renamed.write("&quot;");
+							writer.write("&quot;");
 						}
                         else {
-							out_Renamed.write((int) c);
+							writer.write((int) c);
 						}
 						continue;
 					
 					case (int) '\'': 
 						if (currentState == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\'')
 						{
-							out_Renamed.write("&apos;");
+							writer.write("&apos;");
 						}
                         else {
-							out_Renamed.write((int) c);
+							writer.write((int) c);
 						}
 						continue;
 					
@@ -488,13 +488,13 @@ namespace lornevia.xml
 				// character become hex references, for example é becomes "&#xe9;".
 				if ((x >= 0 && x <= 0x1F) || (0x80 <= x))
 				{
-					out_Renamed.write("&#x");
-					out_Renamed.write(x.ToString("x"));
-					out_Renamed.write((char) ((sbyte) ';'));
+					writer.write("&#x");
+					writer.write(x.ToString("x"));
+					writer.write((char) ((sbyte) ';'));
 				}
 				else
 				{
-					out_Renamed.write((int) c);
+					writer.write((int) c);
 				}
 			}
 		}
@@ -515,9 +515,9 @@ namespace lornevia.xml
 				throw new System.InvalidOperationException();
 			}
 			writeIndentation();
-			out_Renamed.write("<![CDATA[");
-			out_Renamed.write(text);
-			out_Renamed.write("]]>");
+			writer.write("<![CDATA[");
+			writer.write(text);
+			writer.write("]]>");
 		}
 		
 		public virtual void  writeComment(System.String text)
@@ -532,9 +532,9 @@ namespace lornevia.xml
 			}
 			closeStartElement();
 			writeIndentation();
-			out_Renamed.write("<!--");
-			out_Renamed.write(text);
-			out_Renamed.write("-->");
+			writer.write("<!--");
+			writer.write(text);
+			writer.write("-->");
 		}
 		
 		public virtual int state()
@@ -561,8 +561,8 @@ namespace lornevia.xml
 		public virtual void  close()
 		{
 			writeEndDocument();
-			out_Renamed.flush();
-			out_Renamed.close();
+			writer.flush();
+			writer.close();
 			currentState = XmlWriter.STATE_CLOSED;
 		}
 		
@@ -587,12 +587,12 @@ namespace lornevia.xml
 			{
 				if (forceNewLine)
 				{
-					out_Renamed.write(newLine);
+					writer.write(newLine);
 					// Indentation is depth times step. For example, depth 3 with step 2 gives 6
 					// spaces.
 					for (int i = 0; i < ((int) cbDepth * intendStep); i++)
 					{
-                        out_Renamed.write((char)((sbyte)' '));
+                        writer.write((char)((sbyte)' '));
 					}
 				}
 				// The flag is set again even when no newline was written, so only the first call
