@@ -211,18 +211,18 @@ namespace lornevia.toolkit.hardcopy
 			
 			public virtual System.String[] getOptions()
 			{
-				System.String[] out_Renamed = new System.String[options.Count * 2];
+				System.String[] pairs = new System.String[options.Count * 2];
 				lock (options)
 				{
 					int i = 0;
 					for (System.Collections.IEnumerator iter = options.Keys.GetEnumerator(); iter.MoveNext(); )
 					{
 						System.Object key = iter.Current;
-						out_Renamed[i++] = ((System.String) key);
-						out_Renamed[i++] = System.Convert.ToString(options[key]);
+						pairs[i++] = ((System.String) key);
+						pairs[i++] = System.Convert.ToString(options[key]);
 					}
 				}
-				return out_Renamed;
+				return pairs;
 			}
 			
 			public override System.String ToString()
