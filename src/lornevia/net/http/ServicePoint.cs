@@ -179,12 +179,12 @@ namespace lornevia.net.http
 		{
 			return limit_Renamed_Field;
 		}
-		public virtual void  limit(int value_Renamed)
+		public virtual void  limit(int value)
 		{
 			ServicePoint servicePoint = this;
 			lock (this.lock_Renamed)
 			{
-				limit_Renamed_Field = System.Math.Min(System.Math.Max(1, value_Renamed), 64);
+				limit_Renamed_Field = System.Math.Min(System.Math.Max(1, value), 64);
 				// When the limit drops, the oldest idle connections are closed until the total
 				// fits. Active connections are never closed here.
 				while (idle.Count > 0 && idle.Count + active.size() > limit_Renamed_Field)

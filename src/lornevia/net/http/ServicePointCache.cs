@@ -110,9 +110,9 @@ namespace lornevia.net.http
 		{
 			return limit_Renamed_Field;
 		}
-		public virtual void  limit(int value_Renamed)
+		public virtual void  limit(int value)
 		{
-			limit_Renamed_Field = value_Renamed;
+			limit_Renamed_Field = value;
 		}
 		public virtual int idleTimeout()
 		{

@@ -192,9 +192,9 @@ namespace lornevia.toolkit.imaging
 			return this.lim3;
 		}
 
-		public virtual void  setTransformer3D(lornevia.toolkit.imaging.Topology.Transform3Exporter value_Renamed)
+		public virtual void  setTransformer3D(lornevia.toolkit.imaging.Topology.Transform3Exporter value)
 		{
-			this.xform = (lornevia.toolkit.imaging.Topology.Transform3Exporter) setInput((lornevia.toolkit.Proxy) this.xform, (lornevia.toolkit.Proxy) value_Renamed, 5);
+			this.xform = (lornevia.toolkit.imaging.Topology.Transform3Exporter) setInput((lornevia.toolkit.Proxy) this.xform, (lornevia.toolkit.Proxy) value, 5);
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.Transform3Exporter getTransformer3D()
@@ -246,14 +246,14 @@ namespace lornevia.toolkit.imaging
 			return this.ambient;
 		}
 
-		public virtual void  setAmbient(lornevia.toolkit.imaging.Topology.LightExporter value_Renamed)
+		public virtual void  setAmbient(lornevia.toolkit.imaging.Topology.LightExporter value)
 		{
-			if (this.ambient == value_Renamed)
+			if (this.ambient == value)
 				return ;
-			this.ambient = (lornevia.toolkit.imaging.Topology.LightExporter) setInput((lornevia.toolkit.Proxy) this.ambient, (lornevia.toolkit.Proxy) value_Renamed, 6);
+			this.ambient = (lornevia.toolkit.imaging.Topology.LightExporter) setInput((lornevia.toolkit.Proxy) this.ambient, (lornevia.toolkit.Proxy) value, 6);
 			if (this.ambient != null)
 			{
-				new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_AMBIENT_LIGHT.value).pack(0).pack(((lornevia.toolkit.Proxy) value_Renamed).handle).send();
+				new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_AMBIENT_LIGHT.value).pack(0).pack(((lornevia.toolkit.Proxy) value).handle).send();
 			}
 		}
 
@@ -291,9 +291,9 @@ namespace lornevia.toolkit.imaging
 			}
 		}
 
-		public virtual void  setZoom(double value_Renamed)
+		public virtual void  setZoom(double value)
 		{
-			this.zoom = (value_Renamed > MAX_ZOOM)?MAX_ZOOM:((value_Renamed < MIN_ZOOM)?MIN_ZOOM:value_Renamed);
+			this.zoom = (value > MAX_ZOOM)?MAX_ZOOM:((value < MIN_ZOOM)?MIN_ZOOM:value);
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_ZOOM.value).pack(this.zoom).send();
 		}
 
@@ -303,9 +303,9 @@ namespace lornevia.toolkit.imaging
 			return result;
 		}
 
-		public virtual void  setAtomic(bool value_Renamed)
+		public virtual void  setAtomic(bool value)
 		{
-			this.atomic = value_Renamed;
+			this.atomic = value;
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_ATOMIC.value).pack(0).pack(this.atomic).send();
 		}
 
@@ -367,9 +367,9 @@ namespace lornevia.toolkit.imaging
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(24)]
-			public static CompositeProjector.Property lookup(int value_Renamed)
+			public static CompositeProjector.Property lookup(int value)
 			{
-				return (CompositeProjector.Property) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.Property.ordinals);
+				return (CompositeProjector.Property) lornevia.toolkit.utility.Ordinal.lookup(value, CompositeProjector.Property.ordinals);
 			}
 			
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -383,9 +383,9 @@ namespace lornevia.toolkit.imaging
 		}
 
 
-		public virtual void  setColorMode(lornevia.toolkit.imaging.CompositeProjector.ColorMode value_Renamed)
+		public virtual void  setColorMode(lornevia.toolkit.imaging.CompositeProjector.ColorMode value)
 		{
-			this.color = value_Renamed;
+			this.color = value;
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_COLOUR_MODE.value).pack(0).pack(this.color.value).send();
 		}
 
@@ -394,9 +394,9 @@ namespace lornevia.toolkit.imaging
 			return this.color;
 		}
 
-		public virtual void  setQuality(double value_Renamed)
+		public virtual void  setQuality(double value)
 		{
-			this.quality = (value_Renamed > MAX_QUALITY)?MAX_QUALITY:((value_Renamed < MIN_QUALITY)?MIN_QUALITY:value_Renamed);
+			this.quality = (value > MAX_QUALITY)?MAX_QUALITY:((value < MIN_QUALITY)?MIN_QUALITY:value);
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_QUALITY.value).pack(this.quality).send();
 		}
 
@@ -406,9 +406,9 @@ namespace lornevia.toolkit.imaging
 			return result;
 		}
 
-		public virtual void  setPreprocess(double value_Renamed)
+		public virtual void  setPreprocess(double value)
 		{
-			this.preprocess = value_Renamed;
+			this.preprocess = value;
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_PREPROCESS.value).pack(0).pack(com.ms.vjsharp.util.Utilities.doubleToInt(this.preprocess * MAX_ZOOM)).send();
 		}
 
@@ -418,9 +418,9 @@ namespace lornevia.toolkit.imaging
 			return result;
 		}
 
-        public virtual void setBackground(int value_Renamed)
+        public virtual void setBackground(int value)
 		{
-			this.background = value_Renamed;
+			this.background = value;
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_BACKGROUND.value).pack(0).pack(this.background).send();
 		}
 
@@ -548,9 +548,9 @@ namespace lornevia.toolkit.imaging
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(24)]
-				public static CompositeProjector.CoordinateReply.ReplyStatus lookup(int value_Renamed)
+				public static CompositeProjector.CoordinateReply.ReplyStatus lookup(int value)
 				{
-					return (CompositeProjector.CoordinateReply.ReplyStatus) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CoordinateReply.ReplyStatus.ordinals);
+					return (CompositeProjector.CoordinateReply.ReplyStatus) lornevia.toolkit.utility.Ordinal.lookup(value, CompositeProjector.CoordinateReply.ReplyStatus.ordinals);
 				}
 
 				[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -581,14 +581,14 @@ namespace lornevia.toolkit.imaging
                     Signed16 = new PixelFormat("Signed 16-bit", 3);
                 }
 
-				private PixelFormat(string name, int value_Renamed) : base(name, value_Renamed, CompositeProjector.CoordinateReply.PixelFormat.ordinals)
+				private PixelFormat(string name, int value) : base(name, value, CompositeProjector.CoordinateReply.PixelFormat.ordinals)
 				{
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(24)]
-				public static CompositeProjector.CoordinateReply.PixelFormat lookup(int value_Renamed)
+				public static CompositeProjector.CoordinateReply.PixelFormat lookup(int value)
 				{
-					return (CompositeProjector.CoordinateReply.PixelFormat) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CoordinateReply.PixelFormat.ordinals);
+					return (CompositeProjector.CoordinateReply.PixelFormat) lornevia.toolkit.utility.Ordinal.lookup(value, CompositeProjector.CoordinateReply.PixelFormat.ordinals);
 				}
 
 				[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -682,14 +682,14 @@ namespace lornevia.toolkit.imaging
                 Shaded = new CompositingType("Shaded", 3);
             }
 
-			private CompositingType(string name, int value_Renamed) : base(name, value_Renamed, CompositeProjector.CompositingType.ordinals)
+			private CompositingType(string name, int value) : base(name, value, CompositeProjector.CompositingType.ordinals)
 			{
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(24)]
-			public static CompositeProjector.CompositingType lookup(int value_Renamed)
+			public static CompositeProjector.CompositingType lookup(int value)
 			{
-                return (CompositeProjector.CompositingType) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CompositingType.ordinals);
+                return (CompositeProjector.CompositingType) lornevia.toolkit.utility.Ordinal.lookup(value, CompositeProjector.CompositingType.ordinals);
 			}
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -720,9 +720,9 @@ namespace lornevia.toolkit.imaging
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(24)]
-			public static CompositeProjector.ColorMode lookup(int value_Renamed)
+			public static CompositeProjector.ColorMode lookup(int value)
 			{
-                return (CompositeProjector.ColorMode)lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, ColorMode.ordinals);
+                return (CompositeProjector.ColorMode)lornevia.toolkit.utility.Ordinal.lookup(value, ColorMode.ordinals);
 			}
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -891,7 +891,7 @@ namespace lornevia.toolkit.imaging
                     GreySigned = new Format("Grey signed", 3);
                 }
 
-				private Format(string name, int value_Renamed) : base(name, value_Renamed, CompositeProjector.PixelFormatEvent.Format.ordinals)
+				private Format(string name, int value) : base(name, value, CompositeProjector.PixelFormatEvent.Format.ordinals)
 				{
 				}
 
@@ -1011,7 +1011,7 @@ namespace lornevia.toolkit.imaging
                 Mixed = new SceneMode("Mixed", 2);
             }
 
-			private SceneMode(string name, int value_Renamed) : base(name, value_Renamed, CompositeProjector.SceneMode.ordinals)
+			private SceneMode(string name, int value) : base(name, value, CompositeProjector.SceneMode.ordinals)
 			{
 			}
 
