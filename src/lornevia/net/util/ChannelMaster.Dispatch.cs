@@ -125,11 +125,11 @@ namespace lornevia.net.util
             {
                 try
                 {
-                    channel.register(__Outer.selector, flags, attachment);
+                    channel.register(owner.selector, flags, attachment);
                 }
                 catch (java.lang.Exception e)
                 {
-                    __Outer.logger().error(e);
+                    owner.logger().error(e);
                 }
             }
         }
@@ -139,7 +139,7 @@ namespace lornevia.net.util
             /// <summary>Cancels every key the attachment is registered with.</summary>
             public virtual void run()
             {
-                Iterator keys = __Outer.selector.keys().iterator();
+                Iterator keys = owner.selector.keys().iterator();
                 while (keys.hasNext())
                 {
                     SelectionKey key = (SelectionKey) keys.next();
@@ -261,20 +261,20 @@ namespace lornevia.net.util
                 {
                     try
                     {
-                        __Outer.inner.configureBlocking(false);
-                        if (__Outer.inner.connect(address))
+                        owner.inner.configureBlocking(false);
+                        if (owner.inner.connect(address))
                         {
-                            __Outer.register(SelectionKey.OP_READ);
-                            __Outer.connected();
+                            owner.register(SelectionKey.OP_READ);
+                            owner.connected();
                         }
                         else
                         {
-                            __Outer.register(SelectionKey.OP_CONNECT);
+                            owner.register(SelectionKey.OP_CONNECT);
                         }
                     }
                     catch (java.lang.Exception e)
                     {
-                        __Outer.disconnect(e);
+                        owner.disconnect(e);
                     }
                 }
             }

@@ -306,7 +306,7 @@ namespace lornevia.net.util
         {
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
             [com.ms.vjsharp.cor.JavaFlags(32770)]
-            private ChannelMaster __Outer;
+            private ChannelMaster owner;
             
             [com.ms.vjsharp.cor.JavaFlags(16)]
             public readonly Selectable attachment;
@@ -317,12 +317,12 @@ namespace lornevia.net.util
             [com.ms.vjsharp.cor.JavaFlags(16)]
             public readonly int flags;
             
-            public RegisterTask(ChannelMaster __Outer, SelectableChannel channel, int flags, Selectable attachment)
+            public RegisterTask(ChannelMaster owner, SelectableChannel channel, int flags, Selectable attachment)
             {
-                this.__Outer = __Outer;
-                if (__Outer == null)
+                this.owner = owner;
+                if (owner == null)
                 {
-                    ObjectImpl.getClass(__Outer);
+                    ObjectImpl.getClass(owner);
                 }
                 this.channel = channel;
                 this.flags = flags;
@@ -337,17 +337,17 @@ namespace lornevia.net.util
         {
             [com.ms.vjsharp.cor.JavaFlags(32770)]
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-            private ChannelMaster __Outer;
+            private ChannelMaster owner;
             
             [com.ms.vjsharp.cor.JavaFlags(16)]
             public readonly Selectable attachment;
             
-            public RevokeTask(ChannelMaster __Outer, Selectable attachment)
+            public RevokeTask(ChannelMaster owner, Selectable attachment)
             {
-                this.__Outer = __Outer;
-                if (__Outer == null)
+                this.owner = owner;
+                if (owner == null)
                 {
-                    ObjectImpl.getClass(__Outer);
+                    ObjectImpl.getClass(owner);
                 }
                 this.attachment = attachment;
             }
@@ -370,12 +370,12 @@ namespace lornevia.net.util
             private ChannelMaster master;
             
             [com.ms.vjsharp.cor.JavaFlags(0)]
-            public SpinProbe(ChannelMaster __Outer)
+            public SpinProbe(ChannelMaster owner)
             {
-                master = __Outer;
-                if (__Outer == null)
+                master = owner;
+                if (owner == null)
                 {
-                    ObjectImpl.getClass(__Outer);
+                    ObjectImpl.getClass(owner);
                 }
                 this.stamp = java.lang.System.currentTimeMillis();
                 this.limit = Preference.getInt(java.lang.Class.FromType(typeof(ChannelMaster)), "selector.probe.limit", 256);
@@ -615,21 +615,21 @@ namespace lornevia.net.util
             {
                 [com.ms.vjsharp.cor.JavaFlags(32770)]
                 [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-                private Channel __Outer;
+                private Channel owner;
                 
                 public virtual void run()
                 {
                     // Adding write interest lets the master send queued data once the socket can
                     // take it; reading stays enabled.
-                    __Outer.interest(SelectionKey.OP_READ | SelectionKey.OP_WRITE);
+                    owner.interest(SelectionKey.OP_READ | SelectionKey.OP_WRITE);
                 }
                 
-                public WriteRequest(Channel __Outer)
+                public WriteRequest(Channel owner)
                 {
-                    this.__Outer = __Outer;
-                    if (__Outer == null)
+                    this.owner = owner;
+                    if (owner == null)
                     {
-                        ObjectImpl.getClass(__Outer);
+                        ObjectImpl.getClass(owner);
                     }
                 }
             }
@@ -641,21 +641,21 @@ namespace lornevia.net.util
             {
                 [com.ms.vjsharp.cor.JavaFlags(32770)]
                 [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-                private Channel __Outer;
+                private Channel owner;
                 
                 public virtual void run()
                 {
                     // Closing goes through disconnect with a ClosedChannelException as the reason
                     // given for the close.
-                    __Outer.disconnect(new ClosedChannelException());
+                    owner.disconnect(new ClosedChannelException());
                 }
                 
-                public CloseRequest(Channel __Outer)
+                public CloseRequest(Channel owner)
                 {
-                    this.__Outer = __Outer;
-                    if (__Outer == null)
+                    this.owner = owner;
+                    if (owner == null)
                     {
-                        ObjectImpl.getClass(__Outer);
+                        ObjectImpl.getClass(owner);
                     }
                 }
             }
@@ -667,17 +667,17 @@ namespace lornevia.net.util
             {
                 [com.ms.vjsharp.cor.JavaFlags(32770)]
                 [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-                private Channel __Outer;
+                private Channel owner;
                 
                 [com.ms.vjsharp.cor.JavaFlags(16)]
                 public readonly SocketAddress address;
                 
-                public ConnectRequest(Channel __Outer, SocketAddress address)
+                public ConnectRequest(Channel owner, SocketAddress address)
                 {
-                    this.__Outer = __Outer;
-                    if (__Outer == null)
+                    this.owner = owner;
+                    if (owner == null)
                     {
-                        ObjectImpl.getClass(__Outer);
+                        ObjectImpl.getClass(owner);
                     }
                     this.address = address;
                 }
