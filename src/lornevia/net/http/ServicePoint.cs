@@ -163,12 +163,12 @@ namespace lornevia.net.http
 		/// This is the cap on active plus idle connections for one host. The limit setter keeps it
 		/// within 1 to 64.
 		/// </summary>
-		private int limit_Renamed_Field = 3;
+		private int connectionLimit = 3;
 		private int timeout = 30000;
 		private HashSet active = new HashSet();
 		private System.Collections.ArrayList idle = new System.Collections.ArrayList(10);
 		private System.Collections.ArrayList queue = new System.Collections.ArrayList();
-		private object lock_Renamed = new object();
+		private object mutex = new object();
 		public ServicePoint(long session, ServicePoint.Context context, java.util.concurrent.Executor executor)
 		{
 			this.session = session;
@@ -177,17 +177,17 @@ namespace lornevia.net.http
 		}
 		public virtual int limit()
 		{
-			return limit_Renamed_Field;
+			return connectionLimit;
 		}
 		public virtual void  limit(int value)
 		{
 			ServicePoint servicePoint = this;
-			lock (this.lock_Renamed)
+			lock (this.mutex)
 			{
-				limit_Renamed_Field = System.Math.Min(System.Math.Max(1, value), 64);
+				connectionLimit = System.Math.Min(System.Math.Max(1, value), 64);
 				// When the limit drops, the oldest idle connections are closed until the total
 				// fits. Active connections are never closed here.
-				while (idle.Count > 0 && idle.Count + active.size() > limit_Renamed_Field)
+				while (idle.Count > 0 && idle.Count + active.size() > connectionLimit)
 				{
 					ServicePoint.Connection c = (ServicePoint.Connection) idle[0];
 					idle.RemoveAt(0);
@@ -207,7 +207,7 @@ namespace lornevia.net.http
 		public virtual void request(ServicePoint.Requestor requestor, System.Object state)
 		{
 			ServicePoint sp = this;
-			lock (this.lock_Renamed)
+			lock (this.mutex)
 			{
 				queue.Add(new ServicePoint.Worker(this, requestor, state));
 				sp.schedule();
@@ -215,7 +215,7 @@ namespace lornevia.net.http
 		}
 		public virtual void  purge()
 		{
-			lock (lock_Renamed)
+			lock (mutex)
 			{
                 for (var index = 0; index < idle.Count; ++index)
                 {
@@ -233,11 +233,11 @@ namespace lornevia.net.http
 		}
 		private void schedule()
 		{
-			lock (lock_Renamed)
+			lock (mutex)
 			{
 				// Nothing is dispatched while the active count is at the limit. Queued workers
 				// wait until park frees a slot.
-				if (queue.Count == 0 || active.size() >= limit_Renamed_Field)
+				if (queue.Count == 0 || active.size() >= connectionLimit)
 					return ;
 				ServicePoint.Worker worker = (ServicePoint.Worker) queue[0];
 				queue.RemoveAt(0);
@@ -268,7 +268,7 @@ namespace lornevia.net.http
 		private void  park(ServicePoint.Worker worker)
 		{
 			ServicePoint sp = this;
-			lock (this.lock_Renamed)
+			lock (this.mutex)
 			{
 				active.remove(worker);
 				ServicePoint.Connection connection = worker.connection;

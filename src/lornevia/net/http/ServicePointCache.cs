@@ -39,7 +39,7 @@ namespace lornevia.net.http
 		private int pace = 5000;
 		private TimerTask task;
 		private readonly java.lang.Runnable purger;
-		private int limit_Renamed_Field = 2;
+		private int connectionLimit = 2;
 		private int timeout = 30000;
 		/// <exception cref="java.io.IOException">Thrown
 		/// </exception>
@@ -80,7 +80,7 @@ namespace lornevia.net.http
 					point = new ServicePoint(session, context, taskExecutor);
 					// New points take the cache's current limit and timeout. Later changes to the
 					// cache do not reach points that already exist.
-					point.limit(limit_Renamed_Field);
+					point.limit(connectionLimit);
 					point.idleTimeout(timeout);
 					context2point.put(context, point);
 				}
@@ -108,11 +108,11 @@ namespace lornevia.net.http
 		}
 		public virtual int limit()
 		{
-			return limit_Renamed_Field;
+			return connectionLimit;
 		}
 		public virtual void  limit(int value)
 		{
-			limit_Renamed_Field = value;
+			connectionLimit = value;
 		}
 		public virtual int idleTimeout()
 		{
