@@ -59,14 +59,14 @@ namespace lornevia.util{
 		/// <param name="prev">
 		/// </param>
 		[com.ms.vjsharp.cor.JavaFlags(18)]
-		void  remove(Reference ref_Renamed, Reference prev)
+		void  remove(Reference entry, Reference prev)
 		{
-			// The caller passes the live predecessor of ref_Renamed, or null when it is the head.
+			// The caller passes the live predecessor of entry, or null when it is the head.
 			// Its own next link is left intact so a walk in progress can still step past it.
 			if (prev == null)
-				head = ref_Renamed.next;
+				head = entry.next;
 			else
-				prev.next = ref_Renamed.next;
+				prev.next = entry.next;
 			size--;
 		}
 
@@ -82,35 +82,35 @@ namespace lornevia.util{
 			if (listener == null)
 				return ;
 			
-			Reference ref_Renamed;
+			Reference entry;
 			Reference prev = null;
 			
 			// retrieve, save the next reference in the previous one, and clear dead entries
-			for (ref_Renamed = head; ref_Renamed != null; ref_Renamed = ref_Renamed.next)
+			for (entry = head; entry != null; entry = entry.next)
 			{
 				// Each visit unlinks nodes whose listener was collected. prev is not advanced past
 				// an unlinked node, so it always names the last live node seen.
-				java.util.EventListener l = (java.util.EventListener) ref_Renamed.get();
+				java.util.EventListener l = (java.util.EventListener) entry.get();
 				
 				// Duplicates are found by reference identity, so an equal but distinct listener is
 				// added again.
 				if (l == null)
-					_this.remove(ref_Renamed, prev);
+					_this.remove(entry, prev);
 				else if (l == listener)
 					return ;
 				else
-					prev = ref_Renamed;
+					prev = entry;
 			}
 			
 			// add new entry at end of list
-			ref_Renamed = new Reference(listener);
+			entry = new Reference(listener);
 			
 			// After the walk, prev is the last live node, or null when none survived, so the new
 			// node always goes at the tail.
 			if (prev == null)
-				head = ref_Renamed;
+				head = entry;
 			else
-				prev.next = ref_Renamed;
+				prev.next = entry;
 			size++;
 		}
 		
@@ -128,21 +128,21 @@ namespace lornevia.util{
 			
 			Reference prev = null;
 			
-			for (Reference ref_Renamed = head; ref_Renamed != null; ref_Renamed = ref_Renamed.next)
+			for (Reference entry = head; entry != null; entry = entry.next)
 			{
-				java.util.EventListener l = (java.util.EventListener) ref_Renamed.get();
+				java.util.EventListener l = (java.util.EventListener) entry.get();
 				
 				// Matching here uses Equals, and only the first match is unlinked. Dead nodes
 				// before it are pruned on the way; those after it are not.
 				if (l == null)
-					_this.remove(ref_Renamed, prev);
+					_this.remove(entry, prev);
 				else if (l.Equals(listener))
 				{
-					_this.remove(ref_Renamed, prev);
+					_this.remove(entry, prev);
 					break;
 				}
 				else
-					prev = ref_Renamed;
+					prev = entry;
 			}
 		}
 		
@@ -172,16 +172,16 @@ namespace lornevia.util{
 			Reference prev = null;
 			java.util.EventListener[] eventListeners = new java.util.EventListener[size];
 
-			for (Reference ref_Renamed = head; ref_Renamed != null; ref_Renamed = ref_Renamed.next)
+			for (Reference entry = head; entry != null; entry = entry.next)
 			{
-				java.util.EventListener l = (java.util.EventListener) ref_Renamed.get();
+				java.util.EventListener l = (java.util.EventListener) entry.get();
 
 				if (l == null)
-					_this.remove(ref_Renamed, prev);
+					_this.remove(entry, prev);
 				else
 				{
 					eventListeners[i++] = l;
-					prev = ref_Renamed;
+					prev = entry;
 				}
 			}
 
@@ -208,18 +208,18 @@ namespace lornevia.util{
 			Reference prev = null;
 			java.lang.@ref.WeakReference[] references = new java.lang.@ref.WeakReference[size];
 
-			for (Reference ref_Renamed = head; ref_Renamed != null; ref_Renamed = ref_Renamed.next)
+			for (Reference entry = head; entry != null; entry = entry.next)
 			{
-				java.util.EventListener l = (java.util.EventListener) ref_Renamed.get();
+				java.util.EventListener l = (java.util.EventListener) entry.get();
 
 				if (l == null)
-					_this.remove(ref_Renamed, prev);
+					_this.remove(entry, prev);
 				else
 				{
 					// The Reference nodes themselves are handed out; holding one keeps the node
 					// alive but not its listener.
-					references[i++] = ref_Renamed;
-					prev = ref_Renamed;
+					references[i++] = entry;
+					prev = entry;
 				}
 			}
 
