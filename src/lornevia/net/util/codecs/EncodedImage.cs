@@ -341,10 +341,10 @@ namespace lornevia.net.util.codecs
 			// The view covers only the bytes written so far, from zero up to the current position,
 			// and keeps the source byte order. The source buffer's position and limit stay
 			// untouched.
-			java.nio.ByteBuffer data_Renamed = cd.duplicate().order(cd.order());
-			data_Renamed.position(0);
-			data_Renamed.limit(cd.position());
-			return data_Renamed;
+			java.nio.ByteBuffer view = cd.duplicate().order(cd.order());
+			view.position(0);
+			view.limit(cd.position());
+			return view;
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(20)]
