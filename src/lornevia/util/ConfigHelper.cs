@@ -173,8 +173,8 @@ namespace lornevia.util
 		{
 			// The cast assumes the configType attribute yields a String array; any other array
 			// type throws InvalidCastException and does not fall back to the default.
-			System.String[] value_Renamed = (System.String[]) getProperty(dataSet, configType, name);
-            return value_Renamed != null && value_Renamed.Length != 0?value_Renamed[0]:defaultValue;
+			System.String[] value = (System.String[]) getProperty(dataSet, configType, name);
+            return value != null && value.Length != 0?value[0]:defaultValue;
 		}
 		
 		/// <summary> Get int value of first configuration property data set in the given data
@@ -197,8 +197,8 @@ namespace lornevia.util
 		public static int getInt(DataSet dataSet, int configType, System.String name, int defaultValue)
 		{
 			// Same cast rule: the attribute type must produce an int array.
-			int[] value_Renamed = (int[]) getProperty(dataSet, configType, name);
-            return value_Renamed != null && value_Renamed.Length != 0 ? value_Renamed[0] : defaultValue;
+			int[] value = (int[]) getProperty(dataSet, configType, name);
+            return value != null && value.Length != 0 ? value[0] : defaultValue;
 		}
 		
 		/// <summary> Get double value of first configuration property data set in the given data
@@ -220,8 +220,8 @@ namespace lornevia.util
 		/// </seealso>
 		public static double getDouble(DataSet dataSet, int configType, System.String name, double defaultValue)
 		{
-			double[] value_Renamed = (double[]) getProperty(dataSet, configType, name);
-            return value_Renamed != null && value_Renamed.Length != 0 ? value_Renamed[0] : defaultValue;
+			double[] value = (double[]) getProperty(dataSet, configType, name);
+            return value != null && value.Length != 0 ? value[0] : defaultValue;
 		}
 		
 		/// <summary> Get data set value of first configuration property data set in the given
@@ -243,8 +243,8 @@ namespace lornevia.util
 		/// </seealso>
 		public static DataSet getDataSet(DataSet dataSet, int configType, System.String name, DataSet defaultValue)
 		{
-			DataSet[] value_Renamed = (DataSet[]) getProperty(dataSet, configType, name);
-            return value_Renamed != null && value_Renamed.Length != 0 ? value_Renamed[0] : defaultValue;
+			DataSet[] value = (DataSet[]) getProperty(dataSet, configType, name);
+            return value != null && value.Length != 0 ? value[0] : defaultValue;
 		}
 		
 		/// <summary> Set value of first configuration property data set in the given data set
