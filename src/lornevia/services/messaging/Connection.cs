@@ -123,8 +123,8 @@ namespace lornevia.services.messaging
 			// yields an empty iterator, never null.
 			if (resultSet.size() > 0)
 			{
-                SequenceAttribute value_Renamed = (SequenceAttribute) resultSet.get(0);
-                pending = value_Renamed.iterator();
+                SequenceAttribute value = (SequenceAttribute) resultSet.get(0);
+                pending = value.iterator();
 			}
 			else
 			{
@@ -147,8 +147,8 @@ namespace lornevia.services.messaging
 			java.util.Iterator suspended;
 			if (resultSet.size() > 0)
 			{
-                SequenceAttribute value_Renamed = (SequenceAttribute) resultSet.get(0);
-                suspended = value_Renamed.iterator();
+                SequenceAttribute value = (SequenceAttribute) resultSet.get(0);
+                suspended = value.iterator();
 			}
 			else
 			{
@@ -195,7 +195,7 @@ namespace lornevia.services.messaging
 			DataSet parse = transact(message);
 			DataAttribute da;
 			
-			System.Object response_Renamed;
+			System.Object response;
 			
 			// The reply is tested in the order text, set, number, bool, and the first field
 			// present decides the result type; when none is present the result is null.
@@ -203,7 +203,7 @@ namespace lornevia.services.messaging
 			if (da != null)
 			{
 				// A field that is present but empty gives null.
-				response_Renamed = da.size()  <= 0 ? null : da.getAt(0);
+				response = da.size()  <= 0 ? null : da.getAt(0);
 			}
 			else
 			{
@@ -215,20 +215,20 @@ namespace lornevia.services.messaging
 
 					for (System.Int32 i = 0; i < da.size(); i++)
 					{
-						DataSet value_Renamed = (DataSet) da.getAt(i);
+						DataSet value = (DataSet) da.getAt(i);
 						// Wrapped set entries are unwrapped to their first value, and empty
 						// wrappers are dropped, so the list can be shorter than the attribute.
-						if ((System.Object) value_Renamed.definition() != (System.Object) Packet.Respond.Set.def)
+						if ((System.Object) value.definition() != (System.Object) Packet.Respond.Set.def)
 						{
-							temp.add(value_Renamed);
+							temp.add(value);
 						}
-						else if (value_Renamed.size() > 0)
+						else if (value.size() > 0)
 						{
-							temp.add(value_Renamed.getAt(0));
+							temp.add(value.getAt(0));
 						}
 					}
 
-					response_Renamed = temp;
+					response = temp;
 				}
 				else
 				{
@@ -236,7 +236,7 @@ namespace lornevia.services.messaging
 					
 					if (da != null)
 					{
-						response_Renamed = da.size() <= 0 ? null : da.getAt(0);
+						response = da.size() <= 0 ? null : da.getAt(0);
 					}
 					else
 					{
@@ -246,18 +246,18 @@ namespace lornevia.services.messaging
                             // The bool arrives as an Integer, and any non-zero value counts as
                             // true.
                             java.lang.Boolean bVal = da.size() > 0 ? new java.lang.Boolean(((java.lang.Integer) da.getAt(0)).intValue() != 0) : null;
-							response_Renamed = bVal;
+							response = bVal;
 							
 						}
 						else
 						{
-							response_Renamed = null;
+							response = null;
 						}
 					}
 				}
 			}
 			
-			return response_Renamed;
+			return response;
 		}
 		
 		[JavaThrownExceptions("1;java/rmi/RemoteException;")]
