@@ -25,14 +25,12 @@ namespace lornevia.toolkit.imaging
 
 		public static double getMinimumZoom()
 		{
-			double result = MIN_ZOOM;
-			return result;
+			return MIN_ZOOM;
 		}
 
 		public static double getMaximumZoom()
 		{
-			double result = MAX_ZOOM;
-			return result;
+			return MAX_ZOOM;
 		}
 
 		public static double getMinimumQuality()
@@ -299,8 +297,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual double getZoom()
 		{
-			double result = this.zoom;
-			return result;
+			return this.zoom;
 		}
 
 		public virtual void  setAtomic(bool value)
@@ -402,8 +399,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual double getQuality()
 		{
-			double result = this.quality;
-			return result;
+			return this.quality;
 		}
 
 		public virtual void  setPreprocess(double value)
@@ -414,8 +410,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual double getPreprocess()
 		{
-			double result = this.preprocess;
-			return result;
+			return this.preprocess;
 		}
 
         public virtual void setBackground(int value)
@@ -869,8 +864,7 @@ namespace lornevia.toolkit.imaging
 
 			public float getScalar()
 			{
-				float result = this.scalar;
-				return result;
+				return this.scalar;
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(57)]

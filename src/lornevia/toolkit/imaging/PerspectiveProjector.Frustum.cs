@@ -56,8 +56,7 @@ namespace lornevia.toolkit.imaging
 			
 			public double getLeft()
 			{
-				double result = left;
-				return result;
+				return left;
 			}
 			
 			public void  setRight(double value)
@@ -67,8 +66,7 @@ namespace lornevia.toolkit.imaging
 			
 			public double getRight()
 			{
-				double result = right;
-				return result;
+				return right;
 			}
 			
 			public void  setTop(double value)
@@ -78,8 +76,7 @@ namespace lornevia.toolkit.imaging
 			
 			public double getTop()
 			{
-				double result = top;
-				return result;
+				return top;
 			}
 			
 			public void  setBottom(double value)
@@ -89,8 +86,7 @@ namespace lornevia.toolkit.imaging
 			
 			public double getBottom()
 			{
-				double result = bottom;
-				return result;
+				return bottom;
 			}
 			
 			public void  setNear(double value)
@@ -100,8 +96,7 @@ namespace lornevia.toolkit.imaging
 			
 			public double getNear()
 			{
-				double result = near;
-				return result;
+				return near;
 			}
 			
 			public void  setFar(double value)
@@ -111,8 +106,7 @@ namespace lornevia.toolkit.imaging
 			
 			public double getFar()
 			{
-				double result = far;
-				return result;
+				return far;
 			}
 			
 			public void  copy(lornevia.toolkit.imaging.PerspectiveProjector.Frustum toCopy)

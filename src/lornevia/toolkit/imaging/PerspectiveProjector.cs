@@ -374,8 +374,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             it.pack(this.zoom);
             it.send();
 
-            double ret = this.zoom;
-            return ret;
+            return this.zoom;
         }
 
         public double getZoom()
@@ -1220,8 +1219,7 @@ public sealed partial class PerspectiveProjector : lornevia.toolkit.Proxy, lorne
             }
             public float getScalar()
             {
-                float ret = this.scalar;
-                return ret;
+                return this.scalar;
             }
             #region Format enum
             public sealed class Format : lornevia.toolkit.utility.Ordinal

@@ -83,8 +83,7 @@ namespace lornevia.toolkit.imaging
 
         public float getInteractivity()
         {
-            float num = this.interactivity;
-            return num;
+            return this.interactivity;
         }
 
         public void setInterpolation(Reconstructor.Interpolation policy)

@@ -557,15 +557,13 @@ namespace lornevia.toolkit.imaging
 			// The value is stored as a double but sent as a float. For example, 0.1 goes out as
 			// about 0.100000001, while getInteractivity still returns 0.1.
 			new Reformat.Specific(this, RF_INTERACTIVE).pack((float) this.interactivity).send();
-			double r_interactive = this.interactivity;
-			return r_interactive;
+			return this.interactivity;
 		}
 
 
 		public double getInteractivity()
 		{
-			double r_interactivity = interactivity;
-			return r_interactivity;
+			return interactivity;
 		}
 
 

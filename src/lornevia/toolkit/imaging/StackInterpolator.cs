@@ -171,8 +171,7 @@ namespace lornevia.toolkit.imaging
 
 		public double getInteractivity()
 		{
-			double result = this.interactivity;
-			return result;
+			return this.interactivity;
 		} // ()
 
 		public void setResampleFormat( StackInterpolator.ResampleFormat format)
@@ -494,8 +493,7 @@ namespace lornevia.toolkit.imaging
 			
 			public virtual double getACoefficient()
 			{
-				double result = this.A;
-				return result;
+				return this.A;
 			} // ()
 			
 			public virtual double[] getACoefficients()
@@ -522,8 +520,7 @@ namespace lornevia.toolkit.imaging
 			
 			public virtual double getBCoefficient()
 			{
-				double result = this.B;
-				return result;
+				return this.B;
 			} // ()
 			
 		} // class CubicFilter

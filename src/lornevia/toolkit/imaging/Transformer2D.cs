@@ -112,8 +112,7 @@ namespace lornevia.toolkit.imaging
 		{
 			// Returns only the x zoom; after separate setXZoom and setYZoom calls it may differ
 			// from the y zoom.
-			double zoom = this.xzoom;
-			return zoom;
+			return this.xzoom;
 		}
 
 		public void setXZoom(double xzoom)

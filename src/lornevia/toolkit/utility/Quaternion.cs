@@ -18,26 +18,22 @@ namespace lornevia.toolkit.utility
 		
 		public double w() // JavaToDotNetAdapter
 		{
-			double jdcp_ret_1 = mW; 
-			return jdcp_ret_1;
+			return mW;
 		}
 		
 		public double x() // JavaToDotNetAdapter
 		{
-			double jdcp_ret_2 = mX; 
-			return jdcp_ret_2;
+			return mX;
 		}
 		
 		public double y() // JavaToDotNetAdapter
 		{
-			double jdcp_ret_3 = mY; 
-			return jdcp_ret_3;
+			return mY;
 		}
 		
 		public double z() // JavaToDotNetAdapter
 		{
-			double jdcp_ret_4 = mZ; 
-			return jdcp_ret_4;
+			return mZ;
 		}
 
 		#region AngleAxis
