@@ -136,9 +136,7 @@ public virtual System.Object MemberwiseClone()
     }
 public override System.String ToString()
     {
-        System.String tempObject;
-        tempObject = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-        return tempObject;
+        return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
     }
     } // class Multicaster
 }

@@ -12,32 +12,24 @@ namespace lornevia.core
 	    [com.ms.vjsharp.cor.JavaFlags(17)]
 	    public Port port()
 	    {
-	        Port tempObject;
-	        tempObject = _port;
-	        return tempObject;
+	        return _port;
 	    }
 	    [com.ms.vjsharp.cor.JavaFlags(17)]
 	    public System.String name()
 	    {
-	        System.String tempObject;
-	        tempObject = _name;
-	        return tempObject;
+	        return _name;
 	    }
 	    [com.ms.vjsharp.cor.JavaFlags(17)]
 	    public System.Object wire()
 	    {
-	        System.Object tempObject;
-	        tempObject = _wire;
-	        return tempObject;
+	        return _wire;
 	    }
 	    public Port Port
 	    {
 	        [com.ms.vjsharp.cor.JavaFlags(20)]
 	        get
 	        {
-	            Port tempObject;
-	            tempObject = port();
-	            return tempObject;
+	            return port();
 	        }
 	    }
 	    public System.String Name
@@ -45,9 +37,7 @@ namespace lornevia.core
 	        [com.ms.vjsharp.cor.JavaFlags(20)]
 	        get
 	        {
-	            System.String tempObject;
-	            tempObject = name();
-	            return tempObject;
+	            return name();
 	        }
 	    }
 	    public System.Object Wire
@@ -55,9 +45,7 @@ namespace lornevia.core
 	        [com.ms.vjsharp.cor.JavaFlags(20)]
 	        get
 	        {
-	            System.Object tempObject;
-	            tempObject = wire();
-	            return tempObject;
+	            return wire();
 	        }
 	    }
 	    /// <summary>

@@ -37,9 +37,7 @@ namespace lornevia.core
         }
         public override System.String ToString()
         {
-        	System.String tempObject;
-        	tempObject = ObjectImpl.jloToString(this);
-        	return tempObject;
+        	return ObjectImpl.jloToString(this);
         }
     }
 }

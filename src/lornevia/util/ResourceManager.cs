@@ -66,9 +66,7 @@ namespace lornevia.util
 		* Returns culture info used by this manager.
 		*/
 		public virtual CultureInfo getCulture() {
-			CultureInfo result;
-			result = culture;
-			return result;
+			return culture;
 		}
 		
 		/**

@@ -23,16 +23,12 @@ namespace lornevia.services.utility
 
         public virtual string property(string name, string defValue)
         {
-            string result;
-            result = this.property(getDataSet().get(name), defValue);
-            return result;
+            return this.property(getDataSet().get(name), defValue);
         }
 
         public virtual string property(int tag, string defValue)
         {
-            string result;
-            result = this.property(this.getDataSet().get(tag), defValue);
-            return result;
+            return this.property(this.getDataSet().get(tag), defValue);
         }
 
         /// <summary>
@@ -41,9 +37,7 @@ namespace lornevia.services.utility
         /// </summary>
         public virtual string property(DataAttribute att, string defValue)
         {
-            string result;
-            result = att == null ? defValue : att.toDcmString();
-            return result;
+            return att == null ? defValue : att.toDcmString();
         }
 
         /// <summary>
@@ -52,30 +46,22 @@ namespace lornevia.services.utility
         /// </summary>
         public virtual int property(string name, int defValue)
         {
-            int result;
-            result = this.property(this.getDataSet().get(name), defValue);
-            return result;
+            return this.property(this.getDataSet().get(name), defValue);
         }
 
         public virtual int property(int tag, int defValue)
         {
-            int result;
-            result = this.property(this.getDataSet().get(tag), defValue);
-            return result;
+            return this.property(this.getDataSet().get(tag), defValue);
         }
 
         public virtual bool property(string name, bool defValue)
         {
-            bool result;
-            result = this.property(this.getDataSet().get(name), defValue);
-            return result;
+            return this.property(this.getDataSet().get(name), defValue);
         }
 
         public virtual bool property(int tag, bool defValue)
         {
-            bool result;
-            result = this.property(this.getDataSet().get(tag), defValue);
-            return result;
+            return this.property(this.getDataSet().get(tag), defValue);
         }
 
         public virtual object MemberwiseClone()
@@ -86,9 +72,7 @@ namespace lornevia.services.utility
 
         public override string ToString()
         {
-            string result;
-            result = ObjectImpl.jloToString(this);
-            return result;
+            return ObjectImpl.jloToString(this);
         }
     }
 }

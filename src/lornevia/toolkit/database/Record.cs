@@ -42,9 +42,7 @@ namespace lornevia.toolkit.database
 		}
 		public Schema.Table table()
 		{
-            Schema.Table i0;
-            i0 = this.boundTable;
-            return i0;
+            return this.boundTable;
 		}
 		
 		#region InnerClasses

@@ -46,9 +46,7 @@ namespace lornevia.toolkit.hardcopy
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public override Proxy.Event constructEvent(int type, ReadBuffer message)
 		{
-			Proxy.Event evt;
-			evt = Printer.constructEvent(this, type, message);
-			return evt;
+			return Printer.constructEvent(this, type, message);
 		}
 		
 		/// <summary>
@@ -59,9 +57,7 @@ namespace lornevia.toolkit.hardcopy
 		{
 			// Listener registration uses no key here, unlike Frame.importFile, which ties a
 			// listener to a request key.
-			int id;
-			id = this.addListener(listener, token);
-			return id;
+			return this.addListener(listener, token);
 		}
 		
 		/// <summary>
@@ -164,9 +160,7 @@ namespace lornevia.toolkit.hardcopy
 			/// </summary>
 			public virtual object newInstance(string key, object arg)
 			{
-				object instance;
-				instance = new Formatter((Connection)arg);
-				return instance;
+				return new Formatter((Connection)arg);
 			}
 			
 			#region VJ++ INSERTED METHODS

@@ -426,9 +426,7 @@ namespace lornevia.toolkit.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(8)]
 			public static Frame.OrientationMode lookup(int value)
 			{
-				Frame.OrientationMode mode;
-				mode = (Frame.OrientationMode)lornevia.toolkit.utility.Ordinal.lookup(value, Frame.OrientationMode.ordinals);
-				return mode;
+				return (Frame.OrientationMode)lornevia.toolkit.utility.Ordinal.lookup(value, Frame.OrientationMode.ordinals);
 			}
 			
 			#region VJ++ INSERTED METHODS

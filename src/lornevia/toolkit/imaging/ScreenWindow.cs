@@ -140,9 +140,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public Topology.DisplayExporter getInput()
 		{
-			Topology.DisplayExporter result;
-			result = display;
-			return result;
+			return display;
 		}
 		public  void  setWindowHandle(int peer)
 		{
@@ -173,15 +171,11 @@ namespace lornevia.toolkit.imaging
 		}
 		public int getWindowHandle()
 		{
-			int result;
-			result = window;
-			return result;
+			return window;
 		}
 		public WindowProxy getWindowProxy()
 		{
-			WindowProxy result;
-			result = winpxy;
-			return result;
+			return winpxy;
 		}
 		/// <summary>
 		/// Each setter stores the new value locally before sending it, so the getter reflects the
@@ -194,9 +188,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public ScreenDisplay.Scheme getScheme()
 		{
-			ScreenDisplay.Scheme result;
-			result = scheme;
-			return result;
+			return scheme;
 		}
 		public void setBackgroundPolicy(BackgroundPolicy policy)
 		{
@@ -205,9 +197,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public BackgroundPolicy getBackgroundPolicy()
 		{
-			BackgroundPolicy result;
-			result = background;
-			return result;
+			return background;
 		}
 		public void setBlankingPolicy(BlankingPolicy policy)
 		{
@@ -216,9 +206,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public BlankingPolicy getBlankingPolicy()
 		{
-			BlankingPolicy result;
-			result = blanking;
-			return result;
+			return blanking;
 		}
 		public void setUpdatePolicy(UpdatePolicy policy)
 		{
@@ -227,9 +215,7 @@ namespace lornevia.toolkit.imaging
 		}
 		public UpdatePolicy getUpdatePolicy()
 		{
-			UpdatePolicy result;
-			result = update;
-			return result;
+			return update;
 		}
 		public void  invalidate(Rectangle region)
 		{
@@ -636,23 +622,17 @@ namespace lornevia.toolkit.imaging
 			[JavaFlags(0)]
 			public Dimension size()
 			{
-				Dimension result;
-				result = new Dimension(width, height);
-				return result;
+				return new Dimension(width, height);
 			}
 			[JavaFlags(0)]
 			public Rectangle region()
 			{
-				Rectangle result;
-				result = new Rectangle(x, y, width, height);
-				return result;
+				return new Rectangle(x, y, width, height);
 			}
 			[JavaFlags(0)]
 			public Point location()
 			{
-				Point result;
-				result = new Point(x, y);
-				return result;
+				return new Point(x, y);
 			}
 			
 			public bool isForced()
@@ -717,9 +697,7 @@ namespace lornevia.toolkit.imaging
                         [com.ms.vjsharp.cor.JavaFlags(4227073)]
                         public override  System.String ToString()
                         {
-							System.String text;
-							text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-							return text;
+							return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 						}
 			}
 		}
@@ -767,21 +745,15 @@ namespace lornevia.toolkit.imaging
             }
             public virtual int getMatchType()
             {
-                int result;
-                result = matchType;
-                return result;
+                return matchType;
             }
             public virtual int getCount()
             {
-                int result;
-                result = cntMatch;
-                return result;
+                return cntMatch;
             }
             public virtual Status getStatus()
             {
-                Status result;
-                result = status;
-                return result;
+                return status;
             }
             public virtual lornevia.toolkit.Proxy getProxy(int index)
             {
@@ -793,9 +765,7 @@ namespace lornevia.toolkit.imaging
             }
             public virtual int getId(int index)
             {
-                int result;
-                result = id[index];
-                return result;
+                return id[index];
             }
 
             [JavaFlags(0x39)]
@@ -815,9 +785,7 @@ namespace lornevia.toolkit.imaging
                 [JavaFlags(0x8)]
                 public static Status lookup(int value)
                 {
-                    Status result;
-                    result = (Status)Ordinal.lookup(value, ordinals);
-                    return result;
+                    return (Status)Ordinal.lookup(value, ordinals);
                 }
             }
         }
@@ -921,9 +889,7 @@ namespace lornevia.toolkit.imaging
 			[JavaFlags(0x8)]
 			public static Names getInstance(Connection connection)
 			{
-				Names result;
-				result = (Names)connection.getAssociation().get(KEY, FACTORY, connection);
-				return result;
+				return (Names)connection.getAssociation().get(KEY, FACTORY, connection);
 			}
 			[JavaFlags(0x20), JavaInterfaces("1;lornevia/toolkit/Association+Factory;")]
 			[Inner]
@@ -931,9 +897,7 @@ namespace lornevia.toolkit.imaging
 			{
 				public virtual System.Object newInstance(System.String key, System.Object args)
 				{
-					System.Object result;
-					result = new Names((Connection)args);
-					return result;
+					return new Names((Connection)args);
 				}
 			}
 		}

@@ -72,9 +72,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Command lookup(int value)
             {
-                Command n;
-                n = (Command) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Command) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -82,9 +80,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Command(string name, int value)
@@ -110,9 +106,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Attachment lookup(int value)
             {
-                Attachment n;
-                n = (Attachment)Ordinal.lookup(value, ordinals);
-                return n;
+                return (Attachment)Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -120,9 +114,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Attachment(string name)
@@ -146,9 +138,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Collision lookup(int value)
             {
-                Collision n;
-                n = (Collision) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Collision) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -156,9 +146,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Collision(string name)
@@ -184,9 +172,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Clipping lookup(int value)
             {
-                Clipping n;
-                n = (Clipping) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Clipping) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -194,9 +180,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Clipping(string name)
@@ -221,9 +205,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static BackingMode lookup(int value)
             {
-                BackingMode n;
-                n = (BackingMode) Ordinal.lookup(value, ordinals);
-                return n;
+                return (BackingMode) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -231,9 +213,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private BackingMode(string name, int value)
@@ -260,9 +240,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Position lookup(int value)
             {
-                Position n;
-                n = (Position) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Position) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -270,9 +248,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Position(string name)
@@ -302,9 +278,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static XIncrement lookup(int value)
             {
-                XIncrement n;
-                n = (XIncrement) Ordinal.lookup(value, ordinals);
-                return n;
+                return (XIncrement) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -312,9 +286,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private XIncrement(string name)
@@ -344,9 +316,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static YIncrement lookup(int value)
             {
-                YIncrement n;
-                n = (YIncrement) Ordinal.lookup(value, ordinals);
-                return n;
+                return (YIncrement) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -354,9 +324,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private YIncrement(string name)
@@ -399,16 +367,12 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static DrawMode lookup(int value)
             {
-                DrawMode n;
-                n = (DrawMode) Ordinal.lookup(value, ordinals);
-                return n;
+                return (DrawMode) Ordinal.lookup(value, ordinals);
             }
 
             public static DrawMode parse(string name)
             {
-                DrawMode n;
-                n = (DrawMode) Ordinal.lookup(name, ordinals);
-                return n;
+                return (DrawMode) Ordinal.lookup(name, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -416,9 +380,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private DrawMode(string name)
@@ -448,9 +410,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Horizontal lookup(int value)
             {
-                Horizontal n;
-                n = (Horizontal) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Horizontal) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -458,9 +418,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Horizontal(string name)
@@ -491,9 +449,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Vertical lookup(int value)
             {
-                Vertical n;
-                n = (Vertical) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Vertical) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -501,9 +457,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Vertical(string name)
@@ -599,9 +553,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x4)]
             public override string specific()
             {
-                string r;
-                r = new StringBuffer().append("... replace failed <id =").append(this.getMinor()).append(">").ToString();
-                return r;
+                return new StringBuffer().append("... replace failed <id =").append(this.getMinor()).append(">").ToString();
             }
         }
 
@@ -617,9 +569,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x4)]
             public override string specific()
             {
-                string r;
-                r = new StringBuffer().append("... cut failed <id =").append(this.getMinor()).append(">").ToString();
-                return r;
+                return new StringBuffer().append("... cut failed <id =").append(this.getMinor()).append(">").ToString();
             }
         }
         #endregion
@@ -639,9 +589,7 @@ namespace lornevia.toolkit.imaging
         #region methods
         public static Text newInstance(ImagingConnection connection)
         {
-            Text n;
-            n = new Text(connection);
-            return n;
+            return new Text(connection);
         }
 
         [JavaFlags(0)]
@@ -678,9 +626,7 @@ namespace lornevia.toolkit.imaging
 
         public bool hasInput(Topology.TextExporter exporter)
         {
-            bool r;
-            r = inputs != null ? inputs.contains(exporter) : false;
-            return r;
+            return inputs != null ? inputs.contains(exporter) : false;
         }
 
         public void addInput(Topology.TextExporter exporter)
@@ -774,9 +720,7 @@ namespace lornevia.toolkit.imaging
             // A null source is sent as handle 0. Payload order is source handle, extid, mode,
             // index.
             new SpecificSet2(this, Command.Attachment, op, id).pack(source != null ? ((Proxy)source).handle : 0).pack(extid).pack(mode.value).pack(index).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putAttachCollision(int id, Operation op, Collision policy)
@@ -785,9 +729,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.AttachmentCollide, op, id).pack(policy.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putAttachClip(int id, Operation op, Clipping policy)
@@ -796,9 +738,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.AttachmentClip, op, id).pack(policy.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putAttachOrder(int id, Operation op, bool textFirst)
@@ -807,9 +747,7 @@ namespace lornevia.toolkit.imaging
             e = this;
             id = e.next(id, op);
             new SpecificSet2(this, Command.AttachmentOrder, op, id).pack(textFirst ? 1 : 0).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putAttachSpacing(int id, Operation op, int spacing)
@@ -818,9 +756,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.AttachmentSpacing, op, id).pack(spacing).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBackground(int id, Operation op, string color)
@@ -829,9 +765,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Background, op, id).pack(color).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBackingMode(int id, Operation op, BackingMode mode)
@@ -843,9 +777,7 @@ namespace lornevia.toolkit.imaging
             // Use putBackingShadow to give an explicit offset.
             int i = mode != Text.BackingMode.Shadow ? 0 : 2;
             new SpecificSet2(this, Command.Backing, op, id).pack(mode.value).pack(i).pack(i).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBackingShadow(int id, Operation op, int dx, int dy)
@@ -854,9 +786,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Backing, op, id).pack(BackingMode.Shadow.value).pack(dx).pack(dy).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putClip(int id, Operation op, Rectangle rect)
@@ -865,9 +795,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.AbsClip, op, id).pack(rect.x).pack(rect.y).pack(rect.width).pack(rect.height).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         /// <summary>
@@ -888,9 +816,7 @@ namespace lornevia.toolkit.imaging
 
         private static sbyte[] double2string(float value)
         {
-            sbyte[] c;
-            c = double2string((double) value);
-            return c;
+            return double2string((double) value);
         }
 
         public int putClip(int id, Operation op, float x, float y, float width, float height)
@@ -899,9 +825,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.FracClip, op, id).pack(double2string(x)).pack(double2string(y)).pack(double2string(width)).pack(double2string(height)).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBoundingBox(int id, Operation op, float x, float y, float w, float h, CoordinateAlias space)
@@ -910,9 +834,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.BoundingBox, op, id).pack(double2string(x)).pack(double2string(y)).pack(double2string(w)).pack(double2string(h)).pack(space.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putCursor(int id, Operation op, Coordinate point, Position cflag, Position rflag)
@@ -921,9 +843,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.CoordinatePos, op, id).pack(double2string(point.x)).pack(double2string(point.y)).pack(double2string(point.z)).pack(point.handle).pack(cflag.value).pack(rflag.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putCursor(int id, Operation op, int x, int y)
@@ -941,9 +861,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.ScreenPos, op, id).pack(point.x).pack(point.y).pack(cflag.value).pack(rflag.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putCursor(int id, Operation op, float x, float y)
@@ -952,9 +870,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.FracPos, op, id).pack(double2string(x)).pack(double2string(y)).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBoundingBoxPosition(int id, Operation op, Coordinate tlhc, Coordinate brhc, bool horizontal)
@@ -963,9 +879,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.BoundingBoxPosition, op, id).pack(tlhc).pack(brhc).pack(horizontal).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putCursorInc(int id, Operation op, XIncrement xinc, YIncrement yinc)
@@ -974,9 +888,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Increment, op, id).pack(xinc.value).pack(yinc.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putDrawMode(int id, Operation op, DrawMode mode)
@@ -985,18 +897,14 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Function, op, id).pack(mode.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putNoop(int id, Operation op)
         {
             // Sends the Copy draw mode, not the Noop mode.
             id = putDrawMode(id, op, Text.DrawMode.Copy);
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putForeground(int id, Operation op, string color)
@@ -1005,9 +913,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Foreground, op, id).pack(color).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putJustification(int id, Operation op, Horizontal xmode, Vertical ymode)
@@ -1016,9 +922,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.PositionMode, op, id).pack(xmode.value).pack(ymode.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         [JavaThrownExceptions("1;java/lang/UnsupportedOperationException;")]
@@ -1031,9 +935,7 @@ namespace lornevia.toolkit.imaging
             // then the wide characters. A null string fails in StringImpl.length before anything
             // is sent.
             new SpecificSet2(this, cmd, op, id).pack(2).pack(StringImpl.length(str)).packWideString(str).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putFont(int id, Operation op, string font)
@@ -1059,9 +961,7 @@ namespace lornevia.toolkit.imaging
 
         public static string setStyle(string font, string style)
         {
-            string s;
-            s = Font.setStyle(font, style);
-            return s;
+            return Font.setStyle(font, style);
         }
 
         public static string setRotation(string font, float escapement, float orientation)
@@ -1075,9 +975,7 @@ namespace lornevia.toolkit.imaging
 
         public static string getStyle(string font)
         {
-            string s;
-            s = Font.getStyle(font);
-            return s;
+            return Font.getStyle(font);
         }
 
         public static double getHeight(string font)
@@ -1698,17 +1596,13 @@ namespace lornevia.toolkit.imaging
             public object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(0x408001)]
             public override string ToString()
             {
-                string s;
-                s = ObjectImpl.jloToString(this);
-                return s;
+                return ObjectImpl.jloToString(this);
             }
             #endregion
         }
