@@ -1057,7 +1057,7 @@ namespace lornevia.toolkit.imaging
             #region methods
             public static string getHeight(string font)
             {
-                return getSettings(font)[0];
+                return getSettings(font)[HEIGHT];
             }
 
             public static string setHeight(string font, int height)
@@ -1076,19 +1076,19 @@ namespace lornevia.toolkit.imaging
                     // Rebuilds the whole string with only the height field replaced. The face is
                     // taken again from the original string.
                     s = new StringBuffer().append(s).append(StringImpl.trim(Integer.toString(height))).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1097,7 +1097,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getWidth(string font)
             {
-                return getSettings(font)[1];
+                return getSettings(font)[WIDTH];
             }
 
             public static string setWidth(string font, int width)
@@ -1112,20 +1112,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
                     s = new StringBuffer().append(s).append(StringImpl.trim(Integer.toString(width))).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1134,7 +1134,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getEscapement(string font)
             {
-                return getSettings(font)[2];
+                return getSettings(font)[ESC];
             }
 
             public static string setEscapement(string font, float escapement)
@@ -1153,20 +1153,20 @@ namespace lornevia.toolkit.imaging
                     s = StringImpl.trim(Integer.toString(Utilities.doubleToInt(Math.ceil(10.0 * (double)escapement))));
                     t = getSettings(font);
                     u = "-";
-                    u = new StringBuffer().append(u).append(t[0]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[1]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[HEIGHT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[WIDTH]).append("-").ToString();
                     u = new StringBuffer().append(u).append(s).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[3]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[4]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[5]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[6]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[7]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[8]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[9]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[10]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[11]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[12]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[13]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[ORIENT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[WEIGHT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[ITL]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[UND]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[STK]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[CHSET]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[OUTPREC]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[CLPPREC]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[QUAL]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[PI]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[FMLY]).append("-").ToString();
                     u = new StringBuffer().append(u).append(getFace(font)).append("-").ToString();
                     f = u;
                 }
@@ -1175,7 +1175,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getOrientation(string font)
             {
-                return getSettings(font)[3];
+                return getSettings(font)[ORIENT];
             }
 
             public static string setOrientation(string font, float orientaion)
@@ -1192,20 +1192,20 @@ namespace lornevia.toolkit.imaging
                     s = StringImpl.trim(Integer.toString(Utilities.doubleToInt(Math.ceil(10.0 * (double)orientaion))));
                     t = getSettings(font);
                     u = "-";
-                    u = new StringBuffer().append(u).append(t[0]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[1]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[2]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[HEIGHT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[WIDTH]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[ESC]).append("-").ToString();
                     u = new StringBuffer().append(u).append(s).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[4]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[5]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[6]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[7]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[8]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[9]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[10]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[11]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[12]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[13]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[WEIGHT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[ITL]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[UND]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[STK]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[CHSET]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[OUTPREC]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[CLPPREC]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[QUAL]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[PI]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[FMLY]).append("-").ToString();
                     u = new StringBuffer().append(u).append(getFace(font)).append("-").ToString();
                     f = u;
                 }
@@ -1214,7 +1214,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getWeight(string font)
             {
-                return getSettings(font)[4];
+                return getSettings(font)[WEIGHT];
             }
 
             public static string setWeight(string font, string weight)
@@ -1229,20 +1229,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
                     s = new StringBuffer().append(s).append(StringImpl.trim(weight)).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1251,7 +1251,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getItalic(string font)
             {
-                return getSettings(font)[5];
+                return getSettings(font)[ITL];
             }
 
             public static string setItalic(string font, bool italic)
@@ -1266,20 +1266,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
                     s = new StringBuffer().append(s).append(italic ? "1" : "0").append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1288,7 +1288,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getUnderline(string font)
             {
-                return getSettings(font)[6];
+                return getSettings(font)[UND];
             }
 
             public static string setUnderline(string font, bool underline)
@@ -1303,20 +1303,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
                     s = new StringBuffer().append(s).append(underline ? "1" : "0").append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1325,7 +1325,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getStrikeout(string font)
             {
-                return getSettings(font)[7];
+                return getSettings(font)[STK];
             }
 
             public static string setStrikeout(string font, bool strikeout)
@@ -1340,20 +1340,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
                     s = new StringBuffer().append(s).append(strikeout ? "1" : "0").append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1362,32 +1362,32 @@ namespace lornevia.toolkit.imaging
 
             public static string getCharacterSet(string font)
             {
-                return getSettings(font)[8];
+                return getSettings(font)[CHSET];
             }
 
             public static string getOutPrecision(string font)
             {
-                return getSettings(font)[9];
+                return getSettings(font)[OUTPREC];
             }
 
             public static string getClipPrecision(string font)
             {
-                return getSettings(font)[10];
+                return getSettings(font)[CLPPREC];
             }
 
             public static string getQuality(string font)
             {
-                return getSettings(font)[11];
+                return getSettings(font)[QUAL];
             }
 
             public static string getPitch(string font)
             {
-                return getSettings(font)[12];
+                return getSettings(font)[PI];
             }
 
             public static string getFamily(string font)
             {
-                return getSettings(font)[13];
+                return getSettings(font)[FMLY];
             }
 
             /// <summary>
@@ -1466,23 +1466,23 @@ namespace lornevia.toolkit.imaging
                     }
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
                     // Bold forces weight 700. Without bold the existing weight is kept, so
                     // setStyle never clears bold. Italic and underline are set to 0 when absent
                     // from the style.
-                    s = new StringBuffer().append(s).append(bd ? "700" : e[4]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(bd ? "700" : e[WEIGHT]).append("-").ToString();
                     s = new StringBuffer().append(s).append(b ? "1" : "0").append("-").ToString();
                     s = new StringBuffer().append(s).append(be ? "1" : "0").append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     h = s;
                 }
@@ -1532,7 +1532,7 @@ namespace lornevia.toolkit.imaging
                     az = false;
                     // Reads exactly 14 entries, so the settings array must hold at least 14
                     // fields.
-                    for (i = 0; i < 14; i++)
+                    for (i = 0; i < SETTINGS; i++)
                     {
                         if (!StringImpl.equalsIgnoreCase(b[i], "0"))
                         {
