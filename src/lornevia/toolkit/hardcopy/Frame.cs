@@ -135,7 +135,7 @@ namespace lornevia.toolkit.hardcopy
 			this.addListener(listener, token, key);
 			// Code 618 is HCF_IMAGE_OPTS. The key is stamped into options before packing; note
 			// that this mutates the caller's Options object.
-			new Frame.Specific(this, 618).pack(options.setImageKey(key).setImport(file, ofs, len)).send();
+			new Frame.Specific(this, HCF_IMAGE_OPTS).pack(options.setImageKey(key).setImport(file, ofs, len)).send();
 		}
 		
 		public void setClip(java.awt.Rectangle r)
@@ -148,45 +148,45 @@ namespace lornevia.toolkit.hardcopy
 		{
 			// Sends code 611 (HCF_CENTER) with the horizontal value first, then the vertical
 			// value.
-			new Frame.Specific(this, 611).pack(h.value).pack(v.value).send();
+			new Frame.Specific(this, HCF_CENTER).pack(h.value).pack(v.value).send();
 		}
 		
 		public void setTextBacking(Frame.Backing mode)
 		{
 			// Sends code 613 (HCF_TEXT_BACK).
-			new Frame.Specific(this, 613).pack(mode.value).send();
+			new Frame.Specific(this, HCF_TEXT_BACK).pack(mode.value).send();
 		}
 		
 		public void eject()
 		{
 			// Sends code 614 (HCF_EJECT). After ejection the server reports FRAME_EJECTED for any
 			// further command.
-			new Frame.Specific(this, 614).send();
+			new Frame.Specific(this, HCF_EJECT).send();
 		}
 		
 		public void setSize(java.awt.Dimension size)
 		{
 			// Sends code 615 (HCF_SIZE) with width first, then height.
-			new Frame.Specific(this, 615).pack(size.width).pack(size.height).send();
+			new Frame.Specific(this, HCF_SIZE).pack(size.width).pack(size.height).send();
 		}
 		
 		public void testImage()
 		{
 			// Sends code 616 (HCF_TEST) with no payload.
-			new Frame.Specific(this, 616).send();
+			new Frame.Specific(this, HCF_TEST).send();
 		}
 		
 		public void setViewport(java.awt.Rectangle r)
 		{
 			// Sends code 617 (HCF_VIEWPORT) with x, y, width and height in that order.
-			new Frame.Specific(this, 617).pack(r.x).pack(r.y).pack(r.width).pack(r.height).send();
+			new Frame.Specific(this, HCF_VIEWPORT).pack(r.x).pack(r.y).pack(r.width).pack(r.height).send();
 		}
 		
 		public void setTextBackingShadow(int x, int y)
 		{
 			// Sends code 625 (HCF_BACK_SHADOW), an x and y offset that applies alongside
 			// Backing.Shadow.
-			new Frame.Specific(this, 625).pack(x).pack(y).send();
+			new Frame.Specific(this, HCF_BACK_SHADOW).pack(x).pack(y).send();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4)]
@@ -197,10 +197,10 @@ namespace lornevia.toolkit.hardcopy
 			{
 				// Majors 1001 (FRAME_FATAL) and 1002 (FRAME_WARNING) become FrameError; the minor
 				// code is resolved later by humanReadableError.
-				case 1001:
+				case BaseError.FRAME_FATAL:
 					error = new Frame.FrameError(this, message);
 					break;
-				case 1002:
+				case BaseError.FRAME_WARNING:
 					error = new Frame.FrameError(this, message);
 					break;
 				default:
@@ -534,17 +534,17 @@ namespace lornevia.toolkit.hardcopy
 				// Defaults: uncompressed, 8-bit greyscale (50), little-endian (108), zoom 1, cubic
 				// interpolation (92), no rotation. A size of 0 leaves xsize and ysize unset.
 				this.compression = 0;
-				this.pixel_format = 50;
+				this.pixel_format = RF_GREY_SCALE;
 				this.bits_per_pixel = 8;
 				this.skip_bits = 0;
-				this.byte_order = 108;
+				this.byte_order = RF_LITTLE_ENDIAN;
 				this.xsize = 0;
 				this.ysize = 0;
 				this.xpan = 0f;
 				this.ypan = 0f;
 				this.xzoom = 1f;
 				this.yzoom = 1f;
-				this.interp_mode = 92;
+				this.interp_mode = RF_INTERP_CU;
 				this.orient_mode = lornevia.toolkit.hardcopy.Frame.OrientationMode.Rotate_0;
 			}
 			
@@ -557,13 +557,13 @@ namespace lornevia.toolkit.hardcopy
 			
 			public virtual lornevia.toolkit.hardcopy.Frame.Options setGrayscale()
 			{
-				this.pixel_format = 50;
+				this.pixel_format = RF_GREY_SCALE;
 				return this;
 			}
 			
 			public virtual lornevia.toolkit.hardcopy.Frame.Options setTrueColor()
 			{
-				this.pixel_format = 51;
+				this.pixel_format = RF_TRUE_COLOR;
 				return this;
 			}
 			
@@ -624,7 +624,7 @@ namespace lornevia.toolkit.hardcopy
 				{
 					throw new java.lang.IndexOutOfBoundsException("blue byte offset must be in the range [0..3]");
 				}
-				this.add(27, red * 100 + green * 10 + blue);
+				this.add(RF_COLOR_OFFSETS_ENCODE, red * 100 + green * 10 + blue);
 				return this;
 			}
 			
@@ -640,10 +640,10 @@ namespace lornevia.toolkit.hardcopy
 				// Key 22 (RF_IMG_MMAP_FILENAME_SIZE) is the name length plus a terminator, times
 				// szBYTE. For example, "a.raw" gives 6. The name itself is written last by
 				// putFile.
-				this.add(22, (com.ms.vjsharp.lang.StringImpl.length(file) + 1) * 1);
+				this.add(RF_IMG_MMAP_FILENAME_SIZE, (com.ms.vjsharp.lang.StringImpl.length(file) + 1) * 1);
 				// Keys 20 and 21 give the mapped region's offset and size within the file.
-				this.add(20, ofs);
-				this.add(21, len);
+				this.add(RF_IMG_MMAP_OFFSET, ofs);
+				this.add(RF_IMG_MMAP_SIZE, len);
 				return this;
 			}
 			
@@ -710,11 +710,11 @@ namespace lornevia.toolkit.hardcopy
 				java.lang.StringBuffer text;
 				int minor;
 				text = new java.lang.StringBuffer();
-				if (this.getMajor() == 1001)
+				if (this.getMajor() == FRAME_FATAL)
 				{
 					text.append("FRAME_FATAL[").append(this.getMajor()).append("] - ");
 				}
-				else if (this.getMajor() == 1002)
+				else if (this.getMajor() == FRAME_WARNING)
 				{
 					text.append("FRAME_WARNING[").append(this.getMajor()).append("] - ");
 				}
@@ -726,40 +726,40 @@ namespace lornevia.toolkit.hardcopy
 				minor = this.getMinor();
 				switch (minor)
 				{
-					case 1100:
+					case FRAME_BAD_FRAME:
 						text.append("FRAME_BAD_FRAME[").append(this.getMinor()).append("]: the frame specified is invalid");
 						break;
-					case 1101:
+					case FRAME_EJECTED:
 						text.append("FRAME_EJECTED[").append(this.getMinor()).append("]: the frame has already been ejected, cannot receive further commands");
 						break;
-					case 1102:
+					case FRAME_FILE_ERROR:
 						text.append("FRAME_FILE_ERROR[").append(this.getMinor()).append("]: a system file error occured, through no direct fault of the client");
 						break;
-					case 1103:
+					case FRAME_NO_MORE_COMMANDS:
 						text.append("FRAME_NO_MORE_COMMANDS[").append(this.getMinor()).append("]: FrameNextCmd has returned all stored commands");
 						break;
-					case 1104:
+					case FRAME_INVALID_MESSAGE:
 						text.append("FRAME_INVALID_MESSAGE[").append(this.getMinor()).append("]: Frame was asked to do something it did not recognize");
 						break;
-					case 1105:
+					case FRAME_TOO_MUCH_DATA:
 						text.append("FRAME_TOO_MUCH_DATA[").append(this.getMinor()).append("]: Frame was sent more data than expected, rest ignored");
 						break;
-					case 1106:
+					case FRAME_MALLOC_ERROR:
 						text.append("FRAME_MALLOC_ERROR[").append(this.getMinor()).append("]: Frame died trying to malloc some space");
 						break;
-					case 1107:
+					case FRAME_ARRAY_ERROR:
 						text.append("FRAME_ARRAY_ERROR[").append(this.getMinor()).append("]: Frame died trying to perform a dynamic array operation");
 						break;
-					case 1108:
+					case FRAME_UNEXPECTED_END_OF_FILE:
 						text.append("FRAME_UNEXPECTED_END_OF_FILE[").append(this.getMinor()).append("]: expected more data but got EOF");
 						break;
-					case 1109:
+					case FRAME_FILE_KEY_ERROR:
 						text.append("FRAME_FILE_KEY_ERROR[").append(this.getMinor()).append("]: Couldn't get a file key from a given handle");
 						break;
-					case 1110:
+					case FRAME_CONSISTANCY_ERROR:
 						text.append("FRAME_CONSISTANCY_ERROR[").append(this.getMinor()).append("]: expected data was not found, a frame bug.");
 						break;
-					case 1111:
+					case FRAME_INVALID_ARGS:
 						text.append("FRAME_INVALID_ARGS[").append(this.getMinor()).append("]: Frame received invalid arguments");
 						break;
 					default:
