@@ -69,12 +69,12 @@ namespace lornevia.toolkit.imaging
 		{
 			switch (type)
 			{
-				case 138:
+				case PRE_CPROJCOMPUTE:
 				{
 					return new lornevia.toolkit.imaging.CompositeProjector.ComputeEvent(this, message);
 				}
 
-				case 133:
+				case PRE_CPROJPIXCHANGE:
 				{
 					return new lornevia.toolkit.imaging.CompositeProjector.PixelFormatEvent(this, message);
 				}
@@ -91,7 +91,7 @@ namespace lornevia.toolkit.imaging
 		{
 			switch (type)
 			{
-				case 216:
+				case COORDREPLY:
 				{
 					if ((object) this.color == (object) lornevia.toolkit.imaging.CompositeProjector.ColorMode.Monochrome)
 					{
@@ -763,12 +763,12 @@ namespace lornevia.toolkit.imaging
 
 		public virtual void  addComputeListener(lornevia.toolkit.Proxy.Listener listener)
 		{
-			addEventListener(138, listener);
+			addEventListener(PRE_CPROJCOMPUTE, listener);
 		}
 
 		public virtual void  removeComputeListener(lornevia.toolkit.Proxy.Listener listener)
 		{
-			removeEventListener(138, listener);
+			removeEventListener(PRE_CPROJCOMPUTE, listener);
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -801,12 +801,12 @@ namespace lornevia.toolkit.imaging
 
 		public virtual void  addPixelFormatListener(lornevia.toolkit.Proxy.Listener listener)
 		{
-			addEventListener(133, listener);
+			addEventListener(PRE_CPROJPIXCHANGE, listener);
 		}
 
 		public virtual void  removePixelFormatListener(lornevia.toolkit.Proxy.Listener listener)
 		{
-			removeEventListener(133, listener);
+			removeEventListener(PRE_CPROJPIXCHANGE, listener);
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]

@@ -259,12 +259,12 @@ namespace lornevia.toolkit.imaging {
 
 		public void addFinishListener(Proxy.Listener listener) {
 			// 155 is the same finish message type handled in constructEvent.
-			addEventListener(155, listener);
+			addEventListener(PRE_MASK2_FINISH, listener);
 		}
 
 
 		public void removeFinishListener(Proxy.Listener listener) {
-			removeEventListener(155, listener);
+			removeEventListener(PRE_MASK2_FINISH, listener);
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace lornevia.toolkit.imaging
             this.delta = delta;
             // 720 is the same code as RM_DELTA_PRIORITY; each setter sends a command code followed
             // by its arguments in a fixed order.
-            new RasterMath.Specific(this, 720).pack(delta).send();
+            new RasterMath.Specific(this, RM_DELTA_PRIORITY).pack(delta).send();
         }
 
         public int getDeltaPriority()
@@ -82,7 +82,7 @@ namespace lornevia.toolkit.imaging
             // Adding a raster that is already present replaces its stored position locally, and a
             // second message is still sent.
             this.inputs.put(ras, new java.lang.Integer(posn));
-            new RasterMath.Specific(this, 721).pack(((Proxy)ras).handle).pack(posn).send();
+            new RasterMath.Specific(this, RM_INPUT_NUM).pack(((Proxy)ras).handle).pack(posn).send();
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace lornevia.toolkit.imaging
         {
             // Only the ordinal's numeric value is sent, so a value the server doesn't know goes
             // out as is.
-            new RasterMath.Specific(this, 722).pack(op.value).send();
+            new RasterMath.Specific(this, RM_SET_OP).pack(op.value).send();
         }
 
         /// <summary>
@@ -119,12 +119,12 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public void setParameter(int index, int value)
         {
-            new RasterMath.Specific(this, 724).pack(index).pack(RasterMath.Parameter.Integer.value).pack(value).send();
+            new RasterMath.Specific(this, RM_SET_CONS).pack(index).pack(RasterMath.Parameter.Integer.value).pack(value).send();
         }
 
         public void setParameter(int index, double value)
         {
-            new RasterMath.Specific(this, 724).pack(index).pack(RasterMath.Parameter.Double.value).pack(value).send();
+            new RasterMath.Specific(this, RM_SET_CONS).pack(index).pack(RasterMath.Parameter.Double.value).pack(value).send();
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public void setParameter(int index, float value)
         {
-            new RasterMath.Specific(this, 724).pack(index).pack(RasterMath.Parameter.Double.value).pack((double)value).send();
+            new RasterMath.Specific(this, RM_SET_CONS).pack(index).pack(RasterMath.Parameter.Double.value).pack((double)value).send();
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public void setException(RasterMath.Exception exception, RasterMath.Policy policy)
         {
-            new RasterMath.Specific(this, 726).pack(exception.value).pack(policy.value).send();
+            new RasterMath.Specific(this, RM_SET_EXCEPT).pack(exception.value).pack(policy.value).send();
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace lornevia.toolkit.imaging
         {
             int num = type;
             Proxy.Event @event;
-            if (num == 77)
+            if (num == PRE_RECONCOMPUTE)
             {
                 @event = new Reconstructor.ComputeEvent(this, this, message);
             }
@@ -63,7 +63,7 @@ namespace lornevia.toolkit.imaging
         public void setDeltaPriority(int delta)
         {
             this.delta = delta;
-            new Reconstructor.Specific(this, 797).pack(delta).send();
+            new Reconstructor.Specific(this, RECON_DELTA_PRIORITY).pack(delta).send();
         }
 
         public int getDeltaPriority()
@@ -78,7 +78,7 @@ namespace lornevia.toolkit.imaging
         public void setInteractivity(float value)
         {
             this.interactivity = value;
-            new Reconstructor.Specific(this, 794).pack(value).send();
+            new Reconstructor.Specific(this, RECON_INTERACTIVE).pack(value).send();
         }
 
         public float getInteractivity()
@@ -88,7 +88,7 @@ namespace lornevia.toolkit.imaging
 
         public void setInterpolation(Reconstructor.Interpolation policy)
         {
-            new Reconstructor.Specific(this, 793).pack(policy.value).send();
+            new Reconstructor.Specific(this, RECON_INTERP).pack(policy.value).send();
         }
 
         public void addInput(Topology.BinaryExporter input, Vector v)
@@ -96,7 +96,7 @@ namespace lornevia.toolkit.imaging
             this.inputs.put(input, v);
             // The message sends a true flag, a count of 1, the handle, then x, y and z as floats,
             // so double coordinates lose precision on the wire.
-            new Reconstructor.Specific(this, 790).pack(true).pack(1).pack(((Proxy)input).handle).pack((float)v.x()).pack((float)v.y()).pack((float)v.z()).send();
+            new Reconstructor.Specific(this, RECON_CONNECT).pack(true).pack(1).pack(((Proxy)input).handle).pack((float)v.x()).pack((float)v.y()).pack((float)v.z()).send();
         }
 
         /// <summary>
@@ -142,12 +142,12 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public void addComputeListener(Proxy.Listener listener)
         {
-            this.addEventListener(77, listener);
+            this.addEventListener(PRE_RECONCOMPUTE, listener);
         }
 
         public void removeComputeListener(Proxy.Listener listener)
         {
-            this.removeEventListener(77, listener);
+            this.removeEventListener(PRE_RECONCOMPUTE, listener);
         }
 
         /// <summary>
@@ -161,18 +161,18 @@ namespace lornevia.toolkit.imaging
             Proxy.Error error;
             switch (num)
             {
-                case 1402:
+                case BaseError.ConcurrentSlice:
                     error = new Reconstructor.ConcurrentSliceError(this, message);
                     break;
 
-                case 1403:
+                case BaseError.BadStackSize:
                     error = new Reconstructor.StackSizeError(this, message);
                     break;
 
-                case 1401:
-                case 1404:
-                case 1405:
-                case 1406:
+                case BaseError.BadBinarySource:
+                case BaseError.InvalidInterpolation:
+                case BaseError.Failure:
+                case BaseError.BinaryVolumeClipped:
                     error = new Reconstructor.BaseError(this, message);
                     break;
 

@@ -141,7 +141,7 @@ namespace lornevia.toolkit.imaging
 			// The value is cached before sending so getDeltaPriority answers without a server
 			// round trip.
 			this.delta=delta;
-			new Resampler.Specific(this, 891).pack(delta).send();
+			new Resampler.Specific(this, RS2_DELTA_PRIORITY).pack(delta).send();
 		}
 
 		public int getDeltaPriority()
@@ -153,33 +153,33 @@ namespace lornevia.toolkit.imaging
 		{
 			// Size, interpolation, background and compute mode are not cached, so they have no
 			// getters.
-			new Resampler.Specific(this, 892).pack(size.width).pack(size.height).send();
+			new Resampler.Specific(this, RS2_SET_SIZE).pack(size.width).pack(size.height).send();
 		}
 
 		public void setInterpolation(Interpolation policy)
 		{
-			new Resampler.Specific(this, 893).pack(policy.value).send();
+			new Resampler.Specific(this, RS2_SET_INTERP).pack(policy.value).send();
 		}
 
 		public void setRasterBackground(double value)
 		{
-			new Resampler.Specific(this, 894).pack(value).send();
+			new Resampler.Specific(this, RS2_SET_RAS_BG).pack(value).send();
 		}
 
 		public void setComputeMode(ComputeMode policy)
 		{
-			new Resampler.Specific(this, 895).pack(policy.value).send();
+			new Resampler.Specific(this, RS2_SET_COMPUTE_MODE).pack(policy.value).send();
 		}
 
 		public void addFinishListener(Proxy.Listener listener)
 		{
 			// Listeners get a FinishEvent each time the server reports a resample as finished.
-			this.addEventListener(144, listener);
+			this.addEventListener(PRE_RS2_FINISH, listener);
 		}
 
 		public void removeFinishListener(Proxy.Listener listener)
 		{
-			this.removeEventListener(144, listener);
+			this.removeEventListener(PRE_RS2_FINISH, listener);
 		}
 	}
 }

@@ -84,7 +84,7 @@ namespace lornevia.toolkit.imaging
         public void setDeltaPriority(int deltaPriority)
         {
             this.deltaPriority = deltaPriority;
-            new Specific(this, 960).pack(deltaPriority).send();
+            new Specific(this, ToServerMessages.DELTA_PRIORITY).pack(deltaPriority).send();
 
         }// setDeltaPriority
 
@@ -103,7 +103,7 @@ namespace lornevia.toolkit.imaging
         {
             // The 32-byte SetSeeds header declares the counts, then the seed arrays follow. The
             // counts must equal the array lengths, or the server reads the wrong number of points.
-            new Specific(this, 961).pack(new SetSeeds(3, tolerance, linkSize,
+            new Specific(this, ToServerMessages.SET_SEEDS).pack(new SetSeeds(OperationType.AddInclusiveSeeds, tolerance, linkSize,
                 seeds.Length)).pack(seeds).send();
         }// addInclusiveSeeds
 
@@ -111,7 +111,7 @@ namespace lornevia.toolkit.imaging
         {
             // The three-argument SetSeeds with cmd 4 routes the count into numExclusivePoints. For
             // example, 5 seeds gives inclusive 0 and exclusive 5.
-            new Specific(this, 961).pack(new SetSeeds(4, tolerance, seeds.Length)).pack(seeds).send();
+            new Specific(this, ToServerMessages.SET_SEEDS).pack(new SetSeeds(OperationType.AddExclusiveSeeds, tolerance, seeds.Length)).pack(seeds).send();
         }// addExclusiveSeeds
 
         public void addAutoDisarticulation(int tolerance, Vector[] inclusiveSeeds, Vector[] exclusiveSeeds)
@@ -119,7 +119,7 @@ namespace lornevia.toolkit.imaging
 
             // Inclusive seeds are packed before exclusive seeds, matching the header order of
             // num_inclusive then num_exclusive.
-            new Specific(this, 961).pack(new SetSeeds(6, tolerance, 0, inclusiveSeeds.Length, exclusiveSeeds.Length)).pack(inclusiveSeeds).pack(exclusiveSeeds).send();
+            new Specific(this, ToServerMessages.SET_SEEDS).pack(new SetSeeds(OperationType.AutoDisarticulate, tolerance, 0, inclusiveSeeds.Length, exclusiveSeeds.Length)).pack(inclusiveSeeds).pack(exclusiveSeeds).send();
         }// addAutoDisarticulation
 
         public void selectLargest(int tolerance, Vector[] seeds)
@@ -132,28 +132,28 @@ namespace lornevia.toolkit.imaging
                 return;
             }
 
-            new Specific(this, 961).pack(new SetSeeds(5, tolerance, seeds.Length)).pack(seeds).send();
+            new Specific(this, ToServerMessages.SET_SEEDS).pack(new SetSeeds(OperationType.SelectLargest, tolerance, seeds.Length)).pack(seeds).send();
         }// selectLargest
 
         public void selectLargest()
         {
             // The seedless form also drops the tolerance and sends 0.
-            new Seed3.Specific(this, 961).pack(new SetSeeds(5)).send();
+            new Seed3.Specific(this, ToServerMessages.SET_SEEDS).pack(new SetSeeds(OperationType.SelectLargest)).send();
         }// selectLargest(
 
         public void resetToEmpty()
         {
-            new Specific(this, 961).pack(new SetSeeds(0)).send();
+            new Specific(this, ToServerMessages.SET_SEEDS).pack(new SetSeeds(OperationType.ResetToEmpty)).send();
         }// resetToEmpty
 
         public void resetToFull()
         {
-            new Specific(this, 961).pack(new SetSeeds(1)).send();
+            new Specific(this, ToServerMessages.SET_SEEDS).pack(new SetSeeds(OperationType.ResetToFull)).send();
         }// resetToFull
 
         public void undo()
         {
-            new Specific(this, 961).pack(new SetSeeds(2)).send();
+            new Specific(this, ToServerMessages.SET_SEEDS).pack(new SetSeeds(OperationType.Undo)).send();
         }// undo
 
         public int getUpdatePolicy()
@@ -178,18 +178,18 @@ namespace lornevia.toolkit.imaging
             }
 
             this.policy = value;
-            new Specific(this, 962).pack(this.policy).send();
+            new Specific(this, ToServerMessages.SET_POLICY).pack(this.policy).send();
         }// setUpdatePolicy
 
         public void querySeeds(Proxy.Listener callback, Object calldata)
         {
-            new Specific(this, 963).pack(addListener(callback, calldata)).send();
+            new Specific(this, ToServerMessages.GET_MIGRATE).pack(addListener(callback, calldata)).send();
         }
 
         public override Proxy.Reply constructReply(int type, ReadBuffer message)
         {
             // 290 is ToClient.REPLY_MIGRATE, and 160 below is PRE_SEED3COMPUTE.
-            if (type != 290)
+            if (type != ToClient.REPLY_MIGRATE)
             {
                 return null;
             }
@@ -199,7 +199,7 @@ namespace lornevia.toolkit.imaging
 
         public override Proxy.Event constructEvent(int type, ReadBuffer message)
         {
-            if (type != 160)
+            if (type != PRE_SEED3COMPUTE)
             {
                 return null;
             }
@@ -209,12 +209,12 @@ namespace lornevia.toolkit.imaging
 
         public void addComputeListener(Proxy.Listener listener)
         {
-            this.addEventListener(160, listener);
+            this.addEventListener(PRE_SEED3COMPUTE, listener);
         }// addComputListener
 
         public void removeComputeListener(Proxy.Listener listener)
         {
-            this.removeEventListener(160, listener);
+            this.removeEventListener(PRE_SEED3COMPUTE, listener);
         }// removeComputeListener
 
         /// <summary>
@@ -340,7 +340,7 @@ namespace lornevia.toolkit.imaging
             }// SetSeeds
 
             public SetSeeds(int cmd, int tolerance, int linkSize, int numSeeds)
-                : this(cmd, tolerance, linkSize, ((cmd == 4) ? 0 : numSeeds), (cmd != 4) ? 0 : numSeeds)
+                : this(cmd, tolerance, linkSize, ((cmd == OperationType.AddExclusiveSeeds) ? 0 : numSeeds), (cmd != OperationType.AddExclusiveSeeds) ? 0 : numSeeds)
             {
             }// SetSeeds
 
