@@ -860,7 +860,7 @@ namespace lornevia.core
             /// a connection, else <code>false</code>
             ///
             /// </param>
-            public Definition(string role, bool anonymous) : this(role, anonymous, 2147483647, Port.Definition.Anything)
+            public Definition(string role, bool anonymous) : this(role, anonymous, Unlimited, Port.Definition.Anything)
             {
             }
             
@@ -989,7 +989,7 @@ namespace lornevia.core
             {
                 StringBuffer toString = new StringBuffer("[Port: ").append(role).append("]").append(
                     !anonymous?"":", <anonymous>").append(!privileged?"":", <privileged>");
-                if (capacity == 2147483647)
+                if (capacity == Unlimited)
                     toString.append("Unlimited");
                 else
                     toString.append("Max: ").append(capacity);

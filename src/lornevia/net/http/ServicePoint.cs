@@ -43,7 +43,7 @@ namespace lornevia.net.http
 						int num = lornevia.net.http.ServicePoint.nistatus(request);
 						// Both 200 and 206 are accepted, but the reply must still carry a
 						// four-part range such as "bytes 0-99/1000" or the read fails.
-						if (num == 200 || num == 206)
+						if (num == HTTP_STATUS_OK || num == HTTP_STATUS_PARTIAL_CONTENT)
 						{
 							System.String text = lornevia.net.http.ServicePoint.nirange(request);
 							System.String[] range = lornevia.util.Platform.split(text, new char[]{'-', '/', ' ', '\t'}, true);
