@@ -549,40 +549,40 @@ namespace lornevia.toolkit.imaging
 				StackInterpolator.InterpolationPolicy interpolationPolicy;
                 switch (this.interp_mode)
                 {
-                    case 14:
+                    case Interpolation.CubicCubic:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.CubicCubic;
                         break;
-                    case 18:
+                    case Interpolation.CubicLinear:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.CubicLinear;
                         break;
-                    case 19:
+                    case Interpolation.CubicNearestNeighbor:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.CubicNearestNeighbor;
                         break;
-                    case 15:
+                    case Interpolation.CubicNone:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.CubicNone;
                         break;
-                    case 13:
+                    case Interpolation.LinearCubic:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.LinearCubic;
                         break;
-                    case 11:
+                    case Interpolation.LinearLinear:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.LinearLinear;
                         break;
-                    case 21:
+                    case Interpolation.LinearNearestNeighbor:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.LinearNearestNeighbor;
                         break;
-                    case 20:
+                    case Interpolation.LinearNone:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.LinearNone;
                         break;
-                    case 12:
+                    case Interpolation.NearestNeighborCubic:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.NearestNeighborCubic;
                         break;
-                    case 10:
+                    case Interpolation.NearestNeighborLinear:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.NearestNeighborLinear;
                         break;
-                    case 16:
+                    case Interpolation.NearestNeighborNearestNeighbor:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.NearestNeighborNearestNeighbor;
                         break;
-                    case 17:
+                    case Interpolation.NearestNeighborNone:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.NearestNeighborNone;
                         break;
                     // Unknown codes give null rather than an exception.
@@ -598,10 +598,10 @@ namespace lornevia.toolkit.imaging
 				StackInterpolator.ResampleRatio resampleRatio;
                 switch (this.resamp_rate)
                 {
-                    case 22:
+                    case Ratio._11:
                         resampleRatio = StackInterpolator.ResampleRatio._11;
                         break;
-                    case 21:
+                    case Ratio._21:
                         resampleRatio = StackInterpolator.ResampleRatio._21;
                         break;
                     // Only 21 and 22 are known. Any other code gives null.

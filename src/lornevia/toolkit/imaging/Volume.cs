@@ -354,11 +354,11 @@ public sealed class Volume
         // other major falls back to the base class.
         switch (major)
         {
-            case 1701:
+            case BaseError.ParameterError:
                 return new ParameterWarning(this, message);
-            case 1700:
+            case BaseError.InternalError:
                 return new InternalWarning(this, message);
-            case 1702:
+            case BaseError.UpdateModMaps:
                 return new BaseError(this, message);
             default:
                 return base.constructError(major, minor, message);
