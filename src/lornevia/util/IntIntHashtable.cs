@@ -250,8 +250,7 @@ namespace lornevia.util
             values = (int[])ObjectImpl.clone(values);
             keyList = (int[])ObjectImpl.clone(keyList);
 
-            object rval = (object)clone;
-            return rval;
+            return (object)clone;
 		}
 
 		/// <summary> * Sizes and initializes the hashtable arrays.  
@@ -438,8 +437,7 @@ namespace lornevia.util
 			}
             
 			// Index of the largest prime not above source; a source below 5 gives 0.
-			int r = i != 0 ? i - 1 : 0;
-			return r;
+			return i != 0 ? i - 1 : 0;
 		}
 
 		private static int gcd(int a, int b)
@@ -456,8 +454,7 @@ namespace lornevia.util
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String rval = ObjectImpl.jloToString(this);
-			return rval;
+			return ObjectImpl.jloToString(this);
 		}
 
 	    // Iterator 
@@ -468,13 +465,12 @@ namespace lornevia.util
 
 			[JavaFlags(32770)]
 			
-            private IntIntHashtable ec;
+            private IntIntHashtable owner;
 			private int index;
 			
 			public bool hasNext()
 			{
-			    bool rval = remain > 0;
-				return rval;
+			    return remain > 0;
 			}
 
 		    public int next()
@@ -485,13 +481,13 @@ namespace lornevia.util
 		        }
 		        // Walks past EMPTY and DELETED slots; remain is the count at construction, so
 		        // changing the table after that can walk past the end.
-		        while (ec.keyList[index] <= MAX_UNUSED)
+		        while (owner.keyList[index] <= MAX_UNUSED)
 		        {
 		            index++;
 		        }
 		        remain--;
 		        // Post-increment makes the next call start after the slot just returned.
-		        return ec.values[index++];
+		        return owner.values[index++];
 		    }
 
 			public void  remove()
@@ -504,29 +500,27 @@ namespace lornevia.util
 			public object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object rval = (object)base.MemberwiseClone();
-				return rval;
+				return (object)base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			
 			public override System.String ToString()
 			{
-				System.String rval = ObjectImpl.jloToString(this);
-				return rval;
+				return ObjectImpl.jloToString(this);
 			}
 
 			// CTOR 
 			private Iter(IntIntHashtable a)
 			{
-				ec = a;
+				owner = a;
 				if (a == null)
 				{
 					ObjectImpl.getClass(a);
 				}
 				// Snapshots count, so the number of values returned is fixed when the iterator is
 				// made.
-				remain = this.ec.count;
+				remain = this.owner.count;
 				index = 0;
 			}
 		}

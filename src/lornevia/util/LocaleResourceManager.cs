@@ -626,8 +626,7 @@ namespace lornevia.util
 	{
 		if (isValidLocale(locale))
 		{
-			java.util.Locale loc = new java.util.Locale(getLanguage(locale), getCountry(locale));
-			return loc;
+			return new java.util.Locale(getLanguage(locale), getCountry(locale));
 		}
 		else
 		{
@@ -658,8 +657,7 @@ namespace lornevia.util
 	{
 		if (isValidLocale(locale))
 		{
-			System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo(getCultureInfoName(getLanguage(locale), getCountry(locale)));
-			return ci;
+			return new System.Globalization.CultureInfo(getCultureInfoName(getLanguage(locale), getCountry(locale)));
 		}
 		else
 		{
@@ -1104,7 +1102,7 @@ namespace lornevia.util
 	{
 		public ResourceMap(LocaleResourceManager enclosingInstance, string locale, string fileBaseName, System.Reflection.Assembly baseAssembly)
 		{
-			this.ed = enclosingInstance;
+			this.owner = enclosingInstance;
 			this.locale = null;
 			this.fileBaseName = null;
 			this.baseAssembly = null;
@@ -1198,7 +1196,7 @@ namespace lornevia.util
 			String resourceName = (String)anchorPointAndResource[RESOURCEINDEX];
 						
 			if( anchorXI != null && !fileBaseName.Equals(""))
-				return ed.getResource(anchorXI, fileBaseName, resourceName, locale);
+				return owner.getResource(anchorXI, fileBaseName, resourceName, locale);
 									
 			return null;
 		}
@@ -1260,7 +1258,7 @@ namespace lornevia.util
 		private const int BASENAMEINDEX = 1;
 		private const int RESOURCEINDEX = 2;
 		
-		private LocaleResourceManager ed;
+		private LocaleResourceManager owner;
 	}
 	}
 }

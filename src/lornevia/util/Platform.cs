@@ -563,15 +563,13 @@ namespace lornevia.util
                 string file = url.getFile();
                 int query = file.IndexOf('?');
                 // The query is cut at the first '?', so "/a/b?x=1" gives "/a/b".
-                string path = query >= 0? file.Substring(0, query): file;
-                return path;
+                return query >= 0? file.Substring(0, query): file;
             }
 
             public static string getUserInfo(URL url) {
                 // Gives null-free empty text when the URL has no user part.
                 Uri uri = new Uri(url.ToString());
-                string userInfo = uri.UserInfo;
-                return userInfo;
+                return uri.UserInfo;
             }
         }
 
@@ -679,8 +677,8 @@ namespace lornevia.util
             sb.append(e).append('\n');
             // Relies on every Throwable here also being a System.Exception; the cast throws
             // otherwise.
-            sb.append(((System.Exception)e).StackTrace);
-            System.Exception eCause = ((System.Exception)e).InnerException;
+            sb.append(e.StackTrace);
+            System.Exception eCause = e.InnerException;
             int max_depth = 5;
             // At most five causes are appended; the loop advances eCause before testing it, so the
             // null check inside the body stops the walk.
@@ -732,8 +730,7 @@ namespace lornevia.util
         }    
 
         public static java.io.InputStream getResourceStream(System.Type klass, String name) {
-            java.io.InputStream stream = getResourceStream(java.lang.Class.FromType(klass), name);
-            return stream;
+            return getResourceStream(java.lang.Class.FromType(klass), name);
         }
 
         public static java.io.InputStream getResourceStream(Class klass, String name) {

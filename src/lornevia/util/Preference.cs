@@ -19,16 +19,16 @@ namespace lornevia.util
 	{
 		
 		
-		private int[] eh;
+		private int[] items;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public void add(int tag) 
 		{
 			// A tag that is already present is ignored, so repeated adds leave the set unchanged.
 			bool flag = false;
-			for(int i = 0; i<this.eh.Length; i++)
+			for(int i = 0; i<this.items.Length; i++)
 			{
-				if(eh[i]==tag)
+				if(items[i]==tag)
 				{
 					flag=true;
 					break;
@@ -37,10 +37,10 @@ namespace lornevia.util
 			if(!flag)
 			{
 				// Grow by exactly one slot. With {3, 7}, adding 9 gives a new array {3, 7, 9}.
-				int[] eh2 = new int[this.eh.Length+1];
-				Array.Copy(this.eh,0,eh2,0,this.eh.Length);
-				eh2[this.eh.Length]=tag;
-				this.eh=eh2;
+				int[] grown = new int[this.items.Length+1];
+				Array.Copy(this.items,0,grown,0,this.items.Length);
+				grown[this.items.Length]=tag;
+				this.items=grown;
 			}
 		}
 
@@ -48,22 +48,22 @@ namespace lornevia.util
         public int[] tags() 
 		{
 			// Returns a copy, so callers can change the result without touching the shared set.
-			return (int[]) this.eh.Clone();
+			return (int[]) this.items.Clone();
 		}
 		
 		public Identity() 
 		{
 			// Starts empty, so tags() returns a zero-length array and never null.
-			this.eh = new int[0];
+			this.items = new int[0];
 		}
 	}
 
-    public static readonly Preference.Extractor ExtractorImpl = new Preference.ap();
+    public static readonly Preference.Extractor ExtractorImpl = new Preference.ReferenceExtractor();
 	
     /// <summary>
     /// Parses ${key} and ${key=default} references, including braces nested inside the reference.
     /// </summary>
-    public class ap : Preference.Extractor 
+    public class ReferenceExtractor : Preference.Extractor 
         {
 	
 		private const string PREFIX = "${";
@@ -94,13 +94,11 @@ namespace lornevia.util
 		/// that is, nested ${/} markup. </returns>
 		public string[] extract(string value, int from, int[] index) 
 		{
-			Preference.ap akp = this;
+			int[] startEnd = getStartEnd(value, from);
 
-			int[] bl4 = akp.getStartEnd(value, from);
-
-			int i = bl4[0];
+			int i = startEnd[0];
 			
-			int j = bl4[1];
+			int j = startEnd[1];
 			
 			if (i < 0 || j < 0) 
 			{
@@ -128,7 +126,7 @@ namespace lornevia.util
 			{
 				// The default is trimmed and then loses one pair of surrounding quotes. "${k= 'a
 				// b' }" gives the default a b.
-				s1 = akp.unquote(StringImpl.trim(StringImpl.substring(s, k + 1)));
+				s1 = unquote(StringImpl.trim(StringImpl.substring(s, k + 1)));
 				
 				s = StringImpl.trim(StringImpl.substring(s, 0, k));
 			}
@@ -147,19 +145,17 @@ namespace lornevia.util
 		
 		private string unquote(string v) 
 		{
-			Preference.ap akp = this;
-			
 			// Strings shorter than 2 characters are returned as they are. Quotes are removed only
 			// when the first and last characters are both quotes, and they need not be the same
 			// kind.
-			if (StringImpl.length(v) < 2 || !akp.isQuote(StringImpl.charAt(v, 0))) 
+			if (StringImpl.length(v) < 2 || !isQuote(StringImpl.charAt(v, 0))) 
 			{
 				return v;
 			}
 			
 			int i = StringImpl.length(v) - 1;
 			
-			if (!akp.isQuote(StringImpl.charAt(v, i))) 
+			if (!isQuote(StringImpl.charAt(v, i))) 
 			{
 				return v;
 			}
@@ -226,9 +222,9 @@ namespace lornevia.util
     /// <summary>
     /// Expander that returns each value as it is.
     /// </summary>
-    private static readonly Preference.Expander DefaultExpander = new Preference.au();
+    private static readonly Preference.Expander DefaultExpander = new Preference.LiteralExpander();
 	
-    			    	public class au : Preference.Expander 
+    			    	public class LiteralExpander : Preference.Expander 
 	{
 			public string expand(string key, string value, java.util.Properties props) 
 			{
@@ -240,7 +236,7 @@ namespace lornevia.util
     /// Empty map. The size, contains and clear members answer as empty, but get, put, remove and
     /// the views throw, so callers must test containsKey before calling get.
     /// </summary>
-    public class aq : Map 
+    public class EmptyMapImpl : Map 
 		{
 			public int size() 
 			{
@@ -302,7 +298,7 @@ namespace lornevia.util
 			}
 		}
 
-    private static readonly Map EmptyMap = new Preference.aq();
+    private static readonly Map EmptyMap = new Preference.EmptyMapImpl();
 	
     private static readonly Preference.Identity IMPLICIT = new Preference.Identity();
 	
@@ -592,7 +588,7 @@ namespace lornevia.util
 	
 	public static java.io.Reader getReader(string path) 
 	{
-		java.io.Reader reader = getReader((java.lang.Class) null, path);
+		java.io.Reader reader = getReader(null, path);
 		
 		return reader;
 	}
@@ -706,12 +702,12 @@ namespace lornevia.util
 		
 		java.lang.StringBuffer sBuffer = null;
 		
-		int[] bl4 = new int[2];
+		int[] startEnd = new int[2];
 		int index = 0;
 		
-		// bl4 receives [start, end) of each reference found. index moves to the end of that
+		// startEnd receives [start, end) of each reference found. index moves to the end of that
 		// reference, so the text between references is copied exactly once.
-		string[] values = macro.extract(value, index, bl4);
+		string[] values = macro.extract(value, index, startEnd);
 
 		while (values != null)
 		{
@@ -722,7 +718,7 @@ namespace lornevia.util
 				sBuffer = new java.lang.StringBuffer();
 			}
 
-			sBuffer.append(StringImpl.substring(value, index, bl4[0]));
+			sBuffer.append(StringImpl.substring(value, index, startEnd[0]));
 
 			string def = values[1];
 
@@ -773,8 +769,8 @@ namespace lornevia.util
 			// copied back unchanged.
 			sBuffer.append(def);
 
-			index = bl4[1];
-			values = macro.extract(value, index, bl4);
+			index = startEnd[1];
+			values = macro.extract(value, index, startEnd);
 		}
 
 		return (sBuffer!=null? sBuffer.append(StringImpl.substring(value,index)).ToString(): value);
@@ -877,7 +873,7 @@ namespace lornevia.util
 	/// <returns> DataSet reporesentation of template.</returns>
 	public static DataSet getTemplate(java.lang.Class klass, string root, string graft, string resource, Map resourceMap) 
 	{
-		return getTemplate(klass, root, graft, ((int[])null), resource, resourceMap);
+		return getTemplate(klass, root, graft, null, resource, resourceMap);
 	}
 	
 	public static void addCompletionTag(int tag) 
@@ -930,12 +926,12 @@ namespace lornevia.util
 		// value is the same text.
 		string s2 = "..oereserved.lornevia.util.preference.absent..";
 		
-		Enumeration enumeration = ((java.util.Hashtable)properties).keys();
+		Enumeration enumeration = properties.keys();
 		
 		while (enumeration.hasMoreElements()) 
 		{
 			string text1 = (string)(enumeration.nextElement());
-			string value2 = (string)(((java.util.Hashtable)properties).get(text1));
+			string value2 = (string)(properties.get(text1));
 			int lastIndexOf = text1.LastIndexOf("/");
 			// Keys without a '/' are skipped. "ui/main/title" stores the name "title" under the
 			// node "ui/main".
@@ -994,13 +990,13 @@ namespace lornevia.util
             properties.load(getInputStream(klass, systemString));
 		}
 		
-		Enumeration enumeration = ((java.util.Hashtable) properties).keys();
+		Enumeration enumeration = properties.keys();
 
 		while (enumeration.hasMoreElements()) 
 		{
 			string key = (string) (enumeration.nextElement());
 			
-			string value = (string) (((java.util.Hashtable) properties).get(key));
+			string value = (string) (properties.get(key));
 			
 			// A leading "/" is removed, so "/x" and "x" set the same property.
 			if (StringImpl.startsWith(key, "/")) 

@@ -28,8 +28,7 @@ namespace lornevia.util
 			{
 				array[i] = tokenizer.nextToken();
 			}
-			String[] result = array;
-			return result;
+			return array;
 		}
 		
 		/// <summary>
@@ -158,7 +157,7 @@ namespace lornevia.util
 					// Multi-valued strings are split on backslash, but ST, LT and UT text is
 					// always stored as one value. The split uses the original val, not the
 					// unquoted text.
-					if (!doNotSplit && !((IntEnum) vr).Equals(ValueRepresentation.ST) && !((IntEnum) vr).Equals(ValueRepresentation.LT) && !((IntEnum) vr).Equals(ValueRepresentation.UT))
+					if (!doNotSplit && !vr.Equals(ValueRepresentation.ST) && !vr.Equals(ValueRepresentation.LT) && !vr.Equals(ValueRepresentation.UT))
 					{
 						value = split(val, "\\");
 					}
@@ -178,15 +177,13 @@ namespace lornevia.util
 		virtual public Object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			Object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
 		public override String ToString()
 		{
-			String result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 	}
 }

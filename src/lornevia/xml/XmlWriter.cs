@@ -25,7 +25,7 @@ namespace lornevia.xml
 		/// Holds one of the STATE_* values. Each write method checks it to reject calls made in the
 		/// wrong order, for example attributes after content.
 		/// </summary>
-		int ej = STATE_START; // state is one of the number above
+		int currentState = STATE_START; // state is one of the number above
 		char quoteChar = (char) ((sbyte) '\"'); // one of '\'' or '\"'
 		int intendStep = 2;
 		int cbDepth = 0; // depth of XMLElement stack
@@ -47,7 +47,7 @@ namespace lornevia.xml
         readonly string EMPTY;
         readonly string XMLNS;
 		System.Collections.ArrayList elements = new System.Collections.ArrayList();
-		java.io.Writer out_Renamed;
+		java.io.Writer writer;
 
 		/// <summary>
 		/// The line separator is read once here, so later changes to the system property do not
@@ -59,23 +59,23 @@ namespace lornevia.xml
 			xmlns = new XmlNamespaceManager(nameTable);
 			EMPTY = nameTable.add("");
 			XMLNS = nameTable.add("xmlns");
-			this.out_Renamed = @out;
+			this.writer = @out;
             newLine = java.lang.System.getProperty("line.separator");
 		}
 
 
 		public virtual void  writeStartDocument()
 		{
-            out_Renamed.write("<?xml version=");
-            out_Renamed.write((int)quoteChar);
-            out_Renamed.write("1.0");
-            out_Renamed.write((int)quoteChar);
-            out_Renamed.write(" encoding=");
-            out_Renamed.write((int)quoteChar);
-            out_Renamed.write("utf-8");
-            out_Renamed.write((int)quoteChar);
-            out_Renamed.write("?>");
-			ej = XmlWriter.STATE_PROLOG;
+            writer.write("<?xml version=");
+            writer.write((int)quoteChar);
+            writer.write("1.0");
+            writer.write((int)quoteChar);
+            writer.write(" encoding=");
+            writer.write((int)quoteChar);
+            writer.write("utf-8");
+            writer.write((int)quoteChar);
+            writer.write("?>");
+			currentState = XmlWriter.STATE_PROLOG;
 		}
 		
 		public virtual void  writeEndDocument()
@@ -84,7 +84,7 @@ namespace lornevia.xml
 			{
 				writeEndElement();
 			}
-			ej = XmlWriter.STATE_EPILOG;
+			currentState = XmlWriter.STATE_EPILOG;
 		}
 		
 		public virtual void  writeStartElement(System.String localName)
@@ -144,14 +144,14 @@ namespace lornevia.xml
 				}
 			}
 			writeIndentation();
-			out_Renamed.write((char) ((sbyte) '<'));
+			writer.write((char) ((sbyte) '<'));
 			if ((System.Object) prefix != (System.Object) EMPTY)
 			{
-				out_Renamed.write(prefix);
-				out_Renamed.write((char) ((sbyte) ':'));
+				writer.write(prefix);
+				writer.write((char) ((sbyte) ':'));
 			}
-			out_Renamed.write(localName);
-			ej = XmlWriter.STATE_ELEMENT;
+			writer.write(localName);
+			currentState = XmlWriter.STATE_ELEMENT;
 			cbDepth++;
 			// Stores the qualified name, so the end tag can be written without resolving the
 			// prefix again.
@@ -187,15 +187,15 @@ namespace lornevia.xml
 		
 		void  closeStartElement()
 		{
-            if (ej != XmlWriter.STATE_ELEMENT)
+            if (currentState != XmlWriter.STATE_ELEMENT)
 			{
 				return ;
 			}
             // Declarations go out as attributes before '>'. They are moved into nsmgr under a new
             // scope, which the matching writeEndElement pops.
             writeNamespaces();
-            out_Renamed.write((char)((sbyte)'>'));
-            ej = XmlWriter.STATE_CONTENT;
+            writer.write((char)((sbyte)'>'));
+            currentState = XmlWriter.STATE_CONTENT;
 		}
 
         void writeNamespaces()
@@ -234,22 +234,22 @@ namespace lornevia.xml
 			cbDepth--;
 			// With no content written yet, the tag is closed as empty (" />") instead of with a
 			// separate end tag.
-			if (ej == XmlWriter.STATE_ELEMENT)
+			if (currentState == XmlWriter.STATE_ELEMENT)
 			{
                 writeNamespaces();
-                out_Renamed.write(" />");
+                writer.write(" />");
                 forceNewLine = true;
 			}
             else {
 				writeIndentation();
-				out_Renamed.write("</");
-				out_Renamed.write(name);
-				out_Renamed.write((char) ((sbyte) '>'));
+				writer.write("</");
+				writer.write(name);
+				writer.write((char) ((sbyte) '>'));
 			}
 			nsmgr.popScope();
             // Closing the root moves to the epilog, so a second root element is not treated as
             // content.
-            ej = elements.Count == 0 ? XmlWriter.STATE_EPILOG : XmlWriter.STATE_CONTENT;
+            currentState = elements.Count == 0 ? XmlWriter.STATE_EPILOG : XmlWriter.STATE_CONTENT;
 		}
 
 		/// <summary>
@@ -274,7 +274,7 @@ namespace lornevia.xml
 		
 		public virtual void  writeAttributeString(System.String prefix, System.String localName, System.String ns, System.String value)
 		{
-			if (ej != XmlWriter.STATE_ELEMENT)
+			if (currentState != XmlWriter.STATE_ELEMENT)
 			{
 				throw new System.InvalidOperationException();
 			}
@@ -380,22 +380,22 @@ namespace lornevia.xml
 
 		public virtual void  writeAttributeStringInternal(System.String prefix, System.String localName, System.String value)
 		{
-			out_Renamed.write((char) ((sbyte) ' '));
+			writer.write((char) ((sbyte) ' '));
 			if (!prefix.Equals(EMPTY))
 			{
-				out_Renamed.write(prefix);
-				out_Renamed.write((char) ((sbyte) ':'));
+				writer.write(prefix);
+				writer.write((char) ((sbyte) ':'));
 			}
-			out_Renamed.write(localName);
-			out_Renamed.write((char) ((sbyte) '='));
-			out_Renamed.write((int) quoteChar);
+			writer.write(localName);
+			writer.write((char) ((sbyte) '='));
+			writer.write((int) quoteChar);
 			// The attribute state makes writeStringInternal escape the quote character in use. The
 			// previous state comes back afterwards.
-			int saveState = ej;
-			ej = XmlWriter.STATE_ATTRIBUTE;
+			int saveState = currentState;
+			currentState = XmlWriter.STATE_ATTRIBUTE;
 			writeStringInternal(value);
-			ej = saveState;
-			out_Renamed.write((int) quoteChar);
+			currentState = saveState;
+			writer.write((int) quoteChar);
 		}
 
 		public virtual void  writeString(System.String text)
@@ -408,14 +408,14 @@ namespace lornevia.xml
 			// keeps that tag open.
 			if (text.Equals(EMPTY))
 			{
-				if (ej != XmlWriter.STATE_ELEMENT)
+				if (currentState != XmlWriter.STATE_ELEMENT)
 				{
 					throw new System.InvalidOperationException();
 				}
 			}
             else {
 				closeStartElement();
-				if (ej != XmlWriter.STATE_CONTENT)
+				if (currentState != XmlWriter.STATE_CONTENT)
 				{
 					throw new System.InvalidOperationException();
 				}
@@ -438,15 +438,15 @@ namespace lornevia.xml
 				switch ((int) c)
 				{
 					case (int) '&': 
-						out_Renamed.write("&amp;");
+						writer.write("&amp;");
 						continue;
 					
 					case (int) '<': 
-						out_Renamed.write("&lt;");
+						writer.write("&lt;");
 						continue;
 					
 					case (int) '>': 
-						out_Renamed.write("&gt;");
+						writer.write("&gt;");
 						continue;
 					
 					default: 
@@ -456,22 +456,22 @@ namespace lornevia.xml
 				switch ((int) c)
 				{
 					case (int) '\"': 
-						if (ej == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\"')
+						if (currentState == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\"')
 						{
-							out_Renamed.write("&quot;");
+							writer.write("&quot;");
 						}
                         else {
-							out_Renamed.write((int) c);
+							writer.write((int) c);
 						}
 						continue;
 					
 					case (int) '\'': 
-						if (ej == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\'')
+						if (currentState == XmlWriter.STATE_ATTRIBUTE && quoteChar == '\'')
 						{
-							out_Renamed.write("&apos;");
+							writer.write("&apos;");
 						}
                         else {
-							out_Renamed.write((int) c);
+							writer.write((int) c);
 						}
 						continue;
 					
@@ -488,13 +488,13 @@ namespace lornevia.xml
 				// character become hex references, for example é becomes "&#xe9;".
 				if ((x >= 0 && x <= 0x1F) || (0x80 <= x))
 				{
-					out_Renamed.write("&#x");
-					out_Renamed.write(x.ToString("x"));
-					out_Renamed.write((char) ((sbyte) ';'));
+					writer.write("&#x");
+					writer.write(x.ToString("x"));
+					writer.write((char) ((sbyte) ';'));
 				}
 				else
 				{
-					out_Renamed.write((int) c);
+					writer.write((int) c);
 				}
 			}
 		}
@@ -510,14 +510,14 @@ namespace lornevia.xml
 				throw new System.ArgumentException();
 			}
 			closeStartElement();
-			if (ej != XmlWriter.STATE_CONTENT)
+			if (currentState != XmlWriter.STATE_CONTENT)
 			{
 				throw new System.InvalidOperationException();
 			}
 			writeIndentation();
-			out_Renamed.write("<![CDATA[");
-			out_Renamed.write(text);
-			out_Renamed.write("]]>");
+			writer.write("<![CDATA[");
+			writer.write(text);
+			writer.write("]]>");
 		}
 		
 		public virtual void  writeComment(System.String text)
@@ -532,14 +532,14 @@ namespace lornevia.xml
 			}
 			closeStartElement();
 			writeIndentation();
-			out_Renamed.write("<!--");
-			out_Renamed.write(text);
-			out_Renamed.write("-->");
+			writer.write("<!--");
+			writer.write(text);
+			writer.write("-->");
 		}
 		
 		public virtual int state()
 		{
-			return ej;
+			return currentState;
 		}
 		
 		public virtual System.String lookupPrefix(System.String uri)
@@ -547,7 +547,7 @@ namespace lornevia.xml
 			uri = nameTable.get(uri);
 			// While a start tag is open, its pending declarations take precedence over those
 			// already in scope.
-			if (ej == XmlWriter.STATE_ELEMENT)
+			if (currentState == XmlWriter.STATE_ELEMENT)
 			{
 				System.String result = xmlns.lookupPrefix(uri);
 				if (result != null)
@@ -561,9 +561,9 @@ namespace lornevia.xml
 		public virtual void  close()
 		{
 			writeEndDocument();
-			out_Renamed.flush();
-			out_Renamed.close();
-			ej = XmlWriter.STATE_CLOSED;
+			writer.flush();
+			writer.close();
+			currentState = XmlWriter.STATE_CLOSED;
 		}
 		
 		public virtual void  setIndentation(int step)
@@ -583,16 +583,16 @@ namespace lornevia.xml
 			// A step of 0 turns off newlines as well as indentation.
 			if (intendStep == 0)
 				return ;
-			if (ej != XmlWriter.STATE_START)
+			if (currentState != XmlWriter.STATE_START)
 			{
 				if (forceNewLine)
 				{
-					out_Renamed.write(newLine);
+					writer.write(newLine);
 					// Indentation is depth times step. For example, depth 3 with step 2 gives 6
 					// spaces.
 					for (int i = 0; i < ((int) cbDepth * intendStep); i++)
 					{
-                        out_Renamed.write((char)((sbyte)' '));
+                        writer.write((char)((sbyte)' '));
 					}
 				}
 				// The flag is set again even when no newline was written, so only the first call

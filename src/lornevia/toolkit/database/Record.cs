@@ -15,8 +15,7 @@ namespace lornevia.toolkit.database
 		{
 			// The hash uses only the handle, the same as Key, so a Record and a Key with an equal
 			// handle hash and compare alike in the cache.
-			int hash = 629 + this.handle;
-			return hash;
+			return 629 + this.handle;
 		}
 		public override bool Equals(Object obj)
 		{
@@ -43,9 +42,7 @@ namespace lornevia.toolkit.database
 		}
 		public Schema.Table table()
 		{
-            Schema.Table i0;
-            i0 = this.boundTable;
-            return i0;
+            return this.boundTable;
 		}
 		
 		#region InnerClasses
@@ -61,8 +58,7 @@ namespace lornevia.toolkit.database
 
             public override int GetHashCode()
             {
-                int hash = 629 + this.handle;
-                return hash;
+                return 629 + this.handle;
             }
 
             public override bool Equals(Object obj)
@@ -106,7 +102,7 @@ namespace lornevia.toolkit.database
 				try
 				{
                     r0 = (ref_WeakReference) this.inner.get
-                        ((Record.Key)new Record.Key(handle));
+                        (new Record.Key(handle));
                     i0 = (r0 == null) ? null : (Record) r0.get();
 				}
 				finally
@@ -167,50 +163,42 @@ namespace lornevia.toolkit.database
 
             public virtual Record record()
             {
-                Record r0 = (Record) target;
-                return r0;
+                return (Record) target;
             }
 
             public sealed override Proxy.Specific pack(int value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(sbyte value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(short value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(float value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(double value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public override Proxy.Specific pack(System.String value)
             {
-                Proxy.Specific r0 = base.pack(value);
-                return r0;
+                return base.pack(value);
             }
 
             public sealed override Proxy.Specific poke(int ofs, int value)
             {
-                Proxy.Specific r0 = base.poke(ofs, value);
-                return r0;
+                return base.poke(ofs, value);
             }
 
             public sealed override void send()
@@ -320,8 +308,7 @@ namespace lornevia.toolkit.database
             Record.Cache cache = connection.recordCache();
             // The cache may hand back an existing record in place of the new one, so callers must
             // use the returned instance.
-            Record record = cache.put(new Record(connection));
-            return record;
+            return cache.put(new Record(connection));
         }
 
         static public Record newInstance(Schema.Table table)
@@ -397,7 +384,7 @@ namespace lornevia.toolkit.database
             }
        
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             // Message body: the listener id, the lock type, then a reserved zero.
             new Specific(this, DBD_LOCK).
@@ -424,7 +411,7 @@ namespace lornevia.toolkit.database
         public lornevia.toolkit.utility.AsyncReply queryLockInfo(System.Object token)
         {
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             new Specific(this, DBD_LOCKINFO).
                 pack(this.addListener(reply, token)).
@@ -437,7 +424,7 @@ namespace lornevia.toolkit.database
             System.String file, int offset, int length)
         {
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             // The zero after the tag is a reserved field; the frame, offset, length and file name
             // follow it in that order.
@@ -457,7 +444,7 @@ namespace lornevia.toolkit.database
         public lornevia.toolkit.utility.AsyncReply getUserBulkFile(Object token, int tag, int frame)
         {
             lornevia.toolkit.utility.AsyncReply reply =
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             new Specific(this, DBD_GET_USER_BULK_FILE).
                 pack(this.addListener(reply, token)).
@@ -480,7 +467,7 @@ namespace lornevia.toolkit.database
             System.String file, int @base, int ofs, int len)
         {
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             // Note the field order: base, then length, then offset, then file name.
             new Specific(this, DBD_GET_MEMBULK).
@@ -500,7 +487,7 @@ namespace lornevia.toolkit.database
             System.String file, int ofs, int len)
         {
             lornevia.toolkit.utility.AsyncReply reply = 
-                new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) this);
+                new lornevia.toolkit.utility.AsyncReply(this);
 
             new Specific(this, DBD_PUT_MEMBULK).
                 pack(this.addListener(reply, token)).
@@ -961,8 +948,7 @@ namespace lornevia.toolkit.database
 
 			virtual public Retrieve append(int tag)
 			{
-                Retrieve i0 = append(tag, 0, 1);
-				return i0;
+                return append(tag, 0, 1);
 			}
 
 			void seal()
@@ -997,7 +983,7 @@ namespace lornevia.toolkit.database
             {
                 this.outer = outer;
                 this.async = 
-                    new lornevia.toolkit.utility.AsyncReply((DatabaseProxy) outer);
+                    new lornevia.toolkit.utility.AsyncReply(outer);
                 this.token = token;
             }
 
@@ -1024,8 +1010,7 @@ namespace lornevia.toolkit.database
             {
                 this.seal();
                 this.inner = null;
-                lornevia.toolkit.utility.AsyncReply localAsync = this.async;
-                return localAsync;
+                return this.async;
             }
         }
         #endregion
@@ -1075,8 +1060,7 @@ namespace lornevia.toolkit.database
 
             public bool isComplete()
             {
-                bool r0 = complete;
-                return r0;
+                return complete;
             }
         }
         #endregion
@@ -1177,8 +1161,7 @@ namespace lornevia.toolkit.database
 
             virtual public Object value()
             {
-                Object r0 = content;
-                return r0;
+                return content;
             }
 
             public override String ToString()
@@ -1213,8 +1196,7 @@ namespace lornevia.toolkit.database
                     // character of " = ".
                     l1.setLength(l1.length() - 1);
                 }
-                String r5 = l1.ToString();
-                return r5;
+                return l1.ToString();
             }
         }
         #endregion
@@ -1304,8 +1286,7 @@ namespace lornevia.toolkit.database
 
             public bool success()
             {
-                bool r0 = this.status == 0;
-                return r0;
+                return this.status == 0;
             }
         }
         #endregion
@@ -1325,8 +1306,7 @@ namespace lornevia.toolkit.database
 
             public bool success()
             {
-                bool r0 = this.status == 0;
-                return r0;
+                return this.status == 0;
             }
         }
         #endregion
@@ -1357,8 +1337,7 @@ namespace lornevia.toolkit.database
             }
             public bool success()
             {
-                bool r0 = this.status == 0;
-                return r0;
+                return this.status == 0;
             }
         }
         #endregion
@@ -1395,8 +1374,7 @@ namespace lornevia.toolkit.database
 
             public bool success()
             {
-                bool r0 = this.status == 0;
-                return r0;
+                return this.status == 0;
             }
         }
         #endregion

@@ -459,22 +459,19 @@ namespace lornevia.toolkit.database
 
         public Table table(string name)
         {
-            Table table = (Table)tableMap.get(name);
-            return table;
+            return (Table)tableMap.get(name);
         }
 
         public DataSetDefinition definition(Table table)
         {
-            DataSetDefinition ds = (DataSetDefinition)table2iod.get(table);
-            return ds;
+            return (DataSetDefinition)table2iod.get(table);
         }
 
         public Table table(DataSetDefinition dsd)
         {
             // Looks up the origin definition rather than the definition passed in, so derived
             // definitions resolve to the table of their origin.
-            Table table = (Table)iod2table.get(dsd.getOrigin());
-            return table;
+            return (Table)iod2table.get(dsd.getOrigin());
         }
 
         public Table tableByModality(string name)
@@ -482,8 +479,7 @@ namespace lornevia.toolkit.database
             Table table = (Table)mod2table.get(name);
             // Any modality not listed in mod2table falls back to the image table. The image table
             // is null when no image table was found.
-            Table result = table == null ? imageTable : table;
-            return result;
+            return table == null ? imageTable : table;
         }
 
         //=====================================================================
@@ -492,7 +488,7 @@ namespace lornevia.toolkit.database
 
         private void retrieveColumns()
         {
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
 
             //-----------------------------------------------------------------
             //	describe the attributes
@@ -569,9 +565,9 @@ namespace lornevia.toolkit.database
 
                 // The shared infospace takes priority, then this infoset. A new definition is
                 // built only when neither knows the tag.
-                AttributeDefinition dad = (AttributeDefinition)infospace.getAttributeDefinition(attrTag);
+                AttributeDefinition dad = infospace.getAttributeDefinition(attrTag);
                 if (dad == null) {
-                    dad = (AttributeDefinition)this.infoset.getAttributeDefinition(attrTag);
+                    dad = this.infoset.getAttributeDefinition(attrTag);
                     if (dad == null) {
                         ValueRepresentation vr = ValueRepresentation.None;
                         int itemsMin = 1;
@@ -621,7 +617,7 @@ namespace lornevia.toolkit.database
                         // Appends underscores until the name is unused in the infoset. If
                         // "patientName" exists, the new one becomes "patientName_".
                         for (; ; ) {
-                            dad = (AttributeDefinition)infoset.getAttributeDefinition(camelName);
+                            dad = infoset.getAttributeDefinition(camelName);
                             if (dad == null) {
                                 break;
                             } else {
@@ -870,7 +866,7 @@ namespace lornevia.toolkit.database
         {
             imageTable = table;
 
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
             iod2table.put(infospace.getDataSetDefinition(Dicom.Image), table);
             // Series, study and patient tables are found by walking up from the image table, each
             // one from the level below.
@@ -881,20 +877,20 @@ namespace lornevia.toolkit.database
 
         private void setPresentationIod(Table table)
         {
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
             iod2table.put(infospace.getDataSetDefinition(Dicom.PresentationState), table);
         }
 
         private void setDocumentIod(Table table)
         {
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
             iod2table.put(infospace.getDataSetDefinition(Dicom.Document), table);
             iod2table.put(infospace.getDataSetDefinition(Dicom.RTStructureSet), table);
         }
 
         private void setWaveformIod(Table table)
         {
-            Infospace infospace = (Infospace)ContextBroker.infospace();
+            Infospace infospace = ContextBroker.infospace();
             iod2table.put(infospace.getDataSetDefinition(Dicom.Waveform), table);
         }
 
@@ -957,8 +953,7 @@ namespace lornevia.toolkit.database
         public bool hasVolumeStorage()
         {
             // Volumes exist only if a table named by VOLUME was found during setup.
-            bool b = volumes != null;
-            return b;
+            return volumes != null;
         }
 
         public String getVolumePath(String id)
@@ -995,8 +990,7 @@ namespace lornevia.toolkit.database
 
         public java.util.Collection getVolumes()
         {
-            java.util.Collection collection = !hasVolumeStorage() ? java.util.Collections.EMPTY_SET : java.util.Collections.unmodifiableCollection(volumes.values());
-            return collection;
+            return !hasVolumeStorage() ? java.util.Collections.EMPTY_SET : java.util.Collections.unmodifiableCollection(volumes.values());
         }
 
         //---------------------------------------------------------------------
@@ -1007,7 +1001,7 @@ namespace lornevia.toolkit.database
         {
             // Runs once, because iod2table is set here.
             if (iod2table == null) {
-                Infospace infospace = (Infospace)ContextBroker.infospace();
+                Infospace infospace = ContextBroker.infospace();
                 AttributeDefinition sopInstanceUID = infospace.getAttributeDefinition(524312);
                 AttributeDefinition seriesInstanceUID = infospace.getAttributeDefinition(2097166);
                 AttributeDefinition seriesNumber = infospace.getAttributeDefinition(2097169);
@@ -1123,9 +1117,8 @@ namespace lornevia.toolkit.database
 
         private static String qualifiedName(Column column)
         {
-            Infoset infoset = ((EntityDefinitionImpl)column.definition).getInfoset();
-            String fullyQualifiedName = new StringBuilder(infoset.getInfospace().getPrefix(infoset)).Append(":").Append(((EntityDefinitionImpl)column.definition).getName()).ToString();
-            return fullyQualifiedName;
+            Infoset infoset = column.definition.getInfoset();
+            return new StringBuilder(infoset.getInfospace().getPrefix(infoset)).Append(":").Append(column.definition.getName()).ToString();
         }
 
         private void sync(AsyncResult reply)

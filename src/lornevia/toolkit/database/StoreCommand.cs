@@ -65,7 +65,7 @@ namespace lornevia.toolkit.database
 			{
 				if (column.type == 12)
 				{
-					throw new IllegalArgumentException(new StringBuffer().append("illegal column ").append(((DataEntity)att).name()).ToString());
+					throw new IllegalArgumentException(new StringBuffer().append("illegal column ").append(att.name()).ToString());
 				}
 				if (this.table.keys().contains(column))
 				{
@@ -133,14 +133,12 @@ namespace lornevia.toolkit.database
 
 		public StoreCommand.Result store(Record @record)
 		{
-			StoreCommand.Result result = this.store(@record, null);
-			return result;
+			return this.store(@record, null);
 		}
 
 		public StoreCommand.Result store(Record @record, object token)
 		{
-			StoreCommand.Result result = new StoreCommand.Result(this.table, @record, this, token).execute();
-			return result;
+			return new StoreCommand.Result(this.table, @record, this, token).execute();
 		}
 
 		public interface FrameVector : EncodedBulk
@@ -188,8 +186,7 @@ namespace lornevia.toolkit.database
 
 			private Logger logger()
 			{
-				Logger result = Logger.getLogger(Class.FromType(typeof(StoreCommand)));
-				return result;
+				return Logger.getLogger(Class.FromType(typeof(StoreCommand)));
 			}
 
 			public Result(Schema.Table table, Record source, StoreCommand command, object token) : base(table, token)
@@ -235,15 +232,13 @@ namespace lornevia.toolkit.database
 			public override object state()
 			{
 				// The outcome is hidden until completion, because replies set it on another path.
-				object result = (!base.isCompleted()) ? null : this.outcome;
-				return result;
+				return (!base.isCompleted()) ? null : this.outcome;
 			}
 
 			public IntAttribute uid()
 			{
 				// Null while pending or when the outcome is an error rather than an id.
-				IntAttribute result = (!base.isCompleted() || !(this.outcome is IntAttribute)) ? null : ((IntAttribute) this.outcome);
-				return result;
+				return (!base.isCompleted() || !(this.outcome is IntAttribute)) ? null : ((IntAttribute) this.outcome);
 			}
 
 			public StoreCommand.Result execute()
@@ -285,8 +280,7 @@ namespace lornevia.toolkit.database
 					// completes from Sink once replies arrive.
 					base.complete();
 				}
-				StoreCommand.Result result = this;
-				return result;
+				return this;
 			}
 
 			private Record.Specific packHeader(Record.Specific inner, Schema.Column column, int sub, int ofs)
@@ -297,7 +291,7 @@ namespace lornevia.toolkit.database
 				{
 					// Flushes when fewer than 512 bytes are left, so a new item header and some
 					// payload always fit in the current message.
-					bool cond2 = this.capacity - ((WriteBuffer) inner).length() < sz_Ensure;
+					bool cond2 = this.capacity - inner.length() < sz_Ensure;
 					if (cond2)
 					{
 						inner = rslt.send(inner);
@@ -323,7 +317,7 @@ namespace lornevia.toolkit.database
 						inner.pack(0);
 						inner.pack(1);
 						inner.pack((sbyte) 0);
-						((WriteBuffer) inner).align(8);
+						inner.align(8);
 					}
 					else
 					{
@@ -339,18 +333,16 @@ namespace lornevia.toolkit.database
 				inner.pack(ofs);
 				// Remembers where the item length goes; packFooter writes the real payload length
 				// there once it is known.
-				inner.offset = ((WriteBuffer) inner).length();
+				inner.offset = inner.length();
 				inner.pack(0);
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private Record.Specific packFooter(Record.Specific inner, int length)
 			{
 				inner.poke(inner.offset, length);
-				((WriteBuffer) inner).align(8);
-				Record.Specific result = inner;
-				return result;
+				inner.align(8);
+				return inner;
 			}
 
 			private Record.Specific send(Record.Specific inner)
@@ -360,7 +352,7 @@ namespace lornevia.toolkit.database
 				{
 					// Registering the sink ties the server reply to this result; the key goes into
 					// the message.
-					inner.poke(16, ((DatabaseProxy) this.@record).addListener(this.sink, null));
+					inner.poke(16, this.@record.addListener(this.sink, null));
 					inner.poke(24, inner.nitems);
 				}
 				else
@@ -372,16 +364,14 @@ namespace lornevia.toolkit.database
 				// at zero.
 				this.count = this.count + 1;
 				// Returning null makes the next packHeader start a fresh message.
-				Record.Specific result = null;
-				return result;
+				return null;
 			}
 
 			private int available(Record.Specific inner, Schema.Column column)
 			{
 				// Number of elements of the column type that fit in the space left. Example: 4000
 				// bytes free and an element size of 8 give 500.
-				int result = (this.capacity - ((WriteBuffer) inner).length()) / Command.DT_size[(int) column.type];
-				return result;
+				return (this.capacity - inner.length()) / Command.DT_size[(int) column.type];
 			}
 
 			private Record.Specific packEntry(Record.Specific inner, Schema.Column column, DataAttribute value)
@@ -465,8 +455,7 @@ namespace lornevia.toolkit.database
 					rslt.packFooter(inner, n + padding);
 				}
 				while (pos < max);
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private Record.Specific packNumber(Record.Specific inner, Schema.Column column, DataAttribute att)
@@ -565,8 +554,7 @@ namespace lornevia.toolkit.database
 					rslt.packFooter(inner, n * Command.DT_size[(int) column.type]);
 				}
 				while (pos < column.occurs);
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private Record.Specific packBulk(Record.Specific inner, Schema.Column column, DataAttribute att)
@@ -624,7 +612,7 @@ namespace lornevia.toolkit.database
 								bool cond6 = offsvector != null;
 								if (cond6)
 								{
-									Schema.Column target_column = this.table.column(((DataAttribute) offsvector).definition());
+									Schema.Column target_column = this.table.column(offsvector.definition());
 									bool cond7 = target_column != null;
 									if (cond7)
 									{
@@ -639,7 +627,7 @@ namespace lornevia.toolkit.database
 								{
 									pixlen.set((object) null);
 									pixlen.set(0, end);
-									Schema.Column target_column2 = this.table.column(((DataAttribute) pixlen).definition());
+									Schema.Column target_column2 = this.table.column(pixlen.definition());
 									bool cond9 = target_column2 != null;
 									if (cond9)
 									{
@@ -654,7 +642,7 @@ namespace lornevia.toolkit.database
 						}
 						break;
 					case 512:
-						DcmIO stream = new DcmIO((InputStream) null, BUFSIZE);
+						DcmIO stream = new DcmIO(null, BUFSIZE);
 						try
 						{
 							DcmWriter.encodeSequence((SequenceAttribute) att, "1.2.840.10008.1.2.1", stream);
@@ -675,7 +663,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf1.put((sbyte) ((ByteAttribute) att).get(i1));
 						}
-						((Buffer) bbf1).flip();
+						bbf1.flip();
 						inner = rslt.packBulk(inner, column, bbf1);
 						break;
 					case 2:
@@ -686,7 +674,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf2.putShort((short) ((ShortAttribute) att).get(i2));
 						}
-						((Buffer) bbf2).flip();
+						bbf2.flip();
 						inner = rslt.packBulk(inner, column, bbf2);
 						break;
 					case 8:
@@ -697,7 +685,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf3.putInt(((IntAttribute) att).get(i3));
 						}
-						((Buffer) bbf3).flip();
+						bbf3.flip();
 						inner = rslt.packBulk(inner, column, bbf3);
 						break;
 					case 64:
@@ -707,7 +695,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf4.putFloat((float) ((FloatAttribute) att).get(i4));
 						}
-						((Buffer) bbf4).flip();
+						bbf4.flip();
 						inner = rslt.packBulk(inner, column, bbf4);
 						break;
 					case 128:
@@ -717,7 +705,7 @@ namespace lornevia.toolkit.database
 						{
 							bbf5.putDouble(((DoubleAttribute) att).get(i5));
 						}
-						((Buffer) bbf5).flip();
+						bbf5.flip();
 						inner = rslt.packBulk(inner, column, bbf5);
 						break;
 					default:
@@ -761,14 +749,13 @@ namespace lornevia.toolkit.database
 				}
 				else if (bulk is BulkStreaming)
 				{
-					inner = rslt.packBulk(inner, column, (EncodedBulk) ((BulkStreaming) bulk).getStream());
+					inner = rslt.packBulk(inner, column, ((BulkStreaming) bulk).getStream());
 				}
 				else
 				{
 					rslt.logger().warn(new StringBuffer().append("unsupported bulk marshalling '").append(ObjectImpl.getClass(bulk)).append("'").ToString());
 				}
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private Record.Specific packBulk(Record.Specific inner, Schema.Column column, ByteBuffer rbf)
@@ -794,7 +781,7 @@ namespace lornevia.toolkit.database
 						bool cond2 = rbf.isDirect();
 						if (cond2)
 						{
-							((WriteBuffer) inner).direct(true);
+							inner.direct(true);
 						}
 						int len = rslt.available(inner, column);
 						bool cond3 = len > rbf.remaining();
@@ -802,7 +789,7 @@ namespace lornevia.toolkit.database
 						{
 							len = rbf.remaining();
 						}
-						((WriteBuffer) inner).put(rbf, len);
+						inner.put(rbf, len);
 						rslt.packFooter(inner, len);
 						off += len;
 					}
@@ -810,8 +797,7 @@ namespace lornevia.toolkit.database
 					// this one.
 					this.offset += sbp;
 				}
-				Record.Specific result = inner;
-				return result;
+				return inner;
 			}
 
 			private int getInt(DataAttribute att, int i)
@@ -845,7 +831,7 @@ namespace lornevia.toolkit.database
 						result = Utilities.doubleToInt(((DoubleAttribute) att).get(i));
 						break;
 					default:
-						throw new IllegalStateException(new StringBuffer().append("unsupported 'int' marshalling for '").append(((DataEntity) att).name()).append("'").ToString());
+						throw new IllegalStateException(new StringBuffer().append("unsupported 'int' marshalling for '").append(att.name()).append("'").ToString());
 					}
 				}
 				return result;
@@ -883,7 +869,7 @@ namespace lornevia.toolkit.database
 						result = ((DoubleAttribute) att).get(i);
 						break;
 					default:
-						throw new IllegalStateException(new StringBuffer().append("unsupported 'double' marshalling for '").append(((DataEntity) att).name()).append("'").ToString());
+						throw new IllegalStateException(new StringBuffer().append("unsupported 'double' marshalling for '").append(att.name()).append("'").ToString());
 					}
 					break;
 				}
@@ -993,8 +979,7 @@ namespace lornevia.toolkit.database
 						this.owner.outcome = new DatabaseConnection.Exception("database access error", DatabaseConnection.Status.fromCode(stat));
 						this.owner.status = -1;
 					}
-					Proxy.Reply result = reply;
-					return result;
+					return reply;
 				}
 
 				public Sink(StoreCommand.Result a)

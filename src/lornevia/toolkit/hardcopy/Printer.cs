@@ -138,8 +138,7 @@ namespace lornevia.toolkit.hardcopy {
       /// </summary>
       private static Printer getPrinter(Proxy fmt, int id) {
         string key = fmt.getAssociation().createKey(printerListener, id);
-        Printer printer = (Printer)fmt.getAssociation().get(key);
-        return printer;
+        return (Printer)fmt.getAssociation().get(key);
       }
     }
 
@@ -230,8 +229,7 @@ namespace lornevia.toolkit.hardcopy {
       /// before the event is parsed.
       /// </summary>
       public static int peekAtom(ReadBuffer message) {
-        int value = message.peekInt(20);
-        return value;
+        return message.peekInt(20);
       }
 
       /// <summary>
@@ -239,8 +237,7 @@ namespace lornevia.toolkit.hardcopy {
       /// buffer.
       /// </summary>
       public static Printer.Monitor peekType(ReadBuffer message) {
-        Printer.Monitor type = Printer.Monitor.lookup(message.peekInt(16));
-        return type;
+        return Printer.Monitor.lookup(message.peekInt(16));
       }
     }
 
@@ -333,7 +330,7 @@ namespace lornevia.toolkit.hardcopy {
       /// </summary>
       public virtual void query() {
         outstanding++;
-        prn.queryMediaTypes((Proxy.Listener)this, null);
+        prn.queryMediaTypes(this, null);
       }
 
       /// <summary>
@@ -348,13 +345,13 @@ namespace lornevia.toolkit.hardcopy {
           Printer.MediaTypesReply types = (Printer.MediaTypesReply)m;
           for (i = 0; i < types.media.Length; i++) {
             outstanding++;
-            prn.queryMediaSizes((Proxy.Listener)this, null, types.media[i]);
+            prn.queryMediaSizes(this, null, types.media[i]);
           }
         } else if (m is Printer.MediaSizesReply) {
           Printer.MediaSizesReply sizes = (Printer.MediaSizesReply)m;
           for (i = 0; i < sizes.sizes.Length; i++) {
             outstanding++;
-            prn.queryMediaFormats((Proxy.Listener)this, null, sizes.type, sizes.sizes[i]);
+            prn.queryMediaFormats(this, null, sizes.type, sizes.sizes[i]);
           }
         } else if (m is Printer.MediaFormatsReply) {
           // Only format replies are kept; the getters below rebuild the type and size lists from
@@ -385,8 +382,7 @@ namespace lornevia.toolkit.hardcopy {
         }
         // The empty array only fixes the element type of the result; a longer list gets a new
         // array.
-        string[] result = (string[])types.toArray(empty);
-        return result;
+        return (string[])types.toArray(empty);
       }
 
       /// <summary>
@@ -405,8 +401,7 @@ namespace lornevia.toolkit.hardcopy {
             sizes.addElement(reply.size);
           }
         }
-        string[] result = (string[])sizes.toArray(empty);
-        return result;
+        return (string[])sizes.toArray(empty);
       }
 
       /// <summary>
@@ -426,8 +421,7 @@ namespace lornevia.toolkit.hardcopy {
             }
           }
         }
-        string[] result = (string[])all.toArray(empty);
-        return result;
+        return (string[])all.toArray(empty);
       }
     }
 
@@ -541,8 +535,7 @@ namespace lornevia.toolkit.hardcopy {
     /// previously registered printer object
     private static Printer lookup(Connection connection, int atom) {
       // Returns null if no printer has registered under this atom yet.
-      Printer prn = (Printer)connection.getAssociation().get(new java.lang.StringBuffer().append(PRINTER).append(atom).ToString());
-      return prn;
+      return (Printer)connection.getAssociation().get(new java.lang.StringBuffer().append(PRINTER).append(atom).ToString());
     }
 
     /// 
@@ -600,8 +593,7 @@ namespace lornevia.toolkit.hardcopy {
     /// @return the hardcopy connection associated with this printer.
     /// 
     public virtual HardcopyConnection connection() {
-      HardcopyConnection hardcopy = (HardcopyConnection)fmt.connection;
-      return hardcopy;
+      return (HardcopyConnection)fmt.connection;
     }
 
     ///
@@ -630,8 +622,7 @@ namespace lornevia.toolkit.hardcopy {
           fmt.connection.wait(PACE, BLOCKUI);
         }
       }
-      int value = this.atomId;
-      return value;
+      return this.atomId;
     }
 
     /// 
@@ -687,7 +678,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public static AsyncResult queryPrinters(HardcopyConnection service, object token) {
       AsyncReply reply = new AsyncReply(service);
-      queryPrinters(service, (Proxy.Listener)reply, token);
+      queryPrinters(service, reply, token);
       return reply;
     }
 
@@ -720,7 +711,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public virtual AsyncResult queryFormatList(object token) {
       AsyncReply reply = new AsyncReply(this);
-      queryFormatList((Proxy.Listener)reply, token);
+      queryFormatList(reply, token);
       return reply;
     }
 
@@ -791,7 +782,7 @@ namespace lornevia.toolkit.hardcopy {
     /// the asynchronous result of any reply.
     public virtual AsyncResult queryInfo(object token) {
       AsyncReply reply = new AsyncReply(this);
-      queryInfo((Proxy.Listener)reply, token);
+      queryInfo(reply, token);
       return reply;
     }
 
@@ -814,7 +805,7 @@ namespace lornevia.toolkit.hardcopy {
     /// @see StatusReply
     public virtual AsyncResult queryStatus(object token) {
       AsyncReply reply = new AsyncReply(this);
-      queryStatus((Proxy.Listener)reply, token);
+      queryStatus(reply, token);
       return reply;
     }
 
@@ -837,7 +828,7 @@ namespace lornevia.toolkit.hardcopy {
     /// @see MediaTypesReply
     public virtual AsyncResult queryMediaTypes(object token) {
       AsyncReply reply = new AsyncReply(this);
-      queryMediaTypes((Proxy.Listener)reply, token);
+      queryMediaTypes(reply, token);
       return reply;
     }
 
@@ -865,7 +856,7 @@ namespace lornevia.toolkit.hardcopy {
     /// @see MediaSizesReply
     public virtual AsyncResult queryMediaSizes(object token, string type) {
       AsyncReply reply = new AsyncReply(this);
-      queryMediaSizes((Proxy.Listener)reply, token, type);
+      queryMediaSizes(reply, token, type);
       return reply;
     }
 
@@ -896,7 +887,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public virtual AsyncResult queryMediaFormats(object token, string type, string size) {
       AsyncReply reply = new AsyncReply(this);
-      queryMediaFormats((Proxy.Listener)reply, token, type, size);
+      queryMediaFormats(reply, token, type, size);
       return reply;
     }
 
@@ -934,7 +925,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public virtual AsyncResult queryFrame(object token, Job job, Frame frame) {
       AsyncReply reply = new AsyncReply(this);
-      queryFrame((Proxy.Listener)reply, token, job, frame);
+      queryFrame(reply, token, job, frame);
       return reply;
     }
 
@@ -965,7 +956,7 @@ namespace lornevia.toolkit.hardcopy {
     /// 
     public virtual AsyncResult queryMediumInfo(object token, string mediumType, string mediumSize, int format) {
       AsyncReply reply = new AsyncReply(this);
-      queryMediumInfo((Proxy.Listener)reply, token, mediumType, mediumSize, format);
+      queryMediumInfo(reply, token, mediumType, mediumSize, format);
       return reply;
     }
   }

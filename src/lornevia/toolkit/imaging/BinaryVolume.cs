@@ -38,8 +38,7 @@ public class BinaryVolume
 		/// imaging operations on behalf of the application.
 		/// </param>
         static public BinaryVolume newInstance(ImagingConnection connection) {
-            BinaryVolume bv = new BinaryVolume(connection);
-            return bv;
+            return new BinaryVolume(connection);
         }
         // PROTECTED REGION END
 
@@ -47,7 +46,7 @@ public class BinaryVolume
         // PROTECTED REGION ID(code-gen-constructor-BinaryVolume) ENABLED START
 		[JavaFlags(4)]
         public BinaryVolume(Connection connection):
-			base((Connection)connection, 113) {
+			base(connection, 113) {
 		
 		}
 		// PROTECTED REGION END
@@ -309,8 +308,7 @@ public class BinaryVolume
 		/// <returns>a pair of vectors ordered in the row and column direction.</returns>
 		/// <seealso cref="setVector">setVector</seealso>
 		public virtual Vector[] getVector() {
-			Vector[] points = new Vector[]{ rowDirection, colDirection };
-			return points;
+			return new Vector[]{ rowDirection, colDirection };
 		}
 
 		/// <summary>
@@ -318,8 +316,7 @@ public class BinaryVolume
 		/// </summary>
 		/// <returns>a copy of the row vector</returns>
 		public virtual Vector getRowVector() {
-			Vector vector = (Vector)this.rowDirection.MemberwiseClone();
-			return vector;
+			return (Vector)this.rowDirection.MemberwiseClone();
 		}
 
 		/// <summary>
@@ -327,8 +324,7 @@ public class BinaryVolume
 		/// </summary>
 		/// <returns>a copy of the column vector</returns>
 		public virtual Vector getColVector() {
-			Vector vector = (Vector)this.colDirection.MemberwiseClone();
-			return vector;
+			return (Vector)this.colDirection.MemberwiseClone();
 		}
 
 		private const int BV_POSITION = 603;
@@ -701,7 +697,7 @@ public class BinaryVolume
 				if (index < 0 || index >= this.status.Length) {
 					throw new java.lang.ArrayIndexOutOfBoundsException("index out of range");
 				}		                                        
-				return (Coordinate)this.points[index];
+				return this.points[index];
 			}
 			
 			
@@ -728,7 +724,7 @@ public class BinaryVolume
             public readonly bool[] inside;
 			
 			[JavaFlags(0)]
-			public QueryInsideReply(Proxy source, ReadBuffer message): base(BinaryVolume.QueryPolicy.Inside, (Proxy)source, message)
+			public QueryInsideReply(Proxy source, ReadBuffer message): base(BinaryVolume.QueryPolicy.Inside, source, message)
 			{
 				int arraySize = this.points.Length;
 				this.inside = new bool[arraySize];
@@ -762,7 +758,7 @@ public class BinaryVolume
 		/// </summary>
 		public sealed class QueryClosestReply : BinaryVolume.QueryReply {
 			[JavaFlags(0)]
-			public QueryClosestReply(Proxy source, ReadBuffer message): base(BinaryVolume.QueryPolicy.Closest, (Proxy)source, message)
+			public QueryClosestReply(Proxy source, ReadBuffer message): base(BinaryVolume.QueryPolicy.Closest, source, message)
 			{
 			}
 		}

@@ -23,8 +23,7 @@ namespace lornevia.toolkit.imaging
 		/// visualization operations suitable for rendering and 3-dimension interaction..
 		/// </param>
         static public BinaryVolumeReformat newInstance(Connection connection) {
-            BinaryVolumeReformat bv = new BinaryVolumeReformat(connection);
-            return bv;
+            return new BinaryVolumeReformat(connection);
         }
         // PROTECTED REGION END
         #endregion
@@ -38,7 +37,7 @@ namespace lornevia.toolkit.imaging
         // PROTECTED REGION ID(code-gen-constructor-BinaryVolumeReformat) ENABLED START
 		[JavaFlags(0)]
         public BinaryVolumeReformat(Connection connection):
-			base((Connection)connection, 148) {
+			base(connection, 148) {
 		
 		}
 		// PROTECTED REGION END

@@ -20,20 +20,17 @@ namespace lornevia.toolkit.imaging
 	{
 		public static CompositeProjector newInstance(ImagingConnection connection)
 		{
-			CompositeProjector cp = new CompositeProjector(connection);
-			return cp;
+			return new CompositeProjector(connection);
 		}
 
 		public static double getMinimumZoom()
 		{
-			double result = MIN_ZOOM;
-			return result;
+			return MIN_ZOOM;
 		}
 
 		public static double getMaximumZoom()
 		{
-			double result = MAX_ZOOM;
-			return result;
+			return MAX_ZOOM;
 		}
 
 		public static double getMinimumQuality()
@@ -72,12 +69,12 @@ namespace lornevia.toolkit.imaging
 		{
 			switch (type)
 			{
-				case 138:
+				case PRE_CPROJCOMPUTE:
 				{
 					return new lornevia.toolkit.imaging.CompositeProjector.ComputeEvent(this, message);
 				}
 
-				case 133:
+				case PRE_CPROJPIXCHANGE:
 				{
 					return new lornevia.toolkit.imaging.CompositeProjector.PixelFormatEvent(this, message);
 				}
@@ -94,7 +91,7 @@ namespace lornevia.toolkit.imaging
 		{
 			switch (type)
 			{
-				case 216:
+				case COORDREPLY:
 				{
 					if ((object) this.color == (object) lornevia.toolkit.imaging.CompositeProjector.ColorMode.Monochrome)
 					{
@@ -120,8 +117,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual int getDeltaPriority()
 		{
-			int result = this.delta;
-			return result;
+			return this.delta;
 		}
 
 		public virtual void  addVolume(lornevia.toolkit.imaging.Topology.VolumeExporter vol)
@@ -145,21 +141,19 @@ namespace lornevia.toolkit.imaging
 
 		public virtual bool containsVolume(lornevia.toolkit.imaging.Topology.VolumeExporter source)
 		{
-			bool result = source != null?this.volInputs.containsKey(source):false;
-			return result;
+			return source != null?this.volInputs.containsKey(source):false;
 		}
 
 		public virtual int getVolumeCount()
 		{
-			int result = this.volInputs.size();
-			return result;
+			return this.volInputs.size();
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.VolumeExporter getVolume(int index)
 		{
 			lornevia.toolkit.imaging.Topology.VolumeExporter result;
 			if (this.volInputs.size() == 0 || index < 0 || index >= this.volInputs.size())
-				result = (lornevia.toolkit.imaging.Topology.VolumeExporter) null;
+				result = null;
 			else
 				result = (lornevia.toolkit.imaging.Topology.VolumeExporter) this.volInputs.getKeyAt(index);
 			return result;
@@ -172,8 +166,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.Topology.RasterExporter getScene()
 		{
-			lornevia.toolkit.imaging.Topology.RasterExporter result = this.scene;
-			return result;
+			return this.scene;
 		}
 
 		public virtual void  setSceneMode(lornevia.toolkit.imaging.CompositeProjector.SceneMode policy)
@@ -184,8 +177,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.CompositeProjector.SceneMode getSceneMode()
 		{
-			lornevia.toolkit.imaging.CompositeProjector.SceneMode result = this.policy;
-			return result;
+			return this.policy;
 		}
 
 		public virtual void  setConstrainer(lornevia.toolkit.imaging.Topology.ConstraintExporter lim3)
@@ -195,19 +187,17 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.Topology.ConstraintExporter getConstrainer()
 		{
-			lornevia.toolkit.imaging.Topology.ConstraintExporter result = this.lim3;
-			return result;
+			return this.lim3;
 		}
 
-		public virtual void  setTransformer3D(lornevia.toolkit.imaging.Topology.Transform3Exporter value_Renamed)
+		public virtual void  setTransformer3D(lornevia.toolkit.imaging.Topology.Transform3Exporter value)
 		{
-			this.xform = (lornevia.toolkit.imaging.Topology.Transform3Exporter) setInput((lornevia.toolkit.Proxy) this.xform, (lornevia.toolkit.Proxy) value_Renamed, 5);
+			this.xform = (lornevia.toolkit.imaging.Topology.Transform3Exporter) setInput((lornevia.toolkit.Proxy) this.xform, (lornevia.toolkit.Proxy) value, 5);
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.Transform3Exporter getTransformer3D()
 		{
-			lornevia.toolkit.imaging.Topology.Transform3Exporter result = this.xform;
-			return result;
+			return this.xform;
 		}
 
 		public virtual void  addLight(lornevia.toolkit.imaging.Topology.LightExporter directionalLight)
@@ -231,21 +221,19 @@ namespace lornevia.toolkit.imaging
 
 		public virtual bool containsLight(lornevia.toolkit.imaging.Topology.LightExporter source)
 		{
-			bool result = source != null?this.lightInputs.containsKey(source):false;
-			return result;
+			return source != null?this.lightInputs.containsKey(source):false;
 		}
 
 		public virtual int getLightCount()
 		{
-			int result = this.lightInputs.size();
-			return result;
+			return this.lightInputs.size();
 		}
 
 		public virtual lornevia.toolkit.imaging.Topology.LightExporter getLight(int index)
 		{
 			lornevia.toolkit.imaging.Topology.LightExporter result;
 			if (this.lightInputs.size() == 0 || index < 0 || index >= this.lightInputs.size())
-				result = (lornevia.toolkit.imaging.Topology.LightExporter) null;
+				result = null;
 			else
 				result = (lornevia.toolkit.imaging.Topology.LightExporter) this.lightInputs.getKeyAt(index);
 			return result;
@@ -253,18 +241,17 @@ namespace lornevia.toolkit.imaging
 
 		public virtual lornevia.toolkit.imaging.Topology.LightExporter getAmbient()
 		{
-			lornevia.toolkit.imaging.Topology.LightExporter result = this.ambient;
-			return result;
+			return this.ambient;
 		}
 
-		public virtual void  setAmbient(lornevia.toolkit.imaging.Topology.LightExporter value_Renamed)
+		public virtual void  setAmbient(lornevia.toolkit.imaging.Topology.LightExporter value)
 		{
-			if (this.ambient == value_Renamed)
+			if (this.ambient == value)
 				return ;
-			this.ambient = (lornevia.toolkit.imaging.Topology.LightExporter) setInput((lornevia.toolkit.Proxy) this.ambient, (lornevia.toolkit.Proxy) value_Renamed, 6);
+			this.ambient = (lornevia.toolkit.imaging.Topology.LightExporter) setInput((lornevia.toolkit.Proxy) this.ambient, (lornevia.toolkit.Proxy) value, 6);
 			if (this.ambient != null)
 			{
-				new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_AMBIENT_LIGHT.value).pack(0).pack(((lornevia.toolkit.Proxy) value_Renamed).handle).send();
+				new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_AMBIENT_LIGHT.value).pack(0).pack(((lornevia.toolkit.Proxy) value).handle).send();
 			}
 		}
 
@@ -282,8 +269,7 @@ namespace lornevia.toolkit.imaging
 
 		public virtual java.awt.Dimension getSize()
 		{
-			java.awt.Dimension result = new java.awt.Dimension(this.size);
-			return result;
+			return new java.awt.Dimension(this.size);
 		}
 
 		[com.ms.vjsharp.cor.InnerAttribute]
@@ -292,39 +278,37 @@ namespace lornevia.toolkit.imaging
 		{
 			[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
-			private CompositeProjector dg;
+			private CompositeProjector owner;
 
 			[com.ms.vjsharp.cor.JavaFlags(0)]
 			public Specific(CompositeProjector a, int type) : base(a.me(), type)
 			{
-				this.dg = a;
+				this.owner = a;
 				if (a == null)
 					com.ms.vjsharp.lang.ObjectImpl.getClass(a);
 			}
 		}
 
-		public virtual void  setZoom(double value_Renamed)
+		public virtual void  setZoom(double value)
 		{
-			this.zoom = (value_Renamed > MAX_ZOOM)?MAX_ZOOM:((value_Renamed < MIN_ZOOM)?MIN_ZOOM:value_Renamed);
+			this.zoom = (value > MAX_ZOOM)?MAX_ZOOM:((value < MIN_ZOOM)?MIN_ZOOM:value);
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_ZOOM.value).pack(this.zoom).send();
 		}
 
 		public virtual double getZoom()
 		{
-			double result = this.zoom;
-			return result;
+			return this.zoom;
 		}
 
-		public virtual void  setAtomic(bool value_Renamed)
+		public virtual void  setAtomic(bool value)
 		{
-			this.atomic = value_Renamed;
+			this.atomic = value;
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_ATOMIC.value).pack(0).pack(this.atomic).send();
 		}
 
 		public virtual bool getAtomic()
 		{
-			bool result = this.atomic;
-			return result;
+			return this.atomic;
 		}
 
 		public virtual void  setCompositing(lornevia.toolkit.imaging.Topology.VolumeExporter vol, lornevia.toolkit.imaging.CompositeProjector.CompositingType comp, int order)
@@ -380,10 +364,9 @@ namespace lornevia.toolkit.imaging
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(24)]
-			public static CompositeProjector.Property lookup(int value_Renamed)
+			public static CompositeProjector.Property lookup(int value)
 			{
-				CompositeProjector.Property result = (CompositeProjector.Property) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.Property.ordinals);
-				return result;
+				return (CompositeProjector.Property) lornevia.toolkit.utility.Ordinal.lookup(value, CompositeProjector.Property.ordinals);
 			}
 			
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -391,59 +374,54 @@ namespace lornevia.toolkit.imaging
 			public override object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 		}
 
 
-		public virtual void  setColorMode(lornevia.toolkit.imaging.CompositeProjector.ColorMode value_Renamed)
+		public virtual void  setColorMode(lornevia.toolkit.imaging.CompositeProjector.ColorMode value)
 		{
-			this.color = value_Renamed;
+			this.color = value;
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_COLOUR_MODE.value).pack(0).pack(this.color.value).send();
 		}
 
 		public virtual lornevia.toolkit.imaging.CompositeProjector.ColorMode getColorMode()
 		{
-			lornevia.toolkit.imaging.CompositeProjector.ColorMode result = this.color;
-			return result;
+			return this.color;
 		}
 
-		public virtual void  setQuality(double value_Renamed)
+		public virtual void  setQuality(double value)
 		{
-			this.quality = (value_Renamed > MAX_QUALITY)?MAX_QUALITY:((value_Renamed < MIN_QUALITY)?MIN_QUALITY:value_Renamed);
+			this.quality = (value > MAX_QUALITY)?MAX_QUALITY:((value < MIN_QUALITY)?MIN_QUALITY:value);
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_QUALITY.value).pack(this.quality).send();
 		}
 
 		public virtual double getQuality()
 		{
-			double result = this.quality;
-			return result;
+			return this.quality;
 		}
 
-		public virtual void  setPreprocess(double value_Renamed)
+		public virtual void  setPreprocess(double value)
 		{
-			this.preprocess = value_Renamed;
+			this.preprocess = value;
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_PREPROCESS.value).pack(0).pack(com.ms.vjsharp.util.Utilities.doubleToInt(this.preprocess * MAX_ZOOM)).send();
 		}
 
 		public virtual double getPreprocess()
 		{
-			double result = this.preprocess;
-			return result;
+			return this.preprocess;
 		}
 
-        public virtual void setBackground(int value_Renamed)
+        public virtual void setBackground(int value)
 		{
-			this.background = value_Renamed;
+			this.background = value;
 			new CompositeProjector.Specific(this, CPROJ_SET).pack(CompositeProjector.Property.SET_BACKGROUND.value).pack(0).pack(this.background).send();
 		}
 
 		public virtual int getBackground()
 		{
-			int result = this.background;
-			return result;
+			return this.background;
 		}
 
 		public virtual int getClassification(int volume, int point)
@@ -500,33 +478,28 @@ namespace lornevia.toolkit.imaging
 			public virtual lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos getVdos(int volume, int point)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos[] cqvp = (lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos[])this.vdos.elementAt(volume);
-				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos result = cqvp[point];
-				return result;
+				return cqvp[point];
 			}
 
 			public virtual int getVolumeCount()
 			{
-				int result = this.vol_n;
-				return result;
+				return this.vol_n;
 			}
 
 			public virtual int getPointCount()
 			{
-				int result = this.num_points;
-				return result;
+				return this.num_points;
 			}
 
 			public virtual lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.ReplyStatus getStatus()
 			{
-				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.ReplyStatus result = this.status;
-				return result;
+				return this.status;
 			}
 
 			public virtual int getDensity(int volume, int point)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqVdos temp = getVdos(volume, point);
-				int result = temp.dens;
-				return result;
+				return temp.dens;
 			}
 
 			/// <summary>
@@ -546,8 +519,7 @@ namespace lornevia.toolkit.imaging
 			public virtual lornevia.toolkit.utility.Vector getCoordinate(int sampleNumber)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[sampleNumber];
-				lornevia.toolkit.utility.Vector result = new lornevia.toolkit.utility.Vector((double) temp.x, (double) temp.y, (double) temp.z);
-				return result;
+				return new lornevia.toolkit.utility.Vector((double) temp.x, (double) temp.y, (double) temp.z);
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -571,10 +543,9 @@ namespace lornevia.toolkit.imaging
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(24)]
-				public static CompositeProjector.CoordinateReply.ReplyStatus lookup(int value_Renamed)
+				public static CompositeProjector.CoordinateReply.ReplyStatus lookup(int value)
 				{
-					CompositeProjector.CoordinateReply.ReplyStatus result = (CompositeProjector.CoordinateReply.ReplyStatus) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CoordinateReply.ReplyStatus.ordinals);
-					return result;
+					return (CompositeProjector.CoordinateReply.ReplyStatus) lornevia.toolkit.utility.Ordinal.lookup(value, CompositeProjector.CoordinateReply.ReplyStatus.ordinals);
 				}
 
 				[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -582,8 +553,7 @@ namespace lornevia.toolkit.imaging
 				public override object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 			}
 
@@ -606,15 +576,14 @@ namespace lornevia.toolkit.imaging
                     Signed16 = new PixelFormat("Signed 16-bit", 3);
                 }
 
-				private PixelFormat(string name, int value_Renamed) : base(name, value_Renamed, CompositeProjector.CoordinateReply.PixelFormat.ordinals)
+				private PixelFormat(string name, int value) : base(name, value, CompositeProjector.CoordinateReply.PixelFormat.ordinals)
 				{
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(24)]
-				public static CompositeProjector.CoordinateReply.PixelFormat lookup(int value_Renamed)
+				public static CompositeProjector.CoordinateReply.PixelFormat lookup(int value)
 				{
-					CompositeProjector.CoordinateReply.PixelFormat result = (CompositeProjector.CoordinateReply.PixelFormat) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CoordinateReply.PixelFormat.ordinals);
-					return result;
+					return (CompositeProjector.CoordinateReply.PixelFormat) lornevia.toolkit.utility.Ordinal.lookup(value, CompositeProjector.CoordinateReply.PixelFormat.ordinals);
 				}
 
 				[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -622,8 +591,7 @@ namespace lornevia.toolkit.imaging
 				public override object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 			}
 
@@ -649,15 +617,13 @@ namespace lornevia.toolkit.imaging
 				public object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override string ToString()
 				{
-					string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return result;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 				}
 			}
 
@@ -680,15 +646,13 @@ namespace lornevia.toolkit.imaging
 				public object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override string ToString()
 				{
-					string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-					return result;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 				}
 			}
 
@@ -713,15 +677,14 @@ namespace lornevia.toolkit.imaging
                 Shaded = new CompositingType("Shaded", 3);
             }
 
-			private CompositingType(string name, int value_Renamed) : base(name, value_Renamed, CompositeProjector.CompositingType.ordinals)
+			private CompositingType(string name, int value) : base(name, value, CompositeProjector.CompositingType.ordinals)
 			{
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(24)]
-			public static CompositeProjector.CompositingType lookup(int value_Renamed)
+			public static CompositeProjector.CompositingType lookup(int value)
 			{
-                CompositeProjector.CompositingType result = (CompositeProjector.CompositingType) lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, CompositeProjector.CompositingType.ordinals);
-				return result;
+                return (CompositeProjector.CompositingType) lornevia.toolkit.utility.Ordinal.lookup(value, CompositeProjector.CompositingType.ordinals);
 			}
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -729,8 +692,7 @@ namespace lornevia.toolkit.imaging
 			public override object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-                return result;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -753,10 +715,9 @@ namespace lornevia.toolkit.imaging
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(24)]
-			public static CompositeProjector.ColorMode lookup(int value_Renamed)
+			public static CompositeProjector.ColorMode lookup(int value)
 			{
-                CompositeProjector.ColorMode result = (CompositeProjector.ColorMode)lornevia.toolkit.utility.Ordinal.lookup(value_Renamed, ColorMode.ordinals);
-				return result;
+                return (CompositeProjector.ColorMode)lornevia.toolkit.utility.Ordinal.lookup(value, ColorMode.ordinals);
 			}
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -764,8 +725,7 @@ namespace lornevia.toolkit.imaging
 			public override object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 		}
 
@@ -789,28 +749,26 @@ namespace lornevia.toolkit.imaging
 
 			public override string ToString()
 			{
-				string result = new java.lang.StringBuffer().append("Color [A=").append(java.lang.Integer.toString(this.alpha)).append(", R=").append(java.lang.Integer.toString(this.red)).append(", G=").append(java.lang.Integer.toString(this.green)).append(", B=").append(java.lang.Integer.toString(this.blue)).append("]").ToString();
-				return result;
+				return new java.lang.StringBuffer().append("Color [A=").append(java.lang.Integer.toString(this.alpha)).append(", R=").append(java.lang.Integer.toString(this.red)).append(", G=").append(java.lang.Integer.toString(this.green)).append(", B=").append(java.lang.Integer.toString(this.blue)).append("]").ToString();
 			}
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			public virtual object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 		}
 
 
 		public virtual void  addComputeListener(lornevia.toolkit.Proxy.Listener listener)
 		{
-			addEventListener(138, listener);
+			addEventListener(PRE_CPROJCOMPUTE, listener);
 		}
 
 		public virtual void  removeComputeListener(lornevia.toolkit.Proxy.Listener listener)
 		{
-			removeEventListener(138, listener);
+			removeEventListener(PRE_CPROJCOMPUTE, listener);
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -837,19 +795,18 @@ namespace lornevia.toolkit.imaging
 					result = 0;
 				else
 					result = 1;
-				bool resultY = result != 0;
-				return resultY;
+				return result != 0;
 			}
 		}
 
 		public virtual void  addPixelFormatListener(lornevia.toolkit.Proxy.Listener listener)
 		{
-			addEventListener(133, listener);
+			addEventListener(PRE_CPROJPIXCHANGE, listener);
 		}
 
 		public virtual void  removePixelFormatListener(lornevia.toolkit.Proxy.Listener listener)
 		{
-			removeEventListener(133, listener);
+			removeEventListener(PRE_CPROJPIXCHANGE, listener);
 		}
 
 		[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -892,26 +849,22 @@ namespace lornevia.toolkit.imaging
 
 			public lornevia.toolkit.imaging.CompositeProjector.PixelFormatEvent.Format getFormat()
 			{
-				lornevia.toolkit.imaging.CompositeProjector.PixelFormatEvent.Format result = this.format;
-				return result;
+				return this.format;
 			}
 
 			public int getBitsPerPixel()
 			{
-				int result = this.bits_per_pixel;
-				return result;
+				return this.bits_per_pixel;
 			}
 
 			public int getBitsSkipped()
 			{
-				int result = this.bits_skip;
-				return result;
+				return this.bits_skip;
 			}
 
 			public float getScalar()
 			{
-				float result = this.scalar;
-				return result;
+				return this.scalar;
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -932,7 +885,7 @@ namespace lornevia.toolkit.imaging
                     GreySigned = new Format("Grey signed", 3);
                 }
 
-				private Format(string name, int value_Renamed) : base(name, value_Renamed, CompositeProjector.PixelFormatEvent.Format.ordinals)
+				private Format(string name, int value) : base(name, value, CompositeProjector.PixelFormatEvent.Format.ordinals)
 				{
 				}
 
@@ -941,8 +894,7 @@ namespace lornevia.toolkit.imaging
 				public override object MemberwiseClone()
 				{
 					com.ms.vjsharp.lang.ObjectImpl.clone(this);
-					object result = base.MemberwiseClone();
-					return result;
+					return base.MemberwiseClone();
 				}
 			}
 		}
@@ -961,8 +913,7 @@ namespace lornevia.toolkit.imaging
 			public lornevia.toolkit.imaging.PerspectiveProjector.Color getAccumulatedColor(int point)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[point];
-				lornevia.toolkit.imaging.PerspectiveProjector.Color result = new lornevia.toolkit.imaging.PerspectiveProjector.Color((temp.argb >> 24) & 0xFF, (temp.argb >> 16) & 0xFF, (temp.argb >> 8) & 0xFF, temp.argb & 0xFF);
-				return result;
+				return new lornevia.toolkit.imaging.PerspectiveProjector.Color((temp.argb >> 24) & 0xFF, (temp.argb >> 16) & 0xFF, (temp.argb >> 8) & 0xFF, temp.argb & 0xFF);
 			}
 		}
 
@@ -978,8 +929,7 @@ namespace lornevia.toolkit.imaging
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[point];
                 System.Int32 intRet = (Int32)temp.argb & (Int32)0xFFFF;
-                int result = (int)intRet;
-				return result;
+                return (int)intRet;
 			}
 
 			/// <summary>
@@ -988,8 +938,7 @@ namespace lornevia.toolkit.imaging
 			public int getAccumulatedOpacity(int point)
 			{
 				lornevia.toolkit.imaging.CompositeProjector.CoordinateReply.cqAxyz temp = this.axyz[point];
-				int result = (temp.argb >> 16) & 0xFFFF;
-				return result;
+				return (temp.argb >> 16) & 0xFFFF;
 			}
 		}
 
@@ -1056,7 +1005,7 @@ namespace lornevia.toolkit.imaging
                 Mixed = new SceneMode("Mixed", 2);
             }
 
-			private SceneMode(string name, int value_Renamed) : base(name, value_Renamed, CompositeProjector.SceneMode.ordinals)
+			private SceneMode(string name, int value) : base(name, value, CompositeProjector.SceneMode.ordinals)
 			{
 			}
 
@@ -1065,8 +1014,7 @@ namespace lornevia.toolkit.imaging
 			public override object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 		}
 

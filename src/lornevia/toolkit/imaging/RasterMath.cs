@@ -31,8 +31,7 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public static RasterMath newInstance(ImagingConnection connection)
         {
-            RasterMath raster_math = new RasterMath(connection);
-            return raster_math;
+            return new RasterMath(connection);
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace lornevia.toolkit.imaging
 
         public override int getType()
         {
-            int num = 119;
-            return num;
+            return 119;
         }
 
         /// <summary>
@@ -67,13 +65,12 @@ namespace lornevia.toolkit.imaging
             this.delta = delta;
             // 720 is the same code as RM_DELTA_PRIORITY; each setter sends a command code followed
             // by its arguments in a fixed order.
-            new RasterMath.Specific(this, 720).pack(delta).send();
+            new RasterMath.Specific(this, RM_DELTA_PRIORITY).pack(delta).send();
         }
 
         public int getDeltaPriority()
         {
-            int num = this.delta;
-            return num;
+            return this.delta;
         }
 
         /// <summary>
@@ -85,7 +82,7 @@ namespace lornevia.toolkit.imaging
             // Adding a raster that is already present replaces its stored position locally, and a
             // second message is still sent.
             this.inputs.put(ras, new java.lang.Integer(posn));
-            new RasterMath.Specific(this, 721).pack(((Proxy)ras).handle).pack(posn).send();
+            new RasterMath.Specific(this, RM_INPUT_NUM).pack(((Proxy)ras).handle).pack(posn).send();
         }
 
         /// <summary>
@@ -98,8 +95,7 @@ namespace lornevia.toolkit.imaging
 
         public bool hasInput(Topology.RasterExporter ras)
         {
-            bool flag = this.inputs.containsKey(ras);
-            return flag;
+            return this.inputs.containsKey(ras);
         }
 
         /// <summary>
@@ -114,7 +110,7 @@ namespace lornevia.toolkit.imaging
         {
             // Only the ordinal's numeric value is sent, so a value the server doesn't know goes
             // out as is.
-            new RasterMath.Specific(this, 722).pack(op.value).send();
+            new RasterMath.Specific(this, RM_SET_OP).pack(op.value).send();
         }
 
         /// <summary>
@@ -123,12 +119,12 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public void setParameter(int index, int value)
         {
-            new RasterMath.Specific(this, 724).pack(index).pack(RasterMath.Parameter.Integer.value).pack(value).send();
+            new RasterMath.Specific(this, RM_SET_CONS).pack(index).pack(RasterMath.Parameter.Integer.value).pack(value).send();
         }
 
         public void setParameter(int index, double value)
         {
-            new RasterMath.Specific(this, 724).pack(index).pack(RasterMath.Parameter.Double.value).pack(value).send();
+            new RasterMath.Specific(this, RM_SET_CONS).pack(index).pack(RasterMath.Parameter.Double.value).pack(value).send();
         }
 
         /// <summary>
@@ -137,7 +133,7 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public void setParameter(int index, float value)
         {
-            new RasterMath.Specific(this, 724).pack(index).pack(RasterMath.Parameter.Double.value).pack((double)value).send();
+            new RasterMath.Specific(this, RM_SET_CONS).pack(index).pack(RasterMath.Parameter.Double.value).pack((double)value).send();
         }
 
         /// <summary>
@@ -146,7 +142,7 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public void setException(RasterMath.Exception exception, RasterMath.Policy policy)
         {
-            new RasterMath.Specific(this, 726).pack(exception.value).pack(policy.value).send();
+            new RasterMath.Specific(this, RM_SET_EXCEPT).pack(exception.value).pack(policy.value).send();
         }
 
         /// <summary>
@@ -165,8 +161,7 @@ namespace lornevia.toolkit.imaging
 
             public static int lookup(string name)
             {
-                int num = HashOrdinal.seek(name, ordinals);
-                return num;
+                return HashOrdinal.seek(name, ordinals);
             }
 
             /// <summary>
@@ -255,15 +250,13 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(16)]
             public int lookup(string name)
             {
-                int num = Ordinal.lookup(name, ordinals).value;
-                return num;
+                return Ordinal.lookup(name, ordinals).value;
             }
         }
         [JavaFlags(41)]
@@ -279,8 +272,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(16)]
             public int lookup(string name)
             {
-                int num = Ordinal.lookup(name, ordinals).value;
-                return num;
+                return Ordinal.lookup(name, ordinals).value;
             }
 
             /// <summary>
@@ -385,8 +377,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             private Parameter(string name, int value)

@@ -25,8 +25,7 @@ namespace lornevia.toolkit.imaging
         private const int PRE_RECONCOMPUTE = 77;
         public static Reconstructor newInstance(ImagingConnection connection)
         {
-            Reconstructor reconstructor = new Reconstructor(connection);
-            return reconstructor;
+            return new Reconstructor(connection);
         }
 
         [JavaFlags(0)]
@@ -49,7 +48,7 @@ namespace lornevia.toolkit.imaging
         {
             int num = type;
             Proxy.Event @event;
-            if (num == 77)
+            if (num == PRE_RECONCOMPUTE)
             {
                 @event = new Reconstructor.ComputeEvent(this, this, message);
             }
@@ -64,13 +63,12 @@ namespace lornevia.toolkit.imaging
         public void setDeltaPriority(int delta)
         {
             this.delta = delta;
-            new Reconstructor.Specific(this, 797).pack(delta).send();
+            new Reconstructor.Specific(this, RECON_DELTA_PRIORITY).pack(delta).send();
         }
 
         public int getDeltaPriority()
         {
-            int num = this.delta;
-            return num;
+            return this.delta;
         }
 
         /// <summary>
@@ -80,18 +78,17 @@ namespace lornevia.toolkit.imaging
         public void setInteractivity(float value)
         {
             this.interactivity = value;
-            new Reconstructor.Specific(this, 794).pack(value).send();
+            new Reconstructor.Specific(this, RECON_INTERACTIVE).pack(value).send();
         }
 
         public float getInteractivity()
         {
-            float num = this.interactivity;
-            return num;
+            return this.interactivity;
         }
 
         public void setInterpolation(Reconstructor.Interpolation policy)
         {
-            new Reconstructor.Specific(this, 793).pack(policy.value).send();
+            new Reconstructor.Specific(this, RECON_INTERP).pack(policy.value).send();
         }
 
         public void addInput(Topology.BinaryExporter input, Vector v)
@@ -99,7 +96,7 @@ namespace lornevia.toolkit.imaging
             this.inputs.put(input, v);
             // The message sends a true flag, a count of 1, the handle, then x, y and z as floats,
             // so double coordinates lose precision on the wire.
-            new Reconstructor.Specific(this, 790).pack(true).pack(1).pack(((Proxy)input).handle).pack((float)v.x()).pack((float)v.y()).pack((float)v.z()).send();
+            new Reconstructor.Specific(this, RECON_CONNECT).pack(true).pack(1).pack(((Proxy)input).handle).pack((float)v.x()).pack((float)v.y()).pack((float)v.z()).send();
         }
 
         /// <summary>
@@ -117,14 +114,12 @@ namespace lornevia.toolkit.imaging
 
         public bool containsInput(Topology.BinaryExporter ras)
         {
-            bool flag = this.inputs.containsKey(ras);
-            return flag;
+            return this.inputs.containsKey(ras);
         }
 
         public int getInputCount()
         {
-            int num = this.inputs.size();
-            return num;
+            return this.inputs.size();
         }
 
         /// <summary>
@@ -133,14 +128,12 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public Vector getPosition(int index)
         {
-            Vector vector = (Vector)this.inputs.getValueAt(index);
-            return vector;
+            return (Vector)this.inputs.getValueAt(index);
         }
 
         public Topology.BinaryExporter getInput(int index)
         {
-            Topology.BinaryExporter binaryExporter = (Topology.BinaryExporter)this.inputs.getKeyAt(index);
-            return binaryExporter;
+            return (Topology.BinaryExporter)this.inputs.getKeyAt(index);
         }
 
         /// <summary>
@@ -149,12 +142,12 @@ namespace lornevia.toolkit.imaging
         /// </summary>
         public void addComputeListener(Proxy.Listener listener)
         {
-            this.addEventListener(77, listener);
+            this.addEventListener(PRE_RECONCOMPUTE, listener);
         }
 
         public void removeComputeListener(Proxy.Listener listener)
         {
-            this.removeEventListener(77, listener);
+            this.removeEventListener(PRE_RECONCOMPUTE, listener);
         }
 
         /// <summary>
@@ -168,18 +161,18 @@ namespace lornevia.toolkit.imaging
             Proxy.Error error;
             switch (num)
             {
-                case 1402:
+                case BaseError.ConcurrentSlice:
                     error = new Reconstructor.ConcurrentSliceError(this, message);
                     break;
 
-                case 1403:
+                case BaseError.BadStackSize:
                     error = new Reconstructor.StackSizeError(this, message);
                     break;
 
-                case 1401:
-                case 1404:
-                case 1405:
-                case 1406:
+                case BaseError.BadBinarySource:
+                case BaseError.InvalidInterpolation:
+                case BaseError.Failure:
+                case BaseError.BinaryVolumeClipped:
                     error = new Reconstructor.BaseError(this, message);
                     break;
 
@@ -217,15 +210,13 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(24)]
             public static Reconstructor.Interpolation lookup(int value)
             {
-                Reconstructor.Interpolation interpolation = (Reconstructor.Interpolation)Ordinal.lookup(value, ordinals);
-                return interpolation;
+                return (Reconstructor.Interpolation)Ordinal.lookup(value, ordinals);
             }
 
             private Interpolation(string name, int value)
@@ -288,8 +279,7 @@ namespace lornevia.toolkit.imaging
                     flag = 1;
                 }
 
-                bool flag2 = flag != 0;
-                return flag2;
+                return flag != 0;
             }
         }
         [JavaFlags(41)]
@@ -328,8 +318,7 @@ namespace lornevia.toolkit.imaging
             public override string specific()
             {
                 // The minor code is shown as the source that held the concurrent slice.
-                string str = new java.lang.StringBuffer().append("... concurrent slice detected for source <").append(this.getMinor()).append(">").ToString();
-                return str;
+                return new java.lang.StringBuffer().append("... concurrent slice detected for source <").append(this.getMinor()).append(">").ToString();
             }
         }
         [JavaFlags(41)]
@@ -345,8 +334,7 @@ namespace lornevia.toolkit.imaging
             public override string specific()
             {
                 // The minor code is added to the message without change.
-                string str = new java.lang.StringBuffer().append("... too few slices? <").append(this.getMinor()).append(">").ToString();
-                return str;
+                return new java.lang.StringBuffer().append("... too few slices? <").append(this.getMinor()).append(">").ToString();
             }
         }
     }

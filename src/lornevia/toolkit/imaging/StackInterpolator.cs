@@ -43,8 +43,7 @@ namespace lornevia.toolkit.imaging
 		
 		public static StackInterpolator newInstance(ImagingConnection connection)
 		{
-			StackInterpolator stk = new StackInterpolator (connection);
-			return stk;
+			return new StackInterpolator (connection);
 		} // ()
 
 		/// <summary>
@@ -103,8 +102,7 @@ namespace lornevia.toolkit.imaging
 		
 		public Topology.BinaryVolumeExporter getBinaryVolume()
 		{
-			Topology.BinaryVolumeExporter result = this.bv;
-			return result;
+			return this.bv;
 		} // ()
 		
 		public void addInput( Topology.ConstraintExporter exporter)
@@ -114,8 +112,7 @@ namespace lornevia.toolkit.imaging
 		
 		public Topology.ConstraintExporter getConstraint()
 		{
-			Topology.ConstraintExporter result = this.lim3;
-			return result;
+			return this.lim3;
 		} // ()
 		
 		public void addInput( Topology.PixelTableExporter exporter)
@@ -125,8 +122,7 @@ namespace lornevia.toolkit.imaging
 		
 		public Topology.PixelTableExporter getPixelValueTransformer()
 		{
-			Topology.PixelTableExporter result = this.pvx;
-			return result;
+			return this.pvx;
 		} // ()
 		
 		public void addInput( Topology.StackExporter exporter)
@@ -136,8 +132,7 @@ namespace lornevia.toolkit.imaging
 		
 		public Topology.StackExporter getSliceStack()
 		{
-			Topology.StackExporter result = this.ss;
-			return result;
+			return this.ss;
 		} // ()
 
 	// * ******************************** *
@@ -154,8 +149,7 @@ namespace lornevia.toolkit.imaging
 
 		public StackInterpolator.ResampleRatio getResampleRatio()
 		{
-			StackInterpolator.ResampleRatio result = this.ratio;
-			return result;
+			return this.ratio;
 		} // ()
 
 		public void setInterpolationPolicy( StackInterpolator.InterpolationPolicy interpolation)
@@ -166,8 +160,7 @@ namespace lornevia.toolkit.imaging
 
 		public StackInterpolator.InterpolationPolicy getInterpolationPolicy()
 		{
-			StackInterpolator.InterpolationPolicy result = this.interpolation;
-			return result;
+			return this.interpolation;
 		} // ()
 
 		public void setInteractivity( double interactivity)
@@ -178,8 +171,7 @@ namespace lornevia.toolkit.imaging
 
 		public double getInteractivity()
 		{
-			double result = this.interactivity;
-			return result;
+			return this.interactivity;
 		} // ()
 
 		public void setResampleFormat( StackInterpolator.ResampleFormat format)
@@ -190,8 +182,7 @@ namespace lornevia.toolkit.imaging
 
 		public StackInterpolator.ResampleFormat getResampleFormat()
 		{
-			StackInterpolator.ResampleFormat result = this.format;
-			return result;
+			return this.format;
 		} // ()
 
 		public void setDeltaPriority( int delta)
@@ -202,8 +193,7 @@ namespace lornevia.toolkit.imaging
 
 		public int getDeltaPriority()
 		{
-			int result = this.delta;
-			return result;
+			return this.delta;
 		} // ()
 
 		public void setCubicFilter( double A, double B)
@@ -241,8 +231,7 @@ namespace lornevia.toolkit.imaging
 
 		public StackInterpolator.CubicFilter getCubicFilter()
 		{
-			StackInterpolator.CubicFilter result = this.filter;
-			return result;
+			return this.filter;
 		} // ()
 
 		public void addComputeEventListener( Proxy.Listener listener)
@@ -281,15 +270,13 @@ namespace lornevia.toolkit.imaging
 			public virtual StackInterpolator.Specific pack( int value)
 			{
                 this.Inner.pack(value);
-                StackInterpolator.Specific outerValSinterpSetSpo_2 = this;
-                return outerValSinterpSetSpo_2;
+                return this;
 			} // ( int )
 			
 			public virtual StackInterpolator.Specific pack( double value)
 			{
 				this.Inner.pack(value);
-                StackInterpolator.Specific outerDoubleSinterpSetSpo_2 = this;
-                return outerDoubleSinterpSetSpo_2;
+                return this;
 			} // ( double )
 			
 		} // class Specific
@@ -506,8 +493,7 @@ namespace lornevia.toolkit.imaging
 			
 			public virtual double getACoefficient()
 			{
-				double result = this.A;
-				return result;
+				return this.A;
 			} // ()
 			
 			public virtual double[] getACoefficients()
@@ -519,8 +505,7 @@ namespace lornevia.toolkit.imaging
 				array[1] = this.a[1];
 				array[2] = this.a[2];
 				array[3] = this.a[3];
-				double[] result = array;
-				return result;
+				return array;
 			} // ()
 			
 			public virtual double[] getBCoefficients()
@@ -530,14 +515,12 @@ namespace lornevia.toolkit.imaging
 				array[1] = this.b[1];
 				array[2] = this.b[2];
 				array[3] = this.b[3];
-				double[] result = array;
-				return result;
+				return array;
 			} // ()
 			
 			public virtual double getBCoefficient()
 			{
-				double result = this.B;
-				return result;
+				return this.B;
 			} // ()
 			
 		} // class CubicFilter
@@ -566,40 +549,40 @@ namespace lornevia.toolkit.imaging
 				StackInterpolator.InterpolationPolicy interpolationPolicy;
                 switch (this.interp_mode)
                 {
-                    case 14:
+                    case Interpolation.CubicCubic:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.CubicCubic;
                         break;
-                    case 18:
+                    case Interpolation.CubicLinear:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.CubicLinear;
                         break;
-                    case 19:
+                    case Interpolation.CubicNearestNeighbor:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.CubicNearestNeighbor;
                         break;
-                    case 15:
+                    case Interpolation.CubicNone:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.CubicNone;
                         break;
-                    case 13:
+                    case Interpolation.LinearCubic:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.LinearCubic;
                         break;
-                    case 11:
+                    case Interpolation.LinearLinear:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.LinearLinear;
                         break;
-                    case 21:
+                    case Interpolation.LinearNearestNeighbor:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.LinearNearestNeighbor;
                         break;
-                    case 20:
+                    case Interpolation.LinearNone:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.LinearNone;
                         break;
-                    case 12:
+                    case Interpolation.NearestNeighborCubic:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.NearestNeighborCubic;
                         break;
-                    case 10:
+                    case Interpolation.NearestNeighborLinear:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.NearestNeighborLinear;
                         break;
-                    case 16:
+                    case Interpolation.NearestNeighborNearestNeighbor:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.NearestNeighborNearestNeighbor;
                         break;
-                    case 17:
+                    case Interpolation.NearestNeighborNone:
                         interpolationPolicy = StackInterpolator.InterpolationPolicy.NearestNeighborNone;
                         break;
                     // Unknown codes give null rather than an exception.
@@ -615,10 +598,10 @@ namespace lornevia.toolkit.imaging
 				StackInterpolator.ResampleRatio resampleRatio;
                 switch (this.resamp_rate)
                 {
-                    case 22:
+                    case Ratio._11:
                         resampleRatio = StackInterpolator.ResampleRatio._11;
                         break;
-                    case 21:
+                    case Ratio._21:
                         resampleRatio = StackInterpolator.ResampleRatio._21;
                         break;
                     // Only 21 and 22 are known. Any other code gives null.
@@ -632,8 +615,7 @@ namespace lornevia.toolkit.imaging
 			
 			public int getPercentageComplete()
 			{
-				int percentageComplete = this.percentage_complete;
-				return percentageComplete;
+				return this.percentage_complete;
 			} // ()
 		
 		} // class ComputeEvent

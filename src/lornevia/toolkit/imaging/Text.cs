@@ -72,9 +72,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Command lookup(int value)
             {
-                Command n;
-                n = (Command) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Command) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -82,9 +80,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Command(string name, int value)
@@ -110,9 +106,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Attachment lookup(int value)
             {
-                Attachment n;
-                n = (Attachment)Ordinal.lookup(value, ordinals);
-                return n;
+                return (Attachment)Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -120,9 +114,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Attachment(string name)
@@ -146,9 +138,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Collision lookup(int value)
             {
-                Collision n;
-                n = (Collision) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Collision) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -156,9 +146,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Collision(string name)
@@ -184,9 +172,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Clipping lookup(int value)
             {
-                Clipping n;
-                n = (Clipping) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Clipping) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -194,9 +180,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Clipping(string name)
@@ -221,9 +205,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static BackingMode lookup(int value)
             {
-                BackingMode n;
-                n = (BackingMode) Ordinal.lookup(value, ordinals);
-                return n;
+                return (BackingMode) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -231,9 +213,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private BackingMode(string name, int value)
@@ -260,9 +240,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Position lookup(int value)
             {
-                Position n;
-                n = (Position) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Position) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -270,9 +248,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Position(string name)
@@ -302,9 +278,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static XIncrement lookup(int value)
             {
-                XIncrement n;
-                n = (XIncrement) Ordinal.lookup(value, ordinals);
-                return n;
+                return (XIncrement) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -312,9 +286,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private XIncrement(string name)
@@ -344,9 +316,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static YIncrement lookup(int value)
             {
-                YIncrement n;
-                n = (YIncrement) Ordinal.lookup(value, ordinals);
-                return n;
+                return (YIncrement) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -354,9 +324,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private YIncrement(string name)
@@ -399,16 +367,12 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static DrawMode lookup(int value)
             {
-                DrawMode n;
-                n = (DrawMode) Ordinal.lookup(value, ordinals);
-                return n;
+                return (DrawMode) Ordinal.lookup(value, ordinals);
             }
 
             public static DrawMode parse(string name)
             {
-                DrawMode n;
-                n = (DrawMode) Ordinal.lookup(name, ordinals);
-                return n;
+                return (DrawMode) Ordinal.lookup(name, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -416,9 +380,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private DrawMode(string name)
@@ -448,9 +410,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Horizontal lookup(int value)
             {
-                Horizontal n;
-                n = (Horizontal) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Horizontal) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -458,9 +418,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Horizontal(string name)
@@ -491,9 +449,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x18)]
             public static Vertical lookup(int value)
             {
-                Vertical n;
-                n = (Vertical) Ordinal.lookup(value, ordinals);
-                return n;
+                return (Vertical) Ordinal.lookup(value, ordinals);
             }
 
             [JavaFlags(0x408005)]
@@ -501,9 +457,7 @@ namespace lornevia.toolkit.imaging
             public override object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             private Vertical(string name)
@@ -599,9 +553,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x4)]
             public override string specific()
             {
-                string r;
-                r = new StringBuffer().append("... replace failed <id =").append(this.getMinor()).append(">").ToString();
-                return r;
+                return new StringBuffer().append("... replace failed <id =").append(this.getMinor()).append(">").ToString();
             }
         }
 
@@ -617,9 +569,7 @@ namespace lornevia.toolkit.imaging
             [JavaFlags(0x4)]
             public override string specific()
             {
-                string r;
-                r = new StringBuffer().append("... cut failed <id =").append(this.getMinor()).append(">").ToString();
-                return r;
+                return new StringBuffer().append("... cut failed <id =").append(this.getMinor()).append(">").ToString();
             }
         }
         #endregion
@@ -639,9 +589,7 @@ namespace lornevia.toolkit.imaging
         #region methods
         public static Text newInstance(ImagingConnection connection)
         {
-            Text n;
-            n = new Text(connection);
-            return n;
+            return new Text(connection);
         }
 
         [JavaFlags(0)]
@@ -678,9 +626,7 @@ namespace lornevia.toolkit.imaging
 
         public bool hasInput(Topology.TextExporter exporter)
         {
-            bool r;
-            r = inputs != null ? inputs.contains(exporter) : false;
-            return r;
+            return inputs != null ? inputs.contains(exporter) : false;
         }
 
         public void addInput(Topology.TextExporter exporter)
@@ -774,9 +720,7 @@ namespace lornevia.toolkit.imaging
             // A null source is sent as handle 0. Payload order is source handle, extid, mode,
             // index.
             new SpecificSet2(this, Command.Attachment, op, id).pack(source != null ? ((Proxy)source).handle : 0).pack(extid).pack(mode.value).pack(index).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putAttachCollision(int id, Operation op, Collision policy)
@@ -785,9 +729,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.AttachmentCollide, op, id).pack(policy.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putAttachClip(int id, Operation op, Clipping policy)
@@ -796,9 +738,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.AttachmentClip, op, id).pack(policy.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putAttachOrder(int id, Operation op, bool textFirst)
@@ -807,9 +747,7 @@ namespace lornevia.toolkit.imaging
             e = this;
             id = e.next(id, op);
             new SpecificSet2(this, Command.AttachmentOrder, op, id).pack(textFirst ? 1 : 0).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putAttachSpacing(int id, Operation op, int spacing)
@@ -818,9 +756,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.AttachmentSpacing, op, id).pack(spacing).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBackground(int id, Operation op, string color)
@@ -829,9 +765,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Background, op, id).pack(color).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBackingMode(int id, Operation op, BackingMode mode)
@@ -843,9 +777,7 @@ namespace lornevia.toolkit.imaging
             // Use putBackingShadow to give an explicit offset.
             int i = mode != Text.BackingMode.Shadow ? 0 : 2;
             new SpecificSet2(this, Command.Backing, op, id).pack(mode.value).pack(i).pack(i).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBackingShadow(int id, Operation op, int dx, int dy)
@@ -854,9 +786,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Backing, op, id).pack(BackingMode.Shadow.value).pack(dx).pack(dy).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putClip(int id, Operation op, Rectangle rect)
@@ -865,9 +795,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.AbsClip, op, id).pack(rect.x).pack(rect.y).pack(rect.width).pack(rect.height).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         /// <summary>
@@ -888,9 +816,7 @@ namespace lornevia.toolkit.imaging
 
         private static sbyte[] double2string(float value)
         {
-            sbyte[] c;
-            c = double2string((double) value);
-            return c;
+            return double2string((double) value);
         }
 
         public int putClip(int id, Operation op, float x, float y, float width, float height)
@@ -899,9 +825,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.FracClip, op, id).pack(double2string(x)).pack(double2string(y)).pack(double2string(width)).pack(double2string(height)).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBoundingBox(int id, Operation op, float x, float y, float w, float h, CoordinateAlias space)
@@ -910,9 +834,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.BoundingBox, op, id).pack(double2string(x)).pack(double2string(y)).pack(double2string(w)).pack(double2string(h)).pack(space.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putCursor(int id, Operation op, Coordinate point, Position cflag, Position rflag)
@@ -921,9 +843,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.CoordinatePos, op, id).pack(double2string(point.x)).pack(double2string(point.y)).pack(double2string(point.z)).pack(point.handle).pack(cflag.value).pack(rflag.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putCursor(int id, Operation op, int x, int y)
@@ -941,9 +861,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.ScreenPos, op, id).pack(point.x).pack(point.y).pack(cflag.value).pack(rflag.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putCursor(int id, Operation op, float x, float y)
@@ -952,9 +870,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.FracPos, op, id).pack(double2string(x)).pack(double2string(y)).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putBoundingBoxPosition(int id, Operation op, Coordinate tlhc, Coordinate brhc, bool horizontal)
@@ -963,9 +879,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.BoundingBoxPosition, op, id).pack(tlhc).pack(brhc).pack(horizontal).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putCursorInc(int id, Operation op, XIncrement xinc, YIncrement yinc)
@@ -974,9 +888,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Increment, op, id).pack(xinc.value).pack(yinc.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putDrawMode(int id, Operation op, DrawMode mode)
@@ -985,18 +897,14 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Function, op, id).pack(mode.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putNoop(int id, Operation op)
         {
             // Sends the Copy draw mode, not the Noop mode.
             id = putDrawMode(id, op, Text.DrawMode.Copy);
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putForeground(int id, Operation op, string color)
@@ -1005,9 +913,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.Foreground, op, id).pack(color).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putJustification(int id, Operation op, Horizontal xmode, Vertical ymode)
@@ -1016,9 +922,7 @@ namespace lornevia.toolkit.imaging
             b = this;
             id = b.next(id, op);
             new SpecificSet2(this, Command.PositionMode, op, id).pack(xmode.value).pack(ymode.value).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         [JavaThrownExceptions("1;java/lang/UnsupportedOperationException;")]
@@ -1031,40 +935,33 @@ namespace lornevia.toolkit.imaging
             // then the wide characters. A null string fails in StringImpl.length before anything
             // is sent.
             new SpecificSet2(this, cmd, op, id).pack(2).pack(StringImpl.length(str)).packWideString(str).send();
-            int o;
-            o = id;
-            return o;
+            return id;
         }
 
         public int putFont(int id, Operation op, string font)
         {
             Text b;
             b = this;
-            int i = b.putStringCommand(Command.UnicodeFont, id, op, font);
-            return i;
+            return b.putStringCommand(Command.UnicodeFont, id, op, font);
         }
 
         public int putFixedFont(int id, Operation op, string font)
         {
             Text b;
             b = this;
-            int i = b.putStringCommand(Command.UnicodeFixedFont, id, op, font);
-            return i;
+            return b.putStringCommand(Command.UnicodeFixedFont, id, op, font);
         }
 
         public int putBoxedFont(int id, Operation op, string font)
         {
             Text b;
             b = this;
-            int i = b.putStringCommand(Command.UnicodeBoxedFont, id, op, font);
-            return i;
+            return b.putStringCommand(Command.UnicodeBoxedFont, id, op, font);
         }
 
         public static string setStyle(string font, string style)
         {
-            string s;
-            s = Font.setStyle(font, style);
-            return s;
+            return Font.setStyle(font, style);
         }
 
         public static string setRotation(string font, float escapement, float orientation)
@@ -1078,9 +975,7 @@ namespace lornevia.toolkit.imaging
 
         public static string getStyle(string font)
         {
-            string s;
-            s = Font.getStyle(font);
-            return s;
+            return Font.getStyle(font);
         }
 
         public static double getHeight(string font)
@@ -1102,8 +997,7 @@ namespace lornevia.toolkit.imaging
         {
             Text b;
             b = this;
-            int i = b.putStringCommand(Command.UnicodeString, id, op, str);
-            return i;
+            return b.putStringCommand(Command.UnicodeString, id, op, str);
         }
 
         [JavaFlags(0x4)]
@@ -1163,8 +1057,7 @@ namespace lornevia.toolkit.imaging
             #region methods
             public static string getHeight(string font)
             {
-                string s = getSettings(font)[0];
-                return s;
+                return getSettings(font)[HEIGHT];
             }
 
             public static string setHeight(string font, int height)
@@ -1183,19 +1076,19 @@ namespace lornevia.toolkit.imaging
                     // Rebuilds the whole string with only the height field replaced. The face is
                     // taken again from the original string.
                     s = new StringBuffer().append(s).append(StringImpl.trim(Integer.toString(height))).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1204,8 +1097,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getWidth(string font)
             {
-                string s = getSettings(font)[1];
-                return s;
+                return getSettings(font)[WIDTH];
             }
 
             public static string setWidth(string font, int width)
@@ -1220,20 +1112,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
                     s = new StringBuffer().append(s).append(StringImpl.trim(Integer.toString(width))).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1242,8 +1134,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getEscapement(string font)
             {
-                string s = getSettings(font)[2];
-                return s;
+                return getSettings(font)[ESC];
             }
 
             public static string setEscapement(string font, float escapement)
@@ -1262,20 +1153,20 @@ namespace lornevia.toolkit.imaging
                     s = StringImpl.trim(Integer.toString(Utilities.doubleToInt(Math.ceil(10.0 * (double)escapement))));
                     t = getSettings(font);
                     u = "-";
-                    u = new StringBuffer().append(u).append(t[0]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[1]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[HEIGHT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[WIDTH]).append("-").ToString();
                     u = new StringBuffer().append(u).append(s).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[3]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[4]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[5]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[6]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[7]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[8]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[9]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[10]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[11]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[12]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[13]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[ORIENT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[WEIGHT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[ITL]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[UND]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[STK]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[CHSET]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[OUTPREC]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[CLPPREC]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[QUAL]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[PI]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[FMLY]).append("-").ToString();
                     u = new StringBuffer().append(u).append(getFace(font)).append("-").ToString();
                     f = u;
                 }
@@ -1284,8 +1175,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getOrientation(string font)
             {
-                string s = getSettings(font)[3];
-                return s;
+                return getSettings(font)[ORIENT];
             }
 
             public static string setOrientation(string font, float orientaion)
@@ -1302,20 +1192,20 @@ namespace lornevia.toolkit.imaging
                     s = StringImpl.trim(Integer.toString(Utilities.doubleToInt(Math.ceil(10.0 * (double)orientaion))));
                     t = getSettings(font);
                     u = "-";
-                    u = new StringBuffer().append(u).append(t[0]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[1]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[2]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[HEIGHT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[WIDTH]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[ESC]).append("-").ToString();
                     u = new StringBuffer().append(u).append(s).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[4]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[5]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[6]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[7]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[8]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[9]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[10]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[11]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[12]).append("-").ToString();
-                    u = new StringBuffer().append(u).append(t[13]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[WEIGHT]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[ITL]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[UND]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[STK]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[CHSET]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[OUTPREC]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[CLPPREC]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[QUAL]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[PI]).append("-").ToString();
+                    u = new StringBuffer().append(u).append(t[FMLY]).append("-").ToString();
                     u = new StringBuffer().append(u).append(getFace(font)).append("-").ToString();
                     f = u;
                 }
@@ -1324,8 +1214,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getWeight(string font)
             {
-                string s = getSettings(font)[4];
-                return s;
+                return getSettings(font)[WEIGHT];
             }
 
             public static string setWeight(string font, string weight)
@@ -1340,20 +1229,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
                     s = new StringBuffer().append(s).append(StringImpl.trim(weight)).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1362,8 +1251,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getItalic(string font)
             {
-                string s = getSettings(font)[5];
-                return s;
+                return getSettings(font)[ITL];
             }
 
             public static string setItalic(string font, bool italic)
@@ -1378,20 +1266,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
                     s = new StringBuffer().append(s).append(italic ? "1" : "0").append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1400,8 +1288,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getUnderline(string font)
             {
-                string s = getSettings(font)[6];
-                return s;
+                return getSettings(font)[UND];
             }
 
             public static string setUnderline(string font, bool underline)
@@ -1416,20 +1303,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
                     s = new StringBuffer().append(s).append(underline ? "1" : "0").append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1438,8 +1325,7 @@ namespace lornevia.toolkit.imaging
 
             public static string getStrikeout(string font)
             {
-                string s = getSettings(font)[7];
-                return s;
+                return getSettings(font)[STK];
             }
 
             public static string setStrikeout(string font, bool strikeout)
@@ -1454,20 +1340,20 @@ namespace lornevia.toolkit.imaging
                 {
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[4]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[5]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[6]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ITL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[UND]).append("-").ToString();
                     s = new StringBuffer().append(s).append(strikeout ? "1" : "0").append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     f = s;
                 }
@@ -1476,38 +1362,32 @@ namespace lornevia.toolkit.imaging
 
             public static string getCharacterSet(string font)
             {
-                string s = getSettings(font)[8];
-                return s;
+                return getSettings(font)[CHSET];
             }
 
             public static string getOutPrecision(string font)
             {
-                string s = getSettings(font)[9];
-                return s;
+                return getSettings(font)[OUTPREC];
             }
 
             public static string getClipPrecision(string font)
             {
-                string s = getSettings(font)[10];
-                return s;
+                return getSettings(font)[CLPPREC];
             }
 
             public static string getQuality(string font)
             {
-                string s = getSettings(font)[11];
-                return s;
+                return getSettings(font)[QUAL];
             }
 
             public static string getPitch(string font)
             {
-                string s = getSettings(font)[12];
-                return s;
+                return getSettings(font)[PI];
             }
 
             public static string getFamily(string font)
             {
-                string s = getSettings(font)[13];
-                return s;
+                return getSettings(font)[FMLY];
             }
 
             /// <summary>
@@ -1586,23 +1466,23 @@ namespace lornevia.toolkit.imaging
                     }
                     e = getSettings(font);
                     s = "-";
-                    s = new StringBuffer().append(s).append(e[0]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[1]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[2]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[3]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[HEIGHT]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[WIDTH]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ESC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[ORIENT]).append("-").ToString();
                     // Bold forces weight 700. Without bold the existing weight is kept, so
                     // setStyle never clears bold. Italic and underline are set to 0 when absent
                     // from the style.
-                    s = new StringBuffer().append(s).append(bd ? "700" : e[4]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(bd ? "700" : e[WEIGHT]).append("-").ToString();
                     s = new StringBuffer().append(s).append(b ? "1" : "0").append("-").ToString();
                     s = new StringBuffer().append(s).append(be ? "1" : "0").append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[7]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[8]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[9]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[10]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[11]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[12]).append("-").ToString();
-                    s = new StringBuffer().append(s).append(e[13]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[STK]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CHSET]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[OUTPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[CLPPREC]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[QUAL]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[PI]).append("-").ToString();
+                    s = new StringBuffer().append(s).append(e[FMLY]).append("-").ToString();
                     s = new StringBuffer().append(s).append(getFace(font)).append("-").ToString();
                     h = s;
                 }
@@ -1627,8 +1507,7 @@ namespace lornevia.toolkit.imaging
                 {
                     s = new StringBuffer().append(s).append("UNDERLINE").ToString();
                 }
-                string t = StringImpl.length(s) == 0 ? "REGULAR" : s;
-                return t;
+                return StringImpl.length(s) == 0 ? "REGULAR" : s;
             }
             #endregion
             #region private members
@@ -1653,7 +1532,7 @@ namespace lornevia.toolkit.imaging
                     az = false;
                     // Reads exactly 14 entries, so the settings array must hold at least 14
                     // fields.
-                    for (i = 0; i < 14; i++)
+                    for (i = 0; i < SETTINGS; i++)
                     {
                         if (!StringImpl.equalsIgnoreCase(b[i], "0"))
                         {
@@ -1678,8 +1557,7 @@ namespace lornevia.toolkit.imaging
                     if (c != ' ')
                         a.append(c);
                 }
-                string r = a.ToString();
-                return r;
+                return a.ToString();
             }
 
             /// <summary>
@@ -1718,17 +1596,13 @@ namespace lornevia.toolkit.imaging
             public object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object o;
-                o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(0x408001)]
             public override string ToString()
             {
-                string s;
-                s = ObjectImpl.jloToString(this);
-                return s;
+                return ObjectImpl.jloToString(this);
             }
             #endregion
         }

@@ -9,8 +9,7 @@ namespace lornevia.toolkit.imaging
 	{
 		public static Transformer2D newInstance(ImagingConnection connection)
 		{
-			Transformer2D instance = new Transformer2D(connection);
-			return instance;
+			return new Transformer2D(connection);
 		}
 
 		public lornevia.toolkit.utility.Orientation orientation;
@@ -113,8 +112,7 @@ namespace lornevia.toolkit.imaging
 		{
 			// Returns only the x zoom; after separate setXZoom and setYZoom calls it may differ
 			// from the y zoom.
-			double zoom = this.xzoom;
-			return zoom;
+			return this.xzoom;
 		}
 
 		public void setXZoom(double xzoom)

@@ -18,26 +18,22 @@ namespace lornevia.toolkit.utility
 		
 		public double w() // JavaToDotNetAdapter
 		{
-			double jdcp_ret_1 = mW; 
-			return jdcp_ret_1;
+			return mW;
 		}
 		
 		public double x() // JavaToDotNetAdapter
 		{
-			double jdcp_ret_2 = mX; 
-			return jdcp_ret_2;
+			return mX;
 		}
 		
 		public double y() // JavaToDotNetAdapter
 		{
-			double jdcp_ret_3 = mY; 
-			return jdcp_ret_3;
+			return mY;
 		}
 		
 		public double z() // JavaToDotNetAdapter
 		{
-			double jdcp_ret_4 = mZ; 
-			return jdcp_ret_4;
+			return mZ;
 		}
 
 		#region AngleAxis
@@ -62,14 +58,12 @@ namespace lornevia.toolkit.utility
 		    public virtual Object MemberwiseClone()
 		    {
 		    	  com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			    Object jdcp_ret_5 = base.MemberwiseClone(); 
-			    return jdcp_ret_5;
+			    return base.MemberwiseClone();
 		    }
 			
 			public override String ToString() // JavaToDotNetAdapter
 			{
-			     String jdcp_ret_7 = com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this); 
-			    return jdcp_ret_7;
+			     return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
 			}
 
 		}
@@ -108,14 +102,12 @@ namespace lornevia.toolkit.utility
 		    public virtual Object MemberwiseClone()
 		    {
 		    	  com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			    Object jdcp_ret_8 = base.MemberwiseClone(); 
-			    return jdcp_ret_8;
+			    return base.MemberwiseClone();
 		    }
 			
 			public override String ToString() // JavaToDotNetAdapter
 			{
-			     String jdcp_ret_10 = com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this); 
-			    return jdcp_ret_10;
+			     return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
 			}
 		}
 		#endregion //Pair
@@ -942,8 +934,7 @@ namespace lornevia.toolkit.utility
 	    public virtual Object MemberwiseClone()
 	    {
 	    	com.ms.vjsharp.lang.ObjectImpl.clone(this);
-		    Object jdcp_ret_11 = base.MemberwiseClone(); 
-		    return jdcp_ret_11;
+		    return base.MemberwiseClone();
 	    }
 		#endregion //Misc
 

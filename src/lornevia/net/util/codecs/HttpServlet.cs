@@ -17,13 +17,11 @@ namespace lornevia.net.util.codecs
 		private ChannelMaster master;
 		private Postmaster postmaster()
 		{
-			Postmaster result = (Postmaster)ContextBroker.bindToObject("#Postmaster");
-			return result;
+			return (Postmaster)ContextBroker.bindToObject("#Postmaster");
 		}
 		private Logger logger()
 		{
-			Logger result = Logger.getLogger(com.ms.vjsharp.lang.ObjectImpl.getClass(this));
-			return result;
+			return Logger.getLogger(com.ms.vjsharp.lang.ObjectImpl.getClass(this));
 		}
 		private void noop()
 		{
@@ -50,21 +48,19 @@ namespace lornevia.net.util.codecs
 		}
 		public virtual ChannelMaster channelmaster()
 		{
-			ChannelMaster result = master;
-			return result;
+			return master;
 		}
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public virtual void open(InetSocketAddress tcpadr)
 		{
 			serverChannel = ServerSocketChannel.open();
 			serverChannel.configureBlocking(false);
-			Platform.Nio.Channels.bind(serverChannel, (SocketAddress)tcpadr);
-			master.execute((java.lang.Runnable)new HttpServlet.AcceptorRegistration(this));
+			Platform.Nio.Channels.bind(serverChannel, tcpadr);
+			master.execute(new HttpServlet.AcceptorRegistration(this));
 		}
 		public virtual InetSocketAddress address()
 		{
-			InetSocketAddress result = (InetSocketAddress)Platform.Nio.Channels.getLocalSocketAddress(serverChannel);
-			return result;
+			return (InetSocketAddress)Platform.Nio.Channels.getLocalSocketAddress(serverChannel);
 		}
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/net/util/ChannelMaster+Relay;")]
 		[com.ms.vjsharp.cor.JavaFlags(34)]
@@ -91,7 +87,7 @@ namespace lornevia.net.util.codecs
 				outbound = new LinkedList();
 				closer = new HttpServlet.Peer.CloseTask(this);
 				endpoint = Platform.Nio.Channels.getRemoteSocketAddress(socketChannel);
-				channel = new ChannelMaster.Channel(servlet.master, (ChannelMaster.Relay)this, inbound, socketChannel);
+				channel = new ChannelMaster.Channel(servlet.master, this, inbound, socketChannel);
 				channel.incite();
 			}
 			public virtual void dispose()
@@ -112,7 +108,7 @@ namespace lornevia.net.util.codecs
 			{
 				lock (outbound)
 				{
-					if (((AbstractCollection)outbound).isEmpty())
+					if (outbound.isEmpty())
 					{
 						return null;
 					}
@@ -130,7 +126,7 @@ namespace lornevia.net.util.codecs
 				int size;
 				if (parseRequest(inbound))
 				{
-					limit = ((Buffer)inbound).position();
+					limit = inbound.position();
 					size = length();
 					if (size >= 0)
 					{
@@ -140,24 +136,22 @@ namespace lornevia.net.util.codecs
 						throw new java.lang.NegativeArraySizeException();
 					}
 					content = new sbyte[size];
-					((Buffer)inbound).position(offset());
+					inbound.position(offset());
 					inbound.get(content);
-					((Buffer)inbound).limit(limit);
+					inbound.limit(limit);
 					inbound.compact();
 					channel.master().cancel(closer);
-					servlet.postmaster().post((java.lang.Runnable)new HttpServlet.Peer.RequestImpl(this, uri(), version(), content));
+					servlet.postmaster().post(new HttpServlet.Peer.RequestImpl(this, uri(), version(), content));
 				}
-				ByteBuffer result = inbound;
-				return result;
+				return inbound;
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			public override bool expand(int capacity)
 			{
 				inbound = ByteBuffer.allocate(capacity).order(stream.order());
-				((Buffer)stream).flip();
+				stream.flip();
 				inbound.put(stream);
-				bool result = true;
-				return result;
+				return true;
 			}
 			public virtual void closed(ChannelMaster.Channel channel, java.lang.Exception e)
 			{
@@ -289,13 +283,11 @@ namespace lornevia.net.util.codecs
 				}
 				public virtual string uri()
 				{
-					string result = requestUri;
-					return result;
+					return requestUri;
 				}
 				public virtual string content()
 				{
-					string result = requestContent;
-					return result;
+					return requestContent;
 				}
 			}
 		}
@@ -367,14 +359,12 @@ namespace lornevia.net.util.codecs
 		public virtual object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return result;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 		[com.ms.vjsharp.cor.JavaFlags(1028)]
 		public abstract void process(HttpServlet.Request request);

@@ -18,13 +18,11 @@ namespace lornevia.toolkit.imaging.codecs {
             }
 
             public static Wavelet fromName(string format) {
-                Wavelet obj = (Wavelet)lornevia.util.IntEnum.parse(enums, format);
-                return obj;
+                return (Wavelet)lornevia.util.IntEnum.parse(enums, format);
             }
 
             public static Wavelet fromValue(int value) {
-                Wavelet obj = (Wavelet)lornevia.util.IntEnum.fromValue(enums, value);
-                return obj;
+                return (Wavelet)lornevia.util.IntEnum.fromValue(enums, value);
             }
         }
 
@@ -110,7 +108,7 @@ namespace lornevia.toolkit.imaging.codecs {
 
         public override string transferSyntax(RasterOptions opts) {
             string ts;
-            Wavelet val = (Wavelet)wavelet(opts);
+            Wavelet val = wavelet(opts);
             if (val == Wavelet.I97) {
                 ts = "1.2.840.10008.1.2.4.91";
             }

@@ -66,9 +66,7 @@ namespace lornevia.util
 		* Returns culture info used by this manager.
 		*/
 		public virtual CultureInfo getCulture() {
-			CultureInfo result;
-			result = culture;
-			return result;
+			return culture;
 		}
 		
 		/**
@@ -106,7 +104,7 @@ namespace lornevia.util
 			if ((localeEvent == null)) {
 				localeEvent = new EventMulticaster();
 			}
-			localeEvent.add(((java.util.EventListener)(listener)));
+			localeEvent.add(listener);
 		}
 		
 		/**
@@ -116,7 +114,7 @@ namespace lornevia.util
 			if ((localeEvent == null)) {
 				throw new java.lang.IllegalArgumentException();
 			}
-			localeEvent.remove(((java.util.EventListener)(listener)));
+			localeEvent.remove(listener);
 			if (localeEvent.isEmpty()) {
 				localeEvent = null;
 			}
@@ -211,24 +209,21 @@ namespace lornevia.util
 		* Gets stream on the specified resource name.
 		*/
 		public virtual java.io.InputStream getStream(String name) {
-			java.io.InputStream result = this.getStream(name, this.getCulture());
-			return result;
+			return this.getStream(name, this.getCulture());
 		}
 		
 		/**
 		* Gets object of the specified resource name
 		*/
 		public virtual Object getObject(String name) {
-			Object result = this.getObject(name, this.getCulture());
-			return result;
+			return this.getObject(name, this.getCulture());
 		}
 		
 		/**
 		* Gets string of the specified resource name
 		*/
 		public virtual String getString(String name) {
-			String result = this.getString(name, this.getCulture());
-			return result;
+			return this.getString(name, this.getCulture());
 		}
 		
 		/**
@@ -444,7 +439,7 @@ namespace lornevia.util
 			if ((registeredEvent == null)) {
 				registeredEvent = new EventMulticaster();
 			}
-			registeredEvent.add(((java.util.EventListener)(listener)));
+			registeredEvent.add(listener);
 		}
 		
 		
@@ -455,7 +450,7 @@ namespace lornevia.util
 			if ((registeredEvent == null)) {
 				throw new java.lang.IllegalArgumentException();
 			}
-			registeredEvent.remove(((java.util.EventListener)(listener)));
+			registeredEvent.remove(listener);
 			if (registeredEvent.isEmpty()) {
 				registeredEvent = null;
 			}
@@ -567,7 +562,7 @@ namespace lornevia.util
 			if ((revokedEvent == null)) {
 				revokedEvent = new EventMulticaster();
 			}
-			revokedEvent.add(((java.util.EventListener)(listener)));
+			revokedEvent.add(listener);
 		}
 		
 		
@@ -578,7 +573,7 @@ namespace lornevia.util
 			if ((revokedEvent == null)) {
 				throw new java.lang.IllegalArgumentException();
 			}
-			revokedEvent.remove(((java.util.EventListener)(listener)));
+			revokedEvent.remove(listener);
 			if (revokedEvent.isEmpty()) {
 				revokedEvent = null;
 			}
@@ -635,8 +630,7 @@ namespace lornevia.util
 				value.add(name);
 			}
 			// The returned list is a copy, so later registrations do not change it.
-			java.util.List list = java.util.Arrays.asList(((Object[]) value.toArray()));
-			return list;
+			return java.util.Arrays.asList(value.toArray());
 		}
 		private static CultureInfo extractCulture(Object @object) {
 			// The type's full name is compared with cultureClassName without regard to case before
@@ -644,8 +638,7 @@ namespace lornevia.util
 			if (!String.Equals(@object.GetType().ToString(), cultureClassName, StringComparison.OrdinalIgnoreCase)) {
 				throw new java.lang.IllegalArgumentException();
 			}
-			CultureInfo culture = ((CultureInfo)@object);
-			return culture;
+			return ((CultureInfo)@object);
 		}
 
 		/**
@@ -665,8 +658,7 @@ namespace lornevia.util
 			public virtual int getHashCode() {
 				// Ties the hash to both parts so that keys equal under Equals always hash the
 				// same.
-				int hash = @base.GetHashCode() + 37 * this.getAssembly().GetHashCode();
-				return hash;
+				return @base.GetHashCode() + 37 * this.getAssembly().GetHashCode();
 			}
 			
 			public override int GetHashCode() {
@@ -686,13 +678,11 @@ namespace lornevia.util
 			}
 			
 			public virtual String getBaseName() {
-				String result = @base;
-				return result;
+				return @base;
 			}
 			
 			public virtual Assembly getAssembly() {
-				Assembly result = assembly;
-				return result;
+				return assembly;
 			}
 		}
 		
@@ -774,8 +764,7 @@ namespace lornevia.util
 			if ((rm == null)) {
 				rm = new ResourceManager();
 			}
-			Object result = rm;
-			return result;
+			return rm;
 		}
 		
 		/**
@@ -790,7 +779,7 @@ namespace lornevia.util
 				java.io.ByteArrayOutputStream bytes = new java.io.ByteArrayOutputStream();
 				// The writer uses the platform default encoding, so the bytes depend on the
 				// machine.
-				java.io.OutputStreamWriter writer = new java.io.OutputStreamWriter(((java.io.OutputStream)(bytes)));
+				java.io.OutputStreamWriter writer = new java.io.OutputStreamWriter(bytes);
 				writer.write(@string, 0, (@string).Length);
 				writer.flush();
 				// Closing the writer flushes any buffered characters into the byte array before it
@@ -813,8 +802,7 @@ namespace lornevia.util
 			}
 			sbyte[] bytes = Pixmap.pixmap2bytes(pixmap);
 			// An empty byte array gives null rather than an empty stream.
-			java.io.ByteArrayInputStream result = ((bytes.Length == 0)?null:new java.io.ByteArrayInputStream(bytes, 0, bytes.Length));
-			return result;
+			return ((bytes.Length == 0)?null:new java.io.ByteArrayInputStream(bytes, 0, bytes.Length));
 		}
 	}
 }
