@@ -60,7 +60,7 @@ namespace lornevia.data
             attributes.put(new java.lang.Integer(tag), reference);
         }
 
-        public partial class InnerClass
+        public partial class NodeWritingVisitor
         {
             /// <summary>Path depths of the elements this visitor has open.</summary>
             private readonly Stack open = new Stack();

@@ -256,7 +256,7 @@ namespace lornevia.data
         public C4XmlWriter()
         {
             this.lossless = false;
-            visitor = new InnerClass(this);
+            visitor = new NodeWritingVisitor(this);
             attributes = new HashMap();
             privateCreators = new HashSet();
             infospace = ContextBroker.infospace();
@@ -558,9 +558,9 @@ namespace lornevia.data
         /// </summary>
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/DataEntity+TraverseHandler;")]
-        public partial class InnerClass : DataEntity.TraverseHandler
+        public partial class NodeWritingVisitor : DataEntity.TraverseHandler
         {
-            public InnerClass(C4XmlWriter paramC4XmlWriter)
+            public NodeWritingVisitor(C4XmlWriter paramC4XmlWriter)
             {
                 this.outer = paramC4XmlWriter;
             }
