@@ -32,7 +32,7 @@ using Infospace = lornevia.data.model.Infospace ;
       private readonly Runnable resumer ;
       private readonly java.util.HashSet priority ;
       private readonly java.util.LinkedList normal ;
-      private readonly _Activator activator ;
+      private readonly SequencerActivator activator ;
 
       public ProgressiveSequencer(DataView view) : this() {
         port(Input).connect(view);
@@ -43,7 +43,7 @@ using Infospace = lornevia.data.model.Infospace ;
         resumer = new Resumer(this);
         priority = new java.util.HashSet();
         normal = new java.util.LinkedList();
-        activator = new _Activator(this);
+        activator = new SequencerActivator(this);
         inner = new InnerViewlet(this);
         Port.Definition[] definitions = new Port.Definition[] {
           new Port.Definition(Input, true, 1, new Class[] { Class.FromType(typeof(DataView)) })
@@ -257,9 +257,9 @@ using Infospace = lornevia.data.model.Infospace ;
         return jObject;
       }
       [com.ms.vjsharp.cor.JavaFlags(42)]
-      private partial class _Activator : Activator {
+      private partial class SequencerActivator : Activator {
         /// <summary>
-        /// _Activator handles only attribute changes, which return true; aspect changes return
+        /// SequencerActivator handles only attribute changes, which return true; aspect changes return
         /// false.
         /// </summary>
         private static String _templateString ;
@@ -268,7 +268,7 @@ using Infospace = lornevia.data.model.Infospace ;
         
         private ProgressiveSequencer _outer ;
         
-        public _Activator(ProgressiveSequencer outer) {
+        public SequencerActivator(ProgressiveSequencer outer) {
           _outer = outer;
           // The model template is kept as XML text and read once per activator.
           _template = (DataSet)lornevia.data.model.DataReader.read(new java.io.StringReader(_templateString), ContextBroker.infospace());
@@ -323,10 +323,10 @@ using Infospace = lornevia.data.model.Infospace ;
           [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
           
           [com.ms.vjsharp.cor.JavaFlags(32770)]
-          private _Activator owner ;
+          private SequencerActivator owner ;
           [com.ms.vjsharp.cor.JavaFlags(4)]
           
-          public Inset(_Activator owner, lornevia.imaging.viewer.Viewer.Activation activation) : base(activation) {
+          public Inset(SequencerActivator owner, lornevia.imaging.viewer.Viewer.Activation activation) : base(activation) {
             this.owner = owner;
             
             if (owner == null) 
@@ -447,7 +447,7 @@ using Infospace = lornevia.data.model.Infospace ;
             // priority set.
             while (outer.priority.size() == 0 && outer.normal.size() > 0) {
               // peek, don't remove from this.
-              var inset = (_Activator.Inset)(outer.normal.getFirst());
+              var inset = (SequencerActivator.Inset)(outer.normal.getFirst());
               progressiveBulk = inset.bulk();
               if (progressiveBulk.available() == 1) {
                 // Inset complete, make it invisible, move on.
