@@ -747,7 +747,7 @@ namespace lornevia.data.dicom
 				
 				if (__DcmQuery__this.cancelled)
 				{
-					//need to check here in case results have been deleted by the Map it's publishing progress for (bug 84)
+					//need to check here in case results have been deleted by the Map it's publishing progress for
 					return ;
 				}
 				
