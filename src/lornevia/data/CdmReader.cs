@@ -40,8 +40,7 @@ public virtual void read(lornevia.data.DataCluster cluster, java.io.Reader reade
 
 public virtual lornevia.data.CdmReader.Resolver builder()
 {
-    lornevia.data.CdmReader.Resolver tempObject3 = resolver;
-    return tempObject3;
+    return resolver;
 }
 
 public virtual void builder(lornevia.data.CdmReader.Resolver builder)
@@ -105,8 +104,7 @@ public virtual string translateNode(string node, java.util.Iterator attributes)
 
 public virtual string translateValue(string name, int tag, string value)
 {
-    string tempObject4 = com.ms.vjsharp.lang.StringImpl.trim(value);
-    return tempObject4;
+    return com.ms.vjsharp.lang.StringImpl.trim(value);
 }
 
 ////////////////////////////////////////////////////////////////////////////////
@@ -156,13 +154,12 @@ public  Parser(lornevia.data.CdmReader owner, lornevia.data.DataCluster cluster,
 
 public virtual void parse()
 {
-    CdmReader.Parser tempObject7 = this;
     cluster.beginUpdate();
     try {
         while (nodeType() != lornevia.xml.XmlNodeType.Element) {
             read();
         }
-        tempObject7.readElement((CdmReader.Parser.Element)null);  
+        readElement((CdmReader.Parser.Element)null);  
     }
     finally {
         cluster.endUpdate();
@@ -172,7 +169,6 @@ public virtual void parse()
 
 private void readElement(CdmReader.Parser.Element parent)
 {
-    CdmReader.Parser tempObject8 = this;
     int nodeDepth = depth();
     CdmReader.Parser.Element element = null;
     while (!isEof()) {
@@ -194,7 +190,7 @@ private void readElement(CdmReader.Parser.Element parent)
                 }
                 else {
                     if (element != null && !element.done) {
-                        tempObject8.add(element);
+                        add(element);
                     }
                     if (com.ms.vjsharp.lang.StringImpl.equals(name, lornevia.data.dicom.Dicom.Image)) {
                         element 
@@ -203,9 +199,9 @@ private void readElement(CdmReader.Parser.Element parent)
                     else {
                         element = new CdmReader.Parser.Element(this, name, parent);
                     }
-                    tempObject8.readAttributes(element, alias);
+                    readAttributes(element, alias);
                     if (isEmptyElement()) {
-                        tempObject8.add(element);
+                        add(element);
                     }
                     read();
                 }
@@ -214,12 +210,12 @@ private void readElement(CdmReader.Parser.Element parent)
                 skip();
             }
             else {
-                tempObject8.readElement(element);
+                readElement(element);
             }
         }
     }
     if (element != null && !element.done) {
-        tempObject8.add(element);
+        add(element);
     }
 }
 
@@ -375,8 +371,7 @@ public virtual void addFrame(CdmReader.Parser.Element frame)
 
 public virtual java.util.ArrayList getFrames()
 {
-    java.util.ArrayList tempObject15 = frames;
-    return tempObject15;
+    return frames;
 }
 
 public virtual bool isMultiframe()
@@ -412,8 +407,7 @@ public virtual string translate(string @alias)
 
 public virtual bool hasNext()
 {
-    bool tempObject19 = phase;
-    return tempObject19;
+    return phase;
 }
 
 public virtual object next()
@@ -424,20 +418,17 @@ public virtual object next()
     name = parser.name();
     value = parser.value();
     phase = parser.moveToNextAttribute();
-    object tempObject20 = this;
-    return tempObject20;
+    return this;
 }
 
 public virtual object getKey()
 {
-    object tempObject21 = name;
-    return tempObject21;
+    return name;
 }
 
 public virtual object getValue()
 {
-    object tempObject22 = value;
-    return tempObject22;
+    return value;
 }
 
 public virtual object setValue(object value)
@@ -678,14 +669,12 @@ public  SharedMemoryBulk(string fileName, string transferSyntax, long position, 
 
 public virtual bool canRead()
 {
-    bool tempObject34 = true;
-    return tempObject34;
+    return true;
 }
 
 public virtual string getTransferSyntax()
 {
-    string tempObject35 = transferSyntax;
-    return tempObject35;
+    return transferSyntax;
 }
 
 public virtual int getLength()
@@ -704,14 +693,12 @@ public virtual int getOffset()
 
 public virtual string getFileName()
 {
-    string tempObject37 = file.getAbsolutePath();
-    return tempObject37;
+    return file.getAbsolutePath();
 }
 
 public virtual bool canWrite()
 {
-    bool tempObject38 = false;
-    return tempObject38;
+    return false;
 }
 
 }
@@ -759,8 +746,7 @@ public virtual void endDataset()
 
 public virtual bool beginSequence(int tag)
 {
-    bool tempObject45 = relay.beginSequence(tag);
-    return tempObject45;
+    return relay.beginSequence(tag);
 }
 
 public virtual void endSequence()

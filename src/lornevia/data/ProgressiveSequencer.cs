@@ -294,14 +294,12 @@ using Infospace = lornevia.data.model.Infospace ;
         public override DataSet template(){
           // Every caller gets its own copy of the template, so changes to it never reach the
           // stored one.
-          DataSet LoggingActivator_template_rv = ((DataSet)_template.copy());
-          return LoggingActivator_template_rv;
+          return ((DataSet)_template.copy());
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override Activator.Inset newInset(lornevia.imaging.viewer.Viewer.Activation activation){
-          Activator.Inset LoggingActivator_newInset_rv = new Inset(this, activation);
-          return LoggingActivator_newInset_rv;
+          return new Inset(this, activation);
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -334,8 +332,7 @@ using Infospace = lornevia.data.model.Infospace ;
           }
           
           public virtual ProgressiveBulk bulk(){
-            ProgressiveBulk LoggingInset_bulk_rv = ((ProgressiveBulk)((DataSet)image).getBulkAt(2145386512, 0));
-            return LoggingInset_bulk_rv;
+            return ((ProgressiveBulk)((DataSet)image).getBulkAt(2145386512, 0));
           }
           
           /// <summary>
@@ -491,8 +488,7 @@ using Infospace = lornevia.data.model.Infospace ;
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override DataSource eventOwner(){
-          DataSource Anonymous_eventOwner_rv = outer;
-          return Anonymous_eventOwner_rv;
+          return outer;
         }
         
         public InnerViewlet(ProgressiveSequencer a){
