@@ -113,9 +113,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object tempObject;
-				tempObject = base.MemberwiseClone();
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(0x40000001)]

@@ -406,10 +406,8 @@ namespace lornevia.data.dicom
 			[VJ.JavaFlags(0x408005) ]
 			public override System.Object MemberwiseClone()
 			{
-				System.Object tempObject;
-				tempObject = base.MemberwiseClone();
-				System.Object o = tempObject;
-				VB.ObjectImpl.clone((System.Object) o);
+				System.Object o = base.MemberwiseClone();
+				VB.ObjectImpl.clone(o);
 				return o;
 			}
 			
@@ -463,10 +461,8 @@ namespace lornevia.data.dicom
 				[VJ.JavaFlags(0x408005) ]
                 public virtual System.Object MemberwiseClone()
                 {
-					System.Object tempObject;
-					tempObject = base.MemberwiseClone();
-					System.Object o = tempObject;
-					VB.ObjectImpl.clone((System.Object) o);
+					System.Object o = base.MemberwiseClone();
+					VB.ObjectImpl.clone(o);
 					return o;
 				}
 				
@@ -601,9 +597,7 @@ namespace lornevia.data.dicom
 				public override bool isAvailable()
 				{
 					bool result = false;
-					System.Object tempObject;
-					tempObject = this;
-					System.Object obj = tempObject;
+					System.Object obj = this;
 					lock (obj)
 					{
 						int dummyVar = this.source == null?0:1;
@@ -618,9 +612,7 @@ namespace lornevia.data.dicom
 				/// </summary>
 				public virtual void  available(data.BulkMappingAsync source, data.BulkMapping map)
 				{
-					System.Object tempObject;
-					tempObject = this;
-					System.Object obj = tempObject;
+					System.Object obj = this;
 					lock (obj)
 					{
 						this.source = map;
