@@ -71,7 +71,7 @@ namespace lornevia.data
 		[JavaFlags(4)]
 		public TransferSynchronizer proxy;
 		
-		public AbstractLoadMaster(DataTransformer cluster):this(cluster, (lornevia.imaging.ImagingContext) null)
+		public AbstractLoadMaster(DataTransformer cluster):this(cluster, null)
 		{
 		}
 		
@@ -227,10 +227,10 @@ namespace lornevia.data
 		
 		private AbstractBulk bulk(DataNode node)
 		{
-			DataSet ds = ((DataSet) node);
+			DataSet ds = node;
 			// Pixel data is looked up first under the tag 0x7FE00010; the second tag is used only
 			// when that one is absent.
-			lornevia.data.model.Bulk native_Renamed = ds.getBulkAt(0x7FE00010, 0, (lornevia.data.model.Bulk) null);
+			lornevia.data.model.Bulk native_Renamed = ds.getBulkAt(0x7FE00010, 0, null);
 			return (AbstractBulk)(native_Renamed == null ? ds.getBulkAt(0x2001107D, 0, (lornevia.data.model.Bulk) null) : native_Renamed);
 		}
 		
@@ -512,7 +512,7 @@ namespace lornevia.data
 			public virtual int rank(System.Object o)
 			{
 				DataNode node = (DataNode) o;
-				System.Object value_Renamed = ((DataSet) node).getAspect(outer, Rank);
+				System.Object value_Renamed = node.getAspect(outer, Rank);
 				int result_Renamed = value_Renamed == null?0:((Integer) value_Renamed).intValue();
 				return result_Renamed;
 			}
@@ -520,7 +520,7 @@ namespace lornevia.data
 			[JavaFlags(17)]
 			public void  assign(DataNode node, int rank)
 			{
-				((DataSet) node).setAspect(outer, Rank, new Integer(rank));
+                node.setAspect(outer, Rank, new Integer(rank));
 			}
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[JavaFlags(4227077)]
@@ -589,7 +589,7 @@ namespace lornevia.data
 			{
 				// A stored reference URI takes precedence. Only a DICOM application reference
 				// yields a local file path; other kinds yield the referenced data URI.
-				System.String uri = ((DataSet)host).getStringAt(0x20075082, 0, (string) null);
+				System.String uri = host.getStringAt(0x20075082, 0, null);
 				System.String filePath;
 				if (uri != null)
 				{
@@ -607,8 +607,8 @@ namespace lornevia.data
 				{
 					// For a frame node, the file path is read from its parent. If no path is
 					// found, the result is an empty string rather than null.
-					DataNode node = (!StringImpl.equals(lornevia.data.dicom.Dicom.Frame, ((DataEntity) this.host).name()))?((DataNode) this.host):((DataNode) this.host.getParent());
-					filePath = ((DataSet)node).getStringAt(0x65092002, 0, "");
+					DataNode node = (!StringImpl.equals(lornevia.data.dicom.Dicom.Frame, host.name()))? host : this.host.getParent();
+					filePath = node.getStringAt(0x65092002, 0, "");
 				}
 				return filePath;
 			}
@@ -651,7 +651,7 @@ namespace lornevia.data
 				// through engage().
 				if (aspect == null)
 				{
-					enclInstance.context.bind((DataSet) host);
+					enclInstance.context.bind(host);
 				}
 				bool result_Renamed;
 				// Transfer happens at most once per engagement; disengage() clears the flag so the

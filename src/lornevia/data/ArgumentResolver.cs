@@ -43,7 +43,7 @@ namespace lornevia.data {
 			// The definition is looked up again here; seek only returns non-null when traverse
 			// found a definition for the same name, so dad is non-null past this point.
 			this.dad = this.getSourceAttribute(attr);
-			this.ba = (DataAttribute)dataSet.get(this.dad.getTag());
+			this.ba = dataSet.get(this.dad.getTag());
 			this.setDataSet(dataSet);
 		}
 

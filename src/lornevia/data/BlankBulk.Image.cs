@@ -36,7 +36,7 @@ namespace lornevia.data
 					RasterOptions options = new RasterOptions().setTrueColor().setBitsPerPixel(24).setColumns(bitmap.Width).setRows(bitmap.Height);
 					raster.setInfo(options);
 					lornevia.util.AsyncResult reply = raster.export(null, options, Memory.Access.WriteOnce);
-					((lornevia.toolkit.Connection) connection).wait(reply, 30000, false);
+                    connection.wait(reply, 30000, false);
 					lornevia.imaging.WriteExport memory = new lornevia.imaging.WriteExport((Raster.ExportReply) reply.state());
 					byte[] pixels = new byte[bitmap.Width * bitmap.Height * 3];
 					for (int y = 0, p = 0; y < bitmap.Height; y++)

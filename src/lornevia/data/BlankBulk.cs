@@ -23,7 +23,7 @@ namespace lornevia.data
 		}
 		[com.ms.vjsharp.cor.JavaFlags(12)]
 		public static void  blank(lornevia.toolkit.imaging.Raster sink, java.awt.Dimension dim) {
-			lornevia.toolkit.imaging.ImagingConnection connection = (lornevia.toolkit.imaging.ImagingConnection) ((lornevia.toolkit.Proxy) sink).connection;
+			lornevia.toolkit.imaging.ImagingConnection connection = (lornevia.toolkit.imaging.ImagingConnection)sink.connection;
 			// The picture resource comes from preferences and falls back to the bundled default
 			// name.
 			System.String resource = lornevia.util.Preference.getString(java.lang.Class.FromType(typeof(BlankBulk)), "BlankBulk.image", "nocompress.jpg");
@@ -63,7 +63,7 @@ namespace lornevia.data
 			/// first use.
 			/// </summary>
 			public static Image instance(lornevia.toolkit.imaging.ImagingConnection c, System.String resource) {
-				return (Image) ((lornevia.toolkit.Connection) c).getAssociation().get(INSTANCE, FACTORY, new System.Object[] { c, resource });
+				return (Image)c.getAssociation().get(INSTANCE, FACTORY, new System.Object[] { c, resource });
 			}
 		} //end of class Image
 
@@ -101,7 +101,7 @@ namespace lornevia.data
 				// Key holds only the output size, e.g. "…Fitter#512x512". A fitter cached for
 				// 512x512 keeps the input size it was first built with.
 				System.String resource = INSTANCE + out_Renamed.width + 'x' + out_Renamed.height;
-				return (Fitter) ((lornevia.toolkit.Connection) c).getAssociation().get(resource, FACTORY, new System.Object[] { c, in_Renamed, out_Renamed });
+				return (Fitter)c.getAssociation().get(resource, FACTORY, new System.Object[] { c, in_Renamed, out_Renamed });
 			}
 
 			[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/Association+Factory;")]

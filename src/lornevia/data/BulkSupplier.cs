@@ -97,7 +97,7 @@ namespace lornevia.data
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			virtual public bool policy(lornevia.data.model.DataSet host, BulkMapping b) {
-				bool val = lornevia.imaging.ImageMarshaller.isReloadable(host, ((EncodedBulk) b).getTransferSyntax());
+				bool val = lornevia.imaging.ImageMarshaller.isReloadable(host, b.getTransferSyntax());
 				return val;
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4)]

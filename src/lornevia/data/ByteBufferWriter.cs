@@ -17,7 +17,7 @@ namespace lornevia.data
 		{
 			// The buffer uses native byte order, and a regrown buffer keeps that order, so values
 			// written through inner() stay in one byte order.
-			bp = (ByteBuffer) ByteBuffer.allocate(capacity).order(ByteOrder.nativeOrder());
+			bp = ByteBuffer.allocate(capacity).order(ByteOrder.nativeOrder());
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
@@ -68,7 +68,7 @@ namespace lornevia.data
 		{
 			// Works on a duplicate, so flipping it leaves this writer's position and limit
 			// untouched and further writes still append.
-			ByteBuffer section = ((ByteBuffer) bp.duplicate().order(bp.order()));
+			ByteBuffer section = bp.duplicate().order(bp.order());
 			section.flip();
 			ByteBuffer result = section;
 			return result;

@@ -31,12 +31,12 @@ namespace lornevia.data
         
         public static string getFileName(DataNode node)
         {
-            string fn = ((DataSet)node).getStringAt(AnchorFilePathTag, 0, (string)null);
+            string fn = node.getStringAt(AnchorFilePathTag, 0, null);
             // File path attributes are held on the parent of a frame node, and on the node itself
             // otherwise.
             DataNode parent = !String.Equals(Dicom.Frame, node.name()) ? node : node.getParent();
             
-            string fp2 = ((DataSet)parent).getStringAt(FilePathTag, 0, "");
+            string fp2 = parent.getStringAt(FilePathTag, 0, "");
             string fn2;
             
             // An anchor path is used only when it parses as a DICOM reference; any other anchor
@@ -102,7 +102,7 @@ namespace lornevia.data
                 {
                     DataNode frame = (DataNode)nl.get(i);
                     C4XmlDeferredBulk b
-                        = (C4XmlDeferredBulk)((DataSet)frame).getBulkAt(PixelDataTag, 0, (Bulk)null);
+                        = (C4XmlDeferredBulk)frame.getBulkAt(PixelDataTag, 0, null);
                     if (b == null)
                         continue;
                     // Frames are paired with read results by child position, so frame i gets the
@@ -132,7 +132,7 @@ namespace lornevia.data
                 {
                     DataNode node = (DataNode)iter.next();
                     C4XmlDeferredBulk cdb
-                        = (C4XmlDeferredBulk)((DataSet)node).getBulkAt(PixelDataTag, 0, (Bulk)null);
+                        = (C4XmlDeferredBulk)node.getBulkAt(PixelDataTag, 0, null);
                     if (cdb != null)
                         cdb.complete();
                 }
@@ -146,7 +146,7 @@ namespace lornevia.data
         
         public virtual string getUri()
         {
-            string fn = ((DataSet)host).getStringAt(AnchorFilePathTag, 0, (string)null);
+            string fn = host.getStringAt(AnchorFilePathTag, 0, null);
 
             // An anchor path, when present, is returned as is; otherwise a URI is built from the
             // file path.
@@ -154,7 +154,7 @@ namespace lornevia.data
             {
                 DataNode parent = !String.Equals(Dicom.Frame, host.name()) ? host : host.getParent();
 
-                string fp = ((DataSet)parent).getStringAt(FilePathTag, 0, "");
+                string fp = parent.getStringAt(FilePathTag, 0, "");
                 DataReference r = DataReference.parse(fp);
 
                 DataReference.Type type = r.getType();
@@ -199,7 +199,7 @@ namespace lornevia.data
                         {
                             DataNode frame = (DataNode)frames.get(i);
                             C4XmlDeferredBulk cdb
-                                = (C4XmlDeferredBulk)((DataSet)frame).getBulkAt(PixelDataTag, 0, (Bulk)null);
+                                = (C4XmlDeferredBulk)frame.getBulkAt(PixelDataTag, 0, null);
                             
                             // A frame whose file matches an earlier sibling's reuses that
                             // sibling's relay, so frames stored in one file trigger one read. The

@@ -72,7 +72,7 @@ namespace lornevia.data
 				}
 				if (!detector.rejected)
 				{
-					DataNode node = ((DataEntity) cluster.getRoot()).traverse(matcher, element) as DataNode;
+					DataNode node = cluster.getRoot().traverse(matcher, element) as DataNode;
 					if (node != null)
 					{
 						owner.resolve(cluster, node);

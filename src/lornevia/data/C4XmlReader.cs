@@ -337,7 +337,7 @@ namespace lornevia.data
 						continue;
 					}
 					System.Object attributeValue = owner.translateValue(attributeName, tag, value());
-					System.Int32 _tag = (System.Int32) tag;
+					System.Int32 _tag = tag;
 					if (attributeValue is System.String)
 					{
 						System.String previous = (System.String) element.map[_tag];
@@ -466,7 +466,7 @@ namespace lornevia.data
 					int i;
 					for (i = 0; i < keys.Length; i++)
 					{
-						System.String expected = (System.String) map[(System.Int32) keys[i]];
+						System.String expected = (System.String) map[keys[i]];
 						if (expected == null)
 						{
 							null_count++;

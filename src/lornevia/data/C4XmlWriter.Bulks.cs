@@ -43,7 +43,7 @@ namespace lornevia.data
                 Map param = new HashMap();
                 param.put(DataReference.Parameter.OFFSET, java.lang.Integer.toString(mapping.getOffset()));
                 param.put(DataReference.Parameter.LENGTH, java.lang.Integer.toString(mapping.getLength()));
-                param.put(DataReference.Parameter.TSC, ((EncodedBulk) mapping).getTransferSyntax());
+                param.put(DataReference.Parameter.TSC, mapping.getTransferSyntax());
                 reference = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, StringImpl.replace(mapping.getFileName(), '\\', '/'), param);
             }
             else if (bulk is BulkStreaming)

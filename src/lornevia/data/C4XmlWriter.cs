@@ -64,7 +64,7 @@ namespace lornevia.data
         [JavaFlags(4)]
         public virtual String translateNode(DataNode entity)
         {
-            String name = ((DataEntity) entity).name();
+            String name = entity.name();
             String name2;
 
             if (StringImpl.equals(name, Dicom.Frame))
@@ -142,7 +142,7 @@ namespace lornevia.data
             if (translateNode(node) == null)
                 throw new IOException("unknown node");
 
-            if (StringImpl.equals(((DataEntity) node).name(), Dicom.Frame))
+            if (StringImpl.equals(node.name(), Dicom.Frame))
                 node = node.getParent();
 
             try
@@ -187,14 +187,14 @@ namespace lornevia.data
 
                 if (node == anchor)
                 {
-                    ((DataEntity) node).traverse(visitor, out_Renamed);
+                    node.traverse(visitor, out_Renamed);
                 }
                 else
                 {
                     offset++;
                     writeStartElementChecked(out_Renamed, node);
 
-                    Iterator atts = ((DataSet) node).iterator();
+                    Iterator atts = node.iterator();
                     while (atts.hasNext())
                         writeAttributeChecked(out_Renamed, (DataAttribute) atts.next());
                 }
@@ -212,7 +212,7 @@ namespace lornevia.data
                 {
                     writeStartElementChecked(out_Renamed, node);
 
-                    Iterator atts = ((DataSet) node).iterator();
+                    Iterator atts = node.iterator();
                     while (atts.hasNext())
                         writeAttributeChecked(out_Renamed, (DataAttribute) atts.next());
 
@@ -299,10 +299,10 @@ namespace lornevia.data
         [JavaFlags(4)]
         public virtual void writeDataReference(XmlWriter out_Renamed, DataNode node)
         {
-            if (((DataSet) node).contains(0x20075082))
+            if (node.contains(0x20075082))
                 return ;
 
-            String reference = ((DataSet) node).getStringAt(0x65092002, 0, null);
+            String reference = node.getStringAt(0x65092002, 0, null);
             if (reference == null)
                 return ;
 
@@ -347,7 +347,7 @@ namespace lornevia.data
             {
                 if (att is SequenceAttribute)
                 {
-                    DcmIO io = new DcmIO((InputStream) null, 0);
+                    DcmIO io = new DcmIO(null, 0);
                     lornevia.data.dicom.DcmWriter.encodeSequence((SequenceAttribute) att, null, io);
                     writeBinaryReference(out_Renamed, att.tag(), io);
                     io.close();
@@ -614,9 +614,9 @@ namespace lornevia.data
         /// <summary> Returns the name of the logical file that backs the parent.</summary>
         public virtual String getFileName()
         {
-            String refer = ((DataSet) host).getStringAt(0x20075082, 0, null);
-            DataNode frame = Dicom.Frame.Equals(((DataEntity) host).name())?host.getParent():host;
-            String fpath = ((DataSet) frame).getStringAt(0x65092002, 0, "");
+            String refer = host.getStringAt(0x20075082, 0, null);
+            DataNode frame = Dicom.Frame.Equals(host.name())?host.getParent():host;
+            String fpath = frame.getStringAt(0x65092002, 0, "");
             String exp;
             if (refer != null)
             {
@@ -670,7 +670,7 @@ namespace lornevia.data
                 for (int i = 0; i < size; i++)
                 {
                     DataNode node = (DataNode) list.get(i);
-                    CdmDeferredBulk b = (CdmDeferredBulk) ((DataSet) node).getBulkAt(0x2001107D, 0, null);
+                    CdmDeferredBulk b = (CdmDeferredBulk)node.getBulkAt(0x2001107D, 0, null);
                     if (b == null)
                         continue;
                     b.inner = (EncodedBulk) bulks[i];
@@ -685,14 +685,14 @@ namespace lornevia.data
 
         public virtual void completed(AsyncResult result)
         {
-            if(Dicom.Frame.Equals(((DataEntity) host).name()))
+            if(Dicom.Frame.Equals(host.name()))
             { 
                 Iterator it = host.getParent().children().iterator();
                 while (it.hasNext())
                 {
                     
                     DataNode node = (DataNode) it.next();
-                    CdmDeferredBulk b = (CdmDeferredBulk) ((DataSet) node).getBulkAt(0x2001107D, 0, null);
+                    CdmDeferredBulk b = (CdmDeferredBulk)node.getBulkAt(0x2001107D, 0, null);
                     if (b != null)
                         b.complete();
                 }
@@ -706,11 +706,11 @@ namespace lornevia.data
         /// </summary>
         public virtual String getUri()
         {
-            String uri = ((DataSet) host).getStringAt(0x20075082, 0, null);
+            String uri = host.getStringAt(0x20075082, 0, null);
             if (uri == null)
             {
-                DataNode frame = Dicom.Frame.Equals(((DataEntity) host).name())?host.getParent():host;
-                String refer = ((DataSet) frame).getStringAt(0x65092002, 0, "");
+                DataNode frame = Dicom.Frame.Equals(host.name())?host.getParent():host;
+                String refer = frame.getStringAt(0x65092002, 0, "");
                 DataReference webref = DataReference.parse(refer);
                 DataReference.Type type = webref.getType();
                 DataReference.Scheme scheme = webref.getScheme();
@@ -764,12 +764,12 @@ namespace lornevia.data
             {
                 if (resolveNakedBulk(cluster, node))
                     return ;
-                DataNode frame = Dicom.Frame.Equals(((DataEntity) node).name())?node.getParent():node;
-                Relay relay = (Relay) ((DataSet) frame).getAspect(this, 0x40075003);
+                DataNode frame = Dicom.Frame.Equals(node.name())?node.getParent():node;
+                Relay relay = (Relay)frame.getAspect(this, 0x40075003);
                 if (relay == null)
                 {
                     relay = new Relay(dq, cluster);
-                    ((DataSet) frame).setAspect(this, 0x40075003, relay);
+                    frame.setAspect(this, 0x40075003, relay);
                 }
                 setBulk(node, new CdmDeferredBulk(relay, node));
             }

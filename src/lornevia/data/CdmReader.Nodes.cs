@@ -45,7 +45,7 @@ private partial class Parser
         CdmReader.Parser.RejectDetector detector = new CdmReader.Parser.RejectDetector(this);
         try {
             if (fullFidelityHeader != null) {
-                new lornevia.data.dicom.DcmReader().read((DataTransformer)cluster, new java.io.ByteArrayInputStream(fullFidelityHeader));
+                new lornevia.data.dicom.DcmReader().read(cluster, new java.io.ByteArrayInputStream(fullFidelityHeader));
                 fullFidelityHeader = null;
             }
             for (int i = 0; i < (frames == null ? 1 : frames.size()); i++) {
@@ -66,7 +66,7 @@ private partial class Parser
             e.done = true;
         }
         if (!detector.rejected) {
-            DataNode node = ((DataEntity)cluster.getRoot()).traverse(matcher, element) as DataNode;
+            DataNode node = cluster.getRoot().traverse(matcher, element) as DataNode;
             if (node != null) {
                 owner.resolve(cluster, node);
             }
@@ -93,7 +93,7 @@ class Resolver
     /// </summary>
     public virtual bool resolveNakedBulk(DataCluster cluster, DataNode node)
     {
-        System.String uri = node.getStringAt(0x20075082, 0, (System.String)null);
+        System.String uri = node.getStringAt(0x20075082, 0, null);
         if (uri == null) {
             return false;
         }

@@ -11,7 +11,7 @@ public CdmReader.Schema schema;
 private CdmReader.Resolver resolver;
 
 public CdmReader()
-    : this((Schema)(new lornevia.data.CdmReader.CdmSchema()), new lornevia.data.CdmReader.Resolver())
+    : this(new lornevia.data.CdmReader.CdmSchema(), new lornevia.data.CdmReader.Resolver())
 {
 }
 
@@ -159,7 +159,7 @@ public virtual void parse()
         while (nodeType() != lornevia.xml.XmlNodeType.Element) {
             read();
         }
-        readElement((CdmReader.Parser.Element)null);  
+        readElement(null);  
     }
     finally {
         cluster.endUpdate();
@@ -468,7 +468,7 @@ public  RejectDetector(CdmReader.Parser parser)
     rejected = false;
     peer = null;
     peer = parser.cluster.getValidator();
-    parser.cluster.setValidator((lornevia.data.DataCluster.Validator)this);
+    parser.cluster.setValidator(this);
 }
 
 public virtual void detach()
@@ -535,9 +535,9 @@ public virtual void resolve(DataCluster cluster, DataNode node)
 {
     if (node.contains(0x00080018)) {
         System.String payload 
-            = node.getStringAt(0x65092002, 0, (System.String)null);
+            = node.getStringAt(0x65092002, 0, null);
         System.String embedded 
-            = node.getStringAt(0x20075082, 0, (System.String)null);
+            = node.getStringAt(0x20075082, 0, null);
         if (com.ms.vjsharp.lang.StringImpl.equals(lornevia.data.dicom.Dicom.Image, node.name())) {
             if (!(node.children().isEmpty())) {
                 for (int i = 0; i < node.children().size(); i++) {
@@ -603,7 +603,7 @@ public virtual void resolveBulk(DataCluster cluster, DataNode node)
 {
     if (!resolveNakedBulk(cluster, node)) {
         System.String embedded
-            = node.getStringAt(0x20075082, 0, (System.String)null);
+            = node.getStringAt(0x20075082, 0, null);
         if (embedded != null) {
             DataReference reference
                 = DataReference.parse(embedded);
@@ -615,7 +615,7 @@ public virtual void resolveBulk(DataCluster cluster, DataNode node)
             DataNode frameOrImage 
                 = com.ms.vjsharp.lang.StringImpl.equals(lornevia.data.dicom.Dicom.Frame, node.name()) 
                   ? node.getParent() : node;
-            readReference(cluster, frameOrImage.getStringAt(0x65092002, 0, (System.String)null)); 
+            readReference(cluster, frameOrImage.getStringAt(0x65092002, 0, null)); 
         }
     }
 }
@@ -637,7 +637,7 @@ public virtual void readReference(DataCluster cluster, string file)
         if (file != null) {
             lornevia.data.dicom.DcmReader reader
                 = new lornevia.data.dicom.DcmReader();
-            reader.read((DataTransformer)cluster, file);
+            reader.read(cluster, file);
         }
     }
     finally {

@@ -142,13 +142,13 @@ namespace lornevia.data
 				}
 				if (node == anchor)
 				{
-					((DataEntity) node).traverse(visitor, out_Renamed);
+                    node.traverse(visitor, out_Renamed);
 				}
 				else
 				{
 					offset++;
 					writeStartElementChecked(out_Renamed, node);
-					java.util.Iterator i = ((DataSet) node).iterator();
+					java.util.Iterator i = node.iterator();
 					while (i.hasNext())
 					{
 						writeAttributeChecked(out_Renamed, (DataAttribute) i.next());
@@ -165,7 +165,7 @@ namespace lornevia.data
 				if (include.contains((System.Object) translateNode(node)))
 				{
 					writeStartElementChecked(out_Renamed, node);
-					java.util.Iterator i = ((DataSet) node).iterator();
+					java.util.Iterator i = node.iterator();
 					while (i.hasNext())
 					{
 						writeAttributeChecked(out_Renamed, (DataAttribute) i.next());
@@ -237,13 +237,13 @@ namespace lornevia.data
 		/// </summary>
 		public virtual void  writeFfh(lornevia.xml.XmlWriter out_Renamed, DataNode node)
 		{
-			lornevia.data.dicom.DcmIO io = new lornevia.data.dicom.DcmIO((java.io.InputStream) null, 0);
+			lornevia.data.dicom.DcmIO io = new lornevia.data.dicom.DcmIO(null, 0);
 			lornevia.data.dicom.DcmWriter enc;
 			enc = new FfhEncoder(this, io);
 			enc.encodeObject(node, "1.2.840.10008.1.2.1");
 			int len = io.getPosition();
 			sbyte[] bytes = new sbyte[len];
-			io.read(0L, (long) len, bytes);
+			io.read(0L, len, bytes);
 			System.String data = lornevia.util.Base64Codec.encode(bytes);
 			io.close();
 			System.String tag = translateTag(537350276);
@@ -298,10 +298,10 @@ namespace lornevia.data
 		/// </summary>
 		public virtual bool writeFileReference(lornevia.xml.XmlWriter out_Renamed, DataNode node)
 		{
-			StringAttribute refAtt = (StringAttribute) ((DataSet) node).get(1695096834);
+			StringAttribute refAtt = (StringAttribute)node.get(1695096834);
 			if (refAtt == null)
 			{
-				refAtt = (StringAttribute) ((DataSet) node).get(267520);
+				refAtt = (StringAttribute)node.get(267520);
 			}
 			System.String value_Renamed = (refAtt == null)?null:(System.String) refAtt.toXmlString();
 			if (value_Renamed == null)
@@ -309,12 +309,12 @@ namespace lornevia.data
 				if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
 				{
 					java.util.Iterator i = node.children().iterator();
-					Bulk bulk = !i.hasNext()?((DataSet) node).getBulkAt(2145386512, 0, null):((DataSet) i.next()).getBulkAt(536940669, 0, null);
+					Bulk bulk = !i.hasNext()? node.getBulkAt(2145386512, 0, null):((DataSet) i.next()).getBulkAt(536940669, 0, null);
 					if (offsetVectorEnabled && bulk is BulkMapping)
 					{
 						BulkMapping mapping = (BulkMapping) bulk;
 						java.lang.StringBuffer oflBuf = new java.lang.StringBuffer();
-						out_Renamed.writeAttributeString(translateTag(4263938), ((EncodedBulk) mapping).getTransferSyntax());
+						out_Renamed.writeAttributeString(translateTag(4263938), mapping.getTransferSyntax());
 						// Collects an offset\length pair for the first mapping and for every frame
 						// left in the iterator. For example, offsets 0 and 512 with length 512
 						// give "0\512\512\512\" before the trailing backslash is cut off. The loop
@@ -342,13 +342,13 @@ namespace lornevia.data
 					}
 					else
 					{
-						writeAttribute(out_Renamed, ((DataSet) node).get(2621448));
+						writeAttribute(out_Renamed, node.get(2621448));
 					}
 					return true;
 				}
 				else if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
 				{
-					DataSet dataSet = (DataSet) node;
+					DataSet dataSet = node;
 					Bulk bulk = dataSet.getBulkAt(536940669, 0, null);
 					writeBulkReference(out_Renamed, bulk);
 					return true;
@@ -364,7 +364,7 @@ namespace lornevia.data
 			out_Renamed.writeAttributeString(translateTag(267520), value_Renamed);
 			if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Image) && node.children().size() > 0)
 			{
-				writeAttribute(out_Renamed, ((DataSet) node).get(2621448));
+				writeAttribute(out_Renamed, node.get(2621448));
 			}
 		}
 		virtual public lornevia.util.Postable getPostmaster()
@@ -413,8 +413,8 @@ namespace lornevia.data
 				java.util.Map param = new java.util.HashMap();
 				param.put(DataReference.Parameter.OFFSET, java.lang.Integer.toString(mapping.getOffset()));
 				param.put(DataReference.Parameter.LENGTH, java.lang.Integer.toString(mapping.getLength()));
-				param.put(DataReference.Parameter.TSC, ((EncodedBulk) mapping).getTransferSyntax());
-				System.String link = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, valueRef, (java.util.Map) param);
+				param.put(DataReference.Parameter.TSC, mapping.getTransferSyntax());
+				System.String link = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, valueRef, param);
 				out_Renamed.writeAttributeString(translateTag(537350274), link);
 				return ;
 			}
@@ -665,7 +665,7 @@ namespace lornevia.data
 				{
 					try
 					{
-						new lornevia.data.dicom.DcmReader().read((DataTransformer) inner, fileId);
+						new lornevia.data.dicom.DcmReader().read(inner, fileId);
 					}
 					catch (System.Exception e)
 					{
@@ -755,7 +755,7 @@ namespace lornevia.data
 		virtual public lornevia.util.AsyncResult read(DataTransformer cluster, System.String file, System.Object userdata)
 		{
 			ReadItem result = new ReadItem(this, cluster, file, userdata);
-			queueWorkItem((java.lang.Runnable) result);
+			queueWorkItem(result);
 			return result;
 		}
 		private sealed class ReadItem : TransferSynchronizer, java.lang.Runnable, lornevia.util.SyncThreadPool.Parkable

@@ -35,7 +35,7 @@ public class CustomBulkReader : DataTransformer
       if (factory != null && transformer is DataSource && channel.canSeek() && hasUri(channel))
       {
          outer = transformer;
-         ((lornevia.util.AtomicUpdateable) transformer).beginUpdate();
+                transformer.beginUpdate();
          try
          {
             reader.read(channel);
@@ -54,7 +54,7 @@ public class CustomBulkReader : DataTransformer
          }
          finally
          {
-            ((lornevia.util.AtomicUpdateable) transformer).endUpdate();
+                    transformer.endUpdate();
 	      // Per-read state is reset so the next read starts from depth zero.
 	      _this.clear();
          }
@@ -128,12 +128,12 @@ public class CustomBulkReader : DataTransformer
 
    public virtual void beginUpdate()
    {
-      ((lornevia.util.AtomicUpdateable)outer).beginUpdate();
+            outer.beginUpdate();
    }
 
    public virtual void endUpdate()
    {
-      ((lornevia.util.AtomicUpdateable)outer).endUpdate();
+            outer.endUpdate();
    }
 
    private void clear()

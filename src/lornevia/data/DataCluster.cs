@@ -346,7 +346,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 				valtype = 2;
 			}
 		}
-		DataAttribute attribute = ((EntityDefinitionImpl) definition).getInfoset().createDataAttribute(definition, valtype);
+		DataAttribute attribute = definition.getInfoset().createDataAttribute(definition, valtype);
 		addValueToAttribute(attribute, value);
 		return attribute;
 	}
@@ -936,7 +936,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 				bool match = true;
 				for (int i = 0; i < keys.Length && match != false; ++i)
 				{
-					match = ((DataSet) node).contains(keys[i]);
+					match = node.contains(keys[i]);
 				}
 				if (match)
 				{
@@ -1068,7 +1068,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 			throw new java.lang.IllegalArgumentException("parent node is not cluster member");
 		}
 		
-		DataSetDefinition newDef = ((DataSet) newNode).definition();
+		DataSetDefinition newDef = newNode.definition();
 
 		// Only base definitions are accepted, and the new node's defined parent must have the same
 		// origin as parentNode's definition.
@@ -1079,13 +1079,13 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 
 		if (newDef.getParent().getOrigin() != ((DataSet) parentNode).definition().getOrigin())
 		{
-			throw new java.lang.IllegalArgumentException(newDef.getName() + " can't be adopted by " + ((DataSet) parentNode).definition().getName());
+			throw new java.lang.IllegalArgumentException(newDef.getName() + " can't be adopted by " + parentNode.definition().getName());
 		}
 
 		int keyTag = schema.getPrimaryKey(newDef);
-		if (!((DataSet) newNode).contains(keyTag))
+		if (!newNode.contains(keyTag))
 		{
-			throw new java.lang.IllegalArgumentException("the node to be added does not have 'dicom:" + ((lornevia.data.model.EntityDefinitionImpl)bb.getAttributeDefinition(keyTag)).getName() + " attribute");
+			throw new java.lang.IllegalArgumentException("the node to be added does not have 'dicom:" + bb.getAttributeDefinition(keyTag).getName() + " attribute");
 		}
 
 		SopReference siref;
@@ -1094,11 +1094,11 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 			// Frames are identified by the parent's instance UID and their frame number. Children
 			// of a series use their own UID with frame 0. Anything else gets the invalid reference
 			// and is matched by primary keys among its siblings.
-			siref = new SopReference(((DataSet) parentNode).getStringAt(0x00080018, 0, ""), ((DataSet) newNode).getIntAt(0x2001107C, 0, -1));
+			siref = new SopReference(parentNode.getStringAt(0x00080018, 0, ""), newNode.getIntAt(0x2001107C, 0, -1));
 		}
 		else if (((DataSet) parentNode).definition() == seriesDef)
 		{
-			siref = new SopReference(((DataSet) newNode).getStringAt(0x00080018, 0, ""), 0);
+			siref = new SopReference(newNode.getStringAt(0x00080018, 0, ""), 0);
 		}
 		else
 		{
@@ -1117,17 +1117,17 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 				int j = 0;
 				for (; j < listOfKeys.Length; ++j)
 				{
-					DataAttribute attr = ((DataSet) newNode).get(listOfKeys[j]);
+					DataAttribute attr = newNode.get(listOfKeys[j]);
 					if (attr == null)
 					{
-						if (((DataSet) n).contains(listOfKeys[j]))
+						if (n.contains(listOfKeys[j]))
 						{
 							break;
 						}
 					}
 					else
 					{
-						if (!attr.Equals(((DataSet) n).get(listOfKeys[j])))
+						if (!attr.Equals(n.get(listOfKeys[j])))
 						{
 							break;
 						}
@@ -1273,7 +1273,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 		SequenceAttribute attribute = (SequenceAttribute) current.get(tag);
 		if (attribute == null)
 		{
-			attribute = (SequenceAttribute) ((EntityDefinitionImpl) definition).getInfoset().createDataAttribute(definition, 0);
+			attribute = (SequenceAttribute)definition.getInfoset().createDataAttribute(definition, 0);
 			current.set(attribute);
 			attribute = (SequenceAttribute) current.get(tag);
 		}
@@ -1287,7 +1287,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 		}
 		else
 		{
-			applicable = ((EntityDefinitionImpl) definition).getInfoset().getDataSetDefinition("Code");
+			applicable = definition.getInfoset().getDataSetDefinition("Code");
 		}
 		current = new DataSet(applicable);
 		attribute.add(current);
@@ -1376,7 +1376,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 	[com.ms.vjsharp.cor.JavaThrownExceptions("1;lornevia/xml/xpath/XPathException;")]
 	public virtual java.util.List select(string xpath)
 	{
-		return ((XPathNavigator) getRoot().navigator()).select(xpath);
+		return getRoot().navigator().select(xpath);
 	}
 
 	public virtual java.util.List select(DataSetDefinition[] identities)
@@ -1400,7 +1400,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 			{
 				for (int j = 0; j < identities.Length; ++j)
 				{
-					if (((DataSet) node).definition().isDerivedFrom(identities[j]))
+					if (node.definition().isDerivedFrom(identities[j]))
 					{
 						bag.add(node);
 						break;

@@ -198,7 +198,7 @@ namespace lornevia.data
 					// rescope.
 					if (!sopref.contains(sopref, 0x40075003))
 					{
-						lornevia.util.Logger.getLogger(com.ms.vjsharp.lang.ObjectImpl.getClass(this)).warn("Ignoring use of dicom:referencedFrameNumber [" + ((lornevia.data.model.DataEntity)sopref).navigator() + "] in frameless image.");
+						lornevia.util.Logger.getLogger(com.ms.vjsharp.lang.ObjectImpl.getClass(this)).warn("Ignoring use of dicom:referencedFrameNumber [" + sopref.navigator() + "] in frameless image.");
 						// Silently remove the bogus reference to prevent future warnings.
 						sopref.setAspect(sopref, 0x40075003, null);
 					}
@@ -261,7 +261,7 @@ namespace lornevia.data
 			}
 			// Walks the presentation state's referenced series and, inside each one, its
 			// referenced images. Each image is scoped with this presentation as its state.
-			lornevia.data.model.SequenceAttribute refsops = (lornevia.data.model.SequenceAttribute)((lornevia.data.model.DataSet)pr).get(0x00081115);
+			lornevia.data.model.SequenceAttribute refsops = (lornevia.data.model.SequenceAttribute)pr.get(0x00081115);
 			for (int i = 0; refsops != null && i < refsops.size(); i++)
 			{
 				lornevia.data.model.DataSet refser = refsops.get(i);
@@ -284,7 +284,7 @@ namespace lornevia.data
 			{
 				return false;
 			}
-			scopeContainer((lornevia.data.model.DataSet)sr);
+			scopeContainer(sr);
 			return true;
 		}
 		
@@ -359,7 +359,7 @@ namespace lornevia.data
 					}
 					else
 					{
-						logger_.warn(((lornevia.data.model.DataEntity)instance).name() + " scoping is not supported.");
+						logger_.warn(instance.name() + " scoping is not supported.");
 					}
 				}
 				return true;
@@ -559,24 +559,24 @@ namespace lornevia.data
 		/// </summary>
 		private static lornevia.data.model.DataSet sopReference(lornevia.data.model.DataNode node, int[] frames)
 		{
-			lornevia.data.model.DataSet sop = ((lornevia.data.model.DataEntity)node).infospace().createDataSet(Dicom.SOPInstanceReference);
-			if (((lornevia.data.model.DataSet)node).contains(0x00080018))
+			lornevia.data.model.DataSet sop = node.infospace().createDataSet(Dicom.SOPInstanceReference);
+			if (node.contains(0x00080018))
 			{
-				sop.setAt(Model.SOPInstanceReference.referencedSopInstanceUid, 0, ((lornevia.data.model.DataSet)node).getStringAt(0x00080018, 0));
-				if (((lornevia.data.model.DataSet)node).contains(0x00080016))
+				sop.setAt(Model.SOPInstanceReference.referencedSopInstanceUid, 0, node.getStringAt(0x00080018, 0));
+				if (node.contains(0x00080016))
 				{
-					sop.setAt(Model.SOPInstanceReference.referencedSopClassUid, 0, ((lornevia.data.model.DataSet)node).getStringAt(0x00080016, 0));
+					sop.setAt(Model.SOPInstanceReference.referencedSopClassUid, 0, node.getStringAt(0x00080016, 0));
 				}
 			}
 			else
 			{
-				if (((lornevia.data.model.DataSet)node).contains(0x00041500))
+				if (node.contains(0x00041500))
 				{
-					sop.set(((lornevia.data.model.DataSet)node).get(0x00041500));
+					sop.set(node.get(0x00041500));
 				}
-				if (((lornevia.data.model.DataSet)node).contains(0x00041511))
+				if (node.contains(0x00041511))
 				{
-					sop.setAt(0x00041511, 0, ((lornevia.data.model.DataSet)node).getStringAt(0x00041511, 0));
+					sop.setAt(0x00041511, 0, node.getStringAt(0x00041511, 0));
 				}
 			}
 			for (int i = 0; frames != null && i < frames.Length; i++)
@@ -586,13 +586,13 @@ namespace lornevia.data
 		
 		public static lornevia.data.model.DataSet extract(java.util.List refs)
 		{
-			lornevia.data.model.DataSet mapped_ = extract((lornevia.data.model.DataSet)null, refs);
+			lornevia.data.model.DataSet mapped_ = extract(null, refs);
 			return mapped_;
 		}
 		
 		public static lornevia.data.model.DataSet extract(lornevia.data.model.DataNode node)
 		{
-			lornevia.data.model.DataSet mapped_ = extract((lornevia.data.model.DataSet)null, node);
+			lornevia.data.model.DataSet mapped_ = extract(null, node);
 			return mapped_;
 		}
 		
@@ -624,11 +624,11 @@ namespace lornevia.data
 			}
 			if (scope == null)
 			{
-				scope = ((lornevia.data.model.DataEntity)node).infospace().createDataSet(Dicom.DataScope);
+				scope = node.infospace().createDataSet(Dicom.DataScope);
 			}
 			if (isFrame(node))
 			{
-				int[] frame = new int[]{((lornevia.data.model.DataSet)node).getIntAt(0x2001107C, 0)};
+				int[] frame = new int[]{ node.getIntAt(0x2001107C, 0)};
 				node = node.getParent();
 				scope.add(Model.referencedSopSequence, sopReference(node, frame));
 			}
@@ -642,7 +642,7 @@ namespace lornevia.data
 					for (int ix = 0; ix < count; ix++)
 					{
 						lornevia.data.model.DataNode frame = (lornevia.data.model.DataNode)node.children().get(ix);
-						frames[ix] = ((lornevia.data.model.DataSet)frame).getIntAt(0x2001107C, 0);
+						frames[ix] = frame.getIntAt(0x2001107C, 0);
 					}
 				}
 				scope.add(Model.referencedSopSequence, sopReference(node, frames));
@@ -712,15 +712,15 @@ namespace lornevia.data
 				all.addAll(source_);
 				all.add(derived_);
 				lornevia.data.model.DataNode newly = lornevia.data.dicom.SoftcopyPresentation.derive(image_, all);
-				((lornevia.data.model.DataSet)derived_).beginUpdate();
-				((lornevia.data.model.DataSet)derived_).clear();
-				java.util.Iterator e = ((lornevia.data.model.DataSet)newly).iterator();
+                derived_.beginUpdate();
+                derived_.clear();
+				java.util.Iterator e = newly.iterator();
 				while (e.hasNext())
 				{
-					((lornevia.data.model.DataSet)derived_).set((lornevia.data.model.DataAttribute)e.next());
+                    derived_.set((lornevia.data.model.DataAttribute)e.next());
 				}
 				correct();
-				((lornevia.data.model.DataSet)derived_).endUpdate();
+                derived_.endUpdate();
 			}
 			
 			public virtual void set(lornevia.data.model.DataNode state)

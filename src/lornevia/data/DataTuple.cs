@@ -79,7 +79,7 @@ namespace lornevia.data
 				DataEntity entity = (presentationNode == null) ? null : (DataEntity)((DataEntity) presentationNode).traverse(handler, null);
 				if (entity == null)
 				{
-					entity = (DataEntity)(image()).traverseUpward(handler, null, (java.util.List) null);
+					entity = (DataEntity)(image()).traverseUpward(handler, null, null);
 				}
 				return entity;
 			}

@@ -271,7 +271,7 @@ namespace lornevia.data
 			this.sop2tuple.clear();
 			this.images.clear();
 			this.clearChanges();
-			this.recordChange(lornevia.data.model.StateTransition.Reset, (DataNode) null);
+			this.recordChange(lornevia.data.model.StateTransition.Reset, null);
 			this.raise();
 		}
 
@@ -285,7 +285,7 @@ namespace lornevia.data
 			{
 				this.shuffled = true;
 				this.recordChange(
-						lornevia.data.model.StateTransition.Modified, (DataNode) null);
+						lornevia.data.model.StateTransition.Modified, null);
 			}
 			this.raise();
 		}

@@ -40,7 +40,7 @@ public virtual void admit(Collection images)
 beginUpdate();
 Iterator iterator = images.iterator();
 while (iterator.hasNext())
-inner.put((DataNode)iterator.next(), (DataNode)null);
+inner.put((DataNode)iterator.next(), null);
 endUpdate();
 }
 
@@ -115,28 +115,28 @@ return ret;
 
 public override void addListener(DataSource.ChangeListener listener)
 {
-((DataSource)(inner)).addListener(listener);
+            inner.addListener(listener);
 }
 
 public override void removeListener(DataSource.ChangeListener listener)
 {
-((DataSource)(inner)).removeListener(listener);
+            inner.removeListener(listener);
 }
 
 public override bool hasListener(DataSource.ChangeListener listener)
 {
-bool ret = ((DataSource)(inner)).hasListener(listener);
+bool ret = inner.hasListener(listener);
 return ret;
 }
 
 public override void beginUpdate()
 {
-((DataSource)(inner)).beginUpdate();
+            inner.beginUpdate();
 }
 
 public override void endUpdate()
 {
-((DataSource)(inner)).endUpdate();
+            inner.endUpdate();
 }
 
 [JavaFlags(4)] /* protected */

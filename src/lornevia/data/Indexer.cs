@@ -233,7 +233,7 @@ namespace lornevia.data
             {
                 return ;
             }
-            DataSet config = (DataSet) ((DataSet) this.sentry.getDataSet()).getAt(Model.trail, 0);
+            DataSet config = (DataSet)this.sentry.getDataSet().getAt(Model.trail, 0);
             this.points = this.trail.points((DataView) this.dvPin.wire(), config);
         }
         private void calculateCount()

@@ -116,7 +116,7 @@ namespace lornevia.data
             {
                 // The resource key is family, name and translated value joined by underscores; the
                 // resource file lookup takes priority over the inline enumeration.
-                System.String key = new StringBuffer().append(this.dad.getFamily()).append("_").append(((EntityDefinitionImpl) (this.dad)).getName()).append("_").append(v).ToString();
+                System.String key = new StringBuffer().append(this.dad.getFamily()).append("_").append(this.dad.getName()).append("_").append(v).ToString();
                 object localized = lrm().getResource(this.anchorClass, this.resourceBaseName, key);
                 if (localized != null)
                 {

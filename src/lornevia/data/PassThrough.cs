@@ -44,16 +44,16 @@ beginUpdate();
 // The relay comes off the old view first, so its later changes no longer reach this view's
 // listeners.
 if (!(inner == Empty))
-((DataSource)(inner)).removeListener(proxy);
+                inner.removeListener(proxy);
 
 // A null input falls back to Empty, so the forwarding methods never see a null inner.
 inner = input != null ? input : (DataView)Empty;
 if (!(inner == Empty))
-((DataSource)(inner)).addListener(proxy);
+                inner.addListener(proxy);
 
 // Changes still queued from the old input are discarded; only the Reset is kept.
 clearChanges();
-recordChange(StateTransition.Reset, (DataNode)null);
+recordChange(StateTransition.Reset, null);
 endUpdate();
 }
 
@@ -108,13 +108,13 @@ return ret;
 public override DataNode sopInstance(SopReference sopref)
 {
 // The DataSource cast sends the call to the wrapped view's own implementation.
-DataNode ret = ((DataSource)(inner)).sopInstance(sopref);
+DataNode ret = inner.sopInstance(sopref);
 return ret;
 }
 
 public override Collection content()
 {
-Collection ret = ((DataSource)(inner)).content();
+Collection ret = inner.content();
 return ret;
 }
 

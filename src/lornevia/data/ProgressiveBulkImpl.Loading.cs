@@ -65,8 +65,8 @@ namespace lornevia.data
 		{
 			string syntax=provider.syntax();
 			bool jp2="1.2.840.10008.1.2.4.90".Equals(syntax) || "1.2.840.10008.1.2.4.91".Equals(syntax);
-			RasterOptions options=new ImageMarshaller(raster, (DataSet)host).options(jp2?"1.2.840.10008.1.2.1":syntax);
-			ProgressiveBulkImpl.Exporter a=jp2?(ProgressiveBulkImpl.Exporter)new ProgressiveBulkImpl.Jp2Exporter(this, options):new ProgressiveBulkImpl.RasExporter(this, options);
+			RasterOptions options=new ImageMarshaller(raster, host).options(jp2?"1.2.840.10008.1.2.1":syntax);
+			ProgressiveBulkImpl.Exporter a=jp2? new ProgressiveBulkImpl.Jp2Exporter(this, options) : new ProgressiveBulkImpl.RasExporter(this, options);
 			return a;
 		}
 

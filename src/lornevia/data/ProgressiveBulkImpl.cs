@@ -938,13 +938,13 @@ namespace lornevia.data
 			 info)
 		{
 			// Returns false, creating nothing, when this value is greater than 1.
-			if (((DataSet)node).getIntAt(2621448, 0, 0)>1)
+			if (node.getIntAt(2621448, 0, 0)>1)
 			{
 				return false;
 			}
 			ProgressiveBulkProvider a=new ProgressiveBulkProvider(new ProgressiveBulkSource(
 				node, info));
-			((java.nio.channels.spi.AbstractInterruptibleChannel)info.channel()).close();
+            info.channel().close();
 			((DataSet)node).set(2145386512, new ProgressiveBulkImpl(node, a,
 				this._relay));
 			return true;
@@ -1171,9 +1171,9 @@ namespace lornevia.data
 		/// </exception>
 		public virtual void close()
 		{
-			if (((java.nio.channels.spi.AbstractInterruptibleChannel)this.channel).isOpen())
+			if (channel.isOpen())
 			{
-				((java.nio.channels.spi.AbstractInterruptibleChannel)this.channel).close();
+                channel.close();
 			}
 		}
 
@@ -1237,24 +1237,24 @@ namespace lornevia.data
 
 		public virtual int length()
 		{
-			int a=((java.nio.Buffer)this.buffer).limit();
+			int a= buffer.limit();
 			return a;
 		}
 
 		public virtual int position()
 		{
-			int a=((java.nio.Buffer)this.buffer).position();
+			int a= buffer.position();
 			return a;
 		}
 
 		public virtual void position(int value)
 		{
-			((java.nio.Buffer)this.buffer).position(value);
+            buffer.position(value);
 		}
 
 		public virtual int remaining()
 		{
-			int a=((java.nio.Buffer)this.buffer).remaining();
+			int a= buffer.remaining();
 			return a;
 		}
 
@@ -1268,7 +1268,7 @@ namespace lornevia.data
 			// is kept, the limit is cut to position+chunk (never past capacity) for this read, and
 			// it is restored afterwards. For example, at position 1000 with a chunk of 4096 and a
 			// capacity of 3000, this read may fill only up to byte 3000.
-			int a=((java.nio.Buffer)this.buffer).limit();
+			int a= buffer.limit();
 			((java.nio.Buffer)this.buffer).limit(java.lang.Math.min(((java.nio.Buffer)this.buffer
 				).position()+this.chunk, ((java.nio.Buffer)this.buffer).capacity()));
 			try
@@ -1279,13 +1279,13 @@ namespace lornevia.data
 				// count from then on.
 				if (b<0)
 				{
-					a=((java.nio.Buffer)this.buffer).position();
+					a= buffer.position();
 				}
 				return b;
 			}
 			finally
 			{
-				((java.nio.Buffer)this.buffer).limit(a);
+                buffer.limit(a);
 			}
 		}
 

@@ -56,11 +56,11 @@ public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
 	public ProgressiveBulkSource (DataNode metadata, DcmChannelReader.BulkInfo info)
 		:  this ("", info.transferSyntaxUid())
 	{
-		if (StringImpl.equals ( Dicom.Frame, ((DataSet) metadata).definition().getQName())) {
+		if (StringImpl.equals ( Dicom.Frame, metadata.definition().getQName())) {
 			throw new UnsupportedOperationException (Dicom.Frame);
 		}
 		for (int tagi = 0; tagi < imageTags.Length; tagi++) {
-			DataAttribute attr = ((DataSet)metadata).get (
+			DataAttribute attr = metadata.get (
 			    imageTags[tagi]);
 			if (attr != null) {
 				this.metadataSet.set (attr);
@@ -118,7 +118,7 @@ public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
 	/// </summary>
 	public virtual DcmInputChannel open (DcmInputChannel input)  {
 		if ((DcmInputChannel)input == null) {
-			input = (DcmInputChannel)this.openInputChannel();
+			input = this.openInputChannel();
 		}
 		input.position (this.offset);
 		DcmInputChannel result = new DcmChannelBulk (input,

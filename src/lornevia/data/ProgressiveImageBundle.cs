@@ -136,7 +136,7 @@ if (remaining() == 0)
 {
 if (!complete)
 if (trace)
-((Logger)(Logger.getLogger(ObjectImpl.getClass(this)))).info("complete.");
+                        Logger.getLogger(ObjectImpl.getClass(this)).info("complete.");
 complete = true;
 return;
 }
@@ -157,7 +157,7 @@ while (readyIterator.hasNext())
 {
 dataNode = (DataNode)readyIterator.next();
 if (!inner.contains(dataNode))
-inner.put(dataNode, (DataNode)null);
+inner.put(dataNode, null);
 readyIterator.remove();
 }
 // Decided before advancing: batches after a rank-0 chunk may be merged into this pass.

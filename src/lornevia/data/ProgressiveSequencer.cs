@@ -53,12 +53,12 @@ using Infospace = lornevia.data.model.Infospace ;
       }
 
       public virtual DataSet getModel() {
-        DataSet dataSet = ((Activator)this.activator).getModel();
+        DataSet dataSet = activator.getModel();
         return dataSet;
       }
 
       public virtual void setModel(DataSet model) {
-        ((Activator)this.activator).setModel(model);
+            activator.setModel(model);
       }
 
       public virtual java.util.Iterator ports() {
@@ -190,14 +190,14 @@ using Infospace = lornevia.data.model.Infospace ;
       public virtual void attached(Pin pin) {
         if (pin.port().actor is lornevia.imaging.viewer.Viewer) {
           lornevia.imaging.viewer.Viewer v = (lornevia.imaging.viewer.Viewer)pin.port().actor;
-          ((Portal)v).port("#ActivatorPort").connect(activator.ToString(), activator);
+                v.port("#ActivatorPort").connect(activator.ToString(), activator);
         }
       }
       
       public virtual void detached(Pin pin) {
         if (pin.port().actor is lornevia.imaging.viewer.Viewer) {
           lornevia.imaging.viewer.Viewer v = (lornevia.imaging.viewer.Viewer)pin.port().actor;
-          ((Portal)v).port("#ActivatorPort").disconnect(activator);
+                v.port("#ActivatorPort").disconnect(activator);
         }
       }
       
@@ -332,7 +332,7 @@ using Infospace = lornevia.data.model.Infospace ;
           }
           
           public virtual ProgressiveBulk bulk(){
-            return ((ProgressiveBulk)((DataSet)image).getBulkAt(2145386512, 0));
+            return ((ProgressiveBulk)image.getBulkAt(2145386512, 0));
           }
           
           /// <summary>

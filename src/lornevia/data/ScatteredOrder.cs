@@ -28,7 +28,7 @@ if (images.size() > 1)
 int[] result = new int[images.size()];
 Arrays.fill(result, -1);
 // With one element, 0 is also the last index, so both ends name the same slot.
-result[0] = result[(int)(result.Length - 1)] = 0;
+result[0] = result[result.Length - 1] = 0;
 // Starts at 2 because the two ends already count toward the first knot.
 int count = 2;
 int level = 0;

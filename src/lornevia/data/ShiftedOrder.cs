@@ -29,7 +29,7 @@ public override int rank(System.Object o)
 int num = outer.rank(o) - _shift;
 // Ranks below the shift wrap to the top: with shift 3, rank 1 becomes 32765, so they come after
 // all shifted ranks.
-int ret = num >= 0 ? num : (int)(32767 + num);
+int ret = num >= 0 ? num : 32767 + num;
 return ret;
 }
 

@@ -36,19 +36,19 @@ namespace lornevia.data
                 sopInstance = SopReference.InvalidSopInstanceUid;
 				frame = SopReference.InvalidFrameNumber;
 			}
-			else if (((lornevia.data.model.DataSet) node).definition().isDerivedFrom(((lornevia.data.model.DataSet) node).infospace().getDataSetDefinition(Dicom.Frame)))
+			else if (node.definition().isDerivedFrom(node.infospace().getDataSetDefinition(Dicom.Frame)))
 			{
 				// A frame takes its SOP instance UID from the parent dataset and its frame number
 				// from its own attribute; without a parent the UID is invalid.
 				lornevia.data.model.DataNode parent = node.getParent();
                 sopInstance = (parent == null) ? SopReference.InvalidSopInstanceUid : ((lornevia.data.model.DataSet) parent).getStringAt(0x00080018, 0, SopReference.InvalidSopInstanceUid);
-				frame = ((lornevia.data.model.DataSet) node).getIntAt(0x2001107C, 0, SopReference.InvalidFrameNumber);
+				frame = node.getIntAt(0x2001107C, 0, SopReference.InvalidFrameNumber);
 			}
 			else
 			{
                 // A non-frame node is an instance reference: frame 0 when a UID is present,
                 // otherwise -1, so isValid() fails for a missing UID.
-                sopInstance = ((lornevia.data.model.DataSet) node).getStringAt(0x00080018, 0, SopReference.InvalidSopInstanceUid);
+                sopInstance = node.getStringAt(0x00080018, 0, SopReference.InvalidSopInstanceUid);
                 frame = sopInstance.Equals(SopReference.InvalidSopInstanceUid) ? SopReference.InvalidFrameNumber : 0;
 			}
 			// The hash is computed once because both fields are readonly; Equals compares it first

@@ -26,7 +26,7 @@ if (list.size() == 0)
 return;
 
 DataNode dataNode = (DataNode)list.get(0);
-if (!StringImpl.equals(((DataEntity)dataNode).name(), Dicom.Image))
+if (!StringImpl.equals(dataNode.name(), Dicom.Image))
 throw new java.lang.IllegalArgumentException();
 
 images = new ArrayList(list.size());
@@ -35,7 +35,7 @@ while (iterator.hasNext())
 {
 dataNode = (DataNode)iterator.next();
 // Images holding this tag are taken as they are; the others contribute their children instead.
-if (((DataSet)dataNode).contains(2145386512))
+if (dataNode.contains(2145386512))
 {
 images.add(dataNode);
 continue;

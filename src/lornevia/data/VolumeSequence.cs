@@ -147,7 +147,7 @@ namespace lornevia.data
 				}
 				
 				// remove our aspect
-				((DataSet) img).remove(this);
+                img.remove(this);
 			}
 		}
 		
@@ -170,7 +170,7 @@ namespace lornevia.data
 
 		private Vector normal(DataNode image)
 		{
-			DataAttribute iop = ((DataSet) image).get(Dicom.ImageOrientationPatient);
+			DataAttribute iop = image.get(Dicom.ImageOrientationPatient);
 			if (iop != null && iop.size() >= 6)
 			{
 				DataAttribute att = iop;
@@ -190,7 +190,7 @@ namespace lornevia.data
 
 		private Vector location(DataNode image)
 		{
-			DataAttribute att = ((DataSet) image).get(Dicom.ImagePositionPatient);
+			DataAttribute att = image.get(Dicom.ImagePositionPatient);
 			if (att != null && att.size() >= 3)
 			{
 				double[] ippArray = (double[]) att.toArray(new double[3]);
@@ -205,13 +205,13 @@ namespace lornevia.data
 		
 		private void offset(DataNode node, double val)
 		{
-			((DataSet) node).setAspect(this, ordinal, new java.lang.Double(val));
+            node.setAspect(this, ordinal, new java.lang.Double(val));
 		}
 		
 		private double offset(DataNode node)
 		{
 			// Throws if the aspect was never set or has already been removed.
-			return ((java.lang.Double) ((DataSet) node).getAspect(this, ordinal)).doubleValue();
+			return ((java.lang.Double)node.getAspect(this, ordinal)).doubleValue();
 		}
 		
 
