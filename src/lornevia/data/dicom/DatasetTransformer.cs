@@ -85,7 +85,7 @@ namespace lornevia.data.dicom
             else
             {
                 // Default for anonymous sequences is that it contains Code's
-                nested = ((EntityDefinitionImpl) def).getInfoset().getDataSetDefinition("Code");
+                nested = def.getInfoset().getDataSetDefinition("Code");
             }
 			dataset = new DataSet(nested);
 

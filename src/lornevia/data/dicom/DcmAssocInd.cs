@@ -536,7 +536,7 @@ namespace lornevia.data.dicom
 					// transfer syntax mismatch instead of an unsupported abstract syntax.
 					result = ProposedPresentationContext.PCRES_TRANSFER_SYNTAX_NOT_SUPPORTED;
 					DicomContext.ServiceInfo.PresentationContext nextCandidate = (DicomContext.ServiceInfo.PresentationContext) it.next();
-					ts = (System.String) outer.pcMatcher.matchTransferSyntax(ind, ppc.pc.abstractSyntax, ppc.pc.ts, nextCandidate.ts);
+					ts = outer.pcMatcher.matchTransferSyntax(ind, ppc.pc.abstractSyntax, ppc.pc.ts, nextCandidate.ts);
 					if (ts != null)
 					{
 						// The first candidate whose transfer syntax matches is taken, and its role

@@ -175,7 +175,7 @@ namespace lornevia.data.dicom
 		/// </summary>
 		public virtual sbyte[] getState()
 		{
-			DcmIO io1 = new DcmIO((java.io.InputStream) null, 0);
+			DcmIO io1 = new DcmIO(null, 0);
 			int size;
 			
 			if ((fileName == null) || (fileName.Length == 0))

@@ -154,7 +154,7 @@ namespace lornevia.data.dicom
 				io.setPosition(offset);
 				state.connect(DcmIO.Port.Source, io, length);
 			}
-			DcmIO tdio = new DcmIO((java.io.InputStream) null, 0);
+			DcmIO tdio = new DcmIO(null, 0);
 			state.connect(DcmIO.Port.Target, tdio, 0);
 			
 			// The write position equals the number of bytes serialized, which sizes the result.

@@ -367,9 +367,9 @@ namespace lornevia.data.dicom {
 			public Work(DcmBulkTranscoder enclInstance, DataNode image, RasterOptions opts) {
 				this.enclInstance = enclInstance;
 				// Falls back to a private tag when there is no PixelData bulk.
-				Bulk bulk = image.getBulkAt(Tag.PixelData, 0, ((Bulk) null));
+				Bulk bulk = image.getBulkAt(Tag.PixelData, 0, null);
 				if (bulk == null)
-					bulk = image.getBulkAt(0x2001107D, 0, ((Bulk) null));
+					bulk = image.getBulkAt(0x2001107D, 0, null);
 				prepare(image, opts, bulk);
 			}
 			

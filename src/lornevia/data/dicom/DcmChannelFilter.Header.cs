@@ -36,7 +36,7 @@ namespace lornevia.data.dicom {
 				header.put((sbyte) ((vr >> 8) & 0xFF));
 				if (vr == DicomVr.VR_OB || vr == DicomVr.VR_OW || vr == DicomVr.VR_OF || vr == DicomVr.VR_SQ || vr == DicomVr.VR_UT || vr == DicomVr.VR_UN)
 				{
-					header.putShort((short) 0);
+					header.putShort(0);
 					header.putInt(length);
 				}
 				else

@@ -13,11 +13,11 @@ namespace lornevia.data.dicom {
 	public partial class DcmChannelFilter : DcmChannelCodec
 	{
 		private const int DICM = 1296255300;
-		private const short itemGroup = (short) (- 2);
+		private const short itemGroup = -2;
 		private const int itemStart = - 73728;//'\xFFFE', '\xE000'
 		private const int itemEnd = - 73715;//'\xFFFE', '\xE00D'
 		private const int sequenceEnd = - 73507;//'\xFFFE', '\xE0DD'
-		private const short pixelGroup = (short) (32736);
+		private const short pixelGroup = 32736;
 		private const int pixelDataTag = 2145386512;//'\x7FE0', '\x0010'
 
 		private const int stateMetainfo = 1;
@@ -389,7 +389,7 @@ namespace lornevia.data.dicom {
 		public void  writePreamble(WritableByteChannel channel)
 		{
 			// Writes 128 zero bytes and then the 4-byte marker, always little endian.
-			Arrays.fill(header.array(), (sbyte) 0);
+			Arrays.fill(header.array(), 0);
 			header.position(0);
 			header.limit(128);
 			channel.write(header);
@@ -495,7 +495,7 @@ namespace lornevia.data.dicom {
 		{
 			DcmBufferedInputChannel bis = inner.getBufferedInput();
 			if (((object) bis) != null && ((AbstractInterruptibleChannel) bis).isOpen())
-				((AbstractInterruptibleChannel) bis).close();
+                bis.close();
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
@@ -602,7 +602,7 @@ namespace lornevia.data.dicom {
 			// The value is padded with one zero byte to an even length, and the header then
 			// carries the padded length.
 			if ((trailer.position() & 1) != 0)
-				trailer.put((sbyte) 0x00);
+				trailer.put(0x00);
 			trailer.flip();
 			writeHeader(channel, tag, DcmChannelFilter.vr(vr), trailer.limit(), @explicit());
 			if (trailer.limit() > 0)

@@ -38,12 +38,12 @@ namespace lornevia.data.dicom
 		private DataNode getImageNode()
 		{
 			// When the node carries a pixel data provider tag, the image is held by its parent.
-			return ((DataSet) host).contains(PixelDataProviderTag)?host.getParent():host;
+			return host.contains(PixelDataProviderTag)?host.getParent():host;
 		}
 		private void  setRelay(Relay relay)
 		{
 			// Frame numbers are 1-based, defaulting to 1 when the tag is absent.
-			int frameNumber = ((DataSet) host).getIntAt(FrameNumberTag, 0, 1);
+			int frameNumber = host.getIntAt(FrameNumberTag, 0, 1);
 			inner = relay.getFrame(frameNumber);
 			complete();
 		}

@@ -1204,7 +1204,7 @@ namespace lornevia.data.dicom
             bool pixelsDone = root.pixels == null || root.find(TAG_PIXEL_DATA) != null;
             foreach (Elem e in root.elems)
             {
-                if (!pixelsDone && (uint)e.tag > (uint)TAG_PIXEL_DATA)
+                if (!pixelsDone && (uint)e.tag > TAG_PIXEL_DATA)
                 {
                     writePixels(o, root);
                     pixelsDone = true;

@@ -31,7 +31,7 @@ namespace lornevia.data.dicom
 			/// </summary>
 			public long handle;
 			
-			public const int tagMediaSOPInstanceUID = (int) (0x00020003);
+			public const int tagMediaSOPInstanceUID = 0x00020003;
 			
 			public const int tagFilesetID = 0x00041130;
 			public const int tagFilesetConsistency = 0x00041212;
@@ -261,7 +261,7 @@ namespace lornevia.data.dicom
 						// the referenced-file tags.
 						if (((tag & 0xFFFF0000) != 0x00040000) || tag == Dicom.IMAGE_FILE_ID || tag == tagRefSOPClassUIDFile || tag == tagRefSOPInstanceUIDFile || tag == tagRefTransferSyntax)
 						{
-							list.add((System.Int32) getDataset().getTag());
+							list.add(getDataset().getTag());
 						}
 					}
 					int[] tags = new int[list.size()];

@@ -59,7 +59,7 @@ namespace lornevia.data.dicom {
         // The buffer is sized for frameCount+1 ints, but only the 8-byte item header is read
         // first.
         table = java.nio.ByteBuffer.allocate((frameCount + 1) * 4).order(java.nio.ByteOrder.LITTLE_ENDIAN);
-        ((java.nio.Buffer) table).limit(8);
+                table.limit(8);
         input.position(@base);
         // The first item must carry the item tag, and its length field at byte 4 gives the table
         // length.
@@ -72,19 +72,19 @@ namespace lornevia.data.dicom {
         }
         // Rejects a negative length, a table larger than the buffer, and a non-empty table too
         // short to hold one entry per frame.
-        if (tableLength < 0 || tableLength > ((java.nio.Buffer) table).capacity() || (tableLength > 0 && tableLength < frameCount * 4)) {
+        if (tableLength < 0 || tableLength > table.capacity() || (tableLength > 0 && tableLength < frameCount * 4)) {
             throw new java.io.IOException(errCorruptBot);
         }
         // Table entries count from the first byte after the table item. For example, a tableLength
         // of 12 gives firstItem 20, so an entry of 0 becomes 20.
         firstItem = 8 + tableLength;
         if (tableLength > 0) {
-            ((java.nio.Buffer) table).clear();
-            ((java.nio.Buffer) table).limit(tableLength);
+                    table.clear();
+                    table.limit(tableLength);
             if (input.read(table) != tableLength) {
                 throw new java.io.IOException(errCorruptBot);
             }
-            ((java.nio.Buffer) table).flip();
+                    table.flip();
             for (frameIndex = 0; frameIndex < frameCount; frameIndex++) {
                 // The sum is widened to long so values past int.MaxValue are caught before the
                 // cast. Entries must also never decrease.
@@ -223,7 +223,7 @@ namespace lornevia.data.dicom {
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public override void implCloseChannel() {
-                ((java.nio.channels.spi.AbstractInterruptibleChannel) inner).close();
+                inner.close();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -279,12 +279,12 @@ namespace lornevia.data.dicom {
                         result = total <= 0 ? -1 : total;
                         break;
                     }
-                    limit = ((java.nio.Buffer) dst).limit();
+                    limit = dst.limit();
                     try {
                         // Caps dst so a read cannot run into the next item header; finally
                         // restores the caller's limit.
-                        if (remaining < ((java.nio.Buffer) dst).remaining()) {
-                            ((java.nio.Buffer) dst).limit(((java.nio.Buffer) dst).position() + remaining);
+                        if (remaining < dst.remaining()) {
+                            dst.limit(dst.position() + remaining);
                         }
                         count = inner.read(dst);
                         if (count > 0) {
@@ -298,7 +298,7 @@ namespace lornevia.data.dicom {
                         }
                     }
                     finally {
-                        ((java.nio.Buffer) dst).limit(limit);
+                        dst.limit(limit);
                     }
                 }
                 return result;
@@ -306,7 +306,7 @@ namespace lornevia.data.dicom {
 
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
             private bool next() {
-                ((java.nio.Buffer) item).clear();
+                item.clear();
                 int tag;
                 bool result;
                 // At or past the frame end, stops without reading another header.
@@ -368,17 +368,17 @@ namespace lornevia.data.dicom {
                         result = -1;
                     }
                     else {
-                        limit = ((java.nio.Buffer) dst).limit();
+                        limit = dst.limit();
                         try {
                             // Caps dst at the frame end so the read does not reach into the next
                             // frame; the limit is restored afterwards.
-                            if (left < ((java.nio.Buffer) dst).remaining()) {
-                                ((java.nio.Buffer) dst).limit(((java.nio.Buffer) dst).position() + left);
+                            if (left < dst.remaining()) {
+                                dst.limit(dst.position() + left);
                             }
                             result = inner.read(dst);
                         }
                         finally {
-                            ((java.nio.Buffer) dst).limit(limit);
+                            dst.limit(limit);
                         }
                     }
                 }

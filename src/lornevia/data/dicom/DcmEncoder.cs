@@ -26,10 +26,10 @@ namespace lornevia.data.dicom
 			
 			public EncodingContext(System.String ts)
 			{
-				pixelRepresentation = (short) (0);
-				waveformBits = (short) (8);
-				audioSampleFormat = (short) (0);
-				bitsAllocated = (short) (8);
+				pixelRepresentation = 0;
+				waveformBits = 8;
+				audioSampleFormat = 0;
+				bitsAllocated = 8;
 				transferSyntax = ts;
 			}
 			
@@ -39,10 +39,10 @@ namespace lornevia.data.dicom
 			/// </summary>
 			public EncodingContext(EncodingContext ctx)
 			{
-				pixelRepresentation = (short) (0);
-				waveformBits = (short) (8);
-				audioSampleFormat = (short) (0);
-				bitsAllocated = (short) (8);
+				pixelRepresentation = 0;
+				waveformBits = 8;
+				audioSampleFormat = 0;
+				bitsAllocated = 8;
 				transferSyntax = ctx.transferSyntax;
 				pixelRepresentation = ctx.pixelRepresentation;
 				waveformBits = ctx.waveformBits;
@@ -263,7 +263,7 @@ namespace lornevia.data.dicom
 					{
 						for (int i = 0; i < sat.size(); i++)
 						{
-							System.String t = (System.String) sat.get(i);
+							System.String t = sat.get(i);
 							t = t == null ? null : t.Trim();
 							if (t != null && t.Length > 0)
 								characterSets.add(t);

@@ -459,7 +459,7 @@ namespace lornevia.data.dicom
 		private sbyte[] preamble;
 		private java.nio.ByteBuffer preambleBuffer;
 		private bool ownSource;
-		static private readonly sbyte[] cmsContentTypeID = {(sbyte) 0x06, (sbyte) 0x09, (sbyte) 0x2a, unchecked((sbyte) 0x86), (sbyte) 0x48, unchecked((sbyte) 0x86), unchecked((sbyte) 0xf7), (sbyte) 0x0D, (sbyte) 0x01, (sbyte) 0x07, (sbyte) 0x02};
+		static private readonly sbyte[] cmsContentTypeID = { 0x06, 0x09, 0x2a, unchecked((sbyte) 0x86), 0x48, unchecked((sbyte) 0x86), unchecked((sbyte) 0xf7), 0x0D, 0x01, 0x07, 0x02 };
 		
 		/// <summary> Has the connected stream been encrypted?
 		/// </summary>

@@ -29,7 +29,7 @@ namespace lornevia.data.dicom
 				{
 					memBuffer.dispose();
 					currentBufferSize = len;
-					memBuffer = new DcmIO((java.io.InputStream) null, currentBufferSize);
+					memBuffer = new DcmIO(null, currentBufferSize);
 					address = memBuffer.getMapAddress();
 				}
 				return address;

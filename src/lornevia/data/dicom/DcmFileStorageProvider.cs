@@ -36,10 +36,10 @@ namespace lornevia.data.dicom
 				}
 				// Only a separator after index 0 leads to creating parent directories; a bare file
 				// name, or one whose only separator is at position 0, creates none.
-				int lastSep = com.ms.vjsharp.lang.StringImpl.lastIndexOf(target, (int) java.io.File.separatorChar);
+				int lastSep = com.ms.vjsharp.lang.StringImpl.lastIndexOf(target, File.separatorChar);
 				if (lastSep > 0)
 				{
-					((java.io.File)new java.io.File(com.ms.vjsharp.lang.StringImpl.substring(target, 0, lastSep))).mkdirs();
+                    new java.io.File(com.ms.vjsharp.lang.StringImpl.substring(target, 0, lastSep)).mkdirs();
 				}
 			}
 			
@@ -69,7 +69,7 @@ namespace lornevia.data.dicom
 			}
 			else
 			{
-				((java.io.File)new java.io.File(storagePath)).mkdirs();
+                new java.io.File(storagePath).mkdirs();
 			}
 		}
 		public virtual void  setDecoding(bool decode)
@@ -242,7 +242,7 @@ namespace lornevia.data.dicom
 					// The buffer is at least 128 KiB: a 50000-byte frame hint gets 131072 bytes, a
 					// 200000-byte hint gets 200000.
 					currentBufferSize = (frameSize >= MIN_BUFFERSIZE ? frameSize : MIN_BUFFERSIZE);
-					memBuffer = new DcmIO((java.io.InputStream) null, currentBufferSize);
+					memBuffer = new DcmIO(null, currentBufferSize);
 					address = memBuffer.getMapAddress();
 					
 					frameEncoder = DcmFrameEncoder.getEncoder(transferSyntax);
@@ -333,7 +333,7 @@ namespace lornevia.data.dicom
 				fileIO.close();
 				io = new DcmIO(media);
 				
-				buffer = new DcmIO((java.io.InputStream) null, BUFFER_SIZE);
+				buffer = new DcmIO(null, BUFFER_SIZE);
 				bufferAddress = buffer.getMapAddress();
 				this.indexer = indexer;
 				fileName = storageFile;

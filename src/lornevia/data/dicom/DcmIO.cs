@@ -19,7 +19,7 @@ namespace lornevia.data.dicom
 
         public virtual unsafe long getPeer()
         {
-            return (long)this.peer;
+            return peer;
         }
 
         public virtual void close()

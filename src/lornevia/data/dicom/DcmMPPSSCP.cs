@@ -93,7 +93,7 @@ namespace lornevia.data.dicom
 					DcmCreateInd ind = ((DcmCreateInd) indication);
 					// Status 0 with no error comment and no data set answers the create as
 					// successful.
-					ind.setResponse(0, null, (DataSet) null);
+					ind.setResponse(0, null, null);
 				}
 			}
 			

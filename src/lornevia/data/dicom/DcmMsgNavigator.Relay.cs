@@ -36,8 +36,8 @@ namespace lornevia.data.dicom
 					return;
 				}
 				DcmMsgNavigator.Relay.ReadJob job = new DcmMsgNavigator.Relay.ReadJob(this, destination, navy);
-				this.jobPool.queueWorkItem((Runnable) job);
-				this.dicomContext.getPostmaster().wait((AsyncResult) job, -1, false);
+				this.jobPool.queueWorkItem(job);
+				this.dicomContext.getPostmaster().wait(job, -1, false);
 				job.processResult();
 			}
 
@@ -87,7 +87,7 @@ namespace lornevia.data.dicom
 						{
 							this.studyRoot = false;
 							this.addMatchingKeys(this.node);
-							IndexRecordDef def = (IndexRecordDef) ((DataSet) this.node).aspects(this.owner.context).get(2);
+							IndexRecordDef def = (IndexRecordDef)node.aspects(this.owner.context).get(2);
 							this.childDefs.addAll(def.getChildRecords());
 						}
 						for (int i = 0; i < this.childDefs.size(); i++)
@@ -99,7 +99,7 @@ namespace lornevia.data.dicom
 						}
 						if (this.cancelled)
 							op.cancel();
-						this.owner.dicomContext.getPostmaster().wait((AsyncResult) op, -1, false);
+						this.owner.dicomContext.getPostmaster().wait(op, -1, false);
 					}
 					catch (Exception e)
 					{
@@ -154,7 +154,7 @@ namespace lornevia.data.dicom
 						}
 						if (this.cancelled)
 							op.cancel();
-						this.owner.dicomContext.getPostmaster().wait((AsyncResult) op, -1, false);
+						this.owner.dicomContext.getPostmaster().wait(op, -1, false);
 						if (!this.cancelled && this.validateResult(op) == null)
 							this.exception = new java.lang.IllegalStateException("The images could not be retrieved from " + this.owner.source);
 					}

@@ -87,19 +87,19 @@ namespace lornevia.data.dicom
 			return source;
 		}
 
-		public DcmMsgNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string dsn) : base((DataEntity) cluster.getRoot(), (ActiveNavigator.Relay) new DcmMsgNavigator.Relay(cluster, errhan, dsn))
+		public DcmMsgNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string dsn) : base(cluster.getRoot(), new DcmMsgNavigator.Relay(cluster, errhan, dsn))
 		{
 			this.cancelBuddies = new ArrayList();
 		}
 
-		public DcmMsgNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string[] dsn) : base((DataEntity) cluster.getRoot(), (ActiveNavigator.Relay) new DcmMsgNavigator.Relay(cluster, errhan, dsn[0]))
+		public DcmMsgNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string[] dsn) : base(cluster.getRoot(), new DcmMsgNavigator.Relay(cluster, errhan, dsn[0]))
 		{
 			this.cancelBuddies = new ArrayList();
 		}
 
 		public override object MemberwiseClone()
 		{
-			object obj = new DcmMsgNavigator((DataNavigator) this);
+			object obj = new DcmMsgNavigator(this);
 			return obj;
 		}
 
@@ -155,7 +155,7 @@ namespace lornevia.data.dicom
 			private ArrayList jobList;
 			private SyncThreadPool jobPool;
 
-			public Relay(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string dsn) : base((DataEntity) cluster.getRoot(), (ActiveNavigator.Expander) null)
+			public Relay(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string dsn) : base(cluster.getRoot(), null)
 			{
 				this.dicomContext = DicomContext.getContext("DicomDefault");
 				this.deferredLoading = false;
@@ -198,7 +198,7 @@ namespace lornevia.data.dicom
 						this.qrSCU.setRemoteAE(this.source);
 						DcmStoreSCP dcmStoreSCP = new DcmStoreSCP(this.dicomContext);
 						this.storeSCP = dcmStoreSCP;
-						this.storeSCP.setStorageProvider((DcmStoreSCP.StorageProvider) this.getStorageProvider());
+						this.storeSCP.setStorageProvider(this.getStorageProvider());
 					}
 				}
 			}
@@ -279,10 +279,10 @@ namespace lornevia.data.dicom
 					this.storeSCP.stop();
 				if (this.qrSCU != null)
 				{
-					this.cancel((ActiveNavigator) null);
+					this.cancel(null);
 					// Pending jobs are completed on a copy of the list, since complete removes
 					// each job from jobList.
-					ArrayList jobQueue = new ArrayList((Collection) this.jobList);
+					ArrayList jobQueue = new ArrayList(jobList);
 					Iterator iterator = jobQueue.iterator();
 					while (iterator.hasNext())
 					{
@@ -325,7 +325,7 @@ namespace lornevia.data.dicom
 				initDicomServices();
 				if (this.qrSCU == null)
 					return;
-				DataSet.ContextAspects aspects = ((DataSet) entity).aspects(this.context);
+				DataSet.ContextAspects aspects = entity.aspects(this.context);
 				DcmMsgNavigator.Relay.QueryJob job = null;
 				lock (aspects)
 				{
@@ -346,13 +346,13 @@ namespace lornevia.data.dicom
 					else
 					{
 						job = new DcmMsgNavigator.Relay.QueryJob(this, entity, origin);
-						this.jobPool.queueWorkItem((Runnable) job);
+						this.jobPool.queueWorkItem(job);
 						aspects.set(3, (object) job);
 					}
 				}
 				// Blocks with no timeout until the job completes, whether it succeeded, failed or
 				// was cancelled; processResult then decides what to apply.
-				this.dicomContext.getPostmaster().wait((AsyncResult) job, -1, false);
+				this.dicomContext.getPostmaster().wait(job, -1, false);
 				job.processResult();
 				lock (aspects)
 				{
@@ -386,15 +386,15 @@ namespace lornevia.data.dicom
 					DataNode dataNode = (DataNode) nodes.get(num);
 					// Only nodes derived from the image definition are transferred; others are
 					// skipped.
-					if (! ((DataSet) dataNode).definition().isDerivedFrom(imageDefinition))
+					if (!dataNode.definition().isDerivedFrom(imageDefinition))
 						continue;
 					// Single-frame images get deferred pixel data directly; multi-frame images get
 					// one frame child per frame, each with its own deferred bulk of the shared
 					// retriever.
 					int frameCount = 1;
-					if (((DataSet) dataNode).contains(2621448))
-						frameCount = ((DataSet) dataNode).getIntAt(2621448, 0, 1);
-					DirectDicomDeferredBulk.Retriever retriever = new DirectDicomDeferredBulk.Retriever(this.dicomContext, this.source, dataNode, (DataTransformer) target);
+					if (dataNode.contains(2621448))
+						frameCount = dataNode.getIntAt(2621448, 0, 1);
+					DirectDicomDeferredBulk.Retriever retriever = new DirectDicomDeferredBulk.Retriever(this.dicomContext, this.source, dataNode, target);
 					if (frameCount == 1)
 					{
 						((DataSet) dataNode).set(2145386512, (object) new DirectDicomDeferredBulk(retriever, 0));
@@ -416,7 +416,7 @@ namespace lornevia.data.dicom
 
 			private void fullExpand(DataNode node, DcmMsgNavigator navy, ArrayList leafs)
 			{
-				this.expandNode(node, (ActiveNavigator) navy);
+				this.expandNode(node, navy);
 				if (node.children().size() == 0)
 				{
 					leafs.add((object) node);
@@ -551,13 +551,13 @@ namespace lornevia.data.dicom
 					// root, which carries no keys of its own.
 					while (dataNode != null)
 					{
-						IndexRecordDef indexRecordDef = (IndexRecordDef) ((DataSet) dataNode).aspects(this.owner.context).get(2);
+						IndexRecordDef indexRecordDef = (IndexRecordDef)dataNode.aspects(this.owner.context).get(2);
 						if (indexRecordDef == null)
 							indexRecordDef = this.owner.dicomContext.getIndexModelRoot();
 						this.owner.matchingKeys = indexRecordDef.getKeys();
 						for (int i = 0; this.owner.matchingKeys != null && i < this.owner.matchingKeys.Length; i++)
 						{
-							DataAttribute dataAttribute = ((DataSet) dataNode).get(this.owner.matchingKeys[i]);
+							DataAttribute dataAttribute = dataNode.get(this.owner.matchingKeys[i]);
 							// A key that is empty on the node takes its filter value if one
 							// exists, otherwise it is sent empty, which asks the peer to return
 							// it.
@@ -621,7 +621,7 @@ namespace lornevia.data.dicom
 							return;
 						this.patients.clear();
 						flag = true;
-						((DataSet) this.node).beginUpdate();
+                        node.beginUpdate();
 						IndexRecordDef indexRecordDef = null;
 						// A single known child definition is used for every row; otherwise each
 						// row's definition is resolved from its class and modality, or its level,
@@ -645,8 +645,8 @@ namespace lornevia.data.dicom
 								indexRecordDef = null;
 							if (indexRecordDef == null)
 							{
-								string sopClass = dataSet.getStringAt(524310, 0, (string) null);
-								string modality = ((DataSet) this.node).getStringAt(524384, 0, (string) null);
+								string sopClass = dataSet.getStringAt(524310, 0, null);
+								string modality = node.getStringAt(524384, 0, null);
 								if (sopClass != null || modality != null)
 								{
 									indexRecordDef = this.owner.dicomContext.getIndexModelRoot().getDefinition(sopClass, modality);
@@ -670,7 +670,7 @@ namespace lornevia.data.dicom
 						// endUpdate runs only when beginUpdate did, keeping the update pair
 						// balanced on early returns and exceptions.
 						if (flag)
-							((DataSet) this.node).endUpdate();
+                            node.endUpdate();
 					}
 				}
 
@@ -684,7 +684,7 @@ namespace lornevia.data.dicom
 					string patientKey = "";
 					for (int i = 0; i < keys.Length; i++)
 					{
-						string keyValue = res.getStringAt(keys[i], 0, (string) null);
+						string keyValue = res.getStringAt(keys[i], 0, null);
 						if (keyValue == null)
 							keyValue = new StringBuffer().append(Integer.toHexString(keys[i])).append("_NULL_").ToString();
 						patientKey = new StringBuffer().append(patientKey).append(keyValue).ToString();
@@ -704,7 +704,7 @@ namespace lornevia.data.dicom
 					// definition.
 					DataNode dataNode2 = this.createNode((IndexRecordDef) indexModelRoot.getChildRecords().get(0), res);
 					dataNode2.setParent(dataNode);
-					DataSet.ContextAspects contextAspects = ((DataSet) dataNode).aspects(this.owner.context);
+					DataSet.ContextAspects contextAspects = dataNode.aspects(this.owner.context);
 					lock (contextAspects)
 					{
 						// The patient node is marked loaded because its studies came with this
@@ -731,7 +731,7 @@ namespace lornevia.data.dicom
 								source.set(2621698, (object) new Short((short) (intAt2 - 1)));
 						}
 						if (source.contains(tag))
-							((DataSet) dataNode).set(source.get(tag));
+                            dataNode.set(source.get(tag));
 					}
 					((DataSet) dataNode).aspects(this.owner.context).set(2, (object) def);
 					return dataNode;

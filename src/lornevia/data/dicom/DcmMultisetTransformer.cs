@@ -61,18 +61,18 @@ namespace lornevia.data.dicom
 		{
 			if (expand)
 			{
-				endDataset((DataSet) context);
+				endDataset(context);
 				context = ContextBroker.infospace().createDataSet(Dicom.Code);
 			}
 			else if (context != null)
 			{
 				DataNode node = (DataNode) context;
-				outer.addAttribute(0x0020000E, ((DataSet) node).get(0x0020000E));
+				outer.addAttribute(0x0020000E, node.get(0x0020000E));
 				node = node.getParent();
-				outer.addAttribute(0x0020000D, ((DataSet) node).get(0x0020000D));
+				outer.addAttribute(0x0020000D, node.get(0x0020000D));
 				node = node.getParent();
-				outer.addAttribute(0x00100010, ((DataSet) node).get(0x00100010));
-				outer.addAttribute(0x00100020, ((DataSet) node).get(0x00100020));
+				outer.addAttribute(0x00100010, node.get(0x00100010));
+				outer.addAttribute(0x00100020, node.get(0x00100020));
 			}
 			outer.endDataset();
 		}
@@ -144,12 +144,12 @@ namespace lornevia.data.dicom
 		
 		public virtual void  beginUpdate()
 		{
-			((AtomicUpdateable) outer).beginUpdate();
+            outer.beginUpdate();
 		}
 		
 		public virtual void  endUpdate()
 		{
-			((AtomicUpdateable) outer).endUpdate();
+            outer.endUpdate();
 		}
 	}
 }

@@ -20,7 +20,7 @@ namespace lornevia.data.dicom
 				dsdSeries = lornevia.core.ContextBroker.infospace().getDataSetDefinition(Dicom.Series);
 				context = new RelayContext();
 				dicomContext = DicomContext.getContext(DicomContext.DEFAULT);
-				reader = useChannelReader ? (DicomReader) new DicomReaderChannel() : new DicomReaderDcm();
+				reader = useChannelReader ? new DicomReaderChannel() : new DicomReaderDcm();
 				if (fileReferenceTag != null)
 					reader.setFileReferenceTag(System.Convert.ToInt32(fileReferenceTag, 16));
 			}
@@ -72,7 +72,7 @@ namespace lornevia.data.dicom
 			{
 				if (dcmdir == null || !((DataSet) node).contains(context))
 					return;
-				DataSet.ContextAspects aspects = ((DataSet) node).aspects(context);
+				DataSet.ContextAspects aspects = node.aspects(context);
 				System.Object record = aspects.get(1);
 				if (record == null || aspects.get(2) != null)
 					return;

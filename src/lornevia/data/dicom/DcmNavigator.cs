@@ -101,12 +101,12 @@ namespace lornevia.data.dicom
 				// directory cursor at the parent for the next sibling.
 				dcmdir.moveToChild(child);
 				DataNode chr = (DataNode) dcmdir.readRecord(null);
-				((DataSet) chr).aspects(context).set(1, dcmdir.record());
+                chr.aspects(context).set(1, dcmdir.record());
 				// When only (0004,1511) is present, it is copied into (0008,0018), so later
 				// lookups can rely on (0008,0018).
-				if (((DataSet) chr).contains(0x00041511) && !((DataSet) chr).contains(0x00080018))
+				if (chr.contains(0x00041511) && !chr.contains(0x00080018))
 				{
-					((DataSet) chr).add(0x00080018, ((DataSet) chr).get(0x00041511));
+                    chr.add(0x00080018, chr.get(0x00041511));
 				}
 				cluster.add(chr, node);
 				dcmdir.moveToParent();
@@ -164,7 +164,7 @@ namespace lornevia.data.dicom
 		
 		public virtual bool affinal(DataNode node)
 		{
-			return ((DataSet) node).contains(relay().context);
+			return node.contains(relay().context);
 		}
 		
 		public DcmNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, System.String[] dsn):base(cluster.getRoot(), new Relay(cluster, errhan, dsn))
@@ -252,7 +252,7 @@ namespace lornevia.data.dicom
 					{
 						DataAttribute fileRef = infoset.createDataAttribute(dad, 0x100);
 						fileRef.set(file);
-						reader.read(cluster, new lornevia.data.dicom.channels.DcmInputNativeFileChannel(file), (System.String) null, new DataAttribute[]{fileRef});
+						reader.read(cluster, new lornevia.data.dicom.channels.DcmInputNativeFileChannel(file), null, new DataAttribute[]{fileRef});
 					}
 					else
 					{

@@ -45,7 +45,7 @@ namespace lornevia.data.dicom
 			this.scu = new DcmQueryRetrieveSCU(this.ctx);
 			this.scu.setRemoteAE(remoteAE);
 			this.cluster = cluster;
-			root = new DataNode(((DataSet) cluster.getRoot()).definition());
+			root = new DataNode(cluster.getRoot().definition());
 			patientKeysSchema = DicomContext.getDicomSchema().getKeys(lornevia.core.ContextBroker.infospace().getDataSetDefinition(Dicom.Patient));
 		}
 		

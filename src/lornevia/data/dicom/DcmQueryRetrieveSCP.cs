@@ -15,7 +15,7 @@ namespace lornevia.data.dicom
 		private Storage store;
 		
 		/// <summary> Constructor</summary>
-		public DcmQueryRetrieveSCP():this((DicomContext) null)
+		public DcmQueryRetrieveSCP():this(null)
 		{
 		}
 		

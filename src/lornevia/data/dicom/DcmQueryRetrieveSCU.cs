@@ -23,7 +23,7 @@ namespace lornevia.data.dicom
 		public const System.String SOPCLASS_STUDY_ROOT_MOVE = "1.2.840.10008.5.1.4.1.2.2.2";
 
 		/// <summary> Constructor</summary>
-		public DcmQueryRetrieveSCU():this((DicomContext) null)
+		public DcmQueryRetrieveSCU():this(null)
 		{
 		}
 		

@@ -108,7 +108,7 @@ namespace lornevia.data.dicom
 			else
 			{
 				io.setPosition(position);
-				decoder = new DcmDecoder(peer, (String) null, context, io);
+				decoder = new DcmDecoder(peer, null, context, io);
 				status = new DcmReader.Reader(this, cluster, decoder, "", null);
 			}
 			// A read that completed with a stored exception is rethrown here; an
@@ -129,7 +129,7 @@ namespace lornevia.data.dicom
 
 		public virtual lornevia.data.dicom.DcmReader.DcmReaderStatus readDataSet(DataSet destination, DcmIO source, String transferSyntax)
 		{
-			return readDataSet(((DataTransformer) (new DatasetTransformer(destination))), source, transferSyntax);
+			return readDataSet(new DatasetTransformer(destination), source, transferSyntax);
 		}
 
 		public virtual lornevia.data.dicom.DcmReader.DcmReaderStatus readDataSet(DataTransformer destination, DcmIO source, String transferSyntax)
@@ -146,7 +146,7 @@ namespace lornevia.data.dicom
 		{
 			// The tag is handed to the decoder in place of a transfer syntax, so only the sequence
 			// with that tag is read into the destination.
-			return new DcmReader.Reader(this, new DatasetTransformer(destination), new DcmDecoder(source, (String) null, context, tag));
+			return new DcmReader.Reader(this, new DatasetTransformer(destination), new DcmDecoder(source, null, context, tag));
 		}
 
 		public virtual void setTags(int[] tags)
@@ -397,7 +397,7 @@ namespace lornevia.data.dicom
 
 			public virtual void reconfigured(Infoset infoset)
 			{
-				infoset.reconcile((Dictionary) this);
+				infoset.reconcile(this);
 			}
 		}
 

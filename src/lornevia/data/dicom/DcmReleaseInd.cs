@@ -14,7 +14,7 @@ namespace lornevia.data.dicom
 		/// <summary> 
 		/// Creates a indication of the received command.
 		/// </summary>
-		public DcmReleaseInd(DicomAssociation assoc):base(assoc, typeID, (DcmMsgIndication.IndicationProcessor) null)
+		public DcmReleaseInd(DicomAssociation assoc):base(assoc, typeID, null)
 		{
 		}
 		

@@ -43,7 +43,7 @@ namespace lornevia.data.dicom
 		
 		public virtual System.String getRetrieveAETitle()
 		{
-			return getDataset().getStringAt(0x80054, 0, (System.String) null);
+			return getDataset().getStringAt(0x80054, 0, null);
 		}
 		
 		public virtual void  addFailedInstance(FailedInstanceReference inst)
@@ -67,7 +67,7 @@ namespace lornevia.data.dicom
 				return null;
 			DataSet set = failInsts.@get(index);
 			// A missing failure reason comes back as -1, and missing UIDs come back as null.
-			return new FailedInstanceReference(set.getStringAt(0x81150, 0, (System.String) null), set.getStringAt(0x81155, 0, (System.String) null), set.getIntAt(0x81197, 0, -1));
+			return new FailedInstanceReference(set.getStringAt(0x81150, 0, null), set.getStringAt(0x81155, 0, null), set.getIntAt(0x81197, 0, -1));
 		}
 		[JavaFlags(0x29)]
 		public class FailedInstanceReference:DcmStorageCommitmentInfo.InstanceReference

@@ -711,7 +711,7 @@ namespace lornevia.data.dicom
             private void addAbstractSyntaxes()
             {
                 Iterator abs
-                    = ((AbstractList)abstractSyntaxList).iterator();
+                    = abstractSyntaxList.iterator();
                 while (abs.hasNext())
                 {
                     string uid = (string)abs.next();
@@ -730,7 +730,7 @@ namespace lornevia.data.dicom
             private void addTransferSyntaxes()
             {
                 Iterator transSynEnum
-                    = ((AbstractList)transferSyntaxList).iterator();
+                    = transferSyntaxList.iterator();
                 while (transSynEnum.hasNext())
                 {
                     string uid = (string)transSynEnum.next();
@@ -771,7 +771,7 @@ namespace lornevia.data.dicom
                         this.xmlFileWriter.writeAttributeString(
                             "name", paramName);
                         this.xmlFileWriter.writeString((string)(
-                            (DicomContext.ParameterList)
+
                             currentService).getParam(paramName));
                         this.xmlFileWriter.writeEndElement();
                     }

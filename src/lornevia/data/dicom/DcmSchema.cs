@@ -102,7 +102,7 @@ namespace lornevia.data.dicom
 				while (iterator.hasNext())
 				{
 					modality = (ModalityDefinition) iterator.next();
-					if (((EntityDefinitionImpl) modality).getName().Equals(name))
+					if (modality.getName().Equals(name))
 						break;
 					modality = null;
 				}
@@ -152,7 +152,7 @@ namespace lornevia.data.dicom
 			{
 				for (DataNode node = element; node != null; node = node.getParent())
 				{
-					int affinity = definition.getAffinity(modality, ((DataSet) node).definition());
+					int affinity = definition.getAffinity(modality, node.definition());
 					if (affinity == 1)
 						return node;
 					if (affinity == -1 && candidate == null)

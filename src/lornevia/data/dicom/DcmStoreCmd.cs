@@ -151,7 +151,7 @@ namespace lornevia.data.dicom
 			{
 				// Once deferred frames are ready, the command re-subscribes to the association so
 				// that sendData runs again.
-				command.association.subscribe((DicomAssociation.TransportListener)command.me());
+				command.association.subscribe(command.me());
 			}
 		}
 

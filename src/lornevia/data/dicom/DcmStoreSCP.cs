@@ -18,7 +18,7 @@ namespace lornevia.data.dicom
         private DcmStoreSCP.StorageProvider storageProvider;
         private bool acceptAll;
 
-        public DcmStoreSCP() : this((DicomContext) null)
+        public DcmStoreSCP() : this(null)
         {
         }
 
@@ -212,7 +212,7 @@ namespace lornevia.data.dicom
                 {
                     address = 0;
                     totalLen = 0;
-                    buffer = new DcmIO((java.io.InputStream) null, frameSize);
+                    buffer = new DcmIO(null, frameSize);
                     if (frameSize > 0)
                     {
                         address = buffer.getMapAddress();
@@ -243,12 +243,12 @@ namespace lornevia.data.dicom
                             // frame might be bigger.
                             if (tempIO == null)
                             {
-                                tempIO = new DcmIO((java.io.InputStream) null, len);
+                                tempIO = new DcmIO(null, len);
                             }
                             else if (tempIO.getLength() < len)
                             {
                                 tempIO.dispose();
-                                tempIO = new DcmIO((java.io.InputStream) null, len);
+                                tempIO = new DcmIO(null, len);
                             }
                             result = tempIO.getMapAddress();
                         }

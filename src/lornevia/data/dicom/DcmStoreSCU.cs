@@ -23,7 +23,7 @@ namespace lornevia.data.dicom
         private bool autoNegotiation;
         private bool impl_explTranscoding;
 
-        public DcmStoreSCU() : this((DicomContext) null)
+        public DcmStoreSCU() : this(null)
         {
         }
 
@@ -74,7 +74,7 @@ namespace lornevia.data.dicom
 
             DcmStoreSCU storer = this;
             // Pixel Data (7FE0,0010)
-            Bulk bulk = ((DataSet) image).getBulkAt(0x7FE00010, 0, (Bulk) null);
+            Bulk bulk = image.getBulkAt(0x7FE00010, 0, null);
             // Deferred pixel data is resolved here, and this blocks without a time limit. It is
             // done before the command is built, so that the command sees the real bulk data.
             if (bulk != null && bulk is DeferredBulk)
@@ -86,7 +86,7 @@ namespace lornevia.data.dicom
                 thread.wait(result, -1, false);
             }
 
-            DcmStoreCmd command = new DcmStoreCmd((DataSet) image);
+            DcmStoreCmd command = new DcmStoreCmd(image);
             this.commands.add(command);
             if (autoNegotiation)
             {
@@ -111,7 +111,7 @@ namespace lornevia.data.dicom
 
         public virtual DcmOperationResult store()
         {
-            DcmOperationResult result = this.store((AsyncResult.Listener) null, false);
+            DcmOperationResult result = this.store(null, false);
             return result;
         }
 
@@ -124,7 +124,7 @@ namespace lornevia.data.dicom
         /// </summary>
         public virtual DcmOperationResult store(bool releaseOnCompletion)
         {
-            DcmOperationResult result = this.store((AsyncResult.Listener) null, releaseOnCompletion);
+            DcmOperationResult result = this.store(null, releaseOnCompletion);
             return result;
         }
 

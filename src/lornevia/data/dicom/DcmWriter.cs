@@ -72,7 +72,7 @@ namespace lornevia.data.dicom
 			public virtual System.String getBulkTransferSyntax()
 			{
 				System.String transferSyntax = null;
-				for (System.Collections.IEnumerator it = ((System.Collections.ArrayList) _bulkArray).GetEnumerator(); it.MoveNext(); )
+				for (System.Collections.IEnumerator it = _bulkArray.GetEnumerator(); it.MoveNext(); )
 				{
 					
 					System.Object src = it.Current;
@@ -330,7 +330,7 @@ namespace lornevia.data.dicom
 							// flagged as DB null is stored so the tag is still present.
 							if (da == null)
 							{
-								da = ((model.EntityDefinitionImpl) adef).getInfoset().createDataAttribute(adef, adef.getTypeCode());
+								da = adef.getInfoset().createDataAttribute(adef, adef.getTypeCode());
 								da.setDBNull(true);
 							}
 							base.addAttribute(tag, da);
@@ -501,7 +501,7 @@ namespace lornevia.data.dicom
 				
 				public override System.String getTS()
 				{
-					return ((data.EncodedBulk) source).getTransferSyntax();
+					return source.getTransferSyntax();
 				}
 				
 				public override bool isWriting()
@@ -649,7 +649,7 @@ namespace lornevia.data.dicom
 				
 				public override System.String getTS()
 				{
-					return ((data.EncodedBulk) source).getTransferSyntax();
+					return source.getTransferSyntax();
 				}
 				
 				/// <summary>
@@ -682,7 +682,7 @@ namespace lornevia.data.dicom
 					if (offset < len && buffer == null)
 					{
 						bufferLen = (len <= MaxBufferLen)?len:MaxBufferLen;
-						buffer = new DcmIO((java.io.InputStream) null, (len <= MaxBufferLen)?len:MaxBufferLen);
+						buffer = new DcmIO(null, (len <= MaxBufferLen)?len:MaxBufferLen);
 						address = buffer.getMapAddress();
 						offset = 0;
 						dummyStreamBulkWriter.fillBuffer();
@@ -1055,7 +1055,7 @@ namespace lornevia.data.dicom
 					// position is used, so child i+1 goes to frame i+1. A number outside
 					// 1..children count throws.
 					int f = provider.getIntAt(0x2001107C, 0, i + 1) - 1;
-					theArray[f] = provider.getBulkAt(0x2001107D, 0, (lornevia.data.model.Bulk) null);
+					theArray[f] = provider.getBulkAt(0x2001107D, 0, null);
 				}
 				addAttribute(dicom.Dicom.pixelData, theArray);
 			}
@@ -1133,7 +1133,7 @@ namespace lornevia.data.dicom
 			DcmIO sink = context.getMediaSecurityFilter();
 			if (sink != null)
 			{
-                sink.connect((DcmIO.Port)0, destination, 1);
+                sink.connect(0, destination, 1);
 				DcmIO temp = destination;
 				destination = sink;
 				if (ownSink)

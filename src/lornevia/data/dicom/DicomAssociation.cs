@@ -232,7 +232,7 @@ namespace lornevia.data.dicom {
                 if (enclosingInstance == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(enclosingInstance);
                 }
-                this.peer = (long)0L;
+                this.peer = 0L;
                 this.finished = false;
                 this.transportListener = null;
                 this.nextListener = null;
@@ -333,7 +333,7 @@ namespace lornevia.data.dicom {
 
             public override long onRead(long buff, long len) {
                 int n = this.channel.read(buff, (int)len);
-                return (long)n;
+                return n;
             }
 
             public override long onWrite(long buff, long len) {
@@ -349,7 +349,7 @@ namespace lornevia.data.dicom {
                     this.writePending = false;
                 }
 
-                return (long)n;
+                return n;
             }
         }
 

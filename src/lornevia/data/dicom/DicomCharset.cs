@@ -9,11 +9,11 @@ namespace lornevia.data.dicom
 {
 	public partial class DicomCharset
 	{
-		public const sbyte ESC = (sbyte) 0x1b;
-		public const sbyte LF = (sbyte) 0x0a;
-		public const sbyte CR = (sbyte) 0x0c;
-		public const sbyte FF = (sbyte) 0x0d;
-		public const sbyte VALUE_SEPARATOR = (sbyte) 0x5c;
+		public const sbyte ESC = 0x1b;
+		public const sbyte LF = 0x0a;
+		public const sbyte CR = 0x0c;
+		public const sbyte FF = 0x0d;
+		public const sbyte VALUE_SEPARATOR = 0x5c;
 
 		String chrsetName;
 		String[] isoNames;

@@ -334,7 +334,7 @@ namespace lornevia.data.dicom
          // share one DcmIO.
          if (mediaFilter == null) 
          {
-            mediaFilter = new DcmIO((DcmIO) null);
+            mediaFilter = new DcmIO(null);
          }
          return new DcmSecurityContext(mediaFilter);
       }

@@ -83,7 +83,7 @@ namespace lornevia.data.dicom
 					this.syntax = syntax;
 					this.size = size;
 					this.frame = frame;
-					lornevia.imaging.ImageCalculator calc = new lornevia.imaging.ImageCalculator((lornevia.data.model.DataSet) frame);
+					lornevia.imaging.ImageCalculator calc = new lornevia.imaging.ImageCalculator(frame);
 					lornevia.toolkit.utility.Vector[] _xyz = calc.xyzposition();
 					this.input.setFrame(_xyz[0], _xyz[1], _xyz[2]);
 					lornevia.toolkit.imaging.CrossReference.setRasterPixelSize(this.input, calc.pixelsize());
@@ -124,13 +124,13 @@ namespace lornevia.data.dicom
 					{
 						if (this.target == null)
 						{
-							lornevia.toolkit.imaging.RasterOptions exportOptions = new lornevia.imaging.ImageMarshaller(this.input, (lornevia.data.model.DataSet) this.frame).options(this.syntax).replaceMultiLoadMode(true);
+							lornevia.toolkit.imaging.RasterOptions exportOptions = new lornevia.imaging.ImageMarshaller(this.input, frame).options(this.syntax).replaceMultiLoadMode(true);
 							// A size of zero or less leaves the exporter to set the total byte
 							// count itself.
 							if (this.size > 0)
 								exportOptions.replaceTotalBytes(this.size);
 							lornevia.util.AsyncResult r = this.input.export(null, exportOptions, this.mode);
-							((lornevia.toolkit.Proxy) this.input).connection.wait(r, DirectStorageProvider.FAILSAFE, false);
+                            input.connection.wait(r, DirectStorageProvider.FAILSAFE, false);
 							lornevia.toolkit.imaging.Raster.ExportReply reply = (lornevia.toolkit.imaging.Raster.ExportReply) r.state();
 							this.target = reply.createMapping();
 							// The first mapping is write-once for receiving pixel data. Every
@@ -185,7 +185,7 @@ namespace lornevia.data.dicom
 					}
 					this.owner.provider.factory.bind(host);
 					lornevia.toolkit.imaging.Raster raster = (lornevia.toolkit.imaging.Raster) host.getAspect(this.owner.provider.factory, 1074598148);
-					raster.setInput((lornevia.toolkit.imaging.Topology.RasterExporter) this.input);
+					raster.setInput(input);
 					// Returns false because the raster is attached directly as the host's input.
 					bool result = false;
 					return result;

@@ -10,26 +10,25 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
     private sbyte[] readBuff = null;
     private int tempLen = 0;
     [JavaFlags(0x0)]
-    public int offsetTableLen = (int)(0);
+    public int offsetTableLen = 0;
     [JavaFlags(0x0)]
-    public sbyte[] basicOffsetTable = (sbyte[])(null);
+    public sbyte[] basicOffsetTable = null;
     [JavaFlags(0x0)]
-    public int itemLen = (int)(0);
+    public int itemLen = 0;
     [JavaFlags(0x0)]
-    public int delimiter = (int)(0);
+    public int delimiter = 0;
     [JavaFlags(0x18)]
-    public const int itemDelimiter = (int)(-536805378);
+    public const int itemDelimiter = -536805378;
     [JavaFlags(0x0)]
-    public int frameIndex = (int)(0);
+    public int frameIndex = 0;
     [JavaFlags(0x0)]
-    public int sequenceOffset = (int)(0);
+    public int sequenceOffset = 0;
     
     private lornevia.data.dicom.DicomContext.BulkProvider bulkProvider;
-    private int currentFrame = (int)(0);
-    private lornevia.data.dicom.DicomContext.BulkProvider.ActiveBulk currentActiveBulk = (lornevia
-        .data.dicom.DicomContext.BulkProvider.ActiveBulk)(null);
+    private int currentFrame = 0;
+    private lornevia.data.dicom.DicomContext.BulkProvider.ActiveBulk currentActiveBulk = null;
     
-    private int decoderStep = (int)(0);
+    private int decoderStep = 0;
     
     public EncapAsyncFrameDecoder(lornevia.data.dicom.DcmIO source, int frameCount, System.String
          transferSyntax, lornevia.data.dicom.DicomContext.BulkProvider bulkProvider) : base()
@@ -54,14 +53,14 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
         if (readLen < 0 || readLen > totalLen - tempLen) {
             throw new java.lang.IllegalStateException("Failed to read data");
         }
-        for (int i = (int)(0); i < readLen; i++) {
-            valueBuff[tempLen + i] = (sbyte)readBuff[i];
+        for (int i = 0; i < readLen; i++) {
+            valueBuff[tempLen + i] = readBuff[i];
         }
         tempLen += readLen;
         if (tempLen < totalLen) {
             return false;
         }
-        tempLen = (int)(0);
+        tempLen = 0;
         return true;
     }
     
@@ -69,8 +68,8 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
     private void endActiveBulk()
     {
         if (currentActiveBulk != null) {
-            currentActiveBulk.beginWrite((int)(0));
-            currentActiveBulk.endWrite((int)(0), true);
+            currentActiveBulk.beginWrite(0);
+            currentActiveBulk.endWrite(0, true);
             currentActiveBulk = null;
         }
     }
@@ -83,16 +82,16 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
                 if (!(readDataAsync(8))) {
                     return false;
                 }
-                itemLen = (int)(getInt(valueBuff, 4));
+                itemLen = getInt(valueBuff, 4);
                 if (itemLen < 0) {
                     throw new java.lang.IllegalStateException("Invalid offset table length " + itemLen);
                 }
-                offsetTableLen = (int)(itemLen / 4);
+                offsetTableLen = itemLen / 4;
                 if (frameCount > offsetTableLen && offsetTableLen > 0) {
-                    frameCount = (int)(offsetTableLen);
+                    frameCount = offsetTableLen;
                 }
                 if (offsetTableLen == 0) {
-                    decoderStep = (int)(decoderStep + 2);
+                    decoderStep = decoderStep + 2;
                 } else {
                     basicOffsetTable = new sbyte[itemLen - 4];
                 }
@@ -114,7 +113,7 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
                     return false;
                 }
                 valueBuff = new sbyte[8];
-                itemLen = (int)(0);
+                itemLen = 0;
                 decoderStep++;
             }
             
@@ -123,8 +122,8 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
                 if (!(readDataAsync(8))) {
                     return false;
                 }
-                delimiter = (int)(getInt(valueBuff, 0));
-                itemLen = (int)(getInt(valueBuff, 4));
+                delimiter = getInt(valueBuff, 0);
+                itemLen = getInt(valueBuff, 4);
                 sequenceOffset += 8;
                 if (delimiter != itemDelimiter) {
                     endActiveBulk();
@@ -142,7 +141,7 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
                         endActiveBulk();
                         frameIndex++;
                         if (frameIndex >= frameCount) {
-                            decoderStep = (int)(3);
+                            decoderStep = 3;
                             continue;
                         }
                     }
@@ -169,7 +168,7 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
                 if (itemLen > 0) {
                     return false;
                 }
-                decoderStep = (int)(3);
+                decoderStep = 3;
             }
         }
     }

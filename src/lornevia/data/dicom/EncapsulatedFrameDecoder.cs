@@ -11,17 +11,17 @@ public class EncapsulatedFrameDecoder : lornevia.data.dicom.FrameDecoder, lornev
 {
     private lornevia.data.model.Bulk[] decodedFrames;
     [JavaFlags(0x0)]
-    public int offsetTableLen = (int)(0);
+    public int offsetTableLen = 0;
     [JavaFlags(0x0)]
-    public sbyte[] basicOffsetTable = (sbyte[])(null);
+    public sbyte[] basicOffsetTable = null;
     [JavaFlags(0x0)]
-    public int itemLen = (int)(0);
+    public int itemLen = 0;
     [JavaFlags(0x18)]
-    public const int itemDelimiter = (int)(-536805378);
+    public const int itemDelimiter = -536805378;
     [JavaFlags(0x0)]
-    public int frameIndex = (int)(0);
+    public int frameIndex = 0;
     private long firstFragmentPos;
-    private long nextFragmentPos = (long)(0);
+    private long nextFragmentPos = 0;
     private readonly System.Object syncRoot = new System.Object();
     
     private static bool streamFrames = true;
@@ -40,13 +40,13 @@ public class EncapsulatedFrameDecoder : lornevia.data.dicom.FrameDecoder, lornev
     {
         this.frames = new lornevia.data.model.Bulk[frameCount];
         this.decodedFrames = new lornevia.data.model.Bulk[frameCount];
-        this.frameIndex = (int)(0);
-        for (int i = (int)(0); i < frameCount; i++) {
+        this.frameIndex = 0;
+        for (int i = 0; i < frameCount; i++) {
             this.frames[i] = new lornevia.data.dicom.DcmLazyBulk(this.source.getName(), ts, this, new 
                           java.lang.Integer(i));
         }
         if (streamFrames) {
-            for (int i = (int)(0); i < frameCount; i++) {
+            for (int i = 0; i < frameCount; i++) {
                 frames[i] = new Streamer((lornevia.data.dicom.DcmLazyBulk)frames[i]);
             }
         }
@@ -85,11 +85,11 @@ public class EncapsulatedFrameDecoder : lornevia.data.dicom.FrameDecoder, lornev
         if (frameIndex == 0) {
             source.setPosition(firstFragmentPos);
             source.readInt();
-            itemLen = (int)(readInt());
+            itemLen = readInt();
             if (itemLen > 0) {
-                offsetTableLen = (int)(itemLen / 4);
+                offsetTableLen = itemLen / 4;
                 if (frameCount > offsetTableLen) {
-                    frameCount = (int)(offsetTableLen);
+                    frameCount = offsetTableLen;
                 }
                 itemLen -= 4;
                 basicOffsetTable = new sbyte[itemLen];
@@ -118,7 +118,7 @@ public class EncapsulatedFrameDecoder : lornevia.data.dicom.FrameDecoder, lornev
                                        + "Source " + source.getName());
         }
         if (fragments.Count == 1) {
-            fragment = (Fragment)fragments[(int)(0)];
+            fragment = (Fragment)fragments[0];
             if (streamFrames || !source.canMap() || source.getName() == null || source.getName().Length == 0) {
                 decodedFrames[frameIndex] = new lornevia.data.dicom.DcmBulkStreaming(source.getPeer(), (int)(
                     fragment.dataOffset), (int)(fragment.length), ts, syncRoot);
@@ -129,7 +129,7 @@ public class EncapsulatedFrameDecoder : lornevia.data.dicom.FrameDecoder, lornev
             nextFragmentPos = fragment.endPos();
         } else {
             IEnumerator fragmstack = fragments.GetEnumerator();
-            DcmIO dis = DcmIO.createIO(DcmIO.IOType.PIPE, null, (int)(0));
+            DcmIO dis = DcmIO.createIO(DcmIO.IOType.PIPE, null, 0);
             int len = 0;
             while (fragmstack.MoveNext()) {
                 fragment = (Fragment)fragmstack.Current;
@@ -192,8 +192,8 @@ public class EncapsulatedFrameDecoder : lornevia.data.dicom.FrameDecoder, lornev
     private class Fragment
     {
         internal bool endMarker = false;
-        internal long dataOffset = (long)0;
-        internal long length = (long)0;
+        internal long dataOffset = 0;
+        internal long length = 0;
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         [JavaFlags(0x8002)]
         private lornevia.data.dicom.EncapsulatedFrameDecoder dl;

@@ -36,7 +36,7 @@ public abstract partial class FrameDecoder
     public virtual int readInt() {
         sbyte[] data = new sbyte[4];
         getSource().read(-1, 4L, data);
-        return (int)(getInt(data, (int)0));
+        return getInt(data, 0);
     }
 }
 

@@ -342,8 +342,8 @@ namespace lornevia.data.dicom
 					{
 						for (int i = 0; i < keys.Length; i++)
 						{
-							if (((DataSet) n).contains(keys[i]))
-								this.scu.setKey(keys[i], ((DataSet) n).get(keys[i]));
+							if (n.contains(keys[i]))
+								this.scu.setKey(keys[i], n.get(keys[i]));
 						}
 					}
 					this.res = this.scu.move(this.ctx.getMessagingService("StoreSCP").getAETitle(), false, null, true);
@@ -366,11 +366,11 @@ namespace lornevia.data.dicom
 			{
 				try
 				{
-					string uid = ((DataSet) this.host).getStringAt(0x00080018, 0, null);
-					DataNode image = DirectDicomDeferredBulk.Retriever.find((DataNode) this.cluster.getRoot(), uid);
+					string uid = host.getStringAt(0x00080018, 0, null);
+					DataNode image = DirectDicomDeferredBulk.Retriever.find(this.cluster.getRoot(), uid);
 					if (image == null)
 						throw new java.lang.IllegalStateException("The image " + uid + " was not received");
-					DataAttribute pixels = ((DataSet) image).get(0x7FE00010);
+					DataAttribute pixels = image.get(0x7FE00010);
 					for (int i = 0; pixels != null && i < pixels.size(); i++)
 						this.bulks.add(pixels.getAt(i));
 					for (int i = 0; this.bulks.size() == 0 && i < image.children().size(); i++)
@@ -435,14 +435,14 @@ namespace lornevia.data.dicom
 				// each child carries its own bulk.
 				if (this.host.children().size() == 0)
 				{
-					((DirectDicomDeferredBulk) ((DataSet) this.host).getBulkAt(2145386512, 0)).complete();
+					((DirectDicomDeferredBulk)host.getBulkAt(2145386512, 0)).complete();
 				}
 				else
 				{
 					for (int i = 0; i < this.host.children().size(); i++)
 					{
 						DataNode node = (DataNode) this.host.children().get(i);
-						((DirectDicomDeferredBulk) ((DataSet) node).getBulkAt(536940669, 0)).complete();
+						((DirectDicomDeferredBulk)node.getBulkAt(536940669, 0)).complete();
 					}
 				}
 			}
@@ -451,7 +451,7 @@ namespace lornevia.data.dicom
 			{
 				// A failed retrieval makes every frame access throw, wrapping the stored cause.
 				if (this.ex != null)
-					throw new java.lang.IllegalStateException("Failed to retrieve image", (System.Exception) this.ex);
+					throw new java.lang.IllegalStateException("Failed to retrieve image", ex);
 				// A frame number past the received frames returns null rather than throwing.
 				if (frameNo >= this.bulks.size())
 					return null;
@@ -470,7 +470,7 @@ namespace lornevia.data.dicom
 					if (attribute is SequenceAttribute)
 					{
 						SequenceAttribute items = (SequenceAttribute) attribute;
-						for (int j = 0; j < ((DataAttribute) items).size(); j++)
+						for (int j = 0; j < items.size(); j++)
 						{
 							sink.beginSequence(tag);
 							this.transferDataSet(items.get(j), sink);

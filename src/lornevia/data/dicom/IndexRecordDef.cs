@@ -68,10 +68,10 @@ public class IndexRecordDef
     public virtual java.util.Set getAllTags() {
         if (allTags == null) {
             allTags = new java.util.HashSet(keyTags.Length + recordTags.Length);
-            for (int i = (int)(0); i < keyTags.Length; i++) {
+            for (int i = 0; i < keyTags.Length; i++) {
                 allTags.add(new java.lang.Integer(keyTags[i]));
             }
-            for (int i = (int)(0); i < recordTags.Length; i++) {
+            for (int i = 0; i < recordTags.Length; i++) {
                 allTags.add(new java.lang.Integer(recordTags[i]));
             }
         }
@@ -87,7 +87,7 @@ public class IndexRecordDef
         lornevia.util.Tokenizer tk = new lornevia.util.Tokenizer(iodList, "/");
         int cnt = tk.countTokens();
         iods = new System.String[cnt];
-        for (int i = (int)(0); tk.hasMoreTokens(); i++) {
+        for (int i = 0; tk.hasMoreTokens(); i++) {
             iods[i] = tk.nextToken();
         }
     }
@@ -97,15 +97,15 @@ public class IndexRecordDef
                                  java.util.ArrayList keys)
     {
         recordTags = new int[tags.size()];
-        for (int i = (int)(0); i < recordTags.Length; i++) {
+        for (int i = 0; i < recordTags.Length; i++) {
             recordTags[i] = ((java.lang.Integer)tags.get(i)).intValue();
         }
         recordTagTypes = new int[types.size()];
-        for (int i = (int)(0); i < recordTagTypes.Length; i++) {
+        for (int i = 0; i < recordTagTypes.Length; i++) {
             recordTagTypes[i] = ((java.lang.Integer)types.get(i)).intValue();
         }
         keyTags = new int[keys.size()];
-        for (int i = (int)(0); i < keyTags.Length; i++) {
+        for (int i = 0; i < keyTags.Length; i++) {
             keyTags[i] = ((java.lang.Integer)keys.get(i)).intValue();
         }
         allTags = null;

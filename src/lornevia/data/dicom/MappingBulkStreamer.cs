@@ -11,9 +11,9 @@ public class MappingBulkStreamer : lornevia.data.BulkStreaming, lornevia.data.Bu
     [Inner]
     private class Streamer : lornevia.data.BulkStream
     {
-        private int length = (int)( - 1);
-        private lornevia.data.dicom.DcmIO stream = (lornevia.data.dicom.DcmIO)(null);
-        private bool eof = (bool)(false);
+        private int length = -1;
+        private lornevia.data.dicom.DcmIO stream = null;
+        private bool eof = false;
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         [JavaFlags(0x8002)]
         private lornevia.data.dicom.MappingBulkStreamer dm;
@@ -77,14 +77,14 @@ public class MappingBulkStreamer : lornevia.data.BulkStreaming, lornevia.data.Bu
             } else if (stream == null) {
                 return 0;
             } else {
-                return (int)(stream.getPosition());
+                return stream.getPosition();
             }
         }
         
         //-----------------------------------------------
         private void release()
         {
-            eof = (bool)(true);
+            eof = true;
             if (stream != null) {
                 lornevia.data.dicom.DcmIO s = stream;
                 stream = null;
@@ -142,7 +142,7 @@ public class MappingBulkStreamer : lornevia.data.BulkStreaming, lornevia.data.Bu
     #region EncodedBulk Members
 
 	public virtual string getTransferSyntax() {
-		return ((lornevia.data.EncodedBulk) mapping).getTransferSyntax();
+		return mapping.getTransferSyntax();
 	}
 
 	#endregion

@@ -8,13 +8,12 @@ public class NativeFrameDecoder : lornevia.data.dicom.FrameDecoder
 {
     private long pixelDataLen;
     private lornevia.data.dicom.DicomContext.BulkProvider bulkProvider;
-    private int currentFrame = (int)(0);
-    private lornevia.data.dicom.DicomContext.BulkProvider.ActiveBulk currentActiveBulk = (lornevia
-        .data.dicom.DicomContext.BulkProvider.ActiveBulk)(null);
+    private int currentFrame = 0;
+    private lornevia.data.dicom.DicomContext.BulkProvider.ActiveBulk currentActiveBulk = null;
     
     private int frameSize;
-    private int currentPos = (int)(0);
-    private bool useMapping = (bool)(false);
+    private int currentPos = 0;
+    private bool useMapping = false;
     private int frameOffset;
     private System.String sourceName;
     private System.Object syncRoot = new System.Object();
@@ -58,9 +57,9 @@ public class NativeFrameDecoder : lornevia.data.dicom.FrameDecoder
             if (bulkProvider != null) {
                 if (currentActiveBulk == null) {
                     currentActiveBulk = bulkProvider.getBulk(currentFrame + 1, frameSize, ts);
-                    currentPos = (int)(0);
+                    currentPos = 0;
                 }
-                int readLen = (int)(frameSize - currentPos);
+                int readLen = frameSize - currentPos;
                 long streamOffset = currentActiveBulk.beginWrite(readLen);
                 readLen = (int)(getSource().read(streamOffset, -1, readLen));
                 currentPos += readLen;

@@ -37,7 +37,7 @@ namespace lornevia.data.dicom
 
 		public static DataNode derive(DataNode image)
 		{
-			DataNode result = SoftcopyPresentation.derive(image, (java.util.List)null);
+			DataNode result = SoftcopyPresentation.derive(image, null);
 			return result;
 		}
 
@@ -278,7 +278,7 @@ namespace lornevia.data.dicom
 				if (SoftcopyPresentation.Provider.infoset == null && image != null)
 				{
 					SoftcopyPresentation.Provider.infoset = 
-						((DataEntity)image).infospace().
+                        image.infospace().
 						getInfosetByPrefix("dicom");
 				}
 				
@@ -305,7 +305,7 @@ namespace lornevia.data.dicom
 				
 				bool referenced = false;
 				DataNode state = (DataNode)
-					((DataEntity)image).infospace().createDataSet(Dicom.PresentationState);
+                    image.infospace().createDataSet(Dicom.PresentationState);
 				
 				java.util.Iterator iterator = refstates.iterator();
 				while (iterator.hasNext())
@@ -567,7 +567,7 @@ namespace lornevia.data.dicom
 							getModuleDefinition(text);
 						
 						SequenceAttribute sequenceAttribute = 
-							(SequenceAttribute)((DataEntity)source).infospace().
+							(SequenceAttribute)source.infospace().
 							createDataAttribute(536940645);
 						
 						for (int i = 0; i < size; i++)
@@ -584,7 +584,7 @@ namespace lornevia.data.dicom
 								getOverlayPlaneId(group));
 
 							java.util.Iterator iterator = 
-								((java.lang.Iterable)moduleDefinition).
+                                moduleDefinition.
 								iterator();
 
 							while (iterator.hasNext())
@@ -724,7 +724,7 @@ namespace lornevia.data.dicom
 					else
 					{
 						sequenceAttribute = (SequenceAttribute)
-							((DataEntity)state).infospace().
+                            state.infospace().
 							createDataAttribute(536940645);
 						
 						state.set(sequenceAttribute);
@@ -780,17 +780,17 @@ namespace lornevia.data.dicom
 
 						if (!overlay.contains(1610625024))
 						{
-							overlay.aspects((Context)overlay).
+							overlay.aspects(overlay).
 								set(528704, image);
 							
-							if (!((DataSet)image).aspects((Context)image).contains(536940645))
+							if (!image.aspects(image).contains(536940645))
 							{
 								((DataSet)image).aspects((Context)image).set(
 									536940645, new java.util.ArrayList(4));
 							}
 							
 							java.util.List list = (java.util.List)
-								((DataSet)image).aspects((Context)image).get(536940645);
+                                image.aspects(image).get(536940645);
 							
 							list.add(overlay);
 						}
@@ -800,7 +800,7 @@ namespace lornevia.data.dicom
 					// again.
 					if (sequenceAttribute.size() == 0)
 					{
-						((DataSet)state).remove(536940645);
+                        state.remove(536940645);
 					}
 				}
 			}
@@ -832,7 +832,7 @@ namespace lornevia.data.dicom
 					else
 					{
 						sequenceAttribute = 
-							(SequenceAttribute)((DataEntity)dest).infospace().
+							(SequenceAttribute)dest.infospace().
 							createDataAttribute(seqTag);
 						
 						dest.set(sequenceAttribute);
@@ -865,7 +865,7 @@ namespace lornevia.data.dicom
 					createDataSet(moduleName);
 
 				java.util.Iterator iterator = 
-					((java.lang.Iterable)moduleDefinition).iterator();
+                    moduleDefinition.iterator();
 				
 				while (iterator.hasNext())
 				{
@@ -912,7 +912,7 @@ namespace lornevia.data.dicom
 					else
 					{
 						sequenceAttribute = (SequenceAttribute)
-							((DataEntity)source).infospace().
+                            source.infospace().
 							createDataAttribute(seqTag);
 					}
 
@@ -1019,7 +1019,7 @@ namespace lornevia.data.dicom
 				}
 				else
 				{
-					DataSet dataSet = ((DataEntity)state).infospace().
+					DataSet dataSet = state.infospace().
 						createDataSet(Dicom.ModalityGLTrafo);
 					
 					if (source.contains(tag))
@@ -1065,7 +1065,7 @@ namespace lornevia.data.dicom
 						if (!state.contains(536940648))
 						{
 							modalitySequence = (SequenceAttribute)
-								((DataEntity)state).infospace().
+                                state.infospace().
 								createDataAttribute(536940648);
 							
 							state.set(modalitySequence);
@@ -1352,7 +1352,7 @@ namespace lornevia.data.dicom
                         {
                             destSequence =
 								(SequenceAttribute)
-								((DataEntity)state).infospace().createDataAttribute(seqTag);
+                                state.infospace().createDataAttribute(seqTag);
 							
                             state.set(destSequence);
                         }
@@ -1410,7 +1410,7 @@ namespace lornevia.data.dicom
 						{
 							DataSet dataSet = sequenceAttribute.get(i);
 							string layer = 
-								dataSet.getStringAt(7340034, 0, (string)null);
+								dataSet.getStringAt(7340034, 0, null);
 							
 							if (layer == null)
 							{
@@ -1438,7 +1438,7 @@ namespace lornevia.data.dicom
 								((DataAttribute)sequenceAttribute).indexOf(
 								arrayList.get(j));
 							
-							((DataAttribute)sequenceAttribute).remove(index);
+                            sequenceAttribute.remove(index);
 						}
 					}
 				}
@@ -1725,7 +1725,7 @@ namespace lornevia.data.dicom
 								}
 
 								string sopInstanceUid = 
-									imageRef.getStringAt(528725, 0, (string)null);
+									imageRef.getStringAt(528725, 0, null);
 								
 								if (sopInstanceUid == null)
 								{
@@ -1951,7 +1951,7 @@ namespace lornevia.data.dicom
 					}
 				}
 				
-				Infospace infospace = ((DataEntity)state).infospace();
+				Infospace infospace = state.infospace();
 				// Whether a referenced state was applied is kept so the refinement rebuild repeats
 				// the same choice.
 				if (notice != null)
@@ -2312,7 +2312,7 @@ namespace lornevia.data.dicom
 						string text = dataSet.getAt(536940549, 0) + "";
 						if (StringImpl.compareTo(text, str) == 0)
 						{
-							seq.set(i, (DataSet)null);
+							seq.set(i, null);
 							if (!parent.contains(7340033))
 							{
 								parent.set(((DataEntity)parent).infospace().
@@ -2963,7 +2963,7 @@ namespace lornevia.data.dicom
 						return false;
 					}
 
-					((DataAttribute)remaining).
+                    remaining.
 						remove(index);
 				}
 
@@ -3085,7 +3085,7 @@ namespace lornevia.data.dicom
 						}
 						
 						string seriesUid = 
-							series.getStringAt(2097166, 0, (string)null);
+							series.getStringAt(2097166, 0, null);
 
 						if (seriesUid == null || StringImpl.equals(seriesUid, ""))
 						{
@@ -3104,7 +3104,7 @@ namespace lornevia.data.dicom
 						}
 						
 						string studyUid = 
-							study.getStringAt(2097165, 0, (string)null);
+							study.getStringAt(2097165, 0, null);
 						
 						if (studyUid == null || 
 							StringImpl.equals(studyUid, ""))
@@ -3114,7 +3114,7 @@ namespace lornevia.data.dicom
 								((object)dataPoint).ToString() + " is missing.");
 						}
 						
-						string classUid = image.getStringAt(524310, 0, (string)null);
+						string classUid = image.getStringAt(524310, 0, null);
 
 						if (classUid == null || 
 							StringImpl.equals(classUid, ""))
@@ -3125,7 +3125,7 @@ namespace lornevia.data.dicom
 						}
 						
 						string instanceUid = 
-							image.getStringAt(524312, 0, (string)null);
+							image.getStringAt(524312, 0, null);
 						
 						if (instanceUid == null || 
 							StringImpl.equals(instanceUid, ""))
@@ -3829,7 +3829,7 @@ namespace lornevia.data.dicom
 							string text = null;
 							
 							string constraint = 
-								dataSet.getStringAt(536940657, 0, (string)null);
+								dataSet.getStringAt(536940657, 0, null);
 
 							if (constraint == null)
 							{
@@ -3904,7 +3904,7 @@ namespace lornevia.data.dicom
 					{
 						DataSet dataSet = sequenceAttribute.get(i);
 						string graphicType = 
-							dataSet.getStringAt(7340067, 0, (string)null);
+							dataSet.getStringAt(7340067, 0, null);
 						
 						if (graphicType == null)
 						{
@@ -4312,7 +4312,7 @@ namespace lornevia.data.dicom
 						string text = ((object)layers.get(i)).ToString();
 						if (!arrayList.contains(text))
 						{
-							DataSet dataSet = ((DataEntity)glseq).infospace().
+							DataSet dataSet = glseq.infospace().
 								createDataSet(Dicom.GraphicLayer);
 							
 							dataSet.setAt(7340034, 0, text);
@@ -4785,7 +4785,7 @@ namespace lornevia.data.dicom
 						return false;
 					}
 
-					((DataAttribute)copy2).
+                    copy2.
 						remove(index);
 				}
 
@@ -4838,7 +4838,7 @@ namespace lornevia.data.dicom
 			private static DataNode image(DataNode node)
 			{
 				DataNode result;
-				if (StringImpl.equals(Dicom.Frame, ((DataEntity)node).name()))
+				if (StringImpl.equals(Dicom.Frame, node.name()))
 				{
 					result = node.getParent();
 				}
@@ -4909,7 +4909,7 @@ namespace lornevia.data.dicom
 				if (SoftcopyPresentation.Provider.infoset == null)
 				{
 					SoftcopyPresentation.Provider.infoset = 
-						((DataEntity)(DataNode)iterator.next()).
+						((DataNode)iterator.next()).
 						infospace().getInfosetByPrefix("dicom");
 				}
 
@@ -4956,7 +4956,7 @@ namespace lornevia.data.dicom
 					}
 					
 					string seriesUid = 
-						series.getStringAt(2097166, 0, (string)null);
+						series.getStringAt(2097166, 0, null);
 					
 					if (seriesUid == null || StringImpl.equals(seriesUid, ""))
 					{
@@ -4974,7 +4974,7 @@ namespace lornevia.data.dicom
 					}
 					
 					string studyUid = 
-						study.getStringAt(2097165, 0, (string)null);
+						study.getStringAt(2097165, 0, null);
 					
 					if (studyUid == null || 
 						StringImpl.equals(studyUid, ""))
@@ -4994,7 +4994,7 @@ namespace lornevia.data.dicom
 					}
 
 					string instanceUid =
-						image.getStringAt(524312, 0, (string)null);
+						image.getStringAt(524312, 0, null);
 
 					if (instanceUid == null ||
 						StringImpl.equals(instanceUid, ""))
@@ -5192,7 +5192,7 @@ namespace lornevia.data.dicom
 					if (SoftcopyPresentation.Provider.infoset == null)
 					{
 						SoftcopyPresentation.Provider.infoset = 
-							((DataEntity)(DataNode)refstates.get(0)).
+							((DataNode)refstates.get(0)).
 							infospace().getInfosetByPrefix("dicom");
 					}
 
@@ -5251,7 +5251,7 @@ namespace lornevia.data.dicom
 							{
 								if (sequenceAttribute.get(j) == null)
 								{
-									((DataAttribute)sequenceAttribute).remove(j);
+                                    sequenceAttribute.remove(j);
 								}
 							}
 						}
@@ -5467,7 +5467,7 @@ namespace lornevia.data.dicom
 									ContextBroker.infospace().
 									createDataSet(Dicom.PresentationState);
 
-								((DataSet)newState).
+                                newState.
 									add(528704, imageRef);
 								
 								arrayList.add(newState);
@@ -5527,27 +5527,27 @@ namespace lornevia.data.dicom
 
 					if (state != null)
 					{
-						((DataSet)state).beginUpdate();
+                        state.beginUpdate();
 						try
 						{
 							if (this.modalityGL)
 							{
-								((DataSet)state).remove(536940648);
+                                state.remove(536940648);
 							}
 							
 							if (this.softcopyVOIGL)
 							{
-								((DataSet)state).remove(2634000);
+                                state.remove(2634000);
 							}
 							
 							if (this.displayedArea)
 							{
-								((DataSet)state).remove(7340122);
+                                state.remove(7340122);
 							}
 							
 							if (this.spatialTrafo)
 							{
-								((DataSet)state).remove(536940650);
+                                state.remove(536940650);
 							}
 							
 							this.provider.ensureNormalizedContent(
@@ -5555,7 +5555,7 @@ namespace lornevia.data.dicom
 						}
 						finally
 						{
-							((DataSet)state).endUpdate();
+                            state.endUpdate();
 						}
 					}
 				}
@@ -5608,13 +5608,13 @@ namespace lornevia.data.dicom
 						SoftcopyPresentation.Provider.ContentRefiner.refinerContext, 
 						1074221059, this);
 
-					((DataSet)this.image).addListener(this);
+                    image.addListener(this);
 				}
 
 				public virtual void dispose()
 				{
 					this.states.clear();
-					((DataSet)this.image).removeListener(this);
+                    image.removeListener(this);
 					((DataSet)this.image).remove(SoftcopyPresentation.Provider.
 						ContentRefiner.refinerContext);
 				}

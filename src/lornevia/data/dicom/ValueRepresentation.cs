@@ -298,7 +298,7 @@ namespace lornevia.data.dicom
                         "Invalid 'ValueRepresentation' value.", 0);
             }
 
-            return (ValueRepresentation)vr;
+            return vr;
         }
 
         #endregion

@@ -32,7 +32,7 @@ namespace lornevia.data.dicom
 
 		private static void  referBulksOf(DataNode node, Infospace infospace)
 		{
-			DataSet set = (DataSet) node;
+			DataSet set = node;
 			if (set.contains(BulkReferenceContainerTag))
 			{
 				DataSet item = ((SequenceAttribute) set.get(BulkReferenceContainerTag)).get(0);

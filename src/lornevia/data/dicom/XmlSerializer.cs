@@ -33,7 +33,7 @@ namespace lornevia.data.dicom
 			/// Records the chain from the start node up through its element ancestors. path[0] is
 			/// the start node, and cursor begins one past the root.
 			/// </summary>
-			public Serializer(DataNode node):base((DataEntity) node)
+			public Serializer(DataNode node):base(node)
 			{
 				path = new ArrayList();
 				do 
@@ -87,7 +87,7 @@ namespace lornevia.data.dicom
 				// Only the first bulk value is written; an empty attribute writes nothing at all.
 				if (batt.size() < 1)
 					return ;
-				Bulk bulk = (Bulk) batt.get(0);
+				Bulk bulk = batt.get(0);
 				if (bulk == null)
 					return ;
 				System.String file = null;
