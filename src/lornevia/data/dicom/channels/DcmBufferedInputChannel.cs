@@ -47,8 +47,8 @@ namespace lornevia.data.dicom.channels
 		
 		private void clear()
 		{
-			((Buffer) this.cache).clear();
-			((Buffer) this.cache).limit(0);
+            cache.clear();
+            cache.limit(0);
 		}
 		
 		public virtual void resetCache()
@@ -83,23 +83,23 @@ namespace lornevia.data.dicom.channels
 		
 		public long channelPosition()
 		{
-			return this.cacheBase + ((Buffer) this.cache).position();
+			return this.cacheBase + cache.position();
 		}
 		
 		public int remaining()
 		{
-			return ((Buffer) this.cache).remaining();
+			return cache.remaining();
 		}
 		
 		public int position()
 		{
-			return ((Buffer) this.cache).position();
+			return cache.position();
 		}
 		
 		public DcmBufferedInputChannel position(int pos)
 		{
 			
-			((Buffer) this.cache).position(pos);
+            cache.position(pos);
 			long fileOffset = this.cacheBase + pos;
 			while ((this.markp > 0) && (fileOffset < this.marks[this.markp - 1]))
 			{
@@ -122,7 +122,7 @@ namespace lornevia.data.dicom.channels
 						this.marks.Length);
 				this.marks = newMarks;
 			}
-			int pos = ((Buffer) this.cache).position();
+			int pos = cache.position();
 			this.marks[this.markp++] = this.cacheBase + pos;
 			if (this.markp == 1)
 			{
@@ -199,7 +199,7 @@ namespace lornevia.data.dicom.channels
 			{
 				return -1;
 			}
-			int dstCount = ((Buffer) dst).remaining();
+			int dstCount = dst.remaining();
 			if ((dstCount <= ((Buffer) this.cache).remaining())
 					|| this.eof)
 			{
@@ -210,7 +210,7 @@ namespace lornevia.data.dicom.channels
 			{
 				// cache from head
 				dst.put(this.cache);
-				this.cacheBase += ((Buffer) this.cache).limit();
+				this.cacheBase += cache.limit();
 				this.clear();
 
 				// read direct
@@ -227,49 +227,49 @@ namespace lornevia.data.dicom.channels
 			else
 			{
 				// expand cache-capacity
-				this.expand(((Buffer) dst).remaining());
+				this.expand(dst.remaining());
 				this.putTo(dst);
 			}
-			int actualCount = dstCount - ((Buffer) dst).remaining();
+			int actualCount = dstCount - dst.remaining();
 			return ((actualCount == 0) && this.eof) ? -1 : actualCount;
 		}
 		
 		private void putTo(ByteBuffer dst)
 		{
 			// for eof and read-head cache range
-			int oldLimit = ((Buffer) this.cache).limit();
-			int expectLimit = ((Buffer) this.cache).position()
-					+ ((Buffer) dst).remaining();
+			int oldLimit = cache.limit();
+			int expectLimit = cache.position()
+					+ dst.remaining();
 			if (expectLimit < oldLimit)
 			{
-				((Buffer) this.cache).limit(expectLimit);
+                cache.limit(expectLimit);
 			}
 			dst.put(this.cache);
-			((Buffer) this.cache).limit(oldLimit);
+            cache.limit(oldLimit);
 		}
 		
 		public void compact()
 		{
 			if (this.markOrigin < 0)
 			{
-				this.cacheBase += ((Buffer) this.cache).position();
+				this.cacheBase += cache.position();
 				this.cache.compact();
 			}
 			else
 			{
-				int remain = ((Buffer) this.cache).position() - this.markOrigin;
-				((Buffer) this.cache).position(this.markOrigin);
-				this.cacheBase += ((Buffer) this.cache).position();
+				int remain = cache.position() - this.markOrigin;
+                cache.position(this.markOrigin);
+				this.cacheBase += cache.position();
 				this.cache.compact();
-				((Buffer) this.cache).position(remain);
-				((Buffer) this.cache).limit(((Buffer) this.cache).limit() - this.markOrigin);
+                cache.position(remain);
+                cache.limit(cache.limit() - this.markOrigin);
 				this.markOrigin = 0;
 			}
 		}
 		
 		private void extend(int count)
 		{
-			int capacity = 3 * (((Buffer) this.cache).capacity() + count) / 2;
+			int capacity = 3 * (cache.capacity() + count) / 2;
 
 			ByteBuffer tmp = ByteBuffer.allocate(capacity)
 					.order(this.cache.order());
@@ -279,25 +279,25 @@ namespace lornevia.data.dicom.channels
 		
 		private void expand(int count)
 		{
-			int flgPos = ((Buffer) this.cache).position() - this.markOrigin;
-			int limit = ((Buffer) this.cache).limit() - this.markOrigin;
-			if (((Buffer) this.cache).capacity() < flgPos + count)
+			int flgPos = cache.position() - this.markOrigin;
+			int limit = cache.limit() - this.markOrigin;
+			if (cache.capacity() < flgPos + count)
 			{
-				((Buffer) this.cache).position(this.markOrigin);
+                cache.position(this.markOrigin);
 				this.extend(count - this.markOrigin);
 			}
 			else if (this.markOrigin > 0)
 			{
-				((Buffer) this.cache).position(this.markOrigin);
+                cache.position(this.markOrigin);
 				this.cache.compact();
 			}
 			this.cacheBase += this.markOrigin;
 			this.markOrigin = 0;
-			((Buffer) this.cache).clear();
-			((Buffer) this.cache).position(limit);
+            cache.clear();
+            cache.position(limit);
 			this.eof = this.source.read(this.cache) < 0;
-			((Buffer) this.cache).flip();
-			((Buffer) this.cache).position(flgPos);
+            cache.flip();
+            cache.position(flgPos);
 		}
 		
 		public bool ensure(int size)
@@ -307,7 +307,7 @@ namespace lornevia.data.dicom.channels
 			{
 				return false;
 			}
-			if (size <= ((Buffer) this.cache).remaining())
+			if (size <= cache.remaining())
 			{
 				return true;
 			}
@@ -318,19 +318,19 @@ namespace lornevia.data.dicom.channels
 			if (this.markOrigin < 0)
 			{
 				this.compact();
-				int remain = ((Buffer) this.cache).remaining();
+				int remain = cache.remaining();
 				if (size > remain)
 				{
 					this.extend(size - remain);
 				}
 				this.eof = this.source.read(this.cache) < 0;
-				((Buffer) this.cache).flip();
+                cache.flip();
 			}
 			else
 			{
-				this.expand(size - ((Buffer) this.cache).remaining());
+				this.expand(size - cache.remaining());
 			}
-			return size <= ((Buffer) this.cache).remaining();
+			return size <= cache.remaining();
 		}
 		
 		public long skip(long count)
@@ -346,11 +346,11 @@ namespace lornevia.data.dicom.channels
 				return 0L;
 			}
 			long actual = count;
-			if ((actual <= ((Buffer) this.cache).remaining()) || this.eof)
+			if ((actual <= cache.remaining()) || this.eof)
 			{
-				if (actual > ((Buffer) this.cache).remaining())
+				if (actual > cache.remaining())
 				{
-					actual = ((Buffer) this.cache).remaining();
+					actual = cache.remaining();
 				}
 				((Buffer) this.cache).position(((Buffer) this.cache).position()
 						+ (int) actual);
@@ -363,21 +363,21 @@ namespace lornevia.data.dicom.channels
 				{
 					this.eof = true;
 					actual = 0L;
-					this.cacheBase += ((Buffer) this.cache).limit();
+					this.cacheBase += cache.limit();
 				}
 				else
 				{
-					actual = ((Buffer) this.cache).remaining() + skipped;
-					this.cacheBase += ((Buffer) this.cache).position() + actual;
+					actual = cache.remaining() + skipped;
+					this.cacheBase += cache.position() + actual;
 				}
 				this.clear();
 			}
 			else
 			{
 				this.expand((int) count);
-				if (actual > ((Buffer) this.cache).remaining())
+				if (actual > cache.remaining())
 				{
-					actual = ((Buffer) this.cache).remaining();
+					actual = cache.remaining();
 				}
 				((Buffer) this.cache).position(((Buffer) this.cache).position()
 						+ (int) actual);
@@ -394,7 +394,7 @@ namespace lornevia.data.dicom.channels
 						: new ReadableChannelSkipper(channel));
 			}
 			return (channel is FileChannel
-					? (Skipper) new FileChannelSkipper(channel)
+					? new FileChannelSkipper(channel)
 					: new ReadableChannelSkipper(channel));
 		}
 		
@@ -477,17 +477,17 @@ namespace lornevia.data.dicom.channels
 				long skipped = 0L;
 				while (count > 0L)
 				{
-					((Buffer) this.buffer).clear();
-					if (count < ((Buffer) this.buffer).limit())
+                    buffer.clear();
+					if (count < buffer.limit())
 					{
-						((Buffer) this.buffer).limit((int) count);
+                        buffer.limit((int) count);
 					}
 					if (this.channel.read(this.buffer) <= 0)
 					{
 						break;
 					}
-					count -= ((Buffer) this.buffer).position();
-					skipped += ((Buffer) this.buffer).position();
+					count -= buffer.position();
+					skipped += buffer.position();
 				}
 				return skipped;
 			}
@@ -502,7 +502,7 @@ namespace lornevia.data.dicom.channels
 
 			public UnbufferedChannel(DcmInputChannel inner)
 			{
-				this.inner = new DcmBufferedInputChannel((ReadableByteChannel) inner);
+				this.inner = new DcmBufferedInputChannel(inner);
 			}
 			
 			public UnbufferedChannel(DcmBufferedInputChannel inner)

@@ -22,7 +22,7 @@ namespace lornevia.data.dicom.channels {
 		public DcmInputByteBufferChannel(ByteBuffer inner, string uri) {
 			// The constructor slices, so position 0 of this channel is the caller's current
 			// position and later moves never disturb the caller's buffer position.
-			this.inner = (ByteBuffer)inner.slice();
+			this.inner = inner.slice();
 			this.location = uri;
 		}
 		
@@ -81,9 +81,9 @@ namespace lornevia.data.dicom.channels {
 		public override long skip(long count) {
 			// Clamps to the bytes left, e.g. remaining 10 and count 25 skips 10; a negative count
 			// passes through and moves backwards.
-			int num = (int)((((long)this.inner.remaining()) >= count) ? count : ((long)this.inner.remaining()));
+			int num = (int)((this.inner.remaining() >= count) ? count : this.inner.remaining());
 			this.inner.position(this.inner.position() + num);
-			long skipped = (long)num;
+			long skipped = num;
 			return skipped;
 		}
 		
@@ -105,7 +105,7 @@ namespace lornevia.data.dicom.channels {
 				// End of data is reported as -1, following the ReadableByteChannel contract.
 				num = -1;
 			}
-			int retInt = (int)num;
+			int retInt = num;
 			return retInt;
 		}
 		
@@ -116,7 +116,7 @@ namespace lornevia.data.dicom.channels {
 		
 		public virtual ByteBuffer toByteBuffer() {
 			var dup = this.inner.duplicate();
-			ByteBuffer returnBuffer = (ByteBuffer)dup.order(this.inner.order());
+			ByteBuffer returnBuffer = dup.order(this.inner.order());
 			// Returns a view from absolute 0, which is the slice start only when the constructor
 			// was used.
 			returnBuffer.position(0);

@@ -68,14 +68,14 @@ namespace lornevia.data.dicom.channels {
 					// Heap buffers have no stable address, so data is read into a temporary direct
 					// buffer and copied over.
 					ByteBuffer direct = ByteBuffer.allocateDirect(num);
-					num = (int)this.source.read(lornevia.util.Platform.Nio.address(direct), -1L, ((long)num));
+					num = (int)this.source.read(lornevia.util.Platform.Nio.address(direct), -1L, num);
 					direct.limit(num);
 					direct.rewind();
 					dst.put(direct);
 				} else {
 					// Direct buffers are read in place at their base address plus the current
 					// position.
-					num = (int)this.source.read((lornevia.util.Platform.Nio.address(dst) + ((long)start)), -1L, ((long)num));
+					num = (int)this.source.read((lornevia.util.Platform.Nio.address(dst) + start), -1L, num);
 				}
 				// A zero-byte read is taken as end of data and reported as -1.
 				if (num != 0) {
@@ -88,7 +88,7 @@ namespace lornevia.data.dicom.channels {
 				// An empty destination returns 0 without touching the source.
 				start = 0;
 			}
-			int result = (int)start;
+			int result = start;
 			return result;
 		}
 		

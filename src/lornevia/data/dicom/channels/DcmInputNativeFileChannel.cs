@@ -105,7 +105,7 @@ namespace lornevia.data.dicom.channels {
 			if (num != 0) {
 				start = buffer.position();
 				if (buffer.hasArray()) {
-					sbyte[] array = (sbyte[])buffer.array();
+					sbyte[] array = buffer.array();
 					// Heap buffers are filled through their backing array, offset by arrayOffset
 					// so slices land at the right index.
 					num = DcmInputNativeFileChannel.nireadArray(this.handle, array, buffer.arrayOffset() + start, num);
@@ -123,7 +123,7 @@ namespace lornevia.data.dicom.channels {
 			} else {
 				start = 0;
 			}
-			int num2 = (int)start;
+			int num2 = start;
 			return num2;
 		}
 		
@@ -152,7 +152,7 @@ namespace lornevia.data.dicom.channels {
 					num = -1;
 				}
 			}
-			int result = (int)num;
+			int result = num;
 			return result;
 		}
 		

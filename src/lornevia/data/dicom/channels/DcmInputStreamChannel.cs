@@ -73,7 +73,7 @@ namespace lornevia.data.dicom.channels {
 			// is used directly.
 			bool more = dst.remaining() > 0;
 			while (more) {
-				int count = this.input.read(((sbyte[])dst.array()), (dst.arrayOffset() + dst.position()), dst.remaining());
+				int count = this.input.read(dst.array(), (dst.arrayOffset() + dst.position()), dst.remaining());
 				// At end of stream -1 is returned only if no bytes were copied into dst in this
 				// call; otherwise the number of bytes copied is returned.
 				if (count < 0) {
@@ -84,7 +84,7 @@ namespace lornevia.data.dicom.channels {
 				more = dst.remaining() > 0;
 			}
 			// Returns the full requested count, since reaching here means dst was filled.
-			int retInt = (int)num;
+			int retInt = num;
 			return retInt;
 		}
 		

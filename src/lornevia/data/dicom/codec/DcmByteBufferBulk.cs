@@ -45,7 +45,7 @@ namespace lornevia.data.dicom.codec {
 			DcmByteBufferBulk dcmByteBufferBulk = new DcmByteBufferBulk();
 			// wrap shares content without copying; the slice begins at the source's current
 			// position and keeps its byte order.
-			dcmByteBufferBulk.buffer = ((ByteBuffer)source.slice().order(source.order()));
+			dcmByteBufferBulk.buffer = source.slice().order(source.order());
 			dcmByteBufferBulk.syntax = syntax;
 			DcmByteBufferBulk dcmByteBufferBulk1 = dcmByteBufferBulk;
 			return dcmByteBufferBulk1;
@@ -78,7 +78,7 @@ namespace lornevia.data.dicom.codec {
 		public virtual ByteBuffer getByteBuffer() {
 			// Each caller gets an independent position and limit; duplicate loses byte order, so
 			// it is set again.
-			ByteBuffer byteBuffer = ((ByteBuffer)this.buffer.duplicate().order(this.buffer.order()));
+			ByteBuffer byteBuffer = this.buffer.duplicate().order(this.buffer.order());
 			return byteBuffer;
 		}
 		

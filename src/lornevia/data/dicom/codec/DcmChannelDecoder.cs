@@ -185,7 +185,7 @@ namespace lornevia.data.dicom.codec
             {
                 base.order(order);
                 bigend = ((order == ByteOrder.BIG_ENDIAN) ? true : false);
-                return ((DcmBufferedInputChannel)((this)));
+                return (this);
             }
             public bool precache(int size)
             {
@@ -457,12 +457,12 @@ namespace lornevia.data.dicom.codec
                     long valueLength = current.getLength();
                     if (valueLength == 0)
                     {
-                        current.setValue((java.nio.ByteBuffer)null);
+                        current.setValue(null);
                     }
                     else if (valueLength > 0x7fffffff)
                     {
                         input.skip(valueLength);
-                        current.setValue((java.nio.ByteBuffer)null);
+                        current.setValue(null);
                     }
                     else
                     {
@@ -484,12 +484,12 @@ namespace lornevia.data.dicom.codec
             long valueLength = current.getLength();
             if (valueLength == 0L)
             {
-                current.setValue((java.nio.ByteBuffer)null);
+                current.setValue(null);
             }
             else if (valueLength > 2147483647L)
             {
                 input.skip(valueLength);
-                current.setValue((java.nio.ByteBuffer)null);
+                current.setValue(null);
             }
             else
             {

@@ -288,7 +288,7 @@ namespace lornevia.data.dicom.codec
                if ((vr == 17999) || (vr == 16975) || (vr == 22351) || (vr == 20819) || (vr == 21589) || (vr == 20053))
                {
                   // OF, OB, OW, SQ, UT, UN
-                  headerBuffer.putShort((short)0);
+                  headerBuffer.putShort(0);
                   headerBuffer.putInt((int)((element.getLength() & 4294967295L)));
                   headerBuffer.limit(12);
                }
@@ -697,7 +697,7 @@ namespace lornevia.data.dicom.codec
             writeEncPixelHeader(null);
             // The icon is written as encapsulated pixel data with an empty offset table, a single
             // frame and an end mark. last is false, so the dataset is written later.
-            DataElement frame = new DataElement(-73728, 0, (long)icon.remaining(), 0L);
+            DataElement frame = new DataElement(-73728, 0, icon.remaining(), 0L);
             frame.setValue(icon);
             frame.type = DataElement.Type.PIXEL_FRAME;
             writeNext(frame, false, false);
@@ -730,7 +730,7 @@ namespace lornevia.data.dicom.codec
                // Frames are added without cloning, so the encoder keeps and later reads the
                // caller's buffers.
                ByteBuffer frameBuffer = frames[i];
-               DataElement frame = new DataElement(-73728, 0, (long)frameBuffer.remaining(), 0L);
+               DataElement frame = new DataElement(-73728, 0, frameBuffer.remaining(), 0L);
                frame.setValue(frameBuffer);
                frame.type = DataElement.Type.PIXEL_FRAME;
                writeNext(frame, false, false);
@@ -746,7 +746,7 @@ namespace lornevia.data.dicom.codec
             // The length is the first frame's size times the number of frames, so all frames must
             // be the same size and the array must not be empty.
             int length = frames[0].remaining() * frames.Length;
-            DataElement pixelData = new DataElement(2145386512, 16975, (long)length, 0L);
+            DataElement pixelData = new DataElement(2145386512, 16975, length, 0L);
             ByteBuffer pixels = ByteBuffer.allocate(length);
             for (int i = 0; i < frames.Length; i++)
             {
@@ -770,7 +770,7 @@ namespace lornevia.data.dicom.codec
          // Pixel data of undefined length (-1) opens the encapsulated subtree in writeNext.
          DataElement pixelData = new DataElement(2145386512, 16975, -1L, 0L);
          writeNext(pixelData, false, false);
-         DataElement offsetTable = new DataElement(-73728, 0, (long)count, 0L);
+         DataElement offsetTable = new DataElement(-73728, 0, count, 0L);
          if (count > 0)
          {
             ByteBuffer offsetBuffer = ByteBuffer.allocate(count * 4);
@@ -1073,11 +1073,11 @@ namespace lornevia.data.dicom.codec
                   if (innerElement.getVr() == 18773 || innerElement.getVr() == 16975 || innerElement.getVr() == 22351)
                   {
                      // VR is UI, OB, OW
-                     newBuf.put((sbyte)0);
+                     newBuf.put(0);
                   }
                   else
                   {
-                     newBuf.put((sbyte)32);
+                     newBuf.put(32);
                   }
                   innerElement.setValue(newBuf);
                   // The value has grown by one byte, so the stored length must be worked out

@@ -157,7 +157,7 @@ namespace lornevia.data.dicom.codec
 			if (attrDef.getNestedDataSetDefinitions().Length > 0)
 				nestedAttrDef = attrDef.getNestedDataSetDefinitions()[0];
 			else
-				nestedAttrDef = ((EntityDefinitionImpl)attrDef).getInfoset().getDataSetDefinition("Code");
+				nestedAttrDef = attrDef.getInfoset().getDataSetDefinition("Code");
 			
 			DataSet ret = new DataSet(nestedAttrDef);
 			DataTransformer cluster = new DatasetTransformer(ret);
@@ -507,7 +507,7 @@ namespace lornevia.data.dicom.codec
 						currentDefinition = (AttributeDefinition) privates.get(tag);
 						// Private groups are keyed by group and the high byte of the element. For
 						// example 0x00291010 and 0x002910FF share the key 0x00291000.
-						PrivateGroupDefinition pgd = (PrivateGroupDefinition) privateGroups.get((int) unchecked((uint) tag & (uint) 0xffffff00));
+						PrivateGroupDefinition pgd = (PrivateGroupDefinition) privateGroups.get((int) unchecked((uint) tag & 0xffffff00));
 						// A cached private definition is used again only if it still belongs to
 						// the group definition now in force, since one element number can mean
 						// different things under different creators.
@@ -867,52 +867,52 @@ namespace lornevia.data.dicom.codec
 					// OB, OW, SQ, UN and UT can have values longer than a 16-bit length allows.
 					// Every other class counts as having a 16-bit length, including class numbers
 					// that have no VR.
-					int maskAnyLengthVRs = 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.OB_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.OW_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.SQ_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.UN_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.UT_CLASS;
+					int maskAnyLengthVRs = 1 << OB_CLASS | 1 << OW_CLASS | 1 << SQ_CLASS | 1 << UN_CLASS | 1 << UT_CLASS;
 					int maskNotAnyLengthVRs = ~ (maskAnyLengthVRs);
 					maskHas16BitLength = maskNotAnyLengthVRs;
 					// Only these four classes may have an undefined length; UT may not.
-					int maskCanUndefineLength = (1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.OB_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.OW_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.SQ_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.UN_CLASS);
+					int maskCanUndefineLength = (1 << OB_CLASS | 1 << OW_CLASS | 1 << SQ_CLASS | 1 << UN_CLASS);
 					Adapter.maskCanUndefineLength = maskCanUndefineLength;
-					maskAllowsBackslash = 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.AE_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.AS_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.AT_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.CS_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.DA_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.DS_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.DT_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.FD_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.FL_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.IS_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.LO_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.LT_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.OB_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.OF_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.OW_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.PN_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.SH_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.SL_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.SS_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.ST_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.TM_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.UI_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.UL_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.UN_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.US_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.UT_CLASS;
+					maskAllowsBackslash = 1 << AE_CLASS | 1 << AS_CLASS | 1 << AT_CLASS | 1 << CS_CLASS | 1 << DA_CLASS | 1 << DS_CLASS | 1 << DT_CLASS | 1 << FD_CLASS | 1 << FL_CLASS | 1 << IS_CLASS | 1 << LO_CLASS | 1 << LT_CLASS | 1 << OB_CLASS | 1 << OF_CLASS | 1 << OW_CLASS | 1 << PN_CLASS | 1 << SH_CLASS | 1 << SL_CLASS | 1 << SS_CLASS | 1 << ST_CLASS | 1 << TM_CLASS | 1 << UI_CLASS | 1 << UL_CLASS | 1 << UN_CLASS | 1 << US_CLASS | 1 << UT_CLASS;
 					int maskAllowsTrimming = maskAllowsBackslash;
 					Adapter.maskAllowsTrimming = maskAllowsTrimming;
 					// These text classes follow the data set's specific character set in
 					// addStringValue.
-					int maskIsLocaleSpecific = 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.CS_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.LO_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.LT_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.PN_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.SH_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.ST_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.UC_CLASS | 1 << (int) lornevia.data.dicom.codec.DcmChannelCodec.UT_CLASS;
+					int maskIsLocaleSpecific = 1 << CS_CLASS | 1 << LO_CLASS | 1 << LT_CLASS | 1 << PN_CLASS | 1 << SH_CLASS | 1 << ST_CLASS | 1 << UC_CLASS | 1 << UT_CLASS;
 					Adapter.maskIsLocaleSpecific = maskIsLocaleSpecific;
-					hash(ValueRepresentation.VS, (int) lornevia.data.dicom.codec.DcmChannelCodec.VS_CLASS);
-					hash(ValueRepresentation.SQ, (int) lornevia.data.dicom.codec.DcmChannelCodec.SQ_CLASS);
-					hash(ValueRepresentation.UN, (int) lornevia.data.dicom.codec.DcmChannelCodec.UN_CLASS);
-					hash(ValueRepresentation.AE, (int) lornevia.data.dicom.codec.DcmChannelCodec.AE_CLASS);
-					hash(ValueRepresentation.AS, (int) lornevia.data.dicom.codec.DcmChannelCodec.AS_CLASS);
-					hash(ValueRepresentation.AT, (int) lornevia.data.dicom.codec.DcmChannelCodec.AT_CLASS);
-					hash(ValueRepresentation.CI, (int) lornevia.data.dicom.codec.DcmChannelCodec.CI_CLASS);
-					hash(ValueRepresentation.CS, (int) lornevia.data.dicom.codec.DcmChannelCodec.CS_CLASS);
-					hash(ValueRepresentation.DA, (int) lornevia.data.dicom.codec.DcmChannelCodec.DA_CLASS);
-					hash(ValueRepresentation.DS, (int) lornevia.data.dicom.codec.DcmChannelCodec.DS_CLASS);
-					hash(ValueRepresentation.DT, (int) lornevia.data.dicom.codec.DcmChannelCodec.DT_CLASS);
-					hash(ValueRepresentation.EV, (int) lornevia.data.dicom.codec.DcmChannelCodec.EV_CLASS);
-					hash(ValueRepresentation.FD, (int) lornevia.data.dicom.codec.DcmChannelCodec.FD_CLASS);
-					hash(ValueRepresentation.FL, (int) lornevia.data.dicom.codec.DcmChannelCodec.FL_CLASS);
-					hash(ValueRepresentation.IS, (int) lornevia.data.dicom.codec.DcmChannelCodec.IS_CLASS);
-					hash(ValueRepresentation.LO, (int) lornevia.data.dicom.codec.DcmChannelCodec.LO_CLASS);
-					hash(ValueRepresentation.LT, (int) lornevia.data.dicom.codec.DcmChannelCodec.LT_CLASS);
-					hash(ValueRepresentation.OB, (int) lornevia.data.dicom.codec.DcmChannelCodec.OB_CLASS);
-					hash(ValueRepresentation.OF, (int) lornevia.data.dicom.codec.DcmChannelCodec.OF_CLASS);
-					hash(ValueRepresentation.OW, (int) lornevia.data.dicom.codec.DcmChannelCodec.OW_CLASS);
-					hash(ValueRepresentation.PN, (int) lornevia.data.dicom.codec.DcmChannelCodec.PN_CLASS);
-					hash(ValueRepresentation.SH, (int) lornevia.data.dicom.codec.DcmChannelCodec.SH_CLASS);
-					hash(ValueRepresentation.SL, (int) lornevia.data.dicom.codec.DcmChannelCodec.SL_CLASS);
-					hash(ValueRepresentation.SS, (int) lornevia.data.dicom.codec.DcmChannelCodec.SS_CLASS);
-					hash(ValueRepresentation.ST, (int) lornevia.data.dicom.codec.DcmChannelCodec.ST_CLASS);
-					hash(ValueRepresentation.TM, (int) lornevia.data.dicom.codec.DcmChannelCodec.TM_CLASS);
-					hash(ValueRepresentation.UC, (int) lornevia.data.dicom.codec.DcmChannelCodec.UC_CLASS);
-					hash(ValueRepresentation.UI, (int) lornevia.data.dicom.codec.DcmChannelCodec.UI_CLASS);
-					hash(ValueRepresentation.UL, (int) lornevia.data.dicom.codec.DcmChannelCodec.UL_CLASS);
-					hash(ValueRepresentation.UN, (int) lornevia.data.dicom.codec.DcmChannelCodec.UN_CLASS);
-					hash(ValueRepresentation.UR, (int) lornevia.data.dicom.codec.DcmChannelCodec.UR_CLASS);
-					hash(ValueRepresentation.US, (int) lornevia.data.dicom.codec.DcmChannelCodec.US_CLASS);
-					hash(ValueRepresentation.UT, (int) lornevia.data.dicom.codec.DcmChannelCodec.UT_CLASS);
+					hash(ValueRepresentation.VS, VS_CLASS);
+					hash(ValueRepresentation.SQ, SQ_CLASS);
+					hash(ValueRepresentation.UN, UN_CLASS);
+					hash(ValueRepresentation.AE, AE_CLASS);
+					hash(ValueRepresentation.AS, AS_CLASS);
+					hash(ValueRepresentation.AT, AT_CLASS);
+					hash(ValueRepresentation.CI, CI_CLASS);
+					hash(ValueRepresentation.CS, CS_CLASS);
+					hash(ValueRepresentation.DA, DA_CLASS);
+					hash(ValueRepresentation.DS, DS_CLASS);
+					hash(ValueRepresentation.DT, DT_CLASS);
+					hash(ValueRepresentation.EV, EV_CLASS);
+					hash(ValueRepresentation.FD, FD_CLASS);
+					hash(ValueRepresentation.FL, FL_CLASS);
+					hash(ValueRepresentation.IS, IS_CLASS);
+					hash(ValueRepresentation.LO, LO_CLASS);
+					hash(ValueRepresentation.LT, LT_CLASS);
+					hash(ValueRepresentation.OB, OB_CLASS);
+					hash(ValueRepresentation.OF, OF_CLASS);
+					hash(ValueRepresentation.OW, OW_CLASS);
+					hash(ValueRepresentation.PN, PN_CLASS);
+					hash(ValueRepresentation.SH, SH_CLASS);
+					hash(ValueRepresentation.SL, SL_CLASS);
+					hash(ValueRepresentation.SS, SS_CLASS);
+					hash(ValueRepresentation.ST, ST_CLASS);
+					hash(ValueRepresentation.TM, TM_CLASS);
+					hash(ValueRepresentation.UC, UC_CLASS);
+					hash(ValueRepresentation.UI, UI_CLASS);
+					hash(ValueRepresentation.UL, UL_CLASS);
+					hash(ValueRepresentation.UN, UN_CLASS);
+					hash(ValueRepresentation.UR, UR_CLASS);
+					hash(ValueRepresentation.US, US_CLASS);
+					hash(ValueRepresentation.UT, UT_CLASS);
 				}
 			}
 		}

@@ -68,10 +68,10 @@ namespace lornevia.data.dicom.codec
 		private class DataContext
 		{
 			private ArrayList characterSets;
-			private short pixelRepresentation = (short)0;
-			private short waveformBits = (short)8;
-			private short audioSampleFormat = (short)0;
-			private short bitsAllocated = (short)8;
+			private short pixelRepresentation = 0;
+			private short waveformBits = 8;
+			private short audioSampleFormat = 0;
+			private short bitsAllocated = 8;
 
 			public virtual short getWaveformBits()
 			{
@@ -389,7 +389,7 @@ namespace lornevia.data.dicom.codec
 
 			public virtual void dispatch()
 			{
-				dispatch((Job)null);
+				dispatch(null);
 			}
 
 			/// <summary>
@@ -500,7 +500,7 @@ namespace lornevia.data.dicom.codec
 		            // The value is set to null so that only the tag, VR and length are emitted.
 		            // The frame bytes follow directly on the channel from the write jobs.
 		            el = new DataElement(2145386512, dcmVr, 0L, 0L);
-		            el.setValue((ByteBuffer)null);
+		            el.setValue(null);
 		            this.frames = frames;
 		        }
 

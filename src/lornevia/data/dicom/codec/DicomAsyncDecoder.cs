@@ -29,14 +29,14 @@ namespace lornevia.data.dicom.codec
 			// The same adapter instance serves as both Dictionary and AttrFactory, so a bulk
 			// provider set later reaches both roles.
 			adapter = new DcmChannelReader.Adapter();
-			decoder = new DcmChannelTransformer((Dictionary)adapter, (AttrFactory)adapter);
+			decoder = new DcmChannelTransformer(adapter, adapter);
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
 		public DicomAsyncDecoder(DcmInputChannel input) : base()
 		{
 			adapter = new DcmChannelReader.Adapter();
-			decoder = new DcmChannelTransformer((Dictionary)adapter, (AttrFactory)adapter, input);
+			decoder = new DcmChannelTransformer(adapter, adapter, input);
 		}
 
 		[JavaFlags(17)]
@@ -73,7 +73,7 @@ namespace lornevia.data.dicom.codec
 		public virtual void read(DataTransformer cluster, DcmIO input)
 		{
 			// Wraps the DcmIO in a channel so that the channel-based read can be used.
-			decoder.read(cluster, (ReadableByteChannel)new DcmInputIOChannel(input));
+			decoder.read(cluster, new DcmInputIOChannel(input));
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
