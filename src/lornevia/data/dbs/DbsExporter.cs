@@ -138,7 +138,7 @@ namespace lornevia.data.dbs
                 if (sopNumber == 0)
                     baseNumber = 0;
                 // Modality is read from the parent data set, with "OT" when no value is present.
-                string objectType = ((DataSet)node.getParent()).getStringAt(0x80060, 0, "OT");
+                string objectType = node.getParent().getStringAt(0x80060, 0, "OT");
                 // Pads the modality code to eight characters with zeros; a modality longer than
                 // eight characters would make Substring throw.
                 string sourceName = objectType + "00000000".Substring(objectType.Length);
@@ -150,7 +150,7 @@ namespace lornevia.data.dbs
                     // The instance number tag is read from this node, falling back to sopNumber +
                     // 1 when absent; baseNumber pushes the whole run up by 1000 each time a name
                     // collides, so an existing file is never overwritten.
-                    number = ((DataSet)node).getIntAt(0x200013, 0, sopNumber + 1) + baseNumber;
+                    number = node.getIntAt(0x200013, 0, sopNumber + 1) + baseNumber;
                     name = java.lang.Integer.toString(number);
                     // Name is always eight characters: the modality prefix padded with zeros, then
                     // the number overwriting the tail. Example: modality "OP", instance 12 gives
@@ -225,7 +225,7 @@ namespace lornevia.data.dbs
                                     for (int n = 0; n < instances.size(); n++)
                                     {
                                         DataNode instance = (DataNode)instances.get(n);
-                                        string sop = ((DataSet)instance).getStringAt(Dicom.sopInstanceUid, 0, "");
+                                        string sop = instance.getStringAt(Dicom.sopInstanceUid, 0, "");
                                         File file = outer().handler.file(instance, n, path);
                                                         DcmWriter writer = new DcmWriter(file.getPath());
                                         writer.setDicomContext(getContext());
@@ -348,7 +348,7 @@ namespace lornevia.data.dbs
             {
                 if (verbose)
                 {
-                    for (java.util.Iterator i = ((DataSet)node).iterator(); i.hasNext(); )
+                    for (java.util.Iterator i = node.iterator(); i.hasNext(); )
                     {
                         DataAttribute attribute = (DataAttribute)i.next();
                         if (attribute is StringAttribute && HANDLE_SPECIFIC_CHARSET)
@@ -357,7 +357,7 @@ namespace lornevia.data.dbs
                             // that has one, then reused for later nodes.
                             if (charset == null || charset.Length == 0)
                             {
-                                StringAttribute cset = (StringAttribute)((DataSet)node).get(0x80005);
+                                StringAttribute cset = (StringAttribute)node.get(0x80005);
                                 if (cset != null)
                                 {
                                     charset = cset.toDcmString();
@@ -409,13 +409,13 @@ namespace lornevia.data.dbs
                 {
                     // Non-verbose mode writes only the key attributes of the data set definition,
                     // skipping character set handling.
-                    int[] keys = outer().m_dcmSchema.getKeys(((DataSet)node).definition());
+                    int[] keys = outer().m_dcmSchema.getKeys(node.definition());
                     for (int index = 0; index < keys.Length; index++)
                     {
                         if (modality == null)
-                            writer.addAttribute(keys[index], ((DataSet)node).get(keys[index]), node, null);
+                            writer.addAttribute(keys[index], node.get(keys[index]), node, null);
                         else
-                            writer.addAttribute(keys[index], ((DataSet)node).get(keys[index]), node, modality);
+                            writer.addAttribute(keys[index], node.get(keys[index]), node, modality);
                     }
                 }
             }
@@ -534,7 +534,7 @@ namespace lornevia.data.dbs
             private bool valid(int tag, DataNode node, ModalityDefinition modality)
             {
                 AttributeDefinition attribute = ContextBroker.infospace().getAttributeDefinition(tag);
-                int affinity = attribute.getAffinity(modality, ((DataSet)node).definition());
+                int affinity = attribute.getAffinity(modality, node.definition());
                 bool ret;
                 if (affinity == 1)
                     ret = true;

@@ -337,7 +337,7 @@ namespace lornevia.data.dbs
 			System.DateTime epoch = new System.DateTime(1970, 1, 1);
 			long ticks = epoch.Ticks;
 			
-			return (long) (ticks / 10000000L);
+			return ticks / 10000000L;
 		}
 
 		/// <summary>
@@ -347,7 +347,7 @@ namespace lornevia.data.dbs
 		{
 			long ticks = System.DateTime.Now.Ticks;
 			
-			return (long) (ticks / 10000000L);
+			return ticks / 10000000L;
 		}
 
 		public virtual void setWakeupInterval(int wakeupInterval)

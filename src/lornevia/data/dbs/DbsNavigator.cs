@@ -14,11 +14,11 @@ public class DbsNavigator : DataSourceNavigator {
 
     // @java.lang.Override
     public  override System.Object MemberwiseClone() {
-        return new lornevia.data.dbs.DbsNavigator((lornevia.data.model.DataNavigator) this);
+        return new lornevia.data.dbs.DbsNavigator(this);
     }
 
     public DbsNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, lornevia.toolkit.database.DatabaseConnection source)
-             : base((DataEntity) cluster.getRoot(), 
+             : base(cluster.getRoot(), 
                     new DbsNavigator.Relay(cluster, errhan, source)) {
         DbsNavigator.DbsInfoset.init();
     }
@@ -159,7 +159,7 @@ public class DbsNavigator : DataSourceNavigator {
     public class Relay : lornevia.data.model.ActiveNavigator.Relay {
 
         public Relay(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, DatabaseConnection source)
-            : base((DataEntity) cluster.getRoot(), (lornevia.data.model.ActiveNavigator.Expander) null) {
+            : base(cluster.getRoot(), null) {
             this.sopLoader = new SopLoader(this);
             this.transferor = new TransferImpl(this);
             this.cluster = cluster;

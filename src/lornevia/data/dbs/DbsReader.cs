@@ -13,7 +13,7 @@ namespace lornevia.data.dbs{
  */
 public class DbsReader: DbsTransfer {
 
-public DbsReader(DatabaseConnection connection):this( connection,(DcmSchema)null) {
+public DbsReader(DatabaseConnection connection):this( connection, null) {
 expand(true);
 }
 
@@ -36,7 +36,7 @@ base.@override=@override;
  *  @return  boolean  true if override.
  */
 public virtual System.Boolean @override() {
-System.Boolean __ret = (System.Boolean)base.@override;return __ret;
+System.Boolean __ret = base.@override; return __ret;
 }
 
 /** 
@@ -54,7 +54,7 @@ base.expand=expand;
  *  @return  boolean  true if expand.
  */
 public virtual System.Boolean expand() {
-System.Boolean __ret = (System.Boolean)base.expand;return __ret;
+System.Boolean __ret = base.expand; return __ret;
 }
 
 /** 
@@ -68,7 +68,7 @@ System.Boolean __ret = (System.Boolean)base.expand;return __ret;
 public virtual AsyncResult read(DataTransformer sink,Schema.Table table,System.String query) {
 Worker worker=new Worker(this,sink,table,query);
 jobs.add(worker);
-AsyncResult result=(AsyncResult)worker;
+AsyncResult result= worker;
 return result;
 }
 
@@ -82,7 +82,7 @@ return result;
 public virtual AsyncResult read(DataTransformer sink,Record record) {
 Worker worker=new Worker(this,sink,record);
 jobs.add(worker);
-AsyncResult result=(AsyncResult)worker;
+AsyncResult result= worker;
 return result;
 }
 
@@ -95,10 +95,10 @@ public virtual java.util.Map data() {
 java.util.Map __ret = (retriever.state() is java.util.Map) ? (java.util.Map)retriever.state() : Command.EMPTY_MAP;return __ret;
 }
 public virtual Schema.Table table() {
-lornevia.toolkit.database.Schema.Table __ret = (Schema.Table)retriever.table;return __ret;
+lornevia.toolkit.database.Schema.Table __ret = retriever.table; return __ret;
 }
 public virtual System.Boolean verbose() {
-System.Boolean __ret = (System.Boolean)verboseMode;return __ret;
+System.Boolean __ret = verboseMode; return __ret;
 }
 public virtual void verbose(System.Boolean value) {
 verboseMode=value;
@@ -377,28 +377,28 @@ public WorkerTransferor(DbsReader.Worker worker) {
 this.worker=worker;
 }
 public override DcmSchema dcmSchema() {
-lornevia.data.dicom.DcmSchema __ret = (DcmSchema)worker.outer.m_dcmSchema;return __ret;
+lornevia.data.dicom.DcmSchema __ret = worker.outer.m_dcmSchema; return __ret;
 }
 public override Schema dbsSchema() {
-lornevia.toolkit.database.Schema __ret = (Schema)worker.outer.m_dbsSchema;return __ret;
+lornevia.toolkit.database.Schema __ret = worker.outer.m_dbsSchema; return __ret;
 }
 public override DataTransformer sink() {
-lornevia.data.DataTransformer __ret = (DataTransformer)worker.sink;return __ret;
+lornevia.data.DataTransformer __ret = worker.sink; return __ret;
 }
 public override DbsTransfer.ColumnSet columns() {
-lornevia.data.dbs.DbsTransfer.ColumnSet __ret = (DbsTransfer.ColumnSet)worker.outer.m_columns;return __ret;
+lornevia.data.dbs.DbsTransfer.ColumnSet __ret = worker.outer.m_columns; return __ret;
 }
 /// <summary>
 /// Always true for every attribute.
 /// </summary>
 public override System.Boolean skip(DataAttribute att) {
-System.Boolean __ret = (System.Boolean)true;return __ret;
+System.Boolean __ret = true; return __ret;
 }
 public override System.Boolean @override() {
-System.Boolean __ret = (System.Boolean)((DbsTransfer)worker.outer).@override;return __ret;
+System.Boolean __ret = ((DbsTransfer)worker.outer).@override; return __ret;
 }
 public override System.Boolean expand() {
-System.Boolean __ret = (System.Boolean)((DbsTransfer)worker.outer).expand;return __ret;
+System.Boolean __ret = ((DbsTransfer)worker.outer).expand; return __ret;
 }
 public override void complete(java.lang.Exception e) {
 worker.complete(e);

@@ -21,13 +21,13 @@ public virtual void setChainedEncoder(DicomContext.DicomTextEncoder chained) {
 encoder=chained;
 }
 public virtual DicomContext.DicomTextEncoder getChaninedEncoder() {
-DicomContext.DicomTextEncoder __ret = (DicomContext.DicomTextEncoder)encoder;return __ret;
+DicomContext.DicomTextEncoder __ret = encoder; return __ret;
 }
 public virtual System.String decode(sbyte[] value,System.String defaultCharset) {
-System.String __ret = (System.String)encoder.decode(value,defaultCharset);return __ret;
+System.String __ret = encoder.decode(value, defaultCharset); return __ret;
 }
 public virtual System.String decode(sbyte[] value,System.Int32 offset,System.Int32 len,System.String defaultCharset) {
-System.String __ret = (System.String)encoder.decode(value,offset,len,defaultCharset);return __ret;
+System.String __ret = encoder.decode(value, offset, len, defaultCharset); return __ret;
 }
 public virtual sbyte[] encode(StringAttribute value,java.util.ArrayList charsets,System.Object originator) {
 DbsTextEncoder self=this;

@@ -712,12 +712,12 @@ namespace lornevia.data.dbs
                 /// </summary>
                 public virtual void beginUpdate()
                 {
-                    ((lornevia.util.AtomicUpdateable) outer).beginUpdate();
+                    outer.beginUpdate();
                 }
 
                 public virtual void endUpdate()
                 {
-                    ((lornevia.util.AtomicUpdateable) outer).endUpdate();
+                    outer.endUpdate();
                 }
 
                 private Transferor _enclosing;

@@ -577,7 +577,7 @@ namespace lornevia.data.dbs
                     if (this.frameCount() > 0)
                     {
                         BulkAttribute bulks = (BulkAttribute)this.parent.infospace.createDataAttribute(0x7fe00010);
-                        bulks.set(0, (Bulk)this.frames);
+                        bulks.set(0, this.frames);
                         this.storeSet[0].set(bulks);
                         StringAttribute ts = (StringAttribute)this.parent.infospace.createDataAttribute(this.parent.m_columns.dadTransferSyntax);
                         ts.set(0, this.frames.getTransferSyntax());

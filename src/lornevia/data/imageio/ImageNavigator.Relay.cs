@@ -19,7 +19,7 @@ namespace lornevia.data.imageio
             /// reported to the error handler and skipped.
             /// </summary>
             public Relay(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, String[] dsn)
-                : base((DataEntity) cluster.getRoot(), (ActiveNavigator.Expander) null)
+                : base(cluster.getRoot(), null)
             {
                 this.cluster = cluster;
                 this.errhan = errhan;

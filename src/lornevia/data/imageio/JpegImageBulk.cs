@@ -89,7 +89,7 @@ namespace lornevia.data.imageio
         private int jfifGetShort(ByteBuffer inner)
         {
             // Masks to 16 bits so markers and sizes above 0x7FFF read as unsigned.
-            int result = (((int)(inner.getShort())) & 65535);
+            int result = (inner.getShort() & 65535);
             return result;
         }
         private int jfifGetShort(ByteBuffer hdr, int pos)

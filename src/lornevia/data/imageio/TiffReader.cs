@@ -210,7 +210,7 @@ namespace lornevia.data.imageio
 				TiffDecoder.Entry entry = dir.seek(297); // PageNumberTag
 				if (entry == null)
 				{
-					cluster.addAttribute(TAG_POSITION, new double[]{0, 0, ((System.Int32) enclosingInstance.imageNumber) * enclosingInstance.defaultThickness});
+					cluster.addAttribute(TAG_POSITION, new double[]{0, 0, enclosingInstance.imageNumber * enclosingInstance.defaultThickness});
 				}
 				cluster.addAttribute(TAG_INSTANCE_NUMBER, new java.lang.Integer(enclosingInstance.imageNumber));
 			}
@@ -418,7 +418,7 @@ namespace lornevia.data.imageio
 					{
 						short[] rgb = (short[]) entry.value();
 						int size = rgb.Length / 3;
-						short[] data = new short[]{(short) size, (short) 0, (short) 16};
+						short[] data = new short[]{(short) size, 0, 16 };
 						cluster.addAttribute(TAG_R_PALETTE_DESC, data);
 						cluster.addAttribute(TAG_G_PALETTE_DESC, data);
 						cluster.addAttribute(TAG_B_PALETTE_DESC, data);

@@ -141,8 +141,8 @@ namespace lornevia.data.imageio
       // Anything that is not a BulkMapping is cast to BulkStreaming, so the base reader must
       // return one of the two.
       return other is BulkMapping ?
-        (Bulk)new SplitMapping((BulkMapping)other,channel,planar) :
-        (Bulk)new SplitStreamer((BulkStreaming)other,channel,planar);
+        new SplitMapping((BulkMapping)other, channel, planar) :
+        new SplitStreamer((BulkStreaming)other, channel, planar);
     } else {
       return base.newBulkInstance(dir);
     }
@@ -202,7 +202,7 @@ namespace lornevia.data.imageio
 
         public String getTransferSyntax () {
           // The inner bulk must also be an EncodedBulk, or this cast throws.
-          return ((EncodedBulk)inner).getTransferSyntax();
+          return inner.getTransferSyntax();
         }
         public bool canRead () {
           return inner.canRead();
@@ -248,7 +248,7 @@ namespace lornevia.data.imageio
           this.planar = planar;
         }
         public String getTransferSyntax () {
-          return ((EncodedBulk)inner).getTransferSyntax();
+          return inner.getTransferSyntax();
         }
         public String getFileName () {
           return inner.getFileName();
@@ -277,7 +277,7 @@ namespace lornevia.data.imageio
             return inner.canSeek();
           }
           public String getTransferSyntax () {
-            return ((EncodedBulk)inner).getTransferSyntax();
+            return inner.getTransferSyntax();
           }
           public override int getLength () {
             return outer.planar ? inner.getLength() / 3 : inner.getLength();

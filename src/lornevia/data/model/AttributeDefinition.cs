@@ -450,7 +450,7 @@ namespace lornevia.data.model
     //JCS.Public
     public System.Collections.IEnumerable Values
     { //values()
-        get { return (System.Collections.IEnumerable)new ValuesEnumerable(this); }
+        get { return new ValuesEnumerable(this); }
     }
         /*JCS.Public*/
     public java.util.Collection values() {

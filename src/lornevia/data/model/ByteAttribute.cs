@@ -61,12 +61,12 @@ namespace lornevia.data.model
 
       public override void wipe(int fromIndex, int toIndex)
       {
-          java.util.Arrays.fill(bs, fromIndex, toIndex, (sbyte)0);
+          java.util.Arrays.fill(bs, fromIndex, toIndex, 0);
       }
 
       public override void wipe(object array, int fromIndex, int toIndex)
       {
-          java.util.Arrays.fill((sbyte[])array, fromIndex, toIndex, (sbyte)0);
+          java.util.Arrays.fill((sbyte[])array, fromIndex, toIndex, 0);
       }
 
       public override int capacity()
@@ -303,7 +303,7 @@ namespace lornevia.data.model
          System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
          for (int i = 0; i < _count; i++)
          {
-            stringBuilder.Append(((int)bs[i] & mask).ToString());
+            stringBuilder.Append((bs[i] & mask).ToString());
             stringBuilder.Append(' ');
          }
          stringBuilder.Length = stringBuilder.Length - 1;
@@ -323,7 +323,7 @@ namespace lornevia.data.model
          System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
          for (int i = 0; i < _count; i++)
          {
-            stringBuilder.Append(((int)bs[i] & mask).ToString());
+            stringBuilder.Append((bs[i] & mask).ToString());
             stringBuilder.Append('\\');
          }
          stringBuilder.Length = stringBuilder.Length - 1;

@@ -489,7 +489,7 @@ namespace lornevia.data.model
         [com.ms.vjsharp.cor.JavaFlags(17)]
         public void removeListener(DataAttribute.ChangeListener listener)
         {
-            multicaster.remove((java.util.EventListener)listener);
+            multicaster.remove(listener);
             _sinkCache = null;
         }
 

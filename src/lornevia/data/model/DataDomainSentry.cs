@@ -61,14 +61,14 @@ namespace lornevia.data.model
 
 
 
-        public DataDomainSentry(Qualifier qualifier) : base((DataSet)null)
+        public DataDomainSentry(Qualifier qualifier) : base(null)
         {
             this.qualifier = qualifier;
         }
 
 
 
-        public DataDomainSentry(DataSet subject, Qualifier qualifier) : base((DataSet)null)
+        public DataDomainSentry(DataSet subject, Qualifier qualifier) : base(null)
         {
             this.qualifier = qualifier;
             setDataSet(subject);

@@ -480,7 +480,7 @@ namespace lornevia.data.model
 		{
 			// An attribute's qualified name is the base prefix, then a colon, then the property
 			// name taken from the name table.
-			return this.type.Equals(XPathNodeType.Element) ? this.node.dataEntity.name() : (this.type.Equals(XPathNodeType.Attribute) ? (string)new java.lang.StringBuffer().append(this.relay.basePrefix()).append(":").append(this.relay.propertyName(this.properties()[this.cursor])).ToString() : (this.type.Equals(XPathNodeType.Namespace) ? this.localName() : this.relay.empty()));
+			return this.type.Equals(XPathNodeType.Element) ? this.node.dataEntity.name() : (this.type.Equals(XPathNodeType.Attribute) ? new java.lang.StringBuffer().append(this.relay.basePrefix()).append(":").append(this.relay.propertyName(this.properties()[this.cursor])).ToString() : (this.type.Equals(XPathNodeType.Namespace) ? this.localName() : this.relay.empty()));
 		}
 
 		public override string baseURI()
@@ -554,7 +554,7 @@ namespace lornevia.data.model
 			{
 				// A cursor past the infospace entries is the xml namespace, the same rule
 				// localName uses.
-				return this.cursor < this.relay.infospace.size() ? (string)this.relay.infospace.get(this.cursor).getNamespace() : this.relay.infospace.getNamespace("xml");
+				return this.cursor < this.relay.infospace.size() ? this.relay.infospace.get(this.cursor).getNamespace() : this.relay.infospace.getNamespace("xml");
 			}
 			return "";
 		}
@@ -818,7 +818,7 @@ namespace lornevia.data.model
 			if (this.type.Equals(XPathNodeType.Root))
 			{
 				// The first child of the root is always the relay root, with no parent node.
-				this.node = this.createNode(this.relay, (DataNavigator.Node)null, this.relay.root);
+				this.node = this.createNode(this.relay, null, this.relay.root);
 				this.type = XPathNodeType.Element;
 				this.cursor = 0;
 				return true;
@@ -970,7 +970,7 @@ namespace lornevia.data.model
 						while (this.node != null)
 						{
 							list.addLast(this.node);
-							this.node = ((DataNavigator.Node)this.node.parent);
+							this.node = node.parent;
 						}
 						while (list.size() > 0)
 						{
@@ -1006,7 +1006,7 @@ namespace lornevia.data.model
 		private void reconstruct(LinkedList stack)
 		{
 			DataEntity entity = (DataEntity)stack.removeFirst();
-			this.node = this.createNode(this.relay, (DataNavigator.Node)null, entity);
+			this.node = this.createNode(this.relay, null, entity);
 			while (stack.size() > 0)
 			{
 				entity = (DataEntity)stack.removeFirst();
@@ -1059,8 +1059,8 @@ namespace lornevia.data.model
 						{
 							return false;
 						}
-						anode = ((DataNavigator.Node)anode.parent);
-						tnode = ((DataNavigator.Node)tnode.parent);
+						anode = anode.parent;
+						tnode = tnode.parent;
 					}
 				}
 			}

@@ -183,7 +183,7 @@ namespace lornevia.data.model
 		public void  sort(java.util.Comparator comparator)
 		{
 			// Sorts the backing list directly, so no change events are raised for the reorder.
-			java.util.Collections.sort((java.util.List) inner.children, comparator);
+			java.util.Collections.sort(inner.children, comparator);
 		}
 		
 		/// <summary> Traverses this and all ancestor nodes of tree start with this node and sends requests to the given DataEntity.handler.
@@ -246,7 +246,7 @@ namespace lornevia.data.model
 						for (DataNode p = owner.getParent(); attr == null && p != null;)
 						{
 							attr = p.get(tag);
-							p = ((DataNode) p).getParent();
+							p = p.getParent();
 						}
 					}
 					DataAttribute tmpDataAttribute;
@@ -335,7 +335,7 @@ namespace lornevia.data.model
 			{
 				bool tmpBoolean;
 				bool tmpBoolean4;
-				tmpBoolean4 = ((java.util.AbstractCollection) children).containsAll(c);
+				tmpBoolean4 = children.containsAll(c);
 				tmpBoolean = tmpBoolean4;
 				return tmpBoolean;
 			}
@@ -660,7 +660,7 @@ namespace lornevia.data.model
 			{
 				java.util.List tmpList;
 				java.util.List tmpList4;
-				tmpList4 = ((java.util.AbstractList) children).subList(fromIndex, toIndex);
+				tmpList4 = children.subList(fromIndex, toIndex);
 				tmpList = tmpList4;
 				return tmpList;
 			}

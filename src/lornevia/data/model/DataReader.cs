@@ -19,7 +19,7 @@ public sealed partial class DataReader
  public static DataEntity read(java.io.Reader reader, Infospace infospace)
   {
    DataEntity s;
-   s = read(reader, (DataReader.Relay)null, infospace);
+   s = read(reader, null, infospace);
    return s;
   }
  
@@ -27,7 +27,7 @@ public sealed partial class DataReader
  public static DataEntity read(java.io.Reader reader, DataReader.Relay relay)
   {
    DataEntity s;
-   s = read(reader, relay, (Infospace)null);
+   s = read(reader, relay, null);
    return s;
   }
  
@@ -45,7 +45,7 @@ public sealed partial class DataReader
  public static DataEntity read(XmlReader reader, Infospace infospace)
   {
    DataEntity s;
-   s = read(reader, (DataReader.Relay)null, infospace);
+   s = read(reader, null, infospace);
    return s;
   }
  
@@ -53,7 +53,7 @@ public sealed partial class DataReader
  public static DataEntity read(XmlReader reader, DataReader.Relay relay)
   {
    DataEntity s;
-   s = read(reader, relay, (Infospace)null);
+   s = read(reader, relay, null);
    return s;
   }
  private DataReader(XmlReader reader, DataReader.Relay relay, Infospace infospace)
@@ -431,7 +431,7 @@ public sealed partial class DataReader
          newDef = new BasicDataSetDefinition(infoset, name);
          newDef.setBase(baseDef);
          newDef.setParent(parentDef);
-         infoset.add((ExtendedDataSetDefinition)newDef);
+         infoset.add(newDef);
          result = newDef;
         }
       }

@@ -54,7 +54,7 @@ namespace lornevia.data.model {
         
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
         public static DataSet read(Reader reader, Infospace infospace) {
-            DataSet set = ((DataSet)(read(new XmlReader(reader), infospace)));
+            DataSet set = read(new XmlReader(reader), infospace);
 
             return set;
         }

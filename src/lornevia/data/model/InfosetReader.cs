@@ -121,7 +121,7 @@ namespace lornevia.data.model
 
 			// Each namespace is loaded at most once per infospace; a loaded infoset is reused by
 			// later references.
-			Infoset p = (Infoset)space.get(ns);
+			Infoset p = space.get(ns);
 			if (p == null)
 			{
 				p = space.loadInfoset(prefix, ns);

@@ -504,7 +504,7 @@ namespace lornevia.data.model
             name = qname.Substring((colon + 1));
             // The attribute definition is tried first and the data set definition is the fallback.
             // A name found as an attribute therefore hides a data set with the same name.
-            dad = ((EntityDefinition)(infoset.getAttributeDefinition(name)));
+            dad = infoset.getAttributeDefinition(name);
             return ((dad == null) 
                         ? infoset.getDataSetDefinition(name)
                         : dad);

@@ -157,7 +157,7 @@ namespace lornevia.data.model
         {
             // Values are converted to Int32 first, so boxed numeric types of other widths are
             // accepted.
-            this.@set(i, ((int)(lornevia.util.Platform.Convert.toInt32(value))));
+            this.@set(i, lornevia.util.Platform.Convert.toInt32(value));
         }
         
         // -------------------------------------------------------------------------
@@ -168,14 +168,14 @@ namespace lornevia.data.model
             {
                 throw new IndexOutOfBoundsException();
             }
-            return ((int)(this.cw[i]));
+            return this.cw[i];
         }
         
         // -------------------------------------------------------------------------
         public void @set(int i, int value)
         {
             this.assertSetIndex(i);
-            this.cw[i] = ((int)(value));
+            this.cw[i] = value;
             this.dbNull = false;
             this.raiseChangedEvent();
         }
@@ -203,12 +203,12 @@ namespace lornevia.data.model
             else if ((lornevia.util.Platform.Convert.isIntArray(val) == true))
             {
                 int[] vals = ((int[])(val));
-                int adding = ((int)(vals.Length));
+                int adding = vals.Length;
                 // An empty array adds nothing but still clears dbNull and raises the changed
                 // event.
                 if ((adding > 0))
                 {
-                    int cap = ((int)(this._count + adding));
+                    int cap = this._count + adding;
                     if ((cap > this.maxOccurs()))
                     {
                         throw new IndexOutOfBoundsException();
@@ -222,7 +222,7 @@ namespace lornevia.data.model
             }
             else
             {
-                this.@add(((int)(lornevia.util.Platform.Convert.toInt32(val))));
+                this.@add(lornevia.util.Platform.Convert.toInt32(val));
             }
         }
         
@@ -235,7 +235,7 @@ namespace lornevia.data.model
             //  -----
             // 0 1     4 value(2)
             //    ^---------move (4 - 2) to (4 -2 + 1)
-            int metac = ((int)(this._count + 1));
+            int metac = this._count + 1;
             if ((metac > this.maxOccurs()))
             {
                 throw new IndexOutOfBoundsException();
@@ -256,7 +256,7 @@ namespace lornevia.data.model
             }
             else
             {
-                this.insert(index, ((int)(lornevia.util.Platform.Convert.toInt32(value))));
+                this.insert(index, lornevia.util.Platform.Convert.toInt32(value));
             }
         }
         
@@ -320,7 +320,7 @@ namespace lornevia.data.model
         // -------------------------------------------------------------------------
         public override int typeCode()
         {
-            return ((AttributeDefinition)(this.definition())).getTypeCode();
+            return this.definition().getTypeCode();
         }
         
         // -------------------------------------------------------------------------
@@ -341,20 +341,20 @@ namespace lornevia.data.model
                 // COMPARE
                 // Handles IS/SL/SS/UL/US
                 IntAttribute that = ((IntAttribute)(value));
-                int tot = ((int)(this._count));
+                int tot = this._count;
                 if ((tot > that._count))
                 {
-                    tot = ((int)(that._count));
+                    tot = that._count;
                 }
-                long mask = ((long)(this.mask()));
+                long mask = this.mask();
                 for (int i = 0; (i < tot); i++)
                 {
                     // The values are widened to long and masked. For type 16 this reads -1 as
                     // 4294967295, so unsigned values order correctly. For example, 0xFFFFFFFF
                     // compares as greater than 1.
-                    long lhs = ((long)((this.cw[i] & mask)));
-                    long rhs = ((long)((that.cw[i] & mask)));
-                    long diff = ((long)(lhs - rhs));
+                    long lhs = (this.cw[i] & mask);
+                    long rhs = (that.cw[i] & mask);
+                    long diff = lhs - rhs;
                     if ((diff != 0))
                     {
                         return ((diff >= 0) 
@@ -386,10 +386,10 @@ namespace lornevia.data.model
             else
             {
                 StringBuffer buffer = new StringBuffer();
-                long mask = ((long)(this.mask()));
+                long mask = this.mask();
                 for (int i = 0; (i < this._count); i++)
                 {
-                    buffer.append(Long.toString((((long)(this.cw[i])) & mask)));
+                    buffer.append(Long.toString((this.cw[i] & mask)));
                     buffer.append(' ');
                 }
                 // Removes the trailing separator. The loop always appends one, because _count > 0
@@ -411,10 +411,10 @@ namespace lornevia.data.model
             else
             {
                 StringBuffer buffer = new StringBuffer();
-                long mask = ((long)(this.mask()));
+                long mask = this.mask();
                 for (int i = 0; (i < this._count); i++)
                 {
-                    buffer.append(Long.toString((((long)(this.cw[i])) & mask)));
+                    buffer.append(Long.toString((this.cw[i] & mask)));
                     buffer.append('\\');
                 }
                 buffer.setLength((buffer.length() - 1));
@@ -468,7 +468,7 @@ namespace lornevia.data.model
             else
             {
                 this.cw = value;
-                this._count = ((int)(count));
+                this._count = count;
                 this.dbNull = false;
             }
             this.raiseChangedEvent();

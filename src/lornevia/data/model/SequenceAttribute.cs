@@ -22,7 +22,7 @@ namespace lornevia.data.model
             items = empty;
         }
 
-        public SequenceAttribute(SequenceAttribute source) : base((DataAttribute)source)
+        public SequenceAttribute(SequenceAttribute source) : base(source)
         {
             items = empty;
             dbNull = source.dbNull;
@@ -265,7 +265,7 @@ namespace lornevia.data.model
         public override DataEntity copy()
         {
             // A deep copy: each non-null item is copied in turn, and null items stay null.
-            SequenceAttribute result = new SequenceAttribute((EntityDefinition)(AttributeDefinition)(object)((DataEntity)this).definition);
+            SequenceAttribute result = new SequenceAttribute((AttributeDefinition)(object)((DataEntity)this).definition);
             result.ensureCapacity(size());
             for (int i = 0; i < size(); i++)
             {
@@ -491,7 +491,7 @@ namespace lornevia.data.model
                 // normal completion; an early return leaves it pushed.
                 path.add((object)this);
             }
-            java.util.Iterator iter = ((DataAttribute)this).iterator();
+            java.util.Iterator iter = this.iterator();
             while (iter.hasNext())
             {
                 DataSet item = (DataSet)(object)iter.next();

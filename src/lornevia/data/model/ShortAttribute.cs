@@ -36,7 +36,7 @@ namespace lornevia.data.model
         }
 
         public ShortAttribute(ShortAttribute source)
-            : base((DataAttribute)source)
+            : base(source)
         {
             items = empty;
             dbNull = source.dbNull;
@@ -96,13 +96,13 @@ namespace lornevia.data.model
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override void wipe(int fromIndex, int toIndex)
         {
-            java.util.Arrays.fill(items, fromIndex, toIndex, (short)0);
+            java.util.Arrays.fill(items, fromIndex, toIndex, 0);
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override void wipe(object array, int fromIndex, int toIndex)
         {
-            java.util.Arrays.fill((short[])array, fromIndex, toIndex, (short)0);
+            java.util.Arrays.fill((short[])array, fromIndex, toIndex, 0);
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]

@@ -11,7 +11,7 @@ namespace lornevia.data.model {
         #region Constructors
         [com.ms.vjsharp.cor.JavaFlags(0)]
         public StateChangedEventArgs(AbstractDataEntity source, StateChangeEvent change)
-            : base((System.String)null)
+            : base(null)
         {
             _source = (DataEntity)(object)source;
             _change = change;

@@ -118,7 +118,7 @@ namespace lornevia.data.model
 
 		public override void setAt(int i, Object value) {
 			if (value == null) {
-				@set(i, (String) null);
+				@set(i, null);
 			}
 			else {
 				// Arrays are rejected here; use @set(Object) or @add to store several values at

@@ -336,7 +336,7 @@ namespace lornevia.data.imagemanager.sql
 				System.Object val = res.GetValue(colIndex - 1);
 				if (val == System.DBNull.Value)
 					return null;
-				return (System.String) val.ToString();
+				return val.ToString();
 			}
 			
 			public virtual int getLevel()

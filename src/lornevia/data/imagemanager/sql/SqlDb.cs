@@ -59,7 +59,7 @@ namespace lornevia.data.imagemanager.sql
 			this.volumeInfos = new HashMap();
 			// Without any volume record, insertRecord would have nowhere to point
 			// createDataReference.
-			ResultValueSet results = (ResultValueSet) executeQuery("SELECT * FROM P10VolumeInfo", 5);
+			ResultValueSet results = executeQuery("SELECT * FROM P10VolumeInfo", 5);
 			try
 			{
 				while (results != null && results.next())
@@ -146,7 +146,7 @@ namespace lornevia.data.imagemanager.sql
 				buildWhereCondition(qrecords, buf);
 			buf.append(";");
 			int cnt = 0;
-			ResultValueSet res = executeQuery(((StringBuffer) buf).ToString(), 0);
+			ResultValueSet res = executeQuery(buf.ToString(), 0);
 			if (res != null)
 			{
 				if (res.next())
@@ -251,7 +251,7 @@ namespace lornevia.data.imagemanager.sql
 			}
 			buf.append(";");
 
-			ResultValueSet res = executeQuery(((StringBuffer) buf).ToString(), level);
+			ResultValueSet res = executeQuery(buf.ToString(), level);
 			if (res == null)
 				return ;
 			try
@@ -558,7 +558,7 @@ namespace lornevia.data.imagemanager.sql
 				pathCol = _enclosingInstance.getColumn("VolumePath", 5);
 				// The id is stored in upper case, e.g. "VolDefault" becomes "VOLDEFAULT", while
 				// the caller's map key stays in mixed case.
-				this.id = ((System.String) id).ToUpper();
+				this.id = id.ToUpper();
 				this.path = path;
 			}
 			
