@@ -251,12 +251,12 @@ private void readAttributes(CdmReader.Parser.Element element, string @alias)
         }
         else {
             if (tag != 0x20075082) {
-                string oldValue = (string)element.map.get((object)key);
+                string oldValue = (string)element.map.get(key);
                 if (oldValue != null) {
                     value = new System.Text.StringBuilder(oldValue).Append('\\').Append(value).ToString();
                 }
             }
-            element.map.put((object)key, (object)value);
+            element.map.put(key, value);
         }
     }
     moveToElement();
@@ -269,7 +269,7 @@ private string getSopClass(CdmReader.Parser.Element element)
     string modality = null;
     for ( /**/; element != null; element = element.parent) {
         if (com.ms.vjsharp.lang.StringImpl.equals(element.name, lornevia.data.dicom.Dicom.Series)) {
-            modality = (string)element.map.get((object)tag);
+            modality = (string)element.map.get(tag);
             break;
         }
     }
@@ -326,7 +326,7 @@ public virtual bool match(lornevia.data.model.DataNode node)
     int wildcards = 0;
     for (int i = 0; i < keys.Length; i++) {
         string value 
-            = (string)map.get((object)new java.lang.Integer(keys[i]));
+            = (string)map.get(new java.lang.Integer(keys[i]));
         if (value == null) {
             ++ wildcards;
         }
@@ -382,7 +382,7 @@ public virtual bool isMultiframe()
         tempReturn16 = true;
     }
     else {
-        count = (string)map.get((object)new java.lang.Integer(0x00280008));
+        count = (string)map.get(new java.lang.Integer(0x00280008));
         tempReturn16 = count == null ? false : true;
     }
     return tempReturn16;
@@ -624,7 +624,7 @@ public void setBulk(DataNode node, lornevia.data.model.Bulk bulk)
 {
     node.set(com.ms.vjsharp.lang.StringImpl.equals(lornevia.data.dicom.Dicom.Frame, node.name()) 
              ? 0x2001107D 
-             : 0x7FE00010, (object)bulk);
+             : 0x7FE00010, bulk);
 
     if (bulk is DeferredBulk) {
         lornevia.data.dicom.SoftcopyPresentation.enableContentRefiner(node);
@@ -735,7 +735,7 @@ public virtual void endDataset()
             break;
         }
         for (int i = 0; i < keys.Length; i++) {
-            object value = node.getAt(keys[i], 0, (object)null);
+            object value = node.getAt(keys[i], 0, null);
             if (value != null) {
                 relay.addAttribute(keys[i], value);
             }

@@ -78,14 +78,14 @@ namespace lornevia.data
 					System.String key = include[i];
 					while (key != null)
 					{
-						if (!list.contains((System.Object) key))
+						if (!list.contains(key))
 						{
-							list.add((System.Object) key);
+							list.add(key);
 						}
 						// Walks each requested key up its chain in the static parent map, so every
 						// ancestor name is included too; a key with no entry ends the walk.
 						// Duplicates are skipped, so the list stays unique.
-						key = !parent.containsKey((System.Object) key)?null:((System.String) parent.get((System.Object) key));
+						key = !parent.containsKey(key) ?null:((System.String) parent.get(key));
 					}
 				}
 			}
@@ -99,7 +99,7 @@ namespace lornevia.data
 			}
 			// A frame is written through its owning image, so the image becomes the anchor and the
 			// frame appears as one of its children.
-			if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
+			if (StringImpl.equals(node.name(), dicom.Dicom.Frame))
 			{
 				node = node.getParent();
 			}
@@ -162,7 +162,7 @@ namespace lornevia.data
 				{
 					writeElement(out_Renamed, node.getParent(), true, include);
 				}
-				if (include.contains((System.Object) translateNode(node)))
+				if (include.contains(translateNode(node)))
 				{
 					writeStartElementChecked(out_Renamed, node);
 					java.util.Iterator i = node.iterator();
@@ -306,7 +306,7 @@ namespace lornevia.data
 			System.String value_Renamed = (refAtt == null)?null:(System.String) refAtt.toXmlString();
 			if (value_Renamed == null)
 			{
-				if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
+				if (StringImpl.equals(node.name(), dicom.Dicom.Image))
 				{
 					java.util.Iterator i = node.children().iterator();
 					Bulk bulk = !i.hasNext()? node.getBulkAt(2145386512, 0, null):((DataSet) i.next()).getBulkAt(536940669, 0, null);
@@ -346,7 +346,7 @@ namespace lornevia.data
 					}
 					return true;
 				}
-				else if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
+				else if (StringImpl.equals(node.name(), dicom.Dicom.Frame))
 				{
 					DataSet dataSet = node;
 					Bulk bulk = dataSet.getBulkAt(536940669, 0, null);
@@ -362,7 +362,7 @@ namespace lornevia.data
 		{
 			value_Renamed = StringImpl.replace(value_Renamed, '\\', '/');
 			out_Renamed.writeAttributeString(translateTag(267520), value_Renamed);
-			if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Image) && node.children().size() > 0)
+			if (StringImpl.equals(node.name(), dicom.Dicom.Image) && node.children().size() > 0)
 			{
 				writeAttribute(out_Renamed, node.get(2621448));
 			}
@@ -455,21 +455,21 @@ namespace lornevia.data
 		public virtual System.String translateNode(DataNode entity)
 		{
 			DataNode dataNode = entity;
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Frame))
 				return "FRAME";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Image))
 				return "IMAGE";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Document))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Document))
 				return "DOCUMENT";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.PresentationState))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.PresentationState))
 				return "PRESENTATION";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Series))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Series))
 				return "SERIES";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Study))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Study))
 				return "STUDY";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Patient))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Patient))
 				return "PATIENT";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Root))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Root))
 				return "PATIENTS";
 			return null;
 		}
@@ -646,7 +646,7 @@ namespace lornevia.data
 				System.String sopClass = ds.getStringAt(528720, 0, null);
 				// Entries with this placeholder class UID get the NULL_STORAGE marker in place of
 				// a file ID.
-				System.String fileId = !StringImpl.equals("1.2.840.10008.0.0.0.0.0.0.0.0", (System.Object) sopClass)?ds.getStringAt(267520, 0, null):NULL_STORAGE;
+				System.String fileId = !StringImpl.equals("1.2.840.10008.0.0.0.0.0.0.0.0", sopClass) ?ds.getStringAt(267520, 0, null):NULL_STORAGE;
 				refmap.put(new SopReference(ds.getStringAt(528725, 0)), fileId);
 			}
 		}

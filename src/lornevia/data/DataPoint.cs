@@ -51,7 +51,7 @@ namespace lornevia.data
 			{
 				int[] copy = new int[point.Length];
 				this.point = copy;
-				java.lang.System.arraycopy((object)point, 0, (object)copy, 0, point.Length);
+				java.lang.System.arraycopy(point, 0, copy, 0, point.Length);
 			}
 			else
 			{
@@ -159,7 +159,7 @@ namespace lornevia.data
 		public int[] toArray()
 		{
 			int[] copy = new int[this.point.Length];
-			java.lang.System.arraycopy((object)this.point, 0, (object)copy, 0, this.point.Length);
+			java.lang.System.arraycopy(point, 0, copy, 0, this.point.Length);
 			return copy;
 		}
 

@@ -904,7 +904,7 @@ namespace lornevia.data
 						{
 							if (this_.image2state_.remove(change.node()) != null)
 							{
-								this_.scopedImages_.remove((object)change.node());
+								this_.scopedImages_.remove(change.node());
 								this_.recordChange(lornevia.data.model.StateTransition.Removed, change.node());
 							}
 							if (this_.additions_ != null)

@@ -9,7 +9,7 @@ namespace lornevia.data
 	/// </summary>
 	public class DataScopeCorrectorDeputy : AbstractEventDeputy, DataScope.Corrector
 	{
-		public DataScopeCorrectorDeputy(DataScopeCorrector handler) : base((Delegate) handler)
+		public DataScopeCorrectorDeputy(DataScopeCorrector handler) : base(handler)
 		{
 		}
 

@@ -9,7 +9,7 @@ namespace lornevia.data
 	/// </summary>
 	public class DataScopeMatcherDeputy : AbstractEventDeputy, DataScope.Matcher
 	{
-		public DataScopeMatcherDeputy(DataScopeMatcherHandler handler) : base((Delegate) handler)
+		public DataScopeMatcherDeputy(DataScopeMatcherHandler handler) : base(handler)
 		{
 		}
 

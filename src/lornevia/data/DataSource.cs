@@ -59,7 +59,7 @@ namespace lornevia.data
 				for (int index = 0; index < items.size(); index++)
 				{
 					Change item = get(index);
-					buf.append(((IntEnum) item.transition()).ToString()).append(':').append((object) item.node()).append(',');
+					buf.append(item.transition().ToString()).append(':').append(item.node()).append(',');
 				}
 				// Replaces the trailing comma with the closing brace. When there are no items, the
 				// space after the opening brace is replaced instead, giving "{}" at the end.

@@ -9,7 +9,7 @@ namespace lornevia.data
 	/// </summary>
 	public class DataSourceChangeEventDeputy : AbstractEventDeputy, DataSource.ChangeListener
 	{
-		public DataSourceChangeEventDeputy(DataSourceChangeEventHandler handler) : base((Delegate) handler)
+		public DataSourceChangeEventDeputy(DataSourceChangeEventHandler handler) : base(handler)
 		{
 		}
 

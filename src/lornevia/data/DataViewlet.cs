@@ -82,7 +82,7 @@ namespace lornevia.data
 			{
 				return null;
 			}
-			DataViewlet.Tuple tuple = (DataViewlet.Tuple) this.sop2tuple.@get((object) sopref);
+			DataViewlet.Tuple tuple = (DataViewlet.Tuple) this.sop2tuple.@get(sopref);
 			return tuple == null ? null : tuple.image;
 		}
 		
@@ -93,12 +93,12 @@ namespace lornevia.data
 		
 		public override DataNode presentation(lornevia.data.model.DataNode image)
 		{
-			return this.presention((DataViewlet.Tuple) this.image2tuple.@get((object) image));
+			return this.presention((DataViewlet.Tuple) this.image2tuple.@get(image));
 		}
 		
 		public override bool contains(lornevia.data.model.DataNode image)
 		{
-			return this.image2tuple.containsKey((object) image);
+			return this.image2tuple.containsKey(image);
 		}
 		
 		private DataNode presention(DataViewlet.Tuple tuple)
@@ -198,7 +198,7 @@ namespace lornevia.data
 			{
 				throw new java.lang.IllegalArgumentException();
 			}
-			DataViewlet.Tuple tuple = (DataViewlet.Tuple) this.image2tuple.@get((object) image);
+			DataViewlet.Tuple tuple = (DataViewlet.Tuple) this.image2tuple.@get(image);
 			if (tuple != null)
 			{
 				if ((state != null) && ((object) state != (object) tuple.state))
@@ -211,9 +211,9 @@ namespace lornevia.data
 			{
 				tuple = new DataViewlet.Tuple(image);
 				tuple.state = state;
-				this.images.@add(position.@get(0), (object) image);
-				this.image2tuple.put((object) image, (object) tuple);
-				this.sop2tuple.put((object) new SopReference(image), (object) tuple);
+				this.images.@add(position.@get(0), image);
+				this.image2tuple.put(image, tuple);
+				this.sop2tuple.put(new SopReference(image), tuple);
 				this.recordChange(lornevia.data.model.StateTransition.Added, image);
 			}
 		}
@@ -244,17 +244,17 @@ namespace lornevia.data
 		{
 			
 			DataViewlet.Tuple tuple = (DataViewlet.Tuple) this.image2tuple
-					.@remove((object) image);
+					.@remove(image);
 			if (null == tuple)
 			{
 				return null;
 			}
 			else
 			{
-				this.sop2tuple.@remove((object) new SopReference(image));
+				this.sop2tuple.@remove(new SopReference(image));
 				lornevia.data.model.DataNode state = tuple.state;
 				
-				this.images.@remove((object) image);
+				this.images.@remove(image);
 				this.recordChange(lornevia.data.model.StateTransition.Removed,
 						image);
 				return state;
@@ -310,7 +310,7 @@ namespace lornevia.data
 			{
 				this.sort();
 			}
-			return (DataViewlet.Tuple) this.image2tuple.@get((object) this.images.@get(i));
+			return (DataViewlet.Tuple) this.image2tuple.@get(this.images.@get(i));
 		}
 
 		private void sort()

@@ -278,7 +278,7 @@ namespace lornevia.data
             {
                 // Uses the given point's Equals, so a null argument throws; every matching
                 // position is returned, in ascending order.
-                if (point.Equals((object)this.points[i]))
+                if (point.Equals(this.points[i]))
                 {
                     partresult.add(new Integer(i));
                 }

@@ -221,7 +221,7 @@ namespace lornevia.data
 				}
 				enforced=true;
 				b.resume((MemoryBulk)(object)factory.bind
-					((DataSet)host));
+					(host));
 			}
 		}
 
@@ -276,7 +276,7 @@ namespace lornevia.data
 						exporter.thumbnail();
 					}
 					c.resume((MemoryBulk)(object)factory.bind(
-						(DataSet)host));
+                        host));
 				}
 				return preview;
 			}
@@ -505,7 +505,7 @@ namespace lornevia.data
 				{
 					exporting=true;
 					serial=this.outer.serial;
-					this.outer.raster.export((Proxy.Listener)this, null, options, Memory.Access.ReadWrite
+					this.outer.raster.export(this, null, options, Memory.Access.ReadWrite
 						);
 				}
 			}
@@ -945,7 +945,7 @@ namespace lornevia.data
 			ProgressiveBulkProvider a=new ProgressiveBulkProvider(new ProgressiveBulkSource(
 				node, info));
             info.channel().close();
-			((DataSet)node).set(2145386512, new ProgressiveBulkImpl(node, a,
+            node.set(2145386512, new ProgressiveBulkImpl(node, a,
 				this._relay));
 			return true;
 		}
@@ -955,13 +955,13 @@ namespace lornevia.data
 			 provider)
 		{
 			// Frame nodes are never given a progressive bulk.
-			if (StringImpl.equals(((EntityDefinition)((DataSet)node).definition
-				()).getQName(), (object)Dicom.Frame) || ((DataSet)node).getIntAt(2621448, 0, 0)>1
+			if (StringImpl.equals(node.definition
+                ().getQName(), Dicom.Frame) || node.getIntAt(2621448, 0, 0)>1
 				)
 			{
 				return false;
 			}
-			((DataSet)node).set(2145386512, new ProgressiveBulkImpl(node,
+            node.set(2145386512, new ProgressiveBulkImpl(node,
 				provider, this._relay));
 			return true;
 		}
@@ -1269,8 +1269,8 @@ namespace lornevia.data
 			// it is restored afterwards. For example, at position 1000 with a chunk of 4096 and a
 			// capacity of 3000, this read may fill only up to byte 3000.
 			int a= buffer.limit();
-			((java.nio.Buffer)this.buffer).limit(java.lang.Math.min(((java.nio.Buffer)this.buffer
-				).position()+this.chunk, ((java.nio.Buffer)this.buffer).capacity()));
+            buffer.limit(java.lang.Math.min(buffer
+                .position()+this.chunk, buffer.capacity()));
 			try
 			{
 				int b=channel.read(this.buffer);

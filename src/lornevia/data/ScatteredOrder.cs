@@ -33,7 +33,7 @@ result[0] = result[result.Length - 1] = 0;
 int count = 2;
 int level = 0;
 int limit = _knots[level];
-for (float step = (float)(result.Length); step >= 1d; step /= 2f)
+for (float step = result.Length; step >= 1d; step /= 2f)
 {
     for (float position = step / 2f; position < result.Length; position += step)
     {

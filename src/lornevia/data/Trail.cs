@@ -69,7 +69,7 @@ namespace lornevia.data
                 DataPoint[] points = p[i].points();
                 // Path results are concatenated in sequence order; each path's point count must
                 // match its count() for the offsets to line up.
-                System.Array.Copy((System.Array) points, 0, (System.Array) res, begin, points.Length);
+                System.Array.Copy(points, 0, res, begin, points.Length);
                 begin += points.Length;
             }
             return res;

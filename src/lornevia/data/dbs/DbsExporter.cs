@@ -167,7 +167,7 @@ namespace lornevia.data.dbs
 
             public virtual bool error(java.lang.Exception e)
             {
-                Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error((object)e);
+                Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error(e);
                 bool ret = false;
                 return ret;
             }
@@ -491,7 +491,7 @@ namespace lornevia.data.dbs
                         // complete.
                         if (req == Mandatoriness._1)
                         {
-                            Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error((object)("The attribute '" + dicomset.getAttributeDefinition(cuerr.intValue()).getName() + "' is mandatory for the SopClassUID:'" + sopClass + "'"));
+                            Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error("The attribute '" + dicomset.getAttributeDefinition(cuerr.intValue()).getName() + "' is mandatory for the SopClassUID:'" + sopClass + "'");
                         }
                         AttributeDefinition definition = dicomset.getAttributeDefinition(cuerr.intValue());
                         // Sequence attributes get an empty sequence rather than null.
@@ -521,7 +521,7 @@ namespace lornevia.data.dbs
                             Mandatoriness req = (Mandatoriness)attributesMap.get(new java.lang.Integer(tag));
                             if (req == Mandatoriness._1)
                             {
-                                Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error((object)("The attribute '" + dicomset.getAttributeDefinition(tag).getName() + "' is mandatory for the SopClassUID:'" + sopClass + "'"));
+                                Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error("The attribute '" + dicomset.getAttributeDefinition(tag).getName() + "' is mandatory for the SopClassUID:'" + sopClass + "'");
                             }
                         }
                         // Removing the tag marks it as supplied, so endDataset does not add it

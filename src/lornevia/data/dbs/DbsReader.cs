@@ -205,10 +205,10 @@ complete();
 /// Stays null until the worker completes, and then holds either the reference list or the failure.
 /// </summary>
 public override System.Object state() {
-System.Object __ret = (System.Object)((isCompleted()) ? result : null);return __ret;
+System.Object __ret = (isCompleted()) ? result : null; return __ret;
 }
 public override System.Object identity() {
-System.Object __ret = (System.Object)outer;return __ret;
+System.Object __ret = outer; return __ret;
 }
 
 public class AscendSelectorListener: AsyncResult.Listener {

@@ -26,7 +26,7 @@ namespace lornevia.data.dicom
 				return false;
 			// The character must round-trip unchanged through encoding and decoding; a replacement
 			// character or a change in length means it cannot be encoded.
-			byte[] e = encoding.GetBytes(new char[] { (char)character });
+			byte[] e = encoding.GetBytes(new char[] { character });
 			System.String s = encoding.GetString(e);
             return s.Length == 1 && s[0] == character;
 		}

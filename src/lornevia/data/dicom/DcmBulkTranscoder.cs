@@ -428,7 +428,7 @@ namespace lornevia.data.dicom {
 				public virtual void  completed(AsyncResult result) {
 					// Any state other than a Bulk makes the Work abort.
 					if (result.state() is Bulk)
-						enclInstance.schedule((Bulk) (System.Object) result.state());
+						enclInstance.schedule((Bulk)result.state());
 					else
 						enclInstance.abort(new IllegalStateException("invalid deferred bulk"));
 				}

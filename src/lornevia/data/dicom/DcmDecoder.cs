@@ -278,7 +278,7 @@ namespace lornevia.data.dicom
 				return defaultValue;
 			try
 			{
-				return (int) System.Convert.ToDouble(value is java.lang.Number ? ((java.lang.Number) value).doubleValue() : (object) value.ToString().Trim(), System.Globalization.CultureInfo.InvariantCulture);
+				return (int) System.Convert.ToDouble(value is java.lang.Number ? ((java.lang.Number) value).doubleValue() : value.ToString().Trim(), System.Globalization.CultureInfo.InvariantCulture);
 			}
 			catch (System.FormatException)
 			{

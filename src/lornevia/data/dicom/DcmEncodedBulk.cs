@@ -132,7 +132,7 @@ namespace lornevia.data.dicom {
         public virtual java.nio.ByteOrder order() {
             // Only this transfer syntax UID is big-endian; every other syntax is read as
             // little-endian.
-            java.nio.ByteOrder result = !com.ms.vjsharp.lang.StringImpl.equals("1.2.840.10008.1.2.2", (object) syntax) ? java.nio.ByteOrder.LITTLE_ENDIAN : java.nio.ByteOrder.BIG_ENDIAN;
+            java.nio.ByteOrder result = !com.ms.vjsharp.lang.StringImpl.equals("1.2.840.10008.1.2.2", syntax) ? java.nio.ByteOrder.LITTLE_ENDIAN : java.nio.ByteOrder.BIG_ENDIAN;
             return result;
         }
 
@@ -172,14 +172,14 @@ namespace lornevia.data.dicom {
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone() {
-            com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
             object result = base.MemberwiseClone();
             return result;
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string result = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
+            string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             return result;
         }
 
@@ -205,7 +205,7 @@ namespace lornevia.data.dicom {
             public PixelDataChannel(DcmEncodedBulk bulk, lornevia.data.dicom.channels.DcmInputChannel input, int frame) {
     outer = bulk;
     if (bulk == null) {
-        com.ms.vjsharp.lang.ObjectImpl.getClass((object) bulk);
+        com.ms.vjsharp.lang.ObjectImpl.getClass(bulk);
     }
     // Jumping to a frame start needs seeking, so a forward-only input is refused.
     if (!input.canSeek()) {
@@ -229,14 +229,14 @@ namespace lornevia.data.dicom {
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public override object MemberwiseClone() {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
                 object result = base.MemberwiseClone();
                 return result;
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
+                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 return result;
             }
         }
@@ -257,7 +257,7 @@ namespace lornevia.data.dicom {
             public EncapsulatedPixelDataChannel(DcmEncodedBulk bulk, lornevia.data.dicom.channels.DcmInputChannel input, int frame) : base(bulk, input, frame) {
     outer = bulk;
     if (bulk == null) {
-        com.ms.vjsharp.lang.ObjectImpl.getClass((object) bulk);
+        com.ms.vjsharp.lang.ObjectImpl.getClass(bulk);
     }
     item = java.nio.ByteBuffer.allocate(8).order(java.nio.ByteOrder.LITTLE_ENDIAN);
     remaining = 0;
@@ -350,7 +350,7 @@ namespace lornevia.data.dicom {
             public NativePixelDataChannel(DcmEncodedBulk bulk, lornevia.data.dicom.channels.DcmInputChannel input, int frame) : base(bulk, input, frame) {
     outer = bulk;
     if (bulk == null) {
-        com.ms.vjsharp.lang.ObjectImpl.getClass((object) bulk);
+        com.ms.vjsharp.lang.ObjectImpl.getClass(bulk);
     }
             }
 

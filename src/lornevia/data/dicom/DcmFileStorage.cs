@@ -80,7 +80,7 @@ using Tags = lornevia.data.dicom.Dicom;
 					context = DicomContext.getContext("DicomDefault");
 				this.context = context;
 				this.dirFile = dirFile;
-				int sep = dirFile.LastIndexOf((System.Char) java.io.File.separatorChar);
+				int sep = dirFile.LastIndexOf(java.io.File.separatorChar);
 				if (sep <= 0)
 				{
 					
@@ -389,7 +389,7 @@ using Tags = lornevia.data.dicom.Dicom;
 						return true;
 					if (match.CompareTo(value_Renamed) == 0)
 						return true;
-					int asIdx = match.IndexOf((System.Char) '*');
+					int asIdx = match.IndexOf('*');
 					if (asIdx >= 0)
 					{
 						if (asIdx == 0)

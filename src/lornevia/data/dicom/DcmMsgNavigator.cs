@@ -123,7 +123,7 @@ namespace lornevia.data.dicom
 		{
 			// A string context is resolved by name; any other type is ignored.
 			if (ctx is string)
-				ctx = (object) DicomContext.getContext((string)ctx);
+				ctx = DicomContext.getContext((string)ctx);
 			if (ctx is DicomContext)
 				relay().setDicomContext((DicomContext) ctx);
 		}
@@ -241,7 +241,7 @@ namespace lornevia.data.dicom
 					// fail.
 					if (attributeDefinition == null || tag == 0)
 						throw new IllegalStateException(new StringBuffer().append("Invalid filter tag: ").append(tagName).ToString());
-					this.filterKeys.put((object) new Integer(tag), (object) value);
+					this.filterKeys.put(new Integer(tag), value);
 				}
 			}
 
@@ -255,7 +255,7 @@ namespace lornevia.data.dicom
 					// the rest of the string one entry. Consecutive spaces give empty entries.
 					if (s[pos] == ' ')
 					{
-						arrayList.add((object) s.Substring(start, pos - start));
+						arrayList.add(s.Substring(start, pos - start));
 						start = pos + 1;
 					}
 					else if (s[pos] == '"')
@@ -263,13 +263,13 @@ namespace lornevia.data.dicom
 						int closing = s.IndexOf('"', pos + 1);
 						if (closing < 0)
 						{
-							arrayList.add((object) s.Substring(start));
+							arrayList.add(s.Substring(start));
 							return arrayList;
 						}
 						pos = closing;
 					}
 				}
-				arrayList.add((object) s.Substring(start));
+				arrayList.add(s.Substring(start));
 				return arrayList;
 			}
 
@@ -347,7 +347,7 @@ namespace lornevia.data.dicom
 					{
 						job = new DcmMsgNavigator.Relay.QueryJob(this, entity, origin);
 						this.jobPool.queueWorkItem(job);
-						aspects.set(3, (object) job);
+						aspects.set(3, job);
 					}
 				}
 				// Blocks with no timeout until the job completes, whether it succeeded, failed or
@@ -358,7 +358,7 @@ namespace lornevia.data.dicom
 				{
 					// The node is marked loaded even when the result was empty, cancelled or
 					// rejected, so it is not queried again on the next expansion.
-					aspects.set(1, (object) new java.lang.Boolean(true));
+					aspects.set(1, new java.lang.Boolean(true));
 					if (aspects.contains(3))
 						aspects.remove(3);
 				}
@@ -397,15 +397,15 @@ namespace lornevia.data.dicom
 					DirectDicomDeferredBulk.Retriever retriever = new DirectDicomDeferredBulk.Retriever(this.dicomContext, this.source, dataNode, target);
 					if (frameCount == 1)
 					{
-						((DataSet) dataNode).set(2145386512, (object) new DirectDicomDeferredBulk(retriever, 0));
+                        dataNode.set(2145386512, new DirectDicomDeferredBulk(retriever, 0));
 					}
 					else
 					{
 						for (int frame = 0; frame < frameCount; frame++)
 						{
 							DataNode frameNode = new DataNode(frameDefinition);
-							((DataSet) frameNode).set(536940668, (object) new Integer(frame));
-							((DataSet) frameNode).set(536940669, (object) new DirectDicomDeferredBulk(retriever, frame));
+                            frameNode.set(536940668, new Integer(frame));
+                            frameNode.set(536940669, new DirectDicomDeferredBulk(retriever, frame));
 							frameNode.setParent(dataNode);
 						}
 					}
@@ -419,7 +419,7 @@ namespace lornevia.data.dicom
 				this.expandNode(node, navy);
 				if (node.children().size() == 0)
 				{
-					leafs.add((object) node);
+					leafs.add(node);
 				}
 				else
 				{
@@ -470,7 +470,7 @@ namespace lornevia.data.dicom
 					this.originator = originator;
 					lock (owner.jobList)
 					{
-						owner.jobList.add((object) this);
+						owner.jobList.add(this);
 					}
 				}
 
@@ -479,7 +479,7 @@ namespace lornevia.data.dicom
 					object jobList = this.owner.jobList;
 					lock (jobList)
 					{
-						this.owner.jobList.remove((object) this);
+						this.owner.jobList.remove(this);
 					}
 					object mutex = this.mutex;
 					lock (mutex)
@@ -534,8 +534,8 @@ namespace lornevia.data.dicom
 						// response lacks them; a failed command is logged and null is returned.
 						int status = response.getIntAt(2304, 0, 3072);
 						string reason = response.getStringAt(2306, 0, "No reason");
-						string message = new StringBuffer().append("Command failed: ").append((object) failed).append(" , status 0x").append(Integer.toHexString(status)).append(", ").append(reason).ToString();
-						Logger.getLogger("lornevia.data.dicom").error((object) message);
+						string message = new StringBuffer().append("Command failed: ").append(failed).append(" , status 0x").append(Integer.toHexString(status)).append(", ").append(reason).ToString();
+						Logger.getLogger("lornevia.data.dicom").error(message);
 						return null;
 					}
 					ArrayList result = (ArrayList) res.state();
@@ -565,7 +565,7 @@ namespace lornevia.data.dicom
 							{
 								if (this.owner.filterKeys != null && this.owner.filterKeys.containsKey((object) new Integer(this.owner.matchingKeys[i])))
 								{
-									object filterValue = this.owner.filterKeys.get((object) new Integer(this.owner.matchingKeys[i]));
+									object filterValue = this.owner.filterKeys.get(new Integer(this.owner.matchingKeys[i]));
 									this.owner.qrSCU.setKey(this.owner.matchingKeys[i], filterValue);
 									continue;
 								}
@@ -692,12 +692,12 @@ namespace lornevia.data.dicom
 					DataNode dataNode = null;
 					// Study-root responses return one row per study, so rows with the same patient
 					// key are folded under a single patient node.
-					if (this.patients.containsKey((object) patientKey))
-						dataNode = (DataNode) this.patients.get((object) patientKey);
+					if (this.patients.containsKey(patientKey))
+						dataNode = (DataNode) this.patients.get(patientKey);
 					else
 					{
 						dataNode = this.createNode(indexModelRoot, res);
-						this.patients.put((object) patientKey, (object) dataNode);
+						this.patients.put(patientKey, dataNode);
 						dataNode.setParent(this.node);
 					}
 					// Each study row becomes a child built from the root's first child record
@@ -709,7 +709,7 @@ namespace lornevia.data.dicom
 					{
 						// The patient node is marked loaded because its studies came with this
 						// response; expanding it must not query again.
-						contextAspects.set(1, (object) new java.lang.Boolean(true));
+						contextAspects.set(1, new java.lang.Boolean(true));
 					}
 				}
 
@@ -728,12 +728,12 @@ namespace lornevia.data.dicom
 							int intAt = source.getIntAt(2621698, 0, -1);
 							int intAt2 = source.getIntAt(2621697, 0, -1);
 							if (intAt < 0 && intAt2 > 1)
-								source.set(2621698, (object) new Short((short) (intAt2 - 1)));
+								source.set(2621698, new Short((short)(intAt2 - 1)));
 						}
 						if (source.contains(tag))
                             dataNode.set(source.get(tag));
 					}
-					((DataSet) dataNode).aspects(this.owner.context).set(2, (object) def);
+                    dataNode.aspects(this.owner.context).set(2, def);
 					return dataNode;
 				}
 			}

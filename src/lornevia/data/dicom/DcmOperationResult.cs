@@ -255,7 +255,7 @@ namespace lornevia.data.dicom
 		public virtual DcmAsyncResult[] getResults()
 		{
 			if (!isCompleted()) return new DcmAsyncResult[0];
-			return (DcmAsyncResult[]) ((System.Object[]) results.toArray(new DcmAsyncResult[results.size()]));
+			return (DcmAsyncResult[])results.toArray(new DcmAsyncResult[results.size()]);
 		}
 
 

@@ -392,7 +392,7 @@ namespace lornevia.data.dicom
 			public virtual void addEntry(int tag, String name, ValueRepresentation vr, int minOccurs, int maxOccurs)
 			{
 				// The minimum count is not passed to the dictionary; only the maximum is kept.
-				DcmDicomTk.dcmDictAddEntry(tag, name, ((IntEnum) vr).ToString(), maxOccurs);
+				DcmDicomTk.dcmDictAddEntry(tag, name, vr.ToString(), maxOccurs);
 			}
 
 			public virtual void reconfigured(Infoset infoset)

@@ -762,8 +762,8 @@ namespace lornevia.data.dicom
                     this.xmlFileWriter.writeStartElement("service");
                     this.xmlFileWriter.writeAttributeString(
                         "name", currentService.name);
-                    Iterator paramKeyEnum = ((DicomContext.ParameterList)
-                        currentService).getParamList().iterator();
+                    Iterator paramKeyEnum =
+                        currentService.getParamList().iterator();
                     while (paramKeyEnum.hasNext())
                     {
                         string paramName = (string)paramKeyEnum.next();

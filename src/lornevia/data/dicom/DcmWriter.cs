@@ -28,7 +28,7 @@ namespace lornevia.data.dicom
 				this.enclosingThis = enclosingThis;
 				if (enclosingThis == null)
 				{
-					VB.ObjectImpl.getClass((System.Object) enclosingThis);
+					VB.ObjectImpl.getClass(enclosingThis);
 				}
 				_currentFrame = null;
 				_currentFrameIndex = 0;
@@ -170,7 +170,7 @@ namespace lornevia.data.dicom
 				
 				if (type != null)
 				{
-					int idx = type.IndexOf((System.Char) '\\');
+					int idx = type.IndexOf('\\');
 					if (idx >= 0)
 					{
 						type = type.Substring(0, (System.Math.Min(idx, type.Length)) - (0));
@@ -385,7 +385,7 @@ namespace lornevia.data.dicom
 				this.enclosingInstance = enclosingInstance;
 				if (enclosingInstance == null)
 				{
-					VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+					VB.ObjectImpl.getClass(enclosingInstance);
 				}
 			}
 			private DcmWriter enclosingInstance;
@@ -414,7 +414,7 @@ namespace lornevia.data.dicom
 			[VJ.JavaFlags(0x408001) ]
 			public override System.String ToString()
 			{
-                return VB.ObjectImpl.jloToString((System.Object) this);
+                return VB.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -452,7 +452,7 @@ namespace lornevia.data.dicom
 					this.enclosingInstance = enclosingInstance;
 					if (enclosingInstance == null)
 					{
-						VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+						VB.ObjectImpl.getClass(enclosingInstance);
 					}
 				}
 				
@@ -469,7 +469,7 @@ namespace lornevia.data.dicom
 				[VJ.JavaFlags(0x408001) ]
 				public override System.String ToString()
 				{
-                    return VB.ObjectImpl.jloToString((System.Object) this);
+                    return VB.ObjectImpl.jloToString(this);
 				}
 			}
 			
@@ -488,7 +488,7 @@ namespace lornevia.data.dicom
 
 					if (enclosingInstance == null)
 					{
-						VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+						VB.ObjectImpl.getClass(enclosingInstance);
 					}
 					len = - 1;
 					this.source = source;
@@ -570,7 +570,7 @@ namespace lornevia.data.dicom
 
 					if (enclosingInstance == null)
 					{
-						VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+						VB.ObjectImpl.getClass(enclosingInstance);
 					}
 					this.async = source;
 				}
@@ -633,7 +633,7 @@ namespace lornevia.data.dicom
 
 					if (enclosingInstance == null)
 					{
-						VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+						VB.ObjectImpl.getClass(enclosingInstance);
 					}
 					offset = 0;
 					address = 0;
@@ -722,7 +722,7 @@ namespace lornevia.data.dicom
 				InitBlock(enclosingInstance);
 				if (enclosingInstance == null)
 				{
-					VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+					VB.ObjectImpl.getClass(enclosingInstance);
 				}
 				frames = new java.util.ArrayList();
 			}
@@ -1461,7 +1461,7 @@ namespace lornevia.data.dicom
 					System.Object pinfo = tag.toArray();
 					if (pinfo is System.String)
 					{
-						pinfo = VB.StringImpl.getBytes(((System.Object) pinfo).ToString());
+						pinfo = VB.StringImpl.getBytes(pinfo.ToString());
 					}
 					if (pinfo is System.SByte[])
 					{
@@ -1500,7 +1500,7 @@ namespace lornevia.data.dicom
 				if (da is data.model.SequenceAttribute)
 				{
 					data.model.SequenceAttribute seq = (data.model.SequenceAttribute) da;
-					encoder.addAttribute((System.Object) null, seq.tag(), dicom.ValueRepresentation.SQ);
+					encoder.addAttribute(null, seq.tag(), dicom.ValueRepresentation.SQ);
 					for (int i = 0; i < seq.size(); i++)
 					{
 						data.model.DataSet cachedItem;
@@ -1528,7 +1528,7 @@ namespace lornevia.data.dicom
 			// write it again.
 			if (cachedAttributes._ffh != null)
 			{
-				encoder.addAttribute((System.Object) cachedAttributes._ffh, 0x20075084, dicom.ValueRepresentation.OB);
+				encoder.addAttribute(cachedAttributes._ffh, 0x20075084, dicom.ValueRepresentation.OB);
 				cachedAttributes._ffh = null;
 			}
 			dw.encodeValues(encoder, cachedAttributes.getDataset());
@@ -1567,7 +1567,7 @@ namespace lornevia.data.dicom
 		[VJ.JavaFlags(0x408005)]
 		public virtual System.Object MemberwiseClone()
 		{
-			VB.ObjectImpl.clone((System.Object) this);
+			VB.ObjectImpl.clone(this);
 			System.Object result = base.MemberwiseClone();
 			return result;
 		}
@@ -1575,7 +1575,7 @@ namespace lornevia.data.dicom
 		[VJ.JavaFlags(0x408001)]
 		public override System.String ToString()
 		{
-			System.String result = VB.ObjectImpl.jloToString((System.Object) this);
+			System.String result = VB.ObjectImpl.jloToString(this);
 			return result;
 		}
 	}

@@ -138,8 +138,8 @@ public class EncapsulatedFrameDecoder : lornevia.data.dicom.FrameDecoder, lornev
                 len += (int)(fragment.length);
             }
             nextFragmentPos = fragment.endPos();
-            decodedFrames[frameIndex] = new lornevia.data.dicom.DcmBulkStreaming(dis.getPeer(), (int)(
-                0), len, ts, syncRoot);
+            decodedFrames[frameIndex] = new lornevia.data.dicom.DcmBulkStreaming(dis.getPeer(),
+                0, len, ts, syncRoot);
         }
         frameIndex++;
         if (frameIndex >= frameCount) {

@@ -146,7 +146,7 @@ namespace lornevia.data.dicom
 				{
 					int num;
 					if (image == null || !image.definition().
-						isDerivedFrom(((DataEntity)image).infospace().
+						isDerivedFrom(image.infospace().
 						getDataSetDefinition(Dicom.Frame)))
 					{
 						num = 0;
@@ -163,7 +163,7 @@ namespace lornevia.data.dicom
 					flag = false;
 				}
 
-				if ((object)image is DataNode)
+				if (image is DataNode)
 				{
 					if (flag)
 					{
@@ -785,7 +785,7 @@ namespace lornevia.data.dicom
 							
 							if (!image.aspects(image).contains(536940645))
 							{
-								((DataSet)image).aspects((Context)image).set(
+                                image.aspects(image).set(
 									536940645, new java.util.ArrayList(4));
 							}
 							
@@ -1182,7 +1182,7 @@ namespace lornevia.data.dicom
 				}
 				
 				string instanceUid = 
-					(string)image.getAt(524312, 0, (object)"");
+					(string)image.getAt(524312, 0, "");
 
 				int pixelRepresentation = image.getIntAt(2621699, 0, 0);
 				this.copySequences(
@@ -1265,7 +1265,7 @@ namespace lornevia.data.dicom
 									{
 										if (!StringImpl.equals(
 											instanceUid, 
-											imageRef.getAt(528725, 0, (object)null)))
+											imageRef.getAt(528725, 0, null)))
                                         {
                                             continue;
                                         }
@@ -1434,8 +1434,8 @@ namespace lornevia.data.dicom
 						// equal go in order of appearance.
 						for (int j = 0; j < arrayList.size(); j++)
 						{
-							int index = 
-								((DataAttribute)sequenceAttribute).indexOf(
+							int index =
+                                sequenceAttribute.indexOf(
 								arrayList.get(j));
 							
                             sequenceAttribute.remove(index);
@@ -1469,7 +1469,7 @@ namespace lornevia.data.dicom
 					else
 					{
 						ShortAttribute shortAttribute = (ShortAttribute)
-							((DataEntity)dataSet).infospace().createDataAttribute(
+                            dataSet.infospace().createDataAttribute(
 								2633730, 2);
 						
 						shortAttribute.setAt(0, dataAttribute.getAt(0));
@@ -1519,10 +1519,10 @@ namespace lornevia.data.dicom
 					int bitDepth = origBitDepth;
 					for (int j = 8; j <= 14; j += 2)
 					{
-						if ((double)maxValue > 
-							Math.Pow(2.0, (double)j) && 
-							(double)maxValue < 
-							Math.Pow(2.0, (double)(j + 2)))
+						if (maxValue > 
+							Math.Pow(2.0, j) &&
+                            maxValue < 
+							Math.Pow(2.0, j + 2))
 						{
 							bitDepth = j + 2;
 							break;
@@ -1545,7 +1545,7 @@ namespace lornevia.data.dicom
 				else
 				{
 					result = obj.definition().isDerivedFrom(
-						((DataEntity)obj).infospace().getDataSetDefinition(name));
+                        obj.infospace().getDataSetDefinition(name));
 				}
 
 				return result;
@@ -1592,7 +1592,7 @@ namespace lornevia.data.dicom
 				}
 
 				string sopInstanceUid = 
-					(string)image.getAt(524312, 0, (object)null);
+					(string)image.getAt(524312, 0, null);
 				
 				if (sopInstanceUid == null)
 				{
@@ -1600,7 +1600,7 @@ namespace lornevia.data.dicom
 				}
 
 				string seriesUid = 
-					(string)parent.getAt(2097166, 0, (object)null);
+					(string)parent.getAt(2097166, 0, null);
 				
 				if (seriesUid == null)
 				{
@@ -1618,7 +1618,7 @@ namespace lornevia.data.dicom
 					}
 
 					if (!StringImpl.equals(seriesUid, 
-						dataSet.getAt(2097166, 0, (object)null)))
+						dataSet.getAt(2097166, 0, null)))
 					{
 						continue;
 					}
@@ -1646,8 +1646,8 @@ namespace lornevia.data.dicom
                         if (!StringImpl.equals(
 							sopInstanceUid, 
 							imageRef.getAt(
-							528725, 0, 
-							(object)null)))
+							528725, 0,
+                            null)))
                         {
                             continue;
                         }
@@ -1821,7 +1821,7 @@ namespace lornevia.data.dicom
 				else
 				{
 					int count = 0;
-					if ((object)dataAttribute is DoubleAttribute)
+					if (dataAttribute is DoubleAttribute)
 					{
 						double[] array = 
 							(double[])image.get(tag).toArray();
@@ -1834,7 +1834,7 @@ namespace lornevia.data.dicom
 							}
 						}
 					}
-					else if ((object)dataAttribute is IntAttribute)
+					else if (dataAttribute is IntAttribute)
 					{
 						int[] array2 = 
 							(int[])image.get(tag).toArray();
@@ -1847,7 +1847,7 @@ namespace lornevia.data.dicom
 							}
 						}
 					}
-					else if ((object)dataAttribute is FloatAttribute)
+					else if (dataAttribute is FloatAttribute)
 					{
 						float[] array3 = 
 							(float[])image.get(tag).toArray();
@@ -1860,7 +1860,7 @@ namespace lornevia.data.dicom
 							}
 						}
 					}
-					else if ((object)dataAttribute is ShortAttribute)
+					else if (dataAttribute is ShortAttribute)
 					{
 						short[] array4 = 
 							(short[])image.get(tag).toArray();
@@ -1964,8 +1964,8 @@ namespace lornevia.data.dicom
 				double rescaleIntercept = 0.0;
 				double rescaleSlope = 1.0;
 				
-				DataSet dataSet = (DataSet)((DataSet)state).getAt(
-					536940648, 0, (object)null);
+				DataSet dataSet = (DataSet)state.getAt(
+					536940648, 0, null);
 				
 				SequenceAttribute sequenceAttribute;
 				if (dataSet == null && 
@@ -1993,7 +1993,7 @@ namespace lornevia.data.dicom
 								rescaleSlope = 1.0;
 							}
 							
-							rescaleType = (string)image.getAt(2625620, 0, (object)"US");
+							rescaleType = (string)image.getAt(2625620, 0, "US");
 						}
 
 						dataSet.setAt(2625618, 0, rescaleIntercept);
@@ -2019,8 +2019,8 @@ namespace lornevia.data.dicom
 					}
 				}
 
-				dataSet = (DataSet)((DataSet)state).getAt(2634000, 0, 
-					(object)null);
+				dataSet = (DataSet)state.getAt(2634000, 0,
+                    null);
 
 				if (dataSet == null)
 				{
@@ -2102,19 +2102,19 @@ namespace lornevia.data.dicom
 						DataSet modalityLut;
 						if (hasPresentationState)
 						{
-							modalityLut = (DataSet)((DataSet)state).getAt(
-								536940648, 0, (object)null);
+							modalityLut = (DataSet)state.getAt(
+								536940648, 0, null);
 						
 							if (modalityLut != null)
 							{
 								modalityLut = (DataSet)modalityLut.getAt(
-									2633728, 0, (object)null);
+									2633728, 0, null);
 							}
 						}
 						else
 						{
-							modalityLut = (DataSet)((DataSet)image).getAt(
-								2633728, 0, (object)null);
+							modalityLut = (DataSet)image.getAt(
+								2633728, 0, null);
 						}
 
 						// A modality LUT changes the output range to the LUT's third descriptor
@@ -2133,11 +2133,11 @@ namespace lornevia.data.dicom
 						// Default window spans the full stored range mapped through the rescale:
 						// with min 0, max 4095, slope 1 and intercept 0 this gives center 2048 and
 						// width 4096.
-						double windowCenter = 0.5 * (double)(minValue + maxValue) * 
+						double windowCenter = 0.5 * (minValue + maxValue) * 
 							rescaleSlope + 0.5 + rescaleIntercept;
 						
 						double windowWidth = Math.Abs(
-							(double)(maxValue - minValue) * rescaleSlope) + 1.0;
+                            (maxValue - minValue) * rescaleSlope) + 1.0;
 						
 						// An explicit window width from the image replaces the computed default
 						// only when no referenced state was applied and the width is at least 1.
@@ -2175,8 +2175,8 @@ namespace lornevia.data.dicom
 					state.setAt(536940664, 0, 0);
 				}
 
-				dataSet = (DataSet)((DataSet)state).getAt(7340122, 0, 
-					(object)null);
+				dataSet = (DataSet)state.getAt(7340122, 0,
+                    null);
 				
 				if (dataSet == null)
 				{
@@ -2245,8 +2245,8 @@ namespace lornevia.data.dicom
 					state.setAt(536940673, 0, 0);
 				}
 
-				dataSet = (DataSet)((DataSet)state).getAt(536940650, 0, 
-					(object)null);
+				dataSet = (DataSet)state.getAt(536940650, 0,
+                    null);
 				if (dataSet == null)
 				{
 					dataSet = infospace.createDataSet(Dicom.
@@ -2315,7 +2315,7 @@ namespace lornevia.data.dicom
 							seq.set(i, null);
 							if (!parent.contains(7340033))
 							{
-								parent.set(((DataEntity)parent).infospace().
+								parent.set(parent.infospace().
 									createDataAttribute(7340033));
 							}
 
@@ -2596,8 +2596,8 @@ namespace lornevia.data.dicom
 					SoftcopyPresentation.Provider.hasEqualShutters(dest, source) && 
 					SoftcopyPresentation.Provider.hasEqualSpatialTrafos(dest, source) && 
 					!this.hasOverlayPlanes(source) && 
-					StringImpl.equals(((DataSet)source).getStringAt(
-					536940627, 0, ""), ((DataSet)dest).getStringAt(536940627, 0, ""));
+					StringImpl.equals(source.getStringAt(
+					536940627, 0, ""), dest.getStringAt(536940627, 0, ""));
 
 				return result;
 			}
@@ -3040,8 +3040,8 @@ namespace lornevia.data.dicom
 				{
 					if (SoftcopyPresentation.Provider.infoset == null)
 					{
-						SoftcopyPresentation.Provider.infoset = ((DataEntity)view.
-							image(points[0])).infospace().getInfosetByPrefix(
+						SoftcopyPresentation.Provider.infoset = view.
+                            image(points[0]).infospace().getInfosetByPrefix(
 							"dicom");
 					}
 					
@@ -3079,8 +3079,8 @@ namespace lornevia.data.dicom
 						if (series == null)
 						{
 							throw new java.lang.IllegalArgumentException(
-								"Image at " + 
-								((object)dataPoint).ToString() + 
+								"Image at " +
+                                dataPoint.ToString() + 
 								" has no parent Series.");
 						}
 						
@@ -3090,16 +3090,16 @@ namespace lornevia.data.dicom
 						if (seriesUid == null || StringImpl.equals(seriesUid, ""))
 						{
 							throw new java.lang.IllegalArgumentException(
-								"Image 'SeriesInstanceUid' at " + 
-								((object)dataPoint).ToString() + " is missing.");
+								"Image 'SeriesInstanceUid' at " +
+                                dataPoint.ToString() + " is missing.");
 						}
 						
 						DataNode study = series.getParent();
 						if (study == null)
 						{
 							throw new java.lang.IllegalArgumentException(
-								"Image at " + 
-								((object)dataPoint).ToString() + 
+								"Image at " +
+                                dataPoint.ToString() + 
 								" has no parent Study.");
 						}
 						
@@ -3110,8 +3110,8 @@ namespace lornevia.data.dicom
 							StringImpl.equals(studyUid, ""))
 						{
 							throw new java.lang.IllegalArgumentException(
-								"Image 'StudyInstanceUid' at " + 
-								((object)dataPoint).ToString() + " is missing.");
+								"Image 'StudyInstanceUid' at " +
+                                dataPoint.ToString() + " is missing.");
 						}
 						
 						string classUid = image.getStringAt(524310, 0, null);
@@ -3120,8 +3120,8 @@ namespace lornevia.data.dicom
 							StringImpl.equals(classUid, ""))
 						{
 							throw new java.lang.IllegalArgumentException(
-								"Image 'SopClassUid' at " + 
-								((object)dataPoint).ToString() + " is missing.");
+								"Image 'SopClassUid' at " +
+                                dataPoint.ToString() + " is missing.");
 						}
 						
 						string instanceUid = 
@@ -3131,8 +3131,8 @@ namespace lornevia.data.dicom
 							StringImpl.equals(instanceUid, ""))
 						{
 							throw new java.lang.IllegalArgumentException(
-								"Image 'SopInstanceUid' at " + 
-								((object)dataPoint).ToString() + " is missing.");
+								"Image 'SopInstanceUid' at " +
+                                dataPoint.ToString() + " is missing.");
 						}
 						
 						DataNode newState = 
@@ -3459,7 +3459,7 @@ namespace lornevia.data.dicom
 
 					SequenceAttribute sequenceAttribute = 
 						(SequenceAttribute)
-						((DataEntity)source).infospace().createDataAttribute(
+                        source.infospace().createDataAttribute(
 						536940645);
 
 					for (int i = 0; i < overlayPlanes.size(); i++)
@@ -3467,7 +3467,7 @@ namespace lornevia.data.dicom
 						DataSet dataSet = overlayPlanes.get(i);
 
 						DataSet overlay =
-							((DataEntity)source).infospace().createDataSet(
+                            source.infospace().createDataSet(
 							Dicom.OverlayPlane);
 
 						int bitPosition = dataSet.getIntAt(
@@ -3530,7 +3530,7 @@ namespace lornevia.data.dicom
 						}
 
 						dataSet.setAt(
-							536940549, 0, (int)(short)parentId);
+							536940549, 0, (short)parentId);
 
 						arrayList.add(dataSet);
 						if (!SoftcopyPresentation.Provider.hasChildren(dataSet))
@@ -3539,7 +3539,7 @@ namespace lornevia.data.dicom
 						}
 
 						dataSet.setAt(
-							536940616, 0, (int)(short)id[0]);
+							536940616, 0, (short)id[0]);
 
 						id[0]++;
 
@@ -3590,7 +3590,7 @@ namespace lornevia.data.dicom
 					string graphicType = graphic.getStringAt(7340067, 0);
 					
 					string constraint = graphic.getStringAt(
-						536940657, 0, (string)null);
+						536940657, 0, null);
 					
 					if (constraint == null)
 					{
@@ -4130,7 +4130,7 @@ namespace lornevia.data.dicom
 							else
 							{
 								dataSet.setAt(
-									536940616, 0, (int)(short)nextId[0]);
+									536940616, 0, (short)nextId[0]);
 
 								nextId[0]++;
 
@@ -4156,7 +4156,7 @@ namespace lornevia.data.dicom
 							SoftcopyPresentation.Provider.
 								verifyGraphicType(child);
 							
-							if (!((DataAttribute)sequenceAttribute).
+							if (!sequenceAttribute.
 								contains(child))
 							{
 								sequenceAttribute.add(child);
@@ -4309,7 +4309,7 @@ namespace lornevia.data.dicom
 					
 					for (int i = 0; i < layers.size(); i++)
 					{
-						string text = ((object)layers.get(i)).ToString();
+						string text = layers.get(i).ToString();
 						if (!arrayList.contains(text))
 						{
 							DataSet dataSet = glseq.infospace().
@@ -4624,7 +4624,7 @@ namespace lornevia.data.dicom
 				int instanceNumber)
 			{
 				SoftcopyPresentation.Provider.referencePseudoImage(
-					parent, instanceNumber, (DataAttribute)null);
+					parent, instanceNumber, null);
 			}
 
 			private static DataSet createImageReference(string classUid, 
@@ -4728,8 +4728,8 @@ namespace lornevia.data.dicom
 					}
 
 					DataAttribute attribute2 = set2.get(tag);
-					if ((object)attribute1 is SequenceAttribute && 
-						(object)attribute2 is SequenceAttribute)
+					if (attribute1 is SequenceAttribute &&
+                        attribute2 is SequenceAttribute)
 					{
 						if (!this.isEqual((SequenceAttribute)
 							attribute1, (SequenceAttribute)
@@ -4984,7 +4984,7 @@ namespace lornevia.data.dicom
 					}
 					
 					string classUid = image.getStringAt(
-						524310, 0, (string)null);
+						524310, 0, null);
 
 					if (classUid == null || 
 						StringImpl.equals(classUid, ""))
@@ -5603,8 +5603,8 @@ namespace lornevia.data.dicom
 				{
 					this.states = new java.util.ArrayList(1);
 					this.image = SoftcopyPresentation.Provider.image(node);
-					
-					((DataSet)this.image).setAspect(
+
+                    image.setAspect(
 						SoftcopyPresentation.Provider.ContentRefiner.refinerContext, 
 						1074221059, this);
 
@@ -5615,7 +5615,7 @@ namespace lornevia.data.dicom
 				{
 					this.states.clear();
                     image.removeListener(this);
-					((DataSet)this.image).remove(SoftcopyPresentation.Provider.
+                    image.remove(SoftcopyPresentation.Provider.
 						ContentRefiner.refinerContext);
 				}
 

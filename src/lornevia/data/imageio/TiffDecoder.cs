@@ -227,7 +227,7 @@ namespace lornevia.data.imageio
                 int denominator = this.decoder.getInt();
                 if (denominator != 0)
                 {
-                    return new Double((double)numerator / (double)denominator);
+                    return new Double(numerator / (double)denominator);
                 }
                 return new Double(0.0);
             }

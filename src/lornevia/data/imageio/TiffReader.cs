@@ -92,7 +92,7 @@ namespace lornevia.data.imageio
                         {
                             e_ = e;
                             {
-                                lornevia.util.Logger.getLogger(java.lang.Class.FromType(this.GetType())).error(((System.Object) e_).ToString());
+                                lornevia.util.Logger.getLogger(java.lang.Class.FromType(this.GetType())).error(e_.ToString());
                                 // The IOException is logged and replaced by an unchecked
                                 // IllegalStateException, so callers see no checked exception and
                                 // refcnt stays unchanged.
@@ -436,7 +436,7 @@ namespace lornevia.data.imageio
 				
 				case 297:    // PageNumberTag
 					short[] vv = (short[]) entry.value();
-					double z = ((double) vv[0]) * defaultThickness;
+					double z = vv[0] * defaultThickness;
 					cluster.addAttribute(TAG_POSITION, new double[]{0.0, 0.0, z});
 					break;
 				

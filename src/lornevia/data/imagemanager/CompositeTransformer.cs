@@ -91,7 +91,7 @@ namespace lornevia.data.imagemanager
       if (seq == null) {
         // Ensure only one attribute type, will replace existing
         // sequence attribute with same tag.
-        dataSet.set(tag,(object)null);
+        dataSet.set(tag, null);
         seq = (SequenceAttribute)dataSet.get(tag);
       }
       // The parent is pushed so endSequence can restore it; nested attributes then go into the new

@@ -66,12 +66,12 @@ namespace lornevia.data.model
 
       public override void wipe(int fromIndex, int toIndex)
       {
-          java.util.Arrays.fill((object[])br, fromIndex, toIndex, (object)null);
+          java.util.Arrays.fill(br, fromIndex, toIndex, null);
       }
 
       public override void wipe(object array, int fromIndex, int toIndex)
       {
-          java.util.Arrays.fill((object[])(Bulk[])array, fromIndex, toIndex, (object)null);
+          java.util.Arrays.fill((Bulk[])array, fromIndex, toIndex, null);
       }
 
       public override int capacity()
@@ -104,7 +104,7 @@ namespace lornevia.data.model
             if (array.Length <= maxOccurs())
             {
                alloc(0);
-               add((object)array);
+               add(array);
             }
             else
             {
@@ -202,7 +202,7 @@ namespace lornevia.data.model
             {
                throw new java.lang.IllegalArgumentException();
             }
-            insert(index, (object)array, array.Length);
+            insert(index, array, array.Length);
          }
       }
 

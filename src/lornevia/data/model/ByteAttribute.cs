@@ -97,7 +97,7 @@ namespace lornevia.data.model
                if (array.Length <= maxOccurs())
                {
                   alloc(0);
-                  add((object)array);
+                  add(array);
                }
                else
                {

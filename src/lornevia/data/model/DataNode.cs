@@ -115,13 +115,13 @@ namespace lornevia.data.model
 				// Moving from one parent to another is reported as Modified, and detaching with
 				// null is reported as Removed. A node that had no parent is reported as Added.
 				cause = (value != null) ? StateTransition.Modified : StateTransition.Removed;
-				((DataNode) _parent).children().remove((System.Object) this);
+                _parent.children().remove(this);
 			}
 			if (value != null)
 			{
 				// Adding the node to the new list sets its parent field through raiseAddedEvent.
 				// This method never assigns the field itself.
-				value.children().add((System.Object) this);
+				value.children().add(this);
 			}
 			raiseChangeEvent(this, - 1, cause);
 		}
@@ -148,7 +148,7 @@ namespace lornevia.data.model
 			// on normal completion, so when a non-null result comes back, the path still ends at
 			// the node that produced it.
 			if (path != null)
-				path.add((System.Object) this);
+				path.add(this);
 			java.util.Iterator it = inner.iterator();
 			while (it.hasNext())
 			{
@@ -209,7 +209,7 @@ namespace lornevia.data.model
 				return null;
 			}
 			if (path != null)
-				path.add((System.Object) this);
+				path.add(this);
 			// Recursion depth equals the node's depth. The path gains this node before its parent
 			// is visited.
 			o = _parent.traverseUpward(handler, relay, path);
@@ -317,7 +317,7 @@ namespace lornevia.data.model
 			{
 				System.Object[] tmpObjectArray;
 				System.Object[] tmpObjectArray2;
-				tmpObjectArray2 = (System.Object[]) children.toArray();
+				tmpObjectArray2 = children.toArray();
 				tmpObjectArray = tmpObjectArray2;
 				return tmpObjectArray;
 			}
@@ -326,7 +326,7 @@ namespace lornevia.data.model
 			{
 				System.Object[] tmpObjectArray;
 				System.Object[] tmpObjectArray2;
-				tmpObjectArray2 = (System.Object[]) children.toArray(a);
+				tmpObjectArray2 = children.toArray(a);
 				tmpObjectArray = tmpObjectArray2;
 				return tmpObjectArray;
 			}

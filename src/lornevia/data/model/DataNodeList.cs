@@ -72,7 +72,7 @@ namespace lornevia.data.model
          }
          set
          {
-             set(index, (object)value);
+             set(index, value);
          }
       }
 

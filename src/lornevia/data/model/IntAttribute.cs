@@ -138,7 +138,7 @@ namespace lornevia.data.model
                     throw new IndexOutOfBoundsException();
                 }
                 this.alloc(0);
-                this.@add((object)values);
+                this.@add(values);
             }
             else
             {
@@ -306,7 +306,7 @@ namespace lornevia.data.model
         {
             return ((value == null) 
                         ? -1
-                        : this.indexOf(((int)(lornevia.util.Platform.Convert.toInt32(value)))));
+                        : this.indexOf(lornevia.util.Platform.Convert.toInt32(value)));
         }
         
         // -------------------------------------------------------------------------
@@ -314,7 +314,7 @@ namespace lornevia.data.model
         {
             return ((value == null) 
                         ? -1
-                        : this.lastIndexOf(((int)(lornevia.util.Platform.Convert.toInt32(value)))));
+                        : this.lastIndexOf(lornevia.util.Platform.Convert.toInt32(value)));
         }
         
         // -------------------------------------------------------------------------

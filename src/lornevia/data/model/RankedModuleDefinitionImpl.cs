@@ -64,7 +64,7 @@ namespace lornevia.data.model {
                 return false;
             }
             // Rank is ignored here, matching GetHashCode; a null _module makes this throw.
-            return _module.Equals((object)other._module);
+            return _module.Equals(other._module);
         }
 
         public override int GetHashCode()
@@ -80,14 +80,14 @@ namespace lornevia.data.model {
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone()
         {
-            com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString()
         {
-            return com.ms.vjsharp.lang.ObjectImpl.jloToString((object)this);
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
         #endregion
     } // class RankedModuleDefinitionImpl

@@ -87,13 +87,13 @@ namespace lornevia.data.model
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override void wipe(int fromIndex, int toIndex)
         {
-            java.util.Arrays.fill((object[])items, fromIndex, toIndex, (object)null);
+            java.util.Arrays.fill(items, fromIndex, toIndex, null);
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override void wipe(object array, int fromIndex, int toIndex)
         {
-            java.util.Arrays.fill((object[])(DataSet[])array, fromIndex, toIndex, (object)null);
+            java.util.Arrays.fill((DataSet[])array, fromIndex, toIndex, null);
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -147,7 +147,7 @@ namespace lornevia.data.model
                     revoke(0, _count - 1);
                 }
                 alloc(0);
-                add((object)values);
+                add(values);
             }
         }
 
@@ -248,7 +248,7 @@ namespace lornevia.data.model
                 {
                     throw new java.lang.IllegalArgumentException();
                 }
-                insert(index, (object)values, values.Length);
+                insert(index, values, values.Length);
             }
         }
 
@@ -279,7 +279,7 @@ namespace lornevia.data.model
                 {
                     itemCopy = null;
                 }
-                result.add((object)itemCopy);
+                result.add(itemCopy);
             }
             return result;
         }
@@ -489,12 +489,12 @@ namespace lornevia.data.model
             {
                 // This attribute stays on path while its items are visited, and is popped only on
                 // normal completion; an early return leaves it pushed.
-                path.add((object)this);
+                path.add(this);
             }
             java.util.Iterator iter = this.iterator();
             while (iter.hasNext())
             {
-                DataSet item = (DataSet)(object)iter.next();
+                DataSet item = (DataSet)iter.next();
                 if (item == null)
                 {
                     result = handler.handle(null, relay, path);
@@ -557,7 +557,7 @@ namespace lornevia.data.model
                 // affect this attribute.
                 items = value;
                 _count = count;
-                java.util.Arrays.fill((object[])items, count, value.Length, (object)null);
+                java.util.Arrays.fill(items, count, value.Length, null);
                 invoke(items);
                 dbNull = false;
             }

@@ -131,7 +131,7 @@ namespace lornevia.data.model
                     throw new java.lang.IndexOutOfBoundsException();
                 }
                 alloc(0);
-                add((object)values);
+                add(values);
             }
             else
             {
@@ -199,7 +199,7 @@ namespace lornevia.data.model
                     ensureCapacity(newCount);
 
                     // The shorts are copied as raw bits, with no masking on the way in.
-                    lornevia.util.Platform.Convert.arraycopy((object)values, 0, items, _count, values.Length);
+                    lornevia.util.Platform.Convert.arraycopy(values, 0, items, _count, values.Length);
                     _count = newCount;
                 }
                 dbNull = false;

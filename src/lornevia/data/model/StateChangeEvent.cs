@@ -12,7 +12,7 @@ namespace lornevia.data.model
         private bool recurrent;
 
         #region Constructors
-        public StateChangeEvent(DataSet source, bool recurrent, StateChange[] entries) : base((object)source)
+        public StateChangeEvent(DataSet source, bool recurrent, StateChange[] entries) : base(source)
         {
             this.recurrent = recurrent;
             // The array is kept without copying, so the caller should not modify it afterwards; a
@@ -55,14 +55,14 @@ namespace lornevia.data.model
         public virtual java.util.Iterator iterator()
         {
             // A fixed-size view over the entries; removing through the iterator is not supported.
-            return java.util.Arrays.asList((object[])entries).iterator();
+            return java.util.Arrays.asList(entries).iterator();
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public override object MemberwiseClone()
         {
-            com.ms.vjsharp.lang.ObjectImpl.clone((object)this);
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
             return base.MemberwiseClone();
         }
         #endregion

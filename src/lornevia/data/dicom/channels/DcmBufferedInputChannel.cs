@@ -138,7 +138,7 @@ namespace lornevia.data.dicom.channels
 			{
 				throw new java.lang.IllegalStateException();
 			}
-			((Buffer) this.cache).position(
+            cache.position(
 					(int) (this.marks[--this.markp] - this.cacheBase));
 			if (this.markp == 0)
 			{
@@ -200,7 +200,7 @@ namespace lornevia.data.dicom.channels
 				return -1;
 			}
 			int dstCount = dst.remaining();
-			if ((dstCount <= ((Buffer) this.cache).remaining())
+			if ((dstCount <= cache.remaining())
 					|| this.eof)
 			{
 				// dst-count may be less than remaining
@@ -352,13 +352,13 @@ namespace lornevia.data.dicom.channels
 				{
 					actual = cache.remaining();
 				}
-				((Buffer) this.cache).position(((Buffer) this.cache).position()
+                cache.position(cache.position()
 						+ (int) actual);
 			}
 			else if (this.markOrigin < 0)
 			{
 				long skipped = this.skipper.skip(
-						actual - ((Buffer) this.cache).remaining());
+						actual - cache.remaining());
 				if (skipped < 0L)
 				{
 					this.eof = true;
@@ -379,7 +379,7 @@ namespace lornevia.data.dicom.channels
 				{
 					actual = cache.remaining();
 				}
-				((Buffer) this.cache).position(((Buffer) this.cache).position()
+                cache.position(cache.position()
 						+ (int) actual);
 			}
 			return actual;
@@ -389,9 +389,9 @@ namespace lornevia.data.dicom.channels
 		{
 			if (channel is DcmInputChannel)
 			{
-				return (((DcmInputChannel) channel).canSeek() ? (Skipper) new DcmChannelSkipper(
-						channel)
-						: new ReadableChannelSkipper(channel));
+				return (((DcmInputChannel) channel).canSeek() ? new DcmChannelSkipper(
+                        channel)
+                        : new ReadableChannelSkipper(channel));
 			}
 			return (channel is FileChannel
 					? new FileChannelSkipper(channel)
@@ -569,7 +569,7 @@ namespace lornevia.data.dicom.channels
 				{
 					this.outer().position(0L);
 					this.inner = new DcmBufferedInputChannel(
-							(ReadableByteChannel) this.outer());
+                             this.outer());
 					this.inner.skip(newPosition);
 				}
 			}

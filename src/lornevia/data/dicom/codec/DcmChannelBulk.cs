@@ -431,7 +431,7 @@ namespace lornevia.data.dicom.codec
 				[JavaFlags(32770)][EditorBrowsable(EditorBrowsableState.Never)]    private LazyBulk lazyBulk;
 				public override System.Object state()
 				{
-					return (!(lazyBulk.owner.fragmentedPixelData || !lazyBulk.owner.isMappableInput()))?(Object) new BulkMappingImpl(lazyBulk.owner, lazyBulk.frameIndex):(Object) new BulkStreamingImpl(lazyBulk.owner, lazyBulk.frameIndex);
+					return (!(lazyBulk.owner.fragmentedPixelData || !lazyBulk.owner.isMappableInput()))? new BulkMappingImpl(lazyBulk.owner, lazyBulk.frameIndex) : (Object) new BulkStreamingImpl(lazyBulk.owner, lazyBulk.frameIndex);
 				}
 				
 				public override System.Object identity()

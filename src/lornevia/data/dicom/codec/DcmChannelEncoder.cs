@@ -948,7 +948,7 @@ namespace lornevia.data.dicom.codec
                {
                   // second time: replace the former element
                   int idx = children.indexOf(lastChild);
-                  children.set(idx, (object)child);
+                  children.set(idx, child);
                }
                childMap.put(child.getInnerElement().getTag(), child); // maps the tag of the dataset element to the element-object.
             }

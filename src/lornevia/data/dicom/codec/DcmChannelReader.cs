@@ -674,7 +674,7 @@ namespace lornevia.data.dicom.codec
 			
 			public static int translateVr(ValueRepresentation vr)
 			{
-				return joe2vr.get(((IntEnum) vr).intValue());
+				return joe2vr.get(vr.intValue());
 			}
 			
 			public static ValueRepresentation translateVr(int vr)
@@ -692,7 +692,7 @@ namespace lornevia.data.dicom.codec
 			
 			private static void  hash(ValueRepresentation vr, int vrCode)
 			{
-				joe2vr.put(((IntEnum) vr).intValue(), vrCode);
+				joe2vr.put(vr.intValue(), vrCode);
 				vr2joe.put(vrCode, vr);
 			}
 			

@@ -134,7 +134,7 @@ namespace lornevia.data.dicom.codec
 			}
 			catch (IOException e)
 			{
-				logger.error((object)e);
+				logger.error(e);
 			}
 		}
 

@@ -108,7 +108,7 @@ namespace lornevia.data.imagemanager.sql
 				this.outer = _enclosingInstance;
 				if (_enclosingInstance == null)
 				{
-					((object) _enclosingInstance).GetType();
+                    _enclosingInstance.GetType();
 				}
 
 				this.@params = new java.util.ArrayList();
@@ -214,7 +214,7 @@ namespace lornevia.data.imagemanager.sql
 				this.outer = _enclosingInstance;
 				if (_enclosingInstance == null)
 				{
-					((object) _enclosingInstance).GetType();
+                    _enclosingInstance.GetType();
 				}
 
 				this.closed = false;

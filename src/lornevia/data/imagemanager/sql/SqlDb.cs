@@ -549,7 +549,7 @@ namespace lornevia.data.imagemanager.sql
 				this.outer = _enclosingInstance;
 				if (_enclosingInstance == null)
 				{
-					((object) _enclosingInstance).GetType();
+                    _enclosingInstance.GetType();
 				}
 				
 				// Column 0 is volumeID, because Table moves the unique key there.
@@ -611,7 +611,7 @@ namespace lornevia.data.imagemanager.sql
 				this.outer = _enclosingInstance;
 				if (_enclosingInstance == null)
 				{
-					((object) _enclosingInstance).GetType();
+                    _enclosingInstance.GetType();
 				}
 
 				this.insertPrep = null;
