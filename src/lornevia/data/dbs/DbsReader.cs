@@ -36,7 +36,7 @@ base.@override=@override;
  *  @return  boolean  true if override.
  */
 public virtual System.Boolean @override() {
-System.Boolean __ret = base.@override; return __ret;
+return base.@override;
 }
 
 /** 
@@ -54,7 +54,7 @@ base.expand=expand;
  *  @return  boolean  true if expand.
  */
 public virtual System.Boolean expand() {
-System.Boolean __ret = base.expand; return __ret;
+return base.expand;
 }
 
 /** 
@@ -92,13 +92,13 @@ public RetrieveCommand.Result retriever;
 public java.util.Iterator records;
 private System.Boolean verboseMode;
 public virtual java.util.Map data() {
-java.util.Map __ret = (retriever.state() is java.util.Map) ? (java.util.Map)retriever.state() : Command.EMPTY_MAP;return __ret;
+return (retriever.state() is java.util.Map) ? (java.util.Map)retriever.state() : Command.EMPTY_MAP;
 }
 public virtual Schema.Table table() {
-lornevia.toolkit.database.Schema.Table __ret = retriever.table; return __ret;
+return retriever.table;
 }
 public virtual System.Boolean verbose() {
-System.Boolean __ret = verboseMode; return __ret;
+return verboseMode;
 }
 public virtual void verbose(System.Boolean value) {
 verboseMode=value;
@@ -160,11 +160,11 @@ stage[current].retriever=new RetrieveCommand(record.table()).add(outer.m_columns
 stage[current].retriever.notify(ascendRetriever);
 }
 private System.Int32 level(DataSetDefinition dsd) {
-System.Int32 __ret = ((java.lang.Integer)DbsReader.iod2level.get(dsd)).intValue();return __ret;
+return ((java.lang.Integer)DbsReader.iod2level.get(dsd)).intValue();
 }
 private Schema.Table parent(Schema.Table table) {
 lornevia.data.model.DataSetDefinition dsd=outer.table2iod(table);
-lornevia.toolkit.database.Schema.Table __ret = (Schema.Table)((dsd == null) ? null : outer.iod2table(dsd.getParent()));return __ret;
+return (Schema.Table)((dsd == null) ? null : outer.iod2table(dsd.getParent()));
 }
 /// <summary>
 /// Series rows have no fixed child: the child table comes from the row's modality, and a frame
@@ -205,10 +205,10 @@ complete();
 /// Stays null until the worker completes, and then holds either the reference list or the failure.
 /// </summary>
 public override System.Object state() {
-System.Object __ret = (isCompleted()) ? result : null; return __ret;
+return (isCompleted()) ? result : null;
 }
 public override System.Object identity() {
-System.Object __ret = outer; return __ret;
+return outer;
 }
 
 public class AscendSelectorListener: AsyncResult.Listener {
@@ -377,28 +377,28 @@ public WorkerTransferor(DbsReader.Worker worker) {
 this.worker=worker;
 }
 public override DcmSchema dcmSchema() {
-lornevia.data.dicom.DcmSchema __ret = worker.outer.m_dcmSchema; return __ret;
+return worker.outer.m_dcmSchema;
 }
 public override Schema dbsSchema() {
-lornevia.toolkit.database.Schema __ret = worker.outer.m_dbsSchema; return __ret;
+return worker.outer.m_dbsSchema;
 }
 public override DataTransformer sink() {
-lornevia.data.DataTransformer __ret = worker.sink; return __ret;
+return worker.sink;
 }
 public override DbsTransfer.ColumnSet columns() {
-lornevia.data.dbs.DbsTransfer.ColumnSet __ret = worker.outer.m_columns; return __ret;
+return worker.outer.m_columns;
 }
 /// <summary>
 /// Always true for every attribute.
 /// </summary>
 public override System.Boolean skip(DataAttribute att) {
-System.Boolean __ret = true; return __ret;
+return true;
 }
 public override System.Boolean @override() {
-System.Boolean __ret = ((DbsTransfer)worker.outer).@override; return __ret;
+return ((DbsTransfer)worker.outer).@override;
 }
 public override System.Boolean expand() {
-System.Boolean __ret = ((DbsTransfer)worker.outer).expand; return __ret;
+return ((DbsTransfer)worker.outer).expand;
 }
 public override void complete(java.lang.Exception e) {
 worker.complete(e);

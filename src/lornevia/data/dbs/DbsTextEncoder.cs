@@ -21,13 +21,13 @@ public virtual void setChainedEncoder(DicomContext.DicomTextEncoder chained) {
 encoder=chained;
 }
 public virtual DicomContext.DicomTextEncoder getChaninedEncoder() {
-DicomContext.DicomTextEncoder __ret = encoder; return __ret;
+return encoder;
 }
 public virtual System.String decode(sbyte[] value,System.String defaultCharset) {
-System.String __ret = encoder.decode(value, defaultCharset); return __ret;
+return encoder.decode(value, defaultCharset);
 }
 public virtual System.String decode(sbyte[] value,System.Int32 offset,System.Int32 len,System.String defaultCharset) {
-System.String __ret = encoder.decode(value, offset, len, defaultCharset); return __ret;
+return encoder.decode(value, offset, len, defaultCharset);
 }
 public virtual sbyte[] encode(StringAttribute value,java.util.ArrayList charsets,System.Object originator) {
 DbsTextEncoder self=this;

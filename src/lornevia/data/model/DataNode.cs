@@ -279,65 +279,37 @@ namespace lornevia.data.model
 		{
 			public override int size()
 			{
-				int tmpInt;
-				int tmpInt2;
-				tmpInt2 = children.size();
-				tmpInt = tmpInt2;
-				return tmpInt;
+				return children.size();
 			}
 			
 			public override bool isEmpty()
 			{
-				bool tmpBoolean;
-				bool tmpBoolean2;
-				tmpBoolean2 = children.isEmpty();
-				tmpBoolean = tmpBoolean2;
-				return tmpBoolean;
+				return children.isEmpty();
 			}
 			
 			public override bool contains(System.Object o)
 			{
-				bool tmpBoolean;
-				bool tmpBoolean3;
-				tmpBoolean3 = children.contains(o);
-				tmpBoolean = tmpBoolean3;
-				return tmpBoolean;
+				return children.contains(o);
 			}
 			
 			public override java.util.Iterator iterator()
 			{
-				java.util.Iterator tmpIEnumerator;
-				java.util.Iterator tmpIEnumerator2;
-				tmpIEnumerator2 = new lornevia.util.IteratorBase(this);
-				tmpIEnumerator = tmpIEnumerator2;
-				return tmpIEnumerator;
+				return new lornevia.util.IteratorBase(this);
 			}
 			
 			public override System.Object[] toArray()
 			{
-				System.Object[] tmpObjectArray;
-				System.Object[] tmpObjectArray2;
-				tmpObjectArray2 = children.toArray();
-				tmpObjectArray = tmpObjectArray2;
-				return tmpObjectArray;
+				return children.toArray();
 			}
 			
 			public override System.Object[] toArray(System.Object[] a)
 			{
-				System.Object[] tmpObjectArray;
-				System.Object[] tmpObjectArray2;
-				tmpObjectArray2 = children.toArray(a);
-				tmpObjectArray = tmpObjectArray2;
-				return tmpObjectArray;
+				return children.toArray(a);
 			}
 			
 			public override bool containsAll(java.util.Collection c)
 			{
-				bool tmpBoolean;
-				bool tmpBoolean4;
-				tmpBoolean4 = children.containsAll(c);
-				tmpBoolean = tmpBoolean4;
-				return tmpBoolean;
+				return children.containsAll(c);
 			}
 			
 			private void  raiseAddedEvent(DataNode n, int index)
@@ -560,29 +532,17 @@ namespace lornevia.data.model
 			
 			public override bool Equals(System.Object o)
 			{
-				bool tmpBoolean;
-				bool tmpBoolean5;
-				tmpBoolean5 = base.Equals(o);
-				tmpBoolean = tmpBoolean5;
-				return tmpBoolean;
+				return base.Equals(o);
 			}
 			
 			public override int GetHashCode()
 			{
-				int tmpInt;
-				int tmpInt3;
-				tmpInt3 = base.GetHashCode();
-				tmpInt = tmpInt3;
-				return tmpInt;
+				return base.GetHashCode();
 			}
 			
 			public override System.Object get(int index)
 			{
-				System.Object tmpObject;
-				System.Object tmpObject2;
-				tmpObject2 = children.get(index);
-				tmpObject = tmpObject2;
-				return tmpObject;
+				return children.get(index);
 			}
 			
 			public override System.Object set(int index, System.Object element)
@@ -622,47 +582,27 @@ namespace lornevia.data.model
 			
 			public override int indexOf(System.Object o)
 			{
-				int tmpInt;
-				int tmpInt4;
-				tmpInt4 = children.indexOf(o);
-				tmpInt = tmpInt4;
-				return tmpInt;
+				return children.indexOf(o);
 			}
 			
 			public override int lastIndexOf(System.Object o)
 			{
-				int tmpInt;
-				int tmpInt5;
-				tmpInt5 = children.lastIndexOf(o);
-				tmpInt = tmpInt5;
-				return tmpInt;
+				return children.lastIndexOf(o);
 			}
 			
 			public override java.util.ListIterator listIterator()
 			{
-				java.util.ListIterator tmpListIterator;
-				java.util.ListIterator tmpListIterator2;
-				tmpListIterator2 = new lornevia.util.ListIteratorBase(this, 0);
-				tmpListIterator = tmpListIterator2;
-				return tmpListIterator;
+				return new lornevia.util.ListIteratorBase(this, 0);
 			}
 			
 			public override java.util.ListIterator listIterator(int index)
 			{
-				java.util.ListIterator tmpListIterator;
-				java.util.ListIterator tmpListIterator3;
-				tmpListIterator3 = new lornevia.util.ListIteratorBase(this, index);
-				tmpListIterator = tmpListIterator3;
-				return tmpListIterator;
+				return new lornevia.util.ListIteratorBase(this, index);
 			}
 			
 			public override java.util.List subList(int fromIndex, int toIndex)
 			{
-				java.util.List tmpList;
-				java.util.List tmpList4;
-				tmpList4 = children.subList(fromIndex, toIndex);
-				tmpList = tmpList4;
-				return tmpList;
+				return children.subList(fromIndex, toIndex);
 			}
 			// Array of children
 			
