@@ -679,16 +679,12 @@ public virtual string getTransferSyntax()
 
 public virtual int getLength()
 {
-    System.Int32 tempReturn33 
-        = (int)size;
-    return tempReturn33;
+    return (int)size;
 }
 
 public virtual int getOffset()
 {
-    System.Int32 tempReturn34 
-        = (int)position;
-    return tempReturn34;
+    return (int)position;
 }
 
 public virtual string getFileName()

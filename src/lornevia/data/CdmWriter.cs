@@ -48,9 +48,7 @@ namespace lornevia.data
 		private java.util.Set appendix;
 		virtual public bool offsetVector()
 		{
-			bool tmpOffsetVector;
-			tmpOffsetVector = offsetVectorEnabled;
-			return tmpOffsetVector;
+			return offsetVectorEnabled;
 		}
 		virtual public lornevia.data.CdmWriter offsetVector(bool val)
 		{
@@ -59,9 +57,7 @@ namespace lornevia.data
 		}
 		virtual public bool isSaveffh()
 		{
-			bool tmpIsSaveffh;
-			tmpIsSaveffh = saveffh;
-			return tmpIsSaveffh;
+			return saveffh;
 		}
 		virtual public lornevia.data.CdmWriter setSaveffh(bool saveffh)
 		{
@@ -617,21 +613,15 @@ namespace lornevia.data
 		}
 		virtual public DataSet getModel()
 		{
-			DataSet tmpModel;
-			tmpModel = model;
-			return tmpModel;
+			return model;
 		}
 		public override Infospace infospace()
 		{
-			Infospace tmpInfospace;
-			tmpInfospace = lornevia.core.ContextBroker.infospace();
-			return tmpInfospace;
+			return lornevia.core.ContextBroker.infospace();
 		}
 		public override java.util.Collection content()
 		{
-			java.util.Collection tmpContent;
-			tmpContent = inner.content();
-			return tmpContent;
+			return inner.content();
 		}
 		
 		private void  process(DataSet model)
@@ -679,9 +669,7 @@ namespace lornevia.data
 
 		virtual public DataNode root()
 		{
-			DataNode tmpRoot;
-			tmpRoot = inner.getRoot();
-			return tmpRoot;
+			return inner.getRoot();
 		}
 		
 		public override void  beginUpdate()
@@ -742,15 +730,11 @@ namespace lornevia.data
 		}
 		virtual public lornevia.data.dicom.DcmReader getReader()
 		{
-			lornevia.data.dicom.DcmReader tmpReader;
-			tmpReader = reader;
-			return tmpReader;
+			return reader;
 		}
 		virtual public lornevia.util.AsyncResult read(DataTransformer cluster, System.String file)
 		{
-			lornevia.util.AsyncResult tmpRead;
-			tmpRead = read(cluster, file, null);
-			return tmpRead;
+			return read(cluster, file, null);
 		}
 		virtual public lornevia.util.AsyncResult read(DataTransformer cluster, System.String file, System.Object userdata)
 		{

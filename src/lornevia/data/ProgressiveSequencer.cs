@@ -278,16 +278,14 @@ using Infospace = lornevia.data.model.Infospace ;
         public override bool onModelChange(object source,
           lornevia.data.model.AttributeStateChange asc)
         {
-          bool LoggingPropertyTrafo_onModelChange_rv = true;
-          return LoggingPropertyTrafo_onModelChange_rv;
+          return true;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override bool onModelChange(object source,
           lornevia.data.model.AspectStateChange asc)
         {
-          bool LoggingPropertyTrafo_onModelChange_rv = false;
-          return LoggingPropertyTrafo_onModelChange_rv;
+          return false;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4)]

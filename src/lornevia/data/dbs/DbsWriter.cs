@@ -379,8 +379,7 @@ namespace lornevia.data.dbs
 
         public virtual DcmIO allocDcmIO(string path)
         {
-            DcmIO tmp = new DcmIO(path, false, true);
-            return tmp;
+            return new DcmIO(path, false, true);
         }
 
         public virtual void commitDcmIO(DcmIO dcmio)

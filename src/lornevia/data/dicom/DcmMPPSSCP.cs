@@ -119,8 +119,7 @@ namespace lornevia.data.dicom
 			[JavaFlags(0x40000001)]
 			public override System.String ToString()
 			{
-				System.String tempVar = ObjectImpl.jloToString(this);
-				return tempVar;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

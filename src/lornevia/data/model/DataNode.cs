@@ -47,8 +47,7 @@ namespace lornevia.data.model
 			// The copy gets the attributes but no children and no parent.
 			DataNode clone = new DataNode(definition());
 			copyAttributes(clone);
-			DataEntity tmpCopy = clone;
-			return tmpCopy;
+			return clone;
 		}
 		
 		public DataNodeList Children
@@ -82,9 +81,7 @@ namespace lornevia.data.model
 		/// <returns> List with children.</returns>
 		public DataNodeList children()
 		{
-			DataNodeList tmpDataNodeList;
-			tmpDataNodeList = inner;
-			return tmpDataNodeList;
+			return inner;
 		}
 		
 		/// <summary> Returns parent node of this node or null if parent does not exist.
@@ -94,9 +91,7 @@ namespace lornevia.data.model
 		/// </returns>
 		public DataNode getParent()
 		{
-			DataNode tmpDataNode;
-			tmpDataNode = _parent;
-			return tmpDataNode;
+			return _parent;
 		}
 		
 		/// <summary> Sets parent node of this node.

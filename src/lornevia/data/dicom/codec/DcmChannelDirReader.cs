@@ -242,28 +242,23 @@ using lornevia.util;
         
         public class DicomDirRecord {
             public virtual long getRecordOffset() {
-                long tempRecordOffset = this.recordOffset;
-                return tempRecordOffset;
+                return this.recordOffset;
             }
             
             public virtual long getNextRecordOffset() {
-                long tempNextRecordOffset = this.nextRecordOffset;
-                return tempNextRecordOffset;
+                return this.nextRecordOffset;
             }
             
             public virtual bool isRecordInUse() {
-                bool tempRecordInUse = this.recordInUse;
-                return tempRecordInUse;
+                return this.recordInUse;
             }
             
             public virtual long getChildRefOffset() {
-                long tempChildRefOffset = this.childRefOffset;
-                return tempChildRefOffset;
+                return this.childRefOffset;
             }
             
             public virtual string getDirRecordType() {
-                string tempDirRecordType = this.dirRecordType;
-                return tempDirRecordType;
+                return this.dirRecordType;
             }
             
             public virtual DataElement getElement(int tag) {
@@ -272,8 +267,7 @@ using lornevia.util;
             }
             
             public virtual ArrayList getRecordData() {
-                ArrayList tempRecordData = this.recordData;
-                return tempRecordData;
+                return this.recordData;
             }
             
             private long recordOffset;
