@@ -28,7 +28,7 @@ namespace lornevia.data
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		virtual public void  couple(lornevia.data.model.DataSet host, System.Object source) {
 			// One slot per host, so a later couple replaces the previous loader.
-			host.aspects(this).set(2145386512, source);
+			host.aspects(this).set(lornevia.data.dicom.Dicom.pixelData, source);
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		virtual public System.Object newInstance(lornevia.data.model.DataSet host, MemoryBulk target, lornevia.data.model.DataSet opts) {

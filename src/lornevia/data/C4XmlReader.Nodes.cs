@@ -131,7 +131,7 @@ namespace lornevia.data
 			/// </summary>
 			public virtual bool resolveNakedBulk(DataCluster cluster, DataNode node)
 			{
-				System.String uri = node.getStringAt(537350274, 0, null);
+				System.String uri = node.getStringAt(Dicom.referencedDataUri, 0, null);
 				if (uri == null)
 				{
 					return false;

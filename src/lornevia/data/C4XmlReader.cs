@@ -708,17 +708,17 @@ namespace lornevia.data
 				if (String.Equals(Dicom.Frame, node.name()))
 				{
 					DataNode frameNode = node;
-					if (!frameNode.contains(536940669))
+					if (!frameNode.contains(Dicom.framePixelData))
 					{
 						resolveBulk(cluster, frameNode);
 					}
 				}
 				// Nodes carrying this tag are resolved as content. All other nodes recurse into
 				// their children.
-				if (node.contains(524312))
+				if (node.contains(Dicom.sopInstanceUid))
 				{
-					System.String referencedSOP = node.getStringAt(1695096834, 0, null);
-					System.String optBulkUri = node.getStringAt(537350274, 0, null);
+					System.String referencedSOP = node.getStringAt(Dicom.referencedFilePath, 0, null);
+					System.String optBulkUri = node.getStringAt(Dicom.referencedDataUri, 0, null);
 					if (String.Equals(Dicom.Image, node.name()))
 					{
 						// Frames already present are linked one by one. Otherwise frames are built
@@ -728,7 +728,7 @@ namespace lornevia.data
 							for (int i = 0; i < node.children().size(); i++)
 							{
 								DataNode frameNode = (DataNode) node.children().get(i);
-								if (!frameNode.contains(536940669))
+								if (!frameNode.contains(Dicom.framePixelData))
 								{
 									resolveBulk(cluster, frameNode);
 								}
@@ -736,7 +736,7 @@ namespace lornevia.data
 						}
 						else
 						{
-							int noOfFrames = node.getIntAt(2621448, 0, 0);
+							int noOfFrames = node.getIntAt(Dicom.numberOfFrames, 0, 0);
 							// A count of 0 or 1 builds no frame nodes; only the image's own bulk
 							// is linked.
 							if (noOfFrames > 1)
@@ -750,7 +750,7 @@ namespace lornevia.data
 									if (i == node.children().size())
 									{
 										frameNode = new DataNode(definition);
-										frameNode.setAt(536940668, 0, i + 1);
+										frameNode.setAt(Dicom.frameNumber, 0, i + 1);
 										node.children().add(frameNode);
 										// A new frame is recorded as added only when the cluster
 										// accepts its SOP reference.
@@ -762,15 +762,15 @@ namespace lornevia.data
 									else
 									{
 										frameNode = (DataNode) node.children().get(i);
-										frameNode.setAt(536940668, 0, i + 1);
+										frameNode.setAt(Dicom.frameNumber, 0, i + 1);
 									}
-									if (!frameNode.contains(536940669))
+									if (!frameNode.contains(Dicom.framePixelData))
 									{
 										resolveBulk(cluster, frameNode);
 									}
 								}
 							}
-							if (!node.contains(2145386512))
+							if (!node.contains(Dicom.pixelData))
 							{
 								resolveBulk(cluster, node);
 							}
@@ -805,7 +805,7 @@ namespace lornevia.data
 				// owning image's referenced SOP, which for a frame is its parent.
 				if (!resolveNakedBulk(cluster, node))
 				{
-					System.String bulkUrl = node.getStringAt(537350274, 0, null);
+					System.String bulkUrl = node.getStringAt(Dicom.referencedDataUri, 0, null);
 					if (bulkUrl != null)
 					{
 						DataReference reference = DataReference.parse(bulkUrl);
@@ -817,7 +817,7 @@ namespace lornevia.data
 					else
 					{
 						DataNode ownerImageNode = String.Equals(Dicom.Frame, node.name()) ? node.getParent() : node;
-						System.String result = ownerImageNode.getStringAt(1695096834, 0, null);
+						System.String result = ownerImageNode.getStringAt(Dicom.referencedFilePath, 0, null);
 						if (result != null)
 						{
 							readReferencedContent(cluster, DataReference.parse(result));

@@ -68,23 +68,23 @@ public class CacheSupplier : BulkSupplier
          BulkMapping m = (BulkMapping) b;
          // The request is built from a copy so the host dataset is never modified.
          frag = (lornevia.data.model.DataSet) host.copy();
-         frag.setAt(537350307, 0, m.getTransferSyntax());
-         frag.setAt(537350306, 0,"file://" + m.getFileName());
-         frag.setAt(537350308, 0, m.getOffset());
-         frag.setAt(537350309, 0, m.getLength());
+         frag.setAt(lornevia.data.dicom.Dicom.referencedBulkTransferSyntax, 0, m.getTransferSyntax());
+         frag.setAt(lornevia.data.dicom.Dicom.referencedBulkUrl, 0,"file://" + m.getFileName());
+         frag.setAt(lornevia.data.dicom.Dicom.referencedBulkOffset, 0, m.getOffset());
+         frag.setAt(lornevia.data.dicom.Dicom.referencedBulkLength, 0, m.getLength());
       }
       else if (b is EncodedBulk && b is BulkState)
       {
          EncodedBulk eb = (EncodedBulk) b;
          BulkState st = (BulkState) b;
          frag = (lornevia.data.model.DataSet) host.copy();
-         frag.setAt(537350307, 0, eb.getTransferSyntax());
+         frag.setAt(lornevia.data.dicom.Dicom.referencedBulkTransferSyntax, 0, eb.getTransferSyntax());
          string chunk =
          lornevia.util.Base64Codec.encode(st.getState())
           ;
          // Line breaks are stripped so the encoded state stays on one line inside the request
          // string.
-         frag.setAt(537350306, 0, removeCRLF(chunk));
+         frag.setAt(lornevia.data.dicom.Dicom.referencedBulkUrl, 0, removeCRLF(chunk));
       }
       lornevia.util.AsyncResult dv;
       if (frag != null)

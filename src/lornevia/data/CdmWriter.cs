@@ -294,10 +294,10 @@ namespace lornevia.data
 		/// </summary>
 		public virtual bool writeFileReference(lornevia.xml.XmlWriter out_Renamed, DataNode node)
 		{
-			StringAttribute refAtt = (StringAttribute)node.get(1695096834);
+			StringAttribute refAtt = (StringAttribute)node.get(lornevia.data.dicom.Dicom.referencedFilePath);
 			if (refAtt == null)
 			{
-				refAtt = (StringAttribute)node.get(267520);
+				refAtt = (StringAttribute)node.get(lornevia.data.dicom.Dicom.referencedFileId);
 			}
 			System.String value_Renamed = (refAtt == null)?null:(System.String) refAtt.toXmlString();
 			if (value_Renamed == null)
@@ -305,7 +305,7 @@ namespace lornevia.data
 				if (StringImpl.equals(node.name(), dicom.Dicom.Image))
 				{
 					java.util.Iterator i = node.children().iterator();
-					Bulk bulk = !i.hasNext()? node.getBulkAt(2145386512, 0, null):((DataSet) i.next()).getBulkAt(536940669, 0, null);
+					Bulk bulk = !i.hasNext()? node.getBulkAt(lornevia.data.dicom.Dicom.pixelData, 0, null):((DataSet) i.next()).getBulkAt(lornevia.data.dicom.Dicom.framePixelData, 0, null);
 					if (offsetVectorEnabled && bulk is BulkMapping)
 					{
 						BulkMapping mapping = (BulkMapping) bulk;
@@ -320,7 +320,7 @@ namespace lornevia.data
 							oflBuf.append(mapping.getOffset()).append('\\').append(mapping.getLength()).append('\\');
 							if (i.hasNext())
 							{
-								mapping = (BulkMapping) ((DataSet) i.next()).getBulkAt(536940669, 0, null);
+								mapping = (BulkMapping) ((DataSet) i.next()).getBulkAt(lornevia.data.dicom.Dicom.framePixelData, 0, null);
 							}
 							else
 							{
@@ -338,14 +338,14 @@ namespace lornevia.data
 					}
 					else
 					{
-						writeAttribute(out_Renamed, node.get(2621448));
+						writeAttribute(out_Renamed, node.get(lornevia.data.dicom.Dicom.numberOfFrames));
 					}
 					return true;
 				}
 				else if (StringImpl.equals(node.name(), dicom.Dicom.Frame))
 				{
 					DataSet dataSet = node;
-					Bulk bulk = dataSet.getBulkAt(536940669, 0, null);
+					Bulk bulk = dataSet.getBulkAt(lornevia.data.dicom.Dicom.framePixelData, 0, null);
 					writeBulkReference(out_Renamed, bulk);
 					return true;
 				}
@@ -360,7 +360,7 @@ namespace lornevia.data
 			out_Renamed.writeAttributeString(translateTag(267520), value_Renamed);
 			if (StringImpl.equals(node.name(), dicom.Dicom.Image) && node.children().size() > 0)
 			{
-				writeAttribute(out_Renamed, node.get(2621448));
+				writeAttribute(out_Renamed, node.get(lornevia.data.dicom.Dicom.numberOfFrames));
 			}
 		}
 		virtual public lornevia.util.Postable getPostmaster()
@@ -626,18 +626,18 @@ namespace lornevia.data
 		
 		private void  process(DataSet model)
 		{
-			if (!model.contains(537350311))
+			if (!model.contains(lornevia.data.dicom.Dicom.dataReferenceSequence))
 				return ;
-			SequenceAttribute drs = (SequenceAttribute) model.get(537350311);
+			SequenceAttribute drs = (SequenceAttribute) model.get(lornevia.data.dicom.Dicom.dataReferenceSequence);
 			java.util.Iterator i = drs.iterator();
 			while (i.hasNext())
 			{
 				DataSet ds = (DataSet) i.next();
-				System.String sopClass = ds.getStringAt(528720, 0, null);
+				System.String sopClass = ds.getStringAt(lornevia.data.dicom.Dicom.referencedSopClassUid, 0, null);
 				// Entries with this placeholder class UID get the NULL_STORAGE marker in place of
 				// a file ID.
-				System.String fileId = !StringImpl.equals("1.2.840.10008.0.0.0.0.0.0.0.0", sopClass) ?ds.getStringAt(267520, 0, null):NULL_STORAGE;
-				refmap.put(new SopReference(ds.getStringAt(528725, 0)), fileId);
+				System.String fileId = !StringImpl.equals("1.2.840.10008.0.0.0.0.0.0.0.0", sopClass) ?ds.getStringAt(lornevia.data.dicom.Dicom.referencedFileId, 0, null):NULL_STORAGE;
+				refmap.put(new SopReference(ds.getStringAt(lornevia.data.dicom.Dicom.referencedSopInstanceUid, 0)), fileId);
 			}
 		}
 		

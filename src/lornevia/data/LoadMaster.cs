@@ -85,7 +85,7 @@ namespace lornevia.data {
                             }
                             for (int i = 0; (i < frameCount); i = (i + 1)) {
                                 DataNode node = ((DataNode)(nodes.get(i)));
-                                Bulk target = ((Bulk)(node.getBulkAt(536940669, 0, null)));
+                                Bulk target = ((Bulk)(node.getBulkAt(Dicom.framePixelData, 0, null)));
                                 // Siblings without a bulk of this type at that tag are skipped,
                                 // leaving their frame unused.
                                 if ((target == null)) {
@@ -124,7 +124,7 @@ namespace lornevia.data {
                         }
                         for (int i = 0; (i < proxyCount); i = (i + 1)) {
                             DataNode node = ((DataNode)(nodes.get(i)));
-                            Bulk target = ((Bulk)(node.getBulkAt(536940669, 0, null)));
+                            Bulk target = ((Bulk)(node.getBulkAt(Dicom.framePixelData, 0, null)));
                             if ((target == null)) {
                                 continue;
                             }

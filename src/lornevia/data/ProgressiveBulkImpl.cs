@@ -938,14 +938,14 @@ namespace lornevia.data
 			 info)
 		{
 			// Returns false, creating nothing, when this value is greater than 1.
-			if (node.getIntAt(2621448, 0, 0)>1)
+			if (node.getIntAt(Dicom.numberOfFrames, 0, 0)>1)
 			{
 				return false;
 			}
 			ProgressiveBulkProvider a=new ProgressiveBulkProvider(new ProgressiveBulkSource(
 				node, info));
             info.channel().close();
-            node.set(2145386512, new ProgressiveBulkImpl(node, a,
+            node.set(Dicom.pixelData, new ProgressiveBulkImpl(node, a,
 				this._relay));
 			return true;
 		}
@@ -956,12 +956,12 @@ namespace lornevia.data
 		{
 			// Frame nodes are never given a progressive bulk.
 			if (StringImpl.equals(node.definition
-                ().getQName(), Dicom.Frame) || node.getIntAt(2621448, 0, 0)>1
+                ().getQName(), Dicom.Frame) || node.getIntAt(Dicom.numberOfFrames, 0, 0)>1
 				)
 			{
 				return false;
 			}
-            node.set(2145386512, new ProgressiveBulkImpl(node,
+            node.set(Dicom.pixelData, new ProgressiveBulkImpl(node,
 				provider, this._relay));
 			return true;
 		}

@@ -330,7 +330,7 @@ using Infospace = lornevia.data.model.Infospace ;
           }
           
           public virtual ProgressiveBulk bulk(){
-            return ((ProgressiveBulk)image.getBulkAt(2145386512, 0));
+            return ((ProgressiveBulk)image.getBulkAt(lornevia.data.dicom.Dicom.pixelData, 0));
           }
           
           /// <summary>
@@ -340,12 +340,12 @@ using Infospace = lornevia.data.model.Infospace ;
           public virtual void visible(bool on){
             if (this.data == null) 
               return;
-            lornevia.data.model.SequenceAttribute seq = ((lornevia.data.model.SequenceAttribute)this.data.get(7340033));
+            lornevia.data.model.SequenceAttribute seq = ((lornevia.data.model.SequenceAttribute)this.data.get(lornevia.data.dicom.Dicom.graphicAnnotationSequence));
             if (seq != null) {
               java.util.Iterator it = seq.iterator();
               while (it.hasNext()) {
                 lornevia.data.model.DataSet o = (lornevia.data.model.DataSet)it.next();
-                o.set(537350145, on ? "Y" : "N");
+                o.set(lornevia.data.dicom.Dicom.graphicAnnotationVisibility, on ? "Y" : "N");
               }
             }
           }

@@ -35,7 +35,7 @@ while (iterator.hasNext())
 {
 dataNode = (DataNode)iterator.next();
 // Images holding this tag are taken as they are; the others contribute their children instead.
-if (dataNode.contains(2145386512))
+if (dataNode.contains(Dicom.pixelData))
 {
 images.add(dataNode);
 continue;

@@ -392,20 +392,20 @@ namespace lornevia.data.dicom
 					// one frame child per frame, each with its own deferred bulk of the shared
 					// retriever.
 					int frameCount = 1;
-					if (dataNode.contains(2621448))
-						frameCount = dataNode.getIntAt(2621448, 0, 1);
+					if (dataNode.contains(Dicom.numberOfFrames))
+						frameCount = dataNode.getIntAt(Dicom.numberOfFrames, 0, 1);
 					DirectDicomDeferredBulk.Retriever retriever = new DirectDicomDeferredBulk.Retriever(this.dicomContext, this.source, dataNode, target);
 					if (frameCount == 1)
 					{
-                        dataNode.set(2145386512, new DirectDicomDeferredBulk(retriever, 0));
+                        dataNode.set(Dicom.pixelData, new DirectDicomDeferredBulk(retriever, 0));
 					}
 					else
 					{
 						for (int frame = 0; frame < frameCount; frame++)
 						{
 							DataNode frameNode = new DataNode(frameDefinition);
-                            frameNode.set(536940668, new Integer(frame));
-                            frameNode.set(536940669, new DirectDicomDeferredBulk(retriever, frame));
+                            frameNode.set(Dicom.frameNumber, new Integer(frame));
+                            frameNode.set(Dicom.framePixelData, new DirectDicomDeferredBulk(retriever, frame));
 							frameNode.setParent(dataNode);
 						}
 					}
@@ -645,15 +645,15 @@ namespace lornevia.data.dicom
 								indexRecordDef = null;
 							if (indexRecordDef == null)
 							{
-								string sopClass = dataSet.getStringAt(524310, 0, null);
-								string modality = node.getStringAt(524384, 0, null);
+								string sopClass = dataSet.getStringAt(Dicom.sopClassUid, 0, null);
+								string modality = node.getStringAt(Dicom.modality, 0, null);
 								if (sopClass != null || modality != null)
 								{
 									indexRecordDef = this.owner.dicomContext.getIndexModelRoot().getDefinition(sopClass, modality);
 								}
 								else
 								{
-									string level = dataSet.getStringAt(524370, 0, "IMAGE");
+									string level = dataSet.getStringAt(Dicom.queryRetrieveLevel, 0, "IMAGE");
 									indexRecordDef = this.owner.dicomContext.getIndexModelRoot().getDefinition(level);
 								}
 								if (indexRecordDef == null)
@@ -725,10 +725,10 @@ namespace lornevia.data.dicom
 						// gives 3. The response data set itself is modified.
 						if (tag == 2621697)
 						{
-							int intAt = source.getIntAt(2621698, 0, -1);
-							int intAt2 = source.getIntAt(2621697, 0, -1);
+							int intAt = source.getIntAt(Dicom.highBit, 0, -1);
+							int intAt2 = source.getIntAt(Dicom.bitsStored, 0, -1);
 							if (intAt < 0 && intAt2 > 1)
-								source.set(2621698, new Short((short)(intAt2 - 1)));
+								source.set(Dicom.highBit, new Short((short)(intAt2 - 1)));
 						}
 						if (source.contains(tag))
                             dataNode.set(source.get(tag));

@@ -75,7 +75,7 @@ namespace lornevia.data.dicom
 			{
 				// A node carrying a SOP Instance UID is taken as a leaf instance and its children
 				// are not searched. Any other node is walked depth first.
-				if (node.contains(524312))
+				if (node.contains(Dicom.sopInstanceUid))
 				{
 					// SOP Instance UID
 					instances.add(node);
@@ -196,7 +196,7 @@ namespace lornevia.data.dicom
 					while (it.hasNext())
 					{
 						DataNode node = (DataNode) it.next();
-						System.String sopInstUid = node.getStringAt(524312, 0);
+						System.String sopInstUid = node.getStringAt(Dicom.sopInstanceUid, 0);
 						storeSCU.addImage(node);
 						// temporarily use this to track remaining.
 						failedInstances.put(sopInstUid, sopInstUid);

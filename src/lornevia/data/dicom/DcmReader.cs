@@ -340,7 +340,7 @@ namespace lornevia.data.dicom
 			public DcmDictionary()
 			{
 				// This lookup runs once on construction, before any other call on the dictionary.
-				contains(2097168);
+				contains(Dicom.studyId);
 			}
 
 			public virtual bool contains(int tag)

@@ -435,14 +435,14 @@ namespace lornevia.data.dicom
 				// each child carries its own bulk.
 				if (this.host.children().size() == 0)
 				{
-					((DirectDicomDeferredBulk)host.getBulkAt(2145386512, 0)).complete();
+					((DirectDicomDeferredBulk)host.getBulkAt(Dicom.pixelData, 0)).complete();
 				}
 				else
 				{
 					for (int i = 0; i < this.host.children().size(); i++)
 					{
 						DataNode node = (DataNode) this.host.children().get(i);
-						((DirectDicomDeferredBulk)node.getBulkAt(536940669, 0)).complete();
+						((DirectDicomDeferredBulk)node.getBulkAt(Dicom.framePixelData, 0)).complete();
 					}
 				}
 			}

@@ -171,15 +171,15 @@ namespace lornevia.data.dicom
 					}
 				}
 
-				if (image.sizeOf(2621488, 0) == 2 && image.contains(2624002) && 
-					image.contains(2624004))
+				if (image.sizeOf(2621488, 0) == 2 && image.contains(Dicom.pixelSpacingCalibrationType) && 
+					image.contains(Dicom.pixelSpacingCalibrationDescription))
 				{
-					result = image.get(2621488);
+					result = image.get(Dicom.pixelSpacing);
 				}
 				else if (image.sizeOf(1577316, 0) == 2)
 				{
-					double doubleAt = image.getDoubleAt(1577236, 0, 1.0);
-					double[] array = (double[])image.get(1577316).toArray();
+					double doubleAt = image.getDoubleAt(Dicom.estimatedRadiographicMagnificationFactor, 0, 1.0);
+					double[] array = (double[])image.get(Dicom.imagerPixelSpacing).toArray();
 					array[0] /= doubleAt;
 					array[1] /= doubleAt;
 					if (double.IsInfinity(array[0]) || double.IsInfinity(array[1]))
@@ -187,7 +187,7 @@ namespace lornevia.data.dicom
 						Logger.getLogger("lornevia.data").warn(
 							"The attribute estimatedRadiographicMagnificationFactor has zero value.");
 						
-						array = (double[])image.get(1577316).toArray();
+						array = (double[])image.get(Dicom.imagerPixelSpacing).toArray();
 					}
 
 					DataAttribute dataAttribute = 
@@ -199,7 +199,7 @@ namespace lornevia.data.dicom
 				}
 				else if (image.sizeOf(2621488, 0) == 2)
 				{
-					result = image.get(2621488);
+					result = image.get(Dicom.pixelSpacing);
 				}
 				else
 				{
@@ -328,10 +328,10 @@ namespace lornevia.data.dicom
 				// Graphic types are translated first, then children are moved under their parents,
 				// and only then are the emptied slots removed; reversing this would shift indices
 				// while children are still being collected.
-				if (state.contains(7340033))
+				if (state.contains(Dicom.graphicAnnotationSequence))
 				{
 					SequenceAttribute annotations = 
-						(SequenceAttribute)state.get(7340033);
+						(SequenceAttribute)state.get(Dicom.graphicAnnotationSequence);
 					int i;
 					for (i = 0; i < annotations.size(); i++)
 					{
@@ -475,32 +475,32 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static void setOverlayVisibility(DataNode state)
 			{
-				if (!state.contains(536940645) || !state.contains(536940649))
+				if (!state.contains(Dicom.overlayPlaneSequence) || !state.contains(Dicom.displayShutterSequence))
 				{
 				}
 				else
 				{
 					SequenceAttribute shutters = 
-						(SequenceAttribute)state.get(536940649);
+						(SequenceAttribute)state.get(Dicom.displayShutterSequence);
 					
 					SequenceAttribute overlays = 
-						(SequenceAttribute)state.get(536940645);
+						(SequenceAttribute)state.get(Dicom.overlayPlaneSequence);
 					
 					for (int i = 0; i < shutters.size(); i++)
 					{
 						DataSet dataSet = shutters.get(i);
-						string shape = dataSet.getStringAt(1578496, 0, "");
+						string shape = dataSet.getStringAt(Dicom.shutterShape, 0, "");
 						if (StringImpl.equalsIgnoreCase(shape, "BITMAP"))
 						{
 							// A bitmap shutter without a plane id throws instead of being skipped.
-							if (!dataSet.contains(536940625) || 
-								dataSet.get(536940625).size() == 0)
+							if (!dataSet.contains(Dicom.overlayPlaneId) || 
+								dataSet.get(Dicom.overlayPlaneId).size() == 0)
 							{
 								throw new java.lang.IllegalArgumentException(
 									"Bitmap Display Shutter should have an Overlay Plane ID");
 							}
 
-							int overlayId = dataSet.getIntAt(536940625, 0);
+							int overlayId = dataSet.getIntAt(Dicom.overlayPlaneId, 0);
 							
 							DataSet overlayPlane = 
 								SoftcopyPresentation.Provider.getOverlayPlane(
@@ -508,7 +508,7 @@ namespace lornevia.data.dicom
 							
 							if (overlayPlane != null)
 							{
-								overlayPlane.set(537350208, "N");
+								overlayPlane.set(Dicom.overlayPlaneVisibility, "N");
 							}
 						}
 					}
@@ -518,7 +518,7 @@ namespace lornevia.data.dicom
 			private bool hasOverlayPlanes(DataNode state)
 			{
 				bool result;
-				if (state.contains(536940645))
+				if (state.contains(Dicom.overlayPlaneSequence))
 				{
 					result = true;
 				}
@@ -539,10 +539,10 @@ namespace lornevia.data.dicom
 			private SequenceAttribute getOverlayPlanes(DataNode source)
 			{
 				SequenceAttribute result;
-				if (source.contains(536940645))
+				if (source.contains(Dicom.overlayPlaneSequence))
 				{
 					result = (SequenceAttribute)
-					this.duplicate(source.get(536940645), false);
+					this.duplicate(source.get(Dicom.overlayPlaneSequence), false);
 				}
 				else
 				{
@@ -579,7 +579,7 @@ namespace lornevia.data.dicom
 								SoftcopyPresentation.Provider.
 								infoset.createDataSet(text);
 							
-							dataSet.setAt(536940625, 0, 
+							dataSet.setAt(Dicom.overlayPlaneId, 0, 
 								SoftcopyPresentation.Provider.
 								getOverlayPlaneId(group));
 
@@ -636,14 +636,14 @@ namespace lornevia.data.dicom
 				for (int i = 0; i < overlays.size(); i++)
 				{
 					DataSet dataSet = overlays.get(i);
-					if (!dataSet.contains(536940625) || 
-						dataSet.get(536940625).size() == 0)
+					if (!dataSet.contains(Dicom.overlayPlaneId) || 
+						dataSet.get(Dicom.overlayPlaneId).size() == 0)
 					{
 						throw new java.lang.IllegalArgumentException(
 							"Each overlay should have Overlay Plane ID");
 					}
 
-					if (id == dataSet.getIntAt(536940625, 0))
+					if (id == dataSet.getIntAt(Dicom.overlayPlaneId, 0))
 					{
 						return dataSet;
 					}
@@ -658,7 +658,7 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static bool isValid(DataSet image, DataSet overlayPlane)
 			{
-				int overlayId = overlayPlane.getIntAt(536940625, 0, -1);
+				int overlayId = overlayPlane.getIntAt(Dicom.overlayPlaneId, 0, -1);
 				
 				if (overlayId < 0)
 				{
@@ -668,11 +668,11 @@ namespace lornevia.data.dicom
 				}
 
 				int bitPosition = 
-					overlayPlane.getIntAt(1610612994, 0, -1);
+					overlayPlane.getIntAt(Dicom.overlayBitPosition, 0, -1);
 				
 				if (bitPosition >= 0)
 				{
-					int bitsAllocated = image.getIntAt(2621696, 0, -1);
+					int bitsAllocated = image.getIntAt(Dicom.bitsAllocated, 0, -1);
 					if (bitPosition >= bitsAllocated)
 					{
 						SoftcopyPresentation.Provider.logger.
@@ -714,10 +714,10 @@ namespace lornevia.data.dicom
 				{
 					bool existing = false;
 					SequenceAttribute sequenceAttribute;
-					if (state.contains(536940645))
+					if (state.contains(Dicom.overlayPlaneSequence))
 					{
 						sequenceAttribute = (SequenceAttribute)
-							state.get(536940645);
+							state.get(Dicom.overlayPlaneSequence);
 						
 						existing = true;
 					}
@@ -739,14 +739,14 @@ namespace lornevia.data.dicom
 							continue;
 						}
 
-						int overlayId = dataSet.getIntAt(536940625, 0);
+						int overlayId = dataSet.getIntAt(Dicom.overlayPlaneId, 0);
 						DataSet overlay;
 						// New planes get a layer named from their id, for example LAYER3 for id 3.
 						if (!existing)
 						{
 							overlay = (DataSet)dataSet.copy();
 							string str = "LAYER" + overlayId;
-							overlay.set(1610616833, str);
+							overlay.set(Dicom.overlayActivationLayer, str);
 							sequenceAttribute.add(overlay);
 						}
 						else
@@ -761,7 +761,7 @@ namespace lornevia.data.dicom
 							
 							// An existing plane that already holds this attribute is left as it is
 							// rather than overwritten from the image.
-							if (overlay.contains(1610612752))
+							if (overlay.contains(Dicom.overlayRows))
 							{
 								continue;
 							}
@@ -778,19 +778,19 @@ namespace lornevia.data.dicom
 							}
 						}
 
-						if (!overlay.contains(1610625024))
+						if (!overlay.contains(Dicom.overlayData))
 						{
 							overlay.aspects(overlay).
-								set(528704, image);
+								set(Dicom.referencedImageSequence, image);
 							
-							if (!image.aspects(image).contains(536940645))
+							if (!image.aspects(image).contains(Dicom.overlayPlaneSequence))
 							{
                                 image.aspects(image).set(
-									536940645, new java.util.ArrayList(4));
+									Dicom.overlayPlaneSequence, new java.util.ArrayList(4));
 							}
 							
 							java.util.List list = (java.util.List)
-                                image.aspects(image).get(536940645);
+                                image.aspects(image).get(Dicom.overlayPlaneSequence);
 							
 							list.add(overlay);
 						}
@@ -800,7 +800,7 @@ namespace lornevia.data.dicom
 					// again.
 					if (sequenceAttribute.size() == 0)
 					{
-                        state.remove(536940645);
+                        state.remove(Dicom.overlayPlaneSequence);
 					}
 				}
 			}
@@ -890,11 +890,11 @@ namespace lornevia.data.dicom
 				// A bitmap shutter refers to its overlay by group number, which is converted to
 				// the plane id used inside the item.
 				if (StringImpl.equals(moduleName, "DisplayShutter") && 
-					source.contains(1578531) && 
-					source.get(1578531).size() > 0)
+					source.contains(Dicom.shutterOverlayGroup) && 
+					source.get(Dicom.shutterOverlayGroup).size() > 0)
 				{
-					int group = source.getIntAt(1578531, 0);
-					dataSet.setAt(536940625, 0, 
+					int group = source.getIntAt(Dicom.shutterOverlayGroup, 0);
+					dataSet.setAt(Dicom.overlayPlaneId, 0, 
 						SoftcopyPresentation.Provider.getOverlayPlaneId(group));
 				}
 
@@ -1040,8 +1040,8 @@ namespace lornevia.data.dicom
 						
 						// Intercept without slope and type is logged and dropped before anything
 						// reaches the state.
-						if (!source.contains(2625619) || 
-							!source.contains(2625620))
+						if (!source.contains(Dicom.rescaleSlope) || 
+							!source.contains(Dicom.rescaleType))
 						{
 							SoftcopyPresentation.Provider.logger.
 								warn(
@@ -1050,10 +1050,10 @@ namespace lornevia.data.dicom
 						}
 						
 						dataSet.set(this.duplicate(
-							source.get(2625619), true));
+							source.get(Dicom.rescaleSlope), true));
 						
 						dataSet.set(this.duplicate(
-							source.get(2625620), true));
+							source.get(Dicom.rescaleType), true));
 					}
 
 					if (dataSet.size() == 0)
@@ -1062,7 +1062,7 @@ namespace lornevia.data.dicom
 					else
 					{
 						SequenceAttribute modalitySequence;
-						if (!state.contains(536940648))
+						if (!state.contains(Dicom.modalityGlTrafoSequence))
 						{
 							modalitySequence = (SequenceAttribute)
                                 state.infospace().
@@ -1073,7 +1073,7 @@ namespace lornevia.data.dicom
 						else
 						{
 							modalitySequence = (SequenceAttribute)
-								state.get(536940648);
+								state.get(Dicom.modalityGlTrafoSequence);
 						}
 
 						if (!modalitySequence.contains(dataSet))
@@ -1112,7 +1112,7 @@ namespace lornevia.data.dicom
 					case 536940645:
 						// Overlay planes already held as a sequence are copied by copySequences,
 						// so only the flat repeating-group form is handled here.
-						if (!source.contains(536940645))
+						if (!source.contains(Dicom.overlayPlaneSequence))
 						{
 							this.copyOverlayPlanes(
 								source, dest, seqTag);
@@ -1177,14 +1177,14 @@ namespace lornevia.data.dicom
 				int frameNumber = -1;
 				if (SoftcopyPresentation.Provider.isDerivedFrom(image, Dicom.Frame))
 				{
-					frameNumber = image.getIntAt(536940668, 0);
+					frameNumber = image.getIntAt(Dicom.frameNumber, 0);
 					image = image.getParent();
 				}
 				
 				string instanceUid = 
-					(string)image.getAt(524312, 0, "");
+					(string)image.getAt(Dicom.sopInstanceUid, 0, "");
 
-				int pixelRepresentation = image.getIntAt(2621699, 0, 0);
+				int pixelRepresentation = image.getIntAt(Dicom.pixelRepresentation, 0, 0);
 				this.copySequences(
 					source, state, instanceUid, frameNumber, 
 					pixelRepresentation, -1);
@@ -1234,11 +1234,11 @@ namespace lornevia.data.dicom
 						
 						SequenceAttribute imageRefs =
 							(SequenceAttribute)
-							dataSet.get(528704);
+							dataSet.get(Dicom.referencedImageSequence);
 						
 						SequenceAttribute pseudoImageRefs =
 							(SequenceAttribute)
-							dataSet.get(537350411);
+							dataSet.get(Dicom.referencedPseudoImageSequence);
 						
 						java.util.Iterator iterator;
 						// Items without any references apply to every image.
@@ -1265,7 +1265,7 @@ namespace lornevia.data.dicom
 									{
 										if (!StringImpl.equals(
 											instanceUid, 
-											imageRef.getAt(528725, 0, null)))
+											imageRef.getAt(Dicom.referencedSopInstanceUid, 0, null)))
                                         {
                                             continue;
                                         }
@@ -1273,10 +1273,10 @@ namespace lornevia.data.dicom
 										// A frame list restricts the item to those frames; without
 										// a list it applies to all frames.
 										if (frameNumber >= 0 && 
-											imageRef.contains(528736))
+											imageRef.contains(Dicom.referencedFrameNumber))
 										{
 											DataAttribute frames =
-												imageRef.get(528736);
+												imageRef.get(Dicom.referencedFrameNumber);
 
 											if (!frames.contains(
 												new java.lang.Integer(frameNumber)))
@@ -1302,7 +1302,7 @@ namespace lornevia.data.dicom
 									{
 									}
 									else if (pseudoImageRef.getIntAt(
-										2097171, 0, -1) == instanceNumber)
+										Dicom.instanceNumber, 0, -1) == instanceNumber)
                                     {
                                         referenced = true;
                                         break;
@@ -1317,31 +1317,31 @@ namespace lornevia.data.dicom
                         DataSet item = 
 							(DataSet)dataSet.copy();
                         
-                        if (item.contains(528704))
+                        if (item.contains(Dicom.referencedImageSequence))
                         {
-                            item.remove(528704);
+                            item.remove(Dicom.referencedImageSequence);
                         }
-                        if (item.contains(537350411))
+                        if (item.contains(Dicom.referencedPseudoImageSequence))
                         {
-                            item.remove(537350411);
+                            item.remove(Dicom.referencedPseudoImageSequence);
                         }
                         // Descriptors are normalised only for signed pixel data.
                         if (pixelRepresentation != 0)
                         {
 							if (seqTag == 2634000 && 
-								item.contains(2633744))
+								item.contains(Dicom.voiLutSequence))
                             {
                                 SequenceAttribute voiLut =
-									(SequenceAttribute)item.get(2633744);
+									(SequenceAttribute)item.get(Dicom.voiLutSequence);
                                 
 								SoftcopyPresentation.Provider.updateLutDescriptor(
 										voiLut);
                             }
 							if (seqTag == 536940648 && 
-								item.contains(2633728))
+								item.contains(Dicom.modalityLutSequence))
                             {
                                 SequenceAttribute modalityLut = 
-									(SequenceAttribute)item.get(2633728);
+									(SequenceAttribute)item.get(Dicom.modalityLutSequence);
                                 
 								SoftcopyPresentation.Provider.updateLutDescriptor(
 										modalityLut);
@@ -1381,17 +1381,17 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static void validateGraphicLayers(DataNode state)
 			{
-				if (!state.contains(7340128) || 
-					(!state.contains(7340033) && 
-					!state.contains(536940645) && 
-					!state.contains(536940646)))
+				if (!state.contains(Dicom.graphicLayerSequence) || 
+					(!state.contains(Dicom.graphicAnnotationSequence) && 
+					!state.contains(Dicom.overlayPlaneSequence) && 
+					!state.contains(Dicom.curveSequence)))
 				{
 				}
 				else
 				{
 					java.util.ArrayList graphicLayers = 
 						SoftcopyPresentation.Provider.getGraphicLayers(
-						(SequenceAttribute)state.get(7340033), false);
+						(SequenceAttribute)state.get(Dicom.graphicAnnotationSequence), false);
 					
 					java.util.ArrayList overlayPlaneLayers = 
 						SoftcopyPresentation.Provider.getOverlayPlaneLayers(state);
@@ -1404,13 +1404,13 @@ namespace lornevia.data.dicom
 					{
 						java.util.ArrayList arrayList = new java.util.ArrayList();
 						SequenceAttribute sequenceAttribute = 
-							(SequenceAttribute)state.get(7340128);
+							(SequenceAttribute)state.get(Dicom.graphicLayerSequence);
 						
 						for (int i = 0; i < sequenceAttribute.size(); i++)
 						{
 							DataSet dataSet = sequenceAttribute.get(i);
 							string layer = 
-								dataSet.getStringAt(7340034, 0, null);
+								dataSet.getStringAt(Dicom.graphicLayer, 0, null);
 							
 							if (layer == null)
 							{
@@ -1461,7 +1461,7 @@ namespace lornevia.data.dicom
 				{
 					DataSet dataSet = seq.get(i);
 					DataAttribute dataAttribute = 
-						dataSet.get(2633730);
+						dataSet.get(Dicom.lutDescriptor);
 					
 					if (dataAttribute == null || dataAttribute.size() == 0)
 					{
@@ -1475,12 +1475,12 @@ namespace lornevia.data.dicom
 						shortAttribute.setAt(0, dataAttribute.getAt(0));
 						shortAttribute.setAt(1, dataAttribute.getAt(1));
 						
-						int bitDepth = dataSet.getIntAt(2633730, 2);
+						int bitDepth = dataSet.getIntAt(Dicom.lutDescriptor, 2);
 						
 						if (bitDepth == 16 && rescale)
 						{
 							short[] lutData = 
-								(short[])dataSet.get(2633734).toArray();
+								(short[])dataSet.get(Dicom.lutData).toArray();
 							
 							bitDepth = SoftcopyPresentation.Provider.getEncodedBitDepth(
 								lutData, bitDepth);
@@ -1563,7 +1563,7 @@ namespace lornevia.data.dicom
 				}
 
 				SequenceAttribute seriesSequence = 
-					(SequenceAttribute)state.get(528661);
+					(SequenceAttribute)state.get(Dicom.referencedSeriesSequence);
 				
 				if (seriesSequence == null)
 				{
@@ -1574,7 +1574,7 @@ namespace lornevia.data.dicom
 				if (SoftcopyPresentation.Provider.isDerivedFrom(
 					image, Dicom.Frame))
 				{
-					frameNumber = image.getIntAt(536940668, 0);
+					frameNumber = image.getIntAt(Dicom.frameNumber, 0);
 					image = image.getParent();
 				}
 				
@@ -1592,7 +1592,7 @@ namespace lornevia.data.dicom
 				}
 
 				string sopInstanceUid = 
-					(string)image.getAt(524312, 0, null);
+					(string)image.getAt(Dicom.sopInstanceUid, 0, null);
 				
 				if (sopInstanceUid == null)
 				{
@@ -1600,7 +1600,7 @@ namespace lornevia.data.dicom
 				}
 
 				string seriesUid = 
-					(string)parent.getAt(2097166, 0, null);
+					(string)parent.getAt(Dicom.seriesInstanceUid, 0, null);
 				
 				if (seriesUid == null)
 				{
@@ -1618,14 +1618,14 @@ namespace lornevia.data.dicom
 					}
 
 					if (!StringImpl.equals(seriesUid, 
-						dataSet.getAt(2097166, 0, null)))
+						dataSet.getAt(Dicom.seriesInstanceUid, 0, null)))
 					{
 						continue;
 					}
 
 					SequenceAttribute imageRefs = 
 						(SequenceAttribute)dataSet.get(
-						528704);
+						Dicom.referencedImageSequence);
 					
 					if (imageRefs == null || 
 						imageRefs.size() == 0)
@@ -1646,7 +1646,7 @@ namespace lornevia.data.dicom
                         if (!StringImpl.equals(
 							sopInstanceUid, 
 							imageRef.getAt(
-							528725, 0,
+							Dicom.referencedSopInstanceUid, 0,
                             null)))
                         {
                             continue;
@@ -1654,10 +1654,10 @@ namespace lornevia.data.dicom
 						
 						if (frameNumber >= 0 && 
 							imageRef.contains(
-							528736))
+							Dicom.referencedFrameNumber))
                         {
 							DataAttribute frames =
-								imageRef.get(528736);
+								imageRef.get(Dicom.referencedFrameNumber);
 							
 							if (!frames.contains(
 								new java.lang.Integer(frameNumber)))
@@ -1686,7 +1686,7 @@ namespace lornevia.data.dicom
 				else
 				{
 					SequenceAttribute sequenceAttribute = 
-						(SequenceAttribute)state.get(528661);
+						(SequenceAttribute)state.get(Dicom.referencedSeriesSequence);
 					
 					if (sequenceAttribute == null)
 					{
@@ -1706,7 +1706,7 @@ namespace lornevia.data.dicom
 							}
 
 							SequenceAttribute imageRefs = 
-								(SequenceAttribute)dataSet.get(528704);
+								(SequenceAttribute)dataSet.get(Dicom.referencedImageSequence);
 							
 							if (imageRefs == null || 
 								imageRefs.size() == 0)
@@ -1725,7 +1725,7 @@ namespace lornevia.data.dicom
 								}
 
 								string sopInstanceUid = 
-									imageRef.getStringAt(528725, 0, null);
+									imageRef.getStringAt(Dicom.referencedSopInstanceUid, 0, null);
 								
 								if (sopInstanceUid == null)
 								{
@@ -1733,7 +1733,7 @@ namespace lornevia.data.dicom
 								}
 
 								IntAttribute intAttribute = (IntAttribute)
-									imageRef.get(528736);
+									imageRef.get(Dicom.referencedFrameNumber);
 								
 								if (intAttribute == null)
 								{
@@ -1762,7 +1762,7 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static bool validModality(DataNode image)
 			{
-				string sopClassUid = image.getStringAt(524310, 0, "");
+				string sopClassUid = image.getStringAt(Dicom.sopClassUid, 0, "");
 				bool listed = 
 					StringImpl.equals(sopClassUid, "1.2.840.10008.5.1.4.1.1.12.1") || 
 					StringImpl.equals(sopClassUid, "1.2.840.10008.5.1.4.1.1.12.2") || 
@@ -1908,14 +1908,14 @@ namespace lornevia.data.dicom
 				{
 					DataSet dataSet = sequenceAttribute.get(i);
 					DataAttribute dataAttribute = 
-						dataSet.get(2633730);
+						dataSet.get(Dicom.lutDescriptor);
 					
 					if (dataAttribute == null || dataAttribute.size() != 3)
 					{
 						return false;
 					}
 
-					dataAttribute = dataSet.get(2633734);
+					dataAttribute = dataSet.get(Dicom.lutData);
 					if (dataAttribute == null || dataAttribute.size() == 0)
 					{
 						return false;
@@ -1965,27 +1965,27 @@ namespace lornevia.data.dicom
 				double rescaleSlope = 1.0;
 				
 				DataSet dataSet = (DataSet)state.getAt(
-					536940648, 0, null);
+					Dicom.modalityGlTrafoSequence, 0, null);
 				
 				SequenceAttribute sequenceAttribute;
 				if (dataSet == null && 
 					SoftcopyPresentation.Provider.validModality(image))
 				{
 					dataSet = infospace.createDataSet(Dicom.ModalityGLTrafo);
-					if (!hasPresentationState && image.contains(2633728))
+					if (!hasPresentationState && image.contains(Dicom.modalityLutSequence))
 					{
-						sequenceAttribute = (SequenceAttribute)image.get(2633728);
+						sequenceAttribute = (SequenceAttribute)image.get(Dicom.modalityLutSequence);
 						SoftcopyPresentation.Provider.updateLutDescriptor(
 							sequenceAttribute);
 						dataSet.set(sequenceAttribute);
 					}
 					else
 					{
-						dataSet.setAt(536940663, 0, "LINEARMODALITY");
+						dataSet.setAt(Dicom.glTrafoType, 0, "LINEARMODALITY");
 						if (!hasPresentationState)
 						{
-							rescaleIntercept = image.getDoubleAt(2625618, 0, 0.0);
-							rescaleSlope = image.getDoubleAt(2625619, 0, 1.0);
+							rescaleIntercept = image.getDoubleAt(Dicom.rescaleIntercept, 0, 0.0);
+							rescaleSlope = image.getDoubleAt(Dicom.rescaleSlope, 0, 1.0);
 							// A slope too close to zero would make the window collapse, so it is
 							// replaced with 1.
 							if (Math.Abs(rescaleSlope) < SLOPEPS)
@@ -1993,15 +1993,15 @@ namespace lornevia.data.dicom
 								rescaleSlope = 1.0;
 							}
 							
-							rescaleType = (string)image.getAt(2625620, 0, "US");
+							rescaleType = (string)image.getAt(Dicom.rescaleType, 0, "US");
 						}
 
-						dataSet.setAt(2625618, 0, rescaleIntercept);
-						dataSet.setAt(2625619, 0, rescaleSlope);
-						dataSet.setAt(2625620, 0, rescaleType);
+						dataSet.setAt(Dicom.rescaleIntercept, 0, rescaleIntercept);
+						dataSet.setAt(Dicom.rescaleSlope, 0, rescaleSlope);
+						dataSet.setAt(Dicom.rescaleType, 0, rescaleType);
 					}
 
-					state.setAt(536940648, 0, dataSet);
+					state.setAt(Dicom.modalityGlTrafoSequence, 0, dataSet);
 					if (notice != null)
 					{
 						notice.modalityGL = true;
@@ -2010,16 +2010,16 @@ namespace lornevia.data.dicom
 
 				if (dataSet != null)
 				{
-					rescaleIntercept = dataSet.getDoubleAt(2625618, 0, 0.0);
-					rescaleSlope = dataSet.getDoubleAt(2625619, 0, 1.0);
+					rescaleIntercept = dataSet.getDoubleAt(Dicom.rescaleIntercept, 0, 0.0);
+					rescaleSlope = dataSet.getDoubleAt(Dicom.rescaleSlope, 0, 1.0);
 					if (Math.Abs(rescaleSlope) < SLOPEPS)
 					{
 						rescaleSlope = 1.0;
-						dataSet.setAt(2625619, 0, rescaleSlope);
+						dataSet.setAt(Dicom.rescaleSlope, 0, rescaleSlope);
 					}
 				}
 
-				dataSet = (DataSet)state.getAt(2634000, 0,
+				dataSet = (DataSet)state.getAt(Dicom.softcopyVoiLutSequence, 0,
                     null);
 
 				if (dataSet == null)
@@ -2030,13 +2030,13 @@ namespace lornevia.data.dicom
 						image, 2633744))
 					{
 						sequenceAttribute = (SequenceAttribute)
-							image.get(2633744);
+							image.get(Dicom.voiLutSequence);
 						
 						bool rescale = false;
 						if (SoftcopyPresentation.voiLutSequenceCorrect)
 						{
-							int bitsAllocated = image.getIntAt(2621696, 0, -1);
-							int bitsStoredValue = image.getIntAt(2621697, 0, 8);
+							int bitsAllocated = image.getIntAt(Dicom.bitsAllocated, 0, -1);
+							int bitsStoredValue = image.getIntAt(Dicom.bitsStored, 0, 8);
 							rescale = bitsAllocated == 16 && 
 								bitsStoredValue < bitsAllocated;
 						}
@@ -2047,16 +2047,16 @@ namespace lornevia.data.dicom
 					}
 					else
 					{
-						int bitsStored = image.getIntAt(2621697, 0, 8);
+						int bitsStored = image.getIntAt(Dicom.bitsStored, 0, 8);
 						int minValue = 0;
 						int maxValue = (1 << bitsStored) - 1;
-						if (image.getIntAt(2621699, 0, 0) != 0)
+						if (image.getIntAt(Dicom.pixelRepresentation, 0, 0) != 0)
 						{
 							// Signed 16-bit images of this SOP class are clamped to the range
 							// -1024 to 3071 instead of the full signed 16-bit range.
 							if (bitsStored == 16 && 
 								StringImpl.equals(image.getStringAt(
-								524310, 0, ""), 
+								Dicom.sopClassUid, 0, ""), 
 								"1.2.840.10008.5.1.4.1.1.2"))
 							{
 								minValue = HU_MINIMUM;
@@ -2072,7 +2072,7 @@ namespace lornevia.data.dicom
 						}
 
 						string photometric = 
-							image.getStringAt(2621444, 0, 
+							image.getStringAt(Dicom.photometricInterpretation, 0, 
 							"MONOCHROME");
 						
 						// Colour images are always windowed over 0 to 255, whatever bits stored
@@ -2083,13 +2083,13 @@ namespace lornevia.data.dicom
 							minValue = 0;
 						}
 
-						if (image.contains(2621702) && 
-							image.get(2621702).size() > 0 && 
-							image.contains(2621703) && 
-							image.get(2621703).size() > 0)
+						if (image.contains(Dicom.smallestImagePixelValue) && 
+							image.get(Dicom.smallestImagePixelValue).size() > 0 && 
+							image.contains(Dicom.largestImagePixelValue) && 
+							image.get(Dicom.largestImagePixelValue).size() > 0)
 						{
-							int smallest = image.getIntAt(2621702, 0);
-							int largest = image.getIntAt(2621703, 0);
+							int smallest = image.getIntAt(Dicom.smallestImagePixelValue, 0);
+							int largest = image.getIntAt(Dicom.largestImagePixelValue, 0);
 							// Smallest and largest pixel values override the computed range only
 							// when they form a non-empty interval.
 							if (smallest < largest)
@@ -2103,27 +2103,27 @@ namespace lornevia.data.dicom
 						if (hasPresentationState)
 						{
 							modalityLut = (DataSet)state.getAt(
-								536940648, 0, null);
+								Dicom.modalityGlTrafoSequence, 0, null);
 						
 							if (modalityLut != null)
 							{
 								modalityLut = (DataSet)modalityLut.getAt(
-									2633728, 0, null);
+									Dicom.modalityLutSequence, 0, null);
 							}
 						}
 						else
 						{
 							modalityLut = (DataSet)image.getAt(
-								2633728, 0, null);
+								Dicom.modalityLutSequence, 0, null);
 						}
 
 						// A modality LUT changes the output range to the LUT's third descriptor
 						// entry, so the window is built over 0 to 2^n - 1 of the LUT output.
 						if (modalityLut != null && 
-							modalityLut.contains(2633730))
+							modalityLut.contains(Dicom.lutDescriptor))
 						{
 							bitsStored = ((java.lang.Number)modalityLut.getAt(
-								2633730, 2, 
+								Dicom.lutDescriptor, 2, 
 								new java.lang.Integer(bitsStored))).intValue();
 							
 							maxValue = (1 << bitsStored) - 1;
@@ -2142,29 +2142,29 @@ namespace lornevia.data.dicom
 						// An explicit window width from the image replaces the computed default
 						// only when no referenced state was applied and the width is at least 1.
 						if (!hasPresentationState && 
-							image.contains(2625617) && 
+							image.contains(Dicom.windowWidth) && 
 							!image.isDBNull(2625617))
 						{
 							double[] array = 
-								(double[])image.get(2625617).toArray();
+								(double[])image.get(Dicom.windowWidth).toArray();
 							
 							if (array.Length > 0 && array[0] >= 1.0)
 							{
 								windowWidth = array[0];
 								windowCenter = image.getDoubleAt(
-									2625616, 0, windowCenter);
+									Dicom.windowCenter, 0, windowCenter);
 							}
 						}
 
-						dataSet.setAt(2625616, 0, windowCenter);
-						dataSet.setAt(2625617, 0, windowWidth);
-						dataSet.setAt(536940663, 0, "LINEARVOI");
+						dataSet.setAt(Dicom.windowCenter, 0, windowCenter);
+						dataSet.setAt(Dicom.windowWidth, 0, windowWidth);
+						dataSet.setAt(Dicom.glTrafoType, 0, "LINEARVOI");
 					}
 
-					state.setAt(2634000, 0, dataSet);
+					state.setAt(Dicom.softcopyVoiLutSequence, 0, dataSet);
 					// This flag records whether the VOI transform was generated here (1) or came
 					// from a referenced state (0).
-					state.setAt(536940664, 0, 1);
+					state.setAt(Dicom.generatedVOIGlTrafo, 0, 1);
 					if (notice != null)
 					{
 						notice.softcopyVOIGL = true;
@@ -2172,10 +2172,10 @@ namespace lornevia.data.dicom
 				}
 				else
 				{
-					state.setAt(536940664, 0, 0);
+					state.setAt(Dicom.generatedVOIGlTrafo, 0, 0);
 				}
 
-				dataSet = (DataSet)state.getAt(7340122, 0,
+				dataSet = (DataSet)state.getAt(Dicom.displayedAreaSelectionSequence, 0,
                     null);
 				
 				if (dataSet == null)
@@ -2183,24 +2183,24 @@ namespace lornevia.data.dicom
 					dataSet = infospace.createDataSet(Dicom.
 						DisplayedAreaSelection);
 					
-					dataSet.setAt(7340288, 0, "SCALE TO FIT");
+					dataSet.setAt(Dicom.presentationSizeMode, 0, "SCALE TO FIT");
 					
-					dataSet.set(7340114, new int[] { 1, 1 });
+					dataSet.set(Dicom.displayedAreaTopLeftHandCorner, new int[] { 1, 1 });
 					
 					// Without rows and columns the 256 by 256 default is used, and the flag lets a
 					// later call correct the bottom-right corner once the real size is known.
-					if (!image.contains(2621456) || !image.contains(2621457))
+					if (!image.contains(Dicom.rows) || !image.contains(Dicom.columns))
 					{
-						state.setAt(536940673, 0, 1);
+						state.setAt(Dicom.generatedDA, 0, 1);
 					}
 
-					int columns = image.getIntAt(2621457, 0, 256);
-					int rows = image.getIntAt(2621456, 0, 256);
+					int columns = image.getIntAt(Dicom.columns, 0, 256);
+					int rows = image.getIntAt(Dicom.rows, 0, 256);
 					
-					dataSet.set(7340115, new int[] { columns, rows });
+					dataSet.set(Dicom.displayedAreaBottomRightHandCorner, new int[] { columns, rows });
 					
-					dataSet.setAt(7340291, 0, 1.0);
-					dataSet.setAt(536940607, 0, "BI_CUBIC");
+					dataSet.setAt(Dicom.presentationPixelMagnificationRatio, 0, 1.0);
+					dataSet.setAt(Dicom.displayedAreaZoomInterpolationMeth, 0, "BI_CUBIC");
 					
 					DataAttribute dataAttribute = SoftcopyPresentation.
 						getActingPixelSpacingAttribute(image);
@@ -2208,7 +2208,7 @@ namespace lornevia.data.dicom
 					if (dataAttribute != null)
 					{
 						double[] pixelSpacing = (double[])dataAttribute.toArray();
-						dataSet.set(7340289, pixelSpacing);
+						dataSet.set(Dicom.presentationPixelSpacing, pixelSpacing);
 					}
 
 					// Pixel aspect ratio is written only when no usable pixel spacing exists; an
@@ -2220,40 +2220,40 @@ namespace lornevia.data.dicom
 						if (!SoftcopyPresentation.Provider.isEmptyValue(
 							image, 2621492, 2))
 						{
-							aspectRatio = (int[])image.get(2621492).toArray();
+							aspectRatio = (int[])image.get(Dicom.pixelAspectRatio).toArray();
 						}
-						dataSet.set(7340290, aspectRatio);
+						dataSet.set(Dicom.presentationPixelAspectRatio, aspectRatio);
 					}
 
-					state.setAt(7340122, 0, dataSet);
+					state.setAt(Dicom.displayedAreaSelectionSequence, 0, dataSet);
 					if (notice != null)
 					{
 						notice.displayedArea = true;
 					}
 				}
-				else if (state.getIntAt(536940673, 0, 0) == 1 && 
-					image.contains(2621456) && image.contains(2621457))
+				else if (state.getIntAt(Dicom.generatedDA, 0, 0) == 1 && 
+					image.contains(Dicom.rows) && image.contains(Dicom.columns))
 				{
-					int columns = image.getIntAt(2621457, 0);
-					int rows = image.getIntAt(2621456, 0);
-					int[] bottomRight = (int[])dataSet.get(7340115).toArray();
+					int columns = image.getIntAt(Dicom.columns, 0);
+					int rows = image.getIntAt(Dicom.rows, 0);
+					int[] bottomRight = (int[])dataSet.get(Dicom.displayedAreaBottomRightHandCorner).toArray();
 					if (columns != bottomRight[0] || rows != bottomRight[1])
 					{
-						dataSet.set(7340115, new int[] { columns, rows });
+						dataSet.set(Dicom.displayedAreaBottomRightHandCorner, new int[] { columns, rows });
 					}
 
-					state.setAt(536940673, 0, 0);
+					state.setAt(Dicom.generatedDA, 0, 0);
 				}
 
-				dataSet = (DataSet)state.getAt(536940650, 0,
+				dataSet = (DataSet)state.getAt(Dicom.spatialTransformationSequence, 0,
                     null);
 				if (dataSet == null)
 				{
 					dataSet = infospace.createDataSet(Dicom.
 						SpatialTransformation);
-					dataSet.setAt(7340097, 0, "N");
-					dataSet.setAt(7340098, 0, 0);
-					state.setAt(536940650, 0, dataSet);
+					dataSet.setAt(Dicom.imageHorizontalFlip, 0, "N");
+					dataSet.setAt(Dicom.imageRotation, 0, 0);
+					state.setAt(Dicom.spatialTransformationSequence, 0, dataSet);
 					if (notice != null)
 					{
 						notice.spatialTrafo = true;
@@ -2262,18 +2262,18 @@ namespace lornevia.data.dicom
 
 				// A MONOCHROME1 image is inverted only when no referenced state supplied the
 				// presentation LUT.
-				if (image.contains(2621444) && 
+				if (image.contains(Dicom.photometricInterpretation) && 
 					StringImpl.equals(
-					image.getStringAt(2621444, 0, ""), MONOCHROME1) && 
+					image.getStringAt(Dicom.photometricInterpretation, 0, ""), MONOCHROME1) && 
 					!hasPresentationState)
 				{
-					state.set(542113824, INVERSE);
+					state.set(Dicom.presentationLutShape, INVERSE);
 				}
 
 				// The identity shape is added only when neither a presentation LUT sequence nor a
 				// shape is present, so exactly one of them is always set.
-				if (!state.contains(542113808) && 
-					!state.contains(542113824))
+				if (!state.contains(Dicom.presentationLutSequence) && 
+					!state.contains(Dicom.presentationLutShape))
 				{
 					state.add(542113824, IDENTITY);
 				}
@@ -2294,32 +2294,32 @@ namespace lornevia.data.dicom
 			private static void collectGAChildren(SequenceAttribute seq, 
 				DataSet parent)
 			{
-				if (parent == null || !parent.contains(536940616))
+				if (parent == null || !parent.contains(Dicom.graphicAnnotationId))
 				{
 				}
 				else
 				{
-					string str = parent.getAt(536940616, 0) + "";
+					string str = parent.getAt(Dicom.graphicAnnotationId, 0) + "";
 					for (int i = 0; i < seq.size(); i++)
 					{
 						DataSet dataSet = seq.get(i);
 						if (dataSet == null || (object)dataSet == (object)parent || 
-							!dataSet.contains(536940549))
+							!dataSet.contains(Dicom.graphicAnnotationParentId))
 						{
 							continue;
 						}
 
-						string text = dataSet.getAt(536940549, 0) + "";
+						string text = dataSet.getAt(Dicom.graphicAnnotationParentId, 0) + "";
 						if (StringImpl.compareTo(text, str) == 0)
 						{
 							seq.set(i, null);
-							if (!parent.contains(7340033))
+							if (!parent.contains(Dicom.graphicAnnotationSequence))
 							{
 								parent.set(parent.infospace().
 									createDataAttribute(7340033));
 							}
 
-							parent.get(7340033).add(dataSet);
+							parent.get(Dicom.graphicAnnotationSequence).add(dataSet);
 							SoftcopyPresentation.Provider.collectGAChildren(
 								seq, dataSet);
 						}
@@ -2334,10 +2334,10 @@ namespace lornevia.data.dicom
 			private bool hasEqualModalityLuts(DataNode state1, DataNode state2)
 			{
 				SequenceAttribute lut1 = 
-					(SequenceAttribute)state1.get(2633728);
+					(SequenceAttribute)state1.get(Dicom.modalityLutSequence);
 				
 				SequenceAttribute lut2 = 
-					(SequenceAttribute)state2.get(2633728);
+					(SequenceAttribute)state2.get(Dicom.modalityLutSequence);
 				
 				if ((lut1 == null && lut2 != null) || 
 					(lut1 != null && lut2 == null))
@@ -2350,27 +2350,27 @@ namespace lornevia.data.dicom
 					return this.isEqual(lut1, lut2);
 				}
 
-				if (state1.contains(2625619) && state2.contains(2625619))
+				if (state1.contains(Dicom.rescaleSlope) && state2.contains(Dicom.rescaleSlope))
 				{
-					double slope1 = state1.getDoubleAt(2625619, 0);
-					double slope2 = state2.getDoubleAt(2625619, 0);
+					double slope1 = state1.getDoubleAt(Dicom.rescaleSlope, 0);
+					double slope2 = state2.getDoubleAt(Dicom.rescaleSlope, 0);
 					if (slope1 != slope2)
 					{
 						return false;
 					}
 
-					if (state1.contains(2625618) && 
-						state2.contains(2625618))
+					if (state1.contains(Dicom.rescaleIntercept) && 
+						state2.contains(Dicom.rescaleIntercept))
 					{
-						double intercept1 = state1.getDoubleAt(2625618, 0);
-						double intercept2 = state2.getDoubleAt(2625618, 0);
+						double intercept1 = state1.getDoubleAt(Dicom.rescaleIntercept, 0);
+						double intercept2 = state2.getDoubleAt(Dicom.rescaleIntercept, 0);
 						if (intercept1 != intercept2)
 						{
 							return false;
 						}
 
-						string type1 = state1.getStringAt(2625620, 0, "");
-						string type2 = state2.getStringAt(2625620, 0, "");
+						string type1 = state1.getStringAt(Dicom.rescaleType, 0, "");
+						string type2 = state2.getStringAt(Dicom.rescaleType, 0, "");
 						if (!StringImpl.equals(type1, type2))
 						{
 							return false;
@@ -2385,10 +2385,10 @@ namespace lornevia.data.dicom
 				DataNode state2)
 			{
 				SequenceAttribute sequenceAttribute = 
-					(SequenceAttribute)state1.get(542113808);
+					(SequenceAttribute)state1.get(Dicom.presentationLutSequence);
 				
 				SequenceAttribute sequenceAttribute2 = 
-					(SequenceAttribute)state2.get(542113808);
+					(SequenceAttribute)state2.get(Dicom.presentationLutSequence);
 				
 				string a;
 				string b;
@@ -2404,8 +2404,8 @@ namespace lornevia.data.dicom
 				}
 				else
 				{
-					a = state1.getStringAt(542113824, 0, "");
-					b = state2.getStringAt(542113824, 0, "");
+					a = state1.getStringAt(Dicom.presentationLutShape, 0, "");
+					b = state2.getStringAt(Dicom.presentationLutShape, 0, "");
 					
 					result = StringImpl.equals(a, b);
 				}
@@ -2420,13 +2420,13 @@ namespace lornevia.data.dicom
 			private static bool hasEqualShutters(DataNode state1, 
 				DataNode state2)
 			{
-				if (!state1.contains(1578496) && !state2.contains(1578496))
+				if (!state1.contains(Dicom.shutterShape) && !state2.contains(Dicom.shutterShape))
 				{
 					return true;
 				}
 
-				string shape1 = state1.getStringAt(1578496, 0, "");
-				string shape2 = state2.getStringAt(1578496, 0, "");
+				string shape1 = state1.getStringAt(Dicom.shutterShape, 0, "");
+				string shape2 = state2.getStringAt(Dicom.shutterShape, 0, "");
 				if (!StringImpl.equals(shape1, shape2))
 				{
 					return false;
@@ -2437,10 +2437,10 @@ namespace lornevia.data.dicom
 				if (StringImpl.equals(shape1, "RECTANGULAR"))
 				{
 					value1 = 
-						state1.getIntAt(1578498, 0, int.MinValue);
+						state1.getIntAt(Dicom.shutterLeftVerticalEdge, 0, int.MinValue);
 					
 					value2 = 
-						state2.getIntAt(1578498, 0, int.MinValue);
+						state2.getIntAt(Dicom.shutterLeftVerticalEdge, 0, int.MinValue);
 					
 					if (value1 != value2)
 					{
@@ -2448,10 +2448,10 @@ namespace lornevia.data.dicom
 					}
 
 					value1 = 
-						state1.getIntAt(1578500, 0, int.MinValue);
+						state1.getIntAt(Dicom.shutterRightVerticalEdge, 0, int.MinValue);
 					
 					value2 = 
-						state2.getIntAt(1578500, 0, int.MinValue);
+						state2.getIntAt(Dicom.shutterRightVerticalEdge, 0, int.MinValue);
 					
 					if (value1 != value2)
 					{
@@ -2459,10 +2459,10 @@ namespace lornevia.data.dicom
 					}
 
 					value1 = 
-						state1.getIntAt(1578502, 0, int.MinValue);
+						state1.getIntAt(Dicom.shutterUpperHorizontalEdge, 0, int.MinValue);
 					
 					value2 = 
-						state2.getIntAt(1578502, 0, int.MinValue);
+						state2.getIntAt(Dicom.shutterUpperHorizontalEdge, 0, int.MinValue);
 					
 					if (value1 != value2)
 					{
@@ -2470,10 +2470,10 @@ namespace lornevia.data.dicom
 					}
 
 					value1 = 
-						state1.getIntAt(1578504, 0, int.MinValue);
+						state1.getIntAt(Dicom.shutterLowerHorizontalEdge, 0, int.MinValue);
 					
 					value2 = 
-						state2.getIntAt(1578504, 0, int.MinValue);
+						state2.getIntAt(Dicom.shutterLowerHorizontalEdge, 0, int.MinValue);
 					
 					if (value1 != value2)
 					{
@@ -2483,10 +2483,10 @@ namespace lornevia.data.dicom
 				else if (StringImpl.equals(shape1, "CIRCULAR"))
 				{
 					value1 = 
-						state1.getIntAt(1578768, 0, int.MinValue);
+						state1.getIntAt(Dicom.centerOfCircularCollimator, 0, int.MinValue);
 					
 					value2 = 
-						state2.getIntAt(1578768, 0, int.MinValue);
+						state2.getIntAt(Dicom.centerOfCircularCollimator, 0, int.MinValue);
 					
 					if (value1 != value2)
 					{
@@ -2494,10 +2494,10 @@ namespace lornevia.data.dicom
 					}
 
 					value1 = 
-						state1.getIntAt(1578514, 0, int.MinValue);
+						state1.getIntAt(Dicom.radiusOfCircularShutter, 0, int.MinValue);
 					
 					value2 = 
-						state2.getIntAt(1578514, 0, int.MinValue);
+						state2.getIntAt(Dicom.radiusOfCircularShutter, 0, int.MinValue);
 					
 					if (value1 != value2)
 					{
@@ -2507,10 +2507,10 @@ namespace lornevia.data.dicom
 				else if (StringImpl.equals(shape1, "POLYGONAL"))
 				{
 					value1 = 
-						state1.getIntAt(1578528, 0, int.MinValue);
+						state1.getIntAt(Dicom.verticesOfThePolygonalShutter, 0, int.MinValue);
 					
 					value2 = 
-						state2.getIntAt(1578528, 0, int.MinValue);
+						state2.getIntAt(Dicom.verticesOfThePolygonalShutter, 0, int.MinValue);
 					
 					if (value1 != value2)
 					{
@@ -2518,10 +2518,10 @@ namespace lornevia.data.dicom
 					}
 
 					value1 = 
-						state1.getIntAt(1578528, 1, int.MinValue);
+						state1.getIntAt(Dicom.verticesOfThePolygonalShutter, 1, int.MinValue);
 					
 					value2 = 
-						state2.getIntAt(1578528, 1, int.MinValue);
+						state2.getIntAt(Dicom.verticesOfThePolygonalShutter, 1, int.MinValue);
 					
 					if (value1 != value2)
 					{
@@ -2531,10 +2531,10 @@ namespace lornevia.data.dicom
 				else if (StringImpl.equals(shape1, "BITMAP"))
 				{
 					value1 = state1.getIntAt(
-						1578531, 0, int.MinValue);
+						Dicom.shutterOverlayGroup, 0, int.MinValue);
 					
 					value2 = state2.getIntAt(
-						1578531, 0, int.MinValue);
+						Dicom.shutterOverlayGroup, 0, int.MinValue);
 					
 					if (value1 != value2)
 					{
@@ -2543,10 +2543,10 @@ namespace lornevia.data.dicom
 				}
 
 				int presentationValue1 = state1.getIntAt(
-					1578530, 0, int.MinValue);
+					Dicom.shutterPresentationValue, 0, int.MinValue);
 				
 				int presentationValue2 = state2.getIntAt(
-					1578530, 0, int.MinValue);
+					Dicom.shutterPresentationValue, 0, int.MinValue);
 				
 				return presentationValue1 == presentationValue2;
 			}
@@ -2555,16 +2555,16 @@ namespace lornevia.data.dicom
 				DataNode state2)
 			{
 				bool result;
-				if (!state1.contains(7340097) && !state2.contains(7340097))
+				if (!state1.contains(Dicom.imageHorizontalFlip) && !state2.contains(Dicom.imageHorizontalFlip))
 				{
 					result = true;
 				}
 				else
 				{
 					string stringAt = 
-						state1.getStringAt(7340097, 0, "");
+						state1.getStringAt(Dicom.imageHorizontalFlip, 0, "");
 					
-					string stringAt2 = state2.getStringAt(7340097, 0, "");
+					string stringAt2 = state2.getStringAt(Dicom.imageHorizontalFlip, 0, "");
 					if (!StringImpl.equals(stringAt, stringAt2))
 					{
 						result = false;
@@ -2572,10 +2572,10 @@ namespace lornevia.data.dicom
 					else
 					{
 						int intAt = state1.getIntAt(
-							7340098, 0, int.MinValue);
+							Dicom.imageRotation, 0, int.MinValue);
 						
 						int intAt2 = state2.getIntAt(
-							7340098, 0, int.MinValue);
+							Dicom.imageRotation, 0, int.MinValue);
 						
 						result = (intAt == intAt2);
 					}
@@ -2597,7 +2597,7 @@ namespace lornevia.data.dicom
 					SoftcopyPresentation.Provider.hasEqualSpatialTrafos(dest, source) && 
 					!this.hasOverlayPlanes(source) && 
 					StringImpl.equals(source.getStringAt(
-					536940627, 0, ""), dest.getStringAt(536940627, 0, ""));
+					Dicom.presentationGlTrafoInvert, 0, ""), dest.getStringAt(Dicom.presentationGlTrafoInvert, 0, ""));
 
 				return result;
 			}
@@ -2633,13 +2633,13 @@ namespace lornevia.data.dicom
 								(DataSet)sourceItem.copy();
 							
 							SequenceAttribute sourceRef = 
-								(SequenceAttribute)sourceItem.get(528704);
+								(SequenceAttribute)sourceItem.get(Dicom.referencedImageSequence);
 							
 							SequenceAttribute sourcePseudoRef = 
-								(SequenceAttribute)sourceItem.get(537350411);
+								(SequenceAttribute)sourceItem.get(Dicom.referencedPseudoImageSequence);
 							
-							sourceContent.remove(528704);
-							sourceContent.remove(537350411);
+							sourceContent.remove(Dicom.referencedImageSequence);
+							sourceContent.remove(Dicom.referencedPseudoImageSequence);
 							
 							int j;
 							for (j = 0; j < destSeq.size(); j++)
@@ -2648,13 +2648,13 @@ namespace lornevia.data.dicom
 									destSeq.get(j).copy();
 								
 								SequenceAttribute destRef = (SequenceAttribute)
-									destSeq.get(j).get(528704);
+									destSeq.get(j).get(Dicom.referencedImageSequence);
 								
 								SequenceAttribute destPseudoRef = (SequenceAttribute)
-									destSeq.get(j).get(537350411);
+									destSeq.get(j).get(Dicom.referencedPseudoImageSequence);
 								
-								destContent.remove(528704);
-								destContent.remove(537350411);
+								destContent.remove(Dicom.referencedImageSequence);
+								destContent.remove(Dicom.referencedPseudoImageSequence);
 								
 								if (this.isEqual(destContent, sourceContent))
 								{
@@ -2682,12 +2682,12 @@ namespace lornevia.data.dicom
 										if (destRef == null)
 										{
 											destSeq.get(j).set(
-												528704, new DataSet[0]);
+												Dicom.referencedImageSequence, new DataSet[0]);
 
 											destRef = 
 												(SequenceAttribute)
 												destSeq.get(j).
-												get(528704);
+												get(Dicom.referencedImageSequence);
 										}
 
 										this.updateReferencedImageSequence(
@@ -2699,11 +2699,11 @@ namespace lornevia.data.dicom
 										if (destPseudoRef == null)
 										{
 											destSeq.get(j).set(
-												537350411, new DataSet[0]);
+												Dicom.referencedPseudoImageSequence, new DataSet[0]);
 
 											destPseudoRef = 
 												(SequenceAttribute)destSeq.get(
-												j).get(537350411);
+												j).get(Dicom.referencedPseudoImageSequence);
 										}
 										
 										this.updateReferencedPseudoImageSequence(
@@ -2743,10 +2743,10 @@ namespace lornevia.data.dicom
 						{
 							DataSet destItem = destRef.get(j);
 							string sourceClassUid = 
-								dataSet.getStringAt(528720, 0, "");
+								dataSet.getStringAt(Dicom.referencedSopClassUid, 0, "");
 							
 							string destClassUid = 
-								destItem.getStringAt(528720, 0, "");
+								destItem.getStringAt(Dicom.referencedSopClassUid, 0, "");
 							
 							if (!StringImpl.equals(sourceClassUid, destClassUid))
 							{
@@ -2754,27 +2754,27 @@ namespace lornevia.data.dicom
 							}
 
 							string sourceInstanceUid = 
-								dataSet.getStringAt(528725, 0, "");
+								dataSet.getStringAt(Dicom.referencedSopInstanceUid, 0, "");
 							
 							string destInstanceUid = 
-								destItem.getStringAt(528725, 0, "");
+								destItem.getStringAt(Dicom.referencedSopInstanceUid, 0, "");
 							
 							if (!StringImpl.equals(sourceInstanceUid, destInstanceUid))
 							{
 								continue;
 							}
 
-							if (!dataSet.contains(528736) || 
-								!destItem.contains(528736))
+							if (!dataSet.contains(Dicom.referencedFrameNumber) || 
+								!destItem.contains(Dicom.referencedFrameNumber))
 							{
 								break;
 							}
 
 							int[] sourceFrames = 
-								(int[])dataSet.get(528736).toArray();
+								(int[])dataSet.get(Dicom.referencedFrameNumber).toArray();
 							
 							int[] destFrames = 
-								(int[])destItem.get(528736).toArray();
+								(int[])destItem.get(Dicom.referencedFrameNumber).toArray();
 							
 							for (int k = 0; k < sourceFrames.Length; k++)
 							{
@@ -2792,7 +2792,7 @@ namespace lornevia.data.dicom
 
 								if (l == destFrames.Length)
 								{
-									destItem.setAt(528736, destItem.get(528736).size(), frame);
+									destItem.setAt(Dicom.referencedFrameNumber, destItem.get(Dicom.referencedFrameNumber).size(), frame);
 								}
 							}
 
@@ -2825,10 +2825,10 @@ namespace lornevia.data.dicom
 							DataSet destItem = destRef.get(j);
 							
 							int sourceNumber = dataSet.getIntAt(
-								2097171, 0, -1);
+								Dicom.instanceNumber, 0, -1);
 							
 							int destNumber = destItem.getIntAt(
-								2097171, 0, -1);
+								Dicom.instanceNumber, 0, -1);
 							
 							if (sourceNumber == destNumber)
 							{
@@ -2886,7 +2886,7 @@ namespace lornevia.data.dicom
 				else
 				{
 					SequenceAttribute sequenceAttribute = 
-						(SequenceAttribute)state.get(528661);
+						(SequenceAttribute)state.get(Dicom.referencedSeriesSequence);
 					
 					if (sequenceAttribute == null || 
 						sequenceAttribute.size() == 0)
@@ -2901,7 +2901,7 @@ namespace lornevia.data.dicom
 							DataSet dataSet = sequenceAttribute.get(i);
 							
 							SequenceAttribute imageRefs = (SequenceAttribute)
-								dataSet.get(528704);
+								dataSet.get(Dicom.referencedImageSequence);
 							
 							if (imageRefs == null || 
 								imageRefs.size() == 0)
@@ -2937,7 +2937,7 @@ namespace lornevia.data.dicom
 
 				SequenceAttribute sequenceAttribute = 
 					(SequenceAttribute)
-					item.get(528704);
+					item.get(Dicom.referencedImageSequence);
 				
 				if (psRefImages == null && sequenceAttribute == null)
 				{
@@ -3002,7 +3002,7 @@ namespace lornevia.data.dicom
 								DataSet item = sequenceAttribute.get(j);
 								if (this.equalReferences(refsFromState, item))
 								{
-									item.remove(528704);
+									item.remove(Dicom.referencedImageSequence);
 								}
 								
 								if (item == null || item.size() == 0)
@@ -3071,7 +3071,7 @@ namespace lornevia.data.dicom
 						if (SoftcopyPresentation.Provider.isDerivedFrom(
 							image, Dicom.Frame))
 						{
-							frameNumber = image.getIntAt(536940668, 0);
+							frameNumber = image.getIntAt(Dicom.frameNumber, 0);
 							image = image.getParent();
 						}
 
@@ -3085,7 +3085,7 @@ namespace lornevia.data.dicom
 						}
 						
 						string seriesUid = 
-							series.getStringAt(2097166, 0, null);
+							series.getStringAt(Dicom.seriesInstanceUid, 0, null);
 
 						if (seriesUid == null || StringImpl.equals(seriesUid, ""))
 						{
@@ -3104,7 +3104,7 @@ namespace lornevia.data.dicom
 						}
 						
 						string studyUid = 
-							study.getStringAt(2097165, 0, null);
+							study.getStringAt(Dicom.studyInstanceUid, 0, null);
 						
 						if (studyUid == null || 
 							StringImpl.equals(studyUid, ""))
@@ -3114,7 +3114,7 @@ namespace lornevia.data.dicom
                                 dataPoint.ToString() + " is missing.");
 						}
 						
-						string classUid = image.getStringAt(524310, 0, null);
+						string classUid = image.getStringAt(Dicom.sopClassUid, 0, null);
 
 						if (classUid == null || 
 							StringImpl.equals(classUid, ""))
@@ -3125,7 +3125,7 @@ namespace lornevia.data.dicom
 						}
 						
 						string instanceUid = 
-							image.getStringAt(524312, 0, null);
+							image.getStringAt(Dicom.sopInstanceUid, 0, null);
 						
 						if (instanceUid == null || 
 							StringImpl.equals(instanceUid, ""))
@@ -3139,9 +3139,9 @@ namespace lornevia.data.dicom
 							(DataNode)SoftcopyPresentation.Provider.infoset.
 							createDataSet(PRESENTATION_STATE);
 						
-						if (presentation.contains(524293))
+						if (presentation.contains(Dicom.specificCharacterSet))
 						{
-							newState.set(presentation.get(524293));
+							newState.set(presentation.get(Dicom.specificCharacterSet));
 						}
 
 						SoftcopyPresentation.Provider.updateRefSeriesSequence(
@@ -3212,7 +3212,7 @@ namespace lornevia.data.dicom
 					return;
 				}
 
-				if (dest.get(7340098) == null)
+				if (dest.get(Dicom.imageRotation) == null)
 				{
 					DataSet dataSet = sequenceAttribute.get(0);
 
@@ -3266,7 +3266,7 @@ namespace lornevia.data.dicom
 					return;
 				}
 				
-				if (!dest.contains(2633728) && !dest.contains(2625618))
+				if (!dest.contains(Dicom.modalityLutSequence) && !dest.contains(Dicom.rescaleIntercept))
 				{
 					DataSet dataSet = sequenceAttribute.get(0);
 
@@ -3373,7 +3373,7 @@ namespace lornevia.data.dicom
 					return;
 				}
 
-				if (dest.get(1578496) == null)
+				if (dest.get(Dicom.shutterShape) == null)
 				{
 					int index = -1;
 					for (int i = 0; i < sequenceAttribute.size(); i++)
@@ -3381,7 +3381,7 @@ namespace lornevia.data.dicom
 						DataSet shutter = sequenceAttribute.get(i);
 						
 						string shape = shutter.getStringAt(
-							1578496, 0, "");
+							Dicom.shutterShape, 0, "");
 
 						if (StringImpl.equalsIgnoreCase(shape, "BITMAP"))
 						{
@@ -3408,7 +3408,7 @@ namespace lornevia.data.dicom
 								this.getOverlayPlaneGroup(
 								int.Parse("" + dataAttribute.getAt(0)));
 							
-							dest.setAt(1578531, 0, overlayPlaneGroup);
+							dest.setAt(Dicom.shutterOverlayGroup, 0, overlayPlaneGroup);
 						}
 						else
 						{
@@ -3471,7 +3471,7 @@ namespace lornevia.data.dicom
 							Dicom.OverlayPlane);
 
 						int bitPosition = dataSet.getIntAt(
-							1610612994, 0, 0);
+							Dicom.overlayBitPosition, 0, 0);
 
 						java.util.Iterator iterator = 
 							dataSet.iterator();
@@ -3497,7 +3497,7 @@ namespace lornevia.data.dicom
 
 			private static bool hasChildren(DataSet ga)
 			{
-				bool result = ga != null && ga.contains(7340033);
+				bool result = ga != null && ga.contains(Dicom.graphicAnnotationSequence);
 				return result;
 			}
 
@@ -3518,9 +3518,9 @@ namespace lornevia.data.dicom
 					java.util.ArrayList arrayList = new java.util.ArrayList();
 
 					SequenceAttribute sequenceAttribute = (SequenceAttribute)
-						parent.get(7340033);
+						parent.get(Dicom.graphicAnnotationSequence);
 
-					int parentId = parent.getIntAt(536940616, 0, 1);
+					int parentId = parent.getIntAt(Dicom.graphicAnnotationId, 0, 1);
 					for (int i = 0; i < sequenceAttribute.size(); i++)
 					{
 						DataSet dataSet = sequenceAttribute.get(i);
@@ -3530,7 +3530,7 @@ namespace lornevia.data.dicom
 						}
 
 						dataSet.setAt(
-							536940549, 0, (short)parentId);
+							Dicom.graphicAnnotationParentId, 0, (short)parentId);
 
 						arrayList.add(dataSet);
 						if (!SoftcopyPresentation.Provider.hasChildren(dataSet))
@@ -3539,7 +3539,7 @@ namespace lornevia.data.dicom
 						}
 
 						dataSet.setAt(
-							536940616, 0, (short)id[0]);
+							Dicom.graphicAnnotationId, 0, (short)id[0]);
 
 						id[0]++;
 
@@ -3553,7 +3553,7 @@ namespace lornevia.data.dicom
 						arrayList.addAll(gaChildren);
 					}
 
-					parent.remove(7340033);
+					parent.remove(Dicom.graphicAnnotationSequence);
 					result = arrayList;
 				}
 
@@ -3581,20 +3581,20 @@ namespace lornevia.data.dicom
 
 			private static void setGraphicConstraint(DataSet graphic)
 			{
-				if (!graphic.contains(7340067) || 
-					graphic.get(7340067).size() == 0)
+				if (!graphic.contains(Dicom.graphicType) || 
+					graphic.get(Dicom.graphicType).size() == 0)
 				{
 				}
 				else
 				{
-					string graphicType = graphic.getStringAt(7340067, 0);
+					string graphicType = graphic.getStringAt(Dicom.graphicType, 0);
 					
 					string constraint = graphic.getStringAt(
-						536940657, 0, null);
+						Dicom.graphicConstraint, 0, null);
 					
 					if (constraint == null)
 					{
-						graphic.setAt(536940657, 0, graphicType);
+						graphic.setAt(Dicom.graphicConstraint, 0, graphicType);
 					}
 					else if (!StringImpl.equalsIgnoreCase(constraint, graphicType))
 					{
@@ -3603,7 +3603,7 @@ namespace lornevia.data.dicom
 							"Wrong graphic constraint for graphic of type '" + 
 							graphicType + "'.");
 						
-						graphic.setAt(536940657, 0, graphicType);
+						graphic.setAt(Dicom.graphicConstraint, 0, graphicType);
 					}
 				}
 			}
@@ -3639,7 +3639,7 @@ namespace lornevia.data.dicom
 				}
 				else
 				{
-					DataAttribute dataAttribute = graphic.get(7340066);
+					DataAttribute dataAttribute = graphic.get(Dicom.graphicData);
 					float[] array = 
 						(float[])dataAttribute.toArray(new float[0]);
 				
@@ -3666,13 +3666,13 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static void closePolygon(DataSet graphic)
 			{
-				if (graphic == null || !graphic.contains(7340066))
+				if (graphic == null || !graphic.contains(Dicom.graphicData))
 				{
 					return;
 				}
 
 				string graphicType = graphic.getStringAt(
-					7340067, 0, "");
+					Dicom.graphicType, 0, "");
 
 				if (!StringImpl.equals(graphicType, "POLYGON") && 
 					!StringImpl.equals(graphicType, "POLYLINE"))
@@ -3680,7 +3680,7 @@ namespace lornevia.data.dicom
 					return;
 				}
 
-				DataAttribute dataAttribute = graphic.get(7340066);
+				DataAttribute dataAttribute = graphic.get(Dicom.graphicData);
 				
 				float[] array = 
 					(float[])dataAttribute.toArray(new float[0]);
@@ -3704,12 +3704,12 @@ namespace lornevia.data.dicom
 				closed[length] = closed[0];
 				closed[length + 1] = closed[1];
 				
-				graphic.set(7340066, closed);
+				graphic.set(Dicom.graphicData, closed);
 			}
 
 			private static java.awt.geom.Point2D[] getRectangleCorners(DataSet graphic)
 			{
-				DataAttribute dataAttribute = graphic.get(7340066);
+				DataAttribute dataAttribute = graphic.get(Dicom.graphicData);
 				
 				float[] array = 
 					(float[])dataAttribute.toArray(new float[0]);
@@ -3773,8 +3773,8 @@ namespace lornevia.data.dicom
 					array[6] = x1;
 					array[7] = y2;
 					
-					graphic.set(7340066, array);
-					graphic.setAt(7340065, 0, 5);
+					graphic.set(Dicom.graphicData, array);
+					graphic.setAt(Dicom.numberOfGraphicPoints, 0, 5);
 				}
 			}
 
@@ -3797,8 +3797,8 @@ namespace lornevia.data.dicom
 					array[2] = (float)rectangleCorners[1].getX();
 					array[3] = (float)rectangleCorners[1].getY();
 					
-					graphic.set(7340066, array);
-					graphic.setAt(7340065, 0, 2);
+					graphic.set(Dicom.graphicData, array);
+					graphic.setAt(Dicom.numberOfGraphicPoints, 0, 2);
 				}
 			}
 
@@ -3808,19 +3808,19 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static void translateGraphicTypes(DataSet ga)
 			{
-				if (ga == null || !ga.contains(7340041))
+				if (ga == null || !ga.contains(Dicom.graphicObjectSequence))
 				{
 				}
 				else
 				{
 					SequenceAttribute sequenceAttribute = 
-						(SequenceAttribute)ga.get(7340041);
+						(SequenceAttribute)ga.get(Dicom.graphicObjectSequence);
 					
 					for (int i = 0; i < sequenceAttribute.size(); i++)
 					{
 						DataSet dataSet = sequenceAttribute.get(i);
 						if (!StringImpl.equalsIgnoreCase(
-							dataSet.getStringAt(7340067, 0, ""), 
+							dataSet.getStringAt(Dicom.graphicType, 0, ""), 
 							"POLYLINE"))
 						{
 						}
@@ -3829,7 +3829,7 @@ namespace lornevia.data.dicom
 							string text = null;
 							
 							string constraint = 
-								dataSet.getStringAt(536940657, 0, null);
+								dataSet.getStringAt(Dicom.graphicConstraint, 0, null);
 
 							if (constraint == null)
 							{
@@ -3879,7 +3879,7 @@ namespace lornevia.data.dicom
 							if (text != null)
 							{
 								dataSet.setAt(
-									7340067, 0, text);
+									Dicom.graphicType, 0, text);
 							}
 						}
 					}
@@ -3892,25 +3892,25 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static void verifyGraphicType(DataSet ga)
 			{
-				if (ga == null || !ga.contains(7340041))
+				if (ga == null || !ga.contains(Dicom.graphicObjectSequence))
 				{
 				}
 				else
 				{
 					SequenceAttribute sequenceAttribute = 
-						(SequenceAttribute)ga.get(7340041);
+						(SequenceAttribute)ga.get(Dicom.graphicObjectSequence);
 					
 					for (int i = 0; i < sequenceAttribute.size(); i++)
 					{
 						DataSet dataSet = sequenceAttribute.get(i);
 						string graphicType = 
-							dataSet.getStringAt(7340067, 0, null);
+							dataSet.getStringAt(Dicom.graphicType, 0, null);
 						
 						if (graphicType == null)
 						{
-							if (!dataSet.contains(536940624))
+							if (!dataSet.contains(Dicom.graphicMarkerType))
 							{
-								dataSet.setAt(7340067, 0, 
+								dataSet.setAt(Dicom.graphicType, 0, 
 									"POLYLINE");
 							}
 						}
@@ -3953,7 +3953,7 @@ namespace lornevia.data.dicom
 							{
 								if (StringImpl.equalsIgnoreCase(
 									dataSet.getStringAt(
-									536940657, 0, ""), "RECTANGLE"))
+									Dicom.graphicConstraint, 0, ""), "RECTANGLE"))
 								{
 									SoftcopyPresentation.Provider.
 										completeRectangle(dataSet);
@@ -3965,7 +3965,7 @@ namespace lornevia.data.dicom
 								}
 							}
 
-							dataSet.setAt(7340067, 0, "POLYLINE");
+							dataSet.setAt(Dicom.graphicType, 0, "POLYLINE");
 						}
 					}
 				}
@@ -3977,9 +3977,9 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static void convertSupplementaryAngleToDicom(DataSet go)
 			{
-				double factor = go.getDoubleAt(537350165, 0, 0.25);
+				double factor = go.getDoubleAt(Dicom.graphicAngleArcRadius, 0, 0.25);
 				float[] array = 
-					(float[])go.get(7340066).toArray();
+					(float[])go.get(Dicom.graphicData).toArray();
 				
 				float[] first = new float[] { array[0], array[1] };
 				
@@ -4012,7 +4012,7 @@ namespace lornevia.data.dicom
 				converted[7] = last[1];
 				
 				array = converted;
-				go.set(7340066, array);
+				go.set(Dicom.graphicData, array);
 			}
 
 			/// <summary>
@@ -4022,7 +4022,7 @@ namespace lornevia.data.dicom
 			private static void convertDicomToSupplementaryAngle(DataSet go)
 			{
 				float[] array = (float[])
-					go.get(7340066).toArray();
+					go.get(Dicom.graphicData).toArray();
 				
 				float[] converted = new float[6];
 				
@@ -4040,7 +4040,7 @@ namespace lornevia.data.dicom
 				
 				array = converted;
 				
-				go.set(7340066, array);
+				go.set(Dicom.graphicData, array);
 			}
 
 			private static void mergeGraphicAnnotations(DataNode source, 
@@ -4130,7 +4130,7 @@ namespace lornevia.data.dicom
 							else
 							{
 								dataSet.setAt(
-									536940616, 0, (short)nextId[0]);
+									Dicom.graphicAnnotationId, 0, (short)nextId[0]);
 
 								nextId[0]++;
 
@@ -4184,8 +4184,8 @@ namespace lornevia.data.dicom
 					for (int i = 0; i < seq.size(); i++)
 					{
 						DataSet dataSet = seq.get(i);
-						if (!dataSet.contains(7340034) || 
-							dataSet.get(7340034).size() == 0)
+						if (!dataSet.contains(Dicom.graphicLayer) || 
+							dataSet.get(Dicom.graphicLayer).size() == 0)
 						{
 							if (!modify)
 							{
@@ -4193,11 +4193,11 @@ namespace lornevia.data.dicom
 							}
 
 							dataSet.setAt(
-								7340034, 0, GRAPHIC_LAYER);
+								Dicom.graphicLayer, 0, GRAPHIC_LAYER);
 						}
 						
 						string layer = 
-							dataSet.getStringAt(7340034, 0);
+							dataSet.getStringAt(Dicom.graphicLayer, 0);
 						
 						if (!arrayList.contains(layer))
 						{
@@ -4215,7 +4215,7 @@ namespace lornevia.data.dicom
 				DataNode state)
 			{
 				SequenceAttribute sequenceAttribute = 
-					(SequenceAttribute)state.get(536940645);
+					(SequenceAttribute)state.get(Dicom.overlayPlaneSequence);
 				
 				java.util.ArrayList result;
 				if (sequenceAttribute == null || sequenceAttribute.size() == 0)
@@ -4228,14 +4228,14 @@ namespace lornevia.data.dicom
 					for (int i = 0; i < sequenceAttribute.size(); i++)
 					{
 						DataSet dataSet = sequenceAttribute.get(i);
-						if (!dataSet.contains(1610616833) || 
-							dataSet.get(1610616833).size() == 0)
+						if (!dataSet.contains(Dicom.overlayActivationLayer) || 
+							dataSet.get(Dicom.overlayActivationLayer).size() == 0)
 						{
 						}
 						else
 						{
 							string layer = 
-								dataSet.getStringAt(1610616833, 0);
+								dataSet.getStringAt(Dicom.overlayActivationLayer, 0);
 							
 							if (!arrayList.contains(layer))
 							{
@@ -4254,7 +4254,7 @@ namespace lornevia.data.dicom
 				DataNode state)
 			{
 				SequenceAttribute sequenceAttribute = 
-					(SequenceAttribute)state.get(536940646);
+					(SequenceAttribute)state.get(Dicom.curveSequence);
 				
 				java.util.ArrayList result;
 				if (sequenceAttribute == null || sequenceAttribute.size() == 0)
@@ -4267,14 +4267,14 @@ namespace lornevia.data.dicom
 					for (int i = 0; i < sequenceAttribute.size(); i++)
 					{
 						DataSet dataSet = sequenceAttribute.get(i);
-						if (!dataSet.contains(1342181377) || 
-							dataSet.get(1342181377).size() == 0)
+						if (!dataSet.contains(Dicom.curveActivationLayer) || 
+							dataSet.get(Dicom.curveActivationLayer).size() == 0)
 						{
 						}
 						else
 						{
 							string layer = 
-								dataSet.getStringAt(1342181377, 0);
+								dataSet.getStringAt(Dicom.curveActivationLayer, 0);
 							
 							if (!arrayList.contains(layer))
 							{
@@ -4315,8 +4315,8 @@ namespace lornevia.data.dicom
 							DataSet dataSet = glseq.infospace().
 								createDataSet(Dicom.GraphicLayer);
 							
-							dataSet.setAt(7340034, 0, text);
-							dataSet.setAt(7340130, 0, GRAPHIC_LAYER_ORDER);
+							dataSet.setAt(Dicom.graphicLayer, 0, text);
+							dataSet.setAt(Dicom.graphicLayerOrder, 0, GRAPHIC_LAYER_ORDER);
 							
 							glseq.add(dataSet);
 							arrayList.add(text);
@@ -4337,7 +4337,7 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static void ensureMergedContent(DataNode state)
 			{
-				if (!state.contains(7340162))
+				if (!state.contains(Dicom.presentationCreationDate))
 				{
 					java.util.Calendar instance = new java.util.GregorianCalendar();
 					
@@ -4350,7 +4350,7 @@ namespace lornevia.data.dicom
 					state.add(7340162, text);
 				}
 
-				if (!state.contains(7340163))
+				if (!state.contains(Dicom.presentationCreationTime))
 				{
 					java.util.Calendar instance2 = 
 						new java.util.GregorianCalendar();
@@ -4366,20 +4366,20 @@ namespace lornevia.data.dicom
 					state.add(7340163, val);
 				}
 
-				if (!state.contains(542113808) && !state.contains(542113824))
+				if (!state.contains(Dicom.presentationLutSequence) && !state.contains(Dicom.presentationLutShape))
 				{
 					state.add(542113824, IDENTITY);
 				}
 
-				if (!state.contains(7340033) && !state.contains(536940645))
+				if (!state.contains(Dicom.graphicAnnotationSequence) && !state.contains(Dicom.overlayPlaneSequence))
 				{
 				}
 				else
 				{
 					SequenceAttribute sequenceAttribute;
-					if (state.contains(7340128))
+					if (state.contains(Dicom.graphicLayerSequence))
 					{
-						sequenceAttribute = (SequenceAttribute)state.get(7340128);
+						sequenceAttribute = (SequenceAttribute)state.get(Dicom.graphicLayerSequence);
 					}
 					else
 					{
@@ -4392,7 +4392,7 @@ namespace lornevia.data.dicom
 					java.util.ArrayList graphicLayers = 
 						SoftcopyPresentation.Provider.getGraphicLayers(
 						(SequenceAttribute)
-						state.get(7340033), true);
+						state.get(Dicom.graphicAnnotationSequence), true);
 
 					java.util.ArrayList overlayPlaneLayers = 
 						SoftcopyPresentation.Provider.getOverlayPlaneLayers(state);
@@ -4421,7 +4421,7 @@ namespace lornevia.data.dicom
 				else
 				{
 					SequenceAttribute sequenceAttribute = 
-						(SequenceAttribute)node.get(528661);
+						(SequenceAttribute)node.get(Dicom.referencedSeriesSequence);
 					
 					if (sequenceAttribute == null)
 					{
@@ -4435,7 +4435,7 @@ namespace lornevia.data.dicom
 					{
 						DataSet item = sequenceAttribute.get(i);
 						if (!StringImpl.equals(item.getStringAt(
-							2097166, 0, ""), seriesUid))
+							Dicom.seriesInstanceUid, 0, ""), seriesUid))
 						{
 						}
 						else
@@ -4450,7 +4450,7 @@ namespace lornevia.data.dicom
 						dataSet = SoftcopyPresentation.Provider.infoset.
 							createDataSet("ImagesPerSeriesReference");
 						
-						dataSet.set(2097166, seriesUid);
+						dataSet.set(Dicom.seriesInstanceUid, seriesUid);
 						
 						sequenceAttribute.add(dataSet);
 					}
@@ -4472,7 +4472,7 @@ namespace lornevia.data.dicom
 				{
 					SequenceAttribute sequenceAttribute = 
 						(SequenceAttribute)
-						node.get(537350410);
+						node.get(Dicom.referencedPseudoSeriesSequence);
 					
 					if (sequenceAttribute == null)
 					{
@@ -4486,7 +4486,7 @@ namespace lornevia.data.dicom
 					{
 						DataSet item = sequenceAttribute.get(i);
 						if (!StringImpl.equals(item.getStringAt(
-							2097166, 0, ""), seriesUid))
+							Dicom.seriesInstanceUid, 0, ""), seriesUid))
 						{
 						}
 						else
@@ -4501,7 +4501,7 @@ namespace lornevia.data.dicom
 						dataSet = SoftcopyPresentation.Provider.infoset.
 							createDataSet("PseudoImagesPerSeriesReference");
 						
-						dataSet.set(2097166, seriesUid);
+						dataSet.set(Dicom.seriesInstanceUid, seriesUid);
 						
 						sequenceAttribute.add(dataSet);
 					}
@@ -4526,7 +4526,7 @@ namespace lornevia.data.dicom
 				{
 					SequenceAttribute sequenceAttribute = 
 						(SequenceAttribute)
-						parent.get(528704);
+						parent.get(Dicom.referencedImageSequence);
 					
 					if (sequenceAttribute == null)
 					{
@@ -4540,7 +4540,7 @@ namespace lornevia.data.dicom
 					{
 						DataSet dataSet = sequenceAttribute.get(i);
 						if (!StringImpl.equals(
-							dataSet.getStringAt(528725, 0, ""), 
+							dataSet.getStringAt(Dicom.referencedSopInstanceUid, 0, ""), 
 							instanceUid))
 						{
 						}
@@ -4565,7 +4565,7 @@ namespace lornevia.data.dicom
 							addFrameReference(imageRef, frameNumber);
 					}
 
-					if (!parent.contains(528704))
+					if (!parent.contains(Dicom.referencedImageSequence))
 					{
 						parent.set(sequenceAttribute);
 					}
@@ -4581,7 +4581,7 @@ namespace lornevia.data.dicom
 				else
 				{
 					SequenceAttribute sequenceAttribute = (SequenceAttribute)
-						parent.get(537350411);
+						parent.get(Dicom.referencedPseudoImageSequence);
 					
 					if (sequenceAttribute == null)
 					{
@@ -4594,7 +4594,7 @@ namespace lornevia.data.dicom
 					for (int i = 0; i < sequenceAttribute.size(); i++)
 					{
 						DataSet dataSet = sequenceAttribute.get(i);
-						if (dataSet.getIntAt(2097171, 0, -1) != instanceNumber)
+						if (dataSet.getIntAt(Dicom.instanceNumber, 0, -1) != instanceNumber)
 						{
 						}
 						else
@@ -4613,7 +4613,7 @@ namespace lornevia.data.dicom
 						sequenceAttribute.add(pseudoImageRef);
 					}
 					
-					if (!parent.contains(537350411))
+					if (!parent.contains(Dicom.referencedPseudoImageSequence))
 					{
 						parent.set(sequenceAttribute);
 					}
@@ -4633,8 +4633,8 @@ namespace lornevia.data.dicom
 				DataSet dataSet = SoftcopyPresentation.Provider.
 					infoset.createDataSet("ImageReference");
 				
-				dataSet.set(528720, classUid);
-				dataSet.set(528725, instanceUid);
+				dataSet.set(Dicom.referencedSopClassUid, classUid);
+				dataSet.set(Dicom.referencedSopInstanceUid, instanceUid);
 				
 				DataSet result = dataSet;
 				return result;
@@ -4649,7 +4649,7 @@ namespace lornevia.data.dicom
 				else
 				{
 					DataAttribute dataAttribute = 
-						imageRef.get(528736);
+						imageRef.get(Dicom.referencedFrameNumber);
 					
 					if (dataAttribute != null)
 					{
@@ -4658,7 +4658,7 @@ namespace lornevia.data.dicom
 					}
 					else
 					{
-						imageRef.setAt(528736, 0, frameNumber);
+						imageRef.setAt(Dicom.referencedFrameNumber, 0, frameNumber);
 					}
 				}
 			}
@@ -4669,7 +4669,7 @@ namespace lornevia.data.dicom
 				DataSet dataSet = SoftcopyPresentation.Provider.
 					infoset.createDataSet("PseudoImageReference");
 				
-				dataSet.set(2097171, new java.lang.Integer(instanceNumber));
+				dataSet.set(Dicom.instanceNumber, new java.lang.Integer(instanceNumber));
 				
 				if (render3Dseq != null)
 				{
@@ -4690,7 +4690,7 @@ namespace lornevia.data.dicom
 					for (int i = 0; i < seq.size(); i++)
 					{
 						DataSet dataSet = seq.get(i);
-						dataSet.remove(528704);
+						dataSet.remove(Dicom.referencedImageSequence);
 					}
 				}
 			}
@@ -4829,7 +4829,7 @@ namespace lornevia.data.dicom
 				DataNode imageNode = SoftcopyPresentation.Provider.image(node);
 				if (SoftcopyPresentation.Provider.ContentRefiner.instance(
 					imageNode) == null && 
-					((DataSet)imageNode).getIntAt(537350318, 0, 0) == 0)
+					((DataSet)imageNode).getIntAt(Dicom.referencedFileStamp, 0, 0) == 0)
 				{
 					this.newContentRefiner(imageNode);
 				}
@@ -4944,7 +4944,7 @@ namespace lornevia.data.dicom
 					if (SoftcopyPresentation.Provider.isDerivedFrom(image, 
 						Dicom.Frame))
 					{
-						frameNumber = image.getIntAt(536940668, 0);
+						frameNumber = image.getIntAt(Dicom.frameNumber, 0);
 						image = image.getParent();
 					}
 					
@@ -4956,7 +4956,7 @@ namespace lornevia.data.dicom
 					}
 					
 					string seriesUid = 
-						series.getStringAt(2097166, 0, null);
+						series.getStringAt(Dicom.seriesInstanceUid, 0, null);
 					
 					if (seriesUid == null || StringImpl.equals(seriesUid, ""))
 					{
@@ -4974,7 +4974,7 @@ namespace lornevia.data.dicom
 					}
 					
 					string studyUid = 
-						study.getStringAt(2097165, 0, null);
+						study.getStringAt(Dicom.studyInstanceUid, 0, null);
 					
 					if (studyUid == null || 
 						StringImpl.equals(studyUid, ""))
@@ -4984,7 +4984,7 @@ namespace lornevia.data.dicom
 					}
 					
 					string classUid = image.getStringAt(
-						524310, 0, null);
+						Dicom.sopClassUid, 0, null);
 
 					if (classUid == null || 
 						StringImpl.equals(classUid, ""))
@@ -4994,7 +4994,7 @@ namespace lornevia.data.dicom
 					}
 
 					string instanceUid =
-						image.getStringAt(524312, 0, null);
+						image.getStringAt(Dicom.sopInstanceUid, 0, null);
 
 					if (instanceUid == null ||
 						StringImpl.equals(instanceUid, ""))
@@ -5007,9 +5007,9 @@ namespace lornevia.data.dicom
 						(DataNode)SoftcopyPresentation.Provider.infoset.
 						createDataSet(PRESENTATION_STATE);
 
-					if (sourceState.contains(524293))
+					if (sourceState.contains(Dicom.specificCharacterSet))
 					{
-						newState.set(sourceState.get(524293));
+						newState.set(sourceState.get(Dicom.specificCharacterSet));
 					}
 					
 					if (is3D)
@@ -5207,7 +5207,7 @@ namespace lornevia.data.dicom
 						}
 						else
 						{
-							if (refState.contains(537350410))
+							if (refState.contains(Dicom.referencedPseudoSeriesSequence))
 							{
 								java.util.List new3DStates = 
 									this.getNew3DStates(refState, arrayList);
@@ -5215,7 +5215,7 @@ namespace lornevia.data.dicom
 								arrayList.addAll(new3DStates);
 							}
 
-							if (refState.contains(528661))
+							if (refState.contains(Dicom.referencedSeriesSequence))
 							{
 								java.util.List new2DStates = 
 									this.getNew2DStates(refState, arrayList);
@@ -5230,10 +5230,10 @@ namespace lornevia.data.dicom
 						DataNode state = (DataNode)
 							arrayList.get(i);
 
-						if (state.contains(7340033))
+						if (state.contains(Dicom.graphicAnnotationSequence))
 						{
 							SequenceAttribute sequenceAttribute = 
-								(SequenceAttribute)state.get(7340033);
+								(SequenceAttribute)state.get(Dicom.graphicAnnotationSequence);
 							
 							for (int j = 0; j < sequenceAttribute.size(); j++)
 							{
@@ -5269,7 +5269,7 @@ namespace lornevia.data.dicom
 				for (int i = 0; i < states.size(); i++)
 				{
 					DataNode state = (DataNode)states.get(i);
-					SequenceAttribute pseudoSeriesSequence = (SequenceAttribute)state.get(537350410);
+					SequenceAttribute pseudoSeriesSequence = (SequenceAttribute)state.get(Dicom.referencedPseudoSeriesSequence);
 					if (pseudoSeriesSequence == null)
 					{
 						continue;
@@ -5278,16 +5278,16 @@ namespace lornevia.data.dicom
 					for (int j = 0; j < pseudoSeriesSequence.size(); j++)
 					{
 						DataSet dataSet = pseudoSeriesSequence.get(j);
-						if (!dataSet.contains(537350411) || 
+						if (!dataSet.contains(Dicom.referencedPseudoImageSequence) || 
 							!StringImpl.equalsIgnoreCase(
-							dataSet.getStringAt(2097166, 0, ""), seriesUID))
+							dataSet.getStringAt(Dicom.seriesInstanceUid, 0, ""), seriesUID))
 						{
 						}
 						else
 						{
 							SequenceAttribute pseudoImageRefs = 
 								(SequenceAttribute)
-								dataSet.get(537350411);
+								dataSet.get(Dicom.referencedPseudoImageSequence);
 
 							for (int k = 0; k < pseudoImageRefs.size(); k++)
 							{
@@ -5312,7 +5312,7 @@ namespace lornevia.data.dicom
 					DataNode state = (DataNode)states.get(i);
 					
 					SequenceAttribute sequenceAttribute = 
-						(SequenceAttribute)state.get(528704);
+						(SequenceAttribute)state.get(Dicom.referencedImageSequence);
 					
 					if (sequenceAttribute == null)
 					{
@@ -5323,7 +5323,7 @@ namespace lornevia.data.dicom
 						{
 							DataSet dataSet = sequenceAttribute.get(j);
 							string classUid = 
-								dataSet.getStringAt(528720, 0, "");
+								dataSet.getStringAt(Dicom.referencedSopClassUid, 0, "");
 							
 							if (!StringImpl.equalsIgnoreCase(
 								classUid, sopClassUid))
@@ -5332,7 +5332,7 @@ namespace lornevia.data.dicom
 							else
 							{
 								string instanceUid = 
-									dataSet.getStringAt(528725, 0, "");
+									dataSet.getStringAt(Dicom.referencedSopInstanceUid, 0, "");
 								
 								if (!StringImpl.equalsIgnoreCase(
 									instanceUid, sopInstanceUid))
@@ -5357,30 +5357,30 @@ namespace lornevia.data.dicom
 					new java.util.ArrayList();
 
 				SequenceAttribute sequenceAttribute = (SequenceAttribute)
-					state.get(537350410);
+					state.get(Dicom.referencedPseudoSeriesSequence);
 
 				for (int i = 0; i < sequenceAttribute.size(); 
 					i++)
 				{
 					DataSet dataSet = sequenceAttribute.get(i);
-					if (!dataSet.contains(537350411))
+					if (!dataSet.contains(Dicom.referencedPseudoImageSequence))
 					{
 						continue;
 					}
 
 					SequenceAttribute pseudoImageRefs = 
 						(SequenceAttribute)
-						dataSet.get(537350411);
+						dataSet.get(Dicom.referencedPseudoImageSequence);
 
 					for (int j = 0; j < pseudoImageRefs.size(); 
 						j++)
 					{
 						DataSet pseudoImageRef = pseudoImageRefs.get(j);
 						int instanceNumber = pseudoImageRef.getIntAt(
-							2097171, 0, -1);
+							Dicom.instanceNumber, 0, -1);
 						
 						string seriesUid = 
-							dataSet.getStringAt(2097166, 0, "");
+							dataSet.getStringAt(Dicom.seriesInstanceUid, 0, "");
 						
 						DataNode newState = 
 							this.getState3D(states, pseudoImageRef, seriesUid);
@@ -5396,7 +5396,7 @@ namespace lornevia.data.dicom
 								Dicom.PseudoImagesPerSeriesReference);
 
 							seriesReference.setAt(
-								2097166, 0, seriesUid);
+								Dicom.seriesInstanceUid, 0, seriesUid);
 
 							seriesReference.add(
 								537350411, pseudoImageRef);
@@ -5429,32 +5429,32 @@ namespace lornevia.data.dicom
 					new java.util.ArrayList();
 				
 				SequenceAttribute sequenceAttribute = (SequenceAttribute)
-					state.get(528661);
+					state.get(Dicom.referencedSeriesSequence);
 				
 				for (int i = 0; i < sequenceAttribute.size(); 
 					i++)
 				{
 					DataSet dataSet = sequenceAttribute.get(i);
-					if (!dataSet.contains(528704))
+					if (!dataSet.contains(Dicom.referencedImageSequence))
 					{
 					}
 					else
 					{
 						SequenceAttribute imageRefs = (SequenceAttribute)
-							dataSet.get(528704);
+							dataSet.get(Dicom.referencedImageSequence);
 					
 						for (int j = 0; j < imageRefs.size(); 
 							++j)
 						{
 							DataSet imageRef = imageRefs.get(j);
 							string classUid = 
-								imageRef.getStringAt(528720, 0, "");
+								imageRef.getStringAt(Dicom.referencedSopClassUid, 0, "");
 							
 							string instanceUid = 
-								imageRef.getStringAt(528725, 0, "");
+								imageRef.getStringAt(Dicom.referencedSopInstanceUid, 0, "");
 							
 							int frameNumber = imageRef.getIntAt(
-								528736, 0, -1);
+								Dicom.referencedFrameNumber, 0, -1);
 							
 							DataNode newState = 
 								this.getState2D(
@@ -5532,22 +5532,22 @@ namespace lornevia.data.dicom
 						{
 							if (this.modalityGL)
 							{
-                                state.remove(536940648);
+                                state.remove(Dicom.modalityGlTrafoSequence);
 							}
 							
 							if (this.softcopyVOIGL)
 							{
-                                state.remove(2634000);
+                                state.remove(Dicom.softcopyVoiLutSequence);
 							}
 							
 							if (this.displayedArea)
 							{
-                                state.remove(7340122);
+                                state.remove(Dicom.displayedAreaSelectionSequence);
 							}
 							
 							if (this.spatialTrafo)
 							{
-                                state.remove(536940650);
+                                state.remove(Dicom.spatialTransformationSequence);
 							}
 							
 							this.provider.ensureNormalizedContent(
@@ -5636,7 +5636,7 @@ namespace lornevia.data.dicom
 				/// </summary>
 				public virtual void occurred(object sender, StateChangeEvent e)
 				{
-					if (((DataSet)this.image).getIntAt(537350318, 0, 0) != 0)
+					if (((DataSet)this.image).getIntAt(Dicom.referencedFileStamp, 0, 0) != 0)
 					{
 						while (!this.states.isEmpty())
 						{

@@ -48,19 +48,19 @@ namespace lornevia.data.imagemanager
 
 		public virtual System.String getSopInstanceUID()
 		{
-			System.String getSopInstanceUID_ret = (System.String) getAt(524312, 0, null);
+			System.String getSopInstanceUID_ret = (System.String) getAt(lornevia.data.dicom.Dicom.sopInstanceUid, 0, null);
 			return getSopInstanceUID_ret;
 		}
 
 		public virtual System.String getSeriesUID()
 		{
-			System.String getSeriesUID_ret = (System.String) getAt(2097166, 0, null);
+			System.String getSeriesUID_ret = (System.String) getAt(lornevia.data.dicom.Dicom.seriesInstanceUid, 0, null);
 			return getSeriesUID_ret;
 		}
 
 		public virtual System.String getStudyUID()
 		{
-			System.String getStudyUID_ret = (System.String) getAt(2097165, 0, null);
+			System.String getStudyUID_ret = (System.String) getAt(lornevia.data.dicom.Dicom.studyInstanceUid, 0, null);
 			return getStudyUID_ret;
 		}
 

@@ -41,7 +41,7 @@ namespace lornevia.data.imagemanager
 				reader.read(ctr, dataUri);
 				ctr.endUpdate();
 				DataSet data = ctr.getData();
-				data.set(537350274, dataUri);
+				data.set(Dicom.referencedDataUri, dataUri);
 				try
 				{
 					owner.addInstance(data);

@@ -56,21 +56,21 @@ namespace lornevia.data.imagemanager
 		/// </summary>
 		public virtual void removeInstances(DataSet query)
 		{
-			if (!query.contains(537350274))
+			if (!query.contains(Dicom.referencedDataUri))
 			{
-				query.set(537350274, null);
+				query.set(Dicom.referencedDataUri, null);
 			}
-			if (!query.contains(524312))
+			if (!query.contains(Dicom.sopInstanceUid))
 			{
-				query.set(524312, null);
+				query.set(Dicom.sopInstanceUid, null);
 			}
-			if (!query.contains(2097166))
+			if (!query.contains(Dicom.seriesInstanceUid))
 			{
-				query.set(2097166, null);
+				query.set(Dicom.seriesInstanceUid, null);
 			}
-			if (!query.contains(2097165))
+			if (!query.contains(Dicom.studyInstanceUid))
 			{
-				query.set(2097165, null);
+				query.set(Dicom.studyInstanceUid, null);
 			}
 			IndexerSchema.ValueSet valueSet = schema.wrapQuery(new InstanceComposite(query), 4, db);
 			InstanceIndexer.DeleteResultListener listener = new InstanceIndexer.DeleteResultListener(this);
@@ -109,8 +109,8 @@ namespace lornevia.data.imagemanager
 		{
 			System.String getDataReferenceURI_ret;
 			DataSet query = dicom.createDataSet("Image");
-			query.set(524312, sopInstanceUID);
-			query.set(537350274, null);
+			query.set(Dicom.sopInstanceUid, sopInstanceUID);
+			query.set(Dicom.referencedDataUri, null);
 			InstanceIndexer.QueryResultListener l = new InstanceIndexer.QueryResultListener(this, null);
 			db.findRecords(schema.wrapQuery(new InstanceComposite(query), 3, db), false, l);
 			// No match leaves singleResult null, and the method returns null rather than an empty
@@ -121,7 +121,7 @@ namespace lornevia.data.imagemanager
 			}
 			else
 			{
-				getDataReferenceURI_ret = l.singleResult.getStringAt(537350274, 0, "");
+				getDataReferenceURI_ret = l.singleResult.getStringAt(Dicom.referencedDataUri, 0, "");
 			}
 			return getDataReferenceURI_ret;
 		}
@@ -335,7 +335,7 @@ namespace lornevia.data.imagemanager
 				{
 					// The detail level is read from the query itself; an absent value or a null
 					// query means QUERY_DETAIL_FULL (0).
-					detailLevel = query.getIntAt(537350330, 0, 0);
+					detailLevel = query.getIntAt(Dicom.indexerQueryDetailLevel, 0, 0);
 				}
 				else
 				{
@@ -348,7 +348,7 @@ namespace lornevia.data.imagemanager
 			public override bool processResult(DataSet res)
 			{
 				InstanceIndexer.InstanceResultListener me = this;
-				System.String tag = res.getStringAt(537350274, 0, null);
+				System.String tag = res.getStringAt(Dicom.referencedDataUri, 0, null);
 				// Results without a file reference, or referencing anything other than a file URI,
 				// go out unchanged as database-only data.
 				if (tag == null || StringImpl.length(tag) == 0)
@@ -368,7 +368,7 @@ namespace lornevia.data.imagemanager
 				{
 					// At full detail the internal data reference is removed from what the caller
 					// receives.
-					res.remove(537350274);
+					res.remove(Dicom.referencedDataUri);
 				}
 				CompositeTransformer ctr = new CompositeTransformer(false);
 				ctr.beginUpdate();
@@ -413,7 +413,7 @@ namespace lornevia.data.imagemanager
 							t[i] = query.getAt(i).definition().getTag();
 						}
 						reader.setTags(t);
-						if (!query.contains(2145386512))
+						if (!query.contains(Dicom.pixelData))
 						{
 							reader.setMaxTag(2145386511);
 						}
@@ -462,10 +462,10 @@ namespace lornevia.data.imagemanager
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			public override bool processResult(DataSet res)
 			{
-				System.String uid = res.getStringAt(524312, 0);
-				System.String fileUri = res.getStringAt(537350274, 0);
+				System.String uid = res.getStringAt(Dicom.sopInstanceUid, 0);
+				System.String fileUri = res.getStringAt(Dicom.referencedDataUri, 0);
 				instances.put(uid, fileUri);
-				series.put(res.getStringAt(2097166, 0), res.getStringAt(2097165, 0));
+				series.put(res.getStringAt(Dicom.seriesInstanceUid, 0), res.getStringAt(Dicom.studyInstanceUid, 0));
 				bool processResult_ret = true;
 				return processResult_ret;
 			}
@@ -494,7 +494,7 @@ namespace lornevia.data.imagemanager
 				{
 					System.String pk = (System.String) i.next();
 					System.String studyUID = (System.String) series.get(pk);
-					imageData.set(2097166, pk);
+					imageData.set(Dicom.seriesInstanceUid, pk);
 					System.Object obj = owner.insertMutex;
 					Monitor.Enter(obj);
 					try
@@ -532,7 +532,7 @@ namespace lornevia.data.imagemanager
 				while (i.hasNext())
 				{
 					System.String pk = (System.String) i.next();
-					imageData.set(2097165, pk);
+					imageData.set(Dicom.studyInstanceUid, pk);
 					System.Object obj = owner.insertMutex;
 					Monitor.Enter(obj);
 					try

@@ -918,15 +918,15 @@ namespace lornevia.data.dicom.codec
 		        else
 		            addAttribute(131088, syntax);
 		    }
-		    if (image.contains(536940669))
+		    if (image.contains(Dicom.framePixelData))
 		    {
-		        Bulk bulk1 = image.getBulkAt(536940669, 0, null);
+		        Bulk bulk1 = image.getBulkAt(Dicom.framePixelData, 0, null);
 		        writer.updateTransferSyntax(bulk1);
 		        image = image.getParent();
 		    }
-		    else if (image.contains(2145386512))
+		    else if (image.contains(Dicom.pixelData))
 		    {
-		        Bulk bulk1 = image.getBulkAt(2145386512, 0, null);
+		        Bulk bulk1 = image.getBulkAt(Dicom.pixelData, 0, null);
 		        writer.updateTransferSyntax(bulk1);
 		    }
 		    DataNode attribute = image;
@@ -945,8 +945,8 @@ namespace lornevia.data.dicom.codec
 		            // Frames are placed by their frame number, defaulting to position plus one. A
 		            // number outside 1..count, or duplicate numbers, would leave slots unfilled or
 		            // throw.
-		            int fr_nr = attribute.getIntAt(536940668, 0, frame + 1);
-		            bulks[fr_nr - 1] = attribute.getBulkAt(536940669, 0, null);
+		            int fr_nr = attribute.getIntAt(Dicom.frameNumber, 0, frame + 1);
+		            bulks[fr_nr - 1] = attribute.getBulkAt(Dicom.framePixelData, 0, null);
 		        }
 		        addAttribute(2145386512, bulks);
 		    }
