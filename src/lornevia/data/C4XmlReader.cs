@@ -1014,7 +1014,7 @@ namespace lornevia.data
 
 				public virtual void addAttribute(int tag, System.Object value)
 				{
-					if (tag == 2145386512 || tag == 536940669)
+					if (tag == Dicom.pixelData || tag == Dicom.framePixelData)
 					{
 						// Top-level bulk is kept back from the cluster and held as the deferred
 						// content; nested bulk is forwarded unchanged. A caught bulk that is not

@@ -242,7 +242,7 @@ namespace lornevia.data
 			io.read(0L, len, bytes);
 			System.String data = lornevia.util.Base64Codec.encode(bytes);
 			io.close();
-			System.String tag = translateTag(537350276);
+			System.String tag = translateTag(lornevia.data.dicom.Dicom.fullFidelityHeader);
 			System.String str = DataReference.buldMemoryReference(DataReference.Type.APPLICATION_DICOM, data);
 			out_Renamed.writeAttributeString(tag, str);
 		}
@@ -271,7 +271,7 @@ namespace lornevia.data
 			System.String tag = translateTag(att.tag());
 			// This tag can be reached both from the attribute loop and from the file reference
 			// code, so a flag keeps it to one write per document; write resets the flag.
-			if (att.tag() == 2621448)
+			if (att.tag() == lornevia.data.dicom.Dicom.numberOfFrames)
 			{
 				if (numberOfFramesWritten)
 					return ;
@@ -310,7 +310,7 @@ namespace lornevia.data
 					{
 						BulkMapping mapping = (BulkMapping) bulk;
 						java.lang.StringBuffer oflBuf = new java.lang.StringBuffer();
-						out_Renamed.writeAttributeString(translateTag(4263938), mapping.getTransferSyntax());
+						out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedBulkEncoding), mapping.getTransferSyntax());
 						// Collects an offset\length pair for the first mapping and for every frame
 						// left in the iterator. For example, offsets 0 and 512 with length 512
 						// give "0\512\512\512\" before the trailing backslash is cut off. The loop
@@ -327,7 +327,7 @@ namespace lornevia.data
 								break;
 							}
 						}
-						out_Renamed.writeAttributeString(translateTag(6624018), oflBuf.substring(0, oflBuf.length() - 1));
+						out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedBulkOffsetVector), oflBuf.substring(0, oflBuf.length() - 1));
 						// The file name comes from the last mapping visited, so all frames are
 						// assumed to share one file.
 						writeReferencedFileId(out_Renamed, mapping.getFileName(), node);
@@ -357,7 +357,7 @@ namespace lornevia.data
 		public virtual void  writeReferencedFileId(lornevia.xml.XmlWriter out_Renamed, System.String value_Renamed, DataNode node)
 		{
 			value_Renamed = StringImpl.replace(value_Renamed, '\\', '/');
-			out_Renamed.writeAttributeString(translateTag(267520), value_Renamed);
+			out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), value_Renamed);
 			if (StringImpl.equals(node.name(), dicom.Dicom.Image) && node.children().size() > 0)
 			{
 				writeAttribute(out_Renamed, node.get(lornevia.data.dicom.Dicom.numberOfFrames));
@@ -396,7 +396,7 @@ namespace lornevia.data
 			if (bulk is UriReferent)
 			{
 				System.String link = ((UriReferent) bulk).getUri();
-				out_Renamed.writeAttributeString(translateTag(537350274), link);
+				out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
 			}
 			else if (bulk is BulkMapping)
 			{
@@ -411,7 +411,7 @@ namespace lornevia.data
 				param.put(DataReference.Parameter.LENGTH, java.lang.Integer.toString(mapping.getLength()));
 				param.put(DataReference.Parameter.TSC, mapping.getTransferSyntax());
 				System.String link = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, valueRef, param);
-				out_Renamed.writeAttributeString(translateTag(537350274), link);
+				out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
 				return ;
 			}
 			else if (bulk is BulkStreaming)
@@ -420,7 +420,7 @@ namespace lornevia.data
 				valueRef = StringImpl.replace(valueRef, '\\', '/');
 				
 				System.String link = DataReference.build(DataReference.Type.APPLICATION_DICOM, DataReference.Scheme.FILE, valueRef);
-				out_Renamed.writeAttributeString(translateTag(537350274), link);
+				out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
 				return ;
 			}
 			if (bulk is ReferableBulk)
@@ -432,7 +432,7 @@ namespace lornevia.data
 			if (valueRef == null || StringImpl.length(valueRef) == 0)
 				return ;
 			
-			out_Renamed.writeAttributeString(translateTag(267520), valueRef);
+			out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), valueRef);
 		}
 		
 		public virtual System.String translateTag(int tag)

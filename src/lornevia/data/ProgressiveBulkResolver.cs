@@ -148,18 +148,18 @@ private class BulkInfo
 
 	static BulkInfo()  {
 		Infoset dicom = infoset();
-		dadPhotometricInterpretation = dicom.getAttributeDefinition (2621444);
-		dadPlanarConfiguration = dicom.getAttributeDefinition (2621446);
-		dadSamplesPerPixel = dicom.getAttributeDefinition (2621442);
-		dadBitsAllocated = dicom.getAttributeDefinition (2621696);
-		dadBitsStored = dicom.getAttributeDefinition (2621697);
-		dadHighBit = dicom.getAttributeDefinition (2621698);
-		dadRows = dicom.getAttributeDefinition (2621456);
-		dadColumns = dicom.getAttributeDefinition (2621457);
-		dadRescaleSlope = dicom.getAttributeDefinition (2625619);
-		dadRescaleIntercept = dicom.getAttributeDefinition (2625618);
-		dadDerivationDescription = dicom.getAttributeDefinition (532753);
-		dadImageType = dicom.getAttributeDefinition (524296);
+		dadPhotometricInterpretation = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.photometricInterpretation);
+		dadPlanarConfiguration = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.planarConfiguration);
+		dadSamplesPerPixel = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.samplesPerPixel);
+		dadBitsAllocated = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.bitsAllocated);
+		dadBitsStored = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.bitsStored);
+		dadHighBit = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.highBit);
+		dadRows = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.rows);
+		dadColumns = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.columns);
+		dadRescaleSlope = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.rescaleSlope);
+		dadRescaleIntercept = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.rescaleIntercept);
+		dadDerivationDescription = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.derivationDescription);
+		dadImageType = dicom.getAttributeDefinition (lornevia.data.dicom.Dicom.imageType);
 	}
 
 
@@ -180,12 +180,12 @@ private class BulkInfo
 	public new void set (DcmChannelCodec.DataElement el)  {
 		base.set (el);
 		switch (el.getTag()) {
-		case 131088:
+		case lornevia.data.dicom.Dicom.transferSyntaxUid:
 			{
 				transferSyntaxUid = el.getStringValue();
 				break;
 			}
-		case 2621444:
+		case lornevia.data.dicom.Dicom.photometricInterpretation:
 			{
 				StringAttribute tmp0 = new StringAttribute (
 				    dadPhotometricInterpretation);
@@ -193,7 +193,7 @@ private class BulkInfo
 				dataArray.add (tmp0);
 				break;
 			}
-		case 2621446:
+		case lornevia.data.dicom.Dicom.planarConfiguration:
 			{
 				ShortAttribute tmp1 = new ShortAttribute (dadPlanarConfiguration);
 				tmp1.set (
@@ -201,7 +201,7 @@ private class BulkInfo
 				dataArray.add (tmp1);
 				break;
 			}
-		case 2621442:
+		case lornevia.data.dicom.Dicom.samplesPerPixel:
 			{
 				ShortAttribute tmp2 = new ShortAttribute (dadSamplesPerPixel);
 				tmp2.set (
@@ -209,7 +209,7 @@ private class BulkInfo
 				dataArray.add (tmp2);
 				break;
 			}
-		case 2621696:
+		case lornevia.data.dicom.Dicom.bitsAllocated:
 			{
 				ShortAttribute tmp3 = new ShortAttribute (dadBitsAllocated);
 				tmp3.set (
@@ -217,7 +217,7 @@ private class BulkInfo
 				dataArray.add (tmp3);
 				break;
 			}
-		case 2621697:
+		case lornevia.data.dicom.Dicom.bitsStored:
 			{
 				ShortAttribute tmp4 = new ShortAttribute (dadBitsStored);
 				tmp4.set (
@@ -225,28 +225,28 @@ private class BulkInfo
 				dataArray.add (tmp4);
 				break;
 			}
-		case 2621698:
+		case lornevia.data.dicom.Dicom.highBit:
 			{
 				ShortAttribute tmp5 = new ShortAttribute (dadHighBit);
 				tmp5.set (0, el.getValue().getShort() & 65535);
 				dataArray.add (tmp5);
 				break;
 			}
-		case 2621456:
+		case lornevia.data.dicom.Dicom.rows:
 			{
 				ShortAttribute tmp6 = new ShortAttribute (dadRows);
 				tmp6.set (0, el.getValue().getShort() & 65535);
 				dataArray.add (tmp6);
 				break;
 			}
-		case 2621457:
+		case lornevia.data.dicom.Dicom.columns:
 			{
 				ShortAttribute tmp7 = new ShortAttribute (dadColumns);
 				tmp7.set (0, el.getValue().getShort() & 65535);
 				dataArray.add (tmp7);
 				break;
 			}
-		case 2625619:
+		case lornevia.data.dicom.Dicom.rescaleSlope:
 			{
 				DoubleAttribute tmp8 = new DoubleAttribute (dadRescaleSlope);
 				// A value that does not parse as a number throws NumberFormatException out of
@@ -255,21 +255,21 @@ private class BulkInfo
 				dataArray.add (tmp8);
 				break;
 			}
-		case 2625618:
+		case lornevia.data.dicom.Dicom.rescaleIntercept:
 			{
 				DoubleAttribute tmp9 = new DoubleAttribute (dadRescaleIntercept);
 				tmp9.set (0, Double.parseDouble (el.getStringValue()));
 				dataArray.add (tmp9);
 				break;
 			}
-		case 532753:
+		case lornevia.data.dicom.Dicom.derivationDescription:
 			{
 				StringAttribute stringAttr = new StringAttribute (dadDerivationDescription);
 				this.fillStringValue (el, stringAttr);
 				dataArray.add (stringAttr);
 				break;
 			}
-		case 524296:
+		case lornevia.data.dicom.Dicom.imageType:
 			{
 				StringAttribute stringAttr = new StringAttribute (dadImageType);
 				this.fillStringValue (el, stringAttr);
@@ -277,7 +277,7 @@ private class BulkInfo
 				break;
 			}
 		// This tag carries the pixel data element, whose length becomes the data length.
-		case 2145386512:
+		case lornevia.data.dicom.Dicom.pixelData:
 			setDataLength (((int)el.getLength()));
 			break;
 		default:

@@ -382,7 +382,7 @@ namespace lornevia.data.dbs
 			dadSeriesid = infospace.getAttributeDefinition(3211280);
 			dadImgSeriesid = infospace.getAttributeDefinition(2686978);
 			dadFileid = infospace.getAttributeDefinition(6624064);
-			dadVolumeid = infospace.getAttributeDefinition(266544);
+			dadVolumeid = infospace.getAttributeDefinition(Dicom.filesetID);
 			dadVolumePath = infospace.getAttributeDefinition(266545);
 			dadLocked = infospace.getAttributeDefinition(6623264);
 			initVolumes();

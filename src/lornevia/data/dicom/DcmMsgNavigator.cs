@@ -723,7 +723,7 @@ namespace lornevia.data.dicom
 						// When the count tag is present but its companion is missing and the count
 						// exceeds 1, the companion is filled with count minus 1, e.g. count 4
 						// gives 3. The response data set itself is modified.
-						if (tag == 2621697)
+						if (tag == Dicom.bitsStored)
 						{
 							int intAt = source.getIntAt(Dicom.highBit, 0, -1);
 							int intAt2 = source.getIntAt(Dicom.bitsStored, 0, -1);

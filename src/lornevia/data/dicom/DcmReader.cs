@@ -251,7 +251,7 @@ namespace lornevia.data.dicom
 						return true;
 					// A zero entry takes every tag except group 0x0002 and the three tags listed
 					// here.
-					if (requested == 0 && (tag & 0xFFFF0000) != 131072 && (tag != 537350276 && tag != 1695096834 && tag != 537350274))
+					if (requested == 0 && (tag & 0xFFFF0000) != 131072 && (tag != Dicom.fullFidelityHeader && tag != Dicom.referencedFilePath && tag != Dicom.referencedDataUri))
 						return true;
 					if ((requested & 0xFFFF) == 0 && (tag & 0xFFFF0000) == (requested & 0xFFFF0000))
 						return true;

@@ -172,14 +172,14 @@ namespace lornevia.data.dicom
 			}
 			// Pixel data is held back and not passed on here; prepareTranscode adds it later under
 			// the same tag, after conversion.
-			if (tag == 2145386512 || tag == 536940669)
+			if (tag == Dicom.pixelData || tag == Dicom.framePixelData)
 			{
 				_pixelDataValue = value;
 				_pixelDataTag = tag;
 			}
 			else
 			{
-				if (tag == 131088)
+				if (tag == Dicom.transferSyntaxUid)
 				{
 					// A DataAttribute value is cast to StringAttribute, so any other DataAttribute
 					// subtype throws here.
@@ -192,7 +192,7 @@ namespace lornevia.data.dicom
 						_transferSyntaxUid = (string)value;
 					}
 				}
-				else if (tag == 1695096834)
+				else if (tag == Dicom.referencedFilePath)
 				{
 					if (value is DataAttribute)
 					{
@@ -203,41 +203,41 @@ namespace lornevia.data.dicom
 						_referencedFilePath = (string)value;
 					}
 				}
-				else if (tag == 2621457)
+				else if (tag == Dicom.columns)
 				{
 					_columns = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621456)
+				else if (tag == Dicom.rows)
 				{
 					_rows = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621697)
+				else if (tag == Dicom.bitsStored)
 				{
 					_bitsStored = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621698)
+				else if (tag == Dicom.highBit)
 				{
 					_highBit = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621696)
+				else if (tag == Dicom.bitsAllocated)
 				{
 					_bitsAllocated = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621442)
+				else if (tag == Dicom.samplesPerPixel)
 				{
 					_samplesPerPixel = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621446)
+				else if (tag == Dicom.planarConfiguration)
 				{
 					_planarConfiguration = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621444)
+				else if (tag == Dicom.photometricInterpretation)
 				{
 					// Trimmed and upper-cased so the lookup in _photoMap matches regardless of
 					// padding or case.
 					_photometricInterpretation = ((StringAttribute)value).get(0).Trim().ToUpper();
 				}
-				else if (tag == 2621699)
+				else if (tag == Dicom.pixelRepresentation)
 				{
 					_pixelRepresentation = ((ShortAttribute)value).get(0);
 				}

@@ -171,12 +171,12 @@ namespace lornevia.data.dicom
 					}
 				}
 
-				if (image.sizeOf(2621488, 0) == 2 && image.contains(Dicom.pixelSpacingCalibrationType) && 
+				if (image.sizeOf(Dicom.pixelSpacing, 0) == 2 && image.contains(Dicom.pixelSpacingCalibrationType) && 
 					image.contains(Dicom.pixelSpacingCalibrationDescription))
 				{
 					result = image.get(Dicom.pixelSpacing);
 				}
-				else if (image.sizeOf(1577316, 0) == 2)
+				else if (image.sizeOf(Dicom.imagerPixelSpacing, 0) == 2)
 				{
 					double doubleAt = image.getDoubleAt(Dicom.estimatedRadiographicMagnificationFactor, 0, 1.0);
 					double[] array = (double[])image.get(Dicom.imagerPixelSpacing).toArray();
@@ -192,12 +192,12 @@ namespace lornevia.data.dicom
 
 					DataAttribute dataAttribute = 
 						ContextBroker.infospace().
-						createDataAttribute(2621488);
+						createDataAttribute(Dicom.pixelSpacing);
 					
 					dataAttribute.set(array);
 					result = dataAttribute;
 				}
-				else if (image.sizeOf(2621488, 0) == 2)
+				else if (image.sizeOf(Dicom.pixelSpacing, 0) == 2)
 				{
 					result = image.get(Dicom.pixelSpacing);
 				}
@@ -568,7 +568,7 @@ namespace lornevia.data.dicom
 						
 						SequenceAttribute sequenceAttribute = 
 							(SequenceAttribute)source.infospace().
-							createDataAttribute(536940645);
+							createDataAttribute(Dicom.overlayPlaneSequence);
 						
 						for (int i = 0; i < size; i++)
 						{
@@ -725,7 +725,7 @@ namespace lornevia.data.dicom
 					{
 						sequenceAttribute = (SequenceAttribute)
                             state.infospace().
-							createDataAttribute(536940645);
+							createDataAttribute(Dicom.overlayPlaneSequence);
 						
 						state.set(sequenceAttribute);
 					}
@@ -1066,7 +1066,7 @@ namespace lornevia.data.dicom
 						{
 							modalitySequence = (SequenceAttribute)
                                 state.infospace().
-								createDataAttribute(536940648);
+								createDataAttribute(Dicom.modalityGlTrafoSequence);
 							
 							state.set(modalitySequence);
 						}
@@ -1095,12 +1095,12 @@ namespace lornevia.data.dicom
 					int seqTag = this.getStateSequences()[i];
 					switch (seqTag)
 					{
-					case 536940649:
+					case Dicom.displayShutterSequence:
 						this.appendModule(source, dest, seqTag, 
 							"DisplayShutter");
 						
 						continue;
-					case 536940650:
+					case Dicom.spatialTransformationSequence:
 						this.appendModule(source, dest, seqTag, 
 							"SpatialTransformation");
 						
@@ -1109,7 +1109,7 @@ namespace lornevia.data.dicom
 
 					switch (seqTag)
 					{
-					case 536940645:
+					case Dicom.overlayPlaneSequence:
 						// Overlay planes already held as a sequence are copied by copySequences,
 						// so only the flat repeating-group form is handled here.
 						if (!source.contains(Dicom.overlayPlaneSequence))
@@ -1119,14 +1119,14 @@ namespace lornevia.data.dicom
 						}
 						
 						continue;
-					case 542113808:
+					case Dicom.presentationLutSequence:
 						this.copyPresentationLUT(
 							source, dest);
 						
 						continue;
 					}
 
-					if (seqTag != 536940648)
+					if (seqTag != Dicom.modalityGlTrafoSequence)
 					{
 					}
 					else
@@ -1149,9 +1149,9 @@ namespace lornevia.data.dicom
 					if (SoftcopyPresentation.Provider.isPrivate(tag) && 
 						!SoftcopyPresentation.Provider.contains(
 						this.getStateSequences(), tag) && 
-						tag != 537350410 && 
-						tag != 528661 && 
-						tag != 537350292)
+						tag != Dicom.referencedPseudoSeriesSequence && 
+						tag != Dicom.referencedSeriesSequence && 
+						tag != Dicom.imageRotationOffset)
 					{
 						dest.set(this.duplicate(source.get(tag), true));
 					}
@@ -1208,8 +1208,8 @@ namespace lornevia.data.dicom
 				for (int i = 0; i < this.getStateSequences().Length; i++)
 				{
 					int seqTag = this.getStateSequences()[i];
-					if (seqTag == 536940649 || seqTag == 536940650 || 
-						seqTag == 536940648)
+					if (seqTag == Dicom.displayShutterSequence || seqTag == Dicom.spatialTransformationSequence || 
+						seqTag == Dicom.modalityGlTrafoSequence)
 					{
 						continue;
 					}
@@ -1328,7 +1328,7 @@ namespace lornevia.data.dicom
                         // Descriptors are normalised only for signed pixel data.
                         if (pixelRepresentation != 0)
                         {
-							if (seqTag == 2634000 && 
+							if (seqTag == Dicom.softcopyVoiLutSequence && 
 								item.contains(Dicom.voiLutSequence))
                             {
                                 SequenceAttribute voiLut =
@@ -1337,7 +1337,7 @@ namespace lornevia.data.dicom
 								SoftcopyPresentation.Provider.updateLutDescriptor(
 										voiLut);
                             }
-							if (seqTag == 536940648 && 
+							if (seqTag == Dicom.modalityGlTrafoSequence && 
 								item.contains(Dicom.modalityLutSequence))
                             {
                                 SequenceAttribute modalityLut = 
@@ -1470,7 +1470,7 @@ namespace lornevia.data.dicom
 					{
 						ShortAttribute shortAttribute = (ShortAttribute)
                             dataSet.infospace().createDataAttribute(
-								2633730, 2);
+								Dicom.lutDescriptor, 2);
 						
 						shortAttribute.setAt(0, dataAttribute.getAt(0));
 						shortAttribute.setAt(1, dataAttribute.getAt(1));
@@ -2316,7 +2316,7 @@ namespace lornevia.data.dicom
 							if (!parent.contains(Dicom.graphicAnnotationSequence))
 							{
 								parent.set(parent.infospace().
-									createDataAttribute(7340033));
+									createDataAttribute(Dicom.graphicAnnotationSequence));
 							}
 
 							parent.get(Dicom.graphicAnnotationSequence).add(dataSet);
@@ -2660,7 +2660,7 @@ namespace lornevia.data.dicom
 								{
 									// Graphic layer items carry no references, so equal content is
 									// simply a duplicate.
-									if (seqTag == 7340128)
+									if (seqTag == Dicom.graphicLayerSequence)
 									{
 										break;
 									}
@@ -2858,9 +2858,9 @@ namespace lornevia.data.dicom
 					}
 					else
 					{
-						if (seqTag != 7340122 && seqTag != 7340033 && 
-							seqTag != 2634000 && seqTag != 7340128 && 
-							seqTag != 536940651)
+						if (seqTag != Dicom.displayedAreaSelectionSequence && seqTag != Dicom.graphicAnnotationSequence && 
+							seqTag != Dicom.softcopyVoiLutSequence && seqTag != Dicom.graphicLayerSequence && 
+							seqTag != Dicom.preprocessingSequence)
 						{
 						}
 						else
@@ -2986,8 +2986,8 @@ namespace lornevia.data.dicom
 					}
 					else
 					{
-						if (seqTag != 7340122 && seqTag != 7340033 && 
-							seqTag != 2634000 && seqTag != 536940651)
+						if (seqTag != Dicom.displayedAreaSelectionSequence && seqTag != Dicom.graphicAnnotationSequence && 
+							seqTag != Dicom.softcopyVoiLutSequence && seqTag != Dicom.preprocessingSequence)
 						{
 						}
 						else
@@ -3402,7 +3402,7 @@ namespace lornevia.data.dicom
 					{
 						DataAttribute dataAttribute = (DataAttribute)iterator.next();
 
-						if (dataAttribute.tag() == 536940625)
+						if (dataAttribute.tag() == Dicom.overlayPlaneId)
 						{
 							int overlayPlaneGroup = 
 								this.getOverlayPlaneGroup(
@@ -3460,7 +3460,7 @@ namespace lornevia.data.dicom
 					SequenceAttribute sequenceAttribute = 
 						(SequenceAttribute)
                         source.infospace().createDataAttribute(
-						536940645);
+						Dicom.overlayPlaneSequence);
 
 					for (int i = 0; i < overlayPlanes.size(); i++)
 					{
@@ -3482,7 +3482,7 @@ namespace lornevia.data.dicom
 								(DataAttribute)iterator.next();
 
 							if (bitPosition == 0 || dataAttribute.tag() == 
-								1610616833)
+								Dicom.overlayActivationLayer)
 							{
 								overlay.set(dataAttribute);
 							}
@@ -4385,7 +4385,7 @@ namespace lornevia.data.dicom
 					{
 						sequenceAttribute = (SequenceAttribute)
 							SoftcopyPresentation.Provider.infoset.
-							createDataAttribute(7340128);
+							createDataAttribute(Dicom.graphicLayerSequence);
 
 						state.set(sequenceAttribute);
 					}
@@ -4427,7 +4427,7 @@ namespace lornevia.data.dicom
 					{
 						sequenceAttribute = (SequenceAttribute)
 							SoftcopyPresentation.Provider.infoset.
-							createDataAttribute(528661);
+							createDataAttribute(Dicom.referencedSeriesSequence);
 					}
 					
 					DataSet dataSet = null;
@@ -4478,7 +4478,7 @@ namespace lornevia.data.dicom
 					{
 						sequenceAttribute = (SequenceAttribute)
 							SoftcopyPresentation.Provider.infoset.
-							createDataAttribute(537350410);
+							createDataAttribute(Dicom.referencedPseudoSeriesSequence);
 					}
 					
 					DataSet dataSet = null;
@@ -4532,7 +4532,7 @@ namespace lornevia.data.dicom
 					{
 						sequenceAttribute = (SequenceAttribute)
 							SoftcopyPresentation.Provider.infoset.
-							createDataAttribute(528704);
+							createDataAttribute(Dicom.referencedImageSequence);
 					}
 
 					DataSet imageRef = null;
@@ -4587,7 +4587,7 @@ namespace lornevia.data.dicom
 					{
 						sequenceAttribute = (SequenceAttribute)
 							SoftcopyPresentation.Provider.infoset.
-							createDataAttribute(537350411);
+							createDataAttribute(Dicom.referencedPseudoImageSequence);
 					}
 					
 					DataSet pseudoImageRef = null;
@@ -5092,12 +5092,12 @@ namespace lornevia.data.dicom
 					int seqTag = this.getStateSequences()[i];
 					switch (seqTag)
 					{
-					case 536940649:
+					case Dicom.displayShutterSequence:
 						this.mergeDisplayShutters(
 							source, dest, seqTag);
 						
 						continue;
-					case 536940650:
+					case Dicom.spatialTransformationSequence:
 						SoftcopyPresentation.Provider.mergeSpatialTrafos(
 							source, dest, seqTag);
 						
@@ -5106,23 +5106,23 @@ namespace lornevia.data.dicom
 
 					switch (seqTag)
 					{
-					case 536940645:
+					case Dicom.overlayPlaneSequence:
 						this.mergeOverlayPlanes(source, dest);
 						
 						continue;
-					case 536940648:
+					case Dicom.modalityGlTrafoSequence:
 						SoftcopyPresentation.Provider.mergeModalityGlTrafos(
 							source, dest, seqTag);
 						
 						continue;
-					case 542113808:
+					case Dicom.presentationLutSequence:
 						SoftcopyPresentation.Provider.mergePresentationLUT(
 							source, dest);
 						
 						continue;
 					}
 
-					if (seqTag == 7340033)
+					if (seqTag == Dicom.graphicAnnotationSequence)
 					{
 						if (image3d)
 						{
@@ -5146,7 +5146,7 @@ namespace lornevia.data.dicom
 							(SequenceAttribute)source.get(seqTag).
 							copy();
 
-						if (seqTag != 7340128)
+						if (seqTag != Dicom.graphicLayerSequence)
 						{
 							for (int j = 0; j < sequenceAttribute.size(); j++)
 							{

@@ -313,7 +313,7 @@ namespace lornevia.data.dicom.codec
                 case 1:
                     this.readElementHeader();
                     this.readElementValue();
-                    if (this.current.getTag() == 131088)
+                    if (this.current.getTag() == Dicom.transferSyntaxUid)
                     {
                         transferSyntaxUid = this.current.getStringValue();
                     }
@@ -367,7 +367,7 @@ namespace lornevia.data.dicom.codec
                 readState = ReadState.METAINFO;
                 this.readElementHeader();
                 this.readElementValue();
-                if (this.current.getTag() == 131088)
+                if (this.current.getTag() == Dicom.transferSyntaxUid)
                 {
                     transferSyntaxUid = this.current.getStringValue();
                 }

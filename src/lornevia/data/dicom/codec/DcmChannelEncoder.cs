@@ -363,13 +363,13 @@ namespace lornevia.data.dicom.codec
             {
                // For this group 2 tag, the string value sets the transfer syntax, and that in turn
                // picks the dataset encoding for everything written afterwards.
-               if (element.getTag() == 131088)
+               if (element.getTag() == Dicom.transferSyntaxUid)
                {
                   setTransferSyntUid(element.getStringValue());
                }
                // The bytes of this element are stored as the file meta information version. The
                // buffer's backing array is used directly, without being copied.
-               if (element.getTag() == 131073)
+               if (element.getTag() == Dicom.fileMetaInformationVersion)
                {
                   ByteBuffer buf = element.getValue();
                   if (buf != null)
@@ -621,7 +621,7 @@ namespace lornevia.data.dicom.codec
             case WriteState.Code.PIXELDATA:
                // This tag is the one writeFrames uses for pixel data. Once it is seen, the state
                // stays PIXELDATA for the rest of the dataset.
-               if (element.getTag() == 2145386512)
+               if (element.getTag() == Dicom.pixelData)
                {
                   writeState = WriteState.PIXELDATA;
                   // The root pixel data with a defined length is checked to be uncompressed. Pixel
@@ -746,7 +746,7 @@ namespace lornevia.data.dicom.codec
             // The length is the first frame's size times the number of frames, so all frames must
             // be the same size and the array must not be empty.
             int length = frames[0].remaining() * frames.Length;
-            DataElement pixelData = new DataElement(2145386512, 16975, length, 0L);
+            DataElement pixelData = new DataElement(Dicom.pixelData, 16975, length, 0L);
             ByteBuffer pixels = ByteBuffer.allocate(length);
             for (int i = 0; i < frames.Length; i++)
             {
@@ -768,7 +768,7 @@ namespace lornevia.data.dicom.codec
          // the tree is written.
          int count = offsets != null ? offsets.Length : 0;
          // Pixel data of undefined length (-1) opens the encapsulated subtree in writeNext.
-         DataElement pixelData = new DataElement(2145386512, 16975, -1L, 0L);
+         DataElement pixelData = new DataElement(Dicom.pixelData, 16975, -1L, 0L);
          writeNext(pixelData, false, false);
          DataElement offsetTable = new DataElement(-73728, 0, count, 0L);
          if (count > 0)

@@ -499,7 +499,7 @@ namespace lornevia.data.dicom.codec
 		            this.scheduler = scheduler;
 		            // The value is set to null so that only the tag, VR and length are emitted.
 		            // The frame bytes follow directly on the channel from the write jobs.
-		            el = new DataElement(2145386512, dcmVr, 0L, 0L);
+		            el = new DataElement(Dicom.pixelData, dcmVr, 0L, 0L);
 		            el.setValue(null);
 		            this.frames = frames;
 		        }
@@ -916,7 +916,7 @@ namespace lornevia.data.dicom.codec
 		        if (datasetOnly)
 		            encoder.setTransferSyntUid(syntax);
 		        else
-		            addAttribute(131088, syntax);
+		            addAttribute(Dicom.transferSyntaxUid, syntax);
 		    }
 		    if (image.contains(Dicom.framePixelData))
 		    {
@@ -948,7 +948,7 @@ namespace lornevia.data.dicom.codec
 		            int fr_nr = attribute.getIntAt(Dicom.frameNumber, 0, frame + 1);
 		            bulks[fr_nr - 1] = attribute.getBulkAt(Dicom.framePixelData, 0, null);
 		        }
-		        addAttribute(2145386512, bulks);
+		        addAttribute(Dicom.pixelData, bulks);
 		    }
 		    endDataset();
 		    endUpdate();
@@ -1042,18 +1042,18 @@ namespace lornevia.data.dicom.codec
 				// Meta information is added last, after the data, and addAttribute() handles it.
 				// The encoder's current transfer syntax is used, so any syntax set from a bulk is
 				// reflected.
-				addAttribute(131088, encoder.getTransferSyntUid());
-				addAttribute(131074, fileSopClassUid);
-				addAttribute(131075, fileSopInstanceUid);
-				addAttribute(131090, fileImplementationClassUid);
+				addAttribute(Dicom.transferSyntaxUid, encoder.getTransferSyntUid());
+				addAttribute(Dicom.mediaStorageSopClassUid, fileSopClassUid);
+				addAttribute(Dicom.mediaStorageSopInstanceUid, fileSopInstanceUid);
+				addAttribute(Dicom.implementationClassUID, fileImplementationClassUid);
 				sbyte[] metaInformationVersion = encoder.getFileMetaInfoVersion();
 				// The static version bytes are written only when the encoder has none of its own.
 				if (metaInformationVersion == null)
 					addAttribute(metaInformationVersionTag, DcmChannelWriter.metaInformationVersion);
 				if (fileImplementationVersionName != null)
-					addAttribute(131091, fileImplementationVersionName);
+					addAttribute(Dicom.implementationVersionName, fileImplementationVersionName);
 				if (applicationAeTitle != null)
-					addAttribute(131094, applicationAeTitle);
+					addAttribute(Dicom.sourceApplicationEntityTitle, applicationAeTitle);
 			}
 			try
 			{
@@ -1165,7 +1165,7 @@ namespace lornevia.data.dicom.codec
 				else if (vr == ValueRepresentation.OW_OB)
 				{
 					vr = ValueRepresentation.OW;
-					if (tag == 2145386512)
+					if (tag == Dicom.pixelData)
 					{
 						if (writer.getDataContext().getBitsAllocated() <= 8 && String.CompareOrdinal(encoder.getTransferSyntUid(), "1.2.840.10008.1.2") != 0)
 							vr = ValueRepresentation.OB;
@@ -1174,14 +1174,14 @@ namespace lornevia.data.dicom.codec
 					{
 						switch (tag)
 						{
-							case 1409290250: case 1409290256: case 1409286418: case 1409286416:
+							case Dicom.waveformPaddingValue: case 1409290256: case 1409286418: case 1409286416:
 							{
 								vr = writer.getDataContext().getWaveformBits() <= 8?ValueRepresentation.OB:ValueRepresentation.OW;
 								break;
 							}
 							default:
 							{
-								if (tag == 1342189568)
+								if (tag == Dicom.curveData)
 								{
 									if (String.CompareOrdinal(encoder.getTransferSyntUid(), "1.2.840.10008.1.2") == 0)
 										vr = ValueRepresentation.OB; 
@@ -1213,7 +1213,7 @@ namespace lornevia.data.dicom.codec
 		{
 			DcmChannelWriter writer = this;
 			int length = offsets != null?offsets.Length:0;
-			DataElement pixelData = new DataElement(2145386512, 16975, -1L, 0L);
+			DataElement pixelData = new DataElement(Dicom.pixelData, 16975, -1L, 0L);
 			writer.writeNext(pixelData);
 			DataElement pixelSeqItem = new DataElement(-73728, 0, length, 0L);
 			if (length > 0)
