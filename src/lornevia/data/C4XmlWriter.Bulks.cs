@@ -30,7 +30,7 @@ namespace lornevia.data
         /// file reference, a bulk that knows its URI as that URI. Any other bulk is left out.
         /// </summary>
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
-        private void writeBulkAttribute(XmlWriter out_Renamed, int tag, Bulk bulk)
+        private void writeBulkAttribute(XmlWriter writer, int tag, Bulk bulk)
         {
             String reference = null;
             if (bulk is UriReferent)
@@ -56,7 +56,7 @@ namespace lornevia.data
             }
             if (reference == null)
                 return ;
-            out_Renamed.writeAttributeString(translateTag(tag, true), reference);
+            writer.writeAttributeString(translateTag(tag, true), reference);
             attributes.put(new java.lang.Integer(tag), reference);
         }
 
@@ -75,7 +75,7 @@ namespace lornevia.data
             /// </summary>
             public virtual Object handle(DataEntity entity, Object relay, List path)
             {
-                XmlWriter out_Renamed = (XmlWriter) relay;
+                XmlWriter writer = (XmlWriter) relay;
                 if (entity is DataNode)
                 {
                     int depth = path.size();
@@ -83,14 +83,14 @@ namespace lornevia.data
                         open.clear();
                     while (!open.empty() && ((java.lang.Integer) open.peek()).intValue() >= depth)
                     {
-                        out_Renamed.writeEndElement();
+                        writer.writeEndElement();
                         open.pop();
                     }
                     DataNode node = (DataNode) entity;
                     writing = outer.translateNode(node) != null;
                     if (writing)
                     {
-                        outer.writeStartElementChecked(out_Renamed, node);
+                        outer.writeStartElementChecked(writer, node);
                         open.push(new java.lang.Integer(depth));
                     }
                     return null;
@@ -98,7 +98,7 @@ namespace lornevia.data
                 if (entity is DataAttribute)
                 {
                     if (writing)
-                        outer.writeAttributeChecked(out_Renamed, (DataAttribute) entity);
+                        outer.writeAttributeChecked(writer, (DataAttribute) entity);
                     return null;
                 }
                 return DataEntity.Backtrack;

@@ -147,11 +147,11 @@ namespace lornevia.data
 
             try
             {
-                XmlWriter out_Renamed;
-                out_Renamed = new XmlWriter(wrt);
-                out_Renamed.writeStartDocument();
-                writeElement(out_Renamed, anchor = node, true, useInclude);
-                out_Renamed.writeEndDocument();
+                XmlWriter writer;
+                writer = new XmlWriter(wrt);
+                writer.writeStartDocument();
+                writeElement(writer, anchor = node, true, useInclude);
+                writer.writeEndDocument();
             }
             finally
             {
@@ -177,26 +177,26 @@ namespace lornevia.data
         /// </param>
         [JavaFlags(4)]
         [JavaThrownExceptions("1;java/io/IOException;")]
-        public virtual bool writeElement(XmlWriter out_Renamed, DataNode node, bool anchorAndAbove, List include)
+        public virtual bool writeElement(XmlWriter writer, DataNode node, bool anchorAndAbove, List include)
         {
             bool b = false;
             if (include.isEmpty())
             {
                 if (node.getParent() != null)
-                    writeElement(out_Renamed, node.getParent(), true, include);
+                    writeElement(writer, node.getParent(), true, include);
 
                 if (node == anchor)
                 {
-                    node.traverse(visitor, out_Renamed);
+                    node.traverse(visitor, writer);
                 }
                 else
                 {
                     offset++;
-                    writeStartElementChecked(out_Renamed, node);
+                    writeStartElementChecked(writer, node);
 
                     Iterator atts = node.iterator();
                     while (atts.hasNext())
-                        writeAttributeChecked(out_Renamed, (DataAttribute) atts.next());
+                        writeAttributeChecked(writer, (DataAttribute) atts.next());
                 }
                 b = true;
             }
@@ -205,23 +205,23 @@ namespace lornevia.data
                 if (anchorAndAbove)
                 {
                     if (node.getParent() != null)
-                        writeElement(out_Renamed, node.getParent(), true, include);
+                        writeElement(writer, node.getParent(), true, include);
                 }
 
                 if (include.contains(translateNode(node)))
                 {
-                    writeStartElementChecked(out_Renamed, node);
+                    writeStartElementChecked(writer, node);
 
                     Iterator atts = node.iterator();
                     while (atts.hasNext())
-                        writeAttributeChecked(out_Renamed, (DataAttribute) atts.next());
+                        writeAttributeChecked(writer, (DataAttribute) atts.next());
 
                     if ((node == anchor) || (!anchorAndAbove))
                     {
                         Iterator elements = node.children().iterator();
                         while (elements.hasNext())
                         {
-                            if (!writeElement(out_Renamed, (DataNode) elements.next(), false, include))
+                            if (!writeElement(writer, (DataNode) elements.next(), false, include))
                                 continue;
                         }
                     }
@@ -233,14 +233,14 @@ namespace lornevia.data
                         {
                             while (offset > 0)
                             {
-                                out_Renamed.writeEndElement();
+                                writer.writeEndElement();
                                 offset--;
                             }
                         }
                     }
                     else
                     {
-                        out_Renamed.writeEndElement();
+                        writer.writeEndElement();
                     }
 
                     b = true;
@@ -297,7 +297,7 @@ namespace lornevia.data
         /// </summary>
         [JavaThrownExceptions("1;java/io/IOException;")]
         [JavaFlags(4)]
-        public virtual void writeDataReference(XmlWriter out_Renamed, DataNode node)
+        public virtual void writeDataReference(XmlWriter writer, DataNode node)
         {
             if (node.contains(0x20075082))
                 return ;
@@ -319,7 +319,7 @@ namespace lornevia.data
                 reference = DataReference.build(DataReference.Type.APPLICATION_DICOM, DataReference.Scheme.FILE, reference);
             }
             int tag = 0x20075082;
-            out_Renamed.writeAttributeString(translateTag(tag, false), reference);
+            writer.writeAttributeString(translateTag(tag, false), reference);
             attributes.put(new java.lang.Integer(tag), reference);
         }
 
@@ -331,7 +331,7 @@ namespace lornevia.data
         /// </summary>
         [JavaFlags(4)]
         [JavaThrownExceptions("1;java/io/IOException;")]
-        public virtual void writeAttributeChecked(XmlWriter out_Renamed, DataAttribute att)
+        public virtual void writeAttributeChecked(XmlWriter writer, DataAttribute att)
         {
             // add null -pointer exception check for "att"
             if (att == null)
@@ -340,7 +340,7 @@ namespace lornevia.data
             if (!isWritable(att.tag()))
                 return ;
 
-            checkPrivateInfo(out_Renamed, att);
+            checkPrivateInfo(writer, att);
 
 
             if (att.size() > 0)
@@ -349,13 +349,13 @@ namespace lornevia.data
                 {
                     DcmIO io = new DcmIO(null, 0);
                     lornevia.data.dicom.DcmWriter.encodeSequence((SequenceAttribute) att, null, io);
-                    writeBinaryReference(out_Renamed, att.tag(), io);
+                    writeBinaryReference(writer, att.tag(), io);
                     io.close();
                     return ;
                 }
                 else if (att is BulkAttribute)
                 {
-                    writeBulkAttribute(out_Renamed, att.tag(), ((BulkAttribute) att).get(0));
+                    writeBulkAttribute(writer, att.tag(), ((BulkAttribute) att).get(0));
                     return ;
                 }
             }
@@ -374,7 +374,7 @@ namespace lornevia.data
                 }
             }
 
-            out_Renamed.writeAttributeString(tag, value_Renamed);
+            writer.writeAttributeString(tag, value_Renamed);
             attributes.put(new java.lang.Integer(att.tag()), value_Renamed);
         }
 
@@ -388,7 +388,7 @@ namespace lornevia.data
         ///                 that needs to be written.
         /// </param>
         [JavaThrownExceptions("1;java/io/IOException;")]
-        public virtual void checkPrivateInfo(XmlWriter out_Renamed, DataAttribute att)
+        public virtual void checkPrivateInfo(XmlWriter writer, DataAttribute att)
         {
             PrivateGroupDefinition pgd = att.definition().getPrivateGroupDefinition();
             if (pgd == null)
@@ -406,7 +406,7 @@ namespace lornevia.data
             privateCreators.add(new java.lang.Integer(creatorTag));
 
             String creatorName = pgd.getCreatorName();
-            out_Renamed.writeAttributeString(translateTag(creatorTag), creatorName);
+            writer.writeAttributeString(translateTag(creatorTag), creatorName);
             attributes.put(new java.lang.Integer(creatorTag), creatorName);
         }
 
@@ -415,7 +415,7 @@ namespace lornevia.data
         /// attribute for the given tag.
         /// </summary>
         [JavaThrownExceptions("1;java/io/IOException;")]
-        private void writeBinaryReference(XmlWriter out_Renamed, int tag, Object data)
+        private void writeBinaryReference(XmlWriter writer, int tag, Object data)
         {
             String key = translateTag(tag, true);
 
@@ -424,7 +424,7 @@ namespace lornevia.data
 
             if (data == null)
             {
-                out_Renamed.writeAttributeString(key, "");
+                writer.writeAttributeString(key, "");
                 attributes.put(new java.lang.Integer(tag), "");
                 return ;
             }
@@ -457,7 +457,7 @@ namespace lornevia.data
             // build data reference
             String reference = DataReference.buldMemoryReference(DataReference.Type.APPLICATION_DICOM, base64);
 
-            out_Renamed.writeAttributeString(key, reference);
+            writer.writeAttributeString(key, reference);
             attributes.put(new java.lang.Integer(tag), reference);
         }
 
@@ -490,7 +490,7 @@ namespace lornevia.data
 
         [JavaFlags(4)]
         [JavaThrownExceptions("1;java/io/IOException;")]
-        public virtual void writeStartElementChecked(XmlWriter out_Renamed, DataNode node)
+        public virtual void writeStartElementChecked(XmlWriter writer, DataNode node)
         {
             privateCreators.clear();
             attributes.clear();
@@ -498,11 +498,11 @@ namespace lornevia.data
             if (name != null)
             {
                 // translateNode returns null if node is not a valid C4 node.
-                out_Renamed.writeStartElement(name);
+                writer.writeStartElement(name);
                 DataNode parent = node.getParent();
 
                 if (parent != null && StringImpl.equals(((DataEntity) parent).name(), Dicom.Series))
-                    writeDataReference(out_Renamed, node);
+                    writeDataReference(writer, node);
             }
         }
 

@@ -127,27 +127,27 @@ namespace lornevia.data
 		/// children. Returns false when the node's translated name is not in the list, which makes
 		/// the caller skip that sibling.
 		/// </summary>
-		private bool writeElement(lornevia.xml.XmlWriter out_Renamed, DataNode node, bool anchorAndAbove, java.util.List include)
+		private bool writeElement(lornevia.xml.XmlWriter writer, DataNode node, bool anchorAndAbove, java.util.List include)
 		{
 			bool anchors = false;
 			if (include.isEmpty())
 			{
 				if (node.getParent() != null)
 				{
-					writeElement(out_Renamed, node.getParent(), true, include);
+					writeElement(writer, node.getParent(), true, include);
 				}
 				if (node == anchor)
 				{
-                    node.traverse(visitor, out_Renamed);
+                    node.traverse(visitor, writer);
 				}
 				else
 				{
 					offset++;
-					writeStartElementChecked(out_Renamed, node);
+					writeStartElementChecked(writer, node);
 					java.util.Iterator i = node.iterator();
 					while (i.hasNext())
 					{
-						writeAttributeChecked(out_Renamed, (DataAttribute) i.next());
+						writeAttributeChecked(writer, (DataAttribute) i.next());
 					}
 				}
 				anchors = true;
@@ -156,15 +156,15 @@ namespace lornevia.data
 			{
 				if (anchorAndAbove && node.getParent() != null)
 				{
-					writeElement(out_Renamed, node.getParent(), true, include);
+					writeElement(writer, node.getParent(), true, include);
 				}
 				if (include.contains(translateNode(node)))
 				{
-					writeStartElementChecked(out_Renamed, node);
+					writeStartElementChecked(writer, node);
 					java.util.Iterator i = node.iterator();
 					while (i.hasNext())
 					{
-						writeAttributeChecked(out_Renamed, (DataAttribute) i.next());
+						writeAttributeChecked(writer, (DataAttribute) i.next());
 					}
 					// Children are visited only at the anchor or below it, never for ancestors, so
 					// siblings of the anchor's ancestors are not exported.
@@ -173,7 +173,7 @@ namespace lornevia.data
 						java.util.Iterator children = node.children().iterator();
 						while (children.hasNext())
 						{
-							if (!writeElement(out_Renamed, (DataNode) children.next(), false, include))
+							if (!writeElement(writer, (DataNode) children.next(), false, include))
 							{
 								continue;
 							}
@@ -189,40 +189,40 @@ namespace lornevia.data
 						{
 							while (offset > 0)
 							{
-								out_Renamed.writeEndElement();
+								writer.writeEndElement();
 								offset--;
 							}
 						}
 					}
 					else
 					{
-						out_Renamed.writeEndElement();
+						writer.writeEndElement();
 					}
 					anchors = true;
 				}
 			}
 			return anchors;
 		}
-		public virtual void  writeStartElementChecked(lornevia.xml.XmlWriter out_Renamed, DataNode node)
+		public virtual void  writeStartElementChecked(lornevia.xml.XmlWriter writer, DataNode node)
 		{
 			System.String tag = translateNode(node);
 			if (tag != null)
 			{
-				out_Renamed.writeStartElement(tag);
+				writer.writeStartElement(tag);
 				DataNode parent = node.getParent();
 				// Children of a series (images, documents, presentation states) get a file
 				// reference; when none can be made, or saveffh is set, the data set itself is
 				// embedded as encoded bytes.
 				if (parent != null && StringImpl.equals(parent.name(), (System.Object) lornevia.data.dicom.Dicom.Series))
 				{
-					if (!writeFileReference(out_Renamed, node) || saveffh)
+					if (!writeFileReference(writer, node) || saveffh)
 					{
-						writeFfh(out_Renamed, node);
+						writeFfh(writer, node);
 					}
 				}
 				else if (parent != null && StringImpl.equals(parent.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
 				{
-					writeFileReference(out_Renamed, node);
+					writeFileReference(writer, node);
 				}
 			}
 		}
@@ -231,7 +231,7 @@ namespace lornevia.data
 		/// io.getPosition() bytes written and stores them as a Base64 memory reference. FfhEncoder
 		/// leaves out bulk values, so pixel data is never embedded here.
 		/// </summary>
-		public virtual void  writeFfh(lornevia.xml.XmlWriter out_Renamed, DataNode node)
+		public virtual void  writeFfh(lornevia.xml.XmlWriter writer, DataNode node)
 		{
 			lornevia.data.dicom.DcmIO io = new lornevia.data.dicom.DcmIO(null, 0);
 			lornevia.data.dicom.DcmWriter enc;
@@ -244,14 +244,14 @@ namespace lornevia.data
 			io.close();
 			System.String tag = translateTag(lornevia.data.dicom.Dicom.fullFidelityHeader);
 			System.String str = DataReference.buldMemoryReference(DataReference.Type.APPLICATION_DICOM, data);
-			out_Renamed.writeAttributeString(tag, str);
+			writer.writeAttributeString(tag, str);
 		}
 
 		/// <summary>
 		/// Sequences and bulk values are never written as attributes; any other tag must be in
 		/// mandatoryTags or added through append.
 		/// </summary>
-		public virtual void  writeAttributeChecked(lornevia.xml.XmlWriter out_Renamed, DataAttribute att)
+		public virtual void  writeAttributeChecked(lornevia.xml.XmlWriter writer, DataAttribute att)
 		{
 			if (att == null)
 				return ;
@@ -261,10 +261,10 @@ namespace lornevia.data
 				return ;
 			if (!isWritable(att.tag()))
 				return ;
-			writeAttribute(out_Renamed, att);
+			writeAttribute(writer, att);
 		}
 
-		private void  writeAttribute(lornevia.xml.XmlWriter out_Renamed, DataAttribute att)
+		private void  writeAttribute(lornevia.xml.XmlWriter writer, DataAttribute att)
 		{
 			if (att == null)
 				return ;
@@ -284,7 +284,7 @@ namespace lornevia.data
 			{
 				sValue = StringImpl.replace(sValue, ' ', '\\');
 			}
-			out_Renamed.writeAttributeString(tag, sValue);
+			writer.writeAttributeString(tag, sValue);
 		}
 		/// <summary>
 		/// Returns true when a reference was written. The first tag read takes precedence over the
@@ -292,7 +292,7 @@ namespace lornevia.data
 		/// when it has frames. A frame uses its own bulk data. Any other node writes nothing and
 		/// returns false.
 		/// </summary>
-		public virtual bool writeFileReference(lornevia.xml.XmlWriter out_Renamed, DataNode node)
+		public virtual bool writeFileReference(lornevia.xml.XmlWriter writer, DataNode node)
 		{
 			StringAttribute refAtt = (StringAttribute)node.get(lornevia.data.dicom.Dicom.referencedFilePath);
 			if (refAtt == null)
@@ -310,7 +310,7 @@ namespace lornevia.data
 					{
 						BulkMapping mapping = (BulkMapping) bulk;
 						java.lang.StringBuffer oflBuf = new java.lang.StringBuffer();
-						out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedBulkEncoding), mapping.getTransferSyntax());
+						writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedBulkEncoding), mapping.getTransferSyntax());
 						// Collects an offset\length pair for the first mapping and for every frame
 						// left in the iterator. For example, offsets 0 and 512 with length 512
 						// give "0\512\512\512\" before the trailing backslash is cut off. The loop
@@ -327,18 +327,18 @@ namespace lornevia.data
 								break;
 							}
 						}
-						out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedBulkOffsetVector), oflBuf.substring(0, oflBuf.length() - 1));
+						writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedBulkOffsetVector), oflBuf.substring(0, oflBuf.length() - 1));
 						// The file name comes from the last mapping visited, so all frames are
 						// assumed to share one file.
-						writeReferencedFileId(out_Renamed, mapping.getFileName(), node);
+						writeReferencedFileId(writer, mapping.getFileName(), node);
 					}
 					if (node.children().isEmpty())
 					{
-						writeBulkReference(out_Renamed, bulk);
+						writeBulkReference(writer, bulk);
 					}
 					else
 					{
-						writeAttribute(out_Renamed, node.get(lornevia.data.dicom.Dicom.numberOfFrames));
+						writeAttribute(writer, node.get(lornevia.data.dicom.Dicom.numberOfFrames));
 					}
 					return true;
 				}
@@ -346,21 +346,21 @@ namespace lornevia.data
 				{
 					DataSet dataSet = node;
 					Bulk bulk = dataSet.getBulkAt(lornevia.data.dicom.Dicom.framePixelData, 0, null);
-					writeBulkReference(out_Renamed, bulk);
+					writeBulkReference(writer, bulk);
 					return true;
 				}
 				return false;
 			}
-			writeReferencedFileId(out_Renamed, value_Renamed, node);
+			writeReferencedFileId(writer, value_Renamed, node);
 			return true;
 		}
-		public virtual void  writeReferencedFileId(lornevia.xml.XmlWriter out_Renamed, System.String value_Renamed, DataNode node)
+		public virtual void  writeReferencedFileId(lornevia.xml.XmlWriter writer, System.String value_Renamed, DataNode node)
 		{
 			value_Renamed = StringImpl.replace(value_Renamed, '\\', '/');
-			out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), value_Renamed);
+			writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), value_Renamed);
 			if (StringImpl.equals(node.name(), dicom.Dicom.Image) && node.children().size() > 0)
 			{
-				writeAttribute(out_Renamed, node.get(lornevia.data.dicom.Dicom.numberOfFrames));
+				writeAttribute(writer, node.get(lornevia.data.dicom.Dicom.numberOfFrames));
 			}
 		}
 		virtual public lornevia.util.Postable getPostmaster()
@@ -380,7 +380,7 @@ namespace lornevia.data
 		/// the export stops with an exception. A bulk that matches none of the known kinds and has
 		/// no reference adds no attribute.
 		/// </summary>
-		public virtual void  writeBulkReference(lornevia.xml.XmlWriter out_Renamed, Bulk bulk)
+		public virtual void  writeBulkReference(lornevia.xml.XmlWriter writer, Bulk bulk)
 		{
 			System.String valueRef = null;
 			if (bulk is DeferredBulk)
@@ -396,7 +396,7 @@ namespace lornevia.data
 			if (bulk is UriReferent)
 			{
 				System.String link = ((UriReferent) bulk).getUri();
-				out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
+				writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
 			}
 			else if (bulk is BulkMapping)
 			{
@@ -411,7 +411,7 @@ namespace lornevia.data
 				param.put(DataReference.Parameter.LENGTH, java.lang.Integer.toString(mapping.getLength()));
 				param.put(DataReference.Parameter.TSC, mapping.getTransferSyntax());
 				System.String link = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, valueRef, param);
-				out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
+				writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
 				return ;
 			}
 			else if (bulk is BulkStreaming)
@@ -420,7 +420,7 @@ namespace lornevia.data
 				valueRef = StringImpl.replace(valueRef, '\\', '/');
 				
 				System.String link = DataReference.build(DataReference.Type.APPLICATION_DICOM, DataReference.Scheme.FILE, valueRef);
-				out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
+				writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
 				return ;
 			}
 			if (bulk is ReferableBulk)
@@ -432,7 +432,7 @@ namespace lornevia.data
 			if (valueRef == null || StringImpl.length(valueRef) == 0)
 				return ;
 			
-			out_Renamed.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), valueRef);
+			writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), valueRef);
 		}
 		
 		public virtual System.String translateTag(int tag)
@@ -521,7 +521,7 @@ namespace lornevia.data
 			/// </summary>
 			public virtual System.Object handle(DataEntity entity, System.Object relay, java.util.List path)
 			{
-				lornevia.xml.XmlWriter out_Renamed = (lornevia.xml.XmlWriter) relay;
+				lornevia.xml.XmlWriter writer = (lornevia.xml.XmlWriter) relay;
 				if (entity is DataNode)
 				{
 					int depth = path.size();
@@ -529,14 +529,14 @@ namespace lornevia.data
 						open.clear();
 					while (!open.empty() && ((java.lang.Integer) open.peek()).intValue() >= depth)
 					{
-						out_Renamed.writeEndElement();
+						writer.writeEndElement();
 						open.pop();
 					}
 					DataNode node = (DataNode) entity;
 					writing = owner.translateNode(node) != null;
 					if (writing)
 					{
-						owner.writeStartElementChecked(out_Renamed, node);
+						owner.writeStartElementChecked(writer, node);
 						open.push(new java.lang.Integer(depth));
 					}
 					return null;
@@ -544,7 +544,7 @@ namespace lornevia.data
 				if (entity is DataAttribute)
 				{
 					if (writing)
-						owner.writeAttributeChecked(out_Renamed, (DataAttribute) entity);
+						owner.writeAttributeChecked(writer, (DataAttribute) entity);
 					return null;
 				}
 				return DataEntity.Backtrack;
