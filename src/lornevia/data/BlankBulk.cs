@@ -79,15 +79,15 @@ namespace lornevia.data
 			/// The resampler must hold the transformer before size and window are set, because the
 			/// window is set against the resampler itself.
 			/// </summary>
-			private Fitter(lornevia.toolkit.imaging.ImagingConnection connection, java.awt.Dimension in_Renamed, java.awt.Dimension out_Renamed) {
+			private Fitter(lornevia.toolkit.imaging.ImagingConnection connection, java.awt.Dimension inSize, java.awt.Dimension outSize) {
 				rs = lornevia.toolkit.imaging.Resampler.newInstance(connection);
 				lornevia.toolkit.imaging.GeometricTransformer geo = lornevia.toolkit.imaging.GeometricTransformer.newInstance(connection);
 				// ScaleToFit keeps the whole placeholder visible whatever the target size.
 				geo.setDisplayedAreaPolicy(lornevia.toolkit.imaging.GeometricTransformer.Policy.ScaleToFit);
 				rs.setTransformer(geo);
-				rs.setSize(out_Renamed);
-				geo.setWindowSize(rs, out_Renamed);
-				geo.setRasterSize(in_Renamed);
+				rs.setSize(outSize);
+				geo.setWindowSize(rs, outSize);
+				geo.setRasterSize(inSize);
 			}
 			/// <summary>
 			/// Sink is wired to the resampler before the resampler gets its source, so the chain is
@@ -97,11 +97,11 @@ namespace lornevia.data
 				sink.setInput(rs);
 				rs.setInput(source);
 			}
-			public static Fitter instance(lornevia.toolkit.imaging.ImagingConnection c, java.awt.Dimension in_Renamed, java.awt.Dimension out_Renamed) {
+			public static Fitter instance(lornevia.toolkit.imaging.ImagingConnection c, java.awt.Dimension inSize, java.awt.Dimension outSize) {
 				// Key holds only the output size, e.g. "…Fitter#512x512". A fitter cached for
 				// 512x512 keeps the input size it was first built with.
-				System.String resource = INSTANCE + out_Renamed.width + 'x' + out_Renamed.height;
-				return (Fitter)c.getAssociation().get(resource, FACTORY, new System.Object[] { c, in_Renamed, out_Renamed });
+				System.String resource = INSTANCE + outSize.width + 'x' + outSize.height;
+				return (Fitter)c.getAssociation().get(resource, FACTORY, new System.Object[] { c, inSize, outSize });
 			}
 
 			[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/toolkit/Association+Factory;")]
@@ -111,9 +111,9 @@ namespace lornevia.data
 				public virtual System.Object newInstance(System.String key, System.Object arg) {
 					System.Object[] args = (System.Object[]) arg;
 					lornevia.toolkit.imaging.ImagingConnection connection = (lornevia.toolkit.imaging.ImagingConnection) args[0];
-					java.awt.Dimension in_Renamed = (java.awt.Dimension) args[1];
-					java.awt.Dimension out_Renamed = (java.awt.Dimension) args[2];
-					return new lornevia.data.BlankBulk.Fitter(connection, in_Renamed, out_Renamed);
+					java.awt.Dimension inSize = (java.awt.Dimension) args[1];
+					java.awt.Dimension outSize = (java.awt.Dimension) args[2];
+					return new lornevia.data.BlankBulk.Fitter(connection, inSize, outSize);
 				}
 				public FitterFactory() {
 				}
