@@ -190,11 +190,11 @@ namespace lornevia.data.dicom
 		private class QueryThread : Thread
 		{
 			private QueryJob job;
-			private DcmQuery __DcmQuery__this;
+			private DcmQuery outer;
 			
 			public QueryThread(DcmQuery enclosing)
 			{
-				__DcmQuery__this = enclosing;
+				outer = enclosing;
 			}
 			
 			/// <summary>
@@ -203,7 +203,7 @@ namespace lornevia.data.dicom
 			/// </summary>
 			public override void  run()
 			{
-				DcmQuery q = __DcmQuery__this;
+				DcmQuery q = outer;
 				try
 				{
 					// The study root model is used when the service offers it and the patient
@@ -276,11 +276,11 @@ namespace lornevia.data.dicom
 			
 			internal DataNode series;
 			internal int instanceCount;
-			private DcmQuery __DcmQuery__this;
+			private DcmQuery outer;
 			
 			public InstanceQueryJob(DcmQuery enclosing, DataNode series)
 			{
-				__DcmQuery__this = enclosing;
+				outer = enclosing;
 
 				instanceCount = 0;
 				this.series = series;
@@ -288,27 +288,27 @@ namespace lornevia.data.dicom
 			
 			public virtual void  execute()
 			{
-				if (__DcmQuery__this.seriesDef == null)
+				if (outer.seriesDef == null)
 				{
 					// Found once and cached: the first child of the first child of the index model
 					// root, used as the series definition for every per-series count.
-					__DcmQuery__this.seriesDef = (IndexRecordDef) ((IndexRecordDef)__DcmQuery__this.ctx.getIndexModelRoot().getChildRecords().get(0)).getChildRecords().get(0);
+					outer.seriesDef = (IndexRecordDef) ((IndexRecordDef)outer.ctx.getIndexModelRoot().getChildRecords().get(0)).getChildRecords().get(0);
 				}
-				__DcmQuery__this.scu.reset();
-				__DcmQuery__this.addUniqueKeys(series, __DcmQuery__this.seriesDef);
+				outer.scu.reset();
+				outer.addUniqueKeys(series, outer.seriesDef);
 				// An empty key for this tag asks the server to return one match per image, and
 				// completed() counts those matches.
-				__DcmQuery__this.scu.setKey(0x00080018, null);
+				outer.scu.setKey(0x00080018, null);
 				
-				DcmOperationResult result = __DcmQuery__this.scu.find(__DcmQuery__this.useStudyRootModel, this);
-				__DcmQuery__this.ctx.getPostmaster().wait(result, - 1, false);
+				DcmOperationResult result = outer.scu.find(outer.useStudyRootModel, this);
+				outer.ctx.getPostmaster().wait(result, - 1, false);
 				// The count is posted only when the find raised no exception and recorded no
 				// failures; otherwise the series keeps no count attribute.
-				if (__DcmQuery__this.exception == null)
+				if (outer.exception == null)
 				{
-					if (__DcmQuery__this.failures == null || __DcmQuery__this.failures.size() == 0)
+					if (outer.failures == null || outer.failures.size() == 0)
 					{
-						__DcmQuery__this.ctx.getPostmaster().post(new ResultTransfer(__DcmQuery__this, series, instanceCount));
+						outer.ctx.getPostmaster().post(new ResultTransfer(outer, series, instanceCount));
 					}
 				}
 			}
@@ -319,15 +319,15 @@ namespace lornevia.data.dicom
 				
 				if (dcmResult.state() is java.lang.Exception)
 				{
-					__DcmQuery__this.exception = (java.lang.Exception) dcmResult.state();
+					outer.exception = (java.lang.Exception) dcmResult.state();
 				}
 				else if (!dcmResult.succeded())
 				{
-					if (__DcmQuery__this.failures == null)
+					if (outer.failures == null)
 					{
-						__DcmQuery__this.failures = new java.util.ArrayList();
+						outer.failures = new java.util.ArrayList();
 					}
-					__DcmQuery__this.failures.add(dcmResult);
+					outer.failures.add(dcmResult);
 				}
 				else if (dcmResult.type == 15)
 				{
@@ -341,11 +341,11 @@ namespace lornevia.data.dicom
 			
 			internal DataNode node;
 			internal int instCount;
-			private DcmQuery __DcmQuery__this;
+			private DcmQuery outer;
 			
 			public ResultTransfer(DcmQuery enclosing, DataNode node)
 			{
-				__DcmQuery__this = enclosing;
+				outer = enclosing;
 				instCount = - 1;
 				
 				lock(enclosing.transferQueue)
@@ -360,7 +360,7 @@ namespace lornevia.data.dicom
 			
             public ResultTransfer(DcmQuery enclosing, DataNode node, int instCount)
 			{
-				__DcmQuery__this = enclosing;
+				outer = enclosing;
 				this.instCount = - 1;
 				
 				lock(enclosing.transferQueue)
@@ -376,19 +376,19 @@ namespace lornevia.data.dicom
 				// The queue lock is shared with both constructors, so adds, removals and the store
 				// update never interleave between the query thread and the thread running the
 				// transfer.
-				lock(__DcmQuery__this.transferQueue)
+				lock(outer.transferQueue)
 				{
 					// A negative instCount marks a whole result to add under the cluster root;
 					// zero or more means the node already exists and only gets its image count.
 					if (instCount < 0)
 					{
-						__DcmQuery__this.cluster.add(node, __DcmQuery__this.cluster.getRoot());
+						outer.cluster.add(node, outer.cluster.getRoot());
 					}
 					else
 					{
 						node.add(DcmQuery.NUMBER_OF_SERIES_RELATED_INSTANCES_TAG, instCount);
 					}
-					__DcmQuery__this.transferQueue.remove(this);
+					outer.transferQueue.remove(this);
 				}
 				complete();
 			}
@@ -411,11 +411,11 @@ namespace lornevia.data.dicom
 			public DataNode parent;
 			public IndexRecordDef model;
 			public int level;
-			private DcmQuery __DcmQuery__this;
+			private DcmQuery outer;
 			
 			public QueryJob(DcmQuery enclosing)
 			{
-				__DcmQuery__this = enclosing;
+				outer = enclosing;
 
 				parent = enclosing.root;
 				this.model = enclosing.ctx.getIndexModelRoot();
@@ -424,7 +424,7 @@ namespace lornevia.data.dicom
 			
 			public QueryJob(DcmQuery enclosing, DataNode parent, int level, IndexRecordDef def)
 			{
-				__DcmQuery__this = enclosing;
+				outer = enclosing;
 
 				this.level = level;
 				this.parent = parent;
@@ -433,33 +433,33 @@ namespace lornevia.data.dicom
 			
 			public virtual void  setUniqueKeys()
 			{
-				__DcmQuery__this.addUniqueKeys(parent, this.model.getParent());
+				outer.addUniqueKeys(parent, this.model.getParent());
 			}
 			
 			public virtual void  setMatchingKeys()
 			{
-				if (level == QueryLevel.SERIES && __DcmQuery__this.forceSeriesInstanceCount)
+				if (level == QueryLevel.SERIES && outer.forceSeriesInstanceCount)
 				{
-					__DcmQuery__this.scu.setKey(NUMBER_OF_SERIES_RELATED_INSTANCES_TAG, null);
+					outer.scu.setKey(NUMBER_OF_SERIES_RELATED_INSTANCES_TAG, null);
 				}
 				
 				java.util.Iterator it = this.model.getAllTags().iterator();
 				while (it.hasNext())
 				{
 					java.lang.Integer tag = (java.lang.Integer) it.next();
-					System.Object val_Renamed = __DcmQuery__this.filterMap.get(tag);
-					__DcmQuery__this.scu.setKey(tag.intValue(), val_Renamed);
+					System.Object val_Renamed = outer.filterMap.get(tag);
+					outer.scu.setKey(tag.intValue(), val_Renamed);
 				}
 			}
 			
 			public virtual void  processChildren()
 			{
-				if (__DcmQuery__this.progressListener != null && level == 0)
+				if (outer.progressListener != null && level == 0)
 				{
 					// One step per top-level result plus one for the initial query;
 					// advanceProgress(null) reports that first step.
-					__DcmQuery__this.totalResults = parent.children().size() + 1;
-					__DcmQuery__this.advanceProgress(null);
+					outer.totalResults = parent.children().size() + 1;
+					outer.advanceProgress(null);
 				}
 				for (int i = 0; i < parent.children().size(); i++)
 				{
@@ -475,17 +475,17 @@ namespace lornevia.data.dicom
 						}
 					}
 
-                    QueryJob job = new QueryJob(__DcmQuery__this, result, level + 1, childDef);
+                    QueryJob job = new QueryJob(outer, result, level + 1, childDef);
 					job.execute();
 					
-					if (__DcmQuery__this.exception != null)
+					if (outer.exception != null)
 					{
 						return;
 					}
                     if (result.children().size() > 0)
 					{
 						//we don't need result set nodes from the root Patient node- they're recorded in the job objects.
-						if (parent == __DcmQuery__this.root)
+						if (parent == outer.root)
 						{
 							postResult(result);
 							// postResult detaches the node (directly, or through ResultTransfer
@@ -504,20 +504,20 @@ namespace lornevia.data.dicom
 						--i;
 						if (level == 0)
 						{
-							--__DcmQuery__this.totalResults;
+							--outer.totalResults;
 						}
 					}
 					
-					if (__DcmQuery__this.progressListener != null && level == 0)
+					if (outer.progressListener != null && level == 0)
 					{
-						__DcmQuery__this.advanceProgress(result);
+						outer.advanceProgress(result);
 					}
 				}
 				
 				// Only in study root with incremental update, and only when the children just
 				// handled are studies of a grouped patient: that patient is posted as soon as its
 				// studies are done rather than after every patient finishes.
-				if (__DcmQuery__this.useStudyRootModel && __DcmQuery__this.studyRootModelIncrementalUpdate && parent.localName().Equals("Patient") && level == QueryLevel.STUDY)
+				if (outer.useStudyRootModel && outer.studyRootModelIncrementalUpdate && parent.localName().Equals("Patient") && level == QueryLevel.STUDY)
 				{
 					//post incremental result because study root model may take a while to run for large result sets
 					postResult(parent);
@@ -528,37 +528,37 @@ namespace lornevia.data.dicom
 			{
 				// Once cancelled or at the cap, further results are detached and discarded instead
 				// of being queued for the store.
-				if (__DcmQuery__this.cancelled || (__DcmQuery__this.maxResults != - 1 && __DcmQuery__this.resultCount >= __DcmQuery__this.maxResults))
+				if (outer.cancelled || (outer.maxResults != - 1 && outer.resultCount >= outer.maxResults))
 				{
 					result.setParent(null);
 					return ;
 				}
 				
-				__DcmQuery__this.ctx.getPostmaster().post(new ResultTransfer(__DcmQuery__this, result));
-				__DcmQuery__this.resultCount++;
+				outer.ctx.getPostmaster().post(new ResultTransfer(outer, result));
+				outer.resultCount++;
 				
 				// The result just posted reached the cap, so the running association is cancelled
 				// now rather than letting the find run to completion. With maxResults 5, the fifth
 				// post triggers cancel and every later call drops its result.
-				if (__DcmQuery__this.maxResults != - 1 && __DcmQuery__this.resultCount >= __DcmQuery__this.maxResults)
+				if (outer.maxResults != - 1 && outer.resultCount >= outer.maxResults)
 				{
 					//queries can take a while so trigger an early cancel if the max reults have happened to avoid waiting for completion
-					__DcmQuery__this.cancel();
+					outer.cancel();
 				}
 			}
 			
 			public virtual void  execute()
 			{
-				__DcmQuery__this.scu.reset();
+				outer.scu.reset();
 				setMatchingKeys();
 				setUniqueKeys();
 				
-				DcmOperationResult result = __DcmQuery__this.scu.find(__DcmQuery__this.useStudyRootModel, this);
-				__DcmQuery__this.ctx.getPostmaster().wait(result, - 1, false);
+				DcmOperationResult result = outer.scu.find(outer.useStudyRootModel, this);
+				outer.ctx.getPostmaster().wait(result, - 1, false);
 				
 				// Levels at or past maxLevel are not expanded further; a cancel also stops
 				// expansion into deeper levels.
-				if (!__DcmQuery__this.cancelled && this.level < __DcmQuery__this.maxLevel)
+				if (!outer.cancelled && this.level < outer.maxLevel)
 				{
 					processChildren();
 				}
@@ -579,7 +579,7 @@ namespace lornevia.data.dicom
 				
 				// At patient level nothing is expanded further, so each match is posted at once;
 				// at deeper levels it is attached and waits until its subtree has been searched.
-				if (__DcmQuery__this.maxLevel == QueryLevel.PATIENT)
+				if (outer.maxLevel == QueryLevel.PATIENT)
 				{
 					postResult(result);
 				}
@@ -590,7 +590,7 @@ namespace lornevia.data.dicom
 
                 // Only when series is the deepest level asked for are counts taken, because at
                 // image level the images themselves are fetched.
-                if (__DcmQuery__this.forceSeriesInstanceCount && level == QueryLevel.SERIES && __DcmQuery__this.maxLevel == level)
+                if (outer.forceSeriesInstanceCount && level == QueryLevel.SERIES && outer.maxLevel == level)
 				{
 					DataAttribute numInstAttr = res.get(NUMBER_OF_SERIES_RELATED_INSTANCES_TAG);
 					// When the server leaves the count attribute out or empty, the series is
@@ -598,11 +598,11 @@ namespace lornevia.data.dicom
 					// step for that extra query.
 					if (numInstAttr == null || numInstAttr.size() == 0)
 					{
-						lock(__DcmQuery__this.instanceJobs)
+						lock(outer.instanceJobs)
 						{
-							__DcmQuery__this.instanceJobs.add(new InstanceQueryJob(__DcmQuery__this, result));
+							outer.instanceJobs.add(new InstanceQueryJob(outer, result));
 						}
-						__DcmQuery__this.totalResults++;
+						outer.totalResults++;
 					}
 					else
 					{
@@ -617,15 +617,15 @@ namespace lornevia.data.dicom
 				
 				if (dcmResult.state() is java.lang.Exception)
 				{
-					__DcmQuery__this.exception = (java.lang.Exception) dcmResult.state();
+					outer.exception = (java.lang.Exception) dcmResult.state();
 				}
 				else if (!dcmResult.succeded())
 				{
-					if (__DcmQuery__this.failures == null)
+					if (outer.failures == null)
 					{
-						__DcmQuery__this.failures = new java.util.ArrayList();
+						outer.failures = new java.util.ArrayList();
 					}
-					__DcmQuery__this.failures.add(dcmResult);
+					outer.failures.add(dcmResult);
 				}
 				else if (dcmResult.type == 15)
 				{
@@ -638,11 +638,11 @@ namespace lornevia.data.dicom
 		{
 			
 			internal java.util.Hashtable patients;
-			private DcmQuery __DcmQuery__this;
+			private DcmQuery outer;
 			
 			public StudyRootQueryJob(DcmQuery enclosing):base(enclosing)
 			{
-				__DcmQuery__this = enclosing;
+				outer = enclosing;
 
 				patients = new java.util.Hashtable();
 				parent = enclosing.root;
@@ -662,8 +662,8 @@ namespace lornevia.data.dicom
 				while (it.hasNext())
 				{
 					java.lang.Integer tag = (java.lang.Integer) it.next();
-					System.Object val_Renamed = __DcmQuery__this.filterMap.get(tag);
-					__DcmQuery__this.scu.setKey(tag.intValue(), val_Renamed);
+					System.Object val_Renamed = outer.filterMap.get(tag);
+					outer.scu.setKey(tag.intValue(), val_Renamed);
 				}
 			}
 			
@@ -673,16 +673,16 @@ namespace lornevia.data.dicom
 				// schema order, and a missing value is replaced by the tag in hex plus "_NULL_",
 				// so patients that lack different keys still get distinct keys.
 				string key = "";
-				for (int i = 0; i < __DcmQuery__this.patientKeysSchema.Length; i++)
+				for (int i = 0; i < outer.patientKeysSchema.Length; i++)
 				{
-					string val_Renamed = res.getStringAt(__DcmQuery__this.patientKeysSchema[i], 0, null);
+					string val_Renamed = res.getStringAt(outer.patientKeysSchema[i], 0, null);
 					if (val_Renamed != null)
 					{
 						key = new StringBuffer().append(key).append(val_Renamed).ToString();
 					}
 					else
 					{
-						key = new StringBuffer().append(key).append(java.lang.Integer.toHexString(__DcmQuery__this.patientKeysSchema[i])).append("_NULL_").ToString();
+						key = new StringBuffer().append(key).append(java.lang.Integer.toHexString(outer.patientKeysSchema[i])).append("_NULL_").ToString();
 					}
 				}
 				
@@ -700,7 +700,7 @@ namespace lornevia.data.dicom
 						}
 					}
 					patients.put(key, result);
-					result.setParent(__DcmQuery__this.root);
+					result.setParent(outer.root);
 				}
 				
 				
@@ -710,7 +710,7 @@ namespace lornevia.data.dicom
 				base.processResult(res);
 				// Reset so that code using parent afterwards still sees the study-root starting
 				// node.
-				this.parent = __DcmQuery__this.root;
+				this.parent = outer.root;
 			}
 			
 			public override void  processChildren()
@@ -720,32 +720,32 @@ namespace lornevia.data.dicom
 				// The listener saw a provisional total of 10 in execute(); each found patient adds
 				// one, so the total becomes one step for the study query plus one per patient.
 				// Example: 3 patients gives 10 + 3 - 9 = 4.
-				__DcmQuery__this.totalResults += patients.size() - 9;
+				outer.totalResults += patients.size() - 9;
 				while (it.hasNext())
 				{
 					parent = (DataNode) it.next();
 					base.processChildren();
-					if (__DcmQuery__this.progressListener != null)
+					if (outer.progressListener != null)
 					{
 						j++;
-						__DcmQuery__this.advanceProgress(parent);
+						outer.advanceProgress(parent);
 					}
 				}
 			}
 			
 			public override void  execute()
 			{
-				if (__DcmQuery__this.progressListener != null)
+				if (outer.progressListener != null)
 				{
 					// Placeholder total so the listener gets a first progress report before the
 					// study count is known; processChildren corrects it once patients are grouped.
-					__DcmQuery__this.totalResults = 10;
-					__DcmQuery__this.advanceProgress(null);
+					outer.totalResults = 10;
+					outer.advanceProgress(null);
 				}
 				
 				base.execute();
 				
-				if (__DcmQuery__this.cancelled)
+				if (outer.cancelled)
 				{
 					//need to check here in case results have been deleted by the Map it's publishing progress for
 					return ;
@@ -756,7 +756,7 @@ namespace lornevia.data.dicom
 				{
 					DataNode result = (DataNode) it.next();
 					// Patients already posted incrementally were detached from root and are skipped.
-					if (result.children().size() > 0 && result.getParent() == __DcmQuery__this.root)
+					if (result.children().size() > 0 && result.getParent() == outer.root)
 					{
 						postResult(result);
 					}
