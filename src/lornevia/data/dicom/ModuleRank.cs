@@ -28,16 +28,16 @@ namespace lornevia.data.dicom
 		
 		public static ModuleRank parse(System.String fmt)
 		{
-			ModuleRank temp_ModuleRank;
+			ModuleRank rank;
 			if (StringImpl.equals(fmt, M.ToString()))
-				temp_ModuleRank = M;
+				rank = M;
 			else if (StringImpl.equals(fmt, C.ToString()))
-				temp_ModuleRank = C;
+				rank = C;
 			else if (StringImpl.equals(fmt, U.ToString()))
-				temp_ModuleRank = U;
+				rank = U;
 			else 
 				throw new java.text.ParseException("Invalid 'ModuleRank' value.", 0);
-			return temp_ModuleRank;
+			return rank;
 		}
 	}
 }
