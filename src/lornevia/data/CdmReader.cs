@@ -71,35 +71,35 @@ class CdmSchema : object, lornevia.data.CdmReader.Schema
 {
 public virtual string translateNode(string node, java.util.Iterator attributes)
 {
-    string tempReturn3;
+    string translated;
     if (com.ms.vjsharp.lang.StringImpl.equals(node, Frame)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Frame;
+        translated = lornevia.data.dicom.Dicom.Frame;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Image)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Image;
+        translated = lornevia.data.dicom.Dicom.Image;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Presentation)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.PresentationState;
+        translated = lornevia.data.dicom.Dicom.PresentationState;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Document)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Document;
+        translated = lornevia.data.dicom.Dicom.Document;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Series)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Series;
+        translated = lornevia.data.dicom.Dicom.Series;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Study)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Study;
+        translated = lornevia.data.dicom.Dicom.Study;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Patient)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Patient;
+        translated = lornevia.data.dicom.Dicom.Patient;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Root)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Root;
+        translated = lornevia.data.dicom.Dicom.Root;
     }
     else {
-        tempReturn3 = null;
+        translated = null;
     }
-    return tempReturn3;
+    return translated;
 }
 
 public virtual string translateValue(string name, int tag, string value)
@@ -273,12 +273,10 @@ private string getSopClass(CdmReader.Parser.Element element)
             break;
         }
     }
-    string tempReturn9;
-    tempReturn9 = new System.Text.StringBuilder().Append("\\").Append(
+    return new System.Text.StringBuilder().Append("\\").Append(
                      modality == null 
                      ? "OT"
                      : modality).ToString();
-    return tempReturn9;
 }
 
 ////////////////////////////////////////////////////////////////////////////////
@@ -377,15 +375,15 @@ public virtual java.util.ArrayList getFrames()
 public virtual bool isMultiframe()
 {
     string count;
-    bool tempReturn16;
+    bool multiframe;
     if (frames != null && !frames.isEmpty()) {
-        tempReturn16 = true;
+        multiframe = true;
     }
     else {
         count = (string)map.get(new java.lang.Integer(0x00280008));
-        tempReturn16 = count == null ? false : true;
+        multiframe = count == null ? false : true;
     }
-    return tempReturn16;
+    return multiframe;
 }
 
 }
@@ -493,26 +491,26 @@ public class NodeMatcher : object, lornevia.data.model.DataEntity.TraverseHandle
 private CdmReader.Parser parser;
 public virtual object handle(lornevia.data.model.DataEntity entity, object relay, java.util.List path)
 {
-    object tempReturn28;
+    object result;
     if (entity is lornevia.data.model.DataNode) {
         lornevia.data.model.DataNode node 
             = (lornevia.data.model.DataNode)(object)entity;
         CdmReader.Parser.Element element 
             = (CdmReader.Parser.Element)relay;
         if (element.definition == node.definition().getParent()) {
-            tempReturn28 = lornevia.data.model.DataEntity.Backtrack;
+            result = lornevia.data.model.DataEntity.Backtrack;
         }
         else if (element.definition != node.definition()) {
-            tempReturn28 = null;
+            result = null;
         }
         else {
-            tempReturn28 = element.match(node) ? entity : null;
+            result = element.match(node) ? entity : null;
         }
     }
     else {
-        tempReturn28 = lornevia.data.model.DataEntity.Backtrack;
+        result = lornevia.data.model.DataEntity.Backtrack;
     }
-    return tempReturn28;
+    return result;
 }
 
 public NodeMatcher(CdmReader.Parser parser) 
