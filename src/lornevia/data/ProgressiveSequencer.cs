@@ -252,9 +252,9 @@ using Infospace = lornevia.data.model.Infospace ;
       [com.ms.vjsharp.cor.JavaFlags(4227077)]
       public virtual object MemberwiseClone()
       {
-        object jObject = base.MemberwiseClone();
+        object copy = base.MemberwiseClone();
         com.ms.vjsharp.lang.ObjectImpl.clone(this);
-        return jObject;
+        return copy;
       }
       [com.ms.vjsharp.cor.JavaFlags(42)]
       private partial class SequencerActivator : Activator {
@@ -303,9 +303,9 @@ using Infospace = lornevia.data.model.Infospace ;
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone()
         {
-          object Activator_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Activator_MemberwiseClone_rv;
+          return copy;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -380,9 +380,9 @@ using Infospace = lornevia.data.model.Infospace ;
           [com.ms.vjsharp.cor.JavaFlags(4227077)]
           public virtual object MemberwiseClone()
           {
-            object Inset_MemberwiseClone_rv = base.MemberwiseClone();
+            object copy = base.MemberwiseClone();
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            return Inset_MemberwiseClone_rv;
+            return copy;
           }
           
           [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -418,9 +418,9 @@ using Infospace = lornevia.data.model.Infospace ;
         }
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone(){
-          object Anonymous_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Anonymous_MemberwiseClone_rv;
+          return copy;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -468,9 +468,9 @@ using Infospace = lornevia.data.model.Infospace ;
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone(){
-          object Anonymous_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Anonymous_MemberwiseClone_rv;
+          return copy;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -497,9 +497,9 @@ using Infospace = lornevia.data.model.Infospace ;
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone(){
-          object Anonymous_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Anonymous_MemberwiseClone_rv;
+          return copy;
         }
       }
       
@@ -538,9 +538,9 @@ using Infospace = lornevia.data.model.Infospace ;
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone(){
-          object Anonymous_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Anonymous_MemberwiseClone_rv;
+          return copy;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
