@@ -273,15 +273,13 @@ namespace lornevia.data
 		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object result_Renamed = base.MemberwiseClone();
-			return result_Renamed;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result_Renamed = ObjectImpl.jloToString(this);
-			return result_Renamed;
+			return ObjectImpl.jloToString(this);
 		}
 		
 		[JavaInterface]
@@ -342,14 +340,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[InnerAttribute][JavaInterfaces("1;java/lang/Runnable;")]
@@ -388,14 +384,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[InnerAttribute][JavaInterfaces("1;java/lang/Runnable;")]
@@ -433,14 +427,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[InnerAttribute][JavaFlags(32)]
@@ -465,14 +457,12 @@ namespace lornevia.data
 			public override System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[JavaInterfaces("2;lornevia/data/model/Context;java/util/Comparator;")]
@@ -505,16 +495,14 @@ namespace lornevia.data
 			{
 				// Higher rank sorts first: ranks 5 and 2 give 2 - 5 = -3, so the rank-5 node comes
 				// before the other one. Nodes with no rank count as 0.
-				int result_Renamed = rank(o2) - rank(o1);
-				return result_Renamed;
+				return rank(o2) - rank(o1);
 			}
 			
 			public virtual int rank(System.Object o)
 			{
 				DataNode node = (DataNode) o;
 				System.Object value_Renamed = node.getAspect(outer, Rank);
-				int result_Renamed = value_Renamed == null?0:((Integer) value_Renamed).intValue();
-				return result_Renamed;
+				return value_Renamed == null?0:((Integer) value_Renamed).intValue();
 			}
 			
 			[JavaFlags(17)]
@@ -527,14 +515,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -581,8 +567,7 @@ namespace lornevia.data
 			[JavaFlags(4)]
 			public virtual DataNode getHost()
 			{
-				DataNode result_Renamed = host;
-				return result_Renamed;
+				return host;
 			}
 			
 			public virtual System.String getFileName()
@@ -616,33 +601,28 @@ namespace lornevia.data
 			public virtual System.String getTransferSyntax()
 			{
 				// Before a read finishes, a fixed placeholder syntax is reported instead of null.
-				System.String result_Renamed = (inner == null)?"0.0.0.0.0.0.0":inner.getTransferSyntax();
-				return result_Renamed;
+				return (inner == null)?"0.0.0.0.0.0.0":inner.getTransferSyntax();
 			}
 			
 			public virtual bool isReadDone()
 			{
-				bool result_Renamed = inner != null;
-				return result_Renamed;
+				return inner != null;
 			}
 			
 			public virtual bool shouldImport()
 			{
 				// Import applies only when streaming is off, so the two are never both in effect.
-				bool result_Renamed = enclInstance.shouldImport && !enclInstance.shouldStream ;
-				return result_Renamed;
+				return enclInstance.shouldImport && !enclInstance.shouldStream ;
 			}
 			
 			public virtual bool shouldStream()
 			{
-				bool result_Renamed = enclInstance.shouldStream;
-				return result_Renamed;
+				return enclInstance.shouldStream;
 			}
 			
 			public override System.Object identity()
 			{
-				System.Object result_Renamed = host;
-				return result_Renamed;
+				return host;
 			}
 			
 			public virtual bool bind()
@@ -700,8 +680,7 @@ namespace lornevia.data
 						enclInstance.postmaster.post(new ExpressTask(this));
 					}
 				}
-				lornevia.util.AsyncResult result_Renamed = this;
-				return result_Renamed;
+				return this;
 			}
 			
 			[JavaFlags(4)]
@@ -723,8 +702,7 @@ namespace lornevia.data
 			
 			public virtual bool isActive()
 			{
-				bool result_Renamed = active;
-				return result_Renamed;
+				return active;
 			}
 			
 			public virtual void  merge()
@@ -741,22 +719,19 @@ namespace lornevia.data
 			public override System.Object state()
 			{
 				// The encoded data is exposed only after completion, so earlier callers get null.
-				System.Object result_Renamed = !isCompleted()?null:inner;
-				return result_Renamed;
+				return !isCompleted()?null:inner;
 			}
 			[JavaFlags(4227077)]
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public override System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 			
 			[JavaFlags(32)]
@@ -782,14 +757,12 @@ namespace lornevia.data
 				public virtual System.Object MemberwiseClone()
 				{
 					ObjectImpl.clone(this);
-					System.Object result_Renamed = base.MemberwiseClone();
-					return result_Renamed;
+					return base.MemberwiseClone();
 				}
 				[JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					System.String result_Renamed = ObjectImpl.jloToString(this);
-					return result_Renamed;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -824,14 +797,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -873,14 +844,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

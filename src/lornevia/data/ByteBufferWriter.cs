@@ -70,8 +70,7 @@ namespace lornevia.data
 			// untouched and further writes still append.
 			ByteBuffer section = bp.duplicate().order(bp.order());
 			section.flip();
-			ByteBuffer result = section;
-			return result;
+			return section;
 		}
 
 		override public System.String ToString()

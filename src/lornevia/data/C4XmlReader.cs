@@ -552,8 +552,7 @@ namespace lornevia.data
 
 				public virtual bool hasNext()
 				{
-					bool result = has_next;
-					return result;
+					return has_next;
 				}
 
 				public virtual System.Object next()
@@ -565,20 +564,17 @@ namespace lornevia.data
 					name = parser.name();
 					value = parser.value();
 					has_next = parser.moveToNextAttribute();
-					System.Object result = this;
-					return result;
+					return this;
 				}
 
 				public virtual System.Object getKey()
 				{
-					System.Object result = name;
-					return result;
+					return name;
 				}
 
 				public virtual System.Object getValue()
 				{
-					System.Object result = this.value;
-					return result;
+					return this.value;
 				}
 
 				public virtual System.Object setValue(System.Object value)
@@ -627,8 +623,7 @@ namespace lornevia.data
 					{
 						rejected = !peer.validate(data);
 					}
-					bool result = !rejected;
-					return result;
+					return !rejected;
 				}
 			}
 
@@ -683,8 +678,7 @@ namespace lornevia.data
 			/// <exclude/>
 			public virtual DeferredBulk newDeferredBulk(DataReference @ref, DataCluster cluster)
 			{
-				DeferredBulk result = new C4XmlReader.DeferredStreamer(@ref, cluster);
-				return result;
+				return new C4XmlReader.DeferredStreamer(@ref, cluster);
 			}
 
 			private DcmChannelReader getReader()
@@ -694,8 +688,7 @@ namespace lornevia.data
 					// The reader is created on first use and then reused.
 					dcmReader = new DcmChannelReader();
 				}
-				DcmChannelReader result = dcmReader;
-				return result;
+				return dcmReader;
 			}
 
 			/// <summary> Link the bulk data if any</summary>
@@ -868,39 +861,33 @@ namespace lornevia.data
 
 				public virtual bool canRead()
 				{
-					bool result = true;
-					return result;
+					return true;
 				}
 
 				public virtual System.String getTransferSyntax()
 				{
-					System.String result = transferSyntax;
-					return result;
+					return transferSyntax;
 				}
 
 				public virtual int getLength()
 				{
 					// Sizes and offsets beyond the int range are truncated by this cast.
-					int result = (int) size;
-					return result;
+					return (int) size;
 				}
 
 				public virtual int getOffset()
 				{
-					int result = (int) position;
-					return result;
+					return (int) position;
 				}
 
 				public virtual System.String getFileName()
 				{
-					System.String result = file.getAbsolutePath();
-					return result;
+					return file.getAbsolutePath();
 				}
 
 				public virtual bool canWrite()
 				{
-					bool result = false;
-					return result;
+					return false;
 				}
 			}
 		}
@@ -938,20 +925,17 @@ namespace lornevia.data
 				{
 					readReferencedContent(new C4XmlReader.DeferredStreamer.BulkCatcher(this), @ref);
 				}
-				AsyncResult result = new C4XmlReader.DeferredStreamer.ProvideResult(this);
-				return result;
+				return new C4XmlReader.DeferredStreamer.ProvideResult(this);
 			}
 
 			public virtual System.String getFileName()
 			{
-				System.String result = @ref.getFilePath();
-				return result;
+				return @ref.getFilePath();
 			}
 
 			public virtual System.String getTransferSyntax()
 			{
-				System.String result = transferSyntax;
-				return result;
+				return transferSyntax;
 			}
 
 
@@ -968,14 +952,12 @@ namespace lornevia.data
 
 				public override System.Object state()
 				{
-					System.Object result = streamer.innerBulk;
-					return result;
+					return streamer.innerBulk;
 				}
 
 				public override System.Object identity()
 				{
-					System.Object result = null;
-					return result;
+					return null;
 				}
 			}
 
@@ -1002,8 +984,7 @@ namespace lornevia.data
 					// currentLevel counts open sequences, so only top-level bulk values are
 					// captured.
 					currentLevel++;
-					bool result = streamer.cluster.beginSequence(tag);
-					return result;
+					return streamer.cluster.beginSequence(tag);
 				}
 
 				public virtual void endSequence()

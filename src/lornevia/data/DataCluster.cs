@@ -144,36 +144,31 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 	private static bool allowsBackslash(AttributeDefinition dad)
 	{
 		lornevia.data.dicom.ValueRepresentation vr = dad.getValueRepresentation();
-		bool res = (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getMinOccurs() == 1) : vr.allowsBackslash();
-		return res;
+		return (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getMinOccurs() == 1) : vr.allowsBackslash();
 	}
 
 	private static bool couldBeBulk(AttributeDefinition dad)
 	{
 		lornevia.data.dicom.ValueRepresentation vr = dad.getValueRepresentation();
-		bool res = (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getTypeCode() == 1024) : vr.canBeBulk();
-		return res;
+		return (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getTypeCode() == 1024) : vr.canBeBulk();
 	}
 
 	private static bool preserveSpaces(AttributeDefinition dad)
 	{
 		lornevia.data.dicom.ValueRepresentation vr = dad.getValueRepresentation();
-		bool res = (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getTypeCode() == 256) : vr.preservesSpaces();
-		return res;
+		return (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getTypeCode() == 256) : vr.preservesSpaces();
 	}
 
 	private static bool preserveLeadingSpaces(AttributeDefinition dad)
 	{
 		lornevia.data.dicom.ValueRepresentation vr = dad.getValueRepresentation();
-		bool res = (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getTypeCode() == 256) : vr.preservesLeadingSpaces();
-		return res;
+		return (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getTypeCode() == 256) : vr.preservesLeadingSpaces();
 	}
 
 	private static bool canHaveByteValue(AttributeDefinition dad)
 	{
 		lornevia.data.dicom.ValueRepresentation vr = dad.getValueRepresentation();
-		bool res = (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getTypeCode() == 1) : vr.canHaveByteValue();
-		return res;
+		return (vr == lornevia.data.dicom.ValueRepresentation.None) ? (dad.getTypeCode() == 1) : vr.canHaveByteValue();
 	}
 
 	public static void addValueToAttribute(DataAttribute attribute, object value)
@@ -1446,16 +1441,14 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 
 	public override DataNode sopInstance(string instanceUid, int frame)
 	{
-		DataNode result = sopInstance(new SopReference(instanceUid, frame));
-		return result;
+		return sopInstance(new SopReference(instanceUid, frame));
 	}
 
 	public override DataNode sopInstance(SopReference sopref)
 	{
 		// A frame of 0 or less looks in the DICOM table, keyed by instance UID. Positive frames
 		// look in the content table.
-		DataNode result = (DataNode) (sopref.frame <= 0 ? dicomSopMap.get(sopref) : contentSopMap.get(sopref));
-		return result;
+		return (DataNode) (sopref.frame <= 0 ? dicomSopMap.get(sopref) : contentSopMap.get(sopref));
 	}
 
 	/// <summary>

@@ -46,50 +46,42 @@ endUpdate();
 
 public override Collection members()
 {
-Collection ret = inner.content();
-return ret;
+return inner.content();
 }
 
 public override int rank()
 {
-int ret = inner.rank();
-return ret;
+return inner.rank();
 }
 
 public override int length(int dimension)
 {
-int ret = inner.length(dimension);
-return ret;
+return inner.length(dimension);
 }
 
 public override DataNode image(DataPoint point)
 {
-DataNode ret = inner.image(point);
-return ret;
+return inner.image(point);
 }
 
 public override DataNode image(string sopInstance)
 {
-DataNode ret = inner.image(sopInstance);
-return ret;
+return inner.image(sopInstance);
 }
 
 public override DataNode presentation(DataPoint point)
 {
-DataNode ret = inner.presentation(point);
-return ret;
+return inner.presentation(point);
 }
 
 public override DataNode presentation(DataNode image)
 {
-DataNode ret = inner.presentation(image);
-return ret;
+return inner.presentation(image);
 }
 
 public override bool contains(DataNode image)
 {
-bool ret = inner.contains(image);
-return ret;
+return inner.contains(image);
 }
 
 /// <summary>
@@ -97,20 +89,17 @@ return ret;
 /// </summary>
 public override Infospace infospace()
 {
-Infospace ret = ContextBroker.infospace();
-return ret;
+return ContextBroker.infospace();
 }
 
 public override DataNode sopInstance(SopReference sopref)
 {
-DataNode ret = inner.sopInstance(sopref);
-return ret;
+return inner.sopInstance(sopref);
 }
 
 public override Collection content()
 {
-Collection ret = inner.content();
-return ret;
+return inner.content();
 }
 
 public override void addListener(DataSource.ChangeListener listener)
@@ -125,8 +114,7 @@ public override void removeListener(DataSource.ChangeListener listener)
 
 public override bool hasListener(DataSource.ChangeListener listener)
 {
-bool ret = inner.hasListener(listener);
-return ret;
+return inner.hasListener(listener);
 }
 
 public override void beginUpdate()
@@ -142,16 +130,14 @@ public override void endUpdate()
 [JavaFlags(4)] /* protected */
 public virtual DataNode derive(DataNode image)
 {
-DataNode ret = SoftcopyPresentation.derive(image);
-return ret;
+return SoftcopyPresentation.derive(image);
 }
 
 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 [JavaFlags(4227077)]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [InnerAttribute]
@@ -167,15 +153,13 @@ private ImageBundle bundle;
 [JavaFlags(4)] /* protected */
 public override DataSource eventOwner()
 {
-DataSource ret = bundle;
-return ret;
+return bundle;
 }
 
 [JavaFlags(4)] /* protected */
 public override DataNode derive(DataNode image)
 {
-DataNode ret = bundle.derive(image);
-return ret;
+return bundle.derive(image);
 }
 
 public Viewlet(ImageBundle b, Comparator comparator):
@@ -190,8 +174,7 @@ public Viewlet(ImageBundle b, Comparator comparator):
 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 // End of inner class lornevia.data.ImageBundle.Viewlet
 }

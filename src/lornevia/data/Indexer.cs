@@ -471,8 +471,7 @@ namespace lornevia.data
             // Without a switcher the window length is unbounded, so every index from position
             // onward is considered.
             int len = (this.switcher == null) ? int.MaxValue : this.switcher.getNumSites();
-            int[] result = getPointIndices(position, len);
-            return result;
+            return getPointIndices(position, len);
         }
         public virtual DataPoint[] getSitePoints(int site, int[] positions)
         {

@@ -175,8 +175,7 @@ namespace lornevia.data
             int attrEnd = StringImpl.indexOf(attr, ENUMSUFFIX);
             // The bracketed enumeration is cut off only when "[" comes before "]".
             attr = attrBegin > -1 && attrBegin < attrEnd ? StringImpl.substring(attr, 0, attrBegin) : attr;
-            System.String result = StringImpl.trim(attr);
-            return result;
+            return StringImpl.trim(attr);
         }
         private System.String getAttributeNameString(System.String attr)
         {

@@ -59,75 +59,63 @@ endUpdate();
 
 public override int rank()
 {
-int ret = inner.rank();
-return ret;
+return inner.rank();
 }
 
 public override int length(int dimension)
 {
-int ret = inner.length(dimension);
-return ret;
+return inner.length(dimension);
 }
 
 public override DataNode image(DataPoint point)
 {
-DataNode ret = inner.image(point);
-return ret;
+return inner.image(point);
 }
 
 public override DataNode image(string sopInstance)
 {
-DataNode ret = inner.image(sopInstance);
-return ret;
+return inner.image(sopInstance);
 }
 
 public override DataNode presentation(DataPoint point)
 {
-DataNode ret = inner.presentation(point);
-return ret;
+return inner.presentation(point);
 }
 
 public override DataNode presentation(DataNode image)
 {
-DataNode ret = inner.presentation(image);
-return ret;
+return inner.presentation(image);
 }
 
 public override bool contains(DataNode image)
 {
-bool ret = inner.contains(image);
-return ret;
+return inner.contains(image);
 }
 
 public override Infospace infospace()
 {
-Infospace ret = ContextBroker.infospace();
-return ret;
+return ContextBroker.infospace();
 }
 
 public override DataNode sopInstance(SopReference sopref)
 {
 // The DataSource cast sends the call to the wrapped view's own implementation.
-DataNode ret = inner.sopInstance(sopref);
-return ret;
+return inner.sopInstance(sopref);
 }
 
 public override Collection content()
 {
-Collection ret = inner.content();
-return ret;
+return inner.content();
 }
 
 public virtual Iterator ports()
 {
-Iterator ret = portal.ports();
-return ret;
+return portal.ports();
 }
 
 public virtual Port port(string name)
 {
-Port ret = portal.port(name);
-return ret;
+return portal.port(name);
 }
 
 public virtual void addPort(Port.Definition defn)
@@ -137,8 +125,7 @@ portal.addPort(defn);
 
 public virtual bool containsPort(string role)
 {
-bool ret = portal.containsPort(role);
-return ret;
+return portal.containsPort(role);
 }
 
 public virtual void clear()
@@ -160,8 +147,7 @@ portal.removeListener(listener);
 [JavaFlags(4227077)]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [InnerAttribute]
@@ -192,14 +178,12 @@ public ChangeRelay(PassThrough b)
 [JavaFlags(4227077)]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [JavaFlags(4227073)]
 public override System.String ToString() {
-string ret = ObjectImpl.jloToString(this);
-return ret;
+return ObjectImpl.jloToString(this);
 }
 // End of inner class lornevia.data.PassThrough.ChangeRelay
 }
@@ -235,14 +219,12 @@ public InputListener(PassThrough b)
 [JavaFlags(4227077)]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [JavaFlags(4227073)]
 public override System.String ToString() {
-string ret = ObjectImpl.jloToString(this);
-return ret;
+return ObjectImpl.jloToString(this);
 }
 // End of inner class lornevia.data.PassThrough.InputListener
 }

@@ -164,8 +164,7 @@ private class BulkInfo
 
 
 	private static Infoset infoset()  {
-		Infoset result = lornevia.core.ContextBroker.infospace().getInfosetByPrefix("dicom");
-		return result;
+		return lornevia.core.ContextBroker.infospace().getInfosetByPrefix("dicom");
 	}
 	private ByteBuffer headerBuffer = null;
 	private ArrayList dataArray = new ArrayList();
@@ -335,20 +334,16 @@ private class BulkInfo
 		outputChannel.position (pos);
 	}
 	public virtual DcmBufferedInputChannel getOutputChannel()  {
-		DcmBufferedInputChannel result = outputChannel;
-		return result;
+		return outputChannel;
 	}
 	public virtual ByteBuffer getHeaderBuffer()  {
-		ByteBuffer result = headerBuffer;
-		return result;
+		return headerBuffer;
 	}
 	public virtual string getTransferSyntaxUid()  {
-		string result = transferSyntaxUid;
-		return result;
+		return transferSyntaxUid;
 	}
 	public virtual ArrayList getAttrArray()  {
-		ArrayList result = dataArray;
-		return result;
+		return dataArray;
 	}
 
 	/// <summary>

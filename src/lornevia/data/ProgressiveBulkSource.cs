@@ -79,8 +79,7 @@ public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
 	/// The Relative (or absolute) location URI designating the source of the data.
 	/// </summary>
 	public virtual string uri()  {
-		string result = this.location;
-		return result;
+		return this.location;
 	}
 	public virtual void uri (string uri)  {
 		this.location = uri;
@@ -90,8 +89,7 @@ public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
 	/// Name of transfer syntax required to decode this data
 	/// </summary>
 	public virtual string syntax()  {
-		string result = this.transferSyntax;
-		return result;
+		return this.transferSyntax;
 	}
 	public virtual void syntax (string syntax)  {
 		this.transferSyntax = syntax;
@@ -121,33 +119,29 @@ public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
 			input = this.openInputChannel();
 		}
 		input.position (this.offset);
-		DcmInputChannel result = new DcmChannelBulk (input,
+		return new DcmChannelBulk (input,
 		    this.dicomLength, this.transferSyntax,
 		    this.frameSize, this.nframes, this.offset).getBulkChannel (frame, frame + 1);
-		return result;
 	}
 
 	/// <summary>
 	/// DataSet to be appended to full metadata; available without need to load bulk data.
 	/// </summary>
 	public virtual DataSet metadata()  {
-		DataSet result = this.metadataSet;
-		return result;
+		return this.metadataSet;
 	}
 
 	/// <summary>
 	/// Length of the data block, if available
 	/// </summary>
 	public virtual int length()  {
-		int result = this.dataLength;
-		return result;
+		return this.dataLength;
 	}
 	/// <summary>
 	/// Opens a file channel on the stored URI when the caller supplies no input.
 	/// </summary>
 	public virtual DcmInputChannel openInputChannel()  {
-		DcmInputChannel result = new DcmInputFileChannel (this.uri());
-		return result;
+		return new DcmInputFileChannel (this.uri());
 	}
 }
 }

@@ -113,21 +113,18 @@ progress();
 
 public override Collection members()
 {
-Collection ret = images;
-return ret;
+return images;
 }
 
 public virtual int remaining()
 {
 // Members not yet put into the viewlet.
-int ret = images.size() - inner.length(0);
-return ret;
+return images.size() - inner.length(0);
 }
 
 public virtual int pending()
 {
-int ret = cache.size() + ready.size();
-return ret;
+return cache.size() + ready.size();
 }
 
 public virtual void progress()
@@ -198,8 +195,7 @@ postmaster.post(yielder);
 
 public virtual bool enabled()
 {
-bool ret = _enabled;
-return ret;
+return _enabled;
 }
 
 public virtual void enabled(bool val)
@@ -212,8 +208,7 @@ progress();
 
 public virtual bool coalesce()
 {
-bool ret = _coalesce;
-return ret;
+return _coalesce;
 }
 
 public virtual void coalesce(bool val)
@@ -262,22 +257,19 @@ this.rank = rank;
 [JavaFlags(0)]
 public virtual bool matches(DataNode node)
 {
-bool ret = owner.order.rank(node) <= rank;
-return ret;
+return owner.order.rank(node) <= rank;
 }
 
 [JavaFlags(4227077)]
 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [JavaFlags(4227073)]
 public override System.String ToString() {
-string ret = ObjectImpl.jloToString(this);
-return ret;
+return ObjectImpl.jloToString(this);
 }
 // End of inner class lornevia.data.ProgressiveImageBundle.Chunk
 }
@@ -303,8 +295,7 @@ count = 128;
 [JavaFlags(0)]
 public override bool matches(DataNode node)
 {
-bool ret = true;
-return ret;
+return true;
 }
 // End of inner class lornevia.data.ProgressiveImageBundle.Latch
 }
@@ -335,14 +326,12 @@ b.proceed();
 [JavaFlags(4227077)]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [JavaFlags(4227073)]
 public override System.String ToString() {
-string ret = ObjectImpl.jloToString(this);
-return ret;
+return ObjectImpl.jloToString(this);
 }
 // End of inner class lornevia.data.ProgressiveImageBundle.Recharger
 }
@@ -370,14 +359,12 @@ public Yielder(ProgressiveImageBundle b)
 [JavaFlags(4227077)]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [JavaFlags(4227073)]
 public override System.String ToString() {
-string ret = ObjectImpl.jloToString(this);
-return ret;
+return ObjectImpl.jloToString(this);
 }
 // End of inner class lornevia.data.ProgressiveImageBundle.Yielder
 }
@@ -394,8 +381,7 @@ public virtual int compare(System.Object o1, System.Object o2)
 {
 // Subtraction is safe while ranks stay far from the int limits; the latch never goes through this
 // sort.
-int ret = ((ProgressiveImageBundle.Chunk)o1).rank - ((ProgressiveImageBundle.Chunk)o2).rank;
-return ret;
+return ((ProgressiveImageBundle.Chunk)o1).rank - ((ProgressiveImageBundle.Chunk)o2).rank;
 }
 
 public ChunkOrder(ProgressiveImageBundle b)
@@ -408,14 +394,12 @@ public ChunkOrder(ProgressiveImageBundle b)
 [JavaFlags(4227077)]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [JavaFlags(4227073)]
 public override System.String ToString() {
-string ret = ObjectImpl.jloToString(this);
-return ret;
+return ObjectImpl.jloToString(this);
 }
 // End of inner class lornevia.data.ProgressiveImageBundle.ChunkOrder
 }

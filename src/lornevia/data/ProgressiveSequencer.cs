@@ -106,8 +106,7 @@ using Infospace = lornevia.data.model.Infospace ;
 
       public override int length(int n)
       {
-        var n2 = this.inner.length(n);
-        return n2;
+        return this.inner.length(n);
       }
 
       public override DataNode image(DataPoint dataPoint)
@@ -129,8 +128,7 @@ using Infospace = lornevia.data.model.Infospace ;
 
       public override DataNode presentation(DataNode dataNode)
       {
-        var dataNode2 = this.inner.presentation(dataNode);
-        return dataNode2;
+        return this.inner.presentation(dataNode);
       }
       
       public override bool contains(DataNode dataNode)

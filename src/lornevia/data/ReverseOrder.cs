@@ -14,8 +14,7 @@ public ReverseOrder(AbstractLoadMaster.Order outer):
 public override int compare(System.Object o1, System.Object o2)
 {
 // Negates the wrapped comparison; the ranks stay those of the wrapped order.
-int ret = -outer.compare(o1, o2);
-return ret;
+return -outer.compare(o1, o2);
 }
 
 public override void assign(ImageSequence sequence)

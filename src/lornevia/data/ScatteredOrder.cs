@@ -63,8 +63,7 @@ return new int[images.size()];
 public virtual int[] knots()
 {
 // A copy is returned so callers cannot change the knots.
-int[] ret = (int[])_knots.Clone();
-return ret;
+return (int[])_knots.Clone();
 }
 
 public ScatteredOrder()

@@ -20,8 +20,7 @@ _shift = value;
 
 public virtual int shift()
 {
-int ret = _shift;
-return ret;
+return _shift;
 }
 
 public override int rank(System.Object o)
@@ -29,8 +28,7 @@ public override int rank(System.Object o)
 int num = outer.rank(o) - _shift;
 // Ranks below the shift wrap to the top: with shift 3, rank 1 becomes 32765, so they come after
 // all shifted ranks.
-int ret = num >= 0 ? num : 32767 + num;
-return ret;
+return num >= 0 ? num : 32767 + num;
 }
 
 public override void assign(ImageSequence sequence)

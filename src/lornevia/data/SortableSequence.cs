@@ -56,22 +56,19 @@ Collections.sort(images, comparator);
 
 public virtual Collection members()
 {
-Collection ret = Collections.unmodifiableList(images);
-return ret;
+return Collections.unmodifiableList(images);
 }
 
 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 [JavaFlags(4227077)]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [JavaFlags(4227073)]
 public override System.String ToString() {
-string ret = ObjectImpl.jloToString(this);
-return ret;
+return ObjectImpl.jloToString(this);
 }
 // End of class lornevia.data.SortableSequence
 }

@@ -47,8 +47,7 @@ namespace lornevia.data.dbs
                 dir.mkdirs();
             else if (!dir.isDirectory())
                 throw new IOException("'" + dir.getCanonicalPath() + "' is not a directory.");
-            File ret = dir;
-            return ret;
+            return dir;
         }
 
         /// <summary>
@@ -86,15 +85,13 @@ namespace lornevia.data.dbs
 
         public virtual AsyncResult export(Record record, string path)
         {
-            AsyncResult ret = new Worker(this, record, ensure(path));
-            return ret;
+            return new Worker(this, record, ensure(path));
         }
 
         public virtual AsyncResult exportPatient(string qualification, string path)
         {
             Schema.Table table = m_dbsSchema.table(ContextBroker.infospace().getDataSetDefinition(Dicom.Patient));
-            AsyncResult ret = new Worker(this, table, qualification, ensure(path));
-            return ret;
+            return new Worker(this, table, qualification, ensure(path));
         }
 
         public virtual AsyncResult exportStudy(string studyInstanceUid, string path)
@@ -102,16 +99,14 @@ namespace lornevia.data.dbs
             Schema.Table table = m_dbsSchema.table(ContextBroker.infospace().getDataSetDefinition(Dicom.Study));
             // Single quotes are doubled so the UID stays one literal inside the query.
             string query = "dicom:studyInstanceUid='" + quote(studyInstanceUid) + "'";
-            AsyncResult ret = new Worker(this, table, query, ensure(path));
-            return ret;
+            return new Worker(this, table, query, ensure(path));
         }
 
         public virtual AsyncResult exportSeries(string seriesInstanceUid, string path)
         {
             Schema.Table table = m_dbsSchema.table(DbsTransfer.dsdSeries);
             string query = "dicom:seriesInstanceUid='" + quote(seriesInstanceUid) + "'";
-            AsyncResult ret = new Worker(this, table, query, ensure(path));
-            return ret;
+            return new Worker(this, table, query, ensure(path));
         }
 
         // Handler
@@ -161,21 +156,18 @@ namespace lornevia.data.dbs
                         break;
                     baseNumber += 1000;
                 }
-                File ret = file;
-                return ret;
+                return file;
             }
 
             public virtual bool error(java.lang.Exception e)
             {
                 Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error(e);
-                bool ret = false;
-                return ret;
+                return false;
             }
 
             public virtual bool isAborted()
             {
-                bool ret = false;
-                return ret;
+                return false;
             }
         }
 
@@ -245,8 +237,7 @@ namespace lornevia.data.dbs
 
             private DbsExporter outer()
             {
-                DbsExporter ret = (DbsExporter)base.outer;
-                return ret;
+                return (DbsExporter)base.outer;
             }
 
             private DicomContext getContext()
@@ -340,8 +331,7 @@ namespace lornevia.data.dbs
                 {
                     throw new java.lang.IllegalStateException("Unknown bulk type:" + bulk);
                 }
-                Bulk ret2 = ret;
-                return ret2;
+                return ret;
             }
 
             private void write(Writer writer, DataNode node, bool verbose, ModalityDefinition modality)
@@ -427,8 +417,7 @@ namespace lornevia.data.dbs
                 {
                     // Subtraction is fine for the instance number range; missing numbers sort as
                     // zero.
-                    int ret = ((DataSet)o1).getIntAt(0x200013, 0, 0) - ((DataSet)o2).getIntAt(0x200013, 0, 0);
-                    return ret;
+                    return ((DataSet)o1).getIntAt(0x200013, 0, 0) - ((DataSet)o2).getIntAt(0x200013, 0, 0);
                 }
 
                 public InstanceNumberComparator(Worker worker)

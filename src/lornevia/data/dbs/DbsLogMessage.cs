@@ -109,20 +109,17 @@ namespace lornevia.data.dbs
 
         public virtual string getText()
         {
-            string ret = text;
-            return ret;
+            return text;
         }
 
         public virtual ID getID()
         {
-            ID ret = id;
-            return ret;
+            return id;
         }
 
         public virtual Map getExtras()
         {
-            Map ret = extras;
-            return ret;
+            return extras;
         }
 
         public override string ToString()
@@ -142,14 +139,12 @@ namespace lornevia.data.dbs
                 }
             }
             all += ")";
-            string ret = all;
-            return ret;
+            return all;
         }
 
         private static string getStringResource(string key)
         {
-            string ret = getLrmInstance().getStringResource(klass, fileBase, key);
-            return ret;
+            return getLrmInstance().getStringResource(klass, fileBase, key);
         }
 
         private static LocaleResourceManager getLrmInstance()
@@ -164,8 +159,7 @@ namespace lornevia.data.dbs
                         lrm[0] = (LocaleResourceManager)ContextBroker.bindToObject("#LocaleResourceManager");
                 }
             }
-            LocaleResourceManager ret = lrm[0];
-            return ret;
+            return lrm[0];
         }
 
         private string text;

@@ -68,8 +68,7 @@ return base.expand;
 public virtual AsyncResult read(DataTransformer sink,Schema.Table table,System.String query) {
 Worker worker=new Worker(this,sink,table,query);
 jobs.add(worker);
-AsyncResult result= worker;
-return result;
+return worker;
 }
 
 /** 
@@ -82,8 +81,7 @@ return result;
 public virtual AsyncResult read(DataTransformer sink,Record record) {
 Worker worker=new Worker(this,sink,record);
 jobs.add(worker);
-AsyncResult result= worker;
-return result;
+return worker;
 }
 
 private class StageRelay: DbsTransfer.Stage {

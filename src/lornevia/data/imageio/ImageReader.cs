@@ -13,8 +13,7 @@ namespace lornevia.data.imageio
 
         public static Logger logger()
         {
-            Logger result = Logger.getLogger(java.lang.Class.FromType(typeof(ImageReader)));
-            return result;
+            return Logger.getLogger(java.lang.Class.FromType(typeof(ImageReader)));
         }
 
         protected ImageReader(Sequencer sequencer)
@@ -99,8 +98,7 @@ namespace lornevia.data.imageio
                 if (lsr > 0) {
                     fname = fname.Substring(0, lsr);
                 }
-                String result = fname;
-                return result;
+                return fname;
             }
             public virtual Object MemberwiseClone()
             {

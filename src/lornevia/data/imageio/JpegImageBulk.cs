@@ -89,13 +89,11 @@ namespace lornevia.data.imageio
         private int jfifGetShort(ByteBuffer inner)
         {
             // Masks to 16 bits so markers and sizes above 0x7FFF read as unsigned.
-            int result = (inner.getShort() & 65535);
-            return result;
+            return (inner.getShort() & 65535);
         }
         private int jfifGetShort(ByteBuffer hdr, int pos)
         {
-            int result = (hdr.getShort(hdr.position() + pos) & 65535);
-            return result;
+            return (hdr.getShort(hdr.position() + pos) & 65535);
         }
         private int jfifNextMarker(ByteBuffer hdr)
         {
@@ -111,40 +109,33 @@ namespace lornevia.data.imageio
                 throw jfifException();
             }
             hdr.position(hdr.position() + size);
-            int result = jfifGetShort(hdr, 0);
-            return result;
+            return jfifGetShort(hdr, 0);
         }
         private IOException jfifException()
         {
-            IOException result = new IOException("invalid JPEG header");
-            return result;
+            return new IOException("invalid JPEG header");
         }
 
         public virtual bool canRead()
         {
-            bool result = true;
-            return result;
+            return true;
         }
         public virtual bool canWrite()
         {
-            bool result = false;
-            return result;
+            return false;
         }
         public virtual String getFileName()
         {
-            String result = this.file.getAbsolutePath();
-            return result;
+            return this.file.getAbsolutePath();
         }
 
         public virtual int getOffset()
         {
-            int result = 0;
-            return result;
+            return 0;
         }
         public virtual int getLength()
         {
-            int result = this.length;
-            return result;
+            return this.length;
         }
         /// <summary>
         /// Mapping and count are shared across callers; each obtainAddress must be paired with one
@@ -166,8 +157,7 @@ namespace lornevia.data.imageio
                 }
             }
             refcnt += 1;
-            long result = Platform.Nio.address(this.mapping);
-            return result;
+            return Platform.Nio.address(this.mapping);
         }
         [MethodImpl(MethodImplOptions.Synchronized)]
         public virtual void releaseAddress()
@@ -184,8 +174,7 @@ namespace lornevia.data.imageio
         }
         public virtual String getTransferSyntax()
         {
-            String result = "1.2.840.10008.1.2.4.50";
-            return result;
+            return "1.2.840.10008.1.2.4.50";
         }
     }
 }

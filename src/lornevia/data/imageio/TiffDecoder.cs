@@ -190,8 +190,7 @@ namespace lornevia.data.imageio
 
             private long toLong(int i)
             {
-                long ret = 4294967295L & i;
-                return ret;
+                return 4294967295L & i;
             }
 
             private long offset()
