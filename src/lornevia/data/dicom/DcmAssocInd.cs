@@ -95,8 +95,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
@@ -177,8 +176,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(41)]
@@ -217,8 +215,7 @@ namespace lornevia.data.dicom
 				public override System.Object MemberwiseClone()
 				{
 					ObjectImpl.clone(this);
-					System.Object obj = base.MemberwiseClone();
-					return obj;
+					return base.MemberwiseClone();
 				}
 			}
 		}
@@ -254,8 +251,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object next()
 			{
 				int pos = _index++;
-				System.Object o = _supported[pos];
-				return o;
+				return _supported[pos];
 			}
 			
 			public virtual void  remove()
@@ -268,8 +264,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 		}
 		
@@ -502,8 +497,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
@@ -558,8 +552,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]

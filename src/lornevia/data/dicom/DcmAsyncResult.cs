@@ -90,8 +90,7 @@ namespace lornevia.data.dicom
 		public override System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object obj = base.MemberwiseClone();
-			return obj;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]

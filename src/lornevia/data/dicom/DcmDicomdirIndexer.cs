@@ -60,8 +60,7 @@ namespace lornevia.data.dicom {
 		
 		public virtual AsyncResult remove(System.String file, bool deleteFile) {
 			// Always returns null; nothing is removed from the index.
-			AsyncResult result = null;
-			return result;
+			return null;
 		}
 		
 		public virtual void  close() {

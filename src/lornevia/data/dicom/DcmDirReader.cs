@@ -72,8 +72,7 @@ namespace lornevia.data.dicom
 			{
 				
 				ObjectImpl.clone(this);
-				System.Object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			public override System.String ToString()
@@ -617,8 +616,7 @@ namespace lornevia.data.dicom
 		{
 			
 			ObjectImpl.clone(this);
-			System.Object o = base.MemberwiseClone();
-			return o;
+			return base.MemberwiseClone();
 		}
 		
 		public override System.String ToString()

@@ -120,26 +120,22 @@ namespace lornevia.data.dicom {
         }
 
         public virtual string getTransferSyntax() {
-            string result = syntax;
-            return result;
+            return syntax;
         }
 
         public virtual string uri() {
-            string result = source;
-            return result;
+            return source;
         }
 
         public virtual java.nio.ByteOrder order() {
             // Only this transfer syntax UID is big-endian; every other syntax is read as
             // little-endian.
-            java.nio.ByteOrder result = !com.ms.vjsharp.lang.StringImpl.equals("1.2.840.10008.1.2.2", syntax) ? java.nio.ByteOrder.LITTLE_ENDIAN : java.nio.ByteOrder.BIG_ENDIAN;
-            return result;
+            return !com.ms.vjsharp.lang.StringImpl.equals("1.2.840.10008.1.2.2", syntax) ? java.nio.ByteOrder.LITTLE_ENDIAN : java.nio.ByteOrder.BIG_ENDIAN;
         }
 
         public virtual int count() {
             // Excludes the end boundary.
-            int result = offsets.Length - 1;
-            return result;
+            return offsets.Length - 1;
         }
 
         /// <summary>
@@ -147,8 +143,7 @@ namespace lornevia.data.dicom {
         /// headers.
         /// </summary>
         public virtual int size(int frame) {
-            int result = offsets[frame + 1] - offsets[frame];
-            return result;
+            return offsets[frame + 1] - offsets[frame];
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -165,22 +160,19 @@ namespace lornevia.data.dicom {
             else {
                 opened = new DcmEncodedBulk.NativePixelDataChannel(this, input, frame);
             }
-            java.nio.channels.ReadableByteChannel result = opened;
-            return result;
+            return opened;
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone() {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object result = base.MemberwiseClone();
-            return result;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
         [com.ms.vjsharp.cor.JavaInterfaces("1;java/nio/channels/ReadableByteChannel;")]
@@ -230,14 +222,12 @@ namespace lornevia.data.dicom {
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public override object MemberwiseClone() {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 

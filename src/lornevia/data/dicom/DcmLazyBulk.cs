@@ -33,26 +33,22 @@ namespace lornevia.data.dicom
 			// unless it returns null.
 			if (_inner == null)
 				_inner = source.getFrame(id);
-			Bulk result = _inner;
-			return result;
+			return _inner;
 		}
 		
 		public virtual AsyncResult provide()
 		{
-			AsyncResult result = new ProvidedResult(this);
-			return result;
+			return new ProvidedResult(this);
 		}
 		
 		public virtual System.String getFileName()
 		{
-			System.String result = fileName;
-			return result;
+			return fileName;
 		}
 		
 		public virtual System.String getTransferSyntax()
 		{
-			System.String result = syntax;
-			return result;
+			return syntax;
 		}
 		
 		public virtual sbyte[] getState()

@@ -99,8 +99,7 @@ namespace lornevia.data.dicom
 
 		public override object MemberwiseClone()
 		{
-			object obj = new DcmMsgNavigator(this);
-			return obj;
+			return new DcmMsgNavigator(this);
 		}
 
 		public DcmMsgNavigator(DataNavigator other) : base(other)
@@ -538,8 +537,7 @@ namespace lornevia.data.dicom
 						Logger.getLogger("lornevia.data.dicom").error(message);
 						return null;
 					}
-					ArrayList result = (ArrayList) res.state();
-					return result;
+					return (ArrayList) res.state();
 				}
 
 				public virtual void addMatchingKeys(DataNode leaf)

@@ -140,8 +140,7 @@ namespace lornevia.data.dicom
 		
 		public override System.Object identity()
 		{
-			object ret = scu;
-			return ret;
+			return scu;
 		}
 		
 		[MethodImpl(MethodImplOptions.Synchronized)]
@@ -395,14 +394,12 @@ namespace lornevia.data.dicom
 			
 			public override System.Object state()
 			{
-				object ret = null;
-				return ret;
+				return null;
 			}
 			
 			public override System.Object identity()
 			{
-				object ret = null;
-				return ret;
+				return null;
 			}
 		}
 		

@@ -210,12 +210,11 @@ namespace lornevia.data.dicom
             AsyncResult.Listener commandListener,
             bool autoRelease)
         {
-            DcmOperationResult result = sendCommand(
+            return sendCommand(
                 new DcmEchoCmd(),
                 null,
                 commandListener,
                 autoRelease);
-            return result;
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]

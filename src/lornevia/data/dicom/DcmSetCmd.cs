@@ -51,14 +51,12 @@ namespace lornevia.data.dicom
 
         public virtual int[] getErrorAttributeList()
         {
-            int[] result = errorAttribList;
-            return result;
+            return errorAttribList;
         }
 
         public override string ToString()
         {
-            string result = "NSet";
-            return result;
+            return "NSet";
         }
     }
 }

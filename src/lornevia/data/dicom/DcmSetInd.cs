@@ -11,8 +11,7 @@ namespace lornevia.data.dicom
 
         public virtual string getSopUid()
         {
-            string result = reqSopUid;
-            return result;
+            return reqSopUid;
         }
 
         public DcmSetInd(
@@ -25,8 +24,7 @@ namespace lornevia.data.dicom
         [JavaFlags(4)]
         public override int getResponsePrimitive()
         {
-            int result = 33;
-            return result;
+            return 33;
         }
 
         /// <summary>
@@ -37,8 +35,7 @@ namespace lornevia.data.dicom
         public override int[] getCommandElements()
         {
             reqSopUid = DcmDicomTk.msgGetCommandElementString(peer, 1);
-            int[] result = new int[] { 0, 1 };
-            return result;
+            return new int[] { 0, 1 };
         }
 
         /// <summary>

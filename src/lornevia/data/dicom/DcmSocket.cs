@@ -23,8 +23,7 @@ namespace lornevia.data.dicom
         public static long CreateSSLHandle([MarshalAs(UnmanagedType.U1)] bool isClient, string chipers, string caCertFile, string caCertPath, string localCertPath, string secKeyPath, string secKeyPass, [MarshalAs(UnmanagedType.U1)] bool authenticatePeer)
         {
             // The context is the managed TLS set-up (TlsContext) that the sockets it is given to use.
-            long result = new TlsContext(isClient, chipers, caCertFile, caCertPath, localCertPath, secKeyPath, secKeyPass, authenticatePeer).peer;
-            return result;
+            return new TlsContext(isClient, chipers, caCertFile, caCertPath, localCertPath, secKeyPath, secKeyPass, authenticatePeer).peer;
         }
 
         public void removeEvent(int @event)

@@ -54,8 +54,7 @@ namespace lornevia.data.dicom
 
 		public virtual DcmOperationResult commit(DcmSCActionInfo instances)
 		{
-			DcmOperationResult result = commit(instances, null);
-			return result;
+			return commit(instances, null);
 		}
 
 		/// <summary>
@@ -65,8 +64,7 @@ namespace lornevia.data.dicom
 		public virtual DcmOperationResult commit(DcmSCActionInfo instances, AsyncResult.Listener progressListener)
 		{
 			DcmActionCmd cmd = new DcmActionCmd(SOPCLASS_STORAGE_COMMITMET_PUSH, SOPINST_STORAGE_COMMITMENT_PUSH, COMMIT_ACTION_ID);
-			DcmOperationResult result = sendCommand(cmd, instances.getDataset(), progressListener);
-			return result;
+			return sendCommand(cmd, instances.getDataset(), progressListener);
 		}
 
 		public virtual void startCommitEventListener()

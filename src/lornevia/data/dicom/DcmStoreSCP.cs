@@ -192,8 +192,7 @@ namespace lornevia.data.dicom
         {
             public virtual DicomContext.BulkProvider.ActiveBulk getBulk(int frame, int frameSize, String transferSyntax)
             {
-                DicomContext.BulkProvider.ActiveBulk result = new MemoryActiveBulk(transferSyntax, frameSize);
-                return result;
+                return new MemoryActiveBulk(transferSyntax, frameSize);
             }
 
             public MemoryBackedBulkProvider()
@@ -294,8 +293,7 @@ namespace lornevia.data.dicom
 
                 public virtual bool canRead()
                 {
-                    bool result = true;
-                    return result;
+                    return true;
                 }
 
                 public virtual bool canWrite()
@@ -308,20 +306,17 @@ namespace lornevia.data.dicom
 
                 public virtual String getFileName()
                 {
-                    String result = null;
-                    return result;
+                    return null;
                 }
 
                 public virtual int getOffset()
                 {
-                    int result = 0;
-                    return result;
+                    return 0;
                 }
 
                 public virtual int getLength()
                 {
-                    int result = totalLen;
-                    return result;
+                    return totalLen;
                 }
 
                 public virtual long obtainAddress()
@@ -329,8 +324,7 @@ namespace lornevia.data.dicom
                     // The position is reset to 0 so that reading always starts at the beginning of
                     // the frame, whatever was written or read before.
                     buffer.setPosition(0);
-                    long result = buffer.getMapAddress();
-                    return result;
+                    return buffer.getMapAddress();
                 }
 
                 public virtual void releaseAddress()
@@ -340,8 +334,7 @@ namespace lornevia.data.dicom
 
                 public virtual String getTransferSyntax()
                 {
-                    String result = ts;
-                    return result;
+                    return ts;
                 }
             }
         }
@@ -368,8 +361,7 @@ namespace lornevia.data.dicom
 
                     // Every received object gets a fresh in-memory bulk provider, so image data is
                     // held in memory and never shared between objects.
-                    DicomContext.BulkProvider result = new MemoryBackedBulkProvider();
-                    return result;
+                    return new MemoryBackedBulkProvider();
                 }
 
                 /// <summary>
@@ -429,8 +421,7 @@ namespace lornevia.data.dicom
 
                 public virtual int[] getOffendingElements()
                 {
-                    int[] result = null;
-                    return result;
+                    return null;
                 }
 
                 public virtual String getComment()
@@ -448,8 +439,7 @@ namespace lornevia.data.dicom
 
                     // The instance info is used as the identity, so listeners see the SOP class,
                     // the instance UID and the sending AE title.
-                    Object result = info;
-                    return result;
+                    return info;
                 }
 
                 public class TransferTask : java.lang.Runnable
@@ -499,9 +489,8 @@ namespace lornevia.data.dicom
             {
                 // The sender is cast to DicomAssociation. A sender of any other type fails here
                 // with a cast exception.
-                Object result = new SerialStorage(this, sopClassUID, sopInstanceUID,
+                return new SerialStorage(this, sopClassUID, sopInstanceUID,
                     (DicomAssociation) sender);
-                return result;
             }
 
             public virtual void setTarget(Object destination)
@@ -535,14 +524,12 @@ namespace lornevia.data.dicom
 
             public override Object state()
             {
-                Object result = readException;
-                return result;
+                return readException;
             }
 
             public override Object identity()
             {
-                Object result = this;
-                return result;
+                return this;
             }
 
             private bool isFailure()
@@ -583,14 +570,12 @@ namespace lornevia.data.dicom
 
             public override Object state()
             {
-                Object result = readException;
-                return result;
+                return readException;
             }
 
             public override Object identity()
             {
-                Object result = this;
-                return result;
+                return this;
             }
 
             public virtual void close(bool aborted)

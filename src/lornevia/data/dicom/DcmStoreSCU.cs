@@ -111,8 +111,7 @@ namespace lornevia.data.dicom
 
         public virtual DcmOperationResult store()
         {
-            DcmOperationResult result = this.store(null, false);
-            return result;
+            return this.store(null, false);
         }
 
         /// <summary>
@@ -124,8 +123,7 @@ namespace lornevia.data.dicom
         /// </summary>
         public virtual DcmOperationResult store(bool releaseOnCompletion)
         {
-            DcmOperationResult result = this.store(null, releaseOnCompletion);
-            return result;
+            return this.store(null, releaseOnCompletion);
         }
 
         /// <summary>
@@ -136,8 +134,7 @@ namespace lornevia.data.dicom
 
         public virtual DcmOperationResult store(AsyncResult.Listener progressListener)
         {
-            DcmOperationResult result = this.store(progressListener, false);
-            return result;
+            return this.store(progressListener, false);
         }
 
         /// <summary>
@@ -146,8 +143,7 @@ namespace lornevia.data.dicom
         public static DcmOperationResult storeObjects(DataNode[] objects, String remoteAE, AsyncResult.Listener progressListener)
         {
 
-            DcmOperationResult result = DcmStoreSCU.storeObjects(objects, remoteAE, progressListener, false);
-            return result;
+            return DcmStoreSCU.storeObjects(objects, remoteAE, progressListener, false);
         }
 
         /// <summary>
@@ -171,8 +167,7 @@ namespace lornevia.data.dicom
             {
                 storer.getAssociation().getAssocCommand().addCommand(new DcmReleaseCmd());
             }
-            DcmOperationResult result2 = result;
-            return result2;
+            return result;
         }
 
 

@@ -142,8 +142,7 @@ namespace lornevia.data.dicom
 			{
 				codec = _jp2codec;
 			}
-			ImageCodec result = codec;
-			return result;
+			return codec;
 		}
 
 		/// <summary>
@@ -156,8 +155,7 @@ namespace lornevia.data.dicom
 			{
 				codec = _jp2codec;
 			}
-			ImageCodec result = codec;
-			return result;
+			return codec;
 		}
 
 		/// <summary>
@@ -329,8 +327,7 @@ namespace lornevia.data.dicom
 			{
 				chainedBulks[i] = new ChainedBulk(this, inBulks[i], workGroup);
 			}
-			Bulk[] result = chainedBulks;
-			return result;
+			return chainedBulks;
 		}
 
 		private void prepareRasterOptions()
@@ -397,8 +394,7 @@ namespace lornevia.data.dicom
 		private bool canTranscode()
 		{
 			// The converted frames also need at least one row and one column.
-			bool result = _pixelDataValue != null && _columns > 0 && _rows > 0;
-			return result;
+			return _pixelDataValue != null && _columns > 0 && _rows > 0;
 		}
 
 		/// <summary>
@@ -422,8 +418,7 @@ namespace lornevia.data.dicom
 			
 			public virtual AsyncResult provide()
 			{
-				AsyncResult result = _cbResult;
-				return result;
+				return _cbResult;
 			}
 			
 			public virtual string getFileName()
@@ -551,8 +546,7 @@ namespace lornevia.data.dicom
 			public  override object state()
 			{
 				// The map of input to Work is exposed only after completion.
-				object result = isCompleted()?_inputToWorkMap:null;
-				return result;
+				return isCompleted()?_inputToWorkMap:null;
 			}
 			
 			public  override object identity()
@@ -566,8 +560,7 @@ namespace lornevia.data.dicom
 			{
 				get
 				{
-					Work result = (Work)_inputToWorkMap.get(bulk);
-					return result;
+					return (Work)_inputToWorkMap.get(bulk);
 				}
 			}
 		}
@@ -682,8 +675,7 @@ namespace lornevia.data.dicom
 			
 			public override object state()
 			{
-				object result = _wState;
-				return result;
+				return _wState;
 			}
 			
 			public override object identity()
@@ -719,8 +711,7 @@ namespace lornevia.data.dicom
 				{
 					throw new UnsupportedOperationException("unsupported bulk type for transcoding: " + ObjectImpl.getClass(_wIdentity).getName());
 				}
-				ByteBuffer result = sourceBuffer;
-				return result;
+				return sourceBuffer;
 			}
 			
 			/// <summary>

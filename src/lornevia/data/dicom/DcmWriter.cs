@@ -442,8 +442,7 @@ namespace lornevia.data.dicom
 				
 				public virtual bool isAvailable()
 				{
-					bool result = true;
-					return result;
+					return true;
 				}
 				
 				[VJ.JavaFlags(0x2)]
@@ -506,8 +505,7 @@ namespace lornevia.data.dicom
 				
 				public override bool isWriting()
 				{
-					bool result = (len < 0 || offset < len);
-					return result;
+					return (len < 0 || offset < len);
 				}
 				
 				/// <summary>
@@ -711,8 +709,7 @@ namespace lornevia.data.dicom
 						address = 0;
 					}
 					// An empty stream reports false even though nothing is left to write.
-					bool result = len > 0;
-					return result;
+					return len > 0;
 					
 				}
 			}
@@ -1000,22 +997,19 @@ namespace lornevia.data.dicom
             DcmWriter.encode(data, writer);
             writer.endDataset();
             writer.endUpdate();
-            dicom.DcmWriter.DcmWriterStatus result = writer.getBulkWriter();
-            return result;
+            return writer.getBulkWriter();
         }
 		
 		public static dicom.DcmWriter.DcmWriterStatus encodeImage(lornevia.data.model.DataNode image, dicom.DcmIO destination)
 		{
-			dicom.DcmWriter.DcmWriterStatus result = new dicom.DcmWriter(destination).encodeObject(image, null);
-			return result;
+			return new dicom.DcmWriter(destination).encodeObject(image, null);
 		}
 		
 		public static dicom.DcmWriter.DcmWriterStatus encodeImage(lornevia.data.model.DataNode image, dicom.DcmIO destination, dicom.DicomContext dicomContext)
 		{
 			DcmWriter dw = new DcmWriter(destination);
 			dw.setDicomContext(dicomContext);
-			dicom.DcmWriter.DcmWriterStatus result = dw.encodeObject(image, null);
-			return result;
+			return dw.encodeObject(image, null);
 		}
 		
 		/// <summary>
@@ -1061,8 +1055,7 @@ namespace lornevia.data.dicom
 			}
 			endDataset();
 			endUpdate();
-			dicom.DcmWriter.DcmWriterStatus result = getBulkWriter();
-			return result;
+			return getBulkWriter();
 		}
 		
 		public static void  encodeSequence(model.SequenceAttribute seq, System.String syntax, dicom.DcmIO destination)
@@ -1213,14 +1206,12 @@ namespace lornevia.data.dicom
 		
 		public virtual dicom.DcmWriter.DcmWriterStatus getResult()
         {
-            DcmWriter.DcmWriterStatus result = frameWriter;
-			return result;
+            return frameWriter;
 		}
 		[VJ.JavaFlags(0x0)]
 		public virtual DcmWriter.FrameWriter getBulkWriter()
         {
-            DcmWriter.FrameWriter result = frameWriter;
-			return result;
+            return frameWriter;
 		}
 		[VJ.JavaFlags(0x0)]
 		public virtual data.model.DataSet get_CachedAttributes()
@@ -1542,8 +1533,7 @@ namespace lornevia.data.dicom
 		[VJ.JavaFlags(0x4)]
 		public virtual long getData()
 		{
-            long result = 0;
-			return result;
+            return 0;
 		}
 		
 		public virtual void setDicomContext(dicom.DicomContext ctx)
@@ -1552,15 +1542,13 @@ namespace lornevia.data.dicom
 		}
 		public virtual dicom.DicomContext getDicomContext()
 		{
-            dicom.DicomContext result = context;
-			return result;
+            return context;
 		}
 		
 		public static dicom.DcmIO createDicomMediaStream(dicom.DcmIO destination, System.String transferSyntax, System.String sopClassUid, System.String sopInstanceUid)
 		{
             long streamHadle = DcmDicomTk.createWriteMediaStream(destination.getPeer(), transferSyntax, sopClassUid, sopInstanceUid);
-			dicom.DcmIO result = new dicom.DcmIO(streamHadle);
-			return result;
+			return new dicom.DcmIO(streamHadle);
 		}
 		
 		[VJ.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -1568,15 +1556,13 @@ namespace lornevia.data.dicom
 		public virtual System.Object MemberwiseClone()
 		{
 			VB.ObjectImpl.clone(this);
-			System.Object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 		
 		[VJ.JavaFlags(0x408001)]
 		public override System.String ToString()
 		{
-			System.String result = VB.ObjectImpl.jloToString(this);
-			return result;
+			return VB.ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -456,8 +456,7 @@ namespace lornevia.data.dicom
       {
          // The lookup goes through convertAETitle so that "LOCAL_MACHINE_NAME" finds an AE stored
          // under the upper-cased machine name.
-         AEInfo result = (AEInfo) aeInfos.get(convertAETitle(title));
-         return result;
+         return (AEInfo) aeInfos.get(convertAETitle(title));
       }
       /// <summary>
       /// The host name of this machine, as the "LOCAL_MACHINE_NAME" AE title stands for it.
@@ -498,15 +497,13 @@ namespace lornevia.data.dicom
 
       public virtual java.util.Collection getAEs() 
       {
-         java.util.Collection result = aeInfos.values();
-         return result;
+         return aeInfos.values();
       }
       public virtual IEnumerable ApplicationEntities 
       {
          get 
          {
-            IEnumerable result = new EnumerableImpl(getAEs());
-            return result;
+            return new EnumerableImpl(getAEs());
         }
       }
       public virtual void addMessagingService(ServiceInfo si) 
@@ -536,8 +533,7 @@ namespace lornevia.data.dicom
 
       public virtual ServiceInfo getMessagingService(string name) 
       {
-         ServiceInfo result = (ServiceInfo) serviceInfos.get(name);
-         return result;
+         return (ServiceInfo) serviceInfos.get(name);
       }
       [System.Runtime.CompilerServices.IndexerName("at")]
       public virtual ServiceInfo this[string name] 
@@ -549,15 +545,13 @@ namespace lornevia.data.dicom
       }
       public virtual java.util.Collection getMessagingServices() 
       {
-         java.util.Collection result = serviceInfos.values();
-         return result;
+         return serviceInfos.values();
       }
       public virtual IEnumerable MessageServices 
       {
          get 
          {
-            IEnumerable result = new EnumerableImpl(getMessagingServices());
-            return result;
+            return new EnumerableImpl(getMessagingServices());
          }
       }
       public virtual void setIndexModel(Reader input) 
@@ -610,8 +604,7 @@ namespace lornevia.data.dicom
          }
          public virtual object getParam(string name) 
          {
-            object result = _params.get(name);
-            return result;
+            return _params.get(name);
          }
 
          [System.Runtime.CompilerServices.IndexerName("at")]
@@ -630,8 +623,7 @@ namespace lornevia.data.dicom
 
          public virtual java.util.Collection getParamList() 
          {
-            java.util.Collection result = _params.keySet();
-            return result;
+            return _params.keySet();
          }
          public virtual IEnumerable Keys 
          {
@@ -787,8 +779,7 @@ namespace lornevia.data.dicom
             {
                get 
                {
-                  IEnumerable result = new EnumerableImpl(Arrays.asList(ts));
-                  return result;
+                  return new EnumerableImpl(Arrays.asList(ts));
                }
             }
             public virtual string AbstractSyntax 
@@ -815,8 +806,7 @@ namespace lornevia.data.dicom
          }
          public virtual java.util.Collection getPresContexts() 
          {
-            java.util.Collection result = presContexts;
-            return result;
+            return presContexts;
          }
          public virtual IEnumerable PresentationContexts 
          {

@@ -35,8 +35,7 @@ namespace lornevia.data.dicom
 				/// </summary>
 				public virtual object getStorage(string sopClassUID, string sopInstanceUID, string ts, System.Object sender)
 		{
-			object obj = new DirectStorageProvider.DirectStorage(this);
-			return obj;
+			return new DirectStorageProvider.DirectStorage(this);
 		}
 				
 				public virtual void  setTarget(System.Object destination)
@@ -114,8 +113,7 @@ namespace lornevia.data.dicom
 						this.@lock = false;
 						this.release();
 					}
-					bool result = true;
-					return result;
+					return true;
 				}
 				
 				private lornevia.toolkit.Mapping getTarget()
@@ -171,8 +169,7 @@ namespace lornevia.data.dicom
 				
 				public virtual string getTransferSyntax()
 				{
-					string result = this.syntax;
-					return result;
+					return this.syntax;
 				}
 				
 				public virtual bool required(lornevia.data.MemoryBulk source, lornevia.data.model.DataSet host, lornevia.data.model.DataSet options)
@@ -187,8 +184,7 @@ namespace lornevia.data.dicom
 					lornevia.toolkit.imaging.Raster raster = (lornevia.toolkit.imaging.Raster) host.getAspect(this.owner.provider.factory, 1074598148);
 					raster.setInput(input);
 					// Returns false because the raster is attached directly as the host's input.
-					bool result = false;
-					return result;
+					return false;
 				}
 				
 				public virtual void  failure(lornevia.data.MemoryBulk source, lornevia.data.model.DataSet host)
@@ -201,14 +197,12 @@ namespace lornevia.data.dicom
 				
 				public virtual bool canRead()
 				{
-					bool result = true;
-					return result;
+					return true;
 				}
 				
 				public virtual bool canWrite()
 				{
-					bool result = false;
-					return result;
+					return false;
 				}
 				
 				public virtual string getFileName()

@@ -25,62 +25,52 @@ namespace lornevia.data.dicom
 
 		public static bool contains(SequenceAttribute seq, DataSet set)
 		{
-			bool result = SoftcopyPresentation.getProvider().contains(seq, set);
-			return result;
+			return SoftcopyPresentation.getProvider().contains(seq, set);
 		}
 
 		public static int convertOverlayPlaneTag(int tag, int group)
 		{
-			int result = SoftcopyPresentation.getProvider().convertOverlayPlaneTag(tag, group);
-			return result;
+			return SoftcopyPresentation.getProvider().convertOverlayPlaneTag(tag, group);
 		}
 
 		public static DataNode derive(DataNode image)
 		{
-			DataNode result = SoftcopyPresentation.derive(image, null);
-			return result;
+			return SoftcopyPresentation.derive(image, null);
 		}
 
 		public static DataNode derive(DataNode image, java.util.List refstates)
 		{
-			DataNode result = SoftcopyPresentation.getProvider().derive(image, refstates);
-			return result;
+			return SoftcopyPresentation.getProvider().derive(image, refstates);
 		}
 
 		public static java.util.List split(java.util.List refstates)
 		{
-			java.util.List result = SoftcopyPresentation.getProvider().split(refstates);
-			return result;
+			return SoftcopyPresentation.getProvider().split(refstates);
 		}
 
 		public static int getOverlayPlaneGroup(int id)
 		{
-			int result = SoftcopyPresentation.getProvider().getOverlayPlaneGroup(id);
-			return result;
+			return SoftcopyPresentation.getProvider().getOverlayPlaneGroup(id);
 		}
 
 		public static java.util.List getReferences(DataNode state)
 		{
-			java.util.List result = SoftcopyPresentation.getProvider().getReferences(state);
-			return result;
+			return SoftcopyPresentation.getProvider().getReferences(state);
 		}
 
 		public static int indexOf(SequenceAttribute seq, DataSet set)
 		{
-			int result = SoftcopyPresentation.getProvider().indexOf(seq, set);
-			return result;
+			return SoftcopyPresentation.getProvider().indexOf(seq, set);
 		}
 
 		public static bool isEqual(DataSet set1, DataSet set2)
 		{
-			bool result = SoftcopyPresentation.getProvider().isEqual(set1, set2);
-			return result;
+			return SoftcopyPresentation.getProvider().isEqual(set1, set2);
 		}
 
 		public static bool isEqual(SequenceAttribute sequence1, SequenceAttribute sequence2)
 		{
-			bool result = SoftcopyPresentation.getProvider().isEqual(sequence1, sequence2);
-			return result;
+			return SoftcopyPresentation.getProvider().isEqual(sequence1, sequence2);
 		}
 
 		public static void merge(DataView view, DataPoint[] points, java.util.List states)
@@ -90,14 +80,12 @@ namespace lornevia.data.dicom
 
 		public static java.util.List merge(java.util.Map image2state)
 		{
-			java.util.List result = SoftcopyPresentation.getProvider().merge(image2state);
-			return result;
+			return SoftcopyPresentation.getProvider().merge(image2state);
 		}
 
 		public static DataSet[] referencedImages(DataNode state)
 		{
-			DataSet[] result = SoftcopyPresentation.getProvider().referencedImages(state);
-			return result;
+			return SoftcopyPresentation.getProvider().referencedImages(state);
 		}
 
 		public static void unReferenceImage(SequenceAttribute seq)
@@ -230,8 +218,7 @@ namespace lornevia.data.dicom
 					java.lang.Boolean.FALSE : java.lang.Boolean.TRUE;
 			}
 			
-			bool result = SoftcopyPresentation._refineEnabled.booleanValue();
-			return result;
+			return SoftcopyPresentation._refineEnabled.booleanValue();
 		}
 
 		public partial class Provider
@@ -263,8 +250,7 @@ namespace lornevia.data.dicom
 
 			public virtual int[] getStateSequences()
 			{
-				int[] result = SoftcopyPresentation.Provider.STATE_SEQUENCES;
-				return result;
+				return SoftcopyPresentation.Provider.STATE_SEQUENCES;
 			}
 
 			/// <summary>
@@ -422,8 +408,7 @@ namespace lornevia.data.dicom
 						"Invalid Overlay Plane Group: " + group);
 				}
 
-				int result = integer.intValue();
-				return result;
+				return integer.intValue();
 			}
 
 			/// <summary>
@@ -1371,8 +1356,7 @@ namespace lornevia.data.dicom
 
 			public virtual bool isEmptySequence(SequenceAttribute att)
 			{
-				bool result = att == null || att.size() == 0;
-				return result;
+				return att == null || att.size() == 0;
 			}
 
 			/// <summary>
@@ -1771,8 +1755,7 @@ namespace lornevia.data.dicom
 					StringImpl.equals(sopClassUid, "1.2.840.10008.5.1.4.1.1.77.1.3") || 
 					StringImpl.equals(sopClassUid, "1.2.840.10008.5.1.4.1.1.77.1.4");
 
-				bool result = !listed;
-				return result;
+				return !listed;
 			}
 
 			/// <summary>
@@ -1780,8 +1763,7 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private static bool isPrivate(int tag)
 			{
-				bool result = (tag & 65536) > 0;
-				return result;
+				return (tag & 65536) > 0;
 			}
 
 			private static bool contains(int[] tags, int tag)
@@ -3497,8 +3479,7 @@ namespace lornevia.data.dicom
 
 			private static bool hasChildren(DataSet ga)
 			{
-				bool result = ga != null && ga.contains(Dicom.graphicAnnotationSequence);
-				return result;
+				return ga != null && ga.contains(Dicom.graphicAnnotationSequence);
 			}
 
 			/// <summary>
@@ -4327,8 +4308,7 @@ namespace lornevia.data.dicom
 
 			private static string DoubleDigitFormat(int val)
 			{
-				string result = (val > 9) ? ("" + val) : ("0" + val);
-				return result;
+				return (val > 9) ? ("" + val) : ("0" + val);
 			}
 
 			/// <summary>
@@ -4636,8 +4616,7 @@ namespace lornevia.data.dicom
 				dataSet.set(Dicom.referencedSopClassUid, classUid);
 				dataSet.set(Dicom.referencedSopInstanceUid, instanceUid);
 				
-				DataSet result = dataSet;
-				return result;
+				return dataSet;
 			}
 
 			private static void addFrameReference(DataSet imageRef, 
@@ -4676,8 +4655,7 @@ namespace lornevia.data.dicom
 					dataSet.set(render3Dseq);
 				}
 
-				DataSet result = dataSet;
-				return result;
+				return dataSet;
 			}
 
 			public void unReferenceImage(SequenceAttribute seq)
@@ -4794,8 +4772,7 @@ namespace lornevia.data.dicom
 
 			public bool contains(SequenceAttribute seq, DataSet set)
 			{
-				bool result = this.indexOf(seq, set) >= 0;
-				return result;
+				return this.indexOf(seq, set) >= 0;
 			}
 
 			public int indexOf(SequenceAttribute seq, DataSet set)
@@ -5075,8 +5052,7 @@ namespace lornevia.data.dicom
 					arrayList.add(studyState);
 				}
 
-				java.util.List result = arrayList;
-				return result;
+				return arrayList;
 			}
 
 			/// <summary>
@@ -5418,8 +5394,7 @@ namespace lornevia.data.dicom
 					}
 				}
 
-				java.util.List result = arrayList;
-				return result;
+				return arrayList;
 			}
 
 			private java.util.List getNew2DStates(DataNode state, 
@@ -5485,8 +5460,7 @@ namespace lornevia.data.dicom
 					}
 				}
 
-				java.util.List result = arrayList;
-				return result;
+				return arrayList;
 			}
 
 			/// <summary>

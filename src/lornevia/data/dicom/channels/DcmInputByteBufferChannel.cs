@@ -40,8 +40,7 @@ namespace lornevia.data.dicom.channels {
 			// its position too.
 			dcmInputByteBufferChannel.inner = inner;
 			dcmInputByteBufferChannel.location = uri;
-			DcmInputByteBufferChannel dcmInputByteBufferChannel1 = dcmInputByteBufferChannel;
-			return dcmInputByteBufferChannel1;
+			return dcmInputByteBufferChannel;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -105,8 +104,7 @@ namespace lornevia.data.dicom.channels {
 				// End of data is reported as -1, following the ReadableByteChannel contract.
 				num = -1;
 			}
-			int retInt = num;
-			return retInt;
+			return num;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -120,14 +118,12 @@ namespace lornevia.data.dicom.channels {
 			// Returns a view from absolute 0, which is the slice start only when the constructor
 			// was used.
 			returnBuffer.position(0);
-			ByteBuffer result = returnBuffer;
-			return result;
+			return returnBuffer;
 		}
 		
 		public override string ToString() {
 			var ccToStr = new java.lang.StringBuffer(com.ms.vjsharp.lang.ObjectImpl.jloToString(this)).append(" [pos=").append(this.inner.position()).append(" ,lim=").append(this.inner.limit()).append(']').ToString();
-			string result = ccToStr;
-			return result;
+			return ccToStr;
 		}
 	}
 }

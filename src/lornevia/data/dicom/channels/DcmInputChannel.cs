@@ -41,15 +41,13 @@ namespace lornevia.data.dicom.channels {
 		public override Object MemberwiseClone() {
 			// Called for its Java clone semantics before the CLR shallow copy is made.
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			Object retval = base.MemberwiseClone();
-			return retval;
+			return base.MemberwiseClone();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override String ToString() {
 			var hashCode = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			string result = hashCode;
-			return result;
+			return hashCode;
 		}
 	}
 }

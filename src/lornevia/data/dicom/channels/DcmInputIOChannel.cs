@@ -88,8 +88,7 @@ namespace lornevia.data.dicom.channels {
 				// An empty destination returns 0 without touching the source.
 				start = 0;
 			}
-			int result = start;
-			return result;
+			return start;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

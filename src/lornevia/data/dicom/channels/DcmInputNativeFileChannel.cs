@@ -123,8 +123,7 @@ namespace lornevia.data.dicom.channels {
 			} else {
 				start = 0;
 			}
-			int num2 = start;
-			return num2;
+			return start;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -152,8 +151,7 @@ namespace lornevia.data.dicom.channels {
 					num = -1;
 				}
 			}
-			int result = num;
-			return result;
+			return num;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

@@ -77,15 +77,13 @@ namespace lornevia.data.dicom.channels {
 				// At end of stream -1 is returned only if no bytes were copied into dst in this
 				// call; otherwise the number of bytes copied is returned.
 				if (count < 0) {
-					int num2 = (num - dst.remaining() > 0) ? (num - dst.remaining()) : count;
-					return num2;
+					return (num - dst.remaining() > 0) ? (num - dst.remaining()) : count;
 				}
 				dst.position((dst.position() + count));
 				more = dst.remaining() > 0;
 			}
 			// Returns the full requested count, since reaching here means dst was filled.
-			int retInt = num;
-			return retInt;
+			return num;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

@@ -47,8 +47,7 @@ namespace lornevia.data.dicom.codec {
 			// position and keeps its byte order.
 			dcmByteBufferBulk.buffer = source.slice().order(source.order());
 			dcmByteBufferBulk.syntax = syntax;
-			DcmByteBufferBulk dcmByteBufferBulk1 = dcmByteBufferBulk;
-			return dcmByteBufferBulk1;
+			return dcmByteBufferBulk;
 		}
 		
 		public static DcmByteBufferBulk master(ByteBuffer source, string syntax) {
@@ -56,8 +55,7 @@ namespace lornevia.data.dicom.codec {
 			// master keeps the caller's buffer object itself, position and limit included.
 			dcmByteBufferBulk.buffer = source;
 			dcmByteBufferBulk.syntax = syntax;
-			DcmByteBufferBulk dcmByteBufferBulk1 = dcmByteBufferBulk;
-			return dcmByteBufferBulk1;
+			return dcmByteBufferBulk;
 		}
 		
 		public virtual string getFileName() {
@@ -92,15 +90,13 @@ namespace lornevia.data.dicom.codec {
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
 		public virtual object MemberwiseClone() {
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object retval = base.MemberwiseClone();
-			return retval;
+			return base.MemberwiseClone();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override string ToString() {
 			var hashCode = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			string result = hashCode;
-			return result;
+			return hashCode;
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(34)]
@@ -174,8 +170,7 @@ namespace lornevia.data.dicom.codec {
 				} else {
 					num = 0;
 				}
-				int result = num;
-				return result;
+				return num;
 			}
 			
 			public virtual void write(long buffer, int count) {
@@ -191,15 +186,13 @@ namespace lornevia.data.dicom.codec {
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			public virtual object MemberwiseClone() {
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object retval = base.MemberwiseClone();
-				return retval;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString() {
 				var hashCode = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				string result = hashCode;
-				return result;
+				return hashCode;
 			}
 		}
 	}

@@ -91,8 +91,7 @@ namespace lornevia.data.dicom.codec
 		
 		virtual public System.String getFileName()
 		{
-			string res = input.uri();
-			return res;
+			return input.uri();
 		}
 		
 		virtual public BulkStream getStream()
@@ -104,14 +103,12 @@ namespace lornevia.data.dicom.codec
 		
 		virtual public DcmInputChannel getBulkChannel(int sframe, int eframe)
 		{
-			DcmInputChannel res = new BulkChannelImpl(this,sframe, eframe);
-			return res;
+			return new BulkChannelImpl(this,sframe, eframe);
 		}
 		
 		virtual public System.String getTransferSyntax()
 		{
-			System.String res = tscUid;
-			return res;
+			return tscUid;
 		}
 		
 		private bool isMappableInput()
@@ -157,21 +154,18 @@ namespace lornevia.data.dicom.codec
 					readToProvider();
 				}
 			}
-			Bulk[] res = bulks;
-			return res;
+			return bulks;
 		}
 		
 		private IllegalStateException error(java.lang.Exception e)
 		{
 			Logger.getLogger(ObjectImpl.getClass(this)).error(e);
-			IllegalStateException res = new IllegalStateException();
-			return res;
+			return new IllegalStateException();
 		}
 		
 		private bool fragmented()
 		{
-			bool res = dataLength == -1;
-			return res;
+			return dataLength == -1;
 		}
 		
 		[MethodImpl(MethodImplOptions.Synchronized)]
@@ -327,8 +321,7 @@ namespace lornevia.data.dicom.codec
 			[JavaFlags(1)]
 			public int getTag()
 			{
-				int res = tag;
-				return res;
+				return tag;
 			}
 			
 			public static int getItemlength()
@@ -400,14 +393,12 @@ namespace lornevia.data.dicom.codec
 			
 			public virtual System.String getTransferSyntax()
 			{
-                String result = owner.tscUid;
-				return result;
+                return owner.tscUid;
 			}
 			
 			public virtual System.String getFileName()
 			{
-                String result = owner.input.uri();
-				return result;
+                return owner.input.uri();
 			}
 
 
@@ -579,14 +570,12 @@ namespace lornevia.data.dicom.codec
 
 			public virtual System.String getFileName()
 			{
-                String result = owner.input.uri() == null ? "" : owner.input.uri();
-				return result;
+                return owner.input.uri() == null ? "" : owner.input.uri();
 			}
 			
 			public virtual System.String getTransferSyntax()
 			{
-                String result = owner.tscUid;
-				return result;
+                return owner.tscUid;
 			}
 
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -1014,8 +1003,7 @@ namespace lornevia.data.dicom.codec
 			
 			private int remaining()
 			{
-				int res = limit - position;
-				return res;
+				return limit - position;
 			}
 			
 			public void write(long buffer, int count)
@@ -1025,8 +1013,7 @@ namespace lornevia.data.dicom.codec
 			
 			public System.String getTransferSyntax()
 			{
-				System.String res = owner.tscUid;
-				return res;
+				return owner.tscUid;
 			}
 			
 			public bool hasNext()

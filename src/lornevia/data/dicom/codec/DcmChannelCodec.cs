@@ -644,8 +644,7 @@ namespace lornevia.data.dicom.codec
 			{
 				// 130816 keeps bit 16 and bits 8-15. The test requires an odd group and element
 				// 0x0010-0x00FF; for example, group 9, element 0x10 gives true.
-				bool retval = (((tag & 130816) == 65536) && ((tag & 255) != 0));
-				return retval;
+				return (((tag & 130816) == 65536) && ((tag & 255) != 0));
 			}
 
 			public bool isItem()

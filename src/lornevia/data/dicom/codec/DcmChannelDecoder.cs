@@ -51,8 +51,7 @@ namespace lornevia.data.dicom.codec
             private bool encapsulated;
             public bool isEncapsulated()
             {
-                bool result = encapsulated;
-                return result;
+                return encapsulated;
             }
             public PixelDataInfo(long fileOffset, bool encapsulated, long dataLength)
             {
@@ -62,18 +61,15 @@ namespace lornevia.data.dicom.codec
             }
             public bool isUndefinedLength()
             {
-                bool result = (dataLength == -1L);
-                return result;
+                return (dataLength == -1L);
             }
             public long getDataLength()
             {
-                long result = dataLength;
-                return result;
+                return dataLength;
             }
             public long getFileOffset()
             {
-                long result = fileOffset;
-                return result;
+                return fileOffset;
             }
         }
         private sealed class ElemStack
@@ -108,8 +104,7 @@ namespace lornevia.data.dicom.codec
                             this.currentEndOffset = parent.getFileOffset() + parent.getLength();
                     }
                 }
-                DataElement result = removed;
-                return result;
+                return removed;
             }
             public DataElement getLastSequence()
             {
@@ -156,8 +151,7 @@ namespace lornevia.data.dicom.codec
             }
             public bool isEmpty()
             {
-                bool result = this.elemStack.isEmpty();
-                return result;
+                return this.elemStack.isEmpty();
             }
             public ElemStack()
             {
@@ -415,18 +409,15 @@ namespace lornevia.data.dicom.codec
             sb.append(description);
             sb.append(" ,Current Element: ");
             sb.append(Integer.toHexString(current.getTag()));
-            string result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
         public DataElement getElement()
         {
-            DataElement returnType = current;
-            return returnType;
+            return current;
         }
         public long getFileOffset()
         {
-            long returnType = input.channelPosition();
-            return returnType;
+            return input.channelPosition();
         }
         public virtual void readElementValue()
         {

@@ -232,8 +232,7 @@ using lornevia.util;
                     }
                 }
             }
-            DcmChannelDirReader.DicomDirRecord result = new DcmChannelDirReader.DicomDirRecord(recordOffset, nextRecordOffset, recordInUse, childRefOffset, dirRecordType, recordData);
-            return result;
+            return new DcmChannelDirReader.DicomDirRecord(recordOffset, nextRecordOffset, recordInUse, childRefOffset, dirRecordType, recordData);
         }
         
         public DcmChannelDirReader() {
@@ -262,8 +261,7 @@ using lornevia.util;
             }
             
             public virtual DataElement getElement(int tag) {
-                DataElement result = (DataElement) tagMap.get(new Integer(tag));
-                return result;
+                return (DataElement) tagMap.get(new Integer(tag));
             }
             
             public virtual ArrayList getRecordData() {

@@ -44,20 +44,17 @@ namespace lornevia.data.dicom.codec
 		{
 			public override object state()
 			{
-				object result = null;
-				return result;
+				return null;
 			}
 
 			public override object identity()
 			{
-				object result = null;
-				return result;
+				return null;
 			}
 
 			public override bool isCompleted()
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 		}
 
@@ -75,8 +72,7 @@ namespace lornevia.data.dicom.codec
 
 			public virtual short getWaveformBits()
 			{
-				short result = waveformBits;
-				return result;
+				return waveformBits;
 			}
 
 		    public virtual void updateContext(int tag, object value)
@@ -129,8 +125,7 @@ namespace lornevia.data.dicom.codec
 
 			public short getAudioSampleFormat()
 			{
-				short result = audioSampleFormat;
-				return result;
+				return audioSampleFormat;
 			}
 
 			public void setAudioSampleFormat(short audioSampleFormat)
@@ -140,8 +135,7 @@ namespace lornevia.data.dicom.codec
 
 			public short getBitsAllocated()
 			{
-				short result = bitsAllocated;
-				return result;
+				return bitsAllocated;
 			}
 
 			public void setBitsAllocated(short bitsAllocated)
@@ -151,8 +145,7 @@ namespace lornevia.data.dicom.codec
 
 			public short getPixelRepresentation()
 			{
-				short result = pixelRepresentation;
-				return result;
+				return pixelRepresentation;
 			}
 
 			public void setPixelRepresentation(short pixelRepresentation)
@@ -162,8 +155,7 @@ namespace lornevia.data.dicom.codec
 
 			public ArrayList getCharacterSets()
 			{
-				ArrayList result = characterSets;
-				return result;
+				return characterSets;
 			}
 
 			public void setCharacterSets(ArrayList characterSets)
@@ -197,8 +189,7 @@ namespace lornevia.data.dicom.codec
 				clone.waveformBits = waveformBits;
 				clone.audioSampleFormat = audioSampleFormat;
 				clone.bitsAllocated = bitsAllocated;
-				object result = clone;
-				return result;
+				return clone;
 			}
 		}
 
@@ -224,14 +215,12 @@ namespace lornevia.data.dicom.codec
 
 			public virtual int getTag()
 			{
-				int result = tag;
-				return result;
+				return tag;
 			}
 
 			public virtual bool isCompleted()
 			{
-				bool result = completed;
-				return result;
+				return completed;
 			}
 
 			public virtual void setCompleted(bool completed)
@@ -241,8 +230,7 @@ namespace lornevia.data.dicom.codec
 
 			public virtual DataContext getDataContext()
 			{
-				DataContext result = dataContext;
-				return result;
+				return dataContext;
 			}
 
 			public virtual void setDataContext(DataContext dataContext)
@@ -287,8 +275,7 @@ namespace lornevia.data.dicom.codec
 
 			public override object identity()
 			{
-				object result = null;
-				return result;
+				return null;
 			}
 
 			private void clearQueue()
@@ -319,8 +306,7 @@ namespace lornevia.data.dicom.codec
 			{
 				lock(jobQueue)
 				{
-					bool result = jobQueue.isEmpty();
-					return result;
+					return jobQueue.isEmpty();
 				}
 			}
 
@@ -651,8 +637,7 @@ namespace lornevia.data.dicom.codec
 
             public virtual int getWriteState()
             {
-                int result = writeState;
-                return result;
+                return writeState;
             }
 
             /// <summary>
@@ -683,8 +668,7 @@ namespace lornevia.data.dicom.codec
 
 			public virtual object getOutput()
 			{
-				object result = output;
-				return result;
+				return output;
 			}
 
 			public virtual void doJob()
@@ -703,8 +687,7 @@ namespace lornevia.data.dicom.codec
 
 			public override object identity()
 			{
-				object result = null;
-				return result;
+				return null;
 			}
 		}
 
@@ -832,8 +815,7 @@ namespace lornevia.data.dicom.codec
 		private ArrayList getCharacterSets()
 		{
 			DcmChannelWriter writer = this;
-			ArrayList result = writer.getDataContext().getCharacterSets();
-			return result;
+			return writer.getDataContext().getCharacterSets();
 		}
 
 		/// <summary>
@@ -847,8 +829,7 @@ namespace lornevia.data.dicom.codec
 				return dataContext;
 			}
 			SequenceState dataContext_2 = (SequenceState)sequenceStack.getLast();
-			DataContext dataContext_1 = dataContext_2.getDataContext();
-			return dataContext_1;
+			return dataContext_2.getDataContext();
 		}
 
 		public static void encodeDataset(DataSet data, string syntax, WritableByteChannel output)
@@ -868,14 +849,12 @@ namespace lornevia.data.dicom.codec
 
         public static AsyncResult encodeImage(DataNode image, WritableByteChannel output)
 		{
-			AsyncResult result = new DcmChannelWriter(output).encodeObject(image, null);
-			return result;
+			return new DcmChannelWriter(output).encodeObject(image, null);
 		}
 
 		public static AsyncResult encodeComposite(DataSet data, string syntax, WritableByteChannel output)
 		{
-			AsyncResult result = encodeComposite(data, syntax, output, null);
-			return result;
+			return encodeComposite(data, syntax, output, null);
 		}
 
 		public static AsyncResult encodeComposite(DataSet data, string syntax, WritableByteChannel output, Executor executor)
@@ -979,23 +958,19 @@ namespace lornevia.data.dicom.codec
 		{
 		    if (bulk == null)
 			{
-				string result = null;
-				return result;
+				return null;
 			}
 			if (bulk is DeferredBulk)
 			{
-				string result_2 = ((DeferredBulk)bulk).getTransferSyntax();
-				return result_2;
+				return ((DeferredBulk)bulk).getTransferSyntax();
 			}
 			if (bulk is BulkMapping)
 			{
-				string result_1 = ((BulkMapping)bulk).getTransferSyntax();
-				return result_1;
+				return ((BulkMapping)bulk).getTransferSyntax();
 			}
             if (!(bulk is BulkStreaming))
                 throw new java.lang.IllegalStateException("Unknown bulk type:" + bulk.ToString());
-            string result_3 = ((BulkStreaming)bulk).getTransferSyntax();
-            return result_3;
+            return ((BulkStreaming)bulk).getTransferSyntax();
 		}
 
 		/// <summary>
@@ -1200,8 +1175,7 @@ namespace lornevia.data.dicom.codec
 					vr = ValueRepresentation.OW;
 				}
 			}
-			ValueRepresentation result = vr;
-			return result;
+			return vr;
 		}
 
 		/// <summary>
@@ -1264,8 +1238,7 @@ namespace lornevia.data.dicom.codec
 		{
             buffer.order(!("1.2.840.10008.1.2.2".Equals(bulk.getTransferSyntax()))?ByteOrder.LITTLE_ENDIAN:ByteOrder.BIG_ENDIAN);
             mappings.add(buffer);
-			ByteBuffer result = buffer;
-			return result;
+			return buffer;
 		}
 
 		private ByteBuffer wrap(BulkMapping map)
@@ -1273,8 +1246,7 @@ namespace lornevia.data.dicom.codec
 			DcmChannelWriter writer = this;
             // The releaser frees the mapped address when the wrapping buffer is disposed.
             ByteBuffer buffer = Platform.Nio.wrap(map.obtainAddress(), map.getLength(), new MappingReleaser(this, map));
-			ByteBuffer result = writer.append(buffer, map);
-			return result;
+			return writer.append(buffer, map);
 		}
 
 		private ByteBuffer copy(BulkStream stream)
@@ -1284,8 +1256,7 @@ namespace lornevia.data.dicom.codec
             ByteBuffer buffer = ByteBuffer.allocateDirect(length);
 			// The count returned by read() is not used. The buffer keeps the full stream length.
 			length = stream.read(Platform.Nio.address(buffer), length);
-			ByteBuffer result = writer.append(buffer, stream);
-			return result;
+			return writer.append(buffer, stream);
 		}
 
 		private void clean(ByteBuffer buffer)
