@@ -26,8 +26,7 @@ namespace lornevia.data.model {
 			/// the owner holds at that moment.
 			/// </summary>
 			public override Iterator iterator() {
-				Iterator result = owner.getRankedModuleDefinitions().iterator();
-				return result;
+				return owner.getRankedModuleDefinitions().iterator();
 			}
 
 			public RankedModuleIterable(BasicDataSetDefinition owner) {
@@ -46,8 +45,7 @@ namespace lornevia.data.model {
 			private BasicDataSetDefinition owner;
 
 			public override Iterator iterator() {
-				Iterator result = owner.getRankedDataSetDefinitions().iterator();
-				return result;
+				return owner.getRankedDataSetDefinitions().iterator();
 			}
 
 			public RankedDataSetIterable(BasicDataSetDefinition owner) {
@@ -75,13 +73,11 @@ namespace lornevia.data.model {
 
 		[JavaFlags(17)]
 		public DataSetDefinition get_Base() {
-			DataSetDefinition result = _base;
-			return result;
+			return _base;
 		}
 
 		public virtual DataSetDefinition getBase() {
-			var result = get_Base();
-			return result;
+			return get_Base();
 		}
 
 		/// <summary>
@@ -100,8 +96,7 @@ namespace lornevia.data.model {
 		}
 
 		public virtual DataSetDefinition getOrigin() {
-			var result = get_Origin();
-			return result;
+			return get_Origin();
 		}
 
 		[JavaFlags(0)]
@@ -111,13 +106,11 @@ namespace lornevia.data.model {
 
 		[JavaFlags(17)]
 		public DataSetDefinition get_Parent() {
-			DataSetDefinition result = _parent;
-			return result;
+			return _parent;
 		}
 
 		public virtual DataSetDefinition getParent() {
-			var result = get_Parent();
-			return result;
+			return get_Parent();
 		}
 
 		[JavaFlags(0)]
@@ -140,15 +133,13 @@ namespace lornevia.data.model {
 
 		[JavaFlags(17)]
 		public Iterable rankedModuleDefinitions() {
-			Iterable result = new RankedModuleIterable(this);
-			return result;
+			return new RankedModuleIterable(this);
 		}
 
 		public IEnumerable RankedModuleDefinitions {
 			[JavaFlags(20)]
 			get {
-				var result = (IEnumerable) rankedModuleDefinitions();
-				return result;
+				return (IEnumerable) rankedModuleDefinitions();
 			}
 		}
 
@@ -156,27 +147,23 @@ namespace lornevia.data.model {
 		/// Default has no ranked modules; the shared empty set is returned.
 		/// </summary>
 		public virtual Collection getRankedModuleDefinitions() {
-			Collection result = empty;
-			return result;
+			return empty;
 		}
 
 		[JavaFlags(17)]
 		public Iterable rankedDataSetDefinitions() {
-			Iterable result = new RankedDataSetIterable(this);
-			return result;
+			return new RankedDataSetIterable(this);
 		}
 
 		public IEnumerable RankedDataSetDefinitions {
 			[JavaFlags(20)]
 			get {
-				var result = (IEnumerable) rankedDataSetDefinitions();
-				return result;
+				return (IEnumerable) rankedDataSetDefinitions();
 			}
 		}
 
 		public virtual Collection getRankedDataSetDefinitions() {
-			Collection result = empty;
-			return result;
+			return empty;
 		}
 
 		/// <summary>
@@ -188,28 +175,23 @@ namespace lornevia.data.model {
 
 		[JavaFlags(17)]
 		public int get_Count() {
-			int result = size();
-			return result;
+			return size();
 		}
 
 		public virtual int size() {
-			int result = 0;
-			return result;
+			return 0;
 		}
 
 		public virtual bool contains(AttributeDefinition mad) {
-			var result = false;
-			return result;
+			return false;
 		}
 
 		public virtual Iterator iterator() {
-			Iterator result = empty.iterator();
-			return result;
+			return empty.iterator();
 		}
 
 		public virtual IEnumerator GetEnumerator() {
-			IEnumerator result = new Enumerator(iterator());
-			return result;
+			return new Enumerator(iterator());
 		}
 
 		public virtual void reconfigure(Stack path) {
@@ -219,8 +201,7 @@ namespace lornevia.data.model {
 		/// Nothing to rebuild by default, so the definition always reports itself as configured.
 		/// </summary>
 		public virtual bool isReconfigured() {
-			var result = true;
-			return result;
+			return true;
 		}
 
 		public virtual void invalidate() {
@@ -241,8 +222,7 @@ namespace lornevia.data.model {
 			if (getParent() != null) {
 				text.append(getParent().getName());
 			}
-			string result = text.ToString();
-			return result;
+			return text.ToString();
 		}
 	}
 }

@@ -89,8 +89,7 @@ namespace lornevia.data.model
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -132,8 +131,7 @@ namespace lornevia.data.model
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -208,8 +206,7 @@ namespace lornevia.data.model
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -357,8 +354,7 @@ namespace lornevia.data.model
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -644,8 +640,7 @@ namespace lornevia.data.model
 
 		public override bool hasAttributes()
 		{
-			bool result = this.type.Equals(XPathNodeType.Element);
-			return result;
+			return this.type.Equals(XPathNodeType.Element);
 		}
 
 		/// <summary>

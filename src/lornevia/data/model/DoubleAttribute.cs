@@ -17,8 +17,7 @@ namespace lornevia.data.model {
 		[JavaInterfaces("1;lornevia/data/model/DoubleAttribute+Formatter;")]
 		public class DefaultFormatter : Formatter {
 			public virtual string toString(double value) {
-				string result = Double.toString(value);
-				return result;
+				return Double.toString(value);
 			}
 
 			public DefaultFormatter() {
@@ -27,14 +26,12 @@ namespace lornevia.data.model {
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;"), JavaFlags(4227077)]
 			public virtual object MemberwiseClone() {
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString() {
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -147,14 +144,12 @@ namespace lornevia.data.model {
 
 		[JavaFlags(4)]
 		public override int capacity() {
-			int result = values.Length;
-			return result;
+			return values.Length;
 		}
 
 		[JavaFlags(4)]
 		public override object inner() {
-			object result = values;
-			return result;
+			return values;
 		}
 
 		/// <summary>
@@ -180,8 +175,7 @@ namespace lornevia.data.model {
 		}
 
 		public override object getAt(int i) {
-			object result = new Double(get(i));
-			return result;
+			return new Double(get(i));
 		}
 
 		public override void setAt(int i, object value) {
@@ -193,8 +187,7 @@ namespace lornevia.data.model {
 			if (i >= _count) {
 				throw new IndexOutOfBoundsException();
 			}
-			double result = values[i];
-			return result;
+			return values[i];
 		}
 
 		public void set(int i, double value) {
@@ -316,13 +309,11 @@ namespace lornevia.data.model {
 		}
 
 		public override int typeCode() {
-			int result = 128;
-			return result;
+			return 128;
 		}
 
 		public override object MemberwiseClone() {
-			object result = new DoubleAttribute(this);
-			return result;
+			return new DoubleAttribute(this);
 		}
 
 		/// <summary>
@@ -363,8 +354,7 @@ namespace lornevia.data.model {
 				}
 				countOrder = (sbyte) equality;
 			}
-			int result = countOrder;
-			return result;
+			return countOrder;
 		}
 
 		public override string toXmlString() {
@@ -408,18 +398,15 @@ namespace lornevia.data.model {
 		}
 
 		public override DataAttribute wrap(object o) {
-			DataAttribute result = wrap((double[]) o);
-			return result;
+			return wrap((double[]) o);
 		}
 
 		public override DataAttribute wrap(object o, int count) {
-			DataAttribute result = wrap((double[]) o, count);
-			return result;
+			return wrap((double[]) o, count);
 		}
 
 		public DoubleAttribute wrap(double[] value) {
-			DoubleAttribute result = wrap(value, value == null ? 0 : value.Length);
-			return result;
+			return wrap(value, value == null ? 0 : value.Length);
 		}
 
 		/// <summary>
@@ -439,8 +426,7 @@ namespace lornevia.data.model {
 				dbNull = false;
 			}
 			raiseChangedEvent();
-			DoubleAttribute result = this;
-			return result;
+			return this;
 		}
 
 		[JavaFlags(12)]

@@ -43,21 +43,18 @@ namespace lornevia.data.model {
 		}
 
 		public virtual string getName() {
-			var result = _name;
-			return result;
+			return _name;
 		}
 
 		public virtual Infoset getInfoset() {
-			Infoset result = _infoset;
-			return result;
+			return _infoset;
 		}
 
 		/// <summary>
 		/// Qualified name is the infoset namespace prefix, a colon and the local name.
 		/// </summary>
 		public virtual string getQName() {
-			var result = new StringBuffer().append(_infoset.getInfospace().getPrefix(_infoset.getNamespace())).append(":").append(_name).ToString();
-			return result;
+			return new StringBuffer().append(_infoset.getInfospace().getPrefix(_infoset.getNamespace())).append(":").append(_name).ToString();
 		}
 
 		/// <summary>
@@ -66,38 +63,33 @@ namespace lornevia.data.model {
 		public string Name {
 			[JavaFlags(17)]
 			get {
-				var result = getQName();
-				return result;
+				return getQName();
 			}
 		}
 
 		public string LocalName {
 			[JavaFlags(17)]
 			get {
-				var result = _name;
-				return result;
+				return _name;
 			}
 		}
 
 		public Infoset Infoset {
 			[JavaFlags(17)]
 			get {
-				Infoset result = _infoset;
-				return result;
+				return _infoset;
 			}
 		}
 
 		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;"), JavaFlags(4227077)]
 		public virtual object MemberwiseClone() {
 			ObjectImpl.clone(this);
-			var result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
 		public override string ToString() {
-			var result = ObjectImpl.jloToString(this);
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -107,14 +107,12 @@ namespace lornevia.data.model {
 
 		[JavaFlags(4)]
 		public override int capacity() {
-			int result = values.Length;
-			return result;
+			return values.Length;
 		}
 
 		[JavaFlags(4)]
 		public override object inner() {
-			object result = values;
-			return result;
+			return values;
 		}
 
 		public override void set(object val) {
@@ -137,8 +135,7 @@ namespace lornevia.data.model {
 
 		public override object getAt(int i) {
 			// Values are boxed as Double, not Float, widening the stored float.
-			object result = new java.lang.Double(get(i));
-			return result;
+			return new java.lang.Double(get(i));
 		}
 
 		public override void setAt(int i, object value) {
@@ -149,8 +146,7 @@ namespace lornevia.data.model {
 			if (i >= _count) {
 				throw new IndexOutOfBoundsException();
 			}
-			double result = values[i];
-			return result;
+			return values[i];
 		}
 
 		public void set(int i, double value) {
@@ -269,13 +265,11 @@ namespace lornevia.data.model {
 		}
 
 		public override int typeCode() {
-			int result = 64;
-			return result;
+			return 64;
 		}
 
 		public override object MemberwiseClone() {
-			object result = new FloatAttribute(this);
-			return result;
+			return new FloatAttribute(this);
 		}
 
 		public override int compareTo(object value) {
@@ -312,8 +306,7 @@ namespace lornevia.data.model {
 				}
 				countOrder = (sbyte) equality;
 			}
-			int result = countOrder;
-			return result;
+			return countOrder;
 		}
 
 		public override string toXmlString() {
@@ -357,18 +350,15 @@ namespace lornevia.data.model {
 		}
 
 		public override DataAttribute wrap(object o) {
-			DataAttribute result = wrap((float[]) o);
-			return result;
+			return wrap((float[]) o);
 		}
 
 		public override DataAttribute wrap(object o, int count) {
-			DataAttribute result = wrap((float[]) o, count);
-			return result;
+			return wrap((float[]) o, count);
 		}
 
 		public FloatAttribute wrap(float[] value) {
-			FloatAttribute result = wrap(value, value == null ? 0 : value.Length);
-			return result;
+			return wrap(value, value == null ? 0 : value.Length);
 		}
 
 		/// <summary>
@@ -388,8 +378,7 @@ namespace lornevia.data.model {
 				dbNull = false;
 			}
 			raiseChangedEvent();
-			FloatAttribute result = this;
-			return result;
+			return this;
 		}
 	}
 }

@@ -67,13 +67,11 @@ namespace lornevia.data.model {
 		}
 
 		public override Collection getRankedModuleDefinitions() {
-			Collection result = Collections.unmodifiableSet(modules);
-			return result;
+			return Collections.unmodifiableSet(modules);
 		}
 
 		public override Collection getRankedDataSetDefinitions() {
-			Collection result = Collections.unmodifiableSet(datasets);
-			return result;
+			return Collections.unmodifiableSet(datasets);
 		}
 
 		/// <summary>
@@ -88,18 +86,15 @@ namespace lornevia.data.model {
 		}
 
 		public override int size() {
-			int result = attributes.size();
-			return result;
+			return attributes.size();
 		}
 
 		public virtual bool contains(ModuleAttributeDefinition mad) {
-			var result = attributes.contains(mad);
-			return result;
+			return attributes.contains(mad);
 		}
 
 		public override Iterator iterator() {
-			Iterator result = attributes.iterator();
-			return result;
+			return attributes.iterator();
 		}
 
 		/// <summary>
@@ -156,8 +151,7 @@ namespace lornevia.data.model {
 		}
 
 		public override bool isReconfigured() {
-			bool result = configured;
-			return result;
+			return configured;
 		}
 
 		public override void invalidate() {

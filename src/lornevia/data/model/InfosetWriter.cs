@@ -316,8 +316,7 @@ namespace lornevia.data.model
 
 		public static string formatTag(AttributeDefinition dad)
 		{
-			string result = formatTag(dad.getTag());
-			return result;
+			return formatTag(dad.getTag());
 		}
 	}
 }

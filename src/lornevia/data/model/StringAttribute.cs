@@ -112,8 +112,7 @@ namespace lornevia.data.model
 		}
 
 		public override Object getAt(int i) {
-			var retValue = @get(i);
-			return retValue;
+			return @get(i);
 		}
 
 		public override void setAt(int i, Object value) {
@@ -139,8 +138,7 @@ namespace lornevia.data.model
 			if (i >= _count) {
 				throw new IndexOutOfBoundsException();
 			}
-			String retValue = cz[i];
-            return retValue;
+			return cz[i];
 		}
 
 		public void @set(int i, String value) {
@@ -383,8 +381,7 @@ namespace lornevia.data.model
 		}
 
 		public StringAttribute wrap(String[] value) {
-			StringAttribute result = wrap(value, value == null ? 0 : value.Length);
-			return result;
+			return wrap(value, value == null ? 0 : value.Length);
 		}
 
 		/// <summary>

@@ -37,8 +37,7 @@ namespace lornevia.data.model {
 			}
 
 			public bool hasNext() {
-				bool result = pending;
-				return result;
+				return pending;
 			}
 
 			/// <summary>
@@ -50,8 +49,7 @@ namespace lornevia.data.model {
 					throw new NoSuchElementException();
 				}
 				pending = false;
-				Object result = this;
-				return result;
+				return this;
 			}
 
 			public void remove() {
@@ -263,8 +261,7 @@ namespace lornevia.data.model {
         /// <param name="o">The object.</param>
         /// <returns>bool.</returns>
 		public override bool isElement(Object o) {
-			bool result = o is DataEntity;
-			return result;
+			return o is DataEntity;
 		}
 
         /// <summary>
@@ -273,8 +270,7 @@ namespace lornevia.data.model {
         /// <param name="o">The object.</param>
         /// <returns>string.</returns>
 		public override String getElementName(Object o) {
-			String result = ((DataEntity) o).localName();
-			return result;
+			return ((DataEntity) o).localName();
 		}
 
         /// <summary>
@@ -283,8 +279,7 @@ namespace lornevia.data.model {
         /// <param name="o">The object.</param>
         /// <returns>string.</returns>
 		public override String getElementNamespaceUri(Object o) {
-			String result = ((DataEntity) o).@namespace();
-			return result;
+			return ((DataEntity) o).@namespace();
 		}
 
         /// <summary>
@@ -293,8 +288,7 @@ namespace lornevia.data.model {
         /// <param name="o">The object.</param>
         /// <returns>string.</returns>
 		public override String getElementQName(Object o) {
-			String result = ((DataEntity) o).name();
-			return result;
+			return ((DataEntity) o).name();
 		}
 
         /// <summary>
@@ -305,8 +299,7 @@ namespace lornevia.data.model {
 		public override String getElementStringValue(Object o) {
 			// An element's string value is its XML serialization rather than the concatenation of
 			// its descendants.
-			String result = ((DataEntity) o).toXmlString();
-			return result;
+			return ((DataEntity) o).toXmlString();
 		}
 
         /// <summary>
@@ -315,8 +308,7 @@ namespace lornevia.data.model {
         /// <param name="o">The object.</param>
         /// <returns>bool.</returns>
 		public override bool isText(Object o) {
-			bool result = o is TextNodeIterator;
-			return result;
+			return o is TextNodeIterator;
 		}
 
         /// <summary>
@@ -327,8 +319,7 @@ namespace lornevia.data.model {
         public override String getTextStringValue(Object o) {
 			// Text value uses the backslash-joined form. For example, values A and B read as
 			// "A\B".
-			String result = ((TextNodeIterator) o).inner.toDcmString();
-			return result;
+			return ((TextNodeIterator) o).inner.toDcmString();
 		}
 
         /// <summary>
@@ -358,8 +349,7 @@ namespace lornevia.data.model {
 		    if (contextNode is Document) {
 		        return new SingleNodeIterator(((Document) contextNode).node);
 		    }
-		    Iterator result = nullIterator;
-		    return result;
+		    return nullIterator;
 		}
 
         /// <summary>
@@ -371,8 +361,7 @@ namespace lornevia.data.model {
         {
             // Only DataNode has a parent; a root returns its null parent, which gives an empty
             // iteration.
-            Iterator result = !(contextNode is DataNode) ? nullIterator : new SingleNodeIterator(((DataNode) contextNode).getParent());
-			return result;
+            return !(contextNode is DataNode) ? nullIterator : new SingleNodeIterator(((DataNode) contextNode).getParent());
 		}
 
         /// <summary>
@@ -392,8 +381,7 @@ namespace lornevia.data.model {
 		        contextNode = dataNode.getParent();
 		    }
 
-		    Object result = new Document(contextNode);
-			return result;
+		    return new Document(contextNode);
 		}
 
         /// <summary>
@@ -404,8 +392,7 @@ namespace lornevia.data.model {
         /// <returns>string.</returns>
 		public override String translateNamespacePrefixToUri(String prefix, Object o) 
         {
-			string result = translateNamespacePrefixToUri( prefix );
-			return result;
+			return translateNamespacePrefixToUri( prefix );
 		}
 
         /// <summary>
@@ -414,8 +401,7 @@ namespace lornevia.data.model {
         /// <param name="prefix">The prefix.</param>
         /// <returns>string.</returns>
 		public String translateNamespacePrefixToUri(String prefix) {
-			string result = expr.translateNamespacePrefixToUri(prefix);
-			return result;
+			return expr.translateNamespacePrefixToUri(prefix);
 		}
 
         /// <summary>
@@ -424,8 +410,7 @@ namespace lornevia.data.model {
         /// <param name="o">The object.</param>
         /// <returns>bool.</returns>
 		public override bool isDocument(Object o) {
-			bool result = o is Document;
-			return result;
+			return o is Document;
 		}
 
         /// <summary>
@@ -435,8 +420,7 @@ namespace lornevia.data.model {
         /// <returns>string.</returns>
 		public override String getAttributeName(Object o)
         {
-		    string result = "";
-			return result;
+		    return "";
 		}
 
         /// <summary>
@@ -446,8 +430,7 @@ namespace lornevia.data.model {
         /// <returns>string.</returns>
         public override String getAttributeNamespaceUri(Object o) 
         {
-            string result = "";
-			return result;
+            return "";
 		}
 
         /// <summary>
@@ -457,8 +440,7 @@ namespace lornevia.data.model {
         /// <returns>string.</returns>
 		public override String getAttributeQName(Object o)
         {
-            string result = "";
-			return result;
+            return "";
 		}
 
         /// <summary>
@@ -468,8 +450,7 @@ namespace lornevia.data.model {
         /// <returns>string.</returns>
 		public override String getAttributeStringValue(Object o)
         {
-            string result = "";
-			return result;
+            return "";
 		}
 
         /// <summary>
@@ -479,8 +460,7 @@ namespace lornevia.data.model {
         /// <returns>string.</returns>
 		public override String getCommentStringValue( Object o )
         {
-            string result = "";
-			return result;
+            return "";
 		}
 
         /// <summary>
@@ -490,8 +470,7 @@ namespace lornevia.data.model {
         /// <returns>Iterator.</returns>
 		public override Iterator getAttributeAxisIterator(Object contextNode)
         {
-            Iterator result = null;
-			return result;
+            return null;
 		}
 
         /// <summary>
@@ -501,8 +480,7 @@ namespace lornevia.data.model {
         /// <returns>Iterator.</returns>
 		public override Iterator getNamespaceAxisIterator(Object contextNode)
         {
-		    Iterator result = null;
-			return result;
+		    return null;
 		}
 
         /// <summary>
@@ -512,8 +490,7 @@ namespace lornevia.data.model {
         /// <returns>string.</returns>
         public override String getNamespacePrefix(Object o) 
         {
-            string result = "";
-			return result;
+            return "";
 		}
 
         /// <summary>
@@ -523,8 +500,7 @@ namespace lornevia.data.model {
         /// <returns>string.</returns>
 		public override String getNamespaceStringValue(Object o)
         {
-            string result = "";
-			return result;
+            return "";
 		}
 
         /// <summary>
@@ -534,8 +510,7 @@ namespace lornevia.data.model {
         /// <returns>bool.</returns>
 		public override bool isAttribute(Object o)
         {
-            bool result = false;
-			return result;
+            return false;
 		}
 
         /// <summary>
@@ -545,8 +520,7 @@ namespace lornevia.data.model {
         /// <returns>bool.</returns>
 		public override bool isComment(Object o) 
         {
-            bool result = false;
-			return result;
+            return false;
 		}
 
         /// <summary>
@@ -556,8 +530,7 @@ namespace lornevia.data.model {
         /// <returns>bool.</returns>
 		public override bool isNamespace(Object o)
         {
-            bool result = false;
-			return result;
+            return false;
 		}
 
         /// <summary>
@@ -567,8 +540,7 @@ namespace lornevia.data.model {
         /// <returns>bool.</returns>
 		public override bool isProcessingInstruction(Object o)
         {
-            bool result = false;
-			return result;
+            return false;
 		}
 
         /// <summary>
@@ -617,8 +589,7 @@ namespace lornevia.data.model {
 			}
 
 			public Object next() {
-				Object result = inner.next();
-				return result;
+				return inner.next();
 			}
 
 			public void remove() {
@@ -641,8 +612,7 @@ namespace lornevia.data.model {
 			}
 
 			public bool hasNext() {
-				bool retValue = node != null;
-				return retValue;
+				return node != null;
 			}
 
 			public Object next() {
@@ -673,8 +643,7 @@ namespace lornevia.data.model {
 			}
 			
 			public virtual bool hasNext() {
-				bool result = false;
-				return result;
+				return false;
 			}
 
 			public virtual Object next() {
