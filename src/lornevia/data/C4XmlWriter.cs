@@ -755,9 +755,7 @@ namespace lornevia.data
 
             public virtual DataLoader loader()
             {
-                DataLoader exp;
-                exp = dq;
-                return exp;
+                return dq;
             }
 
             public override void resolveBulk(DataCluster cluster, DataNode node)

@@ -356,9 +356,7 @@ namespace lornevia.data
 		/// </returns>
 		public virtual int position()
 		{
-			int R_a;
-			R_a=provider.position();
-			return R_a;
+			return provider.position();
 		}
 
 		/// <summary>Gets the length of the bulk's underlying provider.

@@ -54,9 +54,7 @@ namespace lornevia.data.model
 		{
 			get
 			{
-				DataNodeList tmpDataNodeList;
-				tmpDataNodeList = inner;
-				return tmpDataNodeList;
+				return inner;
 			}
 			
 		}
@@ -64,9 +62,7 @@ namespace lornevia.data.model
 		{
 			get
 			{
-				DataNode tmpDataNode;
-				tmpDataNode = _parent;
-				return tmpDataNode;
+				return _parent;
 			}
 			
 			set
@@ -244,9 +240,7 @@ namespace lornevia.data.model
 							p = p.getParent();
 						}
 					}
-					DataAttribute tmpDataAttribute;
-					tmpDataAttribute = attr;
-					return tmpDataAttribute;
+					return attr;
 				}
 				
 			}

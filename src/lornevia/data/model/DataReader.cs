@@ -10,25 +10,19 @@ public sealed partial class DataReader
  [cor::JavaThrownExceptions("2;java/text/ParseException;java/io/IOException;")]
  public static DataEntity read(java.io.Reader reader, DataReader.Relay relay, Infospace infospace)
   {
-   DataEntity s;
-   s = read(new lornevia.xml.XmlReader(reader), relay, infospace);
-   return s;
+   return read(new lornevia.xml.XmlReader(reader), relay, infospace);
   }
  
  [cor::JavaThrownExceptions("2;java/text/ParseException;java/io/IOException;")]
  public static DataEntity read(java.io.Reader reader, Infospace infospace)
   {
-   DataEntity s;
-   s = read(reader, null, infospace);
-   return s;
+   return read(reader, null, infospace);
   }
  
  [cor::JavaThrownExceptions("2;java/text/ParseException;java/io/IOException;")]
  public static DataEntity read(java.io.Reader reader, DataReader.Relay relay)
   {
-   DataEntity s;
-   s = read(reader, relay, null);
-   return s;
+   return read(reader, relay, null);
   }
  
  [cor::JavaThrownExceptions("1;java/text/ParseException;")]
@@ -44,17 +38,13 @@ public sealed partial class DataReader
  [cor::JavaThrownExceptions("1;java/text/ParseException;")]
  public static DataEntity read(XmlReader reader, Infospace infospace)
   {
-   DataEntity s;
-   s = read(reader, null, infospace);
-   return s;
+   return read(reader, null, infospace);
   }
  
  [cor::JavaThrownExceptions("1;java/text/ParseException;")]
  public static DataEntity read(XmlReader reader, DataReader.Relay relay)
   {
-   DataEntity s;
-   s = read(reader, relay, null);
-   return s;
+   return read(reader, relay, null);
   }
  private DataReader(XmlReader reader, DataReader.Relay relay, Infospace infospace)
   { if(reader == null) throw new java.lang.IllegalArgumentException();
