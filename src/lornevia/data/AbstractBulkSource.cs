@@ -98,7 +98,7 @@ namespace lornevia.data
 		public static lornevia.data.model.Bulk source(lornevia.data.model.DataSet host) {
 			// Prefers the bulk under 536940669 and falls back to 2145386512, the key couple
 			// writes. A null host gives null.
-			return host == null?null:host.getBulkAt(host.contains(Dicom.framePixelData)?536940669:2145386512, 0, null);
+			return host == null?null:host.getBulkAt(host.contains(Dicom.framePixelData)?Dicom.framePixelData:Dicom.pixelData, 0, null);
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		virtual public void  provide(lornevia.data.model.Bulk source) {

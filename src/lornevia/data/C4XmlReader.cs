@@ -357,7 +357,7 @@ namespace lornevia.data
 
 			private System.String getSopClass(C4XmlReader.Parser.Element element)
 			{
-				System.String sopClass = (System.String) element.map[524310];
+				System.String sopClass = (System.String) element.map[Dicom.sopClassUid];
 				if (sopClass == null)
 				{
 					sopClass = "";
@@ -522,7 +522,7 @@ namespace lornevia.data
 					System.String nof;
 					// An image counts as multi-frame when it has frame children or when the tag at
 					// this key is present with any value.
-					return (frames != null && frames.Count > 0) || (nof = (System.String)map[(System.Int32) 2621448]) != null;
+					return (frames != null && frames.Count > 0) || (nof = (System.String)map[(System.Int32) Dicom.numberOfFrames]) != null;
 				}
 
 				public System.Collections.ArrayList frames;
@@ -824,7 +824,7 @@ namespace lornevia.data
 			{
 				// Frames and images keep their bulk under different tags. Deferred bulk also
 				// enables the content refiner.
-				node.set(String.Equals(Dicom.Frame, node.name()) ? 536940669 : 2145386512, bulk);
+				node.set(String.Equals(Dicom.Frame, node.name()) ? Dicom.framePixelData : Dicom.pixelData, bulk);
 				if (bulk is DeferredBulk)
 				{
 					SoftcopyPresentation.enableContentRefiner(node);

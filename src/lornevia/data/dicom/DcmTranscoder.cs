@@ -360,7 +360,7 @@ namespace lornevia.data.dicom
 				_tRasterOptions.setBitsPerPixel(bitsStored);
 				_tRasterOptions.setSkip(bitsAllocated - bitsStored);
 			}
-			_tRasterOptions.add(2621446, _planarConfiguration);
+			_tRasterOptions.add(Dicom.planarConfiguration, _planarConfiguration);
 			Integer photo = (Integer)_photoMap.get(_photometricInterpretation);
 			// An unknown photometric interpretation is treated as monochrome.
 			if (photo == null)

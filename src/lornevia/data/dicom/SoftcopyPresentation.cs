@@ -933,8 +933,8 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private void copyPresentationLUT(DataNode source, DataNode state)
 			{
-				int tag = 542113808;
-				int tag2 = 542113824;
+				int tag = Dicom.presentationLutSequence;
+				int tag2 = Dicom.presentationLutShape;
 				if (!source.contains(tag) && !source.contains(tag2))
 				{
 				}
@@ -989,8 +989,8 @@ namespace lornevia.data.dicom
 			/// </summary>
 			private void copyModalityLUT(DataNode source, DataNode state)
 			{
-				int tag = 2633728;
-				int tag2 = 2625618;
+				int tag = Dicom.modalityLutSequence;
+				int tag2 = Dicom.rescaleIntercept;
 				if (!source.contains(tag) && !source.contains(tag2))
 				{
 				}
@@ -2009,7 +2009,7 @@ namespace lornevia.data.dicom
 					dataSet = infospace.createDataSet(Dicom.VOIGLTrafo);
 					if (!hasPresentationState && 
 						SoftcopyPresentation.Provider.isValidLUTSequence(
-						image, 2633744))
+						image, Dicom.voiLutSequence))
 					{
 						sequenceAttribute = (SequenceAttribute)
 							image.get(Dicom.voiLutSequence);
@@ -2125,7 +2125,7 @@ namespace lornevia.data.dicom
 						// only when no referenced state was applied and the width is at least 1.
 						if (!hasPresentationState && 
 							image.contains(Dicom.windowWidth) && 
-							!image.isDBNull(2625617))
+							!image.isDBNull(Dicom.windowWidth))
 						{
 							double[] array = 
 								(double[])image.get(Dicom.windowWidth).toArray();
@@ -2196,11 +2196,11 @@ namespace lornevia.data.dicom
 					// Pixel aspect ratio is written only when no usable pixel spacing exists; an
 					// all-zero spacing counts as empty.
 					if (SoftcopyPresentation.Provider.isEmptyValue(
-						dataSet, 7340289, 2))
+						dataSet, Dicom.presentationPixelSpacing, 2))
 					{
 						int[] aspectRatio = new int[] { 1, 1 };
 						if (!SoftcopyPresentation.Provider.isEmptyValue(
-							image, 2621492, 2))
+							image, Dicom.pixelAspectRatio, 2))
 						{
 							aspectRatio = (int[])image.get(Dicom.pixelAspectRatio).toArray();
 						}
@@ -2257,7 +2257,7 @@ namespace lornevia.data.dicom
 				if (!state.contains(Dicom.presentationLutSequence) && 
 					!state.contains(Dicom.presentationLutShape))
 				{
-					state.add(542113824, IDENTITY);
+					state.add(Dicom.presentationLutShape, IDENTITY);
 				}
 
 				// Overlay planes must be appended before visibility and layer checks, because both
@@ -3290,8 +3290,8 @@ namespace lornevia.data.dicom
 			private static void mergePresentationLUT(DataNode source, 
 				DataNode dest)
 			{
-				int tag = 542113808;
-				int tag2 = 542113824;
+				int tag = Dicom.presentationLutSequence;
+				int tag2 = Dicom.presentationLutShape;
 				if (!source.contains(tag) && !source.contains(tag2))
 				{
 				}
@@ -4327,7 +4327,7 @@ namespace lornevia.data.dicom
 						SoftcopyPresentation.Provider.DoubleDigitFormat(
 						instance.get(5));
 					
-					state.add(7340162, text);
+					state.add(Dicom.presentationCreationDate, text);
 				}
 
 				if (!state.contains(Dicom.presentationCreationTime))
@@ -4343,12 +4343,12 @@ namespace lornevia.data.dicom
 						SoftcopyPresentation.Provider.DoubleDigitFormat(
 						instance2.get(13));
 					
-					state.add(7340163, val);
+					state.add(Dicom.presentationCreationTime, val);
 				}
 
 				if (!state.contains(Dicom.presentationLutSequence) && !state.contains(Dicom.presentationLutShape))
 				{
-					state.add(542113824, IDENTITY);
+					state.add(Dicom.presentationLutShape, IDENTITY);
 				}
 
 				if (!state.contains(Dicom.graphicAnnotationSequence) && !state.contains(Dicom.overlayPlaneSequence))
@@ -5375,10 +5375,10 @@ namespace lornevia.data.dicom
 								Dicom.seriesInstanceUid, 0, seriesUid);
 
 							seriesReference.add(
-								537350411, pseudoImageRef);
+								Dicom.referencedPseudoImageSequence, pseudoImageRef);
 
 							newState.add(
-								537350410, seriesReference);
+								Dicom.referencedPseudoSeriesSequence, seriesReference);
 
 							arrayList.add(newState);
 						}
@@ -5443,7 +5443,7 @@ namespace lornevia.data.dicom
 									createDataSet(Dicom.PresentationState);
 
                                 newState.
-									add(528704, imageRef);
+									add(Dicom.referencedImageSequence, imageRef);
 								
 								arrayList.add(newState);
 							}

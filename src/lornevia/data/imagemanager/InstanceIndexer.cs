@@ -400,8 +400,8 @@ namespace lornevia.data.imagemanager
 					reader = new DcmReader();
 					if (detailLevel == 2)
 					{
-						reader.setTags(new int[] { 537350276 });
-						reader.setMaxTag(537350276);
+						reader.setTags(new int[] { Dicom.fullFidelityHeader });
+						reader.setMaxTag(Dicom.fullFidelityHeader);
 					}
 					else if (detailLevel == 4)
 					{
@@ -425,7 +425,7 @@ namespace lornevia.data.imagemanager
 					else
 					{
 						// The default branch covers detail 0 and any unknown value.
-						reader.setTags(new int[] { 0, 537350276 });
+						reader.setTags(new int[] { 0, Dicom.fullFidelityHeader });
 					}
 				}
 				return reader;
@@ -571,9 +571,9 @@ namespace lornevia.data.imagemanager
 					ObjectImpl.getClass(a);
 				}
 				DataSet data = a.dicom.createDataSet("Image");
-				data.add(524312, sopInstanceUid);
-				data.add(524310, sopClassUid);
-				data.add(131088, transferSyntax);
+				data.add(Dicom.sopInstanceUid, sopInstanceUid);
+				data.add(Dicom.sopClassUid, sopClassUid);
+				data.add(Dicom.transferSyntaxUid, transferSyntax);
 				dataUri = a.schema.createDataReference(new InstanceComposite(data), a.db);
 				// The target is opened, wrapped in a media stream with its own meta header, and
 				// the opening handle closed at once; writes then go through mediaSink.

@@ -708,7 +708,7 @@ namespace lornevia.data.dicom.codec
          else
          {
             DataElement pixelData = new DataElement();
-            pixelData.setTag(2145386512);
+            pixelData.setTag(Dicom.pixelData);
             pixelData.setVr(16975);
             pixelData.setValue(icon);
             writeNext(pixelData, false, false);

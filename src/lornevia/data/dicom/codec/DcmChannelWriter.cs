@@ -1149,7 +1149,7 @@ namespace lornevia.data.dicom.codec
 					{
 						switch (tag)
 						{
-							case Dicom.waveformPaddingValue: case 1409290256: case 1409286418: case 1409286416:
+							case Dicom.waveformPaddingValue: case Dicom.waveformData: case Dicom.channelMaximumValue: case Dicom.channelMinimumValue:
 							{
 								vr = writer.getDataContext().getWaveformBits() <= 8?ValueRepresentation.OB:ValueRepresentation.OW;
 								break;
