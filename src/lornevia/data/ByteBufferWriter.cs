@@ -75,8 +75,7 @@ namespace lornevia.data
 
 		override public System.String ToString()
 		{
-			System.String str = new System.Text.StringBuilder(ObjectImpl.jloToString(this)).Append(" [pos=").Append(bp.position()).Append(']').ToString();
-			return str;
+			return new System.Text.StringBuilder(ObjectImpl.jloToString(this)).Append(" [pos=").Append(bp.position()).Append(']').ToString();
 		}
 
 		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

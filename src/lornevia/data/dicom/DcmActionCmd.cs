@@ -35,8 +35,7 @@ namespace lornevia.data.dicom
 
         public override string ToString()
         {
-            string text = "N-Action";
-            return text;
+            return "N-Action";
         }
     }
 }

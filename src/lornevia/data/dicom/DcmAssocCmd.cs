@@ -298,8 +298,7 @@ namespace lornevia.data.dicom
 		
 		public override System.String ToString()
 		{
-			System.String str = "Association";
-			return str;
+			return "Association";
 		}
 	}
 }

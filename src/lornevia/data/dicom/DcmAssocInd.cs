@@ -101,8 +101,7 @@ namespace lornevia.data.dicom
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -120,8 +119,7 @@ namespace lornevia.data.dicom
 			{
 				java.lang.StringBuffer buf = new java.lang.StringBuffer(this.pc.ToString());
 				buf.append(", reason [").append(Reason.fromValue(this.result)).append("]");
-				System.String str = buf.ToString();
-				return str;
+				return buf.ToString();
 			}
 			
 			public const int PCRES_ACCEPTANCE_WITH_ROLE_REVERSAL = - 1;
@@ -285,8 +283,7 @@ namespace lornevia.data.dicom
 		
 		public virtual System.String getRemotePresAddress()
 		{
-			System.String str = assoc.getRemotePresentationAddress();
-			return str;
+			return assoc.getRemotePresentationAddress();
 		}
 		
 		public virtual System.String getCalledAETitle()
@@ -435,8 +432,7 @@ namespace lornevia.data.dicom
 		
 		public override System.String ToString()
 		{
-			System.String str = "Assoc Indication";
-			return str;
+			return "Assoc Indication";
 		}
 		
 		[JavaInterface]
@@ -503,8 +499,7 @@ namespace lornevia.data.dicom
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -558,8 +553,7 @@ namespace lornevia.data.dicom
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

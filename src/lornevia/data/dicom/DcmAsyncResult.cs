@@ -96,8 +96,7 @@ namespace lornevia.data.dicom
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String str = ObjectImpl.jloToString(this);
-			return str;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }

@@ -780,8 +780,7 @@ namespace lornevia.data.dicom {
 		[JavaFlags(4227073)]
 		override public System.String ToString()
 		{
-			System.String str = ObjectImpl.jloToString(this) ;
-			return str;
+			return ObjectImpl.jloToString(this) ;
 		}
 
 		[JavaInterfaces("1;java/lang/Comparable;")]
@@ -810,8 +809,7 @@ namespace lornevia.data.dicom {
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this) ;
-				return str;
+				return ObjectImpl.jloToString(this) ;
 			}
 		}
 	}

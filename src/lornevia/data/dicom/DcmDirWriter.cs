@@ -178,8 +178,7 @@ namespace lornevia.data.dicom
 		/// <summary>DataTransformer interface implementation. </summary>
 		public virtual bool beginSequence(int tag)
 		{
-			bool flag = writer.beginSequence(tag);
-			return flag;
+			return writer.beginSequence(tag);
 		}
 		
 		/// <summary>DataTransformer interface implementation. </summary>

@@ -114,8 +114,7 @@ namespace lornevia.data.dicom
 
 		public virtual bool setMaxResults(int results)
 		{
-			bool flag = relay().setMaxResults(results);
-			return flag;
+			return relay().setMaxResults(results);
 		}
 
 		public override void setContext(object ctx)

@@ -42,8 +42,7 @@ namespace lornevia.data.dicom
 		public override bool isLastResult()
 		{
 			// Always true, so the core treats any primitive as the last for this command.
-			bool flag = true;
-			return flag;
+			return true;
 		}
 
 		/// <summary> 

@@ -65,8 +65,7 @@ namespace lornevia.data.imageio
             }
             public override String ToString()
             {
-                String str = base.ToString();
-                return str;
+                return base.ToString();
             }
         }
 	}

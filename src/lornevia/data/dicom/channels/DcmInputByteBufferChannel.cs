@@ -62,18 +62,15 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public override string uri() {
-			string str = this.location;
-			return str;
+			return this.location;
 		}
 		
 		public override bool canSeek() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		public override bool canSkip() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

@@ -59,8 +59,7 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long position() {
-			long num = this.fchannel.position();
-			return num;
+			return this.fchannel.position();
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -70,23 +69,19 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long size() {
-			long num = this.fchannel.size();
-			return num;
+			return this.fchannel.size();
 		}
 		
 		public override string uri() {
-			string str = this.fileName;
-			return str;
+			return this.fileName;
 		}
 		
 		public override bool canSeek() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		public override bool canSkip() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -101,8 +96,7 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override int read(ByteBuffer dst) {
-			int num = this.fchannel.read(dst);
-			return num;
+			return this.fchannel.read(dst);
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

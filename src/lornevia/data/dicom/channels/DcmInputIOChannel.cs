@@ -43,19 +43,16 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public override bool canSeek() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		public override bool canSkip() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long skip(long n) {
-			long num = this.source.skip(n);
-			return num;
+			return this.source.skip(n);
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

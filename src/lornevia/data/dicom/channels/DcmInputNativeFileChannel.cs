@@ -63,8 +63,7 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public override string uri() {
-			string str = this.fileName;
-			return str;
+			return this.fileName;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -74,8 +73,7 @@ namespace lornevia.data.dicom.channels {
 			if (this.handle == INVALID) {
 				throw new ClosedChannelException();
 			}
-			long num = DcmInputNativeFileChannel.nisize(this.handle);
-			return num;
+			return DcmInputNativeFileChannel.nisize(this.handle);
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -83,8 +81,7 @@ namespace lornevia.data.dicom.channels {
 			if (this.handle == INVALID) {
 				throw new ClosedChannelException();
 			}
-			long num = DcmInputNativeFileChannel.nitell(this.handle);
-			return num;
+			return DcmInputNativeFileChannel.nitell(this.handle);
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -171,14 +168,12 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaFlags(17)]
 		public sealed override bool canSeek() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(17)]
 		public sealed override bool canSkip() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

@@ -41,29 +41,24 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long size() {
-			long num = -1L;
-			return num;
+			return -1L;
 		}
 		
 		public override string uri() {
-			string str = this.location;
-			return str;
+			return this.location;
 		}
 		
 		public override bool canSeek() {
-			bool flag = false;
-			return flag;
+			return false;
 		}
 		
 		public override bool canSkip() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long skip(long n) {
-			long num = this.input.skip(n);
-			return num;
+			return this.input.skip(n);
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

@@ -59,13 +59,11 @@ namespace lornevia.data.dicom.codec {
 		}
 		
 		public virtual string getFileName() {
-			string text = null;
-			return text;
+			return null;
 		}
 		
 		public virtual string getTransferSyntax() {
-			string str = this.syntax;
-			return str;
+			return this.syntax;
 		}
 		
 		public virtual BulkStream getStream() {
@@ -121,18 +119,15 @@ namespace lornevia.data.dicom.codec {
 			}
 			
 			public virtual bool canRead() {
-				bool flag = true;
-				return flag;
+				return true;
 			}
 			
 			public virtual bool canWrite() {
-				bool flag = false;
-				return flag;
+				return false;
 			}
 			
 			public virtual bool canSeek() {
-				bool flag = true;
-				return flag;
+				return true;
 			}
 			
 			public virtual int getLength() {
