@@ -208,8 +208,7 @@ using Infospace = lornevia.data.model.Infospace ;
       {
         // The priority set doubles as the lock for both queues, so every reader and writer of
         // priority or normal must hold it.
-        Object mutex = priority;
-        lock (mutex) {
+        lock (priority) {
           // An image rendered while still queued as on-screen loses its priority once it has been
           // drawn, and its stream is suspended so that the resumer can pick the next one.
           if (priority.remove(host)) {
@@ -356,8 +355,7 @@ using Infospace = lornevia.data.model.Infospace ;
             if (reset) {
               image = image();
               this.data.complete(owner.getModel());
-              Object mutex = owner._outer.priority;
-              lock (mutex) {
+              lock (owner._outer.priority) {
                 visible(true);
                 owner._outer.priority.add(image());
                 owner._outer.normal.addLast(this);
@@ -368,8 +366,7 @@ using Infospace = lornevia.data.model.Infospace ;
           [com.ms.vjsharp.cor.JavaFlags(4)]
           public override void dispose(bool lazy){
             base.dispose(lazy);
-            Object mutex = owner._outer.priority;
-            lock (mutex) {
+            lock (owner._outer.priority) {
               owner._outer.priority.remove(image());
               owner._outer.normal.remove(this);
             }
@@ -434,8 +431,7 @@ using Infospace = lornevia.data.model.Infospace ;
         public virtual void run()
         {
           ProgressiveBulk progressiveBulk = null;
-          Object mutex = outer.priority;
-          lock (mutex) {
+          lock (outer.priority) {
             // Normal-queue insets are streamed only while no on-screen image is waiting in the
             // priority set.
             while (outer.priority.size() == 0 && outer.normal.size() > 0) {
@@ -521,8 +517,7 @@ using Infospace = lornevia.data.model.Infospace ;
           // nothing to remove.
           this.outer.inner.clear();
           this.outer.input = null;
-          Object mutex = this.outer.priority;
-          lock (mutex) {
+          lock (this.outer.priority) {
             this.outer.normal.clear();
             this.outer.priority.clear();
           }

@@ -479,8 +479,7 @@ namespace lornevia.data.dicom
 					{
 						this.owner.jobList.remove(this);
 					}
-					object mutex = this.mutex;
-					lock (mutex)
+					lock (this.mutex)
 					{
 						base.complete();
 					}

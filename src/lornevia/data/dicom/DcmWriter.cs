@@ -595,8 +595,7 @@ namespace lornevia.data.dicom
 				public override bool isAvailable()
 				{
 					bool result = false;
-					System.Object obj = this;
-					lock (obj)
+					lock (this)
 					{
 						int dummyVar = this.source == null?0:1;
                         result = (dummyVar != 0); 
@@ -610,8 +609,7 @@ namespace lornevia.data.dicom
 				/// </summary>
 				public virtual void  available(data.BulkMappingAsync source, data.BulkMapping map)
 				{
-					System.Object obj = this;
-					lock (obj)
+					lock (this)
 					{
 						this.source = map;
 					}
