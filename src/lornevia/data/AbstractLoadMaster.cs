@@ -231,7 +231,7 @@ namespace lornevia.data
 			// Pixel data is looked up first under the tag 0x7FE00010; the second tag is used only
 			// when that one is absent.
 			lornevia.data.model.Bulk native_Renamed = ds.getBulkAt(0x7FE00010, 0, null);
-			return (AbstractBulk)(native_Renamed == null ? ds.getBulkAt(0x2001107D, 0, (lornevia.data.model.Bulk) null) : native_Renamed);
+			return (AbstractBulk)(native_Renamed == null ? ds.getBulkAt(0x2001107D, 0, null) : native_Renamed);
 		}
 		
 		[JavaFlags(4)]

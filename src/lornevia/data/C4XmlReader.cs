@@ -522,7 +522,7 @@ namespace lornevia.data
 					System.String nof;
 					// An image counts as multi-frame when it has frame children or when the tag at
 					// this key is present with any value.
-					return (frames != null && frames.Count > 0) || (nof = (System.String)map[(System.Int32) Dicom.numberOfFrames]) != null;
+					return (frames != null && frames.Count > 0) || (nof = (System.String)map[Dicom.numberOfFrames]) != null;
 				}
 
 				public System.Collections.ArrayList frames;

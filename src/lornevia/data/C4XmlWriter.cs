@@ -501,7 +501,7 @@ namespace lornevia.data
                 writer.writeStartElement(name);
                 DataNode parent = node.getParent();
 
-                if (parent != null && StringImpl.equals(((DataEntity) parent).name(), Dicom.Series))
+                if (parent != null && StringImpl.equals(parent.name(), Dicom.Series))
                     writeDataReference(writer, node);
             }
         }

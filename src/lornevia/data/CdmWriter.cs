@@ -299,7 +299,7 @@ namespace lornevia.data
 			{
 				refAtt = (StringAttribute)node.get(lornevia.data.dicom.Dicom.referencedFileId);
 			}
-			System.String value_Renamed = (refAtt == null)?null:(System.String) refAtt.toXmlString();
+			System.String value_Renamed = (refAtt == null)?null: refAtt.toXmlString();
 			if (value_Renamed == null)
 			{
 				if (StringImpl.equals(node.name(), dicom.Dicom.Image))

@@ -470,7 +470,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 			{
 				// When the schema finds no related node, a frame element sends the attribute to
 				// its parent, so frame-level datasets only get what the schema places there.
-				current = (((DataSet) element).definition() == frameDef) ? element.getParent() : element;
+				current = (element.definition() == frameDef) ? element.getParent() : element;
 			}
 			else
 			{
@@ -1072,7 +1072,7 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 			throw new java.lang.IllegalArgumentException(newDef.getName() + " is not a base definition");
 		}
 
-		if (newDef.getParent().getOrigin() != ((DataSet) parentNode).definition().getOrigin())
+		if (newDef.getParent().getOrigin() != parentNode.definition().getOrigin())
 		{
 			throw new java.lang.IllegalArgumentException(newDef.getName() + " can't be adopted by " + parentNode.definition().getName());
 		}
@@ -1084,14 +1084,14 @@ public class DataCluster : DataSource, lornevia.data.DataTransformer, lornevia.d
 		}
 
 		SopReference siref;
-		if (((DataSet) newNode).definition() == frameDef)
+		if (newNode.definition() == frameDef)
 		{
 			// Frames are identified by the parent's instance UID and their frame number. Children
 			// of a series use their own UID with frame 0. Anything else gets the invalid reference
 			// and is matched by primary keys among its siblings.
 			siref = new SopReference(parentNode.getStringAt(0x00080018, 0, ""), newNode.getIntAt(0x2001107C, 0, -1));
 		}
-		else if (((DataSet) parentNode).definition() == seriesDef)
+		else if (parentNode.definition() == seriesDef)
 		{
 			siref = new SopReference(newNode.getStringAt(0x00080018, 0, ""), 0);
 		}

@@ -16,9 +16,9 @@ namespace lornevia.data
 			if (filter_ == null)
 			{
 				System.String xpath = getModel() == null ? null : getModel().getStringAt(Model.filter, 0, null);
-				filter_ = (xpath == null || xpath.Trim().Length == 0) ? matchAll : ((lornevia.data.model.DataEntity) image).navigator().compile(xpath);
+				filter_ = (xpath == null || xpath.Trim().Length == 0) ? matchAll : image.navigator().compile(xpath);
 			}
-			return filter_ == matchAll || ((lornevia.data.model.DataEntity) image).navigator().matches(filter_);
+			return filter_ == matchAll || image.navigator().matches(filter_);
 		}
 
 		public static DataScope connect(System.String[] descriptors)

@@ -549,7 +549,7 @@ namespace lornevia.data
 		
 		private static bool isTypeOf(lornevia.data.model.DataNode node, lornevia.data.model.DataSetDefinition definition)
 		{
-			bool mapped_ = (node != null && ((lornevia.data.model.DataSet)node).definition().isDerivedFrom(definition))?true:false;
+			bool mapped_ = (node != null && node.definition().isDerivedFrom(definition))?true:false;
 			return mapped_;
 		}
 		

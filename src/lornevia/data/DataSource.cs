@@ -363,7 +363,7 @@ namespace lornevia.data
 				DataNode node = entity;
 				// Every node passed on this walk is cast to DataSet, so a node that is not a
 				// DataSet throws here.
-				while ((node.getParent() != null) && !(((DataSet) node).definition().isDerivedFrom(rootDef)))
+				while ((node.getParent() != null) && !(node.definition().isDerivedFrom(rootDef)))
 				{
 					node = node.getParent();
 				}

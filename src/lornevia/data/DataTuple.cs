@@ -76,7 +76,7 @@ namespace lornevia.data
 				DataEntity.TraverseHandler handler = new NameMatchHandler(this, name);
 				// A tuple with an image but no presentation is searched from the image upward only.
 				DataNode presentationNode = presentation();
-				DataEntity entity = (presentationNode == null) ? null : (DataEntity)((DataEntity) presentationNode).traverse(handler, null);
+				DataEntity entity = (presentationNode == null) ? null : (DataEntity)presentationNode.traverse(handler, null);
 				if (entity == null)
 				{
 					entity = (DataEntity)(image()).traverseUpward(handler, null, null);

@@ -18,7 +18,7 @@ public sealed partial class ModelChangeSink
           this.actor.dimensions.clear();
           if (model != null)
             { string xpath = model.getStringAt(Model.filter, 0, null);
-              if (xpath != null && xpath.Trim().Length > 0) this.actor.filter = ((DataEntity) model).navigator().compile(xpath);
+              if (xpath != null && xpath.Trim().Length > 0) this.actor.filter = model.navigator().compile(xpath);
               SequenceAttribute dims = model.get(Model.dimensionSequence) as SequenceAttribute;
               for (int i = 0; dims != null && i < dims.size(); ++i)
                 { DataSet dim = dims.get(i);

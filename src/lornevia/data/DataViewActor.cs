@@ -189,7 +189,7 @@ public partial class DataViewActor : DataView, Actor, Portal
           for (int i = 0; i < dimension.tags.Length; ++i) { int tag = dimension.tags[i], slot = dimension.index[i];
               // The tag is looked up on the image first and then on each ancestor, and the nearest
               // node that has it wins; a node missing the tag is skipped, not treated as null.
-              for (DataNode data = image; data != null; data = data.getParent()) { DataAttribute attr = ((DataSet) data).get(tag); if (attr == null) continue;
+              for (DataNode data = image; data != null; data = data.getParent()) { DataAttribute attr = data.get(tag); if (attr == null) continue;
                 // A negative slot keys on the whole attribute: the hash folds in every element,
                 // and the attribute object itself is stored as the value, so equality then rests
                 // on its own compareTo or reference identity.

@@ -39,7 +39,7 @@ namespace lornevia.data
 
 		public override Infospace infospace()
 		{
-			return (this.image2tuple.size() == 0) ? null : ((DataEntity) ((DataNode) this.image2tuple.keySet().iterator().next())).infospace();
+			return (this.image2tuple.size() == 0) ? null : ((DataNode)this.image2tuple.keySet().iterator().next()).infospace();
 		}
 
 		public override Collection content()

@@ -566,7 +566,7 @@ namespace lornevia.data
             {
                 // An event from a data set other than the current model triggers a full reset
                 // rather than per-item updates.
-                if (this.owner.sentry.getDataSet() != (DataSet) ((DataSet) e.getSource()))
+                if (this.owner.sentry.getDataSet() != (DataSet)e.getSource())
                 {
                     owner.reset();
                     return ;

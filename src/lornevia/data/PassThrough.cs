@@ -47,7 +47,7 @@ if (!(inner == Empty))
                 inner.removeListener(proxy);
 
 // A null input falls back to Empty, so the forwarding methods never see a null inner.
-inner = input != null ? input : (DataView)Empty;
+inner = input != null ? input : Empty;
 if (!(inner == Empty))
                 inner.addListener(proxy);
 

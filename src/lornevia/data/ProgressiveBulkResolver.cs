@@ -308,7 +308,7 @@ private class BulkInfo
 				if (i == len - 1) {
 					attr.add ("");
 				}
-			} else if (bytes[i] == (sbyte) 0) {
+			} else if (bytes[i] == 0) {
 				bytes[i] = (sbyte) ' ';
 			}
 		}

@@ -115,7 +115,7 @@ public class ProgressiveBulkSource :   ProgressiveBulkProvider.Source {
 	/// Always positions at the stored offset and serves only the current frame, frame to frame + 1.
 	/// </summary>
 	public virtual DcmInputChannel open (DcmInputChannel input)  {
-		if ((DcmInputChannel)input == null) {
+		if (input == null) {
 			input = this.openInputChannel();
 		}
 		input.position (this.offset);

@@ -41,7 +41,7 @@ namespace lornevia.data
 				// A frame takes its SOP instance UID from the parent dataset and its frame number
 				// from its own attribute; without a parent the UID is invalid.
 				lornevia.data.model.DataNode parent = node.getParent();
-                sopInstance = (parent == null) ? SopReference.InvalidSopInstanceUid : ((lornevia.data.model.DataSet) parent).getStringAt(0x00080018, 0, SopReference.InvalidSopInstanceUid);
+                sopInstance = (parent == null) ? SopReference.InvalidSopInstanceUid : parent.getStringAt(0x00080018, 0, SopReference.InvalidSopInstanceUid);
 				frame = node.getIntAt(0x2001107C, 0, SopReference.InvalidFrameNumber);
 			}
 			else

@@ -17,7 +17,7 @@ private List images;
 /// </summary>
 public SortableSequence(DataNode series)
 {
-if (series == null || !StringImpl.equals(((DataEntity)series).name(), Dicom.Series))
+if (series == null || !StringImpl.equals(series.name(), Dicom.Series))
 throw new java.lang.IllegalArgumentException();
 
 List list = series.children();

@@ -162,7 +162,7 @@ return ((java.lang.Integer)DbsReader.iod2level.get(dsd)).intValue();
 }
 private Schema.Table parent(Schema.Table table) {
 lornevia.data.model.DataSetDefinition dsd=outer.table2iod(table);
-return (Schema.Table)((dsd == null) ? null : outer.iod2table(dsd.getParent()));
+return (dsd == null) ? null : outer.iod2table(dsd.getParent());
 }
 /// <summary>
 /// Series rows have no fixed child: the child table comes from the row's modality, and a frame

@@ -562,7 +562,7 @@ namespace lornevia.data.dbs
                 // The frame count declared in the first table wins; when it is missing, the frames
                 // actually received are taken as the count. Example: a declared count of 3 with 2
                 // bulks received returns false and nothing is queued.
-                int frames = ((num == null) || (((DataAttribute)num).size() == 0)) ? this.frameCount() : num.get(0);
+                int frames = ((num == null) || (num.size() == 0)) ? this.frameCount() : num.get(0);
                 if (frames == this.frameCount())
                 {
                     // Listeners are told before the job is queued and before pixel data is added
@@ -742,7 +742,7 @@ namespace lornevia.data.dbs
             public override bool submit()
             {
                 IntAttribute num = (IntAttribute)this.storeSet[0].get(0x280008);
-                int frames = ((num == null) || (((DataAttribute)num).size() == 0)) ? this.frameCount() : num.get(0);
+                int frames = ((num == null) || (num.size() == 0)) ? this.frameCount() : num.get(0);
                 if (frames != this.frameCount())
                 {
                     return false;

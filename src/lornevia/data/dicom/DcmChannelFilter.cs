@@ -617,7 +617,7 @@ namespace lornevia.data.dicom {
 			{
 				trailer.clear();
 				// A null string writes an element of length 0 with no value bytes.
-				if (((System.String) value) != null)
+				if (value != null)
 				{
 					ensure(StringImpl.length(value) + 1);
 					trailer.put(StringImpl.getBytes(value));
@@ -636,7 +636,7 @@ namespace lornevia.data.dicom {
 			trailer.clear();
 			// A null or empty array writes a zero-length element, even for a VR that would
 			// otherwise be rejected.
-			if (((int[]) value) != null && value.Length > 0)
+			if (value != null && value.Length > 0)
 			{
 				switch (vr.intValue())
 				{
@@ -685,7 +685,7 @@ namespace lornevia.data.dicom {
 		virtual public void  write(WritableByteChannel channel, int tag, ValueRepresentation vr, double[] value)
 		{
 			trailer.clear();
-			if (((double[]) value) != null && value.Length > 0)
+			if (value != null && value.Length > 0)
 			{
 				switch (vr.intValue())
 				{
@@ -734,7 +734,7 @@ namespace lornevia.data.dicom {
 			if ((vr.typeCode() & 256) != 0 || vr == ValueRepresentation.DS || vr == ValueRepresentation.IS)
 			{
 				trailer.clear();
-				if (((System.String[]) value) != null && value.Length > 0)
+				if (value != null && value.Length > 0)
 				{
 					for (int i = 0;i < value.Length;i++)
 					{

@@ -1478,7 +1478,7 @@ namespace lornevia.data.dicom
             {
                 return 2;
             }
-            if ((!e.inStream && e.value == null) || ((Root)n.root).inflated)
+            if ((!e.inStream && e.value == null) || n.root.inflated)
             {
                 return 3;
             }

@@ -20,7 +20,7 @@ namespace lornevia.data.dicom {
 									break;
 								if (writer != null && java.lang.System.currentTimeMillis() - lastWriteTime >= openTimeout)
 									closeWriter();
-								ObjectImpl.wait(fileQueue, writer == null ? 1000L : (long) java.lang.Math.max(1, openTimeout));
+								ObjectImpl.wait(fileQueue, writer == null ? 1000L : java.lang.Math.max(1, openTimeout));
 								continue;
 							}
 							file = (System.String) fileQueue.remove(0);

@@ -259,7 +259,7 @@ namespace lornevia.data.dicom {
                 int total = 0;
                 int limit, count, result;
                 for (; ; ) {
-                    if (((java.nio.Buffer) dst).remaining() == 0) {
+                    if (dst.remaining() == 0) {
                         result = total;
                         break;
                     }
@@ -347,7 +347,7 @@ namespace lornevia.data.dicom {
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
             public override int read(java.nio.ByteBuffer dst) {
                 int left, limit, result;
-                if (((java.nio.Buffer) dst).remaining() == 0) {
+                if (dst.remaining() == 0) {
                     result = 0;
                 }
                 else {

@@ -477,7 +477,7 @@ using Tags = lornevia.data.dicom.Dicom;
 					{
 						dirWriter.moveToChild(children[i]);
 						System.Object name = dirWriter.getAttribute(Tags.DirectoryRecordType);
-						if (name != null && !name.ToString().Equals("IMAGE") && ((System.Object[]) dirWriter.childRecords()).Length == 0)
+						if (name != null && !name.ToString().Equals("IMAGE") && dirWriter.childRecords().Length == 0)
 						{
 							dirWriter.deleteCurrentRecord();
 							return true;

@@ -70,7 +70,7 @@ namespace lornevia.data.dicom
 			/// </summary>
 			public virtual void expandNode(DataNode node)
 			{
-				if (dcmdir == null || !((DataSet) node).contains(context))
+				if (dcmdir == null || !node.contains(context))
 					return;
 				DataSet.ContextAspects aspects = node.aspects(context);
 				System.Object record = aspects.get(1);

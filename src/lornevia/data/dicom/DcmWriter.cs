@@ -341,7 +341,7 @@ namespace lornevia.data.dicom
 			
 			private bool isSequence()
 			{
-                bool dummyBool = (((java.util.Vector)sequences).size() == 0);
+                bool dummyBool = (sequences.size() == 0);
 				return !dummyBool;
 			}
 			

@@ -184,7 +184,7 @@ namespace lornevia.data.dicom {
         public virtual void setRemoteAETitle(string remoteAE) {
             if (this.remoteAETitle != null) {
                 // Compares string contents, since both operands are typed string.
-                if ((string)this.remoteAETitle != remoteAE) {
+                if (remoteAETitle != remoteAE) {
                     throw new IllegalStateException("Remote AE Title already set");
                 }
             }

@@ -106,7 +106,7 @@ public class EncapsulatedFrameDecoder : lornevia.data.dicom.FrameDecoder, lornev
         ArrayList fragments = new ArrayList();
         Fragment fragment = new Fragment(this);
         // The table holds the starts of the frames after the first: the last frame runs to the end.
-        int frameStart = (int)(basicOffsetTable != null && frameIndex * 4 < basicOffsetTable.Length ? getInt(basicOffsetTable, frameIndex * 4) : -1);
+        int frameStart = basicOffsetTable != null && frameIndex * 4 < basicOffsetTable.Length ? getInt(basicOffsetTable, frameIndex * 4) : -1;
         for (; !fragment.endMarker; fragment = fragment.next()) {
             fragments.Add(fragment);
             if (frameCount > 1 && (basicOffsetTable == null || frameStart >= 0 && fragment.endPos() >= firstFragmentPos + frameStart)) {

@@ -389,7 +389,7 @@ namespace lornevia.data.dicom
 			
 			private static DataNode find(DataNode node, string sopInstanceUID)
 			{
-				if (sopInstanceUID != null && sopInstanceUID.Equals(((DataSet) node).getStringAt(0x00080018, 0, null)))
+				if (sopInstanceUID != null && sopInstanceUID.Equals(node.getStringAt(0x00080018, 0, null)))
 					return node;
 				for (int i = 0; i < node.children().size(); i++)
 				{

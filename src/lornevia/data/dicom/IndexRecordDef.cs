@@ -173,7 +173,7 @@ public class IndexRecordDef
             return this;
         } else {
             lornevia.data.dicom.IndexRecordDef def = null;
-            for (int i = (int)(0); def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
+            for (int i = 0; def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
                          children.get(i)).getDefinition(name), i++) ;
             return def;
         }
@@ -189,13 +189,13 @@ public class IndexRecordDef
     public virtual lornevia.data.dicom.IndexRecordDef getDefinition(System.String sopClass, System.String
          modality) {
         lornevia.data.dicom.IndexRecordDef def = null;
-        for (int i = (int)(0); iods != null && i < iods.Length; i++) {
+        for (int i = 0; iods != null && i < iods.Length; i++) {
             if ((sopClass != null && System.String.CompareOrdinal(sopClass, iods[i]) == 0)
                     || (modality != null && System.String.CompareOrdinal(modality, iods[i]) == 0)) {
                 return this;
             }
         }
-        for (int i = (int)(0); def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
+        for (int i = 0; def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
                      children.get(i)).getDefinition(sopClass, modality), i++) ;
         return def;
     }

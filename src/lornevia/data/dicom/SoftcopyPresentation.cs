@@ -4805,8 +4805,8 @@ namespace lornevia.data.dicom
 			{
 				DataNode imageNode = SoftcopyPresentation.Provider.image(node);
 				if (SoftcopyPresentation.Provider.ContentRefiner.instance(
-					imageNode) == null && 
-					((DataSet)imageNode).getIntAt(Dicom.referencedFileStamp, 0, 0) == 0)
+					imageNode) == null &&
+                    imageNode.getIntAt(Dicom.referencedFileStamp, 0, 0) == 0)
 				{
 					this.newContentRefiner(imageNode);
 				}
@@ -5610,7 +5610,7 @@ namespace lornevia.data.dicom
 				/// </summary>
 				public virtual void occurred(object sender, StateChangeEvent e)
 				{
-					if (((DataSet)this.image).getIntAt(Dicom.referencedFileStamp, 0, 0) != 0)
+					if (image.getIntAt(Dicom.referencedFileStamp, 0, 0) != 0)
 					{
 						while (!this.states.isEmpty())
 						{

@@ -70,7 +70,7 @@ namespace lornevia.data.imageio
                     short[] a = (short[])v;
                     for (int i = 0; i < a.Length; i++)
                     {
-                        buf.append(i == 0 ? "" : " ").append((int)a[i]);
+                        buf.append(i == 0 ? "" : " ").append(a[i]);
                     }
                     return buf.ToString();
                 }

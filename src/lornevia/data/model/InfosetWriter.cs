@@ -84,7 +84,7 @@ namespace lornevia.data.model
 				PrivateGroupDefinition pg = att.getPrivateGroupDefinition();
 				// This comparison checks string references rather than contents, so the outcome
 				// depends on whether the creator name is the same string instance.
-				if (pg != null && "OE Unknown Creator" != (string)pg.getCreatorName())
+				if (pg != null && "OE Unknown Creator" != pg.getCreatorName())
 				{
 					// For a private attribute the group's original tag is written together with
 					// its creator, instead of the translated tag.

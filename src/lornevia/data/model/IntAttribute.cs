@@ -426,9 +426,9 @@ namespace lornevia.data.model
         {
             // Type code 16 treats stored ints as unsigned 32-bit values. All other types keep
             // their sign, because a mask of -1 changes nothing.
-            return ((long)((this.typeCode() == 16) 
+            return (this.typeCode() == 16)
                         ? 4294967295L
-                        : -1L));
+                        : -1L;
         }
         
         public override DataAttribute wrap(object o)
@@ -443,9 +443,9 @@ namespace lornevia.data.model
         
         public IntAttribute wrap(int[] value)
         {
-            return this.wrap(value, ((int)((value == null) 
+            return this.wrap(value, (value == null)
                             ? 0
-                            : value.Length)));
+                            : value.Length);
         }
         
         /// <summary>

@@ -61,7 +61,7 @@ namespace lornevia.data.dicom.channels
 		
 		public bool isEnd()
 		{
-			return this.eof && (((Buffer) this.cache).remaining() == 0);
+			return this.eof && (cache.remaining() == 0);
 		}
 		
 		public sealed override void implCloseChannel()
@@ -195,7 +195,7 @@ namespace lornevia.data.dicom.channels
 		public int read(ByteBuffer dst)
 		{
 			
-			if (this.eof && (((Buffer) this.cache).remaining() == 0))
+			if (this.eof && (cache.remaining() == 0))
 			{
 				return -1;
 			}
@@ -341,7 +341,7 @@ namespace lornevia.data.dicom.channels
 			{
 				throw new java.lang.IllegalArgumentException();
 			}
-			if (this.eof && (((Buffer) this.cache).remaining() == 0))
+			if (this.eof && (cache.remaining() == 0))
 			{
 				return 0L;
 			}

@@ -111,7 +111,7 @@ namespace lornevia.data.dicom.codec {
 			[com.ms.vjsharp.cor.JavaFlags(2)]
 			public Stream(DcmByteBufferBulk dcmByteBufferBulk) {
 				this.outer = dcmByteBufferBulk;
-				if (dcmByteBufferBulk == (DcmByteBufferBulk)null) {
+				if (dcmByteBufferBulk == null) {
 					// A null outer throws here, matching the Java inner-class null check.
 					com.ms.vjsharp.lang.ObjectImpl.getClass(dcmByteBufferBulk);
 				}
