@@ -362,7 +362,7 @@ namespace lornevia.data
 				{
 					sopClass = "";
 				}
-				System.Int32 key = 524384;
+				System.Int32 key = Dicom.modality;
 				System.String series = null;
 				for (; element != null; element = element.parent)
 				{

@@ -1161,7 +1161,7 @@ namespace lornevia.data.dicom.codec
 									if (String.CompareOrdinal(encoder.getTransferSyntUid(), "1.2.840.10008.1.2") == 0)
 										vr = ValueRepresentation.OB; 
 								}
-								else if ((tag & -16711681) == 1342185484 && writer.getDataContext().getAudioSampleFormat() == 1)
+								else if ((tag & -16711681) == Dicom.audioSampleData && writer.getDataContext().getAudioSampleFormat() == 1)
 								{
 									vr = ValueRepresentation.OB;
 								}
