@@ -159,14 +159,12 @@ namespace lornevia.data.dicom
 
 		    public virtual int getResult()
 			{
-				int reason_Renamed = result;
-				return reason_Renamed;
+				return result;
 			}
 			
 			public virtual System.String getAcceptedTS()
 			{
-				System.String acceptedTS_Renamed = acceptedTS;
-				return acceptedTS_Renamed;
+				return acceptedTS;
 			}
 			
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -187,8 +185,7 @@ namespace lornevia.data.dicom
 				
 				public static Reason fromValue(int value)
 				{
-					Reason reason_Renamed = (Reason) IntEnum.fromValue(_all, value);
-					return reason_Renamed;
+					return (Reason) IntEnum.fromValue(_all, value);
 				}
 				
 				public static readonly Reason AcceptedWithRoleReversal = new Reason("Acceptance with role reversal", ProposedPresentationContext.PCRES_ACCEPTANCE_WITH_ROLE_REVERSAL);
@@ -277,8 +274,7 @@ namespace lornevia.data.dicom
 		
 		public virtual System.String getRemoteAETitle()
 		{
-			System.String callingAETitle_Renamed = callingAETitle;
-			return callingAETitle_Renamed;
+			return callingAETitle;
 		}
 		
 		public virtual System.String getRemotePresAddress()
@@ -288,14 +284,12 @@ namespace lornevia.data.dicom
 		
 		public virtual System.String getCalledAETitle()
 		{
-			System.String calledAETitle_Renamed = calledAETitle;
-			return calledAETitle_Renamed;
+			return calledAETitle;
 		}
 		
 		public virtual ProposedPresentationContext[] getProposedPCs()
 		{
-			ProposedPresentationContext[] proposedPCs_Renamed = proposedPCs;
-			return proposedPCs_Renamed;
+			return proposedPCs;
 		}
 
 		public override void  setPeer(long peer)

@@ -74,15 +74,13 @@ namespace lornevia.data.dicom
 		
 		public virtual bool isCancelled()
 		{
-			bool isCancelled_Renamed = false;
-			return isCancelled_Renamed;
+			return false;
 		}
 		
 		public virtual bool isFailureTransient()
 		{
 			// Only status 0xA701 counts as a transient failure here; subclasses may override this.
-			bool transient_Renamed = this.getStatusCode() == 0xA701;
-			return transient_Renamed;
+			return this.getStatusCode() == 0xA701;
 		}
 		
 		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -472,8 +472,7 @@ namespace lornevia.data.dicom {
 		{
 			// Meta information elements are always written explicit, regardless of the dataset
 			// syntax.
-			bool explicit_Renamed = state == stateMetainfo || this.explicit_Renamed;
-			return explicit_Renamed;
+			return state == stateMetainfo || this.explicit_Renamed;
 		}
 
 		[JavaFlags(17)]

@@ -503,8 +503,7 @@ namespace lornevia.data.dicom
 		/// </returns>
 		public virtual System.Object getAttribute(int tag)
 		{
-			System.Object value_Renamed = currentRecord.getValue(tag);
-			return value_Renamed;
+			return currentRecord.getValue(tag);
 		}
 		
 		/// <summary> </summary>
