@@ -35,7 +35,7 @@ namespace lornevia.data.dicom {
 		private ByteBuffer header;
 		private ByteBuffer trailer;
 		private ByteOrder order;
-		private bool unknown = true, explicit_Renamed = true;
+		private bool unknown = true, explicitSyntax = true;
 		private bool eof = false, sealed_Renamed = true;
 
 		private DcmChannelCodec.DataElement element;
@@ -215,7 +215,7 @@ namespace lornevia.data.dicom {
 			// Only this syntax switches the dataset order to big endian.
 			if ("1.2.840.10008.1.2.2".Equals(syntax))
 				order = ByteOrder.BIG_ENDIAN;
-			explicit_Renamed = "1.2.840.10008.1.2".Equals(syntax) ^ negate;
+			explicitSyntax = "1.2.840.10008.1.2".Equals(syntax) ^ negate;
 		}
 
 		// methods to access dataset //
@@ -421,7 +421,7 @@ namespace lornevia.data.dicom {
 		public void  writeEpilogue(WritableByteChannel channel)
 		{
 			// Closing the set also seals it and stops further reads.
-			writeHeader(channel, endOfSet, 21315, 0, explicit_Renamed);
+			writeHeader(channel, endOfSet, 21315, 0, explicitSyntax);
 			eof = true;
 			sealed_Renamed = true;
 		}
@@ -472,7 +472,7 @@ namespace lornevia.data.dicom {
 		{
 			// Meta information elements are always written explicit, regardless of the dataset
 			// syntax.
-			return state == stateMetainfo || this.explicit_Renamed;
+			return state == stateMetainfo || this.explicitSyntax;
 		}
 
 		[JavaFlags(17)]
@@ -504,7 +504,7 @@ namespace lornevia.data.dicom {
 			// sequence.
 			int ifd = (int) (element.getLength());
 			int chunkLength = 0;
-			writeHeader(channel, element.getTag(), element.getVr(), br, explicit_Renamed);
+			writeHeader(channel, element.getTag(), element.getVr(), br, explicitSyntax);
 			int nestingLevel = nesting();
 			for (; ; )
 			{
@@ -523,25 +523,25 @@ namespace lornevia.data.dicom {
 					if (tag == itemStart)
 					{
 						chunkLength = br;
-						writeHeader(channel, tag, element.getVr(), br, explicit_Renamed);
+						writeHeader(channel, tag, element.getVr(), br, explicitSyntax);
 					}
 					else if (tag == itemEnd)
 					{
 						// An item delimiter is emitted only when its item was opened with
 						// undefined length.
 						if (chunkLength == undfinedLength)
-							writeHeader(channel, tag, element.getVr(), br, explicit_Renamed);
+							writeHeader(channel, tag, element.getVr(), br, explicitSyntax);
 					}
 					else if (tag == sequenceEnd)
 					{
 						if (ifd == undfinedLength)
-							writeHeader(channel, tag, element.getVr(), br, explicit_Renamed);
+							writeHeader(channel, tag, element.getVr(), br, explicitSyntax);
 						if (nesting() < nestingLevel)
 							break;
 					}
 					else 
 					{
-						writeHeader(channel, tag, element.getVr(), br, explicit_Renamed);
+						writeHeader(channel, tag, element.getVr(), br, explicitSyntax);
 						writeValue(channel, value());
 					}
 				}
