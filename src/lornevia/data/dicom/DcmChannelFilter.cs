@@ -36,7 +36,7 @@ namespace lornevia.data.dicom {
 		private ByteBuffer trailer;
 		private ByteOrder order;
 		private bool unknown = true, explicitSyntax = true;
-		private bool eof = false, sealed_Renamed = true;
+		private bool eof = false, isSealed = true;
 
 		private DcmChannelCodec.DataElement element;
 		private int br;
@@ -406,14 +406,14 @@ namespace lornevia.data.dicom {
 		{
 			// The prologue may be written only while the filter is sealed. This holds initially
 			// and again after writeEpilogue.
-			if (!sealed_Renamed)
+			if (!isSealed)
 				throw new java.lang.IllegalStateException();
 			header.order(ByteOrder.LITTLE_ENDIAN);
 			header.clear();
 			header.putInt(DICM);
 			header.flip();
 			writeValue(channel, header);
-			sealed_Renamed = false;
+			isSealed = false;
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
@@ -423,7 +423,7 @@ namespace lornevia.data.dicom {
 			// Closing the set also seals it and stops further reads.
 			writeHeader(channel, endOfSet, 21315, 0, explicitSyntax);
 			eof = true;
-			sealed_Renamed = true;
+			isSealed = true;
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
