@@ -501,8 +501,8 @@ namespace lornevia.data
 			public virtual int rank(System.Object o)
 			{
 				DataNode node = (DataNode) o;
-				System.Object value_Renamed = node.getAspect(outer, Rank);
-				return value_Renamed == null?0:((Integer) value_Renamed).intValue();
+				System.Object value = node.getAspect(outer, Rank);
+				return value == null?0:((Integer) value).intValue();
 			}
 			
 			[JavaFlags(17)]

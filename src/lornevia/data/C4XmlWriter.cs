@@ -361,21 +361,21 @@ namespace lornevia.data
             }
 
             String tag = translateTag(att);
-            String value_Renamed = "";
+            String value = "";
 
             if (att.size() >= 0)
             {
-                value_Renamed = att.toXmlString();
+                value = att.toXmlString();
                 if (!(att is StringAttribute))
                 {
                     // Replace space value separator in non-string attribute
                     // with backslash
-                    value_Renamed = StringImpl.replace(value_Renamed, ' ', '\\');
+                    value = StringImpl.replace(value, ' ', '\\');
                 }
             }
 
-            writer.writeAttributeString(tag, value_Renamed);
-            attributes.put(new java.lang.Integer(att.tag()), value_Renamed);
+            writer.writeAttributeString(tag, value);
+            attributes.put(new java.lang.Integer(att.tag()), value);
         }
 
 

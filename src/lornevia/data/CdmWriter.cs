@@ -299,8 +299,8 @@ namespace lornevia.data
 			{
 				refAtt = (StringAttribute)node.get(lornevia.data.dicom.Dicom.referencedFileId);
 			}
-			System.String value_Renamed = (refAtt == null)?null: refAtt.toXmlString();
-			if (value_Renamed == null)
+			System.String value = (refAtt == null)?null: refAtt.toXmlString();
+			if (value == null)
 			{
 				if (StringImpl.equals(node.name(), dicom.Dicom.Image))
 				{
@@ -351,13 +351,13 @@ namespace lornevia.data
 				}
 				return false;
 			}
-			writeReferencedFileId(writer, value_Renamed, node);
+			writeReferencedFileId(writer, value, node);
 			return true;
 		}
-		public virtual void  writeReferencedFileId(lornevia.xml.XmlWriter writer, System.String value_Renamed, DataNode node)
+		public virtual void  writeReferencedFileId(lornevia.xml.XmlWriter writer, System.String value, DataNode node)
 		{
-			value_Renamed = StringImpl.replace(value_Renamed, '\\', '/');
-			writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), value_Renamed);
+			value = StringImpl.replace(value, '\\', '/');
+			writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), value);
 			if (StringImpl.equals(node.name(), dicom.Dicom.Image) && node.children().size() > 0)
 			{
 				writeAttribute(writer, node.get(lornevia.data.dicom.Dicom.numberOfFrames));

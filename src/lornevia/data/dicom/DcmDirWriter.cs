@@ -341,21 +341,21 @@ namespace lornevia.data.dicom
 					int tag = def.getTags()[i];
 					int type = def.getTagTypes()[i];
 					
-					object value_Renamed = sourceAttributes.contains(tag)?sourceAttributes.get(tag):null;
-					if (type == 3 && value_Renamed == null)
+					object value = sourceAttributes.contains(tag)?sourceAttributes.get(tag):null;
+					if (type == 3 && value == null)
 						continue;
-					encodeValue(dataset, value_Renamed, tag);
+					encodeValue(dataset, value, tag);
 					
 					// SOP instance UID and SOP class UID are also written into the record's
 					// file-reference elements, with the writer's transfer syntax. These casts
 					// require a DataAttribute value.
 					if (tag == 0x00080018)
 					{
-						DcmDicomTk.dcmDirSetRecordElement(enclosingInstance.peer, handle, DFILELEM_SOP_INSTANCE, ((DataAttribute) value_Renamed).toDcmString());
+						DcmDicomTk.dcmDirSetRecordElement(enclosingInstance.peer, handle, DFILELEM_SOP_INSTANCE, ((DataAttribute) value).toDcmString());
 						DcmDicomTk.dcmDirSetRecordElement(enclosingInstance.peer, handle, DFILELEM_TRANSFER_SYNTAX, enclosingInstance.writer.getTransferSyntax());
 					}
 					else if (tag == 0x00080016)
-						DcmDicomTk.dcmDirSetRecordElement(enclosingInstance.peer, handle, DFILELEM_SOP_CLASS, ((DataAttribute) value_Renamed).toDcmString());
+						DcmDicomTk.dcmDirSetRecordElement(enclosingInstance.peer, handle, DFILELEM_SOP_CLASS, ((DataAttribute) value).toDcmString());
 				}
 			}
 			private void  InitBlock(DcmDirWriter enclosingInstance)
@@ -366,12 +366,12 @@ namespace lornevia.data.dicom
 			}
 			
 			/// <summary> </summary>
-			private void  encodeValue(DcmEncoder sink, System.Object value_Renamed, int tag)
+			private void  encodeValue(DcmEncoder sink, System.Object value, int tag)
 			{
 				// Values other than null or DataAttribute are silently dropped.
-				if (value_Renamed == null || value_Renamed is DataAttribute)
+				if (value == null || value is DataAttribute)
 				{
-					sink.addAttribute((DataAttribute) value_Renamed, tag);
+					sink.addAttribute((DataAttribute) value, tag);
 				}
 			}
 			

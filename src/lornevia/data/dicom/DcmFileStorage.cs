@@ -323,12 +323,12 @@ using Tags = lornevia.data.dicom.Dicom;
 				            DataAttribute tmpAtt = rec.get(atIds[i]);
 				            if (!(tmpAtt is StringAttribute))
 				                return false;
-				            System.String value_Renamed = tmpAtt.getAt(0).ToString();
+				            System.String value = tmpAtt.getAt(0).ToString();
 				            bool found = false;
 				            for (int j = 0; j < at.size(); j++)
 				            {
 				                System.String match = at.getAt(j).ToString();
-				                if (match.Length == 0 || match.CompareTo("*") == 0 || matchValues(value_Renamed, match))
+				                if (match.Length == 0 || match.CompareTo("*") == 0 || matchValues(value, match))
 				                {
 				                    found = true;
 				                    break;
@@ -383,22 +383,22 @@ using Tags = lornevia.data.dicom.Dicom;
 				/// This methods supports wildcard (*) matching e.g.:
 				/// match = ABC* matches to all values beginning with ABC
 				/// </summary>
-				private bool  matchValues(System.String value_Renamed, System.String match)
+				private bool  matchValues(System.String value, System.String match)
 				{
 					if (match.Length == 0)
 						return true;
-					if (match.CompareTo(value_Renamed) == 0)
+					if (match.CompareTo(value) == 0)
 						return true;
 					int asIdx = match.IndexOf('*');
 					if (asIdx >= 0)
 					{
 						if (asIdx == 0)
 							return true;
-						if (value_Renamed.Length < asIdx)
+						if (value.Length < asIdx)
 							return false;
 						
 						System.String matchFirst = match.Substring(0, asIdx);
-						System.String valueFirst = value_Renamed.Substring(0, asIdx);
+						System.String valueFirst = value.Substring(0, asIdx);
 						if (valueFirst.CompareTo(matchFirst) == 0)
 							return true;
 					}

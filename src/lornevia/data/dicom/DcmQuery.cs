@@ -444,8 +444,8 @@ namespace lornevia.data.dicom
 				while (it.hasNext())
 				{
 					java.lang.Integer tag = (java.lang.Integer) it.next();
-					System.Object val_Renamed = outer.filterMap.get(tag);
-					outer.scu.setKey(tag.intValue(), val_Renamed);
+					System.Object value = outer.filterMap.get(tag);
+					outer.scu.setKey(tag.intValue(), value);
 				}
 			}
 			
@@ -659,8 +659,8 @@ namespace lornevia.data.dicom
 				while (it.hasNext())
 				{
 					java.lang.Integer tag = (java.lang.Integer) it.next();
-					System.Object val_Renamed = outer.filterMap.get(tag);
-					outer.scu.setKey(tag.intValue(), val_Renamed);
+					System.Object value = outer.filterMap.get(tag);
+					outer.scu.setKey(tag.intValue(), value);
 				}
 			}
 			
@@ -672,10 +672,10 @@ namespace lornevia.data.dicom
 				string key = "";
 				for (int i = 0; i < outer.patientKeysSchema.Length; i++)
 				{
-					string val_Renamed = res.getStringAt(outer.patientKeysSchema[i], 0, null);
-					if (val_Renamed != null)
+					string value = res.getStringAt(outer.patientKeysSchema[i], 0, null);
+					if (value != null)
 					{
-						key = new StringBuffer().append(key).append(val_Renamed).ToString();
+						key = new StringBuffer().append(key).append(value).ToString();
 					}
 					else
 					{
