@@ -846,20 +846,20 @@ namespace lornevia.data.dicom
 			/// </summary>
 			public override bool bulksPending()
 			{
-				bool dummyBool;
-				bool value_Renamed = true;
-				for (int i = 0; value_Renamed && i < frames.size(); i++)
+				bool pending;
+				bool allAvailable = true;
+				for (int i = 0; allAvailable && i < frames.size(); i++)
 				{
 					BulkWriter bw = (BulkWriter) frames.get(i);
 					if (bw != null)
 					{
-						value_Renamed = bw.isAvailable();
+						allAvailable = bw.isAvailable();
 					}
 				}
-				dummyBool = value_Renamed;
-				dummyBool ^= true;
+				pending = allAvailable;
+				pending ^= true;
 
-				return dummyBool;
+				return pending;
 			}
 			
 			public override bool isWriting()
