@@ -341,8 +341,8 @@ namespace lornevia.data.dicom
 			
 			private bool isSequence()
 			{
-                bool dummyBool = (sequences.size() == 0);
-				return !dummyBool;
+                bool empty = (sequences.size() == 0);
+				return !empty;
 			}
 			
 			/// <summary>
@@ -673,15 +673,13 @@ namespace lornevia.data.dicom
 				public override bool write()
 				{
 
-					StreamBulkWriter dummyStreamBulkWriter = this;
-
 					if (offset < len && buffer == null)
 					{
 						bufferLen = (len <= MaxBufferLen)?len:MaxBufferLen;
 						buffer = new DcmIO(null, (len <= MaxBufferLen)?len:MaxBufferLen);
 						address = buffer.getMapAddress();
 						offset = 0;
-						dummyStreamBulkWriter.fillBuffer();
+						fillBuffer();
 					}
 					while (true)
 					{
@@ -699,7 +697,7 @@ namespace lornevia.data.dicom
 						{
 							break;
 						}
-						dummyStreamBulkWriter.fillBuffer();
+						fillBuffer();
 					}
 					if (address != 0)
 					{
@@ -1293,10 +1291,7 @@ namespace lornevia.data.dicom
 		
 	    private bool isUncompLE(System.String syntax)
         {
-            bool dummyBool = syntax.CompareTo(dicom.StandardTransferSyntaxUID.LittleEndian) == 0 || syntax.CompareTo(dicom.StandardTransferSyntaxUID.ImplicitLittleEndian) == 0;
-            bool result = dummyBool;
-
-            return result;
+            return syntax.CompareTo(dicom.StandardTransferSyntaxUID.LittleEndian) == 0 || syntax.CompareTo(dicom.StandardTransferSyntaxUID.ImplicitLittleEndian) == 0;
 		}
 		
 		private static void  writeBulksToFrameWriter(DcmWriter.CacheTransformer cache, DcmWriter.FrameWriter fwriter)
