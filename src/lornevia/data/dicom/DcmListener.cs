@@ -47,9 +47,9 @@ namespace lornevia.data.dicom
 		/// </summary>
 		public virtual AsyncResult start()
 		{
-			System.Object tempObject;
-			tempObject = starter;
-			System.Threading.Monitor.Enter(tempObject);
+			System.Object locked;
+			locked = starter;
+			System.Threading.Monitor.Enter(locked);
 			try
 			{
 				if (worker == null || worker.isCompleted())
@@ -74,7 +74,7 @@ namespace lornevia.data.dicom
 			}
 			finally
 			{
-				System.Threading.Monitor.Exit(tempObject);
+				System.Threading.Monitor.Exit(locked);
 			}
 			
 			return worker;

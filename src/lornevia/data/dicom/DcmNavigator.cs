@@ -45,16 +45,16 @@ namespace lornevia.data.dicom
 				{
 					if (!(entity is DataNode))
 						return ;
-					System.Object tempObject2;
-					tempObject2 = mutex;
-					System.Threading.Monitor.Enter(tempObject2);
+					System.Object locked;
+					locked = mutex;
+					System.Threading.Monitor.Enter(locked);
 					try
 					{
 						enclosingInstance.expandNode((DataNode) entity);
 					}
 					finally
 					{
-						System.Threading.Monitor.Exit(tempObject2);
+						System.Threading.Monitor.Exit(locked);
 					}
 					return ;
 				}

@@ -115,9 +115,9 @@ namespace lornevia.data.dicom
 			private void  reportProgress()
 			{
 				// if already finish I can't write reponse !!!
-				System.Object tempObject;
-				tempObject = mutex;
-				System.Threading.Monitor.Enter(tempObject);
+				System.Object locked;
+				locked = mutex;
+				System.Threading.Monitor.Enter(locked);
 				try
 				{
 					if (noMoreResults)
@@ -161,7 +161,7 @@ namespace lornevia.data.dicom
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(tempObject);
+					System.Threading.Monitor.Exit(locked);
 				}
 			}
 			
