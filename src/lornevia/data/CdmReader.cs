@@ -398,9 +398,9 @@ private CdmReader.Parser parser;
 public virtual string translate(string @alias)
 {
     phase = parser.moveToFirstAttribute();
-    string tempObject18 = parser.owner.schema.translateNode(alias, this);
+    string translated = parser.owner.schema.translateNode(alias, this);
     phase = false;
-    return tempObject18;
+    return translated;
 }
 
 public virtual bool hasNext()
