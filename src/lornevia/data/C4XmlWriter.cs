@@ -560,9 +560,9 @@ namespace lornevia.data
         [JavaInterfaces("1;lornevia/data/model/DataEntity+TraverseHandler;")]
         public partial class NodeWritingVisitor : DataEntity.TraverseHandler
         {
-            public NodeWritingVisitor(C4XmlWriter paramC4XmlWriter)
+            public NodeWritingVisitor(C4XmlWriter outer)
             {
-                this.outer = paramC4XmlWriter;
+                this.outer = outer;
             }
 
             [JavaFlags(4227077)]
