@@ -230,8 +230,8 @@ namespace lornevia.data
 			DataSet ds = node;
 			// Pixel data is looked up first under the tag 0x7FE00010; the second tag is used only
 			// when that one is absent.
-			lornevia.data.model.Bulk native_Renamed = ds.getBulkAt(0x7FE00010, 0, null);
-			return (AbstractBulk)(native_Renamed == null ? ds.getBulkAt(0x2001107D, 0, null) : native_Renamed);
+			lornevia.data.model.Bulk pixelBulk = ds.getBulkAt(0x7FE00010, 0, null);
+			return (AbstractBulk)(pixelBulk == null ? ds.getBulkAt(0x2001107D, 0, null) : pixelBulk);
 		}
 		
 		[JavaFlags(4)]
@@ -633,12 +633,12 @@ namespace lornevia.data
 				{
 					enclInstance.context.bind(host);
 				}
-				bool result_Renamed;
+				bool result;
 				// Transfer happens at most once per engagement; disengage() clears the flag so the
 				// next engagement can load again.
 				if (transferred)
 				{
-					result_Renamed = false;
+					result = false;
 				}
 				else
 				{
@@ -648,15 +648,15 @@ namespace lornevia.data
 					// whether to wait for it or release the slot now.
 					if (aspect.isLoaded())
 					{
-						result_Renamed = false;
+						result = false;
 					}
 					else
 					{
 						aspect.load();
-						result_Renamed = true;
+						result = true;
 					}
 				}
-				return result_Renamed;
+				return result;
 			}
 			
 			public virtual void  engage(lornevia.imaging.BulkEngager.Reconfigurable owner)

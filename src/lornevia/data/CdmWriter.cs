@@ -425,8 +425,8 @@ namespace lornevia.data
 			}
 			if (bulk is ReferableBulk)
 			{
-				ReferableBulk ref_Renamed = (ReferableBulk) bulk;
-				valueRef = new java.lang.StringBuffer().append(DataReference.Scheme.BREF.ToString()).append(ObjectImpl.getClass(ref_Renamed).getName()).append("@").append(ref_Renamed.getReference()).ToString();
+				ReferableBulk referable = (ReferableBulk) bulk;
+				valueRef = new java.lang.StringBuffer().append(DataReference.Scheme.BREF.ToString()).append(ObjectImpl.getClass(referable).getName()).append("@").append(referable.getReference()).ToString();
 			}
 			
 			if (valueRef == null || StringImpl.length(valueRef) == 0)

@@ -48,7 +48,7 @@ namespace lornevia.data.dicom
 		
 		public virtual bool succeded()
 		{
-			bool succeded_Renamed;
+			bool success;
 			int status = getStatusCode();
 			switch (status)
 			{
@@ -57,15 +57,15 @@ namespace lornevia.data.dicom
 				case 0x0000: 
 				case 0xFF00: 
 				case 0xFF01: 
-					succeded_Renamed = true;
+					success = true;
 					break;
 				
 				default: 
-					succeded_Renamed = false;
+					success = false;
 					break;
 				
 			}
-			return succeded_Renamed;
+			return success;
 		}
 		
 		public abstract bool isLastResult();

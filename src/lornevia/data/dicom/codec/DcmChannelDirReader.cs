@@ -24,8 +24,8 @@ using lornevia.util;
         private bool cacheDicomDir;
         
         public virtual void  open(string fileName) {
-            FileInputStream is_Renamed = new FileInputStream(fileName);
-            open(Platform.Nio.Channels.getChannel(is_Renamed));
+            FileInputStream stream = new FileInputStream(fileName);
+            open(Platform.Nio.Channels.getChannel(stream));
         }
         
         public virtual void  open(FileChannel channel) {
