@@ -71,7 +71,7 @@ namespace lornevia.data
 		[JavaFlags(4)]
 		public TransferSynchronizer proxy;
 		
-		public AbstractLoadMaster(DataTransformer cluster):this(cluster, (lornevia.imaging.ImagingContext) null)
+		public AbstractLoadMaster(DataTransformer cluster):this(cluster, null)
 		{
 		}
 		
@@ -227,11 +227,11 @@ namespace lornevia.data
 		
 		private AbstractBulk bulk(DataNode node)
 		{
-			DataSet ds = ((DataSet) node);
+			DataSet ds = node;
 			// Pixel data is looked up first under the tag 0x7FE00010; the second tag is used only
 			// when that one is absent.
-			lornevia.data.model.Bulk native_Renamed = ds.getBulkAt(0x7FE00010, 0, (lornevia.data.model.Bulk) null);
-			return (AbstractBulk)(native_Renamed == null ? ds.getBulkAt(0x2001107D, 0, (lornevia.data.model.Bulk) null) : native_Renamed);
+			lornevia.data.model.Bulk pixelBulk = ds.getBulkAt(0x7FE00010, 0, null);
+			return (AbstractBulk)(pixelBulk == null ? ds.getBulkAt(0x2001107D, 0, null) : pixelBulk);
 		}
 		
 		[JavaFlags(4)]
@@ -273,15 +273,13 @@ namespace lornevia.data
 		public virtual System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object result_Renamed = base.MemberwiseClone();
-			return result_Renamed;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String result_Renamed = ObjectImpl.jloToString(this);
-			return result_Renamed;
+			return ObjectImpl.jloToString(this);
 		}
 		
 		[JavaInterface]
@@ -342,14 +340,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[InnerAttribute][JavaInterfaces("1;java/lang/Runnable;")]
@@ -388,14 +384,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[InnerAttribute][JavaInterfaces("1;java/lang/Runnable;")]
@@ -433,14 +427,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[InnerAttribute][JavaFlags(32)]
@@ -465,14 +457,12 @@ namespace lornevia.data
 			public override System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		[JavaInterfaces("2;lornevia/data/model/Context;java/util/Comparator;")]
@@ -505,36 +495,32 @@ namespace lornevia.data
 			{
 				// Higher rank sorts first: ranks 5 and 2 give 2 - 5 = -3, so the rank-5 node comes
 				// before the other one. Nodes with no rank count as 0.
-				int result_Renamed = rank(o2) - rank(o1);
-				return result_Renamed;
+				return rank(o2) - rank(o1);
 			}
 			
 			public virtual int rank(System.Object o)
 			{
 				DataNode node = (DataNode) o;
-				System.Object value_Renamed = ((DataSet) node).getAspect(outer, Rank);
-				int result_Renamed = value_Renamed == null?0:((Integer) value_Renamed).intValue();
-				return result_Renamed;
+				System.Object value = node.getAspect(outer, Rank);
+				return value == null?0:((Integer) value).intValue();
 			}
 			
 			[JavaFlags(17)]
 			public void  assign(DataNode node, int rank)
 			{
-				((DataSet) node).setAspect(outer, Rank, new Integer(rank));
+                node.setAspect(outer, Rank, new Integer(rank));
 			}
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			[JavaFlags(4227077)]
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -581,15 +567,14 @@ namespace lornevia.data
 			[JavaFlags(4)]
 			public virtual DataNode getHost()
 			{
-				DataNode result_Renamed = host;
-				return result_Renamed;
+				return host;
 			}
 			
 			public virtual System.String getFileName()
 			{
 				// A stored reference URI takes precedence. Only a DICOM application reference
 				// yields a local file path; other kinds yield the referenced data URI.
-				System.String uri = ((DataSet)host).getStringAt(0x20075082, 0, (string) null);
+				System.String uri = host.getStringAt(0x20075082, 0, null);
 				System.String filePath;
 				if (uri != null)
 				{
@@ -607,8 +592,8 @@ namespace lornevia.data
 				{
 					// For a frame node, the file path is read from its parent. If no path is
 					// found, the result is an empty string rather than null.
-					DataNode node = (!StringImpl.equals(lornevia.data.dicom.Dicom.Frame, ((DataEntity) this.host).name()))?((DataNode) this.host):((DataNode) this.host.getParent());
-					filePath = ((DataSet)node).getStringAt(0x65092002, 0, "");
+					DataNode node = (!StringImpl.equals(lornevia.data.dicom.Dicom.Frame, host.name()))? host : this.host.getParent();
+					filePath = node.getStringAt(0x65092002, 0, "");
 				}
 				return filePath;
 			}
@@ -616,33 +601,28 @@ namespace lornevia.data
 			public virtual System.String getTransferSyntax()
 			{
 				// Before a read finishes, a fixed placeholder syntax is reported instead of null.
-				System.String result_Renamed = (inner == null)?"0.0.0.0.0.0.0":inner.getTransferSyntax();
-				return result_Renamed;
+				return (inner == null)?"0.0.0.0.0.0.0":inner.getTransferSyntax();
 			}
 			
 			public virtual bool isReadDone()
 			{
-				bool result_Renamed = inner != null;
-				return result_Renamed;
+				return inner != null;
 			}
 			
 			public virtual bool shouldImport()
 			{
 				// Import applies only when streaming is off, so the two are never both in effect.
-				bool result_Renamed = enclInstance.shouldImport && !enclInstance.shouldStream ;
-				return result_Renamed;
+				return enclInstance.shouldImport && !enclInstance.shouldStream ;
 			}
 			
 			public virtual bool shouldStream()
 			{
-				bool result_Renamed = enclInstance.shouldStream;
-				return result_Renamed;
+				return enclInstance.shouldStream;
 			}
 			
 			public override System.Object identity()
 			{
-				System.Object result_Renamed = host;
-				return result_Renamed;
+				return host;
 			}
 			
 			public virtual bool bind()
@@ -651,14 +631,14 @@ namespace lornevia.data
 				// through engage().
 				if (aspect == null)
 				{
-					enclInstance.context.bind((DataSet) host);
+					enclInstance.context.bind(host);
 				}
-				bool result_Renamed;
+				bool result;
 				// Transfer happens at most once per engagement; disengage() clears the flag so the
 				// next engagement can load again.
 				if (transferred)
 				{
-					result_Renamed = false;
+					result = false;
 				}
 				else
 				{
@@ -668,15 +648,15 @@ namespace lornevia.data
 					// whether to wait for it or release the slot now.
 					if (aspect.isLoaded())
 					{
-						result_Renamed = false;
+						result = false;
 					}
 					else
 					{
 						aspect.load();
-						result_Renamed = true;
+						result = true;
 					}
 				}
-				return result_Renamed;
+				return result;
 			}
 			
 			public virtual void  engage(lornevia.imaging.BulkEngager.Reconfigurable owner)
@@ -700,8 +680,7 @@ namespace lornevia.data
 						enclInstance.postmaster.post(new ExpressTask(this));
 					}
 				}
-				lornevia.util.AsyncResult result_Renamed = this;
-				return result_Renamed;
+				return this;
 			}
 			
 			[JavaFlags(4)]
@@ -723,8 +702,7 @@ namespace lornevia.data
 			
 			public virtual bool isActive()
 			{
-				bool result_Renamed = active;
-				return result_Renamed;
+				return active;
 			}
 			
 			public virtual void  merge()
@@ -741,22 +719,19 @@ namespace lornevia.data
 			public override System.Object state()
 			{
 				// The encoded data is exposed only after completion, so earlier callers get null.
-				System.Object result_Renamed = !isCompleted()?null:inner;
-				return result_Renamed;
+				return !isCompleted()?null:inner;
 			}
 			[JavaFlags(4227077)]
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 			public override System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 			
 			[JavaFlags(32)]
@@ -782,14 +757,12 @@ namespace lornevia.data
 				public virtual System.Object MemberwiseClone()
 				{
 					ObjectImpl.clone(this);
-					System.Object result_Renamed = base.MemberwiseClone();
-					return result_Renamed;
+					return base.MemberwiseClone();
 				}
 				[JavaFlags(4227073)]
 				public override System.String ToString()
 				{
-					System.String result_Renamed = ObjectImpl.jloToString(this);
-					return result_Renamed;
+					return ObjectImpl.jloToString(this);
 				}
 			}
 		}
@@ -824,14 +797,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -873,14 +844,12 @@ namespace lornevia.data
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object result_Renamed = base.MemberwiseClone();
-				return result_Renamed;
+				return base.MemberwiseClone();
 			}
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String result_Renamed = ObjectImpl.jloToString(this);
-				return result_Renamed;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

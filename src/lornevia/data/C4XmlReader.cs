@@ -337,7 +337,7 @@ namespace lornevia.data
 						continue;
 					}
 					System.Object attributeValue = owner.translateValue(attributeName, tag, value());
-					System.Int32 _tag = (System.Int32) tag;
+					System.Int32 _tag = tag;
 					if (attributeValue is System.String)
 					{
 						System.String previous = (System.String) element.map[_tag];
@@ -357,12 +357,12 @@ namespace lornevia.data
 
 			private System.String getSopClass(C4XmlReader.Parser.Element element)
 			{
-				System.String sopClass = (System.String) element.map[524310];
+				System.String sopClass = (System.String) element.map[Dicom.sopClassUid];
 				if (sopClass == null)
 				{
 					sopClass = "";
 				}
-				System.Int32 key = 524384;
+				System.Int32 key = Dicom.modality;
 				System.String series = null;
 				for (; element != null; element = element.parent)
 				{
@@ -466,7 +466,7 @@ namespace lornevia.data
 					int i;
 					for (i = 0; i < keys.Length; i++)
 					{
-						System.String expected = (System.String) map[(System.Int32) keys[i]];
+						System.String expected = (System.String) map[keys[i]];
 						if (expected == null)
 						{
 							null_count++;
@@ -522,7 +522,7 @@ namespace lornevia.data
 					System.String nof;
 					// An image counts as multi-frame when it has frame children or when the tag at
 					// this key is present with any value.
-					return (frames != null && frames.Count > 0) || (nof = (System.String)map[(System.Int32) 2621448]) != null;
+					return (frames != null && frames.Count > 0) || (nof = (System.String)map[Dicom.numberOfFrames]) != null;
 				}
 
 				public System.Collections.ArrayList frames;
@@ -552,8 +552,7 @@ namespace lornevia.data
 
 				public virtual bool hasNext()
 				{
-					bool result = has_next;
-					return result;
+					return has_next;
 				}
 
 				public virtual System.Object next()
@@ -565,20 +564,17 @@ namespace lornevia.data
 					name = parser.name();
 					value = parser.value();
 					has_next = parser.moveToNextAttribute();
-					System.Object result = this;
-					return result;
+					return this;
 				}
 
 				public virtual System.Object getKey()
 				{
-					System.Object result = name;
-					return result;
+					return name;
 				}
 
 				public virtual System.Object getValue()
 				{
-					System.Object result = this.value;
-					return result;
+					return this.value;
 				}
 
 				public virtual System.Object setValue(System.Object value)
@@ -627,8 +623,7 @@ namespace lornevia.data
 					{
 						rejected = !peer.validate(data);
 					}
-					bool result = !rejected;
-					return result;
+					return !rejected;
 				}
 			}
 
@@ -683,8 +678,7 @@ namespace lornevia.data
 			/// <exclude/>
 			public virtual DeferredBulk newDeferredBulk(DataReference @ref, DataCluster cluster)
 			{
-				DeferredBulk result = new C4XmlReader.DeferredStreamer(@ref, cluster);
-				return result;
+				return new C4XmlReader.DeferredStreamer(@ref, cluster);
 			}
 
 			private DcmChannelReader getReader()
@@ -694,8 +688,7 @@ namespace lornevia.data
 					// The reader is created on first use and then reused.
 					dcmReader = new DcmChannelReader();
 				}
-				DcmChannelReader result = dcmReader;
-				return result;
+				return dcmReader;
 			}
 
 			/// <summary> Link the bulk data if any</summary>
@@ -708,17 +701,17 @@ namespace lornevia.data
 				if (String.Equals(Dicom.Frame, node.name()))
 				{
 					DataNode frameNode = node;
-					if (!frameNode.contains(536940669))
+					if (!frameNode.contains(Dicom.framePixelData))
 					{
 						resolveBulk(cluster, frameNode);
 					}
 				}
 				// Nodes carrying this tag are resolved as content. All other nodes recurse into
 				// their children.
-				if (node.contains(524312))
+				if (node.contains(Dicom.sopInstanceUid))
 				{
-					System.String referencedSOP = node.getStringAt(1695096834, 0, null);
-					System.String optBulkUri = node.getStringAt(537350274, 0, null);
+					System.String referencedSOP = node.getStringAt(Dicom.referencedFilePath, 0, null);
+					System.String optBulkUri = node.getStringAt(Dicom.referencedDataUri, 0, null);
 					if (String.Equals(Dicom.Image, node.name()))
 					{
 						// Frames already present are linked one by one. Otherwise frames are built
@@ -728,7 +721,7 @@ namespace lornevia.data
 							for (int i = 0; i < node.children().size(); i++)
 							{
 								DataNode frameNode = (DataNode) node.children().get(i);
-								if (!frameNode.contains(536940669))
+								if (!frameNode.contains(Dicom.framePixelData))
 								{
 									resolveBulk(cluster, frameNode);
 								}
@@ -736,7 +729,7 @@ namespace lornevia.data
 						}
 						else
 						{
-							int noOfFrames = node.getIntAt(2621448, 0, 0);
+							int noOfFrames = node.getIntAt(Dicom.numberOfFrames, 0, 0);
 							// A count of 0 or 1 builds no frame nodes; only the image's own bulk
 							// is linked.
 							if (noOfFrames > 1)
@@ -750,7 +743,7 @@ namespace lornevia.data
 									if (i == node.children().size())
 									{
 										frameNode = new DataNode(definition);
-										frameNode.setAt(536940668, 0, i + 1);
+										frameNode.setAt(Dicom.frameNumber, 0, i + 1);
 										node.children().add(frameNode);
 										// A new frame is recorded as added only when the cluster
 										// accepts its SOP reference.
@@ -762,15 +755,15 @@ namespace lornevia.data
 									else
 									{
 										frameNode = (DataNode) node.children().get(i);
-										frameNode.setAt(536940668, 0, i + 1);
+										frameNode.setAt(Dicom.frameNumber, 0, i + 1);
 									}
-									if (!frameNode.contains(536940669))
+									if (!frameNode.contains(Dicom.framePixelData))
 									{
 										resolveBulk(cluster, frameNode);
 									}
 								}
 							}
-							if (!node.contains(2145386512))
+							if (!node.contains(Dicom.pixelData))
 							{
 								resolveBulk(cluster, node);
 							}
@@ -805,7 +798,7 @@ namespace lornevia.data
 				// owning image's referenced SOP, which for a frame is its parent.
 				if (!resolveNakedBulk(cluster, node))
 				{
-					System.String bulkUrl = node.getStringAt(537350274, 0, null);
+					System.String bulkUrl = node.getStringAt(Dicom.referencedDataUri, 0, null);
 					if (bulkUrl != null)
 					{
 						DataReference reference = DataReference.parse(bulkUrl);
@@ -817,7 +810,7 @@ namespace lornevia.data
 					else
 					{
 						DataNode ownerImageNode = String.Equals(Dicom.Frame, node.name()) ? node.getParent() : node;
-						System.String result = ownerImageNode.getStringAt(1695096834, 0, null);
+						System.String result = ownerImageNode.getStringAt(Dicom.referencedFilePath, 0, null);
 						if (result != null)
 						{
 							readReferencedContent(cluster, DataReference.parse(result));
@@ -831,7 +824,7 @@ namespace lornevia.data
 			{
 				// Frames and images keep their bulk under different tags. Deferred bulk also
 				// enables the content refiner.
-				node.set(String.Equals(Dicom.Frame, node.name()) ? 536940669 : 2145386512, bulk);
+				node.set(String.Equals(Dicom.Frame, node.name()) ? Dicom.framePixelData : Dicom.pixelData, bulk);
 				if (bulk is DeferredBulk)
 				{
 					SoftcopyPresentation.enableContentRefiner(node);
@@ -868,39 +861,33 @@ namespace lornevia.data
 
 				public virtual bool canRead()
 				{
-					bool result = true;
-					return result;
+					return true;
 				}
 
 				public virtual System.String getTransferSyntax()
 				{
-					System.String result = transferSyntax;
-					return result;
+					return transferSyntax;
 				}
 
 				public virtual int getLength()
 				{
 					// Sizes and offsets beyond the int range are truncated by this cast.
-					int result = (int) size;
-					return result;
+					return (int) size;
 				}
 
 				public virtual int getOffset()
 				{
-					int result = (int) position;
-					return result;
+					return (int) position;
 				}
 
 				public virtual System.String getFileName()
 				{
-					System.String result = file.getAbsolutePath();
-					return result;
+					return file.getAbsolutePath();
 				}
 
 				public virtual bool canWrite()
 				{
-					bool result = false;
-					return result;
+					return false;
 				}
 			}
 		}
@@ -938,20 +925,17 @@ namespace lornevia.data
 				{
 					readReferencedContent(new C4XmlReader.DeferredStreamer.BulkCatcher(this), @ref);
 				}
-				AsyncResult result = new C4XmlReader.DeferredStreamer.ProvideResult(this);
-				return result;
+				return new C4XmlReader.DeferredStreamer.ProvideResult(this);
 			}
 
 			public virtual System.String getFileName()
 			{
-				System.String result = @ref.getFilePath();
-				return result;
+				return @ref.getFilePath();
 			}
 
 			public virtual System.String getTransferSyntax()
 			{
-				System.String result = transferSyntax;
-				return result;
+				return transferSyntax;
 			}
 
 
@@ -968,14 +952,12 @@ namespace lornevia.data
 
 				public override System.Object state()
 				{
-					System.Object result = streamer.innerBulk;
-					return result;
+					return streamer.innerBulk;
 				}
 
 				public override System.Object identity()
 				{
-					System.Object result = null;
-					return result;
+					return null;
 				}
 			}
 
@@ -1002,8 +984,7 @@ namespace lornevia.data
 					// currentLevel counts open sequences, so only top-level bulk values are
 					// captured.
 					currentLevel++;
-					bool result = streamer.cluster.beginSequence(tag);
-					return result;
+					return streamer.cluster.beginSequence(tag);
 				}
 
 				public virtual void endSequence()
@@ -1014,7 +995,7 @@ namespace lornevia.data
 
 				public virtual void addAttribute(int tag, System.Object value)
 				{
-					if (tag == 2145386512 || tag == 536940669)
+					if (tag == Dicom.pixelData || tag == Dicom.framePixelData)
 					{
 						// Top-level bulk is kept back from the cluster and held as the deferred
 						// content; nested bulk is forwarded unchanged. A caught bulk that is not

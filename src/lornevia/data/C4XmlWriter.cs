@@ -64,7 +64,7 @@ namespace lornevia.data
         [JavaFlags(4)]
         public virtual String translateNode(DataNode entity)
         {
-            String name = ((DataEntity) entity).name();
+            String name = entity.name();
             String name2;
 
             if (StringImpl.equals(name, Dicom.Frame))
@@ -142,16 +142,16 @@ namespace lornevia.data
             if (translateNode(node) == null)
                 throw new IOException("unknown node");
 
-            if (StringImpl.equals(((DataEntity) node).name(), Dicom.Frame))
+            if (StringImpl.equals(node.name(), Dicom.Frame))
                 node = node.getParent();
 
             try
             {
-                XmlWriter out_Renamed;
-                out_Renamed = new XmlWriter(wrt);
-                out_Renamed.writeStartDocument();
-                writeElement(out_Renamed, anchor = node, true, useInclude);
-                out_Renamed.writeEndDocument();
+                XmlWriter writer;
+                writer = new XmlWriter(wrt);
+                writer.writeStartDocument();
+                writeElement(writer, anchor = node, true, useInclude);
+                writer.writeEndDocument();
             }
             finally
             {
@@ -177,26 +177,26 @@ namespace lornevia.data
         /// </param>
         [JavaFlags(4)]
         [JavaThrownExceptions("1;java/io/IOException;")]
-        public virtual bool writeElement(XmlWriter out_Renamed, DataNode node, bool anchorAndAbove, List include)
+        public virtual bool writeElement(XmlWriter writer, DataNode node, bool anchorAndAbove, List include)
         {
             bool b = false;
             if (include.isEmpty())
             {
                 if (node.getParent() != null)
-                    writeElement(out_Renamed, node.getParent(), true, include);
+                    writeElement(writer, node.getParent(), true, include);
 
                 if (node == anchor)
                 {
-                    ((DataEntity) node).traverse(visitor, out_Renamed);
+                    node.traverse(visitor, writer);
                 }
                 else
                 {
                     offset++;
-                    writeStartElementChecked(out_Renamed, node);
+                    writeStartElementChecked(writer, node);
 
-                    Iterator atts = ((DataSet) node).iterator();
+                    Iterator atts = node.iterator();
                     while (atts.hasNext())
-                        writeAttributeChecked(out_Renamed, (DataAttribute) atts.next());
+                        writeAttributeChecked(writer, (DataAttribute) atts.next());
                 }
                 b = true;
             }
@@ -205,23 +205,23 @@ namespace lornevia.data
                 if (anchorAndAbove)
                 {
                     if (node.getParent() != null)
-                        writeElement(out_Renamed, node.getParent(), true, include);
+                        writeElement(writer, node.getParent(), true, include);
                 }
 
                 if (include.contains(translateNode(node)))
                 {
-                    writeStartElementChecked(out_Renamed, node);
+                    writeStartElementChecked(writer, node);
 
-                    Iterator atts = ((DataSet) node).iterator();
+                    Iterator atts = node.iterator();
                     while (atts.hasNext())
-                        writeAttributeChecked(out_Renamed, (DataAttribute) atts.next());
+                        writeAttributeChecked(writer, (DataAttribute) atts.next());
 
                     if ((node == anchor) || (!anchorAndAbove))
                     {
                         Iterator elements = node.children().iterator();
                         while (elements.hasNext())
                         {
-                            if (!writeElement(out_Renamed, (DataNode) elements.next(), false, include))
+                            if (!writeElement(writer, (DataNode) elements.next(), false, include))
                                 continue;
                         }
                     }
@@ -233,14 +233,14 @@ namespace lornevia.data
                         {
                             while (offset > 0)
                             {
-                                out_Renamed.writeEndElement();
+                                writer.writeEndElement();
                                 offset--;
                             }
                         }
                     }
                     else
                     {
-                        out_Renamed.writeEndElement();
+                        writer.writeEndElement();
                     }
 
                     b = true;
@@ -256,7 +256,7 @@ namespace lornevia.data
         public C4XmlWriter()
         {
             this.lossless = false;
-            visitor = new InnerClass(this);
+            visitor = new NodeWritingVisitor(this);
             attributes = new HashMap();
             privateCreators = new HashSet();
             infospace = ContextBroker.infospace();
@@ -297,12 +297,12 @@ namespace lornevia.data
         /// </summary>
         [JavaThrownExceptions("1;java/io/IOException;")]
         [JavaFlags(4)]
-        public virtual void writeDataReference(XmlWriter out_Renamed, DataNode node)
+        public virtual void writeDataReference(XmlWriter writer, DataNode node)
         {
-            if (((DataSet) node).contains(0x20075082))
+            if (node.contains(0x20075082))
                 return ;
 
-            String reference = ((DataSet) node).getStringAt(0x65092002, 0, null);
+            String reference = node.getStringAt(0x65092002, 0, null);
             if (reference == null)
                 return ;
 
@@ -319,7 +319,7 @@ namespace lornevia.data
                 reference = DataReference.build(DataReference.Type.APPLICATION_DICOM, DataReference.Scheme.FILE, reference);
             }
             int tag = 0x20075082;
-            out_Renamed.writeAttributeString(translateTag(tag, false), reference);
+            writer.writeAttributeString(translateTag(tag, false), reference);
             attributes.put(new java.lang.Integer(tag), reference);
         }
 
@@ -331,7 +331,7 @@ namespace lornevia.data
         /// </summary>
         [JavaFlags(4)]
         [JavaThrownExceptions("1;java/io/IOException;")]
-        public virtual void writeAttributeChecked(XmlWriter out_Renamed, DataAttribute att)
+        public virtual void writeAttributeChecked(XmlWriter writer, DataAttribute att)
         {
             // add null -pointer exception check for "att"
             if (att == null)
@@ -340,42 +340,42 @@ namespace lornevia.data
             if (!isWritable(att.tag()))
                 return ;
 
-            checkPrivateInfo(out_Renamed, att);
+            checkPrivateInfo(writer, att);
 
 
             if (att.size() > 0)
             {
                 if (att is SequenceAttribute)
                 {
-                    DcmIO io = new DcmIO((InputStream) null, 0);
+                    DcmIO io = new DcmIO(null, 0);
                     lornevia.data.dicom.DcmWriter.encodeSequence((SequenceAttribute) att, null, io);
-                    writeBinaryReference(out_Renamed, att.tag(), io);
+                    writeBinaryReference(writer, att.tag(), io);
                     io.close();
                     return ;
                 }
                 else if (att is BulkAttribute)
                 {
-                    writeBulkAttribute(out_Renamed, att.tag(), ((BulkAttribute) att).get(0));
+                    writeBulkAttribute(writer, att.tag(), ((BulkAttribute) att).get(0));
                     return ;
                 }
             }
 
             String tag = translateTag(att);
-            String value_Renamed = "";
+            String value = "";
 
             if (att.size() >= 0)
             {
-                value_Renamed = att.toXmlString();
+                value = att.toXmlString();
                 if (!(att is StringAttribute))
                 {
                     // Replace space value separator in non-string attribute
                     // with backslash
-                    value_Renamed = StringImpl.replace(value_Renamed, ' ', '\\');
+                    value = StringImpl.replace(value, ' ', '\\');
                 }
             }
 
-            out_Renamed.writeAttributeString(tag, value_Renamed);
-            attributes.put(new java.lang.Integer(att.tag()), value_Renamed);
+            writer.writeAttributeString(tag, value);
+            attributes.put(new java.lang.Integer(att.tag()), value);
         }
 
 
@@ -388,7 +388,7 @@ namespace lornevia.data
         ///                 that needs to be written.
         /// </param>
         [JavaThrownExceptions("1;java/io/IOException;")]
-        public virtual void checkPrivateInfo(XmlWriter out_Renamed, DataAttribute att)
+        public virtual void checkPrivateInfo(XmlWriter writer, DataAttribute att)
         {
             PrivateGroupDefinition pgd = att.definition().getPrivateGroupDefinition();
             if (pgd == null)
@@ -406,7 +406,7 @@ namespace lornevia.data
             privateCreators.add(new java.lang.Integer(creatorTag));
 
             String creatorName = pgd.getCreatorName();
-            out_Renamed.writeAttributeString(translateTag(creatorTag), creatorName);
+            writer.writeAttributeString(translateTag(creatorTag), creatorName);
             attributes.put(new java.lang.Integer(creatorTag), creatorName);
         }
 
@@ -415,7 +415,7 @@ namespace lornevia.data
         /// attribute for the given tag.
         /// </summary>
         [JavaThrownExceptions("1;java/io/IOException;")]
-        private void writeBinaryReference(XmlWriter out_Renamed, int tag, Object data)
+        private void writeBinaryReference(XmlWriter writer, int tag, Object data)
         {
             String key = translateTag(tag, true);
 
@@ -424,7 +424,7 @@ namespace lornevia.data
 
             if (data == null)
             {
-                out_Renamed.writeAttributeString(key, "");
+                writer.writeAttributeString(key, "");
                 attributes.put(new java.lang.Integer(tag), "");
                 return ;
             }
@@ -457,7 +457,7 @@ namespace lornevia.data
             // build data reference
             String reference = DataReference.buldMemoryReference(DataReference.Type.APPLICATION_DICOM, base64);
 
-            out_Renamed.writeAttributeString(key, reference);
+            writer.writeAttributeString(key, reference);
             attributes.put(new java.lang.Integer(tag), reference);
         }
 
@@ -490,7 +490,7 @@ namespace lornevia.data
 
         [JavaFlags(4)]
         [JavaThrownExceptions("1;java/io/IOException;")]
-        public virtual void writeStartElementChecked(XmlWriter out_Renamed, DataNode node)
+        public virtual void writeStartElementChecked(XmlWriter writer, DataNode node)
         {
             privateCreators.clear();
             attributes.clear();
@@ -498,11 +498,11 @@ namespace lornevia.data
             if (name != null)
             {
                 // translateNode returns null if node is not a valid C4 node.
-                out_Renamed.writeStartElement(name);
+                writer.writeStartElement(name);
                 DataNode parent = node.getParent();
 
-                if (parent != null && StringImpl.equals(((DataEntity) parent).name(), Dicom.Series))
-                    writeDataReference(out_Renamed, node);
+                if (parent != null && StringImpl.equals(parent.name(), Dicom.Series))
+                    writeDataReference(writer, node);
             }
         }
 
@@ -558,11 +558,11 @@ namespace lornevia.data
         /// </summary>
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/DataEntity+TraverseHandler;")]
-        public partial class InnerClass : DataEntity.TraverseHandler
+        public partial class NodeWritingVisitor : DataEntity.TraverseHandler
         {
-            public InnerClass(C4XmlWriter paramC4XmlWriter)
+            public NodeWritingVisitor(C4XmlWriter outer)
             {
-                this.outer = paramC4XmlWriter;
+                this.outer = outer;
             }
 
             [JavaFlags(4227077)]
@@ -614,9 +614,9 @@ namespace lornevia.data
         /// <summary> Returns the name of the logical file that backs the parent.</summary>
         public virtual String getFileName()
         {
-            String refer = ((DataSet) host).getStringAt(0x20075082, 0, null);
-            DataNode frame = Dicom.Frame.Equals(((DataEntity) host).name())?host.getParent():host;
-            String fpath = ((DataSet) frame).getStringAt(0x65092002, 0, "");
+            String refer = host.getStringAt(0x20075082, 0, null);
+            DataNode frame = Dicom.Frame.Equals(host.name())?host.getParent():host;
+            String fpath = frame.getStringAt(0x65092002, 0, "");
             String exp;
             if (refer != null)
             {
@@ -670,7 +670,7 @@ namespace lornevia.data
                 for (int i = 0; i < size; i++)
                 {
                     DataNode node = (DataNode) list.get(i);
-                    CdmDeferredBulk b = (CdmDeferredBulk) ((DataSet) node).getBulkAt(0x2001107D, 0, null);
+                    CdmDeferredBulk b = (CdmDeferredBulk)node.getBulkAt(0x2001107D, 0, null);
                     if (b == null)
                         continue;
                     b.inner = (EncodedBulk) bulks[i];
@@ -685,14 +685,14 @@ namespace lornevia.data
 
         public virtual void completed(AsyncResult result)
         {
-            if(Dicom.Frame.Equals(((DataEntity) host).name()))
+            if(Dicom.Frame.Equals(host.name()))
             { 
                 Iterator it = host.getParent().children().iterator();
                 while (it.hasNext())
                 {
                     
                     DataNode node = (DataNode) it.next();
-                    CdmDeferredBulk b = (CdmDeferredBulk) ((DataSet) node).getBulkAt(0x2001107D, 0, null);
+                    CdmDeferredBulk b = (CdmDeferredBulk)node.getBulkAt(0x2001107D, 0, null);
                     if (b != null)
                         b.complete();
                 }
@@ -706,11 +706,11 @@ namespace lornevia.data
         /// </summary>
         public virtual String getUri()
         {
-            String uri = ((DataSet) host).getStringAt(0x20075082, 0, null);
+            String uri = host.getStringAt(0x20075082, 0, null);
             if (uri == null)
             {
-                DataNode frame = Dicom.Frame.Equals(((DataEntity) host).name())?host.getParent():host;
-                String refer = ((DataSet) frame).getStringAt(0x65092002, 0, "");
+                DataNode frame = Dicom.Frame.Equals(host.name())?host.getParent():host;
+                String refer = frame.getStringAt(0x65092002, 0, "");
                 DataReference webref = DataReference.parse(refer);
                 DataReference.Type type = webref.getType();
                 DataReference.Scheme scheme = webref.getScheme();
@@ -755,21 +755,19 @@ namespace lornevia.data
 
             public virtual DataLoader loader()
             {
-                DataLoader exp;
-                exp = dq;
-                return exp;
+                return dq;
             }
 
             public override void resolveBulk(DataCluster cluster, DataNode node)
             {
                 if (resolveNakedBulk(cluster, node))
                     return ;
-                DataNode frame = Dicom.Frame.Equals(((DataEntity) node).name())?node.getParent():node;
-                Relay relay = (Relay) ((DataSet) frame).getAspect(this, 0x40075003);
+                DataNode frame = Dicom.Frame.Equals(node.name())?node.getParent():node;
+                Relay relay = (Relay)frame.getAspect(this, 0x40075003);
                 if (relay == null)
                 {
                     relay = new Relay(dq, cluster);
-                    ((DataSet) frame).setAspect(this, 0x40075003, relay);
+                    frame.setAspect(this, 0x40075003, relay);
                 }
                 setBulk(node, new CdmDeferredBulk(relay, node));
             }

@@ -48,9 +48,7 @@ namespace lornevia.data
 		private java.util.Set appendix;
 		virtual public bool offsetVector()
 		{
-			bool tmpOffsetVector;
-			tmpOffsetVector = offsetVectorEnabled;
-			return tmpOffsetVector;
+			return offsetVectorEnabled;
 		}
 		virtual public lornevia.data.CdmWriter offsetVector(bool val)
 		{
@@ -59,9 +57,7 @@ namespace lornevia.data
 		}
 		virtual public bool isSaveffh()
 		{
-			bool tmpIsSaveffh;
-			tmpIsSaveffh = saveffh;
-			return tmpIsSaveffh;
+			return saveffh;
 		}
 		virtual public lornevia.data.CdmWriter setSaveffh(bool saveffh)
 		{
@@ -78,14 +74,14 @@ namespace lornevia.data
 					System.String key = include[i];
 					while (key != null)
 					{
-						if (!list.contains((System.Object) key))
+						if (!list.contains(key))
 						{
-							list.add((System.Object) key);
+							list.add(key);
 						}
 						// Walks each requested key up its chain in the static parent map, so every
 						// ancestor name is included too; a key with no entry ends the walk.
 						// Duplicates are skipped, so the list stays unique.
-						key = !parent.containsKey((System.Object) key)?null:((System.String) parent.get((System.Object) key));
+						key = !parent.containsKey(key) ?null:((System.String) parent.get(key));
 					}
 				}
 			}
@@ -99,7 +95,7 @@ namespace lornevia.data
 			}
 			// A frame is written through its owning image, so the image becomes the anchor and the
 			// frame appears as one of its children.
-			if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
+			if (StringImpl.equals(node.name(), dicom.Dicom.Frame))
 			{
 				node = node.getParent();
 			}
@@ -131,27 +127,27 @@ namespace lornevia.data
 		/// children. Returns false when the node's translated name is not in the list, which makes
 		/// the caller skip that sibling.
 		/// </summary>
-		private bool writeElement(lornevia.xml.XmlWriter out_Renamed, DataNode node, bool anchorAndAbove, java.util.List include)
+		private bool writeElement(lornevia.xml.XmlWriter writer, DataNode node, bool anchorAndAbove, java.util.List include)
 		{
 			bool anchors = false;
 			if (include.isEmpty())
 			{
 				if (node.getParent() != null)
 				{
-					writeElement(out_Renamed, node.getParent(), true, include);
+					writeElement(writer, node.getParent(), true, include);
 				}
 				if (node == anchor)
 				{
-					((DataEntity) node).traverse(visitor, out_Renamed);
+                    node.traverse(visitor, writer);
 				}
 				else
 				{
 					offset++;
-					writeStartElementChecked(out_Renamed, node);
-					java.util.Iterator i = ((DataSet) node).iterator();
+					writeStartElementChecked(writer, node);
+					java.util.Iterator i = node.iterator();
 					while (i.hasNext())
 					{
-						writeAttributeChecked(out_Renamed, (DataAttribute) i.next());
+						writeAttributeChecked(writer, (DataAttribute) i.next());
 					}
 				}
 				anchors = true;
@@ -160,15 +156,15 @@ namespace lornevia.data
 			{
 				if (anchorAndAbove && node.getParent() != null)
 				{
-					writeElement(out_Renamed, node.getParent(), true, include);
+					writeElement(writer, node.getParent(), true, include);
 				}
-				if (include.contains((System.Object) translateNode(node)))
+				if (include.contains(translateNode(node)))
 				{
-					writeStartElementChecked(out_Renamed, node);
-					java.util.Iterator i = ((DataSet) node).iterator();
+					writeStartElementChecked(writer, node);
+					java.util.Iterator i = node.iterator();
 					while (i.hasNext())
 					{
-						writeAttributeChecked(out_Renamed, (DataAttribute) i.next());
+						writeAttributeChecked(writer, (DataAttribute) i.next());
 					}
 					// Children are visited only at the anchor or below it, never for ancestors, so
 					// siblings of the anchor's ancestors are not exported.
@@ -177,7 +173,7 @@ namespace lornevia.data
 						java.util.Iterator children = node.children().iterator();
 						while (children.hasNext())
 						{
-							if (!writeElement(out_Renamed, (DataNode) children.next(), false, include))
+							if (!writeElement(writer, (DataNode) children.next(), false, include))
 							{
 								continue;
 							}
@@ -193,40 +189,40 @@ namespace lornevia.data
 						{
 							while (offset > 0)
 							{
-								out_Renamed.writeEndElement();
+								writer.writeEndElement();
 								offset--;
 							}
 						}
 					}
 					else
 					{
-						out_Renamed.writeEndElement();
+						writer.writeEndElement();
 					}
 					anchors = true;
 				}
 			}
 			return anchors;
 		}
-		public virtual void  writeStartElementChecked(lornevia.xml.XmlWriter out_Renamed, DataNode node)
+		public virtual void  writeStartElementChecked(lornevia.xml.XmlWriter writer, DataNode node)
 		{
 			System.String tag = translateNode(node);
 			if (tag != null)
 			{
-				out_Renamed.writeStartElement(tag);
+				writer.writeStartElement(tag);
 				DataNode parent = node.getParent();
 				// Children of a series (images, documents, presentation states) get a file
 				// reference; when none can be made, or saveffh is set, the data set itself is
 				// embedded as encoded bytes.
 				if (parent != null && StringImpl.equals(parent.name(), (System.Object) lornevia.data.dicom.Dicom.Series))
 				{
-					if (!writeFileReference(out_Renamed, node) || saveffh)
+					if (!writeFileReference(writer, node) || saveffh)
 					{
-						writeFfh(out_Renamed, node);
+						writeFfh(writer, node);
 					}
 				}
 				else if (parent != null && StringImpl.equals(parent.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
 				{
-					writeFileReference(out_Renamed, node);
+					writeFileReference(writer, node);
 				}
 			}
 		}
@@ -235,27 +231,27 @@ namespace lornevia.data
 		/// io.getPosition() bytes written and stores them as a Base64 memory reference. FfhEncoder
 		/// leaves out bulk values, so pixel data is never embedded here.
 		/// </summary>
-		public virtual void  writeFfh(lornevia.xml.XmlWriter out_Renamed, DataNode node)
+		public virtual void  writeFfh(lornevia.xml.XmlWriter writer, DataNode node)
 		{
-			lornevia.data.dicom.DcmIO io = new lornevia.data.dicom.DcmIO((java.io.InputStream) null, 0);
+			lornevia.data.dicom.DcmIO io = new lornevia.data.dicom.DcmIO(null, 0);
 			lornevia.data.dicom.DcmWriter enc;
 			enc = new FfhEncoder(this, io);
 			enc.encodeObject(node, "1.2.840.10008.1.2.1");
 			int len = io.getPosition();
 			sbyte[] bytes = new sbyte[len];
-			io.read(0L, (long) len, bytes);
+			io.read(0L, len, bytes);
 			System.String data = lornevia.util.Base64Codec.encode(bytes);
 			io.close();
-			System.String tag = translateTag(537350276);
+			System.String tag = translateTag(lornevia.data.dicom.Dicom.fullFidelityHeader);
 			System.String str = DataReference.buldMemoryReference(DataReference.Type.APPLICATION_DICOM, data);
-			out_Renamed.writeAttributeString(tag, str);
+			writer.writeAttributeString(tag, str);
 		}
 
 		/// <summary>
 		/// Sequences and bulk values are never written as attributes; any other tag must be in
 		/// mandatoryTags or added through append.
 		/// </summary>
-		public virtual void  writeAttributeChecked(lornevia.xml.XmlWriter out_Renamed, DataAttribute att)
+		public virtual void  writeAttributeChecked(lornevia.xml.XmlWriter writer, DataAttribute att)
 		{
 			if (att == null)
 				return ;
@@ -265,17 +261,17 @@ namespace lornevia.data
 				return ;
 			if (!isWritable(att.tag()))
 				return ;
-			writeAttribute(out_Renamed, att);
+			writeAttribute(writer, att);
 		}
 
-		private void  writeAttribute(lornevia.xml.XmlWriter out_Renamed, DataAttribute att)
+		private void  writeAttribute(lornevia.xml.XmlWriter writer, DataAttribute att)
 		{
 			if (att == null)
 				return ;
 			System.String tag = translateTag(att.tag());
 			// This tag can be reached both from the attribute loop and from the file reference
 			// code, so a flag keeps it to one write per document; write resets the flag.
-			if (att.tag() == 2621448)
+			if (att.tag() == lornevia.data.dicom.Dicom.numberOfFrames)
 			{
 				if (numberOfFramesWritten)
 					return ;
@@ -288,7 +284,7 @@ namespace lornevia.data
 			{
 				sValue = StringImpl.replace(sValue, ' ', '\\');
 			}
-			out_Renamed.writeAttributeString(tag, sValue);
+			writer.writeAttributeString(tag, sValue);
 		}
 		/// <summary>
 		/// Returns true when a reference was written. The first tag read takes precedence over the
@@ -296,25 +292,25 @@ namespace lornevia.data
 		/// when it has frames. A frame uses its own bulk data. Any other node writes nothing and
 		/// returns false.
 		/// </summary>
-		public virtual bool writeFileReference(lornevia.xml.XmlWriter out_Renamed, DataNode node)
+		public virtual bool writeFileReference(lornevia.xml.XmlWriter writer, DataNode node)
 		{
-			StringAttribute refAtt = (StringAttribute) ((DataSet) node).get(1695096834);
+			StringAttribute refAtt = (StringAttribute)node.get(lornevia.data.dicom.Dicom.referencedFilePath);
 			if (refAtt == null)
 			{
-				refAtt = (StringAttribute) ((DataSet) node).get(267520);
+				refAtt = (StringAttribute)node.get(lornevia.data.dicom.Dicom.referencedFileId);
 			}
-			System.String value_Renamed = (refAtt == null)?null:(System.String) refAtt.toXmlString();
-			if (value_Renamed == null)
+			System.String value = (refAtt == null)?null: refAtt.toXmlString();
+			if (value == null)
 			{
-				if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
+				if (StringImpl.equals(node.name(), dicom.Dicom.Image))
 				{
 					java.util.Iterator i = node.children().iterator();
-					Bulk bulk = !i.hasNext()?((DataSet) node).getBulkAt(2145386512, 0, null):((DataSet) i.next()).getBulkAt(536940669, 0, null);
+					Bulk bulk = !i.hasNext()? node.getBulkAt(lornevia.data.dicom.Dicom.pixelData, 0, null):((DataSet) i.next()).getBulkAt(lornevia.data.dicom.Dicom.framePixelData, 0, null);
 					if (offsetVectorEnabled && bulk is BulkMapping)
 					{
 						BulkMapping mapping = (BulkMapping) bulk;
 						java.lang.StringBuffer oflBuf = new java.lang.StringBuffer();
-						out_Renamed.writeAttributeString(translateTag(4263938), ((EncodedBulk) mapping).getTransferSyntax());
+						writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedBulkEncoding), mapping.getTransferSyntax());
 						// Collects an offset\length pair for the first mapping and for every frame
 						// left in the iterator. For example, offsets 0 and 512 with length 512
 						// give "0\512\512\512\" before the trailing backslash is cut off. The loop
@@ -324,47 +320,47 @@ namespace lornevia.data
 							oflBuf.append(mapping.getOffset()).append('\\').append(mapping.getLength()).append('\\');
 							if (i.hasNext())
 							{
-								mapping = (BulkMapping) ((DataSet) i.next()).getBulkAt(536940669, 0, null);
+								mapping = (BulkMapping) ((DataSet) i.next()).getBulkAt(lornevia.data.dicom.Dicom.framePixelData, 0, null);
 							}
 							else
 							{
 								break;
 							}
 						}
-						out_Renamed.writeAttributeString(translateTag(6624018), oflBuf.substring(0, oflBuf.length() - 1));
+						writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedBulkOffsetVector), oflBuf.substring(0, oflBuf.length() - 1));
 						// The file name comes from the last mapping visited, so all frames are
 						// assumed to share one file.
-						writeReferencedFileId(out_Renamed, mapping.getFileName(), node);
+						writeReferencedFileId(writer, mapping.getFileName(), node);
 					}
 					if (node.children().isEmpty())
 					{
-						writeBulkReference(out_Renamed, bulk);
+						writeBulkReference(writer, bulk);
 					}
 					else
 					{
-						writeAttribute(out_Renamed, ((DataSet) node).get(2621448));
+						writeAttribute(writer, node.get(lornevia.data.dicom.Dicom.numberOfFrames));
 					}
 					return true;
 				}
-				else if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
+				else if (StringImpl.equals(node.name(), dicom.Dicom.Frame))
 				{
-					DataSet dataSet = (DataSet) node;
-					Bulk bulk = dataSet.getBulkAt(536940669, 0, null);
-					writeBulkReference(out_Renamed, bulk);
+					DataSet dataSet = node;
+					Bulk bulk = dataSet.getBulkAt(lornevia.data.dicom.Dicom.framePixelData, 0, null);
+					writeBulkReference(writer, bulk);
 					return true;
 				}
 				return false;
 			}
-			writeReferencedFileId(out_Renamed, value_Renamed, node);
+			writeReferencedFileId(writer, value, node);
 			return true;
 		}
-		public virtual void  writeReferencedFileId(lornevia.xml.XmlWriter out_Renamed, System.String value_Renamed, DataNode node)
+		public virtual void  writeReferencedFileId(lornevia.xml.XmlWriter writer, System.String value, DataNode node)
 		{
-			value_Renamed = StringImpl.replace(value_Renamed, '\\', '/');
-			out_Renamed.writeAttributeString(translateTag(267520), value_Renamed);
-			if (StringImpl.equals(node.name(), (System.Object) lornevia.data.dicom.Dicom.Image) && node.children().size() > 0)
+			value = StringImpl.replace(value, '\\', '/');
+			writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), value);
+			if (StringImpl.equals(node.name(), dicom.Dicom.Image) && node.children().size() > 0)
 			{
-				writeAttribute(out_Renamed, ((DataSet) node).get(2621448));
+				writeAttribute(writer, node.get(lornevia.data.dicom.Dicom.numberOfFrames));
 			}
 		}
 		virtual public lornevia.util.Postable getPostmaster()
@@ -384,7 +380,7 @@ namespace lornevia.data
 		/// the export stops with an exception. A bulk that matches none of the known kinds and has
 		/// no reference adds no attribute.
 		/// </summary>
-		public virtual void  writeBulkReference(lornevia.xml.XmlWriter out_Renamed, Bulk bulk)
+		public virtual void  writeBulkReference(lornevia.xml.XmlWriter writer, Bulk bulk)
 		{
 			System.String valueRef = null;
 			if (bulk is DeferredBulk)
@@ -400,7 +396,7 @@ namespace lornevia.data
 			if (bulk is UriReferent)
 			{
 				System.String link = ((UriReferent) bulk).getUri();
-				out_Renamed.writeAttributeString(translateTag(537350274), link);
+				writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
 			}
 			else if (bulk is BulkMapping)
 			{
@@ -413,9 +409,9 @@ namespace lornevia.data
 				java.util.Map param = new java.util.HashMap();
 				param.put(DataReference.Parameter.OFFSET, java.lang.Integer.toString(mapping.getOffset()));
 				param.put(DataReference.Parameter.LENGTH, java.lang.Integer.toString(mapping.getLength()));
-				param.put(DataReference.Parameter.TSC, ((EncodedBulk) mapping).getTransferSyntax());
-				System.String link = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, valueRef, (java.util.Map) param);
-				out_Renamed.writeAttributeString(translateTag(537350274), link);
+				param.put(DataReference.Parameter.TSC, mapping.getTransferSyntax());
+				System.String link = DataReference.build(DataReference.Type.APPLICATION_RAW, DataReference.Scheme.SHM, valueRef, param);
+				writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
 				return ;
 			}
 			else if (bulk is BulkStreaming)
@@ -424,19 +420,19 @@ namespace lornevia.data
 				valueRef = StringImpl.replace(valueRef, '\\', '/');
 				
 				System.String link = DataReference.build(DataReference.Type.APPLICATION_DICOM, DataReference.Scheme.FILE, valueRef);
-				out_Renamed.writeAttributeString(translateTag(537350274), link);
+				writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedDataUri), link);
 				return ;
 			}
 			if (bulk is ReferableBulk)
 			{
-				ReferableBulk ref_Renamed = (ReferableBulk) bulk;
-				valueRef = new java.lang.StringBuffer().append(DataReference.Scheme.BREF.ToString()).append(ObjectImpl.getClass(ref_Renamed).getName()).append("@").append(ref_Renamed.getReference()).ToString();
+				ReferableBulk referable = (ReferableBulk) bulk;
+				valueRef = new java.lang.StringBuffer().append(DataReference.Scheme.BREF.ToString()).append(ObjectImpl.getClass(referable).getName()).append("@").append(referable.getReference()).ToString();
 			}
 			
 			if (valueRef == null || StringImpl.length(valueRef) == 0)
 				return ;
 			
-			out_Renamed.writeAttributeString(translateTag(267520), valueRef);
+			writer.writeAttributeString(translateTag(lornevia.data.dicom.Dicom.referencedFileId), valueRef);
 		}
 		
 		public virtual System.String translateTag(int tag)
@@ -455,21 +451,21 @@ namespace lornevia.data
 		public virtual System.String translateNode(DataNode entity)
 		{
 			DataNode dataNode = entity;
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Frame))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Frame))
 				return "FRAME";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Image))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Image))
 				return "IMAGE";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Document))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Document))
 				return "DOCUMENT";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.PresentationState))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.PresentationState))
 				return "PRESENTATION";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Series))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Series))
 				return "SERIES";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Study))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Study))
 				return "STUDY";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Patient))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Patient))
 				return "PATIENT";
-			if (StringImpl.equals(dataNode.name(), (System.Object) lornevia.data.dicom.Dicom.Root))
+			if (StringImpl.equals(dataNode.name(), dicom.Dicom.Root))
 				return "PATIENTS";
 			return null;
 		}
@@ -525,7 +521,7 @@ namespace lornevia.data
 			/// </summary>
 			public virtual System.Object handle(DataEntity entity, System.Object relay, java.util.List path)
 			{
-				lornevia.xml.XmlWriter out_Renamed = (lornevia.xml.XmlWriter) relay;
+				lornevia.xml.XmlWriter writer = (lornevia.xml.XmlWriter) relay;
 				if (entity is DataNode)
 				{
 					int depth = path.size();
@@ -533,14 +529,14 @@ namespace lornevia.data
 						open.clear();
 					while (!open.empty() && ((java.lang.Integer) open.peek()).intValue() >= depth)
 					{
-						out_Renamed.writeEndElement();
+						writer.writeEndElement();
 						open.pop();
 					}
 					DataNode node = (DataNode) entity;
 					writing = owner.translateNode(node) != null;
 					if (writing)
 					{
-						owner.writeStartElementChecked(out_Renamed, node);
+						owner.writeStartElementChecked(writer, node);
 						open.push(new java.lang.Integer(depth));
 					}
 					return null;
@@ -548,7 +544,7 @@ namespace lornevia.data
 				if (entity is DataAttribute)
 				{
 					if (writing)
-						owner.writeAttributeChecked(out_Renamed, (DataAttribute) entity);
+						owner.writeAttributeChecked(writer, (DataAttribute) entity);
 					return null;
 				}
 				return DataEntity.Backtrack;
@@ -617,37 +613,31 @@ namespace lornevia.data
 		}
 		virtual public DataSet getModel()
 		{
-			DataSet tmpModel;
-			tmpModel = model;
-			return tmpModel;
+			return model;
 		}
 		public override Infospace infospace()
 		{
-			Infospace tmpInfospace;
-			tmpInfospace = lornevia.core.ContextBroker.infospace();
-			return tmpInfospace;
+			return lornevia.core.ContextBroker.infospace();
 		}
 		public override java.util.Collection content()
 		{
-			java.util.Collection tmpContent;
-			tmpContent = inner.content();
-			return tmpContent;
+			return inner.content();
 		}
 		
 		private void  process(DataSet model)
 		{
-			if (!model.contains(537350311))
+			if (!model.contains(lornevia.data.dicom.Dicom.dataReferenceSequence))
 				return ;
-			SequenceAttribute drs = (SequenceAttribute) model.get(537350311);
+			SequenceAttribute drs = (SequenceAttribute) model.get(lornevia.data.dicom.Dicom.dataReferenceSequence);
 			java.util.Iterator i = drs.iterator();
 			while (i.hasNext())
 			{
 				DataSet ds = (DataSet) i.next();
-				System.String sopClass = ds.getStringAt(528720, 0, null);
+				System.String sopClass = ds.getStringAt(lornevia.data.dicom.Dicom.referencedSopClassUid, 0, null);
 				// Entries with this placeholder class UID get the NULL_STORAGE marker in place of
 				// a file ID.
-				System.String fileId = !StringImpl.equals("1.2.840.10008.0.0.0.0.0.0.0.0", (System.Object) sopClass)?ds.getStringAt(267520, 0, null):NULL_STORAGE;
-				refmap.put(new SopReference(ds.getStringAt(528725, 0)), fileId);
+				System.String fileId = !StringImpl.equals("1.2.840.10008.0.0.0.0.0.0.0.0", sopClass) ?ds.getStringAt(lornevia.data.dicom.Dicom.referencedFileId, 0, null):NULL_STORAGE;
+				refmap.put(new SopReference(ds.getStringAt(lornevia.data.dicom.Dicom.referencedSopInstanceUid, 0)), fileId);
 			}
 		}
 		
@@ -665,7 +655,7 @@ namespace lornevia.data
 				{
 					try
 					{
-						new lornevia.data.dicom.DcmReader().read((DataTransformer) inner, fileId);
+						new lornevia.data.dicom.DcmReader().read(inner, fileId);
 					}
 					catch (System.Exception e)
 					{
@@ -679,9 +669,7 @@ namespace lornevia.data
 
 		virtual public DataNode root()
 		{
-			DataNode tmpRoot;
-			tmpRoot = inner.getRoot();
-			return tmpRoot;
+			return inner.getRoot();
 		}
 		
 		public override void  beginUpdate()
@@ -742,20 +730,16 @@ namespace lornevia.data
 		}
 		virtual public lornevia.data.dicom.DcmReader getReader()
 		{
-			lornevia.data.dicom.DcmReader tmpReader;
-			tmpReader = reader;
-			return tmpReader;
+			return reader;
 		}
 		virtual public lornevia.util.AsyncResult read(DataTransformer cluster, System.String file)
 		{
-			lornevia.util.AsyncResult tmpRead;
-			tmpRead = read(cluster, file, null);
-			return tmpRead;
+			return read(cluster, file, null);
 		}
 		virtual public lornevia.util.AsyncResult read(DataTransformer cluster, System.String file, System.Object userdata)
 		{
 			ReadItem result = new ReadItem(this, cluster, file, userdata);
-			queueWorkItem((java.lang.Runnable) result);
+			queueWorkItem(result);
 			return result;
 		}
 		private sealed class ReadItem : TransferSynchronizer, java.lang.Runnable, lornevia.util.SyncThreadPool.Parkable

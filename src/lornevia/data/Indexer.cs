@@ -233,7 +233,7 @@ namespace lornevia.data
             {
                 return ;
             }
-            DataSet config = (DataSet) ((DataSet) this.sentry.getDataSet()).getAt(Model.trail, 0);
+            DataSet config = (DataSet)this.sentry.getDataSet().getAt(Model.trail, 0);
             this.points = this.trail.points((DataView) this.dvPin.wire(), config);
         }
         private void calculateCount()
@@ -278,7 +278,7 @@ namespace lornevia.data
             {
                 // Uses the given point's Equals, so a null argument throws; every matching
                 // position is returned, in ascending order.
-                if (point.Equals((object)this.points[i]))
+                if (point.Equals(this.points[i]))
                 {
                     partresult.add(new Integer(i));
                 }
@@ -471,8 +471,7 @@ namespace lornevia.data
             // Without a switcher the window length is unbounded, so every index from position
             // onward is considered.
             int len = (this.switcher == null) ? int.MaxValue : this.switcher.getNumSites();
-            int[] result = getPointIndices(position, len);
-            return result;
+            return getPointIndices(position, len);
         }
         public virtual DataPoint[] getSitePoints(int site, int[] positions)
         {
@@ -567,7 +566,7 @@ namespace lornevia.data
             {
                 // An event from a data set other than the current model triggers a full reset
                 // rather than per-item updates.
-                if (this.owner.sentry.getDataSet() != (DataSet) ((DataSet) e.getSource()))
+                if (this.owner.sentry.getDataSet() != (DataSet)e.getSource())
                 {
                     owner.reset();
                     return ;

@@ -221,7 +221,7 @@ namespace lornevia.data
 				}
 				enforced=true;
 				b.resume((MemoryBulk)(object)factory.bind
-					((DataSet)host));
+					(host));
 			}
 		}
 
@@ -276,7 +276,7 @@ namespace lornevia.data
 						exporter.thumbnail();
 					}
 					c.resume((MemoryBulk)(object)factory.bind(
-						(DataSet)host));
+                        host));
 				}
 				return preview;
 			}
@@ -356,9 +356,7 @@ namespace lornevia.data
 		/// </returns>
 		public virtual int position()
 		{
-			int R_a;
-			R_a=provider.position();
-			return R_a;
+			return provider.position();
 		}
 
 		/// <summary>Gets the length of the bulk's underlying provider.
@@ -505,7 +503,7 @@ namespace lornevia.data
 				{
 					exporting=true;
 					serial=this.outer.serial;
-					this.outer.raster.export((Proxy.Listener)this, null, options, Memory.Access.ReadWrite
+					this.outer.raster.export(this, null, options, Memory.Access.ReadWrite
 						);
 				}
 			}
@@ -938,14 +936,14 @@ namespace lornevia.data
 			 info)
 		{
 			// Returns false, creating nothing, when this value is greater than 1.
-			if (((DataSet)node).getIntAt(2621448, 0, 0)>1)
+			if (node.getIntAt(Dicom.numberOfFrames, 0, 0)>1)
 			{
 				return false;
 			}
 			ProgressiveBulkProvider a=new ProgressiveBulkProvider(new ProgressiveBulkSource(
 				node, info));
-			((java.nio.channels.spi.AbstractInterruptibleChannel)info.channel()).close();
-			((DataSet)node).set(2145386512, new ProgressiveBulkImpl(node, a,
+            info.channel().close();
+            node.set(Dicom.pixelData, new ProgressiveBulkImpl(node, a,
 				this._relay));
 			return true;
 		}
@@ -955,13 +953,13 @@ namespace lornevia.data
 			 provider)
 		{
 			// Frame nodes are never given a progressive bulk.
-			if (StringImpl.equals(((EntityDefinition)((DataSet)node).definition
-				()).getQName(), (object)Dicom.Frame) || ((DataSet)node).getIntAt(2621448, 0, 0)>1
+			if (StringImpl.equals(node.definition
+                ().getQName(), Dicom.Frame) || node.getIntAt(Dicom.numberOfFrames, 0, 0)>1
 				)
 			{
 				return false;
 			}
-			((DataSet)node).set(2145386512, new ProgressiveBulkImpl(node,
+            node.set(Dicom.pixelData, new ProgressiveBulkImpl(node,
 				provider, this._relay));
 			return true;
 		}
@@ -1171,9 +1169,9 @@ namespace lornevia.data
 		/// </exception>
 		public virtual void close()
 		{
-			if (((java.nio.channels.spi.AbstractInterruptibleChannel)this.channel).isOpen())
+			if (channel.isOpen())
 			{
-				((java.nio.channels.spi.AbstractInterruptibleChannel)this.channel).close();
+                channel.close();
 			}
 		}
 
@@ -1237,24 +1235,24 @@ namespace lornevia.data
 
 		public virtual int length()
 		{
-			int a=((java.nio.Buffer)this.buffer).limit();
+			int a= buffer.limit();
 			return a;
 		}
 
 		public virtual int position()
 		{
-			int a=((java.nio.Buffer)this.buffer).position();
+			int a= buffer.position();
 			return a;
 		}
 
 		public virtual void position(int value)
 		{
-			((java.nio.Buffer)this.buffer).position(value);
+            buffer.position(value);
 		}
 
 		public virtual int remaining()
 		{
-			int a=((java.nio.Buffer)this.buffer).remaining();
+			int a= buffer.remaining();
 			return a;
 		}
 
@@ -1268,9 +1266,9 @@ namespace lornevia.data
 			// is kept, the limit is cut to position+chunk (never past capacity) for this read, and
 			// it is restored afterwards. For example, at position 1000 with a chunk of 4096 and a
 			// capacity of 3000, this read may fill only up to byte 3000.
-			int a=((java.nio.Buffer)this.buffer).limit();
-			((java.nio.Buffer)this.buffer).limit(java.lang.Math.min(((java.nio.Buffer)this.buffer
-				).position()+this.chunk, ((java.nio.Buffer)this.buffer).capacity()));
+			int a= buffer.limit();
+            buffer.limit(java.lang.Math.min(buffer
+                .position()+this.chunk, buffer.capacity()));
 			try
 			{
 				int b=channel.read(this.buffer);
@@ -1279,13 +1277,13 @@ namespace lornevia.data
 				// count from then on.
 				if (b<0)
 				{
-					a=((java.nio.Buffer)this.buffer).position();
+					a= buffer.position();
 				}
 				return b;
 			}
 			finally
 			{
-				((java.nio.Buffer)this.buffer).limit(a);
+                buffer.limit(a);
 			}
 		}
 

@@ -32,7 +32,7 @@ using Infospace = lornevia.data.model.Infospace ;
       private readonly Runnable resumer ;
       private readonly java.util.HashSet priority ;
       private readonly java.util.LinkedList normal ;
-      private readonly _Activator activator ;
+      private readonly SequencerActivator activator ;
 
       public ProgressiveSequencer(DataView view) : this() {
         port(Input).connect(view);
@@ -43,7 +43,7 @@ using Infospace = lornevia.data.model.Infospace ;
         resumer = new Resumer(this);
         priority = new java.util.HashSet();
         normal = new java.util.LinkedList();
-        activator = new _Activator(this);
+        activator = new SequencerActivator(this);
         inner = new InnerViewlet(this);
         Port.Definition[] definitions = new Port.Definition[] {
           new Port.Definition(Input, true, 1, new Class[] { Class.FromType(typeof(DataView)) })
@@ -53,12 +53,12 @@ using Infospace = lornevia.data.model.Infospace ;
       }
 
       public virtual DataSet getModel() {
-        DataSet dataSet = ((Activator)this.activator).getModel();
+        DataSet dataSet = activator.getModel();
         return dataSet;
       }
 
       public virtual void setModel(DataSet model) {
-        ((Activator)this.activator).setModel(model);
+            activator.setModel(model);
       }
 
       public virtual java.util.Iterator ports() {
@@ -106,8 +106,7 @@ using Infospace = lornevia.data.model.Infospace ;
 
       public override int length(int n)
       {
-        var n2 = this.inner.length(n);
-        return n2;
+        return this.inner.length(n);
       }
 
       public override DataNode image(DataPoint dataPoint)
@@ -129,8 +128,7 @@ using Infospace = lornevia.data.model.Infospace ;
 
       public override DataNode presentation(DataNode dataNode)
       {
-        var dataNode2 = this.inner.presentation(dataNode);
-        return dataNode2;
+        return this.inner.presentation(dataNode);
       }
       
       public override bool contains(DataNode dataNode)
@@ -190,14 +188,14 @@ using Infospace = lornevia.data.model.Infospace ;
       public virtual void attached(Pin pin) {
         if (pin.port().actor is lornevia.imaging.viewer.Viewer) {
           lornevia.imaging.viewer.Viewer v = (lornevia.imaging.viewer.Viewer)pin.port().actor;
-          ((Portal)v).port("#ActivatorPort").connect(activator.ToString(), activator);
+                v.port("#ActivatorPort").connect(activator.ToString(), activator);
         }
       }
       
       public virtual void detached(Pin pin) {
         if (pin.port().actor is lornevia.imaging.viewer.Viewer) {
           lornevia.imaging.viewer.Viewer v = (lornevia.imaging.viewer.Viewer)pin.port().actor;
-          ((Portal)v).port("#ActivatorPort").disconnect(activator);
+                v.port("#ActivatorPort").disconnect(activator);
         }
       }
       
@@ -210,8 +208,7 @@ using Infospace = lornevia.data.model.Infospace ;
       {
         // The priority set doubles as the lock for both queues, so every reader and writer of
         // priority or normal must hold it.
-        Object mutex = priority;
-        lock (mutex) {
+        lock (priority) {
           // An image rendered while still queued as on-screen loses its priority once it has been
           // drawn, and its stream is suspended so that the resumer can pick the next one.
           if (priority.remove(host)) {
@@ -252,14 +249,14 @@ using Infospace = lornevia.data.model.Infospace ;
       [com.ms.vjsharp.cor.JavaFlags(4227077)]
       public virtual object MemberwiseClone()
       {
-        object jObject = base.MemberwiseClone();
+        object copy = base.MemberwiseClone();
         com.ms.vjsharp.lang.ObjectImpl.clone(this);
-        return jObject;
+        return copy;
       }
       [com.ms.vjsharp.cor.JavaFlags(42)]
-      private partial class _Activator : Activator {
+      private partial class SequencerActivator : Activator {
         /// <summary>
-        /// _Activator handles only attribute changes, which return true; aspect changes return
+        /// SequencerActivator handles only attribute changes, which return true; aspect changes return
         /// false.
         /// </summary>
         private static String _templateString ;
@@ -268,7 +265,7 @@ using Infospace = lornevia.data.model.Infospace ;
         
         private ProgressiveSequencer _outer ;
         
-        public _Activator(ProgressiveSequencer outer) {
+        public SequencerActivator(ProgressiveSequencer outer) {
           _outer = outer;
           // The model template is kept as XML text and read once per activator.
           _template = (DataSet)lornevia.data.model.DataReader.read(new java.io.StringReader(_templateString), ContextBroker.infospace());
@@ -278,38 +275,34 @@ using Infospace = lornevia.data.model.Infospace ;
         public override bool onModelChange(object source,
           lornevia.data.model.AttributeStateChange asc)
         {
-          bool LoggingPropertyTrafo_onModelChange_rv = true;
-          return LoggingPropertyTrafo_onModelChange_rv;
+          return true;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override bool onModelChange(object source,
           lornevia.data.model.AspectStateChange asc)
         {
-          bool LoggingPropertyTrafo_onModelChange_rv = false;
-          return LoggingPropertyTrafo_onModelChange_rv;
+          return false;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override DataSet template(){
           // Every caller gets its own copy of the template, so changes to it never reach the
           // stored one.
-          DataSet LoggingActivator_template_rv = ((DataSet)_template.copy());
-          return LoggingActivator_template_rv;
+          return ((DataSet)_template.copy());
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override Activator.Inset newInset(lornevia.imaging.viewer.Viewer.Activation activation){
-          Activator.Inset LoggingActivator_newInset_rv = new Inset(this, activation);
-          return LoggingActivator_newInset_rv;
+          return new Inset(this, activation);
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone()
         {
-          object Activator_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Activator_MemberwiseClone_rv;
+          return copy;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -323,10 +316,10 @@ using Infospace = lornevia.data.model.Infospace ;
           [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
           
           [com.ms.vjsharp.cor.JavaFlags(32770)]
-          private _Activator owner ;
+          private SequencerActivator owner ;
           [com.ms.vjsharp.cor.JavaFlags(4)]
           
-          public Inset(_Activator owner, lornevia.imaging.viewer.Viewer.Activation activation) : base(activation) {
+          public Inset(SequencerActivator owner, lornevia.imaging.viewer.Viewer.Activation activation) : base(activation) {
             this.owner = owner;
             
             if (owner == null) 
@@ -334,8 +327,7 @@ using Infospace = lornevia.data.model.Infospace ;
           }
           
           public virtual ProgressiveBulk bulk(){
-            ProgressiveBulk LoggingInset_bulk_rv = ((ProgressiveBulk)((DataSet)image).getBulkAt(2145386512, 0));
-            return LoggingInset_bulk_rv;
+            return ((ProgressiveBulk)image.getBulkAt(lornevia.data.dicom.Dicom.pixelData, 0));
           }
           
           /// <summary>
@@ -345,12 +337,12 @@ using Infospace = lornevia.data.model.Infospace ;
           public virtual void visible(bool on){
             if (this.data == null) 
               return;
-            lornevia.data.model.SequenceAttribute seq = ((lornevia.data.model.SequenceAttribute)this.data.get(7340033));
+            lornevia.data.model.SequenceAttribute seq = ((lornevia.data.model.SequenceAttribute)this.data.get(lornevia.data.dicom.Dicom.graphicAnnotationSequence));
             if (seq != null) {
               java.util.Iterator it = seq.iterator();
               while (it.hasNext()) {
                 lornevia.data.model.DataSet o = (lornevia.data.model.DataSet)it.next();
-                o.set(537350145, on ? "Y" : "N");
+                o.set(lornevia.data.dicom.Dicom.graphicAnnotationVisibility, on ? "Y" : "N");
               }
             }
           }
@@ -363,8 +355,7 @@ using Infospace = lornevia.data.model.Infospace ;
             if (reset) {
               image = image();
               this.data.complete(owner.getModel());
-              Object mutex = owner._outer.priority;
-              lock (mutex) {
+              lock (owner._outer.priority) {
                 visible(true);
                 owner._outer.priority.add(image());
                 owner._outer.normal.addLast(this);
@@ -375,8 +366,7 @@ using Infospace = lornevia.data.model.Infospace ;
           [com.ms.vjsharp.cor.JavaFlags(4)]
           public override void dispose(bool lazy){
             base.dispose(lazy);
-            Object mutex = owner._outer.priority;
-            lock (mutex) {
+            lock (owner._outer.priority) {
               owner._outer.priority.remove(image());
               owner._outer.normal.remove(this);
             }
@@ -385,9 +375,9 @@ using Infospace = lornevia.data.model.Infospace ;
           [com.ms.vjsharp.cor.JavaFlags(4227077)]
           public virtual object MemberwiseClone()
           {
-            object Inset_MemberwiseClone_rv = base.MemberwiseClone();
+            object copy = base.MemberwiseClone();
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            return Inset_MemberwiseClone_rv;
+            return copy;
           }
           
           [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -423,9 +413,9 @@ using Infospace = lornevia.data.model.Infospace ;
         }
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone(){
-          object Anonymous_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Anonymous_MemberwiseClone_rv;
+          return copy;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -441,13 +431,12 @@ using Infospace = lornevia.data.model.Infospace ;
         public virtual void run()
         {
           ProgressiveBulk progressiveBulk = null;
-          Object mutex = outer.priority;
-          lock (mutex) {
+          lock (outer.priority) {
             // Normal-queue insets are streamed only while no on-screen image is waiting in the
             // priority set.
             while (outer.priority.size() == 0 && outer.normal.size() > 0) {
               // peek, don't remove from this.
-              var inset = (_Activator.Inset)(outer.normal.getFirst());
+              var inset = (SequencerActivator.Inset)(outer.normal.getFirst());
               progressiveBulk = inset.bulk();
               if (progressiveBulk.available() == 1) {
                 // Inset complete, make it invisible, move on.
@@ -473,9 +462,9 @@ using Infospace = lornevia.data.model.Infospace ;
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone(){
-          object Anonymous_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Anonymous_MemberwiseClone_rv;
+          return copy;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -491,8 +480,7 @@ using Infospace = lornevia.data.model.Infospace ;
         
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override DataSource eventOwner(){
-          DataSource Anonymous_eventOwner_rv = outer;
-          return Anonymous_eventOwner_rv;
+          return outer;
         }
         
         public InnerViewlet(ProgressiveSequencer a){
@@ -503,9 +491,9 @@ using Infospace = lornevia.data.model.Infospace ;
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone(){
-          object Anonymous_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Anonymous_MemberwiseClone_rv;
+          return copy;
         }
       }
       
@@ -529,8 +517,7 @@ using Infospace = lornevia.data.model.Infospace ;
           // nothing to remove.
           this.outer.inner.clear();
           this.outer.input = null;
-          Object mutex = this.outer.priority;
-          lock (mutex) {
+          lock (this.outer.priority) {
             this.outer.normal.clear();
             this.outer.priority.clear();
           }
@@ -544,9 +531,9 @@ using Infospace = lornevia.data.model.Infospace ;
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone(){
-          object Anonymous_MemberwiseClone_rv = base.MemberwiseClone();
+          object copy = base.MemberwiseClone();
           com.ms.vjsharp.lang.ObjectImpl.clone(this);
-          return Anonymous_MemberwiseClone_rv;
+          return copy;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4227073)]

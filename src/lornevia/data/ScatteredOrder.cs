@@ -28,12 +28,12 @@ if (images.size() > 1)
 int[] result = new int[images.size()];
 Arrays.fill(result, -1);
 // With one element, 0 is also the last index, so both ends name the same slot.
-result[0] = result[(int)(result.Length - 1)] = 0;
+result[0] = result[result.Length - 1] = 0;
 // Starts at 2 because the two ends already count toward the first knot.
 int count = 2;
 int level = 0;
 int limit = _knots[level];
-for (float step = (float)(result.Length); step >= 1d; step /= 2f)
+for (float step = result.Length; step >= 1d; step /= 2f)
 {
     for (float position = step / 2f; position < result.Length; position += step)
     {
@@ -63,8 +63,7 @@ return new int[images.size()];
 public virtual int[] knots()
 {
 // A copy is returned so callers cannot change the knots.
-int[] ret = (int[])_knots.Clone();
-return ret;
+return (int[])_knots.Clone();
 }
 
 public ScatteredOrder()

@@ -17,7 +17,7 @@ private List images;
 /// </summary>
 public SortableSequence(DataNode series)
 {
-if (series == null || !StringImpl.equals(((DataEntity)series).name(), Dicom.Series))
+if (series == null || !StringImpl.equals(series.name(), Dicom.Series))
 throw new java.lang.IllegalArgumentException();
 
 List list = series.children();
@@ -26,7 +26,7 @@ if (list.size() == 0)
 return;
 
 DataNode dataNode = (DataNode)list.get(0);
-if (!StringImpl.equals(((DataEntity)dataNode).name(), Dicom.Image))
+if (!StringImpl.equals(dataNode.name(), Dicom.Image))
 throw new java.lang.IllegalArgumentException();
 
 images = new ArrayList(list.size());
@@ -35,7 +35,7 @@ while (iterator.hasNext())
 {
 dataNode = (DataNode)iterator.next();
 // Images holding this tag are taken as they are; the others contribute their children instead.
-if (((DataSet)dataNode).contains(2145386512))
+if (dataNode.contains(Dicom.pixelData))
 {
 images.add(dataNode);
 continue;
@@ -56,22 +56,19 @@ Collections.sort(images, comparator);
 
 public virtual Collection members()
 {
-Collection ret = Collections.unmodifiableList(images);
-return ret;
+return Collections.unmodifiableList(images);
 }
 
 [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 [JavaFlags(4227077)]
 public virtual System.Object MemberwiseClone() {
 ObjectImpl.clone(this);
-object ret = base.MemberwiseClone();
-return ret;
+return base.MemberwiseClone();
 }
 
 [JavaFlags(4227073)]
 public override System.String ToString() {
-string ret = ObjectImpl.jloToString(this);
-return ret;
+return ObjectImpl.jloToString(this);
 }
 // End of class lornevia.data.SortableSequence
 }

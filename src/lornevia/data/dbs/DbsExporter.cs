@@ -47,8 +47,7 @@ namespace lornevia.data.dbs
                 dir.mkdirs();
             else if (!dir.isDirectory())
                 throw new IOException("'" + dir.getCanonicalPath() + "' is not a directory.");
-            File ret = dir;
-            return ret;
+            return dir;
         }
 
         /// <summary>
@@ -86,15 +85,13 @@ namespace lornevia.data.dbs
 
         public virtual AsyncResult export(Record record, string path)
         {
-            AsyncResult ret = new Worker(this, record, ensure(path));
-            return ret;
+            return new Worker(this, record, ensure(path));
         }
 
         public virtual AsyncResult exportPatient(string qualification, string path)
         {
             Schema.Table table = m_dbsSchema.table(ContextBroker.infospace().getDataSetDefinition(Dicom.Patient));
-            AsyncResult ret = new Worker(this, table, qualification, ensure(path));
-            return ret;
+            return new Worker(this, table, qualification, ensure(path));
         }
 
         public virtual AsyncResult exportStudy(string studyInstanceUid, string path)
@@ -102,16 +99,14 @@ namespace lornevia.data.dbs
             Schema.Table table = m_dbsSchema.table(ContextBroker.infospace().getDataSetDefinition(Dicom.Study));
             // Single quotes are doubled so the UID stays one literal inside the query.
             string query = "dicom:studyInstanceUid='" + quote(studyInstanceUid) + "'";
-            AsyncResult ret = new Worker(this, table, query, ensure(path));
-            return ret;
+            return new Worker(this, table, query, ensure(path));
         }
 
         public virtual AsyncResult exportSeries(string seriesInstanceUid, string path)
         {
             Schema.Table table = m_dbsSchema.table(DbsTransfer.dsdSeries);
             string query = "dicom:seriesInstanceUid='" + quote(seriesInstanceUid) + "'";
-            AsyncResult ret = new Worker(this, table, query, ensure(path));
-            return ret;
+            return new Worker(this, table, query, ensure(path));
         }
 
         // Handler
@@ -138,7 +133,7 @@ namespace lornevia.data.dbs
                 if (sopNumber == 0)
                     baseNumber = 0;
                 // Modality is read from the parent data set, with "OT" when no value is present.
-                string objectType = ((DataSet)node.getParent()).getStringAt(0x80060, 0, "OT");
+                string objectType = node.getParent().getStringAt(0x80060, 0, "OT");
                 // Pads the modality code to eight characters with zeros; a modality longer than
                 // eight characters would make Substring throw.
                 string sourceName = objectType + "00000000".Substring(objectType.Length);
@@ -150,7 +145,7 @@ namespace lornevia.data.dbs
                     // The instance number tag is read from this node, falling back to sopNumber +
                     // 1 when absent; baseNumber pushes the whole run up by 1000 each time a name
                     // collides, so an existing file is never overwritten.
-                    number = ((DataSet)node).getIntAt(0x200013, 0, sopNumber + 1) + baseNumber;
+                    number = node.getIntAt(0x200013, 0, sopNumber + 1) + baseNumber;
                     name = java.lang.Integer.toString(number);
                     // Name is always eight characters: the modality prefix padded with zeros, then
                     // the number overwriting the tail. Example: modality "OP", instance 12 gives
@@ -161,21 +156,18 @@ namespace lornevia.data.dbs
                         break;
                     baseNumber += 1000;
                 }
-                File ret = file;
-                return ret;
+                return file;
             }
 
             public virtual bool error(java.lang.Exception e)
             {
-                Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error((object)e);
-                bool ret = false;
-                return ret;
+                Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error(e);
+                return false;
             }
 
             public virtual bool isAborted()
             {
-                bool ret = false;
-                return ret;
+                return false;
             }
         }
 
@@ -225,7 +217,7 @@ namespace lornevia.data.dbs
                                     for (int n = 0; n < instances.size(); n++)
                                     {
                                         DataNode instance = (DataNode)instances.get(n);
-                                        string sop = ((DataSet)instance).getStringAt(Dicom.sopInstanceUid, 0, "");
+                                        string sop = instance.getStringAt(Dicom.sopInstanceUid, 0, "");
                                         File file = outer().handler.file(instance, n, path);
                                                         DcmWriter writer = new DcmWriter(file.getPath());
                                         writer.setDicomContext(getContext());
@@ -245,8 +237,7 @@ namespace lornevia.data.dbs
 
             private DbsExporter outer()
             {
-                DbsExporter ret = (DbsExporter)base.outer;
-                return ret;
+                return (DbsExporter)base.outer;
             }
 
             private DicomContext getContext()
@@ -340,15 +331,14 @@ namespace lornevia.data.dbs
                 {
                     throw new java.lang.IllegalStateException("Unknown bulk type:" + bulk);
                 }
-                Bulk ret2 = ret;
-                return ret2;
+                return ret;
             }
 
             private void write(Writer writer, DataNode node, bool verbose, ModalityDefinition modality)
             {
                 if (verbose)
                 {
-                    for (java.util.Iterator i = ((DataSet)node).iterator(); i.hasNext(); )
+                    for (java.util.Iterator i = node.iterator(); i.hasNext(); )
                     {
                         DataAttribute attribute = (DataAttribute)i.next();
                         if (attribute is StringAttribute && HANDLE_SPECIFIC_CHARSET)
@@ -357,7 +347,7 @@ namespace lornevia.data.dbs
                             // that has one, then reused for later nodes.
                             if (charset == null || charset.Length == 0)
                             {
-                                StringAttribute cset = (StringAttribute)((DataSet)node).get(0x80005);
+                                StringAttribute cset = (StringAttribute)node.get(0x80005);
                                 if (cset != null)
                                 {
                                     charset = cset.toDcmString();
@@ -409,13 +399,13 @@ namespace lornevia.data.dbs
                 {
                     // Non-verbose mode writes only the key attributes of the data set definition,
                     // skipping character set handling.
-                    int[] keys = outer().m_dcmSchema.getKeys(((DataSet)node).definition());
+                    int[] keys = outer().m_dcmSchema.getKeys(node.definition());
                     for (int index = 0; index < keys.Length; index++)
                     {
                         if (modality == null)
-                            writer.addAttribute(keys[index], ((DataSet)node).get(keys[index]), node, null);
+                            writer.addAttribute(keys[index], node.get(keys[index]), node, null);
                         else
-                            writer.addAttribute(keys[index], ((DataSet)node).get(keys[index]), node, modality);
+                            writer.addAttribute(keys[index], node.get(keys[index]), node, modality);
                     }
                 }
             }
@@ -427,8 +417,7 @@ namespace lornevia.data.dbs
                 {
                     // Subtraction is fine for the instance number range; missing numbers sort as
                     // zero.
-                    int ret = ((DataSet)o1).getIntAt(0x200013, 0, 0) - ((DataSet)o2).getIntAt(0x200013, 0, 0);
-                    return ret;
+                    return ((DataSet)o1).getIntAt(0x200013, 0, 0) - ((DataSet)o2).getIntAt(0x200013, 0, 0);
                 }
 
                 public InstanceNumberComparator(Worker worker)
@@ -491,7 +480,7 @@ namespace lornevia.data.dbs
                         // complete.
                         if (req == Mandatoriness._1)
                         {
-                            Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error((object)("The attribute '" + dicomset.getAttributeDefinition(cuerr.intValue()).getName() + "' is mandatory for the SopClassUID:'" + sopClass + "'"));
+                            Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error("The attribute '" + dicomset.getAttributeDefinition(cuerr.intValue()).getName() + "' is mandatory for the SopClassUID:'" + sopClass + "'");
                         }
                         AttributeDefinition definition = dicomset.getAttributeDefinition(cuerr.intValue());
                         // Sequence attributes get an empty sequence rather than null.
@@ -521,7 +510,7 @@ namespace lornevia.data.dbs
                             Mandatoriness req = (Mandatoriness)attributesMap.get(new java.lang.Integer(tag));
                             if (req == Mandatoriness._1)
                             {
-                                Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error((object)("The attribute '" + dicomset.getAttributeDefinition(tag).getName() + "' is mandatory for the SopClassUID:'" + sopClass + "'"));
+                                Logger.getLogger(java.lang.Class.FromType(typeof(DbsExporter))).error("The attribute '" + dicomset.getAttributeDefinition(tag).getName() + "' is mandatory for the SopClassUID:'" + sopClass + "'");
                             }
                         }
                         // Removing the tag marks it as supplied, so endDataset does not add it
@@ -534,7 +523,7 @@ namespace lornevia.data.dbs
             private bool valid(int tag, DataNode node, ModalityDefinition modality)
             {
                 AttributeDefinition attribute = ContextBroker.infospace().getAttributeDefinition(tag);
-                int affinity = attribute.getAffinity(modality, ((DataSet)node).definition());
+                int affinity = attribute.getAffinity(modality, node.definition());
                 bool ret;
                 if (affinity == 1)
                     ret = true;

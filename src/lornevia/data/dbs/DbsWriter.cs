@@ -379,8 +379,7 @@ namespace lornevia.data.dbs
 
         public virtual DcmIO allocDcmIO(string path)
         {
-            DcmIO tmp = new DcmIO(path, false, true);
-            return tmp;
+            return new DcmIO(path, false, true);
         }
 
         public virtual void commitDcmIO(DcmIO dcmio)
@@ -563,7 +562,7 @@ namespace lornevia.data.dbs
                 // The frame count declared in the first table wins; when it is missing, the frames
                 // actually received are taken as the count. Example: a declared count of 3 with 2
                 // bulks received returns false and nothing is queued.
-                int frames = ((num == null) || (((DataAttribute)num).size() == 0)) ? this.frameCount() : num.get(0);
+                int frames = ((num == null) || (num.size() == 0)) ? this.frameCount() : num.get(0);
                 if (frames == this.frameCount())
                 {
                     // Listeners are told before the job is queued and before pixel data is added
@@ -577,7 +576,7 @@ namespace lornevia.data.dbs
                     if (this.frameCount() > 0)
                     {
                         BulkAttribute bulks = (BulkAttribute)this.parent.infospace.createDataAttribute(0x7fe00010);
-                        bulks.set(0, (Bulk)this.frames);
+                        bulks.set(0, this.frames);
                         this.storeSet[0].set(bulks);
                         StringAttribute ts = (StringAttribute)this.parent.infospace.createDataAttribute(this.parent.m_columns.dadTransferSyntax);
                         ts.set(0, this.frames.getTransferSyntax());
@@ -743,7 +742,7 @@ namespace lornevia.data.dbs
             public override bool submit()
             {
                 IntAttribute num = (IntAttribute)this.storeSet[0].get(0x280008);
-                int frames = ((num == null) || (((DataAttribute)num).size() == 0)) ? this.frameCount() : num.get(0);
+                int frames = ((num == null) || (num.size() == 0)) ? this.frameCount() : num.get(0);
                 if (frames != this.frameCount())
                 {
                     return false;

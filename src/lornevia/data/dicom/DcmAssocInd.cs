@@ -95,15 +95,13 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -121,8 +119,7 @@ namespace lornevia.data.dicom
 			{
 				java.lang.StringBuffer buf = new java.lang.StringBuffer(this.pc.ToString());
 				buf.append(", reason [").append(Reason.fromValue(this.result)).append("]");
-				System.String str = buf.ToString();
-				return str;
+				return buf.ToString();
 			}
 			
 			public const int PCRES_ACCEPTANCE_WITH_ROLE_REVERSAL = - 1;
@@ -162,14 +159,12 @@ namespace lornevia.data.dicom
 
 		    public virtual int getResult()
 			{
-				int reason_Renamed = result;
-				return reason_Renamed;
+				return result;
 			}
 			
 			public virtual System.String getAcceptedTS()
 			{
-				System.String acceptedTS_Renamed = acceptedTS;
-				return acceptedTS_Renamed;
+				return acceptedTS;
 			}
 			
 			[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -177,8 +172,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(41)]
@@ -191,8 +185,7 @@ namespace lornevia.data.dicom
 				
 				public static Reason fromValue(int value)
 				{
-					Reason reason_Renamed = (Reason) IntEnum.fromValue(_all, value);
-					return reason_Renamed;
+					return (Reason) IntEnum.fromValue(_all, value);
 				}
 				
 				public static readonly Reason AcceptedWithRoleReversal = new Reason("Acceptance with role reversal", ProposedPresentationContext.PCRES_ACCEPTANCE_WITH_ROLE_REVERSAL);
@@ -217,8 +210,7 @@ namespace lornevia.data.dicom
 				public override System.Object MemberwiseClone()
 				{
 					ObjectImpl.clone(this);
-					System.Object obj = base.MemberwiseClone();
-					return obj;
+					return base.MemberwiseClone();
 				}
 			}
 		}
@@ -254,8 +246,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object next()
 			{
 				int pos = _index++;
-				System.Object o = _supported[pos];
-				return o;
+				return _supported[pos];
 			}
 			
 			public virtual void  remove()
@@ -268,8 +259,7 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 		}
 		
@@ -284,26 +274,22 @@ namespace lornevia.data.dicom
 		
 		public virtual System.String getRemoteAETitle()
 		{
-			System.String callingAETitle_Renamed = callingAETitle;
-			return callingAETitle_Renamed;
+			return callingAETitle;
 		}
 		
 		public virtual System.String getRemotePresAddress()
 		{
-			System.String str = assoc.getRemotePresentationAddress();
-			return str;
+			return assoc.getRemotePresentationAddress();
 		}
 		
 		public virtual System.String getCalledAETitle()
 		{
-			System.String calledAETitle_Renamed = calledAETitle;
-			return calledAETitle_Renamed;
+			return calledAETitle;
 		}
 		
 		public virtual ProposedPresentationContext[] getProposedPCs()
 		{
-			ProposedPresentationContext[] proposedPCs_Renamed = proposedPCs;
-			return proposedPCs_Renamed;
+			return proposedPCs;
 		}
 
 		public override void  setPeer(long peer)
@@ -440,8 +426,7 @@ namespace lornevia.data.dicom
 		
 		public override System.String ToString()
 		{
-			System.String str = "Assoc Indication";
-			return str;
+			return "Assoc Indication";
 		}
 		
 		[JavaInterface]
@@ -502,15 +487,13 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -536,7 +519,7 @@ namespace lornevia.data.dicom
 					// transfer syntax mismatch instead of an unsupported abstract syntax.
 					result = ProposedPresentationContext.PCRES_TRANSFER_SYNTAX_NOT_SUPPORTED;
 					DicomContext.ServiceInfo.PresentationContext nextCandidate = (DicomContext.ServiceInfo.PresentationContext) it.next();
-					ts = (System.String) outer.pcMatcher.matchTransferSyntax(ind, ppc.pc.abstractSyntax, ppc.pc.ts, nextCandidate.ts);
+					ts = outer.pcMatcher.matchTransferSyntax(ind, ppc.pc.abstractSyntax, ppc.pc.ts, nextCandidate.ts);
 					if (ts != null)
 					{
 						// The first candidate whose transfer syntax matches is taken, and its role
@@ -558,15 +541,13 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object obj = base.MemberwiseClone();
-				return obj;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this);
-				return str;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

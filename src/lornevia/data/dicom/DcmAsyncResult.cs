@@ -48,7 +48,7 @@ namespace lornevia.data.dicom
 		
 		public virtual bool succeded()
 		{
-			bool succeded_Renamed;
+			bool success;
 			int status = getStatusCode();
 			switch (status)
 			{
@@ -57,15 +57,15 @@ namespace lornevia.data.dicom
 				case 0x0000: 
 				case 0xFF00: 
 				case 0xFF01: 
-					succeded_Renamed = true;
+					success = true;
 					break;
 				
 				default: 
-					succeded_Renamed = false;
+					success = false;
 					break;
 				
 			}
-			return succeded_Renamed;
+			return success;
 		}
 		
 		public abstract bool isLastResult();
@@ -74,15 +74,13 @@ namespace lornevia.data.dicom
 		
 		public virtual bool isCancelled()
 		{
-			bool isCancelled_Renamed = false;
-			return isCancelled_Renamed;
+			return false;
 		}
 		
 		public virtual bool isFailureTransient()
 		{
 			// Only status 0xA701 counts as a transient failure here; subclasses may override this.
-			bool transient_Renamed = this.getStatusCode() == 0xA701;
-			return transient_Renamed;
+			return this.getStatusCode() == 0xA701;
 		}
 		
 		[JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -90,15 +88,13 @@ namespace lornevia.data.dicom
 		public override System.Object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			System.Object obj = base.MemberwiseClone();
-			return obj;
+			return base.MemberwiseClone();
 		}
 		
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String str = ObjectImpl.jloToString(this);
-			return str;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }

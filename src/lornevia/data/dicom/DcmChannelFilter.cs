@@ -13,11 +13,11 @@ namespace lornevia.data.dicom {
 	public partial class DcmChannelFilter : DcmChannelCodec
 	{
 		private const int DICM = 1296255300;
-		private const short itemGroup = (short) (- 2);
+		private const short itemGroup = -2;
 		private const int itemStart = - 73728;//'\xFFFE', '\xE000'
 		private const int itemEnd = - 73715;//'\xFFFE', '\xE00D'
 		private const int sequenceEnd = - 73507;//'\xFFFE', '\xE0DD'
-		private const short pixelGroup = (short) (32736);
+		private const short pixelGroup = 32736;
 		private const int pixelDataTag = 2145386512;//'\x7FE0', '\x0010'
 
 		private const int stateMetainfo = 1;
@@ -35,8 +35,8 @@ namespace lornevia.data.dicom {
 		private ByteBuffer header;
 		private ByteBuffer trailer;
 		private ByteOrder order;
-		private bool unknown = true, explicit_Renamed = true;
-		private bool eof = false, sealed_Renamed = true;
+		private bool unknown = true, explicitSyntax = true;
+		private bool eof = false, isSealed = true;
 
 		private DcmChannelCodec.DataElement element;
 		private int br;
@@ -215,7 +215,7 @@ namespace lornevia.data.dicom {
 			// Only this syntax switches the dataset order to big endian.
 			if ("1.2.840.10008.1.2.2".Equals(syntax))
 				order = ByteOrder.BIG_ENDIAN;
-			explicit_Renamed = "1.2.840.10008.1.2".Equals(syntax) ^ negate;
+			explicitSyntax = "1.2.840.10008.1.2".Equals(syntax) ^ negate;
 		}
 
 		// methods to access dataset //
@@ -389,7 +389,7 @@ namespace lornevia.data.dicom {
 		public void  writePreamble(WritableByteChannel channel)
 		{
 			// Writes 128 zero bytes and then the 4-byte marker, always little endian.
-			Arrays.fill(header.array(), (sbyte) 0);
+			Arrays.fill(header.array(), 0);
 			header.position(0);
 			header.limit(128);
 			channel.write(header);
@@ -406,14 +406,14 @@ namespace lornevia.data.dicom {
 		{
 			// The prologue may be written only while the filter is sealed. This holds initially
 			// and again after writeEpilogue.
-			if (!sealed_Renamed)
+			if (!isSealed)
 				throw new java.lang.IllegalStateException();
 			header.order(ByteOrder.LITTLE_ENDIAN);
 			header.clear();
 			header.putInt(DICM);
 			header.flip();
 			writeValue(channel, header);
-			sealed_Renamed = false;
+			isSealed = false;
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
@@ -421,9 +421,9 @@ namespace lornevia.data.dicom {
 		public void  writeEpilogue(WritableByteChannel channel)
 		{
 			// Closing the set also seals it and stops further reads.
-			writeHeader(channel, endOfSet, 21315, 0, explicit_Renamed);
+			writeHeader(channel, endOfSet, 21315, 0, explicitSyntax);
 			eof = true;
-			sealed_Renamed = true;
+			isSealed = true;
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
@@ -472,8 +472,7 @@ namespace lornevia.data.dicom {
 		{
 			// Meta information elements are always written explicit, regardless of the dataset
 			// syntax.
-			bool explicit_Renamed = state == stateMetainfo || this.explicit_Renamed;
-			return explicit_Renamed;
+			return state == stateMetainfo || this.explicitSyntax;
 		}
 
 		[JavaFlags(17)]
@@ -495,7 +494,7 @@ namespace lornevia.data.dicom {
 		{
 			DcmBufferedInputChannel bis = inner.getBufferedInput();
 			if (((object) bis) != null && ((AbstractInterruptibleChannel) bis).isOpen())
-				((AbstractInterruptibleChannel) bis).close();
+                bis.close();
 		}
 
 		[JavaThrownExceptions("1;java/io/IOException;")]
@@ -505,7 +504,7 @@ namespace lornevia.data.dicom {
 			// sequence.
 			int ifd = (int) (element.getLength());
 			int chunkLength = 0;
-			writeHeader(channel, element.getTag(), element.getVr(), br, explicit_Renamed);
+			writeHeader(channel, element.getTag(), element.getVr(), br, explicitSyntax);
 			int nestingLevel = nesting();
 			for (; ; )
 			{
@@ -524,25 +523,25 @@ namespace lornevia.data.dicom {
 					if (tag == itemStart)
 					{
 						chunkLength = br;
-						writeHeader(channel, tag, element.getVr(), br, explicit_Renamed);
+						writeHeader(channel, tag, element.getVr(), br, explicitSyntax);
 					}
 					else if (tag == itemEnd)
 					{
 						// An item delimiter is emitted only when its item was opened with
 						// undefined length.
 						if (chunkLength == undfinedLength)
-							writeHeader(channel, tag, element.getVr(), br, explicit_Renamed);
+							writeHeader(channel, tag, element.getVr(), br, explicitSyntax);
 					}
 					else if (tag == sequenceEnd)
 					{
 						if (ifd == undfinedLength)
-							writeHeader(channel, tag, element.getVr(), br, explicit_Renamed);
+							writeHeader(channel, tag, element.getVr(), br, explicitSyntax);
 						if (nesting() < nestingLevel)
 							break;
 					}
 					else 
 					{
-						writeHeader(channel, tag, element.getVr(), br, explicit_Renamed);
+						writeHeader(channel, tag, element.getVr(), br, explicitSyntax);
 						writeValue(channel, value());
 					}
 				}
@@ -602,7 +601,7 @@ namespace lornevia.data.dicom {
 			// The value is padded with one zero byte to an even length, and the header then
 			// carries the padded length.
 			if ((trailer.position() & 1) != 0)
-				trailer.put((sbyte) 0x00);
+				trailer.put(0x00);
 			trailer.flip();
 			writeHeader(channel, tag, DcmChannelFilter.vr(vr), trailer.limit(), @explicit());
 			if (trailer.limit() > 0)
@@ -617,7 +616,7 @@ namespace lornevia.data.dicom {
 			{
 				trailer.clear();
 				// A null string writes an element of length 0 with no value bytes.
-				if (((System.String) value) != null)
+				if (value != null)
 				{
 					ensure(StringImpl.length(value) + 1);
 					trailer.put(StringImpl.getBytes(value));
@@ -636,7 +635,7 @@ namespace lornevia.data.dicom {
 			trailer.clear();
 			// A null or empty array writes a zero-length element, even for a VR that would
 			// otherwise be rejected.
-			if (((int[]) value) != null && value.Length > 0)
+			if (value != null && value.Length > 0)
 			{
 				switch (vr.intValue())
 				{
@@ -685,7 +684,7 @@ namespace lornevia.data.dicom {
 		virtual public void  write(WritableByteChannel channel, int tag, ValueRepresentation vr, double[] value)
 		{
 			trailer.clear();
-			if (((double[]) value) != null && value.Length > 0)
+			if (value != null && value.Length > 0)
 			{
 				switch (vr.intValue())
 				{
@@ -734,7 +733,7 @@ namespace lornevia.data.dicom {
 			if ((vr.typeCode() & 256) != 0 || vr == ValueRepresentation.DS || vr == ValueRepresentation.IS)
 			{
 				trailer.clear();
-				if (((System.String[]) value) != null && value.Length > 0)
+				if (value != null && value.Length > 0)
 				{
 					for (int i = 0;i < value.Length;i++)
 					{
@@ -780,8 +779,7 @@ namespace lornevia.data.dicom {
 		[JavaFlags(4227073)]
 		override public System.String ToString()
 		{
-			System.String str = ObjectImpl.jloToString(this) ;
-			return str;
+			return ObjectImpl.jloToString(this) ;
 		}
 
 		[JavaInterfaces("1;java/lang/Comparable;")]
@@ -810,8 +808,7 @@ namespace lornevia.data.dicom {
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String str = ObjectImpl.jloToString(this) ;
-				return str;
+				return ObjectImpl.jloToString(this) ;
 			}
 		}
 	}

@@ -31,7 +31,7 @@ namespace lornevia.data.dicom
 			/// </summary>
 			public long handle;
 			
-			public const int tagMediaSOPInstanceUID = (int) (0x00020003);
+			public const int tagMediaSOPInstanceUID = 0x00020003;
 			
 			public const int tagFilesetID = 0x00041130;
 			public const int tagFilesetConsistency = 0x00041212;
@@ -72,8 +72,7 @@ namespace lornevia.data.dicom
 			{
 				
 				ObjectImpl.clone(this);
-				System.Object o = base.MemberwiseClone();
-				return o;
+				return base.MemberwiseClone();
 			}
 			
 			public override System.String ToString()
@@ -261,7 +260,7 @@ namespace lornevia.data.dicom
 						// the referenced-file tags.
 						if (((tag & 0xFFFF0000) != 0x00040000) || tag == Dicom.IMAGE_FILE_ID || tag == tagRefSOPClassUIDFile || tag == tagRefSOPInstanceUIDFile || tag == tagRefTransferSyntax)
 						{
-							list.add((System.Int32) getDataset().getTag());
+							list.add(getDataset().getTag());
 						}
 					}
 					int[] tags = new int[list.size()];
@@ -504,8 +503,7 @@ namespace lornevia.data.dicom
 		/// </returns>
 		public virtual System.Object getAttribute(int tag)
 		{
-			System.Object value_Renamed = currentRecord.getValue(tag);
-			return value_Renamed;
+			return currentRecord.getValue(tag);
 		}
 		
 		/// <summary> </summary>
@@ -617,8 +615,7 @@ namespace lornevia.data.dicom
 		{
 			
 			ObjectImpl.clone(this);
-			System.Object o = base.MemberwiseClone();
-			return o;
+			return base.MemberwiseClone();
 		}
 		
 		public override System.String ToString()

@@ -59,7 +59,7 @@ namespace lornevia.data.dicom {
         // The buffer is sized for frameCount+1 ints, but only the 8-byte item header is read
         // first.
         table = java.nio.ByteBuffer.allocate((frameCount + 1) * 4).order(java.nio.ByteOrder.LITTLE_ENDIAN);
-        ((java.nio.Buffer) table).limit(8);
+                table.limit(8);
         input.position(@base);
         // The first item must carry the item tag, and its length field at byte 4 gives the table
         // length.
@@ -72,19 +72,19 @@ namespace lornevia.data.dicom {
         }
         // Rejects a negative length, a table larger than the buffer, and a non-empty table too
         // short to hold one entry per frame.
-        if (tableLength < 0 || tableLength > ((java.nio.Buffer) table).capacity() || (tableLength > 0 && tableLength < frameCount * 4)) {
+        if (tableLength < 0 || tableLength > table.capacity() || (tableLength > 0 && tableLength < frameCount * 4)) {
             throw new java.io.IOException(errCorruptBot);
         }
         // Table entries count from the first byte after the table item. For example, a tableLength
         // of 12 gives firstItem 20, so an entry of 0 becomes 20.
         firstItem = 8 + tableLength;
         if (tableLength > 0) {
-            ((java.nio.Buffer) table).clear();
-            ((java.nio.Buffer) table).limit(tableLength);
+                    table.clear();
+                    table.limit(tableLength);
             if (input.read(table) != tableLength) {
                 throw new java.io.IOException(errCorruptBot);
             }
-            ((java.nio.Buffer) table).flip();
+                    table.flip();
             for (frameIndex = 0; frameIndex < frameCount; frameIndex++) {
                 // The sum is widened to long so values past int.MaxValue are caught before the
                 // cast. Entries must also never decrease.
@@ -120,26 +120,22 @@ namespace lornevia.data.dicom {
         }
 
         public virtual string getTransferSyntax() {
-            string result = syntax;
-            return result;
+            return syntax;
         }
 
         public virtual string uri() {
-            string result = source;
-            return result;
+            return source;
         }
 
         public virtual java.nio.ByteOrder order() {
             // Only this transfer syntax UID is big-endian; every other syntax is read as
             // little-endian.
-            java.nio.ByteOrder result = !com.ms.vjsharp.lang.StringImpl.equals("1.2.840.10008.1.2.2", (object) syntax) ? java.nio.ByteOrder.LITTLE_ENDIAN : java.nio.ByteOrder.BIG_ENDIAN;
-            return result;
+            return !com.ms.vjsharp.lang.StringImpl.equals("1.2.840.10008.1.2.2", syntax) ? java.nio.ByteOrder.LITTLE_ENDIAN : java.nio.ByteOrder.BIG_ENDIAN;
         }
 
         public virtual int count() {
             // Excludes the end boundary.
-            int result = offsets.Length - 1;
-            return result;
+            return offsets.Length - 1;
         }
 
         /// <summary>
@@ -147,8 +143,7 @@ namespace lornevia.data.dicom {
         /// headers.
         /// </summary>
         public virtual int size(int frame) {
-            int result = offsets[frame + 1] - offsets[frame];
-            return result;
+            return offsets[frame + 1] - offsets[frame];
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -165,22 +160,19 @@ namespace lornevia.data.dicom {
             else {
                 opened = new DcmEncodedBulk.NativePixelDataChannel(this, input, frame);
             }
-            java.nio.channels.ReadableByteChannel result = opened;
-            return result;
+            return opened;
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
         [com.ms.vjsharp.cor.JavaFlags(4227077)]
         public virtual object MemberwiseClone() {
-            com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-            object result = base.MemberwiseClone();
-            return result;
+            com.ms.vjsharp.lang.ObjectImpl.clone(this);
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string result = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-            return result;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
         [com.ms.vjsharp.cor.JavaInterfaces("1;java/nio/channels/ReadableByteChannel;")]
@@ -205,7 +197,7 @@ namespace lornevia.data.dicom {
             public PixelDataChannel(DcmEncodedBulk bulk, lornevia.data.dicom.channels.DcmInputChannel input, int frame) {
     outer = bulk;
     if (bulk == null) {
-        com.ms.vjsharp.lang.ObjectImpl.getClass((object) bulk);
+        com.ms.vjsharp.lang.ObjectImpl.getClass(bulk);
     }
     // Jumping to a frame start needs seeking, so a forward-only input is refused.
     if (!input.canSeek()) {
@@ -223,21 +215,19 @@ namespace lornevia.data.dicom {
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
             [com.ms.vjsharp.cor.JavaFlags(4)]
             public override void implCloseChannel() {
-                ((java.nio.channels.spi.AbstractInterruptibleChannel) inner).close();
+                inner.close();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227077)]
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
             public override object MemberwiseClone() {
-                com.ms.vjsharp.lang.ObjectImpl.clone((object) this);
-                object result = base.MemberwiseClone();
-                return result;
+                com.ms.vjsharp.lang.ObjectImpl.clone(this);
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -257,7 +247,7 @@ namespace lornevia.data.dicom {
             public EncapsulatedPixelDataChannel(DcmEncodedBulk bulk, lornevia.data.dicom.channels.DcmInputChannel input, int frame) : base(bulk, input, frame) {
     outer = bulk;
     if (bulk == null) {
-        com.ms.vjsharp.lang.ObjectImpl.getClass((object) bulk);
+        com.ms.vjsharp.lang.ObjectImpl.getClass(bulk);
     }
     item = java.nio.ByteBuffer.allocate(8).order(java.nio.ByteOrder.LITTLE_ENDIAN);
     remaining = 0;
@@ -269,7 +259,7 @@ namespace lornevia.data.dicom {
                 int total = 0;
                 int limit, count, result;
                 for (; ; ) {
-                    if (((java.nio.Buffer) dst).remaining() == 0) {
+                    if (dst.remaining() == 0) {
                         result = total;
                         break;
                     }
@@ -279,12 +269,12 @@ namespace lornevia.data.dicom {
                         result = total <= 0 ? -1 : total;
                         break;
                     }
-                    limit = ((java.nio.Buffer) dst).limit();
+                    limit = dst.limit();
                     try {
                         // Caps dst so a read cannot run into the next item header; finally
                         // restores the caller's limit.
-                        if (remaining < ((java.nio.Buffer) dst).remaining()) {
-                            ((java.nio.Buffer) dst).limit(((java.nio.Buffer) dst).position() + remaining);
+                        if (remaining < dst.remaining()) {
+                            dst.limit(dst.position() + remaining);
                         }
                         count = inner.read(dst);
                         if (count > 0) {
@@ -298,7 +288,7 @@ namespace lornevia.data.dicom {
                         }
                     }
                     finally {
-                        ((java.nio.Buffer) dst).limit(limit);
+                        dst.limit(limit);
                     }
                 }
                 return result;
@@ -306,7 +296,7 @@ namespace lornevia.data.dicom {
 
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
             private bool next() {
-                ((java.nio.Buffer) item).clear();
+                item.clear();
                 int tag;
                 bool result;
                 // At or past the frame end, stops without reading another header.
@@ -350,14 +340,14 @@ namespace lornevia.data.dicom {
             public NativePixelDataChannel(DcmEncodedBulk bulk, lornevia.data.dicom.channels.DcmInputChannel input, int frame) : base(bulk, input, frame) {
     outer = bulk;
     if (bulk == null) {
-        com.ms.vjsharp.lang.ObjectImpl.getClass((object) bulk);
+        com.ms.vjsharp.lang.ObjectImpl.getClass(bulk);
     }
             }
 
             [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
             public override int read(java.nio.ByteBuffer dst) {
                 int left, limit, result;
-                if (((java.nio.Buffer) dst).remaining() == 0) {
+                if (dst.remaining() == 0) {
                     result = 0;
                 }
                 else {
@@ -368,17 +358,17 @@ namespace lornevia.data.dicom {
                         result = -1;
                     }
                     else {
-                        limit = ((java.nio.Buffer) dst).limit();
+                        limit = dst.limit();
                         try {
                             // Caps dst at the frame end so the read does not reach into the next
                             // frame; the limit is restored afterwards.
-                            if (left < ((java.nio.Buffer) dst).remaining()) {
-                                ((java.nio.Buffer) dst).limit(((java.nio.Buffer) dst).position() + left);
+                            if (left < dst.remaining()) {
+                                dst.limit(dst.position() + left);
                             }
                             result = inner.read(dst);
                         }
                         finally {
-                            ((java.nio.Buffer) dst).limit(limit);
+                            dst.limit(limit);
                         }
                     }
                 }

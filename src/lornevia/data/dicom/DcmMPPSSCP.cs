@@ -93,7 +93,7 @@ namespace lornevia.data.dicom
 					DcmCreateInd ind = ((DcmCreateInd) indication);
 					// Status 0 with no error comment and no data set answers the create as
 					// successful.
-					ind.setResponse(0, null, (DataSet) null);
+					ind.setResponse(0, null, null);
 				}
 			}
 			
@@ -113,16 +113,13 @@ namespace lornevia.data.dicom
 			public virtual System.Object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				System.Object tempObject;
-				tempObject = base.MemberwiseClone();
-				return tempObject;
+				return base.MemberwiseClone();
 			}
 			
 			[JavaFlags(0x40000001)]
 			public override System.String ToString()
 			{
-				System.String tempVar = ObjectImpl.jloToString(this);
-				return tempVar;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 	}

@@ -87,20 +87,19 @@ namespace lornevia.data.dicom
 			return source;
 		}
 
-		public DcmMsgNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string dsn) : base((DataEntity) cluster.getRoot(), (ActiveNavigator.Relay) new DcmMsgNavigator.Relay(cluster, errhan, dsn))
+		public DcmMsgNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string dsn) : base(cluster.getRoot(), new DcmMsgNavigator.Relay(cluster, errhan, dsn))
 		{
 			this.cancelBuddies = new ArrayList();
 		}
 
-		public DcmMsgNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string[] dsn) : base((DataEntity) cluster.getRoot(), (ActiveNavigator.Relay) new DcmMsgNavigator.Relay(cluster, errhan, dsn[0]))
+		public DcmMsgNavigator(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string[] dsn) : base(cluster.getRoot(), new DcmMsgNavigator.Relay(cluster, errhan, dsn[0]))
 		{
 			this.cancelBuddies = new ArrayList();
 		}
 
 		public override object MemberwiseClone()
 		{
-			object obj = new DcmMsgNavigator((DataNavigator) this);
-			return obj;
+			return new DcmMsgNavigator(this);
 		}
 
 		public DcmMsgNavigator(DataNavigator other) : base(other)
@@ -115,15 +114,14 @@ namespace lornevia.data.dicom
 
 		public virtual bool setMaxResults(int results)
 		{
-			bool flag = relay().setMaxResults(results);
-			return flag;
+			return relay().setMaxResults(results);
 		}
 
 		public override void setContext(object ctx)
 		{
 			// A string context is resolved by name; any other type is ignored.
 			if (ctx is string)
-				ctx = (object) DicomContext.getContext((string)ctx);
+				ctx = DicomContext.getContext((string)ctx);
 			if (ctx is DicomContext)
 				relay().setDicomContext((DicomContext) ctx);
 		}
@@ -155,7 +153,7 @@ namespace lornevia.data.dicom
 			private ArrayList jobList;
 			private SyncThreadPool jobPool;
 
-			public Relay(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string dsn) : base((DataEntity) cluster.getRoot(), (ActiveNavigator.Expander) null)
+			public Relay(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, string dsn) : base(cluster.getRoot(), null)
 			{
 				this.dicomContext = DicomContext.getContext("DicomDefault");
 				this.deferredLoading = false;
@@ -198,7 +196,7 @@ namespace lornevia.data.dicom
 						this.qrSCU.setRemoteAE(this.source);
 						DcmStoreSCP dcmStoreSCP = new DcmStoreSCP(this.dicomContext);
 						this.storeSCP = dcmStoreSCP;
-						this.storeSCP.setStorageProvider((DcmStoreSCP.StorageProvider) this.getStorageProvider());
+						this.storeSCP.setStorageProvider(this.getStorageProvider());
 					}
 				}
 			}
@@ -241,7 +239,7 @@ namespace lornevia.data.dicom
 					// fail.
 					if (attributeDefinition == null || tag == 0)
 						throw new IllegalStateException(new StringBuffer().append("Invalid filter tag: ").append(tagName).ToString());
-					this.filterKeys.put((object) new Integer(tag), (object) value);
+					this.filterKeys.put(new Integer(tag), value);
 				}
 			}
 
@@ -255,7 +253,7 @@ namespace lornevia.data.dicom
 					// the rest of the string one entry. Consecutive spaces give empty entries.
 					if (s[pos] == ' ')
 					{
-						arrayList.add((object) s.Substring(start, pos - start));
+						arrayList.add(s.Substring(start, pos - start));
 						start = pos + 1;
 					}
 					else if (s[pos] == '"')
@@ -263,13 +261,13 @@ namespace lornevia.data.dicom
 						int closing = s.IndexOf('"', pos + 1);
 						if (closing < 0)
 						{
-							arrayList.add((object) s.Substring(start));
+							arrayList.add(s.Substring(start));
 							return arrayList;
 						}
 						pos = closing;
 					}
 				}
-				arrayList.add((object) s.Substring(start));
+				arrayList.add(s.Substring(start));
 				return arrayList;
 			}
 
@@ -279,10 +277,10 @@ namespace lornevia.data.dicom
 					this.storeSCP.stop();
 				if (this.qrSCU != null)
 				{
-					this.cancel((ActiveNavigator) null);
+					this.cancel(null);
 					// Pending jobs are completed on a copy of the list, since complete removes
 					// each job from jobList.
-					ArrayList jobQueue = new ArrayList((Collection) this.jobList);
+					ArrayList jobQueue = new ArrayList(jobList);
 					Iterator iterator = jobQueue.iterator();
 					while (iterator.hasNext())
 					{
@@ -325,7 +323,7 @@ namespace lornevia.data.dicom
 				initDicomServices();
 				if (this.qrSCU == null)
 					return;
-				DataSet.ContextAspects aspects = ((DataSet) entity).aspects(this.context);
+				DataSet.ContextAspects aspects = entity.aspects(this.context);
 				DcmMsgNavigator.Relay.QueryJob job = null;
 				lock (aspects)
 				{
@@ -346,19 +344,19 @@ namespace lornevia.data.dicom
 					else
 					{
 						job = new DcmMsgNavigator.Relay.QueryJob(this, entity, origin);
-						this.jobPool.queueWorkItem((Runnable) job);
-						aspects.set(3, (object) job);
+						this.jobPool.queueWorkItem(job);
+						aspects.set(3, job);
 					}
 				}
 				// Blocks with no timeout until the job completes, whether it succeeded, failed or
 				// was cancelled; processResult then decides what to apply.
-				this.dicomContext.getPostmaster().wait((AsyncResult) job, -1, false);
+				this.dicomContext.getPostmaster().wait(job, -1, false);
 				job.processResult();
 				lock (aspects)
 				{
 					// The node is marked loaded even when the result was empty, cancelled or
 					// rejected, so it is not queried again on the next expansion.
-					aspects.set(1, (object) new java.lang.Boolean(true));
+					aspects.set(1, new java.lang.Boolean(true));
 					if (aspects.contains(3))
 						aspects.remove(3);
 				}
@@ -386,26 +384,26 @@ namespace lornevia.data.dicom
 					DataNode dataNode = (DataNode) nodes.get(num);
 					// Only nodes derived from the image definition are transferred; others are
 					// skipped.
-					if (! ((DataSet) dataNode).definition().isDerivedFrom(imageDefinition))
+					if (!dataNode.definition().isDerivedFrom(imageDefinition))
 						continue;
 					// Single-frame images get deferred pixel data directly; multi-frame images get
 					// one frame child per frame, each with its own deferred bulk of the shared
 					// retriever.
 					int frameCount = 1;
-					if (((DataSet) dataNode).contains(2621448))
-						frameCount = ((DataSet) dataNode).getIntAt(2621448, 0, 1);
-					DirectDicomDeferredBulk.Retriever retriever = new DirectDicomDeferredBulk.Retriever(this.dicomContext, this.source, dataNode, (DataTransformer) target);
+					if (dataNode.contains(Dicom.numberOfFrames))
+						frameCount = dataNode.getIntAt(Dicom.numberOfFrames, 0, 1);
+					DirectDicomDeferredBulk.Retriever retriever = new DirectDicomDeferredBulk.Retriever(this.dicomContext, this.source, dataNode, target);
 					if (frameCount == 1)
 					{
-						((DataSet) dataNode).set(2145386512, (object) new DirectDicomDeferredBulk(retriever, 0));
+                        dataNode.set(Dicom.pixelData, new DirectDicomDeferredBulk(retriever, 0));
 					}
 					else
 					{
 						for (int frame = 0; frame < frameCount; frame++)
 						{
 							DataNode frameNode = new DataNode(frameDefinition);
-							((DataSet) frameNode).set(536940668, (object) new Integer(frame));
-							((DataSet) frameNode).set(536940669, (object) new DirectDicomDeferredBulk(retriever, frame));
+                            frameNode.set(Dicom.frameNumber, new Integer(frame));
+                            frameNode.set(Dicom.framePixelData, new DirectDicomDeferredBulk(retriever, frame));
 							frameNode.setParent(dataNode);
 						}
 					}
@@ -416,10 +414,10 @@ namespace lornevia.data.dicom
 
 			private void fullExpand(DataNode node, DcmMsgNavigator navy, ArrayList leafs)
 			{
-				this.expandNode(node, (ActiveNavigator) navy);
+				this.expandNode(node, navy);
 				if (node.children().size() == 0)
 				{
-					leafs.add((object) node);
+					leafs.add(node);
 				}
 				else
 				{
@@ -470,7 +468,7 @@ namespace lornevia.data.dicom
 					this.originator = originator;
 					lock (owner.jobList)
 					{
-						owner.jobList.add((object) this);
+						owner.jobList.add(this);
 					}
 				}
 
@@ -479,10 +477,9 @@ namespace lornevia.data.dicom
 					object jobList = this.owner.jobList;
 					lock (jobList)
 					{
-						this.owner.jobList.remove((object) this);
+						this.owner.jobList.remove(this);
 					}
-					object mutex = this.mutex;
-					lock (mutex)
+					lock (this.mutex)
 					{
 						base.complete();
 					}
@@ -534,12 +531,11 @@ namespace lornevia.data.dicom
 						// response lacks them; a failed command is logged and null is returned.
 						int status = response.getIntAt(2304, 0, 3072);
 						string reason = response.getStringAt(2306, 0, "No reason");
-						string message = new StringBuffer().append("Command failed: ").append((object) failed).append(" , status 0x").append(Integer.toHexString(status)).append(", ").append(reason).ToString();
-						Logger.getLogger("lornevia.data.dicom").error((object) message);
+						string message = new StringBuffer().append("Command failed: ").append(failed).append(" , status 0x").append(Integer.toHexString(status)).append(", ").append(reason).ToString();
+						Logger.getLogger("lornevia.data.dicom").error(message);
 						return null;
 					}
-					ArrayList result = (ArrayList) res.state();
-					return result;
+					return (ArrayList) res.state();
 				}
 
 				public virtual void addMatchingKeys(DataNode leaf)
@@ -551,13 +547,13 @@ namespace lornevia.data.dicom
 					// root, which carries no keys of its own.
 					while (dataNode != null)
 					{
-						IndexRecordDef indexRecordDef = (IndexRecordDef) ((DataSet) dataNode).aspects(this.owner.context).get(2);
+						IndexRecordDef indexRecordDef = (IndexRecordDef)dataNode.aspects(this.owner.context).get(2);
 						if (indexRecordDef == null)
 							indexRecordDef = this.owner.dicomContext.getIndexModelRoot();
 						this.owner.matchingKeys = indexRecordDef.getKeys();
 						for (int i = 0; this.owner.matchingKeys != null && i < this.owner.matchingKeys.Length; i++)
 						{
-							DataAttribute dataAttribute = ((DataSet) dataNode).get(this.owner.matchingKeys[i]);
+							DataAttribute dataAttribute = dataNode.get(this.owner.matchingKeys[i]);
 							// A key that is empty on the node takes its filter value if one
 							// exists, otherwise it is sent empty, which asks the peer to return
 							// it.
@@ -565,7 +561,7 @@ namespace lornevia.data.dicom
 							{
 								if (this.owner.filterKeys != null && this.owner.filterKeys.containsKey((object) new Integer(this.owner.matchingKeys[i])))
 								{
-									object filterValue = this.owner.filterKeys.get((object) new Integer(this.owner.matchingKeys[i]));
+									object filterValue = this.owner.filterKeys.get(new Integer(this.owner.matchingKeys[i]));
 									this.owner.qrSCU.setKey(this.owner.matchingKeys[i], filterValue);
 									continue;
 								}
@@ -621,7 +617,7 @@ namespace lornevia.data.dicom
 							return;
 						this.patients.clear();
 						flag = true;
-						((DataSet) this.node).beginUpdate();
+                        node.beginUpdate();
 						IndexRecordDef indexRecordDef = null;
 						// A single known child definition is used for every row; otherwise each
 						// row's definition is resolved from its class and modality, or its level,
@@ -645,15 +641,15 @@ namespace lornevia.data.dicom
 								indexRecordDef = null;
 							if (indexRecordDef == null)
 							{
-								string sopClass = dataSet.getStringAt(524310, 0, (string) null);
-								string modality = ((DataSet) this.node).getStringAt(524384, 0, (string) null);
+								string sopClass = dataSet.getStringAt(Dicom.sopClassUid, 0, null);
+								string modality = node.getStringAt(Dicom.modality, 0, null);
 								if (sopClass != null || modality != null)
 								{
 									indexRecordDef = this.owner.dicomContext.getIndexModelRoot().getDefinition(sopClass, modality);
 								}
 								else
 								{
-									string level = dataSet.getStringAt(524370, 0, "IMAGE");
+									string level = dataSet.getStringAt(Dicom.queryRetrieveLevel, 0, "IMAGE");
 									indexRecordDef = this.owner.dicomContext.getIndexModelRoot().getDefinition(level);
 								}
 								if (indexRecordDef == null)
@@ -670,7 +666,7 @@ namespace lornevia.data.dicom
 						// endUpdate runs only when beginUpdate did, keeping the update pair
 						// balanced on early returns and exceptions.
 						if (flag)
-							((DataSet) this.node).endUpdate();
+                            node.endUpdate();
 					}
 				}
 
@@ -684,7 +680,7 @@ namespace lornevia.data.dicom
 					string patientKey = "";
 					for (int i = 0; i < keys.Length; i++)
 					{
-						string keyValue = res.getStringAt(keys[i], 0, (string) null);
+						string keyValue = res.getStringAt(keys[i], 0, null);
 						if (keyValue == null)
 							keyValue = new StringBuffer().append(Integer.toHexString(keys[i])).append("_NULL_").ToString();
 						patientKey = new StringBuffer().append(patientKey).append(keyValue).ToString();
@@ -692,24 +688,24 @@ namespace lornevia.data.dicom
 					DataNode dataNode = null;
 					// Study-root responses return one row per study, so rows with the same patient
 					// key are folded under a single patient node.
-					if (this.patients.containsKey((object) patientKey))
-						dataNode = (DataNode) this.patients.get((object) patientKey);
+					if (this.patients.containsKey(patientKey))
+						dataNode = (DataNode) this.patients.get(patientKey);
 					else
 					{
 						dataNode = this.createNode(indexModelRoot, res);
-						this.patients.put((object) patientKey, (object) dataNode);
+						this.patients.put(patientKey, dataNode);
 						dataNode.setParent(this.node);
 					}
 					// Each study row becomes a child built from the root's first child record
 					// definition.
 					DataNode dataNode2 = this.createNode((IndexRecordDef) indexModelRoot.getChildRecords().get(0), res);
 					dataNode2.setParent(dataNode);
-					DataSet.ContextAspects contextAspects = ((DataSet) dataNode).aspects(this.owner.context);
+					DataSet.ContextAspects contextAspects = dataNode.aspects(this.owner.context);
 					lock (contextAspects)
 					{
 						// The patient node is marked loaded because its studies came with this
 						// response; expanding it must not query again.
-						contextAspects.set(1, (object) new java.lang.Boolean(true));
+						contextAspects.set(1, new java.lang.Boolean(true));
 					}
 				}
 
@@ -723,17 +719,17 @@ namespace lornevia.data.dicom
 						// When the count tag is present but its companion is missing and the count
 						// exceeds 1, the companion is filled with count minus 1, e.g. count 4
 						// gives 3. The response data set itself is modified.
-						if (tag == 2621697)
+						if (tag == Dicom.bitsStored)
 						{
-							int intAt = source.getIntAt(2621698, 0, -1);
-							int intAt2 = source.getIntAt(2621697, 0, -1);
+							int intAt = source.getIntAt(Dicom.highBit, 0, -1);
+							int intAt2 = source.getIntAt(Dicom.bitsStored, 0, -1);
 							if (intAt < 0 && intAt2 > 1)
-								source.set(2621698, (object) new Short((short) (intAt2 - 1)));
+								source.set(Dicom.highBit, new Short((short)(intAt2 - 1)));
 						}
 						if (source.contains(tag))
-							((DataSet) dataNode).set(source.get(tag));
+                            dataNode.set(source.get(tag));
 					}
-					((DataSet) dataNode).aspects(this.owner.context).set(2, (object) def);
+                    dataNode.aspects(this.owner.context).set(2, def);
 					return dataNode;
 				}
 			}

@@ -15,7 +15,7 @@ namespace lornevia.data.dicom
 		private Storage store;
 		
 		/// <summary> Constructor</summary>
-		public DcmQueryRetrieveSCP():this((DicomContext) null)
+		public DcmQueryRetrieveSCP():this(null)
 		{
 		}
 		
@@ -75,7 +75,7 @@ namespace lornevia.data.dicom
 			{
 				// A node carrying a SOP Instance UID is taken as a leaf instance and its children
 				// are not searched. Any other node is walked depth first.
-				if (node.contains(524312))
+				if (node.contains(Dicom.sopInstanceUid))
 				{
 					// SOP Instance UID
 					instances.add(node);
@@ -115,9 +115,9 @@ namespace lornevia.data.dicom
 			private void  reportProgress()
 			{
 				// if already finish I can't write reponse !!!
-				System.Object tempObject;
-				tempObject = mutex;
-				System.Threading.Monitor.Enter(tempObject);
+				System.Object locked;
+				locked = mutex;
+				System.Threading.Monitor.Enter(locked);
 				try
 				{
 					if (noMoreResults)
@@ -161,7 +161,7 @@ namespace lornevia.data.dicom
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(tempObject);
+					System.Threading.Monitor.Exit(locked);
 				}
 			}
 			
@@ -196,7 +196,7 @@ namespace lornevia.data.dicom
 					while (it.hasNext())
 					{
 						DataNode node = (DataNode) it.next();
-						System.String sopInstUid = node.getStringAt(524312, 0);
+						System.String sopInstUid = node.getStringAt(Dicom.sopInstanceUid, 0);
 						storeSCU.addImage(node);
 						// temporarily use this to track remaining.
 						failedInstances.put(sopInstUid, sopInstUid);

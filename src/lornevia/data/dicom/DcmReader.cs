@@ -108,7 +108,7 @@ namespace lornevia.data.dicom
 			else
 			{
 				io.setPosition(position);
-				decoder = new DcmDecoder(peer, (String) null, context, io);
+				decoder = new DcmDecoder(peer, null, context, io);
 				status = new DcmReader.Reader(this, cluster, decoder, "", null);
 			}
 			// A read that completed with a stored exception is rethrown here; an
@@ -129,7 +129,7 @@ namespace lornevia.data.dicom
 
 		public virtual lornevia.data.dicom.DcmReader.DcmReaderStatus readDataSet(DataSet destination, DcmIO source, String transferSyntax)
 		{
-			return readDataSet(((DataTransformer) (new DatasetTransformer(destination))), source, transferSyntax);
+			return readDataSet(new DatasetTransformer(destination), source, transferSyntax);
 		}
 
 		public virtual lornevia.data.dicom.DcmReader.DcmReaderStatus readDataSet(DataTransformer destination, DcmIO source, String transferSyntax)
@@ -146,7 +146,7 @@ namespace lornevia.data.dicom
 		{
 			// The tag is handed to the decoder in place of a transfer syntax, so only the sequence
 			// with that tag is read into the destination.
-			return new DcmReader.Reader(this, new DatasetTransformer(destination), new DcmDecoder(source, (String) null, context, tag));
+			return new DcmReader.Reader(this, new DatasetTransformer(destination), new DcmDecoder(source, null, context, tag));
 		}
 
 		public virtual void setTags(int[] tags)
@@ -251,7 +251,7 @@ namespace lornevia.data.dicom
 						return true;
 					// A zero entry takes every tag except group 0x0002 and the three tags listed
 					// here.
-					if (requested == 0 && (tag & 0xFFFF0000) != 131072 && (tag != 537350276 && tag != 1695096834 && tag != 537350274))
+					if (requested == 0 && (tag & 0xFFFF0000) != 131072 && (tag != Dicom.fullFidelityHeader && tag != Dicom.referencedFilePath && tag != Dicom.referencedDataUri))
 						return true;
 					if ((requested & 0xFFFF) == 0 && (tag & 0xFFFF0000) == (requested & 0xFFFF0000))
 						return true;
@@ -340,7 +340,7 @@ namespace lornevia.data.dicom
 			public DcmDictionary()
 			{
 				// This lookup runs once on construction, before any other call on the dictionary.
-				contains(2097168);
+				contains(Dicom.studyId);
 			}
 
 			public virtual bool contains(int tag)
@@ -392,12 +392,12 @@ namespace lornevia.data.dicom
 			public virtual void addEntry(int tag, String name, ValueRepresentation vr, int minOccurs, int maxOccurs)
 			{
 				// The minimum count is not passed to the dictionary; only the maximum is kept.
-				DcmDicomTk.dcmDictAddEntry(tag, name, ((IntEnum) vr).ToString(), maxOccurs);
+				DcmDicomTk.dcmDictAddEntry(tag, name, vr.ToString(), maxOccurs);
 			}
 
 			public virtual void reconfigured(Infoset infoset)
 			{
-				infoset.reconcile((Dictionary) this);
+				infoset.reconcile(this);
 			}
 		}
 

@@ -210,12 +210,11 @@ namespace lornevia.data.dicom
             AsyncResult.Listener commandListener,
             bool autoRelease)
         {
-            DcmOperationResult result = sendCommand(
+            return sendCommand(
                 new DcmEchoCmd(),
                 null,
                 commandListener,
                 autoRelease);
-            return result;
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
@@ -711,7 +710,7 @@ namespace lornevia.data.dicom
             private void addAbstractSyntaxes()
             {
                 Iterator abs
-                    = ((AbstractList)abstractSyntaxList).iterator();
+                    = abstractSyntaxList.iterator();
                 while (abs.hasNext())
                 {
                     string uid = (string)abs.next();
@@ -730,7 +729,7 @@ namespace lornevia.data.dicom
             private void addTransferSyntaxes()
             {
                 Iterator transSynEnum
-                    = ((AbstractList)transferSyntaxList).iterator();
+                    = transferSyntaxList.iterator();
                 while (transSynEnum.hasNext())
                 {
                     string uid = (string)transSynEnum.next();
@@ -762,8 +761,8 @@ namespace lornevia.data.dicom
                     this.xmlFileWriter.writeStartElement("service");
                     this.xmlFileWriter.writeAttributeString(
                         "name", currentService.name);
-                    Iterator paramKeyEnum = ((DicomContext.ParameterList)
-                        currentService).getParamList().iterator();
+                    Iterator paramKeyEnum =
+                        currentService.getParamList().iterator();
                     while (paramKeyEnum.hasNext())
                     {
                         string paramName = (string)paramKeyEnum.next();
@@ -771,7 +770,7 @@ namespace lornevia.data.dicom
                         this.xmlFileWriter.writeAttributeString(
                             "name", paramName);
                         this.xmlFileWriter.writeString((string)(
-                            (DicomContext.ParameterList)
+
                             currentService).getParam(paramName));
                         this.xmlFileWriter.writeEndElement();
                     }

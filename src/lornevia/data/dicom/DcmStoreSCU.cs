@@ -23,7 +23,7 @@ namespace lornevia.data.dicom
         private bool autoNegotiation;
         private bool impl_explTranscoding;
 
-        public DcmStoreSCU() : this((DicomContext) null)
+        public DcmStoreSCU() : this(null)
         {
         }
 
@@ -74,7 +74,7 @@ namespace lornevia.data.dicom
 
             DcmStoreSCU storer = this;
             // Pixel Data (7FE0,0010)
-            Bulk bulk = ((DataSet) image).getBulkAt(0x7FE00010, 0, (Bulk) null);
+            Bulk bulk = image.getBulkAt(0x7FE00010, 0, null);
             // Deferred pixel data is resolved here, and this blocks without a time limit. It is
             // done before the command is built, so that the command sees the real bulk data.
             if (bulk != null && bulk is DeferredBulk)
@@ -86,7 +86,7 @@ namespace lornevia.data.dicom
                 thread.wait(result, -1, false);
             }
 
-            DcmStoreCmd command = new DcmStoreCmd((DataSet) image);
+            DcmStoreCmd command = new DcmStoreCmd(image);
             this.commands.add(command);
             if (autoNegotiation)
             {
@@ -111,8 +111,7 @@ namespace lornevia.data.dicom
 
         public virtual DcmOperationResult store()
         {
-            DcmOperationResult result = this.store((AsyncResult.Listener) null, false);
-            return result;
+            return this.store(null, false);
         }
 
         /// <summary>
@@ -124,8 +123,7 @@ namespace lornevia.data.dicom
         /// </summary>
         public virtual DcmOperationResult store(bool releaseOnCompletion)
         {
-            DcmOperationResult result = this.store((AsyncResult.Listener) null, releaseOnCompletion);
-            return result;
+            return this.store(null, releaseOnCompletion);
         }
 
         /// <summary>
@@ -136,8 +134,7 @@ namespace lornevia.data.dicom
 
         public virtual DcmOperationResult store(AsyncResult.Listener progressListener)
         {
-            DcmOperationResult result = this.store(progressListener, false);
-            return result;
+            return this.store(progressListener, false);
         }
 
         /// <summary>
@@ -146,8 +143,7 @@ namespace lornevia.data.dicom
         public static DcmOperationResult storeObjects(DataNode[] objects, String remoteAE, AsyncResult.Listener progressListener)
         {
 
-            DcmOperationResult result = DcmStoreSCU.storeObjects(objects, remoteAE, progressListener, false);
-            return result;
+            return DcmStoreSCU.storeObjects(objects, remoteAE, progressListener, false);
         }
 
         /// <summary>
@@ -171,8 +167,7 @@ namespace lornevia.data.dicom
             {
                 storer.getAssociation().getAssocCommand().addCommand(new DcmReleaseCmd());
             }
-            DcmOperationResult result2 = result;
-            return result2;
+            return result;
         }
 
 

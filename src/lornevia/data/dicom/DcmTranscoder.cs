@@ -142,8 +142,7 @@ namespace lornevia.data.dicom
 			{
 				codec = _jp2codec;
 			}
-			ImageCodec result = codec;
-			return result;
+			return codec;
 		}
 
 		/// <summary>
@@ -156,8 +155,7 @@ namespace lornevia.data.dicom
 			{
 				codec = _jp2codec;
 			}
-			ImageCodec result = codec;
-			return result;
+			return codec;
 		}
 
 		/// <summary>
@@ -172,14 +170,14 @@ namespace lornevia.data.dicom
 			}
 			// Pixel data is held back and not passed on here; prepareTranscode adds it later under
 			// the same tag, after conversion.
-			if (tag == 2145386512 || tag == 536940669)
+			if (tag == Dicom.pixelData || tag == Dicom.framePixelData)
 			{
 				_pixelDataValue = value;
 				_pixelDataTag = tag;
 			}
 			else
 			{
-				if (tag == 131088)
+				if (tag == Dicom.transferSyntaxUid)
 				{
 					// A DataAttribute value is cast to StringAttribute, so any other DataAttribute
 					// subtype throws here.
@@ -192,7 +190,7 @@ namespace lornevia.data.dicom
 						_transferSyntaxUid = (string)value;
 					}
 				}
-				else if (tag == 1695096834)
+				else if (tag == Dicom.referencedFilePath)
 				{
 					if (value is DataAttribute)
 					{
@@ -203,41 +201,41 @@ namespace lornevia.data.dicom
 						_referencedFilePath = (string)value;
 					}
 				}
-				else if (tag == 2621457)
+				else if (tag == Dicom.columns)
 				{
 					_columns = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621456)
+				else if (tag == Dicom.rows)
 				{
 					_rows = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621697)
+				else if (tag == Dicom.bitsStored)
 				{
 					_bitsStored = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621698)
+				else if (tag == Dicom.highBit)
 				{
 					_highBit = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621696)
+				else if (tag == Dicom.bitsAllocated)
 				{
 					_bitsAllocated = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621442)
+				else if (tag == Dicom.samplesPerPixel)
 				{
 					_samplesPerPixel = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621446)
+				else if (tag == Dicom.planarConfiguration)
 				{
 					_planarConfiguration = ((ShortAttribute)value).get(0);
 				}
-				else if (tag == 2621444)
+				else if (tag == Dicom.photometricInterpretation)
 				{
 					// Trimmed and upper-cased so the lookup in _photoMap matches regardless of
 					// padding or case.
 					_photometricInterpretation = ((StringAttribute)value).get(0).Trim().ToUpper();
 				}
-				else if (tag == 2621699)
+				else if (tag == Dicom.pixelRepresentation)
 				{
 					_pixelRepresentation = ((ShortAttribute)value).get(0);
 				}
@@ -329,8 +327,7 @@ namespace lornevia.data.dicom
 			{
 				chainedBulks[i] = new ChainedBulk(this, inBulks[i], workGroup);
 			}
-			Bulk[] result = chainedBulks;
-			return result;
+			return chainedBulks;
 		}
 
 		private void prepareRasterOptions()
@@ -363,7 +360,7 @@ namespace lornevia.data.dicom
 				_tRasterOptions.setBitsPerPixel(bitsStored);
 				_tRasterOptions.setSkip(bitsAllocated - bitsStored);
 			}
-			_tRasterOptions.add(2621446, _planarConfiguration);
+			_tRasterOptions.add(Dicom.planarConfiguration, _planarConfiguration);
 			Integer photo = (Integer)_photoMap.get(_photometricInterpretation);
 			// An unknown photometric interpretation is treated as monochrome.
 			if (photo == null)
@@ -397,8 +394,7 @@ namespace lornevia.data.dicom
 		private bool canTranscode()
 		{
 			// The converted frames also need at least one row and one column.
-			bool result = _pixelDataValue != null && _columns > 0 && _rows > 0;
-			return result;
+			return _pixelDataValue != null && _columns > 0 && _rows > 0;
 		}
 
 		/// <summary>
@@ -422,8 +418,7 @@ namespace lornevia.data.dicom
 			
 			public virtual AsyncResult provide()
 			{
-				AsyncResult result = _cbResult;
-				return result;
+				return _cbResult;
 			}
 			
 			public virtual string getFileName()
@@ -551,8 +546,7 @@ namespace lornevia.data.dicom
 			public  override object state()
 			{
 				// The map of input to Work is exposed only after completion.
-				object result = isCompleted()?_inputToWorkMap:null;
-				return result;
+				return isCompleted()?_inputToWorkMap:null;
 			}
 			
 			public  override object identity()
@@ -566,8 +560,7 @@ namespace lornevia.data.dicom
 			{
 				get
 				{
-					Work result = (Work)_inputToWorkMap.get(bulk);
-					return result;
+					return (Work)_inputToWorkMap.get(bulk);
 				}
 			}
 		}
@@ -682,8 +675,7 @@ namespace lornevia.data.dicom
 			
 			public override object state()
 			{
-				object result = _wState;
-				return result;
+				return _wState;
 			}
 			
 			public override object identity()
@@ -719,8 +711,7 @@ namespace lornevia.data.dicom
 				{
 					throw new UnsupportedOperationException("unsupported bulk type for transcoding: " + ObjectImpl.getClass(_wIdentity).getName());
 				}
-				ByteBuffer result = sourceBuffer;
-				return result;
+				return sourceBuffer;
 			}
 			
 			/// <summary>

@@ -28,7 +28,7 @@ namespace lornevia.data.dicom
 				this.enclosingThis = enclosingThis;
 				if (enclosingThis == null)
 				{
-					VB.ObjectImpl.getClass((System.Object) enclosingThis);
+					VB.ObjectImpl.getClass(enclosingThis);
 				}
 				_currentFrame = null;
 				_currentFrameIndex = 0;
@@ -72,7 +72,7 @@ namespace lornevia.data.dicom
 			public virtual System.String getBulkTransferSyntax()
 			{
 				System.String transferSyntax = null;
-				for (System.Collections.IEnumerator it = ((System.Collections.ArrayList) _bulkArray).GetEnumerator(); it.MoveNext(); )
+				for (System.Collections.IEnumerator it = _bulkArray.GetEnumerator(); it.MoveNext(); )
 				{
 					
 					System.Object src = it.Current;
@@ -170,7 +170,7 @@ namespace lornevia.data.dicom
 				
 				if (type != null)
 				{
-					int idx = type.IndexOf((System.Char) '\\');
+					int idx = type.IndexOf('\\');
 					if (idx >= 0)
 					{
 						type = type.Substring(0, (System.Math.Min(idx, type.Length)) - (0));
@@ -330,7 +330,7 @@ namespace lornevia.data.dicom
 							// flagged as DB null is stored so the tag is still present.
 							if (da == null)
 							{
-								da = ((model.EntityDefinitionImpl) adef).getInfoset().createDataAttribute(adef, adef.getTypeCode());
+								da = adef.getInfoset().createDataAttribute(adef, adef.getTypeCode());
 								da.setDBNull(true);
 							}
 							base.addAttribute(tag, da);
@@ -341,8 +341,8 @@ namespace lornevia.data.dicom
 			
 			private bool isSequence()
 			{
-                bool dummyBool = (((java.util.Vector)sequences).size() == 0);
-				return !dummyBool;
+                bool empty = (sequences.size() == 0);
+				return !empty;
 			}
 			
 			/// <summary>
@@ -385,7 +385,7 @@ namespace lornevia.data.dicom
 				this.enclosingInstance = enclosingInstance;
 				if (enclosingInstance == null)
 				{
-					VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+					VB.ObjectImpl.getClass(enclosingInstance);
 				}
 			}
 			private DcmWriter enclosingInstance;
@@ -406,17 +406,15 @@ namespace lornevia.data.dicom
 			[VJ.JavaFlags(0x408005) ]
 			public override System.Object MemberwiseClone()
 			{
-				System.Object tempObject;
-				tempObject = base.MemberwiseClone();
-				System.Object o = tempObject;
-				VB.ObjectImpl.clone((System.Object) o);
+				System.Object o = base.MemberwiseClone();
+				VB.ObjectImpl.clone(o);
 				return o;
 			}
 			
 			[VJ.JavaFlags(0x408001) ]
 			public override System.String ToString()
 			{
-                return VB.ObjectImpl.jloToString((System.Object) this);
+                return VB.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -444,8 +442,7 @@ namespace lornevia.data.dicom
 				
 				public virtual bool isAvailable()
 				{
-					bool result = true;
-					return result;
+					return true;
 				}
 				
 				[VJ.JavaFlags(0x2)]
@@ -454,7 +451,7 @@ namespace lornevia.data.dicom
 					this.enclosingInstance = enclosingInstance;
 					if (enclosingInstance == null)
 					{
-						VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+						VB.ObjectImpl.getClass(enclosingInstance);
 					}
 				}
 				
@@ -463,17 +460,15 @@ namespace lornevia.data.dicom
 				[VJ.JavaFlags(0x408005) ]
                 public virtual System.Object MemberwiseClone()
                 {
-					System.Object tempObject;
-					tempObject = base.MemberwiseClone();
-					System.Object o = tempObject;
-					VB.ObjectImpl.clone((System.Object) o);
+					System.Object o = base.MemberwiseClone();
+					VB.ObjectImpl.clone(o);
 					return o;
 				}
 				
 				[VJ.JavaFlags(0x408001) ]
 				public override System.String ToString()
 				{
-                    return VB.ObjectImpl.jloToString((System.Object) this);
+                    return VB.ObjectImpl.jloToString(this);
 				}
 			}
 			
@@ -492,7 +487,7 @@ namespace lornevia.data.dicom
 
 					if (enclosingInstance == null)
 					{
-						VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+						VB.ObjectImpl.getClass(enclosingInstance);
 					}
 					len = - 1;
 					this.source = source;
@@ -505,13 +500,12 @@ namespace lornevia.data.dicom
 				
 				public override System.String getTS()
 				{
-					return ((data.EncodedBulk) source).getTransferSyntax();
+					return source.getTransferSyntax();
 				}
 				
 				public override bool isWriting()
 				{
-					bool result = (len < 0 || offset < len);
-					return result;
+					return (len < 0 || offset < len);
 				}
 				
 				/// <summary>
@@ -574,7 +568,7 @@ namespace lornevia.data.dicom
 
 					if (enclosingInstance == null)
 					{
-						VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+						VB.ObjectImpl.getClass(enclosingInstance);
 					}
 					this.async = source;
 				}
@@ -601,10 +595,7 @@ namespace lornevia.data.dicom
 				public override bool isAvailable()
 				{
 					bool result = false;
-					System.Object tempObject;
-					tempObject = this;
-					System.Object obj = tempObject;
-					lock (obj)
+					lock (this)
 					{
 						int dummyVar = this.source == null?0:1;
                         result = (dummyVar != 0); 
@@ -618,10 +609,7 @@ namespace lornevia.data.dicom
 				/// </summary>
 				public virtual void  available(data.BulkMappingAsync source, data.BulkMapping map)
 				{
-					System.Object tempObject;
-					tempObject = this;
-					System.Object obj = tempObject;
-					lock (obj)
+					lock (this)
 					{
 						this.source = map;
 					}
@@ -641,7 +629,7 @@ namespace lornevia.data.dicom
 
 					if (enclosingInstance == null)
 					{
-						VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+						VB.ObjectImpl.getClass(enclosingInstance);
 					}
 					offset = 0;
 					address = 0;
@@ -657,7 +645,7 @@ namespace lornevia.data.dicom
 				
 				public override System.String getTS()
 				{
-					return ((data.EncodedBulk) source).getTransferSyntax();
+					return source.getTransferSyntax();
 				}
 				
 				/// <summary>
@@ -685,15 +673,13 @@ namespace lornevia.data.dicom
 				public override bool write()
 				{
 
-					StreamBulkWriter dummyStreamBulkWriter = this;
-
 					if (offset < len && buffer == null)
 					{
 						bufferLen = (len <= MaxBufferLen)?len:MaxBufferLen;
-						buffer = new DcmIO((java.io.InputStream) null, (len <= MaxBufferLen)?len:MaxBufferLen);
+						buffer = new DcmIO(null, (len <= MaxBufferLen)?len:MaxBufferLen);
 						address = buffer.getMapAddress();
 						offset = 0;
-						dummyStreamBulkWriter.fillBuffer();
+						fillBuffer();
 					}
 					while (true)
 					{
@@ -711,7 +697,7 @@ namespace lornevia.data.dicom
 						{
 							break;
 						}
-						dummyStreamBulkWriter.fillBuffer();
+						fillBuffer();
 					}
 					if (address != 0)
 					{
@@ -719,8 +705,7 @@ namespace lornevia.data.dicom
 						address = 0;
 					}
 					// An empty stream reports false even though nothing is left to write.
-					bool result = len > 0;
-					return result;
+					return len > 0;
 					
 				}
 			}
@@ -730,7 +715,7 @@ namespace lornevia.data.dicom
 				InitBlock(enclosingInstance);
 				if (enclosingInstance == null)
 				{
-					VB.ObjectImpl.getClass((System.Object) enclosingInstance);
+					VB.ObjectImpl.getClass(enclosingInstance);
 				}
 				frames = new java.util.ArrayList();
 			}
@@ -859,20 +844,20 @@ namespace lornevia.data.dicom
 			/// </summary>
 			public override bool bulksPending()
 			{
-				bool dummyBool;
-				bool value_Renamed = true;
-				for (int i = 0; value_Renamed && i < frames.size(); i++)
+				bool pending;
+				bool allAvailable = true;
+				for (int i = 0; allAvailable && i < frames.size(); i++)
 				{
 					BulkWriter bw = (BulkWriter) frames.get(i);
 					if (bw != null)
 					{
-						value_Renamed = bw.isAvailable();
+						allAvailable = bw.isAvailable();
 					}
 				}
-				dummyBool = value_Renamed;
-				dummyBool ^= true;
+				pending = allAvailable;
+				pending ^= true;
 
-				return dummyBool;
+				return pending;
 			}
 			
 			public override bool isWriting()
@@ -1008,22 +993,19 @@ namespace lornevia.data.dicom
             DcmWriter.encode(data, writer);
             writer.endDataset();
             writer.endUpdate();
-            dicom.DcmWriter.DcmWriterStatus result = writer.getBulkWriter();
-            return result;
+            return writer.getBulkWriter();
         }
 		
 		public static dicom.DcmWriter.DcmWriterStatus encodeImage(lornevia.data.model.DataNode image, dicom.DcmIO destination)
 		{
-			dicom.DcmWriter.DcmWriterStatus result = new dicom.DcmWriter(destination).encodeObject(image, null);
-			return result;
+			return new dicom.DcmWriter(destination).encodeObject(image, null);
 		}
 		
 		public static dicom.DcmWriter.DcmWriterStatus encodeImage(lornevia.data.model.DataNode image, dicom.DcmIO destination, dicom.DicomContext dicomContext)
 		{
 			DcmWriter dw = new DcmWriter(destination);
 			dw.setDicomContext(dicomContext);
-			dicom.DcmWriter.DcmWriterStatus result = dw.encodeObject(image, null);
-			return result;
+			return dw.encodeObject(image, null);
 		}
 		
 		/// <summary>
@@ -1063,14 +1045,13 @@ namespace lornevia.data.dicom
 					// position is used, so child i+1 goes to frame i+1. A number outside
 					// 1..children count throws.
 					int f = provider.getIntAt(0x2001107C, 0, i + 1) - 1;
-					theArray[f] = provider.getBulkAt(0x2001107D, 0, (lornevia.data.model.Bulk) null);
+					theArray[f] = provider.getBulkAt(0x2001107D, 0, null);
 				}
 				addAttribute(dicom.Dicom.pixelData, theArray);
 			}
 			endDataset();
 			endUpdate();
-			dicom.DcmWriter.DcmWriterStatus result = getBulkWriter();
-			return result;
+			return getBulkWriter();
 		}
 		
 		public static void  encodeSequence(model.SequenceAttribute seq, System.String syntax, dicom.DcmIO destination)
@@ -1141,7 +1122,7 @@ namespace lornevia.data.dicom
 			DcmIO sink = context.getMediaSecurityFilter();
 			if (sink != null)
 			{
-                sink.connect((DcmIO.Port)0, destination, 1);
+                sink.connect(0, destination, 1);
 				DcmIO temp = destination;
 				destination = sink;
 				if (ownSink)
@@ -1221,14 +1202,12 @@ namespace lornevia.data.dicom
 		
 		public virtual dicom.DcmWriter.DcmWriterStatus getResult()
         {
-            DcmWriter.DcmWriterStatus result = frameWriter;
-			return result;
+            return frameWriter;
 		}
 		[VJ.JavaFlags(0x0)]
 		public virtual DcmWriter.FrameWriter getBulkWriter()
         {
-            DcmWriter.FrameWriter result = frameWriter;
-			return result;
+            return frameWriter;
 		}
 		[VJ.JavaFlags(0x0)]
 		public virtual data.model.DataSet get_CachedAttributes()
@@ -1312,10 +1291,7 @@ namespace lornevia.data.dicom
 		
 	    private bool isUncompLE(System.String syntax)
         {
-            bool dummyBool = syntax.CompareTo(dicom.StandardTransferSyntaxUID.LittleEndian) == 0 || syntax.CompareTo(dicom.StandardTransferSyntaxUID.ImplicitLittleEndian) == 0;
-            bool result = dummyBool;
-
-            return result;
+            return syntax.CompareTo(dicom.StandardTransferSyntaxUID.LittleEndian) == 0 || syntax.CompareTo(dicom.StandardTransferSyntaxUID.ImplicitLittleEndian) == 0;
 		}
 		
 		private static void  writeBulksToFrameWriter(DcmWriter.CacheTransformer cache, DcmWriter.FrameWriter fwriter)
@@ -1469,7 +1445,7 @@ namespace lornevia.data.dicom
 					System.Object pinfo = tag.toArray();
 					if (pinfo is System.String)
 					{
-						pinfo = VB.StringImpl.getBytes(((System.Object) pinfo).ToString());
+						pinfo = VB.StringImpl.getBytes(pinfo.ToString());
 					}
 					if (pinfo is System.SByte[])
 					{
@@ -1508,7 +1484,7 @@ namespace lornevia.data.dicom
 				if (da is data.model.SequenceAttribute)
 				{
 					data.model.SequenceAttribute seq = (data.model.SequenceAttribute) da;
-					encoder.addAttribute((System.Object) null, seq.tag(), dicom.ValueRepresentation.SQ);
+					encoder.addAttribute(null, seq.tag(), dicom.ValueRepresentation.SQ);
 					for (int i = 0; i < seq.size(); i++)
 					{
 						data.model.DataSet cachedItem;
@@ -1536,7 +1512,7 @@ namespace lornevia.data.dicom
 			// write it again.
 			if (cachedAttributes._ffh != null)
 			{
-				encoder.addAttribute((System.Object) cachedAttributes._ffh, 0x20075084, dicom.ValueRepresentation.OB);
+				encoder.addAttribute(cachedAttributes._ffh, 0x20075084, dicom.ValueRepresentation.OB);
 				cachedAttributes._ffh = null;
 			}
 			dw.encodeValues(encoder, cachedAttributes.getDataset());
@@ -1550,8 +1526,7 @@ namespace lornevia.data.dicom
 		[VJ.JavaFlags(0x4)]
 		public virtual long getData()
 		{
-            long result = 0;
-			return result;
+            return 0;
 		}
 		
 		public virtual void setDicomContext(dicom.DicomContext ctx)
@@ -1560,31 +1535,27 @@ namespace lornevia.data.dicom
 		}
 		public virtual dicom.DicomContext getDicomContext()
 		{
-            dicom.DicomContext result = context;
-			return result;
+            return context;
 		}
 		
 		public static dicom.DcmIO createDicomMediaStream(dicom.DcmIO destination, System.String transferSyntax, System.String sopClassUid, System.String sopInstanceUid)
 		{
             long streamHadle = DcmDicomTk.createWriteMediaStream(destination.getPeer(), transferSyntax, sopClassUid, sopInstanceUid);
-			dicom.DcmIO result = new dicom.DcmIO(streamHadle);
-			return result;
+			return new dicom.DcmIO(streamHadle);
 		}
 		
 		[VJ.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 		[VJ.JavaFlags(0x408005)]
 		public virtual System.Object MemberwiseClone()
 		{
-			VB.ObjectImpl.clone((System.Object) this);
-			System.Object result = base.MemberwiseClone();
-			return result;
+			VB.ObjectImpl.clone(this);
+			return base.MemberwiseClone();
 		}
 		
 		[VJ.JavaFlags(0x408001)]
 		public override System.String ToString()
 		{
-			System.String result = VB.ObjectImpl.jloToString((System.Object) this);
-			return result;
+			return VB.ObjectImpl.jloToString(this);
 		}
 	}
 }

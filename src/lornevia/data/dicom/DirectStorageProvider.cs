@@ -35,8 +35,7 @@ namespace lornevia.data.dicom
 				/// </summary>
 				public virtual object getStorage(string sopClassUID, string sopInstanceUID, string ts, System.Object sender)
 		{
-			object obj = new DirectStorageProvider.DirectStorage(this);
-			return obj;
+			return new DirectStorageProvider.DirectStorage(this);
 		}
 				
 				public virtual void  setTarget(System.Object destination)
@@ -83,7 +82,7 @@ namespace lornevia.data.dicom
 					this.syntax = syntax;
 					this.size = size;
 					this.frame = frame;
-					lornevia.imaging.ImageCalculator calc = new lornevia.imaging.ImageCalculator((lornevia.data.model.DataSet) frame);
+					lornevia.imaging.ImageCalculator calc = new lornevia.imaging.ImageCalculator(frame);
 					lornevia.toolkit.utility.Vector[] _xyz = calc.xyzposition();
 					this.input.setFrame(_xyz[0], _xyz[1], _xyz[2]);
 					lornevia.toolkit.imaging.CrossReference.setRasterPixelSize(this.input, calc.pixelsize());
@@ -114,8 +113,7 @@ namespace lornevia.data.dicom
 						this.@lock = false;
 						this.release();
 					}
-					bool result = true;
-					return result;
+					return true;
 				}
 				
 				private lornevia.toolkit.Mapping getTarget()
@@ -124,13 +122,13 @@ namespace lornevia.data.dicom
 					{
 						if (this.target == null)
 						{
-							lornevia.toolkit.imaging.RasterOptions exportOptions = new lornevia.imaging.ImageMarshaller(this.input, (lornevia.data.model.DataSet) this.frame).options(this.syntax).replaceMultiLoadMode(true);
+							lornevia.toolkit.imaging.RasterOptions exportOptions = new lornevia.imaging.ImageMarshaller(this.input, frame).options(this.syntax).replaceMultiLoadMode(true);
 							// A size of zero or less leaves the exporter to set the total byte
 							// count itself.
 							if (this.size > 0)
 								exportOptions.replaceTotalBytes(this.size);
 							lornevia.util.AsyncResult r = this.input.export(null, exportOptions, this.mode);
-							((lornevia.toolkit.Proxy) this.input).connection.wait(r, DirectStorageProvider.FAILSAFE, false);
+                            input.connection.wait(r, DirectStorageProvider.FAILSAFE, false);
 							lornevia.toolkit.imaging.Raster.ExportReply reply = (lornevia.toolkit.imaging.Raster.ExportReply) r.state();
 							this.target = reply.createMapping();
 							// The first mapping is write-once for receiving pixel data. Every
@@ -171,8 +169,7 @@ namespace lornevia.data.dicom
 				
 				public virtual string getTransferSyntax()
 				{
-					string result = this.syntax;
-					return result;
+					return this.syntax;
 				}
 				
 				public virtual bool required(lornevia.data.MemoryBulk source, lornevia.data.model.DataSet host, lornevia.data.model.DataSet options)
@@ -185,10 +182,9 @@ namespace lornevia.data.dicom
 					}
 					this.owner.provider.factory.bind(host);
 					lornevia.toolkit.imaging.Raster raster = (lornevia.toolkit.imaging.Raster) host.getAspect(this.owner.provider.factory, 1074598148);
-					raster.setInput((lornevia.toolkit.imaging.Topology.RasterExporter) this.input);
+					raster.setInput(input);
 					// Returns false because the raster is attached directly as the host's input.
-					bool result = false;
-					return result;
+					return false;
 				}
 				
 				public virtual void  failure(lornevia.data.MemoryBulk source, lornevia.data.model.DataSet host)
@@ -201,14 +197,12 @@ namespace lornevia.data.dicom
 				
 				public virtual bool canRead()
 				{
-					bool result = true;
-					return result;
+					return true;
 				}
 				
 				public virtual bool canWrite()
 				{
-					bool result = false;
-					return result;
+					return false;
 				}
 				
 				public virtual string getFileName()

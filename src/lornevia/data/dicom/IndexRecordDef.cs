@@ -68,10 +68,10 @@ public class IndexRecordDef
     public virtual java.util.Set getAllTags() {
         if (allTags == null) {
             allTags = new java.util.HashSet(keyTags.Length + recordTags.Length);
-            for (int i = (int)(0); i < keyTags.Length; i++) {
+            for (int i = 0; i < keyTags.Length; i++) {
                 allTags.add(new java.lang.Integer(keyTags[i]));
             }
-            for (int i = (int)(0); i < recordTags.Length; i++) {
+            for (int i = 0; i < recordTags.Length; i++) {
                 allTags.add(new java.lang.Integer(recordTags[i]));
             }
         }
@@ -87,7 +87,7 @@ public class IndexRecordDef
         lornevia.util.Tokenizer tk = new lornevia.util.Tokenizer(iodList, "/");
         int cnt = tk.countTokens();
         iods = new System.String[cnt];
-        for (int i = (int)(0); tk.hasMoreTokens(); i++) {
+        for (int i = 0; tk.hasMoreTokens(); i++) {
             iods[i] = tk.nextToken();
         }
     }
@@ -97,15 +97,15 @@ public class IndexRecordDef
                                  java.util.ArrayList keys)
     {
         recordTags = new int[tags.size()];
-        for (int i = (int)(0); i < recordTags.Length; i++) {
+        for (int i = 0; i < recordTags.Length; i++) {
             recordTags[i] = ((java.lang.Integer)tags.get(i)).intValue();
         }
         recordTagTypes = new int[types.size()];
-        for (int i = (int)(0); i < recordTagTypes.Length; i++) {
+        for (int i = 0; i < recordTagTypes.Length; i++) {
             recordTagTypes[i] = ((java.lang.Integer)types.get(i)).intValue();
         }
         keyTags = new int[keys.size()];
-        for (int i = (int)(0); i < keyTags.Length; i++) {
+        for (int i = 0; i < keyTags.Length; i++) {
             keyTags[i] = ((java.lang.Integer)keys.get(i)).intValue();
         }
         allTags = null;
@@ -173,7 +173,7 @@ public class IndexRecordDef
             return this;
         } else {
             lornevia.data.dicom.IndexRecordDef def = null;
-            for (int i = (int)(0); def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
+            for (int i = 0; def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
                          children.get(i)).getDefinition(name), i++) ;
             return def;
         }
@@ -189,13 +189,13 @@ public class IndexRecordDef
     public virtual lornevia.data.dicom.IndexRecordDef getDefinition(System.String sopClass, System.String
          modality) {
         lornevia.data.dicom.IndexRecordDef def = null;
-        for (int i = (int)(0); iods != null && i < iods.Length; i++) {
+        for (int i = 0; iods != null && i < iods.Length; i++) {
             if ((sopClass != null && System.String.CompareOrdinal(sopClass, iods[i]) == 0)
                     || (modality != null && System.String.CompareOrdinal(modality, iods[i]) == 0)) {
                 return this;
             }
         }
-        for (int i = (int)(0); def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
+        for (int i = 0; def == null && i < children.size(); def = ((lornevia.data.dicom.IndexRecordDef)
                      children.get(i)).getDefinition(sopClass, modality), i++) ;
         return def;
     }

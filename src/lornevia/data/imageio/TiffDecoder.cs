@@ -190,8 +190,7 @@ namespace lornevia.data.imageio
 
             private long toLong(int i)
             {
-                long ret = 4294967295L & i;
-                return ret;
+                return 4294967295L & i;
             }
 
             private long offset()
@@ -227,7 +226,7 @@ namespace lornevia.data.imageio
                 int denominator = this.decoder.getInt();
                 if (denominator != 0)
                 {
-                    return new Double((double)numerator / (double)denominator);
+                    return new Double(numerator / (double)denominator);
                 }
                 return new Double(0.0);
             }

@@ -47,17 +47,14 @@ namespace lornevia.data.model
 			// The copy gets the attributes but no children and no parent.
 			DataNode clone = new DataNode(definition());
 			copyAttributes(clone);
-			DataEntity tmpCopy = clone;
-			return tmpCopy;
+			return clone;
 		}
 		
 		public DataNodeList Children
 		{
 			get
 			{
-				DataNodeList tmpDataNodeList;
-				tmpDataNodeList = inner;
-				return tmpDataNodeList;
+				return inner;
 			}
 			
 		}
@@ -65,9 +62,7 @@ namespace lornevia.data.model
 		{
 			get
 			{
-				DataNode tmpDataNode;
-				tmpDataNode = _parent;
-				return tmpDataNode;
+				return _parent;
 			}
 			
 			set
@@ -82,9 +77,7 @@ namespace lornevia.data.model
 		/// <returns> List with children.</returns>
 		public DataNodeList children()
 		{
-			DataNodeList tmpDataNodeList;
-			tmpDataNodeList = inner;
-			return tmpDataNodeList;
+			return inner;
 		}
 		
 		/// <summary> Returns parent node of this node or null if parent does not exist.
@@ -94,9 +87,7 @@ namespace lornevia.data.model
 		/// </returns>
 		public DataNode getParent()
 		{
-			DataNode tmpDataNode;
-			tmpDataNode = _parent;
-			return tmpDataNode;
+			return _parent;
 		}
 		
 		/// <summary> Sets parent node of this node.
@@ -115,13 +106,13 @@ namespace lornevia.data.model
 				// Moving from one parent to another is reported as Modified, and detaching with
 				// null is reported as Removed. A node that had no parent is reported as Added.
 				cause = (value != null) ? StateTransition.Modified : StateTransition.Removed;
-				((DataNode) _parent).children().remove((System.Object) this);
+                _parent.children().remove(this);
 			}
 			if (value != null)
 			{
 				// Adding the node to the new list sets its parent field through raiseAddedEvent.
 				// This method never assigns the field itself.
-				value.children().add((System.Object) this);
+				value.children().add(this);
 			}
 			raiseChangeEvent(this, - 1, cause);
 		}
@@ -148,7 +139,7 @@ namespace lornevia.data.model
 			// on normal completion, so when a non-null result comes back, the path still ends at
 			// the node that produced it.
 			if (path != null)
-				path.add((System.Object) this);
+				path.add(this);
 			java.util.Iterator it = inner.iterator();
 			while (it.hasNext())
 			{
@@ -183,7 +174,7 @@ namespace lornevia.data.model
 		public void  sort(java.util.Comparator comparator)
 		{
 			// Sorts the backing list directly, so no change events are raised for the reorder.
-			java.util.Collections.sort((java.util.List) inner.children, comparator);
+			java.util.Collections.sort(inner.children, comparator);
 		}
 		
 		/// <summary> Traverses this and all ancestor nodes of tree start with this node and sends requests to the given DataEntity.handler.
@@ -209,7 +200,7 @@ namespace lornevia.data.model
 				return null;
 			}
 			if (path != null)
-				path.add((System.Object) this);
+				path.add(this);
 			// Recursion depth equals the node's depth. The path gains this node before its parent
 			// is visited.
 			o = _parent.traverseUpward(handler, relay, path);
@@ -246,12 +237,10 @@ namespace lornevia.data.model
 						for (DataNode p = owner.getParent(); attr == null && p != null;)
 						{
 							attr = p.get(tag);
-							p = ((DataNode) p).getParent();
+							p = p.getParent();
 						}
 					}
-					DataAttribute tmpDataAttribute;
-					tmpDataAttribute = attr;
-					return tmpDataAttribute;
+					return attr;
 				}
 				
 			}
@@ -279,65 +268,37 @@ namespace lornevia.data.model
 		{
 			public override int size()
 			{
-				int tmpInt;
-				int tmpInt2;
-				tmpInt2 = children.size();
-				tmpInt = tmpInt2;
-				return tmpInt;
+				return children.size();
 			}
 			
 			public override bool isEmpty()
 			{
-				bool tmpBoolean;
-				bool tmpBoolean2;
-				tmpBoolean2 = children.isEmpty();
-				tmpBoolean = tmpBoolean2;
-				return tmpBoolean;
+				return children.isEmpty();
 			}
 			
 			public override bool contains(System.Object o)
 			{
-				bool tmpBoolean;
-				bool tmpBoolean3;
-				tmpBoolean3 = children.contains(o);
-				tmpBoolean = tmpBoolean3;
-				return tmpBoolean;
+				return children.contains(o);
 			}
 			
 			public override java.util.Iterator iterator()
 			{
-				java.util.Iterator tmpIEnumerator;
-				java.util.Iterator tmpIEnumerator2;
-				tmpIEnumerator2 = new lornevia.util.IteratorBase(this);
-				tmpIEnumerator = tmpIEnumerator2;
-				return tmpIEnumerator;
+				return new lornevia.util.IteratorBase(this);
 			}
 			
 			public override System.Object[] toArray()
 			{
-				System.Object[] tmpObjectArray;
-				System.Object[] tmpObjectArray2;
-				tmpObjectArray2 = (System.Object[]) children.toArray();
-				tmpObjectArray = tmpObjectArray2;
-				return tmpObjectArray;
+				return children.toArray();
 			}
 			
 			public override System.Object[] toArray(System.Object[] a)
 			{
-				System.Object[] tmpObjectArray;
-				System.Object[] tmpObjectArray2;
-				tmpObjectArray2 = (System.Object[]) children.toArray(a);
-				tmpObjectArray = tmpObjectArray2;
-				return tmpObjectArray;
+				return children.toArray(a);
 			}
 			
 			public override bool containsAll(java.util.Collection c)
 			{
-				bool tmpBoolean;
-				bool tmpBoolean4;
-				tmpBoolean4 = ((java.util.AbstractCollection) children).containsAll(c);
-				tmpBoolean = tmpBoolean4;
-				return tmpBoolean;
+				return children.containsAll(c);
 			}
 			
 			private void  raiseAddedEvent(DataNode n, int index)
@@ -560,29 +521,17 @@ namespace lornevia.data.model
 			
 			public override bool Equals(System.Object o)
 			{
-				bool tmpBoolean;
-				bool tmpBoolean5;
-				tmpBoolean5 = base.Equals(o);
-				tmpBoolean = tmpBoolean5;
-				return tmpBoolean;
+				return base.Equals(o);
 			}
 			
 			public override int GetHashCode()
 			{
-				int tmpInt;
-				int tmpInt3;
-				tmpInt3 = base.GetHashCode();
-				tmpInt = tmpInt3;
-				return tmpInt;
+				return base.GetHashCode();
 			}
 			
 			public override System.Object get(int index)
 			{
-				System.Object tmpObject;
-				System.Object tmpObject2;
-				tmpObject2 = children.get(index);
-				tmpObject = tmpObject2;
-				return tmpObject;
+				return children.get(index);
 			}
 			
 			public override System.Object set(int index, System.Object element)
@@ -622,47 +571,27 @@ namespace lornevia.data.model
 			
 			public override int indexOf(System.Object o)
 			{
-				int tmpInt;
-				int tmpInt4;
-				tmpInt4 = children.indexOf(o);
-				tmpInt = tmpInt4;
-				return tmpInt;
+				return children.indexOf(o);
 			}
 			
 			public override int lastIndexOf(System.Object o)
 			{
-				int tmpInt;
-				int tmpInt5;
-				tmpInt5 = children.lastIndexOf(o);
-				tmpInt = tmpInt5;
-				return tmpInt;
+				return children.lastIndexOf(o);
 			}
 			
 			public override java.util.ListIterator listIterator()
 			{
-				java.util.ListIterator tmpListIterator;
-				java.util.ListIterator tmpListIterator2;
-				tmpListIterator2 = new lornevia.util.ListIteratorBase(this, 0);
-				tmpListIterator = tmpListIterator2;
-				return tmpListIterator;
+				return new lornevia.util.ListIteratorBase(this, 0);
 			}
 			
 			public override java.util.ListIterator listIterator(int index)
 			{
-				java.util.ListIterator tmpListIterator;
-				java.util.ListIterator tmpListIterator3;
-				tmpListIterator3 = new lornevia.util.ListIteratorBase(this, index);
-				tmpListIterator = tmpListIterator3;
-				return tmpListIterator;
+				return new lornevia.util.ListIteratorBase(this, index);
 			}
 			
 			public override java.util.List subList(int fromIndex, int toIndex)
 			{
-				java.util.List tmpList;
-				java.util.List tmpList4;
-				tmpList4 = ((java.util.AbstractList) children).subList(fromIndex, toIndex);
-				tmpList = tmpList4;
-				return tmpList;
+				return children.subList(fromIndex, toIndex);
 			}
 			// Array of children
 			

@@ -36,7 +36,7 @@ namespace lornevia.data.model
         }
 
         public ShortAttribute(ShortAttribute source)
-            : base((DataAttribute)source)
+            : base(source)
         {
             items = empty;
             dbNull = source.dbNull;
@@ -96,13 +96,13 @@ namespace lornevia.data.model
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override void wipe(int fromIndex, int toIndex)
         {
-            java.util.Arrays.fill(items, fromIndex, toIndex, (short)0);
+            java.util.Arrays.fill(items, fromIndex, toIndex, 0);
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
         public override void wipe(object array, int fromIndex, int toIndex)
         {
-            java.util.Arrays.fill((short[])array, fromIndex, toIndex, (short)0);
+            java.util.Arrays.fill((short[])array, fromIndex, toIndex, 0);
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4)]
@@ -131,7 +131,7 @@ namespace lornevia.data.model
                     throw new java.lang.IndexOutOfBoundsException();
                 }
                 alloc(0);
-                add((object)values);
+                add(values);
             }
             else
             {
@@ -199,7 +199,7 @@ namespace lornevia.data.model
                     ensureCapacity(newCount);
 
                     // The shorts are copied as raw bits, with no masking on the way in.
-                    lornevia.util.Platform.Convert.arraycopy((object)values, 0, items, _count, values.Length);
+                    lornevia.util.Platform.Convert.arraycopy(values, 0, items, _count, values.Length);
                     _count = newCount;
                 }
                 dbNull = false;

@@ -22,7 +22,7 @@ namespace lornevia.data.dicom.channels {
 		public DcmInputByteBufferChannel(ByteBuffer inner, string uri) {
 			// The constructor slices, so position 0 of this channel is the caller's current
 			// position and later moves never disturb the caller's buffer position.
-			this.inner = (ByteBuffer)inner.slice();
+			this.inner = inner.slice();
 			this.location = uri;
 		}
 		
@@ -40,8 +40,7 @@ namespace lornevia.data.dicom.channels {
 			// its position too.
 			dcmInputByteBufferChannel.inner = inner;
 			dcmInputByteBufferChannel.location = uri;
-			DcmInputByteBufferChannel dcmInputByteBufferChannel1 = dcmInputByteBufferChannel;
-			return dcmInputByteBufferChannel1;
+			return dcmInputByteBufferChannel;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -63,27 +62,24 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public override string uri() {
-			string str = this.location;
-			return str;
+			return this.location;
 		}
 		
 		public override bool canSeek() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		public override bool canSkip() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long skip(long count) {
 			// Clamps to the bytes left, e.g. remaining 10 and count 25 skips 10; a negative count
 			// passes through and moves backwards.
-			int num = (int)((((long)this.inner.remaining()) >= count) ? count : ((long)this.inner.remaining()));
+			int num = (int)((this.inner.remaining() >= count) ? count : this.inner.remaining());
 			this.inner.position(this.inner.position() + num);
-			long skipped = (long)num;
+			long skipped = num;
 			return skipped;
 		}
 		
@@ -105,8 +101,7 @@ namespace lornevia.data.dicom.channels {
 				// End of data is reported as -1, following the ReadableByteChannel contract.
 				num = -1;
 			}
-			int retInt = (int)num;
-			return retInt;
+			return num;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -116,18 +111,16 @@ namespace lornevia.data.dicom.channels {
 		
 		public virtual ByteBuffer toByteBuffer() {
 			var dup = this.inner.duplicate();
-			ByteBuffer returnBuffer = (ByteBuffer)dup.order(this.inner.order());
+			ByteBuffer returnBuffer = dup.order(this.inner.order());
 			// Returns a view from absolute 0, which is the slice start only when the constructor
 			// was used.
 			returnBuffer.position(0);
-			ByteBuffer result = returnBuffer;
-			return result;
+			return returnBuffer;
 		}
 		
 		public override string ToString() {
 			var ccToStr = new java.lang.StringBuffer(com.ms.vjsharp.lang.ObjectImpl.jloToString(this)).append(" [pos=").append(this.inner.position()).append(" ,lim=").append(this.inner.limit()).append(']').ToString();
-			string result = ccToStr;
-			return result;
+			return ccToStr;
 		}
 	}
 }

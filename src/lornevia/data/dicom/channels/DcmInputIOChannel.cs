@@ -43,19 +43,16 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public override bool canSeek() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		public override bool canSkip() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long skip(long n) {
-			long num = this.source.skip(n);
-			return num;
+			return this.source.skip(n);
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -68,14 +65,14 @@ namespace lornevia.data.dicom.channels {
 					// Heap buffers have no stable address, so data is read into a temporary direct
 					// buffer and copied over.
 					ByteBuffer direct = ByteBuffer.allocateDirect(num);
-					num = (int)this.source.read(lornevia.util.Platform.Nio.address(direct), -1L, ((long)num));
+					num = (int)this.source.read(lornevia.util.Platform.Nio.address(direct), -1L, num);
 					direct.limit(num);
 					direct.rewind();
 					dst.put(direct);
 				} else {
 					// Direct buffers are read in place at their base address plus the current
 					// position.
-					num = (int)this.source.read((lornevia.util.Platform.Nio.address(dst) + ((long)start)), -1L, ((long)num));
+					num = (int)this.source.read((lornevia.util.Platform.Nio.address(dst) + start), -1L, num);
 				}
 				// A zero-byte read is taken as end of data and reported as -1.
 				if (num != 0) {
@@ -88,8 +85,7 @@ namespace lornevia.data.dicom.channels {
 				// An empty destination returns 0 without touching the source.
 				start = 0;
 			}
-			int result = (int)start;
-			return result;
+			return start;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

@@ -63,8 +63,7 @@ namespace lornevia.data.dicom.channels {
 		}
 		
 		public override string uri() {
-			string str = this.fileName;
-			return str;
+			return this.fileName;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -74,8 +73,7 @@ namespace lornevia.data.dicom.channels {
 			if (this.handle == INVALID) {
 				throw new ClosedChannelException();
 			}
-			long num = DcmInputNativeFileChannel.nisize(this.handle);
-			return num;
+			return DcmInputNativeFileChannel.nisize(this.handle);
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -83,8 +81,7 @@ namespace lornevia.data.dicom.channels {
 			if (this.handle == INVALID) {
 				throw new ClosedChannelException();
 			}
-			long num = DcmInputNativeFileChannel.nitell(this.handle);
-			return num;
+			return DcmInputNativeFileChannel.nitell(this.handle);
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -105,7 +102,7 @@ namespace lornevia.data.dicom.channels {
 			if (num != 0) {
 				start = buffer.position();
 				if (buffer.hasArray()) {
-					sbyte[] array = (sbyte[])buffer.array();
+					sbyte[] array = buffer.array();
 					// Heap buffers are filled through their backing array, offset by arrayOffset
 					// so slices land at the right index.
 					num = DcmInputNativeFileChannel.nireadArray(this.handle, array, buffer.arrayOffset() + start, num);
@@ -123,8 +120,7 @@ namespace lornevia.data.dicom.channels {
 			} else {
 				start = 0;
 			}
-			int num2 = (int)start;
-			return num2;
+			return start;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -152,8 +148,7 @@ namespace lornevia.data.dicom.channels {
 					num = -1;
 				}
 			}
-			int result = (int)num;
-			return result;
+			return num;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -173,14 +168,12 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaFlags(17)]
 		public sealed override bool canSeek() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(17)]
 		public sealed override bool canSkip() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

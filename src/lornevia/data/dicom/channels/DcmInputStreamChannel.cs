@@ -41,29 +41,24 @@ namespace lornevia.data.dicom.channels {
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long size() {
-			long num = -1L;
-			return num;
+			return -1L;
 		}
 		
 		public override string uri() {
-			string str = this.location;
-			return str;
+			return this.location;
 		}
 		
 		public override bool canSeek() {
-			bool flag = false;
-			return flag;
+			return false;
 		}
 		
 		public override bool canSkip() {
-			bool flag = true;
-			return flag;
+			return true;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
 		public override long skip(long n) {
-			long num = this.input.skip(n);
-			return num;
+			return this.input.skip(n);
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]
@@ -73,19 +68,17 @@ namespace lornevia.data.dicom.channels {
 			// is used directly.
 			bool more = dst.remaining() > 0;
 			while (more) {
-				int count = this.input.read(((sbyte[])dst.array()), (dst.arrayOffset() + dst.position()), dst.remaining());
+				int count = this.input.read(dst.array(), (dst.arrayOffset() + dst.position()), dst.remaining());
 				// At end of stream -1 is returned only if no bytes were copied into dst in this
 				// call; otherwise the number of bytes copied is returned.
 				if (count < 0) {
-					int num2 = (num - dst.remaining() > 0) ? (num - dst.remaining()) : count;
-					return num2;
+					return (num - dst.remaining() > 0) ? (num - dst.remaining()) : count;
 				}
 				dst.position((dst.position() + count));
 				more = dst.remaining() > 0;
 			}
 			// Returns the full requested count, since reaching here means dst was filled.
-			int retInt = (int)num;
-			return retInt;
+			return num;
 		}
 		
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/io/IOException;")]

@@ -45,10 +45,9 @@ namespace lornevia.data.dicom.codec {
 			DcmByteBufferBulk dcmByteBufferBulk = new DcmByteBufferBulk();
 			// wrap shares content without copying; the slice begins at the source's current
 			// position and keeps its byte order.
-			dcmByteBufferBulk.buffer = ((ByteBuffer)source.slice().order(source.order()));
+			dcmByteBufferBulk.buffer = source.slice().order(source.order());
 			dcmByteBufferBulk.syntax = syntax;
-			DcmByteBufferBulk dcmByteBufferBulk1 = dcmByteBufferBulk;
-			return dcmByteBufferBulk1;
+			return dcmByteBufferBulk;
 		}
 		
 		public static DcmByteBufferBulk master(ByteBuffer source, string syntax) {
@@ -56,18 +55,15 @@ namespace lornevia.data.dicom.codec {
 			// master keeps the caller's buffer object itself, position and limit included.
 			dcmByteBufferBulk.buffer = source;
 			dcmByteBufferBulk.syntax = syntax;
-			DcmByteBufferBulk dcmByteBufferBulk1 = dcmByteBufferBulk;
-			return dcmByteBufferBulk1;
+			return dcmByteBufferBulk;
 		}
 		
 		public virtual string getFileName() {
-			string text = null;
-			return text;
+			return null;
 		}
 		
 		public virtual string getTransferSyntax() {
-			string str = this.syntax;
-			return str;
+			return this.syntax;
 		}
 		
 		public virtual BulkStream getStream() {
@@ -78,7 +74,7 @@ namespace lornevia.data.dicom.codec {
 		public virtual ByteBuffer getByteBuffer() {
 			// Each caller gets an independent position and limit; duplicate loses byte order, so
 			// it is set again.
-			ByteBuffer byteBuffer = ((ByteBuffer)this.buffer.duplicate().order(this.buffer.order()));
+			ByteBuffer byteBuffer = this.buffer.duplicate().order(this.buffer.order());
 			return byteBuffer;
 		}
 		
@@ -92,15 +88,13 @@ namespace lornevia.data.dicom.codec {
 		[com.ms.vjsharp.cor.JavaFlags(4227077)]
 		public virtual object MemberwiseClone() {
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object retval = base.MemberwiseClone();
-			return retval;
+			return base.MemberwiseClone();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override string ToString() {
 			var hashCode = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			string result = hashCode;
-			return result;
+			return hashCode;
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(34)]
@@ -117,7 +111,7 @@ namespace lornevia.data.dicom.codec {
 			[com.ms.vjsharp.cor.JavaFlags(2)]
 			public Stream(DcmByteBufferBulk dcmByteBufferBulk) {
 				this.outer = dcmByteBufferBulk;
-				if (dcmByteBufferBulk == (DcmByteBufferBulk)null) {
+				if (dcmByteBufferBulk == null) {
 					// A null outer throws here, matching the Java inner-class null check.
 					com.ms.vjsharp.lang.ObjectImpl.getClass(dcmByteBufferBulk);
 				}
@@ -125,18 +119,15 @@ namespace lornevia.data.dicom.codec {
 			}
 			
 			public virtual bool canRead() {
-				bool flag = true;
-				return flag;
+				return true;
 			}
 			
 			public virtual bool canWrite() {
-				bool flag = false;
-				return flag;
+				return false;
 			}
 			
 			public virtual bool canSeek() {
-				bool flag = true;
-				return flag;
+				return true;
 			}
 			
 			public virtual int getLength() {
@@ -174,8 +165,7 @@ namespace lornevia.data.dicom.codec {
 				} else {
 					num = 0;
 				}
-				int result = num;
-				return result;
+				return num;
 			}
 			
 			public virtual void write(long buffer, int count) {
@@ -191,15 +181,13 @@ namespace lornevia.data.dicom.codec {
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
 			public virtual object MemberwiseClone() {
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object retval = base.MemberwiseClone();
-				return retval;
+				return base.MemberwiseClone();
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString() {
 				var hashCode = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				string result = hashCode;
-				return result;
+				return hashCode;
 			}
 		}
 	}

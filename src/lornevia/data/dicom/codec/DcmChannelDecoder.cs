@@ -51,8 +51,7 @@ namespace lornevia.data.dicom.codec
             private bool encapsulated;
             public bool isEncapsulated()
             {
-                bool result = encapsulated;
-                return result;
+                return encapsulated;
             }
             public PixelDataInfo(long fileOffset, bool encapsulated, long dataLength)
             {
@@ -62,18 +61,15 @@ namespace lornevia.data.dicom.codec
             }
             public bool isUndefinedLength()
             {
-                bool result = (dataLength == -1L);
-                return result;
+                return (dataLength == -1L);
             }
             public long getDataLength()
             {
-                long result = dataLength;
-                return result;
+                return dataLength;
             }
             public long getFileOffset()
             {
-                long result = fileOffset;
-                return result;
+                return fileOffset;
             }
         }
         private sealed class ElemStack
@@ -108,8 +104,7 @@ namespace lornevia.data.dicom.codec
                             this.currentEndOffset = parent.getFileOffset() + parent.getLength();
                     }
                 }
-                DataElement result = removed;
-                return result;
+                return removed;
             }
             public DataElement getLastSequence()
             {
@@ -156,8 +151,7 @@ namespace lornevia.data.dicom.codec
             }
             public bool isEmpty()
             {
-                bool result = this.elemStack.isEmpty();
-                return result;
+                return this.elemStack.isEmpty();
             }
             public ElemStack()
             {
@@ -185,7 +179,7 @@ namespace lornevia.data.dicom.codec
             {
                 base.order(order);
                 bigend = ((order == ByteOrder.BIG_ENDIAN) ? true : false);
-                return ((DcmBufferedInputChannel)((this)));
+                return (this);
             }
             public bool precache(int size)
             {
@@ -313,7 +307,7 @@ namespace lornevia.data.dicom.codec
                 case 1:
                     this.readElementHeader();
                     this.readElementValue();
-                    if (this.current.getTag() == 131088)
+                    if (this.current.getTag() == Dicom.transferSyntaxUid)
                     {
                         transferSyntaxUid = this.current.getStringValue();
                     }
@@ -367,7 +361,7 @@ namespace lornevia.data.dicom.codec
                 readState = ReadState.METAINFO;
                 this.readElementHeader();
                 this.readElementValue();
-                if (this.current.getTag() == 131088)
+                if (this.current.getTag() == Dicom.transferSyntaxUid)
                 {
                     transferSyntaxUid = this.current.getStringValue();
                 }
@@ -415,18 +409,15 @@ namespace lornevia.data.dicom.codec
             sb.append(description);
             sb.append(" ,Current Element: ");
             sb.append(Integer.toHexString(current.getTag()));
-            string result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
         public DataElement getElement()
         {
-            DataElement returnType = current;
-            return returnType;
+            return current;
         }
         public long getFileOffset()
         {
-            long returnType = input.channelPosition();
-            return returnType;
+            return input.channelPosition();
         }
         public virtual void readElementValue()
         {
@@ -457,12 +448,12 @@ namespace lornevia.data.dicom.codec
                     long valueLength = current.getLength();
                     if (valueLength == 0)
                     {
-                        current.setValue((java.nio.ByteBuffer)null);
+                        current.setValue(null);
                     }
                     else if (valueLength > 0x7fffffff)
                     {
                         input.skip(valueLength);
-                        current.setValue((java.nio.ByteBuffer)null);
+                        current.setValue(null);
                     }
                     else
                     {
@@ -484,12 +475,12 @@ namespace lornevia.data.dicom.codec
             long valueLength = current.getLength();
             if (valueLength == 0L)
             {
-                current.setValue((java.nio.ByteBuffer)null);
+                current.setValue(null);
             }
             else if (valueLength > 2147483647L)
             {
                 input.skip(valueLength);
-                current.setValue((java.nio.ByteBuffer)null);
+                current.setValue(null);
             }
             else
             {

@@ -24,8 +24,8 @@ using lornevia.util;
         private bool cacheDicomDir;
         
         public virtual void  open(string fileName) {
-            FileInputStream is_Renamed = new FileInputStream(fileName);
-            open(Platform.Nio.Channels.getChannel(is_Renamed));
+            FileInputStream stream = new FileInputStream(fileName);
+            open(Platform.Nio.Channels.getChannel(stream));
         }
         
         public virtual void  open(FileChannel channel) {
@@ -232,8 +232,7 @@ using lornevia.util;
                     }
                 }
             }
-            DcmChannelDirReader.DicomDirRecord result = new DcmChannelDirReader.DicomDirRecord(recordOffset, nextRecordOffset, recordInUse, childRefOffset, dirRecordType, recordData);
-            return result;
+            return new DcmChannelDirReader.DicomDirRecord(recordOffset, nextRecordOffset, recordInUse, childRefOffset, dirRecordType, recordData);
         }
         
         public DcmChannelDirReader() {
@@ -242,38 +241,31 @@ using lornevia.util;
         
         public class DicomDirRecord {
             public virtual long getRecordOffset() {
-                long tempRecordOffset = this.recordOffset;
-                return tempRecordOffset;
+                return this.recordOffset;
             }
             
             public virtual long getNextRecordOffset() {
-                long tempNextRecordOffset = this.nextRecordOffset;
-                return tempNextRecordOffset;
+                return this.nextRecordOffset;
             }
             
             public virtual bool isRecordInUse() {
-                bool tempRecordInUse = this.recordInUse;
-                return tempRecordInUse;
+                return this.recordInUse;
             }
             
             public virtual long getChildRefOffset() {
-                long tempChildRefOffset = this.childRefOffset;
-                return tempChildRefOffset;
+                return this.childRefOffset;
             }
             
             public virtual string getDirRecordType() {
-                string tempDirRecordType = this.dirRecordType;
-                return tempDirRecordType;
+                return this.dirRecordType;
             }
             
             public virtual DataElement getElement(int tag) {
-                DataElement result = (DataElement) tagMap.get(new Integer(tag));
-                return result;
+                return (DataElement) tagMap.get(new Integer(tag));
             }
             
             public virtual ArrayList getRecordData() {
-                ArrayList tempRecordData = this.recordData;
-                return tempRecordData;
+                return this.recordData;
             }
             
             private long recordOffset;

@@ -44,20 +44,17 @@ namespace lornevia.data.dicom.codec
 		{
 			public override object state()
 			{
-				object result = null;
-				return result;
+				return null;
 			}
 
 			public override object identity()
 			{
-				object result = null;
-				return result;
+				return null;
 			}
 
 			public override bool isCompleted()
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 		}
 
@@ -68,15 +65,14 @@ namespace lornevia.data.dicom.codec
 		private class DataContext
 		{
 			private ArrayList characterSets;
-			private short pixelRepresentation = (short)0;
-			private short waveformBits = (short)8;
-			private short audioSampleFormat = (short)0;
-			private short bitsAllocated = (short)8;
+			private short pixelRepresentation = 0;
+			private short waveformBits = 8;
+			private short audioSampleFormat = 0;
+			private short bitsAllocated = 8;
 
 			public virtual short getWaveformBits()
 			{
-				short result = waveformBits;
-				return result;
+				return waveformBits;
 			}
 
 		    public virtual void updateContext(int tag, object value)
@@ -129,8 +125,7 @@ namespace lornevia.data.dicom.codec
 
 			public short getAudioSampleFormat()
 			{
-				short result = audioSampleFormat;
-				return result;
+				return audioSampleFormat;
 			}
 
 			public void setAudioSampleFormat(short audioSampleFormat)
@@ -140,8 +135,7 @@ namespace lornevia.data.dicom.codec
 
 			public short getBitsAllocated()
 			{
-				short result = bitsAllocated;
-				return result;
+				return bitsAllocated;
 			}
 
 			public void setBitsAllocated(short bitsAllocated)
@@ -151,8 +145,7 @@ namespace lornevia.data.dicom.codec
 
 			public short getPixelRepresentation()
 			{
-				short result = pixelRepresentation;
-				return result;
+				return pixelRepresentation;
 			}
 
 			public void setPixelRepresentation(short pixelRepresentation)
@@ -162,8 +155,7 @@ namespace lornevia.data.dicom.codec
 
 			public ArrayList getCharacterSets()
 			{
-				ArrayList result = characterSets;
-				return result;
+				return characterSets;
 			}
 
 			public void setCharacterSets(ArrayList characterSets)
@@ -197,8 +189,7 @@ namespace lornevia.data.dicom.codec
 				clone.waveformBits = waveformBits;
 				clone.audioSampleFormat = audioSampleFormat;
 				clone.bitsAllocated = bitsAllocated;
-				object result = clone;
-				return result;
+				return clone;
 			}
 		}
 
@@ -224,14 +215,12 @@ namespace lornevia.data.dicom.codec
 
 			public virtual int getTag()
 			{
-				int result = tag;
-				return result;
+				return tag;
 			}
 
 			public virtual bool isCompleted()
 			{
-				bool result = completed;
-				return result;
+				return completed;
 			}
 
 			public virtual void setCompleted(bool completed)
@@ -241,8 +230,7 @@ namespace lornevia.data.dicom.codec
 
 			public virtual DataContext getDataContext()
 			{
-				DataContext result = dataContext;
-				return result;
+				return dataContext;
 			}
 
 			public virtual void setDataContext(DataContext dataContext)
@@ -287,8 +275,7 @@ namespace lornevia.data.dicom.codec
 
 			public override object identity()
 			{
-				object result = null;
-				return result;
+				return null;
 			}
 
 			private void clearQueue()
@@ -319,8 +306,7 @@ namespace lornevia.data.dicom.codec
 			{
 				lock(jobQueue)
 				{
-					bool result = jobQueue.isEmpty();
-					return result;
+					return jobQueue.isEmpty();
 				}
 			}
 
@@ -389,7 +375,7 @@ namespace lornevia.data.dicom.codec
 
 			public virtual void dispatch()
 			{
-				dispatch((Job)null);
+				dispatch(null);
 			}
 
 			/// <summary>
@@ -499,8 +485,8 @@ namespace lornevia.data.dicom.codec
 		            this.scheduler = scheduler;
 		            // The value is set to null so that only the tag, VR and length are emitted.
 		            // The frame bytes follow directly on the channel from the write jobs.
-		            el = new DataElement(2145386512, dcmVr, 0L, 0L);
-		            el.setValue((ByteBuffer)null);
+		            el = new DataElement(Dicom.pixelData, dcmVr, 0L, 0L);
+		            el.setValue(null);
 		            this.frames = frames;
 		        }
 
@@ -651,8 +637,7 @@ namespace lornevia.data.dicom.codec
 
             public virtual int getWriteState()
             {
-                int result = writeState;
-                return result;
+                return writeState;
             }
 
             /// <summary>
@@ -683,8 +668,7 @@ namespace lornevia.data.dicom.codec
 
 			public virtual object getOutput()
 			{
-				object result = output;
-				return result;
+				return output;
 			}
 
 			public virtual void doJob()
@@ -703,8 +687,7 @@ namespace lornevia.data.dicom.codec
 
 			public override object identity()
 			{
-				object result = null;
-				return result;
+				return null;
 			}
 		}
 
@@ -832,8 +815,7 @@ namespace lornevia.data.dicom.codec
 		private ArrayList getCharacterSets()
 		{
 			DcmChannelWriter writer = this;
-			ArrayList result = writer.getDataContext().getCharacterSets();
-			return result;
+			return writer.getDataContext().getCharacterSets();
 		}
 
 		/// <summary>
@@ -847,8 +829,7 @@ namespace lornevia.data.dicom.codec
 				return dataContext;
 			}
 			SequenceState dataContext_2 = (SequenceState)sequenceStack.getLast();
-			DataContext dataContext_1 = dataContext_2.getDataContext();
-			return dataContext_1;
+			return dataContext_2.getDataContext();
 		}
 
 		public static void encodeDataset(DataSet data, string syntax, WritableByteChannel output)
@@ -868,14 +849,12 @@ namespace lornevia.data.dicom.codec
 
         public static AsyncResult encodeImage(DataNode image, WritableByteChannel output)
 		{
-			AsyncResult result = new DcmChannelWriter(output).encodeObject(image, null);
-			return result;
+			return new DcmChannelWriter(output).encodeObject(image, null);
 		}
 
 		public static AsyncResult encodeComposite(DataSet data, string syntax, WritableByteChannel output)
 		{
-			AsyncResult result = encodeComposite(data, syntax, output, null);
-			return result;
+			return encodeComposite(data, syntax, output, null);
 		}
 
 		public static AsyncResult encodeComposite(DataSet data, string syntax, WritableByteChannel output, Executor executor)
@@ -916,17 +895,17 @@ namespace lornevia.data.dicom.codec
 		        if (datasetOnly)
 		            encoder.setTransferSyntUid(syntax);
 		        else
-		            addAttribute(131088, syntax);
+		            addAttribute(Dicom.transferSyntaxUid, syntax);
 		    }
-		    if (image.contains(536940669))
+		    if (image.contains(Dicom.framePixelData))
 		    {
-		        Bulk bulk1 = image.getBulkAt(536940669, 0, null);
+		        Bulk bulk1 = image.getBulkAt(Dicom.framePixelData, 0, null);
 		        writer.updateTransferSyntax(bulk1);
 		        image = image.getParent();
 		    }
-		    else if (image.contains(2145386512))
+		    else if (image.contains(Dicom.pixelData))
 		    {
-		        Bulk bulk1 = image.getBulkAt(2145386512, 0, null);
+		        Bulk bulk1 = image.getBulkAt(Dicom.pixelData, 0, null);
 		        writer.updateTransferSyntax(bulk1);
 		    }
 		    DataNode attribute = image;
@@ -945,10 +924,10 @@ namespace lornevia.data.dicom.codec
 		            // Frames are placed by their frame number, defaulting to position plus one. A
 		            // number outside 1..count, or duplicate numbers, would leave slots unfilled or
 		            // throw.
-		            int fr_nr = attribute.getIntAt(536940668, 0, frame + 1);
-		            bulks[fr_nr - 1] = attribute.getBulkAt(536940669, 0, null);
+		            int fr_nr = attribute.getIntAt(Dicom.frameNumber, 0, frame + 1);
+		            bulks[fr_nr - 1] = attribute.getBulkAt(Dicom.framePixelData, 0, null);
 		        }
-		        addAttribute(2145386512, bulks);
+		        addAttribute(Dicom.pixelData, bulks);
 		    }
 		    endDataset();
 		    endUpdate();
@@ -979,23 +958,19 @@ namespace lornevia.data.dicom.codec
 		{
 		    if (bulk == null)
 			{
-				string result = null;
-				return result;
+				return null;
 			}
 			if (bulk is DeferredBulk)
 			{
-				string result_2 = ((DeferredBulk)bulk).getTransferSyntax();
-				return result_2;
+				return ((DeferredBulk)bulk).getTransferSyntax();
 			}
 			if (bulk is BulkMapping)
 			{
-				string result_1 = ((BulkMapping)bulk).getTransferSyntax();
-				return result_1;
+				return ((BulkMapping)bulk).getTransferSyntax();
 			}
             if (!(bulk is BulkStreaming))
                 throw new java.lang.IllegalStateException("Unknown bulk type:" + bulk.ToString());
-            string result_3 = ((BulkStreaming)bulk).getTransferSyntax();
-            return result_3;
+            return ((BulkStreaming)bulk).getTransferSyntax();
 		}
 
 		/// <summary>
@@ -1042,18 +1017,18 @@ namespace lornevia.data.dicom.codec
 				// Meta information is added last, after the data, and addAttribute() handles it.
 				// The encoder's current transfer syntax is used, so any syntax set from a bulk is
 				// reflected.
-				addAttribute(131088, encoder.getTransferSyntUid());
-				addAttribute(131074, fileSopClassUid);
-				addAttribute(131075, fileSopInstanceUid);
-				addAttribute(131090, fileImplementationClassUid);
+				addAttribute(Dicom.transferSyntaxUid, encoder.getTransferSyntUid());
+				addAttribute(Dicom.mediaStorageSopClassUid, fileSopClassUid);
+				addAttribute(Dicom.mediaStorageSopInstanceUid, fileSopInstanceUid);
+				addAttribute(Dicom.implementationClassUID, fileImplementationClassUid);
 				sbyte[] metaInformationVersion = encoder.getFileMetaInfoVersion();
 				// The static version bytes are written only when the encoder has none of its own.
 				if (metaInformationVersion == null)
 					addAttribute(metaInformationVersionTag, DcmChannelWriter.metaInformationVersion);
 				if (fileImplementationVersionName != null)
-					addAttribute(131091, fileImplementationVersionName);
+					addAttribute(Dicom.implementationVersionName, fileImplementationVersionName);
 				if (applicationAeTitle != null)
-					addAttribute(131094, applicationAeTitle);
+					addAttribute(Dicom.sourceApplicationEntityTitle, applicationAeTitle);
 			}
 			try
 			{
@@ -1165,7 +1140,7 @@ namespace lornevia.data.dicom.codec
 				else if (vr == ValueRepresentation.OW_OB)
 				{
 					vr = ValueRepresentation.OW;
-					if (tag == 2145386512)
+					if (tag == Dicom.pixelData)
 					{
 						if (writer.getDataContext().getBitsAllocated() <= 8 && String.CompareOrdinal(encoder.getTransferSyntUid(), "1.2.840.10008.1.2") != 0)
 							vr = ValueRepresentation.OB;
@@ -1174,19 +1149,19 @@ namespace lornevia.data.dicom.codec
 					{
 						switch (tag)
 						{
-							case 1409290250: case 1409290256: case 1409286418: case 1409286416:
+							case Dicom.waveformPaddingValue: case Dicom.waveformData: case Dicom.channelMaximumValue: case Dicom.channelMinimumValue:
 							{
 								vr = writer.getDataContext().getWaveformBits() <= 8?ValueRepresentation.OB:ValueRepresentation.OW;
 								break;
 							}
 							default:
 							{
-								if (tag == 1342189568)
+								if (tag == Dicom.curveData)
 								{
 									if (String.CompareOrdinal(encoder.getTransferSyntUid(), "1.2.840.10008.1.2") == 0)
 										vr = ValueRepresentation.OB; 
 								}
-								else if ((tag & -16711681) == 1342185484 && writer.getDataContext().getAudioSampleFormat() == 1)
+								else if ((tag & -16711681) == Dicom.audioSampleData && writer.getDataContext().getAudioSampleFormat() == 1)
 								{
 									vr = ValueRepresentation.OB;
 								}
@@ -1200,8 +1175,7 @@ namespace lornevia.data.dicom.codec
 					vr = ValueRepresentation.OW;
 				}
 			}
-			ValueRepresentation result = vr;
-			return result;
+			return vr;
 		}
 
 		/// <summary>
@@ -1213,7 +1187,7 @@ namespace lornevia.data.dicom.codec
 		{
 			DcmChannelWriter writer = this;
 			int length = offsets != null?offsets.Length:0;
-			DataElement pixelData = new DataElement(2145386512, 16975, -1L, 0L);
+			DataElement pixelData = new DataElement(Dicom.pixelData, 16975, -1L, 0L);
 			writer.writeNext(pixelData);
 			DataElement pixelSeqItem = new DataElement(-73728, 0, length, 0L);
 			if (length > 0)
@@ -1264,8 +1238,7 @@ namespace lornevia.data.dicom.codec
 		{
             buffer.order(!("1.2.840.10008.1.2.2".Equals(bulk.getTransferSyntax()))?ByteOrder.LITTLE_ENDIAN:ByteOrder.BIG_ENDIAN);
             mappings.add(buffer);
-			ByteBuffer result = buffer;
-			return result;
+			return buffer;
 		}
 
 		private ByteBuffer wrap(BulkMapping map)
@@ -1273,8 +1246,7 @@ namespace lornevia.data.dicom.codec
 			DcmChannelWriter writer = this;
             // The releaser frees the mapped address when the wrapping buffer is disposed.
             ByteBuffer buffer = Platform.Nio.wrap(map.obtainAddress(), map.getLength(), new MappingReleaser(this, map));
-			ByteBuffer result = writer.append(buffer, map);
-			return result;
+			return writer.append(buffer, map);
 		}
 
 		private ByteBuffer copy(BulkStream stream)
@@ -1284,8 +1256,7 @@ namespace lornevia.data.dicom.codec
             ByteBuffer buffer = ByteBuffer.allocateDirect(length);
 			// The count returned by read() is not used. The buffer keeps the full stream length.
 			length = stream.read(Platform.Nio.address(buffer), length);
-			ByteBuffer result = writer.append(buffer, stream);
-			return result;
+			return writer.append(buffer, stream);
 		}
 
 		private void clean(ByteBuffer buffer)

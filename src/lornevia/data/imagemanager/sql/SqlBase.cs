@@ -108,7 +108,7 @@ namespace lornevia.data.imagemanager.sql
 				this.outer = _enclosingInstance;
 				if (_enclosingInstance == null)
 				{
-					((object) _enclosingInstance).GetType();
+                    _enclosingInstance.GetType();
 				}
 
 				this.@params = new java.util.ArrayList();
@@ -214,7 +214,7 @@ namespace lornevia.data.imagemanager.sql
 				this.outer = _enclosingInstance;
 				if (_enclosingInstance == null)
 				{
-					((object) _enclosingInstance).GetType();
+                    _enclosingInstance.GetType();
 				}
 
 				this.closed = false;
@@ -336,7 +336,7 @@ namespace lornevia.data.imagemanager.sql
 				System.Object val = res.GetValue(colIndex - 1);
 				if (val == System.DBNull.Value)
 					return null;
-				return (System.String) val.ToString();
+				return val.ToString();
 			}
 			
 			public virtual int getLevel()

@@ -1204,7 +1204,7 @@ namespace lornevia.data.dicom
             bool pixelsDone = root.pixels == null || root.find(TAG_PIXEL_DATA) != null;
             foreach (Elem e in root.elems)
             {
-                if (!pixelsDone && (uint)e.tag > (uint)TAG_PIXEL_DATA)
+                if (!pixelsDone && (uint)e.tag > TAG_PIXEL_DATA)
                 {
                     writePixels(o, root);
                     pixelsDone = true;
@@ -1478,7 +1478,7 @@ namespace lornevia.data.dicom
             {
                 return 2;
             }
-            if ((!e.inStream && e.value == null) || ((Root)n.root).inflated)
+            if ((!e.inStream && e.value == null) || n.root.inflated)
             {
                 return 3;
             }

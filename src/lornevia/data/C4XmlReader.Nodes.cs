@@ -72,7 +72,7 @@ namespace lornevia.data
 				}
 				if (!detector.rejected)
 				{
-					DataNode node = ((DataEntity) cluster.getRoot()).traverse(matcher, element) as DataNode;
+					DataNode node = cluster.getRoot().traverse(matcher, element) as DataNode;
 					if (node != null)
 					{
 						owner.resolve(cluster, node);
@@ -131,7 +131,7 @@ namespace lornevia.data
 			/// </summary>
 			public virtual bool resolveNakedBulk(DataCluster cluster, DataNode node)
 			{
-				System.String uri = node.getStringAt(537350274, 0, null);
+				System.String uri = node.getStringAt(Dicom.referencedDataUri, 0, null);
 				if (uri == null)
 				{
 					return false;

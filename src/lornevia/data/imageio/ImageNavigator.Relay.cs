@@ -19,7 +19,7 @@ namespace lornevia.data.imageio
             /// reported to the error handler and skipped.
             /// </summary>
             public Relay(DataCluster cluster, DataSourceNavigator.ErrorHandler errhan, String[] dsn)
-                : base((DataEntity) cluster.getRoot(), (ActiveNavigator.Expander) null)
+                : base(cluster.getRoot(), null)
             {
                 this.cluster = cluster;
                 this.errhan = errhan;
@@ -65,8 +65,7 @@ namespace lornevia.data.imageio
             }
             public override String ToString()
             {
-                String str = base.ToString();
-                return str;
+                return base.ToString();
             }
         }
 	}

@@ -11,7 +11,7 @@ public CdmReader.Schema schema;
 private CdmReader.Resolver resolver;
 
 public CdmReader()
-    : this((Schema)(new lornevia.data.CdmReader.CdmSchema()), new lornevia.data.CdmReader.Resolver())
+    : this(new lornevia.data.CdmReader.CdmSchema(), new lornevia.data.CdmReader.Resolver())
 {
 }
 
@@ -40,8 +40,7 @@ public virtual void read(lornevia.data.DataCluster cluster, java.io.Reader reade
 
 public virtual lornevia.data.CdmReader.Resolver builder()
 {
-    lornevia.data.CdmReader.Resolver tempObject3 = resolver;
-    return tempObject3;
+    return resolver;
 }
 
 public virtual void builder(lornevia.data.CdmReader.Resolver builder)
@@ -72,41 +71,40 @@ class CdmSchema : object, lornevia.data.CdmReader.Schema
 {
 public virtual string translateNode(string node, java.util.Iterator attributes)
 {
-    string tempReturn3;
+    string translated;
     if (com.ms.vjsharp.lang.StringImpl.equals(node, Frame)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Frame;
+        translated = lornevia.data.dicom.Dicom.Frame;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Image)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Image;
+        translated = lornevia.data.dicom.Dicom.Image;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Presentation)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.PresentationState;
+        translated = lornevia.data.dicom.Dicom.PresentationState;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Document)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Document;
+        translated = lornevia.data.dicom.Dicom.Document;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Series)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Series;
+        translated = lornevia.data.dicom.Dicom.Series;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Study)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Study;
+        translated = lornevia.data.dicom.Dicom.Study;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Patient)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Patient;
+        translated = lornevia.data.dicom.Dicom.Patient;
     }
     else if (com.ms.vjsharp.lang.StringImpl.equals(node, Root)) {
-        tempReturn3 = lornevia.data.dicom.Dicom.Root;
+        translated = lornevia.data.dicom.Dicom.Root;
     }
     else {
-        tempReturn3 = null;
+        translated = null;
     }
-    return tempReturn3;
+    return translated;
 }
 
 public virtual string translateValue(string name, int tag, string value)
 {
-    string tempObject4 = com.ms.vjsharp.lang.StringImpl.trim(value);
-    return tempObject4;
+    return com.ms.vjsharp.lang.StringImpl.trim(value);
 }
 
 ////////////////////////////////////////////////////////////////////////////////
@@ -156,13 +154,12 @@ public  Parser(lornevia.data.CdmReader owner, lornevia.data.DataCluster cluster,
 
 public virtual void parse()
 {
-    CdmReader.Parser tempObject7 = this;
     cluster.beginUpdate();
     try {
         while (nodeType() != lornevia.xml.XmlNodeType.Element) {
             read();
         }
-        tempObject7.readElement((CdmReader.Parser.Element)null);  
+        readElement(null);  
     }
     finally {
         cluster.endUpdate();
@@ -172,7 +169,6 @@ public virtual void parse()
 
 private void readElement(CdmReader.Parser.Element parent)
 {
-    CdmReader.Parser tempObject8 = this;
     int nodeDepth = depth();
     CdmReader.Parser.Element element = null;
     while (!isEof()) {
@@ -194,7 +190,7 @@ private void readElement(CdmReader.Parser.Element parent)
                 }
                 else {
                     if (element != null && !element.done) {
-                        tempObject8.add(element);
+                        add(element);
                     }
                     if (com.ms.vjsharp.lang.StringImpl.equals(name, lornevia.data.dicom.Dicom.Image)) {
                         element 
@@ -203,9 +199,9 @@ private void readElement(CdmReader.Parser.Element parent)
                     else {
                         element = new CdmReader.Parser.Element(this, name, parent);
                     }
-                    tempObject8.readAttributes(element, alias);
+                    readAttributes(element, alias);
                     if (isEmptyElement()) {
-                        tempObject8.add(element);
+                        add(element);
                     }
                     read();
                 }
@@ -214,12 +210,12 @@ private void readElement(CdmReader.Parser.Element parent)
                 skip();
             }
             else {
-                tempObject8.readElement(element);
+                readElement(element);
             }
         }
     }
     if (element != null && !element.done) {
-        tempObject8.add(element);
+        add(element);
     }
 }
 
@@ -255,12 +251,12 @@ private void readAttributes(CdmReader.Parser.Element element, string @alias)
         }
         else {
             if (tag != 0x20075082) {
-                string oldValue = (string)element.map.get((object)key);
+                string oldValue = (string)element.map.get(key);
                 if (oldValue != null) {
                     value = new System.Text.StringBuilder(oldValue).Append('\\').Append(value).ToString();
                 }
             }
-            element.map.put((object)key, (object)value);
+            element.map.put(key, value);
         }
     }
     moveToElement();
@@ -273,16 +269,14 @@ private string getSopClass(CdmReader.Parser.Element element)
     string modality = null;
     for ( /**/; element != null; element = element.parent) {
         if (com.ms.vjsharp.lang.StringImpl.equals(element.name, lornevia.data.dicom.Dicom.Series)) {
-            modality = (string)element.map.get((object)tag);
+            modality = (string)element.map.get(tag);
             break;
         }
     }
-    string tempReturn9;
-    tempReturn9 = new System.Text.StringBuilder().Append("\\").Append(
+    return new System.Text.StringBuilder().Append("\\").Append(
                      modality == null 
                      ? "OT"
                      : modality).ToString();
-    return tempReturn9;
 }
 
 ////////////////////////////////////////////////////////////////////////////////
@@ -330,7 +324,7 @@ public virtual bool match(lornevia.data.model.DataNode node)
     int wildcards = 0;
     for (int i = 0; i < keys.Length; i++) {
         string value 
-            = (string)map.get((object)new java.lang.Integer(keys[i]));
+            = (string)map.get(new java.lang.Integer(keys[i]));
         if (value == null) {
             ++ wildcards;
         }
@@ -375,22 +369,21 @@ public virtual void addFrame(CdmReader.Parser.Element frame)
 
 public virtual java.util.ArrayList getFrames()
 {
-    java.util.ArrayList tempObject15 = frames;
-    return tempObject15;
+    return frames;
 }
 
 public virtual bool isMultiframe()
 {
     string count;
-    bool tempReturn16;
+    bool multiframe;
     if (frames != null && !frames.isEmpty()) {
-        tempReturn16 = true;
+        multiframe = true;
     }
     else {
-        count = (string)map.get((object)new java.lang.Integer(0x00280008));
-        tempReturn16 = count == null ? false : true;
+        count = (string)map.get(new java.lang.Integer(0x00280008));
+        multiframe = count == null ? false : true;
     }
-    return tempReturn16;
+    return multiframe;
 }
 
 }
@@ -405,15 +398,14 @@ private CdmReader.Parser parser;
 public virtual string translate(string @alias)
 {
     phase = parser.moveToFirstAttribute();
-    string tempObject18 = parser.owner.schema.translateNode(alias, this);
+    string translated = parser.owner.schema.translateNode(alias, this);
     phase = false;
-    return tempObject18;
+    return translated;
 }
 
 public virtual bool hasNext()
 {
-    bool tempObject19 = phase;
-    return tempObject19;
+    return phase;
 }
 
 public virtual object next()
@@ -424,20 +416,17 @@ public virtual object next()
     name = parser.name();
     value = parser.value();
     phase = parser.moveToNextAttribute();
-    object tempObject20 = this;
-    return tempObject20;
+    return this;
 }
 
 public virtual object getKey()
 {
-    object tempObject21 = name;
-    return tempObject21;
+    return name;
 }
 
 public virtual object getValue()
 {
-    object tempObject22 = value;
-    return tempObject22;
+    return value;
 }
 
 public virtual object setValue(object value)
@@ -477,7 +466,7 @@ public  RejectDetector(CdmReader.Parser parser)
     rejected = false;
     peer = null;
     peer = parser.cluster.getValidator();
-    parser.cluster.setValidator((lornevia.data.DataCluster.Validator)this);
+    parser.cluster.setValidator(this);
 }
 
 public virtual void detach()
@@ -502,26 +491,26 @@ public class NodeMatcher : object, lornevia.data.model.DataEntity.TraverseHandle
 private CdmReader.Parser parser;
 public virtual object handle(lornevia.data.model.DataEntity entity, object relay, java.util.List path)
 {
-    object tempReturn28;
+    object result;
     if (entity is lornevia.data.model.DataNode) {
         lornevia.data.model.DataNode node 
             = (lornevia.data.model.DataNode)(object)entity;
         CdmReader.Parser.Element element 
             = (CdmReader.Parser.Element)relay;
         if (element.definition == node.definition().getParent()) {
-            tempReturn28 = lornevia.data.model.DataEntity.Backtrack;
+            result = lornevia.data.model.DataEntity.Backtrack;
         }
         else if (element.definition != node.definition()) {
-            tempReturn28 = null;
+            result = null;
         }
         else {
-            tempReturn28 = element.match(node) ? entity : null;
+            result = element.match(node) ? entity : null;
         }
     }
     else {
-        tempReturn28 = lornevia.data.model.DataEntity.Backtrack;
+        result = lornevia.data.model.DataEntity.Backtrack;
     }
-    return tempReturn28;
+    return result;
 }
 
 public NodeMatcher(CdmReader.Parser parser) 
@@ -544,9 +533,9 @@ public virtual void resolve(DataCluster cluster, DataNode node)
 {
     if (node.contains(0x00080018)) {
         System.String payload 
-            = node.getStringAt(0x65092002, 0, (System.String)null);
+            = node.getStringAt(0x65092002, 0, null);
         System.String embedded 
-            = node.getStringAt(0x20075082, 0, (System.String)null);
+            = node.getStringAt(0x20075082, 0, null);
         if (com.ms.vjsharp.lang.StringImpl.equals(lornevia.data.dicom.Dicom.Image, node.name())) {
             if (!(node.children().isEmpty())) {
                 for (int i = 0; i < node.children().size(); i++) {
@@ -612,7 +601,7 @@ public virtual void resolveBulk(DataCluster cluster, DataNode node)
 {
     if (!resolveNakedBulk(cluster, node)) {
         System.String embedded
-            = node.getStringAt(0x20075082, 0, (System.String)null);
+            = node.getStringAt(0x20075082, 0, null);
         if (embedded != null) {
             DataReference reference
                 = DataReference.parse(embedded);
@@ -624,7 +613,7 @@ public virtual void resolveBulk(DataCluster cluster, DataNode node)
             DataNode frameOrImage 
                 = com.ms.vjsharp.lang.StringImpl.equals(lornevia.data.dicom.Dicom.Frame, node.name()) 
                   ? node.getParent() : node;
-            readReference(cluster, frameOrImage.getStringAt(0x65092002, 0, (System.String)null)); 
+            readReference(cluster, frameOrImage.getStringAt(0x65092002, 0, null)); 
         }
     }
 }
@@ -633,7 +622,7 @@ public void setBulk(DataNode node, lornevia.data.model.Bulk bulk)
 {
     node.set(com.ms.vjsharp.lang.StringImpl.equals(lornevia.data.dicom.Dicom.Frame, node.name()) 
              ? 0x2001107D 
-             : 0x7FE00010, (object)bulk);
+             : 0x7FE00010, bulk);
 
     if (bulk is DeferredBulk) {
         lornevia.data.dicom.SoftcopyPresentation.enableContentRefiner(node);
@@ -646,7 +635,7 @@ public virtual void readReference(DataCluster cluster, string file)
         if (file != null) {
             lornevia.data.dicom.DcmReader reader
                 = new lornevia.data.dicom.DcmReader();
-            reader.read((DataTransformer)cluster, file);
+            reader.read(cluster, file);
         }
     }
     finally {
@@ -678,40 +667,32 @@ public  SharedMemoryBulk(string fileName, string transferSyntax, long position, 
 
 public virtual bool canRead()
 {
-    bool tempObject34 = true;
-    return tempObject34;
+    return true;
 }
 
 public virtual string getTransferSyntax()
 {
-    string tempObject35 = transferSyntax;
-    return tempObject35;
+    return transferSyntax;
 }
 
 public virtual int getLength()
 {
-    System.Int32 tempReturn33 
-        = (int)size;
-    return tempReturn33;
+    return (int)size;
 }
 
 public virtual int getOffset()
 {
-    System.Int32 tempReturn34 
-        = (int)position;
-    return tempReturn34;
+    return (int)position;
 }
 
 public virtual string getFileName()
 {
-    string tempObject37 = file.getAbsolutePath();
-    return tempObject37;
+    return file.getAbsolutePath();
 }
 
 public virtual bool canWrite()
 {
-    bool tempObject38 = false;
-    return tempObject38;
+    return false;
 }
 
 }
@@ -748,7 +729,7 @@ public virtual void endDataset()
             break;
         }
         for (int i = 0; i < keys.Length; i++) {
-            object value = node.getAt(keys[i], 0, (object)null);
+            object value = node.getAt(keys[i], 0, null);
             if (value != null) {
                 relay.addAttribute(keys[i], value);
             }
@@ -759,8 +740,7 @@ public virtual void endDataset()
 
 public virtual bool beginSequence(int tag)
 {
-    bool tempObject45 = relay.beginSequence(tag);
-    return tempObject45;
+    return relay.beginSequence(tag);
 }
 
 public virtual void endSequence()

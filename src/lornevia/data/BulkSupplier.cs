@@ -28,7 +28,7 @@ namespace lornevia.data
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		virtual public void  couple(lornevia.data.model.DataSet host, System.Object source) {
 			// One slot per host, so a later couple replaces the previous loader.
-			host.aspects(this).set(2145386512, source);
+			host.aspects(this).set(lornevia.data.dicom.Dicom.pixelData, source);
 		}
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		virtual public System.Object newInstance(lornevia.data.model.DataSet host, MemoryBulk target, lornevia.data.model.DataSet opts) {
@@ -97,7 +97,7 @@ namespace lornevia.data
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4)]
 			virtual public bool policy(lornevia.data.model.DataSet host, BulkMapping b) {
-				bool val = lornevia.imaging.ImageMarshaller.isReloadable(host, ((EncodedBulk) b).getTransferSyntax());
+				bool val = lornevia.imaging.ImageMarshaller.isReloadable(host, b.getTransferSyntax());
 				return val;
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4)]
