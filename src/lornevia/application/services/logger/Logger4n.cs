@@ -65,15 +65,11 @@ namespace lornevia.application.services.logger
 		/// with no mapping sets null, which makes the logger inherit its level.
 		/// </summary>
 		public override void  setLevel(Logger.Level level) {
-			Logger4n tempLogger4n;
-			tempLogger4n = this;
 			log4net.Repository.Hierarchy.Logger innerLogger = (log4net.Repository.Hierarchy.Logger) inner;
-			innerLogger.Level = tempLogger4n.levelToLoggerLevel(level);
+			innerLogger.Level = levelToLoggerLevel(level);
 		}
 		public override Logger.Level getLevel() {
-			Logger4n tempLogger4n;
-			tempLogger4n = this;
-			return tempLogger4n.getLoggerLevel((log4net.Repository.Hierarchy.Logger) inner);
+			return getLoggerLevel((log4net.Repository.Hierarchy.Logger) inner);
 		}
 		/// <summary>
 		/// The mapping must stay the inverse of levelToLoggerLevel: PERFORMANCE goes to Trace and
@@ -154,26 +150,22 @@ namespace lornevia.application.services.logger
 		/// </summary>
 		private Logger.Level getLoggerLevel(log4net.Repository.Hierarchy.Logger logger) {
 			Logger.Level getLoggerLevel_ret;
-			Logger4n tempLogger4n;
-			tempLogger4n = this;
 			if (logger == null) {
 				throw new java.lang.IllegalArgumentException();
 			}
 			log4net.Core.Level loggerLevel = logger.Level;
 			if (loggerLevel == null) {
-				getLoggerLevel_ret = tempLogger4n.getLoggerLevel(logger.Parent);
+				getLoggerLevel_ret = getLoggerLevel(logger.Parent);
 			}
 			else {
-				getLoggerLevel_ret = tempLogger4n.loggerLevelToLevel(loggerLevel);
+				getLoggerLevel_ret = loggerLevelToLevel(loggerLevel);
 			}
 			return getLoggerLevel_ret;
 		}
 		private void  initialize() {
 		}
 		public override void  log(Logger.Level level, System.String levelText, long length, System.Object message) {
-			Logger4n tempLogger4n;
-			tempLogger4n = this;
-			tempLogger4n.log(tempLogger4n.levelToLoggerLevel(level),levelText,length,message);
+			log(levelToLoggerLevel(level),levelText,length,message);
 		}
 		/// <summary>
 		/// MDC is per thread and cleared first, so keys left by a previous message, such as
@@ -181,8 +173,6 @@ namespace lornevia.application.services.logger
 		/// set #StackTrace, so that key stays cleared for them.
 		/// </summary>
 		private void  log(log4net.Core.Level level, System.String levelText, long length, System.Object message) {
-			Logger4n tempLogger4n;
-			tempLogger4n = this;
 			log4net.Core.ILogger logger = inner;
 			System.String messageString = "<unspecified_message>";
 			if (!LoggerBase.active) {
@@ -275,19 +265,19 @@ namespace lornevia.application.services.logger
 			if (message is lornevia.application.core.exceptions.AppException) {
 				lornevia.application.core.exceptions.AppException appException = (lornevia.application.core.exceptions.AppException) message;
 				if (appException.getCause() != null) {
-					tempLogger4n.log(level,levelText,length,appException.getCause());
+					log(level,levelText,length,appException.getCause());
 				}
 			}
 			else if (message is lornevia.application.core.exceptions.AppRuntimeException) {
 				lornevia.application.core.exceptions.AppRuntimeException appException = (lornevia.application.core.exceptions.AppRuntimeException) message;
 				if (appException.getCause() != null) {
-					tempLogger4n.log(level,levelText,length,appException.getCause());
+					log(level,levelText,length,appException.getCause());
 				}
 			}
 			else if (message is System.Exception) {
 				System.Exception appException = (System.Exception) message;
 				if (appException.InnerException != null) {
-					tempLogger4n.log(level,levelText,length,appException.InnerException);
+					log(level,levelText,length,appException.InnerException);
 				}
 			}
 		}
