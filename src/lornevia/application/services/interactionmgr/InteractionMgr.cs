@@ -81,17 +81,15 @@ namespace lornevia.application.services.interactionmgr
 		/// splitting and the rest of the string is passed on as a single name.
 		/// </summary>
 		private void  createModel() {
-			InteractionMgr tempInteractionManagerReference;
-			tempInteractionManagerReference = this;
 			System.String preference = Preference.getString(java.lang.Class.FromType(this.GetType()), InteractionMgr.CONFIG_FILE_PREFERENCE, InteractionMgr.CONFIG_FILE_DEFAULT);
 			System.String space = " ";
 			int indexOfSpace = preference.IndexOf(space);
 			while (indexOfSpace > 0){
-				tempInteractionManagerReference.createModel(preference.Substring(0,(indexOfSpace) - (0)));
+				createModel(preference.Substring(0,(indexOfSpace) - (0)));
 				preference = preference.Substring(indexOfSpace + 1);
 				indexOfSpace = preference.IndexOf(space);
 			}
-			tempInteractionManagerReference.createModel(preference);
+			createModel(preference);
 		}
 		
 		/// <summary>
@@ -99,14 +97,12 @@ namespace lornevia.application.services.interactionmgr
 		/// or from the built-in resource if that preference is not set.
 		/// </summary>
 		private void  createModel(System.String[] configFileList) {
-			InteractionMgr tempInteractionManagerReference;
-			tempInteractionManagerReference = this;
 			if (configFileList == default(System.String[]) || configFileList.Length == 0) {
-				tempInteractionManagerReference.createModel();
+				createModel();
 			}
 			else {
 				for (int count = 0; count < configFileList.Length; count++) {
-					tempInteractionManagerReference.createModel(configFileList[count]);
+					createModel(configFileList[count]);
 				}
 			}
 		}
