@@ -217,9 +217,7 @@ namespace lornevia.application.ui.patientinformation
                 }
             }
             // Read after the lock is released. All instances of the dialog share this manager.
-            lornevia.util.LocaleResourceManager temp
-                = PatientInformationDialogCLR.lrm[0];
-            return temp;
+            return PatientInformationDialogCLR.lrm[0];
         }
         /// <summary>
         /// Fills each list with fixed rows, each holding a localized label and an empty value.

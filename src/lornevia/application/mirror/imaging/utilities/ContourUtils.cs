@@ -685,19 +685,15 @@ namespace lornevia.application.mirror.imaging.utilities
                 outImage = outImage.getParent();
             //In pixels
             DataSet updatedGraphic = (DataSet)graphic.copy();
-            DataNode tempImage = image;
-            DataNode tempPresentation = presentation;
             // A default spacing of 1,1 is used when an image has no spacing, which gives a ratio
             // of 1.
             double[] spacing = new double[] { 1, 1 };
-            double[] inPxSp = ImagingUtility.getPixelSpacing((DataSet)tempImage, (DataSet)tempPresentation, spacing);
+            double[] inPxSp = ImagingUtility.getPixelSpacing((DataSet)image, (DataSet)presentation, spacing);
             int inRows = ((DataSet)image).getIntAt(PrivateAttributes.rows, 0);
             int inCols = ((DataSet)image).getIntAt(PrivateAttributes.columns, 0);
             int inYCenter = inCols / 2;
             int inXCenter = inRows / 2;
-            DataNode tempOutImage = outImage;
-            DataNode tempOutPresentation = outPresentation;
-            double[] outPxSp = ImagingUtility.getPixelSpacing((DataSet)tempOutImage, (DataSet)tempOutPresentation, spacing);
+            double[] outPxSp = ImagingUtility.getPixelSpacing((DataSet)outImage, (DataSet)outPresentation, spacing);
             int outRows = ((DataSet)outImage).getIntAt(PrivateAttributes.rows, 0);
             int outCols = ((DataSet)outImage).getIntAt(PrivateAttributes.columns, 0);
             int outYCenter = outCols / 2;

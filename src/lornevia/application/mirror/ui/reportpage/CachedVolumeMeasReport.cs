@@ -24,8 +24,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				bool isCacheable_Renamed = true;
-				return isCacheable_Renamed;
+				return true;
 			}
 			// Setter is ignored; the getter always returns true, so callers cannot turn caching
 			// off.
@@ -40,8 +39,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				bool shareDBLogonInfo_Renamed = false;
-				return shareDBLogonInfo_Renamed;
+				return false;
 			}
 			// Setter is ignored; logon info is never shared through this wrapper.
 			set
@@ -55,8 +53,7 @@ namespace lornevia.application.mirror.ui.reportpage
 		{
 			get
 			{
-				TimeSpan cacheTimeOut_Renamed = CachedReportConstants.DEFAULT_TIMEOUT;
-				return cacheTimeOut_Renamed;
+				return CachedReportConstants.DEFAULT_TIMEOUT;
 			}
 			// Setter is ignored; the timeout always stays at
 			// CachedReportConstants.DEFAULT_TIMEOUT.

@@ -132,9 +132,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 
 					for (int x = 0; x < selArray.Count; x++)
 					{
-						System.Object tempObject2;
-						tempObject2 = selArray[x];
-						string value = ((System.Object) tempObject2 == null) ? null : ((System.Object) tempObject2).ToString();
+						string value = (selArray[x] == null) ? null : selArray[x].ToString();
 						m_ListBox.Items.Remove(value);
 					}
 				}

@@ -14,8 +14,7 @@ namespace lornevia.application.c4.services.security.authenticator
 		
 			AccessToken token = m_AuthenticatorImpl.authenticate(userName, userPassword);
 			
-			AccessToken tempAccessToken = token;
-			return tempAccessToken;
+			return token;
 			
 		}
 	}
