@@ -76,7 +76,7 @@ namespace lornevia.application.core.utilities
 			this.listener = listener;
 			// A delay of zero or less posts without a delay.
 			DELAY = delay;
-			DATA_Renamed = data;
+			DATA = data;
 			oneShotData = null;
 			isActive_Renamed = true;
 			runnable = null;
@@ -96,7 +96,7 @@ namespace lornevia.application.core.utilities
 		/// </returns>
 		virtual public System.Object data()
 		{
-			return DATA_Renamed;
+			return DATA;
 		}
 		
 		/// <summary> This method turns on and off a work procedure so it may be inactivate for a while
@@ -149,7 +149,7 @@ namespace lornevia.application.core.utilities
 		
 		private readonly Listener listener;
 		private readonly int DELAY;
-		private readonly System.Object DATA_Renamed;
+		private readonly System.Object DATA;
 		private System.Object oneShotData;
 		private bool isActive_Renamed;
 		private java.lang.Runnable runnable;
