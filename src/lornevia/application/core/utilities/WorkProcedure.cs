@@ -78,7 +78,7 @@ namespace lornevia.application.core.utilities
 			DELAY = delay;
 			DATA = data;
 			oneShotData = null;
-			isActive_Renamed = true;
+			enabled = true;
 			runnable = null;
 			scheduleNextCall();
 		}
@@ -107,7 +107,7 @@ namespace lornevia.application.core.utilities
 		/// </param>
 		virtual public void  active(bool active)
 		{
-			isActive_Renamed = active;
+			enabled = active;
 			scheduleNextCall();
 		}
 		
@@ -119,7 +119,7 @@ namespace lornevia.application.core.utilities
 		{
 			// runnable stays non-null while a call is queued. This keeps repeated active(true)
 			// calls from posting duplicates.
-			if (isActive_Renamed && runnable == null)
+			if (enabled && runnable == null)
 			{
 				runnable = new InnerRunnable(this);
 				if (DELAY > 0)
@@ -136,7 +136,7 @@ namespace lornevia.application.core.utilities
 		/// </returns>
 		virtual public bool isActive()
 		{
-			return isActive_Renamed;
+			return enabled;
 		}
 		
 		// class-scoped attributes, etc. 
@@ -151,7 +151,7 @@ namespace lornevia.application.core.utilities
 		private readonly int DELAY;
 		private readonly System.Object DATA;
 		private System.Object oneShotData;
-		private bool isActive_Renamed;
+		private bool enabled;
 		private java.lang.Runnable runnable;
 		
 		/// <summary> This method fires off a work procedure that can only be called once.  
