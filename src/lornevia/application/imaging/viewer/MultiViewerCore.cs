@@ -303,7 +303,7 @@ namespace lornevia.application.imaging.viewer
         /// </summary>
         private class PortalListener : Portal.Listener
         {
-            public readonly string portName_Renamed;
+            public readonly string forwardedPortName;
 
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
             private MultiViewerCore enclosingInstance;
@@ -311,7 +311,7 @@ namespace lornevia.application.imaging.viewer
             
             public virtual string portName()
             {
-                return portName_Renamed;
+                return forwardedPortName;
             }
         #endregion
         #region Method connected
@@ -324,10 +324,10 @@ namespace lornevia.application.imaging.viewer
                     Viewer viewer = (Viewer) iter.next();
                     if (pin.name() == null)
                     {
-                        viewer.port(portName_Renamed).connect((object) pin.wire());
+                        viewer.port(forwardedPortName).connect((object) pin.wire());
                         continue;
                     }
-                    viewer.port(portName_Renamed).connect(pin.name(), (object) pin.wire());
+                    viewer.port(forwardedPortName).connect(pin.name(), (object) pin.wire());
                 }
             }
         #endregion
@@ -338,22 +338,22 @@ namespace lornevia.application.imaging.viewer
 
                 // A new viewer gets a copy of the container port's definition before any pin is
                 // wired, so connect never targets a missing port.
-                if (!viewer.containsPort(portName_Renamed))
+                if (!viewer.containsPort(forwardedPortName))
                 {
-                    Port port = enclosingInstance.port(portName_Renamed);
+                    Port port = enclosingInstance.port(forwardedPortName);
                     viewer.addPort(new Port.Definition(port.role(), port.anonymous(), port.capacity(), port.obligations()));
                 }
-                List pins = enclosingInstance.port(portName_Renamed).pins();
+                List pins = enclosingInstance.port(forwardedPortName).pins();
                 Iterator iter = pins.iterator();
                 while (iter.hasNext())
                 {
                     Pin pin = (Pin) iter.next();
                     if (pin.name() == null)
                     {
-                        viewer.port(portName_Renamed).connect((object) pin.wire());
+                        viewer.port(forwardedPortName).connect((object) pin.wire());
                         continue;
                     }
-                    viewer.port(portName_Renamed).connect(pin.name(), (object) pin.wire());
+                    viewer.port(forwardedPortName).connect(pin.name(), (object) pin.wire());
                 }
             }
         #endregion
@@ -365,7 +365,7 @@ namespace lornevia.application.imaging.viewer
                 while (iter.hasNext())
                 {
                     Viewer viewer = (Viewer) iter.next();
-                    viewer.port(portName_Renamed).disconnect((object) pin.wire());
+                    viewer.port(forwardedPortName).disconnect((object) pin.wire());
                 }
             }
         #endregion
@@ -373,7 +373,7 @@ namespace lornevia.application.imaging.viewer
             {
 
                 this.InitBlock(enclosingInstance);
-                this.portName_Renamed = portName;
+                this.forwardedPortName = portName;
             }
 
             private void  InitBlock(MultiViewerCore enclosingInstance)
