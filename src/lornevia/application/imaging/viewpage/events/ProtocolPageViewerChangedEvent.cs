@@ -12,7 +12,7 @@ namespace lornevia.application.imaging.viewpage.events
     public class ProtocolPageViewerChangedEvent : ProtocolPageEvent
     {
     #region Copied Java members
-        private Viewer viewer_Renamed;
+        private Viewer newViewer;
     #endregion
         #region Method viewer
         /// <summary> Returns the new viewer.
@@ -21,7 +21,7 @@ namespace lornevia.application.imaging.viewpage.events
 
         public virtual Viewer viewer()
         {
-            return this.viewer_Renamed;
+            return this.newViewer;
 
         }
 
@@ -37,7 +37,7 @@ namespace lornevia.application.imaging.viewpage.events
         public ProtocolPageViewerChangedEvent(ProtocolPage protocolPage, Viewer viewer) : base(protocolPage)
         {
             // The new viewer is kept as given and may be null.
-            this.viewer_Renamed = viewer;
+            this.newViewer = viewer;
 
         }
     }
