@@ -12,7 +12,7 @@ namespace lornevia.application.imaging.viewpage.events
     {
     #region Copied Java members
         [JavaFlags(0)]
-        public bool complete_Renamed;
+        public bool constructionComplete;
     #endregion
         #region Method complete
         /// <summary> Is construction complete, else still in progress?
@@ -21,7 +21,7 @@ namespace lornevia.application.imaging.viewpage.events
 
         public virtual bool complete()
         {
-            return this.complete_Renamed;
+            return this.constructionComplete;
         }
 
         #endregion
@@ -36,7 +36,7 @@ namespace lornevia.application.imaging.viewpage.events
         public ProtocolPageConstructionProgressEvent(ProtocolPage protocolPage, bool complete) : base(protocolPage)
         {
             // False means the page is only partly built and more progress events may follow.
-            this.complete_Renamed = complete;
+            this.constructionComplete = complete;
         }
     }
 }
