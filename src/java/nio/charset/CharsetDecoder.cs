@@ -70,10 +70,7 @@ namespace java.nio.charset
 		/// </summary>
 		virtual public java.nio.charset.CharsetDecoder reset()
 		{
-			java.nio.charset.CharsetDecoder result;
-			result = this;
-
-			return result;
+			return this;
 		}
 
 		/// <exception cref="java.lang.CloneNotSupportedException"></exception>

@@ -71,10 +71,7 @@ namespace java.nio.charset
 		/// </summary>
 		virtual public CharsetEncoder reset()
 		{
-			CharsetEncoder result;
-			result = this;
-
-			return result;
+			return this;
 		}
 
 		/// <exception cref="java.lang.CloneNotSupportedException"></exception>
