@@ -240,18 +240,18 @@ namespace lornevia.application.ui.dicomcontrols
 			
 			if (burner != null)
 			{
-				System.Object tempObject2;
+				System.Object burnerLock;
 				// Native abortBurning is called while holding the proxy object's lock. It is
 				// skipped if the burner was never initialised.
-				tempObject2 = burner;
-				System.Threading.Monitor.Enter(tempObject2);
+				burnerLock = burner;
+				System.Threading.Monitor.Enter(burnerLock);
 				try
 				{
 					lornevia.util.cdr.CDBurnerProxy.abortBurning();
 				}
 				finally
 				{
-					System.Threading.Monitor.Exit(tempObject2);
+					System.Threading.Monitor.Exit(burnerLock);
 				}
 			}
 			
