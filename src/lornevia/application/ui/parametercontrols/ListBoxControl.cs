@@ -97,15 +97,15 @@ namespace lornevia.application.ui.parametercontrols
 			return selectedIndex;
 		}
 		
-		public override void  updateTag(int tag_Renamed)
+		public override void  updateTag(int tag)
 		{
 			// A change of the binding itself re-reads the new attribute; a change of the bound
 			// attribute re-syncs the selection.
-			if (tag_Renamed == ParameterControl.Model.activeTag)
+			if (tag == ParameterControl.Model.activeTag)
 			{
 				updateActiveTag();
 			}
-			else if (tag_Renamed == activeTag)
+			else if (tag == activeTag)
 			{
 				System.String[] list = getList();
 				
