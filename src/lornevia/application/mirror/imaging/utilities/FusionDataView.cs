@@ -148,7 +148,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				this.enclosingFusionView = enclosingFusionView;
 			}
 			
-			public virtual bool belongs(DataSet candidate, DataSet parent_Renamed)
+			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
 				// Every dataset is accepted, so the sentry never filters out any part of the
 				// model.
