@@ -146,17 +146,17 @@ namespace lornevia.application.imaging.interactors
 			// Returning false ends the interaction: stop and any unhandled phase report false,
 			// everything else keeps it alive.
 			bool status = true;
-			Event event_Renamed = getEvent();
+			Event evt = getEvent();
 			// With no current event there is nothing to route, so the interaction is declined.
-			if (event_Renamed == null)
+			if (evt == null)
 				return false;
-			if (event_Renamed is MouseEvent)
+			if (evt is MouseEvent)
 			{
 				// The magEngaged guards make a repeated start a no-op and drop step, pan or stop
 				// phases that arrive before the glass is engaged.
 				if (string.Equals(phase, "#start", StringComparison.OrdinalIgnoreCase) && (!magEngaged))
 				{
-					start((MouseEvent) event_Renamed);
+					start((MouseEvent) evt);
 					// Runs only when start engaged the glass, so the viewers are never captured
 					// while magEngaged is still false.
 					if (magEngaged)
@@ -164,23 +164,23 @@ namespace lornevia.application.imaging.interactors
 				}
 				else if (string.Equals(phase, "#continue", StringComparison.OrdinalIgnoreCase) && magEngaged)
 				{
-					pan((MouseEvent) event_Renamed);
+					pan((MouseEvent) evt);
 				}
 				else if (string.Equals(phase, STEP, StringComparison.OrdinalIgnoreCase) && magEngaged)
 				{
-					step((MouseEvent) event_Renamed);
+					step((MouseEvent) evt);
 				}
 				else if (string.Equals(phase, STEP_UP, StringComparison.OrdinalIgnoreCase) && magEngaged)
 				{
-					stepUp((MouseEvent) event_Renamed);
+					stepUp((MouseEvent) evt);
 				}
 				else if (string.Equals(phase, STEP_DOWN, StringComparison.OrdinalIgnoreCase) && magEngaged)
 				{
-					stepDown((MouseEvent) event_Renamed);
+					stepDown((MouseEvent) evt);
 				}
 				else if (string.Equals(phase, "#stop", StringComparison.OrdinalIgnoreCase) && magEngaged)
 				{
-					stop((MouseEvent) event_Renamed);
+					stop((MouseEvent) evt);
 					status = false;
 				}
 				else
