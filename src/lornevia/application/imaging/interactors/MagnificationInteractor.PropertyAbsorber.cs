@@ -15,7 +15,7 @@ namespace lornevia.application.imaging.interactors
 		{
 			private MagnificationInteractor owner;
 			
-			public virtual  void  occurred(System.Object source, StateChangeEvent event_Renamed){
+			public virtual  void  occurred(System.Object source, StateChangeEvent e){
 				// This tells the magnifier that the world has changed ; a single
 				// resync is queued until the posted runnable has run.
 				if (owner.resync == null)

@@ -25,7 +25,7 @@ namespace lornevia.application.imaging.utilities
 				this.enclosingInstance = enclosingInstance;
 			}
 			private SeedPoint enclosingInstance;
-			virtual public void  occurred(Object source, lornevia.data.model.StateChangeEvent event_Renamed)
+			virtual public void  occurred(Object source, lornevia.data.model.StateChangeEvent e)
 			{
 				enclosingInstance.updateSeedLocation();
 			}

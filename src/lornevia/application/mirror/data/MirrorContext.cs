@@ -872,7 +872,7 @@ namespace lornevia.application.mirror.data
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		public class ActiveDataListener:DataSource.ChangeListener
 		{
-			public virtual void occurred(DataSource source, DataSource.ChangeEvent event_Renamed)
+			public virtual void occurred(DataSource source, DataSource.ChangeEvent e)
 			{
 				if (source.content().size() > 0)
 				{

@@ -22,13 +22,13 @@ namespace lornevia.application.ui.parametercontrols
 			/// Only attribute changes are forwarded; other kinds of state change in the event are
 			/// ignored.
 			/// </summary>
-			public virtual void occurred(System.Object source, lornevia.data.model.StateChangeEvent event_Renamed)
+			public virtual void occurred(System.Object source, lornevia.data.model.StateChangeEvent e)
 			{
-				for (int i = 0; i < event_Renamed.size(); i++)
+				for (int i = 0; i < e.size(); i++)
 				{
-					if (event_Renamed.get(i) is lornevia.data.model.AttributeStateChange)
+					if (e.get(i) is lornevia.data.model.AttributeStateChange)
 					{
-						lornevia.data.model.AttributeStateChange attributeChange = (lornevia.data.model.AttributeStateChange) event_Renamed.get(i);
+						lornevia.data.model.AttributeStateChange attributeChange = (lornevia.data.model.AttributeStateChange) e.get(i);
 						{
 							owner.updateTag(attributeChange.tag());
 						}

@@ -14,7 +14,7 @@ namespace lornevia.application.ui.parametercontrols
 				this.owner = owner;
 			}
 			
-			public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent event_Renamed)
+			public virtual void  occurred(System.Object source, lornevia.data.model.StateChangeEvent e)
 			{
 				lornevia.data.model.DataSet model = ((lornevia.data.model.DataSentry) source).getDataSet();
 				
@@ -22,11 +22,11 @@ namespace lornevia.application.ui.parametercontrols
 				// updateValue.
 				owner.valueUpdated = false;
 				
-				for (int i = 0; i < event_Renamed.size(); i++)
+				for (int i = 0; i < e.size(); i++)
 				{
-					if (event_Renamed.get(i) is lornevia.data.model.AttributeStateChange)
+					if (e.get(i) is lornevia.data.model.AttributeStateChange)
 					{
-						lornevia.data.model.AttributeStateChange attributeChange = (lornevia.data.model.AttributeStateChange) event_Renamed.get(i);
+						lornevia.data.model.AttributeStateChange attributeChange = (lornevia.data.model.AttributeStateChange) e.get(i);
 						{
 							if (attributeChange.tag() == ParameterControl.NameTag)
 							{

@@ -189,7 +189,7 @@ namespace lornevia.application.mirror.imaging.utilities
 				this.enclosingFusionView = enclosingFusionView;
 			}
 			
-			public virtual void  occurred(DataSource sender, DataSource.ChangeEvent event_Renamed)
+			public virtual void  occurred(DataSource sender, DataSource.ChangeEvent e)
 			{
 				enclosingFusionView.reconfigure();
 			}

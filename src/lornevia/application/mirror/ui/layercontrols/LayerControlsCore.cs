@@ -680,7 +680,7 @@ namespace lornevia.application.mirror.ui.layercontrols
             [JavaFlags(32770)]
             private LayerControlsCore outer;
 
-            public virtual void occurred(DataSource source, DataSource.ChangeEvent event_Renamed)
+            public virtual void occurred(DataSource source, DataSource.ChangeEvent e)
             {
                 if (outer.inputDataSource != null)
                     outer.reconfigure();
@@ -838,7 +838,7 @@ namespace lornevia.application.mirror.ui.layercontrols
             [JavaFlags(32770)]
             private LayerControlsCore outer;
 
-            public virtual void occurred(DataSource sender, DataSource.ChangeEvent event_Renamed)
+            public virtual void occurred(DataSource sender, DataSource.ChangeEvent e)
             {
                 // Empty views have nothing to load.
                 if (sender.content().size() > 0)

@@ -1295,7 +1295,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MeasureControlsCore outer;
 
-			public virtual void  occurred(lornevia.data.DataSource source, lornevia.data.DataSource.ChangeEvent event_Renamed)
+			public virtual void  occurred(lornevia.data.DataSource source, lornevia.data.DataSource.ChangeEvent e)
 			{
 				lornevia.data.DataView dataView = (lornevia.data.DataView) source;
 				
@@ -1486,7 +1486,7 @@ namespace lornevia.application.mirror.ui.measurecontrols
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MeasureControlsCore outer;
 
-			public virtual void  occurred(lornevia.data.DataSource source, lornevia.data.DataSource.ChangeEvent event_Renamed)
+			public virtual void  occurred(lornevia.data.DataSource source, lornevia.data.DataSource.ChangeEvent e)
 			{
 				// On any change, just re-configure the dialog entirely
 				if (this.outer.m_inputDataSource != null)
