@@ -780,21 +780,21 @@ namespace lornevia.application.mirror.data
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			private MirrorContext outer;
 
-			public override void  addReference(DataCluster cluster, int tag, DataReference ref_Renamed)
+			public override void  addReference(DataCluster cluster, int tag, DataReference @ref)
 			{
 				// These references are skipped here rather than passed to the base resolver: file
 				// or shared-memory DICOM references for the two listed tags, and any HTTP or HTTPS
 				// reference.
-				if ((ref_Renamed.getScheme() == DataReference.Scheme.SHM || ref_Renamed.getScheme() == DataReference.Scheme.FILE) && ref_Renamed.getType() == DataReference.Type.APPLICATION_DICOM && (tag == 0x7FE00010 || tag == 0x20075082))
+				if ((@ref.getScheme() == DataReference.Scheme.SHM || @ref.getScheme() == DataReference.Scheme.FILE) && @ref.getType() == DataReference.Type.APPLICATION_DICOM && (tag == 0x7FE00010 || tag == 0x20075082))
 				{
 					return ;
 				}
-				else if ((ref_Renamed.getScheme() == DataReference.Scheme.HTTP || ref_Renamed.getScheme() == DataReference.Scheme.HTTPS))
+				else if ((@ref.getScheme() == DataReference.Scheme.HTTP || @ref.getScheme() == DataReference.Scheme.HTTPS))
 				{
 					return ;
 				}
 				
-				base.addReference(cluster, tag, ref_Renamed);
+				base.addReference(cluster, tag, @ref);
 			}
 
 			public override void  resolve(DataCluster cluster, DataNode node)
