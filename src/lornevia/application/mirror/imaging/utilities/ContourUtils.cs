@@ -1297,12 +1297,12 @@ namespace lornevia.application.mirror.imaging.utilities
         {
             if (label != null)
             {
-                System.String value_Renamed = label.getStringAt(PrivateAttributes.unformattedTextValue, 0, "");
+                System.String labelText = label.getStringAt(PrivateAttributes.unformattedTextValue, 0, "");
                 // Removes the parts in the reverse order they were added, so only the user's label
                 // text remains. The result is "" when there is no label.
-                value_Renamed = removeMeasurementNumber(graphic,value_Renamed);
-                value_Renamed = removeContourNumber(ga, graphic, value_Renamed);
-                return value_Renamed;
+                labelText = removeMeasurementNumber(graphic,labelText);
+                labelText = removeContourNumber(ga, graphic, labelText);
+                return labelText;
             }
             return "";
         }
