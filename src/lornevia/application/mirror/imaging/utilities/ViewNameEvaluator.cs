@@ -16,7 +16,7 @@ namespace lornevia.application.mirror.imaging.utilities
 		/// </summary>
 		public override String format(DataSet line, ArgumentResolver[] args, Viewer.Activation activation)
 		{
-			String value_Renamed = "";
+			String viewName = "";
 			if (args.Length > 0)
 			{
 				DataSet sentryData = args[0].getDataSet();
@@ -24,12 +24,12 @@ namespace lornevia.application.mirror.imaging.utilities
 				{
 					if (String.Equals(sentryData.getStringAt(MirrorDictionary.Attributes.showMPRViewName,0,""), "true", StringComparison.OrdinalIgnoreCase))
 					{
-						value_Renamed = ImageUtils.viewName(sentryData);
+						viewName = ImageUtils.viewName(sentryData);
 						
 					}
 				}
 			}
-			return value_Renamed;
+			return viewName;
 		}
 	}
 }
