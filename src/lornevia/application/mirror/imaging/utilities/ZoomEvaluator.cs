@@ -21,7 +21,7 @@ namespace lornevia.application.mirror.imaging.utilities
 			
 			if (formatter == null)
 				return noFormat();
-			String value_Renamed = "";
+			String zoomText = "";
 			if (args.Length > 0)
 			{
 				DataSet sentryData = args[0].getDataSet();
@@ -74,9 +74,9 @@ namespace lornevia.application.mirror.imaging.utilities
 				formatter.setFormat(1, format);
 				
 				messageArgs[1] = new java.lang.Double(zoom);
-				value_Renamed = formatter.format(messageArgs);
+				zoomText = formatter.format(messageArgs);
 			}
-			return value_Renamed;
+			return zoomText;
 		}
 	}
 }
