@@ -78,18 +78,18 @@ namespace lornevia.application.ui.parametercontrols
 		
 		private System.String getActiveTagValue()
 		{
-			System.String value_Renamed;
+			System.String value;
 			
 			if (activeTag == 0)
 			{
-				value_Renamed = "";
+				value = "";
 			}
 			else
 			{
-				value_Renamed = modelSentry.getDataSet().getStringAt(activeTag, 0, "");
+				value = modelSentry.getDataSet().getStringAt(activeTag, 0, "");
 			}
 			
-			return value_Renamed;
+			return value;
 		}
 		
 		public virtual int getSelectedIndex()
