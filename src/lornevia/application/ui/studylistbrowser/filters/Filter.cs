@@ -138,11 +138,11 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 			return m_bIsNew;
 		}
-		public virtual void setIsNew(bool value_Renamed)
+		public virtual void setIsNew(bool value)
 		{
 			// Assigns and tests in one step. Only marking the filter new makes it unsaved;
 			// clearing the flag does not.
-			if ((m_bIsNew = value_Renamed) == true)
+			if ((m_bIsNew = value) == true)
 			{
 				m_bSerialized = false;
 			}
@@ -152,11 +152,11 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 			return m_bDefault;
 		}
-		public virtual void setDefault(bool value_Renamed)
+		public virtual void setDefault(bool value)
 		{
-			if (value_Renamed != m_bDefault)
+			if (value != m_bDefault)
 			{
-				m_bDefault = value_Renamed;
+				m_bDefault = value;
 				m_bSerialized = false;
 			}
 		}
@@ -165,33 +165,33 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		{
 			return m_bSelected;
 		}
-		public virtual void setSelected(bool value_Renamed)
+		public virtual void setSelected(bool value)
 		{
-			m_bSelected = value_Renamed;
+			m_bSelected = value;
 		}
 
 		public virtual bool isOnToolbar()
 		{
-			bool value_Renamed;
+			bool onToolbar;
 
 			// Needs setXmlNode to have run first. The compare ignores case, so "y" also counts.
 			if (m_WorkingNode.Attributes.GetNamedItem("OnToolbar") != null && String.Compare(m_WorkingNode.Attributes.GetNamedItem("OnToolbar").Value, "Y", true, culture) == 0)
 			{
-				value_Renamed = true;
+				onToolbar = true;
 			}
 			else
 			{
-				value_Renamed = false;
+				onToolbar = false;
 			}
-			return value_Renamed;
+			return onToolbar;
 		}
 
-		public virtual void setOnToolbar(bool value_Renamed)
+		public virtual void setOnToolbar(bool value)
 		{
 			// m_bSerialized changes only when the attribute really changes. Turning it off removes
 			// the attribute instead of writing "N".
 			XmlAttribute attribute = (XmlAttribute) m_WorkingNode.Attributes.GetNamedItem("OnToolbar");
-			if (value_Renamed == true)
+			if (value == true)
 			{
 				if (attribute == null)
 				{
@@ -230,12 +230,12 @@ namespace lornevia.application.ui.studylistbrowser.filters
 		/// Keeps the given node as the saved copy and edits a deep clone, so changes stay out of
 		/// the caller's document until Serialize.
 		/// </summary>
-		public virtual void setXmlNode(XmlNode value_Renamed)
+		public virtual void setXmlNode(XmlNode value)
 		{
 
 			if (!m_bInit)
 			{
-				m_SerializableNode = value_Renamed;
+				m_SerializableNode = value;
 				m_WorkingNode = m_SerializableNode.CloneNode(true);
 
 				UpdateDescription();
@@ -841,9 +841,9 @@ namespace lornevia.application.ui.studylistbrowser.filters
 										}
 										strSummary = new System.Text.StringBuilder().Append(strSummary).Append(" ").Append(summ).ToString();
 									}
-									for (int value_Renamed = 0; value_Renamed < innerValues.Count; value_Renamed++)
+									for (int valueIndex = 0; valueIndex < innerValues.Count; valueIndex++)
 									{
-										if (value_Renamed > 0)
+										if (valueIndex > 0)
 										{
 											strDescr = new System.Text.StringBuilder().Append(strDescr).Append(AND_SEPARATOR).ToString();
 										}
@@ -853,7 +853,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 											// TimeFormat values are "start,end", parsed with the
 											// current UI culture. A neutral culture is made
 											// specific first because parsing needs a specific one.
-											String inVal = innerValues.Item(value_Renamed).InnerXml;
+											String inVal = innerValues.Item(valueIndex).InnerXml;
 											String startTime_Str = StringSupport.substring(inVal, 0, StringSupport.indexOf(inVal, ","));
 											String endTime_Str = StringSupport.substring(inVal, StringSupport.indexOf(inVal, ",") + 1);
 
@@ -874,7 +874,7 @@ namespace lornevia.application.ui.studylistbrowser.filters
 										}
 										else
 										{
-											strDescr = new System.Text.StringBuilder().Append(strDescr).Append(innerValues.Item(value_Renamed).InnerXml).ToString();
+											strDescr = new System.Text.StringBuilder().Append(strDescr).Append(innerValues.Item(valueIndex).InnerXml).ToString();
 										}
 									}
 								}
