@@ -136,8 +136,8 @@ namespace lornevia.application.mirror.imaging.utilities
 		public virtual void  clear()
 		{
 			setSource(null);
-			//Bug fix for #49375:memory leak.the "dataInfos" object of reconstructor 
-			//can't be cleard unless call the clearInput() explicit. 
+			// The reconstructor's "dataInfos" object is only cleared by an explicit clearInput();
+			// without it that memory leaks.
 			recon.clearInput();
 			for (int i = 0; i < bpInfoList.size(); i++)
 			{
