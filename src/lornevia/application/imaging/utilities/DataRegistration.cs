@@ -2132,13 +2132,9 @@ namespace lornevia.application.imaging.utilities
 			}
 			public virtual java.util.Collection registrations()
 			{
-				java.util.Collection tmpCollection;
 				// The returned view is read-only, and it reflects the map object current at call
 				// time.
-				tmpCollection = Collections.unmodifiableCollection(this.registrationMap.values());
-				java.util.Collection c;
-				c = tmpCollection;
-				return c;
+				return Collections.unmodifiableCollection(this.registrationMap.values());
 			}
             /**********************************************
              * Keep the registrations still in the data model,
@@ -2371,28 +2367,18 @@ namespace lornevia.application.imaging.utilities
 			
 			public virtual java.util.Collection activations()
 			{
-				java.util.Collection tmpCollection;
-				tmpCollection = Collections.unmodifiableCollection(this.activationMap.values());
-				java.util.Collection c;
-				c = tmpCollection;
-				return c;
+				return Collections.unmodifiableCollection(this.activationMap.values());
 			}
 			
 			public virtual java.util.Collection groups()
 			{
-				java.util.Collection tmpCollection;
-				tmpCollection = Collections.unmodifiableCollection(this.groupMap.values());
-				java.util.Collection c;
-				c = tmpCollection;
-				return c;
+				return Collections.unmodifiableCollection(this.groupMap.values());
 			}
 			public virtual java.util.Collection members()
 			{
 				java.util.Set tmpHashSet;
 				tmpHashSet = new HashSet();
-				java.util.Collection tmpCollection;
-				tmpCollection = groupMap.values();
-				Iterator _iterator = tmpCollection.iterator();
+				Iterator _iterator = groupMap.values().iterator();
 				while (_iterator.hasNext())
 				{
 					Group g = (Group)_iterator.next();
@@ -2400,13 +2386,7 @@ namespace lornevia.application.imaging.utilities
 					tmpHashSet.addAll(g.members());
 				}
 				
-				java.util.Set tmp;
-				tmp = tmpHashSet;
-				java.util.Collection tmpCollection2;
-				tmpCollection2 = Collections.unmodifiableCollection(tmp);
-				java.util.Collection c;
-				c = tmpCollection2;
-				return c;
+				return Collections.unmodifiableCollection(tmpHashSet);
 			}
 			
 			public virtual Member member(string name)
@@ -2920,11 +2900,7 @@ namespace lornevia.application.imaging.utilities
 			
 			public virtual java.util.Collection members()
 			{
-				java.util.Collection tmpCollection;
-				tmpCollection = Collections.unmodifiableCollection(this.memberMap.values());
-				java.util.Collection c;
-				c = tmpCollection;
-				return c;
+				return Collections.unmodifiableCollection(this.memberMap.values());
 			}
 			
 			public virtual bool is2d()
