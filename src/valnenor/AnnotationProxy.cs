@@ -51,8 +51,7 @@ namespace valnenor
         /// </summary>
         public XmlElement GetAnnotation()
         {
-            XmlElement ret = m_annotation;
-            return ret;
+            return m_annotation;
         }
         protected AnnotationProxy()
         {

@@ -10,8 +10,7 @@ namespace valnenor
         protected XmlElement m_geometricShape;
         public XmlElement GetGeometricShape()
         {
-            XmlElement ret = this.m_geometricShape;
-            return ret;
+            return this.m_geometricShape;
         }
         public void SetShapeID(int id)
         {

@@ -12,8 +12,7 @@ namespace valnenor
         /// </summary>
         public XmlElement getImage()
         {
-            XmlElement ret = m_image;
-            return ret;
+            return m_image;
         }
         public void setSopClassUID(string sopClassUID)
         {

@@ -12,8 +12,7 @@ namespace valnenor
         protected XmlElement m_imageReference;
         public XmlElement getImageReference()
         {
-            XmlElement ret = this.m_imageReference;
-            return ret;
+            return this.m_imageReference;
         }
         protected ImageReferenceProxy(string referenceType)
         {

@@ -13,8 +13,7 @@ namespace valnenor
         /// </summary>
         public XmlElement getImageSeries()
         {
-            XmlElement ret = this.m_imageSeries;
-            return ret;
+            return this.m_imageSeries;
         }
         public void setInstanceUID(string instanceUID)
         {

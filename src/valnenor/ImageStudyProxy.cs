@@ -9,8 +9,7 @@ namespace valnenor
         protected XmlElement m_imageStudy = AimElement.add(new XmlDocument(), "ImageStudy", null, "instanceUID");
         public XmlElement getImageStudy()
         {
-            XmlElement ret = this.m_imageStudy;
-            return ret;
+            return this.m_imageStudy;
         }
         public void setInstanceUID(string instanceUID)
         {

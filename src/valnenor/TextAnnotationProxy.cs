@@ -10,8 +10,7 @@ namespace valnenor
         protected XmlElement m_textAnnotation = AimElement.add(new XmlDocument(), "TextAnnotation", null, "text");
         public XmlElement GetTextAnnotation()
         {
-            XmlElement ret = m_textAnnotation;
-            return ret;
+            return m_textAnnotation;
         }
         public string GetText()
         {

@@ -316,8 +316,7 @@ namespace java.nio
         
         public override CharBuffer asReadOnlyBuffer() { 
             // This buffer is already read-only, so a duplicate is enough.
-            CharBuffer result = duplicate();
-            return result;
+            return duplicate();
         }
         }
 }
@@ -375,9 +374,7 @@ namespace java.nio
         }
 
         public override CharBuffer asReadOnlyBuffer() { 
-            CharBuffer result = new JsReadOnlyCharByteBuffer(this);
-
-            return result;
+            return new JsReadOnlyCharByteBuffer(this);
         }
 
         public override java.lang.CharSequence subSequence(int start, int end) { 
@@ -438,8 +435,7 @@ namespace java.nio
         }
         
         public override char get(int index) { 
-            char result = outer.getChar(index * 2);
-            return result;
+            return outer.getChar(index * 2);
         }
 
         public override CharBuffer put(char b) { 
@@ -519,15 +515,11 @@ namespace java.nio
 
         public override CharBuffer slice() { 
             // The slice is built by the base class, then wrapped so the result is read-only too.
-            CharBuffer result = new JsReadOnlyCharByteBuffer((JsCharByteBuffer) (base.slice()));
-
-            return result;
+            return new JsReadOnlyCharByteBuffer((JsCharByteBuffer) (base.slice()));
         }
 
         public override CharBuffer duplicate() { 
-            CharBuffer result = new JsReadOnlyCharByteBuffer(this);
-
-            return result;
+            return new JsReadOnlyCharByteBuffer(this);
         }
 
         /// <summary>

@@ -335,8 +335,7 @@ namespace java.lang.reflect
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/IllegalArgumentException;")]
 		public static bool isProxyClass(java.lang.Class cl)
 		{
-			bool ret = proxyClasses.values().contains(cl);
-			return ret;
+			return proxyClasses.values().contains(cl);
 		}
 
 		/// <summary>	Expands the interfaces. </summary>
@@ -461,8 +460,7 @@ namespace java.lang.reflect
 			// create the type associated with the current type builder
 			global::System.Type newType = typeBuilder.CreateType();
 			// return a java.lang.Class instance
-			java.lang.Class retRef = java.lang.Class.FromType(newType);
-			return retRef;
+			return java.lang.Class.FromType(newType);
 		}
 
 		/// <summary>	Generates a constructor. </summary>

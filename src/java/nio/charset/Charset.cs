@@ -45,9 +45,7 @@ namespace java.nio.charset
 
 		public override int GetHashCode()
 		{
-			int result = this.encoding.GetHashCode();
-
-			return result;
+			return this.encoding.GetHashCode();
 		}
 
 		virtual public System.String name()
@@ -64,23 +62,17 @@ namespace java.nio.charset
 		{
 			// Encoding.GetEncoding throws its own .NET exception for an unknown name; no
 			// UnsupportedCharsetException is raised here.
-			Charset result = new Charset(System.Text.Encoding.GetEncoding(name));
-
-			return result;
+			return new Charset(System.Text.Encoding.GetEncoding(name));
 		}
 
 		virtual public CharsetDecoder newDecoder()
 		{
-			CharsetDecoder result = new CharsetDecoder(this);
-
-			return result;
+			return new CharsetDecoder(this);
 		}
 
 		virtual public CharsetEncoder newEncoder()
 		{
-			CharsetEncoder result = new CharsetEncoder(this);
-
-			return result;
+			return new CharsetEncoder(this);
 		}
 
 		public System.Text.Encoding encoding;

@@ -60,9 +60,7 @@ namespace java.nio.charset
 			// is decoded here and does not carry into the next; reset does not touch the Decoder.
 			outlen = this.decoder.GetChars(tmpin, 0, available, tmpout, 0, true);
 
-			CharBuffer result = CharBuffer.wrap(tmpout, 0, outlen);
-
-			return result;
+			return CharBuffer.wrap(tmpout, 0, outlen);
 		}
 
 		/// <summary>
@@ -103,9 +101,7 @@ namespace java.nio.charset
 
 		virtual public java.nio.charset.Charset charset()
 		{
-			java.nio.charset.Charset result = this.ownerCharset;
-
-			return result;
+			return this.ownerCharset;
 		}
 	}
 }

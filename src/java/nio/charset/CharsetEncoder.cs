@@ -102,9 +102,7 @@ namespace java.nio.charset
 
 		public virtual Charset charset()
 		{
-			Charset result = this.ownerCharset;
-
-			return result;
+			return this.ownerCharset;
 		}
 	}
 }

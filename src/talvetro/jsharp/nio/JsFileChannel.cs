@@ -1223,8 +1223,7 @@ namespace talvetro.jsharp.nio
 			public override bool isValid()
 			{
 				
-				bool ret = ((JsFileChannel) channel()).isValid(this);
-				return ret;
+				return ((JsFileChannel) channel()).isValid(this);
 			}
 		
 			[JavaThrownExceptions ("1;java/io/IOException;")]

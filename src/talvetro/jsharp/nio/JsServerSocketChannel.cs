@@ -156,8 +156,7 @@ namespace talvetro.jsharp.nio {
 		}
 
 		public virtual System.Net.Sockets.Socket handle() {
-			System.Net.Sockets.Socket result = this.netSocket;
-			return result;
+			return this.netSocket;
 		}
 
 		

@@ -575,13 +575,11 @@ namespace talvetro.jsharp.nio {
 				readyOps |= (status != CONNECTING) ? SelectionKey.OP_WRITE : SelectionKey.OP_CONNECT;
 			}
 
-			int result = readyOps;
-			return result;
+			return readyOps;
 		}
 
 		public virtual WS.Socket handle() {
-			WS.Socket result = this.netSocket;
-			return result;
+			return this.netSocket;
 		}
 	}
 }

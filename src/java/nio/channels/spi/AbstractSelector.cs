@@ -53,24 +53,18 @@ namespace java.nio.channels.spi
 
 		sealed public override bool isOpen()
 		{
-			bool result = this.open;
-
-			return result;
+			return this.open;
 		}
 
 		sealed public override SelectorProvider provider()
 		{
-			SelectorProvider result = this.selectorProvider;
-
-			return result;
+			return this.selectorProvider;
 		}
 
 		public java.util.Set cancelledKeys()
 		{
 			// Returns the live set, not a copy; callers must lock it the same way cancel does.
-			java.util.Set result = this.cancelledKeySet;
-
-			return result;
+			return this.cancelledKeySet;
 		}
 
 		public void deregister(AbstractSelectionKey key)

@@ -48,8 +48,7 @@ namespace java.nio.channels.spi
 
 			// Read outside the lock, but instance is never reset once set, so this sees the
 			// created provider.
-			SelectorProvider result = SelectorProvider.instance;
-			return result;
+			return SelectorProvider.instance;
 		}
 
 		/// <exception cref="java.io.IOException"></exception>

@@ -32,54 +32,40 @@ namespace java.util.concurrent.atomic
 
 		public int getAndIncrement()
 		{
-			int result = this.getAndAdd(1);
-
-			return result;
+			return this.getAndAdd(1);
 		}
 
 		public int getAndDecrement()
 		{
-			int result = this.getAndAdd(-1);
-
-			return result;
+			return this.getAndAdd(-1);
 		}
 
 		public int getAndAdd(int delta)
 		{
 			// Interlocked.Add returns the new value; subtracting delta gives the old one. Example:
 			// value 5, delta 3 gives Add 8, result 5. Overflow wraps.
-			int result = System.Threading.Interlocked.Add(ref this.value, delta) - delta;
-
-			return result;
+			return System.Threading.Interlocked.Add(ref this.value, delta) - delta;
 		}
 
 		public int incrementAndGet()
 		{
-			int result = this.addAndGet(1);
-
-			return result;
+			return this.addAndGet(1);
 		}
 
 		public int decrementAndGet()
 		{
-			int result = this.addAndGet(-1);
-
-			return result;
+			return this.addAndGet(-1);
 		}
 
 		public int addAndGet(int delta)
 		{
-			int result = System.Threading.Interlocked.Add(ref this.value, delta);
-
-			return result;
+			return System.Threading.Interlocked.Add(ref this.value, delta);
 		}
 
 		public int get()
 		{
 			// Plain read of an aligned int, which is atomic, though no memory barrier is issued.
-			int result = this.value;
-
-			return result;
+			return this.value;
 		}
 
 		public void set(int newValue)
@@ -91,40 +77,30 @@ namespace java.util.concurrent.atomic
 		public int setAndGet(int newValue)
 		{
 			// Despite the name, Exchange returns the previous value, not newValue.
-			int result = System.Threading.Interlocked.Exchange(ref this.value, newValue);
-
-			return result;
+			return System.Threading.Interlocked.Exchange(ref this.value, newValue);
 		}
 
 		public bool compareAndSet(int expect, int update)
 		{
 			// CompareExchange returns the value seen before the swap; it equals expect only if the
 			// swap happened.
-			bool result = System.Threading.Interlocked.CompareExchange(ref this.value, update, expect) == expect;
-
-			return result;
+			return System.Threading.Interlocked.CompareExchange(ref this.value, update, expect) == expect;
 		}
 
 		public bool weakCompareAndSet(int expect, int update)
 		{
 			// Same as compareAndSet; no weaker form is used.
-			bool result = this.compareAndSet(expect, update);
-
-			return result;
+			return this.compareAndSet(expect, update);
 		}
 
 		public override System.String ToString()
 		{
-			System.String result = StringImpl.valueOf(this.value);
-
-			return result;
+			return StringImpl.valueOf(this.value);
 		}
 
 		public override int intValue()
 		{
-			int result = this.value;
-
-			return result;
+			return this.value;
 		}
 
 		public override long longValue()

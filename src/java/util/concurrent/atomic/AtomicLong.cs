@@ -33,54 +33,40 @@ namespace java.util.concurrent.atomic
 
 		public long getAndIncrement()
 		{
-			long result = this.getAndAdd(1L);
-
-			return result;
+			return this.getAndAdd(1L);
 		}
 
 		public long getAndDecrement()
 		{
-			long result = this.getAndAdd(-1L);
-
-			return result;
+			return this.getAndAdd(-1L);
 		}
 
 		public long getAndAdd(long delta)
 		{
 			// Add returns the new value; subtracting delta gives the old. Example: value 10, delta
 			// -1 gives 9, result 10.
-			long result = System.Threading.Interlocked.Add(ref this.value, delta) - delta;
-
-			return result;
+			return System.Threading.Interlocked.Add(ref this.value, delta) - delta;
 		}
 
 		public long incrementAndGet()
 		{
-			long result = this.addAndGet(1L);
-
-			return result;
+			return this.addAndGet(1L);
 		}
 
 		public long decrementAndGet()
 		{
-			long result = this.addAndGet(-1L);
-
-			return result;
+			return this.addAndGet(-1L);
 		}
 
 		public long addAndGet(long delta)
 		{
-			long result = System.Threading.Interlocked.Add(ref this.value, delta);
-
-			return result;
+			return System.Threading.Interlocked.Add(ref this.value, delta);
 		}
 
 		public long get()
 		{
 			// Interlocked.Read keeps the 64-bit read whole on a 32-bit process.
-			long result = System.Threading.Interlocked.Read(ref this.value);
-
-			return result;
+			return System.Threading.Interlocked.Read(ref this.value);
 		}
 
 		public void set(long newValue)
@@ -92,31 +78,23 @@ namespace java.util.concurrent.atomic
 		public long setAndGet(long newValue)
 		{
 			// Returns the previous value, not newValue.
-			long result = System.Threading.Interlocked.Exchange(ref this.value, newValue);
-
-			return result;
+			return System.Threading.Interlocked.Exchange(ref this.value, newValue);
 		}
 
 		public bool compareAndSet(long expect, long update)
 		{
 			// True only when the value seen before the swap equalled expect.
-			bool result = System.Threading.Interlocked.CompareExchange(ref this.value, update, expect) == expect;
-
-			return result;
+			return System.Threading.Interlocked.CompareExchange(ref this.value, update, expect) == expect;
 		}
 
 		public bool weakCompareAndSet(long expect, long update)
 		{
-			bool result = this.compareAndSet(expect, update);
-
-			return result;
+			return this.compareAndSet(expect, update);
 		}
 
 		public override System.String ToString()
 		{
-			System.String result = StringImpl.valueOf(this.value);
-
-			return result;
+			return StringImpl.valueOf(this.value);
 		}
 
 		public override int intValue()
@@ -127,9 +105,7 @@ namespace java.util.concurrent.atomic
 
 		public override long longValue()
 		{
-			long result = this.value;
-
-			return result;
+			return this.value;
 		}
 
 		public override float floatValue()
