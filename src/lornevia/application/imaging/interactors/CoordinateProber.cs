@@ -261,8 +261,7 @@ namespace lornevia.application.imaging.interactors {
             private CoordinateProber owner;
 
             public virtual bool belongs(lornevia.data.model.DataSet dataset, lornevia.data.model.DataSet parent) {
-                bool result = true;
-                return result;
+                return true;
             }
 
             public AcceptAllQualifier(CoordinateProber owner)

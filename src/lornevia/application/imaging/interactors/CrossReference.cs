@@ -468,8 +468,7 @@ namespace lornevia.application.imaging.interactors {
         /// </summary>
         [JavaFlags(0)]
         public virtual Vector patientToImage(Vector point, bool isPoint) {
-            Vector result = this.transform.patientToImage(point, isPoint);
-            return result;
+            return this.transform.patientToImage(point, isPoint);
         }
         
         /// <summary>
@@ -477,14 +476,12 @@ namespace lornevia.application.imaging.interactors {
         /// </summary>
         [JavaFlags(0)]
         public virtual Vector imageToPatient(Vector point, bool isPoint) {
-            Vector result = this.transform.imageToPatient(point, isPoint);
-            return result;
+            return this.transform.imageToPatient(point, isPoint);
         }
         
         [JavaFlags(0)]
         public virtual Vector imageToPatient(java.awt.geom.Point2D point, bool isPoint) {
-            Vector result = this.transform.imageToPatient(new Vector(point.getX(), point.getY()), isPoint);
-            return result;
+            return this.transform.imageToPatient(new Vector(point.getX(), point.getY()), isPoint);
         }
         
         /// <summary>

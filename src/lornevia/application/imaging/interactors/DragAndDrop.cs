@@ -108,8 +108,7 @@ namespace lornevia.application.imaging.interactors {
         private lornevia.data.DataSource getSource(lornevia.imaging.viewer.Viewer viewer) {
             // Null when the viewer's data port has no pins; otherwise the source wired to the
             // first pin.
-            lornevia.data.DataSource result = ((viewer.port("#DataPort").count() <= 0) ? null : ((DataSource)(viewer.port("#DataPort").pin(0).wire())));
-            return result;
+            return ((viewer.port("#DataPort").count() <= 0) ? null : ((DataSource)(viewer.port("#DataPort").pin(0).wire())));
         }
         
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -26,8 +26,7 @@ namespace lornevia.application.imaging.interactors
 		{
 			// A cursor chosen by solicit overrides the inherited one; when none was chosen the
 			// base class decides.
-			String result =  cursor == null ? base.queryCursor(e) : cursor;
-			return result;
+			return  cursor == null ? base.queryCursor(e) : cursor;
 		}
 
 		public override String solicit(String[] candidates)

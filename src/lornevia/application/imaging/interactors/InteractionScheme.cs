@@ -70,13 +70,11 @@ private System.String intialInteraction;
 private int currentPriority;
 private static lornevia.imaging.viewer.KernelInteractor.EventArgsDict s_dictionary = new lornevia.imaging.viewer.KernelInteractor.EventArgsDict();
 public virtual java.util.Iterator ports () {
-    java.util.Iterator result = this.portal.ports();
-    return result;
+    return this.portal.ports();
 }
 
 public virtual lornevia.core.Port port (System.String name) {
-    lornevia.core.Port result = this.portal.port(name);
-    return result;
+    return this.portal.port(name);
 }
 
 public virtual void addPort (lornevia.core.Port.Definition defn) {
@@ -84,8 +82,7 @@ public virtual void addPort (lornevia.core.Port.Definition defn) {
 }
 
 public virtual bool containsPort (System.String role) {
-    bool result = this.portal.containsPort(role);
-    return result;
+    return this.portal.containsPort(role);
 }
 
 public virtual void clear () {
@@ -103,8 +100,7 @@ public virtual void removeListener (lornevia.core.Portal.Listener listener) {
 public virtual lornevia.data.model.DataSet getModel () {
     lornevia.core.Port modelPort = this.port("#ModelPort");
     // Returns null while nothing is connected. Otherwise it is the wire of the first pin.
-    lornevia.data.model.DataSet result = (modelPort.count() <= 0) ? ((lornevia.data.model.DataSet)null) : ((lornevia.data.model.DataSet)(System.Object)modelPort.pin(0).wire());
-    return result;
+    return (modelPort.count() <= 0) ? ((lornevia.data.model.DataSet)null) : ((lornevia.data.model.DataSet)(System.Object)modelPort.pin(0).wire());
 }
 
 /// <summary>
@@ -595,8 +591,7 @@ public virtual lornevia.imaging.viewer.Interactor arbitrate (lornevia.imaging.vi
 }
 
 public virtual lornevia.imaging.viewer.Interactor arbitrateCursor (lornevia.imaging.viewer.events.Event e, lornevia.imaging.viewer.Interactor originalCandidate, lornevia.imaging.viewer.Interactor newCandidate) {
-    lornevia.imaging.viewer.Interactor result = this.arbitrate(e, originalCandidate, newCandidate);
-    return result;
+    return this.arbitrate(e, originalCandidate, newCandidate);
 }
 
 /// <summary>
@@ -703,8 +698,7 @@ private System.String getInteractionName (lornevia.imaging.viewer.Interactor can
 }
 
 public virtual System.String getCurrentInteraction () {
-    System.String result = this.current;
-    return result;
+    return this.current;
 }
 
 public virtual lornevia.imaging.viewer.Interactor getInteractor (System.String interactionName) {
@@ -713,8 +707,7 @@ public virtual lornevia.imaging.viewer.Interactor getInteractor (System.String i
     if (((System.Object)interaction) != null) {
              interactor = interaction.getInteractor();
              }
-    lornevia.imaging.viewer.Interactor result = interactor;
-    return result;
+    return interactor;
 }
 
 /// <summary>
@@ -888,8 +881,7 @@ public virtual Group getGroupScheme (System.String viewerPinName) {
     else {
              scheme = this.rootConfiguration;
              }
-    Group result = scheme;
-    return result;
+    return scheme;
 }
 
 /// <summary>

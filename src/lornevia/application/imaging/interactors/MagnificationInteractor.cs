@@ -290,8 +290,7 @@ namespace lornevia.application.imaging.interactors
 
             // The graft fills in any property the model lacks, so sync can read every property
             // without null checks.
-            DataSet result = sync(KernelInteractorExt.complete(model, graft));
-            return result;
+            return sync(KernelInteractorExt.complete(model, graft));
         }
 
 		/// <summary> This helper method returns the new value and flags whether it

@@ -844,8 +844,7 @@ namespace lornevia.application.imaging.interactors
             public new Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object o = base.MemberwiseClone();
-                return o;
+                return base.MemberwiseClone();
             }
         }
 

@@ -109,14 +109,12 @@ namespace lornevia.application.imaging.interactors
 					}
 				}
 			}
-			LocaleResourceManager result = lrm[0];
-			return result;
+			return lrm[0];
 		}
 
 		private static String getStringResource(String key)
 		{
-			String result = getLrmInstance().getStringResource(klass, fileBase, key);
-			return result;
+			return getLrmInstance().getStringResource(klass, fileBase, key);
 		}
 
 		public PixelValue()
@@ -144,8 +142,7 @@ namespace lornevia.application.imaging.interactors
 			insufficientData = (StringAttribute)model.select(".//config:Property[config:name='#insufficientData']/config:value")[0];
 			notBQML = (StringAttribute)model.select(".//config:Property[config:name='#notBQML']/config:value")[0];
 			tolerance = (IntAttribute)model.select(".//config:Property[config:name='#tolerance']/config:integer")[0];
-			DataSet result = model;
-			return result;
+			return model;
 		}
 
 		[JavaFlags(4)]
@@ -326,8 +323,7 @@ namespace lornevia.application.imaging.interactors
 		{
 			// Items lacking that attribute are taken to be children of the image, so their parent
 			// node is returned.
-			DataSet result = (!candidate.contains(2621457)) ? ((DataNode)candidate).getParent() : candidate;
-			return result;
+			return (!candidate.contains(2621457)) ? ((DataNode)candidate).getParent() : candidate;
 		}
 
 		private String pixelValueForImage(DataSet image, DataSet ps, double pixelValue)
@@ -500,8 +496,7 @@ namespace lornevia.application.imaging.interactors
 
 			public virtual bool belongs(DataSet dataset, DataSet parent)
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 
 			public AcceptAllQualifier(PixelValue owner)

@@ -240,8 +240,7 @@ namespace lornevia.application.imaging.interactors
         private DataSet[] getGraphics(Event e)
         {
             Viewer.Cell cell = e.cell();
-            DataSet[] result = cell.probe(null, new Point(((MouseEvent)e).getCellX(), ((MouseEvent)e).getCellY()), Viewer.Cell.ProbePolicy.Within, Tolerance);
-            return result;
+            return cell.probe(null, new Point(((MouseEvent)e).getCellX(), ((MouseEvent)e).getCellY()), Viewer.Cell.ProbePolicy.Within, Tolerance);
         }
 
 
@@ -974,8 +973,7 @@ namespace lornevia.application.imaging.interactors
             /// </summary>
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool result = true;
-                return result;
+                return true;
 
             }
         }

@@ -110,15 +110,13 @@ namespace lornevia.application.imaging.interactors
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		
 		}
@@ -134,8 +132,7 @@ namespace lornevia.application.imaging.interactors
 
 			public virtual bool belongs(DataSet dataset, DataSet parent)
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 
 			public RendererQualifier(Text owner)
@@ -150,15 +147,13 @@ namespace lornevia.application.imaging.interactors
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		
 		}
@@ -195,15 +190,13 @@ namespace lornevia.application.imaging.interactors
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		
 		}
@@ -234,15 +227,13 @@ namespace lornevia.application.imaging.interactors
 			public virtual object MemberwiseClone()
 			{
 				ObjectImpl.clone(this);
-				object result = base.MemberwiseClone();
-				return result;
+				return base.MemberwiseClone();
 			}
 
 			[JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string result = ObjectImpl.jloToString(this);
-				return result;
+				return ObjectImpl.jloToString(this);
 			}
 		
 		}
@@ -269,8 +260,7 @@ namespace lornevia.application.imaging.interactors
 					System.Threading.Monitor.Exit(obj);
 				}
 			}
-			LocaleResourceManager result = lrm[0];
-			return result;
+			return lrm[0];
 		}
 
 		private string getStringResource(string key)
@@ -310,8 +300,7 @@ namespace lornevia.application.imaging.interactors
 				// template and the other labels unchanged.
 				dataSet = (DataSet)dataSetAt.copy();
 			}
-			DataSet result = dataSet;
-			return result;
+			return dataSet;
 		}
 
 		/// <summary>
@@ -591,8 +580,7 @@ namespace lornevia.application.imaging.interactors
 			{
 				dataSet = presentation();
 			}
-			DataSet result = dataSet;
-			return result;
+			return dataSet;
 		}
 
 		[JavaFlags(4227077)]
@@ -600,15 +588,13 @@ namespace lornevia.application.imaging.interactors
 		public override object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string result = ObjectImpl.jloToString(this);
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }

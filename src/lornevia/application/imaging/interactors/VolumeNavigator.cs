@@ -274,8 +274,7 @@ namespace lornevia.application.imaging.interactors
 			}
 			array[0] = new Boolean(flag);
 			array[1] = new Integer(rotations);
-			object[] result = array;
-			return result;
+			return array;
 		}
 
 		[JavaFlags(4227077)]
@@ -283,15 +282,13 @@ namespace lornevia.application.imaging.interactors
 		public override object MemberwiseClone()
 		{
 			ObjectImpl.clone(this);
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 
 		[JavaFlags(4227073)]
 		public override string ToString()
 		{
-			string result = ObjectImpl.jloToString(this);
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 	}
 }

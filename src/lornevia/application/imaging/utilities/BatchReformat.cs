@@ -318,8 +318,7 @@ namespace lornevia.application.imaging.utilities {
         public virtual DataSet getModel()
         {
             Port a = this.port("#ModelPort");
-            DataSet result = a.count() <= 0?null:((DataSet) a.pin(0).wire());
-            return result;
+            return a.count() <= 0?null:((DataSet) a.pin(0).wire());
         }
         
         /// <summary>

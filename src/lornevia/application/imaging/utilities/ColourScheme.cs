@@ -237,8 +237,7 @@ namespace lornevia.application.imaging.utilities
 
       public virtual bool belongs(DataSet candidate, DataSet parent)
       {
-        bool result = true;
-        return result;
+        return true;
 
       }
 

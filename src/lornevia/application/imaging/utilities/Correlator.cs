@@ -143,8 +143,7 @@ namespace lornevia.application.imaging.utilities
         static DataSet template()
         {
             // A copy is returned so that completing a model never changes the shared master.
-            DataSet result = (DataSet) master.copy();
-            return result;
+            return (DataSet) master.copy();
         }
         
         void onInteractorModelChanged(DataSentry source, StateChangeEvent @event)
@@ -667,8 +666,7 @@ namespace lornevia.application.imaging.utilities
             // in-plane direction vectors. It equals the perpendicular distance when n has unit
             // length. Example: pp[0] = (0,0,5), directions (1,0,0) and (0,1,0) give n = (0,0,1);
             // point (2,3,1) gives |(−2,−3,4)·(0,0,1)| = 4.
-            double result = java.lang.Math.abs(v.scalarproduct(n));
-            return result;
+            return java.lang.Math.abs(v.scalarproduct(n));
         }
         
         /// <summary>Accessor for the group attribute of the model data set. </summary>
@@ -824,8 +822,7 @@ namespace lornevia.application.imaging.utilities
                 public virtual bool belongs(DataSet candidate, DataSet parent)
                 {
                     // all changes are accepted
-                    bool result = true;
-                    return result;
+                    return true;
                 }
                 public AcceptAllQualifier(Correlator.InteractorPortListener owner)
                 {

@@ -382,8 +382,7 @@ namespace lornevia.application.imaging.utilities
 
         public virtual lornevia.imaging.viewer.Viewer getViewer()
         {
-            lornevia.imaging.viewer.Viewer result = this.viewer;
-            return result;
+            return this.viewer;
         }
 
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -2127,8 +2127,7 @@ namespace lornevia.application.imaging.utilities
 		{
 			public virtual DataSet dataset()
 			{
-				DataSet o = this.root.getDataSet();
-				return o;
+				return this.root.getDataSet();
 			}
 			public virtual java.util.Collection registrations()
 			{
@@ -2280,14 +2279,12 @@ namespace lornevia.application.imaging.utilities
 			}
 			public virtual DataSet dataset()
 			{
-				DataSet o = this.registration.getDataSet();
-				return o;
+				return this.registration.getDataSet();
 			}
 			
 			private Root root()
 			{
-				Root o = parentRoot;
-				return o;
+				return parentRoot;
 			}
 			
 			public virtual string name()
@@ -2355,14 +2352,12 @@ namespace lornevia.application.imaging.utilities
 					}
 				}
 				
-				Activation o = retVal;
-				return o;
+				return retVal;
 			}
 			
 			public virtual Activation activation(string name)
 			{
-				Activation o = activationMap.containsKey(name) ? (Activation)activationMap.get(name) : null;
-				return o;
+				return activationMap.containsKey(name) ? (Activation)activationMap.get(name) : null;
 			}
 			
 			public virtual java.util.Collection activations()
@@ -2408,8 +2403,7 @@ namespace lornevia.application.imaging.utilities
 			
 			public virtual string patientName()
 			{
-                string o = patientNameValue;
-				return o;
+                return patientNameValue;
 			}
 			public virtual void  patientName(string patientName)
 			{
@@ -2436,8 +2430,7 @@ namespace lornevia.application.imaging.utilities
 					retSeriesInstanceUid = (string)seriesInstanceUids.get(activation);
 				}
 				
-				String o = retSeriesInstanceUid;
-				return o;
+				return retSeriesInstanceUid;
 			}
 			
 			public virtual void  seriesInstanceUid(String seriesInstanceUid, Activation activation)
@@ -2467,8 +2460,7 @@ namespace lornevia.application.imaging.utilities
 					}
 				}
 				
-				String o = retSeriesInstanceUid;
-				return o;
+				return retSeriesInstanceUid;
 			}
             public virtual bool matchModality()
             {
@@ -2676,13 +2668,11 @@ namespace lornevia.application.imaging.utilities
 			}
 			public virtual DataSet dataset()
 			{
-				DataSet o = this.activation.getDataSet();
-				return o;
+				return this.activation.getDataSet();
 			}
 			public virtual Registration registration()
 			{
-				Registration o = parentRegistration;
-				return o;
+				return parentRegistration;
 			}
 			
 			public virtual string name()
@@ -2875,13 +2865,11 @@ namespace lornevia.application.imaging.utilities
 			}
 			public virtual DataSet dataset()
 			{
-				DataSet o = this.group.getDataSet();
-				return o;
+				return this.group.getDataSet();
 			}
 			public virtual Registration registration()
 			{
-				Registration o = parentRegistration;
-				return o;
+				return parentRegistration;
 			}
 			
 			public virtual string name()

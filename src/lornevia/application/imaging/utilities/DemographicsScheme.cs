@@ -377,8 +377,7 @@ namespace lornevia.application.imaging.utilities
             /// </summary>
             public static int tag(string name)
             {
-                int result = instance.getAttributeDefinition(name).getTag();
-                return result;
+                return instance.getAttributeDefinition(name).getTag();
             }
         }
 

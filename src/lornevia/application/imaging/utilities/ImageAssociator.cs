@@ -36,15 +36,13 @@ namespace lornevia.application.imaging.utilities
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString()
             {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
@@ -67,15 +65,13 @@ namespace lornevia.application.imaging.utilities
                 public object MemberwiseClone()
                 {
                     com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                    object result = base.MemberwiseClone();
-                    return result;
+                    return base.MemberwiseClone();
                 }
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                    return result;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
 
@@ -86,15 +82,13 @@ namespace lornevia.application.imaging.utilities
             public object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString()
             {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -114,15 +108,13 @@ namespace lornevia.application.imaging.utilities
             public object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString()
             {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -358,8 +350,7 @@ namespace lornevia.application.imaging.utilities
                     // in several associations is only ever matched to the earliest one.
                     if (pinIn.Equals(dvName) || pinOut.Equals(dvName))
                     {
-                        DataSet result = association;
-                        return result;
+                        return association;
                     }
                 }
             }
@@ -486,8 +477,7 @@ namespace lornevia.application.imaging.utilities
         public override object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object result = base.MemberwiseClone();
-            return result;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -534,15 +524,13 @@ namespace lornevia.application.imaging.utilities
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString()
             {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -560,8 +548,7 @@ namespace lornevia.application.imaging.utilities
             /// </summary>
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool result = true;
-                return result;
+                return true;
             }
 
             public AssociationQualifier(ImageAssociator _enclosing)
@@ -578,15 +565,13 @@ namespace lornevia.application.imaging.utilities
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString()
             {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -626,15 +611,13 @@ namespace lornevia.application.imaging.utilities
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString()
             {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -681,15 +664,13 @@ namespace lornevia.application.imaging.utilities
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object result = base.MemberwiseClone();
-                return result;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString()
             {
-                string result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return result;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [com.ms.vjsharp.cor.JavaFlags(32770)]

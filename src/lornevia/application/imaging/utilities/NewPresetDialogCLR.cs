@@ -65,8 +65,7 @@ namespace lornevia.application.imaging.utilities {
 				}
 			}
 		}
-		LocaleResourceManager result = lrm[0];
-		return result;
+		return lrm[0];
 	} //end of getLrmInstance()
  
 	private	string getStringResource(string key) 

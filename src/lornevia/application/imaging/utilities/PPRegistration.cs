@@ -308,8 +308,7 @@ namespace lornevia.application.imaging.utilities {
             private lornevia.application.imaging.utilities.PPRegistration container;
 
             public virtual System.Boolean belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent) {
-                System.Boolean result = true;
-                return result;
+                return true;
             }
 
             public AllQualifier(lornevia.application.imaging.utilities.PPRegistration container) {

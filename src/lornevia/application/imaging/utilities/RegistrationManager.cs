@@ -1813,8 +1813,7 @@ namespace lornevia.application.imaging.utilities {
             }
 
             public virtual bool succeeded() {
-                bool result = this.hasSucceeded;
-                return result;
+                return this.hasSucceeded;
             }
         }
 
@@ -1856,8 +1855,7 @@ namespace lornevia.application.imaging.utilities {
             /// </returns>
             ///
             public virtual int getCount() {
-                int c = this.count;
-                return c;
+                return this.count;
             }
         }
 

@@ -379,8 +379,7 @@ namespace lornevia.application.imaging.utilities
 		bounds[0] - bounds[3],
 		bounds[1] - bounds[4],
 		bounds[2] - bounds[5] );
-	    int result = (int)( temp.magnitude() / pixsz );
-	    return result;
+	    return (int)( temp.magnitude() / pixsz );
 	}
 
 	public virtual void center( DataSet image ) {

@@ -23,14 +23,12 @@ namespace lornevia.application.imaging.utilities
 
 		public virtual Viewer getViewer()
 		{
-			Viewer result =  this.viewer;
-			return result;
+			return  this.viewer;
 		}
 
 		public virtual DataView getPrimaryDataView()
 		{
-			DataView result = ViewerInfo.getPrimaryDataView(this.viewer);
-			return result;
+			return ViewerInfo.getPrimaryDataView(this.viewer);
 		}
 
 		/// <summary>
@@ -61,8 +59,7 @@ namespace lornevia.application.imaging.utilities
 
 		public virtual DataNode getCurrentImage()
 		{
-			DataNode result = ViewerInfo.getCurrentImage(this.viewer);
-			return result;
+			return ViewerInfo.getCurrentImage(this.viewer);
 		}
 
 		public static DataNode getCurrentImage(Viewer viewer)
@@ -196,8 +193,7 @@ namespace lornevia.application.imaging.utilities
 
 		public virtual DataNode getCurrentPresentation()
 		{
-			DataNode result = ViewerInfo.getCurrentPresentation(this.viewer);
-			return result;
+			return ViewerInfo.getCurrentPresentation(this.viewer);
 		}
 
 		public static DataNode getCurrentPresentation(Viewer viewer)
@@ -206,16 +202,14 @@ namespace lornevia.application.imaging.utilities
 			DataNode n = ViewerInfo.getCurrentImage(viewer);
 			if (dv != null && n != null)
 			{
-				DataNode result = dv.presentation(n);
-				return result;
+				return dv.presentation(n);
 			}
 			return (DataNode) null;
 		}
 
 		public virtual String[] getActivePins()
 		{
-			String[] result =  ViewerInfo.getActivePins(this.viewer);
-			return result;
+			return  ViewerInfo.getActivePins(this.viewer);
 		}
 
 		public static String[] getActivePins(Viewer viewer)
@@ -254,8 +248,7 @@ namespace lornevia.application.imaging.utilities
 
 		public virtual String getModality()
 		{
-			String result =  ViewerInfo.getModality(this.viewer);
-			return result;
+			return  ViewerInfo.getModality(this.viewer);
 		}
 
 		public static String getModality(Viewer viewer)
@@ -266,8 +259,7 @@ namespace lornevia.application.imaging.utilities
 				DataNode series = DataModelUtil.getSeriesFromImage(image);
 				if (series != null)
 				{
-					String result =  series.getStringAt(524384, 0, "");
-					return result;
+					return  series.getStringAt(524384, 0, "");
 				}
 			}
 			return "";
@@ -318,8 +310,7 @@ namespace lornevia.application.imaging.utilities
 
 		public virtual Viewer.Cell getSelectedCell()
 		{
-			Viewer.Cell result = ViewerInfo.getSelectedCell(this.viewer);
-			return result;
+			return ViewerInfo.getSelectedCell(this.viewer);
 		}
 
 		/// <summary>

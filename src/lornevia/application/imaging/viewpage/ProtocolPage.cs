@@ -513,8 +513,7 @@ namespace lornevia.application.imaging.viewpage
                     }
                 }
             }
-            java.util.Map result = viewables;
-            return result;
+            return viewables;
         }
 
         public virtual Boolean isConstructed()

@@ -71,8 +71,7 @@ namespace lornevia.application.imaging.viewpage
 
         public virtual ProtocolPage getCurrentPage()
         {
-            ProtocolPage result = currentPage;
-            return result;
+            return currentPage;
         }
 
 		#endregion
@@ -390,8 +389,7 @@ namespace lornevia.application.imaging.viewpage
 				num = 0;
 			else
 				num = 1;
-			bool result = num != 0;
-			return result;
+			return num != 0;
 		}
 
 		private lornevia.data.model.DataSet getProtocolTemplate(string protocolName)

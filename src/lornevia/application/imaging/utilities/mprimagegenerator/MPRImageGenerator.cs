@@ -137,8 +137,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 
 		public virtual DataViewlet getOutput()
 		{
-			DataViewlet result = this.output;
-			return result;
+			return this.output;
 		}
 
 		public virtual DataNode getOutputSeries()

@@ -22,8 +22,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 			{
 				lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActCapturePauseState.myself = new MPRSeqActCapturePauseState();
 			}
-			lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActCapturePauseState result = lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActCapturePauseState.myself;
-			return result;
+			return lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActCapturePauseState.myself;
 		}
 		public virtual void start(lornevia.application.imaging.utilities.mprimagegenerator.MPRSequentialActivationStrategy strategy)
 		{

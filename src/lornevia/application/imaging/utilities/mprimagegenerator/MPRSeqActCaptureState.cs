@@ -18,8 +18,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 			{
 				lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActCaptureState.myself = new MPRSeqActCaptureState();
 			}
-			lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActCaptureState result = lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActCaptureState.myself;
-			return result;
+			return lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActCaptureState.myself;
 		}
 		public virtual void start(lornevia.application.imaging.utilities.mprimagegenerator.MPRSequentialActivationStrategy strategy)
 		{

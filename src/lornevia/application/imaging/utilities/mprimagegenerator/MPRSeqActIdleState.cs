@@ -18,8 +18,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 			{
 				lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActIdleState.myself = new MPRSeqActIdleState();
 			}
-			lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActIdleState result = lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActIdleState.myself;
-			return result;
+			return lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActIdleState.myself;
 		}
 		public virtual void start(lornevia.application.imaging.utilities.mprimagegenerator.MPRSequentialActivationStrategy strategy)
 		{

@@ -18,8 +18,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 			{
 				lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActReformatPauseState.myself = new MPRSeqActReformatPauseState();
 			}
-			lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActReformatPauseState result = lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActReformatPauseState.myself;
-			return result;
+			return lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActReformatPauseState.myself;
 		}
 		public virtual void start(lornevia.application.imaging.utilities.mprimagegenerator.MPRSequentialActivationStrategy strategy)
 		{

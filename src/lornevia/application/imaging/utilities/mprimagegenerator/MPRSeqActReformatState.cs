@@ -18,8 +18,7 @@ namespace lornevia.application.imaging.utilities.mprimagegenerator
 			{
 				lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActReformatState.myself = new MPRSeqActReformatState();
 			}
-			lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActReformatState result = lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActReformatState.myself;
-			return result;
+			return lornevia.application.imaging.utilities.mprimagegenerator.MPRSeqActReformatState.myself;
 		}
 		public virtual void start(lornevia.application.imaging.utilities.mprimagegenerator.MPRSequentialActivationStrategy strategy)
 		{

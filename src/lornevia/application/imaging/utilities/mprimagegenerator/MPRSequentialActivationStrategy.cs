@@ -91,8 +91,7 @@ namespace lornevia.application
 					}
 					public virtual bool isActivated()
 					{
-						bool result = activated;
-						return result;
+						return activated;
 					}
 					public virtual void  activate()
 					{
@@ -133,8 +132,7 @@ namespace lornevia.application
 					}
 					public virtual MPRImageGenerator imageGenerator()
 					{
-						MPRImageGenerator result = generator;
-						return result;
+						return generator;
 					}
 					public virtual void  setState(MPRSeqActState newState)
 					{
@@ -167,8 +165,7 @@ namespace lornevia.application
 						{
 							complete = true;
 						}
-						bool result = complete;
-						return result;
+						return complete;
 					}
 					public virtual void  incrementCurrentIndex()
 					{
@@ -263,8 +260,7 @@ namespace lornevia.application
 								secondaryApply.setAt(DataAspect.ADDRESS, 0, "input");
 							}
 						}
-						DataNode result = image;
-						return result;
+						return image;
 					}
 					private DataNode createOutputPresentation()
 					{
@@ -273,8 +269,7 @@ namespace lornevia.application
 						// as currentImage.
 						int slice = currentIndex;
 						presentation = (DataNode) generator.getPlan().presentation(new DataPoint(slice)).copy();
-						DataNode result = presentation;
-						return result;
+						return presentation;
 					}
 					private void  opFinished()
 					{
