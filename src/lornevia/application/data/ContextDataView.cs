@@ -146,20 +146,17 @@ namespace lornevia.application.data
 		
 		public java.util.Map getViewers()
 		{
-			java.util.Map result = java.util.Collections.unmodifiableMap(viewers);
-			return result;
+			return java.util.Collections.unmodifiableMap(viewers);
 		}
 		
 		public java.util.List getWaitingImages()
 		{
-			java.util.List result = java.util.Collections.unmodifiableList(waitingImages);
-			return result;
+			return java.util.Collections.unmodifiableList(waitingImages);
 		}
 		
 		public java.util.List getAllImages()
 		{
-			java.util.List result = java.util.Collections.unmodifiableList(new java.util.ArrayList(scopeChain.getScope().content()));
-			return result;
+			return java.util.Collections.unmodifiableList(new java.util.ArrayList(scopeChain.getScope().content()));
 		}
 		
 		/// <summary>
@@ -422,8 +419,7 @@ namespace lornevia.application.data
 			{
 				return false;
 			}
-			bool result = getModel().getIntAt(DataDictionary.Attributes.enabled, 0, 0) != 0;
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.enabled, 0, 0) != 0;
 		}
 		
 		private bool dataSourcesOnly()
@@ -432,8 +428,7 @@ namespace lornevia.application.data
 			{
 				return false;
 			}
-			bool result = getModel().getIntAt(DataDictionary.Attributes.dataSourcesOnly, 0, 0) != 0;
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.dataSourcesOnly, 0, 0) != 0;
 		}
 		
 		private bool nonValidInputReset()
@@ -442,8 +437,7 @@ namespace lornevia.application.data
 			{
 				return false;
 			}
-			bool result = getModel().getIntAt(DataDictionary.Attributes.nonValidInputReset, 0, 0) != 0;
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.nonValidInputReset, 0, 0) != 0;
 		}
 		
 		/// <summary>
@@ -451,8 +445,7 @@ namespace lornevia.application.data
 		/// </summary>
 		private bool loading()
 		{
-			bool result = getProgressTotal() != 0;
-			return result;
+			return getProgressTotal() != 0;
 		}
 		
 		private bool chunkyLoading()
@@ -461,14 +454,12 @@ namespace lornevia.application.data
 			{
 				return false;
 			}
-			bool result = getModel().getIntAt(DataDictionary.Attributes.loadChunky, 0, 0) != 0;
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.loadChunky, 0, 0) != 0;
 		}
 		
 		private bool useSourceStates()
 		{
-			bool result = DataSetUtil.getBoolean(getModel(), DataDictionary.Attributes.useSourceStates, false);
-			return result;
+			return DataSetUtil.getBoolean(getModel(), DataDictionary.Attributes.useSourceStates, false);
 		}
 		
 		private int getProgress()
@@ -477,8 +468,7 @@ namespace lornevia.application.data
 			{
 				return 0;
 			}
-			int result = getModel().getIntAt(DataDictionary.Attributes.loadProgress, 0, 0);
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.loadProgress, 0, 0);
 		}
 		
 		private int getProgressTotal()
@@ -487,8 +477,7 @@ namespace lornevia.application.data
 			{
 				return 0;
 			}
-			int result = getModel().getIntAt(DataDictionary.Attributes.loadProgress, 1, 0);
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.loadProgress, 1, 0);
 		}
 		
 		private string getChunkPolicy()
@@ -503,8 +492,7 @@ namespace lornevia.application.data
 			{
 				policy = "Normal";
 			}
-			string result = policy;
-			return result;
+			return policy;
 		}
 		
 		private int getNextChunkSize()
@@ -526,8 +514,7 @@ namespace lornevia.application.data
 			{
 				size = getChunkSize();
 			}
-			int result = size;
-			return result;
+			return size;
 		}
 		
 		private int getLoadThreshold()
@@ -536,8 +523,7 @@ namespace lornevia.application.data
 			{
 				return defaultLoadThreshold;
 			}
-			int result = getModel().getIntAt(DataDictionary.Attributes.loadThreshold, 0, defaultLoadThreshold);
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.loadThreshold, 0, defaultLoadThreshold);
 		}
 		
 		private int getChunkSizeInitial()
@@ -546,8 +532,7 @@ namespace lornevia.application.data
 			{
 				return defaultChunkSizeInitial;
 			}
-			int result = getModel().getIntAt(DataDictionary.Attributes.loadChunkInitial, 0, defaultChunkSizeInitial);
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.loadChunkInitial, 0, defaultChunkSizeInitial);
 		}
 		
 		/// <summary>
@@ -574,8 +559,7 @@ namespace lornevia.application.data
 				}
 			}
 			lastChunkSize = size;
-			int result = size;
-			return result;
+			return size;
 		}
 		
 		private int getDelayInitial()
@@ -584,8 +568,7 @@ namespace lornevia.application.data
 			{
 				return defaultDelayInitial;
 			}
-			int result = getModel().getIntAt(DataDictionary.Attributes.loadDelayInitial, 0, defaultDelayInitial);
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.loadDelayInitial, 0, defaultDelayInitial);
 		}
 		
 		private int getDelay()
@@ -594,8 +577,7 @@ namespace lornevia.application.data
 			{
 				return defaultDelay;
 			}
-			int result = getModel().getIntAt(DataDictionary.Attributes.loadDelay, 0, defaultDelay);
-			return result;
+			return getModel().getIntAt(DataDictionary.Attributes.loadDelay, 0, defaultDelay);
 		}
 		
 		private string getAutoWLPolicy()
@@ -634,8 +616,7 @@ namespace lornevia.application.data
 		
 		private bool cacheStates()
 		{
-			bool result = DataSetUtil.getBoolean(getModel(), DataDictionary.Attributes.cacheStates, false);
-			return result;
+			return DataSetUtil.getBoolean(getModel(), DataDictionary.Attributes.cacheStates, false);
 		}
 		
 		private DataNode getPresentation(DataNode image)
@@ -665,8 +646,7 @@ namespace lornevia.application.data
 					stateCache.put(image, presentation);
 				}
 			}
-			DataNode result = presentation;
-			return result;
+			return presentation;
 		}
 		
 		/// <summary>
@@ -758,8 +738,7 @@ namespace lornevia.application.data
 					biggest = candidate;
 				}
 			}
-			int result = biggest;
-			return result;
+			return biggest;
 		}
 		
 		/// <summary>
@@ -780,8 +759,7 @@ namespace lornevia.application.data
 					}
 				}
 			}
-			int result = smallest;
-			return result;
+			return smallest;
 		}
 		
 		private int bisect(int low, int high)
@@ -793,20 +771,17 @@ namespace lornevia.application.data
 		
 		private static double square(double x)
 		{
-			double result = x * x;
-			return result;
+			return x * x;
 		}
 		
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator result = portal.ports();
-			return result;
+			return portal.ports();
 		}
 		
 		public virtual Port port(string name)
 		{
-			Port result = portal.port(name);
-			return result;
+			return portal.port(name);
 		}
 		
 		public virtual void addPort(Port.Definition defn)
@@ -816,8 +791,7 @@ namespace lornevia.application.data
 		
 		public virtual bool containsPort(string role)
 		{
-			bool result = portal.containsPort(role);
-			return result;
+			return portal.containsPort(role);
 		}
 		
 		/// <summary>
@@ -844,8 +818,7 @@ namespace lornevia.application.data
 		public virtual DataSet getModel()
 		{
 			Port modelPort = port("#ModelPort");
-			DataSet result = (modelPort.count() <= 0) ? null : (DataSet) modelPort.pin(0).wire();
-			return result;
+			return (modelPort.count() <= 0) ? null : (DataSet) modelPort.pin(0).wire();
 		}
 		
 		public virtual void setModel(DataSet model)

@@ -134,8 +134,7 @@ namespace lornevia.application.data
         {
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool result = true;
-                return result;
+                return true;
             }
 
             [JavaFlags(32770), EditorBrowsable(EditorBrowsableState.Never)]
@@ -843,28 +842,23 @@ namespace lornevia.application.data
             }
             public virtual string getPinName()
             {
-                string result = this.pinName;
-                return result;
+                return this.pinName;
             }
             public virtual DataView getDataView()
             {
-                DataView result = this.dv;
-                return result;
+                return this.dv;
             }
             public virtual int getOrder()
             {
-                int result = this.order;
-                return result;
+                return this.order;
             }
             public virtual List getOffsets()
             {
-                List result = this.offsets;
-                return result;
+                return this.offsets;
             }
             public virtual double getSliceGap()
             {
-                double result = this.sliceGap;
-                return result;
+                return this.sliceGap;
             }
             /// <summary>
             /// The position is the image position projected onto the normal, the cross product of
@@ -876,8 +870,7 @@ namespace lornevia.application.data
                 DataNode dataNode = this.dv.image(point);
                 ImageCalculator imageCalculator = new ImageCalculator(dataNode);
                 Vector[] array = imageCalculator.patientposition();
-                double result = array[1].vectorproduct(array[2]).scalarproduct(array[0]);
-                return result;
+                return array[1].vectorproduct(array[2]).scalarproduct(array[0]);
             }
             private void processImages()
             {

@@ -181,24 +181,19 @@ namespace lornevia.application.data {
 				logger.info((object) "PortChain Connection instantiation completed.");
 			}
 			public virtual PortChain.Connection parent() {
-				PortChain.Connection result = parentConnection;
-				return result;
+				return parentConnection;
 			}
 			public virtual Portal portal() {
-				Portal result = currentPortal;
-				return result;
+				return currentPortal;
 			}
 			public virtual string name() {
-				string result = connectionName;
-				return result;
+				return connectionName;
 			}
 			public virtual string port() {
-				string result = portName;
-				return result;
+				return portName;
 			}
 			public virtual string pin() {
-				string result = pinName;
-				return result;
+				return pinName;
 			}
 			/// <summary>
 			/// Order matters here: the old portal is unmirrored and its listener removed before the
@@ -275,8 +270,7 @@ namespace lornevia.application.data {
 				return null;
 			}
 			public virtual Iterator iterator() {
-				Iterator result = destinations.iterator();
-				return result;
+				return destinations.iterator();
 			}
 			private void disconnectDestination(PortChain.Connection destination) {
 				// A connection with a null or empty name is treated as the root and never unwires
@@ -383,8 +377,7 @@ namespace lornevia.application.data {
 			/// Accepts every candidate data set, so no nested element is filtered out of the model.
 			/// </summary>
 			public virtual bool belongs(DataSet candidate, DataSet parent) {
-				bool result = true;
-				return result;
+				return true;
 			}
 			public AcceptAllQualifier(PortChain a) {
 				chain = a;

@@ -535,14 +535,12 @@ namespace lornevia.application.data
 		
 		public virtual java.util.Iterator ports()
 		{
-			java.util.Iterator result = portal.ports();
-			return result;
+			return portal.ports();
 		}
 		
 		public virtual Port port(System.String name)
 		{
-			Port result = portal.port(name);
-			return result;
+			return portal.port(name);
 		}
 		
 		public virtual void  addPort(Port.Definition defn)
@@ -552,8 +550,7 @@ namespace lornevia.application.data
 		
 		public virtual bool containsPort(System.String role)
 		{
-			bool result = portal.containsPort(role);
-			return result;
+			return portal.containsPort(role);
 		}
 		
 		public virtual void  clear()

@@ -205,8 +205,7 @@ namespace lornevia.application.data.matchers {
 		public class IdentifierNodeFilter:DataFilterBase.Filter {
 			private DataFilterIdentifiers owner;
 			public virtual bool check(DataNode node) {
-				bool result = owner.check(node);
-				return result;
+				return owner.check(node);
 			}
 			public IdentifierNodeFilter(DataFilterIdentifiers a) {
 				owner = a;

@@ -566,8 +566,7 @@ namespace lornevia.application.data.utilities
 		{
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 			public AcceptingQualifier(AutoWL enclosing)
 			{
@@ -581,8 +580,7 @@ namespace lornevia.application.data.utilities
 		{
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
-				bool result = true;
-				return result;
+				return true;
 			}
 			public SecondAcceptingQualifier(AutoWL enclosing)
 			{
