@@ -297,8 +297,7 @@ namespace lornevia.application.plugin
                 }
             }
 
-            String[] result = (String[])resultList.toArray(ProductBasePlatform.EMPTY_STRING_LIST);
-            return result;
+            return (String[])resultList.toArray(ProductBasePlatform.EMPTY_STRING_LIST);
         }
 
         /// <summary>
@@ -333,8 +332,7 @@ namespace lornevia.application.plugin
         public override bool isWrappedProductInstalled()
         {
             File file = new File(getDirectory(), getExecutable());
-            bool result = file.exists();
-            return result;
+            return file.exists();
         }
 
         /// <summary>

@@ -211,8 +211,7 @@ namespace lornevia.application.plugin
         /// </summary>
         public virtual Logger getLogger(object client)
 		{
-			Logger result = getLogger(ObjectImpl.getClass(client).getName());
-			return result;
+			return getLogger(ObjectImpl.getClass(client).getName());
 		}
 
         /// <summary>

@@ -195,9 +195,7 @@ namespace lornevia.application.plugin
 
 		public virtual System.Boolean constructed()
 		{
-			System.Boolean result = (this.isConstructed);
-
-			return result;
+			return (this.isConstructed);
 		}
 
 		public virtual void controllerOwnerChanged()
@@ -466,9 +464,7 @@ namespace lornevia.application.plugin
 		private System.Boolean windowShouldFill()
 		{
 			int[] position = (int[])lornevia.c4.utilities.Result.resolve(this.getPosition());
-			System.Boolean result = this.parentHasControl() || position.Length < 4 || position[0] == 0 && position[1] == 0 && position[2] == 0 && position[3] == 0;
-
-			return result;
+			return this.parentHasControl() || position.Length < 4 || position[0] == 0 && position[1] == 0 && position[2] == 0 && position[3] == 0;
 		}
 
 		/// <summary>
@@ -564,16 +560,12 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public virtual lornevia.c4.AsyncResult getOwner()
 		{
-			lornevia.c4.AsyncResult result = new CompletedResult(this, lornevia.c4.utilities.WindowingUtil.windowToString(this.originalParent));
-
-			return result;
+			return new CompletedResult(this, lornevia.c4.utilities.WindowingUtil.windowToString(this.originalParent));
 		}
 
 		public virtual lornevia.c4.AsyncResult getWindow()
 		{
-			lornevia.c4.AsyncResult result = new CompletedResult(this, lornevia.c4.utilities.WindowingUtil.windowToString(this));
-
-			return result;
+			return new CompletedResult(this, lornevia.c4.utilities.WindowingUtil.windowToString(this));
 		}
 
 		/// <summary>
@@ -595,9 +587,7 @@ namespace lornevia.application.plugin
 
 		public virtual lornevia.c4.AsyncResult getDecorations()
 		{
-			lornevia.c4.AsyncResult result = new CompletedResult(this, EMPTY_STRING_LIST);
-
-			return result;
+			return new CompletedResult(this, EMPTY_STRING_LIST);
 		}
 
 		public virtual lornevia.c4.AsyncResult getState()

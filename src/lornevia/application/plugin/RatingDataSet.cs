@@ -23,46 +23,39 @@ namespace lornevia.application.plugin
         {
             // Each getter reads index 0 and falls back to a default when the field is absent:
             // "data" for the type, "patient" for granularity, -1 for the score.
-            lornevia.c4.AsyncResult result = new lornevia.c4.utilities.CompletedResult(this, dataset.getStringAt(lornevia.application.core.interfaces.Product.Model.Rating.type, 0, "data"));
-            return result;
+            return new lornevia.c4.utilities.CompletedResult(this, dataset.getStringAt(lornevia.application.core.interfaces.Product.Model.Rating.type, 0, "data"));
         }
 
         public virtual lornevia.c4.AsyncResult getIdentifier()
         {
             // Unlike the other getters, this reads the child name field and builds the result
             // without this as its source.
-            lornevia.c4.AsyncResult result = new lornevia.c4.utilities.CompletedResult((object)dataset.getStringAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, ""));
-            return result;
+            return new lornevia.c4.utilities.CompletedResult((object)dataset.getStringAt(lornevia.application.core.interfaces.Product.Model.Child.childName, 0, ""));
         }
 
         public virtual lornevia.c4.AsyncResult getScore()
         {
-            lornevia.c4.AsyncResult result = new lornevia.c4.utilities.CompletedResult(this, dataset.getIntAt(lornevia.application.core.interfaces.Product.Model.Rating.score, 0, -1));
-            return result;
+            return new lornevia.c4.utilities.CompletedResult(this, dataset.getIntAt(lornevia.application.core.interfaces.Product.Model.Rating.score, 0, -1));
         }
 
         public virtual lornevia.c4.AsyncResult getGranularity()
         {
-            lornevia.c4.AsyncResult result = new lornevia.c4.utilities.CompletedResult(this, dataset.getStringAt(lornevia.application.core.interfaces.Product.Model.Rating.granularity, 0, "patient"));
-            return result;
+            return new lornevia.c4.utilities.CompletedResult(this, dataset.getStringAt(lornevia.application.core.interfaces.Product.Model.Rating.granularity, 0, "patient"));
         }
 
         public virtual lornevia.c4.AsyncResult getAccepted()
         {
-            lornevia.c4.AsyncResult result = new lornevia.c4.utilities.CompletedResult(this, dataset.get(lornevia.application.core.interfaces.Product.Model.Rating.accepted).toArray(empty));
-            return result;
+            return new lornevia.c4.utilities.CompletedResult(this, dataset.get(lornevia.application.core.interfaces.Product.Model.Rating.accepted).toArray(empty));
         }
 
         public virtual lornevia.c4.AsyncResult getValidated()
         {
-            lornevia.c4.AsyncResult result = new lornevia.c4.utilities.CompletedResult(dataset.get(lornevia.application.core.interfaces.Product.Model.Rating.validated).toArray(empty));
-            return result;
+            return new lornevia.c4.utilities.CompletedResult(dataset.get(lornevia.application.core.interfaces.Product.Model.Rating.validated).toArray(empty));
         }
 
         public virtual lornevia.c4.AsyncResult getRejected()
         {
-            lornevia.c4.AsyncResult result = new lornevia.c4.utilities.CompletedResult(this, dataset.get(lornevia.application.core.interfaces.Product.Model.Rating.rejected).toArray(empty));
-            return result;
+            return new lornevia.c4.utilities.CompletedResult(this, dataset.get(lornevia.application.core.interfaces.Product.Model.Rating.rejected).toArray(empty));
         }
 
         public virtual lornevia.c4.AsyncResult setAccepted(string[] accepted)
@@ -89,8 +82,7 @@ namespace lornevia.application.plugin
                 }
             }
 
-            lornevia.c4.AsyncResult result = new lornevia.c4.utilities.CompletedResult(this, ok);
-            return result;
+            return new lornevia.c4.utilities.CompletedResult(this, ok);
         }
     }
 }

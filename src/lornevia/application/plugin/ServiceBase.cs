@@ -90,8 +90,7 @@ namespace lornevia.application.plugin
 			// This must come after this.host is set, because hostContextChanged reads the host
 			// field to find the new context.
 			hostContextChanged();
-			AsyncResult result = voidResult;
-			return result;
+			return voidResult;
 		}
 
 		/// <summary>
@@ -99,8 +98,7 @@ namespace lornevia.application.plugin
 		/// </summary>
 		public virtual AsyncResult getHost()
 		{
-			AsyncResult result = new lornevia.c4.utilities.CompletedResult(this, host);
-			return result;
+			return new lornevia.c4.utilities.CompletedResult(this, host);
 		}
 
 		/// <summary>
@@ -128,14 +126,12 @@ namespace lornevia.application.plugin
 			// The host attributes are copied again because clear() above removed them. Without
 			// this the local context would hold only the fixed entries until the host changed.
 			hostContextChanged();
-			AsyncResult result = voidResult;
-			return result;
+			return voidResult;
 		}
 
 		public virtual AsyncResult getContext()
 		{
-			AsyncResult result = new lornevia.c4.utilities.CompletedResult(this, context);
-			return result;
+			return new lornevia.c4.utilities.CompletedResult(this, context);
 		}
 
 		/// <summary>

@@ -36,8 +36,7 @@ namespace lornevia.application.plugin.installer
 
 		public static CatalogInstaller getInstance()
 		{
-			CatalogInstaller result = instance;
-			return result;
+			return instance;
 		}
 
 		/// <summary>

@@ -78,8 +78,7 @@ namespace lornevia.application.plugin.installer
 
         public virtual Form getDialog()
         {
-            Form result = this.dialog;
-            return result;
+            return this.dialog;
         }
 
         private void InitializeComponent()
@@ -214,8 +213,7 @@ namespace lornevia.application.plugin.installer
                 }
             }
 
-            String result = directory;
-            return result;
+            return directory;
         }
 
         private class Dialog : InstallerDialog

@@ -21,8 +21,7 @@ namespace lornevia.application.plugin.installer
 		}
 		public static lornevia.application.plugin.installer.HIPAAInstaller getInstance()
 		{
-			lornevia.application.plugin.installer.HIPAAInstaller result = lornevia.application.plugin.installer.HIPAAInstaller.instance;
-			return result;
+			return lornevia.application.plugin.installer.HIPAAInstaller.instance;
 		}
 		public override void install(lornevia.c4.Product product)
 		{
@@ -69,8 +68,7 @@ namespace lornevia.application.plugin.installer
 		{
 			// Message keys are looked up by class and file base in the locale resource manager, so
 			// the audit text follows the current locale.
-			string result = getLrmInstance().getStringResource((object)lornevia.application.plugin.installer.HIPAAInstaller.klass, lornevia.application.plugin.installer.HIPAAInstaller.fileBase, key);
-			return result;
+			return getLrmInstance().getStringResource((object)lornevia.application.plugin.installer.HIPAAInstaller.klass, lornevia.application.plugin.installer.HIPAAInstaller.fileBase, key);
 		}
 	}
 }

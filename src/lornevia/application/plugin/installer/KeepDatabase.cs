@@ -28,8 +28,7 @@ namespace lornevia.application.plugin.installer
 			{
 				lrm = (LocaleResourceManager)lornevia.core.ContextBroker.bindToObject("#LocaleResourceManager");
 			}
-			LocaleResourceManager result = lrm;
-			return result;
+			return lrm;
 		}
 
 		private static string getStringResource(string key)
@@ -57,8 +56,7 @@ namespace lornevia.application.plugin.installer
 		
 		public virtual System.Windows.Forms.Form getDialog()
 		{
-			System.Windows.Forms.Form result = this.dialog;
-			return result;
+			return this.dialog;
 		}
 		
 		private void InitializeComponent()

@@ -23,8 +23,7 @@ namespace lornevia.application.plugin.installer
 
 		public static PropertyInstaller getInstance()
 		{
-			PropertyInstaller result = instance;
-			return result;
+			return instance;
 		}
 
 		public override void install(Product product)

@@ -28,8 +28,7 @@ namespace lornevia.application.plugin.installer
 		}
 		public static lornevia.application.plugin.installer.ShortcutInstaller getInstance()
 		{
-			lornevia.application.plugin.installer.ShortcutInstaller result = lornevia.application.plugin.installer.ShortcutInstaller.instance;
-			return result;
+			return lornevia.application.plugin.installer.ShortcutInstaller.instance;
 		}
 		public override void install(lornevia.c4.Product product)
 		{
@@ -292,8 +291,7 @@ namespace lornevia.application.plugin.installer
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public virtual string getCustomizedTargetName()
 		{
-			string result = null;
-			return result;
+			return null;
 		}
 		/// <summary>
 		/// Subclasses override this; null means use the default name and version description.
@@ -301,8 +299,7 @@ namespace lornevia.application.plugin.installer
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public virtual string getCustomizedDescription()
 		{
-			string result = null;
-			return result;
+			return null;
 		}
 		/// <summary>
 		/// Subclasses override this; null means no arguments.
@@ -310,8 +307,7 @@ namespace lornevia.application.plugin.installer
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public virtual string getCustomizedArguments()
 		{
-			string result = null;
-			return result;
+			return null;
 		}
 		/// <summary>
 		/// Prefers an .ico file next to the product: "app" becomes "app.ico" and "app.png" becomes
