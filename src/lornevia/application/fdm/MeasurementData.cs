@@ -821,8 +821,7 @@ namespace lornevia.application.fdm
 			if (! maskData[p.x, p.y])
 				return false;
 			
-            bool result = segmentInsidePolygon(p1, pM, maskData) && segmentInsidePolygon(pM, p2, maskData);
-			return result;
+            return segmentInsidePolygon(p1, pM, maskData) && segmentInsidePolygon(pM, p2, maskData);
 		}
 		
 		private void  calculateMaxPerpendicular()

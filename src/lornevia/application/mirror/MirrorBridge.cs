@@ -303,8 +303,7 @@ public abstract partial class MirrorBridge : Product, Information
                 "C4_Products", products);
         }
 
-        AsyncResult result = this.m_product.uninitialize();
-        return result;
+        return this.m_product.uninitialize();
     }
 
     public virtual AsyncResult getCompanyName()

@@ -174,8 +174,7 @@ namespace lornevia.application.core.utilities
 
         public static int message( System.String text )
         {
-            int result = message( text, "" );
-            return result;
+            return message( text, "" );
         }
 
         /// <summary>
@@ -183,8 +182,7 @@ namespace lornevia.application.core.utilities
         /// </summary>
         public static int message( System.String text, System.String title)
         {
-            int result = message(text, title, MessageFlags.OK);
-            return result;
+            return message(text, title, MessageFlags.OK);
         }
         
         /// <summary>

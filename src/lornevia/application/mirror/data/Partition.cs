@@ -309,8 +309,7 @@ namespace lornevia.application.mirror.data
 		public static double getSliceLocation(DataSet image)
 		{
 			Vector[] vectors = new ImageCalculator(image).patientposition();
-			double result = vectors[1].vectorproduct(vectors[2]).scalarproduct(vectors[0]);
-			return result;
+			return vectors[1].vectorproduct(vectors[2]).scalarproduct(vectors[0]);
 		}
 
 		public static DataNode[] findLocation(java.util.HashMap imageLocations, double location)

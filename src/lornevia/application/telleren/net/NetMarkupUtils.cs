@@ -49,8 +49,7 @@ namespace lornevia.application.telleren.net
 
 			public virtual string getSeriesUid()
 			{
-				string result = this.uid;
-				return result;
+				return this.uid;
 			}
 
 			public virtual void setInstanceNumber(int instanceNumber)
@@ -60,8 +59,7 @@ namespace lornevia.application.telleren.net
 
 			public virtual int getInstanceNumber()
 			{
-				int result = this.instanceNumber;
-				return result;
+				return this.instanceNumber;
 			}
 
 			public virtual void setType(int type)
@@ -71,8 +69,7 @@ namespace lornevia.application.telleren.net
 
 			public virtual int getType()
 			{
-				int result = this.type;
-				return result;
+				return this.type;
 			}
 
 			public virtual void setLabel(string label)
@@ -82,8 +79,7 @@ namespace lornevia.application.telleren.net
 
 			public virtual string getLabel()
 			{
-				string result = this.label;
-				return result;
+				return this.label;
 			}
 
 			public virtual void setLesionNumber(int lesionNumber)
@@ -93,8 +89,7 @@ namespace lornevia.application.telleren.net
 
 			public virtual int getLesionNumber()
 			{
-				int result = this.lesionNumber;
-				return result;
+				return this.lesionNumber;
 			}
 
 			public virtual void setLayerId(string layerId)
@@ -104,8 +99,7 @@ namespace lornevia.application.telleren.net
 
 			public virtual string getLayerId()
 			{
-				string result = this.layerId;
-				return result;
+				return this.layerId;
 			}
 
 			public virtual void setId(int setId)
@@ -115,8 +109,7 @@ namespace lornevia.application.telleren.net
 
 			public virtual int getSetId()
 			{
-				int result = this.setIdentifier;
-				return result;
+				return this.setIdentifier;
 			}
 
 			public virtual void setValue(double[] value)
@@ -140,8 +133,7 @@ namespace lornevia.application.telleren.net
 
 			public virtual float[] getValue()
 			{
-				float[] result = this.value;
-				return result;
+				return this.value;
 			}
 
 			/// <summary>
@@ -152,8 +144,7 @@ namespace lornevia.application.telleren.net
 			{
 				int measurementsDecimals = ImageUtils.getMeasurementsDecimals();
 				double scale = java.lang.Math.pow(10.0, (double) measurementsDecimals);
-				double result = (double) java.lang.Math.round(measurementValue * scale) / scale;
-				return result;
+				return (double) java.lang.Math.round(measurementValue * scale) / scale;
 			}
 
 			[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -178,8 +169,7 @@ namespace lornevia.application.telleren.net
 
 		public static NetMarkupUtils.Measure measureInstance()
 		{
-			NetMarkupUtils.Measure result = new NetMarkupUtils.Measure(new NetMarkupUtils());
-			return result;
+			return new NetMarkupUtils.Measure(new NetMarkupUtils());
 		}
 
 		/// <summary>
@@ -319,8 +309,7 @@ namespace lornevia.application.telleren.net
 			// Only text before the first "@" counts as the layer name; "Target@12" gives "Target",
 			// and an id that lacks "@" or starts with it gives "".
 			int at = StringImpl.indexOf(layerId, "@");
-			string result = (at > 0) ? StringImpl.substring(layerId, 0, at) : "";
-			return result;
+			return (at > 0) ? StringImpl.substring(layerId, 0, at) : "";
 		}
 
 		/// <summary>

@@ -90,8 +90,7 @@ namespace lornevia.application.mirror.data.comparators
             // a signed position along the image normal. For example, with the second and third
             // vectors (1,0,0) and (0,1,0), the normal is (0,0,1), so a first vector of (5,7,-30)
             // yields -30.
-            double result = vArray[1].vectorproduct(vArray[2]).scalarproduct(vArray[0]);
-            return result;
+            return vArray[1].vectorproduct(vArray[2]).scalarproduct(vArray[0]);
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -85,8 +85,7 @@ namespace lornevia.application.mirror.data.comparators
             lornevia.toolkit.utility.Vector[] vArray = imageCalc.patientposition();
             // This is the same signed distance along the normal that ComparatorLocation uses, so
             // both classes order unequal positions identically.
-            double result = vArray[1].vectorproduct(vArray[2]).scalarproduct(vArray[0]);
-            return result;
+            return vArray[1].vectorproduct(vArray[2]).scalarproduct(vArray[0]);
         }
 
         [com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]

@@ -231,8 +231,7 @@ namespace lornevia.application.mirror.ui.isocontourcontrol
     public virtual double getDefaultPercentage() {
 
       // The default is 0.8 when no preference is stored, shown as 80 on the slider.
-      double result = Preference.getDouble(java.lang.Class.FromType(typeof(IsocontourHotSpot)), "IsocontourDensityFactor", 0.8);
-      return result;
+      return Preference.getDouble(java.lang.Class.FromType(typeof(IsocontourHotSpot)), "IsocontourDensityFactor", 0.8);
     }
 
     public virtual void

@@ -109,8 +109,7 @@ namespace lornevia.application.mirror.ui.reportpage
 
         public virtual bool containsPort(String role)
         {
-            bool c = this.core.containsPort(role);
-            return c;
+            return this.core.containsPort(role);
             
         }
 

@@ -855,8 +855,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			DataNode sourceSeriesFromImage = DataModelUtil.getSourceSeriesFromImage(dataNode);
 			LinkInfo linkInfo = (LinkInfo)sourceSeriesFromImage.getAspect(this, 6);
 			double imageLocation = linkInfo.getImageLocation(dataNode);
-			double result = imageLocation;
-			return result;
+			return imageLocation;
 		}
 
 		/// <summary>

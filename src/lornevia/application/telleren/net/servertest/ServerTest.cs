@@ -829,8 +829,7 @@ namespace lornevia.application.telleren.net.servertest
 
 			public static java.lang.Class klass()
 			{
-				java.lang.Class c = java.lang.Class.FromType(typeof(Infoset));
-				return c;
+				return java.lang.Class.FromType(typeof(Infoset));
 			}
 
 			public static void init()

@@ -248,8 +248,7 @@ namespace lornevia.application.telleren.net.ui.contourcontrols
         /// </summary>
         override public bool allowPropagation(DataSet graphic)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         /// <summary>

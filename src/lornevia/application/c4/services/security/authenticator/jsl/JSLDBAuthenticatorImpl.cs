@@ -22,8 +22,7 @@ namespace lornevia.application.c4.services.security.authenticator.jsl
 		}
 		public virtual System.Object MemberwiseClone()
 		{
-			System.Object o = null;
-			return o;
+			return null;
 		}
 		public override System.String ToString()
 		{

@@ -25,8 +25,7 @@ namespace lornevia.application.c4.services.security.authenticator.jsl
 		}
 		public virtual System.Object MemberwiseClone()
 		{
-			System.Object o = null;
-			return o;
+			return null;
 		}
 		public override System.String ToString()
 		{
@@ -41,8 +40,7 @@ namespace lornevia.application.c4.services.security.authenticator.jsl
 		}
 		public override System.Object get_SamlToken()
 		{
-			System.Object o = m_SamlToken;
-			return o;
+			return m_SamlToken;
 		}
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/Exception;")]
 		public override void load_SamlTokenXmlString(System.String xmlString)
