@@ -22,10 +22,7 @@ namespace java.nio.charset
 
 		public override System.String ToString()
 		{
-			System.String result;
-			result = ObjectImpl.jloToString(this);
-
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 
 		public override bool Equals(System.Object o)
@@ -50,12 +47,9 @@ namespace java.nio.charset
 
 		virtual public System.String name()
 		{
-			System.String result;
 			// The returned name is the Encoding's WebName, which may differ in form from the name
 			// passed to forName.
-			result = this.encoding.WebName;
-
-			return result;
+			return this.encoding.WebName;
 		}
 
 		public static Charset forName(System.String name)

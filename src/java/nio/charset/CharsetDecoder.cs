@@ -83,10 +83,7 @@ namespace java.nio.charset
 
 		public override System.String ToString()
 		{
-			System.String result;
-			result = ObjectImpl.jloToString(this);
-
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 
 		private java.nio.charset.Charset ownerCharset;

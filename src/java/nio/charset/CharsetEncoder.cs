@@ -59,11 +59,7 @@ namespace java.nio.charset
 				outlen = this.encoder.GetBytes(chars, 0, available, tmpout, 0, true);
 			}
 
-			ByteBuffer result;
-
-			result = ByteBuffer.wrap(ByteArray.convert(tmpout, 0, outlen));
-
-			return result;
+			return ByteBuffer.wrap(ByteArray.convert(tmpout, 0, outlen));
 		}
 
 		/// <summary>
@@ -84,10 +80,7 @@ namespace java.nio.charset
 
 		public override System.String ToString()
 		{
-			System.String result;
-			result = ObjectImpl.jloToString(this);
-
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 
 		private Charset ownerCharset;

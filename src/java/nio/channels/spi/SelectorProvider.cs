@@ -24,10 +24,7 @@ namespace java.nio.channels.spi
 
 		public override System.String ToString()
 		{
-			System.String result;
-			result = ObjectImpl.jloToString(this);
-
-			return result;
+			return ObjectImpl.jloToString(this);
 		}
 
 		/// <summary>
