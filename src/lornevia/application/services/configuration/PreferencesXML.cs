@@ -327,20 +327,12 @@ namespace lornevia.application.services.configuration
 
         private static XPath.Element getChildPreference(XPath.Element parent, string name)
         {
-            XPath.Element preference;
-
-            preference = getChild(parent, name, PREFERENCE_NODE_TYPE);
-
-            return preference;
+            return getChild(parent, name, PREFERENCE_NODE_TYPE);
         }
 
         private static XPath.Element getChildSetting(XPath.Element parent, string name)
         {
-            XPath.Element preference;
-
-            preference = getChild(parent, name, SETTING_NODE_TYPE);
-
-            return preference;
+            return getChild(parent, name, SETTING_NODE_TYPE);
         }
 
         /// <summary>
@@ -382,11 +374,7 @@ namespace lornevia.application.services.configuration
 
         private static XPath.Element createChildPreference(XPath.Element parent, string name)
         {
-            XPath.Element preference;
-
-            preference = createChild(parent, name, PREFERENCE_NODE_TYPE);
-
-            return preference;
+            return createChild(parent, name, PREFERENCE_NODE_TYPE);
         }
 
         /// <summary>
@@ -555,20 +543,12 @@ namespace lornevia.application.services.configuration
 
         private static string[] getChildPreferenceNames(XPath.Element parent)
         {
-            string[] children;
-
-            children = getChildNames(parent, PREFERENCE_NODE_TYPE);
-
-            return children;
+            return getChildNames(parent, PREFERENCE_NODE_TYPE);
         }
 
         private static string[] getChildSettingNames(XPath.Element parent)
         {
-            string[] children;
-
-            children = getChildNames(parent, SETTING_NODE_TYPE);
-
-            return children;
+            return getChildNames(parent, SETTING_NODE_TYPE);
         }
 
         /// <summary>

@@ -44,21 +44,15 @@ namespace lornevia.application.services.logger {
         /// Returns the shared static root, which can be null until it is assigned.
         /// </summary>
         public static lornevia.application.core.interfaces.Logger getRootLoggerInstance() {
-            lornevia.application.core.interfaces.Logger logger;
-            logger = root;
-            return logger;
+            return root;
         }
 
         public virtual lornevia.application.core.interfaces.Logger getRootLogger() {
-            lornevia.application.core.interfaces.Logger logger;
-            logger = root;
-            return logger;
+            return root;
         }
 
         public virtual lornevia.application.core.interfaces.Logger getLogger(object client) {
-            lornevia.application.core.interfaces.Logger logger;
-            logger = getLogger(com.ms.vjsharp.lang.ObjectImpl.getClass(client).getName());
-            return logger;
+            return getLogger(com.ms.vjsharp.lang.ObjectImpl.getClass(client).getName());
         }
 
         public virtual void addHandler(lornevia.application.core.interfaces.Logger.Handler handler) {
@@ -185,9 +179,7 @@ namespace lornevia.application.services.logger {
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string text;
-            text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return text;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
         /// <summary>
@@ -275,9 +267,7 @@ namespace lornevia.application.services.logger {
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string text;
-                text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
     }

@@ -43,9 +43,7 @@ namespace lornevia.application.services.servicemgr {
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string text;
-                text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 
             [com.ms.vjsharp.cor.JavaFlags(57)]
@@ -72,9 +70,7 @@ namespace lornevia.application.services.servicemgr {
 
                 [com.ms.vjsharp.cor.JavaFlags(4227073)]
                 public override string ToString() {
-                    string text;
-                    text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                    return text;
+                    return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
                 }
             }
         }
@@ -103,9 +99,7 @@ namespace lornevia.application.services.servicemgr {
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string text;
-                text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
     }

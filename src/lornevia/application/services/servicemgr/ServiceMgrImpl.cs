@@ -30,15 +30,11 @@ namespace lornevia.application.services.servicemgr {
         }
 
         public virtual java.util.Iterator ports() {
-            java.util.Iterator result;
-            result = portal.ports();
-            return result;
+            return portal.ports();
         }
 
         public virtual lornevia.core.Port port(string name) {
-            lornevia.core.Port result;
-            result = portal.port(name);
-            return result;
+            return portal.port(name);
         }
 
         public virtual void addPort(lornevia.core.Port.Definition defn) {
@@ -46,9 +42,7 @@ namespace lornevia.application.services.servicemgr {
         }
 
         public virtual bool containsPort(string role) {
-            bool result;
-            result = portal.containsPort(role);
-            return result;
+            return portal.containsPort(role);
         }
 
         public virtual void clear() {
@@ -102,9 +96,7 @@ namespace lornevia.application.services.servicemgr {
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override string ToString() {
-            string text;
-            text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return text;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
 
         [com.ms.vjsharp.cor.JavaFlags(32)]
@@ -151,9 +143,7 @@ namespace lornevia.application.services.servicemgr {
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string text;
-                text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -166,9 +156,7 @@ namespace lornevia.application.services.servicemgr {
             private ServiceMgrImpl owner;
 
             public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent) {
-                bool result;
-                result = true;
-                return result;
+                return true;
             }
 
             public AnyDataQualifier(ServiceMgrImpl owner) {
@@ -186,9 +174,7 @@ namespace lornevia.application.services.servicemgr {
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string text;
-                text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -222,9 +208,7 @@ namespace lornevia.application.services.servicemgr {
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override string ToString() {
-                string text;
-                text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return text;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
     }
