@@ -49,10 +49,7 @@ namespace lornevia.application.mirror
 		
 		public override System.String getCustomizedArguments()
 		{
-			System.String natural_path;
-			natural_path = null;
-
-			return natural_path;
+			return null;
 		}
 		
 		private System.String getCustomer()

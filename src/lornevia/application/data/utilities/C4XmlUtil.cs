@@ -44,9 +44,7 @@ namespace lornevia.application.data.utilities {
         /// Shorthand that marks every file with the level "IMAGE".
         /// </summary>
         public static System.String createDicomXmlString(System.String[] files) {
-            System.String encodedXml;
-            encodedXml = C4XmlUtil.createDicomXmlString(files, "IMAGE");
-            return encodedXml;
+            return C4XmlUtil.createDicomXmlString(files, "IMAGE");
         } //method createDicomXmlString
         
         /// <summary>
@@ -66,9 +64,7 @@ namespace lornevia.application.data.utilities {
         /// Parses starting at offset 0 of the XML string.
         /// </summary>
         public static lornevia.data.DataReference[] getURIs(System.String xml) {
-            lornevia.data.DataReference[] uris;
-            uris = C4XmlUtil.getURIs(xml, 0);
-            return uris;
+            return C4XmlUtil.getURIs(xml, 0);
         } //method getURIs
         
         /// <summary>

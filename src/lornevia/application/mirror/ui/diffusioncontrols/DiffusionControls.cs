@@ -93,9 +93,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 			
 			public static java.lang.Class klass()
 			{
-				java.lang.Class _gen_result;
-				_gen_result = java.lang.Class.FromType(typeof(DiffusionControls.Infoset));
-				return _gen_result;
+				return java.lang.Class.FromType(typeof(DiffusionControls.Infoset));
 			}
 			
 			/// <summary>
@@ -104,9 +102,7 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 			/// </summary>
 			public static int tag(string name)
 			{
-				int _gen_result;
-				_gen_result = instance.getAttributeDefinition(name).getTag();
-				return _gen_result;
+				return instance.getAttributeDefinition(name).getTag();
 			}
 			public Infoset()
 			{

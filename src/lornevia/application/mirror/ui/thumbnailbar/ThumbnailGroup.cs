@@ -21,18 +21,14 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         }
         
         public virtual lornevia.data.model.DataSet getCriteria() {
-            lornevia.data.model.DataSet criteriaCopy;
             // Returns a copy, so callers cannot change the criteria this group was built with.
-            criteriaCopy = ((lornevia.data.model.DataSet)(this.criteria.copy()));
-            return criteriaCopy;
+            return ((lornevia.data.model.DataSet)(this.criteria.copy()));
         }
         
         public virtual java.util.List getThumbnails() {
-            java.util.List thumbnailsList;
             // The view is read-only but live: it reflects later adds, removes and re-sorts, and
             // calls that try to change it throw.
-            thumbnailsList = java.util.Collections.unmodifiableList(this.thumbnails);
-            return thumbnailsList;
+            return java.util.Collections.unmodifiableList(this.thumbnails);
         }
         
         public virtual Thumbnail getThumbnail(lornevia.data.DataSource images) {

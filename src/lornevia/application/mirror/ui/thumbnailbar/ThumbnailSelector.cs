@@ -33,9 +33,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         }
         
         public virtual java.util.Iterator ports() {
-            java.util.Iterator iterator;
-            iterator = this.portal.ports();
-            return iterator;
+            return this.portal.ports();
         }
         
         public virtual lornevia.core.Port port(string name) {
@@ -49,9 +47,7 @@ namespace lornevia.application.mirror.ui.thumbnailbar {
         }
         
         public virtual bool containsPort(string role) {
-            bool contains;
-            contains = this.portal.containsPort(role);
-            return contains;
+            return this.portal.containsPort(role);
         }
         
         public virtual void clear() {
