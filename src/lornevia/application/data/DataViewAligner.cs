@@ -152,14 +152,12 @@ namespace lornevia.application.data
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -183,14 +181,12 @@ namespace lornevia.application.data
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -226,14 +222,12 @@ namespace lornevia.application.data
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -260,14 +254,12 @@ namespace lornevia.application.data
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -306,14 +298,12 @@ namespace lornevia.application.data
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -351,14 +341,12 @@ namespace lornevia.application.data
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
 
             [JavaInterfaces("1;java/lang/Runnable;"), JavaFlags(32), InnerAttribute]
@@ -386,14 +374,12 @@ namespace lornevia.application.data
                 public virtual object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object obj = base.MemberwiseClone();
-                    return obj;
+                    return base.MemberwiseClone();
                 }
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string text = ObjectImpl.jloToString(this);
-                    return text;
+                    return ObjectImpl.jloToString(this);
                 }
             }
         }
@@ -807,8 +793,7 @@ namespace lornevia.application.data
         public override object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            object obj = base.MemberwiseClone();
-            return obj;
+            return base.MemberwiseClone();
         }
         
         /// <summary>
@@ -935,14 +920,12 @@ namespace lornevia.application.data
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
 
             /// <summary>
@@ -970,14 +953,12 @@ namespace lornevia.application.data
                 public object MemberwiseClone()
                 {
                     ObjectImpl.clone(this);
-                    object obj = base.MemberwiseClone();
-                    return obj;
+                    return base.MemberwiseClone();
                 }
                 [JavaFlags(4227073)]
                 public override string ToString()
                 {
-                    string text = ObjectImpl.jloToString(this);
-                    return text;
+                    return ObjectImpl.jloToString(this);
                 }
             }
         }

@@ -175,14 +175,12 @@ namespace lornevia.application.data.matchers
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            object obj = base.MemberwiseClone();
-            return obj;
+            return base.MemberwiseClone();
         }
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            string text = ObjectImpl.jloToString(this);
-            return text;
+            return ObjectImpl.jloToString(this);
         }
         [JavaInterface, JavaFlags(1548)]
         public interface Filter
@@ -213,14 +211,12 @@ namespace lornevia.application.data.matchers
             public object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
         }
     }

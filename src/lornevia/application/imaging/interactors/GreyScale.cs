@@ -221,8 +221,7 @@ public class GreyScale : KernelInteractor
 	public override DataSet complete(DataSet model) 
 	{
 		GreyScale p_this = this; 
-		DataSet r_result = p_this.sync(KernelInteractorExt.complete(model, graft));
-		return r_result;
+		return p_this.sync(KernelInteractorExt.complete(model, graft));
 	}
 	private DataSet sync(DataSet model) 
 	{
@@ -260,8 +259,7 @@ public class GreyScale : KernelInteractor
 			widthDecrWheelStep=tempSet.getIntAt(Model.Mode.wheelStep,0,5);
 		}
 		
-		DataSet r_result = model;
-		return r_result;
+		return model;
 	}
 
     public virtual void setupPresentationAspects()

@@ -43,15 +43,13 @@ namespace lornevia.application.imaging.interactors
             public new virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str = ObjectImpl.jloToString(this);
-                return str;
+                return ObjectImpl.jloToString(this);
             }
         }
 		
@@ -82,15 +80,13 @@ namespace lornevia.application.imaging.interactors
             public new virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str = ObjectImpl.jloToString(this);
-                return str;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -120,15 +116,13 @@ namespace lornevia.application.imaging.interactors
             public new virtual Object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                Object obj = base.MemberwiseClone();
-                return obj;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string str = ObjectImpl.jloToString(this);
-                return str;
+                return ObjectImpl.jloToString(this);
             }
         }
 

@@ -924,8 +924,7 @@ namespace lornevia.application.imaging.interactors
 
             override public String ToString()
             {
-                String s = ObjectImpl.jloToString(this);
-                return s;
+                return ObjectImpl.jloToString(this);
             }
 
         }

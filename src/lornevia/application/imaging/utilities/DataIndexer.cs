@@ -390,15 +390,13 @@ namespace lornevia.application.imaging.utilities
         public virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            object clone = base.MemberwiseClone();
-            return clone;
+            return base.MemberwiseClone();
         }
 
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            string text = ObjectImpl.jloToString(this);
-            return text;
+            return ObjectImpl.jloToString(this);
         }
 
         [InnerAttribute]
@@ -476,15 +474,13 @@ namespace lornevia.application.imaging.utilities
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object clone = base.MemberwiseClone();
-                return clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -520,15 +516,13 @@ namespace lornevia.application.imaging.utilities
             public virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object clone = base.MemberwiseClone();
-                return clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string text = ObjectImpl.jloToString(this);
-                return text;
+                return ObjectImpl.jloToString(this);
             }
         }
 

@@ -748,8 +748,7 @@ namespace lornevia.application.imaging.utilities
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String res = ObjectImpl.jloToString(this);
-                return res;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -969,8 +968,7 @@ namespace lornevia.application.imaging.utilities
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
             public override System.String ToString()
             {
-                System.String res = ObjectImpl.jloToString(this);
-                return res;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -1045,8 +1043,7 @@ namespace lornevia.application.imaging.utilities
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override System.String ToString()
         {
-            System.String res = ObjectImpl.jloToString(this);
-            return res;
+            return ObjectImpl.jloToString(this);
         }
     }
 }

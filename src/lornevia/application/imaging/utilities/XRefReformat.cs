@@ -421,8 +421,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -447,8 +446,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -471,8 +469,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -497,8 +494,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -553,8 +549,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -585,8 +580,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -737,8 +731,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -778,8 +771,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -821,8 +813,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -910,8 +901,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -981,8 +971,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1045,8 +1034,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1092,8 +1080,7 @@ namespace lornevia.application.imaging.utilities
 
 			public override string ToString()
 			{
-				string s = ObjectImpl.jloToString(this);
-				return s;
+				return ObjectImpl.jloToString(this);
 			}
 		}
 

@@ -57,8 +57,7 @@ namespace lornevia.application.imaging.viewpage
             public System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object clone = base.MemberwiseClone();
-                return clone;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -139,8 +138,7 @@ namespace lornevia.application.imaging.viewpage
             public virtual System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object clone = base.MemberwiseClone();
-                return clone;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -183,8 +181,7 @@ namespace lornevia.application.imaging.viewpage
             public virtual System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object clone = base.MemberwiseClone();
-                return clone;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -273,8 +270,7 @@ namespace lornevia.application.imaging.viewpage
             public virtual System.Object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                System.Object clone = base.MemberwiseClone();
-                return clone;
+                return base.MemberwiseClone();
             }
 
             [com.ms.vjsharp.cor.JavaFlags(4227073)]
@@ -1181,15 +1177,13 @@ namespace lornevia.application.imaging.viewpage
         public virtual System.Object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            System.Object clone = base.MemberwiseClone();
-            return clone;
+            return base.MemberwiseClone();
         }
 
         [com.ms.vjsharp.cor.JavaFlags(4227073)]
         public override System.String ToString()
         {
-            System.String text = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-            return text;
+            return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
         }
     }
 }

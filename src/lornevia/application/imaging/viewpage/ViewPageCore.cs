@@ -704,8 +704,7 @@ namespace lornevia.application.imaging.viewpage
         public override object MemberwiseClone()
         {
             com.ms.vjsharp.lang.ObjectImpl.clone(this);
-            object val = base.MemberwiseClone();
-            return val;
+            return base.MemberwiseClone();
         }
 
         [JavaInterfaces("1;lornevia/core/Portal+Listener;")]
@@ -749,15 +748,13 @@ namespace lornevia.application.imaging.viewpage
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object val = base.MemberwiseClone();
-                return val;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(0x408001)]
             public override string ToString()
             {
-                string val = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return val;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
         }
 
@@ -792,15 +789,13 @@ namespace lornevia.application.imaging.viewpage
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object val = base.MemberwiseClone();
-                return val;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(0x408001)]
             public override string ToString()
             {
-                string val = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return val;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 		}
 
@@ -861,15 +856,13 @@ namespace lornevia.application.imaging.viewpage
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object val = base.MemberwiseClone();
-                return val;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(0x408001)]
             public override string ToString()
             {
-                string val = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return val;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 		}
 
@@ -904,15 +897,13 @@ namespace lornevia.application.imaging.viewpage
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object val = base.MemberwiseClone();
-                return val;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(0x408001)]
             public override string ToString()
             {
-                string val = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return val;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 		}
 
@@ -956,15 +947,13 @@ namespace lornevia.application.imaging.viewpage
             public virtual object MemberwiseClone()
             {
                 com.ms.vjsharp.lang.ObjectImpl.clone(this);
-                object val = base.MemberwiseClone();
-                return val;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(0x408001)]
             public override string ToString()
             {
-                string val = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-                return val;
+                return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
             }
 		}
 	}

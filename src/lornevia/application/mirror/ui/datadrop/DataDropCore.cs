@@ -313,8 +313,7 @@ namespace lornevia.application.mirror.ui.datadrop
 		public new object MemberwiseClone()
 		{
 			com.ms.vjsharp.lang.ObjectImpl.clone(this);
-			object _gen_result = base.MemberwiseClone();
-			return _gen_result;
+			return base.MemberwiseClone();
 		}
 		
 		[com.ms.vjsharp.cor.JavaFlags(4)]

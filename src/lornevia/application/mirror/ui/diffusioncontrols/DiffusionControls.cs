@@ -68,14 +68,12 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 			public new object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object _gen_result = base.MemberwiseClone();
-				return _gen_result;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string _gen_result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return _gen_result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		
@@ -112,14 +110,12 @@ namespace lornevia.application.mirror.ui.diffusioncontrols
 			public new object MemberwiseClone()
 			{
 				com.ms.vjsharp.lang.ObjectImpl.clone(this);
-				object _gen_result = base.MemberwiseClone();
-				return _gen_result;
+				return base.MemberwiseClone();
 			}
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override string ToString()
 			{
-				string _gen_result = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return _gen_result;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 		

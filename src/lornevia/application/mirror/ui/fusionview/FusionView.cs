@@ -727,15 +727,13 @@ namespace lornevia.application.mirror.ui.fusionview
         public new virtual object MemberwiseClone()
         {
             ObjectImpl.clone(this);
-            object var_clone = base.MemberwiseClone();
-            return var_clone;
+            return base.MemberwiseClone();
         }
 
         [JavaFlags(4227073)]
         public override string ToString()
         {
-            string var_string = ObjectImpl.jloToString(this);
-            return var_string;
+            return ObjectImpl.jloToString(this);
         }
 
         /********************************************************************
@@ -770,15 +768,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
         
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -814,15 +810,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
         
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -861,15 +855,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -909,15 +901,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -954,15 +944,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -1002,15 +990,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -1053,15 +1039,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -1099,15 +1083,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -1153,15 +1135,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
 
@@ -1211,15 +1191,13 @@ namespace lornevia.application.mirror.ui.fusionview
             public new virtual object MemberwiseClone()
             {
                 ObjectImpl.clone(this);
-                object var_clone = base.MemberwiseClone();
-                return var_clone;
+                return base.MemberwiseClone();
             }
 
             [JavaFlags(4227073)]
             public override string ToString()
             {
-                string var_string = ObjectImpl.jloToString(this);
-                return var_string;
+                return ObjectImpl.jloToString(this);
             }
         }
     }

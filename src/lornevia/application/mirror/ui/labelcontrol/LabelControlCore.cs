@@ -128,8 +128,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 		[com.ms.vjsharp.cor.JavaFlags(4227073)]
 		public override String ToString()
 		{
-			String string1 = ObjectImpl.jloToString(this);
-			return string1;
+			return ObjectImpl.jloToString(this);
 		}
 
 		private LabelControlUI ui;
@@ -196,8 +195,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String string1 = ObjectImpl.jloToString(this);
-				return string1;
+				return ObjectImpl.jloToString(this);
 			}
 		} // End of LabelControlCore.ModelPortListener
 
@@ -237,8 +235,7 @@ namespace lornevia.application.mirror.ui.labelcontrol
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String string1 = ObjectImpl.jloToString(this);
-				return string1;
+				return ObjectImpl.jloToString(this);
 			}
 		} // End of LabelControlCore.ModelQualifier
 

@@ -466,14 +466,12 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		public virtual Iterator ports()
 		{
-			Iterator _return = portal.ports();
-			return _return;
+			return portal.ports();
 		}
 		
 		public virtual Port port(String name)
 		{
-			Port _return = portal.port(name);
-			return _return;
+			return portal.port(name);
 		}
 		
 		public virtual void  addPort(Port.Definition defn)
@@ -483,8 +481,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		public virtual bool containsPort(String role)
 		{
-			bool _return = portal.containsPort(role);
-			return _return;
+			return portal.containsPort(role);
 		}
 		
 		public virtual void  clear()
@@ -505,8 +502,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		public virtual DataSet getModel()
 		{
 			Port modelPort = port("#ModelPort");
-			DataSet _return = (modelPort.count() <= 0)?null:(DataSet) modelPort.pin(0).wire();
-			return _return;
+			return (modelPort.count() <= 0)?null:(DataSet) modelPort.pin(0).wire();
 		}
 		
 		public virtual void  setModel(DataSet model)
@@ -532,8 +528,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		public virtual bool getShowFunctionalData()
 		{
-			bool _return = m_showFunctionalData;
-			return _return;
+			return m_showFunctionalData;
 		}
 		
 		public virtual void  setShowFunctionalData(bool showFunctionalData)
@@ -543,20 +538,17 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		public virtual bool getOverlaysEnabled()
 		{
-			bool _return = m_overlaysEnabled;
-			return _return;
+			return m_overlaysEnabled;
 		}
 		
 		public virtual bool getOverlaysDisplayed()
 		{
-			bool _return = m_displayOverlays;
-			return _return;
+			return m_displayOverlays;
 		}
 		
 		public virtual bool getFDMEnabled()
 		{
-			bool _return = true;
-			return _return;
+			return true;
 		}
 		
 		private DataSet getVolumeImage()
@@ -2027,8 +2019,7 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 			
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool _return = true;
-				return _return;
+				return true;
 			}
 		}
 		

@@ -176,8 +176,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -224,8 +223,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -278,8 +276,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -1063,8 +1060,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 		[JavaFlags(4227073)]
 		public override System.String ToString()
 		{
-			System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-			return s;
+			return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 		}
 
 		[JavaFlags(32)]
@@ -1100,8 +1096,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1154,8 +1149,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1198,8 +1192,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1258,8 +1251,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1306,8 +1298,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1353,8 +1344,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -1424,8 +1414,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -1555,8 +1544,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1594,8 +1582,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1664,8 +1651,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1798,8 +1784,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -1926,8 +1911,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 
 		}
@@ -2001,8 +1985,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 
@@ -2067,8 +2050,7 @@ namespace lornevia.application.mirror.ui.syncscroller
 			[JavaFlags(4227073)]
 			public override System.String ToString()
 			{
-				System.String s = com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
-				return s;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString(this);
 			}
 		}
 	}
