@@ -31,13 +31,12 @@ namespace lornevia.application.imaging.interactors {
         /// </summary>
         public virtual void attached(lornevia.core.Pin pin) {
             
-            CPIDispAreaUpdater e = this;
             if (((object)pin.port().actor is lornevia.imaging.viewer.Viewer)) {
                 lornevia.imaging.viewer.Viewer a = (lornevia.imaging.viewer.Viewer)((object)pin.port().actor);
                 lornevia.imaging.viewer.events.ActivationListener b = new CPIDispAreaUpdater.ViewerActivationListener(this);
                 this.viewerActivationListenerMap.put(a, b);
                 a.addListener(b);
-                e.updateAndWatchAllPins(a);
+                this.updateAndWatchAllPins(a);
                 // The port listener is added after existing pins are processed, so a pin is not
                 // set up twice, once by the initial pass and once by a connect event.
                 CPIDispAreaUpdater.ViewerPortListener c = new CPIDispAreaUpdater.ViewerPortListener(this, a);
@@ -88,33 +87,30 @@ namespace lornevia.application.imaging.interactors {
         /// </summary>
         private void onActivationChanged(lornevia.imaging.viewer.events.ActivationEvent e) {
             
-            CPIDispAreaUpdater f = this;
             if (e.isReset()) {
-                f.updateAllPins(e.viewer());
+                this.updateAllPins(e.viewer());
             }
             else {
                 Collection a = e.activations();
                 Iterator b = a.iterator();
                 while (b.hasNext()) {
                     lornevia.imaging.viewer.Viewer.Activation c = (lornevia.imaging.viewer.Viewer.Activation) b.next();
-                    f.updatePresentationState(c.cell(), c.pin(), ((lornevia.data.DataView) c.pin().wire()).presentation(c.point()));
+                    this.updatePresentationState(c.cell(), c.pin(), ((lornevia.data.DataView) c.pin().wire()).presentation(c.point()));
                 }
             }
         }
         
         private void updateAndWatchAllPins(lornevia.imaging.viewer.Viewer viewer) {
             
-            CPIDispAreaUpdater c = this;
             List a = viewer.port("#DataPort").pins();
             Iterator b = a.iterator();
             while (b.hasNext()) {
-                c.updateAndWatchAllPresentationStates(viewer, (lornevia.core.Pin) b.next());
+                this.updateAndWatchAllPresentationStates(viewer, (lornevia.core.Pin) b.next());
             }
         }
         
         private void updateAndWatchAllPresentationStates(lornevia.imaging.viewer.Viewer viewer, lornevia.core.Pin pin) {
             
-            CPIDispAreaUpdater x = this;
             List a = new ArrayList();
             List b = new ArrayList();
             lornevia.data.DataView c = (lornevia.data.DataView) pin.wire();
@@ -141,7 +137,7 @@ namespace lornevia.application.imaging.interactors {
                     continue;
                 }
                 lornevia.data.model.DataNode p = ((lornevia.data.DataView) o.pin().wire()).presentation(o.point());
-                x.updateAndWatchPresentationState(o.cell(), o.pin(), p);
+                this.updateAndWatchPresentationState(o.cell(), o.pin(), p);
                 // The activation's point is removed from a list that holds only pins, so this call
                 // finds nothing to remove; only the presentation list shrinks, and the two lists
                 // can fall out of step after this loop.
@@ -158,7 +154,7 @@ namespace lornevia.application.imaging.interactors {
             // Stopping when either list runs out keeps the pairing from reading past the shorter
             // list.
             while (t.hasNext() && v.hasNext()) {
-                x.updateAndWatchPresentationState(s, (lornevia.core.Pin) t.next(), (lornevia.data.model.DataNode) v.next());
+                this.updateAndWatchPresentationState(s, (lornevia.core.Pin) t.next(), (lornevia.data.model.DataNode) v.next());
             }
             // The data view listener is registered last, so presentations added later are caught
             // while existing ones have already been handled above.
@@ -169,8 +165,7 @@ namespace lornevia.application.imaging.interactors {
         
         private void updateAndWatchPresentationState(lornevia.imaging.viewer.Viewer.Cell cell, lornevia.core.Pin pin, lornevia.data.model.DataNode ps) {
             
-            CPIDispAreaUpdater f = this;
-            f.updatePresentationState(cell, pin, ps);
+            this.updatePresentationState(cell, pin, ps);
             // The per-pin list records every watched item, so the item listeners can be found and
             // removed when the pin or viewer goes away.
             List a = (List) this.pinDADSListMap.get(pin);
@@ -199,17 +194,15 @@ namespace lornevia.application.imaging.interactors {
         /// </summary>
         private void updateAllPins(lornevia.imaging.viewer.Viewer viewer) {
             
-            CPIDispAreaUpdater c = this;
             List a = viewer.port("#DataPort").pins();
             Iterator b = a.iterator();
             while (b.hasNext()) {
-                c.updateAllPresentationStates(viewer, (lornevia.core.Pin) b.next());
+                this.updateAllPresentationStates(viewer, (lornevia.core.Pin) b.next());
             }
         }
         
         private void updateAllPresentationStates(lornevia.imaging.viewer.Viewer viewer, lornevia.core.Pin pin) {
             
-            CPIDispAreaUpdater w = this;
             List a = new ArrayList();
             List b = new ArrayList();
             lornevia.data.DataView c = (lornevia.data.DataView) pin.wire();
@@ -229,7 +222,7 @@ namespace lornevia.application.imaging.interactors {
             while (m.hasNext()) {
                 lornevia.imaging.viewer.Viewer.Activation o = (lornevia.imaging.viewer.Viewer.Activation) m.next();
                 lornevia.data.model.DataNode p = ((lornevia.data.DataView) o.pin().wire()).presentation(o.point());
-                w.updatePresentationState(o.cell(), o.pin(), p);
+                this.updatePresentationState(o.cell(), o.pin(), p);
                 a.remove(o.point());
                 b.remove(p);
             }
@@ -237,7 +230,7 @@ namespace lornevia.application.imaging.interactors {
             Iterator t = a.iterator();
             Iterator v = b.iterator();
             while (t.hasNext() && v.hasNext()) {
-                w.updatePresentationState(s, (lornevia.core.Pin) t.next(), (lornevia.data.model.DataNode) v.next());
+                this.updatePresentationState(s, (lornevia.core.Pin) t.next(), (lornevia.data.model.DataNode) v.next());
             }
         }
         

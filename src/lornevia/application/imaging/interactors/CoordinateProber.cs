@@ -32,13 +32,12 @@ namespace lornevia.application.imaging.interactors {
         }
 
         public override void attached(lornevia.core.Pin pin) {
-            CoordinateProber coordinateProber = this;
             base.attached(pin);
             if (pin.port().actor is lornevia.imaging.viewer.Viewer) {
                 lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer)pin.port().actor;
                 // Records the current data-view pin right away, because the listener added below
                 // only fires on later changes.
-                coordinateProber.getPin(viewer);
+                this.getPin(viewer);
                 // Takes the first renderer data set in the viewer's model; a null entry skips
                 // tracking, so that viewer never gets model-change updates.
                 lornevia.data.model.DataSet dataSet = (lornevia.data.model.DataSet)viewer.getModel().select(".//viewer:Renderer")[0];
@@ -80,7 +79,6 @@ namespace lornevia.application.imaging.interactors {
         }
 
         private void onModelChanged(lornevia.data.model.DataDomainSentry sender, lornevia.data.model.StateChangeEvent e) {
-            CoordinateProber coordinateProber = this;
             for (int i = 0; i < e.size(); i++) {
                 lornevia.data.model.StateChange stateChange = e.get(i);
                 // Only a change to the renderer's 1074221570 attribute matters here; that same
@@ -103,7 +101,7 @@ namespace lornevia.application.imaging.interactors {
                             found = true;
                         }
                     }
-                    coordinateProber.getPin(viewer);
+                    this.getPin(viewer);
                 }
             }
         }

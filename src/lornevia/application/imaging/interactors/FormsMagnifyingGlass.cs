@@ -46,8 +46,7 @@ namespace lornevia.application.imaging.interactors
 		/// Recentre the viewer on a screen point (<code>x,y</code>).
     private void recentreGlass(Point screenPt)
     {
-		FormsMagnifyingGlass fmg = this;
-		System.Drawing.Size size = fmg.Size;
+		System.Drawing.Size size = this.Size;
 		// Subtracts half the glass size so the glass is centred on the pointer; for a 200x100
 		// glass at screen (500,400) the corner is (400,350) before conversion to client
 		// coordinates.
@@ -62,18 +61,17 @@ namespace lornevia.application.imaging.interactors
         }
         else
         {
-            corner = fmg.PointToClient(
+            corner = this.PointToClient(
                 new System.Drawing.Point(delta.x, delta.y));
         }
-            fmg.Location = corner;
+            this.Location = corner;
     }
 
 		/** Resize the viewer to a client (<code>width,height</code>). */
     private void resizeGlass(Dimension dimension)
     {
-		FormsMagnifyingGlass fmg = this;
 		System.Drawing.Size size = new System.Drawing.Size(dimension.width, dimension.height);
-		fmg.ClientSize = size;
+		this.ClientSize = size;
     }
 
 	#region Windows UI code
@@ -105,14 +103,13 @@ namespace lornevia.application.imaging.interactors
     {
 		// The region clips the control to an ellipse inside its client area, which makes the glass
 		// look round.
-		FormsMagnifyingGlass fmg = this;
 		
 	        if (!applyRegion)
 	            return;
 
 		System.Drawing.Drawing2D.GraphicsPath gPath = 
 			new System.Drawing.Drawing2D.GraphicsPath();
-		System.Drawing.Rectangle rect = fmg.ClientRectangle;
+		System.Drawing.Rectangle rect = this.ClientRectangle;
 	        // A hidden glass gets an empty ellipse, so no part of it shows or takes clicks.
 	        if (!core.getGlassVisible())
 	        {
@@ -121,7 +118,7 @@ namespace lornevia.application.imaging.interactors
 	        }
 	        gPath.AddEllipse(rect);
 		System.Drawing.Region activeregion = new System.Drawing.Region(gPath);
-		fmg.Region = activeregion;
+		this.Region = activeregion;
     }
 
 	

@@ -49,8 +49,7 @@ namespace lornevia.application.imaging.interactors
     public override DataSet complete(DataSet model)
     {
 
-      Fusion f = this;
-      DataSet dset = f.sync(KernelInteractorExt.complete(model, graft));
+      DataSet dset = this.sync(KernelInteractorExt.complete(model, graft));
       return dset;
     }
 
@@ -100,7 +99,6 @@ namespace lornevia.application.imaging.interactors
 
     public override bool action(String mode, String phase)
     {
-		Fusion fusion = this;
 		Event evt = getEvent();
 		if (evt == null)
 			return false;
@@ -118,8 +116,8 @@ namespace lornevia.application.imaging.interactors
 			double step = cellHeight / (double) mouseSensitivity;
 			if (StringImpl.equalsIgnoreCase(phase, "#start"))
 			{
-				fusion.getAlphaParameter();
-				fusionValue = fusion.getFusionValue();
+				this.getAlphaParameter();
+				fusionValue = this.getFusionValue();
 				// A value outside [0,1], including -1 when no alpha parameter was found, turns the
 				// interactor off for this gesture.
 				if (fusionValue < 0.0 || fusionValue > 1.0)
@@ -142,7 +140,7 @@ namespace lornevia.application.imaging.interactors
 					if (newValue != fusionValue)
 					{
 						fusionValue = newValue;
-						fusion.setFusionValue(newValue);
+						this.setFusionValue(newValue);
 					}
 				} else
 				if (((MouseEvent) evt).getType() == 5)
@@ -170,7 +168,7 @@ namespace lornevia.application.imaging.interactors
 						if (newValue != fusionValue)
 						{
 							fusionValue = newValue;
-							fusion.setFusionValue(newValue);
+							this.setFusionValue(newValue);
 						}
 					}
 				}

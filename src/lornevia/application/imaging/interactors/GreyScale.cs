@@ -220,8 +220,7 @@ public class GreyScale : KernelInteractor
 
 	public override DataSet complete(DataSet model) 
 	{
-		GreyScale p_this = this; 
-		return p_this.sync(KernelInteractorExt.complete(model, graft));
+		return sync(KernelInteractorExt.complete(model, graft));
 	}
 	private DataSet sync(DataSet model) 
 	{

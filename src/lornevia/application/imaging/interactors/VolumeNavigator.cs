@@ -178,7 +178,6 @@ namespace lornevia.application.imaging.interactors
 		/// </summary>
 		public virtual void turn(Point currentPoint, Point lastPoint)
 		{
-			VolumeNavigator volumeNavigator = this;
 			if (basePlane == null)
 			{
 			}
@@ -186,7 +185,7 @@ namespace lornevia.application.imaging.interactors
 			{
 				bool flag = false;
 				int num = 0;
-				object[] transformations = volumeNavigator.getTransformations();
+				object[] transformations = this.getTransformations();
 				flag = ((Boolean)transformations[0]).booleanValue();
 				num = ((Integer)transformations[1]).intValue();
 				double num2 = -(currentPoint.x - lastPoint.x);

@@ -80,7 +80,6 @@ namespace lornevia.application.imaging.interactors{
 		/// <summary> Performs the manipulation. </summary>
 		[com.ms.vjsharp.cor.JavaFlags(4)]
 		public override bool action(System.String mode, System.String phase) {
-			VolumePanRotate enclosingInstance = this;
 			lornevia.imaging.viewer.events.Event evt = getEvent();
 			lornevia.imaging.viewer.Viewer.Cell cell;
 			lornevia.imaging.viewer.events.MouseEvent mouseEvent;
@@ -99,7 +98,7 @@ namespace lornevia.application.imaging.interactors{
                         // Every drag starts by caching the source plane's origin, up vector and
                         // normal. Rotate and pan both work from these cached values, so a
                         // "#continue" without a prior "#start" uses zero vectors.
-                        enclosingInstance.getSourceBaseplaneParams();
+                        this.getSourceBaseplaneParams();
 						if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, sModeRotate)) {
 							lastX = point.x;
 							lastY = point.y;
@@ -111,17 +110,17 @@ namespace lornevia.application.imaging.interactors{
 						if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, sModeRotate)) {
 							// Intermediate moves update only this image; the update policy is
 							// applied just once, on "#stop".
-							enclosingInstance.rotate(point.x, point.y, false);
+							this.rotate(point.x, point.y, false);
 						}
 						if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, sModePan)) {
-							enclosingInstance.pan(mousePoint, false);
+							this.pan(mousePoint, false);
 						}
 					} else if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(phase, "#stop")) {
 						if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, sModeRotate)) {
-							enclosingInstance.rotate(point.x, point.y, true);
+							this.rotate(point.x, point.y, true);
 						}
 						if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(mode, sModePan)) {
-							enclosingInstance.pan(mousePoint, true);
+							this.pan(mousePoint, true);
 						}
 					}
 				}
@@ -233,7 +232,6 @@ namespace lornevia.application.imaging.interactors{
 		/// </summary>
 		private void pan(java.awt.geom.Point2D.Float currentPoint, bool usePolicy)
 		{
-			VolumePanRotate enclosingInstance = this;
 			java.awt.geom.Point2D.Float mousemovement = new java.awt.geom.Point2D.Float(lastMousePoint.x - currentPoint.x, lastMousePoint.y - currentPoint.y);
 
 			//--- calculate displacement in Image space and transform it to Patient space
@@ -249,7 +247,7 @@ namespace lornevia.application.imaging.interactors{
 			basePlane.set((int) RENDER3D_ORIGIN, Vector.toArray(newOrigin));
 
 			if (usePolicy) {
-				java.util.Iterator iter = enclosingInstance.getMatchingBaseplanes().iterator();
+				java.util.Iterator iter = this.getMatchingBaseplanes().iterator();
 				while (iter.hasNext()) {
 					lornevia.data.model.DataSet matchingBaseplane = (DataSet) iter.next();
 					matchingBaseplane.beginUpdate();
@@ -266,29 +264,28 @@ namespace lornevia.application.imaging.interactors{
 		/// </summary>
 		private java.util.List getMatchingBaseplanes()
 		{			
-			VolumePanRotate enclosingInstance = this;
-			System.String updatePolicy = enclosingInstance.policy();
+			System.String updatePolicy = this.policy();
 			
 			java.util.List otherBaseplanes = new java.util.ArrayList();
 
 			//--- the source image's modality
-			System.String modality = enclosingInstance.getModality(image());
+			System.String modality = this.getModality(image());
 
 			//--- the source image's series view
-			lornevia.data.DataView sourceView = enclosingInstance.getSourceDataView(image());
+			lornevia.data.DataView sourceView = this.getSourceDataView(image());
 
 			if (!(com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(updatePolicy, UpdatePolicy.Individual))) {
-				java.util.Iterator viewerIterator = enclosingInstance.containers.iterator();
+				java.util.Iterator viewerIterator = this.containers.iterator();
 				while (viewerIterator.hasNext()) {
 					lornevia.imaging.viewer.Viewer viewer = (lornevia.imaging.viewer.Viewer) viewerIterator.next();
 
 					//--- Look for other unfused viewers of the same type
-					if (viewer != enclosingInstance.getViewer() && VolumePanRotate.getViewerType(enclosingInstance.getViewer()) == VolumePanRotate.getViewerType(viewer) && !(VolumePanRotate.isFused(viewer))) {
-						lornevia.data.model.DataNode[] images = enclosingInstance.getImages(viewer);
+					if (viewer != this.getViewer() && VolumePanRotate.getViewerType(this.getViewer()) == VolumePanRotate.getViewerType(viewer) && !(VolumePanRotate.isFused(viewer))) {
+						lornevia.data.model.DataNode[] images = this.getImages(viewer);
 						for (int index = 0; index < images.Length; index++) {
 							lornevia.data.model.DataNode viewerImage = images[index];
-							if (viewerImage != null && viewerImage != enclosingInstance.image()) {
-								if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(updatePolicy, UpdatePolicy.Series) && sourceView == enclosingInstance.getSourceDataView(viewerImage) || com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(updatePolicy, UpdatePolicy.Modality) && com.ms.vjsharp.lang.StringImpl.equals(modality, enclosingInstance.getModality(viewerImage))) {
+							if (viewerImage != null && viewerImage != this.image()) {
+								if (com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(updatePolicy, UpdatePolicy.Series) && sourceView == this.getSourceDataView(viewerImage) || com.ms.vjsharp.lang.StringImpl.equalsIgnoreCase(updatePolicy, UpdatePolicy.Modality) && com.ms.vjsharp.lang.StringImpl.equals(modality, this.getModality(viewerImage))) {
 									lornevia.data.model.DataSet matchingBaseplane = lornevia.application.data.utilities.Render3dModel.getBasePlane(viewerImage);
 									otherBaseplanes.add(matchingBaseplane);
 								}

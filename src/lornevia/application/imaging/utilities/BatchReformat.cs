@@ -291,21 +291,19 @@ namespace lornevia.application.imaging.utilities {
         /// </summary>
         public virtual void attached(Pin pin)
         {
-            BatchReformat ThisObject = this;
             Portal a = pin.port().actor;
             if (a is lornevia.imaging.viewer.Viewer)
             {
-                ThisObject.addViewer((lornevia.imaging.viewer.Viewer) a);
+                this.addViewer((lornevia.imaging.viewer.Viewer) a);
             }
         }
         
         public virtual void detached(Pin pin)
         {
-            BatchReformat ThisObject = this;
             Portal a = pin.port().actor;
             if (a is lornevia.imaging.viewer.Viewer)
             {
-                ThisObject.removeViewer((lornevia.imaging.viewer.Viewer) a);
+                this.removeViewer((lornevia.imaging.viewer.Viewer) a);
             }
         }
         

@@ -31,7 +31,6 @@ namespace lornevia.application.imaging.utilities
 		public virtual System.String format(lornevia.data.model.DataSet line, lornevia.data.ArgumentResolver[] args, 
 			lornevia.imaging.viewer.Viewer.Activation activation)
 		{
-			CompressionEvaluator _local = this;
 			System.String label = "";
 			if (args.Length >= 1)
 			{
@@ -61,31 +60,31 @@ namespace lornevia.application.imaging.utilities
 				// Priority with the preference off: transfer syntax, then the lossy flag, then
 				// image comments. With it on, derivation description comes before transfer syntax.
 				if (!CompressionEvaluator.getUseDerivationDescription())
-					label = _local.getLabelFromTransferSyntax(image, line, tsda[0]);
-				compressionRatioStr = _local.getCompressionRatio(image);
+					label = this.getLabelFromTransferSyntax(image, line, tsda[0]);
+				compressionRatioStr = this.getCompressionRatio(image);
 				// A label found from transfer syntax with no stored ratio still gets a "Ratio =
 				// Unknown" suffix; labels found by the later fallbacks get no such default.
 				if (label.Length > 0 && compressionRatioStr.Length == 0)
 					compressionRatioStr = " (" + CompressionEvaluator.getStringResource("Ratio") + " = " + CompressionEvaluator.getStringResource
 						("Unknown") + ")";
 				if (label.Length == 0)
-					label = _local.getLabelFromLossyImageCompression(image);
+					label = this.getLabelFromLossyImageCompression(image);
 				if (CompressionEvaluator.getUseDerivationDescription())
 				{
 					if (label.Length == 0)
 					{
-						label = _local.getLabelFromDerivationDescription(image);
+						label = this.getLabelFromDerivationDescription(image);
 						// A description containing ':' is taken to carry its own ratio, so the
 						// separately computed suffix is dropped to avoid showing it twice.
 						if (label.IndexOf(':') >= 0)
 							compressionRatioStr = "";
 					}
 					if (label.Length == 0)
-						label = _local.getLabelFromTransferSyntax(image, line, tsda[0]);
+						label = this.getLabelFromTransferSyntax(image, line, tsda[0]);
 				}
 				if (label.Length == 0)
 				{
-					label = _local.getLabelFromImageComments(image);
+					label = this.getLabelFromImageComments(image);
 					if (label.IndexOf(':') >= 0)
 						compressionRatioStr = "";
 				}
@@ -109,9 +108,8 @@ namespace lornevia.application.imaging.utilities
 		private System.String getLabelFromTransferSyntax(lornevia.data.model.DataSet image, lornevia.data.model.DataSet
 			 line, lornevia.data.model.DataAttribute tsda)
 		{
-			CompressionEvaluator _local = this;
 			System.String label = "";
-			lornevia.data.model.Bulk payload = _local.getBulk(image);
+			lornevia.data.model.Bulk payload = this.getBulk(image);
 			System.String transferSyntax = image.getStringAt(131088, 0, null);
 			// Only consults the bulk payload when the data set's own value has no known name,
 			// which includes an uncompressed syntax whose name is empty.
@@ -131,9 +129,9 @@ namespace lornevia.application.imaging.utilities
 				// For .91 the derivation description is preferred, since it may state the actual
 				// ratio; it can return empty.
 				if ("1.2.840.10008.1.2.4.91".Equals(transferSyntax))
-					label = _local.getLabelFromDerivationDescription(image);
+					label = this.getLabelFromDerivationDescription(image);
 				else if ("1.2.840.10008.1.2.4.90".Equals(transferSyntax) && payload is lornevia.data.ProgressiveBulk
-					 && !_local.isProgressiveBulkComplete((lornevia.data.ProgressiveBulk)payload))
+					 && !this.isProgressiveBulkComplete((lornevia.data.ProgressiveBulk)payload))
 					label = transferSyntaxNames.lookup("1.2.840.10008.1.2.4.91");
 				else
 					label = transferSyntaxNames.lookup(transferSyntax);
@@ -206,7 +204,6 @@ namespace lornevia.application.imaging.utilities
 		}
 		private System.String getCompressionRatio(lornevia.data.model.DataSet image)
 		{
-			CompressionEvaluator _local = this;
 			System.String ratio = "";
 			System.String srcRatio = " (" + CompressionEvaluator.getStringResource("Ratio") + " = ";
 			if (image.contains(2629906))
@@ -234,7 +231,7 @@ namespace lornevia.application.imaging.utilities
 				System.String derivationDesc = image.getStringAt(532753, 0, null);
 				if (derivationDesc != null && derivationDesc.Length > 0 && derivationDesc.IndexOf(':') >= 0)
 				{
-					System.String[] desc = _local.splitString(derivationDesc, ' ');
+					System.String[] desc = this.splitString(derivationDesc, ' ');
 					int i;
 					for (i = 0; i < desc.Length; i++)
 					{
@@ -323,8 +320,7 @@ namespace lornevia.application.imaging.utilities
 			[JavaFlags(2)]// public
 			public TransferSyntaxNames()
 			{
-				TransferSyntaxNames _local = this;
-				_local.names = new System.String[0];
+				this.names = new System.String[0];
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			public virtual System.String lookup(System.String ts)

@@ -84,9 +84,8 @@ namespace lornevia.application.imaging.utilities
         /// </summary>
         public virtual void addListener(ChangeListener listener)
         {
-            DataIndexer dataIndexer = this;
             this.listener = listener;
-            sentry.setDataSet(dataIndexer.getModel());
+            sentry.setDataSet(this.getModel());
             sentry.addListener(indexerListener);
             return;
         }
@@ -119,14 +118,13 @@ namespace lornevia.application.imaging.utilities
         /// </summary>
         public virtual DataSet controlIndexer()
         {
-            DataIndexer dataIndexer = this;
             DataSet dataSet = null;
 
             DataSet indexing;
 
-            if (dataIndexer.getModel() != null)
+            if (this.getModel() != null)
             {
-                indexing = (DataSet)dataIndexer.getModel().
+                indexing = (DataSet)this.getModel().
                     getAt(MODEL_INDEXING, 0);
 
                 if (indexing != null
@@ -149,7 +147,6 @@ namespace lornevia.application.imaging.utilities
         /// </summary>
         private DataSet[] activeIndexers()
         {
-            DataIndexer dataIndexer = this;
             DataSet[] result;
 
             DataSet indexing;
@@ -158,9 +155,9 @@ namespace lornevia.application.imaging.utilities
             int index, count;
             DataSet[] empty;
 
-            if (dataIndexer.getModel() != null)
+            if (this.getModel() != null)
             {
-                indexing = (DataSet)dataIndexer.getModel().
+                indexing = (DataSet)this.getModel().
                     getAt(MODEL_INDEXING, 0);
 
                 // This assumes the model holds a MODEL_INDEXING data set with an active list whose
@@ -173,7 +170,7 @@ namespace lornevia.application.imaging.utilities
 
                 for (index = 0; index < indexers.Length; index++)
                 {
-                    indexers[index] = dataIndexer.indexer(pins[index]);
+                    indexers[index] = this.indexer(pins[index]);
                 }
 
                 // When no pin is active, the control indexer alone counts as active, so offset
@@ -206,16 +203,15 @@ namespace lornevia.application.imaging.utilities
         /// </summary>
         private DataSet indexer(String pin)
         {
-            DataIndexer dataIndexer = this;
 
             DataSet indexing;
             SequenceAttribute indexers;
             int index;
             DataSet candidate;
 
-            if (dataIndexer.getModel() != null)
+            if (this.getModel() != null)
             {
-                indexing = (DataSet)dataIndexer.getModel().getAt(MODEL_INDEXING, 0);
+                indexing = (DataSet)this.getModel().getAt(MODEL_INDEXING, 0);
                 indexers = (SequenceAttribute)indexing.get(MODEL_INDEXING_INDEXERS);
 
                 if (indexers != null)
@@ -239,8 +235,7 @@ namespace lornevia.application.imaging.utilities
 
         public virtual int getNumPoints()
         {
-            DataIndexer dataIndexer = this;
-            DataSet[] indexers = dataIndexer.activeIndexers();
+            DataSet[] indexers = this.activeIndexers();
             int maxPoints = 0;
             int index;
 
@@ -265,8 +260,7 @@ namespace lornevia.application.imaging.utilities
         /// </summary>
         public virtual int getNumPoints(String pin)
         {
-            DataIndexer dataIndexer = this;
-            DataSet pinIndexer = dataIndexer.indexer(pin);
+            DataSet pinIndexer = this.indexer(pin);
             int numPoints;
 
             if (pinIndexer == null)
@@ -306,8 +300,7 @@ namespace lornevia.application.imaging.utilities
         /// </summary>
         public virtual int getOffset(String pin)
         {
-            DataIndexer dataIndexer = this;
-            DataSet pinIndexer = dataIndexer.indexer(pin);
+            DataSet pinIndexer = this.indexer(pin);
             int offset;
 
             if (pinIndexer == null)
@@ -328,8 +321,7 @@ namespace lornevia.application.imaging.utilities
         /// </summary>
         public virtual void setOffset(int offset)
         {
-            DataIndexer dataIndexer = this;
-            DataSet control = dataIndexer.controlIndexer();
+            DataSet control = this.controlIndexer();
 
             if (control != null)
             {
@@ -339,7 +331,7 @@ namespace lornevia.application.imaging.utilities
                 // their distance from it. Example: control 10 to 15 gives delta 5, and an indexer
                 // at 3 moves to 8.
                 int delta = offset - oldOffset;
-                DataSet[] indexers = dataIndexer.activeIndexers();
+                DataSet[] indexers = this.activeIndexers();
                 int index;
 
                 for (index = 0; index < indexers.Length; index++)
@@ -369,8 +361,7 @@ namespace lornevia.application.imaging.utilities
         /// </summary>
         public virtual void setOffset(String pin, int offset)
         {
-            DataIndexer dataIndexer = this;
-            DataSet pinIndexer = dataIndexer.indexer(pin);
+            DataSet pinIndexer = this.indexer(pin);
 
             if (pinIndexer != null)
             {

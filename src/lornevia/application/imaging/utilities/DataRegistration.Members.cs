@@ -1223,14 +1223,13 @@ namespace lornevia.application.imaging.utilities {
                 if (stackCenterVector == null) {
                     int i = imageNode.getIntAt(2621456, 0, 0) - 1;
                     l = imageNode.getIntAt(2621457, 0, 0) - 1;
-                    DataRegistration.Member2d y = this;
                     double[] z = new double[3];
                     // The raster size pairs column spacing with columns and row spacing with rows.
                     // The z size is 0 because one image is flat.
                     z[0] = l * f[0];
                     z[1] = i * f[1];
                     z[2] = 0;
-                    y.rasterSizeArray = z;
+                    this.rasterSizeArray = z;
                     stackCenterVector = registration2d.calculateCenter(this);
                 }
                 m = a.reference();
@@ -1275,9 +1274,8 @@ namespace lornevia.application.imaging.utilities {
                             if (stackCenterVector == null) {
                                 int rows = imageNode.getIntAt(2621456, 0, 0) - 1;
                                 int columns = imageNode.getIntAt(2621457, 0, 0) - 1;
-                                DataRegistration.Member2d ar = this;
                                 double[] size = new double[] {(columns * spacing2[0]), (rows * spacing2[1]), 0};
-                                ar.rasterSizeArray = size;
+                                this.rasterSizeArray = size;
                                 stackCenterVector = registration2d.calculateCenter(this);
                             }
                             if (stackCenterVector != null) {
@@ -1344,8 +1342,6 @@ namespace lornevia.application.imaging.utilities {
             public override bool checkImage() {
                 bool a;
                 if (base.checkImage()) {
-                    DataRegistration.Member2d b = this;
-                    DataRegistration.Member2d c = this;
                     int e;
                     // The presentation's displayed area is shared with the scopes only while a
                     // presentation is bound. Otherwise it is removed from them.
@@ -1355,7 +1351,7 @@ namespace lornevia.application.imaging.utilities {
                     else {
                         e = 1;
                     }
-                    b.listenToDA(c, e != 0);
+                    this.listenToDA(this, e != 0);
                     a = true;
                 }
                 else {

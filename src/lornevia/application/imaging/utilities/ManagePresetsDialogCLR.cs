@@ -97,13 +97,12 @@ namespace lornevia.application.imaging.utilities
 
 		public ManagePresetsDialogCLR()
 		{
-			ManagePresetsDialogCLR mpd = this;
 			// core is created first because updatePresets reads the modality from core.
 			this.core = new ManagePresetsDialogCore(this);
 			//
 			// This call is required by the Windows Form Designer.
 			//
-			mpd.InitializeComponent();
+			this.InitializeComponent();
 
 			// The list box must exist first, so this runs after InitializeComponent.
 			updatePresets();
@@ -199,7 +198,6 @@ namespace lornevia.application.imaging.utilities
 
 		public virtual void updatePresets() 
 		{
-			ManagePresetsDialogCLR mpdclr = this;
 
 			// null means no presets; the list is just emptied.
 			String[] ps = getWLPresets();
@@ -209,7 +207,7 @@ namespace lornevia.application.imaging.utilities
 				presetListBox.Items.AddRange(ps);
 			}
 			
-			mpdclr.updateButtonStates();
+			this.updateButtonStates();
 		}
 
 		public virtual string[] getWLPresets()
@@ -238,8 +236,7 @@ namespace lornevia.application.imaging.utilities
 
 		private void presetListBox_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			ManagePresetsDialogCLR mpdclr = this;
-			mpdclr.updateButtonStates();
+			this.updateButtonStates();
 		}
 
 		private void newButton_Click(object sender, System.EventArgs e)
@@ -255,9 +252,8 @@ namespace lornevia.application.imaging.utilities
 
 		private void closeButton_Click(object sender, System.EventArgs e)
 		{
-			ManagePresetsDialogCLR mpdclr = this;
 
-			mpdclr.Close();
+			this.Close();
 		}
 
 		private void editButton_Click(object sender, System.EventArgs e)

@@ -251,7 +251,6 @@ namespace lornevia.application.imaging.utilities
 
 			public Worker(Measure measure, int serial, lornevia.data.model.DataSet image, lornevia.data.model.DataSet presentation, lornevia.data.model.DataSet graphic, lornevia.data.model.DataSet measurementText, lornevia.toolkit.utility.Vector location, bool secondLine, int unitColWidth, string units, double scaleValue, int [] measColumns) 
 			{
-				Worker outer = this;
 				if (measure == null) ObjectImpl.getClass(measure);
 				this.measure = measure;
 				logger.debug("Instantiate Worker, serial number = " + StringImpl.valueOf(serial));
@@ -283,14 +282,13 @@ namespace lornevia.application.imaging.utilities
 
 				// All measurements run here, while the Worker is built, so they use the data as it
 				// stood when update was called.
-				outer.init(serial);
+				this.init(serial);
 			}
 
 			private void init(int serial)
 			{
 				logger.debug("Init Worker, serial number = " + StringImpl.valueOf(serial));
 				sequence = serial;
-				Worker outer = this;
 
 				// One result slot per metric. When the first metric is PIXELVALUE only slot 0 is
 				// filled and the loop stops, so the other slots stay null.
@@ -305,7 +303,7 @@ namespace lornevia.application.imaging.utilities
 						results[0] = measure.measurer.pixelValue(image,com.ms.vjsharp.util.Utilities.doubleToInt(this.location.y()),com.ms.vjsharp.util.Utilities.doubleToInt(this.location.x()),null);
 						break;
 					}
-					results[i] = outer.getResult(measure.metrics[i], (frame==null) ? image : frame);
+					results[i] = this.getResult(measure.metrics[i], (frame==null) ? image : frame);
 				}
 			}
 
@@ -481,9 +479,8 @@ namespace lornevia.application.imaging.utilities
 			/// </summary>
 			public virtual void updateOutput(System.String measurements)
 			{
-				Worker outer = this;
 
-				if(outer.isStale(this.sequence))
+				if(this.isStale(this.sequence))
 				{
 					return;
 				}

@@ -129,22 +129,20 @@ namespace lornevia.application.imaging.utilities
 		/// <summary>Callback on viewer Attached to Viewer.</summary>
 		public virtual void attached(Pin pin)
 		{
-			XRefReformat dc = this;
 			Portal viewer = pin.port().actor;
 			if (viewer is Viewer)
 			{
-				dc.addViewer((Viewer)viewer);
+				this.addViewer((Viewer)viewer);
 			}
 		}
 
 		/// <summary>Callback on viewer Detached from Viewer.</summary>
 		public virtual void detached(Pin pin)
 		{
-			XRefReformat dc = this;
 			Portal viewer = pin.port().actor;
 			if (viewer is Viewer)
 			{
-				dc.removeViewer((Viewer)viewer);
+				this.removeViewer((Viewer)viewer);
 			}
 		}
 

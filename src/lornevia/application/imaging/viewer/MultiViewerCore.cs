@@ -221,7 +221,6 @@ namespace lornevia.application.imaging.viewer
             /// <summary> Attaches a wire for the specified pin to the viewer named by the pin's index prefix.</summary>
             public override void connected(Pin pin)
             {
-                DelimitedPortListener __global_this = this;
 
                 // A pin with no dot, or with the dot first, gives -1, and getViewer then returns
                 // null, so the pin is dropped.
@@ -234,7 +233,7 @@ namespace lornevia.application.imaging.viewer
 
                 // Example: pin "2.left" goes to viewer 2 as pin "left".
                 int offset = StringImpl.indexOf(pin.name(), MultiViewerCore.DelimitedPortListener.DELIMITER);
-                viewer.port(__global_this.portName()).connect(StringImpl.substring(pin.name(), offset + 1), (object) pin.wire());
+                viewer.port(this.portName()).connect(StringImpl.substring(pin.name(), offset + 1), (object) pin.wire());
             }
 
         #endregion
@@ -242,7 +241,6 @@ namespace lornevia.application.imaging.viewer
             /// <summary> Disconnects a wire for the specified pin from the viewer named by the pin's index prefix.</summary>
             public override void disconnected(Pin pin)
             {
-                DelimitedPortListener __global_this = this;
 
                 int index = getIndexFromPin(pin);
 
@@ -250,7 +248,7 @@ namespace lornevia.application.imaging.viewer
 
                 if (viewer == null)
                     return ;
-                viewer.port(__global_this.portName()).disconnect((object) pin.wire());
+                viewer.port(this.portName()).disconnect((object) pin.wire());
             }
 
         #endregion
@@ -258,7 +256,6 @@ namespace lornevia.application.imaging.viewer
             /// <summary> Attaches wires for all pins addressed to the specified viewer.</summary>
             public override void connectAllPins(Viewer viewer)
             {
-                DelimitedPortListener __global_this = this;
 
                 List pins = enclosingInstance.port(portName()).pins();
                 Iterator iter = pins.iterator();
@@ -266,12 +263,12 @@ namespace lornevia.application.imaging.viewer
                 while (iter.hasNext())
                 {
                     Pin pin = (Pin) iter.next();
-                    int index = __global_this.getIndexFromPin(pin);
+                    int index = this.getIndexFromPin(pin);
                     // Pins for other viewers or with no valid index prefix are skipped.
                     if (viewer != enclosingInstance.getViewer(index))
                         continue;
                     int i = StringImpl.indexOf(pin.name(), ".");
-                    viewer.port(__global_this.portName()).connect(StringImpl.substring(pin.name(), i + 1), (object) pin.wire());
+                    viewer.port(this.portName()).connect(StringImpl.substring(pin.name(), i + 1), (object) pin.wire());
                 }
             }
 

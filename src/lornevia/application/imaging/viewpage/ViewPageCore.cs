@@ -82,8 +82,7 @@ namespace lornevia.application.imaging.viewpage
 		/// </summary>
 		public virtual void makeTopLeftViewportCurrent()
 		{
-			ViewPageCore this_ = this;
-			lornevia.imaging.viewer.Viewer topLeftViewer = this_.getTopLeftViewer();
+			lornevia.imaging.viewer.Viewer topLeftViewer = this.getTopLeftViewer();
 			if (topLeftViewer != null)
 			{
 				topLeftViewer.cell(0).focus();
@@ -97,16 +96,15 @@ namespace lornevia.application.imaging.viewpage
 		/// </summary>
 		private void updateSelectedPage()
 		{
-			ViewPageCore this_ = this;
 			ProtocolPage pageToSelect = null;
 			if (this.getModel() != null)
 			{
 				string protocol = this.getModel().getStringAt(ViewPage.Model.protocol, 0, "");
 				if (!String.Equals(protocol, ""))
 				{
-					if (!this_.hasProtocol(protocol))
+					if (!this.hasProtocol(protocol))
 					{
-						string[] protocols = this_.getProtocolNames();
+						string[] protocols = this.getProtocolNames();
 						if (protocols.Length > 0)
 						{
 							// When the list is empty, the unknown name stays and no page is
@@ -135,7 +133,7 @@ namespace lornevia.application.imaging.viewpage
 					// The old page is deactivated and, in lazy mode, its building paused before
 					// the new page resumes, so only the shown page builds.
 					this.currentPage.deactivate();
-					if (this_.lazy())
+					if (this.lazy())
 					{
 						this.currentPage.pauseConstruction();
 					}
@@ -143,7 +141,7 @@ namespace lornevia.application.imaging.viewpage
 				this.currentPage = pageToSelect;
 				if (this.currentPage != null)
 				{
-					if (this_.lazy())
+					if (this.lazy())
 					{
 						this.currentPage.resumeConstruction();
 					}
@@ -154,7 +152,7 @@ namespace lornevia.application.imaging.viewpage
 					objects = this.currentPage.getObjects();
 					viewables = this.currentPage.getViewables();
 				}
-				this_.ui.selectPage(page);
+				this.ui.selectPage(page);
 				// Model values are written only when they differ, to avoid raising change events
 				// that would re-enter this class.
 				if (this.getModel() != null)
@@ -169,10 +167,10 @@ namespace lornevia.application.imaging.viewpage
 					}
 				}
 				// Ports are republished after the UI switch; a null map clears the port.
-				this_.updateMap(this.objectsPortKey, objects);
-				this_.updateMap(this.viewablesPortKey, viewables);
-				this_.updateViewer();
-				this_.setPageConstruction();
+				this.updateMap(this.objectsPortKey, objects);
+				this.updateMap(this.viewablesPortKey, viewables);
+				this.updateViewer();
+				this.setPageConstruction();
 			}
 		}
 
@@ -182,14 +180,13 @@ namespace lornevia.application.imaging.viewpage
 		/// </summary>
 		private void updateSelectedComposite()
 		{
-			ViewPageCore this_ = this;
 			if (this.getModel() != null && this.currentPage != null)
 			{
 				string composite = this.getModel().getStringAt(ViewPage.Model.composite, 0, "");
 				if (!String.Equals(composite, this.currentPage.getCurrentComposite()))
 				{
 					this.currentPage.setCurrentComposite(composite);
-					this_.updateMap(this.viewablesPortKey, this.currentPage.getViewables());
+					this.updateMap(this.viewablesPortKey, this.currentPage.getViewables());
 				}
 			}
 		}
@@ -201,22 +198,21 @@ namespace lornevia.application.imaging.viewpage
 		/// </summary>
 		private ProtocolPage createPage(string protocolName)
 		{
-			ViewPageCore this_ = this;
 			System.Object result;
-			lornevia.data.model.DataSet protocol = this_.getProtocolTemplate(protocolName);
+			lornevia.data.model.DataSet protocol = this.getProtocolTemplate(protocolName);
 			if (protocol != null)
 			{
 				string composite;
-				object tabPage = this_.ui.addPage(protocolName);
+				object tabPage = this.ui.addPage(protocolName);
 				composite = null;
 				if (String.Equals(protocolName, this.getModel().getStringAt(ViewPage.Model.protocol, 0, "")))
 				{
 					composite = this.getModel().getStringAt(ViewPage.Model.composite, 0, null);
 				}
-				ProtocolPage page = new ProtocolPage(protocolName, protocol, tabPage, composite, this_.delay(), this_.yield(), this_.lazy(), this_.enableContextDataViews());
+				ProtocolPage page = new ProtocolPage(protocolName, protocol, tabPage, composite, this.delay(), this.yield(), this.lazy(), this.enableContextDataViews());
 				page.addListener(this.protocolPageSink);
 				this.pages.put(protocolName, page);
-				this_.updateSourceConnections(page);
+				this.updateSourceConnections(page);
 				return page;
 			}
 			else
@@ -234,16 +230,14 @@ namespace lornevia.application.imaging.viewpage
 		/// </summary>
 		private void reconfigure()
 		{
-			ViewPageCore this_ = this;
-			this_.removeObsoletePages();
-			this_.removeObsoleteTemplates();
-			this_.loadMissingTemplates();
-			this_.updateSelectedPage();
+			this.removeObsoletePages();
+			this.removeObsoleteTemplates();
+			this.loadMissingTemplates();
+			this.updateSelectedPage();
 		}
 
 		private void removeObsoletePages()
 		{
-			ViewPageCore this_ = this;
 			// Names are collected first and removed after iterating, since removing from the map
 			// during its iteration would break the iterator.
 			ArrayList deadProtocols = new ArrayList();
@@ -253,12 +247,12 @@ namespace lornevia.application.imaging.viewpage
 				java.util.Map.Entry entry = (java.util.Map.Entry) etr.next();
 				string protocolName = (string) entry.getKey();
 				ProtocolPage page = (ProtocolPage) entry.getValue();
-				if (!this_.hasProtocol(protocolName))
+				if (!this.hasProtocol(protocolName))
 				{
 					this.ui.removePage(this.pages.get(protocolName));
 					// Called while the page still has its objects, so views linked to the shared
 					// data source can be relinked or released.
-					this_.updateSourceConnections(page);
+					this.updateSourceConnections(page);
 					deadProtocols.Add(protocolName);
 				}
 			}
@@ -271,7 +265,6 @@ namespace lornevia.application.imaging.viewpage
 
 		private void removeObsoleteTemplates()
 		{
-			ViewPageCore this_ = this;
 			if (this.getModel() != null)
 			{
 				// Templates are gathered first and removed afterwards, so removal does not shift
@@ -287,7 +280,7 @@ namespace lornevia.application.imaging.viewpage
 						if (template != null)
 						{
 							string protocolName = template.getStringAt(templateProtocolTag, 0, "");
-							if (!this_.hasProtocol(protocolName))
+							if (!this.hasProtocol(protocolName))
 							{
 								deadTemplates.Add(template);
 							}
@@ -309,22 +302,21 @@ namespace lornevia.application.imaging.viewpage
 		/// </summary>
 		private void loadMissingTemplates()
 		{
-			ViewPageCore this_ = this;
 			if (this.getModel() != null)
 			{
 				string[] protocolNames;
-				protocolNames = this_.getProtocolNames();
+				protocolNames = this.getProtocolNames();
 				int i;
 				for (i = 0; i < protocolNames.Length; i++)
 				{
 					string protocolName = protocolNames[i];
-					if (!this_.hasProtocolTemplate(protocolName))
+					if (!this.hasProtocolTemplate(protocolName))
 					{
-						this_.loadProtocolTemplate(protocolName);
+						this.loadProtocolTemplate(protocolName);
 					}
 					if (!this.pages.containsKey(protocolName))
 					{
-						this_.createPage(protocolName);
+						this.createPage(protocolName);
 					}
 				}
 			}
@@ -349,10 +341,9 @@ namespace lornevia.application.imaging.viewpage
 
 		private bool hasProtocol(string protocolName)
 		{
-			ViewPageCore this_ = this;
 			if (this.getModel() != null)
 			{
-				string[] protocolNames = this_.getProtocolNames();
+				string[] protocolNames = this.getProtocolNames();
 				foreach (string protocolName2 in protocolNames)
 				{
 					if (String.Equals(protocolName2, protocolName))
@@ -383,9 +374,8 @@ namespace lornevia.application.imaging.viewpage
 
 		private bool hasProtocolTemplate(string protocolName)
 		{
-			ViewPageCore this_ = this;
 			int num;
-			if (this_.getProtocolTemplate(protocolName) == null)
+			if (this.getProtocolTemplate(protocolName) == null)
 				num = 0;
 			else
 				num = 1;
@@ -464,11 +454,10 @@ namespace lornevia.application.imaging.viewpage
 		/// </summary>
 		private void pageConstructionProgress(ProtocolPage page, bool complete)
 		{
-			ViewPageCore this_ = this;
 			if (page == this.currentPage)
 			{
-				this_.updateMap(this.objectsPortKey, page.getObjects());
-				this_.updateMap(this.viewablesPortKey, page.getViewables());
+				this.updateMap(this.objectsPortKey, page.getObjects());
+				this.updateMap(this.viewablesPortKey, page.getViewables());
 				int completeInt = ((!complete) ? 0 : 1);
 				if (this.getModel().getIntAt(ViewPage.Model.complete, 0, 0) != completeInt)
 				{
@@ -477,11 +466,11 @@ namespace lornevia.application.imaging.viewpage
 			}
 			if (this.port("#DataPort").count() == 1)
 			{
-				this_.updateSourceConnections(page);
+				this.updateSourceConnections(page);
 			}
 			if (complete)
 			{
-				this_.setPageConstruction();
+				this.setPageConstruction();
 			}
 		}
 
@@ -505,8 +494,7 @@ namespace lornevia.application.imaging.viewpage
 		/// </summary>
 		private void setPageConstruction()
 		{
-			ViewPageCore this_ = this;
-			if (!this_.lazy())
+			if (!this.lazy())
 			{
 				ProtocolPage satisfied = (this.currentPage == null || this.currentPage.isConstructed()) ? null : currentPage;
 				java.util.Iterator etr = this.pages.values().iterator();
@@ -537,12 +525,11 @@ namespace lornevia.application.imaging.viewpage
 
 		private void updateSourceConnections()
 		{
-			ViewPageCore this_ = this;
             java.util.Iterator etr = this.pages.values().iterator();
 			while (etr.hasNext())
 			{
 				ProtocolPage page = (ProtocolPage) etr.next();
-				this_.updateSourceConnections(page);
+				this.updateSourceConnections(page);
 			}
 		}
 
@@ -588,7 +575,6 @@ namespace lornevia.application.imaging.viewpage
 		/// </summary>
 		private void updateMap(lornevia.core.Port.Key portKey, java.util.Map map)
 		{
-			ViewPageCore this_ = this;
 			bool equal = false;
 			java.util.Map oldMap = (portKey.port().count() <= 0) ? null : (java.util.Map) portKey.port().pin(0).wire();
 			if (map == null || oldMap == null)
@@ -608,7 +594,7 @@ namespace lornevia.application.imaging.viewpage
 					// that pin.
 					if (portKey.port().count() > 0)
 					{
-						this_.updateMap(portKey, map);
+						this.updateMap(portKey, map);
 					}
 					else
 					{
