@@ -53,9 +53,8 @@ namespace lornevia.application.data
 		{
 			// commonInitialize must run before the definition lookups, because the lists and maps
 			// must exist before any later call uses them.
-			DataSourceViewlet z = this;
 			infospaceInstance = ContextBroker.infospace();
-			z.commonInitialize();
+			this.commonInitialize();
             rootDef = infospaceInstance.getDataSetDefinition(Dicom.Root);
             frameDef = infospaceInstance.getDataSetDefinition(Dicom.Frame);
             imageDef = infospaceInstance.getDataSetDefinition(Dicom.Image);
@@ -68,9 +67,8 @@ namespace lornevia.application.data
         /// </summary>
 		public DataSourceViewlet(Infospace inInfospace)
 		{
-			DataSourceViewlet z = this;
 			infospaceInstance = inInfospace;
-			z.commonInitialize();
+			this.commonInitialize();
             rootDef = infospaceInstance.getDataSetDefinition(Dicom.Root);
             frameDef = infospaceInstance.getDataSetDefinition(Dicom.Frame);
             imageDef = infospaceInstance.getDataSetDefinition(Dicom.Image);
@@ -184,10 +182,9 @@ namespace lornevia.application.data
         /// </summary>
 		public virtual void  addNode(DataNode inNode)
 		{
-			DataSourceViewlet z = this;
 			// A node that is already a member is ignored, so no event is raised twice.
 			if (nodeList.contains(inNode))return ;
-			SopReference sop = z.extractSopReference(inNode);
+			SopReference sop = this.extractSopReference(inNode);
 			if (sop.isValid())
 			{
 				DataSetDefinition def = inNode.definition();
@@ -236,8 +233,8 @@ namespace lornevia.application.data
 				}
 			}
 			// Record the change before raising, so listeners see this addition.
-			z.recordChange(StateTransition.Added, inNode);
-			z.raise();
+			this.recordChange(StateTransition.Added, inNode);
+			this.raise();
 		} //method addNode
 		
         /// <summary>
@@ -254,8 +251,7 @@ namespace lornevia.application.data
         /// </summary>
 		public virtual DataNode removeNode(DataNode inNode)
 		{
-			DataSourceViewlet z = this;
-			SopReference sop = z.extractSopReference(inNode);
+			SopReference sop = this.extractSopReference(inNode);
 			if (sop.isValid())
 			{
 				dicomSopMap.remove(sop);
@@ -265,13 +261,13 @@ namespace lornevia.application.data
 			{
 				// Descendants are found through children(), so only those that are still members
 				// are unlinked.
-				Iterator iter = z.getAllChildren(inNode).iterator();
+				Iterator iter = this.getAllChildren(inNode).iterator();
 				
 				while (iter.hasNext())
 				{
 					DataNode node = (DataNode) iter.next();
 					nodeList.remove(node);
-					SopReference childSop = z.extractSopReference(node);
+					SopReference childSop = this.extractSopReference(node);
 					dicomSopMap.remove(childSop);
 					contentSopMap.remove(childSop);
 				}
@@ -279,7 +275,7 @@ namespace lornevia.application.data
 			if (nodeList.remove(inNode))
 			{
 				result = inNode;
-				z.recordChange(StateTransition.Removed, inNode);
+				this.recordChange(StateTransition.Removed, inNode);
 			}
 			
 			DataNode parent;
@@ -300,7 +296,7 @@ namespace lornevia.application.data
 				}
 			}
 			
-			z.raise();
+			this.raise();
 			return result;
 		} //method removeNode
 		
@@ -348,15 +344,14 @@ namespace lornevia.application.data
         /// </summary>
         private List getAllChildren(DataNode node)
 		{
-			DataSourceViewlet z = this;
 			ArrayList result = new ArrayList();
-			Iterator iter = z.children(node).iterator();
+			Iterator iter = this.children(node).iterator();
 			while (iter.hasNext())
 			{
 				DataNode child = (DataNode) iter.next();
 				result.add(child);
 				// Depth-first order, with each child directly followed by its own descendants.
-				result.addAll(z.getAllChildren(child));
+				result.addAll(this.getAllChildren(child));
 			}
 			return result;
 		} //method getAllChildren

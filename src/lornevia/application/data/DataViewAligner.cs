@@ -814,12 +814,11 @@ namespace lornevia.application.data
             /// </summary>
             public Participant(Pin pin)
             {
-                DataViewAligner.Participant this_ = this;
                 this.pinName = pin.name();
                 this.dv = (DataView)pin.wire();
                 this.offsets = new ArrayList();
            
-                this_.processImages();
+                this.processImages();
                 if (this.dv.rank() > 1)
                 {
                     throw new AppIllegalStateException("Can only accept single dimension data views.");

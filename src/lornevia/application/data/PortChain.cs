@@ -33,27 +33,25 @@ namespace lornevia.application.data {
 		/// new ones are created and wired.
 		/// </summary>
 		private void reconfigure() {
-			PortChain tmp = this;
-			tmp.trimConnections(tmp.rootConnection, tmp.getModel());
-			tmp.fillConnections(tmp.rootConnection, tmp.getModel());
+			this.trimConnections(this.rootConnection, this.getModel());
+			this.fillConnections(this.rootConnection, this.getModel());
 		}
 		/// <summary>
 		/// Recursively removes each child connection that no longer has a matching element in the
 		/// configuration data set, descending only into children that still match.
 		/// </summary>
 		private void trimConnections(PortChain.Connection connection, DataSet connectionDataSet) {
-			PortChain tmp = this;
 			ArrayList pruneList = new ArrayList();
 			for (Iterator i = connection.iterator(); i.hasNext(); ) {
 				PortChain.Connection child = (PortChain.Connection)i.next();
-				DataSet tmpStore = tmp.getConnectionDataSet(connectionDataSet, child.name(), child.port(), child.pin());
+				DataSet tmpStore = this.getConnectionDataSet(connectionDataSet, child.name(), child.port(), child.pin());
 				// Removal is deferred to a second pass so the destinations list is not changed
 				// while it is being iterated.
 				if (tmpStore == null) {
 					pruneList.add(child);
 				}
 				else {
-					tmp.trimConnections(child, tmpStore);
+					this.trimConnections(child, tmpStore);
 				}
 			}
 			for (Iterator i = pruneList.iterator(); i.hasNext(); ) {
@@ -61,7 +59,6 @@ namespace lornevia.application.data {
 			}
 		}
 		private void fillConnections(PortChain.Connection connection, DataSet connectionDataSet) {
-			PortChain tmp = this;
 			if (connectionDataSet != null) {
 				SequenceAttribute attribute = (SequenceAttribute) connectionDataSet.get(1074221062);
 				if (attribute != null) {
@@ -89,7 +86,7 @@ namespace lornevia.application.data {
 								}
 								// Recursion also runs for existing children so nested elements
 								// added later in the model are picked up.
-								tmp.fillConnections(child, dataSet);
+								this.fillConnections(child, dataSet);
 							}
 							else {
 								logger.error((object) ("Invalid connection [" + name + "," + port + "," + pin + "]."));
@@ -104,13 +101,12 @@ namespace lornevia.application.data {
 		/// appear at several places in the chain.
 		/// </summary>
 		private void setConnectionPortal(PortChain.Connection root, string name, Portal portal) {
-			PortChain tmp = this;
 			if (root.name().Equals(name)) {
 				root.setPortal(portal);
 			}
 			for (Iterator i = root.iterator(); i.hasNext(); ) {
 				PortChain.Connection child = (PortChain.Connection)i.next();
-				tmp.setConnectionPortal(child, name, portal);
+				this.setConnectionPortal(child, name, portal);
 			}
 		}
 		private DataSet getConnectionDataSet(DataSet parent, string name, string port, string pin) {
@@ -244,12 +240,11 @@ namespace lornevia.application.data {
 				}
 			}
 			public virtual void removeDestination(PortChain.Connection d) {
-				PortChain.Connection tmp = this;
 				// Descendants are removed first so the whole subtree is unwired, deepest first.
 				if (destinations.contains(d)) {
 					d.removeAllDestinations();
 					destinations.remove(d);
-					tmp.disconnectDestination(d);
+					this.disconnectDestination(d);
 				}
 			}
 			public virtual void removeAllDestinations() {

@@ -10,9 +10,8 @@ namespace lornevia.application.data.comparators {
 	public class ComparatorPosition : java.util.Comparator {
 
 		public virtual int compare(object o1, object o2) {
-			ComparatorPosition _dynamicThis = this;
-			double dist1 = _dynamicThis.distance((DataSet) o1);
-			double dist2 = _dynamicThis.distance((DataSet) o2);
+			double dist1 = this.distance((DataSet) o1);
+			double dist2 = this.distance((DataSet) o2);
 			// Explicit three-way result rather than subtracting doubles, which could truncate
 			// small differences to zero.
 			int comparison = (dist1 == dist2) ? 0 : ((dist1 < dist2) ? -1 : 1);
