@@ -15,11 +15,10 @@ namespace lornevia.application.fdm
 	{
 		public virtual int compare(object o1, object o2)
 		{
-			ImageLocationComparator _this = this;
 			Image image1 = (Image)o1;
 			Image image2 = (Image)o2;
-			double location1 = _this.location(image1);
-			double location2 = _this.location(image2);
+			double location1 = this.location(image1);
+			double location2 = this.location(image2);
 			if (location1 < location2)
 				return -1;
 			else if (location1 > location2)
