@@ -30,7 +30,7 @@ public class DefineBatch : KernelInteractor
 
     public DefineBatch()
     {
-        modelChanged = new AnonymousStateChangeListener(this);
+        modelChanged = new BatchModelListener(this);
     }
 
     ///
@@ -315,9 +315,9 @@ public class DefineBatch : KernelInteractor
     /***************************Inner Classes***************************/
     /*******************************************************************/
     [InnerAttribute]
-    private class AnonymousStateChangeListener : StateChangeListener
+    private class BatchModelListener : StateChangeListener
     {
-        public AnonymousStateChangeListener(DefineBatch enclosingInstance)
+        public BatchModelListener(DefineBatch enclosingInstance)
         {
             outer = enclosingInstance;
             if (enclosingInstance == null)
