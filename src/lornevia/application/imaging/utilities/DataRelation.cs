@@ -1641,7 +1641,7 @@ namespace lornevia.application.imaging.utilities
             }
         }
 
-        public class AnonymousQualifier : DataDomainSentry.Qualifier
+        public class PassAllQualifier : DataDomainSentry.Qualifier
         {
             private DataRelation owner;
             public virtual bool belongs(DataSet candidate, DataSet parent)
@@ -1649,7 +1649,7 @@ namespace lornevia.application.imaging.utilities
                 bool b = true;
                 return b;
             }
-            public AnonymousQualifier(DataRelation owner)
+            public PassAllQualifier(DataRelation owner)
             {
                 this.owner = owner;
             }
@@ -1779,7 +1779,7 @@ namespace lornevia.application.imaging.utilities
             operations.put(Model.Relation.Operations.Copy, operationCopy);
             operations.put(Model.Relation.Operations.Translate, operationTranslate);
             relationToOperands = new java.util.HashMap();
-            model = new DataDomainSentry(new AnonymousQualifier(this));
+            model = new DataDomainSentry(new PassAllQualifier(this));
             modelSink = new AnonymousStateChangeListener(this);
             model.addListener(modelSink);
             dataViewSink = new AnonymousChangeListener(this);
