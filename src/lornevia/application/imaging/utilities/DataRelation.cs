@@ -1686,7 +1686,7 @@ namespace lornevia.application.imaging.utilities
             }
         }
 
-        public class AnonymousStateChangeListener : StateChangeListener
+        public class ModelChangeListener : StateChangeListener
         {
             private DataRelation owner;
             public virtual void  occurred(System.Object source, StateChangeEvent e)
@@ -1743,7 +1743,7 @@ namespace lornevia.application.imaging.utilities
                     }
                 }
             }
-            public AnonymousStateChangeListener(DataRelation owner)
+            public ModelChangeListener(DataRelation owner)
             {
                 this.owner = owner;
             }
@@ -1780,7 +1780,7 @@ namespace lornevia.application.imaging.utilities
             operations.put(Model.Relation.Operations.Translate, operationTranslate);
             relationToOperands = new java.util.HashMap();
             model = new DataDomainSentry(new PassAllQualifier(this));
-            modelSink = new AnonymousStateChangeListener(this);
+            modelSink = new ModelChangeListener(this);
             model.addListener(modelSink);
             dataViewSink = new AnonymousChangeListener(this);
             modelPortSink = new AnonymousPortalListener(this);
