@@ -1748,7 +1748,7 @@ namespace lornevia.application.imaging.utilities
                 this.owner = owner;
             }
         }
-        public class AnonymousChangeListener : DataSource.ChangeListener
+        public class DataViewChangeListener : DataSource.ChangeListener
         {
             private DataRelation owner;
             public virtual void  occurred(DataSource dataSource, DataSource.ChangeEvent @event)
@@ -1757,7 +1757,7 @@ namespace lornevia.application.imaging.utilities
                 this.owner.wireDisconnected(view);
                 this.owner.wireConnected(view);
             }
-            public AnonymousChangeListener(DataRelation owner)
+            public DataViewChangeListener(DataRelation owner)
             {
                 this.owner = owner;
             }
@@ -1782,7 +1782,7 @@ namespace lornevia.application.imaging.utilities
             model = new DataDomainSentry(new PassAllQualifier(this));
             modelSink = new ModelChangeListener(this);
             model.addListener(modelSink);
-            dataViewSink = new AnonymousChangeListener(this);
+            dataViewSink = new DataViewChangeListener(this);
             modelPortSink = new AnonymousPortalListener(this);
             dataPortSink = new AnonymousDataPortalListener(this);
             port(MODEL).addListener(modelPortSink);
