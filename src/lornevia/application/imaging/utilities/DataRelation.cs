@@ -1614,7 +1614,7 @@ namespace lornevia.application.imaging.utilities
 
         }
 
-        public class AnonymousPortalListener : Portal.Listener
+        public class ModelPortListener : Portal.Listener
         {
             private DataRelation owner;
             public virtual void  connected(Pin pin)
@@ -1635,7 +1635,7 @@ namespace lornevia.application.imaging.utilities
                 this.owner.initializeAllRelations();
                 this.owner.model.setDataSet((DataSet) null);
             }
-            public AnonymousPortalListener(DataRelation owner)
+            public ModelPortListener(DataRelation owner)
             {
                 this.owner = owner;
             }
@@ -1783,7 +1783,7 @@ namespace lornevia.application.imaging.utilities
             modelSink = new ModelChangeListener(this);
             model.addListener(modelSink);
             dataViewSink = new DataViewChangeListener(this);
-            modelPortSink = new AnonymousPortalListener(this);
+            modelPortSink = new ModelPortListener(this);
             dataPortSink = new AnonymousDataPortalListener(this);
             port(MODEL).addListener(modelPortSink);
             port(DATA).addListener(dataPortSink);
