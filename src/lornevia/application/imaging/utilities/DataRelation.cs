@@ -1655,7 +1655,7 @@ namespace lornevia.application.imaging.utilities
             }
         }
 
-        public class AnonymousDataPortalListener : Portal.Listener
+        public class DataPortListener : Portal.Listener
         {
             private DataRelation owner;
             public virtual void  connected(Pin pin)
@@ -1680,7 +1680,7 @@ namespace lornevia.application.imaging.utilities
                 this.owner.logger.info((isDataSet?"DataSet":"DataView") + " disconnected from [" + pin.name() + "].");
                 this.owner.wireDisconnected(pin.wire());
             }
-            public AnonymousDataPortalListener(DataRelation owner)
+            public DataPortListener(DataRelation owner)
             {
                 this.owner = owner;
             }
@@ -1784,7 +1784,7 @@ namespace lornevia.application.imaging.utilities
             model.addListener(modelSink);
             dataViewSink = new DataViewChangeListener(this);
             modelPortSink = new ModelPortListener(this);
-            dataPortSink = new AnonymousDataPortalListener(this);
+            dataPortSink = new DataPortListener(this);
             port(MODEL).addListener(modelPortSink);
             port(DATA).addListener(dataPortSink);
         }
