@@ -1217,7 +1217,7 @@ namespace lornevia.application.imaging.utilities
             public Operand(DataRelation owner, DataSet dataset, DataView dataview, DataSet activation, bool reference, DataAttribute[] attributes, DataOperation operation)
             {
                 this.owner = owner;
-                attributeChanged = new AnonymousDataAttributeChangeListener(this);
+                attributeChanged = new AttributeChangeListener(this);
                 this.dataset = dataset;
                 this.dataview = dataview;
                 this.relation = owner.getRelation(activation);
@@ -1389,14 +1389,14 @@ namespace lornevia.application.imaging.utilities
                 return false;
             }
 
-            public class AnonymousDataAttributeChangeListener : DataAttribute.ChangeListener
+            public class AttributeChangeListener : DataAttribute.ChangeListener
             {
                 private DataRelation.Operand operand;
                 public virtual void  occurred(DataAttribute sender)
                 {
                     operand.operandChanged();
                 }
-                public AnonymousDataAttributeChangeListener(DataRelation.Operand operand)
+                public AttributeChangeListener(DataRelation.Operand operand)
                 {
                     this.operand = operand;
                 }
