@@ -39,7 +39,7 @@ namespace lornevia.application.imaging.interactors
     // Then create the UI.
     InitializeComponent();
     this.Name = "Magnifying Glass";
-    this.core = new Inner(this, context, viewer);
+    this.core = new MagnifyingGlassCore(this, context, viewer);
     }
 
 
@@ -129,13 +129,13 @@ namespace lornevia.application.imaging.interactors
 
     [InnerAttribute]
 	[JavaFlags( 34)]
-    class Inner : MagnifyingGlass
+    class MagnifyingGlassCore : MagnifyingGlass
     {
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		[JavaFlags( 32770)]
 		private FormsMagnifyingGlass owner;
 
-		public Inner(FormsMagnifyingGlass container, String context, lornevia.imaging.viewer.Viewer glass):base(context, glass)
+		public MagnifyingGlassCore(FormsMagnifyingGlass container, String context, lornevia.imaging.viewer.Viewer glass):base(context, glass)
 		{
 			owner = container;
 			if (container == null) {
@@ -221,7 +221,7 @@ namespace lornevia.application.imaging.interactors
 	}
 
 
-   private Inner core;
+   private MagnifyingGlassCore core;
    private bool applyRegion;
    private System.Windows.Forms.Control parentControl;
 	private System.ComponentModel.Container components;
