@@ -121,7 +121,7 @@ namespace lornevia.application.core.utilities
 			// calls from posting duplicates.
 			if (enabled && runnable == null)
 			{
-				runnable = new InnerRunnable(this);
+				runnable = new NextCallRunnable(this);
 				if (DELAY > 0)
 					postmaster.post(runnable, DELAY);
 				else
@@ -245,7 +245,7 @@ namespace lornevia.application.core.utilities
 		/// Runnable handed to the Postmaster. Each post gets a new instance bound to its
 		/// WorkProcedure.
 		/// </summary>
-		public class InnerRunnable : java.lang.Runnable
+		public class NextCallRunnable : java.lang.Runnable
 		{
 			private void  InitBlock(WorkProcedure enclosingInstance)
 			{
@@ -255,7 +255,7 @@ namespace lornevia.application.core.utilities
 			{
 				enclosingInstance.performNextCall();
 			}
-			public InnerRunnable(WorkProcedure enclosingInstance)
+			public NextCallRunnable(WorkProcedure enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}
