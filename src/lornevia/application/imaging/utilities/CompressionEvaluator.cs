@@ -481,9 +481,8 @@ namespace lornevia.application.imaging.utilities
 			}
 			private Deferral(lornevia.data.model.DataSet dataNode, lornevia.data.model.DataSet image)
 			{
-				Deferral _local = this;
-				_local.dataNode = dataNode;
-				_local.image = image;
+				this.dataNode = dataNode;
+				this.image = image;
 			}
 			public void completed(lornevia.util.AsyncResult ar)
 			{

@@ -64,7 +64,6 @@ namespace lornevia.application.imaging.utilities
 		[JavaFlags(4)]// protected
 		public override System.Object handleGetObject(System.String key)
 		{
-			SeedMarkers _local = this;
 			System.Object seedMarker = null;
 			int n;
 			// Matching is exact and case-sensitive; each hit opens a new stream for the caller to
@@ -72,7 +71,7 @@ namespace lornevia.application.imaging.utilities
 			for (n = 0; n < stock.Length; n++)
 				if (stock[n].Equals(key))
 				{
-					seedMarker = _local.toStream(stock[n]);
+					seedMarker = toStream(stock[n]);
 					break;
 				}
 			return seedMarker;
