@@ -913,24 +913,22 @@ namespace lornevia.application.mirror.ui.mprsegment
 
 				public virtual void connected(Pin pin)
 				{
-					ViewerGroup _this = this.group;
-					_this.twoDDataView = (DataView)pin.wire();
-					_this.twoDDataView.addListener(_this.dataViewSink);
-					_this.dataIndexer = new DataIndexer(_this.twoDViewer);
-					_this.dataIndexer.addListener(_this.dataIndexerChanged);
+					group.twoDDataView = (DataView)pin.wire();
+					group.twoDDataView.addListener(group.dataViewSink);
+					group.dataIndexer = new DataIndexer(group.twoDViewer);
+					group.dataIndexer.addListener(group.dataIndexerChanged);
 					// this will update the mpr planes when the 2d view has been set
-					_this.updateMPRPlanes();
+					group.updateMPRPlanes();
 				}
 
 				public virtual void disconnected(Pin pin)
 				{
-					ViewerGroup _this = this.group;
 					// Only the data view this group is tracking is released, so other disconnects
 					// are ignored.
-					if (_this.twoDDataView == pin.wire())
+					if (group.twoDDataView == pin.wire())
 					{
-						_this.twoDDataView.removeListener(_this.dataViewSink);
-						_this.twoDDataView = null;
+						group.twoDDataView.removeListener(group.dataViewSink);
+						group.twoDDataView = null;
 					}
 				}
 
