@@ -421,24 +421,24 @@ namespace talvetro.jsharp.nio
         /// </summary>
         private sealed class SocketInputStream : InputStream
         {
-            private JsSocketImpl _this;
+            private JsSocketImpl outer;
 
             public JsSocketChannel channel()
             {
-                return (JsSocketChannel)this._this.channel;
+                return (JsSocketChannel)this.outer.channel;
             }
 
             /* throws IOException */
             public override void close()
             {
                 // Closing either stream closes the shared impl and channel.
-                this._this.close();
+                this.outer.close();
             }
 
             /* throws IOException */
             public override int available()
             {
-                return this._this.available();
+                return this.outer.available();
             }
 
             /* throws IOException */
@@ -460,7 +460,7 @@ namespace talvetro.jsharp.nio
             /* throws NullPointerException */
             public SocketInputStream(JsSocketImpl outer)
             {
-                this._this = outer;
+                this.outer = outer;
                 if (outer == null)
                 {
                     throw new NullPointerException();
@@ -493,17 +493,17 @@ namespace talvetro.jsharp.nio
 
         private sealed class SocketOutputStream : OutputStream
         {
-            private JsSocketImpl _this;
+            private JsSocketImpl outer;
 
             public JsSocketChannel channel()
             {
-                return (JsSocketChannel)this._this.channel;
+                return (JsSocketChannel)this.outer.channel;
             }
 
             /* throws IOException */
             public override void close()
             {
-                this._this.close();
+                this.outer.close();
             }
 
             /* throws IOException */
@@ -518,7 +518,7 @@ namespace talvetro.jsharp.nio
             /* throws NullPointerException */
             public SocketOutputStream(JsSocketImpl outer)
             {
-                this._this = outer;
+                this.outer = outer;
                 if (outer == null)
                 {
                     throw new NullPointerException();
