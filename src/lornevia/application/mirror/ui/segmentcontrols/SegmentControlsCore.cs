@@ -318,17 +318,17 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		public virtual bool ViewerConnected(Object viewer)
 		{
-			bool _return;
+			bool connected;
 			if (viewer is FormsViewer)
 			{
 				this.m_viewer = (FormsViewer) viewer;
-				_return = true;
+				connected = true;
 			}
 			else
 			{
-				_return = false;
+				connected = false;
 			}
-			return _return;
+			return connected;
 		}
 
 		private void  Viewer2Connected(Object viewer)
@@ -349,17 +349,17 @@ namespace lornevia.application.mirror.ui.segmentcontrols
 		
 		public virtual bool Renderer3DConnected(Object render3D)
 		{
-			bool _return;
+			bool connected;
 			if (render3D is Renderer3D)
 			{
 				this.m_renderer3D = (Renderer3D) render3D;
-				_return = true;
+				connected = true;
 			}
 			else
 			{
-				_return = false;
+				connected = false;
 			}
-			return _return;
+			return connected;
 		}
 		
 		public SegmentControlsCore(SegmentControlsUI ui)
