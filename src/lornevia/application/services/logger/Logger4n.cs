@@ -149,18 +149,18 @@ namespace lornevia.application.services.logger
 		/// an expected case.
 		/// </summary>
 		private Logger.Level getLoggerLevel(log4net.Repository.Hierarchy.Logger logger) {
-			Logger.Level getLoggerLevel_ret;
+			Logger.Level level;
 			if (logger == null) {
 				throw new java.lang.IllegalArgumentException();
 			}
 			log4net.Core.Level loggerLevel = logger.Level;
 			if (loggerLevel == null) {
-				getLoggerLevel_ret = getLoggerLevel(logger.Parent);
+				level = getLoggerLevel(logger.Parent);
 			}
 			else {
-				getLoggerLevel_ret = loggerLevelToLevel(loggerLevel);
+				level = loggerLevelToLevel(loggerLevel);
 			}
-			return getLoggerLevel_ret;
+			return level;
 		}
 		private void  initialize() {
 		}
