@@ -47,9 +47,9 @@ namespace lornevia.application.ui.volumeprotocol
 		/// </summary>
 		public virtual bool isRendered()
 		{
-			DataSet var_cl = this.getClassification();
+			DataSet classification = this.getClassification();
 			// True only when the classification has an aspect with tag 2 in the volume context.
-			return ((var_cl != null) && (var_cl.aspects(this.volumeContext) != null) && (var_cl.aspects(this.volumeContext).get(2) != null)?true:false);
+			return ((classification != null) && (classification.aspects(this.volumeContext) != null) && (classification.aspects(this.volumeContext).get(2) != null)?true:false);
 		}//isRendered
 
 		/// <summary>
@@ -57,34 +57,34 @@ namespace lornevia.application.ui.volumeprotocol
 		/// </summary>
 		public virtual bool isSegmented()
 		{
-			DataSet var_cl = this.getClassification();
-			bool var_var;
-			if ((var_cl == null))
+			DataSet classification = this.getClassification();
+			bool segmented;
+			if ((classification == null))
 			{
-				var_var = false;
+				segmented = false;
 			}
 			else
 			{
 				// Empty means no composition is linked to the classification, not that the
 				// composition has no operands.
-				var_var = (var_cl.sizeOf(537350791, 0) > 0?true:false);
+				segmented = (classification.sizeOf(537350791, 0) > 0?true:false);
 			}
-			return var_var;
+			return segmented;
 		}//isSegmented
 
 		public virtual void clearSegmentation()
 		{
-			DataSet var_cl = this.getClassification();
-			if ((var_cl != null))
+			DataSet classification = this.getClassification();
+			if ((classification != null))
 			{
 				// Detaches the composition first; the cached root keeps the operand until it is
 				// removed below.
-				var_cl.remove(537350791);
+				classification.remove(537350791);
 			}
-			DataSet var_bo = this.getBinaryOpRoot(false);
-			if ((var_bo != null))
+			DataSet binaryOpRoot = this.getBinaryOpRoot(false);
+			if ((binaryOpRoot != null))
 			{
-				var_bo.remove(537350800);
+				binaryOpRoot.remove(537350800);
 			}
 		}//clearSegmentation
 
@@ -94,17 +94,17 @@ namespace lornevia.application.ui.volumeprotocol
 		/// </summary>
 		public virtual void attached(Pin pin)
 		{
-			Portal var_actor = pin.port().actor;
-			var_actor.port(pin.port().role()).connect(pin.name(), this.widget.nestedSegmentation);
+			Portal actor = pin.port().actor;
+			actor.port(pin.port().role()).connect(pin.name(), this.widget.nestedSegmentation);
 		} //attached
 
 		public virtual void detached(Pin pin)
 		{
-			Portal var_actor = pin.port().actor;
-			var_actor.port(pin.port().role()).disconnect(this.widget.nestedSegmentation);
+			Portal actor = pin.port().actor;
+			actor.port(pin.port().role()).disconnect(this.widget.nestedSegmentation);
 			// A disconnect from a browser also drops the classification, which finishes any nested
 			// segmentation in progress.
-			if ((var_actor is BaseBrowser))
+			if ((actor is BaseBrowser))
 			{
 				//the browser is gone - clear
 				this.setClassification(null);
@@ -114,16 +114,16 @@ namespace lornevia.application.ui.volumeprotocol
 
 		public virtual void occurred(System.Object sender, VolumeCurrencyChangeEvent e)
 		{
-			int var_i;
-			for (var_i = 0; (var_i < e.size()); var_i++)
+			int i;
+			for (i = 0; (i < e.size()); i++)
 			{
-				VolumeCurrencyChange var_change = e.get(var_i);
-				CurrencyChange var_ch = var_change.change();
+				VolumeCurrencyChange volumeChange = e.get(i);
+				CurrencyChange currencyChange = volumeChange.change();
 				// Only tissue changes are followed; other currency changes in the same event are
 				// ignored.
-				if ((var_ch == CurrencyChange.Tissue))
+				if ((currencyChange == CurrencyChange.Tissue))
 				{
-					this.setClassification(var_change.getDataSet());
+					this.setClassification(volumeChange.getDataSet());
 				}
 			}
 		} //occurred
@@ -179,25 +179,25 @@ namespace lornevia.application.ui.volumeprotocol
 
 		public virtual void removeLast()
 		{
-			DataSet var_cl = this.getClassification();
-			if ((var_cl != null))
+			DataSet classification = this.getClassification();
+			if ((classification != null))
 			{
-				var_cl.beginUpdate();
+				classification.beginUpdate();
 				try
 				{
-					DataSet var_bo = this.getBinaryOpRoot(false);
-					if ((var_bo != null) && (var_bo.sizeOf(537350800, 0) > 0))
+					DataSet binaryOpRoot = this.getBinaryOpRoot(false);
+					if ((binaryOpRoot != null) && (binaryOpRoot.sizeOf(537350800, 0) > 0))
 					{
-						DataSet var_operation = var_bo.getDataSetAt(537350800, 0);
-						if (StringImpl.equalsIgnoreCase(var_operation.name(), "volume:BinaryCompositionClip"))
+						DataSet operation = binaryOpRoot.getDataSetAt(537350800, 0);
+						if (StringImpl.equalsIgnoreCase(operation.name(), "volume:BinaryCompositionClip"))
 						{
 							// Unwraps one level: the clip's right-hand side (the earlier chain)
 							// becomes the root's operand again, so only the most recent addition
 							// is dropped.
-							var_bo.set(537350800, var_operation.getDataSetAt(537350801, 0));
+							binaryOpRoot.set(537350800, operation.getDataSetAt(537350801, 0));
 							// Cleared only after its right-hand side has been re-attached to the
 							// root, otherwise the earlier chain would be emptied too.
-							var_operation.clear();
+							operation.clear();
 						}
 						else
 						{
@@ -207,13 +207,13 @@ namespace lornevia.application.ui.volumeprotocol
 							{
 								this.getClassification().remove(537350791);
 							}
-							var_bo.remove(537350800);
+							binaryOpRoot.remove(537350800);
 						}
 					}
 				}
 				finally
 				{
-					var_cl.endUpdate();
+					classification.endUpdate();
 				}
 			}
 		}//removeLast
@@ -234,28 +234,28 @@ namespace lornevia.application.ui.volumeprotocol
 			{
 				//if the root call - add binary composition root and assign to classification
 				segmentationAdded = true;
-				DataSet var_bop = this.getBinaryOpRoot(true);
+				DataSet binaryOpRoot = this.getBinaryOpRoot(true);
 				// When the root already holds a result, the new segmentation is chained as an
 				// "ADD" clip whose right-hand side is the previous result, so removeLast can
 				// unwrap it again.
-				if (var_bop.sizeOf(537350800, 0) > 0)
+				if (binaryOpRoot.sizeOf(537350800, 0) > 0)
 				{
-					DataSet var_bc = ContextBroker.infospace().createDataSet("volume:BinaryCompositionClip");
-					var_bc.set(537350802, "ADD");
-					var_bc.set(537350800, segmentation);
-					var_bc.set(537350801, var_bop.getDataSetAt(537350800, 0));
-					var_bop.set(537350800, var_bc);
+					DataSet clip = ContextBroker.infospace().createDataSet("volume:BinaryCompositionClip");
+					clip.set(537350802, "ADD");
+					clip.set(537350800, segmentation);
+					clip.set(537350801, binaryOpRoot.getDataSetAt(537350800, 0));
+					binaryOpRoot.set(537350800, clip);
 				}
 				else
 				{
-					var_bop.set(537350800, segmentation);
+					binaryOpRoot.set(537350800, segmentation);
 				}
-				DataSet var_c = this.getClassification();
+				DataSet classification = this.getClassification();
 				//just in case
-				if ((var_c != null)
-				        && (var_c.sizeOf(537350791, 0) == 0))
+				if ((classification != null)
+				        && (classification.sizeOf(537350791, 0) == 0))
 				{
-					var_c.set(537350791, var_bop);
+					classification.set(537350791, binaryOpRoot);
 				}
 			}
 		} //ready
@@ -310,13 +310,13 @@ namespace lornevia.application.ui.volumeprotocol
 			// classification's own entry changes later.
 			if ((this.currentBinaryRoot == null))
 			{
-				DataSet var_cl = this.getClassification();
-				if ((var_cl != null))
+				DataSet classification = this.getClassification();
+				if ((classification != null))
 				{
-					if ((var_cl.sizeOf(537350791, 0) > 0))
+					if ((classification.sizeOf(537350791, 0) > 0))
 					{
 						//if exists, use the union for both add and remove
-						this.currentBinaryRoot = var_cl.getDataSetAt(537350791, 0);
+						this.currentBinaryRoot = classification.getDataSetAt(537350791, 0);
 					}
 					else
 					{
@@ -341,33 +341,33 @@ namespace lornevia.application.ui.volumeprotocol
 
 			public virtual void occurred(System.Object source, StateChangeEvent e)
 			{
-				int var_i;
-				for (var_i = 0; (var_i < e.size()); var_i++)
+				int i;
+				for (i = 0; (i < e.size()); i++)
 				{
-					StateChange var_c = e.get(var_i);
-					if ((var_c is AspectStateChange))
+					StateChange stateChange = e.get(i);
+					if ((stateChange is AspectStateChange))
 					{
-						AspectStateChange var_a = (AspectStateChange)(var_c);
+						AspectStateChange aspectChange = (AspectStateChange)(stateChange);
 						// Any change to the render-tree aspect (tag 2) of the volume context hides
 						// the nested GUI.
-						if ((var_a.context() == owner.volumeContext)
-						        && (var_a.tag() == 2))
+						if ((aspectChange.context() == owner.volumeContext)
+						        && (aspectChange.tag() == 2))
 						{
 							//if changed volume render tree - update controls
 							this.owner.widget.showNestedGUI(false);
 						}
 					}
 				}
-				int var_var;
-				for (var_var = 0; (var_var < e.size()); var_var++)
+				int j;
+				for (j = 0; (j < e.size()); j++)
 				{
-					StateChange var_e1 = e.get(var_var);
-					if ((var_e1 is AttributeStateChange))
+					StateChange stateChange = e.get(j);
+					if ((stateChange is AttributeStateChange))
 					{
-						AttributeStateChange var_a = (AttributeStateChange)(var_e1);
+						AttributeStateChange attributeChange = (AttributeStateChange)(stateChange);
 						// The name is read back from the classification with "Tissue" as the
 						// default when no value is stored.
-						if ((var_a.tag() == 1074221056))
+						if ((attributeChange.tag() == 1074221056))
 						{
 							//and change name
 							this.owner.widget.setClassificationName(this.owner.getClassification().getStringAt(1074221056, 0, "Tissue"));
