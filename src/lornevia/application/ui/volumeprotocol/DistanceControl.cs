@@ -267,8 +267,8 @@ namespace lornevia.application.ui.volumeprotocol
 		private void scaleChanged(object sender, System.EventArgs e)
 		{
 			// Tooltip shows the actual weight, e.g. a bar value of 25 shows "0.25".
-			double var_value = ((TrackBar)sender).Value;
-			this.toolTip.SetToolTip((Control)sender, java.lang.Double.toString(var_value / scale));
+			double value = ((TrackBar)sender).Value;
+			this.toolTip.SetToolTip((Control)sender, java.lang.Double.toString(value / scale));
 		}
 
 		/// <summary>
@@ -277,12 +277,12 @@ namespace lornevia.application.ui.volumeprotocol
 		public virtual void  readFrom(FuzzySegmentationController controller)
 		{
 			// Any type other than PATH_LENGTH or EUCLIDEAN, including null, selects "none".
-			string var_type = controller.getDistanceWeightType();
-			if (StringImpl.equalsIgnoreCase(var_type, "PATH_LENGTH"))
+			string weightType = controller.getDistanceWeightType();
+			if (StringImpl.equalsIgnoreCase(weightType, "PATH_LENGTH"))
 			{
 				pathRadio.Checked = true;
 			}
-			else if (StringImpl.equalsIgnoreCase(var_type, "EUCLIDEAN"))
+			else if (StringImpl.equalsIgnoreCase(weightType, "EUCLIDEAN"))
 			{
 				euclideanRadio.Checked = true;
 			}
@@ -292,12 +292,12 @@ namespace lornevia.application.ui.volumeprotocol
 			}
 
 			// Expects at least three entries, read in order l, p, h.
-			double[] var_eucW = controller.getEuclideanWeight();
+			double[] euclideanWeight = controller.getEuclideanWeight();
 			// Setting Value outside 0..100 throws, so weights are expected to lie within 0.0..1.0
 			// (e.g. 1.5 gives 150).
-			this.lScale.Value = Utilities.doubleToInt(var_eucW[0] * scale);
-			this.pScale.Value = Utilities.doubleToInt(var_eucW[1] * scale);
-			this.hScale.Value = Utilities.doubleToInt(var_eucW[2] * scale);
+			this.lScale.Value = Utilities.doubleToInt(euclideanWeight[0] * scale);
+			this.pScale.Value = Utilities.doubleToInt(euclideanWeight[1] * scale);
+			this.hScale.Value = Utilities.doubleToInt(euclideanWeight[2] * scale);
 
 			// Set here because assigning Value in code does not raise the Scroll event that
 			// updates tooltips.
@@ -305,8 +305,8 @@ namespace lornevia.application.ui.volumeprotocol
 			this.toolTip.SetToolTip(this.pScale, java.lang.Double.toString(this.pScale.Value / scale));
 			this.toolTip.SetToolTip(this.hScale, java.lang.Double.toString(this.hScale.Value / scale));
 
-			double var_pathW = controller.getPathLengthWeight();
-			this.pathScale.Value = Utilities.doubleToInt(var_pathW * scale);
+			double pathLengthWeight = controller.getPathLengthWeight();
+			this.pathScale.Value = Utilities.doubleToInt(pathLengthWeight * scale);
 			this.toolTip.SetToolTip(this.pathScale, java.lang.Double.toString(this.pathScale.Value / scale));
 
 			// Needed when the radio button that gets checked was already checked, since
@@ -333,16 +333,16 @@ namespace lornevia.application.ui.volumeprotocol
 			}
 			// All weights are written whatever the selected type, so unused settings are kept for
 			// later.
-			double[] var_eucW = new double[3];
-			var_eucW[0] = this.lScale.Value / scale;
-			var_eucW[1] = this.pScale.Value / scale;
-			var_eucW[2] = this.hScale.Value / scale;
-			controller.setEuclideanWeight(var_eucW);
+			double[] euclideanWeight = new double[3];
+			euclideanWeight[0] = this.lScale.Value / scale;
+			euclideanWeight[1] = this.pScale.Value / scale;
+			euclideanWeight[2] = this.hScale.Value / scale;
+			controller.setEuclideanWeight(euclideanWeight);
 
 			// Quantised to steps of 0.01, so a value read and written back can differ from the
 			// controller's original.
-			double var_pathW = this.pathScale.Value / scale;
-			controller.setPathLengthWeight(var_pathW);
+			double pathLengthWeight = this.pathScale.Value / scale;
+			controller.setPathLengthWeight(pathLengthWeight);
 		}
 
 		private void pathScale_Scroll(object sender, System.EventArgs e)
