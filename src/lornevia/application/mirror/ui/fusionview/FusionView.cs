@@ -799,8 +799,7 @@ namespace lornevia.application.mirror.ui.fusionview
                     if (_template[0] == null)
                         _template[0] = Preference.getTemplate(FusionView.Infoset.klass(), "FusionView.template", "FusionView.graft", "fusionview.xml");
                 }
-                DataSet var_template = (DataSet)_template[0].copy();
-                return var_template;
+                return (DataSet)_template[0].copy();
             }
         
             private static readonly DataSet[] _template = new DataSet[1];
