@@ -137,10 +137,10 @@ namespace lornevia.application.ui.parametercontrols
 				case 8: 
 				case 16: 
 					int roundedValue = (int) java.lang.Math.round(newValue);
-					int value_Renamed = modelSentry.getDataSet().getIntAt(activeTag, 0, 0);
+					int storedInt = modelSentry.getDataSet().getIntAt(activeTag, 0, 0);
 					// Comparing with the stored integer avoids a write when rounding gives the
 					// value already held.
-					if (value_Renamed != roundedValue)
+					if (storedInt != roundedValue)
 					{
 						modelSentry.getDataSet().setAt(activeTag, 0, roundedValue);
 					}
@@ -149,8 +149,8 @@ namespace lornevia.application.ui.parametercontrols
 				// floating-point attribute types
 				case 64: 
 				case 128: 
-					double value_Renamed2 = modelSentry.getDataSet().getDoubleAt(activeTag, 0, 0.0);
-					if (!equals(value_Renamed2, newValue))
+					double storedDouble = modelSentry.getDataSet().getDoubleAt(activeTag, 0, 0.0);
+					if (!equals(storedDouble, newValue))
 					{
 						modelSentry.getDataSet().setAt(activeTag, 0, newValue);
 					}
@@ -164,11 +164,11 @@ namespace lornevia.application.ui.parametercontrols
 		
 		private double getActiveTagValue()
 		{
-			double value_Renamed;
+			double tagValue;
 			
 			if (activeTag == 0)
 			{
-				value_Renamed = 0.0;
+				tagValue = 0.0;
 			}
 			else
 			{
@@ -183,13 +183,13 @@ namespace lornevia.application.ui.parametercontrols
 					case 4: 
 					case 8: 
 					case 16: 
-						value_Renamed = modelSentry.getDataSet().getIntAt(activeTag, 0, 0);
+						tagValue = modelSentry.getDataSet().getIntAt(activeTag, 0, 0);
 						break;
 					
 					// floating-point attribute types
 					case 64: 
 					case 128: 
-						value_Renamed = modelSentry.getDataSet().getDoubleAt(activeTag, 0, 0.0);
+						tagValue = modelSentry.getDataSet().getDoubleAt(activeTag, 0, 0.0);
 						break;
 					
 					default: 
@@ -200,7 +200,7 @@ namespace lornevia.application.ui.parametercontrols
 				}
 			}
 			
-			return value_Renamed;
+			return tagValue;
 		}
 		
 		public static bool equals(double a, double b)
