@@ -951,8 +951,7 @@ namespace lornevia.application.data
 			 */
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool b = true;
-				return b;
+				return true;
 			}
 
 			public CandidateQualifier(DataDistributor outer)

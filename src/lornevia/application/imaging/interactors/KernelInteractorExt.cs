@@ -28,8 +28,7 @@ namespace lornevia.application.imaging.interactors
             /// </summary>
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool flag = true;
-                return flag;
+                return true;
             }
 
             public CurrencyQualifier(KernelInteractorExt a)

@@ -932,8 +932,7 @@ namespace lornevia.application.imaging.utilities {
             ///<returns> A boolean indication of belonging - always true for this client</returns>
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool belongs = true;
-                return belongs;
+                return true;
             }
             
             [JavaFlags(32770)]

@@ -1265,8 +1265,7 @@ namespace lornevia.application.imaging.utilities
                 private CineControlCore.InteractorPortListener owner;
                 public virtual bool belongs(DataSet candidate, DataSet parent)
                 {
-                    bool belongsToDomain = true;
-                    return belongsToDomain;
+                    return true;
                 }
                 public AllQualifier(CineControlCore.InteractorPortListener owner)
                 {

@@ -486,8 +486,7 @@ namespace lornevia.application.imaging.utilities
 
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool accepted = true;
-                return accepted;
+                return true;
             }
 
             public AcceptAllQualifier(DataIndexer outer)

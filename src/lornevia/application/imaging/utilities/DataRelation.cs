@@ -1646,8 +1646,7 @@ namespace lornevia.application.imaging.utilities
             private DataRelation owner;
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool b = true;
-                return b;
+                return true;
             }
             public PassAllQualifier(DataRelation owner)
             {

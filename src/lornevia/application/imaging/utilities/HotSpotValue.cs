@@ -1237,8 +1237,7 @@ namespace lornevia.application.imaging.utilities
 			/// </summary>
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool ok = true;
-				return ok;
+				return true;
 			}
 		}
 		

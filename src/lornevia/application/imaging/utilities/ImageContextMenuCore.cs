@@ -361,9 +361,7 @@ namespace lornevia.application.imaging.utilities
 			/// </summary>
 			public virtual bool belongs(DataSet dataset, DataSet parent)
 			{
-				bool flag = true;
-
-				return flag;
+				return true;
 			}
 			
 			

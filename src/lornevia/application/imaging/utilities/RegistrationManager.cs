@@ -1917,8 +1917,7 @@ namespace lornevia.application.imaging.utilities {
 
         private sealed class ModelQualifier : lornevia.data.model.DataDomainSentry.Qualifier {
             public bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent) {
-                bool ACCEPTS = true;
-                return ACCEPTS;
+                return true;
             }
         }
 

@@ -2078,8 +2078,7 @@ namespace lornevia.application.imaging.utilities
 
             public virtual bool belongs(DataSet candidate, DataSet parent)
             {
-                bool results = true;
-                return results;
+                return true;
             }
         }
 

@@ -757,8 +757,7 @@ namespace lornevia.application.imaging.viewpage
 			/// </summary>
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
-				bool val = true;
-				return val;
+				return true;
 			}
 
 			public DataDomainSentryQualifier(ViewPageCore _enclosing)

@@ -360,8 +360,7 @@ namespace lornevia.application.telleren.net {
         /// <returns> true if the application has confirmed the user's cancel, otherwise false.
         /// </returns>
         public virtual bool  confirm() {
-            bool confirmed = true;
-            return confirmed;
+            return true;
         }
         
         [com.ms.vjsharp.cor.JavaFlags(4)]

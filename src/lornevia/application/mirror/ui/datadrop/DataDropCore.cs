@@ -137,8 +137,7 @@ namespace lornevia.application.mirror.ui.datadrop
 			
 			public virtual bool belongs(lornevia.data.model.DataSet candidate, lornevia.data.model.DataSet parent)
 			{
-				bool rt = true;
-				return rt;
+				return true;
 			}
 			
 			[com.ms.vjsharp.cor.JavaFlags(32770)]

@@ -189,8 +189,7 @@ namespace lornevia.application.mirror.ui.mprplanecontrols
 			/// </summary>
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool isBelongTo = true;
-				return isBelongTo;
+				return true;
 			}
 			
 			public ModelQualifier(MPRPlaneControlsCore outer)

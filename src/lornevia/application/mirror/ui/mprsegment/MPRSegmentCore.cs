@@ -1070,8 +1070,7 @@ namespace lornevia.application.mirror.ui.mprsegment
 
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool belongs = true;
-				return belongs;
+				return true;
 			}
 
 			public ModelQualifier(MPRSegmentCore core)

@@ -571,8 +571,7 @@ namespace lornevia.application.telleren.net.servertest
 
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool belonging = true;
-				return belonging;
+				return true;
 			}
 
 			public LocalQualifier(ServerTest instance)

@@ -212,8 +212,7 @@ namespace lornevia.application.telleren.net.imaging.activators
 			/// </summary>
 			public virtual bool belongs(lornevia.data.model.DataSet dataset, lornevia.data.model.DataSet parent)
 			{
-				bool flag = true;
-				return flag;
+				return true;
 			}
 
 			public AnyImageQualifier(CompressionAnnotator annotator)

@@ -95,8 +95,7 @@ namespace lornevia.application.telleren.net.ui.mprcontrols
 
 			public virtual bool belongs(DataSet candidate, DataSet parent)
 			{
-				bool flag = true;
-				return flag;
+				return true;
 			}
 
             [JavaFlags(32)]
