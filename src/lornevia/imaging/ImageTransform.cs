@@ -276,7 +276,7 @@ namespace lornevia.imaging
 		{
 			// The listener must exist before reset and registration, because setImage invokes it
 			// directly.
-			imageSink = new AnonymousClassStateChangeListener(this);
+			imageSink = new ImageSinkListener(this);
 			reset();
 			hSource.addListener(imageSink);
 		}
@@ -332,9 +332,9 @@ namespace lornevia.imaging
 		/// Recomputes every cached field from the sentry's current dataset whenever that dataset
 		/// changes state.
 		/// </summary>
-		public class AnonymousClassStateChangeListener:StateChangeListener
+		public class ImageSinkListener:StateChangeListener
 		{
-			public AnonymousClassStateChangeListener(ImageTransform enclosingInstance)
+			public ImageSinkListener(ImageTransform enclosingInstance)
 			{
 				InitBlock(enclosingInstance);
 			}
