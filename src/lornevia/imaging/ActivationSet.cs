@@ -49,10 +49,10 @@ public abstract class ActivationSet : DataDomainSentry
 	private HashMap inner = new HashMap();
 
 	private StateChangeListener sentryListener;
-	private class StateChangeListenerAnonymousInnerClassHelper : StateChangeListener
+	private class SentryListener : StateChangeListener
 	{
 		private ActivationSet outerInstance;
-		public StateChangeListenerAnonymousInnerClassHelper(ActivationSet outerInstance)
+		public SentryListener(ActivationSet outerInstance)
 		{
 			this.outerInstance = outerInstance;
 		}
@@ -125,7 +125,7 @@ public abstract class ActivationSet : DataDomainSentry
 	public ActivationSet(Port port)
 		: base(null)
 	{
-		sentryListener = new StateChangeListenerAnonymousInnerClassHelper(this);
+		sentryListener = new SentryListener(this);
 		portalListener = new PortalListenerAnonymousInnerClassHelper(this);
 		if (port == null)
 			throw new java.lang.IllegalArgumentException();
