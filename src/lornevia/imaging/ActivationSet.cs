@@ -88,10 +88,10 @@ public abstract class ActivationSet : DataDomainSentry
 	private bool locked = false;
 
 	private Portal.Listener portalListener;
-	private class PortalListenerAnonymousInnerClassHelper : Portal.Listener
+	private class PortalListener : Portal.Listener
 	{
 		private ActivationSet outerInstance;
-		public PortalListenerAnonymousInnerClassHelper(ActivationSet outerInstance)
+		public PortalListener(ActivationSet outerInstance)
 		{
 			this.outerInstance = outerInstance;
 		}
@@ -126,7 +126,7 @@ public abstract class ActivationSet : DataDomainSentry
 		: base(null)
 	{
 		sentryListener = new SentryListener(this);
-		portalListener = new PortalListenerAnonymousInnerClassHelper(this);
+		portalListener = new PortalListener(this);
 		if (port == null)
 			throw new java.lang.IllegalArgumentException();
 		this.port = port;
