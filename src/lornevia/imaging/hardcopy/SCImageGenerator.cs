@@ -369,7 +369,7 @@ namespace lornevia.imaging.hardcopy
 				public Submission(Job enclosingInstance, DataSet protocol, DataSet prototype, int instance)
 				{
 					job = enclosingInstance;
-					completer = new AnonymousClassAsyncResultListener(this);
+					completer = new CompletionListener(this);
 					engine = new PresentationEngine(enclosingInstance.factory);
 					engine.setFastDispose(true);
 					engine.setModel(protocol);
@@ -423,7 +423,7 @@ namespace lornevia.imaging.hardcopy
 				/// time and then completes. The timestamp is set before complete() so that state()
 				/// already sees it when listeners run.
 				/// </summary>
-				private class AnonymousClassAsyncResultListener : AsyncResult.Listener
+				private class CompletionListener : AsyncResult.Listener
 				{
 					public virtual void  completed(AsyncResult result)
 					{
@@ -433,7 +433,7 @@ namespace lornevia.imaging.hardcopy
 						enclosingInstance._timestamp = java.lang.System.currentTimeMillis();
 						enclosingInstance.complete();
 					}
-					public AnonymousClassAsyncResultListener(Submission enclosingInstance)
+					public CompletionListener(Submission enclosingInstance)
 					{
 						this.enclosingInstance = enclosingInstance;
 					}
