@@ -390,7 +390,7 @@ namespace lornevia.imaging.hardcopy
 				public virtual AsyncResult init()
 				{
 					idler = manager(engine, null).canvas().confirm(30000);
-					idler.notify(new AnonymousClassListener(this));
+					idler.notify(new CanvasConfirmListener(this));
 					AsyncResult status = this;
 					return status;
 				}
@@ -447,7 +447,7 @@ namespace lornevia.imaging.hardcopy
 				/// source is still applied, so an exception state does not stop the image from
 				/// being produced.
 				/// </summary>
-				private class AnonymousClassListener : AsyncResult.Listener
+				private class CanvasConfirmListener : AsyncResult.Listener
 				{
 					public virtual void  completed(AsyncResult result)
 					{
@@ -458,7 +458,7 @@ namespace lornevia.imaging.hardcopy
 						enclosingInstance.inner = enclosingInstance.aspect.setSource((RasterExporter) result.identity());
 						enclosingInstance.inner.notify(enclosingInstance.completer);
 					}
-					public AnonymousClassListener(Submission enclosingInstance)
+					public CanvasConfirmListener(Submission enclosingInstance)
 					{
 						this.enclosingInstance = enclosingInstance;
 					}
