@@ -469,7 +469,7 @@ namespace lornevia.imaging.hardcopy
 		}
 
 		/// <summary>This class is an anonymous DataEntity.TraverseHandler that is embedded in the class SCImageGenerator</summary>
-		public class AnonymousClassTraverseHandler:DataEntity.TraverseHandler
+		public class ManagerSeeker:DataEntity.TraverseHandler
 		{
 			/// <summary>
 			/// The relay must be an object array holding the context and then the name. It returns
@@ -492,7 +492,7 @@ namespace lornevia.imaging.hardcopy
 			}
 		}
 
-		private static readonly DataEntity.TraverseHandler mgrseeker = new AnonymousClassTraverseHandler();
+		private static readonly DataEntity.TraverseHandler mgrseeker = new ManagerSeeker();
 		private ImagingContext factory;
 		private static readonly UIDGenerator uids = new DicomUIDGenerator();
 		private static readonly Logger logger = Logger.getLogger(typeof(SCImageGenerator));
