@@ -42,7 +42,7 @@ namespace lornevia.imaging.volume
             disposed = false;
             eventDispatcher = null;
             boxClipping = null;
-            updateBoxClipping = new StateChangeListenerAnonymousInnerClassHelper(this);
+            updateBoxClipping = new BoxClippingChangeListener(this);
             binaryClipping = null;
             updateBinaryClipping = new StateChangeListenerAnonymousInnerClassHelper2(this);
             volume = null;
@@ -151,11 +151,11 @@ namespace lornevia.imaging.volume
         /// Rebinds the box clipping and puts its mask in as bvIntermediate's source; with no
         /// clipping an empty volume is used, not null.
         /// </summary>
-        public class StateChangeListenerAnonymousInnerClassHelper : StateChangeListener
+        public class BoxClippingChangeListener : StateChangeListener
         {
             private readonly MeasurableClassification outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper(MeasurableClassification outerInstance)
+            public BoxClippingChangeListener(MeasurableClassification outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
