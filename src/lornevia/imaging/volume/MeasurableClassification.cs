@@ -44,7 +44,7 @@ namespace lornevia.imaging.volume
             boxClipping = null;
             updateBoxClipping = new BoxClippingChangeListener(this);
             binaryClipping = null;
-            updateBinaryClipping = new StateChangeListenerAnonymousInnerClassHelper2(this);
+            updateBinaryClipping = new BinaryClippingChangeListener(this);
             volume = null;
             updateVolume = new StateChangeListenerAnonymousInnerClassHelper3(this);
 
@@ -175,11 +175,11 @@ namespace lornevia.imaging.volume
         /// Rebinds the binary clipping and puts its mask in as bvIntermediate's modifier; with no
         /// clipping an empty volume is used.
         /// </summary>
-        public class StateChangeListenerAnonymousInnerClassHelper2 : StateChangeListener
+        public class BinaryClippingChangeListener : StateChangeListener
         {
             private readonly MeasurableClassification outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper2(MeasurableClassification outerInstance)
+            public BinaryClippingChangeListener(MeasurableClassification outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
