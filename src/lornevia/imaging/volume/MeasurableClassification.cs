@@ -46,7 +46,7 @@ namespace lornevia.imaging.volume
             binaryClipping = null;
             updateBinaryClipping = new BinaryClippingChangeListener(this);
             volume = null;
-            updateVolume = new StateChangeListenerAnonymousInnerClassHelper3(this);
+            updateVolume = new VolumeChangeListener(this);
 
             // Both volumes are created before the dispatcher fires its listeners, because those
             // listeners write into them at once.
@@ -197,11 +197,11 @@ namespace lornevia.imaging.volume
         /// Follows the first parent of the classification to its volume, and forwards that volume's
         /// events into this dispatcher.
         /// </summary>
-        public class StateChangeListenerAnonymousInnerClassHelper3 : StateChangeListener
+        public class VolumeChangeListener : StateChangeListener
         {
             private readonly MeasurableClassification outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper3(MeasurableClassification outerInstance)
+            public VolumeChangeListener(MeasurableClassification outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
