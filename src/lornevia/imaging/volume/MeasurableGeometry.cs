@@ -31,7 +31,7 @@ namespace lornevia.imaging.volume
             disposed = false;
             eventDispatcher = null;
             clipping = null;
-            updateBoxClip = new StateChangeListenerAnonymousInnerClassHelper(this);
+            updateBoxClip = new BoxClippingChangeListener(this);
 
             // Copy makes bv mirror its source, the box-clipping mask.
             bv = BinaryVolume.newInstance(connection());
@@ -118,11 +118,11 @@ namespace lornevia.imaging.volume
         /// Rebinds the box clipping on change; if none exists, an empty volume stands in so bv is
         /// never left without a source.
         /// </summary>
-        public class StateChangeListenerAnonymousInnerClassHelper : StateChangeListener
+        public class BoxClippingChangeListener : StateChangeListener
         {
             private readonly MeasurableGeometry outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper(MeasurableGeometry outerInstance)
+            public BoxClippingChangeListener(MeasurableGeometry outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
