@@ -32,7 +32,7 @@ namespace lornevia.imaging.volume
             disposed = false;
             eventDispatcher = null;
             geometry = null;
-            updateGeometry = new StateChangeListenerAnonymousInnerClassHelper(this);
+            updateGeometry = new GeometryChangeListener(this);
 
             // Copy, so the image mask is exactly the geometry mask.
             bv = BinaryVolume.newInstance(connection());
@@ -115,11 +115,11 @@ namespace lornevia.imaging.volume
             return null;
         }
         #endregion Utility methods
-        public class StateChangeListenerAnonymousInnerClassHelper : StateChangeListener
+        public class GeometryChangeListener : StateChangeListener
         {
             private readonly MeasurableImage outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper(MeasurableImage outerInstance)
+            public GeometryChangeListener(MeasurableImage outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
