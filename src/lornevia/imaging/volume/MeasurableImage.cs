@@ -71,7 +71,7 @@ namespace lornevia.imaging.volume
         /// </summary>
         public override lornevia.data.model.DataSentry initSentry()
         {
-            lornevia.data.model.DataSentry sentry = new lornevia.data.model.DataDomainSentry(host(), new Qualifier_AnonymousInnerClassHelper2(this));
+            lornevia.data.model.DataSentry sentry = new lornevia.data.model.DataDomainSentry(host(), new ImageQualifier(this));
             return sentry;
         }
 
@@ -141,11 +141,11 @@ namespace lornevia.imaging.volume
             }
         }
 
-        public class Qualifier_AnonymousInnerClassHelper2 : lornevia.data.model.DataDomainSentry.Qualifier
+        public class ImageQualifier : lornevia.data.model.DataDomainSentry.Qualifier
         {
             private readonly MeasurableImage outerInstance;
 
-            public Qualifier_AnonymousInnerClassHelper2(MeasurableImage outerInstance)
+            public ImageQualifier(MeasurableImage outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
