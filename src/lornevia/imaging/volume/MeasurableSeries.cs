@@ -33,7 +33,7 @@ namespace lornevia.imaging.volume
             bv = null;
             disposed = false;
             eventDispatcher = null;
-            updateOrientation = new StateChangeListenerAnonymousInnerClassHelper(this);
+            updateOrientation = new OrientationChangeListener(this);
             updateExtents = new StateChangeListenerAnonymousInnerClassHelper2(this);
             updateInput = new StateChangeListenerAnonymousInnerClassHelper3(this);
 
@@ -105,11 +105,11 @@ namespace lornevia.imaging.volume
         }
         #endregion Methods that correspond to the Measurable interface
 
-        public class StateChangeListenerAnonymousInnerClassHelper : StateChangeListener
+        public class OrientationChangeListener : StateChangeListener
         {
             private readonly MeasurableSeries outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper(MeasurableSeries outerInstance)
+            public OrientationChangeListener(MeasurableSeries outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
