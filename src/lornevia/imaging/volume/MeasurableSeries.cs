@@ -34,7 +34,7 @@ namespace lornevia.imaging.volume
             disposed = false;
             eventDispatcher = null;
             updateOrientation = new OrientationChangeListener(this);
-            updateExtents = new StateChangeListenerAnonymousInnerClassHelper2(this);
+            updateExtents = new ExtentsChangeListener(this);
             updateInput = new StateChangeListenerAnonymousInnerClassHelper3(this);
 
             bv = BinaryVolume.newInstance(connection());
@@ -126,11 +126,11 @@ namespace lornevia.imaging.volume
             }
         }
 
-        public class StateChangeListenerAnonymousInnerClassHelper2 : StateChangeListener
+        public class ExtentsChangeListener : StateChangeListener
         {
             private readonly MeasurableSeries outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper2(MeasurableSeries outerInstance)
+            public ExtentsChangeListener(MeasurableSeries outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
