@@ -35,7 +35,7 @@ namespace lornevia.imaging.volume
             eventDispatcher = null;
             updateOrientation = new OrientationChangeListener(this);
             updateExtents = new ExtentsChangeListener(this);
-            updateInput = new StateChangeListenerAnonymousInnerClassHelper3(this);
+            updateInput = new InputChangeListener(this);
 
             bv = BinaryVolume.newInstance(connection());
             // Complement inverts inside the bounding box set from the series extents.
@@ -146,11 +146,11 @@ namespace lornevia.imaging.volume
             }
         }
 
-        public class StateChangeListenerAnonymousInnerClassHelper3 : StateChangeListener
+        public class InputChangeListener : StateChangeListener
         {
             private readonly MeasurableSeries outerInstance;
 
-            public StateChangeListenerAnonymousInnerClassHelper3(MeasurableSeries outerInstance)
+            public InputChangeListener(MeasurableSeries outerInstance)
             {
                 this.outerInstance = outerInstance;
             }
