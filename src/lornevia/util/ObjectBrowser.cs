@@ -37,7 +37,7 @@ namespace lornevia.util
 
 		public ObjectBrowser()
 		{
-			changeHandler = new DataChangedListenerAnonymousInnerClassHelper(this);
+			changeHandler = new ChangeHandler(this);
 			// This call is required by the Windows.Forms Designer.
 			InitializeComponent();
 			if (!DesignMode)
@@ -523,7 +523,7 @@ namespace lornevia.util
 		}
 		// end class ObjectNodeCLR
 
-		public class DataChangedListenerAnonymousInnerClassHelper : ObjectNode.DataChangedListener
+		public class ChangeHandler : ObjectNode.DataChangedListener
 		{
 			public virtual void dataChanged(System.Object sender)
 			{
@@ -532,7 +532,7 @@ namespace lornevia.util
 				ObjectNodeCLR node = (ObjectNodeCLR) sender;
 				enclosingInstance.setDataSource(node);
 			}
-			public DataChangedListenerAnonymousInnerClassHelper(ObjectBrowser enclosingInstance)
+			public ChangeHandler(ObjectBrowser enclosingInstance)
 			{
 				if (enclosingInstance == null)
 					throw new System.NullReferenceException();
