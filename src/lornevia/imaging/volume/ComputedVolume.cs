@@ -44,7 +44,7 @@ namespace lornevia.imaging.volume
 		private readonly StateChangeListener updateOpacityModulationMap;
 
 
-		private BoxClipping boxClipping_Renamed;
+		private BoxClipping currentBoxClipping;
 		private readonly StateChangeListener updateBoxClipping;
 
 
@@ -100,7 +100,7 @@ namespace lornevia.imaging.volume
 		  updateInterpolationCubicFilter = new CubicFilterListener(this);
 		  updateDRC = new DisplayRangeListener(this);
 		  updateOpacityModulationMap = new OpacityModulationMapListener(this);
-		  boxClipping_Renamed = null;
+		  currentBoxClipping = null;
 		  updateBoxClipping = new BoxClippingListener(this);
 		  wedgeClipping_Renamed = null;
 		  updateWedgeClipping = new WedgeClippingListener(this);
@@ -165,7 +165,7 @@ namespace lornevia.imaging.volume
 		/// </summary>
 		public virtual BoxClipping boxClipping()
 		{
-		   return boxClipping_Renamed;
+		   return currentBoxClipping;
 		}
 		/// <summary>
 		/// Returns the wedge clipping currently bound to this volume.
@@ -279,9 +279,9 @@ namespace lornevia.imaging.volume
 
 		public override void setSeriesForClippings(Series series)
 		{
-		  if (boxClipping_Renamed != null)
+		  if (currentBoxClipping != null)
 		  {
-		    boxClipping_Renamed.setSeries(series);
+		    currentBoxClipping.setSeries(series);
 		  }
 
 		  if (wedgeClipping_Renamed != null)
@@ -668,28 +668,28 @@ namespace lornevia.imaging.volume
 		    // parent, series and listener hub before the new one is hooked up, so no clipping is
 		    // ever linked to two volumes.
 		    BoxClipping bc = (BoxClipping) owner.factory().bind(owner.host().getDataSetAt(537350758,0,null));
-		    if (owner.boxClipping_Renamed != bc)
+		    if (owner.currentBoxClipping != bc)
 		    {
-		      if (owner.boxClipping_Renamed!=null)
+		      if (owner.currentBoxClipping!=null)
 		      {
-		        owner.boxClipping_Renamed.removeParent(owner);
-		        owner.boxClipping_Renamed.setSeries(null);
-		        owner.boxClipping_Renamed.dispatcher().removeListener("volume:BoxClip",owner.dispatcher().listenerHub);
+		        owner.currentBoxClipping.removeParent(owner);
+		        owner.currentBoxClipping.setSeries(null);
+		        owner.currentBoxClipping.dispatcher().removeListener("volume:BoxClip",owner.dispatcher().listenerHub);
 		      }
 
-		      owner.boxClipping_Renamed = bc;
+		      owner.currentBoxClipping = bc;
 
-		      if (owner.boxClipping_Renamed!=null)
+		      if (owner.currentBoxClipping!=null)
 		      {
-		        owner.boxClipping_Renamed.addParent(owner);
-		        owner.boxClipping_Renamed.setSeries(owner.series());
-		        owner.boxClipping_Renamed.dispatcher().addListener("volume:BoxClip",owner.dispatcher().listenerHub);
+		        owner.currentBoxClipping.addParent(owner);
+		        owner.currentBoxClipping.setSeries(owner.series());
+		        owner.currentBoxClipping.dispatcher().addListener("volume:BoxClip",owner.dispatcher().listenerHub);
 		      }
 		    }
 
 		    // Runs even when the binding did not change, so edits inside the same clipping still
 		    // reach the pipes.
-		    owner.updateLim3.occurred(owner.boxClipping_Renamed == null ? null : owner.boxClipping_Renamed.sentry(), null);
+		    owner.updateLim3.occurred(owner.currentBoxClipping == null ? null : owner.currentBoxClipping.sentry(), null);
 		  }
 
 		  public BoxClippingListener(ComputedVolume enclosing)
@@ -845,12 +845,12 @@ namespace lornevia.imaging.volume
 		      return;
 		    }
 
-		    if (owner.boxClipping_Renamed != null)
+		    if (owner.currentBoxClipping != null)
 		    {
 		      // Export slot 1 goes to the fast pipe and slot 0 to the quality pipe. The binary and
 		      // wedge exports keep the same rule: the higher slot feeds the fast pipe.
-		      owner.imagePipe.vol().addConstraint((ConstraintExporter)owner.boxClipping_Renamed.get(1));
-		      owner.slicePipe.vol().addConstraint((ConstraintExporter)owner.boxClipping_Renamed.get(0));
+		      owner.imagePipe.vol().addConstraint((ConstraintExporter)owner.currentBoxClipping.get(1));
+		      owner.slicePipe.vol().addConstraint((ConstraintExporter)owner.currentBoxClipping.get(0));
 		    }
 		    else
 		    {
