@@ -48,7 +48,7 @@ namespace lornevia.imaging.volume
 		private readonly StateChangeListener updateBoxClipping;
 
 
-		private WedgeClipping wedgeClipping_Renamed;
+		private WedgeClipping currentWedgeClipping;
 		private readonly StateChangeListener updateWedgeClipping;
 
 
@@ -102,7 +102,7 @@ namespace lornevia.imaging.volume
 		  updateOpacityModulationMap = new OpacityModulationMapListener(this);
 		  currentBoxClipping = null;
 		  updateBoxClipping = new BoxClippingListener(this);
-		  wedgeClipping_Renamed = null;
+		  currentWedgeClipping = null;
 		  updateWedgeClipping = new WedgeClippingListener(this);
 		  binaryClipping_Renamed = null;
 		  updateBinaryClipping = new BinaryClippingListener(this);
@@ -172,7 +172,7 @@ namespace lornevia.imaging.volume
 		/// </summary>
 		public virtual WedgeClipping wedgeClipping()
 		{
-		   return wedgeClipping_Renamed;
+		   return currentWedgeClipping;
 		}
 		/// <summary>
 		/// Returns the binary clipping currently bound to this volume.
@@ -284,9 +284,9 @@ namespace lornevia.imaging.volume
 		    currentBoxClipping.setSeries(series);
 		  }
 
-		  if (wedgeClipping_Renamed != null)
+		  if (currentWedgeClipping != null)
 		  {
-		    wedgeClipping_Renamed.setSeries(series);
+		    currentWedgeClipping.setSeries(series);
 		  }
 
 		  if (binaryClipping_Renamed != null)
@@ -712,28 +712,28 @@ namespace lornevia.imaging.volume
 		    }
 
 		    WedgeClipping wc = (WedgeClipping) owner.factory().bind(owner.host().getDataSetAt(537350761,0,null));
-		    if (owner.wedgeClipping_Renamed != wc)
+		    if (owner.currentWedgeClipping != wc)
 		    {
-		      if (owner.wedgeClipping_Renamed!=null)
+		      if (owner.currentWedgeClipping!=null)
 		      {
-		        owner.wedgeClipping_Renamed.removeParent(owner);
-		        owner.wedgeClipping_Renamed.setSeries(null);
-		        owner.wedgeClipping_Renamed.dispatcher().removeListener("volume:WedgeClip",owner.dispatcher().listenerHub);
+		        owner.currentWedgeClipping.removeParent(owner);
+		        owner.currentWedgeClipping.setSeries(null);
+		        owner.currentWedgeClipping.dispatcher().removeListener("volume:WedgeClip",owner.dispatcher().listenerHub);
 		      }
 
-		      owner.wedgeClipping_Renamed = wc;
+		      owner.currentWedgeClipping = wc;
 
-		      if (owner.wedgeClipping_Renamed!=null)
+		      if (owner.currentWedgeClipping!=null)
 		      {
-		        owner.wedgeClipping_Renamed.addParent(owner);
-		        owner.wedgeClipping_Renamed.setSeries(owner.series());
-		        owner.wedgeClipping_Renamed.dispatcher().addListener("volume:WedgeClip",owner.dispatcher().listenerHub);
+		        owner.currentWedgeClipping.addParent(owner);
+		        owner.currentWedgeClipping.setSeries(owner.series());
+		        owner.currentWedgeClipping.dispatcher().addListener("volume:WedgeClip",owner.dispatcher().listenerHub);
 		      }
 		    }
 
 		    // Routes through the visibility listener, which also weighs the post-process binary
 		    // clipping.
-		    owner.updateVf.occurred(owner.wedgeClipping_Renamed==null?null:owner.wedgeClipping_Renamed.sentry(),null);
+		    owner.updateVf.occurred(owner.currentWedgeClipping==null?null:owner.currentWedgeClipping.sentry(),null);
 		  }
 
 		  public WedgeClippingListener(ComputedVolume enclosing)
@@ -918,10 +918,10 @@ namespace lornevia.imaging.volume
 		    BinaryVolumeExporter wcbvImg = null;
 		    BinaryVolumeExporter wcbvSlice = null;
 
-		    if (owner.wedgeClipping_Renamed != null)
+		    if (owner.currentWedgeClipping != null)
 		    {
-		      wcv = (VisibilityFilterExporter)owner.wedgeClipping_Renamed.get(6);
-		      wcvSlice = (VisibilityFilterExporter)owner.wedgeClipping_Renamed.get(5);
+		      wcv = (VisibilityFilterExporter)owner.currentWedgeClipping.get(6);
+		      wcvSlice = (VisibilityFilterExporter)owner.currentWedgeClipping.get(5);
 		    }
 
 		    if (owner.binaryClippingPostProcess_Renamed != null)
