@@ -52,7 +52,7 @@ namespace lornevia.imaging.volume
 		private readonly StateChangeListener updateWedgeClipping;
 
 
-		private BinaryClipping binaryClipping_Renamed;
+		private BinaryClipping currentBinaryClipping;
 		private readonly StateChangeListener updateBinaryClipping;
 
 		private BinaryClipping binaryClippingPostProcess_Renamed;
@@ -104,7 +104,7 @@ namespace lornevia.imaging.volume
 		  updateBoxClipping = new BoxClippingListener(this);
 		  currentWedgeClipping = null;
 		  updateWedgeClipping = new WedgeClippingListener(this);
-		  binaryClipping_Renamed = null;
+		  currentBinaryClipping = null;
 		  updateBinaryClipping = new BinaryClippingListener(this);
 		  binaryClippingPostProcess_Renamed = null;
 		  updateBinaryClippingPostProcess = new BinaryClippingPostProcessListener(this);
@@ -179,7 +179,7 @@ namespace lornevia.imaging.volume
 		/// </summary>
 		public virtual BinaryClipping binaryClipping()
 		{
-		   return binaryClipping_Renamed;
+		   return currentBinaryClipping;
 		}
 		/// <summary>
 		/// Returns the post-process binary clipping currently bound to this volume.
@@ -289,9 +289,9 @@ namespace lornevia.imaging.volume
 		    currentWedgeClipping.setSeries(series);
 		  }
 
-		  if (binaryClipping_Renamed != null)
+		  if (currentBinaryClipping != null)
 		  {
-		    binaryClipping_Renamed.setSeries(series);
+		    currentBinaryClipping.setSeries(series);
 		  }
 
 		  if (binaryClippingPostProcess_Renamed != null)
@@ -756,28 +756,28 @@ namespace lornevia.imaging.volume
 		    }
 
 		    BinaryClipping bc = (BinaryClipping)owner.factory().bind(owner.host().getDataSetAt(537350762,0,null));
-		    if (owner.binaryClipping_Renamed!=bc)
+		    if (owner.currentBinaryClipping!=bc)
 		    {
-		      if (owner.binaryClipping_Renamed!=null)
+		      if (owner.currentBinaryClipping!=null)
 		      {
-		        owner.binaryClipping_Renamed.removeParent(owner);
-		        owner.binaryClipping_Renamed.setSeries(null);
+		        owner.currentBinaryClipping.removeParent(owner);
+		        owner.currentBinaryClipping.setSeries(null);
 		        // This clipping's sensors drive the binary volume listener, which feeds
 		        // addBinaryVolume on both pipes.
-		        owner.binaryClipping_Renamed.dispatcher().removeListener(owner.binaryClipping_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
+		        owner.currentBinaryClipping.dispatcher().removeListener(owner.currentBinaryClipping.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
 		      }
 
-		      owner.binaryClipping_Renamed = bc;
+		      owner.currentBinaryClipping = bc;
 
-		      if (owner.binaryClipping_Renamed!=null)
+		      if (owner.currentBinaryClipping!=null)
 		      {
-		        owner.binaryClipping_Renamed.addParent(owner);
-		        owner.binaryClipping_Renamed.setSeries(owner.series());
-		        owner.binaryClipping_Renamed.dispatcher().addListener(owner.binaryClipping_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
+		        owner.currentBinaryClipping.addParent(owner);
+		        owner.currentBinaryClipping.setSeries(owner.series());
+		        owner.currentBinaryClipping.dispatcher().addListener(owner.currentBinaryClipping.host().name(),BinaryClipping.aspectSensors,owner.updateBv);
 		      }
 		    }
 
-		    owner.updateBv.occurred(owner.binaryClipping_Renamed == null ? null : owner.binaryClipping_Renamed.sentry(),null);
+		    owner.updateBv.occurred(owner.currentBinaryClipping == null ? null : owner.currentBinaryClipping.sentry(),null);
 		  }
 
 		  public BinaryClippingListener(ComputedVolume enclosing)
@@ -880,10 +880,10 @@ namespace lornevia.imaging.volume
 		      return;
 		    }
 
-		    if (owner.binaryClipping_Renamed != null)
+		    if (owner.currentBinaryClipping != null)
 		    {
-		      owner.imagePipe.vol().addBinaryVolume((BinaryVolumeExporter)owner.binaryClipping_Renamed.get(3));
-		      owner.slicePipe.vol().addBinaryVolume((BinaryVolumeExporter)owner.binaryClipping_Renamed.get(2));
+		      owner.imagePipe.vol().addBinaryVolume((BinaryVolumeExporter)owner.currentBinaryClipping.get(3));
+		      owner.slicePipe.vol().addBinaryVolume((BinaryVolumeExporter)owner.currentBinaryClipping.get(2));
 		    }
 		    else
 		    {
