@@ -55,7 +55,7 @@ namespace lornevia.imaging.volume
 		private BinaryClipping currentBinaryClipping;
 		private readonly StateChangeListener updateBinaryClipping;
 
-		private BinaryClipping binaryClippingPostProcess_Renamed;
+		private BinaryClipping currentBinaryClippingPostProcess;
 		private readonly StateChangeListener updateBinaryClippingPostProcess;
 
 		private readonly StateChangeListener updateLim3;
@@ -106,7 +106,7 @@ namespace lornevia.imaging.volume
 		  updateWedgeClipping = new WedgeClippingListener(this);
 		  currentBinaryClipping = null;
 		  updateBinaryClipping = new BinaryClippingListener(this);
-		  binaryClippingPostProcess_Renamed = null;
+		  currentBinaryClippingPostProcess = null;
 		  updateBinaryClippingPostProcess = new BinaryClippingPostProcessListener(this);
 		  updateLim3 = new BoxConstraintListener(this);
 		  updateBv = new BinaryVolumeListener(this);
@@ -186,7 +186,7 @@ namespace lornevia.imaging.volume
 		/// </summary>
 		public virtual BinaryClipping binaryClippingPostProcess()
 		{
-		   return binaryClippingPostProcess_Renamed;
+		   return currentBinaryClippingPostProcess;
 		}
 
 		public override void updateClassifications()
@@ -294,9 +294,9 @@ namespace lornevia.imaging.volume
 		    currentBinaryClipping.setSeries(series);
 		  }
 
-		  if (binaryClippingPostProcess_Renamed != null)
+		  if (currentBinaryClippingPostProcess != null)
 		  {
-		    binaryClippingPostProcess_Renamed.setSeries(series);
+		    currentBinaryClippingPostProcess.setSeries(series);
 		  }
 		}
 
@@ -800,28 +800,28 @@ namespace lornevia.imaging.volume
 		    }
 
 		    BinaryClipping bc = (BinaryClipping)owner.factory().bind(owner.host().getDataSetAt(537350763,0,null));
-		    if (owner.binaryClippingPostProcess_Renamed!=bc)
+		    if (owner.currentBinaryClippingPostProcess!=bc)
 		    {
-		      if (owner.binaryClippingPostProcess_Renamed!=null)
+		      if (owner.currentBinaryClippingPostProcess!=null)
 		      {
-		        owner.binaryClippingPostProcess_Renamed.removeParent(owner);
-		        owner.binaryClippingPostProcess_Renamed.setSeries(null);
+		        owner.currentBinaryClippingPostProcess.removeParent(owner);
+		        owner.currentBinaryClippingPostProcess.setSeries(null);
 		        // The post-process clipping is wired to the visibility listener and not to the
 		        // binary volume listener. Its data reaches the pipes as a visibility filter.
-		        owner.binaryClippingPostProcess_Renamed.dispatcher().removeListener(owner.binaryClippingPostProcess_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
+		        owner.currentBinaryClippingPostProcess.dispatcher().removeListener(owner.currentBinaryClippingPostProcess.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
 		      }
 
-		      owner.binaryClippingPostProcess_Renamed = bc;
+		      owner.currentBinaryClippingPostProcess = bc;
 
-		      if (owner.binaryClippingPostProcess_Renamed!=null)
+		      if (owner.currentBinaryClippingPostProcess!=null)
 		      {
-		        owner.binaryClippingPostProcess_Renamed.addParent(owner);
-		        owner.binaryClippingPostProcess_Renamed.setSeries(owner.series());
-		        owner.binaryClippingPostProcess_Renamed.dispatcher().addListener(owner.binaryClippingPostProcess_Renamed.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
+		        owner.currentBinaryClippingPostProcess.addParent(owner);
+		        owner.currentBinaryClippingPostProcess.setSeries(owner.series());
+		        owner.currentBinaryClippingPostProcess.dispatcher().addListener(owner.currentBinaryClippingPostProcess.host().name(),BinaryClipping.aspectSensors,owner.updateVf);
 		      }
 		    }
 
-		    owner.updateVf.occurred(owner.binaryClippingPostProcess_Renamed == null ? null : owner.binaryClippingPostProcess_Renamed.sentry(),null);
+		    owner.updateVf.occurred(owner.currentBinaryClippingPostProcess == null ? null : owner.currentBinaryClippingPostProcess.sentry(),null);
 		  }
 
 		  public BinaryClippingPostProcessListener(ComputedVolume enclosing)
@@ -924,10 +924,10 @@ namespace lornevia.imaging.volume
 		      wcvSlice = (VisibilityFilterExporter)owner.currentWedgeClipping.get(5);
 		    }
 
-		    if (owner.binaryClippingPostProcess_Renamed != null)
+		    if (owner.currentBinaryClippingPostProcess != null)
 		    {
-		      wcbvImg = (BinaryVolumeExporter)owner.binaryClippingPostProcess_Renamed.get(3);
-		      wcbvSlice = (BinaryVolumeExporter)owner.binaryClippingPostProcess_Renamed.get(2);
+		      wcbvImg = (BinaryVolumeExporter)owner.currentBinaryClippingPostProcess.get(3);
+		      wcbvSlice = (BinaryVolumeExporter)owner.currentBinaryClippingPostProcess.get(2);
 		    }
 
 		    // Visibility filter has precedence over binary volume.
