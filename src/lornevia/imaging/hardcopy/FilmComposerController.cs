@@ -1382,8 +1382,8 @@ namespace lornevia.imaging.hardcopy
 			int idx = 0;
 			while (idx < patNameBuff.Length)
 			{
-				char ch_Renamed = patNameBuff[idx];
-				switch (ch_Renamed)
+				char ch = patNameBuff[idx];
+				switch (ch)
 				{
 					
 					case '<': 
