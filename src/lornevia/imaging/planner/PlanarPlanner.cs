@@ -147,19 +147,19 @@ namespace lornevia.imaging.planner
 			base.updateProperty(property, tags);
 			System.String tag = property.getStringAt(1074221056, 0, "");
 			// A missing value counts as yes; any value starting with Y in any case is true.
-			bool value_Renamed = property.getStringAt(1074221060, 0, "Y").ToUpper().StartsWith("Y");
+			bool value = property.getStringAt(1074221060, 0, "Y").ToUpper().StartsWith("Y");
 			if (System.String.Equals(tag, AUTO_CENTRE))
-				this.autoCentre = value_Renamed;
+				this.autoCentre = value;
 			else if (System.String.Equals(tag, NORMALIZE_PLANE))
 			{
-				this.normalizedPlane = value_Renamed;
+				this.normalizedPlane = value;
 				// Adding the up vector tag makes the next image update recompute and renormalize
 				// the planes.
 				tags.add(new java.lang.Integer(537350424));
 			}
 			else if (System.String.Equals(tag, FEET_FIRST))
 			{
-				this.feetFirst = value_Renamed;
+				this.feetFirst = value;
 				tags.add(new java.lang.Integer(537350423));
 			}
 		}
