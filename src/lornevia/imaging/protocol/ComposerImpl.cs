@@ -212,11 +212,11 @@ namespace lornevia.imaging.protocol
 			this.backColor = getModel().getStringAt(PresentationEngine.Model.backgroundColor, 0, this.backColor);
 			updateBackColor(colorFromName(this.backColor));
 		}
-		private java.awt.Color colorFromName(System.String value_Renamed)
+		private java.awt.Color colorFromName(System.String name)
 		{
 			// Empty, null or "Container" all map to null, which the subclasses turn into an empty
 			// colour so the container's colour shows through.
-			return value_Renamed != null && !value_Renamed.Equals("") && !value_Renamed.Equals(CONTAINER_COLOR)?ImagingUtility.toColor(value_Renamed):null;
+			return name != null && !name.Equals("") && !name.Equals(CONTAINER_COLOR)?ImagingUtility.toColor(name):null;
 		}
 		public virtual object component(System.String name)
 		{
