@@ -443,10 +443,10 @@ namespace lornevia.imaging
             /// <summary> Process the input pixels into the output buffer asynchronously. </summary>
             /// <param name="image">   dataset which contains the image in question </param>
             /// <param name="pp">      dataset which contains the preprocessing parameters </param>
-            /// <param name="in_Renamed">  read-only input pixel buffer </param>
+            /// <param name="input">  read-only input pixel buffer </param>
             /// <param name="out_Renamed"> output pixel buffer </param>
             /// <returns> asynchronous result which completes when the output is written. </returns>
-            AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer in_Renamed, ByteBuffer out_Renamed);
+            AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer input, ByteBuffer out_Renamed);
         }
         
         
@@ -533,9 +533,9 @@ namespace lornevia.imaging
             
             lornevia.data.model.DataSet image = (lornevia.data.model.DataSet)((Proxy)f.getInput()).getAssociation().get(ImageFrame.HOST);
             // The input plane is passed read-only, so a worker can only write to the output plane.
-            ByteBuffer in_Renamed = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, true), PreprocessingTrafo.nilength(peer, true)).asReadOnlyBuffer();
+            ByteBuffer input = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, true), PreprocessingTrafo.nilength(peer, true)).asReadOnlyBuffer();
             ByteBuffer out_Renamed = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, false), PreprocessingTrafo.nilength(peer, false));
-            AsyncResult perform = w.perform(image, this.host(), in_Renamed, out_Renamed);
+            AsyncResult perform = w.perform(image, this.host(), input, out_Renamed);
             perform.notify(new Completer(peer));
         }
         
@@ -685,7 +685,7 @@ namespace lornevia.imaging
             {
             }
             
-            public virtual AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer in_Renamed, ByteBuffer out_Renamed)
+            public virtual AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer input, ByteBuffer out_Renamed)
             {
                 Cleaner task = new Cleaner(this, out_Renamed);
                 new Thread(task).start();
