@@ -444,9 +444,9 @@ namespace lornevia.imaging
             /// <param name="image">   dataset which contains the image in question </param>
             /// <param name="pp">      dataset which contains the preprocessing parameters </param>
             /// <param name="input">  read-only input pixel buffer </param>
-            /// <param name="out_Renamed"> output pixel buffer </param>
+            /// <param name="output"> output pixel buffer </param>
             /// <returns> asynchronous result which completes when the output is written. </returns>
-            AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer input, ByteBuffer out_Renamed);
+            AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer input, ByteBuffer output);
         }
         
         
@@ -534,8 +534,8 @@ namespace lornevia.imaging
             lornevia.data.model.DataSet image = (lornevia.data.model.DataSet)((Proxy)f.getInput()).getAssociation().get(ImageFrame.HOST);
             // The input plane is passed read-only, so a worker can only write to the output plane.
             ByteBuffer input = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, true), PreprocessingTrafo.nilength(peer, true)).asReadOnlyBuffer();
-            ByteBuffer out_Renamed = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, false), PreprocessingTrafo.nilength(peer, false));
-            AsyncResult perform = w.perform(image, this.host(), input, out_Renamed);
+            ByteBuffer output = Platform.Nio.wrap(PreprocessingTrafo.niaddress(peer, false), PreprocessingTrafo.nilength(peer, false));
+            AsyncResult perform = w.perform(image, this.host(), input, output);
             perform.notify(new Completer(peer));
         }
         
@@ -685,9 +685,9 @@ namespace lornevia.imaging
             {
             }
             
-            public virtual AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer input, ByteBuffer out_Renamed)
+            public virtual AsyncResult perform(lornevia.data.model.DataSet image, lornevia.data.model.DataSet pp, ByteBuffer input, ByteBuffer output)
             {
-                Cleaner task = new Cleaner(this, out_Renamed);
+                Cleaner task = new Cleaner(this, output);
                 new Thread(task).start();
                 AsyncResult result = task;
                 return result;
@@ -698,10 +698,10 @@ namespace lornevia.imaging
                 public readonly ByteBuffer _out;
                 private PreprocessingTrafo.ClearWorker owner;
                 
-                public Cleaner(PreprocessingTrafo.ClearWorker owner, ByteBuffer out_Renamed)
+                public Cleaner(PreprocessingTrafo.ClearWorker owner, ByteBuffer output)
                 {
                     this.owner = owner;
-                    this._out = out_Renamed;
+                    this._out = output;
                 }
                 
                 public override object state()
