@@ -415,9 +415,9 @@ namespace lornevia.imaging
         /// The mapping is only read-only, and it needs at least one parent because the pixels come
         /// from the first parent's filter.
         /// </summary>
-        public virtual AsyncResult obtain(lornevia.data.model.DataSet o, bool readonly_Renamed)
+        public virtual AsyncResult obtain(lornevia.data.model.DataSet o, bool @readonly)
         {
-            if ((readonly_Renamed != true))
+            if ((@readonly != true))
             {
                 throw new java.lang.IllegalArgumentException("mapping is not available for writing");
             }
