@@ -18,9 +18,7 @@ namespace lornevia.core
 	    {
 	        // Null-absorbing: a null side returns the other listener unchanged, so a chain of one
 	        // never wraps.
-	        Portal.Listener tempObject;
-	        tempObject = (Portal.Listener) addInternal(a, b);
-	        return tempObject;
+	        return (Portal.Listener) addInternal(a, b);
 	    }
 	    /// <summary> Subtractivity for Portal+Listener instances. 
 	    /// 
@@ -28,9 +26,7 @@ namespace lornevia.core
 	    
 	    public static Portal.Listener remove(Portal.Listener l, Portal.Listener oldl)
 	    {
-	        Portal.Listener tempObject;
-	        tempObject = (Portal.Listener) removeInternal(l, oldl);
-	        return tempObject;
+	        return (Portal.Listener) removeInternal(l, oldl);
 	    }
 	    /// <summary> Forward to each instance. 
 	    /// 

@@ -58,11 +58,9 @@ namespace lornevia.core
 	    }
 	    public override System.String ToString()
 	    {
-	        System.String tempObject;
 	        // Throws if the pin was built with a null port; a null name prints as "anon" and a
 	        // null wire as "null", e.g. "Pin @ Port[in]: <anon> null".
-	        tempObject = new System.Text.StringBuilder((System.String) "Pin @ Port[").Append(_port.role()).Append((System.String) "]: <").Append(_name != null?_name:(System.String) "anon").Append((System.String) "> ").Append(_wire != null?_wire.ToString():(System.String) "null").ToString();
-	        return tempObject;
+	        return new System.Text.StringBuilder((System.String) "Pin @ Port[").Append(_port.role()).Append((System.String) "]: <").Append(_name != null?_name:(System.String) "anon").Append((System.String) "> ").Append(_wire != null?_wire.ToString():(System.String) "null").ToString();
 	    }
         public virtual System.Object MemberwiseClone()
         {
