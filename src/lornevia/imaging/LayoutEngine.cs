@@ -124,9 +124,7 @@ namespace lornevia.imaging {
 
             public virtual String[] getCellNames() {
                 System.Collections.ArrayList names = new ArrayList();
-                Object tempObject;
-                tempObject = beads.GetEnumerator();
-                IEnumerator enumerator = tempObject as IEnumerator;
+                IEnumerator enumerator = beads.GetEnumerator();
                 while(enumerator.MoveNext()) {
                     Bead b = (Bead) enumerator.Current;
                     if(b.type == BeadType.CELL) {
@@ -222,9 +220,7 @@ namespace lornevia.imaging {
                     // way as in remove and generate.
                     for(int i = 1; i < b.count;) {
                         write(wrt, node + i, b.inset, depth + 1);
-                        Bead tempObject;
-                        tempObject = (Bead) beads[node + i];
-                        i += tempObject.count;
+                        i += ((Bead) beads[node + i]).count;
                     }
                     indent(wrt, 2 * depth);
                     wrt.Write(")\n");
@@ -248,9 +244,7 @@ namespace lornevia.imaging {
                 } else {
                     for(int i = 1; i < b.count;) {
                         write(wrt, node + i, b.inset);
-                        Bead tempObject;
-                        tempObject = ((Bead) (beads[node + i]));
-                        i += tempObject.count;
+                        i += ((Bead) beads[node + i]).count;
                     }
                 }
                 wrt.writeEndElement();
@@ -441,9 +435,7 @@ namespace lornevia.imaging {
         }
 
         public virtual Outline getOutline() {
-            Outline tempOutline;
-            tempOutline = config;
-            return tempOutline;
+            return config;
         }
 
         public virtual void reconfigure() {

@@ -397,8 +397,7 @@ namespace lornevia.imaging.hardcopy
 			Panel site = new Panel();
 			site.Visible = false;
 			Controls.Add(site);
-			Object tempObject = site;
-			return tempObject;
+			return site;
 		}
 
 		/// <summary>
