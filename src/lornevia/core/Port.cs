@@ -351,8 +351,7 @@ namespace lornevia.core
             {
                 // A live view, not a snapshot. Iterating it while another thread connects or
                 // disconnects can fail, because the wrapper does not take the connections lock.
-                List temp_List = Collections.unmodifiableList(connections);
-                return temp_List;
+                return Collections.unmodifiableList(connections);
             }
         }
         

@@ -199,8 +199,7 @@ namespace lornevia.core
 		public virtual java.util.Iterator ports()
 		{
 			{
-				java.util.Iterator temp_Iterator = portList.iterator();
-				return temp_Iterator;
+				return portList.iterator();
 			}
 		}
 		

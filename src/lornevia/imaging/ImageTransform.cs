@@ -240,8 +240,7 @@ namespace lornevia.imaging
 		public double xyzToPatient(double distance)
 		{
 			// The first spacing value is the unit: 10 units at 0.5 mm spacing is 5 mm.
-			double temp = distance * mPixelSize[0];
-			return temp;
+			return distance * mPixelSize[0];
 		}
 
 		/// <summary> the distance mapping world space(mm)-> xyz space  (smallest dimension is the unit)
@@ -255,8 +254,7 @@ namespace lornevia.imaging
 		{
 			// This is the inverse of the distance scaling above: 5 mm at 0.5 mm spacing is 10
 			// units.
-			double temp = distance / mPixelSize[0];
-			return temp;
+			return distance / mPixelSize[0];
 		}
 		/// <summary> Detaches tranform from current dataset</summary>
 		private void  reset()

@@ -453,8 +453,7 @@ namespace lornevia.util
 	{
 		String fileBaseName = getResourceFileName(klass, resource);
 		
-		DataSet tempDS = getTemplate(klass, root, graft, resource, extractAssembly(klass), fileBaseName);
-		return tempDS;
+		return getTemplate(klass, root, graft, resource, extractAssembly(klass), fileBaseName);
 	}
 
 	///<summary>
@@ -495,8 +494,7 @@ namespace lornevia.util
 	{
 		String fileBaseName = getResourceFileName(klass, resource);
 			
-		DataSet tempDS = getTemplate(klass, root, graft, identity, resource, extractAssembly(klass), fileBaseName);
-		return tempDS;
+		return getTemplate(klass, root, graft, identity, resource, extractAssembly(klass), fileBaseName);
 	}
 
 	///<summary>

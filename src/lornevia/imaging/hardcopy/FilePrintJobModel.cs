@@ -291,8 +291,7 @@ namespace lornevia.imaging.hardcopy
 		static public DataSet template()
 		{
 			// Returns a copy so callers cannot change the shared template.
-			DataSet template = (DataSet) _template.copy();
-			return template;
+			return (DataSet) _template.copy();
 		}
 
 		static private LocaleResourceManager getLrmInstance()

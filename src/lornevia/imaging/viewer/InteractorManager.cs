@@ -167,8 +167,7 @@ namespace lornevia.imaging.viewer
 		
 		public virtual Interactor getExclusiveInteractor()
 		{
-			Interactor temp = exclusiveInteractor;
-			return temp;
+			return exclusiveInteractor;
 		}
 		
 		public virtual void  setMouseInteractor(Interactor actor)
@@ -182,8 +181,7 @@ namespace lornevia.imaging.viewer
 		
 		public virtual Interactor getMouseInteractor()
 		{
-			Interactor temp = mouseInteractor;
-			return temp;
+			return mouseInteractor;
 		}
 		
 		public virtual void  setKeyInteractor(Interactor actor)
@@ -202,8 +200,7 @@ namespace lornevia.imaging.viewer
 		
 		public virtual Interactor getKeyInteractor()
 		{
-			Interactor temp = keyInteractor;
-			return temp;
+			return keyInteractor;
 		}
 		
 		//========================================================================

@@ -119,8 +119,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		get
 		{
-			lornevia.data.model.DataSet tempDS = getModel();
-			return tempDS;
+			return getModel();
 		}
 		
 	}
@@ -444,8 +443,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		get
 		{
-			Viewer tempViewer = getViewer();
-			return tempViewer;
+			return getViewer();
 		}
 		
 	}
@@ -462,8 +460,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		get
 		{
-			lornevia.imaging.viewer.events.Event tempEvent = getEvent();
-			return tempEvent;
+			return getEvent();
 		}
 		
 	}
@@ -492,8 +489,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		get
 		{
-			lornevia.data.model.DataNode tempDataNode = image();
-			return tempDataNode;
+			return image();
 		}
 		
 	}
@@ -515,8 +511,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		get
 		{
-			lornevia.data.model.DataNode tempDataNode = presentation();
-			return tempDataNode;
+			return presentation();
 		}
 		
 	}
@@ -537,8 +532,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		get
 		{
-			lornevia.data.model.DataNode[] tempDataNodeArray = images();
-			return tempDataNodeArray;
+			return images();
 		}
 		
 	}
@@ -557,8 +551,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		get
 		{
-			lornevia.data.model.DataNode[] tempDataNodeArray = presentations();
-			return tempDataNodeArray;
+			return presentations();
 		}
 		
 	}
@@ -607,8 +600,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		get
 		{
-			lornevia.data.model.DataSet tempDataSet = currency();
-			return tempDataSet;
+			return currency();
 		}
 		
 	}
@@ -646,8 +638,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		[com.ms.vjsharp.cor.JavaFlags(0)]
 		get
 		{
-			Viewer.Cell tempCell = activeCell();
-			return tempCell;
+			return activeCell();
 		}
 		
 	}
