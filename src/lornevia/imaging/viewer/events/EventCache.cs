@@ -69,26 +69,26 @@ namespace lornevia.imaging.viewer.events
 		public static MouseEvent getNewMouseEvent(System.Int32 type, System.Int32 button, System.Int32 cell_x, System.Int32 cell_y, System.Int32 modifiers, Viewer.Cell cell, System.Object nativeEvent)
 		{
 			//try inline replacement
-			MouseEvent tempVar;
+			MouseEvent pooled;
 			// New objects are only created when every pooled one is in use, so the list only grows
 			// and never shrinks.
 			if (mouseEventUsed == mouseEventList.size())
 			{
 				//allocate + add
-				tempVar = new MouseEvent(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
-				mouseEventList.add((Object) tempVar);
+				pooled = new MouseEvent(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
+				mouseEventList.add((Object) pooled);
 			}
 			else
 			{
 				//objects available in the cache
-				tempVar = (MouseEvent) mouseEventList.get(mouseEventUsed);
+				pooled = (MouseEvent) mouseEventList.get(mouseEventUsed);
 				// A reused object is reset in place, so a caller must not keep a reference after
 				// releasing it.
-				tempVar.reallocate(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
+				pooled.reallocate(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
 			}
 			// The count is not synchronized, so get and release are expected to run on one thread.
 			mouseEventUsed++;
-			MouseEvent result = tempVar;
+			MouseEvent result = pooled;
 			return result;
 		}
 		/// <summary>
@@ -103,21 +103,21 @@ namespace lornevia.imaging.viewer.events
 		public static KeyEvent getNewKeyEvent(System.Int32 keyCode, System.Int32 character, System.Int32 modifiers, bool isDown, Viewer.Cell cell, System.Object nativeEvent)
 		{
 			//try inline replacement
-			KeyEvent tempVar;
+			KeyEvent pooled;
 			if (keyEventUsed == keyEventList.size())
 			{
 				//allocate + add
-				tempVar = new KeyEvent(keyCode, character, modifiers, isDown, cell, nativeEvent);
-				keyEventList.add((Object) tempVar);
+				pooled = new KeyEvent(keyCode, character, modifiers, isDown, cell, nativeEvent);
+				keyEventList.add((Object) pooled);
 			}
 			else
 			{
 				//objects available in the cache
-				tempVar = (KeyEvent) keyEventList.get(keyEventUsed);
-				tempVar.reallocate(keyCode, character, modifiers, isDown, cell, nativeEvent);
+				pooled = (KeyEvent) keyEventList.get(keyEventUsed);
+				pooled.reallocate(keyCode, character, modifiers, isDown, cell, nativeEvent);
 			}
 			keyEventUsed++;
-			KeyEvent result = tempVar;
+			KeyEvent result = pooled;
 			return result;
 		}
 		public static void  releaseEvent(KeyEvent event_Renamed)
@@ -128,21 +128,21 @@ namespace lornevia.imaging.viewer.events
 		public static ActionEvent getNewActionEvent(System.Int32 keyCode, Viewer.Cell cell, System.Object nativeEvent)
 		{
 			//try inline replacement
-			ActionEvent tempVar;
+			ActionEvent pooled;
 			if (actionEventUsed == actionEventList.size())
 			{
 				//allocate + add
-				tempVar = new ActionEvent(keyCode, cell, nativeEvent);
-				actionEventList.add((Object) tempVar);
+				pooled = new ActionEvent(keyCode, cell, nativeEvent);
+				actionEventList.add((Object) pooled);
 			}
 			else
 			{
 				//objects available in the cache
-				tempVar = (ActionEvent) actionEventList.get(actionEventUsed);
-				tempVar.reallocate(keyCode, cell, nativeEvent);
+				pooled = (ActionEvent) actionEventList.get(actionEventUsed);
+				pooled.reallocate(keyCode, cell, nativeEvent);
 			}
 			actionEventUsed++;
-			ActionEvent result = tempVar;
+			ActionEvent result = pooled;
 			return result;
 		}
 		public static void  releaseEvent(ActionEvent event_Renamed)
@@ -153,21 +153,21 @@ namespace lornevia.imaging.viewer.events
 		public static BorderEvent getNewBorderEvent(System.Int32 type, System.Int32 button, System.Int32 cell_x, System.Int32 cell_y, System.Int32 modifiers, Viewer.Cell cell, System.Object nativeEvent)
 		{
 			//try inline replacement
-			BorderEvent tempVar;
+			BorderEvent pooled;
 			if (borderEventUsed == borderEventList.size())
 			{
 				//allocate + add
-				tempVar = new BorderEvent(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
-				borderEventList.add((Object) tempVar);
+				pooled = new BorderEvent(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
+				borderEventList.add((Object) pooled);
 			}
 			else
 			{
 				//objects available in the cache
-				tempVar = (BorderEvent) borderEventList.get(borderEventUsed);
-				tempVar.reallocate(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
+				pooled = (BorderEvent) borderEventList.get(borderEventUsed);
+				pooled.reallocate(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
 			}
 			borderEventUsed++;
-			BorderEvent result = tempVar;
+			BorderEvent result = pooled;
 			return result;
 		}
 		
