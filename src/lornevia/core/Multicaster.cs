@@ -66,28 +66,28 @@ namespace lornevia.core
 	    [com.ms.vjsharp.cor.JavaFlags(12)]
 	    public static java.util.EventListener addInternal(java.util.EventListener a, java.util.EventListener b)
 	    {
-	        java.util.EventListener tempObject;
+	        java.util.EventListener result;
 	        if ((System.Object) a == null)
-	            tempObject = b;
+	            result = b;
 	        else if ((System.Object) b == null)
-	            tempObject = a;
+	            result = a;
 	        else
-	            tempObject = new Multicaster(a, b);
-	        return tempObject;
+	            result = new Multicaster(a, b);
+	        return result;
 	    }
 	    [com.ms.vjsharp.cor.JavaFlags(12)]
 	    public static java.util.EventListener removeInternal(java.util.EventListener l, java.util.EventListener oldl)
 	    {
-	        java.util.EventListener tempObject;
+	        java.util.EventListener result;
 	        // Matching is by reference, so an equal but distinct listener is not removed; removing
 	        // from null yields null.
 	        if ((System.Object) l == (System.Object) oldl || (System.Object) l == null)
-	            tempObject = null;
+	            result = null;
 	        else if ((System.Object) l is Multicaster)
-	            tempObject = ((Multicaster) l).remove(oldl);
+	            result = ((Multicaster) l).remove(oldl);
 	        else
-	            tempObject = l; // it's not a Multicaster
-	        return tempObject;
+	            result = l; // it's not a Multicaster
+	        return result;
 	    }
 	    
 	    public virtual void  occurred(System.Object e)
@@ -100,13 +100,13 @@ namespace lornevia.core
 	    [com.ms.vjsharp.cor.JavaFlags(4)]
 	    public virtual java.util.EventListener remove(java.util.EventListener oldl)
 	    {
-	        java.util.EventListener tempObject;
+	        java.util.EventListener result;
 	        // Only the first match at this level is removed; a listener added twice needs two
 	        // removals.
 	        if ((System.Object) oldl == (System.Object) a)
-	            tempObject = b;
+	            result = b;
 	        else if ((System.Object) oldl == (System.Object) b)
-	            tempObject = a;
+	            result = a;
 	        else
 	        {
 	            java.util.EventListener restA = removeInternal(a, oldl);
@@ -114,11 +114,11 @@ namespace lornevia.core
 	            // Returning this when nothing changed keeps the chain identity stable, so callers
 	            // can detect a no-op removal by reference.
 	            if ((System.Object) restA == (System.Object) a && (System.Object) restB == (System.Object) b)
-	                tempObject = this;
+	                result = this;
 	            else
-	                tempObject = addInternal(restA, restB);
+	                result = addInternal(restA, restB);
 	        }
-	        return tempObject;
+	        return result;
 	    }
 
     	[com.ms.vjsharp.cor.JavaFlags(20)]
