@@ -248,10 +248,10 @@ namespace lornevia.core
             lock (knownObjects)
             {
             	Class klass;
-                Object tempObject;
-                tempObject = knownClasses.get(alias);
-                if (tempObject != null)
-                	return (Class)tempObject;
+                Object knownClass;
+                knownClass = knownClasses.get(alias);
+                if (knownClass != null)
+                	return (Class)knownClass;
                 // Resolution order: explicit class binding, then a cached name, then a preference
                 // keyed "ContextBroker@" plus the alias, defaulting to the alias itself as the
                 // class name.
