@@ -88,8 +88,7 @@ namespace lornevia.imaging.viewer.events
 			}
 			// The count is not synchronized, so get and release are expected to run on one thread.
 			mouseEventUsed++;
-			MouseEvent result = pooled;
-			return result;
+			return pooled;
 		}
 		/// <summary>
 		/// Every event taken from getNewMouseEvent has to come back here once. A second release of
@@ -117,8 +116,7 @@ namespace lornevia.imaging.viewer.events
 				pooled.reallocate(keyCode, character, modifiers, isDown, cell, nativeEvent);
 			}
 			keyEventUsed++;
-			KeyEvent result = pooled;
-			return result;
+			return pooled;
 		}
 		public static void  releaseEvent(KeyEvent event_Renamed)
 		{
@@ -142,8 +140,7 @@ namespace lornevia.imaging.viewer.events
 				pooled.reallocate(keyCode, cell, nativeEvent);
 			}
 			actionEventUsed++;
-			ActionEvent result = pooled;
-			return result;
+			return pooled;
 		}
 		public static void  releaseEvent(ActionEvent event_Renamed)
 		{
@@ -167,8 +164,7 @@ namespace lornevia.imaging.viewer.events
 				pooled.reallocate(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
 			}
 			borderEventUsed++;
-			BorderEvent result = pooled;
-			return result;
+			return pooled;
 		}
 		
 		public static void releaseEvent(BorderEvent event_Renamed)
