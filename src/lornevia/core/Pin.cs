@@ -60,7 +60,7 @@ namespace lornevia.core
 	    {
 	        // Throws if the pin was built with a null port; a null name prints as "anon" and a
 	        // null wire as "null", e.g. "Pin @ Port[in]: <anon> null".
-	        return new System.Text.StringBuilder((System.String) "Pin @ Port[").Append(_port.role()).Append((System.String) "]: <").Append(_name != null?_name:(System.String) "anon").Append((System.String) "> ").Append(_wire != null?_wire.ToString():(System.String) "null").ToString();
+	        return new System.Text.StringBuilder("Pin @ Port[").Append(_port.role()).Append("]: <").Append(_name != null?_name:"anon").Append("> ").Append(_wire != null?_wire.ToString():"null").ToString();
 	    }
         public virtual System.Object MemberwiseClone()
         {
