@@ -76,7 +76,7 @@ namespace lornevia.imaging.viewer.events
 			{
 				//allocate + add
 				pooled = new MouseEvent(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
-				mouseEventList.add((Object) pooled);
+				mouseEventList.add(pooled);
 			}
 			else
 			{
@@ -107,7 +107,7 @@ namespace lornevia.imaging.viewer.events
 			{
 				//allocate + add
 				pooled = new KeyEvent(keyCode, character, modifiers, isDown, cell, nativeEvent);
-				keyEventList.add((Object) pooled);
+				keyEventList.add(pooled);
 			}
 			else
 			{
@@ -131,7 +131,7 @@ namespace lornevia.imaging.viewer.events
 			{
 				//allocate + add
 				pooled = new ActionEvent(keyCode, cell, nativeEvent);
-				actionEventList.add((Object) pooled);
+				actionEventList.add(pooled);
 			}
 			else
 			{
@@ -155,7 +155,7 @@ namespace lornevia.imaging.viewer.events
 			{
 				//allocate + add
 				pooled = new BorderEvent(type, button, cell_x, cell_y, modifiers, cell, nativeEvent);
-				borderEventList.add((Object) pooled);
+				borderEventList.add(pooled);
 			}
 			else
 			{
