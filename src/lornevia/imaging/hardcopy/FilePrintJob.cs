@@ -374,10 +374,10 @@ namespace lornevia.imaging.hardcopy
 							// accepted; otherwise the composite's name must equal the relay. A
 							// null return means no match.
 							if (relay == null) {
-								return composite.aspects(this.sheet.engine).get(1074352135);
+								return composite.aspects(this.sheet.engine).get(lornevia.imaging.protocol.PresentationEngine.Model.Context.windowManagerInstance);
 							}
 							else if(relay.Equals(compositeName)) {
-								return composite.aspects(this.sheet.engine).get(1074352135);
+								return composite.aspects(this.sheet.engine).get(lornevia.imaging.protocol.PresentationEngine.Model.Context.windowManagerInstance);
 							}
 						}
 					}

@@ -253,7 +253,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			virtual public System.Object handle(DataEntity candidate, System.Object relay, java.util.List path)
 			{
-				int composite = 1074352135;
+				int composite = PresentationEngine.Model.Context.windowManagerInstance;
 				// Only composite models that the engine is bound to are candidates. A null relay
 				// accepts the first such composite; otherwise the composite's name must equal the
 				// relay.

@@ -477,7 +477,6 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			public virtual object handle(DataEntity candidate, object relay, java.util.List path)
 			{
-				int AspectRegistry_typeof = 1074352135;
 				Context context = (Context) ((object[]) relay)[0];
 				String name = (String) ((object[]) relay)[1];
 				if (candidate.name().Equals(PresentationEngine.Model.Composite.Name))
@@ -485,7 +484,7 @@ namespace lornevia.imaging.hardcopy
 					DataSet cset = (DataSet) candidate;
 					if (cset.contains(context) && (name == null || name.Equals(cset.getStringAt(PresentationEngine.Model.Composite.name, 0, ""))))
 					{
-						return cset.aspects(context).get(AspectRegistry_typeof);
+						return cset.aspects(context).get(PresentationEngine.Model.Context.windowManagerInstance);
 					}
 				}
 				return null;

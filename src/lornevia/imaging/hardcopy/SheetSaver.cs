@@ -105,7 +105,7 @@ namespace lornevia.imaging.hardcopy
 			public virtual System.Object handle(DataEntity candidate, System.Object relay, java.util.List path)
 			{
 				// Aspect slot holding the composite's manager within the engine's aspects.
-				int aspectKey = 1074352135;
+				int aspectKey = PresentationEngine.Model.Context.windowManagerInstance;
 				if (com.ms.vjsharp.lang.StringImpl.equals(candidate.name(), PresentationEngine.Model.Composite.Name))
 				{
 					DataSet composite = (DataSet) candidate;
