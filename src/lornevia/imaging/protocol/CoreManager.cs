@@ -216,7 +216,7 @@ namespace lornevia.imaging.protocol
 			
 			// If the descriptor already holds a composite under this tag, it is adopted at once
 			// instead of waiting for a change event.
-			Object obj = descriptor.aspects(context).get(1074352129);
+			Object obj = descriptor.aspects(context).get(PresentationEngine.Model.Context.compositeInstance);
 			if (obj != null)
 			{
 				setComposite(((Object)obj), null);
@@ -379,9 +379,9 @@ namespace lornevia.imaging.protocol
                         AspectStateChange aspectStateChange = (AspectStateChange)sc;
                         // Only adding or changing the composite aspect rebinds the site; a removal
                         // event is ignored here.
-                        if (aspectStateChange.tag() == 1074352129 && (aspectStateChange.transition() == StateTransition.Added || aspectStateChange.transition() == StateTransition.Modified))
+                        if (aspectStateChange.tag() == PresentationEngine.Model.Context.compositeInstance && (aspectStateChange.transition() == StateTransition.Added || aspectStateChange.transition() == StateTransition.Modified))
                         {
-                            object site = dataSet.aspects(this.owner.context).get(1074352129);
+                            object site = dataSet.aspects(this.owner.context).get(PresentationEngine.Model.Context.compositeInstance);
                             this.owner.setComposite(site, null);
                         }
                     }

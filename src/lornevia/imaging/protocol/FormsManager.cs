@@ -39,7 +39,7 @@ namespace lornevia.imaging.protocol
 
             // Storing the form under the composite tag lets the descriptor listener, once it is
             // attached, pass this form to setComposite as the site.
-            descriptor.aspects(context).set(1074352129, form);
+            descriptor.aspects(context).set(PresentationEngine.Model.Context.compositeInstance, form);
             form.Show();
         }
 
