@@ -57,7 +57,7 @@ namespace lornevia.imaging.protocol
 		{
 			// Maps a component name to its cell, then the cell to the rectangle the last layout
 			// pass produced; a name with no cell gets an empty rectangle at the origin.
-			Object obj = ((Object)this.contentToCellMap.get((Object)componentName));
+			Object obj = this.contentToCellMap.get(componentName);
 			Rectangle rectangle;
 			if (obj != null)
 			{
@@ -85,7 +85,7 @@ namespace lornevia.imaging.protocol
 				Rectangle rect = findComponentRectangle(name);
 				// Only names that own a layout cell are moved; plain members keep their own
 				// bounds.
-				if (contentToCellMap.containsKey((Object)name))
+				if (contentToCellMap.containsKey(name))
 				{
 					move(child, rect != null?rect:new Rectangle(0, 0, 0, 0));
 				}
@@ -94,7 +94,7 @@ namespace lornevia.imaging.protocol
 		
 		public virtual void removeChild(String name)
 		{
-			if (contentToCellMap.containsKey((Object)name))
+			if (contentToCellMap.containsKey(name))
 			{
 				// setComponent is called for its return value, but it also binds the name again
 				// and adds the result to the site, so the part is collapsed before it is removed.
@@ -169,12 +169,12 @@ namespace lornevia.imaging.protocol
 		
 		private void addMember(String member)
 		{
-			members.add((Object)member);
+			members.add(member);
 		}
 		
 		public virtual Object getParent(String name)
 		{
-			Object obj = !members.contains((Object)name) && !contentToCellMap.containsKey((Object)name) ? null : site;
+			Object obj = !members.contains(name) && !contentToCellMap.containsKey(name) ? null : site;
 			return obj;
 		}
 		
@@ -219,7 +219,7 @@ namespace lornevia.imaging.protocol
 			Object obj = descriptor.aspects(context).get(PresentationEngine.Model.Context.compositeInstance);
 			if (obj != null)
 			{
-				setComposite(((Object)obj), null);
+				setComposite(obj, null);
 			}
 			// The flag keeps repeated setModel calls from adding the descriptor listener more than
 			// once.
