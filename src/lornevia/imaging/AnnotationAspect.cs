@@ -238,9 +238,9 @@ namespace lornevia.imaging
 			string c;
 			// A key cached with a null value means the preference was already looked up and found
 			// empty, so dflt is returned without asking the store again.
-			if (AnnotationAspect.preferences.containsKey((Object)key))
+			if (AnnotationAspect.preferences.containsKey(key))
 			{
-				a = (string)AnnotationAspect.preferences.get((Object)key);
+				a = (string)AnnotationAspect.preferences.get(key);
 				b = (a == null) ? dflt : a;
 			}
 			else

@@ -488,17 +488,17 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual void addListener(FilmComposerUserControl.FilmComposerUserControlListener listener)
 		{
-			if (!this.listeners.contains((Object) listener))
+			if (!this.listeners.contains(listener))
 			{
-				this.listeners.add((Object) listener);
+				this.listeners.add(listener);
 			}
 		}
 
 		public virtual void removeListener(FilmComposerUserControl.FilmComposerUserControlListener listener)
 		{
-			if (this.listeners.contains((Object) listener))
+			if (this.listeners.contains(listener))
 			{
-				this.listeners.remove((Object) listener);
+				this.listeners.remove(listener);
 			}
 		}
 
@@ -526,17 +526,17 @@ namespace lornevia.imaging.hardcopy
 
 		public virtual void addListener(FilmComposerUserControl.CellCaptureStatusListener listener)
 		{
-			if (!this.cellCaptureListeners.contains((Object) listener))
+			if (!this.cellCaptureListeners.contains(listener))
 			{
-				this.cellCaptureListeners.add((Object) listener);
+				this.cellCaptureListeners.add(listener);
 			}
 		}
 
 		public virtual void removeListener(FilmComposerUserControl.CellCaptureStatusListener listener)
 		{
-			if (this.cellCaptureListeners.contains((Object) listener))
+			if (this.cellCaptureListeners.contains(listener))
 			{
-				this.cellCaptureListeners.remove((Object) listener);
+				this.cellCaptureListeners.remove(listener);
 			}
 		}
 
