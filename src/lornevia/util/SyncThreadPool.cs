@@ -51,8 +51,7 @@ namespace lornevia.util
 		}
 		public virtual void setPriority(int priority)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				// Clamped to 1..10, so 0 becomes 1 and 15 becomes 10. Running workers get the new
 				// value too.
@@ -77,8 +76,7 @@ namespace lornevia.util
 		}
 		public virtual void setPostable(Postable postable)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				if (postable == null)
 				{
@@ -94,8 +92,7 @@ namespace lornevia.util
 		}
 		public virtual void addListener(SyncThreadPool.Listener listener)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				if (listener == null)
 				{
@@ -110,8 +107,7 @@ namespace lornevia.util
 		}
 		public virtual void removeListener(SyncThreadPool.Listener listener)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				if (listener == null)
 				{
@@ -127,8 +123,7 @@ namespace lornevia.util
 		
 		public virtual void queueWorkItem(java.lang.Runnable work)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				if (work == null)
 				{
@@ -145,16 +140,14 @@ namespace lornevia.util
 		/// </summary>
 		public virtual void queueWorkItem(java.lang.Runnable work, int msec)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				postmaster.post(new DeferredWorkItem(this, work), msec);
 			}
 		}
 		public virtual void queuePriorityWorkItem(java.lang.Runnable work)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				if (work == null)
 				{
@@ -169,8 +162,7 @@ namespace lornevia.util
 		}
 		public virtual bool cancelWorkItem(java.lang.Runnable work)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				if (work == null)
 				{
@@ -188,8 +180,7 @@ namespace lornevia.util
 		}
 		public virtual void clear()
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				while (!pendingQueue.isEmpty())
 				{
@@ -200,8 +191,7 @@ namespace lornevia.util
 		}
 		private void runNext()
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				// At most one worker starts per call, and only while workerPool is below capacity.
 				if (!pendingQueue.isEmpty() && (workerPool.size() < capacity))
@@ -215,8 +205,7 @@ namespace lornevia.util
 		}
 		private java.lang.Runnable getNext()
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				// After capacity is lowered, surplus workers get null and so take no further jobs.
 				// Null also means the queue is empty.
@@ -229,8 +218,7 @@ namespace lornevia.util
 		}
 		private void park(java.lang.Runnable job)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				// Parked jobs wait in parkingQueue until the postmaster runs parkingPost.
 				parkingQueue.addLast(job);
@@ -253,8 +241,7 @@ namespace lornevia.util
 		}
 		private void  shutdown(SyncThreadPool.Worker worker)
 		{
-			object tempLock = syncLock;
-			lock (tempLock)
+			lock (syncLock)
 			{
 				// The worker leaves the pool first, so the runNext in shutdownPost sees a free
 				// slot and can start a replacement if work remains.
