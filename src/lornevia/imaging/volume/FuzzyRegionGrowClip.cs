@@ -132,9 +132,7 @@ namespace lornevia.imaging.volume {
         private void raiseStart() {
             if (this.startListeners != null) {
                 {
-                    java.util.EventListener[] tempArray1 = this.startListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray5 = tempArray1;
+                    java.util.EventListener[] stepArray5 = this.startListeners.invocations();
                     for (int index = 0; index < stepArray5.Length; index++) {
                         java.util.EventListener listener = stepArray5[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.StartListener)(object)listener).occurred(this);
@@ -164,9 +162,7 @@ namespace lornevia.imaging.volume {
         private void raiseProgress(int currentPass, int percentageVoxelsProcessed, int totalPasses) {
             if (this.computeListeners != null) {
                 {
-                    java.util.EventListener[] tempArray2 = this.computeListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray6 = tempArray2;
+                    java.util.EventListener[] stepArray6 = this.computeListeners.invocations();
                     for (int index = 0; index < stepArray6.Length; index++) {
                         java.util.EventListener listener = stepArray6[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ProgressListener)(object)listener).occurred(this, currentPass, percentageVoxelsProcessed, totalPasses);
@@ -196,9 +192,7 @@ namespace lornevia.imaging.volume {
         private void raiseFinish() {
             if (this.finishListeners != null) {
                 {
-                    java.util.EventListener[] tempArray3 = this.finishListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray7 = tempArray3;
+                    java.util.EventListener[] stepArray7 = this.finishListeners.invocations();
                     for (int index = 0; index < stepArray7.Length; index++) {
                         java.util.EventListener listener = stepArray7[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.FinishListener)(object)listener).occurred(this);
@@ -228,9 +222,7 @@ namespace lornevia.imaging.volume {
         private void raiseComputeFinish() {
             if (this.computeFinishListeners != null) {
                 {
-                    java.util.EventListener[] tempArray4 = this.computeFinishListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray8 = tempArray4;
+                    java.util.EventListener[] stepArray8 = this.computeFinishListeners.invocations();
                     for (int index = 0; index < stepArray8.Length; index++) {
                         java.util.EventListener listener = stepArray8[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ComputeFinishListener)(object)listener).occurred(this);
@@ -266,9 +258,7 @@ namespace lornevia.imaging.volume {
             this.newOutputExpected = false;
             if (this.errorListeners != null) {
                 {
-                    java.util.EventListener[] tempArray5 = this.errorListeners.invocations();
-                    
-                    java.util.EventListener[] stepArray9 = tempArray5;
+                    java.util.EventListener[] stepArray9 = this.errorListeners.invocations();
                     for (int index = 0; index < stepArray9.Length; index++) {
                         java.util.EventListener listener = stepArray9[index];
                         ((lornevia.imaging.volume.Renderer3D.FuzzyRegionGrowClippingEventInterface.ErrorListener)(object)listener).occurred(this, detail);
