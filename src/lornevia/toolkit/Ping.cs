@@ -20,8 +20,7 @@ namespace lornevia.toolkit
 	    this.connection = connection;
 	    List list = pending(connection);
 
-	    object obj = list;
-	    lock (obj)
+	    lock (list)
 	    {
 		    // The id is the pending count plus one, so two pings in flight can share an id once
 		    // earlier ones have finished.
@@ -35,8 +34,7 @@ namespace lornevia.toolkit
       List list = null;
       Association association = connection.getAssociation();
 
-      object obj = association;
-      lock (obj)
+      lock (association)
       {
 		  // Creates the pending list lazily, and under the association lock, so each connection
 		  // has one list.
@@ -55,15 +53,13 @@ namespace lornevia.toolkit
       List list = null;
       Association association = connection.getAssociation();
 
-      object obj = association;
-      lock (obj)
+      lock (association)
       {
 		  if (association.containsKey(KEY))
 		  {
 			list = (List)association.get(KEY);
 	
-			object obj1 = list;
-			lock (obj1)
+			lock (list)
 			{
 				// Removes the list only when empty, so pings still in flight keep their entries.
 				if (list.size() == 0)
@@ -84,8 +80,7 @@ namespace lornevia.toolkit
       {
 		List list = pending(connection);
 
-		object obj = list;
-		lock (obj)
+		lock (list)
 		{
 		  instance = new Ping(connection, sync);
 		  list.add(instance);
@@ -103,8 +98,7 @@ namespace lornevia.toolkit
       Core.PingReply reply = new Core.PingReply(connection, message);
       List list = pending(connection);
 
-		object obj = list;
-		lock (obj)
+		lock (list)
 		{
 		  for (int i = 0; i < list.size(); i++)
 		  {
