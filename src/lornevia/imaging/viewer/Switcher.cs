@@ -1801,8 +1801,8 @@ namespace lornevia.imaging.viewer
         if (flag && this.owner.synchro.isSynchronized())
         {
           Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-          Object obj1 = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
-          bool flag2 = ((java.lang.Boolean)obj1).booleanValue();
+          Object fillGaps = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
+          bool flag2 = ((java.lang.Boolean)fillGaps).booleanValue();
           this.owner.setBlankPolicy(!flag2 ? ScreenWindow.BlankingPolicy.Idle : ScreenWindow.BlankingPolicy.Noop);
         }
         else
@@ -2116,8 +2116,8 @@ namespace lornevia.imaging.viewer
         if (synchroState.position >= this.suggestedStateNames.Length - 1)
         {
           Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-          Object obj1 = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
-          bool flag = ((java.lang.Boolean)obj1).booleanValue();
+          Object fillGaps = multiplexor.getAssociation().get("lornevia.imaging.viewer.CineSynchronizer.FillGaps");
+          bool flag = ((java.lang.Boolean)fillGaps).booleanValue();
           if (!flag)
             return;
         }
@@ -2147,9 +2147,9 @@ namespace lornevia.imaging.viewer
         if (this.owner.mx.getMaster() == null)
           return;
         Multiplexor multiplexor = (Multiplexor) this.owner.mx.getMaster();
-        Object obj1 = multiplexor.getAssociation()
+        Object completionList = multiplexor.getAssociation()
             .get("lornevia.imaging.viewer.CineSynchronizer.ExCompletionList");
-        Map dictionary = (Map) obj1;
+        Map dictionary = (Map) completionList;
         ArrayList arrayList = null;
         for (int name = state.name; name <= state.extension; ++name)
         {
