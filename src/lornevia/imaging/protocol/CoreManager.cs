@@ -320,8 +320,7 @@ namespace lornevia.imaging.protocol
 		[JavaFlags(4227073)]
 		public override String ToString()
 		{
-			String string2 = ObjectImpl.jloToString((Object)this);
-			return string2;
+			return ObjectImpl.jloToString((Object)this);
 		}
 		
 		static CoreManager()
