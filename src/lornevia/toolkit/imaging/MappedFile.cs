@@ -24,10 +24,9 @@ namespace lornevia.toolkit.imaging
 			}
 			fileOffset = offset;
 			fileLength = length;
-			object _pools = MappedFile.pools;
 			// Pool lookup and the user-count increment happen under one lock so clean() cannot
 			// destroy the pool between them.
-			lock (_pools)
+			lock (MappedFile.pools)
 			{
 				pool = MappedFile.seek(file, offset, length);
 				mappedAddress = pool.@lock(this);
@@ -40,8 +39,7 @@ namespace lornevia.toolkit.imaging
 			// the pool twice.
 			if (mappedAddress != 0L)
 			{
-				object _pools = MappedFile.pools;
-				lock (_pools)
+				lock (MappedFile.pools)
 				{
 					pool.release(this);
 				}
@@ -80,8 +78,7 @@ namespace lornevia.toolkit.imaging
 		{
 			int index;
 			MappedPool pool;
-			object obj = pools;
-			lock (obj)
+			lock (pools)
 			{
 				// Linear scan; the first pool whose mapping covers the whole requested range is
 				// reused.
@@ -104,8 +101,7 @@ namespace lornevia.toolkit.imaging
 		{
 			MappedPool[] pools;
 			int index;
-			object obj = MappedFile.pools;
-			lock (obj)
+			lock (MappedFile.pools)
 			{
 				// Pools are emptied and re-added only if still in use, so unused pools are
 				// destroyed and dropped in one pass.
