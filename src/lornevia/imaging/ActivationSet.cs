@@ -134,13 +134,13 @@ public abstract class ActivationSet : DataDomainSentry
 
 		// Respond to changes in the portal.
 		port.addListener(
-			new PortalListenerAnonymous5OuterInstance(this)
+			new PortListener(this)
 		);
 	}
-	private class PortalListenerAnonymous5OuterInstance : Portal.Listener
+	private class PortListener : Portal.Listener
 	{
 		private ActivationSet outerInstance;
-		public PortalListenerAnonymous5OuterInstance(ActivationSet outerInstance)
+		public PortListener(ActivationSet outerInstance)
 		{
 			this.outerInstance = outerInstance;
 		}
