@@ -1295,11 +1295,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
         [JavaFlags(32)]
-        public class Listener0 : lornevia.toolkit.Proxy.Listener {
+        public class NewOutputListener : lornevia.toolkit.Proxy.Listener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public Listener0(FuzzyRegionGrowClip clip) {
+            public NewOutputListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1671,7 +1671,7 @@ namespace lornevia.imaging.volume {
             this.bvQuality = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             this.bvQuality.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
             this.bvQuality.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Modify);
-            this.bvQuality.addNewListener(new FuzzyRegionGrowClip.Listener0(this));
+            this.bvQuality.addNewListener(new FuzzyRegionGrowClip.NewOutputListener(this));
             this.bvAgility = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             this.bvAgility.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
             this.bvAgility.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Static);
