@@ -611,7 +611,7 @@ namespace lornevia.imaging.volume {
         private void initiateCompute() {
             FuzzyRegionGrowClip fuzzyRegionGrowClip = this;
             if (this.segment == null && this.clipping().series() != null && this.clipping().series().stack() != null) {
-                fuzzyRegionGrowClip.venue().purchase(new FuzzyRegionGrowClip.TicketHolder1(this), 2147483647, this);
+                fuzzyRegionGrowClip.venue().purchase(new FuzzyRegionGrowClip.PipelineTicketHolder(this), 2147483647, this);
             }
         }
         
@@ -1329,11 +1329,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/util/TicketHolder;")]
         [InnerAttribute]
         [JavaFlags(32)]
-        public class TicketHolder1 : lornevia.util.TicketHolder {
+        public class PipelineTicketHolder : lornevia.util.TicketHolder {
             [JavaFlags(32770)]
             [EditorBrowsable(EditorBrowsableState.Never)]
             private FuzzyRegionGrowClip clip;
-            public TicketHolder1(FuzzyRegionGrowClip clip) {
+            public PipelineTicketHolder(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
