@@ -631,7 +631,7 @@ namespace lornevia.imaging.volume {
             this.opacity = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());
             fuzzyRegionGrowClip.setOpacityValues();
             this.segment = lornevia.toolkit.imaging.Segment3.newInstance(this.connection());
-            ((lornevia.toolkit.Proxy)(object)this.segment).addErrorHandler(new FuzzyRegionGrowClip.ErrorHandler1(this));
+            ((lornevia.toolkit.Proxy)(object)this.segment).addErrorHandler(new FuzzyRegionGrowClip.SegmentErrorHandler(this));
             this.segment.addComputeProgressListener(new FuzzyRegionGrowClip.Listener1(this));
             this.segment.addFinishListener(new FuzzyRegionGrowClip.Listener2(this));
             fuzzyRegionGrowClip.setSegmentValues();
@@ -1375,11 +1375,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/toolkit/Proxy+ErrorHandler;")]
-        public class ErrorHandler1 : lornevia.toolkit.Proxy.ErrorHandler {
+        public class SegmentErrorHandler : lornevia.toolkit.Proxy.ErrorHandler {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public ErrorHandler1(FuzzyRegionGrowClip clip) {
+            public SegmentErrorHandler(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
