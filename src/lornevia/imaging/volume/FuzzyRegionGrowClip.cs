@@ -642,7 +642,7 @@ namespace lornevia.imaging.volume {
             this.thresholdControl = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());
             fuzzyRegionGrowClip.setThresholdControlValues();
             this.threshold = lornevia.toolkit.imaging.Threshold3.newInstance(this.connection());
-            ((lornevia.toolkit.Proxy)(object)this.threshold).addErrorHandler(new FuzzyRegionGrowClip.ErrorHandler2(this));
+            ((lornevia.toolkit.Proxy)(object)this.threshold).addErrorHandler(new FuzzyRegionGrowClip.ThresholdErrorHandler(this));
             fuzzyRegionGrowClip.setThresholdValues();
             this.threshold.setSliceStack(((lornevia.toolkit.imaging.Topology.StackExporter)(object)this.segment));
             this.threshold.setPixelValueTransformer(((lornevia.toolkit.imaging.Topology.PixelTableExporter)(object)this.thresholdControl));
@@ -1478,11 +1478,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/toolkit/Proxy+ErrorHandler;")]
-        public class ErrorHandler2 : lornevia.toolkit.Proxy.ErrorHandler {
+        public class ThresholdErrorHandler : lornevia.toolkit.Proxy.ErrorHandler {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public ErrorHandler2(FuzzyRegionGrowClip clip) {
+            public ThresholdErrorHandler(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
