@@ -632,7 +632,7 @@ namespace lornevia.imaging.volume {
             fuzzyRegionGrowClip.setOpacityValues();
             this.segment = lornevia.toolkit.imaging.Segment3.newInstance(this.connection());
             ((lornevia.toolkit.Proxy)(object)this.segment).addErrorHandler(new FuzzyRegionGrowClip.SegmentErrorHandler(this));
-            this.segment.addComputeProgressListener(new FuzzyRegionGrowClip.Listener1(this));
+            this.segment.addComputeProgressListener(new FuzzyRegionGrowClip.SegmentProgressListener(this));
             this.segment.addFinishListener(new FuzzyRegionGrowClip.Listener2(this));
             fuzzyRegionGrowClip.setSegmentValues();
             if (this.clipping().series() != null && this.clipping().series().stack() != null) {
@@ -1410,11 +1410,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class Listener1 : lornevia.toolkit.Proxy.Listener {
+        public class SegmentProgressListener : lornevia.toolkit.Proxy.Listener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public Listener1(FuzzyRegionGrowClip clip) {
+            public SegmentProgressListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
