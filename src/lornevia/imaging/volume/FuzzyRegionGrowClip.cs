@@ -633,7 +633,7 @@ namespace lornevia.imaging.volume {
             this.segment = lornevia.toolkit.imaging.Segment3.newInstance(this.connection());
             ((lornevia.toolkit.Proxy)(object)this.segment).addErrorHandler(new FuzzyRegionGrowClip.SegmentErrorHandler(this));
             this.segment.addComputeProgressListener(new FuzzyRegionGrowClip.SegmentProgressListener(this));
-            this.segment.addFinishListener(new FuzzyRegionGrowClip.Listener2(this));
+            this.segment.addFinishListener(new FuzzyRegionGrowClip.SegmentFinishListener(this));
             fuzzyRegionGrowClip.setSegmentValues();
             if (this.clipping().series() != null && this.clipping().series().stack() != null) {
                 this.segment.setSliceStack(this.clipping().series().stack());
@@ -1444,11 +1444,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class Listener2 : lornevia.toolkit.Proxy.Listener {
+        public class SegmentFinishListener : lornevia.toolkit.Proxy.Listener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public Listener2(FuzzyRegionGrowClip clip) {
+            public SegmentFinishListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
