@@ -319,7 +319,7 @@ namespace lornevia.imaging.volume {
                     // if computing was switched off while the run was in progress.
                     this.newOutputExpected = true;
                 }
-                // Teardown is deferred to this point because PropertyChangedListener0 will not
+                // Teardown is deferred to this point because ComputableListener will not
                 // destroy the pipeline while a run is in progress or output is still expected.
                 // Once the last expected output has arrived and computing is no longer requested,
                 // the pipeline is released here.
@@ -765,11 +765,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-        public class PropertyChangedListener0 : lornevia.data.model.StateChangeListener {
+        public class ComputableListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener0(FuzzyRegionGrowClip clip) {
+            public ComputableListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1653,7 +1653,7 @@ namespace lornevia.imaging.volume {
             this.finishListeners = null;
             this.computeFinishListeners = null;
             this.errorListeners = null;
-            this.updateComputable = new FuzzyRegionGrowClip.PropertyChangedListener0(this);
+            this.updateComputable = new FuzzyRegionGrowClip.ComputableListener(this);
             this.updatePixelRescale = new FuzzyRegionGrowClip.PropertyChangedListener1(this);
             this.updateStackTransform = new FuzzyRegionGrowClip.PropertyChangedListener2(this);
             this.updateExtents = new FuzzyRegionGrowClip.PropertyChangedListener3(this);
