@@ -814,11 +814,11 @@ namespace lornevia.imaging.volume {
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
-        public class PropertyChangedListener1 : lornevia.data.model.StateChangeListener {
+        public class PixelRescaleListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener1(FuzzyRegionGrowClip clip) {
+            public PixelRescaleListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1654,7 +1654,7 @@ namespace lornevia.imaging.volume {
             this.computeFinishListeners = null;
             this.errorListeners = null;
             this.updateComputable = new FuzzyRegionGrowClip.ComputableListener(this);
-            this.updatePixelRescale = new FuzzyRegionGrowClip.PropertyChangedListener1(this);
+            this.updatePixelRescale = new FuzzyRegionGrowClip.PixelRescaleListener(this);
             this.updateStackTransform = new FuzzyRegionGrowClip.PropertyChangedListener2(this);
             this.updateExtents = new FuzzyRegionGrowClip.PropertyChangedListener3(this);
             this.updateSeeds = new FuzzyRegionGrowClip.PropertyChangedListener4(this);
