@@ -853,11 +853,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
         [JavaFlags(32)]
-        public class PropertyChangedListener2 : lornevia.data.model.StateChangeListener {
+        public class StackTransformListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener2(FuzzyRegionGrowClip clip) {
+            public StackTransformListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1655,7 +1655,7 @@ namespace lornevia.imaging.volume {
             this.errorListeners = null;
             this.updateComputable = new FuzzyRegionGrowClip.ComputableListener(this);
             this.updatePixelRescale = new FuzzyRegionGrowClip.PixelRescaleListener(this);
-            this.updateStackTransform = new FuzzyRegionGrowClip.PropertyChangedListener2(this);
+            this.updateStackTransform = new FuzzyRegionGrowClip.StackTransformListener(this);
             this.updateExtents = new FuzzyRegionGrowClip.PropertyChangedListener3(this);
             this.updateSeeds = new FuzzyRegionGrowClip.PropertyChangedListener4(this);
             this.updateMaximumSize = new FuzzyRegionGrowClip.PropertyChangedListener5(this);
