@@ -887,11 +887,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class PropertyChangedListener3 : lornevia.data.model.StateChangeListener {
+        public class ExtentsListener : lornevia.data.model.StateChangeListener {
             [JavaFlags(32770)]
             [EditorBrowsable(EditorBrowsableState.Never)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener3(FuzzyRegionGrowClip clip) {
+            public ExtentsListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1656,7 +1656,7 @@ namespace lornevia.imaging.volume {
             this.updateComputable = new FuzzyRegionGrowClip.ComputableListener(this);
             this.updatePixelRescale = new FuzzyRegionGrowClip.PixelRescaleListener(this);
             this.updateStackTransform = new FuzzyRegionGrowClip.StackTransformListener(this);
-            this.updateExtents = new FuzzyRegionGrowClip.PropertyChangedListener3(this);
+            this.updateExtents = new FuzzyRegionGrowClip.ExtentsListener(this);
             this.updateSeeds = new FuzzyRegionGrowClip.PropertyChangedListener4(this);
             this.updateMaximumSize = new FuzzyRegionGrowClip.PropertyChangedListener5(this);
             this.updateDistanceWeightType = new FuzzyRegionGrowClip.PropertyChangedListener6(this);
