@@ -921,11 +921,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
         [JavaFlags(32)]
-        public class PropertyChangedListener4 : lornevia.data.model.StateChangeListener {
+        public class SeedsListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener4(FuzzyRegionGrowClip clip) {
+            public SeedsListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1657,7 +1657,7 @@ namespace lornevia.imaging.volume {
             this.updatePixelRescale = new FuzzyRegionGrowClip.PixelRescaleListener(this);
             this.updateStackTransform = new FuzzyRegionGrowClip.StackTransformListener(this);
             this.updateExtents = new FuzzyRegionGrowClip.ExtentsListener(this);
-            this.updateSeeds = new FuzzyRegionGrowClip.PropertyChangedListener4(this);
+            this.updateSeeds = new FuzzyRegionGrowClip.SeedsListener(this);
             this.updateMaximumSize = new FuzzyRegionGrowClip.PropertyChangedListener5(this);
             this.updateDistanceWeightType = new FuzzyRegionGrowClip.PropertyChangedListener6(this);
             this.updatePathLengthWeight = new FuzzyRegionGrowClip.PropertyChangedListener7(this);
