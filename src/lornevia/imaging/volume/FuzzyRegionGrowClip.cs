@@ -955,11 +955,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class PropertyChangedListener5 : lornevia.data.model.StateChangeListener {
+        public class MaximumSizeListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener5(FuzzyRegionGrowClip clip) {
+            public MaximumSizeListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1658,7 +1658,7 @@ namespace lornevia.imaging.volume {
             this.updateStackTransform = new FuzzyRegionGrowClip.StackTransformListener(this);
             this.updateExtents = new FuzzyRegionGrowClip.ExtentsListener(this);
             this.updateSeeds = new FuzzyRegionGrowClip.SeedsListener(this);
-            this.updateMaximumSize = new FuzzyRegionGrowClip.PropertyChangedListener5(this);
+            this.updateMaximumSize = new FuzzyRegionGrowClip.MaximumSizeListener(this);
             this.updateDistanceWeightType = new FuzzyRegionGrowClip.PropertyChangedListener6(this);
             this.updatePathLengthWeight = new FuzzyRegionGrowClip.PropertyChangedListener7(this);
             this.updateEuclideanWeight = new FuzzyRegionGrowClip.PropertyChangedListener8(this);
