@@ -989,11 +989,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-        public class PropertyChangedListener6 : lornevia.data.model.StateChangeListener {
+        public class DistanceWeightTypeListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener6(FuzzyRegionGrowClip clip) {
+            public DistanceWeightTypeListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1659,7 +1659,7 @@ namespace lornevia.imaging.volume {
             this.updateExtents = new FuzzyRegionGrowClip.ExtentsListener(this);
             this.updateSeeds = new FuzzyRegionGrowClip.SeedsListener(this);
             this.updateMaximumSize = new FuzzyRegionGrowClip.MaximumSizeListener(this);
-            this.updateDistanceWeightType = new FuzzyRegionGrowClip.PropertyChangedListener6(this);
+            this.updateDistanceWeightType = new FuzzyRegionGrowClip.DistanceWeightTypeListener(this);
             this.updatePathLengthWeight = new FuzzyRegionGrowClip.PropertyChangedListener7(this);
             this.updateEuclideanWeight = new FuzzyRegionGrowClip.PropertyChangedListener8(this);
             this.updateMinimumDensity = new FuzzyRegionGrowClip.PropertyChangedListener9(this);
