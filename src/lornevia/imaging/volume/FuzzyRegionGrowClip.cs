@@ -1023,11 +1023,11 @@ namespace lornevia.imaging.volume {
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
-        public class PropertyChangedListener7 : lornevia.data.model.StateChangeListener {
+        public class PathLengthWeightListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener7(FuzzyRegionGrowClip clip) {
+            public PathLengthWeightListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1660,7 +1660,7 @@ namespace lornevia.imaging.volume {
             this.updateSeeds = new FuzzyRegionGrowClip.SeedsListener(this);
             this.updateMaximumSize = new FuzzyRegionGrowClip.MaximumSizeListener(this);
             this.updateDistanceWeightType = new FuzzyRegionGrowClip.DistanceWeightTypeListener(this);
-            this.updatePathLengthWeight = new FuzzyRegionGrowClip.PropertyChangedListener7(this);
+            this.updatePathLengthWeight = new FuzzyRegionGrowClip.PathLengthWeightListener(this);
             this.updateEuclideanWeight = new FuzzyRegionGrowClip.PropertyChangedListener8(this);
             this.updateMinimumDensity = new FuzzyRegionGrowClip.PropertyChangedListener9(this);
             this.updateMinimumMembership = new FuzzyRegionGrowClip.PropertyChangedListener10(this);
