@@ -1057,11 +1057,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class PropertyChangedListener8 : lornevia.data.model.StateChangeListener {
+        public class EuclideanWeightListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener8(FuzzyRegionGrowClip clip) {
+            public EuclideanWeightListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1661,7 +1661,7 @@ namespace lornevia.imaging.volume {
             this.updateMaximumSize = new FuzzyRegionGrowClip.MaximumSizeListener(this);
             this.updateDistanceWeightType = new FuzzyRegionGrowClip.DistanceWeightTypeListener(this);
             this.updatePathLengthWeight = new FuzzyRegionGrowClip.PathLengthWeightListener(this);
-            this.updateEuclideanWeight = new FuzzyRegionGrowClip.PropertyChangedListener8(this);
+            this.updateEuclideanWeight = new FuzzyRegionGrowClip.EuclideanWeightListener(this);
             this.updateMinimumDensity = new FuzzyRegionGrowClip.PropertyChangedListener9(this);
             this.updateMinimumMembership = new FuzzyRegionGrowClip.PropertyChangedListener10(this);
             this.updateMembershipThreshold = new FuzzyRegionGrowClip.PropertyChangedListener11(this);
