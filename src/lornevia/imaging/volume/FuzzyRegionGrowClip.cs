@@ -1091,11 +1091,11 @@ namespace lornevia.imaging.volume {
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
-        public class PropertyChangedListener9 : lornevia.data.model.StateChangeListener {
+        public class MinimumDensityListener : lornevia.data.model.StateChangeListener {
             [JavaFlags(32770)]
             [EditorBrowsable(EditorBrowsableState.Never)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener9(FuzzyRegionGrowClip clip) {
+            public MinimumDensityListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1662,7 +1662,7 @@ namespace lornevia.imaging.volume {
             this.updateDistanceWeightType = new FuzzyRegionGrowClip.DistanceWeightTypeListener(this);
             this.updatePathLengthWeight = new FuzzyRegionGrowClip.PathLengthWeightListener(this);
             this.updateEuclideanWeight = new FuzzyRegionGrowClip.EuclideanWeightListener(this);
-            this.updateMinimumDensity = new FuzzyRegionGrowClip.PropertyChangedListener9(this);
+            this.updateMinimumDensity = new FuzzyRegionGrowClip.MinimumDensityListener(this);
             this.updateMinimumMembership = new FuzzyRegionGrowClip.PropertyChangedListener10(this);
             this.updateMembershipThreshold = new FuzzyRegionGrowClip.PropertyChangedListener11(this);
             this.updateDilationMagnitude = new FuzzyRegionGrowClip.PropertyChangedListener12(this);
