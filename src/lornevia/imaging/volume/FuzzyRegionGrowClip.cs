@@ -1125,11 +1125,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
-        public class PropertyChangedListener10 : lornevia.data.model.StateChangeListener {
+        public class MinimumMembershipListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener10(FuzzyRegionGrowClip clip) {
+            public MinimumMembershipListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1663,7 +1663,7 @@ namespace lornevia.imaging.volume {
             this.updatePathLengthWeight = new FuzzyRegionGrowClip.PathLengthWeightListener(this);
             this.updateEuclideanWeight = new FuzzyRegionGrowClip.EuclideanWeightListener(this);
             this.updateMinimumDensity = new FuzzyRegionGrowClip.MinimumDensityListener(this);
-            this.updateMinimumMembership = new FuzzyRegionGrowClip.PropertyChangedListener10(this);
+            this.updateMinimumMembership = new FuzzyRegionGrowClip.MinimumMembershipListener(this);
             this.updateMembershipThreshold = new FuzzyRegionGrowClip.PropertyChangedListener11(this);
             this.updateDilationMagnitude = new FuzzyRegionGrowClip.PropertyChangedListener12(this);
             this.updateInterpolation = new FuzzyRegionGrowClip.PropertyChangedListener13(this);
