@@ -1159,11 +1159,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
-        public class PropertyChangedListener11 : lornevia.data.model.StateChangeListener {
+        public class MembershipThresholdListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener11(FuzzyRegionGrowClip clip) {
+            public MembershipThresholdListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1664,7 +1664,7 @@ namespace lornevia.imaging.volume {
             this.updateEuclideanWeight = new FuzzyRegionGrowClip.EuclideanWeightListener(this);
             this.updateMinimumDensity = new FuzzyRegionGrowClip.MinimumDensityListener(this);
             this.updateMinimumMembership = new FuzzyRegionGrowClip.MinimumMembershipListener(this);
-            this.updateMembershipThreshold = new FuzzyRegionGrowClip.PropertyChangedListener11(this);
+            this.updateMembershipThreshold = new FuzzyRegionGrowClip.MembershipThresholdListener(this);
             this.updateDilationMagnitude = new FuzzyRegionGrowClip.PropertyChangedListener12(this);
             this.updateInterpolation = new FuzzyRegionGrowClip.PropertyChangedListener13(this);
             this.updateOpacityMap = new FuzzyRegionGrowClip.PropertyChangedListener14(this);
