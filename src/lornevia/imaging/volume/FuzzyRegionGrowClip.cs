@@ -1193,11 +1193,11 @@ namespace lornevia.imaging.volume {
         [InnerAttribute]
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-        public class PropertyChangedListener12 : lornevia.data.model.StateChangeListener {
+        public class DilationMagnitudeListener : lornevia.data.model.StateChangeListener {
             [JavaFlags(32770)]
             [EditorBrowsable(EditorBrowsableState.Never)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener12(FuzzyRegionGrowClip clip) {
+            public DilationMagnitudeListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1665,7 +1665,7 @@ namespace lornevia.imaging.volume {
             this.updateMinimumDensity = new FuzzyRegionGrowClip.MinimumDensityListener(this);
             this.updateMinimumMembership = new FuzzyRegionGrowClip.MinimumMembershipListener(this);
             this.updateMembershipThreshold = new FuzzyRegionGrowClip.MembershipThresholdListener(this);
-            this.updateDilationMagnitude = new FuzzyRegionGrowClip.PropertyChangedListener12(this);
+            this.updateDilationMagnitude = new FuzzyRegionGrowClip.DilationMagnitudeListener(this);
             this.updateInterpolation = new FuzzyRegionGrowClip.PropertyChangedListener13(this);
             this.updateOpacityMap = new FuzzyRegionGrowClip.PropertyChangedListener14(this);
             this.bvQuality = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
