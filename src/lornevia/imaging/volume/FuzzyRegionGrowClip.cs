@@ -1227,11 +1227,11 @@ namespace lornevia.imaging.volume {
         [JavaFlags(32)]
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [InnerAttribute]
-        public class PropertyChangedListener13 : lornevia.data.model.StateChangeListener {
+        public class InterpolationListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener13(FuzzyRegionGrowClip clip) {
+            public InterpolationListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1666,7 +1666,7 @@ namespace lornevia.imaging.volume {
             this.updateMinimumMembership = new FuzzyRegionGrowClip.MinimumMembershipListener(this);
             this.updateMembershipThreshold = new FuzzyRegionGrowClip.MembershipThresholdListener(this);
             this.updateDilationMagnitude = new FuzzyRegionGrowClip.DilationMagnitudeListener(this);
-            this.updateInterpolation = new FuzzyRegionGrowClip.PropertyChangedListener13(this);
+            this.updateInterpolation = new FuzzyRegionGrowClip.InterpolationListener(this);
             this.updateOpacityMap = new FuzzyRegionGrowClip.PropertyChangedListener14(this);
             this.bvQuality = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             this.bvQuality.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
