@@ -1261,11 +1261,11 @@ namespace lornevia.imaging.volume {
         [JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
         [JavaFlags(32)]
         [InnerAttribute]
-        public class PropertyChangedListener14 : lornevia.data.model.StateChangeListener {
+        public class OpacityMapListener : lornevia.data.model.StateChangeListener {
             [EditorBrowsable(EditorBrowsableState.Never)]
             [JavaFlags(32770)]
             private FuzzyRegionGrowClip clip;
-            public PropertyChangedListener14(FuzzyRegionGrowClip clip) {
+            public OpacityMapListener(FuzzyRegionGrowClip clip) {
                 this.clip = clip;
                 if (clip == null) {
                     com.ms.vjsharp.lang.ObjectImpl.getClass(clip);
@@ -1667,7 +1667,7 @@ namespace lornevia.imaging.volume {
             this.updateMembershipThreshold = new FuzzyRegionGrowClip.MembershipThresholdListener(this);
             this.updateDilationMagnitude = new FuzzyRegionGrowClip.DilationMagnitudeListener(this);
             this.updateInterpolation = new FuzzyRegionGrowClip.InterpolationListener(this);
-            this.updateOpacityMap = new FuzzyRegionGrowClip.PropertyChangedListener14(this);
+            this.updateOpacityMap = new FuzzyRegionGrowClip.OpacityMapListener(this);
             this.bvQuality = lornevia.toolkit.imaging.BinaryVolume.newInstance(this.connection());
             this.bvQuality.setOperation(lornevia.toolkit.imaging.BinaryVolume.OperationType.Copy);
             this.bvQuality.setIncrementalMode(lornevia.toolkit.imaging.BinaryVolume.Mode.Modify);
