@@ -22,7 +22,7 @@ public partial class Demographic : Activator {
 
     public Demographic() {
         annotationWriter = new AnnotationWriter(this);
-        dataDomainSentryQualifier = new DataDomainSentryQualifierImpl1(this);
+        dataDomainSentryQualifier = new DemographicDataQualifier(this);
         imageDomainSentryQualifier = new DataDomainSentryQualifierImpl2(this);
         _moniker = "";
         filters = new java.util.HashMap();
@@ -1613,7 +1613,7 @@ public partial class Demographic : Activator {
     [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/DataDomainSentry+Qualifier;")]
     [com.ms.vjsharp.cor.JavaFlags(32)]
     [com.ms.vjsharp.cor.InnerAttribute]
-    public class DataDomainSentryQualifierImpl1 : lornevia.data.model.DataDomainSentry.Qualifier {
+    public class DemographicDataQualifier : lornevia.data.model.DataDomainSentry.Qualifier {
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         [com.ms.vjsharp.cor.JavaFlags(32770)]
         private Demographic demographic;
@@ -1623,7 +1623,7 @@ public partial class Demographic : Activator {
         }
 
 
-        public DataDomainSentryQualifierImpl1(Demographic demographic) {
+        public DemographicDataQualifier(Demographic demographic) {
             this.demographic = demographic;
         }
 
