@@ -23,7 +23,7 @@ public partial class Demographic : Activator {
     public Demographic() {
         annotationWriter = new AnnotationWriter(this);
         dataDomainSentryQualifier = new DemographicDataQualifier(this);
-        imageDomainSentryQualifier = new DataDomainSentryQualifierImpl2(this);
+        imageDomainSentryQualifier = new DemographicImageQualifier(this);
         _moniker = "";
         filters = new java.util.HashMap();
     }
@@ -1647,7 +1647,7 @@ public partial class Demographic : Activator {
     [com.ms.vjsharp.cor.JavaFlags(32)]
     [com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/DataDomainSentry+Qualifier;")]
     [com.ms.vjsharp.cor.InnerAttribute]
-    public class DataDomainSentryQualifierImpl2 : lornevia.data.model.DataDomainSentry.Qualifier {
+    public class DemographicImageQualifier : lornevia.data.model.DataDomainSentry.Qualifier {
         [com.ms.vjsharp.cor.JavaFlags(32770)]
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         private Demographic demographic;
@@ -1657,7 +1657,7 @@ public partial class Demographic : Activator {
         }
 
 
-        public DataDomainSentryQualifierImpl2(Demographic demographic) {
+        public DemographicImageQualifier(Demographic demographic) {
             this.demographic = demographic;
         }
 
