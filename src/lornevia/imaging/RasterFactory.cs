@@ -54,7 +54,7 @@ namespace lornevia.imaging
 				// entry.
 				instance.getAssociation().put(uidkey, instanceuid);
 				
-				instance.addDisposeListener(new RasterFactory.Proxy_Listener(this));
+				instance.addDisposeListener(new RasterFactory.DisposeListener(this));
 				
 				wr = new WeakReference(instance);
 				cache.put(instanceuid, wr);
@@ -100,7 +100,7 @@ namespace lornevia.imaging
 		[JavaFlags(0x20)]
 		[JavaInterfaces("1;lornevia/toolkit/Proxy+Listener;")]
 		[Inner()]
-		public class Proxy_Listener : Proxy.Listener
+		public class DisposeListener : Proxy.Listener
 		{
 			[System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
 			[JavaFlags(0x8002)]
@@ -110,7 +110,7 @@ namespace lornevia.imaging
 				Raster.DisposedEvent de = (Raster.DisposedEvent) m;
 				outer_this.onDisposed(de);
 			}
-			public Proxy_Listener(RasterFactory paramouter_this)
+			public DisposeListener(RasterFactory paramouter_this)
 			{
 				outer_this = paramouter_this;
 			}
