@@ -60,7 +60,7 @@ namespace lornevia.imaging.volume
 		{
 			this.disposed = false;
 			this.computeListeners = null;
-			this.updatePixelRescale = new updatePixelRescale_occurred(this);
+			this.updatePixelRescale = new PixelRescaleListener(this);
 			this.updateStackTransform = new updateStackTransform_occurred(this);
 			this.updateThreshold = new updateThreshold_occurred(this);
 			this.updateInclusiveSeeds = new updateInclusiveSeeds_occurred(this);
@@ -339,7 +339,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updatePixelRescale_occurred : lornevia.data.model.StateChangeListener
+		public class PixelRescaleListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -351,7 +351,7 @@ namespace lornevia.imaging.volume
 				owner.updateThreshold.occurred(source, e);
 			}
 			
-			public updatePixelRescale_occurred(BinaryRegionGrowClip owner) 
+			public PixelRescaleListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
