@@ -61,7 +61,7 @@ namespace lornevia.imaging.volume
 			this.disposed = false;
 			this.computeListeners = null;
 			this.updatePixelRescale = new PixelRescaleListener(this);
-			this.updateStackTransform = new updateStackTransform_occurred(this);
+			this.updateStackTransform = new StackTransformListener(this);
 			this.updateThreshold = new updateThreshold_occurred(this);
 			this.updateInclusiveSeeds = new updateInclusiveSeeds_occurred(this);
 			this.updateExclusiveSeeds = new updateExclusiveSeeds_occurred(this);
@@ -379,7 +379,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateStackTransform_occurred : lornevia.data.model.StateChangeListener
+		public class StackTransformListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -389,7 +389,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateStackTransform_occurred(BinaryRegionGrowClip owner) 
+			public StackTransformListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
