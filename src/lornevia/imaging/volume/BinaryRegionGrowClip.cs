@@ -62,7 +62,7 @@ namespace lornevia.imaging.volume
 			this.computeListeners = null;
 			this.updatePixelRescale = new PixelRescaleListener(this);
 			this.updateStackTransform = new StackTransformListener(this);
-			this.updateThreshold = new updateThreshold_occurred(this);
+			this.updateThreshold = new ThresholdListener(this);
 			this.updateInclusiveSeeds = new updateInclusiveSeeds_occurred(this);
 			this.updateExclusiveSeeds = new updateExclusiveSeeds_occurred(this);
 			this.updateHoleFilling = new updateHoleFilling_occurred(this);
@@ -414,7 +414,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateThreshold_occurred : lornevia.data.model.StateChangeListener
+		public class ThresholdListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -457,7 +457,7 @@ namespace lornevia.imaging.volume
 				}
 			}
 			
-			public updateThreshold_occurred(BinaryRegionGrowClip owner) 
+			public ThresholdListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
