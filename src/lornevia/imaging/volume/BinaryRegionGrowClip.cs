@@ -63,7 +63,7 @@ namespace lornevia.imaging.volume
 			this.updatePixelRescale = new PixelRescaleListener(this);
 			this.updateStackTransform = new StackTransformListener(this);
 			this.updateThreshold = new ThresholdListener(this);
-			this.updateInclusiveSeeds = new updateInclusiveSeeds_occurred(this);
+			this.updateInclusiveSeeds = new InclusiveSeedsListener(this);
 			this.updateExclusiveSeeds = new updateExclusiveSeeds_occurred(this);
 			this.updateHoleFilling = new updateHoleFilling_occurred(this);
 			this.updateTolerance = new updateTolerance_occurred(this);
@@ -482,7 +482,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateInclusiveSeeds_occurred : lornevia.data.model.StateChangeListener
+		public class InclusiveSeedsListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -492,7 +492,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateInclusiveSeeds_occurred(BinaryRegionGrowClip owner) 
+			public InclusiveSeedsListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
