@@ -64,7 +64,7 @@ namespace lornevia.imaging.volume
 			this.updateStackTransform = new StackTransformListener(this);
 			this.updateThreshold = new ThresholdListener(this);
 			this.updateInclusiveSeeds = new InclusiveSeedsListener(this);
-			this.updateExclusiveSeeds = new updateExclusiveSeeds_occurred(this);
+			this.updateExclusiveSeeds = new ExclusiveSeedsListener(this);
 			this.updateHoleFilling = new updateHoleFilling_occurred(this);
 			this.updateTolerance = new updateTolerance_occurred(this);
 			this.updateBridgeThickness = new updateBridgeThickness_occurred(this);
@@ -517,7 +517,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
-		public class updateExclusiveSeeds_occurred : lornevia.data.model.StateChangeListener
+		public class ExclusiveSeedsListener : lornevia.data.model.StateChangeListener
 		{
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -527,7 +527,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateExclusiveSeeds_occurred(BinaryRegionGrowClip owner) 
+			public ExclusiveSeedsListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
