@@ -65,7 +65,7 @@ namespace lornevia.imaging.volume
 			this.updateThreshold = new ThresholdListener(this);
 			this.updateInclusiveSeeds = new InclusiveSeedsListener(this);
 			this.updateExclusiveSeeds = new ExclusiveSeedsListener(this);
-			this.updateHoleFilling = new updateHoleFilling_occurred(this);
+			this.updateHoleFilling = new HoleFillingListener(this);
 			this.updateTolerance = new updateTolerance_occurred(this);
 			this.updateBridgeThickness = new updateBridgeThickness_occurred(this);
 			this.updateDilationMagnitude = new updateDilationMagnitude_occurred(this);
@@ -552,7 +552,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateHoleFilling_occurred : lornevia.data.model.StateChangeListener
+		public class HoleFillingListener : lornevia.data.model.StateChangeListener
 		{
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -562,7 +562,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateHoleFilling_occurred(BinaryRegionGrowClip owner) 
+			public HoleFillingListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
