@@ -66,7 +66,7 @@ namespace lornevia.imaging.volume
 			this.updateInclusiveSeeds = new InclusiveSeedsListener(this);
 			this.updateExclusiveSeeds = new ExclusiveSeedsListener(this);
 			this.updateHoleFilling = new HoleFillingListener(this);
-			this.updateTolerance = new updateTolerance_occurred(this);
+			this.updateTolerance = new ToleranceListener(this);
 			this.updateBridgeThickness = new updateBridgeThickness_occurred(this);
 			this.updateDilationMagnitude = new updateDilationMagnitude_occurred(this);
 			this.binaryInput = null;
@@ -587,7 +587,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
-		public class updateTolerance_occurred : lornevia.data.model.StateChangeListener
+		public class ToleranceListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -597,7 +597,7 @@ namespace lornevia.imaging.volume
 				owner.updateSeeds();
 			}
 			
-			public updateTolerance_occurred(BinaryRegionGrowClip owner) 
+			public ToleranceListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
