@@ -67,7 +67,7 @@ namespace lornevia.imaging.volume
 			this.updateExclusiveSeeds = new ExclusiveSeedsListener(this);
 			this.updateHoleFilling = new HoleFillingListener(this);
 			this.updateTolerance = new ToleranceListener(this);
-			this.updateBridgeThickness = new updateBridgeThickness_occurred(this);
+			this.updateBridgeThickness = new BridgeThicknessListener(this);
 			this.updateDilationMagnitude = new updateDilationMagnitude_occurred(this);
 			this.binaryInput = null;
 			this.updateBinaryInput = new updateBinaryInput_occurred(this);
@@ -622,7 +622,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
 		[com.ms.vjsharp.cor.InnerAttribute]
-		public class updateBridgeThickness_occurred : lornevia.data.model.StateChangeListener
+		public class BridgeThicknessListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -639,7 +639,7 @@ namespace lornevia.imaging.volume
 				}
 			}
 			
-			public updateBridgeThickness_occurred(BinaryRegionGrowClip owner) 
+			public BridgeThicknessListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
