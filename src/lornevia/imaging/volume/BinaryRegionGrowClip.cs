@@ -68,7 +68,7 @@ namespace lornevia.imaging.volume
 			this.updateHoleFilling = new HoleFillingListener(this);
 			this.updateTolerance = new ToleranceListener(this);
 			this.updateBridgeThickness = new BridgeThicknessListener(this);
-			this.updateDilationMagnitude = new updateDilationMagnitude_occurred(this);
+			this.updateDilationMagnitude = new DilationMagnitudeListener(this);
 			this.binaryInput = null;
 			this.updateBinaryInput = new updateBinaryInput_occurred(this);
 			this.updateInputBv = new updateInputBv_occurred(this);
@@ -664,7 +664,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateDilationMagnitude_occurred : lornevia.data.model.StateChangeListener
+		public class DilationMagnitudeListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -694,7 +694,7 @@ namespace lornevia.imaging.volume
 				}
 			}
 			
-			public updateDilationMagnitude_occurred(BinaryRegionGrowClip owner) 
+			public DilationMagnitudeListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
