@@ -70,7 +70,7 @@ namespace lornevia.imaging.volume
 			this.updateBridgeThickness = new BridgeThicknessListener(this);
 			this.updateDilationMagnitude = new DilationMagnitudeListener(this);
 			this.binaryInput = null;
-			this.updateBinaryInput = new updateBinaryInput_occurred(this);
+			this.updateBinaryInput = new BinaryInputListener(this);
 			this.updateInputBv = new updateInputBv_occurred(this);
 			this.thresholdLevel = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());
 			this.thresholder = lornevia.toolkit.imaging.Threshold3.newInstance(this.connection());
@@ -719,7 +719,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateBinaryInput_occurred : lornevia.data.model.StateChangeListener
+		public class BinaryInputListener : lornevia.data.model.StateChangeListener
 		{
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
@@ -753,7 +753,7 @@ namespace lornevia.imaging.volume
 				}
 			}
 			
-			public updateBinaryInput_occurred(BinaryRegionGrowClip owner) 
+			public BinaryInputListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
