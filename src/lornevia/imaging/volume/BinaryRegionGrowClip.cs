@@ -71,7 +71,7 @@ namespace lornevia.imaging.volume
 			this.updateDilationMagnitude = new DilationMagnitudeListener(this);
 			this.binaryInput = null;
 			this.updateBinaryInput = new BinaryInputListener(this);
-			this.updateInputBv = new updateInputBv_occurred(this);
+			this.updateInputBv = new InputBvListener(this);
 			this.thresholdLevel = lornevia.toolkit.imaging.PixelValueTransformer.newInstance(this.connection());
 			this.thresholder = lornevia.toolkit.imaging.Threshold3.newInstance(this.connection());
 			// The thresholder reads its window from thresholdLevel, so updateThreshold only has to
@@ -778,7 +778,7 @@ namespace lornevia.imaging.volume
 		[com.ms.vjsharp.cor.JavaFlags(32)]
 		[com.ms.vjsharp.cor.InnerAttribute]
 		[com.ms.vjsharp.cor.JavaInterfaces("1;lornevia/data/model/StateChangeListener;")]
-		public class updateInputBv_occurred : lornevia.data.model.StateChangeListener
+		public class InputBvListener : lornevia.data.model.StateChangeListener
 		{
 			[com.ms.vjsharp.cor.JavaFlags(32770)]
 			[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
@@ -792,7 +792,7 @@ namespace lornevia.imaging.volume
 				this.owner.updateSeeds();
 			}
 			
-			public updateInputBv_occurred(BinaryRegionGrowClip owner) 
+			public InputBvListener(BinaryRegionGrowClip owner) 
 			{
                 this.owner = owner;
                 if (owner == null)
