@@ -2271,21 +2271,21 @@ namespace lornevia.imaging.viewer
               // The property name is read from the origin node's name attribute, with "" when it
               // is missing. An empty or unknown name matches none of the branches below, so
               // nothing is stored for it.
-              string str1 = this.owner.canonicalName((string) this.owner.sentry.origin().getAt(1074221056, 0, (Object) ""));
+              string propertyName = this.owner.canonicalName((string) this.owner.sentry.origin().getAt(1074221056, 0, (Object) ""));
               string[] strArray = (string[]) this.owner.sentry.origin().get(tag).toArray();
               for (int index1 = 0; index1 < 2 && index1 < strArray.Length; ++index1)
               {
                 bool flag = false;
-                if (StringImpl.equalsIgnoreCase(str1, "#Interactivity"))
+                if (StringImpl.equalsIgnoreCase(propertyName, "#Interactivity"))
                 {
                   java.lang.Float @float = new java.lang.Float(strArray[index1]);
-                  ((Float[]) this.owner.property.get((Object) str1))[index1] = @float;
+                  ((Float[]) this.owner.property.get((Object) propertyName))[index1] = @float;
                   // Only the idle-mode interactivity controls reset timing. A value of 0 makes
                   // every postponed reset run at once instead of being posted.
                   if (index1 == 0)
                     this.owner.owner.resetter.setImmediate(@float.floatValue() == 0.0);
                 }
-                else if (StringImpl.equalsIgnoreCase(str1, "#MemoryHint"))
+                else if (StringImpl.equalsIgnoreCase(propertyName, "#MemoryHint"))
                 {
                   Viewport.OptimizePolicy optimizePolicy = Viewport.OptimizePolicy.Interaction;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Interaction"))
@@ -2298,9 +2298,9 @@ namespace lornevia.imaging.viewer
                     optimizePolicy = Viewport.OptimizePolicy.LowMemory;
                   else
                     flag = true;
-                  ((Viewport.OptimizePolicy[]) this.owner.property.get((Object) str1))[index1] = optimizePolicy;
+                  ((Viewport.OptimizePolicy[]) this.owner.property.get((Object) propertyName))[index1] = optimizePolicy;
                 }
-                else if (StringImpl.equalsIgnoreCase(str1, "#Overlay"))
+                else if (StringImpl.equalsIgnoreCase(propertyName, "#Overlay"))
                 {
                   Viewport.OverlayPolicy overlayPolicy = Viewport.OverlayPolicy.Off;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Off"))
@@ -2315,9 +2315,9 @@ namespace lornevia.imaging.viewer
                     overlayPolicy = Viewport.OverlayPolicy.Interact;
                   else
                     flag = true;
-                  ((Viewport.OverlayPolicy[]) this.owner.property.get((Object) str1))[index1] = overlayPolicy;
+                  ((Viewport.OverlayPolicy[]) this.owner.property.get((Object) propertyName))[index1] = overlayPolicy;
                 }
-                else if (StringImpl.equalsIgnoreCase(str1, "#Interpolation"))
+                else if (StringImpl.equalsIgnoreCase(propertyName, "#Interpolation"))
                 {
                   Interpolation interpolation = null;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Bilinear"))
@@ -2328,9 +2328,9 @@ namespace lornevia.imaging.viewer
                     interpolation = Interpolation.Replicate;
                   else
                     flag = true;
-                  ((Interpolation[]) this.owner.property.get((Object) str1))[index1] = interpolation;
+                  ((Interpolation[]) this.owner.property.get((Object) propertyName))[index1] = interpolation;
                 }
-                else if (StringImpl.equalsIgnoreCase(str1, "#Blanking"))
+                else if (StringImpl.equalsIgnoreCase(propertyName, "#Blanking"))
                 {
                   ScreenWindow.BlankingPolicy blankingPolicy = null;
                   if (StringImpl.equalsIgnoreCase(strArray[index1], "Blank"))
@@ -2341,7 +2341,7 @@ namespace lornevia.imaging.viewer
                     blankingPolicy = ScreenWindow.BlankingPolicy.Noop;
                   else
                     flag = true;
-                  ((ScreenWindow.BlankingPolicy[]) this.owner.property.get((Object) str1))[index1] = blankingPolicy;
+                  ((ScreenWindow.BlankingPolicy[]) this.owner.property.get((Object) propertyName))[index1] = blankingPolicy;
                   // Only the value for the current mode (0 = idle, 1 = cine) is pushed to the
                   // sites right away. The other value takes effect when the mode switches.
                   if (!flag && index1 == (!this.owner.owner.cine.isActive() ? 0 : 1))
@@ -2350,7 +2350,7 @@ namespace lornevia.imaging.viewer
                 if (flag)
                 {
                   Switcher.logger().warn((Object) new StringBuffer()
-                      .append("Unsupported Renderer property value: name='").append(str1).append("', value='")
+                      .append("Unsupported Renderer property value: name='").append(propertyName).append("', value='")
                       .append(strArray[index1]).append("'").ToString());
                 }
               }
@@ -2358,8 +2358,8 @@ namespace lornevia.imaging.viewer
               // "Always" } sets index 0 and then copies it into index 1. With two or more values,
               // index 0 is the idle value, index 1 is the cine value, and any extra entries are
               // never read.
-              if (strArray.Length == 1 && this.owner.property.containsKey((Object) str1))
-                ((Object[]) this.owner.property.get((Object) str1))[1] = ((Object[]) this.owner.property.get((Object) str1))[0];
+              if (strArray.Length == 1 && this.owner.property.containsKey((Object) propertyName))
+                ((Object[]) this.owner.property.get((Object) propertyName))[1] = ((Object[]) this.owner.property.get((Object) propertyName))[0];
             }
           }
           this.owner.owner.adjustViewports();
