@@ -719,8 +719,8 @@ namespace lornevia.imaging.viewer
         return;
       // The memory hint is mirrored into the fusion object, as in FusionSwitcher.fusion: 1 for
       // MinimumMemory, 0 for anything else.
-      int num1 = 133001;
-      int num2 = 133001;
+      int num1 = Fusion.FUS_PROP_MIN_MEM;
+      int num2 = Fusion.FUS_PROP_MIN_MEM;
       int[] darray = new int[1]
       {
         optimizePolicy != Viewport.OptimizePolicy.MinimumMemory ? 0 : 1
@@ -1378,8 +1378,8 @@ namespace lornevia.imaging.viewer
           this.fusObjects.put((Object) key, (Object) fusion);
           Viewport.OptimizePolicy optimizePolicy = (Viewport.OptimizePolicy) this.owner.property.get("#MemoryHint", !this.owner.cine.isActive() ? 0 : 1);
           Fusion obj = fusion;
-          int atom1 = 133001;
-          int atom2 = 133001;
+          int atom1 = Fusion.FUS_PROP_MIN_MEM;
+          int atom2 = Fusion.FUS_PROP_MIN_MEM;
           int[] ds = new int[1]
           {
             optimizePolicy != Viewport.OptimizePolicy.MinimumMemory ? 0 : 1
