@@ -21,9 +21,9 @@ namespace lornevia.imaging.planner
 			rotateCentre = Vector.Zero;
 		}
 		
-		public override void  applyChange(Vector[] points, DataSet base_Renamed, DataSet reference, DataSet graphic, System.String hint)
+		public override void  applyChange(Vector[] points, DataSet @base, DataSet reference, DataSet graphic, System.String hint)
 		{
-			base.applyChange(points, base_Renamed, reference, graphic, hint);
+			base.applyChange(points, @base, reference, graphic, hint);
 			// Hints are matched ignoring case, so "Rotate" and "rotate" select the same action; an
 			// unknown hint leaves only the base class change.
 			if (System.String.Compare(hint, Mode.InitRotate, true) == 0)
