@@ -411,12 +411,12 @@ namespace lornevia.embryos.client.imaging
                 // Thickness is given in pixels: plane distance over pixel width. For example, a
                 // distance of 3.0 with 0.5 pixel size gives 6.0.
                 double pldist = (double) (PlaneUtils.geometry(image).getDoubleAt(537350407, 0, 0.0));
-                int tempTag = CrossReference.getRasterThicknessTag(individ.connection);
-                int tempIndex = 0;
+                int thicknessTag = CrossReference.getRasterThicknessTag(individ.connection);
+                int index = 0;
 
                 float[] thickness = new float[1];
                 thickness[0] = (float) (pldist / (double) (calculator.pixelsize()[0]));
-                individ.setProperty(tempTag, tempIndex, thickness);
+                individ.setProperty(thicknessTag, index, thickness);
                 calculator.dispose();
                 return;
             }
