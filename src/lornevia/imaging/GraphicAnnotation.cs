@@ -386,40 +386,40 @@ namespace lornevia.imaging
 			{
 			case 1074598153: 
 				// Geometry Exporter - Importer
-				Geometry temp1 = (Geometry) root;
+				Geometry rootGeometry = (Geometry) root;
 				// Connecting is idempotent: an input is added only if missing and removed only if
 				// present, so repeated visibility updates do not duplicate links.
-				if (temp1.hasInput(geom()))
+				if (rootGeometry.hasInput(geom()))
 				{
 					if (!connect)
 					{
-						temp1.removeInput(geom());
+						rootGeometry.removeInput(geom());
 					}
 				}
 				else
 				{
 					if (connect)
 					{
-						temp1.addInput(geom());
+						rootGeometry.addInput(geom());
 					}
 				}
 				break;
 			
 			case 1074598154: 
 				// Text Exporter - Importer
-				Text temp2 = (Text) root;
-				if (temp2.hasInput(text()))
+				Text rootText = (Text) root;
+				if (rootText.hasInput(text()))
 				{
 					if (!connect)
 					{
-						temp2.removeInput(text());
+						rootText.removeInput(text());
 					}
 				}
 				else
 				{
 					if (connect)
 					{
-						temp2.addInput(text());
+						rootText.addInput(text());
 					}
 				}
 				break;
