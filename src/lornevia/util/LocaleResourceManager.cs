@@ -222,8 +222,8 @@ namespace lornevia.util
 			{
 				// Value is null if not found.
 				// Value is non-null if found.
-				Object tempValue = resourceCache.get(key);
-				return (tempValue != nullValue) ? tempValue : null;	
+				Object cached = resourceCache.get(key);
+				return (cached != nullValue) ? cached : null;	
 			}
 
 			Object valueX = null;
