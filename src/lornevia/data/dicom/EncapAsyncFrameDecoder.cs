@@ -8,7 +8,7 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
 {
     private sbyte[] valueBuff;
     private sbyte[] readBuff = null;
-    private int tempLen = 0;
+    private int bytesRead = 0;
     [JavaFlags(0x0)]
     public int offsetTableLen = 0;
     [JavaFlags(0x0)]
@@ -43,24 +43,24 @@ public class EncapAsyncFrameDecoder : lornevia.data.dicom.FrameDecoder
     //-----------------------------------------------
     private bool readDataAsync(int totalLen)
     {
-        if (totalLen < 0 || tempLen > totalLen || valueBuff.Length < totalLen) {
+        if (totalLen < 0 || bytesRead > totalLen || valueBuff.Length < totalLen) {
             throw new java.lang.IllegalStateException("Invalid item length " + totalLen);
         }
         if (readBuff == null || readBuff.Length < totalLen) {
             readBuff = new sbyte[totalLen];
         }
-        int readLen = (int)(source.read(-1, totalLen - tempLen, readBuff));
-        if (readLen < 0 || readLen > totalLen - tempLen) {
+        int readLen = (int)(source.read(-1, totalLen - bytesRead, readBuff));
+        if (readLen < 0 || readLen > totalLen - bytesRead) {
             throw new java.lang.IllegalStateException("Failed to read data");
         }
         for (int i = 0; i < readLen; i++) {
-            valueBuff[tempLen + i] = readBuff[i];
+            valueBuff[bytesRead + i] = readBuff[i];
         }
-        tempLen += readLen;
-        if (tempLen < totalLen) {
+        bytesRead += readLen;
+        if (bytesRead < totalLen) {
             return false;
         }
-        tempLen = 0;
+        bytesRead = 0;
         return true;
     }
     
