@@ -63,17 +63,14 @@ namespace lornevia.imaging.viewer
         {
             InitializeComponent();
             bool flag = DesignMode;
-            bool flag2 = !flag;
-            if (flag2)
+            if (!flag)
             {
                 // All painting happens in WM_PAINT through user code, with no separate background
                 // erase, so erasing between paints does not flicker.
                 this.SetStyle(System.Windows.Forms.ControlStyles.UserPaint | System.Windows.Forms.ControlStyles.AllPaintingInWmPaint, true);
                 UpdateStyles();
                 this.winman = new FormsWindowing((FormsViewer)(System.Object)this);
-                bool flag3 = context == null;
-                bool flag4 = flag3;
-                if (flag4)
+                if (context == null)
                 {
                     context = "#ImagingContext";
                 }
@@ -93,9 +90,7 @@ namespace lornevia.imaging.viewer
         protected override void OnResize(System.EventArgs e)
         {
             base.OnResize(e);
-            bool flag = this.portal != null;
-            bool flag2 = flag;
-            if (flag2)
+            if (this.portal != null)
             {
                 this.portal.resize(false);
             }
@@ -113,9 +108,7 @@ namespace lornevia.imaging.viewer
             catch (System.Exception)
             {
             }
-            bool flag = this.portal != null;
-            bool flag2 = flag;
-            if (flag2)
+            if (this.portal != null)
             {
                 // Passes true where OnResize passes false, so the first layout after the native
                 // window exists is flagged to the engine as distinct from ordinary resizes.
@@ -148,15 +141,11 @@ namespace lornevia.imaging.viewer
         {
             add
             {
-                bool flag = this._key == null;
-                bool flag2 = flag;
-                if (flag2)
+                if (this._key == null)
                 {
                     this._key = new FormsViewer.KeyEventDeputy();
                 }
-                bool flag3 = !this._key.engaged();
-                bool flag4 = flag3;
-                if (flag4)
+                if (!this._key.engaged())
                 {
                     addListener(this._key);
                 }
@@ -166,9 +155,7 @@ namespace lornevia.imaging.viewer
             remove
             {
                 this._key.remove(value);
-                bool flag = !this._key.engaged();
-                bool flag2 = flag;
-                if (flag2)
+                if (!this._key.engaged())
                 {
                     removeListener(this._key);
                 }
@@ -193,15 +180,11 @@ namespace lornevia.imaging.viewer
         {
             add
             {
-                bool flag = this._mouse == null;
-                bool flag2 = flag;
-                if (flag2)
+                if (this._mouse == null)
                 {
                     this._mouse = new FormsViewer.MouseEventDeputy();
                 }
-                bool flag3 = !this._mouse.engaged();
-                bool flag4 = flag3;
-                if (flag4)
+                if (!this._mouse.engaged())
                 {
                     addListener(this._mouse);
                 }
@@ -210,9 +193,7 @@ namespace lornevia.imaging.viewer
             remove
             {
                 this._mouse.remove(value);
-                bool flag = !this._mouse.engaged();
-                bool flag2 = flag;
-                if (flag2)
+                if (!this._mouse.engaged())
                 {
                     removeListener(this._mouse);
                 }
@@ -236,15 +217,11 @@ namespace lornevia.imaging.viewer
         {
             add
             {
-                bool flag = this._action == null;
-                bool flag2 = flag;
-                if (flag2)
+                if (this._action == null)
                 {
                     this._action = new FormsViewer.ActionEventDeputy();
                 }
-                bool flag3 = !this._action.engaged();
-                bool flag4 = flag3;
-                if (flag4)
+                if (!this._action.engaged())
                 {
                     addListener(this._action);
                 }
@@ -253,9 +230,7 @@ namespace lornevia.imaging.viewer
             remove
             {
                 this._action.remove(value);
-                bool flag = !this._action.engaged();
-                bool flag2 = flag;
-                if (flag2)
+                if (!this._action.engaged())
                 {
                     removeListener(this._action);
                 }
@@ -290,15 +265,11 @@ namespace lornevia.imaging.viewer
         {
             add
             {
-                bool flag = this._activation == null;
-                bool flag2 = flag;
-                if (flag2)
+                if (this._activation == null)
                 {
                     this._activation = new FormsViewer.ActivationEventDeputy();
                 }
-                bool flag3 = !this._activation.engaged();
-                bool flag4 = flag3;
-                if (flag4)
+                if (!this._activation.engaged())
                 {
                     addListener(this._activation);
                 }
@@ -307,9 +278,7 @@ namespace lornevia.imaging.viewer
             remove
             {
                 this._activation.remove(value);
-                bool flag = !this._activation.engaged();
-                bool flag2 = flag;
-                if (flag2)
+                if (!this._activation.engaged())
                 {
                     removeListener(this._activation);
                 }
@@ -557,8 +526,7 @@ namespace lornevia.imaging.viewer
             /// </summary>
             public override bool Equals(System.Object other)
             {
-                bool flag = other is FormsViewer.ViewerEventDeputy && this._event.Equals(((FormsViewer.ViewerEventDeputy)other)._event);
-                return flag;
+                return other is FormsViewer.ViewerEventDeputy && this._event.Equals(((FormsViewer.ViewerEventDeputy)other)._event);
             }
 
             public override int GetHashCode()
@@ -588,9 +556,7 @@ namespace lornevia.imaging.viewer
             public virtual bool engaged()
             {
                 int num;
-                bool flag = this._event == null;
-                bool flag2 = flag;
-                if (flag2)
+                if (this._event == null)
                 {
                     num = 0;
                 }
@@ -598,8 +564,7 @@ namespace lornevia.imaging.viewer
                 {
                     num = 1;
                 }
-                bool flag3 = num != 0;
-                return flag3;
+                return num != 0;
             }
 
             [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
