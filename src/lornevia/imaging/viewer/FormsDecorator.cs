@@ -51,16 +51,14 @@ namespace lornevia.imaging.viewer
         {
             Viewer.Cell.DrawableArea area = (Viewer.Cell.DrawableArea)(System.Object)this.canvas;
             Windowing windowing = area.windowing();
-            bool flag = !windowing.getAutoFocusHighlight() && area.hasFocus();
-            if (flag)
+            if (!windowing.getAutoFocusHighlight() && area.hasFocus())
             {
                 Color focusColor = windowing.getFocusColor();
                 setHighlightColor(focusColor);
             }
             else
             {
-                bool flag2 = area.isSelected();
-                if (flag2)
+                if (area.isSelected())
                 {
                     Color selectColor = windowing.getSelectColor();
                     setHighlightColor(selectColor);
@@ -71,8 +69,7 @@ namespace lornevia.imaging.viewer
                     setHighlightColor(defaultColor);
                 }
             }
-            bool flag3 = windowing.getAutoFocusHighlight();
-            if (flag3)
+            if (windowing.getAutoFocusHighlight())
             {
                 highlightMouseFocus();
             }
@@ -86,9 +83,7 @@ namespace lornevia.imaging.viewer
         public virtual void highlightMouseFocus()
         {
             System.Drawing.Graphics graphics = this.canvas.CreateGraphics();
-            bool flag = graphics != null;
-            bool flag2 = flag;
-            if (flag2)
+            if (graphics != null)
             {
                 highlightMouseFocus(graphics);
                 graphics.Dispose();
