@@ -128,8 +128,7 @@ namespace lornevia.imaging.viewer
 
         public virtual bool isCineActive()
         {
-            bool flag = switcher.isCineActive();
-            return flag;
+            return switcher.isCineActive();
         }
 
         /// <summary>
@@ -218,8 +217,7 @@ namespace lornevia.imaging.viewer
                 c = 1;
             }
 
-            bool flag = c != 0;
-            return flag;
+            return c != 0;
         }
 
         /// <summary>

@@ -56,8 +56,7 @@ public class ReformatRender : RenderEngine
         this.rf = Reformat.newInstance(this.connection());
         // Every step below dereferences rf, so construction stops here if the reformat could not
         // be created.
-        bool flag = this.rf == null;
-        if (flag)
+        if (this.rf == null)
         {
             throw new java.lang.NullPointerException();
         }
