@@ -105,8 +105,7 @@ namespace lornevia.imaging.hardcopy
 
 		public static lornevia.data.PointIndexer findPointIndexer(lornevia.data.model.Context context, lornevia.data.model.DataSet dsIndexer)
 		{
-			lornevia.data.PointIndexer indexer = (lornevia.data.PointIndexer)dsIndexer.aspects(context).get(1074221059);
-			return indexer;
+			return (lornevia.data.PointIndexer)dsIndexer.aspects(context).get(1074221059);
 		}
 
 		public virtual int getCurrency()
@@ -120,8 +119,7 @@ namespace lornevia.imaging.hardcopy
 				// also yields 0, as the viewer reads its currency.
 				currency = state.getIntAt(1074221068, 0, 0);
 			}
-			int result = currency >= 0 ? currency : 0;
-			return result;
+			return currency >= 0 ? currency : 0;
 		}
 
 		/// <summary>
@@ -190,8 +188,7 @@ namespace lornevia.imaging.hardcopy
 				{
 					// A present #borderWidth entry without a value parses as "0"; a non-numeric
 					// value throws from parseInt.
-					int width = java.lang.Integer.parseInt(property.getStringAt(1074221060, 0, "0"));
-					return width;
+					return java.lang.Integer.parseInt(property.getStringAt(1074221060, 0, "0"));
 				}
 			}
 			return 0;
@@ -318,8 +315,7 @@ namespace lornevia.imaging.hardcopy
 			// handed out by exactly one getCopies call.
 			lornevia.util.AsyncResult[] copies = (lornevia.util.AsyncResult[])results.toArray(new lornevia.util.AsyncResult[imageCopyResults.size()]);
 			imageCopyResults.clear();
-			lornevia.util.AsyncResult result = lornevia.util.AbstractAsyncResult.wrap(this, copies);
-			return result;
+			return lornevia.util.AbstractAsyncResult.wrap(this, copies);
 		}
 
 		public virtual void finishCopies(lornevia.imaging.ImagingContext context)
@@ -387,14 +383,12 @@ namespace lornevia.imaging.hardcopy
 
 			public lornevia.imaging.hardcopy.PrintJoiner.Pair[][] getSourcePairs()
 			{
-				lornevia.imaging.hardcopy.PrintJoiner.Pair[][] pairs = sourcePairs;
-				return pairs;
+				return sourcePairs;
 			}
 
 			public lornevia.imaging.hardcopy.PrintJoiner.Pair[][] getTargetPairs()
 			{
-				lornevia.imaging.hardcopy.PrintJoiner.Pair[][] pairs = targetPairs;
-				return pairs;
+				return targetPairs;
 			}
 		}
 
@@ -406,14 +400,12 @@ namespace lornevia.imaging.hardcopy
 
 			public override Object state()
 			{
-				Object state = null;
-				return state;
+				return null;
 			}
 
 			public override Object identity()
 			{
-				Object identity = null;
-				return identity;
+				return null;
 			}
 
 			/// <summary>
@@ -425,8 +417,7 @@ namespace lornevia.imaging.hardcopy
 				vw.open(dim);
 				idler = vw.confirm(30000);
 				idler.notify(new lornevia.imaging.hardcopy.CapturerBase.WindowExport.ConfirmListener(this, vw));
-				lornevia.util.AsyncResult result = this;
-				return result;
+				return this;
 			}
 
 			public WindowExport(CapturerBase owner)

@@ -19,8 +19,7 @@ namespace lornevia.imaging.hardcopy
 			{
 				interactor = new lornevia.imaging.hardcopy.CellCapturer.Interactor(this);
 			}
-			lornevia.imaging.hardcopy.CellCapturer.Interactor result = interactor;
-			return result;
+			return interactor;
 		}
 
 		public void setSourceViewers(lornevia.imaging.viewer.Viewer[] viewers)
@@ -38,8 +37,7 @@ namespace lornevia.imaging.hardcopy
 
 		public lornevia.imaging.viewer.Viewer[] getSourceViewers()
 		{
-			lornevia.imaging.viewer.Viewer[] viewers = sourceViewers;
-			return viewers;
+			return sourceViewers;
 		}
 
 		public void setPrintJobEditor(lornevia.imaging.hardcopy.PrintJobEditor editor)
@@ -49,8 +47,7 @@ namespace lornevia.imaging.hardcopy
 
 		public lornevia.imaging.hardcopy.PrintJobEditor getPrintJobEditor()
 		{
-			lornevia.imaging.hardcopy.PrintJobEditor result = editor;
-			return result;
+			return editor;
 		}
 
 		public CellCapturer()
@@ -229,8 +226,7 @@ namespace lornevia.imaging.hardcopy
 				// Gaps in the model are filled from the shared static template; the model passed
 				// in is the one returned.
 				model.complete(lornevia.imaging.hardcopy.CellCapturer._template);
-				lornevia.data.model.DataSet result = model;
-				return result;
+				return model;
 			}
 
 			/// <summary>
@@ -269,8 +265,7 @@ namespace lornevia.imaging.hardcopy
 
 			public virtual bool getEnabled()
 			{
-				bool result = enabled;
-				return result;
+				return enabled;
 			}
 		}
 

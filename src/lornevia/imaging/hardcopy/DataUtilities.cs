@@ -238,8 +238,7 @@ namespace lornevia.imaging.hardcopy
         {
             // The extension is always appended, so a uid of "1.2.image" becomes
             // cacheDir/1.2.image.dcm.
-            string name = cacheDir + '/' + uid + ".dcm";
-            return name;
+            return cacheDir + '/' + uid + ".dcm";
         }
 
         /// <summary>
@@ -669,8 +668,7 @@ namespace lornevia.imaging.hardcopy
         public static BulkStreaming getBlankImageBulk()
         {
             // Pixel data for the 2x2 blank image, one byte per pixel as set in generateBlankImage.
-            BulkStreaming streaming = new ImageDataStreaming(new BlankImageData(), 2);
-            return streaming;
+            return new ImageDataStreaming(new BlankImageData(), 2);
         }
 
         /// <summary>
@@ -871,8 +869,7 @@ namespace lornevia.imaging.hardcopy
         /// <returns>the indexer interface</returns>
         public static PointIndexer findPointIndexer(Context context, DataSet dsIndexer)
         {
-            PointIndexer pi = (PointIndexer)dsIndexer.aspects(context).get(PointIndexerAspectTag);
-            return pi;
+            return (PointIndexer)dsIndexer.aspects(context).get(PointIndexerAspectTag);
         }
 
         /// <summary>
@@ -1145,8 +1142,7 @@ namespace lornevia.imaging.hardcopy
             {
                 // state() is cast to a List here, so this depends on the combined result exposing
                 // its gathered results as a list.
-                AsyncResult[] res = (AsyncResult[])((List)state()).toArray(EMPTY);
-                return res;
+                return (AsyncResult[])((List)state()).toArray(EMPTY);
             }
 
             public virtual object state()
@@ -1193,38 +1189,32 @@ namespace lornevia.imaging.hardcopy
             public override int rows()
             {
                 // Always 2x2 with every value 0, which is black under MONOCHROME2.
-                int tmp = 2;
-                return tmp;
+                return 2;
             }
 
             public override int columns()
             {
-                int tmp = 2;
-                return tmp;
+                return 2;
             }
 
             public override int pixel(int column, int row)
             {
-                int tmp = 0;
-                return tmp;
+                return 0;
             }
 
             public override sbyte r(int column, int row)
             {
-                sbyte tmp = 0;
-                return tmp;
+                return 0;
             }
 
             public override sbyte g(int column, int row)
             {
-                sbyte tmp = 0;
-                return tmp;
+                return 0;
             }
 
             public override sbyte b(int column, int row)
             {
-                sbyte tmp = 0;
-                return tmp;
+                return 0;
             }
         }
     }

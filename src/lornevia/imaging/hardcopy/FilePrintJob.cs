@@ -78,8 +78,7 @@ namespace lornevia.imaging.hardcopy
 			// True only when the class-wide trace level equals DEBUG; trace is set once from the
 			// null logger's level, so this check does not follow later level changes on the named
 			// logger.
-			bool b = trace == Logger.Level.DEBUG.intValue();
-			return b;
+			return trace == Logger.Level.DEBUG.intValue();
 		}
 
 		/// <summary>
@@ -234,8 +233,7 @@ namespace lornevia.imaging.hardcopy
 
 		public Queue queue()
 		{
-			Queue queue = this.jobQueue;
-			return queue;
+			return this.jobQueue;
 		}
 
 		public static void init()
@@ -473,22 +471,19 @@ namespace lornevia.imaging.hardcopy
 
 			private DataSet jobOptions()
 			{
-				DataSet jobOptions = host().getDataSetAt(Job.Model.jobOptions, 0, null);
-				return jobOptions;
+				return host().getDataSetAt(Job.Model.jobOptions, 0, null);
 			}
 
 			private DataSet sheetOptions()
 			{
-				DataSet sheetOptions = host().getDataSetAt(Job.Model.sheetOptions, 0, null);
-				return sheetOptions;
+				return host().getDataSetAt(Job.Model.sheetOptions, 0, null);
 			}
 
 			private VirtualManager manager(string name)
 			{
 				// The handler receives the name as its relay; null selects the first composite
 				// that contains the engine.
-				VirtualManager manager = (VirtualManager) this.engine.getModel().traverse(this.mgrseeker, name);
-				return manager;
+				return (VirtualManager) this.engine.getModel().traverse(this.mgrseeker, name);
 			}
 
 			private void adjustFixedFontFamily()

@@ -101,8 +101,7 @@ namespace lornevia.imaging.hardcopy
 		/// <returns>the File path.</returns>
 		public string getFilePathPrefix()
 		{
-			string file = ConfigHelper.getString(this.jobOptions, 1074221089, Property.FILE_PATH_PREFIX, defaultPrefix);
-			return file;
+			return ConfigHelper.getString(this.jobOptions, 1074221089, Property.FILE_PATH_PREFIX, defaultPrefix);
 		}
 
 		/// <summary>
@@ -120,8 +119,7 @@ namespace lornevia.imaging.hardcopy
 		/// <returns>the file suffix.</returns>
 		public string getFilePathSuffix()
 		{
-			string file = ConfigHelper.getString(this.jobOptions, 1074221089, Property.FILE_PATH_SUFFIX, defaultSuffix);
-			return file;
+			return ConfigHelper.getString(this.jobOptions, 1074221089, Property.FILE_PATH_SUFFIX, defaultSuffix);
 		}
 
 		/// <summary>
@@ -141,8 +139,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// The name prefix falls back to the same default as the path prefix, so when neither
 			// is set, the GeneratorTask concatenation repeats "c:/print_".
-			string file = ConfigHelper.getString(this.jobOptions, 1074221089, Property.FILE_NAME_PREFIX, defaultPrefix);
-			return file;
+			return ConfigHelper.getString(this.jobOptions, 1074221089, Property.FILE_NAME_PREFIX, defaultPrefix);
 		}
 
 		/// <summary>
@@ -162,8 +159,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// Sheet-level counterpart of the path prefix; an unset value reads as empty rather
 			// than the default prefix.
-			string file = ConfigHelper.getString(this.sheetOptions, 1074221089, Property.FILE_PATH_PREFIX, "");
-			return file;
+			return ConfigHelper.getString(this.sheetOptions, 1074221089, Property.FILE_PATH_PREFIX, "");
 		}
 
 		/// <summary>
@@ -183,8 +179,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// Format falls back to bmp when the sheet options do not set it; no check is made
 			// against the FileFormats values.
-			string format = ConfigHelper.getString(this.sheetOptions, 1074221089, Property.FILE_FORMAT, Property.FileFormats.BMP);
-			return format;
+			return ConfigHelper.getString(this.sheetOptions, 1074221089, Property.FILE_FORMAT, Property.FileFormats.BMP);
 		}
 
 		/// <summary>
@@ -202,8 +197,7 @@ namespace lornevia.imaging.hardcopy
 		/// <returns>the File resolution.</returns>
 		public string getResolution()
 		{
-			string Resolution = ConfigHelper.getString(this.sheetOptions, 1074221089, Property.RESOLUTION, Property.Resolution.NORMAL_QUALITY);
-			return Resolution;
+			return ConfigHelper.getString(this.sheetOptions, 1074221089, Property.RESOLUTION, Property.Resolution.NORMAL_QUALITY);
 		}
 		
 		/// <summary>
@@ -314,8 +308,7 @@ namespace lornevia.imaging.hardcopy
 					}
 				}
 			}
-			LocaleResourceManager localeResourceManager = lrm[0];
-			return localeResourceManager;
+			return lrm[0];
 		}
 	}
 }

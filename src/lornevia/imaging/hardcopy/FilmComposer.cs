@@ -41,8 +41,7 @@ namespace lornevia.imaging.hardcopy
         /// </summary>
         public static Object deriveParent(Object parent)
         {
-            Object myParent = parent;
-            return myParent;
+            return parent;
         }
 
         public sealed class Ports

@@ -280,8 +280,7 @@ namespace lornevia.imaging.hardcopy
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override String ToString()
 				{
-					String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-					return str;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 				}
 			}
 
@@ -321,8 +320,7 @@ namespace lornevia.imaging.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(57)]
@@ -412,8 +410,7 @@ namespace lornevia.imaging.hardcopy
 				[com.ms.vjsharp.cor.JavaFlags(4227073)]
 				public override String ToString()
 				{
-					String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-					return str;
+					return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 				}
 			}
 		}
@@ -444,14 +441,12 @@ namespace lornevia.imaging.hardcopy
 
 			public override String ToString()
 			{
-				String str = text;
-				return str;
+				return text;
 			}
 
 			public virtual String getTag()
 			{
-				String str = tag;
-				return str;
+				return tag;
 			}
 
 			[com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -2021,8 +2016,7 @@ namespace lornevia.imaging.hardcopy
 			{
 				byte1 = (byte) (256 + b);
 			}
-			byte b2 = byte1;
-			return b2;
+			return byte1;
 		}
 
 		/// <summary>
@@ -2139,8 +2133,7 @@ namespace lornevia.imaging.hardcopy
 
 		public virtual Port port(string name)
 		{
-			Port port = portal.port(name);
-			return port;
+			return portal.port(name);
 		}
 
 		public virtual void addPort(Port.Definition defn)
@@ -2150,8 +2143,7 @@ namespace lornevia.imaging.hardcopy
 
 		public virtual bool containsPort(string role)
 		{
-			bool b = portal.containsPort(role);
-			return b;
+			return portal.containsPort(role);
 		}
 
 		public virtual void clear()
@@ -2293,8 +2285,7 @@ namespace lornevia.imaging.hardcopy
 			/// </summary>
 			public virtual bool belongs(DataSet dataset, DataSet parent)
 			{
-				bool b = true;
-				return b;
+				return true;
 			}
 
 			public PreviewQualifier(FilmComposerUserControl owner)
@@ -2318,8 +2309,7 @@ namespace lornevia.imaging.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 			}
 		}
 
@@ -2361,8 +2351,7 @@ namespace lornevia.imaging.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 			}
 		}
 
@@ -2444,8 +2433,7 @@ namespace lornevia.imaging.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 			}
 		}
 		#endregion
@@ -2537,8 +2525,7 @@ namespace lornevia.imaging.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 			}
 		}
 		#endregion
@@ -2607,8 +2594,7 @@ namespace lornevia.imaging.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 			}
 		}
 		#endregion
@@ -2644,8 +2630,7 @@ namespace lornevia.imaging.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 			}
 		}
 		#endregion
@@ -2699,8 +2684,7 @@ namespace lornevia.imaging.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(4227073)]
 			public override String ToString()
 			{
-				String str = com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
-				return str;
+				return com.ms.vjsharp.lang.ObjectImpl.jloToString((object) this);
 			}
 		}
 	

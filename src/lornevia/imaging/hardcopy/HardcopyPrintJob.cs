@@ -285,8 +285,7 @@ namespace lornevia.imaging.hardcopy
         //--------------------------------------------------------------------
         public virtual Queue queue()
         {
-            Queue val = this.jobQueue;
-            return val;
+            return this.jobQueue;
         }
 
         /// <summary>
@@ -307,8 +306,7 @@ namespace lornevia.imaging.hardcopy
         //--------------------------------------------------------------------
         public virtual HardcopyConnection getHardcopyConnection()
         {
-            HardcopyConnection val = this.hardcopy;
-            return val;
+            return this.hardcopy;
         }
 
         public static void init()

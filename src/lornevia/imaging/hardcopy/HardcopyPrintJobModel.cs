@@ -229,8 +229,7 @@ namespace lornevia.imaging.hardcopy
         public virtual string getGamma()
         {
             // Gamma is a per-sheet string. An empty string means it is not set.
-            string val = ConfigHelper.getString(sheetOptions, STRING_SYMBOL, "#" + ("Gamma"), "");
-            return val;
+            return ConfigHelper.getString(sheetOptions, STRING_SYMBOL, "#" + ("Gamma"), "");
         }
 
         //--------------------------------------------------------------------
@@ -246,8 +245,7 @@ namespace lornevia.imaging.hardcopy
 
         public virtual string getCrossOver()
         {
-            string val = ConfigHelper.getString(sheetOptions, STRING_SYMBOL, "#" + ("CrossOver"), "");
-            return val;
+            return ConfigHelper.getString(sheetOptions, STRING_SYMBOL, "#" + ("CrossOver"), "");
         }
 
         //--------------------------------------------------------------------
@@ -267,8 +265,7 @@ namespace lornevia.imaging.hardcopy
         {
             // Stored as an integer: any non-zero value means on, and a missing value reads as off
             // (0).
-            bool val = ConfigHelper.getInt(sheetOptions, INTEGER_SYMBOL, "#" + ("UseGammaCorrection"), 0) != 0;
-            return val;
+            return ConfigHelper.getInt(sheetOptions, INTEGER_SYMBOL, "#" + ("UseGammaCorrection"), 0) != 0;
         }
 
         //--------------------------------------------------------------------
@@ -295,8 +292,7 @@ namespace lornevia.imaging.hardcopy
         {
             // The prefix is a job-level setting shared by all sheets, unlike the per-sheet file
             // name.
-            string val = ConfigHelper.getString(jobOptions, STRING_SYMBOL, "#" + ("FilePathPrefix"), "");
-            return val;
+            return ConfigHelper.getString(jobOptions, STRING_SYMBOL, "#" + ("FilePathPrefix"), "");
         }
 
         //--------------------------------------------------------------------
@@ -314,8 +310,7 @@ namespace lornevia.imaging.hardcopy
         //--------------------------------------------------------------------
         public virtual string getMediumType()
         {
-            string val = ConfigHelper.getString(jobOptions, STRING_SYMBOL, "#" + ("MediumType"), "");
-            return val;
+            return ConfigHelper.getString(jobOptions, STRING_SYMBOL, "#" + ("MediumType"), "");
         }
 
         //--------------------------------------------------------------------
@@ -335,8 +330,7 @@ namespace lornevia.imaging.hardcopy
         //--------------------------------------------------------------------
         public virtual string getMediumSize()
         {
-            string val = ConfigHelper.getString(jobOptions, STRING_SYMBOL, "#" + ("MediumSize"), "");
-            return val;
+            return ConfigHelper.getString(jobOptions, STRING_SYMBOL, "#" + ("MediumSize"), "");
         }
 
         //--------------------------------------------------------------------
@@ -356,8 +350,7 @@ namespace lornevia.imaging.hardcopy
         public virtual int getCopies()
         {
             // A missing value reads as 1 copy.
-            int val = ConfigHelper.getInt(jobOptions, INTEGER_SYMBOL, "#" + ("Copies"), 1);
-            return val;
+            return ConfigHelper.getInt(jobOptions, INTEGER_SYMBOL, "#" + ("Copies"), 1);
         }
 
         //--------------------------------------------------------------------
@@ -383,8 +376,7 @@ namespace lornevia.imaging.hardcopy
         public virtual string getFile()
         {
             // Per-sheet; an empty string means the sheet is not printed to a file.
-            string val = ConfigHelper.getString(sheetOptions, STRING_SYMBOL, "#" + ("File"), "");
-            return val;
+            return ConfigHelper.getString(sheetOptions, STRING_SYMBOL, "#" + ("File"), "");
         }
 
         //--------------------------------------------------------------------
@@ -402,8 +394,7 @@ namespace lornevia.imaging.hardcopy
         //--------------------------------------------------------------------
         public virtual string getHardcopyMoniker()
         {
-            string val = ConfigHelper.getString(jobOptions, STRING_SYMBOL, "#" + ("HardcopyMoniker"), "");
-            return val;
+            return ConfigHelper.getString(jobOptions, STRING_SYMBOL, "#" + ("HardcopyMoniker"), "");
         }
 
         //--------------------------------------------------------------------
@@ -459,8 +450,7 @@ namespace lornevia.imaging.hardcopy
         /** Returns the Hardcopy Connection associated with this print job. */
         public virtual HardcopyConnection getHardcopyConnection()
         {
-            HardcopyConnection val = this.hardcopy;
-            return val;
+            return this.hardcopy;
         }
 
         /** Returns the Hardcopy template DataSet. */
@@ -469,8 +459,7 @@ namespace lornevia.imaging.hardcopy
         {
             // Callers get a copy, so changes to it never reach the shared template that the
             // constructors read from.
-            DataSet val = (DataSet)_template.copy();
-            return val;
+            return (DataSet)_template.copy();
         }
         //@} Gets and sets
     }

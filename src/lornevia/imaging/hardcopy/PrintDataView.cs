@@ -203,8 +203,7 @@ namespace lornevia.imaging.hardcopy
         // ---------------------------------------------------------------------------
         public DataSet getModel()
         {
-            DataSet model = this.modelSentry.getDataSet();
-            return model;
+            return this.modelSentry.getDataSet();
         }
 
         public void setModel(DataSet model)

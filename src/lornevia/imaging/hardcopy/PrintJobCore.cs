@@ -66,8 +66,7 @@ namespace lornevia.imaging.hardcopy
 
 		public virtual ImagingContext getImagingContext()
 		{
-			ImagingContext result = this.imaging;
-			return result;
+			return this.imaging;
 		}
 
 		public virtual void setStatusSync(PrintJobCore.StatusSync sync)
@@ -106,8 +105,7 @@ namespace lornevia.imaging.hardcopy
 			// of 1.0 and 2 bytes per pixel: total = 268433408, so width is about 11585 and height
 			// 11585.
 			int effWidth = Utilities.doubleToInt(java.lang.Math.sqrt(total / (heightDivWidth * format.bytesPerPixel)));
-			int[] rt = new int[] { effWidth, Utilities.doubleToInt(effWidth * heightDivWidth) };
-			return rt;
+			return new int[] { effWidth, Utilities.doubleToInt(effWidth * heightDivWidth) };
 		}
 
 		[JavaFlags(0x04)]

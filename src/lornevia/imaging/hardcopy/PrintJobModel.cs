@@ -15,8 +15,7 @@ namespace lornevia.imaging.hardcopy {
         /// Debug logging is on only when trace equals the DEBUG level value exactly.
         /// </summary>
         private static bool isDebug() {
-            bool b = ((int)(trace)) == ((lornevia.@util.IntEnum)(lornevia.@util.Logger.Level.DEBUG)).intValue();
-            return b;
+            return ((int)(trace)) == ((lornevia.@util.IntEnum)(lornevia.@util.Logger.Level.DEBUG)).intValue();
         }
         
         /// <summary>
@@ -439,8 +438,7 @@ namespace lornevia.imaging.hardcopy {
         }
         
         public virtual int getHeaderSpan() {
-            int span = lornevia.@util.ConfigHelper.getInt(this.getHeaderRoot(), 1074221074, PrintJobModel.Property.SPAN, 0);
-            return span;
+            return lornevia.@util.ConfigHelper.getInt(this.getHeaderRoot(), 1074221074, PrintJobModel.Property.SPAN, 0);
         }
         
         public virtual void setFooterSpan(int span) {
@@ -449,8 +447,7 @@ namespace lornevia.imaging.hardcopy {
         }
         
         public virtual int getFooterSpan() {
-            int span = lornevia.@util.ConfigHelper.getInt(this.getFooterRoot(), 1074221074, PrintJobModel.Property.SPAN, 0);
-            return span;
+            return lornevia.@util.ConfigHelper.getInt(this.getFooterRoot(), 1074221074, PrintJobModel.Property.SPAN, 0);
         }
         
         /// <summary>
@@ -462,8 +459,7 @@ namespace lornevia.imaging.hardcopy {
         }
         
         public virtual int getNumSheets() {
-            int span = lornevia.@util.ConfigHelper.getInt(jobOptions, 1074221074, PrintJobModel.Property.NUM_SHEETS, 0);
-            return span;
+            return lornevia.@util.ConfigHelper.getInt(jobOptions, 1074221074, PrintJobModel.Property.NUM_SHEETS, 0);
         }
         
         /// <summary>

@@ -96,8 +96,7 @@ namespace lornevia.imaging.hardcopy
 				}
 			}
 			// The list is passed in without copying, so the map reflects any later changes to it.
-			java.util.Map map = new PrintJoiner.DemographicMap(this, list);
-			return map;
+			return new PrintJoiner.DemographicMap(this, list);
 		}
 
         

@@ -231,8 +231,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// Callers get a shallow copy of the array: replacing entries in it does not touch the
 			// manager's list, but the Device objects are shared.
-			Device[] copy = (Device[]) devices.Clone();
-			return copy;
+			return (Device[]) devices.Clone();
 		}
 
 		/// <summary>

@@ -112,8 +112,7 @@ namespace lornevia.imaging.hardcopy
 			// printers could also be a static list built into the C#
 			// code generation. This would remove ambiguities between
 			// our notion of printer.name and toolkit's.
-			Printer p = this.hardcopyConnection.getPrinter(name);
-			return p;
+			return this.hardcopyConnection.getPrinter(name);
 		}
 
 		#region Helper subroutines
@@ -253,14 +252,12 @@ namespace lornevia.imaging.hardcopy
 		#region Printer Methods
 		public string getName()
 		{
-			string name = this.printer.name;
-			return name;
+			return this.printer.name;
 		}
 
 		public Printer.PrinterType getType()
 		{
-			Printer.PrinterType pType = Printer.PrinterType.lookup(this.printer.type);
-			return pType;
+			return Printer.PrinterType.lookup(this.printer.type);
 		}
 
 		/// <summary>
@@ -275,8 +272,7 @@ namespace lornevia.imaging.hardcopy
 				throw new IllegalStateException("printer query failed");
 			}
 			this.printer = p;
-			Printer.Status status = this.printer.status;
-			return status;
+			return this.printer.status;
 		}
 
 		/// <summary>
@@ -471,8 +467,7 @@ namespace lornevia.imaging.hardcopy
 			// The format string must parse as an integer. A timed-out medium info query returns
 			// null, so reading dimRatio then throws.
 			Printer.MediumInfoReply.MediumInfo mediumInfo = this.getMediumInfo(dicomMediumType, dicomOrGDIMediumSize, Integer.parseInt(dicomOrGDIFormat));
-			double dimRatio = mediumInfo.dimRatio;
-			return dimRatio;
+			return mediumInfo.dimRatio;
 		}
 
 		public Printer.MediumInfoReply.MediumInfo getMediumInfo(string mediumType, string mediumSize, int formatID)
@@ -484,8 +479,7 @@ namespace lornevia.imaging.hardcopy
 			{
 				info = ((Printer.MediumInfoReply)ar.state()).mediumInfo;
 			}
-			Printer.MediumInfoReply.MediumInfo result = info;
-			return result;
+			return info;
 		}
 		#endregion 
 

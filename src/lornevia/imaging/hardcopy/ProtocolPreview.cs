@@ -137,8 +137,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual Viewer getViewer(int sheetIndex, int cellIndex)
 		{
-			Viewer viewer = controller.getViewer(sheetIndex, cellIndex);
-			return viewer;
+			return controller.getViewer(sheetIndex, cellIndex);
 		}
 
 		/// <summary>
@@ -147,8 +146,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual Viewer getViewer(int sheetIndex, String cellName)
 		{
-			Viewer viewer = controller.getViewer(sheetIndex, cellName);
-			return viewer;
+			return controller.getViewer(sheetIndex, cellName);
 		}
 
 		/// <summary>
@@ -157,8 +155,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual String[] getLayoutCellNames(int sheetIndex)
 		{
-			String[] names = controller.getLayoutCellNames(sheetIndex);
-			return names;
+			return controller.getLayoutCellNames(sheetIndex);
 		}
 
 		/// <summary>
@@ -167,8 +164,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual int getCellCount(int sheetIndex)
 		{
-			int count = controller.getCellCount(sheetIndex);
-			return count;
+			return controller.getCellCount(sheetIndex);
 		}
 
 		/// <summary>
@@ -204,8 +200,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual int getViewedSheet()
 		{
-			int sheet = controller.getViewedSheet();
-			return sheet;
+			return controller.getViewedSheet();
 		}
 
 		/// <summary>
@@ -223,8 +218,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual DataSet getPreviewOptions()
 		{
-			DataSet options = controller.getPreviewOptions();
-			return options;
+			return controller.getPreviewOptions();
 		}
 
 		/// <summary>
@@ -233,8 +227,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual int getSheetCount()
 		{
-			int sheetCount = controller.getSheetCount();
-			return sheetCount;
+			return controller.getSheetCount();
 		}
 
 		/// <summary>
@@ -252,8 +245,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual DataSet getProtocol(int index)
 		{
-			DataSet protocol = controller.getProtocol(index);
-			return protocol;
+			return controller.getProtocol(index);
 		}
 
 		/// <summary>
@@ -262,8 +254,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual DataSet getEditorOptions()
 		{
-			DataSet options = controller.getEditorOptions();
-			return options;
+			return controller.getEditorOptions();
 		}
 
 		/// <summary>
@@ -272,8 +263,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual DataSet[] getProtocols(ProtocolPreviewController.StatusSync statusSync)
 		{
-			DataSet[] protocols = controller.getProtocols(statusSync);
-			return protocols;
+			return controller.getProtocols(statusSync);
 		}
 
 		/// <summary>
@@ -282,8 +272,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual Object getChild(java.awt.Point point)
 		{
-			Object child = controller.getChild(point);
-			return child;
+			return controller.getChild(point);
 		}
 
 		/// <summary>
@@ -291,8 +280,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual int indexOfChild(int sheetIndex, Object child)
 		{
-			int idx = controller.indexOfChild(sheetIndex, child);
-			return idx;
+			return controller.indexOfChild(sheetIndex, child);
 		}
 
 		/// <summary>
@@ -301,8 +289,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual bool append(Object[] @params)
 		{
-			bool result = controller.append(@params);
-			return result;
+			return controller.append(@params);
 		}
 
 		/// <summary>
@@ -311,8 +298,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual bool insert(Object[] @params)
 		{
-			bool result = controller.insert(@params);
-			return result;
+			return controller.insert(@params);
 		}
 
 		/// <summary>
@@ -321,8 +307,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual bool delete(Object[] @params)
 		{
-			bool result = controller.delete(@params);
-			return result;
+			return controller.delete(@params);
 		}
 
 		/// <summary>
@@ -331,8 +316,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual bool clear(Object[] @params)
 		{
-			bool result = controller.clear(@params);
-			return result;
+			return controller.clear(@params);
 		}
 
 		/// <summary>
@@ -341,8 +325,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual bool replace(Object[] @params)
 		{
-			bool result = controller.replace(@params);
-			return result;
+			return controller.replace(@params);
 		}
 
 		/// <summary>
@@ -351,8 +334,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual bool appendSheet(Object[] @params)
 		{
-			bool result = controller.appendSheet(@params);
-			return result;
+			return controller.appendSheet(@params);
 		}
 
 		/// <summary>
@@ -361,8 +343,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual bool insertSheet(Object[] @params)
 		{
-			bool result = controller.insertSheet(@params);
-			return result;
+			return controller.insertSheet(@params);
 		}
 
 		/// <summary>
@@ -371,8 +352,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual bool deleteSheet(Object[] @params)
 		{
-			bool result = controller.deleteSheet(@params);
-			return result;
+			return controller.deleteSheet(@params);
 		}
 
 		/// <summary>
@@ -381,8 +361,7 @@ namespace lornevia.imaging.hardcopy
 		/// </summary>
 		public virtual bool clearSheet(Object[] @params)
 		{
-			bool result = controller.clearSheet(@params);
-			return result;
+			return controller.clearSheet(@params);
 		}
 
 		/// <summary>

@@ -162,8 +162,7 @@ namespace lornevia.imaging.hardcopy
 		
 		public DataSet addDataView(String dvName, DataSet model)
 		{
-			DataSet component = addComponent(dvName, java.lang.Class.FromType(typeof(PrintDataView)).getName(), model);
-			return component;
+			return addComponent(dvName, java.lang.Class.FromType(typeof(PrintDataView)).getName(), model);
 		}
 
 		
@@ -302,8 +301,7 @@ namespace lornevia.imaging.hardcopy
 
 		public String getComponentName(DataSet node)
 		{
-			String dsName = node.getStringAt(PresentationEngine.Model.Composite.name, 0, null);
-			return dsName;
+			return node.getStringAt(PresentationEngine.Model.Composite.name, 0, null);
 		}
 
 		
@@ -326,8 +324,7 @@ namespace lornevia.imaging.hardcopy
 
 		public ArrayList getCompositeNames()
 		{
-			ArrayList compNames = getCompositeNames(protocol);
-			return compNames;
+			return getCompositeNames(protocol);
 		}
 
 		public static ArrayList getCompositeNames(DataSet protocol)
@@ -350,8 +347,7 @@ namespace lornevia.imaging.hardcopy
 
 		public ArrayList getComponents()
 		{
-			ArrayList comps = getComponents(this.protocol);
-			return comps;
+			return getComponents(this.protocol);
 		}
 
 		public static ArrayList getComponents(DataSet protocol)
@@ -372,8 +368,7 @@ namespace lornevia.imaging.hardcopy
 
 		public ArrayList getComponentNames()
 		{
-			ArrayList compNames = getComponentNames(this.protocol);
-			return compNames;
+			return getComponentNames(this.protocol);
 		}
 
 		public static ArrayList getComponentNames(DataSet protocol)
@@ -527,8 +522,7 @@ namespace lornevia.imaging.hardcopy
 
 		public String[] getCellNames()
 		{
-			String[] cellNames = LayoutEngine.Outline.getCellNames(getAbsoluteLayout());
-			return cellNames;
+			return LayoutEngine.Outline.getCellNames(getAbsoluteLayout());
 		}
 
 		/// <summary>
@@ -766,8 +760,7 @@ namespace lornevia.imaging.hardcopy
 
 		public DataSet addPrintableViewer(String name, DataSet model)
 		{
-			DataSet component = addComponent(name, printableViewerClass, model);
-			return component;
+			return addComponent(name, printableViewerClass, model);
 		}
 		
 		/// <summary>

@@ -21,8 +21,7 @@ namespace lornevia.imaging.hardcopy
 
 		public virtual AsyncResult submit(DataNode parent, DataCluster cluster, DataSet[] protocols, DataSet[] imageAttributes)
 		{
-			AsyncResult ar = submit(factory, parent, cluster, protocols, imageAttributes);
-			return ar;
+			return submit(factory, parent, cluster, protocols, imageAttributes);
 		}
 
 		/// <summary>
@@ -61,8 +60,7 @@ namespace lornevia.imaging.hardcopy
 		private static VirtualManager manager(Actor engine, string name)
 		{
 			DataSet model = engine.getModel();
-			VirtualManager vm = (VirtualManager) model.traverse(mgrseeker, new object[]{engine, name});
-			return vm;
+			return (VirtualManager) model.traverse(mgrseeker, new object[]{engine, name});
 		}
 
 		/// <summary>
@@ -312,15 +310,13 @@ namespace lornevia.imaging.hardcopy
 
 			public virtual System.Object identity()
 			{
-				object identity = inner.identity();
-				return identity;
+				return inner.identity();
 			}
 
 
 			public virtual bool isCompleted()
 			{
-				bool status = inner.isCompleted();
-				return status;
+				return inner.isCompleted();
 			}
 
 
@@ -347,8 +343,7 @@ namespace lornevia.imaging.hardcopy
 						latest = candidate;
 					}
 				}
-				object state = latest.aspect.host();
-				return state;
+				return latest.aspect.host();
 			}
 
 			private class Submission : AbstractAsyncResult
@@ -391,29 +386,25 @@ namespace lornevia.imaging.hardcopy
 				{
 					idler = manager(engine, null).canvas().confirm(30000);
 					idler.notify(new CanvasConfirmListener(this));
-					AsyncResult status = this;
-					return status;
+					return this;
 				}
 
 
 				public override System.Object identity()
 				{
-					object identity = inner.identity();
-					return identity;
+					return inner.identity();
 				}
 
 
 				public override System.Object state()
 				{
-					object state = inner.state();
-					return state;
+					return inner.state();
 				}
 				
 				
 				public long timestamp()
 				{
-					long result = _timestamp;
-					return result;
+					return _timestamp;
 				}
 
 

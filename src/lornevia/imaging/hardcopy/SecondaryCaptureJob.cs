@@ -354,8 +354,7 @@ namespace lornevia.imaging.hardcopy
 				Context volumeContext = (Context) ContextBroker.bindToObject("#VolumeContext");
 				DataSet render3D = image.getDataSetAt(ad1.getTag(), 0, null);
 				DataSet volumeSeries  = (render3D != null) ? render3D.getDataSetAt(ad2.getTag(), 0, null) : null;
-				DataView dataView = (volumeSeries != null) ? (DataView) volumeSeries.aspects(volumeContext).get(Renderer3D_RenderContext_Series_dataView) : null;
-				return dataView;
+				return (volumeSeries != null) ? (DataView) volumeSeries.aspects(volumeContext).get(Renderer3D_RenderContext_Series_dataView) : null;
 			}
 		}
 		
@@ -434,8 +433,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// An image carrying this attribute stands for its parent, which is treated as the real
 			// image.
-			DataNode srcImage = (image.includes(536940669)) ? image.getParent() : image;
-			return srcImage;
+			return (image.includes(536940669)) ? image.getParent() : image;
 		}
 		
 		/// <returns> Memberwise shallow copy of the object. </returns>
@@ -538,8 +536,7 @@ namespace lornevia.imaging.hardcopy
 			[com.ms.vjsharp.cor.JavaFlags(25)]
 			static public DataSet template()
 			{
-				DataSet data_set = (DataSet) _template.copy();
-				return data_set;
+				return (DataSet) _template.copy();
 			}
 
 			public Model()

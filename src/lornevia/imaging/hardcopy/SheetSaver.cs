@@ -39,8 +39,7 @@ namespace lornevia.imaging.hardcopy
 		{
 			// With a null name this returns the first engine composite found; with a name, only
 			// the composite whose name matches.
-			VirtualManager obj = (VirtualManager) engine.getModel().traverse(mgrseeker, name);
-			return obj;
+			return (VirtualManager) engine.getModel().traverse(mgrseeker, name);
 		}
 
 		[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -119,8 +118,7 @@ namespace lornevia.imaging.hardcopy
 							return composite.aspects(this.owner.engine).get(aspectKey);
 					}
 				}
-				System.Object obj = null;
-				return obj;
+				return null;
 			}
 
 			public ManagerSeeker(SheetSaver owner)

@@ -103,16 +103,14 @@ namespace lornevia.imaging.hardcopy
 		/// </returns>
 		public bool getApplyModelCopies()
 		{
-			bool result = applyCopies;
-			return result;
+			return applyCopies;
 		}
 
 		/// <returns> The model installed within this viewer state. 
 		/// </returns>
 		public DataSet getModel()
 		{
-			DataSet result = viewerModel;
-			return result;
+			return viewerModel;
 		}
 
 		/// <param name="model"> The new model to install {@link lornevia.data.model.DataSet}. </param>
