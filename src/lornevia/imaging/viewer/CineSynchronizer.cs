@@ -65,8 +65,7 @@ namespace lornevia.imaging.viewer
 
             public static DataSet template()
             {
-                DataSet copy = synchTemplate == null ? null : (DataSet)(synchTemplate.copy());
-                return copy;
+                return synchTemplate == null ? null : (DataSet)(synchTemplate.copy());
             }
 		}
 		
@@ -79,8 +78,7 @@ namespace lornevia.imaging.viewer
         /// </summary>
         public virtual DataSet getModel()
         {
-            DataSet model = this.model.getDataSet();
-            return model;
+            return this.model.getDataSet();
         }
 		
         /// <summary>Connects the data set to this CineSynchronizer. Any existing connection to a data set is replaced.
@@ -108,8 +106,7 @@ namespace lornevia.imaging.viewer
 				cachedPostmaster = (lornevia.toolkit.Postmaster) context.get("#Postmaster");
 			}
 			
-			lornevia.toolkit.Postmaster ty = cachedPostmaster;
-			return ty;
+			return cachedPostmaster;
 		}
 		
 		private static readonly Port.Definition[] DEFN = new Port.Definition[] { new Port.Definition(Model.DATA, true, 1, new Class[] { Class.FromType(typeof(DataSet)) }), new Port.Definition(Model.PORT_SLAVE, false, Port.Definition.Unlimited, new Class[] { Class.FromType(typeof(Actor)) }) };

@@ -32,8 +32,7 @@ namespace lornevia.imaging.viewer
         /// </summary>
         public override System.String ToString()
         {
-            System.String str =  new StringBuffer().append("(").append(sw).append(",").append(alias).append(")").ToString();
-            return str;
+            return  new StringBuffer().append("(").append(sw).append(",").append(alias).append(")").ToString();
         }
 
         public virtual System.Object MemberwiseClone()

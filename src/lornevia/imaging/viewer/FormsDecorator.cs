@@ -38,8 +38,7 @@ namespace lornevia.imaging.viewer
         public virtual Color getHighlightColor()
         {
             System.Drawing.Color backColor = this.canvas.BackColor;
-            Color color = new Color((int)backColor.R, (int)backColor.G, (int)backColor.B);
-            return color;
+            return new Color((int)backColor.R, (int)backColor.G, (int)backColor.B);
         }
 
         /// <summary>

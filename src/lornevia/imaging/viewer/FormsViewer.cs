@@ -287,8 +287,7 @@ namespace lornevia.imaging.viewer
 
         public virtual Iterator activations(bool passall)
         {
-            Iterator iterator = this.portal.activations(passall);
-            return iterator;
+            return this.portal.activations(passall);
         }
 
         /// <summary>
@@ -296,32 +295,27 @@ namespace lornevia.imaging.viewer
         /// </summary>
         public virtual Iterator activations()
         {
-            Iterator iterator = activations(false);
-            return iterator;
+            return activations(false);
         }
 
         public virtual System.Object getCursor(System.String cursor)
         {
-            System.Object result = this.portal.getCursor(cursor);
-            return result;
+            return this.portal.getCursor(cursor);
         }
 
         public virtual Dimension getViewerSize()
         {
-            Dimension dimension = this.portal.getViewerSize();
-            return dimension;
+            return this.portal.getViewerSize();
         }
 
         public virtual Context context()
         {
-            Context result = this.portal.context();
-            return result;
+            return this.portal.context();
         }
 
         public virtual int cellCount()
         {
-            int count = this.portal.cellCount();
-            return count;
+            return this.portal.cellCount();
         }
 
         public virtual int CellCount
@@ -368,8 +362,7 @@ namespace lornevia.imaging.viewer
 
         public virtual Viewer.Cell focusedCell()
         {
-            Viewer.Cell result = this.portal.focusedCell();
-            return result;
+            return this.portal.focusedCell();
         }
 
         public virtual Viewer.Cell FocusedCell
@@ -405,44 +398,37 @@ namespace lornevia.imaging.viewer
 
         public virtual Viewer.Cell cell(System.String name)
         {
-            Viewer.Cell result = this.portal.cell(name);
-            return result;
+            return this.portal.cell(name);
         }
 
         public virtual Viewer.Cell cell(int index)
         {
-            Viewer.Cell result = this.portal.cell(index);
-            return result;
+            return this.portal.cell(index);
         }
 
         public virtual Viewer.Cell cell(Point screenp)
         {
-            Viewer.Cell result = this.portal.cell(screenp);
-            return result;
+            return this.portal.cell(screenp);
         }
 
         public virtual int pointToCell(DataPoint dt, System.String strPin)
         {
-            int index = this.portal.pointToCell(dt, strPin);
-            return index;
+            return this.portal.pointToCell(dt, strPin);
         }
 
         public virtual int pointToCell(DataPoint dt)
         {
-            int index = this.portal.pointToCell(dt);
-            return index;
+            return this.portal.pointToCell(dt);
         }
 
         public virtual Iterator ports()
         {
-            Iterator iterator = this.portal.ports();
-            return iterator;
+            return this.portal.ports();
         }
 
         public virtual Port port(System.String name)
         {
-            Port result = this.portal.port(name);
-            return result;
+            return this.portal.port(name);
         }
 
         public virtual void addPort(Port.Definition defn)
@@ -452,8 +438,7 @@ namespace lornevia.imaging.viewer
 
         public virtual bool containsPort(System.String role)
         {
-            bool contains = this.portal.containsPort(role);
-            return contains;
+            return this.portal.containsPort(role);
         }
 
         public virtual void clear()
@@ -476,8 +461,7 @@ namespace lornevia.imaging.viewer
 
         public virtual DataSet getModel()
         {
-            DataSet model = this.portal.getModel();
-            return model;
+            return this.portal.getModel();
         }
 
         public virtual void setModel(DataSet model)
@@ -492,8 +476,7 @@ namespace lornevia.imaging.viewer
 
         public virtual RenderSource getRenderSource()
         {
-            RenderSource source = this.portal.getRenderSource();
-            return source;
+            return this.portal.getRenderSource();
         }
 
         [JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
@@ -531,8 +514,7 @@ namespace lornevia.imaging.viewer
 
             public override int GetHashCode()
             {
-                int hash = this._event.GetHashCode();
-                return hash;
+                return this._event.GetHashCode();
             }
 
             /// <summary>

@@ -599,8 +599,7 @@ namespace lornevia.imaging.viewer {
         }
 
         public virtual ImagingConnection connection() {
-            ImagingConnection conn = parent.portal.connection();
-            return conn;
+            return parent.portal.connection();
         }
 
         /// <summary>
@@ -696,8 +695,7 @@ namespace lornevia.imaging.viewer {
                                          DataSet ds, 
                                          Windowing win) {
 
-            InsetSite insetSite = new FormInsetSite(this,context, ds, win);
-            return insetSite;
+            return new FormInsetSite(this,context, ds, win);
         }
 
 
@@ -855,8 +853,7 @@ namespace lornevia.imaging.viewer {
             }
 
             public virtual Object setCursor(String cursor) {
-                Object val = setCursor(getViewer().getCursor(cursor));
-                return val;
+                return setCursor(getViewer().getCursor(cursor));
             }
 
             /// <summary>
@@ -1053,8 +1050,7 @@ namespace lornevia.imaging.viewer {
                 // which does a conversion using the centre of the image in image
                 // space to screen space to get the current monitor.
                 // screen space (0,0 = top left monitor)
-                Point2D loc = owner.getPixelSpacing(getMonitorIndex(), getPixelSize(getMonitorIndex()));
-                return loc;
+                return owner.getPixelSpacing(getMonitorIndex(), getPixelSize(getMonitorIndex()));
             }
             
             protected internal virtual Dimension getPixelSize(int index) {
@@ -1239,8 +1235,7 @@ namespace lornevia.imaging.viewer {
             /// </summary>
             private short getLParamX(System.Windows.Forms.Message m) {
                 long ld = m.LParam.ToInt64();
-                short sd = ((short)ld);
-                return sd;
+                return ((short)ld);
             }
 
             /// <summary>
@@ -1248,8 +1243,7 @@ namespace lornevia.imaging.viewer {
             /// </summary>
             private short getLParamY(System.Windows.Forms.Message m) {
                 long ld = m.LParam.ToInt64();
-                short sd = ((short)(ld >> 16));
-                return sd;
+                return ((short)(ld >> 16));
             }
 
 

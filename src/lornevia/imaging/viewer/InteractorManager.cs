@@ -269,8 +269,7 @@ namespace lornevia.imaging.viewer
 		
 		public virtual InteractorArbitrator getInteractorArbitrator()
 		{
-			InteractorArbitrator arb = (arbitrator != null)?arbitrator:InteractorManager.defaultInteractorArbitrator;
-			return arb;
+			return (arbitrator != null)?arbitrator:InteractorManager.defaultInteractorArbitrator;
 		}
 		
 		public virtual InteractorArbitrator getDefaultInteractorArbitrator()
@@ -281,15 +280,13 @@ namespace lornevia.imaging.viewer
 		
 		public virtual bool isDefaultInteractorArbitrator(InteractorArbitrator arbitrator)
 		{
-			bool isDefault = arbitrator is InteractorManager.DefaultInteractorArbitrator;
-			return isDefault;
+			return arbitrator is InteractorManager.DefaultInteractorArbitrator;
 		}
 		
 		public virtual bool isDefaultInteractorArbitrator()
 		{
 			InteractorArbitrator arb = getInteractorArbitrator(); // answer the current
-			bool isDefault = arb is InteractorManager.DefaultInteractorArbitrator;
-			return isDefault;
+			return arb is InteractorManager.DefaultInteractorArbitrator;
 		}
 		//========================================================================
 		// Private dispatch methods

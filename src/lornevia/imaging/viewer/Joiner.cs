@@ -38,8 +38,7 @@ namespace lornevia.imaging.viewer
 
 		public virtual List getExcludes()
 		{
-			List result = new ArrayList(excludes);
-			return result;
+			return new ArrayList(excludes);
 		}
 		
 		public virtual void  setExcludes(List exclude)

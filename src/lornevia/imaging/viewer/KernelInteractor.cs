@@ -105,8 +105,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 	
 	public virtual lornevia.data.model.DataSet getModel()
 	{
-		lornevia.data.model.DataSet ds = model.getDataSet();
-		return ds;
+		return model.getDataSet();
 	}
 	
 	/// <summary> Provides access to the interactor data model.
@@ -238,8 +237,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 	/// </returns>
 	public virtual bool getExclusive()
 	{
-		bool b = requireExclusive;
-		return b;
+		return requireExclusive;
 	}
 	
 	/// <summary> Activate both sub-methods and event proceed interactor</summary>
@@ -429,8 +427,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
     /// </returns>
     public virtual Viewer getViewer()
 	{
-		Viewer v = m_viewer;
-		return v;
+		return m_viewer;
 	}
 	
 	/// <summary>Provides access to the current <code>Viewer</code>.
@@ -450,8 +447,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 	/// <summary> Provides access to the current event. </summary>
 	public virtual lornevia.imaging.viewer.events.Event getEvent()
 	{
-		lornevia.imaging.viewer.events.Event e = m_event;
-		return e;
+		return m_event;
 	}
 	
 	/// <summary> Provides access to the current event.</summary>
@@ -475,8 +471,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 		lornevia.data.model.DataNode[] od = images();
 		// An empty result yields null. image(), presentation() and their cell variants behave the
 		// same way.
-		lornevia.data.model.DataNode o = od.Length <= 0 ? null : od[0];
-		return o;
+		return od.Length <= 0 ? null : od[0];
 	}
 	
 	/// <summary> Provides access to the current active <code>DataNode</code>.
@@ -496,15 +491,13 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 	public virtual lornevia.data.model.DataNode image(Viewer.Cell cell)
 	{
 		lornevia.data.model.DataNode[] od = images(cell);
-		lornevia.data.model.DataNode o = od.Length <= 0 ? null : od[0];
-		return o;
+		return od.Length <= 0 ? null : od[0];
 	}
 
 	public virtual lornevia.data.model.DataNode presentation()
 	{
 		lornevia.data.model.DataNode[] pd = presentations();
-		lornevia.data.model.DataNode p = pd.Length <= 0 ? null : pd[0];
-		return p;
+		return pd.Length <= 0 ? null : pd[0];
 	}
 	public virtual lornevia.data.model.DataNode Presentation
 	{
@@ -518,8 +511,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 	public virtual lornevia.data.model.DataNode presentation(Viewer.Cell cell)
 	{
 		lornevia.data.model.DataNode[] pd = presentations(cell);
-		lornevia.data.model.DataNode p = pd.Length <= 0 ? null : pd[0];
-		return p;
+		return pd.Length <= 0 ? null : pd[0];
 	}
 
 	public virtual lornevia.data.model.DataNode[] images()
@@ -576,8 +568,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
 	public virtual bool action(System.String mode, System.String step, System.String phase)
 	{
 		// do nothing
-		bool result = true;
-		return result;
+		return true;
 	}
 	
 	/// <summary> Provides access to the current active <code>DataSet</code> viewer currency.
@@ -1458,8 +1449,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         lornevia.data.model.DataSet ds = this.getModel().getDataSetAt(Model.interactorModel, 0, null);
         // Null means there is no current mode. An empty string, as set by cancelTransaction, is
         // still non-null, so activate still scans the modes.
-        System.String currentMode = ds != null ? ds.getStringAt(Model.InteractorModel.currentMode, 0, null) : null;
-        return currentMode;
+        return ds != null ? ds.getStringAt(Model.InteractorModel.currentMode, 0, null) : null;
 	}
 	[com.ms.vjsharp.cor.JavaThrownExceptions("1;java/lang/CloneNotSupportedException;")]
 	[com.ms.vjsharp.cor.JavaFlags(4227077)]
@@ -1732,8 +1722,7 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         {
             // Only names registered through addEvent are valid. Any other name makes the lookup
             // fail.
-            System.String name = ((_EventAssociation) m_mapEvents.get(startEvent)).sEvent[egroup];
-            return name;
+            return ((_EventAssociation) m_mapEvents.get(startEvent)).sEvent[egroup];
         }
 
         /// <summary> Adding the value of the given key name</summary>
@@ -2088,21 +2077,18 @@ public abstract partial class KernelInteractor : lornevia.core.Actor, lornevia.c
         [com.ms.vjsharp.cor.JavaFlags(8)]
         public static java.lang.Class klass()
         {
-            java.lang.Class k = java.lang.Class.FromType(typeof(KernelInteractor.Infoset));
-            return k;
+            return java.lang.Class.FromType(typeof(KernelInteractor.Infoset));
         }
 
         [com.ms.vjsharp.cor.JavaFlags(8)]
         public static System.String module(System.String name)
         {
-            System.String m = prefix + ":" + name;
-            return m;
+            return prefix + ":" + name;
         }
 
         public static int tag(System.String name)
         {
-            int t = instance.getAttributeDefinition(name).getTag();
-            return t;
+            return instance.getAttributeDefinition(name).getTag();
         }
         
         public static void  init()

@@ -35,8 +35,7 @@ namespace lornevia.imaging.viewer
 
         private static Logger logger()
         {
-            Logger log = Renderer.log;
-            return log;
+            return Renderer.log;
         }
 
         /// <summary>
@@ -163,8 +162,7 @@ namespace lornevia.imaging.viewer
                 return new int[0];
             }
 
-            int[] pointIndices = switcher.getPointIndices(pin);
-            return pointIndices;
+            return switcher.getPointIndices(pin);
         }
 
         /// <summary>
@@ -296,8 +294,7 @@ namespace lornevia.imaging.viewer
             /// </summary>
             public static DataSet template()
             {
-                DataSet dataSet = (DataSet) Renderer.rendererTemplate.copy();
-                return dataSet;
+                return (DataSet) Renderer.rendererTemplate.copy();
             }
 
             public Model()
@@ -580,8 +577,7 @@ namespace lornevia.imaging.viewer
                 /// </summary>
                 public static DataSet template()
                 {
-                    DataSet dataSet = (DataSet) Switcher.fusionTemplate.copy();
-                    return dataSet;
+                    return (DataSet) Switcher.fusionTemplate.copy();
                 }
 
                 public Mixer()
@@ -691,8 +687,7 @@ namespace lornevia.imaging.viewer
                 /// </summary>
                 public static DataSet template()
                 {
-                    DataSet dataSet = (DataSet) Switcher.cineTemplate.copy();
-                    return dataSet;
+                    return (DataSet) Switcher.cineTemplate.copy();
                 }
 
                 public Cine()

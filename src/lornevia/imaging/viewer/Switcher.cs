@@ -1180,8 +1180,7 @@ namespace lornevia.imaging.viewer
         int length = view.rank();
         int[] ints = new int[length];
         Arrays.fill(ints, -1);
-        DataPoint dataPoint = new DataPoint(ints);
-        return dataPoint;
+        return new DataPoint(ints);
       }
 
       public virtual int getTotalStates()
@@ -1409,8 +1408,7 @@ namespace lornevia.imaging.viewer
         instance.putItem(this.exName(num), StringImpl.substring(name, StringImpl.lastIndexOf(name, ".") + 1));
         instance.putItem(this.exPath(num), path);
         instance.flush();
-        Fusion.Operation operation = new Fusion.Operation(name, num);
-        return operation;
+        return new Fusion.Operation(name, num);
       }
 
       private string exPath(int type)
@@ -1517,8 +1515,7 @@ namespace lornevia.imaging.viewer
         hsb1[0] = hsb1[0] + f * (hsb2[0] - hsb1[0]);
         hsb1[1] = hsb1[1] + f * (hsb2[1] - hsb1[1]);
         hsb1[2] = hsb1[2] + f * (hsb2[2] - hsb1[2]);
-        java.awt.Color color = new java.awt.Color(java.awt.Color.HSBtoRGB(hsb1[0], hsb1[1], hsb1[2]));
-        return color;
+        return new java.awt.Color(java.awt.Color.HSBtoRGB(hsb1[0], hsb1[1], hsb1[2]));
       }
 
       private class Key
@@ -1683,8 +1680,7 @@ namespace lornevia.imaging.viewer
         // state * frame time. Within the stamps it is stamp / factor. Beyond the last stamp it
         // continues in frame-time steps. For example, stamps {0, 40, 100}, factor 2 and frame time
         // 33: state 1 gives 20, and state 4 gives 100/2 + (4-2)*33 = 116.
-        int num = this.timeStamps.Length <= 0 ? state * this.owner.mx.getTime() : (this.timeStamps.Length <= state ? com.ms.vjsharp.util.Utilities.floatToInt((float) this.timeStamps[this.timeStamps.Length - 1] / this.factor + (float) ((state - (this.timeStamps.Length - 1)) * (int) this.owner.mx.getTime())) : com.ms.vjsharp.util.Utilities.floatToInt((float) this.timeStamps[state] / this.factor));
-        return num;
+        return this.timeStamps.Length <= 0 ? state * this.owner.mx.getTime() : (this.timeStamps.Length <= state ? com.ms.vjsharp.util.Utilities.floatToInt((float) this.timeStamps[this.timeStamps.Length - 1] / this.factor + (float) ((state - (this.timeStamps.Length - 1)) * (int) this.owner.mx.getTime())) : com.ms.vjsharp.util.Utilities.floatToInt((float) this.timeStamps[state] / this.factor));
       }
 
       private void update(AttributeStateChange asc)

@@ -201,8 +201,7 @@ namespace lornevia.imaging.viewer.events
 				separator = "+";
 			}
 			// The closing brace is appended even when nothing else was written.
-			java.lang.StringBuffer appendTemp_9 = s.append("}");
-			return appendTemp_9;
+			return s.append("}");
         }
 		
 		/// <summary>
